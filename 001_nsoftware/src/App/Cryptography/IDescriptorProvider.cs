@@ -1,0 +1,5 @@
+namespace App.Cryptography{
+/// <summary>
+/// Gives access to the IHandleFactory.
+/// </summary>
+internal interface IDescriptorProvider{IHandleFactory GetFactory();}}

@@ -1,0 +1,64 @@
+using System;
+using System.Net.Sockets;
+
+namespace CertificateTools
+{
+    internal class HttpConnection : SslConnection
+    {
+        private bool readingBody;
+        private int contentLength;
+        private HttpServer mk_HTTPServer;
+        private TextBuffer bodyBuffer = new TextBuffer();
+        private TextBuffer lineBuffer = new TextBuffer();
+
+    
+        internal HttpConnection(HttpServer server, Socket socket, Object syncRoot, String id) : base(server, socket, syncRoot, id)
+        {
+            mk_HTTPServer = server;
+        }
+
+        public void ProcessData(byte[] data, bool lineComplete)
+        {
+            if (readingBody)
+            {
+                bodyBuffer.Append(data);
+                if (bodyBuffer.Length() >= contentLength && contentLength > 0)
+                {
+                    mk_HTTPServer.Send(connectionId, "/", bodyBuffer.GetText());
+                }
+            }
+            else
+            {
+                lineBuffer.Append(data);
+                if (!lineComplete)
+                {
+                    return;
+                }
+                if (lineBuffer.StartsWith("GET "))
+                {
+                    if (lineBuffer.Length() > 5 && lineBuffer.IndexOf(" ", 5) >= 0)
+                    {
+                        lineBuffer.Slice(4, lineBuffer.LastIndexOf(" "));
+                        mk_HTTPServer.Send(connectionId, lineBuffer.GetText(), "");
+                    }
+                    else
+                    {
+                        return;
+                    }
+                }
+                if (lineBuffer.StartsWith("Content-Length:"))
+                {
+                    lineBuffer.RemoveFirst(16);
+                    contentLength = lineBuffer.ToInt();
+                }
+                if (lineBuffer.Length() == 0 && contentLength > 0)
+                {
+                    readingBody = true;
+                    SetIsSingleLineMode(false);
+                }
+                lineBuffer.Clear();
+            }
+        }
+
+    }
+}

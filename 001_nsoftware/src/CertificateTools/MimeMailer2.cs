@@ -1,0 +1,1602 @@
+using nsoftware.IPWorks;
+using CertificateTools;
+using Asn1Support;
+using System;
+using System.Text;
+namespace CertificateTools
+{
+    internal class MimeMailer2 : SmtpMailer, IFileOperations
+    {
+        /// <summary>
+        /// These control characters stand in for the lt, gt, amp, nbsp and quot entities. ListNames
+        /// hands them to the parser, and the text and attribute handlers turn them back. An escaped
+        /// "&lt;" in the source therefore reaches the plain text as a literal '&lt;' and the HTML
+        /// again as "&amp;lt;", and is never confused with a real tag character.
+        /// </summary>
+        private const char LtMarker = '\x0001';
+        private const char GtMarker = '\x0002';
+        private const char AmpMarker = '\x0003';
+        private const char NbspMarker = '\x0004';
+        private const char QuotMarker = '\x0005';
+        private const int ActionCancel = 0;
+        private const int ActionSend = 1;
+        private int currentAction;
+        private bool useTempFile;
+        private bool overrideFilename;
+        private bool htmlFilterEnabled;
+        private bool inPre;
+        private bool inStyle;
+        private bool messageBuilt;
+        private bool skipEmptyPlaintextPart;
+        private bool convertImgDataToCid;
+        private bool removeStyleContent;
+        protected internal ExpiryInfo tempFile;
+        private TextBuffer plainText;
+        private TextBuffer htmlText;
+        private bool bodyPending;
+        private bool messageTextSet;
+        private ByteStream sourceStream;
+        private XmlParser parser;
+        private IShellEventListener eventSink;
+
+        private string baseHref = "";
+        private string[] excludeTags = new string[0];
+        private string excludedTag = "";
+
+        private ObjectList images = new ObjectList();
+
+        private ObjectList linkedFiles = new ObjectList();
+
+        private ObjectList attachments = new ObjectList();
+
+        private string extraHeaders = "";
+        private string baseDirectory = "";
+        private string sourceFilePath = "";
+        private string bodyHtml = "";
+        private string tempFilePath = "";
+        private int messageTextEncoding = 1;
+        private string outerMimeType = "";
+
+
+        /// <summary>
+        /// An owner that listens for shell events receives status, transfer and error events.
+        /// </summary>
+        public MimeMailer2(object owner, object context) : base(owner, context)
+        {
+            if (owner is IShellEventListener)
+            {
+                eventSink = (IShellEventListener)(owner);
+            }
+            Initialize();
+        }
+        private void Initialize()
+        {
+            _A1D(60);
+            currentAction = 0;
+            useTempFile = false;
+            overrideFilename = false;
+            htmlFilterEnabled = false;
+            inPre = false;
+            inStyle = false;
+            messageBuilt = false;
+            skipEmptyPlaintextPart = false;
+            baseHref = "";
+            images = new ObjectList();
+            linkedFiles = new ObjectList();
+            attachments = new ObjectList();
+            tempFile = null;
+            plainText = null;
+            htmlText = null;
+            extraHeaders = "";
+            baseDirectory = "";
+            sourceFilePath = "";
+            bodyHtml = "";
+            tempFilePath = "";
+            messageTextEncoding = 1;
+            removeStyleContent = false;
+            excludeTags = new string[0];
+            excludedTag = "";
+            outerMimeType = "";
+            sourceStream = null;
+            parser = null;
+            bodyPending = false;
+            messageTextSet = false;
+            plainText = new TextBuffer();
+            htmlText = new TextBuffer();
+            // Comments are kept, and a bare '<' is accepted, so loose HTML still parses.
+            parser = new XmlParser(this, _lxD);
+            parser._sjA("HTMLComments=true");
+            parser._sjA("ValidateLessThanSign=false");
+        }
+
+        public override void ResetState()
+        {
+            Initialize();
+        }
+
+        public override void Dispose(bool disposing)
+        {
+            if (parser != null)
+            {
+                parser.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        public override void AttachEventSink(object sink)
+        {
+            if (sink is IShellEventListener)
+            {
+                eventSink = (IShellEventListener)(sink);
+            }
+            base.AttachEventSink(sink);
+        }
+
+        public override void SendMessage()
+        {
+            DoAction(1);
+        }
+
+        public override void Cancel()
+        {
+            DoAction(0);
+        }
+
+        public override int GetCurrentAction()
+        {
+            return currentAction;
+        }
+
+        /// <summary>
+        /// Headers generated by BuildMessage are appended after the base headers.
+        /// </summary>
+        public override string GetOtherHeaders()
+        {
+            return base.GetOtherHeaders() + extraHeaders;
+        }
+
+        public string GetTempFilePath()
+        {
+            return tempFilePath;
+        }
+
+        public void SetTempFilePath(string path)
+        {
+            tempFilePath = StringUtil._RQC(path);
+        }
+
+        public string GetOuterMimeType()
+        {
+            return outerMimeType;
+        }
+
+        public void SetOuterMimeType(string mimeType)
+        {
+            outerMimeType = mimeType;
+        }
+
+        public bool GetUseTempFile()
+        {
+            return useTempFile;
+        }
+
+        public void SetUseTempFile(bool value)
+        {
+            useTempFile = value;
+        }
+
+        public void SetMessageTextEncoding(int encoding)
+        {
+            messageTextEncoding = encoding;
+        }
+
+        protected internal virtual bool ShouldUseTempFile()
+        {
+            return useTempFile;
+        }
+
+        /// <summary>
+        /// Writes the MIME body to a temp file or to memory. Part 0 always holds the body. Images
+        /// follow from part 1, then attachments, then linked files, and partIndex must advance in
+        /// exactly that order. With no resources and no HTML, the plain text is sent as a simple
+        /// message.
+        /// </summary>
+        protected internal void BuildMessage()
+        {
+            ByteStream stream = null;
+            try
+            {
+                if (ShouldUseTempFile())
+                {
+                    tempFile = ExpiryInfo._Qbc(tempFilePath);
+                    try
+                    {
+                        stream = ByteStream.FromStream(new ForwardingStream(ByteStream.ToStream(new FileWriteStream(tempFile))));
+                    }
+                    catch (System.IO.IOException)
+                    {
+                        throw new NativeException(_5Nb, "Error creating temporary file.");
+                    }
+                }
+                else
+                {
+                    stream = new ResettableStream();
+                }
+
+                MimeEngine alternative = null;
+                MimeEngine message = new MimeEngine(null, _lxD);
+                // One part for the body plus one per image, attachment and linked file. For
+                // example, 2 images and 1 attachment give 4.
+                int partCount = 1 + images.Count + attachments.Count + linkedFiles.Count;
+                if (partCount == 1 && htmlText.Length == 0)
+                {
+                    base.SetMessageText(plainText.ToText());
+                    SetOtherHeadersRaw(GetOtherHeaders());
+                }
+                else if (skipEmptyPlaintextPart && partCount == 1 && htmlText.Length > 0 && plainText.Length == 0)
+                {
+                    base.SetMessageText(htmlText.ToText());
+                    SetOtherHeadersRaw(GetOtherHeaders());
+                }
+                else
+                {
+                    message._sjA("MaxParts=" + (partCount).ToString() + (3).ToString());
+                    message._cJc().Clear();
+                    for (int index = 0; index < partCount; index++)
+                    {
+                        message._cJc().Add(new ContentPart());
+                    }
+                    //add content (text and html) to first part of mime structure
+                    if (htmlText.Length > 0)
+                    {
+                        alternative = new MimeEngine(null, _lxD);
+                        alternative._cJc().Add((new ContentPart()));
+                        alternative._cJc().Add((new ContentPart()));
+                        //set outer part type of message (multipart/alternative)
+                        alternative._x6F(_GVF());
+                        alternative._yyj("multipart/alternative");
+                        alternative._I4B(0, TextEncoder._LSE(plainText.ToText()));
+                        alternative._DWE(0, "text/plain");
+                        alternative._Hnf(0, messageTextEncoding);
+                        alternative._I4B(1, TextEncoder._LSE(htmlText.ToText()));
+                        alternative._Hnf(1, messageTextEncoding);
+                        alternative._DWE(1, "text/html");
+                        string charset = TextEncoder._4WE();
+                        if (charset.Length > 0)
+                        {//add charset for both parts
+                            alternative._KZe(0, "charset=\"" + charset + "\"");
+                            alternative._KZe(1, "charset=\"" + charset + "\"");
+                        }
+                        // Once there are other parts, the alternative pair is nested as part 0 of
+                        // the outer message. Its own headers are carried over.
+                        if (partCount > 1)
+                        {
+                            //add mulitpart/alternative as mime part
+                            if (skipEmptyPlaintextPart && plainText.Length == 0 && htmlText.Length > 0)
+                            {
+                                //even SkipEmptyPlaintextPart = true, we still add text charset
+                                if (TextEncoder._4WE().Length != 0)
+                                {
+                                    message._KZe(0, "charset=\"" + TextEncoder._4WE() + "\"");
+                                }
+                                message._I4B(0, htmlText == null ? ByteConstants._yQc : TextEncoder._LSE(htmlText.ToText()));
+                                message._DWE(0, "text/html");
+                                message._Hnf(0, messageTextEncoding);
+                            }
+                            else
+                            {
+                                alternative._zde();
+                                message._I4B(0, alternative._oC());
+                                message._Hnf(0, 4);
+                                message._JMd(0, alternative._zxE());
+                            }
+                        }
+                        else
+                        {
+                            // Only one part so don't make extra multipart/alternative part
+                            alternative._a3j(stream);
+                            extraHeaders = alternative._zxE();
+                            base.SetMessageText("\r\nThis is a message encoded in MIME format.\r\n\r\n");
+                            if (ShouldUseTempFile())
+                            {
+                                _NvA(tempFile._3lf());
+                            }
+                        }
+                    }
+                    else if (partCount > 1)
+                    {
+                        //the content is in TextContent property
+                        if (TextEncoder._4WE().Length != 0)
+                        {
+                            message._KZe(0, "charset=\"" + TextEncoder._4WE() + "\"");
+                        }
+                        message._I4B(0, plainText == null ? ByteConstants._yQc : TextEncoder._LSE(plainText.ToText()));
+                        message._DWE(0, "text/plain");
+                        message._Hnf(0, messageTextEncoding);
+                    }
+                    else
+                    {
+                        base.SetMessageText(plainText.ToText());
+                    }
+                    // An explicit OuterMimeContentType wins. Otherwise the outer type is
+                    // multipart/related when any image is present, and multipart/mixed when there
+                    // is none.
+                    if (partCount > 1)
+                    {
+                        if (outerMimeType.Length > 0)
+                        {
+                            message._yyj(outerMimeType);
+                        }
+                        else if (images.Count > 0)
+                        {
+                            message._yyj("multipart/related");
+                        }
+                        else
+                        {
+                            message._yyj("multipart/mixed");
+                        }
+                        int partIndex = 1;
+                        //add attached images to mime part
+                        for (int i = 0; i < images.Count; i++)
+                        {
+                            string imagePath = GetImage(i).GetName2();
+                            imagePath = ResolvePath(imagePath);
+                            byte[] imageData = GetImage(i).GetData();
+                            // Image bytes take precedence over the file path. A path-only image
+                            // must exist, or sending fails before anything is written.
+                            if (imageData != null && imageData.Length != 0)
+                            {
+                                message._I4B(partIndex, ((BinaryPayload)(images[i])).GetData());
+                                // Ensure that image has a type.
+                                message._DWE(partIndex, "image/bmp");
+                            }
+                            else
+                            {
+                                EnsureFileExists(imagePath);
+                                message._mSb(partIndex, imagePath);
+                            }
+
+                            string contentId = GetImage(i).GetHost();
+                            // Content-ID values are wrapped in angle brackets. The HTML refers to
+                            // the same ID without them, as "cid:ID".
+                            message._lLH(partIndex, "<" + contentId + ">");
+                            message._W6e(partIndex, "inline");
+                            partIndex++;
+                        }
+                        //add embedded attachments to mime part
+                        for (int i = 0; i < GetAttachmentCount(); i++)
+                        {
+                            ObjectList parts = message._cJc();
+                            MimeAttachment attachment = (MimeAttachment)(attachments[i]);
+                            // With OverrideFilename, each attachment's name is replaced from its
+                            // own value before it is placed in the message.
+                            if (overrideFilename)
+                            {
+                                attachment._uYg(attachment._LuB());
+                            }
+                            parts._jNC(attachment, partIndex);
+                            partIndex++;
+                        }
+                        //add html files to mime part
+                        for (int i = 0; i < linkedFiles.Count; i++)
+                        {
+                            string fileName = GetLinkedFileName(i);
+                            // The CID is looked up with the name as stored, before it is resolved
+                            // against the base directory.
+                            string contentId = GetLinkedFileCid(i, fileName);
+                            fileName = ResolvePath(fileName);
+                            EnsureFileExists(fileName);
+                            message._mSb(partIndex, fileName);
+                            message._lLH(partIndex, "<" + contentId + ">");
+                            message._Hnf(partIndex, 2);
+                            string extension = "";
+                            if (fileName.LastIndexOf(".", StringComparison.OrdinalIgnoreCase) >= 0)
+                            {
+                                extension = StringUtil._Oob(fileName, fileName.LastIndexOf(".", StringComparison.OrdinalIgnoreCase));
+                            }
+                            // The extension runs from the last dot and is compared
+                            // case-sensitively. "a.css" is sent as text/css, while "A.CSS" takes
+                            // the linked-file type instead.
+                            if (extension.Equals(".css"))
+                            {
+                                message._Hnf(partIndex, 1);
+                                message._DWE(partIndex, "text/css");
+                            }
+                            else
+                            {
+                                message._Hnf(partIndex, 2);
+                                message._DWE(partIndex, GetLinkedFileType(i));
+                            }
+                            partIndex++;
+                        }
+                        message._a3j(stream);
+                        extraHeaders = message._zxE();
+                        base.SetMessageText("\r\nThis is a message encoded in MIME format.\r\n\r\n");
+                        if (ShouldUseTempFile())
+                        {
+                            _NvA(tempFile._3lf());
+                        }
+                    }
+                }
+                // Without a temp file, the built MIME bytes are appended to the message text in
+                // memory. When the headers declare base64, the preamble text is first passed
+                // through the two StringUtil conversions.
+                if (!ShouldUseTempFile())
+                {
+                    ObjectList headers = new ObjectList();
+                    string text = base.GetMessageText();
+                    HeaderParser.ParseInto(headers, GetOtherHeaders());
+                    Header2 transferEncoding = HeaderParser.FindHeader(headers, "Content-Transfer-Encoding");
+                    if (transferEncoding != null && transferEncoding.GetHeaderValue().Equals("base64"))
+                    {
+                        text = StringUtil._Fbe(StringUtil._sWE(text));
+                    }
+                    base.SetMessageText(text + StringUtil._JH(((ResettableStream)(stream)).CopyBytes()));
+                }
+                messageBuilt = true;
+            }
+            finally
+            {
+                // Close failures are swallowed. This keeps an exception thrown while building from
+                // being replaced by one thrown in finally.
+                if (stream != null)
+                {
+                    try
+                    {
+                        stream.Close();
+                    }
+                    catch (System.IO.IOException)
+                    {
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Re-parses a body that was set but not yet parsed. Plain text set through SetMessageText
+        /// is saved and restored, so it wins over the derived text. Resource lists are kept, so
+        /// image indexes and any data set on them survive.
+        /// </summary>
+        protected internal void ReloadBodyText()
+        {
+            if (bodyPending)
+            {
+                string text = "";
+                bool keepText = messageTextSet;
+                if (keepText)
+                {
+                    text = plainText.ToText();
+                }
+                ParseHtml(false);
+                if (keepText)
+                {
+                    plainText.SetLength(0);
+                    plainText.AppendString(text);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Only one send runs at a time. The busy check and the claim happen under the same lock.
+        /// </summary>
+        private void DoAction(int action)
+        {
+            switch (action)
+            {
+                case ActionCancel:
+                    _M3d();
+                    break;
+                case ActionSend:
+                    // Reloads the body before taking the lock, so the pending HTML and its
+                    // resources are current when the message is built.
+                    ReloadBodyText();
+                    lock (_lxD)
+                    {
+                        if (currentAction != 0)
+                        {
+                            throw new NativeException(166, "Busy performing current action.");
+                        }
+                        ResetPending();
+                        currentAction = action;
+                    }
+                    try
+                    {
+                        if (!messageBuilt)
+                        {
+                            BuildMessage();
+                        }
+                        ExecuteAction(3);
+                    }
+                    finally
+                    {
+                        // The message is rebuilt on every send. The temp file is always removed
+                        // afterwards, whether or not the send succeeded.
+                        messageBuilt = false;
+                        if (tempFile != null)
+                        {
+                            try
+                            {
+                                tempFile._AdG();
+                            }
+                            catch (Exception)
+                            {
+                                _iQC(new NativeException(_K9f, "Could not delete temporary file \"" + tempFile._Ywg() + "\"."));
+                            }
+                            tempFile = null;
+                        }
+                        lock (_lxD)
+                        {
+                            currentAction = 0;
+                            _85G();
+                            _LMC();
+                        }
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Generated MIME headers are dropped so they do not leak into the next message.
+        /// </summary>
+        protected internal override void ResetProperties()
+        {
+            if ((attachments) != null)
+            {
+                attachments.Clear();
+            }
+            base.ResetProperties();
+            extraHeaders = "";
+        }
+
+        /// <summary>
+        /// Setters return an empty string. Names not handled here go to the base.
+        /// </summary>
+        protected internal override string GetOrSetProperty(PropertyRequest request)
+        {
+            if (request._iZd("CurrentDirectory"))
+            {
+                if (request._5We())
+                {
+                    return GetBaseDirectory();
+                }
+                SetBaseDirectory(request._ZKc());
+            }
+            else if (request._iZd("TempFilePath"))
+            {
+                if (request._5We())
+                {
+                    return GetTempFilePath();
+                }
+                SetTempFilePath(request._ZKc());
+            }
+            else if (request._iZd("OuterMimeContentType"))
+            {
+                if (request._5We())
+                {
+                    return GetOuterMimeType();
+                }
+                SetOuterMimeType(request._ZKc());
+            }
+            else if (request._iZd("OverrideFilename"))
+            {
+                if (request._5We())
+                {
+                    return GetOverrideFilename().ToString();
+                }
+                SetOverrideFilename(request._lqH());
+            }
+            else if (request._iZd("AttachmentType"))
+            {
+                int index = request._73g();
+                if (request._5We())
+                {
+                    return ((MimeAttachment)(attachments[index]))._h9A();
+                }
+                ((MimeAttachment)(attachments[index]))._FGc(request._ZKc());
+            }
+            else if (request._iZd("MessageTextEncoding"))
+            {
+                if (request._5We())
+                {
+                    return messageTextEncoding.ToString();
+                }
+                messageTextEncoding = request._oSg();
+            }
+            else if (request._iZd("HTMLComments"))
+            {
+                return parser.GetFeature(request);
+            }
+            else if (request._iZd("UseTempFile"))
+            {
+                if (request._5We())
+                {
+                    return GetUseTempFile().ToString();
+                }
+                SetUseTempFile(request._lqH());
+            }
+            else if (request._iZd("AttachmentEncoding"))
+            {
+                int index = request._73g();
+                if (request._5We())
+                {
+                    return ((MimeAttachment)(attachments[index]))._6dI().ToString();
+                }
+                ((MimeAttachment)(attachments[index]))._V2g(request._oSg());
+            }
+            else if (request._iZd("ConvertImgData2CID"))
+            {
+                if (request._5We())
+                {
+                    return convertImgDataToCid.ToString();
+                }
+                convertImgDataToCid = request._lqH();
+            }
+            else if (request._iZd("RemoveStyleContent"))
+            {
+                if (request._5We())
+                {
+                    return removeStyleContent.ToString();
+                }
+                removeStyleContent = request._lqH();
+            }
+            else if (request._iZd("ExcludeTags"))
+            {
+                if (request._5We())
+                {
+                    return StringUtil._Ygj(excludeTags, ",");
+                }
+                excludeTags = StringUtil._Eee(request._ZKc(), ",", true, false);
+            }
+            else if (request._iZd("SkipEmptyPlaintextPart"))
+            {
+                if (request._5We())
+                {
+                    return skipEmptyPlaintextPart.ToString();
+                }
+                skipEmptyPlaintextPart = request._lqH();
+            }
+            else
+            {
+                return base.GetOrSetProperty(request);
+            }
+            return "";
+        }
+
+        /// <summary>
+        /// The stream becomes the body source and the derived plain text replaces any manual text.
+        /// An HTML string set earlier still takes precedence when parsing.
+        /// </summary>
+        public void LoadFromStream(ByteStream stream)
+        {
+            sourceStream = stream;
+            messageTextSet = false;
+            ParseHtml(true);
+        }
+
+        private void EnsureFileExists(string path)
+        {
+            if (!new ExpiryInfo(path)._vTA())
+            {
+                throw new NativeException(_aUi, "File '" + path + "' does not exist.");
+            }
+        }
+
+        public ObjectList GetAttachments()
+        {
+            return attachments;
+        }
+
+        public MimeAttachment GetAttachment(int index)
+        {
+            EnsureAttachment(index);
+            return (MimeAttachment)(attachments[index]);
+        }
+
+        /// <summary>
+        /// Throws on an out-of-range index and fills an empty slot with a new attachment.
+        /// </summary>
+        internal void EnsureAttachment(int index)
+        {
+            if (index < 0 || index >= attachments.Count)
+            {
+                throw new NativeException(202, "Invalid AttachmentIndex.");
+            }
+            if (attachments[index] == null)
+            {
+                attachments._jNC(new MimeAttachment(), index);
+            }
+        }
+
+        public int GetAttachmentCount()
+        {
+            return attachments.Count;
+        }
+        /// <summary>
+        /// Negative counts are ignored.
+        /// </summary>
+        private void SetAttachmentCount(int count)
+        {
+            if (count >= 0)
+            {
+                attachments._Egj(count);
+            }
+        }
+
+        public bool GetOverrideFilename()
+        {
+            return overrideFilename;
+        }
+        public void SetOverrideFilename(bool value)
+        {
+            overrideFilename = value;
+        }
+
+        /// <summary>
+        /// Forces the HTML filter on for one parse and restores the previous setting even if
+        /// parsing throws.
+        /// </summary>
+        public void ReloadWithHtmlFilter()
+        {
+            bool previous = GetHtmlFilterEnabled();
+            SetHtmlFilterEnabled(true);
+            try
+            {
+                ParseHtml(true);
+            }
+            finally
+            {
+                SetHtmlFilterEnabled(previous);
+            }
+        }
+
+        /// <summary>
+        /// Grows the list by one, then names the new last entry, which EnsureAttachment creates on
+        /// demand.
+        /// </summary>
+        public void AddAttachment(string name)
+        {
+            SetAttachmentCount(GetAttachmentCount() + 1);
+            GetAttachment(GetAttachmentCount() - 1).SetContentName(name);
+        }
+
+        private void ClearResources()
+        {
+            images.Clear();
+            linkedFiles.Clear();
+        }
+
+        /// <summary>
+        /// Clears both text buffers and parser state, then reads the body. An HTML string is used
+        /// first, otherwise the stream. A source file is read after either and appended. With the
+        /// filter off, the HTML is copied as is and the plain text and resource lists stay empty.
+        /// Passing false keeps previously gathered images and linked files.
+        /// </summary>
+        private void ParseHtml(bool clearResources)
+        {
+            if (clearResources)
+            {
+                ClearResources();
+            }
+            plainText.SetLength(0);
+            htmlText.SetLength(0);
+            inPre = false;
+            inStyle = false;
+            baseHref = "";
+            excludedTag = "";
+            parser.ResetParser();
+            parser._Hsf(_gEb());
+
+            // Input is read in 4096-character chunks. The parser copes with tags split across
+            // chunk boundaries.
+            char[] buffer = new char[4096];
+            try
+            {
+                System.IO.TextReader reader;
+                int count;
+                if (bodyHtml.Length > 0 || sourceStream != null)
+                {
+                    if (bodyHtml.Length > 0)
+                    {
+                        reader = new System.IO.StringReader(bodyHtml);
+                    }
+                    else
+                    {
+                        reader = ThreadWaiter._0ec(sourceStream, TextEncoder._4WE());
+                    }
+                    while ((count = reader.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        if (htmlFilterEnabled)
+                        {
+                            parser.WriteCharsCore(buffer, 0, count);
+                        }
+                        else
+                        {
+                            htmlText.AppendCharRange(buffer, 0, count);
+                        }
+                    }
+                }
+                if (sourceFilePath.Length > 0)
+                {
+                    ByteStream fileStream = null;
+                    try
+                    {
+                        fileStream = ByteStream.FromStream(new RewindableStream(ByteStream.ToStream(new FileReadStream(sourceFilePath))));
+                        reader = ThreadWaiter._0ec(fileStream, TextEncoder._4WE());
+                        while ((count = reader.Read(buffer, 0, buffer.Length)) > 0)
+                        {
+                            if (htmlFilterEnabled)
+                            {
+                                parser.WriteCharsCore(buffer, 0, count);
+                            }
+                            else
+                            {
+                                htmlText.AppendCharRange(buffer, 0, count);
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        // Errors while closing the source file are ignored, so a read error is not
+                        // masked.
+                        try
+                        {
+                            if (fileStream != null)
+                            {
+                                fileStream.Close();
+                            }
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                }
+            }
+            catch (System.IO.IOException)
+            {
+                throw new NativeException(_GRD, "Cannot read file.");
+            }
+            // Flushes the parser so handlers run for anything still buffered. It also clears the
+            // pending flag and the manual-text flag.
+            parser.FinishDocument(false);
+            bodyPending = false;
+            messageTextSet = false;
+        }
+
+        public BinaryPayload GetImage(int index)
+        {
+            EnsureImage(index);
+            return (BinaryPayload)(images[index]);
+        }
+
+        /// <summary>
+        /// Throws on an out-of-range index and fills an empty slot with a new image.
+        /// </summary>
+        internal void EnsureImage(int index)
+        {
+            if (index < 0 || index >= images.Count)
+            {
+                throw new NativeException(202, "Invalid ImageIndex.");
+            }
+            if (images[index] == null)
+            {
+                images._jNC(new BinaryPayload(), index);
+            }
+        }
+
+        public ObjectList GetImages()
+        {
+            return images;
+        }
+        public string GetHtmlBody()
+        {
+            return htmlText.ToText();
+        }
+
+        public void SetBodyHtml(string html)
+        {
+            bodyHtml = html;
+            bodyPending = true;
+            messageTextSet = false;
+
+            ParseHtml(true);
+        }
+
+        public string GetBaseDirectory()
+        {
+            return baseDirectory;
+        }
+        /// <summary>
+        /// An empty directory becomes ".", so relative paths resolve against the current directory.
+        /// </summary>
+        public void SetBaseDirectory(string directory)
+        {
+            if (directory.Equals(""))
+            {
+                directory = ".";
+            }
+            baseDirectory = directory;
+        }
+
+        /// <summary>
+        /// Trims the path first. Rooted paths are returned as they are, and anything else is joined
+        /// with the base directory.
+        /// </summary>
+        private string ResolvePath(string path)
+        {
+            path = path.Trim();
+            if (System.IO.Path.IsPathRooted(path))
+            {
+                return path;
+            }
+            return new ExpiryInfo(baseDirectory, path)._3lf();
+        }
+
+        public string GetSourceFilePath()
+        {
+            return sourceFilePath;
+        }
+
+        /// <summary>
+        /// Setting the path parses the file at once. The base directory only follows a non-empty
+        /// path, so clearing the path keeps the previous base directory.
+        /// </summary>
+        public void SetSourceFilePath(string path)
+        {
+            sourceFilePath = StringUtil._RQC(path);
+            bodyPending = true;
+            messageTextSet = false;
+            ParseHtml(true);
+
+            if (path.Length > 0)
+            {
+                ExpiryInfo file = new ExpiryInfo(path);
+                SetBaseDirectory(file._lYe());
+            }
+        }
+
+        /// <summary>
+        /// Letters and digits are kept. Every other character becomes its decimal code, so "a.gif"
+        /// gives "a46gif" and "image/png" gives "image47png".
+        /// </summary>
+        private static string MakeContentId(string name)
+        {
+            TextBuffer result = new TextBuffer();
+            for (int i = 0; i < name.Length; i++)
+            {
+                char ch = name[i];
+                if (System.Char.IsLetterOrDigit(ch))
+                {
+                    result.AppendChar(ch);
+                }
+                else
+                {
+                    result.AppendObject((int)ch);
+                }
+            }
+            return result.ToText();
+        }
+
+        private int FindByName(string name, ObjectList list)
+        {
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (((Credentials)(list[i])).GetName().Equals(name))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// An index of -1 or one past the end means look up by name, and a name that is not found
+        /// adds a new entry. The extension starts at the first dot, so "logo.v2.png" gets
+        /// application/binary.
+        /// </summary>
+        private string GetOrAddResource(int index, ObjectList list, string name)
+        {
+            name = StringUtil._hrb(3, name);
+            if (index == -1 || index >= list.Count)
+            {
+                index = FindByName(name, list);
+            }
+            string contentId;
+            if (index == -1)
+            {
+                string extension = (name.IndexOf(".", StringComparison.OrdinalIgnoreCase) >= 0 ? StringUtil._Oob(name, name.IndexOf(".", StringComparison.OrdinalIgnoreCase)) : "");
+                if (StringUtil._8pC(extension, ".GIF"))
+                {
+                    list.Add(new BinaryPayload(name, MakeContentId(name), "image/gif"));
+                }
+                else if (StringUtil._8pC(extension, ".JPG") || StringUtil._8pC(extension, ".JPEG"))
+                {
+                    list.Add(new BinaryPayload(name, MakeContentId(name), "image/jpeg"));
+                }
+                else if (StringUtil._8pC(extension, ".PNG"))
+                {
+                    list.Add(new BinaryPayload(name, MakeContentId(name), "image/png"));
+                }
+                else if (StringUtil._8pC(extension, ".BMP"))
+                {
+                    list.Add(new BinaryPayload(name, MakeContentId(name), "image/bmp"));
+                }
+                else
+                {
+                    list.Add(new BinaryPayload(name, MakeContentId(name), "application/binary"));
+                }
+
+                index = list.Count - 1;
+            }
+            contentId = ((BinaryPayload)(list[index])).GetHost();
+            // Entries with no content ID get one derived from their name on first use.
+            if (contentId == null)
+            {
+                ((BinaryPayload)(list[index])).SetHost(contentId = MakeContentId(name));
+            }
+            return contentId;
+        }
+
+        /// <summary>
+        /// Handles "data:&lt;type&gt;;base64,&lt;data&gt;". For example,
+        /// "data:image/png;base64,AAAA" is stored under "data-image47png-sha1-" followed by the
+        /// SHA-1 of the decoded bytes. A missing ';' or ',', or any encoding other than base64,
+        /// returns an empty string.
+        /// </summary>
+        private string AddDataUriImage(string uri)
+        {
+            if (!uri.StartsWith("data:", StringComparison.OrdinalIgnoreCase))
+            {
+                return "";
+            }
+            uri = StringUtil._Oob(uri, "data:".Length);
+            int separator = uri.IndexOf(";", StringComparison.OrdinalIgnoreCase);
+            if (separator < 0)
+            {
+                return "";
+            }
+            string mimeType = StringUtil._kUA(uri, 0, separator);
+            uri = StringUtil._Oob(uri, separator + 1).Trim();
+            separator = uri.IndexOf(",", StringComparison.OrdinalIgnoreCase);
+            if (separator < 0)
+            {
+                return "";
+            }
+            string encoding = StringUtil._kUA(uri, 0, separator).Trim();
+            uri = StringUtil._Oob(uri, separator + 1).Trim();
+            if (!StringUtil._8pC(encoding, "base64"))
+            {
+                return "";
+            }
+            byte[] data = StringUtil._96E(uri);
+            string name = "data-" + MakeContentId(mimeType) + "-sha1-" + StringUtil._SKh(CryptoFacade.ComputeHash("sha1", data));
+            // Identical images share one part because the name includes the content hash.
+            int existing = FindByName(name, images);
+            if (existing >= 0)
+            {
+                return ((BinaryPayload)(images[existing])).GetHost();
+            }
+            images.Add(new BinaryPayload(data, name, mimeType));
+            return name;
+        }
+
+        private string GetImageCid(int index, string name)
+		{
+			return GetOrAddResource(index, images, name);
+		}
+
+        private string GetLinkedFileCid(int index, string name)
+		{
+			return GetOrAddResource(index, linkedFiles, name);
+		}
+        private string GetLinkedFileName(int index)
+		{
+			return ((Credentials)(linkedFiles[index])).GetName();
+		}
+        private string GetLinkedFileType(int index)
+		{
+			return ((Credentials)(linkedFiles[index])).GetDomain();
+		}
+
+        public override string GetMessageText()
+        {
+            return plainText.ToText();
+        }
+
+        /// <summary>
+        /// A null value clears the text. Marking the text as set makes ReloadBodyText keep it
+        /// instead of the derived plain text.
+        /// </summary>
+        public override void SetMessageText(string text)
+        {
+            plainText.SetLength(0);
+            if (text != null)
+            {
+                plainText.AppendString(text);
+            }
+            messageTextSet = true;
+        }
+
+        public bool GetHtmlFilterEnabled()
+        {
+            return htmlFilterEnabled;
+        }
+
+        public void SetHtmlFilterEnabled(bool value)
+        {
+            htmlFilterEnabled = value;
+        }
+
+        /// <summary>
+        /// A drive-letter path such as "C:\a.png" is returned unchanged. A leading slash keeps only
+        /// the base up to its first separator, so base "dir/sub" with "/a.png" gives "dir/a.png".
+        /// Otherwise the two are joined with a '/', so "img" and "a.png" give "img/a.png".
+        /// </summary>
+        private static string CombineUrl(string baseUrl, string url)
+        {
+            // An empty base returns the URL unchanged. An empty URL returns the base.
+            if (StringUtil._jEb(baseUrl))
+            {
+                return url;
+            }
+            if (StringUtil._jEb(url))
+            {
+                return baseUrl;
+            }
+
+            if (url.Length > 1 && url[1] == ':')
+            {
+                return url;
+            }
+            if (url.StartsWith("/", StringComparison.OrdinalIgnoreCase) || url.StartsWith("\\", StringComparison.OrdinalIgnoreCase))
+            {
+                int index = baseUrl.IndexOf("/", StringComparison.OrdinalIgnoreCase);
+                if (index < 0)
+                {
+                    index = baseUrl.IndexOf("\\", StringComparison.OrdinalIgnoreCase);
+                }
+                if (index >= 0)
+                {
+                    baseUrl = StringUtil._kUA(baseUrl, 0, index + 1);
+                }
+                url = StringUtil._Oob(url, 1);
+            }
+            if (!baseUrl.EndsWith("/", StringComparison.OrdinalIgnoreCase) && !baseUrl.EndsWith("\\", StringComparison.OrdinalIgnoreCase))
+            {
+                baseUrl = baseUrl + "/";
+            }
+            return baseUrl + url;
+        }
+
+        public override void OnConnectionStatus(string connectionEvent, int statusCode, string description, string extra)
+        {
+            if (eventSink != null)
+            {
+                eventSink.FireConnectionStatus(connectionEvent, statusCode, description);
+            }
+        }
+
+        public override void OnPiTrail(int direction, string message)
+        {
+            if (eventSink != null)
+            {
+                eventSink.FirePITrail(direction, message);
+            }
+        }
+
+        public override void OnStartTransfer(int direction)
+        {
+            if (eventSink != null)
+            {
+                eventSink.FireStartTransfer(direction);
+            }
+        }
+
+        /// <summary>
+        /// The last transferred bytes are kept before the event fires.
+        /// </summary>
+        public override void OnTransfer(int direction, long bytesTransferred, byte[] text)
+        {
+            transferBytes = text;
+            if (eventSink != null)
+            {
+                eventSink.FireTransfer(direction, bytesTransferred, _Aw[direction]._LJB(bytesTransferred), text);
+            }
+        }
+
+        public override void OnEndTransfer(int direction)
+        {
+            if (eventSink != null)
+            {
+                eventSink.FireEndTransfer(direction);
+            }
+        }
+
+        public override void OnError7(int errorCode, string description)
+        {
+            if (eventSink != null)
+            {
+                eventSink.FireError(errorCode, description);
+            }
+        }
+
+        /// <summary>
+        /// Handles character data. Outside PRE, runs of '\r', '\n', '\t' and ' ' collapse to one
+        /// space in the plain text but are copied unchanged into the HTML. For example, "a  \n b"
+        /// becomes "a b" in the plain text.
+        /// </summary>
+        public void DeleteFile(string text)
+        {
+            // The previous plain-text character is checked before the early returns. This lets a
+            // new chunk continue an existing space run instead of starting a second one.
+            bool lastWasSpace = false;
+            string chars;
+            if (plainText.Length > 0)
+            {
+                char last = StringUtil._X7H(plainText, plainText.Length - 1);
+                if (last == ' ' || last == '\n')
+                {
+                    lastWasSpace = true;
+                }
+            }
+            // Text inside STYLE (when RemoveStyleContent is set) or inside an excluded tag is
+            // dropped from both the HTML and the plain text. The tags themselves are still written
+            // by the tag handlers.
+            if (removeStyleContent && inStyle)
+            {
+                return;
+            }
+            if (excludedTag.Length > 0)
+            {
+                return;
+            }
+
+            chars = text;
+            for (int i = 0; i < chars.Length; i++)
+            {
+                char ch = chars[i];
+                switch (ch)
+                {
+                    case LtMarker:
+                        plainText.AppendChar('<');
+                        lastWasSpace = false;
+                        htmlText.AppendString("&lt;");
+                        continue;
+                    case GtMarker:
+                        plainText.AppendChar('>');
+                        lastWasSpace = false;
+                        htmlText.AppendString("&gt;");
+                        continue;
+                    case AmpMarker:
+                        plainText.AppendChar('&');
+                        lastWasSpace = false;
+                        htmlText.AppendString("&amp;");
+                        continue;
+                    // A non-breaking space counts as whitespace, so a following space is collapsed
+                    // into it.
+                    case NbspMarker:
+                        plainText.AppendChar(' ');
+                        lastWasSpace = true;
+                        htmlText.AppendString("&nbsp;");
+                        continue;
+                    case QuotMarker:
+                        plainText.AppendChar('"');
+                        lastWasSpace = false;
+                        htmlText.AppendString("&quot;");
+                        continue;
+                    case '\r':
+                    case '\n':
+                    case '\t':
+                    case ' ':
+                        htmlText.AppendChar(ch);
+                        if (inPre)
+                        {
+                            plainText.AppendChar(ch);
+                        }
+                        else
+                        {
+                            if (lastWasSpace)
+                            {
+                                continue;
+                            }
+                            plainText.AppendChar(' ');
+                        }
+                        lastWasSpace = true;
+                        continue;
+                    default:
+                        plainText.AppendChar(ch);
+                        lastWasSpace = false;
+                        htmlText.AppendChar(ch);
+                        continue;
+                }
+            }
+        }
+
+        public void RenameEntry(string first, string second)
+        {
+        }
+
+        public void RemoveDirectory(string text)
+        {
+        }
+
+        /// <summary>
+        /// Raw text goes into the HTML unchanged. The plain text gets at most one separating space,
+        /// and nothing else.
+        /// </summary>
+        public void ChangeDirectory(string text)
+        {
+            if (plainText.Length > 0)
+            {
+                char last = StringUtil._X7H(plainText, plainText.Length - 1);
+                if (last != ' ' && last != '\n')
+                {
+                    plainText.AppendChar(' ');
+                }
+            }
+            htmlText.AppendString(text);
+        }
+
+        /// <summary>
+        /// Only these five entity names are mapped. Any other name leaves value[0] as the caller
+        /// set it.
+        /// </summary>
+        public void ListNames(string entityName, string[] value)
+        {
+            if (StringUtil._8pC(entityName, "lt"))
+            {
+                value[0] = "\x0001";
+            }
+            else if (StringUtil._8pC(entityName, "gt"))
+            {
+                value[0] = "\x0002";
+            }
+            else if (StringUtil._8pC(entityName, "amp"))
+            {
+                value[0] = "\x0003";
+            }
+            else if (StringUtil._8pC(entityName, "nbsp"))
+            {
+                value[0] = "\x0004";
+            }
+            else if (StringUtil._8pC(entityName, "quot"))
+            {
+                value[0] = "\x0005";
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds an opening tag into the HTML buffer. Local IMG, LINK and BODY references are
+        /// rewritten to "cid:" links and queued as inline parts. The plain text gets line breaks
+        /// and indentation for block-level tags.
+        /// </summary>
+        public void AppendFile(string uri, string localName, string tagName, bool isEmpty)
+        {
+            htmlText.AppendString("<").AppendString(tagName);
+            bool isImg = StringUtil._8pC(tagName, "IMG");
+            bool isLink = StringUtil._8pC(tagName, "LINK");
+            bool isBody = StringUtil._8pC(tagName, "BODY");
+            bool isBase = StringUtil._8pC(tagName, "BASE");
+            if (StringUtil._8pC(tagName, "PRE"))
+            {
+                inPre = true;
+            }
+            if (StringUtil._8pC(tagName, "Style"))
+            {
+                inStyle = true;
+            }
+            // Only the first excluded tag is remembered. Nested tags do not replace it until its
+            // own end tag clears excludedTag.
+            if (excludeTags.Length != 0 && excludedTag.Length == 0)
+            {
+                for (int i = 0; i < excludeTags.Length; i++)
+                {
+                    if (StringUtil._8pC(tagName, excludeTags[i]))
+                    {
+                        excludedTag = excludeTags[i];
+                        break;
+                    }
+                }
+            }
+
+            for (int i = 0; i < parser.attributes.Count; i++)
+            {
+                NativeXmlAttribute attribute = (NativeXmlAttribute)(parser.attributes[i]);
+                string attrName = attribute._ASB();
+                string attrValue = attribute._O6A();
+                if (attrValue.ToLower(System.Globalization.CultureInfo.InvariantCulture).StartsWith("file:///", StringComparison.OrdinalIgnoreCase))
+                {
+                    attrValue = StringUtil._Oob(attrValue, 8);
+                }
+                htmlText.AppendString(" " + attrName);
+                if (attrValue.Length > 0)
+                {
+                    // A value counts as remote if it contains "://", or if a BASE HREF with "://"
+                    // was seen earlier. Data URIs never inherit remoteness from the base. Remote
+                    // references are copied as they are and not embedded.
+                    bool isRemote = attrValue.IndexOf("://", StringComparison.OrdinalIgnoreCase) >= 0;
+                    if (!isRemote && !StringUtil._jEb(baseHref) && !attrValue.StartsWith("data:", StringComparison.OrdinalIgnoreCase))
+                    {
+                        isRemote = baseHref.IndexOf("://", StringComparison.OrdinalIgnoreCase) >= 0;
+                    }
+                    // A double quote after the first character switches the wrapping to single
+                    // quotes.
+                    char quote = (attrValue.IndexOf("\"", StringComparison.OrdinalIgnoreCase) > 0 ? '\'' : '"');
+                    htmlText.AppendString("=" + quote);
+                    //in case of embedded, we need to add CIDs instead of the original links
+                    if (isImg && !isRemote && StringUtil._8pC(attrName, "SRC"))
+                    {
+                        // Data URIs stay inline unless ConvertImgData2CID is set. If they cannot
+                        // be parsed, the error is reported and the attribute is left with an empty
+                        // value.
+                        if (attrValue.StartsWith("data:", StringComparison.OrdinalIgnoreCase))
+                        {
+                            if (convertImgDataToCid)
+                            {
+                                string contentId = AddDataUriImage(attrValue);
+                                if (StringUtil._jEb(contentId))
+                                {
+                                    OnError(0, "Failed to convert IMG data to CID: " + attrValue);
+                                }
+                                else
+                                {
+                                    htmlText.AppendString("cid:" + contentId);
+                                }
+                            }
+                            else
+                            {
+                                htmlText.AppendString(attrValue);
+                            }
+                        }
+                        else if (attrValue.StartsWith("cid:", StringComparison.OrdinalIgnoreCase))
+                        {
+                            htmlText.AppendString(attrValue);
+                        }
+                        else
+                        {
+                            // The key is the combined URL, so the same image referenced twice
+                            // yields a single part and the same CID.
+                            htmlText.AppendString("cid:" + GetImageCid(-1, CombineUrl(baseHref, attrValue)));
+                        }
+                    }
+                    else if (isLink && !isRemote && StringUtil._8pC(attrName, "HREF") && attrValue[0] != '/')
+                    {
+                        htmlText.AppendString("cid:" + GetLinkedFileCid(-1, CombineUrl(baseHref, attrValue)));
+                    }
+                    else if (isBody && !isRemote && StringUtil._8pC(attrName, "BACKGROUND"))
+                    {
+                        // A BODY BACKGROUND with an image extension becomes an inline image.
+                        // Anything else becomes a linked file part.
+                        if (IsImageFile(attrValue))
+                        {
+                            htmlText.AppendString("cid:" + GetImageCid(-1, CombineUrl(baseHref, attrValue)));
+                        }
+                        else
+                        {
+                            htmlText.AppendString("cid:" + (GetLinkedFileCid(-1, CombineUrl(baseHref, attrValue))));
+                        }
+                    }
+                    else if (isBase && StringUtil._8pC(attrName, "HREF"))
+                    {
+                        // BASE HREF only affects attributes parsed after it. References earlier in
+                        // the document keep the previous base.
+                        baseHref = attrValue;
+                        htmlText.AppendString(attrValue);
+                    }
+                    else
+                    {
+                        // Entity markers in other attribute values are turned back into entities,
+                        // so escaped characters survive the round trip.
+                        char[] valueChars = attrValue.ToCharArray();
+                        for (int j = 0; j < valueChars.Length; j++)
+                        {
+                            switch (valueChars[j])
+                            {
+                                case LtMarker:
+                                    htmlText.AppendString("&lt;");
+                                    continue;
+                                case GtMarker:
+                                    htmlText.AppendString("&gt;");
+                                    continue;
+                                case AmpMarker:
+                                    htmlText.AppendString("&amp;");
+                                    continue;
+                                case NbspMarker:
+                                    htmlText.AppendString("&nbsp;");
+                                    continue;
+                                case QuotMarker:
+                                    htmlText.AppendString("&quot;");
+                                    continue;
+                            }
+                            htmlText.AppendChar(valueChars[j]);
+                        }
+                    }
+                    htmlText.AppendChar(quote);
+                }
+            }
+            // Empty elements are written with a plain ">" and no closing tag, so "<br/>" becomes
+            // "<br>".
+            htmlText.AppendString(">");
+            // P adds a blank line. The other block tags add _rxG once. Cells and list entries also
+            // get two spaces of indent, so LI, DT and DD receive both a break and the indent.
+            if (StringUtil._8pC(tagName, "P"))
+            {
+                plainText.AppendString("\r\n\r\n");
+            }
+            else if (StringUtil._8pC(tagName, "BR") || StringUtil._8pC(tagName, "LI") || StringUtil._8pC(tagName, "DT") || StringUtil._8pC(tagName, "DD") || StringUtil._8pC(tagName, "UL") || StringUtil._8pC(tagName, "H1") || StringUtil._8pC(tagName, "H2") || StringUtil._8pC(tagName, "H3") || StringUtil._8pC(tagName, "H4") || StringUtil._8pC(tagName, "H5") || StringUtil._8pC(tagName, "H6") || StringUtil._8pC(tagName, "H7") || StringUtil._8pC(tagName, "H8") || StringUtil._8pC(tagName, "H9") || StringUtil._8pC(tagName, "DIV") || StringUtil._8pC(tagName, "OL") || StringUtil._8pC(tagName, "TR"))
+            {
+                plainText.AppendString(_rxG);
+            }
+            if (StringUtil._8pC(tagName, "TD") || StringUtil._8pC(tagName, "TH") || StringUtil._8pC(tagName, "LI") || StringUtil._8pC(tagName, "DT") || StringUtil._8pC(tagName, "DD"))
+            {
+                plainText.AppendString("  ");
+            }
+        }
+
+        /// <summary>
+        /// Closes PRE, STYLE and excluded-tag state. It writes an end tag only for elements that
+        /// were not empty, matching the opening handler.
+        /// </summary>
+        public void CopyFile(string uri, string localName, string tagName, bool isEmpty)
+        {
+            if (StringUtil._8pC(tagName, "PRE"))
+            {
+                inPre = false;
+            }
+            if (StringUtil._8pC(tagName, "Style"))
+            {
+                inStyle = false;
+            }
+            if (StringUtil._8pC(tagName, excludedTag))
+            {
+                excludedTag = "";
+            }
+            if (!isEmpty)
+            {
+                htmlText.AppendString("</" + tagName + ">");
+            }
+        }
+        public void CheckExists(string instruction)
+        {
+            htmlText.AppendString("<?" + instruction + ">");
+        }
+
+        public void MakeDirectory(string comment)
+        {
+            htmlText.AppendString("<!--" + comment + "-->");
+        }
+
+        /// <summary>
+        /// Sections beginning with "if" or equal to "endif" are written as "&lt;![...]&gt;". Every
+        /// other section is wrapped with its content as "&lt;![ section [content]]&gt;".
+        /// </summary>
+        public void MoveFile(string section, string content)
+        {
+            if (section.ToLower(System.Globalization.CultureInfo.InvariantCulture).StartsWith("if", StringComparison.OrdinalIgnoreCase) || StringUtil._8pC(section, "endif"))
+            {
+                htmlText.AppendString("<![" + section + "]>");
+            }
+            else
+            {
+                htmlText.AppendString("<![ " + section + " [" + content + "]]>");
+            }
+        }
+
+        public void GetFileInfo(string declaration)
+        {
+            htmlText.AppendString("<!" + declaration + ">");
+        }
+
+        /// <summary>
+        /// The check ignores case and surrounding whitespace.
+        /// </summary>
+        private bool IsImageFile(string path)
+        {
+            path = path.ToLower(System.Globalization.CultureInfo.InvariantCulture).Trim();
+            if (path.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) || path.EndsWith(".bmp", StringComparison.OrdinalIgnoreCase) || path.EndsWith(".png", StringComparison.OrdinalIgnoreCase) || path.EndsWith(".gif", StringComparison.OrdinalIgnoreCase) || path.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase))
+            {
+                return true;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace TlsHandshake
+{
+	internal class FlushState
+	{
+		public bool Done = false;
+		
+		public FlushState()
+		{
+		}
+	}
+}

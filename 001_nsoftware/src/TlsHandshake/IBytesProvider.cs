@@ -1,0 +1,5 @@
+namespace TlsHandshake{
+/// <summary>
+/// Returns a byte array.
+/// </summary>
+internal interface IBytesProvider{byte[] GetBytes();}}

@@ -1,0 +1,5 @@
+namespace TlsHandshake{
+/// <summary>
+/// Returns an int count.
+/// </summary>
+internal interface ICountProvider{int GetCount();}}

@@ -1,0 +1,5 @@
+namespace TlsHandshake{
+/// <summary>
+/// Returns the ITokenSource.
+/// </summary>
+internal interface IRequestSource{ITokenSource GetTokenSource();}}

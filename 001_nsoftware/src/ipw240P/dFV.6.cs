@@ -1,0 +1,6 @@
+namespace ipw240P {
+#pragma warning disable 1591
+
+internal partial class dFV : Md {
+}
+}

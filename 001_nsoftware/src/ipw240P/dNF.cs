@@ -1,0 +1,10 @@
+namespace ipw240P {
+	/// <summary>
+	/// Octet string value type used by dNu.
+	/// </summary>
+	sealed class dNF : oW {
+		public dNF() {
+		}
+	}
+
+}

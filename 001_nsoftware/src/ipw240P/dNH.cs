@@ -1,0 +1,10 @@
+namespace ipw240P {
+	/// <summary>
+	/// Attribute type identifier.
+	/// </summary>
+	sealed class dNH : oP {
+		public dNH() {
+		}
+	}
+
+}

@@ -1,0 +1,10 @@
+namespace ipw240P {
+	/// <summary>
+	/// Algorithm identifier used as the digest algorithm of doM.
+	/// </summary>
+	sealed class dNg : dNc {
+		public dNg() {
+		}
+	}
+
+}

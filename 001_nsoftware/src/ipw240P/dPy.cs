@@ -1,0 +1,11 @@
+namespace ipw240P {
+/// <summary>
+/// dPH subclass with no members of its own.
+/// </summary>
+internal sealed class dPy : dPH
+{
+	public dPy()
+	{
+	}
+}
+}

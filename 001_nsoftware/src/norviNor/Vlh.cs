@@ -1,0 +1,11 @@
+using System;
+
+namespace norviNor {
+  /// <summary>
+  /// Callback contract taking a name/value pair, or an index followed by nine text fields.
+  /// </summary>
+  internal interface Vlh {
+    void nq(String name,String value);
+    void f(int index,String text0,String text1,String text2,String text3,String text4,String text5,String text6,String text7,String text8);
+  }
+}

@@ -1,0 +1,27 @@
+using System;
+
+namespace norviNor {
+  /// <summary>
+  /// Mail event contract that inherits Val.
+  /// </summary>
+  internal interface Vln : Val {
+    void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
+    void FireHeader(String field,String value);
+    void FireMailboxACL(String mailboxName,String user,String rights);
+    void FireMailboxList(String mailboxName,String delimiter,String flags);
+    void FireMessageInfo(String messageId,String inReplyTo,String references,String date,String subject,long octets);
+    void FireMessagePart(String sender,long isRead,String subject,String timeReceived,String size,String cC,String to,String messageBody,String headerFields);
+    void FirePITrail(int direction,String message);
+    void FireStartTransfer(int direction);
+    /// <summary>
+    /// Unlike most contracts here, the transfer payload arrives as a String, not as bytes.
+    /// </summary>
+    void FireTransfer(int direction,long bytesTransferred,int percentDone,String text);
+    void FireEndTransfer(int direction);
+    void FireError(int errorCode,String Description);
+    /// <summary>
+    /// cancel is a one-element array; the handler writes element 0 to signal back to the raiser.
+    /// </summary>
+    void FireIdleInfo(String response,bool[] cancel);
+  }
+}

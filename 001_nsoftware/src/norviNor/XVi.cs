@@ -1,0 +1,12 @@
+using System;
+
+namespace norviNor {
+  /// <summary>
+  /// Minimal contract with status, error and trail events; inherits XVs.
+  /// </summary>
+  internal interface XVi : XVs {
+    void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
+    void FireError(int errorCode,String Description);
+    void FirePITrail(int direction,String message);
+  }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace norviNor {
+  /// <summary>
+  /// Single-connection data contract that inherits XVs.
+  /// </summary>
+  internal interface XXm : XVs {
+    void FireConnected(int statusCode,String Description);
+    void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
+    void FireDataIn(byte[] data,bool last);
+    void FireDisconnected(int statusCode,String Description);
+    void FireError(int errorCode,String Description);
+    void FireReadyToSend();
+  }
+}

@@ -1,0 +1,13 @@
+using System;
+namespace nsoftware.IPWorks {
+/// <summary>
+/// Status code and description for a disconnect, both read-only to handlers.
+/// </summary>
+public class TelnetDisconnectedEventArgs : EventArgs {
+	internal String Charset;
+	internal int _StatusCode;
+	internal String _Description;
+	public int StatusCode { get { return _StatusCode; } }
+	public String Description { get { return _Description; } }
+}
+}

@@ -1,0 +1,22 @@
+using System.Threading;
+
+namespace nsoftware.async.IPWorks {
+  /// <summary>
+  /// Reports only the transfer direction, as an integer. Handlers cannot change it.
+  /// </summary>
+  public class FileMailerStartTransferEventArgs : AsyncEventArgs {
+internal string Charset;
+    internal int _Direction;
+
+    public FileMailerStartTransferEventArgs(CancellationToken cancellationToken) : base(cancellationToken) {}
+
+    /// <summary>
+		///   The direction of the file.
+		/// </summary>
+    public int Direction {
+      get { return _Direction; }
+    }
+
+  }
+
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace nsoftware.async.IPWorks {
+  /// <summary>
+  /// Direction is read-only to handlers and is filled in internally.
+  /// </summary>
+  public class FilemailerEndTransferEventArgs : EventArgs {
+    internal string Charset = null;
+
+    internal int _Direction = (int) 0;
+    public int Direction {
+      get { return _Direction; }
+    }
+
+  }
+}

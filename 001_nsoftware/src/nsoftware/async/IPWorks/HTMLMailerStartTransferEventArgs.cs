@@ -1,0 +1,19 @@
+using nsoftware.IPWorks;
+using nsoftware.async.IPWorks;
+namespace nsoftware.async.IPWorks {
+	/// <summary>
+	/// Marks the start of a transfer. Direction is read-only to handlers.
+	/// </summary>
+	public class HTMLMailerStartTransferEventArgs : AsyncEventArgs {
+		internal string Charset;
+		internal int _Direction;
+
+		public HTMLMailerStartTransferEventArgs(System.Threading.CancellationToken cancellationToken) : base(cancellationToken){}
+
+		public int Direction {
+			get {
+				return _Direction;
+			}
+		}
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+using System.ComponentModel;
+using System.Text;
+using TlsHandshake;
+
+namespace nsoftware.@async.IPWorks {
+	/// <summary>
+	/// Licence provider for MX. The 29 passed below must match the value MX itself passes to
+	/// LicenseHelper.
+	/// </summary>
+	internal class MXExtraValues : LicenseProvider {
+		public override License GetLicense(LicenseContext context, Type type, Object instance, bool allowExceptions) {
+			ProductLicense result = null;
+			if (context == null) return null;
+			if (context.UsageMode == LicenseUsageMode.Runtime) {
+				String text = null;
+				try {
+					text = context.GetSavedLicenseKey(type, null);
+				} catch (Exception) {
+				}
+				if (text != null) {
+					// A trailing NUL is appended before encoding. The same saved key is copied
+					// onto the component.
+					result = new ProductLicense(System.Text.Encoding.Default.GetBytes((text + "\0")));
+					((MX) instance).RuntimeLicense = text;
+				}
+				if (result != null) {
+					return result;
+				}
+			}
+			// With no saved key, the derived key is saved for later runs. A licence without a key
+			// is still returned.
+			if (result == null) {
+				String licenseKey = null;
+				Int32 licenseStatus = 0;
+				try {
+					licenseKey = LicenseHelper._dqh(29, type, ref licenseStatus);
+				} catch (Exception) {
+				}
+				if (licenseKey != null) context.SetSavedLicenseKey(type, licenseKey);
+			}
+			return new ProductLicense(null);
+		}
+	}
+}

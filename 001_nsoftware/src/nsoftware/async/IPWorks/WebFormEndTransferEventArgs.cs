@@ -1,0 +1,23 @@
+namespace nsoftware.@async.IPWorks {
+using System.Threading;
+	
+	/// <summary>
+	/// Direction is set only inside this assembly; handlers can only read it.
+	/// </summary>
+	public class WebFormEndTransferEventArgs : nsoftware.@async.IPWorks.AsyncEventArgs
+	{
+		internal string Charset;
+		
+		
+		internal int _Direction;
+		
+		public WebFormEndTransferEventArgs(System.Threading.CancellationToken cancellationToken) : base(cancellationToken) {}
+		
+		
+
+		public int Direction { get { return _Direction; } }
+		
+
+		
+	}
+}

@@ -1,0 +1,22 @@
+using System.Threading;
+
+namespace nsoftware.@async.IPWorks {
+/// <summary>The event args object for the Comment event.</summary>
+public class XMLCommentEventArgs : AsyncEventArgs {
+  internal string Charset;
+  public XMLCommentEventArgs(CancellationToken cancellationToken) : base(cancellationToken){ }
+
+  // fields
+
+  internal string _Text; 
+  /// <summary>
+  /// Read-only to handlers; only code in this assembly sets _Text.
+  /// </summary>
+  public string Text {
+    get {
+      return _Text;
+    }
+  }
+
+}
+}

@@ -1,0 +1,9 @@
+namespace nsoftware.core {
+	/// <summary>
+	/// The connection handle is passed as a plain int.
+	/// </summary>
+	internal interface IConnectionSink {
+
+		void SetConnection(int hConnection);
+	}
+}

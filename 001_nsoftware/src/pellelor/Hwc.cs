@@ -1,0 +1,46 @@
+using pellelor;
+
+namespace pellelor {
+    internal sealed class Hwc : Hop {
+        //public properties
+        private string name;
+        private string attributes;
+        public Hwc():this("","","") {}
+
+        public Hwc(string name, string value):this(name, value, "") {}
+        private HoU data = new HoU();
+        public Hwc(string name, string value, string attributes) {
+            this.name = name;
+            data.G("UTF-8");
+            data.Y(value);
+            this.attributes = attributes;
+        }
+        public string lm() {
+            return name;
+        }
+        public string lg() {
+            return data.L();
+        }
+        public byte[] Ve(int offset, int length) {
+            return data.k(offset, offset + length);
+        }
+        public int lF() {
+            return data.n();
+        }
+        public string ll() {
+            return attributes;
+        }
+        public void J(string name) {
+            this.name = name;
+        }
+        public void M(string value) {
+            data.Y(value);
+        }
+        public void E(string attributes) {
+            this.attributes = attributes;
+        }
+        public override object Clone() {
+            return MemberwiseClone();
+        }
+    }
+}

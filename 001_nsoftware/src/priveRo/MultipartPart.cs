@@ -1,0 +1,66 @@
+namespace priveRo {
+	internal sealed class MultipartPart : jRU {
+		private string name;
+
+		private string extra;
+
+		public MultipartPart() : this("", "", "") {
+		}
+
+		public MultipartPart(string name, string content) : this(name, content, "") {
+		}
+
+		private jRc content = new jRc();
+
+		public MultipartPart(string name, string content, string extra) {
+			this.name = name;
+			// UTF-8 is set before the text is stored.
+			this.content.s("UTF-8");
+			this.content.R(content);
+			this.extra = extra;
+		}
+
+		public string GetName() {
+			return name;
+		}
+
+		public string GetContent() {
+			return content.l();
+		}
+
+		public byte[] GetBytes(int offset, int count) {
+			// The second argument is an end position, not a count, so the range is offset to
+			// offset + count.
+			return content.Y(offset, offset + count);
+		}
+
+		public int GetLength() {
+			return content.X();
+		}
+
+		public string GetExtra() {
+			return extra;
+		}
+
+		public void SetName(string value) {
+			name = value;
+		}
+
+		public void SetContent(string value) {
+			content.R(value);
+		}
+
+		public void SetExtra(string value) {
+			extra = value;
+		}
+
+		/// <summary>
+		/// MemberwiseClone copies shallowly, so a clone shares the same content object, and
+		/// SetContent on either copy changes both; name and extra are replaced rather than mutated,
+		/// so they stay independent.
+		/// </summary>
+		public override object Clone() {
+			return MemberwiseClone();
+		}
+	}
+}

@@ -1,0 +1,76 @@
+namespace zalveZo
+{
+	internal sealed class Jhl : KKp
+	{
+		private string name;
+		private string type;
+
+		public Jhl() : this("", "", "")
+		{
+		}
+
+		public Jhl(string name, string value) : this(name, value, "")
+		{
+		}
+
+		private KQS content = new KQS();
+
+		public Jhl(string name, string value, string type)
+		{
+			this.name = name;
+			// The encoding is set before the value, so the text is stored as UTF-8.
+			content.H("UTF-8");
+			content.K(value);
+			this.type = type;
+		}
+
+		public string NI()
+		{
+			return name;
+		}
+
+		public string Nk()
+		{
+			return content.B();
+		}
+
+		public byte[] T(int offset, int count)
+		{
+			// The second argument is offset + count, an end position rather than the count itself.
+			return content.u(offset, offset + count);
+		}
+
+		public int NS()
+		{
+			return content.V();
+		}
+
+		public string Nq()
+		{
+			return type;
+		}
+
+		public void Q(string value)
+		{
+			name = value;
+		}
+
+		public void p(string value)
+		{
+			content.K(value);
+		}
+
+		public void u(string value)
+		{
+			type = value;
+		}
+
+		public override object Clone()
+		{
+			// Shallow copy, so the clone shares this instance's content object, and calling p on
+			// either one changes both.
+			return this.MemberwiseClone();
+		}
+
+	}
+}

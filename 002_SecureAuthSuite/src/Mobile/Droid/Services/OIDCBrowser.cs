@@ -1,0 +1,6 @@
+namespace Secure.Auth.Suite.Mobile.Droid.Services
+{
+    public class OIDCBrowser
+    {
+    }
+}

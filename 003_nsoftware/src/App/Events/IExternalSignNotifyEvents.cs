@@ -1,0 +1,15 @@
+namespace App.Events
+{
+    /// <summary>
+    /// Errors, notifications and an external signing request.
+    /// </summary>
+    public interface IExternalSignNotifyEvents
+    {
+        void FireError(int ErrorCode, string Description);
+        void FireNotification(string EventID, string EventParam);
+        /// <summary>
+        /// The signature is returned in SignedData[0].
+        /// </summary>
+        void FireExternalSign(string OperationId, string HashAlgorithm, string Pars, string Data, string[] SignedData);
+    }
+}

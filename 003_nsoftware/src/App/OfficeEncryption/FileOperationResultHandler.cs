@@ -1,0 +1,8 @@
+namespace App.OfficeEncryption {
+
+/// <summary>
+/// ErrorCode gives the result; setting Cancel to true stops the remaining operations.
+/// </summary>
+public delegate void FileOperationResultHandler(object Sender, int Operation, string RemotePath, string LocalPath, int ErrorCode, string Comment, ref bool Cancel);
+
+} // end of namespace App.OfficeEncryption

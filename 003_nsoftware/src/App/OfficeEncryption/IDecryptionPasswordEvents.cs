@@ -1,0 +1,11 @@
+namespace App.OfficeEncryption {
+/// <summary>
+/// Setting CancelDecryption[0] abandons decryption.
+/// </summary>
+public interface IDecryptionPasswordEvents {
+	void FireError(int ErrorCode, string Description);
+	void FireDecryptionPasswordNeeded(bool[] CancelDecryption);
+	void FireNotification(string EventID, string EventParam);
+}
+
+} // end of namespace App.OfficeEncryption

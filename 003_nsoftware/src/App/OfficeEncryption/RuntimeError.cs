@@ -1,0 +1,31 @@
+namespace App.OfficeEncryption
+{
+    /// <summary>
+    /// Handlers that catch SamlException also catch this error, since it derives from it.
+    /// </summary>
+    public class RuntimeError : SamlException
+    {
+        /// <summary>
+        /// Every constructor passes its arguments unchanged to the base.
+        /// </summary>
+        public RuntimeError(System.Exception innerException, int errorCode, string message) : base(innerException, errorCode, message)
+        {
+        }
+
+        public RuntimeError(int errorCode, string message) : base(errorCode, message)
+        {
+        }
+
+        public RuntimeError(string message) : base(message)
+        {
+        }
+
+        public RuntimeError(System.Exception innerException, string message) : base(innerException, message)
+        {
+        }
+
+        public RuntimeError(System.Exception innerException) : base(innerException)
+        {
+        }
+    }
+}

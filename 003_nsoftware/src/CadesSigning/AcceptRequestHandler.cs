@@ -1,0 +1,7 @@
+namespace CadesSigning
+{
+    /// <summary>
+    /// Set Accept to decide the outcome.
+    /// </summary>
+    public delegate void AcceptRequestHandler(object Sender, ref bool Accept);
+}

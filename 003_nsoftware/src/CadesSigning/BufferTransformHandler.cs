@@ -1,0 +1,7 @@
+namespace CadesSigning
+{
+    /// <summary>
+    /// Returns the transformed buffer.
+    /// </summary>
+    public delegate byte[] BufferTransformHandler(byte[] Buf);
+}

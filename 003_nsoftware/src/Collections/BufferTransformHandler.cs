@@ -1,0 +1,7 @@
+namespace Collections {
+/// <summary>
+/// Returns the transformed buffer, which may be a different array from Buf.
+/// </summary>
+public delegate byte[] BufferTransformHandler(byte[] Buf);
+
+}

@@ -1,0 +1,6 @@
+namespace Collections {
+	/// <summary>
+	/// Receives only the host name.
+	/// </summary>
+	public delegate void HostHandler(string Host);
+}

@@ -1,0 +1,9 @@
+namespace Collections {
+	/// <summary>
+	/// Error and notification contract only.
+	/// </summary>
+	public interface IFailureEvents {
+		void FireError(int ErrorCode, string Description);
+		void FireNotification(string EventID, string EventParam);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Collections {
+/// <summary>
+/// SignatureType is serialised under the name PGPSignatureType.
+/// </summary>
+public delegate void SigningKeysHandler(object Sender, string KeyIDs, [ElementName("PGPSignatureType")] int SignatureType);
+
+}

@@ -1,0 +1,7 @@
+namespace Collections {
+/// <summary>
+/// Proceed decides whether to go on with TarFilename.
+/// </summary>
+public delegate void TarFileHandler(object Sender, string TarFilename, ref bool Proceed);
+
+}

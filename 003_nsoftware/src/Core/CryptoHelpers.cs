@@ -1,0 +1,2535 @@
+using System;
+using System.IO;
+using SBStrUtils;
+using SBConstants;
+using SBUtils;
+using SBX509;
+using SBX509Ext;
+using SBRDN;
+using SBCertValidator;
+using SBCustomCertStorage;
+using SBCRLStorage;
+using SBOCSPStorage;
+using SBCMS;
+using SBPublicKeyCrypto;
+using SBSymmetricCrypto;
+using SBPKCS10;
+using SBAlgorithmIdentifier;
+using SBCRL;
+using SBOCSPClient;
+using SBStreams;
+using SBBufferUtils;
+using SBPunycode;
+using SBLists;
+using SBDCDef;
+using SBDCSec;
+using SBDCJSONEnc;
+using SBDCXMLEnc;
+
+namespace Core
+{
+	public class CryptoHelpers
+	{
+		#region Unsorted
+
+		/// <summary>
+		/// Reads "Name=Value;..." scheme params into X509 sign parameters. Unknown names are
+		/// silently ignored, but an entry without '=' throws.
+		/// </summary>
+		internal static void ExtractDCX509ParamsFromCryptoParams(SBDCDef.TElDCX509SignParameters X509Pars, string Pars)
+		{
+			string[] SchemeParams;
+			string PName, PVal;
+			string MGFAlg = "";
+			int i;
+
+			// 32767 marks "no MGF hash given", which makes MGF1 resolve to the generic code 513.
+			int MGFDigest = 32767;
+			SchemeParams = SBStrUtils.__Global.StringSplit(Pars, ';', true);
+			if (SchemeParams != null)
+				for (i = 0; i < SchemeParams.Length; i++)
+				{
+					if (!SBStrUtils.__Global.StringSplitPV(SchemeParams[i], out PName, out PVal, '='))
+						ValueUtilities.ThrowWithCode(0x00100002, "Invalid scheme params value");
+
+					if (SBStrUtils.__Global.StringEquals(PName, "Scheme", true))
+					{
+						if (SBStrUtils.__Global.StringEquals(PVal, "PSS", true))
+						{
+							// Only the value "PSS" turns PSS on. Any other Scheme value leaves
+							// UsePSS as it was.
+							X509Pars.UsePSS = true;
+							X509Pars.FixedPSSParams = true;
+						}
+					}
+					else if (SBStrUtils.__Global.StringEquals(PName, "SaltSize", true))
+					{
+						// A non-numeric value becomes 0 rather than raising an error.
+						X509Pars.SaltSize = SBStrUtils.__Global.StrToIntDef(PVal, 0);
+					}
+					else if (SBStrUtils.__Global.StringEquals(PName, "TrailerField", true))
+					{
+						X509Pars.TrailerField = SBStrUtils.__Global.StrToIntDef(PVal, 0);
+					}
+					else if (SBStrUtils.__Global.StringEquals(PName, "MGFAlgorithm", true))
+					{
+						MGFAlg = PVal;
+					}
+					else if (SBStrUtils.__Global.StringEquals(PName, "MGFHashAlgorithm", true))
+					{
+						MGFDigest = GetHashAlgorithmId(PVal);
+					}
+				}
+			// The MGF is resolved only after the loop, so MGFAlgorithm and MGFHashAlgorithm may
+			// appear in either order.
+			if (!ValueUtilities.IsNullOrEmptyString(MGFAlg))
+			{
+				i = (int)GetMgfAlgorithmId(MGFAlg, MGFDigest);
+				// A name that cannot be resolved leaves X509Pars.MGFAlgorithm unchanged.
+				if (i != 32767)
+					X509Pars.MGFAlgorithm = (int)i;
+			}
+		}
+
+		/// <summary>
+		/// Only Scheme=PSS matters here. Other names are accepted and ignored, but an entry without
+		/// '=' still throws.
+		/// </summary>
+		internal static void ExtractDCPKCS7ParamsFromCryptoParams(SBDCDef.TElDCPKCS7SignParameters P7Pars, string Pars)
+		{
+			string[] SchemeParams = SBStrUtils.__Global.StringSplit(Pars, ';', true);
+			if (SchemeParams != null)
+				for (int i = 0; i < SchemeParams.Length; i++)
+				{
+					string PName;
+					string PVal;
+					if (!SBStrUtils.__Global.StringSplitPV(SchemeParams[i], out PName, out PVal, '='))
+						ValueUtilities.ThrowWithCode(0x00100002, "Invalid scheme params value");
+
+					if (SBStrUtils.__Global.StringEquals(PName, "Scheme", true) && SBStrUtils.__Global.StringEquals(PVal, "PSS", true))
+						P7Pars.UsePSS = true;
+				}
+		}
+
+		/// <summary>
+		/// Find common name RDN of certificate, try to return it 
+		/// </summary>
+		/// <param name="Rdn">
+		/// Rdn is the name the function will try to represent
+		/// </param>
+		public static string GetFriendlyNameFromRDN(SBRDN.TElRelativeDistinguishedName Rdn)
+		{
+			byte[] Representation;
+			string result;
+			if (!StreamUtils.IsNotNull(Rdn))
+			{
+				result = "";
+				return result;
+			}
+
+			Representation = Rdn.GetFirstValueByOID(SBConstants.__Global.SB_CERT_OID_COMMON_NAME);
+			if (((Representation == null) ? 0 : Representation.Length) == 0)
+				Representation = Rdn.GetFirstValueByOID(SBConstants.__Global.SB_CERT_OID_EMAIL);
+			if (((Representation == null) ? 0 : Representation.Length) == 0)
+				Representation = Rdn.GetFirstValueByOID(SBConstants.__Global.SB_CERT_OID_NAME);
+			if (((Representation == null) ? 0 : Representation.Length) > 0)
+				result = SBStrUtils.__Global.UTF8ToStr(Representation);
+			else
+				result = Rdn.SaveToDNString();
+			return result;
+		}
+
+		public static string GetCertSubjectDNString(SBX509.TElX509Certificate Cert)
+		{
+			string result;
+			if (StreamUtils.IsNotNull(Cert) && StreamUtils.IsNotNull(Cert.SubjectRDN))
+				result = Cert.SubjectRDN.SaveToDNString();
+			else
+				result = "";
+			return result;
+		}
+
+		/// <summary>
+		/// cvInvalid and cvChainIncomplete both become 2. Converting back always yields cvInvalid,
+		/// so the distinction is lost on a round trip.
+		/// </summary>
+		public static int ConvertCertificateValidity(SBX509.TSBCertificateValidity Validity)
+		{
+			int result;
+			switch (Validity)
+			{
+				case SBX509.TSBCertificateValidity.cvOk:
+					result = 0;
+					break;
+				case SBX509.TSBCertificateValidity.cvSelfSigned:
+					result = 1;
+					break;
+				case SBX509.TSBCertificateValidity.cvInvalid:
+				case SBX509.TSBCertificateValidity.cvChainIncomplete:
+					result = 2;
+					break;
+				case SBX509.TSBCertificateValidity.cvChainUnvalidated:
+					result = 3;
+					break;
+				default:
+					result = 3;
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Codes outside 0..3 become cvInvalid.
+		/// </summary>
+		public static SBX509.TSBCertificateValidity ConvertCertificateValidity(int Validity)
+		{
+			SBX509.TSBCertificateValidity result;
+			switch (Validity)
+			{
+				case 0:
+					result = SBX509.TSBCertificateValidity.cvOk;
+					break;
+				case 1:
+					result = SBX509.TSBCertificateValidity.cvSelfSigned;
+					break;
+				case 2:
+					result = SBX509.TSBCertificateValidity.cvInvalid;
+					break;
+				case 3:
+					result = SBX509.TSBCertificateValidity.cvChainUnvalidated;
+					break;
+				// Unknown codes are treated as invalid rather than unvalidated.
+				default:
+					result = SBX509.TSBCertificateValidity.cvInvalid;
+					break;
+			}
+			return result;
+		}
+
+		public static int PassThroughInt(int Value)
+		{
+			int res = Value;
+			return res;
+		}
+
+		/// <summary>
+		/// Copies bits 1..16384 unchanged. Bit 32768 is moved to 524288 and every higher bit is
+		/// dropped. For example, 0x8001 becomes 0x80001.
+		/// </summary>
+		public static int NormalizeFlags(int Flags)
+		{
+			int res = (int)0;
+			if ((Flags & 1) != (int)0)
+				res = (int)(res | 1);
+			if ((Flags & 2) != (int)0)
+				res = (int)(res | 2);
+			if ((Flags & 4) != (int)0)
+				res = (int)(res | 4);
+			if ((Flags & 8) != (int)0)
+				res = (int)(res | 8);
+			if ((Flags & 16) != (int)0)
+				res = (int)(res | 16);
+			if ((Flags & 32) != (int)0)
+				res = (int)(res | 32);
+			if ((Flags & 64) != (int)0)
+				res = (int)(res | 64);
+			if ((Flags & 128) != (int)0)
+				res = (int)(res | 128);
+			if ((Flags & 256) != (int)0)
+				res = (int)(res | 256);
+			if ((Flags & 512) != (int)0)
+				res = (int)(res | 512);
+			if ((Flags & 1024) != (int)0)
+				res = (int)(res | 1024);
+			if ((Flags & 2048) != (int)0)
+				res = (int)(res | 2048);
+			if ((Flags & 4096) != (int)0)
+				res = (int)(res | 4096);
+			if ((Flags & 8192) != (int)0)
+				res = (int)(res | 8192);
+			if ((Flags & 16384) != (int)0)
+				res = (int)(res | 16384);
+			if ((Flags & 32768) != (int)0)
+				res = (int)(res | 524288);
+			return res;
+		}
+
+		/// <summary>
+		/// Outcomes that are not listed all map to 1.
+		/// </summary>
+		public static int ConvertSignatureValidity(SBPKICommon.TSBCMSSignatureValidity Validity)
+		{
+			int result;
+			switch (Validity)
+			{
+				case SBPKICommon.TSBCMSSignatureValidity.svOk:
+					result = 0;
+					break;
+				case SBPKICommon.TSBCMSSignatureValidity.svInvalidSignature:
+					result = 2;
+					break;
+				case SBPKICommon.TSBCMSSignatureValidity.svNoSignerCertificate:
+					result = 3;
+					break;
+				case SBPKICommon.TSBCMSSignatureValidity.svNoSigningTimeAttribute:
+					result = 4;
+					break;
+				default:
+					result = 1;
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// MapCodeToShort reverses this for 0 and 1 only. Other shorts give 0, which maps back to
+		/// 2, not to the original value.
+		/// </summary>
+		public static int MapShortToCode(short Value)
+		{
+			int result;
+			switch (Value)
+			{
+				case 0:
+					result = 1;
+					break;
+				case 1:
+					result = 2;
+					break;
+				default:
+					result = 0;
+					break;
+			}
+			return result;
+		}
+
+		public static short MapCodeToShort(int Value)
+		{
+			short result;
+			switch (Value)
+			{
+				case 1:
+					result = 0;
+					break;
+				case 2:
+					result = 1;
+					break;
+				default:
+					result = 2;
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Flag 128 has no slot. Flags 256, 512 and 1024 move down one bit, and anything else,
+		/// including combined flags, gives 0.
+		/// </summary>
+		public static int CompactFlagBit(int Value)
+		{
+			int result;
+			switch (Value)
+			{
+				case 1:
+					result = 1;
+					break;
+				case 2:
+					result = 2;
+					break;
+				case 4:
+					result = 4;
+					break;
+				case 8:
+					result = 8;
+					break;
+				case 16:
+					result = 16;
+					break;
+				case 32:
+					result = 32;
+					break;
+				case 64:
+					result = 64;
+					break;
+				case 256:
+					result = 128;
+					break;
+				case 512:
+					result = 256;
+					break;
+				case 1024:
+					result = 512;
+					break;
+				default:
+					result = 0;
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Reverses CompactFlagBit for single bits. An unknown input yields 1, not 0.
+		/// </summary>
+		public static int ExpandFlagBit(int Value)
+		{
+			int result;
+			switch (Value)
+			{
+				case 1:
+					result = 1;
+					break;
+				case 2:
+					result = 2;
+					break;
+				case 4:
+					result = 4;
+					break;
+				case 8:
+					result = 8;
+					break;
+				case 16:
+					result = 16;
+					break;
+				case 32:
+					result = 32;
+					break;
+				case 64:
+					result = 64;
+					break;
+				case 128:
+					result = 256;
+					break;
+				case 256:
+					result = 512;
+					break;
+				case 512:
+					result = 1024;
+					break;
+				default:
+					result = 1;
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Applies CompactFlagBit to every bit at once. For example, 0x301 (256|512|1) becomes
+		/// 0x181. Bit 128 is dropped.
+		/// </summary>
+		public static int CompactFlags(int Flags)
+		{
+			int result = (int)0;
+			if (((int)1 & Flags) == (int)1)
+				result = (int)(result | 1);
+			if (((int)2 & Flags) == (int)2)
+				result = (int)(result | 2);
+			if (((int)4 & Flags) == (int)4)
+				result = (int)(result | 4);
+			if (((int)8 & Flags) == (int)8)
+				result = (int)(result | 8);
+			if (((int)16 & Flags) == (int)16)
+				result = (int)(result | 16);
+			if (((int)32 & Flags) == (int)32)
+				result = (int)(result | 32);
+			if (((int)64 & Flags) == (int)64)
+				result = (int)(result | 64);
+			if (((int)256 & Flags) == (int)256)
+				result = (int)(result | 128);
+			if (((int)512 & Flags) == (int)512)
+				result = (int)(result | 256);
+			if (((int)1024 & Flags) == (int)1024)
+				result = (int)(result | 512);
+			return result;
+		}
+
+		/// <summary>
+		/// Key usage bits are read only when Included has bit 4, and extended usage bits only when
+		/// Included has bit 2048. Without either, the result is 0.
+		/// </summary>
+		public static int ConvertKeyUsage(SBX509Ext.TElCertificateExtensions Extensions)
+		{
+			int Usage = 0;
+			if ((4 & Extensions.Included) == 4)
+			{
+				if (Extensions.KeyUsage.DigitalSignature)
+					Usage = Usage | 1;
+				if (Extensions.KeyUsage.NonRepudiation)
+					Usage = Usage | 2;
+				if (Extensions.KeyUsage.KeyEncipherment)
+					Usage = Usage | 4;
+				if (Extensions.KeyUsage.DataEncipherment)
+					Usage = Usage | 8;
+				if (Extensions.KeyUsage.KeyAgreement)
+					Usage = Usage | 16;
+				if (Extensions.KeyUsage.KeyCertSign)
+					Usage = Usage | 32;
+				if (Extensions.KeyUsage.CRLSign)
+					Usage = Usage | 64;
+				if (Extensions.KeyUsage.EncipherOnly)
+					Usage = Usage | 128;
+				if (Extensions.KeyUsage.DecipherOnly)
+					Usage = Usage | 256;
+			}
+			if ((2048 & Extensions.Included) == 2048)
+			{
+				if (Extensions.ExtendedKeyUsage.ServerAuthentication)
+					Usage = Usage | 512;
+				if (Extensions.ExtendedKeyUsage.ClientAuthentication)
+					Usage = Usage | 1024;
+				if (Extensions.ExtendedKeyUsage.CodeSigning)
+					Usage = Usage | 2048;
+				if (Extensions.ExtendedKeyUsage.EmailProtection)
+					Usage = Usage | 4096;
+				if (Extensions.ExtendedKeyUsage.TimeStamping)
+					Usage = Usage | 8192;
+				if (Extensions.ExtendedKeyUsage.OCSPSigning)
+					Usage = Usage | 16384;
+				if (Extensions.ExtendedKeyUsage.SmartCardLogon)
+					Usage = Usage | 32768;
+				if (Extensions.ExtendedKeyUsage.KeyPurposeClientAuth)
+					Usage = Usage | 65536;
+				if (Extensions.ExtendedKeyUsage.KeyPurposeKDC)
+					Usage = Usage | 131072;
+			}
+			return Usage;
+		}
+
+
+		/// <summary>
+		/// Sets or clears Included bits 4 and 2048 according to whether any flag of the group is
+		/// set, so an all-zero group removes that extension.
+		/// </summary>
+		public static void ConvertKeyUsageBack(int KeyUsage, SBX509Ext.TElCertificateExtensions Extensions)
+		{
+			Extensions.KeyUsage.DigitalSignature = TestKeyUsageBit(1, KeyUsage);
+			Extensions.KeyUsage.NonRepudiation = TestKeyUsageBit(2, KeyUsage);
+			Extensions.KeyUsage.KeyEncipherment = TestKeyUsageBit(4, KeyUsage);
+			Extensions.KeyUsage.DataEncipherment = TestKeyUsageBit(8, KeyUsage);
+			Extensions.KeyUsage.KeyAgreement = TestKeyUsageBit(16, KeyUsage);
+			Extensions.KeyUsage.KeyCertSign = TestKeyUsageBit(32, KeyUsage);
+			Extensions.KeyUsage.CRLSign = TestKeyUsageBit(64, KeyUsage);
+			Extensions.KeyUsage.EncipherOnly = TestKeyUsageBit(128, KeyUsage);
+			Extensions.KeyUsage.DecipherOnly = TestKeyUsageBit(256, KeyUsage);
+
+			if (Extensions.KeyUsage.DigitalSignature || Extensions.KeyUsage.NonRepudiation || Extensions.KeyUsage.KeyEncipherment
+					|| Extensions.KeyUsage.DataEncipherment || Extensions.KeyUsage.KeyAgreement || Extensions.KeyUsage.KeyCertSign
+					|| Extensions.KeyUsage.CRLSign || Extensions.KeyUsage.EncipherOnly || Extensions.KeyUsage.DecipherOnly)
+				Extensions.Included = Extensions.Included | 4;
+			else
+				Extensions.Included = Extensions.Included & ~4;
+
+			Extensions.ExtendedKeyUsage.ServerAuthentication = TestKeyUsageBit(512, KeyUsage);
+			Extensions.ExtendedKeyUsage.ClientAuthentication = TestKeyUsageBit(1024, KeyUsage);
+			Extensions.ExtendedKeyUsage.CodeSigning = TestKeyUsageBit(2048, KeyUsage);
+			Extensions.ExtendedKeyUsage.EmailProtection = TestKeyUsageBit(4096, KeyUsage);
+			Extensions.ExtendedKeyUsage.TimeStamping = TestKeyUsageBit(8192, KeyUsage);
+			Extensions.ExtendedKeyUsage.OCSPSigning = TestKeyUsageBit(16384, KeyUsage);
+			Extensions.ExtendedKeyUsage.SmartCardLogon = TestKeyUsageBit(32768, KeyUsage);
+			Extensions.ExtendedKeyUsage.KeyPurposeClientAuth = TestKeyUsageBit(65536, KeyUsage);
+			Extensions.ExtendedKeyUsage.KeyPurposeKDC = TestKeyUsageBit(131072, KeyUsage);
+			if (Extensions.ExtendedKeyUsage.ServerAuthentication || Extensions.ExtendedKeyUsage.ClientAuthentication
+					|| Extensions.ExtendedKeyUsage.CodeSigning || Extensions.ExtendedKeyUsage.EmailProtection
+					|| Extensions.ExtendedKeyUsage.TimeStamping || Extensions.ExtendedKeyUsage.OCSPSigning
+					|| Extensions.ExtendedKeyUsage.SmartCardLogon || Extensions.ExtendedKeyUsage.KeyPurposeClientAuth
+					|| Extensions.ExtendedKeyUsage.KeyPurposeKDC)
+				Extensions.Included = Extensions.Included | 2048;
+			else
+				Extensions.Included = Extensions.Included & ~2048;
+		}
+
+		/// <summary>
+		/// True only when every bit of Bit is set in KeyUsage. Callers pass single bits.
+		/// </summary>
+		internal static bool TestKeyUsageBit(int Bit, int KeyUsage)
+		{
+			bool R = ((int)Bit & KeyUsage) == Bit;
+			return R;
+		}
+
+		internal struct KeyUsageCounter
+		{
+			public int Mask;
+
+			public int Total;
+		}
+
+		/// <summary>
+		/// Adds Weight when all bits of Bit are present in Counter.Mask.
+		/// </summary>
+		internal static void AccumulateMatchingBit(ref CryptoHelpers.KeyUsageCounter Counter, int Bit, int Weight)
+		{
+			if (((int)Bit & Counter.Mask) == Bit)
+				Counter.Total = (int)(Counter.Total + Weight);
+		}
+
+		/// <summary>
+		/// Weights equal the bits, so the result is Mask restricted to its low nine bits. For
+		/// example, 0x205 gives 5.
+		/// </summary>
+		public static int CountMatchingBits(int Mask)
+		{
+			CryptoHelpers.KeyUsageCounter r = default(CryptoHelpers.KeyUsageCounter);
+			r.Mask = Mask;
+			r.Total = 0;
+			AccumulateMatchingBit(ref r, 1, 1);
+			AccumulateMatchingBit(ref r, 2, 2);
+			AccumulateMatchingBit(ref r, 4, 4);
+			AccumulateMatchingBit(ref r, 8, 8);
+			AccumulateMatchingBit(ref r, 16, 16);
+			AccumulateMatchingBit(ref r, 32, 32);
+			AccumulateMatchingBit(ref r, 64, 64);
+			AccumulateMatchingBit(ref r, 128, 128);
+			AccumulateMatchingBit(ref r, 256, 256);
+			return r.Total;
+		}
+
+		/// <summary>
+		/// Formats outside 1..4 throw.
+		/// </summary>
+		public static int MapCertificateFormat(int Format)
+		{
+			int result = 0;
+			switch (Format)
+			{
+				case 1:
+					result = 1;
+					break;
+				case 2:
+					result = 2;
+					break;
+				case 3:
+					result = 3;
+					break;
+				case 4:
+					result = 4;
+					break;
+				default:
+					ValueUtilities.ThrowError("Format not supported by X.509 certificates");
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Input 5 becomes 4 and 7 becomes 5. Inputs 3 and 4 are rejected.
+		/// </summary>
+		public static int MapPrivateKeyFormat(int Format)
+		{
+			int result = 0;
+			switch (Format)
+			{
+				case 1:
+					result = 1;
+					break;
+				case 2:
+					result = 2;
+					break;
+				case 5:
+					result = 4;
+					break;
+				case 7:
+					result = 5;
+					break;
+				case 6:
+					result = 6;
+					break;
+				default:
+					ValueUtilities.ThrowError("Format not supported by X.509 private keys");
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Any strategy that is not listed, including no cross-certification, becomes 3.
+		/// </summary>
+		public static int ConvertCrossCertificationValidationStrategy(SBCertValidator.TSBX509CrossCertificationValidationStrategy Strategy)
+		{
+			int result;
+			switch (Strategy)
+			{
+				case SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsSmart:
+					result = 0;
+					break;
+				case SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsOptimistic:
+					result = 1;
+					break;
+				case SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsPessimistic:
+					result = 2;
+					break;
+				default:
+					result = 3;
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Any code other than 0, 1 or 2 turns cross-certification off.
+		/// </summary>
+		public static SBCertValidator.TSBX509CrossCertificationValidationStrategy ConvertCrossCertificationValidationStrategyBack(int Strategy)
+		{
+			SBCertValidator.TSBX509CrossCertificationValidationStrategy result;
+			switch (Strategy)
+			{
+				case 1:
+					result = SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsOptimistic;
+					break;
+				case 2:
+					result = SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsPessimistic;
+					break;
+				case 0:
+					result = SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsSmart;
+					break;
+				default:
+					result = SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsNoCrossCertification;
+					break;
+			}
+			return result;
+		}
+
+		public static int ConvertWeakAlgorithmHandlingMode(SBCertValidator.TSBWeakAlgorithmHandlingMode Mode)
+		{
+			int result;
+			switch (Mode)
+			{
+				case SBCertValidator.TSBWeakAlgorithmHandlingMode.wahWarning:
+					result = 1;
+					break;
+				case SBCertValidator.TSBWeakAlgorithmHandlingMode.wahError:
+					result = 2;
+					break;
+				default:
+					result = 0;
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Unknown codes fall back to ignoring weak algorithms.
+		/// </summary>
+		public static SBCertValidator.TSBWeakAlgorithmHandlingMode ConvertWeakAlgorithmHandlingModeBack(int Mode)
+		{
+			SBCertValidator.TSBWeakAlgorithmHandlingMode result;
+			switch (Mode)
+			{
+				case 1:
+					result = SBCertValidator.TSBWeakAlgorithmHandlingMode.wahWarning;
+					break;
+
+				case 2:
+					result = SBCertValidator.TSBWeakAlgorithmHandlingMode.wahError;
+					break;
+
+				default:
+					result = SBCertValidator.TSBWeakAlgorithmHandlingMode.wahIgnore;
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Code 0 covers every timestamp type that is not listed.
+		/// </summary>
+		public static int ConvertTimestampType(SBCMS.TSBCMSTimestampType Tt)
+		{
+			int result;
+			switch (Tt)
+			{
+				case SBCMS.TSBCMSTimestampType.ttSignatureTimestamp:
+					result = 3;
+					break;
+				case SBCMS.TSBCMSTimestampType.ttCompleteCertRefs:
+					result = 4;
+					break;
+				case SBCMS.TSBCMSTimestampType.ttCertificateValues:
+					result = 6;
+					break;
+				case SBCMS.TSBCMSTimestampType.ttRevocationValues:
+					result = 7;
+					break;
+				case SBCMS.TSBCMSTimestampType.ttArchiveTimestamp:
+					result = 8;
+					break;
+				case SBCMS.TSBCMSTimestampType.ttArchiveTimestampV2:
+					result = 9;
+					break;
+				case SBCMS.TSBCMSTimestampType.ttRefs:
+					result = 5;
+					break;
+				default:
+					result = 0;
+					break;
+			}
+			return result;
+		}
+
+		public static int ConvertPublicKeyVerificationResult(SBPublicKeyCrypto.TSBPublicKeyVerificationResult VR)
+		{
+			int result;
+			switch (VR)
+			{
+				case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess:
+					result = 0;
+					break;
+				case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrInvalidSignature:
+					result = 2;
+					break;
+				case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrKeyNotFound:
+					result = 3;
+					break;
+				case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrFailure:
+					result = 4;
+					break;
+				default:
+					result = 1;
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Code 1 has no matching result here and becomes pkvrFailure, like every other unknown
+		/// code.
+		/// </summary>
+		public static SBPublicKeyCrypto.TSBPublicKeyVerificationResult ConvertPublicKeyVerificationResultBack(int VR)
+		{
+			SBPublicKeyCrypto.TSBPublicKeyVerificationResult result;
+			switch (VR)
+			{
+				case 0:
+					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess;
+					break;
+				case 2:
+					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrInvalidSignature;
+					break;
+				case 3:
+					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrKeyNotFound;
+					break;
+				case 4:
+					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrFailure;
+					break;
+				default:
+					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrFailure;
+					break;
+			}
+			return result;
+		}
+
+		internal struct RevocationCachePolicy
+		{
+			public bool CrlSpecified;
+
+			public int CrlValidity;
+
+			public int CrlGracePeriod;
+
+			public int CrlNextUpdate;
+
+			public bool OcspSpecified;
+
+			public int OcspValidity;
+
+			public int OcspGracePeriod;
+
+			public int OcspNextUpdate;
+		}
+
+		/// <summary>
+		/// Keywords are matched case-insensitively after trimming. An explicit value throws error
+		/// 0x00100004 on any format or range violation.
+		/// </summary>
+		public static void ParseRevocationCachePolicy(string Value, int DefCrlValidity, int DefCrlGracePeriod, int DefCrlNextUpdate, int DefOcspValidity, int DefOcspGracePeriod, int DefOcspNextUpdate, ref int CrlValidity, ref int CrlGracePeriod, ref int CrlNextUpdate, ref int OcspValidity, ref int OcspGracePeriod, ref int OcspNextUpdate)
+		{
+			CryptoHelpers.RevocationCachePolicy T = default(CryptoHelpers.RevocationCachePolicy);
+			string S = ValueUtilities.TrimOrEmpty(Value);
+			if (ValueUtilities.EqualsIgnoreCase(S, "Disabled"))
+			{
+				// Disable everything.
+				T.CrlValidity = 0;
+				T.CrlGracePeriod = 0;
+				T.CrlNextUpdate = 0;
+				T.OcspValidity = 0;
+				T.OcspGracePeriod = 0;
+				T.OcspNextUpdate = 0;
+			}
+			else if (ValueUtilities.EqualsIgnoreCase(S, "Default"))
+			{
+				T.CrlValidity = DefCrlValidity;
+				T.CrlGracePeriod = DefCrlGracePeriod;
+				T.CrlNextUpdate = DefCrlNextUpdate;
+				T.OcspValidity = DefOcspValidity;
+				T.OcspGracePeriod = DefOcspGracePeriod;
+				T.OcspNextUpdate = DefOcspNextUpdate;
+			}
+			else if (ValueUtilities.EqualsIgnoreCase(S, "Short"))
+			{
+				T.CrlValidity = 43200;
+				T.CrlGracePeriod = 50;
+				T.CrlNextUpdate = 300;
+				T.OcspValidity = 1800;
+				T.OcspGracePeriod = 50;
+				T.OcspNextUpdate = 300;
+			}
+			else if (ValueUtilities.EqualsIgnoreCase(S, "Long"))
+			{
+				T.CrlValidity = 518400;
+				T.CrlGracePeriod = 50;
+				T.CrlNextUpdate = 3600;
+				T.OcspValidity = 21600;
+				T.OcspGracePeriod = 50;
+				T.OcspNextUpdate = 3600;
+			}
+			else
+			{
+				// A value that is not a keyword and not a non-negative integer reaches the
+				// explicit "crl:...,ocsp:..." form below. A negative number such as "-5" also
+				// lands there and then fails that format's checks.
+				int K = SBStrUtils.__Global.StrToIntDef(S, -1);
+				if (K >= 0)
+				{
+					// The cap keeps K * 144 inside int range: 14913080 * 144 = 2147483520, just
+					// under int.MaxValue (2147483647). Any larger K would overflow CrlValidity.
+					if (K > 14913080)
+						ValueUtilities.ThrowWithCode(0x00100004, "Invalid value");
+					// A bare number K scales every field from one value. For example, K = 300
+					// gives CRL validity 43200, OCSP validity 1800 and next update 300 for both,
+					// which is exactly the "Short" preset, so FormatRevocationCachePolicy writes
+					// it back as "Short".
+					T.CrlValidity = K * 144;
+					T.CrlGracePeriod = 50;
+					T.CrlNextUpdate = K;
+					T.OcspValidity = K * 6;
+					T.OcspGracePeriod = 50;
+					T.OcspNextUpdate = K;
+				}
+				else
+				{
+					T.CrlSpecified = false;
+					T.OcspSpecified = false;
+					string[] Params = SBStrUtils.__Global.StringSplit(S, ',', true);
+					// The explicit form needs exactly two comma-separated entries. The entry
+					// parser rejects a repeated prefix, so "crl:..,crl:.." fails even though the
+					// count is right.
+					if (((Params == null) ? 0 : Params.Length) != 2)
+						ValueUtilities.ThrowWithCode(0x00100004, "Invalid value");
+					if (Params != null)
+						for (int I = 0; I < Params.Length; I++)
+							ParseRevocationCacheEntry(ref T, Params[I]);
+					// Both a crl: entry and an ocsp: entry are required. Two entries alone do not
+					// prove this.
+					if (!(T.CrlSpecified && T.OcspSpecified))
+						ValueUtilities.ThrowWithCode(0x00100004, "Invalid value");
+					// Numbers that fail to parse were stored as -1 by the entry parser, so they
+					// are rejected here. Grace periods must also lie within 0..100.
+					if (!(T.CrlValidity >= 0 && T.CrlNextUpdate >= 0 && T.CrlGracePeriod >= 0 && T.CrlGracePeriod <= 100 && T.OcspValidity >= 0 && T.OcspNextUpdate >= 0 && T.OcspGracePeriod >= 0
+							&& T.OcspGracePeriod <= 100))
+						ValueUtilities.ThrowWithCode(0x00100004, "Invalid value");
+				}
+			}
+			// The ref outputs are written only after all validation has passed. On a throw, the
+			// caller's variables keep their previous values.
+			CrlValidity = T.CrlValidity;
+			CrlGracePeriod = T.CrlGracePeriod;
+			CrlNextUpdate = T.CrlNextUpdate;
+			OcspValidity = T.OcspValidity;
+			OcspGracePeriod = T.OcspGracePeriod;
+			OcspNextUpdate = T.OcspNextUpdate;
+		}
+
+		/// <summary>
+		/// Parses one "crl:a;b;c" or "ocsp:a;b;c" entry into Policy. The prefix is matched
+		/// case-insensitively, and the three fields are validity, grace period and next update, in
+		/// that order.
+		/// </summary>
+		internal static void ParseRevocationCacheEntry(ref CryptoHelpers.RevocationCachePolicy Policy, string Entry)
+		{
+			string S = ValueUtilities.TrimOrEmpty(Entry);
+			string Body;
+			string[] Parts;
+			if (SBStrUtils.__Global.StringStartsWith(S, "crl:", true))
+			{
+				// A second entry with the same prefix is a duplicate and is rejected.
+				if (Policy.CrlSpecified)
+					ValueUtilities.ThrowWithCode(0x00100004, "Invalid value");
+				// The prefix length (4 for "crl:", 5 for "ocsp:") must match the literal tested
+				// above, or the first digit would be cut off or the colon kept.
+				Body = ValueUtilities.TrimOrEmpty(SBStrUtils.__Global.StringRemove(S, 0, 4));
+				Parts = SBStrUtils.__Global.StringSplit(Body, ';', true);
+				if (((Parts == null) ? 0 : Parts.Length) != 3)
+					ValueUtilities.ThrowWithCode(0x00100004, "Invalid value");
+				// Each unparsable field becomes -1. Range checking is left to
+				// ParseRevocationCachePolicy.
+				Policy.CrlValidity = SBStrUtils.__Global.StrToIntDef(ValueUtilities.TrimOrEmpty(Parts[0]), -1);
+				Policy.CrlGracePeriod = SBStrUtils.__Global.StrToIntDef(ValueUtilities.TrimOrEmpty(Parts[1]), -1);
+				Policy.CrlNextUpdate = SBStrUtils.__Global.StrToIntDef(ValueUtilities.TrimOrEmpty(Parts[2]), -1);
+				Policy.CrlSpecified = true;
+			}
+			else if (SBStrUtils.__Global.StringStartsWith(S, "ocsp:", true))
+			{
+				if (Policy.OcspSpecified)
+					ValueUtilities.ThrowWithCode(0x00100004, "Invalid value");
+				Body = ValueUtilities.TrimOrEmpty(SBStrUtils.__Global.StringRemove(S, 0, 5));
+				Parts = SBStrUtils.__Global.StringSplit(Body, ';', true);
+				if (((Parts == null) ? 0 : Parts.Length) != 3)
+					ValueUtilities.ThrowWithCode(0x00100004, "Invalid value");
+				Policy.OcspValidity = SBStrUtils.__Global.StrToIntDef(ValueUtilities.TrimOrEmpty(Parts[0]), -1);
+				Policy.OcspGracePeriod = SBStrUtils.__Global.StrToIntDef(ValueUtilities.TrimOrEmpty(Parts[1]), -1);
+				Policy.OcspNextUpdate = SBStrUtils.__Global.StrToIntDef(ValueUtilities.TrimOrEmpty(Parts[2]), -1);
+				Policy.OcspSpecified = true;
+			}
+			else
+				ValueUtilities.ThrowWithCode(0x00100004, "Invalid value");
+		}
+
+		/// <summary>
+		/// Emits the shortest form that ParseRevocationCachePolicy reads back to the same six
+		/// values. Keywords are tried first, and the explicit form is used otherwise.
+		/// </summary>
+		public static string FormatRevocationCachePolicy(int DefCrlValidity, int DefCrlGracePeriod, int DefCrlNextUpdate, int DefOcspValidity, int DefOcspGracePeriod, int DefOcspNextUpdate, int CrlValidity, int CrlGracePeriod, int CrlNextUpdate, int OcspValidity, int OcspGracePeriod, int OcspNextUpdate)
+		{
+			string R;
+			// "Disabled" is tested before "Default". If the defaults are all zero, the result is
+			// "Disabled", which still parses back to the same zeros.
+			if (AllPolicyFieldsEqual(CrlValidity, CrlGracePeriod, CrlNextUpdate, OcspValidity, OcspGracePeriod, OcspNextUpdate, 0, 0, 0, 0, 0, 0))
+				R = "Disabled";
+			else if (AllPolicyFieldsEqual(CrlValidity, CrlGracePeriod, CrlNextUpdate, OcspValidity, OcspGracePeriod, OcspNextUpdate, DefCrlValidity, DefCrlGracePeriod, DefCrlNextUpdate, DefOcspValidity, DefOcspGracePeriod, DefOcspNextUpdate))
+				R = "Default";
+			else if (AllPolicyFieldsEqual(CrlValidity, CrlGracePeriod, CrlNextUpdate, OcspValidity, OcspGracePeriod, OcspNextUpdate, 43200, 50, 300, 1800, 50, 300))
+				R = "Short";
+			else if (AllPolicyFieldsEqual(CrlValidity, CrlGracePeriod, CrlNextUpdate, OcspValidity, OcspGracePeriod, OcspNextUpdate, 518400, 50, 3600, 21600, 50, 3600))
+				R = "Long";
+			else
+				R = "crl:" + ValueUtilities.IntToString(CrlValidity) + ";" + ValueUtilities.IntToString(CrlGracePeriod) + ";" + ValueUtilities.IntToString(CrlNextUpdate) + ",ocsp:" + ValueUtilities.IntToString(OcspValidity)
+						+ ";" + ValueUtilities.IntToString(OcspGracePeriod) + ";" + ValueUtilities.IntToString(OcspNextUpdate);
+			return R;
+		}
+
+		/// <summary>
+		/// Compares the first six values with the second six, position by position.
+		/// </summary>
+		internal static bool AllPolicyFieldsEqual(int a1, int b1, int c1, int d1, int e1, int f1, int a2, int b2, int c2, int d2, int e2, int f2)
+		{
+			bool R = a1 == a2 && b1 == b2 && c1 == c2 && d1 == d2 && e1 == e2 && f1 == f2;
+			return R;
+		}
+
+
+		/// <summary>
+		/// Accepts either the numeric id written as text or a name, case-insensitively. Empty, null
+		/// or unknown input returns 32767.
+		/// </summary>
+		public static int GetPublicKeyAlgorithmId(string Name)
+		{
+			int result = 32767;
+			string c = Name;
+			if (((c == null) ? 0 : c.Length) == 0)
+				return result;
+			if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29697), true) || SBStrUtils.__Global.StringEquals(Name, "RSA", true))
+				result = 29697;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29698), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "DSA", true))
+				result = 29698;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29699), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "ELGAMAL", true))
+				result = 29699;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29701), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "EC", true))
+				result = 29701;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29702), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "ECDSA", true))
+				result = 29702;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29703), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "DH", true))
+				result = 29703;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29704), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SRP", true))
+				result = 29704;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29705), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "ECDH", true))
+				result = 29705;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29707), true) || SBStrUtils.__Global.StringEquals(Name, "EDDSA", true))
+				result = 29707;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29708), true) || SBStrUtils.__Global.StringEquals(Name, "MLDSA", true)
+					|| SBStrUtils.__Global.StringEquals(Name, "ML-DSA", true))
+				result = 29708;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29709), true) || SBStrUtils.__Global.StringEquals(Name, "MLKEM", true)
+					|| SBStrUtils.__Global.StringEquals(Name, "ML-KEM", true) || GetMlKemParameterId(Name) != 32767)
+				result = 29709;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29700), true) || SBStrUtils.__Global.StringEquals(Name, "GOST_R3410_1994", true))
+				result = 29700;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29706), true) || SBStrUtils.__Global.StringEquals(Name, "GOST_R3410_2001", true))
+				result = 29706;
+			return result;
+		}
+
+		/// <summary>
+		/// Inverse of GetPublicKeyAlgorithmName lookup by id. Ids that are not listed give
+		/// "Unknown".
+		/// </summary>
+		public static string GetPublicKeyAlgorithmName(int Algorithm)
+		{
+			string result;
+			switch (Algorithm)
+			{
+				case 29697:
+					result = "RSA";
+					break;
+				case 29698:
+					result = "DSA";
+					break;
+				case 29699:
+					result = "ELGAMAL";
+					break;
+				case 29701:
+					result = "EC";
+					break;
+				case 29702:
+					result = "ECDSA";
+					break;
+				case 29703:
+					result = "DH";
+					break;
+				case 29704:
+					result = "SRP";
+					break;
+				case 29705:
+					result = "ECDH";
+					break;
+				case 29707:
+					result = "EDDSA";
+					break;
+				case 29708:
+					result = "ML-DSA";
+					break;
+				case 29709:
+					result = "ML-KEM";
+					break;
+				case 29706:
+					result = "GOST_R3410_2001";
+					break;
+				case 29700:
+					result = "GOST_R3410_1994";
+					break;
+				default:
+					result = "Unknown";
+					break;
+			}
+			return result;
+		}
+
+		public static int GetSymmetricAlgorithmId(string Name)
+		{
+			int result = 32767;
+			string c = Name;
+			if (((c == null) ? 0 : c.Length) == 0)
+				return result;
+			if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28673), true) || SBStrUtils.__Global.StringEquals(Name, "RC4", true))
+				result = 28673;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28674), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "DES", true))
+				result = 28674;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28675), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "3DES", true) || SBStrUtils.__Global.StringEquals(Name, "Triple DES", true))
+				result = 28675;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28676), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "RC2", true))
+				result = 28676;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28677), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "AES128", true))
+				result = 28677;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28678), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "AES192", true))
+				result = 28678;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28679), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "AES256", true))
+				result = 28679;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28682), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "Identity", true))
+				result = 28682;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28688), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "Blowfish", true))
+				result = 28688;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28691), true) || SBStrUtils.__Global.StringEquals(Name, "CAST128", true))
+				result = 28691;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28692), true) || SBStrUtils.__Global.StringEquals(Name, "IDEA", true))
+				result = 28692;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28689), true) || SBStrUtils.__Global.StringEquals(Name, "Twofish", true))
+				result = 28689;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28694), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "Twofish128", true))
+				result = 28694;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28695), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "Twofish192", true))
+				result = 28695;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28696), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "Twofish256", true))
+				result = 28696;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28690), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "Camellia", true))
+				result = 28690;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28697), true) || SBStrUtils.__Global.StringEquals(Name, "Camellia128", true))
+				result = 28697;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28698), true) || SBStrUtils.__Global.StringEquals(Name, "Camellia192", true))
+				result = 28698;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28699), true) || SBStrUtils.__Global.StringEquals(Name, "Camellia256", true))
+				result = 28699;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28693), true) || SBStrUtils.__Global.StringEquals(Name, "Serpent", true))
+				result = 28693;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28700), true) || SBStrUtils.__Global.StringEquals(Name, "Serpent128", true))
+				result = 28700;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28701), true) || SBStrUtils.__Global.StringEquals(Name, "Serpent192", true))
+				result = 28701;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28702), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "Serpent256", true))
+				result = 28702;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28704), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SEED", true))
+				result = 28704;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28705), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "Rabbit", true))
+				result = 28705;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28706), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "Generic", true))
+				result = 28706;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28707), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "GOST", true))
+				result = 28707;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28708), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "ChaCha20", true))
+				result = 28708;
+			// The OID fallback is used only when no name or number matched. A textual OID that is
+			// malformed or unknown leaves 32767.
+			if (result == 32767)
+			{
+				try
+				{
+					if (SBStrUtils.__Global.IsTextualOID(Name))
+						result = SBConstants.__Global.GetAlgorithmByOID(SBStrUtils.__Global.StrToOID(Name), false);
+					else
+						result = 32767;
+				}
+				catch (Exception)
+				{
+					result = 32767;
+				}
+			}
+			return result;
+		}
+
+		public static string GetSymmetricAlgorithmName(int Algorithm)
+		{
+			string result;
+			switch (Algorithm)
+			{
+				case 28673:
+					result = "RC4";
+					break;
+				case 28674:
+					result = "DES";
+					break;
+				case 28675:
+					result = "3DES";
+					break;
+				case 28676:
+					result = "RC2";
+					break;
+				case 28677:
+					result = "AES128";
+					break;
+				case 28678:
+					result = "AES192";
+					break;
+				case 28679:
+					result = "AES256";
+					break;
+				case 28682:
+					result = "Identity";
+					break;
+				case 28688:
+					result = "Blowfish";
+					break;
+				case 28691:
+					result = "CAST128";
+					break;
+				case 28692:
+					result = "IDEA";
+					break;
+				case 28689:
+					result = "Twofish";
+					break;
+				case 28694:
+					result = "Twofish128";
+					break;
+				case 28695:
+					result = "Twofish192";
+					break;
+				case 28696:
+					result = "Twofish256";
+					break;
+				case 28690:
+					result = "Camellia";
+					break;
+				case 28697:
+					result = "Camellia128";
+					break;
+				case 28698:
+					result = "Camellia192";
+					break;
+				case 28699:
+					result = "Camellia256";
+					break;
+				case 28693:
+					result = "Serpent";
+					break;
+				case 28700:
+					result = "Serpent128";
+					break;
+				case 28701:
+					result = "Serpent192";
+					break;
+				case 28702:
+					result = "Serpent256";
+					break;
+				case 28704:
+					result = "SEED";
+					break;
+				case 28705:
+					result = "Rabbit";
+					break;
+				case 28706:
+					result = "Generic";
+					break;
+				case 28707:
+					result = "GOST";
+					break;
+				case 28708:
+					result = "ChaCha20";
+					break;
+				default:
+					result = "Unknown";
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// An empty value and an unrecognized value both yield cmDefault, so typos are not
+		/// reported.
+		/// </summary>
+		public static SBSymmetricCrypto.TSBSymmetricCryptoMode GetSymmetricMode(string Value)
+		{
+			SBSymmetricCrypto.TSBSymmetricCryptoMode result = SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault;
+			string c = Value;
+			if (((c == null) ? 0 : c.Length) == 0)
+				return result;
+			if (SBStrUtils.__Global.StringEquals(Value, "ECB", true))
+				result = SBSymmetricCrypto.TSBSymmetricCryptoMode.cmECB;
+			else if (SBStrUtils.__Global.StringEquals(Value, "CBC", true))
+				result = SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC;
+			else if (SBStrUtils.__Global.StringEquals(Value, "CTR", true))
+				result = SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCTR;
+			else if (SBStrUtils.__Global.StringEquals(Value, "CFB8", true))
+				result = SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCFB8;
+			else if (SBStrUtils.__Global.StringEquals(Value, "GCM", true))
+				result = SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM;
+			else if (SBStrUtils.__Global.StringEquals(Value, "CCM", true))
+				result = SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM;
+			else if (SBStrUtils.__Global.StringEquals(Value, "Poly1305", true)
+					|| SBStrUtils.__Global.StringEquals(Value, "Poly", true))
+				result = SBSymmetricCrypto.TSBSymmetricCryptoMode.cmAEADChaCha20Poly1305;
+			return result;
+		}
+
+		public static int GetHashAlgorithmId(string Name)
+		{
+			int result = 32767;
+			string c = Name;
+			if (((c == null) ? 0 : c.Length) == 0)
+				return result;
+			if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28929), true) || SBStrUtils.__Global.StringEquals(Name, "SHA1", true))
+				result = 28929;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28932), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA256", true))
+				result = 28932;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28933), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA384", true))
+				result = 28933;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28934), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA512", true))
+				result = 28934;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28935), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA224", true))
+				result = 28935;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28931), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "MD2", true))
+				result = 28931;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28936), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "MD4", true))
+				result = 28936;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28930), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "MD5", true))
+				result = 28930;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28937), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "RIPEMD160", true))
+				result = 28937;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28938), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "CRC32", true))
+				result = 28938;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28939), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SSL3", true))
+				result = 28939;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28940), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "GOST1994", true))
+				result = 28940;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28941), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "WHIRLPOOL", true))
+				result = 28941;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28942), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "POLY1305", true))
+				result = 28942;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28943), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA3_224", true) || SBStrUtils.__Global.StringEquals(Name, "SHA3-224", true))
+				result = 28943;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28946), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA3_256", true) || SBStrUtils.__Global.StringEquals(Name, "SHA3-256", true))
+				result = 28946;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28944), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA3_384", true) || SBStrUtils.__Global.StringEquals(Name, "SHA3-384", true))
+				result = 28944;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28945), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA3_512", true) || SBStrUtils.__Global.StringEquals(Name, "SHA3-512", true))
+				result = 28945;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28947), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "BLAKE2S_128", true) || SBStrUtils.__Global.StringEquals(Name, "BLAKE2S-128", true))
+				result = 28947;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28948), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "BLAKE2S_160", true) || SBStrUtils.__Global.StringEquals(Name, "BLAKE2S-160", true))
+				result = 28948;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28949), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "BLAKE2S_224", true) || SBStrUtils.__Global.StringEquals(Name, "BLAKE2S-224", true))
+				result = 28949;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28950), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "BLAKE2S_256", true) || SBStrUtils.__Global.StringEquals(Name, "BLAKE2S-256", true))
+				result = 28950;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28951), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "BLAKE2B_160", true) || SBStrUtils.__Global.StringEquals(Name, "BLAKE2B-160", true))
+				result = 28951;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28952), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "BLAKE2B_256", true) || SBStrUtils.__Global.StringEquals(Name, "BLAKE2B-256", true))
+				result = 28952;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28953), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "BLAKE2B_384", true) || SBStrUtils.__Global.StringEquals(Name, "BLAKE2B-384", true))
+				result = 28953;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28954), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "BLAKE2B_512", true) || SBStrUtils.__Global.StringEquals(Name, "BLAKE2B-512", true))
+				result = 28954;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28955), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHAKE_128", true) || SBStrUtils.__Global.StringEquals(Name, "SHAKE-128", true))
+				result = 28955;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28956), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHAKE_256", true) || SBStrUtils.__Global.StringEquals(Name, "SHAKE-256", true))
+				result = 28956;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28957), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHAKE_128_LEN", true) || SBStrUtils.__Global.StringEquals(Name, "SHAKE-128-LEN", true))
+				result = 28957;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(28958), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHAKE_256_LEN", true) || SBStrUtils.__Global.StringEquals(Name, "SHAKE-256-LEN", true))
+				result = 28958;
+			// If the OID lookup throws, result keeps 32767, the value meaning no match.
+			if (result == 32767)
+			{
+				try
+				{
+					if (SBStrUtils.__Global.IsTextualOID(Name))
+						result = SBConstants.__Global.GetAlgorithmByOID(SBStrUtils.__Global.StrToOID(Name), false);
+				}
+				catch (Exception)
+				{}
+			}
+			return result;
+		}
+
+		public static string GetHashAlgorithmName(int Algorithm)
+		{
+			string result;
+			switch (Algorithm)
+			{
+				case 28929:
+					result = "SHA1";
+					break;
+				case 28932:
+					result = "SHA256";
+					break;
+				case 28933:
+					result = "SHA384";
+					break;
+				case 28934:
+					result = "SHA512";
+					break;
+				case 28935:
+					result = "SHA224";
+					break;
+				case 28931:
+					result = "MD2";
+					break;
+				case 28936:
+					result = "MD4";
+					break;
+				case 28930:
+					result = "MD5";
+					break;
+				case 28937:
+					result = "RIPEMD160";
+					break;
+				case 28938:
+					result = "CRC32";
+					break;
+				case 28939:
+					result = "SSL3";
+					break;
+				case 28940:
+					result = "GOST1994";
+					break;
+				case 28941:
+					result = "WHIRLPOOL";
+					break;
+				case 28942:
+					result = "POLY1305";
+					break;
+				case 28943:
+					result = "SHA3_224";
+					break;
+				case 28946:
+					result = "SHA3_256";
+					break;
+				case 28944:
+					result = "SHA3_384";
+					break;
+				case 28945:
+					result = "SHA3_512";
+					break;
+				case 28947:
+					result = "BLAKE2S_128";
+					break;
+				case 28948:
+					result = "BLAKE2S_160";
+					break;
+				case 28949:
+					result = "BLAKE2S_224";
+					break;
+				case 28950:
+					result = "BLAKE2S_256";
+					break;
+				case 28951:
+					result = "BLAKE2B_160";
+					break;
+				case 28952:
+					result = "BLAKE2B_256";
+					break;
+				case 28953:
+					result = "BLAKE2B_384";
+					break;
+				case 28954:
+					result = "BLAKE2B_512";
+					break;
+				case 28955:
+					result = "SHAKE_128";
+					break;
+				case 28956:
+					result = "SHAKE_256";
+					break;
+				case 28957:
+					result = "SHAKE_128_LEN";
+					break;
+				case 28958:
+					result = "SHAKE_256_LEN";
+					break;
+				default:
+					result = "Unknown";
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// This uses a different id set from GetHashAlgorithmId for the same names. For example,
+		/// "SHA256" is 29443 here and 28932 there, so the two cannot be interchanged.
+		/// </summary>
+		public static int GetDigestAlgorithmId(string Name)
+		{
+			int result = 32767;
+			string c = Name;
+			if (((c == null) ? 0 : c.Length) == 0)
+				return result;
+			if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29441), true) || SBStrUtils.__Global.StringEquals(Name, "SHA1", true))
+				result = 29441;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29442), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA224", true))
+				result = 29442;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29443), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA256", true))
+				result = 29443;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29444), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA384", true))
+				result = 29444;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29445), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA512", true))
+				result = 29445;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29446), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "MD5", true))
+				result = 29446;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29447), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "RIPEMD", true))
+				result = 29447;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29463), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA3_224", true) || SBStrUtils.__Global.StringEquals(Name, "SHA3-224", true))
+				result = 29463;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29464), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA3_256", true) || SBStrUtils.__Global.StringEquals(Name, "SHA3-256", true))
+				result = 29464;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29465), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA3_384", true) || SBStrUtils.__Global.StringEquals(Name, "SHA3-384", true))
+				result = 29465;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29466), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "SHA3_512", true) || SBStrUtils.__Global.StringEquals(Name, "SHA3-512", true))
+				result = 29466;
+			else if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(29448), true)
+					|| SBStrUtils.__Global.StringEquals(Name, "HMAC", true))
+				result = 29448;
+			// This is the same OID fallback as for hash names. Any failure leaves 32767.
+			if (result == 32767)
+			{
+				try
+				{
+					if (SBStrUtils.__Global.IsTextualOID(Name))
+						result = SBConstants.__Global.GetAlgorithmByOID(SBStrUtils.__Global.StrToOID(Name), false);
+				}
+				catch (Exception)
+				{}
+			}
+			return result;
+		}
+
+		public static string GetDigestAlgorithmName(int Algorithm)
+		{
+			string result;
+			switch (Algorithm)
+			{
+				case 29441:
+					result = "SHA1";
+					break;
+				case 29442:
+					result = "SHA224";
+					break;
+				case 29443:
+					result = "SHA256";
+					break;
+				case 29444:
+					result = "SHA384";
+					break;
+				case 29445:
+					result = "SHA512";
+					break;
+				case 29446:
+					result = "MD5";
+					break;
+				case 29447:
+					result = "RIPEMD";
+					break;
+				case 29463:
+					result = "SHA3_224";
+					break;
+				case 29464:
+					result = "SHA3_256";
+					break;
+				case 29465:
+					result = "SHA3_384";
+					break;
+				case 29466:
+					result = "SHA3_512";
+					break;
+				case 29448:
+					result = "HMAC";
+					break;
+				default:
+					result = "Unknown";
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The loop bound assumes both tables hold at least 94 entries (indexes 0..93). It must
+		/// change together with the tables. An unmatched name returns 32767.
+		/// </summary>
+		public static int FindPublicKeyAlgorithmId(string Name)
+		{
+			int r = 32767;
+			int n = 93;
+			for (int i = 0; i <= n; i++)
+			{
+				if (SBStrUtils.__Global.StringCompareIgnoreCase(Name, AlgorithmTables.SB_CERT_PUBLICKEY_ALGORITHM_NAMES[i]) == 0)
+				{
+					r = AlgorithmTables.SB_CERT_PUBLICKEY_ALGORITHM_IDS[i];
+					break;
+				}
+			}
+			return r;
+		}
+
+		/// <summary>
+		/// Returns the first table entry whose id matches, so for a duplicated id the earlier name
+		/// wins.
+		/// </summary>
+		public static string FindPublicKeyAlgorithmName(int Algorithm)
+		{
+			string r = "Unknown";
+			int n = 93;
+			for (int i = 0; i <= n; i++)
+			{
+				if (Algorithm == AlgorithmTables.SB_CERT_PUBLICKEY_ALGORITHM_IDS[i])
+				{
+					r = AlgorithmTables.SB_CERT_PUBLICKEY_ALGORITHM_NAMES[i];
+					break;
+				}
+			}
+			return r;
+		}
+
+		public static string FindEcCurveName(int Curve)
+		{
+			string r = "";
+			// The bound assumes at least 97 curve entries (0..96). An unmatched id returns "".
+			int n = 96;
+			for (int i = 0; i <= n; i++)
+			{
+				if (AlgorithmTables.SB_EC_CURVE_IDS[i] == Curve)
+				{
+					r = AlgorithmTables.SB_EC_CURVE_NAMES[i];
+					break;
+				}
+			}
+			return r;
+		}
+
+		public static int FindEcCurveId(string Name)
+		{
+			// This id is returned when no curve name matches.
+			int r = 25088;
+			int n = 96;
+			for (int i = 0; i <= n; i++)
+			{
+				if (SBStrUtils.__Global.StringCompareIgnoreCase(Name, AlgorithmTables.SB_EC_CURVE_NAMES[i]) == 0)
+				{
+					r = AlgorithmTables.SB_EC_CURVE_IDS[i];
+					break;
+				}
+			}
+			return r;
+		}
+
+		/// <summary>
+		/// Accepts "MGF1" or "513" and combines it with the hash id into a specific code from 514
+		/// to 524. An unlisted hash gives the generic 513.
+		/// </summary>
+		public static int GetMgfAlgorithmId(string Name, int HashAlgorithm)
+		{
+			int result = 32767;
+			if (SBStrUtils.__Global.StringEquals(Name, ValueUtilities.IntToString(513), true) || SBStrUtils.__Global.StringEquals(Name, "MGF1", true))
+			{
+				switch (HashAlgorithm)
+				{
+					case 28929:
+						result = 514;
+						break;
+					case 28935:
+						result = 515;
+						break;
+					case 28932:
+						result = 516;
+						break;
+					case 28933:
+						result = 517;
+						break;
+					case 28934:
+						result = 518;
+						break;
+					case 28937:
+						result = 519;
+						break;
+					case 28941:
+						result = 520;
+						break;
+					case 28943:
+						result = 521;
+						break;
+					case 28946:
+						result = 522;
+						break;
+					case 28944:
+						result = 523;
+						break;
+					case 28945:
+						result = 524;
+						break;
+					default:
+						result = 513;
+						break;
+				}
+			}
+			else
+			{
+				// A bare numeric name is accepted only if it is already one of the specific codes
+				// 514..524. Any other text, including empty, returns 32767.
+				int R = (int)ValueUtilities.ParseLongOrDefault(Name, -1);
+				if (R == 514 || R == 515 || R == 516 || R == 517 || R == 518
+						|| R == 519 || R == 520 || R == 521 || R == 522 || R == 523
+						|| R == 524)
+					result = (int)R;
+			}
+			return result;
+		}
+
+		public static string GetDerivationAlgorithmStr(SBSymmetricCrypto.TSBKeyDerivationAlgorithm Value)
+		{
+			string result;
+			switch (Value)
+			{
+				case SBSymmetricCrypto.TSBKeyDerivationAlgorithm.kdaPKCS5:
+					result = "PKCS5";
+					break;
+				case SBSymmetricCrypto.TSBKeyDerivationAlgorithm.kdaBCrypt:
+					result = "BCrypt";
+					break;
+				case SBSymmetricCrypto.TSBKeyDerivationAlgorithm.kdaBCrypt2a:
+					result = "BCrypt2a";
+					break;
+				case SBSymmetricCrypto.TSBKeyDerivationAlgorithm.kdaSCrypt:
+					result = "SCrypt";
+					break;
+				case SBSymmetricCrypto.TSBKeyDerivationAlgorithm.kdaArgon2d:
+					result = "Argon2d";
+					break;
+				case SBSymmetricCrypto.TSBKeyDerivationAlgorithm.kdaArgon2i:
+					result = "Argon2i";
+					break;
+				case SBSymmetricCrypto.TSBKeyDerivationAlgorithm.kdaArgon2id:
+					result = "Argon2id";
+					break;
+				default:
+					result = "Unknown";
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Both the plain and the "id-" prefixed forms are accepted. Anything else returns 32767.
+		/// </summary>
+		public static int GetMlDsaParameterId(string Name)
+		{
+			int result;
+			if (SBStrUtils.__Global.StringEquals(Name, "ml-dsa-44", true) || SBStrUtils.__Global.StringEquals(Name, "id-ml-dsa-44", true))
+				result = 96;
+			else if (SBStrUtils.__Global.StringEquals(Name, "ml-dsa-65", true) || SBStrUtils.__Global.StringEquals(Name, "id-ml-dsa-65", true))
+				result = 97;
+			else if (SBStrUtils.__Global.StringEquals(Name, "ml-dsa-87", true) || SBStrUtils.__Global.StringEquals(Name, "id-ml-dsa-87", true))
+				result = 98;
+			else if (SBStrUtils.__Global.StringEquals(Name, "hash-ml-dsa-44-with-sha512", true) || SBStrUtils.__Global.StringEquals(Name, "id-hash-ml-dsa-44-with-sha512", true))
+				result = 99;
+			else if (SBStrUtils.__Global.StringEquals(Name, "hash-ml-dsa-65-with-sha512", true) || SBStrUtils.__Global.StringEquals(Name, "id-hash-ml-dsa-65-with-sha512", true))
+				result = 100;
+			else if (SBStrUtils.__Global.StringEquals(Name, "hash-ml-dsa-87-with-sha512", true) || SBStrUtils.__Global.StringEquals(Name, "id-hash-ml-dsa-87-with-sha512", true))
+				result = 101;
+			else
+				result = 32767;
+			return result;
+		}
+
+		/// <summary>
+		/// GetPublicKeyAlgorithmId also uses this to recognize ML-KEM parameter names.
+		/// </summary>
+		public static int GetMlKemParameterId(string Name)
+		{
+			int result;
+			if (SBStrUtils.__Global.StringEquals(Name, "ml-kem-512", true) || SBStrUtils.__Global.StringEquals(Name, "id-ml-kem-512", true))
+				result = 102;
+			else if (SBStrUtils.__Global.StringEquals(Name, "ml-kem-768", true) || SBStrUtils.__Global.StringEquals(Name, "id-ml-kem-768", true))
+				result = 103;
+			else if (SBStrUtils.__Global.StringEquals(Name, "ml-kem-1024", true) || SBStrUtils.__Global.StringEquals(Name, "id-ml-kem-1024", true))
+				result = 104;
+			else
+				result = 32767;
+			return result;
+		}
+		#endregion
+
+		public static void SetGeneralName(SBX509Ext.TElGeneralName Name, string Value)
+		{
+			// Order matters. A URI may contain '@', so "://" is tested first. The DN parse is
+			// tried last because it may accept loosely formed text.
+			if (SBStrUtils.__Global.StringIndexOf(Value, "://") >= 0)
+			{
+				Name.NameType = SBX509Ext.TSBGeneralName.gnUniformResourceIdentifier;
+				Name.UniformResourceIdentifier = Value;
+			}
+			else if (SBStrUtils.__Global.StringIndexOf(Value, '@') >= 0)
+			{
+				Name.NameType = SBX509Ext.TSBGeneralName.gnRFC822Name;
+				Name.RFC822Name = Value;
+			}
+			else if (SBPunycode.__Global.IsIPAddress(Value))
+			{
+				Name.NameType = SBX509Ext.TSBGeneralName.gnIPAddress;
+				Name.IpAddress = Value;
+			}
+			else if (CryptoHelpers.IsValidPunycodeName(Value))
+			{
+				Name.NameType = SBX509Ext.TSBGeneralName.gnDNSName;
+				Name.DNSName = Value;
+			}
+			else if (Name.DirectoryName.LoadFromDNString(Value, true))
+				Name.NameType = SBX509Ext.TSBGeneralName.gnDirectoryName;
+			else
+			{
+				Name.NameType = SBX509Ext.TSBGeneralName.gnOtherName;
+				Name.OtherName.Value = ValueUtilities._VLB(Value);
+			}
+		}
+
+		/// <summary>
+		/// Serializes an asynchronous signing request for HashValue. Priority 1 produces a PKCS7
+		/// request, Priority 0 a PKCS1 request, and anything else throws.
+		/// </summary>
+		public static string BuildAsyncSignRequest(ExternalCryptoSettings Settings, string Reserved1, string Reserved2, string SchemeParams, string HashValue)
+		{
+			SBDCSec.TElDCParameters Pars;
+			SBDCSec.TElDCClientPSKRequestSignatureHandler Handler;
+			Messaging.TSBDCAsyncSignMethod Method;
+			Messaging.TElDCAsyncState State = null;
+			byte[] Data;
+			string OperationId = null;
+
+			Data = ValueUtilities._VLB(HashValue);
+			Method = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
+			if (Settings.Priority == 1)
+				Method = Messaging.TSBDCAsyncSignMethod.asmPKCS7;
+			else if (Settings.Priority == 0)
+				Method = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
+			else
+				ValueUtilities.ThrowWithCode(0x00100002, "Unsupported async sign method");
+			Handler = new SBDCSec.TElDCClientPSKRequestSignatureHandler();
+			Pars = new SBDCSec.TElDCParameters();
+			try
+			{
+				Handler.KeyID = Settings.Title;
+				Handler.KeySecret = Settings.Url;
+				// The extra parameter is added only when Tag is non-empty.
+				if (((Settings.Tag == null) ? 0 : Settings.Tag.Length) > 0)
+					Pars.Parameters.Add(SBStrUtils.__Global.StrToUTF8("neocps"), SBStrUtils.__Global.StrToUTF8(Settings.Tag), 0);
+
+				Pars.AsyncSignMethod = Method;
+				Pars.RequestedCertificates = Messaging.TSBDCRequestedCertificatesOption.rcoChain;
+				Pars.SecurityParameters.SignatureHandler = Handler;
+				Pars.SecurityParameters.UseAuthenticatedRequests = true;
+				Pars.SecurityParameters.HashAlgorithm = Settings.CodePage;
+				Pars.PublicKeyAlgorithm = Settings.Code;
+
+				// Only 0 and 1 can reach this point, because other values threw above. State is
+				// therefore always assigned before it is serialized.
+				if (Settings.Priority == 1)
+				{
+					SBDCDef.TElDCPKCS7SignParameters P7Pars = new SBDCDef.TElDCPKCS7SignParameters();
+					try
+					{
+						CryptoHelpers.ExtractDCPKCS7ParamsFromCryptoParams(P7Pars, SchemeParams);
+						State = SBDCDef.__Global.DefaultDCRequestFactory().CreatePKCS7SignRequest("MainOperation", Data, Settings.CodePage, P7Pars, SBUtils.__Global.EmptyArray(), Pars, ref OperationId);
+					}
+					finally
+					{
+						// The parameter object is released even if extraction or request creation
+						// throws.
+						object tmpP7Pars = P7Pars;
+						ValueUtilities.DisposeAndNull(ref tmpP7Pars);
+						P7Pars = (SBDCDef.TElDCPKCS7SignParameters)tmpP7Pars;
+					}
+				}
+				else if (Settings.Priority == 0)
+				{
+					SBDCDef.TElDCX509SignParameters X509Pars = new SBDCDef.TElDCX509SignParameters();
+					try
+					{
+						CryptoHelpers.ExtractDCX509ParamsFromCryptoParams(X509Pars, SchemeParams);
+						State = SBDCDef.__Global.DefaultDCRequestFactory().CreatePKCS1SignRequest("MainOperation", Data, Settings.CodePage, X509Pars, false, SBUtils.__Global.EmptyArray(), Pars, ref OperationId);
+					}
+					finally
+					{
+						object tmpX509Pars = X509Pars;
+						ValueUtilities.DisposeAndNull(ref tmpX509Pars);
+						X509Pars = (SBDCDef.TElDCX509SignParameters)tmpX509Pars;
+					}
+				}
+
+				System.IO.MemoryStream Stream = new System.IO.MemoryStream();
+				try
+				{
+					// Version 4 selects JSON and every other version XML. ProcessAsyncSignResponse
+					// must use the same rule to read the reply.
+					if (Settings.Version == 4)
+						State.SaveToStream(Stream, SBDCJSONEnc.__Global.DCJSONEncoding());
+					else
+						State.SaveToStream(Stream, SBDCXMLEnc.__Global.DCXMLEncoding());
+					// This return runs before both finally blocks, so the stream is released
+					// first, then State, Pars and Handler.
+					return SBStrUtils.__Global.UTF8ToStr(SBStreams.__Global.StreamReadAll(Stream));
+				}
+				finally
+				{
+					object tmpStream = Stream;
+					ValueUtilities.DisposeAndNull(ref tmpStream);
+					Stream = (System.IO.MemoryStream)tmpStream;
+				}
+			}
+			finally
+			{
+				// State may still be null here if request creation threw.
+				object tmpState = State;
+				ValueUtilities.DisposeAndNull(ref tmpState);
+				State = (Messaging.TElDCAsyncState)tmpState;
+				object tmpPars = Pars;
+				ValueUtilities.DisposeAndNull(ref tmpPars);
+				Pars = (SBDCSec.TElDCParameters)tmpPars;
+				object tmpHandler = Handler;
+				ValueUtilities.DisposeAndNull(ref tmpHandler);
+				Handler = (SBDCSec.TElDCClientPSKRequestSignatureHandler)tmpHandler;
+			}
+		}
+
+		/// <summary>
+		/// Parses an async signing reply and returns the encoded signature bytes. Certificates,
+		/// CRLs and extra data are read but discarded.
+		/// </summary>
+		public static string ProcessAsyncSignResponse(ExternalCryptoSettings Settings, string Response)
+		{
+			SBLists.TElByteArrayList Certificates, Crls;
+			byte[] Data = null;
+			byte[] Signature = null;
+			byte[] Extra = null;
+			int DataLen = 0;
+			Messaging.TElDCAsyncState State = new Messaging.TElDCAsyncState();
+			Certificates = new SBLists.TElByteArrayList();
+			Crls = new SBLists.TElByteArrayList();
+
+			System.IO.MemoryStream Stream = new System.IO.MemoryStream();
+			try
+			{
+				byte[] ResponseBytes = SBStrUtils.__Global.StrToUTF8(Response);
+				SBStreams.__Global.StreamWrite(Stream, ResponseBytes);
+				// The stream must be rewound after writing, or the load would start at the end and
+				// read nothing.
+				SBStreams.__Global.StreamSetPosition(Stream, 0L);
+
+				if (Settings.Version == 4)
+					State.LoadFromStream(Stream, SBDCJSONEnc.__Global.DCJSONEncoding());
+				else
+					State.LoadFromStream(Stream, SBDCXMLEnc.__Global.DCXMLEncoding());
+
+				// With a Priority other than 0 or 1, no response is processed. Signature stays
+				// null and an empty length is encoded.
+				if (Settings.Priority == 1)
+					SBDCDef.__Global.DefaultDCRequestFactory().ProcessPKCS7SignResponse(State, ref Data, ref DataLen, ref Signature, ref Extra, Certificates, Crls);
+				else if (Settings.Priority == 0)
+					SBDCDef.__Global.DefaultDCRequestFactory().ProcessPKCS1SignResponse(State, ref Data, ref DataLen, ref Signature, ref Extra, Certificates, Crls);
+
+				byte[] tmpSignature = Signature;
+				int tmpStart = 0, tmpLength;
+				if (Signature != null)
+					tmpLength = ((System.Array)Signature).Length;
+				else
+					tmpLength = 0;
+				return ValueUtilities._k8b(tmpSignature, tmpStart, tmpLength);
+			}
+			finally
+			{
+				object tmpCertificates = Certificates;
+				ValueUtilities.DisposeAndNull(ref tmpCertificates);
+				Certificates = (SBLists.TElByteArrayList)tmpCertificates;
+				object tmpCrls = Crls;
+				ValueUtilities.DisposeAndNull(ref tmpCrls);
+				Crls = (SBLists.TElByteArrayList)tmpCrls;
+				object tmpState = State;
+				ValueUtilities.DisposeAndNull(ref tmpState);
+				State = (Messaging.TElDCAsyncState)tmpState;
+				object tmpStream = Stream;
+				ValueUtilities.DisposeAndNull(ref tmpStream);
+				Stream = (System.IO.MemoryStream)tmpStream;
+			}
+		}
+
+		/// <summary>
+		/// Returns "" for a null name or a type that is not listed. EDI party and permanent
+		/// identifier values are joined with ';'.
+		/// </summary>
+		public static string GetGeneralName(SBX509Ext.TElGeneralName Name)
+		{
+			string result;
+			if (!StreamUtils.IsNotNull(Name))
+			{
+				result = "";
+				return result;
+			}
+
+			switch (Name.NameType)
+			{
+				case SBX509Ext.TSBGeneralName.gnRFC822Name:
+					result = Name.RFC822Name;
+					break;
+				case SBX509Ext.TSBGeneralName.gnDNSName:
+					result = Name.DNSName;
+					break;
+				case SBX509Ext.TSBGeneralName.gnDirectoryName:
+					if (StreamUtils.IsNotNull(Name.DirectoryName))
+						result = Name.DirectoryName.SaveToDNString();
+					else
+						result = "";
+					break;
+				case SBX509Ext.TSBGeneralName.gnEdiPartyName:
+					result = Name.EdiPartyName.NameAssigner + ";" + Name.EdiPartyName.PartyName;
+					break;
+				case SBX509Ext.TSBGeneralName.gnUniformResourceIdentifier:
+					result = Name.UniformResourceIdentifier;
+					break;
+				case SBX509Ext.TSBGeneralName.gnIPAddress:
+					result = Name.IpAddress;
+					break;
+				case SBX509Ext.TSBGeneralName.gnRegisteredId:
+					result = SBStrUtils.__Global.OIDToStr(Name.RegisteredID);
+					break;
+				case SBX509Ext.TSBGeneralName.gnOtherName:
+					result = SBBufferUtils.__Global.BinaryToString(Name.OtherName.Value);
+					break;
+				case SBX509Ext.TSBGeneralName.gnPermanentIdentifier:
+					result = SBBufferUtils.__Global.BinaryToString(Name.PermanentIdentifier.PermanentIdentifier) + ";" + SBStrUtils.__Global.OIDToStr(Name.PermanentIdentifier.Assigner);
+					break;
+				default:
+					result = "";
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// A null certificate gives "". Otherwise the certificate is saved in format 1 and encoded.
+		/// </summary>
+		public static string EncodeConfigCert(SBX509.TElX509Certificate Cert)
+		{
+			byte[] Content;
+			string Result = "";
+			if (Cert == null)
+			{
+				return Result;
+			}
+
+			Content = Cert.SaveToBuffer("", 1);
+			byte[] tmpContent = Content;
+			int tmpStart = 0, tmpLength;
+			if (Content != null)
+				tmpLength = ((System.Array)Content).Length;
+			else
+				tmpLength = 0;
+			Result = ValueUtilities._k8b(tmpContent, tmpStart, tmpLength);
+			return Result;
+		}
+
+		/// <summary>
+		/// A null CRL gives "".
+		/// </summary>
+		public static string EncodeConfigCRL(SBCRL.TElAbstractCRL Crl)
+		{
+			byte[] Content;
+			string Result = "";
+			if (Crl == null)
+			{
+				return Result;
+			}
+
+			Content = Crl.SaveToBuffer();
+			byte[] tmpContent = Content;
+			int tmpStart = 0, tmpLength;
+			if (Content != null)
+				tmpLength = ((System.Array)Content).Length;
+			else
+				tmpLength = 0;
+			Result = ValueUtilities._k8b(tmpContent, tmpStart, tmpLength);
+			return Result;
+		}
+
+		public static string EncodeConfigOCSP(SBOCSPClient.TElOCSPResponse Ocsp)
+		{
+			byte[] Content = null;
+			int Len;
+			string Result = "";
+			if (Ocsp == null)
+			{
+				return Result;
+			}
+
+			Len = 0;
+			// The first Save runs with no buffer and Len 0, so only the required length comes back
+			// in Len. The buffer is then sized and the second Save fills it.
+			Ocsp.Save(ref Content, 0, ref Len);
+			SBUtils.__Global.SetLength(ref Content, Len);
+			Ocsp.Save(ref Content, 0, ref Len);
+			// Only Len bytes are encoded, the length reported by the final Save.
+			Result = ValueUtilities._k8b(Content, 0, Len);
+			return Result;
+		}
+
+		/// <summary>
+		/// Codes 1..5 pass through and everything else becomes 0.
+		/// </summary>
+		public static int NormalizeCode(int Code)
+		{
+			int r;
+			switch (Code)
+			{
+				case 1:
+					r = 1;
+					break;
+				case 2:
+					r = 2;
+					break;
+				case 3:
+					r = 3;
+					break;
+				case 4:
+					r = 4;
+					break;
+				case 5:
+					r = 5;
+					break;
+				default:
+					r = 0;
+					break;
+			}
+			return r;
+		}
+
+		/// <summary>
+		/// When Scheme appears more than once, the last value wins. An entry without '=' throws,
+		/// and empty input returns "".
+		/// </summary>
+		public static string GetSchemeFromParams(string Params)
+		{
+			string[] ParamList;
+			string PName, PVal;
+			int i;
+			string R = "";
+
+			if (SBStrUtils.__Global.StringIsEmpty(Params))
+				return R;
+
+			ParamList = SBStrUtils.__Global.StringSplit(Params, ';', true);
+			if (ParamList != null)
+				for (i = 0; i < ParamList.Length; i++)
+				{
+					if (!SBStrUtils.__Global.StringSplitPV(ParamList[i], out PName, out PVal, '='))
+						ValueUtilities.ThrowWithCode(0x00100002, "Invalid scheme params value");
+					if (SBStrUtils.__Global.StringEquals(ValueUtilities.TrimOrEmpty(PName), "Scheme", true))
+						R = ValueUtilities.TrimOrEmpty(PVal);
+				}
+			return R;
+		}
+
+		/// <summary>
+		/// Does nothing for a null certificate or one whose key is not RSA.
+		/// </summary>
+		public static void ApplyPSSSchemeParamsToCert(SBX509.TElX509Certificate Cert, string SchemeParams, string HashAlgorithm)
+		{
+			if (!StreamUtils.IsNotNull(Cert) || !(Cert.KeyMaterial is SBPublicKeyCrypto.TElRSAKeyMaterial))
+				return;
+
+			ApplyPSSSchemeParamsToKeyMaterial(Cert.KeyMaterial, SchemeParams, HashAlgorithm);
+		}
+
+		/// <summary>
+		/// Applies RSA-PSS scheme parameters ("Name=Value;...") to RSA key material. Other key
+		/// types are left untouched.
+		/// </summary>
+		public static void ApplyPSSSchemeParamsToKeyMaterial(SBPublicKeyCrypto.TElPublicKeyMaterial KeyMaterial, string SchemeParams, string HashAlgorithm)
+		{
+			if (!(KeyMaterial is SBPublicKeyCrypto.TElRSAKeyMaterial))
+				return;
+
+			bool SaltSizeApplied = false;
+			if (!SBStrUtils.__Global.StringIsEmpty(SchemeParams))
+			{
+				string[] SchemeParamsList;
+				string PName, PVal;
+				string MGFAlg = "";
+				int i;
+				int HashForMGF = 32767;
+				SchemeParamsList = SBStrUtils.__Global.StringSplit(SchemeParams, ';', true);
+				if (SchemeParamsList != null)
+					for (i = 0; i < SchemeParamsList.Length; i++)
+					{
+						// An entry without '=' aborts the whole parse, so fields assigned to
+						// earlier entries stay applied to the key material.
+						if (!SBStrUtils.__Global.StringSplitPV(SchemeParamsList[i], out PName, out PVal, '='))
+							ValueUtilities.ThrowWithCode(0x00100002, "Invalid scheme params value");
+
+						// Names and values are trimmed here, so "SaltSize = 20" is accepted. The
+						// other parsers in this class compare names without trimming.
+						PName = ValueUtilities.TrimOrEmpty(PName);
+						PVal = ValueUtilities.TrimOrEmpty(PVal);
+
+						if (SBStrUtils.__Global.StringEquals(PName, "SaltSize", true))
+						{
+							(KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).SaltSize = SBStrUtils.__Global.StrToIntDef(PVal, 0);
+							SaltSizeApplied = true;
+						}
+						else if (SBStrUtils.__Global.StringEquals(PName, "StrLabel", true))
+						{
+							(KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).StrLabel = PVal;
+						}
+						else if (SBStrUtils.__Global.StringEquals(PName, "TrailerField", true))
+						{
+							(KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).TrailerField = SBStrUtils.__Global.StrToIntDef(PVal, 0);
+						}
+						else if (SBStrUtils.__Global.StringEquals(PName, "MGFAlgorithm", true))
+						{
+							MGFAlg = PVal;
+						}
+						else if (SBStrUtils.__Global.StringEquals(PName, "MGFHashAlgorithm", true))
+						{
+							HashForMGF = GetHashAlgorithmId(PVal);
+						}
+						else if (SBStrUtils.__Global.StringEquals(PName, "Scheme", true))
+						{
+							// do nothing
+						}
+						else if (SBStrUtils.__Global.StringEquals(PName, "InputIsHash", true))
+						{
+							// do nothing
+						}
+						else
+							ValueUtilities.ThrowWithCode(0x00100002, "Invalid scheme params value");
+					}
+				// This runs even when MGFAlgorithm was absent. An empty name maps to 32767, which
+				// is skipped, so the key keeps its MGF.
+				i = (int)GetMgfAlgorithmId(MGFAlg, HashForMGF);
+				if (i != 32767)
+					(KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).MGFAlgorithm = (int)i;
+			}
+			// The salt size defaults to the digest length only when the scheme params gave none, a
+			// hash name is given, the MGF is 513 and the key is not in rsaPSS format. For example,
+			// "SHA256" gives a salt size of 32.
+			if (!SaltSizeApplied && (!SBStrUtils.__Global.StringIsEmpty(HashAlgorithm))
+					&& ((KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).MGFAlgorithm == 513)
+					&& ((KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).KeyFormat != SBPublicKeyCrypto.TSBRSAKeyFormat.rsaPSS) )
+			{
+				int Size = SBUtils.__Global.GetDigestSizeBytes(GetHashAlgorithmId(HashAlgorithm));
+				// An unrecognized hash name yields no positive size, so the salt size is left as
+				// it was.
+				if (Size > 0)
+					(KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).SaltSize = Size;
+			}
+		}
+
+		public static string GetPSSSchemeParamsFromCert(SBX509.TElX509Certificate Cert)
+		{
+			string Result = "";
+			if ((StreamUtils.IsNotNull(Cert))
+					&& (Cert.KeyMaterial is SBPublicKeyCrypto.TElRSAKeyMaterial))
+			{
+				SBPublicKeyCrypto.TElRSAKeyMaterial KM = Cert.KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial;
+				int MGF, TF;
+				// Keys not in rsaPSS format report MGF 513 and trailer field 1 instead of the
+				// stored values.
+				if (KM.KeyFormat == SBPublicKeyCrypto.TSBRSAKeyFormat.rsaPSS)
+				{
+					MGF = KM.MGFAlgorithm;
+					TF = KM.TrailerField;
+				}
+				else
+				{
+					MGF = 513;
+					TF = 1;
+				}
+				// The string begins with ';', and fields are always emitted in the order SaltSize,
+				// TrailerField, MGFAlgorithm.
+				Result = Result + ";SaltSize=" + ValueUtilities.IntToString(KM.SaltSize) + ";TrailerField=" + ValueUtilities.IntToString(TF) + ";MGFAlgorithm=" + ValueUtilities.IntToString(MGF);
+			}
+			return Result;
+		}
+
+		public static string GetPSSSchemeParamsFromCSR(SBPKCS10.TElCertificateRequest Csr)
+		{
+			string Result = "";
+			// Only a CSR signed with an RSA-PSS identifier yields parameters. Otherwise the result
+			// is "".
+			if ((StreamUtils.IsNotNull(Csr))
+					&& ((object)Csr.SignatureAlgorithmIdentifier is SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier))
+				Result = Result + GetPSSSchemeParamsFromSigAlg(Csr.SignatureAlgorithmIdentifier);
+			return Result;
+		}
+
+		public static string GetPSSSchemeParamsFromSigAlg(SBAlgorithmIdentifier.TElAlgorithmIdentifier Alg)
+		{
+			string Result = "";
+			// Produces the same ";SaltSize=..;TrailerField=..;MGFAlgorithm=.." layout as
+			// GetPSSSchemeParamsFromCert. Other algorithm identifiers yield "".
+			if ((object)Alg is SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier)
+				Result = Result + ";SaltSize=" + ValueUtilities.IntToString((Alg as SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier).SaltSize) + ";TrailerField=" + ValueUtilities.IntToString((Alg as SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier).TrailerField) + ";MGFAlgorithm=" + ValueUtilities.IntToString((Alg as SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier).MGF);
+			return Result;
+		}
+
+		/// <summary>
+		/// Null storages are skipped. Stores are added to the validator, not substituted, so
+		/// repeated calls accumulate entries.
+		/// </summary>
+		public static void ApplySettings(SBCertValidator.TElX509CertificateValidator CertValidator, int RevocationCheck, bool OfflineMode, bool TolerateMinorChainIssues, int GracePeriod, bool UseSystemCertificates, bool IgnoreSystemTrust, bool UseMsCtl, SBCustomCertStorage.TElCustomCertStorage TrustedCerts, SBCustomCertStorage.TElCustomCertStorage KnownCerts, SBCRLStorage.TElCustomCRLStorage KnownCrls, SBOCSPStorage.TElOCSPResponseStorage KnownOcsps, SBCustomCertStorage.TElCustomCertStorage BlockedCerts, bool UseTLSSessionResumption, string TLSSessionGroup, int TLSSessionLifetime)
+		{
+			int i, Cnt;
+			CertValidator.InternalLogger.ValidatorConfigurationType = SBCertValidator.TSBX509CertificateValidatorConfigurationType.cvctNeoCommonComponents;
+
+			if (TrustedCerts != null)
+				CertValidator.AddTrustedCertificates(TrustedCerts);
+			if (KnownCerts != null)
+				CertValidator.AddKnownCertificates(KnownCerts);
+			if (BlockedCerts != null)
+				CertValidator.AddBlockedCertificates(BlockedCerts);
+			if (KnownCrls != null)
+				CertValidator.AddKnownCRLs(KnownCrls);
+			if (KnownOcsps != null)
+			{
+				Cnt = KnownOcsps.Count - 1;
+				i = 0;
+				// This guard skips the do-while when the storage is empty (Count 0 gives Cnt -1).
+				if (i <= Cnt)
+					do
+					{
+						CertValidator.AddKnownOCSPResponses(KnownOcsps[i]);
+						i++;
+					}
+					while (i != Cnt + 1);
+			}
+
+			CertValidator.OfflineMode = OfflineMode;
+			CertValidator.RevocationMomentGracePeriod = GracePeriod;
+
+			// The codes mean: 0 no checks, 2 CRL mandatory, 3 OCSP mandatory, 4 both mandatory, 5
+			// CRL preferred, 6 OCSP preferred, 7 both with CRL preferred, and any other value both
+			// with OCSP preferred.
+			switch (RevocationCheck)
+			{
+				// Case 0 leaves RevocationCheckPreference unchanged, since no check runs.
+				case 0:
+					CertValidator.CheckCRL = false;
+					CertValidator.CheckOCSP = false;
+					CertValidator.MandatoryCRLCheck = false;
+					CertValidator.MandatoryOCSPCheck = false;
+					CertValidator.MandatoryRevocationCheck = false;
+					break;
+				case 2:
+					CertValidator.CheckCRL = true;
+					CertValidator.CheckOCSP = false;
+					CertValidator.MandatoryCRLCheck = true;
+					CertValidator.MandatoryOCSPCheck = false;
+					CertValidator.MandatoryRevocationCheck = true;
+					CertValidator.RevocationCheckPreference = SBCertValidator.TSBX509RevocationCheckPreference.rcpPreferCRL;
+					break;
+				case 3:
+					CertValidator.CheckCRL = false;
+					CertValidator.CheckOCSP = true;
+					CertValidator.MandatoryCRLCheck = false;
+					CertValidator.MandatoryOCSPCheck = true;
+					CertValidator.MandatoryRevocationCheck = true;
+					CertValidator.RevocationCheckPreference = SBCertValidator.TSBX509RevocationCheckPreference.rcpPreferOCSP;
+					break;
+				case 4:
+					CertValidator.CheckCRL = true;
+					CertValidator.CheckOCSP = true;
+					CertValidator.MandatoryCRLCheck = true;
+					CertValidator.MandatoryOCSPCheck = true;
+					CertValidator.MandatoryRevocationCheck = true;
+					CertValidator.RevocationCheckPreference = SBCertValidator.TSBX509RevocationCheckPreference.rcpCheckBoth;
+					break;
+				case 5:
+					CertValidator.CheckCRL = true;
+					CertValidator.CheckOCSP = false;
+					CertValidator.MandatoryCRLCheck = false;
+					CertValidator.MandatoryOCSPCheck = false;
+					CertValidator.MandatoryRevocationCheck = true;
+					CertValidator.RevocationCheckPreference = SBCertValidator.TSBX509RevocationCheckPreference.rcpPreferCRL;
+					break;
+				case 6:
+					CertValidator.CheckCRL = false;
+					CertValidator.CheckOCSP = true;
+					CertValidator.MandatoryCRLCheck = false;
+					CertValidator.MandatoryOCSPCheck = false;
+					CertValidator.MandatoryRevocationCheck = true;
+					CertValidator.RevocationCheckPreference = SBCertValidator.TSBX509RevocationCheckPreference.rcpPreferOCSP;
+					break;
+				case 7:
+					CertValidator.CheckCRL = true;
+					CertValidator.CheckOCSP = true;
+					CertValidator.MandatoryCRLCheck = false;
+					CertValidator.MandatoryOCSPCheck = false;
+					CertValidator.MandatoryRevocationCheck = true;
+					CertValidator.RevocationCheckPreference = SBCertValidator.TSBX509RevocationCheckPreference.rcpPreferCRL;
+					break;
+				default:
+					CertValidator.CheckCRL = true;
+					CertValidator.CheckOCSP = true;
+					CertValidator.MandatoryCRLCheck = false;
+					CertValidator.MandatoryOCSPCheck = false;
+					CertValidator.MandatoryRevocationCheck = true;
+					CertValidator.RevocationCheckPreference = SBCertValidator.TSBX509RevocationCheckPreference.rcpPreferOCSP;
+					break;
+			}
+
+			// This only relaxes checks. Passing false does not reset flags that were set earlier
+			// on the same validator.
+			if (TolerateMinorChainIssues)
+			{
+				CertValidator.IgnoreCAKeyUsage = true;
+				CertValidator.IgnoreRevocationKeyUsage = true;
+				CertValidator.IgnoreSSLKeyUsage = true;
+				CertValidator.IgnoreBadOCSPChains = true;
+				CertValidator.IgnoreCRLIssuerKeyID = true;
+				CertValidator.IgnoreCertIssuerKeyID = true;
+				CertValidator.IgnoreCABasicConstraints = true;
+				CertValidator.IgnoreCANameConstraints = true;
+				CertValidator.ValidateInvalidCertificates = true;
+				CertValidator.WeakAlgorithmHandlingMode = SBCertValidator.TSBWeakAlgorithmHandlingMode.wahIgnore;
+			}
+
+			CertValidator.UseSystemStorages = UseSystemCertificates;
+			CertValidator.IgnoreSystemTrust = IgnoreSystemTrust;
+			CertValidator.UseMicrosoftCTL = UseMsCtl;
+			CertValidator.UseTLSSessionResumption = UseTLSSessionResumption;
+			CertValidator.TLSSessionGroup = TLSSessionGroup;
+			CertValidator.TLSSessionLifetime = TLSSessionLifetime;
+		}
+
+		/// <summary>
+		/// Any exception from decoding counts as an invalid name, so arbitrary text makes this
+		/// return false instead of throwing.
+		/// </summary>
+		internal static bool IsValidPunycodeName(string Name)
+		{
+			try
+			{
+				SBPunycode.__Global.PunycodeDecode(Name);
+				return true;
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+		}
+	}
+}

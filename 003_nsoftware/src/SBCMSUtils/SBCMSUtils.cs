@@ -1,0 +1,19 @@
+namespace SBCMSUtils
+{
+	using System;
+
+	using SBX509;
+	using SBCustomCertStorage;
+	using SBCert;
+
+	using SBCertStorage;
+	using SBUtils;
+	using SBPKIParser;
+	using SBBitConverter;
+	using SBPublicKeyCertStorage;
+
+	/// <summary>
+	/// The handler resolves the lookup by assigning Cert.
+	/// </summary>
+	public delegate void TSBCMSCertificateNeededEvent(System.Object Sender, TElCertificateLookup Lookup, ref TElX509Certificate Cert);
+}

@@ -1,0 +1,319 @@
+namespace SBConstants
+{
+
+	public partial class __Global
+	{
+
+	/// <summary>
+	/// Fills the shared OID table with every OID-to-algorithm-code pair the toolkit knows. Several
+	/// OIDs map to the same code, so the table must accept many keys per code and is read as OID to
+	/// code, not the reverse.
+	/// </summary>
+	internal static void RegisterKnownOIDs()
+	{
+		// A null table means nothing to fill, so the call quietly returns. The only call shown
+		// runs right after the table is created and while the global lock is still held.
+		if (G_KnownOIDs == null)
+		{
+			return;
+		}
+		G_KnownOIDs.AddKnownOID(SB_OID_RSAENCRYPTION, 0);
+		// The bare numbers here and below must match the codes of the algorithm constants used
+		// elsewhere. Changing one changes what an incoming OID is taken to be.
+		G_KnownOIDs.AddKnownOID(SB_OID_MD5_RSAENCRYPTION, 2);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA1_RSAENCRYPTION, 3);
+		// Two OIDs for SHA-1 with RSA share code 3, so either form in a certificate or message
+		// resolves to the same algorithm.
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA1_RSAENCRYPTION2, 3);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA224_RSAENCRYPTION, 7);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA256_RSAENCRYPTION, 8);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA384_RSAENCRYPTION, 9);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA512_RSAENCRYPTION, 10);
+		// Each SHA-3 and BLAKE2 signature scheme has two OIDs, an internal one and a standard one,
+		// and both map to one code. A new hash variant needs both entries to be recognised in
+		// either form.
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA3_224_RSAENCRYPTION_INT, SB_CERT_ALGORITHM_SHA3_224_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA3_256_RSAENCRYPTION_INT, SB_CERT_ALGORITHM_SHA3_256_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA3_384_RSAENCRYPTION_INT, SB_CERT_ALGORITHM_SHA3_384_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA3_512_RSAENCRYPTION_INT, SB_CERT_ALGORITHM_SHA3_512_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA3_224_RSAENCRYPTION, SB_CERT_ALGORITHM_SHA3_224_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA3_256_RSAENCRYPTION, SB_CERT_ALGORITHM_SHA3_256_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA3_384_RSAENCRYPTION, SB_CERT_ALGORITHM_SHA3_384_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA3_512_RSAENCRYPTION, SB_CERT_ALGORITHM_SHA3_512_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2S_128_RSAENCRYPTION_INT, SB_CERT_ALGORITHM_BLAKE2S_128_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2S_160_RSAENCRYPTION_INT, SB_CERT_ALGORITHM_BLAKE2S_160_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2S_224_RSAENCRYPTION_INT, SB_CERT_ALGORITHM_BLAKE2S_224_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2S_256_RSAENCRYPTION_INT, SB_CERT_ALGORITHM_BLAKE2S_256_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2B_160_RSAENCRYPTION_INT, SB_CERT_ALGORITHM_BLAKE2B_160_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2B_256_RSAENCRYPTION_INT, SB_CERT_ALGORITHM_BLAKE2B_256_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2B_384_RSAENCRYPTION_INT, SB_CERT_ALGORITHM_BLAKE2B_384_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2B_512_RSAENCRYPTION_INT, SB_CERT_ALGORITHM_BLAKE2B_512_RSA_ENCRYPTION);
+		// Plain RIPEMD-160 RSA signatures and the ISO 9796 form share code 13 and are not told
+		// apart by this table.
+		G_KnownOIDs.AddKnownOID(SB_OID_RSASIGNATURE_RIPEMD160, 13);
+		G_KnownOIDs.AddKnownOID(SB_OID_RSASIGNATURE_RIPEMD160_ISO9796, 13);
+		G_KnownOIDs.AddKnownOID(SB_OID_DSA, 4);
+		G_KnownOIDs.AddKnownOID(SB_OID_DSA_SHA1, 5);
+		G_KnownOIDs.AddKnownOID(SB_OID_DSA_SHA224, 34);
+		G_KnownOIDs.AddKnownOID(SB_OID_DSA_SHA256, SB_CERT_ALGORITHM_ID_DSA_SHA256);
+		// SHA3-224 with DSA uses the bare code 60 for both OID forms, while the larger sizes use
+		// named constants. Both entries must change together.
+		G_KnownOIDs.AddKnownOID(SB_OID_DSA_SHA3_224_INT, 60);
+		G_KnownOIDs.AddKnownOID(SB_OID_DSA_SHA3_256_INT, SB_CERT_ALGORITHM_ID_DSA_SHA3_256);
+		G_KnownOIDs.AddKnownOID(SB_OID_DSA_SHA3_224, 60);
+		G_KnownOIDs.AddKnownOID(SB_OID_DSA_SHA3_256, SB_CERT_ALGORITHM_ID_DSA_SHA3_256);
+		G_KnownOIDs.AddKnownOID(SB_OID_DSA_SHA3_384, SB_CERT_ALGORITHM_ID_DSA_SHA3_384);
+		G_KnownOIDs.AddKnownOID(SB_OID_DSA_SHA3_512, SB_CERT_ALGORITHM_ID_DSA_SHA3_512);
+		G_KnownOIDs.AddKnownOID(SB_OID_DSA_BLAKE2S_224_INT, SB_CERT_ALGORITHM_ID_DSA_BLAKE2S_224);
+		G_KnownOIDs.AddKnownOID(SB_OID_DSA_BLAKE2S_256_INT, SB_CERT_ALGORITHM_ID_DSA_BLAKE2S_256);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA1, SB_CERT_ALGORITHM_SHA1_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_RECOMMENDED, SB_CERT_ALGORITHM_RECOMMENDED_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA224, SB_CERT_ALGORITHM_SHA224_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA256, SB_CERT_ALGORITHM_SHA256_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA384, SB_CERT_ALGORITHM_SHA384_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA512, SB_CERT_ALGORITHM_SHA512_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA3_224_INT, SB_CERT_ALGORITHM_SHA3_224_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA3_256_INT, SB_CERT_ALGORITHM_SHA3_256_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA3_384_INT, SB_CERT_ALGORITHM_SHA3_384_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA3_512_INT, SB_CERT_ALGORITHM_SHA3_512_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA3_224, SB_CERT_ALGORITHM_SHA3_224_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA3_256, SB_CERT_ALGORITHM_SHA3_256_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA3_384, SB_CERT_ALGORITHM_SHA3_384_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_SHA3_512, SB_CERT_ALGORITHM_SHA3_512_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_BLAKE2S_128_INT, SB_CERT_ALGORITHM_BLAKE2S_128_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_BLAKE2S_160_INT, SB_CERT_ALGORITHM_BLAKE2S_160_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_BLAKE2S_224_INT, SB_CERT_ALGORITHM_BLAKE2S_224_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_BLAKE2S_256_INT, SB_CERT_ALGORITHM_BLAKE2S_256_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_BLAKE2B_160_INT, SB_CERT_ALGORITHM_BLAKE2B_160_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_BLAKE2B_256_INT, SB_CERT_ALGORITHM_BLAKE2B_256_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_BLAKE2B_384_INT, SB_CERT_ALGORITHM_BLAKE2B_384_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_BLAKE2B_512_INT, SB_CERT_ALGORITHM_BLAKE2B_512_ECDSA);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA1, SB_CERT_ALGORITHM_SHA1_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA224, SB_CERT_ALGORITHM_SHA224_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA256, SB_CERT_ALGORITHM_SHA256_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA384, SB_CERT_ALGORITHM_SHA384_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA512, SB_CERT_ALGORITHM_SHA512_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA3_224_INT, SB_CERT_ALGORITHM_SHA3_224_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA3_256_INT, SB_CERT_ALGORITHM_SHA3_256_ECDSA_PLAIN);
+		// SHA3-384 plain ECDSA uses the bare code 58 for both OID forms. Keep these two entries
+		// matched.
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA3_384_INT, 58);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA3_512_INT, SB_CERT_ALGORITHM_SHA3_512_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA3_224, SB_CERT_ALGORITHM_SHA3_224_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA3_256, SB_CERT_ALGORITHM_SHA3_256_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA3_384, 58);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_SHA3_512, SB_CERT_ALGORITHM_SHA3_512_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_BLAKE2S_128_INT, SB_CERT_ALGORITHM_BLAKE2S_128_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_BLAKE2S_160_INT, SB_CERT_ALGORITHM_BLAKE2S_160_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_BLAKE2S_224_INT, SB_CERT_ALGORITHM_BLAKE2S_224_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_BLAKE2S_256_INT, SB_CERT_ALGORITHM_BLAKE2S_256_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_BLAKE2B_160_INT, SB_CERT_ALGORITHM_BLAKE2B_160_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_BLAKE2B_256_INT, SB_CERT_ALGORITHM_BLAKE2B_256_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_BLAKE2B_384_INT, SB_CERT_ALGORITHM_BLAKE2B_384_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_BLAKE2B_512_INT, SB_CERT_ALGORITHM_BLAKE2B_512_ECDSA_PLAIN);
+		G_KnownOIDs.AddKnownOID(SB_OID_ECDSA_PLAIN_RIPEMD160, 32);
+		// The generic EdDSA key OID, both curves and both pre-hash variants all map to code 92.
+		// The curve and pre-hash choice is lost at this step, so a caller needing it must keep the
+		// OID itself.
+		G_KnownOIDs.AddKnownOID(SB_OID_EDDSA_PUBLIC_KEY, 92);
+		G_KnownOIDs.AddKnownOID(SB_OID_EDDSA_ED25519, 92);
+		G_KnownOIDs.AddKnownOID(SB_OID_EDDSA_ED448, 92);
+		G_KnownOIDs.AddKnownOID(SB_OID_EDDSA_ED25519_PH, 92);
+		G_KnownOIDs.AddKnownOID(SB_OID_EDDSA_ED448_PH, 92);
+		G_KnownOIDs.AddKnownOID(SB_OID_MLDSA_44, SB_CERT_ALGORITHM_MLDSA_44);
+		G_KnownOIDs.AddKnownOID(SB_OID_MLDSA_65, SB_CERT_ALGORITHM_MLDSA_65);
+		G_KnownOIDs.AddKnownOID(SB_OID_MLDSA_87, SB_CERT_ALGORITHM_MLDSA_87);
+		G_KnownOIDs.AddKnownOID(SB_OID_HASH_MLDSA_44_SHA512, SB_CERT_ALGORITHM_HASH_MLDSA_44_SHA512);
+		G_KnownOIDs.AddKnownOID(SB_OID_HASH_MLDSA_65_SHA512, SB_CERT_ALGORITHM_HASH_MLDSA_65_SHA512);
+		G_KnownOIDs.AddKnownOID(SB_OID_HASH_MLDSA_87_SHA512, SB_CERT_ALGORITHM_HASH_MLDSA_87_SHA512);
+		G_KnownOIDs.AddKnownOID(SB_OID_MLKEM_512, SB_CERT_ALGORITHM_MLKEM_512);
+		G_KnownOIDs.AddKnownOID(SB_OID_MLKEM_768, SB_CERT_ALGORITHM_MLKEM_768);
+		G_KnownOIDs.AddKnownOID(SB_OID_MLKEM_1024, SB_CERT_ALGORITHM_MLKEM_1024);
+		G_KnownOIDs.AddKnownOID(SB_OID_EDDSA_SIGNATURE, SB_CERT_ALGORITHM_EDDSA_SIGNATURE);
+		// The EC key OID maps into the same numeric range as the symmetric codes below, not the
+		// small signature codes. Code 29701 shows these ranges are not split by kind.
+		G_KnownOIDs.AddKnownOID(SB_OID_EC_KEY, 29701);
+		G_KnownOIDs.AddKnownOID(SB_OID_RSAPSS, SB_CERT_ALGORITHM_ID_RSAPSS);
+		G_KnownOIDs.AddKnownOID(SB_OID_DH, 6);
+		G_KnownOIDs.AddKnownOID(SB_OID_ELGAMAL, SB_CERT_ALGORITHM_ID_ELGAMAL);
+		G_KnownOIDs.AddKnownOID(SB_OID_MGF1, SB_CERT_MGF1);
+		G_KnownOIDs.AddKnownOID(SB_OID_MGF1_SHA1, SB_CERT_MGF1_SHA1);
+		G_KnownOIDs.AddKnownOID(SB_OID_MGF1_SHA224, SB_CERT_MGF1_SHA224);
+		G_KnownOIDs.AddKnownOID(SB_OID_MGF1_SHA256, SB_CERT_MGF1_SHA256);
+		G_KnownOIDs.AddKnownOID(SB_OID_MGF1_SHA384, SB_CERT_MGF1_SHA384);
+		G_KnownOIDs.AddKnownOID(SB_OID_MGF1_SHA512, SB_CERT_MGF1_SHA512);
+		G_KnownOIDs.AddKnownOID(SB_OID_MGF1_RIPEMD160, SB_CERT_MGF1_RIPEMD160);
+		G_KnownOIDs.AddKnownOID(SB_OID_MGF1_WHIRLPOOL, SB_CERT_MGF1_WHIRLPOOL);
+		// Symmetric ciphers use codes from 28673. Hashes start at 28929, HMAC and MAC at 29441,
+		// PBE and PBKDF at 29185 to 29281, AEAD at 29953 and DH KDF at 30209. A new entry should
+		// take an unused code in the fitting group.
+		G_KnownOIDs.AddKnownOID(SB_OID_RC4, 28673);
+		G_KnownOIDs.AddKnownOID(SB_OID_DES_EDE3_CBC, 28675);
+		G_KnownOIDs.AddKnownOID(SB_OID_RC2_CBC, 28676);
+		G_KnownOIDs.AddKnownOID(SB_OID_DES_CBC, 28674);
+		G_KnownOIDs.AddKnownOID(SB_OID_AES128_CBC, 28677);
+		G_KnownOIDs.AddKnownOID(SB_OID_AES192_CBC, 28678);
+		G_KnownOIDs.AddKnownOID(SB_OID_AES256_CBC, 28679);
+		G_KnownOIDs.AddKnownOID(SB_OID_SERPENT128_CBC, 28700);
+		G_KnownOIDs.AddKnownOID(SB_OID_SERPENT192_CBC, 28701);
+		G_KnownOIDs.AddKnownOID(SB_OID_SERPENT256_CBC, 28702);
+		G_KnownOIDs.AddKnownOID(SB_OID_CAMELLIA128_CBC, 28697);
+		G_KnownOIDs.AddKnownOID(SB_OID_CAMELLIA192_CBC, 28698);
+		G_KnownOIDs.AddKnownOID(SB_OID_CAMELLIA256_CBC, 28699);
+		G_KnownOIDs.AddKnownOID(SB_OID_CAST5_CBC, 28691);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLOWFISH_CBC, 28688);
+		G_KnownOIDs.AddKnownOID(SB_OID_RABBIT, 28705);
+		G_KnownOIDs.AddKnownOID(SB_OID_SEED, 28704);
+		G_KnownOIDs.AddKnownOID(SB_OID_CHACHA20_MIVAZO, 28708);
+		G_KnownOIDs.AddKnownOID(SB_OID_IDENTITY_MIVAZO, 28682);
+		G_KnownOIDs.AddKnownOID(SB_OID_TWOFISH128_MIVAZO, 28694);
+		G_KnownOIDs.AddKnownOID(SB_OID_TWOFISH256_MIVAZO, 28696);
+		// Twofish 192 is listed after 256, but the codes still run 28694, 28695, 28696 by key
+		// size. Order of registration does not decide the code.
+		G_KnownOIDs.AddKnownOID(SB_OID_TWOFISH192_MIVAZO, 28695);
+		G_KnownOIDs.AddKnownOID(SB_OID_SYMMETRIC_MIVAZO, 28706);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA1, 28929);
+		G_KnownOIDs.AddKnownOID(SB_OID_MD2, 28931);
+		G_KnownOIDs.AddKnownOID(SB_OID_MD4, 28936);
+		G_KnownOIDs.AddKnownOID(SB_OID_MD5, 28930);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA224, 28935);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA256, 28932);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA384, 28933);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA512, 28934);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA3_224, 28943);
+		// The SHA-3 hash codes are not in size order: 256 is 28946 while 384 and 512 are 28944 and
+		// 28945. Copy the exact value, not a guessed step.
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA3_256, 28946);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA3_384, 28944);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHA3_512, 28945);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHAKE_128, 28955);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHAKE_256, 28956);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHAKE_128_LEN, 28957);
+		G_KnownOIDs.AddKnownOID(SB_OID_SHAKE_256_LEN, 28958);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2S_128, 28947);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2S_160, 28948);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2S_224, 28949);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2S_256, 28950);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2B_160, 28951);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2B_256, 28952);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2B_384, 28953);
+		G_KnownOIDs.AddKnownOID(SB_OID_BLAKE2B_512, 28954);
+		G_KnownOIDs.AddKnownOID(SB_OID_RIPEMD160, 28937);
+		G_KnownOIDs.AddKnownOID(SB_OID_POLY1305_MIVAZO, 28942);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACMD5, 29446);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACSHA1, 29441);
+		// The PKCS OID for HMAC-SHA1 shares code 29441 with the other HMAC-SHA1 OID.
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACSHA1_PKCS, 29441);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACSHA224, 29442);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACSHA256, 29443);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACSHA384, 29444);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACSHA512, 29445);
+		// The toolkit's own HMAC-SHA3 OIDs and the standard ones share codes 29463 to 29466. Both
+		// sets must stay matched.
+		G_KnownOIDs.AddKnownOID(SB_OID_MIVAZO_ALGS_HMAC_SHA3_224, 29463);
+		G_KnownOIDs.AddKnownOID(SB_OID_MIVAZO_ALGS_HMAC_SHA3_256, 29464);
+		G_KnownOIDs.AddKnownOID(SB_OID_MIVAZO_ALGS_HMAC_SHA3_384, 29465);
+		G_KnownOIDs.AddKnownOID(SB_OID_MIVAZO_ALGS_HMAC_SHA3_512, 29466);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACSHA3_224, 29463);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACSHA3_256, 29464);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACSHA3_384, 29465);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACSHA3_512, 29466);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACBLAKE2S_128, 29467);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACBLAKE2S_160, 29468);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACBLAKE2S_224, 29469);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACBLAKE2S_256, 29470);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACBLAKE2B_160, 29471);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACBLAKE2B_256, 29472);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACBLAKE2B_384, 29473);
+		G_KnownOIDs.AddKnownOID(SB_OID_HMACBLAKE2B_512, 29474);
+		G_KnownOIDs.AddKnownOID(SB_OID_SSL3, 28939);
+		G_KnownOIDs.AddKnownOID(SB_OID_UMAC32, 29456);
+		G_KnownOIDs.AddKnownOID(SB_OID_UMAC64, 29457);
+		G_KnownOIDs.AddKnownOID(SB_OID_UMAC96, 29458);
+		G_KnownOIDs.AddKnownOID(SB_OID_UMAC128, 29459);
+		G_KnownOIDs.AddKnownOID(SB_OID_GOST_28147_1989, 28707);
+		G_KnownOIDs.AddKnownOID(SB_OID_GOST_28147_1989_MAC, 29460);
+		G_KnownOIDs.AddKnownOID(SB_OID_GOST_R3411_1994, 28940);
+		G_KnownOIDs.AddKnownOID(SB_OID_GOST_R3410_1994, SB_CERT_ALGORITHM_GOST_R3410_1994);
+		// GOST R 34.10-2001 keys and GOST 34.11-94 signatures with 34.10-2001 both resolve to code
+		// 24, so a key OID and a signature OID cannot be told apart by code.
+		G_KnownOIDs.AddKnownOID(SB_OID_GOST_R3410_2001, 24);
+		// This 1994 signature uses the bare code 25, while the 1994 key above uses a named
+		// constant.
+		G_KnownOIDs.AddKnownOID(SB_OID_GOST_R3411_1994_WITH_GOST_R3410_1994, 25);
+		G_KnownOIDs.AddKnownOID(SB_OID_GOST_R3411_1994_WITH_GOST_R3410_2001, 24);
+		G_KnownOIDs.AddKnownOID(SB_OID_WHIRLPOOL, 28941);
+		G_KnownOIDs.AddKnownOID(SB_OID_WHIRLPOOL_RSAENCRYPTION_MIVAZO, SB_CERT_ALGORITHM_WHIRLPOOL_RSA_ENCRYPTION);
+		G_KnownOIDs.AddKnownOID(SB_OID_AEAD_CHACHA20_POLY1305, 29953);
+		G_KnownOIDs.AddKnownOID(SB_OID_AES128_GCM, 29954);
+		G_KnownOIDs.AddKnownOID(SB_OID_AES192_GCM, 29955);
+		G_KnownOIDs.AddKnownOID(SB_OID_AES256_GCM, 29956);
+		G_KnownOIDs.AddKnownOID(SB_OID_AES128_CCM, 29957);
+		G_KnownOIDs.AddKnownOID(SB_OID_AES192_CCM, 29958);
+		G_KnownOIDs.AddKnownOID(SB_OID_AES256_CCM, 29959);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBE_MD2_DES, 29217);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBE_MD2_RC2, 29218);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBE_MD5_DES, 29219);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBE_MD5_RC2, 29220);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBE_SHA1_DES, 29221);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBE_SHA1_RC2, 29222);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBES2, 29250);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBKDF2, 29266);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBMAC1, 29281);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBE_SHA1_RC4_128, 29185);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBE_SHA1_RC4_40, 29186);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBE_SHA1_3DES, 29187);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBE_SHA1_RC2_128, 29188);
+		G_KnownOIDs.AddKnownOID(SB_OID_PBE_SHA1_RC2_40, 29189);
+		G_KnownOIDs.AddKnownOID(SB_OID_DH_SINGLEPASS_STDDH_SHA1KDF, 30209);
+		G_KnownOIDs.AddKnownOID(SB_OID_DH_SINGLEPASS_STDDH_SHA224KDF, 30210);
+		G_KnownOIDs.AddKnownOID(SB_OID_DH_SINGLEPASS_STDDH_SHA256KDF, 30211);
+		G_KnownOIDs.AddKnownOID(SB_OID_DH_SINGLEPASS_STDDH_SHA384KDF, 30212);
+		G_KnownOIDs.AddKnownOID(SB_OID_DH_SINGLEPASS_STDDH_SHA512KDF, 30213);
+	}
+
+	/// <summary>
+	/// Creates and fills the shared table on first call. Later calls return at once. This is
+	/// double-checked locking: the outer check skips the lock once the table exists, and the inner
+	/// check stops a second thread that waited on the lock from building it again.
+	/// </summary>
+	internal static void OptionallyInitializeKnownOIDList()
+	{
+		if (G_KnownOIDs == null)
+		{
+			SBUtils.__Global.AcquireGlobalLock();
+			try
+			{
+				if (G_KnownOIDs == null)
+				{
+					// The table is assigned before it is filled, so a thread passing the outer
+					// check without the lock could see it part-filled. Readers that may run at the
+					// same time as the first call need to go through this method with the lock
+					// held.
+					G_KnownOIDs = new TElOIDAlgorithmList();
+					// Registered as a global object so its lifetime is tied to the toolkit's
+					// global cleanup. The 320 and null arguments are passed to
+					// RegisterGlobalObject as they stand.
+					SBUtils.__Global.RegisterGlobalObject(G_KnownOIDs, 320, null);
+					// This must come after the assignment, since RegisterKnownOIDs does nothing
+					// while the field is null.
+					RegisterKnownOIDs();
+				}
+			}
+			finally
+			{
+				// Releasing in finally keeps the global lock from being held forever if building,
+				// registering or filling the table throws. In that case the field may already be
+				// set but only part-filled, and it will not be rebuilt.
+				SBUtils.__Global.ReleaseGlobalLock();
+			}
+		}
+	}
+
+	public __Global()
+	{
+	}
+
+}
+
+}

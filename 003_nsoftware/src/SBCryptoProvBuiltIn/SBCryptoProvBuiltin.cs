@@ -1,0 +1,795 @@
+using System;
+using System.Collections;
+
+
+using SBUtils;
+using SBLists;
+using SBConstants;
+using SBCryptoProv;
+
+
+
+namespace SBCryptoProvBuiltIn
+{
+	/// <exclude/>
+	/// <summary>
+	/// 
+	/// Description:
+	///     Options for the builtin crypto provider.
+	/// </summary>
+	public class TElBuiltInCryptoProviderOptions : SBCryptoProv.TElCustomCryptoProviderOptions
+	{
+		/// <summary>
+		/// Defaults for these fields are set in Init, not here; Assign copies all eight, so a new
+		/// field needs an entry in both places.
+		/// </summary>
+		protected internal bool FUsePlatformKeyGeneration;
+		protected internal bool FRollbackToBuiltInKeyGeneration;
+		protected internal bool FUseTimingAttackProtection;
+		protected internal bool FAutoVerifyCreatedSignatures;
+		protected internal bool FAlignEncryptedDataToKeyLength;
+		protected internal bool FUseShortenedDHKeys;
+		protected internal TSBHardwareCryptoUsePolicy FHardwareCryptoUsePolicy;
+		protected internal bool FSaveECPrivateKeyParameters;
+	
+		protected internal override void Init()
+		{
+			// Base defaults are applied first so the values below win for the built-in provider.
+			base.Init();
+			// Platform key generation is off by default; the rollback flag set next only matters
+			// once it is switched on.
+			FUsePlatformKeyGeneration = false;
+			FRollbackToBuiltInKeyGeneration = true;
+			FUseTimingAttackProtection = true;
+			FAutoVerifyCreatedSignatures = true;
+			FAlignEncryptedDataToKeyLength = true;
+			FUseShortenedDHKeys = false;
+			FHardwareCryptoUsePolicy = TSBHardwareCryptoUsePolicy.hcupAuto;
+			FSaveECPrivateKeyParameters = false;
+		}
+
+		
+		/// <summary>
+		/// Copies crypto provider options from another crypto provider options object.
+		/// </summary>
+		/// <param name="Options">The options object to copy crypto provider options from.</param>
+		public override void Assign(TElCustomCryptoProviderOptions Options)
+		{
+			// Base options are copied for any options object; the provider-specific fields below
+			// are copied only when the source is also built-in options, otherwise they keep their
+			// current values.
+			base.Assign(Options);
+
+			if (Options is TElBuiltInCryptoProviderOptions)
+			{
+				FUsePlatformKeyGeneration = (Options as  TElBuiltInCryptoProviderOptions).FUsePlatformKeyGeneration;
+				FUseTimingAttackProtection = (Options as  TElBuiltInCryptoProviderOptions).FUseTimingAttackProtection;
+				FRollbackToBuiltInKeyGeneration = (Options as  TElBuiltInCryptoProviderOptions).FRollbackToBuiltInKeyGeneration;
+				FAutoVerifyCreatedSignatures = (Options as  TElBuiltInCryptoProviderOptions).FAutoVerifyCreatedSignatures;
+				FAlignEncryptedDataToKeyLength = (Options as TElBuiltInCryptoProviderOptions).FAlignEncryptedDataToKeyLength;
+				FUseShortenedDHKeys = (Options as TElBuiltInCryptoProviderOptions).FUseShortenedDHKeys;
+				FHardwareCryptoUsePolicy = (Options as TElBuiltInCryptoProviderOptions).FHardwareCryptoUsePolicy;
+				FSaveECPrivateKeyParameters = (Options as TElBuiltInCryptoProviderOptions).FSaveECPrivateKeyParameters;
+			}
+		}
+
+		public bool UsePlatformKeyGeneration
+		{
+			get
+			{
+				return FUsePlatformKeyGeneration;
+			}
+			set
+			{
+				FUsePlatformKeyGeneration = value;
+			}
+		}
+
+		public bool RollbackToBuiltInKeyGeneration
+		{
+			get
+			{
+				return FRollbackToBuiltInKeyGeneration;
+			}
+			set
+			{
+				FRollbackToBuiltInKeyGeneration = value;
+			}
+		}
+
+		public bool UseTimingAttackProtection
+		{
+			get
+			{
+				return FUseTimingAttackProtection;
+			}
+			set
+			{
+				FUseTimingAttackProtection = value;
+			}
+		}
+
+		public bool AutoVerifyCreatedSignatures
+		{
+			get
+			{
+				return FAutoVerifyCreatedSignatures;
+			}
+			set
+			{
+				FAutoVerifyCreatedSignatures = value;
+			}
+		}
+
+		public bool AlignEncryptedDataToKeyLength
+		{
+			get
+			{
+				return FAlignEncryptedDataToKeyLength;
+			}
+			set
+			{
+				FAlignEncryptedDataToKeyLength = value;
+			}
+		}
+
+		public bool UseShortenedDHKeys
+		{
+			get
+			{
+				return FUseShortenedDHKeys;
+			}
+			set
+			{
+				FUseShortenedDHKeys = value;
+			}
+		}
+
+		public TSBHardwareCryptoUsePolicy HardwareCryptoUsePolicy
+		{
+			get
+			{
+				return FHardwareCryptoUsePolicy;
+			}
+			set
+			{
+				FHardwareCryptoUsePolicy = value;
+			}
+		}
+
+		public bool SaveECPrivateKeyParameters
+		{
+			get
+			{
+				return FSaveECPrivateKeyParameters;
+			}
+			set
+			{
+				FSaveECPrivateKeyParameters = value;
+			}
+
+		}
+
+		
+	}
+}
+
+namespace Core
+{
+	/// <exclude/>
+	public class ArrayCache : DisposableBase
+	{
+		protected internal SBLists.ArrayList FAllocatedArrays;
+		protected internal SBSharedResource.TElSharedResource FSharedResource;
+		protected internal int EntryLimit;
+
+		
+		protected internal void LockForWrite()
+		{
+			FSharedResource.WaitToWrite();
+		}
+
+		protected internal void ReleaseLock()
+		{
+			FSharedResource.Done();
+		}
+
+		public ArrayCache() : base()
+		{
+			FAllocatedArrays = new SBLists.ArrayList();
+			FSharedResource = SBSharedResource.__Global.SharedResourcePool().Acquire();
+			EntryLimit = 100;
+		}
+
+		
+		/// <summary>
+		/// Entries are disposed under the lock. The list and the shared resource are released only
+		/// after ReleaseLock, because ReleaseLock itself still needs FSharedResource.
+		/// </summary>
+		public override void DisposeManaged()
+		{
+			LockForWrite();
+			try
+			{
+				CacheEntry entry;
+				for (int index = 0; index < FAllocatedArrays.Count; ++index)
+				{
+					entry = FAllocatedArrays[index] as CacheEntry;
+					object _terminator_var = entry;
+					ValueUtilities.DisposeAndNull(ref _terminator_var);
+					entry = (CacheEntry)_terminator_var;
+				}
+				FAllocatedArrays.Clear();
+			}
+			finally
+			{
+				ReleaseLock();
+			}
+			object _terminator_var2 = FAllocatedArrays;
+			ValueUtilities.DisposeAndNull(ref _terminator_var2);
+			FAllocatedArrays = (SBLists.ArrayList)_terminator_var2;
+			SBSharedResource.__Global.SharedResourcePool().NeoReleaseAndNil(ref FSharedResource);
+		}
+
+		/// <summary>
+		/// Replaces the value stored for (id, name). A null data counts as length 0.
+		/// </summary>
+		public void StoreArray(long id, string name, byte[] data)
+		{
+			int index;
+			int last;
+			int skipped;
+			int entryLength;
+
+			var dataLength = data == null ? 0 : data.Length;
+			LockForWrite();
+			try
+			{
+				// First pass frees every live entry with the same id and name, so at most one live
+				// entry per key remains after the store.
+				last = FAllocatedArrays.Count - 1;
+				for (index = 0; index <= last; ++index)
+				{
+					if (!(FAllocatedArrays[index] as CacheEntry).IsMarked && (FAllocatedArrays[index] as CacheEntry).Id == id && SBStrUtils.__Global.StringEquals((FAllocatedArrays[index] as CacheEntry).Name, name))
+					{
+						(FAllocatedArrays[index] as CacheEntry).IsMarked = true;
+					}
+				}
+				// Second pass picks a free entry to reuse. It prefers one whose buffer length
+				// equals the new length, but gives up after skipping 20 free entries of another
+				// length. If no free entry matches, the last free one seen is taken. Only when no
+				// entry is free at all does entry stay null.
+				CacheEntry entry = null;
+				skipped = 0;
+				last = FAllocatedArrays.Count - 1;
+				for (index = 0; index <= last; ++index)
+				{
+					if ((FAllocatedArrays[index] as CacheEntry).IsMarked)
+					{
+						entry = FAllocatedArrays[index] as CacheEntry;
+						var candidateLength = entry.Data == null ? 0 : entry.Data.Length;
+						if (candidateLength == dataLength || skipped >= 20)
+						{
+							break;
+						}
+						skipped++;
+					}
+				}
+				if (entry != null)
+				{
+					entry.IsMarked = false;
+					entry.Id = id;
+					entry.Name = name;
+					entryLength = entry.Data == null ? 0 : entry.Data.Length;
+					// Equal lengths let the bytes be copied into the existing buffer. Any array
+					// handed out earlier by GetArray for this entry then sees the new contents.
+					if (entryLength == dataLength)
+					{
+						ValueUtilities.CopyBytes(data, 0, entry.Data, 0, dataLength);
+					}
+					else
+					{
+						entry.Data = ValueUtilities.CloneBytes(data);
+					}
+				}
+				else
+				{
+					entry = new CacheEntry();
+					entry.Owner = this;
+					entry.IsMarked = false;
+					entry.Id = id;
+					entry.Name = name;
+					entry.Data = ValueUtilities.CloneBytes(data);
+					FAllocatedArrays.Add(entry);
+				}
+			}
+			finally
+			{
+				ReleaseLock();
+			}
+		}
+
+		/// <summary>
+		/// Same reuse rules as StoreArray, but the stored value is data[offset .. offset + count)
+		/// and lengths are compared against count. For example, offset 4 and count 16 store 16
+		/// bytes and reuse a free 16-byte buffer when one is found.
+		/// </summary>
+		public void StoreArraySegment(long id, string name, byte[] data, int offset, int count)
+		{
+			LockForWrite();
+			try
+			{
+				int index, skipped;
+				CacheEntry entry;
+				int last = FAllocatedArrays.Count - 1;
+				for (index = 0; index <= last; ++index)
+				{
+					if (!(FAllocatedArrays[index] as CacheEntry).IsMarked && (FAllocatedArrays[index] as CacheEntry).Id == id && SBStrUtils.__Global.StringEquals((FAllocatedArrays[index] as CacheEntry).Name, name))
+					{
+						(FAllocatedArrays[index] as CacheEntry).IsMarked = true;
+					}
+				}
+				entry = null;
+				skipped = 0;
+				last = FAllocatedArrays.Count - 1;
+				for (index = 0; index <= last; ++index)
+				{
+					if ((FAllocatedArrays[index] as CacheEntry).IsMarked)
+					{
+						entry = FAllocatedArrays[index] as CacheEntry;
+						var candidateLength = entry.Data == null ? 0 : entry.Data.Length;
+						if (candidateLength == count || skipped >= 20)
+						{
+							break;
+						}
+						skipped++;
+					}
+				}
+				if (entry != null)
+				{
+					entry.IsMarked = false;
+					entry.Id = id;
+					entry.Name = name;
+					var entryLength = entry.Data == null ? 0 : entry.Data.Length;
+					if (entryLength == count)
+					{
+						ValueUtilities.CopyBytes(data, offset, entry.Data, 0, count);
+					}
+					else
+					{
+						entry.Data = ValueUtilities.CopyBytesRange(data, offset, count);
+					}
+				}
+				else
+				{
+					entry = new CacheEntry();
+					entry.Owner = this;
+					entry.IsMarked = false;
+					entry.Id = id;
+					entry.Name = name;
+					entry.Data = ValueUtilities.CopyBytesRange(data, offset, count);
+					FAllocatedArrays.Add(entry);
+				}
+			}
+			finally
+			{
+				ReleaseLock();
+			}
+		}
+
+		/// <summary>
+		/// Returns the cached array itself, not a copy. A later store that reuses this entry can
+		/// overwrite it in place. An unknown key yields an empty array rather than null.
+		/// </summary>
+		public byte[] GetArray(long id, string name)
+		{
+			// The write lock is taken even for this read, so lookups are serialized with stores.
+			LockForWrite();
+			try
+			{
+				int last;
+				int index;
+				CacheEntry entry = null;
+				last = FAllocatedArrays.Count - 1;
+				for (index = 0; index <= last; ++index)
+				{
+					if (!(FAllocatedArrays[index] as CacheEntry).IsMarked && (FAllocatedArrays[index] as CacheEntry).Id == id && SBStrUtils.__Global.StringEquals((FAllocatedArrays[index] as CacheEntry).Name, name))
+					{
+						entry = FAllocatedArrays[index] as CacheEntry;
+						break;
+					}
+				}
+				if (entry != null)
+					return entry.Data;
+				else
+					return ValueUtilities.EmptyBytes();
+			}
+			finally
+			{
+				ReleaseLock();
+			}
+		}
+
+		/// <summary>
+		/// Matching entries, including already-free ones, are marked free. They are physically
+		/// removed and disposed only while the list holds more than EntryLimit entries. For
+		/// example, with limit 100 and 103 entries, matches are removed until the count drops to
+		/// 100, and the rest stay as reusable free entries.
+		/// </summary>
+		public void RemoveEntries(long id, string name)
+		{
+			LockForWrite();
+			try
+			{
+				var index = 0;
+				while (index < FAllocatedArrays.Count)
+				{
+					if ((FAllocatedArrays[index] as CacheEntry).Id == id && SBStrUtils.__Global.StringEquals((FAllocatedArrays[index] as CacheEntry).Name, name))
+					{
+						(FAllocatedArrays[index] as CacheEntry).IsMarked = true;
+						if (FAllocatedArrays.Count > EntryLimit)
+						{
+							var removed = FAllocatedArrays[index] as CacheEntry;
+							object _terminator_var = removed;
+							ValueUtilities.DisposeAndNull(ref _terminator_var);
+							removed = (CacheEntry)_terminator_var;
+							// The index is not advanced after RemoveAt, because the next entry has
+							// shifted into this slot.
+							FAllocatedArrays.RemoveAt(index);
+						}
+						else
+						{
+							index++;
+						}
+					}
+					else
+					{
+						index++;
+					}
+				}
+			}
+			finally
+			{
+				ReleaseLock();
+			}
+		}
+
+		/// <summary>
+		/// Unlike RemoveEntries, this disposes every entry regardless of key or EntryLimit.
+		/// </summary>
+		public void ClearEntries()
+		{
+			LockForWrite();
+			try
+			{
+				CacheEntry entry;
+				
+				for (var index = 0; index < FAllocatedArrays.Count; ++index)
+				{
+					entry = FAllocatedArrays[index] as CacheEntry;
+					object _terminator_var = entry;
+					ValueUtilities.DisposeAndNull(ref _terminator_var);
+					entry = (CacheEntry)_terminator_var;
+				}
+				FAllocatedArrays.Clear();
+			}
+			finally
+			{
+				ReleaseLock();
+			}
+		}
+
+		/// <summary>
+		/// This limit is consulted only by RemoveEntries. StoreArray can still grow the list past
+		/// it.
+		/// </summary>
+		public int MaxEntries
+		{
+			get
+			{
+				return EntryLimit;
+			}
+			set
+			{
+				EntryLimit = value;
+			}
+		}
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	internal class CacheEntry
+	{
+		protected internal ArrayCache OwnerCache;
+		protected internal long EntryId;
+		protected internal string EntryName;
+		protected internal byte[] EntryData;
+		protected internal bool MarkedFlag;
+		
+		public ArrayCache Owner 
+		{
+			get
+			{
+				return OwnerCache;
+			}
+			set
+			{
+				OwnerCache = value;
+			}
+		}
+
+		public long Id
+		{
+			get
+			{
+				return EntryId;
+			}
+			set
+			{
+				EntryId = value;
+			}
+		}
+
+		public string Name
+		{
+			get
+			{
+				return EntryName;
+			}
+			set
+			{
+				EntryName = value;
+			}
+		}
+
+		public byte[] Data
+		{
+			get
+			{
+				return EntryData;
+			}
+			set
+			{
+				EntryData = value;
+			}
+		}
+
+		public bool IsMarked
+		{
+			get
+			{
+				return MarkedFlag;
+			}
+			set
+			{
+				MarkedFlag = value;
+			}
+		}
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	internal class ErrorMessageRegistry
+	{
+		public static void RegisterErrors()
+		{
+			// Codes 1048577 through 1048585 make nine codes, mapped in order to the nine messages
+			// below. Adding or reordering a message requires adjusting this range.
+			SBErrors.__Global.RegisterErrors(ErrorMessages, 1048577, 1048585);
+		}
+
+		public static readonly string[] ErrorMessages =
+		{
+			"Invalid parameter",
+			"Invalid configuration",
+			"Invalid state",
+			"Invalid value",
+			"Private key not found",
+			"Cancelled by the user",
+			"The file was not found",
+			"Unsupported feature or operation",
+			"General error",
+		};
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	public class ConnectionInfoIds
+	{
+		public const int SB_SA_ID_CONNECTION_INFO = 2352;
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	public class ConnectionInfoCopier
+	{
+		public static void TakeInfo(SBSimpleSSL.TElCustomSimpleSSLClient Source, ConnectionInfoCore Dest)
+		{
+			Dest.Load(Source.ConnectionInfo);
+		}
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	public class CryptoErrorCodes
+	{
+		/// <exclude/>
+		public const int SB_ERROR_CRYPTO_CANNOT_CHANGE_ALGORITHM = 42991617;
+		/// <exclude/>
+		public const int SB_ERROR_CRYPTO_FILE_NOT_EXISTS = 42991618;
+		/// <exclude/>
+		public const int SB_ERROR_CRYPTO_DECRYPTION_FAILED = 42991619;
+
+		/// <exclude/>
+		public const int SB_ERROR_CRYPTO_FIRST = SB_ERROR_CRYPTO_CANNOT_CHANGE_ALGORITHM;
+		/// <exclude/>
+		public const int SB_ERROR_CRYPTO_LAST = SB_ERROR_CRYPTO_DECRYPTION_FAILED;
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	public class CryptoComponentIds
+	{
+		/// <exclude/>
+		public const int SB_SA_ID_CRYPTO_BASE = 5376;
+		/// <exclude/>
+		public const int SB_SA_ID_CRYPTO_KEY = 5377;
+		/// <exclude/>
+		public const int SB_SA_ID_CRYPTO_KEY_MANAGER = 5378;
+		/// <exclude/>
+		public const int SB_SA_ID_CRYPTO_KEY_STORAGE = 5379;
+		/// <exclude/>
+		public const int SB_SA_ID_CRYPTO_JWSETTINGS = 5380;
+		/// <exclude/>
+		public const int SB_SA_ID_CRYPTO_SYMMETRIC = 5381;
+		/// <exclude/>
+		public const int SB_SA_ID_CRYPTO_PUBLIC = 5382;
+		/// <exclude/>
+		public const int SB_SA_ID_CRYPTO_HASH_FUNCTION = 5383;
+		/// <exclude/>
+		public const int SB_SA_ID_CRYPTO_RANDOM = 5384;
+
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	[ClassName("KeyFileFormat")]
+	public class KeyFileFormat
+	{
+		/// <exclude/>
+		public const int None = 0;
+		/// <exclude/>
+		public const int Pkcs1 = 1;
+		/// <exclude/>
+		public const int Pkcs8 = 2;
+		/// <exclude/>
+		public const int Pem = 3;
+		/// <exclude/>
+		public const int Der = 4;
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	[ClassName("KeyTypeEnum")]
+	public class KeyTypeEnum
+	{
+		/// <exclude/>
+		public const int Unspecified = 0;
+		/// <exclude/>
+		public const int Private = 1;
+		/// <exclude/>
+		public const int Public = 2;
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	public class KeyStorageKinds
+	{
+		/// <exclude/>
+		public const string UnspecifiedStorage = "unspecified";
+		/// <exclude/>
+		public const string MemoryStorage = "memory";
+		/// <exclude/>
+		public const string NoStorage = "";
+		/// <exclude/>
+		public const string FileStorage = "file";
+		/// <exclude/>
+		public const string Pkcs11Storage = "pkcs11";
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	[ClassName("CryptoEncodingType")]
+	public class CryptoEncodingType
+	{
+		/// <exclude/>
+		public const int Binary = 0;
+		/// <exclude/>
+		public const int Pem = 1;
+		/// <exclude/>
+		public const int Der = 2;
+		/// <exclude/>
+		public const int Base64 = 3;
+		/// <exclude/>
+		public const int Hex = 4;
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	[ClassName("SymmetricCryptoMode")]
+	public class SymmetricCryptoMode
+	{
+		/// <exclude/>
+		public const int Ecb = 0;
+		/// <exclude/>
+		public const int Cbc = 1;
+		/// <exclude/>
+		public const int Cfb = 2;
+		/// <exclude/>
+		public const int Ofb = 3;
+		/// <exclude/>
+		public const int Ctr = 4;
+		/// <exclude/>
+		public const int Gcm = 5;
+		/// <exclude/>
+		public const int Ccm = 6;
+		/// <exclude/>
+		public const int Cts = 7;
+		/// <exclude/>
+		public const int Xts = 8;
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	[ClassName("SymmetricCryptoPadding")]
+	public class SymmetricCryptoPadding
+	{
+		/// <exclude/>
+		public const int None = 0;
+		/// <exclude/>
+		public const int Pkcs5 = 1;
+		/// <exclude/>
+		public const int Zeros = 2;
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	[ClassName("Argon2Type")]
+	public class Argon2Type
+	{
+		/// <exclude/>
+		public const int Argon2D = 0;
+		/// <exclude/>
+		public const int Argon2I = 1;
+		/// <exclude/>
+		public const int Argon2Id = 2;
+	}
+}
+namespace Core
+{
+	/// <exclude/>
+	public class ProviderFeatureKind
+	{
+		/// <exclude/>
+		public const int None = 0;
+		/// <exclude/>
+		public const int Standard = 1;
+		/// <exclude/>
+		public const int Extended = 2;
+		/// <exclude/>
+		public const int Custom = 3;
+	}
+}

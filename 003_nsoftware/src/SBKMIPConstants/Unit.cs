@@ -1,0 +1,6 @@
+namespace SBKMIPConstants
+{
+	public class Unit : __Global
+	{
+	}
+}

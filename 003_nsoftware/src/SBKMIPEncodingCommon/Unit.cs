@@ -1,0 +1,6 @@
+namespace SBKMIPEncodingCommon
+{
+	public class Unit : __Global
+	{
+	}
+}

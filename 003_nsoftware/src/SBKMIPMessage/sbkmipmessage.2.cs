@@ -1,0 +1,10 @@
+namespace SBKMIPMessage
+{
+	using TElKMIPNode = SBKMIPEncodingCommon.TElKMIPNode;
+	public class __Global
+	{
+	}
+	public class Unit : __Global
+	{
+	}
+}

@@ -1,0 +1,71 @@
+using System;
+using SBUtils;
+using SBConstants;
+using SBBaseClasses;
+using SBTypes;
+using SBLists;
+using SBASN1Tree;
+using SBSimpleCore;
+using SBProviderInterface;
+using SBX509;
+using SBHTTPS;
+using SBWinCertStorage;
+using SBCertificateRevocation;
+using SBRDN;
+using SBLDAPSClient;
+using SBTransmission;
+using SBLDAPSCore;
+using SBLDAPResolver;
+using SBLDAPDefinitions;
+using SBADERoutines;
+using SBStrUtils;
+using SBMIME;
+using SBHTTPCommon;
+using SBConverter;
+using SBSimpleBlackbox;
+using SBHTTPServer;
+using SBMessages;
+using SBDASClient;
+using SBDumpUtils;
+using SBAttributeRecord;
+using SBDASStructs;
+using SBDumper;
+using SBFileStorage;
+using SBLDAPCertStorage;
+using SBCRLStorage;
+using SBLDAPCRL;
+using SBLDIF;
+
+namespace SBLDAPCRL
+{
+	/// <summary>
+	/// Hands out directory-based revocation-list retrievers for locations that Supports accepts.
+	/// </summary>
+	public class TElLDAPCRLRetrieverFactory : SBCRLStorage.TElCustomCRLRetrieverFactory
+	{
+		public override bool Supports(SBX509Ext.TSBGeneralName NameType, string Location)
+		{
+			if ((SBDumper.__Global.Dumper() != null) && (SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone))
+			{
+				SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, "", "LDAP", "SBLDAPCRL", "TElLDAPCRLRetrieverFactory", "Supports", "NameType: " + SBStrUtils.__Global.IntToStr((Int32)(NameType)));
+				SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, "", "LDAP", "SBLDAPCRL", "TElLDAPCRLRetrieverFactory", "Supports", "Location: " + Location);
+			}
+			
+			
+			bool Result = (((NameType == SBX509Ext.TSBGeneralName.gnUniformResourceIdentifier)) && ((Location != null)) && ((Location.ToUpper(System.Globalization.CultureInfo.InvariantCulture).IndexOf("LDAP") == 0))) || ((NameType == SBX509Ext.TSBGeneralName.gnDirectoryName));
+			if ((SBDumper.__Global.Dumper() != null) && (SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone))
+			{
+				SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, "", "LDAP", "SBLDAPCRL", "TElLDAPCRLRetrieverFactory", "Supports", "Result: " + SBUtils.__Global.SBBoolToStr(Result));
+			}
+			
+			return Result;
+		}
+		
+		public override SBCRLStorage.TElCustomCRLRetriever GetRetrieverInstance(object Validator)
+		{
+			// Returns a new retriever on every call; Validator is not used.
+			SBCRLStorage.TElCustomCRLRetriever Result = new TElLDAPCRLRetriever();
+			return Result;
+		}
+	}
+}

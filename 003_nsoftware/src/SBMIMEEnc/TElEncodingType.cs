@@ -1,0 +1,12 @@
+using SBMIMEEnc;
+
+namespace SBMIMEEnc
+{
+    public enum TElEncodingType : int
+    {
+        etNotEncoded,
+        etQuotedPrintable,
+        etBase64,
+    }
+
+}

@@ -1,0 +1,14 @@
+using SBMIMEStream;
+using SBRndGen;
+using SBUtils;
+
+namespace SBMIMEStream
+{
+    public enum TSeekOrigin : int
+    {
+        soBeginning,
+        soCurrent,
+        soEnd,
+    }
+
+}

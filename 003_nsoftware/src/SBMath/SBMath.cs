@@ -1,0 +1,4 @@
+namespace SBMath
+{
+    public delegate bool TSBMathProgressFunc(object Data);
+}

@@ -1,0 +1,38 @@
+using SBOAuth2;
+using SBJSON;
+using SBMD5;
+using SBSHA;
+using SBSimpleHTTPS;
+using SBSimpleOAuth;
+using SBStringList;
+using SBUtils;
+using SBUtils_10;
+
+namespace SBOAuth2
+{
+    /// <summary>
+    /// The oidcHybrid values choose which tokens come back from the authorization endpoint.
+    /// </summary>
+    public enum TSBOAuth2GrantType : int
+    {
+        oauthAuthorizationCode,
+        oauthImplicit,
+        oauthResourceOwnerPassword,
+        oauthClientCredentials,
+        oidcHybridToken,
+        oidcHybridIdToken,
+        oidcHybridAll,
+    }
+
+    
+    /// <summary>
+    /// pkceS256 sends a SHA-256 hash of the verifier; pkcePlain sends the verifier itself.
+    /// </summary>
+    public enum TSBOAuth2PKCEMode : int
+    {
+        pkceNone,
+        pkcePlain,
+        pkceS256,
+    }
+
+}

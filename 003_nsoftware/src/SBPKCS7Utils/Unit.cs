@@ -1,0 +1,6 @@
+namespace SBPKCS7Utils
+{
+	public class Unit : SBPKCS7Utils.__Global
+	{
+	}
+}

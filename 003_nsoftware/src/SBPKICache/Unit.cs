@@ -1,0 +1,27 @@
+using SBX509;
+using SBPGP;
+using SBPGPComponents;
+using SBSRP;
+using SBTypes;
+using SBUtils;
+using SBConstants;
+using SBCRL;
+using SBCustomCertStorage;
+using SBPKCS12;
+using SBPKCS7;
+using SBPKCS8;
+using SBLDAPUtils;
+using SBStrUtils;
+using SBASN1;
+using SBASN1Tree;
+using TypInfo;
+
+namespace SBPKICache
+{
+	/// <summary>
+	/// @exclude
+	/// </summary>
+	public class Unit : SBPKICache.__Global
+	{
+	}
+}

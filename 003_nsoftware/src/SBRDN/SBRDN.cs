@@ -1,0 +1,44 @@
+using System;
+
+using SBConstants;
+using SBPublicTypes;
+using SBSiteExtender;
+
+namespace SBRDN {
+public class Unit : __Global {}
+
+/* Errors */
+public class EElRelativeDistinguishedNameError : SBBaseClasses.ESecureBlackboxError {
+    public EElRelativeDistinguishedNameError(string AMessage) : base(AMessage) {  }
+    public EElRelativeDistinguishedNameError(int AErrorCode, string AMessage) : base(AErrorCode, AMessage) {  }
+    /// <summary>
+    /// The supplementary code travels alongside the main error code and is kept separately from it.
+    /// </summary>
+    public EElRelativeDistinguishedNameError(int AErrorCode, int ASupplErrorCode, string AMessage) : base(AErrorCode, ASupplErrorCode, AMessage) {  }
+    public EElRelativeDistinguishedNameError(int AErrorCode, string AMessage, Exception InnerException) : base(AErrorCode, AMessage, InnerException) {  }
+    /// <summary>
+    /// The flag decides whether the base class puts the numeric error code into the message text.
+    /// </summary>
+    public EElRelativeDistinguishedNameError(int AErrorCode, string AMessage, bool AInsertErrorCodeToMessage) : base(AErrorCode, AMessage, AInsertErrorCodeToMessage) { }
+    /// <summary>
+    /// The format overloads fill the format string from the Param arguments in the order given, so
+    /// the placeholders must match that order and those types.
+    /// </summary>
+    public EElRelativeDistinguishedNameError(int AErrorCode, string AMessageFormat, string Param1) : base(AErrorCode, AMessageFormat, Param1) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, string AMessageFormat, int Param1) : base(AErrorCode, AMessageFormat, Param1) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, string AMessageFormat, string Param1, int Param2) : base(AErrorCode, AMessageFormat, Param1, Param2) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, string AMessageFormat, int Param1, string Param2) : base(AErrorCode, AMessageFormat, Param1, Param2) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, string AMessageFormat, int Param1, int Param2) : base(AErrorCode, AMessageFormat, Param1, Param2) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, string AMessageFormat, string Param1, string Param2) : base(AErrorCode, AMessageFormat, Param1, Param2) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, string AMessageFormat, string Param1, int Param2, int Param3) : base(AErrorCode, AMessageFormat, Param1, Param2, Param3) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, string AMessageFormat, int Param1, int Param2, int Param3) : base(AErrorCode, AMessageFormat, Param1, Param2, Param3) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, string AMessageFormat, int Param1, int Param2, int Param3, int Param4) : base(AErrorCode, AMessageFormat, Param1, Param2, Param3, Param4) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1, int Param2) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1, string Param2) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2) { }
+    public EElRelativeDistinguishedNameError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1, string Param2) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2) { }
+}
+
+
+}

@@ -1,0 +1,11 @@
+using SBSimpleSSLEvents;
+using SBSimpleSSLConstants;
+using SBTypes;
+
+namespace SBSimpleSSL
+{
+    [PopulateAsyncMethods(true)]
+    public partial class TElSimpleSSLClient : TElCustomSimpleSSLClient
+    {
+    }
+}

@@ -1,0 +1,22 @@
+using SBBaseClasses;
+using SBUtils;
+using SBSocket;
+using SBSimpleSSLEvents;
+using SBSimpleSSLConstants;
+using SBLogger;
+using SBX509;
+using SBTypes;
+
+namespace SBSimpleSSL
+{
+    public partial class TElSimpleSSLClient : TElCustomSimpleSSLClient
+    {
+        /// <summary>
+        /// Opening is handled entirely by the base client, and this override adds no behaviour.
+        /// </summary>
+        public override void Open()
+        {
+            base.Open();
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using SBBaseClasses;
+using SBUtils;
+using SBConstants;
+using SBLogger;
+using SBTypes;
+using SBSocket;
+using SBSimpleSSLConstants;
+
+namespace SBSimpleSSL
+{
+    public partial class TElSimpleSSLClient : TElCustomSimpleSSLClient
+    {
+        /// <summary>
+        /// The Silent flag is passed through to the base client unchanged.
+        /// </summary>
+        public override void StopTLS(bool Silent)
+        {
+            base.StopTLS(Silent);
+        }
+    }
+}

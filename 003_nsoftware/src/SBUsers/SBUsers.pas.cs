@@ -1,0 +1,5 @@
+namespace SBUsers
+{
+//type
+	public delegate TElCustomUser TSBOnCreateNewUserEvent();
+} // namespace SBUsers

@@ -1,0 +1,186 @@
+using System;
+#if CHROME || WEBKIT || UNDERLYING_XAMARIN
+#endif
+#if !BUILDER_NO_WEAKREF
+#endif
+#if !BUILDER_NO_DUMPER
+using SBDumper;
+#endif
+using SBDefs;
+using SBUtils;
+using SBStrUtils;
+using SBConstants;
+using SBX509;
+using SBPKCS7;
+using SBPublicKeyCrypto;
+using SBSymmetricCrypto;
+using SBDSIGBase;
+using SBESIG;
+using SBSignedXml;
+using SBCAdES;
+using SBCMPConstants;
+using SBCMPUtils;
+using SBCMPTypes;
+using SBCMPResponse;
+using SBCMPMessages;
+using SBCMPTransport;
+using SBCMPClient;
+using SBCMPConsts;
+using SBCMPSUDPServer;
+using SBCMPServer;
+using SBLDAP;
+using SBLDAPTypes;
+using SBLDAPProtocol;
+using SBPEM;
+using SBMerkleTree;
+using SBCRLStorage;
+using SBOCSPClient;
+using SBHTTPCommon;
+using SBHTTPClient;
+using SBHTTPSClient;
+using SBHTTPConnector;
+using SBHTTPSConnector;
+using SBTimestampingCommon;
+using SBTimestampingServer;
+using SBAttrCertStore;
+using SBXMLDefs;
+using SBXMLCore;
+using SBXMLUtils;
+using SBXMLTransforms;
+using SBXMLC14N;
+using SBXMLEnc;
+using SBXMLWSSecurity;
+using SBWinCertStorage;
+using SBSecurityTokenStorage;
+using SBRandom;
+using SBHashFunction;
+using SBMAPI;
+using SBP11Base;
+using SBP11;
+using SBJSON;
+using SBJWT;
+using SBJWTVerifier;
+using SBJWTVerifierWS;
+using SBJOSE;
+using SBJWK;
+using SBJWA;
+using SBJWKSet;
+using SBJWKSetKeyStorage;
+using SBJWS;
+using SBJWE;
+using SBJAdESCommon;
+using SBJAdESSigner;
+using SBJAdESSignatureValidator;
+using SBCustomCertStorage;
+using SBWinCertStorageInt;
+using SBCrypto;
+using SBSharedResource;
+using SBMessageDigest;
+using SBASN1;
+using SBASN1Tree;
+using SBMIME;
+using SBPDFObjects;
+using SBPDFConstants;
+using SBPDFStamper;
+using SBPDFSecurity;
+using SBSHTTPServer;
+using SBTSPHttpClient;
+using SBSCP;
+using SBSCPSignatureValidator;
+using SBSCPSigner;
+using SBSCPTypes;
+using SBSVTPSigner;
+using SBSVTPSignatureValidator;
+using SBSVTPTypes;
+#pragma warning disable 219, 1717
+
+namespace SBXMLSAMLMetadata {
+	public class TElSAMLRequestedAttributeElement : SBXMLSAMLCore.TElSAMLAttributeType 
+	{
+		protected internal bool FIsRequired;
+		protected internal bool FUseIsRequired;
+		protected internal string FName;
+		protected internal string FFriendlyName;
+		protected internal string FNameFormat;
+		internal void Cleanup()
+		{
+			FIsRequired = false;
+			FUseIsRequired = false;
+			SBUtils.__Global.ReleaseString(ref FName);
+			SBUtils.__Global.ReleaseString(ref FNameFormat);
+		}
+		
+		public TElSAMLRequestedAttributeElement() : base()
+		{
+			FIsRequired = false;
+			FUseIsRequired = false;
+			FName = SBStrUtils.__Global.EmptyString;
+			FNameFormat = SBStrUtils.__Global.EmptyString;
+		}
+
+		public override void Destroy()
+		{
+			TElSAMLRequestedAttributeElement __self = this;
+			__self.Cleanup();
+			base.Destroy();
+		}
+		
+		public override void Clear()
+		{
+			TElSAMLRequestedAttributeElement __self = this;
+			__self.Cleanup();
+			base.Clear();
+		}
+		
+		public override void LoadFromXML(SBXMLCore.TElXMLDOMElement Element)
+		{
+			//dbg
+            // Check if dumper is enabled
+            if (SBDumper.__Global.Dumper() != null && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone && (Element != null)) SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, String.Empty, "SAMLCommon", "SBXMLSAMLMetadata", "TElSAMLRequestedAttributeElement", "LoadFromXML", "Element: " + Element.InnerXML);
+			//end-dbg
+			if (Element == null)
+				throw new SBXMLSAMLCore.EElSAMLError(725003, "No XML element available.");
+			if (Element.LocalName != "RequestedAttribute")
+				throw new SBXMLSAMLCore.EElSAMLError(725009, "Invalid XML element.");
+			Clear();
+			this.FXMLElement = Element;
+			SBXMLCore.TElXMLDOMNode Attr = Element.Attributes.GetNamedItem("isRequired");
+			if (Attr != null)
+			{
+				FIsRequired = SBXMLSAMLCore.__Global.XMLStrToBool(((SBXMLCore.TElXMLDOMAttr)Attr).Value);
+				FUseIsRequired = true;
+			}
+			Attr = Element.Attributes.GetNamedItem("Name");
+			if (Attr != null)
+				FName = ((SBXMLCore.TElXMLDOMAttr)Attr).Value;
+			Attr = Element.Attributes.GetNamedItem("NameFormat");
+			if (Attr != null)
+				FNameFormat = ((SBXMLCore.TElXMLDOMAttr)Attr).Value;
+		}
+		
+		public override SBXMLCore.TElXMLDOMElement SaveToXML(SBXMLCore.TElXMLDOMDocument Document, SBXMLCore.TElXMLCustomFormatter Formatter)
+		{
+			//dbg
+            // Check if dumper is enabled
+            if (SBDumper.__Global.Dumper() != null && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone && (Document != null)) SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, String.Empty, "SAMLCommon", "SBXMLSAMLMetadata", "TElSAMLRequestedAttributeElement", "SaveToXML", "Document: " + Document.InnerXML);
+			//end-dbg
+			SBXMLCore.TElXMLDOMElement Result = SBXMLSAMLCore.__Global.CreateElementNS(Document, "urn:oasis:names:tc:SAML:2.0:metadata", "RequestedAttribute", this.FCustomPrefix);
+			if (FUseIsRequired)
+				Result.SetAttribute("isRequired", SBXMLSAMLCore.__Global.BoolToXMLStr(FIsRequired));
+			if (!String.IsNullOrEmpty(FName))
+				Result.SetAttribute("Name", FName);
+			if (!String.IsNullOrEmpty(FNameFormat))
+				Result.SetAttribute("NameFormat", FNameFormat);
+			//dbg
+            // Check if dumper is enabled
+            if (SBDumper.__Global.Dumper() != null && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone && (Result != null)) SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, String.Empty, "SAMLCommon", "SBXMLSAMLMetadata", "TElSAMLRequestedAttributeElement", "SaveToXML", "Result: " + Result.InnerXML);
+			//end-dbg
+			return Result;
+		}
+		public bool IsRequired { get { return FIsRequired; } set { FIsRequired = value; } }
+		public bool UseIsRequired { get { return FUseIsRequired; } set { FUseIsRequired = value; } }
+		public string Name { get { return FName; } set { FName = value; } }
+		public string FriendlyName { get { return FFriendlyName; } set { FFriendlyName = value; } }
+		public string NameFormat { get { return FNameFormat; } set { FNameFormat = value; } }
+	}
+}

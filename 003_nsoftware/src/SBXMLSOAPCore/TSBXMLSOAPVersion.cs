@@ -1,0 +1,17 @@
+using SBXMLSOAPCore;
+
+using SBArrayTypes;
+using SBControlsTypes;
+using SBConstants;
+using SBUtils;
+
+
+namespace SBXMLSOAPCore {
+	/// <summary>
+	/// Initializes or returns a value for the <see cref="TSBXMLSOAPVersion"/> object.
+	/// </summary>
+	internal static class TSBXMLSOAPVersion {
+		/// <summary> Initializes or returns a value for the <see cref="TSBXMLSOAPVersion"/> object. </summary>
+		public static short SoapVersionCode;
+	}
+}

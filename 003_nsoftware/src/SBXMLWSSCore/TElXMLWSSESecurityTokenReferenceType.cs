@@ -1,0 +1,17 @@
+using SBXMLWSSCore;
+
+using SBArrayTypes;
+using SBControlsTypes;
+using SBConstants;
+using SBUtils;
+
+
+namespace SBXMLWSSCore {
+	/// <summary>
+	/// Initializes or returns a value for the <see cref="TElXMLWSSESecurityTokenReferenceType"/> object.
+	/// </summary>
+	internal static class TElXMLWSSESecurityTokenReferenceType {
+		/// <summary> Initializes or returns a value for the <see cref="TElXMLWSSESecurityTokenReferenceType"/> object. </summary>
+		public static short SecurityTokenReferenceTypeCode;
+	}
+}

@@ -1,0 +1,35 @@
+using SBChSConvConsts;
+using SBChSConvBase;
+
+namespace csGEOSTD8
+{
+	public static class __Global
+	{
+		public const string SGEOSTD8 = "Georgian (GEOSTD8)";
+
+		/// <summary>
+		/// Registers the charset at most once; the flag is set only after registration returns, so
+		/// a throwing registration leaves it unset and a later call retries.
+		/// </summary>
+		public static void  Initialize()
+		{
+			if (!bIsInit)
+			{
+				InternalInitialize();
+				bIsInit = true;
+			}
+		}
+		
+		internal static bool bIsInit = false;
+		
+		internal static void  InternalInitialize()
+		{
+			SBChSConvBase.__Global.RegisterCharset( global::csGEOSTD8.TPlGEOSTD8.MetaClass.Instance);
+		}
+		
+		internal static void  InternalFinalize()
+		{
+			SBChSConvBase.__Global.UnregisterCharset( global::csGEOSTD8.TPlGEOSTD8.MetaClass.Instance);
+		}
+	}
+}

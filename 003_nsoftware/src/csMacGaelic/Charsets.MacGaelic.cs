@@ -1,0 +1,40 @@
+using SBChSConvConsts;
+using SBChSConvBase;
+
+namespace csMacGaelic
+{
+	public static class __Global
+	{
+		/// <summary>
+		/// Category text local to this unit, alongside the shared category names in
+		/// SBChSConvConsts.
+		/// </summary>
+		public const string SMacGaelicCategory = "North European";
+		public const string SMacGaelic = "Gaelic (Mac)";
+
+		/// <summary>
+		/// Registers the charset at most once; the flag is set only after registration returns, so
+		/// a throwing registration retries next call.
+		/// </summary>
+		public static void  Initialize()
+		{
+			if (!bIsInit)
+			{
+				InternalInitialize();
+				bIsInit = true;
+			}
+		}
+		
+		internal static bool bIsInit = false;
+		
+		internal static void  InternalInitialize()
+		{
+			SBChSConvBase.__Global.RegisterCharset( global::csMacGaelic.TPlMacGaelic.MetaClass.Instance);
+		}
+		
+		internal static void  InternalFinalize()
+		{
+			SBChSConvBase.__Global.UnregisterCharset( global::csMacGaelic.TPlMacGaelic.MetaClass.Instance);
+		}
+	}
+}

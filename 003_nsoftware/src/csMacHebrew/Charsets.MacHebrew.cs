@@ -1,0 +1,35 @@
+using SBChSConvConsts;
+using SBChSConvBase;
+
+namespace csMacHebrew
+{
+	public static class __Global
+	{
+		public const string SMacHebrew = "Hebrew (Mac)";
+
+		/// <summary>
+		/// Registers the charset at most once; the flag is set only after registration returns, so
+		/// a throwing registration leaves it unset and a later call retries.
+		/// </summary>
+		public static void  Initialize()
+		{
+			if (!bIsInit)
+			{
+				InternalInitialize();
+				bIsInit = true;
+			}
+		}
+		
+		internal static bool bIsInit = false;
+		
+		internal static void  InternalInitialize()
+		{
+			SBChSConvBase.__Global.RegisterCharset( global::csMacHebrew.TPlMacHebrew.MetaClass.Instance);
+		}
+		
+		internal static void  InternalFinalize()
+		{
+			SBChSConvBase.__Global.UnregisterCharset( global::csMacHebrew.TPlMacHebrew.MetaClass.Instance);
+		}
+	}
+}

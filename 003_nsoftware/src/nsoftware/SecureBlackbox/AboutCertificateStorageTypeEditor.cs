@@ -1,0 +1,6 @@
+namespace nsoftware.SecureBlackbox {
+	[System.Runtime.InteropServices.ComVisible(false)]
+	public class AboutCertificateStorageTypeEditor : Core.TypeEditorBase {
+	}
+
+}

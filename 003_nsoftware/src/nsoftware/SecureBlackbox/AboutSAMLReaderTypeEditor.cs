@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using Core;
+namespace nsoftware.SecureBlackbox {
+	[System.Runtime.InteropServices.ComVisible(false)]
+  public class AboutSAMLReaderTypeEditor : TypeEditorBase {
+    public AboutSAMLReaderTypeEditor() {}
+  }
+}

@@ -1,0 +1,11 @@
+namespace nsoftware.SecureBlackbox
+{
+	/// <summary>
+	/// Implicit values from 0; acsUnknown is 0.
+	/// </summary>
+	public enum AuthenticodeSignerStatementTypes {
+		acsUnknown,
+		acsIndividual,
+		acsCommercial
+	}
+}

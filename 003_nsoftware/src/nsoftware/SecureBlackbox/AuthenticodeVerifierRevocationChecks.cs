@@ -1,0 +1,17 @@
+namespace nsoftware.SecureBlackbox
+{
+	/// <summary>
+	/// Implicit values 0 to 8; order matters.
+	/// </summary>
+	public enum AuthenticodeVerifierRevocationChecks {
+		crcNone,
+		crcAuto,
+		crcAllCRL,
+		crcAllOCSP,
+		crcAllCRLAndOCSP,
+		crcAnyCRL,
+		crcAnyOCSP,
+		crcAnyCRLOrOCSP,
+		crcAnyOCSPOrCRL
+	}
+}

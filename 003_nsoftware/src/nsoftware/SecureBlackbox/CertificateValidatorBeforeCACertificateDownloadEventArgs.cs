@@ -1,0 +1,36 @@
+using System;
+
+namespace nsoftware.SecureBlackbox {
+	/// <summary>
+	/// Data raised before a CA certificate is fetched from Location.
+	/// </summary>
+	public class CertificateValidatorBeforeCACertificateDownloadEventArgs : System.EventArgs {
+    internal string Charset;
+    internal string _Cert;
+    internal string _Location;
+
+
+	/// <summary>
+/// Certificate.
+/// </summary>
+
+		public string
+		Cert {
+			get {
+				return this._Cert;
+			}
+		}
+				
+	/// <summary>
+/// Payload.
+/// </summary>
+
+		public string
+		Location {
+			get {
+				return this._Location;
+			}
+		}
+				
+	}
+}

@@ -1,0 +1,49 @@
+using System;
+
+namespace nsoftware.SecureBlackbox {
+	/// <summary>
+	/// Data raised before a revocation list is fetched from Location for this certificate and CA
+	/// pair.
+	/// </summary>
+	public class CertificateValidatorBeforeCRLDownloadEventArgs : System.EventArgs {
+    internal string Charset;
+    internal string _Cert;
+    internal string _CACert;
+    internal string _Location;
+
+
+	/// <summary>
+/// Certificate.
+/// </summary>
+
+		public string
+		Cert {
+			get {
+				return this._Cert;
+			}
+		}
+				
+	/// <summary>
+/// Issuer certificate.
+/// </summary>
+
+		public string
+		CACert {
+			get {
+				return this._CACert;
+			}
+		}
+				
+	/// <summary>
+/// Payload.
+/// </summary>
+
+		public string
+		Location {
+			get {
+				return this._Location;
+			}
+		}
+				
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+
+namespace nsoftware.SecureBlackbox{
+	/// <summary>
+	/// ServerName is the name requested by the client; setting Abort stops the handshake.
+	/// </summary>
+	public class DCAuthWebServerTLSHandshakeEventArgs : EventArgs {
+		internal string Charset;
+		internal long _ConnectionID;
+		internal string _ServerName;
+		internal bool _Abort;
+		
+		public long ConnectionID {
+			get { return _ConnectionID; }
+		}
+		
+		public string ServerName {
+			get { return _ServerName; }
+		}
+		
+		public bool Abort {
+			get { return _Abort; }
+			set { _Abort = value; }
+		}
+		
+		public DCAuthWebServerTLSHandshakeEventArgs() : base() { }
+	}
+}

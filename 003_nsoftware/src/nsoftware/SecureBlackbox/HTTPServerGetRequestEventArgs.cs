@@ -1,0 +1,51 @@
+using System;
+
+namespace nsoftware.SecureBlackbox {
+	/// <summary>
+	/// Arguments of the GetRequest event of HTTPServer. 
+	/// </summary>
+	public class HTTPServerGetRequestEventArgs : EventArgs
+	{
+		internal string Charset;
+		internal long _ConnectionID;
+		internal string _URI;
+		/// <summary>
+		/// The handler sets this to report whether it served the GET.
+		/// </summary>
+		internal bool _Handled;
+		/// <summary>
+		/// Transport assigned ID. 
+		/// </summary>
+		public long ConnectionID 
+		{
+			get
+			{
+				return _ConnectionID;
+			}
+		}
+		/// <summary>
+		/// Requested resource URI. 
+		/// </summary>
+		public string URI 
+		{
+			get
+			{
+				return _URI;
+			}
+		}
+		/// <summary>
+		/// Fill this parameter with the request handling result. 
+		/// </summary>
+		public bool Handled 
+		{
+			get
+			{
+				return _Handled;
+			}
+			set
+			{
+				_Handled = value;
+			}
+		}
+	}
+}

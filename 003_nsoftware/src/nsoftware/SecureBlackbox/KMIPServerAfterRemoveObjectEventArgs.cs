@@ -1,0 +1,35 @@
+using System;
+
+namespace nsoftware.SecureBlackbox
+{
+public class KMIPServerAfterRemoveObjectEventArgs : EventArgs
+{
+	internal string Charset;
+
+    internal long _ConnectionId;
+
+    internal string _ObjectId;
+
+    internal int _OperationStatus;
+
+    public long ConnectionId
+    {
+        get { return _ConnectionId; }
+    }
+
+    public string ObjectId
+    {
+        get { return _ObjectId; }
+    }
+
+    public int OperationStatus
+    {
+        get { return _OperationStatus; }
+        // Only the status can be changed after removal.
+        set { _OperationStatus = value; }
+    }
+
+    public KMIPServerAfterRemoveObjectEventArgs()
+    {
+    }
+}}

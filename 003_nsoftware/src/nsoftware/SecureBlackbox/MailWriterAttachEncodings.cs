@@ -1,0 +1,12 @@
+namespace nsoftware.SecureBlackbox
+{
+	/// <summary>
+	/// meAuto is 0, so it is the default.
+	/// </summary>
+	public enum MailWriterAttachEncodings {
+		meAuto,
+		me8bit,
+		meBase64,
+		meQuotedPrintable
+	}
+}

@@ -1,0 +1,14 @@
+namespace nsoftware.SecureBlackbox
+{
+	/// <summary>
+	/// svtValid is 0, so a zero result means valid.
+	/// </summary>
+	public enum MessageTimestampVerifierSignatureValidationResults {
+		svtValid,
+		svtUnknown,
+		svtCorrupted,
+		svtSignerNotFound,
+		svtFailure,
+		svtReferenceCorrupted
+	}
+}

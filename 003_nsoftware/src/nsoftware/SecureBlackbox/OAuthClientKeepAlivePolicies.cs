@@ -1,0 +1,12 @@
+namespace nsoftware.SecureBlackbox
+{
+	/// <summary>
+	/// ckapStandardDefined is 0, so it is the default.
+	/// </summary>
+	public enum OAuthClientKeepAlivePolicies {
+		ckapStandardDefined,
+		ckapPreferKeepAlive,
+		ckapRelyOnServer,
+		ckapKeepAlivesDisabled
+	}
+}

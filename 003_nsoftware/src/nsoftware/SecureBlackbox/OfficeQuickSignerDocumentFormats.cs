@@ -1,0 +1,13 @@
+namespace nsoftware.SecureBlackbox
+{
+	/// <summary>
+	/// Same values as the other Office document format enums.
+	/// </summary>
+	public enum OfficeQuickSignerDocumentFormats {
+		odfUnknown,
+		odfBinary,
+		odfOpenXML,
+		odfOpenXPS,
+		odfOpenDocument
+	}
+}

@@ -1,0 +1,53 @@
+using System;
+
+namespace nsoftware.SecureBlackbox {
+    /// <summary>
+    ///Exposes the remove attributes operation.
+    /// </summary>
+    public class WebDAVServerClearAttributeEventArgs : EventArgs {
+        internal string Charset;
+        internal long _ConnectionID;
+        internal string _Path;
+        internal string _NS;
+        internal string _Name;
+        internal int _OperationStatus;
+
+		/// <summary>
+		///The unique identifier of the connection on which the event fired.
+		/// </summary>
+        public long ConnectionID {
+            get { return _ConnectionID; }
+        }
+
+		/// <summary>
+		///The requested virtual path.
+		/// </summary>
+        public string Path {
+            get { return _Path; }
+        }
+
+		/// <summary>
+		///The property namespace.
+		/// </summary>
+        public string NS {
+            get { return _NS; }
+        }
+
+		/// <summary>
+		///The property name.
+		/// </summary>
+        public string Name {
+            get { return _Name; }
+        }
+
+		/// <summary>
+		///The status code to return to the client.
+		///</p><p>A client-supplied value of 0 (default) indicates success. A positive value indicates a HTTP status code error which should be returned to the client.
+		/// </summary>
+        public int OperationStatus {
+            get { return _OperationStatus; }
+            set { _OperationStatus = value; }
+        }
+			
+    }
+}

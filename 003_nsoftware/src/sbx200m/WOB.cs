@@ -1,0 +1,13 @@
+#pragma warning disable
+using SBASiCSignatures;
+namespace sbx200m
+{
+    /// <summary>
+    /// Placeholder type bound to the ASiCExtractionMode name; it holds no members.
+    /// </summary>
+    [lC("ASiCExtractionMode")]
+    public class WOB
+    {
+        public WOB() { }
+    }
+}

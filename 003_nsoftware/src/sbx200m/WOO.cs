@@ -1,0 +1,13 @@
+#pragma warning disable
+using SBXMLSAMLCore;
+namespace sbx200m
+{
+    /// <summary>
+    /// Placeholder type bound to the ASiCLevel name; it holds no members.
+    /// </summary>
+    [lC("ASiCLevel")]
+    public class WOO
+    {
+        public WOO() { }
+    }
+}

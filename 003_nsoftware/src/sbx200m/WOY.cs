@@ -1,0 +1,13 @@
+#pragma warning disable
+using SBASiCSignatures;
+namespace sbx200m
+{
+    /// <summary>
+    /// Placeholder type bound to the ASiCSignatureType name; it holds no members.
+    /// </summary>
+    [lC("ASiCSignatureType")]
+    public class WOY
+    {
+        public WOY() { }
+    }
+}

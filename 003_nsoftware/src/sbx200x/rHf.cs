@@ -1,0 +1,10 @@
+namespace sbx200x {
+using ke = btk.ke;
+/// <summary>
+/// Marker type carrying only its attribute name.
+/// </summary>
+[ke("ASiCExtractionMode")]
+public class rHf
+{
+}
+}

@@ -1,0 +1,6 @@
+namespace sbx220k {
+	[jL("ArchiveEncryptionType")]
+	public class bXb {
+		public bXb() {}
+	}
+}

@@ -1,0 +1,6 @@
+namespace sbx220k {
+	[jL("ArchiveActionType")]
+	public class bXq {
+		public bXq() {}
+	}
+}

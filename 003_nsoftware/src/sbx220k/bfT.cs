@@ -1,0 +1,11 @@
+namespace sbx220k
+{
+	/// <summary>
+	/// Minimal contract: only errors and notifications.
+	/// </summary>
+	public interface bfT
+	{
+		void FireError(int p0, string p1);
+		void FireNotification(string p0, string p1);
+	}
+}

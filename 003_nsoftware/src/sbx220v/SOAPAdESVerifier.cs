@@ -1,0 +1,31 @@
+using nsoftware.SecureBlackbox;
+using sbx220z;
+using ZE;
+using ZI;
+using ZL;
+using ZV;
+
+namespace sbx220v
+{
+	/// <summary>
+	/// Marker type for the SOAP protocol version enumeration; it has no members.
+	/// </summary>
+	[ZF("SOAPProtocolVersion")]
+	public class dHa
+	{
+		public dHa()
+		{
+		}
+	}
+
+	/// <summary>
+	/// Marker type for the SOAP response type enumeration.
+	/// </summary>
+	[ZF("SOAPResponseTypeEnum")]
+	public class dHt
+	{
+		public dHt()
+		{
+		}
+	}
+}

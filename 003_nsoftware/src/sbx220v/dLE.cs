@@ -1,0 +1,118 @@
+using System;
+using SBXCertificateManager;
+using SBWebDAVClient;
+using SBWebSocketClient;
+using SBWebSocketServer;
+using SBSMTPClient;
+using SBStrUtils;
+using SBUtils;
+using SBCrypto;
+using SBImplicitTLS;
+using SBEncryptedMessages;
+using SBPGPKeys;
+using SBEmailMessage;
+using SBTSPClient;
+using SBX509;
+using SBDADES;
+using SBJSON;
+using SBABPCommon;
+using SBClientHello;
+using SBRand;
+using SBBinaryTreeBasic;
+using SBBinaryTreeAVL;
+using SBBinaryTreeRB;
+using SBSMIMECommon;
+using SBSMIMEMessages;
+using SBSMIME;
+using SBLDAPMessage;
+using SBLDAPUtils;
+using SBMHTML;
+using SBASN1Tree;
+using SBASN1CryptKey;
+using SBSocket;
+using SBRandom;
+using SBCRLCommon;
+using SBCryptoProv;
+using SBHTTPCommon;
+using SBSubsetSum;
+using SBCAdESCommon;
+using SBXAdESCommon;
+using SBXMLBase;
+using SBXMLTreeBasic;
+using SBSimpleSSLServer;
+using SBSimpleHTTPSServer;
+
+namespace sbx220v
+{
+	/// <summary>
+	/// Plain holder with four public string fields and no behaviour; nothing in this file reads or
+	/// writes them.
+	/// </summary>
+	internal sealed class dLE
+	{
+		public String u;
+		
+		public String e;
+		
+		public String L;
+		
+		public String Q;
+		
+		public dLE()
+		{
+		}
+	}
+	/// <summary>
+	/// Plain holder with two ints and two strings; it carries no rules of its own, so any range or
+	/// meaning comes from whoever fills it.
+	/// </summary>
+	internal sealed class dLH
+	{
+		public int l;
+		
+		public int q;
+		
+		public String b;
+		
+		public String s;
+		
+		public dLH()
+		{
+		}
+	}
+	/// <summary>
+	/// Plain holder of one int and three strings, with no validation or defaults beyond the
+	/// language's zero and null.
+	/// </summary>
+	internal sealed class dLC
+	{
+		public int u;
+		
+		public String eoi;
+		
+		public String M;
+		
+		public String n;
+		
+		public dLC()
+		{
+		}
+	}
+	/// <summary>
+	/// Plain holder shaped like dLH but with a different field order, two ints then two strings.
+	/// </summary>
+	internal sealed class dLS
+	{
+		public int b;
+		
+		public int s;
+		
+		public String p;
+		
+		public String i;
+		
+		public dLS()
+		{
+		}
+	}
+}

@@ -1,0 +1,16 @@
+namespace sbx220v
+{
+    /*
+     * Describes PKCS#11 session modes.
+     */
+    [ZF("PKCS11SessionType")]
+    public class dVn
+	{
+        /// <summary>
+        /// Holds no state; only the ZF attribute gives it a role.
+        /// </summary>
+        public dVn()
+        {
+        }
+	}
+}

@@ -1,0 +1,13 @@
+namespace sbx220v
+{
+    /// <summary>
+    /// Marked by ZF as ChainValidity; the class itself has no members.
+    /// </summary>
+    [ZF("ChainValidity")]
+    public class ddX
+	{
+        public ddX()
+        {
+        }
+	}
+}

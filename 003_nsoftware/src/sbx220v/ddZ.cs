@@ -1,0 +1,13 @@
+namespace sbx220v
+{
+    /// <summary>
+    /// Marked by ZF as WeakAlgorithmHandlingMode; the class itself has no members.
+    /// </summary>
+    [ZF("WeakAlgorithmHandlingMode")]
+    public class ddZ
+	{
+        public ddZ()
+        {
+        }
+	}
+}

@@ -1,0 +1,21 @@
+using System.Security;
+using System.Runtime;
+using System.Runtime.ConstrainedExecution;
+using System.Windows.Forms;
+
+using sbw;
+using zp;
+
+using sbx220w;
+
+namespace sbx220w {
+	/// <summary>
+	/// Marker type carrying the ArchiveTypeEnum name.
+	/// </summary>
+	[zT("ArchiveTypeEnum")]
+	public class QfT {
+		
+		public QfT() {
+		}
+	}
+}

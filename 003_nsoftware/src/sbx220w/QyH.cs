@@ -1,0 +1,12 @@
+namespace sbx220w
+{
+  /// <summary>
+  /// Empty marker type carrying only its zT attribute.
+  /// </summary>
+  [zT("MessageEncoding")]
+  public class QyH
+  {
+    public QyH() {}
+
+  }
+}

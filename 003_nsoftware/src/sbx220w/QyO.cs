@@ -1,0 +1,56 @@
+using System.Collections;
+
+namespace sbx220w
+{
+  /// <summary>
+  /// Wraps an enumerator so that Current passes each element through macro; MoveNext and Reset go
+  /// straight to the inner enumerator.
+  /// </summary>
+  public class QyO:IEnumerator
+  {
+    private IEnumerator iter;
+    private QyQ macro;
+
+    /// <summary>
+    /// Null elements bypass macro and come back as null, so macro never sees a null argument.
+    /// </summary>
+    protected object Q(object tuObj)
+    {
+      if (tuObj == null)
+        return null;
+
+      return macro.Invoke(tuObj);
+    }
+
+    protected object C()
+    {
+      QyO _this = this;
+      return _this.Q(iter.Current);
+    }
+
+    public QyO(IEnumerator tuIterCtor, QyQ tuMacroCtor)
+    {
+      iter = tuIterCtor;
+      macro = tuMacroCtor;
+    }
+
+    public bool MoveNext()
+    {
+      return iter.MoveNext();
+    }
+    
+    public void Reset()
+    {
+      iter.Reset();
+    }
+    
+    public object Current 
+    {
+      get
+      {
+        QyO _this = this;
+        return _this.C();
+      }
+    }
+}
+}

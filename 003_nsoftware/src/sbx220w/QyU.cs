@@ -1,0 +1,16 @@
+using SBTypes;
+using SBArrayList;
+using SBHashtable;
+using sbx220c;
+
+namespace sbx220w
+{
+  /// <summary>
+  /// Empty marker type carrying only its zT attribute.
+  /// </summary>
+  [zT("FileTransferMode")]
+  public class QyU
+  {
+    public QyU() {}
+  }
+}

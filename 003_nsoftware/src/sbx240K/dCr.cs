@@ -1,0 +1,17 @@
+namespace sbx240K
+{
+	/// <summary>
+	///  Represents a source of data stored in a local file.
+	/// </summary>
+	[aQ("FileDataSource")]
+	public class dCr
+	{
+		/// <summary>
+		/// Holds no members; only its registration name is used.
+		/// </summary>
+		public dCr()
+		{
+		}
+	}
+	
+}

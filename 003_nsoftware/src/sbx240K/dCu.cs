@@ -1,0 +1,13 @@
+namespace sbx240K
+{
+	/// <summary>
+	/// Marker type registered under the name ArchiveActionType; it holds no members.
+	/// </summary>
+	[aQ("ArchiveActionType")]
+	public class dCu
+	{
+		public dCu()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace taltalin
+{
+
+	[pQ("OTPAlgorithm")]
+	public class DaH
+	{
+	    
+	}
+}

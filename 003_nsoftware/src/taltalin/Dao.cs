@@ -1,0 +1,9 @@
+namespace taltalin
+{
+
+	[pQ("WebDAVDepth")]
+	public class Dao
+	{
+	    
+	}
+}

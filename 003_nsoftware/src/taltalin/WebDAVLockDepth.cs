@@ -1,0 +1,10 @@
+namespace taltalin
+{
+    [pQ("WebDAVLockDepth")]
+    public class WebDAVLockDepth
+    {
+        public WebDAVLockDepth()
+        {
+        }
+    }
+}

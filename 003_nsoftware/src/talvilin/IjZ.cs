@@ -1,0 +1,12 @@
+namespace talvilin
+{
+
+/// <summary>
+/// Error and notification callbacks only.
+/// </summary>
+public interface IjZ
+{
+	void FireError(int errorCode, string errorMessage);
+	void FireNotification(string eventID, string eventParam);
+}
+}

@@ -1,0 +1,11 @@
+namespace talvilin
+{
+/// <summary>
+/// Error and notification callbacks only.
+/// </summary>
+public interface Ikb
+{
+	void FireError(int errorCode, string errorMessage);
+	void FireNotification(string eventID, string eventParam);
+}
+}

@@ -1,0 +1,8 @@
+namespace velsaNo {
+    /// <summary>
+    /// Marker type that registers the XMLTextType enumeration name.
+    /// </summary>
+    [ai("XMLTextType")]
+    public class JVc {
+    }
+}

@@ -1,0 +1,6 @@
+namespace velsaNo {
+	[ai("ArchiveEncryptionType")]
+	public class JsG {
+	}
+
+}

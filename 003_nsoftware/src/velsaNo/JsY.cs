@@ -1,0 +1,6 @@
+namespace velsaNo {
+	[ai("FileDataSource")]
+	public class JsY {
+	}
+
+}

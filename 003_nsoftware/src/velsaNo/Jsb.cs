@@ -1,0 +1,6 @@
+namespace velsaNo {
+	[ai("ArchiveTypeEnum")]
+	public class Jsb {
+	}
+
+}

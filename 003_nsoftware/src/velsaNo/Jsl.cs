@@ -1,0 +1,6 @@
+namespace velsaNo {
+	[ai("ArchiveActionType")]
+	public class Jsl {
+	}
+
+}

@@ -1,0 +1,6 @@
+namespace velsaNo {
+	[ai("ArchiveUserAction")]
+	public class Jso {
+	}
+
+}

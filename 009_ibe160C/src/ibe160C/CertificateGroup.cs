@@ -1,0 +1,32 @@
+using System;
+using ibe160C;
+
+namespace ibe160C
+{
+    internal sealed class CertificateGroup
+    {
+        private String type;
+        private CI certificates;
+
+        public CertificateGroup()
+        {
+            Reset();
+        }
+
+        public void Reset()
+        {
+            type = "";
+            certificates = new CI();
+        }
+
+        public void SetType(string type)
+        {
+            this.type = type;
+        }
+
+        public void Add(nq val)
+        {
+            certificates.Add(val);
+        }
+    }
+}

@@ -1,0 +1,59 @@
+namespace ibe160C
+{
+	/// <summary>
+	/// Summary description for neXEDIContainer.
+	/// </summary>
+	internal sealed class EdiContainer : uK
+	{
+		/// <summary>
+		/// Named group of items, qualifiers and string references; the name stays empty unless the
+		/// constructor that takes one is used.
+		/// </summary>
+		private string name = "";
+		private CI items = new CI();
+		private CI qualifiers = new CI();
+		private CI references = new CI();
+
+		public EdiContainer()
+		{
+		}
+
+		public EdiContainer(string name)
+		{
+			this.name = name;
+		}
+
+		public string GetName()
+		{
+			return name;
+		}
+
+		public CI GetItems()
+		{
+			return items;
+		}
+
+		public CI GetQualifiers()
+		{
+			return qualifiers;
+		}
+
+		public CI GetReferences()
+		{
+			return references;
+		}
+
+		public void AddQualifier(EdiQualifier qualifier)
+		{
+			qualifiers.Add(qualifier);
+		}
+
+		/// <summary>
+		/// References are plain strings and are appended without any duplicate check.
+		/// </summary>
+		public void AddReference(string reference)
+		{
+			references.Add(reference);
+		}
+	}
+}

@@ -1,0 +1,34 @@
+namespace ibe160C
+{
+	/// <summary>
+	/// Summary description for neXLoop.
+	/// </summary>
+	internal sealed class EdiLoop : uK
+	{
+		/// <summary>
+		/// Loop of segments keyed by an identifier, which stays empty when the default constructor
+		/// is used.
+		/// </summary>
+		public string identifier = "";
+		public CI segments = new CI();
+
+		public EdiLoop()
+		{
+		}
+
+		public EdiLoop(string identifier)
+		{
+			this.identifier = identifier;
+		}
+
+		public string GetIdentifier()
+		{
+			return identifier;
+		}
+
+		public CI GetSegments()
+		{
+			return segments;
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Timers;
+using System.Windows.Forms;
+
+using System.Net.Sockets;
+using System.Net.Security;
+using System.Net.Mime;
+using System.Security.Cryptography.X509Certificates;
+
+namespace ibe160C
+{
+	internal class IAP : IAu {
+		// ut object for holding the cipher's mode string.
+		protected internal ut O = new ut(); // Note: Need to directly deal with this (as opposed to properties) so that derived classes can directly modify.
+		
+		public IAP(Object owner, Object context) : base(owner, context) { 
+		}
+		// whether a block cipher mode
+		protected internal bool x () { 
+			return (IAu.H(O.x (), "AES128") || IAu.H(O.x (), "AES192") || IAu.H(O.x (), "AES256") || K());
+		}
+		// whether block cipher mode is GCM
+		protected internal bool K () { 
+			return (IAu.H(O.x (), "AES128GCM") || IAu.H(O.x (), "AES192GCM") || IAu.H(O.x (), "AES256GCM"));
+		}
+	}
+
+}

@@ -1,0 +1,81 @@
+using System;
+
+namespace ibe160C
+{
+    using System.Collections;
+
+    /// <summary>
+    /// Header store keyed by lower-cased name, which makes lookups case-insensitive. Each name
+    /// keeps all its values in the order they were added. names remembers the order in which names
+    /// were first seen.
+    /// </summary>
+    internal sealed class IEY
+    {
+        private Hashtable headers = new Hashtable();
+        private CI names = new CI();
+        
+        public IEY()
+        {
+        }
+        
+        public void b()
+        {
+            headers.Clear();
+            names.U(0);
+        }
+        
+        public void v(String name, String value)
+        {
+            name = name.ToLower();
+            CI values = this.F(name);
+            if (values == null)
+            {
+                values = new CI();
+                this.headers[name] = values;
+                this.names.Add(name);
+            }
+            values.Add(value);
+        }
+        
+        public CI U()
+        {
+            return this.names;
+        }
+        
+        public CI F(String name)
+        {
+            name = name.ToLower();
+            return (CI) headers[name];
+        }
+        
+        /// <summary>
+        /// Returns the first value, or null when the name is absent or has no values.
+        /// </summary>
+        public string G(String name)
+        {
+            CI values = F(name);
+            if (!(values == null ? false : !(values.j() == 0)))
+                return null;
+            return (String) values.q(0);
+        }
+        
+        /// <summary>
+        /// Writes one "name: value" CRLF line for each value. Names appear in Hashtable order, not
+        /// in the order they were added.
+        /// </summary>
+        public override string ToString()
+        {
+            KI builder = new KI();
+            for (IEnumerator keys = wx.A(headers); keys.MoveNext(); )
+            {
+                String name = (String) keys.Current;
+                CI values = F(name);
+                for (int i = 0; i < values.j(); i++)
+                {
+                    builder.hg(name + ": " + (String) values.q(i) + "\r\n");
+                }
+            }
+            return builder.H();
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+
+namespace ibe160C {
+
+/// <summary>
+/// Loop container; the constructor sets its node type to 2, the value the cursor uses to recognise
+/// loops.
+/// </summary>
+internal sealed class IJq : IlP
+{
+    public IJq() {
+        QL(2);
+    }
+
+    // The name is taken from the first child
+    public override string ps() {
+        // Prefers the name of the first child when that check passes, otherwise the first child of
+        // the other kind; an empty loop has an empty name.
+        if (ps(0)) {
+            return Qa(0).ps();
+        }
+        else if (this.S() > 0) {
+            return QM(0).ps();
+        }
+        else return "";
+    }
+
+    public override string ToString() {
+        return "{ " + ps() + "[" + this.v() + "," + C() + "] }";
+    }
+
+    public override qO pc() {
+        CI attributes = new CI();
+        // Written as a "loop" element with its name and occurrence bounds as attributes, then its
+        // children are added.
+        attributes.Add((Object) IfI.r("name", o()));
+        attributes.Add((Object) IfI.P("minOccurs", this.v()));
+        attributes.Add((Object) IfI.P("maxOccurs", C()));
+        qO node = IfI.K("loop", attributes, "");
+        pE(node);
+        return node;
+    }
+}
+}

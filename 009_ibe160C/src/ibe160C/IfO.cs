@@ -1,0 +1,472 @@
+namespace ibe160C {
+using System;
+using System.IO;
+
+/// <summary> Peer Object to support the AS3Sender Control</summary>
+internal sealed class IfO:
+	IfY, Pu, JS
+{
+	internal nS Q = null;
+	private bool skipSend = false;
+	private bool createdWorkspace = false;
+	private IuP events = null;
+
+	public IfO(object owner, object context): base(new Ift(), context)
+	{
+	    if (owner is IuP) {
+			this.events = (IuP) owner;
+		}
+		Q = new nS(this, context);
+		try {
+		    Q.ix(true);
+			Q.io(2);
+		}
+		catch (PA) {
+		}
+		pX = "AS3-From";
+		pQ = "AS3-To";
+		pp = "AS3-Version";
+	}
+
+	public override void kf(object owner) {
+		if (owner is IuP) {
+			this.events = (IuP) owner;
+		}
+		base.kf(owner);
+	}
+
+    protected internal override bool kW()
+    {
+        return createdWorkspace;
+    }
+
+    public override void kJ(string value) {
+		Q.cI(value);
+	}
+
+	public override string kM() {
+		return Q.Ec();
+	}
+
+	public void K(string value) {
+		cnf = value;
+	}
+
+	public void m(string fileName) {
+		bool flag = !fileName.Equals("");
+		if (!flag) {
+			throw new PA(1001, "You must set the request filename first.");
+		}
+		Q.iR(fileName);
+
+		flag = cng.m();
+		if (!flag) {
+			cng.w();
+			cng.v();
+			createdWorkspace = true;
+		}
+
+		string localFile = cng.v(".as3");
+		Q.ic(localFile);
+		Q.d();
+		try {
+			cmn = Q.m();
+			cmh = new Kl(Q.m());
+
+			this.gw();
+			col.Clear();
+		}
+		catch (IOException) {
+			throw new PA(305, "Could not read file.");
+		} finally {
+			flag = cmh != null;
+			if (flag) {
+				try {
+					cmh.EV();
+					cmh = null;
+				}
+				catch (Exception) {
+					throw new PA(304, "Request file stream failed to close.");
+				}
+			}
+		}
+	}
+
+	public override void QO() {
+        base.QO();
+		createdWorkspace = false;
+	}
+
+	public void F(string remoteFile) {
+        bool flag = !remoteFile.Equals("");
+		if (!flag) {
+			throw new PA(903, "You must specify a remote file.");
+		}
+		flag = cng.A() || cng.m();
+		if (!flag) {
+			cng.w();
+			cng.v();
+		}
+		string localFile = "";
+		KE output = null;
+		try { //write the MDN to a local file.
+			localFile = cng.v(".as3-mdn");
+			output = new KE(localFile);
+			byte[] data = ibe160C.Pb.Dy(cnh.A());
+			output.Q(data, 0, data.Length);
+
+			output.Q(um.acy, 0, um.acy.Length);
+
+			data = cnh.w();
+			output.Q(data, 0, data.Length);
+		}
+		catch (IOException) {
+			throw new PA(304, "Could not write file.");
+		} finally { 
+			try {
+				flag = output != null;
+				if (flag) {
+					output.EV();
+				}
+			}
+			catch (IOException) {
+			}
+		}
+		flag = EH() != null && !EH().Equals("");
+		if (!flag) {
+			throw new PA(1002, "A response was not requested or MDNTo was not specified.");
+		}
+		flag = Q.of();
+		if (!flag) {
+			throw new PA(0, "You must connect before.");
+		}
+		Q.ic(localFile);
+		Q.iR(remoteFile);
+		Q.oJ();
+		flag = cng.A();
+		if (!flag) {
+			new OE(localFile).P();
+		}
+    }
+
+	public string P() {
+        return base.l();
+    }
+
+	public string y() {
+        return base.q();
+    }
+
+	public void H(string value) {
+        base.l(value);
+    }
+
+	public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
+		if (events != null) {
+			events.FireConnectionStatus(connectionEvent, statusCode, description);
+		}
+    }
+
+	public override void FireError(int code, string description) {
+		if (events != null) {
+			events.FireError(code, description);
+		}
+    }
+
+	public string e() {
+        return base.S();
+    }
+
+	public string U() {
+        return this.i();
+    }
+
+	public void P(string value) {
+        Q.@in(value);
+    }
+
+	public long C(string remoteFile) {
+		Q.iR(remoteFile);
+		return Q.oa();
+    }
+
+	public string G(string remoteFile) {
+		Q.iR(remoteFile);
+		return Q.oR();
+    }
+
+	public string b() {
+        return Q.H();
+    }
+
+	public string n() {
+        return Q.ot();
+    }
+
+	public void T(string value) {
+        Q.il(value);
+    }
+
+	public override void Qs() {
+        base.Qs();
+		Q = new nS(this, this.adf);
+
+		try {
+			Q.ix(true);
+			Q.io(2);
+		}
+		catch (PA) {
+		}
+		pX = "AS3-From";
+		pQ = "AS3-To";
+		pp = "AS3-Version";
+    }
+
+    public void d()
+    {
+        if (skipSend) return;
+
+        Q.b();
+    }
+
+	public void d(string value) { //MDNTo
+        Q.v(value);
+    }
+
+	public void w(string remoteFile) {
+        Q.iR(remoteFile);
+		Q.e();
+    }
+
+	public void o(string remoteFile) {
+		Q.iR(remoteFile);
+		Q.Z();
+    }
+
+	public void v() {
+        Q.oo();
+    }
+
+	public void S() {
+        Q.oh();
+    }
+
+	protected internal override string cs(qz entry) {
+        bool flag = entry.w("SignatureType");
+		if (flag) {
+			flag = entry.r();
+			if (!flag) {
+				return ab();
+			}
+		} else {
+			flag = entry.w("EncryptionType");
+			if (flag) {
+				flag = entry.r();
+				if (!flag) {
+					return base.y();
+				}
+			} else {
+				flag = entry.w("UseIPv6");
+				if (flag) {
+					flag = entry.r();
+					if (!flag) {
+						return String.Concat("", Q.vo());
+					}
+					Q.Tx(entry.x());
+				} else {
+					flag = entry.w("LogFilename");
+					if (flag) {
+						flag = entry.r();
+						if (!flag) {
+							return af();
+						}
+						Py(entry.U());
+					} else {
+						flag = entry.w("Timeout");
+						if (flag) {
+							flag = entry.r();
+							if (!flag) {
+								return String.Concat("", Q.w());
+							}
+							Q.cO(entry.m());
+						} else {
+							flag = entry.w("MaskSensitive");
+							if (flag) {
+								flag = entry.r();
+								if (!flag) {
+									return String.Concat("", Q.vY());
+								}
+								Q.TQ(entry.x());
+							} else {
+								flag = entry.w("LogOptions");
+								if (flag) {
+									base.cs(entry);
+								} else {
+									flag = entry.w("LogDebug");
+									if (flag) {
+										base.cs(entry);
+									} else {
+										flag = entry.w("RequireEncrypt");
+										if (flag) {
+											base.cs(entry);
+										} else {
+											flag = entry.w("RequireSign");
+											if (flag) {
+												base.cs(entry);
+											} else {
+												return Q.cs(entry);
+                                            }
+                                        }
+
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+		return "";
+    }
+
+	internal override void cY() {
+        Q.cY();
+    }
+
+	public bool r() {
+        return Q.of();
+    }
+
+	public void r(bool value) {
+        Q.@is(value);
+    }
+
+	public string q() {
+        return Q.oC();
+    }
+
+	public void U(string value) {
+        Q.iE(value);
+    }
+
+	public string C() {
+        return Q.oV();
+    }
+
+	public void v(string value) {
+        Q.im(value);
+    }
+
+	public string A() {
+        return ((Jd) Q).oC();
+    }
+
+	public void l(string value) {
+        Q.w(value);
+    }
+
+	public int T() {
+        return Q.oH();
+    }
+
+	public void Z(int value) {
+        Q.BV(value);
+    }
+
+	public int K() {
+        return Q.w();
+    }
+
+	public void KX(int value) {
+        Q.cO(value);
+    }
+
+	public void FireDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime) {
+		if (events != null) {
+			events.FireDirList(dirEntry, fileName, isDir, fileSize, fileTime);
+		}
+    }
+
+	public void FireEndTransfer(int direction) {
+		if (events != null) {
+			events.FireEndTransfer(direction);
+		}
+    }
+
+	public void FirePITrail(int direction, string message) {
+		if (events != null) {
+			events.FirePITrail(direction, message);
+		}
+    }
+
+	public void FireStartTransfer(int direction) {
+		if (events != null) {
+			events.FireStartTransfer(direction);
+		}
+    }
+
+	public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
+		if (events != null) {
+			events.FireTransfer(direction, bytesTransferred, percentDone, text);
+		}
+    }
+
+	public void FireSSLStatus(string message) {
+		if (events != null) {
+			events.FireSSLStatus(message);
+		}
+    }
+
+	public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
+		if (events != null) {
+			events.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+		}
+    }
+
+	public void KK(Yl value) {
+		if (Q != null) {
+			Q.Bx(value);
+		}
+    }
+
+	public Yl l() {
+        return ((Jd) Q).oo();
+    }
+
+	public void Km(bool value) {
+		if (Q != null) {
+			Q.ix(value);
+		}
+    }
+
+	public bool x() {
+        return Q.oI();
+    }
+
+	public void KF(nq value) {
+        Q.Tm(value);
+    }
+
+	public nq Mf() {
+        return Q.vm();
+    }
+
+	public void KY(nq value) {
+        Q.cR(value);
+    }
+
+	public nq MM() {
+        return Q.vQ();
+    }
+
+	public int MP() {
+        return Q.vl();
+    }
+
+	public void KB(int value) {
+        Q.TJ(value);
+    }
+
+}
+}

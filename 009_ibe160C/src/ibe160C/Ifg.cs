@@ -1,0 +1,15 @@
+namespace ibe160C {
+internal sealed class Ifg:
+	wf    
+{
+    public Ifg(object license): base(null, license)
+    {
+    }
+
+    // Returns a new queue item.
+    override protected internal YA Ez() {
+		return new IvY(false, this);
+    }
+}
+
+}

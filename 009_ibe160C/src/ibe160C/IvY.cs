@@ -1,0 +1,58 @@
+namespace ibe160C {
+	/// <summary>
+	/// Text payload wrapper. The contentType argument is applied only when it is non-empty, which
+	/// keeps the base default otherwise.
+	/// </summary>
+	internal sealed class IvY : YA {
+		public IvY(bool flag, wf settings) : base(flag, settings) {
+		}
+		
+		public IvY() : this("", "", "") {
+		}
+		
+		public IvY(string data) : this(data, "", "") {
+		}
+		
+		public IvY(string data, string contentType) : this(data, contentType, "") {
+		}
+		
+		/// <summary>
+		/// A null contentType throws here because its Length is read directly.
+		/// </summary>
+		public IvY(string data, string contentType, string name) {
+			this.EO(data);
+			if (contentType.Length > 0) {
+				this.q(contentType);
+			}
+			this.S(name);
+		}
+		
+		public byte[] F() {
+			return this.w();
+		}
+		
+		public Cl G() {
+			return this.kT();
+		}
+		
+		public Cl P() {
+			return this.ku();
+		}
+		
+		public void v(byte[] content) {
+			this.Ib(content);
+		}
+		
+		public void U(byte[] content, int offset, int length) {
+			this.N(content, offset, length);
+		}
+		
+		public void o(Cl stream) {
+			this.IA(stream);
+		}
+		
+		public void x(Cl stream) {
+			this.If(stream);
+		}
+	}
+}

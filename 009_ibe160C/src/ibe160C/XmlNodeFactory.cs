@@ -1,0 +1,27 @@
+namespace ibe160C {
+	#region XmlNodeFactory
+
+	// Internal library for shortcuts
+	internal sealed class XmlNodeFactory
+	{
+		public static qx CreateAttribute(string name, string value)
+		{
+			return new qx(name, "", "", value);
+		}
+
+		public static qx CreateAttribute(string name, int value)
+		{
+			// The integer is stored as its decimal text.
+			return new qx(name, "", "", "" + value); 
+		}
+
+		public static qO CreateElement(string name, CI attributes, string text)
+		{
+			// Builds a detached element with no namespace or prefix and an empty child list.
+			qO node = new qO(null, "", name, "", name, attributes, new CI(), 0, 0);
+			node.bbu = text;
+			return node;
+		}
+	}
+	#endregion
+}

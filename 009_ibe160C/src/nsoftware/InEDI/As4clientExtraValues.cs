@@ -1,0 +1,40 @@
+using InEDICore;
+using System;
+using System.Text;
+using System.ComponentModel;
+using System.Security;
+using System.Security.Permissions;
+namespace nsoftware.InEDI {
+#region As4clientExtraValues
+//Required for the As4client control's licensing
+internal sealed class As4clientExtraValues : LicenseProvider {
+  /// <summary>
+  /// Returns null without a context, so the framework gets no licence; at runtime a saved key wins,
+  /// otherwise the key is looked up and saved for later runtime use.
+  /// </summary>
+  public override System.ComponentModel.License GetLicense(System.ComponentModel.LicenseContext context, System.Type type, Object instance, bool allowExceptions) {
+    if (context == null) return null;
+    ComponentLicense license = null;
+    string key;
+    if (context.UsageMode == LicenseUsageMode.Runtime) {
+      key = null;
+      try { key = context.GetSavedLicenseKey(type, null); } catch (SecurityException) {}
+      if (key != null) {
+        // The key is passed with a trailing NUL, as bytes in the system default encoding.
+        license = new ComponentLicense(Encoding.Default.GetBytes(key + "\0"));
+        As4client client = instance as As4client;
+        if (client != null) client.RuntimeLicense = key;
+      }
+      if (license != null) return license;
+    }
+    int status = 0;
+    key = null;
+    // Any lookup failure leaves the key null, and an empty-keyed licence is still returned.
+    try { key = LicenseKeys.GetKey(86, type, ref status); } catch (Exception) {}
+    if (key != null) context.SetSavedLicenseKey(type, key);
+    return new ComponentLicense(null);
+  }
+
+}
+#endregion
+}

@@ -1,0 +1,12 @@
+namespace nsoftware.@async.GardeLia {
+  /// <summary>
+  /// Zero selects automatic provider choice with fallback.
+  /// </summary>
+  public enum SoapSSLProviders
+  {
+    sslpAutomatic = 0,
+    sslpPlatform = 1,
+    sslpInternal = 2,
+  }
+
+}

@@ -1,0 +1,12 @@
+namespace nsoftware.@async.GardeLia {
+  /// <summary>
+  /// Zero means redirects are never followed.
+  /// </summary>
+  public enum WebdavFollowRedirects
+  {
+    frNever = 0,
+    frAlways = 1,
+    frSameScheme = 2,
+  }
+
+}

@@ -1,0 +1,6 @@
+using System.Windows.Forms;
+using System.Runtime;
+
+
+namespace nsoftware.IBizQB{
+}

@@ -1,0 +1,475 @@
+namespace nsoftware.core {
+    using nsoftware.core.j2cs;
+    internal class ibq42gm:ibq42a7 {
+        public const int ags = 1;
+        public const int agt = 2;
+        internal ibq42d fieldName, fieldValue;
+        internal int extType = 0;
+        internal ibq42d objectType = ibq42d.a(""), objectId = ibq42d.a("");
+        internal ibq42gm(object A_0):base(A_0){
+        }
+        public void c(ibq42d A_0) {
+            fieldName = A_0;
+        }
+        public void a(ibq42d A_0) {
+            fieldValue = A_0;
+        }
+        public void a(int A_0) {
+            extType = A_0;
+        }
+        public void b(ibq42d A_0) {
+            objectType = A_0;
+        }
+        public void d(ibq42d A_0) {
+            objectId = A_0;
+        }
+        internal override ibq42d di() {
+            ibq42d result = ibq42d.a("");
+            return result;
+        }
+        internal override ibq42d dj() {
+            ibq42d result = ibq42d.a("");
+            return result;
+        }
+        internal override ibq42d dk() {
+            ibq42d result = ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a("<"),dz()),ibq42d.a("DelRq><")),dz()),ibq42d.a("Del>"));
+            return result;
+        }
+        internal override ibq42d dl() {
+            ibq42d result = ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a("</"),dz()),ibq42d.a("Del></")),dz()),ibq42d.a("DelRq>"));
+            return result;
+        }
+        protected internal override void d0() {
+        }
+        internal override ibq42d dz() {
+            ibq42d result = ibq42d.a("DataExt");
+            return result;
+        }
+        protected internal override ibq42d dm(int A_0) {
+            ibq42d xml = ibq42d.a("");
+            xml = ibq42d.a(xml,ibq42d.a("<OwnerID>0</OwnerID>"));
+            if (fieldName.c("")) {
+                throw new ibq42cx(0x3e7,ibq42d.a("Field name cannot be empty."));
+            }
+            xml = ibq42d.a(xml,ibq42d.a(ibq42d.a(ibq42d.a("<DataExtName>"),fieldName),ibq42d.a("</DataExtName>")));
+            if (extType == 1) {
+                xml = ibq42d.a(xml,ibq42d.a(ibq42d.a(ibq42d.a("<ListDataExtType>"),objectType.g("Item") ? ibq42d.a("Item") : objectType),ibq42d.a("</ListDataExtType>")));
+                xml = ibq42d.a(xml,ibq42d.a(ibq42d.a(ibq42d.a("<ListObjRef><ListID>"),objectId),ibq42d.a("</ListID></ListObjRef>")));
+            } else if (extType == 2) {
+                xml = ibq42d.a(xml,ibq42d.a(ibq42d.a(ibq42d.a("<TxnDataExtType>"),objectType),ibq42d.a("</TxnDataExtType>")));
+                xml = ibq42d.a(xml,ibq42d.a(ibq42d.a(ibq42d.a(""),objectId),ibq42d.a("")));
+            }
+            if (A_0 != 5) {
+                xml = ibq42d.a(xml,ibq42d.a(ibq42d.a(ibq42d.a("<DataExtValue>"),fieldValue),ibq42d.a("</DataExtValue>")));
+            }
+            ibq42d result = xml;
+            return result;
+        }
+        public override void dn() {
+            ibq42d request = f(0,a8(),bj());
+            ibq42d response = ax(request);
+            ibq42d parsed = b(response,0);
+        }
+        public override void @do() {
+            ibq42d request = ibq42d.a("");
+            if (fieldValue.c("")) {
+                request = f(5,dk(),dl());
+            } else {
+                request = f(1,bl(),bo());
+            }
+            ibq42d response = ax(request);
+            ibq42d parsed = b(response,1);
+        }
+    }
+}
+namespace nsoftware.core {
+    using nsoftware.core.j2cs;
+    internal class ibq42f7:ibq42fx {
+        internal ibq42f7(object A_0,ibq42d A_1,ibq42d A_2,int A_3,int A_4,int A_5):base(A_0,A_1,A_2,A_3,A_4,A_5){
+            abm = ibq42d.a("DepositLine");
+            abn = ibq42d.a("Error: not initialized");
+            a(ibq42br.aa,ibq42d.a("TransactionType"),ibq42d.a("TxnType"),2,2,0,0);
+            a(ibq42br.aa,ibq42d.a("TransactionId"),ibq42d.a(""),2,2,0,0);
+            a(ibq42br.aa,ibq42d.a("LineId"),ibq42d.a("TxnLineID"),2,2,0,0);
+            a(ibq42br.aa,ibq42d.a("PaymentTxnId"),ibq42d.a("PaymentTxnID"),1,2,2,0);
+            a(ibq42br.y,ibq42d.a("Entity"),ibq42d.a("EntityRef"),1,2,2,0);
+            a(ibq42br.y,ibq42d.a("Account"),ibq42d.a("AccountRef"),1,2,2,0);
+            a(ibq42br.aa,ibq42d.a("Memo"),ibq42d.a("Memo"),1,2,2,0);
+            a(ibq42br.aa,ibq42d.a("CheckNumber"),ibq42d.a("CheckNumber"),1,2,2,0);
+            a(ibq42br.y,ibq42d.a("PaymentMethod"),ibq42d.a("PaymentMethodRef"),1,2,2,0);
+            a(ibq42br.y,ibq42d.a("Class"),ibq42d.a("ClassRef"),1,2,2,0);
+            a(ibq42br.z,ibq42d.a("Amount"),ibq42d.a("Amount"),1,2,2,0);
+        }
+        internal override bool ds() {
+            bool result;
+            if (abo.b() > 0) {
+                result = true;
+            } else {
+                result = p() > 0;
+            }
+            return result;
+        }
+    }
+}
+namespace nsoftware.core {
+    using nsoftware.core.j2cs;
+    internal class ibq42bq:ibq42fx {
+        internal ibq42bq(object A_0,ibq42d A_1,ibq42d A_2,int A_3,int A_4,int A_5):base(A_0,A_1,A_2,A_3,A_4,A_5){
+            abm = ibq42d.a("CashBackInfo");
+            abn = ibq42d.a("Error: not initialized");
+            a(ibq42br.aa,ibq42d.a("LineId"),ibq42d.a("TxnLineID"),2,2,0,0);
+            a(ibq42br.y,ibq42d.a("Account"),ibq42d.a("AccountRef"),1,2,2,0);
+            a(ibq42br.aa,ibq42d.a("Memo"),ibq42d.a("Memo"),1,2,2,0);
+            a(ibq42br.z,ibq42d.a("Amount"),ibq42d.a("Amount"),1,2,2,0);
+        }
+        internal override bool ds() {
+            bool result;
+            if (abo.b() > 0) {
+                result = true;
+            } else if (p() > 0 && k(0,ibq42d.a("AccountRef"))) {
+                result = true;
+            } else {
+                result = false;
+            }
+            return result;
+        }
+    }
+}
+namespace nsoftware.core {
+    using nsoftware.core.j2cs;
+    internal class ibq42ej:ibq42b {
+        private ibq42q idField, timeCreatedField, timeModifiedField, editSequenceField;
+        private ibq42dn txnNumberField;
+        private ibq42co txnDateField;
+        private ibq42q memoField;
+        private ibq42f7 depositLines;
+        private ibq42a8 depositToAccountField;
+        private ibq42bq cashBack;
+        private ibq42gl depositTotalField;
+        private int lastFieldIndex;
+        internal override ibq42d dz() {
+            ibq42d result = ibq42d.a("Deposit");
+            return result;
+        }
+        public ibq42ej(object A_0,object A_1):base(A_1){
+            if (A_0 is ibq42bw) {
+                ((ibq42ci)this).bo = (ibq42bw)A_0;
+            }
+            d0();
+        }
+        protected internal override void d0() {
+            ibq42do[] fields = new ibq42do[(0xb)];
+            base.k = fields;
+            idField = new ibq42q(this,ibq42d.a(""),ibq42d.a("Id"),ibq42d.a(""),2,2,0);
+            timeCreatedField = new ibq42q(this,ibq42d.a(""),ibq42d.a("TimeCreated"),ibq42d.a("TimeCreated"),2,2,0);
+            timeModifiedField = new ibq42q(this,ibq42d.a(""),ibq42d.a("TimeModified"),ibq42d.a("TimeModified"),2,2,0);
+            editSequenceField = new ibq42q(this,ibq42d.a(""),ibq42d.a("EditSequence"),ibq42d.a("EditSequence"),2,2,0x2,0x10);
+            txnNumberField = new ibq42dn(this,0,ibq42d.a("TransactionNumber"),ibq42d.a("TxnNumber"),2,2,0);
+            txnDateField = new ibq42co(this,ibq42d.a(""),ibq42d.a("TransactionDate"),ibq42d.a("TxnDate"),1,2,0x2);
+            memoField = new ibq42q(this,ibq42d.a(""),ibq42d.a("Memo"),ibq42d.a("Memo"),1,2,0x2,(0xfff));
+            depositTotalField = new ibq42gl(this,0,ibq42d.a("DepositTotal"),ibq42d.a("DepositTotal"),2,2,0);
+            depositToAccountField = new ibq42a8(this,ibq42d.a(""),ibq42d.a("DepositToAccount"),ibq42d.a("DepositToAccountRef"),0,2,0x2);
+            cashBack = new ibq42bq(this,ibq42d.a("CashBackInfo"),ibq42d.a("CashBackInfo"),1,2,0x2);
+            depositLines = new ibq42f7(this,ibq42d.a("DepositLine"),ibq42d.a("DepositLine"),1,2,0x2);
+            base.l = 0;
+            base.k[base.l++] = idField;
+            base.k[base.l++] = timeCreatedField;
+            base.k[base.l++] = timeModifiedField;
+            base.k[base.l++] = editSequenceField;
+            base.k[base.l++] = txnNumberField;
+            base.k[base.l++] = txnDateField;
+            base.k[base.l++] = depositToAccountField;
+            base.k[base.l++] = memoField;
+            base.k[base.l++] = depositTotalField;
+            base.k[base.l++] = cashBack;
+            base.k[base.l++] = depositLines;
+            lastFieldIndex = base.l - 1;
+            try {
+                cu(ibq42d.a("3.0"));
+            } catch (ibq42ez) {
+            }
+        }
+        public override void cu(ibq42d A_0) {
+            if (A_0.f("1.") != -1) {
+                throw new ibq42cx(0x3e7,ibq42d.a("The Deposit component requires that QBXMLVersion be 2.0 or higher."));
+            }
+            base.cu(A_0);
+        }
+        public ibq42d n() {
+            ibq42d result = idField.a();
+            return result;
+        }
+        public ibq42d f() {
+            ibq42d result = memoField.a();
+            return result;
+        }
+        public ibq42d e() {
+            ibq42d result = txnDateField.a();
+            return result;
+        }
+        public int c() {
+            int result = depositTotalField.a();
+            return result;
+        }
+        public ibq42d h() {
+            ibq42d result = depositToAccountField.b();
+            return result;
+        }
+        public ibq42d d() {
+            ibq42d result = depositToAccountField.c();
+            return result;
+        }
+        public ibq42d k() {
+            try {
+                return cashBack.e(0,ibq42d.a("TxnLineID"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d l() {
+            try {
+                return cashBack.h(0,ibq42d.a("AccountRef"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d g() {
+            try {
+                return cashBack.b(0,ibq42d.a("AccountRef"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d m() {
+            try {
+                return cashBack.e(0,ibq42d.a("Memo"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public int i() {
+            try {
+                return cashBack.d(0,ibq42d.a("Amount"));
+            } catch (ibq42ez) {
+                return 0x0;
+            }
+        }
+        public int j() {
+            int result = depositLines.p();
+            return result;
+        }
+        public ibq42d e(int A_0) {
+            try {
+                return depositLines.e(A_0,ibq42d.a("PaymentTxnID"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d g(int A_0) {
+            try {
+                return depositLines.e(A_0,ibq42d.a(""));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d h(int A_0) {
+            try {
+                return depositLines.h(A_0,ibq42d.a("EntityRef"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d f(int A_0) {
+            try {
+                return depositLines.b(A_0,ibq42d.a("EntityRef"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d m(int A_0) {
+            try {
+                return depositLines.h(A_0,ibq42d.a("AccountRef"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d k(int A_0) {
+            try {
+                return depositLines.b(A_0,ibq42d.a("AccountRef"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d l(int A_0) {
+            try {
+                return depositLines.e(A_0,ibq42d.a("Memo"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d c(int A_0) {
+            try {
+                return depositLines.e(A_0,ibq42d.a("CheckNumber"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d b(int A_0) {
+            try {
+                return depositLines.h(A_0,ibq42d.a("PaymentMethodRef"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d d(int A_0) {
+            try {
+                return depositLines.b(A_0,ibq42d.a("PaymentMethodRef"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d n(int A_0) {
+            try {
+                return depositLines.h(A_0,ibq42d.a("ClassRef"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public ibq42d a(int A_0) {
+            try {
+                return depositLines.b(A_0,ibq42d.a("ClassRef"));
+            } catch (ibq42ez) {
+                return ibq42d.a("");
+            }
+        }
+        public int o(int A_0) {
+            try {
+                return depositLines.d(A_0,ibq42d.a("Amount"));
+            } catch (ibq42ez) {
+                return 0x0;
+            }
+        }
+        private void EnsureCashBackLine() {
+            if (cashBack.p() == 0) {
+                ((ibq42bo)cashBack).a(1);
+            }
+        }
+        public void g(ibq42d A_0) {
+            txnDateField.b(A_0);
+        }
+        public void c(ibq42d A_0) {
+            memoField.b(A_0);
+        }
+        public void h(ibq42d A_0) {
+            depositToAccountField.a(A_0);
+        }
+        public void a(ibq42d A_0) {
+            depositToAccountField.b(A_0);
+        }
+        public void b(ibq42d A_0) {
+            EnsureCashBackLine();
+            cashBack.d(0,ibq42d.a("AccountRef"),A_0);
+        }
+        public void f(ibq42d A_0) {
+            EnsureCashBackLine();
+            cashBack.f(0,ibq42d.a("AccountRef"),A_0);
+        }
+        public void d(ibq42d A_0) {
+            EnsureCashBackLine();
+            cashBack.a(0,ibq42d.a("Memo"),A_0);
+        }
+        public void i(int A_0) {
+            EnsureCashBackLine();
+            cashBack.b(0,ibq42d.a("Amount"),A_0);
+        }
+        public void j(int A_0) {
+            ((ibq42bo)depositLines).a(A_0);
+        }
+        public void e(int A_0, ibq42d A_1) {
+            depositLines.d(A_0,ibq42d.a("EntityRef"),ibq42d.a(""));
+            depositLines.f(A_0,ibq42d.a("EntityRef"),ibq42d.a(""));
+            depositLines.d(A_0,ibq42d.a("AccountRef"),ibq42d.a(""));
+            depositLines.f(A_0,ibq42d.a("AccountRef"),ibq42d.a(""));
+            depositLines.a(A_0,ibq42d.a("Memo"),ibq42d.a(""));
+            depositLines.a(A_0,ibq42d.a("CheckNumber"),ibq42d.a(""));
+            depositLines.d(A_0,ibq42d.a("PaymentMethodRef"),ibq42d.a(""));
+            depositLines.f(A_0,ibq42d.a("PaymentMethodRef"),ibq42d.a(""));
+            depositLines.d(A_0,ibq42d.a("ClassRef"),ibq42d.a(""));
+            depositLines.f(A_0,ibq42d.a("ClassRef"),ibq42d.a(""));
+            depositLines.a(A_0,ibq42d.a("Amount"),ibq42d.a(""));
+            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),A_1);
+        }
+        public void h(int A_0, ibq42d A_1) {
+            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.d(A_0,ibq42d.a("EntityRef"),A_1);
+        }
+        public void c(int A_0, ibq42d A_1) {
+            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.f(A_0,ibq42d.a("EntityRef"),A_1);
+        }
+        public void b(int A_0, ibq42d A_1) {
+            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.d(A_0,ibq42d.a("AccountRef"),A_1);
+        }
+        public void i(int A_0, ibq42d A_1) {
+            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.f(A_0,ibq42d.a("AccountRef"),A_1);
+        }
+        public void j(int A_0, ibq42d A_1) {
+            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.a(A_0,ibq42d.a("Memo"),A_1);
+        }
+        public void g(int A_0, ibq42d A_1) {
+            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.a(A_0,ibq42d.a("CheckNumber"),A_1);
+        }
+        public void a(int A_0, ibq42d A_1) {
+            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.d(A_0,ibq42d.a("PaymentMethodRef"),A_1);
+        }
+        public void f(int A_0, ibq42d A_1) {
+            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.f(A_0,ibq42d.a("PaymentMethodRef"),A_1);
+        }
+        public void d(int A_0, ibq42d A_1) {
+            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.d(A_0,ibq42d.a("ClassRef"),A_1);
+        }
+        public void k(int A_0, ibq42d A_1) {
+            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.f(A_0,ibq42d.a("ClassRef"),A_1);
+        }
+        public void a(int A_0, int A_1) {
+            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.b(A_0,ibq42d.a("Amount"),A_1);
+        }
+        internal override int dc() {
+            int result = -0x1;
+            return result;
+        }
+        internal override int dd() {
+            int result = lastFieldIndex;
+            return result;
+        }
+        protected internal override void de(ibq42d A_0) {
+            cashBack.a(A_0);
+            base.de(A_0);
+        }
+        protected internal override ibq42d dw(ibq42bg A_0) {
+            if (A_0.a(ibq42d.a("ItemsAggregate"))) {
+                if (A_0.a()) {
+                    return depositLines.g();
+                }
+                depositLines.b(A_0.b());
+            } else if (A_0.a(ibq42d.a("CashBackItemsAggregate"))) {
+                if (A_0.a()) {
+                    return cashBack.g();
+                }
+                cashBack.b(A_0.b());
+            } else {
+                return base.dw(A_0);
+            }
+            return ibq42d.a("");
+        }
+    }
+}

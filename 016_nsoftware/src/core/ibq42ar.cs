@@ -1,0 +1,696 @@
+namespace nsoftware.core {
+	using nsoftware.core.j2cs;
+	
+	using System.Windows.Forms;
+	
+	internal class ibq42ar : ibq42fa {
+		public const int ahr = 0;
+		public const int ahs = 1;
+		public const int aht = 2;
+		public const int ahu = 3;
+		public const int ahv = 4;
+		public const int ahw = 0;
+		public const int ahx = 1;
+		public const int ahy = 2;
+		private const int NameIndex = -1;
+		private const int IdIndex = 0;
+		private const int TimeCreatedIndex = 1;
+		private const int TimeModifiedIndex = 2;
+		private const int EditSequenceIndex = 3;
+		private const int EmployeeNameIndex = 4;
+		private const int IsActiveIndex = 5;
+		private const int SalutationIndex = 6;
+		private const int FirstNameIndex = 7;
+		private const int MiddleNameIndex = 8;
+		private const int LastNameIndex = 9;
+		private const int AddressIndex = 10;
+		private const int PrintAsIndex = 11;
+		private const int PhoneIndex = 12;
+		private const int MobileIndex = 13;
+		private const int PagerIndex = 14;
+		private const int PagerPinIndex = 15;
+		private const int AltPhoneIndex = 16;
+		private const int FaxIndex = 17;
+		private const int SsnIndex = 18;
+		private const int EmailIndex = 19;
+		private const int EmployeeTypeIndex = 20;
+		private const int GenderIndex = 21;
+		private const int HiredDateIndex = 22;
+		private const int ReleasedDateIndex = 23;
+		private const int BirthDateIndex = 24;
+		private const int AccountNumberIndex = 25;
+		private const int NotesIndex = 26;
+		private const int PayrollInfoIndex = 27;
+		internal ibq42q aiw;
+		internal ibq42e5 am;
+		internal ibq42ey an;
+		internal ibq42er ao;
+		internal ibq42q aix;
+		internal ibq42q aiy;
+		internal ibq42q aiz;
+		internal ibq42q aja;
+		internal ibq42q at;
+		internal ibq42q au;
+		internal ibq42q ajb;
+		internal ibq42q aw;
+		internal ibq42dw ajc;
+		internal ibq42dw ajd;
+		internal ibq42co az;
+		internal ibq42co a0;
+		internal ibq42co a1;
+		internal ibq42q a2;
+		internal ibq42q a3;
+		internal ibq42q a4;
+		internal ibq42q a5;
+		internal ibq42q a6;
+		internal ibq42q a7;
+		internal ibq42q a8;
+		internal ibq42q a9;
+		internal ibq42q ba;
+		internal ibq42q bb;
+		internal ibq42q bc;
+		internal ibq42fr bd;
+
+		internal override ibq42d dz()
+		{
+			ibq42d result = ibq42d.a("Employee");
+			return result;
+		}
+
+		protected internal override void d0()
+		{
+			// The field table has 28 slots; slot i must hold the field whose *Index constant is i,
+			// since the filling order below follows those constants.
+			base.k = new ibq42do[28];
+			base.l = 28;
+			// Each field pairs a local name with the request name it is sent under, such as Id
+			// with ListID and EmployeeName with Name; the trailing number, where given, is passed
+			// as a size for that field.
+			this.aiw = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("Id"), ibq42d.a("ListID"), 2, 0, 2);
+			this.a3 = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("TimeCreated"), ibq42d.a("TimeCreated"), 2, 2, 0);
+			this.a4 = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("TimeModified"), ibq42d.a("TimeModified"), 2, 2, 0);
+			this.a5 = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("EditSequence"), ibq42d.a("EditSequence"), 2, 0, 2, 16);
+			this.a6 = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("EmployeeName"), ibq42d.a("Name"), 2, 2, 0, 41);
+			this.am = new ibq42e5(this, true, ibq42d.a("IsActive"), ibq42d.a("IsActive"), 1, 1, 2);
+			this.a7 = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("Salutation"), ibq42d.a("Salutation"), 1, 1, 2, 15);
+			this.a8 = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("FirstName"), ibq42d.a("FirstName"), 1, 1, 2, 25);
+			this.a9 = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("MiddleInitial"), ibq42d.a("MiddleName"), 1, 1, 2, 5);
+			this.ba = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("LastName"), ibq42d.a("LastName"), 1, 1, 2, 25);
+			this.ao = new ibq42er((object) this, ibq42d.a(""), ibq42d.a("Address"), ibq42d.a("EmployeeAddress"), 1, 1, 2);
+			this.bb = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("PrintAs"), ibq42d.a("PrintAs"), 1, 1, 2, 41);
+			this.aix = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("Phone"), ibq42d.a("Phone"), 1, 1, 2, 21);
+			this.aiy = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("Mobile"), ibq42d.a("Mobile"), 1, 1, 2, 21);
+			this.aiz = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("Pager"), ibq42d.a("Pager"), 1, 1, 2, 21);
+			this.aja = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("PagerPIN"), ibq42d.a("PagerPIN"), 1, 1, 2, 10);
+			this.at = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("AltPhone"), ibq42d.a("AltPhone"), 1, 1, 2, 21);
+			this.au = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("Fax"), ibq42d.a("Fax"), 1, 1, 2, 21);
+			this.aw = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("SSN"), ibq42d.a("SSN"), 1, 2, 2, 15);
+			this.ajb = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("Email"), ibq42d.a("Email"), 1, 1, 2, 99);
+			this.ajc = new ibq42dw(this, 0, ibq42d.a("EmployeeType"), ibq42d.a("EmployeeType"), 1, 2, 2, 4);
+			this.ajd = new ibq42dw(this, 0, ibq42d.a("Gender"), ibq42d.a("Gender"), 1, 2, 2, 2);
+			this.az = new ibq42co((object) this, ibq42d.a(""), ibq42d.a("HiredDate"), ibq42d.a("HiredDate"), 1, 2, 2);
+			this.a0 = new ibq42co((object) this, ibq42d.a(""), ibq42d.a("ReleasedDate"), ibq42d.a("ReleasedDate"), 1, 2, 2);
+			this.a1 = new ibq42co((object) this, ibq42d.a(""), ibq42d.a("BirthDate"), ibq42d.a("BirthDate"), 1, 1, 2);
+			this.a2 = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("AccountNumber"), ibq42d.a("AccountNumber"), 1, 1, 2, 99);
+			// The name group is built from the name-part fields, so those fields must already
+			// exist; this line stays after a6, a7, a8, a9 and ba are created.
+			this.an = new ibq42ey(this.a6, this.a7, this.a8, this.a9, this.ba);
+			this.bc = new ibq42q((object) this, ibq42d.a(""), ibq42d.a("Notes"), ibq42d.a("Notes"), 1, 1, 2);
+			this.bd = new ibq42fr(this, ibq42d.a("PayrollInfo"), ibq42d.a("EmployeePayrollInfo"), 1, 1, 2);
+			// These version strings are set on single fields after creation, so each applies only
+			// to the field it is called on.
+			this.am.s(ibq42d.a("3.0"));
+			this.ao.c(true);
+			this.ao.a(true);
+			this.aiy.r(ibq42d.a("2.1"));
+			this.aiz.r(ibq42d.a("2.1"));
+			this.aja.r(ibq42d.a("2.1"));
+			this.au.r(ibq42d.a("2.1"));
+			this.a1.r(ibq42d.a("2.0"));
+			// SSN gets two other names, SIN and NiNumber, and Gender gets Sex, so one value can
+			// stand under more than one label.
+			this.aw.q(ibq42d.a("SIN"));
+			this.aw.t(ibq42d.a("NiNumber"));
+			this.ajd.t(ibq42d.a("Sex"));
+			// EmployeeType codes run from 1 to 4, with 1 for Regular, 2 for Officer, 3 for
+			// Statutory and 4 for Owner.
+			this.ajc.a(ibq42d.a("Regular"), 1);
+			this.ajc.a(ibq42d.a("Officer"), 2);
+			this.ajc.a(ibq42d.a("Statutory"), 3);
+			this.ajc.a(ibq42d.a("Owner"), 4);
+			// Gender codes are 1 for Male and 2 for Female.
+			this.ajd.a(ibq42d.a("Male"), 1);
+			this.ajd.a(ibq42d.a("Female"), 2);
+			// The slot order here must match the *Index constants; for example PayrollInfoIndex is
+			// 27, so bd goes last.
+			base.k[0] = this.aiw;
+			base.k[1] = this.a3;
+			base.k[2] = this.a4;
+			base.k[3] = this.a5;
+			base.k[4] = this.a6;
+			base.k[5] = this.am;
+			base.k[6] = this.a7;
+			base.k[7] = this.a8;
+			base.k[8] = this.a9;
+			base.k[9] = this.ba;
+			base.k[10] = this.ao;
+			base.k[11] = this.bb;
+			base.k[12] = this.aix;
+			base.k[13] = this.aiy;
+			base.k[14] = this.aiz;
+			base.k[15] = this.aja;
+			base.k[16] = this.at;
+			base.k[17] = this.au;
+			base.k[18] = this.aw;
+			base.k[19] = this.ajb;
+			base.k[20] = this.ajc;
+			base.k[21] = this.ajd;
+			base.k[22] = this.az;
+			base.k[23] = this.a0;
+			base.k[24] = this.a1;
+			base.k[25] = this.a2;
+			base.k[26] = this.bc;
+			base.k[27] = this.bd;
+		}
+
+		/// <summary>
+		/// A source of type ibq42bm is kept on the instance; a source of any other type is ignored.
+		/// d0 always runs, so every field exists once construction ends.
+		/// </summary>
+		public ibq42ar(object source, object parent) : base(parent)
+		{
+			if (source is ibq42bm) {
+				((ibq42ci) this).bo = (ibq42bm) source;
+			}
+			this.d0();
+		}
+
+		public ibq42d e()
+		{
+			ibq42d result = this.aiw.a();
+			return result;
+		}
+
+		public new bool h()
+		{
+			bool result = this.am.a();
+			return result;
+		}
+
+		public new void c(bool value)
+		{
+			this.am.a(value);
+		}
+
+		public ibq42d p()
+		{
+			ibq42d result = this.bc.a();
+			return result;
+		}
+
+		public ibq42d j()
+		{
+			// Reads the combined name from the name group rather than from one field.
+			ibq42d result = this.an.a();
+			return result;
+		}
+
+		public ibq42d t()
+		{
+			ibq42d result = this.ao.c();
+			return result;
+		}
+
+		public ibq42d n()
+		{
+			ibq42d result = this.aix.a();
+			return result;
+		}
+
+		public ibq42d c()
+		{
+			ibq42d result = this.at.a();
+			return result;
+		}
+
+		public ibq42d ar()
+		{
+			ibq42d result = this.aw.a();
+			return result;
+		}
+
+		public ibq42d ay()
+		{
+			ibq42d result = this.ajb.a();
+			return result;
+		}
+
+		public int z()
+		{
+			int result = this.ajc.b();
+			return result;
+		}
+
+		public int @as()
+		{
+			int result = this.ajd.b();
+			return result;
+		}
+
+		public ibq42d r()
+		{
+			ibq42d result = this.az.a();
+			return result;
+		}
+
+		public ibq42d ab()
+		{
+			ibq42d result = this.a0.a();
+			return result;
+		}
+
+		public ibq42d o()
+		{
+			ibq42d result = this.a2.a();
+			return result;
+		}
+
+		public void a(ibq42d value)
+		{
+			this.bc.bp(value);
+		}
+
+		public void i(ibq42d value)
+		{
+			// Writes through the name group, which holds the EmployeeName and name-part fields.
+			this.an.a(value);
+		}
+
+		public void c(ibq42d value)
+		{
+			this.ao.j(value);
+		}
+
+		public void f(ibq42d value)
+		{
+			this.aix.b(value);
+		}
+
+		public void y(ibq42d value)
+		{
+			this.at.b(value);
+		}
+
+		public void t(ibq42d value)
+		{
+			this.aw.b(value);
+		}
+
+		public void o(ibq42d value)
+		{
+			this.ajb.b(value);
+		}
+
+		public void i(int value)
+		{
+			this.ajc.cb(value);
+		}
+
+		public void f(int value)
+		{
+			this.ajd.cb(value);
+		}
+
+		public void m(ibq42d value)
+		{
+			this.az.b(value);
+		}
+
+		public void h(ibq42d value)
+		{
+			this.a0.b(value);
+		}
+
+		public void b(ibq42d value)
+		{
+			this.a2.b(value);
+		}
+
+		/// <summary>
+		/// The members from here on pass payroll reads and writes straight to bd.
+		/// </summary>
+		public int aj()
+		{
+			int result = this.bd.a();
+			return result;
+		}
+
+		public ibq42d b(int index)
+		{
+			ibq42d result = this.bd.b(index);
+			return result;
+		}
+
+		public ibq42d j(int index)
+		{
+			ibq42d result = this.bd.h(index);
+			return result;
+		}
+
+		public int c(int index)
+		{
+			int result = this.bd.c(index);
+			return result;
+		}
+
+		public int a(int index)
+		{
+			int result = this.bd.a(index);
+			return result;
+		}
+
+		public void d(int value)
+		{
+			this.bd.d(value);
+		}
+
+		public void a(int index, ibq42d value)
+		{
+			this.bd.a(index, value);
+		}
+
+		public void b(int index, ibq42d value)
+		{
+			this.bd.b(index, value);
+		}
+
+		public void b(int index, int value)
+		{
+			this.bd.b(index, value);
+		}
+
+		public void a(int index, int value)
+		{
+			this.bd.a(index, value);
+		}
+
+		public ibq42d q()
+		{
+			ibq42d result = this.a5.a();
+			return result;
+		}
+
+		public int ap()
+		{
+			int result = this.bd.m();
+			return result;
+		}
+
+		public ibq42d aq()
+		{
+			ibq42d result = this.bd.n();
+			return result;
+		}
+
+		public ibq42d f()
+		{
+			ibq42d result = this.bd.l();
+			return result;
+		}
+
+		public int ai()
+		{
+			int result = this.bd.d();
+			return result;
+		}
+
+		public ibq42d i()
+		{
+			ibq42d result = this.bd.q();
+			return result;
+		}
+
+		public int w()
+		{
+			int result = this.bd.k();
+			return result;
+		}
+
+		public ibq42d av()
+		{
+			ibq42d result = this.bd.e();
+			return result;
+		}
+
+		public ibq42d k()
+		{
+			ibq42d result = this.bd.o();
+			return result;
+		}
+
+		public bool g()
+		{
+			bool result = this.bd.c();
+			return result;
+		}
+
+		public ibq42d d()
+		{
+			ibq42d result = this.bd.p();
+			return result;
+		}
+
+		public ibq42d al()
+		{
+			ibq42d result = this.bd.g();
+			return result;
+		}
+
+		public ibq42d ag()
+		{
+			ibq42d result = this.bd.h();
+			return result;
+		}
+
+		public int l()
+		{
+			int result = this.bd.j();
+			return result;
+		}
+
+		public ibq42d s()
+		{
+			ibq42d result = this.bd.i();
+			return result;
+		}
+
+		public ibq42d ad()
+		{
+			ibq42d result = this.bd.s();
+			return result;
+		}
+
+		public bool ax()
+		{
+			bool result = this.bd.b();
+			return result;
+		}
+
+		public ibq42d b()
+		{
+			ibq42d result = this.bd.t();
+			return result;
+		}
+
+		public ibq42d m()
+		{
+			ibq42d result = this.bd.r();
+			return result;
+		}
+
+		public void v(ibq42d value)
+		{
+			this.aiw.bp(value);
+		}
+
+		public void l(ibq42d value)
+		{
+			this.a5.b(value);
+		}
+
+		public void h(int value)
+		{
+			this.bd.g(value);
+		}
+
+		public void u(ibq42d value)
+		{
+			this.bd.d(value);
+		}
+
+		public void z(ibq42d value)
+		{
+			this.bd.i(value);
+		}
+
+		public void e(int value)
+		{
+			this.bd.e(value);
+		}
+
+		public void r(ibq42d value)
+		{
+			this.bd.h(value);
+		}
+
+		public void g(int value)
+		{
+			this.bd.f(value);
+		}
+
+		public void n(ibq42d value)
+		{
+			this.bd.g(value);
+		}
+
+		public void s(ibq42d value)
+		{
+			this.bd.f(value);
+		}
+
+		public void a(bool value)
+		{
+			this.bd.b(value);
+		}
+
+		public void g(ibq42d value)
+		{
+			this.bd.e(value);
+		}
+
+		public void d(ibq42d value)
+		{
+			this.bd.l(value);
+		}
+
+		public void q(ibq42d value)
+		{
+			this.bd.k(value);
+		}
+
+		public void k(int value)
+		{
+			this.bd.i(value);
+		}
+
+		public void k(ibq42d value)
+		{
+			this.bd.a(value);
+		}
+
+		public void j(ibq42d value)
+		{
+			this.bd.j(value);
+		}
+
+		public void b(bool value)
+		{
+			this.bd.c(value);
+		}
+
+		public void x(ibq42d value)
+		{
+			this.bd.b(value);
+		}
+
+		public void p(ibq42d value)
+		{
+			this.bd.c(value);
+		}
+
+		/// <summary>
+		/// ClearEarningsFlag is handled here and every other setting goes to the base class. When
+		/// setting.a() is true the current flag is returned as "True" or "False"; otherwise the
+		/// value from setting.g() is stored and an empty string comes back.
+		/// </summary>
+		protected internal override ibq42d dw(ibq42bg setting)
+		{
+			ibq42d result;
+			if (setting.a(ibq42d.a("ClearEarningsFlag"))) {
+				if (setting.a()) {
+					result = ibq42d.a(this.bd.f() ? "True": "False");
+				} else {
+					this.bd.a(setting.g());
+					result = ibq42d.a("");
+				}
+			} else {
+				result = base.dw(setting);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// For action 0 at least one of EmployeeName, Salutation, FirstName, MiddleName or LastName
+		/// must be set, or error 201 is thrown. Any other action passes with no check.
+		/// </summary>
+		protected internal override void bq(int action)
+		{
+			if (action == 0 && ! this.a6.ds() && ! this.a7.ds() && ! this.a8.ds() && ! this.a9.ds() && ! this.ba.ds()) {
+				throw new ibq42cx(201, ibq42d.a("You must specify an employee name."));
+			}
+		}
+
+		/// <summary>
+		/// Only index -1, the name index, is accepted and is sent to the name group; any other
+		/// index throws error 902 with that index in the message.
+		/// </summary>
+		protected internal override void d1(int fieldIndex, int value)
+		{
+			if (fieldIndex == -1) {
+				this.an.b(value);
+			} else {
+				throw new ibq42cx(902, ibq42d.a("Invalid field index " + fieldIndex));
+			}
+		}
+
+		/// <summary>
+		/// Index -1 is reported as Name and any other index as Unknown, without throwing.
+		/// </summary>
+		protected internal override ibq42d d2(int fieldIndex)
+		{
+			ibq42d result;
+			int index = fieldIndex;
+			if (((index == -1))) {
+				result = ibq42d.a("Name");
+			} else {
+				result = ibq42d.a("Unknown");
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Values come back unchanged.
+		/// </summary>
+		internal override ibq42d e(ibq42d value)
+		{
+			ibq42d result = value;
+			return result;
+		}
+
+		/// <summary>
+		/// Before the base call, the address flag is set to the opposite of bx(): false when bx()
+		/// is true and true when it is false. The base call therefore always sees the flag that
+		/// matches the present state.
+		/// </summary>
+		protected internal override ibq42d f(int index, ibq42d name, ibq42d value)
+		{
+			if (this.bx()) {
+				this.ao.a(false);
+			} else {
+				this.ao.a(true);
+			}
+			ibq42d result = base.f(index, name, value);
+			return result;
+		}
+	}
+}

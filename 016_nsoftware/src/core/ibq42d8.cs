@@ -1,0 +1,270 @@
+namespace nsoftware.core
+{
+    using nsoftware.core.j2cs;
+    
+    internal class ibq42d8 : ibq42b
+    {
+        override internal nsoftware.core.j2cs.ibq42d dj()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(""), this.dz()), nsoftware.core.j2cs.ibq42d.a("QueryRq>"));
+            return s;
+        }
+        override internal nsoftware.core.j2cs.ibq42d dz()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = nsoftware.core.j2cs.ibq42d.a("TimeTracking");
+            return s;
+        }
+        override internal int dc()
+        {
+            int s;
+            s = -1;
+            return s;
+        }
+        override internal int dd()
+        {
+            int s;
+            s = -1;
+            return s;
+        }
+        override protected internal void d0()
+        {
+            this.k = new nsoftware.core.ibq42do[15];
+            this.l = 15;
+            this.p = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Id"), nsoftware.core.j2cs.ibq42d.a(""), 2, 2, 0);
+            this.q = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("TimeCreated"), nsoftware.core.j2cs.ibq42d.a("TimeCreated"), 2, 2, 0);
+            this.r = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("TimeModified"), nsoftware.core.j2cs.ibq42d.a("TimeModified"), 2, 2, 0);
+            this.s = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("EditSequence"), nsoftware.core.j2cs.ibq42d.a("EditSequence"), 2, 2, 0, 16);
+            this.t = new nsoftware.core.ibq42co(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("TransactionDate"), nsoftware.core.j2cs.ibq42d.a("TxnDate"), 0, 2, 2);
+            this.u = new nsoftware.core.ibq42a8(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Employee"), nsoftware.core.j2cs.ibq42d.a("EntityRef"), 0, 2, 2);
+            this.v = new nsoftware.core.ibq42a8(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Customer"), nsoftware.core.j2cs.ibq42d.a("CustomerRef"), 3, 2, 2);
+            this.w = new nsoftware.core.ibq42a8(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("ServiceItem"), nsoftware.core.j2cs.ibq42d.a("ItemServiceRef"), 3, 2, 2);
+            this.ad = new nsoftware.core.ibq42e1(this, 0, nsoftware.core.j2cs.ibq42d.a("Rate"), nsoftware.core.j2cs.ibq42d.a("Rate"), 1, 2, 2);
+            this.x = new nsoftware.core.ibq42fk(this, 0, nsoftware.core.j2cs.ibq42d.a("Duration"), nsoftware.core.j2cs.ibq42d.a("Duration"), 0, 2, 2);
+            this.y = new nsoftware.core.ibq42a8(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Class"), nsoftware.core.j2cs.ibq42d.a("ClassRef"), 1, 2, 2);
+            this.z = new nsoftware.core.ibq42a8(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("PayrollWageItem"), nsoftware.core.j2cs.ibq42d.a("PayrollItemWageRef"), 1, 2, 2);
+            this.aa = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Notes"), nsoftware.core.j2cs.ibq42d.a("Notes"), 1, 2, 2, 4095);
+            this.ab = new nsoftware.core.ibq42e5(this, true, nsoftware.core.j2cs.ibq42d.a("IsBillable"), nsoftware.core.j2cs.ibq42d.a("IsBillable"), 1, 2, 2);
+            this.ac = new nsoftware.core.ibq42e5(this, false, nsoftware.core.j2cs.ibq42d.a("IsBilled"), nsoftware.core.j2cs.ibq42d.a("IsBilled"), 2, 2, 0);
+            this.k[0] = this.p;
+            this.k[1] = this.q;
+            this.k[2] = this.r;
+            this.k[3] = this.s;
+            this.k[4] = this.t;
+            this.k[5] = this.u;
+            this.k[6] = this.v;
+            this.k[7] = this.w;
+            this.k[8] = this.ad;
+            this.k[9] = this.x;
+            this.k[10] = this.y;
+            this.k[11] = this.z;
+            this.k[12] = this.aa;
+            this.k[13] = this.ab;
+            this.k[14] = this.ac;
+        }
+        public ibq42d8(object A_0, object A_1) : 
+                base(A_1)
+        {
+            this.d0();
+            if ((object)(A_0 as ibq42u) != null)
+            {
+                this.bo = (nsoftware.core.ibq42u)A_0;
+            }
+        }
+        public void i(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.t.bp(A_0);
+        }
+        public void a(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.u.a(A_0);
+        }
+        public void j(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.u.b(A_0);
+        }
+        public void l(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.v.a(A_0);
+        }
+        public void f(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.v.b(A_0);
+        }
+        public void k(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.w.a(A_0);
+        }
+        public void b(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.w.b(A_0);
+        }
+        public void c(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.z.a(A_0);
+        }
+        public void d(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.z.b(A_0);
+        }
+        public void g(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.x.a(A_0);
+        }
+        public void h(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.aa.bp(A_0);
+        }
+        public void a(bool A_0)
+        {
+            this.ab.b(A_0);
+        }
+        public nsoftware.core.j2cs.ibq42d d()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.p.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d e()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.t.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d b()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.u.b();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d o()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.u.c();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d n()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.v.b();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d c()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.w.b();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d g()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.w.c();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d j()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.z.b();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d h()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.z.c();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d k()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.v.c();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d m()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.x.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d f()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.aa.a();
+            return s;
+        }
+        public bool i()
+        {
+            bool s;
+            s = this.ab.a();
+            return s;
+        }
+        public bool l()
+        {
+            bool s;
+            s = this.ac.a();
+            return s;
+        }
+        override protected internal int df(int A_0, int A_1)
+        {
+            int s;
+            switch (A_0)
+            {
+                case 6:
+                    s = this.ab.a() ? 0 : 1;
+                    break;
+                case 7:
+                    s = this.ab.a() ? 0 : 1;
+                    break;
+                default:
+                    throw new ibq42cx(904, nsoftware.core.j2cs.ibq42d.a(new System.Text.StringBuilder("Internal error: Unknown usage for field ").Append(A_0).ToString()));
+
+            }
+            return s;
+        }
+        internal ibq42q p;
+        internal ibq42q q;
+        internal ibq42q r;
+        internal ibq42q s;
+        internal ibq42co t;
+        internal ibq42a8 u;
+        internal ibq42a8 v;
+        internal ibq42a8 w;
+        internal ibq42fk x;
+        internal ibq42a8 y;
+        internal ibq42a8 z;
+        internal ibq42q aa;
+        internal ibq42e5 ab;
+        internal ibq42e5 ac;
+        internal ibq42e1 ad;
+        private const int IdIndex = 0
+            ;
+        private const int TimeCreatedIndex = 1
+            ;
+        private const int TimeModifiedIndex = 2
+            ;
+        private const int EditSequenceIndex = 3
+            ;
+        private const int TransactionDateIndex = 4
+            ;
+        private const int EmployeeIndex = 5
+            ;
+        private const int CustomerIndex = 6
+            ;
+        private const int ServiceItemIndex = 7
+            ;
+        private const int RateIndex = 8
+            ;
+        private const int DurationIndex = 9
+            ;
+        private const int ClassIndex = 10
+            ;
+        private const int PayrollWageItemIndex = 11
+            ;
+        private const int NotesIndex = 12
+            ;
+        private const int IsBillableIndex = 13
+            ;
+        private const int IsBilledIndex = 14
+            ;
+    }
+}

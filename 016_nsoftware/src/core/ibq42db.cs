@@ -1,0 +1,12 @@
+namespace nsoftware.core
+{
+    using System;
+    
+    internal class ibq42db : System.Exception
+    {
+        public ibq42db() : 
+                base()
+        {
+        }
+    }
+}

@@ -1,0 +1,307 @@
+using nsoftware.core.j2cs;
+
+namespace nsoftware.core {
+	internal abstract class ibq42di : ibq42r  {
+		//Attributes
+		internal ibq42q ach;
+		internal ibq42dn aci;
+		internal ibq42q acj;
+		internal ibq42q ack;
+		internal ibq42q acl;
+		internal ibq42co acm;
+		internal ibq42q acn;
+		internal ibq42gl aco;
+		internal ibq42q acp;
+		internal ibq42am acq;
+
+		public ibq42di(object A_0) : base(A_0)  {
+		}
+		protected internal override void d0()  {
+			ach = new ibq42q(this, ibq42d.a(""), ibq42d.a("Id"), ibq42d.a(""), 2, 0, 2);
+			acj = new ibq42q(this, ibq42d.a(""), ibq42d.a("TimeCreated"), ibq42d.a("TimeCreated"), 2, 2, 0);
+			ack = new ibq42q(this, ibq42d.a(""), ibq42d.a("TimeModified"), ibq42d.a("TimeModified"), 2, 2, 0);
+			acl = new ibq42q(this, ibq42d.a(""), ibq42d.a("EditSequence"), ibq42d.a("EditSequence"), 2, 0, 2, 16);
+			aci = new ibq42dn(this, 0, ibq42d.a("TransactionNumber"), ibq42d.a("TxnNumber"), 2, 2, 0);
+			acp = new ibq42q(this, ibq42d.a(""), ibq42d.a("RefNumber"), ibq42d.a("RefNumber"), 1, 1, 2, 20);
+			ace = new ibq42e(this, ibq42d.a("Items"), ibq42d.a("Items Tag Undefined"), 1, 1, 2);
+			acq = new ibq42am(this, ibq42d.a("Expenses"), ibq42d.a("Expenses Tag Undefined"), 1, 1, 2);
+			acn = new ibq42q(this, ibq42d.a(""), ibq42d.a("Memo"), ibq42d.a("Memo"), 1, 1, 2, 4095);
+			((ibq42b)this).b = new ibq42gl(this, 0, ibq42d.a("Tax1Total"), ibq42d.a("Tax1Total"), 1, 1, 2);
+			((ibq42b)this).c = new ibq42gl(this, 0, ibq42d.a("Tax2Total"), ibq42d.a("Tax2Total"), 1, 1, 2);
+			abr = new ibq42q(this, ibq42d.a(""), ibq42d.a("ExchangeRate"), ibq42d.a("ExchangeRate"), 1, 1, 2);
+			((ibq42b)this).b.r(ibq42d.a("CA2.0"));
+			((ibq42b)this).c.r(ibq42d.a("CA2.0"));
+			abr.r(ibq42d.a("CA2.0"));
+		}
+
+		/// <summary>
+		/// Gets  the edit sequence.
+		/// </summary>
+		public ibq42d n()  {
+			ibq42d cy = acl.a();
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets  the identifier.
+		/// </summary>
+		public ibq42d o()  {
+			ibq42d cy = ach.a();
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets  the transaction date.
+		/// </summary>
+		public ibq42d p()  {
+			ibq42d cy = acm.a();
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets  the memo.
+		/// </summary>
+		public ibq42d j()  {
+			ibq42d cy = acn.a();
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets  the reference number.
+		/// </summary>
+		public ibq42d k()  {
+			ibq42d cy = acp.a();
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets  the amount.
+		/// </summary>
+		public int l()  {
+			int cy = aco.a();
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets the count.
+		/// </summary>
+		/// <returns>The count.</returns>
+		public int m() {
+			int cy = acq.p();
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets  the account reference.
+		/// </summary>
+		public ibq42d c(int A_0)  {
+			ibq42d cy = acq.h(A_0, ibq42d.a("AccountRef"));
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets  the amount.
+		/// </summary>
+		public int g(int A_0)  {
+			int cy = acq.d(A_0, ibq42d.a("Amount"));
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets  the memo.
+		/// </summary>
+		public ibq42d e(int A_0)  {
+			ibq42d cy = acq.e(A_0, ibq42d.a("Memo"));
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets  the customer reference.
+		/// </summary>
+		public ibq42d f(int A_0)  {
+			ibq42d cy = acq.h(A_0, ibq42d.a("CustomerRef"));
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets the class reference.
+		/// </summary>
+		/// <param name="A_0">The index.</param>
+		/// <returns>The class reference.</returns>
+		public ibq42d j(int A_0) {
+			ibq42d cy = acq.h(A_0, ibq42d.a("ClassRef"));
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets  the old account reference.
+		/// </summary>
+		public ibq42d a(int A_0)  {
+			ibq42d cy = acq.b(A_0, ibq42d.a("AccountRef"));
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets  the old customer reference.
+		/// </summary>
+		public ibq42d b(int A_0)  {
+			ibq42d cy = acq.b(A_0, ibq42d.a("CustomerRef"));
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets the old class reference.
+		/// </summary>
+		/// <param name="A_0">The index.</param>
+		/// <returns>The class reference.</returns>
+		public ibq42d d(int A_0) {
+			ibq42d cy = acq.b(A_0, ibq42d.a("ClassRef"));
+			return cy;
+		}
+
+		/// <summary>
+		/// Gets the billable status.
+		/// </summary>
+		/// <param name="A_0">The index of the line.</param>
+		/// <returns>The billable status.</returns>
+		public ibq42d h(int A_0) {
+			ibq42d cy = acq.e(A_0, ibq42d.a("BillableStatus"));
+			return cy;
+		}
+
+		/// <summary>
+		/// Sets  the identifier.
+		/// </summary>
+		public void j(ibq42d A_0)  {
+			ach.bp(A_0);
+		}
+
+		/// <summary>
+		/// Sets  the edit sequence.
+		/// </summary>
+		public void l(ibq42d A_0)  {
+			acl.bp(A_0);
+		}
+
+		/// <summary>
+		/// Sets  the transaction date.
+		/// </summary>
+		public void m(ibq42d A_0)  {
+			acm.b(A_0);
+		}
+
+		/// <summary>
+		/// Sets  the memo.
+		/// </summary>
+		public void k(ibq42d A_0)  {
+			acn.b(A_0);
+		}
+
+		/// <summary>
+		/// Sets  the reference number.
+		/// </summary>
+		public void i(ibq42d A_0)  {
+			acp.b(A_0);
+		}
+
+		public void i(int A_0)  {
+			acq.a(A_0);
+		}
+
+		/// <summary>
+		/// Sets  the account reference.
+		/// </summary>
+		public void h(int A_0, ibq42d A_1)  {
+			acq.d(A_0, ibq42d.a("AccountRef"), A_1);
+		}
+
+		/// <summary>
+		/// Sets  the amount.
+		/// </summary>
+		public void a(int A_0, int A_1)  {
+			acq.b(A_0, ibq42d.a("Amount"), A_1);
+		}
+
+		/// <summary>
+		/// Sets  the memo.
+		/// </summary>
+		public void f(int A_0, ibq42d A_1)  {
+			acq.a(A_0, ibq42d.a("Memo"), A_1);
+		}
+
+		/// <summary>
+		/// Sets  the customer reference.
+		/// </summary>
+		public void g(int A_0, ibq42d A_1)  {
+			acq.d(A_0, ibq42d.a("CustomerRef"), A_1);
+		}
+
+		/// <summary>
+		/// Sets the class ref.
+		/// </summary>
+		/// <param name="A_0">The index.</param>
+		/// <param name="A_1">The value.</param>
+		public void c(int A_0, ibq42d A_1) {
+			acq.d(A_0, ibq42d.a("ClassRef"), A_1);
+		}
+
+		/// <summary>
+		/// Sets  the old account reference.
+		/// </summary>
+		public void b(int A_0, ibq42d A_1)  {
+			acq.f(A_0, ibq42d.a("AccountRef"), A_1);
+		}
+
+		/// <summary>
+		/// Sets  the old customer reference.
+		/// </summary>
+		public void d(int A_0, ibq42d A_1)  {
+			acq.f(A_0, ibq42d.a("CustomerRef"), A_1);
+		}
+
+		/// <summary>
+		/// Sets the old class ref.
+		/// </summary>
+		/// <param name="A_0">The index.</param>
+		/// <param name="A_1">The value.</param>
+		public void a(int A_0, ibq42d A_1) {
+			acq.f(A_0, ibq42d.a("ClassRef"), A_1);
+		}
+
+		/// <summary>
+		/// Sets the billable status.
+		/// </summary>
+		/// <param name="A_0">The index of the line.</param>
+		/// <param name="A_1">The billable status.</param>
+		public void e(int A_0, ibq42d A_1) {
+			acq.a(A_0, ibq42d.a("BillableStatus"), A_1);
+		}
+
+		// Sets the value of the field A_1 in the list named by A_0
+		internal override void dg(ibq42d A_0, ibq42d A_1, ibq42d A_2, int A_3)  {
+			if (A_0.c("Expenses"))  {
+				acq.e(A_3, A_1, A_2);
+			}
+			else  {
+				base.dg(A_0, A_1, A_2, A_3);
+			}
+		}
+
+		// Gets  the value of the specified field.
+		internal override ibq42d dh(ibq42d A_0, ibq42d A_1, int A_2)  {
+			ibq42d result;
+			if (A_0.c("Expenses"))  {
+				try  {
+					result = acq.a(A_2, A_1);
+				}
+				catch (ibq42cx)  {
+					result = acq.c(A_2, A_1);
+				}
+			}
+			else  {
+				result = base.dh(A_0, A_1, A_2);
+			}
+			return result;
+		}
+	}
+}

@@ -1,0 +1,453 @@
+namespace nsoftware.core
+{
+    using nsoftware.core.j2cs;
+    
+    internal class ibq42ds : ibq42fa
+    {
+        override internal nsoftware.core.j2cs.ibq42d dz()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = nsoftware.core.j2cs.ibq42d.a("Vendor");
+            return s;
+        }
+        override protected internal void d0()
+        {
+            this.k = new nsoftware.core.ibq42do[29];
+            this.l = 29;
+            this.af = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Id"), nsoftware.core.j2cs.ibq42d.a("ListID"), 2, 0, 2);
+            this.ag = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("TimeCreated"), nsoftware.core.j2cs.ibq42d.a("TimeCreated"), 2, 2, 0);
+            this.ah = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("TimeModified"), nsoftware.core.j2cs.ibq42d.a("TimeModified"), 2, 2, 0);
+            this.ai = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("EditSequence"), nsoftware.core.j2cs.ibq42d.a("EditSequence"), 2, 0, 2, 16);
+            this.aj = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("VendorName"), nsoftware.core.j2cs.ibq42d.a("Name"), 0, 1, 2, 41);
+            this.ak = new nsoftware.core.ibq42e5(this, true, nsoftware.core.j2cs.ibq42d.a("IsActive"), nsoftware.core.j2cs.ibq42d.a("IsActive"), 1, 1, 2);
+            this.al = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("CompanyName"), nsoftware.core.j2cs.ibq42d.a("CompanyName"), 1, 1, 2, 41);
+            this.am = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Salutation"), nsoftware.core.j2cs.ibq42d.a("Salutation"), 1, 1, 2, 15);
+            this.an = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("FirstName"), nsoftware.core.j2cs.ibq42d.a("FirstName"), 1, 1, 2, 25);
+            this.ao = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("MiddleInitial"), nsoftware.core.j2cs.ibq42d.a("MiddleName"), 1, 1, 2, 5);
+            this.ap = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("LastName"), nsoftware.core.j2cs.ibq42d.a("LastName"), 1, 1, 2, 25);
+            this.aq = new nsoftware.core.ibq42er(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Address"), nsoftware.core.j2cs.ibq42d.a("VendorAddress"), 3, 1, 2);
+            this.ar = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Phone"), nsoftware.core.j2cs.ibq42d.a("Phone"), 1, 1, 2, 21);
+            this.@as = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("AltPhone"), nsoftware.core.j2cs.ibq42d.a("AltPhone"), 1, 1, 2, 21);
+            this.at = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Fax"), nsoftware.core.j2cs.ibq42d.a("Fax"), 1, 1, 2, 21);
+            this.au = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Email"), nsoftware.core.j2cs.ibq42d.a("Email"), 1, 1, 2, 99);
+            this.av = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("SeparateContact"), nsoftware.core.j2cs.ibq42d.a("Contact"), 1, 1, 2, 41);
+            this.aw = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("AltContactName"), nsoftware.core.j2cs.ibq42d.a("AltContact"), 1, 1, 2, 41);
+            this.ax = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("NameOnCheck"), nsoftware.core.j2cs.ibq42d.a("NameOnCheck"), 1, 1, 2, 41);
+            this.ay = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("AccountNumber"), nsoftware.core.j2cs.ibq42d.a("AccountNumber"), 1, 1, 2, 99);
+            this.a0 = new nsoftware.core.ibq42a8(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("VendorType"), nsoftware.core.j2cs.ibq42d.a("VendorTypeRef"), 1, 1, 2);
+            this.a1 = new nsoftware.core.ibq42a8(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Terms"), nsoftware.core.j2cs.ibq42d.a("TermsRef"), 1, 1, 2);
+            this.a2 = new nsoftware.core.ibq42gl(this, 0, nsoftware.core.j2cs.ibq42d.a("CreditLimit"), nsoftware.core.j2cs.ibq42d.a("CreditLimit"), 1, 1, 2);
+            this.a3 = new nsoftware.core.ibq42dm(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("TaxIdentity"), nsoftware.core.j2cs.ibq42d.a("VendorTaxIdent"), 3, 1, 2);
+            this.a4 = new nsoftware.core.ibq42e5(this, false, nsoftware.core.j2cs.ibq42d.a("EligibleFor1099"), nsoftware.core.j2cs.ibq42d.a("IsVendorEligibleFor1099"), 1, 1, 2);
+            this.a5 = new nsoftware.core.ibq42gl(this, 0, nsoftware.core.j2cs.ibq42d.a("Balance"), nsoftware.core.j2cs.ibq42d.a("Balance"), 2, 2, 2);
+            this.a6 = new nsoftware.core.ibq42gl(this, 0, nsoftware.core.j2cs.ibq42d.a("OpeningBalance"), nsoftware.core.j2cs.ibq42d.a("OpenBalance"), 1, 2, 2);
+            this.a7 = new nsoftware.core.ibq42co(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("OpeningBalanceDate"), nsoftware.core.j2cs.ibq42d.a("OpenBalanceDate"), 1, 2, 2);
+            this.az = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Notes"), nsoftware.core.j2cs.ibq42d.a("Notes"), 1, 1, 2);
+            this.ae = new nsoftware.core.ibq42ey(this.av, this.am, this.an, this.ao, this.ap);
+            this.ak.s(nsoftware.core.j2cs.ibq42d.a("3.0"));
+            this.a0.s(nsoftware.core.j2cs.ibq42d.a("3.0"));
+            this.a1.s(nsoftware.core.j2cs.ibq42d.a("3.0"));
+            this.a2.s(nsoftware.core.j2cs.ibq42d.a("3.0"));
+            this.a3.s(nsoftware.core.j2cs.ibq42d.a("3.0"));
+            this.a4.s(nsoftware.core.j2cs.ibq42d.a("3.0"));
+            this.a4.q(nsoftware.core.j2cs.ibq42d.a("IsVendorEligibleForT4A"));
+            this.k[0] = this.af;
+            this.k[1] = this.ag;
+            this.k[2] = this.ah;
+            this.k[3] = this.ai;
+            this.k[4] = this.aj;
+            this.k[5] = this.ak;
+            this.k[6] = this.al;
+            this.k[7] = this.am;
+            this.k[8] = this.an;
+            this.k[9] = this.ao;
+            this.k[10] = this.ap;
+            this.k[11] = this.aq;
+            this.k[12] = this.ar;
+            this.k[13] = this.@as;
+            this.k[14] = this.at;
+            this.k[15] = this.au;
+            this.k[16] = this.av;
+            this.k[17] = this.aw;
+            this.k[18] = this.ax;
+            this.k[19] = this.ay;
+            this.k[21] = this.a0;
+            this.k[22] = this.a1;
+            this.k[23] = this.a2;
+            this.k[24] = this.a3;
+            this.k[25] = this.a4;
+            this.k[26] = this.a5;
+            this.k[27] = this.a6;
+            this.k[28] = this.a7;
+            this.k[20] = this.az;
+        }
+        public ibq42ds(object A_0, object A_1) : 
+                base(A_1)
+        {
+            if ((object)(A_0 as ibq42e2) != null)
+            {
+                this.bo = (nsoftware.core.ibq42e2)A_0;
+            }
+            this.d0();
+        }
+        public nsoftware.core.j2cs.ibq42d e()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.ai.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d ad()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.af.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d f()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.aj.a();
+            return s;
+        }
+        public bool w()
+        {
+            bool s;
+            s = this.ak.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d s()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.al.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d h()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.ae.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d b()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.aw.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d k()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.ax.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d n()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.aq.c();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d ab()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.ar.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d i()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.@as.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d z()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.at.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d m()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.au.a();
+            return s;
+        }
+        public int o()
+        {
+            int s;
+            s = this.a5.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d c()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.a3.a();
+            return s;
+        }
+        public bool d()
+        {
+            bool s;
+            s = this.a4.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d t()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.ay.a();
+            return s;
+        }
+        public int l()
+        {
+            int s;
+            s = this.a2.a();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d q()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.a0.b();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d r()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.a0.c();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d p()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.a1.b();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d j()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.a1.c();
+            return s;
+        }
+        public nsoftware.core.j2cs.ibq42d g()
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            s = this.az.a();
+            return s;
+        }
+        public void s(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.af.bp(A_0);
+        }
+        public void t(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.ai.bp(A_0);
+        }
+        public void a(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.aj.b(A_0);
+        }
+        public void b(bool A_0)
+        {
+            this.ak.a(A_0);
+        }
+        public void k(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.al.b(A_0);
+        }
+        public void l(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.ae.a(A_0);
+        }
+        public void g(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.aw.b(A_0);
+        }
+        public void h(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.ax.b(A_0);
+        }
+        public void d(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.aq.j(A_0);
+        }
+        public void f(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.ar.b(A_0);
+        }
+        public void n(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.@as.b(A_0);
+        }
+        public void r(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.at.b(A_0);
+        }
+        public void p(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.au.b(A_0);
+        }
+        public void o(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.a3.b(A_0);
+        }
+        public void a(bool A_0)
+        {
+            this.a4.a(A_0);
+        }
+        public void c(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.ay.b(A_0);
+        }
+        public void a(int A_0)
+        {
+            this.a2.a(A_0);
+        }
+        public void i(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.a0.a(A_0);
+        }
+        public void m(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.a0.b(A_0);
+        }
+        public void q(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.a1.a(A_0);
+        }
+        public void j(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.a1.b(A_0);
+        }
+        public void b(nsoftware.core.j2cs.ibq42d A_0)
+        {
+            this.az.bp(A_0);
+        }
+        override protected internal void bq(int A_0)
+        {
+            if (this.a4.a() && !this.aq.k())
+            {
+                throw new ibq42cx(109);
+            }
+        }
+        override protected internal int df(int A_0, int A_1)
+        {
+            int s;
+            switch (A_0)
+            {
+                case 11:
+                    s = this.a4.a() ? 0 : 1;
+                    break;
+                case 24:
+                    s = this.a4.a() && this.bp() ? 0 : 1;
+                    break;
+                default:
+                    throw new ibq42cx(904, nsoftware.core.j2cs.ibq42d.a(new System.Text.StringBuilder("Internal error: Unknown usage for field ").Append(A_0).ToString()));
+
+            }
+            return s;
+        }
+        override protected internal void d1(int A_0, int A_1)
+        {
+            if (A_0 == -1)
+            {
+                this.ae.b(A_1);
+            }
+            else
+            {
+                throw new ibq42cx(902, nsoftware.core.j2cs.ibq42d.a(new System.Text.StringBuilder("Invalid field index ").Append(A_0).ToString()));
+            }
+        }
+        override protected internal nsoftware.core.j2cs.ibq42d d2(int A_0)
+        {
+            nsoftware.core.j2cs.ibq42d s;
+            switch (A_0)
+            {
+                case -1:
+                    s = nsoftware.core.j2cs.ibq42d.a("ContactName");
+                    break;
+                default:
+                    s = nsoftware.core.j2cs.ibq42d.a("Unknown");
+                    break;
+
+            }
+            return s;
+        }
+        internal ibq42ey ae;
+        internal ibq42q af;
+        internal ibq42q ag;
+        internal ibq42q ah;
+        internal ibq42q ai;
+        internal ibq42q aj;
+        internal ibq42e5 ak;
+        internal ibq42q al;
+        internal ibq42q am;
+        internal ibq42q an;
+        internal ibq42q ao;
+        internal ibq42q ap;
+        internal ibq42er aq;
+        internal ibq42q ar;
+        internal ibq42q @as;
+        internal ibq42q at;
+        internal ibq42q au;
+        internal ibq42q av;
+        internal ibq42q aw;
+        internal ibq42q ax;
+        internal ibq42q ay;
+        internal ibq42q az;
+        internal ibq42a8 a0;
+        internal ibq42a8 a1;
+        internal ibq42gl a2;
+        internal ibq42dm a3;
+        internal ibq42e5 a4;
+        internal ibq42gl a5;
+        internal ibq42gl a6;
+        internal ibq42co a7;
+        private const int ContactNameIndex = -1
+            ;
+        private const int IdIndex = 0
+            ;
+        private const int TimeCreatedIndex = 1
+            ;
+        private const int TimeModifiedIndex = 2
+            ;
+        private const int EditSequenceIndex = 3
+            ;
+        private const int VendorNameIndex = 4
+            ;
+        private const int IsActiveIndex = 5
+            ;
+        private const int CompanyNameIndex = 6
+            ;
+        private const int SalutationIndex = 7
+            ;
+        private const int FirstNameIndex = 8
+            ;
+        private const int MiddleInitialIndex = 9
+            ;
+        private const int LastNameIndex = 10
+            ;
+        private const int AddressIndex = 11
+            ;
+        private const int PhoneIndex = 12
+            ;
+        private const int AltPhoneIndex = 13
+            ;
+        private const int FaxIndex = 14
+            ;
+        private const int EmailIndex = 15
+            ;
+        private const int SeparateContactIndex = 16
+            ;
+        private const int AltContactNameIndex = 17
+            ;
+        private const int NameOnCheckIndex = 18
+            ;
+        private const int AccountNumberIndex = 19;
+        private const int NotesIndex = 20;
+        private const int VendorTypeIndex = 21
+            ;
+        private const int TermsIndex = 22;
+        private const int CreditLimitIndex = 23;
+        private const int TaxIdentityIndex = 24
+            ;
+        private const int EligibleFor1099Index = 25;
+        private const int BalanceIndex = 26
+            ;
+        private const int OpeningBalanceIndex = 27;
+        private const int OpeningBalanceDateIndex = 28;
+    }
+}

@@ -1,0 +1,285 @@
+using nsoftware.core.j2cs;
+using nsoftware.core;
+
+//
+// Invoice
+//
+namespace nsoftware.core
+{
+  internal class ibq42es : ibq42gu
+  {
+    private const int Field0Index = 0;
+    private const int Field1Index = 1;
+    private const int Field2Index = 2;
+    private const int Field3Index = 3;
+    private const int Field4Index = 4;
+    private const int Field5Index = 5;
+    private const int Field6Index = 6;
+    private const int Field7Index = 7;
+    private const int TemplateIndex = 8;
+    private const int Field9Index = 9;
+    private const int Field10Index = 10;
+    private const int Field11Index = 11;
+    private const int Field12Index = 12;
+    private const int Field13Index = 13;
+    private const int IsFinanceChargeIndex = 14;
+    private const int Field15Index = 15;
+    private const int Field16Index = 16;
+    private const int Field17Index = 17;
+    private const int Field18Index = 18;
+    private const int Field19Index = 19;
+    private const int Field20Index = 20;
+    private const int Field21Index = 21;
+    private const int Field22Index = 22;
+    private const int Field23Index = 23;
+    private const int Field24Index = 24;
+    private const int Field25Index = 25;
+    private const int AppliedAmountIndex = 26;
+    private const int BalanceRemainingIndex = 27;
+    private const int Field28Index = 28;
+    private const int Field29Index = 29;
+    private const int Field30Index = 30;
+    private const int IsToBeEmailedIndex = 31;
+    private const int Field32Index = 32;
+    private const int SuggestedDiscountAmountIndex = 33;
+    private const int SuggestedDiscountDateIndex = 34;
+    private const int OtherIndex = 35;
+    private const int LinkToTxnIdIndex = 36;
+    private const int ItemsIndex = 37;
+    private const int LinkedTxnListIndex = 38;
+    private const int IsPaidIndex = 39;
+    private const int Tax1TotalIndex = 40;
+    private const int Tax2TotalIndex = 41;
+    private const int ExchangeRateIndex = 42;
+    private const int FieldCount = 43;
+    internal ibq42gl @as;
+    internal ibq42gl at;
+    internal ibq42e5 au;
+    internal ibq42gl av;
+    internal ibq42co aw;
+    internal ibq42e5 ax;
+    internal ibq42q ay;
+    internal ibq42q az;
+    internal ibq42e5 a0;
+    internal override ibq42d dz()
+    {
+      ibq42d result = ibq42d.a("Invoice");
+      return result;
+    }
+
+    internal override int dd()
+    {
+      int result = ItemsIndex;
+      return result;
+    }
+
+    internal override int dc()
+    {
+      int result = -1;
+      return result;
+    }
+
+    protected internal override void d0()
+    {
+      base.d0();
+      k = new ibq42do[FieldCount];
+      l = FieldCount;
+      @as = new ibq42gl(this, 0, ibq42d.a("AppliedAmount"), ibq42d.a("AppliedAmount"), 2, 2, 0);
+      at = new ibq42gl(this, 0, ibq42d.a("BalanceRemaining"), ibq42d.a("BalanceRemaining"), 2, 2, 0);
+      au = new ibq42e5(this, false, ibq42d.a("IsFinanceCharge"), ibq42d.a("IsFinanceCharge"), 2, 2, 2);
+      av = new ibq42gl(this, 0, ibq42d.a("SuggestedDiscountAmount"), ibq42d.a("SuggestedDiscountAmount"), 2, 2, 0);
+      aw = new ibq42co(this, ibq42d.a(""), ibq42d.a("SuggestedDiscountDate"), ibq42d.a("SuggestedDiscountDate"), 2, 2, 0);
+      acf = new ibq42cv(this, ibq42d.a("LinkedTxnList"), ibq42d.a("LinkedTxn"), 2, 2, 0);
+      ax = new ibq42e5(this, false, ibq42d.a("IsPaid"), ibq42d.a("IsPaid"), 2, 2, 0);
+      acg = new ibq42a8(this, ibq42d.a(""), ibq42d.a("Template"), ibq42d.a("TemplateRef"), 1, 1, 2);
+      ay = new ibq42q(this, ibq42d.a(""), ibq42d.a("LinkToTxnID"), ibq42d.a("LinkToTxnID"), 1, 2, 2);
+      az = new ibq42q(this, ibq42d.a(""), ibq42d.a("Other"), ibq42d.a("Other"), 1, 1, 2);
+      a0 = new ibq42e5(this, false, ibq42d.a("IsToBeEmailed"), ibq42d.a("IsToBeEmailed"), 1, 1, 2);
+      ay.r(ibq42d.a("6.0"));
+      az.r(ibq42d.a("6.0"));
+      a0.r(ibq42d.a("6.0"));
+      k[LinkToTxnIdIndex] = ay;
+      k[OtherIndex] = az;
+      k[IsToBeEmailedIndex] = a0;
+      acg.r(ibq42d.a("3.0"));
+      ((ibq42ct)ace).c(ibq42d.a("InvoiceLine"));
+      ((ibq42ct)ace).d(ibq42d.a("InvoiceLineGroup"));
+      ((ibq42ct)ace).a = true;
+      this.k[Field0Index] = ady;
+      this.k[Field1Index] = aea;
+      this.k[Field2Index] = ((ibq42a5)this).d;
+      this.k[Field3Index] = base.e;
+      this.k[Field4Index] = adz;
+      this.k[Field5Index] = ((ibq42a5)this).f;
+      this.k[Field7Index] = aes;
+      this.k[Field10Index] = ((ibq42a5)this).g;
+      this.k[Field9Index] = aeb;
+      this.k[Field20Index] = aec;
+      this.k[Field17Index] = aed;
+      this.k[ItemsIndex] = ace;
+      this.k[Field12Index] = aee;
+      this.k[Field11Index] = aef;
+      this.k[Field21Index] = aeg;
+      this.k[Field22Index] = aeh;
+      this.k[Field23Index] = aei;
+      this.k[Field25Index] = aej;
+      this.k[AppliedAmountIndex] = @as;
+      this.k[BalanceRemainingIndex] = at;
+      this.k[Field28Index] = aek;
+      this.k[Field29Index] = ael;
+      this.k[Field30Index] = aem;
+      this.k[Field18Index] = aen;
+      this.k[Field13Index] = aev;
+      this.k[IsFinanceChargeIndex] = au;
+      this.k[Field15Index] = aet;
+      this.k[Field16Index] = aeu;
+      this.k[SuggestedDiscountAmountIndex] = av;
+      this.k[SuggestedDiscountDateIndex] = aw;
+      this.k[Field32Index] = aeo;
+      this.k[Field24Index] = aep;
+      this.k[Field19Index] = aeq;
+      this.k[Field6Index] = aer;
+      this.k[LinkedTxnListIndex] = acf;
+      this.k[IsPaidIndex] = ax;
+      this.k[Tax1TotalIndex] = ((ibq42b)this).b;
+      this.k[Tax2TotalIndex] = ((ibq42b)this).c;
+      this.k[ExchangeRateIndex] = abr;
+      this.k[TemplateIndex] = acg;
+    }
+
+    public ibq42es(object owner, object parent) : base(parent)
+    {
+      if (owner is ibq42f5)
+      {
+        bo = (ibq42f5)owner;
+      }
+
+      d0();
+    }
+
+    protected internal override void cz()
+    {
+      if (!ar(ibq42d.a("2.1")))
+      {
+        throw new ibq42cx(752, ibq42d.a("QBXMLVersion must be 2.1 or higher to modify invoices."));
+      }
+    }
+
+    public int e()
+    {
+      int result = @as.a();
+      return result;
+    }
+
+    public int b()
+    {
+      int result = at.a();
+      return result;
+    }
+
+    public bool d()
+    {
+      bool result = au.a();
+      return result;
+    }
+
+    public bool c()
+    {
+      bool result = ax.a();
+      return result;
+    }
+
+    public void a(bool value)
+    {
+      au.b(value);
+    }
+  }
+
+  internal class ibq42eb : ibq42bo
+  {
+    internal ibq42eb(object parent, ibq42d name, ibq42d tagName, int option1, int option2, int option3) : base(parent, name, tagName, option1, option2, option3)
+    {
+    }
+
+    protected internal override ibq42d c4()
+    {
+      ibq42d result = ibq42d.a(ibq42d.a(ibq42d.a("<"), ac()), ibq42d.a(">"));
+      return result;
+    }
+
+    protected internal override ibq42d c5()
+    {
+      ibq42d result = ibq42d.a(ibq42d.a(ibq42d.a("</"), ac()), ibq42d.a(">"));
+      return result;
+    }
+
+    protected internal override ibq42d c6()
+    {
+      ibq42d result = c4();
+      return result;
+    }
+
+    protected internal override ibq42d c7()
+    {
+      ibq42d result = c5();
+      return result;
+    }
+
+    internal override ibq42d c3()
+    {
+      ibq42d result = ac();
+      return result;
+    }
+
+    internal override bool ds()
+    {
+      bool result = p() > 0;
+      return result;
+    }
+  }
+
+  internal class ibq42d0 : ibq42bo
+  {
+    internal ibq42d0(object parent, ibq42d name, ibq42d tagName, int option1, int option2, int option3) : base(parent, name, tagName, option1, option2, option3)
+    {
+      a(ibq42br.aa, ibq42d.a("FullName"), ibq42d.a("FullName"), 1, 1, 2, 0);
+      a(ibq42br.aa, ibq42d.a("Id"), ibq42d.a("ListID"), 1, 1, 2, 0);
+    }
+
+    protected internal override ibq42d c4()
+    {
+      ibq42d result = ibq42d.a("<ItemSalesTaxRef>");
+      return result;
+    }
+
+    protected internal override ibq42d c5()
+    {
+      ibq42d result = ibq42d.a("</ItemSalesTaxRef>");
+      return result;
+    }
+
+    protected internal override ibq42d c6()
+    {
+      ibq42d result = c4();
+      return result;
+    }
+
+    protected internal override ibq42d c7()
+    {
+      ibq42d result = c5();
+      return result;
+    }
+
+    internal override ibq42d c3()
+    {
+      ibq42d result = ibq42d.a("ItemSalesTaxRef");
+      return result;
+    }
+
+    internal override bool ds()
+    {
+      bool result = p() > 0 && (k(0, ibq42d.a("FullName")) || k(0, ibq42d.a("ListID")));
+      return result;
+    }
+  }
+}

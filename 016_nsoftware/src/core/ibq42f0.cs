@@ -1,0 +1,8 @@
+namespace nsoftware.core {
+internal abstract class ibq42f0 : ibq42a7 {
+    public ibq42f0() : base(new object()) {
+    }
+
+}
+
+}

@@ -1,0 +1,8 @@
+namespace nsoftware.core {
+internal abstract class ibq42fj : ibq42a5 {
+    public ibq42fj() : base(new object()) {
+    }
+
+}
+
+}

@@ -1,0 +1,250 @@
+namespace nsoftware.core
+{
+   using nsoftware.core.j2cs;
+
+   	abstract class ibq42r:ibq42b
+	{
+		internal ibq42fx ace;
+		public ibq42a8 acg;
+		public ibq42r(object parent):base(parent){
+		}
+
+		public int ax(){
+			return ace.p();
+		}
+		public ibq42d x(int index){
+			return ace.h(index,ibq42d.a("ItemRef"));
+		}
+		public ibq42d l(int index){
+			return ace.h(index,ibq42d.a("ItemGroupRef"));
+		}
+		public ibq42d aq(int index){
+			return ace.e(index,ibq42d.a("Desc"));
+		}
+		public int ap(int index){
+			return ace.i(index,ibq42d.a("Quantity"));
+		}
+		public int ag(int index){
+			return ace.j(index,ibq42d.a("Cost"));
+		}
+		public int ao(int index){
+			return ace.d(index,ibq42d.a("Amount"));
+		}
+		public ibq42d al(int index){
+			return ace.h(index,ibq42d.a("CustomerRef"));
+		}
+		public ibq42d aa(int index){
+			return ace.h(index,ibq42d.a("ClassRef"));
+		}
+		public ibq42d af(int index){
+			return ace.e(index,ibq42d.a("BillableStatus"));
+		}
+
+
+		public void n(int count){
+			ace.a(count);
+		}
+		public void t(int index, ibq42d value){
+			ace.d(index, ibq42d.a("ItemRef"), value);
+		}
+		public void w(int index, ibq42d value){
+			ace.d(index, ibq42d.a("ItemGroupRef"), value);
+		}
+		public void j(int index, ibq42d value){
+			ace.a(index, ibq42d.a("Desc"), value);
+		}
+		public void b(int index, int value){
+			ace.a(index, ibq42d.a("Quantity"), value);
+		}
+		public void g(int index, int value){
+			ace.c(index, ibq42d.a("Cost"), value);
+		}
+		public void e(int index, int value){
+			ace.b(index, ibq42d.a("Amount"), value);
+		}
+		public void m(int index, ibq42d value){
+			ace.d(index, ibq42d.a("CustomerRef"), value);
+		}
+		public void k(int index, ibq42d value){
+			ace.d(index, ibq42d.a("ClassRef"), value);
+		}
+		public void q(int index, ibq42d value){
+			ace.d(index, ibq42d.a("SalesTaxCodeRef"), value);
+		}
+		public void r(int index, ibq42d value){
+			ace.a(index, ibq42d.a("BillableStatus"), value);
+		}
+		public ibq42d y(int index){
+			return ace.h(index,ibq42d.a("SalesTaxCodeRef"));
+		}
+		public ibq42d r(int index){
+			return ace.b(index,ibq42d.a("ItemRef"));
+		}
+		public ibq42d u(int index){
+			return ace.b(index,ibq42d.a("ItemGroupRef"));
+		}
+		public ibq42d q(int index){
+			return ace.b(index,ibq42d.a("CustomerRef"));
+		}
+		public ibq42d ak(int index){
+			return ace.b(index,ibq42d.a("ClassRef"));
+		}
+		public ibq42d am(int index){
+			return ace.b(index,ibq42d.a("SalesTaxCodeRef"));
+		}
+		public void l(int index, ibq42d value){
+			ace.f(index, ibq42d.a("ItemRef"), value);
+		}
+		public void o(int index, ibq42d value){
+			ace.f(index, ibq42d.a("ItemGroupRef"), value);
+		}
+		public void u(int index, ibq42d value){
+			ace.f(index, ibq42d.a("CustomerRef"), value);
+		}
+		public void n(int index, ibq42d value){
+			ace.f(index, ibq42d.a("ClassRef"), value);
+		}
+		public void v(int index, ibq42d value){
+			ace.f(index, ibq42d.a("SalesTaxCodeRef"), value);
+		}
+		public void c(int index, int value){
+			ace.c(index,ibq42d.a("Rate"),value);
+			ace.b(index,ibq42d.a("RatePercent"),ibq42d.a(""));
+			ace.f(index, ibq42d.a("PriceLevelRef"), ibq42d.a(""));
+			ace.d(index, ibq42d.a("PriceLevelRef"), ibq42d.a(""));
+		}
+		public void f(int index, int value){
+			ace.b(index,ibq42d.a("Rate"),ibq42d.a(""));
+			ace.a(index,ibq42d.a("RatePercent"),value);
+			ace.f(index, ibq42d.a("PriceLevelRef"), ibq42d.a(""));
+			ace.d(index, ibq42d.a("PriceLevelRef"), ibq42d.a(""));
+		}
+		public void i(int index, ibq42d value){
+			if(!ar(ibq42d.a("4.0"))){
+				throw new ibq42cx(752, ibq42d.a("QBXMLVersion must be 4.0 or higher to use Price Levels."));
+			}
+			ace.b(index,ibq42d.a("Rate"),ibq42d.a(""));
+			ace.b(index,ibq42d.a("RatePercent"),ibq42d.a(""));
+			ace.f(index, ibq42d.a("PriceLevelRef"), value);
+		}
+		public void p(int index, ibq42d value){
+			if(!ar(ibq42d.a("4.0"))){
+				throw new ibq42cx(752, ibq42d.a("QBXMLVersion must be 4.0 or higher to use Price Levels."));
+			}
+			ace.b(index,ibq42d.a("Rate"),ibq42d.a(""));
+			ace.b(index,ibq42d.a("RatePercent"),ibq42d.a(""));
+			ace.d(index, ibq42d.a("PriceLevelRef"), value);
+		}
+		public int an(int index){
+			return ace.j(index,ibq42d.a("Rate"));
+		}
+		public int m(int index){
+			return ace.i(index,ibq42d.a("RatePercent"));
+		}
+		public ibq42d ad(int index){
+			return ace.b(index,ibq42d.a("PriceLevelRef"));
+		}
+		public ibq42d ah(int index){
+			return ace.h(index,ibq42d.a("PriceLevelRef"));
+		}
+		public void s(int index, ibq42d value){
+			ace.a(index, ibq42d.a("ServiceDate"), value);
+		}
+		public ibq42d ab(int index){
+			return ace.e(index,ibq42d.a("ServiceDate"));
+		}
+
+		public void d(int index, int value){
+			ace.c(index,ibq42d.a("MarkupRate"),value);
+			ace.b(index,ibq42d.a("MarkupRatePercent"),ibq42d.a(""));
+		}
+		public int s(int index){
+			return ace.j(index,ibq42d.a("MarkupRate"));
+		}
+		public void h(int index, int value){
+			ace.b(index,ibq42d.a("MarkupRate"),ibq42d.a(""));
+			ace.a(index,ibq42d.a("MarkupRatePercent"),value);
+		}
+		public int w(int index){
+			return ace.i(index,ibq42d.a("MarkupRatePercent"));
+		}
+		public void a(int index, bool value){
+			ace.a(index, ibq42d.a("IsManuallyClosed"), value);
+		}
+		public bool ac(int index){
+			return ace.g(index,ibq42d.a("IsManuallyClosed"));
+		}
+		public int k(int index){
+			return ace.i(index, ibq42d.a("Invoiced"));
+		}
+
+
+		internal override void dg(ibq42d section, ibq42d name, ibq42d value, int index)
+		{
+			if(section.c("Items")){
+				ace.e(index, name, value);
+			}else{
+				base.dg(section, name, value, index);
+			}
+		}
+
+		internal override ibq42d dh(ibq42d section, ibq42d name, int index)
+		{
+			if(section.c("Items")){
+				try{
+					return ace.a(index, name);
+				}catch(ibq42cx){
+					return ace.c(index, name);
+				}
+			}else{
+				return base.dh(section, name, index);
+			}
+		}
+
+		public ibq42cv acf=null;
+
+		protected internal override void de(ibq42d data)
+		{
+			if(acf!=null){
+				acf.dq(data);
+			}
+			base.de(data);
+		}
+
+		public int ay(){
+			return acf.p();
+		}
+		public ibq42d ai(int index){
+			return acf.e(index,ibq42d.a(""));
+		}
+		public ibq42d aj(int index){
+			return acf.e(index,ibq42d.a("TxnType"));
+		}
+		public ibq42d ae(int index){
+			return acf.e(index,ibq42d.a("TxnDate"));
+		}
+		public ibq42d p(int index){
+			return acf.e(index,ibq42d.a("RefNumber"));
+		}
+		public ibq42d o(int index){
+			return acf.e(index,ibq42d.a("LinkType"));
+		}
+		public ibq42d v(int index){
+			return acf.e(index,ibq42d.a("Amount"));
+		}
+
+		protected internal override ibq42d dw(ibq42bg property)
+		{
+			if(property.a(ibq42d.a("ItemsAggregate"))){
+				if(property.a()){
+					return ace.g();
+				} else {
+					ace.b(property.b());
+				}
+ 			} else {
+ 				return base.dw(property);
+ 			}
+			return ibq42d.a("");
+		}
+	}
+}

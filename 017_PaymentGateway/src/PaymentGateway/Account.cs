@@ -1,0 +1,147 @@
+using System;
+namespace PaymentGateway
+{
+	/// <summary>
+	/// Bank account record: account and routing numbers, holder name, reference, and two small
+	/// integer codes, each held in range 0..1.
+	/// </summary>
+	internal sealed class Account : StringHelper, ICloneable
+	{
+		private int accountClass;
+
+		private int accountType;
+
+		public object Clone()
+		{
+			return this.MemberwiseClone();
+		}
+
+		public Account()
+			: this("", "", 0, 0, "", "")
+		{
+		}
+
+		public Account(string accountNumber, string routingNumber, int accountClass, int accountType)
+			: this(accountNumber, routingNumber, accountClass, accountType, "", "")
+		{
+		}
+
+		private TextBuffer holderName = new TextBuffer();
+
+		private TextBuffer routingNumber = new TextBuffer();
+
+		private TextBuffer reference = new TextBuffer();
+
+		private TextBuffer accountNumber = new TextBuffer();
+
+		/// <summary>
+		/// Every field goes through its setter, so out-of-range class or type codes throw here just
+		/// as they do after construction.
+		/// </summary>
+		public Account(string accountNumber, string routingNumber, int accountClass, int accountType, string reference, string holderName)
+			: base(new object())
+		{
+			this.SetAccountNumber(accountNumber);
+			this.SetRoutingNumber(routingNumber);
+			this.SetAccountClass(accountClass);
+			this.SetAccountType(accountType);
+			this.SetReference(reference);
+			this.SetHolderName(holderName);
+		}
+
+		public int SetHolderName(string value)
+		{
+			return this.holderName.P(value);
+		}
+
+		public int SetRoutingNumber(string value)
+		{
+			return this.routingNumber.P(value);
+		}
+
+		/// <summary>
+		/// Accepts only 0 or 1. For example, 2 or -1 throws error 503 and leaves the stored value
+		/// unchanged.
+		/// </summary>
+		public int SetAccountClass(int value)
+		{
+			bool flag = !(value >= 0 && value < 2);
+			if (flag)
+			{
+				throw new GatewayException(503, "Invalid AccountClass.");
+			}
+			accountClass = value;
+			return 0;
+		}
+
+		/// <summary>
+		/// Same 0..1 rule as the class code, and any other value throws error 503.
+		/// </summary>
+		public int SetAccountType(int value)
+		{
+			bool flag = !(value >= 0 && value < 2);
+			if (flag)
+			{
+				throw new GatewayException(503, "Invalid AccountType.");
+			}
+			accountType = value;
+			return 0;
+		}
+
+		public int SetReference(string value)
+		{
+			return this.reference.P(value);
+		}
+
+		public int SetAccountNumber(string value)
+		{
+			return this.accountNumber.P(value);
+		}
+
+		public string GetHolderName()
+		{
+			return this.holderName.K();
+		}
+
+		public string GetRoutingNumber()
+		{
+			return this.routingNumber.K();
+		}
+
+		public int GetAccountClass()
+		{
+			return accountClass;
+		}
+
+		public int GetAccountType()
+		{
+			return accountType;
+		}
+
+		public string GetReference()
+		{
+			return this.reference.K();
+		}
+
+		public string GetAccountNumber()
+		{
+			return this.accountNumber.K();
+		}
+
+		/// <summary>
+		/// Resets through the setters. The 0 codes passed here are inside the allowed range, so
+		/// Reset never throws.
+		/// </summary>
+		public int Reset()
+		{
+			int result = 0;
+			this.SetHolderName("");
+			this.SetRoutingNumber("");
+			this.SetAccountClass(0);
+			this.SetAccountType(0);
+			this.SetReference("");
+			this.SetAccountNumber("");
+			return result;
+		}
+	}
+}

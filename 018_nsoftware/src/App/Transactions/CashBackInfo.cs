@@ -1,0 +1,135 @@
+namespace App.Transactions      {
+/// <summary>
+/// Cash-back part of a deposit. Its children are the line id, account, memo and amount, in that
+/// order.
+/// </summary>
+internal sealed class CashBackInfo : CompositeField {
+  private TextField lineId;
+  private TextField memo;
+  private ReferenceField account;
+  private AmountField amount;
+
+
+
+
+  public CashBackInfo(object d, string h, string l, int y, int z, int aa) : base(d, h, l, y, z, aa) {
+    lineId = new TextField(d, "", "LineId", "TxnLineID", 2, 2, 0);
+    account = new ReferenceField(d, "", "Account", "AccountRef", 1, 1, 2);
+    memo = new TextField(d, "", "Memo", "Memo", 1, 1, 2);
+    amount = new AmountField(d, "", "Amount", "Amount", 1, 1, 2);
+    // The array holds exactly four children, and the count is rebuilt from 0 to 4 as each one is
+    // stored.
+    ChildCount = 0;
+    Children = new QbField[4];
+    Children[ChildCount++] = lineId;
+    Children[ChildCount++] = account;
+    Children[ChildCount++] = memo;
+    Children[ChildCount++] = amount;
+  }
+
+
+
+
+  /// <summary>
+  /// Only the account decides emptiness, so a memo or amount without an account counts as empty.
+  /// </summary>
+  internal override bool IsEmpty() {
+    return account.IsEmpty();
+  }
+
+
+
+
+  public string ClearPending() {
+    return account.t();
+  }
+
+
+
+
+  public string GetAccountFullName() {
+    return account.n();
+  }
+
+
+
+
+  public string Flag() {
+    return lineId.f();
+  }
+
+
+
+
+  public string GetMemo() {
+    return memo.f();
+  }
+
+
+
+
+  public string OwnerAllowsWrite() {
+    return amount.GetOwner();
+  }
+
+
+
+
+  public void GetChildValue(string d) {
+    account.SetIncludeMode(d);
+  }
+
+
+
+
+  public void SetAlternateValue(string d) {
+    account.b(d);
+  }
+
+
+
+
+  public void SetMemo(string d) {
+    memo.Q(d);
+  }
+
+
+
+
+  public void SetAmount(string d) {
+    amount.G(d);
+  }
+
+
+
+
+  /// <summary>
+  /// Add requests use the CashBackInfoAdd tags and modify requests use the CashBackInfoMod tags.
+  /// </summary>
+  public override string OpenTag() {
+    return "<CashBackInfoAdd>";
+  }
+
+
+
+
+  public override string CloseTag() {
+    return "</CashBackInfoAdd>";
+  }
+
+
+
+
+  public override string OpenModTag() {
+    return "<CashBackInfoMod>";
+  }
+
+
+
+
+  public override string CloseModTag() {
+    return "</CashBackInfoMod>";
+  }
+}
+
+}

@@ -1,0 +1,418 @@
+using System;
+namespace App.Transactions
+{
+	/// <summary>
+	/// One item line on a transaction, holding its item, inventory site and location, serial or lot
+	/// number, quantity, cost, amount and billing references.
+	/// </summary>
+	internal class ItemLine2 : AddModField, System.ICloneable
+	{
+		protected internal ReferenceField ItemRef;
+		protected internal ReferenceField InventorySiteRef;
+		protected internal ReferenceField InventorySiteLocationRef;
+		protected internal ReferenceField CustomerRef;
+		protected internal ReferenceField ClassRef;
+		protected internal ReferenceField SalesTaxCodeRef;
+		protected internal ReferenceField OverrideItemAccountRef;
+		protected internal TextField Description;
+		protected internal TextField SerialNumber;
+		protected internal TextField LotNumber;
+		protected internal AmountField Amount;
+		protected internal AmountField Cost;
+		protected internal EnumField BillableStatus;
+		protected internal LinkToTxn LinkToTxn;
+		
+		public ItemLine2()
+		{
+			// The base Initialize call takes the element name and three integer settings that
+			// every constructor here passes as 1, 1, 2.
+			this.Initialize("StandardItem", 1, 1, 2);
+		}
+		
+		public ItemLine2(System.String LineId)
+		{
+			this.Initialize("StandardItem", 1, 1, 2);
+			SetValue(LineId);
+			// Keeps the line id as the cached alternate as well as the value, so the line is
+			// created already tied to that id.
+			base.CachedAlternate = LineId;
+		}
+
+		public virtual System.Object Clone()
+		{
+			// The copy is shallow, so the clone and the original share the same field objects and
+			// a set on either one changes both.
+			return this.MemberwiseClone();
+		}
+		
+		protected internal override void  InitFields()
+		{
+			// The line id field is created with 2 and 0 where every other field here gets 1 and 1.
+			base.DateField = new TextField((System.Object) null, (System.String) "", "LineId", "TxnLineID", (System.Int32) 2, 0, 2);
+			this.ItemRef = new ReferenceField(null, (System.String) "", "Item", "ItemRef", (System.Int32) 1, 1, 2);
+			RefField = new ReferenceField(null, (System.String) "", "ItemGroup", "ItemGroupRef", (System.Int32) 1, 1, 2);
+			this.InventorySiteRef = new ReferenceField(null, (System.String) "", "InventorySiteRef", "InventorySiteRef", (System.Int32) 1, 1, 2);
+			this.InventorySiteLocationRef = new ReferenceField(null, (System.String) "", "InventorySiteLocationRef", "InventorySiteLocationRef", (System.Int32) 1, 1, 2);
+			SerialNumber = new TextField((System.Object) null, (System.String) "", "SerialNumber", "SerialNumber", (System.Int32) 1, 1, 2);
+			LotNumber = new TextField((System.Object) null, (System.String) "", "LotNumber", "LotNumber", (System.Int32) 1, 1, 2);
+			this.Description = new TextField((System.Object) null, (System.String) "", "Desc", "Desc", (System.Int32) 1, 1, 2);
+			SubRecord = new RateField((System.Object) null, (System.String) "", "Quantity", "Quantity", (System.Int32) 1, 1, 2);
+			base.ExtraField = new TextField((System.Object) null, (System.String) "", "UnitOfMeasure", "UnitOfMeasure", (System.Int32) 1, 1, 2);
+			Cost = new AmountField((System.Object) null, (System.String) "", "Cost", "Cost", (System.Int32) 1, 1, 2);
+			this.Amount = new AmountField((System.Object) null, (System.String) "", "Amount", "Amount", (System.Int32) 1, 1, 2);
+			this.CustomerRef = new ReferenceField(null, (System.String) "", "Customer", "CustomerRef", (System.Int32) 1, 1, 2);
+			this.ClassRef = new ReferenceField(null, (System.String) "", "Class", "ClassRef", (System.Int32) 1, 1, 2);
+			this.SalesTaxCodeRef = new ReferenceField(null, (System.String) "", "SalesTaxCode", "SalesTaxCodeRef", (System.Int32) 1, 1, 2);
+			// The extra trailing 3 matches the three options added below.
+			BillableStatus = new EnumField(null, 0, "BillableStatus", "BillableStatus", (System.Int32) 1, 1, 2, 3);
+			this.OverrideItemAccountRef = new ReferenceField(null, (System.String) "", "OverrideItemAccount", "OverrideItemAccountRef", (System.Int32) 1, 1, 2);
+			LinkToTxn = new LinkToTxn(null, "LinkToTxn", "LinkToTxn", (System.Int32) 1, 2, 2);
+			// Version gates: each field is bound to the qbXML version given here, from 2.0 for
+			// billable status and the account override up to 12.0 for the site location.
+			base.ExtraField.SetRequiredVersion((System.String) "7.0");
+			SalesTaxCodeRef.SetRequiredVersion((System.String) "6.0");
+			BillableStatus.SetRequiredVersion((System.String) "2.0");
+			OverrideItemAccountRef.SetRequiredVersion((System.String) "2.0");
+			LinkToTxn.SetRequiredVersion((System.String) "4.0");
+			InventorySiteRef.SetRequiredVersion((System.String) "10.0");
+			SerialNumber.SetRequiredVersion((System.String) "11.0");
+			LotNumber.SetRequiredVersion((System.String) "11.0");
+			InventorySiteLocationRef.SetRequiredVersion((System.String) "12.0");
+			// Billable status starts out excluded and is only written once a value is set for it.
+			BillableStatus.SetIncluded(false);
+			BillableStatus.AddOption((System.String) "Billable", (System.Int32) 1);
+			BillableStatus.AddOption((System.String) "NotBillable", (System.Int32) 2);
+			BillableStatus.AddOption((System.String) "HasBeenBilled", (System.Int32) 3);
+			base.ChildCount = 0;
+			// The array size must stay at least the number of children added below, which is 18
+			// here, or the next add throws IndexOutOfRangeException.
+			base.Children = new QbField[18];
+			// The order of this array is the element order written to the request, so reorder it
+			// only to match the schema order.
+			base.Children[base.ChildCount++] = base.DateField;
+			base.Children[base.ChildCount++] = this.ItemRef;
+			base.Children[base.ChildCount++] = RefField;
+			base.Children[base.ChildCount++] = this.InventorySiteRef;
+			base.Children[base.ChildCount++] = this.InventorySiteLocationRef;
+			base.Children[base.ChildCount++] = SerialNumber;
+			base.Children[base.ChildCount++] = LotNumber;
+			base.Children[base.ChildCount++] = this.Description;
+			base.Children[base.ChildCount++] = SubRecord;
+			base.Children[base.ChildCount++] = base.ExtraField;
+			base.Children[base.ChildCount++] = Cost;
+			base.Children[base.ChildCount++] = this.Amount;
+			base.Children[base.ChildCount++] = this.CustomerRef;
+			base.Children[base.ChildCount++] = this.ClassRef;
+			base.Children[base.ChildCount++] = SalesTaxCodeRef;
+			base.Children[base.ChildCount++] = BillableStatus;
+			base.Children[base.ChildCount++] = OverrideItemAccountRef;
+			base.Children[base.ChildCount++] = LinkToTxn;
+		}
+		
+		public System.String GetDefaultMode()
+		{
+			return this.ItemRef.GetRefName();
+		}
+		
+		public System.String OwnerAllowsQuery()
+		{
+			return this.ItemRef.GetRefFullName();
+		}
+		
+		public System.String GetInventorySiteName()
+		{
+			return this.InventorySiteRef.GetRefName();
+		}
+		
+		public System.String UsesElement()
+		{
+			return this.InventorySiteRef.GetRefFullName();
+		}
+		
+		public System.String GetInventorySiteLocationName()
+		{
+			return this.InventorySiteLocationRef.GetRefName();
+		}
+		
+		public System.String GetInventorySiteLocationFullName()
+		{
+			return this.InventorySiteLocationRef.GetRefFullName();
+		}
+		
+		public System.String IsPending()
+		{
+			return this.Description.GetText();
+		}
+		
+		public System.String MarkPending()
+		{
+			return this.SubRecord.GetRateText();
+		}
+		
+		public System.String ClearPending()
+		{
+			return base.ExtraField.GetText();
+		}
+		
+		public System.String GetClassName()
+		{
+			return this.ClassRef.GetRefName();
+		}
+		
+		public System.String GetClassFullName()
+		{
+			return this.ClassRef.GetRefFullName();
+		}
+		
+		public System.String GetAmount()
+		{
+			return this.Amount.GetOwner();
+		}
+
+		public System.String GetSalesTaxCodeName()
+		{
+			return this.SalesTaxCodeRef.GetRefName();
+		}
+		
+		public System.String GetSalesTaxCodeFullName()
+		{
+			return this.SalesTaxCodeRef.GetRefFullName();
+		}
+		
+		public System.String GetOverrideItemAccountName()
+		{
+			return this.OverrideItemAccountRef.GetRefName();
+		}
+		
+		public System.String GetOverrideItemAccountFullName()
+		{
+			return this.OverrideItemAccountRef.GetRefFullName();
+		}
+		
+		public System.String GetItemGroupName()
+		{
+			return RefField.GetRefName();
+		}
+		
+		public System.String GetItemGroupFullName()
+		{
+			return RefField.GetRefFullName();
+		}
+		
+		public int GetBillableStatus()
+		{
+			return BillableStatus.OwnerAllowsRead();
+		}
+		
+		public System.String GetCost()
+		{
+			return this.Cost.GetOwner();
+		}
+		
+		public System.String GetCustomerFullName()
+		{
+			return this.CustomerRef.GetRefFullName();
+		}
+		
+		public System.String GetCustomerName()
+		{
+			return this.CustomerRef.GetRefName();
+		}
+		
+		public System.String GetLinkToTxnId()
+		{
+			return this.LinkToTxn.GetTxnId();
+		}
+
+		public System.String GetLinkToTxnType()
+		{
+			// Reads the transaction line id of the link, despite the method name.
+			return this.LinkToTxn.GetTxnLineId();
+		}
+
+		public System.String GetSerialNumber()
+		{
+			return SerialNumber.GetText();
+		}
+		
+		public System.String GetLotNumber()
+		{
+			return LotNumber.GetText();
+		}
+		
+		public void  SetItemName(System.String ItemName)
+		{
+			EnsureEditable();
+			this.ItemRef.SetRefName(ItemName);
+		}
+		
+		public void  SetItemFullName(System.String ItemName)
+		{
+			EnsureEditable();
+			// The full-name setters go through SetIncludeMode, and the short-name setters go
+			// through SetRefName.
+			this.ItemRef.SetIncludeMode(ItemName);
+		}
+		
+		public void  SetInventorySiteName(System.String InventorySite)
+		{
+			EnsureEditable();
+			InventorySiteRef.SetRefName(InventorySite);
+		}
+
+		public void  GetChildValue(System.String InventorySite)
+		{
+			EnsureEditable();
+			InventorySiteRef.SetIncludeMode(InventorySite);
+		}
+		
+		public void  SetRequiredVersion(System.String InventorySiteLocation)
+		{
+			EnsureEditable();
+			this.InventorySiteLocationRef.SetRefName(InventorySiteLocation);
+		}
+		
+		public void  SetAlternateValue(System.String InventorySiteLocation)
+		{
+			EnsureEditable();
+			this.InventorySiteLocationRef.SetIncludeMode(InventorySiteLocation);
+		}
+		
+		/// <summary>
+		/// Description, quantity, unit of measure, item group and link setters skip the
+		/// EnsureEditable check, so they also work on lines that belong to a group.
+		/// </summary>
+		public void  SetDescription(System.String Desc)
+		{
+			this.Description.SetText(Desc);
+		}
+
+		public void  SetDateValue(System.String Quantity)
+		{
+			SubRecord.SetRateText(Quantity);
+		}
+
+		public void  SetElementName(System.String UnitOfMeasure)
+		{
+			base.ExtraField.SetText(UnitOfMeasure);
+		}
+		
+		public void  SetClassName(System.String Class)
+		{
+			EnsureEditable();
+			this.ClassRef.SetRefName(Class);
+		}
+		
+		public void  SetTagBase(System.String Class)
+		{
+			EnsureEditable();
+			this.ClassRef.SetIncludeMode(Class);
+		}
+		
+		public void  SetName(System.String Amount)
+		{
+			EnsureEditable();
+			this.Amount.SetAmount(Amount);
+		}
+
+		public void  SetSalesTaxCodeName(System.String SalesTaxCode)
+		{
+			EnsureEditable();
+			SalesTaxCodeRef.SetRefName(SalesTaxCode);
+		}
+		
+		public void  SetSalesTaxCodeFullName(System.String SalesTaxCode)
+		{
+			EnsureEditable();
+			SalesTaxCodeRef.SetIncludeMode(SalesTaxCode);
+		}
+		
+		public void  SetOverrideItemAccountName(System.String OverrideItemAccount)
+		{
+			EnsureEditable();
+			OverrideItemAccountRef.SetRefName(OverrideItemAccount);
+		}
+		
+		public void  SetOverrideItemAccountFullName(System.String OverrideItemAccount)
+		{
+			EnsureEditable();
+			OverrideItemAccountRef.SetIncludeMode(OverrideItemAccount);
+		}
+		
+		public void  SetItemGroupName(System.String ItemGroup)
+		{
+			RefField.SetRefName(ItemGroup);
+		}
+
+		public void  SetItemGroupFullName(System.String ItemGroup)
+		{
+			RefField.SetIncludeMode(ItemGroup);
+		}
+
+		public void  SetBillableStatus(int BillableStatus)
+		{
+			EnsureEditable();
+			this.BillableStatus.SetSelectedValue(BillableStatus);
+		}
+
+		public void  SetCost(System.String Cost)
+		{
+			EnsureEditable();
+			this.Cost.SetAmount(Cost);
+		}
+		
+		public void  SetCustomerFullName(System.String Customer)
+		{
+			EnsureEditable();
+			this.CustomerRef.SetIncludeMode(Customer);
+		}
+		
+		public void  SetCustomerName(System.String Customer)
+		{
+			EnsureEditable();
+			this.CustomerRef.SetRefName(Customer);
+		}
+
+		public void  SetLinkToTxnId(System.String LinkToTxn)
+		{
+			this.LinkToTxn.SetTxnId(LinkToTxn);
+		}
+
+		public void  SetLinkToTxnType(System.String LinkToTxn)
+		{
+			this.LinkToTxn.SetTxnLineId(LinkToTxn);
+		}
+
+		/// <summary>Sets the serial number and clears the lot number.</summary>
+		public void  SetSerialNumber(System.String serialNumber)
+		{
+			EnsureEditable();
+			// Serial and lot number exclude each other, so the lot number is cleared and dropped
+			// from output before the serial number is set.
+			LotNumber.SetIncluded(false);
+			LotNumber.SetRawText("");
+			SerialNumber.SetText(serialNumber);
+		}
+
+		/// <summary>Sets the lot number and clears the serial number.</summary>
+		public void  SetLotNumber(System.String LotNumber)
+		{
+			EnsureEditable();
+			// Mirrors SetSerialNumber, clearing the serial number first so that only one of the
+			// two is ever written.
+			SerialNumber.SetIncluded(false);
+			SerialNumber.SetRawText("");
+			this.LotNumber.SetText(LotNumber);
+		}
+
+		/// <summary>
+		/// Throws status 818 when the base UsesElement check is true, which is the case where the
+		/// message points to LineItemGroups for editing group lines.
+		/// </summary>
+		protected internal void  EnsureEditable()
+		{
+			if (base.UsesElement())
+				throw new QbStatus(818, "You must use the LineItemGroups component to edit group lines.");
+		}
+	}
+}

@@ -1,0 +1,63 @@
+using System;
+
+namespace App.Transactions {
+    /// <summary>
+    /// Keeps the rate as the caller's text. Parsing only checks the number format, and the original
+    /// spelling is written.
+    /// </summary>
+    internal sealed class RateField : QbField {
+        protected internal String rate, defaultRate;
+
+        internal RateField() {
+        }
+
+		internal RateField(Object owner, String initial, String name, String tagName, int requirement, int returnMode, int includeMode) : base(owner, name, tagName, requirement, returnMode, includeMode) {
+			this.rate = initial;
+			this.defaultRate = initial;
+		}
+
+		internal void IncludeAndSet(String newValue) {
+			SetIncluded(true);
+			AssignRate(newValue);
+		}
+
+		internal override void SetValue(String newValue) {
+			if (newValue == null || newValue.Equals("")) {
+				this.rate = "";
+			} else {
+				try {
+					// float.Parse uses the current culture, so "1.5" can be rejected where the
+					// decimal separator is ','.
+					float parsed = float.Parse(newValue);
+				} catch (FormatException) {
+					throw new QbStatus(108, "Internal Error: Failure to parse float " + newValue);
+				}
+				this.rate = newValue;
+			}
+		}
+
+		internal void AssignRate(String newValue) {
+			SetValue(newValue);
+		}
+
+		internal String GetRate() {
+			return this.rate;
+		}
+
+		internal new String IsPending() {
+			return this.defaultRate;
+		}
+
+		internal override String GetFormattedValue() {
+			return this.rate;
+		}
+
+		internal override bool IsEmpty() {
+			return !this.rate.Equals(this.defaultRate);
+		}
+
+		internal override String BuildXml() {
+			return "<" + GetTagName() + ">" + this.rate + "</" + GetTagName() + ">";
+		}
+    }
+}

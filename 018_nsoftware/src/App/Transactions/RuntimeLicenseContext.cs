@@ -1,0 +1,12 @@
+using System.ComponentModel;
+
+namespace App.Transactions {
+/// <summary>
+/// Reports design-time usage; the Deposit constructor installs it only around one Validate call.
+/// </summary>
+internal class RuntimeLicenseContext : LicenseContext {
+public RuntimeLicenseContext() {
+UsageMode = LicenseUsageMode.Designtime;
+}
+}
+}

@@ -1,0 +1,66 @@
+namespace App.Transactions
+{
+  using App.Transactions;
+  
+  internal abstract class VendorTransaction : ItemExpenseTransaction
+  {
+    
+    internal ReferenceField VendorRef;
+    
+    internal ReferenceField APAccountRef;
+    
+    public VendorTransaction(object owner) : 
+        base(owner)
+    {
+    }
+    
+    protected internal override void ResetState()
+    {
+      base.ResetState();
+      VendorRef = new ReferenceField(this, "", "Vendor", "VendorRef", 0, 1, 2);
+      APAccountRef = new ReferenceField(this, "", "APAccount", "APAccountRef", 1, 1, 2);
+      TxnDate = new DateField(this, "", "TransactionDate", "TxnDate", 0, 1, 2);
+      APAccountRef.SetRequiredVersion("2.0");
+    }
+    
+    public string GetRequestXml()
+    {
+      return APAccountRef.n();
+    }
+    
+    public string AddOpenXml()
+    {
+      return APAccountRef.t();
+    }
+    
+    public string GetRequestMode()
+    {
+      return VendorRef.n();
+    }
+    
+    public string IsDebugTrace()
+    {
+      return VendorRef.t();
+    }
+    
+    public void SetAPAccountFullName(string value)
+    {
+      APAccountRef.b(value);
+    }
+    
+    public void SetAPAccountListId(string value)
+    {
+      APAccountRef.SetIncludeMode(value);
+    }
+    
+    public void SetVendorFullName(string value)
+    {
+      VendorRef.b(value);
+    }
+    
+    public void SetRefNumber(string value)
+    {
+      VendorRef.SetIncludeMode(value);
+    }
+  }
+}

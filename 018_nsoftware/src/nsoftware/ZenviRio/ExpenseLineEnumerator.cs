@@ -1,0 +1,69 @@
+using System.Collections;
+using System.ComponentModel.Design.Serialization;
+using App.Transactions;
+namespace nsoftware.ZenviRio
+{
+  /// <summary>
+  /// List of ExpenseLines that can be enumerated in a foreach statement.
+  /// </summary>
+  public class ExpenseLineEnumerator : System.Collections.Generic.IEnumerator<ExpenseLine>
+  {
+    private System.Collections.IEnumerator m_Enumerator = null;
+    private App.Transactions.WrapDelegate Wrap;
+    internal ExpenseLineEnumerator(System.Collections.IEnumerator enumerator, App.Transactions.WrapDelegate wrap)
+    {
+      m_Enumerator = enumerator;
+			Wrap = wrap;
+    }
+
+    protected object WrapHelper(object o)
+    {
+      // A null raw item passes through as null, so Wrap is only ever called with a non-null item.
+      if (o == null)
+        return null;
+      return Wrap(o);
+		}
+
+    /// <summary>
+    /// The ExpenseLine in the collection that is the current one in the enumeration.
+    /// </summary>
+    public ExpenseLine Current
+    {
+      get 
+			{ 
+        // Wrapping runs on every read, with no caching; the cast throws InvalidCastException if
+        // Wrap returns anything other than an ExpenseLine.
+        return (ExpenseLine)WrapHelper(m_Enumerator.Current);
+      }
+    }
+    object IEnumerator.Current
+    {
+      get 
+      { 
+        return WrapHelper(m_Enumerator.Current);
+      }
+    }
+
+    /// <summary>
+    /// Called to move on to the next ExpenseLine in the enumeration.
+    /// </summary>
+    public bool MoveNext()
+    {
+      return m_Enumerator.MoveNext();
+    }
+    
+    /// <summary>
+    /// Used to set the enumeration back to the beginning.
+    /// </summary>
+    public void Reset()
+    {
+      m_Enumerator.Reset();
+    }
+
+    public void Dispose()
+    {
+      // Any member called after this throws NullReferenceException.
+      m_Enumerator = null;
+    }
+  }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Drawing.Design;
+
+namespace nsoftware.ZenviRio {
+	/// <summary>Shows the progress of the QuickBooks connection.</summary>
+	public class QbobjectStatusEventArgs : EventArgs {
+
+		private String __Message;
+
+		/// <summary>The content of this status message.</summary>
+		public string _Message {
+			get { return __Message; }
+			set { __Message = value; }
+		}
+		#region Other Properties
+		internal string Charset;
+		internal string Language {
+			// Converts only a message already set, so assign _Message first.
+			set {
+				Charset = ZenviRioUtils.GetCharset(value);
+				if(__Message != null) {
+					__Message = ZenviRioUtils.ConvertString(__Message, Charset);
+				}
+			}
+		}
+		#endregion
+	}
+}

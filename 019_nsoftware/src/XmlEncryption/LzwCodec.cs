@@ -1,0 +1,4 @@
+namespace XmlEncryption {
+internal sealed class LzwCodec : TarEntryHeader {
+}
+}

@@ -1,0 +1,2290 @@
+namespace Records {
+using System;
+
+internal class SnmpSession : SslServer {
+
+	protected internal SnmpMessageProcessor SendPacket;
+	protected internal SnmpMessageProcessor ReceivedPacket;
+	protected internal int PendingAction;
+	protected internal int Role;
+	protected internal long TimeBase;
+	protected internal bool ForceLocalPort;
+	protected internal bool IgnorePortMismatch;
+	protected internal bool CheckMessageOrigin;
+	protected internal bool AllowEmptyLocalEngineId;
+	protected internal bool AllowCounterOverflow;
+	protected internal bool InterruptOnSocketError;
+	protected internal int TrapPort;
+	protected internal int LocalSendPort;
+	protected internal int UnsupportedSecLevelCount;
+	protected internal int ErrorIndex;
+	protected internal int UnknownUserCount;
+	protected internal int DecryptErrorCount;
+	protected internal int WrongDigestCount;
+	protected internal int ConfigFlags;
+	private ConnectionList varBinds;
+
+	internal bool AwaitingResponse;
+	internal bool PasswordsStored;
+
+	private bool processOffline;
+	private bool getEmptyUserSecurityLevel;
+	private bool checkDiscoverResponseMessageType;
+	private bool checkSnmpVersion;
+	private bool ignoreDiscoveryRequestType;
+
+	public Int64 MessageId;
+	public Int64 RequestId;
+	public Int64 LastRequestId;
+
+	internal byte[] LocalEngineId;
+
+	internal byte[] RemoteEngineId;
+	internal Int64 RemoteEngineTime;
+	internal int TimeWindow;
+	internal bool AllowSingleStepDiscovery;
+
+	internal int ResponseEngineBoots;
+
+	internal int ResponseEngineTime;
+	internal CryptoProviderBase[] EngineEntries;
+	internal int EngineCursor;
+	internal bool IgnoreDuplicateResponse = false;
+	internal bool DecryptLogPackets = false;
+	private int maxPacketSize = 65536;
+	private int compatibilityMode = 0;
+
+
+	private int packetSecurityLevel;
+
+	public byte[] AuthenticationKey;
+
+	public byte[] EncryptionKey;
+
+protected internal ReceiveWorker Receiver = null;
+private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private object owner;
+
+	public SnmpSession(object owner, object syncRoot):base(owner, syncRoot) {
+
+		this.owner = owner;
+		EngineEntries = new CryptoProviderBase[100];
+		varBinds = new ConnectionList();
+
+		PendingAction = 0;
+
+		getEmptyUserSecurityLevel = false;
+		processOffline = false;
+		AwaitingResponse = false;
+
+		PasswordsStored = true;
+
+		MessageId = 0;
+
+		RequestId = 0;
+
+		LastRequestId = -1;
+
+		Role = 0;
+
+		SendPacket = new SnmpMessageProcessor();
+		
+		if (SendPacket != null) {
+			SendPacket.SetTransport(this);
+		}
+
+		ReceivedPacket = new SnmpMessageProcessor();
+		
+		if (ReceivedPacket != null) {
+			ReceivedPacket.SetTransport(this);
+		}
+
+		RemoteEngineTime = 0;
+
+		TimeWindow = 150;
+
+		AllowSingleStepDiscovery = false;
+
+		this.SetSysUpTime(0);
+
+		TrapPort = 162;
+
+		this.LocalSendPort = -1;
+
+		ForceLocalPort = true;
+
+		IgnorePortMismatch = false;
+
+		CheckMessageOrigin = true;
+
+		AllowCounterOverflow = false;
+
+		InterruptOnSocketError = true;
+
+		this.EngineCursor = 0;
+		
+		ResponseEngineBoots = -1;
+		
+		ResponseEngineTime = -1;
+
+		this.SetPacketVersion(1);
+		
+		ExecuteAction(0);
+
+		SetPort(161);
+
+		for (int index=0; index<100; index++) {
+			EngineEntries[index] = new CryptoProvider();
+			EngineEntries[index].gpc = this;
+		}
+
+		UnsupportedSecLevelCount = 0;
+
+		this.ErrorIndex = 0;
+
+		this.UnknownUserCount = 0;
+		
+		DecryptErrorCount = 0;
+		
+		WrongDigestCount = 0;
+		
+		ConfigFlags = 0;
+
+		packetSecurityLevel = 0;
+
+		Receiver = new ReceiveWorker(this, syncRoot);
+
+		((ISnmpTimeoutSource) this).W(true);
+
+		checkDiscoverResponseMessageType = false;
+
+		checkSnmpVersion = true;
+
+		ignoreDiscoveryRequestType = false;
+
+		compatibilityMode = 0;
+	}
+
+	private string ErrorStatusName(int status) {
+		switch(status) {
+			case 0:
+				return "noError";
+			case 1:
+				return "tooBig";
+			case 2:
+				return "noSuchName";
+			case 3:
+				return "badValue";
+			case 4:
+				return "readOnly";
+			case 5:
+				return "genError";
+			case 6:
+				return "noAccess";
+			case 7:
+				return "wrongType";
+			case 8:
+				return "wrongLength";
+			case 9:
+				return "wrongEncoding";
+			case 10:
+				return "wrongValue";
+			case 11:
+				return "noCreation";
+			case 12:
+				return "inconsistentValue";
+			case 13:
+				return "resourceUnavailable";
+			case 14:
+				return "commitFailed";
+			case 15:
+				return "undoFailed";
+			case 16:
+				return "authorizationError";
+			case 17:
+				return "notWritable";
+			case 18:
+				return "inconsistentName";
+			default:
+				return "<unknown error>";
+		}
+	}
+	public bool IsCounterOverflowAllowed() {
+		return AllowCounterOverflow;
+	}
+
+	public int GetConfigFlags() {
+		return ConfigFlags;
+	}
+
+	public void SetConfigFlags(int flags) {
+		
+			ConfigFlags = flags;
+		
+	}
+
+	public override bool IsActive() {
+		return IsSessionActive();
+	}
+
+	public override void SetEnabledState(bool enabled) {
+		if (enabled && !(IsActive()) && Role == 1 && !(ForceLocalPort)) {
+			Hn(0);
+		}
+		SetSessionActive(enabled);
+
+	}
+
+	public ConnectionList GetVarBinds() {
+		return varBinds;
+	}
+
+	public override void SetCommunity(string host) {
+		// A host change invalidates the learned remote engine. The port setter below does the
+		// same.
+		string previous = Wv();
+		base.SetCommunity(host);
+		if (!(previous.Equals(Wv()))) {
+
+			RemoteEngineId = ComponentSettings.f;
+			
+			RemoteEngineTime = 0;
+		}
+	}
+
+	public void SetPort(int port) {
+		if (port == WM()) {
+			return;
+		}
+
+		RemoteEngineId = ComponentSettings.f;
+		
+		RemoteEngineTime = 0;
+		
+		HU(port);
+
+	}
+
+	public void SetSysUpTime(Int64 value) {
+		// TimeBase is stored so that the tick count divided by 10 plus TimeBase equals the
+		// requested uptime.
+		TimeBase = value - IdGenerator.X()/10;
+	}
+
+	public Int64 GetRequireClientCert() {
+		return TimeBase + IdGenerator.X()/10;
+	}
+
+	public byte[] GetLocalEngineId() {
+		return LocalEngineId;
+	}
+
+	public void SetLocalEngineId(byte[] engineId) {
+		LocalEngineId = ByteArrayHelper.A(engineId);
+	}
+
+	public byte[] GetConnectionTable() {
+		return RemoteEngineId;
+	}
+
+	public void SetRemoteEngineId(byte[] engineId) {
+			RemoteEngineId = ByteArrayHelper.A(engineId);
+	}
+
+	public int GetResponseEngineBoots() {
+		return ResponseEngineBoots;
+	}
+
+	public int GetResponseEngineTime() {
+		return ResponseEngineTime;
+	}
+
+	protected internal override string ProcessSetting(SettingRequest setting) {
+		if (setting.d("TimeWindow")) {
+			if (!setting.l()) {
+				TimeWindow = setting.V();
+			}
+			else {
+				return TimeWindow.ToString();
+			}
+		}
+		else if (setting.d("TrapPort")) {
+			if (!setting.l()) {
+				TrapPort = setting.V();
+			}
+			else {
+				return TrapPort.ToString();
+			}
+		}
+		else if (setting.d("TrapAgentAddress")) {
+			if (!setting.l()) {
+				SetTrapAgentAddress(setting.r());
+			}
+			else {
+				return GetTrapAgentAddress() ?? "";
+			}
+		}
+		else if (setting.d("TrapCommunity")) {
+			if (!setting.l()) {
+				SetTrapCommunity(setting.r());
+			}
+			else {
+				return GetTrapCommunity() ?? "";
+			}
+		}
+		else if (setting.d("TrapEnterprise")) {
+			if (!setting.l()) {
+				SetTrapEnterprise(setting.r());
+			}
+			else {
+				return GetTrapEnterprise() ?? "";
+			}
+		}
+		else if (setting.d("ForceLocalPort")) {
+			if (!setting.l()) {
+				ForceLocalPort = setting.O();
+			}
+			else {
+				return ForceLocalPort.ToString();
+			}
+		}
+		else if (setting.d("IgnorePortMismatch")) {
+			if (!setting.l()) {
+				IgnorePortMismatch = setting.O();
+			}
+			else {
+				return IgnorePortMismatch.ToString();
+			}
+		}
+		else if (setting.d("CheckMessageOrigin")) {
+			if (!setting.l()) {
+				CheckMessageOrigin = setting.O();
+			}
+			else {
+				return CheckMessageOrigin.ToString();
+			}
+		}
+		else if (setting.d("AllowCounterOverflow")) {
+			if (!setting.l()) {
+				AllowCounterOverflow = setting.O();
+			}
+			else {
+				return AllowCounterOverflow.ToString();
+			}
+		}
+		else if (setting.d("ContextName")) {
+			if (!setting.l()) {
+				this.SetContextName(ByteArrayHelper.wu(setting.r()));
+			}
+			else {
+				return ByteArrayHelper.wE(GetContextName());
+			}
+		}
+		else if (setting.d("ContextEngineId")) {
+			if (!setting.l()) {
+				SetContextEngineId(ByteArrayHelper.wu(setting.r()));
+			}
+			else {
+				return ByteArrayHelper.wE(GetContextEngineId());
+			}
+		}
+		else if (setting.d("IncomingContextName")) {
+			if (!setting.l()) {
+				ReceivedPacket.ContextName = ByteArrayHelper.wu(setting.r());
+			}
+			else {
+				return ByteArrayHelper.wE(ReceivedPacket.ContextName);
+			}
+		}
+		else if (setting.d("IncomingContextEngineId")) {
+			if (!setting.l()) {
+				ReceivedPacket.ContextEngineId = ByteArrayHelper.wu(setting.r());
+			}
+			else {
+				return ByteArrayHelper.wE(ReceivedPacket.ContextEngineId);
+			}
+		}
+		else if (setting.d("TrapTimeStamp64")) {
+			if (setting.l()) {
+				return GetTrapTimeStamp().ToString();
+			}
+		}
+		else if (setting.d("SysUpTime64")) {
+			if (!setting.l()) {
+				this.SetSysUpTime(setting.X());
+			}
+			else {
+				return GetRequireClientCert().ToString();
+			}
+		}
+		else if (setting.d("AllowEmptyLocalEngineId")) {
+			if (!setting.l()) {
+				AllowEmptyLocalEngineId = setting.O();
+			}
+			else {
+				return AllowEmptyLocalEngineId.ToString();
+			}
+		}
+		else if (setting.d("ProcessOffline")) {
+			if (!setting.l()) {
+				processOffline = setting.O();
+			}
+			else {
+				return processOffline.ToString();
+			}
+		}
+		else if (setting.d("GetEmptyUserSecurityLevel")) {
+			if (!setting.l()) {
+				getEmptyUserSecurityLevel = setting.O();
+			}
+			else {
+				return getEmptyUserSecurityLevel.ToString();
+			}
+		}
+		else if (setting.d("ProcessPacket")) {
+			if (!setting.l()) {
+				Tokenizer tokens = new Tokenizer(setting.W(), ",");
+
+				string sourceAddress = tokens.g();
+				int sourcePort = int.Parse(tokens.g());
+				byte[] packets = ByteArrayHelper.E(8, ByteArrayHelper.wl(tokens.g()));
+				// Each packet is cut from the concatenated bytes using the BER length of its outer
+				// sequence, then handled in order.
+				lock (ffg) {
+					while (packets.Length!=0) {
+						BerBuffer reader = new BerBuffer(packets);
+						reader.d(1);
+						byte[] packet = new ByteHelper(packets, 0, reader.Wt()).h();
+						packets = new ByteHelper(packets, packet.Length, packets.Length - packet.Length).h();
+						HandlePacket(packet, sourceAddress, sourcePort);
+					}
+				}
+			}
+		}
+		else if (setting.d("PacketSecurityLevel")) {
+			if (setting.l()) {
+				return packetSecurityLevel.ToString();
+			}
+		}
+		else if (setting.d("ResponseEngineBoots")) {
+			if (!setting.l()) {
+				ResponseEngineBoots = setting.V();
+			}
+			else {
+				return ResponseEngineBoots.ToString();
+			}
+		}
+		else if (setting.d("ResponseEngineTime")) {
+			if (!setting.l()) {
+				ResponseEngineTime = setting.V();
+			}
+			else {
+				return ResponseEngineTime.ToString();
+			}
+		}
+		else if (setting.d("AuthenticationKey")) {
+			if (!setting.l()) {
+				AuthenticationKey = ByteArrayHelper.E(8, ByteArrayHelper.wl(setting.r()));
+			}
+		}
+		else if (setting.d("EncryptionKey")) {
+			if (!setting.l()) {
+				EncryptionKey = ByteArrayHelper.E(8, ByteArrayHelper.wl(setting.r()));
+			}
+		}
+		else if (setting.d("StorePasswords")) {
+			if (setting.l()) {
+				return ArePasswordsStored().ToString();
+			}
+			else {
+				this.SetStorePasswords(setting.O());
+			}
+		}
+		else if (setting.d("CheckDiscoverResponseMessageType")) {
+			if (!setting.l()) {
+				checkDiscoverResponseMessageType = setting.O();
+			}
+			else {
+				return checkDiscoverResponseMessageType.ToString();
+			}
+		}
+		else if (setting.d("CheckSNMPVersion")) {
+			if (!setting.l()) {
+				checkSnmpVersion = setting.O();
+			}
+			else {
+				return checkSnmpVersion.ToString();
+			}
+		}
+		else if (setting.d("IgnoreDiscoveryRequestType")) {
+			if (!setting.l()) {
+				ignoreDiscoveryRequestType = setting.O();
+			}
+			else {
+				return ignoreDiscoveryRequestType.ToString();
+			}
+		}
+		else if (setting.d("SourceAddress") && setting.l()) {
+			return ReceivedPacket.Label;
+		}
+		else if (setting.d("SourcePort") && setting.l()) {
+			return ReceivedPacket.Tag.ToString();
+		}
+		else if (setting.d("MsgMaxSize")) {
+			if (!setting.l()) {
+				SetMsgMaxSize(setting.V());
+			}
+			else {
+				return GetMsgMaxSize().ToString();
+			}
+		}
+		else if (setting.d("ShowCacheForUser") && !setting.l()) {
+			ReportEngineUsers(setting.r());
+		}
+		else if (setting.d("LocalSendPort")) {
+			if (!setting.l()) {
+				this.LocalSendPort = setting.V();
+			}
+			else {
+				return this.LocalSendPort.ToString();
+			}
+		}
+		else if (setting.d("CompatibilityMode")) {
+			if (setting.l()) {
+				return compatibilityMode.ToString();
+			}
+			else {
+				compatibilityMode = setting.V();
+			}
+		}
+		else if (setting.d("EnableTCP")) {
+			if (setting.l()) {
+				return IsTcpEnabled().ToString();
+			}
+			else {
+				this.SetTcpEnabled(setting.O());
+			}
+		}
+		else if (setting.d("AllowSingleStepDiscovery")) {
+			if (setting.l()) {
+				return AllowSingleStepDiscovery.ToString();
+			}
+			else {
+				AllowSingleStepDiscovery = setting.O();
+			}
+		}
+		else if (setting.d("DataToSend") && !setting.l()) {
+			TransmitBytes(ByteArrayHelper.wf(setting.r()));
+		}
+		else if (setting.d("IgnoreDuplicateResponse")) {
+			if (setting.l()) return IgnoreDuplicateResponse.ToString();
+			else IgnoreDuplicateResponse = setting.O();
+		}
+		else if (setting.d("DecryptLogPackets")) {
+			if (setting.l()) return DecryptLogPackets.ToString();
+			else DecryptLogPackets = setting.O();
+		}
+		else if (setting.d("DerivedKeyCacheSize")) {
+			if (setting.l()) return CryptoProviderBase.gpb.n().ToString();
+			else CryptoProviderBase.gpb.Y(setting.V());
+		}
+		else if (setting.d("DerivedKeyCacheStatus") && setting.l()) {
+			return CryptoProviderBase.gpb.s();
+		}
+		else if (setting.d("InterruptOnSocketError")) {
+			if (!setting.l()) {
+				InterruptOnSocketError = setting.O();
+			}
+			else {
+				return InterruptOnSocketError.ToString();
+			}
+		}
+		else {
+			return tcpEnabled ? tcpTransport.Q(setting) : base.ProcessSetting(setting);
+		}
+
+		return "";
+	}
+
+	public override void Cancel() {
+		ExecuteAction(0);
+	}
+
+	public void SendGetNextRequest() {
+		ExecuteAction(2);
+	}
+
+	public void SendGetRequest() {
+		ExecuteAction(1);
+	}
+
+	public void SendGetBulkRequest() {
+		ExecuteAction(7);
+	}
+
+	public void SendSetRequest() {
+		ExecuteAction(3);
+	}
+
+	public void SendSecureTrap(string host, string trapOid, string user, int authProtocol, string authPassword, int privProtocol, string privPassword) {
+		lock (ffg) {
+			if (authProtocol<0||authProtocol>4) {
+				throw new EngineException(331, "Unknown authentication protocol.");
+			}
+
+			if (privProtocol<0||privProtocol>5) {
+				throw new EngineException(332, "Unknown encryption algorithm.");
+			}
+
+			if (LocalEngineId.Length == 0 && !(AllowEmptyLocalEngineId)) {
+				throw new EngineException(324, "LocalEngineId must be set before sending a secure trap.");
+			}
+
+			SetSnmpVersionCode(3);
+			SetSecurityName(user);
+			SetAuthProtocol(authProtocol);
+			SetAuthPassword(authPassword);
+			SetPrivProtocol(privProtocol);
+			SetPrivPassword(privPassword);
+			
+			int index = FindUserIndex(LocalEngineId, ByteArrayHelper.wu(user));
+			if (index > - 1) {
+				EngineEntries[index].s(LocalEngineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
+			}
+			else {
+				// An unknown user is added only when its engine is new. If the engine already
+				// exists, the user is not stored here.
+				if (LocalEngineId.Length != 0 && FindEngineIndex(LocalEngineId) < 0) {
+					AddEngine(LocalEngineId,  -1,  -1);
+					
+					this.AddUser(user, LocalEngineId, authProtocol, authPassword, privProtocol, privPassword);
+				}
+			}
+
+			// The credentials are cleared afterwards, but only if SendTrap does not throw.
+			SendTrap(host, trapOid);
+			SetSecurityName("");
+			SetAuthPassword("");
+			SetPrivPassword("");
+		}
+	}
+
+	public string GetOidValue(string oid) {
+		return FindOidValue(oid, false);
+	}
+
+	public string FindOidValue(string oid, bool allowMissing) {
+		for (int index=0; index<GetVarBinds().Count; index++) {
+			string current = ((VarBind) GetVarBinds()[index]).s();
+			if (oid.Equals(current)) {
+				return ByteArrayHelper.wE(((VarBind) GetVarBinds()[index]).r());
+			}
+		}
+
+		if (allowMissing) {
+			return "";
+		}
+
+		throw new EngineException(322, "OID does not exist.");
+	}
+
+	public void SendResponse(string host, int port, int version, string community, int errorStatus, int errorIndex) {
+		SetCommunity(host);
+		SetPort(port);
+		this.SetPacketVersion(version);
+		SetTrapCommunity(community);
+		SendPacket.ErrorStatus = errorStatus;
+		SendPacket.ErrorIndex = errorIndex;
+		ExecuteAction(4);
+	}
+
+	public void SendSecureResponse(string host, int port, int version, int messageId, int errorStatus, int errorIndex, string user, int authProtocol, string authPassword, int privProtocol, string privPassword) {
+		lock (ffg) {
+			SetSnmpVersionCode(3);
+			SetSecurityName(user);
+			SetAuthPassword(authPassword);
+			SetAuthProtocol(authProtocol);
+			SetPrivPassword(privPassword);
+			SetPrivProtocol(privProtocol);
+			SendPacket.MessageId = messageId;
+			try {
+				SendResponse(host, port, version, "", errorStatus, errorIndex);
+			} finally {
+				SetSecurityName("");
+				SetAuthPassword("");
+				SetAuthProtocol(0);
+				SetPrivPassword("");
+				SetPrivProtocol(0);
+			}
+		}
+	}
+
+	public void Reset() {
+		Cancel();
+	}
+
+	internal int FindEngineIndex(byte[] engineId) {
+		int index = 0;
+		while (index<100) {
+			if (EngineEntries[index].K.Length == 0) {
+				// empty slot
+			}else if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
+				return index;
+			}
+
+			index++;
+		}
+
+		return  - 1;
+	}
+
+	internal int FindUserIndex(byte[] engineId, byte[] user) {
+		int index = 0;
+		while (index<100) {
+			if (EngineEntries[index].K.Length == 0) {
+				// empty slot
+			}else if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
+				if (ByteArrayHelper.Y(EngineEntries[index].D, user)) {
+					return index;
+				}
+			}
+
+			index++;
+		}
+
+		return  - 1;
+	}
+
+	internal int NextEngineSlot() {
+		for (int index=0; index<100; index++) {
+			if (EngineEntries[index].K.Length == 0) {
+				return index;
+			}
+		}
+
+		// When all 100 slots are used, the next slot after the cursor is cleared and reused, so
+		// old entries are dropped in round-robin order.
+		this.EngineCursor=(this.EngineCursor+1)%100;
+		EngineEntries[this.EngineCursor].Y();
+		return this.EngineCursor;
+	}
+
+	public void AddEngine(byte[] engineId, int engineBoots, int engineTime) {
+		for (int index = 0; index < 100; index++)
+		{
+			if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
+				throw new EngineException(324, "Engine already exists.");
+			}
+		}
+
+		int slot = NextEngineSlot();
+		EngineEntries[slot].l(engineId, engineBoots, engineTime);
+	}
+
+
+	public void AddUser(string user, byte[] engineId, int authProtocol, string authPassword, int privProtocol, string privPassword) {
+		if (authProtocol<0||authProtocol>4) {
+			throw new EngineException(331, "Unknown authentication protocol.");
+		}
+
+		if (privProtocol<0||privProtocol>5) {
+			throw new EngineException(332, "Unknown encryption algorithm.");
+		}
+
+		if (!(-1 == FindUserIndex(engineId, ByteArrayHelper.wu(user)))) {
+			throw new EngineException(326, "User already exists.");
+		}
+
+
+
+		int engineIndex = FindEngineIndex(engineId);
+		if (engineIndex == -1) {
+			throw new EngineException(324, "Engine does not exist.");
+		}
+		if (EngineEntries[engineIndex].D.Length == 0) {
+			EngineEntries[engineIndex].D = ByteArrayHelper.A(ByteArrayHelper.wu(user));
+			EngineEntries[engineIndex].s(engineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
+		}else {
+			
+			// A second user of a known engine takes a new slot and copies the engine time, because
+			// each slot holds one engine and one user.
+			long engineTime = EngineEntries[engineIndex].gon;
+			int slot = NextEngineSlot();
+			EngineEntries[slot].gon = engineTime;
+
+			EngineEntries[slot].D = ByteArrayHelper.A(ByteArrayHelper.wu(user));
+			EngineEntries[slot].s(engineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
+		}
+	}
+
+	public void ResetEngineUsers(byte[] engineId) {
+		for (int index=0; index<100; index++) {
+			if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
+				EngineEntries[index].Y();
+			}
+		}
+	}
+
+	public void ResetUserState(string user, byte[] engineId) {
+		for (int index=0; index<100; index++) {
+			if (ByteArrayHelper.Y(EngineEntries[index].K, engineId) && ByteArrayHelper.Y(EngineEntries[index].D, ByteArrayHelper.wu(user))) {
+				EngineEntries[index].Y();
+			}
+		}
+	}
+
+	public void NotifyAllUsers() {
+		ReportEngineUsers(null);
+	}
+
+	public void ResetAllEntries() {
+		for (int index=0; index<100; index++) {
+			EngineEntries[index].Y();
+		}
+	}
+
+	public int RefreshAllEntries() {
+		for (int index=0; index<100; index++) {
+			EngineEntries[index].r(true);
+		}
+
+		return 0;
+	}
+
+	public void SetTrapCommunity(string community) {
+		SendPacket.Community = ByteArrayHelper.wu(community);
+	}
+
+	public string GetTrapCommunity() {
+		return ByteArrayHelper.wE(SendPacket.Community);
+	}
+
+	public void SetMsgMaxSize(int size) {
+		SendPacket.MaxMessageSize = size;
+		// The transport buffer is only ever grown to fit, never shrunk.
+		if (size > base.z())
+			this.U(size);
+	}
+
+	public int GetMsgMaxSize() {
+		return SendPacket.MaxMessageSize;
+	}
+
+	public string GetSecurityName() {
+		return ByteArrayHelper.wE(SendPacket.securityModel.D);
+	}
+
+	public void SetSecurityName(string user) {
+		SendPacket.securityModel.D = ByteArrayHelper.wu(user);
+	}
+
+	public string GetAuthPassword() {
+		return ByteArrayHelper.wE(SendPacket.securityModel.gok);
+	}
+
+	public virtual void SetAuthPassword(string password) {
+		SendPacket.securityModel.gok = ByteArrayHelper.wu(password);
+	}
+
+	public string GetPrivPassword() {
+		return ByteArrayHelper.wE(SendPacket.securityModel.R);
+	}
+
+	public virtual void SetPrivPassword(string password) {
+		SendPacket.securityModel.R = ByteArrayHelper.wu(password);
+	}
+
+	public int GetAuthProtocol() {
+		// Protocol 0 is reported as 1.
+		if (SendPacket.securityModel.a == 0) {
+			return 1;
+		}
+
+		return SendPacket.securityModel.a;
+	}
+
+	public virtual void SetAuthProtocol(int protocol) {
+		SendPacket.securityModel.a = protocol;
+	}
+
+	public int GetPrivProtocol() {
+		return SendPacket.securityModel.H;
+	}
+
+	public virtual void SetPrivProtocol(int protocol) {
+		SendPacket.securityModel.H = protocol;
+	}
+
+	internal byte[] GetContextName() {
+		return SendPacket.ContextName;
+	}
+
+	internal void SetContextName(byte[] name) {
+		SendPacket.ContextName = name;
+	}
+
+	internal byte[] GetContextEngineId() {
+		return SendPacket.ContextEngineId;
+	}
+
+	internal void SetContextEngineId(byte[] engineId) {
+		SendPacket.ContextEngineId = engineId;
+	}
+
+	public void SetSnmpVersionCode(int version) {
+		switch(version) {
+			case 1:
+				// The wire version code is 0 for v1, 1 for v2c and 3 for v3. Unknown values fall
+				// back to v1.
+				SendPacket.MessageVersion = 0;
+				break;
+			case 2:
+				SendPacket.MessageVersion = 1;
+				break;
+			case 3:
+				SendPacket.MessageVersion = 3;
+				break;
+			default:
+				SendPacket.MessageVersion = 0;
+				break;
+		}
+	}
+
+	public int GetSnmpVersion() {
+		switch(SendPacket.MessageVersion) {
+			case 0:
+				return 1;
+			case 1:
+				return 2;
+			case 3:
+				return 3;
+			default:
+				return 0;
+		}
+	}
+
+	public int GetIncomingErrorIndex() {
+		return ReceivedPacket.ErrorIndex;
+	}
+
+	public int GetIncomingErrorStatus() {
+		return ReceivedPacket.ErrorStatus;
+	}
+
+	public string GetIncomingErrorName() {
+		return ErrorStatusName(ReceivedPacket.ErrorStatus);
+	}
+
+	public void SetPacketVersion(int version) {
+		SendPacket.SetRequestId(version);
+	}
+
+	public int GetPacketMaxSize() {
+		return SendPacket.GetRequestId();
+	}
+
+	public void SetTrapAgentAddress(string address) {
+		string trimmed = ByteArrayHelper.p(address);
+		// An empty address is accepted as-is. Anything else must parse as IPv4 or the call throws.
+		if (trimmed.Length == 0) {
+			SendPacket.TrapAgentAddress = trimmed;
+		}
+		else {
+			try {
+				System.Net.IPAddress parsed = System.Net.IPAddress.Parse(trimmed);
+				if (parsed.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) {
+					SendPacket.TrapAgentAddress = parsed.ToString();
+					return;
+				}
+			}
+			catch (System.Exception) {
+			}
+
+			throw new EngineException(303, "Value must be an IPv4 address.");
+		}
+	}
+
+	public string GetTrapAgentAddress() {
+		return SendPacket.TrapAgentAddress;
+	}
+
+	public bool IsCompatibilityFlagSet() {
+		return(compatibilityMode&1) == 1;
+	}
+
+	internal void SetTrapEnterprise(string enterprise) {
+		SendPacket.TrapEnterprise = enterprise;
+	}
+
+	internal string GetTrapEnterprise() {
+		return SendPacket.TrapEnterprise;
+	}
+
+	internal void SetTimeStamp(Int64 timeStamp) {
+		SendPacket.TrapTimestamp = timeStamp;
+	}
+
+	internal Int64 GetTrapTimeStamp() {
+		return ReceivedPacket.GetSysUpTime();
+	}
+
+	internal int GetMaxPacketSize() {
+		return maxPacketSize;
+	}
+
+    internal bool ArePasswordsStored()
+    {
+        return PasswordsStored;
+    }
+
+    internal void SetStorePasswords(bool store)
+    {
+        if (PasswordsStored == store)
+            return;
+
+        PasswordsStored = store;
+
+        if (!PasswordsStored)
+        {
+            for (int index = 0; index < 100; index++)
+            {
+                // Stored passwords are replaced with a one-byte placeholder, so the slot still
+                // reads as "has a password" while the text is gone.
+                if (EngineEntries[index].gok.Length != 0)
+                    EngineEntries[index].gok = new byte[1];
+                if (EngineEntries[index].R.Length != 0)
+                    EngineEntries[index].R = new byte[1];
+            }
+        }
+    }
+
+    internal void SetSingleVarBind(string oid, int value)
+    {
+        GetVarBinds().Clear();
+        VarBind binding = new VarBind();
+        binding.l(65);
+        binding.C(oid);
+        binding.j(ByteArrayHelper.wl(value.ToString()));
+        GetVarBinds().Add(binding);
+    }
+
+	public void SendSecureRequest() {
+		SetSnmpVersionCode(3);
+		ExecuteAction(((SendPacket.securityModel.gok.Length != 0)) ? 9 :8);
+	}
+
+	public void SendInformRequest(int nonRepeaters, int maxRepetitions) {
+		SendPacket.NonRepeaters = nonRepeaters;
+		SendPacket.MaxRepetitions = maxRepetitions;
+		ExecuteAction(6);
+	}
+
+	public void SendTrap(string host, string trapOid) {
+		bool clearAfter = GetVarBinds().Count == 0;
+
+		if (trapOid.Length == 0) {
+			throw new EngineException(322, "Invalid Trap OID.");
+		}
+
+		if (ByteArrayHelper.Et(trapOid, "coldstart")) {
+			trapOid = "1.3.6.1.6.3.1.1.5.1";
+		}else if (ByteArrayHelper.Et(trapOid, "warmstart")) {
+			trapOid = "1.3.6.1.6.3.1.1.5.2";
+		}else if (ByteArrayHelper.Et(trapOid, "linkdown")) {
+			trapOid = "1.3.6.1.6.3.1.1.5.3";
+		}else if (ByteArrayHelper.Et(trapOid, "linkup")) {
+			trapOid = "1.3.6.1.6.3.1.1.5.4";
+		}else if (ByteArrayHelper.Et(trapOid, "authenticationfailure")) {
+			trapOid = "1.3.6.1.6.3.1.1.5.5";
+		}else if (ByteArrayHelper.Et(trapOid, "egpneighborloss")) {
+			trapOid = "1.3.6.1.6.3.1.1.5.6";
+		}else if (ByteArrayHelper.Et(trapOid, "enterprisespecific")) {
+			trapOid = "1.3.6.1.6.3.1.1.5.7";
+		}
+
+		if (GetSnmpVersion() == 1) {
+			if (trapOid.StartsWith("1.3.6.1.6.3.1.1.5",System.StringComparison.Ordinal )) {
+				SetTrapEnterprise("1.3.6.1.6.3.1.1.5");
+				// A standard v2 trap OID becomes a v1 generic type: the component after the
+				// prefix, minus 1. Example: "…1.5.3" (linkDown) gives generic type 2 and specific
+				// type 0.
+				int start = "1.3.6.1.6.3.1.1.5".Length + 1;
+				int end = trapOid.IndexOf('.',start );
+				string generic = (end == -1) ? ByteArrayHelper.Eb(trapOid, start) : ByteArrayHelper.O(trapOid, start, end);
+				SendPacket.TrapGenericType = int.Parse(generic)-1;
+				SendPacket.TrapSpecificType = 0;
+			}else {
+				// Any other OID is read as "generic.specific" numbers. Example: "6.42" gives
+				// generic 6 and specific 42.
+				int dot = trapOid.IndexOf(".",System.StringComparison.Ordinal);
+				SendPacket.TrapGenericType = int.Parse((dot >= 0) ? ByteArrayHelper.O(trapOid, 0, dot) : trapOid);
+				SendPacket.TrapSpecificType = (dot >= 0) ? int.Parse(ByteArrayHelper.Eb(trapOid, (dot+1))) : 0;
+			}
+
+			this.SetTimeStamp(GetRequireClientCert());
+		}else {
+			// Caller-supplied varbinds are sent unchanged. Otherwise sysUpTime and snmpTrapOID are
+			// added and then cleared afterwards.
+			if (GetVarBinds().Count == 0) {
+				VarBind upTime = new VarBind();
+				upTime.l(67);
+				upTime.C("1.3.6.1.2.1.1.3.0");
+				upTime.j(ByteArrayHelper.wu(GetRequireClientCert().ToString()));
+				GetVarBinds().Add(upTime);
+
+				VarBind trap = new VarBind();
+				trap.l(6);
+				trap.C("1.3.6.1.6.3.1.1.4.1.0");
+				trap.j(ByteArrayHelper.wu(trapOid));
+				GetVarBinds().Add(trap);
+			}
+		}
+		
+		// The base setter is used so sending a trap does not reset the stored remote engine the
+		// way SetCommunity does.
+		base.SetCommunity(host);
+
+		HU(TrapPort);
+
+		ExecuteAction(5);
+
+		if (clearAfter) {
+			GetVarBinds().Clear();
+		}
+	}
+
+	internal void ExecuteAction(int action) {
+		lock (ffg) {
+			// Only one action may run at a time. Action 0 (cancel) is always let through so a busy
+			// session can still be reset.
+			if (PendingAction != 0 && action != 0) {
+				throw new EngineException(307, "Busy performing current action.");
+			}
+
+			// A signed secure request with no known remote engine first runs a discovery (action
+			// 8). If discovery yields an engine time, the nonzero RemoteEngineTime ends this call
+			// without sending action 9 itself.
+			if (action == 9 && SendPacket.securityModel.gok.Length != 0 && RemoteEngineId.Length == 0) {
+				// Discovery needs a blocking wait for the report, so a zero timeout cannot
+				// complete it.
+				if (((ISnmpTimeoutSource) this).d() == 0) {
+					throw new EngineException(312, "Timeout must be positive for the requested operation.");
+				}else {
+					RemoteEngineTime = 0;
+					ExecuteAction(8);
+					if (RemoteEngineTime != 0) {
+						return;
+					}
+
+				}
+			}
+
+			this.CheckActionPermission(action);
+			try {
+				PendingAction = action;
+
+				if (action != 0) {
+					if (!(IsActive())) {
+						
+						this.SetEnabledState(true);
+					}
+				}
+
+				byte[] packet = ComponentSettings.f;
+
+				switch(action) {
+					case 0:
+						if (IsActive()) {
+							this.SetEnabledState(false);
+						}
+
+						GetVarBinds().Clear();
+						AwaitingResponse = false;
+
+						SendPacket.Reset(true);
+						ReceivedPacket.Reset(true);
+
+						// Cancel also drops any raw keys set through the AuthenticationKey or
+						// EncryptionKey settings.
+						AuthenticationKey = ComponentSettings.f;
+						EncryptionKey = ComponentSettings.f;
+
+
+						HZ(60);
+
+						return;
+					case 1:
+					case 2:
+					case 3:
+					case 6:
+					case 7:
+					case 8:
+					case 9:
+						// Requests are stamped with the remote engine ID. Responses, traps and
+						// reports (4, 5, 10, 11) are stamped with the local engine ID, because
+						// this side is the authoritative engine for them.
+						SendPacket.securityModel.Q(RemoteEngineId);
+						packet = SendPacket.EncodeMessage(action);
+						break;
+					case 4:
+					case 5:
+					case 10:
+					case 11:
+						SendPacket.securityModel.Q(LocalEngineId);
+						packet = SendPacket.EncodeMessage(action);
+						break;
+					default:
+						// Cleared before throwing, because PendingAction was already set above and
+						// the finally runs after the throw anyway.
+						PendingAction = 0;
+						throw new EngineException(702, "Invalid Action code");
+				}
+
+				byte[] traced = (DecryptLogPackets) ? SendPacket.FormatMessage() : packet;
+				OnPacketTrace(traced, 2, Wv(), WM());
+				// AwaitingResponse is raised before transmitting so a reply that arrives at once
+				// is not missed.
+				if (((ISnmpTimeoutSource) this).d() > 0 && Role == 1) {
+					AwaitingResponse = true;
+					tf();
+				}
+
+				// In offline mode the packet is encoded and traced but never sent.
+				if (!(processOffline)) {
+					TransmitBytes(packet);
+				}
+
+				if (((ISnmpTimeoutSource) this).d() > 0 && Role == 1) {
+					// Blocks until HandlePacket or OnSessionError clears AwaitingResponse.
+					while (AwaitingResponse) {
+						this.Uw();
+					}
+				}
+			}finally {
+				// Cleared in finally so a timeout or exception cannot leave the session waiting on
+				// a response that will never be processed.
+				if (((ISnmpTimeoutSource) this).d() > 0 && Role == 1) {
+					AwaitingResponse = false;
+				}
+
+				PendingAction = 0;
+
+				tL();
+			((ComponentSettings) this).Q();
+			}
+		}
+	}
+
+	private void CheckActionPermission(int action) {
+		if (Role == 0)
+			return;
+
+		if (action == 0)
+			return;
+
+		// Role 0 allows everything. Role 1 may send requests, informs and discovery. Role 2 may
+		// send responses, traps and reports.
+		if (Role == 1 && (action == 1 || action == 2 || action == 3 || (action >= 6 && action <= 11))) {
+			return;
+		}
+
+		if (Role == 2 && (action == 4 || action == 5 || action == 10 || action == 11)) {
+			return;
+		}
+
+		throw new EngineException(319, "Operation not permitted in current role.");
+	}
+
+	internal void CheckPduPermission(int pduType) {
+		if (Role == 0)
+			return;
+
+		if (Role == 1 && (pduType == 160 || pduType == 162 || pduType == 164 || pduType == 166 || pduType == 167 || pduType == 168)) {
+			return;
+		}
+
+		if (Role == 2 && (pduType == 160 || pduType == 161 || pduType == 163 || pduType == 165 || pduType == 168)) {
+			return;
+		}
+
+		throw new EngineException(319, "Operation not permitted in current role.");
+	}
+
+	private void ReportEngineUsers(string user) {
+		int index = 0;
+		while (index < 100)
+		{
+			if (EngineEntries[index].K.Length != 0) {
+				if (user == null || user.Equals(ByteArrayHelper.wE(EngineEntries[index].D))) {
+
+					Int64 time = (EngineEntries[index].gon+ByteArrayHelper.X());
+					// The 64-bit time is split into a 31-bit low part and the rest. Example: 2^31
+					// + 5 gives high 1 and low 5.
+					int high = (int) (time >> 31);
+					int low = (int) (time & 2147483647);
+
+					OnEngineUserNotify(EngineEntries[index].K, high, low, ByteArrayHelper.wE(EngineEntries[index].D), CryptoProviderBase.i(EngineEntries[index].a), ByteArrayHelper.wE(EngineEntries[index].gok), CryptoProviderBase.U(EngineEntries[index].H), ByteArrayHelper.wE(EngineEntries[index].R));
+				}
+			}
+
+			index += 1;
+		}
+	}
+
+	private bool CheckTimeliness(SnmpMessageProcessor message) {
+		if (message.MessageVersion != 3) {
+			return false;
+		}
+
+		Int64 localTime = 0;
+		byte[] expectedEngineId=null;
+		switch(message.PduType) {
+			case 162:
+			case 164:
+			case 167:
+			case 168:
+				expectedEngineId = ByteArrayHelper.A(RemoteEngineId);
+				// For responses, traps and reports the local reference time is the last learned
+				// remote engine time. For requests it stays 0.
+				localTime = RemoteEngineTime;
+				break;
+			case 160:
+			case 161:
+			case 163:
+			case 165:
+			case 166:
+				expectedEngineId = ByteArrayHelper.A(LocalEngineId);
+				localTime = 0;
+				break;
+		}
+
+		// Missing or differing engine IDs give ResultCode 4 (unknown engine). The expected ID is
+		// the remote engine for responses, traps and reports, and the local engine for requests
+		// and informs.
+		if (!(message.securityModel.K.Length != 0 && expectedEngineId != null && expectedEngineId.Length != 0)||!ByteArrayHelper.Y(message.securityModel.K, expectedEngineId)) {
+			message.ResultCode = 4;
+			return true;
+		}
+
+		if ((message.MessageFlags & 1) != 0) {
+			// Time-window check only applies to signed messages. It rejects (ResultCode 2) when
+			// the message time is zero, or differs from the local view by more than TimeWindow in
+			// either direction. Example: TimeWindow 150 and local time 1000 accept message times
+			// 850 to 1150.
+			if (!(message.securityModel.gon != 0 && message.securityModel.gon + TimeWindow >= localTime) || (localTime + TimeWindow) < message.securityModel.gon) {
+				message.ResultCode = 2;
+				return true;
+			}
+
+			if (ByteArrayHelper.Y(message.securityModel.K, expectedEngineId)) {
+				// A time of zero means "not yet synchronised" elsewhere, so a real zero is stored
+				// as 1 to keep the engine marked as known.
+				RemoteEngineTime = message.securityModel.gon;
+				if (RemoteEngineTime == 0)
+					RemoteEngineTime += 1;
+			}
+		}
+
+		return false;
+	}
+
+	private void VerifySecurity(SnmpMessageProcessor message, byte[] data, string address, int port) {
+		message.DecryptionState = 0;
+
+		if (message.MessageVersion < 3) {
+			return;
+		}
+
+		bool authenticated = ((message.MessageFlags & 1) == 0) ? false : true;
+		bool encrypted = ((message.MessageFlags & 2) == 0) ? false : true;
+		if (authenticated && message.AuthenticationParameters.Length == 0) {
+			throw new EngineException(310, "User authentication failed (incoming packet claims to be signed but it is missing the signature).");
+		}
+
+		if (encrypted && message.PrivacyParameters.Length == 0) {
+			throw new EngineException(323, "User authentication failed (incoming packet claims to be encrypted but it is missing the privacy parameter).");
+		}
+
+		if (encrypted && !(authenticated)) {
+			throw new EngineException(320, "Bad packet. Encryption can only be used on authenticated packets.");
+		}
+
+		// VarBindIndex is the matching user slot. VarBindLimit starts the same and, for an unknown
+		// user, falls back to the engine-only slot. A value of -1 means the engine is unknown too.
+		message.VarBindIndex = FindUserIndex(message.securityModel.K, message.securityModel.D);
+		message.VarBindLimit = message.VarBindIndex;
+		if (message.VarBindIndex > - 1) {
+			Int64 engineTime = message.securityModel.gon;
+			// Copying the stored user into the message overwrites the engine time, so the time
+			// from the packet is saved and restored around the copy.
+			message.securityModel.A(EngineEntries[message.VarBindIndex]);
+			message.securityModel.gon = engineTime;
+			if (EngineEntries[message.VarBindIndex].gok.Length != 0) {
+				message.DecryptionState +=1;
+				if (EngineEntries[message.VarBindIndex].R.Length != 0) {
+					// During a signed discovery (action 9), an unencrypted report from a user that
+					// has a privacy password stays at level 1 instead of demanding decryption.
+					if (!(encrypted) && PendingAction == 9) {
+						// discovery without encryption keeps the level
+					}else {
+						message.DecryptionState +=1;
+					}
+				}
+			}
+		}else {
+			// A non-empty user other than "initial" that is not in the table is rejected (-1),
+			// except in role 1, where unknown users are accepted at the level the packet claims.
+			if (message.securityModel.D.Length != 0 && !(ByteArrayHelper.wB(message.securityModel.D).Equals("initial")) && !(Role == 1)) {
+				message.DecryptionState =  -1;
+			}else if (authenticated) {
+				message.DecryptionState +=1;
+
+				if (encrypted) {
+					message.DecryptionState +=1;
+				}
+			}
+
+			message.VarBindLimit = FindEngineIndex(message.securityModel.K);
+
+		}
+
+		// packetSecurityLevel reflects what the packet claims. DecryptionState reflects what will
+		// be enforced, and the hook below may still change it.
+		if (message.securityModel.D.Length != 0 && !(ByteArrayHelper.wB(message.securityModel.D).Equals("initial")) && !(Role == 1)) {
+			packetSecurityLevel =  -1;
+		} else {
+
+			packetSecurityLevel = 0;
+			if (authenticated) {
+				packetSecurityLevel += 1;
+
+				if (encrypted) {
+					packetSecurityLevel += 1;
+				}
+			}
+		}
+
+		int[] securityLevel = new int[]{message.DecryptionState};
+		string user = ByteArrayHelper.wE(message.securityModel.D);
+		// The hook is skipped for an empty user unless GetEmptyUserSecurityLevel is set.
+		if (user.Length > 0 || getEmptyUserSecurityLevel) {
+			OnSecurityLevelCheck(user, message.securityModel.K, securityLevel);
+			message.DecryptionState = securityLevel[0];
+		}
+
+		if (message.DecryptionState >= 1) {
+			string[] password = new string[]{ByteArrayHelper.wE(message.securityModel.gok)};
+			int[] protocol = new int[]{message.securityModel.a};
+			this.OnUserCredentialLookup(1, ByteArrayHelper.wE(message.securityModel.D), message.securityModel.K, password, protocol);
+			// Only protocol values 0 to 4 returned by the hook are applied. Anything else keeps
+			// the current protocol.
+			if (protocol[0] >= 0 && protocol[0] <= 4) {
+				message.securityModel.a = protocol[0];
+			}
+
+			if (!(ByteArrayHelper.wE(message.securityModel.gok).Equals(password[0]))) {
+				message.securityModel.s(ByteArrayHelper.wu(password[0]));
+				// A password changed by the hook is written back to the stored user so later
+				// packets reuse it.
+				if (message.VarBindIndex > - 1) {
+					EngineEntries[message.VarBindIndex].A(message.securityModel);
+				}
+			}
+
+			if (message.DecryptionState >= 2) {
+				password = new string[]{ByteArrayHelper.wE(message.securityModel.R)};
+				protocol = new int[]{message.securityModel.H};
+				this.OnUserCredentialLookup(2, ByteArrayHelper.wE(message.securityModel.D), message.securityModel.K, password, protocol);
+				// For privacy, only values 1 to 5 are applied. 0 is not, so the hook cannot switch
+				// encryption off here.
+				if (protocol[0] == 1 || protocol[0] == 2 || protocol[0] == 3 || protocol[0] == 4 || protocol[0] == 5) {
+					message.securityModel.H = protocol[0];
+				}
+
+				if (!(ByteArrayHelper.wE(message.securityModel.R).Equals(password[0]))) {
+					message.securityModel.h(ByteArrayHelper.wu(password[0]));
+					if (message.VarBindIndex > - 1) {
+						EngineEntries[message.VarBindIndex].A(message.securityModel);
+					}
+				}
+			}
+		}
+
+		switch(message.DecryptionState) {
+			case 2:
+			case 1:
+				// Level 2 needs a privacy password or a raw EncryptionKey, and the packet itself
+				// must be encrypted.
+				if (message.DecryptionState == 2 && ((message.securityModel.R.Length == 0 && EncryptionKey.Length == 0) || !(encrypted))) {
+					UnsupportedSecLevelCount +=1;
+					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.1.0", UnsupportedSecLevelCount);
+					throw new EngineException(327, "Security level is set to 2 but no encryption password was provided.");
+				}
+
+				// This check also fires when the packet is unsigned but level 1 or 2 is enforced,
+				// so the "not signed" check below is reached only if this one is changed.
+				if ((message.securityModel.gok.Length == 0 && AuthenticationKey.Length == 0) || !(authenticated)) {
+					UnsupportedSecLevelCount +=1;
+					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.1.0", UnsupportedSecLevelCount);
+					throw new EngineException(309, "User authentication failed (incoming packet claims to be signed but local user credentials do not provide an authentication password).");
+				}
+
+				if (!(authenticated) && message.securityModel.gok.Length != 0 && PendingAction != 8) {
+					throw new EngineException(321, "An authenticated message was expected, but the received message is not signed.");
+				}
+
+				// The signature is checked over the full raw packet, and the counter goes into the
+				// usmStats varbind reported back.
+				if (!(message.securityModel.A(data, message.AuthenticationParameters))) {
+					message.DecryptionState = 0;
+					WrongDigestCount +=1;
+					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.5.0", WrongDigestCount);
+					throw new EngineException(308, "User authentication failed (signature of incoming packet could not be verified with the local user credentials).");
+				}
+
+				message.DefaultSecurityLevel = message.securityModel.r();
+
+				message.securityModel.f = message.securityModel.r();
+				break;
+			case 0:
+				break;
+			case  -1:
+				this.UnknownUserCount +=1;
+				this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.3.0", this.UnknownUserCount);
+				throw new EngineException(308, "Unknown user and engine. Packet discarded");
+			default:
+				throw new EngineException(308, "Unknown security level. Packet discarded");
+		}
+	}
+
+	public override void OnSessionError(int code, string description) {
+
+		base.OnSessionError(code, description);
+		// A socket error wakes a blocked sender with that error instead of leaving it waiting for
+		// the timeout.
+		if (this.AwaitingResponse && InterruptOnSocketError) {
+			this.AwaitingResponse = false;
+			this.U(new EngineException(code, description));
+		}
+	}
+protected internal override void OnData(string connectionId, string address, int port, byte[] data) {
+		try {
+			HandlePacket(data, address, port);
+		}catch (System.Exception ex) {
+			this.U(ex);
+		}
+	}
+
+	private void HandlePacket(byte[] data, string address, int port) {
+		bool[] accept = new bool[1];
+		
+		if (!(DecryptLogPackets)) OnPacketTrace(data, 1, address, port);
+
+		
+		// IgnoreDuplicateResponse needs the decoded varbinds kept apart (CachedVarBinds) so a
+		// stale response does not overwrite the current list.
+		ReceivedPacket.ReuseVarBinds = IgnoreDuplicateResponse;
+		ReceivedPacket.Reset(true);
+		ReceivedPacket.Label = address;
+		ReceivedPacket.Tag = port;
+
+		try {
+			ReceivedPacket.ParseMessage(data);
+
+			this.VerifySecurity(ReceivedPacket, data, address, port);
+			lock (ffg) {
+				ReceivedPacket.DecodeResponse((compatibilityMode&2) == 2);
+			}
+		}catch (System.Exception ex) {
+			this.U(ex);
+			// A message that fails parsing or security is still passed to DispatchMessage so it
+			// can answer with a report or reject it.
+			ReceivedPacket = DispatchMessage(ReceivedPacket, data, address, port);
+			return;
+		}
+
+		if (DecryptLogPackets) OnPacketTrace(ReceivedPacket.FormatMessage(), 1, address, port);
+
+		if (IgnoreDuplicateResponse) {
+			// Request IDs are treated as rising: anything at or below the last accepted ID counts
+			// as a duplicate and is dropped.
+			if (ReceivedPacket.RequestId <= LastRequestId) {
+				OnErrorReport(320, "Ignore the invalid response. RequestID: " + ReceivedPacket.RequestId.ToString());
+				return;
+			}
+			GetVarBinds().Clear();
+			GetVarBinds().AddRange(ReceivedPacket.CachedVarBinds);
+			if (ReceivedPacket.RequestId == this.RequestId) {
+				LastRequestId = ReceivedPacket.RequestId;
+			}
+		}
+
+		if (ReceivedPacket.MessageVersion == 3) {
+			// By default only known engines are accepted. A packet that passed authentication is
+			// accepted even from a new engine, and a failed time or engine check overrides both.
+			// The hook has the final say.
+			accept[0] = ReceivedPacket.VarBindLimit != -1;
+
+			if (!(ReceivedPacket.VarBindLimit < 0)) {
+				RemoteEngineId = ByteArrayHelper.A(EngineEntries[ReceivedPacket.VarBindLimit].K);
+				RemoteEngineTime = EngineEntries[ReceivedPacket.VarBindLimit].gon;
+			}
+
+			if (ReceivedPacket.DecryptionState > 0) {
+				RemoteEngineId = ByteArrayHelper.A(ReceivedPacket.securityModel.K);
+				accept[0] = true;
+			}
+
+			if (CheckTimeliness(ReceivedPacket)) {
+				accept[0] = false;
+			}
+
+			this.OnPacketAccept(ReceivedPacket.securityModel.K, (int) ReceivedPacket.securityModel.i(), (int) ReceivedPacket.securityModel.g(), ByteArrayHelper.wE(ReceivedPacket.securityModel.D), ReceivedPacket.DecryptionState, address, port, ReceivedPacket.VarBindLimit == -1, accept);
+			
+			if (accept[0]) {
+				ReceivedPacket.ResultCode = 0;
+				if (!(ReceivedPacket.VarBindLimit < 0)) {
+
+					EngineEntries[ReceivedPacket.VarBindLimit].gon = ReceivedPacket.securityModel.gon;
+				}else {
+					// An accepted packet from an unknown engine adds it. An authenticated unknown
+					// user is added too, so later packets find it in the table.
+					AddEngine(ReceivedPacket.securityModel.K, (int) ReceivedPacket.securityModel.i(), (int) ReceivedPacket.securityModel.g());
+				}
+
+				if (ReceivedPacket.DecryptionState > 0) {
+					if (ReceivedPacket.VarBindIndex == -1) {
+
+						this.AddUser(ByteArrayHelper.wE(ReceivedPacket.securityModel.D), ReceivedPacket.securityModel.K, ReceivedPacket.securityModel.a, ByteArrayHelper.wE(ReceivedPacket.securityModel.gok), ReceivedPacket.securityModel.H, ByteArrayHelper.wE(ReceivedPacket.securityModel.R));
+					}
+				}
+			}
+		}
+
+		// Traps and informs are unsolicited, so they are not matched against the outstanding
+		// request.
+		if (AwaitingResponse && ReceivedPacket.PduType != 164 && ReceivedPacket.PduType != 167) {
+			// The port mismatch is ignored only when IgnorePortMismatch is set. The origin address
+			// is checked only when CheckMessageOrigin is set.
+			if ((CheckMessageOrigin && !this.AddressesMatch(address, Wf())) || port != WM() && !(IgnorePortMismatch)) {
+				RejectPacket(data, address, port, 318, "Message origin unknown.");
+				return;
+			}
+
+			if (checkSnmpVersion && SendPacket.MessageVersion != ReceivedPacket.MessageVersion) {
+				RejectPacket(data, address, port, 318, "SNMP Version mismatch.");
+				return;
+			}
+
+			// v1 and v2c replies are matched by request ID, v3 replies by message ID plus user and
+			// engine when both sides carry one.
+			if (SendPacket.MessageVersion < 3) {
+				if (this.RequestId != ReceivedPacket.RequestId) {
+					RejectPacket(data, address, port, 318, "SNMP RequestId mismatch.");
+					return;
+				}
+			}else {
+				if (this.MessageId != ReceivedPacket.MessageId) {
+					RejectPacket(data, address, port, 318, "SNMP V3 MessageId mismatch.");
+					return;
+				}
+				if (SendPacket.securityModel.D.Length != 0 && ReceivedPacket.securityModel.D.Length != 0) {
+					if (!ByteArrayHelper.Y(SendPacket.securityModel.D, ReceivedPacket.securityModel.D)) {
+						RejectPacket(data, address, port, 318, "SNMP V3 User mismatch.");
+						return;
+					}
+				}
+				if (SendPacket.securityModel.K.Length != 0 && ReceivedPacket.securityModel.K.Length != 0) {
+					if (!ByteArrayHelper.Y(SendPacket.securityModel.K, ReceivedPacket.securityModel.K)) {
+						RejectPacket(data, address, port, 318, "SNMP V3 EngineId mismatch.");
+						return;
+					}
+				}
+			}
+		}
+
+		try {
+			// A role violation is recorded as a pending error instead of thrown, so
+			// DispatchMessage can report it through OnMessageValidation.
+			CheckPduPermission(ReceivedPacket.PduType);
+		}catch (System.Exception ex) {
+			this.U(ex);
+		}
+
+		ReceivedPacket = DispatchMessage(ReceivedPacket, data, address, port);
+		// The waiting sender is released only after the hooks have run, so it sees the decoded
+		// varbinds.
+		if (AwaitingResponse && ReceivedPacket.PduType != 164 && ReceivedPacket.PduType != 167) {
+			AwaitingResponse = false;
+			ThreadWaiter.C(ffg);
+		}
+	}
+	private void RejectPacket(byte[] data, string address, int port, int errorCode, string description) {
+		bool[] respond = new bool[1];
+		OnMessageValidation(data, address, port, errorCode, description, respond);
+		if (respond[0] == true) {
+			lock (ffg) {
+				byte[] reply = ReceivedPacket.EncodeMessage(11);
+
+				base.SetCommunity(address);
+				HU(port);
+
+				byte[] traced = (DecryptLogPackets) ? ReceivedPacket.FormatMessage() : reply;
+				OnPacketTrace(traced, 2, address, port);
+				try
+				{
+
+					TransmitBytes(reply);
+				}
+				catch (EngineException ex)
+				{
+					OnErrorReport(ex.M(), "Error sending response packet.");
+				}
+			}
+		}
+	}
+
+	private SnmpMessageProcessor DispatchMessage(SnmpMessageProcessor message, byte[] data, string address, int port) {
+		int responseType = 0;
+		int[] errorIndex;
+		int[] errorStatus;
+
+		bool[] sendReply;
+
+		// ResultCode 10 means the message is malformed. Only a malformed get request may be
+		// answered, with action 11, and only if the reportable flag (bit 4) is set.
+		if (message.ResultCode == 10) {
+			if (message.PduType == 160) {
+				bool[] respond = new bool[]{ (message.MessageFlags & 4) != 0 };
+				OnMessageValidation(data, address, port, 10, "Malformed message.", respond);
+				if (respond[0] == true) responseType = 11;
+			}else {
+				OnErrorReport(320, "Malformed packet. Ignored.");
+				return message;
+			}
+
+			if (responseType != 0) {
+				lock (ffg) {
+					byte[] reply = message.EncodeMessage(responseType);
+					base.SetCommunity(address);
+					HU(port);
+					byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
+					OnPacketTrace(traced, 2, address, port);
+					TransmitBytes(reply);
+				}
+			}
+
+			return message;
+		}
+
+		if (message.ResultCode == 4) {
+			// With IgnoreDiscoveryRequestType, get-next and get-bulk requests from an unknown
+			// engine also get an unknown-engine report, not just get requests.
+			if (message.PduType == 160 || ignoreDiscoveryRequestType && (message.PduType == 161 || message.PduType == 165)) {
+				bool[] respond = new bool[]{ (message.MessageFlags & 4) != 0 };
+				OnUnknownEngineId(message.securityModel.K, (int) message.securityModel.i(), (int) message.securityModel.g(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, respond);
+				if (respond[0] == true) {
+					responseType = 10;
+					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.4.0", 0);
+				}
+
+				if (responseType != 0) {
+					lock (ffg) {
+						byte[] reply = message.EncodeMessage(responseType);
+						base.SetCommunity(address);
+						HU(port);
+						byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
+						OnPacketTrace(traced, 2, address, port);
+						TransmitBytes(reply);
+					}
+				}
+
+				return message;
+			}
+
+			if (message.PduType == 168) {
+				bool[] discovering = new bool[]{ PendingAction == 8 };
+				this.OnReportEngineId(message.securityModel.K, (int) message.securityModel.i(), (int) message.securityModel.g(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port);
+				if (discovering[0]) {
+					RemoteEngineId = ByteArrayHelper.A(message.securityModel.K);
+					// Single-step discovery takes the engine time straight from the first report
+					// when boots is positive, skipping the second round trip.
+					if (AllowSingleStepDiscovery && message.securityModel.gom > 0) {
+						RemoteEngineTime = message.securityModel.gon;
+						if (RemoteEngineTime == 0)
+							RemoteEngineTime += 1;
+					}
+				}
+			}else {
+				OnErrorReport(320, "Invalid or unknown EngineId in packet. Packet ignored.");
+				return message;
+			}
+		}
+
+		if (message.ResultCode == 2) {
+			bool secureDiscoveryResponse = PendingAction == 9 && message.PduType == 162;
+			// In the time-window case, get, get-next and set requests get a not-in-time-window
+			// report (action 10) when the reportable flag allows it.
+			if (!(message.PduType != 160 && message.PduType != 161) || message.PduType == 163) {
+				bool[] respond = new bool[]{ (message.MessageFlags & 4) != 0 };
+				this.OnNotInTimeWindow(message.securityModel.K, (int) message.securityModel.i(), (int) message.securityModel.g(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, respond);
+				if (respond[0] == true) {
+					responseType = 10;
+					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.2.0", 0);
+				}
+
+				if (responseType != 0) {
+					lock (ffg) {
+						byte[] reply = message.EncodeMessage(responseType);
+						base.SetCommunity(address);
+						HU(port);
+						byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
+						OnPacketTrace(traced, 2, address, port);
+						TransmitBytes(reply);
+					}
+				}
+
+				return message;
+			}
+
+			// A response to a secure discovery is treated as a discovery report unless
+			// CheckDiscoverResponseMessageType is set. The single & evaluates both sides but gives
+			// the same result as &&.
+			if (message.PduType == 168 || !checkDiscoverResponseMessageType & secureDiscoveryResponse) {
+				bool[] discovering = new bool[]{ PendingAction == 9 };
+				this.OnDiscoveryReportReceived(message.securityModel.K, (int) message.securityModel.i(), (int) message.securityModel.g(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port);
+				if (discovering[0]) {
+					RemoteEngineTime = message.securityModel.gon;
+					if (RemoteEngineTime == 0)
+						RemoteEngineTime += 1;
+				}
+			}else {
+				OnErrorReport(320, "Invalid packet timing parameters. Packet ignored.");
+				return message;
+			}
+		}
+
+		errorIndex = new int[]{message.ErrorIndex};
+		errorStatus = new int[]{message.ErrorStatus};
+		
+		sendReply = new bool[1];
+
+		// a message that failed validation or the role check is reported below instead of being delivered
+		bool deliver = ((ComponentSettings) this).d() == null;
+
+		// PDU type 0 matches no case, so when an error is pending no receive hook runs.
+		switch(deliver ? message.PduType : 0) {
+			case 160:
+				OnGetRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				break;
+			case 161:
+				this.OnGetNextRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				break;
+			case 162:
+				OnResponseReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex[0], errorStatus[0], ErrorStatusName(errorStatus[0]));
+				break;
+			case 166:
+				this.OnInformRequestReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				break;
+			case 163:
+				OnSetRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				break;
+			case 165:
+				OnGetBulkRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, message.NonRepeaters, message.MaxRepetitions, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				break;
+			case 168:
+				
+				OnReportReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex[0], errorStatus[0], ErrorStatusName(errorStatus[0]));
+
+				// Error reports from the peer are turned into exceptions by checking the OID of
+				// the first varbind.
+				if (GetVarBinds().Count > 0) {
+					if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.5.0")) {
+
+						throw new EngineException(328, "Bad digest (invalid password).");
+					}
+
+					if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.6.0")) {
+
+						throw new EngineException(313, "Decryption error.");
+					}
+				}
+
+				if (PendingAction == 9 && GetVarBinds().Count > 0) {
+					if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.1.0")) {
+						throw new EngineException(328, "Discovery failed: unsupported security level.");
+					}else if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.3.0")) {
+						throw new EngineException(328, "Discovery failed: unknown user.");
+					}else if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.4.0")) {
+						throw new EngineException(328, "Discovery failed: unknown Engine Id.");
+					}
+				}
+				break;
+			case 164:
+			case 167:
+				this.OnTrapV2Received(message.GetRequestId(), MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, message.GetTrapOid(), message.GetSysUpTime(), message.GetTrapAgentAddress(), address, port);
+				message.ErrorStatus = 0;
+				break;
+		}
+
+		message.ErrorStatus = errorStatus[0];
+		message.ErrorIndex = errorIndex[0];
+
+		// A pending error replaces the normal response with an action-11 reply, and only if
+		// OnMessageValidation asks for one. The error is cleared here so it does not leak into the
+		// next packet.
+		if (((ComponentSettings) this).d() != null) {
+			int errorCode = ((ComponentSettings) this).d().M();
+
+			string errorDescription = ((ComponentSettings) this).d().s();
+
+			this.U(null);
+			
+
+			OnMessageValidation(data, address, port, errorCode, errorDescription, sendReply);
+			if (sendReply[0] == true) {
+				responseType = 11;
+			}
+		}else if (sendReply[0] == true) {
+			responseType = 4;
+		}
+
+		if (responseType != 0) {
+			lock (ffg) {
+				byte[] reply = message.EncodeMessage(responseType);
+				base.SetCommunity(address);
+				HU(port);
+
+				byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
+				OnPacketTrace(traced, 2, address, port);
+				TransmitBytes(reply);
+			}
+		}
+
+		return message;
+	}
+
+	private int MapVersion(int messageVersion) {
+		switch(messageVersion) {
+			case 0:
+				return 1;
+			case 1:
+				return 2;
+			case 3:
+				return 3;
+			default:
+				return 0;
+		}
+	}
+
+	private bool AddressesMatch(string first, string second) {
+		if (first.Equals(second))
+			return true;
+		
+		int firstScope = first.IndexOf("%",System.StringComparison.Ordinal);
+		int secondScope = second.IndexOf("%",System.StringComparison.Ordinal);
+		if (firstScope > 0)
+			first = ByteArrayHelper.O(first, 0, firstScope);
+		if (secondScope > 0)
+			second = ByteArrayHelper.O(second, 0, secondScope);
+		// Addresses are compared without their "%scope" suffix, then after normalization.
+		if ((firstScope > 0 || secondScope > 0) && first.Equals(second))
+			return true;
+	
+		OidBuilder firstNormalized= new OidBuilder(), secondNormalized= new OidBuilder();
+		NormalizeAddress(first, firstNormalized);
+		NormalizeAddress(second, secondNormalized);
+		return firstNormalized.C().Equals(secondNormalized.C());
+		
+	}
+
+	private void NormalizeAddress(string address, OidBuilder output) {
+		OidBuilder pending = new OidBuilder();
+		int state = 0;
+		int index = 0;
+		while (index < address.Length) {
+			char ch=address[index];
+			switch(state) {
+				case 0:
+					if (ch == ' ' || ch == '\t') {
+						break;
+					}
+
+					state = 1;
+					index -= 1;
+					break;
+				case 1:
+					if (ch == '0') {
+						break;
+					}
+
+					if (ch == '.') {
+						output.Jk("0.");
+						state = 0;
+						break;
+					}
+
+					state = 2;
+					index -= 1;
+					break;
+				case 2:
+					output.Jk(ch);
+					if (ch == '.')
+						state = 0;
+					if (ch == ' ' || ch == '\t') {
+						state = 3;
+						pending.i(0);
+						index -= 1;
+					}
+					break;
+				case 3:
+					if (ch == ' ' || ch == '\t') {
+						pending.Jk(ch);
+						break;
+					}
+
+					if (ch == '.') {
+						output.Jk(ch);
+						state = 0;
+						break;
+					}
+
+					output.Jk(pending.C());
+					output.Jk(ch);
+					state = 2;
+					break;
+			}
+
+			index += 1;
+		}
+	}
+
+	internal void WaitForReceive() {
+		ThreadWaiter.C(ffg);
+		while (ffc == null && !(Receiver.r())) {
+			ThreadWaiter.B(ffg, 20);
+		}
+	}
+
+	internal override void CheckConnections(int action) {
+		
+		try {
+			this.ProcessRequestAction(action);
+		}finally {
+			if (ThreadWaiter.B() == fgf && !(Receiver.r())) {
+				lock (ffg) {
+					Receiver.X();
+				}
+			}
+		}
+	}
+
+	public bool IsTcpEnabled() {
+		return tcpEnabled;
+	}
+
+	public void SetTcpEnabled(bool enabled) {
+		if (IsActive())
+		    throw new EngineException(307, "You cannot change the enable TCP when control is Active.");
+		tcpEnabled = enabled;
+		if (tcpEnabled)
+		{
+			tcpTransport = new TcpTransport(owner, ffg, this);
+			tcpTransport.M(base.IsSslEnabled());
+			base.SetSslEnabled(false);
+		}
+		else
+		{
+			tcpTransport = null;
+		}
+	}
+
+	public bool IsSessionActive() {
+		if (tcpEnabled)
+		    return tcpTransport.n();
+		return base.IsActive();
+	}
+
+	public void SetSessionActive(bool active) {
+		if (tcpEnabled)
+		{
+            tcpTransport.V(active);
+		}
+		else
+		{
+			base.SetEnabledState(active);
+		}
+	}
+
+	public void SendToLocalPort(byte[] data) {
+		if (tcpEnabled)
+			throw new EngineException(702, "Config LocalSendPort is not supported for TCP");
+		// A temporary socket bound to LocalSendPort sends this one datagram. The port setting is
+		// consumed after use.
+		SslServerBase udpDataSocket = new SnmpSession(null, ffg);
+		if ("localhost".Equals(Wv().ToLower(System.Globalization.CultureInfo.InvariantCulture)) || "127.0.0.1".Equals(Wf()))
+			udpDataSocket.z("127.0.0.1");
+		else
+			udpDataSocket.z(WX());
+        udpDataSocket.Hn(this.LocalSendPort);
+		udpDataSocket.SetCommunity(Wv());
+		udpDataSocket.HU(WM());
+		udpDataSocket.SetEnabledState(true);
+		try
+		{
+			udpDataSocket.SendToPrimary(data);
+		}
+		finally
+		{
+			udpDataSocket.SetEnabledState(false);
+			this.LocalSendPort = -1;
+		}
+	}
+
+	public void TransmitBytes(byte[] data) {
+		// LocalSendPort is used only when it is set and differs from the bound port.
+		if (this.LocalSendPort >= 0 && this.LocalSendPort != Wt())
+		{
+			SendToLocalPort(data);
+		}
+		else if (tcpEnabled)
+		{
+			tcpTransport.K(data);
+		} else
+		{
+			
+			SendToPrimary(data);
+		}
+	}
+
+	public void ProcessRequestAction(int action) {
+		if (tcpEnabled)
+		{
+			base.CheckConnections(action);
+			tcpTransport.n(action);
+		} else base.CheckConnections(action);
+	}
+
+	public override bool IsSslEnabled() {
+		return tcpEnabled ? tcpTransport.s() : base.IsSslEnabled();
+	}
+
+	public override void SetSslEnabled(bool enabled) {
+		if (tcpEnabled)
+			tcpTransport.M(enabled);
+		else
+			base.SetSslEnabled(enabled);
+	}
+
+	public override Certificate2 GetClientCertificate() {
+		return tcpEnabled ? tcpTransport.i() : base.GetClientCertificate();
+	}
+
+	public override void SetClientCertificate(Certificate2 certificate) {
+		// The TCP transport is used without checking tcpEnabled, unlike the other certificate
+		// accessors.
+		tcpTransport.d(certificate);
+	}
+
+	public override bool GetAllowResume() {
+		return tcpEnabled ? tcpTransport.E() : base.GetAllowResume();
+	}
+
+	public override void SetAllowResume(bool allow) {
+		if (tcpEnabled)
+			tcpTransport.p(allow);
+		else
+			base.SetAllowResume(allow);
+	}
+
+	public override Certificate2 GetServerCertificate() {
+		return tcpEnabled ? tcpTransport.M() : base.GetServerCertificate();
+	}
+
+	public override void SetServerCertificate(Certificate2 certificate) {
+		if (tcpEnabled)
+			tcpTransport.i(certificate);
+		else
+			base.SetServerCertificate(certificate);
+	}
+
+	public override Certificate2 GetActiveCertificate() {
+		return tcpEnabled ? tcpTransport.p() : base.GetActiveCertificate();
+	}
+
+	public virtual void OnUnknownEngineId(byte[] engineId, int engineBoots, int engineTime, string user, int securityLevel, string address, int port, bool[] respond) {}
+
+
+	public virtual void OnNotInTimeWindow(byte[] engineId, int engineBoots, int engineTime, string user, int securityLevel, string address, int port, bool[] respond) {}
+
+
+	public virtual void OnMessageValidation(byte[] packet, string address, int port, int errorCode, string errorDescription, bool[] respond) {}
+
+
+	public virtual void OnEngineUserNotify(byte[] engineId, int engineBoots, int engineTime, string user, string authProtocol, string authPassword, string privProtocol, string privPassword) {}
+
+
+	public virtual void OnPacketAccept(byte[] engineId, int engineBoots, int engineTime, string user, int securityLevel, string address, int port, bool isNew, bool[] accept) {}
+
+
+	public override void OnErrorReport(int code, string description) {}
+
+
+	public virtual void OnGetBulkRequestReceived(int requestId, int messageId, int version, string community, string user, int securityLevel, string address, int port, int nonRepeaters, int maxRepetitions, int[] errorIndex, int[] errorStatus, string errorDescription, bool[] respond) {}
+
+
+	public virtual void OnGetNextRequestReceived(int requestId, int messageId, int version, string community, string user, int securityLevel, string address, int port, int[] errorIndex, int[] errorStatus, string errorDescription, bool[] respond) {}
+
+
+	public virtual void OnGetRequestReceived(int requestId, int messageId, int version, string community, string user, int securityLevel, string address, int port, int[] errorIndex, int[] errorStatus, string errorDescription, bool[] respond) {}
+
+
+	public virtual void OnSecurityLevelCheck(string user, byte[] engineId, int[] securityLevel) {}
+
+
+	public virtual void OnUserCredentialLookup(int kind, string user, byte[] engineId, string[] password, int[] protocol) {
+		if (!(user.Equals(GetSecurityName()))) {
+			return;
+		}
+
+		switch(kind) {
+			case 1:
+				password[0] = GetAuthPassword();
+				if (protocol[0] == 0) {
+					protocol[0] = GetAuthProtocol();
+				}
+
+				break;
+			case 2:
+				password[0] = GetPrivPassword();
+				protocol[0] = GetPrivProtocol();
+				break;
+		}
+	}
+
+
+	public virtual void OnEngineLookup(string key, int kind, string[] result) {}
+
+
+	public virtual void OnInformRequestReceived(int requestId, int version, string community, string user, int securityLevel, string address, int port, int[] errorIndex, int[] errorStatus, string errorDescription, bool[] respond) {}
+
+
+	public virtual void OnPacketTrace(byte[] packet, int direction, string address, int port) {}
+
+
+	public virtual void OnReportReceived(int requestId, int version, string community, string user, int securityLevel, string address, int port, int errorIndex, int errorStatus, string errorDescription) {}
+
+
+	public virtual void OnReportEngineId(byte[] engineId, int engineBoots, int engineTime, string user, int securityLevel, string address, int port) {}
+
+
+	public virtual void OnDiscoveryReportReceived(byte[] engineId, int engineBoots, int engineTime, string user, int securityLevel, string address, int port) {}
+
+
+	public virtual void OnResponseReceived(int requestId, int version, string community, string user, int securityLevel, string address, int port, int errorIndex, int errorStatus, string errorDescription) {}
+
+
+	public virtual void OnSetRequestReceived(int requestId, int messageId, int version, string community, string user, int securityLevel, string address, int port, int[] errorIndex, int[] errorStatus, string errorDescription, bool[] respond) {}
+
+
+	public virtual void OnTrapV2Received(int requestId, int version, string community, string user, int securityLevel, string trapOid, Int64 timeStamp, string agentAddress, string address, int port) {}
+public static byte[] DefaultCommunity = ByteArrayHelper.wu("public");}}

@@ -1,0 +1,12 @@
+namespace Archive.Coders
+{
+	internal class BindPair
+	{
+		internal int InIndex;
+		internal int OutIndex;
+		public BindPair()
+		{
+
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using ipz220c;
+namespace ipz220c {
+    internal sealed class Dpf : Dkt {
+        public DNA L(int key) {
+            DNA item = (DNA) eio[key];
+            return item;
+        }
+    }
+}

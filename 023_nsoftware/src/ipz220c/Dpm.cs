@@ -1,0 +1,9 @@
+using ipz220c;
+namespace ipz220c {
+    internal sealed class Dpm : Dkt {
+        public DNy k(int index) {
+            DNy item = (DNy) eio[index];
+            return item;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using Archiving;
+
+namespace nsoftware.@async.RalnoLor {
+	public class ZipStreamCompressedDataEventArgs : EventArgs {
+		internal string Charset = null;
+		internal byte[] _DataB = null;
+		public byte[] DataB { get { return _DataB; } }
+		/// <summary>
+		/// Decoded with Charset on every read. DataB hands out the internal array itself.
+		/// </summary>
+		public string Data { get { return TextCodec.Decode (DataB, Charset); } }
+
+	} // ZipStreamCompressedDataEventArgs
+}

@@ -1,0 +1,27 @@
+namespace XWData
+{
+    public class Byod : IWebData
+    {
+        public Byod()
+        {
+            this.Program = "X-Ways Forensics BYOD";
+            this.BaseURL = "https://www.x-ways.net/xwb/";
+            this.CurrentVersionFilename = "xwb.zip";
+            // Composed once from get-only parts, so it never changes; credentials stay separate
+            // from the URL.
+            this.ProductionFullURL = BaseURL + "/" + CurrentVersionFilename;
+        }
+
+        public string Program { get; }
+
+        public string BaseURL { get; }
+
+        public string Username { get; set; }
+
+        public string Password { get; set; }
+
+        public string CurrentVersionFilename { get; }
+
+        public string ProductionFullURL { get; }
+    }
+}
