@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+
+namespace PaymentGateway {
+  /// <summary>Base of the engines: charset, sync root, config keys and the pending handler error.</summary>
+  internal class StringHelper : IDisposable {
+    private object syncRoot;
+    private string charset = "iso-8859-1";
+    private GatewayException handlerError;
+    protected readonly Dictionary<string, string> Settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+    public StringHelper() : this(null) {}
+    public StringHelper(object syncRoot) { this.syncRoot = syncRoot ?? new object(); }
+
+    // No licence bypass: the components always go through their licence check.
+    public static bool L() { return false; }
+
+    public string P() { return charset; }
+    public object X() { return syncRoot; }
+    public void V(object value) { syncRoot = value; }
+    public int N(string value) { return value == null ? 0 : value.Length; }
+    public int i(string value) { int n; int.TryParse(value, out n); return n; }
+
+    // An exception thrown by an event handler is kept and thrown when the current call ends.
+    public void Z(GatewayException error) { handlerError = error; }
+    protected void ThrowHandlerError() {
+      GatewayException e = handlerError; handlerError = null;
+      if (e != null) throw e;
+    }
+
+    /// <summary>Config("name") reads a setting, Config("name=value") writes one.</summary>
+    public virtual string m(string configuration) {
+      int eq = configuration.IndexOf('=');
+      if (eq < 0) {
+        if (configuration == "Charset") return charset;
+        string v; return Settings.TryGetValue(configuration, out v) ? v : "";
+      }
+      string name = configuration.Substring(0, eq).Trim(), value = configuration.Substring(eq + 1);
+      if (name == "Charset") charset = value; else Settings[name] = value;
+      return "";
+    }
+
+    public virtual void Dispose() {}
+  }
+}
