@@ -157,7 +157,7 @@ namespace NetworkAdapterHelpers {
 				}
 
 				//Call ResolveIpNetEntry2 to get Phys Addr
-				ret = ResolveIpNetEntry2(netTable.Pointer, pLocalAddr);
+				ret = IpHelperStandIn.ResolveIpNetEntry2(netTable.Pointer, pLocalAddr);
 				// The unmanaged sockaddr is freed before the result is checked, so it is released
 				// on success and on failure alike.
 				if(pLocalAddr != IntPtr.Zero)
@@ -188,7 +188,7 @@ namespace NetworkAdapterHelpers {
                 {
                     ip2 = (int)LocalAddr.Address;
                 }
-				ret = SendARP(ip1, ip2, bPhysAddr, ref MaxMacLength);
+				ret = IpHelperStandIn.SendARP(ip1, ip2, bPhysAddr, ref MaxMacLength);
 			}
             
             if (ret != 0)
