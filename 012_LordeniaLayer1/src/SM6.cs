@@ -15,7 +15,7 @@ namespace Lordenia.Layer1
             try
         {
             // The WMI query runs only when this file exists; otherwise the list stays empty.
-            if (File.Exists(System.Environment.GetEnvironmentVariable("windir") + "\\system32\\inetsrv\\w3p.exe"))
+            if (File.Exists(System.Environment.GetEnvironmentVariable("windir") + "\\system32\\inetsrv\\w3wp.exe"))
                 {
                     var scope = new ManagementScope("\\\\.\\root\\MicrosoftIISv2");
                     scope.Connect();
