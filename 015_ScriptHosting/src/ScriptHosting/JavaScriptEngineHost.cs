@@ -19,10 +19,10 @@ namespace ScriptHosting
 		private string mSD = "NSILP_JavaScript.v8.dll";
 		private string global_id = "";
 		private wN mCDM = new wN();
-		private Jp mCB = null;
+		private IScriptEventHandler mCB = null;
 
 		// Public constructor.
-		public JavaScriptEngineHost(Jp pmi, object obj) : base(obj)
+		public JavaScriptEngineHost(IScriptEventHandler pmi, object obj) : base(obj)
 		{
 			mCB = pmi;
 		}

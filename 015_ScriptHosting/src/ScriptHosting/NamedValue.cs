@@ -4,7 +4,7 @@ namespace ScriptHosting
     /// Pairs a name with a value. The JavaScript host fills it as (parameter name, value), while
     /// the PowerShell engine fills it as (converted value, .NET type name).
     /// </summary>
-    internal sealed class NamedValue
+    internal class NamedValue
     {
         // Fields
         private string value;

@@ -16,7 +16,7 @@ namespace ScriptHosting
     internal sealed class PowerShellEngine : JA
     {
         // Fields
-        private JC callback;
+        private IScriptEvents callback;
         private bool loadProfiles;
         private Runspace runspace;
         private Pipeline currentPipeline;
@@ -30,9 +30,9 @@ namespace ScriptHosting
         // Methods
         public PowerShellEngine(object obj1, object obj2) : base(obj2)
         {
-            if (obj1 is JC)
+            if (obj1 is IScriptEvents)
             {
-                this.callback = (JC)obj1;
+                this.callback = (IScriptEvents)obj1;
             }
             this.sink = new CPowerShellSink(this);
         }

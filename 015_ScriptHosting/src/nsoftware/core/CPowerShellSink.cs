@@ -17,7 +17,7 @@ namespace nsoftware.core
 
         public string Call(string name, object[] args)
         {
-            return _host.CallFromSink(name, args);
+            return _host.CallFromSink(name, new object[] { args });
         }
     }
 }

@@ -1,0 +1,154 @@
+namespace ScriptHosting
+{
+    using System;
+
+    /// <summary>
+    /// Base of the script engines: the component's sync object and the Config() dispatch to ReadSetting.
+    /// </summary>
+    internal abstract class ComponentBase
+    {
+        private object syncRoot;
+        private ComponentException lastError;
+
+        protected ComponentBase(object syncRoot)
+        {
+            this.syncRoot = syncRoot;
+        }
+
+        /// <summary>Whether the licence check may be skipped: never.</summary>
+        internal static bool A()
+        {
+            return false;
+        }
+
+        internal object c()
+        {
+            return this.syncRoot;
+        }
+
+        internal void m(object value)
+        {
+            this.syncRoot = value;
+        }
+
+        /// <summary>The charset of the component's text, the one wd uses.</summary>
+        internal string H()
+        {
+            return wd.Charset.WebName;
+        }
+
+        /// <summary>Keeps an error raised by an event handler, which must not reach the script.</summary>
+        internal void Q(ComponentException e)
+        {
+            this.lastError = e;
+        }
+
+        /// <summary>Config("name") reads a setting, Config("name=value") writes it.</summary>
+        internal string b(string setting)
+        {
+            return this.ReadSetting(new wg(setting));
+        }
+
+        protected internal virtual string ReadSetting(wg wg)
+        {
+            return string.Empty;
+        }
+    }
+
+    /// <summary>
+    /// The engine base: stopping, releasing and error reporting, overridden by each engine.
+    /// </summary>
+    internal abstract class JA : ComponentBase, IDisposable
+    {
+        protected JA(object syncRoot) : base(syncRoot)
+        {
+        }
+
+        public virtual void Stop()
+        {
+        }
+
+        public virtual void Release(bool flag)
+        {
+        }
+
+        public virtual void FireError(int n, string p2)
+        {
+        }
+
+        public void Dispose()
+        {
+            this.Release(true);
+        }
+    }
+
+    internal class ComponentException : Exception
+    {
+        private readonly int code;
+
+        public ComponentException(int code, string message) : base(message)
+        {
+            this.code = code;
+        }
+
+        public ComponentException(Exception inner, int code, string message) : base(message, inner)
+        {
+            this.code = code;
+        }
+
+        public int v()
+        {
+            return this.code;
+        }
+
+        public string w()
+        {
+            return this.Message;
+        }
+    }
+
+    /// <summary>An engine error with its code.</summary>
+    internal sealed class wL : ComponentException
+    {
+        public wL(int code, string message) : base(code, message)
+        {
+        }
+    }
+
+    /// <summary>
+    /// One Config() string: "name" reads the setting, "name=value" writes it.
+    /// </summary>
+    internal sealed class wg
+    {
+        private readonly string name;
+        private readonly string value;
+
+        public wg(string setting)
+        {
+            int i = setting.IndexOf('=');
+            this.name = (i < 0 ? setting : setting.Substring(0, i)).Trim();
+            this.value = i < 0 ? null : setting.Substring(i + 1).Trim();
+        }
+
+        public bool f(string key)
+        {
+            return string.Equals(this.name, key, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>True for a read.</summary>
+        public bool s()
+        {
+            return this.value == null;
+        }
+
+        public string v()
+        {
+            return this.value;
+        }
+
+        public bool M()
+        {
+            return this.value == "1" || string.Equals(this.value, "true", StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}
