@@ -1496,7 +1496,7 @@ namespace AeadCipher
 namespace AeadCipher
 {
 
-	internal abstract class CloneableBase : CommonBase, System.ICloneable
+	public abstract class CloneableBase : CommonBase, System.ICloneable
 	{
 		public virtual object Clone()
 		{

@@ -1,0 +1,6 @@
+namespace AeadCipher {
+  public interface IDescriptiveSource {
+    string[] GetDescriptiveProps();
+    bool GetShouldSerialize();
+  }
+}

@@ -1,0 +1,3 @@
+namespace AeadCipher {
+  internal delegate object ObjectFilterCallback(object value);
+}

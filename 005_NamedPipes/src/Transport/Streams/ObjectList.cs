@@ -1,0 +1,6 @@
+using System.Collections;
+
+namespace Transport.Streams {
+  internal class ObjectList : ArrayList {
+  }
+}
