@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Xml;
 using ValteMex.PelvaRen.Common;
-using ValteMex.PelvaRen.Db;
 using ValteMex.PelvaRen.WebAccess.Shared;
 
 namespace ValteMex.PelvaRen.Data
@@ -445,7 +444,7 @@ namespace ValteMex.PelvaRen.Data
 					_entries[1].DbFile.ReadOnly = true;
 					LogProxy.Logger.Write(this,
 						string.Format(Resources.Info_NewEventDbFileAdded,
-							_entries[0].DbFile.FileName), LogType.Info);
+							_entries[0].DbFile.FileName, _entries.Count), LogType.Info);
 				}
 			}
 		}
@@ -497,7 +496,7 @@ namespace ValteMex.PelvaRen.Data
 					}
 					_entries.Remove(eventDbEntry);
 					LogProxy.Logger.Write(this,
-						string.Format(Resources.Info_EventDbFileDeleted, eventDbEntry.DbFile.FileName),
+						string.Format(Resources.Info_EventDbFileDeleted, eventDbEntry.DbFile.FileName, _entries.Count),
 						LogType.Info);
 					eventDbEntry.DbFile.Dispose();
 					// The file is disposed first so its handle is released before the delete.
@@ -553,7 +552,7 @@ namespace ValteMex.PelvaRen.Data
 					}
 					_entries.Remove(eventDbEntry);
 					LogProxy.Logger.Write(this,
-						string.Format(Resources.Info_EventDbFileDeleted, eventDbEntry.DbFile.FileName),
+						string.Format(Resources.Info_EventDbFileDeleted, eventDbEntry.DbFile.FileName, _entries.Count),
 						LogType.Info);
 					eventDbEntry.DbFile.Dispose();
 					File.Delete(eventDbEntry.DbFile.Path);

@@ -145,7 +145,7 @@ namespace ValteMex.PelvaRen.Data
 
 
                 //Call the Proccess method to startup...
-                _threads[0].BeginInvoke(_processQuery, _currentQueryObj);
+                _threads[0].BeginInvoke(_processQuery, new object[] { _currentQueryObj });
             }
             catch (Exception ex)
             {
@@ -330,7 +330,7 @@ namespace ValteMex.PelvaRen.Data
             //Last worker thread signals the end. And has to be signaled first to avoid race condition.
             for (int i = dbs.Length - 1; i >= 0; i--)
             {
-                _threads[i].BeginInvoke(new Action<IDictionary<string, object>>(dbs[i].GetEventCount), queryObj);
+                _threads[i].BeginInvoke(new Action<IDictionary<string, object>>(dbs[i].GetEventCount), new object[] { queryObj });
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Diagnostics;
-using nsoftware.DraviNix.System.Resources;
 using Records;
 
 namespace nsoftware.DraviNix

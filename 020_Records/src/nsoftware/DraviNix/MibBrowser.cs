@@ -228,7 +228,7 @@ namespace nsoftware.DraviNix
     /// </summary>
     [DefaultEventAttribute("OnTrapNode")]
     [LicenseProvider(typeof(MibBrowserExtraValues))]
-    public class MibBrowser : Component, ISnmpBrowser
+    public class MibBrowser : Component, MibListener
     {
         static readonly Object licenseManagerLock = new Object();
         static object httpCtx = null;

@@ -107,6 +107,10 @@ namespace ValteMex.PelvaRen.WebAccess.Shared {
     /// </summary>
     public enum EventDbQueryType {
         /// <summary>
+        /// No query type given.
+        /// </summary>
+        None = 0,
+        /// <summary>
         /// Performs a database query.
         /// </summary>
         Query = 1,

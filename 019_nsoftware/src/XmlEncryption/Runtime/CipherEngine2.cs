@@ -1,0 +1,310 @@
+using System;
+using System.Security.Cryptography;
+
+namespace XmlEncryption {
+  /// <summary>
+  /// Crypto core of the engines (written from its callers): RSA keys, signatures and encryption, hashing and the
+  /// symmetric ciphers. The framework's System.Security.Cryptography does RSA, the hashes and the block ciphers;
+  /// Salsa20/XSalsa20, which the framework lacks, is done here.
+  /// </summary>
+  internal sealed class CipherEngine2 {
+    private RSA rsa;
+    private HashAlgorithm hash;
+    private ICryptoTransform transform;
+    private int blockBytes;
+    // Salsa20 state
+    private uint[] salsaState;
+    private int salsaRounds;
+    private byte[] keyStream = new byte[64];
+    private int keyStreamPos = 64;
+
+    // ---- key material and RSA ----
+
+    /// <summary>Generates an RSA key pair of the given size.</summary>
+    public static RSAParameters dd(int keySize) {
+      using (var provider = new RSACryptoServiceProvider(keySize)) {
+        provider.PersistKeyInCsp = false;
+        return provider.ExportParameters(true);
+      }
+    }
+
+    /// <summary>Loads an RSA key (public or private).</summary>
+    public void p(RSAParameters parameters) {
+      var provider = new RSACryptoServiceProvider();
+      provider.PersistKeyInCsp = false;
+      provider.ImportParameters(parameters);
+      rsa = provider;
+    }
+
+    /// <summary>Loads an RSA key from a platform (CNG) key handle.</summary>
+    public void X(nint handle) {
+      rsa = new RSACng(CngKey.Open(CertificateHandle.KeyHandle(handle), CngKeyHandleOpenOptions.None));
+    }
+
+    /// <summary>Drops the loaded key.</summary>
+    public void U() {
+      rsa = null;
+    }
+
+    private RSA Key() {
+      if (rsa == null) throw new CryptographicException("No key loaded.");
+      return rsa;
+    }
+
+    private static HashAlgorithmName HashName(string name) { return new HashAlgorithmName(name.ToUpperInvariant()); }
+
+    private static RSAEncryptionPadding Padding(bool oaep, byte[] label, string hashName) {
+      if (!oaep) return RSAEncryptionPadding.Pkcs1;
+      if (label != null && label.Length > 0) throw new CryptographicException("OAEP labels are not supported.");
+      return RSAEncryptionPadding.CreateOaep(HashName(hashName));
+    }
+
+    /// <summary>RSA encryption.</summary>
+    public byte[] a(byte[] data, bool oaep, byte[] label, string hashName, string mgf1HashName) {
+      RSACryptoServiceProvider csp = Key() as RSACryptoServiceProvider;
+      if (csp != null && (!oaep || hashName == "SHA1")) return csp.Encrypt(data, oaep);
+      return Key().Encrypt(data, Padding(oaep, label, hashName));
+    }
+
+    /// <summary>RSA decryption.</summary>
+    public byte[] f(byte[] data, bool oaep, byte[] label, string hashName, string mgf1HashName) {
+      RSACryptoServiceProvider csp = Key() as RSACryptoServiceProvider;
+      if (csp != null && (!oaep || hashName == "SHA1")) return csp.Decrypt(data, oaep);
+      return Key().Decrypt(data, Padding(oaep, label, hashName));
+    }
+
+    /// <summary>Signs a hash value (PKCS#1 v1.5 or PSS).</summary>
+    public byte[] m(byte[] hashValue, string hashName, bool pss, string mgfHashName, int saltLength) {
+      RSACryptoServiceProvider csp = Key() as RSACryptoServiceProvider;
+      if (csp != null && !pss) return csp.SignHash(hashValue, CryptoConfig.MapNameToOID(hashName));
+      return Key().SignHash(hashValue, HashName(hashName), pss ? RSASignaturePadding.Pss : RSASignaturePadding.Pkcs1);
+    }
+
+    /// <summary>Verifies a signature of a hash value.</summary>
+    public bool p(byte[] signature, byte[] hashValue, string hashName, bool pss, string mgfHashName, int saltLength, bool checkDigestInfo) {
+      RSACryptoServiceProvider csp = Key() as RSACryptoServiceProvider;
+      if (csp != null && !pss) return csp.VerifyHash(hashValue, CryptoConfig.MapNameToOID(hashName), signature);
+      return Key().VerifyHash(hashValue, signature, HashName(hashName), pss ? RSASignaturePadding.Pss : RSASignaturePadding.Pkcs1);
+    }
+
+    // ---- hashing ----
+
+    /// <summary>Starts a hash of the given algorithm.</summary>
+    public void d(string hashName) {
+      hash = HashAlgorithm.Create(hashName);
+      if (hash == null) throw new CryptographicException("Unsupported hash algorithm " + hashName + ".");
+    }
+
+    /// <summary>Hashes a chunk; the final call ends the hash.</summary>
+    public void S(byte[] data, int offset, int count, bool final) {
+      if (final) hash.TransformFinalBlock(data, offset, count);
+      else hash.TransformBlock(data, offset, count, null, 0);
+    }
+
+    /// <summary>The hash value.</summary>
+    public byte[] VY() { return hash.Hash; }
+
+    /// <summary>PBKDF2 with HMAC of the given hash.</summary>
+    public static byte[] Q(string hmacName, byte[] password, byte[] salt, int iterations, int length) {
+      string hashName = hmacName.ToUpperInvariant().Replace("HMAC", "");
+      if (hashName != "SHA1") throw new CryptographicException("PBKDF2 with " + hmacName + " is not supported.");
+      using (var kdf = new Rfc2898DeriveBytes(password, salt, iterations)) return kdf.GetBytes(length);
+    }
+
+    /// <summary>Random bytes.</summary>
+    public static byte[] dQ(int count) {
+      byte[] r = new byte[count];
+      using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(r);
+      return r;
+    }
+
+    // ---- symmetric ciphers ----
+
+    private static SymmetricAlgorithm Create(string name) {
+      switch (name.ToLowerInvariant()) {
+        case "aes": return Aes.Create();
+        case "3des": return TripleDES.Create();
+        case "des": return DES.Create();
+        case "rc2": return RC2.Create();
+        case "rijndael": return Rijndael.Create();
+        default: return null;
+      }
+    }
+
+    /// <summary>Default key size in bits.</summary>
+    public static int dX(string name) {
+      if (name == "salsa20") return 256;
+      SymmetricAlgorithm alg = Create(name);
+      if (alg == null) throw new EngineException(101, "Unsupported algorithm");
+      return name == "3des" ? 192 : alg.LegalKeySizes[0].MaxSize;
+    }
+
+    /// <summary>Default block size in bits.</summary>
+    public static int dp(string name) {
+      if (name == "salsa20") return 64;
+      SymmetricAlgorithm alg = Create(name);
+      if (alg == null) throw new EngineException(101, "Unsupported algorithm");
+      return alg.BlockSize;
+    }
+
+    /// <summary>Whether a key size (bits) is valid.</summary>
+    public static bool VX(string name, int bits) {
+      if (name == "salsa20") return bits == 128 || bits == 256;
+      SymmetricAlgorithm alg = Create(name);
+      return alg != null && alg.ValidKeySize(bits);
+    }
+
+    /// <summary>Whether a block (or IV) size in bits is valid.</summary>
+    public static bool Vs(string name, int bits) {
+      if (name == "salsa20") return bits == 64 || bits == 192;
+      SymmetricAlgorithm alg = Create(name);
+      if (alg == null) return false;
+      foreach (KeySizes ks in alg.LegalBlockSizes) {
+        for (int s = ks.MinSize; s <= ks.MaxSize; s += Math.Max(ks.SkipSize, 1)) {
+          if (s == bits) return true;
+          if (ks.SkipSize == 0) break;
+        }
+      }
+      return false;
+    }
+
+    /// <summary>Whether the platform AES implementation serves this setup.</summary>
+    public static bool s(string name, int keyBytes, int ivBytes, CipherMode mode, PaddingMode padding, string parameters) {
+      return name == "aes" && ivBytes == 16 && (mode == CipherMode.CBC || mode == CipherMode.ECB);
+    }
+
+    /// <summary>Whether Triple DES counts as FIPS approved.</summary>
+    public static bool Vl() { return true; }
+
+    private static string Param(string parameters, string name, string fallback) {
+      foreach (string part in parameters.Split(',')) {
+        int eq = part.IndexOf('=');
+        if (eq > 0 && part.Substring(0, eq) == name) return part.Substring(eq + 1);
+      }
+      return fallback;
+    }
+
+    /// <summary>Sets up a cipher for encryption (decrypt false) or decryption.</summary>
+    public void M(string name, byte[] key, byte[] iv, bool decrypt, CipherMode mode, PaddingMode padding, string parameters) {
+      transform = null;
+      salsaState = null;
+      if (name == "salsa20") {
+        bool extended = Param(parameters, "Salsa20Algorithm", "1") == "1";
+        salsaRounds = int.Parse(Param(parameters, "SalsaRounds", "20"));
+        if (extended) {
+          byte[] subKey = HSalsa20(key, iv);
+          byte[] nonce = new byte[8];
+          Array.Copy(iv, 16, nonce, 0, 8);
+          salsaState = SalsaSetup(subKey, nonce);
+        } else {
+          salsaState = SalsaSetup(key, iv);
+        }
+        keyStreamPos = 64;
+        return;
+      }
+      SymmetricAlgorithm alg = Create(name);
+      if (alg == null) throw new CryptographicException("Unsupported algorithm " + name + ".");
+      alg.Mode = mode;
+      alg.Padding = padding;
+      int feedback;
+      if (int.TryParse(Param(parameters, "FeedbackSize", ""), out feedback)) alg.FeedbackSize = feedback;
+      int blockSize;
+      if (int.TryParse(Param(parameters, "BlockSize", ""), out blockSize)) alg.BlockSize = blockSize;
+      alg.Key = key;
+      if (mode != CipherMode.ECB) alg.IV = iv;
+      blockBytes = alg.BlockSize / 8;
+      transform = decrypt ? alg.CreateDecryptor() : alg.CreateEncryptor();
+    }
+
+    /// <summary>Sets up an AEAD cipher.</summary>
+    public void G(byte[] iv, int tagBytes, byte[] additionalData) {
+      throw new CryptographicException("AEAD modes are not supported.");
+    }
+
+    /// <summary>AEAD encryption of a chunk.</summary>
+    public byte[] v(byte[] data, int offset, int count, bool final) { throw new CryptographicException("AEAD modes are not supported."); }
+
+    /// <summary>AEAD decryption of a chunk.</summary>
+    public byte[] e(byte[] data, int offset, int count, bool final) { throw new CryptographicException("AEAD modes are not supported."); }
+
+    /// <summary>Encrypts a chunk; the final call pads and ends.</summary>
+    public byte[] p(byte[] data, int offset, int count, bool final) { return Process(data, offset, count, final); }
+
+    /// <summary>Decrypts a chunk; the final call unpads and ends.</summary>
+    public byte[] I(byte[] data, int offset, int count, bool final) { return Process(data, offset, count, final); }
+
+    private byte[] Process(byte[] data, int offset, int count, bool final) {
+      if (salsaState != null) {
+        byte[] r = new byte[count];
+        for (int i = 0; i < count; i++) {
+          if (keyStreamPos == 64) { SalsaBlock(); keyStreamPos = 0; }
+          r[i] = (byte)(data[offset + i] ^ keyStream[keyStreamPos++]);
+        }
+        return r;
+      }
+      if (transform == null) throw new CryptographicException("Cipher not initialized.");
+      if (final) return transform.TransformFinalBlock(data, offset, count);
+      byte[] output = new byte[count + blockBytes];
+      int n = transform.TransformBlock(data, offset, count, output, 0);
+      Array.Resize(ref output, n);
+      return output;
+    }
+
+    // ---- Salsa20 (D. J. Bernstein) ----
+
+    private static readonly uint[] Sigma = { 0x61707865, 0x3320646e, 0x79622d32, 0x6b206574 };
+    private static readonly uint[] Tau = { 0x61707865, 0x3120646e, 0x79622d36, 0x6b206574 };
+
+    private static uint U32(byte[] b, int i) { return (uint)(b[i] | b[i + 1] << 8 | b[i + 2] << 16 | b[i + 3] << 24); }
+
+    private static uint[] SalsaInput(byte[] key, byte[] sixteen) {
+      uint[] c = key.Length == 32 ? Sigma : Tau;
+      int k2 = key.Length == 32 ? 16 : 0;
+      uint[] x = new uint[16];
+      x[0] = c[0]; x[5] = c[1]; x[10] = c[2]; x[15] = c[3];
+      for (int i = 0; i < 4; i++) { x[1 + i] = U32(key, 4 * i); x[11 + i] = U32(key, k2 + 4 * i); }
+      for (int i = 0; i < 4; i++) x[6 + i] = U32(sixteen, 4 * i);
+      return x;
+    }
+
+    private static uint[] SalsaSetup(byte[] key, byte[] nonce) {
+      byte[] sixteen = new byte[16];
+      Array.Copy(nonce, sixteen, 8);
+      return SalsaInput(key, sixteen);
+    }
+
+    private static uint R(uint v, int n) { return (v << n) | (v >> (32 - n)); }
+
+    private static void QR(uint[] x, int a, int b, int c, int d) {
+      x[b] ^= R(x[a] + x[d], 7); x[c] ^= R(x[b] + x[a], 9); x[d] ^= R(x[c] + x[b], 13); x[a] ^= R(x[d] + x[c], 18);
+    }
+
+    private static uint[] Rounds(uint[] input, int rounds) {
+      uint[] x = (uint[])input.Clone();
+      for (int i = 0; i < rounds; i += 2) {
+        QR(x, 0, 4, 8, 12); QR(x, 5, 9, 13, 1); QR(x, 10, 14, 2, 6); QR(x, 15, 3, 7, 11);
+        QR(x, 0, 1, 2, 3); QR(x, 5, 6, 7, 4); QR(x, 10, 11, 8, 9); QR(x, 15, 12, 13, 14);
+      }
+      return x;
+    }
+
+    private static byte[] HSalsa20(byte[] key, byte[] nonce) {
+      byte[] sixteen = new byte[16];
+      Array.Copy(nonce, sixteen, 16);
+      uint[] x = Rounds(SalsaInput(key, sixteen), 20);
+      int[] take = { 0, 5, 10, 15, 6, 7, 8, 9 };
+      byte[] r = new byte[32];
+      for (int i = 0; i < 8; i++) BitConverter.GetBytes(x[take[i]]).CopyTo(r, 4 * i);
+      return r;
+    }
+
+    private void SalsaBlock() {
+      uint[] x = Rounds(salsaState, salsaRounds);
+      for (int i = 0; i < 16; i++) {
+        uint v = x[i] + salsaState[i];
+        keyStream[4 * i] = (byte)v; keyStream[4 * i + 1] = (byte)(v >> 8); keyStream[4 * i + 2] = (byte)(v >> 16); keyStream[4 * i + 3] = (byte)(v >> 24);
+      }
+      if (++salsaState[8] == 0) salsaState[9]++;
+    }
+  }
+}

@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace XmlEncryption {
+  /// <summary>Callbacks every engine event interface builds on (written from its callers; no member is called through it).</summary>
+  internal interface IBaseCallbacks {}
+
+  /// <summary>Hash names, hex/base64 text coding and file checks the engines use (written from its callers).</summary>
+  internal static class Base64Codec {
+    private static readonly string[] HashNames = { "SHA1", "SHA224", "SHA256", "SHA384", "SHA512", "RIPEMD160", "MD2", "MD5", "MD5SHA1" };
+
+    /// <summary>The hash name of an RSAHashAlgorithms value.</summary>
+    public static string c(int hashAlgorithm) {
+      if (hashAlgorithm < 0 || hashAlgorithm >= HashNames.Length) throw new EngineException(101, "Unsupported hash algorithm.");
+      return HashNames[hashAlgorithm];
+    }
+
+    /// <summary>Decodes hex text into output.</summary>
+    public static void c(string hex, ByteBuffer output) {
+      output.e(HexDecode(hex));
+    }
+
+    /// <summary>Encodes the first count bytes as hex text into output.</summary>
+    public static void U(byte[] data, int count, ByteBuffer output) {
+      output.l(HexEncode(data, 0, count));
+    }
+
+    /// <summary>Encodes data for the given encoding (1 base64, 2 hex).</summary>
+    public static byte[] v(int encoding, byte[] data, int offset, int count) {
+      string text = encoding == 1 ? Convert.ToBase64String(data, offset, count) : HexEncode(data, offset, count);
+      return Encoding.ASCII.GetBytes(text);
+    }
+
+    /// <summary>Decodes data in the given encoding (1 base64, 2 hex).</summary>
+    public static byte[] G(int encoding, byte[] data, int offset, int count) {
+      string text = Encoding.ASCII.GetString(data, offset, count);
+      return encoding == 1 ? Convert.FromBase64String(text) : HexDecode(text);
+    }
+
+    public static bool b(string path) { return File.Exists(path); }
+    public static long X(string path) { return new FileInfo(path).Length; }
+    public static bool f(char value) { return Uri.IsHexDigit(value); }
+    public static bool k(string text) {
+      if (text.Length % 2 != 0) return false;
+      foreach (char ch in text) if (!Uri.IsHexDigit(ch)) return false;
+      return true;
+    }
+
+    /// <summary>Whether a key string is in XML (RSAKeyValue) form.</summary>
+    public static bool l(string value) { return value.TrimStart().StartsWith("<", StringComparison.Ordinal); }
+
+    /// <summary>Refuses an algorithm that has no FIPS approved implementation.</summary>
+    public static void Y(string algorithmName) {
+      throw new EngineException(501, algorithmName + " is not supported in FIPS compliant mode.");
+    }
+
+    internal static string HexEncode(byte[] data, int offset, int count) {
+      StringBuilder sb = new StringBuilder(count * 2);
+      for (int i = offset; i < offset + count; i++) sb.Append(data[i].ToString("X2"));
+      return sb.ToString();
+    }
+
+    internal static byte[] HexDecode(string hex) {
+      hex = hex.Trim();
+      byte[] r = new byte[hex.Length / 2];
+      for (int i = 0; i < r.Length; i++) r[i] = Convert.ToByte(hex.Substring(2 * i, 2), 16);
+      return r;
+    }
+  }
+
+  /// <summary>Array copy helper (written from its callers).</summary>
+  internal static class ArrayHelper {
+    public static void H(byte[] source, int sourceIndex, byte[] target, int targetIndex, int count) {
+      Array.Copy(source, sourceIndex, target, targetIndex, count);
+    }
+  }
+
+  /// <summary>Byte array helpers (written from its callers).</summary>
+  internal static class ByteArrayHelper {
+    /// <summary>Decodes text bytes in the given radix (8: hex digits).</summary>
+    public static byte[] f(int mode, byte[] text) {
+      return Base64Codec.HexDecode(Encoding.ASCII.GetString(text));
+    }
+    public static byte[] nL(string text) { return Encoding.ASCII.GetBytes(text); }
+    public static byte[] p(byte[] value, int offset, int length) {
+      byte[] r = new byte[length];
+      Array.Copy(value, offset, r, 0, length);
+      return r;
+    }
+  }
+
+  /// <summary>Password based key and IV derivation (PBKDF1 as the framework's PasswordDeriveBytes does it).</summary>
+  internal sealed class Pbkdf1KeyDeriver {
+    private byte[] salt = new byte[0];
+    private string hashName = "MD5";
+    private string password = "";
+    public void d(byte[] value) { salt = value; }
+    public void S(string value) { hashName = value; }
+    public void k(string value) { password = value; }
+    public void Y(int iterations, byte[] key, byte[] iv) {
+      using (var pdb = new System.Security.Cryptography.PasswordDeriveBytes(password, salt, hashName, iterations)) {
+        Array.Copy(pdb.GetBytes(key.Length), key, key.Length);
+        Array.Copy(pdb.GetBytes(iv.Length), iv, iv.Length);
+      }
+    }
+  }
+}
