@@ -2,9 +2,9 @@ namespace nsoftware.RalnoLor {
     using System.Collections;
     using System.Collections.Generic;
     public class JARFileEnumerator : IEnumerator<JARFile> {
-        private nsoftware.RalnoLor.Internal.WrapFunc Wrap;
+        private Archiving.WrapFunc Wrap;
         private IEnumerator m_Enumerator = null;
-        internal JARFileEnumerator(IEnumerator enumerator, nsoftware.RalnoLor.Internal.WrapFunc wrap) {
+        internal JARFileEnumerator(IEnumerator enumerator, Archiving.WrapFunc wrap) {
             m_Enumerator = enumerator;
             Wrap = wrap;
         }

@@ -1,0 +1,126 @@
+using System;
+
+namespace Archiving {
+  /// <summary>A [Content_Types].xml entry: a Default (by extension) or an Override (by part name).</summary>
+  internal class NativeContentType {
+    private bool isOverride = true;
+    private string mediaType = "";
+    private string target = "";
+
+    public NativeContentType() {}
+
+    public NativeContentType(bool isOverride, string mediaType, string target) {
+      this.isOverride = isOverride;
+      this.mediaType = mediaType ?? "";
+      this.target = target ?? "";
+    }
+
+    public bool L() { return isOverride; }
+    public string v() { return mediaType; }
+    public string X() { return target; }
+    public object n() { return MemberwiseClone(); }
+  }
+
+  /// <summary>A relationship of a package or part: id, type, the target part and its content type.</summary>
+  internal class NativeRelationship {
+    private string contentType = "";
+    private string id = "";
+    private string partName = "";
+    private string typeUri = "";
+
+    public NativeRelationship() {}
+
+    public NativeRelationship(string id, string typeUri, string partName, string contentType) {
+      this.id = id ?? "";
+      this.typeUri = typeUri ?? "";
+      this.partName = partName ?? "";
+      this.contentType = contentType ?? "";
+    }
+
+    public string d() { return contentType; }
+    public string e() { return id; }
+    public string G() { return partName; }
+    public string M() { return typeUri; }
+    public object p() { return MemberwiseClone(); }
+  }
+
+  /// <summary>A package property (core, extended or custom).</summary>
+  internal class NativePackageProperty {
+    private string dataType = "";
+    private string name = "";
+    private string ns = "";
+    private string propId = "";
+    private string propSet = "";
+    private string value = "";
+
+    public NativePackageProperty() {}
+
+    public NativePackageProperty(string name, string ns, string value, string dataType, string propId, string propSet) {
+      this.name = name ?? "";
+      this.ns = ns ?? "";
+      this.value = value ?? "";
+      this.dataType = dataType ?? "";
+      this.propId = propId ?? "";
+      this.propSet = propSet ?? "";
+    }
+
+    public string q() { return dataType; }
+    public string o() { return name; }
+    public string c() { return ns; }
+    public string u() { return propId; }
+    public string j() { return propSet; }
+    public string G() { return value; }
+    public object A() { return MemberwiseClone(); }
+  }
+
+  /// <summary>A namespace in scope: prefix and URI.</summary>
+  internal class NativeXmlNamespace : ICloneable {
+    private string prefix = "";
+    private string uri = "";
+
+    public NativeXmlNamespace() {}
+
+    public NativeXmlNamespace(string uri, string prefix) {
+      this.uri = uri ?? "";
+      this.prefix = prefix ?? "";
+    }
+
+    public string e() { return prefix; }
+    public void t(string value) { prefix = value ?? ""; }
+    public string d() { return uri; }
+    public void d(string value) { uri = value ?? ""; }
+    public object Clone() { return MemberwiseClone(); }
+  }
+
+  internal class XmlAttributeNode : ICloneable {
+    private string name = "", ns = "", prefix = "", value = "";
+
+    public XmlAttributeNode() {}
+
+    public XmlAttributeNode(string name, string ns, string prefix, string value) {
+      this.name = name; this.ns = ns; this.prefix = prefix; this.value = value;
+    }
+
+    public string GetName() { return name; }
+    public string GetNamespace() { return ns; }
+    public string GetPrefix() { return prefix; }
+    public string GetValue() { return value; }
+    public object Clone() { return MemberwiseClone(); }
+  }
+
+  internal class XmlElementNode : ICloneable {
+    private string name = "", ns = "", prefix = "", text = "";
+
+    public XmlElementNode() {}
+
+    public XmlElementNode(string name, string ns, string prefix, string text) {
+      this.name = name; this.ns = ns; this.prefix = prefix; this.text = text;
+    }
+
+    public string GetName() { return name; }
+    public string GetNamespace() { return ns; }
+    public string GetPrefix() { return prefix; }
+    public string GetText() { return text; }
+    public object Clone() { return MemberwiseClone(); }
+  }
+}
