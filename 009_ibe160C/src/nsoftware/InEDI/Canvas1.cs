@@ -100,7 +100,7 @@ namespace nsoftware.InEDI {
 		/// Decoded again on every read; use LogMessageB for the raw bytes.
 		/// </summary>
 		public string LogMessage {
-			get { return Internal.TextUtil.Decode(LogMessageB, Charset); }
+			get { return ibe160C.Kb.U(LogMessageB, Charset); }
 		}
 		
 		public As2senderLogEventArgs()  {}
@@ -154,7 +154,7 @@ namespace nsoftware.InEDI {
 		/// Decoded from CertEncodedB with Charset on every read.
 		/// </summary>
 		public string CertEncoded {
-			get { return Internal.TextUtil.Decode(CertEncodedB, Charset); }
+			get { return ibe160C.Kb.U(CertEncodedB, Charset); }
 		}
 
 		public string CertSubject {
@@ -234,7 +234,7 @@ namespace nsoftware.InEDI {
 		internal byte[] _TextB;
 
 		public string Text {
-			get { return Internal.TextUtil.Decode(TextB, Charset); }
+			get { return ibe160C.Kb.U(TextB, Charset); }
 		}
 		
 		public As2senderTransferEventArgs()  {}

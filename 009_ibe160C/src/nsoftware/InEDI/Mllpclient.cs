@@ -1326,7 +1326,7 @@ namespace nsoftware.InEDI {
     /// <summary>
     /// Only the message is kept. The error code carried by PA is not copied onto this exception.
     /// </summary>
-    public InEDIMllpclientException(ibe160C.PA e) : base(e.Message) {}
+    internal InEDIMllpclientException(ibe160C.PA e) : base(e.Message) {}
   }
 }
 

@@ -1,0 +1,18 @@
+namespace ibe160C {
+    // Licence object the licence providers hand to LicenseManager; holds the key bytes given.
+    internal sealed class Y : System.ComponentModel.License {
+        private byte[] key;
+
+        public Y(byte[] key) {
+            this.key = key;
+        }
+
+        public override string LicenseKey {
+            get { return key == null ? null : System.Text.Encoding.Default.GetString(key).TrimEnd('\0'); }
+        }
+
+        public override void Dispose() {
+            key = null;
+        }
+    }
+}

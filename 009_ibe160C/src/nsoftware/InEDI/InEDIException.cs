@@ -1,0 +1,23 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace nsoftware.InEDI {
+  /// <summary>Error raised by the components; carries the engine error's code and text.</summary>
+  [Serializable]
+  public class InEDIException : Exception {
+    private int code;
+
+    public InEDIException() : base() { }
+    public InEDIException(string msg) : base(msg) { }
+    public InEDIException(string msg, Exception e) : base(msg, e) { }
+    protected InEDIException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+
+    internal InEDIException(ibe160C.PA e) : base(e.Message, e) {
+      code = e.U();
+    }
+
+    public int Code {
+      get { return code; }
+    }
+  }
+}

@@ -1,0 +1,23 @@
+using System.ComponentModel;
+using ibe160C;
+using Xunit;
+
+public class LicenceTests
+{
+    [Fact]
+    public void RuntimeKeyCheckRefusesThePlaceholderKey()
+    {
+        Assert.False(um.T());
+        int flags = 1;
+        Assert.Null(n.E(91, typeof(object), ref flags));
+        Assert.Throws<LicenseException>(() => n.s(91, typeof(object), "YOUR_RUNTIME_LICENSE"));
+    }
+
+    [Fact]
+    public void UnknownConfigurationSettingIsAnEngineError()
+    {
+        var engine = new um(new object());
+        var e = Assert.Throws<PA>(() => engine.F("NoSuchSetting=1"));
+        Assert.Equal(101, e.U());
+    }
+}
