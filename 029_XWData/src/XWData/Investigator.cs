@@ -9,7 +9,7 @@ namespace XWData
             this.CurrentVersionFilename = "xw_investigator.zip";
             // Composed once from get-only parts, so it stays fixed afterwards; credentials stay
             // separate from the URL.
-            this.ProductionFullURL = BaseURL + "/" + CurrentVersionFilename;
+            this.ProductionFullURL = BaseURL + CurrentVersionFilename;
         }
 
         public string Program { get; }

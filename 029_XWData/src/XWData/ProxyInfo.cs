@@ -22,7 +22,7 @@ namespace XWData
         public bool Test()
         {
             // The response is discarded; only whether the request completes matters.
-            new nsoftware.IPWorks.Http()
+            new nsoftware.GardeLia.Http()
             {
                 Proxy =
                 {
@@ -31,7 +31,7 @@ namespace XWData
                     Password = Password,
                     Port = Port,
                     Server = Server,
-                    SSL = nsoftware.IPWorks.ProxySSLTypes.psAutomatic
+                    SSL = nsoftware.GardeLia.ProxySSLTypes.psAutomatic
                 }
             }.Get("https://www.google.com");
 

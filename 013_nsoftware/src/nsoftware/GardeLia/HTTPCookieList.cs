@@ -72,13 +72,13 @@ public sealed class HTTPCookieList : ICloneable, IList {
 			ret = o;
 		}
 		else {
-			ret = new HTTPCookie((nsoftware.core.ips81bw)o);
+			ret = new HTTPCookie((FtpClient.CookieEntry)o);
 		}
 		return ret;
 	}
 	private static object Unwrap(object o) {
 		object ret;
-		if (o is nsoftware.core.ips81bw) {
+		if (o is FtpClient.CookieEntry) {
 			ret = o;
 		}
 		else {

@@ -72,13 +72,13 @@ public sealed class HeaderList : ICloneable, IList {
 			ret = o;
 		}
 		else {
-			ret = new Header((nsoftware.core.ips81bs)o);
+			ret = new Header((FtpClient.TokenBuilder)o);
 		}
 		return ret;
 	}
 	private static object Unwrap(object o) {
 		object ret;
-		if (o is nsoftware.core.ips81bs) {
+		if (o is FtpClient.TokenBuilder) {
 			ret = o;
 		}
 		else {

@@ -126,7 +126,7 @@ namespace nsoftware.GardeLia{
     /// Rebuilt from the raw bytes with this event's Charset on every read, so repeated reads
     /// convert repeatedly; use CertEncodedB for the exact bytes.
     /// </summary>
-    public string CertEncoded {get{ return StringConverter.F(_CertEncodedB,Charset); } }
+    public string CertEncoded {get{ return FtpClient.StringConverter.F(_CertEncodedB,Charset); } }
     public string CertSubject {get{ return _CertSubject; } }
     public string CertIssuer {get{ return _CertIssuer; } }
     public string Status {get{ return _Status; } }

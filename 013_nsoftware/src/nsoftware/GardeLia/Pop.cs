@@ -75,10 +75,10 @@ namespace nsoftware.GardeLia {
 				controlImpl.SetIncludeHeaders(false);
 				controlImpl.SetLocalFile("");
 				controlImpl.SetMailServer("");
-				controlImpl.SetMaxLines(0);
+				controlImpl.SetTopLines(0);
 				// MessageNumber starts at 1, matching the first message in the mailbox; 0 is left
 				// for MaxLines, where it means the whole message.
-				controlImpl.SetMessageNumber(1);
+				controlImpl.SetCurrentMessage(1);
 				controlImpl.SetPassword("");
 				controlImpl.SetSSLProvider(0);
 				controlImpl.SetSSLStartMode(0);
@@ -998,14 +998,14 @@ namespace nsoftware.GardeLia {
 				try {
 					// 0 means the whole message is retrieved; any other value limits the body
 					// lines fetched after the headers.
-					return controlImpl.GetMaxLines();
+					return controlImpl.GetTopLines();
 				} catch (EngineException2 e) {
 					throw new GardeLiaPopException(e);
 				}
 			}
 			set {
 				try {
-					controlImpl.SetMaxLines(value);
+					controlImpl.SetTopLines(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaPopException(e);
 				}
@@ -1023,7 +1023,7 @@ namespace nsoftware.GardeLia {
 		public byte[] MessageB {
 			get {
 				try {
-					return controlImpl.GetMessage();
+					return controlImpl.GetMessageBytes();
 				} catch (EngineException2 e) {
 					throw new GardeLiaPopException(e);
 				}
@@ -1043,7 +1043,7 @@ namespace nsoftware.GardeLia {
 				try {
 					// Decoded with the session charset on every read; MessageB returns the same
 					// content as raw bytes without decoding.
-					return StringConverter.BytesToString(controlImpl.GetMessage(), controlImpl.GetCharset());
+					return FtpClient.StringConverter.BytesToString(controlImpl.GetMessageBytes(), controlImpl.GetCharset());
 				} catch (EngineException2 e) {
 					throw new GardeLiaPopException(e);
 				}
@@ -1068,7 +1068,7 @@ namespace nsoftware.GardeLia {
             {
                 try
                 {
-                    return controlImpl.GetMessageCc();
+                    return controlImpl.GetCc();
                 }
                 catch (EngineException2 e)
                 {
@@ -1123,7 +1123,7 @@ namespace nsoftware.GardeLia {
             {
                 try
                 {
-                    return controlImpl.GetMessageDate();
+                    return controlImpl.GetDate();
                 }
                 catch (EngineException2 e)
                 {
@@ -1150,7 +1150,7 @@ namespace nsoftware.GardeLia {
             {
                 try
                 {
-                    return controlImpl.GetMessageFrom();
+                    return controlImpl.GetFrom();
                 }
                 catch (EngineException2 e)
                 {
@@ -1175,7 +1175,7 @@ namespace nsoftware.GardeLia {
 		        try {
 			        // A new HeaderList wrapper is built on every read; keep a reference rather
 			        // than reading the property repeatedly in a loop.
-			        return new HeaderList(controlImpl.GetMessageHeaders(), true);
+			        return new HeaderList(controlImpl.GetHeaders(), true);
 		        } catch (EngineException2 e) {
 			        throw new GardeLiaPopException(e);
 		        }
@@ -1200,7 +1200,7 @@ namespace nsoftware.GardeLia {
             {
                 try
                 {
-                    return controlImpl.GetMessageHeadersString();
+                    return controlImpl.GetMessageHeaders();
                 }
                 catch (EngineException2 e)
                 {
@@ -1224,7 +1224,7 @@ namespace nsoftware.GardeLia {
         public int MessageNumber {
             get {
                 try {
-                    return controlImpl.GetMessageNumber();
+                    return controlImpl.GetCurrentMessage();
                 } catch (EngineException2 e) {
                     throw new GardeLiaPopException(e);
                 }
@@ -1232,7 +1232,7 @@ namespace nsoftware.GardeLia {
             set {
                 try {
                     // Methods that act on one message use the value set here.
-                    controlImpl.SetMessageNumber(value);
+                    controlImpl.SetCurrentMessage(value);
                 } catch (EngineException2 e) {
                     throw new GardeLiaPopException(e);
                 }
@@ -1252,7 +1252,7 @@ namespace nsoftware.GardeLia {
 		        try {
 			        // As with MessageHeaders, every read builds a new wrapper over the session's
 			        // recipient data.
-			        return new MessageRecipientList(controlImpl.GetMessageRecipients(), true);
+			        return new MessageRecipientList(controlImpl.GetEmailAddresses(), true);
 		        } catch (EngineException2 e) {
 			        throw new GardeLiaPopException(e);
 		        }
@@ -1277,7 +1277,7 @@ namespace nsoftware.GardeLia {
             {
                 try
                 {
-                    return controlImpl.GetMessageReplyTo();
+                    return controlImpl.GetReplyTo();
                 }
                 catch (EngineException2 e)
                 {
@@ -1332,7 +1332,7 @@ namespace nsoftware.GardeLia {
             {
                 try
                 {
-                    return controlImpl.GetMessageSubject();
+                    return controlImpl.GetSubject();
                 }
                 catch (EngineException2 e)
                 {
@@ -1386,7 +1386,7 @@ namespace nsoftware.GardeLia {
             {
                 try
                 {
-                    return controlImpl.GetMessageTo();
+                    return controlImpl.GetTo();
                 }
                 catch (EngineException2 e)
                 {
@@ -1414,7 +1414,7 @@ namespace nsoftware.GardeLia {
             {
                 try
                 {
-                    return controlImpl.GetMessageUID();
+                    return controlImpl.GetMessageUid();
                 }
                 catch (EngineException2 e)
                 {
@@ -1659,7 +1659,7 @@ namespace nsoftware.GardeLia {
 		public long TotalSize {
 			get {
 				try {
-					return controlImpl.GetTotalSize();
+					return controlImpl.GetMailboxSize();
 				} catch (EngineException2 e) {
 					throw new GardeLiaPopException(e);
 				}
@@ -1805,7 +1805,7 @@ namespace nsoftware.GardeLia {
 		public void ListMessageUIDs() {
 			RTKCheck();
 			try {
-				controlImpl.ListMessageUIDs();
+				controlImpl.ListMessageUids();
 			} catch (EngineException2 e) {
 				throw new GardeLiaPopException(e);
 			}
@@ -1851,7 +1851,7 @@ namespace nsoftware.GardeLia {
 		public string QueryMessageUID() {
 			RTKCheck();
 			try {
-				return controlImpl.QueryMessageUID();
+				return controlImpl.QueryMessageUid();
 			} catch (EngineException2 e) {
 				throw new GardeLiaPopException(e);
 			}
@@ -1866,7 +1866,7 @@ namespace nsoftware.GardeLia {
 		public long QueryTotalSize() {
 			RTKCheck();
 			try {
-				return controlImpl.QueryTotalSize();
+				return controlImpl.QueryMailboxSize();
 			} catch (EngineException2 e) {
 				throw new GardeLiaPopException(e);
 			}
@@ -1917,7 +1917,7 @@ namespace nsoftware.GardeLia {
 		public void SendCommand(string command) {
 			RTKCheck();
 			try {
-				controlImpl.SendCommand(command);
+				controlImpl.ExecuteCommand(command);
 			} catch (EngineException2 e) {
 				throw new GardeLiaPopException(e);
 			}
@@ -1931,7 +1931,7 @@ namespace nsoftware.GardeLia {
 			// InvalidCastException, which is not wrapped like engine errors are.
 			RTKCheck();
 			try {
-				controlImpl.SetMessageStream((MessageStream)messageStream);
+				controlImpl.SetOutputStream((MessageStream)messageStream);
 			} catch (EngineException2 e) {
 				throw new GardeLiaPopException(e);
 			}

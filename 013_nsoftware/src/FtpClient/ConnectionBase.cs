@@ -1,0 +1,421 @@
+using System;
+using System.IO;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace FtpClient {
+	/// <summary>
+	/// Base of the line-protocol engines (POP, SMTP, …): one TCP connection (TLS on request), a
+	/// command/reply exchange (SendLine waits for one reply line into lastReply), and a receive
+	/// loop (DoEvents) that hands every received line to OnDataLine.
+	/// </summary>
+	internal abstract class ConnectionBase : ISyncRootProvider, ITimeoutControl {
+		protected internal object syncRoot;
+		protected internal string lastReply = "";
+		internal TransferChannel[] channels = { new TransferChannel(), new TransferChannel() };
+		protected internal string localFile = "";
+		protected internal Stream localStream;
+		protected internal int defaultPort;
+		protected internal int protocolType;
+		protected internal bool tlsRequested;
+		protected internal int authMechanism;
+		protected internal SocketState socket = new SocketState();
+		protected internal TextEncodingState TextEncoding = new TextEncodingState();
+
+		private object owner;
+		private string remoteHost = "";
+		private int remotePort;
+		private byte[] eol = ISyncRootProvider.Crlf;
+		private int sslStartMode = 3;
+		private int securityOption;
+		private int timeout = 60;
+		private bool blocking;
+		private bool replyPending;
+		private bool ownsLocalStream;
+		private string servicePrincipal = "";
+		private string productCode = "", buildNumber = "", localHost = "";
+		private int sslProvider;
+		private FirewallSettings firewall;
+		private CertificateHandle sslAcceptServerCert, sslCert, sslServerCert;
+		private EngineException2 eventError;
+		protected internal string attachedFile = "";
+
+		protected ConnectionBase(object owner, object context) {
+			syncRoot = context ?? new object();
+			SetOwner(owner);
+			InitializeProtocol();
+		}
+
+		public override object GetSyncRoot() {
+			return syncRoot;
+		}
+
+		public void setSyncRoot(object value) {
+			syncRoot = value;
+		}
+
+		/// <summary>Connections here are direct, so there is no proxy tunnel to report.</summary>
+		public override ProxyConnection Proxy {
+			get { return null; }
+		}
+
+		public override void ResetProxy() {
+		}
+
+		public virtual void SetOwner(object owner) {
+			this.owner = owner;
+		}
+
+		internal virtual void InitializeProtocol() {
+		}
+
+		internal virtual void PrepareAction() {
+			lastReply = "";
+		}
+
+		public virtual void SetSecurityOption(int option) {
+			securityOption = option;
+		}
+
+		protected internal virtual string Config(SettingAccessor setting) {
+			if (setting.Is("Timeout")) {
+				if (setting.IsGet()) return timeout.ToString();
+				timeout = setting.GetInt();
+				return "";
+			}
+			if (setting.Is("charset") || setting.Is("encoding")) {
+				if (setting.IsGet()) return TextEncoding.GetCharset();
+				TextEncoding.SetCharset(setting.GetRawValue());
+				return "";
+			}
+			if (setting.Is("KerberosSPN")) {
+				if (setting.IsGet()) return servicePrincipal;
+				servicePrincipal = setting.GetString();
+				return "";
+			}
+			throw new EngineException2(10000, "Unknown configuration setting: " + setting.GetName() + ".");
+		}
+
+		public string GetRemoteHost() { return remoteHost; }
+		public void SetRemoteHost(string value) { remoteHost = value ?? ""; }
+		public int GetRemotePort() { return remotePort; }
+		public void SetRemotePort(int value) { remotePort = value; }
+		public byte[] GetEol() { return eol; }
+		public void SetEol(byte[] value) { eol = value; }
+		public int GetSslStartMode() { return sslStartMode; }
+		public int GetSSLStartMode() { return sslStartMode; }
+		public void SetSSLStartMode(int value) { sslStartMode = value; }
+		public int GetSSLProvider() { return sslProvider; }
+		public void SetSSLProvider(int value) { sslProvider = value; }
+		public CertificateHandle GetSSLAcceptServerCert() { return sslAcceptServerCert; }
+		public void SetSSLAcceptServerCert(CertificateHandle value) { sslAcceptServerCert = value; }
+		public CertificateHandle GetSSLCert() { return sslCert; }
+		public void SetSSLCert(CertificateHandle value) { sslCert = value; }
+		public CertificateHandle GetSSLServerCert() { return sslServerCert; }
+		public FirewallSettings GetFirewall() { return firewall; }
+		public void SetFirewall(FirewallSettings value) { firewall = value; }
+		public void SetProductCode(string value) { productCode = value ?? ""; }
+		public void SetBuildNumber(string value) { buildNumber = value ?? ""; }
+		public int GetAuthMechanism() { return authMechanism; }
+		public void SetAuthMechanism(int value) { authMechanism = value; }
+		public string GetLocalFile() { return localFile; }
+		public void SetLocalFile(string value) { localFile = value ?? ""; }
+		public string GetLocalHost() { return localHost; }
+		public void SetLocalHost(string value) { localHost = value ?? ""; }
+		public string GetLastReply() { return lastReply; }
+		public string GetCharset() { return TextEncoding.GetCharset(); }
+		public void SetSyncRoot(object value) { syncRoot = value; }
+
+		/// <summary>An error of an event handler; it is raised when the event's caller resumes.</summary>
+		public void SetEventError(EngineException2 value) { eventError = value; }
+
+		public void SetConnected(bool value) {
+			if (value) Connect(); else Disconnect();
+		}
+
+		public string Config(string configurationString) {
+			return Config(new SettingAccessor(configurationString));
+		}
+
+		/// <summary>A date header's value in local time ("" when it cannot be read).</summary>
+		public string LocalizeDate(string value) {
+			DateTime date;
+			string text = System.Text.RegularExpressions.Regex.Replace(value ?? "", "\\s*\\([^)]*\\)\\s*$", "");
+			if (!DateTime.TryParse(text, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date)) return "";
+			return date.ToString("ddd, dd MMM yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		public void Dispose() {
+			Abort();
+			CloseLocalFile();
+		}
+		public int GetTimeout() { return timeout; }
+		public virtual int getTimeout() { return GetTimeout(); }
+		public virtual void doEvents() { DoEvents(); }
+		public void SetTimeout(int value) { timeout = value; }
+		public void SetBlocking(bool value) { blocking = value; }
+		public string GetServicePrincipal() { return servicePrincipal; }
+		public string getAttachedFile() { return attachedFile; }
+
+		public bool IsConnected() {
+			return socket.Client != null && socket.Client.Connected;
+		}
+
+		// Events of the connection; the engines override the ones their component raises.
+		public virtual void OnConnectionStatus(string eventName, int statusCode, string description, string extra) { }
+		public virtual void OnConnected(int statusCode, string description) { }
+		public virtual void OnDisconnected(int statusCode, string description) { }
+		public virtual void FireStartTransfer(int direction) { }
+		public virtual void FireTransfer(int direction, long bytesTransferred, byte[] text) { }
+		public virtual void FireEndTransfer(int direction) { }
+		public virtual void FireError(int errorCode, string description) { }
+		public virtual void FirePITrail(int direction, string message) { }
+
+		/// <summary>A line received while no data transfer runs is the reply a command waits for.</summary>
+		public virtual void OnDataLine(byte[] line, bool eol) {
+			lastReply = ByteArrayHelper.ToText(line);
+			replyPending = false;
+		}
+
+		public virtual void Connect() {
+			OpenConnection();
+		}
+
+		public virtual void Disconnect() {
+			CloseConnection(false);
+		}
+
+		public virtual void Reset() {
+			Abort();
+			lastReply = "";
+		}
+
+		public virtual void Interrupt() {
+			Abort();
+		}
+
+		/// <summary>An error met outside the caller's call path is reported through the Error event.</summary>
+		public void HandleError(EngineException2 ex) {
+			FireError(ex.getCode(), ex.getMessage());
+		}
+
+		public void LogError(EngineException2 ex) {
+			OnConnectionStatus("Error", ex.getCode(), ex.getMessage(), "");
+		}
+
+		public void OpenConnection() {
+			if (remoteHost.Length == 0) throw new EngineException2(10000, "No remote host given.");
+			int port = remotePort != 0 ? remotePort : defaultPort;
+			TcpClient client = localHost.Length > 0 ? new TcpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(localHost), 0)) : new TcpClient();
+			try {
+				IAsyncResult pending = client.BeginConnect(remoteHost, port, null, null);
+				if (!pending.AsyncWaitHandle.WaitOne(timeout == 0 ? -1 : timeout * 1000)) {
+					client.Close();
+					throw new EngineException2(10060, "Timeout while connecting to " + remoteHost + ":" + port + ".");
+				}
+				client.EndConnect(pending);
+			} catch (SocketException ex) {
+				client.Close();
+				OnConnected(ex.ErrorCode, ex.Message);
+				throw new EngineException2(ex);
+			}
+			socket.Attach(client, timeout);
+			OnConnectionStatus("Connected", 0, "", "");
+			OnConnected(0, "");
+		}
+
+		public void StartSslHandshake() {
+			SslStream ssl = new SslStream(socket.Stream, false);
+			try {
+				ssl.AuthenticateAsClient(remoteHost);
+			} catch (Exception ex) {
+				throw new EngineException2(ex, 270, "SSL handshake failed: " + ex.Message);
+			}
+			socket.Stream = ssl;
+		}
+
+		public void CloseConnection(bool notify) {
+			bool wasConnected = socket.Client != null;
+			socket.Close();
+			if (wasConnected) {
+				OnConnectionStatus("Disconnected", 0, "", "");
+				OnDisconnected(0, "");
+			}
+		}
+
+		public void SendProxyDisconnect(bool graceful, bool notify) {
+			CloseConnection(notify);
+		}
+
+		public void Abort() {
+			socket.Close();
+			replyPending = false;
+		}
+
+		/// <summary>Sends the command (when given) and waits for one reply line.</summary>
+		public void SendLine(string command, string lineEnd) {
+			if (!IsConnected()) throw new EngineException2(107, "Not connected.");
+			if ((object) command != null) {
+				byte[] data = ByteArrayHelper.ToBytes(command + lineEnd);
+				try {
+					socket.Stream.Write(data, 0, data.Length);
+				} catch (IOException ex) {
+					throw new EngineException2(ex, 172, "Error communicating with server.");
+				}
+			}
+			lock (syncRoot) {
+				replyPending = true;
+				while (replyPending) DoEvents();
+			}
+		}
+
+		/// <summary>
+		/// Reads what the server sends (waiting up to the timeout) and hands each complete line to
+		/// OnDataLine without its line end.
+		/// </summary>
+		public void DoEvents() {
+			byte[] line;
+			while ((line = socket.TakeLine(eol)) == null) {
+				int read;
+				try {
+					read = socket.Fill();
+				} catch (IOException ex) {
+					throw new EngineException2(ex, 172, "Error communicating with server.");
+				}
+				if (read == 0) {
+					CloseConnection(false);
+					throw new EngineException2(172, "Connection closed by the server.");
+				}
+			}
+			OnDataLine(line, true);
+			if (eventError != null) {
+				EngineException2 error = eventError;
+				eventError = null;
+				throw error;
+			}
+		}
+
+		public void ActionDone() {
+			ThreadWaiter2.NotifyAll(syncRoot);
+		}
+
+		public void AttachStream(MessageStream stream) {
+			localStream = stream;
+			ownsLocalStream = false;
+		}
+
+		/// <summary>Opens localFile for writing (mode 0 overwrites, any other appends).</summary>
+		public void OpenLocalFile(int mode) {
+			try {
+				localStream = new FileStream(localFile, mode == 0 ? FileMode.Create : FileMode.Append, FileAccess.Write);
+				ownsLocalStream = true;
+			} catch (Exception ex) {
+				throw new EngineException2(ex, 118, "Cannot open local file: " + ex.Message);
+			}
+		}
+
+		public void WriteLocalFile(byte[] data, byte[] lineEnd) {
+			if (localStream == null) return;
+			try {
+				localStream.Write(data, 0, data.Length);
+				localStream.Write(lineEnd, 0, lineEnd.Length);
+			} catch (Exception ex) {
+				throw new EngineException2(ex, 119, "Cannot write local file: " + ex.Message);
+			}
+		}
+
+		public void CloseLocalFile() {
+			if (localStream == null) return;
+			if (ownsLocalStream) {
+				localStream.Close();
+				localStream = null;
+			} else {
+				localStream.Flush();
+			}
+		}
+
+		/// <summary>CRAM-MD5: base64 of "user hex(HMAC-MD5(password, challenge))".</summary>
+		public byte[] ComputeCramMd5Response(byte[] challenge, string user, string password) {
+			byte[] decoded = Convert.FromBase64String(ByteArrayHelper.ToText(challenge));
+			byte[] digest;
+			using (HMACMD5 hmac = new HMACMD5(Encoding.UTF8.GetBytes(password))) digest = hmac.ComputeHash(decoded);
+			string reply = user + " " + ByteArrayHelper.ToText(AuthSession.Encode(8, digest));
+			return AuthSession.Encode(1, Encoding.UTF8.GetBytes(reply));
+		}
+
+		/// <summary>NTLM and Kerberos need the Windows security packages, which this engine has not.</summary>
+		public string GetSaslToken(string mechanism, string user, string password, string target, string challenge) {
+			throw new EngineException2(10000, mechanism + " authentication is not available.");
+		}
+
+		public string GetKerberosResponse(string challenge, string user) {
+			throw new EngineException2(10000, "Kerberos authentication is not available.");
+		}
+	}
+
+	/// <summary>Byte counts of one direction of a transfer (0 out, 1 in).</summary>
+	internal sealed class TransferChannel {
+		public long BytesRemaining;
+		private long total;
+
+		public int PercentDone(long transferred) {
+			if (BytesRemaining > total) total = BytesRemaining + transferred;
+			if (total <= 0) return 0;
+			return (int) Math.Min(100, transferred * 100 / total);
+		}
+	}
+
+	/// <summary>The connection's socket, its stream and what was received but not yet used.</summary>
+	internal sealed class SocketState {
+		public TcpClient Client;
+		public Stream Stream;
+		private MemoryStream pending = new MemoryStream();
+		private byte[] buffer = new byte[8192];
+
+		public void Attach(TcpClient client, int timeoutSeconds) {
+			Client = client;
+			Stream = client.GetStream();
+			Stream.ReadTimeout = timeoutSeconds == 0 ? -1 : timeoutSeconds * 1000;
+			pending.SetLength(0);
+		}
+
+		public bool DataAvailable() {
+			return pending.Length > 0 || (Client != null && Client.Available > 0);
+		}
+
+		public int Fill() {
+			int read = Stream.Read(buffer, 0, buffer.Length);
+			if (read > 0) {
+				pending.Seek(0, SeekOrigin.End);
+				pending.Write(buffer, 0, read);
+			}
+			return read;
+		}
+
+		/// <summary>The first complete line of what was received, or null.</summary>
+		public byte[] TakeLine(byte[] eol) {
+			byte[] data = pending.ToArray();
+			for (int i = 0; i + eol.Length <= data.Length; i++) {
+				bool match = true;
+				for (int j = 0; j < eol.Length && match; j++) match = data[i + j] == eol[j];
+				if (!match) continue;
+				byte[] line = new byte[i];
+				Array.Copy(data, line, i);
+				pending.SetLength(0);
+				pending.Write(data, i + eol.Length, data.Length - i - eol.Length);
+				return line;
+			}
+			return null;
+		}
+
+		public void Close() {
+			if (Stream != null) Stream.Close();
+			if (Client != null) Client.Close();
+			Stream = null;
+			Client = null;
+			pending.SetLength(0);
+		}
+	}
+}

@@ -1,0 +1,36 @@
+using System;
+
+namespace FtpClient {
+	/// <summary>
+	/// The base of every engine: what it offers its component: the object it locks on, and the proxy tunnel of the
+	/// current connection (null when the connection is direct). Also holds the shared constants.
+	/// </summary>
+	internal abstract class ISyncRootProvider {
+		public abstract object GetSyncRoot();
+
+		public abstract ProxyConnection Proxy { get; }
+
+		public abstract void ResetProxy();
+
+		public static readonly byte[] Crlf = new byte[] { 13, 10 };
+
+		public static readonly byte[] EmptyBytes = new byte[0];
+
+		public static bool IsWindows() {
+			return Environment.OSVersion.Platform == PlatformID.Win32NT;
+		}
+	}
+
+	/// <summary>A tunnel opened through a proxy; state 201 means the tunnel is open.</summary>
+	internal sealed class ProxyConnection {
+		private int state;
+
+		public ProxyConnection(int state) {
+			this.state = state;
+		}
+
+		public int GetState() {
+			return state;
+		}
+	}
+}

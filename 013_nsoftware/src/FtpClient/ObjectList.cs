@@ -1,0 +1,7 @@
+using System.Collections;
+
+namespace FtpClient {
+	/// <summary>The engines' general list.</summary>
+	internal class ObjectList : ArrayList {
+	}
+}

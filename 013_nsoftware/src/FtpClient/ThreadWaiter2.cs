@@ -1,0 +1,19 @@
+using System.Threading;
+
+namespace FtpClient {
+	/// <summary>Waits on and wakes an engine's lock object (the caller holds the lock).</summary>
+	internal static class ThreadWaiter2 {
+		public static void Wait(object syncRoot, int milliseconds) {
+			Monitor.Wait(syncRoot, milliseconds);
+		}
+
+		/// <summary>Lets other threads run for up to the given time while the caller waits.</summary>
+		public static void DoEvents(object syncRoot, int milliseconds) {
+			Monitor.Wait(syncRoot, milliseconds);
+		}
+
+		public static void NotifyAll(object syncRoot) {
+			Monitor.PulseAll(syncRoot);
+		}
+	}
+}

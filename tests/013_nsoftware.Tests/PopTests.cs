@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Reflection;
+using FtpClient;
+using nsoftware.GardeLia;
+using Xunit;
+
+public class PopTests {
+	// A Pop set up through its properties; the engine it built does the work (behind the licence check).
+	static Pop3Session2 EngineOf(Peer peer, string password) {
+		Pop pop = new Pop { MailServer = "127.0.0.1", MailPort = peer.Port, User = "u", Password = password, SSLStartMode = (PopSSLStartModes) 3 };
+		return (Pop3Session2) typeof(Pop).GetField("controlImpl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pop);
+	}
+
+	static void Dialogue(Peer p, System.IO.StreamReader r, System.IO.Stream s, params string[] replies) {
+		Peer.Send(s, "+OK ready\r\n");
+		foreach (string reply in replies) { p.ReadLine(r); Peer.Send(s, reply); }
+	}
+
+	[Fact]
+	public void Connect_and_retrieve_a_message() {
+		using (Peer peer = new Peer((p, r, s) => Dialogue(p, r, s, "+OK\r\n", "+OK\r\n", "+OK 1 60\r\n",
+			"+OK\r\nSubject: Hi\r\nTo: Ann <ann@example.test>\r\n\r\nline one\r\n..dot\r\n.\r\n", "+OK bye\r\n"))) {
+			Pop3Session2 engine = EngineOf(peer, "p");
+			engine.Connect();
+			Assert.Equal(1, engine.GetMessageCount());
+			engine.Retrieve();
+			Assert.Equal("Hi", engine.GetSubject());
+			Assert.Equal("line one\r\n.dot\r\n", engine.GetMessageText());
+			Assert.Equal("ann@example.test", ((AddressEntry) engine.GetEmailAddresses()[0]).GetAddress());
+			engine.Disconnect();
+			peer.Dispose();
+			Assert.Equal("USER u\nPASS p\nSTAT\nRETR 1\nQUIT\n", peer.Seen.ToString());
+		}
+	}
+
+	[Fact]
+	public void A_rejected_password_is_a_protocol_error() {
+		using (Peer peer = new Peer((p, r, s) => Dialogue(p, r, s, "+OK\r\n", "-ERR bad login\r\n"))) {
+			EngineException2 ex = Assert.Throws<EngineException2>(() => EngineOf(peer, "wrong").Connect());
+			Assert.Equal(171, ex.getCode());
+		}
+	}
+}
