@@ -25,6 +25,10 @@ namespace MibParsing
         internal object T() { return er; }
         internal void J(object value) { er = value; }
         internal string n() { return charset; }
+        internal string GetCharset() { return charset; }
+        internal object GetSyncRoot() { return T(); }
+        internal void SetSyncRoot(object value) { J(value); }
+        internal string Config(string setting) { return l(setting); }
 
         /// <summary>Config: "name=value" sets, "name" reads.</summary>
         internal string l(string setting)

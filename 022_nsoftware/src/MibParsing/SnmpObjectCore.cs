@@ -45,6 +45,13 @@ namespace MibParsing
             value = copy;
         }
 
+        internal string v() { return oid; }
+        internal void c(string value) { SetOid(value); }
+        internal int n() { return objectType; }
+        internal void X(int type) { SetObjectType(type); }
+        internal byte[] X() { return value; }
+        internal void g(byte[] data) { SetValueBytes(data); }
+
         internal string GetTypeString() { return TypeName(objectType); }
 
         internal static string TypeName(int type)
