@@ -56,12 +56,12 @@ namespace SelveLix.Sensors.Temperature
 
             // The uptime binding carries DateTime ticks (100 ns units since year one) as text, not
             // time since agent start.
-            agent.Objects.Add(new SNMPObject() { Oid="1.3.6.1.2.1.1.3.0", ObjectType=SNMPObjectTypes.otTimeTicks, Value=System.DateTime.Now.Ticks.ToString() });
-            agent.Objects.Add(new SNMPObject() { Oid="1.3.6.1.6.3.1.1.4.1.0", ObjectType=SNMPObjectTypes.otObjectId, Value=trap });
-            agent.Objects.Add(new SNMPObject() { Oid="1.3.6.1.4.1.27297.1.1", ObjectType=SNMPObjectTypes.otOctetString, Value=port });
-            agent.Objects.Add(new SNMPObject() { Oid="1.3.6.1.4.1.27297.1.2", ObjectType=SNMPObjectTypes.otOctetString, Value=temperature });
-            agent.Objects.Add(new SNMPObject() { Oid="1.3.6.1.4.1.27297.1.3", ObjectType=SNMPObjectTypes.otOctetString, Value=System.DateTime.Now.ToLongTimeString() });
-            agent.Objects.Add(new SNMPObject() { Oid="1.3.6.1.4.1.27297.1.4", ObjectType=SNMPObjectTypes.otOctetString, Value=units });
+            agent.Objects.Add(new SNMPObject() { Oid="1.3.6.1.2.1.1.3.0", ObjectType=SNMPObjectTypes.stTimetick, Value=System.DateTime.Now.Ticks.ToString() });
+            agent.Objects.Add(new SNMPObject() { Oid="1.3.6.1.6.3.1.1.4.1.0", ObjectType=SNMPObjectTypes.stObjectid, Value=trap });
+            agent.Objects.Add(new SNMPObject() { Oid="1.3.6.1.4.1.27297.1.1", ObjectType=SNMPObjectTypes.stAsciistring, Value=port });
+            agent.Objects.Add(new SNMPObject() { Oid="1.3.6.1.4.1.27297.1.2", ObjectType=SNMPObjectTypes.stAsciistring, Value=temperature });
+            agent.Objects.Add(new SNMPObject() { Oid="1.3.6.1.4.1.27297.1.3", ObjectType=SNMPObjectTypes.stAsciistring, Value=System.DateTime.Now.ToLongTimeString() });
+            agent.Objects.Add(new SNMPObject() { Oid="1.3.6.1.4.1.27297.1.4", ObjectType=SNMPObjectTypes.stAsciistring, Value=units });
 
             // The same trap OID is passed here and bound above, so both must come from the map.
             agent.SendTrap(_snmpRemote, trap);

@@ -1,7 +1,5 @@
 using System;
-#if SNMP
 using nsoftware.IPWorksSSNMP;
-#endif
 
 namespace SelveLix.Sensors.Temperature
 {
@@ -13,14 +11,9 @@ namespace SelveLix.Sensors.Temperature
     {
         public SnmpReceiver()
         {
-#if SNMP
             SnmpController.Agent.OnGetRequest += Agent_OnGetRequest;
-#else
-            throw new NotSupportedException("The SNMP agent (022's Snmpagent) is not in the build yet.");
-#endif
         }
 
-#if SNMP
         private void Agent_OnGetRequest(object sender, SnmpagentGetRequestEventArgs e)
         {
             TemperatureData data = Global.Data;
@@ -38,6 +31,5 @@ namespace SelveLix.Sensors.Temperature
             }
             e.Respond = true;
         }
-#endif
     }
 }

@@ -123,7 +123,6 @@ namespace SelveLix.Sensors.Temperature
 
         private void BuildSnmp()
         {
-#if SNMP
             SnmpConfiguration sc = SettingsWrapper.Snmp;
 
             if (sc.EnableSnmpTraps)
@@ -131,7 +130,6 @@ namespace SelveLix.Sensors.Temperature
                 SnmpNotifier n = new SnmpNotifier(sc.RemoteServer, sc.RemotePort, sc.RemoteCommunity);
                 _monitor.Notify += new DeviceEventHandler(n.Monitor_TemperatureNotify);
             }
-#endif
         }
 
         private void BuildShutdownAgent()

@@ -85,6 +85,10 @@ namespace nsoftware.IPWorksSSNMP {
 		otNoSuchObject = 0x80,
 		otNoSuchInstance = 0x81,
 		otEndOfMibView = 0x82,
+		// The names 026_SelveLixSensors uses for the same types.
+		stTimetick = otTimeTicks,
+		stObjectid = otObjectId,
+		stAsciistring = otOctetString,
 	}
 	
 
