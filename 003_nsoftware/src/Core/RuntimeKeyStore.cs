@@ -1,0 +1,19 @@
+using System;
+using System.ComponentModel;
+
+namespace Core {
+    /// <summary>
+    /// Runtime licence keys of the components. No key store is available here, so no key is
+    /// known and no key passes: CheckLicense refuses every key, the way a bad key is refused.
+    /// </summary>
+    public static class RuntimeKeyStore {
+        public static void CheckLicense(int id, Type type, string rtk) {
+            throw new LicenseException(type, null, "The runtime license key for " + type.Name + " is not valid.");
+        }
+
+        public static string GetRuntimeKey(int id, Type type, ref int rc) {
+            rc = -1;
+            return "";
+        }
+    }
+}
