@@ -7,10 +7,17 @@ namespace XmlEncryption {
     protected internal static readonly byte[] jhr = new byte[0];
     /// <summary>Whether the FIPS compliant API was asked for.</summary>
     protected internal bool jhu;
-    private readonly object syncRoot;
+    private object syncRoot;
+    private string productName = "", buildNumber = "";
     private string charset = "UTF-8";
 
     public CharsetProvider(object syncRoot) { this.syncRoot = syncRoot; }
+
+    public string GetCharset() { return charset; }
+    public object GetSyncRoot() { return syncRoot; }
+    public void SetSyncRoot(object value) { syncRoot = value; }
+    public void SetProductName(string value) { productName = value; }
+    public void SetBuildNumber(string value) { buildNumber = value; }
 
     /// <summary>Whether a platform (CNG) key handle can be used: Windows only.</summary>
     public static bool W() { return Environment.OSVersion.Platform == PlatformID.Win32NT; }

@@ -7,7 +7,10 @@ namespace XmlEncryption {
     public EngineException(int code, string message) : base(message) { this.code = code; }
     public EngineException(string message) : this(-1, message) {}
     public EngineException(Exception inner) : base(inner.Message, inner) { code = Y(inner); }
+    public EngineException(Exception inner, int code, string message) : base(message, inner) { this.code = code; }
     public int Code { get { return code; } }
+    public int GetCode() { return code; }
+    public string GetDescription() { return Message; }
 
     /// <summary>The message of an exception.</summary>
     public static string c(Exception ex) { return ex.Message; }

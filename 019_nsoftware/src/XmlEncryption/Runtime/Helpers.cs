@@ -83,6 +83,7 @@ namespace XmlEncryption {
       return Base64Codec.HexDecode(Encoding.ASCII.GetString(text));
     }
     public static byte[] nL(string text) { return Encoding.ASCII.GetBytes(text); }
+    public static byte[] CopyRange(byte[] value, int offset, int length) { return p(value, offset, length); }
     public static byte[] p(byte[] value, int offset, int length) {
       byte[] r = new byte[length];
       Array.Copy(value, offset, r, 0, length);

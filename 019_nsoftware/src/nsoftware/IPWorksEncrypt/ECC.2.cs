@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using nsoftware.IPWorksEncrypt;
 using XmlEncryption;
+using nsoftware.@async.IPWorksEncrypt;
 
 namespace nsoftware.IPWorksEncrypt {
 	// <summary>
@@ -111,7 +112,7 @@ namespace nsoftware.IPWorksEncrypt {
 		// </summary>
 		[System.ComponentModel.DefaultValue("IPWorks Encrypt 2024 - www.vendor.example")]
 		[System.ComponentModel.ParenthesizePropertyName(true)]
-		[System.ComponentModel.Editor(typeof(AboutECCTypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[System.ComponentModel.Editor(typeof(AboutEccTypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		[System.ComponentModel.Description("Information about the component. Click to visit the product web page.")]
 		public string About {
 			get { return "IPWorks Encrypt 2024 [Build 9149]"; }

@@ -2,6 +2,7 @@ namespace nsoftware.@async.IPWorksEncrypt{
 	using System;
 	using System.ComponentModel;
 	using XmlEncryption;
+	using nsoftware.IPWorksEncrypt;
 	
 	#region ECCKey
      /// <summary>
@@ -18,11 +19,11 @@ namespace nsoftware.@async.IPWorksEncrypt{
 		/// All key state lives in this inner object. After Dispose sets it to null, every member
 		/// that calls into it throws NullReferenceException.
 		/// </summary>
-		private EcKey obj = null;
+		private KeyContainer2 obj = null;
 		
 		public ECCKey()
 		{
-			obj = new EcKey();
+			obj = new KeyContainer2();
 		}
 		
 		/// <summary>
@@ -34,7 +35,7 @@ namespace nsoftware.@async.IPWorksEncrypt{
 		{
 			try
 			{
-				obj = new EcKey(rx != null ? (byte[])rx.Clone() : null, ry != null ? (byte[])ry.Clone() : null, algorithm);
+				obj = new KeyContainer2(rx != null ? (byte[])rx.Clone() : null, ry != null ? (byte[])ry.Clone() : null, algorithm);
 			}
 			catch (ArchiveException ex)
 			{
@@ -49,7 +50,7 @@ namespace nsoftware.@async.IPWorksEncrypt{
 		{
 			try
 			{
-				obj = new EcKey(K != null ? (byte[])K.Clone() : null, rx != null ? (byte[])rx.Clone() : null, ry != null ? (byte[])ry.Clone() : null, algorithm);
+				obj = new KeyContainer2(K != null ? (byte[])K.Clone() : null, rx != null ? (byte[])rx.Clone() : null, ry != null ? (byte[])ry.Clone() : null, algorithm);
 			}
 			catch (ArchiveException ex)
 			{
@@ -58,7 +59,7 @@ namespace nsoftware.@async.IPWorksEncrypt{
 		}
 		
 		// for internal use
-		internal ECCKey(EcKey obj)
+		internal ECCKey(KeyContainer2 obj)
 		{
 			// No copy is made. This wrapper and the list or caller that supplied obj share one
 			// inner key.
@@ -68,7 +69,7 @@ namespace nsoftware.@async.IPWorksEncrypt{
 		/// <summary>
 		/// Returns the live inner key, not a copy. The key lists use it to store and compare items.
 		/// </summary>
-		internal EcKey Unwrap()
+		internal KeyContainer2 Unwrap()
 		{
 			return obj;
 		}
@@ -447,7 +448,7 @@ namespace nsoftware.@async.IPWorksEncrypt{
 		/// </summary>
 		public object Clone()
 		{
-			return new ECCKey((EcKey)obj.Clone());
+			return new ECCKey((KeyContainer2)obj.Clone());
 		}
 		
 		/// <summary>

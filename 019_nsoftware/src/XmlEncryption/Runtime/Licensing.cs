@@ -1,0 +1,66 @@
+using System;
+using System.ComponentModel;
+using System.Text;
+using System.Threading;
+
+namespace XmlEncryption {
+  /// <summary>
+  /// Runtime licence checks of the components (written from its callers). It refuses: no key passes,
+  /// no key is derived, and the FIPS mode is never unlocked.
+  /// </summary>
+  internal static class LicenseHelper {
+    private static LicenseException Refuse(Type type) { return new LicenseException(type, null, "No valid runtime license was found for " + (type == null ? "the component" : type.Name) + "."); }
+    public static void CheckRuntimeLicense(int product, Type type, string key) { throw Refuse(type); }
+    public static void CheckRuntimeKey(int product, Type type, string key) { throw Refuse(type); }
+    public static string GetRuntimeLicense(int product, Type type, ref int diagnostics) { return null; }
+    public static string GetRuntimeKey(int product, Type type, ref int diagnostics) { return null; }
+    public static string GetLicenseInfo(int product, Type type, string key, string extra) { return "No valid license."; }
+    public static void SetEditionAndPlatform(string value) {}
+    public static void ApplyFipsMode(string key) { throw Refuse(null); }
+    public static void CheckFipsLicense(string key) { throw Refuse(null); }
+  }
+
+  /// <summary>The licence object the components' licence providers return; it holds the saved key bytes, if any.</summary>
+  internal sealed class EmbeddedLicense : License {
+    private readonly byte[] key;
+    public EmbeddedLicense(byte[] key) { this.key = key; }
+    public override string LicenseKey { get { return key == null ? null : Encoding.Default.GetString(key).TrimEnd('\0'); } }
+    public override void Dispose() {}
+  }
+
+  /// <summary>Licence context used while validating a component in a hosted (web) process.</summary>
+  internal sealed class RuntimeLicenseContext : LicenseContext {}
+
+  /// <summary>The node id of this machine, reported by Config("NodeID").</summary>
+  internal static class NodeIdProvider {
+    public static string GetNodeId() { return Environment.MachineName; }
+  }
+
+  /// <summary>Waits on a monitor the caller holds.</summary>
+  internal static class ThreadWaiter {
+    public static void Wait(object syncObj, int milliseconds) { Monitor.Wait(syncObj, milliseconds); }
+  }
+
+  /// <summary>Text to bytes and back in a named code page (the components' string properties).</summary>
+  internal static class StringCodec {
+    public static string BytesToString(byte[] data, string charset) { return data == null ? "" : Encoding.GetEncoding(charset).GetString(data); }
+    public static byte[] StringToBytes(string text, string charset) { return text == null ? new byte[0] : Encoding.GetEncoding(charset).GetBytes(text); }
+  }
+
+  /// <summary>The same conversion for the key wrappers.</summary>
+  internal static class ByteStringConverter {
+    public static string EncodeBytes(byte[] data, string charset) { return StringCodec.BytesToString(data, charset); }
+    public static byte[] DecodeString(string text, string charset) { return StringCodec.StringToBytes(text, charset); }
+  }
+
+  /// <summary>Error raised by the key objects.</summary>
+  internal class ArchiveException : EngineException {
+    public ArchiveException(int code, string message) : base(code, message) {}
+  }
+
+  /// <summary>Key objects that list their properties for the designer.</summary>
+  internal interface IDescriptiveProps {
+    string[] GetDescriptiveProps();
+    bool GetShouldSerialize();
+  }
+}
