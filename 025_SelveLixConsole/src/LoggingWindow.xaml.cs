@@ -108,6 +108,8 @@ namespace SelveLix.Console
 
 			if (rebuild == true)
 			{
+				// CreateDatabaseIfNecessary leaves an existing file alone, so the confirmed erase happens here.
+				File.Delete(dbPath);
 				DatabaseChecker.CreateDatabaseIfNecessary(dbPath);
 				FillDBInformation();
 			}
@@ -127,7 +129,7 @@ namespace SelveLix.Console
 
 				AdjustStatusStyle("OK");
 				AdjustSizeStyle(fileInfo.Length);
-				AdjustRecordStyle(DatabaseChecker.GetLogCount(dbPath));
+				AdjustRecordStyle(DatabaseChecker.GetLogCount(txt_LocalLogFolder.Text));
 			}
 			else
 			{

@@ -205,6 +205,8 @@ namespace SelveLix.Console
 
 		private void btn_SWS_Click(object sender, RoutedEventArgs e)
 		{
+			// A PasswordBox has no binding; its text joins Email.SmtpPassword here, on the UI thread.
+			(Application.Current as App).Settings.Email.SmtpPassword = txt_LocalSMTPPassword.Password;
 			Thread t = new Thread(
 				new ParameterizedThreadStart(
 					delegate(object dialog)
@@ -917,6 +919,7 @@ namespace SelveLix.Console
 		{
 			SettingsManager settings = (Application.Current as App).Settings;
 			settingContent.DataContext = settings;
+			txt_LocalSMTPPassword.Password = settings.Email.SmtpPassword;
 			ExceptionHandler.LogDirectory = settings.Logging.LogDirectory;
 		}
 

@@ -1,6 +1,7 @@
 // Stand-in for an S3 service (Amazon S3 or a compatible store): an in-memory S3 REST server on
 // 127.0.0.1 (path-style URLs) for list buckets, create/delete/head bucket, put/get/head/list/
-// delete/copy object, with S3 XML results and errors (NoSuchBucket, NoSuchKey, BucketNotEmpty,
+// delete/copy object and multipart uploads (initiate, upload part, list parts, complete, abort),
+// with S3 XML results and errors (NoSuchBucket, NoSuchKey, NoSuchUpload, BucketNotEmpty,
 // SignatureDoesNotMatch). Requests must carry a valid AWS Signature V4 for the given key pair.
 using System;
 using System.Collections.Generic;
@@ -21,6 +22,8 @@ namespace S3Server
 
     private readonly HttpListener listener = new HttpListener();
     private readonly SortedDictionary<string, SortedDictionary<string, StoredObject>> buckets = new SortedDictionary<string, SortedDictionary<string, StoredObject>>(StringComparer.Ordinal);
+    private class Upload { public string Bucket, Key; public StoredObject Head; public SortedDictionary<int, byte[]> Parts = new SortedDictionary<int, byte[]>(); }
+    private readonly Dictionary<string, Upload> uploads = new Dictionary<string, Upload>();
     private readonly string accessKey, secretKey;
     public string Url { get; }
 
@@ -85,7 +88,9 @@ namespace S3Server
         return;
       }
       if (bucket == null) { Reply(response, 404, Error("NoSuchBucket", "The specified bucket does not exist.")); return; }
-      if (key.Length == 0 && method == "DELETE")
+      if (key.Length > 0 && (request.QueryString["uploadId"] != null || query == "uploads="))
+        HandleMultipart(request, response, bucketName, key, body);
+      else if (key.Length == 0 && method == "DELETE")
       {
         if (bucket.Count > 0) { Reply(response, 409, Error("BucketNotEmpty", "The bucket you tried to delete is not empty.")); return; }
         buckets.Remove(bucketName);
@@ -139,6 +144,44 @@ namespace S3Server
       }
     }
 
+    private void HandleMultipart(HttpListenerRequest request, HttpListenerResponse response, string bucketName, string key, byte[] body)
+    {
+      Upload upload;
+      if (request.HttpMethod == "POST" && request.QueryString["uploadId"] == null)
+      {
+        string id = Guid.NewGuid().ToString("N");
+        uploads[id] = new Upload { Bucket = bucketName, Key = key, Head = new StoredObject { ContentType = request.ContentType,
+          Meta = request.Headers.AllKeys.Where(h => h.StartsWith("x-amz-meta-", StringComparison.OrdinalIgnoreCase)).ToDictionary(h => h.ToLowerInvariant(), h => request.Headers[h]) } };
+        Reply(response, 200, "<InitiateMultipartUploadResult><Bucket>" + SecurityElement.Escape(bucketName) + "</Bucket><Key>" + SecurityElement.Escape(key) + "</Key><UploadId>" + id + "</UploadId></InitiateMultipartUploadResult>");
+        return;
+      }
+      if (!uploads.TryGetValue(request.QueryString["uploadId"], out upload) || upload.Bucket != bucketName || upload.Key != key)
+      { Reply(response, 404, Error("NoSuchUpload", "The specified upload does not exist.")); return; }
+      if (request.HttpMethod == "PUT")
+      {
+        upload.Parts[int.Parse(request.QueryString["partNumber"])] = body;
+        response.AddHeader("ETag", ETag(body));
+        Reply(response, 200, null);
+      }
+      else if (request.HttpMethod == "GET")
+        Reply(response, 200, "<ListPartsResult><Key>" + SecurityElement.Escape(key) + "</Key><UploadId>" + request.QueryString["uploadId"] + "</UploadId><IsTruncated>false</IsTruncated><Owner><ID>stub</ID><DisplayName>stub</DisplayName></Owner>"
+          + string.Concat(upload.Parts.Select(p => "<Part><PartNumber>" + p.Key + "</PartNumber><LastModified>2024-01-01T00:00:00.000Z</LastModified><ETag>" + ETag(p.Value) + "</ETag><Size>" + p.Value.Length + "</Size></Part>")) + "</ListPartsResult>");
+      else if (request.HttpMethod == "DELETE")
+      {
+        uploads.Remove(request.QueryString["uploadId"]);
+        Reply(response, 204, null);
+      }
+      else
+      {
+        uploads.Remove(request.QueryString["uploadId"]);
+        upload.Head.Data = System.Text.RegularExpressions.Regex.Matches(Encoding.UTF8.GetString(body), "<PartNumber>(\\d+)</PartNumber>").Cast<System.Text.RegularExpressions.Match>()
+          .SelectMany(m => upload.Parts[int.Parse(m.Groups[1].Value)]).ToArray();
+        upload.Head.Modified = DateTime.UtcNow;
+        buckets[bucketName][key] = upload.Head;
+        Reply(response, 200, "<CompleteMultipartUploadResult><Key>" + SecurityElement.Escape(key) + "</Key><ETag>" + ETag(upload.Head.Data) + "</ETag></CompleteMultipartUploadResult>");
+      }
+    }
+
     /// <summary>Recomputes the Signature V4 of the request from its signed headers and the key pair.</summary>
     private bool SignatureValid(HttpListenerRequest request, string path, string query, byte[] body)
     {
@@ -150,6 +193,7 @@ namespace S3Server
       string[] scopeParts = scope.Split('/');
       string[] signedHeaders = fields["SignedHeaders"].Split(';');
       string payloadHash = Hex(SHA256.Create().ComputeHash(body));
+      if (request.Headers["x-amz-content-sha256"] == "UNSIGNED-PAYLOAD") payloadHash = "UNSIGNED-PAYLOAD";
       if (request.Headers["x-amz-content-sha256"] != payloadHash) return false;
       string canonicalQuery = string.Join("&", query.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Contains("=") ? p : p + "=").OrderBy(p => p, StringComparer.Ordinal));
       string canonical = request.HttpMethod + "\n" + path + "\n" + canonicalQuery + "\n"

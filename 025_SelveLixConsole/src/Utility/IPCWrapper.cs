@@ -129,6 +129,9 @@ namespace SelveLix.Console.Utility
 
         private ITemperatureIPC BuildProxy()
         {
+            // Where the service serves the contract over HTTP at SELVELIX_IPC (Mono), dial it there.
+            string standIn = Environment.GetEnvironmentVariable("SELVELIX_IPC");
+            if (!string.IsNullOrEmpty(standIn)) return ChannelFactory<ITemperatureIPC>.CreateChannel(new BasicHttpBinding(), new EndpointAddress(standIn));
             var address = new EndpointAddress(string.Format(
                 "{0}/{1}", "net.pipe://TA.v4/TA", "TA.Instance"));
             // The binding has no transport security; named pipes reach the local machine only.

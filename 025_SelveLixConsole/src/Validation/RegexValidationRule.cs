@@ -51,8 +51,8 @@ namespace SelveLix.Console.Validation
                 // IsMatch succeeds on a match anywhere in the text unless the pattern is anchored.
                 bIsMatch = regex.IsMatch(value as string);
 
-                // Valid only when the pattern matches and IsNegative is false.
-                if (bIsMatch == false || (bIsMatch && this.IsNegative))
+                // Valid when the pattern matches, or when it does not and IsNegative is set.
+                if ((bIsMatch == false && !this.IsNegative) || (bIsMatch && this.IsNegative))
                 {
                     validationResult = new ValidationResult(false, this.ErrorMessage);
                 }

@@ -100,5 +100,7 @@ namespace App.Transfers
     public string aU() { return certificate == null ? "" : certificate.GetNameInfo(X509NameType.SimpleName, true); }
     public string aH() { return certificate == null ? "" : FormatDate(certificate.NotAfter); }
     public string ap() { return certificate == null ? "" : certificate.Thumbprint; }
+    /// <summary>The X.509 certificate (with its private key when loaded from a store or PFX).</summary>
+    public X509Certificate2 X509() { return certificate; }
   }
 }

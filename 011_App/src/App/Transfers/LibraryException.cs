@@ -15,9 +15,25 @@ namespace App.Transfers
       this.code = code;
     }
 
+    public LibraryException(Exception cause, int code, String message) : base(message, cause)
+    {
+      this.code = code;
+    }
+
     public int G()
     {
       return code;
+    }
+
+    public String h()
+    {
+      return Message;
+    }
+
+    /// <summary>The message of a caught exception, for the text of a new error.</summary>
+    public static String L(Exception e)
+    {
+      return e.Message;
     }
   }
 }

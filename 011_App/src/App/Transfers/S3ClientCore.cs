@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -9,39 +8,36 @@ using System.Xml;
 namespace App.Transfers
 {
   /// <summary>
-  /// Engine of the S3client component: buckets and objects over the S3 REST protocol, each
-  /// request signed with AWS Signature Version 4 (AccessKey, SecretKey, Region). The endpoint is
-  /// the regional Amazon one unless the "URL" setting names another (e.g. http://127.0.0.1:9000).
-  /// Member names are the ones the component calls.
+  /// Engine of the S3client component: buckets, objects, multipart uploads, ACLs and versions
+  /// over the S3 REST protocol, each request signed with AWS Signature Version 4 (AccessKey,
+  /// SecretKey, Region). The endpoint is the regional Amazon one unless the "URL" setting names
+  /// another (e.g. http://127.0.0.1:9000). Uploads larger than FragmentSize go up as a multipart
+  /// upload, one part per fragment. Member names are the ones the component calls.
   /// </summary>
-  class S3ClientCore
+  class S3ClientCore : TransferBase
   {
     private const string Algorithm = "AWS4-HMAC-SHA256";
-    private static readonly byte[] NoData = new byte[0];
+    private const string UnsignedPayload = "UNSIGNED-PAYLOAD";
+    private const int Get = 1, Post = 2, Head = 3, Put = 5, Delete = 6;
+    private static readonly String[] CannedAcls = { "private", "public-read", "public-read-write", "authenticated-read", "bucket-owner-read", "bucket-owner-full-control" };
 
     private IS3ClientCore events;
-    private Object syncObj;
-    private String accessKey = "";
-    private String secretKey = "";
-    private String bucket = "";
-    private String region = "us-east-1";
-    private String contentType = "";
-    private String objectPrefix = "";
-    private String objectDelimiter = "";
-    private String objectMarker = "";
-    private String url = "";
-    private bool useSSL = true;
-    private bool virtualHosting = false;
-    private int timeout = 60;
-    private byte[] objectData = NoData;
-    private ArrayList buckets = new ArrayList();
-    private ArrayList objects = new ArrayList();
-    private ArrayList metadata = new ArrayList();
+    private String accessKey = "", secretKey = "", bucket = "", region = "us-east-1";
+    private String contentType = "", contentDisposition = "", otherHeaders = "";
+    private String objectPrefix = "", objectDelimiter = "", objectMarker = "";
+    private String partMarker = "", versionMarker = "", versionId = "", url = "";
+    private bool useSSL = true, virtualHosting = true, streamingBody;
+    private int accessPolicy, serviceProvider;
+    private ByteBuffer objectData = new ByteBuffer();
+    private ArrayList buckets = new ArrayList(), objects = new ArrayList(), parts = new ArrayList();
+    private ArrayList metadata = new ArrayList(), queryParams = new ArrayList();
+    private String lastBody = "";
+    // The multipart upload that OnChunkReady adds fragments to.
+    private String chunkObject, chunkUploadId;
 
-    public S3ClientCore(Object owner, Object syncObj)
+    public S3ClientCore(Object owner, Object syncObj) : base(owner, syncObj)
     {
       events = owner as IS3ClientCore;
-      this.syncObj = syncObj;
     }
 
     public String V() { return accessKey; }
@@ -52,48 +48,89 @@ namespace App.Transfers
     public void f(String value) { bucket = value ?? ""; }
     public String oW() { return region; }
     public void MA(String value) { region = value ?? ""; }
-    public String m() { return contentType; }
+    public new String m() { return contentType; }
     public void b(String value) { contentType = value ?? ""; }
+    public new String T() { return contentDisposition; }
+    public void Y(String value) { contentDisposition = value ?? ""; }
+    public String oG() { return otherHeaders; }
+    public void MI(String value) { otherHeaders = value ?? ""; }
     public String oK() { return objectPrefix; }
     public void MX(String value) { objectPrefix = value ?? ""; }
     public String oa() { return objectDelimiter; }
     public void MM(String value) { objectDelimiter = value ?? ""; }
     public String oX() { return objectMarker; }
     public void Mg(String value) { objectMarker = value ?? ""; }
+    public String oy() { return partMarker; }
+    public void Mk(String value) { partMarker = value ?? ""; }
+    public String oD() { return versionMarker; }
+    public void MQ(String value) { versionMarker = value ?? ""; }
+    public String oq() { return versionId; }
+    public void ME(String value) { versionId = value ?? ""; }
+    public String os() { return RangeText.h(); }
+    public void MU(String value) { RangeText.p(value ?? ""); }
     public bool oc() { return useSSL; }
     public void MO(bool value) { useSSL = value; }
     public bool oB() { return virtualHosting; }
     public void MJ(bool value) { virtualHosting = value; }
-    public void WB(int value) { timeout = value; }
-    public byte[] oV() { return objectData; }
-    public void MW(byte[] value) { objectData = value ?? NoData; }
-    public IList N() { return buckets; }
-    public IList oo() { return objects; }
-    public IList ol() { return metadata; }
+    public int X() { return accessPolicy; }
 
-    /// <summary>AddMetadata: sent as an x-amz-meta- header with the next object upload.</summary>
-    public void E(String name, String value)
+    public void X(int value)
     {
-      metadata.Add(new S3MetadataEntry(name, value));
+      if (value < 0 || value > CannedAcls.Length)
+        throw new LibraryException(202, "Invalid access policy.");
+      accessPolicy = value;
     }
 
-    /// <summary>Config: "URL=..." sets the service endpoint; "URL" reads it.</summary>
-    public String m(String setting)
+    public int Vy() { return serviceProvider; }
+    public void gg(int value) { serviceProvider = value; }
+    public byte[] oV() { return objectData.q(); }
+    public void MW(byte[] value) { objectData.u(value); }
+    public IList N() { return buckets; }
+    public IList oo() { return objects; }
+    public IList oH() { return parts; }
+    public IList ol() { return metadata; }
+    public IList op() { return queryParams; }
+
+    /// <summary>ResetHeaders: clears the headers of the last response.</summary>
+    public void oZ() { gX().Clear(); }
+
+    /// <summary>AddMetadata: sent as an x-amz-meta- header with the next object upload.</summary>
+    public void E(String name, String value) { metadata.Add(new S3MetadataEntry(name, value)); }
+
+    /// <summary>AddQueryParam: sent with every following request.</summary>
+    public void m(String name, String value) { queryParams.Add(new QueryParamEntry(name, value)); }
+
+    /// <summary>The "URL" setting (service endpoint); other settings go to the base classes.</summary>
+    protected internal override String ApplySetting(ConfigReader setting)
     {
-      int eq = setting.IndexOf('=');
-      String name = (eq < 0 ? setting : setting.Substring(0, eq)).Trim();
-      if (String.Compare(name, "URL", true) != 0)
-        throw new LibraryException(202, "Unknown configuration setting: " + name);
-      if (eq < 0)
+      if (!setting.R("URL"))
+        return base.ApplySetting(setting);
+      if (setting.h())
         return url;
-      url = setting.Substring(eq + 1).Trim();
+      url = setting.A();
       return "";
+    }
+
+    public override void ResetTransfer()
+    {
+      base.ResetTransfer();
+      accessKey = secretKey = bucket = contentType = contentDisposition = otherHeaders = "";
+      objectPrefix = objectDelimiter = objectMarker = partMarker = versionMarker = versionId = url = "";
+      region = "us-east-1";
+      useSSL = virtualHosting = true;
+      accessPolicy = serviceProvider = 0;
+      objectData.b();
+      buckets.Clear();
+      objects.Clear();
+      parts.Clear();
+      metadata.Clear();
+      queryParams.Clear();
     }
 
     /// <summary>ListBuckets.</summary>
     public void VX()
     {
-      XmlElement root = SendXml("GET", "", "", null, null, null);
+      XmlElement root = Request(Get, "", "", null, null);
       XmlNode owner = Child(root, "Owner");
       buckets.Clear();
       foreach (XmlNode node in Children(Child(root, "Buckets"), "Bucket"))
@@ -112,23 +149,24 @@ namespace App.Transfers
     /// <summary>CreateBucket: outside us-east-1 the region goes in the body.</summary>
     public void Vo()
     {
-      byte[] body = null;
+      String body = "";
       if (region.Length > 0 && region != "us-east-1")
-        body = Encoding.UTF8.GetBytes("<CreateBucketConfiguration xmlns=\"http://s3.amazonaws.com/doc/2006-03-01/\"><LocationConstraint>" + SecurityElementEscape(region) + "</LocationConstraint></CreateBucketConfiguration>");
-      Send("PUT", bucket, "", null, body, null);
+        body = "<CreateBucketConfiguration xmlns=\"http://s3.amazonaws.com/doc/2006-03-01/\"><LocationConstraint>" + Escape(region) + "</LocationConstraint></CreateBucketConfiguration>";
+      AddAclHeader();
+      Request(Put, bucket, "", null, body);
     }
 
     /// <summary>DeleteBucket.</summary>
     public void VV()
     {
-      Send("DELETE", bucket, "", null, null, null);
+      Request(Delete, bucket, "", null, null);
     }
 
     /// <summary>BucketExists: a 404 means no, any other error is thrown.</summary>
     public bool Vl()
     {
       try {
-        Send("HEAD", bucket, "", null, null, null);
+        Request(Head, bucket, "", null, null);
         return true;
       }
       catch (LibraryException e) {
@@ -138,124 +176,411 @@ namespace App.Transfers
       }
     }
 
+    /// <summary>GetBucketLocation: empty means us-east-1.</summary>
+    public String Va()
+    {
+      return Request(Get, bucket, "", Query("location", ""), null).InnerText;
+    }
+
+    /// <summary>VersioningEnabled (read): the bucket's versioning status is Enabled.</summary>
+    public bool oF()
+    {
+      return Text(Request(Get, bucket, "", Query("versioning", ""), null), "Status") == "Enabled";
+    }
+
+    /// <summary>VersioningEnabled (write): Enabled, or Suspended.</summary>
+    public void Mt(bool value)
+    {
+      Request(Put, bucket, "", Query("versioning", ""), "<VersioningConfiguration xmlns=\"http://s3.amazonaws.com/doc/2006-03-01/\"><Status>" + (value ? "Enabled" : "Suspended") + "</Status></VersioningConfiguration>");
+    }
+
+    /// <summary>UpdateBucketACL: the canned AccessPolicy.</summary>
+    public void VH()
+    {
+      AddAclHeader();
+      Request(Put, bucket, "", Query("acl", ""), null);
+    }
+
+    /// <summary>UpdateObjectACL: the canned AccessPolicy.</summary>
+    public void gM(String objectName)
+    {
+      AddAclHeader();
+      Request(Put, bucket, objectName, VersionQuery(Query("acl", "")), null);
+    }
+
     /// <summary>ListObjects: ObjectPrefix, ObjectDelimiter and ObjectMarker are sent; a
     /// truncated listing leaves the next marker in ObjectMarker.</summary>
     public void Vu()
     {
-      SortedList query = new SortedList(StringComparer.Ordinal);
-      if (objectPrefix.Length > 0) query["prefix"] = objectPrefix;
-      if (objectDelimiter.Length > 0) query["delimiter"] = objectDelimiter;
+      SortedList query = ListQuery();
       if (objectMarker.Length > 0) query["marker"] = objectMarker;
-      XmlElement root = SendXml("GET", bucket, "", query, null, null);
+      XmlElement root = Request(Get, bucket, "", query, null);
       objects.Clear();
       foreach (XmlNode node in Children(root, "Contents"))
-      {
-        S3ObjectInfo info = new S3ObjectInfo();
-        info.ObjectName = Text(node, "Key");
-        info.LastModified = Text(node, "LastModified");
-        info.Size = Text(node, "Size").Length > 0 ? Int64.Parse(Text(node, "Size")) : 0;
-        info.ETag = Text(node, "ETag");
-        info.OwnerId = Text(Child(node, "Owner"), "ID");
-        info.OwnerName = Text(Child(node, "Owner"), "DisplayName");
-        objects.Add(info);
-        if (events != null)
-          events.FireObjectList(bucket, info.ObjectName, info.LastModified, info.Size, info.ETag, info.OwnerId, info.OwnerName, "", "", false, false);
-      }
-      foreach (XmlNode node in Children(root, "CommonPrefixes"))
-        if (events != null)
-          events.FirePrefixList(bucket, Text(node, "Prefix"));
+        AddObject(node, "", "", false, false);
+      FirePrefixes(root);
       objectMarker = Text(root, "IsTruncated") == "true" ? Text(root, "NextMarker") : "";
       if (objectMarker.Length == 0 && Text(root, "IsTruncated") == "true" && objects.Count > 0)
         objectMarker = ((S3ObjectInfo) objects[objects.Count - 1]).ObjectName;
     }
 
-    /// <summary>CreateObject: uploads ObjectData with ContentType and the added metadata.</summary>
-    public void MP(String objectName)
+    /// <summary>ListVersions: versions and delete markers, newest first; a truncated listing leaves
+    /// the next key and version in ObjectMarker and VersionMarker.</summary>
+    public void VG()
     {
-      SortedList headers = new SortedList(StringComparer.Ordinal);
-      if (contentType.Length > 0) headers["content-type"] = contentType;
-      foreach (S3MetadataEntry entry in metadata)
-        headers["x-amz-meta-" + entry.Name.ToLowerInvariant()] = entry.Value;
-      Send("PUT", bucket, objectName, null, objectData, headers);
+      SortedList query = ListQuery();
+      query["versions"] = "";
+      if (objectMarker.Length > 0) query["key-marker"] = objectMarker;
+      if (versionMarker.Length > 0) query["version-id-marker"] = versionMarker;
+      XmlElement root = Request(Get, bucket, "", query, null);
+      objects.Clear();
+      foreach (XmlNode node in root.ChildNodes)
+        if (node.LocalName == "Version" || node.LocalName == "DeleteMarker")
+          AddObject(node, "", Text(node, "VersionId"), Text(node, "IsLatest") == "true", node.LocalName == "DeleteMarker");
+      FirePrefixes(root);
+      bool truncated = Text(root, "IsTruncated") == "true";
+      objectMarker = truncated ? Text(root, "NextKeyMarker") : "";
+      versionMarker = truncated ? Text(root, "NextVersionIdMarker") : "";
     }
 
-    /// <summary>GetObject: the data lands in ObjectData, x-amz-meta- headers in Metadata.</summary>
-    public void Mn(String objectName)
+    /// <summary>ListMultipartUploads: uploads not yet completed or aborted.</summary>
+    public void VK()
     {
-      WebHeaderCollection headers;
-      objectData = Send("GET", bucket, objectName, null, null, null, out headers);
-      ReadMetadata(headers);
+      SortedList query = ListQuery();
+      query["uploads"] = "";
+      XmlElement root = Request(Get, bucket, "", query, null);
+      objects.Clear();
+      foreach (XmlNode node in Children(root, "Upload"))
+        AddObject(node, Text(node, "UploadId"), "", false, false);
+      FirePrefixes(root);
     }
 
-    /// <summary>GetObjectInfo: a HEAD request filling Metadata and ContentType.</summary>
-    public void MZ(String objectName)
+    /// <summary>ListParts: the parts of a multipart upload from PartMarker on; a truncated
+    /// listing leaves the next marker in PartMarker.</summary>
+    public void o(String objectName, String uploadId)
     {
-      WebHeaderCollection headers;
-      Send("HEAD", bucket, objectName, null, null, null, out headers);
-      ReadMetadata(headers);
-    }
-
-    /// <summary>DeleteObject.</summary>
-    public void ML(String objectName)
-    {
-      Send("DELETE", bucket, objectName, null, null, null);
-    }
-
-    /// <summary>CopyObject: server-side copy from Bucket/srcObjectName. S3 can report a failed
-    /// copy inside a 200 response, so the body is checked for an Error element.</summary>
-    public void C(String srcObjectName, String destBucket, String destObjectName)
-    {
-      SortedList headers = new SortedList(StringComparer.Ordinal);
-      headers["x-amz-copy-source"] = "/" + UriEncode(bucket, true) + "/" + UriEncode(srcObjectName, false);
-      SendXml("PUT", destBucket, destObjectName, null, null, headers);
-    }
-
-    private void ReadMetadata(WebHeaderCollection headers)
-    {
-      metadata.Clear();
-      foreach (String name in headers.AllKeys)
+      SortedList query = Query("uploadId", uploadId);
+      if (partMarker.Length > 0) query["part-number-marker"] = partMarker;
+      XmlElement root = Request(Get, bucket, objectName, query, null);
+      XmlNode owner = Child(root, "Owner");
+      parts.Clear();
+      foreach (XmlNode node in Children(root, "Part"))
       {
-        if (name.StartsWith("x-amz-meta-", StringComparison.OrdinalIgnoreCase))
-        {
-          S3MetadataEntry entry = new S3MetadataEntry(name.Substring(11), headers[name]);
-          metadata.Add(entry);
-          if (events != null)
-            events.FireMetadataList(entry.Name, entry.Value);
-        }
+        S3PartInfo info = new S3PartInfo();
+        info.PartNumber = Int32.Parse(Text(node, "PartNumber"));
+        info.ObjectName = objectName;
+        info.LastModified = Text(node, "LastModified");
+        info.Size = Number(Text(node, "Size"));
+        info.ETag = Text(node, "ETag");
+        info.OwnerId = Text(owner, "ID");
+        info.OwnerName = Text(owner, "DisplayName");
+        parts.Add(info);
+        if (events != null)
+          events.FirePartList(info.PartNumber, info.ObjectName, info.LastModified, info.Size, info.ETag, info.OwnerId, info.OwnerName);
       }
-      if (headers["Content-Type"] != null)
-        contentType = headers["Content-Type"];
+      partMarker = Text(root, "IsTruncated") == "true" ? Text(root, "NextPartNumberMarker") : "";
     }
 
-    private XmlElement SendXml(String method, String bucketName, String objectName, SortedList query, byte[] body, SortedList headers)
+    /// <summary>StartMultipartUpload: returns the upload id; the object headers (ContentType,
+    /// metadata, AccessPolicy) go with it.</summary>
+    public String gW(String objectName)
     {
-      byte[] response = Send(method, bucketName, objectName, query, body, headers);
-      XmlDocument doc = new XmlDocument();
+      AddObjectHeaders();
+      return Text(Request(Post, bucket, objectName, Query("uploads", ""), null), "UploadId");
+    }
+
+    /// <summary>UploadPart: ObjectData, LocalFile or the upload stream as part partNumber.</summary>
+    public void T(String objectName, int partNumber, String uploadId)
+    {
+      long total = GetUploadLength(objectData);
+      CheckFileReadable();
+      BeginProgressScope(total);
       try {
-        doc.LoadXml(Encoding.UTF8.GetString(response));
+        PutBody(bucket, objectName, PartQuery(partNumber, uploadId), null);
       }
-      catch (XmlException e) {
-        throw new LibraryException(800, "Invalid XML response: " + e.Message);
+      finally {
+        EndProgress();
       }
-      if (doc.DocumentElement.LocalName == "Error")
-        ThrowServerError(200, response);
-      return doc.DocumentElement;
     }
 
-    private byte[] Send(String method, String bucketName, String objectName, SortedList query, byte[] body, SortedList headers)
+    /// <summary>CopyPart: an existing object (Bucket/srcObjectName) as a part of an upload.</summary>
+    public void b(String srcObjectName, String destBucket, String destObjectName, int destPartNumber, String destUploadId)
     {
-      WebHeaderCollection responseHeaders;
-      return Send(method, bucketName, objectName, query, body, headers, out responseHeaders);
+      AddCustomHeader("x-amz-copy-source", CopySource(srcObjectName));
+      if (RangeText.a() > 0)
+        AddCustomHeader("x-amz-copy-source-range", "bytes=" + RangeText.h());
+      Request(Put, destBucket, destObjectName, PartQuery(destPartNumber, destUploadId), null);
+    }
+
+    /// <summary>CompleteMultipartUpload: joins all parts the service holds for the upload.</summary>
+    public void D(String objectName, String uploadId)
+    {
+      StringBuilder body = new StringBuilder("<CompleteMultipartUpload xmlns=\"http://s3.amazonaws.com/doc/2006-03-01/\">");
+      partMarker = "";
+      do {
+        o(objectName, uploadId);
+        foreach (S3PartInfo part in parts)
+          body.Append("<Part><PartNumber>").Append(part.PartNumber).Append("</PartNumber><ETag>").Append(Escape(part.ETag)).Append("</ETag></Part>");
+      } while (partMarker.Length > 0);
+      Request(Post, bucket, objectName, Query("uploadId", uploadId), body.Append("</CompleteMultipartUpload>").ToString());
+    }
+
+    /// <summary>AbortMultipartUpload.</summary>
+    public void L(String objectName, String uploadId)
+    {
+      Request(Delete, bucket, objectName, Query("uploadId", uploadId), null);
     }
 
     /// <summary>
-    /// Builds the request URL (path style, or the bucket in the host name with virtual hosting),
-    /// signs it and sends it. An error status is turned into a LibraryException carrying the
-    /// status code and the S3 error code and message from the body.
+    /// CreateObject: uploads ObjectData, LocalFile or the upload stream with ContentType,
+    /// ContentDisposition, AccessPolicy and the added metadata; encrypted first when an encryption
+    /// password or key is set. More than FragmentSize bytes go up as a multipart upload.
     /// </summary>
-    private byte[] Send(String method, String bucketName, String objectName, SortedList query, byte[] body, SortedList headers, out WebHeaderCollection responseHeaders)
+    public void MP(String objectName)
     {
-      if (objectName.Length > 0 && bucketName.Length == 0)
+      TextBuffer encrypted = new TextBuffer();
+      try {
+        if (IsEncryptionEnabled())
+        {
+          ReadTempFile(encrypted);
+          ProcessCrypto(encrypted.h(), true, objectData, UploadStream);
+        }
+        long total = encrypted.a() > 0 ? GetFileSize(encrypted.h()) : GetUploadLength(objectData);
+        CheckFileReadable();
+        if (total > FragmentSize)
+          UploadInParts(objectName, total, encrypted.h());
+        else
+        {
+          BeginProgressScope(total);
+          try {
+            AddObjectHeaders();
+            PutBody(bucket, objectName, null, encrypted.h());
+          }
+          finally {
+            EndProgress();
+          }
+        }
+      }
+      finally {
+        DeleteFileIfExists(encrypted.h());
+      }
+    }
+
+    /// <summary>
+    /// A multipart upload over TransferLoop: each fragment becomes a part (OnChunkReady) and
+    /// FragmentComplete fires after it (CheckAbort). A failure aborts the upload.
+    /// </summary>
+    private void UploadInParts(String objectName, long total, String path)
+    {
+      String uploadId = gW(objectName);
+      chunkObject = objectName;
+      chunkUploadId = uploadId;
+      try {
+        TransferLoop(total, objectData, path);
+        D(objectName, uploadId);
+      }
+      catch (LibraryException) {
+        try {
+          L(objectName, uploadId);
+        }
+        catch (LibraryException) {
+        }
+        StartByte = 0;
+        throw;
+      }
+      finally {
+        chunkObject = chunkUploadId = null;
+      }
+    }
+
+    protected internal override void OnChunkReady(ByteBuffer fragment, long total)
+    {
+      int partNumber = (int) (StartByte / FragmentSize) + 1;
+      SendPart(bucket, chunkObject, PartQuery(partNumber, chunkUploadId), fragment.q());
+      StartByte += fragment.m();
+    }
+
+    public override void CheckAbort(int fragment, int fragmentCount, bool[] abort)
+    {
+      if (events != null)
+        events.FireFragmentComplete(fragment, fragmentCount, abort);
+    }
+
+    /// <summary>GetObject: the data lands in LocalFile, the download stream or ObjectData
+    /// (decrypted when encryption is set); x-amz-meta- headers in Metadata. Range and StartByte
+    /// ask for part of the object.</summary>
+    public void Mn(String objectName)
+    {
+      CheckResumeState(true);
+      TextBuffer range = new TextBuffer();
+      BuildRangeHeader(range);
+      if (range.a() > 0)
+        AddCustomHeader("Range", range.h());
+      StartDownload(true);
+      try {
+        SendData(BuildUrl(bucket, objectName, VersionQuery(null)), Get, null, 0, false);
+        ReadMetadata();
+        FinalizeDownload(objectData, true);
+      }
+      finally {
+        Restart();
+      }
+    }
+
+    /// <summary>GetObjectInfo: a HEAD request filling Metadata, ContentType and ContentDisposition.</summary>
+    public void MZ(String objectName)
+    {
+      try {
+        SendData(BuildUrl(bucket, objectName, VersionQuery(null)), Head, null, 0, false);
+        ReadMetadata();
+      }
+      finally {
+        CompleteRequest();
+      }
+    }
+
+    /// <summary>DeleteObject (the VersionId version when set).</summary>
+    public void ML(String objectName)
+    {
+      Request(Delete, bucket, objectName, VersionQuery(null), null);
+    }
+
+    /// <summary>CopyObject: server-side copy from Bucket/srcObjectName; with metadata added, it
+    /// replaces the source's metadata.</summary>
+    public void C(String srcObjectName, String destBucket, String destObjectName)
+    {
+      AddObjectHeaders();
+      AddCustomHeader("x-amz-copy-source", CopySource(srcObjectName));
+      AddHeaderIf(metadata.Count > 0, "x-amz-metadata-directive", "REPLACE");
+      Request(Put, destBucket, destObjectName, null, null);
+    }
+
+    /// <summary>SendCustomRequest: any method on the bucket or an object; the response body
+    /// goes to ObjectData.</summary>
+    public void u(String httpMethod, String objectName, String requestBody)
+    {
+      int action = ResolveHttpMethod(httpMethod, Get);
+      try {
+        SendRequest(BuildUrl(bucket, objectName, VersionQuery(null)), action, requestBody ?? "");
+        WriteResponseBytes(objectData);
+      }
+      finally {
+        CompleteRequest();
+      }
+    }
+
+    /// <summary>GetLink: a presigned GET URL (query-string Signature V4) valid for expires seconds.</summary>
+    public String T(String objectName, int expires)
+    {
+      DateTime now = DateTime.UtcNow;
+      String amzDate = now.ToString("yyyyMMdd'T'HHmmss'Z'", System.Globalization.CultureInfo.InvariantCulture);
+      SortedList query = VersionQuery(null);
+      query["X-Amz-Algorithm"] = Algorithm;
+      query["X-Amz-Credential"] = accessKey + "/" + Scope(amzDate);
+      query["X-Amz-Date"] = amzDate;
+      query["X-Amz-Expires"] = expires.ToString();
+      query["X-Amz-SignedHeaders"] = "host";
+      String link = BuildUrl(bucket, objectName, query);
+      SortedList headers = new SortedList(StringComparer.Ordinal);
+      headers["host"] = new Uri(link).Authority;
+      return link + "&X-Amz-Signature=" + Signature("GET", link, headers, UnsignedPayload, amzDate);
+    }
+
+    /// <summary>
+    /// Sends one request: the request and custom headers plus OtherHeaders, signed; the body is
+    /// data (length bytes, all when negative) or the attached file or stream.
+    /// </summary>
+    protected internal override void SendData(String requestUrl, int action, byte[] data, int length, bool readResponse)
+    {
+      if (data != null && length >= 0 && length < data.Length)
+      {
+        byte[] part = new byte[length];
+        Array.Copy(data, part, length);
+        data = part;
+      }
+      RequestUrl = requestUrl;
+      RequestBody = data;
+      OutgoingHeaders.Clear();
+      OutgoingHeaders.AddRange(RequestHeaders);
+      OutgoingHeaders.AddRange(CustomHeaders);
+      LineList lines = new LineList();
+      ReadHeaderLines(otherHeaders, "\r\n", lines);
+      foreach (String line in lines)
+        if (line.IndexOf(':') > 0)
+          AddHeaderEntry(OutgoingHeaders, line.Substring(0, line.IndexOf(':')).Trim(), line.Substring(line.IndexOf(':') + 1).Trim(), true);
+      if (accessKey.Length > 0)
+        Sign(action, data, streamingBody && data == null);
+      ClearLogs();
+      ExecuteRequest(action, readResponse);
+      LogTransferDetails();
+    }
+
+    /// <summary>An error response: the S3 Code and Message of its body, with the HTTP status.</summary>
+    protected internal override void HandleErrorBody(TextBuffer body)
+    {
+      if (EventError != null)
+        throw EventError;
+      ThrowServerError(ResponseStatus, body.h());
+    }
+
+    /// <summary>A success body is kept for the operation; S3 can still report an Error in it.</summary>
+    protected internal override void HandleSuccessBody(TextBuffer body)
+    {
+      lastBody = body.h();
+      if (lastBody.IndexOf("<Error>", StringComparison.Ordinal) >= 0 && Parse(lastBody).LocalName == "Error")
+        ThrowServerError(ResponseStatus, lastBody);
+    }
+
+    private void Sign(int action, byte[] data, bool streamed)
+    {
+      TextBuffer method = new TextBuffer();
+      SetHttpMethodText(action, method);
+      String amzDate = DateTime.UtcNow.ToString("yyyyMMdd'T'HHmmss'Z'", System.Globalization.CultureInfo.InvariantCulture);
+      String payloadHash = streamed ? UnsignedPayload : Hex(SHA256.Create().ComputeHash(data ?? new byte[0]));
+      AddHeaderEntry(OutgoingHeaders, "x-amz-date", amzDate, false);
+      AddHeaderEntry(OutgoingHeaders, "x-amz-content-sha256", payloadHash, false);
+      SortedList signed = new SortedList(StringComparer.Ordinal);
+      foreach (HeaderEntry header in OutgoingHeaders)
+        if (!header.w().Equals("Range", StringComparison.OrdinalIgnoreCase))
+          signed[header.w().ToLowerInvariant()] = header.N();
+      signed["host"] = new Uri(RequestUrl).Authority;
+      String signature = Signature(method.h(), RequestUrl, signed, payloadHash, amzDate);
+      AddHeaderEntry(OutgoingHeaders, "Authorization", Algorithm + " Credential=" + accessKey + "/" + Scope(amzDate) + ", SignedHeaders=" + String.Join(";", (String[]) new ArrayList(signed.Keys).ToArray(typeof(String))) + ", Signature=" + signature, false);
+    }
+
+    /// <summary>
+    /// Signature Version 4: canonical request, string to sign over the date/region/s3 scope, and
+    /// the signing key derived from the secret key through that scope.
+    /// </summary>
+    private String Signature(String method, String requestUrl, SortedList headers, String payloadHash, String amzDate)
+    {
+      int queryStart = requestUrl.IndexOf('?');
+      String withoutQuery = queryStart < 0 ? requestUrl : requestUrl.Substring(0, queryStart);
+      int pathStart = withoutQuery.IndexOf('/', withoutQuery.IndexOf("//") + 2);
+      String path = pathStart < 0 ? "/" : withoutQuery.Substring(pathStart);
+      String query = queryStart < 0 ? "" : requestUrl.Substring(queryStart + 1);
+      StringBuilder canonicalHeaders = new StringBuilder();
+      foreach (DictionaryEntry item in headers)
+        canonicalHeaders.Append(item.Key).Append(':').Append(((String) item.Value).Trim()).Append('\n');
+      String canonicalRequest = method + "\n" + path + "\n" + query + "\n" + canonicalHeaders + "\n" + String.Join(";", (String[]) new ArrayList(headers.Keys).ToArray(typeof(String))) + "\n" + payloadHash;
+      String stringToSign = Algorithm + "\n" + amzDate + "\n" + Scope(amzDate) + "\n" + Hex(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(canonicalRequest)));
+      byte[] key = Hmac(Encoding.UTF8.GetBytes("AWS4" + secretKey), amzDate.Substring(0, 8));
+      key = Hmac(Hmac(Hmac(key, region), "s3"), "aws4_request");
+      return Hex(Hmac(key, stringToSign));
+    }
+
+    private String Scope(String amzDate)
+    {
+      return amzDate.Substring(0, 8) + "/" + region + "/s3/aws4_request";
+    }
+
+    /// <summary>
+    /// The request URL: the endpoint, then the bucket in the path (or in the host name with
+    /// virtual hosting), the object key, and the sorted query with QueryParams.
+    /// </summary>
+    private String BuildUrl(String bucketName, String objectName, SortedList query)
+    {
+      if (N(objectName) > 0 && bucketName.Length == 0)
         throw new LibraryException(202, "Bucket must be set.");
       Uri endpoint = new Uri(url.Length > 0 ? url : (useSSL ? "https://" : "http://") + "s3." + region + ".amazonaws.com");
       String host = endpoint.Host;
@@ -267,118 +592,181 @@ namespace App.Transfers
         else
           path += "/" + UriEncode(bucketName, true);
       }
-      if (objectName.Length > 0)
+      if (N(objectName) > 0)
         path += "/" + UriEncode(objectName, false);
       if (path.Length == 0)
         path = "/";
       if (!endpoint.IsDefaultPort)
         host += ":" + endpoint.Port;
-
-      StringBuilder queryText = new StringBuilder();
+      SortedList all = new SortedList(StringComparer.Ordinal);
       if (query != null)
         foreach (DictionaryEntry item in query)
-          queryText.Append(queryText.Length > 0 ? "&" : "").Append(UriEncode((String) item.Key, true)).Append('=').Append(UriEncode((String) item.Value, true));
-
-      SortedList signed = new SortedList(StringComparer.Ordinal);
-      if (headers != null)
-        foreach (DictionaryEntry item in headers)
-          signed[item.Key] = item.Value;
-      signed["host"] = host;
-      if (accessKey.Length > 0)
-        Sign(method, path, queryText.ToString(), body ?? NoData, signed, DateTime.UtcNow);
-
-      HttpWebRequest request = (HttpWebRequest) WebRequest.Create(endpoint.Scheme + "://" + host + path + (queryText.Length > 0 ? "?" + queryText : ""));
-      request.Method = method;
-      request.KeepAlive = false;
-      request.AllowAutoRedirect = false;
-      request.Timeout = request.ReadWriteTimeout = timeout > 0 ? timeout * 1000 : System.Threading.Timeout.Infinite;
-      foreach (DictionaryEntry item in signed)
-      {
-        if ((String) item.Key == "host")
-          continue;
-        if ((String) item.Key == "content-type")
-          request.ContentType = (String) item.Value;
-        else
-          request.Headers[(String) item.Key] = (String) item.Value;
-      }
-
-      HttpWebResponse response;
-      try {
-        if (method == "PUT" || method == "POST")
-        {
-          request.ContentLength = body == null ? 0 : body.Length;
-          using (Stream output = request.GetRequestStream())
-            if (body != null)
-              output.Write(body, 0, body.Length);
-        }
-        response = (HttpWebResponse) request.GetResponse();
-      }
-      catch (WebException e) {
-        response = e.Response as HttpWebResponse;
-        if (response == null)
-          throw new LibraryException(e.Status == WebExceptionStatus.Timeout ? 301 : 100, e.Message);
-      }
-
-      using (response)
-      {
-        byte[] data = ReadAll(response);
-        responseHeaders = response.Headers;
-        int status = (int) response.StatusCode;
-        if (status >= 300)
-          ThrowServerError(status, data);
-        return data;
-      }
+          all[UriEncode((String) item.Key, true)] = UriEncode((String) item.Value, true);
+      foreach (QueryParamEntry param in queryParams)
+        all[UriEncode(param.Name, true)] = UriEncode(param.Value, true);
+      StringBuilder text = new StringBuilder();
+      foreach (DictionaryEntry item in all)
+        text.Append(text.Length > 0 ? "&" : "").Append(item.Key).Append('=').Append(item.Value);
+      return endpoint.Scheme + "://" + host + path + (text.Length > 0 ? "?" + text : "");
     }
 
-    /// <summary>
-    /// Signature Version 4: canonical request, string to sign over the date/region/s3 scope, and
-    /// the signing key derived from the secret key through that scope.
-    /// </summary>
-    private void Sign(String method, String path, String query, byte[] body, SortedList headers, DateTime now)
+    /// <summary>A request whose XML answer is returned (null when the body is empty).</summary>
+    private XmlElement Request(int action, String bucketName, String objectName, SortedList query, String body)
     {
-      String amzDate = now.ToString("yyyyMMdd'T'HHmmss'Z'", System.Globalization.CultureInfo.InvariantCulture);
-      String day = amzDate.Substring(0, 8);
-      String payloadHash = Hex(SHA256.Create().ComputeHash(body));
-      headers["x-amz-date"] = amzDate;
-      headers["x-amz-content-sha256"] = payloadHash;
-
-      StringBuilder canonicalHeaders = new StringBuilder();
-      StringBuilder signedHeaders = new StringBuilder();
-      foreach (DictionaryEntry item in headers)
-      {
-        canonicalHeaders.Append(item.Key).Append(':').Append(((String) item.Value).Trim()).Append('\n');
-        signedHeaders.Append(signedHeaders.Length > 0 ? ";" : "").Append(item.Key);
+      lastBody = "";
+      try {
+        SendRequest(BuildUrl(bucketName, objectName, query), action, body ?? "");
       }
-      String canonicalRequest = method + "\n" + path + "\n" + query + "\n" + canonicalHeaders + "\n" + signedHeaders + "\n" + payloadHash;
-      String scope = day + "/" + region + "/s3/aws4_request";
-      String stringToSign = Algorithm + "\n" + amzDate + "\n" + scope + "\n" + Hex(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(canonicalRequest)));
-
-      byte[] key = Hmac(Encoding.UTF8.GetBytes("AWS4" + secretKey), day);
-      key = Hmac(Hmac(Hmac(key, region), "s3"), "aws4_request");
-      headers["authorization"] = Algorithm + " Credential=" + accessKey + "/" + scope + ", SignedHeaders=" + signedHeaders + ", Signature=" + Hex(Hmac(key, stringToSign));
+      finally {
+        CompleteRequest();
+      }
+      return lastBody.Trim().Length == 0 ? null : Parse(lastBody);
     }
 
-    private static void ThrowServerError(int status, byte[] body)
+    /// <summary>PUT of the upload source: bytes of ObjectData, or the file (path, else LocalFile)
+    /// or upload stream, sent as it is read.</summary>
+    private void PutBody(String bucketName, String objectName, SortedList query, String path)
+    {
+      try {
+        streamingBody = !ProcessRequest(path);
+        SendData(BuildUrl(bucketName, objectName, query), Put, streamingBody ? null : objectData.q(), -1, true);
+      }
+      finally {
+        streamingBody = false;
+        CompleteRequest();
+      }
+    }
+
+    private void SendPart(String bucketName, String objectName, SortedList query, byte[] data)
+    {
+      try {
+        SendData(BuildUrl(bucketName, objectName, query), Put, data, -1, true);
+      }
+      finally {
+        CompleteRequest();
+      }
+    }
+
+    private void AddObjectHeaders()
+    {
+      AddHeaderIfValid("Content-Type", contentType);
+      AddHeaderIfValid("Content-Disposition", contentDisposition);
+      AddAclHeader();
+      foreach (S3MetadataEntry entry in metadata)
+        AddRequestHeader("x-amz-meta-" + entry.Name.ToLowerInvariant(), entry.Value);
+    }
+
+    private void AddAclHeader()
+    {
+      AddHeaderIf(accessPolicy < CannedAcls.Length, "x-amz-acl", accessPolicy < CannedAcls.Length ? CannedAcls[accessPolicy] : "");
+    }
+
+    private void ReadMetadata()
+    {
+      metadata.Clear();
+      foreach (CookieEntry header in gX())
+      {
+        if (header.Name().StartsWith("x-amz-meta-", StringComparison.OrdinalIgnoreCase))
+        {
+          S3MetadataEntry entry = new S3MetadataEntry(header.Name().Substring(11), header.K());
+          metadata.Add(entry);
+          if (events != null)
+            events.FireMetadataList(entry.Name, entry.Value);
+        }
+      }
+      contentType = FindHeaderValue("Content-Type");
+      contentDisposition = FindHeaderValue("Content-Disposition");
+    }
+
+    private void AddObject(XmlNode node, String uploadId, String version, bool latest, bool deleted)
+    {
+      XmlNode owner = Child(node, "Owner");
+      S3ObjectInfo info = new S3ObjectInfo();
+      info.ObjectName = Text(node, "Key");
+      info.LastModified = Text(node, uploadId.Length > 0 ? "Initiated" : "LastModified");
+      info.Size = Number(Text(node, "Size"));
+      info.ETag = Text(node, "ETag");
+      info.OwnerId = Text(owner, "ID");
+      info.OwnerName = Text(owner, "DisplayName");
+      info.UploadId = uploadId;
+      info.VersionId = version;
+      info.LatestVersion = latest;
+      info.Deleted = deleted;
+      objects.Add(info);
+      if (events != null)
+        events.FireObjectList(bucket, info.ObjectName, info.LastModified, info.Size, info.ETag, info.OwnerId, info.OwnerName, uploadId, version, latest, deleted);
+    }
+
+    private void FirePrefixes(XmlElement root)
+    {
+      foreach (XmlNode node in Children(root, "CommonPrefixes"))
+        if (events != null)
+          events.FirePrefixList(bucket, Text(node, "Prefix"));
+    }
+
+    private SortedList ListQuery()
+    {
+      SortedList query = new SortedList(StringComparer.Ordinal);
+      if (objectPrefix.Length > 0) query["prefix"] = objectPrefix;
+      if (objectDelimiter.Length > 0) query["delimiter"] = objectDelimiter;
+      return query;
+    }
+
+    private SortedList VersionQuery(SortedList query)
+    {
+      query = query ?? new SortedList(StringComparer.Ordinal);
+      if (versionId.Length > 0)
+        query["versionId"] = versionId;
+      return query;
+    }
+
+    private static SortedList Query(String name, String value)
+    {
+      SortedList query = new SortedList(StringComparer.Ordinal);
+      query[name] = value;
+      return query;
+    }
+
+    private static SortedList PartQuery(int partNumber, String uploadId)
+    {
+      SortedList query = Query("uploadId", uploadId);
+      query["partNumber"] = partNumber.ToString();
+      return query;
+    }
+
+    private String CopySource(String srcObjectName)
+    {
+      return "/" + UriEncode(bucket, true) + "/" + UriEncode(srcObjectName, false) + (versionId.Length > 0 ? "?versionId=" + UriEncode(versionId, true) : "");
+    }
+
+    private static void ThrowServerError(int status, String body)
     {
       String code = "", message = "";
       try {
-        XmlDocument doc = new XmlDocument();
-        doc.LoadXml(Encoding.UTF8.GetString(body));
-        code = Text(doc.DocumentElement, "Code");
-        message = Text(doc.DocumentElement, "Message");
+        XmlElement root = Parse(body);
+        code = Text(root, "Code");
+        message = Text(root, "Message");
       }
-      catch (XmlException) {
+      catch (LibraryException) {
       }
       throw new LibraryException(status, code.Length > 0 ? code + ": " + message : "HTTP status " + status + ".");
     }
 
-    private static byte[] ReadAll(HttpWebResponse response)
+    private static XmlElement Parse(String text)
     {
-      MemoryStream buffer = new MemoryStream();
-      using (Stream input = response.GetResponseStream())
-        if (input != null)
-          input.CopyTo(buffer);
-      return buffer.ToArray();
+      XmlDocument doc = new XmlDocument();
+      try {
+        doc.LoadXml(text);
+      }
+      catch (XmlException e) {
+        throw new LibraryException(800, "Invalid XML response: " + e.Message);
+      }
+      return doc.DocumentElement;
+    }
+
+    private static long Number(String text)
+    {
+      return text.Length > 0 ? Int64.Parse(text) : 0;
     }
 
     private static byte[] Hmac(byte[] key, String text)
@@ -410,7 +798,7 @@ namespace App.Transfers
       return text.ToString();
     }
 
-    private static String SecurityElementEscape(String value)
+    private static String Escape(String value)
     {
       return System.Security.SecurityElement.Escape(value);
     }
@@ -439,6 +827,14 @@ namespace App.Transfers
       XmlNode node = Child(parent, name);
       return node == null ? "" : node.InnerText;
     }
+
+    /// <summary>The OtherHeaders lines.</summary>
+    private class LineList : ArrayList, IResultSink
+    {
+      public void n() { Clear(); }
+      public int O(String line) { return IndexOf(line); }
+      public void J(String line) { Add(line); }
+    }
   }
 
   /// <summary>A bucket of a ListBuckets result (an item of the Buckets list).</summary>
@@ -447,9 +843,18 @@ namespace App.Transfers
     public String Name, CreationDate, OwnerId, OwnerName;
   }
 
-  /// <summary>An object of a ListObjects result (an item of the Objects list).</summary>
+  /// <summary>An object, version or multipart upload of a listing (an item of the Objects list).</summary>
   class S3ObjectInfo
   {
+    public String ObjectName, LastModified, ETag, OwnerId, OwnerName, UploadId = "", VersionId = "";
+    public long Size;
+    public bool LatestVersion, Deleted;
+  }
+
+  /// <summary>A part of a multipart upload (an item of the Parts list).</summary>
+  class S3PartInfo
+  {
+    public int PartNumber;
     public String ObjectName, LastModified, ETag, OwnerId, OwnerName;
     public long Size;
   }
@@ -460,6 +865,18 @@ namespace App.Transfers
     public String Name, Value;
 
     public S3MetadataEntry(String name, String value)
+    {
+      Name = name;
+      Value = value;
+    }
+  }
+
+  /// <summary>A name/value pair of the QueryParams list.</summary>
+  class QueryParamEntry
+  {
+    public String Name, Value;
+
+    public QueryParamEntry(String name, String value)
     {
       Name = name;
       Value = value;
