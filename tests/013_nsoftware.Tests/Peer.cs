@@ -28,7 +28,8 @@ sealed class Peer : IDisposable {
 	}
 
 	public string ReadLine(StreamReader r) { string l = r.ReadLine(); Seen.Append(l).Append('\n'); return l; }
-	public static void Send(Stream s, string text) { byte[] b = Encoding.GetEncoding(28591).GetBytes(text); s.Write(b, 0, b.Length); }
+	public static void Send(Stream s, string text) { Write(s, Encoding.GetEncoding(28591).GetBytes(text)); }
+	public static void Write(Stream s, byte[] b) { s.Write(b, 0, b.Length); }
 
 	/// <summary>Reads an HTTP request (headers and a Content-Length body) into Seen.</summary>
 	public void ReadRequest(StreamReader r) {

@@ -26,7 +26,7 @@ public class PopTests {
 			engine.Retrieve();
 			Assert.Equal("Hi", engine.GetSubject());
 			Assert.Equal("line one\r\n.dot\r\n", engine.GetMessageText());
-			Assert.Equal("ann@example.test", ((AddressEntry) engine.GetEmailAddresses()[0]).GetAddress());
+			Assert.Equal("ann@example.test", ((NamedEndpoint) engine.GetEmailAddresses()[0]).GetAddress());
 			engine.Disconnect();
 			peer.Dispose();
 			Assert.Equal("USER u\nPASS p\nSTAT\nRETR 1\nQUIT\n", peer.Seen.ToString());

@@ -9,11 +9,13 @@ using System.Web;
 using Xunit;
 
 namespace PaymentGateway.Tests {
-  /// <summary>Stand-in NVP gateway on 127.0.0.1: approves a DoDirectPayment sale up to 100.00, declines above.</summary>
+  /// <summary>Stand-in NVP gateway on 127.0.0.1: approves a DoDirectPayment sale or an express checkout payment up to 100.00, declines above.</summary>
   sealed class StandInGateway : IDisposable {
     readonly HttpListener listener = new HttpListener();
     public readonly string Url;
     public NameValueCollection LastRequest;
+    readonly System.Collections.Generic.List<string> tokens = new System.Collections.Generic.List<string>();
+    string Issue() { lock (tokens) { tokens.Add("EC-" + (tokens.Count + 1)); return tokens[tokens.Count - 1]; } }
 
     public StandInGateway() {
       var probe = new TcpListener(IPAddress.Loopback, 0); probe.Start();
@@ -29,13 +31,24 @@ namespace PaymentGateway.Tests {
         try { ctx = await listener.GetContextAsync(); } catch { return; }
         var q = HttpUtility.ParseQueryString(new StreamReader(ctx.Request.InputStream).ReadToEnd());
         LastRequest = q;
+        const string invalid = "ACK=Failure&L_ERRORCODE0=10004&L_LONGMESSAGE0=Invalid+request", badToken = "ACK=Failure&L_ERRORCODE0=10410&L_LONGMESSAGE0=Invalid+token";
+        bool tooMuch = q["AMT"] != null && decimal.Parse(q["AMT"], System.Globalization.CultureInfo.InvariantCulture) > 100m;
         string reply;
-        if (q["METHOD"] != "DoDirectPayment" || q["ACCT"] == "" || q["EXPDATE"] == null)
-          reply = "ACK=Failure&L_ERRORCODE0=10004&L_LONGMESSAGE0=Invalid+request";
-        else if (decimal.Parse(q["AMT"], System.Globalization.CultureInfo.InvariantCulture) > 100m)
-          reply = "ACK=Failure&L_ERRORCODE0=10417&L_LONGMESSAGE0=Transaction+declined";
-        else
-          reply = "ACK=Success&TRANSACTIONID=TX" + q["INVNUM"] + "&AMT=" + q["AMT"] + "&AVSCODE=Y&CVV2MATCH=M";
+        if (q["METHOD"] == "DoDirectPayment")
+          reply = q["ACCT"] == "" || q["EXPDATE"] == null ? invalid
+            : tooMuch ? "ACK=Failure&L_ERRORCODE0=10417&L_LONGMESSAGE0=Transaction+declined"
+            : "ACK=Success&TRANSACTIONID=TX" + q["INVNUM"] + "&AMT=" + q["AMT"] + "&AVSCODE=Y&CVV2MATCH=M";
+        // Express checkout: a token per SetExpressCheckout; the buyer of every token is PAYER7.
+        else if (q["METHOD"] == "SetExpressCheckout")
+          reply = q["RETURNURL"] == null || q["CANCELURL"] == null ? invalid : "ACK=Success&TOKEN=" + Issue();
+        else if (q["METHOD"] == "GetExpressCheckoutDetails")
+          reply = !tokens.Contains(q["TOKEN"]) ? badToken
+            : "ACK=Success&EMAIL=jane%40example.com&PAYERID=PAYER7&PAYERSTATUS=verified&FIRSTNAME=Jane&LASTNAME=Doe&COUNTRYCODE=US&PHONENUM=555-0100";
+        else if (q["METHOD"] == "DoExpressCheckoutPayment")
+          reply = !tokens.Contains(q["TOKEN"]) || q["PAYERID"] != "PAYER7" ? badToken
+            : tooMuch ? "ACK=Failure&L_ERRORCODE0=10417&L_LONGMESSAGE0=Transaction+declined"
+            : "ACK=Success&TRANSACTIONID=TX-" + q["TOKEN"] + "&PAYMENTSTATUS=Completed&AMT=" + q["AMT"];
+        else reply = invalid;
         byte[] b = Encoding.ASCII.GetBytes(reply);
         ctx.Response.OutputStream.Write(b, 0, b.Length);
         ctx.Response.Close();

@@ -11,9 +11,9 @@ namespace FtpClient
         public static void ReplaceGroupAddresses(ObjectList list, string addresses, int group)
         {
             // Remove old ones.
-            for (int i = list.Count - 1; i >= 0; i--) if (((AddressEntry)list[i]).M() == group) list.RemoveAt(i);
+            for (int i = list.Count - 1; i >= 0; i--) if (((NamedEndpoint)list[i]).GetMaxCount() == group) list.RemoveAt(i);
             var parser = new AddressListParser(addresses);
-            while (parser.MoveNext()) list.Add(new AddressEntry(parser.GetDisplayName(), parser.GetAddress(), "", group));
+            while (parser.MoveNext()) list.Add(new NamedEndpoint(parser.GetDisplayName(), parser.GetAddress(), "", group));
         }
 
         public static string JoinAddresses(ObjectList list, int group)
@@ -21,11 +21,11 @@ namespace FtpClient
             var builder = new CipherSuiteWriter();
             for (int i = 0; i < list.Count; i++)
             {
-                AddressEntry entry = (AddressEntry)list[i];
-                if (entry.M() == group)
+                NamedEndpoint entry = (NamedEndpoint)list[i];
+                if (entry.GetMaxCount() == group)
                 {
                     if (builder.S() != 0) builder.sG(", ");
-                    builder.sG(entry.r());
+                    builder.sG(entry.Format());
                 }
             }
             return builder.q();

@@ -39,6 +39,56 @@ namespace FtpClient {
 			return decodedOutput;
 		}
 
+		// The same under the names SmtpMailer calls them.
+		public void S(int value) { SetFormat(value); }
+		public void BS(bool value) { SetRaiseEvents(value); }
+		public void B(byte[] value) { SetDecodedInput(value); }
+		public void BB(int action) { Run(action); }
+		public byte[] o() { return GetEncodedOutput(); }
+		public void i(byte[] value) { SetEncodedInput(value); }
+		public void C(bool value) { SetRaiseEvents(value); }
+		public void F(bool value) { SetRaiseEvents(value); }
+
+		/// <summary>A mailbox name in IMAP's modified UTF-7 (RFC 3501): other than printable ASCII goes as "&amp;" base64 of UTF-16 "-", "&amp;" as "&amp;-".</summary>
+		public string Bl(string name) {
+			StringBuilder result = new StringBuilder();
+			for (int k = 0; k < name.Length; ) {
+				char c = name[k];
+				if (c >= 0x20 && c <= 0x7e) {
+					result.Append(c == '&' ? "&-" : c.ToString());
+					k++;
+					continue;
+				}
+				int start = k;
+				while (k < name.Length && (name[k] < 0x20 || name[k] > 0x7e)) k++;
+				string run = Convert.ToBase64String(Encoding.BigEndianUnicode.GetBytes(name.Substring(start, k - start))).TrimEnd('=').Replace('/', ',');
+				result.Append('&').Append(run).Append('-');
+			}
+			return result.ToString();
+		}
+
+		/// <summary>A modified UTF-7 mailbox name decoded.</summary>
+		public string BK(string name) {
+			StringBuilder result = new StringBuilder();
+			for (int k = 0; k < name.Length; k++) {
+				int close;
+				if (name[k] != '&' || (close = name.IndexOf('-', k)) < 0) {
+					result.Append(name[k]);
+					continue;
+				}
+				string run = name.Substring(k + 1, close - k - 1).Replace(',', '/');
+				if (run.Length == 0) {
+					result.Append('&');
+				} else {
+					run = run.PadRight(run.Length + (4 - run.Length % 4) % 4, '=');
+					result.Append(Encoding.BigEndianUnicode.GetString(Convert.FromBase64String(run)));
+				}
+				k = close;
+			}
+			return result.ToString();
+		}
+		public byte[] T() { return GetDecodedOutput(); }
+
 		public void Run(int action) {
 			if (action == 1) decodedOutput = Decode(format, encodedInput);
 			else encodedOutput = Encode(format, decodedInput);

@@ -1,12 +1,15 @@
+using ByteBuffer = FtpClient.BodyEncoder;
+using ByteSlicer = FtpClient.ByteArrayHelper;
+using ListHelper = FtpClient.CollectionHelper;
 namespace FtpClient
 {
 	using System;
 	using System.IO;
 
 	// internal
-	internal sealed class BerCodec
+	internal sealed partial class BerCodec
 	{
-		protected internal byte[] Data = FtpClient.ILicenseGate.D;
+		protected internal byte[] Data = ISyncRootProvider.EmptyBytes;
 
 		// general
 		protected internal int Position = 0;
@@ -53,7 +56,7 @@ namespace FtpClient
 		internal void Reset()
 		{
 			writer = new ByteWriter();
-			this.Data = FtpClient.ILicenseGate.D;
+			this.Data = ISyncRootProvider.EmptyBytes;
 			tag = 0;
 			Parent = null;
 			Position = 0;
@@ -396,7 +399,7 @@ namespace FtpClient
 			}
 			if ((content).Length == 1)
 			{
-				return FtpClient.ILicenseGate.D;
+				return ISyncRootProvider.EmptyBytes;
 			}
 			else
 			{

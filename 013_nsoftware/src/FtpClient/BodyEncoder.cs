@@ -19,6 +19,54 @@ namespace FtpClient {
 			return Append(Charset().GetBytes(text));
 		}
 
+		public BodyEncoder V(byte[] bytes) {
+			return Append(bytes);
+		}
+
+		/// <summary>The index of the pattern in the data from the offset on, -1 when absent.</summary>
+		public static int B(byte[] data, byte[] pattern, int offset) {
+			for (int k = offset; k + pattern.Length <= data.Length; k++) {
+				int m = 0;
+				while (m < pattern.Length && data[k + m] == pattern[m]) m++;
+				if (m == pattern.Length) return k;
+			}
+			return -1;
+		}
+
+		public void B(byte value) {
+			data.WriteByte(value);
+		}
+
+		/// <summary>Adds the bytes of the data from begin up to end.</summary>
+		public void j(byte[] bytes, int begin, int end) {
+			data.Write(bytes, begin, end - begin);
+		}
+
+		public void T(byte[] bytes) {
+			SetBytes(bytes);
+		}
+
+		public string K() {
+			return ToText();
+		}
+
+		public static bool B(byte[] a, byte[] b) {
+			return a.Length == b.Length && System.Linq.Enumerable.SequenceEqual(a, b);
+		}
+
+		public byte[] V() {
+			return ToArray();
+		}
+
+		// The same under the names the BER codec calls them.
+		public void C(byte[] bytes) {
+			Append(bytes);
+		}
+
+		public byte[] T() {
+			return ToArray();
+		}
+
 		public BodyEncoder AppendBytes(byte[] bytes) {
 			return Append(bytes);
 		}

@@ -34,6 +34,113 @@ namespace FtpClient {
 			return text.Substring(begin);
 		}
 
+		public static string g(string text, int begin, int end) {
+			return Substring(text, begin, end);
+		}
+
+		public static byte[] q(byte[] data, int offset, int length) {
+			return substring(data, offset, length);
+		}
+
+		public static bool cP(string text) {
+			return string.IsNullOrEmpty(text);
+		}
+
+		/// <summary>Bytes of the array as Latin-1 text (offset and count).</summary>
+		public static string Du(byte[] data, int offset, int count) {
+			return Latin1.GetString(data, offset, count);
+		}
+
+		public static byte[] u(byte[] data, int offset, int count) {
+			return substring(data, offset, count);
+		}
+
+		public static void P(byte[] source, int sourceOffset, byte[] target, int targetOffset, int count) {
+			Array.Copy(source, sourceOffset, target, targetOffset, count);
+		}
+
+		/// <summary>An unsigned little-endian number of count bytes.</summary>
+		public static long Dy(byte[] data, int offset, int count) {
+			long value = 0;
+			for (int k = count - 1; k >= 0; k--) value = (value << 8) | data[offset + k];
+			return value;
+		}
+
+		/// <summary>Writes the number little-endian in count bytes.</summary>
+		public static void B(long value, byte[] target, int offset, int count) {
+			for (int k = 0; k < count; k++) target[offset + k] = (byte) (value >> (8 * k));
+		}
+
+		/// <summary>A 16-byte GUID as text, and back.</summary>
+		public static string cc(byte[] guid) {
+			return new Guid(guid).ToString();
+		}
+
+		public static byte[] cX(string text) {
+			return new Guid(text).ToByteArray();
+		}
+
+		public static string[] T(string text, string separator, bool trim) {
+			return Split(text, separator, trim);
+		}
+
+		/// <summary>The parts between separators (trimmed when asked, empty ones left out when asked).</summary>
+		public static string[] e(string text, string separator, bool trim, bool skipEmpty) {
+			string[] parts = Split(text, separator, trim);
+			return skipEmpty ? Array.FindAll(parts, p => p.Length > 0) : parts;
+		}
+
+		/// <summary>Base64 text (as bytes) decoded, and bytes as base64 text.</summary>
+		public static byte[] V(byte[] base64) {
+			return Convert.FromBase64String(Latin1.GetString(base64));
+		}
+
+		public static string j(byte[] data) {
+			return Convert.ToBase64String(data);
+		}
+
+		/// <summary>The value in hex, count bytes wide.</summary>
+		public static string DR(int value, int count, bool upperCase) {
+			return value.ToString((upperCase ? "X" : "x") + (count * 2));
+		}
+
+		public static byte[] q(string text) {
+			return Latin1.GetBytes(text);
+		}
+
+		public static string PW(byte[] data) {
+			return Encoding.UTF8.GetString(data);
+		}
+
+		public static string Pj(byte[] data) {
+			return Latin1.GetString(data);
+		}
+
+		public static byte[] Pu(string text) {
+			return Encoding.UTF8.GetBytes(text);
+		}
+
+		public static byte[] Si(string text, string charset) {
+			return StringToBytes(text, charset);
+		}
+
+		public static int PL(string hex) {
+			return Convert.ToInt32(hex, 16);
+		}
+
+		/// <summary>The text without NULs and without CRs that no LF follows.</summary>
+		public static string M(string text) {
+			return System.Text.RegularExpressions.Regex.Replace(text.Replace("\0", ""), "\r(?!\n)", "");
+		}
+
+		public static string[] z(string text, string separator) {
+			return Split(text, separator, false);
+		}
+
+		public static string Ph(int value) {
+			return value.ToString();
+		}
+
 		public static string SJ(string text, int begin) {
 			return text.Substring(begin);
 		}
@@ -62,6 +169,30 @@ namespace FtpClient {
 
 		public static byte[] PN(string text) {
 			return Latin1.GetBytes(text);
+		}
+
+		public static byte[] PO(string text) {
+			return Latin1.GetBytes(text);
+		}
+
+		public static string Pb(byte[] data) {
+			return Latin1.GetString(data);
+		}
+
+		public static string Sp(byte[] data, string charset) {
+			return BytesToString(data, charset);
+		}
+
+		public static string X(string value) {
+			return NotNull(value);
+		}
+
+		public static byte[] S(string base64) {
+			return DecodeBase64(base64);
+		}
+
+		public static byte[] Copy(byte[] data, int offset, int length) {
+			return substring(data, offset, length);
 		}
 
 		public static string ToText(byte[] data) {

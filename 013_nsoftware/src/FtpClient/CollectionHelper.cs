@@ -6,5 +6,13 @@ namespace FtpClient {
 		public static object Last(IList list) {
 			return list.Count == 0 ? null : list[list.Count - 1];
 		}
+
+		public static object j(IList list) {
+			return Last(list);
+		}
+
+		public static object P(IList list) {
+			return Last(list);
+		}
 	}
 }

@@ -11,7 +11,7 @@ namespace FtpClient {
 	/// command/reply exchange (SendLine waits for one reply line into lastReply), and a receive
 	/// loop (DoEvents) that hands every received line to OnDataLine.
 	/// </summary>
-	internal abstract class ConnectionBase : ISyncRootProvider, ITimeoutControl {
+	internal abstract partial class ConnectionBase : ISyncRootProvider, ITimeoutControl, ClientBase {
 		protected internal object syncRoot;
 		protected internal string lastReply = "";
 		internal TransferChannel[] channels = { new TransferChannel(), new TransferChannel() };
@@ -27,19 +27,18 @@ namespace FtpClient {
 		private object owner;
 		private string remoteHost = "";
 		private int remotePort;
-		private byte[] eol = ISyncRootProvider.Crlf;
+		private byte[] eol = ISyncRootProvider.EmptyBytes;
 		private int sslStartMode = 3;
 		private int securityOption;
 		private int timeout = 60;
 		private bool blocking;
-		private bool replyPending;
+		protected internal bool replyPending;
 		private bool ownsLocalStream;
 		private string servicePrincipal = "";
 		private string productCode = "", buildNumber = "", localHost = "";
 		private int sslProvider;
 		private FirewallSettings firewall;
 		private CertificateHandle sslAcceptServerCert, sslCert, sslServerCert;
-		private EngineException2 eventError;
 		protected internal string attachedFile = "";
 
 		protected ConnectionBase(object owner, object context) {
@@ -69,6 +68,7 @@ namespace FtpClient {
 		}
 
 		internal virtual void InitializeProtocol() {
+			InitializeState();
 		}
 
 		internal virtual void PrepareAction() {
@@ -119,24 +119,24 @@ namespace FtpClient {
 		public void SetProductCode(string value) { productCode = value ?? ""; }
 		public void SetBuildNumber(string value) { buildNumber = value ?? ""; }
 		public int GetAuthMechanism() { return authMechanism; }
-		public void SetAuthMechanism(int value) { authMechanism = value; }
+		public virtual void SetAuthMechanism(int value) { authMechanism = value; }
 		public string GetLocalFile() { return localFile; }
 		public void SetLocalFile(string value) { localFile = value ?? ""; }
-		public string GetLocalHost() { return localHost; }
-		public void SetLocalHost(string value) { localHost = value ?? ""; }
+		public virtual string GetLocalHost() { return localHost; }
+		public virtual void SetLocalHost(string value) { localHost = value ?? ""; }
 		public string GetLastReply() { return lastReply; }
 		public string GetCharset() { return TextEncoding.GetCharset(); }
 		public void SetSyncRoot(object value) { syncRoot = value; }
 
 		/// <summary>An error of an event handler; it is raised when the event's caller resumes.</summary>
-		public void SetEventError(EngineException2 value) { eventError = value; }
+		public void SetEventError(EngineException2 value) { v = value; }
 
 		public void SetConnected(bool value) {
 			if (value) Connect(); else Disconnect();
 		}
 
 		public string Config(string configurationString) {
-			return Config(new SettingAccessor(configurationString));
+			return GetOrSetSetting(new SettingAccessor(configurationString));
 		}
 
 		/// <summary>A date header's value in local time ("" when it cannot be read).</summary>
@@ -164,19 +164,18 @@ namespace FtpClient {
 		}
 
 		// Events of the connection; the engines override the ones their component raises.
-		public virtual void OnConnectionStatus(string eventName, int statusCode, string description, string extra) { }
+		public virtual void OnConnectionStatus(string eventName, int statusCode, string description, string extra) { xU(eventName, statusCode, description, extra); }
 		public virtual void OnConnected(int statusCode, string description) { }
 		public virtual void OnDisconnected(int statusCode, string description) { }
-		public virtual void FireStartTransfer(int direction) { }
+		public virtual void FireStartTransfer(int direction) { pp(direction); }
 		public virtual void FireTransfer(int direction, long bytesTransferred, byte[] text) { }
-		public virtual void FireEndTransfer(int direction) { }
+		public virtual void FireEndTransfer(int direction) { pm(direction); }
 		public virtual void FireError(int errorCode, string description) { }
-		public virtual void FirePITrail(int direction, string message) { }
+		public virtual void FirePITrail(int direction, string message) { JW(direction, message); }
 
 		/// <summary>A line received while no data transfer runs is the reply a command waits for.</summary>
 		public virtual void OnDataLine(byte[] line, bool eol) {
-			lastReply = ByteArrayHelper.ToText(line);
-			replyPending = false;
+			ProcessIncoming(line, eol);
 		}
 
 		public virtual void Connect() {
@@ -198,7 +197,7 @@ namespace FtpClient {
 
 		/// <summary>An error met outside the caller's call path is reported through the Error event.</summary>
 		public void HandleError(EngineException2 ex) {
-			FireError(ex.getCode(), ex.getMessage());
+			OnError(ex.getCode(), ex.getMessage());
 		}
 
 		public void LogError(EngineException2 ex) {
@@ -289,10 +288,10 @@ namespace FtpClient {
 					throw new EngineException2(172, "Connection closed by the server.");
 				}
 			}
-			OnDataLine(line, true);
-			if (eventError != null) {
-				EngineException2 error = eventError;
-				eventError = null;
+			JE(line, eol.Length > 0);
+			if (v != null) {
+				EngineException2 error = v;
+				v = null;
 				throw error;
 			}
 		}
@@ -360,6 +359,12 @@ namespace FtpClient {
 		public long BytesRemaining;
 		private long total;
 
+		public long m { get { return BytesRemaining; } set { BytesRemaining = value; } }
+
+		public int P(long transferred) {
+			return PercentDone(transferred);
+		}
+
 		public int PercentDone(long transferred) {
 			if (BytesRemaining > total) total = BytesRemaining + transferred;
 			if (total <= 0) return 0;
@@ -397,6 +402,11 @@ namespace FtpClient {
 		/// <summary>The first complete line of what was received, or null.</summary>
 		public byte[] TakeLine(byte[] eol) {
 			byte[] data = pending.ToArray();
+			if (eol.Length == 0) {
+				if (data.Length == 0) return null;
+				pending.SetLength(0);
+				return data;
+			}
 			for (int i = 0; i + eol.Length <= data.Length; i++) {
 				bool match = true;
 				for (int j = 0; j < eol.Length && match; j++) match = data[i + j] == eol[j];
@@ -409,6 +419,25 @@ namespace FtpClient {
 			}
 			return null;
 		}
+
+		// The same under the names the engines call them: the local address to bind (El), a busy
+		// flag (kO), and a byte count still expected (kU/Ip).
+		private int expected;
+		public string LocalAddress = "";
+		public bool Busy;
+		public void El(string host) { LocalAddress = host; }
+		// The received bytes not yet used: their count, a copy, and removing them.
+		public int T() { return (int) pending.Length; }
+		public byte[] X(int offset, int count) { return ByteArrayHelper.substring(pending.ToArray(), offset, count); }
+		public void N(int offset, int count) {
+			byte[] data = pending.ToArray();
+			pending.SetLength(0);
+			pending.Write(data, 0, offset);
+			pending.Write(data, offset + count, data.Length - offset - count);
+		}
+		public void kO(bool value) { Busy = value; }
+		public void kU(int count) { expected = count; }
+		public int Ip() { return expected; }
 
 		public void Close() {
 			if (Stream != null) Stream.Close();

@@ -6,6 +6,17 @@ namespace FtpClient {
 	internal static class DateFormatter2 {
 		private static readonly Regex EncodedWord = new Regex(@"=\?([^?]+)\?([BbQq])\?([^?]*)\?=(\s+(?==\?))?");
 
+		public static string A(string header) {
+			return DecodeHeader(header);
+		}
+
+		/// <summary>The current time as a mail Date header writes it (RFC 2822).</summary>
+		public static string sE() {
+			DateTimeOffset now = DateTimeOffset.Now;
+			string zone = now.ToString("zzz", System.Globalization.CultureInfo.InvariantCulture).Replace(":", "");
+			return now.ToString("ddd, dd MMM yyyy HH:mm:ss ", System.Globalization.CultureInfo.InvariantCulture) + zone;
+		}
+
 		/// <summary>Decodes the RFC 2047 encoded words of a header value ("=?charset?B|Q?text?=").</summary>
 		public static string DecodeHeader(string value) {
 			return EncodedWord.Replace(value, delegate (Match m) {
@@ -66,6 +77,77 @@ namespace FtpClient {
 
 		public string DecodeHeader(string value) {
 			return DateFormatter2.DecodeHeader(value);
+		}
+
+		public string C() {
+			return charset;
+		}
+
+		public string u() {
+			return charset;
+		}
+
+		public string j() {
+			return charset;
+		}
+
+		public string o(byte[] data, int offset, int count) {
+			return Decode(ByteArrayHelper.substring(data, offset, count));
+		}
+
+		public string T(string header) {
+			return DecodeHeader(header);
+		}
+
+		/// <summary>The charset the protocol trail is shown in (null: the connection's).</summary>
+		public void N(string value) {
+			trailCharset = value;
+		}
+
+		private string trailCharset;
+
+		public string X(byte[] data) {
+			return Decode(data);
+		}
+
+		/// <summary>The text in the charset (Latin-1 when none is set).</summary>
+		public byte[] e(string text) {
+			try {
+				return (charset.Length == 0 ? Encoding.GetEncoding(28591) : Encoding.GetEncoding(charset)).GetBytes(text);
+			} catch (ArgumentException ex) {
+				throw new EngineException2(ex);
+			}
+		}
+
+		/// <summary>
+		/// A header line: the words of the value that are not plain ASCII become RFC 2047 encoded
+		/// words (base64 in the charset, UTF-8 when none is set), then the line is folded.
+		/// </summary>
+		public string j(string name, string value, int maxLength) {
+			string[] words = value.Split(' ');
+			for (int i = 0; i < words.Length; i++) {
+				if (Regex.IsMatch(words[i], "^[\x20-\x7e]*$")) continue;
+				string cs = charset.Length == 0 ? "UTF-8" : charset;
+				words[i] = "=?" + cs + "?B?" + Convert.ToBase64String(Encoding.GetEncoding(cs).GetBytes(words[i])) + "?=";
+			}
+			return V(name + string.Join(" ", words), maxLength);
+		}
+
+		/// <summary>Folds a header line before a space so that no line is longer than maxLength.</summary>
+		public string V(string line, int maxLength) {
+			if (maxLength <= 0 || line.Length <= maxLength) return line;
+			StringBuilder result = new StringBuilder();
+			int lineLength = 0;
+			foreach (string word in line.Split(' ')) {
+				if (lineLength > 0 && lineLength + 1 + word.Length > maxLength) {
+					result.Append("\r\n");
+					lineLength = 0;
+				}
+				if (result.Length > 0) { result.Append(' '); lineLength++; }
+				result.Append(word);
+				lineLength += word.Length;
+			}
+			return result.ToString();
 		}
 	}
 }

@@ -1,16 +1,22 @@
 using System;
 
 namespace FtpClient {
-	/// <summary>Error of the async engines, carrying a numeric code.</summary>
-	internal class EngineException : Exception {
-		private int code;
-
-		public EngineException(Exception inner, int code, string message) : base(message, inner) {
-			this.code = code;
+	/// <summary>
+	/// The engine error under the name the BER codec and the async engines use; it is an
+	/// EngineException2, so the engines' handlers catch it too.
+	/// </summary>
+	internal class EngineException : EngineException2 {
+		public EngineException(int code, string message) : base(code, message) {
 		}
 
-		public int GetCode() {
-			return code;
+		public EngineException(Exception inner) : base(inner) {
+		}
+
+		public EngineException(Exception inner, int code, string message) : base(inner, code, message) {
+		}
+
+		public int P() {
+			return GetCode();
 		}
 	}
 }

@@ -27,6 +27,14 @@ namespace FtpClient {
 			return Message;
 		}
 
+		public string e() {
+			return Message;
+		}
+
+		public int S() {
+			return code;
+		}
+
 		public int GetCode() {
 			return code;
 		}

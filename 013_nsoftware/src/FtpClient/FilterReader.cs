@@ -1,3 +1,8 @@
+using HexDecoder = FtpClient.AuthSession;
+using ArrayCopier = FtpClient.ByteArrayHelper;
+using StringUtil = FtpClient.ByteArrayHelper;
+using FilterEncoder = FtpClient.BerCodec;
+using ConfigContext = FtpClient.SettingAccessor;
 using System;
 namespace FtpClient{
 internal sealed class FilterReader {

@@ -16,6 +16,26 @@ namespace FtpClient {
 
 		public static readonly byte[] EmptyBytes = new byte[0];
 
+		public static readonly byte[] o = EmptyBytes, f = Crlf;
+
+		/// <summary>An error of an event handler, raised when the engine's action resumes.</summary>
+		internal EngineException2 v;
+
+		/// <summary>Raises (and forgets) the error an event handler left, once the action has ended.</summary>
+		internal void i() {
+			EngineException2 error = v;
+			v = null;
+			if (error != null) throw error;
+		}
+
+		public object u() {
+			return GetSyncRoot();
+		}
+
+		public static bool A() {
+			return IsWindows();
+		}
+
 		public static bool IsWindows() {
 			return Environment.OSVersion.Platform == PlatformID.Win32NT;
 		}

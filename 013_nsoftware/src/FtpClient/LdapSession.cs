@@ -1,3 +1,5 @@
+using FilterEncoder = FtpClient.BerCodec;
+using HdH = FtpClient.IComponentEventSink;
 using System;
 
 namespace FtpClient

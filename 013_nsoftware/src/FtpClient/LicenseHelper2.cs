@@ -21,6 +21,30 @@ namespace FtpClient {
 		public static void CheckFipsLicense(string key) {
 		}
 
+		public static string GetRuntimeKey(int product, Type type, ref int result) {
+			return GetLicense(product, type, ref result);
+		}
+
+		public static void CheckRuntimeKey(int product, Type type, string key) {
+			CheckRuntime(product, type, key);
+		}
+
+		public static void ApplyFipsSetting(string key) {
+			EnableFips(key);
+		}
+
+		public static void F(int product, Type type, string key) {
+			CheckRuntime(product, type, key);
+		}
+
+		public static string xE(int product, Type type, string key, string extra) {
+			return GetLicenseInfo(product, type, key, extra);
+		}
+
+		public static void V(string key) {
+			EnableFips(key);
+		}
+
 		public static void CheckRuntimeLicense(int product, Type type, string key) {
 			CheckRuntime(product, type, key);
 		}

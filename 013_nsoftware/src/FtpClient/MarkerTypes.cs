@@ -9,7 +9,6 @@ namespace FtpClient {
 	internal interface UT { }
 	internal interface ip { }
 	internal interface @is { }
-	internal sealed class FileLocator { }
 	internal sealed class TraceLogger { }
 	internal sealed class CertificateHandle2 { }
 }

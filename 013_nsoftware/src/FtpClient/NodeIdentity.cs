@@ -4,6 +4,10 @@ using System.Net.NetworkInformation;
 namespace FtpClient {
 	/// <summary>This machine's node id, as Config("NodeID") reports it: its first network adapter's address.</summary>
 	internal static class NodeIdentity {
+		public static string q() {
+			return GetNodeId();
+		}
+
 		public static string GetNodeId() {
 			foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces()) {
 				string address = adapter.GetPhysicalAddress().ToString();

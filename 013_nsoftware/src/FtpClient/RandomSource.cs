@@ -5,6 +5,10 @@ namespace FtpClient {
 	internal static class RandomSource {
 		private static readonly Random random = new Random();
 
+		public static void P(byte[] source, int sourceOffset, byte[] target, int targetOffset, int count) {
+			Array.Copy(source, sourceOffset, target, targetOffset, count);
+		}
+
 		public static int Next() {
 			lock (random) return random.Next();
 		}

@@ -7,6 +7,12 @@ namespace FtpClient {
 	internal sealed class SettingAccessor {
 		private string name;
 		private string value;
+		private int index;
+
+		/// <summary>The index of a "Name[i]" setting (0 without one).</summary>
+		public int i() { return index; }
+
+		public long K() { return long.Parse(GetString()); }
 
 		public SettingAccessor(string configurationString) {
 			int eq = configurationString.IndexOf('=');
@@ -15,6 +21,12 @@ namespace FtpClient {
 			} else {
 				name = configurationString.Substring(0, eq).Trim();
 				value = configurationString.Substring(eq + 1);
+			}
+			// "Name[i]" names the i-th item of a list setting.
+			int open = name.IndexOf('[');
+			if (open > 0 && name.EndsWith("]", StringComparison.Ordinal)) {
+				int.TryParse(name.Substring(open + 1, name.Length - open - 2), out index);
+				name = name.Substring(0, open);
 			}
 		}
 
@@ -45,6 +57,14 @@ namespace FtpClient {
 		public int GetInt() {
 			return int.Parse(GetString());
 		}
+
+		// The same under the names SmtpMailer calls them.
+		public bool i(string settingName) { return Is(settingName); }
+		public bool T() { return IsGet(); }
+		public bool j() { return GetBool(); }
+		public int C() { return GetInt(); }
+		public string A() { return GetString(); }
+		public string r() { return value ?? ""; }
 
 		public bool GetBool() {
 			string v = GetString();

@@ -19,6 +19,18 @@ namespace FtpClient {
 			return fromBytes(data, charset);
 		}
 
+		public static string Decode(byte[] data, string charset) {
+			return fromBytes(data, charset);
+		}
+
+		public static byte[] Encode(string text, string charset) {
+			return toBytes(text, charset);
+		}
+
+		public static byte[] i(string text, string charset) {
+			return toBytes(text, charset);
+		}
+
 		public static byte[] toBytes(string text, string charset) {
 			return text == null ? null : Of(charset).GetBytes(text);
 		}

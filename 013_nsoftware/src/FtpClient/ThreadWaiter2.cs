@@ -12,6 +12,15 @@ namespace FtpClient {
 			Monitor.Wait(syncRoot, milliseconds);
 		}
 
+		/// <summary>This machine's host name (the name a client greets a server with).</summary>
+		public static string e() {
+			return System.Net.Dns.GetHostName();
+		}
+
+		public static void by(object syncRoot, int milliseconds) {
+			lock (syncRoot) Monitor.Wait(syncRoot, milliseconds);
+		}
+
 		public static void NotifyAll(object syncRoot) {
 			Monitor.PulseAll(syncRoot);
 		}

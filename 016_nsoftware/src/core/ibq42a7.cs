@@ -122,6 +122,7 @@ namespace nsoftware.core {
 
 		/// <summary>Update.</summary>
 		public void @do() {
+			cz();
 			ibq42d request = ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a("<"), dz()), ibq42d.a("ModRq>")),
 				ibq42d.a(bq(), ibq42d.a(ibq42d.a("</"), ibq42d.a(dz(), ibq42d.a("ModRq>")))));
 			a(ibq42d.a(ibq42d.a(bs(), request), by()), 1);
@@ -185,6 +186,10 @@ namespace nsoftware.core {
 				if (field == null) {
 					continue;
 				}
+				if (field is ibq42bo) {
+					field.dq(lastRet);
+					continue;
+				}
 				XmlElement element = ret[ibq42d.a(field.ac())];
 				if (element == null) {
 					continue;
@@ -195,6 +200,17 @@ namespace nsoftware.core {
 				}
 				field.dq(compound ? ibq42d.a(element.InnerXml) : ibq42d.a(element.InnerText));
 			}
+			de(lastRet);
+		}
+
+		/// <summary>Hook given each returned object aggregate after its fields are read.</summary>
+		protected internal virtual void de(ibq42d data) {
+		}
+
+		/// <summary>Cancel: interrupts the request in progress.</summary>
+		public void az() {
+			cb.i();
+			b3();
 		}
 
 		/// <summary>The last returned object (QBResponseAggregate).</summary>

@@ -475,7 +475,7 @@ namespace nsoftware.core
 		{
 			try
 			{
-				ibq42t certFile = new ibq42t(ibq42d.a(fileName));
+				j2cs.ibq42t certFile = new j2cs.ibq42t(ibq42d.a(fileName));
 				cc = new byte[(int) (certFile.az())];
 				certFile.ay(cc, 0, cc.Length);
 				certFile.c();

@@ -180,6 +180,10 @@ namespace nsoftware.core {
 			value = newValue;
 		}
 
+		internal void b(bool newValue) {
+			a(newValue);
+		}
+
 		internal override void dq(ibq42d text) {
 			if (text.c("true")) {
 				value = true;

@@ -5,17 +5,6 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace PaymentGateway {
   internal partial class GatewayConfigurator : GatewayTransaction2 {
-    protected internal TextBuffer Options;
-    protected internal StringList Inputs;
-    protected internal StringList Outputs;
-    protected internal StringList Pending;
-    protected internal StringList Errors;
-    protected internal StringList Retries;
-    protected internal StringList Buffer;
-    protected internal StringList Cache;
-    protected internal StringList Keys;
-    protected internal StringList Results;
-    protected internal StringList Pointers;
 
     /// <summary>
     /// Empties every settings buffer and list so the same object can run another transaction;

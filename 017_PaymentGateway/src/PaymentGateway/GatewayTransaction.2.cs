@@ -200,7 +200,6 @@ namespace PaymentGateway {
       ParameterPairs.Clear();
     }
 
-    private bool flag027;
 
   }
 }

@@ -61,13 +61,13 @@ namespace nsoftware.GardeLia {
 
 	/// <summary>A recipient of a message: an address of its To or Cc header.</summary>
 	public class MessageRecipient : System.ICloneable {
-		private FtpClient.AddressEntry obj;
+		private FtpClient.NamedEndpoint obj;
 
-		internal MessageRecipient(FtpClient.AddressEntry obj) {
+		internal MessageRecipient(FtpClient.NamedEndpoint obj) {
 			this.obj = obj;
 		}
 
-		internal FtpClient.AddressEntry Unwrap() {
+		internal FtpClient.NamedEndpoint Unwrap() {
 			return obj;
 		}
 

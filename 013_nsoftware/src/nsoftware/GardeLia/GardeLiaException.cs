@@ -40,6 +40,15 @@ namespace nsoftware.GardeLia {
 	}
 
 	[Serializable()]
+	public class GardeLiaSmtpException : GardeLiaException {
+		public GardeLiaSmtpException() { }
+		public GardeLiaSmtpException(string msg) : base(msg) { }
+		public GardeLiaSmtpException(string msg, Exception e) : base(msg, e) { }
+		protected GardeLiaSmtpException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+		internal GardeLiaSmtpException(FtpClient.EngineException2 e) : base(e) { }
+	}
+
+	[Serializable()]
 	public class GardeLiaPopException : GardeLiaException {
 		public GardeLiaPopException() { }
 		public GardeLiaPopException(string msg) : base(msg) { }

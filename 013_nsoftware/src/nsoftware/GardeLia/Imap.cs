@@ -1,4 +1,4 @@
-using _ip = nsoftware.GardeLia.FtpClient;
+using _ip = FtpClient;
  
 using System;
 using System.ComponentModel;
@@ -80,18 +80,18 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       obj.vv("8648");
 
       obj.mW(0);
-      obj.ee(false);
+      obj.SetAutoDecodeParts(false);
       obj.pH("");
-      obj.K("Inbox");
-      obj.N("");
-      obj.z("");
-      obj.eq(false);
-      obj.eM("");
-      obj.er("");
+      obj.SetMailbox("Inbox");
+      obj.SetHost("");
+      obj.SetMessageSet("");
+      obj.SetOverwrite(false);
+      obj.SetPassword("");
+      obj.SetSortCriteria("");
       obj.XV(0);
       obj.Xa(0);
       obj.nU(60);
-      obj.ea("");
+      obj.SetUser("");
     }
     catch (_ip.EngineException2) {
     }
@@ -771,7 +771,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public bool AutoDecodeParts {
       get {
         try {
-          return obj.Ul();
+          return obj.GetAutoDecodeParts();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -779,7 +779,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.ee(value);
+          obj.SetAutoDecodeParts(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -809,7 +809,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.Y(value);
+          obj.SetImapCommand(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -857,7 +857,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public long EndByte {
       get {
         try {
-          return obj.iT();
+          return obj.GetEndByte();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -865,7 +865,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.o(value);
+          obj.SetEndByte(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1017,7 +1017,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string Mailbox {
       get {
         try {
-          return obj.io();
+          return obj.GetMailbox();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1025,7 +1025,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.K(value);
+          obj.SetMailbox(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1045,7 +1045,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MailboxFlags {
       get {
         try {
-          return obj.iA();
+          return obj.GetMailboxFlags();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1066,7 +1066,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
           // A new list wrapper is built on every read. The true argument is passed to the list;
           // MessageInfo, MessageParts and MessageRecipients do the same, while MessageHeaders
           // passes false.
-          return new MailboxList(this.obj.iC(), true);
+          return new MailboxList(this.obj.GetMailboxes(), true);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1085,7 +1085,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public int MailPort {
       get {
         try {
-          return obj.@in();
+          return obj.GetPort();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1093,7 +1093,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.P(value);
+          obj.SetPort(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1112,7 +1112,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MailServer {
       get {
         try {
-          return obj.im();
+          return obj.GetHost();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1120,7 +1120,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.N(value);
+          obj.SetHost(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1211,7 +1211,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageContentEncoding {
       get {
         try {
-          return obj.iW();
+          return obj.GetContentEncoding();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1231,7 +1231,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageContentType {
       get {
         try {
-          return obj.id();
+          return obj.GetContentType();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1251,7 +1251,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public int MessageCount {
       get {
         try {
-          return obj.@is();
+          return obj.GetMessageCount();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1271,7 +1271,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageDate {
       get {
         try {
-          return obj.ip();
+          return obj.GetMessageDate();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1291,7 +1291,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageDeliveryTime {
       get {
         try {
-          return obj.iv();
+          return obj.GetInternalDate();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1310,7 +1310,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageFlags {
       get {
         try {
-          return obj.iZ();
+          return obj.GetMessageFlags();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1318,7 +1318,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.T(value);
+          obj.SetMessageFlags(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1338,7 +1338,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageFrom {
       get {
         try {
-          return obj.Ub();
+          return obj.GetMessageFrom();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1357,7 +1357,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       get {
         try {
           // Unlike the other collection properties, this list is created with false.
-          return new HeaderList(this.obj.UH(), false);
+          return new HeaderList(this.obj.GetMessageHeaders(), false);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1376,7 +1376,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageHeadersString {
       get {
         try {
-          return obj.Ui();
+          return obj.GetMessageHeadersString();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1384,7 +1384,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.w(value);
+          obj.SetMessageHeadersString(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1404,7 +1404,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageId {
       get {
         try {
-          return obj.UU();
+          return obj.GetMessageId();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1422,7 +1422,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public MessageInfoList MessageInfo {
       get {
         try {
-          return new MessageInfoList(this.obj.il(), true);
+          return new MessageInfoList(this.obj.GetMessageInfos(), true);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1442,7 +1442,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageInReplyTo {
       get {
         try {
-          return obj.Ux();
+          return obj.GetInReplyTo();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1462,7 +1462,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageNetId {
       get {
         try {
-          return obj.UE();
+          return obj.GetEnvelopeMessageId();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1480,7 +1480,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public MessagePartList MessageParts {
       get {
         try {
-          return new MessagePartList(this.obj.iG(), true);
+          return new MessagePartList(this.obj.GetMessageParts(), true);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1498,7 +1498,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public MessageRecipientList MessageRecipients {
       get {
         try {
-          return new MessageRecipientList(this.obj.ir(), true);
+          return new MessageRecipientList(this.obj.GetRecipients(), true);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1518,7 +1518,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageReplyTo {
       get {
         try {
-          return obj.Uy();
+          return obj.GetReplyTo();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1538,7 +1538,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageSender {
       get {
         try {
-          return obj.UF();
+          return obj.GetSender();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1557,7 +1557,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageSet {
       get {
         try {
-          return obj.UT();
+          return obj.GetMessageSet();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1565,7 +1565,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.z(value);
+          obj.SetMessageSet(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1585,7 +1585,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public long MessageSize {
       get {
         try {
-          return obj.Uo();
+          return obj.GetMessageSize();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1605,7 +1605,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageSubject {
       get {
         try {
-          return obj.UA();
+          return obj.GetMessageSubject();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1624,7 +1624,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string MessageText {
       get {
         try {
-          return obj.Ur();
+          return obj.GetMessageText();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1632,7 +1632,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.eS(value);
+          obj.SetMessageText(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1651,7 +1651,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public bool Overwrite {
       get {
         try {
-          return obj.UG();
+          return obj.GetOverwrite();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1659,7 +1659,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.eq(value);
+          obj.SetOverwrite(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1678,7 +1678,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string Password {
       get {
         try {
-          return obj.Uj();
+          return obj.GetPassword();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1686,7 +1686,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.eM(value);
+          obj.SetPassword(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1705,7 +1705,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public bool PeekMode {
       get {
         try {
-          return obj.iy();
+          return obj.GetPeekMode();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1713,7 +1713,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.j(value);
+          obj.SetPeekMode(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1733,7 +1733,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public int RecentMessageCount {
       get {
         try {
-          return obj.UC();
+          return obj.GetRecentCount();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1752,7 +1752,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string SortCriteria {
       get {
         try {
-          return obj.UK();
+          return obj.GetSortCriteria();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1760,7 +1760,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.er(value);
+          obj.SetSortCriteria(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1938,7 +1938,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public long StartByte {
       get {
         try {
-          return obj.iF();
+          return obj.GetStartByte();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1946,7 +1946,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.i(value);
+          obj.SetStartByte(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -1994,7 +1994,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public bool UIDMode {
       get {
         try {
-          return obj.Un();
+          return obj.GetUseUid();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -2002,7 +2002,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.eD(value);
+          obj.SetUseUid(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -2022,7 +2022,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string UIDValidity {
       get {
         try {
-          return obj.Um();
+          return obj.GetUidValidity();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -2041,7 +2041,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     public string User {
       get {
         try {
-          return obj.UW();
+          return obj.GetUser();
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -2049,7 +2049,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       }
       set {
         try {
-          obj.ea(value);
+          obj.SetUser(value);
         }
         catch(_ip.EngineException2 ex) {
           throw new GardeLiaImapException(ex);
@@ -2068,7 +2068,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.V(flags);
+        obj.AddFlags(flags);
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2078,7 +2078,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.o();
+        obj.AppendMessage();
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2088,7 +2088,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.A();
+        obj.Check();
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2098,7 +2098,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.r();
+        obj.CloseMailbox();
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2268,7 +2268,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.e(partId);
+        obj.FetchPart(partId);
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2278,7 +2278,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.h(partId);
+        obj.FetchPartHeaders(partId);
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2288,7 +2288,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.Hj();
+        obj.FetchText();
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2407,7 +2407,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       RTKCheck();
       try {
         // searchCriteria goes to the session unchanged; the results arrive through the events.
-        obj.r(searchCriteria);
+        obj.Search(searchCriteria);
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2429,7 +2429,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       try {
         // The supported route for raw commands, replacing the obsolete Command property; both
         // forward to the session.
-        obj.B(command);
+        obj.SendImapCommand(command);
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2453,7 +2453,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.C((_ip.MessageStream)messageStream);
+        obj.SetMessageStream((_ip.MessageStream)messageStream);
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2466,7 +2466,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.F();
+        obj.StartIdle();
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2476,7 +2476,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.T();
+        obj.StopIdle();
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);

@@ -406,7 +406,7 @@ namespace nsoftware.GardeLia {
     	public string CertEncoded { get {
 			// A new string is decoded from the bytes with the event's Charset on every read; a
 			// null Charset or null bytes are handled by StringConverter.F.
-			return StringConverter.F(CertEncodedB, Charset);
+			return FtpClient.StringConverter.F(CertEncodedB, Charset);
 		}
 		}
 
@@ -587,7 +587,7 @@ namespace nsoftware.GardeLia {
 		/// <summary>The data returned by the LDAP server.</summary>
     	public string ResponseValue { get {
 			// Decoded again with Charset on every read; the result is not cached.
-			return StringConverter.F(ResponseValueB, Charset);
+			return FtpClient.StringConverter.F(ResponseValueB, Charset);
 		}
 		}
 	}

@@ -88,14 +88,14 @@ namespace nsoftware.GardeLia {
 		/// </summary>
 		private static object Wrap(object o) {
 			if (o is Mailbox) return o;
-			return new Mailbox((ips81cm)o);
+			return new Mailbox((FtpClient.KeyValueTriple)o);
 		}
 
 		/// <summary>
 		/// Accepts either form, so both stored items and wrappers can be passed in.
 		/// </summary>
 		private static object Unwrap(object o) {
-			if (o is ips81cm) return o;
+			if (o is FtpClient.KeyValueTriple) return o;
 			return ((Mailbox)o).Unwrap();
 		}
 
@@ -182,7 +182,7 @@ namespace nsoftware.GardeLia {
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
 			System.Collections.IEnumerator r = 
-					new ips81gt(m_List.GetEnumerator(), new ips81b9(Wrap));
+					new nsoftware.core.EnumeratorWrapper(m_List.GetEnumerator(), new nsoftware.core.Wrapper(Wrap));
 			return r;
 		}
 

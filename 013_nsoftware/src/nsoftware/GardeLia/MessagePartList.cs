@@ -86,14 +86,14 @@ namespace nsoftware.GardeLia{
 		  // Items that are already in public form pass through unchanged. Otherwise a new
 		  // MessagePart is built on each call, so two reads of one slot give different wrapper
 		  // objects.
-		  return o is MessagePart ? o : new MessagePart((IMessagePart) o);
+		  return o is MessagePart ? o : new MessagePart((FtpClient.ClientInfo) o);
 		}
 
 		private static Object Unwrap(Object o)
 		{
 			// This is the inverse of Wrap. A value of any other type fails the cast with
 			// InvalidCastException.
-			return o is IMessagePart ? o : ((MessagePart) o).Unwrap();
+			return o is FtpClient.ClientInfo ? o : ((MessagePart) o).Unwrap();
 		}
 
 		private Object WrapHelper(Object o)
@@ -170,14 +170,14 @@ namespace nsoftware.GardeLia{
 
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-			return new GardeLiaEnumerator( ((System.Collections.IList) m_List).GetEnumerator(), new ListWrapper(Wrap));
+			return new nsoftware.core.EnumeratorWrapper( ((System.Collections.IList) m_List).GetEnumerator(), new nsoftware.core.Wrapper(Wrap));
 		}
 
 		public object Clone()
 		{
 			// The new list gets a clone of each item and the same read-only flag, so later edits
 			// to either list do not reach the other.
-			IList list = new nsoftware.core.j2cs.JArrayList();
+			IList list = new nsoftware.core.j2cs.ips81q();
 			for (int i = 0; i < Count; i++)
 			{
 				list.Add(((MessagePart)(this[i])).Clone());

@@ -88,14 +88,14 @@ namespace nsoftware.GardeLia {
 		/// </summary>
 		private static object Wrap(object o) {
 			if (o is MessageRecipient) return o;
-			return new MessageRecipient((FtpClient.AddressEntry)o);
+			return new MessageRecipient((FtpClient.NamedEndpoint)o);
 		}
 
 		/// <summary>
 		/// Accepts either form, so both stored items and wrappers can be passed in.
 		/// </summary>
 		private static object Unwrap(object o) {
-			if (o is FtpClient.AddressEntry) return o;
+			if (o is FtpClient.NamedEndpoint) return o;
 			return ((MessageRecipient)o).Unwrap();
 		}
 

@@ -35,6 +35,10 @@ namespace nsoftware.core.j2cs {
 			return value.Equals(other);
 		}
 
+		public bool e(string other) {
+			return value.Equals(other, System.StringComparison.OrdinalIgnoreCase);
+		}
+
 		public int f(string part) {
 			return value.IndexOf(part, System.StringComparison.Ordinal);
 		}

@@ -8,5 +8,7 @@ namespace PaymentGateway {
     public GatewayException(Exception inner, int code, string message) : base(message, inner) { this.code = code; }
     public int T() { return code; }
     public string W() { return Message; }
+    public int GetCode() { return code; }
+    public string GetDescription() { return Message; }
   }
 }

@@ -10,25 +10,58 @@ namespace PaymentGateway {
   /// Name-value-pair gateway client the request classes build on: credentials, the endpoint URL,
   /// the request fields (S) and the response fields (ey) of one HTTP POST.
   /// </summary>
-  internal class IPaymentCredentials : StringHelper {
+  internal class IPaymentCredentials : ITimeoutSettings {
     private readonly List<KeyValuePair<string, string>> request = new List<KeyValuePair<string, string>>();
     private readonly List<KeyValuePair<string, string>> customFields = new List<KeyValuePair<string, string>>();
     private readonly Dictionary<string, string> response = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
     private string url = "", user = "", password = "", signature = "";
-    private int timeout = 30;
+    private volatile HttpWebRequest active;
+    private FirewallSettings firewall;
+    private ProxyData proxy;
+    private CertificateData acceptServerCert, clientCert, serverCert;
 
     public IPaymentCredentials(object owner, object context) : base(context) {}
 
-    public virtual void FireError(int code, string message) {}
+    public override void FireError(int code, string message) {}
 
-    protected void Sw(string value) { url = value; }
+    public void Sw(string value) { url = value; }
     public string GetUrl() { return url; }
     public void SetUrl(string value) { url = value; }
     public string GetUser() { return user; }
     public void SetUser(string value) { user = value; }
     public void SetPassword(string value) { password = value; }
     public void SetSignature(string value) { signature = value; }
-    public void SetTimeout(int seconds) { timeout = seconds; }
+    public string GetPassword() { return password; }
+    public string GetSignature() { return signature; }
+    public string GetAck() { return ey("ACK"); }
+    // The same members under the names other callers use.
+    public new string L() { return user; }
+    public new string X() { return password; }
+    public string B() { return signature; }
+    public string i() { return GetAck(); }
+    public string Dv() { return url; }
+    public void ec(string value) { SetUser(value); }
+    public void ee(string value) { SetPassword(value); }
+    public void y(string value) { SetSignature(value); }
+    public void E(string name, string value) { AddCustomField(name, value); }
+    public string eg(string name) { return GetResponseVar(name); }
+
+    /// <summary>Idle when no request is under way.</summary>
+    public bool DD() { return active == null; }
+    /// <summary>Requests run synchronously, so there are no pending events to process.</summary>
+    public void HH() {}
+    /// <summary>Aborts the request under way.</summary>
+    public void rb() { HttpWebRequest r = active; if (r != null) r.Abort(); }
+    public FirewallSettings Wt() { return firewall; }
+    public void Kc(FirewallSettings value) { firewall = value; }
+    public ProxyData DC() { return proxy; }
+    public void SH(ProxyData value) { proxy = value; }
+    public CertificateData tF() { return acceptServerCert; }
+    public void ct(CertificateData value) { acceptServerCert = value; }
+    public CertificateData rA() { return clientCert; }
+    public void rM(CertificateData value) { clientCert = value; }
+    /// <summary>The certificate the server presented on the last HTTPS request.</summary>
+    public CertificateData tR() { return serverCert; }
     public void AddCustomField(string name, string value) { customFields.Add(new KeyValuePair<string, string>(name, value)); }
     public string GetResponseVar(string name) { return ey(name); }
 
@@ -71,13 +104,17 @@ namespace PaymentGateway {
         HttpWebRequest http = (HttpWebRequest)WebRequest.Create(url);
         http.Method = "POST";
         http.ContentType = "application/x-www-form-urlencoded";
-        http.Timeout = timeout * 1000;
+        http.Timeout = J() * 1000;
         byte[] data = Encoding.UTF8.GetBytes(body.ToString());
+        active = http;
         using (Stream s = http.GetRequestStream()) s.Write(data, 0, data.Length);
         using (WebResponse r = http.GetResponse())
         using (StreamReader reader = new StreamReader(r.GetResponseStream())) reply = reader.ReadToEnd();
+        if (http.ServicePoint.Certificate != null) serverCert = new CertificateData(http.ServicePoint.Certificate.GetRawCertData());
       } catch (WebException ex) {
         throw new GatewayException(ex, 151, "HTTP request failed: " + ex.Message);
+      } finally {
+        active = null;
       }
       foreach (string pair in reply.Split('&')) {
         int eq = pair.IndexOf('=');

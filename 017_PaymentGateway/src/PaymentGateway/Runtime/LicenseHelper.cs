@@ -9,7 +9,9 @@ namespace PaymentGateway {
     public static void Y(int product, Type type, string runtimeKey) {
       throw new GatewayException(-1, "No valid runtime license for " + type.Name + ".");
     }
+    public static void ValidateRuntimeLicense(int product, Type type, string runtimeKey) { Y(product, type, runtimeKey); }
     public static string w(int product, Type type, string runtimeKey, string extra) { return "Not licensed."; }
+    public static string GetLicenseInfo(int product, Type type, string runtimeKey, string extra) { return w(product, type, runtimeKey, extra); }
   }
 
   /// <summary>The licence object the providers return; it carries the key bytes only.</summary>
@@ -27,10 +29,12 @@ namespace PaymentGateway {
 
   internal static class BuildInfo {
     public static string Y() { return Environment.MachineName; }
+    public static string GetNodeId() { return Y(); }
   }
 
   internal static class ThreadWaiter {
     public static void L(object sync, int milliseconds) { System.Threading.Monitor.Wait(sync, milliseconds); }
+    public static void Wait(object sync, int milliseconds) { L(sync, milliseconds); }
   }
 
   /// <summary>About box editor of the components' About property.</summary>

@@ -14,6 +14,7 @@ namespace PaymentGateway {
 
     // No licence bypass: the components always go through their licence check.
     public static bool L() { return false; }
+    public static bool IsLicenseCheckDisabled() { return L(); }
 
     public string P() { return charset; }
     public object X() { return syncRoot; }

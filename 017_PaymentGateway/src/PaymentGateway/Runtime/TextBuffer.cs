@@ -13,8 +13,19 @@ namespace PaymentGateway {
     public char Vd(int index) { return Text[index]; }
     public int Vy(string value) { return K().IndexOf(value); }
     public string Ve(int start) { return K().Substring(start); }
-    /// <summary>Keeps length characters from start.</summary>
-    public void F(int start, int length) { P(K().Substring(start, length)); }
+    /// <summary>Keeps the characters from start up to (not including) end.</summary>
+    public void F(int start, int end) { P(K().Substring(start, end - start)); }
+    public void Keep(int start, int end) { F(start, end); }
+    /// <summary>Keeps the characters from start on.</summary>
+    public void SubstringFrom(int start) { P(K().Substring(start)); }
+    public void DeleteLeading(int count) { Text.Remove(0, count); }
+    public int Set(string value) { return P(value); }
+    public string GetText() { return K(); }
+    public void Append(string value) { h(value); }
+    public void Append(int value) { y(value); }
+    public int IndexOf(string value) { return Vy(value); }
+    public bool StartsWith(string value) { return K().StartsWith(value, System.StringComparison.Ordinal); }
+    public int ToInt() { return B(); }
     public void E(string oldValue, string newValue) { Text.Replace(oldValue, newValue); }
     public int B() { int n; int.TryParse(K(), out n); return n; }
   }
@@ -30,6 +41,35 @@ namespace PaymentGateway {
   internal class LineItemList : System.Collections.Generic.List<object> {
     public int R() { return Count; }
     public object B(int index) { return this[index]; }
+    public object L(int index) { return this[index]; }
+    public object ItemAt(int index) { return this[index]; }
+    public object GetAt(int index) { return this[index]; }
+    public int Size() { return Count; }
+    public int W(object item) { Add(item); return 0; }
+    public int Append(object item) { Add(item); return 0; }
+    public int ReplaceAt(object item, int index) { this[index] = item; return 0; }
+    /// <summary>Keeps the first count items.</summary>
+    public int T(int count) { RemoveRange(count, Count - count); return 0; }
+  }
+
+  /// <summary>A list of the engines' values (item indexes, field texts).</summary>
+  internal class StringList : System.Collections.Generic.List<object> {
+    public int L(object item) { Add(item); return 0; }
+    public int L() { return Count; }
+    public int Size() { return Count; }
+    public int J(int index) { return System.Convert.ToInt32(this[index]); }
+    public int Append(string value) { Add(value); return 0; }
+    public string GetAt(int index) { return System.Convert.ToString(this[index]); }
+    public int SetAt(int index, string value) { this[index] = value; return 0; }
+    public int GetIntAt(int index) { int n; int.TryParse(GetAt(index), out n); return n; }
+    public int SetIntAt(int index, int value) { this[index] = value.ToString(); return 0; }
+    public void RemoveAll() { Clear(); }
+    /// <summary>Cuts the list to count slots or pads it with empty ones.</summary>
+    public int Resize(int count) {
+      if (count < Count) RemoveRange(count, Count - count);
+      while (Count < count) Add("");
+      return 0;
+    }
   }
 
   /// <summary>A component that receives an engine's error events.</summary>
@@ -37,20 +77,34 @@ namespace PaymentGateway {
     void FireError(int code, string description);
   }
 
-  /// <summary>One Config() request: "Name" reads a field, "Name=value" writes it.</summary>
+  /// <summary>One Config() request: "Name" reads a field, "Name=value" writes it; "Name[i]" names item i.</summary>
   internal sealed class FieldRequest {
-    private readonly string name, value;
+    private readonly string name, value, configuration;
     private readonly bool isGet;
+    private readonly int index = -1;
     public FieldRequest(string configuration) {
+      this.configuration = configuration;
       int eq = configuration.IndexOf('=');
       isGet = eq < 0;
       name = isGet ? configuration.Trim() : configuration.Substring(0, eq).Trim();
       value = isGet ? "" : configuration.Substring(eq + 1);
+      int open = name.IndexOf('[');
+      if (open > 0 && name.EndsWith("]")) {
+        int.TryParse(name.Substring(open + 1, name.Length - open - 2), out index);
+        name = name.Substring(0, open);
+      }
     }
-    public string Configuration { get { return isGet ? name : name + "=" + value; } }
+    /// <summary>The item index, or -1.</summary>
+    public int E() { return index; }
+    public int i() { int n; int.TryParse(value.Trim(), out n); return n; }
+    public string Configuration { get { return configuration; } }
     public bool P(string field) { return string.Compare(name, field, true) == 0; }
     public bool K() { return isGet; }
     public string h() { return value; }
     public bool N() { return value.Trim().ToLower() == "true" || value.Trim() == "1"; }
+    public bool Matches(string field) { return P(field); }
+    public bool IsQuery() { return K(); }
+    public bool GetBoolValue() { return N(); }
+    public int GetIntValue() { return i(); }
   }
 }

@@ -1,0 +1,17 @@
+// Absent runtime interface, written from its callers: the Invoice control's event sink.
+namespace nsoftware.core {
+	internal interface ibq42f5 : ibq42da {
+	}
+}
+
+namespace nsoftware.core {
+	// The Pricelevel control's event sink.
+	internal interface ibq42ff : ibq42da {
+	}
+}
+
+namespace nsoftware.core {
+	// The Salesorder control's event sink.
+	internal interface ibq42a : ibq42da {
+	}
+}

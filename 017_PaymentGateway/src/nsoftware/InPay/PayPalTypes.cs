@@ -1,0 +1,70 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using PaymentGateway;
+
+namespace nsoftware.InPay {
+  /// <summary>Firewall settings of a component's connections.</summary>
+  public class Firewall {
+    private readonly FirewallSettings obj;
+    public Firewall() : this(new FirewallSettings()) {}
+    internal Firewall(FirewallSettings obj) { this.obj = obj; }
+    internal FirewallSettings Unwrap() { return obj; }
+  }
+
+  /// <summary>Proxy settings of a component's connections.</summary>
+  public class Proxy {
+    private readonly ProxyData obj;
+    public Proxy() : this(new ProxyData()) {}
+    internal Proxy(ProxyData obj) { this.obj = obj; }
+    internal ProxyData Unwrap() { return obj; }
+  }
+
+  /// <summary>A certificate (encoded form).</summary>
+  public class Certificate {
+    private readonly CertificateData obj;
+    public Certificate(byte[] encoded) : this(new CertificateData(encoded)) {}
+    internal Certificate(CertificateData obj) { this.obj = obj; }
+    internal CertificateData Unwrap() { return obj; }
+    public byte[] EncodedB { get { return obj.GetEncoded(); } }
+  }
+
+  /// <summary>Designer editor of the certificate properties.</summary>
+  public class CertificateUITypeEditor : System.Drawing.Design.UITypeEditor {}
+
+  /// <summary>The payment a transaction reply reports (the pairing of TransactionRequest.ReadParameters).</summary>
+  public class PayPalPayment {
+    private readonly BillingInfo obj;
+    internal PayPalPayment(BillingInfo obj) { this.obj = obj; }
+    public string OrderTime { get { return obj.GetFirstName(); } }
+    public string GrossAmount { get { return obj.GetStreet(); } }
+    public string FeeAmount { get { return obj.GetCompany(); } }
+    public string SettleAmount { get { return obj.GetState(); } }
+    public string TaxAmount { get { return obj.GetCountry(); } }
+    public string ExchangeRate { get { return obj.GetLastName(); } }
+    public string PaymentStatus { get { return obj.GetPostalCode(); } }
+    public string PendingReason { get { return obj.GetCity(); } }
+    public string TransactionId { get { return obj.GetPhone(); } }
+    public string TransactionType { get { return obj.GetEmail(); } }
+    public string PaymentType { get { return obj.GetAddress2(); } }
+  }
+
+  /// <summary>One order line (the pairing of TransactionRequest's line item getters).</summary>
+  public class PayPalPaymentItem : ICloneable {
+    private readonly TransactionRecord obj;
+    public PayPalPaymentItem() : this(new TransactionRecord()) {}
+    internal PayPalPaymentItem(TransactionRecord obj) { this.obj = obj; }
+    internal TransactionRecord Unwrap() { return obj; }
+    public string Name { get { return obj.GetOrderId(); } set { obj.SetOrderId(value); } }
+    public string Number { get { return obj.GetInvoiceNumber(); } set { obj.SetInvoiceNumber(value); } }
+    public string Amount { get { return obj.GetAuthCode(); } set { obj.SetAuthCode(value); } }
+    public int Quantity { get { return obj.GetStatus(); } set { obj.SetStatus(value); } }
+    public string Description { get { return obj.GetMemo(); } set { obj.SetMemo(value); } }
+    public string TaxAmount { get { return obj.GetReference(); } set { obj.SetReference(value); } }
+    public object Clone() { return new PayPalPaymentItem((TransactionRecord)obj.Clone()); }
+  }
+
+  public sealed class PayPalPaymentItemList : EPList<PayPalPaymentItem> {
+    internal PayPalPaymentItemList(IList list, bool readOnly) : base(list, readOnly, o => new PayPalPaymentItem((TransactionRecord)o), w => w.Unwrap()) {}
+  }
+}
