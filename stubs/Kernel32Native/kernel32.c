@@ -1,8 +1,9 @@
 /* Stand-in for the kernel32/advapi32 calls the 005_NamedPipes transport makes (Windows only),
  * so the transport runs under Mono on Linux: named pipes become Unix domain sockets under /tmp,
  * events are condition variables, overlapped reads run on threads, RegisterWaitForSingleObject
- * waits on a thread and calls back. Only the calls the transport makes, with the behaviour it
- * relies on. Objects are never freed (closing releases the socket only). */
+ * waits on a thread and calls back, processes are started by the runtime (ProcessStarter.cs).
+ * Only the calls the transport makes, with the behaviour it relies on. Objects are never freed
+ * (closing releases the socket only). */
 #include <pthread.h>
 #include <stdint.h>
 #include <stdlib.h>
@@ -15,7 +16,6 @@
 #include <sys/socket.h>
 #include <sys/stat.h>
 #include <sys/un.h>
-#include <sys/wait.h>
 #include <signal.h>
 
 #define ERROR_FILE_NOT_FOUND 2
@@ -34,7 +34,7 @@ typedef struct Obj {
   /* event */ int signaled, manual;
   /* pipe */ int fd, listen_fd, accepting; char path[108];
   /* wait */ struct Obj *target; WaitCallback cb; void *ctx; unsigned ms; int once;
-  /* process */ int pid, exited, code;
+  /* process */ int pid;
 } Obj;
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
@@ -254,25 +254,56 @@ typedef struct {
 } STARTUPINFO;
 typedef struct { void *Process, *Thread; int32_t ProcessId, ThreadId; } PROCESS_INFO;
 
-int CreateProcess(const char *app, const char *cmd, void *pa, void *ta, int inherit, uint32_t flags, void *env, const char *dir, STARTUPINFO *si, PROCESS_INFO *pi) {
-  int in = si->StdInput ? obj(si->StdInput)->fd : -1, out = si->StdOutput ? obj(si->StdOutput)->fd : -1, err = si->StdError ? obj(si->StdError)->fd : -1;
-  pid_t pid = fork();
-  if (pid < 0) { last_error = 8; return 0; }
-  if (pid == 0) {
-    if (in >= 0) dup2(in, 0);
-    if (out >= 0) dup2(out, 1);
-    if (err >= 0) dup2(err, 2);
-    if (dir) { if (chdir(dir) != 0) _exit(127); }
-    execl("/bin/sh", "sh", "-c", cmd, (char *)NULL);
-    _exit(127);
+/* The child is started by the runtime itself (ProcessStarter.cs in Kernel32Native.dll, found in the
+ * application base), because Mono reports Exited and ExitCode only for processes it started.
+ * These are the runtime's exported embedding calls. */
+extern void *mono_domain_get(void);
+extern void *mono_assembly_name_new(const char *name);
+extern void *mono_assembly_load(void *aname, const char *basedir, int *status);
+extern void *mono_assembly_get_image(void *assembly);
+extern void *mono_class_from_name(void *image, const char *ns, const char *name);
+extern void *mono_class_get_method_from_name(void *klass, const char *name, int argc);
+extern void *mono_string_new(void *domain, const char *text);
+extern void *mono_runtime_invoke(void *method, void *obj, void **params, void **exc);
+extern void *mono_object_unbox(void *obj);
+extern void *mono_threads_enter_gc_unsafe_region(void **stackdata);
+extern void mono_threads_exit_gc_unsafe_region(void *cookie, void **stackdata);
+
+/* Calls ProcessStarter.method; strings[i] non-null makes args[i] a managed string. Called inside a
+ * P/Invoke, so the thread first leaves the runtime's blocking state. */
+static int call_starter(const char *method, int argc, void **args, const char **strings) {
+  static void *klass;
+  void *stackdata[4], *cookie = mono_threads_enter_gc_unsafe_region(stackdata);
+  int result = -1;
+  if (!klass) {
+    int status;
+    void *a = mono_assembly_load(mono_assembly_name_new("Kernel32Native"), NULL, &status);
+    if (a) klass = mono_class_from_name(mono_assembly_get_image(a), "Kernel32Native", "ProcessStarter");
   }
+  if (klass) {
+    void *exc = NULL;
+    for (int i = 0; i < argc; i++) if (strings && strings[i]) args[i] = mono_string_new(mono_domain_get(), strings[i]);
+    void *r = mono_runtime_invoke(mono_class_get_method_from_name(klass, method, argc), NULL, args, &exc);
+    if (!exc && r) result = *(int32_t *)mono_object_unbox(r);
+  }
+  mono_threads_exit_gc_unsafe_region(cookie, stackdata);
+  return result;
+}
+
+int CreateProcess(const char *app, const char *cmd, void *pa, void *ta, int inherit, uint32_t flags, void *env, const char *dir, STARTUPINFO *si, PROCESS_INFO *pi) {
+  intptr_t in = si->StdInput ? obj(si->StdInput)->fd : 0, out = si->StdOutput ? obj(si->StdOutput)->fd : 1, err = si->StdError ? obj(si->StdError)->fd : 2;
+  void *args[] = { NULL, NULL, &in, &out, &err };
+  const char *strings[] = { cmd, dir, NULL, NULL, NULL };
+  int pid = call_starter("Start", 5, args, strings);
+  if (pid <= 0) { last_error = 2; return 0; }
   Obj *p = new_obj(T_PROCESS); p->pid = pid;
   pi->Process = to_handle(p); pi->Thread = to_handle(new_obj(T_PROCESS)); pi->ProcessId = pid; pi->ThreadId = 0;
   return 1;
 }
 int GetExitCodeProcess(void *h, uint32_t *code) {
-  Obj *p = obj(h); int status;
-  if (!p->exited && waitpid(p->pid, &status, WNOHANG) == p->pid) { p->exited = 1; p->code = WIFEXITED(status) ? WEXITSTATUS(status) : 1; }
-  *code = p->exited ? (uint32_t)p->code : STILL_ACTIVE; return 1;
+  int32_t pid = obj(h)->pid; void *args[] = { &pid };
+  int r = call_starter("ExitCode", 1, args, NULL);
+  if (r == -1) { last_error = 6; return 0; }
+  *code = (uint32_t)r; return 1;
 }
 int TerminateProcess(void *h, uint32_t code) { kill(obj(h)->pid, 9); return 1; }

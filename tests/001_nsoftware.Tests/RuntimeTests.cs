@@ -15,7 +15,7 @@ public class RuntimeTests {
 		bs.Flush();
 		byte[] raw = ms.ToArray();
 		Assert.Equal(7, raw.Length);
-		var tb = new TextBuffer();
+		var tb = new Asn1Support.TextBuffer();
 		tb.AppendByteRange(raw, 0, 6).AppendString(EncodingHelper.ToText(new[] { raw[6] }, "iso-8859-1"));
 		Assert.Equal("hélloé", tb.ToText());
 		Assert.Equal("", EncodingHelper.ToText(null, "utf-8"));

@@ -8,8 +8,8 @@ using System.Threading.Tasks;
 using Records;
 using Xunit;
 
-// Drives SnmpCore, the engine SNMPMgr builds (and, with TS(true), SnmpV2Session for SNMPTCPMgr), against a small
-// SNMP agent started here on 127.0.0.1.
+// Drives the engines the components build (SnmpCore for SNMPMgr, SnmpV2Session for SNMPTCPMgr, SnmpV3Session for
+// SNMPTCPTrapMgr) against a small SNMP agent, or a silent peer, started here on 127.0.0.1.
 public class SnmpManagerTests {
   static readonly (string oid, byte tag, byte[] val)[] Mib = {
     ("1.3.6.1.2.1.1.1.0", 4, Encoding.ASCII.GetBytes("test agent")),
@@ -48,9 +48,14 @@ public class SnmpManagerTests {
     return u;
   }
 
-  static SnmpCore Manager(int port, int timeout = 5, bool tcp = false) {
-    var m = new SnmpCore(null, new object());
-    if (tcp) m.TS(true);
+  // A component without its constructor (whose licence check refuses), joined to the engine it builds, so the engine's
+  // events reach the component's own Fire methods and events.
+  internal static T Bare<T>() => (T) System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(T));
+  internal static E Wire<E>(object component, E engine) { component.GetType().GetField("obj", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(component, engine); return engine; }
+
+  static SnmpCore Manager(int port, int timeout = 5, bool tcp = false, object owner = null) {
+    var m = tcp ? new SnmpV2Session(owner, new object()) : new SnmpCore(owner, new object());
+    if (owner != null) Wire(owner, m);
     m.SetTrapCommunity("public"); m.SetCommunity("127.0.0.1"); m.SetPort(port); m.SetSnmpVersionCode(2); m.HZ(timeout);
     return m;
   }
@@ -60,11 +65,15 @@ public class SnmpManagerTests {
   [Fact]
   public void GetsTwoValuesOverUdp() {
     using (var agent = UdpAgent()) {
-      var m = Manager(((IPEndPoint) agent.Client.LocalEndPoint).Port);
+      var mgr = Bare<nsoftware.DraviNix.SNMPMgr>();
+      var responses = new List<int>();
+      mgr.OnResponse += (s, e) => responses.Add(e.ErrorStatus);
+      var m = Manager(((IPEndPoint) agent.Client.LocalEndPoint).Port, owner: mgr);
       Ask(m, "1.3.6.1.2.1.1.1.0", "1.3.6.1.2.1.1.3.0");
       m.SendGetRequest();
       Assert.Equal("test agent", m.GetOidValue("1.3.6.1.2.1.1.1.0"));
       Assert.Equal("4242", m.GetOidValue("1.3.6.1.2.1.1.3.0"));
+      Assert.Equal(new[] { 0 }, responses);
       m.Dispose();
     }
   }
@@ -79,23 +88,73 @@ public class SnmpManagerTests {
     }
   }
 
-  [Fact]
-  public void GetsTwoValuesOverTcp() {
+  // A TCP peer on 127.0.0.1 that answers each request as the agent does, or never answers.
+  static TcpListener TcpAgent(bool answers) {
     var listener = new TcpListener(IPAddress.Loopback, 0);
     listener.Start();
     Task.Run(() => {
       using (var c = listener.AcceptTcpClient()) {
         var s = c.GetStream(); var head = new byte[2];
-        while (s.Read(head, 0, 2) == 2) { var body = new byte[head[1]]; s.Read(body, 0, body.Length); var a = Answer(head.Concat(body).ToArray()); s.Write(a, 0, a.Length); }
+        while (s.Read(head, 0, 2) == 2) { var body = new byte[head[1]]; s.Read(body, 0, body.Length); var a = Answer(head.Concat(body).ToArray()); if (answers) s.Write(a, 0, a.Length); }
       }
     });
-    var m = Manager(((IPEndPoint) listener.LocalEndpoint).Port, 5, true);
+    return listener;
+  }
+
+  [Fact]
+  public void GetsTwoValuesOverTcp() {
+    var listener = TcpAgent(true);
+    var mgr = Bare<nsoftware.DraviNix.SNMPTCPMgr>();
+    string connected = null;
+    mgr.OnConnected += (s, e) => connected = e.RemoteAddress + " " + e.StatusCode;
+    var m = Manager(((IPEndPoint) listener.LocalEndpoint).Port, 5, true, mgr);
     Ask(m, "1.3.6.1.2.1.1.1.0", "1.3.6.1.2.1.4.1.0");
     m.SendGetRequest();
     Assert.Equal("test agent", m.GetOidValue("1.3.6.1.2.1.1.1.0"));
     Assert.Equal("1", m.GetOidValue("1.3.6.1.2.1.4.1.0"));
+    Assert.Equal("127.0.0.1 0", connected);
     m.Dispose();
     listener.Stop();
+  }
+
+  [Fact]
+  public void TimesOutOverTcpWhenNobodyAnswers() {
+    var listener = TcpAgent(false);
+    var m = Manager(((IPEndPoint) listener.LocalEndpoint).Port, 1, true);
+    Ask(m, "1.3.6.1.2.1.1.1.0");
+    Assert.Equal(301, Assert.ThrowsAny<EngineException>(() => m.SendGetRequest()).M());
+    m.Dispose();
+    listener.Stop();
+  }
+
+  // SNMPTCPTrapMgr's engine listens on TCP; a v2c linkDown trap sent to it reaches the component's OnTrap event.
+  [Fact]
+  public void TheTcpTrapManagerRaisesTheTrapEvent() {
+    var mgr = Bare<nsoftware.DraviNix.SNMPTCPTrapMgr>();
+    var engine = Wire(mgr, new SnmpV3Session(mgr, new object()));
+    var got = new TaskCompletionSource<nsoftware.DraviNix.SNMPTCPTrapMgrTrapEventArgs>();
+    mgr.OnTrap += (s, e) => got.TrySetResult(e);
+    var free = new TcpListener(IPAddress.Loopback, 0); free.Start(); int port = ((IPEndPoint) free.LocalEndpoint).Port; free.Stop();
+    engine.z("127.0.0.1"); engine.Hn(port); engine.aR(true);
+    using (var c = new TcpClient("127.0.0.1", port)) {
+      var trap = Tlv(0x30, Tlv(2, new byte[] { 1 }), Tlv(4, Encoding.ASCII.GetBytes("public")), Tlv(0xA7, Tlv(2, new byte[] { 7 }), Tlv(2, new byte[] { 0 }), Tlv(2, new byte[] { 0 }),
+        Tlv(0x30, Tlv(0x30, Tlv(6, Oid("1.3.6.1.2.1.1.3.0")), Tlv(0x43, new byte[] { 0x10, 0x92 })), Tlv(0x30, Tlv(6, Oid("1.3.6.1.6.3.1.1.4.1.0")), Tlv(6, Oid("1.3.6.1.6.3.1.1.5.3"))))));
+      c.GetStream().Write(trap, 0, trap.Length);
+      Assert.True(got.Task.Wait(5000));
+    }
+    var t = got.Task.Result;
+    Assert.Equal("1.3.6.1.6.3.1.1.5.3", t.TrapOID);
+    Assert.Equal(4242, t.TimeStamp);
+    Assert.Equal("public", t.Community);
+    Assert.Equal(2, t.SNMPVersion);
+    engine.aR(false);
+  }
+
+  [Fact]
+  public void TheComponentsRefuseWithoutALicence() {
+    Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.DraviNix.SNMPMgr());
+    Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.DraviNix.SNMPTCPMgr());
+    Assert.Equal(9999, Assert.Throws<EngineException>(() => new nsoftware.DraviNix.SNMPTCPTrapMgr("any key")).M());
   }
 
   [Fact]

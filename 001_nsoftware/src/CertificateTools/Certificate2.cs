@@ -1202,17 +1202,17 @@ namespace CertificateTools {
               // The blob is an SSH-style public key: the algorithm name string comes first, then
               // the key components as length-prefixed fields.
               blob.WriteString("ssh-rsa");
-              blob.WriteBytes(rsaKey.GetRecords().ToByteArray());
-              blob.WriteBytes(rsaKey.GetEntries().ToByteArray());
+              blob.WriteBlob(rsaKey.GetRecords().ToByteArray());
+              blob.WriteBlob(rsaKey.GetEntries().ToByteArray());
             }
           } else if ((GetKeyAlgorithm() == 2)) {
             IKeyedEntryProvider dsaKey = (IKeyedEntryProvider)key;
             if ((dsaKey != null)) {
               blob.WriteString("ssh-dss");
-              blob.WriteBytes(dsaKey.GetFactories().GetPrime().ToByteArray());
-              blob.WriteBytes(dsaKey.GetFactories().GetSubprime().ToByteArray());
-              blob.WriteBytes(dsaKey.GetFactories().GetBase().ToByteArray());
-              blob.WriteBytes(dsaKey.GetKeyedEntries().ToByteArray());
+              blob.WriteBlob(dsaKey.GetFactories().GetPrime().ToByteArray());
+              blob.WriteBlob(dsaKey.GetFactories().GetSubprime().ToByteArray());
+              blob.WriteBlob(dsaKey.GetFactories().GetBase().ToByteArray());
+              blob.WriteBlob(dsaKey.GetKeyedEntries().ToByteArray());
             }
           } else if ((GetKeyAlgorithm() == 3)) {
             IConnectionHandler ecKey = (IConnectionHandler)key;

@@ -537,6 +537,13 @@ namespace CertificateTools {
             return null;
         }
 
+        // IProtocolSession's key text: the PEM of the certificate's exportable RSA private key, "" without one.
+        public string GetHeaderValue(string subject) {
+            X509Certificate2 cert = ResolveCert(subject);
+            AsymmetricAlgorithm pKey = cert == null ? null : GetAsymmetricPrivateKey(cert);
+            return pKey is RSA ? KeyCodec.RsaToPem(((RSA)pKey).ExportParameters(true)) : "";
+        }
+
         /// <summary>
         /// Returns the public key of the requested certificate.
         /// If the certificate doesn't exist or has no RSA or DSA key, null is returned.

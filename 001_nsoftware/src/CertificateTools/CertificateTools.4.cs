@@ -393,7 +393,7 @@ namespace CertificateTools {
 		/// Anything else, including a form such as "#x41" that int.Parse rejects, is written back
 		/// unchanged, here as "&amp;#x41;".
 		/// </summary>
-		public override void OnEntityReference(string entity, TextBuffer output) {
+		public override void OnEntityReference(string entity, Asn1Support.TextBuffer output) {
 			output.SetLength(0);
 			if (entity.Equals("lt")) {
 				output.AppendString("<");

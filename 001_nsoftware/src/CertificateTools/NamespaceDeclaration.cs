@@ -59,7 +59,7 @@ namespace CertificateTools
 		/// Compared with a string, both branches end up testing whether the text equals the URI.
 		/// The prefixed form is built on both sides with the same prefix.
 		/// </summary>
-		public override bool Equals6(object value)
+		public override bool Equals(object value)
 		{
 			if (value is string)
 			{
@@ -70,7 +70,7 @@ namespace CertificateTools
 				}
 				return text.Equals(_namespaceUri);
 			}
-			return base.Equals6(value);
+			return base.Equals(value);
 		}
 
 		public override int GetHashCode()

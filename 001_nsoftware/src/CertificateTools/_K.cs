@@ -330,7 +330,7 @@ namespace CertificateTools {
             return (_authorization.Equals(rhsObj._authorization) && _host.Equals(rhsObj._host) && _password.Equals(rhsObj._password) && _user.Equals(rhsObj._user) && _exceptions.Equals(rhsObj._exceptions) && _fallbackHost.Equals(rhsObj._fallbackHost) && _autoDetect == rhsObj._autoDetect && _port == rhsObj._port && _proxyType == rhsObj._proxyType && _enabled == rhsObj._enabled);
         }
 
-        public override int GetHashCode3() {
+        public override int GetHashCode() {
             // This combines the same fields that Equals compares, so equal objects hash alike. A
             // field added to one must be added to the other.
             return (_authorization.GetHashCode() ^ _host.GetHashCode() ^ _password.GetHashCode() ^ _user.GetHashCode() ^ _exceptions.GetHashCode() ^ _fallbackHost.GetHashCode() ^ _autoDetect.GetHashCode() ^ _port.GetHashCode() ^ _proxyType.GetHashCode() ^ _enabled.GetHashCode());

@@ -528,11 +528,11 @@ namespace CertificateTools
         {
             return MemberwiseClone();
         }
-        public override string GetEncodingName()
+        public override string GetDisplayName()
         {
             // Protocol version 3 and above use UTF-8; older versions and a missing client use the
             // base encoding.
-            return ((client != null) && (client.GetProtocolVersion() >= 3)) ? "UTF-8" : base.GetEncodingName();
+            return ((client != null) && (client.GetProtocolVersion() >= 3)) ? "UTF-8" : base.GetDisplayName();
         }
     }
     internal class TextValue : CloneableBase

@@ -288,7 +288,7 @@ internal class FlexibleDateTime
     try {
       string result = date.ToString(format, GetFormatInfo());
     	// Remove the colon from the timezone (+xx:xx becomes +xxxx)
-      result = RegexPattern.Replace(result, "([+-]\\d\\d):(\\d\\d)", "$1$2");
+      result = AeadCipher.RegexPattern.ReplacePattern(result, "([+-]\\d\\d):(\\d\\d)", "$1$2");
       return result;
     }
     catch (Exception ex) {

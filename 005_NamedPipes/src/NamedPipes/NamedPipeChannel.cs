@@ -11,7 +11,7 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 
 namespace NamedPipes {
-internal class NamedPipeChannel : ChannelBase {
+internal partial class NamedPipeChannel : ChannelBase {
 	protected internal const int DefaultInBufferSize = 65536;
 	protected internal const int DefaultOutBufferSize = 65536;
 	protected internal const int DefaultLineLength = 2048;
@@ -1069,7 +1069,7 @@ internal class NamedPipeChannel : ChannelBase {
 				}
 			} else {
 				lock (SyncRoot) {
-					LineBuffers[channel].AppendInt32(current);
+					LineBuffers[channel].AppendByte(current);
 				}
 			}
 			ReadOffsets[channel]++;
@@ -1119,9 +1119,9 @@ internal class NamedPipeChannel : ChannelBase {
 					// so they are put back in front of the current byte.
 					lock (SyncRoot) {
 						for (int i = 0; i <= TerminatorProgress[channel]; i++) {
-							LineBuffers[channel].AppendInt32(Terminator[i]);
+							LineBuffers[channel].AppendByte(Terminator[i]);
 						}
-						LineBuffers[channel].AppendInt32(current);
+						LineBuffers[channel].AppendByte(current);
 						TerminatorMatched[channel] = false;
 						TerminatorProgress[channel] = -1;
 					}
@@ -1137,7 +1137,7 @@ internal class NamedPipeChannel : ChannelBase {
 					continue;
 				} else {
 					lock (SyncRoot) {
-						LineBuffers[channel].AppendInt32(current);
+						LineBuffers[channel].AppendByte(current);
 					}
 				}
 			}

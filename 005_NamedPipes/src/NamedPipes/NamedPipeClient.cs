@@ -236,7 +236,7 @@ namespace NamedPipes
         ChannelHandles[0] = IntPtr.Zero;
       }
     }
-    protected internal override async Task<string> GetConfigAsync(ConfigRequest a)
+    protected internal override async Task<string> GetConfigAsync(PipeCommand a)
     {
       int b;
       if (a._3aB("MaxLineLength"))

@@ -7,7 +7,7 @@ using Configuration;
 
 namespace NamedPipes
 {
-	class PipeExecutor : NamedPipeChannel, IProcessEvents
+	partial class PipeExecutor : NamedPipeChannel, IProcessEvents
 	{
 
 		//--locals--
@@ -394,7 +394,7 @@ namespace NamedPipes
 				ref securityAttributes); // security attributes
 
 			// Both zero and -1 (invalid handle) are treated as failure.
-			if (serverPipe == System.IntPtr.Zero || serverPipe.ToInt64() == -1) {
+			if (serverPipe == System.IntPtr.Zero || ((IntPtr)serverPipe).ToInt64() == -1) {
 				error = NamedPipeChannel.GetLastError();
 				return false; // failed to create pipe
 			}
@@ -409,7 +409,7 @@ namespace NamedPipes
 				NamedPipeChannel.FileAttributes.Overlapped, // flags and attribs
 				System.IntPtr.Zero); // handle to template file
 
-			if (clientPipe == System.IntPtr.Zero || clientPipe.ToInt64() == -1) {
+			if (clientPipe == System.IntPtr.Zero || ((IntPtr)clientPipe).ToInt64() == -1) {
 				error = NamedPipeChannel.GetLastError();
 				// The server end is closed so a failed pair leaks no handle.
 				NamedPipeChannel.CloseHandle(serverPipe);

@@ -1,12 +1,10 @@
 using System.Security.Cryptography;
-using nsoftware.IPWorks.Crypto;
-using nsoftware.async;
 
 namespace ibe160C {
 	#region CryptoUtil
 
 	// internal class that implements utility methods
-	internal sealed class CryptoUtil
+	internal sealed partial class IAh
 	{
 		public static void AppendRandomBytes(ut buffer, int count)
 		{

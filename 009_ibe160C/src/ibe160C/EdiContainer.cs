@@ -1,9 +1,10 @@
+using EdiQualifier = ibe160C.ICY;
 namespace ibe160C
 {
 	/// <summary>
 	/// Summary description for neXEDIContainer.
 	/// </summary>
-	internal sealed class EdiContainer : uK
+	internal sealed partial class ICJ : uK
 	{
 		/// <summary>
 		/// Named group of items, qualifiers and string references; the name stays empty unless the
@@ -14,11 +15,11 @@ namespace ibe160C
 		private CI qualifiers = new CI();
 		private CI references = new CI();
 
-		public EdiContainer()
+		public ICJ()
 		{
 		}
 
-		public EdiContainer(string name)
+		public ICJ(string name)
 		{
 			this.name = name;
 		}

@@ -3,7 +3,7 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXLoop.
 	/// </summary>
-	internal sealed class EdiLoop : uK
+	internal sealed partial class ICn : uK
 	{
 		/// <summary>
 		/// Loop of segments keyed by an identifier, which stays empty when the default constructor
@@ -12,11 +12,11 @@ namespace ibe160C
 		public string identifier = "";
 		public CI segments = new CI();
 
-		public EdiLoop()
+		public ICn()
 		{
 		}
 
-		public EdiLoop(string identifier)
+		public ICn(string identifier)
 		{
 			this.identifier = identifier;
 		}

@@ -5,7 +5,7 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXQualifier.
 	/// </summary>
-	internal sealed class EdiQualifier : uK
+	internal sealed partial class ICY : uK
 	{
 		/// <summary>
 		/// Kind code from ParseKind, 0 when the letter or digit is not recognized.
@@ -15,7 +15,7 @@ namespace ibe160C
 		// Lists
 		private CI values = new CI();
 
-		public EdiQualifier()
+		public ICY()
 		{
 			kind = 0;
 		}

@@ -1,5 +1,4 @@
 using System.Collections;
-using nsoftware.IPWorks;
 
 namespace ibe160C {
 	#region EdiSchema

@@ -3,26 +3,26 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXStringTokenizer.
 	/// </summary>
-	internal sealed class EdiStringTokenizer : uK
+	internal sealed partial class ICw : uK
 	{
 		private int position;
 		private string text = "";
 		private int line;
 
-		public EdiStringTokenizer()
+		public ICw()
         {
 			position = 0;
             line = 0;
         }
 
-        public EdiStringTokenizer(string text)
+        public ICw(string text)
         {
             this.text = text;
 			position = 0;
             line = 0;
         }
 
-        public EdiStringTokenizer(string text, int line)
+        public ICw(string text, int line)
         {
             this.text = text;
 			position = 0;

@@ -5,7 +5,7 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXUtils.
 	/// </summary>
-	internal sealed class EdiUtils : uK
+	internal sealed partial class ICq : uK
 	{
 		/// <summary>
 		/// A colon at index 0 does not count, so the part before it must be non-empty.

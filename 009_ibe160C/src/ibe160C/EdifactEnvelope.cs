@@ -1,3 +1,5 @@
+using EdifactSegment = ibe160C.ICP;
+using EdifactMessageDescriptor = ibe160C.ICx;
 namespace ibe160C
 {
 	using System;
@@ -6,7 +8,7 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXEDIFACTEnvelope.
 	/// </summary>
-	internal sealed class EdifactEnvelope : IuI
+	internal sealed class ICg : IuI
 	{
 		private IuE headerParser = new IuE();
 		private EdifactSegment headerSegment = new EdifactSegment();
@@ -18,7 +20,7 @@ namespace ibe160C
 		/// Segment order follows STX, BAT, MHD, MTR, EOB, END; only STX, BAT, EOB and END get
 		/// layouts here.
 		/// </summary>
-		public EdifactEnvelope()
+		public ICg()
 		{
 			headerParser.e(null);
 			p = new string[6] { "STX", "BAT", "MHD", "MTR", "EOB", "END" };

@@ -1,3 +1,5 @@
+using EdifactSegment = ibe160C.ICP;
+using EdifactMessageDescriptor = ibe160C.ICx;
 namespace ibe160C
 {
 	using System;
@@ -5,13 +7,13 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXEDIFACTMessageDescriptor.
 	/// </summary>
-	internal sealed class EdifactMessageDescriptor : IlP
+	internal sealed partial class ICx : IlP
 	{
 		private string specName = "";
 		private string version = "";
 		private string docType = "";
 
-		public EdifactMessageDescriptor()
+		public ICx()
 		{
 			QL(0);
 		}

@@ -3,13 +3,13 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXEDIFACTTS.
 	/// </summary>
-	internal sealed class EdifactSegment : IlP
+	internal sealed partial class ICP : IlP
 	{
 		private string tag = "";
 		private CI elements = new CI();
 		private CI rules = new CI();
 
-		public EdifactSegment()
+		public ICP()
 		{
 			QL(1);
 		}

@@ -1,3 +1,5 @@
+using EdifactSegment = ibe160C.ICP;
+using EdifactMessageDescriptor = ibe160C.ICx;
 namespace ibe160C
 {
 	using System;
@@ -5,14 +7,14 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXEDIFACTStreamFilter.
 	/// </summary>
-	internal sealed class EdifactStreamFilter : IuI
+	internal sealed class ICh : IuI
 	{
 		private EdifactSegment interchangeStart = new EdifactSegment();
 		private EdifactSegment messageStart = new EdifactSegment();
 		private EdifactSegment messageEnd = new EdifactSegment();
 		private EdifactSegment interchangeEnd = new EdifactSegment();
 
-		public EdifactStreamFilter()
+		public ICh()
 		{
 			InitSegmentOrder();
 			InitSegments();

@@ -1,7 +1,8 @@
+using EdiSegment = ibe160C.IlJ;
 using System;
 
 namespace ibe160C {
-internal sealed class EdiSegment : Ivh {
+internal sealed partial class IlJ : Ivh {
 
     private int position;
     private string tag;
@@ -10,7 +11,7 @@ internal sealed class EdiSegment : Ivh {
     private Object userData;
     private CI elements = new CI();
     
-    public EdiSegment() {
+    public IlJ() {
         schema = null;
         userData = null;
         position = 0;
@@ -606,7 +607,7 @@ internal sealed class EdiSegment : Ivh {
 }
 
 
-internal sealed class EdiSegmentFactory : uK {
+internal sealed partial class IlC : uK {
 
     public EdiSegment Create() {
         return new EdiSegment();

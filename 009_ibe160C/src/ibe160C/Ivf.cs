@@ -50,7 +50,7 @@ namespace ibe160C
 
 		public void T(int dataType, int minLength, int maxLength, bool optional, string description) {
 			IJO element = new IJO();
-			element.b(((this.K() + '.') + (this.b() + 1)));
+			((IvA)element).b(((this.K() + '.') + (this.b() + 1)));
 			element.m(dataType);
 			element.w(minLength);
 			element.A(maxLength);

@@ -14,7 +14,6 @@ namespace ibe160C {
         private string remoteHost = "";
         private int remotePort = 0;
         private bool sslEnabled = false;
-        private int timeout = 60;
         private Yl firewall = null;
         private nq sslAcceptServerCert = null;
         private nq sslCert = null;
@@ -43,8 +42,6 @@ namespace ibe160C {
         }
         public bool vE() { return sslEnabled; }
         public void Th(bool value) { sslEnabled = value; }
-        public int w() { return timeout; }
-        public void cO(int value) { timeout = value; }
         public Yl oo() { return firewall; }
         public void Bx(Yl value) { firewall = value; }
         public nq vm() { return sslAcceptServerCert; }
@@ -54,8 +51,8 @@ namespace ibe160C {
         public nq vQ() { return sslServerCert; }
 
         /// <summary>The object sends and events synchronize on.</summary>
-        public object adf() { return context; }
-        public void T(object value) { context = value; }
+        public object adf() { return base.adf; }
+        public void T(object value) { base.adf = value; }
 
         /// <summary>Whether connected.</summary>
         public bool of() {
@@ -77,7 +74,7 @@ namespace ibe160C {
                     ? new TcpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(localHost.Length > 0 ? localHost : "0.0.0.0"), localPort))
                     : new TcpClient();
                 IAsyncResult pending = client.BeginConnect(host, port, null, null);
-                if (timeout > 0 && !pending.AsyncWaitHandle.WaitOne(timeout * 1000)) {
+                if (w() > 0 && !pending.AsyncWaitHandle.WaitOne(w() * 1000)) {
                     client.Close();
                     throw new PA(1107, "Timeout while connecting to " + host + ":" + port + ".");
                 }
@@ -128,7 +125,7 @@ namespace ibe160C {
                 interrupted = false;
                 throw new PA(1118, "Operation interrupted.");
             }
-            Read(timeout > 0 ? System.Math.Min(timeout * 1000, 100) : 100);
+            Read(w() > 0 ? System.Math.Min(w() * 1000, 100) : 100);
         }
 
         /// <summary>Processes data already waiting before a send starts.</summary>
@@ -206,7 +203,7 @@ namespace ibe160C {
             remoteHost = "";
             remotePort = 0;
             sslEnabled = false;
-            timeout = 60;
+            cO(60);
             firewall = null;
             sslAcceptServerCert = null;
             sslCert = null;

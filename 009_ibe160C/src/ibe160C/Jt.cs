@@ -4,7 +4,62 @@ namespace ibe160C {
         public Jt(object context) : base(context) {
         }
 
-        public virtual void FireError(int code, string description) {
+        private int timeout = 60;
+        private bool cancelled;
+
+        public override void FireError(int code, string description) {
+        }
+
+        /// <summary>Timeout in seconds.</summary>
+        public virtual int w() {
+            return timeout;
+        }
+
+        /// <summary>Sets the timeout in seconds.</summary>
+        public virtual void cO(int value) {
+            timeout = value;
+        }
+
+        /// <summary>Asks a running operation to stop at its next check.</summary>
+        public void Interrupt() {
+            cancelled = true;
+        }
+
+        /// <summary>Check made after each block of work: stops the operation when it was interrupted.</summary>
+        public void ch(int code) {
+            if (cancelled) {
+                cancelled = false;
+                throw new PA(code == 0 ? 302 : code, "Operation interrupted.");
+            }
+        }
+
+        /// <summary>Check made when an operation ends.</summary>
+        public void fp() {
+            ch(0);
+        }
+
+        /// <summary>Ends an operation: clears a pending interruption.</summary>
+        public void H() {
+            cancelled = false;
+        }
+
+        /// <summary>Length of a text (0 for none).</summary>
+        public int v(string text) {
+            return text == null ? 0 : text.Length;
+        }
+
+        /// <summary>Reports an error through FireError.</summary>
+        public void z(System.Exception ex) {
+            FireError(ex is PA ? ((PA)ex).U() : 0, PA.G(ex));
+        }
+    
+        /// <summary>Ends the engine's work (close: finish pending output first); nothing is pending here.</summary>
+        public virtual void W(bool close) {
+        }
+
+        /// <summary>Compares two names (case ignored): 0 when equal.</summary>
+        public int g(string a, string b) {
+            return string.Compare(a, b, System.StringComparison.OrdinalIgnoreCase);
         }
     }
 }

@@ -29,5 +29,15 @@ namespace ibe160C {
         public static string G(System.Exception e) {
             return e == null ? "" : e.Message;
         }
+    
+        public PA(System.Exception cause, string message) : base(message, cause) {
+            this.code = cause is PA ? ((PA)cause).code : 0;
+        }
+
+        /// <summary>The text of any exception, with its type when asked.</summary>
+        public static string U(System.Exception e, bool withType) {
+            if (e == null) return "";
+            return withType && !(e is PA) ? e.GetType().Name + ": " + e.Message : e.Message;
+        }
     }
 }

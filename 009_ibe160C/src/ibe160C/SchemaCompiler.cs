@@ -5,7 +5,7 @@ namespace ibe160C {
 	#region SchemaCompiler
 
 	// internal class to interpret an XML document to EDIPart object hierarchy
-	internal sealed class SchemaCompiler : uK
+	internal sealed partial class IAd : uK
 	{
 		public ICx Compile(string fileName)
 		{

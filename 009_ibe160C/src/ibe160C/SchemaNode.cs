@@ -1,4 +1,3 @@
-using nsoftware.IPWorks;
 
 namespace ibe160C {
 	#region SchemaNode

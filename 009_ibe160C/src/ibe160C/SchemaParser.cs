@@ -1,5 +1,4 @@
 using System;
-using nsoftware.IPWorks;
 
 namespace ibe160C
 {

@@ -2,7 +2,7 @@ namespace ibe160C {
 	#region XmlNodeFactory
 
 	// Internal library for shortcuts
-	internal sealed class XmlNodeFactory
+	internal sealed partial class IfI
 	{
 		public static qx CreateAttribute(string name, string value)
 		{

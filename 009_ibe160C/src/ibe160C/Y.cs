@@ -3,8 +3,9 @@ namespace ibe160C {
     internal sealed class Y : System.ComponentModel.License {
         private byte[] key;
 
-        public Y(byte[] key) {
-            this.key = key;
+        /// <summary>A licence holding the key bytes given (a b or null: no key data).</summary>
+        public Y(object data) {
+            this.key = data as byte[];
         }
 
         public override string LicenseKey {

@@ -65,5 +65,8 @@ namespace ibe160C {
         public int v() {
             return index;
         }
+    
+        /// <summary>The setting as given.</summary>
+        public string G() { return value == null ? name : name + "=" + value; }
     }
 }

@@ -1,14 +1,29 @@
 namespace ibe160C {
-    // Base of the component engines: configuration settings through F(string).
-    internal class um : uK {
+    // Base of the component engines (components themselves): configuration settings through F(string).
+    internal class um : System.ComponentModel.Component {
         /// <summary>An empty byte array.</summary>
         public static readonly byte[] X = new byte[0];
 
-        protected object context;
+        /// <summary>A line end.</summary>
+        public static readonly byte[] acy = new byte[] { 13, 10 };
+
+        /// <summary>The end of a header block.</summary>
+        public static readonly byte[] Y = new byte[] { 13, 10, 13, 10 };
+
+        /// <summary>Whether only FIPS-approved algorithms are used; they are not restricted here.</summary>
+        public static readonly bool adb = false;
+
+        /// <summary>The object the engine synchronizes on and shares its settings through.</summary>
+        protected internal object adf;
+
+        /// <summary>Codec of the MIME header texts the engine reads.</summary>
+        protected internal PI U = new PI(false);
+
+        private bool internalSecurity = true;
         private string charset = "utf-8";
 
         public um(object context) {
-            this.context = context;
+            this.adf = context;
         }
 
         /// <summary>Character set of the texts the engine hands out.</summary>
@@ -18,7 +33,36 @@ namespace ibe160C {
 
         /// <summary>The object the engine synchronizes on.</summary>
         public object m() {
-            return context;
+            return adf;
+        }
+
+        /// <summary>Whether the built-in security code is used (not an outside crypto API).</summary>
+        public bool l() {
+            return internalSecurity;
+        }
+
+        /// <summary>Sets whether the built-in security code is used.</summary>
+        public void q(bool value) {
+            internalSecurity = value;
+        }
+
+        /// <summary>The settings object the engine shares with the engines it creates.</summary>
+        public object cp() {
+            return adf;
+        }
+
+        /// <summary>Takes the settings object of the engine that created this one.</summary>
+        public void a(object settings) {
+            if (settings != null) adf = settings;
+        }
+
+        /// <summary>Reports an error; the engines that own an event sink pass it on.</summary>
+        public virtual void FireError(int code, string description) {
+        }
+
+        /// <summary>Sets the object the engine synchronizes on.</summary>
+        public void P(object value) {
+            adf = value;
         }
 
         /// <summary>Whether licensing is skipped for the calling process; it never is.</summary>

@@ -18,6 +18,17 @@ namespace ibe160C {
             data.Write(bytes, 0, bytes.Length);
         }
 
+        /// <summary>Replaces the bytes held.</summary>
+        public void v(byte[] bytes) {
+            F();
+            b(bytes);
+        }
+
+        /// <summary>Sets the number of bytes held (new bytes are zero).</summary>
+        public void C(int length) {
+            data.SetLength(length);
+        }
+
         /// <summary>Number of bytes held.</summary>
         public int H() {
             return (int)data.Length;

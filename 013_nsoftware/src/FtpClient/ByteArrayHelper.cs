@@ -10,6 +10,36 @@ namespace FtpClient {
 	internal static class ByteArrayHelper {
 		private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
+		/// <summary>The items joined with the separator (SB: items, separator; F: separator, items).</summary>
+		public static string SB(string[] items, string separator) {
+			return string.Join(separator, items);
+		}
+
+		public static string F(string separator, string[] items) {
+			return string.Join(separator, items);
+		}
+
+		/// <summary>The items from start, count of them, joined with the separator.</summary>
+		public static string u(string separator, string[] items, int start, int count) {
+			return string.Join(separator, items, start, count);
+		}
+
+		public static bool SS(object[] items, string value) {
+			return Array.IndexOf(items, value) >= 0;
+		}
+
+		public static string PI(byte[] data) {
+			return ToText(data);
+		}
+
+		public static long PM(string text) {
+			return long.Parse(text.Trim());
+		}
+
+		public static int Py(string text) {
+			return int.Parse(text.Trim());
+		}
+
 		public static string NotNull(string value) {
 			return value ?? "";
 		}

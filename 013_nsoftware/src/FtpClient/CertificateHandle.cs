@@ -12,5 +12,6 @@ namespace FtpClient {
 
 	/// <summary>The firewall a connection goes through; the engines here connect directly.</summary>
 	internal sealed class FirewallSettings {
+		public object Clone() { return MemberwiseClone(); }
 	}
 }

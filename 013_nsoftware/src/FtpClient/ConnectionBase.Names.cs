@@ -9,7 +9,7 @@ namespace FtpClient {
 	/// </summary>
 	internal abstract partial class ConnectionBase {
 		// Config: Config(string) goes down GetOrSetSetting (ImapSession), ProcessSetting (SmtpMailer),
-		// ReadOption (LdapSession, SocketServer) to Config(SettingAccessor) (Pop3Session2), each
+		// ApplyOption (FtpSession), ReadOption (LdapSession, SocketServer) to Config(SettingAccessor) (Pop3Session2), each
 		// engine overriding the one it knows.
 		protected internal virtual string GetOrSetSetting(SettingAccessor setting) { return ProcessSetting(setting); }
 		protected internal virtual string ReadOption(SettingAccessor setting) { return Config(setting); }
@@ -34,7 +34,11 @@ namespace FtpClient {
 		private int trailCharsetMode, statusCode;
 		public void EU(string value) { SetProductName(value); }
 		public int NT() { return Nj() == 0 ? 8192 : Nj(); }
-		/// <summary>While holding, received bytes stay in the receive buffer (lba) for the engine to take.</summary>
+		/// <summary>
+		/// ID(true): received data is for the engine itself, not replies: it stays in the receive
+		/// buffer (lba) for the engine to take, or, on a connection whose events run on their own
+		/// thread (XT), goes to OnDataReceived. ID(false): back to replies / no data events.
+		/// </summary>
 		public void ID(bool hold) { holding = hold; }
 		internal SocketState lba { get { return socket; } }
 		/// <summary>Sends text, or bytes, as they are.</summary>
@@ -49,7 +53,7 @@ namespace FtpClient {
 		public void e(int mode) { OpenLocalFile(mode); }
 		public void Y() { CloseLocalFile(); }
 		protected internal string lbd { get { return localFile; } set { localFile = value ?? ""; } }
-		protected internal Stream lbf { get { return localStream; } }
+		protected internal MessageStream lbf { get { return localStream as MessageStream; } }
 		public void V(MessageStream stream) { AttachStream(stream); }
 		/// <summary>Whether passwords are hidden in the protocol trail.</summary>
 		public bool cO() { return false; }
@@ -108,9 +112,17 @@ namespace FtpClient {
 		public CertificateHandle GetSslAcceptServerCert() { return GetSSLAcceptServerCert(); }
 		public void SetSslAcceptServerCert(CertificateHandle value) { SetSSLAcceptServerCert(value); }
 		public CertificateHandle GetSslServerCert() { return GetSSLServerCert(); }
+		/// <summary>
+		/// One step of waiting for the connection: a received line is handled (DoEvents); else the
+		/// caller waits a moment with the lock let go, so that another thread's events (the data
+		/// connection's, see ConnectionBase.Ftp.cs) can come in. A connection whose events run on
+		/// their own thread only waits. While holding (ID(true)), received bytes are only added to
+		/// the receive buffer (lba) for the engine to take.
+		/// </summary>
 		public void sR() {
-			if (!holding) {
-				DoEvents();
+			if (!holding || ownEventThread) {
+				if (!ownEventThread && IsConnected() && (socket.T() > 0 || socket.Client.Available > 0)) DoEvents();
+				else WaitForResponse(20);
 				return;
 			}
 			if (socket.T() == 0 && socket.Fill() == 0) {
@@ -118,12 +130,11 @@ namespace FtpClient {
 				throw new EngineException2(172, "Connection closed by the server.");
 			}
 		}
-		public void nU(int seconds) { SetTimeout(seconds); }
-		public void pE(Exception error) { SetEventError(error as EngineException2 ?? new EngineException2(error)); }
+		public virtual void nU(int seconds) { SetTimeout(seconds); }
+		public virtual void pE(Exception error) { SetEventError(error == null ? null : error as EngineException2 ?? new EngineException2(error)); }
 		public void Jv(int code, string message) { OnError(code, message); }
 		public void nZ(int milliseconds) { Thread.Sleep(milliseconds); }
 		public new int i() { return GetAuthMechanism(); }
-		public void i(bool notify, bool graceful) { CloseConnection(notify); }
 		public void u(byte[] data) { Write(data, 0, data.Length, null); }
 		public CertificateHandle qN() { return GetSSLCert(); }
 		public int qh() { return GetSSLProvider(); }
@@ -164,7 +175,7 @@ namespace FtpClient {
 		public virtual void ResetSession() { }
 		internal virtual void ResetTransfer() { channels[0].BytesRemaining = channels[1].BytesRemaining = 0; lbi = 0; atLineStart = true; }
 		public virtual void OnStateChanged(int mechanism) { SetAuthMechanism(mechanism); }
-		protected internal virtual string ProcessSetting(SettingAccessor setting) { return ReadOption(setting); }
+		protected internal virtual string ProcessSetting(SettingAccessor setting) { return ApplyOption(setting); }
 		public virtual void OnStartTransfer(int direction) { FireStartTransfer(direction); }
 		public virtual void OnTransfer(int direction, long bytesTransferred, byte[] text) { FireTransfer(direction, bytesTransferred, text); }
 		public virtual void OnEndTransfer(int direction) { FireEndTransfer(direction); }
@@ -189,7 +200,7 @@ namespace FtpClient {
 		public int qA() { return GetRemotePort(); }
 		public int ci() { return GetSslStartMode(); }
 		public void Gb(byte[] lineEnd) { SetEol(lineEnd); }
-		public void pt(int size) { bufferSize = size; }
+		public virtual void pt(int size) { bufferSize = size; }
 		public int Nj() { return bufferSize; }
 		public void vt(EngineException2 ex) { HandleError(ex); }
 		public void sG() { Abort(); }

@@ -125,7 +125,6 @@ namespace FtpClient {
 		public virtual string GetLocalHost() { return localHost; }
 		public virtual void SetLocalHost(string value) { localHost = value ?? ""; }
 		public string GetLastReply() { return lastReply; }
-		public string GetCharset() { return TextEncoding.GetCharset(); }
 		public void SetSyncRoot(object value) { syncRoot = value; }
 
 		/// <summary>An error of an event handler; it is raised when the event's caller resumes.</summary>
@@ -154,7 +153,7 @@ namespace FtpClient {
 		public int GetTimeout() { return timeout; }
 		public virtual int getTimeout() { return GetTimeout(); }
 		public virtual void doEvents() { DoEvents(); }
-		public void SetTimeout(int value) { timeout = value; }
+		public virtual void SetTimeout(int value) { timeout = value; }
 		public void SetBlocking(bool value) { blocking = value; }
 		public string GetServicePrincipal() { return servicePrincipal; }
 		public string getAttachedFile() { return attachedFile; }
@@ -276,9 +275,17 @@ namespace FtpClient {
 		/// </summary>
 		public void DoEvents() {
 			byte[] line;
+			long deadline = DateFormatter2.sk() + (timeout == 0 ? int.MaxValue : timeout * 1000L);
 			while ((line = socket.TakeLine(eol)) == null) {
 				int read;
 				try {
+					// Waiting lets go of the lock now and then (WaitForResponse), so that another
+					// thread's events (an FTP data connection's) can reach the engine meanwhile.
+					if (!socket.Client.Client.Poll(20000, SelectMode.SelectRead)) {
+						WaitForResponse(0);
+						if (DateFormatter2.sk() > deadline) throw new EngineException2(301, "Timeout.");
+						continue;
+					}
 					read = socket.Fill();
 				} catch (IOException ex) {
 					throw new EngineException2(ex, 172, "Error communicating with server.");

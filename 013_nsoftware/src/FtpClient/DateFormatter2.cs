@@ -3,7 +3,49 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 namespace FtpClient {
-	internal static class DateFormatter2 {
+	internal class DateFormatter2 {
+		// An instance is a point in time (ms since 1970, UTC): a deadline, or a file's time.
+		private long time;
+
+		public DateFormatter2() {
+			time = sk();
+		}
+
+		public DateFormatter2(long milliseconds) {
+			time = milliseconds;
+		}
+
+		/// <summary>Now, in ms since 1970 (UTC).</summary>
+		public static long sk() {
+			return (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000;
+		}
+
+		/// <summary>Moved on by the given seconds, or milliseconds.</summary>
+		public DateFormatter2 X(int seconds) {
+			time += seconds * 1000L;
+			return this;
+		}
+
+		public DateFormatter2 o(int milliseconds) {
+			time += milliseconds;
+			return this;
+		}
+
+		/// <summary>The milliseconds from the given time to this one.</summary>
+		public long N(long now) {
+			return time - now;
+		}
+
+		/// <summary>The time as yyyyMMddHHmmss (UTC), the form FTP's MDTM/MFMT use.</summary>
+		public string w(string unused) {
+			return new DateTime(time * 10000 + 621355968000000000L, DateTimeKind.Utc).ToString("yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>A date formatted with the given pattern.</summary>
+		public static string X(DateTime date, string format) {
+			return date.ToString(format, System.Globalization.CultureInfo.InvariantCulture);
+		}
+
 		private static readonly Regex EncodedWord = new Regex(@"=\?([^?]+)\?([BbQq])\?([^?]*)\?=(\s+(?==\?))?");
 
 		public static string A(string header) {

@@ -43,6 +43,10 @@ namespace FtpClient {
 			return Message;
 		}
 
+		public static string S(Exception ex) {
+			return GetMessage(ex);
+		}
+
 		public static string GetMessage(Exception ex) {
 			return ex.Message;
 		}

@@ -23,6 +23,19 @@ namespace FtpClient {
 			return Path.GetFullPath(path);
 		}
 
+		public long j() {
+			return File.Exists(path) ? new FileInfo(path).Length : 0;
+		}
+
+		/// <summary>The file's last write time, in ms since 1970 (UTC), and setting it.</summary>
+		public long C() {
+			return (File.GetLastWriteTimeUtc(path).Ticks - 621355968000000000L) / 10000;
+		}
+
+		public void S(long milliseconds) {
+			File.SetLastWriteTimeUtc(path, new System.DateTime(milliseconds * 10000 + 621355968000000000L, System.DateTimeKind.Utc));
+		}
+
 		public bool A() {
 			return Directory.Exists(path) || File.Exists(path);
 		}

@@ -30,6 +30,9 @@ namespace FtpClient {
 		int a { get; }
 		HrF y { get; set; }
 		void qT();
+		// FtpSession's: the data log file name, and milliseconds in a timeout unit.
+		string L();
+		int g { get; }
 	}
 }
 

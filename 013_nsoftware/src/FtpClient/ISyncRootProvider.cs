@@ -28,6 +28,20 @@ namespace FtpClient {
 			if (error != null) throw error;
 		}
 
+		/// <summary>The error an event handler left (not cleared).</summary>
+		internal EngineException2 V() {
+			return v;
+		}
+
+		/// <summary>The text encoding of the engine.</summary>
+		public virtual TextEncodingState K() {
+			return null;
+		}
+
+		public string GetCharset() {
+			return K().GetCharset();
+		}
+
 		public object u() {
 			return GetSyncRoot();
 		}

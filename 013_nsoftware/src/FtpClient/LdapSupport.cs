@@ -36,6 +36,11 @@ namespace FtpClient {
 			tokens = text.Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 		}
 
+		/// <summary>The text's tokens between any of the given delimiter characters.</summary>
+		public ElementReader(string text, string delimiters) {
+			tokens = text.Split(delimiters.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+		}
+
 		public bool X() {
 			return next < tokens.Length;
 		}

@@ -45,6 +45,18 @@ namespace FtpClient {
 			EnableFips(key);
 		}
 
+		public static string GetLicenseKey(int product, Type type, ref int result) {
+			return GetLicense(product, type, ref result);
+		}
+
+		public static void UseLicenseKey(int product, Type type, string key) {
+			CheckRuntime(product, type, key);
+		}
+
+		public static void EnableFipsMode(string key) {
+			EnableFips(key);
+		}
+
 		public static void CheckRuntimeLicense(int product, Type type, string key) {
 			CheckRuntime(product, type, key);
 		}

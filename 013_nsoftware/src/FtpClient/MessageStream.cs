@@ -19,6 +19,23 @@ namespace FtpClient {
 		public override void SetLength(long value) { x.SetLength(value); }
 		public override void Write(byte[] buffer, int offset, int count) { x.Write(buffer, offset, count); }
 
+		public int QI(byte[] buffer, int offset, int count) {
+			return Read(buffer, offset, count);
+		}
+
+		public void QU(byte[] buffer, int offset, int count) {
+			Write(buffer, offset, count);
+		}
+
+		public long nc() {
+			return Length;
+		}
+
+		/// <summary>Skips to the given offset.</summary>
+		public void Ia(long offset) {
+			Seek(offset, SeekOrigin.Begin);
+		}
+
 		public void IQ(byte[] data) {
 			Write(data, 0, data.Length);
 		}
@@ -37,6 +54,25 @@ namespace FtpClient {
 	internal sealed class FileWriteStream : MessageStream {
 		public FileWriteStream(string path) {
 			x = new FileStream(path, FileMode.Create, FileAccess.Write);
+		}
+
+		/// <summary>A local file written from the start, or appended to.</summary>
+		public FileWriteStream(FileLocator file, bool append) {
+			x = new FileStream(file.HT(), append ? FileMode.Append : FileMode.Create, FileAccess.Write);
+		}
+	}
+
+	/// <summary>A local file read from the start.</summary>
+	internal sealed class FileReadStream : MessageStream {
+		public FileReadStream(FileLocator file) {
+			x = new FileStream(file.HT(), FileMode.Open, FileAccess.Read);
+		}
+	}
+
+	/// <summary>The stream an upload reads from.</summary>
+	internal sealed class WriteStream : MessageStream {
+		public WriteStream(Stream inner) {
+			x = inner;
 		}
 	}
 

@@ -9,6 +9,10 @@ namespace FtpClient {
 			Array.Copy(source, sourceOffset, target, targetOffset, count);
 		}
 
+		public static int q() {
+			return Next();
+		}
+
 		public static int Next() {
 			lock (random) return random.Next();
 		}

@@ -21,6 +21,23 @@ namespace FtpClient {
 			lock (syncRoot) Monitor.Wait(syncRoot, milliseconds);
 		}
 
+		public static void j(object syncRoot) {
+			lock (syncRoot) Monitor.PulseAll(syncRoot);
+		}
+
+		public static Thread S() {
+			return Thread.CurrentThread;
+		}
+
+		/// <summary>The address and the port of a socket's peer.</summary>
+		public static string h(System.Net.Sockets.Socket socket) {
+			return ((System.Net.IPEndPoint) socket.RemoteEndPoint).Address.ToString();
+		}
+
+		public static int B(System.Net.Sockets.Socket socket) {
+			return ((System.Net.IPEndPoint) socket.RemoteEndPoint).Port;
+		}
+
 		public static void NotifyAll(object syncRoot) {
 			Monitor.PulseAll(syncRoot);
 		}

@@ -9,6 +9,8 @@ internal class EngineException : Exception {
 		this.code = code;
 	}
 
+	public EngineException(Exception inner) : this(inner, inner is EngineException ? ((EngineException) inner).code : -1, inner.Message) {}
+
 	public EngineException(Exception inner, int code, string message) : base(message, inner) {
 		this.code = code;
 	}

@@ -46,9 +46,12 @@ internal sealed class RuntimeLicenseContext : System.ComponentModel.LicenseConte
 	public override System.ComponentModel.LicenseUsageMode UsageMode { get { return System.ComponentModel.LicenseUsageMode.Runtime; } }
 }
 
-// Written from its caller: waits on a lock object for up to the given milliseconds.
+// Written from its callers: waits on a lock object for up to the given milliseconds (B), wakes those waiting on it (C),
+// and gives the current thread (B()).
 internal static class ThreadWaiter {
-	public static void B(object lockObject, int milliseconds) { System.Threading.Monitor.Wait(lockObject, milliseconds); }
+	public static void B(object lockObject, int milliseconds) { lock (lockObject) System.Threading.Monitor.Wait(lockObject, milliseconds); }
+	public static void C(object lockObject) { lock (lockObject) System.Threading.Monitor.PulseAll(lockObject); }
+	public static System.Threading.Thread B() { return System.Threading.Thread.CurrentThread; }
 }
 
 // Written from its callers: the machine's node id shown on the About page.

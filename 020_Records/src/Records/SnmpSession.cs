@@ -1317,9 +1317,9 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 				if (user == null || user.Equals(ByteArrayHelper.wE(EngineEntries[index].D))) {
 
 					Int64 time = (EngineEntries[index].gon+ByteArrayHelper.X());
-					// The 64-bit time is split into a 31-bit low part and the rest. Example: 2^31
-					// + 5 gives high 1 and low 5.
-					int high = (int) (time >> 31);
+					// Boots are the high 32 bits, as the message header takes them, and the time the low
+					// bits. Example: 2^32 + 5 gives high 1 and low 5.
+					int high = (int) (time >> 32);
 					int low = (int) (time & 2147483647);
 
 					OnEngineUserNotify(EngineEntries[index].K, high, low, ByteArrayHelper.wE(EngineEntries[index].D), CryptoProviderBase.i(EngineEntries[index].a), ByteArrayHelper.wE(EngineEntries[index].gok), CryptoProviderBase.U(EngineEntries[index].H), ByteArrayHelper.wE(EngineEntries[index].R));
@@ -2180,9 +2180,10 @@ protected internal override void OnData(string connectionId, string address, int
 	}
 
 	public override void SetClientCertificate(Certificate2 certificate) {
-		// The TCP transport is used without checking tcpEnabled, unlike the other certificate
-		// accessors.
-		tcpTransport.d(certificate);
+		if (tcpEnabled)
+			tcpTransport.d(certificate);
+		else
+			base.SetClientCertificate(certificate);
 	}
 
 	public override bool GetAllowResume() {

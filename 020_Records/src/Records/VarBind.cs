@@ -13,5 +13,27 @@ internal sealed class VarBind {
 	public int X() { return type; }
 	public void j(byte[] value) { this.value = value; }
 	public byte[] r() { return value; }
+
+	// The name of the type, for packet traces.
+	public string A() {
+		switch (type) {
+			case 2: return "Integer";
+			case 4: return "OctetString";
+			case 5: return "Null";
+			case 6: return "ObjectId";
+			case 64: return "IpAddress";
+			case 65: return "Counter32";
+			case 66: return "Gauge32";
+			case 67: return "TimeTicks";
+			case 68: return "Opaque";
+			case 69: return "NsapAddress";
+			case 70: return "Counter64";
+			case 71: return "UnsignedInteger32";
+			case 128: return "NoSuchObject";
+			case 129: return "NoSuchInstance";
+			case 130: return "EndOfMibView";
+			default: return "Type" + type;
+		}
+	}
 }
 }

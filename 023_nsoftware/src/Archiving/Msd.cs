@@ -25,7 +25,7 @@ namespace Archiving {
     private string xpath = "";
     private ArchiveException2 eventError;
 
-    private ZipArchive package;
+    private System.IO.Compression.ZipArchive package;
     private readonly ItemList contentTypes = new ItemList();
     private readonly ItemList namespaces = new ItemList();
     private readonly ItemList properties = new ItemList();
@@ -210,7 +210,7 @@ namespace Archiving {
       string name = NormalPartName(partName);
       lC();
       try {
-        using (ZipArchive zip = ZipFile.Open(packagePath, ZipArchiveMode.Update)) {
+        using (System.IO.Compression.ZipArchive zip = ZipFile.Open(packagePath, ZipArchiveMode.Update)) {
           ZipArchiveEntry old = zip.GetEntry(name.Substring(1));
           if (old != null) old.Delete();
           using (Stream s = zip.CreateEntry(name.Substring(1)).Open()) s.Write(partData ?? w, 0, (partData ?? w).Length);

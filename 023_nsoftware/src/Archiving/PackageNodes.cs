@@ -19,6 +19,12 @@ namespace Archiving {
     public string v() { return mediaType; }
     public string X() { return target; }
     public object n() { return MemberwiseClone(); }
+
+    // The same values under the names the async entry classes call.
+    public bool GetIsOverride() { return isOverride; }
+    public string GetMediaType() { return mediaType; }
+    public string GetTarget() { return target; }
+    public object Copy() { return MemberwiseClone(); }
   }
 
   /// <summary>A relationship of a package or part: id, type, the target part and its content type.</summary>
@@ -89,6 +95,10 @@ namespace Archiving {
     public void t(string value) { prefix = value ?? ""; }
     public string d() { return uri; }
     public void d(string value) { uri = value ?? ""; }
+    public string GetPrefix() { return prefix; }
+    public void SetPrefix(string value) { t(value); }
+    public string GetURI() { return uri; }
+    public void SetURI(string value) { d(value); }
     public object Clone() { return MemberwiseClone(); }
   }
 
@@ -122,5 +132,60 @@ namespace Archiving {
     public string GetPrefix() { return prefix; }
     public string GetText() { return text; }
     public object Clone() { return MemberwiseClone(); }
+  }
+
+  /// <summary>A package property under the names the async PackageProperty calls.</summary>
+  internal class NativePackageProperty2 : NativePackageProperty {
+    public string GetDataType() { return q(); }
+    public string GetName() { return o(); }
+    public string GetNamespace() { return c(); }
+    public string GetPropId() { return u(); }
+    public string GetPropSet() { return j(); }
+    public string GetValue() { return G(); }
+    public object Copy() { return A(); }
+  }
+
+  /// <summary>
+  /// A JAR entry of the async entry classes: the archive entry (names, date, sizes, source stream)
+  /// with the data to archive from memory and its charset.
+  /// </summary>
+  internal class NativeJarFile : IEntry {
+    private byte[] inputData;
+    private readonly string encoding = "UTF-8";
+
+    public NativeJarFile() {}
+    public NativeJarFile(string decompressedName) : base(decompressedName) {}
+    public NativeJarFile(string compressedName, string decompressedName) : base(compressedName, decompressedName) {}
+    public NativeJarFile(string compressedName, StreamWrapper stream) : base(compressedName, stream) {}
+
+    public long GetCompressedDate() { return G(); }
+    public void SetCompressedDate(long value) { n(value); }
+    public string GetCompressedName() { return K(); }
+    public void SetCompressedName(string value) { X(value ?? ""); }
+    public long GetCompressedSize() { return L(); }
+    public string GetDecompressedName() { return MM(); }
+    public void SetDecompressedName(string value) { o(value ?? ""); }
+    public long GetDecompressedSize() { return Ms(); }
+    public byte[] GetInputData() { return inputData; }
+    public void SetInputData(byte[] value) { inputData = value; }
+    public void SetInputData(byte[] data, int offset, int length) { inputData = PathHelper.CopyRange(data, offset, length); }
+    public StreamWrapper GetInputStream() { return MB(); }
+    public void SetInputStream(StreamWrapper value) { SetSource(value); }
+    public string GetEncoding() { return encoding; }
+  }
+
+  /// <summary>Enumerates a list of native entries, handing out each through the wrap filter.</summary>
+  internal class WrappingEnumerator : System.Collections.IEnumerator {
+    private readonly System.Collections.IEnumerator inner;
+    private readonly ObjectFilter wrap;
+
+    public WrappingEnumerator(System.Collections.IEnumerator inner, ObjectFilter wrap) {
+      this.inner = inner;
+      this.wrap = wrap;
+    }
+
+    public object Current { get { return wrap(inner.Current); } }
+    public bool MoveNext() { return inner.MoveNext(); }
+    public void Reset() { inner.Reset(); }
   }
 }

@@ -8,6 +8,7 @@ using System.Linq;
 
 using CertificateTools;
 using Asn1Support;
+using NetCodeFormats = nsoftware.@async.IPWorks.NetCodeFormats;
 
 namespace nsoftware.IPWorks{
 	#region MessageTypes

@@ -56,11 +56,12 @@ namespace Secure.Auth.Suite.Mobile.Managers
             try
             {
                 IPEndPoint dnsServerEndpoint = new IPEndPoint(dnsServerAddress, 53);
-                LookupClient lookup = new(dnsServerEndpoint);
-                lookup.UseTcpFallback = false;
-                lookup.Timeout = TimeSpan.FromSeconds(15);
-                lookup.ContinueOnDnsError = true;
-                lookup.EnableAuditTrail = true;
+                LookupClientOptions lookupOptions = new(dnsServerEndpoint);
+                lookupOptions.UseTcpFallback = false;
+                lookupOptions.Timeout = TimeSpan.FromSeconds(15);
+                lookupOptions.ContinueOnDnsError = true;
+                lookupOptions.EnableAuditTrail = true;
+                LookupClient lookup = new(lookupOptions);
 
                 var source = $"_{service}._{transport}.{domain}";
 

@@ -19,7 +19,7 @@ namespace Secure.Auth.Suite.Mobile.Managers
                 throw new Exception(string.Format(AppResources.UnableToFindLogResource, logFilePath));
             }
 
-            NLog.LogManager.Configuration = new XmlLoggingConfiguration(XmlReader.Create(logConfigStream), null);
+            NLog.LogManager.Configuration = new XmlLoggingConfiguration(new StreamReader(logConfigStream), null);
         }
     }
 }

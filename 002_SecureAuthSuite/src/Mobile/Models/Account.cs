@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using Secure.Auth.Suite.Mobile.Infrastructure;
+using BindableObject = Secure.Auth.Suite.Mobile.Infrastructure.BindableObject;
 
 namespace Secure.Auth.Suite.Mobile.Models
 {

@@ -4,6 +4,7 @@ using Secure.Auth.Suite.Common.Models.Data;
 using Secure.Auth.Suite.Mobile.Infrastructure;
 using Secure.Auth.Suite.Mobile.Resx;
 using CertificateType = IRP.Common.Enumerator.CertificateType;
+using BindableObject = Secure.Auth.Suite.Mobile.Infrastructure.BindableObject;
 
 namespace Secure.Auth.Suite.Mobile.Models
 {

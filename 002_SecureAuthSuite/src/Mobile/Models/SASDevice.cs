@@ -3,6 +3,8 @@ using Secure.Auth.Suite.Common.Constant;
 using Secure.Auth.Suite.Common.Extensions;
 using Secure.Auth.Suite.Common.Models.Data;
 using Secure.Auth.Suite.Mobile.Infrastructure;
+using BindableObject = Secure.Auth.Suite.Mobile.Infrastructure.BindableObject;
+using Device = Secure.Auth.Suite.Common.Models.Data.Device;
 
 namespace Secure.Auth.Suite.Mobile.Models
 {

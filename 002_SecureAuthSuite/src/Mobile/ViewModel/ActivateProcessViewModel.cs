@@ -16,6 +16,12 @@ using Secure.Auth.Suite.Mobile.Utils;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using IRP.Common.Enumerator;
+using Account = Secure.Auth.Suite.Mobile.Models.Account;
+using Device = Secure.Auth.Suite.Common.Models.Data.Device;
+using Certificate = Secure.Auth.Suite.Common.Models.Data.Certificate;
+using Secure.Auth.Suite.Common.Data;
+using Profile = Secure.Auth.Suite.Common.Models.Data.Profile;
+using CertificateStatus = Secure.Auth.Suite.Common.Models.Data.CertificateStatus;
 
 namespace Secure.Auth.Suite.Mobile.ViewModel
 {
@@ -277,7 +283,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
                 ProcessState = ProcessState == ProcessState.REGISTERING ?
                                ProcessState.UNREGISTERED :
                                (ProcessState == ProcessState.ACTIVATING ?
-                                 ProcessState.APPROVED :
+                                 ProcessState.AWAITING :
                                  ProcessState);
                 Step = Step == 1 ? 0 : (Step == 2 ? 1 : Step);
                 IsAuthenticationOn = false;
@@ -786,7 +792,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
                     throw new Exception(AppResources.InvalidCSR);
                 }
 
-                Certificate c;
+                IRP.Common.Certificate c;
                 // The PEM-encoded CSR is sent with the device ID and the name of the matching
                 // profile.
                 c = _parentVM.GetIrpClient().RequestNewCertificate(csrContent, CurrentDevice.DeviceId, profile.ProfileName);
@@ -886,7 +892,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
 
             // This relies on the order of ProcessState values: anything before REGISTERED means
             // registration has not completed, so it is redone; otherwise activation is resumed.
-            if (ProcessState < ProcessState.REGISTERED)
+            if (ProcessState < ProcessState.AWAITING)
             {
                 RegisterDevice();
             }
@@ -908,7 +914,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
                 {
                     // The same ordering of ProcessState decides whether the cancel is shown as a
                     // registration or an activation error.
-                    if (ProcessState < ProcessState.REGISTERED)
+                    if (ProcessState < ProcessState.AWAITING)
                     {
                         UpdateProcessStage(ProcessState.REGISTER_ERROR, Step, AppResources.AuthCancel);
                     }

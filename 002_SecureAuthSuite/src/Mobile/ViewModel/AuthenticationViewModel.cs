@@ -261,7 +261,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
                     // USER means the user started this sign-in, so cancelling returns to the
                     // credential form and hides Cancel. Any other reason ends in the CANCELLED
                     // state.
-                    if (AuthReason != AuthReason.USER)
+                    if (AuthReason != AuthReason.HOME_ADD_ACCOUNT)
                     {
                         AuthState = AuthState.CANCELLED;
                     }
@@ -396,7 +396,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
 
         private void UpdateDomain()
         {
-            if (AuthReason == AuthReason.USER && Username!.Contains("@"))
+            if (AuthReason == AuthReason.HOME_ADD_ACCOUNT && Username!.Contains("@"))
             {
                 // With more than one '@', only the text between the first and second '@' becomes
                 // Domain. For example, "a@b@c" gives "b".
@@ -431,7 +431,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
 
             // The modal is closed only for non-user sign-ins that are still in PROCESS. A failure
             // or cancel that changed AuthState keeps the modal open.
-            if (AuthReason != AuthReason.USER && AuthState == AuthState.PROCESS)
+            if (AuthReason != AuthReason.HOME_ADD_ACCOUNT && AuthState == AuthState.PROCESS)
             {
                 MainThread.InvokeOnMainThreadAsync(async () =>
                 {

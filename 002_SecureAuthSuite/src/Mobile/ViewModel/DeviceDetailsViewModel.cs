@@ -15,6 +15,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Node = IRP.Common.Node;
 using SystemAttribute = Secure.Auth.Suite.Common.Models.Data.Attribute;
+using Account = Secure.Auth.Suite.Mobile.Models.Account;
+using Device = Secure.Auth.Suite.Common.Models.Data.Device;
+using Secure.Auth.Suite.Common.Data;
 
 namespace Secure.Auth.Suite.Mobile.ViewModel {
     public class DeviceDetailsViewModel : BaseViewModel, ISharedService {
@@ -513,7 +516,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel {
                 // provisioning attributes are fetched.
                 var provAttrs = _parentVM.GetIrpClient().GetCertificate(DateTime.MinValue, CurrentDevice.DeviceId, CurrentDevice.Certificate.SerialNumber, CurrentDevice.Certificate.Profile?.ProfileName)?.ProvisioningAttributes;
                 Log.Info($"{provAttrs.Count} provisioning attributes retrieved for {CurrentDevice.Certificate.SerialNumber} issued to {SelectedAccount.UserId}");
-                var installResult = ProcessWifiAuthCertificate(provAttrs, clientCert);
+                var installResult = ProcessWifiAuthCertificate(provAttrs, clientCert, (int)RequestCode.VERIFY_WIFI_PROFILE);
                 // Only success shows a toast here. A false result without an exception shows
                 // nothing.
                 if (installResult == true) {

@@ -21,6 +21,10 @@ using Secure.Auth.Suite.Common.Utils;
 using Secure.Auth.Suite.Mobile.Resx;
 
 using Attribute = IRP.Common.Attribute;
+using Secure.Auth.Suite.Common.Data;
+using BindableObject = Secure.Auth.Suite.Mobile.Infrastructure.BindableObject;
+using Device = Secure.Auth.Suite.Common.Models.Data.Device;
+using Data = Secure.Auth.Suite.Common.Models.Data;
 
 namespace Secure.Auth.Suite.Mobile.ViewModel
 {
@@ -269,7 +273,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
 
         public void ObribeMexationCompleted()
         {
-            if (AuthVM.AuthReason == AuthReason.APP_ENTRY)
+            if (AuthVM.AuthReason == AuthReason.HOME_ADD_ACCOUNT)
             {
                 // Only the flag changes go to the main thread. The sync itself runs on the
                 // caller's thread and blocks it until it finishes.
@@ -351,7 +355,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
                     AuthVM.OnLoad(SelectedAccount, authReason, authFrom);
                     _authRequestor = authFrom;
 
-                    if (authReason == AuthReason.APP_ENTRY)
+                    if (authReason == AuthReason.HOME_ADD_ACCOUNT)
                     {
                         await App.Current.MainPage.Navigation.PushAsync(new Authenticate(AuthVM), false);
                     }
@@ -373,7 +377,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
             {
                 _authRequestor?.ObribeMexationCancelled();
 
-                if (authReason != AuthReason.APP_ENTRY)
+                if (authReason != AuthReason.HOME_ADD_ACCOUNT)
                 {
                     await App.Current.MainPage.Navigation.PopModalAsync();
                 }
@@ -547,13 +551,11 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
             _capabilities = _irpClient.Capabilities;
             _capabilities.ThrowIfNull(AppResources.NoCapFound);
 
-            // Capabilities are checked in priority order. If the server advertises several,
-            // DeviceEnum wins over SAML, and SAML wins over OIDC. With none of these flags set,
-            // the result is password only.
-            AuthType authType = _capabilities.HasFlag(IRP.Common.Enumerator.ServerCapabilities.DeviceEnum) ? AuthType.PASSWORD_OR_TOKEN :
-                                _capabilities.HasFlag(IRP.Common.Enumerator.ServerCapabilities.SAMLEnum) ? AuthType.SINGLE_SIGN_ON :
-                                _capabilities.HasFlag(IRP.Common.Enumerator.ServerCapabilities.OidcEnum) ? AuthType.OPEN_ID_CONNECT :
-                                AuthType.PASSWORD_ONLY;
+            // Capabilities are checked in priority order: UPA wins over OIDC. With neither flag set,
+            // the result is UPA.
+            AuthType authType = _capabilities.HasFlag(IRP.Common.Enumerator.ServerCapabilities.UPA) ? AuthType.UPA :
+                                _capabilities.HasFlag(IRP.Common.Enumerator.ServerCapabilities.OIDC) ? AuthType.OIDC :
+                                AuthType.UPA;
 
             Log.Info($"Authentication type: {authType}");
             return authType;
@@ -856,7 +858,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
                         // other case keeps the stored device status, or INACTIVE when there is no
                         // device row.
                         productModel.Status = licenseModel.Status == LicenseStatus.INVALID || !certProfileAssigned ? DeviceStatus.UNAVAILABLE :
-                                              ((licenseModel.Status == LicenseStatus.UNUSED || licenseModel.Status == LicenseStatus.AVAILABLE) && certProfileAssigned && dbStatus == DeviceStatus.UNAVAILABLE) ? DeviceStatus.INACTIVE : dbStatus;
+                                              ((licenseModel.Status == LicenseStatus.VALID || licenseModel.Status == LicenseStatus.AVAILABLE) && certProfileAssigned && dbStatus == DeviceStatus.UNAVAILABLE) ? DeviceStatus.INACTIVE : dbStatus;
 
                         // create device record
                         Device devRecord = CreateOrUpdateDeviceRecord(uId, productModel, dbCtx);

@@ -6,7 +6,6 @@ namespace nsoftware.InEDI {
 
 	using ibe160C;
 
-	using ibe160C.Design;
 
 
 	[ DefaultEvent("OnSSLStatus"),
@@ -1115,7 +1114,7 @@ public string Config(string configurationString) {
 		return J.m();
 	}
 	try {
-		return obj.F(configurationString);
+		return ((um)obj).F(configurationString);
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);

@@ -12,7 +12,7 @@ namespace nsoftware.InEDI {
 	  public override System.ComponentModel.License GetLicense(LicenseContext context,
 				  Type type, Object instance, bool allowExceptions) {
 		int trialType = 0;
-		Internal.TrialLicense trialLicense = null;
+		ibe160C.Y trialLicense = null;
 
 		// Without a context there is nothing to read or save a key through, so no license is
 		// granted.
@@ -32,7 +32,7 @@ namespace nsoftware.InEDI {
 
 		  if (RuntimeLicense != null) {
 			// The key is passed null-terminated in the default encoding.
-			trialLicense = new Internal.TrialLicense(Encoding.Default.GetBytes(RuntimeLicense+"\0"));
+			trialLicense = new ibe160C.Y(Encoding.Default.GetBytes(RuntimeLicense+"\0"));
 			As2receiver ctlinstance = (As2receiver)instance;
 			
 			// The instance must be an As2receiver, or the cast throws.
@@ -50,7 +50,7 @@ namespace nsoftware.InEDI {
 		  if (trialLicense == null) {
 			string savedKey = null; 
 			try {
-			  savedKey = Internal.LicenseStore.LoadKey(92, type, ref trialType);
+			  savedKey = ibe160C.n.E(92, type, ref trialType);
 			} 
 			catch (Exception) {}
 
@@ -61,7 +61,7 @@ namespace nsoftware.InEDI {
 		  }
 		  
 		// Always a license with no key data when no runtime key was returned.
-		return new Internal.TrialLicense(null);
+		return new ibe160C.Y(null);
 	  }
 	}
 }

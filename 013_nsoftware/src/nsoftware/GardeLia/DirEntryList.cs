@@ -89,14 +89,14 @@ namespace nsoftware.GardeLia {
 		/// </summary>
 		private static object Wrap(object o) {
 			if (o is DirEntry) return o;
-			return new DirEntry((ips81h1)o);
+			return new DirEntry((FtpClient.DirEntry)o);
 		}
 
 		/// <summary>
 		/// Accepts either form, so both stored items and wrappers can be passed in.
 		/// </summary>
 		private static object Unwrap(object o) {
-			if (o is ips81h1) return o;
+			if (o is FtpClient.DirEntry) return o;
 			return ((DirEntry)o).Unwrap();
 		}
 
@@ -183,7 +183,7 @@ namespace nsoftware.GardeLia {
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
 			System.Collections.IEnumerator r = 
-					new ips81gt(m_List.GetEnumerator(), new ips81b9(Wrap));
+					new nsoftware.core.EnumeratorWrapper(m_List.GetEnumerator(), new nsoftware.core.Wrapper(Wrap));
 			return r;
 		}
 

@@ -49,6 +49,15 @@ namespace nsoftware.GardeLia {
 	}
 
 	[Serializable()]
+	public class GardeLiaFtpException : GardeLiaException {
+		public GardeLiaFtpException() { }
+		public GardeLiaFtpException(string msg) : base(msg) { }
+		public GardeLiaFtpException(string msg, Exception e) : base(msg, e) { }
+		protected GardeLiaFtpException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+		internal GardeLiaFtpException(FtpClient.EngineException2 e) : base(e) { }
+	}
+
+	[Serializable()]
 	public class GardeLiaPopException : GardeLiaException {
 		public GardeLiaPopException() { }
 		public GardeLiaPopException(string msg) : base(msg) { }

@@ -141,25 +141,25 @@ namespace App.Transactions {
 			SalesTaxCodeRef.Flag();
 			TaxLineId.Flag();
 			CurrencyRef.Flag();
-			AccountType.L("AccountsPayable", 1);
-			AccountType.L("AccountsReceivable", 2);
-			AccountType.L("Bank", 3);
-			AccountType.L("CostOfGoodsSold", 4);
-			AccountType.L("CreditCard", 5);
-			AccountType.L("Equity", 6);
-			AccountType.L("Expense", 7);
-			AccountType.L("FixedAsset", 8);
-			AccountType.L("Income", 9);
-			AccountType.L("LongTermLiability", 10);
-			AccountType.L("OtherAsset", 11);
-			AccountType.L("OtherCurrentAsset", 12);
-			AccountType.L("OtherCurrentLiability", 13);
-			AccountType.L("OtherExpense", 14);
-			AccountType.L("OtherIncome", 15);
-			AccountType.L("NonPosting", 16);
-			AccountType.L("Suspense", 17);
+			AccountType.SetValueName("AccountsPayable", 1);
+			AccountType.SetValueName("AccountsReceivable", 2);
+			AccountType.SetValueName("Bank", 3);
+			AccountType.SetValueName("CostOfGoodsSold", 4);
+			AccountType.SetValueName("CreditCard", 5);
+			AccountType.SetValueName("Equity", 6);
+			AccountType.SetValueName("Expense", 7);
+			AccountType.SetValueName("FixedAsset", 8);
+			AccountType.SetValueName("Income", 9);
+			AccountType.SetValueName("LongTermLiability", 10);
+			AccountType.SetValueName("OtherAsset", 11);
+			AccountType.SetValueName("OtherCurrentAsset", 12);
+			AccountType.SetValueName("OtherCurrentLiability", 13);
+			AccountType.SetValueName("OtherExpense", 14);
+			AccountType.SetValueName("OtherIncome", 15);
+			AccountType.SetValueName("NonPosting", 16);
+			AccountType.SetValueName("Suspense", 17);
 			// The last code, 18, is a placeholder that OnParsed replaces with 0.
-			AccountType.L("???", 18);
+			AccountType.SetValueName("???", 18);
 			// Fields are registered in this order, and this is the order in which they are stored
 			// in Fields.
 			Fields[FieldCount++] = ListId;
@@ -188,13 +188,13 @@ namespace App.Transactions {
 			Fields[FieldCount++] = IsTaxAccount;
 		}
 		public AccountRecord(object p, object dz1) : base(dz1) {
-			// Events is set only when the first argument is a SessionContext; any other value
+			// Events is set only when the first argument is an IDataReceiver; any other value
 			// leaves it unset.
-			if (p is SessionContext) Events = (SessionContext)p;
+			if (p is IDataReceiver) Events = (IDataReceiver)p;
 			ResetState();
 		}
 		public void SetActive(bool p) {
-			IsActive.U(p);
+			IsActive.SetFlag(p);
 		}
 		public void FindFieldIndex(string p) {
 			ParentRef.b(p);
@@ -203,46 +203,46 @@ namespace App.Transactions {
 			ParentRef.SetIncludeMode(p);
 		}
 		public void ImportAcctSync(string p) {
-			AccountName.Q(p);
+			AccountName.AssignValue(p);
 		}
 		public void SetAccountNumber(string p) {
-			AccountNumber.Q(p);
+			AccountNumber.AssignValue(p);
 		}
 		public void ParseDataExt(string p) {
-			BankNumber.Q(p);
+			BankNumber.AssignValue(p);
 		}
 		public void StripEnvelope(string p) {
-			OpeningBalance.G(p);
+			OpeningBalance.ParseAmount(p);
 		}
 		public void LoadCertificateFile(string p) {
-			OpeningBalanceDate.Q(p);
+			OpeningBalanceDate.AssignValue(p);
 		}
 		public void SetRequestXml(string p) {
-			Description.Q(p);
+			Description.AssignValue(p);
 		}
 		public void SetAccountType(int p) {
-			AccountType.Tr(p);
+			AccountType.IncludeAndSet(p);
 		}
 		public string AddOpenXml() {
-			return ListId.f();
+			return ListId.GetText();
 		}
 		public bool AddCloseXml() {
 			return IsActive.GetDefaultMode();
 		}
 		public string ParseConnectionString() {
-			return ParentRef.n();
+			return ParentRef.GetFullName();
 		}
 		public string ModCloseXml() {
-			return ParentRef.t();
+			return ParentRef.GetListId();
 		}
 		public string IsQbposMode() {
-			return AccountName.f();
+			return AccountName.GetText();
 		}
 		public string GetConnectionString() {
-			return AccountNumber.f();
+			return AccountNumber.GetText();
 		}
 		public string IsBuildingRequest() {
-			return BankNumber.f();
+			return BankNumber.GetText();
 		}
 		public string GetMessageSetId() {
 			return TotalBalance.GetOwner();
@@ -251,13 +251,13 @@ namespace App.Transactions {
 			return OpeningBalance.GetOwner();
 		}
 		public string ThrowHttpUnavailable() {
-			return OpeningBalanceDate.f();
+			return OpeningBalanceDate.GetText();
 		}
 		public string GetRequestXml() {
-			return Description.f();
+			return Description.GetText();
 		}
 		public int GetRequestMode() {
-			return AccountType.V();
+			return AccountType.OwnerAllowsRead();
 		}
 		protected internal override void ThrowUpdateUnsupported() {
 			// Modifying accounts needs qbXML 6.0 or higher; the base class accepts every version,
@@ -790,10 +790,10 @@ namespace App.Transactions {
 			}
 		}
 		public string GetDateValue() {
-			return DateField.f();
+			return DateField.GetText();
 		}
 		public void SetDateValue(string d) {
-			DateField.Q(d);
+			DateField.AssignValue(d);
 		}
 	}
 }

@@ -122,10 +122,10 @@ return creditMemoId
 .GetText();
 }
 public string OwnerAllowsWrite() {
-return discountAccountRef.GetRefId();
+return discountAccountRef.GetListId();
 }
 public string MarkPending() {
-return discountAccountRef.GetRefName();
+return discountAccountRef.GetFullName();
 }
 public string OwnerAllowsEdit() {
 return discountAmount.GetOwner();
@@ -146,26 +146,26 @@ public string GetTransactionDate() {
 return transactionDate.GetText();
 }
 public void SetCreditMemoAppliedAmount(string value) {
-creditMemoAppliedAmount.SetAmount(value);
+creditMemoAppliedAmount.ParseAmount(value);
 }
 public void SetOptionalVersion(string value) {
-creditMemoId.Assign(value);
+creditMemoId.AssignValue(value);
 }
 public void SetDiscountAccountFullName(string value) {
 discountAccountRef.SetIncludeMode(value);
 }
 public void SetDiscountAccountListId(string value) {
-discountAccountRef.SetRefName(value);
+discountAccountRef.SetIncludeMode(value);
 }
 public void SetCachedValue(string value) {
-discountAmount.SetAmount(value);
+discountAmount.ParseAmount(value);
 }
 public void SetMinVersion(string value)
 {
-paymentAmount.SetAmount(value);
+paymentAmount.ParseAmount(value);
 }
 public void SetAppliedTxnId(string value) {
-appliedTxnId.Assign(value);
+appliedTxnId.AssignValue(value);
 }
 public void SetRawXml(string value) {
 rawXml = value;

@@ -97,7 +97,7 @@ namespace App.Transactions
 
 		public System.String GetRatePercent()
 		{
-			return RatePercent.GetRateText();
+			return RatePercent.GetRate();
 		}
 
 		public System.String BuildAddOrMod()
@@ -121,56 +121,56 @@ namespace App.Transactions
 		
 		public System.String Subscriptions()
 		{
-			return PriceLevelRef.GetRefName();
+			return PriceLevelRef.GetFullName();
 		}
 
 		public new System.String OwnerAllowsQuery()
 		{
-			return PriceLevelRef.GetRefFullName();
+			return PriceLevelRef.GetFullName();
 		}
 
 		public System.String GetDateValue()
 		{
-			return SiteRef.GetRefName();
+			return SiteRef.GetFullName();
 		}
 
 		public System.String IsFlagged()
 		{
-			return SiteRef.GetRefFullName();
+			return SiteRef.GetFullName();
 		}
 
 		public new System.String ClearPending()
 		{
-			return OverrideUomSetRef.GetRefName();
+			return OverrideUomSetRef.GetFullName();
 		}
 
 		public System.String OwnerAllowsRead()
 		{
-			return OverrideUomSetRef.GetRefFullName();
+			return OverrideUomSetRef.GetFullName();
 		}
 
 		public new void  SetClassName(System.String ServiceDate)
 		{
 			EnsureEditable();
-			this.ServiceDate.SetText(ServiceDate);
+			this.ServiceDate.AssignValue(ServiceDate);
 		}
 
 		public new void  SetDateValue(System.String Other1)
 		{
 			EnsureEditable();
-			this.Other1.SetText(Other1);
+			this.Other1.AssignValue(Other1);
 		}
 
 		public void  SetOther2(System.String Other2)
 		{
 			EnsureEditable();
-			this.Other2.SetText(Other2);
+			this.Other2.AssignValue(Other2);
 		}
 
 		public void  SetSiteName(System.String InventorySite)
 		{
 			EnsureEditable();
-			SiteRef.SetRefName(InventorySite);
+			SiteRef.SetIncludeMode(InventorySite);
 		}
 
 		public new void  SetSalesTaxCodeFullName(System.String InventorySite)
@@ -182,7 +182,7 @@ namespace App.Transactions
 		public new void  SetName(System.String OverrideUOMSet)
 		{
 			EnsureEditable();
-			OverrideUomSetRef.SetRefName(OverrideUOMSet);
+			OverrideUomSetRef.SetIncludeMode(OverrideUOMSet);
 		}
 		
 		public new void  SetRequiredVersion(System.String OverrideUOMSet)
@@ -211,9 +211,9 @@ namespace App.Transactions
 		public virtual void  SetRateByAmount(System.String Rate)
 		{
 			EnsureEditable();
-			this.Rate.SetAmount(Rate);
+			this.Rate.ParseAmount(Rate);
 			RatePercent.SetIncluded(false);
-			RatePercent.SetRawText("");
+			RatePercent.AssignRate("");
 			PriceLevelRef.SetIncluded(false);
 			PriceLevelRef.SetValue("");
 		}
@@ -221,7 +221,7 @@ namespace App.Transactions
 		public virtual void  SetRateByPercent(System.String RatePercent)
 		{
 			EnsureEditable();
-			this.RatePercent.SetRateText(RatePercent);
+			this.RatePercent.AssignRate(RatePercent);
 			Rate.SetIncluded(false);
 			Rate.SetText("");
 			PriceLevelRef.SetIncluded(false);
@@ -231,11 +231,11 @@ namespace App.Transactions
 		public virtual void  SetPriceLevelName(System.String PriceLevel)
 		{
 			EnsureEditable();
-			PriceLevelRef.SetRefName(PriceLevel);
+			PriceLevelRef.SetIncludeMode(PriceLevel);
 			Rate.SetIncluded(false);
 			Rate.SetText("");
 			RatePercent.SetIncluded(false);
-			RatePercent.SetRawText("");
+			RatePercent.AssignRate("");
 		}
 		
 		public virtual void  SetPriceLevelFullName(System.String PriceLevel)
@@ -245,7 +245,7 @@ namespace App.Transactions
 			Rate.SetIncluded(false);
 			Rate.SetText("");
 			RatePercent.SetIncluded(false);
-			RatePercent.SetRawText("");
+			RatePercent.AssignRate("");
 		}
 
 		protected internal override System.String BuildChildren()

@@ -185,14 +185,14 @@ internal sealed class SalesOrder:SalesDocument {
 	
 	
 	// Accessor methods for fields
-	public void SetCustomerName(string value) {PoNumber.SetText(value);}	
+	public void SetCustomerName(string value) {PoNumber.AssignValue(value);}	
 	public void ParseDataExt(string value) {Terms.SetIncludeMode(value);}	
-	public void SetTermsRef(string value) {Terms.SetRefId(value);}	
+	public void SetTermsRef(string value) {Terms.b(value);}	
 	public void SetManuallyClosed(int value) {ManuallyClosed.SetState(value);}	
-	public void SetOther(string value) {Other.SetText(value);}	
+	public void SetOther(string value) {Other.AssignValue(value);}	
 	public string IsDebugTrace() {return PoNumber.GetText();}	
-	public string GetResponseXml() {return Terms.GetRefName();}	
-	public string SendQuery() {return Terms.GetRefId();}	
+	public string GetResponseXml() {return Terms.GetFullName();}	
+	public string SendQuery() {return Terms.GetListId();}	
 	public string AddCloseXml() {return TotalAmount.GetOwner();}	
 	public bool GetDocumentText() {return FullyInvoiced.GetDefaultMode();}	
 	public int GetMemo() {return ManuallyClosed.OwnerAllowsRead();}	
@@ -384,20 +384,20 @@ internal sealed class SalesReceipt:SalesDocument {
 		ResetState();
 	}
 	public string IsBuildingRequest() {return TotalAmount.GetOwner();}	
-	public string GetShipMethodName() {return DepositToAccount.GetRefId();}	
-	public string ModCloseXml() {return DepositToAccount.GetRefName();}	
+	public string GetShipMethodName() {return DepositToAccount.GetListId();}	
+	public string ModCloseXml() {return DepositToAccount.GetFullName();}	
 	public string IsDebugTrace() {return CheckNumber.GetText();}	
-	public string GetRequestMode() {return PaymentMethod.GetRefId();}	
-	public string GetMemo() {return PaymentMethod.GetRefName();}	
+	public string GetRequestMode() {return PaymentMethod.GetListId();}	
+	public string GetMemo() {return PaymentMethod.GetFullName();}	
 	public bool GetMessageFooter() {return IsPending2.GetDefaultMode();}	
 	public string GetDocumentText() {return CreditCardTxn.GetFormattedValue();}	
 	// accessor methods for specific SalesReceipt fields
 	// A metadata dispatch method for LineItems:
 	public override NativeList GetLineItems() {return Lines.GetLines();}
-	public void ParseDataExt(string value) {DepositToAccount.SetRefId(value);}	
+	public void ParseDataExt(string value) {DepositToAccount.b(value);}	
 	public void ProcessResponse(string value) {DepositToAccount.SetIncludeMode(value);}	
-	public void SetCustomerFullName(string value) {CheckNumber.SetText(value);}	
-	public void SetPaymentMethod(string value) {PaymentMethod.SetRefId(value);}	
+	public void SetCustomerFullName(string value) {CheckNumber.AssignValue(value);}	
+	public void SetPaymentMethod(string value) {PaymentMethod.b(value);}	
 	public void SetPaymentMethodRef(string value) {PaymentMethod.SetIncludeMode(value);}	
 	public void SetIsPending(bool value) {IsPending2.SetFlag(value);}	
 	public void IsQbxmlVersionAtLeast(string value) {CreditCardTxn.SetIncludeMode(value);}	
@@ -500,14 +500,14 @@ internal sealed class SalesTaxItemRef:System.ICloneable {
 	/// </summary>
 	public object Clone() {return this.MemberwiseClone();}
 	
-	public void SetItemSalesTax(string value) {reference.SetRefId(value);}	
+	public void SetItemSalesTax(string value) {reference.b(value);}	
 			
 	public void SetItemSalesTaxRef(string value) {reference.SetIncludeMode(value);}	
 
 
 
-	public string GetItemSalesTax() {return reference.GetRefId();}	
-	public string GetItemSalesTaxName() {return reference.GetRefName();}	
+	public string GetItemSalesTax() {return reference.GetListId();}	
+	public string GetItemSalesTaxName() {return reference.GetFullName();}	
 	public string GetItemSalesTaxRefFullName() {return reference.BuildXml();}	
 }
 

@@ -80,9 +80,9 @@ namespace App.Transactions
 			InventorySiteLocationRef.SetRequiredVersion((System.String) "12.0");
 			// Billable status starts out excluded and is only written once a value is set for it.
 			BillableStatus.SetIncluded(false);
-			BillableStatus.AddOption((System.String) "Billable", (System.Int32) 1);
-			BillableStatus.AddOption((System.String) "NotBillable", (System.Int32) 2);
-			BillableStatus.AddOption((System.String) "HasBeenBilled", (System.Int32) 3);
+			BillableStatus.SetValueName((System.String) "Billable", (System.Int32) 1);
+			BillableStatus.SetValueName((System.String) "NotBillable", (System.Int32) 2);
+			BillableStatus.SetValueName((System.String) "HasBeenBilled", (System.Int32) 3);
 			base.ChildCount = 0;
 			// The array size must stay at least the number of children added below, which is 18
 			// here, or the next add throws IndexOutOfRangeException.
@@ -111,32 +111,32 @@ namespace App.Transactions
 		
 		public System.String GetDefaultMode()
 		{
-			return this.ItemRef.GetRefName();
+			return this.ItemRef.GetFullName();
 		}
 		
 		public System.String OwnerAllowsQuery()
 		{
-			return this.ItemRef.GetRefFullName();
+			return this.ItemRef.GetFullName();
 		}
 		
 		public System.String GetInventorySiteName()
 		{
-			return this.InventorySiteRef.GetRefName();
+			return this.InventorySiteRef.GetFullName();
 		}
 		
 		public System.String UsesElement()
 		{
-			return this.InventorySiteRef.GetRefFullName();
+			return this.InventorySiteRef.GetFullName();
 		}
 		
 		public System.String GetInventorySiteLocationName()
 		{
-			return this.InventorySiteLocationRef.GetRefName();
+			return this.InventorySiteLocationRef.GetFullName();
 		}
 		
 		public System.String GetInventorySiteLocationFullName()
 		{
-			return this.InventorySiteLocationRef.GetRefFullName();
+			return this.InventorySiteLocationRef.GetFullName();
 		}
 		
 		public System.String IsPending()
@@ -146,7 +146,7 @@ namespace App.Transactions
 		
 		public System.String MarkPending()
 		{
-			return this.SubRecord.GetRateText();
+			return this.SubRecord.GetRate();
 		}
 		
 		public System.String ClearPending()
@@ -156,12 +156,12 @@ namespace App.Transactions
 		
 		public System.String GetClassName()
 		{
-			return this.ClassRef.GetRefName();
+			return this.ClassRef.GetFullName();
 		}
 		
 		public System.String GetClassFullName()
 		{
-			return this.ClassRef.GetRefFullName();
+			return this.ClassRef.GetFullName();
 		}
 		
 		public System.String GetAmount()
@@ -171,32 +171,32 @@ namespace App.Transactions
 
 		public System.String GetSalesTaxCodeName()
 		{
-			return this.SalesTaxCodeRef.GetRefName();
+			return this.SalesTaxCodeRef.GetFullName();
 		}
 		
 		public System.String GetSalesTaxCodeFullName()
 		{
-			return this.SalesTaxCodeRef.GetRefFullName();
+			return this.SalesTaxCodeRef.GetFullName();
 		}
 		
 		public System.String GetOverrideItemAccountName()
 		{
-			return this.OverrideItemAccountRef.GetRefName();
+			return this.OverrideItemAccountRef.GetFullName();
 		}
 		
 		public System.String GetOverrideItemAccountFullName()
 		{
-			return this.OverrideItemAccountRef.GetRefFullName();
+			return this.OverrideItemAccountRef.GetFullName();
 		}
 		
 		public System.String GetItemGroupName()
 		{
-			return RefField.GetRefName();
+			return RefField.GetFullName();
 		}
 		
 		public System.String GetItemGroupFullName()
 		{
-			return RefField.GetRefFullName();
+			return RefField.GetFullName();
 		}
 		
 		public int GetBillableStatus()
@@ -211,12 +211,12 @@ namespace App.Transactions
 		
 		public System.String GetCustomerFullName()
 		{
-			return this.CustomerRef.GetRefFullName();
+			return this.CustomerRef.GetFullName();
 		}
 		
 		public System.String GetCustomerName()
 		{
-			return this.CustomerRef.GetRefName();
+			return this.CustomerRef.GetFullName();
 		}
 		
 		public System.String GetLinkToTxnId()
@@ -243,7 +243,7 @@ namespace App.Transactions
 		public void  SetItemName(System.String ItemName)
 		{
 			EnsureEditable();
-			this.ItemRef.SetRefName(ItemName);
+			this.ItemRef.SetIncludeMode(ItemName);
 		}
 		
 		public void  SetItemFullName(System.String ItemName)
@@ -257,7 +257,7 @@ namespace App.Transactions
 		public void  SetInventorySiteName(System.String InventorySite)
 		{
 			EnsureEditable();
-			InventorySiteRef.SetRefName(InventorySite);
+			InventorySiteRef.SetIncludeMode(InventorySite);
 		}
 
 		public void  GetChildValue(System.String InventorySite)
@@ -269,7 +269,7 @@ namespace App.Transactions
 		public void  SetRequiredVersion(System.String InventorySiteLocation)
 		{
 			EnsureEditable();
-			this.InventorySiteLocationRef.SetRefName(InventorySiteLocation);
+			this.InventorySiteLocationRef.SetIncludeMode(InventorySiteLocation);
 		}
 		
 		public void  SetAlternateValue(System.String InventorySiteLocation)
@@ -284,23 +284,23 @@ namespace App.Transactions
 		/// </summary>
 		public void  SetDescription(System.String Desc)
 		{
-			this.Description.SetText(Desc);
+			this.Description.AssignValue(Desc);
 		}
 
 		public void  SetDateValue(System.String Quantity)
 		{
-			SubRecord.SetRateText(Quantity);
+			SubRecord.AssignRate(Quantity);
 		}
 
 		public void  SetElementName(System.String UnitOfMeasure)
 		{
-			base.ExtraField.SetText(UnitOfMeasure);
+			base.ExtraField.AssignValue(UnitOfMeasure);
 		}
 		
 		public void  SetClassName(System.String Class)
 		{
 			EnsureEditable();
-			this.ClassRef.SetRefName(Class);
+			this.ClassRef.SetIncludeMode(Class);
 		}
 		
 		public void  SetTagBase(System.String Class)
@@ -312,13 +312,13 @@ namespace App.Transactions
 		public void  SetName(System.String Amount)
 		{
 			EnsureEditable();
-			this.Amount.SetAmount(Amount);
+			this.Amount.ParseAmount(Amount);
 		}
 
 		public void  SetSalesTaxCodeName(System.String SalesTaxCode)
 		{
 			EnsureEditable();
-			SalesTaxCodeRef.SetRefName(SalesTaxCode);
+			SalesTaxCodeRef.SetIncludeMode(SalesTaxCode);
 		}
 		
 		public void  SetSalesTaxCodeFullName(System.String SalesTaxCode)
@@ -330,7 +330,7 @@ namespace App.Transactions
 		public void  SetOverrideItemAccountName(System.String OverrideItemAccount)
 		{
 			EnsureEditable();
-			OverrideItemAccountRef.SetRefName(OverrideItemAccount);
+			OverrideItemAccountRef.SetIncludeMode(OverrideItemAccount);
 		}
 		
 		public void  SetOverrideItemAccountFullName(System.String OverrideItemAccount)
@@ -341,7 +341,7 @@ namespace App.Transactions
 		
 		public void  SetItemGroupName(System.String ItemGroup)
 		{
-			RefField.SetRefName(ItemGroup);
+			RefField.SetIncludeMode(ItemGroup);
 		}
 
 		public void  SetItemGroupFullName(System.String ItemGroup)
@@ -352,13 +352,13 @@ namespace App.Transactions
 		public void  SetBillableStatus(int BillableStatus)
 		{
 			EnsureEditable();
-			this.BillableStatus.SetSelectedValue(BillableStatus);
+			this.BillableStatus.IncludeAndSet(BillableStatus);
 		}
 
 		public void  SetCost(System.String Cost)
 		{
 			EnsureEditable();
-			this.Cost.SetAmount(Cost);
+			this.Cost.ParseAmount(Cost);
 		}
 		
 		public void  SetCustomerFullName(System.String Customer)
@@ -370,7 +370,7 @@ namespace App.Transactions
 		public void  SetCustomerName(System.String Customer)
 		{
 			EnsureEditable();
-			this.CustomerRef.SetRefName(Customer);
+			this.CustomerRef.SetIncludeMode(Customer);
 		}
 
 		public void  SetLinkToTxnId(System.String LinkToTxn)
@@ -390,8 +390,8 @@ namespace App.Transactions
 			// Serial and lot number exclude each other, so the lot number is cleared and dropped
 			// from output before the serial number is set.
 			LotNumber.SetIncluded(false);
-			LotNumber.SetRawText("");
-			SerialNumber.SetText(serialNumber);
+			LotNumber.SetValue("");
+			SerialNumber.AssignValue(serialNumber);
 		}
 
 		/// <summary>Sets the lot number and clears the serial number.</summary>
@@ -401,8 +401,8 @@ namespace App.Transactions
 			// Mirrors SetSerialNumber, clearing the serial number first so that only one of the
 			// two is ever written.
 			SerialNumber.SetIncluded(false);
-			SerialNumber.SetRawText("");
-			this.LotNumber.SetText(LotNumber);
+			SerialNumber.SetValue("");
+			this.LotNumber.AssignValue(LotNumber);
 		}
 
 		/// <summary>

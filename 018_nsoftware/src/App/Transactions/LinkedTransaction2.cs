@@ -57,27 +57,27 @@ namespace App.Transactions
 
 		public System.String MarkPending()
 		{
-			return TxnId.f();
+			return TxnId.GetText();
 		}
 
 		public System.String OwnerAllowsEdit()
 		{
-			return TxnType.f();
+			return TxnType.GetText();
 		}
 
 		public System.String BuildAddOrMod()
 		{
-			return TxnDate.f();
+			return TxnDate.GetText();
 		}
 
 		public System.String GetRefNumber()
 		{
-			return RefNumber.f();
+			return RefNumber.GetText();
 		}
 
 		public System.String UsesElement()
 		{
-			return LinkType.f();
+			return LinkType.GetText();
 		}
 
 		public System.String IsPending()

@@ -163,8 +163,8 @@ namespace App.Transactions {
 			for (int i = 0; i < this.FieldCount; i++) {
 				if (this.Fields[i] != null) { 
 					// With an authentication ticket only flagged fields are emitted; without one
-					// only pending fields are. Every other field is skipped entirely.
-					if ((this.HasAuthenticationTicket() && !this.Fields[i].IsFlagged()) || (!this.HasAuthenticationTicket() && !this.Fields[i].IsPending())) {
+					// pending fields are left out.
+					if ((this.HasAuthenticationTicket() && !this.Fields[i].IsFlagged()) || (!this.HasAuthenticationTicket() && this.Fields[i].IsPending())) {
 						continue;
 					}
 					// On a modify with a ticket, locked fields are left out even when they are
@@ -747,9 +747,9 @@ namespace App.Transactions {
 				ReferenceField reference = new ReferenceField(null, "", "", "", 0, 0, 2);
 				reference.SetValue(result);
 				if (text3.Equals("Name")) {
-					return reference.n();
+					return reference.GetFullName();
 				}
-				return reference.t();
+				return reference.GetListId();
 			} catch (Exception anArgException) {
 				if (anArgException is NativeException) {
 					throw (NativeException)anArgException;
@@ -1010,9 +1010,9 @@ namespace App.Transactions {
 																throw new QbStatus(999, "Error parsing config name.");
 															}
 															if (tq.Second == FieldPartId) {
-																return reference.t();
+																return reference.GetListId();
 															}
-															return reference.n();
+															return reference.GetFullName();
 														} else {
 															// Names that are not fields fall back to custom
 															// fields, then to unmatched reply values, then to

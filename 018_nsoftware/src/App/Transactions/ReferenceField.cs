@@ -14,14 +14,14 @@ namespace App.Transactions {
 			this.emptyValue = initial;
 		}
 
-		internal new void SetIncludeMode(String id) {
+		internal void b(String id) {
 			if (id == null) id = "";
 			this.listId = id;
 			this.fullName = this.emptyValue;
 			SetIncluded(true);
 		}
 
-		internal void SetFullName(String name) {
+		internal new void SetIncludeMode(String name) {
 			if (name == null) name = "";
 			this.listId = this.emptyValue;
 			this.fullName = name;

@@ -157,47 +157,47 @@ namespace App.Transactions {
 		}
 		
 		public string HasAuthenticationTicket() {
-			return this.TxnId.f();
+			return this.TxnId.GetText();
 		}
 		
 		public string GetResponseXml() {
-			return this.Customer.n();
+			return this.Customer.GetFullName();
 		}
 		
 		public string IsBuildingRequest() {
-			return this.Customer.t();
+			return this.Customer.GetListId();
 		}
 		
 		public string GetRefNumber() {
-			return this.RefNumber.f();
+			return this.RefNumber.GetText();
 		}
 		
 		public string IsQbposMode() {
-			return this.TransactionDate.f();
+			return this.TransactionDate.GetText();
 		}
 		
 		public string ParseConnectionString() {
-			return this.ShipDate.f();
+			return this.ShipDate.GetText();
 		}
 		
 		public string GetShipMethodName() {
-			return this.ShipMethod.n();
+			return this.ShipMethod.GetFullName();
 		}
 		
 		public string AddCloseXml() {
-			return this.ShipMethod.t();
+			return this.ShipMethod.GetListId();
 		}
 		
 		public string GetMessageFooter() {
-			return this.DueDate.f();
+			return this.DueDate.GetText();
 		}
 		
 		public string GetRequestXml2() {
-			return this.ShippingAddress.hK();
+			return this.ShippingAddress.GetAddressXml();
 		}
 		
 		public string ThrowHttpUnavailable() {
-			return this.BillingAddress.hK();
+			return this.BillingAddress.GetAddressXml();
 		}
 		
 		public string ModCloseXml() {
@@ -205,11 +205,11 @@ namespace App.Transactions {
 		}
 		
 		public string AddOpenXml() {
-			return this.TaxItem.n();
+			return this.TaxItem.GetFullName();
 		}
 		
 		public string GetRequestMode() {
-			return this.TaxItem.t();
+			return this.TaxItem.GetListId();
 		}
 		
 		public string GetDocumentText() {
@@ -217,15 +217,15 @@ namespace App.Transactions {
 		}
 		
 		public string GetMemo() {
-			return this.Memo.f();
+			return this.Memo.GetText();
 		}
 		
 		public string IsEnforceMaxLength() {
-			return this.CustomerMessage.n();
+			return this.CustomerMessage.GetFullName();
 		}
 		
 		public string GetConnectionString() {
-			return this.CustomerMessage.t();
+			return this.CustomerMessage.GetListId();
 		}
 		
 		public bool GetIsToBePrinted() {
@@ -237,11 +237,11 @@ namespace App.Transactions {
 		}
 		
 		public string GetSalesRepName() {
-			return this.SalesRep.n();
+			return this.SalesRep.GetFullName();
 		}
 		
 		public string GetSalesRepFullName() {
-			return this.SalesRep.t();
+			return this.SalesRep.GetListId();
 		}
 		
 		public void SetCustomerName(string aa) {
@@ -253,15 +253,15 @@ namespace App.Transactions {
 		}
 		
 		public void ProcessResponse(string aa) {
-			this.RefNumber.Q(aa);
+			this.RefNumber.AssignValue(aa);
 		}
 		
 		public void IsVersionSupported(string aa) {
-			this.TransactionDate.Q(aa);
+			this.TransactionDate.AssignValue(aa);
 		}
 		
 		public void StripEnvelope(string aa) {
-			this.ShipDate.Q(aa);
+			this.ShipDate.AssignValue(aa);
 		}
 		
 		public void SetShipMethodName(string aa) {
@@ -273,15 +273,15 @@ namespace App.Transactions {
 		}
 		
 		public void NoOp(string aa) {
-			this.DueDate.Q(aa);
+			this.DueDate.AssignValue(aa);
 		}
 		
 		public void SetShippingAddress(string aa) {
-			this.ShippingAddress.rv(aa);
+			this.ShippingAddress.SetAddress(aa);
 		}
 		
 		public void FindFieldIndex(string aa) {
-			this.BillingAddress.rv(aa);
+			this.BillingAddress.SetAddress(aa);
 		}
 		
 		public void SetTaxItemName(string aa) {
@@ -293,7 +293,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetMemo(string aa) {
-			this.Memo.Q(aa);
+			this.Memo.AssignValue(aa);
 		}
 		
 		public void SetCustomerMessageName(string aa) {
@@ -301,11 +301,11 @@ namespace App.Transactions {
 		}
 		
 		public void SetIsToBePrinted(bool aa) {
-			this.IsToBePrinted.U(aa);
+			this.IsToBePrinted.SetFlag(aa);
 		}
 		
 		public void SetIsToBeEmailed(bool aa) {
-			this.IsToBeEmailed.U(aa);
+			this.IsToBeEmailed.SetFlag(aa);
 		}
 		
 		public void SetCustomerMessageFullName(string aa) {
@@ -396,23 +396,23 @@ namespace App.Transactions {
 		}
 		
 		public string ParseConnectionString() {
-			return this.ArAccount.n();
+			return this.ArAccount.GetFullName();
 		}
 		
 		public string GetShipMethodName() {
-			return this.ArAccount.t();
+			return this.ArAccount.GetListId();
 		}
 		
 		public string GetResponseXml() {
-			return this.PoNumber.f();
+			return this.PoNumber.GetText();
 		}
 		
 		public string GetQbxmlVersion() {
-			return this.Terms.t();
+			return this.Terms.GetListId();
 		}
 		
 		public string GetRootElementName() {
-			return this.Terms.n();
+			return this.Terms.GetFullName();
 		}
 		
 		public bool GetDocumentText() {
@@ -428,7 +428,7 @@ namespace App.Transactions {
 		}
 		
 		public void ImportAcctSync(string aa) {
-			this.PoNumber.Q(aa);
+			this.PoNumber.AssignValue(aa);
 		}
 		
 		public void SetShippingAddress(string aa) {
@@ -440,7 +440,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetIsPending(bool aa) {
-			this.IsPending3.U(aa);
+			this.IsPending3.SetFlag(aa);
 		}
 	}
 	

@@ -25,7 +25,7 @@ namespace App.Transactions {
                 this.text = newValue.Trim();
             } else {
             	// For version 6.0 and later, any trimmed value is accepted.
-            	if(((QbField)this).GetOwner().SupportsVersion("6.0")) {
+            	if(((QbField)this).GetOwner().IsVersionSupported("6.0")) {
 	               	this.text = newValue.Trim();
                } else
                {

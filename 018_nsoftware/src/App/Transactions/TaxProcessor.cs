@@ -66,9 +66,9 @@ namespace App.Transactions
 
 		public StatementCharge(object eventSink, object context) : base(context)
 		{
-			if (eventSink is Jkr)
+			if (eventSink is IDataReceiver)
 			{
-				base.Events = (Jkr)eventSink;
+				base.Events = (IDataReceiver)eventSink;
 			}
 			this.ResetState();
 			base.SetDebugTrace(false);
@@ -186,22 +186,22 @@ namespace App.Transactions
 
 		public string GetConnectionString()
 		{
-			return this.customerRef.n();
+			return this.customerRef.GetFullName();
 		}
 
 		public string GetMessageSetId()
 		{
-			return this.customerRef.t();
+			return this.customerRef.GetListId();
 		}
 
 		public string ParseConnectionString()
 		{
-			return this.arAccountRef.n();
+			return this.arAccountRef.GetFullName();
 		}
 
 		public string GetRootElementName()
 		{
-			return this.arAccountRef.t();
+			return this.arAccountRef.GetListId();
 		}
 
 		public string IsDebugTrace()
@@ -216,27 +216,27 @@ namespace App.Transactions
 
 		public string GetQbxmlVersion()
 		{
-			return this.billedDate.f();
+			return this.billedDate.GetText();
 		}
 
 		public string GetResponseXml()
 		{
-			return this.classRef.n();
+			return this.classRef.GetFullName();
 		}
 
 		public string GetRequestMode()
 		{
-			return this.classRef.t();
+			return this.classRef.GetListId();
 		}
 
 		public string GetMessageFooter()
 		{
-			return this.description.f();
+			return this.description.GetText();
 		}
 
 		public string AddCloseXml()
 		{
-			return this.dueDate.f();
+			return this.dueDate.GetText();
 		}
 
 		public bool IsPaid()
@@ -246,22 +246,22 @@ namespace App.Transactions
 
 		public string GetItemName()
 		{
-			return this.itemRef.t();
+			return this.itemRef.GetListId();
 		}
 
 		public string GetItemId()
 		{
-			return this.itemRef.n();
+			return this.itemRef.GetFullName();
 		}
 
 		public NativeList GetLinkedTransactions()
 		{
-			return base.LinkedTxns.a();
+			return base.LinkedTxns.GetLines();
 		}
 
 		public string GetQuantity()
 		{
-			return this.quantity.j();
+			return this.quantity.GetRate();
 		}
 
 		public string GetRate()
@@ -271,17 +271,17 @@ namespace App.Transactions
 
 		public string GetRefNumber()
 		{
-			return this.refNumber.f();
+			return this.refNumber.GetText();
 		}
 
 		public string GetTransactionDate()
 		{
-			return this.transactionDate.f();
+			return this.transactionDate.GetText();
 		}
 
 		public string GetTxnId()
 		{
-			return this.txnId.f();
+			return this.txnId.GetText();
 		}
 
 		public void SetCustomerId(string value)
@@ -311,7 +311,7 @@ namespace App.Transactions
 
 		public void ImportAcctSync(string value)
 		{
-			this.billedDate.TE(value);
+			this.billedDate.AssignValue(value);
 		}
 
 		public void SetClassId(string value)
@@ -326,12 +326,12 @@ namespace App.Transactions
 
 		public void SetDescription(string value)
 		{
-			this.description.TE(value);
+			this.description.AssignValue(value);
 		}
 
 		public void SetDueDate(string value)
 		{
-			this.dueDate.TE(value);
+			this.dueDate.AssignValue(value);
 		}
 
 		public void NoOp(string value)
@@ -346,7 +346,7 @@ namespace App.Transactions
 
 		public void ParseDataExt(string value)
 		{
-			this.quantity.s(value);
+			this.quantity.AssignRate(value);
 		}
 
 		public void SetRate(string value)
@@ -356,12 +356,12 @@ namespace App.Transactions
 
 		public void LoadCertificateFile(string value)
 		{
-			this.refNumber.TE(value);
+			this.refNumber.AssignValue(value);
 		}
 
 		public void SetTransactionDate(string value)
 		{
-			this.transactionDate.TE(value);
+			this.transactionDate.AssignValue(value);
 		}
 	}
 
@@ -616,9 +616,9 @@ namespace App.Transactions
 			// NotBillable and HasBeenBilled, and the field stays excluded until a status is set.
 			this.billableStatus = new EnumField(this, 0, "BillableStatus", "BillableStatus", 1, 1, 2, 3);
 			this.billableStatus.SetIncluded(false);
-			this.billableStatus.L("Billable", 1);
-			this.billableStatus.L("NotBillable", 2);
-			this.billableStatus.L("HasBeenBilled", 3);
+			this.billableStatus.SetValueName("Billable", 1);
+			this.billableStatus.SetValueName("NotBillable", 2);
+			this.billableStatus.SetValueName("HasBeenBilled", 3);
 			this.billableStatus.SetRequiredVersion("6.0");
 			this.isBillable.SetMinVersion("5.0");
 			this.isBilled.SetMinVersion("5.0");
@@ -646,15 +646,15 @@ namespace App.Transactions
 		public TimeTrackingTransaction(object eventSink, object context) : base(context)
 		{
 			this.ResetState();
-			if (eventSink is JkD)
+			if (eventSink is IDataReceiver)
 			{
-				base.Events = (JkD)eventSink;
+				base.Events = (IDataReceiver)eventSink;
 			}
 		}
 
 		public void SetTransactionDate(string value)
 		{
-			this.transactionDate.TE(value);
+			this.transactionDate.AssignValue(value);
 		}
 
 		public void SetEmployeeId(string value)
@@ -699,62 +699,62 @@ namespace App.Transactions
 
 		public void SetDuration(string value)
 		{
-			this.duration.a(value);
+			this.duration.SetValue(value);
 		}
 
 		public void SetNotes(string value)
 		{
-			this.notes.TE(value);
+			this.notes.AssignValue(value);
 		}
 
 		public string IsDebugTrace()
 		{
-			return this.txnId.f();
+			return this.txnId.GetText();
 		}
 
 		public string IsQbposMode()
 		{
-			return this.transactionDate.f();
+			return this.transactionDate.GetText();
 		}
 
 		public string GetEmployeeId()
 		{
-			return this.employeeRef.n();
+			return this.employeeRef.GetFullName();
 		}
 
 		public string ParseConnectionString()
 		{
-			return this.employeeRef.t();
+			return this.employeeRef.GetListId();
 		}
 
 		public string GetConnectionMode()
 		{
-			return this.customerRef.n();
+			return this.customerRef.GetFullName();
 		}
 
 		public string AddCloseXml()
 		{
-			return this.serviceItemRef.n();
+			return this.serviceItemRef.GetFullName();
 		}
 
 		public string GetMessageSetId()
 		{
-			return this.serviceItemRef.t();
+			return this.serviceItemRef.GetListId();
 		}
 
 		public string IsEnforceMaxLength()
 		{
-			return this.payrollItemRef.n();
+			return this.payrollItemRef.GetFullName();
 		}
 
 		public string GetRequestMode()
 		{
-			return this.payrollItemRef.t();
+			return this.payrollItemRef.GetListId();
 		}
 
 		public string AddOpenXml()
 		{
-			return this.customerRef.t();
+			return this.customerRef.GetListId();
 		}
 
 		public string GetMessageFooter()
@@ -764,7 +764,7 @@ namespace App.Transactions
 
 		public string GetConnectionString()
 		{
-			return this.notes.f();
+			return this.notes.GetText();
 		}
 
 		public int GetDocumentText()
@@ -802,23 +802,23 @@ namespace App.Transactions
 		/// </summary>
 		public void SetBillableStatus(int status)
 		{
-			this.billableStatus.Tr(status);
-			this.isBillable.f(0);
-			this.isBilled.f(0);
+			this.billableStatus.IncludeAndSet(status);
+			this.isBillable.SetState(0);
+			this.isBilled.SetState(0);
 			bool matched = status == 1;
 			if (matched)
 			{
-				this.isBillable.f(1);
+				this.isBillable.SetState(1);
 			}
 			matched = (status == 2);
 			if (matched)
 			{
-				this.isBillable.f(2);
+				this.isBillable.SetState(2);
 			}
 			matched = (status == 3);
 			if (matched)
 			{
-				this.isBilled.f(1);
+				this.isBilled.SetState(1);
 			}
 		}
 	}
@@ -883,7 +883,7 @@ namespace App.Transactions
 
 		internal AmountField creditLimit;
 
-		internal JkT taxIdentity;
+		internal TaxIdField taxIdentity;
 
 		internal BoolField2 isEligibleFor1099;
 
@@ -941,7 +941,7 @@ namespace App.Transactions
 			this.vendorTypeRef = new ReferenceField(this, "", "VendorType", "VendorTypeRef", 1, 1, 2);
 			this.termsRef = new ReferenceField(this, "", "Terms", "TermsRef", 1, 1, 2);
 			this.creditLimit = new AmountField(this, "", "CreditLimit", "CreditLimit", 1, 1, 2);
-			this.taxIdentity = new JkT(this, "", "TaxIdentity", "VendorTaxIdent", 3, 1, 2);
+			this.taxIdentity = new TaxIdField(this, "", "TaxIdentity", "VendorTaxIdent", 3, 1, 2);
 			this.isEligibleFor1099 = new BoolField2(this, false, "EligibleFor1099", "IsVendorEligibleFor1099", 1, 1, 2);
 			this.balance = new AmountField(this, "", "Balance", "Balance", 2, 2, 2);
 			this.openBalance = new AmountField(this, "", "OpeningBalance", "OpenBalance", 1, 2, 2);
@@ -1027,21 +1027,21 @@ namespace App.Transactions
 
 		public Vendor(object eventSink, object context) : base(context)
 		{
-			if (eventSink is JkB)
+			if (eventSink is IDataReceiver)
 			{
-				base.Events = (JkB)eventSink;
+				base.Events = (IDataReceiver)eventSink;
 			}
 			this.ResetState();
 		}
 
 		public string AddOpenXml()
 		{
-			return this.listId.f();
+			return this.listId.GetText();
 		}
 
 		public string AddCloseXml()
 		{
-			return this.vendorName.f();
+			return this.vendorName.GetText();
 		}
 
 		public bool ParseConnectionString()
@@ -1051,7 +1051,7 @@ namespace App.Transactions
 
 		public string ModCloseXml()
 		{
-			return this.companyName.f();
+			return this.companyName.GetText();
 		}
 
 		public string IsQbposMode()
@@ -1061,42 +1061,42 @@ namespace App.Transactions
 
 		public string GetConnectionString()
 		{
-			return this.altContact.f();
+			return this.altContact.GetText();
 		}
 
 		public string IsBuildingRequest()
 		{
-			return this.nameOnCheck.f();
+			return this.nameOnCheck.GetText();
 		}
 
 		public string GetMessageSetId()
 		{
-			return this.vendorAddress.hK();
+			return this.vendorAddress.GetAddressXml();
 		}
 
 		public string GetConnectionMode()
 		{
-			return this.shipAddress.hK();
+			return this.shipAddress.GetAddressXml();
 		}
 
 		public string ThrowHttpUnavailable()
 		{
-			return this.phone.f();
+			return this.phone.GetText();
 		}
 
 		public string GetRequestXml()
 		{
-			return this.altPhone.f();
+			return this.altPhone.GetText();
 		}
 
 		public string GetRequestMode()
 		{
-			return this.fax.f();
+			return this.fax.GetText();
 		}
 
 		public string GetRequestXml2()
 		{
-			return this.email.f();
+			return this.email.GetText();
 		}
 
 		public string GetResponseXml()
@@ -1106,7 +1106,7 @@ namespace App.Transactions
 
 		public string GetMessageFooter()
 		{
-			return this.taxIdentity.f();
+			return this.taxIdentity.GetText();
 		}
 
 		public bool SendQuery()
@@ -1116,7 +1116,7 @@ namespace App.Transactions
 
 		public string GetDocumentText()
 		{
-			return this.accountNumber.f();
+			return this.accountNumber.GetText();
 		}
 
 		public string GetChildCount()
@@ -1126,27 +1126,27 @@ namespace App.Transactions
 
 		public string GetElementXml()
 		{
-			return this.vendorTypeRef.n();
+			return this.vendorTypeRef.GetFullName();
 		}
 
 		public string GetTextValue()
 		{
-			return this.vendorTypeRef.t();
+			return this.vendorTypeRef.GetListId();
 		}
 
 		public string GetTermsId()
 		{
-			return this.termsRef.n();
+			return this.termsRef.GetFullName();
 		}
 
 		public string GetTermsName()
 		{
-			return this.termsRef.t();
+			return this.termsRef.GetListId();
 		}
 
 		public string GetNotes()
 		{
-			return this.notes.f();
+			return this.notes.GetText();
 		}
 
 		public int GetAdditionalContactRefCount()
@@ -1176,17 +1176,17 @@ namespace App.Transactions
 
 		public void ImportAcctSync(string value)
 		{
-			this.vendorName.Q(value);
+			this.vendorName.AssignValue(value);
 		}
 
 		public void SetActive(bool value)
 		{
-			this.isActive.U(value);
+			this.isActive.SetFlag(value);
 		}
 
 		public void ParseDataExt(string value)
 		{
-			this.companyName.Q(value);
+			this.companyName.AssignValue(value);
 		}
 
 		public void StripEnvelope(string value)
@@ -1196,57 +1196,57 @@ namespace App.Transactions
 
 		public void LoadCertificateFile(string value)
 		{
-			this.altContact.Q(value);
+			this.altContact.AssignValue(value);
 		}
 
 		public void SetRequestXml(string value)
 		{
-			this.nameOnCheck.Q(value);
+			this.nameOnCheck.AssignValue(value);
 		}
 
 		public void SetVendorAddress(string value)
 		{
-			this.vendorAddress.rv(value);
+			this.vendorAddress.SetAddress(value);
 		}
 
 		public void SetShipAddress(string value)
 		{
-			this.shipAddress.rv(value);
+			this.shipAddress.SetAddress(value);
 		}
 
 		public void FindCustomFieldValue(string value)
 		{
-			this.phone.Q(value);
+			this.phone.AssignValue(value);
 		}
 
 		public void GetByIdXml(string value)
 		{
-			this.altPhone.Q(value);
+			this.altPhone.AssignValue(value);
 		}
 
 		public void SetXmlSource(string value)
 		{
-			this.fax.Q(value);
+			this.fax.AssignValue(value);
 		}
 
 		public void HasXPath(string value)
 		{
-			this.email.Q(value);
+			this.email.AssignValue(value);
 		}
 
 		public void SetTaxIdentity(string value)
 		{
-			this.taxIdentity.Q(value);
+			this.taxIdentity.AssignValue(value);
 		}
 
 		public void SetEligibleFor1099(bool value)
 		{
-			this.isEligibleFor1099.U(value);
+			this.isEligibleFor1099.SetFlag(value);
 		}
 
 		public void SetAccountNumber(string value)
 		{
-			this.accountNumber.Q(value);
+			this.accountNumber.AssignValue(value);
 		}
 
 		public void SetCreditLimit(string value)
@@ -1276,7 +1276,7 @@ namespace App.Transactions
 
 		public void SetNotes(string value)
 		{
-			this.notes.Q(value);
+			this.notes.AssignValue(value);
 		}
 
 		public void SetAdditionalContactRefCount(int count)
@@ -1359,9 +1359,9 @@ namespace App.Transactions
 			// The prefill account list is emptied before reading so values from a previous
 			// response do not survive into this one.
 			this.prefillAccountRefs.EnsureCount(0);
-			this.prefillAccountRefs.e(response);
-			this.additionalContactRefs.e(response);
-			this.contactsRet.e(response);
+			this.prefillAccountRefs.ParseLines(response);
+			this.additionalContactRefs.ParseLines(response);
+			this.contactsRet.ParseLines(response);
 			base.OnParsed(response);
 		}
 
@@ -1545,9 +1545,9 @@ namespace App.Transactions
 
 		public VendorCredit(object eventSink, object context) : base(context)
 		{
-			if (eventSink is JkU)
+			if (eventSink is IDataReceiver)
 			{
-				base.Events = (JkU)eventSink;
+				base.Events = (IDataReceiver)eventSink;
 			}
 			this.ResetState();
 		}
@@ -1556,7 +1556,7 @@ namespace App.Transactions
 		{
 			// A vendor credit must carry at least one item or expense line, except in mode 1,
 			// where the check is skipped.
-			if ((this.ItemLines.a() == null || this.ItemLines.a().L() == 0) && (this.ExpenseLines.a() == null || this.ExpenseLines.a().L() == 0) && mode != 1)
+			if ((this.ItemLines.GetLines() == null || this.ItemLines.GetLines().L() == 0) && (this.ExpenseLines.GetLines() == null || this.ExpenseLines.GetLines().L() == 0) && mode != 1)
 			{
 				throw new QbStatus(999, "You must include Items or Expenses in a Vendor Credit.");
 			}
@@ -1565,7 +1565,7 @@ namespace App.Transactions
 
 		public NativeList AddOpenXml()
 		{
-			return base.LinkedTxns.a();
+			return base.LinkedTxns.GetLines();
 		}
 
 		protected internal override void ThrowUpdateUnsupported()
@@ -1577,15 +1577,15 @@ namespace App.Transactions
 		}
 	}
 
-	internal sealed class WordBuffer
+	internal sealed class WordList
 	{
-		public string[] Words;
+		public string[] Items;
 
 		public int Count;
 
-		internal WordBuffer()
+		internal WordList()
 		{
-			this.Words = new string[10];
+			this.Items = new string[10];
 			this.Count = 0;
 		}
 
@@ -1595,7 +1595,7 @@ namespace App.Transactions
 		/// </summary>
 		internal void Add(string word)
 		{
-			this.Words[this.Count] = word;
+			this.Items[this.Count] = word;
 			if (this.Count < 9)
 			{
 				this.Count++;
@@ -1608,11 +1608,11 @@ namespace App.Transactions
 		/// </summary>
 		internal string Join(int first, int last)
 		{
-			string text = this.Words[first];
+			string text = this.Items[first];
 			while (first < last)
 			{
 				first++;
-				text = text + " " + this.Words[first];
+				text = text + " " + this.Items[first];
 			}
 			return text;
 		}

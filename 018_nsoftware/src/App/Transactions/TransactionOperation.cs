@@ -146,14 +146,14 @@ namespace App.Transactions
 			if (node.IsNamed("ExchangeRate"))
 			{
 				if (node.IsQuery())
-					return this.ExchangeRate.GetRateText();
+					return this.ExchangeRate.GetRate();
 
-				this.ExchangeRate.SetRateText(node.GetValue());
+				this.ExchangeRate.AssignRate(node.GetValue());
 				// Setting ExchangeRate also copies the same text into ExchangeRateText when that
 				// field exists.
 				if (this.ExchangeRateText != null)
 				{
-					this.ExchangeRateText.SetText(node.GetValue());
+					this.ExchangeRateText.AssignValue(node.GetValue());
 				}
 				return "";
 			}

@@ -25,22 +25,22 @@ namespace App.Transactions
     
     public string GetRequestXml()
     {
-      return APAccountRef.n();
+      return APAccountRef.GetFullName();
     }
     
     public string AddOpenXml()
     {
-      return APAccountRef.t();
+      return APAccountRef.GetListId();
     }
     
     public string GetRequestMode()
     {
-      return VendorRef.n();
+      return VendorRef.GetFullName();
     }
     
     public string IsDebugTrace()
     {
-      return VendorRef.t();
+      return VendorRef.GetListId();
     }
     
     public void SetAPAccountFullName(string value)

@@ -313,7 +313,7 @@ namespace App.Transactions {
 					requiredType = 2;
 				if ( this.qbxmlVersion.Length == 0 ) // default to 2.0
 					requiredType = 2;
-				if ( currentType < requiredType )
+				if ( currentType == requiredType )
 					return;
 				if ( this.processor != null ) // Close the old RP object.
 					CloseSession();

@@ -899,30 +899,30 @@ namespace App.Transactions {
 			throw new QbStatus(104, "Bad value for enumerated field AutoApply.");
 			} 
 		}
-		public string IsQbposMode() { return TransactionId.f(); }
-		public string GetRefNumber() { return RefNumber.f(); }
-		public string SendQuery() { return TransactionDate.f(); }
-		public string GetRequestMode() { return Customer.n(); }
-		public string GetQbxmlVersion() { return Customer.t(); }
-		public string GetRootElementName() { return ArAccount.n(); }
-		public string GetMessageFooter() { return ArAccount.t(); }
-		public string IsBuildingRequest() { return Memo.f(); }
+		public string IsQbposMode() { return TransactionId.GetText(); }
+		public string GetRefNumber() { return RefNumber.GetText(); }
+		public string SendQuery() { return TransactionDate.GetText(); }
+		public string GetRequestMode() { return Customer.GetFullName(); }
+		public string GetQbxmlVersion() { return Customer.GetListId(); }
+		public string GetRootElementName() { return ArAccount.GetFullName(); }
+		public string GetMessageFooter() { return ArAccount.GetListId(); }
+		public string IsBuildingRequest() { return Memo.GetText(); }
 		public string GetConnectionString() { return Amount.GetOwner(); }
-		public string GetDocumentText() { return DepositToAccount.n(); }
-		public string AddCloseXml() { return DepositToAccount.t(); }
-		public string ParseConnectionString() { return PaymentMethod.n(); }
-		public string GetPaymentMethodFullName() { return PaymentMethod.t(); }
+		public string GetDocumentText() { return DepositToAccount.GetFullName(); }
+		public string AddCloseXml() { return DepositToAccount.GetListId(); }
+		public string ParseConnectionString() { return PaymentMethod.GetFullName(); }
+		public string GetPaymentMethodFullName() { return PaymentMethod.GetListId(); }
 		public string GetUnusedPayment() { return UnusedPayment.GetOwner(); }
 		public string GetCreditCardTxnInfo() { return CreditCardTxnInfo.GetFormattedValue(); }
 		public NativeList GetAppliedTo() { return AppliedTo.GetLines(); }
-		public void SetRefNumber(string value) { RefNumber.TE(value); }
-		public void NoOp(string value) { TransactionDate.TE(value); }
+		public void SetRefNumber(string value) { RefNumber.AssignValue(value); }
+		public void NoOp(string value) { TransactionDate.AssignValue(value); }
 		public void SetCustomerId(string value) { Customer.b(value); }
 		public void SetCustomerFullName(string value) { Customer.SetIncludeMode(value); }
 		public void FindFieldIndex(string value) { ArAccount.b(value); }
 		public void ParseDataExt(string value) { ArAccount.SetIncludeMode(value); }
-		public void SetMemo(string value) { Memo.Q(value); }
-		public void SetAmount(string value) { Amount.G(value); }
+		public void SetMemo(string value) { Memo.AssignValue(value); }
+		public void SetAmount(string value) { Amount.ParseAmount(value); }
 		public void SetDepositToAccountId(string value) { DepositToAccount.b(value); }
 		public void SetDepositToAccountFullName(string value) { DepositToAccount.SetIncludeMode(value); }
 		public void SetPaymentMethodId(string value) { PaymentMethod.b(value); }

@@ -108,7 +108,7 @@ namespace App.Transactions
 		/// <returns> The address. </returns>
 		public string OwnerAllowsRead()
 		{
-			return addressField.f();
+			return addressField.GetText();
 		}
 
 		/// <summary>
@@ -135,7 +135,7 @@ namespace App.Transactions
 		/// <returns> The name. </returns>
 		public string GetNameOnCard()
 		{
-			return nameOnCardField.f();
+			return nameOnCardField.GetText();
 		}
 
 		/// <summary>
@@ -144,7 +144,7 @@ namespace App.Transactions
 		/// <returns> The card number. </returns>
 		public string GetCardNumber()
 		{
-			return cardNumberField.f();
+			return cardNumberField.GetText();
 		}
 
 		/// <summary>
@@ -153,7 +153,7 @@ namespace App.Transactions
 		/// <returns> The postal code for the billing address. </returns>
 		public string OwnerAllowsQuery()
 		{
-			return postalCodeField.f();
+			return postalCodeField.GetText();
 		}
 
 		/// <summary>
@@ -161,7 +161,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetAddress(string value)
 		{
-			addressField.Q(value);
+			addressField.AssignValue(value);
 		}
 
 		/// <summary>
@@ -169,7 +169,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetLevel(int value)
 		{
-			expirationMonthField.Tr(value);
+			expirationMonthField.IncludeAndSet(value);
 		}
 
 		/// <summary>
@@ -177,7 +177,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetExpirationYear(int value)
 		{
-			expirationYearField.Tr(value);
+			expirationYearField.IncludeAndSet(value);
 		}
 
 		/// <summary>
@@ -185,7 +185,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetAlternateValue(string value)
 		{
-			nameOnCardField.Q(value);
+			nameOnCardField.AssignValue(value);
 		}
 
 		/// <summary>
@@ -193,7 +193,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetRequiredVersion(string value)
 		{
-			cardNumberField.Q(value);
+			cardNumberField.AssignValue(value);
 		}
 
 		/// <summary>
@@ -201,7 +201,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetCachedValue(string value)
 		{
-			postalCodeField.Q(value);
+			postalCodeField.AssignValue(value);
 		}
 	}
 
@@ -234,8 +234,8 @@ namespace App.Transactions
 
 		public ListRecord(object listener, object connection) : base(connection)
 		{
-			if (listener is JkL)
-				Events = (JkL)listener;
+			if (listener is IDataReceiver)
+				Events = (IDataReceiver)listener;
 			ResetState();
 		}
 
@@ -379,7 +379,7 @@ namespace App.Transactions
 		/// </summary>
 		public string GetSalesRepName()
 		{
-			return salesRepEntityField.n();
+			return salesRepEntityField.GetFullName();
 		}
 
 		/// <summary>
@@ -388,7 +388,7 @@ namespace App.Transactions
 		/// </summary>
 		public string AddCloseXml()
 		{
-			return salesRepEntityField.t();
+			return salesRepEntityField.GetListId();
 		}
 
 		/// <summary>
@@ -404,7 +404,7 @@ namespace App.Transactions
 		/// </summary>
 		public string ThrowHttpUnavailable()
 		{
-			return descriptionField.f();
+			return descriptionField.GetText();
 		}
 
 		/// <summary>
@@ -412,7 +412,7 @@ namespace App.Transactions
 		/// </summary>
 		public string GetWageType()
 		{
-			return wageTypeField.f();
+			return wageTypeField.GetText();
 		}
 
 		/// <summary>
@@ -420,7 +420,7 @@ namespace App.Transactions
 		/// </summary>
 		public string GetConnectionMode()
 		{
-			return expenseAccountField.n();
+			return expenseAccountField.GetFullName();
 		}
 
 		/// <summary>
@@ -430,7 +430,7 @@ namespace App.Transactions
 		/// </summary>
 		public string GetMessageFooter()
 		{
-			return expenseAccountField.t();
+			return expenseAccountField.GetListId();
 		}
 
 		/// <summary>
@@ -439,7 +439,7 @@ namespace App.Transactions
 		/// </summary>
 		public string GetDiscountPercent()
 		{
-			return discountPercentField.j();
+			return discountPercentField.GetRate();
 		}
 
 		/// <summary>
@@ -465,7 +465,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetIsActive(bool value)
 		{
-			isActiveField.V(value);
+			isActiveField.IncludeAndSet(value);
 		}
 
 		/// <summary>
@@ -492,8 +492,8 @@ namespace App.Transactions
 		{
 			// Writes both fields, so the name reads back the same whether or not the list type is
 			// SalesRep.
-			initialField.TE(value);
-			nameField.TE(value);
+			initialField.AssignValue(value);
+			nameField.AssignValue(value);
 		}
 
 		/// <summary>
@@ -517,7 +517,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetIsTaxable(bool value)
 		{
-			isTaxableField.V(value);
+			isTaxableField.IncludeAndSet(value);
 		}
 
 		/// <summary>
@@ -525,7 +525,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetDescription(string value)
 		{
-			descriptionField.TE(value);
+			descriptionField.AssignValue(value);
 		}
 
 		/// <summary>
@@ -533,7 +533,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetWageType(string value)
 		{
-			wageTypeField.TE(value);
+			wageTypeField.AssignValue(value);
 		}
 
 		/// <summary>
@@ -571,7 +571,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetDueDay(int value)
 		{
-			dueDayField.Tr(value);
+			dueDayField.IncludeAndSet(value);
 		}
 
 		/// <summary>
@@ -580,7 +580,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetDiscountDay(int value)
 		{
-			discountDayField.Tr(value);
+			discountDayField.IncludeAndSet(value);
 		}
 
 		/// <summary>
@@ -589,7 +589,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetDiscountPercent(string value)
 		{
-			discountPercentField.P(value);
+			discountPercentField.AssignRate(value);
 		}
 
 		/// <summary>
@@ -597,7 +597,7 @@ namespace App.Transactions
 		/// </summary>
 		public string IsBuildingRequest()
 		{
-			return listIdField.f();
+			return listIdField.GetText();
 		}
 
 		/// <summary>
@@ -613,7 +613,7 @@ namespace App.Transactions
 		/// </summary>
 		public string GetRequestXml()
 		{
-			return parentField.t();
+			return parentField.GetListId();
 		}
 
 		/// <summary>
@@ -621,7 +621,7 @@ namespace App.Transactions
 		/// </summary>
 		public string GetConnectionString()
 		{
-			return parentField.n();
+			return parentField.GetFullName();
 		}
 
 		/// <summary>
@@ -632,9 +632,9 @@ namespace App.Transactions
 			// For the SalesRep type (8) the display name comes from the Initial field, matching
 			// how SetDisplayName writes both fields.
 			if (ModCloseXml() == 8)
-				return initialField.f();
+				return initialField.GetText();
 			else
-				return nameField.f();
+				return nameField.GetText();
 		}
 
 		internal override string ObjectName()
@@ -839,8 +839,8 @@ namespace App.Transactions
 
 		public QueryRequest(object listener, object connection) : base(connection)
 		{
-			if (listener is IConnectionListener)
-				Events = (IConnectionListener)listener;
+			if (listener is IDataReceiver)
+				Events = (IDataReceiver)listener;
 			ResetState();
 		}
 

@@ -36,7 +36,7 @@ Children[ChildCount++] = contactValue;
  **/
 public string OwnerAllowsWrite()
 {
-	return contactName.GetValue();
+	return contactName.GetText();
 }
 /**
  * <p>The contact's name as a string.</p>
@@ -50,7 +50,7 @@ public void SetContactName(string value)
  **/
 public string GetDefaultMode()
 {
-	return contactValue.GetValue();
+	return contactValue.GetText();
 }
 /**
  * <p>The contact's value as a string.</p>
@@ -348,11 +348,11 @@ return "</LinkToTxn>";
 }
 public string GetTxnId()
 {
-	return txnId.GetValue();
+	return txnId.GetText();
 }
 public string GetTxnLineId()
 {
-	return txnLineId.GetValue();
+	return txnLineId.GetText();
 }
 public void SetTxnId(string value)
 {
@@ -438,7 +438,7 @@ public string GetValue(int index)
 {
 	if (index < Lines.Count())
 	{
-		return ((TextField)Lines.Get(index)).GetValue();
+		return ((TextField)Lines.Get(index)).GetText();
 	}
 	else
 	{
@@ -523,12 +523,12 @@ public string GetValue(int index)
 {
 	// Any index at or past the end reads as an empty string; a negative index is not checked here.
 	if (index >= Lines.Count()) return "";
-	return ((ReferenceField)Lines.Get(index)).GetRefValue();
+	return ((ReferenceField)Lines.Get(index)).GetListId();
 }
 public string GetName(int index)
 {
 	if (index >= Lines.Count()) return "";
-	return ((ReferenceField)Lines.Get(index)).GetRefName();
+	return ((ReferenceField)Lines.Get(index)).GetFullName();
 }
 public void SetName(int index, string value)
 {
@@ -544,7 +544,7 @@ public void SetValue(int index, string value)
 	{
 		EnsureCount(index + 1);
 	}
-	((ReferenceField)Lines.Get(index)).SetRefValue(value);
+	((ReferenceField)Lines.Get(index)).b(value);
 }
 public void EnsureCount(int count)
 {
@@ -593,12 +593,12 @@ prefixField = prefix;
 internal   string   BuildFullValue()
 {
 string full;
-if (!idField.GetValue().Equals("")) return idField.GetValue();
+if (!idField.GetText().Equals("")) return idField.GetText();
 full = ""; 
-if (!prefixField.GetValue().Equals("")) full = full + prefixField.GetValue() + " ";
-if (!typeField.GetValue().Equals("")) full = full + typeField.GetValue() + " ";
-if (!numberField.GetValue().Equals("")) full = full + numberField.GetValue() + " ";
-full += textField.GetValue(); 
+if (!prefixField.GetText().Equals("")) full = full + prefixField.GetText() + " ";
+if (!typeField.GetText().Equals("")) full = full + typeField.GetText() + " ";
+if (!numberField.GetText().Equals("")) full = full + numberField.GetText() + " ";
+full += textField.GetText(); 
 return full;
 }
 internal   void   ParseFrom(string value)
@@ -607,21 +607,21 @@ ValueParser parser = new ValueParser();
 // A null or empty input clears all five parts rather than parsing.
 if (value == null || value.Length == 0)
 {
-idField.LoadValue("");
-prefixField.LoadValue("");
-typeField.LoadValue("");
-numberField.LoadValue("");
-textField.LoadValue("");
+idField.AssignValue("");
+prefixField.AssignValue("");
+typeField.AssignValue("");
+numberField.AssignValue("");
+textField.AssignValue("");
 }
 else
 {
 // The parse result is not checked; whatever parts the parser holds are loaded.
 bool parsed = parser.Parse(value);
-idField.LoadValue(parser.GetId());
-prefixField.LoadValue(parser.GetPrefix());
-typeField.LoadValue(parser.GetTypeValue());
-numberField.LoadValue(parser.GetNumber());
-textField.LoadValue(parser.GetText());
+idField.AssignValue(parser.GetFullName());
+prefixField.AssignValue(parser.GetPrefix());
+typeField.AssignValue(parser.GetFirstName());
+numberField.AssignValue(parser.GetMiddleName());
+textField.AssignValue(parser.GetLastName());
 }
 // Without an ID, level 2 is applied to the parts only when the type field's level is non-zero;
 // with an ID, level 1 is set on the parts. The ID field's own level is left unchanged.

@@ -150,20 +150,20 @@ public bool GetConnectionString()
 return ClearExpenseLines.GetDefaultMode();
 }
 public void SetTxnDate(string value) {
-TxnDate.SetText(value);
+TxnDate.AssignValue(value);
 }
 public void SetMemo(string value) {
-Memo.SetText
+Memo.AssignValue
 (value);
 }
 public void SetRefNumber(string value) {
-RefNumber.SetText(value);
+RefNumber.AssignValue(value);
 }
 public void SetClearItemLines(bool value) {
-ClearItemLines.SetFlagValue(value);
+ClearItemLines.SetFlag(value);
 }
 public void SetClearExpenseLines(bool value) {
-ClearExpenseLines.SetFlagValue(value);
+ClearExpenseLines.SetFlag(value);
 }
 /// <summary>
 /// With no item-line collection, clearing is reported as false whatever the flag holds.

@@ -22,7 +22,7 @@ namespace nsoftware.ZenviRio {
     public delegate void OnWarningHandler(object sender, VendorWarningEventArgs e);
 
     // Object that implements the component logic.
-    private App.Transactions.VendorRequest obj;
+    private App.Transactions.Vendor obj;
     /// <summary>
     /// A single lock object is shared with obj and with every event wait. Event marshalling and
     /// request processing synchronize on it.
@@ -77,7 +77,7 @@ namespace nsoftware.ZenviRio {
       }
       try {
         syncObj = new object();
-        obj = new App.Transactions.VendorRequest(this, syncObj);
+        obj = new App.Transactions.Vendor(this, syncObj);
         obj.SetAccountNumber(""); // AccountNumber
         obj.SetAddress(""); // Address
         obj.LoadCertificateFile(""); // AltContactName

@@ -1058,7 +1058,7 @@ private void ReportEventError(EngineException ce) {
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
   [Category("SNMPMgr")]
   [Description("Instructs the component to unconditionally accept the server certificate that matches the supplied certificate.")]
-  [Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
+  [Editor("nsoftware.DraviNix.CertificateUITypeEditor", typeof(System.Drawing.Design.UITypeEditor))]
   public Certificate SSLAcceptServerCert {
     // Each read wraps the engine certificate in a new Certificate object. A null engine
     // certificate gives null rather than an empty wrapper.
@@ -1096,7 +1096,7 @@ private void ReportEventError(EngineException ce) {
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
   [Category("SNMPMgr")]
   [Description("The certificate to be used during Secure Sockets Layer (SSL) negotiation.")]
-  [Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
+  [Editor("nsoftware.DraviNix.CertificateUITypeEditor", typeof(System.Drawing.Design.UITypeEditor))]
   public Certificate SSLCert {
     get { try { Records.Certificate2 retVal = obj.GetServerCertificate(); return retVal == null ? null : new Certificate(retVal); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
     set { try { obj.SetServerCertificate(value == null ? null : value.Unwrap()); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
@@ -1339,6 +1339,7 @@ private void ReportEventError(EngineException ce) {
 }
 }
 
+#if DRAVINIX_EXCEPTION_SECOND_COPY // DraviNixException.cs holds the copy that is built
 namespace nsoftware.DraviNix {
   using System;
   using System.Security.Permissions;
@@ -1390,6 +1391,7 @@ namespace nsoftware.DraviNix {
 
   }
 }
+#endif
 namespace nsoftware.DraviNix {
 using System;
 

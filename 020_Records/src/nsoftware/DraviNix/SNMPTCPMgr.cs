@@ -1446,7 +1446,7 @@ try {
   //</summary>
   [Browsable(true)]
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-  [Editor(typeof(nsoftware.DraviNix.CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
+  [Editor("nsoftware.DraviNix.CertificateUITypeEditor", typeof(System.Drawing.Design.UITypeEditor))]
   [Category("SNMPTCPMgr")]
   [Description("Instructs the component to unconditionally accept the server certificate that matches the supplied certificate.")]
   public Certificate SSLAcceptServerCert {
@@ -1497,7 +1497,7 @@ try {
   //</summary>
   [Browsable(true)]
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-  [Editor(typeof(nsoftware.DraviNix.CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
+  [Editor("nsoftware.DraviNix.CertificateUITypeEditor", typeof(System.Drawing.Design.UITypeEditor))]
   [Category("SNMPTCPMgr")]
   [Description("The certificate to be used during Secure Sockets Layer (SSL) negotiation.")]
   public Certificate SSLCert {

@@ -1345,7 +1345,7 @@ return null;
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
     [Category("SNMPTCPTrapMgr")]
     [Browsable(true)]
-    [Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
+    [Editor("nsoftware.DraviNix.CertificateUITypeEditor", typeof(System.Drawing.Design.UITypeEditor))]
     public Certificate SSLCert
     {
       get

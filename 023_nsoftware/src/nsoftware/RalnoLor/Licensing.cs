@@ -70,6 +70,14 @@ namespace nsoftware.RalnoLor {
       code = e.GetCode();
     }
 
+    internal RalnoLorException(Archiving.ArchiveException e) : base(e.Message, e) {
+      code = e.mD();
+    }
+
+    internal RalnoLorException(nsoftware.core.CoreException e) : base(e.Message, e) {
+      code = e.Code;
+    }
+
     internal RalnoLorException(Archiving.ArchiveException2 e, string component) : base(component + ": " + e.GetDescription(), e) {
       code = e.GetCode();
     }

@@ -338,7 +338,7 @@ namespace nsoftware.core
                 ipz60c fallback = ipz60c.a("00000000");
                 return fallback;
             }
-            ipz60g.a(hostBytes, 0, buffer, 1, hostBytes.Length);
+            j2cs.ipz60g.a(hostBytes, 0, buffer, 1, hostBytes.Length);
             buffer[0] = 0x41;
             byte[] key = System.Text.Encoding.ASCII.GetBytes("KEY-PLACEHOLDER!");
             byte[] digest = b(buffer, new byte[0], key);

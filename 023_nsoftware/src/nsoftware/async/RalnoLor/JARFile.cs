@@ -162,7 +162,7 @@ public class JARFile : System.ICloneable, System.IDisposable, Archiving.IDescrip
       try {
         // Text is decoded with the entry's own encoding, so reading InputData after setting
         // InputDataB gives the bytes as seen through that encoding.
-        return Archiving.TextCodec.Decode(obj.GetInputData(), obj.GetEncoding());
+        return Archiving.TextCodec2.Decode(obj.GetInputData(), obj.GetEncoding());
       }catch(Archiving.ArchiveException ex){
         throw new RalnoLorException(ex);
       }
@@ -172,7 +172,7 @@ public class JARFile : System.ICloneable, System.IDisposable, Archiving.IDescrip
       try {
         // The string is encoded with the entry's current encoding and stored as the same input
         // data that InputDataB exposes, so the two properties overwrite each other.
-        obj.SetInputData(Archiving.TextCodec.Encode(value, obj.GetEncoding()));
+        obj.SetInputData(Archiving.TextCodec2.Encode(value, obj.GetEncoding()));
       }catch(Archiving.ArchiveException ex){
         throw new RalnoLorException(ex);
       }

@@ -9,7 +9,7 @@ namespace nsoftware.@async.RalnoLor {
 		/// <summary>
 		/// Decoded with Charset on every read. DataB hands out the internal array itself.
 		/// </summary>
-		public string Data { get { return TextCodec.Decode (DataB, Charset); } }
+		public string Data { get { return TextCodec2.Decode (DataB, Charset); } }
 
 	} // ZipStreamDecompressedDataEventArgs
 }

@@ -1,0 +1,25 @@
+using System.Text.RegularExpressions;
+
+namespace CertificateTools {
+	// Absent regular expression wrapper, written from its callers: a compiled pattern whose Match gives a
+	// DirEntryFields cursor over the matches, and a static Replace.
+	internal class RegexHelper {
+		private readonly Regex regex;
+
+		public RegexHelper(string pattern) { regex = new Regex(pattern); }
+
+		public DirEntryFields Match(string input) { return new DirEntryFields(regex.Match(input)); }
+		public static string Replace(string input, string pattern, string replacement) { return Regex.Replace(input, pattern, replacement); }
+	}
+
+	// Absent match cursor, written from its callers: the current match's groups, and a step to the next.
+	internal class DirEntryFields {
+		private Match match;
+
+		public DirEntryFields(Match match) { this.match = match; }
+
+		public bool Success() { return match.Success; }
+		public string Group(int index) { return match.Groups[index].Value; }
+		public bool NextMatch() { match = match.NextMatch(); return match.Success; }
+	}
+}

@@ -1,0 +1,48 @@
+using System.Security.Cryptography.X509Certificates;
+using IRP.Common;
+using IRP.Common.Enumerator;
+using SBPKCS10;
+using SBX509;
+
+namespace IRP.Clients
+{
+	/// <summary>
+	/// Absent from the first commit: the in-memory storage of the certificate requests the app generates, written from
+	/// its callers. GenerateCSR generates the key pair and request through SecureBlackbox's TElCertificateRequest
+	/// (RSA or ECDSA by the certificate type, SHA-256), which checks the SecureBlackbox licence first.
+	/// </summary>
+	public class MemoryCertStorage
+	{
+		private const int PublicKeyAlgorithmRSA = 0;
+		private const int PublicKeyAlgorithmECDSA = 21;
+		private const int SignatureAlgorithmSHA256RSA = 28;
+		private const int SignatureAlgorithmSHA256ECDSA = 71;
+
+		private readonly List<TElCertificateRequest> _requests = new List<TElCertificateRequest>();
+
+		public TElCertificateRequest GenerateCSR(User user, int keyBits, string dnsName, CertificateType certificateType, string deviceId)
+		{
+			var request = new TElCertificateRequest();
+			bool ecc = certificateType == CertificateType.ECC;
+			request.Generate(ecc ? PublicKeyAlgorithmECDSA : PublicKeyAlgorithmRSA, ecc ? 256 : keyBits,
+				ecc ? SignatureAlgorithmSHA256ECDSA : SignatureAlgorithmSHA256RSA);
+			_requests.Add(request);
+			return request;
+		}
+	}
+
+	public static class CertificateRequestExtensions
+	{
+		/// <summary>The issued certificate joined to the private key of the request it answers.</summary>
+		public static X509Certificate2 ReassociateCertificate(this TElCertificateRequest request, TElX509Certificate certificate, string password)
+		{
+			X509Certificate2 cert = X509CertificateLoader.LoadCertificate(certificate.CertificateBinary);
+			return request.PrivateKey switch
+			{
+				System.Security.Cryptography.RSA rsa => cert.CopyWithPrivateKey(rsa),
+				System.Security.Cryptography.ECDsa ec => cert.CopyWithPrivateKey(ec),
+				_ => cert
+			};
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace ibe160C {
+    // Input file stream of the engines.
+    internal sealed class Kl : Cl {
+        public Kl(string path) : base(new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read)) {
+        }
+
+        public Kl(OE file) : this(file.ww()) {
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace ibe160C {
+    // Checks a certificate against the CA certificates given (paths or Base64/PEM texts).
+    internal sealed class Kx {
+        private CI authorities = new CI();
+
+        /// <summary>Sets the CA certificates.</summary>
+        public void K(CI certificates) { authorities = certificates ?? new CI(); }
+
+        /// <summary>0 when the certificate chains to one of the CA certificates (or none were given), else an error code.</summary>
+        public int U(nq cert) {
+            if (cert == null || cert.Cert() == null) return 1;
+            if (authorities.j() == 0) return 0;
+            for (int i = 0; i < authorities.j(); i++) {
+                try {
+                    object item = authorities.q(i);
+                    nq ca = item as nq ?? new nq(7, item.ToString(), "", "*");
+                    if (CJ.i(cert.pm(), ca.pm())) return 0;
+                } catch (System.Exception) {
+                }
+            }
+            return 2;
+        }
+    }
+}

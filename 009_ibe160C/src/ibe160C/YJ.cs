@@ -1,0 +1,5 @@
+namespace ibe160C {
+    // Marks the profile store engine.
+    internal interface YJ {
+    }
+}

@@ -1,0 +1,148 @@
+namespace ibe160C {
+    // One XML element: name, attributes (bbs, of qx), text, child elements, and where it stands in
+    // the source text (bbv start tag, bbx content start, bby content end, bbw end).
+    internal sealed class qO {
+        private string name;
+        private CI children = new CI();
+        private qO parent;
+        private string path = "";
+
+        /// <summary>The element's text.</summary>
+        public string bbu = "";
+
+        /// <summary>Attributes (qx).</summary>
+        public CI bbs = new CI();
+        /// <summary>Namespace declarations on the element (qK).</summary>
+        public CI bbt = new CI();
+        public int bbv, bbw, bbx, bby;
+
+        public qO(string name) {
+            this.name = name ?? "";
+        }
+
+        /// <summary>An element with its parent, prefix, local name, namespace, name, attributes, children and source offsets.</summary>
+        public qO(qO parent, string prefix, string localName, string ns, string name, CI attributes, CI children, int start, int end) {
+            this.name = name ?? localName ?? "";
+            if (attributes != null) bbs = attributes;
+            if (!string.IsNullOrEmpty(prefix) && !string.IsNullOrEmpty(ns)) bbt.Add(new qK(prefix, ns));
+            bbv = start;
+            bbw = end;
+            if (children != null) foreach (object child in children) y((qO)child);
+            if (parent != null) parent.y(this);
+        }
+
+        /// <summary>The name without its prefix.</summary>
+        public static string Local(string name) {
+            int colon = name.IndexOf(':');
+            return colon < 0 ? name : name.Substring(colon + 1);
+        }
+
+        /// <summary>The element's name as written.</summary>
+        public string j() { return name; }
+
+        /// <summary>The element's text.</summary>
+        public string QX() { return bbu; }
+
+        /// <summary>Sets the element's text.</summary>
+        public void QX(string value) { bbu = value ?? ""; }
+
+        /// <summary>Number of child elements.</summary>
+        public int T() { return children.j(); }
+
+        /// <summary>Child element i; null when there is none.</summary>
+        public qO d(int i) { return i >= 0 && i < children.j() ? (qO)children.q(i) : null; }
+
+        /// <summary>The first child element with the local name; null when none.</summary>
+        public qO v(string localName) {
+            for (int i = 0; i < children.j(); i++) if (((qO)children.q(i)).q(localName)) return (qO)children.q(i);
+            return null;
+        }
+
+        /// <summary>Whether the element's local name (or whole name) is the one given.</summary>
+        public bool q(string localName) { return name == localName || Local(name) == localName; }
+
+        /// <summary>Appends a child element.</summary>
+        public void y(qO child) {
+            if (child == null) return;
+            child.parent = this;
+            child.path = path + "/" + Local(child.name) + "[" + (Count(Local(child.name)) + 1) + "]";
+            children.Add(child);
+        }
+
+        private int Count(string localName) {
+            int count = 0;
+            for (int i = 0; i < children.j(); i++) if (((qO)children.q(i)).q(localName)) count++;
+            return count;
+        }
+
+        /// <summary>The element's local name.</summary>
+        public string o() { return Local(name); }
+
+        /// <summary>The first child element; null when none.</summary>
+        public qO m() { return d(0); }
+
+        /// <summary>The next sibling element; null when none.</summary>
+        public qO H() {
+            if (parent == null) return null;
+            int index = parent.children.IndexOf(this);
+            return parent.d(index + 1);
+        }
+
+        /// <summary>The element at the relative path of local names ("a/b"); null when none.</summary>
+        public qO K(string path) {
+            return H(new OJ(path, "/"));
+        }
+
+        /// <summary>The element at the relative path the tokenizer gives; null when none.</summary>
+        public qO H(OJ path) {
+            qO node = this;
+            while (node != null && path.K()) node = node.v(path.H());
+            return node;
+        }
+
+        /// <summary>The parent element; null for the root.</summary>
+        public qO l() { return parent; }
+
+        /// <summary>The element's path from the root ("/Envelope[1]/Header[1]").</summary>
+        public string v() { return path; }
+
+        /// <summary>Sets the element's path (the root's).</summary>
+        internal void Path(string value) { path = value; }
+
+        /// <summary>The element's namespace prefix.</summary>
+        public string n() {
+            int colon = name.IndexOf(':');
+            return colon < 0 ? "" : name.Substring(0, colon);
+        }
+
+        /// <summary>The element's namespace URI (declared on it or an ancestor).</summary>
+        public string A() {
+            string prefix = n();
+            for (qO node = this; node != null; node = node.parent) {
+                for (int i = 0; i < node.bbt.j(); i++) if (((qK)node.bbt.q(i)).S() == prefix) return ((qK)node.bbt.q(i)).x();
+            }
+            return "";
+        }
+
+        /// <summary>Value of the attribute with the local name; null when absent.</summary>
+        public string Attribute(string localName) {
+            for (int i = 0; i < bbs.j(); i++) if (((qx)bbs.q(i)).l(localName)) return ((qx)bbs.q(i)).G();
+            return null;
+        }
+
+        /// <summary>The element written as XML.</summary>
+        public string Xml() {
+            System.Text.StringBuilder xml = new System.Text.StringBuilder();
+            xml.Append('<').Append(name);
+            for (int i = 0; i < bbt.j(); i++) {
+                qK ns = (qK)bbt.q(i);
+                xml.Append(ns.S().Length == 0 ? " xmlns" : " xmlns:" + ns.S()).Append("=\"").Append(System.Security.SecurityElement.Escape(ns.x())).Append('"');
+            }
+            for (int i = 0; i < bbs.j(); i++) xml.Append(' ').Append(((qx)bbs.q(i)).v()).Append("=\"").Append(System.Security.SecurityElement.Escape(((qx)bbs.q(i)).G())).Append('"');
+            if (children.j() == 0 && bbu.Length == 0) return xml.Append("/>").ToString();
+            xml.Append('>').Append(System.Security.SecurityElement.Escape(bbu));
+            for (int i = 0; i < children.j(); i++) xml.Append(((qO)children.q(i)).Xml());
+            return xml.Append("</").Append(name).Append('>').ToString();
+        }
+    }
+}

@@ -1,0 +1,92 @@
+namespace ibe160C {
+    // XML writer of the engines: declaration, elements (declaring their namespace), attributes,
+    // raw XML, written to a stream.
+    internal sealed class qd {
+        private Cl output;
+        private System.Text.StringBuilder xml = new System.Text.StringBuilder();
+        private System.Collections.Generic.Stack<string> open = new System.Collections.Generic.Stack<string>();
+        private System.Collections.Generic.Stack<System.Collections.Generic.HashSet<string>> declared = new System.Collections.Generic.Stack<System.Collections.Generic.HashSet<string>>();
+        private bool tagOpen;
+        private string charset = "utf-8";
+        private string indent = "";
+
+        public qd(object owner, object context) {
+        }
+
+        /// <summary>Sets the character set the XML is written in ("" keeps UTF-8).</summary>
+        public void K(string value) { if (!string.IsNullOrEmpty(value)) charset = value; }
+
+        /// <summary>Sets the indent text ("" for none).</summary>
+        public void x(string value) { indent = value ?? ""; }
+
+        /// <summary>Sets the stream to write to.</summary>
+        public void m(Cl stream) { output = stream; xml.Length = 0; open.Clear(); declared.Clear(); tagOpen = false; }
+
+        /// <summary>Writes the XML declaration.</summary>
+        public void D(string version, bool withEncoding, bool standalone) {
+            xml.Append("<?xml version=\"").Append(version).Append('"');
+            if (withEncoding) xml.Append(" encoding=\"").Append(charset).Append('"');
+            if (standalone) xml.Append(" standalone=\"yes\"");
+            xml.Append("?>");
+        }
+
+        private void CloseTag() {
+            if (tagOpen) { xml.Append('>'); tagOpen = false; }
+        }
+
+        private bool Declared(string prefix) {
+            foreach (System.Collections.Generic.HashSet<string> scope in declared) if (scope.Contains(prefix)) return true;
+            return false;
+        }
+
+        /// <summary>Starts an element; its prefix is declared for the namespace when not declared yet.</summary>
+        public void T(string name, string ns) {
+            CloseTag();
+            xml.Append('<').Append(name);
+            System.Collections.Generic.HashSet<string> scope = new System.Collections.Generic.HashSet<string>();
+            int colon = name.IndexOf(':');
+            string prefix = colon < 0 ? "" : name.Substring(0, colon);
+            if (!string.IsNullOrEmpty(ns) && !Declared(prefix)) {
+                xml.Append(prefix.Length == 0 ? " xmlns" : " xmlns:" + prefix).Append("=\"").Append(System.Security.SecurityElement.Escape(ns)).Append('"');
+                scope.Add(prefix);
+            }
+            declared.Push(scope);
+            open.Push(name);
+            tagOpen = true;
+        }
+
+        /// <summary>Writes an attribute of the element just started.</summary>
+        public void W(string name, string ns, string value) {
+            if (!tagOpen) throw new PA(104, "No element is open for the attribute " + name + ".");
+            int colon = name.IndexOf(':');
+            string prefix = colon < 0 ? "" : name.Substring(0, colon);
+            if (prefix == "xmlns") declared.Peek().Add(name.Substring(colon + 1));
+            else if (!string.IsNullOrEmpty(ns) && prefix.Length > 0 && !Declared(prefix)) {
+                xml.Append(" xmlns:").Append(prefix).Append("=\"").Append(System.Security.SecurityElement.Escape(ns)).Append('"');
+                declared.Peek().Add(prefix);
+            }
+            xml.Append(' ').Append(name).Append("=\"").Append(System.Security.SecurityElement.Escape(value ?? "")).Append('"');
+        }
+
+        /// <summary>Writes raw XML into the open element.</summary>
+        public void U(string raw) {
+            CloseTag();
+            xml.Append(raw);
+        }
+
+        /// <summary>Ends the open element.</summary>
+        public void C() {
+            string name = open.Pop();
+            declared.Pop();
+            if (tagOpen) { xml.Append("/>"); tagOpen = false; }
+            else xml.Append("</").Append(name).Append('>');
+        }
+
+        /// <summary>Ends the document: closes open elements and writes it out.</summary>
+        public void H() {
+            while (open.Count > 0) C();
+            if (output != null) output.cz(Kb.b(xml.ToString(), charset));
+            xml.Length = 0;
+        }
+    }
+}

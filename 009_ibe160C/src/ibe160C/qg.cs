@@ -1,0 +1,339 @@
+namespace ibe160C {
+    // XML reader of the engines: parses a document (text or file) into qO elements that keep their
+    // place in the source text, and moves to elements by path: "/Root/Child", "/Root/Child[2]",
+    // "/[1]" (the root), "/Root/[3]" (the third child); names match with or without prefix.
+    internal class qg {
+        private string source = "";
+        private qO document;
+        private qO current;
+        private string currentPath = "/";
+        private bool keepWhitespace;
+        private qO reported;
+
+        /// <summary>Attributes (qx) of the element being reported to R.</summary>
+        protected internal CI bap = new CI();
+
+        /// <summary>The current element.</summary>
+        public qO c { get { return current; } }
+
+        /// <summary>Start of an element, reported while parsing.</summary>
+        public virtual void R(string nsUri, string localName, string qualifiedName, bool isEmpty) { }
+
+        /// <summary>End of an element, reported while parsing.</summary>
+        public virtual void t(string nsUri, string localName, string qualifiedName, bool isEmpty) { }
+
+        /// <summary>Text, reported while parsing.</summary>
+        public virtual void EJ(string data) { }
+
+        /// <summary>Value of the attribute of the element being reported (or of the current element); null when absent.</summary>
+        public string K(string name) {
+            qO node = reported ?? current;
+            return node == null ? null : node.Attribute(name);
+        }
+
+        /// <summary>Parses the XML file at path, or the text given when no such file is there.</summary>
+        public void Qt(string input) {
+            if (input != null && input.IndexOf('<') < 0 && System.IO.File.Exists(input)) o(input);
+            else Parse(input);
+        }
+
+        /// <summary>Parses the XML read from the stream.</summary>
+        public void QQ(Cl input) {
+            KA all = new KA();
+            byte[] chunk = new byte[8192];
+            int read;
+            while ((read = input.k(chunk, 0, chunk.Length)) > 0) all.Q(chunk, 0, read);
+            Parse(System.Text.Encoding.UTF8.GetString(all.x()));
+        }
+
+        /// <summary>Parses the XML read from the stream.</summary>
+        public void b(Cl input) { QQ(input); }
+
+        /// <summary>Writes the document to the file at path.</summary>
+        public void QF(string path) {
+            System.IO.File.WriteAllText(path, source);
+        }
+
+        public qg(object owner, object context) {
+        }
+
+        /// <summary>The root element of a tree built in memory (set: the reader reads that tree).</summary>
+        public qO s {
+            get { return oH(); }
+            set {
+                Ok();
+                document = new qO("");
+                if (value != null) document.y(value);
+                current = value;
+                source = value == null ? "" : value.Xml();
+            }
+        }
+
+        /// <summary>Puts the URI of the digest algorithm named into uri.</summary>
+        public void j(string name, ut uri) { new IAx().j(name, uri); }
+
+        /// <summary>Puts the URI of the signature algorithm named into uri.</summary>
+        public void w(string name, ut uri) { new IAx().w(name, uri); }
+
+        /// <summary>Sets whether text made only of blanks is kept.</summary>
+        public void F(bool value) { keepWhitespace = value; }
+
+        /// <summary>Sets whether the element tree is built (it always is).</summary>
+        public void Qr(bool value) { }
+
+        /// <summary>Starts over.</summary>
+        public void Ok() { source = ""; document = null; current = null; currentPath = "/"; }
+
+        /// <summary>Starts over.</summary>
+        public void OQ() { Ok(); }
+
+        /// <summary>Parses XML text.</summary>
+        public void m(string xml) { Parse(xml); }
+
+        /// <summary>Parses XML text.</summary>
+        public void Qe(string xml) { Parse(xml); }
+
+        /// <summary>Parses the XML file at path.</summary>
+        public void o(string path) {
+            try {
+                Parse(System.IO.File.ReadAllText(path));
+            } catch (System.IO.IOException ex) {
+                throw new PA(101, "Cannot read XML file: " + ex.Message);
+            }
+        }
+
+        /// <summary>Part of the source text from start up to (not including) end.</summary>
+        public string q(int start, int end) { return source.Substring(start, System.Math.Max(0, end - start)); }
+
+        /// <summary>The root element; null when nothing was parsed.</summary>
+        public qO oH() { return document == null ? null : document.d(0); }
+
+        /// <summary>Moves to the element at path.</summary>
+        public void QD(string path) {
+            qO node = Find(path);
+            if (node == null) throw new PA(102, "XPath not found: " + path);
+            current = node;
+            currentPath = path;
+        }
+
+        /// <summary>Whether an element is at path.</summary>
+        public bool QY(string path) { return Find(path) != null; }
+
+        /// <summary>Moves to the element at path when there is one; whether there was.</summary>
+        public bool QV(string path) {
+            qO node = Find(path);
+            if (node == null) return false;
+            current = node;
+            currentPath = path;
+            return true;
+        }
+
+        /// <summary>The element at path; null when none.</summary>
+        public qO QJ(string path) { return Find(path); }
+
+        /// <summary>The current path.</summary>
+        public string oJ() { return currentPath; }
+
+        /// <summary>Name of the current element.</summary>
+        public string oS() { return Current().j(); }
+
+        /// <summary>Namespace prefix of the current element.</summary>
+        public string oi() { return Current().n(); }
+
+        /// <summary>Text of the current element.</summary>
+        public string ox() { return current == null ? null : current.QX(); }
+
+        /// <summary>Source text inside the current element.</summary>
+        public string ot() { qO node = Current(); return q(node.bbx, node.bby); }
+
+        /// <summary>Source text of the current element.</summary>
+        public string oL() { qO node = Current(); return q(node.bbv, node.bbw); }
+
+        /// <summary>Child elements of the current element.</summary>
+        public CI oo() {
+            qO node = Current();
+            CI list = new CI();
+            for (int i = 0; i < node.T(); i++) list.Add(node.d(i));
+            return list;
+        }
+
+        /// <summary>Number of child elements of the current element.</summary>
+        public int oR() { return Current().T(); }
+
+        /// <summary>Namespace declarations of the current element (qK).</summary>
+        public CI oY() { return Current().bbt; }
+
+        /// <summary>Value of the attribute of the current element; "" when absent.</summary>
+        public string H(string name) { return Current().Attribute(name) ?? ""; }
+
+        /// <summary>Puts the text of the element at path into target ("" when absent).</summary>
+        public void x(string path, ut target) {
+            qO node = Find(path);
+            target.H(node == null ? "" : node.QX());
+        }
+
+        /// <summary>Puts the value of the attribute of the element at path into target ("" when absent).</summary>
+        public void b(string path, string attribute, ut target) {
+            qO node = Find(path);
+            target.H(node == null ? "" : node.Attribute(attribute) ?? "");
+        }
+
+        private qO Current() {
+            if (current == null) throw new PA(102, "No current element.");
+            return current;
+        }
+
+        private qO Find(string path) {
+            if (document == null || path == null) return null;
+            string[] steps = path.Trim().Trim('/').Split('/');
+            qO node = document;
+            if (path.Trim().Trim('/').Length == 0) return document.d(0);
+            foreach (string raw in steps) {
+                string step = raw.Trim();
+                if (step.Length == 0) continue;
+                string name = step;
+                int index = 1;
+                int open = step.IndexOf('[');
+                string attribute = null, wanted = null;
+                if (open >= 0 && step.EndsWith("]")) {
+                    string inside = step.Substring(open + 1, step.Length - open - 2);
+                    name = step.Substring(0, open);
+                    if (inside.StartsWith("@")) {
+                        int eq = inside.IndexOf('=');
+                        attribute = inside.Substring(1, eq - 1);
+                        wanted = inside.Substring(eq + 1).Trim('\'', '"');
+                    } else index = int.Parse(inside);
+                }
+                qO found = null;
+                int seen = 0;
+                for (int i = 0; i < node.T() && found == null; i++) {
+                    qO child = node.d(i);
+                    if ((name.Length == 0 || name == "*" || child.q(name)) && (attribute == null || child.Attribute(attribute) == wanted) && ++seen == index) found = child;
+                }
+                if (found == null) return null;
+                node = found;
+            }
+            return node;
+        }
+
+        private void Parse(string xml) {
+            source = xml ?? "";
+            document = new qO("");
+            current = null;
+            currentPath = "/";
+            qO open = document;
+            int pos = 0;
+            int length = source.Length;
+            while (pos < length) {
+                int lt = source.IndexOf('<', pos);
+                if (lt < 0) lt = length;
+                if (lt > pos && open != document) AddText(open, source.Substring(pos, lt - pos));
+                if (lt >= length) break;
+                if (string.CompareOrdinal(source, lt, "<!--", 0, 4) == 0) {
+                    int close = source.IndexOf("-->", lt + 4);
+                    pos = close < 0 ? length : close + 3;
+                } else if (string.CompareOrdinal(source, lt, "<![CDATA[", 0, 9) == 0) {
+                    int close = source.IndexOf("]]>", lt + 9);
+                    if (close < 0) throw new PA(103, "Unterminated CDATA section.");
+                    open.QX(open.QX() + source.Substring(lt + 9, close - lt - 9));
+                    pos = close + 3;
+                } else if (lt + 1 < length && (source[lt + 1] == '?' || source[lt + 1] == '!')) {
+                    int close = source.IndexOf('>', lt);
+                    pos = close < 0 ? length : close + 1;
+                } else if (lt + 1 < length && source[lt + 1] == '/') {
+                    int close = source.IndexOf('>', lt);
+                    if (close < 0) throw new PA(103, "Unterminated end tag.");
+                    string name = source.Substring(lt + 2, close - lt - 2).Trim();
+                    if (open == document || open.j() != name) throw new PA(103, "Mismatched end tag: " + name);
+                    t(open.A(), qO.Local(name), name, false);
+                    open.bby = lt;
+                    open.bbw = close + 1;
+                    open = open.l() ?? document;
+                    pos = close + 1;
+                } else {
+                    int close = TagEnd(lt);
+                    bool empty = source[close - 1] == '/';
+                    string inside = source.Substring(lt + 1, close - lt - (empty ? 2 : 1));
+                    qO element = ReadTag(inside);
+                    element.bbv = lt;
+                    element.bbx = close + 1;
+                    if (open == document) {
+                        if (document.T() > 0) throw new PA(103, "More than one root element.");
+                        element.Path("/" + qO.Local(element.j()) + "[1]");
+                        document.y(element);
+                    } else open.y(element);
+                    pos = close + 1;
+                    reported = element;
+                    bap = element.bbs;
+                    R(element.A(), qO.Local(element.j()), element.j(), empty);
+                    reported = null;
+                    if (empty) t(element.A(), qO.Local(element.j()), element.j(), true);
+                    if (empty) {
+                        element.bby = element.bbx = close + 1;
+                        element.bbw = close + 1;
+                    } else open = element;
+                }
+            }
+            if (open != document) throw new PA(103, "Unclosed element: " + open.j());
+            if (document.T() == 0) throw new PA(103, "No root element.");
+            current = document.d(0);
+        }
+
+        private int TagEnd(int lt) {
+            char quote = '\0';
+            for (int i = lt + 1; i < source.Length; i++) {
+                char c = source[i];
+                if (quote != '\0') { if (c == quote) quote = '\0'; }
+                else if (c == '"' || c == '\'') quote = c;
+                else if (c == '>') return i;
+            }
+            throw new PA(103, "Unterminated start tag.");
+        }
+
+        private static qO ReadTag(string inside) {
+            int i = 0;
+            while (i < inside.Length && !char.IsWhiteSpace(inside[i])) i++;
+            qO element = new qO(inside.Substring(0, i));
+            while (i < inside.Length) {
+                while (i < inside.Length && char.IsWhiteSpace(inside[i])) i++;
+                int eq = inside.IndexOf('=', i);
+                if (eq < 0) break;
+                string name = inside.Substring(i, eq - i).Trim();
+                int q = eq + 1;
+                while (q < inside.Length && char.IsWhiteSpace(inside[q])) q++;
+                if (q >= inside.Length) break;
+                char quote = inside[q];
+                int end = inside.IndexOf(quote, q + 1);
+                if (end < 0) throw new PA(103, "Unterminated attribute value.");
+                string value = Unescape(inside.Substring(q + 1, end - q - 1));
+                if (name == "xmlns") element.bbt.Add(new qK("", value));
+                else if (name.StartsWith("xmlns:")) element.bbt.Add(new qK(name.Substring(6), value));
+                else element.bbs.Add(new qx(name, value));
+                i = end + 1;
+            }
+            return element;
+        }
+
+        private void AddText(qO element, string text) {
+            if (!keepWhitespace && text.Trim().Length == 0) return;
+            EJ(Unescape(text));
+            element.QX(element.QX() + Unescape(text));
+        }
+
+        private static string Unescape(string text) {
+            if (text.IndexOf('&') < 0) return text;
+            return System.Text.RegularExpressions.Regex.Replace(text, "&(#x[0-9a-fA-F]+|#[0-9]+|lt|gt|amp|quot|apos);", m => {
+                string entity = m.Groups[1].Value;
+                switch (entity) {
+                    case "lt": return "<";
+                    case "gt": return ">";
+                    case "amp": return "&";
+                    case "quot": return "\"";
+                    case "apos": return "'";
+                }
+                int code = entity.StartsWith("#x") ? System.Convert.ToInt32(entity.Substring(2), 16) : int.Parse(entity.Substring(1));
+                return char.ConvertFromUtf32(code);
+            });
+        }
+    }
+}

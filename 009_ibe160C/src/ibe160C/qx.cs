@@ -1,0 +1,27 @@
+namespace ibe160C {
+    // One XML attribute: its (qualified) name and value.
+    internal sealed class qx {
+        private string name;
+        private string value;
+
+        public qx(string name, string value) {
+            this.name = name;
+            this.value = value;
+        }
+
+        /// <summary>An attribute with its name, prefix, namespace and value.</summary>
+        public qx(string name, string prefix, string ns, string value) {
+            this.name = string.IsNullOrEmpty(prefix) ? name : prefix + ":" + name;
+            this.value = value;
+        }
+
+        /// <summary>The attribute's name as written.</summary>
+        public string v() { return name; }
+
+        /// <summary>The attribute's value.</summary>
+        public string G() { return value; }
+
+        /// <summary>Whether the attribute's local name (or whole name) is the one given.</summary>
+        public bool l(string localName) { return name == localName || qO.Local(name) == localName; }
+    }
+}

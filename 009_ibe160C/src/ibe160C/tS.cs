@@ -1,0 +1,7 @@
+namespace ibe160C {
+    // Error of a signature check, with the error that caused it.
+    internal sealed class tS : PA {
+        public tS(System.Exception cause, int code, string message) : base(cause, code, message) {
+        }
+    }
+}

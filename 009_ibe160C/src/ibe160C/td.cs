@@ -1,0 +1,29 @@
+namespace ibe160C {
+    // Stands in for the outside crypto provider (the Windows crypto API that tO turns to when the
+    // built-in security code is switched off or the key is an EC key). That API cannot be had here,
+    // so each operation fails the way tO reports an unavailable crypto API.
+    internal sealed class td {
+        private tO owner;
+
+        public td(tO owner) {
+            this.owner = owner;
+        }
+
+        private static void Unavailable() {
+            throw new PA(204, "The outside crypto API is not available here; use the internal security API (UseInternalSecurityAPI=true).");
+        }
+
+        /// <summary>Starts an operation.</summary>
+        public void o() { Unavailable(); }
+
+        /// <summary>Ends an operation.</summary>
+        public void x() { }
+
+        public void T(Cl input, Cl output, CI headers, CI parameters) { Unavailable(); }
+        public void b(Cl input, Cl output, CI headers, CI parameters) { Unavailable(); }
+        public void u(Cl input, Cl output, CI headers, CI parameters) { Unavailable(); }
+        public void C(Cl input, Cl output, CI headers, CI parameters) { Unavailable(); }
+        public void m(Cl input, Cl output, CI headers, CI parameters) { Unavailable(); }
+        public void P(Cl input, Cl output, CI headers, CI parameters) { Unavailable(); }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ibe160C {
+    // Error of the decompressor.
+    internal sealed class tr : PA {
+        public tr(int code, string message) : base(code, message) {
+        }
+    }
+}

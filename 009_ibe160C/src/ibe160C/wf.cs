@@ -1,0 +1,196 @@
+namespace ibe160C {
+    // MIME message: parses a message (headers + body) into its parts, and writes parts into a
+    // message (one part: the part itself; more: multipart/mixed with a boundary).
+    internal class wf : um {
+        private string headers = "";
+        private byte[] body = um.X;
+        private bool bodyIsPath;
+        private CI parts = new CI();
+        private string boundary = "";
+        private string boundaryBase = "";
+        private byte[] encoded = um.X;
+        private string encodedHeaders = "";
+        private int maxParts = 0;
+        private bool partEncodingHeaders = true;
+        private bool mimeVersion = false;
+
+        public wf(object owner, object context) : base(context) {
+        }
+
+        /// <summary>A new part for the parser to fill.</summary>
+        protected internal virtual YA Ez() {
+            return new YA(true, this);
+        }
+
+        /// <summary>Starts over.</summary>
+        public void Kx() {
+            headers = "";
+            body = um.X;
+            bodyIsPath = false;
+            parts = new CI();
+            boundary = "";
+            encoded = um.X;
+            encodedHeaders = "";
+        }
+
+        /// <summary>Releases what was written.</summary>
+        public void U() {
+            encoded = um.X;
+        }
+
+        /// <summary>Sets the message header text.</summary>
+        public void K(string value) { headers = value ?? ""; }
+
+        /// <summary>Sets the message body (or, after y(), the path of the file that holds it).</summary>
+        public void A(byte[] value) { body = value ?? um.X; }
+
+        /// <summary>The body set with A is the path of a file.</summary>
+        public void y() { bodyIsPath = true; }
+
+        /// <summary>Most parts to parse (0: no limit).</summary>
+        public int G() { return maxParts; }
+
+        /// <summary>Sets the most parts to parse.</summary>
+        public void q(int value) { maxParts = value; }
+
+        /// <summary>Whether parts are written with a Content-Transfer-Encoding header.</summary>
+        public bool Bc() { return partEncodingHeaders; }
+
+        /// <summary>Sets whether parts are written with a Content-Transfer-Encoding header.</summary>
+        public void Bc(bool value) { partEncodingHeaders = value; }
+
+        /// <summary>Sets whether the message headers include MIME-Version.</summary>
+        public void m(bool value) { mimeVersion = value; }
+
+        /// <summary>Sets the text the boundary starts with.</summary>
+        public void r(string value) { boundaryBase = value ?? ""; }
+
+        /// <summary>The parts.</summary>
+        public CI KU() { return parts; }
+
+        /// <summary>Part i.</summary>
+        public YA Bm(int i) { return (YA)parts.q(i); }
+
+        /// <summary>The message header text.</summary>
+        public string KO() { return encodedHeaders.Length > 0 ? encodedHeaders : headers; }
+
+        /// <summary>The boundary of the message written.</summary>
+        public string KF() { return boundary; }
+
+        /// <summary>The message body written.</summary>
+        public byte[] Ks() { return encoded; }
+
+        /// <summary>The attachments: file name and media type (Yh) of each part that has a file name.</summary>
+        public CI Km() {
+            CI list = new CI();
+            for (int i = 0; i < parts.j(); i++) {
+                YA part = Bm(i);
+                if (part.EN().Length > 0) list.Add(new Yh(part.EN(), part.x()));
+            }
+            return list;
+        }
+
+        /// <summary>Parses the message set with K and A into parts.</summary>
+        public void j() {
+            byte[] data = bodyIsPath ? System.IO.File.ReadAllBytes(Pb.Dj(body)) : body;
+            parts = new CI();
+            CI fields = new CI();
+            wz.F(fields, headers);
+            string type = wz.d(fields, "Content-Type");
+            string mark = Ym.u(Ym.v(type), "boundary");
+            if (!type.ToLower().StartsWith("multipart/") || mark.Length == 0) {
+                YA single = Ez();
+                single.z(headers);
+                single.Parsed(Decode(data, single.EncodingName()));
+                parts.Add(single);
+                return;
+            }
+            boundary = mark;
+            byte[] delimiter = Pb.DS("--" + mark);
+            int position = Find(data, delimiter, 0);
+            while (position >= 0) {
+                int start = position + delimiter.Length;
+                if (start + 1 < data.Length && data[start] == '-' && data[start + 1] == '-') break;
+                while (start < data.Length && data[start] != 10) start++;
+                start++;
+                int next = Find(data, delimiter, start);
+                if (next < 0) throw new PA(400, "Invalid MIME message: missing closing boundary.");
+                int end = next;
+                if (end > start && data[end - 1] == 10) end--;
+                if (end > start && data[end - 1] == 13) end--;
+                ParsePart(data, start, System.Math.Max(start, end));
+                if (maxParts > 0 && parts.j() >= maxParts) break;
+                position = next;
+            }
+        }
+
+        private void ParsePart(byte[] data, int start, int end) {
+            if (start >= end) { YA empty = Ez(); parts.Add(empty); return; }
+            int headerEnd = start, bodyStart = start;
+            if (data[start] == 13 && start + 1 < end && data[start + 1] == 10) bodyStart = start + 2;
+            else if (data[start] == 10) bodyStart = start + 1;
+            else {
+                headerEnd = end;
+                bodyStart = end;
+                for (int i = start; i + 1 < end; i++) {
+                    if (data[i] == 10 && data[i + 1] == 10) { headerEnd = i; bodyStart = i + 2; break; }
+                    if (i + 3 < end && data[i] == 13 && data[i + 1] == 10 && data[i + 2] == 13 && data[i + 3] == 10) { headerEnd = i; bodyStart = i + 4; break; }
+                }
+            }
+            YA part = Ez();
+            part.raw = Pb.o(data, start, end - start);
+            part.z(Pb.Dj(Pb.o(data, start, headerEnd - start)));
+            part.Parsed(Decode(Pb.o(data, bodyStart, end - bodyStart), part.EncodingName()));
+            parts.Add(part);
+        }
+
+        private static byte[] Decode(byte[] data, string transferEncoding) {
+            switch (transferEncoding) {
+                case "base64": return Pb.U(data);
+                case "quoted-printable":
+                    ww decoder = new ww(null, null);
+                    decoder.C(2);
+                    decoder.F(data);
+                    decoder.KX(1);
+                    return decoder.x();
+            }
+            return data;
+        }
+
+        private static int Find(byte[] data, byte[] pattern, int from) {
+            for (int i = from; i + pattern.Length <= data.Length; i++) {
+                if (i > 0 && data[i - 1] != 10) continue;
+                int k = 0;
+                while (k < pattern.Length && data[i + k] == pattern[k]) k++;
+                if (k == pattern.Length) return i;
+            }
+            return -1;
+        }
+
+        /// <summary>Writes the parts into a message: KO() gives its headers, Ks() its body.</summary>
+        public void l() {
+            Pf output = new Pf();
+            if (parts.j() == 1) {
+                YA single = Bm(0);
+                encodedHeaders = (mimeVersion ? "MIME-Version: 1.0\r\n" : "") + single.Build();
+                output.d(single.Encoded());
+            } else {
+                boundary = (boundaryBase.Length > 0 ? boundaryBase : "boundary") + Pb.P();
+                encodedHeaders = (mimeVersion ? "MIME-Version: 1.0\r\n" : "") + "Content-Type: multipart/mixed; boundary=\"" + boundary + "\"\r\n";
+                for (int i = 0; i < parts.j(); i++) {
+                    YA part = Bm(i);
+                    output.d(Pb.DS("\r\n--" + boundary + "\r\n" + part.Build() + "\r\n"));
+                    output.d(part.Encoded());
+                }
+                output.d(Pb.DS("\r\n--" + boundary + "--\r\n"));
+            }
+            encoded = output.S();
+        }
+
+        /// <summary>Writes the parts into a message and its body into the stream.</summary>
+        public void v(Cl target) {
+            l();
+            target.cz(encoded);
+        }
+    }
+}

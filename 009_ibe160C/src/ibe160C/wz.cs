@@ -1,0 +1,81 @@
+namespace ibe160C {
+    // MIME header block: parses "Name: value" lines (with folded continuations) into Yh fields and
+    // writes them back.
+    internal sealed class wz {
+        private string text = "";
+        private CI fields = new CI();
+
+        /// <summary>Sets the header text to parse.</summary>
+        public void m(string headers) { text = headers ?? ""; }
+
+        /// <summary>Parses the header text.</summary>
+        public void K() { fields.Clear(); F(fields, text); }
+
+        /// <summary>Number of fields parsed.</summary>
+        public int x() { return fields.j(); }
+
+        /// <summary>Name of field i.</summary>
+        public string F(int i) { return ((Yh)fields.q(i)).v(); }
+
+        /// <summary>Value of field i.</summary>
+        public string H(int i) { return ((Yh)fields.q(i)).C(); }
+
+        /// <summary>Parses header text into fields, added to the list.</summary>
+        public static void F(CI list, string headers) {
+            string[] errors = new string[1];
+            v(list, headers, errors);
+        }
+
+        /// <summary>Parses header text into fields, added to the list; errors[0] tells of a line that is no field.</summary>
+        public static void v(CI list, string headers, string[] errors) {
+            Yh last = null;
+            foreach (string line in (headers ?? "").Replace("\r\n", "\n").Split('\n')) {
+                if (line.Length == 0) continue;
+                if ((line[0] == ' ' || line[0] == '\t') && last != null) {
+                    last.w(last.C() + " " + line.Trim());
+                    continue;
+                }
+                int colon = line.IndexOf(':');
+                if (colon <= 0) {
+                    if (errors != null && errors[0] == null) errors[0] = "Invalid header line: " + line;
+                    continue;
+                }
+                last = new Yh(line.Substring(0, colon).Trim(), line.Substring(colon + 1).Trim());
+                list.Add(last);
+            }
+        }
+
+        /// <summary>The first field with the name; null when absent.</summary>
+        public static Yh P(CI list, string name) {
+            for (int i = 0; i < list.j(); i++) {
+                Yh field = (Yh)list.q(i);
+                if (Pb.fq(field.v(), name)) return field;
+            }
+            return null;
+        }
+
+        /// <summary>Value of the first field with the name; "" when absent.</summary>
+        public static string d(CI list, string name) {
+            Yh field = P(list, name);
+            return field == null ? "" : field.C();
+        }
+
+        /// <summary>Whether a field with the name is in the list.</summary>
+        public static bool G(CI list, string name) { return P(list, name) != null; }
+
+        /// <summary>The fields as header text, each line ended by CRLF.</summary>
+        public static string G(CI list) {
+            System.Text.StringBuilder text = new System.Text.StringBuilder();
+            for (int i = 0; i < list.j(); i++) {
+                Yh field = (Yh)list.q(i);
+                text.Append(field.v()).Append(": ").Append(field.C()).Append("\r\n");
+            }
+            return text.ToString();
+        }
+
+        /// <summary>A header value unfolded and trimmed.</summary>
+        public static string T(string value) {
+            return value == null ? "" : value.Replace("\r\n", "").Replace("\n", "").Trim();
+        }
+    }
+}

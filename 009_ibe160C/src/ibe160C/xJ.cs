@@ -1,0 +1,34 @@
+namespace ibe160C {
+    // CMS EnvelopedData: recipient infos (a, of xv) and the encrypted content info (v).
+    internal sealed class xJ : JE {
+        public JE a;
+        public Content v;
+
+        public xJ(JE node) : base(node) {
+            int index = 1;
+            JE next = At(index);
+            if (next != null && next.tagClass == 0x80 && next.ado == 0) next = At(++index);
+            if (next != null) {
+                a = next;
+                CI infos = new CI();
+                for (int i = 0; i < next.m(); i++) infos.Add(new xv(next.r(i)));
+                a.adt = infos;
+            }
+            JE content = At(index + 1);
+            if (content != null) v = new Content(content);
+        }
+
+        // EncryptedContentInfo: content type (x), algorithm (bdg) and the encrypted octets.
+        internal sealed class Content : JE {
+            public JE x;
+            public Alg bdg;
+            public JE content;
+
+            public Content(JE node) : base(node) {
+                x = At(0);
+                if (At(1) != null) bdg = new Alg(At(1));
+                content = At(2);
+            }
+        }
+    }
+}

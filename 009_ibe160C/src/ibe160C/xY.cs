@@ -1,0 +1,66 @@
+namespace ibe160C {
+    // CMS ContentInfo parser. x() parses a whole message; g() takes a message piece by piece and
+    // hands the encrypted content of an EnvelopedData to the receiver once it is complete.
+    internal sealed class xY {
+        private PE receiver;
+        private Pf buffer = new Pf();
+        private bool delivered;
+
+        /// <summary>The ContentInfo read so far.</summary>
+        public Info e = new Info(null);
+
+        /// <summary>Whether the whole message was read.</summary>
+        public bool G;
+
+        public xY() {
+        }
+
+        public xY(PE receiver) {
+            this.receiver = receiver;
+        }
+
+        /// <summary>Parses a whole message.</summary>
+        public void x(byte[] data) {
+            buffer.P(data);
+            Parse();
+            if (!G) throw new PA(193, "Invalid CMS data.");
+        }
+
+        /// <summary>Takes the next piece from offset; returns the bytes taken (all of them).</summary>
+        public int g(byte[] data, int offset) {
+            buffer.w(data, offset, data.Length - offset);
+            Parse();
+            return data.Length - offset;
+        }
+
+        private void Parse() {
+            byte[] data = buffer.S();
+            int pos = 0;
+            JE root = JE.Read(data, ref pos, data.Length);
+            e = new Info(root);
+            G = root.G;
+            xJ enveloped = e.x as xJ;
+            if (enveloped != null && receiver != null && !delivered && enveloped.v != null && enveloped.v.content != null && enveloped.v.content.G) {
+                delivered = true;
+                byte[] octets = enveloped.v.content.adp;
+                receiver.f(octets, 0, octets.Length);
+            }
+        }
+
+        // ContentInfo: the content type and the content (EnvelopedData xJ, SignedData hE or a plain value).
+        internal sealed class Info : JE {
+            public JE type;
+            public JE x;
+
+            public Info(JE node) : base(node) {
+                type = At(0);
+                JE wrapped = At(1);
+                JE inner = wrapped == null ? null : wrapped.At(0);
+                if (inner == null) return;
+                if (type.p == "1.2.840.113549.1.7.3") x = new xJ(inner);
+                else if (type.p == "1.2.840.113549.1.7.2") x = new hE(inner);
+                else x = inner;
+            }
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Threading;
+
+namespace FtpClient {
+	/// <summary>
+	/// ConnectionBase under FtpSession's names, and the event side of a connection opened with
+	/// i(true, …) after XT(true) (the FTP data connection): its events run on a thread of their
+	/// own — the ready event ReadSourceData once connected, then, while ID(true) lets data go to
+	/// the engine, OnDataReceived with what arrives (a line at a time when a line end is set), and
+	/// OnFinished when the peer (or the engine's own event) closes it. The session meanwhile waits
+	/// in sR(), which lets go of the shared lock so that those events can reach it.
+	/// </summary>
+	internal abstract partial class ConnectionBase {
+		private Thread eventLoop;
+		private bool closedFromOutside;
+		private int receiveBufferSize;
+
+		/// <summary>The server to connect to (the FTP session also reads ftp:// URLs).</summary>
+		public virtual void SetUrl(string value) { SetRemoteHost(value); }
+		public virtual void SetConnectionState(bool connected) { if (connected) OpenConnection(); else CloseConnection(false); }
+		public virtual void EnsureConnected() { if (!IsConnected()) SetConnectionState(true); }
+		public virtual void Dispose(bool disposing) { Dispose(); }
+		public virtual void ClearLocalFileCache(string path) { SetLocalFile(path); }
+		public virtual void StopAndWait() { Stop(); }
+		internal virtual void Stop() { Abort(); }
+		internal virtual void SetDefaultState() { }
+		public virtual void ps(int size) { receiveBufferSize = size; }
+		protected internal virtual string ApplyOption(SettingAccessor setting) { return ReadOption(setting); }
+		protected internal virtual string DecodeBytes(byte[] buffer, int offset, int count) { return TextEncoding.o(buffer, offset, count); }
+
+		/// <summary>Waits up to the given time (ms) for another thread's event, letting go of the lock while waiting.</summary>
+		internal virtual void WaitForResponse(int timeout) {
+			if (Monitor.IsEntered(syncRoot)) Monitor.Wait(syncRoot, timeout);
+			else Thread.Sleep(timeout);
+		}
+
+		// Events of an event-driven connection.
+		public virtual void ReadSourceData(int code, string description) { }
+		public virtual void OnDataReceived(byte[] data, bool eol) { JE(data, eol); }
+		public virtual void OnFinished(int code, string description) { }
+		public virtual void OnErrorMessage(int code, string description) { OnError(code, description); }
+		public virtual void FireSSLStatus(string message) { }
+
+		/// <summary>Closes the connection for good.</summary>
+		public virtual void nO(bool graceful) { CloseConnection(false); }
+
+		/// <summary>
+		/// Connects (and starts the connection's events), or disconnects. A close from outside the
+		/// connection's own events (the session giving up on it) ends them without OnFinished.
+		/// </summary>
+		public void i(bool connect, bool graceful) {
+			if (!connect) {
+				if (eventLoop != null && eventLoop != Thread.CurrentThread) closedFromOutside = true;
+				CloseConnection(false);
+				return;
+			}
+			closedFromOutside = false;
+			OpenConnection();
+			if (GetSslStartMode() == 1) StartSslHandshake();
+			if (!ownEventThread) return;
+			eventLoop = new Thread(RunEvents) { IsBackground = true };
+			eventLoop.Start();
+		}
+
+		private void RunEvents() {
+			try {
+				ReadSourceData(0, "");
+				while (IsConnected()) {
+					if (!holding) {
+						Thread.Sleep(10);
+						continue;
+					}
+					byte[] line = socket.TakeLine(eol);
+					if (line != null) {
+						OnDataReceived(line, eol.Length > 0);
+						continue;
+					}
+					if (!socket.Client.Client.Poll(20000, System.Net.Sockets.SelectMode.SelectRead)) continue;
+					if (socket.Fill() == 0) break;
+				}
+				if (holding && socket.T() > 0) OnDataReceived(socket.X(0, socket.T()), false);
+			} catch (Exception ex) {
+				if (IsConnected()) pE(ex);
+			} finally {
+				CloseConnection(false);
+				if (!closedFromOutside) OnFinished(0, "");
+			}
+		}
+	}
+}

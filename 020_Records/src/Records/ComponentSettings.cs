@@ -1,0 +1,165 @@
+namespace Records {
+using System;
+using System.Threading;
+
+// Written from its callers (SnmpSession, SnmpMessageProcessor and the components; absent from the repo): the root of
+// the engines. It keeps the owner (the component), the lock the engine works under (ffg), the error waiting to be
+// thrown (ffc, read with d(), set with U, thrown by Q()) and the thread the engine was started on (fgf). HR runs a
+// configuration setting through ProcessSetting.
+internal class ComponentSettings {
+	internal static readonly byte[] f = new byte[0];
+
+	protected internal object component;
+	protected internal object ffg;
+	protected internal EngineException ffc;
+	protected internal Thread fgf;
+	private string product = "";
+	private string build = "";
+	private string charset = "iso-8859-1";
+
+	public ComponentSettings(object owner) : this(owner, null) {}
+
+	public ComponentSettings(object owner, object syncRoot) {
+		component = owner;
+		ffg = syncRoot ?? new object();
+	}
+
+	public void F(string productName) { product = productName; }
+	public void O(string buildNumber) { build = buildNumber; }
+	public string h() { return charset; }
+	public object n() { return ffg; }
+	public void Hw(object syncRoot) { ffg = syncRoot; }
+	public EngineException d() { return ffc; }
+
+	public void U(Exception error) {
+		ffc = error == null ? null : error as EngineException ?? new EngineException(error, -1, error.Message);
+	}
+
+	public void Q() {
+		EngineException error = ffc;
+		if (error != null) {
+			ffc = null;
+			throw error;
+		}
+	}
+
+	public string HR(string configuration) {
+		return ProcessSetting(new SettingRequest(configuration));
+	}
+
+	public string ProcessSetting(string configuration) {
+		return HR(configuration);
+	}
+
+	protected internal virtual string ProcessSetting(SettingRequest setting) {
+		throw new EngineException(702, "Unknown configuration setting: " + setting.F() + ".");
+	}
+}
+
+// Written from its callers: the timeout of the engine (d() in seconds, HZ sets it), the deadline of the operation in
+// progress (tf starts it, tL clears it) and whether events are taken in the background (W).
+internal class ISnmpTimeoutSource : ComponentSettings {
+	private int timeout = 60;
+	private bool backgroundEvents;
+	private DateTime deadline = DateTime.MaxValue;
+
+	public ISnmpTimeoutSource(object owner) : base(owner) {}
+	public ISnmpTimeoutSource(object owner, object syncRoot) : base(owner, syncRoot) {}
+
+	public new int d() { return timeout; }
+	public void HZ(int seconds) { timeout = seconds; }
+	public void W(bool enabled) { backgroundEvents = enabled; }
+	internal bool TakesBackgroundEvents() { return backgroundEvents; }
+	public void tf() { deadline = timeout > 0 ? DateTime.UtcNow.AddSeconds(timeout) : DateTime.MaxValue; }
+	public void tL() { deadline = DateTime.MaxValue; }
+	internal bool DeadlinePassed() { return DateTime.UtcNow >= deadline; }
+}
+
+// Written from its callers: activation (M, s), the transport buffer size (z, U) and the wait step of a blocking
+// operation (Uw: take what arrived, throw a pending error, give error 301 when the deadline passed) and DoEvents (tb).
+internal abstract class AgentLifecycle : ISnmpTimeoutSource {
+	private int bufferSize = 65535;
+
+	public AgentLifecycle(object owner, object syncRoot) : base(owner, syncRoot) {}
+
+	public void M() { SetEnabledState(true); }
+	public void s() { SetEnabledState(false); }
+	public int z() { return bufferSize; }
+	public void U(int size) { bufferSize = size; }
+
+	public abstract bool IsActive();
+	public abstract void SetEnabledState(bool enabled);
+	internal abstract void CheckConnections(int wait);
+
+	public void Uw() {
+		CheckConnections(20);
+		Q();
+		if (DeadlinePassed()) throw new EngineException(301, "Timeout.");
+	}
+
+	public void tb() {
+		lock (ffg) {
+			CheckConnections(0);
+		}
+		Q();
+	}
+}
+
+// Written from its callers: one configuration setting, "Name" (a query, l() is true) or "Name=Value". d(name) compares
+// the name, F() gives it; the value is read as text (W() as given, r() trimmed), number (V, X) or boolean (O).
+internal sealed class SettingRequest {
+	private readonly string name;
+	private readonly string value;
+
+	public SettingRequest(string configuration) {
+		int eq = configuration.IndexOf('=');
+		name = (eq < 0 ? configuration : configuration.Substring(0, eq)).Trim();
+		value = eq < 0 ? null : configuration.Substring(eq + 1);
+	}
+
+	public bool d(string settingName) { return string.Equals(name, settingName, StringComparison.OrdinalIgnoreCase); }
+	public string F() { return name; }
+	public bool l() { return value == null; }
+	public string W() { return value ?? ""; }
+	public string r() { return W().Trim(); }
+	public int V() { return int.Parse(r()); }
+	public long X() { return long.Parse(r()); }
+	public bool O() { return r().Equals("true", StringComparison.OrdinalIgnoreCase) || r() == "1"; }
+}
+
+// Written from its callers (SnmpSession): the background thread that takes incoming packets while nobody waits on the
+// engine. X() starts it, r() tells whether it runs; it stops when the engine is no longer active.
+internal sealed class ReceiveWorker {
+	private readonly AgentLifecycle engine;
+	private readonly object syncRoot;
+	private Thread thread;
+
+	public ReceiveWorker(AgentLifecycle engine, object syncRoot) {
+		this.engine = engine;
+		this.syncRoot = syncRoot;
+	}
+
+	public bool r() { return thread != null && thread.IsAlive; }
+
+	public void X() {
+		if (r()) return;
+		thread = new Thread(Run);
+		thread.IsBackground = true;
+		thread.Start();
+	}
+
+	private void Run() {
+		object sync = syncRoot ?? engine.n();
+		lock (sync) {
+			while (engine.IsActive()) {
+				try {
+					engine.CheckConnections(0);
+				} catch (Exception ex) {
+					engine.U(ex);
+				}
+				Monitor.Wait(sync, 10);
+			}
+		}
+	}
+}
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Security.Cryptography;
+using System.Security.Cryptography.Pkcs;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using ibe160C;
+using Xunit;
+
+// Drives As2receiver's engine IfY the way the component wires it (request headers and body, the
+// partner's signer certificate, our certificate; ParseRequest, CreateMDNReceipt), and the receipt
+// it makes back through As2sender's engine Ifq.
+public class As2ReceiverTests {
+    private static readonly byte[] Part = Encoding.ASCII.GetBytes("Content-Type: application/edi-x12\r\n\r\nISA*00*...~");
+
+    private static X509Certificate2 SelfSigned(string name) {
+        var rsa = new RSACryptoServiceProvider(2048);
+        var builder = new Mono.Security.X509.X509CertificateBuilder(3);
+        builder.SerialNumber = new byte[] { 5, 6, 7 };
+        builder.IssuerName = builder.SubjectName = "CN=" + name;
+        builder.NotBefore = DateTime.UtcNow.AddDays(-1);
+        builder.NotAfter = DateTime.UtcNow.AddYears(1);
+        builder.SubjectPublicKey = rsa;
+        builder.Hash = "SHA256";
+        var pfx = new Mono.Security.X509.PKCS12 { Password = "pw" };
+        pfx.AddCertificate(new Mono.Security.X509.X509Certificate(builder.Sign(rsa)));
+        pfx.AddPkcs8ShroudedKeyBag(rsa);
+        return new X509Certificate2(pfx.GetBytes(), "pw", X509KeyStorageFlags.Exportable);
+    }
+
+    private static IfY Receive(X509Certificate2 signer, X509Certificate2 partner, X509Certificate2 receiver) {
+        var cms = new SignedCms(new ContentInfo(Part), true);
+        cms.ComputeSignature(new CmsSigner(signer), true);
+        string body = "--sig\r\n" + Encoding.ASCII.GetString(Part) + "\r\n--sig\r\nContent-Type: application/pkcs7-signature\r\nContent-Transfer-Encoding: base64\r\n\r\n" +
+            Convert.ToBase64String(cms.Encode(), Base64FormattingOptions.InsertLineBreaks) + "\r\n--sig--\r\n";
+        var engine = new IfY(null, new object());
+        engine.PC("AS2-From: PartnerA\r\nAS2-To: PartnerB\r\nAS2-Version: 1.2\r\nMessage-ID: <m1@partnera>\r\n" +
+            "Content-Type: multipart/signed; protocol=\"application/pkcs7-signature\"; micalg=sha1; boundary=\"sig\"\r\nDisposition-Notification-To: a@partnera\r\n" +
+            "Disposition-Notification-Options: signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha1\r\n");
+        engine.Pl(Encoding.ASCII.GetBytes(body));
+        engine.PX(new nq(partner.RawData));
+        engine.T(new nq(3, receiver.Export(X509ContentType.Pfx, "pw"), "pw", "*"));
+        engine.gq();
+        return engine;
+    }
+
+    [Fact]
+    public void SignedMessageGetsASignedReceiptTheSenderVerifies() {
+        X509Certificate2 partner = SelfSigned("PartnerA");
+        IfY engine = Receive(partner, partner, SelfSigned("PartnerB"));
+        Assert.Equal("ISA*00*...~", Encoding.ASCII.GetString(engine.H().K()));
+        engine.cu("", "", "");
+        var sender = new Ifq(null, new object());
+        sender.hw(new Ilx(engine.EP().A(), engine.EP().w()));
+        sender.hq(Convert.ToBase64String(SHA1.Create().ComputeHash(Part)) + ", sha1");
+        sender.dP();
+        Assert.Equal("CN=PartnerB", sender.P().pT());
+    }
+
+    [Fact]
+    public void MessageSignedByAnotherKeyIsRefused() {
+        var error = Assert.ThrowsAny<PA>(() => Receive(SelfSigned("Mallory"), SelfSigned("PartnerA"), SelfSigned("PartnerB")));
+        Assert.Equal(731, error.U());
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using App.Transactions;
+using Xunit;
+
+namespace ZenviRio.Tests {
+	/// <summary>Receives the engine's events, as a component does.</summary>
+	internal sealed class Sink : IDataReceiver {
+		internal readonly List<string> Events = new List<string>();
+		public void FireError(int code, string message) { Events.Add("error " + code); }
+		public void FireWarning(int code, string message) { Events.Add("warning " + code); }
+		public void FireStatus(string message) { Events.Add(message); }
+		public void FireSSLStatus(string message) { }
+		public void FireSSLServerAuthentication(byte[] certificate, string statusCode, string statusDescription, string subject, bool[] accept) { }
+	}
+
+	public class VendorTests {
+		// The engine the Vendor component creates in its constructor, wired the same way.
+		private static Vendor NewVendor(Sink sink, string company) {
+			Vendor vendor = new Vendor(sink, new object());
+			vendor.SetConnectionString("CompanyFile=\"" + company + "\" ApplicationName=\"Tests\"");
+			return vendor;
+		}
+
+		[Fact]
+		public void AddsAndQueriesTwoVendors() {
+			Sink sink = new Sink();
+			string company = "vendors-" + Guid.NewGuid().ToString("N") + ".qbw";
+			Vendor first = NewVendor(sink, company);
+			first.ImportAcctSync("Acme Supplies");
+			first.ParseDataExt("Acme Supplies Ltd");
+			first.SendAdd();
+			string firstId = first.AddOpenXml();
+			Assert.NotEqual("", firstId);
+
+			Vendor second = NewVendor(sink, company);
+			second.ImportAcctSync("Bolt Hardware");
+			second.SetAccountNumber("B-42");
+			second.SendAdd();
+			Assert.NotEqual(firstId, second.AddOpenXml());
+
+			Vendor reader = NewVendor(sink, company);
+			reader.SendGet(firstId);
+			Assert.Equal("Acme Supplies", reader.AddCloseXml());
+			Assert.Equal("Acme Supplies Ltd", reader.ModCloseXml());
+			reader.BuildGetByName("Bolt Hardware");
+			Assert.Equal("B-42", reader.GetDocumentText());
+			Assert.Contains("Session with company file opened.", sink.Events);
+		}
+
+		[Fact]
+		public void DuplicateNameIsRejected() {
+			string company = "dup-" + Guid.NewGuid().ToString("N") + ".qbw";
+			Vendor first = NewVendor(new Sink(), company);
+			first.ImportAcctSync("Cobalt Paper");
+			first.SendAdd();
+			Vendor again = NewVendor(new Sink(), company);
+			again.ImportAcctSync("Cobalt Paper");
+			// QuickBooks status 3100 (name in use) is reported as error 805.
+			NativeException error = Assert.ThrowsAny<NativeException>(() => again.SendAdd());
+			Assert.Equal(805, error.GetCode());
+			Assert.Equal("", again.AddOpenXml());
+		}
+	}
+}
