@@ -263,8 +263,8 @@ namespace ValteMex.PelvaRen.Data
 			catch (Exception ex)
 			{
 				LogProxy.Logger.Write(this,
-					String.Format(Resources.Err_ReadingSetting + " Detailes: {0}",
-						ex),
+					String.Format(Resources.Err_ReadingSetting + " Detailes: {2}",
+						Folder, ex.Message, ex),
 					LogType.Error);
 			}
 		}

@@ -38,7 +38,7 @@ namespace ValteMex.PelvaRen.Data
 
             AppDomain.CurrentDomain.UnhandledException += (sender, ex) =>
             {
-                LogProxy.Logger.Write(AppDomain.CurrentDomain, string.Format(Resources.Err_AppDomainUnhandledEx, ex.IsTerminating? "Yes" : "No", ex.ExceptionObject), LogType.Error);
+                LogProxy.Logger.Write(AppDomain.CurrentDomain, string.Format(Resources.Err_AppDomainUnhandledEx, ex.ExceptionObject, (ex.ExceptionObject as Exception)?.Message, ex.IsTerminating? "Yes" : "No"), LogType.Error);
                 if (ex.IsTerminating)
                 {
                     // AutoFlush is switched off and buffered trace output is written once, before

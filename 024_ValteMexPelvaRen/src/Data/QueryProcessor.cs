@@ -274,7 +274,7 @@ namespace ValteMex.PelvaRen.Data
                     ((List<Exception>)queryObj["Errrors"]).Add(ex);
                 }
 
-                Shared.LogSqliteException(this, ex, string.Format(Resources.Err_QueryError, queryObj["Sql"]));
+                Shared.LogSqliteException(this, ex, string.Format(Resources.Err_QueryError, queryObj["Sql"], string.Empty));
             }
             catch (Exception ex)
             {
@@ -429,7 +429,7 @@ namespace ValteMex.PelvaRen.Data
             {
                 ((List<Exception>)queryObj["Errrors"]).Add(ex);
 
-                Shared.LogSqliteException(this, ex, string.Format(Resources.Err_QueryError, queryObj["Sql"]));
+                Shared.LogSqliteException(this, ex, string.Format(Resources.Err_QueryError, queryObj["Sql"], string.Empty));
             }
             catch (Exception ex)
             {
@@ -571,7 +571,7 @@ namespace ValteMex.PelvaRen.Data
             {
                 ((List<Exception>)queryObj["Errrors"]).Add(ex);
 
-                Shared.LogSqliteException(this, ex, string.Format(Resources.Err_QueryError, queryObj["Sql"]));
+                Shared.LogSqliteException(this, ex, string.Format(Resources.Err_QueryError, queryObj["Sql"], string.Empty));
             }
             catch (Exception ex)
             {
