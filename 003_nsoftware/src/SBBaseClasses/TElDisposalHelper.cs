@@ -6,7 +6,6 @@ using System.Security.Permissions;
 using System.Numerics;
 
 using nsoftware.SecureBlackbox;
-using SBConstants;
 
 namespace SBBaseClasses
 {

@@ -1,6 +1,4 @@
 using System;
-using SBLogger;
-using SBLowLevelUtils;
 
 namespace SBBaseClasses
 {

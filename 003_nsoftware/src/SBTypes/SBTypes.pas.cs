@@ -7,14 +7,10 @@ using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices.ComTypes;
 #endif
 using System.Security.Cryptography;
-using SBConstants;
 #if SB_POCKETPC || SB_PALMOS || MONO
 using SBMessages;
 #endif
-using SBStringUtils;
 using SBUtils;
-using SBArrayBuilder;
-using SBBitArray;
 using System.Net.Sockets;
 
 

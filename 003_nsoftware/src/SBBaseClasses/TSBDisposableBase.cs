@@ -1,0 +1,40 @@
+using System;
+
+namespace SBBaseClasses
+{
+	/// <summary>
+	/// Base of the unit classes: Dispose/Free run Destroy once; the finalizer runs DestroyUnmanaged.
+	/// </summary>
+	public class TSBDisposableBase : IDisposable, IElDisposalTargetEx
+	{
+		protected internal TElDisposalHelper FDisposalHelper = new TElDisposalHelper();
+
+		public TSBDisposableBase()
+		{
+		}
+
+		~TSBDisposableBase()
+		{
+			FDisposalHelper.DisposeOfMe(this, false);
+		}
+
+		public virtual void Destroy()
+		{
+		}
+
+		public virtual void DestroyUnmanaged()
+		{
+		}
+
+		public void Dispose()
+		{
+			FDisposalHelper.DisposeOfMe(this, true);
+			GC.SuppressFinalize(this);
+		}
+
+		public void Free()
+		{
+			Dispose();
+		}
+	}
+}
