@@ -45,5 +45,17 @@ namespace XmlEncryption {
     }
 
     public virtual void FireError(int code, string description) {}
+
+    // The same members under the names the Salsa20 component calls.
+    public string S() { return GetCharset(); }
+    public object p() { return GetSyncRoot(); }
+    public void CB(object value) { SetSyncRoot(value); }
+    public void p(string value) { SetProductName(value); }
+    public void xz(string value) { SetBuildNumber(value); }
+    public string GetOrSetSetting(string configurationString) { return Config(configurationString); }
+    /// <summary>Keeps an error raised inside an Error event handler (it is not fired again).</summary>
+    public void v(EngineException error) { handlerError = error; }
+    private EngineException handlerError;
+    public void Dispose() {}
   }
 }

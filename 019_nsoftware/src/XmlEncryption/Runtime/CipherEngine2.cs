@@ -15,6 +15,7 @@ namespace XmlEncryption {
     // Salsa20 state
     private uint[] salsaState;
     private int salsaRounds;
+    private bool chacha, chachaWideCounter;
     private byte[] keyStream = new byte[64];
     private int keyStreamPos = 64;
 
@@ -133,7 +134,7 @@ namespace XmlEncryption {
 
     /// <summary>Default key size in bits.</summary>
     public static int dX(string name) {
-      if (name == "salsa20") return 256;
+      if (name == "salsa20" || name == "chacha20") return 256;
       SymmetricAlgorithm alg = Create(name);
       if (alg == null) throw new EngineException(101, "Unsupported algorithm");
       return name == "3des" ? 192 : alg.LegalKeySizes[0].MaxSize;
@@ -141,7 +142,7 @@ namespace XmlEncryption {
 
     /// <summary>Default block size in bits.</summary>
     public static int dp(string name) {
-      if (name == "salsa20") return 64;
+      if (name == "salsa20" || name == "chacha20") return 64;
       SymmetricAlgorithm alg = Create(name);
       if (alg == null) throw new EngineException(101, "Unsupported algorithm");
       return alg.BlockSize;
@@ -150,6 +151,7 @@ namespace XmlEncryption {
     /// <summary>Whether a key size (bits) is valid.</summary>
     public static bool VX(string name, int bits) {
       if (name == "salsa20") return bits == 128 || bits == 256;
+      if (name == "chacha20") return bits == 256;
       SymmetricAlgorithm alg = Create(name);
       return alg != null && alg.ValidKeySize(bits);
     }
@@ -157,6 +159,7 @@ namespace XmlEncryption {
     /// <summary>Whether a block (or IV) size in bits is valid.</summary>
     public static bool Vs(string name, int bits) {
       if (name == "salsa20") return bits == 64 || bits == 192;
+      if (name == "chacha20") return bits == 64 || bits == 96;
       SymmetricAlgorithm alg = Create(name);
       if (alg == null) return false;
       foreach (KeySizes ks in alg.LegalBlockSizes) {
@@ -188,6 +191,13 @@ namespace XmlEncryption {
     public void M(string name, byte[] key, byte[] iv, bool decrypt, CipherMode mode, PaddingMode padding, string parameters) {
       transform = null;
       salsaState = null;
+      chacha = name == "chacha20";
+      if (chacha) {
+        salsaState = ChaChaSetup(key, iv, long.Parse(Param(parameters, "ChaChaInitialCounter", "0")));
+        chachaWideCounter = iv.Length == 8;
+        keyStreamPos = 64;
+        return;
+      }
       if (name == "salsa20") {
         bool extended = Param(parameters, "Salsa20Algorithm", "1") == "1";
         salsaRounds = int.Parse(Param(parameters, "SalsaRounds", "20"));
@@ -237,7 +247,7 @@ namespace XmlEncryption {
       if (salsaState != null) {
         byte[] r = new byte[count];
         for (int i = 0; i < count; i++) {
-          if (keyStreamPos == 64) { SalsaBlock(); keyStreamPos = 0; }
+          if (keyStreamPos == 64) { if (chacha) ChaChaBlock(); else SalsaBlock(); keyStreamPos = 0; }
           r[i] = (byte)(data[offset + i] ^ keyStream[keyStreamPos++]);
         }
         return r;
@@ -305,6 +315,33 @@ namespace XmlEncryption {
         keyStream[4 * i] = (byte)v; keyStream[4 * i + 1] = (byte)(v >> 8); keyStream[4 * i + 2] = (byte)(v >> 16); keyStream[4 * i + 3] = (byte)(v >> 24);
       }
       if (++salsaState[8] == 0) salsaState[9]++;
+    }
+
+    // ---- ChaCha20 (RFC 8439; an 8-byte nonce takes a 64-bit counter) ----
+
+    private static uint[] ChaChaSetup(byte[] key, byte[] nonce, long counter) {
+      uint[] x = new uint[16];
+      Array.Copy(Sigma, x, 4);
+      for (int i = 0; i < 8; i++) x[4 + i] = U32(key, 4 * i);
+      x[12] = (uint)counter;
+      if (nonce.Length == 8) x[13] = (uint)(counter >> 32);
+      for (int i = 0; i < nonce.Length / 4; i++) x[16 - nonce.Length / 4 + i] = U32(nonce, 4 * i);
+      return x;
+    }
+
+    private static void CQ(uint[] x, int a, int b, int c, int d) {
+      x[a] += x[b]; x[d] = R(x[d] ^ x[a], 16); x[c] += x[d]; x[b] = R(x[b] ^ x[c], 12);
+      x[a] += x[b]; x[d] = R(x[d] ^ x[a], 8); x[c] += x[d]; x[b] = R(x[b] ^ x[c], 7);
+    }
+
+    private void ChaChaBlock() {
+      uint[] x = (uint[])salsaState.Clone();
+      for (int i = 0; i < 10; i++) {
+        CQ(x, 0, 4, 8, 12); CQ(x, 1, 5, 9, 13); CQ(x, 2, 6, 10, 14); CQ(x, 3, 7, 11, 15);
+        CQ(x, 0, 5, 10, 15); CQ(x, 1, 6, 11, 12); CQ(x, 2, 7, 8, 13); CQ(x, 3, 4, 9, 14);
+      }
+      for (int i = 0; i < 16; i++) BitConverter.GetBytes(x[i] + salsaState[i]).CopyTo(keyStream, 4 * i);
+      if (++salsaState[12] == 0 && chachaWideCounter) salsaState[13]++;
     }
   }
 }

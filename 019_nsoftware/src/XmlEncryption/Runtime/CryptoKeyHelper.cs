@@ -177,7 +177,7 @@ namespace XmlEncryption {
 
     // ---- minimal DER ----
 
-    private static byte[] Tlv(byte tag, byte[] content) {
+    internal static byte[] Tlv(byte tag, byte[] content) {
       MemoryStream ms = new MemoryStream();
       ms.WriteByte(tag);
       int n = content.Length;
@@ -192,7 +192,7 @@ namespace XmlEncryption {
       return ms.ToArray();
     }
 
-    private static byte[] Int(byte[] unsignedBigEndian) {
+    internal static byte[] Int(byte[] unsignedBigEndian) {
       int i = 0;
       while (i < unsignedBigEndian.Length - 1 && unsignedBigEndian[i] == 0) i++;
       bool pad = (unsignedBigEndian[i] & 0x80) != 0;
@@ -201,20 +201,20 @@ namespace XmlEncryption {
       return Tlv(0x02, v);
     }
 
-    private static byte[] BitString(byte[] content) {
+    internal static byte[] BitString(byte[] content) {
       byte[] v = new byte[content.Length + 1];
       Array.Copy(content, 0, v, 1, content.Length);
       return Tlv(0x03, v);
     }
 
-    private static byte[] Seq(params byte[][] parts) {
+    internal static byte[] Seq(params byte[][] parts) {
       MemoryStream ms = new MemoryStream();
       foreach (byte[] part in parts) ms.Write(part, 0, part.Length);
       return Tlv(0x30, ms.ToArray());
     }
 
     /// <summary>Content of the element at offset.</summary>
-    private static byte[] Content(byte[] der, int offset) {
+    internal static byte[] Content(byte[] der, int offset) {
       int pos = offset + 1, len = der[pos++];
       if (len >= 0x80) {
         int size = len & 0x7F; len = 0;
@@ -235,7 +235,7 @@ namespace XmlEncryption {
     }
 
     /// <summary>Contents of the elements of a sequence's content (integers without sign padding).</summary>
-    private static List<byte[]> Items(byte[] content) {
+    internal static List<byte[]> Items(byte[] content) {
       List<byte[]> r = new List<byte[]>();
       for (int pos = 0; pos < content.Length; pos = Next(content, pos)) {
         byte[] v = Content(content, pos);

@@ -11,6 +11,10 @@ namespace XmlEncryption {
     public int Code { get { return code; } }
     public int GetCode() { return code; }
     public string GetDescription() { return Message; }
+    public int S() { return code; }
+    public int GetErrorCode() { return code; }
+    public string GetMessage() { return Message; }
+    public string c() { return Message; }
 
     /// <summary>The message of an exception.</summary>
     public static string c(Exception ex) { return ex.Message; }

@@ -16,6 +16,19 @@ namespace XmlEncryption {
     public static string GetRuntimeKey(int product, Type type, ref int diagnostics) { return null; }
     public static string GetLicenseInfo(int product, Type type, string key, string extra) { return "No valid license."; }
     public static void SetEditionAndPlatform(string value) {}
+    public static string Get(int product, Type type, string key, string extra) { return GetLicenseInfo(product, type, key, extra); }
+    public static void SetEditionAndPlat(string value) {}
+    public static string p(int product, Type type, ref int diagnostics) { return null; }
+    public static void VerifyUseFIPSCompliantAPI(string key) { throw Refuse(null); }
+    public static void k(int product, Type type, string key) { CheckRuntimeKey(product, type, key); }
+    public static string S(int product, Type type, string key, string extra) { return GetLicenseInfo(product, type, key, extra); }
+    public static void H(string value) {}
+    public static void CheckIfLegalToUseRuntimeLicense(int product, Type type, string key) { CheckRuntimeLicense(product, type, key); }
+    public static void CheckFIPSLicenseRequirement(string key) { throw Refuse(null); }
+    public static string GetLicenseKey(int product, Type type, ref int diagnostics) { return null; }
+    public static void ValidateRuntimeLicense(int product, Type type, string key) { CheckRuntimeLicense(product, type, key); }
+    public static void EnableFips(string key) { throw Refuse(null); }
+    public static void Y(string key) { throw Refuse(null); }
     public static void ApplyFipsMode(string key) { throw Refuse(null); }
     public static void CheckFipsLicense(string key) { throw Refuse(null); }
   }
@@ -34,17 +47,26 @@ namespace XmlEncryption {
   /// <summary>The node id of this machine, reported by Config("NodeID").</summary>
   internal static class NodeIdProvider {
     public static string GetNodeId() { return Environment.MachineName; }
+    public static string W() { return GetNodeId(); }
+    public static string GetNodeInfo() { return GetNodeId(); }
   }
 
   /// <summary>Waits on a monitor the caller holds.</summary>
   internal static class ThreadWaiter {
     public static void Wait(object syncObj, int milliseconds) { Monitor.Wait(syncObj, milliseconds); }
+    public static void a(object syncObj, int milliseconds) { Wait(syncObj, milliseconds); }
   }
 
   /// <summary>Text to bytes and back in a named code page (the components' string properties).</summary>
   internal static class StringCodec {
     public static string BytesToString(byte[] data, string charset) { return data == null ? "" : Encoding.GetEncoding(charset).GetString(data); }
     public static byte[] StringToBytes(string text, string charset) { return text == null ? new byte[0] : Encoding.GetEncoding(charset).GetBytes(text); }
+    public static string Decode(byte[] data, string charset) { return BytesToString(data, charset); }
+    public static byte[] Encode(string text, string charset) { return StringToBytes(text, charset); }
+    public static string k(byte[] data, string charset) { return BytesToString(data, charset); }
+    public static string ConvertBytesToString(byte[] data, string charset) { return BytesToString(data, charset); }
+    public static byte[] ConvertStringToBytes(string text, string charset) { return StringToBytes(text, charset); }
+    public static byte[] S(string text, string charset) { return StringToBytes(text, charset); }
   }
 
   /// <summary>The same conversion for the key wrappers.</summary>
@@ -57,6 +79,9 @@ namespace XmlEncryption {
   internal class ArchiveException : EngineException {
     public ArchiveException(int code, string message) : base(code, message) {}
   }
+
+  /// <summary>Wraps an engine object in its component-side wrapper (the key and header lists' enumerators).</summary>
+  internal delegate object WrapDelegate(object o);
 
   /// <summary>Key objects that list their properties for the designer.</summary>
   internal interface IDescriptiveProps {

@@ -2,7 +2,7 @@ using System.IO;
 
 namespace XmlEncryption {
   /// <summary>Input/output stream the engines read from and write to (written from its callers).</summary>
-  internal class StreamAdapter {
+  internal class StreamAdapter : Stream {
     protected Stream i;
     public StreamAdapter() {}
     public StreamAdapter(Stream stream) { i = stream; }
@@ -13,6 +13,17 @@ namespace XmlEncryption {
     /// <summary>Length of the stream.</summary>
     public long Og() { return i.Length; }
     public virtual void OF() { i.Dispose(); }
+    // The Stream members (the components take the caller's stream as this type) hand on to the wrapped stream.
+    public override bool CanRead { get { return i.CanRead; } }
+    public override bool CanSeek { get { return i.CanSeek; } }
+    public override bool CanWrite { get { return i.CanWrite; } }
+    public override long Length { get { return i.Length; } }
+    public override long Position { get { return i.Position; } set { i.Position = value; } }
+    public override void Flush() { i.Flush(); }
+    public override int Read(byte[] buffer, int offset, int count) { return i.Read(buffer, offset, count); }
+    public override long Seek(long offset, SeekOrigin origin) { return i.Seek(offset, origin); }
+    public override void SetLength(long value) { i.SetLength(value); }
+    public override void Write(byte[] buffer, int offset, int count) { i.Write(buffer, offset, count); }
   }
 
   internal sealed class FileReadStream : StreamAdapter {

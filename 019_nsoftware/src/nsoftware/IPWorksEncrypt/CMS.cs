@@ -104,7 +104,7 @@ obj.set_UsePSSValue(false);
 		#region Properties
 
 		[DefaultValue("IPWorks Encrypt 2024 - www.vendor.example")]
-		[Editor(typeof(AboutCMSTypeEditor), typeof(UITypeEditor))]
+		[Editor(typeof(AboutCmsTypeEditor), typeof(UITypeEditor))]
 		[ParenthesizePropertyName(true)]
 		[Description("Information about the component. Click to visit the product web page.")]
 		public string About

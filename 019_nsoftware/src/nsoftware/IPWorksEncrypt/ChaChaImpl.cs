@@ -131,7 +131,7 @@ namespace nsoftware.IPWorksEncrypt {
 				lock (typeof(LicenseManager)) {
 					LicenseContext previousCtx = LicenseManager.CurrentContext;
 					try {
-						LicenseManager.CurrentContext = new XmlEncryption.HostedLicenseContext();
+						LicenseManager.CurrentContext = new XmlEncryption.RuntimeLicenseContext();
 						LicenseManager.LockContext(licenseManagerLock);
 						LicenseManager.Validate(typeof(ChaCha), this);
 					}
@@ -152,7 +152,7 @@ namespace nsoftware.IPWorksEncrypt {
 		[Browsable(true)]
 		[Description("Information about the component. Click to visit the product web page.")]
 		[DefaultValue("IPWorks Encrypt 2024 - www.vendor.example")]
-		[Editor(typeof(AboutChaChaTypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[Editor(typeof(AboutChachaTypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		[ParenthesizePropertyName(true)]
 		public string About {
 		get { return "IPWorks Encrypt 2024 [Build 9149]"; }

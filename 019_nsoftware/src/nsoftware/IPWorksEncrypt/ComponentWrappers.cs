@@ -22,4 +22,12 @@ namespace nsoftware.IPWorksEncrypt {
 
   /// <summary>Designer editor of the certificate properties.</summary>
   public class CertificateUITypeEditor : UITypeEditor {}
+
+  /// <summary>The components' view of an engine certificate list (the list itself, not a copy).</summary>
+  public class CertificateList {
+    private readonly System.Collections.IList list;
+    internal CertificateList(System.Collections.IList list, bool readOnly) { this.list = list; }
+    public int Count { get { return list.Count; } }
+    public Certificate this[int index] { get { return new Certificate((CertificateHandle)list[index]); } }
+  }
 }

@@ -4,6 +4,7 @@ using System.Threading;
 
 using nsoftware.IPWorksEncrypt;
 using XmlEncryption;
+using nsoftware.@async.IPWorksEncrypt;
 
 namespace nsoftware.IPWorksEncrypt {
 	/// <summary>
@@ -149,7 +150,7 @@ namespace nsoftware.IPWorksEncrypt {
 				lock(typeof(LicenseManager)) {
 					LicenseContext oldContext = LicenseManager.CurrentContext;
 					try {
-						LicenseManager.CurrentContext = new XmlEncryption.Exp();
+						LicenseManager.CurrentContext = new XmlEncryption.RuntimeLicenseContext();
 						LicenseManager.LockContext(licenseManagerLock);
 						LicenseManager.Validate(typeof (DSA), this);
 					} catch {
@@ -166,7 +167,7 @@ namespace nsoftware.IPWorksEncrypt {
 		[DefaultValue("IPWorks Encrypt 2024 - www.vendor.example")]
 		[Description("Information about the component. Click to visit the product web page.")]
 		[ParenthesizePropertyName(true)]
-		[Editor(typeof(AboutDSATypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[Editor(typeof(AboutDsaTypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public string About {
 			get { return "IPWorks Encrypt 2024 [Build 9149]"; }
 			set { }

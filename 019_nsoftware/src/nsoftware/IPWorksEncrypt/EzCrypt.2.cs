@@ -267,7 +267,7 @@ namespace nsoftware.IPWorksEncrypt {
 				lock(typeof(LicenseManager)) {
 					LicenseContext prev = LicenseManager.CurrentContext;
 					try {
-						LicenseManager.CurrentContext =  new AspNetLicenseContext();
+						LicenseManager.CurrentContext =  new RuntimeLicenseContext();
 						LicenseManager.LockContext(licenseManagerLock);
 						LicenseManager.Validate(typeof(EzCrypt), this);
 					} catch (Exception) {
@@ -291,7 +291,7 @@ namespace nsoftware.IPWorksEncrypt {
 		/// </summary>
 		[DefaultValue("IPWorks Encrypt 2024 - www.vendor.example")]
 		[ParenthesizePropertyName(true)]
-		[Editor(typeof(AboutEzCryptTypeEditor), typeof(UITypeEditor))]
+		[Editor(typeof(AboutEzcryptTypeEditor), typeof(UITypeEditor))]
 		[Description("Information about the component. Click to visit the product web page.")]
 		public string About {
 			get {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Threading;
 using XmlEncryption;
+using nsoftware.@async.IPWorksEncrypt;
 
 namespace nsoftware.IPWorksEncrypt {
   /// <summary>
@@ -73,16 +74,16 @@ namespace nsoftware.IPWorksEncrypt {
         obj = new RsaProcessor(this, syncObj);
         ((CharsetProvider)obj).SetProductName("IPWorksEncrypt");
         obj.SetBuildNumber("9149");
-        obj.HashAlgorithm(2);
-        obj.HashSignature(new byte[0]);
-        obj.HashValue(new byte[0]);
+        obj.SetHashAlgorithm(2);
+        obj.SetHashSignature(new byte[0]);
+        obj.SetHashValue(new byte[0]);
         obj.InputFileName("");
-        obj.InputData(new byte[0]);
+        obj.SetInputData(new byte[0]);
         obj.InputFileName2("");
         obj.OutputFileName(false);
         obj.EncodeOutput(false);
-        obj.UseOaep(false);
-        obj.UsePss(false);
+        obj.SetUseOaep(false);
+        obj.SetUsePss(false);
       } catch (EngineException) {}
 
       // An explicit key is checked at once. RTKCheck throws if the key is rejected, which makes
@@ -113,7 +114,7 @@ namespace nsoftware.IPWorksEncrypt {
     }
 
     /// <summary>Information about the component.</summary>
-    [Editor(typeof(AboutRSATypeEditor), typeof(UITypeEditor))]
+    [Editor(typeof(AboutRsaTypeEditor), typeof(UITypeEditor))]
     [DefaultValue("IPWorks Encrypt 2024 - www.nsoftware.example")]
     [Description("Information about the component. Click to visit the product web page.")]
     [ParenthesizePropertyName(true)]
@@ -342,7 +343,7 @@ namespace nsoftware.IPWorksEncrypt {
     [DefaultValue(RSAHashAlgorithms.rhaSHA256)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
     [Browsable(true)]
-    public RSAHashAlgorithms HashAlgorithm { get { try { return (RSAHashAlgorithms)obj.HashAlgorithm(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.HashAlgorithm((int) value); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
+    public RSAHashAlgorithms HashAlgorithm { get { try { return (RSAHashAlgorithms)obj.GetHashAlgorithm(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.SetHashAlgorithm((int) value); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
 
     /// <summary>The hash signature.</summary>
     /// <remarks>
@@ -353,7 +354,7 @@ namespace nsoftware.IPWorksEncrypt {
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     [Category("RSA")]
     [Description("The hash signature.")]
-    public byte[] HashSignatureB { get { try { return obj.HashSignature(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.HashSignature((value == null) ? null : (byte[]) value.Clone()); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
+    public byte[] HashSignatureB { get { try { return obj.GetHashSignature(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.SetHashSignature((value == null) ? null : (byte[]) value.Clone()); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
 
     /// <summary>The hash signature.</summary>
     /// <remarks>
@@ -364,12 +365,12 @@ namespace nsoftware.IPWorksEncrypt {
     [Browsable(true)]
     [Description("The hash signature.")]
     [Category("RSA")]
-    public string HashSignature { get { try { return StringCodec.Decode(obj.HashSignature(), ((CharsetProvider)obj).GetCharset()); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.HashSignature(StringCodec.Encode(value, ((CharsetProvider)obj).GetCharset())); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
+    public string HashSignature { get { try { return StringCodec.Decode(obj.GetHashSignature(), ((CharsetProvider)obj).GetCharset()); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.SetHashSignature(StringCodec.Encode(value, ((CharsetProvider)obj).GetCharset())); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
     /// <summary>
     /// Only value[offset .. offset+length) is stored.
     /// </summary>
     public void SetHashSignature(byte[] value, int offset, int length) {
-      try { obj.HashSignature(ByteArrayHelper.Slice(value, offset, length)); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); }
+      try { obj.SetHashSignature(ByteArrayHelper.Slice(value, offset, length)); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); }
     }
 
     /// <summary>The hash value of the data.</summary>
@@ -380,7 +381,7 @@ namespace nsoftware.IPWorksEncrypt {
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     [Category("RSA")]
     [Description("The hash value of the data.")]
-    public byte[] HashValueB { get { try { return obj.HashValue(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.HashValue((value == null) ? null : (byte[]) value.Clone()); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
+    public byte[] HashValueB { get { try { return obj.GetHashValue(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.SetHashValue((value == null) ? null : (byte[]) value.Clone()); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
 
     /// <summary>The hash value of the data.</summary>
     /// <remarks>
@@ -390,12 +391,12 @@ namespace nsoftware.IPWorksEncrypt {
     [Browsable(true)]
     [Description("The hash value of the data.")]
     [Category("RSA")]
-    public string HashValue { get { try { return StringCodec.Decode(obj.HashValue(), ((CharsetProvider)obj).GetCharset()); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.HashValue(StringCodec.Encode(value, ((CharsetProvider)obj).GetCharset())); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
+    public string HashValue { get { try { return StringCodec.Decode(obj.GetHashValue(), ((CharsetProvider)obj).GetCharset()); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.SetHashValue(StringCodec.Encode(value, ((CharsetProvider)obj).GetCharset())); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
     /// <summary>
     /// Only value[offset .. offset+length) is stored as the hash.
     /// </summary>
     public void SetHashValue(byte[] value, int offset, int length) {
-      try { obj.HashValue(ByteArrayHelper.Slice(value, offset, length)); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); }
+      try { obj.SetHashValue(ByteArrayHelper.Slice(value, offset, length)); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); }
     }
 
     /// <summary>The file to process.</summary>
@@ -419,7 +420,7 @@ namespace nsoftware.IPWorksEncrypt {
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     [Category("RSA")]
     [Description("The message to process.")]
-    public byte[] InputMessageB { get { try { return obj.InputData(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.InputData((value == null) ? null : (byte[]) value.Clone()); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
+    public byte[] InputMessageB { get { try { return obj.GetInputData(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.SetInputData((value == null) ? null : (byte[]) value.Clone()); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
 
     /// <summary>The message to process.</summary>
     /// <remarks>
@@ -430,13 +431,13 @@ namespace nsoftware.IPWorksEncrypt {
     [Browsable(true)]
     [Description("The message to process.")]
     [Category("RSA")]
-    public string InputMessage { get { try { return StringCodec.Decode(obj.InputData(), ((CharsetProvider)obj).GetCharset()); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.InputData(StringCodec.Encode(value, ((CharsetProvider)obj).GetCharset())); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
+    public string InputMessage { get { try { return StringCodec.Decode(obj.GetInputData(), ((CharsetProvider)obj).GetCharset()); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.SetInputData(StringCodec.Encode(value, ((CharsetProvider)obj).GetCharset())); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
     /// <summary>
     /// Only value[offset .. offset+length) becomes the input, e.g. offset 2 and length 3 take bytes
     /// 2, 3 and 4.
     /// </summary>
     public void SetInputMessage(byte[] value, int offset, int length) {
-      try { obj.InputData(ByteArrayHelper.Slice(value, offset, length)); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); }
+      try { obj.SetInputData(ByteArrayHelper.Slice(value, offset, length)); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); }
     }
 
     /// <summary>The RSA key.</summary>
@@ -557,7 +558,7 @@ namespace nsoftware.IPWorksEncrypt {
     [DefaultValue(false)]
     [Category("RSA")]
     [Description("Whether to use Optimal Asymmetric Encryption Padding (OAEP).")]
-    public bool UseOAEP { get { try { return obj.UseOaep(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.UseOaep(value); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
+    public bool UseOAEP { get { try { return obj.GetUseOaep(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.SetUseOaep(value); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
 
     /// <summary>Whether to use RSA-PSS during signing and verification.</summary>
     /// <remarks>
@@ -568,7 +569,7 @@ namespace nsoftware.IPWorksEncrypt {
     [DefaultValue(false)]
     [Category("RSA")]
     [Description("Whether to use RSA-PSS during signing and verification.")]
-    public bool UsePSS { get { try { return obj.UsePss(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.UsePss(value); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
+    public bool UsePSS { get { try { return obj.GetUsePss(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.SetUsePss(value); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
 
 
     /// <summary>

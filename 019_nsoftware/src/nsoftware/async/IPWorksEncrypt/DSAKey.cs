@@ -2,6 +2,7 @@ namespace nsoftware.@async.IPWorksEncrypt{
 	using System;
 	using System.ComponentModel;
 	using XmlEncryption;
+	using nsoftware.IPWorksEncrypt;
 	
 	#region DSAKey
      /// <summary>
@@ -18,11 +19,11 @@ namespace nsoftware.@async.IPWorksEncrypt{
 		/// All key state lives in this inner object. After Dispose sets it to null, every member
 		/// that calls into it throws NullReferenceException.
 		/// </summary>
-		private DsaKey obj = null;
+		private NativeDsaKey obj = null;
 		
 		public DSAKey()
 		{
-			obj = new DsaKey();
+			obj = new NativeDsaKey();
 		}
 		
 		/// <summary>
@@ -34,7 +35,7 @@ namespace nsoftware.@async.IPWorksEncrypt{
 		{
 			try
 			{
-				obj = new DsaKey(P != null ? (byte[])P.Clone() : null, Q != null ? (byte[])Q.Clone() : null, G != null ? (byte[])G.Clone() : null, Y != null ? (byte[])Y.Clone() : null);
+				obj = new NativeDsaKey(P != null ? (byte[])P.Clone() : null, Q != null ? (byte[])Q.Clone() : null, G != null ? (byte[])G.Clone() : null, Y != null ? (byte[])Y.Clone() : null);
 			}
 			catch (ArchiveException ex)
 			{
@@ -49,7 +50,7 @@ namespace nsoftware.@async.IPWorksEncrypt{
 		{
 			try
 			{
-				obj = new DsaKey(P != null ? (byte[])P.Clone() : null, Q != null ? (byte[])Q.Clone() : null, G != null ? (byte[])G.Clone() : null, Y != null ? (byte[])Y.Clone() : null, X != null ? (byte[])X.Clone() : null);
+				obj = new NativeDsaKey(P != null ? (byte[])P.Clone() : null, Q != null ? (byte[])Q.Clone() : null, G != null ? (byte[])G.Clone() : null, Y != null ? (byte[])Y.Clone() : null, X != null ? (byte[])X.Clone() : null);
 			}
 			catch (ArchiveException ex)
 			{
@@ -58,7 +59,7 @@ namespace nsoftware.@async.IPWorksEncrypt{
 		}
 		
 		// for internal use
-		internal DSAKey(DsaKey obj)
+		internal DSAKey(NativeDsaKey obj)
 		{
 			// No copy is made. This wrapper and the list or caller that supplied obj share one
 			// inner key.
@@ -68,7 +69,7 @@ namespace nsoftware.@async.IPWorksEncrypt{
 		/// <summary>
 		/// Returns the live inner key, not a copy. The key lists use it to store and compare items.
 		/// </summary>
-		internal DsaKey Unwrap()
+		internal NativeDsaKey Unwrap()
 		{
 			return obj;
 		}
@@ -417,7 +418,7 @@ namespace nsoftware.@async.IPWorksEncrypt{
 		/// </summary>
 		public object Clone()
 		{
-			return new DSAKey((DsaKey)obj.Clone());
+			return new DSAKey((NativeDsaKey)obj.Clone());
 		}
 		
 		/// <summary>

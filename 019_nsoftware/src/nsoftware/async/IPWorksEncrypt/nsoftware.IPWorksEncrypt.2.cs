@@ -10,11 +10,11 @@ namespace nsoftware.@async.IPWorksEncrypt {
   /// </summary>
   [TypeConverter(typeof(ExpandableObjectConverter))]
   public class RSAKey : System.ICloneable, System.IDisposable, XmlEncryption.IDescriptiveProps {
-    internal XmlEncryption.RsaKeyData obj = null;
+    internal XmlEncryption.RsaKeyParams obj = null;
     
     public RSAKey() {
       try {
-        obj = new XmlEncryption.RsaKeyData();
+        obj = new XmlEncryption.RsaKeyParams();
       }catch(XmlEncryption.ArchiveException e) {
         // Only ArchiveException is converted; any other exception reaches the caller unchanged.
         throw new IPWorksEncryptException(e);
@@ -25,7 +25,7 @@ namespace nsoftware.@async.IPWorksEncrypt {
       try {
         // The arrays are cloned, so later changes to the caller's arrays do not alter the key. A
         // null argument stays null.
-        obj = new XmlEncryption.RsaKeyData(modulus == null ? null : (byte[])( modulus.Clone() ), exponent == null ? null : (byte[])( exponent.Clone() ));
+        obj = new XmlEncryption.RsaKeyParams(modulus == null ? null : (byte[])( modulus.Clone() ), exponent == null ? null : (byte[])( exponent.Clone() ));
       }catch(XmlEncryption.ArchiveException e) {
         throw new IPWorksEncryptException(e);
       }
@@ -34,7 +34,7 @@ namespace nsoftware.@async.IPWorksEncrypt {
     public RSAKey(byte[] modulus, byte[] D, byte[] P, byte[] Q, byte[] DP, byte[] DQ) {
       try {
         // Each part is cloned on its own, so any mix of null and non-null parts is passed through.
-        obj = new XmlEncryption.RsaKeyData(modulus == null ? null : (byte[])( modulus.Clone() ), D == null ? null : (byte[])( D.Clone() ), P == null ? null : (byte[])( P.Clone() ), Q == null ? null : (byte[])( Q.Clone() ), DP == null ? null : (byte[])( DP.Clone() ), DQ == null ? null : (byte[])( DQ.Clone() ));
+        obj = new XmlEncryption.RsaKeyParams(modulus == null ? null : (byte[])( modulus.Clone() ), D == null ? null : (byte[])( D.Clone() ), P == null ? null : (byte[])( P.Clone() ), Q == null ? null : (byte[])( Q.Clone() ), DP == null ? null : (byte[])( DP.Clone() ), DQ == null ? null : (byte[])( DQ.Clone() ));
       }catch(XmlEncryption.ArchiveException e) {
         throw new IPWorksEncryptException(e);
       }
@@ -43,13 +43,13 @@ namespace nsoftware.@async.IPWorksEncrypt {
 
     /// <summary>
     /// Wraps an existing object without copying it. List reads use this, so the wrapper and the
-    /// list share the same RsaKeyData.
+    /// list share the same RsaKeyParams.
     /// </summary>
-    internal RSAKey(XmlEncryption.RsaKeyData obj) {
+    internal RSAKey(XmlEncryption.RsaKeyParams obj) {
       this.obj = obj;
     }
 
-    internal XmlEncryption.RsaKeyData Unwrap() {
+    internal XmlEncryption.RsaKeyParams Unwrap() {
       return obj;
     }
 
@@ -504,9 +504,9 @@ namespace nsoftware.@async.IPWorksEncrypt {
     }
 
     public object Clone() {
-      // The copy gets its own RsaKeyData from obj.Clone(), so edits to the clone do not reach this
+      // The copy gets its own RsaKeyParams from obj.Clone(), so edits to the clone do not reach this
       // key.
-      return new RSAKey((XmlEncryption.RsaKeyData)obj.Clone());
+      return new RSAKey((XmlEncryption.RsaKeyParams)obj.Clone());
     }
 
     /// <summary>
@@ -570,7 +570,7 @@ namespace nsoftware.@async.IPWorksEncrypt {
     public bool Remove(RSAKey value) {
       if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
       // IList.Remove returns nothing, so membership is checked first to get the bool result. Both
-      // calls compare the unwrapped object, so a different wrapper around the same RsaKeyData
+      // calls compare the unwrapped object, so a different wrapper around the same RsaKeyParams
       // still counts as a match.
       bool wasInList = m_List.Contains(UnwrapHelper(value));
       m_List.Remove(UnwrapHelper(value));
@@ -629,16 +629,16 @@ namespace nsoftware.@async.IPWorksEncrypt {
     static object Wrap(object o) 
     {
       // A new wrapper is made on every read. Two reads of the same slot give distinct RSAKey
-      // objects sharing one RsaKeyData, so a change made through either one alters the list item.
+      // objects sharing one RsaKeyParams, so a change made through either one alters the list item.
       // An object that is already a wrapper is returned unchanged, so wrapping twice is harmless.
-      if (o is RSAKey) return o; else return new RSAKey((XmlEncryption.RsaKeyData)o);
+      if (o is RSAKey) return o; else return new RSAKey((XmlEncryption.RsaKeyParams)o);
     }
     
     static object Unwrap(object o) 
     {
-      // Accepts either a raw RsaKeyData or a wrapper. Any other type throws InvalidCastException,
+      // Accepts either a raw RsaKeyParams or a wrapper. Any other type throws InvalidCastException,
       // which is how the object-typed Add, Insert and indexer reject foreign items.
-      if (o is XmlEncryption.RsaKeyData) return o; else return (XmlEncryption.RsaKeyData)((RSAKey)o).Unwrap();
+      if (o is XmlEncryption.RsaKeyParams) return o; else return (XmlEncryption.RsaKeyParams)((RSAKey)o).Unwrap();
     }
     
     object WrapHelper(object o)
