@@ -11,7 +11,7 @@ namespace PaymentGateway.Tests {
 
     // The builder as the Check21 component creates and seeds it (collection type 1, forward presentment).
     internal static X9FileBuilder Builder() {
-      var b = new X9FileBuilder(null, new object());
+      var b = Engines.Of<X9FileBuilder>(new nsoftware.InPay.Check21());
       b.SetCollectionType(1);
       b.SetRecordType(2);
       b.SetFileHeader(new StringSlots("ORIGIN BANK", "111000025", "JANE DOE", "5551234567"));

@@ -61,7 +61,7 @@ namespace PaymentGateway.Tests {
   public class DirectpaymentTests {
     // Built and set up the way the Directpayment component does it, then pointed at the stand-in.
     static CreditCardRequest Sale(string url, string amount) {
-      var req = new CreditCardRequest(null, new object());
+      var req = Engines.Of<CreditCardRequest>(new nsoftware.InPay.Directpayment());
       req.SetTimeout(10); req.SetUrl(url); req.SetUser("merchant"); req.SetPassword("secret");
       var card = new CreditCard();
       card.SetCardNumber("4111-1111 1111-1111"); card.SetExpirationMonth(3); card.SetExpirationYear(2030); card.SetSecurityCode("123");

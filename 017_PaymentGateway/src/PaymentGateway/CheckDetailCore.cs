@@ -2,7 +2,7 @@ using System;
 
 namespace PaymentGateway {
   /// <summary>One check (or credit) of a bundle: MICR line, amount, BOFD addendum data and the two image views.</summary>
-  internal sealed class CheckDetailCore : ICloneable {
+  internal class CheckDetailCore : ICloneable {
     private string amount = "", auxOnUs = "", processingCode = "", routing = "", onUs = "", sequence = "", payee = "";
     private string bofdRouting = "", bofdAccount = "", bofdBranch = "", bofdConversion = "", bofdCorrection = "";
     private string imageCreatorRouting = "", frontFile = "", backFile = "", frontDate = "", backDate = "", frontReference = "", backReference = "";

@@ -2,7 +2,7 @@ namespace PaymentGateway {
 
 using System;
 
-internal sealed class DeviceConfiguration : ICloneable {
+internal class DeviceConfiguration : ICloneable {
   /// <summary>
   /// MemberwiseClone copies only the references, so a clone shares the five TextBuffer objects with
   /// the original, and a Reset on either clears the buffers of both.

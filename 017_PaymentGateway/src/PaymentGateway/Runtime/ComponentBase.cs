@@ -20,12 +20,9 @@ namespace PaymentGateway {
     public void SetTimeout(int seconds) { rn(seconds); }
 
     public virtual void FireError(int errorCode, string description) {}
-    public string GetCharset() { return P(); }
-    public object GetSyncRoot() { return X(); }
-    public void SetSyncRoot(object value) { V(value); }
     public void ReportError(GatewayException error) { Z(error); }
 
-    public string Config(string configuration) { return ProcessSetting(new FieldRequest(configuration)); }
+    public override string Config(string configuration) { return ProcessSetting(new FieldRequest(configuration)); }
     protected internal virtual string ProcessSetting(FieldRequest request) { return base.m(request.Configuration); }
 
     public int TextLength(string value) { return N(value); }

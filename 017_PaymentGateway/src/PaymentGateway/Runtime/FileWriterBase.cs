@@ -18,6 +18,9 @@ namespace PaymentGateway {
     private string user, password, host, localFile, remoteFile, remotePath;
     private int port, timeout, transferMode;
     private bool busy, loggedOn;
+    private int sslStartMode = 3;
+    private CertificateData acceptServerCert, clientCert, serverCert;
+    private volatile FtpWebRequest active;
 
     public FileWriterBase(object owner, object context) : base(context) { this.owner = owner; rZ(); }
 
@@ -38,6 +41,20 @@ namespace PaymentGateway {
     protected void KJ(string value) { remoteFile = value; }
     protected void KR(string value) { remotePath = value; }
     protected string QG() { return remoteFile; }
+
+    /// <summary>SSL start mode: 3 (none) is plain FTP, any other value asks for TLS on the control connection.</summary>
+    public int GetSSLStartMode() { return sslStartMode; }
+    public void SetSSLStartMode(int value) { sslStartMode = value; }
+    public CertificateData GetSSLAcceptServerCert() { return acceptServerCert; }
+    public void SetSSLAcceptServerCert(CertificateData value) { acceptServerCert = value; }
+    public CertificateData GetSSLCert() { return clientCert; }
+    public void SetSSLCert(CertificateData value) { clientCert = value; }
+    /// <summary>The certificate the server presented on the last TLS connection.</summary>
+    public CertificateData GetSSLServerCert() { return serverCert; }
+    /// <summary>Transfers run synchronously, so there are no pending events to process.</summary>
+    public void DoEvents() {}
+    /// <summary>Aborts the transfer under way.</summary>
+    public void Interrupt() { FtpWebRequest r = active; if (r != null) r.Abort(); }
 
     /// <summary>Logs on: the server's working directory is asked for with the credentials.</summary>
     protected void z() {
@@ -62,8 +79,10 @@ namespace PaymentGateway {
       FtpWebRequest request = Request(WebRequestMethods.Ftp.UploadFile, remoteFile);
       byte[] data = File.ReadAllBytes(localFile);
       try {
+        active = request;
         using (Stream s = request.GetRequestStream()) s.Write(data, 0, data.Length);
       } catch (WebException e) { throw Failure(e); }
+      finally { active = null; }
       using (FtpWebResponse r = Send(request)) {}
     }
 
@@ -75,12 +94,14 @@ namespace PaymentGateway {
       request.Timeout = timeout * 1000;
       request.UseBinary = transferMode != 1;
       request.KeepAlive = false;
+      request.EnableSsl = sslStartMode != 3;
       return request;
     }
 
     private FtpWebResponse Send(FtpWebRequest request) {
       try {
         FtpWebResponse r = (FtpWebResponse)request.GetResponse();
+        if (request.EnableSsl && request.ServicePoint.Certificate != null) serverCert = new CertificateData(request.ServicePoint.Certificate.GetRawCertData());
         ReportStatus((int)r.StatusCode, r.StatusDescription);
         return r;
       } catch (WebException e) { throw Failure(e); }

@@ -10,5 +10,7 @@ namespace PaymentGateway {
     public string W() { return Message; }
     public int GetCode() { return code; }
     public string GetDescription() { return Message; }
+    public int GetErrorCode() { return code; }
+    public string GetMessage() { return Message; }
   }
 }

@@ -62,6 +62,18 @@ namespace PaymentGateway {
     public void rM(CertificateData value) { clientCert = value; }
     /// <summary>The certificate the server presented on the last HTTPS request.</summary>
     public CertificateData tR() { return serverCert; }
+    public FirewallSettings GetFirewall() { return Wt(); }
+    public void SetFirewall(FirewallSettings value) { Kc(value); }
+    public ProxyData GetProxy() { return DC(); }
+    public void SetProxy(ProxyData value) { SH(value); }
+    public CertificateData GetSSLAcceptServerCert() { return tF(); }
+    public void SetSSLAcceptServerCert(CertificateData value) { ct(value); }
+    public CertificateData GetSSLCert() { return rA(); }
+    public void SetSSLCert(CertificateData value) { rM(value); }
+    public CertificateData GetSSLServerCert() { return tR(); }
+    public bool IsIdle() { return DD(); }
+    public void DoEvents() { HH(); }
+    public void Interrupt() { rb(); }
     public void AddCustomField(string name, string value) { customFields.Add(new KeyValuePair<string, string>(name, value)); }
     public string GetResponseVar(string name) { return ey(name); }
 

@@ -6,10 +6,13 @@ namespace PaymentGateway {
   internal static class LicenseHelper {
     public static string K(int product, Type type, ref int result) { result = 0; return null; }
     public static string GetDevelopmentLicenseKey(int product, Type type, ref int result) { return K(product, type, ref result); }
+    public static string GetRuntimeKey(int product, Type type, ref int result) { return K(product, type, ref result); }
     public static void Y(int product, Type type, string runtimeKey) {
       throw new GatewayException(-1, "No valid runtime license for " + type.Name + ".");
     }
     public static void ValidateRuntimeLicense(int product, Type type, string runtimeKey) { Y(product, type, runtimeKey); }
+    public static void ValidateRuntimeKey(int product, Type type, string runtimeKey) { Y(product, type, runtimeKey); }
+    public static void CheckRuntimeKey(int product, Type type, string runtimeKey) { Y(product, type, runtimeKey); }
     public static string w(int product, Type type, string runtimeKey, string extra) { return "Not licensed."; }
     public static string GetLicenseInfo(int product, Type type, string runtimeKey, string extra) { return w(product, type, runtimeKey, extra); }
   }

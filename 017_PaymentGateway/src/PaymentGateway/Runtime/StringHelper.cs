@@ -15,15 +15,22 @@ namespace PaymentGateway {
     // No licence bypass: the components always go through their licence check.
     public static bool L() { return false; }
     public static bool IsLicenseCheckDisabled() { return L(); }
+    public static bool IsLicenseCheckSkipped() { return L(); }
+    public static bool IsLicensed() { return L(); }
 
     public string P() { return charset; }
     public object X() { return syncRoot; }
     public void V(object value) { syncRoot = value; }
+    public string GetCharset() { return P(); }
+    public object GetSyncRoot() { return X(); }
+    public void SetSyncRoot(object value) { V(value); }
     public int N(string value) { return value == null ? 0 : value.Length; }
     public int i(string value) { int n; int.TryParse(value, out n); return n; }
 
     // An exception thrown by an event handler is kept and thrown when the current call ends.
     public void Z(GatewayException error) { handlerError = error; }
+    public void RaiseError(GatewayException error) { Z(error); }
+    public void HandleError(GatewayException error) { Z(error); }
     protected void ThrowHandlerError() {
       GatewayException e = handlerError; handlerError = null;
       if (e != null) throw e;
@@ -40,6 +47,8 @@ namespace PaymentGateway {
       if (name == "Charset") charset = value; else Settings[name] = value;
       return "";
     }
+
+    public virtual string Config(string configuration) { return m(configuration); }
 
     public virtual void Dispose() {}
   }

@@ -108,3 +108,15 @@ namespace PaymentGateway {
     public int GetIntValue() { return i(); }
   }
 }
+
+namespace PaymentGateway {
+  /// <summary>Bytes to text and back in a named charset (Latin-1 when none is named).</summary>
+  internal static class BytesDecoder {
+    private static System.Text.Encoding Charset(string charset) {
+      return string.IsNullOrEmpty(charset) ? System.Text.Encoding.GetEncoding(28591) : System.Text.Encoding.GetEncoding(charset);
+    }
+    public static string W(byte[] data, string charset) { return data == null ? null : Charset(charset).GetString(data); }
+    public static string Decode(byte[] data, string charset) { return W(data, charset); }
+    public static byte[] J(string value, string charset) { return value == null ? null : Charset(charset).GetBytes(value); }
+  }
+}
