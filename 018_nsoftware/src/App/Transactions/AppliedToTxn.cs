@@ -155,7 +155,7 @@ public void SetDiscountAccountFullName(string value) {
 discountAccountRef.SetIncludeMode(value);
 }
 public void SetDiscountAccountListId(string value) {
-discountAccountRef.SetIncludeMode(value);
+discountAccountRef.b(value);
 }
 public void SetCachedValue(string value) {
 discountAmount.ParseAmount(value);

@@ -6,15 +6,39 @@ using System.Net;
 using System.Threading;
 
 namespace App.Transactions {
-	internal class ConnectionBase {
+	internal class ConnectionBase : ISessionCommands {
 		/// <summary>The lock object the component shares with the engine.</summary>
 		protected internal object xo;
 		/// <summary>Timeout of a request in seconds (0: none given).</summary>
 		protected internal int k;
+		private string charset = "UTF-8";
 
 		public ConnectionBase(object owner) {
 			xo = owner;
 		}
+
+		public object GetSyncRoot() { return xo; }
+		public override void SetSyncRoot(object value) { xo = value; }
+		/// <summary>The character set the event texts are in.</summary>
+		public override string GetCharset() { return charset; }
+
+		/// <summary>A Config() setting: "name" reads it, "name=value" sets it.</summary>
+		public override string Config(string setting) {
+			return GetOrSetField(new ConnectorSettings(setting));
+		}
+
+		/// <summary>A Config() setting of the Web Connector engine.</summary>
+		public string x(string setting) {
+			return ResolveRequestValue(new ConnectorSettings(setting));
+		}
+
+		/// <summary>Reports an error raised by a component's event handler.</summary>
+		public void ReportError(NativeException error) {
+			FireError(error.GetCode(), error.GetMessage());
+		}
+
+		/// <summary>Releases the engine: it holds nothing of its own (an open QuickBooks connection is ended by CloseConnection).</summary>
+		public void Dispose() { }
 
 		public virtual void FireError(int code, string message) { }
 
@@ -35,6 +59,12 @@ namespace App.Transactions {
 			lock (xo) {
 				Monitor.Wait(xo, ms);
 			}
+		}
+
+		/// <summary>The integer in s; 0 when s holds none.</summary>
+		protected int L(string s) {
+			int value;
+			return int.TryParse(s, out value) ? value : 0;
 		}
 
 		protected int R(string s) {
@@ -58,6 +88,19 @@ namespace App.Transactions {
 
 	internal interface IClientManager { }
 
+	/// <summary>
+	/// What a component reaches on its engine (character set, lock object, settings), and the
+	/// licence state, which is refused: no runtime licence is ever present.
+	/// </summary>
+	internal abstract class ISessionCommands {
+		public static bool HasRuntimeLicense() { return false; }
+		public static bool IsLicensed() { return false; }
+		public static bool P() { return false; }
+		public abstract string GetCharset();
+		public abstract void SetSyncRoot(object value);
+		public abstract string Config(string setting);
+	}
+
 	/// <summary>Waits and pulses on a lock object.</summary>
 	internal static class SyncUtility {
 		public static void P(object o) {
@@ -65,6 +108,8 @@ namespace App.Transactions {
 				Monitor.PulseAll(o);
 			}
 		}
+
+		public static void WaitOn(object o, int ms) { h(o, ms); }
 
 		public static void h(object o, int ms) {
 			lock (o) {

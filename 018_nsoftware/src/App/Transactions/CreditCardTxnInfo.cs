@@ -103,8 +103,8 @@ namespace App.Transactions {
 				request = new QbXmlRequest();
 				request.Reset();
 				try {
-					request.SetStrict(true);
-					request.Parse(xml);
+					request.t(true);
+					request.Z(xml);
 				} catch (Exception) {
 					throw new QbStatus(901, "Unable to parse CreditCardTxnInfo. (Invalid XML)");
 				}
@@ -115,7 +115,7 @@ namespace App.Transactions {
 					// empty. Parsing never keeps values left from an earlier call.
 					if (inputInfo != null) element = inputInfo.FindChild(this.Children[index].GetTagName());
 					if (element != null) {
-						this.Children[index].SetValue(element.GetContent());
+						this.Children[index].SetValue(element.GetText());
 					} else {
 						this.Children[index].SetValue("");
 					}
@@ -125,7 +125,7 @@ namespace App.Transactions {
 					element = null;
 					if (resultInfo != null) element = resultInfo.FindChild(this.Children[index].GetTagName());
 					if (element != null) {
-						this.Children[index].SetValue(element.GetContent());
+						this.Children[index].SetValue(element.GetText());
 					} else {
 						this.Children[index].SetValue("");
 					}

@@ -31,6 +31,9 @@ namespace App.Transactions {
 		public void Truncate(int count) {
 			if (count < items.Count) items.RemoveRange(count, items.Count - count);
 		}
+		public void x(int count) { Truncate(count); }
+		/// <summary>The last element.</summary>
+		public object W() { return items[items.Count - 1]; }
 	}
 
 	/// <summary>
@@ -115,6 +118,7 @@ namespace App.Transactions {
 		public int GetErrorCode() { return code; }
 		public string A() { return Message; }
 		public string GetMessageText() { return Message; }
+		public string GetMessage() { return Message; }
 		public string GetDescription() { return Message; }
 
 		/// <summary>The message of any exception, with the code of a coded one in front.</summary>

@@ -126,7 +126,7 @@ namespace App.Transactions
 
 		public new System.String OwnerAllowsQuery()
 		{
-			return PriceLevelRef.GetFullName();
+			return PriceLevelRef.GetListId();
 		}
 
 		public System.String GetDateValue()
@@ -136,7 +136,7 @@ namespace App.Transactions
 
 		public System.String IsFlagged()
 		{
-			return SiteRef.GetFullName();
+			return SiteRef.GetListId();
 		}
 
 		public new System.String ClearPending()
@@ -146,7 +146,7 @@ namespace App.Transactions
 
 		public System.String OwnerAllowsRead()
 		{
-			return OverrideUomSetRef.GetFullName();
+			return OverrideUomSetRef.GetListId();
 		}
 
 		public new void  SetClassName(System.String ServiceDate)
@@ -170,7 +170,7 @@ namespace App.Transactions
 		public void  SetSiteName(System.String InventorySite)
 		{
 			EnsureEditable();
-			SiteRef.SetIncludeMode(InventorySite);
+			SiteRef.b(InventorySite);
 		}
 
 		public new void  SetSalesTaxCodeFullName(System.String InventorySite)
@@ -182,7 +182,7 @@ namespace App.Transactions
 		public new void  SetName(System.String OverrideUOMSet)
 		{
 			EnsureEditable();
-			OverrideUomSetRef.SetIncludeMode(OverrideUOMSet);
+			OverrideUomSetRef.b(OverrideUOMSet);
 		}
 		
 		public new void  SetRequiredVersion(System.String OverrideUOMSet)
@@ -231,7 +231,7 @@ namespace App.Transactions
 		public virtual void  SetPriceLevelName(System.String PriceLevel)
 		{
 			EnsureEditable();
-			PriceLevelRef.SetIncludeMode(PriceLevel);
+			PriceLevelRef.b(PriceLevel);
 			Rate.SetIncluded(false);
 			Rate.SetText("");
 			RatePercent.SetIncluded(false);

@@ -161,8 +161,8 @@ internal sealed class SalesOrder:SalesDocument {
 		Fields[24] = Currency;
 	}
 	public SalesOrder(object events, object connection) : base(connection) {
-		if (events is SalesOrderEvents)
-			Events = (SalesOrderEvents)events;
+		if (events is IDataReceiver)
+			Events = (IDataReceiver)events;
 		ResetState();
 		// If setting the default version fails with a NativeException, the object keeps whatever
 		// version ResetState left and construction still succeeds.
@@ -173,7 +173,7 @@ internal sealed class SalesOrder:SalesDocument {
 	/// <summary>
 	/// Modification requests need version 3.0 or higher. Adds are not checked here.
 	/// </summary>
-	protected internal override void ThrowUpdateUnsupported() {if (!IsVersionSupported("3.0"))throw new QbStatus(752, "QBXMLVersion must be 3.0 or higher to modify Sales Orders.");}
+	protected internal override void ThrowUpdateUnsupported() {if (!((AccountingConnection)this).IsVersionSupported("3.0"))throw new QbStatus(752, "QBXMLVersion must be 3.0 or higher to modify Sales Orders.");}
 	public override void SetQbxmlVersion(string version) {
 		// Versions below 2.1 are refused before the base class stores anything, so a rejected call
 		// leaves the current version in place.
@@ -379,8 +379,8 @@ internal sealed class SalesReceipt:SalesDocument {
 		Fields[30] = IsTaxIncluded;
 	}
 	public SalesReceipt(object events, object connection) : base(connection) {
-		if (events is SalesReceiptEvents)
-			Events = (SalesReceiptEvents)events;
+		if (events is IDataReceiver)
+			Events = (IDataReceiver)events;
 		ResetState();
 	}
 	public string IsBuildingRequest() {return TotalAmount.GetOwner();}	
@@ -459,7 +459,7 @@ internal sealed class SalesReceipt:SalesDocument {
 	/// Receipts need version 5.0 or higher to be modified, which is stricter than the 3.0 required
 	/// for sales orders.
 	/// </summary>
-	protected internal override void ThrowUpdateUnsupported() {if (!IsVersionSupported("5.0"))throw new QbStatus(752, "QBXMLVersion must be 5.0 or higher to modify Sales Receipts.");}
+	protected internal override void ThrowUpdateUnsupported() {if (!((AccountingConnection)this).IsVersionSupported("5.0"))throw new QbStatus(752, "QBXMLVersion must be 5.0 or higher to modify Sales Receipts.");}
 }
 
 internal sealed class SalesReceiptLine:ExtendedItemLine {
@@ -818,7 +818,7 @@ internal sealed class AccountRecord2:System.ICloneable {
 	/// </summary>
 	private string ToAmountText(string value) {
 		AmountField p = new AmountField();
-		p.ParseText(value);
+		p.ParseAmount(value);
 		return p.GetOwner();
 	}
 	// A string version of the account type:

@@ -116,7 +116,7 @@ namespace App.Transactions
 		
 		public System.String OwnerAllowsQuery()
 		{
-			return this.ItemRef.GetFullName();
+			return this.ItemRef.GetListId();
 		}
 		
 		public System.String GetInventorySiteName()
@@ -126,7 +126,7 @@ namespace App.Transactions
 		
 		public System.String UsesElement()
 		{
-			return this.InventorySiteRef.GetFullName();
+			return this.InventorySiteRef.GetListId();
 		}
 		
 		public System.String GetInventorySiteLocationName()
@@ -136,7 +136,7 @@ namespace App.Transactions
 		
 		public System.String GetInventorySiteLocationFullName()
 		{
-			return this.InventorySiteLocationRef.GetFullName();
+			return this.InventorySiteLocationRef.GetListId();
 		}
 		
 		public System.String IsPending()
@@ -161,7 +161,7 @@ namespace App.Transactions
 		
 		public System.String GetClassFullName()
 		{
-			return this.ClassRef.GetFullName();
+			return this.ClassRef.GetListId();
 		}
 		
 		public System.String GetAmount()
@@ -176,7 +176,7 @@ namespace App.Transactions
 		
 		public System.String GetSalesTaxCodeFullName()
 		{
-			return this.SalesTaxCodeRef.GetFullName();
+			return this.SalesTaxCodeRef.GetListId();
 		}
 		
 		public System.String GetOverrideItemAccountName()
@@ -186,7 +186,7 @@ namespace App.Transactions
 		
 		public System.String GetOverrideItemAccountFullName()
 		{
-			return this.OverrideItemAccountRef.GetFullName();
+			return this.OverrideItemAccountRef.GetListId();
 		}
 		
 		public System.String GetItemGroupName()
@@ -196,7 +196,7 @@ namespace App.Transactions
 		
 		public System.String GetItemGroupFullName()
 		{
-			return RefField.GetFullName();
+			return RefField.GetListId();
 		}
 		
 		public int GetBillableStatus()
@@ -211,7 +211,7 @@ namespace App.Transactions
 		
 		public System.String GetCustomerFullName()
 		{
-			return this.CustomerRef.GetFullName();
+			return this.CustomerRef.GetListId();
 		}
 		
 		public System.String GetCustomerName()
@@ -243,7 +243,7 @@ namespace App.Transactions
 		public void  SetItemName(System.String ItemName)
 		{
 			EnsureEditable();
-			this.ItemRef.SetIncludeMode(ItemName);
+			this.ItemRef.b(ItemName);
 		}
 		
 		public void  SetItemFullName(System.String ItemName)
@@ -257,7 +257,7 @@ namespace App.Transactions
 		public void  SetInventorySiteName(System.String InventorySite)
 		{
 			EnsureEditable();
-			InventorySiteRef.SetIncludeMode(InventorySite);
+			InventorySiteRef.b(InventorySite);
 		}
 
 		public void  GetChildValue(System.String InventorySite)
@@ -269,7 +269,7 @@ namespace App.Transactions
 		public void  SetRequiredVersion(System.String InventorySiteLocation)
 		{
 			EnsureEditable();
-			this.InventorySiteLocationRef.SetIncludeMode(InventorySiteLocation);
+			this.InventorySiteLocationRef.b(InventorySiteLocation);
 		}
 		
 		public void  SetAlternateValue(System.String InventorySiteLocation)
@@ -300,7 +300,7 @@ namespace App.Transactions
 		public void  SetClassName(System.String Class)
 		{
 			EnsureEditable();
-			this.ClassRef.SetIncludeMode(Class);
+			this.ClassRef.b(Class);
 		}
 		
 		public void  SetTagBase(System.String Class)
@@ -318,7 +318,7 @@ namespace App.Transactions
 		public void  SetSalesTaxCodeName(System.String SalesTaxCode)
 		{
 			EnsureEditable();
-			SalesTaxCodeRef.SetIncludeMode(SalesTaxCode);
+			SalesTaxCodeRef.b(SalesTaxCode);
 		}
 		
 		public void  SetSalesTaxCodeFullName(System.String SalesTaxCode)
@@ -330,7 +330,7 @@ namespace App.Transactions
 		public void  SetOverrideItemAccountName(System.String OverrideItemAccount)
 		{
 			EnsureEditable();
-			OverrideItemAccountRef.SetIncludeMode(OverrideItemAccount);
+			OverrideItemAccountRef.b(OverrideItemAccount);
 		}
 		
 		public void  SetOverrideItemAccountFullName(System.String OverrideItemAccount)
@@ -341,7 +341,7 @@ namespace App.Transactions
 		
 		public void  SetItemGroupName(System.String ItemGroup)
 		{
-			RefField.SetIncludeMode(ItemGroup);
+			RefField.b(ItemGroup);
 		}
 
 		public void  SetItemGroupFullName(System.String ItemGroup)
@@ -370,7 +370,7 @@ namespace App.Transactions
 		public void  SetCustomerName(System.String Customer)
 		{
 			EnsureEditable();
-			this.CustomerRef.SetIncludeMode(Customer);
+			this.CustomerRef.b(Customer);
 		}
 
 		public void  SetLinkToTxnId(System.String LinkToTxn)

@@ -67,22 +67,22 @@ namespace App.Transactions
 
 		public string GetDateValue()
 		{
-			return itemRef.n();
+			return itemRef.GetFullName();
 		}
 
 		public string BuildAddOrMod()
 		{
-			return itemRef.t();
+			return itemRef.GetListId();
 		}
 
 		public string GetUnitOfMeasure()
 		{
-			return ExtraField.f();
+			return ExtraField.GetText();
 		}
 
 		public void SetCachedValue(string s)
 		{
-			SubRecord.s(s);
+			SubRecord.AssignRate(s);
 		}
 
 		public void SetDateValue(string s)
@@ -97,7 +97,7 @@ namespace App.Transactions
 
 		public void SetModSuffix(string s)
 		{
-			ExtraField.Q(s);
+			ExtraField.AssignValue(s);
 		}
 
 		/// <summary>

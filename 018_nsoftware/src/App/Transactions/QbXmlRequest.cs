@@ -20,6 +20,8 @@ namespace App.Transactions {
 		/// <summary>Text of the element.</summary>
 		public string L() { return Node.InnerText; }
 		public string GetText() { return Node.InnerText; }
+		/// <summary>The first child element of that name, or null.</summary>
+		public RequestMessage FindChild(string name) { return Node[name] == null ? null : new RequestMessage(Node[name]); }
 
 		internal static NativeList Children(XmlNode node) {
 			NativeList list = new NativeList();
@@ -30,7 +32,7 @@ namespace App.Transactions {
 		}
 	}
 
-	internal sealed class QbXmlRequest {
+	internal class QbXmlRequest {
 		private XmlDocument document;
 		private XmlElement current;
 		private string currentPath = "";
@@ -82,6 +84,8 @@ namespace App.Transactions {
 			return true;
 		}
 		public bool hN(string path) { return Find(path) != null; }
+		/// <summary>The element at the path, or null.</summary>
+		public RequestMessage SelectElement(string path) { return Find(path) == null ? null : new RequestMessage(Find(path)); }
 
 		private XmlElement Find(string path) {
 			if (document == null || document.DocumentElement == null) {
@@ -103,7 +107,7 @@ namespace App.Transactions {
 				int seen = 0;
 				foreach (XmlNode child in node.ChildNodes) {
 					XmlElement element = child as XmlElement;
-					if (element == null || (name.Length > 0 && element.Name != name)) continue;
+					if (element == null || (name.Length > 0 && element.Name != name && element.LocalName != name)) continue;
 					if (++seen == index) {
 						next = element;
 						break;
@@ -131,7 +135,7 @@ namespace App.Transactions {
 		public NativeList W() { return RequestMessage.Children(Current()); }
 		public NativeList GetChildren() { return W(); }
 		public int si() { return W().L(); }
-		public string sq() { return Current().Name; }
+		public string sq() { return Current().LocalName; }
 		public string sB() { return Current().InnerText; }
 		public string sY() { return currentPath; }
 		public string sa() { return Current().InnerXml; }

@@ -14,14 +14,14 @@ namespace App.Transactions {
 			this.emptyValue = initial;
 		}
 
-		internal void b(String id) {
+		internal new void SetIncludeMode(String id) {
 			if (id == null) id = "";
 			this.listId = id;
 			this.fullName = this.emptyValue;
 			SetIncluded(true);
 		}
 
-		internal new void SetIncludeMode(String name) {
+		internal void b(String name) {
 			if (name == null) name = "";
 			this.listId = this.emptyValue;
 			this.fullName = name;

@@ -5,8 +5,6 @@ namespace App.Transactions {
 /// Reports design-time usage; the Deposit constructor installs it only around one Validate call.
 /// </summary>
 internal class RuntimeLicenseContext : LicenseContext {
-public RuntimeLicenseContext() {
-UsageMode = LicenseUsageMode.Designtime;
-}
+public override LicenseUsageMode UsageMode { get { return LicenseUsageMode.Designtime; } }
 }
 }

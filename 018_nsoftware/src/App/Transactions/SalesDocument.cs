@@ -536,11 +536,11 @@ namespace App.Transactions {
 		
 		public CreditMemo(object aa, object ab) : 
 				base(ab) {
-			// Events is assigned only when aa is a SessionHandle. Any other object leaves it
+			// Events is assigned only when aa is an IDataReceiver. Any other object leaves it
 			// untouched. ResetState runs after the base constructor, so the fields exist only from
 			// here on.
-			if ((aa is SessionHandle)) {
-				this.Events = ((SessionHandle)(aa));
+			if ((aa is IDataReceiver)) {
+				this.Events = ((IDataReceiver)(aa));
 			}
 			ResetState();
 		}

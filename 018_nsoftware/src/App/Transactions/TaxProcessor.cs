@@ -1256,22 +1256,22 @@ namespace App.Transactions
 
 		public void SetVendorTypeId(string value)
 		{
-			this.vendorTypeRef.b(value);
+			this.vendorTypeRef.SetIncludeMode(value);
 		}
 
 		public void SetVendorTypeName(string value)
 		{
-			this.vendorTypeRef.SetIncludeMode(value);
+			this.vendorTypeRef.b(value);
 		}
 
 		public void SetTermsId(string value)
 		{
-			this.termsRef.b(value);
+			this.termsRef.SetIncludeMode(value);
 		}
 
 		public void SetTermsName(string value)
 		{
-			this.termsRef.SetIncludeMode(value);
+			this.termsRef.b(value);
 		}
 
 		public void SetNotes(string value)

@@ -55,8 +55,8 @@ namespace App.Transactions
 			// The link is appended last, so it is emitted after all the other line fields.
 			this.Children[ChildCount++] = this.invoiceLink;
             this.SetListName("InvoiceLine");
-			SetElementName("InvoiceLineGroup");
-			SetTagBase("InvoiceLineRet");
+			((AddModField)this).SetElementName("InvoiceLineGroup");
+			((AddModField)this).SetTagBase("InvoiceLineRet");
 			SetModSuffix("InvoiceLineGroupRet");
 		}
 		
@@ -137,22 +137,22 @@ namespace App.Transactions
 		
 		public void  SetBarCodeValue(System.String value)
 		{
-			BarCodeValue.Q(value);
+			BarCodeValue.AssignValue(value);
 		}
 		
         public void  SetAssignEvenIfUsed(bool value)
 		{
-			AssignEvenIfUsed.U(value);
+			AssignEvenIfUsed.SetFlag(value);
 		}
 		
         public void  SetAllowOverride(bool value)
 		{
-			AllowOverride.U(value);
+			AllowOverride.SetFlag(value);
 		}
 		
 		public System.String GetBarCodeValue()
 		{
-			return BarCodeValue.f();
+			return BarCodeValue.GetText();
 		}
 		
 		public bool GetAssignEvenIfUsed()

@@ -573,7 +573,7 @@ namespace App.Transactions {
 			
 			String response = "<sendRequestXMLResponse xmlns=\"http://developer.intuit.com/\">" + 
 			"<sendRequestXMLResult>";
-			response += EmptyIfNull(TextUtility.P(9, requestXML[0]));
+			response += EmptyIfNull(QbXmlRequest.EscapeXml(requestXML[0]));
 			response += "</sendRequestXMLResult></sendRequestXMLResponse>";
 			return response;
 		}
@@ -880,7 +880,7 @@ namespace App.Transactions {
 			Fields[17] = CreditCardTxnInfo;
 		}
 		public ReceivePayment(object ui, object d) : base(d) {
-			if (ui is SessionContext) base.K = (SessionContext)ui;
+			if (ui is IDataReceiver) Events = (IDataReceiver)ui;
 			ResetState();
 		}
 		public int GetRequestXml2() { return AutoApplyMode; }
@@ -972,7 +972,7 @@ namespace App.Transactions {
 		}
 		protected internal override void ThrowUpdateUnsupported() {
 			// Updating a received payment requires version 6.0 or later; below that it throws 752.
-			if (!n("6.0")) throw new QbStatus(752, "QBXMLVersion must be 6.0 or higher to modify Received Payments.");
+			if (!IsVersionSupported("6.0")) throw new QbStatus(752, "QBXMLVersion must be 6.0 or higher to modify Received Payments.");
 		}
 		protected internal override string BuildRequestBody(int value) {
 			// Only for request kind 0: auto-apply mode 0 with no applied-to lines is rejected with

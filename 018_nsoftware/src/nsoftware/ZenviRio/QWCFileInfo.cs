@@ -358,7 +358,7 @@ public class QWCFileInfo : System.ICloneable, System.IDisposable, IDescriptivePr
     // The internal object is disposed only if it implements IDisposable. Either way the reference
     // is dropped afterwards, so calling Dispose a second time does nothing.
     if (!(obj==null) && (obj is System.IDisposable)) {
-      ((System.IDisposable) obj).Dispose();
+      ((System.IDisposable)(object) obj).Dispose();
     }
     obj=null;
   }
@@ -383,7 +383,7 @@ public class QWCFileInfo : System.ICloneable, System.IDisposable, IDescriptivePr
       // When the internal object does not provide descriptive properties, an empty array is
       // returned rather than null, so callers can iterate without a null check.
       if (obj is IDescriptiveProps) {
-        return ((IDescriptiveProps)obj).GetDescriptiveProps();
+        return ((IDescriptiveProps)(object)obj).GetDescriptiveProps();
     } else return new String[0];}
 
   /// <summary>
@@ -394,7 +394,7 @@ public class QWCFileInfo : System.ICloneable, System.IDisposable, IDescriptivePr
       // Without descriptive-property support, the answer is false, meaning the object is not
       // serialized.
       if (obj is IDescriptiveProps) {
-        return ((IDescriptiveProps)obj).GetShouldSerialize();
+        return ((IDescriptiveProps)(object)obj).GetShouldSerialize();
     } else return false;}
 
 }

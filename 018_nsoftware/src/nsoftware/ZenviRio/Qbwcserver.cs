@@ -13,7 +13,7 @@ namespace nsoftware.ZenviRio {
 	/// </summary>
 	[LicenseProvider(typeof(QbwcserverExtraValues))]
 	[DefaultEvent("OnServerVersion")]
-	public class Qbwcserver : System.ComponentModel.Component, TN {
+	public class Qbwcserver : System.ComponentModel.Component, IConnectorEvents {
 	  /// <summary>
 	  /// Private token passed to LicenseManager.LockContext and UnlockContext. Both calls must use
 	  /// the same object, so it is shared by all instances.
@@ -355,8 +355,8 @@ namespace nsoftware.ZenviRio {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public object SyncRoot {
 			// Both accessors delegate to the handler object.
-			get { return obj.B(); }
-			set { ((ISessionCommands)obj).M(value);	}
+			get { return obj.GetSyncRoot(); }
+			set { ((ISessionCommands)obj).SetSyncRoot(value);	}
 		}
 
 
@@ -377,7 +377,7 @@ namespace nsoftware.ZenviRio {
 			  QbwcserverAuthenticateEventArgs _e = new QbwcserverAuthenticateEventArgs();
 			  
 			  // Charset is taken from the handler object each time an event is raised.
-			  _e.Charset = ((ISessionCommands)obj).L();
+			  _e.Charset = ((ISessionCommands)obj).GetCharset();
 			  
 			  
 			  _e._User = user;
@@ -450,7 +450,7 @@ namespace nsoftware.ZenviRio {
 					
 					  errorHandler(this, _ex_args);
 				  }
-				  obj.Q(_ex2);
+				  obj.ReportError(_ex2);
 			
 			  
 			  }
@@ -476,7 +476,7 @@ namespace nsoftware.ZenviRio {
 			if (clientVersionHandler != null) {
 			  QbwcserverClientVersionEventArgs _e = new QbwcserverClientVersionEventArgs();
 			  
-			  _e.Charset = ((ISessionCommands)obj).L();
+			  _e.Charset = ((ISessionCommands)obj).GetCharset();
 			  
 			  
 			  _e._ClientVersion = clientVersion;
@@ -520,7 +520,7 @@ namespace nsoftware.ZenviRio {
 					
 					  errorHandler(this, _ex_args);
 				  }
-				  obj.Q(_ex2);
+				  obj.ReportError(_ex2);
 			
 			  
 			  }
@@ -541,7 +541,7 @@ namespace nsoftware.ZenviRio {
 			if (closeConnectionHandler != null) {
 			  QbwcserverCloseConnectionEventArgs _e = new QbwcserverCloseConnectionEventArgs();
 			  
-			  _e.Charset = ((ISessionCommands)obj).L();
+			  _e.Charset = ((ISessionCommands)obj).GetCharset();
 			  
 			  
 			  _e._SessionTicket = sessionTicket;
@@ -577,7 +577,7 @@ namespace nsoftware.ZenviRio {
 					
 					  errorHandler(this, _ex_args);
 				  }
-				  obj.Q(_ex2);
+				  obj.ReportError(_ex2);
 			
 			  
 			  }
@@ -597,7 +597,7 @@ namespace nsoftware.ZenviRio {
 			if (connectionErrorHandler != null) {
 			  QbwcserverConnectionErrorEventArgs _e = new QbwcserverConnectionErrorEventArgs();
 			  
-			  _e.Charset = ((ISessionCommands)obj).L();
+			  _e.Charset = ((ISessionCommands)obj).GetCharset();
 			  
 			  
 			  _e._SessionTicket = sessionTicket;
@@ -641,7 +641,7 @@ namespace nsoftware.ZenviRio {
 					
 					  errorHandler(this, _ex_args);
 				  }
-				  obj.Q(_ex2);
+				  obj.ReportError(_ex2);
 			
 			  
 			  }
@@ -660,7 +660,7 @@ namespace nsoftware.ZenviRio {
 			if (errorHandler != null) {
 			  QbwcserverErrorEventArgs _e = new QbwcserverErrorEventArgs();
 			  
-			  _e.Charset = ((ISessionCommands)obj).L();
+			  _e.Charset = ((ISessionCommands)obj).GetCharset();
 			  
 			  
 			  _e._ErrorCode = errorCode;
@@ -688,7 +688,7 @@ namespace nsoftware.ZenviRio {
 				  // A failing OnError handler is not reported through OnError again, which would
 				  // recurse. It goes to obj.Q only.
 				  NativeException _ex2 = new NativeException(_e2, -1, "External application error: " + _e2.Message);
-				  obj.Q(_ex2);
+				  obj.ReportError(_ex2);
 			
 			  
 			  }
@@ -704,7 +704,7 @@ namespace nsoftware.ZenviRio {
 			if (getInteractiveURLHandler != null) {
 			  QbwcserverGetInteractiveURLEventArgs _e = new QbwcserverGetInteractiveURLEventArgs();
 			  
-			  _e.Charset = ((ISessionCommands)obj).L();
+			  _e.Charset = ((ISessionCommands)obj).GetCharset();
 			  
 			  
 			  _e._SessionTicket = sessionTicket;
@@ -740,7 +740,7 @@ namespace nsoftware.ZenviRio {
 					
 					  errorHandler(this, _ex_args);
 				  }
-				  obj.Q(_ex2);
+				  obj.ReportError(_ex2);
 			
 			  
 			  }
@@ -759,7 +759,7 @@ namespace nsoftware.ZenviRio {
 			if (getLastErrorHandler != null) {
 			  QbwcserverGetLastErrorEventArgs _e = new QbwcserverGetLastErrorEventArgs();
 			  
-			  _e.Charset = ((ISessionCommands)obj).L();
+			  _e.Charset = ((ISessionCommands)obj).GetCharset();
 			  
 			  
 			  _e._SessionTicket = sessionTicket;
@@ -803,7 +803,7 @@ namespace nsoftware.ZenviRio {
 					
 					  errorHandler(this, _ex_args);
 				  }
-				  obj.Q(_ex2);
+				  obj.ReportError(_ex2);
 			
 			  
 			  }
@@ -825,7 +825,7 @@ namespace nsoftware.ZenviRio {
 			if (interactiveDoneHandler != null) {
 			  QbwcserverInteractiveDoneEventArgs _e = new QbwcserverInteractiveDoneEventArgs();
 			  
-			  _e.Charset = ((ISessionCommands)obj).L();
+			  _e.Charset = ((ISessionCommands)obj).GetCharset();
 			  
 			  
 			  _e._SessionTicket = sessionTicket;
@@ -861,7 +861,7 @@ namespace nsoftware.ZenviRio {
 					
 					  errorHandler(this, _ex_args);
 				  }
-				  obj.Q(_ex2);
+				  obj.ReportError(_ex2);
 			
 			  
 			  }
@@ -879,7 +879,7 @@ namespace nsoftware.ZenviRio {
 			if (interactiveRejectedHandler != null) {
 			  QbwcserverInteractiveRejectedEventArgs _e = new QbwcserverInteractiveRejectedEventArgs();
 			  
-			  _e.Charset = ((ISessionCommands)obj).L();
+			  _e.Charset = ((ISessionCommands)obj).GetCharset();
 			  
 			  
 			  _e._SessionTicket = sessionTicket;
@@ -919,7 +919,7 @@ namespace nsoftware.ZenviRio {
 					
 					  errorHandler(this, _ex_args);
 				  }
-				  obj.Q(_ex2);
+				  obj.ReportError(_ex2);
 			
 			  
 			  }
@@ -937,7 +937,7 @@ namespace nsoftware.ZenviRio {
 			if (receiveResponseHandler != null) {
 			  QbwcserverReceiveResponseEventArgs _e = new QbwcserverReceiveResponseEventArgs();
 			  
-			  _e.Charset = ((ISessionCommands)obj).L();
+			  _e.Charset = ((ISessionCommands)obj).GetCharset();
 			  
 			  
 			  _e._SessionTicket = sessionTicket;
@@ -991,7 +991,7 @@ namespace nsoftware.ZenviRio {
 					
 					  errorHandler(this, _ex_args);
 				  }
-				  obj.Q(_ex2);
+				  obj.ReportError(_ex2);
 			
 			  
 			  }
@@ -1009,7 +1009,7 @@ namespace nsoftware.ZenviRio {
 			if (sendRequestHandler != null) {
 			  QbwcserverSendRequestEventArgs _e = new QbwcserverSendRequestEventArgs();
 			  
-			  _e.Charset = ((ISessionCommands)obj).L();
+			  _e.Charset = ((ISessionCommands)obj).GetCharset();
 			  
 			  
 			  _e._SessionTicket = sessionTicket;
@@ -1073,7 +1073,7 @@ namespace nsoftware.ZenviRio {
 					
 					  errorHandler(this, _ex_args);
 				  }
-				  obj.Q(_ex2);
+				  obj.ReportError(_ex2);
 			
 			  
 			  }
@@ -1092,7 +1092,7 @@ namespace nsoftware.ZenviRio {
 			if (serverVersionHandler != null) {
 			  QbwcserverServerVersionEventArgs _e = new QbwcserverServerVersionEventArgs();
 			  
-			  _e.Charset = ((ISessionCommands)obj).L();
+			  _e.Charset = ((ISessionCommands)obj).GetCharset();
 			  
 			  
 			  _e._Version = version[0];
@@ -1124,7 +1124,7 @@ namespace nsoftware.ZenviRio {
 					
 					  errorHandler(this, _ex_args);
 				  }
-				  obj.Q(_ex2);
+				  obj.ReportError(_ex2);
 			
 			  
 			  }
@@ -1346,7 +1346,7 @@ namespace nsoftware.ZenviRio {
 			  rtk_pass = true;
 			}
 		try {
-			obj.SetInputStream((LV)requestStream);
+			obj.SetInputStream((HttpStream)requestStream);
 		}
 		catch (NativeException _ex) {
 			throw new ZenviRioQbwcserverException(_ex);
@@ -1362,7 +1362,7 @@ namespace nsoftware.ZenviRio {
 			  rtk_pass = true;
 			}
 		try {
-			obj.SetOutputStream((LV)responseStream);
+			obj.SetOutputStream((HttpStream)responseStream);
 		}
 		catch (NativeException _ex) {
 			throw new ZenviRioQbwcserverException(_ex);

@@ -281,7 +281,7 @@ namespace nsoftware.ZenviRio {
               // up in the catch below, the same as a direct call.
               this.invoker.EndInvoke(r); }
           else
-            (OnError)(this, e);
+            OnError(this, e);
         } catch (Exception ex) {
           // A failing Error handler is wrapped with code -1 and only reported to obj. It is not
           // raised through OnError again, which would call the same handler.
@@ -308,7 +308,7 @@ namespace nsoftware.ZenviRio {
               while (!r.IsCompleted) SyncUtility.WaitOn(syncObj, 10);
               this.invoker.EndInvoke(r); }
           else
-            (OnSSLServerAuthentication)(this, e);
+            OnSSLServerAuthentication(this, e);
         } catch (Exception ex) {
           // If the handler throws, OnError is raised directly on the current thread, not through
           // InvokeThrough. After that the error is reported to obj.
@@ -317,7 +317,7 @@ namespace nsoftware.ZenviRio {
             VendorErrorEventArgs errError = new VendorErrorEventArgs();
             errError._ErrorCode = ee.GetCode();
             errError._Description = ee.GetDescription();
-            (OnError)(this, errError);
+            OnError(this, errError);
           }
           obj.ReportError(ee);
         }
@@ -340,7 +340,7 @@ namespace nsoftware.ZenviRio {
               while (!r.IsCompleted) SyncUtility.WaitOn(syncObj, 10);
               this.invoker.EndInvoke(r); }
           else
-            (OnSSLStatus)(this, e);
+            OnSSLStatus(this, e);
         } catch (Exception ex) {
           // A failing SSLStatus handler is surfaced through OnError, if one is attached, and then
           // reported to obj.
@@ -349,7 +349,7 @@ namespace nsoftware.ZenviRio {
             VendorErrorEventArgs errError = new VendorErrorEventArgs();
             errError._ErrorCode = ee.GetCode();
             errError._Description = ee.GetDescription();
-            (OnError)(this, errError);
+            OnError(this, errError);
           }
           obj.ReportError(ee);
         }
@@ -369,7 +369,7 @@ namespace nsoftware.ZenviRio {
               while (!r.IsCompleted) SyncUtility.WaitOn(syncObj, 10);
               this.invoker.EndInvoke(r); }
           else
-            (OnStatus)(this, e);
+            OnStatus(this, e);
         } catch (Exception ex) {
           // A failing Status handler is surfaced through OnError on the current thread, and then
           // reported to obj.
@@ -378,7 +378,7 @@ namespace nsoftware.ZenviRio {
             VendorErrorEventArgs errError = new VendorErrorEventArgs();
             errError._ErrorCode = ee.GetCode();
             errError._Description = ee.GetDescription();
-            (OnError)(this, errError);
+            OnError(this, errError);
           }
           obj.ReportError(ee);
         }
@@ -398,7 +398,7 @@ namespace nsoftware.ZenviRio {
               while (!r.IsCompleted) SyncUtility.WaitOn(syncObj, 10);
               this.invoker.EndInvoke(r); }
           else
-            (OnWarning)(this, e);
+            OnWarning(this, e);
         } catch (Exception ex) {
           // A failing Warning handler is surfaced through OnError on the current thread, and then
           // reported to obj.
@@ -407,7 +407,7 @@ namespace nsoftware.ZenviRio {
             VendorErrorEventArgs errError = new VendorErrorEventArgs();
             errError._ErrorCode = ee.GetCode();
             errError._Description = ee.GetDescription();
-            (OnError)(this, errError);
+            OnError(this, errError);
           }
           obj.ReportError(ee);
         }
@@ -1202,7 +1202,7 @@ namespace nsoftware.ZenviRio {
         rtk_pass = true;
       }
       try {
-        obj.SendGetByName(fullName);
+        obj.BuildGetByName(fullName);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioVendorException(ex);

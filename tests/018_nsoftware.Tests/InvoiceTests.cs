@@ -1,0 +1,62 @@
+using System;
+using App.Transactions;
+using Xunit;
+
+namespace ZenviRio.Tests {
+	public class InvoiceTests {
+		private const string Connection = "CompanyFile=\"{0}\" ApplicationName=\"Tests\"";
+
+		// The customer list belongs to the host: the customer is put into the stand-in's company directly.
+		private static void AddCustomer(string company, string name) {
+			QuickBooks.RequestProcessor host = new QuickBooks.RequestProcessor();
+			host.OpenConnection("", "Tests");
+			string ticket = host.BeginSession(company, 0);
+			host.ProcessRequest(ticket, "<?xml version=\"1.0\"?><QBXML><QBXMLMsgsRq onError=\"stopOnError\"><CustomerAddRq><CustomerAdd><Name>" +
+				name + "</Name></CustomerAdd></CustomerAddRq></QBXMLMsgsRq></QBXML>");
+			host.EndSession(ticket);
+		}
+
+		// The engine the Invoice component creates, wired the same way.
+		private static Invoice NewInvoice(string company) {
+			Invoice invoice = new Invoice(new Sink(), new object());
+			invoice.SetConnectionString(string.Format(Connection, company));
+			return invoice;
+		}
+
+		[Fact]
+		public void AddsAndQueriesAnInvoice() {
+			string company = "invoices-" + Guid.NewGuid().ToString("N") + ".qbw";
+			AddCustomer(company, "Dana Cole");
+			Invoice invoice = NewInvoice(company);
+			invoice.SetCustomerName("Dana Cole");
+			invoice.ImportAcctSync("PO-7");
+			// A line as the component's InvoiceItem sets it: ItemName, Quantity, Rate.
+			InvoiceLineLink line = new InvoiceLineLink();
+			((ItemLine2)line).SetItemName("Consulting");
+			((ItemLine2)line).SetDateValue("3");
+			line.SetRateByAmount("40.00");
+			invoice.GetLineItems().Add(line);
+			invoice.SendAdd();
+			string id = invoice.HasAuthenticationTicket();
+			Assert.NotEqual("", id);
+
+			Invoice reader = NewInvoice(company);
+			reader.SendGet(id);
+			Assert.Equal("Dana Cole", ((SalesDocument)reader).GetResponseXml());
+			Assert.Equal("PO-7", ((CustomerSalesDocument)reader).GetResponseXml());
+			Assert.Equal("120.00", reader.AddCloseXml());
+			Assert.False(reader.SendQuery());
+			Assert.Equal(1, reader.GetLineItems().Count());
+			Assert.Equal("Consulting", ((ItemLine2)reader.GetLineItems().GetAt(0)).GetDefaultMode());
+		}
+
+		[Fact]
+		public void UnknownCustomerIsRejected() {
+			Invoice invoice = NewInvoice("invoices-" + Guid.NewGuid().ToString("N") + ".qbw");
+			invoice.SetCustomerFullName("80000099-1111111111");
+			// QuickBooks status 3140 (invalid reference) is reported as error 808.
+			NativeException error = Assert.ThrowsAny<NativeException>(() => invoice.SendAdd());
+			Assert.Equal(808, error.GetCode());
+		}
+	}
+}
