@@ -6,7 +6,7 @@ namespace FtpClient {
 	/// Collects a message body's bytes and gives them back as text in the body's charset
 	/// (Latin-1 when none is set).
 	/// </summary>
-	internal sealed class BodyEncoder {
+	internal sealed partial class BodyEncoder {
 		private MemoryStream data = new MemoryStream();
 		private string charset = "";
 

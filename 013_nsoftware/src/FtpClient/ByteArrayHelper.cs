@@ -7,7 +7,7 @@ namespace FtpClient {
 	/// SubstringFrom/RetrieveRight/SJ take a begin index only. Bytes map to chars one to one
 	/// (Latin-1) unless a charset is named.
 	/// </summary>
-	internal static class ByteArrayHelper {
+	internal static partial class ByteArrayHelper {
 		private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
 		/// <summary>The items joined with the separator (SB: items, separator; F: separator, items).</summary>

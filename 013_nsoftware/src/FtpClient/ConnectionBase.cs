@@ -130,7 +130,7 @@ namespace FtpClient {
 		/// <summary>An error of an event handler; it is raised when the event's caller resumes.</summary>
 		public void SetEventError(EngineException2 value) { v = value; }
 
-		public void SetConnected(bool value) {
+		public virtual void SetConnected(bool value) {
 			if (value) Connect(); else Disconnect();
 		}
 
@@ -158,7 +158,7 @@ namespace FtpClient {
 		public string GetServicePrincipal() { return servicePrincipal; }
 		public string getAttachedFile() { return attachedFile; }
 
-		public bool IsConnected() {
+		public virtual bool IsConnected() {
 			return socket.Client != null && socket.Client.Connected;
 		}
 
@@ -247,7 +247,7 @@ namespace FtpClient {
 			CloseConnection(notify);
 		}
 
-		public void Abort() {
+		public virtual void Abort() {
 			socket.Close();
 			replyPending = false;
 		}

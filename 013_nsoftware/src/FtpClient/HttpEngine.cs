@@ -15,7 +15,7 @@ namespace FtpClient {
 	/// line, headers, cookies and body. A status of 300 and above that is not followed fails with
 	/// the status code as error code.
 	/// </summary>
-	internal class HttpEngine : ConnectionBase, ITimeoutControl, IDisposable {
+	internal partial class HttpEngine : ConnectionBase, ITimeoutControl, IDisposable {
 		private IHttpComponent events;
 
 		private string componentName = "", buildNumber = "";

@@ -6,7 +6,7 @@ namespace FtpClient {
 	/// The components' runtime licence check. No licence data ships with this build, so no key
 	/// passes: there is no saved or derived key, and every runtime check refuses.
 	/// </summary>
-	internal static class LicenseHelper2 {
+	internal static partial class LicenseHelper2 {
 		/// <summary>The key found for the component on this machine: none.</summary>
 		public static string GetLicense(int product, Type type, ref int result) {
 			result = -1;

@@ -1,3 +1,6 @@
+using ConfigContext = FtpClient.SettingAccessor;
+using StringUtil = FtpClient.ByteArrayHelper;
+using ByteBuffer = FtpClient.BodyEncoder;
 using System;
 using System.Net.Sockets;
 namespace FtpClient {

@@ -833,7 +833,7 @@ public class Wsclient : System.ComponentModel.Component, IWsclientSettings, ICom
 			catch(EngineException2 ex) { throw new GardeLiaWsclientException(ex); }
 			}
 		set {
-			try { obj.SetDataToSend(StringConverter.ToBytes(value, obj.GetCharset()));}
+			try { obj.SetDataToSend(FtpClient.StringConverter.ToBytes(value, obj.GetCharset()));}
 			catch(EngineException2 ex) { throw new GardeLiaWsclientException(ex); }
 			}
 	}
