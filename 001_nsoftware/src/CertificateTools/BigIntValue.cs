@@ -69,6 +69,12 @@ namespace CertificateTools {
 			return le;
 		}
 		public byte[] _gBg() { return ToByteArray(); }
+		// Magnitude without the sign byte (RSAParameters/DSAParameters form).
+		public byte[] ToUnsignedByteArray() {
+			byte[] b = ToByteArray();
+			if (b.Length > 1 && b[0] == 0) { byte[] r = new byte[b.Length - 1]; Array.Copy(b, 1, r, 0, r.Length); return r; }
+			return b;
+		}
 
 		public override bool Equals(object o) { return o is BigIntValue && ((BigIntValue)o).value == value; }
 		public override int GetHashCode() { return value.GetHashCode(); }

@@ -79,6 +79,8 @@ namespace CertificateTools {
 		}
 
 		protected internal object LockObject { get { return SyncRoot; } }
+		protected internal object _lxD { get { return SyncRoot; } }
+		public const string _rxG = Crlf;
 		protected internal bool IsDisposed { get { return Disposed; } }
 		protected internal bool NativeApiEnabled { get { return HasNativeSecurityApi; } }
 

@@ -5,7 +5,7 @@ using System.Threading;
 using System.IO;
 namespace CertificateTools {
 #region InnerClasses
-internal class ExpectSession : ByteConstants {
+internal partial class ExpectSession : ByteConstants {
 internal const int PhaseStart = (0);
 internal const int PhaseMiddle = (1);
 internal const int PhaseEnd = (2);

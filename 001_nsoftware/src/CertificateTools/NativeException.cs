@@ -18,6 +18,10 @@ namespace CertificateTools {
 		public NativeException(string message) : this(0, message) {
 		}
 
+		public NativeException(Exception inner, string message) : base(message, inner) {
+			this.code = GetErrorCode(inner);
+		}
+
 		public NativeException(Exception inner) : base(GetMessage(inner), inner) {
 			this.code = GetErrorCode(inner);
 		}

@@ -1,0 +1,340 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace CertificateTools {
+	// Datagram socket engine base (UDP by default; raw ICMP, multicast and capture subclasses change the
+	// socket type/protocol): local/remote endpoints, activation, a receive thread that hands each datagram
+	// to the subclass hook, timeouts, TTL, QoS and the send path. The subclasses name the same hooks
+	// differently (ProcessReceived/HandleDataIn/HandlePacket/OnDataIn, RaiseError/HandleError…): each
+	// default hands on to the next, so every override is reached.
+	internal class DataChannelBase : ByteConstants {
+		public const int NotSupportedErrorCode = 105;
+		public const int SocketErrorCode = 190;
+		public const int TimeoutErrorCode = 201;
+		public const int TimeoutScale = 1000; // Timeout is in seconds
+
+		protected Socket socket;
+		protected bool isIPv6;
+		protected IPAddress localIP;
+		protected int localPort;
+		protected string localHost = "";
+		protected IPAddress remoteIP;
+		protected EndPoint remoteEndPoint;
+		protected string remoteHost = "";
+		protected int remotePort;
+		protected bool remoteHostChanged;
+		protected int rawPacketSize, rawPacketFlags; // type of service, IP flags of hand-built packets
+		protected bool rawPacketId; // raw mode of the packet builder
+		protected bool useRawPackets;
+		protected int timeToLive;
+		protected bool retryIntervalSet;
+		protected object dataInHandler;
+		protected short _vTG; // QoS traffic type
+		protected int _oyI; // QoS flags
+		protected IntPtr _qhA; // QoS handle
+		protected int _PJF; // QoS flow id
+
+		private bool active;
+		private bool useConnection;
+		private bool acceptData = true;
+		private bool sendEnabled = true;
+		private int timeout = 60;
+		private int maxDatagramSize = 65535;
+		private int datagramLength;
+		private int lastSendLength;
+		private long bytesSent;
+		private long retryDeadline;
+		private Thread receiveThread;
+
+		public DataChannelBase(object owner) : base(owner) { }
+
+		protected object syncRoot { get { return SyncRoot; } }
+		protected object _BvD { get { return dataInHandler; } }
+		protected bool _T9F { get { return isIPv6; } }
+		protected IPAddress _sWd { get { return remoteIP; } }
+		protected Socket _iKh { get { return socket; } }
+
+		// ---- endpoints ----
+		public virtual string GetRemoteHost() { return remoteHost; }
+		public virtual void SetRemoteHost(string host) {
+			remoteHost = host == null ? "" : host;
+			remoteHostChanged = true;
+			remoteEndPoint = null;
+			remoteIP = null;
+		}
+		public virtual int GetRemotePort() { return remotePort; }
+		public virtual void SetRemotePort(int port) { remotePort = port; remoteEndPoint = null; }
+		public virtual string GetLocalHost() { return localIP == null ? localHost : localIP.ToString(); }
+		public virtual void SetLocalHost(string host) {
+			localHost = host == null ? "" : host;
+			localIP = localHost.Length == 0 ? null : Resolve(localHost);
+			if (localIP != null) isIPv6 = localIP.AddressFamily == AddressFamily.InterNetworkV6;
+		}
+		public virtual int GetLocalPort() {
+			if (socket != null && socket.LocalEndPoint is IPEndPoint) return ((IPEndPoint)socket.LocalEndPoint).Port;
+			return localPort;
+		}
+		public virtual void SetLocalPort(int port) { localPort = port; }
+		public virtual void Start2(string host) { SetRemoteHost(host); }
+
+		private IPAddress Resolve(string host) {
+			IPAddress ip;
+			if (IPAddress.TryParse(host, out ip)) return ip;
+			IPAddress[] list = Dns.GetHostAddresses(host);
+			foreach (IPAddress a in list)
+				if ((a.AddressFamily == AddressFamily.InterNetworkV6) == isIPv6) return a;
+			if (list.Length == 0) throw new NativeException(102, "The RemoteHost address is invalid.");
+			return list[0];
+		}
+
+		protected virtual void ResolveRemoteAddress(string host) {
+			remoteIP = host == null || host.Length == 0 ? null : Resolve(host);
+			remoteHostChanged = false;
+		}
+
+		protected virtual void ResolveRemoteEndPoint() {
+			if (remoteEndPoint == null) {
+				if (remoteHostChanged) ResolveRemoteAddress(GetRemoteHost());
+				if (remoteIP == null) throw new NativeException(102, "The RemoteHost address is invalid.");
+				remoteEndPoint = new IPEndPoint(remoteIP, GetRemotePort());
+			}
+		}
+
+		// ---- settings ----
+		public int GetTimeout() { return timeout; }
+		public void SetTimeout(int seconds) { timeout = seconds; }
+		public void _A1D(int seconds) { SetTimeout(seconds); }
+		public int _ugA() { return GetTimeout(); }
+		public bool GetUseConnection() { return useConnection; }
+		public void SetUseConnection(bool value) { useConnection = value; }
+		public bool _0We() { return GetUseConnection(); }
+		public void _kk(bool value) { SetUseConnection(value); }
+		public bool _Ev() { return acceptData; }
+		public void _Ooc(bool value) { acceptData = value; }
+		public int GetMaxDatagramSize() { return maxDatagramSize; }
+		public void SetMaxDatagramSize(int size) { maxDatagramSize = size; }
+		public int GetDatagramLength() { return datagramLength; }
+		public void SetDatagramLength(int length) { datagramLength = length; }
+		public long GetBytesSent() { return bytesSent; }
+		protected void UpdateBytesSent() { bytesSent += lastSendLength; }
+		public virtual bool IsSendAllowed() { return sendEnabled; }
+		public virtual void SetSendEnabled(bool enabled) { sendEnabled = enabled; }
+		public virtual void EnableSending() { SetSendEnabled(true); }
+		public virtual void DisableSending() { SetSendEnabled(false); }
+
+		internal virtual int GetTimeToLive() {
+			if (socket != null) {
+				try { timeToLive = (int)socket.GetSocketOption(isIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.IpTimeToLive); } catch (SocketException) { }
+			}
+			return timeToLive;
+		}
+		internal virtual void SetTimeToLive(int ttl) {
+			timeToLive = ttl;
+			if (socket != null && ttl != 0) {
+				try { socket.SetSocketOption(isIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.IpTimeToLive, ttl); }
+				catch (SocketException ex) { throw new NativeException(SocketErrorCode, "Could not set TimeToLive [" + ex.Message + "]."); }
+			}
+		}
+
+		protected internal override string GetFeature(PropertyRequest request) { return ApplySetting(request); }
+		protected internal virtual string ApplySetting(PropertyRequest request) { return GetOption(request); }
+		protected internal virtual string GetOption(PropertyRequest request) {
+			if (request.Is("TimeToLive")) {
+				if (request.IsGet()) return GetTimeToLive().ToString();
+				SetTimeToLive(request.GetInt());
+				return "";
+			}
+			if (request.Is("QOSTrafficType")) {
+				if (request.IsGet()) return _vTG.ToString();
+				_vTG = (short)request.GetInt();
+				return "";
+			}
+			if (request.Is("QOSFlags")) {
+				if (request.IsGet()) return _oyI.ToString();
+				_oyI = request.GetInt();
+				return "";
+			}
+			return base.GetFeature(request);
+		}
+
+		// ---- activation ----
+		public virtual bool IsActive() { return active; }
+		public virtual bool IsRunning() { return IsActive(); }
+		public virtual void SetCaptureEnabled(bool e) { SetActive(e); }
+
+		public virtual void SetActive(bool value) {
+			if (value == active) return;
+			if (value) {
+				OnBeforeOpen();
+				OpenSocket();
+				active = true;
+				try {
+					ApplyOptions();
+					if (useConnection) { ResolveRemoteEndPoint(); socket.Connect(remoteEndPoint); }
+					OpenStreams();
+					OnActivate();
+				} catch {
+					Shutdown();
+					throw;
+				}
+				receiveThread = new Thread(ReceiveLoop);
+				receiveThread.IsBackground = true;
+				receiveThread.Start(socket);
+				OnReadyToSend();
+			} else {
+				OnDeactivate();
+				CloseStreams();
+				Shutdown();
+			}
+		}
+
+		protected virtual SocketType GetSocketType() { return SocketType.Dgram; }
+		protected virtual ProtocolType GetProtocolType() { return ProtocolType.Udp; }
+		protected virtual bool SupportsPromiscuous() { return false; }
+		protected virtual string GetDefaultTarget() { return ""; }
+		protected virtual string GetDescription() { return GetType().Name; }
+		protected virtual void OnBeforeOpen() { }
+		protected virtual void OnActivate() { }
+		protected virtual void OnDeactivate() { }
+		protected virtual void OpenStreams() { }
+		protected virtual void CloseStreams() { }
+		protected virtual bool ShouldAbort() { return false; }
+
+		protected virtual void OpenSocket() {
+			if (localIP == null && localHost.Length == 0 && remoteHost.Length > 0) {
+				try { ResolveRemoteAddress(remoteHost); isIPv6 = remoteIP != null && remoteIP.AddressFamily == AddressFamily.InterNetworkV6; } catch (SocketException) { }
+			}
+			AddressFamily family = isIPv6 ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork;
+			try {
+				socket = new Socket(family, GetSocketType(), GetProtocolType());
+				IPAddress bindIP = localIP != null ? localIP : (isIPv6 ? IPAddress.IPv6Any : IPAddress.Any);
+				socket.Bind(new IPEndPoint(bindIP, localPort));
+			} catch (SocketException ex) {
+				if (socket != null) socket.Close();
+				socket = null;
+				throw new NativeException(ex, ex.ErrorCode, ex.Message);
+			}
+		}
+
+		protected virtual void ApplyOptions() {
+			if (timeToLive != 0) SetTimeToLive(timeToLive);
+		}
+
+		protected internal virtual void Shutdown() {
+			Socket s;
+			lock (SyncRoot) {
+				s = socket;
+				socket = null;
+				active = false;
+			}
+			if (s != null) s.Close();
+			Thread t = receiveThread;
+			receiveThread = null;
+			if (t != null && t != Thread.CurrentThread) t.Join(1000);
+		}
+
+		public virtual void Reset() {
+			SetActive(false);
+			remoteHost = "";
+			remoteIP = null;
+			remoteEndPoint = null;
+			remotePort = 0;
+			localPort = 0;
+			timeToLive = 0;
+			useConnection = false;
+			acceptData = true;
+		}
+
+		// ---- receiving ----
+		private void ReceiveLoop(object state) {
+			Socket s = (Socket)state;
+			byte[] buffer = new byte[65536];
+			while (true) {
+				EndPoint from = isIPv6 ? new IPEndPoint(IPAddress.IPv6Any, 0) : new IPEndPoint(IPAddress.Any, 0);
+				int n;
+				try {
+					n = s.ReceiveFrom(buffer, ref from);
+				} catch (SocketException ex) {
+					if (socket != s) return; // closed
+					if (ex.SocketErrorCode == SocketError.ConnectionReset || ex.SocketErrorCode == SocketError.MessageSize) {
+						RaiseError(ex.ErrorCode, ex.Message);
+						continue;
+					}
+					RaiseError(ex.ErrorCode, ex.Message);
+					return;
+				} catch (ObjectDisposedException) {
+					return;
+				}
+				if (!acceptData) continue;
+				byte[] data = new byte[n];
+				Buffer.BlockCopy(buffer, 0, data, 0, n);
+				IPEndPoint ep = (IPEndPoint)from;
+				try {
+					ProcessReceived(data, ep.Address.ToString(), ep.Port);
+				} catch (Exception ex) {
+					RaiseError(NativeException.GetErrorCode(ex), ex.Message);
+				}
+				lock (SyncRoot) Monitor.PulseAll(SyncRoot);
+			}
+		}
+
+		public virtual void ProcessReceived(byte[] data, string host, int port) { HandleDataIn(data, host, port); }
+		public virtual void HandleDataIn(byte[] data, string host, int port) { HandlePacket(data, host, port); }
+		public virtual void HandlePacket(byte[] data, string host, int port) { OnDataIn(data, host, port); }
+		public virtual void OnDataIn(byte[] data, string host, int port) { }
+		public virtual void RaiseError(int code, string description) { HandleError(code, description); }
+		public virtual void HandleError(int code, string description) { }
+		public virtual void OnReadyToSend() { }
+
+		/// <summary>Lets the waiting caller's queued events run; ends the wait with a timeout error
+		/// once the retry interval set by ResetRetryInterval has passed.</summary>
+		protected void DoEvents() {
+			ProcessQueuedEvents();
+			Thread.Sleep(1);
+			if (retryIntervalSet && Environment.TickCount - retryDeadline > 0) {
+				retryIntervalSet = false;
+				throw new NativeException(TimeoutErrorCode, "Timeout.");
+			}
+		}
+		protected void _aEi() { DoEvents(); }
+
+		protected void ResetRetryInterval() {
+			retryDeadline = Environment.TickCount + (long)GetTimeout() * TimeoutScale;
+			retryIntervalSet = GetTimeout() > 0;
+		}
+
+		internal virtual void ProcessEvents(int seconds) {
+			int end = Environment.TickCount + seconds * TimeoutScale;
+			do { ProcessQueuedEvents(); Thread.Sleep(1); } while (Environment.TickCount - end < 0);
+		}
+
+		// ---- sending ----
+		public virtual void SendBytes(byte[] data, int offset, int length) {
+			if (!IsActive()) throw new NativeException(109, "Control must be Active for this operation.");
+			if (length > GetMaxDatagramSize()) throw new NativeException(118, "Datagram too long.");
+			try {
+				if (useConnection) socket.Send(data, offset, length, SocketFlags.None);
+				else {
+					ResolveRemoteEndPoint();
+					socket.SendTo(data, offset, length, SocketFlags.None, remoteEndPoint);
+				}
+			} catch (SocketException ex) {
+				throw new NativeException(ex, ex.ErrorCode, ex.Message);
+			}
+			lastSendLength = length;
+			bytesSent += length;
+		}
+		public virtual void SendBytes(byte[] data) { SendBytes(data, 0, data.Length); }
+		public virtual void SendData(byte[] data) { SendBytes(data, 0, data.Length); }
+		public void _tVj(byte[] data) { SendData(data); }
+		public virtual void SendSegment(byte[] data, int offset, int length) { SendBytes(data, offset, length); }
+		public virtual void SendText(string text) { SendData(GetEncoding().GetBytes(text)); }
+
+		public override void Dispose(bool disposing) {
+			if (disposing) Shutdown();
+			base.Dispose(disposing);
+		}
+	}
+}
