@@ -24,16 +24,16 @@ namespace nsoftware.IBizQB
 
 			try
 			{
-				returnCode = RuntimeCheck.chkrt(68, null, ref errorCode, ref returnCode, false);
+				returnCode = nsoftware.core.ibq42ba.a(68, null, ref errorCode, ref returnCode, false);
 			}
 			catch (Exception)
 			{ 	}
 			// An error code reported through the ref argument takes precedence, so the dialog
 			// shows the error text even if chkrt threw.
 			if (errorCode != 0)
-				returnCode = RuntimeCheck.getErrorString(errorCode);
+				returnCode = nsoftware.core.ibq42ba.a(errorCode);
 
-			AboutDialog aboutForm = new AboutDialog(returnCode);
+			nsoftware.core.ibq42f9 aboutForm = new nsoftware.core.ibq42f9(returnCode);
 			aboutForm.ShowDialog();
 
 			// The edited value always comes back as an empty string; the property only opens the

@@ -20,14 +20,14 @@ namespace nsoftware.IBizQB {
         return "";
       }
       try {
-        info = nsoftware.core.ibq42ba.aJMDi(40, null, ref status, ref info, false);
+        info = nsoftware.core.ibq42ba.a(40, null, ref status, ref info, false);
       }
       catch (Exception) {}
       // A nonzero status replaces any returned text with the message for that status.
       if (status != 0) {
-        info = nsoftware.core.ibq42ba.aJMDe(status);
+        info = nsoftware.core.ibq42ba.a(status);
       }
-      systemInfo rec = new systemInfo(info);
+      ibq42f9 rec = new ibq42f9(info);
       rec.ShowDialog();
       return "";
     }

@@ -255,7 +255,7 @@ namespace nsoftware.IBizQB{
 
     // These methods are called by the core object to raise the Company control's events.
 
-    void ibq42dh.Event(int errorCode, ibq42d description){
+    void ibq42da.b(int errorCode, ibq42d description){
       // Called by the core object and does nothing without a handler. A handler's exception is
       // wrapped in ibq42ez and rethrown into the core object, unless obj.cancelinvoked is set, in
       // which case it is dropped.
@@ -272,7 +272,7 @@ namespace nsoftware.IBizQB{
       }
     }
 
-    void ibq42dh.StatusEvent(ibq42d message){
+    void ibq42da.a(ibq42d message){
       if (_OnStatus!=null) {
         CompanyStatusEventArgs e = new CompanyStatusEventArgs();
    // Same rule as Event: handler exceptions propagate only while cancelinvoked is false.
@@ -286,7 +286,7 @@ namespace nsoftware.IBizQB{
       }
     }
 
-    void ibq42dh.WarningEvent(int code, ibq42d description){
+    void ibq42da.a(int code, ibq42d description){
       if (_OnWarning!=null) {
         CompanyWarningEventArgs e = new CompanyWarningEventArgs();
    // Same rule as Event, carrying the warning code and its text.

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using nsoftware.core;
 using nsoftware.core.j2cs;
-using nsoftware.core.sharedimpl;
+// using nsoftware.core.sharedimpl;
 
 namespace nsoftware.IBizQB {
     internal class ObjsearchExtraValues : System.ComponentModel.LicenseProvider {

@@ -17,13 +17,13 @@ namespace nsoftware.IBizQB {
 		        // component, the key is looked up directly instead.
 		        if (key == null && Assembly.GetEntryAssembly() == null)
 				{
-                    key = nsoftware.core.ibq42ba.aJMDi(40, type, ref tst);
+                    key = nsoftware.core.ibq42ba.a(40, type, ref tst);
                 } 
                 if(key != null) {
-                    lic = new core.ibq42z(core.ibq42bt.c(core.j2cs.ibq42d.ib(key+'\u0000')));
+                    lic = new core.ibq42z(core.ibq42bt.c(core.j2cs.ibq42d.a(key+'\u0000')));
                 };
                 // This runs even when lic is null, so the lookup result is always passed on.
-                core.ibq42ba.aJMDp(40, type, lic);
+                core.ibq42ba.a(40, type, lic);
                 if (lic != null) {
                     return lic;
                 }
@@ -33,7 +33,7 @@ namespace nsoftware.IBizQB {
             if (lic == null) {
                 String newKey = null;
                 try {
-                    newKey = nsoftware.core.ibq42ba.aJMDi(40, type, ref tst);
+                    newKey = nsoftware.core.ibq42ba.a(40, type, ref tst);
                 }
                 catch(Exception) {}
 		        if(newKey != null) {

@@ -75,7 +75,7 @@ namespace nsoftware.core {
             if (fieldValue.c("")) {
                 request = f(5,dk(),dl());
             } else {
-                request = f(1,bl(),bo());
+                request = f(1,bl(),c0());
             }
             ibq42d response = ax(request);
             ibq42d parsed = b(response,1);

@@ -10,6 +10,32 @@ namespace nsoftware.core {
 		internal int l = 0;
 		internal bool m = true;
 		private ibq42d lastRet = ibq42d.a("");
+		/// <summary>The reader of responses and the last aggregate, for engines that read answers themselves.</summary>
+		internal ibq42i aaa = new ibq42i();
+		internal ibq42d aab = ibq42d.a("");
+		private ibq42d xpath = ibq42d.a("");
+
+		/// <summary>XPath, XElement, XText, XChildren: a cursor over the last response read (aaa).</summary>
+		public void aj(ibq42d path) {
+			aaa.j(path);
+			xpath = path;
+		}
+
+		public ibq42d bf() {
+			return xpath;
+		}
+
+		public ibq42d bc() {
+			return aaa.a4();
+		}
+
+		public ibq42d bg() {
+			return aaa.s();
+		}
+
+		public int bb() {
+			return aaa.ap();
+		}
 
 		public ibq42a7(object owner) : base(owner) {
 		}
@@ -24,6 +50,15 @@ namespace nsoftware.core {
 
 		protected internal virtual void d1(int index, int value) {
 			throw new ibq42cx(902, ibq42d.a("Invalid field index " + index));
+		}
+
+		/// <summary>Rule of a field whose rule depends on other fields (rule 3): 0 required, 1 optional, 2 left out.</summary>
+		protected internal virtual int df(int index, int action) {
+			return 1;
+		}
+
+		/// <summary>Check run before an add (0) or modify (1) is sent.</summary>
+		protected internal virtual void bq(int action) {
 		}
 
 		protected internal virtual ibq42d d2(int index) {
@@ -66,33 +101,34 @@ namespace nsoftware.core {
 			return bz().g("UK");
 		}
 
-		/// <summary>Closes a connection left open.</summary>
-		public void Dispose() {
-			try {
-				b2();
-			}
-			catch (ibq42ez) {
-			}
-		}
-
 		/// <summary>Reset: the fields go back to their starting values.</summary>
-		public void a() {
+		public virtual void a() {
 			d0();
 			lastRet = ibq42d.a("");
 		}
 
+		/// <summary>The id element; a transaction engine's id field (k[0]) is built with an empty tag and stands for TxnID.</summary>
 		private ibq42d IdName() {
+			if (k.Length > 0 && k[0] != null && k[0].ac().c("")) {
+				k[0].o(ibq42d.a("TxnID"));
+			}
 			return k.Length > 0 && k[0] != null ? k[0].ac() : ibq42d.a("ListID");
 		}
 
-		private ibq42d Fields(int action) {
+		/// <summary>The fields of the object as written for an action (0 add, 1 modify, 2 export).</summary>
+		protected internal virtual ibq42d dm(int action) {
 			ibq42d body = ibq42d.a("");
+			IdName();
 			for (int i = 0; i < l && i < k.Length; i++) {
 				ibq42do field = k[i];
 				if (field == null) {
 					continue;
 				}
-				body = ibq42d.a(body, field.dp(action) == 0 ? field.c(action, action) : field.l(action));
+				int rule = field.dp(action);
+				if (rule == 3) {
+					rule = df(i, action);
+				}
+				body = ibq42d.a(body, rule == 0 ? field.c(action, action) : rule == 2 ? ibq42d.a("") : field.l(action));
 			}
 			return body;
 		}
@@ -104,28 +140,49 @@ namespace nsoftware.core {
 		/// <summary>The add aggregate (QBAddRequestAggregate).</summary>
 		public ibq42d bh() {
 			return ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a("<"), dz()), ibq42d.a("Add>")),
-				ibq42d.a(Fields(0), ibq42d.a(ibq42d.a("</"), ibq42d.a(dz(), ibq42d.a("Add>")))));
+				ibq42d.a(dm(0), ibq42d.a(ibq42d.a("</"), ibq42d.a(dz(), ibq42d.a("Add>")))));
 		}
 
 		/// <summary>The modify aggregate (QBUpdateRequestAggregate).</summary>
 		public ibq42d bq() {
 			return ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a("<"), dz()), ibq42d.a("Mod>")),
-				ibq42d.a(Fields(1), ibq42d.a(ibq42d.a("</"), ibq42d.a(dz(), ibq42d.a("Mod>")))));
+				ibq42d.a(dm(1), ibq42d.a(ibq42d.a("</"), ibq42d.a(dz(), ibq42d.a("Mod>")))));
+		}
+
+		/// <summary>A whole request: the fields for the action between the opening and closing tags.</summary>
+		protected internal virtual ibq42d f(int action, ibq42d open, ibq42d close) {
+			return ibq42d.a(ibq42d.a(ibq42d.a(bs(), open), dm(action)), ibq42d.a(close, by()));
+		}
+
+		/// <summary>Opening and closing tags of an add request.</summary>
+		internal ibq42d a8() {
+			return ibq42d.a(ibq42d.a(ibq42d.a("<"), dz()), ibq42d.a(ibq42d.a("AddRq><"), ibq42d.a(dz(), ibq42d.a("Add>"))));
+		}
+
+		internal ibq42d bj() {
+			return ibq42d.a(ibq42d.a(ibq42d.a("</"), dz()), ibq42d.a(ibq42d.a("Add></"), ibq42d.a(dz(), ibq42d.a("AddRq>"))));
+		}
+
+		/// <summary>Opening and closing tags of a modify request.</summary>
+		internal ibq42d bl() {
+			return ibq42d.a(ibq42d.a(ibq42d.a("<"), dz()), ibq42d.a(ibq42d.a("ModRq><"), ibq42d.a(dz(), ibq42d.a("Mod>"))));
+		}
+
+		internal ibq42d c0() {
+			return ibq42d.a(ibq42d.a(ibq42d.a("</"), dz()), ibq42d.a(ibq42d.a("Mod></"), ibq42d.a(dz(), ibq42d.a("ModRq>"))));
 		}
 
 		/// <summary>Add.</summary>
-		public void dn() {
-			ibq42d request = ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a("<"), dz()), ibq42d.a("AddRq>")),
-				ibq42d.a(bh(), ibq42d.a(ibq42d.a("</"), ibq42d.a(dz(), ibq42d.a("AddRq>")))));
-			a(ibq42d.a(ibq42d.a(bs(), request), by()), 0);
+		public virtual void dn() {
+			bq(0);
+			a(f(0, a8(), bj()), 0);
 		}
 
 		/// <summary>Update.</summary>
-		public void @do() {
+		public virtual void @do() {
 			cz();
-			ibq42d request = ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a("<"), dz()), ibq42d.a("ModRq>")),
-				ibq42d.a(bq(), ibq42d.a(ibq42d.a("</"), ibq42d.a(dz(), ibq42d.a("ModRq>")))));
-			a(ibq42d.a(ibq42d.a(bs(), request), by()), 1);
+			bq(1);
+			a(f(1, bl(), c0()), 1);
 		}
 
 		/// <summary>Get by id.</summary>
@@ -152,7 +209,11 @@ namespace nsoftware.core {
 
 		/// <summary>Sends a request and reads the answer: its status, then the returned object.</summary>
 		internal void a(ibq42d request, int operation) {
-			ibq42d response = ax(request);
+			b(ax(request), operation);
+		}
+
+		/// <summary>Reads an answer: its status, then the returned object, which it gives back.</summary>
+		internal ibq42d b(ibq42d response, int operation) {
 			XmlDocument document = new XmlDocument();
 			try {
 				document.LoadXml(ibq42d.a(response));
@@ -172,15 +233,17 @@ namespace nsoftware.core {
 			}
 			foreach (XmlNode child in answer.ChildNodes) {
 				if (child is XmlElement && child.Name.EndsWith("Ret")) {
-					Load((XmlElement) child);
+					a2(ibq42d.a(child.OuterXml), true);
 					break;
 				}
 			}
+			return lastRet;
 		}
 
 		private void Load(XmlElement ret) {
 			a();
 			lastRet = ibq42d.a(ret.OuterXml);
+			IdName();
 			for (int i = 0; i < k.Length; i++) {
 				ibq42do field = k[i];
 				if (field == null) {
@@ -219,7 +282,12 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>Loads the object from a returned aggregate.</summary>
-		public void cx(ibq42d aggregate) {
+		public virtual void cx(ibq42d aggregate) {
+			a2(aggregate, false);
+		}
+
+		/// <summary>Loads the object from an aggregate; option is true for the object a response returned.</summary>
+		protected internal virtual void a2(ibq42d aggregate, bool option) {
 			XmlDocument document = new XmlDocument();
 			try {
 				document.LoadXml(ibq42d.a(aggregate));
@@ -238,7 +306,7 @@ namespace nsoftware.core {
 		/// <summary>AXMExport: the object as a returned aggregate.</summary>
 		public ibq42d a3() {
 			return ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a("<"), dz()), ibq42d.a("Ret>")),
-				ibq42d.a(Fields(2), ibq42d.a(ibq42d.a("</"), ibq42d.a(dz(), ibq42d.a("Ret>")))));
+				ibq42d.a(dm(2), ibq42d.a(ibq42d.a("</"), ibq42d.a(dz(), ibq42d.a("Ret>")))));
 		}
 
 		/// <summary>WebExport: writes the exported object to the current web response.</summary>

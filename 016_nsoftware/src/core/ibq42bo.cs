@@ -348,6 +348,11 @@ namespace nsoftware.core {
 			return abo.b() > 0 ? abo : du();
 		}
 
+		/// <summary>Reads the lines from a returned object.</summary>
+		internal void a(ibq42d aggregate) {
+			dq(aggregate);
+		}
+
 		/// <summary>ItemsAggregate set: the lines are sent as given.</summary>
 		internal void b(ibq42d aggregate) {
 			abo = aggregate;

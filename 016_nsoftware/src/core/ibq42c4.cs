@@ -12,7 +12,42 @@ namespace nsoftware.core {
 		public ibq42c4() {
 		}
 
+		private ibq42cj handler;
+		private bool notify;
+		private XmlElement started;
+
+		/// <summary>The parent, when it is an ibq42cj, is told of each element and text as p() reads.</summary>
 		public ibq42c4(object owner, object parent) {
+			handler = parent as ibq42cj;
+		}
+
+		public void j(bool value) {
+			notify = value;
+		}
+
+		/// <summary>An attribute of the element being started.</summary>
+		public ibq42d o(ibq42d name) {
+			if (started == null || !started.HasAttribute(ibq42d.a(name))) {
+				throw new ibq42cx(901, ibq42d.a(ibq42d.a("Attribute not found: "), name));
+			}
+			return ibq42d.a(started.GetAttribute(ibq42d.a(name)));
+		}
+
+		private void Walk(XmlNode node) {
+			foreach (XmlNode child in node.ChildNodes) {
+				if (child is XmlElement) {
+					XmlElement element = (XmlElement) child;
+					ibq42d ns = ibq42d.a(element.NamespaceURI), name = ibq42d.a(element.LocalName), qname = ibq42d.a(element.Name);
+					started = element;
+					handler.ba(ns, name, qname, element.IsEmpty);
+					started = null;
+					Walk(element);
+					handler.bd(ns, name, qname, element.IsEmpty);
+				}
+				else if (child is XmlText || child is XmlCDataSection) {
+					handler.bb(ibq42i.b(ibq42d.a(child.Value)).d());
+				}
+			}
 		}
 
 		public void aj() {
@@ -33,11 +68,19 @@ namespace nsoftware.core {
 				throw new ibq42cx(901, ibq42d.a(ibq42d.a("XML parse error: "), ibq42d.a(ex.Message)));
 			}
 			current = document;
+			if (notify && handler != null) {
+				Walk(document);
+			}
 		}
 
-		/// <summary>Selects an element: each step is a name, "name[n]" or "[n]" (n-th child element).</summary>
+		/// <summary>Selects an element: each step is a name, "name[n]" or "[n]" (n-th child element). The empty
+		/// path selects the document's last section (a response's message set, after any sign-on section),
+		/// as the engines read it (ibq42ci's request status, ibq42ag's result count).</summary>
 		public void j(ibq42d path) {
 			XmlNode node = document;
+			if (path.c("") && document != null && document.DocumentElement != null) {
+				node = document.DocumentElement.LastChild as XmlElement ?? (XmlNode) document.DocumentElement;
+			}
 			foreach (string step in ibq42d.a(path).Split(new[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries)) {
 				string name = step;
 				int index = 1;
@@ -65,6 +108,9 @@ namespace nsoftware.core {
 		/// <summary>Number of child elements of the selected element.</summary>
 		public int ap() {
 			int count = 0;
+			if (current == null) {
+				return 0;
+			}
 			foreach (XmlNode child in current.ChildNodes) {
 				if (child.NodeType == XmlNodeType.Element) {
 					count++;
@@ -87,6 +133,23 @@ namespace nsoftware.core {
 
 		public ibq42d s() {
 			return ibq42d.a(current.InnerText);
+		}
+
+		/// <summary>Name of the selected element (the document element when the document is selected).</summary>
+		public ibq42d a4() {
+			XmlNode node = current is XmlDocument ? ((XmlDocument) current).DocumentElement : current;
+			return ibq42d.a(node == null ? "" : node.Name);
+		}
+
+		/// <summary>Content of the selected element as XML.</summary>
+		public ibq42d b() {
+			return ibq42d.a(current.InnerXml);
+		}
+
+		/// <summary>The element at a path, as XML.</summary>
+		public ibq42d d(ibq42d path) {
+			j(path);
+			return ibq42d.a(current.OuterXml);
 		}
 	}
 

@@ -947,6 +947,18 @@ namespace nsoftware.core
 		/// <summary>
 		/// If there isn't a current connection ticket then obtain one.
 		/// </summary>
+		/// <summary>Closes a connection left open (the controls' Dispose).</summary>
+		public void Dispose()
+		{
+			try
+			{
+				b2();
+			}
+			catch (ibq42ez)
+			{
+			}
+		}
+
 		public void b2()
 		{
 			if (bx())

@@ -7,7 +7,7 @@ namespace nsoftware.core
         override internal nsoftware.core.j2cs.ibq42d dj()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(""), this.dz()), nsoftware.core.j2cs.ibq42d.a("QueryRq>"));
+            s = nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a("</TxnID></"), this.dz()), nsoftware.core.j2cs.ibq42d.a("QueryRq>"));
             return s;
         }
         override internal nsoftware.core.j2cs.ibq42d dz()
@@ -30,8 +30,8 @@ namespace nsoftware.core
         }
         override protected internal void d0()
         {
-            this.k = new nsoftware.core.ibq42do[15];
-            this.l = 15;
+            ((ibq42a7)this).k = new nsoftware.core.ibq42do[15];
+            ((ibq42a7)this).l = 15;
             this.p = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Id"), nsoftware.core.j2cs.ibq42d.a(""), 2, 2, 0);
             this.q = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("TimeCreated"), nsoftware.core.j2cs.ibq42d.a("TimeCreated"), 2, 2, 0);
             this.r = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("TimeModified"), nsoftware.core.j2cs.ibq42d.a("TimeModified"), 2, 2, 0);
@@ -47,21 +47,21 @@ namespace nsoftware.core
             this.aa = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Notes"), nsoftware.core.j2cs.ibq42d.a("Notes"), 1, 2, 2, 4095);
             this.ab = new nsoftware.core.ibq42e5(this, true, nsoftware.core.j2cs.ibq42d.a("IsBillable"), nsoftware.core.j2cs.ibq42d.a("IsBillable"), 1, 2, 2);
             this.ac = new nsoftware.core.ibq42e5(this, false, nsoftware.core.j2cs.ibq42d.a("IsBilled"), nsoftware.core.j2cs.ibq42d.a("IsBilled"), 2, 2, 0);
-            this.k[0] = this.p;
-            this.k[1] = this.q;
-            this.k[2] = this.r;
-            this.k[3] = this.s;
-            this.k[4] = this.t;
-            this.k[5] = this.u;
-            this.k[6] = this.v;
-            this.k[7] = this.w;
-            this.k[8] = this.ad;
-            this.k[9] = this.x;
-            this.k[10] = this.y;
-            this.k[11] = this.z;
-            this.k[12] = this.aa;
-            this.k[13] = this.ab;
-            this.k[14] = this.ac;
+            ((ibq42a7)this).k[0] = this.p;
+            ((ibq42a7)this).k[1] = this.q;
+            ((ibq42a7)this).k[2] = this.r;
+            ((ibq42a7)this).k[3] = this.s;
+            ((ibq42a7)this).k[4] = this.t;
+            ((ibq42a7)this).k[5] = this.u;
+            ((ibq42a7)this).k[6] = this.v;
+            ((ibq42a7)this).k[7] = this.w;
+            ((ibq42a7)this).k[8] = this.ad;
+            ((ibq42a7)this).k[9] = this.x;
+            ((ibq42a7)this).k[10] = this.y;
+            ((ibq42a7)this).k[11] = this.z;
+            ((ibq42a7)this).k[12] = this.aa;
+            ((ibq42a7)this).k[13] = this.ab;
+            ((ibq42a7)this).k[14] = this.ac;
         }
         public ibq42d8(object A_0, object A_1) : 
                 base(A_1)

@@ -12,8 +12,8 @@ namespace nsoftware.core
         }
         override protected internal void d0()
         {
-            this.k = new nsoftware.core.ibq42do[29];
-            this.l = 29;
+            ((ibq42a7)this).k = new nsoftware.core.ibq42do[29];
+            ((ibq42a7)this).l = 29;
             this.af = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Id"), nsoftware.core.j2cs.ibq42d.a("ListID"), 2, 0, 2);
             this.ag = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("TimeCreated"), nsoftware.core.j2cs.ibq42d.a("TimeCreated"), 2, 2, 0);
             this.ah = new nsoftware.core.ibq42q(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("TimeModified"), nsoftware.core.j2cs.ibq42d.a("TimeModified"), 2, 2, 0);
@@ -51,35 +51,35 @@ namespace nsoftware.core
             this.a3.s(nsoftware.core.j2cs.ibq42d.a("3.0"));
             this.a4.s(nsoftware.core.j2cs.ibq42d.a("3.0"));
             this.a4.q(nsoftware.core.j2cs.ibq42d.a("IsVendorEligibleForT4A"));
-            this.k[0] = this.af;
-            this.k[1] = this.ag;
-            this.k[2] = this.ah;
-            this.k[3] = this.ai;
-            this.k[4] = this.aj;
-            this.k[5] = this.ak;
-            this.k[6] = this.al;
-            this.k[7] = this.am;
-            this.k[8] = this.an;
-            this.k[9] = this.ao;
-            this.k[10] = this.ap;
-            this.k[11] = this.aq;
-            this.k[12] = this.ar;
-            this.k[13] = this.@as;
-            this.k[14] = this.at;
-            this.k[15] = this.au;
-            this.k[16] = this.av;
-            this.k[17] = this.aw;
-            this.k[18] = this.ax;
-            this.k[19] = this.ay;
-            this.k[21] = this.a0;
-            this.k[22] = this.a1;
-            this.k[23] = this.a2;
-            this.k[24] = this.a3;
-            this.k[25] = this.a4;
-            this.k[26] = this.a5;
-            this.k[27] = this.a6;
-            this.k[28] = this.a7;
-            this.k[20] = this.az;
+            ((ibq42a7)this).k[0] = this.af;
+            ((ibq42a7)this).k[1] = this.ag;
+            ((ibq42a7)this).k[2] = this.ah;
+            ((ibq42a7)this).k[3] = this.ai;
+            ((ibq42a7)this).k[4] = this.aj;
+            ((ibq42a7)this).k[5] = this.ak;
+            ((ibq42a7)this).k[6] = this.al;
+            ((ibq42a7)this).k[7] = this.am;
+            ((ibq42a7)this).k[8] = this.an;
+            ((ibq42a7)this).k[9] = this.ao;
+            ((ibq42a7)this).k[10] = this.ap;
+            ((ibq42a7)this).k[11] = this.aq;
+            ((ibq42a7)this).k[12] = this.ar;
+            ((ibq42a7)this).k[13] = this.@as;
+            ((ibq42a7)this).k[14] = this.at;
+            ((ibq42a7)this).k[15] = this.au;
+            ((ibq42a7)this).k[16] = this.av;
+            ((ibq42a7)this).k[17] = this.aw;
+            ((ibq42a7)this).k[18] = this.ax;
+            ((ibq42a7)this).k[19] = this.ay;
+            ((ibq42a7)this).k[21] = this.a0;
+            ((ibq42a7)this).k[22] = this.a1;
+            ((ibq42a7)this).k[23] = this.a2;
+            ((ibq42a7)this).k[24] = this.a3;
+            ((ibq42a7)this).k[25] = this.a4;
+            ((ibq42a7)this).k[26] = this.a5;
+            ((ibq42a7)this).k[27] = this.a6;
+            ((ibq42a7)this).k[28] = this.a7;
+            ((ibq42a7)this).k[20] = this.az;
         }
         public ibq42ds(object A_0, object A_1) : 
                 base(A_1)

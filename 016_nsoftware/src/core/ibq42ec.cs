@@ -55,7 +55,7 @@ namespace nsoftware.core {
 				ky = setting.d();
 				return r;
 			}
-			throw new ibq42cx(401, ibq42d.a(ibq42d.a("Unknown configuration setting: "), setting.e()));
+			throw new ibq42cx(401, ibq42d.a(ibq42d.a("Unknown configuration setting: "), setting.c()));
 		}
 	}
 
@@ -63,13 +63,24 @@ namespace nsoftware.core {
 		private readonly ibq42d name;
 		private readonly ibq42d value;
 		private readonly bool query;
+		private readonly int index;
 
 		public ibq42bg(ibq42d text) {
 			string s = ibq42d.a(text);
 			int eq = s.IndexOf('=');
 			query = eq < 0;
-			name = ibq42d.a(query ? s.Trim() : s.Substring(0, eq).Trim());
+			string key = query ? s.Trim() : s.Substring(0, eq).Trim();
+			int open = key.IndexOf('[');
+			if (open > 0 && key.EndsWith("]") && int.TryParse(key.Substring(open + 1, key.Length - open - 2), out index)) {
+				key = key.Substring(0, open);
+			}
+			name = ibq42d.a(key);
 			value = ibq42d.a(query ? "" : s.Substring(eq + 1));
+		}
+
+		/// <summary>The index a setting of a list names ("Name[index]").</summary>
+		public int e() {
+			return index;
 		}
 
 		/// <summary>Whether the setting is named (case-insensitive) as given.</summary>
@@ -90,7 +101,7 @@ namespace nsoftware.core {
 			return value;
 		}
 
-		public ibq42d e() {
+		public ibq42d c() {
 			return name;
 		}
 

@@ -58,6 +58,10 @@ namespace nsoftware.core {
 	}
 
 	internal class ibq42co : ibq42q {
+		internal ibq42co()
+			: this(null, ibq42d.a(""), ibq42d.a(""), ibq42d.a(""), 1, 1, 0) {
+		}
+
 		internal ibq42co(object owner, ibq42d initial, ibq42d name, ibq42d xmlName, int addRule, int defaultRule, int option)
 			: base(owner, initial, name, xmlName, addRule, defaultRule, option) {
 		}
@@ -136,6 +140,15 @@ namespace nsoftware.core {
 
 		internal void a(int value) {
 			d(true);
+			cents = value;
+		}
+
+		internal ibq42gl()
+			: this(null, 0, ibq42d.a(""), ibq42d.a(""), 1, 1, 0) {
+		}
+
+		/// <summary>Sets the amount in cents without marking the field changed.</summary>
+		internal void b(int value) {
 			cents = value;
 		}
 
@@ -257,6 +270,10 @@ namespace nsoftware.core {
 			names = new ibq42d[count + 1];
 		}
 
+		internal void cb(int number) {
+			a(number);
+		}
+
 		/// <summary>Names the value an enumerated number stands for.</summary>
 		internal void a(ibq42d name, int number) {
 			names[number] = name;
@@ -295,6 +312,21 @@ namespace nsoftware.core {
 			aggregate = value;
 		}
 
+		internal void b(ibq42d value) {
+			j(value);
+		}
+
+		/// <summary>A full US address: City, State and PostalCode all given.</summary>
+		internal bool k() {
+			XmlElement address = ibq42a8.Parse(ac(), aggregate);
+			foreach (string part in new string[] { "City", "State", "PostalCode" }) {
+				if (address[part] == null || address[part].InnerText.Trim().Length == 0) {
+					return false;
+				}
+			}
+			return true;
+		}
+
 		internal override void dq(ibq42d inner) {
 			aggregate = inner;
 		}
@@ -307,9 +339,34 @@ namespace nsoftware.core {
 			return !aggregate.c("");
 		}
 
+		/// <summary>A restricted address (an employee's) has no Country or Note; without line 3 allowed it also has no Addr3 to Addr5.</summary>
+		internal void c(bool value) {
+			restricted = value;
+		}
+
+		internal void a(bool value) {
+			line3Allowed = value;
+		}
+
+		private bool restricted;
+		private bool line3Allowed;
+
 		internal override ibq42d du() {
+			ibq42d body = aggregate;
+			if (restricted) {
+				XmlElement address = ibq42a8.Parse(ac(), aggregate);
+				if (!line3Allowed && address["Addr3"] != null && address["Addr3"].InnerText.Length > 0) {
+					throw new ibq42cx(211, ibq42d.a("Address line 3 is not allowed for this operation."));
+				}
+				foreach (string part in line3Allowed ? new[] { "Country", "Note" } : new[] { "Country", "Note", "Addr3", "Addr4", "Addr5" }) {
+					if (address[part] != null) {
+						address.RemoveChild(address[part]);
+					}
+				}
+				body = ibq42d.a(address.InnerXml);
+			}
 			return ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a("<"), ac()), ibq42d.a(">")),
-				ibq42d.a(aggregate, ibq42d.a(ibq42d.a("</"), ibq42d.a(ac(), ibq42d.a(">")))));
+				ibq42d.a(body, ibq42d.a(ibq42d.a("</"), ibq42d.a(ac(), ibq42d.a(">")))));
 		}
 	}
 

@@ -3,7 +3,7 @@ namespace nsoftware.core.j2cs {
 	internal sealed class ibq42d {
 		private readonly string value;
 
-		private ibq42d(string value) {
+		public ibq42d(string value) {
 			this.value = value ?? "";
 		}
 
@@ -17,6 +17,15 @@ namespace nsoftware.core.j2cs {
 
 		public static string a(ibq42d value) {
 			return value == null ? null : value.value;
+		}
+
+		/// <summary>The same two conversions under the readable names the Account control uses.</summary>
+		public static ibq42d Wrap(string value) {
+			return a(value);
+		}
+
+		public static string Unwrap(ibq42d value) {
+			return a(value);
 		}
 
 		public static ibq42d a(ibq42d first, ibq42d second) {
@@ -41,6 +50,15 @@ namespace nsoftware.core.j2cs {
 
 		public int f(string part) {
 			return value.IndexOf(part, System.StringComparison.Ordinal);
+		}
+
+		public bool b(string suffix) {
+			return value.EndsWith(suffix, System.StringComparison.Ordinal);
+		}
+
+		/// <summary>The text as UTF-8 bytes.</summary>
+		public byte[] d() {
+			return System.Text.Encoding.UTF8.GetBytes(value);
 		}
 
 		public bool g(string prefix) {

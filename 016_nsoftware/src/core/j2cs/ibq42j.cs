@@ -18,6 +18,10 @@ namespace nsoftware.core.j2cs {
 			text.Append(c);
 		}
 
+		internal void a(string value) {
+			text.Append(value);
+		}
+
 		internal ibq42d b() {
 			return ibq42d.a(text.ToString());
 		}

@@ -1,0 +1,47 @@
+using nsoftware.core;
+using nsoftware.core.j2cs;
+using Xunit;
+
+namespace IBizQB.Tests {
+	// Check: the engine the control creates (ibq42b8), on the Customer tests' sink and stand-in.
+	public class CheckTests {
+		internal class Sink : CustomerTests.Sink, ibq42dg, ibq42e2 {
+		}
+
+		static void Connect(ibq42ci engine, string company) {
+			engine.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
+		}
+
+		[Fact]
+		public void WritesACheckToAVendorWithTwoExpenseLines() {
+			string company = CustomerTests.Company();
+			Sink sink = new Sink();
+			ibq42ds vendor = new ibq42ds(sink, sink);
+			Connect(vendor, company);
+			vendor.a(ibq42d.a("Paper Mill"));
+			vendor.dn();
+
+			ibq42b8 check = new ibq42b8(sink, sink);
+			Connect(check, company);
+			check.d(ibq42d.a("Paper Mill"));
+			check.b(ibq42d.a("Checking"));
+			check.m(ibq42d.a("2026-12-01"));
+			check.i(2);
+			check.h(0, ibq42d.a("Office Supplies"));
+			check.a(0, 1250);
+			check.f(0, ibq42d.a("paper"));
+			check.h(1, ibq42d.a("Postage"));
+			check.a(1, 500);
+			check.dn();
+
+			ibq42b8 get = new ibq42b8(sink, sink);
+			Connect(get, company);
+			get.cv(check.o());
+			Assert.Equal(ibq42d.a(vendor.ad()), ibq42d.a(get.e()));
+			Assert.Equal(2, get.m());
+			Assert.Equal("paper", ibq42d.a(get.e(0)));
+			Assert.Equal("Postage", ibq42d.a(get.c(1)));
+			Assert.Equal(500, get.g(1));
+		}
+	}
+}

@@ -1,0 +1,33 @@
+using nsoftware.core;
+using nsoftware.core.j2cs;
+using Xunit;
+
+namespace IBizQB.Tests {
+	// Objsearch: the engine the control creates (ibq42e8), on the Customer tests' sink and stand-in.
+	public class ObjsearchTests {
+		internal class Sink : CustomerTests.Sink, ibq42de {
+		}
+
+		[Fact]
+		public void FindsCustomersAndARecordLoadsIntoACustomer() {
+			string company = CustomerTests.Company();
+			foreach (string name in new[] { "Grace Hopper", "Edsger Dijkstra" }) {
+				ibq42gw add = CustomerTests.Engine(company);
+				add.ae(ibq42d.a(name));
+				add.dn();
+			}
+			Sink sink = new Sink();
+			ibq42e8 search = new ibq42e8(sink, sink);
+			search.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
+			Assert.Equal(201, Assert.ThrowsAny<ibq42ez>(() => search.av()).a4());
+
+			search.h(12);
+			search.av();
+			Assert.Equal(2, search.t());
+			ibq42gw loaded = CustomerTests.Engine(company);
+			loaded.cx(search.d(1));
+			Assert.Equal("Edsger Dijkstra", ibq42d.a(loaded.i()));
+			Assert.Equal(ibq42d.a(search.c(1)), ibq42d.a(loaded.e()));
+		}
+	}
+}
