@@ -1,4 +1,4 @@
-using ByteBuffer = FtpClient.BodyEncoder;
+using ByteBuffer = FtpClient.BerContentBuffer;
 using ByteSlicer = FtpClient.ByteArrayHelper;
 using ListHelper = FtpClient.CollectionHelper;
 namespace FtpClient

@@ -58,13 +58,9 @@ namespace FtpClient {
 			return ToArray();
 		}
 
-		// The same under the names the BER codec calls them.
-		public void C(byte[] bytes) {
-			Append(bytes);
-		}
-
-		public byte[] T() {
-			return ToArray();
+		/// <summary>The number of bytes held.</summary>
+		public int T() {
+			return (int) data.Length;
 		}
 
 		public BodyEncoder AppendBytes(byte[] bytes) {

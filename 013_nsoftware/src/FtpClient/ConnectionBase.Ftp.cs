@@ -56,7 +56,8 @@ namespace FtpClient {
 				return;
 			}
 			closedFromOutside = false;
-			OpenConnection();
+			// An accepted socket (bT) is already connected: only its events are started.
+			if (!IsConnected()) OpenConnection();
 			if (GetSslStartMode() == 1) StartSslHandshake();
 			if (!ownEventThread) return;
 			eventLoop = new Thread(RunEvents) { IsBackground = true };

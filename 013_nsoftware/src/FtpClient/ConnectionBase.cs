@@ -380,7 +380,7 @@ namespace FtpClient {
 	}
 
 	/// <summary>The connection's socket, its stream and what was received but not yet used.</summary>
-	internal sealed class SocketState {
+	internal sealed partial class SocketState {
 		public TcpClient Client;
 		public Stream Stream;
 		private MemoryStream pending = new MemoryStream();

@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace FtpClient {
 	/// <summary>A file or folder named by its path (the engines' mail queue files).</summary>
-	internal sealed class FileLocator {
+	internal sealed partial class FileLocator {
 		private readonly string path;
 
 		public FileLocator(string path) {

@@ -63,9 +63,9 @@ namespace FtpClient {
 		}
 	}
 
-	/// <summary>The value an LDAP attribute named without one gets.</summary>
+	/// <summary>The empty byte value (an LDAP attribute named without a value gets it; an empty WebSocket payload).</summary>
 	internal static class Constants2 {
-		public const string g = "";
+		public static readonly byte[] g = new byte[0];
 	}
 
 	/// <summary>The domain controller of this machine's logon (Windows sets LOGONSERVER), or "".</summary>
@@ -110,5 +110,7 @@ namespace FtpClient {
 	/// <summary>What a TLS server needs of its engine: the certificate it presents.</summary>
 	internal interface ClientBase {
 		CertificateHandle Y();
+		/// <summary>The product name the engine was given (EU).</summary>
+		string h();
 	}
 }

@@ -3,7 +3,7 @@ using System.Net;
 
 namespace FtpClient {
 	/// <summary>What a proxy lookup is for (the caller's request; no options are read from it).</summary>
-	internal sealed class ProxyRequest {
+	internal sealed partial class ProxyRequest {
 		private System.Text.StringBuilder text = new System.Text.StringBuilder();
 
 		public void T(string part) {

@@ -8,6 +8,10 @@ namespace FtpClient {
 		private string name;
 		private string value;
 		private int index;
+		private string item;
+
+		/// <summary>The text inside the brackets of a "Name[item]" setting (a connection id), or null.</summary>
+		public string F() { return item; }
 
 		/// <summary>The index of a "Name[i]" setting (0 without one).</summary>
 		public int i() { return index; }
@@ -25,7 +29,8 @@ namespace FtpClient {
 			// "Name[i]" names the i-th item of a list setting.
 			int open = name.IndexOf('[');
 			if (open > 0 && name.EndsWith("]", StringComparison.Ordinal)) {
-				int.TryParse(name.Substring(open + 1, name.Length - open - 2), out index);
+				item = name.Substring(open + 1, name.Length - open - 2);
+				int.TryParse(item, out index);
 				name = name.Substring(0, open);
 			}
 		}

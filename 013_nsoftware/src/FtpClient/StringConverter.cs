@@ -31,6 +31,10 @@ namespace FtpClient {
 			return toBytes(text, charset);
 		}
 
+		public static byte[] ToBytes(string text, string charset) {
+			return toBytes(text, charset);
+		}
+
 		public static byte[] toBytes(string text, string charset) {
 			return text == null ? null : Of(charset).GetBytes(text);
 		}

@@ -98,7 +98,7 @@ namespace FtpClient {
 		}
 	}
 
-	internal static class RandomBytes {
+	internal static partial class RandomBytes {
 		public static byte[] Generate(int length) {
 			byte[] result = new byte[length];
 			using (System.Security.Cryptography.RandomNumberGenerator rng = System.Security.Cryptography.RandomNumberGenerator.Create()) rng.GetBytes(result);

@@ -1,6 +1,8 @@
 using ConfigContext = FtpClient.SettingAccessor;
 using StringUtil = FtpClient.ByteArrayHelper;
 using ByteBuffer = FtpClient.BodyEncoder;
+using CryptoHelper = FtpClient.RandomBytes;
+using TextBuilder2 = FtpClient.HeaderBuilder;
 using System;
 using System.Net.Sockets;
 namespace FtpClient {

@@ -372,7 +372,7 @@ internal sealed class HttpPostClient : HttpEngine
 	}
 }
 
-internal sealed class WebSocketConnection : HttpEngine
+internal sealed partial class WebSocketConnection : HttpEngine
 {
 	private IWsclientSettings events = null;
 	protected internal int State = 3;

@@ -140,7 +140,7 @@ namespace nsoftware.GardeLia {
 		public string Text {
 			// Decoded with the connection's Charset on every read; cache the result if Text is
 			// used repeatedly.
-			get { return StringConverter.F(TextB, Charset);}
+			get { return FtpClient.StringConverter.F(TextB, Charset);}
 		} /* Text */
 
 		/// <summary>
@@ -302,7 +302,7 @@ namespace nsoftware.GardeLia {
 		///  The arbitrary binary data sent along with the Ping, or for a pong, the payload of the originating ping.
 		/// </summary>
 		public string Payload {
-			get { return StringConverter.F(PayloadB, Charset);}
+			get { return FtpClient.StringConverter.F(PayloadB, Charset);}
 		} /* Payload */
 
 		/// <summary>
@@ -393,7 +393,7 @@ namespace nsoftware.GardeLia {
 		/// Decoded on every read with the connection's Charset.
 		/// </summary>
 		public string CertEncoded {
-			get { return StringConverter.F(CertEncodedB, Charset);}
+			get { return FtpClient.StringConverter.F(CertEncodedB, Charset);}
 		} /* CertEncoded */
 
 	} /* WsserverSSLClientAuthenticationEventArgs */

@@ -1,0 +1,102 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+
+namespace FtpClient {
+	/// <summary>
+	/// Base of a server engine over SocketServer's listen loop: each accepted socket becomes a
+	/// connection (bQ), kept under an id ("1", "2" …) in las, and started on its own event
+	/// thread (mR). The component addresses connections by id (aF).
+	/// </summary>
+	internal abstract class ServerBase : SocketServer, IShutdownable {
+		/// <summary>Open connections by id.</summary>
+		protected internal Dictionary<string, ConnectionBase> las = new Dictionary<string, ConnectionBase>();
+		/// <summary>Ids of the connections whose session is established.</summary>
+		protected internal ConnectionIds D = new ConnectionIds();
+		/// <summary>The settings handed to each new connection.</summary>
+		protected internal object x;
+		private int nextId;
+		private int serverTimeout = 60;
+		private bool authenticateClients;
+
+		protected ServerBase(object owner, object syncRoot) : base(owner, syncRoot) {
+			x = this;
+		}
+
+		protected internal abstract ConnectionBase bQ(Socket socket, string host);
+		protected internal virtual void mR(object connection) { }
+		protected internal virtual void Qv(string host, int port, bool[] accept) { }
+		protected internal virtual void Qc(string host, int errorCode, string description) { }
+		public virtual void my(string host) { }
+		public virtual int sE() { return 0; }
+		public virtual void nR(int level) { }
+		public virtual void ba(object id, string text) { }
+		public virtual void bx(object id, string file) { }
+		public virtual void mc(object id) { }
+		protected internal virtual string ny(SettingAccessor setting) { return base.ReadOption(setting); }
+		protected internal override string ReadOption(SettingAccessor setting) { return ny(setting); }
+		public virtual new void EU(string productName) { SetProductName(productName); }
+
+		public void q(int seconds) { serverTimeout = seconds; }
+		public int g() { return serverTimeout; }
+		public bool sU() { return authenticateClients; }
+		public void pD(bool value) { authenticateClients = value; }
+		public IDictionary UU() { lock (mpn) return new Dictionary<string, ConnectionBase>(las); }
+
+		/// <summary>The connection with this id, or null.</summary>
+		public ConnectionBase aF(object id) {
+			ConnectionBase connection;
+			lock (mpn) return id != null && las.TryGetValue(id.ToString(), out connection) ? connection : null;
+		}
+
+		protected internal override bool HasFreeSlot() { return true; }
+
+		// The component's calls on a connection, by id.
+		public string ReadOption(string configurationString) { return Config(configurationString); }
+		public void P(object id, byte[] data) { ((HttpEngine) aF(id)).SendData(data, 0, data.Length); }
+		public void X(object id, byte[] data) { ((HttpEngine) aF(id)).SendBinary(data); }
+		public void g(object id, MessageStream stream) { ((HttpEngine) aF(id)).SendStream(stream, true); }
+		public void F(object id) { aF(id).Interrupt(); }
+		/// <summary>Stops listening; open connections stay.</summary>
+		public void h() { SetActive(false); }
+
+		/// <summary>Stops listening and closes every connection.</summary>
+		void IShutdownable.T() {
+			h();
+			foreach (ConnectionBase connection in new List<ConnectionBase>(las.Values)) connection.i(false, false);
+		}
+
+		protected internal override bool HandleAccepted(Socket socket) {
+			IPEndPoint peer = (IPEndPoint) socket.RemoteEndPoint;
+			string host = peer.Address.ToString();
+			bool[] accept = { true };
+			Qv(host, peer.Port, accept);
+			if (!accept[0]) return false;
+			ConnectionBase connection = bQ(socket, host);
+			connection.SetTimeout(serverTimeout);
+			string id;
+			lock (mpn) {
+				id = (++nextId).ToString();
+				las[id] = connection;
+			}
+			if (connection is IPeerInfo) ((IPeerInfo) connection).F(id);
+			mR(connection);
+			return true;
+		}
+
+		internal sealed class ConnectionIds : List<string> {
+			public void M(string id) { Remove(id); }
+		}
+	}
+
+	internal interface IShutdownable {
+		void T();
+	}
+
+	/// <summary>A server connection's id.</summary>
+	internal interface IPeerInfo {
+		string F();
+		void F(string id);
+	}
+}

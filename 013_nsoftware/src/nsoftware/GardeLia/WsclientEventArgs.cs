@@ -1,0 +1,128 @@
+using System;
+
+namespace nsoftware.GardeLia {
+	// Event arguments of the Wsclient component: the component fills the internal fields, handlers read
+	// the properties (and set Accept where the event asks for an answer).
+	public class WsclientConnectedEventArgs : EventArgs {
+		public int StatusCode { get { return _StatusCode; } }
+		public string Description { get { return _Description; } }
+		internal string Charset = null;
+		internal int _StatusCode;
+		internal string _Description;
+	}
+
+	public class WsclientConnectionStatusEventArgs : EventArgs {
+		public string ConnectionEvent { get { return _ConnectionEvent; } }
+		public int StatusCode { get { return _StatusCode; } }
+		public string Description { get { return _Description; } }
+		internal string Charset = null;
+		internal string _ConnectionEvent;
+		internal int _StatusCode;
+		internal string _Description;
+	}
+
+	public class WsclientDataInEventArgs : EventArgs {
+		public int DataFormat { get { return _DataFormat; } }
+		public string Text { get { return FtpClient.StringConverter.fromBytes(_TextB, Charset); } }
+		public byte[] TextB { get { return _TextB; } }
+		public bool EOM { get { return _EOM; } }
+		public bool EOL { get { return _EOL; } }
+		internal string Charset = null;
+		internal int _DataFormat;
+		internal byte[] _TextB;
+		internal bool _EOM;
+		internal bool _EOL;
+	}
+
+	public class WsclientDisconnectedEventArgs : EventArgs {
+		public int StatusCode { get { return _StatusCode; } }
+		public string Description { get { return _Description; } }
+		internal string Charset = null;
+		internal int _StatusCode;
+		internal string _Description;
+	}
+
+	public class WsclientErrorEventArgs : EventArgs {
+		public int ErrorCode { get { return _ErrorCode; } }
+		public string Description { get { return _Description; } }
+		internal string Charset = null;
+		internal int _ErrorCode;
+		internal string _Description;
+	}
+
+	public class WsclientHeaderEventArgs : EventArgs {
+		public string Field { get { return _Field; } }
+		public string Value { get { return _Value; } }
+		internal string Charset = null;
+		internal string _Field;
+		internal string _Value;
+	}
+
+	public class WsclientLogEventArgs : EventArgs {
+		public int LogLevel { get { return _LogLevel; } }
+		public string Message { get { return _Message; } }
+		public string LogType { get { return _LogType; } }
+		internal string Charset = null;
+		internal int _LogLevel;
+		internal string _Message;
+		internal string _LogType;
+	}
+
+	public class WsclientPingEventArgs : EventArgs {
+		public string Payload { get { return FtpClient.StringConverter.fromBytes(_PayloadB, Charset); } }
+		public byte[] PayloadB { get { return _PayloadB; } }
+		public bool Response { get { return _Response; } }
+		internal string Charset = null;
+		internal byte[] _PayloadB;
+		internal bool _Response;
+	}
+
+	public class WsclientReadyToSendEventArgs : EventArgs {
+		internal string Charset = null;
+	}
+
+	public class WsclientRedirectEventArgs : EventArgs {
+		public string Location { get { return _Location; } }
+		public bool Accept { get { return _Accept; } set { _Accept = value; } }
+		internal string Charset = null;
+		internal string _Location;
+		internal bool _Accept;
+	}
+
+	public class WsclientSetCookieEventArgs : EventArgs {
+		public string Name { get { return _Name; } }
+		public string Value { get { return _Value; } }
+		public string Expires { get { return _Expires; } }
+		public string Domain { get { return _Domain; } }
+		public string Path { get { return _Path; } }
+		public bool Secure { get { return _Secure; } }
+		internal string Charset = null;
+		internal string _Name;
+		internal string _Value;
+		internal string _Expires;
+		internal string _Domain;
+		internal string _Path;
+		internal bool _Secure;
+	}
+
+	public class WsclientSSLServerAuthenticationEventArgs : EventArgs {
+		public string CertEncoded { get { return FtpClient.StringConverter.fromBytes(_CertEncodedB, Charset); } }
+		public byte[] CertEncodedB { get { return _CertEncodedB; } }
+		public string CertSubject { get { return _CertSubject; } }
+		public string CertIssuer { get { return _CertIssuer; } }
+		public string Status { get { return _Status; } }
+		public bool Accept { get { return _Accept; } set { _Accept = value; } }
+		internal string Charset = null;
+		internal byte[] _CertEncodedB;
+		internal string _CertSubject;
+		internal string _CertIssuer;
+		internal string _Status;
+		internal bool _Accept;
+	}
+
+	public class WsclientSSLStatusEventArgs : EventArgs {
+		public string Message { get { return _Message; } }
+		internal string Charset = null;
+		internal string _Message;
+	}
+}
