@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 
 using XmlEncryption;
+using nsoftware.@async.IPWorksEncrypt;
 
 namespace nsoftware.IPWorksEncrypt {
   /// <summary>
@@ -96,7 +97,7 @@ namespace nsoftware.IPWorksEncrypt {
     [ DefaultValue("IPWorks Encrypt 2024 - www.vendor.example")]
     [ Description("Information about the component. Click to visit the product web page.")]
     [ ParenthesizePropertyName(true)]
-    [ Editor(typeof(AboutJWETypeEditor), typeof(UITypeEditor)) ]
+    [ Editor(typeof(AboutJweTypeEditor), typeof(UITypeEditor)) ]
     public string About { 
       get { return "IPWorks Encrypt 2024 [Build 9149]"; }
       set {}

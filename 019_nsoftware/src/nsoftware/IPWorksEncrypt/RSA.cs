@@ -731,6 +731,7 @@ namespace nsoftware.IPWorksEncrypt {
     }
   }
 
+#if SALSA20_EVENTARGS_COPY // copies of the Salsa20 EventArgs built from Salsa20.cs
   /// <summary>Provides data for the OnError event of the Salsa20 class.</summary>
   public class Salsa20ErrorEventArgs : System.EventArgs {
     /// <summary>A code indicating a reason for the error.</summary>
@@ -771,4 +772,5 @@ namespace nsoftware.IPWorksEncrypt {
     internal long _BytesProcessed = 0;
     internal int _PercentProcessed = 0;
   }
+#endif
 }
