@@ -14,7 +14,7 @@ namespace FtpClient {
 		protected internal int D = 1;
 		private string requestUrl = "";
 
-		public void SW(int phase) { D = phase; }
+		public void SW(int value) { setFollowRedirects(value); }
 		public new object mpn() { return GetSyncRoot(); }
 
 		/// <summary>The URL as given; its scheme is mapped on http/https by the names above.</summary>
@@ -75,6 +75,7 @@ namespace FtpClient {
 		/// the status line and headers of the reply; what follows stays for the connection's events.
 		/// </summary>
 		protected internal void Upgrade() {
+			D = 1;
 			Initialize();
 			SetRemoteHost(getURLServer());
 			SetRemotePort(getURLPort());

@@ -2,7 +2,7 @@ using System;
 using FtpClient;
 
 namespace FtpClient {
-internal sealed class HttpPostClient : HttpEngine
+internal sealed partial class HttpPostClient : HttpEngine
 {
 	protected internal MimePart Encoder;
 	private IPWorksComponent component = null;

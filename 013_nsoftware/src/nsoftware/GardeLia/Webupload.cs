@@ -1271,7 +1271,7 @@ namespace nsoftware.GardeLia {
       get {
         try {
           // Text view of TransferredDataB, decoded with the charset from obj.pH().
-          return StringConverter.F(obj.iW(), obj.pH());
+          return FtpClient.StringConverter.F(obj.iW(), obj.pH());
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);

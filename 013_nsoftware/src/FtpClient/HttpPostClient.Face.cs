@@ -1,0 +1,34 @@
+using System.Collections;
+
+namespace FtpClient {
+	// HttpPostClient under the names the Webupload component calls it by (HttpEngine's properties).
+	internal sealed partial class HttpPostClient {
+		public string iO() { return getAccept(); }
+		public void Sp(string value) { setAccept(value); }
+		public string iF() { return GetAuthorization(); }
+		public void So(string value) { SetAuthorization(value); }
+		public int iy() { return GetAuthScheme(); }
+		public void SJ(int value) { SetAuthScheme(value); }
+		public string te() { return getContentType(); }
+		public IList iv() { return GetCookies(); }
+		public void Jf(string name, string value) { AddCookie(name, value); }
+		public int iD() { return GetFollowRedirects(); }
+		public string iH() { return getFrom(); }
+		public void Sk(string value) { setFrom(value); }
+		public bool tF() { return getIdle(); }
+		public string nW() { return GetOtherHeaders(); }
+		public void ms(string value) { SetOtherHeaders(value); }
+		public IList iG() { return GetParsedHeaders(); }
+		public string nv() { return GetPassword(); }
+		public void mt(string value) { SetPassword(value); }
+		public AuthenticationInfo tB() { return GetProxy(); }
+		public void lR(AuthenticationInfo value) { SetProxy(value); }
+		public string iC() { return getReferer(); }
+		public void Sm(string value) { setReferer(value); }
+		public long iQ() { return getTransferredDataLimit(); }
+		public void Sq(long value) { setTransferredDataLimit(value); }
+		public string iX() { return GetTransferredHeaders(); }
+		public string nk() { return GetUser(); }
+		public void mH(string value) { SetUser(value); }
+	}
+}
