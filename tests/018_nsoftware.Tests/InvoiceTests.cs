@@ -51,6 +51,26 @@ namespace ZenviRio.Tests {
 		}
 
 		[Fact]
+		public void AddsASalesOrderWithAComponentLine() {
+			string company = "orders-" + Guid.NewGuid().ToString("N") + ".qbw";
+			AddCustomer(company, "Dana Cole");
+			// The engine the Salesorder component creates, wired the same way; the line goes through its LineItems list.
+			SalesOrder order = new SalesOrder(new Sink(), new object());
+			order.SetConnectionString(string.Format(Connection, company));
+			((SalesDocument)order).SetCustomerName("Dana Cole");
+			new nsoftware.ZenviRio.SalesOrderItemList(order.GetLineItems(), false).Add(new nsoftware.ZenviRio.SalesOrderItem { ItemName = "Consulting", Quantity = "2", Rate = "50.00" });
+			order.SendAdd();
+
+			SalesOrder reader = new SalesOrder(new Sink(), new object());
+			reader.SetConnectionString(string.Format(Connection, company));
+			reader.SendGet(order.HasAuthenticationTicket());
+			Assert.Equal("Dana Cole", ((SalesDocument)reader).GetResponseXml());
+			nsoftware.ZenviRio.SalesOrderItem line = new nsoftware.ZenviRio.SalesOrderItemList(reader.GetLineItems(), false)[0];
+			Assert.Equal("Consulting", line.ItemName);
+			Assert.Equal("100.00", line.Amount);
+		}
+
+		[Fact]
 		public void UnknownCustomerIsRejected() {
 			Invoice invoice = NewInvoice("invoices-" + Guid.NewGuid().ToString("N") + ".qbw");
 			invoice.SetCustomerFullName("80000099-1111111111");

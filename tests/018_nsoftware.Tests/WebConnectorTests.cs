@@ -129,10 +129,26 @@ namespace ZenviRio.Tests {
 		}
 
 		[Fact]
-		public void ComponentRefusesWithoutLicence() {
-			// No licence is installed and no runtime key passes, so the component cannot be created.
+		public void ComponentsRefuseWithoutLicence() {
+			// No licence is installed and no runtime key passes, so the components cannot be created.
 			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Qbwcserver());
 			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Qbwcserver("ANY-RUNTIME-KEY"));
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Qbobject());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Check());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Timetracking());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Vendor());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Company());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Account());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Cccredit());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Cccharge());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Salesorder());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Journalentry());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Itemreceipt());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Qblists());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Vendorcredit());
+			// Its provider reads the key from a RuntimeLicense resource, which the assembly does not carry.
+			Assert.Throws<System.Resources.MissingManifestResourceException>(() => new nsoftware.ZenviRio.Billpayment());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Qbobject("ANY-RUNTIME-KEY"));
 		}
 	}
 }

@@ -49,9 +49,9 @@ namespace App.Transactions
     public BillPaymentTransaction(object events, object owner) :
         base(owner)
     {
-      if ((events is ZB))
+      if ((events is IDataReceiver))
       {
-        Events = ((ZB)(events));
+        Events = ((IDataReceiver)(events));
       }
 
       ResetState();
@@ -95,7 +95,7 @@ namespace App.Transactions
       address = new AddressBlock(this, "", "Address", "Address", 2, 2, 0);
       addressBlock = new AddressBlock(this, "", "AddressBlock", "AddressBlock", 2, 2, 0);
       appliedToTxns = new DateValueList(this, "AppliedToTxn", "", "AppliedToTxnRet", "", 0, 1, 2);
-      addressBlock.Z(true);
+      addressBlock.SetLegacyFormat(true);
       ExchangeRate.SetRequiredVersion("8.0");
       currency.SetRequiredVersion("8.0");
       currency.Flag();
@@ -188,37 +188,37 @@ namespace App.Transactions
     
     public string IsQbposMode()
     {
-      return txnId.f();
+      return txnId.GetText();
     }
     
     public string APAccountFullName()
     {
-      return apAccount.t();
+      return apAccount.GetListId();
     }
     
     public string ParseConnectionString()
     {
-      return apAccount.n();
+      return apAccount.GetFullName();
     }
     
     public string GetConnectionMode()
     {
-      return bankAccount.t();
+      return bankAccount.GetListId();
     }
     
     public string AddCloseXml()
     {
-      return bankAccount.n();
+      return bankAccount.GetFullName();
     }
     
     public string GetMessageSetId()
     {
-      return creditCardAccount.t();
+      return creditCardAccount.GetListId();
     }
     
     public string IsEnforceMaxLength()
     {
-      return creditCardAccount.n();
+      return creditCardAccount.GetFullName();
     }
     
     public bool GetRequestMode()
@@ -228,27 +228,27 @@ namespace App.Transactions
     
     public string AddOpenXml()
     {
-      return memo.f();
+      return memo.GetText();
     }
     
     public string GetMessageFooter()
     {
-      return payeeEntity.t();
+      return payeeEntity.GetListId();
     }
     
     public string GetConnectionString()
     {
-      return payeeEntity.n();
+      return payeeEntity.GetFullName();
     }
     
     public string GetDocumentText()
     {
-      return refNumber.f();
+      return refNumber.GetText();
     }
     
     public string GetResponseXml()
     {
-      return txnDate.f();
+      return txnDate.GetText();
     }
     
     public string ModCloseXml()
@@ -258,7 +258,7 @@ namespace App.Transactions
     
     public string AddressText()
     {
-      return address.hK();
+      return address.GetAddressXml();
     }
     
     public void SetAPAccountListId(string value)
@@ -293,7 +293,7 @@ namespace App.Transactions
     
     public void SetIsToBePrinted(bool value)
     {
-      isToBePrinted.V(value);
+      isToBePrinted.SetFlag(value);
       if ((paymentMethod == 0))
       {
         refNumber.SetValue(refNumber.Subscriptions());
@@ -302,7 +302,7 @@ namespace App.Transactions
     
     public void SetMemo(string value)
     {
-      memo.TE(value);
+      memo.AssignValue(value);
     }
     
     public void SetPayeeEntityListId(string value)
@@ -317,16 +317,16 @@ namespace App.Transactions
     
     public void ImportAcctSync(string value)
     {
-      refNumber.TE(value);
+      refNumber.AssignValue(value);
       if ((paymentMethod == 0))
       {
-        isToBePrinted.P();
+        isToBePrinted.ResetChanged();
       }
     }
     
     public void SetTxnDate(string value)
     {
-      txnDate.TE(value);
+      txnDate.AssignValue(value);
     }
     
     public void SetRequestMode(int method)

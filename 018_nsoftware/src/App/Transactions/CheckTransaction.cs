@@ -93,9 +93,9 @@ namespace App.Transactions
     public CheckTransaction(object events, object owner) :
         base(owner)
     {
-      if ((events is ZA))
+      if ((events is IDataReceiver))
       {
-        Events = ((ZA)(events));
+        Events = ((IDataReceiver)(events));
       }
 
       ResetState();
@@ -103,27 +103,27 @@ namespace App.Transactions
 
     public string AddCloseXml()
     {
-      return PayeeEntity.n();
+      return PayeeEntity.GetFullName();
     }
     
     public string ModCloseXml()
     {
-      return PayeeEntity.t();
+      return PayeeEntity.GetListId();
     }
     
     public string GetMessageFooter()
     {
-      return Account.n();
+      return Account.GetFullName();
     }
     
     public string IsEnforceMaxLength()
     {
-      return Account.t();
+      return Account.GetListId();
     }
     
     public string GetResponseXml()
     {
-      return Address.hK();
+      return Address.GetAddressXml();
     }
     
     public bool ParseConnectionString()
@@ -153,12 +153,12 @@ namespace App.Transactions
     
     public void ParseDataExt(string value)
     {
-      Address.rM(value);
+      Address.SetAddress(value);
     }
     
     public void GetPort(bool value)
     {
-      IsToBePrinted.V(value);
+      IsToBePrinted.SetFlag(value);
     }
     
     protected internal override string GetOrSetField(ConnectorSettings property)

@@ -79,9 +79,9 @@ namespace App.Transactions
 
       SubscribedServices = new SubscribedServicesList(this, "SubscribedServices", "SubscribedServices", 2, 2, 0);
       
-      ShipToAddressBlock.Z(true);
+      ShipToAddressBlock.SetLegacyFormat(true);
       
-      AddressBlock.Z(true);
+      AddressBlock.SetLegacyFormat(true);
 
       FieldCount = 0;
 
@@ -163,9 +163,9 @@ namespace App.Transactions
     public CompanyInfo(object events, object owner) :
         base(owner)
     {
-      if ((events is Ze))
+      if ((events is IDataReceiver))
       {
-        Events = ((Ze)(events));
+        Events = ((IDataReceiver)(events));
       }
 
       ResetState();
@@ -184,77 +184,77 @@ namespace App.Transactions
     
     public string IsQbposMode()
     {
-      return CompanyName.f();
+      return CompanyName.GetText();
     }
     
     public string IsDebugTrace()
     {
-      return LegalName.f();
+      return LegalName.GetText();
     }
     
     public string AddressText()
     {
-      return Address.hK();
+      return Address.GetAddressXml();
     }
     
     public string ThrowHttpUnavailable()
     {
-      return LegalAddress.hK();
+      return LegalAddress.GetAddressXml();
     }
 
     public string IsBuildingRequest()
     {
-      return ShipToAddress.hK();
+      return ShipToAddress.GetAddressXml();
     }
 
     public string GetMessageFooter()
     {
-      return Phone.f();
+      return Phone.GetText();
     }
     
     public string AddCloseXml()
     {
-      return Fax.f();
+      return Fax.GetText();
     }
     
     public string GetRootElementName()
     {
-      return Email.f();
+      return Email.GetText();
     }
     
     public string GetRequestMode()
     {
-      return Website.f();
+      return Website.GetText();
     }
     
     public string GetConnectionString()
     {
-      return FirstMonthFiscalYear.f();
+      return FirstMonthFiscalYear.GetText();
     }
     
     public string GetDocumentText()
     {
-      return FirstMonthIncomeTaxYear.f();
+      return FirstMonthIncomeTaxYear.GetText();
     }
     
     public string CompanyTypeValue()
     {
-      return CompanyType.f();
+      return CompanyType.GetText();
     }
     
     public string EinValue()
     {
-      return Ein.f();
+      return Ein.GetText();
     }
     
     public string SsnValue()
     {
-      return Ssn.f();
+      return Ssn.GetText();
     }
     
     public string TaxFormValue()
     {
-      return TaxForm.f();
+      return TaxForm.GetText();
     }
     
     public NativeList Subscriptions()

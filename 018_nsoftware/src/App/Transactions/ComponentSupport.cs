@@ -1,6 +1,7 @@
 // Written from their callers (absent from the part): small types the component layer uses around
 // the engines: the wrapping delegate and enumerator of the component lists, and the interface of
-// objects that describe their properties.
+// objects that describe their properties, the listener interface of the Qbobject component, and the
+// text form of a certificate in the SSL event args.
 using System.Collections;
 
 namespace App.Transactions {
@@ -26,5 +27,16 @@ namespace App.Transactions {
 	public interface IDescriptiveProps {
 		string[] GetDescriptiveProps();
 		bool GetShouldSerialize();
+	}
+
+	/// <summary>Marks a component that listens to a connection's events (no members are called through it).</summary>
+	internal interface IConnectionListener { }
+
+	/// <summary>The text of an encoded certificate, in the component's character set.</summary>
+	internal static class CertificateTextEncoder {
+		public static string G(byte[] data, string charset) {
+			if (data == null) return null;
+			return System.Text.Encoding.GetEncoding(string.IsNullOrEmpty(charset) ? "UTF-8" : charset).GetString(data);
+		}
 	}
 }

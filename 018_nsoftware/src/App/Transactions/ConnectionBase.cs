@@ -96,6 +96,10 @@ namespace App.Transactions {
 		public static bool HasRuntimeLicense() { return false; }
 		public static bool IsLicensed() { return false; }
 		public static bool P() { return false; }
+		public static bool IsDesignTime() { return false; }
+		public static bool IsLicensedAtRuntime() { return false; }
+		public static bool IsLicenseBypassed() { return false; }
+		public static bool IsRuntimeLicensed() { return false; }
 		public abstract string GetCharset();
 		public abstract void SetSyncRoot(object value);
 		public abstract string Config(string setting);
@@ -110,6 +114,7 @@ namespace App.Transactions {
 		}
 
 		public static void WaitOn(object o, int ms) { h(o, ms); }
+		public static void Wait(object o, int ms) { h(o, ms); }
 
 		public static void h(object o, int ms) {
 			lock (o) {

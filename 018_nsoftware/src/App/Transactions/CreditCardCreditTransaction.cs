@@ -13,6 +13,10 @@ namespace App.Transactions
     public CreditCardCreditTransaction(object events, object owner) : 
         base(owner)
     {
+      if ((events is IDataReceiver))
+      {
+        Events = ((IDataReceiver)(events));
+      }
     }
   }
 }

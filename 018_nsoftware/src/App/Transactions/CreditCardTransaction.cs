@@ -66,42 +66,42 @@ namespace App.Transactions
       }
     }
     
-    public string ThrowHttpUnavailable()
+    public string GetPayeeName()
     {
-      return PayeeEntity.n();
+      return PayeeEntity.GetFullName();
     }
     
-    public string ModCloseXml()
+    public string GetPayeeId()
     {
-      return PayeeEntity.t();
+      return PayeeEntity.GetListId();
     }
     
-    public string IsClearingItemLines()
+    public string GetAccountName()
     {
-      return Account.n();
+      return Account.GetFullName();
     }
     
-    public string GetRootElementName()
+    public string GetAccountId()
     {
-      return Account.t();
+      return Account.GetListId();
     }
     
-    public void SetPayeeEntityFullName(string value)
+    public void SetPayeeName(string value)
     {
       PayeeEntity.b(value);
     }
     
-    public void FindFieldIndex(string value)
+    public void SetPayeeId(string value)
     {
       PayeeEntity.SetIncludeMode(value);
     }
     
-    public void ProcessResponse(string value)
+    public void SetAccountName(string value)
     {
       Account.b(value);
     }
     
-    public void ImportAcctSync(string value)
+    public void SetAccountId(string value)
     {
       Account.SetIncludeMode(value);
     }

@@ -6,9 +6,26 @@ using System.Globalization;
 using System.Text;
 
 namespace App.Transactions {
-	/// <summary>Growable list of objects; callers reach it under several names for the same operation.</summary>
-	internal class NativeList {
+	/// <summary>
+	/// Growable list of objects; callers reach it under several names for the same operation. The
+	/// component list classes take it as an IList (members whose names clash are explicit).
+	/// </summary>
+	internal class NativeList : System.Collections.IList {
 		private readonly List<object> items = new List<object>();
+
+		object System.Collections.IList.this[int index] { get { return items[index]; } set { items[index] = value; } }
+		int System.Collections.IList.Add(object item) { items.Add(item); return items.Count - 1; }
+		bool System.Collections.IList.Contains(object item) { return items.Contains(item); }
+		void System.Collections.IList.Insert(int index, object item) { items.Insert(index, item); }
+		void System.Collections.IList.Remove(object item) { items.Remove(item); }
+		void System.Collections.IList.RemoveAt(int index) { items.RemoveAt(index); }
+		bool System.Collections.IList.IsFixedSize { get { return false; } }
+		bool System.Collections.IList.IsReadOnly { get { return false; } }
+		int System.Collections.ICollection.Count { get { return items.Count; } }
+		bool System.Collections.ICollection.IsSynchronized { get { return false; } }
+		object System.Collections.ICollection.SyncRoot { get { return items; } }
+		void System.Collections.ICollection.CopyTo(Array array, int index) { ((System.Collections.ICollection)items).CopyTo(array, index); }
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
 
 		public void Add(object item) { items.Add(item); }
 		public void h(object item) { items.Add(item); }

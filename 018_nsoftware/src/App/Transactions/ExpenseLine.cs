@@ -1,9 +1,18 @@
 // Written from its callers (absent from the part): an expense line of a check, bill, credit-card
-// charge/credit or item receipt ("ExpenseLineAdd"/"ExpenseLineMod"/"ExpenseLineRet").
+// charge/credit or item receipt ("ExpenseLineAdd"/"ExpenseLineMod"/"ExpenseLineRet"). Its members
+// are the ones the component's ExpenseLine calls; like ItemLine2, several hide AddModField's names.
 using System;
 
 namespace App.Transactions {
-	internal sealed class ExpenseLine : AddModField, ICloneable {
+	internal class ExpenseLine : AddModField, ICloneable {
+		protected internal ReferenceField accountRef;
+		protected internal AmountField amount;
+		protected internal TextField Memo;
+		protected internal ReferenceField CustomerRef;
+		protected internal ReferenceField ClassRef;
+		protected internal ReferenceField SalesTaxCodeRef;
+		protected internal EnumField billableStatus;
+
 		public ExpenseLine() {
 			Initialize("ExpenseLine", 1, 1, 2);
 		}
@@ -19,16 +28,52 @@ namespace App.Transactions {
 
 		protected internal override void InitFields() {
 			DateField = new TextField(null, "", "LineId", "TxnLineID", 2, 0, 0);
-			RefField = new ReferenceField(null, "", "Account", "AccountRef", 1, 1, 2);
+			// RefField stays null: an expense line is never written in the short group form.
+			SetListName("ExpenseLine");
+			accountRef = new ReferenceField(null, "", "Account", "AccountRef", 1, 1, 2);
+			amount = new AmountField(null, "", "Amount", "Amount", 1, 1, 2);
+			Memo = new TextField(null, "", "Memo", "Memo", 1, 1, 2, 4095);
+			CustomerRef = new ReferenceField(null, "", "Customer", "CustomerRef", 1, 1, 2);
+			ClassRef = new ReferenceField(null, "", "Class", "ClassRef", 1, 1, 2);
+			SalesTaxCodeRef = new ReferenceField(null, "", "SalesTaxCode", "SalesTaxCodeRef", 1, 1, 2);
+			billableStatus = new EnumField(null, 0, "BillableStatus", "BillableStatus", 1, 1, 2, 3);
+			billableStatus.SetIncluded(false);
+			billableStatus.SetValueName("Billable", 1);
+			billableStatus.SetValueName("NotBillable", 2);
+			billableStatus.SetValueName("HasBeenBilled", 3);
 			ChildCount = 0;
-			Children = new QbField[7];
+			Children = new QbField[8];
 			Children[ChildCount++] = DateField;
-			Children[ChildCount++] = RefField;
-			Children[ChildCount++] = new AmountField(null, "", "Amount", "Amount", 1, 1, 2);
-			Children[ChildCount++] = new TextField(null, "", "Memo", "Memo", 1, 1, 2, 4095);
-			Children[ChildCount++] = new ReferenceField(null, "", "Customer", "CustomerRef", 1, 1, 2);
-			Children[ChildCount++] = new ReferenceField(null, "", "Class", "ClassRef", 1, 1, 2);
-			Children[ChildCount++] = new ReferenceField(null, "", "SalesTaxCode", "SalesTaxCodeRef", 1, 1, 2);
+			Children[ChildCount++] = accountRef;
+			Children[ChildCount++] = amount;
+			Children[ChildCount++] = Memo;
+			Children[ChildCount++] = CustomerRef;
+			Children[ChildCount++] = ClassRef;
+			Children[ChildCount++] = SalesTaxCodeRef;
+			Children[ChildCount++] = billableStatus;
 		}
+
+		public new string BuildAddOrMod() { return accountRef.GetListId(); }
+		public new void SetOptionalVersion(string value) { accountRef.SetIncludeMode(value); }
+		public new string Flag() { return accountRef.GetFullName(); }
+		public new void SetRequiredVersion(string value) { accountRef.b(value); }
+		public string Amount() { return amount.GetOwner(); }
+		public new void SetCachedValue(string value) { amount.ParseAmount(value); }
+		public int BillableStatus() { return billableStatus.OwnerAllowsRead(); }
+		public new void SetReturnMode(int value) { billableStatus.IncludeAndSet(value); }
+		public string ClassFullName() { return ClassRef.GetListId(); }
+		public void SetClassListId(string value) { ClassRef.SetIncludeMode(value); }
+		public new string GetOwner() { return ClassRef.GetFullName(); }
+		public new void SetIncludeMode(string value) { ClassRef.b(value); }
+		public string CustomerFullName() { return CustomerRef.GetListId(); }
+		public new void SetDateValue(string value) { CustomerRef.SetIncludeMode(value); }
+		public string CustomerListId() { return CustomerRef.GetFullName(); }
+		public void SetCustomerFullName(string value) { CustomerRef.b(value); }
+		public new string OwnerAllowsEdit() { return Memo.GetText(); }
+		public new void SetTagBase(string value) { Memo.AssignValue(value); }
+		public string SalesTaxCodeFullName() { return SalesTaxCodeRef.GetListId(); }
+		public new void GetChildValue(string value) { SalesTaxCodeRef.SetIncludeMode(value); }
+		public new string IsPending() { return SalesTaxCodeRef.GetFullName(); }
+		public void SetSalesTaxCodeFullName(string value) { SalesTaxCodeRef.b(value); }
 	}
 }

@@ -118,24 +118,24 @@ namespace App.Transactions
 
 		public JournalEntryTxn(object parent, object root) : base(root)
 		{
-			if (parent is Jkm)
-				base.Events = (Jkm) parent;
+			if (parent is IDataReceiver)
+				base.Events = (IDataReceiver) parent;
 			ResetState();
 		}
 
 		public string GetResponseXml()
 		{
-			return TxnId.f();
+			return TxnId.GetText();
 		}
 
 		public string GetRootElementName()
 		{
-			return RefNumber.f();
+			return RefNumber.GetText();
 		}
 
 		public string GetDocumentText()
 		{
-			return TransactionDate.f();
+			return TransactionDate.GetText();
 		}
 
 		public int HasAuthenticationTicket()
@@ -150,17 +150,17 @@ namespace App.Transactions
 
 		public void SetAdjustmentFlag(int value)
 		{
-			IsAdjustment.f(value);
+			IsAdjustment.SetState(value);
 		}
 
 		public void ProcessResponse(string value)
 		{
-			TransactionDate.Q(value);
+			TransactionDate.AssignValue(value);
 		}
 
 		public void IsQbxmlVersionAtLeast(string value)
 		{
-			RefNumber.Q(value);
+			RefNumber.AssignValue(value);
 		}
 
 		override protected internal void OnParsed(QbXmlRequest iTemp)
@@ -264,15 +264,15 @@ namespace App.Transactions
 			// Billable status is left out of requests until it is explicitly included.
 			BillableStatus.SetIncluded(false);
 
-			BillableStatus.L("Billable", 1);
-			BillableStatus.L("NotBillable", 2);
-			BillableStatus.L("HasBeenBilled", 3);
+			BillableStatus.SetValueName("Billable", 1);
+			BillableStatus.SetValueName("NotBillable", 2);
+			BillableStatus.SetValueName("HasBeenBilled", 3);
 			
 
 			// The tag name depends on these labels: 0 gives JournalDebitLine and 1 gives
 			// JournalCreditLine.
-			LineType.L("Debit", 0);
-			LineType.L("Credit", 1);
+			LineType.SetValueName("Debit", 0);
+			LineType.SetValueName("Credit", 1);
 
 			ChildCount = 0;
 			// Nine slots for exactly nine children.
@@ -323,12 +323,12 @@ namespace App.Transactions
 
 		public string ClearPending()
 		{
-			return Account.n();
+			return Account.GetFullName();
 		}
 
 		public string GetAccountFullName()
 		{
-			return Account.t();
+			return Account.GetListId();
 		}
 
 		public string Flag()
@@ -337,26 +337,26 @@ namespace App.Transactions
 		}
 		public string GetMemo()
 		{
-			return Memo.f();
+			return Memo.GetText();
 		}
 
 		public string OwnerAllowsWrite()
 		{
-			return Entity.n();
+			return Entity.GetFullName();
 		}
 
 		public string GetEntityListId()
 		{
-			return Entity.t();
+			return Entity.GetListId();
 		}
 	
 		public string GetClassFullName()
 		{
-			return Class.n();
+			return Class.GetFullName();
 		}
 		public string BuildAddOrMod()
 		{
-			return Class.t();
+			return Class.GetListId();
 		}
 	
 		public int GetBillableStatus()
@@ -366,12 +366,12 @@ namespace App.Transactions
 
 		public string Subscriptions()
 		{
-			return TaxItem.t();
+			return TaxItem.GetListId();
 		}
 
 		public string GetTaxItemFullName()
 		{
-			return TaxItem.n();
+			return TaxItem.GetFullName();
 		}
 	
 		public int GetLineType()
@@ -391,11 +391,11 @@ namespace App.Transactions
 
 		public void SetAmount(string s)
 		{
-			Amount.G(s);
+			Amount.ParseAmount(s);
 		}
 		public void SetRequiredVersion(string v)
 		{
-			Memo.Q(v);
+			Memo.AssignValue(v);
 		}
 
 		public void SetEntityListId(string v)
@@ -419,7 +419,7 @@ namespace App.Transactions
 	
 		public void SetBillableStatus(int v)
 		{
-			BillableStatus.Tr(v);
+			BillableStatus.IncludeAndSet(v);
 		}
 
 		public void SetTaxItemFullName(string v)
@@ -434,7 +434,7 @@ namespace App.Transactions
 	
 		public void GetValueFor(int v)
 		{
-			LineType.Tr(v);
+			LineType.IncludeAndSet(v);
 		}
 		
 	}

@@ -36,8 +36,8 @@ namespace App.Transactions
 
 		public ItemReceiptTxn(object parent, object root) : base(root)
 		{
-			if (parent is JkP)
-				Events = (JkP) parent;
+			if (parent is IDataReceiver)
+				Events = (IDataReceiver) parent;
 			ResetState();
 		}
 
@@ -91,12 +91,12 @@ namespace App.Transactions
 
 		public void SetLinkToTxnId(string newV)
 		{
-			linkToTxnId.Q(newV);
+			linkToTxnId.AssignValue(newV);
 		}
 
 		public string IsEnforceMaxLength()
 		{
-			return linkToTxnId.f();
+			return linkToTxnId.GetText();
 		}
 
 		public NativeList GetRequestXml2()

@@ -12,6 +12,10 @@ namespace App.Transactions {
 		}
 
 		public static void K(int product, Type type, string key) { ValidateKey(product, type, key); }
+		public static void Verify(int product, Type type, string key) { ValidateKey(product, type, key); }
+		public static void CheckRuntimeKey(int product, Type type, string key) { ValidateKey(product, type, key); }
+		public static void ValidateRuntimeKey(int product, Type type, string key) { ValidateKey(product, type, key); }
+		public static void UpdateLicense(int product, Type type, string key) { ValidateKey(product, type, key); }
 
 		/// <summary>Derives a runtime key from the installed licence; none is installed.</summary>
 		public static string GenerateKey(int product, Type type, ref int status) {
@@ -19,6 +23,23 @@ namespace App.Transactions {
 		}
 
 		public static string B(int product, Type type, ref int status) { return GenerateKey(product, type, ref status); }
+		public static string GetRuntimeLicense(int product, Type type, ref int status) { return GenerateKey(product, type, ref status); }
+		public static string GetRuntimeKey(int product, Type type, ref int status) { return GenerateKey(product, type, ref status); }
+		public static string GenerateRuntimeKey(int product, Type type, ref int status) { return GenerateKey(product, type, ref status); }
+		public static string GetLicenseKey(int product, Type type, ref int status) { return GenerateKey(product, type, ref status); }
+	}
+
+	/// <summary>
+	/// The licence a component's provider hands to LicenseManager, made from a key's bytes. No key
+	/// (none at all included) makes a valid licence, so it is never built.
+	/// </summary>
+	internal sealed class LicenseBlob : License {
+		public LicenseBlob(byte[] key) {
+			throw new LicenseException(null, null, "The license key is not valid.");
+		}
+
+		public override string LicenseKey { get { return null; } }
+		public override void Dispose() { }
 	}
 
 	/// <summary>Settings a component answers itself.</summary>
@@ -29,5 +50,6 @@ namespace App.Transactions {
 		}
 
 		public static string x() { return GetNodeId(); }
+		public static string GenerateNodeId() { return GetNodeId(); }
 	}
 }

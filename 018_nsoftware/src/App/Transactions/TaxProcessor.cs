@@ -659,42 +659,42 @@ namespace App.Transactions
 
 		public void SetEmployeeId(string value)
 		{
-			this.employeeRef.b(value);
+			this.employeeRef.SetIncludeMode(value);
 		}
 
 		public void SetEmployeeName(string value)
 		{
-			this.employeeRef.SetIncludeMode(value);
+			this.employeeRef.b(value);
 		}
 
 		public void SetCustomerId(string value)
 		{
-			this.customerRef.b(value);
+			this.customerRef.SetIncludeMode(value);
 		}
 
 		public void SetCustomerName(string value)
 		{
-			this.customerRef.SetIncludeMode(value);
+			this.customerRef.b(value);
 		}
 
 		public void SetServiceItemId(string value)
 		{
-			this.serviceItemRef.b(value);
+			this.serviceItemRef.SetIncludeMode(value);
 		}
 
 		public void SetServiceItemName(string value)
 		{
-			this.serviceItemRef.SetIncludeMode(value);
+			this.serviceItemRef.b(value);
 		}
 
 		public void SetPayrollItemId(string value)
 		{
-			this.payrollItemRef.b(value);
+			this.payrollItemRef.SetIncludeMode(value);
 		}
 
 		public void SetPayrollItemName(string value)
 		{
-			this.payrollItemRef.SetIncludeMode(value);
+			this.payrollItemRef.b(value);
 		}
 
 		public void SetDuration(string value)

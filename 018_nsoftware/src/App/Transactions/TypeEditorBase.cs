@@ -17,5 +17,7 @@ namespace App.Transactions {
 			MessageBox.Show("ZenviRio " + name + " (product " + product + ")", "About");
 			return value;
 		}
+
+		protected object EditAboutValue(int product, ITypeDescriptorContext context, IServiceProvider provider, object value) { return p(product, context, provider, value); }
 	}
 }

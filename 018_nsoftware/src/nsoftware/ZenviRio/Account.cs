@@ -245,7 +245,7 @@ if (value == "-")
         // into the caller. OnError is not raised again here, so a throwing error handler cannot
         // recurse.
         App.Transactions.NativeException exception = new App.Transactions.NativeException(ex, -1, "External application error: " + ex.Message);
-        obj.HandleException(exception);
+        obj.ReportError(exception);
       }
     }}
 
@@ -280,7 +280,7 @@ if (value == "-")
           ex_event._Description = exception.GetDescription();
           OnError(this, ex_event);
         }
-        obj.HandleException(exception);
+        obj.ReportError(exception);
       }
 
      // The handler's decision goes back through the one-element array, which is how the caller
@@ -314,7 +314,7 @@ if (value == "-")
           ex_event._Description = exception.GetDescription();
           OnError(this, ex_event);
         }
-        obj.HandleException(exception);
+        obj.ReportError(exception);
       }
     }}
 
@@ -343,7 +343,7 @@ if (value == "-")
           ex_event._Description = exception.GetDescription();
           OnError(this, ex_event);
         }
-        obj.HandleException(exception);
+        obj.ReportError(exception);
       }
     }}
 
@@ -373,7 +373,7 @@ if (value == "-")
           ex_event._Description = exception.GetDescription();
           OnError(this, ex_event);
         }
-        obj.HandleException(exception);
+        obj.ReportError(exception);
       }
     }}
 
@@ -883,7 +883,7 @@ if (value == "-")
       }
 
       try {
-        obj.SendGetByName(fullName);
+        obj.BuildGetByName(fullName);
       } catch(App.Transactions.NativeException e) {
         throw new ZenviRioAccountException(e);
       }

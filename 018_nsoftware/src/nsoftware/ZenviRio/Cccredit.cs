@@ -653,7 +653,7 @@ namespace nsoftware.ZenviRio {
 					// Each read builds a new wrapper around obj's expense lines. A NativeException
 					// here becomes ZenviRioException, not the ZenviRioCccreditException used by the scalar
 					// properties.
-					return new ExpenseLineList(obj.GetExpenseLines(), false);
+					return new ExpenseLineList(obj.IsDebugTrace(), false);
 				}
 				catch(App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -1000,7 +1000,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId  {
 			get {
 				try {
-					return obj.GetRefId();
+					return obj.SendQuery();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioCccreditException(ex);
@@ -1016,7 +1016,7 @@ namespace nsoftware.ZenviRio {
 		public string RefNumber  {
 			get {
 				try {
-					return obj.GetRefNumber();
+					return obj.IsQbposMode();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioCccreditException(ex);
@@ -1040,7 +1040,7 @@ namespace nsoftware.ZenviRio {
 		public string TransactionDate  {
 			get {
 				try {
-					return obj.GetTxnDate();
+					return obj.HasAuthenticationTicket();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioCccreditException(ex);

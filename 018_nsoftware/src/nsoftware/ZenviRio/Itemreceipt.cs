@@ -44,8 +44,8 @@ namespace nsoftware.ZenviRio {
 				obj = new ItemReceiptTxn(this, syncObj);
 				// Seeds each request field with an empty value and online request mode before
 				// anything is sent.
-				obj.SetAPAccountId("");
-				obj.SetAPAccountName("");
+				obj.SetAPAccountListId("");
+				obj.SetAPAccountFullName("");
 				((TransactionOperation)obj).SetQbposMode(false);
 				obj.SetLinkToTxnId("");
 				obj.SetMemo("");
@@ -53,8 +53,8 @@ namespace nsoftware.ZenviRio {
 				obj.SetRequestMode((int)0);
 				((ItemExpenseTransaction)obj).SetRefNumber("");
 				obj.SetTxnDate("");
-				obj.SetVendorId("");
-				obj.SetVendorName("");
+				obj.SetRefNumber("");
+				obj.SetVendorFullName("");
 			} catch (NativeException ex) {}
 
 			// In the designer no key is needed, so rtk_pass is set straight away and later
@@ -405,7 +405,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountId {
 			get {
 				try {
-					return obj.GetAPAccountId();
+					return obj.AddOpenXml();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -413,7 +413,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetAPAccountId(value);
+					obj.SetAPAccountListId(value);
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -428,7 +428,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountName {
 			get {
 				try {
-					return obj.GetAPAccountName();
+					return obj.GetRequestXml();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -436,7 +436,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetAPAccountName(value);
+					obj.SetAPAccountFullName(value);
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -725,7 +725,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorId {
 			get {
 				try {
-					return obj.GetVendorId();
+					return obj.IsDebugTrace();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -733,7 +733,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetVendorId(value);
+					obj.SetRefNumber(value);
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -748,7 +748,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorName {
 			get {
 				try {
-					return obj.GetVendorName();
+					return obj.GetRequestMode();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -756,7 +756,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetVendorName(value);
+					obj.SetVendorFullName(value);
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}

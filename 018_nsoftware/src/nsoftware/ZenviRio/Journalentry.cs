@@ -716,7 +716,7 @@ public class Journalentry : Component, TelriRaComponent7, IDataReceiver, IClient
 		try {
 			// Every other setting is forwarded to the wrapped object, and its NativeException is
 			// mapped like all other calls.
-			return ((ISessionCommands)obj).QueryConfig(configurationString);
+			return ((ISessionCommands)obj).Config(configurationString);
 		}
 		catch (NativeException ex) {
 			throw new ZenviRioJournalentryException(ex);

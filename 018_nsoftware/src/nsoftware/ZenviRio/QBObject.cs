@@ -287,10 +287,10 @@ namespace nsoftware.ZenviRio {
 		[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		public Object SyncRoot {
 			get {
-				return obj.B();
+				return obj.GetSyncRoot();
 			}
 			set {
-				((App.Transactions.ISessionCommands)obj).M(value);
+				((App.Transactions.ISessionCommands)obj).SetSyncRoot(value);
 			}
 		}
 
@@ -302,7 +302,7 @@ namespace nsoftware.ZenviRio {
 			// and the call cannot leave it null.
 			if ((_e = errorHandler) != null) {
 				QbobjectErrorEventArgs e = new QbobjectErrorEventArgs();
-				e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+				e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -324,7 +324,7 @@ namespace nsoftware.ZenviRio {
 				}
 				catch (Exception ex) {
 					NativeException itsCoreSharpError = new NativeException(ex, -1, "External application error: " + ex.Message);
-					obj.Q(itsCoreSharpError);
+					obj.ReportError(itsCoreSharpError);
 				}
 			}
 		}
@@ -337,7 +337,7 @@ namespace nsoftware.ZenviRio {
 			OnSSLServerAuthenticationHandler _e;
 			if ((_e = sslServerAuthenticationHandler) != null) {
 				QbobjectSSLServerAuthenticationEventArgs e = new QbobjectSSLServerAuthenticationEventArgs();
-				e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+				e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -369,7 +369,7 @@ namespace nsoftware.ZenviRio {
 						e1._Description = itsCoreSharpError.A();
 						_e1(this, e1);
 					}
-					obj.Q(itsCoreSharpError);
+					obj.ReportError(itsCoreSharpError);
 				}
 				// Written back even when the handler threw, so the caller sees whatever _Accept
 				// held at that point.
@@ -384,7 +384,7 @@ namespace nsoftware.ZenviRio {
 			OnSSLStatusHandler _e;
 			if ((_e = sslStatusHandler) != null) {
 				QbobjectSSLStatusEventArgs e = new QbobjectSSLStatusEventArgs();
-				e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+				e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
 				e._Message = message;
 				try {
 				if (invoker != null && invoker.InvokeRequired) {
@@ -410,7 +410,7 @@ namespace nsoftware.ZenviRio {
 						e1._Description = itsCoreSharpError.A();
 						_e1(this, e1);
 					}
-					obj.Q(itsCoreSharpError);
+					obj.ReportError(itsCoreSharpError);
 				}
 			}
 		}
@@ -422,7 +422,7 @@ namespace nsoftware.ZenviRio {
 			OnStatusHandler _e;
 			if ((_e = statusHandler) != null) {
 				QbobjectStatusEventArgs e = new QbobjectStatusEventArgs();
-				e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+				e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
 				e._Message = message;
 				try {
 				if (invoker != null && invoker.InvokeRequired) {
@@ -448,7 +448,7 @@ namespace nsoftware.ZenviRio {
 						e1._Description = itsCoreSharpError.A();
 						_e1(this, e1);
 					}
-					obj.Q(itsCoreSharpError);
+					obj.ReportError(itsCoreSharpError);
 				}
 			}
 		}
@@ -460,7 +460,7 @@ namespace nsoftware.ZenviRio {
 			OnWarningHandler _e;
 			if ((_e = warningHandler) != null) {
 				QbobjectWarningEventArgs e = new QbobjectWarningEventArgs();
-				e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+				e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
 				e._Code = code;
 				e._Description = description;
 				try {
@@ -487,7 +487,7 @@ namespace nsoftware.ZenviRio {
 						e1._Description = itsCoreSharpError.A();
 						_e1(this, e1);
 					}
-					obj.Q(itsCoreSharpError);
+					obj.ReportError(itsCoreSharpError);
 				}
 			}
 		}
@@ -743,7 +743,7 @@ namespace nsoftware.ZenviRio {
 				return App.Transactions.ConfigDefaults.x();
 			}
 			try {
-				return ((App.Transactions.ISessionCommands)this.obj).x(configurationString);
+				return ((App.Transactions.ISessionCommands)this.obj).Config(configurationString);
 			}
 			catch(App.Transactions.NativeException e) { throw new ZenviRioQbobjectException(e); }			
 		}

@@ -287,8 +287,8 @@ namespace nsoftware.ZenviRio {
 		public Object SyncRoot {
 			// The getter and setter go through different members of the record. A value set here
 			// is not guaranteed to be the same object the getter returns.
-			get { return m.B(); }
-			set { ((ISessionCommands)m).M(value); }
+			get { return m.GetSyncRoot(); }
+			set { ((ISessionCommands)m).SetSyncRoot(value); }
 		}
 
 		#endregion
@@ -298,7 +298,7 @@ namespace nsoftware.ZenviRio {
 		public void FireError(int errorCode, System.String description) {
 			if (bvi != null) {
 				QblistsErrorEventArgs e = new QblistsErrorEventArgs();
-				e.Charset = ((ISessionCommands)m).L();
+				e.Charset = ((ISessionCommands)m).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -323,7 +323,7 @@ namespace nsoftware.ZenviRio {
 					// raised again through OnError, so a faulty error handler cannot trigger
 					// itself.
 					NativeException ie = new NativeException(ex, -1, "External application error: " + ex.Message);
-					m.Q(ie);
+					m.ReportError(ie);
 				}
 			}
 		}
@@ -332,7 +332,7 @@ namespace nsoftware.ZenviRio {
 		public void FireSSLServerAuthentication(byte[] certEncoded, System.String certSubject, System.String certIssuer, System.String status, System.Boolean[] accept) {
 			if (bvj != null) {
 				QblistsSSLServerAuthenticationEventArgs e = new QblistsSSLServerAuthenticationEventArgs();
-				e.Charset = ((ISessionCommands)m).L();
+				e.Charset = ((ISessionCommands)m).GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -364,7 +364,7 @@ namespace nsoftware.ZenviRio {
 						e1._Description = ie.A();
 						bvi(this, e1);
 					}					
-					m.Q(ie);
+					m.ReportError(ie);
 				}
 				
 				// This runs whether or not the handler threw, so the caller always gets back the
@@ -377,7 +377,7 @@ namespace nsoftware.ZenviRio {
 		public void FireSSLStatus(System.String message) {
 			if (bvk != null) {
 				QblistsSSLStatusEventArgs e = new QblistsSSLStatusEventArgs();
-				e.Charset = ((ISessionCommands)m).L();
+				e.Charset = ((ISessionCommands)m).GetCharset();
 				e._Message = message;
 
 				try {
@@ -402,7 +402,7 @@ namespace nsoftware.ZenviRio {
 						e1._Description = ie.A();
 						bvi(this, e1);
 					}					
-					m.Q(ie);
+					m.ReportError(ie);
 				}
 				
 			}
@@ -412,7 +412,7 @@ namespace nsoftware.ZenviRio {
 		public void FireStatus(System.String message) {
 			if (bvl != null) {
 				QblistsStatusEventArgs e = new QblistsStatusEventArgs();
-				e.Charset = ((ISessionCommands)m).L();
+				e.Charset = ((ISessionCommands)m).GetCharset();
 				e._Message = message;
 
 				try {
@@ -437,7 +437,7 @@ namespace nsoftware.ZenviRio {
 						e1._Description = ie.A();
 						bvi(this, e1);
 					}					
-					m.Q(ie);
+					m.ReportError(ie);
 				}
 				
 			}
@@ -447,7 +447,7 @@ namespace nsoftware.ZenviRio {
 		public void FireWarning(int code, System.String description) {
 			if (bvm != null) {
 				QblistsWarningEventArgs e = new QblistsWarningEventArgs();
-				e.Charset = ((ISessionCommands)m).L();
+				e.Charset = ((ISessionCommands)m).GetCharset();
 				e._Code = code;
 				e._Description = description;
 
@@ -473,7 +473,7 @@ namespace nsoftware.ZenviRio {
 						e1._Description = ie.A();
 						bvi(this, e1);
 					}					
-					m.Q(ie);
+					m.ReportError(ie);
 				}
 				
 			}
@@ -1088,7 +1088,7 @@ namespace nsoftware.ZenviRio {
 			try {
 				// The cast picks the ISessionCommands implementation of x rather than any member
 				// of the same name on ListRecord.
-				return ((ISessionCommands)m).x(configurationString);
+				return ((ISessionCommands)m).Config(configurationString);
 			}
 			catch (NativeException e) {
 				throw new ZenviRioQblistsException(e);

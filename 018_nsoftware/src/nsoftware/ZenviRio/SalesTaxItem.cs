@@ -82,7 +82,7 @@ public class SalesTaxItem : System.ICloneable, System.IDisposable, App.Transacti
   public void Dispose() {
     if (obj != null && obj is System.IDisposable)
     {
-      ((System.IDisposable)obj).Dispose();
+      ((System.IDisposable)(object)obj).Dispose();
     }
     obj = null;
   } // Dispose
@@ -97,14 +97,14 @@ public class SalesTaxItem : System.ICloneable, System.IDisposable, App.Transacti
   public string[] GetDescriptiveProps() 
   {
     // Returns an empty array when the inner object lacks descriptive properties.
-    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetDescriptiveProps();
+    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetDescriptiveProps();
     return new string[0];
   } // GetDescriptiveProps
 
   [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
   public bool GetShouldSerialize() 
   {
-    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetShouldSerialize();
+    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetShouldSerialize();
     return false;
   } // GetShouldSerialize
 }

@@ -408,7 +408,7 @@ public Object SyncRoot {
 				// prefixed with "External application error: ". OnError is not raised again here,
 				// so a handler that throws does not re-enter itself.
 				App.Transactions.NativeException ex = new App.Transactions.NativeException(ie, -1, "External application error: " + ie.Message);
-				obj.HandleError(ex);
+				obj.ReportError(ex);
 			}
 		}
 	}
@@ -451,7 +451,7 @@ public Object SyncRoot {
 					ee._Description = ex.GetDescription();
 					OnError(this, ee);
 				}
-				obj.HandleError(ex);
+				obj.ReportError(ex);
 			}
 			// The handler's decision is written back even when it threw, so the caller reads
 			// whatever Accept held at that moment.
@@ -490,7 +490,7 @@ public Object SyncRoot {
 					ee._Description = ex.GetDescription();
 					OnError(this, ee);
 				}
-				obj.HandleError(ex);
+				obj.ReportError(ex);
 			}
 		}
 	}
@@ -524,7 +524,7 @@ public Object SyncRoot {
 					ee._Description = ex.GetDescription();
 					OnError(this, ee);
 				}
-				obj.HandleError(ex);
+				obj.ReportError(ex);
 			}
 		}
 	}
@@ -560,7 +560,7 @@ public Object SyncRoot {
 					ee._Description = ex.GetDescription();
 					OnError(this, ee);
 				}
-				obj.HandleError(ex);
+				obj.ReportError(ex);
 			}
 		}
 	}

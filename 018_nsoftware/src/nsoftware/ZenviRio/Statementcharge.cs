@@ -41,7 +41,7 @@ namespace nsoftware.ZenviRio{
             }
         }
 
-        private ChargeEngine obj;
+        private StatementCharge obj;
         private object syncObj;
         private string rtk;
         
@@ -61,7 +61,7 @@ namespace nsoftware.ZenviRio{
                 // syncObj must exist before the engine is built. It is handed to the engine and is
                 // also the lock every Fire method holds while waiting on the UI thread.
                 syncObj = new object ();
-                obj = new ChargeEngine(this, syncObj);
+                obj = new StatementCharge(this, syncObj);
 			    // Each call below is the same call a property setter makes, given an empty value:
 			    // Amount, ARAccountId, ARAccountName, BilledDate, ClassId, ClassName, CustomerId,
 			    // CustomerName, Description, DueDate, ItemId, ItemName, QBConnectionString,

@@ -35,7 +35,7 @@ public class Timetracking : System.ComponentModel.Component, App.Transactions.Te
     }
   }
 
-  private App.Transactions.QbEngine obj;
+  private App.Transactions.TimeTrackingTransaction obj;
   private System.ComponentModel.License lob;
 
 
@@ -109,11 +109,11 @@ public class Timetracking : System.ComponentModel.Component, App.Transactions.Te
     // syncObj has to exist before the engine, because the engine is constructed with it.
     try {
       syncObj = new object();
-      obj = new App.Transactions.QbEngine(this, syncObj);
+      obj = new App.Transactions.TimeTrackingTransaction(this, syncObj);
       // These calls seed the engine with the same defaults the properties declare: bsEmpty, empty
       // strings and request mode 0. A NativeException is swallowed so the component can still be
       // built.
-      obj.TA((int) BillableStatus.bsEmpty); obj.TC(""); obj.Td(""); obj.TK(""); obj.Tr(""); obj.TE(""); obj.Tu(""); obj.TB(""); obj.Tv(""); obj.SetConnectionString(""); obj.SetRequestMode(0); obj.Tm(""); obj.Tw(""); obj.TO("");
+      obj.SetBillableStatus((int) BillableStatus.bsEmpty); obj.SetCustomerId(""); obj.SetCustomerName(""); obj.SetDuration(""); obj.SetEmployeeId(""); obj.SetEmployeeName(""); obj.SetNotes(""); obj.SetPayrollItemId(""); obj.SetPayrollItemName(""); obj.SetConnectionString(""); obj.SetRequestMode(0); obj.SetServiceItemId(""); obj.SetServiceItemName(""); obj.SetTransactionDate("");
     }
     catch (App.Transactions.NativeException) { 
     }
@@ -201,7 +201,7 @@ public class Timetracking : System.ComponentModel.Component, App.Transactions.Te
     if (errorHandler != null) {
       TimetrackingErrorEventArgs e = new TimetrackingErrorEventArgs();
       // Each event's args take the engine's current charset at the moment the event fires.
-      e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+      e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
       e._ErrorCode = errorCode; e._Description = description; 
       try {
         if (invoker != null && invoker.InvokeRequired) {
@@ -231,7 +231,7 @@ public class Timetracking : System.ComponentModel.Component, App.Transactions.Te
         // caller. OnError is not raised again here, so a throwing OnError handler cannot re-enter
         // itself.
         App.Transactions.NativeException err = new App.Transactions.NativeException(ex, -1, "External application error: " + ex.Message);
-        obj.Q(err);
+        obj.ReportError(err);
       }
     }
   }
@@ -249,7 +249,7 @@ public class Timetracking : System.ComponentModel.Component, App.Transactions.Te
   public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
     if (sslServerAuthenticationHandler != null) {
       TimetrackingSSLServerAuthenticationEventArgs e = new TimetrackingSSLServerAuthenticationEventArgs();
-      e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+      e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
       // Only accept[0] is read. The array must hold at least one element or this throws
       // IndexOutOfRangeException.
       e._CertEncodedB = certEncoded; e._CertSubject = certSubject; e._CertIssuer = certIssuer; e._Status = status; e._Accept = accept[0]; 
@@ -278,7 +278,7 @@ public class Timetracking : System.ComponentModel.Component, App.Transactions.Te
           en._Description = err.A();
           errorHandler((object)this, en);
         }
-        obj.Q(err);
+        obj.ReportError(err);
       }
       // The one-element array is how the decision travels back to the engine. It is copied even
       // when the handler threw, and then holds whatever e._Accept was when the exception occurred.
@@ -299,7 +299,7 @@ public class Timetracking : System.ComponentModel.Component, App.Transactions.Te
   public void FireSSLStatus(string message) {
     if (sslStatusHandler != null) {
       TimetrackingSSLStatusEventArgs e = new TimetrackingSSLStatusEventArgs();
-      e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+      e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
       e._Message = message; 
       try {
         if (invoker != null && invoker.InvokeRequired) {
@@ -324,7 +324,7 @@ public class Timetracking : System.ComponentModel.Component, App.Transactions.Te
           en._Description = err.A();
           errorHandler((object)this, en);
         }
-        obj.Q(err);
+        obj.ReportError(err);
       }
     }
   }
@@ -342,7 +342,7 @@ public class Timetracking : System.ComponentModel.Component, App.Transactions.Te
   public void FireStatus(string message) {
     if (statusHandler != null) {
       TimetrackingStatusEventArgs e = new TimetrackingStatusEventArgs();
-      e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+      e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
       e._Message = message; 
       try {
         if (invoker != null && invoker.InvokeRequired) {
@@ -367,7 +367,7 @@ public class Timetracking : System.ComponentModel.Component, App.Transactions.Te
           en._Description = err.A();
           errorHandler((object)this, en);
         }
-        obj.Q(err);
+        obj.ReportError(err);
       }
     }
   }
@@ -385,7 +385,7 @@ public class Timetracking : System.ComponentModel.Component, App.Transactions.Te
   public void FireWarning(int code, string description) {
     if (warningHandler != null) {
       TimetrackingWarningEventArgs e = new TimetrackingWarningEventArgs();
-      e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+      e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
       e._Code = code; e._Description = description; 
       try {
         if (invoker != null && invoker.InvokeRequired) {
@@ -410,7 +410,7 @@ public class Timetracking : System.ComponentModel.Component, App.Transactions.Te
           en._Description = err.A();
           errorHandler((object)this, en);
         }
-        obj.Q(err);
+        obj.ReportError(err);
       }
     }
   }
@@ -434,8 +434,8 @@ public Control InvokeThrough {
 [Description("Gets or sets an object that can be used to synchronize access to this component.")]
 public object SyncRoot {
   // The sync root is kept inside the engine, not in this class.
-  get { return obj.B(); }
-  set { ((App.Transactions.ISessionCommands)obj).M(value); }
+  get { return obj.GetSyncRoot(); }
+  set { ((App.Transactions.ISessionCommands)obj).SetSyncRoot(value); }
 }
 #region ExtraValues 
 
@@ -462,7 +462,7 @@ public BillableStatus BillableStatus {
 
   set {
     try {
-      this.obj.TA((int) value);
+      this.obj.SetBillableStatus((int) value);
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -492,7 +492,7 @@ public string CustomerId {
 
   set {
     try {
-      this.obj.TC((string) value);
+      this.obj.SetCustomerId((string) value);
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -522,7 +522,7 @@ public string CustomerName {
 
   set {
     try {
-      this.obj.Td((string) value);
+      this.obj.SetCustomerName((string) value);
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -552,7 +552,7 @@ public string Duration {
 
   set {
     try {
-      this.obj.TK((string) value);
+      this.obj.SetDuration((string) value);
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -582,7 +582,7 @@ public string EmployeeId {
 
   set {
     try {
-      this.obj.Tr((string) value);
+      this.obj.SetEmployeeId((string) value);
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -603,7 +603,7 @@ public string EmployeeId {
 public string EmployeeName {
   get {
     try {
-      return this.obj.Y();
+      return this.obj.GetEmployeeId();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -612,7 +612,7 @@ public string EmployeeName {
 
   set {
     try {
-      this.obj.TE((string) value);
+      this.obj.SetEmployeeName((string) value);
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -642,7 +642,7 @@ public string Notes {
 
   set {
     try {
-      this.obj.Tu((string) value);
+      this.obj.SetNotes((string) value);
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -672,7 +672,7 @@ public string PayrollWageItemId {
 
   set {
     try {
-      this.obj.TB((string) value);
+      this.obj.SetPayrollItemId((string) value);
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -702,7 +702,7 @@ public string PayrollWageItemName {
 
   set {
     try {
-      this.obj.Tv((string) value);
+      this.obj.SetPayrollItemName((string) value);
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -949,7 +949,7 @@ public string ServiceItemId {
 
   set {
     try {
-      this.obj.Tm((string) value);
+      this.obj.SetServiceItemId((string) value);
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -979,7 +979,7 @@ public string ServiceItemName {
 
   set {
     try {
-      this.obj.Tw((string) value);
+      this.obj.SetServiceItemName((string) value);
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -1009,7 +1009,7 @@ public string TransactionDate {
 
   set {
     try {
-      this.obj.TO((string) value);
+      this.obj.SetTransactionDate((string) value);
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -1069,7 +1069,7 @@ public string Config(string configurationString) {
     return App.Transactions.ConfigDefaults.x();
   else
   try {
-    return ((App.Transactions.ISessionCommands) this.obj).x(configurationString);
+    return ((App.Transactions.ISessionCommands) this.obj).Config(configurationString);
   }
   catch (App.Transactions.NativeException ex) {
     throw new ZenviRioTimetrackingException(ex);

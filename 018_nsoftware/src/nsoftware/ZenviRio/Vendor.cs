@@ -79,7 +79,7 @@ namespace nsoftware.ZenviRio {
         syncObj = new object();
         obj = new App.Transactions.Vendor(this, syncObj);
         obj.SetAccountNumber(""); // AccountNumber
-        obj.SetAddress(""); // Address
+        obj.SetVendorAddress(""); // Address
         obj.LoadCertificateFile(""); // AltContactName
         obj.GetByIdXml(""); // AltPhone
         obj.ParseDataExt(""); // CompanyName
@@ -92,7 +92,7 @@ namespace nsoftware.ZenviRio {
         obj.HasXPath(""); // Email
         obj.SetXmlSource(""); // Fax
         // IsActive starts true here, which matches its DefaultValue(true).
-        obj.SetIsActive(true); // IsActive
+        obj.SetActive(true); // IsActive
         obj.SetRequestXml(""); // NameOnCheck
         obj.SetNotes(""); // Notes
         obj.FindCustomFieldValue(""); // Phone
@@ -458,7 +458,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetAddress(value);
+          obj.SetVendorAddress(value);
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -694,7 +694,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetIsActive(value);
+          obj.SetActive(value);
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);

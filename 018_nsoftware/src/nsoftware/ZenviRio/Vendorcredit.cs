@@ -18,7 +18,7 @@ namespace nsoftware.ZenviRio {
 	 */
     [DefaultEvent("OnWarning")]
     [LicenseProvider(typeof(VendorcreditExtraValues))] public class Vendorcredit : System.ComponentModel.Component, TELRIRAComponent, IDataReceiver, IClientManager {
-        RequestEngine obj;
+        VendorCredit obj;
         private object syncObj;
 	#if !COMPACT_FRAMEWORK
         private static readonly object licenseManagerLock = new object();
@@ -67,7 +67,7 @@ namespace nsoftware.ZenviRio {
 			}
 			try {
 				syncObj = new object();
-				obj = new RequestEngine(this, syncObj);
+				obj = new VendorCredit(this, syncObj);
 				obj.SetAPAccountListId("");
 				obj.SetAPAccountFullName("");
 				((TransactionOperation)obj).SetQbposMode(false);
@@ -297,7 +297,7 @@ namespace nsoftware.ZenviRio {
                     }                }
                 catch (Exception ex) {
                     NativeException __ex = new NativeException(ex, -1, "External application error: " + ex.Message);
-                    obj.ReportException(__ex);
+                    obj.ReportError(__ex);
                 }
             }
         }
@@ -333,7 +333,7 @@ namespace nsoftware.ZenviRio {
                         _e._Description = __ex.GetDescription();
                         onError(this, _e);
                     }
-                    obj.ReportException(__ex);
+                    obj.ReportError(__ex);
                 }
                 accept[0] = e._Accept;
             }
@@ -366,7 +366,7 @@ namespace nsoftware.ZenviRio {
                         _e._Description = __ex.GetDescription();
                         onError(this, _e);
                     }
-                    obj.ReportException(__ex);
+                    obj.ReportError(__ex);
                 }
             }
         }
@@ -398,7 +398,7 @@ namespace nsoftware.ZenviRio {
                         _e._Description = __ex.GetDescription();
                         onError(this, _e);
                     }
-                    obj.ReportException(__ex);
+                    obj.ReportError(__ex);
                 }
             }
         }
@@ -431,7 +431,7 @@ namespace nsoftware.ZenviRio {
                         _e._Description = __ex.GetDescription();
                         onError(this, _e);
                     }
-                    obj.ReportException(__ex);
+                    obj.ReportError(__ex);
                 }
             }
         }

@@ -441,7 +441,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
     // The internal line is disposed only if it implements IDisposable. The reference is then
     // cleared, so a repeated Dispose does nothing.
     if (!(obj==null) && (obj is System.IDisposable)) {
-      ((System.IDisposable) obj).Dispose();
+      ((System.IDisposable)(object) obj).Dispose();
     }
     obj=null;
   }
@@ -465,7 +465,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
     public string[] GetDescriptiveProps() {
       // An empty array, not null, comes back when the line has no descriptive properties.
       if (obj is IDescriptiveProps) {
-        return ((IDescriptiveProps)obj).GetDescriptiveProps();
+        return ((IDescriptiveProps)(object)obj).GetDescriptiveProps();
     } else return new String[0];}
 
   /// <summary>
@@ -476,7 +476,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
       // If the internal line cannot report this, the default is false, meaning it is not
       // serialized.
       if (obj is IDescriptiveProps) {
-        return ((IDescriptiveProps)obj).GetShouldSerialize();
+        return ((IDescriptiveProps)(object)obj).GetShouldSerialize();
     } else return false;}
 
 }

@@ -1,0 +1,93 @@
+// Written from the Journalentry component, which names these types (absent from the part): its event args
+// (filled by its Fire* methods, as the other components' args are), its licence provider (it refuses),
+// its About editor (product 73, as its licence calls give), its enums (valued as the engine names
+// them), its request-mode enum, its exception and its events interface.
+using System;
+
+namespace nsoftware.ZenviRio {
+	public class JournalentryErrorEventArgs : EventArgs {
+		internal string Charset = null;
+		internal int _ErrorCode = 0;
+		public int ErrorCode { get { return _ErrorCode; } }
+		internal string _Description = null;
+		public string Description { get { return _Description; } }
+	}
+
+	public class JournalentrySSLServerAuthenticationEventArgs : EventArgs {
+		internal string Charset = null;
+		internal byte[] _CertEncodedB = null;
+		public byte[] CertEncodedB { get { return _CertEncodedB; } }
+		public string CertEncoded { get { return App.Transactions.CertificateTextEncoder.G(CertEncodedB, Charset); } }
+		internal string _CertSubject = null;
+		public string CertSubject { get { return _CertSubject; } }
+		internal string _CertIssuer = null;
+		public string CertIssuer { get { return _CertIssuer; } }
+		internal string _Status = null;
+		public string Status { get { return _Status; } }
+		internal bool _Accept = false;
+		public bool Accept { get { return _Accept; } set { _Accept = value; } }
+	}
+
+	public class JournalentrySSLStatusEventArgs : EventArgs {
+		internal string Charset = null;
+		internal string _Message = null;
+		public string Message { get { return _Message; } }
+	}
+
+	public class JournalentryStatusEventArgs : EventArgs {
+		internal string Charset = null;
+		internal string _Message = null;
+		public string Message { get { return _Message; } }
+	}
+
+	public class JournalentryWarningEventArgs : EventArgs {
+		internal string Charset = null;
+		internal int _Code = 0;
+		public int Code { get { return _Code; } }
+		internal string _Description = null;
+		public string Description { get { return _Description; } }
+	}
+
+	/// <summary>The licence provider: it gives no licence, so LicenseManager.Validate fails as on a missing licence.</summary>
+	internal sealed class JournalentryExtraValues : System.ComponentModel.LicenseProvider {
+		public override System.ComponentModel.License GetLicense(System.ComponentModel.LicenseContext context, Type type, object instance, bool allowExceptions) {
+			return null;
+		}
+	}
+
+	public class AboutJournalentryTypeEditor : App.Transactions.TypeEditorBase {
+		public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value) {
+			return p(73, context, provider, value);
+		}
+	}
+
+	/// <summary>The IsAdjustment state as the engine's tri-state field holds it.</summary>
+	public enum JournalentryAdjustments {
+		jeaNotSet = 0,
+		jeaTrue = 1,
+		jeaFalse = 2
+	}
+
+	/// <summary>The side of a journal line: 0 debit, 1 credit, as the engine's LineType reads them.</summary>
+	public enum JournalLineTypes {
+		jltDebit = 0,
+		jltCredit = 1
+	}
+
+	/// <summary>Whether a request is made online or stored offline.</summary>
+	public enum JournalentryQBRequestModes {
+		rmOnline = 0,
+		rmOffline = 1
+	}
+
+	[Serializable()]
+	public class ZenviRioJournalentryException : ZenviRioException {
+		protected ZenviRioJournalentryException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
+		internal ZenviRioJournalentryException(App.Transactions.NativeException e) : base(e) { }
+	}
+}
+
+namespace App.Transactions {
+	/// <summary>The events of the Journalentry component.</summary>
+	internal interface TelriRaComponent7 { }
+}

@@ -1,0 +1,50 @@
+using System;
+using App.Transactions;
+using Xunit;
+
+namespace ZenviRio.Tests {
+	public class AccountTests {
+		// The engine the Account component creates, wired the same way.
+		private static AccountRecord NewAccount(string company) {
+			AccountRecord account = new AccountRecord(new Sink(), new object());
+			account.SetConnectionString("CompanyFile=\"" + company + "\" ApplicationName=\"Tests\"");
+			return account;
+		}
+
+		[Fact]
+		public void AddsABankAccountAndFindsItByName() {
+			string company = "accounts-" + Guid.NewGuid().ToString("N") + ".qbw";
+			AccountRecord account = NewAccount(company);
+			account.ImportAcctSync("Operating");
+			account.SetAccountType((int) nsoftware.ZenviRio.AccountTypeTypes.atBank);
+			account.SetAccountNumber("1010");
+			account.SendAdd();
+			Assert.NotEqual("", account.AddOpenXml());
+
+			AccountRecord reader = NewAccount(company);
+			reader.BuildGetByName("Operating");
+			Assert.Equal(account.AddOpenXml(), reader.AddOpenXml());
+			Assert.Equal(nsoftware.ZenviRio.AccountTypeTypes.atBank, (nsoftware.ZenviRio.AccountTypeTypes) reader.GetRequestMode());
+			Assert.Equal("1010", reader.GetConnectionString());
+		}
+
+		[Fact]
+		public void AddsAClassListEntryAndFindsItByName() {
+			string company = "lists-" + Guid.NewGuid().ToString("N") + ".qbw";
+			// The engine the Qblists component creates, wired the same way.
+			ListRecord entry = new ListRecord(new Sink(), new object());
+			entry.SetConnectionString("CompanyFile=\"" + company + "\" ApplicationName=\"Tests\"");
+			entry.SetListType((int) nsoftware.ZenviRio.QblistsListTypes.ltClass);
+			entry.SetDisplayName("Retail");
+			entry.SendAdd();
+
+			ListRecord reader = new ListRecord(new Sink(), new object());
+			reader.SetConnectionString("CompanyFile=\"" + company + "\" ApplicationName=\"Tests\"");
+			reader.SetListType((int) nsoftware.ZenviRio.QblistsListTypes.ltClass);
+			reader.BuildGetByName("Retail");
+			Assert.NotEqual("", entry.IsBuildingRequest());
+			Assert.Equal(entry.IsBuildingRequest(), reader.IsBuildingRequest());
+			Assert.Equal("Retail", reader.GetDocumentText());
+		}
+	}
+}

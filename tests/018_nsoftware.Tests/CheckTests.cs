@@ -1,0 +1,165 @@
+using System;
+using System.Linq;
+using App.Transactions;
+using nsoftware.ZenviRio;
+using Xunit;
+
+namespace ZenviRio.Tests {
+	public class CheckTests {
+		private const string Connection = "CompanyFile=\"{0}\" ApplicationName=\"Tests\"";
+
+		// The engine the Check component creates, wired the same way.
+		private static CheckTransaction NewCheck(string company) {
+			CheckTransaction check = new CheckTransaction(new Sink(), new object());
+			check.SetConnectionString(string.Format(Connection, company));
+			// TransactionDate, as the component's property sets it.
+			((ItemExpenseTransaction)check).SetTxnDate("2026-12-13");
+			return check;
+		}
+
+		[Fact]
+		public void WritesACheckToAVendorAndReadsItBack() {
+			string company = "checks-" + Guid.NewGuid().ToString("N") + ".qbw";
+			App.Transactions.Vendor vendor = new App.Transactions.Vendor(new Sink(), new object());
+			vendor.SetConnectionString(string.Format(Connection, company));
+			vendor.ImportAcctSync("Acme Supplies");
+			vendor.SendAdd();
+
+			CheckTransaction check = NewCheck(company);
+			check.SetPayeeEntityFullName("Acme Supplies");
+			check.SetAccountFullName("Checking");
+			// An expense line as the component's Expenses list adds it.
+			new ExpenseLineList(check.IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Office Supplies", Amount = "25.50", Memo = "Paper" });
+			check.SendAdd();
+			string id = check.SendQuery();
+			Assert.NotEqual("", id);
+
+			CheckTransaction reader = NewCheck(company);
+			reader.SendGet(id);
+			Assert.Equal("Acme Supplies", reader.AddCloseXml());
+			Assert.Equal(vendor.AddOpenXml(), reader.ModCloseXml());
+			Assert.Equal("Checking", reader.GetMessageFooter());
+			Assert.Equal("2026-12-13", reader.HasAuthenticationTicket());
+			nsoftware.ZenviRio.ExpenseLine line = new ExpenseLineList(reader.IsDebugTrace(), false)[0];
+			Assert.Equal("Office Supplies", line.AccountName);
+			Assert.Equal("25.50", line.Amount);
+			Assert.Equal("Paper", line.Memo);
+		}
+
+		// The engines the Cccharge and Cccredit components create, wired the same way.
+		private static CreditCardTransaction NewCard(bool charge, string company) {
+			CreditCardTransaction card = charge ? (CreditCardTransaction) new CreditCardChargeTransaction(new Sink(), new object()) : new CreditCardCreditTransaction(new Sink(), new object());
+			card.SetConnectionString(string.Format(Connection, company));
+			return card;
+		}
+
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void RecordsACardTransactionWithAVendor(bool charge) {
+			string company = "cards-" + Guid.NewGuid().ToString("N") + ".qbw";
+			App.Transactions.Vendor vendor = new App.Transactions.Vendor(new Sink(), new object());
+			vendor.SetConnectionString(string.Format(Connection, company));
+			vendor.ImportAcctSync("Acme Supplies");
+			vendor.SendAdd();
+			CreditCardTransaction card = NewCard(charge, company);
+			card.SetPayeeName("Acme Supplies");
+			card.SetAccountName("Visa");
+			new ExpenseLineList(card.IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "12.00" });
+			card.SendAdd();
+
+			CreditCardTransaction reader = NewCard(charge, company);
+			reader.SendGet(card.SendQuery());
+			Assert.Equal(vendor.AddOpenXml(), reader.GetPayeeId());
+			Assert.Equal("Visa", reader.GetAccountName());
+			Assert.Equal("12.00", new ExpenseLineList(reader.IsDebugTrace(), false)[0].Amount);
+		}
+
+		[Fact]
+		public void ReceivesItemsFromAVendor() {
+			string company = "receipts-" + Guid.NewGuid().ToString("N") + ".qbw";
+			App.Transactions.Vendor vendor = new App.Transactions.Vendor(new Sink(), new object());
+			vendor.SetConnectionString(string.Format(Connection, company));
+			vendor.ImportAcctSync("Bolt Hardware");
+			vendor.SendAdd();
+			// The engine the Itemreceipt component creates, wired the same way; the line goes through its LineItems list.
+			ItemReceiptTxn receipt = new ItemReceiptTxn(new Sink(), new object());
+			receipt.SetConnectionString(string.Format(Connection, company));
+			receipt.SetVendorFullName("Bolt Hardware");
+			new StandardItemList(receipt.GetLineItems(), false).Add(new StandardItem { ItemName = "Hinge", Quantity = "10", Cost = "1.50" });
+			receipt.SendAdd();
+
+			ItemReceiptTxn reader = new ItemReceiptTxn(new Sink(), new object());
+			reader.SetConnectionString(string.Format(Connection, company));
+			reader.SendGet(receipt.SendQuery());
+			Assert.Equal("Bolt Hardware", reader.GetRequestMode());
+			Assert.Equal(vendor.AddOpenXml(), reader.IsDebugTrace());
+			Assert.Equal("Hinge", new StandardItemList(reader.GetLineItems(), false)[0].ItemName);
+		}
+
+		[Fact]
+		public void PaysABillByCheck() {
+			string company = "payments-" + Guid.NewGuid().ToString("N") + ".qbw";
+			App.Transactions.Vendor vendor = new App.Transactions.Vendor(new Sink(), new object());
+			vendor.SetConnectionString(string.Format(Connection, company));
+			vendor.ImportAcctSync("Bolt Hardware");
+			vendor.SendAdd();
+			// The bill belongs to the host here (the Bill component is not in the build).
+			QuickBooks.RequestProcessor host = new QuickBooks.RequestProcessor();
+			host.OpenConnection("", "Tests");
+			string ticket = host.BeginSession(company, 0);
+			string bill = host.ProcessRequest(ticket, "<?xml version=\"1.0\"?><QBXML><QBXMLMsgsRq onError=\"stopOnError\"><BillAddRq><BillAdd><VendorRef><FullName>Bolt Hardware</FullName></VendorRef>" +
+				"<ExpenseLineAdd><AccountRef><FullName>Supplies</FullName></AccountRef><Amount>40.00</Amount></ExpenseLineAdd></BillAdd></BillAddRq></QBXMLMsgsRq></QBXML>");
+			host.EndSession(ticket);
+			string billId = System.Xml.Linq.XDocument.Parse(bill).Descendants("TxnID").First().Value;
+
+			// The engine the Billpayment component creates, wired the same way; the bill goes through its AppliedTo list.
+			BillPaymentTransaction payment = new BillPaymentTransaction(new Sink(), new object());
+			payment.SetConnectionString(string.Format(Connection, company));
+			payment.SetPayeeEntityFullName("Bolt Hardware");
+			payment.NoOp("Checking");
+			payment.ImportAcctSync("1001");
+			new AppliedToList(payment.AppliedToTxnList(), false).Add(new AppliedTo { RefId = billId, PaymentAmount = "40.00" });
+			payment.SendAdd();
+
+			BillPaymentTransaction reader = new BillPaymentTransaction(new Sink(), new object());
+			reader.SetConnectionString(string.Format(Connection, company));
+			reader.SendGet(payment.IsQbposMode());
+			Assert.Equal(vendor.AddOpenXml(), reader.GetMessageFooter());
+			Assert.Equal("Checking", reader.AddCloseXml());
+			Assert.Equal("1001", reader.GetDocumentText());
+			// The stand-in keeps no AppliedToTxnRet, so the applied bill is checked in the request sent.
+			Assert.Contains("<AppliedToTxnAdd><TxnID>" + billId + "</TxnID><PaymentAmount>40.00</PaymentAmount>", payment.GetRequestXml2());
+		}
+
+		[Fact]
+		public void RecordsACreditFromAVendor() {
+			string company = "credits-" + Guid.NewGuid().ToString("N") + ".qbw";
+			App.Transactions.Vendor vendor = new App.Transactions.Vendor(new Sink(), new object());
+			vendor.SetConnectionString(string.Format(Connection, company));
+			vendor.ImportAcctSync("Bolt Hardware");
+			vendor.SendAdd();
+			// The engine the Vendorcredit component creates, wired the same way.
+			VendorCredit credit = new VendorCredit(new Sink(), new object());
+			credit.SetConnectionString(string.Format(Connection, company));
+			credit.SetVendorFullName("Bolt Hardware");
+			credit.SetTxnDate("2026-12-13");
+			new ExpenseLineList(((ExpenseTransactionBase) credit).IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Returns", Amount = "8.00" });
+			credit.SendAdd();
+
+			VendorCredit reader = new VendorCredit(new Sink(), new object());
+			reader.SetConnectionString(string.Format(Connection, company));
+			reader.SendGet(credit.SendQuery());
+			Assert.Equal(vendor.AddOpenXml(), reader.IsDebugTrace());
+			Assert.Equal("8.00", new ExpenseLineList(((ExpenseTransactionBase) reader).IsDebugTrace(), false)[0].Amount);
+		}
+
+		[Fact]
+		public void UnknownPayeeIsRejected() {
+			CheckTransaction check = NewCheck("checks-" + Guid.NewGuid().ToString("N") + ".qbw");
+			check.StripEnvelope("80000042-1111111111");
+			check.SetAccountFullName("Checking");
+			Assert.Equal(808, Assert.ThrowsAny<NativeException>(() => check.SendAdd()).GetCode());
+		}
+	}
+}

@@ -1,0 +1,44 @@
+using System;
+using App.Transactions;
+using Xunit;
+
+namespace ZenviRio.Tests {
+	public class TimetrackingTests {
+		private const string Connection = "CompanyFile=\"{0}\" ApplicationName=\"Tests\"";
+
+		// The engine the Timetracking component creates, wired the same way.
+		private static TimeTrackingTransaction NewEntry(string company) {
+			TimeTrackingTransaction entry = new TimeTrackingTransaction(new Sink(), new object());
+			entry.SetConnectionString(string.Format(Connection, company));
+			return entry;
+		}
+
+		[Fact]
+		public void TracksTimeForAVendorAndReadsItBack() {
+			string company = "time-" + Guid.NewGuid().ToString("N") + ".qbw";
+			Vendor vendor = new Vendor(new Sink(), new object());
+			vendor.SetConnectionString(string.Format(Connection, company));
+			vendor.ImportAcctSync("Eve Hart");
+			vendor.SendAdd();
+
+			TimeTrackingTransaction entry = NewEntry(company);
+			entry.SetTransactionDate("2026-12-13");
+			entry.SetEmployeeName("Eve Hart");
+			entry.SetDuration("PT2H30M");
+			entry.SetNotes("Site visit");
+			entry.SendAdd();
+
+			TimeTrackingTransaction reader = NewEntry(company);
+			reader.SendGet(entry.IsDebugTrace());
+			Assert.Equal("Eve Hart", reader.GetEmployeeId());
+			Assert.Equal(vendor.AddOpenXml(), reader.ParseConnectionString());
+			Assert.Equal("2:30", reader.GetMessageFooter());
+			Assert.Equal("Site visit", reader.GetConnectionString());
+		}
+
+		[Fact]
+		public void MalformedDurationIsRefused() {
+			Assert.Equal(110, Assert.ThrowsAny<NativeException>(() => NewEntry("time.qbw").SetDuration("PTxH")).GetCode());
+		}
+	}
+}
