@@ -48,6 +48,14 @@ namespace CertificateTools {
 		public static extern int ImportKeyPair(IntPtr algorithm, IntPtr importKey, string blobType, ref IntPtr key, byte[] input, int inputSize, int flags);
 		[DllImport("bcrypt.dll", CharSet = CharSet.Unicode, EntryPoint = "BCryptExportKey")]
 		public static extern int ExportKey(IntPtr key, IntPtr exportKey, string blobType, byte[] output, int outputSize, out int result, int flags);
+		[DllImport("bcrypt.dll", EntryPoint = "BCryptGenerateSymmetricKey")]
+		public static extern int GenerateSymmetricKey(IntPtr algorithm, out IntPtr key, IntPtr keyObject, int keyObjectSize, byte[] secret, int secretSize, int flags);
+		[DllImport("bcrypt.dll", EntryPoint = "BCryptEncrypt")]
+		public static extern int Encrypt(IntPtr key, byte[] input, int inputSize, IntPtr paddingInfo, byte[] iv, int ivSize, byte[] output, int outputSize, out int result, int flags);
+		[DllImport("bcrypt.dll", EntryPoint = "BCryptDecrypt")]
+		public static extern int Decrypt(IntPtr key, byte[] input, int inputSize, IntPtr paddingInfo, byte[] iv, int ivSize, byte[] output, int outputSize, out int result, int flags);
+		[DllImport("bcrypt.dll", EntryPoint = "BCryptDestroyKey")]
+		public static extern int DestroyKey(IntPtr key);
 		[DllImport("bcrypt.dll", EntryPoint = "BCryptDeriveKeyPBKDF2")]
 		private static extern int DeriveKeyPbkdf2Native(IntPtr prf, byte[] password, int passwordSize, byte[] salt, int saltSize, ulong iterations, byte[] derivedKey, int derivedKeySize, int flags);
 

@@ -24,12 +24,12 @@ namespace CertificateTools
         {
             // Mode, padding and feedback are read at creation, so later changes do not affect
             // existing transforms.
-            return new CngCryptoTransform(rgbKey, rgbIV, false, ModeValue, PaddingValue, FeedbackSize);
+            return new CngCryptoTransform(rgbKey, rgbIV, true, ModeValue, PaddingValue, FeedbackSize);
         }
 
         public override ICryptoTransform CreateDecryptorCore(byte[] rgbKey, byte[] rgbIV)
         {
-            return new CngCryptoTransform(rgbKey, rgbIV, true, ModeValue, PaddingValue, FeedbackSize);
+            return new CngCryptoTransform(rgbKey, rgbIV, false, ModeValue, PaddingValue, FeedbackSize);
         }
 
         public override void GenerateIv()

@@ -13,6 +13,7 @@ namespace CertificateTools {
 		private int position;
 
 		public FrameBuffer() { data = new byte[64]; }
+		public FrameBuffer(int capacity) { data = new byte[Math.Max(capacity, 16)]; }
 		public FrameBuffer(byte[] bytes) : this(bytes, 0, bytes.Length) { }
 		public FrameBuffer(byte[] bytes, int offset, int count) {
 			data = new byte[Math.Max(count, 16)];

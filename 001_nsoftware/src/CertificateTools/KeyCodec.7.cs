@@ -45,5 +45,51 @@ namespace CertificateTools
             string name = System.Enum.GetName(typeof(nsoftware.@async.IPWorks.CertStoreTypes), storeType);
             return name == null ? storeType.ToString() : name.Substring(3);
         }
+            /// <summary>True when the text is non-empty Base64 (white space allowed), so it is decoded before use.</summary>
+        public static bool IsBase64Text(string data)
+        {
+            string compact = System.Text.RegularExpressions.Regex.Replace(data ?? "", "\\s", "");
+            if (compact.Length == 0 || compact.Length % 4 != 0 || !System.Text.RegularExpressions.Regex.IsMatch(compact, "^[A-Za-z0-9+/]*={0,2}$"))
+                return false;
+            return true;
+        }
+
+        /// <summary>True for the store types whose Store value names a file (PFXFile, JKSFile, PEMKeyFile…).</summary>
+        public static bool IsStringTag(int storeType)
+        {
+            switch (storeType)
+            {
+                case 2: case 4: case 6: case 8: case 11: case 13: case 14: case 16: case 18: case 21: return true;
+                default: return false;
+            }
+        }
+
+        public static Certificate2[] ToCertificateArray(Asn1Support.ObjectList chain)
+        {
+            Certificate2[] result = new Certificate2[chain.Count];
+            for (int i = 0; i < chain.Count; i++) result[i] = (Certificate2)chain[i];
+            return result;
+        }
+
+        /// <summary>Every "CERTIFICATE" PEM block of the file at path, in file order.</summary>
+        public static System.Collections.Generic.List<Certificate2> SplitPemCertificates(string path)
+        {
+            System.Collections.Generic.List<Certificate2> result = new System.Collections.Generic.List<Certificate2>();
+            string text = System.IO.File.ReadAllText(path);
+            const string begin = "-----BEGIN CERTIFICATE-----", end = "-----END CERTIFICATE-----";
+            for (int start = text.IndexOf(begin); start >= 0; start = text.IndexOf(begin, start + 1))
+            {
+                int stop = text.IndexOf(end, start);
+                if (stop < 0) break;
+                result.Add(new Certificate2(StringUtil.GetBytes(text.Substring(start, stop + end.Length - start))));
+            }
+            return result;
+        }
+
+        /// <summary>Whether the macOS Security framework (the system trust store) is there to evaluate chains.</summary>
+        public static bool IsCfAvailable()
+        {
+            return System.IO.Directory.Exists("/System/Library/Frameworks/Security.framework");
+        }
     }
 }

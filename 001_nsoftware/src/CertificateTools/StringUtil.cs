@@ -227,6 +227,7 @@ namespace CertificateTools {
 		public static string ToHexByte(byte b) { return b.ToString("X2"); }
 		public static byte[] ToHexBytes(byte[] b) { return GetBytes(ToHex(b)); }
 		public static string FormatCode(int value, int bytes, bool prefix) { return (prefix ? "0x" : "") + value.ToString("X" + (bytes * 2)); }
+		public static string FormatCode(uint value, int bytes, bool prefix) { return (prefix ? "0x" : "") + value.ToString("X" + (bytes * 2)); }
 		public static string _sFB(int value, int bytes, bool upper) {
 			string s = ((long)value & ((1L << (bytes * 8)) - 1)).ToString("X" + (bytes * 2));
 			return upper ? s : s.ToLowerInvariant();
