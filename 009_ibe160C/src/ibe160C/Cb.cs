@@ -23,6 +23,7 @@ namespace ibe160C {
         private int statusCode;
         private CI cookies = new CI();
         private string recordToFile = "";
+        private string contentType = "";
         /// <summary>Error of an operation that ran on another thread.</summary>
         protected internal PA adc;
         /// <summary>The thread running the current operation.</summary>
@@ -58,12 +59,15 @@ namespace ibe160C {
         public virtual void FireError(int code, string description) { }
         public virtual void FireHeader(string field, string value) { }
         public virtual void FireSSLStatus(string message) { }
+        public virtual void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
         public virtual void FireStartTransfer(int direction) { }
         public virtual void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) { }
         /// <summary>Request bytes sent.</summary>
         public virtual void p(int code, byte[] data) { }
 
         public string n() { return url; }
+        /// <summary>Content-Type of the request (nothing in the built code sets it).</summary>
+        public string jr() { return contentType; }
         public void PO(string value) { url = value ?? ""; }
         public void ky(string value) { httpVersion = value; }
         public void kX(string value) { userAgent = value ?? ""; }

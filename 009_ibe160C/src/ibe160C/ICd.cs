@@ -10,6 +10,10 @@ namespace ibe160C {
         public bool N, b, S, l, i, dqv, p;
         public string n = "";
         public string v = "";
+        /// <summary>AS1: the recipient's mail address (I), the recipient's certificate file (B), payload EDI types (dqw).</summary>
+        public string I = "";
+        public string B = "";
+        public System.Collections.ArrayList dqw = new System.Collections.ArrayList();
         public System.Collections.ArrayList W = new System.Collections.ArrayList();
         public ICr dqx = new ICr();
         public ICr dqy = new ICr();

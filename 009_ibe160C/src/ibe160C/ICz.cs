@@ -1,13 +1,15 @@
 namespace ibe160C {
     // InSitu test set-up: the folders of a test run and the reader of test request files (XML:
     // a root element whose children are From, To, Protocol, Signed, Encrypted, Compressed, MDN,
-    // MDNSigned, MDNSync, MDNSSL, SignerCert, ReceiptSignerCert, Payload (repeated), and step
+    // MDNSigned, MDNSync, MDNSSL, SignerCert, ReceiptSignerCert, Payload, PayloadType (repeated), AS1's
+    // ToEmail and RecipientCert, and step
     // elements SendStatus, SendData, ReceiptStatus, ReceiptData, ReceiveStatus, ReceiveData,
     // Payload-Data, DecryptStatus, SignatureStatus, DecompressStatus, Summary with Id, Kind and
     // Payload attributes).
     internal sealed class ICz {
         private string dataDir = "", requestDir = "", payloadDir = "", statusDir = "", archiveDir = "", logDir = "", myId = "";
         private ICd current;
+        private string email = "", mailServer = "", cert = "", certPassword = "", certSubject = "";
 
         /// <summary>Log of the last parse.</summary>
         public string k = "";
@@ -22,6 +24,24 @@ namespace ibe160C {
         public string d() { return Folder(archiveDir); }
         public void G(string value) { logDir = value ?? ""; }
         public void K(string value) { myId = value ?? ""; }
+        public void T(string value) { email = value ?? ""; }
+        public void d(string value) { mailServer = value ?? ""; }
+        public void w(string value) { cert = value ?? ""; }
+        public void r(string value) { certPassword = value ?? ""; }
+        public void o(string value) { certSubject = value ?? ""; }
+        /// <summary>AS1 settings: own address (drf), mail server (h), own certificate file, password and subject (L, n, B).</summary>
+        public string drf { get { return email; } }
+        public string h { get { return mailServer; } }
+        public string L { get { return cert; } }
+        public string n { get { return certPassword; } }
+        public string B { get { return certSubject; } }
+        /// <summary>Folders: payloads (drd), certificates (s: the data folder), logs (I).</summary>
+        public string drd { get { return Folder(payloadDir); } }
+        public string s { get { return dataDir; } }
+        public string I { get { return Folder(logDir); } }
+
+        /// <summary>The current test.</summary>
+        public ICd m() { return current; }
 
         /// <summary>Originator of the current test.</summary>
         public string H() { return current == null ? "" : current.m; }
@@ -60,6 +80,9 @@ namespace ibe160C {
                     case "SignerCert": test.n = text; break;
                     case "ReceiptSignerCert": test.v = text; break;
                     case "Payload": test.W.Add(text); break;
+                    case "PayloadType": test.dqw.Add(text); break;
+                    case "ToEmail": test.I = text; break;
+                    case "RecipientCert": test.B = text; break;
                     case "SendStatus": test.dqx.X = Step(node); break;
                     case "SendData": test.dqx.a = Data(node); break;
                     case "SendPayloadData": test.dqx.dqs.Add(Data(node)); break;

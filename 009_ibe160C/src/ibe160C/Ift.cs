@@ -1,13 +1,5 @@
-using ibe163O;
 using System.ComponentModel;
-using System.Web.Services;
 using static ibe160C.Pb;
-using static ibe081B.MessageBoxWithApplicationModal;
-using static ibe168H.Licensing;
-using static ibe166J.Runtime;
-using static ibe108B.Holder;
-using static ibe153C.Protocol;
-using static ibe061A.Component;
 
 namespace ibe160C {
 	/// <summary>

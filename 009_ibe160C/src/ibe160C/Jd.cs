@@ -214,6 +214,10 @@ namespace ibe160C {
             ov();
         }
 
+        /// <summary>Setting the engines pass on to the clients they own; nothing in the built code reads it.</summary>
+        public virtual void a(bool value) {
+        }
+
         public virtual void k(int code, string description) {
         }
 

@@ -1,0 +1,7 @@
+namespace ibe160C {
+    // Events the POP3 client (wg) raises on its owner.
+    internal interface Px {
+        void FireHeader(string field, string value);
+        void FirePITrail(int direction, string text);
+    }
+}
