@@ -40,6 +40,12 @@ namespace CertificateTools {
 		private static extern int SetPropertyNative(IntPtr handle, string property, byte[] input, int inputSize, int flags);
 		[DllImport("bcrypt.dll", EntryPoint = "BCryptHashData")]
 		public static extern int HashData(IntPtr hash, byte[] input, int inputSize, int flags);
+		[DllImport("bcrypt.dll", EntryPoint = "BCryptCreateHash")]
+		public static extern int CreateHash(IntPtr algorithm, out IntPtr hash, IntPtr hashObject, int hashObjectSize, byte[] secret, int secretSize, int flags);
+		[DllImport("bcrypt.dll", EntryPoint = "BCryptDuplicateHash")]
+		public static extern int DuplicateHash(IntPtr hash, out IntPtr newHash, IntPtr hashObject, int hashObjectSize, int flags);
+		[DllImport("bcrypt.dll", EntryPoint = "BCryptDestroyHash")]
+		public static extern int DestroyHash(IntPtr hash);
 		[DllImport("bcrypt.dll", EntryPoint = "BCryptFinishHash")]
 		public static extern int FinishHash(IntPtr hash, byte[] output, int outputSize, int flags);
 		[DllImport("bcrypt.dll", CharSet = CharSet.Unicode, EntryPoint = "BCryptImportKey")]
@@ -85,14 +91,18 @@ namespace CertificateTools {
 	internal class BCryptProviders {
 		private readonly Dictionary<string, IntPtr> handles = new Dictionary<string, IntPtr>();
 
-		public IntPtr GetAlgorithmHandle(string algorithm) {
+		public IntPtr GetAlgorithmHandle(string algorithm) { return GetAlgorithmHandle(algorithm, true); }
+
+		// hmac false: a plain hash provider (CngHash); the HMAC flag is set only on hash algorithms.
+		public IntPtr GetAlgorithmHandle(string algorithm, bool hmac) {
 			lock (handles) {
 				IntPtr h;
-				if (handles.TryGetValue(algorithm, out h)) return h;
-				int flags = algorithm.StartsWith("SHA", StringComparison.Ordinal) || algorithm == "MD5" ? 8 /* BCRYPT_ALG_HANDLE_HMAC_FLAG */ : 0;
+				string entry = hmac ? algorithm : algorithm + "/plain";
+				if (handles.TryGetValue(entry, out h)) return h;
+				int flags = hmac && (algorithm.StartsWith("SHA", StringComparison.Ordinal) || algorithm == "MD5") ? 8 /* BCRYPT_ALG_HANDLE_HMAC_FLAG */ : 0;
 				int status = BCryptNative.OpenAlgorithmProvider(out h, algorithm, null, flags);
 				if (status != 0) throw new NativeException(1005, "Cannot open algorithm provider " + algorithm + ". Error: " + status);
-				handles[algorithm] = h;
+				handles[entry] = h;
 				return h;
 			}
 		}
