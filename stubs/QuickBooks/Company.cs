@@ -9,7 +9,7 @@ namespace QuickBooks {
 	internal class Company {
 		private static readonly HashSet<string> Transactions = new HashSet<string> {
 			"Invoice", "SalesOrder", "SalesReceipt", "Estimate", "CreditMemo", "Check", "Deposit", "Bill", "JournalEntry",
-			"InventoryAdjustment", "TimeTracking", "PurchaseOrder", "ReceivePayment", "CreditCardCharge", "CreditCardCredit", "ItemReceipt", "BillPaymentCheck", "BillPaymentCreditCard", "VendorCredit"
+			"InventoryAdjustment", "TimeTracking", "PurchaseOrder", "ReceivePayment", "CreditCardCharge", "CreditCardCredit", "ItemReceipt", "BillPaymentCheck", "BillPaymentCreditCard", "VendorCredit", "Charge"
 		};
 		private readonly Dictionary<string, List<XElement>> records = new Dictionary<string, List<XElement>>();
 		private int nextId = 0x10000;

@@ -146,6 +146,7 @@ namespace ZenviRio.Tests {
 			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Itemreceipt());
 			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Qblists());
 			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Vendorcredit());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Statementcharge());
 			// Its provider reads the key from a RuntimeLicense resource, which the assembly does not carry.
 			Assert.Throws<System.Resources.MissingManifestResourceException>(() => new nsoftware.ZenviRio.Billpayment());
 			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Qbobject("ANY-RUNTIME-KEY"));

@@ -286,22 +286,22 @@ namespace App.Transactions
 
 		public void SetCustomerId(string value)
 		{
-			this.customerRef.b(value);
+			this.customerRef.SetIncludeMode(value);
 		}
 
 		public void SetCustomerName(string value)
 		{
-			this.customerRef.SetIncludeMode(value);
+			this.customerRef.b(value);
 		}
 
 		public void SetARAccountId(string value)
 		{
-			this.arAccountRef.b(value);
+			this.arAccountRef.SetIncludeMode(value);
 		}
 
 		public void SetARAccountName(string value)
 		{
-			this.arAccountRef.SetIncludeMode(value);
+			this.arAccountRef.b(value);
 		}
 
 		public void IsQbxmlVersionAtLeast(string value)
@@ -316,12 +316,12 @@ namespace App.Transactions
 
 		public void SetClassId(string value)
 		{
-			this.classRef.b(value);
+			this.classRef.SetIncludeMode(value);
 		}
 
 		public void SetClassName(string value)
 		{
-			this.classRef.SetIncludeMode(value);
+			this.classRef.b(value);
 		}
 
 		public void SetDescription(string value)

@@ -69,23 +69,23 @@ namespace nsoftware.ZenviRio{
 			    // NativeException ends the sequence and is dropped, so the fields after it are not
 			    // set here.
 			    obj.IsQbxmlVersionAtLeast("");
-			    obj.Y("");
-			    obj.c("");
+			    obj.SetARAccountId("");
+			    obj.SetARAccountName("");
 			    obj.ImportAcctSync("");
-			    obj.W("");
-			    obj.G("");
-			    obj.b("");
-			    obj.k("");
-			    obj.D("");
-			    obj.ResolveField("");
+			    obj.SetClassId("");
+			    obj.SetClassName("");
+			    obj.SetCustomerId("");
+			    obj.SetCustomerName("");
+			    obj.SetDescription("");
+			    obj.SetDueDate("");
 			    obj.NoOp("");
 			    obj.StripEnvelope("");
 			    obj.SetConnectionString("");
 			    obj.SetRequestMode(0);
 			    obj.ParseDataExt("");
-			    obj.R("");
+			    obj.SetRate("");
 			    obj.LoadCertificateFile("");
-			    obj.bk("");
+			    obj.SetTransactionDate("");
             } catch (NativeException) {
             }
             // When P() returns true, no key is registered and rtk_pass is set at once, so the
@@ -227,8 +227,8 @@ namespace nsoftware.ZenviRio{
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), 
 		 Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		public object SyncRoot {
-		    get { return obj.B(); }
-		    set { ((ISessionCommands)obj).M(value); }
+		    get { return obj.GetSyncRoot(); }
+		    set { ((ISessionCommands)obj).SetSyncRoot(value); }
 		}
 
 		/// <summary>This method may be used by descendant classes to raise the standard <code>Error</code> event.</summary>
@@ -237,7 +237,7 @@ namespace nsoftware.ZenviRio{
 			// No event arguments are built when no handler is attached.
 			if (OnError != null) {
 				StatementchargeErrorEventArgs args = new StatementchargeErrorEventArgs();
-				args.Charset = ((ISessionCommands)obj).L();
+				args.Charset = ((ISessionCommands)obj).GetCharset();
 				args._ErrorCode = errorCode;
 				args._Description = description;
 				try {
@@ -263,7 +263,7 @@ namespace nsoftware.ZenviRio{
 					// Q. It is not sent back to OnError, which would call the same failing handler
 					// again.
 					NativeException ex2 = new NativeException(ex, -1, "External application error: " + ex.Message);
-				    obj.Q(ex2);
+				    obj.ReportError(ex2);
 				}
 			}
 		}
@@ -273,7 +273,7 @@ namespace nsoftware.ZenviRio{
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
 			if (OnSSLServerAuthentication != null) {
 				StatementchargeSSLServerAuthenticationEventArgs args = new StatementchargeSSLServerAuthenticationEventArgs();
-				args.Charset = ((ISessionCommands)obj).L();
+				args.Charset = ((ISessionCommands)obj).GetCharset();
 				args._CertEncodedB = certEncoded;
 				args._CertSubject = certSubject;
 				args._CertIssuer = certIssuer;
@@ -307,7 +307,7 @@ namespace nsoftware.ZenviRio{
 						ea._Description = ex2.A();
 						OnError(this, ea);
 					}
-				    obj.Q(ex2);
+				    obj.ReportError(ex2);
 				}
 				// This runs after the catch as well, so a handler that set Accept before throwing
 				// still has its choice copied back to the caller.
@@ -320,7 +320,7 @@ namespace nsoftware.ZenviRio{
 		public void FireSSLStatus(string message) {
 			if (OnSSLStatus != null) {
 				StatementchargeSSLStatusEventArgs args = new StatementchargeSSLStatusEventArgs();
-				args.Charset = ((ISessionCommands)obj).L();
+				args.Charset = ((ISessionCommands)obj).GetCharset();
 				args._Message = message;
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
@@ -341,7 +341,7 @@ namespace nsoftware.ZenviRio{
 						ea._Description = ex2.A();
 						OnError(this, ea);
 					}
-				    obj.Q(ex2);
+				    obj.ReportError(ex2);
 				}
 			}
 		}
@@ -351,7 +351,7 @@ namespace nsoftware.ZenviRio{
 		public void FireStatus(string message) {
 			if (OnStatus != null) {
 				StatementchargeStatusEventArgs args = new StatementchargeStatusEventArgs();
-				args.Charset = ((ISessionCommands)obj).L();
+				args.Charset = ((ISessionCommands)obj).GetCharset();
 				args._Message = message;
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
@@ -372,7 +372,7 @@ namespace nsoftware.ZenviRio{
 						ea._Description = ex2.A();
 						OnError(this, ea);
 					}
-				    obj.Q(ex2);
+				    obj.ReportError(ex2);
 				}
 			}
 		}
@@ -382,7 +382,7 @@ namespace nsoftware.ZenviRio{
 		public void FireWarning(int code, string description) {
 			if (OnWarning != null) {
 				StatementchargeWarningEventArgs args = new StatementchargeWarningEventArgs();
-				args.Charset = ((ISessionCommands)obj).L();
+				args.Charset = ((ISessionCommands)obj).GetCharset();
 				args._Code = code;
 				args._Description = description;
 				try {
@@ -404,7 +404,7 @@ namespace nsoftware.ZenviRio{
 						ea._Description = ex2.A();
 						OnError(this, ea);
 					}
-				    obj.Q(ex2);
+				    obj.ReportError(ex2);
 				}
 			}
 		}
@@ -426,7 +426,7 @@ namespace nsoftware.ZenviRio{
 		            // Each read builds a new LinkedTransactionList. Engine failures surface here
 		            // as ZenviRioException, not as ZenviRioStatementchargeException as in the other
 		            // properties.
-		            return new LinkedTransactionList(obj.gI(), true);
+		            return new LinkedTransactionList(obj.GetLinkedTransactions(), true);
 		        } catch (NativeException e) {
 		            throw new ZenviRioException(e);
 		        }
@@ -472,7 +472,7 @@ namespace nsoftware.ZenviRio{
 		    }
 		    set {
 		        try {
-		            obj.Y(value);
+		            obj.SetARAccountId(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -494,7 +494,7 @@ namespace nsoftware.ZenviRio{
 		    }
 		    set {
 		        try {
-		            obj.c(value);
+		            obj.SetARAccountName(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -555,7 +555,7 @@ namespace nsoftware.ZenviRio{
 		    }
 		    set {
 		        try {
-		            obj.W(value);
+		            obj.SetClassId(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -577,7 +577,7 @@ namespace nsoftware.ZenviRio{
 		    }
 		    set {
 		        try {
-		            obj.G(value);
+		            obj.SetClassName(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -599,7 +599,7 @@ namespace nsoftware.ZenviRio{
 		    }
 		    set {
 		        try {
-		            obj.b(value);
+		            obj.SetCustomerId(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -621,7 +621,7 @@ namespace nsoftware.ZenviRio{
 		    }
 		    set {
 		        try {
-		            obj.k(value);
+		            obj.SetCustomerName(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -643,7 +643,7 @@ namespace nsoftware.ZenviRio{
 		    }
 		    set {
 		        try {
-		            obj.D(value);
+		            obj.SetDescription(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -665,7 +665,7 @@ namespace nsoftware.ZenviRio{
 		    }
 		    set {
 		        try {
-		            obj.ResolveField(value);
+		            obj.SetDueDate(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -682,7 +682,7 @@ namespace nsoftware.ZenviRio{
 		public bool IsPaid {
 		    get {
 		        try {
-		            return obj.gQ();
+		            return obj.IsPaid();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -697,7 +697,7 @@ namespace nsoftware.ZenviRio{
 		public string ItemId {
 		    get {
 		        try {
-		            return obj.gg();
+		            return obj.GetItemName();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -719,7 +719,7 @@ namespace nsoftware.ZenviRio{
 		public string ItemName {
 		    get {
 		        try {
-		            return obj.gc();
+		            return obj.GetItemId();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -889,7 +889,7 @@ namespace nsoftware.ZenviRio{
 		public string Quantity {
 		    get {
 		        try {
-		            return obj.gr();
+		            return obj.GetQuantity();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -911,14 +911,14 @@ namespace nsoftware.ZenviRio{
 		public string Rate {
 		    get {
 		        try {
-		            return obj.gw();
+		            return obj.GetRate();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
 		    }
 		    set {
 		        try {
-		            obj.R(value);
+		            obj.SetRate(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -935,7 +935,7 @@ namespace nsoftware.ZenviRio{
 		public string RefId {
 		    get {
 		        try {
-		            return obj.gy();
+		            return obj.GetTxnId();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -950,7 +950,7 @@ namespace nsoftware.ZenviRio{
 		public string RefNumber {
 		    get {
 		        try {
-		            return obj.gK();
+		            return obj.GetRefNumber();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -972,14 +972,14 @@ namespace nsoftware.ZenviRio{
 		public string TransactionDate {
 		    get {
 		        try {
-		            return obj.gJ();
+		            return obj.GetTransactionDate();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
 		    }
 		    set {
 		        try {
-		            obj.bk(value);
+		            obj.SetTransactionDate(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -1072,7 +1072,7 @@ namespace nsoftware.ZenviRio{
 				return ConfigDefaults.x();
 			} else {
 				try {
-					return ((ISessionCommands)obj).x(configurationString);
+					return ((ISessionCommands)obj).Config(configurationString);
 				}catch (NativeException e) {
 					throw new ZenviRioStatementchargeException(e);
 				}
