@@ -21,14 +21,14 @@ namespace nsoftware.IBizQB{
 					// Only when no saved key exists and there is no managed entry assembly does
 					// the runtime path search for an installed key.
 					if (lic_key == null && Assembly.GetEntryAssembly() == null) {
-						lic_key = LicenseHelper.FindLicenseKey(73, type, ref ret_code);
+						lic_key = LicenseHelper.GetLicenseKey(73, type, ref ret_code);
 					}
 					if (lic_key != null) {
-						lic = new RuntimeLicense(KeyDecoder.Decode(CharConverter.ToBytes(lic_key + "\0")));
+						lic = new RuntimeLicense(LicenseDecoder.Decode(ibq42d.a(lic_key + "\0")));
 					}
 					// Registration runs even when lic is null, so an unlicensed result is recorded
 					// too.
-					LicenseHelper.RegisterLicense(73, type, lic);
+					LicenseHelper.CacheLicense(73, type, lic);
 					if (lic != null) {
 						return lic;
 					}
@@ -37,7 +37,7 @@ namespace nsoftware.IBizQB{
 				// into the context so it can be kept with the form.
 				if (lic == null) {
 					string lic_key2 = null;
-					try { lic_key2 = LicenseHelper.FindLicenseKey(73, type, ref ret_code); } catch (Exception) { }
+					try { lic_key2 = LicenseHelper.GetLicenseKey(73, type, ref ret_code); } catch (Exception) { }
 					if (lic_key2 != null) {
 						context.SetSavedLicenseKey(type, lic_key2);
 					}
@@ -62,10 +62,10 @@ namespace nsoftware.IBizQB{
 				System.Diagnostics.Process.Start("http://www.nsoftware.com/?about-BB-mono");
 				return "";
 			}
-			try { lic_key = LicenseHelper.FindLicenseKey(73, null, ref ret_code, ref lic_key, false); } catch (Exception) { }
+			try { lic_key = LicenseHelper.GetLicenseInfo(73, null, ref ret_code, ref lic_key, false); } catch (Exception) { }
 			// A nonzero code replaces the key, so the dialog shows the error message instead.
 			if (ret_code != 0) {
-				lic_key = LicenseHelper.GetErrorMessage(ret_code);
+				lic_key = LicenseHelper.GetErrorText(ret_code);
 			}
 			AboutDialog dlg = new AboutDialog(lic_key);
 			dlg.ShowDialog();
