@@ -1221,8 +1221,8 @@ namespace CertificateTools {
               curve.Curve = CurveRegistry.FindCurve(ecKey.GetStateHolder());
               // Both coordinates are padded to the curve's field length, so leading-zero bytes do
               // not change the fingerprint.
-              curve.X = CurveParameters.Pad(CurveRegistry.ToUnsigned(ecKey.GetHandler().GetX()), curve.GetFieldLength());
-              curve.Y = CurveParameters.Pad(CurveRegistry.ToUnsigned(ecKey.GetHandler().GetY()), curve.GetFieldLength());
+              curve.X = CurveParameters.Pad(CurveRegistry.ToUnsigned(ecKey.GetHandler().GetAffineXCoord()), curve.GetFieldLength());
+              curve.Y = CurveParameters.Pad(CurveRegistry.ToUnsigned(ecKey.GetHandler().GetAffineYCoord()), curve.GetFieldLength());
               string curveName = CurveRegistry.GetName(curve.Curve);
               blob.WriteString("ecdsa-sha2-" + curveName);
               blob.WriteString(curveName);

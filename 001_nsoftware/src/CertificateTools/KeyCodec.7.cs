@@ -91,5 +91,52 @@ namespace CertificateTools
         {
             return System.IO.Directory.Exists("/System/Library/Frameworks/Security.framework");
         }
+            /// <summary>ASN.1 time of a certificate validity bound: UTCTime (tag 23) for 1950-2049, else
+        /// GeneralizedTime (tag 24), reported through tag[0].</summary>
+        public static string FormatAsn1Time(System.DateTime time, int[] tag)
+        {
+            bool utc = time.Year >= 1950 && time.Year < 2050;
+            tag[0] = utc ? 23 : 24;
+            return new Asn1DateTime(time).ToAsn1String(utc);
+        }
+
+        /// <summary>RSA key in the XML key-value form (the private fields when asked).</summary>
+        public static string RsaToXml(System.Security.Cryptography.RSAParameters key, bool includePrivate)
+        {
+            string xml = "<RSAKeyValue>" + XmlField("Modulus", key.Modulus) + XmlField("Exponent", key.Exponent);
+            if (includePrivate)
+                xml += XmlField("P", key.P) + XmlField("Q", key.Q) + XmlField("DP", key.DP) + XmlField("DQ", key.DQ) + XmlField("InverseQ", key.InverseQ) + XmlField("D", key.D);
+            return xml + "</RSAKeyValue>";
+        }
+
+        /// <summary>DSA key in the XML key-value form (X when asked).</summary>
+        public static string DsaToXml(System.Security.Cryptography.DSAParameters key, bool includePrivate)
+        {
+            string xml = "<DSAKeyValue>" + XmlField("P", key.P) + XmlField("Q", key.Q) + XmlField("G", key.G) + XmlField("Y", key.Y);
+            if (includePrivate) xml += XmlField("X", key.X);
+            return xml + "</DSAKeyValue>";
+        }
+
+        private static string XmlField(string name, byte[] value)
+        {
+            return value == null ? "" : "<" + name + ">" + System.Convert.ToBase64String(value) + "</" + name + ">";
+        }
+            /// <summary>The certificate's EC public key as a CurveParameters (curve id, X and Y padded to the field length).</summary>
+        public static object ExportEcKeyObject(Certificate2 certificate)
+        {
+            IConnectionHandler ecKey = (IConnectionHandler)certificate.GetPublicKey();
+            CurveParameters curve = new CurveParameters();
+            curve.Curve = CurveRegistry.FindCurve(ecKey.GetStateHolder());
+            curve.X = CurveParameters.Pad(CurveRegistry.ToUnsigned(ecKey.GetHandler().GetAffineXCoord()), curve.GetFieldLength());
+            curve.Y = CurveParameters.Pad(CurveRegistry.ToUnsigned(ecKey.GetHandler().GetAffineYCoord()), curve.GetFieldLength());
+            return curve;
+        }
+
+        /// <summary>The certificate's EdDSA public key as a CurveParameters (curve id and raw key).</summary>
+        public static object ExportEdKeyObject(Certificate2 certificate)
+        {
+            EdPublicKey edKey = (EdPublicKey)certificate.GetPublicKey();
+            return new CurveParameters { CurveId = edKey.GetCurve().GetId(), PublicKey = edKey.GetKeyBytes() };
+        }
     }
 }
