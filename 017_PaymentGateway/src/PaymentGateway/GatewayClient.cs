@@ -1,7 +1,7 @@
 namespace PaymentGateway {
     using System;
 
-    internal sealed class GatewayClient : GatewayProfile {
+    internal sealed partial class GatewayClient : GatewayProfile {
         private Account account = new Account();
         private Customer customer = new Customer();
         private IPaymentComponent component;

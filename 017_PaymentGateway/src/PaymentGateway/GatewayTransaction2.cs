@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 namespace PaymentGateway {
-internal class GatewayTransaction2 : GatewayBase { 
+internal partial class GatewayTransaction2 : GatewayBase { 
 
  public GatewayTransaction2(object payParameter, object payCaller) : base(payParameter, payCaller) {
   SP(false);

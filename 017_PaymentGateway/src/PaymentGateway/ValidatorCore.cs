@@ -71,7 +71,7 @@ namespace PaymentGateway {
       return sum;
     }
 
-    private static int TypeOf(string n) {
+    internal static int TypeOf(string n) {
       int p2 = n.Length >= 2 ? int.Parse(n.Substring(0, 2)) : -1;
       int p4 = n.Length >= 4 ? int.Parse(n.Substring(0, 4)) : -1;
       if (p4 == 4026 || p4 == 4508 || p4 == 4844 || p4 == 4913 || p4 == 4917) return 7;

@@ -8,10 +8,10 @@ namespace PaymentGateway {
   internal sealed class FirewallSettings {}
 
   /// <summary>Proxy settings a component keeps for its connections.</summary>
-  internal sealed class ProxyData {}
+  internal sealed class ProxyData : nsoftware.core.ibp50u {}
 
   /// <summary>A certificate in its encoded (DER) form.</summary>
-  internal sealed class CertificateData {
+  internal sealed class CertificateData : nsoftware.core.ibp50jz {
     private readonly byte[] encoded;
     public CertificateData(byte[] encoded) { this.encoded = encoded; }
     public byte[] GetEncoded() { return encoded; }

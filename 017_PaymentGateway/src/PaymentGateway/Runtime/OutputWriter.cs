@@ -33,7 +33,7 @@ namespace PaymentGateway {
   }
 
   /// <summary>Writes fixed-width fields of the file records.</summary>
-  internal class ValueEncoder {
+  internal partial class ValueEncoder {
     /// <summary>Text in a field of width: alignment 1 pads on the right, 2 on the left; a longer value is cut to width.</summary>
     public int t(OutputWriter record, string value, int width, char padding, int alignment) {
       value = value ?? "";

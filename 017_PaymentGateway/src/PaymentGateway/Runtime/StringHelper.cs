@@ -5,6 +5,12 @@ namespace PaymentGateway {
   /// <summary>Base of the engines: charset, sync root, config keys and the pending handler error.</summary>
   internal class StringHelper : IDisposable {
     private object syncRoot;
+    /// <summary>The component that owns the engine.</summary>
+    public object W;
+    /// <summary>No client certificate (for a connection that uses none).</summary>
+    public static readonly CertificateData abn = null;
+    /// <summary>FIPS-only mode: off.</summary>
+    public static readonly bool Q = false;
     private string charset = "iso-8859-1";
     private GatewayException handlerError;
     protected readonly Dictionary<string, string> Settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);

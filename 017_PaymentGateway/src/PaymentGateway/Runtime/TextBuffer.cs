@@ -2,7 +2,7 @@ using System.Text;
 
 namespace PaymentGateway {
   /// <summary>Mutable string field of the engines (set, read, append, cut).</summary>
-  internal class TextBuffer {
+  internal partial class TextBuffer {
     protected StringBuilder Text = new StringBuilder();
     public int P(string value) { Text.Clear().Append(value); return 0; }
     public string K() { return Text.ToString(); }
@@ -31,14 +31,14 @@ namespace PaymentGateway {
   }
 
   /// <summary>String/byte conversions of the engines (ISO-8859-1, one byte a character).</summary>
-  internal static class ByteTransform {
+  internal static partial class ByteTransform {
     private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
     public static byte[] ao(string value) { return Latin1.GetBytes(value ?? ""); }
     public static string G(byte[] data, int offset, int count) { return Latin1.GetString(data, offset, count); }
   }
 
   /// <summary>A list of the engines' record objects.</summary>
-  internal class LineItemList : System.Collections.Generic.List<object> {
+  internal partial class LineItemList : System.Collections.Generic.List<object> {
     public int R() { return Count; }
     public object B(int index) { return this[index]; }
     public object L(int index) { return this[index]; }
@@ -53,7 +53,7 @@ namespace PaymentGateway {
   }
 
   /// <summary>A list of the engines' values (item indexes, field texts).</summary>
-  internal class StringList : System.Collections.Generic.List<object> {
+  internal partial class StringList : System.Collections.Generic.List<object> {
     public int L(object item) { Add(item); return 0; }
     public int L() { return Count; }
     public int Size() { return Count; }
@@ -101,6 +101,7 @@ namespace PaymentGateway {
     public bool P(string field) { return string.Compare(name, field, true) == 0; }
     public bool K() { return isGet; }
     public string h() { return value; }
+    public string m() { return value; }
     public bool N() { return value.Trim().ToLower() == "true" || value.Trim() == "1"; }
     public bool Matches(string field) { return P(field); }
     public bool IsQuery() { return K(); }

@@ -6,7 +6,7 @@ namespace PaymentGateway {
   /// Parsed XML document with a current element chosen by a simple XPath: "/a/b[2]/" steps down by name and
   /// position, "[3]" takes the third child whatever its name, "/" is the root element.
   /// </summary>
-  internal class XmlResponseReader {
+  internal partial class XmlResponseReader {
     private XmlDocument document;
     private XmlElement current;
 
@@ -23,6 +23,12 @@ namespace PaymentGateway {
       document = parsed;
       current = parsed.DocumentElement;
     }
+
+    // The element events of h(); the reader itself does nothing on them.
+    public virtual void Reset() {}
+    public virtual void HandleStartTag(string namespaceUri, string name, string qualifiedName, bool empty) {}
+    public virtual void HandleEndTag(string namespaceUri, string name, string qualifiedName, bool empty) {}
+    public virtual void AppendText(string text) {}
 
     public void SetXPath(string path) { current = Find(path); }
     public bool HasXPath(string path) {
@@ -43,20 +49,12 @@ namespace PaymentGateway {
           int.TryParse(step.Substring(open + 1, step.Length - open - 2), out position);
           name = step.Substring(0, open);
         }
-        node = node.ChildNodes.OfType<XmlElement>().Where(e => name.Length == 0 || e.Name == name).ElementAtOrDefault(position - 1);
+        node = node.ChildNodes.OfType<XmlElement>().Where(e => name.Length == 0 || NameIs(e, name)).ElementAtOrDefault(position - 1);
         if (node == null) throw new GatewayException(103, "XPath does not exist: " + path);
       }
       return node as XmlElement ?? document.DocumentElement;
     }
   }
 
-  /// <summary>Reads element texts from a parsed document.</summary>
-  internal sealed class IntParser {
-    /// <summary>The text of the element at path, or "" when there is none.</summary>
-    public string TryReadString(XmlResponseReader xml, string path) {
-      if (!xml.HasXPath(path)) return "";
-      xml.SetXPath(path);
-      return xml.GetElementText();
-    }
-  }
+
 }

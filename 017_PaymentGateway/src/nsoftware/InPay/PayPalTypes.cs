@@ -17,6 +17,7 @@ namespace nsoftware.InPay {
     private readonly ProxyData obj;
     public Proxy() : this(new ProxyData()) {}
     internal Proxy(ProxyData obj) { this.obj = obj; }
+    internal Proxy(nsoftware.core.ibp50u obj) : this((ProxyData)obj) {}
     internal ProxyData Unwrap() { return obj; }
   }
 
@@ -25,6 +26,7 @@ namespace nsoftware.InPay {
     private readonly CertificateData obj;
     public Certificate(byte[] encoded) : this(new CertificateData(encoded)) {}
     internal Certificate(CertificateData obj) { this.obj = obj; }
+    internal Certificate(nsoftware.core.ibp50jz obj) : this((CertificateData)obj) {}
     internal CertificateData Unwrap() { return obj; }
     public byte[] EncodedB { get { return obj.GetEncoded(); } }
   }
