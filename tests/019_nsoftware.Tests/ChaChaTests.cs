@@ -26,3 +26,36 @@ public class ChaChaTests {
     Assert.Equal(message, engine.GetOutputMessage());
   }
 }
+
+// ChaCha component with UseAEAD: set up through its properties, the work done by its engine, behind the refusing licence check.
+public class ChaChaComponentTests {
+  private static byte[] Hex(string s) { byte[] r = new byte[s.Length / 2]; for (int i = 0; i < r.Length; i++) r[i] = Convert.ToByte(s.Substring(2 * i, 2), 16); return r; }
+
+  [Fact]
+  public void AeadMatchesRfc8439VectorAndRejectsAChangedTag() {
+    // RFC 8439 section 2.8.2: key 80..9f, nonce 07000000 4041424344454647, AAD 50515253c0c1c2c3c4c5c6c7.
+    using (var chacha = new nsoftware.IPWorksEncrypt.ChaCha()) {
+      var engine = (ChaChaEngine)typeof(nsoftware.IPWorksEncrypt.ChaCha).GetField("obj", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(chacha);
+      byte[] key = new byte[32];
+      for (int i = 0; i < 32; i++) key[i] = (byte)(0x80 + i);
+      chacha.KeyB = key;
+      chacha.IVB = Hex("070000004041424344454647");
+      chacha.UseAEAD = true;
+      chacha.AdditionalAuthDataB = Hex("50515253C0C1C2C3C4C5C6C7");
+      chacha.InputMessage = "Ladies and Gentlemen of the class of '99: If I could offer you only one tip for the future, sunscreen would be it.";
+      Assert.Throws<System.ComponentModel.LicenseException>(() => chacha.Encrypt());
+      engine.Encrypt();
+      Assert.Equal("D31A8D34648E60DB7B86AFBC53EF7EC2", BitConverter.ToString(chacha.OutputMessageB, 0, 16).Replace("-", ""));
+      Assert.Equal("1AE10B594F09E26A7E902ECBD0600691", BitConverter.ToString(chacha.AuthTagB).Replace("-", ""));
+
+      chacha.InputMessageB = chacha.OutputMessageB;
+      engine.Decrypt();
+      Assert.StartsWith("Ladies and Gentlemen", chacha.OutputMessage);
+
+      byte[] tag = chacha.AuthTagB;
+      tag[0] ^= 1;
+      chacha.AuthTagB = tag;
+      Assert.Equal(128, Assert.Throws<EngineException>(() => engine.Decrypt()).Code);
+    }
+  }
+}

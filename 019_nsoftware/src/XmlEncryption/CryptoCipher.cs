@@ -883,7 +883,7 @@ internal class CryptoCipher : CharsetProvider {
 						if (algorithm == 11 && IsTextEncoded()) {
 							pendingBuffer.m(ByteArrayHelper.f(8, ByteArrayHelper.nL(authTag.c())));
 						} else {
-							pendingBuffer.c(authTag.c());
+							pendingBuffer.m(authTag.f());
 						}
 					} else if (authTagLength > 0) {
 						throw new EngineException(126, "AuthTag must be specified.");

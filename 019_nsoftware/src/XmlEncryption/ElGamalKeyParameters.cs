@@ -5,7 +5,7 @@ namespace XmlEncryption {
 /// <summary>
 /// Container for ElGamal key parameters.
 /// </summary>
-internal sealed class ElGamalKeyParameters : KeyContainerBase
+internal class ElGamalKeyParameters : KeyContainerBase
 {
    private ByteBuffer3 prime = new ByteBuffer3();
    private ByteBuffer3 generator = new ByteBuffer3();

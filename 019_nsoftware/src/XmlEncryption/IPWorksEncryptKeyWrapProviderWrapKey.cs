@@ -668,7 +668,7 @@ namespace XmlEncryption {
     }
   }
 
-  internal sealed class RsaKeyParams : MimeEntityBase {
+  internal partial class RsaKeyParams : MimeEntityBase {
     private int keyFormat;
     private ByteBuffer exponent = new ByteBuffer();
     private ByteBuffer modulus = new ByteBuffer();

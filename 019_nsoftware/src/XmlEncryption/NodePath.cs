@@ -6,7 +6,7 @@ namespace XmlEncryption
 	/// Holds a mode, a path prefix, a namespace and a local name. GetIndex, GetPath, GetName and
 	/// GetValue return those four fields in that order.
 	/// </summary>
-	sealed class NodePath:ICloneable
+	class NodePath:ICloneable
 	{
 		private int _mode = 0;
 		private ByteBuffer3 _prefix = new ByteBuffer3();

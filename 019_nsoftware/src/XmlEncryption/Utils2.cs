@@ -2,7 +2,7 @@ namespace XmlEncryption {
     using System;
 #pragma warning disable 1591
 
-    internal sealed class BufferCipher {
+    internal sealed partial class BufferCipher {
     
         public static void WriteUInt64(ByteBuffer3 sb, long v, int length) {
             byte[] v2 = new byte[length];

@@ -5,13 +5,17 @@ namespace XmlEncryption {
   /// <summary>
   /// Crypto core of the engines (written from its callers): RSA keys, signatures and encryption, hashing and the
   /// symmetric ciphers. The framework's System.Security.Cryptography does RSA, the hashes and the block ciphers;
-  /// Salsa20/XSalsa20, which the framework lacks, is done here.
+  /// Salsa20/XSalsa20, which the framework lacks, is done here; CAST-128 (cast5) and the AEAD modes (AES-GCM,
+  /// ChaCha20-Poly1305) come from BouncyCastle.
   /// </summary>
   internal sealed class CipherEngine2 {
     private RSA rsa;
     private HashAlgorithm hash;
     private ICryptoTransform transform;
     private int blockBytes;
+    private Org.BouncyCastle.Crypto.Modes.IAeadCipher aead;
+    private byte[] aeadKey;
+    private bool aeadDecrypt;
     // Salsa20 state
     private uint[] salsaState;
     private int salsaRounds;
@@ -134,7 +138,9 @@ namespace XmlEncryption {
 
     /// <summary>Default key size in bits.</summary>
     public static int dX(string name) {
+      name = BaseName(name);
       if (name == "salsa20" || name == "chacha20") return 256;
+      if (name == "cast5") return 128;
       SymmetricAlgorithm alg = Create(name);
       if (alg == null) throw new EngineException(101, "Unsupported algorithm");
       return name == "3des" ? 192 : alg.LegalKeySizes[0].MaxSize;
@@ -142,7 +148,8 @@ namespace XmlEncryption {
 
     /// <summary>Default block size in bits.</summary>
     public static int dp(string name) {
-      if (name == "salsa20" || name == "chacha20") return 64;
+      name = BaseName(name);
+      if (name == "salsa20" || name == "chacha20" || name == "cast5") return 64;
       SymmetricAlgorithm alg = Create(name);
       if (alg == null) throw new EngineException(101, "Unsupported algorithm");
       return alg.BlockSize;
@@ -150,16 +157,20 @@ namespace XmlEncryption {
 
     /// <summary>Whether a key size (bits) is valid.</summary>
     public static bool VX(string name, int bits) {
+      name = BaseName(name);
       if (name == "salsa20") return bits == 128 || bits == 256;
       if (name == "chacha20") return bits == 256;
+      if (name == "cast5") return bits >= 40 && bits <= 128 && bits % 8 == 0;
       SymmetricAlgorithm alg = Create(name);
       return alg != null && alg.ValidKeySize(bits);
     }
 
     /// <summary>Whether a block (or IV) size in bits is valid.</summary>
     public static bool Vs(string name, int bits) {
+      name = BaseName(name);
       if (name == "salsa20") return bits == 64 || bits == 192;
       if (name == "chacha20") return bits == 64 || bits == 96;
+      if (name == "cast5") return bits == 64;
       SymmetricAlgorithm alg = Create(name);
       if (alg == null) return false;
       foreach (KeySizes ks in alg.LegalBlockSizes) {
@@ -179,6 +190,9 @@ namespace XmlEncryption {
     /// <summary>Whether Triple DES counts as FIPS approved.</summary>
     public static bool Vl() { return true; }
 
+    /// <summary>The cipher under an AEAD mode's name.</summary>
+    private static string BaseName(string name) { return name == "aes-gcm" ? "aes" : name == "chacha20-poly1305" ? "chacha20" : name; }
+
     private static string Param(string parameters, string name, string fallback) {
       foreach (string part in parameters.Split(',')) {
         int eq = part.IndexOf('=');
@@ -191,6 +205,14 @@ namespace XmlEncryption {
     public void M(string name, byte[] key, byte[] iv, bool decrypt, CipherMode mode, PaddingMode padding, string parameters) {
       transform = null;
       salsaState = null;
+      aead = null;
+      if (name == "aes-gcm" || name == "chacha20-poly1305") {
+        aead = name == "aes-gcm" ? (Org.BouncyCastle.Crypto.Modes.IAeadCipher)new Org.BouncyCastle.Crypto.Modes.GcmBlockCipher(new Org.BouncyCastle.Crypto.Engines.AesEngine())
+                                 : new Org.BouncyCastle.Crypto.Modes.ChaCha20Poly1305();
+        aeadKey = key;
+        aeadDecrypt = decrypt;
+        return;
+      }
       chacha = name == "chacha20";
       if (chacha) {
         salsaState = ChaChaSetup(key, iv, long.Parse(Param(parameters, "ChaChaInitialCounter", "0")));
@@ -212,6 +234,11 @@ namespace XmlEncryption {
         keyStreamPos = 64;
         return;
       }
+      if (name == "cast5") {
+        transform = new BlockTransform(new Org.BouncyCastle.Crypto.Engines.Cast5Engine(), key, iv, decrypt, mode, padding, Param(parameters, "FeedbackSize", "64"));
+        blockBytes = 8;
+        return;
+      }
       SymmetricAlgorithm alg = Create(name);
       if (alg == null) throw new CryptographicException("Unsupported algorithm " + name + ".");
       alg.Mode = mode;
@@ -228,14 +255,29 @@ namespace XmlEncryption {
 
     /// <summary>Sets up an AEAD cipher.</summary>
     public void G(byte[] iv, int tagBytes, byte[] additionalData) {
-      throw new CryptographicException("AEAD modes are not supported.");
+      if (aead == null) throw new CryptographicException("AEAD modes are not supported.");
+      if (tagBytes <= 0) throw new CryptographicException("An authentication tag length of 0 is not supported.");
+      aead.Init(!aeadDecrypt, new Org.BouncyCastle.Crypto.Parameters.AeadParameters(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(aeadKey), tagBytes * 8, iv, additionalData));
     }
 
     /// <summary>AEAD encryption of a chunk.</summary>
-    public byte[] v(byte[] data, int offset, int count, bool final) { throw new CryptographicException("AEAD modes are not supported."); }
+    public byte[] v(byte[] data, int offset, int count, bool final) { return Aead(data, offset, count, final); }
 
     /// <summary>AEAD decryption of a chunk.</summary>
-    public byte[] e(byte[] data, int offset, int count, bool final) { throw new CryptographicException("AEAD modes are not supported."); }
+    public byte[] e(byte[] data, int offset, int count, bool final) { return Aead(data, offset, count, final); }
+
+    /// <summary>A chunk through the AEAD cipher; the final call adds (encrypting) or checks (decrypting) the tag.</summary>
+    private byte[] Aead(byte[] data, int offset, int count, bool final) {
+      if (aead == null) throw new CryptographicException("AEAD modes are not supported.");
+      byte[] output = new byte[final ? aead.GetOutputSize(count) : aead.GetUpdateOutputSize(count)];
+      int n = aead.ProcessBytes(data, offset, count, output, 0);
+      if (final) {
+        try { n += aead.DoFinal(output, n); }
+        catch (Org.BouncyCastle.Crypto.InvalidCipherTextException ex) { throw new EngineException(2001, ex.Message); }
+      }
+      if (n != output.Length) Array.Resize(ref output, n);
+      return output;
+    }
 
     /// <summary>Encrypts a chunk; the final call pads and ends.</summary>
     public byte[] p(byte[] data, int offset, int count, bool final) { return Process(data, offset, count, final); }
@@ -342,6 +384,43 @@ namespace XmlEncryption {
       }
       for (int i = 0; i < 16; i++) BitConverter.GetBytes(x[i] + salsaState[i]).CopyTo(keyStream, 4 * i);
       if (++salsaState[12] == 0 && chachaWideCounter) salsaState[13]++;
+    }
+  
+    /// <summary>A BouncyCastle block cipher in the framework's mode and padding, as an ICryptoTransform.</summary>
+    private sealed class BlockTransform : ICryptoTransform {
+      private readonly Org.BouncyCastle.Crypto.IBufferedCipher cipher;
+
+      public BlockTransform(Org.BouncyCastle.Crypto.IBlockCipher engine, byte[] key, byte[] iv, bool decrypt, CipherMode mode, PaddingMode padding, string feedbackBits) {
+        Org.BouncyCastle.Crypto.Modes.IBlockCipherMode chained;
+        switch (mode) {
+          case CipherMode.ECB: chained = new Org.BouncyCastle.Crypto.Modes.EcbBlockCipher(engine); break;
+          case CipherMode.CBC: chained = new Org.BouncyCastle.Crypto.Modes.CbcBlockCipher(engine); break;
+          case CipherMode.CFB: chained = new Org.BouncyCastle.Crypto.Modes.CfbBlockCipher(engine, int.Parse(feedbackBits)); break;
+          case CipherMode.OFB: chained = new Org.BouncyCastle.Crypto.Modes.OfbBlockCipher(engine, int.Parse(feedbackBits)); break;
+          default: throw new CryptographicException("Unsupported cipher mode " + mode + ".");
+        }
+        Org.BouncyCastle.Crypto.Paddings.IBlockCipherPadding pad = null;
+        switch (padding) {
+          case PaddingMode.PKCS7: pad = new Org.BouncyCastle.Crypto.Paddings.Pkcs7Padding(); break;
+          case PaddingMode.Zeros: pad = new Org.BouncyCastle.Crypto.Paddings.ZeroBytePadding(); break;
+          case PaddingMode.ANSIX923: pad = new Org.BouncyCastle.Crypto.Paddings.X923Padding(); break;
+          case PaddingMode.ISO10126: pad = new Org.BouncyCastle.Crypto.Paddings.ISO10126d2Padding(); break;
+        }
+        cipher = pad == null ? new Org.BouncyCastle.Crypto.BufferedBlockCipher(chained) : new Org.BouncyCastle.Crypto.Paddings.PaddedBufferedBlockCipher(chained, pad);
+        Org.BouncyCastle.Crypto.ICipherParameters keyParameter = new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key);
+        cipher.Init(!decrypt, mode == CipherMode.ECB ? keyParameter : new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(keyParameter, iv));
+      }
+
+      public int InputBlockSize { get { return cipher.GetBlockSize(); } }
+      public int OutputBlockSize { get { return cipher.GetBlockSize(); } }
+      public bool CanTransformMultipleBlocks { get { return true; } }
+      public bool CanReuseTransform { get { return false; } }
+      public int TransformBlock(byte[] input, int offset, int count, byte[] output, int outputOffset) { return cipher.ProcessBytes(input, offset, count, output, outputOffset); }
+      public byte[] TransformFinalBlock(byte[] input, int offset, int count) {
+        try { return cipher.DoFinal(input, offset, count); }
+        catch (Org.BouncyCastle.Crypto.CryptoException ex) { throw new CryptographicException(ex.Message); }
+      }
+      public void Dispose() {}
     }
   }
 }

@@ -279,7 +279,27 @@ namespace XmlEncryption {
 
     public void EncryptForRecipient() { throw new EngineException(102, "ECIES encryption is not supported."); }
     public void EncryptForKey() { throw new EngineException(102, "ECIES decryption is not supported."); }
-    public void DeriveKeyMaterial() { throw new EngineException(102, "Computing a shared secret is not supported."); }
+    /// <summary>
+    /// ECDH: the x coordinate of the primary key's private scalar times the recipient's public point, passed
+    /// through the ComputeSecretKDF hash (OperationType: 0 SHA-1, 1 SHA-256, 2 SHA-384, 3 SHA-512, 6 MD5) into
+    /// the output buffer. The HMAC, TLS and Concat KDFs and MD2/MD4 are not supported.
+    /// </summary>
+    public void DeriveKeyMaterial() {
+      if (!primaryKey.HasPrivate()) throw new EngineException(102, "No private key specified.");
+      if (!recipientKey.HasPublic()) throw new EngineException(102, "No recipient key specified.");
+      string[] kdfHashes = { "SHA1", "SHA256", "SHA384", "SHA512", null, null, "MD5" };
+      string hashName = operationType >= 0 && operationType < kdfHashes.Length ? kdfHashes[operationType] : null;
+      if (hashName == null) throw new EngineException(101, "Unsupported ComputeSecretKDF.");
+      PrimeCurve curve = PrimeCurve.ByName(primaryKey.Curve);
+      BigInteger[] q = { PrimeCurve.ToInt(recipientKey.X), PrimeCurve.ToInt(recipientKey.Y) };
+      if (!curve.OnCurve(q)) throw new EngineException(102, "The public key is not a point on the curve.");
+      BigInteger[] shared = curve.Multiply(PrimeCurve.ToInt(primaryKey.D), q);
+      if (shared == null) throw new EngineException(102, "The shared point is at infinity.");
+      using (HashAlgorithm hash = HashAlgorithm.Create(hashName)) {
+        byte[] secret = hash.ComputeHash(PrimeCurve.ToBytes(shared[0], curve.Size));
+        outputBuffer = hexOutput ? System.Text.Encoding.ASCII.GetBytes(BitConverter.ToString(secret).Replace("-", "")) : secret;
+      }
+    }
 
     /// <summary>The hash of the input (message, file or stream), or HashValue when no input is given.</summary>
     private byte[] Digest() {

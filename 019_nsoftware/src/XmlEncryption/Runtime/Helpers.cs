@@ -86,6 +86,8 @@ namespace XmlEncryption {
     public static byte[] CopyRange(byte[] value, int offset, int length) { return p(value, offset, length); }
     public static byte[] SubArray(byte[] value, int offset, int length) { return p(value, offset, length); }
     public static byte[] Slice(byte[] value, int offset, int length) { return p(value, offset, length); }
+    public static byte[] CopyBytes(byte[] value, int offset, int length) { return p(value, offset, length); }
+    public static byte[] EncodeBytes(byte[] value, int offset, int length) { return p(value, offset, length); }
     public static byte[] p(byte[] value, int offset, int length) {
       byte[] r = new byte[length];
       Array.Copy(value, offset, r, 0, length);

@@ -8,17 +8,29 @@ using System.Text.RegularExpressions;
 
 namespace XmlEncryption {
   /// <summary>A JOSE header parameter: name, value and data type (0 string, else the value is written as is).</summary>
-  internal sealed class HeaderParamData {
+  internal class HeaderParamData : ICloneable {
     public string Name, Value;
     public int DataType;
+    public HeaderParamData() {}
+    public HeaderParamData(string name, string value) : this(name, value, 0) {}
+    public HeaderParamData(string name, string value, int dataType) { Name = name; Value = value; DataType = dataType; }
+    public string GetName() { return Name; }
+    public void SetName(string value) { Name = value; }
+    public string GetValue() { return Value; }
+    public void SetValue(string value) { Value = value; }
+    public int GetDataType() { return DataType; }
+    public void SetDataType(int value) { DataType = value; }
+    public object Clone() { return MemberwiseClone(); }
   }
 
   /// <summary>
   /// JWE engine, compact serialization (written from its callers). Key management: RSA1_5, RSA-OAEP (certificate),
-  /// A128KW/A192KW/A256KW and dir (Key); content: A128CBC-HS256, A192CBC-HS384, A256CBC-HS512 (the framework has no AES-GCM).
+  /// RSA-OAEP-256 (over BouncyCastle), A128KW/A192KW/A256KW, A128GCMKW/A192GCMKW/A256GCMKW and dir (Key), PBES2 (KeyPassword); ECDH-ES is not
+  /// supported; content: A128CBC-HS256, A192CBC-HS384, A256CBC-HS512, and A128GCM/A192GCM/A256GCM over BouncyCastle.
   /// </summary>
   internal sealed class ProcessingEngine {
-    private static readonly string[] AlgNames = { "RSA1_5", "RSA-OAEP", "RSA-OAEP-256", "A128KW", "A192KW", "A256KW", "dir" };
+    private static readonly string[] AlgNames = { "RSA1_5", "RSA-OAEP", "RSA-OAEP-256", "A128KW", "A192KW", "A256KW", "dir", "ECDH-ES", "ECDH-ES+A128KW",
+      "ECDH-ES+A192KW", "ECDH-ES+A256KW", "A128GCMKW", "A192GCMKW", "A256GCMKW", "PBES2-HS256+A128KW", "PBES2-HS384+A192KW", "PBES2-HS512+A256KW" };
     private static readonly string[] EncNames = { "A128CBC-HS256", "A192CBC-HS384", "A256CBC-HS512", "A128GCM", "A192GCM", "A256GCM" };
     private readonly IRecipientEvents events;
     private object syncObject;
@@ -79,22 +91,33 @@ namespace XmlEncryption {
     }
 
     public void Encrypt() {
+      if (encryptionAlgorithm < 0 || encryptionAlgorithm >= AlgNames.Length) throw new EngineException(303, "Unsupported key management algorithm.");
       string alg = AlgNames[encryptionAlgorithm], enc = EncName();
-      int keyBytes = 16 + 8 * contentEncryptionAlgorithm;
+      StringBuilder keyHeader = new StringBuilder();
+      bool gcm = contentEncryptionAlgorithm > 2;
+      int keyBytes = 16 + 8 * (contentEncryptionAlgorithm % 3), cekBytes = gcm ? keyBytes : 2 * keyBytes;
       byte[] cek, encryptedKey;
       if (alg == "dir") {
-        if (key.Length != 2 * keyBytes) throw new EngineException(301, "The key must be " + 2 * keyBytes + " bytes for " + enc + ".");
+        if (key.Length != cekBytes) throw new EngineException(301, "The key must be " + cekBytes + " bytes for " + enc + ".");
         cek = key; encryptedKey = new byte[0];
       }
       else {
-        cek = Random(2 * keyBytes);
-        encryptedKey = WrapKey(alg, cek);
+        cek = Random(cekBytes);
+        encryptedKey = WrapKey(alg, cek, keyHeader);
       }
-      StringBuilder header = new StringBuilder("{\"alg\":\"" + alg + "\",\"enc\":\"" + enc + "\"");
+      StringBuilder header = new StringBuilder("{\"alg\":\"" + alg + "\",\"enc\":\"" + enc + "\"").Append(keyHeader);
       if (keyId.Length > 0) header.Append(",\"kid\":\"" + keyId + "\"");
-      foreach (HeaderParamData p in headerParams) header.Append(",\"" + p.Name + "\":" + (p.DataType == 0 ? "\"" + p.Value + "\"" : p.Value));
+      // alg and enc come from the properties (a Parse leaves them among the header parameters).
+      foreach (HeaderParamData p in headerParams)
+        if (p.Name != "alg" && p.Name != "enc") header.Append(",\"" + p.Name + "\":" + (p.DataType == 0 ? "\"" + p.Value + "\"" : p.Value));
       string protectedHeader = B64(Encoding.UTF8.GetBytes(header.Append("}").ToString()));
-      byte[] iv = Random(16), plaintext = ReadInput(), ciphertext;
+      byte[] iv = Random(gcm ? 12 : 16), plaintext = ReadInput(), ciphertext;
+      if (gcm) {
+        byte[] sealedData = Gcm(true, cek, iv, protectedHeader, plaintext);
+        ciphertext = Slice(sealedData, 0, sealedData.Length - 16);
+        WriteOutput(Encoding.ASCII.GetBytes(protectedHeader + "." + B64(encryptedKey) + "." + B64(iv) + "." + B64(ciphertext) + "." + B64(Slice(sealedData, ciphertext.Length, 16))));
+        return;
+      }
       using (Aes aes = Aes.Create()) {
         aes.Key = Slice(cek, keyBytes, keyBytes); aes.IV = iv;
         using (ICryptoTransform t = aes.CreateEncryptor()) ciphertext = t.TransformFinalBlock(plaintext, 0, plaintext.Length);
@@ -109,12 +132,18 @@ namespace XmlEncryption {
       Dictionary<string, string> header = ParseHeader(parts[0]);
       string alg = header.ContainsKey("alg") ? header["alg"] : "", enc = header.ContainsKey("enc") ? header["enc"] : "";
       int encIndex = Array.IndexOf(EncNames, enc);
-      if (encIndex < 0 || encIndex > 2) throw new EngineException(303, "Unsupported content encryption algorithm: " + enc);
+      if (encIndex < 0) throw new EngineException(303, "Unsupported content encryption algorithm: " + enc);
       if (events != null) events.FireRecipientInfo(header.ContainsKey("kid") ? header["kid"] : "", alg);
-      int keyBytes = 16 + 8 * encIndex;
-      byte[] cek = alg == "dir" ? key : UnwrapKey(alg, FromB64(parts[1]));
-      if (cek.Length != 2 * keyBytes) throw new EngineException(304, "Invalid content encryption key length.");
+      int keyBytes = 16 + 8 * (encIndex % 3);
+      byte[] cek = alg == "dir" ? key : UnwrapKey(alg, FromB64(parts[1]), header);
+      if (cek.Length != (encIndex > 2 ? keyBytes : 2 * keyBytes)) throw new EngineException(304, "Invalid content encryption key length.");
       byte[] iv = FromB64(parts[2]), ciphertext = FromB64(parts[3]), tag = FromB64(parts[4]);
+      if (encIndex > 2) {
+        byte[] sealedData = new byte[ciphertext.Length + tag.Length];
+        ciphertext.CopyTo(sealedData, 0); tag.CopyTo(sealedData, ciphertext.Length);
+        WriteOutput(Gcm(false, cek, iv, parts[0], sealedData));
+        return;
+      }
       byte[] expected = Tag(cek, keyBytes, parts[0], iv, ciphertext);
       int diff = expected.Length ^ tag.Length;
       for (int i = 0; i < expected.Length && i < tag.Length; i++) diff |= expected[i] ^ tag[i];
@@ -132,9 +161,17 @@ namespace XmlEncryption {
         AddHeaderParam(p.Key, p.Value, 0);
     }
 
-    private string EncName() {
-      if (contentEncryptionAlgorithm > 2) throw new EngineException(303, "Unsupported content encryption algorithm: " + EncNames[contentEncryptionAlgorithm]);
-      return EncNames[contentEncryptionAlgorithm];
+    private string EncName() { return EncNames[contentEncryptionAlgorithm]; }
+
+    /// <summary>AES-GCM (RFC 7518 5.3) over BouncyCastle: 128-bit tag appended to the ciphertext, the protected header as AAD.</summary>
+    private static byte[] Gcm(bool encrypt, byte[] cek, byte[] iv, string protectedHeader, byte[] input) {
+      var gcm = new Org.BouncyCastle.Crypto.Modes.GcmBlockCipher(new Org.BouncyCastle.Crypto.Engines.AesEngine());
+      gcm.Init(encrypt, new Org.BouncyCastle.Crypto.Parameters.AeadParameters(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(cek), 128, iv, Encoding.ASCII.GetBytes(protectedHeader)));
+      byte[] output = new byte[gcm.GetOutputSize(input.Length)];
+      int n = gcm.ProcessBytes(input, 0, input.Length, output, 0);
+      try { n += gcm.DoFinal(output, n); }
+      catch (Org.BouncyCastle.Crypto.InvalidCipherTextException) { throw new EngineException(305, "Authentication tag mismatch."); }
+      return Slice(output, 0, n);
     }
 
     /// <summary>Tag of AES_CBC_HMAC_SHA2 (RFC 7518 5.2.2): HMAC over AAD, IV, ciphertext and the AAD bit length, first half.</summary>
@@ -149,28 +186,79 @@ namespace XmlEncryption {
       return Slice(mac.ComputeHash(input.ToArray()), 0, keyBytes);
     }
 
-    private byte[] WrapKey(string alg, byte[] cek) {
+    /// <summary>Encrypts the CEK; the header parameters the algorithm needs (GCM key wrap: iv, tag; PBES2: p2s, p2c) go to keyHeader.</summary>
+    private byte[] WrapKey(string alg, byte[] cek, StringBuilder keyHeader) {
+      if (alg.StartsWith("ECDH-ES", StringComparison.Ordinal)) throw new EngineException(303, "Unsupported key management algorithm: " + alg);
+      if (alg.EndsWith("GCMKW", StringComparison.Ordinal)) {
+        byte[] kwIv = Random(12), sealedKey = Gcm(true, KwKey(alg), kwIv, "", cek);
+        keyHeader.Append(",\"iv\":\"" + B64(kwIv) + "\",\"tag\":\"" + B64(Slice(sealedKey, cek.Length, 16)) + "\"");
+        return Slice(sealedKey, 0, cek.Length);
+      }
+      if (alg.StartsWith("PBES2", StringComparison.Ordinal)) {
+        byte[] p2s = Random(16);
+        const int p2c = 4096;
+        keyHeader.Append(",\"p2s\":\"" + B64(p2s) + "\",\"p2c\":" + p2c);
+        return AesKeyWrap(Pbes2Key(alg, p2s, p2c), cek, true);
+      }
       if (alg.StartsWith("RSA", StringComparison.Ordinal)) {
         if (certificate == null) throw new EngineException(306, "A certificate is required for " + alg + ".");
-        using (RSA rsa = certificate.Open().GetRSAPublicKey()) return rsa.Encrypt(cek, RsaPadding(alg));
+        using (RSA rsa = certificate.Open().GetRSAPublicKey()) {
+          if (alg == "RSA-OAEP-256") return Oaep256(true, Org.BouncyCastle.Security.DotNetUtilities.GetRsaPublicKey(rsa.ExportParameters(false)), cek);
+          return rsa.Encrypt(cek, RsaPadding(alg));
+        }
       }
       return AesKeyWrap(KwKey(alg), cek, true);
     }
 
-    private byte[] UnwrapKey(string alg, byte[] encryptedKey) {
+    private byte[] UnwrapKey(string alg, byte[] encryptedKey, Dictionary<string, string> header) {
+      if (alg.StartsWith("ECDH-ES", StringComparison.Ordinal)) throw new EngineException(303, "Unsupported key management algorithm: " + alg);
+      if (alg.EndsWith("GCMKW", StringComparison.Ordinal) || alg.StartsWith("PBES2", StringComparison.Ordinal)) {
+        string[] needed = alg.StartsWith("PBES2", StringComparison.Ordinal) ? new[] { "p2s", "p2c" } : new[] { "iv", "tag" };
+        foreach (string name in needed) if (!header.ContainsKey(name)) throw new EngineException(302, "Invalid JWE: the header has no " + name + " for " + alg + ".");
+        if (alg.StartsWith("PBES2", StringComparison.Ordinal)) return AesKeyWrap(Pbes2Key(alg, FromB64(header["p2s"]), int.Parse(header["p2c"])), encryptedKey, false);
+        byte[] tag = FromB64(header["tag"]), sealedKey = new byte[encryptedKey.Length + tag.Length];
+        encryptedKey.CopyTo(sealedKey, 0); tag.CopyTo(sealedKey, encryptedKey.Length);
+        return Gcm(false, KwKey(alg), FromB64(header["iv"]), "", sealedKey);
+      }
       if (alg.StartsWith("RSA", StringComparison.Ordinal)) {
         if (certificate == null) throw new EngineException(306, "A certificate is required for " + alg + ".");
-        try { using (RSA rsa = certificate.Open().GetRSAPrivateKey()) return rsa.Decrypt(encryptedKey, RsaPadding(alg)); }
+        try {
+          using (RSA rsa = certificate.Open().GetRSAPrivateKey()) {
+            if (alg == "RSA-OAEP-256") return Oaep256(false, Org.BouncyCastle.Security.DotNetUtilities.GetRsaKeyPair(rsa.ExportParameters(true)).Private, encryptedKey);
+            return rsa.Decrypt(encryptedKey, RsaPadding(alg));
+          }
+        }
         catch (CryptographicException ex) { throw new EngineException(307, "Key decryption failed: " + ex.Message); }
+        catch (Org.BouncyCastle.Crypto.InvalidCipherTextException ex) { throw new EngineException(307, "Key decryption failed: " + ex.Message); }
       }
       if (Array.IndexOf(AlgNames, alg) < 0) throw new EngineException(303, "Unsupported key management algorithm: " + alg);
       return AesKeyWrap(KwKey(alg), encryptedKey, false);
+    }
+
+    /// <summary>RSAES-OAEP with SHA-256 and MGF1-SHA-256 (RSA-OAEP-256), which the framework's RSA lacks here, over BouncyCastle.</summary>
+    private static byte[] Oaep256(bool encrypt, Org.BouncyCastle.Crypto.ICipherParameters rsaKey, byte[] data) {
+      var oaep = new Org.BouncyCastle.Crypto.Encodings.OaepEncoding(new Org.BouncyCastle.Crypto.Engines.RsaEngine(), new Org.BouncyCastle.Crypto.Digests.Sha256Digest(), new Org.BouncyCastle.Crypto.Digests.Sha256Digest(), null);
+      oaep.Init(encrypt, rsaKey);
+      return oaep.ProcessBlock(data, 0, data.Length);
     }
 
     private static RSAEncryptionPadding RsaPadding(string alg) {
       if (alg == "RSA1_5") return RSAEncryptionPadding.Pkcs1;
       if (alg == "RSA-OAEP") return RSAEncryptionPadding.OaepSHA1;
       throw new EngineException(303, "Unsupported key management algorithm: " + alg);
+    }
+
+    /// <summary>PBES2 (RFC 7518 4.8): PBKDF2 with the HMAC of the algorithm over KeyPassword, salt = alg, 0, p2s.</summary>
+    private byte[] Pbes2Key(string alg, byte[] p2s, int p2c) {
+      if (keyPassword.Length == 0) throw new EngineException(301, "A KeyPassword is required for " + alg + ".");
+      int hashBits = int.Parse(alg.Substring(8, 3)), keyBits = int.Parse(alg.Substring(13, 3));
+      byte[] name = Encoding.UTF8.GetBytes(alg), salt = new byte[name.Length + 1 + p2s.Length];
+      name.CopyTo(salt, 0); p2s.CopyTo(salt, name.Length + 1);
+      Org.BouncyCastle.Crypto.IDigest digest = hashBits == 256 ? new Org.BouncyCastle.Crypto.Digests.Sha256Digest()
+        : hashBits == 384 ? (Org.BouncyCastle.Crypto.IDigest)new Org.BouncyCastle.Crypto.Digests.Sha384Digest() : new Org.BouncyCastle.Crypto.Digests.Sha512Digest();
+      var generator = new Org.BouncyCastle.Crypto.Generators.Pkcs5S2ParametersGenerator(digest);
+      generator.Init(Encoding.UTF8.GetBytes(keyPassword), salt, p2c);
+      return ((Org.BouncyCastle.Crypto.Parameters.KeyParameter)generator.GenerateDerivedMacParameters(keyBits)).GetKey();
     }
 
     private byte[] KwKey(string alg) {

@@ -6,6 +6,7 @@ using System.Drawing.Design;
 using System.Threading;
 
 using nsoftware.IPWorksEncrypt;
+using nsoftware.@async.IPWorksEncrypt;
 
 #pragma warning disable 1591
 
@@ -100,7 +101,7 @@ namespace nsoftware.IPWorksEncrypt {
     }
 
     [DefaultValue("IPWorks Encrypt 2024 - www.vendor.example")]
-    [Editor(typeof(AboutElGamalTypeEditor), typeof(System.Drawing.Design.UITypeEditor)),
+    [Editor(typeof(AboutElgamalTypeEditor), typeof(System.Drawing.Design.UITypeEditor)),
     ParenthesizePropertyName(true), Description("Information about the component. Click to visit the product web page.")]
     public string About {
       get { return "IPWorks Encrypt 2024 [Build 9149]"; }
@@ -359,7 +360,7 @@ namespace nsoftware.IPWorksEncrypt {
     public ElGamalKey Key {
       get {
         try {
-          XmlEncryption.NativeKey value = obj.GetKey();
+          XmlEncryption.ElGamalKeyParameters value = obj.GetKey();
           // Each read wraps the engine key in a new ElGamalKey, so two reads return distinct
           // objects. Null means no key is set.
           return value != null ? new ElGamalKey(value) : null;
@@ -498,7 +499,7 @@ namespace nsoftware.IPWorksEncrypt {
       // Same rules as Key: null clears it, and each read returns a new wrapper.
       get {
         try {
-          XmlEncryption.NativeKey value = obj.GetRecipientKey();
+          XmlEncryption.ElGamalKeyParameters value = obj.GetRecipientKey();
           return value != null ? new ElGamalKey(value) : null;
         }
         catch(XmlEncryption.EngineException e) {

@@ -6,6 +6,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using System.Resources;
+using nsoftware.@async.IPWorksEncrypt;
 
 #pragma warning disable CA1416 // Validate platform compatibility
 
@@ -93,7 +94,7 @@ namespace nsoftware.IPWorksEncrypt {
 			}
 		}
 
-		[Editor(typeof(AboutCASTTypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[Editor(typeof(AboutCastTypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		[Description("Information about the component. Click to visit the product web page.")]
 		[DefaultValue("IPWorks Encrypt 2024 - www.nsoftware.com")]
 		[ParenthesizePropertyName(true)]

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Text;
 using XmlEncryption;
+using nsoftware.@async.IPWorksEncrypt;
 
 
 
@@ -121,7 +122,7 @@ public class OSDP : System.ComponentModel.Component, XmlEncryption.IStreamEvents
   [DefaultValue("IPWorks Encrypt 2024 - www.componentvendor.example")]
   [Description("Information about the component. Click to visit the product web page.")]
   [ParenthesizePropertyName(true)]
-  [Editor(typeof(AboutOSDPTypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
+  [Editor(typeof(AboutDpapiTypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 
   public string About
   {

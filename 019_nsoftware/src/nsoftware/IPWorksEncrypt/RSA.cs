@@ -100,7 +100,7 @@ namespace nsoftware.IPWorksEncrypt {
         lock (typeof(LicenseManager)) {
           var currentContext = LicenseManager.CurrentContext;
           try {
-            LicenseManager.CurrentContext = new HostedLicenseContext();
+            LicenseManager.CurrentContext = new RuntimeLicenseContext();
             LicenseManager.LockContext(licenseManagerLock);
             LicenseManager.Validate(typeof(RSA), this);
           } catch (Exception) {
@@ -223,7 +223,7 @@ namespace nsoftware.IPWorksEncrypt {
           // A handler exception becomes an EngineException with code -1 and is reported to the
           // engine. It is not sent back through OnError.
           EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-          obj.ReportError(ce);
+          obj.v(ce);
         }
       }
     }
@@ -257,7 +257,7 @@ namespace nsoftware.IPWorksEncrypt {
           // going to the engine.
           EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Progress event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.ReportError(ce);
+          obj.v(ce);
         }
       }
     }

@@ -60,6 +60,7 @@ namespace nsoftware.@async.IPWorksEncrypt {
 
 }
 
+#if JWS_COMPONENT // JWSExtraValues: the licence provider of JWS, a component absent here
 namespace nsoftware.@async.IPWorksEncrypt {
 
 	internal sealed class JWSExtraValues : System.ComponentModel.LicenseProvider {
@@ -108,3 +109,4 @@ namespace nsoftware.@async.IPWorksEncrypt {
 	}
 
 }
+#endif

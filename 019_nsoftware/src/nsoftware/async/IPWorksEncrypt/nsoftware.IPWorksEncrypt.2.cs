@@ -1,4 +1,5 @@
 namespace nsoftware.@async.IPWorksEncrypt {
+  using nsoftware.IPWorksEncrypt;
   using System;
 	using System.Collections;
 	using System.Collections.Generic;
@@ -1043,6 +1044,7 @@ namespace nsoftware.@async.IPWorksEncrypt {
   }
 
   #endregion
+#if XMLSIG_PIPELINE // XMLSigReference needs SignatureReference and the XML-signature pipeline, absent here
   #region XMLSigReference
   [TypeConverter(typeof(ExpandableObjectConverter))]
   public class XMLSigReference : System.ICloneable, System.IDisposable, XmlEncryption.IDescriptiveProps {
@@ -1208,5 +1210,6 @@ namespace nsoftware.@async.IPWorksEncrypt {
     
   }
   #endregion
+#endif
 
 }
