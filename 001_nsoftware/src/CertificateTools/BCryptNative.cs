@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace CertificateTools {
 	// CNG primitives (bcrypt.dll): algorithm and blob identifiers, key-blob magics, properties, hashing,
 	// key import/export and PBKDF2. Windows-only, as the CNG paths that call it.
-	internal static class BCryptNative {
+	internal static partial class BCryptNative {
 		public const string RsaAlgorithm = "RSA", EcdsaAlgorithm = "ECDSA";
 		public const string Sha1Algorithm = "SHA1", Sha256Algorithm = "SHA256", Sha384Algorithm = "SHA384", Sha512Algorithm = "SHA512";
 

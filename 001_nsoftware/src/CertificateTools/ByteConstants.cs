@@ -59,6 +59,7 @@ namespace CertificateTools {
 		}
 		public static bool _bzf() { return IsWindows(); }
 		public static bool IsFipsEnabled() { return FipsMode; }
+		public static bool IsFipsMode() { return FipsMode; }
 		public static bool PreferPbes2() { return true; }
 		// Only Windows keeps going when a bind to an explicit local address fails.
 		public static bool IgnoresBindFailure() { return false; }
@@ -94,9 +95,11 @@ namespace CertificateTools {
 		public void SetCharset(string value) { charset = value; }
 		public void SetEncoding(string value) { charset = value; }
 		public Encoding GetEncoding() { return Encoding.GetEncoding(charset); }
+		public string _gEb() { return charset; }
 
 		// ---- errors ----
 		public void SetPendingException(NativeException e) { lock (SyncRoot) PendingException = e; }
+		public void _N0G(NativeException e) { SetPendingException(e); }
 		// Throws a pending error once: it is cleared as it is thrown.
 		public void CheckPendingException() {
 			NativeException e;

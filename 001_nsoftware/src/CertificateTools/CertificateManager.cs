@@ -1484,7 +1484,7 @@ namespace CertificateTools
 					AttributeEntry attribute = new AttributeEntry();
 					attribute.Type.Oid = "1.2.840.113549.1.9.14";
 
-					AttributeValue al = new AttributeValue();
+					Asn1StringElement al = new Asn1StringElement();
 					al.SetEncoded(extensionSequence.ToArray());
 
 					attribute.Values.AddValue(al);

@@ -661,7 +661,7 @@ namespace CertificateTools
             if (context != null)
             {
                 // context is set to null after deletion, so later calls do nothing.
-                WinSSL.DeleteSecurityContext(context);
+                SecurityBase.DeleteSecurityContext(context);
                 context = null;
             }
         }
@@ -919,8 +919,8 @@ namespace CertificateTools
                 // The first field equals the total length of the returned array: 2 + 2 + 2 bytes
                 // of header plus the list. For example, "a.com" gives a 6-byte list and a 12-byte
                 // array whose first field is 12.
-                extension.WriteInt16(listBytes.Length + 4 + 2);
-                extension.WriteInt16(2);
+                extension.WriteInt32(listBytes.Length + 4 + 2);
+                extension.WriteInt32(2);
                 extension.WriteUInt16(listBytes.Length);
                 extension.WriteBytes(listBytes);
                 return extension.ToArray();

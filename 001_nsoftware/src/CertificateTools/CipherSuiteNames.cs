@@ -69,6 +69,7 @@ namespace CertificateTools {
       return new CipherSuiteNames(s.id, s.keyExchange, s.cipher, s.keyLength, s.mac);
     }
     public CipherSuiteNames _5ZD() { return _q2G(id); }
+    public static string GetName(int id) { return _JWE(id); }
     public static string _JWE(int id) { CipherSuiteNames s = Find(id); return s == null ? "Unknown (" + id + ")" : s.GetName(); }
     public static bool IsEccSuite(int id) { CipherSuiteNames s = Find(id); return s != null && s.keyExchange >= 11; }
     public static bool HasEccSuites(int[] ids) {

@@ -15,6 +15,21 @@ namespace CertificateTools {
     /// <summary>CNG gives CFB with a full-block (128-bit) feedback from Windows 8 on.</summary>
     public static readonly bool SupportsFullCfb = Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version >= new Version(6, 2);
 
+    /// <summary>CNG has XTS-AES from Windows 10 (1709) on; probed by opening the provider.</summary>
+    public static readonly bool XtsSupported = ProbeXts();
+
+    private static bool ProbeXts() {
+      if (!ByteConstants.IsWindows()) return false;
+      try {
+        IntPtr provider;
+        if (BCryptNative.OpenAlgorithmProvider(out provider, "XTS-AES", null, 0) != 0) return false;
+        BCryptNative.CloseAlgorithmProvider(provider, 0);
+        return true;
+      } catch (Exception) {
+        return false;
+      }
+    }
+
     private IntPtr algorithm, key;
     private byte[] secret, iv;
     private bool encrypting, winImplementation;

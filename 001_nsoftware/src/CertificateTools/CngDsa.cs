@@ -225,7 +225,7 @@ namespace CertificateTools {
 			return signature;
 		}
 
-		public bool VerifySignature(byte[] signature, byte[] hash, string hashAlgorithm) {
+		public bool VerifySignature(byte[] hash, byte[] signature, string hashAlgorithm) {
 			if (_keyHandle == IntPtr.Zero) {
 				throw new NativeException("Specified DSA keys are invalid.");
 			}

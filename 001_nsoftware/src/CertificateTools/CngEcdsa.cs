@@ -205,7 +205,7 @@ namespace CertificateTools {
 		}
 
 		public byte[] DeriveKey(CurveParameters peer, string kdf, byte[] prefix, byte[] suffix, byte[] label, byte[] seed, byte[] info) {
-			return DeriveSharedKey(peer, prefix, suffix, label, seed, info);
+			return DeriveSharedKey(peer, kdf, prefix, suffix, label, seed, info);
 		}
 
 		private byte[] SignHashCore(byte[] hash) {

@@ -104,7 +104,7 @@ namespace CertificateTools
 		/* END Class Methods */
 
 		/* BEGIN Overrides */
-		public override bool Equals2( object e)
+		public override bool Equals( object e)
 		{
 			if (e is string)
 			{
@@ -115,7 +115,7 @@ namespace CertificateTools
 				Cookie other = (Cookie)e;
 				return name.Equals(other.name) && domain.Equals(other.domain) && path.Equals(other.path);
 			}
-			return base.Equals2(e);
+			return base.Equals(e);
 		}
 
 		public override int GetHashCode()
@@ -126,7 +126,7 @@ namespace CertificateTools
 		/// <summary>
 		/// Only name=value is written; the attributes are left out.
 		/// </summary>
-		public override string ToHeaderString()
+		public override string ToString()
 		{
 			return name + "=" + value;
 		}

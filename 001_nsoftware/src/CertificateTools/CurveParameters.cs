@@ -281,6 +281,17 @@ namespace CertificateTools {
 			return new DerSequence(new DerInteger(new BigInteger(1, signature, 0, half)), new DerInteger(new BigInteger(1, signature, half, half))).GetEncoded();
 		}
 
+		public static byte[] EncodeDerSignature(byte[] signature) { return _o4G(signature); }
+
+		/// <summary>DER SEQUENCE { r, s } as raw R||S, each padded to the curve's field length; other input is returned as is.</summary>
+		public static byte[] DecodeSignature(byte[] signature, int curveId) {
+			Asn1Sequence seq;
+			try { seq = Asn1Sequence.GetInstance(signature); } catch (Exception) { return signature; }
+			if (seq.Count != 2) return signature;
+			int n = GetFieldLength(curveId);
+			return Arrays.Concatenate(PadToLength(DerInteger.GetInstance(seq[0]).PositiveValue.ToByteArrayUnsigned(), n), PadToLength(DerInteger.GetInstance(seq[1]).PositiveValue.ToByteArrayUnsigned(), n));
+		}
+
 		// CNG key blob: magic "ECS1".."ECS6" (ECDSA) / "ECK1".."ECK6" (ECDH), odd public, even
 		// private, by curve P-256/P-384/P-521; key length (LE); X, Y, [d].
 		public static byte[] ToBlob(CurveParameters key, bool includePrivate, bool ecdh) {
@@ -295,6 +306,9 @@ namespace CertificateTools {
 			if (priv) PadToLength(key.privateKey, n).CopyTo(blob, 8 + 2 * n);
 			return blob;
 		}
+
+		public static byte[] CreateBlob(CurveParameters key, bool includePrivate, bool ecdh) { return ToBlob(key, includePrivate, ecdh); }
+		public void LoadBlob(byte[] blob) { ImportBlob(blob); }
 
 		public void ImportBlob(byte[] blob) {
 			int n = BitConverter.ToInt32(blob, 4);

@@ -78,6 +78,16 @@ namespace CertificateTools {
 		}
 		public virtual void SetLocalPort(int port) { localPort = port; }
 		public virtual void Start2(string host) { SetRemoteHost(host); }
+		public string _sLG() { return GetRemoteHost(); }
+		public string _AiJ() { return GetRemoteHost(); }
+		public void _LaE(string host) { SetRemoteHost(host); }
+		public int _L4b() { return GetRemotePort(); }
+		public void _dKF(int port) { SetRemotePort(port); }
+		public string _jle() { return GetLocalHost(); }
+		// Checks the remote host (resolving it) before a connection is started.
+		protected void _2sh() { ResolveRemoteEndPoint(); }
+		// Log level handed to the DTLS transports of the server classes; 1 as the transports' own default.
+		protected int _Byj = 1;
 
 		private IPAddress Resolve(string host) {
 			IPAddress ip;
@@ -107,6 +117,7 @@ namespace CertificateTools {
 		public void SetTimeout(int seconds) { timeout = seconds; }
 		public void _A1D(int seconds) { SetTimeout(seconds); }
 		public int _ugA() { return GetTimeout(); }
+		public int _nTF() { return GetTimeout(); }
 		public bool GetUseConnection() { return useConnection; }
 		public void SetUseConnection(bool value) { useConnection = value; }
 		public bool _0We() { return GetUseConnection(); }
@@ -162,6 +173,7 @@ namespace CertificateTools {
 		// ---- activation ----
 		public virtual bool IsActive() { return active; }
 		public virtual bool IsRunning() { return IsActive(); }
+		public bool _weH() { return IsActive(); }
 		public virtual void SetCaptureEnabled(bool e) { SetActive(e); }
 
 		public virtual void SetActive(bool value) {
@@ -329,6 +341,7 @@ namespace CertificateTools {
 		public virtual void SendBytes(byte[] data) { SendBytes(data, 0, data.Length); }
 		public virtual void SendData(byte[] data) { SendBytes(data, 0, data.Length); }
 		public void _tVj(byte[] data) { SendData(data); }
+		public void _SwD(byte[] data, int offset, int length) { SendBytes(data, offset, length); }
 		public virtual void SendSegment(byte[] data, int offset, int length) { SendBytes(data, offset, length); }
 		public virtual void SendText(string text) { SendData(GetEncoding().GetBytes(text)); }
 

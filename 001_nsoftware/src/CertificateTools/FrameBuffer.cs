@@ -29,6 +29,9 @@ namespace CertificateTools {
 		public int _2ej() { return position; }
 		public int GetRemaining() { return length - position; }
 		public int _Scf() { return GetRemaining(); }
+		public int Position() { return position; }
+		public int Remaining() { return GetRemaining(); }
+		public void Load(byte[] bytes) { _Yah(bytes, 0, bytes.Length); }
 		public void Skip(int count) { Need(count); position += count; }
 		public void Clear() { length = 0; position = 0; }
 		public void _ESj() { Clear(); }

@@ -146,7 +146,7 @@ namespace CertificateTools {
 						EcDomainParameters domain = CurveRegistry.GetDomainParameters(curveId);
 						byte[] point = BigNumberConverter.Normalize(element.Data);
 						CurveParameters curve = new CurveParameters(); curve.SetCurve(curveOid);
-						curve.DecodePoint(point); result = new EcPublicKey(new BigIntValue(1, curve.X), new BigIntValue(1, curve.Y), domain, curveOid);
+						curve.DecodePoint(point); result = new EcPublicKey(new EcPoint(new BigIntValue(1, curve.X), new BigIntValue(1, curve.Y)), domain);
 					}
 				} catch (System.Exception) {
 					string message = "Could not validate key data.";

@@ -3,7 +3,7 @@ using System.Text;
 using System.Security.Cryptography;
 
 namespace CertificateTools {
-	internal class MlKemKeyBlob {
+	internal partial class MlKemKeyBlob {
 		// BCRYPT_MLKEM_KEY_BLOB
 		private const int KeyBlobHeaderSize = 12;
 

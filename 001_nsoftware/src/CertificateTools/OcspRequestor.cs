@@ -355,7 +355,7 @@ namespace CertificateTools {
           Certificate2 verifier = new Certificate2(responderCertificate);
           try
           {
-              if (!KeyCodec.VerifySignature(verifier, data.TbsBytes, data.Signature, data.SignatureAlgorithm))
+              if (!KeyCodec.VerifySignature(verifier, data.Signature, data.TbsBytes, data.SignatureAlgorithm))
               {
                   throw new NativeException(280, "Invalid signature");
               }

@@ -46,6 +46,7 @@ namespace CertificateTools {
 		public static string BytesToString(byte[] b) { return b == null ? "" : Raw.GetString(b); }
 		public static string BytesToText(byte[] b) { return BytesToString(b); }
 		public static string BytesToAscii(byte[] b) { return BytesToString(b); }
+		public static string BytesToAscii(byte[] b, int offset, int count) { return Raw.GetString(b, offset, count); }
 		public static string AsciiToString(byte[] b) { return BytesToString(b); }
 		public static string GetString(byte[] b) { return BytesToString(b); }
 		public static string GetAscii(byte[] b) { return BytesToString(b); }
@@ -183,6 +184,7 @@ namespace CertificateTools {
 		public static byte[] _UXb(long value, int length) { return IntToBytes(value, length); }
 		public static byte[] _vEG(long value, int length) { return IntToBytes(value, length); }
 		public static byte[] _GhC(int value) { return IntToBytes(value, 1); }
+		public static byte[] IntToBytes(long value) { return IntToBytes(value, 4); }
 		public static byte[] IntToBytesLE(long value, int length) {
 			byte[] r = new byte[length];
 			for (int i = 0; i < length; i++) { r[i] = (byte)value; value >>= 8; }
@@ -203,7 +205,7 @@ namespace CertificateTools {
 		public static int ToInt(byte[] b, int offset, int length) { return ReadInt(b, offset, length); }
 		public static int _sHb(byte[] b, int offset, int length) { return ReadInt(b, offset, length); }
 		public static int ToUInt16(byte[] b) { return ReadInt(b, 0, 2); }
-		public static long _DII(byte[] b) { return ReadBigEndian(b, 0, b.Length); }
+		public static int _DII(byte[] b) { return (int)ReadBigEndian(b, 0, b.Length); }
 		public static long _cuF(byte[] b) { return ReadBigEndian(b, 0, b.Length); }
 		public static void WriteInt(int value, byte[] b, int offset) {
 			for (int i = 3; i >= 0; i--) { b[offset + i] = (byte)value; value >>= 8; }
@@ -220,6 +222,8 @@ namespace CertificateTools {
 			return sb.ToString();
 		}
 		public static string ToHex(int value) { return value.ToString("X"); }
+		public static string ToHex(int value, int digits) { return value.ToString("X" + digits); }
+		public static string ToHexString(int value) { return ToHex(value); }
 		public static string ToHexString(byte[] b) { return ToHex(b); }
 		public static string BytesToList(byte[] b) { return ToHex(b); }
 		public static string _SKh(byte[] b) { return ToHex(b); }
@@ -309,6 +313,9 @@ namespace CertificateTools {
 			return GetBytes("-----BEGIN " + label + "-----\r\n" + BytesToString(ToBase64(der, 0, der.Length, true, 64)) + "\r\n-----END " + label + "-----\r\n");
 		}
 		public static byte[] PemEncode(byte[] der, string label) { return ToPem(der, label); }
+		public static byte[] EncodeBase64(byte[] der) { return ToBase64(der, 0, der.Length, true, 64); }
+		public static byte[] WrapPem(byte[] base64, string label) { return GetBytes("-----BEGIN " + label + "-----\r\n" + BytesToString(base64) + "\r\n-----END " + label + "-----\r\n"); }
+		public static string ToPemString(byte[] pem) { return BytesToString(pem); }
 		public static byte[] EncodePem(byte[] der, string label) { return ToPem(der, label); }
 		public static byte[] _eBc(byte[] der, string label) { return ToPem(der, label); }
 		// Takes the body between the BEGIN/END lines of the label (or the first block when no such label

@@ -77,5 +77,6 @@ namespace CertificateTools {
 		public int ToInt() { return int.Parse(ToText().Trim(), CultureInfo.InvariantCulture); }
 		public int ToInt32() { return ToInt(); }
 		public long ToInt64() { return long.Parse(ToText().Trim(), CultureInfo.InvariantCulture); }
+		public long ToLong() { return ToInt64(); }
 	}
 }

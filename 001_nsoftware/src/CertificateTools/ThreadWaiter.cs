@@ -37,6 +37,7 @@ namespace CertificateTools {
 
 		public static void CopyArray(Array src, int srcOffset, Array dst, int dstOffset, int length) { Array.Copy(src, srcOffset, dst, dstOffset, length); }
 		public static void CopyBytes(Array src, int srcOffset, Array dst, int dstOffset, int length) { Array.Copy(src, srcOffset, dst, dstOffset, length); }
+		public static void Copy(Array src, int srcOffset, Array dst, int dstOffset, int length) { Array.Copy(src, srcOffset, dst, dstOffset, length); }
 		public static void _bob(Array src, int srcOffset, Array dst, int dstOffset, int length) { Array.Copy(src, srcOffset, dst, dstOffset, length); }
 
 		public static bool FileExists(string path) { return File.Exists(path); }

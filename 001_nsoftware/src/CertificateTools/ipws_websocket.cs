@@ -104,7 +104,7 @@ internal class WebSocketClient : HttpClient2 {
             readyToSendPending = true;
             SetFollowRedirects(1);
             ExecuteMethod(1);
-            int statusCode = StatusParser.ParseInt(ParseStatusCode(GetStatusLine()));
+            int statusCode = ParseInt(ParseStatusCode(GetStatusLine()));
             string description = ParseStatusDescription(GetStatusLine());
             if (statusCode == 101) {
                 // A 101 whose headers fail validation is treated as protocol error 1002. A close

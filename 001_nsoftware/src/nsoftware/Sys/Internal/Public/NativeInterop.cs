@@ -220,6 +220,8 @@ namespace nsoftware.Sys.Internal.Public
 
       public static string FormatLastError() { return new System.ComponentModel.Win32Exception(GetLastError()).Message; }
 
+      public static string FormatMessage(int code) { return new System.ComponentModel.Win32Exception(code).Message; }
+
       public static void ClearLastError() { SetLastErrorNative(0); }
 
       public static bool QueryPerformanceCounter(ref long counter) { return QueryCounter(ref counter); }
@@ -285,6 +287,13 @@ namespace nsoftware.Sys.Internal.Public
       {
          OSVERSIONINFOEXW v = Query();
          return new int[] { v.dwMajorVersion, v.dwMinorVersion, v.dwBuildNumber };
+      }
+
+      /// <summary>Major version in the high 16 bits, minor in the low 16 (6.3 gives 0x00060003).</summary>
+      public static int GetWin32NTVersion()
+      {
+         OSVERSIONINFOEXW v = Query();
+         return (v.dwMajorVersion << 16) | (v.dwMinorVersion & 0xffff);
       }
 
       public static bool IsServerOS() { return Query().wProductType != 1; } // 1 = VER_NT_WORKSTATION
@@ -720,6 +729,84 @@ namespace nsoftware.Sys.Internal.Public
             Check(NCryptDeleteKey(k, flags)); // frees the key handle
          }
          finally { NCryptFreeObject(p); }
+      }
+
+      // SCHANNEL_CRED (version 4) for the platform TLS channel.
+      [StructLayout(LayoutKind.Sequential)]
+      private struct SCHANNEL_CRED
+      {
+         public int dwVersion, cCreds;
+         public IntPtr paCred, hRootStore;
+         public int cMappers;
+         public IntPtr aphMappers;
+         public int cSupportedAlgs;
+         public IntPtr palgSupportedAlgs;
+         public int grbitEnabledProtocols, dwMinimumCipherStrength, dwMaximumCipherStrength, dwSessionLifespan, dwFlags, dwCredFormat;
+      }
+      private const int SCH_CRED_MANUAL_CRED_VALIDATION = 0x8, SCH_CRED_NO_DEFAULT_CREDS = 0x10, SCH_CRED_USE_DEFAULT_CREDS = 0x40;
+
+      /// <summary>
+      /// Schannel credentials for a client (outbound) or server (inbound) channel: the enabled
+      /// protocols, the minimum cipher strength, the cipher list (comma-separated ALG_ID names, empty
+      /// for the system's), the certificate context, if any. The peer certificate is checked by the
+      /// channel itself (manual validation); defaultCredentials lets a client pick a certificate on
+      /// its own. The provider name is kept for matching only.
+      /// </summary>
+      public static SecHandle AcquireCredentials(int protocols, bool isClient, bool verifyPeer, bool defaultCredentials, int minimumCipherStrength, string cipherSuites, string providerName, IntPtr certContext, SecHandle unused)
+      {
+         SCHANNEL_CRED cred = new SCHANNEL_CRED();
+         cred.dwVersion = 4;
+         cred.grbitEnabledProtocols = protocols;
+         cred.dwMinimumCipherStrength = minimumCipherStrength;
+         if (isClient) cred.dwFlags = SCH_CRED_MANUAL_CRED_VALIDATION | (defaultCredentials ? SCH_CRED_USE_DEFAULT_CREDS : SCH_CRED_NO_DEFAULT_CREDS);
+         System.Collections.Generic.List<int> algs = new System.Collections.Generic.List<int>();
+         foreach (string name in (cipherSuites ?? "").Split(','))
+         {
+            uint id = 0;
+            if (name.Trim().Length > 0 && TransCipherName(name, ref id)) algs.Add((int)id);
+         }
+         IntPtr certArray = IntPtr.Zero, algArray = IntPtr.Zero, credPtr = IntPtr.Zero;
+         try
+         {
+            if (certContext != IntPtr.Zero)
+            {
+               certArray = Marshal.AllocHGlobal(IntPtr.Size);
+               Marshal.WriteIntPtr(certArray, certContext);
+               cred.cCreds = 1;
+               cred.paCred = certArray;
+            }
+            if (algs.Count > 0)
+            {
+               algArray = Marshal.AllocHGlobal(4 * algs.Count);
+               Marshal.Copy(algs.ToArray(), 0, algArray, algs.Count);
+               cred.cSupportedAlgs = algs.Count;
+               cred.palgSupportedAlgs = algArray;
+            }
+            credPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SCHANNEL_CRED)));
+            Marshal.StructureToPtr(cred, credPtr, false);
+            SecHandle handle = new SecHandle();
+            long expiry;
+            int status = SecurityBase.AcquireCredentialsHandle(null, "Microsoft Unified Security Protocol Provider", isClient ? 2 : 1, IntPtr.Zero, credPtr, IntPtr.Zero, IntPtr.Zero, handle, out expiry);
+            if (status != 0) throw new NSSystemException(status);
+            return handle;
+         }
+         finally
+         {
+            if (certArray != IntPtr.Zero) Marshal.FreeHGlobal(certArray);
+            if (algArray != IntPtr.Zero) Marshal.FreeHGlobal(algArray);
+            if (credPtr != IntPtr.Zero) Marshal.FreeHGlobal(credPtr);
+         }
+      }
+
+      /// <summary>The DER encoding a CERT_CONTEXT holds (pbCertEncoded/cbCertEncoded); empty for a null context.</summary>
+      public static byte[] GetDEREncoded(IntPtr certContext)
+      {
+         if (certContext == IntPtr.Zero) return new byte[0];
+         IntPtr encoded = Marshal.ReadIntPtr(certContext, IntPtr.Size);
+         int length = Marshal.ReadInt32(certContext, 2 * IntPtr.Size);
+         byte[] der = new byte[length];
+         if (length > 0) Marshal.Copy(encoded, der, 0, length);
+         return der;
       }
 
       /// <summary>CNG algorithm identifier for a key algorithm name (RSA, DSA, ECDSA_P256…).</summary>
