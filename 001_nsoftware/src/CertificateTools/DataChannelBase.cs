@@ -84,6 +84,12 @@ namespace CertificateTools {
 		public int _L4b() { return GetRemotePort(); }
 		public void _dKF(int port) { SetRemotePort(port); }
 		public string _jle() { return GetLocalHost(); }
+		// Sets the remote host and resolves it at once (the address family decides ICMP vs ICMPv6).
+		public void _gne(string host) { SetRemoteHost(host); ResolveRemoteAddress(host); }
+		// Start of the current wait (ms) and the milliseconds per timeout unit; _q7b starts the wait.
+		protected long _zLE;
+		protected int _BlF { get { return TimeoutScale; } }
+		protected void _q7b() { _zLE = Asn1Support.ArrayUtil._Ykc(); ResetRetryInterval(); }
 		// Checks the remote host (resolving it) before a connection is started.
 		protected void _2sh() { ResolveRemoteEndPoint(); }
 		// Log level handed to the DTLS transports of the server classes; 1 as the transports' own default.
@@ -174,6 +180,7 @@ namespace CertificateTools {
 		public virtual bool IsActive() { return active; }
 		public virtual bool IsRunning() { return IsActive(); }
 		public bool _weH() { return IsActive(); }
+		public void _WXf(bool value) { SetActive(value); }
 		public virtual void SetCaptureEnabled(bool e) { SetActive(e); }
 
 		public virtual void SetActive(bool value) {
