@@ -67,6 +67,10 @@ namespace QuickBooks {
 				ret.Add(new XElement("TxnNumber", Table(type).Count + 1));
 			}
 			Fill(ret, add, type);
+			if (type == "Employee" && ret.Element("Name") == null) {
+				// An employee's name is made up of its first, middle and last names.
+				ret.Add(new XElement("Name", string.Join(" ", new[] { "FirstName", "MiddleName", "LastName" }.Select(n => (string) ret.Element(n)).Where(n => !string.IsNullOrEmpty(n)))));
+			}
 			if (!Transactions.Contains(type)) {
 				string fullName = (string) ret.Element("Name");
 				if (string.IsNullOrEmpty(fullName)) {

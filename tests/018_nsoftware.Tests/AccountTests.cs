@@ -29,6 +29,20 @@ namespace ZenviRio.Tests {
 		}
 
 		[Fact]
+		public void OnlineRequestLeavesOutFieldsTheOnlineEditionLacks() {
+			// A session ticket puts the engine on the online-edition path; offline mode only builds the request.
+			AccountRecord account = new AccountRecord(new Sink(), new object());
+			account.SetConnectionString("QBOESessionTicket=\"T-1\" ApplicationName=\"Tests\"");
+			account.SetRequestMode(1);
+			account.ImportAcctSync("Operating");
+			account.SetAccountType((int) nsoftware.ZenviRio.AccountTypeTypes.atBank);
+			account.ParseDataExt("12-34");
+			account.SendAdd();
+			Assert.Contains("<Name>Operating</Name>", account.RequestXml);
+			Assert.DoesNotContain("BankNumber", account.RequestXml);
+		}
+
+		[Fact]
 		public void AddsAClassListEntryAndFindsItByName() {
 			string company = "lists-" + Guid.NewGuid().ToString("N") + ".qbw";
 			// The engine the Qblists component creates, wired the same way.

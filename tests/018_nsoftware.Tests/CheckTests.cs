@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using App.Transactions;
 using nsoftware.ZenviRio;
 using Xunit;
@@ -104,14 +103,14 @@ namespace ZenviRio.Tests {
 			vendor.SetConnectionString(string.Format(Connection, company));
 			vendor.ImportAcctSync("Bolt Hardware");
 			vendor.SendAdd();
-			// The bill belongs to the host here (the Bill component is not in the build).
-			QuickBooks.RequestProcessor host = new QuickBooks.RequestProcessor();
-			host.OpenConnection("", "Tests");
-			string ticket = host.BeginSession(company, 0);
-			string bill = host.ProcessRequest(ticket, "<?xml version=\"1.0\"?><QBXML><QBXMLMsgsRq onError=\"stopOnError\"><BillAddRq><BillAdd><VendorRef><FullName>Bolt Hardware</FullName></VendorRef>" +
-				"<ExpenseLineAdd><AccountRef><FullName>Supplies</FullName></AccountRef><Amount>40.00</Amount></ExpenseLineAdd></BillAdd></BillAddRq></QBXMLMsgsRq></QBXML>");
-			host.EndSession(ticket);
-			string billId = System.Xml.Linq.XDocument.Parse(bill).Descendants("TxnID").First().Value;
+			// The bill, through the engine the Bill component creates.
+			BillTransaction bill = new BillTransaction(new Sink(), new object());
+			bill.SetConnectionString(string.Format(Connection, company));
+			((VendorTransaction)bill).SetVendorFullName("Bolt Hardware");
+			bill.SetTxnDate("2024-08-01");
+			new ExpenseLineList(((ExpenseTransactionBase)bill).IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "40.00" });
+			bill.SendAdd();
+			string billId = bill.SendQuery();
 
 			// The engine the Billpayment component creates, wired the same way; the bill goes through its AppliedTo list.
 			BillPaymentTransaction payment = new BillPaymentTransaction(new Sink(), new object());

@@ -7,7 +7,7 @@ namespace ZenviRio.Tests {
 		private const string Connection = "CompanyFile=\"{0}\" ApplicationName=\"Tests\"";
 
 		// The customer list belongs to the host: the customer is put into the stand-in's company directly.
-		private static void AddCustomer(string company, string name) {
+		internal static void AddCustomer(string company, string name) {
 			QuickBooks.RequestProcessor host = new QuickBooks.RequestProcessor();
 			host.OpenConnection("", "Tests");
 			string ticket = host.BeginSession(company, 0);

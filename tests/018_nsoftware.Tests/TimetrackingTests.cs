@@ -24,7 +24,7 @@ namespace ZenviRio.Tests {
 			TimeTrackingTransaction entry = NewEntry(company);
 			entry.SetTransactionDate("2026-12-13");
 			entry.SetEmployeeName("Eve Hart");
-			entry.SetDuration("PT2H30M");
+			entry.SetDuration("150");
 			entry.SetNotes("Site visit");
 			entry.SendAdd();
 

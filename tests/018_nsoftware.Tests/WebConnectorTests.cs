@@ -147,6 +147,18 @@ namespace ZenviRio.Tests {
 			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Qblists());
 			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Vendorcredit());
 			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Statementcharge());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Invoice());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Estimate());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Employee());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Deposit());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Objsearch());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Item());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Purchaseorder());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Pricelevel());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Adjustinventory());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Bill());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Salesreceipt());
+			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Lineitemgroups("ANY-RUNTIME-KEY"));
 			// Its provider reads the key from a RuntimeLicense resource, which the assembly does not carry.
 			Assert.Throws<System.Resources.MissingManifestResourceException>(() => new nsoftware.ZenviRio.Billpayment());
 			Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.ZenviRio.Qbobject("ANY-RUNTIME-KEY"));

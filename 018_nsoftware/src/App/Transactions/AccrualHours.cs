@@ -30,10 +30,10 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 		accrualStartDate = new DateField((object) null, "", "AccrualStartDate", "AccrualStartDate", 1, 1, 2);
 		// Accrual period values run 0 to 3, matching the limit of 3 given when it was created; 0
 		// is paired with an empty name.
-		accrualPeriod.L("", 0);
-		accrualPeriod.L("BeginningOfYear", 1);
-		accrualPeriod.L("EveryHourOnPaycheck", 2);
-		accrualPeriod.L("EveryPaycheck", 3);
+		accrualPeriod.SetValueName("", 0);
+		accrualPeriod.SetValueName("BeginningOfYear", 1);
+		accrualPeriod.SetValueName("EveryHourOnPaycheck", 2);
+		accrualPeriod.SetValueName("EveryPaycheck", 3);
 		hoursUsed.SetRequiredVersion("5.0");
 		accrualStartDate.SetRequiredVersion("5.0");
 		// ChildCount is fixed at 7 and indexes 0 to 6 must all be filled.
@@ -53,7 +53,7 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 	}
 
 	public string Flag() {
-		return accrualStartDate.f();
+		return accrualStartDate.GetText();
 	}
 
 	public string GetHoursAccrued() {
@@ -77,27 +77,27 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 	}
 
 	public void SetAccrualPeriod(int d) {
-		accrualPeriod.Tr(d);
+		accrualPeriod.IncludeAndSet(d);
 	}
 
 	public void SetOptionalVersion(string d) {
-		accrualStartDate.TE(d);
+		accrualStartDate.AssignValue(d);
 	}
 
 	public void SetHoursAccrued(string d) {
-		hoursAccrued.a(d);
+		hoursAccrued.SetHoursMinutes(d);
 	}
 
 	public void SetHoursAvailable(string d) {
-		hoursAvailable.a(d);
+		hoursAvailable.SetHoursMinutes(d);
 	}
 
 	public void SetCachedValue(string d) {
-		maximumHours.a(d);
+		maximumHours.SetHoursMinutes(d);
 	}
 
 	public void SetMinVersion(string d) {
-		hoursUsed.a(d);
+		hoursUsed.SetHoursMinutes(d);
 	}
 
 	/// <summary>
@@ -106,7 +106,7 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 	/// </summary>
 	public void SetIsResettingEachYear(bool d) {
 		if(d || !(resettingEachYear.GetDefaultMode()==d))
-			resettingEachYear.V(d);
+			resettingEachYear.SetFlag(d);
 	}
 
 	internal bool IsEmpty2 = false;

@@ -80,19 +80,19 @@ removeSerialNumber.SetRequiredVersion("11.0");
 serialNumberAddedOrRemoved.SetRequiredVersion("11.0");
 }
 public string GetDateValue() {
-return itemRef.GetRefId();
+return itemRef.GetListId();
 }
 public string OwnerAllowsEdit() {
-return itemRef.GetRefName();
+return itemRef.GetFullName();
 }
 public string OwnerAllowsRead() {
-return inventorySiteLocationRef.GetRefId();
+return inventorySiteLocationRef.GetListId();
 }
 public string Flag() {
-return inventorySiteLocationRef.GetRefName();
+return inventorySiteLocationRef.GetFullName();
 }
 public string ClearPending() {
-return quantityDifference.GetNumber();
+return quantityDifference.GetRate();
 }
 public string GetValueDifference() {
 return valueDifference.GetOwner();
@@ -101,7 +101,7 @@ public string GetNewValue() {
 return newValue.GetOwner();
 }
 public string GetOwner() {
-return newQuantity.GetNumber();
+return newQuantity.GetRate();
 }
 public string GetReturnMode() {
 return lotNumber.GetText();
@@ -118,25 +118,25 @@ value) {
 itemRef.SetIncludeMode(value);
 }
 public void SetItemListId(string value) {
-itemRef.SetRefName(value);
+itemRef.b(value);
 }
 public void SetRequiredVersion(string value) {
 inventorySiteLocationRef.SetIncludeMode(value);
 }
 public void SetIncludeMode(string value) {
-inventorySiteLocationRef.SetRefName(value);
+inventorySiteLocationRef.b(value);
 }
 public void SetAlternateValue(string value) {
-lotNumber.Assign(value);
+lotNumber.AssignValue(value);
 }
 public void SetAddSerialNumber(string value) {
-addSerialNumber.Assign(value);
+addSerialNumber.AssignValue(value);
 }
 public void SetDateValue(string value) {
-removeSerialNumber.Assign(value);
+removeSerialNumber.AssignValue(value);
 }
 public void SetSerialNumber(string value) {
-serialNumber.Assign(value);
+serialNumber.AssignValue(value);
 }
 public void SetCachedValue(string value) {
 valueDifference.SetText(value);
@@ -146,8 +146,8 @@ valueDifference.SetText(value);
 /// reaches the request.
 /// </summary>
 public void SetQuantityDifference(string value) {
-newQuantity.SetNumber("");
-quantityDifference.SetNumber(value);
+newQuantity.AssignRate("");
+quantityDifference.AssignRate(value);
 }
 /// <summary>
 /// NewValue and ValueDifference are likewise exclusive; this setter blanks the difference before
@@ -158,8 +158,8 @@ valueDifference.SetText("");
 newValue.SetText(value);
 }
 public void SetNewQuantity(string value) {
-quantityDifference.SetNumber("");
-newQuantity.SetNumber(value);
+quantityDifference.AssignRate("");
+newQuantity.AssignRate(value);
 }
 internal override string BuildXml() {
 XmlBuilder builder = new XmlBuilder();

@@ -75,9 +75,9 @@ namespace App.Transactions
     public BillTransaction(object events, object owner) :
         base(owner)
     {
-      if ((events is ZU))
+      if ((events is IDataReceiver))
       {
-        Events = ((ZU)(events));
+        Events = ((IDataReceiver)(events));
       }
 
       ResetState();
@@ -93,17 +93,17 @@ namespace App.Transactions
     
     public string IsBuildingRequest()
     {
-      return DueDate.f();
+      return DueDate.GetText();
     }
     
     public string IsClearingItemLines()
     {
-      return Terms.t();
+      return Terms.GetListId();
     }
     
     public string TermsListId()
     {
-      return Terms.n();
+      return Terms.GetFullName();
     }
     
     public bool AddCloseXml()
@@ -113,7 +113,7 @@ namespace App.Transactions
     
     public string AddOpenXml()
     {
-      return LinkToTxnId.f();
+      return LinkToTxnId.GetText();
     }
     
     public NativeList GetRequestXml2()
@@ -123,7 +123,7 @@ namespace App.Transactions
     
     public void NoOp(string value)
     {
-      DueDate.Q(value);
+      DueDate.AssignValue(value);
     }
     
     public void ProcessResponse(string value)
@@ -138,7 +138,7 @@ namespace App.Transactions
     
     public void SetLinkToTxnId(string value)
     {
-      LinkToTxnId.Q(value);
+      LinkToTxnId.AssignValue(value);
     }
   }
 }

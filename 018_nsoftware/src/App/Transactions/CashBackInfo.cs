@@ -41,28 +41,28 @@ internal sealed class CashBackInfo : CompositeField {
 
 
   public string ClearPending() {
-    return account.t();
+    return account.GetListId();
   }
 
 
 
 
   public string GetAccountFullName() {
-    return account.n();
+    return account.GetFullName();
   }
 
 
 
 
   public string Flag() {
-    return lineId.f();
+    return lineId.GetText();
   }
 
 
 
 
   public string GetMemo() {
-    return memo.f();
+    return memo.GetText();
   }
 
 
@@ -90,14 +90,14 @@ internal sealed class CashBackInfo : CompositeField {
 
 
   public void SetMemo(string d) {
-    memo.Q(d);
+    memo.AssignValue(d);
   }
 
 
 
 
   public void SetAmount(string d) {
-    amount.G(d);
+    amount.ParseAmount(d);
   }
 
 

@@ -38,5 +38,8 @@ namespace App.Transactions {
 			if (data == null) return null;
 			return System.Text.Encoding.GetEncoding(string.IsNullOrEmpty(charset) ? "UTF-8" : charset).GetString(data);
 		}
+
+		public static string BytesToString(byte[] data, string charset) { return G(data, charset); }
+		public static string Decode(byte[] data, string charset) { return G(data, charset); }
 	}
 }

@@ -100,6 +100,14 @@ namespace App.Transactions {
 		public static bool IsLicensedAtRuntime() { return false; }
 		public static bool IsLicenseBypassed() { return false; }
 		public static bool IsRuntimeLicensed() { return false; }
+		public static bool IsLicensePreverified() { return false; }
+		public static bool IsAlternateRuntime() { return false; }
+		public static bool IsLicenseVerified() { return false; }
+		/// <summary>Callers skip the key check when this is false, so it is true: the check always runs.</summary>
+		public static bool IsMono() { return true; }
+		/// <summary>Callers skip the key check when this is false, so it is true: a licence is always required.</summary>
+		public static bool IsLicensingRequired() { return true; }
+		public static bool IsLicenseRequired() { return true; }
 		public abstract string GetCharset();
 		public abstract void SetSyncRoot(object value);
 		public abstract string Config(string setting);

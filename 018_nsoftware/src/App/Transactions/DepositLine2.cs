@@ -100,8 +100,8 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	/// </summary>
 	internal override void SetValue(string d) {
 		base.SetValue(d);
-		overrideMemo.SetValue(memo.f());
-		overrideCheckNumber.SetValue(checkNumber.f());
+		overrideMemo.SetValue(memo.GetText());
+		overrideCheckNumber.SetValue(checkNumber.GetText());
 		overrideClassRef.SetValue(classRef.GetFormattedValue());
 	}
 
@@ -126,16 +126,16 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	/// built.
 	/// </summary>
 	public void SetMemo(string d) {
-		memo.Q(d);
-		overrideMemo.Q(d);
+		memo.AssignValue(d);
+		overrideMemo.AssignValue(d);
 	}
 
 	/// <summary>
 	/// Check number is written to both the plain and the override field, as with the memo.
 	/// </summary>
 	public void SetCheckNumber(string d) {
-		checkNumber.Q(d);
-		overrideCheckNumber.Q(d);
+		checkNumber.AssignValue(d);
+		overrideCheckNumber.AssignValue(d);
 	}
 
 	public void SetPaymentMethodId(string d) {
@@ -161,63 +161,63 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public void SetAlternateValue(string d) {
-		amount.G(d);
+		amount.ParseAmount(d);
 	}
 
 	public void SetOptionalVersion(string d) {
-		paymentTxnId.Q(d);
+		paymentTxnId.AssignValue(d);
 	}
 
 	public void SetPaymentTxnLineId(string d) {
-		paymentTxnLineId.Q(d);
+		paymentTxnLineId.AssignValue(d);
 	}
 
 	public string Subscriptions() {
-		return txnType.f();
+		return txnType.GetText();
 	}
 
 	public string GetDateValue() {
-		return txnId.f();
+		return txnId.GetText();
 	}
 
 	public string BuildAddOrMod() {
-		return entity.t();
+		return entity.GetListId();
 	}
 
 	public string GetEntityName() {
-		return entity.n();
+		return entity.GetFullName();
 	}
 
 	public string GetAccountId() {
-		return account.t();
+		return account.GetListId();
 	}
 
 	public string OwnerAllowsWrite() {
-		return account.n();
+		return account.GetFullName();
 	}
 
 	public string OwnerAllowsEdit() {
-		return memo.f();
+		return memo.GetText();
 	}
 
 	public string GetCheckNumber() {
-		return checkNumber.f();
+		return checkNumber.GetText();
 	}
 
 	public string IsPending() {
-		return paymentMethod.t();
+		return paymentMethod.GetListId();
 	}
 
 	public string GetReturnMode() {
-		return paymentMethod.n();
+		return paymentMethod.GetFullName();
 	}
 
 	public string GetClassId() {
-		return classRef.t();
+		return classRef.GetListId();
 	}
 
 	public string GetClassName() {
-		return classRef.n();
+		return classRef.GetFullName();
 	}
 
 	public string GetAmount() {
@@ -225,11 +225,11 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public string GetPaymentTxnId() {
-		return paymentTxnId.f();
+		return paymentTxnId.GetText();
 	}
 
 	public string GetPaymentTxnLineId() {
-		return paymentTxnLineId.f();
+		return paymentTxnLineId.GetText();
 	}
 
 	private TextField txnType;

@@ -24,8 +24,8 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public DepositRecord(object aa, object ab) : base(ab) {
-    if (aa is DepositSession)
-      base.Events = (DepositSession) aa;
+    if (aa is IDataReceiver)
+      base.Events = (IDataReceiver) aa;
     ResetState();
   }
 
@@ -90,21 +90,21 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public string AddCloseXml() {
-    return txnId.f();
+    return txnId.GetText();
   }
 
 
 
 
   public string GetConnectionString() {
-    return memo.f();
+    return memo.GetText();
   }
 
 
 
 
   public string IsEnforceMaxLength() {
-    return txnDate.f();
+    return txnDate.GetText();
   }
 
 
@@ -118,14 +118,14 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public string AddOpenXml() {
-    return depositToAccount.n();
+    return depositToAccount.GetFullName();
   }
 
 
 
 
   public string GetDepositToAccountListId() {
-    return depositToAccount.t();
+    return depositToAccount.GetListId();
   }
 
 
@@ -174,14 +174,14 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public void SetTxnDate(string aa) {
-    txnDate.Q(aa);
+    txnDate.AssignValue(aa);
   }
 
 
 
 
   public void SetMemo(string aa) {
-    memo.Q(aa);
+    memo.AssignValue(aa);
   }
 
 

@@ -63,32 +63,32 @@ internal sealed class Earnings : AddModField, System.ICloneable {
 	/// Setting the rate clears the rate percent first, so at most one of the two holds a value.
 	/// </summary>
 	public void GetChildValue(string d) {
-		RatePercent.s("");
-		Rate.s(d);
+		RatePercent.AssignRate("");
+		Rate.AssignRate(d);
 	}
 
 	/// <summary>
 	/// The reverse of the rate setter: the rate is cleared and the percent is set.
 	/// </summary>
 	public void SetMinVersion(string d) {
-		Rate.s("");
-		RatePercent.s(d);
+		Rate.AssignRate("");
+		RatePercent.AssignRate(d);
 	}
 
 	public string ClearPending() {
-		return PayrollItemWage.n();
+		return PayrollItemWage.GetFullName();
 	}
 
 	public string GetPayrollItemWageId() {
-		return PayrollItemWage.t();
+		return PayrollItemWage.GetListId();
 	}
 
 	public string Flag() {
-		return Rate.j();
+		return Rate.GetRate();
 	}
 
 	public string GetRatePercent() {
-		return RatePercent.j();
+		return RatePercent.GetRate();
 	}
 
 	internal ReferenceField PayrollItemWage;

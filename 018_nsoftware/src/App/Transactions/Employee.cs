@@ -52,8 +52,8 @@ internal sealed class Employee : ListQueryBase {
 		// only sent at 12.0 or above.
 		IsActive.SetOptionalVersion("3.0");
 		HiredDate.SetOptionalVersion("5.0");
-		HiredDate.G(false);
-		Address.f(true);
+		HiredDate.SetEmitEmpty(false);
+		Address.SetRestricted(true);
 		Mobile.SetRequiredVersion("2.1");
 		Pager.SetRequiredVersion("2.1");
 		PagerPin.SetRequiredVersion("2.1");
@@ -65,13 +65,13 @@ internal sealed class Employee : ListQueryBase {
 		Ssn.SetIncludeMode("SIN");
 		Ssn.SetAlternateValue("NiNumber");
 		Gender.SetAlternateValue("Sex");
-		EmployeeType.L("Regular", 1);
-		EmployeeType.L("Officer", 2);
-		EmployeeType.L("Statutory", 3);
-		EmployeeType.L("Owner", 4);
+		EmployeeType.SetValueName("Regular", 1);
+		EmployeeType.SetValueName("Officer", 2);
+		EmployeeType.SetValueName("Statutory", 3);
+		EmployeeType.SetValueName("Owner", 4);
 
-		Gender.L("Male", 1);
-		Gender.L("Female", 2);
+		Gender.SetValueName("Male", 1);
+		Gender.SetValueName("Female", 2);
 
 		Fields[0] = ListId;
 		Fields[1] = TimeCreated;
@@ -110,14 +110,14 @@ internal sealed class Employee : ListQueryBase {
 	/// Events is set only when aa is an OwnerContext; otherwise it stays as the base class left it.
 	/// </summary>
 	public Employee(object aa, object ab) : base(ab) {
-		if (aa is OwnerContext) {
-			this.Events = (OwnerContext) aa;
+		if (aa is IDataReceiver) {
+			this.Events = (IDataReceiver) aa;
 		}
 		ResetState();
 	}
 
 	public string ThrowHttpUnavailable() {
-		return ListId.f();
+		return ListId.GetText();
 	}
 
 	public bool ModCloseXml() {
@@ -125,11 +125,11 @@ internal sealed class Employee : ListQueryBase {
 	}
 
 	public void IsSslEnabled(bool aa) {
-		IsActive.U(aa);
+		IsActive.SetFlag(aa);
 	}
 
 	public string GetNotes() {
-		return Notes.f();
+		return Notes.GetText();
 	}
 
 	public string GetRootElementName() {
@@ -137,27 +137,27 @@ internal sealed class Employee : ListQueryBase {
 	}
 
 	public string AddOpenXml() {
-		return JobTitle.f();
+		return JobTitle.GetText();
 	}
 
 	public string AddCloseXml() {
-		return Address.hK();
+		return Address.GetAddressXml();
 	}
 
 	public string GetDocumentText() {
-		return Phone.f();
+		return Phone.GetText();
 	}
 
 	public string ParseConnectionString() {
-		return AltPhone.f();
+		return AltPhone.GetText();
 	}
 
 	public string HasAuthenticationTicket() {
-		return Ssn.f();
+		return Ssn.GetText();
 	}
 
 	public string GetConnectionString() {
-		return Email.f();
+		return Email.GetText();
 	}
 
 	public int GetResponseXml() {
@@ -169,19 +169,19 @@ internal sealed class Employee : ListQueryBase {
 	}
 
 	public string GetQbxmlVersion() {
-		return HiredDate.f();
+		return HiredDate.GetText();
 	}
 
 	public string GetReleasedDate() {
-		return ReleasedDate.f();
+		return ReleasedDate.GetText();
 	}
 
 	public string GetAccountNumber() {
-		return AccountNumber.f();
+		return AccountNumber.GetText();
 	}
 
 	public void ProcessResponse(string aa) {
-		Notes.TE(aa);
+		Notes.AssignValue(aa);
 	}
 
 	public void IsQbxmlVersionAtLeast(string aa) {
@@ -189,50 +189,50 @@ internal sealed class Employee : ListQueryBase {
 	}
 
 	public void SetJobTitle(string aa) {
-		JobTitle.Q(aa);
+		JobTitle.AssignValue(aa);
 	}
 
 	public void IsVersionSupported(string aa) {
-		Address.rv(aa);
+		Address.SetAddress(aa);
 	}
 
 	public void SetPhone(string aa) {
-		Phone.Q(aa);
+		Phone.AssignValue(aa);
 	}
 
 	/// <summary>
 	/// This setter writes AltPhone, not Mobile.
 	/// </summary>
 	public void SetMobile(string aa) {
-		AltPhone.Q(aa);
+		AltPhone.AssignValue(aa);
 	}
 
 	public void SetSsn(string aa) {
-		Ssn.Q(aa);
+		Ssn.AssignValue(aa);
 	}
 
 	public void SetEmail(string aa) {
-		Email.Q(aa);
+		Email.AssignValue(aa);
 	}
 
 	public void SetEmployeeType(int aa) {
-		EmployeeType.Tr(aa);
+		EmployeeType.IncludeAndSet(aa);
 	}
 
 	public void SetGender(int aa) {
-		Gender.Tr(aa);
+		Gender.IncludeAndSet(aa);
 	}
 
 	public void SetHiredDate(string aa) {
-		HiredDate.Q(aa);
+		HiredDate.AssignValue(aa);
 	}
 
 	public void SetReleasedDate(string aa) {
-		ReleasedDate.Q(aa);
+		ReleasedDate.AssignValue(aa);
 	}
 
 	public void SetAccountNumber(string aa) {
-		AccountNumber.Q(aa);
+		AccountNumber.AssignValue(aa);
 	}
 
 	public int GetPayPeriod() {
@@ -368,7 +368,7 @@ internal sealed class Employee : ListQueryBase {
 	/// base call.
 	/// </summary>
 	protected override internal string BuildRequestBody(int aa) {
-		Address.P(base.HasAuthenticationTicket());
+		Address.SetLine3Allowed(base.HasAuthenticationTicket());
 		return base.BuildRequestBody(aa);
 	}
 

@@ -113,7 +113,7 @@ namespace App.Transactions
 
 		public void ProcessResponse(string s)
 		{
-			Quantity.P(s);
+			Quantity.IncludeAndSet(s);
 		}
 
 		public void ImportAcctSync(string s)
@@ -176,17 +176,17 @@ namespace App.Transactions
 
 		public string IsDebugTrace()
 		{
-			return ItemGroupRef.t();
+			return ItemGroupRef.GetListId();
 		}
 
 		public string IsQbposMode()
 		{
-			return ItemGroupRef.n();
+			return ItemGroupRef.GetFullName();
 		}
 
 		public string GetQuantity()
 		{
-			return Quantity.j();
+			return Quantity.GetRate();
 		}
 
 		public string ParseConnectionString()

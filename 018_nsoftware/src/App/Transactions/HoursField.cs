@@ -22,8 +22,9 @@ namespace App.Transactions {
 				hasValue = false;
 				this.number = 0;
 			} else {
-				// A plain integer is taken as minutes, and in that case hasValue is not set.
+				// A plain integer is taken as minutes.
 				parsed = int.TryParse(newValue, out this.number);
+				hasValue = parsed;
 				if (!parsed) {
 					try {
 						newValue = newValue.Trim();

@@ -18,7 +18,7 @@ internal override string ObjectName() {
 return "InventoryAdjustment";
 }
 public InventoryAdjustment(object request, object owner) : base(owner) {
-if (request is RequestMessage) Events = (RequestMessage)request;
+if (request is IDataReceiver) Events = (IDataReceiver)request;
 ResetState();
 }
 protected internal override void ResetState() {
@@ -79,22 +79,22 @@ public string ParseConnectionString() {
 return txnId.GetText();
 }
 public string GetMessageFooter() {
-return accountRef.GetRefName();
+return accountRef.GetFullName();
 }
 public string IsBuildingRequest() {
-return accountRef.GetRefId();
+return accountRef.GetListId();
 }
 public string GetClassFullName() {
-return classRef.GetRefId();
+return classRef.GetListId();
 }
 public string GetClassListId() {
-return classRef.GetRefName();
+return classRef.GetFullName();
 }
 public string GetDocumentText() {
-return customerRef.GetRefName();
+return customerRef.GetFullName();
 }
 public string GetRequestMode() {
-return customerRef.GetRefId();
+return customerRef.GetListId();
 }
 public string GetRootElementName() {
 return memo.GetText();
@@ -106,7 +106,7 @@ public string GetResponseXml() {
 return txnDate.GetText();
 }
 public void StripEnvelope(string value) {
-accountRef.SetRefName(value);
+accountRef.b(value);
 }
 public void SetAccountFullName(string value) {
 accountRef.SetIncludeMode(value);
@@ -116,24 +116,24 @@ public void NoOp(string value)
 classRef.SetIncludeMode(value);
 }
 public void SetClassListId(string value) {
-classRef.SetRefName(value);
+classRef.b(value);
 }
 public void SetCustomerListId(string value)
 {
-customerRef.SetRefName(value);
+customerRef.b(value);
 }
 public void FindFieldIndex(string value) {
 customerRef.SetIncludeMode(value);
 }
 public void ParseDataExt(string value)
 {
-refNumber.SetText(value);
+refNumber.AssignValue(value);
 }
 public void SetTxnDate(string value) {
-txnDate.SetText(value);
+txnDate.AssignValue(value);
 }
 public void SetMemo(string value) {
-memo.SetText(value);
+memo.AssignValue(value);
 }
 /// <summary>
 /// -1 signals that this operation has no parent field slot.
@@ -197,13 +197,13 @@ return "";
 return ((AdjustmentLine)adjustmentLines.GetLines().GetItem(setting.GetIndex())).GetSerialNumberAddedOrRemoved();
 } else if (setting.IsProperty("InventorySiteName"))
 {
-if (setting.IsGetter()) return inventorySiteRef.GetRefName();
+if (setting.IsGetter()) return inventorySiteRef.GetFullName();
 else {
-inventorySiteRef.SetRefName(setting.GetValue());
+inventorySiteRef.b(setting.GetValue());
 return "";
 }
 } else if (setting.IsProperty("InventorySiteId")) {
-if (setting.IsGetter()) return inventorySiteRef.GetRefId();
+if (setting.IsGetter()) return inventorySiteRef.GetListId();
 else {
 inventorySiteRef.SetIncludeMode(setting.GetValue()
 );

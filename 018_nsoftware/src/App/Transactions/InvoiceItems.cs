@@ -384,11 +384,11 @@ internal sealed class SalesReceipt:SalesDocument {
 		ResetState();
 	}
 	public string IsBuildingRequest() {return TotalAmount.GetOwner();}	
-	public string GetShipMethodName() {return DepositToAccount.GetListId();}	
-	public string ModCloseXml() {return DepositToAccount.GetFullName();}	
+	public string GetShipMethodName() {return DepositToAccount.GetFullName();}	
+	public string ModCloseXml() {return DepositToAccount.GetListId();}	
 	public string IsDebugTrace() {return CheckNumber.GetText();}	
-	public string GetRequestMode() {return PaymentMethod.GetListId();}	
-	public string GetMemo() {return PaymentMethod.GetFullName();}	
+	public string GetRequestMode() {return PaymentMethod.GetFullName();}	
+	public string GetMemo() {return PaymentMethod.GetListId();}	
 	public bool GetMessageFooter() {return IsPending2.GetDefaultMode();}	
 	public string GetDocumentText() {return CreditCardTxn.GetFormattedValue();}	
 	// accessor methods for specific SalesReceipt fields

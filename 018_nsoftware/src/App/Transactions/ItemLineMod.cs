@@ -87,7 +87,7 @@ namespace App.Transactions
 
         public void SetIsManuallyClosed(int newVal)
         {
-            isManuallyClosed.f(newVal);
+            isManuallyClosed.SetState(newVal);
         }
 	}//class
 }

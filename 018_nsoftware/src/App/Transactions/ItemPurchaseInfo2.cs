@@ -42,52 +42,52 @@ namespace App.Transactions
 
 		public string GetPurchaseDate()
 		{
-			return PurchaseDate.f();
+			return PurchaseDate.GetText();
 		}
 
 		public string GetPurchaseDescription()
 		{
-			return PurchaseDescription.f();
+			return PurchaseDescription.GetText();
 		}
 
 		public string GetAssetAccountListId()
 		{
-			return PurchaseAssetAccount.t();
+			return PurchaseAssetAccount.GetListId();
 		}
 
 		public string GetAssetAccountFullName()
 		{
-			return PurchaseAssetAccount.n();
+			return PurchaseAssetAccount.GetFullName();
 		}
 
 		public string GetCogsAccountListId()
 		{
-			return PurchaseCogsAccount.t();
+			return PurchaseCogsAccount.GetListId();
 		}
 
 		public string GetCogsAccountFullName()
 		{
-			return PurchaseCogsAccount.n();
+			return PurchaseCogsAccount.GetFullName();
 		}
 
 		public string GetExpenseAccountListId()
 		{
-			return PurchaseExpenseAccount.t();
+			return PurchaseExpenseAccount.GetListId();
 		}
 
 		public string GetExpenseAccountFullName()
 		{
-			return PurchaseExpenseAccount.n();
+			return PurchaseExpenseAccount.GetFullName();
 		}
 
 		public string GetVendorListId()
 		{
-			return PurchasePreferredVendor.t();
+			return PurchasePreferredVendor.GetListId();
 		}
 
 		public string GetVendorFullName()
 		{
-			return PurchasePreferredVendor.n();
+			return PurchasePreferredVendor.GetFullName();
 		}
 
 		public void SetAssetAccountFullName(string s)

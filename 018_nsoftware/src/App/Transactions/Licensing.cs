@@ -16,6 +16,9 @@ namespace App.Transactions {
 		public static void CheckRuntimeKey(int product, Type type, string key) { ValidateKey(product, type, key); }
 		public static void ValidateRuntimeKey(int product, Type type, string key) { ValidateKey(product, type, key); }
 		public static void UpdateLicense(int product, Type type, string key) { ValidateKey(product, type, key); }
+		public static void VerifyRTKType(int product, Type type, string key) { ValidateKey(product, type, key); }
+		public static void ValidateRuntimeLicense(int product, Type type, string key) { ValidateKey(product, type, key); }
+		public static void CheckRuntimeLicense(int product, Type type, string key) { ValidateKey(product, type, key); }
 
 		/// <summary>Derives a runtime key from the installed licence; none is installed.</summary>
 		public static string GenerateKey(int product, Type type, ref int status) {
@@ -27,6 +30,10 @@ namespace App.Transactions {
 		public static string GetRuntimeKey(int product, Type type, ref int status) { return GenerateKey(product, type, ref status); }
 		public static string GenerateRuntimeKey(int product, Type type, ref int status) { return GenerateKey(product, type, ref status); }
 		public static string GetLicenseKey(int product, Type type, ref int status) { return GenerateKey(product, type, ref status); }
+		public static string GetKey(int product, Type type, ref int status) { return GenerateKey(product, type, ref status); }
+		public static string ReadKey(int product, Type type, ref int status) { return GenerateKey(product, type, ref status); }
+		public static string GetRTKey(int product, Type type, ref int status) { return GenerateKey(product, type, ref status); }
+		public static string DeriveRuntimeKey(int product, Type type, ref int status) { return GenerateKey(product, type, ref status); }
 	}
 
 	/// <summary>

@@ -35,19 +35,19 @@ internal sealed class PayrollInfo : CompositeField {
 		UseTimeDataToCreatePaychecks.SetRequiredVersion("3.0");
 		// Enum values NotSet 0, UseTimeData 1, DoNotUseTimeData 2; the last constructor argument
 		// of 2 matches the highest value.
-		UseTimeDataToCreatePaychecks.L("NotSet", 0);
-		UseTimeDataToCreatePaychecks.L("UseTimeData", 1);
-		UseTimeDataToCreatePaychecks.L("DoNotUseTimeData", 2);
+		UseTimeDataToCreatePaychecks.SetValueName("NotSet", 0);
+		UseTimeDataToCreatePaychecks.SetValueName("UseTimeData", 1);
+		UseTimeDataToCreatePaychecks.SetValueName("DoNotUseTimeData", 2);
 		// PayPeriod runs from NotSet 0 to Yearly 7, matching the limit of 7 given when it was
 		// created.
-		PayPeriod.L("NotSet", 0);
-		PayPeriod.L("Daily", 1);
-		PayPeriod.L("Weekly", 2);
-		PayPeriod.L("Biweekly", 3);
-		PayPeriod.L("Semimonthly", 4);
-		PayPeriod.L("Monthly", 5);
-		PayPeriod.L("Quarterly", 6);
-		PayPeriod.L("Yearly", 7);
+		PayPeriod.SetValueName("NotSet", 0);
+		PayPeriod.SetValueName("Daily", 1);
+		PayPeriod.SetValueName("Weekly", 2);
+		PayPeriod.SetValueName("Biweekly", 3);
+		PayPeriod.SetValueName("Semimonthly", 4);
+		PayPeriod.SetValueName("Monthly", 5);
+		PayPeriod.SetValueName("Quarterly", 6);
+		PayPeriod.SetValueName("Yearly", 7);
 	}
 
 	/// <summary>
@@ -71,11 +71,11 @@ internal sealed class PayrollInfo : CompositeField {
 	}
 
 	internal string GetPayrollClassId() {
-		return PayrollClass.t();
+		return PayrollClass.GetListId();
 	}
 
 	internal string GetPayrollClassName() {
-		return PayrollClass.n();
+		return PayrollClass.GetFullName();
 	}
 
 	internal int GetUseTimeData() {
@@ -87,7 +87,7 @@ internal sealed class PayrollInfo : CompositeField {
 	}
 
 	internal void SetPayPeriod(int d) {
-		PayPeriod.Tr(d);
+		PayPeriod.IncludeAndSet(d);
 	}
 
 	internal void SetName(string d) {
@@ -103,14 +103,14 @@ internal sealed class PayrollInfo : CompositeField {
 	/// included.
 	/// </summary>
 	internal void SetUseTimeData(int d) {
-		UseTimeDataToCreatePaychecks.Tr(d);
-		IsUsingTimeDataToCreatePaychecks.f(d);
+		UseTimeDataToCreatePaychecks.IncludeAndSet(d);
+		IsUsingTimeDataToCreatePaychecks.SetState(d);
 		if(d==0)
 			IsUsingTimeDataToCreatePaychecks.SetIncluded(false);
 	}
 
 	internal void SetClearEarnings(bool d) {
-		ClearEarnings.V(d);
+		ClearEarnings.SetFlag(d);
 	}
 
 	public bool IsPending() {

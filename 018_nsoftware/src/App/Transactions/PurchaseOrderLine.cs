@@ -64,7 +64,7 @@ namespace App.Transactions {
 
     public string ClearPending()
     {
-      return manufacturerPartNumber.f();
+      return manufacturerPartNumber.GetText();
     }
 
     public int GetInventorySiteName()
@@ -74,7 +74,7 @@ namespace App.Transactions {
 
     public string Flag()
     {
-    return receivedQuantity.j();
+    return receivedQuantity.GetRate();
     }
 
     public bool GetInventorySiteLocationName()
@@ -90,13 +90,13 @@ namespace App.Transactions {
     {
     // Each setter checks that the line can be edited before it changes a field.
     EnsureEditable();
-    manufacturerPartNumber.Q(value);
+    manufacturerPartNumber.AssignValue(value);
     }
 
     public void SetManualCloseFlag(int value)
     {
     EnsureEditable();
-    manuallyClosed.f(value);
+    manuallyClosed.SetState(value);
     }
 	}
 }

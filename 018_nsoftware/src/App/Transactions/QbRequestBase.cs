@@ -162,9 +162,9 @@ namespace App.Transactions {
 			this.OnBeforeBuild(aa);
 			for (int i = 0; i < this.FieldCount; i++) {
 				if (this.Fields[i] != null) { 
-					// With an authentication ticket only flagged fields are emitted; without one
-					// pending fields are left out.
-					if ((this.HasAuthenticationTicket() && !this.Fields[i].IsFlagged()) || (!this.HasAuthenticationTicket() && this.Fields[i].IsPending())) {
+					// With an authentication ticket flagged fields (those the online edition lacks)
+					// are left out; without one pending fields are left out.
+					if ((this.HasAuthenticationTicket() && this.Fields[i].IsFlagged()) || (!this.HasAuthenticationTicket() && this.Fields[i].IsPending())) {
 						continue;
 					}
 					// On a modify with a ticket, locked fields are left out even when they are

@@ -19,5 +19,7 @@ namespace App.Transactions {
 		}
 
 		protected object EditAboutValue(int product, ITypeDescriptorContext context, IServiceProvider provider, object value) { return p(product, context, provider, value); }
+		protected object EditLicenseValue(int product, ITypeDescriptorContext context, IServiceProvider provider, object value) { return p(product, context, provider, value); }
+		protected object EditValue(int product, ITypeDescriptorContext context, IServiceProvider provider, object value) { return p(product, context, provider, value); }
 	}
 }

@@ -1,7 +1,6 @@
 // Written from the Account component, which names these types (absent from the part): its
 // event args (filled by its Fire* methods, as the other components' args are), its account-type and
-// request-mode enums, its About editor (product 74, as its licence calls give), its events interface
-// and its exception.
+// request-mode enums, its events interface and its exception. (Its About editor is in ZenviRio.cs.)
 using System;
 
 namespace nsoftware.ZenviRio {
@@ -53,12 +52,6 @@ namespace nsoftware.ZenviRio {
 		atNotSet, atAccountsPayable, atAccountsReceivable, atBank, atCostOfGoodsSold, atCreditCard, atEquity, atExpense, atFixedAsset,
 		atIncome, atLongTermLiability, atOtherAsset, atOtherCurrentAsset, atOtherCurrentLiability, atOtherExpense, atOtherIncome,
 		atNonPosting, atSuspense
-	}
-
-	public class AboutAccountTypeEditor : App.Transactions.TypeEditorBase {
-		public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value) {
-			return p(74, context, provider, value);
-		}
 	}
 
 	/// <summary>Whether a request is made online or stored offline.</summary>

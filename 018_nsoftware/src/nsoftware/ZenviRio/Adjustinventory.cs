@@ -357,7 +357,7 @@ namespace nsoftware.ZenviRio {
 					if (brf != null) {
 						ex = new AdjustinventoryErrorEventArgs();
 						ex._ErrorCode = e.GetErrorCode();
-						ex._Description = e.GetErrorDescription();
+						ex._Description = e.GetDescription();
 						brf(this, ex);
 					}
 					obj.ReportError(e);
@@ -398,7 +398,7 @@ namespace nsoftware.ZenviRio {
 					if (brf != null) {
 						ex = new AdjustinventoryErrorEventArgs();
 						ex._ErrorCode = e.GetErrorCode();
-						ex._Description = e.GetErrorDescription();
+						ex._Description = e.GetDescription();
 						brf(this, ex);
 					}
 					obj.ReportError(e);
@@ -435,7 +435,7 @@ namespace nsoftware.ZenviRio {
 					if (brf != null) {
 						ex = new AdjustinventoryErrorEventArgs();
 						ex._ErrorCode = e.GetErrorCode();
-						ex._Description = e.GetErrorDescription();
+						ex._Description = e.GetDescription();
 						brf(this, ex);
 					}
 					obj.ReportError(e);
@@ -473,7 +473,7 @@ namespace nsoftware.ZenviRio {
 					if (brf != null) {
 						ex = new AdjustinventoryErrorEventArgs();
 						ex._ErrorCode = e.GetErrorCode();
-						ex._Description = e.GetErrorDescription();
+						ex._Description = e.GetDescription();
 						brf(this, ex);
 					}
 					obj.ReportError(e);

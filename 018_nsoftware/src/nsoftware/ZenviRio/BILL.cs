@@ -219,8 +219,8 @@ namespace nsoftware.ZenviRio {
 		[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		public object SyncRoot {
 			// Both accessors go straight to the engine; no copy is kept here.
-			get { return obj.B(); }
-			set { ((ISessionCommands)obj).M(value); }
+			get { return obj.GetSyncRoot(); }
+			set { ((ISessionCommands)obj).SetSyncRoot(value); }
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -229,7 +229,7 @@ namespace nsoftware.ZenviRio {
 				BillErrorEventArgs e = new BillErrorEventArgs();
 				// Each event args object takes the engine's current charset before the handler
 				// sees it.
-				e.Charset = ((ISessionCommands)obj).L();
+				e.Charset = ((ISessionCommands)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -252,7 +252,7 @@ namespace nsoftware.ZenviRio {
 					// A handler exception is wrapped with code -1 and its message prefixed.
 					// OnError is not raised again from inside its own firing.
 					NativeException ex1 = new NativeException(ex, -1, "External application error: " + ex.Message);
-					obj.Q(ex1);
+					obj.ReportError(ex1);
 				}
 
 			}
@@ -262,7 +262,7 @@ namespace nsoftware.ZenviRio {
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
 			if (OnSSLServerAuthentication != null) {
 				BillSSLServerAuthenticationEventArgs e = new BillSSLServerAuthenticationEventArgs();
-				e.Charset = ((ISessionCommands)obj).L();
+				e.Charset = ((ISessionCommands)obj).GetCharset();
 				e._CertEncodedB = (byte[])certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -290,7 +290,7 @@ namespace nsoftware.ZenviRio {
 						ex2._Description = ex1.A();
 						OnError(this, ex2);
 					}
-					obj.Q(ex1);
+					obj.ReportError(ex1);
 				}
 				// The single-element array carries the handler's decision back to the caller. It
 				// is copied back even when the handler threw, so the caller gets whatever Accept
@@ -304,7 +304,7 @@ namespace nsoftware.ZenviRio {
 		public void FireSSLStatus(string message) {
 			if (OnSSLStatus != null) {
 				BillSSLStatusEventArgs e = new BillSSLStatusEventArgs();
-				e.Charset = ((ISessionCommands)obj).L();
+				e.Charset = ((ISessionCommands)obj).GetCharset();
 				e._Message = message;
 				try {
 					if ((invoker != null) && (invoker.InvokeRequired)) {
@@ -324,7 +324,7 @@ namespace nsoftware.ZenviRio {
 						ex2._Description = ex1.A();
 						OnError(this, ex2);
 					}
-					obj.Q(ex1);
+					obj.ReportError(ex1);
 				}
 			}
 
@@ -334,7 +334,7 @@ namespace nsoftware.ZenviRio {
 		public void FireStatus(string message) {
 			if (OnStatus != null) {
 				BillStatusEventArgs e = new BillStatusEventArgs();
-				e.Charset = ((ISessionCommands)obj).L();
+				e.Charset = ((ISessionCommands)obj).GetCharset();
 				e._Message = message;
 				try {
 					if ((invoker != null) && (invoker.InvokeRequired)) {
@@ -354,7 +354,7 @@ namespace nsoftware.ZenviRio {
 						ex2._Description = ex1.A();
 						OnError(this, ex2);
 					}
-					obj.Q(ex1);
+					obj.ReportError(ex1);
 				}
 			}
 
@@ -365,7 +365,7 @@ namespace nsoftware.ZenviRio {
 		public void FireWarning(int code, string description) {
 			if (OnWarning != null) {
 				BillWarningEventArgs e = new BillWarningEventArgs();
-				e.Charset = ((ISessionCommands)obj).L();
+				e.Charset = ((ISessionCommands)obj).GetCharset();
 				e._Code = code;
 				e._Description = description;
 				try {
@@ -386,7 +386,7 @@ namespace nsoftware.ZenviRio {
 						ex2._Description = ex1.A();
 						OnError(this, ex2);
 					}
-					obj.Q(ex1);
+					obj.ReportError(ex1);
 				}
 			}
 
@@ -959,7 +959,7 @@ namespace nsoftware.ZenviRio {
 			try {
 				// Any other configuration string is passed to the engine. Its NativeException
 				// surfaces as ZenviRioBillException.
-				return ((ISessionCommands)obj).x(configurationString);
+				return ((ISessionCommands)obj).Config(configurationString);
 			} catch (NativeException e) {
 				throw new ZenviRioBillException(e);
 			}

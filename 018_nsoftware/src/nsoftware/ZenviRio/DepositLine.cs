@@ -328,7 +328,7 @@ namespace nsoftware.ZenviRio {
 		/// Dispose has no record to work on.
 		/// </summary>
 		public void Dispose() {
-			if (obj != null && obj is System.IDisposable) ((System.IDisposable)obj).Dispose();
+			if (obj != null && (object)obj is System.IDisposable) ((System.IDisposable)(object)obj).Dispose();
 			obj = null;
 		}
 
@@ -344,7 +344,7 @@ namespace nsoftware.ZenviRio {
 		public string[] GetDescriptiveProps() {
 			// If the record does not implement IDescriptiveProps, this returns an empty array
 			// rather than null.
-			if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetDescriptiveProps();
+			if ((object)obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetDescriptiveProps();
 			else return new string[0];
 		}
 
@@ -352,7 +352,7 @@ namespace nsoftware.ZenviRio {
 		public bool GetShouldSerialize() {
 			// If the record does not implement IDescriptiveProps, this reports that nothing should
 			// be serialized.
-			if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetShouldSerialize();
+			if ((object)obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetShouldSerialize();
 			else return false;
 		}
 	}

@@ -1244,7 +1244,7 @@ namespace nsoftware.ZenviRio{
 		    rtk_pass = true;
 		  }
       try {
-        obj.SendGetByName(fullName);
+        obj.BuildGetByName(fullName);
       } catch(App.Transactions.NativeException e) {
         throw new ZenviRioEmployeeException(e);
       }

@@ -116,7 +116,7 @@ namespace nsoftware.ZenviRio {
 		/// Setting obj to null makes a repeated Dispose call do nothing.
 		/// </summary>
 		public void Dispose() {
-			if (obj != null && obj is System.IDisposable) ((System.IDisposable)obj).Dispose();
+			if (obj != null && (object)obj is System.IDisposable) ((System.IDisposable)(object)obj).Dispose();
 			obj = null;
 		}
 
@@ -129,13 +129,13 @@ namespace nsoftware.ZenviRio {
 		public string[] GetDescriptiveProps() {
 			// If the record does not implement IDescriptiveProps, this returns an empty array,
 			// never null.
-			if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetDescriptiveProps();
+			if ((object)obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetDescriptiveProps();
 			else return new string[0];
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
-			if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetShouldSerialize();
+			if ((object)obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetShouldSerialize();
 			else return false;
 		}
 	}

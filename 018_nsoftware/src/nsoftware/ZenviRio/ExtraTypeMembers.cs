@@ -177,7 +177,7 @@ public class Adjustment : ICloneable, IDisposable, App.Transactions.IDescriptive
   /// </summary>
   public void Dispose() {
     if (!(obj == null) && (obj is IDisposable)) {
-      ((IDisposable)obj).Dispose();
+      ((IDisposable)(object)obj).Dispose();
     }
     
     obj = null;
@@ -191,13 +191,13 @@ public class Adjustment : ICloneable, IDisposable, App.Transactions.IDescriptive
   [EditorBrowsable(EditorBrowsableState.Never)]
   public String[] GetDescriptiveProps() {
     // Falls back to an empty array when the native line does not expose descriptive properties.
-    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetDescriptiveProps();
+    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetDescriptiveProps();
     else return new String[0];
   }
 
   [EditorBrowsable(EditorBrowsableState.Never)]
   public bool GetShouldSerialize() {
-    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetShouldSerialize();
+    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetShouldSerialize();
     else return false;
   }
   #endregion

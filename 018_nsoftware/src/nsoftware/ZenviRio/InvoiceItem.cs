@@ -346,7 +346,7 @@ namespace nsoftware.ZenviRio{
 		public void Dispose() { 
 			// Safe to call more than once. The field is cleared even when the native object does
 			// not implement IDisposable.
-			if ((obj != null) && (obj is IDisposable)) { ((IDisposable)obj).Dispose(); }        
+			if ((obj != null) && ((object)obj is IDisposable)) { ((IDisposable)(object)obj).Dispose(); }        
 			 obj = null;
 		 }
 		
@@ -360,7 +360,7 @@ namespace nsoftware.ZenviRio{
 		public string[] GetDescriptiveProps() {
 			// Returns an empty array when the native object lacks the interface or has already
 			// been disposed.
-			if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetDescriptiveProps();
+			if ((object)obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetDescriptiveProps();
 			return new string[0];
 		}
 		
@@ -368,7 +368,7 @@ namespace nsoftware.ZenviRio{
 		public bool GetShouldSerialize() {
 			// Returns false, meaning nothing is serialized, when the native object lacks the
 			// interface or has been disposed.
-			if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetShouldSerialize();
+			if ((object)obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetShouldSerialize();
 			return false;
 		}
 		

@@ -248,7 +248,7 @@ namespace nsoftware.ZenviRio {
 					// Every handler exception is reported with code -1 and the handler's message
 					// prefixed.
 					App.Transactions.NativeException error = new App.Transactions.NativeException(ex, -1, "External application error: " + ex.Message);
-					obj.HandleEventError(error);
+					obj.ReportError(error);
 				}
 			
 			}
@@ -287,7 +287,7 @@ namespace nsoftware.ZenviRio {
 						errorArgs._Description = error.GetDescription();
 						OnError(this, errorArgs);
 					}
-					obj.HandleEventError(error);
+					obj.ReportError(error);
 				}
 				// The handler's choice is copied back even after a handler exception. If the
 				// handler threw, this is whatever value it had set by then.
@@ -325,7 +325,7 @@ namespace nsoftware.ZenviRio {
 						errorArgs._Description = error.GetDescription();
 						OnError(this, errorArgs);
 					}
-					obj.HandleEventError(error);
+					obj.ReportError(error);
 				}
 			
 			}
@@ -360,7 +360,7 @@ namespace nsoftware.ZenviRio {
 						errorArgs._Description = error.GetDescription();
 						OnError(this, errorArgs);
 					}
-					obj.HandleEventError(error);
+					obj.ReportError(error);
 				}
 			
 			}
@@ -396,7 +396,7 @@ namespace nsoftware.ZenviRio {
 						errorArgs._Description = error.GetDescription();
 						OnError(this, errorArgs);
 					}
-					obj.HandleEventError(error);
+					obj.ReportError(error);
 				}
 			
 			}
@@ -1226,7 +1226,7 @@ namespace nsoftware.ZenviRio {
 			}
 			
 			try {
-				obj.SendGetByName(fullName);
+				obj.BuildGetByName(fullName);
 			}
 			catch(App.Transactions.NativeException err)	{
 				throw new ZenviRioItemException(err);

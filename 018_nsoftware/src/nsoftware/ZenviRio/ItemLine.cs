@@ -104,7 +104,7 @@ public class ItemLine : System.ICloneable, System.IDisposable, App.Transactions.
   public void Dispose() {
     if (obj != null && obj is System.IDisposable)
     {
-      ((System.IDisposable)obj).Dispose();
+      ((System.IDisposable)(object)obj).Dispose();
     }
     obj = null;
   } // Dispose
@@ -122,7 +122,7 @@ public class ItemLine : System.ICloneable, System.IDisposable, App.Transactions.
   {
     // Delegates only when the inner object supports it; otherwise no descriptive properties are
     // reported.
-    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetDescriptiveProps();
+    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetDescriptiveProps();
     return new string[0];
   } // GetDescriptiveProps
 
@@ -130,7 +130,7 @@ public class ItemLine : System.ICloneable, System.IDisposable, App.Transactions.
   public bool GetShouldSerialize() 
   {
     // Falls back to false when the inner object gives no answer.
-    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetShouldSerialize();
+    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetShouldSerialize();
     return false;
   } // GetShouldSerialize
 }

@@ -271,7 +271,7 @@ public class ItemPurchaseInfo : System.ICloneable, System.IDisposable, App.Trans
   public void Dispose() {
     if (obj != null && obj is System.IDisposable)
     {
-      ((System.IDisposable)obj).Dispose();
+      ((System.IDisposable)(object)obj).Dispose();
     }
     obj = null;
   } // Dispose
@@ -288,7 +288,7 @@ public class ItemPurchaseInfo : System.ICloneable, System.IDisposable, App.Trans
   public string[] GetDescriptiveProps() 
   {
     // Empty array when the inner object does not provide descriptive properties.
-    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetDescriptiveProps();
+    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetDescriptiveProps();
     return new string[0];
   } // GetDescriptiveProps
 
@@ -296,7 +296,7 @@ public class ItemPurchaseInfo : System.ICloneable, System.IDisposable, App.Trans
   public bool GetShouldSerialize() 
   {
     // Reports false unless the inner object says otherwise.
-    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)obj).GetShouldSerialize();
+    if (obj is App.Transactions.IDescriptiveProps) return ((App.Transactions.IDescriptiveProps)(object)obj).GetShouldSerialize();
     return false;
   } // GetShouldSerialize
 }

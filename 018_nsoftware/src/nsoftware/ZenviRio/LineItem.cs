@@ -427,7 +427,7 @@ using Microsoft.VisualBasic;
 		/// </summary>
 		public void Dispose() {
 			if (!(obj == null) && obj is IDisposable) {
-				((IDisposable)obj).Dispose();
+				((IDisposable)(object)obj).Dispose();
 			}
 			obj = null;
 		}
@@ -443,14 +443,14 @@ using Microsoft.VisualBasic;
 			// If the internal object lacks descriptive props, the result is an empty array and
 			// false, never null.
 			if (obj is App.Transactions.IDescriptiveProps) {
-				return ((App.Transactions.IDescriptiveProps)obj).GetDescriptiveProps();
+				return ((App.Transactions.IDescriptiveProps)(object)obj).GetDescriptiveProps();
 			} else
 				return new string[0];
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
 			if (obj is App.Transactions.IDescriptiveProps) {
-				return ((App.Transactions.IDescriptiveProps)obj).GetShouldSerialize();
+				return ((App.Transactions.IDescriptiveProps)(object)obj).GetShouldSerialize();
 			} else
 				return false;
 		}

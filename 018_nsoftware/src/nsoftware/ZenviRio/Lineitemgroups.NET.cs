@@ -311,7 +311,7 @@ namespace nsoftware.ZenviRio
 					// error, with code -1 and its message prefixed with "External application
 					// error: ".
 					App.Transactions.NativeException _ex = new App.Transactions.NativeException(ex, -1, "External application error: " + ex.Message);
-					obj.SetLastError(_ex);
+					obj.ReportError(_ex);
 				}
 			}
 		}
@@ -490,7 +490,7 @@ namespace nsoftware.ZenviRio
 		public string QBXMLVersion {
 			get {  
 				try {
-					return obj.GetQBXMLVersion();
+					return obj.GetQbxmlVersion();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -498,7 +498,7 @@ namespace nsoftware.ZenviRio
 			}
 			set {  
 				try {
-					obj.SetQBXMLVersion(value);
+					obj.SetQbxmlVersion(value);
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -657,7 +657,7 @@ namespace nsoftware.ZenviRio
 				}
 
 			try {
-				obj.Reset();
+				obj.ResetResponse();
 			}
 			catch (App.Transactions.NativeException e) {
 				throw(new ZenviRioLineitemgroupsException(e));

@@ -65,7 +65,7 @@ namespace nsoftware.ZenviRio {
       // Disposes the inner object only if it supports IDisposable. The field is then cleared, so
       // later property reads on this instance fail.
       if (obj != null && obj is System.IDisposable)
-        ((System.IDisposable)obj).Dispose();
+        ((System.IDisposable)(object)obj).Dispose();
       this.obj = null;
     }
 
@@ -81,7 +81,7 @@ namespace nsoftware.ZenviRio {
       // With an inner object lacking IDescriptiveProps, no properties are reported, as an empty
       // array rather than null.
       if (obj is IDescriptiveProps)
-        return ((IDescriptiveProps)obj).GetDescriptiveProps();
+        return ((IDescriptiveProps)(object)obj).GetDescriptiveProps();
       return new string[0];
     }
 
@@ -89,7 +89,7 @@ namespace nsoftware.ZenviRio {
     public bool GetShouldSerialize() {
       // Defaults to false, so nothing is serialized unless the inner object says otherwise.
       if (obj is IDescriptiveProps)
-        return ((IDescriptiveProps)obj).GetShouldSerialize();
+        return ((IDescriptiveProps)(object)obj).GetShouldSerialize();
       return false;
     }
 

@@ -262,7 +262,7 @@ System.ComponentModel.Description("Runtime license key (derived automatically fr
 		public void FireError(int errorCode, String description) {
 			if (errorHandler != null) {
 				PricelevelErrorEventArgs e = new PricelevelErrorEventArgs();
-				e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+				e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -279,7 +279,7 @@ System.ComponentModel.Description("Runtime license key (derived automatically fr
 					} else errorHandler(this, e);
 				} catch (Exception ex) {
 					App.Transactions.NativeException exception = new App.Transactions.NativeException(ex, -1, "External application error: " + ex.Message);
-					obj.Q(exception);
+					obj.ReportError(exception);
 				}
 			}
 		}
@@ -288,7 +288,7 @@ System.ComponentModel.Description("Runtime license key (derived automatically fr
 		public void FireSSLServerAuthentication(byte[] certEncoded, String certSubject, String certIssuer, String status, bool[] accept) {
 			if (sslServerAuthenticationHandler != null) {
 				PricelevelSSLServerAuthenticationEventArgs e = new PricelevelSSLServerAuthenticationEventArgs();
-				e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+				e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -313,7 +313,7 @@ System.ComponentModel.Description("Runtime license key (derived automatically fr
 						// through InvokeThrough.
 						errorHandler(this, err);
 					}
-					obj.Q(exception);
+					obj.ReportError(exception);
 				}
 				// This runs after the catch, so even when the handler throws, whatever it set on
 				// e.Accept before throwing is written back.
@@ -325,7 +325,7 @@ System.ComponentModel.Description("Runtime license key (derived automatically fr
 		public void FireSSLStatus(String message) {
 			if (sslStatusHandler != null) {
 				PricelevelSSLStatusEventArgs e = new PricelevelSSLStatusEventArgs();
-				e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+				e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
 				e._Message = message;
 
 				try {
@@ -344,7 +344,7 @@ System.ComponentModel.Description("Runtime license key (derived automatically fr
 						err._Description = exception.A();
 						errorHandler(this, err);
 					}
-					obj.Q(exception);
+					obj.ReportError(exception);
 				}
 			}
 		}
@@ -353,7 +353,7 @@ System.ComponentModel.Description("Runtime license key (derived automatically fr
 		public void FireStatus(String message) {
 			if (statusHandler != null) {
 				PricelevelStatusEventArgs e = new PricelevelStatusEventArgs();
-				e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+				e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
 				e._Message = message;
 
 				try {
@@ -372,7 +372,7 @@ System.ComponentModel.Description("Runtime license key (derived automatically fr
 						err._Description = exception.A();
 						errorHandler(this, err);
 					}
-					obj.Q(exception);
+					obj.ReportError(exception);
 				}
 			}
 		}
@@ -381,7 +381,7 @@ System.ComponentModel.Description("Runtime license key (derived automatically fr
 		public void FireWarning(int code, String description) {
 			if (warningHandler != null) {
 				PricelevelWarningEventArgs e = new PricelevelWarningEventArgs();
-				e.Charset = ((App.Transactions.ISessionCommands)obj).L();
+				e.Charset = ((App.Transactions.ISessionCommands)obj).GetCharset();
 				e._Code = code;
 				e._Description = description;
 
@@ -401,7 +401,7 @@ System.ComponentModel.Description("Runtime license key (derived automatically fr
 						err._Description = exception.A();
 						errorHandler(this, err);
 					}
-					obj.Q(exception);
+					obj.ReportError(exception);
 				}
 			}
 		}		
@@ -411,8 +411,8 @@ System.ComponentModel.Description("Runtime license key (derived automatically fr
 		/// </summary>
 		[System.ComponentModel.Description("Gets or sets an object that can be used to synchronize access to this component."), System.ComponentModel.DesignerSerializationVisibility(System.ComponentModel.DesignerSerializationVisibility.Hidden), System.ComponentModel.Browsable(false)]
 		public object SyncRoot {
-			get { return obj.B(); }
-			set { ((App.Transactions.ISessionCommands)obj).M(value); }
+			get { return obj.GetSyncRoot(); }
+			set { ((App.Transactions.ISessionCommands)obj).SetSyncRoot(value); }
 		}
 
 		/// <summary>
@@ -625,7 +625,7 @@ System.ComponentModel.Description("Runtime license key (derived automatically fr
 			// exact and case-sensitive, so any other spelling goes to the core.
 			if (configurationString == "NodeID") return App.Transactions.ConfigDefaults.x();
 
-				try { return ((App.Transactions.ISessionCommands)obj).x(configurationString); }
+				try { return ((App.Transactions.ISessionCommands)obj).Config(configurationString); }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioPricelevelException(e); }
 			
 		}

@@ -494,7 +494,7 @@ namespace nsoftware.ZenviRio {
 		/// </summary>
 		public void Dispose() {
 			if (obj != null && obj is IDisposable) {
-				((IDisposable) obj).Dispose();
+				((IDisposable)(object)obj).Dispose();
 			}
 			obj = null;
 		}
@@ -507,7 +507,7 @@ namespace nsoftware.ZenviRio {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public string[] GetDescriptiveProps() {
 			if (obj is IDescriptiveProps) {
-				return ((IDescriptiveProps) obj).GetDescriptiveProps();
+				return ((IDescriptiveProps)(object)obj).GetDescriptiveProps();
 			}
 			return new string[0];
 		}
@@ -515,7 +515,7 @@ namespace nsoftware.ZenviRio {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
 			if (obj is IDescriptiveProps) {
-				return ((IDescriptiveProps) obj).GetShouldSerialize();
+				return ((IDescriptiveProps)(object)obj).GetShouldSerialize();
 			}
 			return false;
 		}

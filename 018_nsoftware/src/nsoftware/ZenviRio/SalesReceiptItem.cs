@@ -587,7 +587,7 @@ namespace nsoftware.ZenviRio {
 			// The native line is disposed only when it implements IDisposable. In every case the
 			// reference is cleared, so calling Dispose twice does nothing the second time.
 			if (obj != null && obj is System.IDisposable)
-				((System.IDisposable)obj).Dispose();
+				((System.IDisposable)(object)obj).Dispose();
 
 			obj = null;
 		}

@@ -289,7 +289,7 @@ namespace nsoftware.ZenviRio {
 					// error. OnError is not raised again here, so a throwing OnError handler
 					// cannot recurse into itself.
 					webex = new NativeException(ex, -1, "External application error: " + ex.Message);
-					obj.SetEventError(webex);
+					obj.ReportError(webex);
 				}
 			}
 		}
@@ -338,7 +338,7 @@ namespace nsoftware.ZenviRio {
 						errorArgs._Description = webex.GetDescription();
 						OnError(this, errorArgs);
 					}
-					obj.SetEventError(webex);
+					obj.ReportError(webex);
 				}
 				// The write-back happens after the catch, so a handler that throws still returns
 				// whatever Accept value it had set before throwing.
@@ -374,7 +374,7 @@ namespace nsoftware.ZenviRio {
 						errorArgs._Description = webex.GetDescription();
 						OnError(this, errorArgs);
 					}
-					obj.SetEventError(webex);
+					obj.ReportError(webex);
 				}
 			}
 		}
@@ -407,7 +407,7 @@ namespace nsoftware.ZenviRio {
 						errorArgs._Description = webex.GetDescription();
 						OnError(this, errorArgs);
 					}
-					obj.SetEventError(webex);
+					obj.ReportError(webex);
 				}
 			}
 		}
@@ -441,7 +441,7 @@ namespace nsoftware.ZenviRio {
 						errorArgs._Description = webex.GetDescription();
 						OnError(this, errorArgs);
 					}
-					obj.SetEventError(webex);
+					obj.ReportError(webex);
 				}
 			}
 		}
@@ -476,7 +476,7 @@ namespace nsoftware.ZenviRio {
 			// object as ZenviRioSalesreceiptException. No other exception type is translated.
 			get {
 				try {
-					return obj.GetClientDate();
+					return obj.ThrowHttpUnavailable();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));

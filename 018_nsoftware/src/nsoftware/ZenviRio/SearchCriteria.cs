@@ -28,14 +28,14 @@ namespace nsoftware.ZenviRio {
         try {
           // Reads and writes go straight to the inner object on each call, with no caching, so
           // values always reflect its current state.
-          return obj.GetAccountId();
+          return obj.GetSecondRefId();
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
       }
       set {
         try {
-          obj.SetAccountId(value);
+          obj.SetSecondRefId(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -47,14 +47,14 @@ namespace nsoftware.ZenviRio {
     public string AccountName {
       get {
         try {
-          return obj.GetAccountName();
+          return obj.GetSecondRefName();
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
       }
       set {
         try {
-          obj.SetAccountName(value);
+          obj.SetSecondRefName(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -110,14 +110,14 @@ namespace nsoftware.ZenviRio {
     public string EntityId {
       get {
         try {
-          return obj.GetEntityId();
+          return obj.GetRefId();
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
       }
       set {
         try {
-          obj.SetEntityId(value);
+          obj.SetRefId(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -129,14 +129,14 @@ namespace nsoftware.ZenviRio {
     public string EntityName {
       get {
         try {
-          return obj.GetEntityName();
+          return obj.GetRefName();
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
       }
       set {
         try {
-          obj.SetEntityName(value);
+          obj.SetRefName(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -179,7 +179,7 @@ namespace nsoftware.ZenviRio {
         try {
           // Dates are passed as strings without parsing here. Any format check is left to the
           // inner object.
-          obj.SetModifiedDateEnd(value);
+          obj.SetTimeModified(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -198,7 +198,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetModifiedDateStart(value);
+          obj.SetTimeCreated(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -217,7 +217,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetNameContains(value);
+          obj.SetDescription(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -236,7 +236,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetNameEndsWith(value);
+          obj.SetParentName(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -255,7 +255,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetNameRangeEnd(value);
+          obj.SetFullName(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -274,7 +274,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetNameRangeStart(value);
+          obj.SetName(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -293,7 +293,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetNameStartsWith(value);
+          obj.SetNumber(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -334,7 +334,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetRefNumber(value);
+          obj.SetMemo(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -346,14 +346,14 @@ namespace nsoftware.ZenviRio {
     public string RefNumberContains {
       get {
         try {
-          return obj.GetRefNumberContains();
+          return obj.GetExtra1();
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
       }
       set {
         try {
-          obj.SetRefNumberContains(value);
+          obj.SetExtra1(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -365,14 +365,14 @@ namespace nsoftware.ZenviRio {
     public string RefNumberEndsWith {
       get {
         try {
-          return obj.GetRefNumberEndsWith();
+          return obj.GetExtra2();
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
       }
       set {
         try {
-          obj.SetRefNumberEndsWith(value);
+          obj.SetExtra2(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -384,14 +384,14 @@ namespace nsoftware.ZenviRio {
     public string RefNumberRangeEnd {
       get {
         try {
-          return obj.GetRefNumberRangeEnd();
+          return obj.GetExtra3();
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
       }
       set {
         try {
-          obj.SetRefNumberRangeEnd(value);
+          obj.SetExtra3(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -403,14 +403,14 @@ namespace nsoftware.ZenviRio {
     public string RefNumberRangeStart {
       get {
         try {
-          return obj.GetRefNumberRangeStart();
+          return obj.GetExtra4();
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
       }
       set {
         try {
-          obj.SetRefNumberRangeStart(value);
+          obj.SetExtra4(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -422,14 +422,14 @@ namespace nsoftware.ZenviRio {
     public string RefNumberStartsWith {
       get {
         try {
-          return obj.GetRefNumberStartsWith();
+          return obj.GetExtra5();
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
       }
       set {
         try {
-          obj.SetRefNumberStartsWith(value);
+          obj.SetExtra5(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -450,7 +450,7 @@ namespace nsoftware.ZenviRio {
         try {
           // Balance limits are kept as strings with no numeric parsing in this class. An empty
           // string matches the DefaultValue.
-          obj.SetTotalBalanceMaximum(value);
+          obj.SetSubLevelName(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -469,7 +469,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetTotalBalanceMinimum(value);
+          obj.SetParentFullName(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -481,7 +481,7 @@ namespace nsoftware.ZenviRio {
     public string TransactionDateEnd {
       get {
         try {
-          return obj.GetTransactionDateEnd();
+          return obj.GetDate();
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -489,7 +489,7 @@ namespace nsoftware.ZenviRio {
       set {
         try {
           // Transaction dates are forwarded unparsed, like the modified dates.
-          obj.SetTransactionDateEnd(value);
+          obj.SetDate(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -508,7 +508,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetTransactionDateStart(value);
+          obj.SetAccountNumber(value);
         } catch (App.Transactions.NativeException ex) {
           throw new nsoftware.ZenviRio.ZenviRioException(ex);
         }
@@ -520,7 +520,7 @@ namespace nsoftware.ZenviRio {
       // Disposes the inner object only when it supports IDisposable, then drops it. Later property
       // access on this instance fails.
       if (obj != null && obj is System.IDisposable)
-        ((System.IDisposable)obj).Dispose();
+        ((System.IDisposable)(object)obj).Dispose();
       this.obj = null;
     }
 
@@ -536,7 +536,7 @@ namespace nsoftware.ZenviRio {
       // An inner object without IDescriptiveProps reports no properties, as an empty array rather
       // than null.
       if (obj is IDescriptiveProps)
-        return ((IDescriptiveProps)obj).GetDescriptiveProps();
+        return ((IDescriptiveProps)(object)obj).GetDescriptiveProps();
       return new string[0];
     }
 
@@ -544,7 +544,7 @@ namespace nsoftware.ZenviRio {
     public bool GetShouldSerialize() {
       // False unless the inner object says otherwise.
       if (obj is IDescriptiveProps)
-        return ((IDescriptiveProps)obj).GetShouldSerialize();
+        return ((IDescriptiveProps)(object)obj).GetShouldSerialize();
       return false;
     }
 
