@@ -8,7 +8,7 @@ namespace CertificateTools
    /// Kind: UTC for Utc, local otherwise. Parsing and formatting use en-US format data, or
    /// invariant data under invariant globalization.
    /// </summary>
-   internal class Asn1DateTime
+   internal partial class Asn1DateTime
    {
       public const string UsDateTimeFormat = "MM/dd/yyyy HH:mm:ss";
       public const string RfcShortYearFormat = "ddd, d MMM yy HH:mm:ss zzz";

@@ -30,6 +30,7 @@ namespace CertificateTools {
 		}
 		public void _fBg(byte[] bytes, int offset, int count) { Write(bytes, offset, count); }
 		public ByteBuffer2 Append(byte[] bytes) { Write(bytes, 0, bytes.Length); return this; }
+		public ByteBuffer2 Append(byte[] bytes, int offset, int count) { Write(bytes, offset, count); return this; }
 		public ByteBuffer2 Append(byte value) { return AppendByte(value); }
 		public ByteBuffer2 Append(string text) { return Append(encoding.GetBytes(text)); }
 		public ByteBuffer2 AppendText(string text) { return Append(text); }
@@ -88,6 +89,7 @@ namespace CertificateTools {
 		public static bool Matches(byte[] a, int aOffset, byte[] b, int bOffset, int count) { return RangeEquals(a, aOffset, b, bOffset, count); }
 		public static bool StartsWith(byte[] data, byte[] prefix) { return RangeEquals(data, 0, prefix, 0, prefix.Length); }
 		public static bool _j1F(string a, string b) { return string.Equals(a, b); }
+		public static bool _j1F(byte[] a, byte[] b) { return AreEqual(a, b); }
 		public static int IndexOf(byte[] data, byte[] pattern) {
 			for (int i = 0; i + pattern.Length <= data.Length; i++) if (RangeEquals(data, i, pattern, 0, pattern.Length)) return i;
 			return -1;

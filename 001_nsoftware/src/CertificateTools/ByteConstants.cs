@@ -14,6 +14,9 @@ namespace CertificateTools {
 		public static readonly byte[] _yQc = Empty;
 		public static readonly byte[] CrlfBytes = { 13, 10 };
 		public static readonly byte[] HeaderEnd = { 13, 10, 13, 10 };
+		public static readonly byte[] _Aff = CrlfBytes;
+		// The line terminator RcmdClient starts with: none, output arrives as it comes.
+		public static readonly byte[] _C4b = Empty;
 		public const string CrLf = "\r\n";
 		public const string Crlf = "\r\n";
 		public const string LineBreak = "\r\n";
@@ -37,6 +40,8 @@ namespace CertificateTools {
 		public const int ErrorNotSupported = 702;
 		public const int ErrorUnsupportedInFipsMode = 702;
 		public const int _91B = 702;
+		// A thousand: milliseconds per second, the top of the reserved-port scan, a PBKDF2 iteration count.
+		public const int _n5f = 1000;
 
 		// Platform and policy switches.
 		public static readonly bool HasNativeSecurityApi = IsWindows();

@@ -1209,9 +1209,9 @@ namespace CertificateTools {
             IKeyedEntryProvider dsaKey = (IKeyedEntryProvider)key;
             if ((dsaKey != null)) {
               blob.WriteString("ssh-dss");
-              blob.WriteBlob(dsaKey.GetFactories().GetPrime().ToByteArray());
-              blob.WriteBlob(dsaKey.GetFactories().GetSubprime().ToByteArray());
-              blob.WriteBlob(dsaKey.GetFactories().GetBase().ToByteArray());
+              blob.WriteBlob(dsaKey.GetFactories().GetReader().ToByteArray());
+              blob.WriteBlob(dsaKey.GetFactories().GetWriter().ToByteArray());
+              blob.WriteBlob(dsaKey.GetFactories().GetSeeker().ToByteArray());
               blob.WriteBlob(dsaKey.GetKeyedEntries().ToByteArray());
             }
           } else if ((GetKeyAlgorithm() == 3)) {

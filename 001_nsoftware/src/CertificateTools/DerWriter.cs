@@ -247,6 +247,8 @@ namespace CertificateTools {
 		public int _ibD() { return _MIg; }
 		public byte[] Content { get { return writing ? body.ToArray() : content; } }
 		public byte[] GetContent() { return Content; }
+		// The content from the given offset on.
+		public byte[] GetContent(int offset) { return StringUtil.SubArray(Content, offset, Content.Length - offset); }
 		public int GetChildCount() { return Children.Count; }
 		public int _45I() { return Children.Count; }
 		public int _mZi() { return Children.Count; }

@@ -136,8 +136,8 @@ namespace CertificateTools {
 			for (int i = 0; i < size; i++) v = (v << 8) | data[position++];
 			return v;
 		}
-		public int ReadByte() { return (int)ReadNumber(1); }
-		public int _ACc() { return (int)ReadNumber(1); }
+		public byte ReadByte() { return (byte)ReadNumber(1); }
+		public byte _ACc() { return (byte)ReadNumber(1); }
 		public int ReadInt16() { return (int)ReadNumber(2); }
 		public int ReadUInt16() { return (int)ReadNumber(2); }
 		public int _I8i() { return (int)ReadNumber(2); }

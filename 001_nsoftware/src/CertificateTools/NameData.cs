@@ -34,10 +34,12 @@ namespace CertificateTools {
 		public string GetNamespaceUri() { return NamespaceUri; }
 		public void SetNamespaceUri(string uri) { NamespaceUri = uri ?? ""; }
 		public void SetPrefix(string prefix) { Prefix = prefix ?? ""; }
-		// A name matches the qualified or the local name.
+		// A name matches the qualified or the local name, or "URI/local" (the form an XPath step "p:local"
+		// takes once its prefix is resolved).
 		public bool Matches(string name, bool ignoreCase) {
 			StringComparison c = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
-			return string.Equals(name, QualifiedName, c) || string.Equals(name, LocalName, c);
+			return string.Equals(name, QualifiedName, c) || string.Equals(name, LocalName, c)
+				|| (NamespaceUri.Length > 0 && string.Equals(name, (NamespaceUri.EndsWith("/", StringComparison.Ordinal) ? NamespaceUri : NamespaceUri + "/") + LocalName, c));
 		}
 	}
 }

@@ -705,7 +705,7 @@ namespace CertificateTools{
         if (i.EndsWith(".svg", StringComparison.Ordinal)) {
           return StringUtil.BytesToString(buffer.ToArray());
         }
-        string encoded = StringUtil.Base64Encode(buffer.ToArray());
+        string encoded = StringUtil.ToBase64(buffer.ToArray());
         return "<img src=\"data:image/png;base64," + encoded + "\" />";
       }
       return null;
@@ -1861,10 +1861,10 @@ namespace CertificateTools{
             // forward the redirect to this machine. This replaces any state set by the caller.
             SetRedirectUri("https://auth-relay.example/oauth");
             StartWebServer();
-            SetState(StringUtil.Base64Encode(StringUtil.ToUtf8Bytes("http://localhost:" + GetWebServerPort().ToString())));
+            SetState(StringUtil.ToBase64(StringUtil.ToUtf8Bytes("http://localhost:" + GetWebServerPort().ToString())));
           } else if (!GetRedirectUri().Equals("")) {
             StartWebServer();
-            SetState(StringUtil.Base64Encode(StringUtil.ToUtf8Bytes("http://localhost:" + GetWebServerPort().ToString())));
+            SetState(StringUtil.ToBase64(StringUtil.ToUtf8Bytes("http://localhost:" + GetWebServerPort().ToString())));
           }
         }
         // The cached refresh token is used only when there is no cached token or it is past 90% of

@@ -1212,14 +1212,14 @@ namespace CertificateTools {
         case XFER_HEADERS:
           if (this.includeHeaders) {
             try {
-              this.WriteToOutput(data, endOfLine ? ByteConstants.CrLf : ByteConstants.Empty);
+              this.WriteToOutput(data, endOfLine ? ByteConstants.CrlfBytes : ByteConstants.Empty);
             }
             catch (NativeException ce) {
               this.RecordError(ce);
               this.ReportError(ce);
             }
             if (this.messageBuffer != null && this.populateMessageText) {
-              this.messageBuffer.Write(data).WriteTail(endOfLine ? ByteConstants.CrLf : ByteConstants.Empty);
+              this.messageBuffer.Write(data).WriteTail(endOfLine ? ByteConstants.CrlfBytes : ByteConstants.Empty);
             }
           }
 
@@ -1339,13 +1339,13 @@ namespace CertificateTools {
           }
 
           try {
-            this.WriteToOutput(data, endOfLine ? ByteConstants.CrLf : ByteConstants.Empty);
+            this.WriteToOutput(data, endOfLine ? ByteConstants.CrlfBytes : ByteConstants.Empty);
           } catch (NativeException iae2) {
             this.RecordError(iae2);
             this.ReportError(iae2);
           }
           if (this.messageBuffer != null && this.populateMessageText) {
-            this.messageBuffer.Write(data).WriteTail(endOfLine ? ByteConstants.CrLf : ByteConstants.Empty);
+            this.messageBuffer.Write(data).WriteTail(endOfLine ? ByteConstants.CrlfBytes : ByteConstants.Empty);
           }
 
           // The output file and message buffer above receive the raw bytes. Only the copy passed

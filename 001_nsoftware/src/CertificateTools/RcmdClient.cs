@@ -380,7 +380,7 @@ namespace CertificateTools {
                     }
                 }
             }
-            base.FireDataIn(e, o);
+            base.OnDataReceived(e, o);
             // 0 disables capture and -1 means no limit. Any other value caps the total size. With
             // a cap of 100, 90 bytes stored and 30 arriving, only 10 are kept.
             if (this.maxStdOut != 0) {

@@ -35,7 +35,7 @@ namespace CertificateTools {
         }
 
         public virtual void HandleEvent (Asn1Support.ByteStream stream) {
-            _qth(stream);
+            SendStream(stream);
         }
 
         public string GetConnectionId() {
@@ -59,7 +59,7 @@ namespace CertificateTools {
         }
 
         public override void UpdatePendingFlag () {
-            pendingSkip = _KSH() ? 16 : 0;
+            pendingSkip = IsSslEnabled() ? 16 : 0;
         }
 
         public override void FireConnected (int code, string description) {

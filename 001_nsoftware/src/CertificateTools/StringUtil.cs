@@ -71,6 +71,7 @@ namespace CertificateTools {
 		public static byte[] EncodeString(string s, string charset) { return _2dF(s, charset); }
 		public static string DecodeString(byte[] b, string charset) { return _C7d(b, charset); }
 		public static string DecodeBytes(byte[] b, string charset) { return _C7d(b, charset); }
+		public static string DecodeBytes(byte[] b, int offset, int count) { return Encoding.UTF8.GetString(b, offset, count); }
 		public static string Decode(byte[] b, string charset) { return _C7d(b, charset); }
 		public static byte[] Encode(string text, string charset) { return _2dF(text, charset); }
 
@@ -81,7 +82,7 @@ namespace CertificateTools {
 		public static string TrimOrEmpty(string s) { return s == null ? "" : s.Trim(); }
 		public static string _RQC(string s) { return s == null ? "" : s; }
 		public static string _XXj(string s) { return _RQC(s); }
-		public static string _TTe(string s) { return TrimOrEmpty(s); }
+		public static byte[] _TTe(string s) { return GetBytes(s); }
 		public static bool AreEqual(string a, string b) { return a == null ? b == null : a.Equals(b); }
 		public static bool EqualsIgnoreCase(string a, string b) { return a == null ? b == null : string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
 		public static bool _8pC(string a, string b) { return EqualsIgnoreCase(a, b); }
@@ -91,6 +92,7 @@ namespace CertificateTools {
 		public static string SubstringRange(string s, int begin, int end) { return Substring(s, begin, end); }
 		public static string _kUA(string s, int begin, int end) { return Substring(s, begin, end); }
 		public static string SubstringFrom(string s, int begin) { return s.Substring(begin); }
+		public static string Substring(string s, int begin) { return SubstringFrom(s, begin); }
 		public static string _Oob(string s, int begin) { return SubstringFrom(s, begin); }
 		public static string _TOD(string s, char[] remove) {
 			StringBuilder sb = new StringBuilder(s.Length);
@@ -123,6 +125,7 @@ namespace CertificateTools {
 			return (string[])list.ToArray(typeof(string));
 		}
 		public static string[] Split(string s, string separator) { return Split(s, separator, false, false); }
+		public static string[] Split(string s, string separator, bool removeEmpty) { return Split(s, separator, removeEmpty, false); }
 		public static string[] SplitList(string s, string sep, bool removeEmpty, bool trim) { return Split(s, sep, removeEmpty, trim); }
 		public static string[] SplitTokens(string s, string sep, bool removeEmpty, bool trim) { return Split(s, sep, removeEmpty, trim); }
 		public static string[] SplitTrim(string s, string sep, bool removeEmpty, bool trim) { return Split(s, sep, removeEmpty, trim); }
@@ -143,6 +146,7 @@ namespace CertificateTools {
 		// ---- byte arrays ----
 		public static byte[] Copy(byte[] b) { return b == null ? null : (byte[])b.Clone(); }
 		public static byte[] CopyBytes(byte[] b) { return Copy(b); }
+		public static byte[] CopyBytes(byte[] b, int offset, int count) { return CopyRange(b, offset, count); }
 		public static byte[] _npi(byte[] b) { return Copy(b); }
 		public static byte[] CopyOrEmpty(byte[] b) { return b == null ? new byte[0] : (byte[])b.Clone(); }
 		public static byte[] _ydD(int size) { return new byte[size]; }

@@ -101,7 +101,7 @@ namespace CertificateTools
 
 		internal override void InitializeTimeout()
 		{
-			WaitTimeout = GetTimeout();
+			WaitTimeout = GetSslStartMode();
 			// A timeout of 0 is raised to 1 so the wait value is never zero.
 			if(WaitTimeout == 0) WaitTimeout = 1;
 		}

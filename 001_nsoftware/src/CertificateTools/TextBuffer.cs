@@ -14,6 +14,7 @@ namespace CertificateTools {
 
 		// ---- appending ----
 		public TextBuffer Append(string s) { AppendString(s); return this; }
+		public TextBuffer Append(byte[] data) { return Append(StringUtil.BytesToString(data)); }
 		public TextBuffer _zaI(string s) { return Append(s); }
 		public TextBuffer _Vgb(char c) { AppendChar(c); return this; }
 		public TextBuffer AppendAscii(string s) { return Append(s); }
@@ -54,6 +55,8 @@ namespace CertificateTools {
 		public int ByteLength() { return base.Length; }
 		public string GetText() { return ToText(); }
 		public string _qsj() { return ToText(); }
+		// KeyCodec.ParsePemBlocks reads the collected Base64 text through ToString.
+		public override string ToString() { return ToText(); }
 		public byte[] GetBytes() { return StringUtil.GetBytes(ToText()); }
 		public void Clear() { SetLength(0); }
 		public void _lk() { Clear(); }

@@ -188,6 +188,7 @@ namespace CertificateTools {
         void MoveFile(string source, string destination);
         void AppendFile(string source, string destination, string options, bool overwrite);
         void RenameEntry(string oldName, string newName);
+        void ReportError(int errorCode, string description);
     }
     public interface IProtocolCommands {
         void SendCommand(int code, string text);

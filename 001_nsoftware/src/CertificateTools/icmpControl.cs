@@ -586,7 +586,7 @@ namespace CertificateTools
                     dataEcho = new IntPtr(ptrInt64 + 36);  // IcmpEchoReply structure + Padding.(36 bytes)
                     dataLen = e.Length; // should always equal.
                     addition = 36 + dataLen;
-                    rAddress = new IPAddress(replyStructIp6.Address.AddressBytes);
+                    rAddress = new IPAddress(replyStructIp6.Address.Address);
                 }
                 else
                 {

@@ -688,7 +688,7 @@ namespace CertificateTools
             {
                 if (IsListening)
                     Stop();
-                InitializeSecurity();
+                ResolveSslStartMode();
                 System.Net.IPAddress address;
                 string host;
                 int port;
@@ -702,7 +702,7 @@ namespace CertificateTools
                     if (GetSslCertificate() == null)
                         throw new NativeException(NoCertificateError, "A valid certificate is required before the server can be activated.");
                     CheckSslProtocols();
-                    ValidateCipherSuites(GetStrictCipherCheck(), GetEnabledCipherSuites());
+                    ValidateCipherSuites(UsesInternalSecurity(), GetEnabledCipherSuites());
                 }
                 address = null;
                 host = GetLocalHost();
@@ -711,7 +711,7 @@ namespace CertificateTools
                 try
                 {
                     // An empty host listens on every address of the chosen family.
-                    address = UseIPv6() ? System.Net.IPAddress.IPv6Any : System.Net.IPAddress.Any;
+                    address = GetUseIPv6() ? System.Net.IPAddress.IPv6Any : System.Net.IPAddress.Any;
                     if (host.Length > 0)
                     {
                         System.Net.IPHostEntry hostEntry;
@@ -731,7 +731,7 @@ namespace CertificateTools
                             address = hostEntry.AddressList[0];
                             for (i = 0; i < hostEntry.AddressList.Length; i++)
                             {
-                                if (hostEntry.AddressList[i].AddressFamily == (UseIPv6() ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork))
+                                if (hostEntry.AddressList[i].AddressFamily == (GetUseIPv6() ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork))
                                 {
                                     address = hostEntry.AddressList[i];
                                     break;
@@ -779,7 +779,7 @@ namespace CertificateTools
                     {
                         // Dual-stack mode 2 lets an IPv6 socket accept IPv4 as well; a failure to
                         // set it is ignored.
-                        if (address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 && GetDualStackMode() == 2)
+                        if (address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 && GetIPVersion() == 2)
                             listenSocket.SetSocketOption(System.Net.Sockets.SocketOptionLevel.IPv6, System.Net.Sockets.SocketOptionName.IPv6Only, false);
                     }
                     catch (Exception)
