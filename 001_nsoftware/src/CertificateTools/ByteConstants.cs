@@ -15,6 +15,7 @@ namespace CertificateTools {
 		public static readonly byte[] CrlfBytes = { 13, 10 };
 		public static readonly byte[] HeaderEnd = { 13, 10, 13, 10 };
 		public static readonly byte[] _Aff = CrlfBytes;
+		public static readonly byte[] Newline = { 10 };
 		// The line terminator RcmdClient starts with: none, output arrives as it comes.
 		public static readonly byte[] _C4b = Empty;
 		public const string CrLf = "\r\n";

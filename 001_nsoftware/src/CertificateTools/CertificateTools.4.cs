@@ -261,7 +261,7 @@ namespace CertificateTools {
 						// OnDirList is called once per propstat, not once per response, so a
 						// response with two propstats is reported twice. An empty content length
 						// is reported as 0.
-						this.client.OnDirList(this.href.ToText(), this.displayName.ToText(), this.contentLanguage.ToText(), this.contentLength.Length == 0 ? 0L : StringUtil.ParseLong(this.contentLength.ToText()), this.contentType.ToText(), this.lastModified.ToText(), this.isCollection);
+						this.client.OnDirList(this.href.ToText(), this.displayName.ToText(), this.contentLanguage.ToText(), this.contentLength.Length() == 0 ? 0L : StringUtil.ParseLong(this.contentLength.ToText()), this.contentType.ToText(), this.lastModified.ToText(), this.isCollection);
 					}
 					else {
 						try {
@@ -270,12 +270,12 @@ namespace CertificateTools {
 							// Found: Gone". An unparsable line counts as "200" and "OK".
 							string code = this.ParseStatusCode(this.status.ToText());
 							string statusText = this.ParseStatusText(this.status.ToText());
-							if (!code.Equals("200") && this.responseDescription.Length > 0) {
+							if (!code.Equals("200") && this.responseDescription.Length() > 0) {
 								statusText = statusText + ": " + this.responseDescription.ToText();
 							}
 							// Only properties added since this propstat opened take its status.
 							// propStatStart stays -1 when no propstat start was seen.
-							if (this.propStatStart > -1 && this.status.Length > 0) {
+							if (this.propStatStart > -1 && this.status.Length() > 0) {
 								for (int i = this.propStatStart; i < this.client.GetPropertyCount(); i++) {
 									this.client.GetProperty2(i).SetValue(statusText);
 								}

@@ -1,7 +1,7 @@
 namespace CertificateTools {
 	// Key holders KeyCodec converts a KeyStore to and from: type 1 RSA, 2 DSA, 3 EC, 4 EdDSA; the
 	// components as unsigned big integers, with the password the key is protected with.
-	internal class AsymmetricKeyBase {
+	internal partial class AsymmetricKeyBase {
 		private readonly int keyType;
 		private string password = "";
 

@@ -862,12 +862,12 @@ namespace CertificateTools {
 					if (count == IntPtr.Zero)
 						continue;
 
-					uint[] slots = new uint[(int) count];
+					uint[] slots = new uint[(int) count * (IsLongEightBytes () ? 2 : 1)];
 					_getSlotList.Invoke (true, slots, ref count);
 
 					bool bInserted = false; // Removed, Inserted
 					for (int i = 0; i < (int) count; i++) {
-						if (slots [i] == slotEvent) {
+						if (slots [i * (IsLongEightBytes () ? 2 : 1)] == slotEvent) {
 							bInserted = true;
 							break;
 						}

@@ -457,7 +457,7 @@ namespace CertificateTools{
 					BigIntValue exponent2 = new BigIntValue(1, rsaKey.Exponent2.Data);
 					BigIntValue coefficient = new BigIntValue(1, rsaKey.Coefficient.Data);
 					IKeyParameters rsaSpec = new RsaPrivateCrtKeySpec(modulus, publicExponent, privateExponent, prime1, prime2, exponent1, exponent2, coefficient);
-					return KeyCodec.CreateProvider("RSA").CreatePrivateKey(rsaSpec);
+					return KeyCodec.CreateProvider("RSA").GeneratePrivate(rsaSpec);
 				}
 				// DSA keeps p, q and g in the algorithm parameters and only x in the private key
 				// field.
@@ -471,7 +471,7 @@ namespace CertificateTools{
 					BigIntValue q = new BigIntValue(1, dsaParams.Q.Data);
 					BigIntValue g = new BigIntValue(1, dsaParams.G.Data);
 					IKeyParameters dsaSpec = new DsaPrivateKeySpec(x, p, q, g);
-					return KeyCodec.CreateProvider("DSA").CreatePrivateKey(dsaSpec);
+					return KeyCodec.CreateProvider("DSA").GeneratePrivate(dsaSpec);
 				}
 				if (keyAlgorithmOid.Equals("1.2.840.10045.2.1")){
 					KeyStore ecStore = new KeyStore();
