@@ -153,8 +153,7 @@ namespace FtpClient {
 		int ITimeoutControl.V() { return GetTimeout(); }
 		int ITimeoutControl.a { get { return GetTimeout(); } }
 		HrF ITimeoutControl.y { get { return pendingRequest; } set { pendingRequest = value; } }
-		CertificateHandle ClientBase.Y() { return GetSSLCert(); }
-		string ClientBase.h() { return productCode; }
+		public override string h() { return productCode; }
 
 		/// <summary>A TLS server needs a certificate with its private key.</summary>
 		public static void N(CertificateHandle certificate, int provider) {

@@ -11,7 +11,7 @@ namespace FtpClient {
 	/// command/reply exchange (SendLine waits for one reply line into lastReply), and a receive
 	/// loop (DoEvents) that hands every received line to OnDataLine.
 	/// </summary>
-	internal abstract partial class ConnectionBase : ISyncRootProvider, ITimeoutControl, ClientBase {
+	internal abstract partial class ConnectionBase : ISyncRootProvider, ITimeoutControl {
 		protected internal object syncRoot;
 		protected internal string lastReply = "";
 		internal TransferChannel[] channels = { new TransferChannel(), new TransferChannel() };
@@ -268,6 +268,8 @@ namespace FtpClient {
 				while (replyPending) DoEvents();
 			}
 		}
+
+		public void ProcessEvents() { DoEvents(); }
 
 		/// <summary>
 		/// Reads what the server sends (waiting up to the timeout) and hands each complete line to

@@ -89,7 +89,7 @@ namespace FtpClient {
 	/// The charset a connection decodes text with: set for an action, or taken from a
 	/// Content-Type header's charset parameter.
 	/// </summary>
-	internal sealed class TextEncodingState {
+	internal sealed partial class TextEncodingState {
 		private string charset = "";
 
 		public void Reset() {

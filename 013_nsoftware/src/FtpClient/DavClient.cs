@@ -188,7 +188,7 @@ internal sealed class DavClient : HttpEngine {
       if (index < 0 || !(index < this.davProperties.Count))
         throw new EngineException2(202, "Invalid DAVPropertyIndex.");
       if (this.davProperties[index] == null)
-        this.davProperties.SetAt(new DavResource(), index);
+        this.davProperties.SetAt(new DavProperty(), index);
     }
     internal void ClearDavProperties() {
       this.davProperties.Clear();

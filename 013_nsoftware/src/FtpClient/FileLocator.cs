@@ -10,9 +10,9 @@ namespace FtpClient {
 			this.path = path;
 		}
 
-		/// <summary>A new file name, not yet used, in the folder.</summary>
+		/// <summary>A new file name, not yet used, in the folder (the temporary folder when none is given).</summary>
 		public static FileLocator K(string folder) {
-			return new FileLocator(Path.Combine(folder, Path.GetRandomFileName()));
+			return new FileLocator(Path.Combine(folder == null || folder.Length == 0 ? Path.GetTempPath() : folder, Path.GetRandomFileName()));
 		}
 
 		public static string d() {

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace FtpClient {
 	/// <summary>Collects a message's header lines.</summary>
-	internal sealed class HeaderBuilder {
+	internal sealed partial class HeaderBuilder {
 		private readonly StringBuilder text = new StringBuilder();
 
 		public HeaderBuilder() {

@@ -16,8 +16,8 @@ namespace FtpClient {
 		public string GetOtherHeaders() { return otherHeaders; }
 		public void SetOtherHeaders(string value) { setOtherHeaders(value); }
 		public IList GetParsedHeaders() { return parsedHeaders; }
-		public string GetPassword() { return password; }
-		public void SetPassword(string value) { setPassword(value); }
+		public virtual string GetPassword() { return password; }
+		public virtual void SetPassword(string value) { setPassword(value); }
 		public AuthenticationInfo GetProxy() { return proxy; }
 		public void SetProxy(AuthenticationInfo value) { setProxy(value); }
 		public string GetTransferredHeaders() { return transferredHeaders; }

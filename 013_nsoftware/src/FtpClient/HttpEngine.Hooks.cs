@@ -6,7 +6,7 @@ namespace FtpClient {
 	/// events, which the engines built on it (WebSocketConnection, HttpPostClient) take over.
 	/// </summary>
 	internal partial class HttpEngine {
-		protected internal override string ReadOption(SettingAccessor setting) { return ProcessOption(setting); }
+		protected internal override string ReadOption(SettingAccessor setting) { return GetOptionValue(setting); }
 		protected internal virtual string ProcessOption(SettingAccessor setting) { return base.ReadOption(setting); }
 
 		public virtual void Clear() { reset(); }
@@ -38,7 +38,10 @@ namespace FtpClient {
 		/// <summary>Bytes given to send and not yet written (none: writes block).</summary>
 		public virtual int GetPendingBytes() { return 0; }
 
-		// Events, passed to the component.
+		// Events, passed to the component (the request path raises them through these steps, which the engines built on
+		// HttpEngine take over).
+		public override void OnConnected(int statusCode, string description) { Fire(e => e.FireConnected(statusCode, description)); }
+		public override void OnConnectionStatus(string connectionEvent, int statusCode, string description, string extra) { Fire(e => e.FireConnectionStatus(connectionEvent, statusCode, description)); }
 		public virtual void OnHeader(string field, string value) { Fire(e => e.FireHeader(field, value)); }
 		public virtual void OnRedirect(string location, bool[] accept) { Fire(e => e.FireRedirect(location, accept)); }
 		public virtual void OnSetCookie(string name, string value, string expires, string domain, string path, bool secure) { Fire(e => e.FireSetCookie(name, value, expires, domain, path, secure)); }

@@ -65,9 +65,13 @@ namespace FtpClient {
 		public void lZ(string type) { setContentType(type); }
 		public void A(string file) { setAttachedFile(file); }
 
-		/// <summary>A request by method number (1 GET, 2 POST, 3 PUT, 4 HEAD, 6 DELETE) to the URL set by lW.</summary>
+		/// <summary>
+		/// A request by method number (1 GET, 2 POST, 3 PUT, 6 DELETE) to the URL set by lW; 4 clears the request headers
+		/// (HttpPostClient's "clear form", as SendMessage(4)/RunOperation(4) in the other engines' Reset).
+		/// </summary>
 		public virtual void mb(int method) {
-			Request(method == 1 ? "GET" : method == 2 ? "POST" : method == 3 ? "PUT" : method == 4 ? "HEAD" : "DELETE", null);
+			if (method == 4) resetHeaders();
+			else Request(method == 1 ? "GET" : method == 2 ? "POST" : method == 3 ? "PUT" : "DELETE", null);
 		}
 
 		/// <summary>

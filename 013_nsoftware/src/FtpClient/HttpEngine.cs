@@ -35,7 +35,7 @@ namespace FtpClient {
 		private DirEntryList2 parsedHeaders = new DirEntryList2();
 		private string statusLine = "", transferredHeaders = "";
 		private byte[] transferredData = new byte[0];
-		private MessageStream downloadStream, uploadStream;
+		protected internal MessageStream downloadStream, uploadStream;
 		private bool idle = true;
 
 		// The open connection, kept between requests when the server allows it.
@@ -279,6 +279,9 @@ namespace FtpClient {
 				request.Append("Content-Type: ").Append(contentType.Length > 0 ? contentType : "application/x-www-form-urlencoded").Append("\r\n");
 				request.Append("Content-Length: ").Append(body.Length).Append("\r\n");
 			}
+			HeaderBuilder added = new HeaderBuilder();
+			AppendSoapAction(added);
+			request.Append(added.o());
 			if (otherHeaders.Length > 0) request.Append(otherHeaders.TrimEnd('\r', '\n')).Append("\r\n");
 			request.Append("\r\n");
 			try {
@@ -299,7 +302,8 @@ namespace FtpClient {
 		}
 
 		private byte[] RequestBody(string method) {
-			if (method != "POST" && method != "PUT") return null;
+			// Other methods (PROPFIND, PROPPATCH ... set as HTTPMethod) carry the post data when there is some.
+			if (method != "POST" && method != "PUT" && (method == "GET" || method == "HEAD" || postData == null || postData.Length == 0)) return null;
 			if (attachedFile.Length > 0) return File.ReadAllBytes(attachedFile);
 			if (uploadStream != null) {
 				MemoryStream copy = new MemoryStream();
@@ -316,7 +320,7 @@ namespace FtpClient {
 			if (status.Length < 2 || !status[0].StartsWith("HTTP/", StringComparison.Ordinal) || !int.TryParse(status[1], out code))
 				throw new EngineException2(151, "HTTP protocol error: bad status line '" + statusLine + "'.");
 			string description = status.Length > 2 ? status[2] : "";
-			Fire(e => e.FireStatus(status[0].Substring(5), code, description));
+			OnStatus(status[0].Substring(5), code, description);
 
 			parsedHeaders.Clear();
 			StringBuilder rawHeaders = new StringBuilder();
@@ -329,7 +333,7 @@ namespace FtpClient {
 				if (colon < 0) continue;
 				string name = line.Substring(0, colon).Trim(), value = line.Substring(colon + 1).Trim();
 				parsedHeaders.Add(new TokenBuilder(name, value));
-				Fire(e => e.FireHeader(name, value));
+				OnHeader(name, value);
 				switch (name.ToLowerInvariant()) {
 				case "content-length": contentLength = long.Parse(value); break;
 				case "transfer-encoding": chunked = value.ToLowerInvariant().Contains("chunked"); break;
@@ -350,16 +354,17 @@ namespace FtpClient {
 			if (code >= 300 && code < 400 && location != null && followRedirects != 0) {
 				Uri target = new Uri(new Uri(getURL()), location);
 				bool[] acceptRedirect = { followRedirects == 1 || target.Scheme == urlScheme };
-				Fire(e => e.FireRedirect(target.ToString(), acceptRedirect));
+				OnRedirect(target.ToString(), acceptRedirect);
 				if (acceptRedirect[0]) return target.ToString();
 			}
 
-			Fire(e => e.FireStartTransfer(1));
+			transferBuffers[1].Total = data.Length;
+			OnTransferStart(1);
 			transferredData = transferredDataLimit > 0 && data.Length > transferredDataLimit ? ByteArrayHelper.substring(data, 0, (int) transferredDataLimit) : data;
 			if (localFile.Length > 0) File.WriteAllBytes(localFile, data);
 			if (downloadStream != null) downloadStream.Write(data, 0, data.Length);
-			Fire(e => e.FireTransfer(1, data.Length, 100, data));
-			Fire(e => e.FireEndTransfer(1));
+			OnTransferData(1, data.Length, data);
+			OnTransferEnd(1);
 
 			if (code >= 300) throw new EngineException2(code, "HTTP protocol error. " + code + " " + description);
 			return null;
@@ -409,7 +414,7 @@ namespace FtpClient {
 				else if (key == "secure") cookie.Secure = true;
 			}
 			cookies.Add(cookie);
-			Fire(e => e.FireSetCookie(cookie.Name, cookie.Value, cookie.Expires, cookie.Domain, cookie.Path, cookie.Secure));
+			OnSetCookie(cookie.Name, cookie.Value, cookie.Expires, cookie.Domain, cookie.Path, cookie.Secure);
 		}
 
 		/// <summary>
@@ -444,7 +449,7 @@ namespace FtpClient {
 			} catch (SocketException ex) {
 				client.Close();
 				client = null;
-				Fire(e => e.FireConnected(ex.ErrorCode, ex.Message));
+				OnConnected(ex.ErrorCode, ex.Message);
 				throw new EngineException2(ex);
 			} catch (EngineException2) {
 				client.Close();
@@ -454,8 +459,8 @@ namespace FtpClient {
 			stream = client.GetStream();
 			stream.ReadTimeout = stream.WriteTimeout = timeout == 0 ? -1 : timeout * 1000;
 			connectedTo = target;
-			Fire(e => e.FireConnected(0, "OK"));
-			Fire(e => e.FireConnectionStatus("Remote host connected", 0, "OK"));
+			OnConnected(0, "OK");
+			OnConnectionStatus("Remote host connected", 0, "OK", "");
 
 			int sslType = proxy.GetServicePort(true);
 			if (urlScheme == "https") {

@@ -1,8 +1,8 @@
 using System.Collections;
 
 namespace FtpClient {
-	// HttpPostClient under the names the Webupload component calls it by (HttpEngine's properties).
-	internal sealed partial class HttpPostClient {
+	// HttpEngine's properties under the names the Webupload and Rest components call them by.
+	internal partial class HttpEngine {
 		public string iO() { return getAccept(); }
 		public void Sp(string value) { setAccept(value); }
 		public string iF() { return GetAuthorization(); }

@@ -22,6 +22,7 @@ namespace FtpClient {
 	internal interface ITimeoutControl {
 		int getTimeout();
 		void doEvents();
+		void ProcessEvents();
 		int GetTimeout();
 		void DoEvents();
 		// The same under LdapSession's names: V() and a are the timeout (0: non-blocking), y the

@@ -5,7 +5,7 @@ namespace FtpClient {
 	/// The base of every engine: what it offers its component: the object it locks on, and the proxy tunnel of the
 	/// current connection (null when the connection is direct). Also holds the shared constants.
 	/// </summary>
-	internal abstract class ISyncRootProvider {
+	internal abstract class ISyncRootProvider : ClientBase {
 		public abstract object GetSyncRoot();
 
 		public abstract ProxyConnection Proxy { get; }
@@ -18,15 +18,9 @@ namespace FtpClient {
 
 		public static readonly byte[] o = EmptyBytes, f = Crlf;
 
-		/// <summary>An error of an event handler, raised when the engine's action resumes.</summary>
-		internal EngineException2 v;
+		/// <summary>The extra request headers an engine starts with (none).</summary>
+		public static readonly string DefaultHeaders = "";
 
-		/// <summary>Raises (and forgets) the error an event handler left, once the action has ended.</summary>
-		internal void i() {
-			EngineException2 error = v;
-			v = null;
-			if (error != null) throw error;
-		}
 
 		/// <summary>The error an event handler left (not cleared).</summary>
 		internal EngineException2 V() {

@@ -28,7 +28,7 @@ namespace FtpClient {
 	}
 
 	/// <summary>Splits a control list at white space.</summary>
-	internal sealed class ElementReader {
+	internal sealed partial class ElementReader {
 		private readonly string[] tokens;
 		private int next;
 
@@ -77,7 +77,7 @@ namespace FtpClient {
 	}
 
 	/// <summary>Socket and wait helpers of the listening server.</summary>
-	internal static class EncodingReaders {
+	internal static partial class EncodingReaders {
 		public static int K(Socket socket) {
 			return ((IPEndPoint) socket.LocalEndPoint).Port;
 		}
@@ -107,10 +107,45 @@ namespace FtpClient {
 		}
 	}
 
-	/// <summary>What a TLS server needs of its engine: the certificate it presents.</summary>
-	internal interface ClientBase {
-		CertificateHandle Y();
+	/// <summary>
+	/// The root of the engines and of the XML parser: the certificate a TLS server presents, the product name, the
+	/// error an event handler left, and the setting/error/release steps a parser overrides.
+	/// </summary>
+	internal abstract class ClientBase {
+		/// <summary>The object the owner of a parser locks on.</summary>
+		protected internal object ownerLock;
+		protected ClientBase() { }
+		protected ClientBase(object owner) { ownerLock = owner; }
+		public CertificateHandle Y() { ConnectionBase connection = this as ConnectionBase; return connection == null ? null : connection.GetSSLCert(); }
 		/// <summary>The product name the engine was given (EU).</summary>
-		string h();
+		public virtual string h() { return ""; }
+		/// <summary>An error of an event handler, raised when the action resumes.</summary>
+		internal EngineException2 v;
+		/// <summary>Raises (and forgets) the error an event handler left, once the action has ended.</summary>
+		internal void i() {
+			EngineException2 error = v;
+			v = null;
+			if (error != null) throw error;
+		}
+		public void CheckPendingException() { i(); }
+		public void SetPendingException(EngineException2 error) { v = error; }
+		/// <summary>An error met while a reply is handled: kept and raised when the action has ended.</summary>
+		public void ReportException(EngineException2 error) { v = error; }
+		public void ReportError(EngineException2 error) { v = error; }
+		/// <summary>A new MIME boundary.</summary>
+		public string e() { return MimePart.NewBoundary(); }
+		private string charset = "utf-8";
+		/// <summary>The charset a parser reads its input in.</summary>
+		public string GetEncoding() { return charset; }
+		public void SetEncoding(string value) { charset = value; }
+		/// <summary>A parser's setting by configuration string ("Name=value" sets it, "Name" reads it).</summary>
+		public string ny(string configurationString) { return GetSetting(new SettingAccessor(configurationString)); }
+		public void vW(string value) { SetEncoding(value); }
+		public virtual void ReleaseBuffers(bool disposing) { }
+		public void Dispose() { ReleaseBuffers(true); }
+		protected internal virtual string GetSetting(SettingAccessor setting) {
+			throw new EngineException2(10000, "Unknown configuration setting: " + setting.GetName() + ".");
+		}
+		public virtual void ReportError(int code, string description) { }
 	}
 }

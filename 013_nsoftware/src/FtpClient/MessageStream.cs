@@ -57,6 +57,9 @@ namespace FtpClient {
 		}
 
 		/// <summary>A local file written from the start, or appended to.</summary>
+		public FileWriteStream(FileLocator file) : this(file, false) {
+		}
+
 		public FileWriteStream(FileLocator file, bool append) {
 			x = new FileStream(file.HT(), append ? FileMode.Append : FileMode.Create, FileAccess.Write);
 		}
@@ -66,6 +69,9 @@ namespace FtpClient {
 	internal sealed class FileReadStream : MessageStream {
 		public FileReadStream(FileLocator file) {
 			x = new FileStream(file.HT(), FileMode.Open, FileAccess.Read);
+		}
+
+		public FileReadStream(string path) : this(new FileLocator(path)) {
 		}
 	}
 

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace FtpClient
 {
-    internal sealed class MimeMessage : SmtpMailer, IMimeMessage
+    internal sealed partial class MimeMessage : SmtpMailer, IMimeMessage
     {
         public MimeMessage(object listener, object syncRoot) : base(listener, syncRoot)
         {
@@ -89,7 +89,7 @@ namespace FtpClient
             this.PerformAction(1);
         }
 
-        public override void Stop()
+        internal override void Stop()
         {
             this.PerformAction(0);
         }

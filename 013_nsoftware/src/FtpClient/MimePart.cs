@@ -7,7 +7,7 @@ namespace FtpClient {
 	/// The multipart/form-data encoder of HttpPostClient: its parts (TF) are written, each with its
 	/// Content-Disposition and headers, between boundary lines into the file named by B(bytes).
 	/// </summary>
-	internal sealed class MimePart : IDisposable {
+	internal sealed partial class MimePart : IDisposable {
 		private DirEntryList2 parts = new DirEntryList2();
 		private string boundary = "";
 		private string outputFile = "";
@@ -37,7 +37,7 @@ namespace FtpClient {
 		public void sd(int action) {
 			if (action == 5) {
 				parts.Clear();
-				boundary = "boundary" + ByteArrayHelper.j(RandomBytes.j(12)).Replace('+', '-').Replace('/', '_').TrimEnd('=');
+				boundary = NewBoundary();
 			}
 			else if (action == 3) {
 				using (FileStream output = new FileStream(outputFile, FileMode.Create)) {

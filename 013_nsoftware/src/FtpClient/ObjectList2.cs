@@ -1,11 +1,19 @@
 using System.Collections;
 
 namespace FtpClient {
-	/// <summary>The XML node lists (children, attributes, namespaces) and the parser's open-element stack.</summary>
-	internal class ObjectList2 : ArrayList {
-		public ObjectList2() { }
-		public ObjectList2(int capacity) : base(capacity) { }
+	// ObjectList2 (the XML node lists and the parser's open-element stack) is DirEntryList2 under the name
+	// WebSocketFrame.cs and XmlTextParser.cs give it (a using alias there): SessionHandler hands the same lists on as DirEntryList2.
+	internal partial class DirEntryList2 {
+		public DirEntryList2() { }
+		public DirEntryList2(int capacity) : base(capacity) { }
 		public bool IsEmpty() { return Count == 0; }
+		/// <summary>Cuts the list to the size, or pads it with empty slots.</summary>
+		public void SetSize(int size) {
+			if (size < Count) RemoveRange(size, Count - size);
+			while (Count < size) Add(null);
+		}
+		/// <summary>A copy of the same type (ArrayList's own Clone gives a plain ArrayList).</summary>
+		public override object Clone() { DirEntryList2 copy = new DirEntryList2(Count); copy.AddRange(this); return copy; }
 	}
 
 	/// <summary>A node's qualified name: prefix, local name, namespace uri and the name as written.</summary>

@@ -7,6 +7,9 @@ namespace FtpClient {
 		public ProtocolException(int code, string message) : base(code, message) {
 		}
 
+		public ProtocolException(Exception inner, int code, string message) : base(inner, code, message) {
+		}
+
 		/// <summary>The message of an error.</summary>
 		public static string S(Exception ex) {
 			return ex.Message;

@@ -9,7 +9,7 @@ namespace FtpClient {
    *   Sends requests and exposes the response through XML or JSON parsing.
    * 
    */
-  sealed class SessionHandler : HttpEngine, IMimeMessage, ICacheAccess {
+  sealed partial class SessionHandler : HttpEngine, IMimeMessage, ICacheAccess {
     protected internal XmlTextParser XmlBackend;
     private JsonCache dom;
     private IRestComponent listener;

@@ -4,7 +4,7 @@ namespace FtpClient {
 	/// <summary>
 	/// One Config() request: "Name" queries a setting, "Name=Value" sets it.
 	/// </summary>
-	internal sealed class SettingAccessor {
+	internal sealed partial class SettingAccessor {
 		private string name;
 		private string value;
 		private int index;

@@ -617,7 +617,7 @@ public string GetContentType()
 
     if (methodNamespace.Length > 0)
     {
-      packet.Append(""); 
+      packet.Append(" xmlns"); 
       if (methodNamespacePrefix.Length > 0)
       {
        packet.Append(":" + methodNamespacePrefix); 

@@ -3,6 +3,11 @@ using System.Threading;
 namespace FtpClient {
 	/// <summary>Waits on and wakes an engine's lock object (the caller holds the lock).</summary>
 	internal static class ThreadWaiter2 {
+		/// <summary>A text reader over the stream in the charset ("" for UTF-8).</summary>
+		public static System.IO.TextReader bZ(System.IO.Stream stream, string charset) {
+			return new System.IO.StreamReader(stream, charset == null || charset.Length == 0 ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(charset));
+		}
+
 		public static void Wait(object syncRoot, int milliseconds) {
 			Monitor.Wait(syncRoot, milliseconds);
 		}

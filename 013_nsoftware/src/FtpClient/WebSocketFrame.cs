@@ -3,6 +3,7 @@ using StringUtil = FtpClient.ByteArrayHelper;
 using ByteBuffer = FtpClient.BodyEncoder;
 using CryptoHelper = FtpClient.RandomBytes;
 using TextBuilder2 = FtpClient.HeaderBuilder;
+using ObjectList2 = FtpClient.DirEntryList2;
 using System;
 using System.Net.Sockets;
 namespace FtpClient {

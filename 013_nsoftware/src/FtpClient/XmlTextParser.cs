@@ -1,3 +1,4 @@
+using ObjectList2 = FtpClient.DirEntryList2; using TextBuilder2 = FtpClient.HeaderBuilder; using ConfigContext = FtpClient.SettingAccessor; using StringUtil = FtpClient.ByteArrayHelper; using ByteBuffer = FtpClient.BodyEncoder; using ArrayCopier = FtpClient.RandomSource; using ListHelper2 = FtpClient.CollectionHelper;
 using System;
 using System.Text;
 using System.Text.RegularExpressions;

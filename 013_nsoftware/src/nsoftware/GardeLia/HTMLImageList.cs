@@ -88,14 +88,14 @@ namespace nsoftware.GardeLia {
 		/// </summary>
 		private static object Wrap(object o) {
 			if (o is HTMLImage) return o;
-			return new HTMLImage((ips81i8)o);
+			return new HTMLImage((FtpClient.BinaryBody)o);
 		}
 
 		/// <summary>
 		/// Accepts either form, so both stored items and wrappers can be passed in.
 		/// </summary>
 		private static object Unwrap(object o) {
-			if (o is ips81i8) return o;
+			if (o is FtpClient.BinaryBody) return o;
 			return ((HTMLImage)o).Unwrap();
 		}
 
@@ -182,7 +182,7 @@ namespace nsoftware.GardeLia {
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
 			System.Collections.IEnumerator r = 
-					new ips81gt(m_List.GetEnumerator(), new ips81b9(Wrap));
+					new EnumeratorWrapper(m_List.GetEnumerator(), new Wrapper(Wrap));
 			return r;
 		}
 

@@ -1630,14 +1630,14 @@ private System.ComponentModel.License lob;
 				try {
 					// Converted using the value from obj.pH(), the same value that event args
 					// receive as Charset.
-					return StringConverter.F(obj.tX(), obj.pH());
+					return FtpClient.StringConverter.F(obj.tX(), obj.pH());
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.lY(StringConverter.i(value, obj.pH()));
+					obj.lY(FtpClient.StringConverter.i(value, obj.pH()));
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1864,7 +1864,7 @@ private System.ComponentModel.License lob;
 				try {
 					// Decoded with the same value from obj.pH() as PostData. TransferredDataB
 					// returns the raw bytes.
-					return StringConverter.F(obj.iW(), obj.pH());
+					return FtpClient.StringConverter.F(obj.iW(), obj.pH());
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}

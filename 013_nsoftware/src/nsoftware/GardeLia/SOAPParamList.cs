@@ -60,13 +60,13 @@ namespace nsoftware.GardeLia {
     static private object Wrap(object o) {
       // Wrap builds a new SOAPParam on each read, so two reads of one slot may give different
       // objects.
-      return o is SOAPParam ? o : new SOAPParam((nsoftware.core.ips81eg)o);
+      return o is SOAPParam ? o : new SOAPParam((FtpClient.SoapParameter)o);
     }
 
     static private object Unwrap(object o) {
       // Accepts either a raw core object or a SOAPParam, so values read back out of this list can
       // be stored again as they are.
-      return o is nsoftware.core.ips81eg ? o : ((SOAPParam)o).Unwrap();
+      return o is FtpClient.SoapParameter ? o : ((SOAPParam)o).Unwrap();
     }
 
     private object WrapHelper(object o) {
@@ -139,7 +139,7 @@ namespace nsoftware.GardeLia {
     }
     IEnumerator IEnumerable.GetEnumerator() {
       // Enumeration wraps each item lazily through Wrap, which does not check for null.
-      return new nsoftware.core.ips81gt(m_List.GetEnumerator(), new nsoftware.core.ips81b9(Wrap));
+      return new nsoftware.core.EnumeratorWrapper(m_List.GetEnumerator(), new nsoftware.core.Wrapper(Wrap));
     }
 
     public object Clone() {

@@ -61,13 +61,13 @@ namespace nsoftware.GardeLia {
     static private object Wrap(object o) {
       // Wrap builds a new XMLAttribute on each read, so two reads of one slot may give different
       // objects.
-      return o is XMLAttribute ? o : new XMLAttribute((nsoftware.core.ips81fu)o);
+      return o is XMLAttribute ? o : new XMLAttribute((FtpClient.XmlAttribute)o);
     }
 
     static private object Unwrap(object o) {
       // Accepts either a raw core object or an XMLAttribute, so values read back out of this list
       // can be stored again as they are.
-      return o is nsoftware.core.ips81fu ? o : ((XMLAttribute)o).Unwrap();
+      return o is FtpClient.XmlAttribute ? o : ((XMLAttribute)o).Unwrap();
     }
 
     private object WrapHelper(object o) {
@@ -140,7 +140,7 @@ namespace nsoftware.GardeLia {
     }
     IEnumerator IEnumerable.GetEnumerator() {
       // Enumeration wraps each item lazily through Wrap, which does not check for null.
-      return new nsoftware.core.ips81gt(m_List.GetEnumerator(), new nsoftware.core.ips81b9(Wrap));
+      return new nsoftware.core.EnumeratorWrapper(m_List.GetEnumerator(), new nsoftware.core.Wrapper(Wrap));
     }
 
     public object Clone() {

@@ -60,13 +60,13 @@ namespace nsoftware.GardeLia {
     static private object Wrap(object o) {
       // Wrap builds a new XMLElement on each read, so two reads of one slot may give different
       // objects.
-      return o is XMLElement ? o : new XMLElement((nsoftware.core.ips81hb)o);
+      return o is XMLElement ? o : new XMLElement((FtpClient.XmlNode)o);
     }
 
     static private object Unwrap(object o) {
       // Accepts either a raw core object or an XMLElement, so values read back out of this list
       // can be stored again as they are.
-      return o is nsoftware.core.ips81hb ? o : ((XMLElement)o).Unwrap();
+      return o is FtpClient.XmlNode ? o : ((XMLElement)o).Unwrap();
     }
 
     private object WrapHelper(object o) {
@@ -139,7 +139,7 @@ namespace nsoftware.GardeLia {
     }
     IEnumerator IEnumerable.GetEnumerator() {
       // Enumeration wraps each item lazily through Wrap, which does not check for null.
-      return new nsoftware.core.ips81gt(m_List.GetEnumerator(), new nsoftware.core.ips81b9(Wrap));
+      return new nsoftware.core.EnumeratorWrapper(m_List.GetEnumerator(), new nsoftware.core.Wrapper(Wrap));
     }
 
     public object Clone() {

@@ -72,13 +72,13 @@ public sealed class XMLNamespaceList : ICloneable, IList {
 			ret = o;
 		}
 		else {
-			ret = new XMLNamespace((nsoftware.core.ips81kf)o);
+			ret = new XMLNamespace((FtpClient.XmlNamespace)o);
 		}
 		return ret;
 	}
 	private static object Unwrap(object o) {
 		object ret;
-		if (o is nsoftware.core.ips81kf) {
+		if (o is FtpClient.XmlNamespace) {
 			ret = o;
 		}
 		else {
