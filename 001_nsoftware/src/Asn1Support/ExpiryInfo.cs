@@ -17,6 +17,38 @@ namespace Asn1Support {
 		public string GetFileName() { return Path.GetFileName(path); }
 		public bool Exists() { return File.Exists(path) || Directory.Exists(path); }
 		public bool IsFile() { return File.Exists(path); }
+		public static readonly string Separator = Path.DirectorySeparatorChar.ToString();
+		public bool _vTA() { return Exists(); }
+		public bool _AdG() { return Delete(); }
+		public long _teI() { return LastModified(); }
+		// The file's size; 0 when it does not exist.
+		public long Length { get { return File.Exists(path) ? new FileInfo(path).Length : 0; } }
+		public long _28g { get { return Length; } }
+		// Sets the modification time, in ms since 1970 (UTC).
+		public void _X9b(long milliseconds) {
+			File.SetLastWriteTimeUtc(path, new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(milliseconds));
+		}
+		// Moves the file; false when that fails. This handle keeps its path.
+		public bool RenameTo(ExpiryInfo target) {
+			try { File.Move(path, target.GetPath()); return true; }
+			catch (IOException) { return false; }
+			catch (UnauthorizedAccessException) { return false; }
+		}
+		// The names of the directory's files the filter accepts.
+		public string[] List(IFileNameFilter filter) {
+			System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+			foreach (string file in Directory.GetFiles(path)) {
+				string name = Path.GetFileName(file);
+				if (filter.Accept(this, name)) names.Add(name);
+			}
+			return names.ToArray();
+		}
+		// A new empty file with a unique name in the directory ("<guid>.tmp").
+		public static ExpiryInfo CreateUnique(string directory) {
+			string p = Path.Combine(directory, Guid.NewGuid().ToString("N") + ".tmp");
+			using (new FileStream(p, FileMode.CreateNew)) { }
+			return new ExpiryInfo(p);
+		}
 		public bool Delete() {
 			if (!File.Exists(path)) return false;
 			File.Delete(path);
@@ -39,5 +71,10 @@ namespace Asn1Support {
 		public static FileStream _6mC(string fileName, FileMode mode, FileAccess access, FileShare share) {
 			return new FileStream(fileName, mode, access, share);
 		}
+	}
+
+	// A file name test for ExpiryInfo.List.
+	internal interface IFileNameFilter {
+		bool Accept(ExpiryInfo directory, string name);
 	}
 }

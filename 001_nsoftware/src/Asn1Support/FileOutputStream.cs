@@ -7,7 +7,21 @@ namespace Asn1Support {
 		private readonly FileStream stream;
 
 		public FileOutputStream(string path, string mode) {
-			stream = new FileStream(path, mode.StartsWith("a") ? FileMode.Append : FileMode.Create, FileAccess.Write, FileShare.Read);
+			// "r" opens an existing file for reading (SmtpMailer's queue files).
+			if (mode.StartsWith("r")) stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+			else stream = new FileStream(path, mode.StartsWith("a") ? FileMode.Append : FileMode.Create, FileAccess.Write, FileShare.Read);
+		}
+
+		// 0 at the end of the file.
+		public int Read(byte[] buffer, int offset, int count) { return stream.Read(buffer, offset, count); }
+
+		// One line without its CR/LF; "" at the end of the file (and for an empty line).
+		public string ReadLine() {
+			System.Text.StringBuilder line = new System.Text.StringBuilder();
+			int b;
+			while ((b = stream.ReadByte()) != -1 && b != '\n') line.Append((char)b);
+			if (line.Length > 0 && line[line.Length - 1] == '\r') line.Length--;
+			return line.ToString();
 		}
 
 		public void Write(byte[] data, int offset, int count) { stream.Write(data, offset, count); }

@@ -17,6 +17,7 @@ namespace Asn1Support {
 		public void AddAll(ICollection items) { AddRange(items); }
 		public void RemoveItem(int index) { RemoveAt(index); }
 		public void SetAt(object item, int index) { this[index] = item; }
+		public void SetItem(object item, int index) { this[index] = item; }
 		public void _jNC(object item, int index) { this[index] = item; }
 		public void _LdE(object item, int index) { Insert(index, item); }
 		// Grows with nulls or cuts to the given size.

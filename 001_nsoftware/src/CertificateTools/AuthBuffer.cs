@@ -116,6 +116,15 @@ namespace CertificateTools {
 		}
 		public byte[] _0VC() { return Decode(); }
 
+		// The calls the mail clients' SASL steps make: SetMode picks the format, SetWrap(false) keeps the
+		// result on one line, Encode(1) decodes and Encode(2) encodes the input, GetOutput is the result.
+		private byte[] output = Empty;
+		public void SetMode(int value) { SetFormat(value); }
+		public void SetWrap(bool wrap) { SetLineWidth(wrap ? 0 : int.MaxValue); }
+		public void SetInput(byte[] data) { SetDecodedData(data); SetEncodedData(data); }
+		public void Encode(int operation) { output = operation == 1 ? Decode() : Encode(); }
+		public byte[] GetOutput() { return output; }
+
 		public static byte[] _SEF(byte[] data, bool upperCase) {
 			string hex = StringUtil.ToHex(data);
 			return StringUtil.GetBytes(upperCase ? hex : hex.ToLowerInvariant());

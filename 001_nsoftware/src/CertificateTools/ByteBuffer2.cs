@@ -39,6 +39,28 @@ namespace CertificateTools {
 		public void _j6j(byte[] bytes) { Append(bytes); }
 		public ByteBuffer2 AppendByte(int value) { Grow(1); data[length++] = (byte)value; return this; }
 		public void _dmE(byte value) { AppendByte(value); }
+		// The names the mail, Telnet, IMAP and RCP clients call.
+		public ByteBuffer2 Write(byte[] bytes) { return Append(bytes); }
+		public ByteBuffer2 WriteTail(byte[] bytes) { return Append(bytes); }
+		public void WriteByte(byte value) { AppendByte(value); }
+		public void AppendData(byte[] bytes) { Append(bytes); }
+		public void _8Wf(byte[] bytes) { Append(bytes); }
+		public void _SKB(string text) { Append(text); }
+		// Replaces the content with the bytes.
+		public ByteBuffer2 Wrap(byte[] bytes) { Clear(); return Append(bytes); }
+		public void _tQC(byte[] bytes) { Wrap(bytes); }
+		public void SetCharset(string charset) { SetEncoding(charset); }
+		public string GetText() { return GetString(); }
+		public string GetDecodedText() { return GetString(); }
+		public string _34d() { return GetString(); }
+		public string _5cc() { return GetString(); }
+		// The bytes one to one as characters, whatever the charset.
+		public string GetRawText() { return StringUtil.BytesToString(ToArray()); }
+		// Index of pattern in data at or after from, -1 when absent.
+		public static int _N1g(byte[] data, byte[] pattern, int from) {
+			for (int i = from; i + pattern.Length <= data.Length; i++) if (RangeEquals(data, i, pattern, 0, pattern.Length)) return i;
+			return -1;
+		}
 		// Appends bytes[begin..end).
 		public ByteBuffer2 AppendRange(byte[] bytes, int begin, int end) { Write(bytes, begin, end - begin); return this; }
 		public void _xub(byte[] bytes, int index) {

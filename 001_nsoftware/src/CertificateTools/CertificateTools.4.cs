@@ -103,7 +103,7 @@ namespace CertificateTools {
 					result.AppendString(attribute.GetName()).AppendString("=\"").AppendString(attribute.GetValue()).AppendString("\"");
 				}
 				catch (NativeException ex) {
-					this.ReportWarning(ex);
+					this.client.ReportWarning(ex);
 				}
 			}
 			// The copy keeps this start tag's attributes for the attribute text that is built when

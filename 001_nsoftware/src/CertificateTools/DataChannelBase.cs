@@ -124,6 +124,10 @@ namespace CertificateTools {
 		public void _A1D(int seconds) { SetTimeout(seconds); }
 		public int _ugA() { return GetTimeout(); }
 		public int _nTF() { return GetTimeout(); }
+		// Absolute timeout (TraceRouter sets it): the waits here always count from their start (ResetRetryInterval),
+		// data arriving does not extend them.
+		private bool absoluteTimeout;
+		public void _CaG(bool value) { absoluteTimeout = value; }
 		public bool GetUseConnection() { return useConnection; }
 		public void SetUseConnection(bool value) { useConnection = value; }
 		public bool _0We() { return GetUseConnection(); }

@@ -131,6 +131,8 @@ namespace CertificateTools
         private int maxFragmentLength = 1024;
 
         private int maxDatagramLength = 1024;
+        // 16384 bytes is the largest plaintext allowed in one record.
+        private const int MaxDatagramSize = 16384;
 
         private string caCertificatesPath = "";
 
@@ -898,9 +900,9 @@ namespace CertificateTools
                 {
                     lock (SyncRoot)
                     {
-                        if (PendingReceive != null)
+                        if (PendingException != null)
                         {
-                            ProcessPendingReceive();
+                            CheckPendingException();
                         }
                     }
 

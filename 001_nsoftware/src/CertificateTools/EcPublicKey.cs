@@ -6,7 +6,7 @@
   /// <summary>
   /// EC public key. The point must be non-null and must not be Infinity.
   /// </summary>
-  class EcPublicKey : IKeyParameters
+  partial class EcPublicKey : IKeyParameters
   {
     private EcPoint point;
     private EcDomainParameters domainParameters;

@@ -29,6 +29,8 @@ namespace CertificateTools {
 		public int GetCode() { return code; }
 		public int GetErrorCode() { return code; }
 		public int _DpE() { return code; }
+		public int Code() { return code; }
+		public int GetStatus() { return code; }
 		public string GetMessageText() { return Message; }
 		public string GetDescription() { return Message; }
 		public string GetText() { return Message; }

@@ -40,6 +40,7 @@ namespace CertificateTools {
 
 		public string GetValue() { return value; }
 		public string GetRawValue() { return value; }
+		public string GetRawString() { return value; }
 		public string GetText() { return value; }
 		public string GetString() { return value; }
 		public string GetStringValue() { return value; }

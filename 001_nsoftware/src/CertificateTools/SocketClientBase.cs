@@ -297,6 +297,7 @@ namespace CertificateTools {
 		public void SetMaxTransferRate(long value) { maxTransferRate = value; }
 		public bool GetConnectFromSecurePort() { return connectFromSecurePort; }
 		public void SetConnectFromSecurePort(bool value) { connectFromSecurePort = value; }
+		public void _88H(bool value) { SetConnectFromSecurePort(value); }
 		public bool GetExclusiveAddressUse() { return exclusiveAddressUse; }
 		public void SetExclusiveAddressUse(bool value) { exclusiveAddressUse = value; }
 		public bool GetForceDisconnectOnExpiredContext() { return forceDisconnectOnExpiredContext; }

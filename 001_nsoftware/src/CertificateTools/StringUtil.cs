@@ -57,6 +57,18 @@ namespace CertificateTools {
 		public static string ToText(byte[] b) { return BytesToString(b); }
 		public static string _TDH(byte[] b) { return BytesToString(b); }
 		public static string _JH(byte[] b) { return BytesToString(b); }
+		// The names the mail, FTP and IMAP clients call.
+		public static string ToStr(byte[] b) { return BytesToString(b); }
+		public static byte[] AsciiBytes(string s) { return GetBytes(s); }
+		public static string Slice(string s, int begin, int end) { return Substring(s, begin, end); }
+		public static string Normalize(string s) { return s == null ? "" : s; }
+		public static string _xgE(int value) { return value.ToString(); }
+		public static int _kHc(string s) { return int.Parse(s); }
+		public static int _doJ(string hex) { return Convert.ToInt32(hex, 16); }
+		public static string _5Jc(byte[] b, int offset, int length) { return BytesToString(SubArray(b, offset, length)); }
+		public static string _DTE(string separator, string[] parts) { return string.Join(separator, parts); }
+		public static string _Qkj(string separator, string[] parts, int start, int count) { return string.Join(separator, parts, start, count); }
+		public static string _Ygj(string[] parts, string separator) { return string.Join(separator, parts); }
 		public static string BytesToStringRange(byte[] b, int offset, int length) { return Raw.GetString(b, offset, length); }
 		public static string DecodeRange(byte[] b, int offset, int length) { return BytesToStringRange(b, offset, length); }
 
@@ -359,6 +371,8 @@ namespace CertificateTools {
 
 		// ---- encodings by NetCodeFormats code ----
 		public static byte[] EncodeBytes(int format, byte[] data) { return Transform(format, data); }
+		public static byte[] ExpandBytes(int format, byte[] data) { return Transform(format, data); }
+		public static string EncodeBytes(byte[] data) { return BytesToString(data); }
 		public static byte[] ConvertBytes(int format, byte[] data) { return Transform(format, data); }
 		public static string Encode(int format, string text) { return BytesToString(Transform(format, ToUtf8Bytes(text))); }
 		public static string EncodeText(int format, string text) { return Encode(format, text); }

@@ -17,6 +17,10 @@ namespace CertificateTools {
 		public static void _G0c(object o) { NotifyAll(o); }
 		public static void Pulse(object o) { lock (o) Monitor.Pulse(o); }
 		public static Thread CurrentThread() { return Thread.CurrentThread; }
+		public static Thread _0JH() { return Thread.CurrentThread; }
+		public static void Notify(object o) { Pulse(o); }
+		public static void _4me(object o, int milliseconds) { Wait(o, milliseconds); }
+		public static string GetHostName() { return System.Net.Dns.GetHostName(); }
 
 		public static void Put(IDictionary d, object key, object value) {
 			if (value == null) d.Remove(key); else d[key] = value;

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 namespace CertificateTools {
-internal class WinHttpNative {
+internal partial class WinHttpNative {
 	/// <summary>
 	/// These must match the WinHTTP access-type values passed to WinHttpOpen.
 	/// </summary>

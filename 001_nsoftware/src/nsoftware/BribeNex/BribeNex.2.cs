@@ -1,3 +1,4 @@
+using nsoftware.IPWorks;
 using System;
 using System.Security;
 using System.ComponentModel;

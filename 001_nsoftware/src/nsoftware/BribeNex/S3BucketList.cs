@@ -1,3 +1,4 @@
+using nsoftware.IPWorks;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using nsoftware.BribeNex;
 using System;
 using CertificateTools;
 using Asn1Support;

@@ -407,7 +407,7 @@ namespace nsoftware.IPWorks {
       m_Enumerator = enumerator;
       Wrap = wrap;
     }
-    protected ObjectTransform Wrap;
+    private ObjectTransform Wrap;
     protected System.Object WrapHelper(System.Object o) {
       if (o != null) {
         return Wrap(o);

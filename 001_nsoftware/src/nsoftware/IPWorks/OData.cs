@@ -1,3 +1,4 @@
+using nsoftware.BribeNex;
 namespace nsoftware.IPWorks;
 
 using System;

@@ -1,3 +1,4 @@
+using nsoftware.BribeNex;
 #pragma warning disable CS1591
 #pragma warning disable CS1587
 

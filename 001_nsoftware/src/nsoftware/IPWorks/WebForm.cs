@@ -1,3 +1,4 @@
+using nsoftware.BribeNex;
 using System;
 using System.ComponentModel;
 using System.Text;
@@ -10,7 +11,7 @@ using CertificateTools;
 namespace nsoftware.IPWorks {
   /// <summary>The WebForm component is an easy-to-use HTTP client component for submitting HTML forms.</summary>
   [DefaultEvent("OnTransfer")]
-  [LicenseProviderAttribute(typeof(IPWorks.WebFormExtraValues))]
+  [LicenseProviderAttribute(typeof(WebFormExtraValues))]
   public class WebForm : Component, CertificateTools.IHttpRequestEventListener, CertificateTools.ISslEventListener {
     /// <summary>
     /// Shared guard passed to LicenseManager.LockContext and UnlockContext. It is static, so every
