@@ -125,6 +125,61 @@ namespace CertificateTools {
 		public void Encode(int operation) { output = operation == 1 ? Decode() : Encode(); }
 		public byte[] GetOutput() { return output; }
 
+		// ImapClient's mailbox names: modified UTF-7 (RFC 3501 5.1.3) when _0MI is on, plain UTF-7 otherwise.
+		private bool modifiedUtf7;
+		public void _0MI(bool value) { modifiedUtf7 = value; }
+		public void _yVc(bool value) { SetWrap(value); }
+		public string _eic(string name) { return EncodeUtf7(name); }
+		public string _v0d(string name) { return DecodeUtf7(name); }
+
+		public string EncodeUtf7(string text) {
+			if (!modifiedUtf7) return Encoding.ASCII.GetString(Encoding.UTF7.GetBytes(text));
+			StringBuilder result = new StringBuilder();
+			int i = 0;
+			while (i < text.Length) {
+				char c = text[i];
+				if (c >= 0x20 && c <= 0x7e) {
+					result.Append(c == '&' ? "&-" : c.ToString());
+					i++;
+					continue;
+				}
+				int start = i;
+				while (i < text.Length && (text[i] < 0x20 || text[i] > 0x7e)) i++;
+				string run = Convert.ToBase64String(Encoding.BigEndianUnicode.GetBytes(text.Substring(start, i - start)));
+				result.Append('&').Append(run.TrimEnd('=').Replace('/', ',')).Append('-');
+			}
+			return result.ToString();
+		}
+
+		// A malformed encoded run throws IOException.
+		public string DecodeUtf7(string text) {
+			if (!modifiedUtf7) return Encoding.UTF7.GetString(Encoding.ASCII.GetBytes(text));
+			StringBuilder result = new StringBuilder();
+			int i = 0;
+			while (i < text.Length) {
+				char c = text[i++];
+				if (c != '&') {
+					result.Append(c);
+					continue;
+				}
+				int end = text.IndexOf('-', i);
+				if (end < 0) throw new IOException("Invalid modified UTF-7 in \"" + text + "\".");
+				string run = text.Substring(i, end - i).Replace(',', '/');
+				i = end + 1;
+				if (run.Length == 0) {
+					result.Append('&');
+					continue;
+				}
+				while (run.Length % 4 != 0) run += "=";
+				try {
+					result.Append(Encoding.BigEndianUnicode.GetString(Convert.FromBase64String(run)));
+				} catch (FormatException) {
+					throw new IOException("Invalid modified UTF-7 in \"" + text + "\".");
+				}
+			}
+			return result.ToString();
+		}
+
 		public static byte[] _SEF(byte[] data, bool upperCase) {
 			string hex = StringUtil.ToHex(data);
 			return StringUtil.GetBytes(upperCase ? hex : hex.ToLowerInvariant());

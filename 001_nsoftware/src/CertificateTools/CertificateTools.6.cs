@@ -580,7 +580,7 @@ namespace CertificateTools
 
       public static byte[] SignHash(byte[] hash, nint key, int algorithm)
       {
-         return SystemCrypto.SignHash(hash, key, algorithm);
+         return NCryptNative.SignHash(hash, key, algorithm);
       }
 
       public delegate bool CryptAcquireContextDelegate(ref nint phProv, string pszContainer, string pszProvider, uint dwProvType, uint dwFlags);

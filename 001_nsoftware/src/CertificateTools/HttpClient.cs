@@ -24,10 +24,14 @@ namespace CertificateTools {
     public HttpClient(object sink, object owner) { this.sink = sink; this.owner = owner; }
 
     public void Reset() { document = root = CurrentNode = null; }
+    public void Clear() { Reset(); }
+    public void Dispose() { Reset(); }
     public void SetBuildDom(bool value) { buildDom = value; }
+    public bool GetBuildDom() { return buildDom; }
     public void SetRelaxed(bool value) { relaxed = value; }
     /// <summary>Bit 1: string values are stored with their escapes decoded (otherwise as written).</summary>
-    public void _zPG(int options) { stringOptions = options; }
+    public void SetStringProcessingOptions(int options) { stringOptions = options; }
+    public void _zPG(int options) { SetStringProcessingOptions(options); }
     public void _gxC(bool value) { SetBuildDom(value); }
     public void _nfE(bool value) { SetRelaxed(value); }
     public void _Tib(string json) { Parse(json); }
@@ -137,6 +141,12 @@ namespace CertificateTools {
       return path.StartsWith("/") ? document.Select(path.Substring(1)) : Current().Select(path);
     }
     public bool HasXPath(string path) { return Find(path) != null; }
+    /// <summary>Selects the path if it exists; false (selection unchanged) if not.</summary>
+    public bool TryXPath(string path) {
+      if (!HasXPath(path)) return false;
+      SetXPath(path);
+      return true;
+    }
     public void SetXPath(string path) {
       PathNode node = Find(path);
       if (node == null) throw new NativeException(ErrorInvalidXPath, "XPath does not exist: " + path + ".");

@@ -4,7 +4,7 @@ namespace CertificateTools {
 	// Absent licence check of the components, written from its callers. It refuses: no runtime key is
 	// produced and no key passes, so a component fails as its own code does on a bad key; the FIPS
 	// switch is refused the same way and the edition/platform switch grants nothing.
-	internal static class LicenseHelper {
+	internal static partial class LicenseHelper {
 		public const int ErrorNoLicense = 9999;
 
 		public static string GetRuntimeKey(int product, Type type, ref int status) {
@@ -42,7 +42,7 @@ namespace CertificateTools {
 	}
 
 	// The node id the components answer for Config("NodeID"): this machine's name.
-	internal static class NodeIdProvider {
+	internal static partial class NodeIdProvider {
 		public static string GetNodeId() { return Environment.MachineName; }
 	}
 }

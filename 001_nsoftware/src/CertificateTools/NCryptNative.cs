@@ -135,6 +135,16 @@ namespace CertificateTools {
 			}
 		}
 
+		/// <summary>Signs a hash with a key handle (no padding info; flags as NCryptSignHash takes them).</summary>
+		public static byte[] SignHash(byte[] hash, IntPtr key, int flags) {
+			int size;
+			Check(SignHash(key, IntPtr.Zero, hash, hash.Length, null, 0, out size, flags));
+			byte[] signature = new byte[size];
+			Check(SignHash(key, IntPtr.Zero, hash, hash.Length, signature, signature.Length, out size, flags));
+			if (size != signature.Length) Array.Resize(ref signature, size);
+			return signature;
+		}
+
 		private static void SetExportable(IntPtr key) {
 			byte[] policy = BitConverter.GetBytes(AllowExport | AllowPlaintextExport);
 			Check(SetProperty(key, "Export Policy", policy, policy.Length, PersistFlag));

@@ -46,6 +46,7 @@ namespace CertificateTools {
 		public string GetStringValue() { return value; }
 		public string _wic() { return value; }
 		public string _ZKc() { return value; }
+		public string GetFileValue() { return value; }
 
 		public bool GetBool() {
 			string v = value.Trim();

@@ -7,6 +7,11 @@ namespace CertificateTools {
 		private readonly Regex regex;
 
 		public RegexHelper(string pattern) { regex = new Regex(pattern); }
+		// FtpSession's listing patterns pass 5 as their flags; no .NET option is known to match, so the
+		// pattern is compiled as written.
+		public RegexHelper(string pattern, int flags) : this(pattern) { }
+		public DirEntryFields _VEj(string input) { return Match(input); }
+		public static string _ivG(string input, string pattern, string replacement) { return Replace(input, pattern, replacement); }
 
 		public DirEntryFields Match(string input) { return new DirEntryFields(regex.Match(input)); }
 		public static string Replace(string input, string pattern, string replacement) { return Regex.Replace(input, pattern, replacement); }
@@ -20,6 +25,8 @@ namespace CertificateTools {
 
 		public bool Success() { return match.Success; }
 		public string Group(int index) { return match.Groups[index].Value; }
+		public bool _OLI() { return Success(); }
+		public string _faH(int index) { return Group(index); }
 		public bool NextMatch() { match = match.NextMatch(); return match.Success; }
 	}
 }

@@ -63,6 +63,7 @@ namespace CertificateTools {
 		public void SetText(string s) { Clear(); AppendString(s); }
 		public void Set(string s) { SetText(s); }
 		public void _aQj(string s) { SetText(s); }
+		public void _oWj() { SetText(ToText().Trim()); }
 		public bool StartsWith(string s) { return ToText().StartsWith(s, StringComparison.Ordinal); }
 		public bool _soF(string s) { return ToText().EndsWith(s, StringComparison.Ordinal); }
 		public bool EqualsIgnoreCase(string s) { return string.Equals(ToText(), s, StringComparison.OrdinalIgnoreCase); }

@@ -500,10 +500,10 @@ namespace CertificateTools {
       useXml = false;
       jsonHandler.Clear();
       jsonHandler.SetStringProcessingOptions(processingOptions);
-      jsonHandler.Write(StringUtil.BytesToString(GetResponseBody()));
+      jsonHandler.Parse(StringUtil.BytesToString(GetResponseBody()));
       if (filter.Length > 0 && jsonHandler.HasXPath(filter)) {
         jsonHandler.SetXPath(filter);
-        throw new NativeException(0, jsonHandler.GetNodeName());
+        throw new NativeException(0, jsonHandler.GetText());
       }
     }
     public string GetXmlValue(string name) {
@@ -520,7 +520,7 @@ namespace CertificateTools {
     }
     public bool HasAttribute(string path) {
       if (!useXml) {
-        return jsonHandler.HasAttribute(path);
+        return jsonHandler.TryXPath(path);
       }
       return xmlHandler.SelectionExists(path);
     }
@@ -572,7 +572,7 @@ namespace CertificateTools {
     }
     public string GetText() {
       if (!useXml) {
-        return jsonHandler.GetText();
+        return jsonHandler.GetElement();
       }
       return xmlHandler.GetNodeFullText();
     }
@@ -595,13 +595,13 @@ namespace CertificateTools {
     }
     public string GetName() {
       if (!useXml) {
-        return jsonHandler.GetName();
+        return jsonHandler.GetParent();
       }
       return xmlHandler.GetParentNodeFullText();
     }
     public string GetLocalName() {
       if (!useXml) {
-        return jsonHandler.GetNodeValue();
+        return jsonHandler.GetXPath();
       }
       return xmlHandler.GetSelectedValue();
     }
@@ -631,7 +631,7 @@ namespace CertificateTools {
     }
     public string GetErrorText() {
       if (!useXml) {
-        return jsonHandler.GetNodeName();
+        return jsonHandler.GetText();
       }
       return xmlHandler.GetNodeName();
     }

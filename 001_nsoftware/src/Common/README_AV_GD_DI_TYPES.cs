@@ -278,18 +278,18 @@ namespace Common
 				platform = PlatformKind.macOS;
 			}
 			else {
-				isMacCatalyst = System.OperatingSystem.IsMacCatalyst ();
+				isMacCatalyst = System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Create("MACCATALYST"));
 				// Android is tested before Linux.
-				if(System.OperatingSystem.IsAndroid ()) {
+				if(System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Create("ANDROID"))) {
 					platform = PlatformKind.Android;
 				}
-				else if(System.OperatingSystem.IsMacOS () || isMacCatalyst) {
+				else if(System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.OSX) || isMacCatalyst) {
 					platform = PlatformKind.macOS;
 				}
-				else if(System.OperatingSystem.IsIOS ()) {
+				else if(System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Create("IOS"))) {
 					platform = PlatformKind.iOS;
 				}
-				else if(System.OperatingSystem.IsLinux ()) {
+				else if(System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Linux)) {
 					platform = PlatformKind.Linux;
 				}
 			}

@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-using nsoftware.Async;
+using nsoftware.@async;
 using nsoftware.IPWorks;
 using TlsHandshake;
 

@@ -874,7 +874,7 @@ else if (configurationString.StartsWith("SetEditionAndPlat=", StringComparison.I
 		/// </summary>
 		public override License GetLicense(LicenseContext context, System.Type type, object instance, bool allowExceptions)
 		{
-			nsoftware.BribeNex.CertificateTools.ComponentLicense lob= null;
+			CertificateTools.ComponentLicense lob= null;
 			if (context == null) return null;
 			if (context.UsageMode == LicenseUsageMode.Runtime) 
 			{
@@ -893,7 +893,7 @@ else if (configurationString.StartsWith("SetEditionAndPlat=", StringComparison.I
 				if (key != null)  
 				{
 					// got a distribution license
-					lob = new nsoftware.BribeNex.CertificateTools.ComponentLicense(System.Text.Encoding.Default.GetBytes(key + '\0'));
+					lob = new CertificateTools.ComponentLicense(System.Text.Encoding.Default.GetBytes(key + '\0'));
 					((nsoftware.BribeNex.UDP)instance).RuntimeLicense = key;
 				}
 			
@@ -911,7 +911,7 @@ else if (configurationString.StartsWith("SetEditionAndPlat=", StringComparison.I
 				int runtimeiniFlags = 0;
 				try 
 				{
-					key = nsoftware.BribeNex.CertificateTools.LicenseHelper.GetRuntimeKey(13, type, ref runtimeiniFlags);
+					key = CertificateTools.LicenseHelper.GetRuntimeKey(13, type, ref runtimeiniFlags);
 				} 
 				catch (Exception)
 				{
@@ -924,7 +924,7 @@ else if (configurationString.StartsWith("SetEditionAndPlat=", StringComparison.I
 				}
 			}
 
-			return new nsoftware.BribeNex.CertificateTools.ComponentLicense(null);
+			return new CertificateTools.ComponentLicense(null);
 		}
 	}
 }

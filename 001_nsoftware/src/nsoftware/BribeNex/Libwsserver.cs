@@ -1,3 +1,4 @@
+using nsoftware.IPWorks;
 using System;
 using System.ComponentModel;
 using System.Collections.Concurrent;

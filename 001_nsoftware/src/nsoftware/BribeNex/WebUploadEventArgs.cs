@@ -1,3 +1,4 @@
+using nsoftware.IPWorks;
 using System;
 using System.ComponentModel;
 using System.Text;
@@ -14,7 +15,7 @@ namespace nsoftware.BribeNex {
     internal class WebFormExtraValues : LicenseProvider {
       public override global::System.ComponentModel.License GetLicense(LicenseContext context, Type type, Object instance, bool allowExceptions)
       {
-        CalendarSync.ComponentLicense foo = null;
+        CertificateTools.ComponentLicense foo = null;
         if (context == null) {
           return null;
         }
@@ -24,7 +25,7 @@ namespace nsoftware.BribeNex {
             saveKey = context.GetSavedLicenseKey(type, null);
           } catch {}
           if (saveKey != null) {
-            foo = new CalendarSync.ComponentLicense((System.Text.Encoding.Default.GetBytes(saveKey + "\0")));
+            foo = new CertificateTools.ComponentLicense((System.Text.Encoding.Default.GetBytes(saveKey + "\0")));
             ((WebForm)instance).RuntimeLicense = saveKey;
           }
           if (foo != null) {
@@ -36,13 +37,13 @@ namespace nsoftware.BribeNex {
           string s = null;
           int i = 0;
           try {
-            s = CalendarSync.LicenseHelper.GetLicenseKey(49, type, ref i);
+            s = CertificateTools.LicenseHelper.GetLicenseKey(49, type, ref i);
           } catch {}
           if (s != null) {
             context.SetSavedLicenseKey(type, s);
           }
         }
-        return new CalendarSync.ComponentLicense(null);
+        return new CertificateTools.ComponentLicense(null);
       }
     }
 
@@ -233,7 +234,7 @@ namespace nsoftware.BribeNex {
         public byte[] CertEncodedB
           { get { return _CertEncodedB; } }
         public string CertEncoded
-          { get { return Asn1Collections.EncodingHelper.ToText(CertEncodedB, Charset); } }
+          { get { return Asn1Support.EncodingHelper.ToText(CertEncodedB, Charset); } }
 		public string CertSubject
 			{ get { return _CertSubject; } }
 		public string CertIssuer
@@ -315,7 +316,7 @@ namespace nsoftware.BribeNex {
         public byte[] TextB
           { get { return _TextB; } }
         public string Text
-          { get { return Asn1Collections.EncodingHelper.ToText(TextB, Charset); } }
+          { get { return Asn1Support.EncodingHelper.ToText(TextB, Charset); } }
 		#endregion
 	}
 	#endregion

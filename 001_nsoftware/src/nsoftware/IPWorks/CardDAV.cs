@@ -1438,7 +1438,7 @@ namespace nsoftware.IPWorks {
 		public String Charset { get { return _charset; } set { _charset = value; } }
 
 		/// <summary>The base-64 encoded certificate.</summary>
-		public string CertEncoded { get { return Utils.ByteArrayToString(_CertEncodedB, _charset); } }
+		public string CertEncoded { get { return Asn1Support.EncodingHelper.ToText(_CertEncodedB, _charset); } }
 
 
 		/// <summary>The subject of the certificate used for client authentication.</summary>

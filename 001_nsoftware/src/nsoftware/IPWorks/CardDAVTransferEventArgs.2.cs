@@ -42,7 +42,7 @@ namespace nsoftware.IPWorks {
 		/// <summary>
 		/// The text that was transferred, if no file is specified.
 		/// </summary> 
-		public string Text { get { return Utils.ByteArrayToString(_TextB, _charset); } }
+		public string Text { get { return Asn1Support.EncodingHelper.ToText(_TextB, _charset); } }
 		/// <summary>
 		/// Kept as bytes. Text decodes them with Charset on every read.
 		/// </summary>

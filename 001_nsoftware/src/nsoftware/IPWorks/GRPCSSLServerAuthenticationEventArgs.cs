@@ -40,7 +40,7 @@ namespace nsoftware.IPWorks {
     public string CertEncoded {
       get {
         // Decodes the bytes with Charset on every read. Cache the result if it is needed often.
-        return Asn1Collections.EncodingHelper.ToText(CertEncodedB, Charset);
+        return Asn1Support.EncodingHelper.ToText(CertEncodedB, Charset);
       }
     }
 

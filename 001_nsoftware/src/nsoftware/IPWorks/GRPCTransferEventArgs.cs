@@ -66,7 +66,7 @@ namespace nsoftware.IPWorks {
     public string Text {
       get {
         // Decodes the bytes with Charset on every read.
-        return Asn1Collections.EncodingHelper.ToText(TextB, Charset);
+        return Asn1Support.EncodingHelper.ToText(TextB, Charset);
       }
     }
 

@@ -253,7 +253,7 @@ namespace nsoftware.IPWorks {
 			/// </summary>
 			public string Text {
 				get {
-					return CharsetDecoder.GetString(Charset, this._TextB);
+					return Asn1Support.EncodingHelper.ToText(this._TextB, Charset);
 				}
 			}
 		}

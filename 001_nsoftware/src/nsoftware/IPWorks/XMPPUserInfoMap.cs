@@ -1,3 +1,4 @@
+using nsoftware.BribeNex;
 using System;
 using System.Collections;
 using System.Collections.Generic;

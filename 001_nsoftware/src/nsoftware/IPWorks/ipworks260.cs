@@ -117,7 +117,7 @@ namespace nsoftware.IPWorks {
         /// Decoded again on every read from CertEncodedB using the internal Charset, so the result
         /// follows whatever Charset holds when it is read, not when the event was raised.
         /// </summary>
-        public string CertEncoded => Asn1Collections.EncodingHelper.ToText(CertEncodedB, Charset);
+        public string CertEncoded => Asn1Support.EncodingHelper.ToText(CertEncodedB, Charset);
         internal string _CertSubject;
         public string CertSubject { get { return _CertSubject; } }
         internal string _CertIssuer;
@@ -215,7 +215,7 @@ namespace nsoftware.IPWorks {
         /// Built on each access from TextB with Charset, the same way as CertEncoded; nothing is
         /// cached.
         /// </summary>
-        public string Text => Asn1Collections.EncodingHelper.ToText(TextB, Charset);
+        public string Text => Asn1Support.EncodingHelper.ToText(TextB, Charset);
 
         #endregion
     }
