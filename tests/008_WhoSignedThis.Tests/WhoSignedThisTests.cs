@@ -33,7 +33,8 @@ public class WhoSignedThisTests {
         var pfx = new Mono.Security.X509.PKCS12 { Password = "pw" };
         pfx.AddCertificate(new Mono.Security.X509.X509Certificate(builder.Sign(rsa)));
         pfx.AddPkcs8ShroudedKeyBag(rsa);
-        return new X509Certificate2(pfx.GetBytes(), "pw", X509KeyStorageFlags.Exportable);
+        var cert = new X509Certificate2(pfx.GetBytes(), "pw", X509KeyStorageFlags.Exportable);
+        return cert.HasPrivateKey ? cert : SelfSigned(); // Mono now and then loads the PKCS#12 without its key
     }
 
     private static string Folder(string name, byte[] mdn) {

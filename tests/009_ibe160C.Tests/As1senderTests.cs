@@ -11,7 +11,7 @@ using Xunit;
 // ReadReceipt over POP3, against mail peers on 127.0.0.1 that answer from a script.
 public class As1senderTests {
     // Serves one connection: greets, answers each command line with the next reply; "DATA" text is collected.
-    private static (int, Task<string>) Peer(params string[] replies) {
+    internal static (int, Task<string>) Peer(params string[] replies) {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var peer = Task.Run(() => {

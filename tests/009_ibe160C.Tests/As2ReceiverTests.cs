@@ -24,7 +24,9 @@ public class As2ReceiverTests {
         var pfx = new Mono.Security.X509.PKCS12 { Password = "pw" };
         pfx.AddCertificate(new Mono.Security.X509.X509Certificate(builder.Sign(rsa)));
         pfx.AddPkcs8ShroudedKeyBag(rsa);
-        return new X509Certificate2(pfx.GetBytes(), "pw", X509KeyStorageFlags.Exportable);
+        var cert = new X509Certificate2(pfx.GetBytes(), "pw", X509KeyStorageFlags.Exportable);
+        // Mono now and then (about 1 in 40) loads such a PKCS#12 without its key: make another then.
+        return cert.HasPrivateKey ? cert : SelfSigned(name);
     }
 
     private static IfY Receive(X509Certificate2 signer, X509Certificate2 partner, X509Certificate2 receiver) {

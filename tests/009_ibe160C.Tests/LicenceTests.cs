@@ -11,6 +11,9 @@ public class LicenceTests
         int flags = 1;
         Assert.Null(n.E(91, typeof(object), ref flags));
         Assert.Throws<LicenseException>(() => n.s(91, typeof(object), "YOUR_RUNTIME_LICENSE"));
+        // Mllpserver checks through its own engine runtime (EngineInternal.Licensing), which refuses as well.
+        Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Mllpserver("YOUR_RUNTIME_LICENSE"));
+        Assert.False(EngineInternal.UnmanagedData.IsLicenseCheckSkipped());
     }
 
     [Fact]

@@ -254,21 +254,21 @@ internal sealed class IfO:
 	protected internal override string cs(qz entry) {
         bool flag = entry.w("SignatureType");
 		if (flag) {
-			flag = entry.r();
+			flag = !entry.r();
 			if (!flag) {
 				return ab();
 			}
 		} else {
 			flag = entry.w("EncryptionType");
 			if (flag) {
-				flag = entry.r();
+				flag = !entry.r();
 				if (!flag) {
 					return base.y();
 				}
 			} else {
 				flag = entry.w("UseIPv6");
 				if (flag) {
-					flag = entry.r();
+					flag = !entry.r();
 					if (!flag) {
 						return String.Concat("", Q.vo());
 					}
@@ -276,7 +276,7 @@ internal sealed class IfO:
 				} else {
 					flag = entry.w("LogFilename");
 					if (flag) {
-						flag = entry.r();
+						flag = !entry.r();
 						if (!flag) {
 							return af();
 						}
@@ -284,7 +284,7 @@ internal sealed class IfO:
 					} else {
 						flag = entry.w("Timeout");
 						if (flag) {
-							flag = entry.r();
+							flag = !entry.r();
 							if (!flag) {
 								return String.Concat("", Q.w());
 							}
@@ -292,7 +292,7 @@ internal sealed class IfO:
 						} else {
 							flag = entry.w("MaskSensitive");
 							if (flag) {
-								flag = entry.r();
+								flag = !entry.r();
 								if (!flag) {
 									return String.Concat("", Q.vY());
 								}

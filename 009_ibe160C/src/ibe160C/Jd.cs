@@ -54,6 +54,11 @@ namespace ibe160C {
         public object adf() { return base.adf; }
         public void T(object value) { base.adf = value; }
 
+        /// <summary>The local end of the connection (the address a data connection is offered on).</summary>
+        public System.Net.EndPoint Ez() {
+            return client.Client.LocalEndPoint;
+        }
+
         /// <summary>Whether connected.</summary>
         public bool of() {
             return client != null && client.Connected;
@@ -229,6 +234,11 @@ namespace ibe160C {
 
         /// <summary>Data received from the peer.</summary>
         public virtual void Q(byte[] data, bool last) {
+        }
+
+        /// <summary>Ends the connection.</summary>
+        internal override void cY() {
+            ov();
         }
 
         /// <summary>Periodic check while connected (milliseconds since the last one).</summary>

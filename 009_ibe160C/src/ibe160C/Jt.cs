@@ -57,6 +57,10 @@ namespace ibe160C {
         public virtual void W(bool close) {
         }
 
+        /// <summary>Ends the engine's connection; the engines that hold one override it.</summary>
+        internal virtual void cY() {
+        }
+
         /// <summary>Compares two names (case ignored): 0 when equal.</summary>
         public int g(string a, string b) {
             return string.Compare(a, b, System.StringComparison.OrdinalIgnoreCase);

@@ -1,6 +1,8 @@
 namespace ibe160C {
-    // SMTP authentication settings, as the AS1 engine reads them back.
+    // SMTP session state read back through the client's base view: the authentication mechanism
+    // and the server's last reply.
     internal interface Jz {
         int d();
+        string H();
     }
 }

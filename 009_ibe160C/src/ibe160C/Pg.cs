@@ -1,6 +1,7 @@
 namespace ibe160C {
-    // Events the SMTP client (Yv) raises on its owner.
+    // Events the POP3 client (wg) raises on its owner.
     internal interface Pg {
+        void FireHeader(string field, string value);
         void FirePITrail(int direction, string text);
     }
 }

@@ -1,7 +1,6 @@
 namespace ibe160C {
-    // Events the POP3 client (wg) raises on its owner.
-    internal interface Px {
-        void FireHeader(string field, string value);
-        void FirePITrail(int direction, string text);
+    // Events of the SMTP client (Yv) that only the Smtp component and the AS1 engine receive.
+    internal interface Px : PJ {
+        void FireExpand(string address);
     }
 }

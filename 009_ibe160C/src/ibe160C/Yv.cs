@@ -1,99 +1,240 @@
 namespace ibe160C {
-    // SMTP client of the AS2 receiver, for receipts asked to be mailed back (mailto:), and of the
-    // AS1 engine: sends a message, or queues it to a folder and sends the queue later.
-    internal sealed class Yv : Jz {
+    // SMTP client over the TCP base Jd: the Smtp component's engine, and the mailer of the AS2
+    // receiver (receipts asked to be mailed back, mailto:) and of the AS1 engine. Builds the message
+    // headers, sends a message (or queues it to a folder and sends the queue later), verifies and
+    // expands addresses, and sends raw commands. The HTML mailer (YC) builds on it.
+    internal class Yv : Jd, Jz {
+        private PJ events;
         private string server = "";
         private int port = 25;
-        private string from = "";
-        private string headers = "";
+        private string from = "", sendTo = "", cc = "", bcc = "", subject = "", messageId = "", date = "";
+        private string replyTo = "", returnPath = "", deliveryNotificationTo = "", readReceiptTo = "", headers = "";
         private byte[] body = um.X;
+        private Cl bodyStream;
         private CI recipients = new CI();
-        private string user = "", password = "", subject = "", messageId = "";
-        private int authMechanism, sslStartMode = 3;
-        private bool acceptAnyServerCert;
-        private Yl firewall;
-        private nq sslAcceptServerCert, sslCert;
+        private string user = "", password = "", lastReply = "";
+        private int authMechanism, sslStartMode = 3, importance, priority, sensitivity;
+        private bool acceptAnyServerCert, allowExtensions = true, busy;
+        private System.IO.MemoryStream received = new System.IO.MemoryStream();
 
-        public Yv(object owner, object context) {
+        public Yv(object owner, object context) : base(owner, context) {
+            events = owner as PJ;
         }
 
         /// <summary>Sets the mail server ("host" or "host:port").</summary>
-        public void BQ(string value) {
+        public new void BQ(string value) {
             int colon = (value ?? "").LastIndexOf(':');
             server = colon > 0 ? value.Substring(0, colon) : value ?? "";
             if (colon > 0) port = int.Parse(value.Substring(colon + 1));
         }
 
         public void OO(string value) { server = value ?? ""; }
+        public string KF() { return server; }
         public void Og(int value) { port = value; }
+        public int KY() { return port; }
         public void Oc(string value) { user = value ?? ""; }
+        public string KK() { return user; }
         public void OE(string value) { password = value ?? ""; }
+        public string Km() { return password; }
         public void cu(int value) { authMechanism = value; }
-        public int d() { return authMechanism; }
-        public void Ot(string value) { subject = value ?? ""; }
-        public void gc(string value) { messageId = value ?? ""; }
-        public string Kl() { return messageId; }
+        int Jz.d() { return authMechanism; }
+        string Jz.H() { return lastReply; }
         public void TJ(int value) { sslStartMode = value; }
         public int vl() { return sslStartMode; }
         public void Tz(bool value) { acceptAnyServerCert = value; }
-        public void a(bool value) { }
-        public void Bx(Yl value) { firewall = value; }
-        public Yl oo() { return firewall; }
-        public void Tm(nq value) { sslAcceptServerCert = value; }
-        public void cR(nq value) { sslCert = value; }
+        public void OD(bool value) { allowExtensions = value; }
+        public bool KN() { return allowExtensions; }
+        public bool Z() { return !busy; }
 
-        /// <summary>Sets the sender address.</summary>
         public void Oh(string value) { from = value ?? ""; }
+        public string KB() { return from; }
+        public void Ok(string value) { sendTo = value ?? ""; Recipients(); }
+        public string KH() { return sendTo; }
+        public void OQ(string value) { cc = value ?? ""; Recipients(); }
+        public string KP() { return cc; }
+        public void Op(string value) { bcc = value ?? ""; Recipients(); }
+        public string KC() { return bcc; }
+        public void Ot(string value) { subject = value ?? ""; }
+        public string Kd() { return subject; }
+        public void gc(string value) { messageId = value ?? ""; }
+        public string Kl() { return messageId; }
+        public void OR(string value) { date = value ?? ""; }
+        public string KT() { return date; }
+        public void OX(string value) { replyTo = value ?? ""; }
+        public string KE() { return replyTo; }
+        public void OV(string value) { returnPath = value ?? ""; }
+        public string KG() { return returnPath; }
+        public void Oz(string value) { deliveryNotificationTo = value ?? ""; }
+        public string KU() { return deliveryNotificationTo; }
+        public void gE(string value) { readReceiptTo = value ?? ""; }
+        public string KZ() { return readReceiptTo; }
+        public void gs(int value) { importance = value; }
+        public int Kv() { return importance; }
+        public void OW(int value) { priority = value; }
+        public int Kr() { return priority; }
+        public void Oa(int value) { sensitivity = value; }
+        public int Ka() { return sensitivity; }
 
-        /// <summary>Sets the message headers.</summary>
+        /// <summary>Sets the other headers (added after the ones built from the settings).</summary>
         public void OL(string value) { headers = value ?? ""; }
+        public string EJ() { return headers; }
 
         /// <summary>Sets the message body.</summary>
-        public void OY(byte[] value) { body = value ?? um.X; }
+        public void OY(byte[] value) { body = value ?? um.X; bodyStream = null; }
+        public byte[] Ks() { return body; }
+        public void ON(string value) { OY(Kb.b(value ?? "", S())); }
+        public string KQ() { return Kb.U(body, S()); }
 
-        /// <summary>Adds a recipient address (a "mailto:" prefix is dropped).</summary>
-        public void Ok(string value) {
-            string address = value ?? "";
-            if (address.StartsWith("mailto:")) address = address.Substring(7);
-            recipients.Add(address);
+        /// <summary>Takes the message body from a stream when the message is sent.</summary>
+        public void EY(Cl stream) { bodyStream = stream; }
+
+        /// <summary>The recipients (addresses of SendTo, Cc and BCc).</summary>
+        public CI KX() { return recipients; }
+
+        private void Recipients() {
+            recipients = new CI();
+            foreach (string list in new string[] { sendTo, cc, bcc })
+                foreach (string address in list.Split(','))
+                    if (address.Trim().Length > 0) recipients.Add(address.Trim().StartsWith("mailto:") ? address.Trim().Substring(7) : address.Trim());
         }
 
-        /// <summary>Sends the message.</summary>
-        public void EB() {
-            try {
-                using (System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient(server, port)) {
-                    System.IO.Stream stream = client.GetStream();
-                    Reply(stream, 220);
-                    Command(stream, "HELO " + System.Net.Dns.GetHostName(), 250);
-                    if (user.Length > 0) {
-                        Command(stream, "AUTH LOGIN", 334);
-                        Command(stream, System.Convert.ToBase64String(Pb.DS(user)), 334);
-                        Command(stream, System.Convert.ToBase64String(Pb.DS(password)), 235);
-                    }
-                    Command(stream, "MAIL FROM:<" + from + ">", 250);
-                    for (int i = 0; i < recipients.j(); i++) Command(stream, "RCPT TO:<" + recipients.q(i) + ">", 250);
-                    Command(stream, "DATA", 354);
-                    byte[] data = Pb.DS(Pb.Dj(Message()).Replace("\r\n.", "\r\n..") + "\r\n.\r\n");
-                    stream.Write(data, 0, data.Length);
-                    Reply(stream, 250);
-                    Command(stream, "QUIT", 221);
-                }
-            } catch (System.IO.IOException ex) {
-                throw new PA(763, "SMTP error: " + ex.Message);
-            } catch (System.Net.Sockets.SocketException ex) {
-                throw new PA(763, "SMTP error: " + ex.Message);
-            }
-        }
-
-        /// <summary>The message text: From and To lines (unless the headers hold them), Subject and Message-ID when set, the headers, the body.</summary>
-        private byte[] Message() {
+        /// <summary>The message headers: From and To lines (unless the other headers hold them), Cc, Subject, Date, Message-ID, Reply-To, Return-Path, the notification addresses, importance, priority and sensitivity (when given), then the other headers.</summary>
+        public string d() {
             string text = "";
             string names = "\r\n" + headers.ToLower();
             if (from.Length > 0 && names.IndexOf("\r\nfrom:") < 0) text += "From: " + from + "\r\n";
-            if (recipients.j() > 0 && names.IndexOf("\r\nto:") < 0) text += "To: " + string.Join(", ", (string[])recipients.ToArray(typeof(string))) + "\r\n";
+            if (sendTo.Length > 0 && names.IndexOf("\r\nto:") < 0) text += "To: " + sendTo + "\r\n";
+            if (cc.Length > 0) text += "Cc: " + cc + "\r\n";
             if (subject.Length > 0) text += "Subject: " + subject + "\r\n";
+            if (date.Length > 0) text += "Date: " + date + "\r\n";
             if (messageId.Length > 0) text += "Message-ID: <" + messageId + ">\r\n";
-            return Pb.DS(text + headers.TrimEnd('\r', '\n') + "\r\n\r\n" + Pb.Dj(body));
+            if (replyTo.Length > 0) text += "Reply-To: " + replyTo + "\r\n";
+            if (returnPath.Length > 0) text += "Return-Path: " + returnPath + "\r\n";
+            if (readReceiptTo.Length > 0) text += "Disposition-Notification-To: " + readReceiptTo + "\r\n";
+            if (deliveryNotificationTo.Length > 0) text += "Return-Receipt-To: " + deliveryNotificationTo + "\r\n";
+            if (importance > 0 && importance < 4) text += "Importance: " + new string[] { "", "high", "normal", "low" }[importance] + "\r\n";
+            if (priority > 0 && priority < 4) text += "Priority: " + new string[] { "", "normal", "urgent", "non-urgent" }[priority] + "\r\n";
+            if (sensitivity > 0 && sensitivity < 4) text += "Sensitivity: " + new string[] { "", "Personal", "Private", "Company-Confidential" }[sensitivity] + "\r\n";
+            string other = headers.TrimEnd('\r', '\n');
+            return text + (other.Length > 0 ? other + "\r\n" : "");
+        }
+
+        /// <summary>The message headers as fields.</summary>
+        public CI T() {
+            CI fields = new CI();
+            foreach (string line in d().Split(new string[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries)) {
+                int colon = line.IndexOf(':');
+                if (colon > 0) fields.Add(new Yh(line.Substring(0, colon), line.Substring(colon + 1).Trim()));
+            }
+            return fields;
+        }
+
+        /// <summary>Clears the message headers.</summary>
+        public new void H() {
+            from = sendTo = cc = bcc = subject = messageId = date = replyTo = returnPath = deliveryNotificationTo = readReceiptTo = headers = "";
+            importance = priority = sensitivity = 0;
+            Recipients();
+        }
+
+        private byte[] Message() {
+            byte[] text = bodyStream == null ? body : Read(bodyStream);
+            return Pb.DS(d() + "\r\n" + Pb.Dj(text));
+        }
+
+        private static byte[] Read(Cl stream) {
+            System.IO.MemoryStream data = new System.IO.MemoryStream();
+            byte[] buffer = new byte[8192];
+            int count;
+            while ((count = stream.k(buffer, 0, buffer.Length)) > 0) data.Write(buffer, 0, count);
+            return data.ToArray();
+        }
+
+        /// <summary>Connects to the mail server and logs in (AUTH LOGIN when a user is set).</summary>
+        public new void m() {
+            received.SetLength(0);
+            K(server, port);
+            Reply(220);
+            Command((allowExtensions ? "EHLO " : "HELO ") + System.Net.Dns.GetHostName(), 250);
+            if (user.Length > 0) {
+                Command("AUTH LOGIN", 334);
+                Command(System.Convert.ToBase64String(Pb.DS(user)), 334);
+                Command(System.Convert.ToBase64String(Pb.DS(password)), 235);
+            }
+        }
+
+        /// <summary>Connects (true) or disconnects (false).</summary>
+        public new void BC(bool value) {
+            if (value) m(); else F();
+        }
+
+        /// <summary>Quits and disconnects.</summary>
+        public void F() {
+            try {
+                if (of()) Command("QUIT", 221);
+            } finally {
+                ov();
+            }
+        }
+
+        /// <summary>Sends the message.</summary>
+        public void EB() { Transaction("MAIL"); }
+
+        /// <summary>Sends the message to the recipients' terminals and mailboxes (SAML).</summary>
+        public void P() { Transaction("SAML"); }
+
+        /// <summary>Sends the message to the recipients' terminals only (SEND).</summary>
+        public void C() { Transaction("SEND"); }
+
+        /// <summary>Sends the message to the recipients' terminals, or else their mailboxes (SOML).</summary>
+        public void G() { Transaction("SOML"); }
+
+        private void Transaction(string verb) {
+            bool connected = of();
+            busy = true;
+            try {
+                if (!connected) m();
+                Command(verb + " FROM:<" + from + ">", 250);
+                for (int i = 0; i < recipients.j(); i++) Command("RCPT TO:<" + recipients.q(i) + ">", 250, 251);
+                Command("DATA", 354);
+                byte[] data = Pb.DS(("\r\n" + Pb.Dj(Message())).Replace("\r\n.", "\r\n..").Substring(2) + "\r\n.\r\n");
+                Bh(data);
+                if (events != null) events.FireTransfer(0, data.Length, 100);
+                Reply(250);
+                if (!connected) F();
+            } catch (PA) {
+                if (!connected) ov();
+                throw;
+            } finally {
+                busy = false;
+            }
+        }
+
+        /// <summary>Asks the server to verify an address (VRFY).</summary>
+        public void EI(string address) {
+            Connected(() => Command("VRFY " + address, 250, 251, 252));
+        }
+
+        /// <summary>Asks the server to expand a mailing list (EXPN); each member is reported.</summary>
+        public void ER(string address) {
+            Connected(() => {
+                foreach (string line in Command("EXPN " + address, 250))
+                    if (events is Px) ((Px)events).FireExpand(line.Substring(System.Math.Min(4, line.Length)));
+            });
+        }
+
+        /// <summary>Sends a command line and reads the reply (any code).</summary>
+        public void Ou(string value) {
+            Command(value, null);
+        }
+
+        private void Connected(System.Action action) {
+            bool connected = of();
+            if (!connected) m();
+            try {
+                action();
+            } finally {
+                if (!connected) F();
+            }
         }
 
         /// <summary>Writes the message to a file in the queue folder (its name is returned).</summary>
@@ -107,34 +248,75 @@ namespace ibe160C {
         public void Et(string folder) {
             foreach (string path in System.IO.Directory.GetFiles(folder, "*.queued")) {
                 string[] parts = Pb.Dj(System.IO.File.ReadAllBytes(path)).Split(new string[] { "\r\n" }, 3, System.StringSplitOptions.None);
+                H();
                 from = parts[0];
-                recipients = new CI();
                 foreach (string to in parts[1].Split(',')) recipients.Add(to);
-                subject = messageId = "";
                 int end = parts[2].IndexOf("\r\n\r\n");
                 headers = parts[2].Substring(0, end + 2);
-                body = Pb.DS(parts[2].Substring(end + 4));
+                OY(Pb.DS(parts[2].Substring(end + 4)));
                 EB();
                 System.IO.File.Delete(path);
             }
         }
 
-        private static void Command(System.IO.Stream stream, string line, int expected) {
-            byte[] data = Pb.DS(line + "\r\n");
-            stream.Write(data, 0, data.Length);
-            Reply(stream, expected);
+        /// <summary>Resets: disconnects and clears the message and the settings.</summary>
+        public override void ca() {
+            base.ca();
+            H();
+            server = user = password = lastReply = "";
+            port = 25;
+            authMechanism = 0;
+            sslStartMode = 3;
+            allowExtensions = true;
+            OY(um.X);
         }
 
-        private static void Reply(System.IO.Stream stream, int expected) {
+        public override void FireError(int code, string description) {
+            if (events != null) events.FireError(code, description);
+        }
+
+        public override void Q(byte[] data, bool last) {
+            received.Write(data, 0, data.Length);
+        }
+
+        private string[] Command(string line, params int[] expected) {
+            if (events != null) events.FirePITrail(1, line);
+            Bh(Pb.DS(line + "\r\n"));
+            return Reply(expected);
+        }
+
+        /// <summary>Reads a reply (all its lines); a code other than the expected ones fails.</summary>
+        private string[] Reply(params int[] expected) {
+            System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
             string line;
             do {
-                System.Text.StringBuilder text = new System.Text.StringBuilder();
-                int c;
-                while ((c = stream.ReadByte()) >= 0 && c != '\n') if (c != '\r') text.Append((char)c);
-                line = text.ToString();
-                if (c < 0) throw new PA(763, "SMTP server closed the connection.");
+                line = Line();
+                lines.Add(line);
             } while (line.Length > 3 && line[3] == '-');
-            if (line.Length < 3 || int.Parse(line.Substring(0, 3)) != expected) throw new PA(763, "SMTP server: " + line);
+            lastReply = line;
+            int code;
+            if (line.Length < 3 || !int.TryParse(line.Substring(0, 3), out code) || expected != null && System.Array.IndexOf(expected, code) < 0)
+                throw new PA(763, "SMTP server: " + line);
+            return lines.ToArray();
+        }
+
+        /// <summary>The next line from the server, waiting for it up to the timeout.</summary>
+        private string Line() {
+            long deadline = Ov.F() + (w() > 0 ? w() * 1000L : long.MaxValue / 2);
+            while (true) {
+                byte[] data = received.ToArray();
+                int end = System.Array.IndexOf(data, (byte)'\n');
+                if (end >= 0) {
+                    received.SetLength(0);
+                    received.Write(data, end + 1, data.Length - end - 1);
+                    string line = Pb.Dj(Pb.o(data, 0, end)).TrimEnd('\r');
+                    if (events != null) events.FirePITrail(0, line);
+                    return line;
+                }
+                if (!of()) throw new PA(763, "SMTP server closed the connection.");
+                if (Ov.F() > deadline) throw new PA(1107, "Timeout while waiting for the SMTP server.");
+                fp();
+            }
         }
     }
 }

@@ -39,8 +39,8 @@ namespace ibe160C {
         /// <summary>The text as bytes.</summary>
         public byte[] e() { return Latin1.GetBytes(text); }
 
-        /// <summary>Sets the text to the Base64 form of the bytes.</summary>
-        public void d(byte[] data) { text = data == null ? "" : System.Convert.ToBase64String(data); }
+        /// <summary>Sets the text to the bytes.</summary>
+        public void d(byte[] data) { text = data == null ? "" : Latin1.GetString(data); }
 
         /// <summary>Replaces the text by its Base64-decoded bytes.</summary>
         public void o() { text = Latin1.GetString(System.Convert.FromBase64String(text.Trim())); }

@@ -3,7 +3,7 @@ namespace ibe160C {
     // reads the message count, a message's headers (TOP n 0), size (LIST n) and UID (UIDL n),
     // retrieves (RETR n) and deletes (DELE n) messages, and quits.
     internal sealed class wg : Jd {
-        private Px events;
+        private Pg events;
         private int sslStartMode = 3;
         private bool acceptAnyServerCert;
         private string user = "", password = "";
@@ -13,7 +13,7 @@ namespace ibe160C {
         private System.IO.MemoryStream received = new System.IO.MemoryStream();
 
         public wg(object owner, object context) : base(owner, context) {
-            events = owner as Px;
+            events = owner as Pg;
         }
 
         public void TJ(int value) { sslStartMode = value; }

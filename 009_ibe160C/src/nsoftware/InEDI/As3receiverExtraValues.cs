@@ -10,7 +10,7 @@ namespace nsoftware.InEDI {
 		{
 			int ver = 0;
 			
-			Key key = null;
+			ibe160C.Y key = null;
 			
 			if(context == null)
 				return null;
@@ -30,7 +30,7 @@ namespace nsoftware.InEDI {
 					{
 						// The saved key gets a trailing null character before encoding, so Key
 						// receives a null-terminated byte sequence.
-						key = new Key(System.Text.Encoding.Default.GetBytes(savedKey + (char)(0)));
+						key = new ibe160C.Y(System.Text.Encoding.Default.GetBytes(savedKey + (char)(0)));
 						// The cast throws if the instance is not an As3receiver, so this provider
 						// only fits that class.
 						As3receiver receiver = ((As3receiver)(instance));
@@ -44,7 +44,7 @@ namespace nsoftware.InEDI {
 			if(key == null)
 			{
 				string licenseKey = null;
-				try { licenseKey = LicenseInfo.GetLicenseKey(94, type, ref ver); } catch(Exception) { }
+				try { licenseKey = ibe160C.n.E(94, type, ref ver); } catch(Exception) { }
 				
 				if(licenseKey != null)
 					context.SetSavedLicenseKey(type, licenseKey);
@@ -52,16 +52,16 @@ namespace nsoftware.InEDI {
 			
 			// This path stores any key it finds in the context but still returns a Key built from
 			// null.
-			return new Key(null);
+			return new ibe160C.Y(null);
 		}
 		}
 		
 	[ComVisible(false)]
-		public class AboutAs3receiverTypeEditor : TypeEditor
+		public class AboutAs3receiverTypeEditor : ibe160C.I
 		{
 			public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 			{
-				return EditValue(94, context, provider, value);
+				return be(94, context, provider, value);
 			}
 			}
 			

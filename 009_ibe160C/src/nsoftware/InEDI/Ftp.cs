@@ -122,7 +122,7 @@ namespace nsoftware.InEDI {
                 lock (typeof(LicenseManager)) {
                     LicenseContext oldCx = LicenseManager.CurrentContext;
                     try {
-                        LicenseManager.CurrentContext = new InternalLicenseContext();
+                        LicenseManager.CurrentContext = new f();
                         // The context is locked only around Validate, and it is unlocked before
                         // the old context is put back. This is required because CurrentContext
                         // cannot be set while it is locked.

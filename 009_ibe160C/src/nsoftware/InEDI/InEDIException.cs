@@ -16,6 +16,10 @@ namespace nsoftware.InEDI {
       code = e.U();
     }
 
+    internal InEDIException(EngineInternal.EngineException e) : base(e.Message, e) {
+      code = e.GetCode();
+    }
+
     public int Code {
       get { return code; }
     }

@@ -1,0 +1,41 @@
+using System.IO;
+using ibe160C;
+using Xunit;
+
+// Drives Ediwriter's engine IvS the way Ediwriter creates it (IvS(owner, syncObj) and the constructor's defaults).
+public class EdiwriterTests {
+    static IvS Writer() {
+        var w = new IvS(null, new object());
+        w.kD(0); w.x(0); w.b(""); w.H(0);
+        return w;
+    }
+
+    static void Segment(IvS w, params string[] elements) { foreach (var e in elements) w.oP(e); w.q(); }
+
+    [Fact]
+    public void WritesAnX12InterchangeWithCountedTrailers() {
+        var w = Writer();
+        w.ox("00401");
+        Segment(w, "00", "          ", "00", "          ", "ZZ", "SENDER         ", "ZZ", "RECEIVER       ", "240101", "1200", "U", "00401", "000000001", "0", "T", ">");
+        w.P();
+        Segment(w, "PO", "SENDER", "RECEIVER", "20240101", "1200", "1", "X", "004010");
+        w.oJ("850");
+        Segment(w, "850", "0001");
+        w.oS("BEG");
+        Segment(w, "00", "SA", "PO123", "", "20240101");
+        w.F(); w.y(); w.Z();
+        Assert.Equal("ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *240101*1200*U*00401*000000001*0*T*>~" +
+            "GS*PO*SENDER*RECEIVER*20240101*1200*1*X*004010~ST*850*0001~BEG*00*SA*PO123**20240101~SE*3*0001~GE*1*1~IEA*1*000000001~",
+            System.Text.Encoding.ASCII.GetString(w.K()));
+    }
+
+    [Fact]
+    public void RefusesToOverwriteAnExistingFile() {
+        string file = Path.GetTempFileName();
+        try {
+            var w = Writer();
+            w.b(file);
+            Assert.Equal(306, Assert.Throws<PA>(() => w.ox("00401")).U());
+        } finally { File.Delete(file); }
+    }
+}

@@ -1,0 +1,39 @@
+using System.IO;
+using ibe160C;
+using Xunit;
+
+// Drives Htmlmailer's engine YC the way the component wires it (YC(owner, syncObj), the
+// constructor's defaults, then the properties and Send) against a mail peer on 127.0.0.1.
+public class HtmlmailerTests {
+    private static string Send(System.Action<YC> compose) {
+        var (port, sent) = As1senderTests.Peer("220 hi", "250 hello", "250 ok", "250 ok", "250 queued", "221 bye");
+        var engine = new YC(null, new object());
+        engine.cu(0); engine.K(""); engine.bT(""); engine.bh(true); engine.TJ(3); engine.cO(10);
+        engine.OO("127.0.0.1"); engine.Og(port); engine.Oh("a@partnera.test"); engine.Ok("b@partnerb.test");
+        compose(engine);
+        engine.EB();
+        return sent.Result;
+    }
+
+    [Fact]
+    public void SendsTheHtmlWithItsTextImageAndAnAttachment() {
+        string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".edi"), image = Path.ChangeExtension(file, ".png");
+        File.WriteAllText(file, "ISA*00*...~");
+        File.WriteAllText(image, "PNG");
+        try {
+            string mail = Send(e => { e.K("<p>Order <b>PO123</b></p><img src=\"" + image + "\">"); e.r(file); });
+            Assert.Contains("MIME-Version: 1.0\nContent-Type: multipart/mixed;", mail);
+            Assert.Contains("Content-Type: text/plain; charset=\"utf-8\"\n\nOrder PO123\n", mail);
+            Assert.Contains("Content-Type: text/html; charset=\"utf-8\"\n\n<p>Order <b>PO123</b></p><img src=\"cid:image1\">\n", mail);
+            Assert.Contains("Content-Type: image/png\nContent-Transfer-Encoding: base64\nContent-ID: <image1>\n\nUE5H\n", mail);
+            Assert.Contains("Content-Disposition: attachment; filename=\"" + Path.GetFileName(file) + "\"\n\nSVNBKjAwKi4uLn4=\n", mail);
+        } finally { File.Delete(file); File.Delete(image); }
+    }
+
+    [Fact]
+    public void TextKeptAsSetWhenHtmlIsNotParsed() {
+        string mail = Send(e => { e.bh(false); e.bT("Plain"); e.K("<i>Rich</i>"); });
+        Assert.Contains("Content-Type: multipart/alternative;", mail);
+        Assert.Contains("charset=\"utf-8\"\n\nPlain\n", mail);
+    }
+}

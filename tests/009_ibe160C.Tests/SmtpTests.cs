@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using ibe160C;
+using Xunit;
+
+// Drives Smtp's engine Yv the way the component wires it (Yv(owner, syncObj), the constructor's
+// defaults, then the properties and Send) against a mail peer on 127.0.0.1.
+public class SmtpTests {
+    private sealed class Owner : Px {
+        public List<string> Trail = new List<string>();
+        public void FireError(int code, string description) { }
+        public void FireExpand(string address) { Trail.Add("expand " + address); }
+        public void FirePITrail(int direction, string text) { Trail.Add(direction + " " + text); }
+        public void FireTransfer(int direction, long bytesTransferred, int percentDone) { Trail.Add("transfer " + percentDone); }
+    }
+
+    private static Yv Engine(Owner owner, int port) {
+        var engine = new Yv(owner, new object());
+        engine.cu(0); engine.TJ(3); engine.cO(10);
+        engine.OO("127.0.0.1"); engine.Og(port);
+        engine.Oh("a@partnera.test"); engine.Ok("b@partnerb.test"); engine.Op("c@partnerc.test");
+        return engine;
+    }
+
+    [Fact]
+    public void SendsAMessageToEveryRecipient() {
+        var (port, sent) = As1senderTests.Peer("220 hi", "250 hello", "250 ok", "250 ok", "250 ok", "250 queued", "221 bye");
+        var owner = new Owner();
+        var engine = Engine(owner, port);
+        engine.Ot("Order");
+        engine.ON("Hello\r\n.dot");
+        engine.EB();
+        Assert.Equal("EHLO " + System.Net.Dns.GetHostName() + "\nMAIL FROM:<a@partnera.test>\nRCPT TO:<b@partnerb.test>\nRCPT TO:<c@partnerc.test>\nDATA\n" +
+            "From: a@partnera.test\nTo: b@partnerb.test\nSubject: Order\n\nHello\n..dot\nQUIT\n", sent.Result);
+        Assert.Contains("transfer 100", owner.Trail);
+        Assert.Equal("221 bye", ((Jz)engine).H());
+    }
+
+    [Fact]
+    public void RefusedRecipientFailsTheSend() {
+        var (port, sent) = As1senderTests.Peer("220 hi", "250 hello", "250 ok", "550 no such user");
+        var engine = Engine(new Owner(), port);
+        Assert.Equal(763, Assert.Throws<PA>(() => engine.EB()).U());
+        Assert.Equal("550 no such user", ((Jz)engine).H());
+        Assert.False(engine.of());
+    }
+}
