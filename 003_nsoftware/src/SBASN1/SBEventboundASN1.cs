@@ -1,8 +1,6 @@
 using System;
 using SBASN1;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 

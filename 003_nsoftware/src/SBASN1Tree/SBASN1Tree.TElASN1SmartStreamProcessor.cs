@@ -3,11 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 using SBUtils;
-using SBSocket;
 using SBTypes;
 using SBConstants;
-using SBConvert;
-using SBVCLUtils;
 using SBASN1;
 using SBLists;
 using SBStrUtils;

@@ -3,14 +3,8 @@ using System.Security;
 
 using SBUtils;
 using SBASN1Tree;
-using SBUniTypes;
 using SBConstants;
-using SBBinaryTreeStatic;
 using SBBufferUtils;
-using SBMath;
-using SBNameValueCollection;
-using SBPublicKeyCrypto;
-using SBX509;
 
 namespace SBAlgorithmIdentifier
 {

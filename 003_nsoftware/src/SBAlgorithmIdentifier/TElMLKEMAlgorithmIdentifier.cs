@@ -1,15 +1,10 @@
 using System;
-using SBArray;
 using SBUtils;
-using SBPEM;
 using SBASN1;
 using SBASN1Tree;
-using SBHashFunction;
 using SBAlgorithmIdentifier;
 using SBConstants;
 using SBStrUtils;
-using SBX509;
-using SBX520Common;
 using static SBASN1.__Global;
 using static SBBufferUtils.__Global;
 using static SBConstants.__Global;

@@ -1,7 +1,5 @@
 using SBAlgorithmIdentifier;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 namespace SBAlgorithmIdentifier {

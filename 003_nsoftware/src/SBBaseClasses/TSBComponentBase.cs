@@ -2,11 +2,8 @@ using System;
 using System.Buffers;
 using System.IO;
 using System.Runtime.CompilerServices;
-using SBCustomCertStorage;
-using SBSharedResource;
 using SBStrUtils;
 using SBUtils;
-using SBX509;
 using TElBufferedStream = System.IO.MemoryStream;
 
 namespace SBBaseClasses

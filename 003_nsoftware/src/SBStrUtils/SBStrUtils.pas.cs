@@ -2,8 +2,6 @@ using System.Runtime.CompilerServices;
 using SBUtils;
 using SBConstants;
 using SBTypes;
-using CURLCharset = SBUtils.TSBStringSet;
-using SBStringUtils;
 using SBStringList;
 using System.Net.Sockets;
 

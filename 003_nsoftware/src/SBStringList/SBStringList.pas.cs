@@ -2,7 +2,6 @@ using SBUtils;
 using SBConstants;
 using SBTypes;
 using SBStrUtils;
-using SBStringUtils;
 
 namespace SBStringList
 {

@@ -1,6 +1,5 @@
 using System;
 using SBBaseClasses;
-using SBX509;
 using SBRDN;
 using SBUtils;
 using SBStrUtils;

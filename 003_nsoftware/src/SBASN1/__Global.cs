@@ -1,0 +1,11 @@
+// Written for the build: the SBASN1 unit's __Global is absent from the first commit; only the members the built units call.
+namespace SBASN1
+{
+	public partial class __Global
+	{
+		/// <summary>Identifier octets of the universal types (X.680/X.690).</summary>
+		public const byte SB_ASN1_NULL = 5;
+		public const byte SB_ASN1_OBJECT = 6;
+		public const byte SB_ASN1_SEQUENCE = 0x30;
+	}
+}

@@ -1,0 +1,333 @@
+// Written from its callers (the X.509/CRL/OCSP units): the ASN.1 tag tree of SBASN1Tree is absent from the first commit.
+// Only the members those units call: DER/BER read (definite and indefinite lengths, one-octet identifiers) and DER write.
+using System.Collections.Generic;
+
+namespace SBASN1Tree
+{
+	/// <summary>One ASN.1 element. TagId is the whole identifier octet (class, constructed bit and number).</summary>
+	public class TElASN1CustomTag : SBBaseClasses.TSBDisposableBase
+	{
+		protected byte FTagId;
+		protected bool FWriteHeader = true;
+		protected long FTagOffset;
+		protected long FTagSize;
+
+		public byte TagId
+		{
+			get { return FTagId; }
+			set { FTagId = value; }
+		}
+
+		public bool WriteHeader
+		{
+			get { return FWriteHeader; }
+			set { FWriteHeader = value; }
+		}
+
+		/// <summary>Offset of the element's first octet in the buffer it was loaded from.</summary>
+		public long TagOffset
+		{
+			get { return FTagOffset; }
+		}
+
+		/// <summary>Encoded size of the element (header and content) as loaded.</summary>
+		public long TagSize
+		{
+			get { return FTagSize; }
+		}
+
+		public virtual bool IsConstrained
+		{
+			get { return false; }
+		}
+
+		/// <summary>Number of fields (none for a simple tag).</summary>
+		public virtual int Count
+		{
+			get { return 0; }
+		}
+
+		public virtual TElASN1CustomTag GetField(int Index)
+		{
+			throw new System.ArgumentOutOfRangeException("Index");
+		}
+
+		/// <summary>The content octets (a constrained tag's are its encoded fields; they are set only on a simple tag).</summary>
+		public virtual byte[] Content
+		{
+			get { return GetEncodedContent(); }
+			set { throw new System.InvalidOperationException("Content is set on a simple tag"); }
+		}
+
+		/// <summary>The element viewed as a primitive BIT STRING / OCTET STRING (null for a constrained tag).</summary>
+		public TElASN1SimpleTag AsBitString
+		{
+			get { return this as TElASN1SimpleTag; }
+		}
+
+		public TElASN1SimpleTag AsOctetString
+		{
+			get { return this as TElASN1SimpleTag; }
+		}
+
+		public bool CheckType(byte TagId, bool Constrained)
+		{
+			return FTagId == TagId && IsConstrained == Constrained;
+		}
+
+		/// <summary>The callers' downcast: gives the tag typed as what it is (constrained or simple).</summary>
+		public static dynamic op_Implicit(TElASN1CustomTag Tag)
+		{
+			return Tag;
+		}
+
+		protected virtual byte[] GetEncodedContent()
+		{
+			return new byte[0];
+		}
+
+		internal byte[] Encode()
+		{
+			byte[] content = GetEncodedContent();
+			if (!FWriteHeader)
+				return content;
+			List<byte> res = new List<byte>(content.Length + 6);
+			res.Add(FTagId);
+			int len = content.Length;
+			if (len < 0x80)
+				res.Add((byte)len);
+			else
+			{
+				List<byte> l = new List<byte>();
+				for (int v = len; v > 0; v >>= 8)
+					l.Insert(0, (byte)v);
+				res.Add((byte)(0x80 | l.Count));
+				res.AddRange(l);
+			}
+			res.AddRange(content);
+			return res.ToArray();
+		}
+
+		/// <summary>Writes the encoding at Buffer[StartIndex]. When Size is less than needed, sets Size to the size needed and returns false.</summary>
+		public bool SaveToBuffer(ref byte[] Buffer, int StartIndex, ref int Size)
+		{
+			byte[] enc = Encode();
+			if (Buffer == null || Size < enc.Length || Buffer.Length - StartIndex < enc.Length)
+			{
+				Size = enc.Length;
+				return false;
+			}
+			System.Array.Copy(enc, 0, Buffer, StartIndex, enc.Length);
+			Size = enc.Length;
+			return true;
+		}
+
+		public bool SaveToBuffer(ref byte[] Buffer, ref int Size)
+		{
+			return SaveToBuffer(ref Buffer, 0, ref Size);
+		}
+
+		/// <summary>Reads one element at Pos (not past End). Returns the element and moves Pos past it; null on malformed data.</summary>
+		internal static TElASN1CustomTag ReadTag(byte[] Buffer, ref int Pos, int End)
+		{
+			int start = Pos;
+			if (Pos + 2 > End)
+				return null;
+			byte id = Buffer[Pos++];
+			if ((id & 0x1f) == 0x1f)
+				return null;
+			int lenByte = Buffer[Pos++];
+			int len = -1;
+			if (lenByte < 0x80)
+				len = lenByte;
+			else if (lenByte > 0x80)
+			{
+				int n = lenByte & 0x7f;
+				if (n > 4 || Pos + n > End)
+					return null;
+				long l = 0;
+				for (int i = 0; i < n; i++)
+					l = (l << 8) | Buffer[Pos++];
+				if (l > End - Pos)
+					return null;
+				len = (int)l;
+			}
+			TElASN1CustomTag tag;
+			if ((id & 0x20) != 0)
+			{
+				TElASN1ConstrainedTag c = new TElASN1ConstrainedTag();
+				if (len >= 0)
+				{
+					if (Pos + len > End || !c.ReadFields(Buffer, Pos, Pos + len, false))
+						return null;
+					Pos += len;
+				}
+				else
+				{
+					int p = c.ReadFieldsUntilEoc(Buffer, Pos, End);
+					if (p < 0)
+						return null;
+					Pos = p;
+				}
+				tag = c;
+			}
+			else
+			{
+				if (len < 0 || Pos + len > End)
+					return null;
+				TElASN1SimpleTag s = new TElASN1SimpleTag();
+				s.Content = SBBufferUtils.__Global.CloneArray(Buffer, Pos, len);
+				Pos += len;
+				tag = s;
+			}
+			tag.FTagId = id;
+			tag.FTagOffset = start;
+			tag.FTagSize = Pos - start;
+			return tag;
+		}
+	}
+
+	/// <summary>A primitive element: identifier plus content octets.</summary>
+	public class TElASN1SimpleTag : TElASN1CustomTag
+	{
+		protected byte[] FContent = new byte[0];
+
+		public override byte[] Content
+		{
+			get { return FContent; }
+			set { FContent = value ?? new byte[0]; }
+		}
+
+		public static TElASN1SimpleTag CreateInstance()
+		{
+			return new TElASN1SimpleTag();
+		}
+
+		protected override byte[] GetEncodedContent()
+		{
+			return FContent;
+		}
+	}
+
+	/// <summary>A constructed element holding fields. A root made by CreateInstance loads a buffer's elements as its fields.</summary>
+	public class TElASN1ConstrainedTag : TElASN1CustomTag
+	{
+		protected List<TElASN1CustomTag> FList = new List<TElASN1CustomTag>();
+		/// <summary>The buffer this tag was loaded from (the tags' offsets point into it).</summary>
+		protected internal byte[] FBuffer;
+
+		public TElASN1ConstrainedTag()
+		{
+			FTagId = 0x30;
+		}
+
+		public static TElASN1ConstrainedTag CreateInstance()
+		{
+			return new TElASN1ConstrainedTag();
+		}
+
+		public override bool IsConstrained
+		{
+			get { return true; }
+		}
+
+		public override int Count
+		{
+			get { return FList.Count; }
+		}
+
+		public override TElASN1CustomTag GetField(int Index)
+		{
+			return FList[Index];
+		}
+
+		/// <summary>Appends a new constrained or simple field and returns its index.</summary>
+		public int AddField(bool Constrained)
+		{
+			FList.Add(Constrained ? (TElASN1CustomTag)new TElASN1ConstrainedTag() : new TElASN1SimpleTag());
+			return FList.Count - 1;
+		}
+
+		public void Clear()
+		{
+			FList.Clear();
+		}
+
+		protected override byte[] GetEncodedContent()
+		{
+			List<byte> res = new List<byte>();
+			foreach (TElASN1CustomTag t in FList)
+				res.AddRange(t.Encode());
+			return res.ToArray();
+		}
+
+		internal bool ReadFields(byte[] Buffer, int Pos, int End, bool Single)
+		{
+			while (Pos < End)
+			{
+				TElASN1CustomTag t = ReadTag(Buffer, ref Pos, End);
+				if (t == null)
+					return false;
+				FList.Add(t);
+				if (Single)
+					break;
+			}
+			return true;
+		}
+
+		internal int ReadFieldsUntilEoc(byte[] Buffer, int Pos, int End)
+		{
+			while (Pos + 2 <= End)
+			{
+				if (Buffer[Pos] == 0 && Buffer[Pos + 1] == 0)
+					return Pos + 2;
+				TElASN1CustomTag t = ReadTag(Buffer, ref Pos, End);
+				if (t == null)
+					return -1;
+				FList.Add(t);
+			}
+			return -1;
+		}
+
+		/// <summary>Loads the elements of Buffer[Start..Start+Size) as this tag's fields; false on malformed data.</summary>
+		public bool LoadFromBuffer(byte[] Buffer, int Start, int Size)
+		{
+			FList.Clear();
+			if (Buffer == null || Start < 0 || Size < 0 || Start + Size > Buffer.Length)
+				return false;
+			FBuffer = Buffer;
+			return ReadFields(Buffer, Start, Start + Size, false);
+		}
+
+		/// <summary>The four-argument form the EC identifier calls; its last argument does not change the load.</summary>
+		public bool LoadFromBuffer(byte[] Buffer, int Start, int Size, bool Flag)
+		{
+			return LoadFromBuffer(Buffer, Start, Size);
+		}
+
+		public bool LoadFromBuffer(byte[] Buffer)
+		{
+			return LoadFromBuffer(Buffer, 0, Buffer == null ? 0 : Buffer.Length);
+		}
+
+		/// <summary>Loads the first element of the range as the only field; returns the offset after it, or -1.</summary>
+		public int LoadFromBufferSingle(byte[] Buffer, int Start, int Size)
+		{
+			FList.Clear();
+			if (Buffer == null || Start < 0 || Size < 0 || Start + Size > Buffer.Length)
+				return -1;
+			FBuffer = Buffer;
+			int pos = Start;
+			TElASN1CustomTag t = ReadTag(Buffer, ref pos, Start + Size);
+			if (t == null)
+				return -1;
+			FList.Add(t);
+			return pos;
+		}
+
+		public int LoadFromBufferSingle(byte[] Buffer)
+		{
+			return LoadFromBufferSingle(Buffer, 0, Buffer == null ? 0 : Buffer.Length);
+		}
+	}
+}

@@ -1,0 +1,30 @@
+// Written from its callers (ASN1DataSource): the SBStreams unit's __Global is absent from the first commit (only the members called).
+namespace SBStreams
+{
+	public partial class __Global
+	{
+		public static long StreamSize(System.IO.Stream Stream)
+		{
+			return Stream.Length;
+		}
+
+		public static void StreamSetPosition(System.IO.Stream Stream, long Position)
+		{
+			Stream.Position = Position;
+		}
+
+		/// <summary>Reads up to Count bytes into Buffer at StartIndex, stopping early only at the end of the stream; returns the number read.</summary>
+		public static int StreamReadAvailable(System.IO.Stream Stream, byte[] Buffer, int StartIndex, int Count)
+		{
+			int read = 0;
+			while (read < Count)
+			{
+				int r = Stream.Read(Buffer, StartIndex + read, Count - read);
+				if (r <= 0)
+					break;
+				read += r;
+			}
+			return read;
+		}
+	}
+}

@@ -1,0 +1,94 @@
+// Written from its callers: the SBUtils unit's __Global helpers are absent from the first commit
+// (only the members the built units call).
+namespace SBUtils
+{
+	public partial class __Global
+	{
+		/// <summary>Frees the object (Dispose when it is disposable) and clears the reference.</summary>
+		public static void FreeAndNil(ref object Obj)
+		{
+			object o = Obj;
+			Obj = null;
+			if (o is System.IDisposable d)
+				d.Dispose();
+		}
+
+		static string FLicenseKey = "";
+
+		/// <summary>Stores the runtime licence key a component is given (TSBComponentBase.RuntimeLicense). Storing validates nothing.</summary>
+		public static void SetLicenseKey(string Key)
+		{
+			FLicenseKey = Key ?? "";
+		}
+
+		public static string GetRuntimeKey()
+		{
+			return FLicenseKey;
+		}
+
+		static readonly object GlobalLock = new object();
+		static readonly System.Collections.Generic.List<object> GlobalObjects = new System.Collections.Generic.List<object>();
+
+		/// <summary>Enters the library-wide lock that guards lazy global initialisation.</summary>
+		public static void AcquireGlobalLock()
+		{
+			System.Threading.Monitor.Enter(GlobalLock);
+		}
+
+		public static void ReleaseGlobalLock()
+		{
+			System.Threading.Monitor.Exit(GlobalLock);
+		}
+
+		/// <summary>Keeps a library-wide object alive for the life of the process.</summary>
+		public static void RegisterGlobalObject(object Obj, int Kind, TSBRegisterObjectNotifyFunc Notify)
+		{
+			lock (GlobalObjects)
+				GlobalObjects.Add(Obj);
+		}
+
+		/// <summary>Drops the array's content (the reference becomes an empty array).</summary>
+		public static void ReleaseArray(ref byte[] A)
+		{
+			A = new byte[0];
+		}
+
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2)
+		{
+			ReleaseArray(ref A1);
+			ReleaseArray(ref A2);
+		}
+
+		/// <summary>Sets the string's length: truncates it, or pads it with NUL characters.</summary>
+		public static void SetLength(ref string S, int Length)
+		{
+			S = (S ?? "");
+			S = S.Length >= Length ? S.Substring(0, Length) : S.PadRight(Length, '\0');
+		}
+
+		/// <summary>Resizes the array, keeping its leading bytes (Pascal SetLength).</summary>
+		public static void SetLength(ref byte[] A, int Length)
+		{
+			System.Array.Resize(ref A, Length);
+		}
+
+		/// <summary>The bytes as a string of the same length (one character per byte).</summary>
+		public static string StringOfBytes(byte[] Src)
+		{
+			char[] c = new char[Src == null ? 0 : Src.Length];
+			for (int i = 0; i < c.Length; i++)
+				c[i] = (char)Src[i];
+			return new string(c);
+		}
+
+		public static long Min(long A, long B)
+		{
+			return A < B ? A : B;
+		}
+
+		public static byte[] EmptyArray()
+		{
+			return new byte[0];
+		}
+	}
+}
