@@ -213,7 +213,10 @@ namespace CertificateTools {
       handle.SetThumbprintSHA1(KeyCodec.ComputeKeyDigest("SHA1", der));
       handle.SetThumbprintSHA256(KeyCodec.ComputeKeyDigest("SHA256", der));
       handle.SetVersion("V" + structure.Version);
-      handle.SetFriendlyName(record.FriendlyName);
+      // The handle's id (GetId: this slot, else the subject) is how Certificate2 asks the store for the
+      // key again (OpenChannel, HasEntry, ResolveName = GetAsymmetricKey/ContainsAlias/GetFriendlyName by
+      // localKeyId), so it carries the certificate's localKeyId; the friendly name is the display name.
+      handle.SetFriendlyName(record.LocalKeyId);
     }
 
     private static X509CertificateStructure Parse(byte[] der) {

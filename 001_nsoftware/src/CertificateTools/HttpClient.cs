@@ -152,9 +152,21 @@ namespace CertificateTools {
       if (node == null) throw new NativeException(ErrorInvalidXPath, "XPath does not exist: " + path + ".");
       CurrentNode = node;
     }
-    public string GetXPath() { return Current().BuildSimplePath(); }
+    public string GetXPath() { return PathOf(Current()); }
     public string GetElement() { return Current().GetName(); }
-    public string GetParent() { PathNode p = Current().GetParent(); return p == null || p == document ? "" : p.BuildSimplePath(); }
+    public string GetParent() { PathNode p = Current().GetParent(); return p == null || p == document ? "" : PathOf(p); }
+    // A node's path from the root element ("/json/a/[2]", array items by their 1-based place); the
+    // unnamed document node above the root is not part of it.
+    private static string PathOf(PathNode node) {
+      if (node.GetParent() == null) return "";
+      string segment = node.GetName();
+      if (segment.Length == 0) {
+        int i = 1;
+        for (PathNode p = node.GetPreviousSibling(); p != null; p = p.GetPreviousSibling()) i++;
+        segment = "[" + i + "]";
+      }
+      return PathOf(node.GetParent()) + "/" + segment;
+    }
     public int GetChildCount() { return Current().GetChildCount(); }
     public Asn1Support.ObjectList GetChildren() {
       Asn1Support.ObjectList list = new Asn1Support.ObjectList();

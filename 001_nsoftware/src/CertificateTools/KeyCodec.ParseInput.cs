@@ -153,7 +153,8 @@ namespace CertificateTools {
       if (isText && IsBase64Text(text)) data = StringUtil.Base64Decode(text);
 
       // ASN.1 input is tried as X.509 certificate, then PFX, then P7B; the first success returns.
-      if (DerWriter.IsValidDer(data)) {
+      // A SEQUENCE of indefinite length (BER, as BouncyCastle and Windows write PFX files) counts too.
+      if (DerWriter.IsValidDer(data) || (data.Length > 2 && data[0] == 0x30 && data[1] == 0x80)) {
         try {
           BundleCertificate certificate = new BundleCertificate(data);
           if (format != null) format[0] = isBlob ? 7 : 6;

@@ -1,6 +1,6 @@
 namespace CertificateTools {
 	// Absent XML attribute record, written from its callers: name, namespace URI, prefix and value.
-	internal class NativeXmlAttribute {
+	internal partial class NativeXmlAttribute {
 		private readonly string name;
 		private string namespaceUri;
 		private readonly string prefix;

@@ -1,4 +1,4 @@
-using IPWorksSysInt;
+using nsoftware.Sys.Internal.Public;
 using Common;
 namespace TlsHandshake
 {

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using System.Threading;
-using IPWorksSysInt;
+using nsoftware.Sys.Internal.Public;
 using Common;
 namespace TlsHandshake
 {

@@ -82,7 +82,7 @@ namespace nsoftware.BribeNex {
 				obj.SetReplyTo("");
 				obj.SetTo("");
 				obj.SetSensitivity(0);
-				obj.SetSslProvider(0);
+				obj.SetSslProviderIndex(0);
 				obj.SetSslStartMode(3);
 				obj.SetSubject("");
 				obj.SetTimeout(60);
@@ -1493,7 +1493,7 @@ namespace nsoftware.BribeNex {
 		public FileMailerSSLProviders SSLProvider {
 			get {
 				try {
-					return (FileMailerSSLProviders) obj.GetSslProvider();
+					return (FileMailerSSLProviders) obj.GetSslProviderIndex();
 				}
 				catch(NativeException oe) {
 					throw new BribeNexException(oe, "FileMailer");
@@ -1501,7 +1501,7 @@ namespace nsoftware.BribeNex {
 			}
 			set {
 				try {
-					obj.SetSslProvider((int)value);
+					obj.SetSslProviderIndex((int)value);
 				}
 				catch (NativeException e) {
 					throw new BribeNexException(e, "FileMailer");

@@ -10,7 +10,7 @@ public sealed class DAVPropertyList: IList {
 	bool readOnly = false;
 
 	/// <summary>
-	/// The inner list holds DAVPropertyCore objects and is kept as given, not copied. The read-only
+	/// The inner list holds DavProperty objects and is kept as given, not copied. The read-only
 	/// flag is fixed here and guards every member that changes the list; reads are always allowed.
 	/// </summary>
 	internal DAVPropertyList(IList list, bool readOnly) {
@@ -81,15 +81,15 @@ public sealed class DAVPropertyList: IList {
 	/// return different wrapper instances.
 	/// </summary>
 	static object Wrap(object o) {
-		return o is DAVProperty ? o : new DAVProperty((nsoftware.core.DAVPropertyCore)o);
+		return o is DAVProperty ? o : new DAVProperty((CertificateTools.DavProperty)o);
 	}
 
 	/// <summary>
-	/// A value that is neither a DAVPropertyCore nor a DAVProperty fails the cast here, so adding
+	/// A value that is neither a DavProperty nor a DAVProperty fails the cast here, so adding
 	/// any other type throws instead of being stored.
 	/// </summary>
 	static object Unwrap(object o) {
-		return o is nsoftware.core.DAVPropertyCore ? o : ((DAVProperty)o).Unwrap();
+		return o is CertificateTools.DavProperty ? o : ((DAVProperty)o).Unwrap();
 	}
 
 	object WrapHelper(object o) {
@@ -141,7 +141,7 @@ public sealed class DAVPropertyList: IList {
 	}
 
 	IEnumerator IEnumerable.GetEnumerator() {
-		return new nsoftware.core.WrappingEnumerator(m_List.GetEnumerator(), new nsoftware.core.WrapCallback(Wrap));
+		return new CertificateTools.WrappingEnumerator(m_List.GetEnumerator(), new CertificateTools.ObjectTransform(Wrap));
 	}
 }
 }

@@ -79,7 +79,7 @@ namespace nsoftware.IPWorks {
 				obj.SetOverwriteFiles(false);
 				obj.SetPassword("");
 				obj.SetSortCriteria("");
-				obj.SetSslProvider(0);
+				obj.SetSslProviderIndex(0);
 				obj.SetSslStartMode(3);
 				obj.SetTimeout(60);
 				obj.SetUserName("");
@@ -1702,7 +1702,7 @@ namespace nsoftware.IPWorks {
 		public IMAPSSLProviders SSLProvider {
 			get {
 				try {
-					return (IMAPSSLProviders) obj.GetSslProvider();
+					return (IMAPSSLProviders) obj.GetSslProviderIndex();
 				}
 				catch(CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "IMAP");
@@ -1710,7 +1710,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.SetSslProvider((int) value);
+					obj.SetSslProviderIndex((int) value);
 				}
 				catch(CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "IMAP");

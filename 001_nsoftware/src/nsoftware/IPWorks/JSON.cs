@@ -1405,14 +1405,14 @@ public class JSONCharactersEventArgs : EventArgs {
 
    /// <summary>
    /// Charset is a public field filled from the engine in each Fire method. Args built in
-   /// ReportEventError leave it at 0.
+   /// ReportEventError leave it null.
    /// </summary>
-   public int Charset;
+   public string Charset;
 }
 
 public class JSONEndDocumentEventArgs : EventArgs { 
 
-   public int Charset;
+   public string Charset;
 }
 
 public class JSONEndElementEventArgs : EventArgs { 
@@ -1422,7 +1422,7 @@ public class JSONEndElementEventArgs : EventArgs {
 		get { return _Element; }
 	}
 
-   public int Charset;
+   public string Charset;
 }
 
 public class JSONErrorEventArgs : EventArgs { 
@@ -1438,7 +1438,7 @@ public class JSONErrorEventArgs : EventArgs {
 		get { return _Description; }
 	}
 
-   public int Charset;
+   public string Charset;
 }
 
 public class JSONIgnorableWhitespaceEventArgs : EventArgs { 
@@ -1448,7 +1448,7 @@ public class JSONIgnorableWhitespaceEventArgs : EventArgs {
 		get { return _Text; }
 	}
 
-   public int Charset;
+   public string Charset;
 }
 
 public class JSONJSONEventArgs : EventArgs { 
@@ -1458,12 +1458,12 @@ public class JSONJSONEventArgs : EventArgs {
 		get { return _Text; }
 	}
 
-   public int Charset;
+   public string Charset;
 }
 
 public class JSONStartDocumentEventArgs : EventArgs { 
 
-   public int Charset;
+   public string Charset;
 }
 
 public class JSONStartElementEventArgs : EventArgs { 
@@ -1473,7 +1473,7 @@ public class JSONStartElementEventArgs : EventArgs {
 		get { return _Element; }
 	}
 
-   public int Charset;
+   public string Charset;
 }
 
 #pragma warning restore 1591

@@ -99,7 +99,7 @@ namespace nsoftware.IPWorks {
         obj.SetMessageIndex(1);
         obj.SetOverwrite(false);
         obj.SetPassword("");
-        obj.SetSslProvider((int)POPSSLProviders.sslpAutomatic);
+        obj.SetSslProviderIndex((int)POPSSLProviders.sslpAutomatic);
         obj.SetSslStartMode((int)POPSSLStartModes.sslNone);
         obj.SetTimeout(60);
         obj.SetUserName("");    
@@ -1271,7 +1271,7 @@ namespace nsoftware.IPWorks {
     {
       get {
         try {
-          return (POPSSLProviders) this.obj.GetSslProvider();
+          return (POPSSLProviders) this.obj.GetSslProviderIndex();
         }
         catch(NativeException e) {
           throw new IPWorksException(e, "POP");
@@ -1279,7 +1279,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         try {
-          this.obj.SetSslProvider( (int) value);
+          this.obj.SetSslProviderIndex( (int) value);
         } catch(NativeException e) {
           throw new IPWorksException(e ,"POP");
         }

@@ -59,7 +59,7 @@ public class SMPP:Component, ISmsEventListener, ISslEventListener {
       obj.SetSystemIdValue(2775);
       obj.SetSmppServer("");
       obj.SetSmppVersion(1);
-      obj.SetSslProvider(0);
+      obj.SetSslProviderIndex(0);
       obj.SetSslStartMode(3);
       obj.SetSystemType("");
       obj.SetRetryCount(60);
@@ -1042,7 +1042,7 @@ catch(NativeException e) {
   public SMPPSSLProviders SSLProvider {
     get {
 try {
-      return (SMPPSSLProviders) obj.GetSslProvider();
+      return (SMPPSSLProviders) obj.GetSslProviderIndex();
 }
 catch(NativeException e) {
   throw new IPWorksException(e, "SMPP");
@@ -1050,7 +1050,7 @@ catch(NativeException e) {
     }
     set {
 try {
-      obj.SetSslProvider((int)value);
+      obj.SetSslProviderIndex((int)value);
 }
 catch(NativeException e) {
   throw new IPWorksException(e, "SMPP");

@@ -113,7 +113,7 @@ public class SMTP : Component, IFtpEvents, ISslEventListener  {
       obj.SetReturnPath("");
       obj.SetTo("");
       obj.SetSensitivity(0);
-      obj.SetSslProvider(0);
+      obj.SetSslProviderIndex(0);
       obj.SetSslStartMode(3);
       obj.SetSubject("");
       obj.SetTimeout(60);
@@ -1531,7 +1531,7 @@ public class SMTP : Component, IFtpEvents, ISslEventListener  {
   public SMTPSSLProviders SSLProvider {
     get {
       try {
-        return (SMTPSSLProviders) obj.GetSslProvider();
+        return (SMTPSSLProviders) obj.GetSslProviderIndex();
       }
       catch(NativeException ex) {
         throw new IPWorksException(ex, "SMTP");
@@ -1539,7 +1539,7 @@ public class SMTP : Component, IFtpEvents, ISslEventListener  {
     }
     set {
       try {
-        obj.SetSslProvider((int) value);
+        obj.SetSslProviderIndex((int) value);
       }
       catch(NativeException ex) {
         throw new IPWorksException(ex, "SMTP");

@@ -84,7 +84,7 @@ namespace nsoftware.IPWorks {
 				obj.SetLinger(true);
 				obj.SetLocalPort(0);
 				obj.SetRemoteHost("");
-				obj.SetSslProvider((int) 0);
+				obj.SetSslProviderIndex((int) 0);
 				obj.SetSslStartMode((int) 3);
 				obj.SetTimeout(0);
 				obj.SetPassThrough(false);
@@ -1140,7 +1140,7 @@ namespace nsoftware.IPWorks {
 				try {
 					// The client's int is cast to the enum with no range check, so an unexpected
 					// value yields an unnamed enum value.
-					return (TelnetSSLProviders) obj.GetSslProvider();
+					return (TelnetSSLProviders) obj.GetSslProviderIndex();
 				}
 				catch (CertificateTools.NativeException ex) {
 					throw new IPWorksException(ex, "Telnet");
@@ -1148,7 +1148,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.SetSslProvider((int) value);
+					obj.SetSslProviderIndex((int) value);
 				}
 				catch (CertificateTools.NativeException ex) {
 					throw new IPWorksException(ex, "Telnet");

@@ -61,7 +61,7 @@ namespace nsoftware.IPWorks {
 					obj.SetLocalPort(0);
 					obj.SetRemoteHost("");
 					obj.SetRemotePort(0);
-					obj.SetSslProvider(0);
+					obj.SetSslProviderIndex(0);
 					obj.SetSslStartMode(3);
 					obj.SetRetryCount(60);
 			} catch (CertificateTools.NativeException) {}
@@ -855,14 +855,14 @@ namespace nsoftware.IPWorks {
 		public TCPClientSSLProviders SSLProvider {
 			get {
 				try {
-					return (TCPClientSSLProviders)obj.GetSslProvider();
+					return (TCPClientSSLProviders)obj.GetSslProviderIndex();
 				} catch (CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "TCPClient");
 				}
 			}
 			set {
 				try {
-					obj.SetSslProvider((int)value);
+					obj.SetSslProviderIndex((int)value);
 				} catch (CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "TCPClient");
 				}

@@ -1,0 +1,8 @@
+namespace Common {
+	// The list the asynchronous engines name Common.ObjectList: the same growable list as
+	// Asn1Support.ObjectList.
+	internal class ObjectList : Asn1Support.ObjectList {
+		public ObjectList() {}
+		public ObjectList(int capacity) : base(capacity) {}
+	}
+}

@@ -1,0 +1,137 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace TlsHandshake {
+	// Absent root of the asynchronous engines (ExpectSession and what is built on it), written from its
+	// callers: the shared constants, the owner and lock object, the token of the running call, the text
+	// charset, the pending error that CheckReady throws, the Config entry point and disposal.
+	// Licence switches refuse: no component counts as licensed here.
+	internal partial class LicenseChecker : IDisposable {
+		public static readonly byte[] Empty = new byte[0];
+		public const string CrLf = "\r\n";
+
+		// Error codes of the engines.
+		public const int ErrorFileOpen = 303;
+		public const int ErrorFileWrite = 306;
+		public const int ErrorSocketOption = 700;
+		public const int ErrorUnknownSetting = 202;
+
+		public static bool IsWindows() {
+			return Environment.OSVersion.Platform == PlatformID.Win32NT;
+		}
+		public static bool IsMono() {
+			return Type.GetType("Mono.Runtime") != null;
+		}
+		// QoS marking goes through the Windows QoS API only.
+		public static bool IsQosSupported() { return IsWindows() && !IsMono(); }
+		// Socket errors are reported by their SocketError value, not the native code.
+		public static bool UseNativeSocketErrors() { return false; }
+		public static bool IsLicensed() { return false; }
+		public static bool IsLicenseBypassed() { return false; }
+		public static bool IsLicenseSkipped() { return false; }
+
+		protected internal object Owner;
+		protected internal object SyncObject = new object();
+		protected internal object syncRoot { get { return SyncObject; } }
+		protected internal object _pMe { get { return SyncObject; } }
+		// The code of a failed socket option.
+		protected internal int errorCode = ErrorSocketOption;
+		// The lock the receive loop waits on while data is paused.
+		protected internal object receiveWaitHandle = new object();
+		protected internal MailException LastError;
+		// An error caught on a resolver callback, for the thread that waits on it.
+		protected internal MailException pendingError;
+		// The error in effect; events other than Error are not relayed while it is set.
+		protected internal MailException _1TB { get { return LastError; } }
+		protected internal CancellationToken Token = CancellationToken.None;
+		protected internal bool IsDisposed;
+		private string charset = "UTF-8";
+		private string productName = "";
+		private string buildNumber = "";
+
+		internal LicenseChecker(object owner) {
+			Owner = owner;
+		}
+
+		public object GetSyncRoot() { return SyncObject; }
+		public void SetSyncRoot(object value) { SyncObject = value == null ? new object() : value; }
+		public void SetCancellationToken(CancellationToken token) { Token = token; }
+		public CancellationToken GetCancellationToken() { return Token; }
+		public CancellationToken _NRH() { return Token; }
+		public void SetProductName(string value) { productName = value; }
+		public void SetBuildNumber(string value) { buildNumber = value; }
+		public string GetCharset() { return charset; }
+
+		// ---- errors ----
+		internal void SetError(MailException error) { LastError = error; }
+		public void SetLastError(MailException error) { SetError(error); }
+		// Throws the error an interrupt or a failure left behind; ResetSession clears it.
+		internal void CheckReady() {
+			MailException error = LastError;
+			if (error != null) throw error;
+		}
+		public virtual void OnError(Exception error) {
+			SetError(error as MailException ?? new MailException(error));
+		}
+		// An exception thrown by an event handler of the component.
+		public void ReportHandlerError(MailException error) { OnError(error); }
+		public void ReportUnhandledError(MailException error) { OnError(error); }
+		// Raises the error through the engine's Error event.
+		internal Task ReportErrorAsync(MailException error) {
+			return RaiseErrorAsync(error.GetErrorCode(), error.GetErrorMessage(), Token);
+		}
+		// Error event hook; engines with an Error event override it.
+		public virtual void OnError(int code, string description) { }
+		public virtual void RaiseError(int code, string description) { }
+		public virtual async Task FireErrorAsync(int code, string message, CancellationToken cancellationToken) {
+		}
+		public virtual async Task RaiseErrorAsync(int code, string message, CancellationToken cancellationToken) {
+		}
+
+		// ---- GUI, logging ----
+		public virtual void OnGuiAvailable(bool value) { }
+		public virtual void SetGuiAvailable(bool value) { }
+		public virtual bool GetGuiAvailable() { return false; }
+		public virtual int GetLogLevel() { return 0; }
+		public virtual void SetLogLevel(int value) { }
+
+		// ---- running ----
+		public virtual async Task StopAsync() {
+		}
+		// Runs events queued for the caller's thread; the asynchronous engines raise theirs inline,
+		// so none are queued here.
+		protected internal virtual void _Fce() { }
+		// Lets queued work and events run once.
+		public virtual async Task DoEventsAsync() {
+			await StopAsync().ConfigureAwait(false);
+		}
+
+		// ---- configuration ----
+		// Applies each line "Name[=Value]" of the text; the result of the last line is returned.
+		public virtual async Task<string> ConfigAsync(string text) {
+			string result = "";
+			foreach (string line in (text == null ? "" : text).Split('\n')) {
+				string entry = line.EndsWith("\r", StringComparison.Ordinal) ? line.Substring(0, line.Length - 1) : line;
+				if (entry.Length == 0) continue;
+				result = await ProcessOptionAsync(new ConfigEntry(entry)).ConfigureAwait(false);
+			}
+			return result;
+		}
+		public Task<string> ProcessConfigAsync(string text) { return ConfigAsync(text); }
+		protected internal virtual async Task<string> ProcessOptionAsync(ConfigEntry entry) {
+			if (entry.KeyEquals("CodePage")) {
+				if (entry.IsFlag()) return System.Text.Encoding.GetEncoding(charset).CodePage.ToString();
+				charset = System.Text.Encoding.GetEncoding(entry.GetInt()).WebName;
+				return "";
+			}
+			throw new MailException(ErrorUnknownSetting, "Unknown config property name \"" + entry.GetKey() + "\".");
+		}
+
+		// ---- disposal ----
+		public void Dispose() { Dispose(true); }
+		public virtual void Dispose(bool disposing) {
+			IsDisposed = true;
+		}
+	}
+}
