@@ -1,0 +1,14 @@
+namespace CertificateTools {
+	// The names the public XMLAttribute item (IPWorks.5.cs) calls the attribute record by: an empty
+	// attribute, the getters in their other spelling, and a copy.
+	internal partial class NativeXmlAttribute : System.ICloneable {
+		public NativeXmlAttribute() : this("", "", "", "") { }
+
+		public string getName() { return GetName(); }
+		public string getNamespace() { return GetNamespaceUri(); }
+		public string getPrefix() { return GetPrefix(); }
+		public string getValue() { return GetValue(); }
+
+		public object Clone() { return new NativeXmlAttribute(name, namespaceUri, prefix, value); }
+	}
+}

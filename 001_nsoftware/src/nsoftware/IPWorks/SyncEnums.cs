@@ -1,0 +1,87 @@
+namespace nsoftware.IPWorks
+{
+  // Enums of the synchronous components that ipworks.6.cs declares only in the asynchronous
+  // namespace. Written from the components' property types, with the numbering of the twin there.
+  public enum AssociationDeleteActions {daNone = 0, daCascade = 1, daSetNull = 2, daSetDefault = 3};
+  public enum AssociationMultiplicities {nmZeroOne = 0, nmOne = 1, nmMany = 2};
+  public enum CardDAVAuthSchemes {authBasic = 0, authDigest = 1, authProprietary = 2, authNone = 3, authNtlm = 4, authNegotiate = 5, authOAuth = 6};
+  public enum CardDAVFollowRedirects {frNever = 0, frAlways = 1, frSameScheme = 2};
+  public enum CardDAVSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum ChannelRightsTextTypes {ttText = 0, ttHTML = 1, ttXHTML = 2};
+  public enum ChannelSubtitleTextTypes {ttText = 0, ttHTML = 1, ttXHTML = 2};
+  public enum ChannelTitleTextTypes {ttText = 0, ttHTML = 1, ttXHTML = 2};
+  public enum DNSProtocols {ptUDP = 0, ptTCP = 1, ptTLS = 2, ptHTTPS = 3};
+  public enum DNSQueryTypes {qtAddress = 1, qtNS = 2, qtMD = 3, qtMF = 4, qtCName = 5, qtSOA = 6, qtMailBox = 7, qtMailGroup = 8, qtMR = 9, qtNULL = 10, qtWKS = 11, qtPointer = 12, qtHostInfo = 13, qtMailInfo = 14, qtMX = 15, qtText = 16, qtRP = 17, qtAFSDB = 18, qtX25 = 19, qtISDN = 20, qtRT = 21, qtAAAA = 28, qtSRV = 33, qtNAPTR = 35, qtCERT = 37, qtRevLookup = 100};
+  public enum DNSRecordSources {rsAnswerSection = 0, rsNameServerSection = 1, rsAdditionalRecordsSection = 2};
+  public enum DNSRecordTypes {rtAddress = 1, rtNS = 2, rtMD = 3, rtMF = 4, rtCName = 5, rtSOA = 6, rtMailBox = 7, rtMailGroup = 8, rtMR = 9, rtNULL = 10, rtWKS = 11, rtPointer = 12, rtHostInfo = 13, rtMailInfo = 14, rtMX = 15, rtText = 16, rtRP = 17, rtAFSDB = 18, rtX25 = 19, rtISDN = 20, rtRT = 21, rtAAAA = 28, rtSRV = 33, rtNAPTR = 35};
+  public enum DataFormats {dfAutomatic = 0, dfText = 1, dfBinary = 2, dfPing = 9, dfPong = 10};
+  public enum EmailRecipientTypes {rtTo = 0, rtCc = 1, rtBCc = 2};
+  public enum FTPSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum FTPSSLStartModes {sslAutomatic = 0, sslImplicit = 1, sslExplicit = 2, sslNone = 3};
+  public enum FTPTransferModes {tmDefault = 0, tmASCII = 1, tmBinary = 2};
+  public enum FileMailerAuthMechanisms {amUserPassword = 0, amCRAMMD5 = 1, amNTLM = 2, amAPOP = 3, amSASLPlain = 4, amSASLDigestMD5 = 5, amKerberos = 6, amXOAUTH2 = 7};
+  public enum FileMailerImportances {miUnspecified = 0, miHigh = 1, miNormal = 2, miLow = 3};
+  public enum FileMailerPriorities {epUnspecified = 0, epNormal = 1, epUrgent = 2, epNonUrgent = 3};
+  public enum FileMailerSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum FileMailerSSLStartModes {sslAutomatic = 0, sslImplicit = 1, sslExplicit = 2, sslNone = 3};
+  public enum FileMailerSensitivities {esUnspecified = 0, esPersonal = 1, esPrivate = 2, esCompanyConfidential = 3};
+  public enum GRPCFollowRedirects {frNever = 0, frAlways = 1, frSameScheme = 2};
+  public enum GRPCSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum HTMLMailerAuthMechanisms {amUserPassword = 0, amCRAMMD5 = 1, amNTLM = 2, amAPOP = 3, amSASLPlain = 4, amSASLDigestMD5 = 5, amKerberos = 6, amXOAUTH2 = 7};
+  public enum HTMLMailerImportances {miUnspecified = 0, miHigh = 1, miNormal = 2, miLow = 3};
+  public enum HTMLMailerPriorities {epUnspecified = 0, epNormal = 1, epUrgent = 2, epNonUrgent = 3};
+  public enum HTMLMailerSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum HTMLMailerSSLStartModes {sslAutomatic = 0, sslImplicit = 1, sslExplicit = 2, sslNone = 3};
+  public enum HTMLMailerSensitivities {esUnspecified = 0, esPersonal = 1, esPrivate = 2, esCompanyConfidential = 3};
+  public enum HTTPAuthSchemes {authBasic = 0, authDigest = 1, authProprietary = 2, authNone = 3, authNtlm = 4, authNegotiate = 5, authOAuth = 6};
+  public enum HTTPFollowRedirects {frNever = 0, frAlways = 1, frSameScheme = 2};
+  public enum HTTPSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum IMAPAuthMechanisms {amUserPassword = 0, amCRAMMD5 = 1, amNTLM = 2, amAPOP = 3, amSASLPlain = 4, amSASLDigestMD5 = 5, amKerberos = 6, amXOAUTH2 = 7};
+  public enum IMAPSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum IMAPSSLStartModes {sslAutomatic = 0, sslImplicit = 1, sslExplicit = 2, sslNone = 3};
+  public enum JSONXElementTypes {etObject = 0, etArray = 1, etString = 2, etNumber = 3, etBool = 4, etNull = 5};
+  public enum MIMEPartEncodings {pe7Bit = 0, peQuotedPrintable = 1, peBase64 = 2, pe8Bit = 3, peBinary = 4, peUUEncode = 5};
+  public enum NetClockProtocols {tpTime = 0, tpSNTP = 1};
+  public enum OAuthClientProfiles {ocpApplication = 0, ocpWeb = 1, ocpDevice = 2, ocpMobile = 3, ocpJWT = 4};
+  public enum OAuthFollowRedirects {frNever = 0, frAlways = 1, frSameScheme = 2};
+  public enum OAuthGrantTypes {ogtAuthorizationCode = 0, ogtImplicit = 1, ogtPassword = 2, ogtClientCredentials = 3, ogtAdminConsent = 4};
+  public enum OAuthSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum ODataAuthSchemes {authBasic = 0, authDigest = 1, authProprietary = 2, authNone = 3, authNtlm = 4, authNegotiate = 5, authOAuth = 6};
+  public enum ODataODataVersions {odV2 = 0, odV3 = 1, odV4 = 2, odAuto = 3};
+  public enum ODataSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum POPAuthMechanisms {amUserPassword = 0, amCRAMMD5 = 1, amNTLM = 2, amAPOP = 3, amSASLPlain = 4, amSASLDigestMD5 = 5, amKerberos = 6, amXOAUTH2 = 7};
+  public enum POPSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum POPSSLStartModes {sslAutomatic = 0, sslImplicit = 1, sslExplicit = 2, sslNone = 3};
+  public enum RCPProtocols {protRexec = 0, protRshell = 1};
+  public enum RESTAuthSchemes {authBasic = 0, authDigest = 1, authProprietary = 2, authNone = 3, authNtlm = 4, authNegotiate = 5, authOAuth = 6};
+  public enum RESTFollowRedirects {frNever = 0, frAlways = 1, frSameScheme = 2};
+  public enum RESTSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum S3AccessPolicies {ptPrivate = 0, ptPublicRead = 1, ptPublicReadWrite = 2, ptAuthenticatedRead = 3, ptBucketOwnerRead = 4, ptBucketOwnerFullControl = 5, ptNone = 6};
+  public enum S3CompressionMethods {cmNone = 0, cmDeflate = 1, cmZlib = 2, cmGzip = 3};
+  public enum S3EncryptionAlgorithms {eaAES = 0, eaBlowfish = 1, eaCAST = 2, eaDES = 3, eaIDEA = 4, eaRC2 = 5, eaRC4 = 6, eaTEA = 7, eaTripleDES = 8, eaTwofish = 9, eaRijndael = 10, eaChaCha = 11, eaXSalsa20 = 12};
+  public enum S3FollowRedirects {frNever = 0, frAlways = 1, frSameScheme = 2};
+  public enum S3SSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum S3ServiceProviders {spAmazonS3 = 0, spDigitalOcean = 1, spGoogleStorage = 2, spWasabi = 3, spBackblazeB2 = 4, spHuawei = 5, spAlibaba = 6, spIBM = 7, spOracle = 8, spLinode = 9, spCloudflareR2 = 10, spSeagateLyveCloud = 11, spOortDSS = 12, spTencent = 13, spSupabase = 14, spCustom = 255};
+  public enum SMPPMessagePriorities {smppMessagePriorityLow = 0, smppMessagePriorityNormal = 1, smppMessagePriorityHigh = 2, smppMessagePriorityUrgent = 3};
+  public enum SMPPProtocols {smppSMPP = 0, smppCIMD2 = 1};
+  public enum SMPPRecipientTypes {smppRecipientTypeNormal = 0, smppRecipientTypeList = 1};
+  public enum SMPPSMPPVersions {smppVersion50 = 0, smppVersion34 = 1, smppVersion33 = 2};
+  public enum SMPPSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum SMPPSSLStartModes {sslAutomatic = 0, sslImplicit = 1, sslExplicit = 2, sslNone = 3};
+  public enum SMPPServiceTypes {smppServiceDefault = 0, smppServiceCMT = 1, smppServiceCPT = 2, smppServiceVMN = 3, smppServiceVMA = 4, smppServiceWAP = 5, smppServiceUSSD = 6, smppServiceCBS = 7};
+  public enum SMTPAuthMechanisms {amUserPassword = 0, amCRAMMD5 = 1, amNTLM = 2, amAPOP = 3, amSASLPlain = 4, amSASLDigestMD5 = 5, amKerberos = 6, amXOAUTH2 = 7};
+  public enum SMTPImportances {miUnspecified = 0, miHigh = 1, miNormal = 2, miLow = 3};
+  public enum SMTPPriorities {epUnspecified = 0, epNormal = 1, epUrgent = 2, epNonUrgent = 3};
+  public enum SMTPSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum SMTPSSLStartModes {sslAutomatic = 0, sslImplicit = 1, sslExplicit = 2, sslNone = 3};
+  public enum SMTPSensitivities {esUnspecified = 0, esPersonal = 1, esPrivate = 2, esCompanyConfidential = 3};
+  public enum SOAPAuthSchemes {authBasic = 0, authDigest = 1, authProprietary = 2, authNone = 3, authNtlm = 4, authNegotiate = 5, authOAuth = 6};
+  public enum SOAPFollowRedirects {frNever = 0, frAlways = 1, frSameScheme = 2};
+  public enum SOAPSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum SOAPValueFormats {vfText = 0, vfXML = 1, vfFullXML = 2};
+  public enum TCPClientSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum TCPClientSSLStartModes {sslAutomatic = 0, sslImplicit = 1, sslExplicit = 2, sslNone = 3};
+  // Absent in both namespaces; CardDAV's transfer events cast their int direction to it. The
+  // numbering is the one the HTTP family's transfer events give: 0 received from the server, 1 sent.
+  public enum CardDAVDirections {dirDownload = 0, dirUpload = 1};
+}
