@@ -123,6 +123,7 @@ namespace CertificateTools {
 		public virtual void OnError(int code, string description) { }
 		public virtual void FireError(int code, string description) { }
 		public virtual void ReportError(int code, string description) { }
+		public void ReportError(NativeException e) { OnError(e); }
 		internal virtual void HandleSslError(NativeException e) { OnError(e); }
 		// Log event hook; engines with a Log event override it.
 		public virtual void FireLog(int logLevel, string message, string logType) { }

@@ -313,7 +313,7 @@ namespace CertificateTools {
 
 		/// <summary>Lets the waiting caller's queued events run; ends the wait with a timeout error
 		/// once the retry interval set by ResetRetryInterval has passed.</summary>
-		protected void DoEvents() {
+		public void DoEvents() {
 			ProcessQueuedEvents();
 			Thread.Sleep(1);
 			if (retryIntervalSet && Environment.TickCount - retryDeadline > 0) {

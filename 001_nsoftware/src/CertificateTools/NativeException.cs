@@ -32,6 +32,7 @@ namespace CertificateTools {
 		public int Code() { return code; }
 		public int GetStatus() { return code; }
 		public string GetMessageText() { return Message; }
+		public string GetMessage() { return Message; }
 		public string GetDescription() { return Message; }
 		public string GetText() { return Message; }
 		public string GetErrorMessage() { return Message; }
