@@ -7,5 +7,12 @@ namespace SBASN1
 		public const byte SB_ASN1_NULL = 5;
 		public const byte SB_ASN1_OBJECT = 6;
 		public const byte SB_ASN1_SEQUENCE = 0x30;
+		public const byte SB_ASN1_SET = 0x31;
+
+		/// <summary>The DER encoding of NULL.</summary>
+		public static byte[] WriteNULL()
+		{
+			return new byte[] { SB_ASN1_NULL, 0 };
+		}
 	}
 }

@@ -44,5 +44,23 @@ namespace SBBufferUtils
 			System.Array.Copy(Buffer, Index, result, 0, Size);
 			return result;
 		}
+	
+		/// <summary>Sets Count bytes of Buffer, from Start, to Value.</summary>
+		public static void FillChar(byte[] Buffer, int Count, byte Value, int Start)
+		{
+			for (int i = 0; i < Count; i++)
+				Buffer[Start + i] = Value;
+		}
+
+		/// <summary>Orders two arrays byte by byte, the shorter first on a common prefix (null counts as empty): 0 when equal.</summary>
+		public static int CompareArrays(byte[] Buf1, byte[] Buf2)
+		{
+			int l1 = Buf1 == null ? 0 : Buf1.Length;
+			int l2 = Buf2 == null ? 0 : Buf2.Length;
+			for (int i = 0; i < l1 && i < l2; i++)
+				if (Buf1[i] != Buf2[i])
+					return Buf1[i] - Buf2[i];
+			return l1 - l2;
+		}
 	}
 }

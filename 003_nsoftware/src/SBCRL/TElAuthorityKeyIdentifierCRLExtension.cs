@@ -1,5 +1,4 @@
 using System;
-using SBX509;
 using SBX509Ext;
 using SBUtils;
 using SBTypes;

@@ -427,6 +427,13 @@ namespace SBConstants
 
 		public static readonly byte[] SB_CERT_OID_EMAIL = new byte[] { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x09, 0x01 }; // 1.2.840.113549.1.9.1
 		public static readonly byte[] SB_CERT_OID_NAME_CONSTRAINTS = new byte[] { 0x55, 0x1d, 0x1e }; // 2.5.29.30
+		public static readonly byte[] SB_CERT_OID_KEY_USAGE = new byte[] { 0x55, 0x1d, 0x0f }; // 2.5.29.15
+		public static readonly byte[] SB_CERT_OID_CERTIFICATE_POLICIES = new byte[] { 0x55, 0x1d, 0x20 }; // 2.5.29.32
+		public static readonly byte[] SB_CERT_OID_QC_STATEMENTS = new byte[] { 0x2b, 0x06, 0x01, 0x05, 0x05, 0x07, 0x01, 0x03 }; // 1.3.6.1.5.5.7.1.3
+		public static readonly byte[] SB_CERT_OID_PRIVATE_KEY_USAGE_PERIOD = new byte[] { 0x55, 0x1d, 0x10 }; // 2.5.29.16
+		public static readonly byte[] SB_OID_EXT_AUTHORITYKEYIDENTIFIER = new byte[] { 0x55, 0x1d, 0x23 }; // 2.5.29.35
+		public static readonly byte[] SB_CERT_OID_SUBJECT_DIRECTORY_ATTRIBUTES = new byte[] { 0x55, 0x1d, 0x09 }; // 2.5.29.9
+		public static readonly byte[] SB_CERT_OID_OCSP_NO_CHECK = new byte[] { 0x2b, 0x06, 0x01, 0x05, 0x05, 0x07, 0x30, 0x01, 0x05 }; // 1.3.6.1.5.5.7.48.1.5
 
 		// No registered public value for these identifiers is known here (composite MGF1-with-hash, HMAC-BLAKE2, UMAC,
 		// Rabbit, Serpent, SSL3 MD5+SHA1, EdDSA generic/pre-hash, ElGamal, ISO 9796 RIPEMD-160): left empty, not made up.

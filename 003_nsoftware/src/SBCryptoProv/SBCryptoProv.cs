@@ -1,34 +1,8 @@
 using System;
-using SBSecureBlackbox;
 using SBUtils;
 using SBConstants;
-using SBCryptoProvManager;
-using SBPKCS11;
-using SBPKCS11Constants;
-using SBRandom;
-using SBRSA;
-using SBDSA;
-using SBECC;
-using SBEdDSA;
-using SBMD;
-using SBAES;
-using SBTDES;
-using SBTwofish;
-using SBBlowfish;
-using SBChaCha20;
-using SBRC4;
-using SBSalsa20;
-using SBHMAC;
-using SBRSABase;
-using SBDSABase;
 using SBASN1Tree;
 using SBASN1;
-using SBCMSRecipientInfo;
-using SBCMSEnvelopedData;
-using SBPEM;
-using SBX509;
-using SBCustomCertStorage;
-using SBCRL;
 
 namespace SBCryptoProv
 {

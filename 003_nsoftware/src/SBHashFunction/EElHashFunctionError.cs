@@ -1,18 +1,10 @@
 using System;
 using System.Security.Cryptography;
-using SBSSPI;
-using SBCustomCertStorage;
-using SBConsoleUtils;
 using SBConstants;
 using SBASN1Tree;
 using SBStrUtils;
-using SBFloating;
 using SBUtils;
-using SBHMAC;
 using SBCryptoProv;
-using SBVIO;
-using SBRTDI;
-using SBVariant;
 using Microsoft.Win32.SafeHandles;
 using SBBaseClasses;
 

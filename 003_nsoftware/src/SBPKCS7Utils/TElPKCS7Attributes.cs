@@ -506,8 +506,8 @@ namespace SBPKCS7Utils
 			SetLength(ref NB, LMax);
 			SBMove(A, 0, NA, 0, LA);
 			SBMove(B, 0, NB, 0, LB);
-			FillChar(NA, LMax - LA, (byte)0, 0);
-			FillChar(NB, LMax - LB, (byte)0, 0);
+			FillChar(NA, LMax - LA, (byte)0, LA);
+			FillChar(NB, LMax - LB, (byte)0, LB);
 
 			Result = 0;
 			for (I = 0; I <= LMax - 1; I++)

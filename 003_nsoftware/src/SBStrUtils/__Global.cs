@@ -89,5 +89,24 @@ namespace SBStrUtils
 		{
 			return System.Text.Encoding.UTF8.GetBytes(S ?? "");
 		}
+	
+		/// <summary>The dotted text of an OID given as DER content octets.</summary>
+		public static string OIDToStr(byte[] OID)
+		{
+			var sb = new System.Text.StringBuilder();
+			ulong v = 0;
+			for (int i = 0; OID != null && i < OID.Length; i++)
+			{
+				v = (v << 7) | (ulong)(OID[i] & 0x7F);
+				if ((OID[i] & 0x80) != 0)
+					continue;
+				if (sb.Length == 0)
+					sb.Append(v < 80 ? v / 40 : 2).Append('.').Append(v < 80 ? v % 40 : v - 80);
+				else
+					sb.Append('.').Append(v);
+				v = 0;
+			}
+			return sb.ToString();
+		}
 	}
 }

@@ -90,5 +90,15 @@ namespace SBUtils
 		{
 			return new byte[0];
 		}
+	
+		public static long Max(long A, long B)
+		{
+			return A > B ? A : B;
+		}
+	
+		public static int GetLength(byte[] A)
+		{
+			return A == null ? 0 : A.Length;
+		}
 	}
 }
