@@ -14,6 +14,8 @@ public class LicenceTests
         // Mllpserver checks through its own engine runtime (EngineInternal.Licensing), which refuses as well.
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Mllpserver("YOUR_RUNTIME_LICENSE"));
         Assert.False(EngineInternal.UnmanagedData.IsLicenseCheckSkipped());
+        Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Gisbsender("YOUR_RUNTIME_LICENSE"));
+        Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Gisbreceiver("YOUR_RUNTIME_LICENSE"));
     }
 
     [Fact]

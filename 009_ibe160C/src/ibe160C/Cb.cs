@@ -1,7 +1,7 @@
 namespace ibe160C {
     // HTTP client base of the AS2 engines: POST (y), HEAD (T) and GET (C) over TCP or TLS, with
     // basic authentication, cookies, redirects, a proxy, and events for the bytes sent and
-    // received.
+    // received (transfer events: direction 0 the request sent, 1 the response received).
     internal class Cb : Jd {
         private string url = "";
         private string httpVersion = "1.1";
@@ -30,6 +30,10 @@ namespace ibe160C {
         protected internal System.Threading.Thread aem;
         /// <summary>Second certificate the server may present.</summary>
         protected internal nq ags;
+        /// <summary>The head of the last request sent.</summary>
+        protected internal byte[] ajz = um.X;
+        /// <summary>Whether a stream handed in is closed once read (nothing in the built code sets it).</summary>
+        protected internal bool afs;
 
         public Cb(object owner, object context) : base(owner, context) {
         }
@@ -101,6 +105,8 @@ namespace ibe160C {
         public bool jm() { return httpVersion == "1.1"; }
         /// <summary>Headers of the last response.</summary>
         public string jn() { return responseHeaders; }
+        /// <summary>Status line of the last response.</summary>
+        public string jp() { return responseHeaders.Split('\n')[0].Trim(); }
         /// <summary>Body of the last response.</summary>
         public byte[] jA() { return responseBody; }
         /// <summary>Bytes received after the last block handed to Q (none: bodies are read whole).</summary>
@@ -236,9 +242,10 @@ namespace ibe160C {
                 if (viaProxy && target.Scheme == "http" && proxy.User.Length > 0) head += "Proxy-Authorization: Basic " + System.Convert.ToBase64String(Pb.DS(proxy.User + ":" + proxy.Password)) + "\r\n";
                 if (body != null && head.IndexOf("\nContent-Length:", System.StringComparison.OrdinalIgnoreCase) < 0) head += "Content-Length: " + body.Length + "\r\n";
                 head += "Connection: close\r\n\r\n";
-                Write(stream, Pb.DS(head));
+                ajz = Pb.DS(head);
+                Write(stream, ajz);
                 if (body != null) {
-                    FireStartTransfer(1);
+                    FireStartTransfer(0);
                     int offset = (int)System.Math.Min(startByte, body.Length);
                     while (offset < body.Length) {
                         int count = System.Math.Min(bufferSize, body.Length - offset);
@@ -246,9 +253,9 @@ namespace ibe160C {
                         Write(stream, block);
                         offset += count;
                         p(0, block);
-                        FireTransfer(1, offset, body.Length == 0 ? 100 : (int)(offset * 100L / body.Length), block);
+                        FireTransfer(0, offset, body.Length == 0 ? 100 : (int)(offset * 100L / body.Length), block);
                     }
-                    FireEndTransfer(1);
+                    FireEndTransfer(0);
                 }
                 responseHeaders = ReadHead(stream);
                 string[] status = responseHeaders.Split('\n')[0].Trim().Split(' ');
@@ -299,7 +306,7 @@ namespace ibe160C {
 
         private byte[] ReadBody(System.IO.Stream stream, CI fields) {
             Pf body = new Pf();
-            FireStartTransfer(0);
+            FireStartTransfer(1);
             if (Pb.fq(wz.d(fields, "Transfer-Encoding"), "chunked")) {
                 while (true) {
                     string size = ReadLine(stream);
@@ -313,7 +320,7 @@ namespace ibe160C {
                 string length = wz.d(fields, "Content-Length");
                 Receive(stream, length.Length > 0 ? long.Parse(length) : long.MaxValue, body);
             }
-            FireEndTransfer(0);
+            FireEndTransfer(1);
             return body.S();
         }
 
@@ -326,7 +333,7 @@ namespace ibe160C {
                 body.d(block);
                 count -= read;
                 Q(block, count <= 0);
-                FireTransfer(0, body.U(), 0, block);
+                FireTransfer(1, body.U(), 0, block);
             }
         }
 

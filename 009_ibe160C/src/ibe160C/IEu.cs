@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using nsoftware.async;
 
 namespace ibe160C {
   internal sealed class IEu:ibe160C.um,zY{

@@ -1021,7 +1021,7 @@ namespace ibe160C
 				this.Pj(this.dai);
 				if (this.d(LogRequest))
 				{
-					this.czp.o(".req", base.n("POST"));
+					this.czp.e(".req", base.n("POST"));
 					this.czp.o(".req", this.dai);
 				}
 				try

@@ -790,7 +790,7 @@ namespace ibe160C
 	      if (!headerName.Equals("input-data"))
 	        { 
 	          // add all parameters except the input data
-						this._parameters.Add(new Iln(headerName, Pb.Dj(right)));
+						this._parameters.Add(new IlY(headerName, Pb.Dj(right)));
 	        } // if
 
 	      if (headerName.Equals("from"))

@@ -123,8 +123,11 @@ namespace ibe160C {
         /// <summary>Big-endian bytes of a number.</summary>
         public static byte[] n(int value) { return new byte[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value }; }
 
-        /// <summary>The first count bytes in hex, as bytes.</summary>
-        public static byte[] o(int count, byte[] data) { return DS(DB(o(data, 0, System.Math.Min(count, data.Length))).ToLower()); }
+        /// <summary>The bytes encoded in the format given (8: hex, lower case), as bytes.</summary>
+        public static byte[] o(int format, byte[] data) {
+            if (format != 8) throw new PA(101, "Unsupported encoding format: " + format);
+            return DS(DB(data).ToLower());
+        }
 
         /// <summary>A new unique token (message ids, boundaries).</summary>
         public static string P() { return System.Guid.NewGuid().ToString("N"); }

@@ -11,6 +11,9 @@ namespace ibe160C {
 
         public Pf(byte[] bytes) { d(bytes); }
 
+        /// <summary>A buffer holding the text, one byte a character.</summary>
+        public Pf(string text) { d(Pb.DS(text)); }
+
         public Pf(byte[] bytes, int offset, int length) { w(bytes, offset, length); }
 
         private System.Text.Encoding Encoding() {
@@ -36,7 +39,7 @@ namespace ibe160C {
         public void o(byte[] bytes, int start, int end) { w(bytes, start, end - start); }
 
         /// <summary>Appends bytes.</summary>
-        public void d(byte[] bytes) { if (bytes != null) w(bytes, 0, bytes.Length); }
+        public Pf d(byte[] bytes) { if (bytes != null) w(bytes, 0, bytes.Length); return this; }
 
         /// <summary>Replaces the content by bytes.</summary>
         public void P(byte[] bytes) { count = 0; d(bytes); }
@@ -74,6 +77,9 @@ namespace ibe160C {
 
         /// <summary>Copy of the bytes from start to the end.</summary>
         public byte[] Kj(int start) { return e(start, count); }
+
+        /// <summary>The bytes from start up to end as text, one byte a character.</summary>
+        public string T(int start, int end) { return Pb.Dj(e(start, end)); }
 
         /// <summary>First position of pattern, -1 when absent.</summary>
         public int KK(byte[] pattern) { return IndexOf(data, count, pattern); }

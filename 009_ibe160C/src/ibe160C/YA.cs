@@ -43,6 +43,10 @@ namespace ibe160C {
             data = content;
         }
 
+        /// <summary>A part with the header text given and the content bytes from offset.</summary>
+        public YA(string headerText, int offset, byte[] content) : this(headerText, Pb.o(content, offset, content.Length - offset)) {
+        }
+
         /// <summary>Sets the part's header text and takes its fields.</summary>
         protected internal void z(string headerText) {
             headers = headerText ?? "";
@@ -96,6 +100,9 @@ namespace ibe160C {
 
         /// <summary>Content-Disposition.</summary>
         public string v() { return disposition; }
+
+        /// <summary>Content-Disposition (where form fields carry their names).</summary>
+        public string l() { return disposition; }
 
         /// <summary>Sets the Content-Disposition.</summary>
         public void v(string value) { disposition = value ?? ""; headers = ""; }

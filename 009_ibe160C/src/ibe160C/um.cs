@@ -7,6 +7,9 @@ namespace ibe160C {
         /// <summary>A line end.</summary>
         public static readonly byte[] acy = new byte[] { 13, 10 };
 
+        /// <summary>A line end, as text.</summary>
+        public static readonly string acz = "\r\n";
+
         /// <summary>The end of a header block.</summary>
         public static readonly byte[] Y = new byte[] { 13, 10, 13, 10 };
 
@@ -63,6 +66,11 @@ namespace ibe160C {
         /// <summary>Sets the object the engine synchronizes on.</summary>
         public void P(object value) {
             adf = value;
+        }
+
+        /// <summary>Compares two names, case ignored (0: equal).</summary>
+        public int g(string a, string b) {
+            return string.Compare(a, b, System.StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>Whether licensing is skipped for the calling process; it never is.</summary>

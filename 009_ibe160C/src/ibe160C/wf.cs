@@ -13,6 +13,10 @@ namespace ibe160C {
         private int maxParts = 0;
         private bool partEncodingHeaders = true;
         private bool mimeVersion = false;
+        private bool unquotedBoundary = false;
+        private bool blankLineBeforeHeaders = false;
+        private string multipartType = "multipart/mixed";
+        private string typeParameters = "";
 
         public wf(object owner, object context) : base(context) {
         }
@@ -61,6 +65,18 @@ namespace ibe160C {
 
         /// <summary>Sets whether the message headers include MIME-Version.</summary>
         public void m(bool value) { mimeVersion = value; }
+
+        /// <summary>Sets whether the boundary parameter is written without quotes.</summary>
+        public void y(bool value) { unquotedBoundary = value; }
+
+        /// <summary>Sets whether a part may have blank lines before its headers.</summary>
+        public void Z(bool value) { blankLineBeforeHeaders = value; }
+
+        /// <summary>Sets the media type a message of several parts is written with.</summary>
+        public void d(string value) { multipartType = value ?? "multipart/mixed"; }
+
+        /// <summary>Sets further Content-Type parameters of a message of several parts.</summary>
+        public void j(string value) { typeParameters = value ?? ""; }
 
         /// <summary>Sets the text the boundary starts with.</summary>
         public void r(string value) { boundaryBase = value ?? ""; }
@@ -126,6 +142,7 @@ namespace ibe160C {
 
         private void ParsePart(byte[] data, int start, int end) {
             if (start >= end) { YA empty = Ez(); parts.Add(empty); return; }
+            if (blankLineBeforeHeaders) while (start + 1 < end && data[start] == 13 && data[start + 1] == 10) start += 2;
             int headerEnd = start, bodyStart = start;
             if (data[start] == 13 && start + 1 < end && data[start + 1] == 10) bodyStart = start + 2;
             else if (data[start] == 10) bodyStart = start + 1;
@@ -176,7 +193,7 @@ namespace ibe160C {
                 output.d(single.Encoded());
             } else {
                 boundary = (boundaryBase.Length > 0 ? boundaryBase : "boundary") + Pb.P();
-                encodedHeaders = (mimeVersion ? "MIME-Version: 1.0\r\n" : "") + "Content-Type: multipart/mixed; boundary=\"" + boundary + "\"\r\n";
+                encodedHeaders = (mimeVersion ? "MIME-Version: 1.0\r\n" : "") + "Content-Type: " + multipartType + (typeParameters.Length > 0 ? "; " + typeParameters : "") + "; boundary=" + (unquotedBoundary ? boundary : "\"" + boundary + "\"") + "\r\n";
                 for (int i = 0; i < parts.j(); i++) {
                     YA part = Bm(i);
                     output.d(Pb.DS("\r\n--" + boundary + "\r\n" + part.Build() + "\r\n"));

@@ -73,6 +73,18 @@ namespace ibe160C {
             return text.ToString();
         }
 
+        /// <summary>The field name of a header line ("Name: value").</summary>
+        public static string P(string line) {
+            int colon = line.IndexOf(':');
+            return colon < 0 ? "" : line.Substring(0, colon).Trim();
+        }
+
+        /// <summary>The value of a header line ("Name: value").</summary>
+        public static string C(string line) {
+            int colon = line.IndexOf(':');
+            return colon < 0 ? "" : line.Substring(colon + 1);
+        }
+
         /// <summary>A header value unfolded and trimmed.</summary>
         public static string T(string value) {
             return value == null ? "" : value.Replace("\r\n", "").Replace("\n", "").Trim();

@@ -1351,7 +1351,7 @@ namespace nsoftware.InEDI {
 			try {
 				// The direct cast throws InvalidCastException for a stream that is not a Cl. That
 				// exception is not a PA, so it is not wrapped and reaches the caller unchanged.
-				obj.j((Cl)uploadStream);
+				obj.G().T((Cl)uploadStream);
 			} catch (PA ex) {
 				throw new InEDIGisbsenderException(ex);
 			}

@@ -134,7 +134,7 @@ public class GisbsenderLogEventArgs : EventArgs {
 	public string LogMessage { 
 		// The string form is computed on every read from the raw bytes and Charset, so repeated
 		// reads return new strings; keep LogMessageB for the exact bytes.
-		get { return ibe160C.Kb.Unhex(_LogMessageB, Charset); }
+		get { return ibe160C.Kb.U(_LogMessageB, Charset); }
 	}
 } // GisbsenderLogEventArgs
 
@@ -211,7 +211,7 @@ public class GisbsenderSSLServerAuthenticationEventArgs : EventArgs {
 	public string CertEncoded { 
 		// Derived from CertEncodedB with Charset on each read; a null byte array is passed through
 		// as is, so check CertEncodedB when the certificate may be absent.
-		get { return ibe160C.Kb.Unhex(_CertEncodedB, Charset); }
+		get { return ibe160C.Kb.U(_CertEncodedB, Charset); }
 	}
 
 	public string CertSubject { 
@@ -307,7 +307,7 @@ public class GisbsenderTransferEventArgs : EventArgs {
 	public string Text { 
 		// Text is recomputed from TextB on each access; reading it inside a frequent progress
 		// handler repeats the conversion.
-		get { return ibe160C.Kb.Unhex(_TextB, Charset); }
+		get { return ibe160C.Kb.U(_TextB, Charset); }
 	}
 } // GisbsenderTransferEventArgs
 }

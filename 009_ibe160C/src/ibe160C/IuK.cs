@@ -1,0 +1,6 @@
+namespace ibe160C {
+  // Events a GISB receiver engine (Ilw) raises on the component that owns it.
+  internal interface IuK {
+    void FireLog(string logType, byte[] logMessage);
+  }
+}
