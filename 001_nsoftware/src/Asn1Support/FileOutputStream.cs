@@ -31,5 +31,9 @@ namespace Asn1Support {
 	// Absent address helper, written from its callers.
 	internal static class AddressHelper {
 		public static System.Net.IPAddress GetLoopbackAddress() { return System.Net.IPAddress.Loopback; }
+		// The MulticastInterface option value: the IPv4 address bytes, or the IPv6 interface index.
+		public static byte[] _Xoe(System.Net.IPAddress a) {
+			return a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? System.BitConverter.GetBytes((int)a.ScopeId) : a.GetAddressBytes();
+		}
 	}
 }

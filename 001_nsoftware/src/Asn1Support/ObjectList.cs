@@ -20,11 +20,14 @@ namespace Asn1Support {
 		public void SetItem(object item, int index) { this[index] = item; }
 		public void _jNC(object item, int index) { this[index] = item; }
 		public void _LdE(object item, int index) { Insert(index, item); }
+		public void InsertAt(object item, int index) { Insert(index, item); }
 		// Grows with nulls or cuts to the given size.
 		public void SetCount(int count) {
 			if (count < Count) RemoveRange(count, Count - count);
 			while (Count < count) Add(null);
 		}
 		public void _Egj(int count) { SetCount(count); }
+		// Callers cast the copy back to ObjectList; ArrayList.Clone would give a plain ArrayList.
+		public override object Clone() { ObjectList copy = new ObjectList(Count); copy.AddRange(this); return copy; }
 	}
 }

@@ -576,7 +576,7 @@ namespace CertificateTools {
     internal void _N5g(bool value) { SetSynchronizeEvents(value); }
     internal void _Z0h(ByteStream stream) { SetOutputStream(stream); }
     internal void _jrh(ByteStream stream) { SetUploadStream(stream); }
-    internal void _i7A(bool connect) { SetConnected(connect); }
+    internal void _i7A(bool connect) { base.SetConnected(connect); }
     internal void _Zke(bool value) { SetUseIPv6(value); }
     internal bool _5TC() { return GetUseIPv6(); }
     internal int _2jI() { return GetSslStartMode(); }

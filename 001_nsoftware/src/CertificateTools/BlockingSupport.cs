@@ -9,6 +9,8 @@ namespace CertificateTools {
     private static int remaining;
 
     public static bool IsActive() { return active; }
+    // Blocking reads are always available to the synchronous engines.
+    public static bool IsAvailable() { return true; }
     public static void _1ld(bool value) { active = value; }
     public static void _wdb(int count) { System.Threading.Interlocked.Exchange(ref remaining, count); }
     public static int _yFe() { return System.Threading.Volatile.Read(ref remaining); }

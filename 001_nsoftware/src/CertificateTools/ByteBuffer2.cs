@@ -11,6 +11,21 @@ namespace CertificateTools {
 		private Encoding encoding = Encoding.GetEncoding(28591);
 
 		public ByteBuffer2() { }
+		public ByteBuffer2(int capacity) { data = new byte[Math.Max(capacity, 16)]; }
+		public int Size() { return length; }
+		public int GetLength() { return length; }
+		public byte[] GetBuffer() { return data; }
+		public byte[] CopyFrom(int offset) { return Slice(offset, length); }
+		public int IndexOf(byte[] pattern, int from) { return IndexOfInRange(pattern, from, length); }
+		public int IndexOfInRange(byte[] pattern, int from, int limit) {
+			for (int i = from; i + pattern.Length <= limit; i++) {
+				int j = 0;
+				while (j < pattern.Length && data[i + j] == pattern[j]) j++;
+				if (j == pattern.Length) return i;
+			}
+			return -1;
+		}
+		public static bool EndsWith(byte[] b, byte[] tail) { return b.Length >= tail.Length && RangeEquals(b, b.Length - tail.Length, tail, 0, tail.Length); }
 
 		public void SetEncoding(string name) { encoding = string.IsNullOrEmpty(name) ? Encoding.GetEncoding(28591) : Encoding.GetEncoding(name); }
 		public void SetEncoding(Encoding value) { encoding = value; }

@@ -19,6 +19,7 @@ namespace CertificateTools {
 		// The line terminator RcmdClient starts with: none, output arrives as it comes.
 		public static readonly byte[] _C4b = Empty;
 		public const string CrLf = "\r\n";
+		public static readonly byte[] LineTerminator = { 13, 10 };
 		public const string Crlf = "\r\n";
 		public const string LineBreak = "\r\n";
 		public const string LineSeparator = "\r\n";
@@ -64,6 +65,7 @@ namespace CertificateTools {
 			return Environment.OSVersion.Platform == PlatformID.Win32NT;
 		}
 		public static bool _bzf() { return IsWindows(); }
+		public static bool IsMono() { return Type.GetType("Mono.Runtime") != null; }
 		public static bool IsFipsEnabled() { return FipsMode; }
 		public static bool IsFipsMode() { return FipsMode; }
 		public static bool PreferPbes2() { return true; }
@@ -115,9 +117,10 @@ namespace CertificateTools {
 		public void ThrowPendingException() { CheckPendingException(); }
 		public void ThrowPendingError() { CheckPendingException(); }
 		public NativeException GetLastError() { return LastError; }
-		// Records an error raised while the engine ran (a handler's exception or a socket failure).
+		// Records an error raised while the engine ran (a handler's exception or a socket failure);
+		// OnError(null) clears it, as a new connection does.
 		public virtual void OnError(Exception e) {
-			LastError = e as NativeException ?? new NativeException(e);
+			LastError = e == null ? null : e as NativeException ?? new NativeException(e);
 		}
 		// Error event hooks; a subclass reports through the one it overrides.
 		public virtual void OnError(int code, string description) { }

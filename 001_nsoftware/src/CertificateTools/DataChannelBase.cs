@@ -9,7 +9,7 @@ namespace CertificateTools {
 	// to the subclass hook, timeouts, TTL, QoS and the send path. The subclasses name the same hooks
 	// differently (ProcessReceived/HandleDataIn/HandlePacket/OnDataIn, RaiseError/HandleError…): each
 	// default hands on to the next, so every override is reached.
-	internal class DataChannelBase : ByteConstants {
+	internal class DataChannelBase : ExpectSession {
 		public const int NotSupportedErrorCode = 105;
 		public const int SocketErrorCode = 190;
 		public const int TimeoutErrorCode = 201;
@@ -55,6 +55,10 @@ namespace CertificateTools {
 		protected bool _T9F { get { return isIPv6; } }
 		protected IPAddress _sWd { get { return remoteIP; } }
 		protected Socket _iKh { get { return socket; } }
+		protected const int _dgD = SocketErrorCode; // socket option failures
+		protected int _kUF { get { return timeToLive; } set { timeToLive = value; } }
+		protected EndPoint _JmI { get { return remoteEndPoint; } }
+		protected void _nWF() { ResolveRemoteEndPoint(); }
 
 		// ---- endpoints ----
 		public virtual string GetRemoteHost() { return remoteHost; }
@@ -216,6 +220,7 @@ namespace CertificateTools {
 		protected virtual SocketType GetSocketType() { return SocketType.Dgram; }
 		protected virtual ProtocolType GetProtocolType() { return ProtocolType.Udp; }
 		protected virtual bool SupportsPromiscuous() { return false; }
+		protected virtual bool IsPingCapable() { return false; }
 		protected virtual string GetDefaultTarget() { return ""; }
 		protected virtual string GetDescription() { return GetType().Name; }
 		protected virtual void OnBeforeOpen() { }
@@ -355,6 +360,50 @@ namespace CertificateTools {
 		public void _SwD(byte[] data, int offset, int length) { SendBytes(data, offset, length); }
 		public virtual void SendSegment(byte[] data, int offset, int length) { SendBytes(data, offset, length); }
 		public virtual void SendText(string text) { SendData(GetEncoding().GetBytes(text)); }
+
+		// ---- the datagram components' calls (UDP, MCast, ICMP) ----
+		private string productName, buildNumber;
+		private bool dontRoute;
+		public void SetProductName(string value) { productName = value; }
+		public void SetBuildNumber(string value) { buildNumber = value; }
+		public bool GetActive() { return IsActive(); }
+		public void Activate() { SetActive(true); }
+		public void Deactivate() { SetActive(false); }
+		public bool GetAcceptData() { return acceptData; }
+		public void PauseData() { acceptData = false; }
+		public void ProcessData() { acceptData = true; }
+		public void ResolveRemoteHost() { ResolveRemoteAddress(remoteHost); }
+		public void Send(byte[] data) { SendBytes(data); }
+		public void SetLastError(NativeException e) { OnError(e); }
+		public void SetEventException(NativeException e) { OnError(e); }
+		public virtual void ResetState() { Reset(); }
+		public virtual void ApplyRunState(bool run) { SetActive(run); }
+		private int componentId;
+		public void SetComponentId(int id) { componentId = id; }
+		public void HandleEventError(NativeException e) { OnError(e); }
+		protected void HandleException(Exception e) { RaiseError(NativeException.GetErrorCode(e), e.Message); }
+		// TFTP's names: the server is the remote host; its transfer port replaces the remote port.
+		public void SetHostName(string host) { SetRemoteHost(host); }
+		public string GetHostName() { return GetRemoteHost(); }
+		public void SetServerPort(int port) { SetRemotePort(port); }
+		public string GetRemoteAddress() { return remoteIP == null ? "" : remoteIP.ToString(); }
+		public void SendPacket(byte[] data, int offset, int length) { SendBytes(data, offset, length); }
+		public void ProcessEvents() { ProcessQueuedEvents(); }
+		private bool waiting;
+		public void SetWaiting(bool value) { waiting = value; }
+		public void RaiseError(NativeException e) { OnError(e); }
+		// Leading decimal digits of the text (0 when none), as in "13>1".
+		protected static int ParseInt(string s) {
+			int n = 0;
+			for (int i = 0; i < s.Length && s[i] >= '0' && s[i] <= '9'; i++) n = n * 10 + (s[i] - '0');
+			return n;
+		}
+		internal virtual void SetMaxLength(int value) { SetMaxDatagramSize(value); }
+		public bool GetDontRoute() { return dontRoute; }
+		public void SetDontRoute(bool value) {
+			dontRoute = value;
+			if (socket != null) socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontRoute, value);
+		}
 
 		public override void Dispose(bool disposing) {
 			if (disposing) Shutdown();

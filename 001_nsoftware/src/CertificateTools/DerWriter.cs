@@ -251,7 +251,9 @@ namespace CertificateTools {
 		public byte[] GetContent(int offset) { return StringUtil.SubArray(Content, offset, Content.Length - offset); }
 		public int GetChildCount() { return Children.Count; }
 		public int _45I() { return Children.Count; }
-		public int _mZi() { return Children.Count; }
+		// The element's tag as DirectoryClient tests it (response type, the BOOLEAN criticality of a control);
+		// a writer with nothing written answers 0, so an unbuilt control reads as absent.
+		public int _mZi() { return writing && body.Length == 0 && open.Count == 0 ? 0 : _MIg; }
 		public DerWriter GetChild(int i) {
 			if (i < 0 || i >= Children.Count) throw new NativeException(446, "CAsnParser: element " + i + " not present.");
 			return Children[i];

@@ -34,6 +34,9 @@ namespace CertificateTools {
 		public void Load(byte[] bytes) { _Yah(bytes, 0, bytes.Length); }
 		public void Skip(int count) { Need(count); position += count; }
 		public void Clear() { length = 0; position = 0; }
+		public void Rewind() { position = 0; }
+		public byte[] ReadRemaining() { return ReadBytes(GetRemaining()); }
+		public int PeekByte(int index) { return data[index]; }
 		public void _ESj() { Clear(); }
 		// Puts the bytes in place of the content, to be read from the start.
 		public void _Yah(byte[] bytes, int offset, int count) {
@@ -130,7 +133,7 @@ namespace CertificateTools {
 			return r;
 		}
 		public byte[] _WE(int count) { return ReadBytes(count); }
-		private long ReadNumber(int size) {
+		public long ReadNumber(int size) {
 			Need(size);
 			long v = 0;
 			for (int i = 0; i < size; i++) v = (v << 8) | data[position++];

@@ -38,6 +38,15 @@ namespace CertificateTools {
     public bool _eXf(string path) { return HasXPath(path); }
     public void _uLG(string path) { SetXPath(path); }
     public string _Mxi() { return GetText(); }
+    // The OData engine's names: a validating parse is a strict one; the node the selection rests on.
+    public void SetValidate(bool value) { SetRelaxed(!value); }
+    public void Input(string json) { Parse(json); }
+    public bool TrySetXPath(string path) { return TryXPath(path); }
+    public string GetNodeText() { return GetText(); }
+    public string GetNodeName() { return GetElement(); }
+    public int GetNodeType() { return Current().GetValue(); }
+    public PathNode currentNode { get { return Current(); } }
+    public PathNode selectedNode { get { return Current(); } }
     public Asn1Support.ObjectList _5Q() { return GetChildren(); }
     public int _48() { return Current().GetValue(); }
 

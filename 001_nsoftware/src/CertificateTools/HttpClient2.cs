@@ -28,6 +28,10 @@ namespace CertificateTools {
     public const int StreamError = 305;
     public const int NonBlockingError = 702;
     public const string LogCategory = "Info";
+    public const string LogTypeInfo = LogCategory;
+    public const int BufferSize = 10000;
+    public const int FileReadErrorCode = StreamError;
+    public const string Version1String = "1.0", Version2String = "2.0", Version3String = "3.0";
     private static readonly string[] Verbs = { "", "GET", "POST", "HEAD", "", "PUT", "DELETE", "OPTIONS", "PATCH", "QUERY" };
 
     // Per direction (0 upload, 1 download): the expected size and the percentage of it done.
@@ -37,6 +41,7 @@ namespace CertificateTools {
         return ExpectedSize > 0 ? (int)Math.Min(100, bytes * 100 / ExpectedSize) : 0;
       }
       public int _LJB(long bytes) { return GetPercentDone(bytes); }
+      public int GetPercent(long bytes) { return GetPercentDone(bytes); }
     }
 
     // The status of the last completed exchange, held until ClearResponse.
@@ -56,7 +61,13 @@ namespace CertificateTools {
     // 0 request being sent, 1 status line, 2 headers, 3 response headers done.
     protected internal int responseState;
     protected internal object syncRoot { get { return SyncRoot; } }
+    protected internal object runtimeContext { get { return SyncRoot; } }
     protected internal TransferCounter[] _Aw { get { return transfers; } }
+    protected internal TransferCounter[] transferStats { get { return transfers; } }
+    // The nested request client a derived engine runs its own requests through; none here, so its
+    // headers and cookies always reach the listener.
+    protected internal HttpClient2 innerClient;
+    public const string LineEnding = _rxG;
 
     // URL schemes: plain, TLS, and the one assumed when a URL has none (an engine may use its own).
     protected internal string defaultScheme = "http", httpScheme = "http", httpsScheme = "https";
@@ -72,7 +83,7 @@ namespace CertificateTools {
     private long transferredDataLimit;
     private bool allowCompression = true, busy, encodeUrl;
     private ObjectList cookies = new ObjectList();
-    private ProxyConfiguration proxy;
+    private ProxyConfiguration proxy = new ProxyConfiguration();
     private ByteStream downloadStream, uploadStream;
     private string statusLine = "", transferredHeaders = "", returnedContentType = "";
     private byte[] responseBody = new byte[0];
@@ -240,7 +251,7 @@ namespace CertificateTools {
     public override void Reset() {
       ExecuteMethod(4);
       cookies.Clear();
-      proxy = null;
+      proxy = new ProxyConfiguration();
       username = password = authorization = "";
       followRedirects = 0;
       SetTimeout(60);
@@ -1121,6 +1132,7 @@ namespace CertificateTools {
     public virtual void OnError4(int errorCode, string description) { RaiseError(errorCode, description); }
     public virtual void OnError5(int errorCode, string description) { RaiseError(errorCode, description); }
     public virtual void OnError8(int errorCode, string description) { RaiseError(errorCode, description); }
+    public virtual void OnError6(int errorCode, string description) { RaiseError(errorCode, description); }
     internal virtual void HandleStateChange(int newState) { }
   }
 }

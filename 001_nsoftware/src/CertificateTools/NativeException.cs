@@ -33,6 +33,9 @@ namespace CertificateTools {
 		public int GetStatus() { return code; }
 		public string GetMessageText() { return Message; }
 		public string GetMessage() { return Message; }
+		public string GetErrorText() { return Message; }
+		public int ErrorCode() { return GetErrorCode(); }
+		public string Description() { return Message; }
 		public string GetDescription() { return Message; }
 		public string GetText() { return Message; }
 		public string GetErrorMessage() { return Message; }

@@ -8,6 +8,7 @@ namespace CertificateTools {
 		public string getNamespace() { return GetNamespaceUri(); }
 		public string getPrefix() { return GetPrefix(); }
 		public string getValue() { return GetValue(); }
+		public string Value { get { return GetValue(); } set { SetValue(value); } }
 
 		public object Clone() { return new NativeXmlAttribute(name, namespaceUri, prefix, value); }
 	}

@@ -25,6 +25,8 @@ namespace CertificateTools {
 
 		public bool Success() { return match.Success; }
 		public string Group(int index) { return match.Groups[index].Value; }
+		public string GetGroup(int index) { return match.Groups[index].Success ? match.Groups[index].Value : null; }
+		public bool IsGroupEmpty(int index) { return match.Groups[index].Value.Length == 0; }
 		public bool _OLI() { return Success(); }
 		public string _faH(int index) { return Group(index); }
 		public bool NextMatch() { match = match.NextMatch(); return match.Success; }

@@ -87,19 +87,32 @@ namespace CertificateTools {
     // ---- events of the connections, by id ----
     public void _Y7C(string connectionId, int code, string description) {
       if (code != 0) lock (SyncRoot) Connections.Remove(connectionId);
+      OnSocketConnected(connectionId, code, description);
     }
     public void _YoI(string connectionId) { }
-    public void _64j(string connectionId, byte[] data, bool endOfLine) { HandleData(connectionId, data, endOfLine); }
+    public void _64j(string connectionId, byte[] data, bool endOfLine) { HandleData(connectionId, data, endOfLine); OnSocketData(connectionId, data, endOfLine); }
     public void _qSG(string connectionId, int code, string description) {
       lock (SyncRoot) Connections.Remove(connectionId);
+      OnSocketDisconnected(connectionId, code, description);
     }
-    public void _uaG(string connectionId, int code, string description) { FireError(code, connectionId + ": " + description); }
-    public void _ING(string connectionId, string message) { FireSSLStatus(message); }
+    public void _uaG(string connectionId, int code, string description) { FireError(code, connectionId + ": " + description); OnSocketError(connectionId, code, description); }
+    public void _ING(string connectionId, string message) { FireSSLStatus(message); OnSocketSslStatus(connectionId, message); }
     public void _qJh(string connectionId, byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
       FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
     }
     /// <summary>TLS connection request: the server's certificate settings stand as they are.</summary>
     public void _IiB(string connectionId, string supportedCipherSuites, string supportedSignatureAlgs, int[] certStoreType,
         string[] certStore, string[] certPassword, string[] certSubject) { }
+
+    // ---- the same connection events as hooks (the syslog TCP transport overrides them) ----
+    protected internal virtual void OnSocketConnected(string connectionId, int statusCode, string description) { }
+    protected internal virtual void OnSocketAuthentication(string connectionId, int statusCode, bool[] accept) { }
+    protected internal virtual void OnSocketData(string connectionId, byte[] data, bool endOfLine) { }
+    protected internal virtual void OnSocketDisconnected(string connectionId, int statusCode, string description) { }
+    protected internal virtual void OnSocketError(string connectionId, int errorCode, string description) { }
+    public virtual void OnSocketStatus(string message) { }
+    public virtual void OnSocketSslClientAuthentication(object connectionId, byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
+    public virtual void OnSocketSslStatus(object connectionId, string message) { }
+    public virtual void OnSocketSslServerAuthentication(object connectionId, string certSubject, string certIssuer, int[] types, string[] subjects, string[] issuers, string[] statuses) { }
   }
 }

@@ -44,6 +44,8 @@ namespace CertificateTools {
 		public static byte[] ParseInput(string s) { return GetBytes(s); }
 
 		public static string BytesToString(byte[] b) { return b == null ? "" : Raw.GetString(b); }
+		public static string BytesToString(byte[] b, int offset, int length) { return Raw.GetString(b, offset, length); }
+		public static string GetString(byte[] b, int offset, int length) { return Raw.GetString(b, offset, length); }
 		public static string BytesToText(byte[] b) { return BytesToString(b); }
 		public static string BytesToAscii(byte[] b) { return BytesToString(b); }
 		public static string BytesToAscii(byte[] b, int offset, int count) { return Raw.GetString(b, offset, count); }
@@ -82,6 +84,18 @@ namespace CertificateTools {
 		public static string BytesToPath(byte[] b) { return FromUtf8Bytes(b); }
 		public static byte[] EncodeString(string s, string charset) { return _2dF(s, charset); }
 		public static string DecodeString(byte[] b, string charset) { return _C7d(b, charset); }
+		public static string DecodeString(byte[] b, int offset, int length) { return BytesToStringRange(b, offset, length); }
+		public static byte[] Utf8Encode(string s) { return Encoding.UTF8.GetBytes(s); }
+		public static string Utf8Decode(byte[] b, int offset, int length) { return Encoding.UTF8.GetString(b, offset, length); }
+		public static byte[] AsciiEncode(string s) { return Encoding.ASCII.GetBytes(s); }
+		// Hash by algorithm number; 7 is SHA-1 (the WebSocket accept key).
+		public static byte[] ComputeHash(int algorithm, byte[] data) {
+			if (algorithm != 7) throw new ArgumentException("algorithm");
+			using (System.Security.Cryptography.SHA1 h = System.Security.Cryptography.SHA1.Create()) return h.ComputeHash(data);
+		}
+		public static void WriteBigEndian(long value, byte[] b, int offset, int length) {
+			for (int i = length - 1; i >= 0; i--) { b[offset + i] = (byte)value; value >>= 8; }
+		}
 		public static string DecodeBytes(byte[] b, string charset) { return _C7d(b, charset); }
 		public static string DecodeBytes(byte[] b, int offset, int count) { return Encoding.UTF8.GetString(b, offset, count); }
 		public static string Decode(byte[] b, string charset) { return _C7d(b, charset); }
@@ -114,6 +128,7 @@ namespace CertificateTools {
 		public static string Join(string[] parts, string separator) { return string.Join(separator, parts); }
 		public static bool _1ni(object[] items, object item) { return Array.IndexOf(items, item) >= 0; }
 		public static int ToInt(string s) { return int.Parse(s.Trim()); }
+		public static int ParseInt(string s) { return ToInt(s); }
 		public static long ParseLong(string s) { return long.Parse(s.Trim()); }
 		public static long _aSf(string s) { return ParseLong(s); }
 		public static int ParseHex(string s) { return Convert.ToInt32(s.Trim(), 16); }

@@ -12,6 +12,10 @@ namespace CertificateTools
         /// </summary>
         public TcpSocketSession(object parent, Socket boundSocket, object onWorkerThread):
             base(parent, boundSocket, onWorkerThread) {}
+
+        private string productName, buildNumber;
+        public void SetProductName(string value) { productName = value; }
+        public void SetBuildNumber(string value) { buildNumber = value; }
   
     }
 }

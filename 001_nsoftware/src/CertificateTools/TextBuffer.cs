@@ -10,6 +10,8 @@ namespace CertificateTools {
 	// access, a consumed prefix (Skip, RemoveFirst, Slice) and number parsing. Bytes are one per char.
 	internal class TextBuffer : Asn1Support.TextBuffer {
 		public TextBuffer() { }
+		public int Size() { return base.Length; }
+		public byte[] Peek() { return GetBytes(); }
 		public TextBuffer(string text) : base(text) { }
 
 		// ---- appending ----

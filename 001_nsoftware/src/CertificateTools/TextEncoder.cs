@@ -9,6 +9,8 @@ namespace CertificateTools {
 		public static byte[] _LSE(string s) { return GetBytes(s); }
 		public static string Decode(byte[] b) { return b == null ? "" : GetDefaultEncoding().GetString(b); }
 		public static string _EgB(byte[] b) { return Decode(b); }
+		public static string GetString(byte[] b) { return Decode(b); }
+		public static string GetString(byte[] b, int offset, int count) { return GetDefaultEncoding().GetString(b, offset, count); }
 	}
 
 	// Absent defaults of the engines, written from its callers: empty values and the platform name and
@@ -16,6 +18,7 @@ namespace CertificateTools {
 	internal static class BufferDefaults {
 		public static readonly byte[] Empty = new byte[0];
 		public static readonly byte[] DefaultValue = Empty;
+		public static readonly byte[] EmptyBytes = Empty;
 		public static int GetOSVersion() { return System.Environment.OSVersion.Version.Major; }
 		public static string GetPlatformName() { return System.Environment.OSVersion.Platform.ToString(); }
 	}

@@ -272,7 +272,7 @@ namespace CertificateTools
 									if (sizeRequested)
 									{
 										ExpiryInfo fileInfo = new ExpiryInfo(context.GetRemoteFileName());
-										string size = (fileInfo.Size.ToString() ?? "");
+										string size = (fileInfo.Length.ToString() ?? "");
 										for (int i = 0; i < options.Count; i += 2)
 											if (((String)options[i]).ToLower(CultureInfo.InvariantCulture).Equals("tsize"))
 											{
@@ -764,7 +764,7 @@ namespace CertificateTools
 				if (resenderThread == null)
 				{
 					resenderThread = new System.Threading.Thread(new System.Threading.ThreadStart(ResenderLoop));
-					resenderThread.IsBackground = runInBackground;
+					resenderThread.IsBackground = UseDaemonThreads;
 					resenderThread.Name = "TFTPServer-Resender-Thread";
 					resenderThread.Start();
 					LogInfo("", "start sender thread.");
@@ -856,21 +856,21 @@ namespace CertificateTools
 			{
 				if (request.IsGet())
 					return (defaultRollover.ToString() ?? "");
-				defaultRollover = request.IntValue();
+				defaultRollover = request.GetInt();
 			}
 
 			else if (request.IsNamed("CloseStreamAfterTransfer"))
 			{
 				if (request.IsGet())
 					return (closeStreamAfterTransfer.ToString() ?? "");
-				closeStreamAfterTransfer = request.BoolValue();
+				closeStreamAfterTransfer = request.GetBool();
 			}
 
 			else if (request.IsNamed("IgnoreClientTimeout"))
 			{
 				if (request.IsGet())
 					return (ignoreClientTimeout.ToString() ?? "");
-				ignoreClientTimeout = request.BoolValue();
+				ignoreClientTimeout = request.GetBool();
 			}
 
 			else

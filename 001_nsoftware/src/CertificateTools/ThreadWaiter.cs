@@ -20,6 +20,7 @@ namespace CertificateTools {
 		public static Thread _0JH() { return Thread.CurrentThread; }
 		public static void Notify(object o) { Pulse(o); }
 		public static void _4me(object o, int milliseconds) { Wait(o, milliseconds); }
+		public static void WaitForIdle(object o, int milliseconds) { Wait(o, milliseconds); }
 		public static string GetHostName() { return System.Net.Dns.GetHostName(); }
 
 		public static void Put(IDictionary d, object key, object value) {
@@ -63,6 +64,7 @@ namespace CertificateTools {
 			return host != null && IPAddress.TryParse(host.Trim('[', ']'), out a) && IsIPv6(a);
 		}
 		// Resolves a host name to an address text, IPv6 first when asked for, else IPv4 first.
+		public static string _chJ(string host, bool preferIPv6) { return ResolveHost(host, preferIPv6); }
 		public static string ResolveHost(string host, bool preferIPv6) {
 			IPAddress a;
 			if (IPAddress.TryParse(host, out a)) return a.ToString();

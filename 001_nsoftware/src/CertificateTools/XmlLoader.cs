@@ -35,13 +35,16 @@ namespace CertificateTools {
 		public string _QOJ(XmlParser parser, string xpath) { return GetNodeText(parser, xpath); }
 		public string QueryValue(XmlParser parser, string path, string child) { return GetNodeText(parser, path + child); }
 		public string _cO(XmlParser parser, string path, string child) { return QueryValue(parser, path, child); }
-		// The path holds "%i" for the index.
-		public string _YQf(XmlParser parser, string pathFormat, int index) { return GetNodeText(parser, pathFormat.Replace("%i", index.ToString())); }
+		// The path holds "%i" for the index; callers count from 0, XPath positions from 1.
+		public string _YQf(XmlParser parser, string pathFormat, int index) { return GetNodeText(parser, pathFormat.Replace("%i", (index + 1).ToString())); }
 		// 0 for empty or non-numeric text.
 		public int ParseInt(string text) {
 			int v;
 			return int.TryParse((text ?? "").Trim(), out v) ? v : 0;
 		}
 		public int _Izc(string text) { return ParseInt(text); }
+		public string SelectValue(XmlParser parser, string xpath) { return GetNodeText(parser, xpath); }
+		public string SelectChildValue(XmlParser parser, string path, string child) { return QueryValue(parser, path, child); }
+		public string SelectIndexedValue(XmlParser parser, string pathFormat, int index) { return _YQf(parser, pathFormat, index); }
 	}
 }

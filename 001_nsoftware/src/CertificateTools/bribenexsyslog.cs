@@ -45,11 +45,11 @@ namespace CertificateTools {
 			}
 			ResetState();
 		}
-		public override void SetEnabled(bool value) {
+		public override void Dispose(bool value) {
 			if (useTcp) {
 				tcpTransport.SetEnabled(value);
 			}
-			base.SetEnabled(value);
+			base.Dispose(value);
 		}
 		public override void Reset() {
 			ResetState();
@@ -317,19 +317,19 @@ namespace CertificateTools {
 				format = "MMM dd HH:mm:ss";
 			string timestamp = "";
 			if (useLocalTime)
-				timestamp = now.FormatLocal(format);
+				timestamp = now.Format(format);
 			else
 				timestamp = now.FormatUtc(format);
 			// Hostname
 			string hostname = "";
 			try {
 				if (useHostname) {
-					hostname = ThreadWaiter.GetLocalHostName();
+					hostname = ThreadWaiter.GetHostName();
 				}
 				else {
 					hostname = GetLocalHost();
 					if (hostname.Length == 0 || hostname.Equals("0.0.0.0")) {
-						hostname = ThreadWaiter.GetLocalHostAddress();
+						hostname = ThreadWaiter.GetDefaultHost();
 					}
 				}
 			}
@@ -360,10 +360,10 @@ namespace CertificateTools {
 					SetActive(true);
 				}
 				if (useTcp) {
-					tcpTransport.SendData(StringUtil.GetBytes(content, TextEncoder.GetSendEncoding()), tcpMessageDelimiter);
+					tcpTransport.SendData(GetEncoding().GetBytes(content), tcpMessageDelimiter);
 				}
 				else {
-					SendDatagram(StringUtil.GetBytes(content, TextEncoder.GetSendEncoding()));
+					SendBytes(GetEncoding().GetBytes(content));
 				}
 			}
 			ClearOutgoing();
@@ -426,7 +426,7 @@ namespace CertificateTools {
 			}
 		}
 		public override void OnDataIn(byte[] data, string sourceAddress, int sourcePort) {
-			string text = StringUtil.GetString(data, TextEncoder.GetReceiveEncoding());
+			string text = GetEncoding().GetString(data);
 			if (data.Length > 5 && ((data[2] == '>' && data[3] == '1') || (data[3] == '>' && data[4] == '1') || (data[4] == '>' && data[5] == '1'))) {
 				version = 1;
 			}
@@ -668,14 +668,14 @@ namespace CertificateTools {
 			server.SetSslEnabled(value);
 		}
 		public Certificate2 GetSslCert() {
-			return server.GetSslCert();
+			return server.GetCertificate();
 		}
 		public void SetSslCert(Certificate2 value) {
-			client.SetSslCert(value);
-			server.SetSslCert(value);
+			client.SetSslCertificate(value);
+			server.SetCertificate(value);
 		}
 		public Certificate2 GetSslServerCert() {
-			return server.GetSslServerCert();
+			return server.GetServerCertificate();
 		}
 		public bool GetSslAuthenticateClients() {
 			return server.IsSecureMode();
@@ -684,10 +684,10 @@ namespace CertificateTools {
 			server.SetSecureMode(value);
 		}
 		public Certificate2 GetSslAcceptServerCert() {
-			return client.GetSslAcceptServerCert();
+			return client.GetExpectedServerCertificate();
 		}
 		public void SetSslAcceptServerCert(Certificate2 value) {
-			client.SetSslAcceptServerCert(value);
+			client.SetExpectedServerCertificate(value);
 		}
 		public bool IsActive() {
 			return active;
@@ -722,13 +722,13 @@ namespace CertificateTools {
 				sendBuffer.Clear();
 				sendBuffer.Append(data);
 				if (delimiter == 1) {
-					sendBuffer.Append(ByteConstants.LineFeed);
+					sendBuffer.Append(ByteConstants.Newline);
 				}
 				else if (delimiter == 2) {
 					sendBuffer.Append(ByteConstants.CrLf);
 				}
 				else if (delimiter == 3) {
-					sendBuffer.Append(ByteConstants.CarriageReturn);
+					sendBuffer.Append((byte)'\r');
 				}
 				else if (delimiter == 4) {
 					sendBuffer.Append(new byte[1]);
@@ -750,7 +750,7 @@ namespace CertificateTools {
 			remoteHost = owner.GetRemoteHost();
 			remotePort = owner.GetRemotePort();
 			Hashtable connections;
-			connections = server.GetConnections();
+			connections = server.Connections;
 			System.Collections.IEnumerator keys;
 			keys = ThreadWaiter.GetKeys(connections);
 			while (keys.MoveNext()) {
@@ -824,7 +824,7 @@ namespace CertificateTools {
 							int digit = bytes[cursor] - '0';
 							if (messageLength > (int.MaxValue - digit) / 10) {
 								RaiseError(-1, "Received invalid log message '" + StringUtil.BytesToString(bytes, 0, length) + "', ignore it.");
-								buffer.Reset();
+								buffer.Clear();
 								return;
 							}
 							messageLength = messageLength * 10 + digit;
@@ -835,7 +835,7 @@ namespace CertificateTools {
 						}
 						else {
 							RaiseError(-1, "Received invalid log message '" + StringUtil.BytesToString(bytes, 0, length) + "', ignore it.");
-							buffer.Reset();
+							buffer.Clear();
 							return;
 						}
 					}
@@ -863,7 +863,7 @@ namespace CertificateTools {
 							position = end;
 						}
 						else {
-							buffer.Reset();
+							buffer.Clear();
 							return;
 						}
 					}

@@ -6,6 +6,7 @@ internal class WebSocketClient : HttpClient2 {
     private const    int            DefaultDisconnectTimeout = 60;
     private const    int            StateConnecting          = 0;
     private const    int            StateConnected           = 1;
+    private const    int            NormalCloseCode          = 1000;
     private          IWebSocketEventListener listener;
     private          int            frameType;
     private          bool           sending;
@@ -492,7 +493,7 @@ internal class WebSocketClient : HttpClient2 {
         }
         // A fresh random 16-byte key is made each time headers are built, redirects included, and
         // ValidateHandshake checks the reply against this latest key.
-        handshakeKey = StringUtil.Base64Encode(CryptoFacade.GetRandomBytes(16));
+        handshakeKey = StringUtil.BytesToString(StringUtil.Base64Encode(CryptoFacade.GetRandomBytes(16)));
         headers.AppendString("Sec-WebSocket-Key: " + handshakeKey).AppendString(CrLf);
         headers.AppendString("Sec-WebSocket-Version: " + System.Convert.ToString(13)).AppendString(CrLf);
         if (!IsNullOrEmpty(subprotocol)) {
@@ -642,7 +643,7 @@ internal class WebSocketClient : HttpClient2 {
                                             }
                                         }
                                         catch (Exception sinkError) {
-                                            ReportError(sinkError);
+                                            ReportError(new NativeException(sinkError));
                                         }
                                         int opcode = currentFrame.GetOpcode();
                                         bool isFinal = currentFrame.IsComplete();
@@ -859,7 +860,7 @@ internal class WebSocketClient : HttpClient2 {
         // Both sides are lowered and compared as a substring, so the header only has to contain
         // the expected value.
         value = header.GetHeaderValue().ToLower(System.Globalization.CultureInfo.InvariantCulture);
-        if (value.IndexOf(StringUtil.Base64Encode(expected).ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal) < 0) {
+        if (value.IndexOf(StringUtil.BytesToString(StringUtil.Base64Encode(expected)).ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal) < 0) {
             return false;
         }
         // A subprotocol named by the server must appear within the one requested; if none was

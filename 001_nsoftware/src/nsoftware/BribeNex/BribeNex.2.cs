@@ -178,8 +178,8 @@ namespace nsoftware.BribeNex {
 				syncObj = new object();
 				obj = new CertificateTools.DefaultTftpServer(this, syncObj);
     
-				obj.SetId("BribeNex");// Id
-				obj.SetRuntimeLicense("9785");// RuntimeLicense
+				obj.SetProductName("BribeNex");// Id
+				obj.SetBuildNumber("9785");// RuntimeLicense
 				obj.SetLocalPort(0);// LocalPort
 				obj.SetRemoteHost("");// RemoteHost
 				obj.SetRemotePort(0);// RemotePort

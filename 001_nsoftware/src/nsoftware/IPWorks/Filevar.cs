@@ -70,7 +70,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         try {
-          obj.SetPartName(value);
+          obj.SetContentName(value);
         }
         catch(NativeException ex) {
           throw new IPWorksException(ex);

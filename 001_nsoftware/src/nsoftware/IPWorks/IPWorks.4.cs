@@ -939,7 +939,7 @@ namespace nsoftware.IPWorks {
 		public string LocalHost {
 			get {
 				try {
-					return obj.LocalHost();
+					return obj.GetLocalHost();
 				}
 				catch (NativeException ex) {
 					throw new IPWorksException(ex, "TFTPServer");
@@ -963,7 +963,7 @@ namespace nsoftware.IPWorks {
 		public int LocalPort {
 			get {
 				try {
-					return obj.LocalPort();
+					return obj.GetLocalPort();
 				}
 				catch (NativeException ex) {
 					throw new IPWorksException(ex, "TFTPServer");

@@ -705,7 +705,7 @@ namespace nsoftware.IPWorks {
 		public int RecordLength {
 			get {
 				try {
-					return obj.GetRecordLength();
+					return obj.GetDataChunkSize();
 				} catch (CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "TCPClient");
 				}
@@ -782,7 +782,7 @@ namespace nsoftware.IPWorks {
 		public Certificate SSLAcceptServerCert {
 			get {
 				try {
-					CertificateTools.Certificate2 val = obj.GetSslAcceptServerCert();
+					CertificateTools.Certificate2 val = obj.GetExpectedServerCertificate();
 					return (val != null ? new Certificate(val) : null);
 				} catch (CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "TCPClient");
@@ -790,7 +790,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.SetSslAcceptServerCert((value == null ? null : value.Unwrap()));
+					obj.SetExpectedServerCertificate((value == null ? null : value.Unwrap()));
 				} catch (CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "TCPClient");
 				}
@@ -808,7 +808,7 @@ namespace nsoftware.IPWorks {
 		public Certificate SSLCert {
 			get {
 				try {
-					CertificateTools.Certificate2 val = obj.GetSslCert();
+					CertificateTools.Certificate2 val = obj.GetSslCertificate();
 					return (val != null ? new Certificate(val) : null);
 				} catch (CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "TCPClient");
@@ -816,7 +816,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.SetSslCert((value == null ? null : value.Unwrap()));
+					obj.SetSslCertificate((value == null ? null : value.Unwrap()));
 				} catch (CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "TCPClient");
 				}
@@ -834,7 +834,7 @@ namespace nsoftware.IPWorks {
 		public bool SSLEnabled {
 			get {
 				try {
-					return obj.GetSslEnabled();
+					return obj.IsSslEnabled();
 				} catch (CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "TCPClient");
 				}
@@ -876,7 +876,7 @@ namespace nsoftware.IPWorks {
 		public Certificate SSLServerCert {
 			get {
 				try {
-					CertificateTools.Certificate2 val = obj.GetSslServerCert();
+					CertificateTools.Certificate2 val = obj.GetServerCertificate();
 					return (val != null ? new Certificate(val) : null);
 				} catch (CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "TCPClient");
@@ -938,7 +938,7 @@ namespace nsoftware.IPWorks {
 		public void ChangeRecordLength(int recordLength) {
 			RTKCheck();
 			try {
-				obj.ChangeRecordLength(recordLength);
+				obj.SetDataChunkSize(recordLength);
 			} catch (CertificateTools.NativeException e) {
 				throw new IPWorksException(e, "TCPClient");
 			}
@@ -1135,7 +1135,7 @@ namespace nsoftware.IPWorks {
 		public void SetSendStream(System.IO.Stream sendStream) {
 			RTKCheck();
 			try {
-				obj.SetSendStream(Asn1Support.ByteStream.FromStream(sendStream));
+				obj.SendStream(Asn1Support.ByteStream.FromStream(sendStream));
 			} catch (CertificateTools.NativeException e) {
 				throw new IPWorksException(e, "TCPClient");
 			}
