@@ -16,6 +16,8 @@ public class LicenceTests
         Assert.False(EngineInternal.UnmanagedData.IsLicenseCheckSkipped());
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Gisbsender("YOUR_RUNTIME_LICENSE"));
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Gisbreceiver("YOUR_RUNTIME_LICENSE"));
+        Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Rnifsender("YOUR_RUNTIME_LICENSE"));
+        Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Oftpclient("YOUR_RUNTIME_LICENSE"));
     }
 
     [Fact]

@@ -68,6 +68,10 @@ namespace ibe160C {
         public virtual void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) { }
         /// <summary>Request bytes sent.</summary>
         public virtual void p(int code, byte[] data) { }
+        /// <summary>A redirect came in; accept[0] says whether it is followed.</summary>
+        public virtual void t(string location, bool[] accept) { }
+        /// <summary>A cookie was set by the server.</summary>
+        public virtual void c(string name, string value, string expires, string domain, string path, bool secure) { }
 
         public string n() { return url; }
         /// <summary>Content-Type of the request (nothing in the built code sets it).</summary>
@@ -92,6 +96,8 @@ namespace ibe160C {
         public void kl(string value) { pragma = value ?? ""; }
         public void km(string value) { otherHeaders = value ?? ""; }
         public void Pj(byte[] value) { postData = value; }
+        /// <summary>The request body set with Pj.</summary>
+        public byte[] jj() { return postData; }
         public void A(Cl value) { postStream = value; }
         public void Pa(string file) { attachedFile = file; }
         public void kS(long value) { startByte = value; }
@@ -194,7 +200,9 @@ namespace ibe160C {
                 Exchange(method, target, body);
                 string location = wz.d(Fields(), "Location");
                 bool redirect = statusCode >= 301 && statusCode <= 308 && statusCode != 304 && location.Length > 0;
-                if (redirect && hops < 10 && (followRedirects == 1 || (followRedirects == 2 && new System.Uri(target, location).Scheme == target.Scheme))) {
+                bool[] follow = { redirect && hops < 10 && (followRedirects == 1 || (followRedirects == 2 && new System.Uri(target, location).Scheme == target.Scheme)) };
+                if (redirect) t(location, follow);
+                if (follow[0]) {
                     url = new System.Uri(target, location).ToString();
                     continue;
                 }
@@ -267,7 +275,20 @@ namespace ibe160C {
                     if (Pb.fq(field.v(), "Set-Cookie")) {
                         string pair = field.C().Split(';')[0];
                         int eq = pair.IndexOf('=');
-                        if (eq > 0) cookies.Add(new Yh(pair.Substring(0, eq).Trim(), pair.Substring(eq + 1).Trim()));
+                        if (eq > 0) {
+                            cookies.Add(new Yh(pair.Substring(0, eq).Trim(), pair.Substring(eq + 1).Trim()));
+                            string expires = "", domain = "", path = "";
+                            bool secure = false;
+                            foreach (string attribute in field.C().Split(';')) {
+                                string[] nv = attribute.Split(new char[] { '=' }, 2);
+                                string name = nv[0].Trim(), value = nv.Length > 1 ? nv[1].Trim() : "";
+                                if (Pb.fq(name, "expires")) expires = value;
+                                else if (Pb.fq(name, "domain")) domain = value;
+                                else if (Pb.fq(name, "path")) path = value;
+                                else if (Pb.fq(name, "secure")) secure = true;
+                            }
+                            c(pair.Substring(0, eq).Trim(), pair.Substring(eq + 1).Trim(), expires, domain, path, secure);
+                        }
                     }
                 }
                 responseBody = method == "HEAD" || statusCode == 204 || statusCode == 304 ? um.X : ReadBody(stream, fields);

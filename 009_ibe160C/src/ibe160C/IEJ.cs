@@ -1,5 +1,4 @@
 using System;
-using nsoftware.async;
 
 
 namespace ibe160C {

@@ -9,6 +9,10 @@ namespace ibe160C {
 
         /// <summary>Header bytes as text (one character a byte).</summary>
         public string C(byte[] data) { return Pb.Dj(data); }
+        /// <summary>length header bytes from offset as text (one character a byte).</summary>
+        public string K(byte[] data, int offset, int length) { return Pb.Dj(Pb.o(data, offset, length)); }
+        /// <summary>The character set that turns such text back into the same bytes.</summary>
+        public string d() { return "iso-8859-1"; }
 
         /// <summary>A header value with its encoded words decoded.</summary>
         public string H(string value) { return P(value); }

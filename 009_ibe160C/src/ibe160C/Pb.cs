@@ -40,6 +40,10 @@ namespace ibe160C {
 
         /// <summary>Bytes as text, one character a byte.</summary>
         public static string Dj(byte[] data) { return data == null ? "" : Latin1.GetString(data); }
+        /// <summary>The number as decimal text.</summary>
+        public static string Dn(int value) { return value.ToString(); }
+        /// <summary>The 4-byte big-endian number at offset.</summary>
+        public static int fm(byte[] data, int offset) { return (data[offset] << 24) | (data[offset + 1] << 16) | (data[offset + 2] << 8) | data[offset + 3]; }
 
         /// <summary>Bytes as text, one character a byte.</summary>
         public static string Dx(byte[] data) { return Dj(data); }

@@ -40,6 +40,8 @@ namespace ibe160C {
 
         /// <summary>Appends bytes.</summary>
         public Pf d(byte[] bytes) { if (bytes != null) w(bytes, 0, bytes.Length); return this; }
+        /// <summary>Appends the number as count bytes, big-endian.</summary>
+        public void m(int value, int count) { for (int n = count - 1; n >= 0; n--) i((value >> (8 * n)) & 0xff); }
 
         /// <summary>Replaces the content by bytes.</summary>
         public void P(byte[] bytes) { count = 0; d(bytes); }

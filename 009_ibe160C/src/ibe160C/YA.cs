@@ -25,10 +25,20 @@ namespace ibe160C {
         /// <summary>The header fields of the part (Yh), as parsed.</summary>
         public CI M = new CI();
 
+        /// <summary>The flag the part was made with (YA(bool, wf)).</summary>
+        protected internal bool O;
+
+        /// <summary>The file name of the part.</summary>
+        protected internal string c { get { return fileName; } set { fileName = value ?? ""; } }
+
+        /// <summary>Takes the content from the file at path; read at once when load is set.</summary>
+        public void D(string path, bool load) { d(path); if (load) w(); }
+
         public YA() {
         }
 
         public YA(bool parsed, wf owner) {
+            O = parsed;
             this.owner = owner;
         }
 
@@ -43,8 +53,9 @@ namespace ibe160C {
             data = content;
         }
 
-        /// <summary>A part with the header text given and the content bytes from offset.</summary>
-        public YA(string headerText, int offset, byte[] content) : this(headerText, Pb.o(content, offset, content.Length - offset)) {
+        /// <summary>A part with the header text given, the transfer encoding and the content bytes.</summary>
+        public YA(string headerText, int transferEncoding, byte[] content) : this(headerText, content) {
+            encoding = transferEncoding;
         }
 
         /// <summary>Sets the part's header text and takes its fields.</summary>
@@ -135,10 +146,10 @@ namespace ibe160C {
         public void x(int value) { encoding = value; headers = ""; }
 
         /// <summary>File name of the part.</summary>
-        public string EN() { return fileName; }
+        public virtual string EN() { return fileName; }
 
         /// <summary>Sets the file name.</summary>
-        public void EO(string value) { fileName = value ?? ""; headers = ""; }
+        public virtual void EO(string value) { fileName = value ?? ""; headers = ""; }
 
         /// <summary>Name of the part.</summary>
         public string H() { return name; }

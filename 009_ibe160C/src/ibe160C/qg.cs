@@ -54,7 +54,14 @@ namespace ibe160C {
             System.IO.File.WriteAllText(path, source);
         }
 
+        /// <summary>The lock the header classes share.</summary>
+        protected internal object adf;
+
+        /// <summary>Length of the text (0 for null).</summary>
+        protected internal int v(string text) { return text == null ? 0 : text.Length; }
+
         public qg(object owner, object context) {
+            adf = context ?? this;
         }
 
         /// <summary>The root element of a tree built in memory (set: the reader reads that tree).</summary>
@@ -186,11 +193,18 @@ namespace ibe160C {
         private qO Find(string path) {
             if (document == null || path == null) return null;
             string[] steps = path.Trim().Trim('/').Split('/');
-            qO node = document;
-            if (path.Trim().Trim('/').Length == 0) return document.d(0);
+            // A path without a leading "/" starts at the current element; ".." is its parent.
+            bool relative = !path.Trim().StartsWith("/") && current != null;
+            qO node = relative ? current : document;
+            if (!relative && path.Trim().Trim('/').Length == 0) return document.d(0);
             foreach (string raw in steps) {
                 string step = raw.Trim();
                 if (step.Length == 0) continue;
+                if (step == "..") {
+                    node = node.l();
+                    if (node == null || node == document) return null;
+                    continue;
+                }
                 string name = step;
                 int index = 1;
                 int open = step.IndexOf('[');

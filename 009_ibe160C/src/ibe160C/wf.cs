@@ -44,6 +44,22 @@ namespace ibe160C {
 
         /// <summary>Sets the message header text.</summary>
         public void K(string value) { headers = value ?? ""; }
+        /// <summary>Sets the message headers from header fields (Yh).</summary>
+        public void x(CI fields) {
+            System.Text.StringBuilder text = new System.Text.StringBuilder();
+            for (int f = 0; f < fields.j(); f++) text.Append(((Yh)fields.q(f)).v()).Append(": ").Append(((Yh)fields.q(f)).C()).Append("\r\n");
+            K(text.ToString());
+        }
+        private CI Fields() {
+            CI fields = new CI();
+            wz.F(fields, headers);
+            return fields;
+        }
+
+        /// <summary>The message headers as set.</summary>
+        public string Kv() { return headers; }
+        /// <summary>The media type of the message (Content-Type without its parameters).</summary>
+        public string KW() { return wz.d(Fields(), "Content-Type").Split(';')[0].Trim(); }
 
         /// <summary>Sets the message body (or, after y(), the path of the file that holds it).</summary>
         public void A(byte[] value) { body = value ?? um.X; }
@@ -78,7 +94,7 @@ namespace ibe160C {
         /// <summary>Sets further Content-Type parameters of a message of several parts.</summary>
         public void j(string value) { typeParameters = value ?? ""; }
 
-        /// <summary>Sets the text the boundary starts with.</summary>
+        /// <summary>Sets the boundary (when none is set, one is made).</summary>
         public void r(string value) { boundaryBase = value ?? ""; }
 
         /// <summary>The parts.</summary>
@@ -187,12 +203,23 @@ namespace ibe160C {
         /// <summary>Writes the parts into a message: KO() gives its headers, Ks() its body.</summary>
         public void l() {
             Pf output = new Pf();
-            if (parts.j() == 1) {
+            string given = Ym.u(Ym.v(wz.d(Fields(), "Content-Type")), "boundary");
+            if (KW().ToLower().StartsWith("multipart/") && given.Length > 0) {
+                // Headers set with K that name a multipart type and boundary: the parts are
+                // written under that boundary and the headers are kept as set.
+                boundary = given;
+                encodedHeaders = headers;
+                for (int i = 0; i < parts.j(); i++) {
+                    output.d(Pb.DS("\r\n--" + boundary + "\r\n" + Bm(i).Build() + "\r\n"));
+                    output.d(Bm(i).Encoded());
+                }
+                output.d(Pb.DS("\r\n--" + boundary + "--\r\n"));
+            } else if (parts.j() == 1) {
                 YA single = Bm(0);
                 encodedHeaders = (mimeVersion ? "MIME-Version: 1.0\r\n" : "") + single.Build();
                 output.d(single.Encoded());
             } else {
-                boundary = (boundaryBase.Length > 0 ? boundaryBase : "boundary") + Pb.P();
+                boundary = boundaryBase.Length > 0 ? boundaryBase : "boundary" + Pb.P();
                 encodedHeaders = (mimeVersion ? "MIME-Version: 1.0\r\n" : "") + "Content-Type: " + multipartType + (typeParameters.Length > 0 ? "; " + typeParameters : "") + "; boundary=" + (unquotedBoundary ? boundary : "\"" + boundary + "\"") + "\r\n";
                 for (int i = 0; i < parts.j(); i++) {
                     YA part = Bm(i);

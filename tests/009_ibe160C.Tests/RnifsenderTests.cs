@@ -1,0 +1,79 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using ibe160C;
+using Xunit;
+
+// Drives Rnifsender's engine IEh (what the component creates) against an HTTP peer on 127.0.0.1
+// that takes one RNIF 2.0 POST and answers with the same business message (a sync reply).
+public class RnifsenderTests {
+    private static (int, Task<string>) Peer() {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var peer = Task.Run(() => {
+            using (var c = listener.AcceptTcpClient()) {
+                c.ReceiveTimeout = 10000;
+                var s = c.GetStream();
+                var head = new StringBuilder();
+                while (!head.ToString().EndsWith("\r\n\r\n")) head.Append((char)s.ReadByte());
+                string[] lines = head.ToString().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                int length = int.Parse(lines.First(l => l.StartsWith("Content-Length:")).Substring(15).Trim());
+                var body = new byte[length];
+                for (int read = 0; read < length;) read += s.Read(body, read, length - read);
+                string type = lines.First(l => l.StartsWith("Content-Type:"));
+                byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n" + type + "\r\nContent-Length: " + length + "\r\n\r\n").Concat(body).ToArray();
+                s.Write(answer, 0, answer.Length);
+                listener.Stop();
+                return head + Encoding.ASCII.GetString(body);
+            }
+        });
+        return (((IPEndPoint)listener.LocalEndpoint).Port, peer);
+    }
+
+    private static IEh Engine(int port) {
+        var engine = new IEh(null, new object());
+        engine.PO("http://127.0.0.1:" + port + "/rnif");
+        engine.PF("3A4");
+        engine.PG("PIP-0001");
+        engine.PP("V02.00");
+        engine.Gl("Request Purchase Order");
+        engine.GE("Buyer");
+        engine.GR("Buyer Service");
+        engine.Ga("Seller");
+        engine.Gy("Seller Service");
+        engine.GB("Purchase Order Request Action");
+        engine.GF("987654321");
+        engine.GP("123456789");
+        engine.Gd("TRACK-42");
+        engine.F("<Pip3A4PurchaseOrderRequest><PurchaseOrder>4711</PurchaseOrder></Pip3A4PurchaseOrderRequest>");
+        return engine;
+    }
+
+    [Fact]
+    public void PostsAnRnif2MessageAndParsesTheSyncReply() {
+        var (port, peer) = Peer();
+        var engine = Engine(port);
+        engine.sg();
+        string request = peer.Result;
+        Assert.Contains("x-RN-Version: RosettaNet/V02.00", request);
+        Assert.Contains("x-RN-Response-Type: sync", request);
+        Assert.Contains("<GlobalProcessIndicatorCode>3A4</GlobalProcessIndicatorCode>", request);
+        Assert.Contains("<GlobalBusinessIdentifier>987654321</GlobalBusinessIdentifier>", request);
+        Assert.Contains("<InstanceIdentifier>TRACK-42</InstanceIdentifier>", request);
+        Assert.Contains("<PurchaseOrder>4711</PurchaseOrder>", request);
+        Assert.Contains("200 OK", engine.sv());
+    }
+
+    [Fact]
+    public void AnUnsignedReplyIsRefusedWhereASignatureIsRequired() {
+        var (port, peer) = Peer();
+        var engine = Engine(port);
+        ((um)engine).F("RequireSignature=true");
+        var error = Assert.Throws<PA>(() => engine.sg());
+        Assert.Contains("A signature was expected and not provided.", error.w());
+        peer.Wait();
+    }
+}
