@@ -147,4 +147,48 @@ public class NetworkComponentTests {
       lock (requests) Assert.Equal(new[] { "a.txt", "none.txt" }, requests);
     } finally { server.Stop(); System.IO.Directory.Delete(dir, true); }
   }
+
+  [Fact]
+  public void MCastDeliversDatagramAndRefusesNonGroupMembership() {
+    MCast receiver = Component<MCast>((c, s) => new MulticastSocketControl(c, s));
+    MulticastSocketControl r = Engine<MulticastSocketControl>(receiver);
+    MulticastSocketControl w = Engine<MulticastSocketControl>(Component<MCast>((c, s) => new MulticastSocketControl(c, s)));
+    string got = null;
+    ManualResetEvent arrived = new ManualResetEvent(false);
+    receiver.OnDataIn += (o, a) => { got = a.Datagram; arrived.Set(); };
+    Assert.Equal(109, Assert.Throws<NativeException>(() => r.ChangeMembership("+127.0.0.1")).GetCode());
+    r.SetLocalHost("127.0.0.1"); r.Activate();
+    try {
+      r.SetMembershipHost("127.0.0.1");
+      Assert.Equal(190, Assert.Throws<NativeException>(() => r.ChangeMembership("+127.0.0.1")).GetCode()); // not a group address
+      w.SetSendInterface("127.0.0.1"); w.SetLoopback(true);
+      w.SetLocalHost("127.0.0.1"); w.SetRemoteHost("127.0.0.1"); w.SetRemotePort(r.GetLocalPort()); w.Activate();
+      w.Send(Encoding.ASCII.GetBytes("to all"));
+      Assert.True(arrived.WaitOne(5000));
+      Assert.Equal("to all", got);
+    } finally { w.Deactivate(); r.Deactivate(); }
+  }
+
+  [Fact]
+  public void TraceRouteReachesLoopbackInOneHop() {
+    TraceRoute trace = Component<TraceRoute>((c, s) => new TraceRouter(c, s));
+    TraceRouter e = Engine<TraceRouter>(trace);
+    List<string> hops = new List<string>();
+    trace.OnHop += (o, a) => hops.Add(a.HopNumber + "@" + a.HostAddress);
+    e.SetMaxTtl(4); e.SetTimeoutUnits(2); e.SetTimeout(10);
+    e.RunTrace("127.0.0.1"); // raw ICMP: needs root / CAP_NET_RAW
+    Assert.Equal(new[] { "1@127.0.0.1" }, hops);
+  }
+
+  [Fact]
+  public void PingGetsEchoReplyFromLoopbackAndRefusesUnknownHost() {
+    Ping ping = Component<Ping>((c, s) => new IcmpPinger(c, s));
+    IcmpPinger e = Engine<IcmpPinger>(ping);
+    List<string> replies = new List<string>();
+    ping.OnResponse += (o, a) => replies.Add(a.ResponseSource + " " + a.ResponseStatus);
+    e.SetPacketSize(64); e.SetTimeout(10);
+    e.Ping("127.0.0.1"); // raw ICMP: needs root / CAP_NET_RAW; blocks until the reply
+    Assert.Equal(new[] { "127.0.0.1 OK" }, replies);
+    Assert.Equal(102, Assert.Throws<NativeException>(() => e.Ping("no-such-host.invalid")).GetCode());
+  }
 }

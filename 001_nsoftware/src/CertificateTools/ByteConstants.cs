@@ -108,6 +108,8 @@ namespace CertificateTools {
 		// ---- errors ----
 		public void SetPendingException(NativeException e) { lock (SyncRoot) PendingException = e; }
 		public void _N0G(NativeException e) { SetPendingException(e); }
+		public void RaiseEventError(NativeException e) { SetPendingException(e); }
+		public void ReportHandlerError(NativeException e) { SetPendingException(e); }
 		// Throws a pending error once: it is cleared as it is thrown.
 		public void CheckPendingException() {
 			NativeException e;

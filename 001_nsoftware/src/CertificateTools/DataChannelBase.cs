@@ -59,6 +59,10 @@ namespace CertificateTools {
 		protected int _kUF { get { return timeToLive; } set { timeToLive = value; } }
 		protected EndPoint _JmI { get { return remoteEndPoint; } }
 		protected void _nWF() { ResolveRemoteEndPoint(); }
+		// The remote host is the broadcast address: replies come from many hosts and are not awaited (Ping).
+		protected bool _tzd() { return IPAddress.Broadcast.Equals(remoteIP); }
+		public void _LMC() { CheckPendingException(); }
+		public void HandleEventException(NativeException e) { OnError(e); }
 
 		// ---- endpoints ----
 		public virtual string GetRemoteHost() { return remoteHost; }
@@ -89,7 +93,11 @@ namespace CertificateTools {
 		public void _dKF(int port) { SetRemotePort(port); }
 		public string _jle() { return GetLocalHost(); }
 		// Sets the remote host and resolves it at once (the address family decides ICMP vs ICMPv6).
-		public void _gne(string host) { SetRemoteHost(host); ResolveRemoteAddress(host); }
+		public void _gne(string host) {
+			SetRemoteHost(host);
+			// A failed lookup is the engine's error 102, which the components catch.
+			try { ResolveRemoteAddress(host); } catch (SocketException ex) { throw new NativeException(ex, 102, ex.Message); }
+		}
 		// Start of the current wait (ms) and the milliseconds per timeout unit; _q7b starts the wait.
 		protected long _zLE;
 		protected int _BlF { get { return TimeoutScale; } }
@@ -300,7 +308,7 @@ namespace CertificateTools {
 				Buffer.BlockCopy(buffer, 0, data, 0, n);
 				IPEndPoint ep = (IPEndPoint)from;
 				try {
-					ProcessReceived(data, ep.Address.ToString(), ep.Port);
+					lock (SyncRoot) ProcessReceived(data, ep.Address.ToString(), ep.Port); // under SyncRoot: a caller waiting in DoEvents sees each packet whole
 				} catch (Exception ex) {
 					RaiseError(NativeException.GetErrorCode(ex), ex.Message);
 				}
@@ -320,7 +328,7 @@ namespace CertificateTools {
 		/// once the retry interval set by ResetRetryInterval has passed.</summary>
 		public void DoEvents() {
 			ProcessQueuedEvents();
-			Thread.Sleep(1);
+			ThreadWaiter.Wait(SyncRoot, 1); // releases SyncRoot if the caller holds it, so the receive thread can deliver
 			if (retryIntervalSet && Environment.TickCount - retryDeadline > 0) {
 				retryIntervalSet = false;
 				throw new NativeException(TimeoutErrorCode, "Timeout.");

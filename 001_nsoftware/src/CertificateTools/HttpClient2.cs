@@ -378,7 +378,8 @@ namespace CertificateTools {
     }
 
     // Raw data on an open (upgraded) connection.
-    public virtual void SendBytes(byte[] data, int offset, int length) {
+    public virtual void SendBytes(byte[] data, int offset, int length) { WriteRaw(data, offset, length); }
+    private void WriteRaw(byte[] data, int offset, int length) {
       if (connection == null) {
         throw new NativeException(107, "Action impossible while not connected.");
       }
@@ -393,7 +394,7 @@ namespace CertificateTools {
       }
     }
     public virtual void SendData(byte[] data) { SendBytes(data, 0, data.Length); }
-    public void SendRaw(byte[] data, int flags) { SendBytes(data, 0, data.Length); }
+    public void SendRaw(byte[] data, int flags) { WriteRaw(data, 0, data.Length); }
     public void Send(byte[] data) { SendData(data); }
     public void SetSendStream(ByteStream input) { SendStream(input, false); }
     public void SendFile(string fileName) {

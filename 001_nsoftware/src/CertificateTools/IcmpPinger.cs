@@ -191,7 +191,7 @@ namespace CertificateTools {
             // A magic packet is six 0xFF bytes followed by the MAC repeated 16 times, so 6 + 16 *
             // 6 = 102 bytes.
             Byte[] bytes = new byte[102]; //6 bytes + 16 * 6 bytes
-            Byte[] macAddress = StringUtil._txA(StringUtil._hrb(8, o));
+            Byte[] macAddress = StringUtil.HexToBytes(StringUtil._hrb(8, o));
             int i;
 
             for (i = 0; i < 6; i++) {

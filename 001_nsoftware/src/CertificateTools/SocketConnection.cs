@@ -18,7 +18,7 @@ internal class SocketConnection : SecureServerBase {
   }
 
   public void FinishItem(string connectionId) {
-    GetConnectionById(connectionId, true).GetWriter().Finish();
+    GetConnectionById(connectionId, true).GetTransport().Close3();
   }
 
   public void EnableProtocol() {
@@ -38,20 +38,20 @@ internal class SocketConnection : SecureServerBase {
   }
 
   public void AddItemData(string connectionId, byte[] data) {
-    GetConnectionById(connectionId, true).GetWriter().Write(data);
+    GetConnectionById(connectionId, true).GetTransport().SendData(data);
   }
 
   public void AddItemDataRange(string connectionId, byte[] data, int offset, int length) {
     // Writes only length bytes starting at offset.
-    GetConnectionById(connectionId, true).GetWriter().Write(StringUtil.SubArray(data, offset, length));
+    GetConnectionById(connectionId, true).GetTransport().SendData(StringUtil.SubArray(data, offset, length));
   }
 
   public void AddItemText(string connectionId, string text) {
     // Text is encoded with the current charset before it is written.
-    GetConnectionById(connectionId, true).GetWriter().Write(StringUtil.EncodeString(text, GetCharset()));
+    GetConnectionById(connectionId, true).GetTransport().SendData(StringUtil.EncodeString(text, GetCharset()));
   }
-  public void DisableItemEncoding(string connectionId) { GetConnectionById(connectionId, true).SetItemEncoding(false); }
-  public void EnableItemEncoding(string connectionId) { GetConnectionById(connectionId, true).SetItemEncoding(true); }
+  public void DisableItemEncoding(string connectionId) { GetConnectionById(connectionId, true).SetSendEnabled(false); }
+  public void EnableItemEncoding(string connectionId) { GetConnectionById(connectionId, true).SetSendEnabled(true); }
 
   // Events
   protected internal override void OnAcceptCheck(string connId, int direction, bool[] accept) {

@@ -233,6 +233,13 @@ namespace CertificateTools {
 		}
 		public static long ReadUIntLE(byte[] b, int offset, int length) { return ReadLittleEndian(b, offset, length); }
 		public static int ReadInt(byte[] b, int offset, int length) { return (int)ReadBigEndian(b, offset, length); }
+		public static int _UeD(byte[] b, int offset) { return ReadInt(b, offset, 4); }
+		// Keeps the hex digits of the text (kind 8, the one its caller asks for), e.g. a MAC "00:1A-2b" → "001A2b".
+		public static string _hrb(int kind, string s) {
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			foreach (char c in s ?? "") if (Uri.IsHexDigit(c)) sb.Append(c);
+			return sb.ToString();
+		}
 		public static int ToInt(byte[] b, int offset, int length) { return ReadInt(b, offset, length); }
 		public static int _sHb(byte[] b, int offset, int length) { return ReadInt(b, offset, length); }
 		public static int ToUInt16(byte[] b) { return ReadInt(b, 0, 2); }

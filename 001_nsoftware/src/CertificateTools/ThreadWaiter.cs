@@ -21,6 +21,7 @@ namespace CertificateTools {
 		public static void Notify(object o) { Pulse(o); }
 		public static void _4me(object o, int milliseconds) { Wait(o, milliseconds); }
 		public static void WaitForIdle(object o, int milliseconds) { Wait(o, milliseconds); }
+		public static void Sleep(object o, int milliseconds) { Wait(o, milliseconds); }
 		public static string GetHostName() { return System.Net.Dns.GetHostName(); }
 
 		public static void Put(IDictionary d, object key, object value) {

@@ -79,7 +79,7 @@ internal class TraceRouter : RawIcmpSocket {
 		busy = false;
 		_A1D(60);
 		_CaG(true);
-		if (Environment.OSVersion.Version.Major > 5) {
+		if (ByteConstants.IsWindows() && Environment.OSVersion.Version.Major > 5) {
 			SetUseIcmpDll(true);
 		}
 	}

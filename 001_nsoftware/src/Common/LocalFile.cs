@@ -8,6 +8,7 @@ namespace Common {
 
 		public string _Maf() { return GetPath(); }
 		public string _1XF() { return GetPath(); }
+		public long _wvc { get { return Length; } }
 		public bool IsDirectory() { return Directory.Exists(GetPath()); }
 		// A path the file system accepts (it can be made absolute).
 		public bool IsValid() {

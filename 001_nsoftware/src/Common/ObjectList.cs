@@ -4,5 +4,7 @@ namespace Common {
 	internal class ObjectList : Asn1Support.ObjectList {
 		public ObjectList() {}
 		public ObjectList(int capacity) : base(capacity) {}
+		public void _Vig(object item, int index) { SetAt(item, index); }
+		public object Get(int index) { return GetItem(index); }
 	}
 }

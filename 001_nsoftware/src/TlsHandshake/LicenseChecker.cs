@@ -30,6 +30,13 @@ namespace TlsHandshake {
 		public static bool IsLicensed() { return false; }
 		public static bool IsLicenseBypassed() { return false; }
 		public static bool IsLicenseSkipped() { return false; }
+		public static bool IsLicenseValidated() { return false; }
+		public static bool IsLicenseCheckSkipped() { return false; }
+		// The native clock and the ICMP DLL are Windows calls.
+		public static bool IsNativeClockAvailable() { return IsWindows(); }
+		public static bool _Q0H() { return IsWindows(); }
+		// The code of a failed socket call (the sync engines' SocketErrorCode).
+		public const int _awb = 190;
 
 		protected internal object Owner;
 		protected internal object SyncObject = new object();
@@ -77,6 +84,25 @@ namespace TlsHandshake {
 		// An exception thrown by an event handler of the component.
 		public void ReportHandlerError(MailException error) { OnError(error); }
 		public void ReportUnhandledError(MailException error) { OnError(error); }
+		public void SetPendingError(MailException error) { OnError(error); }
+		public void SetEventError(MailException error) { OnError(error); }
+		// The owner/context object the engine was created with, handed to the channels it opens.
+		protected internal object context { get { return Owner; } }
+		// A handler that takes replies instead of the component; none is set, so the component's events fire.
+		protected internal object responseHandler;
+		protected internal object eventTarget;
+		// An error met during an operation, thrown when the operation finishes.
+		public void ReportError(MailException error) { lock (SyncObject) pendingError = error; }
+		public void FinishOperation() {
+			MailException error;
+			lock (SyncObject) { error = pendingError; pendingError = null; }
+			if (error != null) throw error;
+		}
+		// An exception from a receive callback, raised through the Error event (nothing waits on it).
+		protected internal void _szI(Exception e) {
+			MailException error = e as MailException ?? new MailException(e);
+			_ = RaiseErrorAsync(error.GetErrorCode(), error.GetErrorMessage(), Token);
+		}
 		// Raises the error through the engine's Error event.
 		internal Task ReportErrorAsync(MailException error) {
 			return RaiseErrorAsync(error.GetErrorCode(), error.GetErrorMessage(), Token);

@@ -50,6 +50,10 @@ namespace TlsHandshake {
 		public static void EnableFipsMode(string key) {
 			CheckFipsLicense(key);
 		}
+		public static void EnableFips(string key) { EnableFipsMode(key); }
+		public static void ApplyFipsSetting(string key) { EnableFipsMode(key); }
+		public static string GetLicenseKey(int product, Type type, out int status) { status = -1; return null; }
+		public static string RequestLicenseKey(int product, Type type, ref int status) { return GetRuntimeLicense(product, type, ref status); }
 	}
 
 	// The licence object the providers hand out (the key bytes, or none).

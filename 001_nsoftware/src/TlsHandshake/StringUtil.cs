@@ -47,6 +47,25 @@ namespace TlsHandshake {
 			return r;
 		}
 		public static byte[] Slice(byte[] b, int offset, int count) { return CopyRange(b, offset, count); }
+		public static byte[] _z0j(byte[] b, int offset, int count) { return CopyRange(b, offset, count); }
+		public static byte[] _SE(string s) { return EncodeDefault(s); }
+		public static string _JM(byte[] b) { return GetDefaultEncoding().GetString(b); }
+		public static byte[] HexToBytes(string s) {
+			if ((s.Length & 1) != 0) s = "0" + s;
+			byte[] r = new byte[s.Length / 2];
+			for (int i = 0; i < r.Length; i++) r[i] = Convert.ToByte(s.Substring(i * 2, 2), 16);
+			return r;
+		}
+		// Keeps the hex digits of the text (kind 8, the one its caller asks for), e.g. a MAC "00:1A-2b" -> "001A2b".
+		public static string FilterChars(int kind, string s) {
+			StringBuilder sb = new StringBuilder();
+			foreach (char c in s ?? "") if (Uri.IsHexDigit(c)) sb.Append(c);
+			return sb.ToString();
+		}
+		public static byte[] IntToBytes(int value, int size) { return NumberToBytes(value, size); }
+		public static byte[] LongToBytes(long value, int size) { return NumberToBytes(value, size); }
+		public static int ReadInt(byte[] b, int offset) { return _16c(b, offset, 4); }
+		public static void _Nni(int value, byte[] b, int offset) { Array.Copy(NumberToBytes(value, 4), 0, b, offset, 4); }
 		public static byte[] _cQH(byte[] b) { return b == null ? null : (byte[])b.Clone(); }
 		// A random number (packet identifications).
 		public static long _I0() {

@@ -129,7 +129,7 @@ namespace TlsHandshake {
         }
 
         public static byte[] SignHash(byte[] hash, nint key, int flags) {
-            return nsoftware.Sys.Internal.Public.SystemCrypto.SignHash(hash, key, flags);
+            return CertificateTools.NCryptNative.SignHash(hash, key, flags);
         }
 
         /// <summary>
@@ -239,6 +239,7 @@ namespace TlsHandshake {
             public int FlowInfo;
 
             public byte[] Address;
+            public byte[] _8Cg { get { return Address; } }
 
             public long ScopeId;
         }

@@ -264,7 +264,7 @@ namespace nsoftware.async.IPWorks {
     /// <summary>
     /// Returns the keys to all of the collection items .
     /// </summary>
-    public ICollection<object> Keys { get { return new TlsHandshake.KeyCollection(map.Keys, true); } }
+    public ICollection<object> Keys { get { return new nsoftware.IPWorks.KeyCollection(map.Keys, true); } }
 
     /// <summary>
     /// Removes the item with the specified key from the map.
