@@ -10,6 +10,7 @@ namespace Asn1Support {
 		public int GetSize() { return Count; }
 		public int Size() { return Count; }
 		public object GetItem(int index) { return this[index]; }
+		public object Get(int index) { return this[index]; }
 		public object GetElement(int index) { return this[index]; }
 		public object ItemAt(int index) { return this[index]; }
 		public object _NQj(int index) { return this[index]; }

@@ -57,6 +57,9 @@ namespace CertificateTools {
 			int id;
 			if (int.TryParse(name, out id)) return id;
 			string n = name.Replace("-", "").ToLowerInvariant();
+			// The engines' lists name groups as ecdhe_secp256r1, ffdhe_2048, x25519_mlkem_768.
+			if (n.StartsWith("ecdhe_", StringComparison.Ordinal)) n = n.Substring(6);
+			n = n.Replace("_", "");
 			if (n == "p256" || n == "prime256v1" || n == "nistp256") n = "secp256r1";
 			if (n == "p384" || n == "nistp384") n = "secp384r1";
 			if (n == "p521" || n == "nistp521") n = "secp521r1";

@@ -51,7 +51,7 @@ namespace CertificateTools {
 		public ByteBuffer2 AppendText(string text) { return Append(text); }
 		public ByteBuffer2 AppendChar(char c) { return Append(c.ToString()); }
 		public ByteBuffer2 AppendBytes(byte[] bytes) { return Append(bytes); }
-		public void _j6j(byte[] bytes) { Append(bytes); }
+		public ByteBuffer2 _j6j(byte[] bytes) { return Append(bytes); }
 		public ByteBuffer2 AppendByte(int value) { Grow(1); data[length++] = (byte)value; return this; }
 		public void _dmE(byte value) { AppendByte(value); }
 		// The names the mail, Telnet, IMAP and RCP clients call.
@@ -59,6 +59,11 @@ namespace CertificateTools {
 		public ByteBuffer2 WriteTail(byte[] bytes) { return Append(bytes); }
 		public void WriteByte(byte value) { AppendByte(value); }
 		public void AppendData(byte[] bytes) { Append(bytes); }
+		public void _Ebg(int value) { AppendByte(value); }
+		public void _CeJ(string text) { Append(text); }
+		public ByteBuffer2 SetData(byte[] bytes, int count) { Clear(); return Append(bytes, 0, count); }
+		public string AsString() { return GetString(); }
+		public byte[] SubArray(int begin) { return Slice(begin, length); }
 		public void _8Wf(byte[] bytes) { Append(bytes); }
 		public void _SKB(string text) { Append(text); }
 		// Replaces the content with the bytes.

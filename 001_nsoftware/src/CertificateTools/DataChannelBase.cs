@@ -219,6 +219,8 @@ namespace CertificateTools {
 				receiveThread.Start(socket);
 				OnReadyToSend();
 			} else {
+				// Marked inactive first: a Shutdown override that switches the channel off again returns at once.
+				lock (SyncRoot) active = false;
 				OnDeactivate();
 				CloseStreams();
 				Shutdown();

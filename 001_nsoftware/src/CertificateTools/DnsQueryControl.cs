@@ -12,7 +12,7 @@ namespace CertificateTools {
 		private System.Collections.Hashtable buffers = new System.Collections.Hashtable();
 
 		public DnsQueryControl(Object owner, Object parent, DnsResolver dnsResolver) : base(null, parent) {
-			_lId(true);
+			SetKeepAlive(true);
 
 			resolver = dnsResolver;
 			if( owner is ISslTunnelListener ) {
@@ -51,7 +51,7 @@ namespace CertificateTools {
 				ExecuteRequest( 2 );
 			}
 			else if( resolver.GetDohMethod() == DohMethodGet ) {
-				string url = resolver.GetDohUrl() + "?dns=" + StringUtil._HKb( query );
+				string url = resolver.GetDohUrl() + "?dns=" + StringUtil.Base64UrlEncode( query );
 				SetUrl( StringUtil._TOD(url, new char[] { '=' }) );
 				SetAccept( "application/dns-message" );
 				ExecuteRequest( 1 );
@@ -61,7 +61,7 @@ namespace CertificateTools {
 				SetUrl(url);
 				ExecuteRequest( 1 );
 			}
-			HandleResponse( GetResponseBody(), _qAF(), _0le() );
+			HandleResponse( GetResponseBody(), GetRemoteHost(), GetRemotePort() );
 		}
 
 		private void HandleResponse(byte[] response, string host, int port) {
@@ -79,7 +79,7 @@ namespace CertificateTools {
 
 			resolver.ProcessResponse( buffer._abG(), host, port );
 			try {
-				_GCh( false, false );
+				ConnectInternal( false, false );
 			} catch (NativeException) {
 			}
 			buffer._3vf();
@@ -92,21 +92,21 @@ namespace CertificateTools {
 		}
 		public override void FireSSLStatus(string message) {
 			if( listener != null ) {
-				listener.FireSSLStatus( _qAF(), _0le(), message );
+				listener.FireSSLStatus( GetRemoteHost(), GetRemotePort(), message );
 			}
 		}
 		public override void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
 			if( listener != null ) {
-				listener.FireSSLServerAuthentication( _qAF(), _0le(), certEncoded, certSubject, certIssuer, status, accept );
+				listener.FireSSLServerAuthentication( GetRemoteHost(), GetRemotePort(), certEncoded, certSubject, certIssuer, status, accept );
 			}
 		}
 
 		public void Start() {
-			this._yxi();
+			this.StampTimeout();
 		}
 
 		public void Stop() {
-			this._M3d();
+			this.RaiseInterrupted();
 		}
 
 		public void ClearState() {

@@ -125,6 +125,13 @@ namespace CertificateTools {
 			foreach (char c in s) if (Array.IndexOf(remove, c) < 0) sb.Append(c);
 			return sb.ToString();
 		}
+		public static string TrimEnd(string s, char[] chars) { return s.TrimEnd(chars); }
+		public static string Decode(byte[] b) { return BytesToString(b); }
+		public static string NormalizeName(string s) { return s == null ? "" : s.Trim(); }
+		public static bool IsAscii(string s) { foreach (char c in s) if (c > 0x7f) return false; return true; }
+		public static string ToPunycode(string s) { return new System.Globalization.IdnMapping().GetAscii(s); }
+		public static int _NYD(byte[] b, int offset, int count) { int v = 0; for (int i = 0; i < count; i++) v = (v << 8) | (b[offset + i] & 0xff); return v; } // big-endian, count bytes
+		public static byte[] _xCi(int format, byte[] data) { return Transform(format, data); }
 		public static string Join(string[] parts, string separator) { return string.Join(separator, parts); }
 		public static bool _1ni(object[] items, object item) { return Array.IndexOf(items, item) >= 0; }
 		public static int ToInt(string s) { return int.Parse(s.Trim()); }

@@ -1945,6 +1945,9 @@ namespace CertificateTools {
       }
     }
 
+    // Datagram mode: received data is delivered as it comes, without line framing.
+    public void SetDatagramMode(bool value) { if (value) SetMaxLineLength(0); }
+
     public int GetMaxLineLength() {
       return maxLineLength;
     }

@@ -30,6 +30,7 @@ namespace CertificateTools {
 		public static void Set(IDictionary d, object key, object value) { Put(d, key, value); }
 		public static void SetValue(IDictionary d, object key, object value) { Put(d, key, value); }
 		public static void _oFI(IDictionary d, object key, object value) { Put(d, key, value); }
+		public static void PutValue(IDictionary d, object key, object value) { Put(d, key, value); }
 		public static object Get(IDictionary d, object key) { return d[key]; }
 		public static object GetValue(IDictionary d, object key) { return d[key]; }
 		public static object _d4g(IDictionary d, object key) { return d[key]; }

@@ -124,6 +124,8 @@ namespace CertificateTools {
 		int textClass;
 		string textData;
 
+		// A record names no charset: its text is decoded with the default (UTF-8).
+		public string GetCharset() { return ""; }
 		public byte[] GetBytes() {
 			if( data != null ) {
 				return data;

@@ -5,6 +5,5 @@ namespace Common {
 		public ObjectList() {}
 		public ObjectList(int capacity) : base(capacity) {}
 		public void _Vig(object item, int index) { SetAt(item, index); }
-		public object Get(int index) { return GetItem(index); }
 	}
 }

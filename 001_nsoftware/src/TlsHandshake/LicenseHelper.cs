@@ -52,7 +52,9 @@ namespace TlsHandshake {
 		}
 		public static void EnableFips(string key) { EnableFipsMode(key); }
 		public static void ApplyFipsSetting(string key) { EnableFipsMode(key); }
-		public static string GetLicenseKey(int product, Type type, out int status) { status = -1; return null; }
+		public static string GetLicenseKey(int product, Type type, ref int status) { return GetRuntimeLicense(product, type, ref status); }
+		public static void ValidateFipsUse(string key) { EnableFipsMode(key); }
+		public static string FindLicenseKey(int product, Type type, ref int status) { return GetRuntimeLicense(product, type, ref status); }
 		public static string RequestLicenseKey(int product, Type type, ref int status) { return GetRuntimeLicense(product, type, ref status); }
 	}
 

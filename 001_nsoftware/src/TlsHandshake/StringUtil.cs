@@ -47,6 +47,7 @@ namespace TlsHandshake {
 			return r;
 		}
 		public static byte[] Slice(byte[] b, int offset, int count) { return CopyRange(b, offset, count); }
+		public static byte[] Subarray(byte[] b, int offset, int count) { return CopyRange(b, offset, count); }
 		public static byte[] _z0j(byte[] b, int offset, int count) { return CopyRange(b, offset, count); }
 		public static byte[] _SE(string s) { return EncodeDefault(s); }
 		public static string _JM(byte[] b) { return GetDefaultEncoding().GetString(b); }

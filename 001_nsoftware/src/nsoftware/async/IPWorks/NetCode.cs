@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using nsoftware.async.IPWorks;
 using TlsHandshake;
 using Common;
-using nsoftware.IPWorks.System;
 
 namespace nsoftware.async.IPWorks
 {

@@ -185,7 +185,7 @@ namespace nsoftware.async.IPWorks {
         } else {
           try {
             int retcode = 0;
-            rtk = LicenseHelper.GetLicenseKey(44, typeof(Ping), out retcode);
+            rtk = LicenseHelper.GetLicenseKey(44, typeof(Ping), ref retcode);
           }
           catch (Exception) {}
           return (rtk == null) ? "" : rtk;

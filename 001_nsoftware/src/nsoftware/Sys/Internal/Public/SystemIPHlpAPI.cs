@@ -9,5 +9,6 @@ namespace nsoftware.Sys.Internal.Public {
     public static void DHCPReleaseRenew(string adapterName, bool renew) { IpHelperApi.ReleaseOrRenewAdapter(adapterName, !renew); }
     public static void GetAdapterInfo(IList adapters, bool xpMethod) { IpHelperApi.FillAdapterList(adapters, xpMethod); }
     public static string GetMacAddress(string destination, string source) { return IpHelperApi.ResolveMacAddress(destination, source); }
+    public static string GetDnsServer() { return IpHelperApi.GetDnsServerAddress(); }
   }
 }
