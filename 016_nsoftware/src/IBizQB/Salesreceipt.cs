@@ -764,7 +764,7 @@ public Salesreceipt(IContainer container, string initstr) {
   if (sInitstr != null) {
     // A non-null initstr is handed to LogInit, and the constructor ends without calling
     // LicenseManager.Validate.
-    PInvokeWrapper.LogInit(42, typeof(Salesreceipt), sInitstr);
+    ibq42ba.a(42, typeof(Salesreceipt), sInitstr);
     return;
   }
   // requests from the local host skip the license check
@@ -786,7 +786,7 @@ public Salesreceipt(IContainer container, string initstr) {
       // Validate throws.
       LicenseContext restore = LicenseManager.CurrentContext;
       try {
-        LicenseManager.CurrentContext = new nsoftware.core.LicenseContextImpl();
+        LicenseManager.CurrentContext = new nsoftware.core.ibq42gc();
         // LockContext stops other code from replacing CurrentContext until UnlockContext is called
         // with this same key. The key is a static readonly object, so the matching unlock always
         // receives it.
@@ -798,7 +798,7 @@ public Salesreceipt(IContainer container, string initstr) {
         // Any failure of Validate is caught here and reported through LogInit instead of escaping
         // the constructor. licerror starts at 0 because it is passed by reference.
         licerror = 0;
-        PInvokeWrapper.LogInit(42, typeof(Salesreceipt), ref licerror); // runtime licensing not ok!, marshal null
+        ibq42ba.a(42, typeof(Salesreceipt), ref licerror); // runtime licensing not ok!, marshal null
       } finally {
         // Unlocking must come before the restore, because assigning CurrentContext while the
         // context is locked throws InvalidOperationException.

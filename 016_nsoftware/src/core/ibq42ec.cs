@@ -105,6 +105,11 @@ namespace nsoftware.core {
 			return name;
 		}
 
+		/// <summary>The setting's name (a path such as "CreditCardTxnInfo/CreditCardTxnInputInfo/NameOnCard").</summary>
+		public ibq42d f() {
+			return name;
+		}
+
 		public bool g() {
 			string v = ibq42d.a(value).Trim().ToLowerInvariant();
 			return v == "true" || v == "1";

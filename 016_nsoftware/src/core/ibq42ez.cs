@@ -1,8 +1,9 @@
-// Absent runtime class, written from its callers: the exception every engine error derives from.
+// Absent runtime class, written from its callers: the exception every engine error derives from (its base
+// IBizQBException is what the Salesreceipt control catches).
 using nsoftware.core.j2cs;
 
 namespace nsoftware.core {
-	internal class ibq42ez : System.Exception {
+	internal class ibq42ez : nsoftware.IBizQB.IBizQBException {
 		protected internal int g;
 		protected internal ibq42d h;
 

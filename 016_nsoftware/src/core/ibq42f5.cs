@@ -15,3 +15,9 @@ namespace nsoftware.core {
 	internal interface ibq42a : ibq42da {
 	}
 }
+
+namespace nsoftware.core {
+	// The Salesreceipt engine's event sink (ibq42cz keeps an owner of this type).
+	internal interface ibq42ef : ibq42da {
+	}
+}
