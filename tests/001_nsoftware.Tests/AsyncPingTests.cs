@@ -4,6 +4,8 @@ using TlsHandshake;
 using Xunit;
 
 // The asynchronous Ping component's engine (created in its constructor, behind the licence check), echoing 127.0.0.1.
+// Raw ICMP sockets see every ICMP packet on the host, so these classes do not run side by side.
+[Collection("raw ICMP")]
 public class AsyncPingTests {
 	class Sink : IPingComponent {
 		public readonly TaskCompletionSource<string> Response = new TaskCompletionSource<string>();

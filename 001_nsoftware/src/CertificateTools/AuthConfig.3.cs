@@ -32,6 +32,14 @@ namespace CertificateTools {
     public void SetSSLCert(Certificate2 value) { SetSslCertificate(value); }
     public Certificate2 GetSSLServerCert() { return GetServerCertificate(); }
     public bool GetConnected() { return IsConnected(); }
+    // Telnet's names: input paused/resumed (PauseData/ProcessData, AcceptData), the byte count without a reset,
+    // and the TCP keep-alive switch.
+    public void PauseData() { SetInputEnabled(false); }
+    public void ProcessData() { SetInputEnabled(true); }
+    public bool GetAcceptData() { return GetInputEnabled(); }
+    public long GetBytesSent() { return GetBytesSent(false); }
+    public bool GetKeepAlive() { return GetTcpKeepAlive(); }
+    public void SetKeepAlive(bool value) { SetTcpKeepAlive(value); }
     // An event handler's exception: kept as the pending error the running call throws.
     public void SetEventError(NativeException e) { SetPendingException(e); }
     public void FireError(NativeException e) { SetPendingException(e); }

@@ -103,9 +103,10 @@ namespace CertificateTools {
 			}
 		}
 
-		// Called once the socket connected: the control starts its own stage (proxy, TLS, Connected).
+		// Called once the socket connected (under m_lock): the control starts its own stage (proxy, TLS,
+		// Connected), raised like the other socket events so that a waiting active thread runs it.
 		protected void TransferBegins() {
-			m_Control.OnSocketConnected(null);
+			Raise(() => m_Control.OnSocketConnected(null));
 		}
 
 		protected void AsyncConnectFailure(NativeException error) {
@@ -234,7 +235,13 @@ namespace CertificateTools {
 			lock (events) events.Enqueue(new KeyValuePair<Action, bool>(a, isData));
 			Thread active = m_Control.GetActiveThread();
 			if (active == null || active == Thread.CurrentThread) ProcessEvents();
-			else ThreadWaiter.NotifyAll(m_Control.GetSyncRoot());
+			else WakeActive(m_Control.GetSyncRoot());
+		}
+		// Wakes the active thread's wait without blocking: the caller may hold m_lock, and the active thread
+		// may hold the control's lock while it waits for m_lock; its waits poll every 20 ms anyway.
+		private static void WakeActive(object sync) {
+			if (!Monitor.TryEnter(sync)) return;
+			try { Monitor.PulseAll(sync); } finally { Monitor.Exit(sync); }
 		}
 
 		// Delivers queued callbacks in order; data waits while receiving is switched off.
