@@ -17,6 +17,9 @@ namespace Asn1Support {
 		public void _a2(object item) { Add(item); }
 		public void AddAll(ICollection items) { AddRange(items); }
 		public void RemoveItem(int index) { RemoveAt(index); }
+		public int _ZFH() { return Count; }
+		public object _yyC(int index) { return this[index]; }
+		public void _GgE(int index) { RemoveAt(index); }
 		public void SetAt(object item, int index) { this[index] = item; }
 		public void SetItem(object item, int index) { this[index] = item; }
 		public void _jNC(object item, int index) { this[index] = item; }

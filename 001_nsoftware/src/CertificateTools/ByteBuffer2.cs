@@ -94,6 +94,8 @@ namespace CertificateTools {
 		public int Length() { return length; }
 		public int _a7F() { return length; }
 		public byte ByteAt(int index) { return data[index]; }
+		public byte _v8j(int index) { return ByteAt(index); }
+		public void _A0C(ByteBuffer2 other) { Append(other.ToArray()); }
 		public byte[] ToArray() { return Slice(0, length); }
 		public byte[] _abG() { return ToArray(); }
 		public byte[] _R4I() { return ToArray(); }
@@ -114,6 +116,7 @@ namespace CertificateTools {
 		// ---- removing ----
 		public void Clear() { length = 0; }
 		public void _3vf() { Clear(); }
+		public void _oo() { Clear(); }
 		// Removes bytes [begin..end).
 		public void _Vnh(int begin, int end) {
 			Array.Copy(data, end, data, begin, length - end);

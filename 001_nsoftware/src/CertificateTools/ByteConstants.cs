@@ -90,6 +90,7 @@ namespace CertificateTools {
 		protected internal object LockObject { get { return SyncRoot; } }
 		protected internal object _lxD { get { return SyncRoot; } }
 		public const string _rxG = Crlf;
+		public const string _aAc = "2.0";
 		protected internal bool IsDisposed { get { return Disposed; } }
 		protected internal bool NativeApiEnabled { get { return HasNativeSecurityApi; } }
 

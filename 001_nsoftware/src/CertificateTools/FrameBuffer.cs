@@ -91,6 +91,8 @@ namespace CertificateTools {
 		public void WriteVersion(int value) { WriteNumber(value, 2); }
 		public void _USd(int value) { WriteNumber(value, 2); }
 		public void WriteUInt24(int value) { WriteNumber(value, 3); }
+		// Puts a 24-bit value at offset, leaving the write position as it is.
+		public void _EqA(int offset, int value) { data[offset] = (byte)(value >> 16); data[offset + 1] = (byte)(value >> 8); data[offset + 2] = (byte)value; }
 		public void _fnc(int value) { WriteNumber(value, 3); }
 		public void WriteInt32(long value) { WriteNumber(value, 4); }
 		public void WriteUInt32(long value) { WriteNumber(value, 4); }

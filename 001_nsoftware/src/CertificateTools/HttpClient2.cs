@@ -73,6 +73,8 @@ namespace CertificateTools {
     protected internal string defaultScheme = "http", httpScheme = "http", httpsScheme = "https";
 
     private IWebEventListener web;
+    // The gRPC component's listener (the same events without Header/SetCookie) when the owner is not a web one.
+    private IMessageEventListener messages;
     private string url = "", scheme = "http", host = "", requestPath = "/", requestMethod = "";
     private int port = 80;
     private byte[] postData = new byte[0];
@@ -96,6 +98,7 @@ namespace CertificateTools {
 
     public HttpClient2(object owner, object context) : base(owner, context) {
       web = owner as IWebEventListener;
+      messages = owner as IMessageEventListener;
       if (context != null) {
         SyncRoot = context;
       }
@@ -772,6 +775,7 @@ namespace CertificateTools {
       }
       connection = null;
       socket = null;
+      http2 = null;
       connectedTo = "";
       OnDisconnected(0, "OK");
       HandleTransportClosed(false, remoteClose);
@@ -800,7 +804,7 @@ namespace CertificateTools {
       }
       bool viaProxy = proxy != null && proxy.GetHost().Length > 0 && scheme == "http" && !FirewallActive();
       StringBuilder head = new StringBuilder();
-      head.Append(verb).Append(' ').Append(viaProxy ? target : requestPath).Append(" HTTP/").Append(httpVersion).Append("\r\n");
+      head.Append(verb).Append(' ').Append(viaProxy ? target : requestPath).Append(" HTTP/").Append(httpVersion == Version2String ? "1.1" : httpVersion).Append("\r\n");
       head.Append("Host: ").Append(host).Append(port == (scheme == "https" ? 443 : 80) ? "" : ":" + port).Append("\r\n");
       AppendHeader(head, "User-Agent", userAgent);
       AppendHeader(head, "Accept", accept);
@@ -844,19 +848,23 @@ namespace CertificateTools {
         head.Append(otherHeaders.EndsWith("\r\n", StringComparison.Ordinal) ? otherHeaders : otherHeaders + "\r\n");
       }
       head.Append("\r\n");
+      if (httpVersion == Version2String && scheme == "http" && !viaProxy) {
+        return Exchange2(verb, target, body, head.ToString());
+      }
+      string text = BuildHeaderText(head.ToString(), true);
       OpenConnection();
       responseState = 0;
       try {
         OnLog(1, "URL: " + target, LogTypeUrl);
-        OnLog(2, ApplyAuthorizationMask(head.ToString()), LogTypeRequestHeaders);
+        OnLog(2, ApplyAuthorizationMask(text), LogTypeRequestHeaders);
         if (trackRequest) {
-          sentBytes = StringUtil.GetBytes(head.ToString());
+          sentBytes = StringUtil.GetBytes(text);
           HttpRequestInfo.Clear();
           if (body != null) {
             HttpRequestInfo._fBg(body, 0, body.Length);
           }
         }
-        WriteText(head.ToString());
+        WriteText(text);
         if (body != null) {
           SendBody(body);
         }
@@ -866,6 +874,181 @@ namespace CertificateTools {
         CloseConnection();
         throw new NativeException(e, ErrorIo, "Connection failed: " + e.Message);
       }
+    }
+
+    // HTTP/2 with prior knowledge over the plain connection (h2c): one stream per request, the
+    // header lines after the engine's BuildHeaderText as HPACK fields, the body as DATA frames;
+    // response HEADERS (and trailers) raise Status/Header, DATA goes through OnTransferEvent.
+    private Http2Connection http2;
+    private int Exchange2(string verb, string target, byte[] body, string head) {
+      string lines = BuildHeaderText(head.Substring(head.IndexOf("\r\n", StringComparison.Ordinal) + 2), false);
+      ObjectList fields = new ObjectList();
+      fields.Add(new HeaderField(":method", verb));
+      fields.Add(new HeaderField(":scheme", scheme));
+      fields.Add(new HeaderField(":path", requestPath));
+      fields.Add(new HeaderField(":authority", host + (port == 80 ? "" : ":" + port)));
+      foreach (string line in lines.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries)) {
+        int colon = line.IndexOf(':');
+        string name = colon > 0 ? line.Substring(0, colon).Trim().ToLowerInvariant() : "";
+        if (name.Length > 0 && name != "host" && name != "connection" && name != "keep-alive" && name != "transfer-encoding" && name != "upgrade") {
+          fields.Add(new HeaderField(name, line.Substring(colon + 1).Trim()));
+        }
+      }
+      OpenConnection();
+      responseState = 0;
+      responseBody = new byte[0];
+      bytesTransferred = 0;
+      requestHeaders.Clear();
+      transferredHeaders = statusLine = "";
+      OnLog(1, "URL: " + target, LogTypeUrl);
+      OnLog(2, ApplyAuthorizationMask(lines), LogTypeRequestHeaders);
+      try {
+        if (http2 == null) {
+          http2 = new Http2Connection(this);
+          http2.SendConnectionPreface();
+        }
+        http2.OpenStream(fields, body == null);
+        if (body != null) {
+          transfers[0].ExpectedSize = body.Length;
+          OnStartTransfer(0);
+          http2.SendStreamData(body, 0, body.Length, true);
+          OnTransfer(0, body.Length, body);
+          OnEndTransfer(0);
+        }
+        int stream = http2.GetCurrentStream().GetStreamId(), code = 0;
+        bool started = false, end = false;
+        ByteBuffer2 block = new ByteBuffer2();
+        while (!end) {
+          byte[] bytes = ReadFrameBytes();
+          Http2Frame frame = new Http2Frame();
+          frame.FromBytes(bytes);
+          int type = frame.GetFrameType(), flags = frame.GetFlags();
+          byte[] payload = frame.GetPayload();
+          if ((type == Http2Frame.SettingsFrameType || type == Http2Frame.PingFrameType) && (flags & 1) == 0) {
+            Http2Frame ack = new Http2Frame();
+            ack.SetFrameType(type);
+            ack.SetFlags(1);
+            ack.SetPayload(type == Http2Frame.PingFrameType ? payload : null);
+            http2.SendFrame(ack.ToBytes());
+          }
+          else if (type == Http2Frame.GoAwayFrameType || type == Http2Frame.RstStreamFrameType && frame.GetStreamId() == stream) {
+            int at = type == Http2Frame.GoAwayFrameType ? 4 : 0;
+            int error = payload.Length >= at + 4 ? new FrameBuffer(payload, at, 4)._HnH() : 0;
+            CloseConnection();
+            throw new NativeException(ErrorProtocol, (type == Http2Frame.GoAwayFrameType ? "GOAWAY" : "RST_STREAM") + " from the server, error code " + error + ".");
+          }
+          else if (frame.GetStreamId() != stream) {
+            continue;
+          }
+          else if (type == Http2Frame.HeadersFrameType || type == Http2Frame.ContinuationFrameType) {
+            int start = 0, length = payload.Length;
+            if (type == Http2Frame.HeadersFrameType) {
+              end = (flags & Http2DataFrame.EndStreamFlag) != 0;
+              if ((flags & Http2Frame.HeadersPaddedFlag) != 0) {
+                start = 1;
+                length -= 1 + payload[0];
+              }
+              if ((flags & 0x20) != 0) {
+                start += 5;
+                length -= 5;
+              }
+            }
+            block._fBg(payload, start, length);
+            if ((flags & Http2Frame.EndHeadersFlag) == 0) {
+              end = false;
+              continue;
+            }
+            ObjectList decoded = Http2Stream.DecodeHeaders(block._abG(), http2.GetRemoteHeaderTable(), http2.GetHeaderTableSize());
+            block._3vf();
+            StringBuilder text = new StringBuilder();
+            for (int i = 0; i < decoded.Count; i++) {
+              HeaderField field = (HeaderField)decoded[i];
+              if (field.GetName() == ":status") {
+                code = ParseInt(field.GetValue());
+                statusLine = "HTTP/2.0 " + field.GetValue();
+                FireStatus(Version2String, code, "");
+              }
+              else {
+                text.Append(field.GetName()).Append(": ").Append(field.GetValue()).Append("\r\n");
+              }
+            }
+            transferredHeaders += text.ToString();
+            HeaderParser.ParseInto(requestHeaders, transferredHeaders);
+            responseState = 3;
+            ObjectList added = new ObjectList();
+            HeaderParser.ParseInto(added, text.ToString());
+            for (int i = 0; i < added.Count; i++) {
+              FireHeader(((Header2)added[i]).GetHeaderName(), ((Header2)added[i]).GetHeaderValue());
+            }
+          }
+          else if (type == Http2Frame.DataFrameType) {
+            Http2DataFrame data = new Http2DataFrame();
+            data.FromBytes(bytes);
+            end = data.IsEndStream();
+            if (!started) {
+              started = true;
+              transfers[1].ExpectedSize = -1;
+              OnStartTransfer(1);
+            }
+            http2.ReceiveStreamData(data.GetData(), data.GetData().Length, end);
+            if (payload.Length > 0) {
+              WindowUpdateFrame update = new WindowUpdateFrame();
+              update._1aC(payload.Length);
+              http2.SendFrame(update.ToBytes());
+              if (!end) {
+                update.SetStreamId(stream);
+                http2.SendFrame(update.ToBytes());
+              }
+            }
+          }
+        }
+        if (started) {
+          OnEndTransfer(1);
+        }
+        response = new ResponseStatus(code);
+        return code;
+      }
+      catch (IOException e) {
+        CloseConnection();
+        throw new NativeException(e, ErrorIo, "Connection failed: " + e.Message);
+      }
+    }
+
+    // One whole HTTP/2 frame (9-byte header and payload) from the connection.
+    private byte[] ReadFrameBytes() {
+      byte[] frame = new byte[9];
+      TakeBytes(frame, 0, 9);
+      Array.Resize(ref frame, 9 + ((frame[0] << 16) | (frame[1] << 8) | frame[2]));
+      TakeBytes(frame, 9, frame.Length - 9);
+      return frame;
+    }
+
+    private void TakeBytes(byte[] target, int offset, int count) {
+      while (count > 0) {
+        if (inPos == inLen && !Fill()) {
+          CloseConnection();
+          throw new NativeException(ErrorIo, "Connection closed by the server.");
+        }
+        int n = Math.Min(inLen - inPos, count);
+        Array.Copy(inBuffer, inPos, target, offset, n);
+        inPos += n;
+        offset += n;
+        count -= n;
+      }
+    }
+
+    // Http2Connection's calls: text and frames out, received stream data (type 1) in.
+    internal void _1TE(string text) { WriteText(text); }
+    internal void _RsF(byte[] data, int offset, int length, int mode) { connection.Write(data, offset, length); }
+    internal virtual void OnTransferEvent(int eventType, object eventData) {
+      byte[] chunk = (byte[])eventData;
+      byte[] all = new byte[responseBody.Length + chunk.Length];
+      Array.Copy(responseBody, all, responseBody.Length);
+      Array.Copy(chunk, 0, all, responseBody.Length, chunk.Length);
+      responseBody = all;
+      lastChunkSize = all.Length;
+      bytesTransferred += chunk.Length;
+      OnTransfer(1, bytesTransferred, chunk);
     }
 
     private bool HasChallenge() {
@@ -1091,15 +1274,18 @@ namespace CertificateTools {
     // Event hooks; the engines built on this class override them.
     public virtual void OnConnected(int statusCode, string description) {
       if (web != null) web.FireConnected(statusCode, description);
+      else if (messages != null) messages.FireConnected(statusCode, description);
     }
     public virtual void OnConnectionStatus(string connectionEvent, int statusCode, string description, string detail) {
       if (web != null) web.FireConnectionStatus(connectionEvent, statusCode, description);
     }
     public virtual void OnDisconnected(int statusCode, string description) {
       if (web != null) web.FireDisconnected(statusCode, description);
+      else if (messages != null) messages.FireDisconnected(statusCode, description);
     }
     public virtual void FireRedirect(string location, bool[] accept) {
       if (web != null) web.FireRedirect(location, accept);
+      else if (messages != null) messages.FireRedirect(location, accept);
     }
     public virtual void FireHeader(string field, string value) {
       if (web != null) web.FireHeader(field, value);
@@ -1109,18 +1295,22 @@ namespace CertificateTools {
     }
     public virtual void FireStatus(string httpVersion, int statusCode, string description) {
       if (web != null) web.FireStatus(httpVersion, statusCode, description);
+      else if (messages != null) messages.FireStatus(httpVersion, statusCode, description);
     }
     public virtual void OnStartTransfer(int direction) {
       if (web != null) web.FireStartTransfer(direction);
+      else if (messages != null) messages.FireStartTransfer(direction);
     }
     public virtual void OnTransfer(int direction, long bytesTransferred, byte[] text) {
       FireTransfer(direction, bytesTransferred, transfers[direction].GetPercentDone(bytesTransferred), text);
     }
     public virtual void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
       if (web != null) web.FireTransfer(direction, bytesTransferred, percentDone, text);
+      else if (messages != null) messages.FireTransfer(direction, bytesTransferred, percentDone, text);
     }
     public virtual void OnEndTransfer(int direction) {
       if (web != null) web.FireEndTransfer(direction);
+      else if (messages != null) messages.FireEndTransfer(direction);
     }
     public virtual void OnLog(int logLevel, string message, string logType) {
       if (web != null && logLevel <= GetLogLevel()) web.FireLog(logLevel, message, logType);
@@ -1134,6 +1324,11 @@ namespace CertificateTools {
     public virtual void OnError5(int errorCode, string description) { RaiseError(errorCode, description); }
     public virtual void OnError8(int errorCode, string description) { RaiseError(errorCode, description); }
     public virtual void OnError6(int errorCode, string description) { RaiseError(errorCode, description); }
+    public virtual void OnError3(int errorCode, string description) { RaiseError(errorCode, description); }
+    // The request header block (request line first when hasRequestLine) as it goes out; engines add their headers here.
+    public virtual string BuildHeaderText(string headers, bool hasRequestLine) { return headers; }
+    protected internal static int _wIA(string text) { return text == null ? 0 : text.Length; }
+    protected internal static int _ruA(string text, string prefix, int count) { return string.Compare(text, 0, prefix, 0, count, StringComparison.Ordinal); }
     internal virtual void HandleStateChange(int newState) { }
   }
 }

@@ -37,6 +37,9 @@ namespace CertificateTools {
 		public static byte[] StringToBytes(string s) { return GetBytes(s); }
 		public static byte[] TextToBytes(string s) { return GetBytes(s); }
 		public static byte[] ToBytes(string s) { return GetBytes(s); }
+		// The mailers' names: a file name as the bytes MimeEngine.SetOutputFile takes back, and a char of a string.
+		public static byte[] ToFileSpec(string path) { return GetBytes(path); }
+		public static char _X7H(TextBuffer s, int index) { return s.ToText()[index]; }
 		public static byte[] ToAsciiBytes(string s) { return GetBytes(s); }
 		public static byte[] EncodeAscii(string s) { return GetBytes(s); }
 		public static byte[] ToRawBytes(string s) { return GetBytes(s); }
@@ -132,6 +135,7 @@ namespace CertificateTools {
 		public static string ToPunycode(string s) { return new System.Globalization.IdnMapping().GetAscii(s); }
 		public static int _NYD(byte[] b, int offset, int count) { int v = 0; for (int i = 0; i < count; i++) v = (v << 8) | (b[offset + i] & 0xff); return v; } // big-endian, count bytes
 		public static byte[] _xCi(int format, byte[] data) { return Transform(format, data); }
+		public static byte[] _kBF(int format, byte[] data) { return Decode(format, data); }
 		public static string Join(string[] parts, string separator) { return string.Join(separator, parts); }
 		public static bool _1ni(object[] items, object item) { return Array.IndexOf(items, item) >= 0; }
 		public static int ToInt(string s) { return int.Parse(s.Trim()); }
@@ -241,8 +245,9 @@ namespace CertificateTools {
 		public static long ReadUIntLE(byte[] b, int offset, int length) { return ReadLittleEndian(b, offset, length); }
 		public static int ReadInt(byte[] b, int offset, int length) { return (int)ReadBigEndian(b, offset, length); }
 		public static int _UeD(byte[] b, int offset) { return ReadInt(b, offset, 4); }
-		// Keeps the hex digits of the text (kind 8, the one its caller asks for), e.g. a MAC "00:1A-2b" → "001A2b".
+		// Kind 8 keeps the hex digits of the text, e.g. a MAC "00:1A-2b" → "001A2b"; kind 3 URL-decodes it (an HTML mailer link).
 		public static string _hrb(int kind, string s) {
+			if (kind == 3) return UrlDecode(s ?? "");
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			foreach (char c in s ?? "") if (Uri.IsHexDigit(c)) sb.Append(c);
 			return sb.ToString();

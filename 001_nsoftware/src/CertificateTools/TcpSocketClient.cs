@@ -542,6 +542,8 @@ namespace CertificateTools
 		}
 
 		// TcpSocketClient methods
+		public void _RsD(byte[] data, int offset, int length, int flags) { SendData(data, offset, length, flags, true); }
+		public void _qnJ() { StartReceive(); }
 
 		public override void StartReceive() {
 			ReceiveCallbackState aux = new ReceiveCallbackState();

@@ -31,6 +31,7 @@ namespace CertificateTools {
 			return this;
 		}
 		public TextBuffer AppendHex(byte[] data) { return Append(StringUtil.ToHex(data)); }
+		public void _UcG(byte[] data, int offset, int length) { Append(StringUtil.HexEncode(data, offset, length)); }
 		public TextBuffer AppendFormat(string format, object[] args) { return Append(Format(format, args)); }
 		public TextBuffer AppendFormatted(string format, object[] args) { return AppendFormat(format, args); }
 
