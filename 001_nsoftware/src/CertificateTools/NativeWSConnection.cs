@@ -8,7 +8,6 @@ namespace CertificateTools {
 		internal bool acceptData = true;
 		internal int bytesSent;
 		internal bool connected;
-		internal string connectionId = "";
 		internal int dataFormat;
 		internal string host = "";
 		internal bool lineMode;
@@ -41,6 +40,6 @@ namespace CertificateTools {
 		public int getTimeout() { return timeout; }
 		public void setTimeout(int value) { timeout = value; }
 
-		public virtual object Clone() { return MemberwiseClone(); }
+		public override object Clone() { return MemberwiseClone(); }
 	}
 }

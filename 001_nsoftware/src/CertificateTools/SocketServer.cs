@@ -27,6 +27,9 @@ namespace CertificateTools {
     }
     /// <summary>Starts a registered connection (runs on the connection's own thread).</summary>
     protected internal virtual void ReleaseConnection(Object connection) {
+      OnConnectionAccepted(connection);
+    }
+    protected internal virtual void OnConnectionAccepted(Object connection) {
       TcpClientControl c = (TcpClientControl)connection;
       lock (c.GetLock()) c.ConnectInternal(true, false);
     }
@@ -63,7 +66,7 @@ namespace CertificateTools {
       return (TcpClientControl)connection;
     }
 
-    public void CloseConnection(String connectionId) {
+    public virtual void CloseConnection(Object connectionId) {
       TcpClientControl connection = GetConnection(connectionId);
       lock (connection.GetLock()) connection.ConnectInternal(false, false);
     }
@@ -83,6 +86,18 @@ namespace CertificateTools {
     /// <summary>One round of waiting that also delivers queued events on the active thread.</summary>
     public void Poll() { WaitFor(20); }
     public void StopListening() { SetListening(false); }
+
+    // ---- hooks the WebSocket server (WebSocketClient2) overrides ----
+    private string productName = "";
+    public virtual void Initialize(string value) { productName = value; }
+    public string GetProductName() { return productName; }
+    public virtual void SetConnectionOption(Object connectionId, String value) { }
+    public virtual void SetConnectionString(Object connectionId, String value) { }
+    protected internal override string ApplyOption(PropertyRequest request) { return ConfigureProperty(request); }
+    protected internal virtual String ConfigureProperty(PropertyRequest request) { return base.ApplyOption(request); }
+    protected internal virtual void OnConnectionRequest(string address, int port, bool[] accept) { }
+    public virtual void OnReadyToSend(string connectionId) { }
+    protected internal virtual void OnError(string connectionId, int errorCode, string description) { }
 
     // ---- events of the connections, by id ----
     public void _Y7C(string connectionId, int code, string description) {

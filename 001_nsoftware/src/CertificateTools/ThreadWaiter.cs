@@ -14,6 +14,7 @@ namespace CertificateTools {
 		public static void Wait(object o, int milliseconds) { lock (o) Monitor.Wait(o, milliseconds); }
 		public static void NotifyAll(object o) { lock (o) Monitor.PulseAll(o); }
 		public static void PulseAll(object o) { NotifyAll(o); }
+		public static void ArrayCopy(Array source, int sourceIndex, Array target, int targetIndex, int length) { Array.Copy(source, sourceIndex, target, targetIndex, length); }
 		public static void _G0c(object o) { NotifyAll(o); }
 		public static void Pulse(object o) { lock (o) Monitor.Pulse(o); }
 		public static Thread CurrentThread() { return Thread.CurrentThread; }
@@ -22,6 +23,7 @@ namespace CertificateTools {
 		public static void _4me(object o, int milliseconds) { Wait(o, milliseconds); }
 		public static void WaitForIdle(object o, int milliseconds) { Wait(o, milliseconds); }
 		public static void Sleep(object o, int milliseconds) { Wait(o, milliseconds); }
+		public static void Pause(object o, int milliseconds) { Wait(o, milliseconds); }
 		public static string GetHostName() { return System.Net.Dns.GetHostName(); }
 
 		public static void Put(IDictionary d, object key, object value) {
@@ -49,6 +51,8 @@ namespace CertificateTools {
 
 		public static bool FileExists(string path) { return File.Exists(path); }
 		public static TextReader CreateReader(ByteStream stream, Encoding encoding) { return new StreamReader(ByteStream.ToStream(stream), encoding, false); }
+		// The HTML mailer's reader of its source in a charset (UTF-8 while none is set).
+		public static TextReader _0ec(ByteStream stream, string charset) { return CreateReader(stream, string.IsNullOrEmpty(charset) ? new UTF8Encoding(false) : Encoding.GetEncoding(charset)); }
 
 		public static string GetRemoteAddress(Socket socket) { return ((IPEndPoint)socket.RemoteEndPoint).Address.ToString(); }
 		public static int GetRemotePort(Socket socket) { return ((IPEndPoint)socket.RemoteEndPoint).Port; }

@@ -1,7 +1,7 @@
 using System;
 
 namespace CertificateTools {
-	class WebSocketClient2 : SocketServer {
+	partial class WebSocketClient2 : SocketServer {
 		private bool _bufferMessage;
 		private IWebSocketEvents _events;
 		private int _disconnectStatusCode = -1;
@@ -15,14 +15,14 @@ namespace CertificateTools {
 			if (owner is IWebSocketEvents) {
 				_events = (IWebSocketEvents) owner;
 			}
-			SetTimeout(60);
+			SetRetryCount(60);
 			SetSslEnabled(false);
 			this.ResetLogLevel();
 		}
 	
 		public override void Initialize(string value) {
 			base.Initialize(value);
-			SetSslEnabled(StringUtil.Matches(GetProductName(), "GardeLia"));
+			SetSslEnabled(StringUtil.EqualsIgnoreCase(GetProductName(), "GardeLia"));
 		}
 	
 		public void LogInfo(String connectionId, String message) {
@@ -105,8 +105,8 @@ namespace CertificateTools {
 		}
 	
 		protected internal override TcpClientControl CreateConnection(System.Net.Sockets.Socket socket, String connectionId) {
-			NativeWSConnection connection = new NativeWSConnection(this, socket, this.ConnectionSettings, connectionId);
-			connection.SetProxyProvider(this.ProxyProvider);
+			NativeWSConnection connection = new NativeWSConnection(this, socket, SyncRoot, connectionId);
+			connection.SetProxyProvider(GetProxyProvider());
 			return connection;
 		}
 	
@@ -154,7 +154,7 @@ namespace CertificateTools {
 				SetLogLevel(request.GetIntValue());
 			}
 			else if (request.IsNamed("MessageLength")) {
-				String connectionId = request.GetIndex();
+				String connectionId = request._INB();
 				NativeWSConnection connection = GetWSConnection(connectionId ?? "");
 				if (connection != null) {
 					if (request.IsGet()) {
@@ -164,7 +164,7 @@ namespace CertificateTools {
 				}
 			}
 			else if (request.IsNamed("MaxLineLength")) {
-				String lineConnectionId = request.GetIndex();
+				String lineConnectionId = request._INB();
 				NativeWSConnection lineConnection = GetWSConnection(lineConnectionId ?? "");
 				if (lineConnection != null) {
 					if (request.IsGet()) {
