@@ -14,5 +14,17 @@ namespace SBASN1
 		{
 			return new byte[] { SB_ASN1_NULL, 0 };
 		}
+
+		/// <summary>A SEQUENCE whose content is the given DER elements, in order.</summary>
+		public static byte[] WriteArraySequence(byte[][] Elements)
+		{
+			SBASN1Tree.TElASN1SimpleTag Tag = SBASN1Tree.TElASN1SimpleTag.CreateInstance();
+			Tag.TagId = SB_ASN1_SEQUENCE;
+			System.IO.MemoryStream Content = new System.IO.MemoryStream();
+			foreach (byte[] E in Elements)
+				Content.Write(E, 0, E.Length);
+			Tag.Content = Content.ToArray();
+			return Tag.Encode();
+		}
 	}
 }

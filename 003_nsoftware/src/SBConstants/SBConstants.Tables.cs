@@ -433,6 +433,10 @@ namespace SBConstants
 		public static readonly byte[] SB_CERT_OID_PRIVATE_KEY_USAGE_PERIOD = new byte[] { 0x55, 0x1d, 0x10 }; // 2.5.29.16
 		public static readonly byte[] SB_OID_EXT_AUTHORITYKEYIDENTIFIER = new byte[] { 0x55, 0x1d, 0x23 }; // 2.5.29.35
 		public static readonly byte[] SB_CERT_OID_SUBJECT_DIRECTORY_ATTRIBUTES = new byte[] { 0x55, 0x1d, 0x09 }; // 2.5.29.9
+		public static readonly byte[] SB_CERT_OID_SUBJECT_KEY_IDENTIFIER = new byte[] { 0x55, 0x1d, 0x0e }; // 2.5.29.14
+		public static readonly byte[] SB_CERT_OID_CRL_DISTRIBUTION_POINTS = new byte[] { 0x55, 0x1d, 0x1f }; // 2.5.29.31
+		public static readonly byte[] SB_CERT_OID_FRESHEST_CRL = new byte[] { 0x55, 0x1d, 0x2e }; // 2.5.29.46
+		public static readonly byte[] SB_CERT_OID_NETSCAPE_CERT_TYPE = new byte[] { 0x60, 0x86, 0x48, 0x01, 0x86, 0xf8, 0x42, 0x01, 0x01 }; // 2.16.840.1.113730.1.1
 		public static readonly byte[] SB_CERT_OID_OCSP_NO_CHECK = new byte[] { 0x2b, 0x06, 0x01, 0x05, 0x05, 0x07, 0x30, 0x01, 0x05 }; // 1.3.6.1.5.5.7.48.1.5
 
 		// No registered public value for these identifiers is known here (composite MGF1-with-hash, HMAC-BLAKE2, UMAC,

@@ -89,6 +89,11 @@ namespace SBStrUtils
 		{
 			return System.Text.Encoding.UTF8.GetBytes(S ?? "");
 		}
+
+		public static string UTF8ToStr(byte[] Buf)
+		{
+			return Buf == null ? "" : System.Text.Encoding.UTF8.GetString(Buf);
+		}
 	
 		/// <summary>The dotted text of an OID given as DER content octets.</summary>
 		public static string OIDToStr(byte[] OID)

@@ -72,6 +72,17 @@ namespace SBUtils
 			System.Array.Resize(ref A, Length);
 		}
 
+		/// <summary>The object is assigned (freed objects are set to null by FreeAndNil).</summary>
+		public static bool IsAlive(object Obj)
+		{
+			return Obj != null;
+		}
+
+		public static void SetLength(ref byte[][] A, int Length)
+		{
+			System.Array.Resize(ref A, Length);
+		}
+
 		/// <summary>The bytes as a string of the same length (one character per byte).</summary>
 		public static string StringOfBytes(byte[] Src)
 		{

@@ -3,19 +3,10 @@ using System.Runtime.CompilerServices;
 using SBUtils;
 using SBConstants;
 using SBTypes;
-using SBBinaryReader;
-using SBBinaryWriter;
 using SBASN1;
 using SBBufferUtils;
-using SBDateTime;
-using SBMIMETypes;
-using SBStringUtils;
 using SBLists;
-using SBHashTable;
-using SBRandom;
 using SBX509Ext;
-using SBCustomCertStorage;
-using SBX509;
 
 namespace SBX509Ext
 {

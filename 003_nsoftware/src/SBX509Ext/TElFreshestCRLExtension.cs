@@ -4,25 +4,10 @@ using SBASN1Tree;
 using SBConstants;
 using SBCRL;
 using SBStrUtils;
-using SBFTPTypes;
-using SBWinCrypt;
-using SBMD;
 using SBRDN;
-using SBPKCS10;
 using SBPKCS7Utils;
 using SBUtils;
-using SBX509;
-using SBX520;
-using SBAuthorityInfoAccess;
-using SBGeneralNames;
-using SBKeyUsage;
-using SBSettings;
-using SBLDAPUtils;
-using SBLDAPChecker;
-using SBHTTPChecker;
-using SBHTTPSChecker;
 using SBX509Ext;
-using SBCustomCertStorage;
 using SBBaseClasses;
 namespace SBX509Ext
 {
