@@ -9,6 +9,14 @@ namespace Asn1Support {
 		private readonly string path;
 
 		public ExpiryInfo(string path) { this.path = path; }
+		// The mailers' names (MimeMailer, MimeMailer2): a path joined to a directory, the full path, the parent
+		// directory, a temp file (in the given directory, or the system one when it is empty).
+		public ExpiryInfo(string directory, string name) { this.path = Path.Combine(directory, name); }
+		public string GetFullPath() { return Path.GetFullPath(path); }
+		public string _Ywg() { return GetFullPath(); }
+		public string _lYe() { return Path.GetDirectoryName(Path.GetFullPath(path)); }
+		public static ExpiryInfo CreateTemp(string prefix, string suffix) { return CreateTempFile(prefix, suffix); }
+		public static ExpiryInfo _Qbc(string directory) { return string.IsNullOrEmpty(directory) ? CreateTempFile("ipw", "tmp") : CreateUnique(directory); }
 
 		public string GetPath() { return path; }
 		public string _3lf() { return path; }

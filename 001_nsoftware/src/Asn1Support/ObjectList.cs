@@ -21,6 +21,7 @@ namespace Asn1Support {
 		public object _yyC(int index) { return this[index]; }
 		public void _GgE(int index) { RemoveAt(index); }
 		public void SetAt(object item, int index) { this[index] = item; }
+		public void SetElementAt(object item, int index) { this[index] = item; }
 		public void SetItem(object item, int index) { this[index] = item; }
 		public void _jNC(object item, int index) { this[index] = item; }
 		public void _LdE(object item, int index) { Insert(index, item); }

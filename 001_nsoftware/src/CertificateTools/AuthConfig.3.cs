@@ -6,6 +6,9 @@ namespace CertificateTools {
     private string productName, buildNumber;
     public void SetProductName(string value) { productName = value; }
     public void SetBuildNumber(string value) { buildNumber = value; }
+    // The part limit the mailers (MimeMailer, MimeMailer2) hand to the MIME engines they create (MaxParts).
+    protected internal int mimeOptions = 100;
+    protected internal int _GVF() { return mimeOptions; }
     public int GetAuthMechanism() { return authMechanism; }
     public FirewallSettings GetFirewall() { return GetFirewallSettings(); }
     public void SetFirewall(FirewallSettings value) { SetFirewallSettings(value); }
@@ -43,5 +46,6 @@ namespace CertificateTools {
     // An event handler's exception: kept as the pending error the running call throws.
     public void SetEventError(NativeException e) { SetPendingException(e); }
     public void FireError(NativeException e) { SetPendingException(e); }
+    public void SetPendingError(NativeException e) { SetPendingException(e); }
   }
 }

@@ -17,6 +17,7 @@ namespace CertificateTools {
 		public byte[] GetBuffer() { return data; }
 		public byte[] CopyFrom(int offset) { return Slice(offset, length); }
 		public int IndexOf(byte[] pattern, int from) { return IndexOfInRange(pattern, from, length); }
+		public int IndexOf(byte[] pattern) { return IndexOf(pattern, 0); }
 		public int IndexOfInRange(byte[] pattern, int from, int limit) {
 			for (int i = from; i + pattern.Length <= limit; i++) {
 				int j = 0;

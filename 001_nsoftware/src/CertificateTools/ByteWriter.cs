@@ -1,39 +1,42 @@
 using System;
-using System.IO;
 
 namespace CertificateTools
 {
     /// <summary>
-    /// Builds a native (little-endian) structure byte by byte, as the platform TLS channel does for
-    /// the SEC_APPLICATION_PROTOCOLS buffer.
+    /// The little-endian FrameBuffer: builds a native structure (the platform TLS channel's
+    /// SEC_APPLICATION_PROTOCOLS buffer) and reads little-endian capture files (pcap records, pcapng blocks).
     /// </summary>
-    internal class ByteWriter
+    internal class ByteWriter : FrameBuffer
     {
-        private readonly MemoryStream buffer = new MemoryStream();
+        public ByteWriter() { }
+        public ByteWriter(byte[] bytes) : base(bytes) { }
 
-        public void WriteByte(byte value)
+        private static byte[] LittleEndian(long value, int size)
         {
-            buffer.WriteByte(value);
+            byte[] b = new byte[size];
+            for (int i = 0; i < size; i++) { b[i] = (byte)value; value >>= 8; }
+            return b;
         }
 
-        public void WriteBytes(byte[] data)
+        protected override void WriteNumber(long value, int size)
         {
-            buffer.Write(data, 0, data.Length);
+            Write(LittleEndian(value, size));
         }
 
-        public void WriteInt32(int value)
+        protected override void SetNumber(int offset, long value, int size)
         {
-            WriteBytes(BitConverter.GetBytes(value));
+            int saved = GetPosition();
+            _Wnj(offset);
+            Write(LittleEndian(value, size));
+            _Wnj(saved);
         }
 
-        public void WriteUInt16(int value)
+        public override long ReadNumber(int size)
         {
-            WriteBytes(BitConverter.GetBytes((ushort)value));
-        }
-
-        public byte[] ToArray()
-        {
-            return buffer.ToArray();
+            byte[] b = ReadBytes(size);
+            long v = 0;
+            for (int i = size - 1; i >= 0; i--) v = (v << 8) | b[i];
+            return v;
         }
     }
 }

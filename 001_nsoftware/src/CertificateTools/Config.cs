@@ -367,6 +367,12 @@ namespace CertificateTools
             return payloadData;
         }
 
+        // The charset of the text view of the data (HTMLImage.Data); empty: the default charset.
+        public string GetEncoding()
+        {
+            return "";
+        }
+
         public void SetData(byte[] data)
         {
             if (StringUtil.NeedsConversion(data)) { data = StringUtil.ConvertBytes(8, data); }

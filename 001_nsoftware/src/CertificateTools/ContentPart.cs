@@ -132,9 +132,43 @@ namespace CertificateTools {
       SetSourceName(value);
     }
 
+    // A part read from a file with no content type (an attachment or an embedded image) is sent as the
+    // async twin MimePart sends it: named after the file's leaf name, an attachment unless a disposition is
+    // set, with the type (and encoding) its extension gives, else application/octet-stream in base64.
+    // Form-data parts keep theirs.
+    private static readonly string[] FileTypes = { "bmp image/bmp 1", "css text/css 1", "gif image/gif 1", "htm text/html 1",
+      "html text/html 1", "jpg image/jpeg 2", "jpeg image/jpeg 2", "pdf application/pdf 2", "png image/png 2", "tif image/tiff 2",
+      "tiff image/tiff 2", "txt text/plain 1", "xml text/xml 1", "zip application/x-compressed 2" };
+    internal void ApplyFileDefaults() {
+      if (contentType.Length > 0 || sourceName.Length == 0 || data != null || stream != null || StringUtil.EqualsIgnoreCase(disposition, "form-data")) {
+        return;
+      }
+      string leaf = System.IO.Path.GetFileName(sourceName);
+      if (partName.Length == 0) partName = leaf;
+      if (contentName.Length == 0) contentName = leaf;
+      if (disposition.Length == 0) disposition = "attachment";
+      string ext = System.IO.Path.GetExtension(leaf).TrimStart('.').ToLowerInvariant();
+      SetName("application/octet-stream");
+      SetEncoding(2);
+      foreach (string entry in FileTypes) {
+        string[] f = entry.Split(' ');
+        if (f[0] == ext) {
+          SetName(f[1]);
+          SetEncoding(int.Parse(f[2]));
+        }
+      }
+    }
+
     public string GetSourceName() {
       return sourceName;
     }
+    // The HTML mailer's names of the display name, source name, media type and encoding (MimeMailer's plain names).
+    public void _uYg(string value) { SetDisplayName(value); }
+    public string _LuB() { return GetSourceName(); }
+    public string _h9A() { return GetMediaType(); }
+    public void _FGc(string value) { SetMediaType(value); }
+    public int _6dI() { return GetEncoding(); }
+    public void _V2g(int value) { SetEncoding(value); }
 
     public void SetEncoding(int value) {
       encoding = value;

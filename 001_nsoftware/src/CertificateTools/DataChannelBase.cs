@@ -14,6 +14,7 @@ namespace CertificateTools {
 		public const int SocketErrorCode = 190;
 		public const int TimeoutErrorCode = 201;
 		public const int TimeoutScale = 1000; // Timeout is in seconds
+		protected const int _aUi = FileOpenErrorCode; // a capture file that cannot be read
 
 		protected Socket socket;
 		protected bool isIPv6;
@@ -380,6 +381,14 @@ namespace CertificateTools {
 		public void Activate() { SetActive(true); }
 		public void Deactivate() { SetActive(false); }
 		public bool GetAcceptData() { return acceptData; }
+		public bool IsAcceptingData() { return acceptData; }
+		// The receive buffer size (IPMonitor's capture socket): applied to an open socket above 2048 bytes.
+		private int inBufferSize;
+		public int _1Ui() { return inBufferSize; }
+		public void _Q8b(int size) {
+			if (socket != null && size > 2048) socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, size);
+			inBufferSize = size;
+		}
 		public void PauseData() { acceptData = false; }
 		public void ProcessData() { acceptData = true; }
 		public void ResolveRemoteHost() { ResolveRemoteAddress(remoteHost); }

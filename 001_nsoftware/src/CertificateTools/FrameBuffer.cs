@@ -38,6 +38,19 @@ namespace CertificateTools {
 		public byte[] ReadRemaining() { return ReadBytes(GetRemaining()); }
 		public int PeekByte(int index) { return data[index]; }
 		public void _ESj() { Clear(); }
+		// The capture readers' names: append at the end (the read position stays), load and rewind, seek, the bytes at
+		// an offset, the content, and dropping a range (what is left starts at 0).
+		public void _i1D(byte[] bytes, int offset, int count) { int p = position; position = length; WriteRange(bytes, offset, count); position = p; }
+		public void _i0E(byte[] bytes) { Load(bytes); }
+		public void _1ZI() { Rewind(); }
+		public void _Wnj(int offset) { position = offset; }
+		public byte[] _WNG(int offset, int count) { return GetRange(offset, count); }
+		public byte[] _08i() { return ToArray(); }
+		public void _6ee(int start, int end) {
+			Array.Copy(data, end, data, start, length - end);
+			length -= end - start;
+			position = 0;
+		}
 		// Puts the bytes in place of the content, to be read from the start.
 		public void _Yah(byte[] bytes, int offset, int count) {
 			Clear();
@@ -77,7 +90,7 @@ namespace CertificateTools {
 		public void AppendRaw(byte[] bytes, int offset, int count) { WriteRange(bytes, offset, count); }
 		public void WriteZeros(int count) { Write(new byte[count]); }
 		public void WriteRandom(int count) { byte[] r = new byte[count]; using (RandomNumberGenerator g = RandomNumberGenerator.Create()) g.GetBytes(r); Write(r); }
-		private void WriteNumber(long value, int size) {
+		protected virtual void WriteNumber(long value, int size) {
 			byte[] b = new byte[size];
 			for (int i = size - 1; i >= 0; i--) { b[i] = (byte)value; value >>= 8; }
 			Write(b);
@@ -116,7 +129,7 @@ namespace CertificateTools {
 		}
 		public void WriteNullTerminated(string text) { Write(Encoding.ASCII.GetBytes(text)); WriteByte(0); }
 		// Patches a number already written at an absolute offset.
-		private void SetNumber(int offset, long value, int size) {
+		protected virtual void SetNumber(int offset, long value, int size) {
 			for (int i = size - 1; i >= 0; i--) { data[offset + i] = (byte)value; value >>= 8; }
 		}
 		public void SetUInt16(int offset, int value) { SetNumber(offset, value, 2); }
@@ -135,7 +148,7 @@ namespace CertificateTools {
 			return r;
 		}
 		public byte[] _WE(int count) { return ReadBytes(count); }
-		public long ReadNumber(int size) {
+		public virtual long ReadNumber(int size) {
 			Need(size);
 			long v = 0;
 			for (int i = 0; i < size; i++) v = (v << 8) | data[position++];

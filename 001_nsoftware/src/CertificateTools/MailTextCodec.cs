@@ -38,6 +38,7 @@ namespace CertificateTools {
       }
     }
     public byte[] Encode(string text) { return GetEncoding().GetBytes(text ?? ""); }
+    public byte[] GetBytes(string text) { return Encode(text); }
     public byte[] _LSE(string text) { return Encode(text); }
     public string Decode(byte[] data) { return data == null ? "" : GetEncoding().GetString(data); }
     public string _EgB(byte[] data) { return Decode(data); }

@@ -25,7 +25,7 @@ namespace CertificateTools {
     private string contentType = "";
     private string contentTypeAttr = "";
     private string outputFile = "";
-    private bool includeHeaders = true;
+    private bool includeHeaders = false;
     private bool dontFoldHeaders;
     private int messageLimit = -1;
     private int maxParts;
@@ -79,6 +79,15 @@ namespace CertificateTools {
     public bool GetDontFoldHeaders() { return dontFoldHeaders; }
     public void SetDontFoldHeaders(bool value) { dontFoldHeaders = value; }
     public void SetOutputFile(byte[] fileName) { outputFile = StringUtil.BytesToString(fileName); }
+    // The mailers' calls (as their async twin MessageComposer names them: SetMaxParts, RemovePart): the part
+    // limit, and dropping the parts from an index on (the attachments of the previous message).
+    public void SetOptions(int value) { maxParts = value; }
+    public void _x6F(int value) { SetOptions(value); }
+    public void SetMode(int index) {
+      while (parts.Count > index) {
+        parts.RemoveAt(parts.Count - 1);
+      }
+    }
 
     public string _sjA(string text) { return Config(text); }
 
@@ -301,6 +310,7 @@ namespace CertificateTools {
       }
       for (int i = 0; i < parts.Count; i++) {
         ContentPart part = parts[i] as ContentPart ?? new ContentPart();
+        part.ApplyFileDefaults();
         Write(output, "--" + boundary + "\r\n" + part.BuildHeaders(!dontFoldHeaders) + "\r\n");
         byte[] body = EncodeBody(part.GetBody(), part.GetEncoding());
         output.Write(body, 0, body.Length);

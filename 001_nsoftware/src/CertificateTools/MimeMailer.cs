@@ -158,7 +158,7 @@ internal class MimeMailer : SmtpMailer {
       if (useTempFile) {
         tempFile = Asn1Support.ExpiryInfo.CreateTemp("ipw", "tmp");
         mimeEngine.SetOutputFile(StringUtil.ToFileSpec(tempFile.GetFullPath()));
-        mimeEngine.SetContentType(3);
+        mimeEngine.DoAction(3);
         mimeHeaders = mimeEngine.GetHeaders();
         // The SMTP text holds only a preamble; the MIME body is sent from the temporary file.
         base.SetMessageText("\r\nThis is a message encoded in MIME format.\r\n\r\n");

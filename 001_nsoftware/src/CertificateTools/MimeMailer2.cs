@@ -228,12 +228,12 @@ namespace CertificateTools
                 // One part for the body plus one per image, attachment and linked file. For
                 // example, 2 images and 1 attachment give 4.
                 int partCount = 1 + images.Count + attachments.Count + linkedFiles.Count;
-                if (partCount == 1 && htmlText.Length == 0)
+                if (partCount == 1 && htmlText.Length() == 0)
                 {
                     base.SetMessageText(plainText.ToText());
                     SetOtherHeadersRaw(GetOtherHeaders());
                 }
-                else if (skipEmptyPlaintextPart && partCount == 1 && htmlText.Length > 0 && plainText.Length == 0)
+                else if (skipEmptyPlaintextPart && partCount == 1 && htmlText.Length() > 0 && plainText.Length() == 0)
                 {
                     base.SetMessageText(htmlText.ToText());
                     SetOtherHeadersRaw(GetOtherHeaders());
@@ -247,7 +247,7 @@ namespace CertificateTools
                         message._cJc().Add(new ContentPart());
                     }
                     //add content (text and html) to first part of mime structure
-                    if (htmlText.Length > 0)
+                    if (htmlText.Length() > 0)
                     {
                         alternative = new MimeEngine(null, _lxD);
                         alternative._cJc().Add((new ContentPart()));
@@ -272,7 +272,7 @@ namespace CertificateTools
                         if (partCount > 1)
                         {
                             //add mulitpart/alternative as mime part
-                            if (skipEmptyPlaintextPart && plainText.Length == 0 && htmlText.Length > 0)
+                            if (skipEmptyPlaintextPart && plainText.Length() == 0 && htmlText.Length() > 0)
                             {
                                 //even SkipEmptyPlaintextPart = true, we still add text charset
                                 if (TextEncoder._4WE().Length != 0)
@@ -1230,9 +1230,9 @@ namespace CertificateTools
             // new chunk continue an existing space run instead of starting a second one.
             bool lastWasSpace = false;
             string chars;
-            if (plainText.Length > 0)
+            if (plainText.Length() > 0)
             {
-                char last = StringUtil._X7H(plainText, plainText.Length - 1);
+                char last = StringUtil._X7H(plainText, plainText.Length() - 1);
                 if (last == ' ' || last == '\n')
                 {
                     lastWasSpace = true;
@@ -1325,9 +1325,9 @@ namespace CertificateTools
         /// </summary>
         public void ChangeDirectory(string text)
         {
-            if (plainText.Length > 0)
+            if (plainText.Length() > 0)
             {
-                char last = StringUtil._X7H(plainText, plainText.Length - 1);
+                char last = StringUtil._X7H(plainText, plainText.Length() - 1);
                 if (last != ' ' && last != '\n')
                 {
                     plainText.AppendChar(' ');

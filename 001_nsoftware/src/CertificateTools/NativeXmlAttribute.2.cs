@@ -8,6 +8,8 @@ namespace CertificateTools {
 		public string getNamespace() { return GetNamespaceUri(); }
 		public string getPrefix() { return GetPrefix(); }
 		public string getValue() { return GetValue(); }
+		public string _ASB() { return GetName(); }
+		public string _O6A() { return GetValue(); }
 		public string Value { get { return GetValue(); } set { SetValue(value); } }
 
 		public object Clone() { return new NativeXmlAttribute(name, namespaceUri, prefix, value); }

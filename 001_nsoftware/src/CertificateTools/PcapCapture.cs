@@ -107,8 +107,8 @@ internal partial class PcapCapture {
 
 	private void OnPacket(IntPtr user, IntPtr headerPtr, IntPtr dataPtr) {
 		ReadBuffer header = (ReadBuffer) Marshal.PtrToStructure(headerPtr, typeof(ReadBuffer));
-		// _30A is scaled by 1,000,000 and _EaB is added, so values of 2 and 500 give 2000500.
-		long timeStamp = header.Range._30A * 1000000 + header.Range._EaB;
+		// Start (seconds) is scaled by 1,000,000 and End (microseconds) is added, so 2 and 500 give 2000500.
+		long timeStamp = header.Range.Start * 1000000 + header.Range.End;
 		// dataPtr is only valid during the callback, so header.Offset bytes are copied into a
 		// fresh array the handler may keep.
 		byte[] data = new byte[header.Offset];

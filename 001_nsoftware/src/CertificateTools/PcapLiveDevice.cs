@@ -171,7 +171,7 @@ namespace CertificateTools {
     }
 
     public void EnumerateAddresses() {
-      ArrayList addresses = InterfaceRegistry._rPG(_T9F);
+      ArrayList addresses = TlsHandshake.AddressListHelper.GetLocalAddresses(_T9F);
       for (int i = 0; i < addresses.Count; i++) {
         FireIPAddress(addresses[i].ToString());
       }
@@ -291,7 +291,7 @@ namespace CertificateTools {
         RaiseError(ErrInvalidIpPacket, "Invalid IP packet: " + error + ".");
         return;
       }
-      packetBuffer = StringUtil._cQj(frame, offset + 14, length);
+      packetBuffer = StringUtil._cQj(frame, offset + 14, length - 14);
       FireIPPacket(timestamp);
       packetBuffer =  ByteConstants._yQc;
     }
@@ -512,7 +512,7 @@ namespace CertificateTools {
                     state._ayF._6ee(0, offset);
                     return;
                   }
-                  ProcessFrame(state._ayF._08i(), offset, spbCaptured, 0L);
+                  ProcessFrame(state._ayF._08i(), offset + 4, spbCaptured, 0L);
                   offset += 4 + spbLength;
                   remaining -= 4 + spbLength;
                   state._60b = 0;
@@ -695,7 +695,7 @@ namespace CertificateTools {
       return true;
     }
 
-    protected override void OpenSocket() {
+    protected override void ApplyOptions() {
       SetReceiveAllMode(receiveAllMode);
       _iKh.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
       try {

@@ -33,6 +33,8 @@ namespace CertificateTools {
 
 		public bool Is(string n) { return string.Equals(name, n, StringComparison.OrdinalIgnoreCase); }
 		public bool IsName(string n) { return Is(n); }
+		public bool IsProperty(string n) { return Is(n); }
+		public bool NameIs(string n) { return Is(n); }
 		public bool IsNamed(string n) { return Is(n); }
 		public bool Matches(string n) { return Is(n); }
 		public bool NameEquals(string n) { return Is(n); }

@@ -1,6 +1,6 @@
 using System;
 namespace CertificateTools{
-internal class SmppClient : TcpClientControl{
+internal partial class SmppClient : TcpClientControl{
 	public static int[] gsmCharTable= new int[]{
 		64,163,36,165,232,233,249,236,242,199,10,216,248,13,197,229,
 		916,95,934,915,923,937,928,936,931,920,926,27,198,230,223,201,

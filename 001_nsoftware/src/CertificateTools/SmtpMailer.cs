@@ -1075,11 +1075,11 @@ namespace CertificateTools {
 		}
 
 		public string GetLocalName() {
-			return GetLocalHost();
+			return GetRemoteHost();
 		}
 
 		public void LoadFromFile(string fileName) {
-			SetUploadFile(fileName);
+			SetRemoteHost(fileName);
 		}
 
 		public int GetServerPort() {

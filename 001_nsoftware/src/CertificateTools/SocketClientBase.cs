@@ -219,6 +219,9 @@ namespace CertificateTools {
 				} else if (maxLineLength > 0 && all.Length >= maxLineLength) {
 					pendingLine.Remove(0, maxLineLength);
 					Deliver(StringUtil.SubArray(all, 0, maxLineLength), terminator.Length == 0);
+				} else if (terminator.Length == 0 && all.Length > 0) {
+					pendingLine.Clear();
+					Deliver(all, false);
 				} else {
 					break;
 				}

@@ -40,6 +40,20 @@ namespace CertificateTools {
 		// The mailers' names: a file name as the bytes MimeEngine.SetOutputFile takes back, and a char of a string.
 		public static byte[] ToFileSpec(string path) { return GetBytes(path); }
 		public static char _X7H(TextBuffer s, int index) { return s.ToText()[index]; }
+		// SmppClient's names: big-endian integers of a given length in a buffer, hex of a range, text in a charset.
+		public static void PutInt(int value, byte[] b, int offset, int length) {
+			for (int i = length - 1; i >= 0; i--) { b[offset + i] = (byte)value; value >>= 8; }
+		}
+		public static int GetInt(byte[] b, int offset, int length) { return ReadInt(b, offset, length); }
+		public static byte[] Clone(byte[] b) { return CopyBytes(b); }
+		public static byte[] Encode(int format, byte[] data) { return Transform(format, data); }
+		public static byte[] EncodeRange(int format, byte[] data, int offset, int length) { return Transform(format, CopyRange(data, offset, length)); }
+		public static string DecodeText(int format, string text) { return BytesToString(Decode(format, GetBytes(text))); }
+		public static byte[] GetBytes(string text, string charset) { return _2dF(text, charset); }
+		public static byte[] ToLatin1Bytes(string text) { return GetBytes(text); }
+		public static string DecodeLatin1(byte[] b, int offset, int length) { return BytesToString(b, offset, length); }
+		public static string DecodeBytes(byte[] b, int offset, int length, string charset) { return _C7d(CopyRange(b, offset, length), charset); }
+		public static string ToEncodedString(byte[] b, string charset) { return _C7d(b, charset); }
 		public static byte[] ToAsciiBytes(string s) { return GetBytes(s); }
 		public static byte[] EncodeAscii(string s) { return GetBytes(s); }
 		public static byte[] ToRawBytes(string s) { return GetBytes(s); }
@@ -245,6 +259,7 @@ namespace CertificateTools {
 		public static long ReadUIntLE(byte[] b, int offset, int length) { return ReadLittleEndian(b, offset, length); }
 		public static int ReadInt(byte[] b, int offset, int length) { return (int)ReadBigEndian(b, offset, length); }
 		public static int _UeD(byte[] b, int offset) { return ReadInt(b, offset, 4); }
+		public static long _MbH(byte[] b, int offset, int length) { return ReadBigEndian(b, offset, length); }
 		// Kind 8 keeps the hex digits of the text, e.g. a MAC "00:1A-2b" → "001A2b"; kind 3 URL-decodes it (an HTML mailer link).
 		public static string _hrb(int kind, string s) {
 			if (kind == 3) return UrlDecode(s ?? "");

@@ -8,7 +8,7 @@ namespace CertificateTools {
 	// Asn1Support.TextBuffer (which some of the same callers use through it: AppendString, ToText,
 	// SetLength) with the forms the engines call: appends (plain, URL-encoded, hex, printf-style), text
 	// access, a consumed prefix (Skip, RemoveFirst, Slice) and number parsing. Bytes are one per char.
-	internal class TextBuffer : Asn1Support.TextBuffer {
+	internal partial class TextBuffer : Asn1Support.TextBuffer {
 		public TextBuffer() { }
 		public int Size() { return base.Length; }
 		public byte[] Peek() { return GetBytes(); }
@@ -31,6 +31,16 @@ namespace CertificateTools {
 			return this;
 		}
 		public TextBuffer AppendHex(byte[] data) { return Append(StringUtil.ToHex(data)); }
+		// 16 bytes a line: the offset, the bytes in hex, then the printable ones (others as '.').
+		public TextBuffer AppendHexDump(byte[] data) {
+			for (int i = 0; i < data.Length; i += 16) {
+				int n = Math.Min(16, data.Length - i);
+				Append(i.ToString("X4") + "  " + StringUtil.HexEncode(data, i, n).PadRight(32) + "  ");
+				for (int j = i; j < i + n; j++) Append(data[j] >= 32 && data[j] < 127 ? ((char)data[j]).ToString() : ".");
+				Append("\r\n");
+			}
+			return this;
+		}
 		public void _UcG(byte[] data, int offset, int length) { Append(StringUtil.HexEncode(data, offset, length)); }
 		public TextBuffer AppendFormat(string format, object[] args) { return Append(Format(format, args)); }
 		public TextBuffer AppendFormatted(string format, object[] args) { return AppendFormat(format, args); }

@@ -1093,6 +1093,9 @@ namespace CertificateTools {
 
 		public string GetExtraNameChars() { if (extraNameChars != null) return extraNameChars; else return ""; }
 
+		// The HTML mailer's names: a "name=value" setting, and the charset of the input.
+		public string _sjA(string text) { return Config(text); }
+		public void _Hsf(string value) { SetCharset(value); }
 		public void SetExtraNameChars(string chars) {
 			if (chars == null || chars.Length == 0)
 				return;
