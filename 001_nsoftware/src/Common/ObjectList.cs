@@ -5,5 +5,6 @@ namespace Common {
 		public ObjectList() {}
 		public ObjectList(int capacity) : base(capacity) {}
 		public void _Vig(object item, int index) { SetAt(item, index); }
+		public int GetCount() { return Count; }
 	}
 }

@@ -47,7 +47,7 @@ namespace TlsHandshake {
 
         bool TryServerFromRegistry(string keyPath) {
             if (LicenseChecker.IsWindows()) {
-                string servers = DnsHelper.GetDnsServerFromRegistry(keyPath);
+                string servers = CertificateTools.DnsHelper.ReadDnsFromRegistry(keyPath);
                 if (servers.Length > 0) {
                     string[] parts = servers.Split(new char[] {' ', ','});
                     this.SetServer(parts[0]);
@@ -59,7 +59,7 @@ namespace TlsHandshake {
 
         bool TryServerFromSystem() {
             if (LicenseChecker.IsWindows()) {
-                string server = DnsHelper.GetDnsServer();
+                string server = CertificateTools.DnsHelper.GetDnsServer();
                 if (server != null) {
                     this.SetServer(server);
                     return true;

@@ -16,6 +16,7 @@ namespace TlsHandshake {
 		public const int ErrorFileWrite = 306;
 		public const int ErrorSocketOption = 700;
 		public const int ErrorUnknownSetting = 202;
+		public const int ErrorNotSupported = 702;
 
 		public static bool IsWindows() {
 			return Environment.OSVersion.Platform == PlatformID.Win32NT;
@@ -23,6 +24,7 @@ namespace TlsHandshake {
 		public static bool IsMono() {
 			return Type.GetType("Mono.Runtime") != null;
 		}
+		public static bool IsMonoRuntime() { return IsMono(); }
 		// QoS marking goes through the Windows QoS API only.
 		public static bool IsQosSupported() { return IsWindows() && !IsMono(); }
 		// Socket errors are reported by their SocketError value, not the native code.
@@ -32,6 +34,7 @@ namespace TlsHandshake {
 		public static bool IsLicenseSkipped() { return false; }
 		public static bool IsLicenseValidated() { return false; }
 		public static bool IsLicenseCheckSkipped() { return false; }
+		public static bool _oPE() { return false; }
 		// The native clock and the ICMP DLL are Windows calls.
 		public static bool IsNativeClockAvailable() { return IsWindows(); }
 		public static bool _Q0H() { return IsWindows(); }
@@ -42,6 +45,7 @@ namespace TlsHandshake {
 		protected internal object SyncObject = new object();
 		protected internal object syncRoot { get { return SyncObject; } }
 		protected internal object _pMe { get { return SyncObject; } }
+		protected internal object SyncRoot { get { return SyncObject; } }
 		// The code of a failed socket option.
 		protected internal int errorCode = ErrorSocketOption;
 		// The lock the receive loop waits on while data is paused.
@@ -69,6 +73,14 @@ namespace TlsHandshake {
 		public void SetProductName(string value) { productName = value; }
 		public void SetBuildNumber(string value) { buildNumber = value; }
 		public string GetCharset() { return charset; }
+		// MX's names: SetProductName, SetBuildNumber, GetCharset, Get/SetSyncRoot, SetCancellationToken, ConfigAsync.
+		public void _weG(string value) { SetProductName(value); }
+		public void _ONg(string value) { SetBuildNumber(value); }
+		public string _fiE() { return GetCharset(); }
+		public object _ULh() { return GetSyncRoot(); }
+		public void _rQi(object value) { SetSyncRoot(value); }
+		public void _Uub(CancellationToken token) { SetCancellationToken(token); }
+		public Task<string> _YZf(string text) { return ConfigAsync(text); }
 
 		// ---- errors ----
 		internal void SetError(MailException error) { LastError = error; }
@@ -98,6 +110,11 @@ namespace TlsHandshake {
 			lock (SyncObject) { error = pendingError; pendingError = null; }
 			if (error != null) throw error;
 		}
+		// IPInfo's names: the resolver task keeps its error for the waiting caller, who throws it when the wait ends.
+		protected internal void ThrowError(MailException error) { ReportError(error); }
+		protected internal void EndWait() { FinishOperation(); }
+		// An engine that runs inside another one; none is set, so the component's events fire.
+		protected internal object ParentSession;
 		// An exception from a receive callback, raised through the Error event (nothing waits on it).
 		protected internal void _szI(Exception e) {
 			MailException error = e as MailException ?? new MailException(e);
@@ -113,6 +130,15 @@ namespace TlsHandshake {
 		public virtual async Task FireErrorAsync(int code, string message, CancellationToken cancellationToken) {
 		}
 		public virtual async Task RaiseErrorAsync(int code, string message, CancellationToken cancellationToken) {
+		}
+		// Error event hooks under the names the TCP engines (ProxyTunnel and its subclasses) call and override.
+		public virtual Task OpenTunnelAsync(int code, string message, CancellationToken cancellationToken) { return FireErrorAsync(code, message, cancellationToken); }
+		public virtual void OnProxyError(int code, string description) { OnError(code, description); }
+		// The component's SyncRoot: the lock object the engine and its transport share.
+		public virtual void OnStateChanged2(object value) { SetSyncRoot(value); }
+		public object GetLockRoot() { return GetSyncRoot(); }
+		// The receive loop of an engine that has one; ProxyTunnel's reads its transport.
+		protected internal virtual async Task RunAsync() {
 		}
 
 		// ---- GUI, logging ----

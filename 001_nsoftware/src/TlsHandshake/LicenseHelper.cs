@@ -56,6 +56,12 @@ namespace TlsHandshake {
 		public static void ValidateFipsUse(string key) { EnableFipsMode(key); }
 		public static string FindLicenseKey(int product, Type type, ref int status) { return GetRuntimeLicense(product, type, ref status); }
 		public static string RequestLicenseKey(int product, Type type, ref int status) { return GetRuntimeLicense(product, type, ref status); }
+		public static void _wpF(int product, Type type, string key) { CheckRuntimeLicense(product, type, key); }
+		public static string _EWg(int product, Type type, string key, string extra) { return GetLicenseInfo(product, type, key, extra); }
+		public static void _GUh(string key) { CheckFipsLicense(key); }
+		public static string DeriveRuntimeLicense(int product, Type type, ref int status) { return GetRuntimeLicense(product, type, ref status); }
+		public static void ValidateRuntimeLicense(int product, Type type, string key) { CheckRuntimeLicense(product, type, key); }
+		public static string DescribeLicense(int product, Type type, string key, string extra) { return GetLicenseInfo(product, type, key, extra); }
 	}
 
 	// The licence object the providers hand out (the key bytes, or none).
@@ -74,5 +80,6 @@ namespace TlsHandshake {
 	// The node id the components answer for Config("NodeID"): this machine's name.
 	internal static partial class NodeIdProvider {
 		public static string GetNodeId() { return Environment.MachineName; }
+		public static string _5ZC() { return GetNodeId(); }
 	}
 }

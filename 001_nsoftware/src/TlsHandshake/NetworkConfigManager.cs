@@ -364,7 +364,7 @@ internal class NetworkConfigManager : ExpectSession
           }
           // AddEntry writes into this list, so it must exist before GetDnsCacheTable runs.
           collector.cacheEntries = new ArrayList();
-          String result = DnsHelper.GetDnsCacheTable(collector.AddEntry);
+          String result = CertificateTools.DnsHelper.GetDnsCacheTable(collector.AddEntry);
           // Events fire only after the native enumeration has returned, so handlers never run
           // inside the GetDnsCacheTable callback. The tags are collected but not passed to the
           // event.
@@ -381,7 +381,7 @@ internal class NetworkConfigManager : ExpectSession
           if (!LicenseChecker.IsWindows() == true ) {
               throw new MailException(702, "FlushDNSCache is not supported on this operating system.");
           }
-          return  DnsHelper.FlushDnsCache();
+          return  CertificateTools.DnsHelper.FlushDnsCache();
       } catch (Exception error) { throw error; }
    }
     

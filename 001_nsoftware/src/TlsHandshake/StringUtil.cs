@@ -31,6 +31,8 @@ namespace TlsHandshake {
 
 		// ---- strings ----
 		public static bool _Hch(string s) { return string.IsNullOrEmpty(s); }
+		public static bool IsNullOrEmpty(string s) { return string.IsNullOrEmpty(s); }
+		public static string[] Split(string s, string separator, bool removeEmpty, bool trim) { return CertificateTools.StringUtil.Split(s, separator, removeEmpty, trim); }
 		public static string _qkC(string s) { return s == null ? "" : s; }
 		public static bool _f4b(string a, string b) { return EqualsIgnoreCase(a, b); }
 		public static bool EqualsIgnoreCase(string a, string b) { return a == null ? b == null : string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
@@ -66,6 +68,8 @@ namespace TlsHandshake {
 		public static byte[] IntToBytes(int value, int size) { return NumberToBytes(value, size); }
 		public static byte[] LongToBytes(long value, int size) { return NumberToBytes(value, size); }
 		public static int ReadInt(byte[] b, int offset) { return _16c(b, offset, 4); }
+		public static int ReadInt(byte[] b, int offset, int count) { return _16c(b, offset, count); }
+		public static string GetString(byte[] b, int offset, int count) { return Raw.GetString(b, offset, count); }
 		public static void _Nni(int value, byte[] b, int offset) { Array.Copy(NumberToBytes(value, 4), 0, b, offset, 4); }
 		public static byte[] _cQH(byte[] b) { return b == null ? null : (byte[])b.Clone(); }
 		// A random number (packet identifications).

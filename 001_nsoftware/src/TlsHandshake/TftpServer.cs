@@ -771,6 +771,13 @@ namespace TlsHandshake {
             }
         }
 
+        // Disposing the engine deactivates it, so the socket closes and the sender loop ends.
+        public override void Dispose(bool disposing)
+        {
+            if (IsActive()) Common.SyncExtensions.WaitSync(SetActiveAsync(false));
+            base.Dispose(disposing);
+        }
+
 
         async private Task SendOackAsync(SessionRecord session, String remoteHost, int remotePort, Common.ObjectList options)
         {

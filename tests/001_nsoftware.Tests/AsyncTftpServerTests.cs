@@ -1,0 +1,42 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using TlsHandshake;
+using Xunit;
+
+// The asynchronous TFTPServer component's engine, asked by a plain UDP client on 127.0.0.1.
+public class AsyncTftpServerTests {
+	static async Task<byte[]> Request(string root, string file) {
+		using (TftpServer server = new TftpServer(null, null))
+		using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) {
+			server.SetLocalPort(0);
+			server.SetRootDirectory(root);
+			await server.StartAsync2();
+			byte[] rrq = Encoding.ASCII.GetBytes("\0\u0001" + file + "\0octet\0");
+			await client.SendAsync(rrq, rrq.Length, new IPEndPoint(IPAddress.Loopback, server.GetLocalPort()));
+			Task<UdpReceiveResult> reply = client.ReceiveAsync();
+			Assert.Same(reply, await Task.WhenAny(reply, Task.Delay(5000)));
+			UdpReceiveResult got = await reply;
+			// A data block is acknowledged, as a client does, so the transfer ends.
+			if (got.Buffer[1] == 3) await client.SendAsync(new byte[] { 0, 4, got.Buffer[2], got.Buffer[3] }, 4, got.RemoteEndPoint);
+			return got.Buffer;
+		}
+	}
+
+	[Fact]
+	public async Task ReadRequestGetsTheFilesBlock() {
+		string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+		Directory.CreateDirectory(root);
+		File.WriteAllText(Path.Combine(root, "f.txt"), "hi");
+		byte[] data = await Request(root, "f.txt");
+		Assert.Equal(new byte[] { 0, 3, 0, 1, (byte)'h', (byte)'i' }, data);
+	}
+
+	[Fact]
+	public async Task MissingFileIsAnsweredWithAnError() {
+		byte[] error = await Request(Path.GetTempPath(), Path.GetRandomFileName());
+		Assert.Equal(new byte[] { 0, 5 }, new[] { error[0], error[1] });
+	}
+}
