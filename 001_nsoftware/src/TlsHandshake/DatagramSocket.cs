@@ -1114,6 +1114,8 @@ namespace TlsHandshake {
                }
                started = true;
             } catch(System.Exception ex) {
+               // The socket closed by SetActiveAsync(false) meanwhile: the loop ends, as on 995 in OnReceiveCompleted.
+               if(ex is ObjectDisposedException) return;
                MailException error = new MailException(ex);
                SyncExtensions.WaitSync(RaiseErrorAsync(error.GetErrorCode()
                , error.GetErrorMessage()
