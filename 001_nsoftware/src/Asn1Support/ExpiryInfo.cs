@@ -27,6 +27,8 @@ namespace Asn1Support {
 		public bool IsFile() { return File.Exists(path); }
 		public static readonly string Separator = Path.DirectorySeparatorChar.ToString();
 		public bool _vTA() { return Exists(); }
+		// Creates the file empty (an existing one is truncated).
+		public void _vd() { File.Create(path).Close(); }
 		public bool _AdG() { return Delete(); }
 		public long _teI() { return LastModified(); }
 		// The file's size; 0 when it does not exist.

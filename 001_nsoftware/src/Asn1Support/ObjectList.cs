@@ -6,6 +6,7 @@ namespace Asn1Support {
 	internal class ObjectList : ArrayList {
 		public ObjectList() {}
 		public ObjectList(int capacity) : base(capacity) {}
+		public object ElementAt(int index) { return this[index]; }
 
 		public int GetSize() { return Count; }
 		public int Size() { return Count; }

@@ -115,6 +115,7 @@ namespace CertificateTools {
 			return output;
 		}
 		public byte[] _0VC() { return Decode(); }
+		public void _EBb() { Decode(); }
 
 		// The calls the mail clients' SASL steps make: SetMode picks the format, SetWrap(false) keeps the
 		// result on one line, Encode(1) decodes and Encode(2) encodes the input, GetOutput is the result.

@@ -5,7 +5,7 @@ namespace CertificateTools {
 	// Absent growable byte buffer, written from its callers: appends (bytes, ranges, text in the buffer's
 	// encoding), slices and removals by begin/end index, and decoding of the content as text. Static
 	// helpers compare byte ranges.
-	internal class ByteBuffer2 {
+	internal partial class ByteBuffer2 {
 		private byte[] data = new byte[64];
 		private int length;
 		private Encoding encoding = Encoding.GetEncoding(28591);

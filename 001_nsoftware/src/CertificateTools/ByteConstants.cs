@@ -68,6 +68,9 @@ namespace CertificateTools {
 		public static bool IsMono() { return Type.GetType("Mono.Runtime") != null; }
 		public static bool IsFipsEnabled() { return FipsMode; }
 		public static bool IsFipsMode() { return FipsMode; }
+		// FIPS mode as the S3 engine asks it: SHA-256 checksums instead of MD5, AES only.
+		public static bool PreferSha256 { get { return FipsMode; } }
+		public static bool _2Jc { get { return FipsMode; } }
 		public static bool PreferPbes2() { return true; }
 		// Only Windows keeps going when a bind to an explicit local address fails.
 		public static bool IgnoresBindFailure() { return false; }

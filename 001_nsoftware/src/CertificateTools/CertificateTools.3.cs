@@ -279,7 +279,7 @@ internal class RssItem : FeedElement
 		isDirty = true;
 	}
 
-	public override object Clone2()
+	public override object Clone()
   {
 		RssItem copy = new RssItem();
 		for (int i = 0; i < Size(); i++)
@@ -651,9 +651,9 @@ internal class FeedElement : ObjectList
 		isDirty = false;
 	}
 
-	public override object Clone2()
+	public override object Clone()
   {
-		return base.Clone2();
+		return base.Clone();
 	}
 }
 

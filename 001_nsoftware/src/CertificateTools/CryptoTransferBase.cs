@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 
 namespace CertificateTools
 {
-	internal abstract class CryptoTransferBase : HttpClient2
+	internal abstract partial class CryptoTransferBase : HttpClient2
 	{
 		#region Constants 
 
@@ -788,7 +788,7 @@ namespace CertificateTools
 			SetTransferredDataLimit(useLimit ? TransferredDataLimit : 0L);
 		}
 
-		protected internal void ProcessPayload(string algorithm, string fileName, ByteBuffer data, ByteBuffer fallbackData, bool closeStream, bool encodeResult, TextBuffer result)
+		protected internal void ProcessPayload(string algorithm, string fileName, ByteBuffer2 data, ByteBuffer2 fallbackData, bool closeStream, bool encodeResult, TextBuffer result)
 		{
 			byte[] hash;
 			ByteStream fileStream;
@@ -983,8 +983,8 @@ namespace CertificateTools
 
 			byte[] buffer = new byte[CipherBufferSize];
 			int read = 0;
-			ByteBuffer outputBuffer = new ByteBuffer();
-			ByteBuffer pending = new ByteBuffer();
+			ByteBuffer2 outputBuffer = new ByteBuffer2();
+			ByteBuffer2 pending = new ByteBuffer2();
 			int phase = 0;
 
 			try
@@ -1073,7 +1073,7 @@ namespace CertificateTools
 			}
 		}
 
-		protected internal void ProcessFile(string path, bool encrypt, ByteBuffer data, ByteStream source)
+		protected internal void ProcessFile(string path, bool encrypt, ByteBuffer2 data, ByteStream source)
 		{
             if (data == null && _wIA(GetLocalFileName()) == 0)
 				throw new NativeException(_MRb, "Must provide either a file or data to encrypt/decrypt.");
@@ -1363,7 +1363,7 @@ namespace CertificateTools
 			return 0L;
 		}
 
-		protected internal long GetRemainingLength(ByteBuffer data)
+		protected internal long GetRemainingLength(ByteBuffer2 data)
 		{
 			long remaining = 0;
 
@@ -1567,7 +1567,7 @@ namespace CertificateTools
 			FinishTransfer();
 		}
 
-		protected internal void GetResponseBytes(ByteBuffer output)
+		protected internal void GetResponseBytes(ByteBuffer2 output)
 		{
 			if (IsCompressionEnabled() || IsEncryptionEnabled() || DownloadTempFile._jEh() > 0)
 			{
@@ -1580,7 +1580,7 @@ namespace CertificateTools
 			}
 		}
 
-		protected internal void UploadBuffer(ByteBuffer output, bool decrypt)
+		protected internal void UploadBuffer(ByteBuffer2 output, bool decrypt)
 		{
 			if ((!decrypt && !IsCompressionEnabled()) || DownloadTempFile._jEh() == 0)
 			{
@@ -1636,7 +1636,7 @@ namespace CertificateTools
 			return false;
 		}
 
-		private void ReadFragment(ByteStream source, ByteBuffer data, bool fromFile, long total, ByteBuffer fragment)
+		private void ReadFragment(ByteStream source, ByteBuffer2 data, bool fromFile, long total, ByteBuffer2 fragment)
 		{
 			int length = (int)(total - StartByte > FragmentSize ? (int)FragmentSize : total - StartByte);
 			if (UploadStream != null | fromFile)
@@ -1669,14 +1669,14 @@ namespace CertificateTools
 			}
 		}
 
-		protected internal void ReportProgressFragment(long total, ByteBuffer data, string path)
+		protected internal void ReportProgressFragment(long total, ByteBuffer2 data, string path)
 		{
 			TransferFragments(total, data, path, "", null);
 		}
 
-		protected internal void TransferFragments(long total, ByteBuffer data, string path, string hashAlgorithm, TextBuffer hashResult)
+		protected internal void TransferFragments(long total, ByteBuffer2 data, string path, string hashAlgorithm, TextBuffer hashResult)
 		{
-			ByteBuffer fragment;
+			ByteBuffer2 fragment;
 			
 			if (total == 0)
 			{
@@ -1770,7 +1770,7 @@ namespace CertificateTools
 
 				try
 				{
-					fragment = new ByteBuffer();
+					fragment = new ByteBuffer2();
 
 					while (StartByte < total)
 					{
@@ -1869,7 +1869,7 @@ namespace CertificateTools
 			}
 		}
 
-		protected internal virtual void OnFragmentTransferred(ByteBuffer fragment, long total)
+		protected internal virtual void OnFragmentTransferred(ByteBuffer2 fragment, long total)
 		{
 
 		}
@@ -2162,7 +2162,7 @@ namespace CertificateTools
 
 		}
 
-		protected internal void WriteResponseTo(ByteBuffer output)
+		protected internal void WriteResponseTo(ByteBuffer2 output)
 		{
 			output._Osi(GetResponseBody());
 		}
@@ -2570,7 +2570,7 @@ namespace CertificateTools
 			UpdateProgress(direction, TransferEnded);
 		}
 		
-		public override void OnTransferError(int code, string description)
+		public override void RaiseError(int code, string description)
 		{
 			if (listener != null)
 				listener.FireError(code, description);

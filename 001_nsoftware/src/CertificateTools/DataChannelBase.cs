@@ -330,7 +330,7 @@ namespace CertificateTools {
 		/// <summary>Lets the waiting caller's queued events run; ends the wait with a timeout error
 		/// once the retry interval set by ResetRetryInterval has passed.</summary>
 		public void DoEvents() {
-			ProcessQueuedEvents();
+			ProcessEvents(0); // the subclass's pump (DTLS: accept workers, retransmission), then queued events
 			ThreadWaiter.Wait(SyncRoot, 1); // releases SyncRoot if the caller holds it, so the receive thread can deliver
 			if (retryIntervalSet && Environment.TickCount - retryDeadline > 0) {
 				retryIntervalSet = false;
@@ -344,8 +344,8 @@ namespace CertificateTools {
 			retryIntervalSet = GetTimeout() > 0;
 		}
 
-		internal virtual void ProcessEvents(int seconds) {
-			int end = Environment.TickCount + seconds * TimeoutScale;
+		internal virtual void ProcessEvents(int milliseconds) {
+			int end = Environment.TickCount + milliseconds;
 			do { ProcessQueuedEvents(); Thread.Sleep(1); } while (Environment.TickCount - end < 0);
 		}
 

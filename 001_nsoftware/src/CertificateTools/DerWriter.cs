@@ -279,7 +279,7 @@ namespace CertificateTools {
 		public bool _WHe() { return cursor >= Children.Count; }
 		public void _uSF() { Next(); }
 		public byte[] ReadContent() { return Next().content; }
-		public byte[] ReadOctetString() { return Next().content; }
+		public byte[] ReadOctetString() { return Self ? content : Next().content; }
 		public int _qqc() { return (int)ToLong(Next().content); }
 		public byte[] _WKg() { return Self ? content : Next().content; }
 		public string _mvi() { return OidString(Self ? content : Next().content); }

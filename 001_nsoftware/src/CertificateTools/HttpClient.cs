@@ -29,6 +29,10 @@ namespace CertificateTools {
     public void SetBuildDom(bool value) { buildDom = value; }
     public bool GetBuildDom() { return buildDom; }
     public void SetRelaxed(bool value) { relaxed = value; }
+    // 0: one JSON document; other formats carry several documents in a row (delimited records), so
+    // data after the first document is not an error.
+    private int inputFormat;
+    public void SetInputFormat(int format) { inputFormat = format; }
     /// <summary>Bit 1: string values are stored with their escapes decoded (otherwise as written).</summary>
     public void SetStringProcessingOptions(int options) { stringOptions = options; }
     public void _zPG(int options) { SetStringProcessingOptions(options); }
@@ -56,7 +60,7 @@ namespace CertificateTools {
       document = new PathNode(null, "", 0);
       root = ParseValue(document, "json");
       SkipSpace();
-      if (pos < text.Length && !relaxed) Fail("Unexpected data after the JSON document");
+      if (pos < text.Length && !relaxed && inputFormat == 0) Fail("Unexpected data after the JSON document");
       if (buildDom) { document.AddChild(root); CurrentNode = root; }
       else document = root = CurrentNode = null;
     }

@@ -42,6 +42,7 @@ namespace CertificateTools {
       }
       public int _LJB(long bytes) { return GetPercentDone(bytes); }
       public int GetPercent(long bytes) { return GetPercentDone(bytes); }
+      public long _rNA { get { return ExpectedSize; } }
     }
 
     // The status of the last completed exchange, held until ClearResponse.
@@ -85,9 +86,10 @@ namespace CertificateTools {
     private long transferredDataLimit;
     private bool allowCompression = true, busy, encodeUrl;
     private ObjectList cookies = new ObjectList();
-    private ProxyConfiguration proxy = new ProxyConfiguration();
+    protected internal ProxyConfiguration proxy = new ProxyConfiguration();
     private ByteStream downloadStream, uploadStream;
-    private string statusLine = "", transferredHeaders = "", returnedContentType = "";
+    protected internal string statusLine = "";
+    private string transferredHeaders = "", returnedContentType = "";
     private byte[] responseBody = new byte[0];
     private DigestAuth digest = new DigestAuth();
     private TcpClient socket;
@@ -143,8 +145,8 @@ namespace CertificateTools {
     public void SetRange(string value) { range = value == null ? "" : value; }
     public string GetHttpVersion() { return httpVersion; }
     public void SetHttpVersion(string value) { httpVersion = value; }
-    public string GetAuthorization() { return authorization; }
-    public void SetAuthorization(string value) { authorization = value == null ? "" : value; }
+    public virtual string GetAuthorization() { return authorization; }
+    public virtual void SetAuthorization(string value) { authorization = value == null ? "" : value; }
     public string GetAuthorizationString() { return authorization; }
     public void SetAuthorizationString(string value) { SetAuthorization(value); }
     public void ResetAuthorization() { authorization = ""; digest.Reset(); }
@@ -249,7 +251,7 @@ namespace CertificateTools {
     public virtual void Query(string url) { SetUrl(url); ExecuteMethod(9); }
 
     public virtual void CancelRequest() { Interrupt(); CloseConnection(); }
-    public void Abort2() { CloseConnection(); }
+    public virtual void Abort2() { CloseConnection(); }
 
     public override void Reset() {
       ExecuteMethod(4);
@@ -1330,5 +1332,65 @@ namespace CertificateTools {
     protected internal static int _wIA(string text) { return text == null ? 0 : text.Length; }
     protected internal static int _ruA(string text, string prefix, int count) { return string.Compare(text, 0, prefix, 0, count, StringComparison.Ordinal); }
     internal virtual void HandleStateChange(int newState) { }
+    // The S3 engine's names (S3ClientBase, CryptoTransferBase, SsoProfile): masking of credentials in logs,
+    // the log hooks, the download target and the firewall in use.
+    public bool _Gge() { return GetMaskSensitiveData(); }
+    public void _r8g(bool value) { SetMaskSensitiveData(value); }
+    public bool ShouldMaskCredentials() { return HideSensitiveData(); }
+    protected internal const string _mfF = MaskedValue;
+    protected internal const string MaskText = MaskedValue;
+    public int _mqD() { return GetLogLevel(); }
+    public void _grA(int logLevel, string message, string logType) { OnLog(logLevel, message, logType); }
+    public void _TaF(string path) { SetLocalFile(path); }
+    public ByteStream _3gA() { return downloadStream; }
+    public void ResetState() { Reset(); }
+    protected internal FirewallSettings firewall { get { return GetFirewallSettings(); } }
+    // The body of the next request as a stream.
+    public void SetPostStream(ByteStream value) { uploadStream = value; }
+    // A streamed exchange driven by the caller (S3ClientBase.GetObject): BeginRequest takes the URL
+    // apart, BuildRequestHeaders gives the header block (no body), WriteBytes sends raw bytes, ReadLine
+    // reads the status line and ReadResponseHeaders the header block (with the Header events); the
+    // body is left on the connection.
+    public void BeginRequest(string verb) {
+      ParseUrl(url);
+      requestMethod = verb;
+      responseState = 0;
+      transferredHeaders = statusLine = "";
+      requestHeaders.Clear();
+    }
+    public string BuildRequestHeaders(string verb) {
+      StringBuilder head = new StringBuilder();
+      head.Append(verb).Append(' ').Append(requestPath).Append(" HTTP/1.1\r\n");
+      head.Append("Host: ").Append(host).Append(port == (scheme == "https" ? 443 : 80) ? "" : ":" + port).Append("\r\n");
+      AppendHeader(head, "User-Agent", userAgent);
+      AppendHeader(head, "Accept", accept);
+      AppendHeader(head, "Range", range.Length == 0 || range.StartsWith("bytes", StringComparison.Ordinal) ? range : "bytes=" + range);
+      AppendHeader(head, "Authorization", authorization);
+      TextBuffer extra = new TextBuffer();
+      OnBuildHeaders(extra);
+      head.Append(extra.ToText());
+      if (otherHeaders.Length > 0) {
+        head.Append(otherHeaders.EndsWith("\r\n", StringComparison.Ordinal) ? otherHeaders : otherHeaders + "\r\n");
+      }
+      head.Append("\r\n");
+      return BuildHeaderText(head.ToString(), true);
+    }
+    public void WriteBytes(byte[] data, int flags) { WriteRaw(data, 0, data.Length); }
+    public string ReadLine(int flags, int timeout) { return ReadLineText(); }
+    public void ReadResponseHeaders(bool fireEvents) {
+      StringBuilder headers = new StringBuilder();
+      responseState = 2;
+      for (string line = ReadLineText(); line.Length > 0; line = ReadLineText()) {
+        headers.Append(line).Append("\r\n");
+      }
+      transferredHeaders = headers.ToString();
+      HeaderParser.ParseInto(requestHeaders, transferredHeaders);
+      returnedContentType = HeaderParser.FindValue(requestHeaders, "Content-Type");
+      responseState = 3;
+      for (int i = 0; fireEvents && i < requestHeaders.Count; i++) {
+        Header2 h = (Header2)requestHeaders[i];
+        FireHeader(h.GetHeaderName(), h.GetHeaderValue());
+      }
+    }
   }
 }

@@ -154,7 +154,7 @@ namespace CertificateTools
         private static PrivateKeyInfoAsn ReadPrivateKeyInfo(string pkcs8Base64)
         {
             PrivateKeyInfoAsn info = new PrivateKeyInfoAsn();
-            info.Decode(Convert.FromBase64String(pkcs8Base64));
+            info.Decode(StringUtil.FromPem(StringUtil.StringToBytes(pkcs8Base64), "PRIVATE KEY")); // the *ToPkcs8Base64 writers return PEM text
             return info;
         }
         private static PrivateKeyInfoAsn BuildRsaPrivateKeyInfo(RSAParameters key) { return ReadPrivateKeyInfo(RsaToPkcs8Base64(key)); }

@@ -45,6 +45,7 @@ namespace CertificateTools {
 		public static string _9NG(Exception e) { return GetMessage(e); }
 		public static string Describe(Exception e) { return GetMessage(e); }
 		public static string GetErrorMessage(Exception e) { return GetMessage(e); }
+		public static int _YsE(Exception e) { return GetErrorCode(e); }
 		public static int GetErrorCode(Exception e) {
 			if (e is NativeException) return ((NativeException)e).code;
 			if (e is SocketException) return ((SocketException)e).ErrorCode;

@@ -1,7 +1,7 @@
 namespace CertificateTools {
 	// Absent XML attribute record, written from its callers: name, namespace URI, prefix and value.
 	internal partial class NativeXmlAttribute {
-		private readonly string name;
+		private string name;
 		private string namespaceUri;
 		private readonly string prefix;
 		private string value;
@@ -11,6 +11,8 @@ namespace CertificateTools {
 		}
 
 		public string GetName() { return name; }
+		public string Name { get { return name; } set { name = value ?? ""; } }
+		public string Prefix { get { return prefix; } }
 		public string GetPrefix() { return prefix; }
 		public string GetValue() { return value; }
 		public string GetNamespaceUri() { return namespaceUri; }

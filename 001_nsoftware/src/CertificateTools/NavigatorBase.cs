@@ -159,7 +159,7 @@ namespace CertificateTools {
     /// </summary>
     protected internal bool MatchesPattern() {
       this.scratch.Set(this.GetReturnedContentType());
-      return this.scratch.Matches(this.XmlContentType);
+      return this.scratch.Matches(XmlContentType);
     }
 
     protected internal override void ReportResponseBody(TextBuffer e) {

@@ -49,7 +49,7 @@ internal class PeekableStreamBuffer : ByteSourceStream {
 		return buffer._a7F() - position - 1;
 	}
 
-	public override void ResetPosition() {
+	public void ResetPosition() {
 		buffer._3vf();
 		position = -1;
 	}

@@ -471,7 +471,7 @@ namespace CertificateTools {
             try {
                 http.Post(url._qsj());
             } catch (NativeException ex) {
-                if (!http.ParseStatusCode(http.GetStatusLine()).Equals("400"))
+                if (!HttpClient2.ParseStatusCode(http.GetStatusLine()).Equals("400"))
                     throw ex;
             }
             json = new JsonEngine(null, new object());

@@ -28,5 +28,6 @@ namespace CertificateTools {
 		}
 		public int IndexOfName(string name) { return items.FindIndex(s => string.Equals(s, name, StringComparison.OrdinalIgnoreCase)); }
 		public int IndexOf(string s) { return items.IndexOf(s); }
+		public int _TOe(string s) { return IndexOf(s); }
 	}
 }

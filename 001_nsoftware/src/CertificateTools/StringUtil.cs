@@ -120,6 +120,11 @@ namespace CertificateTools {
 
 		// ---- strings ----
 		public static bool IsNullOrEmpty(string s) { return s == null || s.Length == 0; }
+		// The S3 engine's names: trim given characters, a log timestamp, a URL query value, a text's SHA-1.
+		public static string TrimChars(string s, char[] chars) { return s == null ? "" : s.Trim(chars); }
+		public static string _laj() { return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture); }
+		public static string _rmB(string s) { return Uri.EscapeDataString(s ?? ""); }
+		public static byte[] ComputeHash(string s) { return ComputeHash(7, GetBytes(s)); }
 		public static bool IsEmpty(string s) { return IsNullOrEmpty(s); }
 		public static bool _jEb(string s) { return IsNullOrEmpty(s); }
 		public static string TrimOrEmpty(string s) { return s == null ? "" : s.Trim(); }

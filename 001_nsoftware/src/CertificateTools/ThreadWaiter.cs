@@ -14,6 +14,7 @@ namespace CertificateTools {
 		public static void Wait(object o, int milliseconds) { lock (o) Monitor.Wait(o, milliseconds); }
 		public static void NotifyAll(object o) { lock (o) Monitor.PulseAll(o); }
 		public static void PulseAll(object o) { NotifyAll(o); }
+		public static long CurrentTimeMillis() { return Asn1Support.ArrayUtil.CurrentTimeMillis(); }
 		public static void ArrayCopy(Array source, int sourceIndex, Array target, int targetIndex, int length) { Array.Copy(source, sourceIndex, target, targetIndex, length); }
 		public static void _G0c(object o) { NotifyAll(o); }
 		public static void Pulse(object o) { lock (o) Monitor.Pulse(o); }

@@ -81,6 +81,11 @@ namespace CertificateTools {
 		public bool HasXPath(string xpath) { return HasXPathMatch(xpath); }
 		public bool TryXPath(string xpath) { return SelectionExists(xpath); }
 		public bool TryMoveToXPath(string xpath) { return SelectionExists(xpath); }
+		// The S3 engine's names: document text to parse, select a node, write a simple element, the written text.
+		public void Load(string xml) { SetInputData(xml); }
+		public void MoveTo(string xpath) { SetXPath(xpath); }
+		public void WriteElement(string name, string namespaceUri, string value) { PutElement(name, namespaceUri, value); }
+		public string GetXml() { return GetOutputData(); }
 		public string GetXElement() { return Current().GetName(); }
 		public string GetElement() { return GetCurrentNode() == null ? "" : GetCurrentNode().GetName(); }
 		public void SetXElement(string name) {
