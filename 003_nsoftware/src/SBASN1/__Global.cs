@@ -26,5 +26,7 @@ namespace SBASN1
 			Tag.Content = Content.ToArray();
 			return Tag.Encode();
 		}
-	}
+			public const byte SB_ASN1_INTEGER = 2;
+		public const byte SB_ASN1_OCTETSTRING = 4;
+}
 }

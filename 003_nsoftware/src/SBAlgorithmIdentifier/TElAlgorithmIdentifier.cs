@@ -53,6 +53,12 @@ namespace SBAlgorithmIdentifier
 			return SBConstants.ConstantGroups.SB_ALGORITHM_UNKNOWN;
 		}
 
+		/// <summary>The algorithm code of the OID (SBConstants' known-OID table; 32767 when unknown).</summary>
+		public int Algorithm
+		{
+			get { return SBConstants.__Global.GetAlgorithmByOID(FAlgorithmOID); }
+		}
+
 		public byte[] AlgorithmOID
 		{
 			get { return FAlgorithmOID; }

@@ -36,5 +36,19 @@ namespace SBBaseClasses
 		{
 			Dispose();
 		}
-	}
+	
+		private string FInternalObjectID;
+		private static int FLastObjectID;
+
+		/// <summary>An identifier of this object for the exception handler and logs: the class name and a process-wide serial.</summary>
+		public string InternalObjectID
+		{
+			get
+			{
+				if (FInternalObjectID == null)
+					FInternalObjectID = GetType().Name + "#" + System.Threading.Interlocked.Increment(ref FLastObjectID);
+				return FInternalObjectID;
+			}
+		}
+}
 }

@@ -62,5 +62,57 @@ namespace SBBufferUtils
 					return Buf1[i] - Buf2[i];
 			return l1 - l2;
 		}
-	}
+	
+		/// <summary>True when Count bytes of A from AIndex equal those of B from BIndex (false when either runs short).</summary>
+		public static bool CompareMem(byte[] A, int AIndex, byte[] B, int BIndex, int Count)
+		{
+			if (Count < 0 || (A == null ? 0 : A.Length) < AIndex + Count || (B == null ? 0 : B.Length) < BIndex + Count)
+				return false;
+			for (int i = 0; i < Count; i++)
+				if (A[AIndex + i] != B[BIndex + i])
+					return false;
+			return true;
+		}
+
+		public static byte[] SBConcatArrays(byte[] A, byte[] B)
+		{
+			byte[] Result = new byte[(A == null ? 0 : A.Length) + (B == null ? 0 : B.Length)];
+			if (A != null)
+				System.Array.Copy(A, Result, A.Length);
+			if (B != null)
+				System.Array.Copy(B, 0, Result, Result.Length - B.Length, B.Length);
+			return Result;
+		}
+
+		public static byte[] SBConcatArrays(byte A, byte[] B)
+		{
+			return SBConcatArrays(new byte[] { A }, B);
+		}
+
+		public static byte[] GetByteArrayFromByte(byte Value)
+		{
+			return new byte[] { Value };
+		}
+
+		/// <summary>The number of significant bits of the big-endian number in Buffer[Index..Index+Size).</summary>
+		public static int BufferBitCount(byte[] Buffer, int Index, int Size)
+		{
+			int i = Index;
+			while (i < Index + Size && Buffer[i] == 0)
+				i++;
+			if (i == Index + Size)
+				return 0;
+			int bits = 8;
+			for (byte b = Buffer[i]; (b & 0x80) == 0; b <<= 1)
+				bits--;
+			return (Index + Size - i - 1) * 8 + bits;
+		}
+
+		public static byte[] DigestToByteArray128(SBTypes.TMessageDigest128 Digest) { return CloneArray(Digest.Bytes); }
+		public static byte[] DigestToByteArray160(SBTypes.TMessageDigest160 Digest) { return CloneArray(Digest.Bytes); }
+		public static byte[] DigestToByteArray224(SBTypes.TMessageDigest224 Digest) { return CloneArray(Digest.Bytes); }
+		public static byte[] DigestToByteArray256(SBTypes.TMessageDigest256 Digest) { return CloneArray(Digest.Bytes); }
+		public static byte[] DigestToByteArray384(SBTypes.TMessageDigest384 Digest) { return CloneArray(Digest.Bytes); }
+		public static byte[] DigestToByteArray512(SBTypes.TMessageDigest512 Digest) { return CloneArray(Digest.Bytes); }
+}
 }

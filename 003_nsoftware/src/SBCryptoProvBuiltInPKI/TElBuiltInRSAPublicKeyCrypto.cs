@@ -1012,7 +1012,7 @@ namespace SBCryptoProvBuiltInPKI
 				// data is hashed with the algorithm the signature names. Alg is released in the
 				// finally block below.
 				if (!FInputIsHash)
-					FHashFunction = new SBCryptoProvBuiltInHash.TElBuiltInHashFunction(Alg, FHardwareCryptoUsePolicy, (TElCPParameters)null, (TElCustomCryptoKey)null);
+					FHashFunction = new SBCryptoProvBuiltInHash.TElBuiltInHashFunction(SBConstants.__Global.GetHashAlgorithmByOID(Alg), FHardwareCryptoUsePolicy, (TElCPParameters)null, (TElCustomCryptoKey)null);
 			}
 			finally
 			{

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace SBEncoding
 {
-	public class __Global
+	public partial class __Global
 	{
 		public static int Base64Decode(byte[] InBuffer, ref byte[] OutBuffer, ref int OutSize)
 		{

@@ -1,49 +1,12 @@
 using System;
-using SBCert;
-using SBCertValidation;
-using SBX509;
-using SBPKIUtils;
-using SBSignificantParts;
-using SBNameValues;
-using SBDistinguishedName;
-using SBAlternativeName;
-using SBCRLCommon;
 using SBCRL;
-using SBCertificateExtensions;
-using SBCRLStorage;
-using SBCertValidationResult;
-using SBCryptoProvTypes;
-using SBCustomCryptoProvider;
 using SBRDN;
-using SBCertChainValidator;
-using SBCustomCertStorage;
-using SBCertStorage;
-using SBStructureUtils;
-using SBCertStorageTypes;
-using SBCryptoProvBase;
-using SBSettingsCollection;
-using SBXMLEncUtil;
-using SBURI;
-using SBXMLDefs;
-using SBTSPCommon;
-using SBRevocationCommon;
-using SBXMLCommon;
-using SBCMSTSPInfo;
-using SBPDFSecurity;
-using SBHTTPClient;
-using SBCertValidationUtils;
 using SBConstants;
 using SBTypes;
 using SBUtils;
-using SBBinaryUtils;
-using SBHTTPUtils;
 using SBStrUtils;
-using SBStringListUtils;
-using SBStructures;
 using SBAlgorithmIdentifier;
-using SBLDAP;
 using SBBufferUtils;
-using SBPublicKeyCryptoTypes;
 using SBCryptoProvUtils;
 using SBCryptoProv;
 
@@ -423,11 +386,11 @@ namespace SBPublicKeyCrypto
 		{
 		}
 		
-		public TElEdDSAPublicKeyCrypto(int Alg, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null) : this(Alg, null, CryptoProvider)
+		public TElEdDSAPublicKeyCrypto(int Alg, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null) : this(SBConstants.__Global.GetOIDBySigAlgorithm(Alg), null, CryptoProvider)
 		{
 		}
 		
-		public TElEdDSAPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : this((byte[])(SBConstants.__Global.SB_OID_EDDSA_ED25519), CryptoProvider)
+		public TElEdDSAPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null) : this((byte[])(SBConstants.__Global.SB_OID_EDDSA_ED25519), CryptoProvider)
 		{
 		}
 		
@@ -628,7 +591,7 @@ namespace SBPublicKeyCrypto
 
 			public override object Create(int Alg, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
 			{
-				return new TElEdDSAPublicKeyCrypto(Alg, Manager, CryptoProvider);
+				return new TElEdDSAPublicKeyCrypto(SBConstants.__Global.GetOIDBySigAlgorithm(Alg), Manager, CryptoProvider);
 			}
 
 			public override object Create(SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)

@@ -18,7 +18,8 @@ public enum TSBPublicKeyOperation {
 	pkoSignDetached,
 	pkoVerify,
 	pkoVerifyDetached,
-	pkoDecryptKey
+	pkoDecryptKey,
+	pkoKeyAgreement
 }
 
 public enum TSBPublicKeyVerificationResult {

@@ -273,14 +273,14 @@ namespace SBPublicKeyCrypto {
 		}
 		
 		public TElECDSAPublicKeyCrypto(int Alg, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null)
-			: this(Alg, null, CryptoProvider)
+			: this(SBConstants.__Global.GetOIDBySigAlgorithm(Alg), null, CryptoProvider)
 		{
 		}
 		
 		/// <summary>
 		/// With no OID given, the ECDSA-with-SHA1 OID is used.
 		/// </summary>
-		public TElECDSAPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+		public TElECDSAPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null)
 			: this(SBConstants.__Global.SB_OID_ECDSA_SHA1, CryptoProvider)
 		{
 			
@@ -525,7 +525,7 @@ namespace SBPublicKeyCrypto {
 			}
 			
 			public override object Create(int Alg, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider) {
-				return new TElECDSAPublicKeyCrypto(Alg, Manager, CryptoProvider);
+				return new TElECDSAPublicKeyCrypto(SBConstants.__Global.GetOIDBySigAlgorithm(Alg), Manager, CryptoProvider);
 			}
 			
 			public override object Create(SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider) {

@@ -416,7 +416,7 @@ namespace SBPublicKeyCrypto
 				return;
 			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_RAW_POINT_FORMAT, SBCryptoProvUtils.__Global.GetBufferFromBool(Value));
 		}
-		public TElECKeyMaterial(TElCustomCryptoProvider Prov) : base(Prov)
+		public TElECKeyMaterial(TElCustomCryptoProvider Prov = null) : base(Prov)
         {
 			// Each constructor sets the same defaults: no curve flags, DER output, PEM algorithm
 			// 28675, standard format off, no saved parameters, empty passphrase.

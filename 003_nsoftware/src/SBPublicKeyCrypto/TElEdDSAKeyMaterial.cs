@@ -1,13 +1,10 @@
 using System;
 using SBUtils;
 using SBConstants;
-using SBPEM;
-using SBX509;
 using SBAlgorithmIdentifier;
 using SBMath;
 using SBASN1;
 using SBASN1Tree;
-using SBBlowfish;
 using SBCryptoProv;
 using SBCustomCrypto;
 using SBTypes;
@@ -117,7 +114,7 @@ namespace SBPublicKeyCrypto
 			return r;
 		}
 
-		public TElEdDSAKeyMaterial(TElCustomCryptoProvider Prov) : base(Prov)
+		public TElEdDSAKeyMaterial(TElCustomCryptoProvider Prov = null) : base(Prov)
 		{
 			FCryptoKey = FProvider.CreateKey(29707, 0, null);
 			FPassphrase = "";

@@ -346,7 +346,7 @@ public partial class TElElGamalPublicKeyCrypto: TElPublicKeyCrypto
 	/// Without an algorithm id, the certificate-level ElGamal id is used, which SupportsAlgorithm
 	/// accepts.
 	/// </summary>
-	public TElElGamalPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : this(CertAlgorithmElGamal, CryptoProvider)
+	public TElElGamalPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null) : this(CertAlgorithmElGamal, CryptoProvider)
 	{
 	}
 

@@ -1,6 +1,7 @@
 using System;
 
 using SBCryptoProv;
+using SBCryptoProvBuiltInPKI;
 using SBCustomCrypto;
 using SBAlgorithmIdentifier;
 using SBASN1Tree;
@@ -34,12 +35,12 @@ namespace SBPublicKeyCrypto
 				return typeof(TElMLDSAKeyMaterial);
 			}
 
-			public override System.Object @new(SBCryptoProv.TElCustomCryptoProvider Prov)
+			public override System.Object CreateWithProvider(SBCryptoProv.TElCustomCryptoProvider Prov)
 			{
 				return new TElMLDSAKeyMaterial(Prov);
 			}
 
-			public override System.Object @new(
+			public override System.Object CreateWithManager(
 				TElCustomCryptoProviderManager Manager,
 				TElCustomCryptoProvider Prov)
 			{
@@ -53,7 +54,7 @@ namespace SBPublicKeyCrypto
 				return new TElMLDSAKeyMaterial(Key, Prov);
 			}
 
-			public override System.Object @new()
+			public override System.Object Create()
 			{
 				return new TElMLDSAKeyMaterial();
 			}
@@ -236,7 +237,7 @@ namespace SBPublicKeyCrypto
 		#endregion
 
 		#region Construction and destruction
-		public TElMLDSAKeyMaterial(TElCustomCryptoProvider Prov) : base(Prov)
+		public TElMLDSAKeyMaterial(TElCustomCryptoProvider Prov = null) : base(Prov)
 		{
 			// The provider key is created with algorithm constant 29708; every constructor but the
 			// one taking an existing key does this.

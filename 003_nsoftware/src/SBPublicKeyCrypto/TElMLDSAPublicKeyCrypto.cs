@@ -2,34 +2,13 @@ using System;
 
 using SBConstants;
 using SBSymmetricCrypto;
-using SBX509;
 using SBAlgorithmIdentifier;
-using SBPEM;
 using SBPublicKeyCrypto;
-using SBRSA;
-using SBDSA;
 using SBUtils;
-using SBBinaryTreeUtils;
 using SBRDN;
 using SBStrUtils;
-using SBCustomCertStorage;
-using SBCryptoAPI;
-using SBEncryptedPrivateKeyInfo;
-using SBPFX;
-using SBAsn1;
-using SBKeyUsageExtension;
-using SBPrivateKeyInfo;
-using SBP12Factory;
-using SBAsn1Tree;
-using SBPKCS5;
-using SBPKCS8;
 using SBCryptoProv;
 using SBCryptoProvUtils;
-using SBSPKAC;
-using SBPKIShared;
-using SBECAlgorithmIdentifier;
-using SBPublicKeyCryptoUtils;
-using SBHMAC;
 using SBBufferUtils;
 
 namespace SBPublicKeyCrypto
@@ -406,14 +385,14 @@ namespace SBPublicKeyCrypto
         {
         }
 
-        public TElMLDSAPublicKeyCrypto(int Alg, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null) : this(Alg, (SBCryptoProv.TElCustomCryptoProviderManager)null, CryptoProvider)
+        public TElMLDSAPublicKeyCrypto(int Alg, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null) : this(SBConstants.__Global.GetOIDByAlgorithm(Alg), (SBCryptoProv.TElCustomCryptoProviderManager)null, CryptoProvider)
         {
         }
 
         /// <summary>
         /// With no algorithm given, the object defaults to the plain ML-DSA-44 OID.
         /// </summary>
-        public TElMLDSAPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : this(SBConstants.__Global.SB_OID_MLDSA_44, CryptoProvider)
+        public TElMLDSAPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null) : this(SBConstants.__Global.SB_OID_MLDSA_44, CryptoProvider)
         {
         }
 
@@ -596,37 +575,37 @@ namespace SBPublicKeyCrypto
                 return GetSummaryText(this);
             }
 
-            public override object @new(byte[] OID, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+            public override object Create(byte[] OID, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
             {
                 return new TElMLDSAPublicKeyCrypto(OID, CryptoProvider);
                 }
 
-            public override object @new(int Alg, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+            public override object Create(int Alg, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
             {
                 return new TElMLDSAPublicKeyCrypto(Alg, CryptoProvider);
                 }
 
-            public override object @new(SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+            public override object Create(SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
             {
                 return new TElMLDSAPublicKeyCrypto(CryptoProvider);
                 }
 
-            public override object @new(byte[] OID, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+            public override object Create(byte[] OID, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
             {
                 return new TElMLDSAPublicKeyCrypto(OID, Manager, CryptoProvider);
                 }
 
-            public override object @new(int Alg, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+            public override object Create(int Alg, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
             {
-                return new TElMLDSAPublicKeyCrypto(Alg, Manager, CryptoProvider);
+                return new TElMLDSAPublicKeyCrypto(SBConstants.__Global.GetOIDByAlgorithm(Alg), Manager, CryptoProvider);
                 }
 
-            public override object @new(SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+            public override object Create(SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
             {
                 return new TElMLDSAPublicKeyCrypto(Manager, CryptoProvider);
                 }
 
-            public override object @new()
+            public override object Create()
             {
                 return new TElMLDSAPublicKeyCrypto();
                 }

@@ -1,6 +1,7 @@
 using System;
 using SBASN1Tree;
 using SBCryptoProv;
+using SBCryptoProvBuiltInPKI;
 using SBAlgorithmIdentifier;
 using SBCustomCrypto;
 using SBTypes;
@@ -174,7 +175,7 @@ namespace SBPublicKeyCrypto
             FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_MLKEM_SECRET_KEY_FORMAT, SBCryptoProvUtils.__Global.GetBufferFromInteger(V));
         }
 
-        public TElMLKEMKeyMaterial(TElCustomCryptoProvider Prov) : base(Prov)
+        public TElMLKEMKeyMaterial(TElCustomCryptoProvider Prov = null) : base(Prov)
         {
             // The algorithm constant 29709 is passed to the provider unchanged.
             FCryptoKey = FProvider.CreateKey(29709, 0, null);
@@ -673,12 +674,12 @@ namespace SBPublicKeyCrypto
             }
 
 
-            public override Object @new(TElCustomCryptoProvider Prov)
+            public override Object CreateWithProvider(TElCustomCryptoProvider Prov)
             {
                 return new TElMLKEMKeyMaterial(Prov);
             }
 
-            public override Object @new(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov)
+            public override Object CreateWithManager(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov)
             {
                 return new TElMLKEMKeyMaterial(Manager, Prov);
             }
@@ -688,7 +689,7 @@ namespace SBPublicKeyCrypto
                 return new TElMLKEMKeyMaterial(Key, Prov);
             }
 
-            public override Object @new()
+            public override Object Create()
             {
                 return new TElMLKEMKeyMaterial();
             }

@@ -2,59 +2,14 @@ using System;
 using SBUtils;
 using SBConstants;
 using SBBufferUtils;
-using SBRandom;
-using SBRandomImpl;
-using SBKeyFormat;
-using SBSPKIConstants;
-using SBSHA2;
-using SBSHA3;
-using SBSHA2Common;
 using SBASN1;
 using SBASN1Tree;
-using SBX509;
 using SBSymmetricCrypto;
-using SBPEM;
 using SBStrUtils;
-using SBSHA1;
-using SBHMAC;
-using SBMD5;
-using SBMD2;
-using SBSHA512;
-using SBSHA256;
-using SBSHA224;
-using SBSHA384;
 using SBCryptoProv;
 using SBAlgorithmIdentifier;
-using SBPublicKeyAlgorithms;
-using SBAES;
-using SBAESCommon;
-using SBDSAUtils;
-using SBDSA;
-using SBRSA;
-using SBECUtils;
-using SBECCommon;
 using SBEncoding;
-using SBPrivateKeyInfo;
-using SBCustomCertStorage;
-using SBHKDF;
-using SBX25519KeyMaterial;
-using SBECNamedCurves;
-using SBDHKeyMaterial;
-using SBDHParams;
-using SBDHUtils;
-using SBSM4;
-using SBIDEALittleEndianCfb;
-using SBIDEABigEndianCfb;
-using SBSIKEConstants;
-using SBDHPublicKey;
-using SBOIDUtils;
-using SBEncryptedInfoUtils;
-using SBPBES1;
-using SBPBKDF1;
-using SBPBKDF2;
-using SBStrongPassword;
 using System.Runtime.CompilerServices;
-using SBGCM;
 namespace SBPublicKeyCrypto
 {
 	[SBTypes.PopulateAsyncMethods(true)]
@@ -350,14 +305,14 @@ namespace SBPublicKeyCrypto
 		}
 
 		public TElMLKEMPublicKeyCrypto(int Alg, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null)
-			: this(Alg, null, CryptoProvider)
+			: this(SBConstants.__Global.GetOIDByAlgorithm(Alg), null, CryptoProvider)
 		{
 		}
 
 		/// <summary>
 		/// Without an algorithm given, the instance defaults to ML-KEM-512.
 		/// </summary>
-		public TElMLKEMPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+		public TElMLKEMPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null)
 			: this(SBConstants.__Global.SB_OID_MLKEM_512, CryptoProvider)
 		{
 		}
@@ -491,37 +446,37 @@ namespace SBPublicKeyCrypto
 				return TElMLKEMPublicKeyCrypto.ReadAlgorithmDescription(this);
 			}
 
-			public override object @new(byte[] OID, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+			public override object Create(byte[] OID, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
 			{
 				return new TElMLKEMPublicKeyCrypto(OID, CryptoProvider);
 			}
 
-			public override object @new(int Alg, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+			public override object Create(int Alg, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
 			{
 				return new TElMLKEMPublicKeyCrypto(Alg, CryptoProvider);
 			}
 
-			public override object @new(SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+			public override object Create(SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
 			{
 				return new TElMLKEMPublicKeyCrypto(CryptoProvider);
 			}
 
-			public override object @new(byte[] OID, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+			public override object Create(byte[] OID, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
 			{
 				return new TElMLKEMPublicKeyCrypto(OID, Manager, CryptoProvider);
 			}
 
-			public override object @new(int Alg, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+			public override object Create(int Alg, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
 			{
-				return new TElMLKEMPublicKeyCrypto(Alg, Manager, CryptoProvider);
+				return new TElMLKEMPublicKeyCrypto(SBConstants.__Global.GetOIDByAlgorithm(Alg), Manager, CryptoProvider);
 			}
 
-			public override object @new(SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+			public override object Create(SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
 			{
 				return new TElMLKEMPublicKeyCrypto(Manager, CryptoProvider);
 			}
 
-			public override object @new()
+			public override object Create()
 			{
 				return new TElMLKEMPublicKeyCrypto();
 			}

@@ -1097,7 +1097,7 @@ namespace SBPublicKeyCrypto
 		/// Both encodings start as binary and no async operation is pending. The provider passed in
 		/// is tried first when a provider is chosen.
 		/// </summary>
-		public TElPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : base()
+		public TElPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null) : base()
 		{
 			FKeyMaterial = null;
 			FInputEncoding = SBPublicKeyCrypto.TSBPublicKeyCryptoEncoding.pkeBinary;

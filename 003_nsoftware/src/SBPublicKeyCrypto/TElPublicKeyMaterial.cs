@@ -10,8 +10,6 @@ using SBAlgorithmIdentifier;
 using SBHashFunction;
 using SBCustomCrypto;
 using SBThreading;
-using SBAsn1;
-using SBUInt64;
 using static SBUtils.__Global;
 
 namespace SBPublicKeyCrypto
@@ -305,7 +303,7 @@ namespace SBPublicKeyCrypto
 			return false;
 		}
 		
-		public TElPublicKeyMaterial(TElCustomCryptoProvider Prov)
+		public TElPublicKeyMaterial(TElCustomCryptoProvider Prov = null)
 		{
 			// A null provider falls back to the default provider of the default manager.
 			if (Prov == null)

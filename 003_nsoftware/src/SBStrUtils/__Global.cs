@@ -113,5 +113,10 @@ namespace SBStrUtils
 			}
 			return sb.ToString();
 		}
-	}
+	
+		public static string IntToStr(int Value)
+		{
+			return Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		}
+}
 }

@@ -26,5 +26,21 @@ namespace SBStreams
 			}
 			return read;
 		}
-	}
+	
+		public static void StreamWrite(System.IO.Stream Stream, byte[] Buffer, int StartIndex, int Count)
+		{
+			Stream.Write(Buffer, StartIndex, Count);
+		}
+
+		/// <summary>Reads until Count bytes are in or the stream ends; returns the count read.</summary>
+		public static int StreamRead(System.IO.Stream Stream, byte[] Buffer, int StartIndex, int Count)
+		{
+			return StreamReadAvailable(Stream, Buffer, StartIndex, Count);
+		}
+
+		public static long StreamBytesRemaining(System.IO.Stream Stream)
+		{
+			return Stream.Length - Stream.Position;
+		}
+}
 }

@@ -111,5 +111,37 @@ namespace SBUtils
 		{
 			return A == null ? 0 : A.Length;
 		}
-	}
+	
+		/// <summary>With Zero set, the contents are wiped before the reference is dropped.</summary>
+		public static void ReleaseArray(ref byte[] A, bool Zero)
+		{
+			if (Zero && A != null)
+				System.Array.Clear(A, 0, A.Length);
+			ReleaseArray(ref A);
+		}
+
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2, ref byte[] A3)
+		{
+			ReleaseArrays(ref A1, ref A2);
+			ReleaseArray(ref A3);
+		}
+
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2, ref byte[] A3, bool Zero)
+		{
+			ReleaseArray(ref A1, Zero);
+			ReleaseArray(ref A2, Zero);
+			ReleaseArray(ref A3, Zero);
+		}
+
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2, ref byte[] A3, ref byte[] A4)
+		{
+			ReleaseArrays(ref A1, ref A2, ref A3);
+			ReleaseArray(ref A4);
+		}
+
+		public static int ConstLength(byte[] A)
+		{
+			return A == null ? 0 : A.Length;
+		}
+}
 }

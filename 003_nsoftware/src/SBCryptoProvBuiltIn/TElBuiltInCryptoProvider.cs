@@ -1,0 +1,196 @@
+// Written for the build (issue 21; lead's decision: the dispatch the RSA verify path needs): the built-in crypto provider and
+// its error class are absent from the first commit. The first commit's built-in context (SBCryptoProvBuiltIn/
+// TElBuiltInCryptoContext.cs, and its copy SBCryptoProvBI/) binds every family (symmetric factory, DSA/ElGamal/DH/EC/EdDSA/
+// GOST/ML cryptos, MAC keys) and stays out; this provider works through TElBuiltInPKICryptoContext instead, which holds the
+// first-commit public-key crypto. Dispatched: RSA keys (the first-commit TElBuiltInRSACryptoKey) and detached verification
+// with the first-commit TElBuiltInRSAPublicKeyCrypto. Everything else is reported unsupported (IsOperationSupported false,
+// error 88081 from CreateKey), which lets the manager look for another provider.
+using System;
+using SBCryptoProv;
+using SBTypes;
+
+namespace SBCryptoProvBuiltIn
+{
+	public class EElBuiltInCryptoProviderError : EElCryptoProviderError
+	{
+		public EElBuiltInCryptoProviderError(string AMessage) : base(AMessage) { }
+		public EElBuiltInCryptoProviderError(int AErrorCode, string AMessage) : base(AErrorCode, AMessage) { }
+		public EElBuiltInCryptoProviderError(int AErrorCode, string AMessageFormat, string Param1) : base(AErrorCode, AMessageFormat, Param1) { }
+	}
+
+	public class TElBuiltInCryptoProvider : TElCustomCryptoProvider
+	{
+		const int SB_ALGORITHM_PK_RSA = 29697;
+		const int SB_CPERROR_UNSUPPORTED_ALGORITHM = 88081;
+
+		protected internal override TElCustomCryptoProviderOptions CreateOptions()
+		{
+			return new TElBuiltInCryptoProviderOptions();
+		}
+
+		public override bool IsAlgorithmSupported(int Algorithm, int Mode)
+		{
+			return Algorithm == SB_ALGORITHM_PK_RSA || SBCryptoProvBuiltInHash.TElBuiltInHashFunction.IsAlgorithmSupported(Algorithm);
+		}
+
+		/// <summary>Detached verification with an RSA key (or none yet), and key creation for RSA.</summary>
+		public override bool IsOperationSupported(int Operation, int Algorithm, uint Mode, TElCustomCryptoKey Key, TElCPParameters Params)
+		{
+			if (Algorithm != SB_ALGORITHM_PK_RSA || (Key != null && Key.CryptoProvider != this && !(Key is TElBuiltInCryptoKey)))
+				return false;
+			return Operation == __Global.SB_OPTYPE_VERIFY_DETACHED || Operation == __Global.SB_OPTYPE_KEY_CREATE;
+		}
+
+		public override int GetAlgorithmClass(int Algorithm)
+		{
+			if (Algorithm == SB_ALGORITHM_PK_RSA)
+				return __Global.SB_ALGCLASS_PUBLICKEY;
+			if (SBCryptoProvBuiltInHash.TElBuiltInHashFunction.IsAlgorithmSupported(Algorithm))
+				return __Global.SB_ALGCLASS_HASH;
+			return __Global.SB_ALGCLASS_NONE;
+		}
+
+		public override TElCustomCryptoKey CreateKey(int Algorithm, int Mode, TElCPParameters Params = null)
+		{
+			if (Algorithm == SB_ALGORITHM_PK_RSA)
+				return new SBCryptoProvBuiltInPKI.TElBuiltInRSACryptoKey(this);
+			throw new EElBuiltInCryptoProviderError(SB_CPERROR_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", Algorithm.ToString());
+		}
+
+		public override void ReleaseKey(ref TElCustomCryptoKey Key)
+		{
+			object o = Key;
+			SBUtils.__Global.FreeAndNil(ref o);
+			Key = null;
+		}
+
+		public override TElCustomCryptoKey CloneKey(TElCustomCryptoKey Key)
+		{
+			return Key.Clone(null);
+		}
+
+		public override void ReleaseCryptoContext(ref TElCustomCryptoContext Context)
+		{
+			object o = Context;
+			SBUtils.__Global.FreeAndNil(ref o);
+			Context = null;
+		}
+
+		public override TElCustomCryptoContext VerifyInit(int Algorithm, TElCustomCryptoKey Key, byte[] SigBuffer, int SigStartIndex, int SigCount, TElCPParameters Params, TSBProgressFunc ProgressFunc, object ProgressData)
+		{
+			var Context = new TElBuiltInPKICryptoContext(this, Algorithm, Key, Params);
+			try
+			{
+				Context.FPKICrypto.VerifyInit(true, SigBuffer, SigStartIndex, SigCount);
+			}
+			catch
+			{
+				Context.Free();
+				throw;
+			}
+			return Context;
+		}
+
+		/// <summary>Detached verification produces no output: OutCount is set to 0.</summary>
+		public override void VerifyUpdate(TElCustomCryptoContext Context, byte[] Buffer, int StartIndex, int Count, ref byte[] OutBuffer, int OutStartIndex, ref int OutCount, TElCPParameters Params, TSBProgressFunc ProgressFunc, object ProgressData)
+		{
+			((TElBuiltInPKICryptoContext)Context).FPKICrypto.VerifyUpdate(Buffer, StartIndex, Count);
+			OutCount = 0;
+		}
+
+		/// <summary>The public-key crypto's result (0 valid, 1 invalid signature) is an SB_VR_* code.</summary>
+		public override int VerifyFinal(TElCustomCryptoContext Context, ref byte[] Buffer, int StartIndex, ref int Count, TElCPParameters Params, TSBProgressFunc ProgressFunc, object ProgressData)
+		{
+			Count = 0;
+			return ((TElBuiltInPKICryptoContext)Context).FPKICrypto.VerifyFinal();
+		}
+
+		public override TElCustomCryptoProvider.MetaClass GetMetaClass()
+		{
+			return MetaClass.Instance;
+		}
+
+		public new class MetaClass : TElCustomCryptoProvider.MetaClass
+		{
+			public static new readonly MetaClass Instance = new MetaClass();
+			protected internal MetaClass() { }
+			public override Type ActualType() { return typeof(TElBuiltInCryptoProvider); }
+			public override object @new() { return new TElBuiltInCryptoProvider(); }
+		}
+	}
+
+	/// <summary>
+	/// A public-key operation context of the built-in provider: the first-commit built-in public-key crypto for the algorithm,
+	/// given the key and the caller's context properties (the RSA ones the first-commit context applies: algorithm prefix,
+	/// input-is-hash, hash algorithm, hash function OID).
+	/// </summary>
+	internal class TElBuiltInPKICryptoContext : TElCustomCryptoContext
+	{
+		protected internal SBCryptoProvBuiltInPKI.TElBuiltInPublicKeyCrypto FPKICrypto;
+		protected internal int FAlgorithm;
+
+		public TElBuiltInPKICryptoContext(TElCustomCryptoProvider Provider, int Algorithm, TElCustomCryptoKey Key, TElCPParameters Params)
+		{
+			FProvider = Provider;
+			if (Provider.Options.MaxPublicKeySize > 0 && Key.Bits > Provider.Options.MaxPublicKeySize)
+				throw new EElBuiltInCryptoProviderError(88071, "Public key is too long");
+			if (Algorithm != 29697)
+				throw new EElBuiltInCryptoProviderError(88081, "Unsupported algorithm ({0})", Algorithm.ToString());
+			var Rsa = new SBCryptoProvBuiltInPKI.TElBuiltInRSAPublicKeyCrypto();
+			Rsa.AutoVerifyCreatedSignatures = (Provider.Options as TElBuiltInCryptoProviderOptions).AutoVerifyCreatedSignatures;
+			Rsa.HardwareCryptoUsePolicy = (Provider.Options as TElBuiltInCryptoProviderOptions).HardwareCryptoUsePolicy;
+			FPKICrypto = Rsa;
+			FPKICrypto.KeyMaterial = Key;
+			FAlgorithm = Algorithm;
+			if (Params != null)
+				for (int i = 0; i < Params.Count; i++)
+					SetContextProp(Params.get_OIDs(i), Params[i]);
+		}
+
+		public override void Destroy()
+		{
+			object o = FPKICrypto;
+			SBUtils.__Global.FreeAndNil(ref o);
+			FPKICrypto = null;
+			base.Destroy();
+		}
+
+		protected internal override int GetAlgorithm()
+		{
+			return FAlgorithm;
+		}
+
+		protected internal override int GetAlgorithmClass()
+		{
+			return FProvider.GetAlgorithmClass(FAlgorithm);
+		}
+
+		protected internal override int GetKeySize()
+		{
+			return FPKICrypto.KeyMaterial != null ? FPKICrypto.KeyMaterial.Bits : 0;
+		}
+
+		/// <summary>Unknown property IDs are ignored, as the first-commit context does.</summary>
+		public override void SetContextProp(byte[] PropID, byte[] Value)
+		{
+			var Rsa = (SBCryptoProvBuiltInPKI.TElBuiltInRSAPublicKeyCrypto)FPKICrypto;
+			if (SBBufferUtils.__Global.CompareContent(PropID, __Global.SB_CTXPROP_USE_ALGORITHM_PREFIX))
+				Rsa.UseAlgorithmPrefix = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
+			else if (SBBufferUtils.__Global.CompareContent(PropID, __Global.SB_CTXPROP_INPUT_IS_HASH))
+				FPKICrypto.InputIsHash = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
+			else if (SBBufferUtils.__Global.CompareContent(PropID, __Global.SB_CTXPROP_HASH_ALGORITHM))
+			{
+				// As in the first-commit context: the SSL3 identifier selects the SSL3 type, any other value PKCS#1 with that hash.
+				if (SBBufferUtils.__Global.CompareContent(Value, SBConstants.__Global.SB_OID_SSL3))
+					Rsa.CryptoType = SBCryptoProvBuiltInPKI.TSBBuiltInRSAPublicKeyCryptoType.rsapktSSL3;
+				else
+				{
+					Rsa.CryptoType = SBCryptoProvBuiltInPKI.TSBBuiltInRSAPublicKeyCryptoType.rsapktPKCS1;
+					Rsa.HashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(Value);
+				}
+			}
+			else if (SBBufferUtils.__Global.CompareContent(PropID, __Global.SB_CTXPROP_HASH_FUNC_OID))
+				Rsa.HashFuncOID = Value;
+		}
+	}
+}
