@@ -39,7 +39,7 @@ namespace TlsHandshake {
           }
           else  {
             throw new MailException(FirewallErrorCode, "Firewall error. User "
-+ Proxy._3VG() + " not accepted.");
++ Proxy.GetUser() + " not accepted.");
           }
           break;
         }
@@ -177,7 +177,7 @@ StringUtil._myi(pendingData) + ".");
     }
 
     public async Task SendBufferedAsync(byte[] chunk, int offset, int count, bool flush) {
-      _6bc = true;
+      isReady = true;
       try {
         if (chunk != null && count > 0)
           _NfH._TZB(chunk, offset, offset + count);
@@ -203,7 +203,7 @@ StringUtil._myi(pendingData) + ".");
           }
         }
       } finally {
-        _6bc = false;
+        isReady = false;
       }
     }
 
@@ -220,7 +220,7 @@ httpVersion + "\r\nHost: " + remoteAddress + ":" + localPort.ToString() +
     }
 
     public virtual async Task OnDataReceivedAsync(byte[] data) {
-      await Transport2._DFg(data).ConfigureAwait(false);
+      await Transport2.SendAsync(data).ConfigureAwait(false);
     }
   }
 }

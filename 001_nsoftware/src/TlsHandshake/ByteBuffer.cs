@@ -5,7 +5,7 @@ namespace TlsHandshake {
   /// Growable byte array in which only the first length bytes are valid. Text operations use
   /// encodingName, which is the default encoding's web name unless changed.
   /// </summary>
-  internal class ByteBuffer {
+  internal partial class ByteBuffer {
     public void SetCollectOnGrow(bool enabled)
     {
       collectOnGrow = enabled;

@@ -306,14 +306,14 @@ namespace TlsHandshake
 					}
 					
 				}
-				// Runs only when LicenseChecker.ShouldAdjustForDaylight() is true and
+				// Runs only on Windows, when
 				// RegistryHelper.IsDaylightTimeDisabled() is false. Exceptions here are swallowed
 				// and the unadjusted result is kept.
-				if (adjustDaylight && LicenseChecker.ShouldAdjustForDaylight())
+				if (adjustDaylight && LicenseChecker.IsWindows())
 				{
 					try
 					{
-						if (!RegistryHelper.IsDaylightTimeDisabled())
+						if (!CertificateTools.RegistryHelper.IsDaylightTimeDisabled())
 						{
 							TimeZoneInfo local = TimeZoneInfo.Local;
 							// Shifts one hour when the parsed date and the current moment differ

@@ -55,15 +55,15 @@ namespace TlsHandshake {
     /// <summary>
     /// Names and values are parallel lists; insert both at the same index to keep them paired.
     /// </summary>
-    public void InsertAttributeName(String name, int index) { attributeNames.InsertElementAt(name, index); }
+    public void InsertAttributeName(String name, int index) { attributeNames.InsertAt(name, index); }
     public String GetAttributeValue(int index) { return (String)(attributeValues[index]); }
-    public void InsertAttributeValue(String value, int index) { attributeValues.InsertElementAt(value, index); }
+    public void InsertAttributeValue(String value, int index) { attributeValues.InsertAt(value, index); }
     public String GetTagName() { return tagName; }
     public void SetTagName(String name) { tagName = name; }
     public int GetAttributeCount() { return attributeNames.Count; }
     public void RemoveAttribute(int index) {
-      attributeNames.RemoveElementAt(index);
-      attributeValues.RemoveElementAt(index);
+      attributeNames.RemoveItem(index);
+      attributeValues.RemoveItem(index);
     }
   }
 }

@@ -34,10 +34,17 @@ namespace TlsHandshake {
 		public static bool IsLicenseSkipped() { return false; }
 		public static bool IsLicenseValidated() { return false; }
 		public static bool IsLicenseCheckSkipped() { return false; }
+		public static bool IsLicenseCheckBypassed() { return false; }
+		public static bool HasGlobalLicense() { return false; }
+		public static bool IsAlreadyLicensed() { return false; }
 		public static bool _oPE() { return false; }
 		// The native clock and the ICMP DLL are Windows calls.
 		public static bool IsNativeClockAvailable() { return IsWindows(); }
 		public static bool _Q0H() { return IsWindows(); }
+		// NetClock's name: the system clock is set only where the Windows clock call exists.
+		public static bool IsEnabled() { return IsWindows(); }
+		// IPMonitor's name: WinPcap and its interface list are Windows calls.
+		public static bool IsWindowsPlatform() { return IsWindows(); }
 		// The code of a failed socket call (the sync engines' SocketErrorCode).
 		public const int _awb = 190;
 
@@ -91,13 +98,20 @@ namespace TlsHandshake {
 			if (error != null) throw error;
 		}
 		public virtual void OnError(Exception error) {
-			SetError(error as MailException ?? new MailException(error));
+			SetError(error == null ? null : error as MailException ?? new MailException(error));
 		}
 		// An exception thrown by an event handler of the component.
 		public void ReportHandlerError(MailException error) { OnError(error); }
 		public void ReportUnhandledError(MailException error) { OnError(error); }
 		public void SetPendingError(MailException error) { OnError(error); }
 		public void SetEventError(MailException error) { OnError(error); }
+		public void RaiseError(MailException error) { OnError(error); }
+		// The leading decimal digits of the text as a number (SysLog's PRI); none gives 0.
+		protected static int _MzC(string s) {
+			int n = 0;
+			for (int i = 0; i < s.Length && s[i] >= '0' && s[i] <= '9'; i++) n = n * 10 + (s[i] - '0');
+			return n;
+		}
 		// The owner/context object the engine was created with, handed to the channels it opens.
 		protected internal object context { get { return Owner; } }
 		// A handler that takes replies instead of the component; none is set, so the component's events fire.
@@ -131,19 +145,24 @@ namespace TlsHandshake {
 		}
 		public virtual async Task RaiseErrorAsync(int code, string message, CancellationToken cancellationToken) {
 		}
+		// The Error hook of the async parsers and writers (XML, JSON), which their components' event writers receive.
+		public virtual async Task OnErrorAsync(int code, string message, CancellationToken cancellationToken) {
+		}
 		// Error event hooks under the names the TCP engines (ProxyTunnel and its subclasses) call and override.
 		public virtual Task OpenTunnelAsync(int code, string message, CancellationToken cancellationToken) { return FireErrorAsync(code, message, cancellationToken); }
 		public virtual void OnProxyError(int code, string description) { OnError(code, description); }
 		// The component's SyncRoot: the lock object the engine and its transport share.
 		public virtual void OnStateChanged2(object value) { SetSyncRoot(value); }
 		public object GetLockRoot() { return GetSyncRoot(); }
-		// The receive loop of an engine that has one; ProxyTunnel's reads its transport.
+		// An engine's run hook; ProxyTunnel's starts TLS on its connection (ReceiveAsync, StartSSL).
 		protected internal virtual async Task RunAsync() {
 		}
 
 		// ---- GUI, logging ----
 		public virtual void OnGuiAvailable(bool value) { }
 		public virtual void SetGuiAvailable(bool value) { }
+		// Pausing hook; the XML engine passes it on to its parser and writer.
+		public virtual void SetPaused(bool paused) { }
 		public virtual bool GetGuiAvailable() { return false; }
 		public virtual int GetLogLevel() { return 0; }
 		public virtual void SetLogLevel(int value) { }

@@ -4,5 +4,6 @@ namespace TlsHandshake {
 		public static void Write(string module, string message) {
 			System.Diagnostics.Debug.WriteLine(message, module);
 		}
+		public static void _QBf(string module, string message) { Write(module, message); }
 	}
 }

@@ -137,11 +137,11 @@ using System.Threading;
             _sendBuffer.ResetLength();
             _sendBuffer.AppendBytes( data );
             if ( framing == 1 ) {
-                _sendBuffer.AppendBytes( LicenseChecker.CrLf );
+                _sendBuffer.AppendBytes( StringUtil.ToBytes( LicenseChecker.CrLf ) );
             } else if ( framing == 2 ) {
-                _sendBuffer.AppendBytes( LicenseChecker.Lf );
+                _sendBuffer.AppendBytes( new byte[] { 10 } );
             } else if ( framing == 3 ) {
-                _sendBuffer.AppendBytes( LicenseChecker.Cr );
+                _sendBuffer.AppendBytes( new byte[] { 13 } );
             } else if ( framing == 4 ) {
                 _sendBuffer.AppendBytes( new byte[1] );
             }

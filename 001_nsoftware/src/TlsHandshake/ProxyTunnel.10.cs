@@ -24,7 +24,7 @@ namespace TlsHandshake
 					host = "[" + host + "]";
 				}
 				// HTTP/1.0 requests omit the Host header.
-				string request = "CONNECT " + host + ":" + localPort + " " + httpVersion + "\r\n" + ((!(StringUtil.EqualsIgnoreCase(httpVersion, "HTTP/1.0"))) ? "Host: " + host + ":" + localPort + "\r\n" : "") + "Proxy-Authorization: Negotiate " + Proxy.GetAuthToken() + "\r\nProxy-Connection: Keep-Alive" + "\r\n" + BuildUserAgentHeader() + "\r\n";
+				string request = "CONNECT " + host + ":" + localPort + " " + httpVersion + "\r\n" + ((!(StringUtil.EqualsIgnoreCase(httpVersion, "HTTP/1.0"))) ? "Host: " + host + ":" + localPort + "\r\n" : "") + "Proxy-Authorization: Negotiate " + Proxy.GetAuthorization() + "\r\nProxy-Connection: Keep-Alive" + "\r\n" + BuildUserAgentHeader() + "\r\n";
 
 				await (OnDataReceivedAsync(StringUtil.ToBytes(request))).ConfigureAwait(false);
 
@@ -227,7 +227,7 @@ namespace TlsHandshake
 		{
 			{
 				pendingLogMessage = null;
-				Transport2.SetStatus(5);
+				Transport2.SetBufferSize(5);
 
 				if (isLocked)
 				{
@@ -256,7 +256,7 @@ namespace TlsHandshake
 			{
 				try
 				{
-					if (!Transport2.IsAsyncMode() && GetTimeout() == 0)
+					if (!Transport2.GetBlocking() && GetTimeout() == 0)
 					{
 						throw new MailException(702, "This operation cannot be performed in a non-blocking manner.");
 					}

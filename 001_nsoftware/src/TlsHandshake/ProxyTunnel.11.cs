@@ -17,7 +17,7 @@ namespace TlsHandshake
 				request = request + "Host: " + remoteAddress + ":" + localPort.ToString() + "\r\n";
 			}
 
-			string credentials = Proxy.GetBasicCredentials();
+			string credentials = Proxy.GetAuthorization();
 			// Empty credentials mean no Proxy-Authorization header.
 			if (credentials.Length > 0)
 			{
@@ -32,16 +32,16 @@ namespace TlsHandshake
 				await OnDataReceivedAsync(payload).ConfigureAwait(false);
 			}
 
-			await OnDataReceivedAsync(ByteArrays.Default).ConfigureAwait(false);
+			await OnDataReceivedAsync(LicenseChecker.Empty).ConfigureAwait(false);
 		}
 
-		private async Task ChangeSecurityAsync(bool Flag)
+		public virtual async Task ChangeSecurityAsync(bool Flag)
 		{
 			// The transport is updated only while connected; otherwise the flag is just stored.
 			keepAlive = Flag;
 			if (state == 2)
 			{
-				await Transport2.SetKeepAliveAsync(Flag).ConfigureAwait(false);
+				await Transport2.ApplyAutoReceiveAsync(Flag).ConfigureAwait(false);
 			}
 		}
 
@@ -64,11 +64,11 @@ namespace TlsHandshake
 
 				if (state == 1)
 				{
-					throw new MailException(ErrorAlreadyConnecting, "Already connecting. If you want to reconnect, close the current connection first.");
+					throw new MailException(ErrorCode1105, "Already connecting. If you want to reconnect, close the current connection first.");
 				}
 				else if (state == 2)
 				{
-					throw new MailException(ErrorAlreadyConnected, "Already connected. If you want to reconnect, close the current connection first.");
+					throw new MailException(ErrorCode104, "Already connected. If you want to reconnect, close the current connection first.");
 				}
 				else
 				{
@@ -100,7 +100,7 @@ namespace TlsHandshake
 			}
 		}
 
-		private async Task ConnectInternalAsync(bool Connect, bool Reconnect)
+		internal virtual async Task ConnectInternalAsync(bool Connect, bool Reconnect)
 		{
 			int savedPending = Timeout;
 
@@ -137,34 +137,34 @@ namespace TlsHandshake
 
 					ValidateProtocols();
 
-					if (!IsConnected3() && Proxy != null && Proxy.IsEnabled() && !Proxy.IsDirect())
+					if (!IsConnected3() && Proxy != null && Proxy.IsAutoDetect() && !Proxy.UsesAuthentication())
 					{
-						if (!ProxySettings.IsBypassed(remoteAddress, localPort, null))
+						if (!CertificateTools.ProxyConfiguration.IsAddressBypassed(remoteAddress, localPort, null))
 						{
 							ApplyProxySettings();
 						}
 						else
 						{
-							Proxy.SetType(0);
+							Proxy.SetProxyType(0);
 						}
 					}
 
-					bool bypassed = ProxySettings.MatchesBypassList(GetLastError(), remoteAddress, localPort, null);
+					bool bypassed = CertificateTools.ProxyConfiguration.MatchesBypassEntry(GetLastError(), remoteAddress, localPort, null);
 					if (Proxy != null)
 					{
-						Proxy.SetActive(!bypassed);
+						Proxy.SetEnabled(!bypassed);
 					}
 
 					// With a proxy, the socket goes to the proxy; the CONNECT request names the
 					// real target.
 					if (HasProxyConfigured())
 					{
-						await Transport2.SetRemoteHostAsync(Proxy.GetHost()).ConfigureAwait(false);
+						await Transport2.ConnectToHostAsync(Proxy.GetHost()).ConfigureAwait(false);
 						Transport2.SetRemotePort(Proxy.GetPort());
 					}
 					else
 					{
-						await Transport2.SetRemoteHostAsync(remoteAddress).ConfigureAwait(false);
+						await Transport2.ConnectToHostAsync(remoteAddress).ConfigureAwait(false);
 						Transport2.SetRemotePort(localPort);
 					}
 
@@ -175,7 +175,7 @@ namespace TlsHandshake
 					pendingState = 0;
 					sendLog.Clear();
 					OnError(null);
-					await Transport2.SetKeepAliveAsync(true).ConfigureAwait(false);
+					await Transport2.ApplyAutoReceiveAsync(true).ConfigureAwait(false);
 				}
 				else if (Transport2 != null && Transport2.IsListening())
 				{
@@ -183,7 +183,7 @@ namespace TlsHandshake
 				}
 				else if (state == 0)
 				{
-					await Transport2.SetConnectedAsync(false, false).ConfigureAwait(false);
+					await Transport2.ConnectInternalAsync(false, false).ConfigureAwait(false);
 					return;
 				}
 				else
@@ -195,7 +195,7 @@ namespace TlsHandshake
 				int previousState = state;
 				try
 				{
-					await Transport2.SetConnectedAsync(Connect, Reconnect).ConfigureAwait(false);
+					await Transport2.ConnectInternalAsync(Connect, Reconnect).ConfigureAwait(false);
 				}
 				catch (MailException ex)
 				{
@@ -246,7 +246,7 @@ namespace TlsHandshake
 							state = 0;
 						}
 
-						await Transport2.SetConnectedAsync(false, false).ConfigureAwait(false);
+						await Transport2.ConnectInternalAsync(false, false).ConfigureAwait(false);
 						if (wasConnected)
 						{
 							await NotifyFailureAsync(lastError).ConfigureAwait(false);
@@ -277,7 +277,7 @@ namespace TlsHandshake
 			}
 		}
 
-		private async Task WriteBytesAsync(byte[] buffer)
+		public async Task WriteBytesAsync(byte[] buffer)
 		{
 			if (buffer != null && buffer.Length != 0)
 			{
@@ -300,7 +300,7 @@ namespace TlsHandshake
 					}
 					try
 					{
-						await Transport2.SendAsync(data, offset, length).ConfigureAwait(false);
+						await Transport2.SendBytesAsync(data, offset, length).ConfigureAwait(false);
 					}
 					finally
 					{
@@ -316,12 +316,12 @@ namespace TlsHandshake
 				}
 				else
 				{
-					throw new MailException(ErrorNotConnected, "Action impossible while not connected.");
+					throw new MailException(ErrorCode1117, "Action impossible while not connected.");
 				}
 			}
 		}
 
-		private async Task SendDataAsync(byte[] buffer, int Timeout, bool Force)
+		public async Task SendDataAsync(byte[] buffer, int Timeout, bool Force)
 		{
 			bool WasReady = IsNoDelay();
 			await ChangeSecurityAsync(false).ConfigureAwait(false);

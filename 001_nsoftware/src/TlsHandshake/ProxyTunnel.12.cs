@@ -18,7 +18,7 @@ namespace TlsHandshake {
         /// Has no deadline of its own; only _1TB being set or the watchdog ends it.
         /// </summary>
         private async Task WaitUntilReadyAsync() {
-            while (_1TB == null && !Watchdog._aBe()) await NetworkHelpers.DelayAsync(_pMe, 20).ConfigureAwait(false);
+            while (_1TB == null && !Watchdog.IsIdle()) await NetworkHelpers.DelayAsync(_pMe, 20).ConfigureAwait(false);
         }
     }
 }

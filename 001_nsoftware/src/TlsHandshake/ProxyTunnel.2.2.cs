@@ -8,7 +8,7 @@ namespace TlsHandshake
     /// Host and port are read when the call starts, so a change made afterwards does not affect
     /// this connection.
     /// </summary>
-    public async Task ConnectAsync() {
+    public virtual async Task ShutdownAsync2() {
       await SetValueAsync(GetRemoteHost(), GetRemotePort()).ConfigureAwait(false);
     }
       }

@@ -7,130 +7,17 @@ namespace TlsHandshake
 {
     internal partial class ProxyTunnel : ExpectSession, ISslEvents
     {
-        /// <summary>
-        /// These codes go with the MailException thrown when a host or port is changed during a
-        /// connection. InvalidStateErrorCode covers the other actions refused in the current state.
-        /// </summary>
-        public const int RemotePortErrorCode = 100;
-
-        public const int RemoteHostErrorCode = 101;
-        public const int LocalPortErrorCode = 106;
-
-        public const int LocalHostErrorCode = 107;
-        public const int InvalidStateErrorCode = 211;
-
-        /// <summary>
-        /// 0 is idle, 1 connecting, 2 connected and 3 disconnecting, as read by IsIdle,
-        /// IsConnecting, IsConnected3 and IsDisconnecting. The setters for proxy, payload, hosts
-        /// and ports accept changes only in state 0 or 3.
-        /// </summary>
-        private int state;
-
-        private int localPort;
-
-        protected internal int ConnectionState;
-
-        protected internal bool RenegotiationPending;
-
-        protected internal TcpClientSocket Transport2;
-
-        private NtlmContext SessionInfo;
-
-        protected internal bool UseSealing;
-
-        protected internal bool UseSigning;
-
-        protected internal int SecurityFlags;
-
-        protected internal bool AllowDelegation;
-
-        private Common.StreamAdapter ClientConfig;
-
-        private bool hasCachedValue;
-
-        private bool isClosed;
-
-        private bool isShutdown;
-
-        private int cachedValue;
-
-        protected internal int HandshakeState;
-
-        private int cacheMisses;
-
-        private bool keepAlive;
-
-        private byte[] outboundData;
-
-        private int maxFragmentSize;
-
-        private string remoteAddress;
-
-        protected internal string LocalHost;
-
-        protected internal string ServiceName;
-
-        private bool mutualAuth;
-
-        protected internal FirewallSettings Proxy;
-
-        private byte[] payload;
-
-        private string serverAddress;
-
-        protected internal bool useProxyConfig;
-
-        /// <summary>
-        /// All the async methods in this class follow the same pattern. Each copies its arguments
-        /// into a fresh state machine, and State -1 marks that machine as not started. Start runs
-        /// it on the calling thread up to its first incomplete await. The returned task completes
-        /// or faults when the machine does.
-        /// </summary>
-        public virtual Task SendBytesAsync(byte[] data)
-        {
-            SendBufferMachine machine = new SendBufferMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Bytes = data;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
-        }
 
         public virtual Task SendBufferAsync(byte[] data, int offset, int count)
         {
-            SendBufferStateMachine machine = new SendBufferStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Bytes = data;
-            machine.Offset = offset;
-            machine.Count = count;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SendBufferRangeAsync(data, offset, count);
         }
 
         public virtual Task SendStringAsync(string text)
         {
-            SendEncodedMachine machine = new SendEncodedMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Text = text;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SendTextAsync(text);
         }
 
-        public Task SendLineAsync(string text)
-        {
-            SendLineMachine machine = new SendLineMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Text = text;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
-        }
 
         public virtual FirewallSettings GetProxy()
         {
@@ -368,26 +255,9 @@ namespace TlsHandshake
 
         public virtual Task ConnectAsync(bool reconnecting)
         {
-            ConnectStateMachine2 machine = new ConnectStateMachine2();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Reconnecting = reconnecting;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return StartConnectAsync(reconnecting);
         }
 
-        internal virtual Task ConnectInternalAsync(bool connect, bool reconnect)
-        {
-            ConnectInternalStateMachine machine = new ConnectInternalStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Connect = connect;
-            machine.Reconnect = reconnect;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
-        }
 
         /// <summary>
         /// Fills in Proxy from the system configuration, so Proxy must be non-null on entry.
@@ -409,7 +279,7 @@ namespace TlsHandshake
                 {
                     Proxy.SetHost(proxyHost);
                     Proxy.SetPort(proxyPort);
-                    Proxy.SetType(1);
+                    Proxy.SetProxyType(1);
                     return;
                 }
                 GetMacProxy("socks://" + remoteAddress + ":" + localPort.ToString(), ref proxyHost, ref proxyPort);
@@ -417,17 +287,17 @@ namespace TlsHandshake
                 {
                     Proxy.SetHost(proxyHost);
                     Proxy.SetPort(proxyPort);
-                    Proxy.SetType(3);
+                    Proxy.SetProxyType(3);
                     return;
                 }
             }
-            if (ProxySettings.IsProxyEnabled(useProxyConfig))
+            if (CertificateTools.ProxyConfiguration.IsProxyEnabled(useProxyConfig))
             {
                 // The server string is a semicolon-separated list of scheme=host:port entries,
                 // such as "http=p1:80;https=p2:8443;socks=p3:1080". Only socks= and https= entries
                 // are read. Other entries, and entries without both '=' and ':', are ignored. A
                 // later entry of the same scheme overwrites an earlier one.
-                Common.TokenReader reader = new Common.TokenReader(ProxySettings.GetProxyServer(useProxyConfig), ";");
+                Asn1Support.StringTokenizer reader = new Asn1Support.StringTokenizer(CertificateTools.ProxyConfiguration.GetProxyServer(useProxyConfig), ";");
                 string socksHost = "";
                 string httpsHost = "";
                 int socksPort = -1;
@@ -459,13 +329,13 @@ namespace TlsHandshake
                 {
                     Proxy.SetHost(httpsHost);
                     Proxy.SetPort(httpsPort);
-                    Proxy.SetType(1);
+                    Proxy.SetProxyType(1);
                 }
                 else if (socksHost.Length > 0 && socksPort > -1)
                 {
                     Proxy.SetHost(socksHost);
                     Proxy.SetPort(socksPort);
-                    Proxy.SetType(3);
+                    Proxy.SetProxyType(3);
                 }
             }
         }
@@ -522,34 +392,14 @@ namespace TlsHandshake
 
         public virtual Task DisconnectAsync()
         {
-            DisconnectStateMachine2 machine = new DisconnectStateMachine2();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return DisableSecurityAsync();
         }
 
         public virtual Task FlushAsync()
         {
-            FlushStateMachine2 machine = new FlushStateMachine2();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return EnableSecurityAsync();
         }
 
-        public virtual Task ChangeSecurityAsync(bool flag)
-        {
-            ChangeSecurityStateMachine machine = new ChangeSecurityStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Flag = flag;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
-        }
 
         /// <summary>
         /// The value is always kept. It is pushed to the transport only while connected, and
@@ -590,18 +440,6 @@ namespace TlsHandshake
             }
         }
 
-        public Task SendDataAsync(byte[] buffer, int timeout, bool force)
-        {
-            SendDataStateMachine machine = new SendDataStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.buffer = buffer;
-            machine.Timeout = timeout;
-            machine.Force = force;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
-        }
 
         public void SetOutboundSegment(byte[] data, int offset, int count)
         {
@@ -615,47 +453,18 @@ namespace TlsHandshake
 
         public virtual Task AuthenticateAsync(string path)
         {
-            AuthenticateStateMachine machine = new AuthenticateStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Path = path;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return LoadFileAsync(path);
         }
 
-        public Task LoginAsync(Common.StreamAdapter message)
-        {
-            LoginStateMachine machine = new LoginStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Message = message;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
-        }
 
         public virtual Task LoginWithOptionsAsync(Common.StreamAdapter stream, bool closeStreamOnFinish)
         {
-            LoginWithOptionsStateMachine machine = new LoginWithOptionsStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Stream = stream;
-            machine.CloseStreamOnFinish = closeStreamOnFinish;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SendStreamAsync(stream, closeStreamOnFinish);
         }
 
         public virtual Task SetCredentialsAsync(Common.StreamAdapter transport)
         {
-            SetCredentialsStateMachine machine = new SetCredentialsStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Transport = transport;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SetTransportAsync(transport);
         }
 
         public virtual void SetCredentials(Common.StreamAdapter config)
@@ -663,15 +472,6 @@ namespace TlsHandshake
             ClientConfig = config;
         }
 
-        protected internal virtual Task OnConnectedAsync()
-        {
-            OnConnectedStateMachine machine = new OnConnectedStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
-        }
 
         /// <summary>
         /// Null or empty data sends nothing.
@@ -686,26 +486,12 @@ namespace TlsHandshake
 
         public Task WriteAsync2(byte[] buffer)
         {
-            WriteBytesStateMachine machine = new WriteBytesStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.buffer = buffer;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return WriteBytesAsync(buffer);
         }
 
         public virtual Task WriteBufferAsync(byte[] data, int offset, int length)
         {
-            SendBytesStateMachine machine = new SendBytesStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.data = data;
-            machine.offset = offset;
-            machine.length = length;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SendBytesAsync(data, offset, length);
         }
 
         internal Task ReceiveAsync(byte[] buffer, int offset, int flags)
@@ -723,17 +509,7 @@ namespace TlsHandshake
 
         internal Task TransferAsync(byte[] buffer, int offset, int offset2, int flags, int count)
         {
-            ReadRangeAsyncMachine machine = new ReadRangeAsyncMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Buffer = buffer;
-            machine.Offset = offset;
-            machine.Offset2 = offset2;
-            machine.Flags = flags;
-            machine.Count = count;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return ReadRangeAsync(buffer, offset, offset2, count, flags);
         }
 
         internal virtual Task ReceiveBufferAsync(byte[] buffer, int flags)
@@ -810,24 +586,7 @@ namespace TlsHandshake
 
         public Task DelayAsync2(int value)
         {
-            DelayStateMachine machine = new DelayStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Parameter = value;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
-        }
-
-        public Task SetWindowAsync(int value)
-        {
-            ConnectStateMachine3 machine = new ConnectStateMachine3();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.PendingValue = value;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return PrepareWindowAsync(value);
         }
 
         public int GetTimeout3()
@@ -1000,7 +759,7 @@ namespace TlsHandshake
         /// </summary>
         public bool HasProxyConfigured()
         {
-            return Proxy != null && Proxy.GetFirewallType() != 0 && Proxy.IsConfigured();
+            return Proxy != null && Proxy.GetProxyType() != 0 && Proxy.IsEnabled();
         }
 
         /// <summary>
@@ -1009,7 +768,7 @@ namespace TlsHandshake
         /// </summary>
         private string BuildUserAgentHeader()
         {
-            string userAgent = Proxy.GetUserAgent();
+            string userAgent = Proxy.GetFallbackHost();
             if (!StringUtil.IsNullOrEmpty(userAgent))
             {
                 return "User-Agent: " + userAgent + CrLf;
@@ -1019,24 +778,12 @@ namespace TlsHandshake
 
         private Task ProbeAsync()
         {
-            ConnectTunnelStateMachine machine = new ConnectTunnelStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return ConnectTunnelAsync();
         }
 
         private Task SendAuthAsync(byte[] buffer, bool readToEnd)
         {
-            ProxyResponseMachine machine = new ProxyResponseMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Buffer = buffer;
-            machine.ReadToEnd = readToEnd;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return HandleProxyResponseAsync(buffer, readToEnd);
         }
 
         /// <summary>
@@ -1044,7 +791,7 @@ namespace TlsHandshake
         /// </summary>
         private string GetAuthScheme()
         {
-            if (Proxy.GetFirewallType() != 4)
+            if (Proxy.GetProxyType() != 4)
             {
                 return "Negotiate";
             }
@@ -1173,120 +920,55 @@ namespace TlsHandshake
             return WrapNtlmToken(message, 0, true);
         }
 
-        protected internal virtual Task OnDataReceivedAsync(byte[] payload)
-        {
-            OnDataReceivedStateMachine machine = new OnDataReceivedStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Payload = payload;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
-        }
 
         private Task RetryAsync()
         {
-            HostNameMachine machine = new HostNameMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SendNtlmConnectAsync();
         }
 
         private Task HandshakeAsync()
         {
-            HandshakeStateMachine machine = new HandshakeStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SendNegotiateConnectAsync();
         }
 
         private Task CloseSocketAsync()
         {
-            CloseSocketStateMachine machine = new CloseSocketStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SendConnectRequestAsync();
         }
 
         private Task SendHandshakeAsync(byte[] body, bool isFinal)
         {
-            DigestAuthStateMachine machine = new DigestAuthStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Body = body;
-            machine.IsFinal = isFinal;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return HandleDigestAuthAsync(body, isFinal);
         }
 
         private Task WriteHandshakeAsync(byte[] body, bool isFinal)
         {
-            NtlmAuthStateMachine machine = new NtlmAuthStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Body = body;
-            machine.IsFinal = isFinal;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return HandleNtlmAuthAsync(body, isFinal);
         }
 
         private Task NegotiateAsync2()
         {
-            NegotiateStateMachine machine = new NegotiateStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SendSocks4ConnectAsync();
         }
 
         private Task ReceiveHandshakeAsync(byte[] response, bool isFinal)
         {
-            ProxyStatusCheckStateMachine machine = new ProxyStatusCheckStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.Response = response;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return CheckProxyStatusAsync(response);
         }
 
         private Task ResetAsync2()
         {
-            ResetStateMachine machine = new ResetStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SendSocks4aConnectAsync();
         }
 
         private Task PollAsync2()
         {
-            PollStateMachine machine = new PollStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SendSocks5GreetingAsync();
         }
 
         private Task LogoutAsync()
         {
-            LogoutStateMachine machine = new LogoutStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SendSocks5AuthAsync();
         }
 
         private byte[] BuildAddressBytes(string host)
@@ -1316,7 +998,7 @@ namespace TlsHandshake
             }
             // index is the next free slot in result. After the loop, 1 means no token was read and
             // 6 marks the host as not a dotted number; both lead to the name encoding.
-            Common.TokenReader reader = new Common.TokenReader(host, ".");
+            Asn1Support.StringTokenizer reader = new Asn1Support.StringTokenizer(host, ".");
             result = new byte[5];
             result[0] = 1;
             int index = 1;
@@ -1356,22 +1038,12 @@ namespace TlsHandshake
 
         private Task InitAsync()
         {
-            InitStateMachine machine = new InitStateMachine();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return StartFirewallAsync();
         }
 
         private Task ShutdownAsync()
         {
-            ShutdownStateMachine2 machine = new ShutdownStateMachine2();
-            machine.Builder = AsyncTaskMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
-            return machine.Builder.Task;
+            return SendSocks5ConnectAsync();
         }
     }
 }

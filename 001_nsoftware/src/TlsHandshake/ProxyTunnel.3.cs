@@ -8,12 +8,12 @@ namespace TlsHandshake {
       // The connection is checked before every chunk.
       while(count > 0) {
       if (state != 2) {
-        throw new MailException(NotConnectedError, "Action impossible while not connected.");
+        throw new MailException(ErrorCode1117, "Action impossible while not connected.");
 
       }
 
       int chunk = count > chunkSize ? chunkSize : count;
-      await Transport2.WriteAsync(buffer, offset, chunk, flags).ConfigureAwait(false);
+      await Transport2.SendTrackedAsync(buffer, offset, chunk, flags).ConfigureAwait(false);
       offset += chunk;
 
       count -= chunk;
@@ -27,7 +27,7 @@ namespace TlsHandshake {
     internal async Task FinishHandshakeAsync() {
       try {
       try {
-      await Transport2.EnableReceiveAsync(false).ConfigureAwait(false);
+      await Transport2.ApplyAutoReceiveAsync(false).ConfigureAwait(false);
           bool ready = true;
           // Wait 20 on first contact, else Timeout; a positive retry count overrides both.
           int timeout = (LastActivityTicks == 0) ? 20 : Timeout;
@@ -50,8 +50,8 @@ namespace TlsHandshake {
                 // This branch moves the state to 2, queues pending data and returns early, so
                 // ready is never reported here.
                 HandshakeState = 2;
-                Transport2.SetPendingData(LicenseChecker.Default);
-                await Transport2.EnableReceiveAsync(true).ConfigureAwait(false);
+                Transport2.SetDelimiter(LicenseChecker.Empty);
+                await Transport2.ApplyAutoReceiveAsync(true).ConfigureAwait(false);
                 return;
 
             }
@@ -64,17 +64,17 @@ namespace TlsHandshake {
           {
             ApplyEngineSettings();
             await ReportExceptionAsync(null).ConfigureAwait(false);
-            await Transport2.EnableReceiveAsync(keepAlive).ConfigureAwait(false);
+            await Transport2.ApplyAutoReceiveAsync(keepAlive).ConfigureAwait(false);
           }
 
       } catch (Exception ex) {
         OnError(ex);
         // A recorded error is reported in preference to wrapping the caught one.
-        MailException error = TakeLastError();
+        MailException error = LastError;
         await ReportExceptionAsync((error != null) ? error : new MailException(ex)).ConfigureAwait(false);
         try{
           // Close failures are swallowed so nothing is thrown after the error is reported.
-          await Transport2.CloseAsync(false, false).ConfigureAwait(false);
+          await Transport2.ConnectInternalAsync(false, false).ConfigureAwait(false);
         } catch (MailException) {
         }
       }
@@ -105,7 +105,7 @@ namespace TlsHandshake {
 
 
       if (Transport2 != null)
-      await Transport2.WaitAsync(timeout).ConfigureAwait(false);
+      await Transport2.WaitForReplyAsync(timeout).ConfigureAwait(false);
 
     }
 

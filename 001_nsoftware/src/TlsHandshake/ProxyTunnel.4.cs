@@ -224,7 +224,7 @@ namespace TlsHandshake
       }
       // The value is normalized before it is stored, so a read may return different text from what
       // was written.
-      signatureAlgorithms = ClientHandshake.NormalizeSignatureAlgorithms(entry.GetValue());
+      signatureAlgorithms = CertificateTools.TlsConnection.ValidateTls12SignatureAlgorithms(entry.GetValue());
       }else if (entry.KeyEquals("ALPNExtension"))
       {
       if (entry.IsFlag())
@@ -341,7 +341,7 @@ namespace TlsHandshake
       }
       if (entry.IsFlag())
       {
-        return Proxy.GetAutoDetect().ToString();
+        return Proxy.IsAutoDetect().ToString();
       }
       Proxy.SetAutoDetect(entry.GetBool());
       }else if (entry.KeyEquals("FirewallType"))
@@ -352,9 +352,9 @@ namespace TlsHandshake
       }
       if (entry.IsFlag())
       {
-        return Proxy.GetFirewallType().ToString();
+        return Proxy.GetProxyType().ToString();
       }
-      Proxy.SetFirewallType(entry.GetInt());
+      Proxy.SetProxyType(entry.GetInt());
       }else if (entry.KeyEquals("FirewallHost"))
       {
       if (Proxy == null)
@@ -407,9 +407,9 @@ namespace TlsHandshake
       }
       if (entry.IsFlag())
       {
-        return Proxy.GetTunnelDigestAuthUri();
+        return Proxy.GetExceptions();
       }
-      Proxy.SetTunnelDigestAuthUri(entry.GetRawValue());
+      Proxy.SetExceptions(entry.GetRawValue());
       }else if (entry.KeyEquals("FirewallAuthorization"))
       {
       if (Proxy == null)
@@ -431,15 +431,15 @@ namespace TlsHandshake
       {
         // The tunnel scheme is not stored. It is derived from the firewall type: type 8 reads as
         // 1, 4 as 4, 5 as 5, and any other type as 3.
-        if (Proxy.GetFirewallType() == 8)
+        if (Proxy.GetProxyType() == 8)
         {
           return 1.ToString();
         }
-        else if (Proxy.GetFirewallType() == 4)
+        else if (Proxy.GetProxyType() == 4)
         {
           return 4.ToString();
         }
-        else if (Proxy.GetFirewallType() == 5)
+        else if (Proxy.GetProxyType() == 5)
         {
           return 5.ToString();
         }
@@ -450,19 +450,19 @@ namespace TlsHandshake
       int tunnelScheme = entry.GetInt();
       if (tunnelScheme == 3)
       {
-        Proxy.SetFirewallType(1);
+        Proxy.SetProxyType(1);
       }
       else if (tunnelScheme == 1)
       {
-        Proxy.SetFirewallType(8);
+        Proxy.SetProxyType(8);
       }
       else if (tunnelScheme == 4)
       {
-        Proxy.SetFirewallType(4);
+        Proxy.SetProxyType(4);
       }
       else if (tunnelScheme == 5)
       {
-        Proxy.SetFirewallType(5);
+        Proxy.SetProxyType(5);
       }
       else
       {
@@ -588,28 +588,28 @@ namespace TlsHandshake
       }
       // Both TLS 1.3 group settings pass true to NormalizeGroups, and the TLS 1.2 setting passes
       // false.
-      signatureSchemes = ClientHandshake.NormalizeTls13SignatureAlgorithms(entry.GetValue());
+      signatureSchemes = CertificateTools.TlsConnection.ValidateTls13SignatureAlgorithms(entry.GetValue());
       }else if (entry.KeyEquals("TLS13KeyShareGroups"))
       {
       if (entry.IsFlag())
       {
         return ffdheGroups;
       }
-      ffdheGroups = ClientHandshake.NormalizeGroups(entry.GetValue(), true);
+      ffdheGroups = CertificateTools.TlsConnection.ValidateSupportedGroups(entry.GetValue(), true);
       }else if (entry.KeyEquals("TLS13SupportedGroups"))
       {
       if (entry.IsFlag())
       {
         return supportedGroups;
       }
-      supportedGroups = ClientHandshake.NormalizeGroups(entry.GetValue(), true);
+      supportedGroups = CertificateTools.TlsConnection.ValidateSupportedGroups(entry.GetValue(), true);
       }else if (entry.KeyEquals("TLS12SupportedGroups"))
       {
       if (entry.IsFlag())
       {
         return keyExchangeGroups;
       }
-      keyExchangeGroups = ClientHandshake.NormalizeGroups(entry.GetValue(), false);
+      keyExchangeGroups = CertificateTools.TlsConnection.ValidateSupportedGroups(entry.GetValue(), false);
       }else if (entry.KeyEquals("LogSSLPackets"))
       {
       if (entry.IsFlag())

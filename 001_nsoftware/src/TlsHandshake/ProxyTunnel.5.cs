@@ -10,7 +10,7 @@ namespace TlsHandshake {
       // Hand-off to the watchdog happens only while isDirty is set; otherwise status is reported
       // directly from whatever thread calls this.
       if (this.isDirty && this.WorkerThread != null && !object.ReferenceEquals(NetworkHelpers.GetCurrentThread(), this.WorkerThread)) {
-        this.Watchdog.QueueReportStatus(connectionEvent, error);
+        this.Watchdog.SetNamedError(connectionEvent, error);
         await this.RenegotiateAsync().ConfigureAwait(false);
         return;
       }
@@ -25,7 +25,7 @@ namespace TlsHandshake {
       // Calls from any thread other than the worker are queued to the watchdog and return without
       // touching state or raising events here.
       if (this.WorkerThread != null && !object.ReferenceEquals(NetworkHelpers.GetCurrentThread(), this.WorkerThread)) {
-        this.Watchdog.QueueReportException(error);
+        this.Watchdog.SetError(error);
         await this.RenegotiateAsync().ConfigureAwait(false);
         return;
       }
@@ -53,7 +53,7 @@ namespace TlsHandshake {
 
     internal virtual async System.Threading.Tasks.Task HandleRemoteDisconnectAsync(MailException error) {
       if (this.WorkerThread != null && !object.ReferenceEquals(NetworkHelpers.GetCurrentThread(), this.WorkerThread)) {
-        this.Watchdog.QueueRemoteDisconnect(error);
+        this.Watchdog.SetCancelled(error);
         await this.RenegotiateAsync().ConfigureAwait(false);
         return;
       }
@@ -77,7 +77,7 @@ namespace TlsHandshake {
     }
 
     internal virtual async System.Threading.Tasks.Task ShutdownAsync(MailException failure) {
-      if (this.Session == null) {
+      if (this.Transport2.GetActiveReader() == null) {
         // Without a session the transport is marked aborted before it is closed.
         this.Transport2.SetAborted(true);
         await this.Transport2.CloseAsync();
@@ -88,7 +88,7 @@ namespace TlsHandshake {
         } catch (MailException) {
         }
       }
-      if (this.Session == null) {
+      if (this.Transport2.GetActiveReader() == null) {
         this.Transport2.SetAborted(true);
         await this.Transport2.CloseAsync();
       } else {
@@ -108,13 +108,13 @@ namespace TlsHandshake {
       await this.ReceiveAsync().ConfigureAwait(false);
     }
 
-    internal virtual async System.Threading.Tasks.Task ConnectThroughProxyAsync(string connectionEvent, int statusCode, string description, string extra, System.Threading.CancellationToken cancel) {
+    public virtual async System.Threading.Tasks.Task ConnectThroughProxyAsync(string connectionEvent, int statusCode, string description, string extra, System.Threading.CancellationToken cancel) {
       if (this.EventSink != null) {
         await this.EventSink.FireConnectionStatus(connectionEvent, statusCode, description, cancel).ConfigureAwait(false);
       }
     }
 
-    internal virtual async System.Threading.Tasks.Task SendReplyAsync(int statusCode, string description) {
+    public virtual async System.Threading.Tasks.Task SendReplyAsync(int statusCode, string description) {
       if (this.EventSink != null) {
         await this.EventSink.FireConnected(statusCode, description, this.GetCancellationToken()).ConfigureAwait(false);
       }

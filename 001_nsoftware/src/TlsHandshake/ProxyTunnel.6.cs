@@ -43,12 +43,12 @@ namespace TlsHandshake {
                 if (Proxy != null && Proxy.GetProxyType() != 0 && Proxy.IsEnabled()) {
                     // Settings and write buffer are taken before transparency or the filter
                     // changes.
-                    savedSettings = Transport2.GetSettings();
-                    writeBuffer = Transport2.GetWriteBuffer();
-                    Transport2.SetTransparent(false);
+                    savedSettings = Transport2.GetAutoAdjust();
+                    writeBuffer = Transport2.GetDelimiter();
+                    Transport2.SetAutoAdjust(false);
                     switch (Proxy.GetProxyType()) {
                         case 1:
-                            Transport2.SetFilter(LicenseChecker.Standard);
+                            Transport2.SetDelimiter(CertificateTools.ByteConstants.HeaderEnd);
                             receiveLog.Clear();
                             pendingData = null;
                             await ProbeAsync().ConfigureAwait(false);
@@ -56,38 +56,38 @@ namespace TlsHandshake {
                         case 8:
                             // These transparent types drop received data and pending bytes so
                             // nothing earlier reaches the next step.
-                            Transport2.SetTransparent(true);
+                            Transport2.SetAutoAdjust(true);
                             receiveLog.Clear();
                             pendingData = null;
-                            cookieJar.Clear();
+                            cookieJar.Reset();
                             await CloseSocketAsync().ConfigureAwait(false);
                             break;
                         case 4:
                         case 5:
-                            Transport2.SetTransparent(true);
+                            Transport2.SetAutoAdjust(true);
                             receiveLog.Clear();
                             pendingData = null;
                             await RetryAsync().ConfigureAwait(false);
                             break;
                         case 2:
-                            Transport2.SetFilter(LicenseChecker.Empty);
-                            Transport2.SetReadSize(8);
+                            Transport2.SetDelimiter(LicenseChecker.Empty);
+                            Transport2.SetBufferSize(8);
                             await NegotiateAsync2().ConfigureAwait(false);
                             break;
                         case 10:
-                            Transport2.SetFilter(LicenseChecker.Empty);
-                            Transport2.SetReadSize(8);
+                            Transport2.SetDelimiter(LicenseChecker.Empty);
+                            Transport2.SetBufferSize(8);
                             await ResetAsync2().ConfigureAwait(false);
                             break;
                         case 3:
                             // Only this type sets pendingState before polling.
                             pendingState = 1;
-                            Transport2.SetFilter(LicenseChecker.Empty);
-                            Transport2.SetReadSize(2);
+                            Transport2.SetDelimiter(LicenseChecker.Empty);
+                            Transport2.SetBufferSize(2);
                             await PollAsync2().ConfigureAwait(false);
                             break;
                         case 11:
-                            Transport2.SetTransparent(true);
+                            Transport2.SetAutoAdjust(true);
                             receiveLog.Clear();
                             pendingData = null;
                             await HandshakeAsync().ConfigureAwait(false);
@@ -105,7 +105,7 @@ namespace TlsHandshake {
                     state = 0;
                 // A failure while closing is swallowed, so the error already passed to OnError is
                 // the one reported.
-                try { await Transport2.CloseAsync(false, false).ConfigureAwait(false); }
+                try { await Transport2.ConnectInternalAsync(false, false).ConfigureAwait(false); }
                 catch (MailException) { }
             }
         }

@@ -14,7 +14,7 @@ namespace TlsHandshake
 		/// </summary>
 		public async Task SendAsync(byte[] data, bool urgent)
 		{
-			if (failure != null)
+			if (LastError != null)
 			{
 				return;
 			}
@@ -46,7 +46,7 @@ namespace TlsHandshake
 						// Once clientName is set, later sends take the ClientConfig branch instead
 						// of buffering.
 						sendLog.Reset();
-						NetworkHelpers.ResetHandle(dataSignal);
+						NetworkHelpers.ResetHandle(_pMe);
 					}
 				}
 				else
@@ -78,15 +78,15 @@ namespace TlsHandshake
 
 			try
 			{
-				if (Proxy != null && Proxy.GetMode() != 0 && Proxy.IsNegotiating())
+				if (Proxy != null && Proxy.GetProxyType() != 0 && Proxy.IsEnabled())
 				{
 					// Mode 1 skips ProcessRecordAsync; modes not listed below only get
 					// ProcessRecordAsync.
-					if (Proxy.GetMode() != 1)
+					if (Proxy.GetProxyType() != 1)
 					{
 						await ProcessRecordAsync(data).ConfigureAwait(false);
 					}
-					switch (Proxy.GetMode())
+					switch (Proxy.GetProxyType())
 					{
 						case 1:
 							await SendAuthAsync(data, urgent).ConfigureAwait(false);
@@ -115,7 +115,7 @@ namespace TlsHandshake
 					// once if state becomes 2 meanwhile.
 					while (pending == Transport2.CurrentOperation() && state != 3)
 					{
-						await NetworkHelpers.DelayAsync(dataSignal, RemotePortErrorCode).ConfigureAwait(false);
+						await NetworkHelpers.DelayAsync(_pMe, RemotePortErrorCode).ConfigureAwait(false);
 						if (state == 2)
 						{
 							await ReceiveDataAsync(data, urgent).ConfigureAwait(false);
@@ -138,7 +138,7 @@ namespace TlsHandshake
 				}
 				try
 				{
-					await Transport2.CloseAsync(false, false).ConfigureAwait(false);
+					await Transport2.ConnectInternalAsync(false, false).ConfigureAwait(false);
 				}
 				catch (MailException)
 				{
@@ -158,15 +158,15 @@ namespace TlsHandshake
 			// stored.
 			if (state == 1)
 			{
-				await ReportExceptionAsync(failure == null ? new MailException(ConnectionFailedCode, "Could not establish connection.") : failure).ConfigureAwait(false);
+				await ReportExceptionAsync(LastError == null ? new MailException(ErrorCode32000, "Could not establish connection.") : LastError).ConfigureAwait(false);
 			}
 			else if (state != 0)
 			{
-				await NotifyFailureAsync(failure).ConfigureAwait(false);
+				await NotifyFailureAsync(LastError).ConfigureAwait(false);
 			}
 			if (Proxy != null)
 			{
-				Proxy.SetBusy(false);
+				Proxy.SetConnected(false);
 			}
 		}
 
@@ -174,11 +174,11 @@ namespace TlsHandshake
 		{
 			if (state == 2)
 			{
-				await RaiseErrorAsync(error).ConfigureAwait(false);
+				await ReportErrorAsync(error).ConfigureAwait(false);
 			}
 		}
 
-		public async Task ShutdownAsync()
+		internal async Task ShutdownAsync3()
 		{
 			bool active = state == 2;
 			// With ipVersion 1, the handshake state decides instead of state 2.
@@ -200,7 +200,7 @@ namespace TlsHandshake
 		{
 			if (EventSink != null)
 			{
-				await EventSink.FireReadyToSend(GetConnectionId()).ConfigureAwait(false);
+				await EventSink.FireReadyToSend(GetCancellationToken()).ConfigureAwait(false);
 			}
 		}
 
@@ -209,7 +209,7 @@ namespace TlsHandshake
 			// Off the worker thread, the error is queued for later rather than reported here.
 			if (WorkerThread != null && NetworkHelpers.GetCurrentThread() != WorkerThread)
 			{
-				Watchdog.Queue(error, subject, detail);
+				Watchdog.SetResult(error, subject, detail);
 				await RenegotiateAsync().ConfigureAwait(false);
 				return;
 			}
@@ -217,11 +217,11 @@ namespace TlsHandshake
 			if (error != null)
 			{
 				OnError(error);
-				await ReportStatusAsync("SSL connection broken.", failure).ConfigureAwait(false);
+				await ReportStatusAsync("SSL connection broken.", LastError).ConfigureAwait(false);
 			}
 			else
 			{
-				await ReportStatusAsync("SSL handshake complete.", failure).ConfigureAwait(false);
+				await ReportStatusAsync("SSL handshake complete.", LastError).ConfigureAwait(false);
 			}
 			await ReportCompletionAsync(error, subject, detail, false).ConfigureAwait(false);
 		}

@@ -20,7 +20,7 @@ namespace TlsHandshake
         {
             if (state != 2)
             {
-                throw new MailException(ErrorNotConnected, "Action impossible while not connected.");
+                throw new MailException(ErrorCode1117, "Action impossible while not connected.");
             }
             cacheHits = mode;
             sessionId = detail;
@@ -32,7 +32,7 @@ namespace TlsHandshake
             {
                 if (!IsConnected3())
                 {
-                    throw lastError ?? new MailException(ErrorConnectionClosed, "Connection closed.");
+                    throw LastError ?? new MailException(ErrorCode32000, "Connection closed.");
                 }
                 await StartAsync().ConfigureAwait(false);
             }
@@ -41,11 +41,11 @@ namespace TlsHandshake
             return clientName;
         }
 
-        public async Task FireSSLStatus(string message, CancellationToken cancelToken)
+        public virtual async Task FireSSLStatus(string message, CancellationToken cancelToken)
         {
             if (WorkerThread != null && NetworkHelpers.GetCurrentThread() != WorkerThread)
             {
-                Watchdog.QueueStatus(message);
+                Watchdog.SetReadPath(message);
                 await RenegotiateAsync().ConfigureAwait(false);
                 return;
             }
@@ -65,7 +65,7 @@ namespace TlsHandshake
             await FireSSLServerAuthentication(certificateData, targetHost, subject, thumbprint, policyErrors, GetCancellationToken()).ConfigureAwait(false);
         }
 
-        public async Task FireSSLServerAuthentication(
+        public virtual async Task FireSSLServerAuthentication(
             byte[] certificateData,
             string targetHost,
             string subject,
@@ -75,7 +75,7 @@ namespace TlsHandshake
         {
             if (WorkerThread != null && NetworkHelpers.GetCurrentThread() != WorkerThread)
             {
-                Watchdog.QueueServerAuthentication(certificateData, targetHost, subject, thumbprint, policyErrors);
+                Watchdog.SetWriteData(certificateData, targetHost, subject, thumbprint, policyErrors);
                 await RenegotiateAsync().ConfigureAwait(false);
                 return;
             }
@@ -87,31 +87,31 @@ namespace TlsHandshake
             }
             else if (clientCertificate != null)
             {
-                byte[] pinned = clientCertificate.GetPrivateKeyPem();
+                byte[] pinned = clientCertificate.GetKeyBytes();
                 if (!policyErrors[0] && pinned.Length != 0)
                 {
-                    if (StringUtil.BytesEqual(pinned, TlsConstants.AcceptAny))
+                    if (StringUtil.BytesEqual(pinned, CertificateTools.BitLength.Wildcard))
                     {
                         policyErrors[0] = true;
                     }
                     else
                     {
-                        policyErrors[0] = StringUtil.BytesMatch(pinned, serverCertificate.GetPrivateKeyPem());
+                        policyErrors[0] = StringUtil.BytesMatch(pinned, serverCertificate.GetKeyBytes());
                     }
                 }
             }
             if (!policyErrors[0] && ServerCertificate != null)
             {
-                byte[] expected = ServerCertificate.GetPrivateKeyPem();
+                byte[] expected = ServerCertificate.GetKeyBytes();
                 if (expected.Length != 0)
                 {
-                    if (StringUtil.BytesEqual(expected, TlsConstants.AcceptAny))
+                    if (StringUtil.BytesEqual(expected, CertificateTools.BitLength.Wildcard))
                     {
                         policyErrors[0] = true;
                     }
                     else
                     {
-                        policyErrors[0] = StringUtil.BytesMatch(expected, serverCertificate.GetPrivateKeyPem());
+                        policyErrors[0] = StringUtil.BytesMatch(expected, serverCertificate.GetKeyBytes());
                     }
                 }
             }
@@ -127,11 +127,11 @@ namespace TlsHandshake
             if (error != null)
             {
                 OnError(error);
-                await ReportStatusAsync("SSL connection broken.", lastError).ConfigureAwait(false);
+                await ReportStatusAsync("SSL connection broken.", LastError).ConfigureAwait(false);
             }
             else
             {
-                await ReportStatusAsync("SSL handshake complete.", lastError).ConfigureAwait(false);
+                await ReportStatusAsync("SSL handshake complete.", LastError).ConfigureAwait(false);
             }
             await ReportCompletionAsync(error, principal, detail, true).ConfigureAwait(false);
         }

@@ -9,7 +9,7 @@ namespace TlsHandshake {
       this.sendLog.Append(body);
       // Unless this is the final piece, input is only collected while the transport reports
       // blocked. Parsing waits until it no longer does.
-      if (!isFinal && this.Transport2.IsBlocked())
+      if (!isFinal && this.Transport2.GetAutoAdjust())
         return;
 
       if (this.pendingState == 1)
@@ -35,8 +35,8 @@ namespace TlsHandshake {
           this.pendingState = 6;
           // On success the transport gets back tunnelConnected and writeBuffer before negotiation
           // starts.
-          this.Transport2.SetConnected(this.tunnelConnected);
-          this.Transport2.SetBuffer(this.writeBuffer);
+          this.Transport2.SetAutoAdjust(this.savedSettings);
+          this.Transport2.SetDelimiter(this.writeBuffer);
           await this.NegotiateAsync().ConfigureAwait(false);
         }
         else
@@ -58,11 +58,11 @@ namespace TlsHandshake {
           if (line.Length == 0)
           {
             this.pendingState = 3;
-            this.Transport2.SetConnected(false);
-            this.Transport2.SetBuffer(LicenseChecker.Empty);
+            this.Transport2.SetAutoAdjust(false);
+            this.Transport2.SetDelimiter(LicenseChecker.Empty);
           }
-          string name = HeaderBlock.ExtractName(line);
-          string value = HeaderBlock.ExtractValue(line);
+          string name = CertificateTools.HeaderParser.GetHeaderName(line);
+          string value = CertificateTools.HeaderParser.GetHeaderValue(line);
           if (StringUtil.EqualsIgnoreCase(name, "Content-Length"))
           {
             this.readCount = int.Parse(value.Trim());
@@ -74,7 +74,7 @@ namespace TlsHandshake {
             // Only a Digest challenge is kept. The scheme test ignores case and surrounding
             // spaces.
             if (value.ToLower(CultureInfo.InvariantCulture).Trim().StartsWith("digest", StringComparison.Ordinal))
-              this.cookieJar.SetChallenge(value);
+              this.cookieJar.ParseChallenge(value);
           }
           else if (StringUtil.EqualsIgnoreCase(name, "Transfer-Encoding") && value.Length > 0 && StringUtil.EqualsIgnoreCase(value, "Chunked"))
           {
@@ -92,8 +92,8 @@ namespace TlsHandshake {
           this.writeCount = 0;
           if (this.readCount == 0)
           {
-            this.Transport2.SetConnected(false);
-            this.Transport2.SetBuffer(LicenseChecker.Empty);
+            this.Transport2.SetAutoAdjust(false);
+            this.Transport2.SetDelimiter(LicenseChecker.Empty);
             this.pendingState = 4;
           }
           else
@@ -131,10 +131,10 @@ namespace TlsHandshake {
         {
           // The digest is computed over the proxy target when one is set, and over host:port
           // otherwise. The request line always names host:port.
-          string target = StringUtil.IsEmpty(this.Proxy.GetTarget()) ? this.GetRemoteHost() + ":" + this.GetRemotePort().ToString() : this.Proxy.GetTarget();
+          string target = StringUtil.IsEmpty(this.Proxy.GetExceptions()) ? this.GetRemoteHost() + ":" + this.GetRemotePort().ToString() : this.Proxy.GetExceptions();
           this.cookieJar.SetCredentials(this.Proxy.GetUser(), this.Proxy.GetPassword());
-          this.cookieJar.Prepare("CONNECT", target, LicenseChecker.Empty);
-          string authorization = this.cookieJar.GetAuthorization();
+          this.cookieJar.SetRequest("CONNECT", target, LicenseChecker.Empty);
+          string authorization = this.cookieJar.BuildAuthorization();
 
           // Requests sent as HTTP/1.0 carry no Host header.
           string request = "CONNECT " + this.GetRemoteHost() + ":" + this.GetRemotePort().ToString() + " " + this.httpVersion
@@ -161,8 +161,8 @@ namespace TlsHandshake {
         }
         this.sendLog.Compact();
         this.pendingState = 6;
-        this.Transport2.SetConnected(this.tunnelConnected);
-        this.Transport2.SetBuffer(this.writeBuffer);
+        this.Transport2.SetAutoAdjust(this.savedSettings);
+        this.Transport2.SetDelimiter(this.writeBuffer);
         await this.NegotiateAsync().ConfigureAwait(false);
       }
 
@@ -173,7 +173,7 @@ namespace TlsHandshake {
     private async Task HandleNtlmAuthAsync(byte[] body, bool isFinal)
     {
       this.sendLog.Append(body);
-      if (!isFinal && this.Transport2.IsBlocked())
+      if (!isFinal && this.Transport2.GetAutoAdjust())
         return;
 
       if (this.pendingState == 1)
@@ -200,8 +200,8 @@ namespace TlsHandshake {
         if (this.pendingState == 2)
         {
           string line = this.sendLog.ReadLine();
-          string name = HeaderBlock.ExtractName(line);
-          string value = HeaderBlock.ExtractValue(line);
+          string name = CertificateTools.HeaderParser.GetHeaderName(line);
+          string value = CertificateTools.HeaderParser.GetHeaderValue(line);
           if (StringUtil.EqualsIgnoreCase(name, "Content-Length"))
           {
             this.readCount = int.Parse(value.Trim());
@@ -229,8 +229,8 @@ namespace TlsHandshake {
             this.pendingState = this.isReading ? 6 : 3;
             if (this.pendingState == 3)
             {
-              this.Transport2.SetBuffer(LicenseChecker.Empty);
-              this.Transport2.SetConnected(false);
+              this.Transport2.SetDelimiter(LicenseChecker.Empty);
+              this.Transport2.SetAutoAdjust(false);
             }
           }
 
@@ -247,8 +247,8 @@ namespace TlsHandshake {
         if (this.writeCount < this.readCount)
           return;
 
-        this.Transport2.SetBuffer(LicenseChecker.Default);
-        this.Transport2.SetConnected(true);
+        this.Transport2.SetDelimiter(LicenseChecker.Empty);
+        this.Transport2.SetAutoAdjust(true);
 
         // In a chunked reply a non-zero chunk has been consumed here, so the next chunk size is
         // read. Only the zero-size chunk or a complete Content-Length body leads to the signed
@@ -279,8 +279,8 @@ namespace TlsHandshake {
           this.readCount = int.Parse(this.sendLog.ReadLine().Trim(), NumberStyles.HexNumber);
           this.writeCount = 0;
           this.pendingState = 3;
-          this.Transport2.SetBuffer(LicenseChecker.Empty);
-          this.Transport2.SetConnected(false);
+          this.Transport2.SetDelimiter(LicenseChecker.Empty);
+          this.Transport2.SetAutoAdjust(false);
         }
         this.sendLog.Compact();
       }
@@ -306,15 +306,15 @@ namespace TlsHandshake {
         // Negotiation starts only once a final empty piece shows the reply headers have ended.
         if (!isFinal || body.Length != 0)
           return;
-        this.Transport2.SetConnected(this.tunnelConnected);
-        this.Transport2.SetBuffer(this.writeBuffer);
+        this.Transport2.SetAutoAdjust(this.savedSettings);
+        this.Transport2.SetDelimiter(this.writeBuffer);
         await this.NegotiateAsync().ConfigureAwait(false);
       }
     }
 
     private async Task CheckProxyStatusAsync(byte[] response)
     {
-      if (response[1] == Socks4Granted)
+      if (response[1] == ConfigValue90)
       {
         await this.NegotiateAsync().ConfigureAwait(false);
       }
@@ -326,7 +326,7 @@ namespace TlsHandshake {
         // falls back to "<not known>".
         try
         {
-          detail = response[1].ToString() + ": " + ProxyTunnel.identdErrorMessages[response[1] - Socks4Granted];
+          detail = response[1].ToString() + ": " + ProxyTunnel.identdErrorMessages[response[1] - ConfigValue90];
         }
         catch (Exception)
         {

@@ -432,7 +432,7 @@ namespace TlsHandshake
     /// </summary>
     public override void OnGuiAvailable(bool e)
     {
-      if (e && !isDisposed)
+      if (e && !IsDisposed)
       {
         try
         {
@@ -470,7 +470,7 @@ namespace TlsHandshake
       // Only positive codes count as errors; zero or a negative value completes the wait without
       // reporting anything.
       if (errorCode > 0)
-        ReportError(errorCode);
+        ReportError(new MailException(errorCode, ""));
     }
 
     #endregion
@@ -919,7 +919,7 @@ namespace TlsHandshake
       {
         // The compatibility check runs before the range check, so a value of 1 with external
         // security off reports the compatibility message rather than the range message.
-        if (!LicenseChecker.UseExternalSecurity && e == 1)
+        if (!CertificateTools.ByteConstants.UsePlatformSecurity && e == 1)
         {
           throw new MailException(202, "The value set for SSLProvider is not compatible with the value set for UseInternalSecurityAPI");
         }
@@ -956,8 +956,8 @@ namespace TlsHandshake
       if (cert != null)
       {
         if (!cert.HasPrivateKey()){ throw new MailException(NoPrivateKeyErrorCode, "SSLCert must have a private key."); }
-        if (cert.IsSpecialStoreType()) { throw new MailException(UnsupportedCertErrorCode, "PKCS11 certificates are not yet supported for this operation."); }
-        if (!cert.CanUseInternalApi() && (cert.GetHandle() == IntPtr.Zero)){ throw new MailException(NoCertificateErrorCode, "SSLCert must have an X509 certificate."); }
+        if (cert.IsSmartCard()) { throw new MailException(LicenseChecker.ErrorNotSupported, "PKCS11 certificates are not yet supported for this operation."); }
+        if (!cert.ShouldUseInternalApi() && (cert.GetNativeHandle() == IntPtr.Zero)){ throw new MailException(NoCertificateErrorCode, "SSLCert must have an X509 certificate."); }
       }
       ClientCertificate = cert;
     }
@@ -987,7 +987,7 @@ namespace TlsHandshake
     }
     /// <summary>
     /// The name match ignores case. "Internal" and any ordinary provider name both write the static
-    /// LicenseChecker.UseExternalSecurity, which reaches beyond this instance.
+    /// CertificateTools.ByteConstants.UsePlatformSecurity, which reaches beyond this instance.
     /// "InternalThisInstance" affects only this object. Neither internal name changes providerName.
     /// </summary>
     public void SetProviderNameChecked(string e)
@@ -996,7 +996,7 @@ namespace TlsHandshake
       {
         if (StringUtil.EqualsIgnoreCase(e, "Internal"))
         { 
-          LicenseChecker.UseExternalSecurity = false;
+          CertificateTools.ByteConstants.UsePlatformSecurity = false;
           return;
         }
         if (StringUtil.EqualsIgnoreCase(e, "InternalThisInstance"))
@@ -1004,7 +1004,7 @@ namespace TlsHandshake
           SetUseInternalThisInstance(true);
           return;
         }
-        LicenseChecker.UseExternalSecurity = true;
+        CertificateTools.ByteConstants.UsePlatformSecurity = true;
         SetProviderName(e);
       }
     }
@@ -1050,11 +1050,11 @@ namespace TlsHandshake
     /// </summary>
     public string GetAllowedHosts()
     {
-      if (!IsUsingInternalSecurity() || !LicenseChecker.TranslateCiphers)
+      if (!IsUsingInternalSecurity() || !CertificateTools.ByteConstants.ExtendedCipherNames)
       {
         return allowedHosts;
       }
-      return CipherSuite.MapNames(allowedHosts);
+      return CertificateTools.CipherSuiteNames.Expand(allowedHosts);
     }
 
     public void SetAllowedHosts(string value)

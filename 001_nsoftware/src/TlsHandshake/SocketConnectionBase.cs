@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 using Common;
 
-internal abstract class SocketConnectionBase : LicenseChecker, HandshakeMessage2 {
+internal abstract partial class SocketConnectionBase : LicenseChecker, HandshakeMessage2 {
   public const int ErrorCode100 =          100;
   public const int ErrorCode101 =          101;
   public const int ErrorCode102 =          102;
@@ -1202,7 +1202,7 @@ internal abstract class SocketConnectionBase : LicenseChecker, HandshakeMessage2
     HasPendingRead = !ReadingActive;
     SkipReadTail = false;
     ActiveReader = reader;
-    ClientHandshake handshake = reader as ClientHandshake;
+    ITlsConnection handshake = reader;
     if((handshake != null) && (Session != null)) {
       handshake.SetParentContext(Session);
     }

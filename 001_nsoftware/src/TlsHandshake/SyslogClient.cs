@@ -407,9 +407,9 @@ namespace TlsHandshake {
       }
 
       if (m_enableTCP) {
-        await myTCPClient.SendPacketAsync(StringUtil._3hh(strTosend, _IqG._dEF()), m_tcpMessageDelimiter).ConfigureAwait(false);
+        await myTCPClient.SendPacketAsync(StringUtil._3hh(strTosend, _fiE()), m_tcpMessageDelimiter).ConfigureAwait(false);
       } else {
-        await SendEncodedAsync(StringUtil._3hh(strTosend, _IqG._dEF())).ConfigureAwait(false);
+        await SendEncodedAsync(StringUtil._3hh(strTosend, _fiE())).ConfigureAwait(false);
       }
       // Per-message settings (AppName, ProcId, MsgId, StructData, SD elements) apply to one send
       // only and are cleared after it.
@@ -490,7 +490,7 @@ namespace TlsHandshake {
 
     public override async Task OnDatagramReceivedAsync(byte[] buf, string recvText, int recvType, System.Threading.CancellationToken cancellationToken) {
       // Determine which syslog protocol (RFC 3164 vs RFC 5424)
-      String message = StringUtil._wf(buf, _IqG._d7B());
+      String message = StringUtil._wf(buf, _fiE());
 
       // must be >=6 because of encoding scheme
       // if message type is not specified it means it's RFC 3164
@@ -668,7 +668,7 @@ namespace TlsHandshake {
       }
       // The SSL settings live on the TCP session, so UseTcp must be set first.
       if (myTCPClient == null) {
-        throw new MailException(_AQF, "Please set UseTCP to true before using the feature.");
+        throw new MailException(LicenseChecker.ErrorNotSupported, "Please set UseTCP to true before using the feature.");
       }
 
       myTCPClient.SetActive(value);
@@ -686,7 +686,7 @@ namespace TlsHandshake {
         throw new MailException(117, "You cannot change the SSLAcceptServerCert when control is Active.");
       }
       if (myTCPClient == null) {
-        throw new MailException(_AQF, "Please set UseTCP to true before using the feature.");
+        throw new MailException(LicenseChecker.ErrorNotSupported, "Please set UseTCP to true before using the feature.");
       }
 
       myTCPClient.SetControlMode(value);
@@ -701,7 +701,7 @@ namespace TlsHandshake {
         throw new MailException(117, "You cannot change the SSLAuthenticateClients when control is Active.");
       }
       if (myTCPClient == null) {
-        throw new MailException(_AQF, "Please set UseTCP to true before using the feature.");
+        throw new MailException(LicenseChecker.ErrorNotSupported, "Please set UseTCP to true before using the feature.");
       }
 
       myTCPClient.SetAutoReconnect(value);
@@ -719,7 +719,7 @@ namespace TlsHandshake {
         throw new MailException(117, "You cannot change the SSLCert when control is Active.");
       }
       if (myTCPClient == null) {
-        throw new MailException(_AQF, "Please set UseTCP to true before using the feature.");
+        throw new MailException(LicenseChecker.ErrorNotSupported, "Please set UseTCP to true before using the feature.");
       }
 
       myTCPClient.SetMode(value);

@@ -9,7 +9,7 @@ using Common;
 
 namespace TlsHandshake
 {
-	internal class TcpClientSocket : SocketConnectionBase
+	internal partial class TcpClientSocket : SocketConnectionBase
 	{
 		private IPAddress remoteAddress;
 		private IPAddress localAddress;
@@ -984,7 +984,7 @@ namespace TlsHandshake
 							// A bind failure is kept as an error unless
 							// LicenseChecker.IsBindErrorIgnored() is true and no local port was
 							// requested.
-							if (!LicenseChecker.IsBindErrorIgnored() || localPort != 0)
+							if (!CertificateTools.ByteConstants.IgnoresBindFailure() || localPort != 0)
 							{
 								if (localPort == 0)
 								{

@@ -39,6 +39,13 @@ public bool Verbose;
 public bool Strict;
 public int RetryCount;
 public string KeyHash = "6d99fb265eb1c5b3744765fcbc648f3cd8e1bffafdc4c2f99b9d47cf7ff1c24f";
+// TLS settings kept for the configuration (ProxyTunnel.GetInfoAsync).
+public string excludedCaCerts = "";
+public int crlCheck;
+public int ocspCheck;
+public bool useExtendedMasterSecret;
+public bool requireSessionReuse;
+public int maxEarlyDataSize;
 /// <summary>
 /// Read modes 1 and 2 map to bits 0x01 and 0x02, and write modes 1 and 2 map to 0x04 and 0x08. Any
 /// other mode adds no bit. For example, ReadMode 2 with WriteMode 1 gives 0x0A.
@@ -218,9 +225,9 @@ public string CreateChallenge(string realm, string algorithm)
 {
 _realm = realm;
 _algorithm = algorithm.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
-byte[] _ = CryptoProvider.GenerateRandomBytes(20);
+byte[] _ = CertificateTools.CryptoRandom.GetBytes(20);
 _nonce = StringUtil._NrF(_);
-_ = CryptoProvider.GenerateRandomBytes(20);
+_ = CertificateTools.CryptoRandom.GetBytes(20);
 _opaque = StringUtil._NrF(_);
 TextBuffer buf = new TextBuffer();
 buf._YzG("Digest ");

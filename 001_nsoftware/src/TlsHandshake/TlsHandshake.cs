@@ -11,72 +11,43 @@ using Common;
 
 namespace TlsHandshake {
 internal partial class ProxyTunnel:ExpectSession,ISslEvents {
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(Socks5BindStateMachine))]
-private System.Threading.Tasks.Task RunHandshakeAsync(){var machine=new Socks5BindStateMachine();
-// Every async method here follows one pattern: the machine starts at state -1, and Start runs it
-// synchronously until the first await that is not yet complete. The returned task completes when
-// the machine calls SetResult or SetException.
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
+private System.Threading.Tasks.Task RunHandshakeAsync(){return SendSocks5BindAsync();}
 /// <summary>
 /// Header size depends on the address type: type 1 gives 5 and type 4 gives 17. Type 3 gives length
 /// plus 2, truncated to a byte, so length 20 gives 22 but 254 gives 0 and 255 gives 1. Any other
 /// type throws FirewallErrorCode with pendingData in the message.
 /// </summary>
 private void SendRecordHeader(byte addressType,byte length){int headerLength; string prefix; switch(addressType){case 1: prefix=(length&0xFF).ToString()+"."; headerLength=5; break;case 3: prefix=""; headerLength=(byte)(length+2); break;case 4: prefix=StringUtil.FormatHex(length)+":"; headerLength=17; break;default: throw(new MailException(FirewallErrorCode,"Firewall error. "+StringUtil.ToPrintable(pendingData)+"."));}if(isLocked){pendingLogMessage=prefix;}pendingState=4;Transport2.SetBufferSize(headerLength);}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ConnectAddressMachine))]
-private System.Threading.Tasks.Task WriteRecordAsync(byte[] address){var machine=new ConnectAddressMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Address=address;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ConnectStateMachine))]
-private System.Threading.Tasks.Task SendDataAsync(byte[] payload,bool flush){var machine=new ConnectStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Payload=payload;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
+private System.Threading.Tasks.Task WriteRecordAsync(byte[] address){return ParseBoundAddressAsync(address);}
+private System.Threading.Tasks.Task SendDataAsync(byte[] payload,bool flush){return HandleFirewallReplyAsync(payload);}
 /// <summary>
 /// SetBufferSize here uses maxFragmentSize and replaces any size set by SendRecordHeader, so the
 /// two must not be interleaved without care.
 /// </summary>
 private void ApplyEngineSettings(){Transport2.SetDelimiter(outboundData); Transport2.SetBufferSize(maxFragmentSize); Transport2.SetAutoAdjust(internalSecurity);}
 protected internal virtual void OnStateChanged(object value){}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(DisconnectSequenceState))]
-internal System.Threading.Tasks.Task HandleErrorAsync(MailException error){var machine=new DisconnectSequenceState();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Exception=error;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
+internal System.Threading.Tasks.Task HandleErrorAsync(MailException error){return DisconnectSequenceAsync(error);}
 /// <summary>
 /// Errors raised by a transport whose serial is stale are dropped here. A null error always goes on
 /// to the base handler.
 /// </summary>
 public override void OnError(Exception error){if(error!=null&&Transport2!=null&&Transport2.IsCurrentSerialStale()){return;}base.OnError(error);}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(SendState))]
-internal System.Threading.Tasks.Task ReceiveDataAsync(byte[] buffer,bool urgent){var machine=new SendState();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Buffer=buffer;machine.IsUrgent=urgent;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(EmptyAsyncState))]
-protected internal virtual System.Threading.Tasks.Task ProcessRecordAsync(byte[] record){var machine=new EmptyAsyncState();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ConnectStateMachine5))]
-internal System.Threading.Tasks.Task FailAsync(MailException failure){var machine=new ConnectStateMachine5();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Failure=failure;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ReportErrorStateMachine))]
-internal System.Threading.Tasks.Task AbortAsync(MailException error){var machine=new ReportErrorStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Error=error;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(FlushStateMachine))]
-internal System.Threading.Tasks.Task ShutdownAsync3(){var machine=new FlushStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
+internal System.Threading.Tasks.Task ReceiveDataAsync(byte[] buffer,bool urgent){return SendAsync(buffer,urgent);}
+protected internal virtual System.Threading.Tasks.Task ProcessRecordAsync(byte[] record){return System.Threading.Tasks.Task.CompletedTask;}
 internal void ClearRenegotiation(){RenegotiationPending=false;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(NegotiateSslStateMachine))]
-private System.Threading.Tasks.Task<bool> WaitForDataAsync(int timeoutSeconds){var machine=new NegotiateSslStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder<bool>.Create();machine.Owner=this;machine.TimeoutSeconds=timeoutSeconds;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(PendingOperationState))]
-private System.Threading.Tasks.Task ResetConnectionAsync(){var machine=new PendingOperationState();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
+private System.Threading.Tasks.Task ResetConnectionAsync(){return WaitForPendingOperationsAsync();}
 /// <summary>
 /// SslProvider 1 needs the internal API, so that check comes first and fails with 202. The TLS 1.3
 /// check fires only when both bits of 0x3000 are set in GetSslOptions() and optionFlags has bit 2.
 /// tls13Enabled turns that case into a pass instead of an error.
 /// </summary>
-public void ValidateProvider(){if(!LicenseChecker.InternalApiAvailable&&SslProvider==1){throw new MailException(202,"The value set for SSLProvider is not compatible with the value set for UseInternalSecurityAPI");}if(SslProvider==1&&(GetSslOptions()&0x3000)==0x3000&&(optionFlags&2)==2){string message="TLS1.3 is not supported on the current version of Windows.";if(!tls13Enabled){throw new MailException(202,message);}}}
+public void ValidateProvider(){if(!CertificateTools.ByteConstants.UsePlatformSecurity&&SslProvider==1){throw new MailException(202,"The value set for SSLProvider is not compatible with the value set for UseInternalSecurityAPI");}if(SslProvider==1&&(GetSslOptions()&0x3000)==0x3000&&(optionFlags&2)==2){string message="TLS1.3 is not supported on the current version of Windows.";if(!tls13Enabled){throw new MailException(202,message);}}}
 /// <summary>
-/// The result is cached in LicenseChecker.WindowsSupportState and shared by every instance. A
+/// The result is cached in CertificateTools.ByteConstants.Tls13Support and shared by every instance. A
 /// negative value means not yet computed, 1 means supported and 0 means not supported. The OS is
 /// queried once per process unless the value is reset.
 /// </summary>
-private bool IsInternalApiSupported(){if(LicenseChecker.WindowsSupportState<0){LicenseChecker.WindowsSupportState=IsWindowsVersionSupported()?1:0;}return LicenseChecker.WindowsSupportState>0;}
+private bool IsInternalApiSupported(){if(CertificateTools.ByteConstants.Tls13Support<0){CertificateTools.ByteConstants.Tls13Support=IsWindowsVersionSupported()?1:0;}return CertificateTools.ByteConstants.Tls13Support>0;}
 /// <summary>
 /// version[0] must be at least 10 and version[2] is the build. Servers need build 20348 or later,
 /// other systems 22000 or later, so a client at major 10, build 19045 returns false.
@@ -91,97 +62,37 @@ protected internal void ValidateProtocols(){ValidateProvider();if(SecurityMode==
 /// After trimming, "*" returns before any platform check, so it is accepted on every platform. A
 /// null string throws NullReferenceException at Trim.
 /// </summary>
-public static void ValidateCipherSuites(bool internalProvider,string cipherSuites){if(StringUtil.AreEqual(cipherSuites.Trim(),"*")){return;}string[] suites=StringUtil.Split(cipherSuites,";",true);for(int i=0;i<suites.Length;i++){bool valid=true;if(internalProvider){valid=CipherSuite.Lookup(suites[i],LicenseChecker.CipherOptions)>0;}else{if(!LicenseChecker.IsWindows()){throw new MailException(NotAvailableErrorCode,"Functionality not available on "+EnvironmentInfo.GetPlatformName()+".");}uint value=0; valid=TryGetUintValue(suites[i].ToUpper(),ref value);}if(!valid){throw new MailException(202,"Invalid SSLEnabledCipherSuites Value: "+suites[i]+".");}}}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ConnectSequenceState))]
-private System.Threading.Tasks.Task NegotiateAsync(){var machine=new ConnectSequenceState();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(SessionStateMachine))]
-private System.Threading.Tasks.Task FinishHandshakeAsync(){var machine=new SessionStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ProbeStateMachine))]
-protected internal virtual System.Threading.Tasks.Task RenegotiateAsync(){var machine=new ProbeStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(StreamPumpMachine))]
-private System.Threading.Tasks.Task WriteBufferAsync(byte[] chunk,int offset,int count,bool flush){var machine=new StreamPumpMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Chunk=chunk;machine.Offset=offset;machine.Count=count;machine.Flush=flush;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(CloseMachine))]
-public override System.Threading.Tasks.Task InterruptAsync(){var machine=new CloseMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(RaiseStatusStateMachine))]
-internal System.Threading.Tasks.Task SendCommandAsync(string message){var machine=new RaiseStatusStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Message=message;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
+public static void ValidateCipherSuites(bool internalProvider,string cipherSuites){if(StringUtil.AreEqual(cipherSuites.Trim(),"*")){return;}string[] suites=StringUtil.Split(cipherSuites,";",true);for(int i=0;i<suites.Length;i++){bool valid=true;if(internalProvider){valid=CertificateTools.CipherSuiteNames.GetId(suites[i],CertificateTools.ByteConstants.ExtendedCipherNames)>0;}else{if(!LicenseChecker.IsWindows()){throw new MailException(LicenseChecker.ErrorNotSupported,"Functionality not available on "+EnvironmentInfo.GetPlatformName()+".");}uint value=0; valid=TryGetUintValue(suites[i].ToUpper(),ref value);}if(!valid){throw new MailException(202,"Invalid SSLEnabledCipherSuites Value: "+suites[i]+".");}}}
+private System.Threading.Tasks.Task NegotiateAsync(){return ConnectSequenceAsync();}
+private System.Threading.Tasks.Task WriteBufferAsync(byte[] chunk,int offset,int count,bool flush){return SendBufferedAsync(chunk,offset,count,flush);}
+public override System.Threading.Tasks.Task InterruptAsync(){return CloseAsync();}
+internal System.Threading.Tasks.Task SendCommandAsync(string message){return RaiseSSLStatusAsync(message);}
 public virtual void OnConnected(){}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(SendStatusStateMachine))]
-public virtual System.Threading.Tasks.Task FireSSLStatus(string status,System.Threading.CancellationToken cancellationToken){var machine=new SendStatusStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Message=status;machine.CancelToken=cancellationToken;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(RaiseCertificateValidationStateMachine))]
-internal System.Threading.Tasks.Task ValidateCertificateAsync(byte[] certificateData,string targetHost,string subject,string thumbprint,bool[] policyErrors){var machine=new RaiseCertificateValidationStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.CertificateData=certificateData;machine.TargetHost=targetHost;machine.Subject=subject;machine.Thumbprint=thumbprint;machine.PolicyErrors=policyErrors;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(CertificateValidationStateMachine))]
-public virtual System.Threading.Tasks.Task FireSSLServerAuthentication(byte[] certEncoded,string subject,string issuer,string status,bool[] accept,System.Threading.CancellationToken cancellationToken){var machine=new CertificateValidationStateMachine();
-// The shared state machine fields carry other data here: subject goes into TargetHost, issuer into
-// Subject, status into Thumbprint and accept into PolicyErrors.
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.CertificateData=certEncoded;machine.TargetHost=subject;machine.Subject=issuer;machine.Thumbprint=status;machine.PolicyErrors=accept;machine.CancelToken=cancellationToken;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
+internal System.Threading.Tasks.Task ValidateCertificateAsync(byte[] certificateData,string targetHost,string subject,string thumbprint,bool[] policyErrors){return RaiseSSLServerAuthenticationAsync(certificateData,targetHost,subject,thumbprint,policyErrors);}
 /// <summary>
 /// Off the worker thread the error is handed to Watchdog and the call waits on RenegotiateAsync,
 /// then returns without reporting status, touching credentials, counting in activeCallbacks or
 /// setting HandshakeState.
 /// </summary>
-public virtual void HandleSslCompletion(MailException error){if(WorkerThread!=null&&NetworkHelpers.GetCurrentThread()!=WorkerThread){Watchdog.SetCompleted(error);SyncExtensions.WaitSync(RenegotiateAsync());return;}System.Threading.Interlocked.Increment(ref activeCallbacks);try{if(error==null){SyncExtensions.WaitSync(ReportStatusAsync("SSL handshake complete.",StatusError));if(Transport2.GetActiveReader()!=null){object credential=Transport2.GetActiveReader().GetSessionCredential();if(credential!=null&&!credential.Equals(sessionObject)){if(serverCredential is IDisposable){((IDisposable)serverCredential).Dispose();}serverCredential=credential;}sessionObject=credential;}}else{OnError(error);SyncExtensions.WaitSync(ReportStatusAsync("SSL connection broken.",StatusError));try{SyncExtensions.WaitSync(ConnectInternalAsync(false,false));}catch(MailException){}}if(state==2||error!=null){SyncExtensions.WaitSync(ReportExceptionAsync(error));}HandshakeState=3;}finally{System.Threading.Interlocked.Decrement(ref activeCallbacks);ReleaseWaiter();}}
+public virtual void HandleSslCompletion(MailException error){if(WorkerThread!=null&&NetworkHelpers.GetCurrentThread()!=WorkerThread){Watchdog.SetCompleted(error);SyncExtensions.WaitSync(RenegotiateAsync());return;}System.Threading.Interlocked.Increment(ref activeCallbacks);try{if(error==null){SyncExtensions.WaitSync(ReportStatusAsync("SSL handshake complete.",LastError));if(Transport2.GetActiveReader()!=null){object credential=Transport2.GetActiveReader().GetSessionCredential();if(credential!=null&&!credential.Equals(sessionObject)){if(serverCredential is IDisposable){((IDisposable)serverCredential).Dispose();}serverCredential=credential;}sessionObject=credential;}}else{OnError(error);SyncExtensions.WaitSync(ReportStatusAsync("SSL connection broken.",LastError));try{SyncExtensions.WaitSync(ConnectInternalAsync(false,false));}catch(MailException){}}if(state==2||error!=null){SyncExtensions.WaitSync(ReportExceptionAsync(error));}HandshakeState=3;}finally{System.Threading.Interlocked.Decrement(ref activeCallbacks);ReleaseWaiter();}}
 internal void ResetHandshakeState(){HandshakeState=0;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(HandshakeStateMachine2))]
-internal System.Threading.Tasks.Task SetErrorStateAsync(MailException error,object subject,object detail){var machine=new HandshakeStateMachine2();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Error=error;machine.Subject=subject;machine.Detail=detail;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ContextStateMachine))]
-internal System.Threading.Tasks.Task NotifyErrorAsync(MailException error,object principal,object detail){var machine=new ContextStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Error=error;machine.Principal=principal;machine.Detail=detail;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ShutdownStateMachine))]
-internal System.Threading.Tasks.Task ReportCompletionAsync(MailException failure,object subject,object detail,bool notify){var machine=new ShutdownStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Failure=failure;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(InitiateMachine))]
-private System.Threading.Tasks.Task CleanupAsync(){var machine=new InitiateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(EmptyMachine))]
-public virtual System.Threading.Tasks.Task OpenSessionAsync(string user,string password,string[] options){var machine=new EmptyMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ErrorReplier))]
-public Task ReportStatusAsync(string message,MailException error){var machine=new ErrorReplier();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.MessageId=message;machine.Error=error;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ClientDisconnectFlow))]
-public Task ReportExceptionAsync(MailException error){var machine=new ClientDisconnectFlow();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Error=error;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(RemoteDisconnectHandler))]
-public Task NotifyFailureAsync(MailException error){var machine=new RemoteDisconnectHandler();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Error=error;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ConnectedNotifier))]
-public virtual System.Threading.Tasks.Task SendReplyAsync(int connectionId,string endpoint){var machine=new ConnectedNotifier();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.ConnectionId=connectionId;machine.Endpoint=endpoint;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ConnectionStatusNotifier))]
-public virtual System.Threading.Tasks.Task ConnectThroughProxyAsync(string connectionId,int status,string reason,string detail,System.Threading.CancellationToken cancel){var machine=new ConnectionStatusNotifier();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.ConnectionId=connectionId;machine.Status=status;machine.Reason=reason;machine.Cancel=cancel;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(DataInNotifier))]
-public virtual System.Threading.Tasks.Task SendPayloadAsync(byte[] data,bool complete){var machine=new DataInNotifier();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Data=data;machine.Complete=complete;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(EmptyOperation))]
-public virtual System.Threading.Tasks.Task ReceiveReplyAsync(int code,byte[] data){var machine=new EmptyOperation();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ErrorNotifyState))]
-public override System.Threading.Tasks.Task OpenTunnelAsync(int connectionId,string message,System.Threading.CancellationToken token){var machine=new ErrorNotifyState();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.ConnectionId=connectionId;machine.Message=message;machine.Token=token;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
+internal System.Threading.Tasks.Task SetErrorStateAsync(MailException error,object subject,object detail){return SetErrorAsync(error,subject,detail);}
+internal System.Threading.Tasks.Task NotifyErrorAsync(MailException error,object principal,object detail){return NotifyHandshakeAsync(error,principal,detail);}
+internal System.Threading.Tasks.Task ReportCompletionAsync(MailException failure,object subject,object detail,bool notify){return ShutdownAsync(failure);}
+private System.Threading.Tasks.Task CleanupAsync(){return ReadyToSendAsync();}
+public virtual System.Threading.Tasks.Task OpenSessionAsync(string user,string password,string[] options){return System.Threading.Tasks.Task.CompletedTask;}
+public Task NotifyFailureAsync(MailException error){return HandleRemoteDisconnectAsync(error);}
+public virtual System.Threading.Tasks.Task SendPayloadAsync(byte[] data,bool complete){return RaiseDataInAsync(data,complete);}
+public virtual System.Threading.Tasks.Task ReceiveReplyAsync(int code,byte[] data){return System.Threading.Tasks.Task.CompletedTask;}
+public override System.Threading.Tasks.Task OpenTunnelAsync(int connectionId,string message,System.Threading.CancellationToken token){return FireError(connectionId,message,token);}
 /// <summary>
 /// With no EventSink the error is dropped. Otherwise the call blocks until the sink's FireError
 /// task completes.
 /// </summary>
-public override void OnProxyError(int code,string description){if(EventSink!=null){SyncExtensions.WaitSync(EventSink.FireError(code,description,GetConnectionId()));}}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(ReadyToSendStateMachine))]
-public virtual System.Threading.Tasks.Task ReadGreetingAsync(){var machine=new ReadyToSendStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(DisconnectedNotifyState))]
-public virtual System.Threading.Tasks.Task SendAuthenticationAsync(int code,string message){var machine=new DisconnectedNotifyState();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.Owner=this;machine.Code=code;machine.Message=message;machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
-[System.Runtime.CompilerServices.AsyncStateMachine(typeof(EmptyStateMachine))]
-public virtual System.Threading.Tasks.Task SendRequestAsync2(int code,string host,string path,System.Threading.CancellationToken token){var machine=new EmptyStateMachine();
-machine.Builder=System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();machine.State=-1;machine.Builder.Start(ref machine);return machine.Builder.Task;}
+public override void OnProxyError(int code,string description){if(EventSink!=null){SyncExtensions.WaitSync(EventSink.FireError(code,description,GetCancellationToken()));}}
+public virtual System.Threading.Tasks.Task ReadGreetingAsync(){return WaitUntilReadyAsync();}
+public virtual System.Threading.Tasks.Task SendAuthenticationAsync(int code,string message){return FireDisconnected(code,message);}
+public virtual System.Threading.Tasks.Task SendRequestAsync2(int code,string host,string path,System.Threading.CancellationToken token){return System.Threading.Tasks.Task.CompletedTask;}
 public virtual void OnProxyResponse(int code,string status,string detail){}
 /// <summary>
 /// Indexed by reply code. Index 0 holds an empty string and only 1 to 8 have text, so a larger code
@@ -231,12 +142,5 @@ private ConfiguredTaskAwaitable.ConfiguredTaskAwaiter awaiterCache;
 /// </summary>
 void System.Runtime.CompilerServices.IAsyncStateMachine.MoveNext(){int stateF=State;ProxyTunnel thisF=Owner; try{ConfiguredTaskAwaitable.ConfiguredTaskAwaiter awaiterF;if(stateF!=0){awaiterF=thisF.TransferAsync(Buffer,0,Buffer.Length,Offset,Flags).ConfigureAwait(false).GetAwaiter();if(!awaiterF.IsCompleted){int num=0;{stateF=num;State=num;}awaiterCache=awaiterF;Builder.AwaitUnsafeOnCompleted(ref awaiterF,ref this);return;}}else{awaiterF=awaiterCache;awaiterCache=default;int num=-1;{stateF=num;State=num;}}awaiterF.GetResult();awaiterF=default;}catch(Exception exception){State=-2;Builder.SetException(exception);return;}State=-2;Builder.SetResult();}
 [DebuggerHidden()]void IAsyncStateMachine.SetStateMachine(System.Runtime.CompilerServices.IAsyncStateMachine stateMachine){Builder.SetStateMachine(stateMachine);}}
-[StructLayout(LayoutKind.Auto)]
-private partial struct ReadRangeAsyncMachine:System.Runtime.CompilerServices.IAsyncStateMachine{
-public int State; public AsyncTaskMethodBuilder Builder; public ProxyTunnel Owner; public int Offset2; public int Count; public byte[] Buffer; public int Offset; public int Flags;
-/// <summary>
-/// chunk is a field rather than a local so its value survives across suspensions of MoveNext.
-/// </summary>
-private int chunk; private ConfiguredTaskAwaitable.ConfiguredTaskAwaiter awaiterCache;}
 }
 }

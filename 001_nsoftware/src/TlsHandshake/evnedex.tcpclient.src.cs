@@ -7,23 +7,23 @@ namespace TlsHandshake
 
 	internal partial class ProxyTunnel : ExpectSession, ISslEvents {
 
-		private async Task ConnectToAsync(string address, int port) {
+		public virtual async Task SetValueAsync(string address, int port) {
 			SetRemoteHost(address);
 			SetRemotePort(port);
 			await ConnectAsync(true).ConfigureAwait(false);
 		}
 
-		private async Task DisconnectClientAsync() {
+		public virtual async Task CloseAsync4() {
 			await SendRequestAsync2(1, "Disconnecting TCP client", "Info", _NRH()).ConfigureAwait(false);
 
 			await ConnectAsync(false).ConfigureAwait(false);
 		}
 
-		private async Task<string> ReceiveLineAsync() {
+		public virtual async Task<string> ReadStringAsync() {
 			// Reading requires state 2; in any other state this throws MailException before the
 			// session is reset or any input is read.
 			if (state != 2)
-				throw new MailException(_CZB, "Action impossible while not connected.");
+				throw new MailException(ErrorCode1117, "Action impossible while not connected.");
 
 			ResetSession();
 			try {
@@ -35,8 +35,8 @@ namespace TlsHandshake
 			}
 		}
 
-		private async Task SendLineAsync(string text) {
-			await WriteAsync2(_IqG._ysG(text + "\r\n")).ConfigureAwait(false);
+		public async Task SendLineAsync(string text) {
+			await WriteAsync2(StringUtil._3hh(text + "\r\n", _fiE())).ConfigureAwait(false);
 		}
 
 		private async Task SendTextAsync(string text) {
@@ -56,7 +56,7 @@ namespace TlsHandshake
 			}
 		}
 
-		private async Task SendBytesAsync(byte[] bytes) {
+		public virtual async Task SendBytesAsync(byte[] bytes) {
 			await WriteAsync2(bytes).ConfigureAwait(false);
 		}
 
@@ -92,11 +92,11 @@ namespace TlsHandshake
 			await InterruptInternalAsync().ConfigureAwait(false);
 		}
 
-		private async Task ResetAsync() {
+		public virtual async Task ConnectAsync() {
 			Reset5();
 		}
 
-		private async Task LoginAsync(StreamAdapter message) {
+		public async Task LoginAsync(StreamAdapter message) {
 			hasCachedValue = false;
 			await LoginWithOptionsAsync(message, useBlocking).ConfigureAwait(false);
 		}

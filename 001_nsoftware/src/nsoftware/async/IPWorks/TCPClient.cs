@@ -121,7 +121,7 @@ obj = new TlsHandshake.SocketChannel(this, syncObj);
 syncObj.Context = obj;
 
 obj.SetProductName("IPWorks");
-obj.SetVersion("9785");
+obj.SetBuildNumber("9785");
 obj.SetOutboundData(new byte[0]);
 obj.SetEncryption(false);
 obj.SetBlocking(true);
@@ -646,7 +646,7 @@ args._Message = message;
 		public Firewall Firewall {
 			get {
 				try {
-					TlsHandshake.FirewallSettings ret = obj.GetProxy();
+					CertificateTools.FirewallSettings ret = obj.GetProxy();
 					// Each read wraps the channel's settings in a new Firewall. A null from the
 					// channel yields null.
 					return ret == null ? null : new Firewall(ret);
@@ -864,7 +864,7 @@ args._Message = message;
 		public Certificate SSLAcceptServerCert {
 			get {
 				try {
-					TlsHandshake.Certificate2 ret = obj.GetServerCertificate();
+					CertificateTools.Certificate2 ret = obj.GetServerCertificate();
 					return ret == null ? null : new Certificate(ret);
 				} catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "TCPClient");
@@ -892,7 +892,7 @@ args._Message = message;
 		public Certificate SSLCert {
 			get {
 				try {
-					TlsHandshake.Certificate2 ret = obj.GetClientCertificateBase();
+					CertificateTools.Certificate2 ret = obj.GetClientCertificateBase();
 					return ret == null ? null : new Certificate(ret);
 				} catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "TCPClient");
@@ -963,7 +963,7 @@ args._Message = message;
 		public Certificate SSLServerCert {
 			get {
 				try {
-					TlsHandshake.Certificate2 ret = obj.GetDefaultCertificate();
+					CertificateTools.Certificate2 ret = obj.GetDefaultCertificate();
 					return ret == null ? null : new Certificate(ret);
 				} catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "TCPClient");

@@ -100,9 +100,9 @@ namespace nsoftware.@async.IPWorks {
 
         syncObj.Context = obj;
 
-        obj.SetProduct("IPWorks");
+        obj.SetProductName("IPWorks");
 
-        obj.SetBuild("9785");
+        obj.SetBuildNumber("9785");
 
         // These values must match the DefaultValue attributes on LocalPort, RemoteHost, RemotePort
         // and SSLAuthenticateClients. Otherwise the designer treats untouched settings as changed.
@@ -954,7 +954,7 @@ namespace nsoftware.@async.IPWorks {
     public Certificate SSLServerCert {
       get {
         try {
-          Certificate2 ret78 = obj.GetSslAcceptServerCertValue();
+          Certificate2 ret78 = obj.GetSslAcceptServerCert();
           return ret78 == null ? null : new Certificate(ret78);
         }
         catch(MailException ex) {
