@@ -237,8 +237,17 @@ namespace CertificateTools {
 		private void Raise(Action a, bool isData) {
 			lock (events) events.Enqueue(new KeyValuePair<Action, bool>(a, isData));
 			Thread active = m_Control.GetActiveThread();
-			if (active == null || active == Thread.CurrentThread) ProcessEvents();
+			if (active == null && isData && Monitor.IsEntered(m_lock)) DeliverWhenFree();
+			else if (active == null || active == Thread.CurrentThread) ProcessEvents();
 			else WakeActive(m_Control.GetSyncRoot());
+		}
+		// Received data is framed under the socket's lock, and its handlers take the control's lock; a thread holding
+		// the control's lock may be waiting for the socket's lock (a send). So the data is delivered here only when the
+		// control's lock is free, else from the pool once it is (the control's waits let it go every 20 ms).
+		private void DeliverWhenFree() {
+			object sync = m_Control.GetSyncRoot();
+			if (!Monitor.TryEnter(sync)) { ThreadPool.QueueUserWorkItem(delegate { Thread.Sleep(1); lock (m_lock) DeliverWhenFree(); }); return; }
+			try { ProcessEvents(); } finally { Monitor.Exit(sync); }
 		}
 		// Wakes the active thread's wait without blocking: the caller may hold m_lock, and the active thread
 		// may hold the control's lock while it waits for m_lock; its waits poll every 20 ms anyway.

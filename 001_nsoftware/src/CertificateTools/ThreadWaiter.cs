@@ -12,12 +12,15 @@ namespace CertificateTools {
 	// hashtable access (a null value removes the key), array copies, socket and host helpers.
 	internal static class ThreadWaiter {
 		public static void Wait(object o, int milliseconds) { lock (o) Monitor.Wait(o, milliseconds); }
-		public static void NotifyAll(object o) { lock (o) Monitor.PulseAll(o); }
+		// Wakes the waiters without blocking: an event handler on the receive thread holds the socket's lock, and the
+		// thread holding o may be waiting for that lock (a send). Every wait here is timed (at most 100 ms), so a wake
+		// missed while o is busy costs at most one slice.
+		public static void NotifyAll(object o) { if (!Monitor.TryEnter(o)) return; try { Monitor.PulseAll(o); } finally { Monitor.Exit(o); } }
 		public static void PulseAll(object o) { NotifyAll(o); }
 		public static long CurrentTimeMillis() { return Asn1Support.ArrayUtil.CurrentTimeMillis(); }
 		public static void ArrayCopy(Array source, int sourceIndex, Array target, int targetIndex, int length) { Array.Copy(source, sourceIndex, target, targetIndex, length); }
 		public static void _G0c(object o) { NotifyAll(o); }
-		public static void Pulse(object o) { lock (o) Monitor.Pulse(o); }
+		public static void Pulse(object o) { if (!Monitor.TryEnter(o)) return; try { Monitor.Pulse(o); } finally { Monitor.Exit(o); } }
 		public static Thread CurrentThread() { return Thread.CurrentThread; }
 		public static Thread _0JH() { return Thread.CurrentThread; }
 		public static void Notify(object o) { Pulse(o); }
