@@ -123,7 +123,7 @@ namespace TlsHandshake {
           if (Common.Clock.GetTicks() > deadline) throw new MailException(201, "Timeout.");
           await Task.Delay(10).ConfigureAwait(false);
         }
-        if (state == 0) {
+        if (state == 0 || reader.LastError != null) {
           throw reader.LastError ?? new MailException(ErrorCode32000, "Remote host disconnected during SSL negotiation.");
         }
       }
