@@ -36,6 +36,8 @@ namespace TlsHandshake {
 		public static bool IsLicenseCheckSkipped() { return false; }
 		public static bool IsLicenseCheckBypassed() { return false; }
 		public static bool HasGlobalLicense() { return false; }
+		public static bool HasValidLicense() { return false; }
+		public static bool IsPreValidated() { return false; }
 		public static bool IsAlreadyLicensed() { return false; }
 		public static bool _oPE() { return false; }
 		// The native clock and the ICMP DLL are Windows calls.

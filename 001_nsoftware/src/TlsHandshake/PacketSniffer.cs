@@ -66,7 +66,7 @@ namespace TlsHandshake
 
         private byte[] packetData = LicenseChecker.Empty;
         private int receiveAllMode = 1;
-        private PacketCapture capture = new PacketCapture();
+        private CertificateTools.PcapCapture capture = new CertificateTools.PcapCapture();
 
         public PacketSniffer(object owner, object config)
             : base(config)
@@ -88,7 +88,7 @@ namespace TlsHandshake
             recordReader = null;
             pendingData = null;
             timestamp = 0;
-            capture.Reset();
+            capture._udI();
         }
 
         public override async Task PrepareAsync()
@@ -106,9 +106,9 @@ namespace TlsHandshake
                 }
                 if (entry.IsFlag())
                 {
-                    return capture.IsRunning.ToString();
+                    return capture.IsCapturing.ToString();
                 }
-                capture.IsRunning = entry.GetBool();
+                capture.IsCapturing = entry.GetBool();
                 return "";
             }
             if (entry.KeyEquals("ListInterface") && entry.IsFlag())
@@ -117,7 +117,7 @@ namespace TlsHandshake
                 {
                     throw new MailException(ErrorUnsupported, "The 'ListInterface' is not supported in current platform.");
                 }
-                return capture.DescribeDevices();
+                return capture.GetDeviceListText();
             }
             if (entry.KeyEquals("SelectedInterface"))
             {
@@ -127,13 +127,13 @@ namespace TlsHandshake
                 }
                 if (entry.IsFlag())
                 {
-                    return capture.GetSelectedIndex().ToString();
+                    return capture.GetTimeout().ToString();
                 }
                 if (entry.GetInt() >= capture.GetDeviceCount())
                 {
                     throw new MailException(ErrorUnsupported, "Interface number out of range.");
                 }
-                capture.SetSelectedIndex(entry.GetInt());
+                capture.SetTimeout(entry.GetInt());
                 return "";
             }
             if (entry.KeyEquals("ReceiveAllMode"))
@@ -184,9 +184,9 @@ namespace TlsHandshake
 
         public override async Task SetActiveAsync(bool active)
         {
-            if (capture.IsRunning)
+            if (capture.IsCapturing)
             {
-                capture.SetActive(active, new PacketCapture.PacketHandler(HandleCapturedFrame));
+                capture._TZI(active, new CertificateTools.PcapCapture.PacketHandler(HandleCapturedFrame));
             }
             else
             {
@@ -196,9 +196,9 @@ namespace TlsHandshake
 
         public override bool IsActive()
         {
-            if (capture.IsRunning)
+            if (capture.IsCapturing)
             {
-                return capture.IsCapturing();
+                return capture._N1d();
             }
             return base.IsActive();
         }
@@ -210,7 +210,7 @@ namespace TlsHandshake
             {
                 await NotifyIPAddressAsync(addresses[i].ToString(), GetCancellationToken());
             }
-            OnAddressListComplete();
+            FinishOperation();
         }
 
         public async Task ReadPcapFileAsync(string fileName)

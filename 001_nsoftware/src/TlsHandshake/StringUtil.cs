@@ -51,6 +51,7 @@ namespace TlsHandshake {
 		public static byte[] Slice(byte[] b, int offset, int count) { return CopyRange(b, offset, count); }
 		public static byte[] Subarray(byte[] b, int offset, int count) { return CopyRange(b, offset, count); }
 		public static byte[] _z0j(byte[] b, int offset, int count) { return CopyRange(b, offset, count); }
+		public static byte[] SubArray(byte[] b, int offset, int count) { return CopyRange(b, offset, count); }
 		public static byte[] _SE(string s) { return EncodeDefault(s); }
 		public static string _JM(byte[] b) { return GetDefaultEncoding().GetString(b); }
 		public static byte[] HexToBytes(string s) {
@@ -69,6 +70,7 @@ namespace TlsHandshake {
 		public static byte[] LongToBytes(long value, int size) { return NumberToBytes(value, size); }
 		public static int ReadInt(byte[] b, int offset) { return _16c(b, offset, 4); }
 		public static int ReadInt(byte[] b, int offset, int count) { return _16c(b, offset, count); }
+		public static long ToLong(byte[] b, int offset, int count) { return _16c(b, offset, count); }
 		public static string GetString(byte[] b, int offset, int count) { return Raw.GetString(b, offset, count); }
 		public static void _Nni(int value, byte[] b, int offset) { Array.Copy(NumberToBytes(value, 4), 0, b, offset, 4); }
 		public static byte[] _cQH(byte[] b) { return b == null ? null : (byte[])b.Clone(); }

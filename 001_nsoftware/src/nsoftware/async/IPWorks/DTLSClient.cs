@@ -73,7 +73,7 @@ namespace nsoftware.async.IPWorks {
 
 		#region Class Data
 
-		private SecureConnection obj;
+		private AsyncDtlsClientEngine obj;
 		private EventCallRunner syncObj;
 		/// <summary>
 		/// The same lock is handed to syncObj at construction, so event dispatch and the public
@@ -176,8 +176,8 @@ namespace nsoftware.async.IPWorks {
 				// Enclosed in a try/catch block to prevent an exception 
 				// being thrown in design mode
 				syncObj = new EventCallRunner(objLock);
-				obj = new SecureConnection(this, syncObj);
-				// SecureConnection is given syncObj, and syncObj then points back to obj. The link
+				obj = new AsyncDtlsClientEngine(this, syncObj);
+				// The engine is given syncObj, and syncObj then points back to obj. The link
 				// is made before any default is applied.
 				syncObj.Context = obj;
 				// initialize property storage and default values
@@ -1169,7 +1169,7 @@ namespace nsoftware.async.IPWorks {
 			}
       // The rest of the call uses this one local reference. A null obj means the guarded block in
       // the constructor failed, and that case is reported as ObjectDisposedException.
-      SecureConnection localObj = obj;
+      AsyncDtlsClientEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
@@ -1243,7 +1243,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
-      SecureConnection localObj = obj;
+      AsyncDtlsClientEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
@@ -1287,7 +1287,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
-      SecureConnection localObj = obj;
+      AsyncDtlsClientEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
@@ -1326,7 +1326,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
-      SecureConnection localObj = obj;
+      AsyncDtlsClientEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("DTLSClient");
             }
@@ -1366,7 +1366,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
-      SecureConnection localObj = obj;
+      AsyncDtlsClientEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
@@ -1409,7 +1409,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
-      SecureConnection localObj = obj;
+      AsyncDtlsClientEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
@@ -1447,7 +1447,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
-      SecureConnection localObj = obj;
+      AsyncDtlsClientEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
@@ -1488,7 +1488,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
-      SecureConnection localObj = obj;
+      AsyncDtlsClientEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
@@ -1531,7 +1531,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
-      SecureConnection localObj = obj;
+      AsyncDtlsClientEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
@@ -1569,7 +1569,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed) {
 				throw new ObjectDisposedException("DTLSClient");
 			}
-      SecureConnection localObj = obj;
+      AsyncDtlsClientEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("DTLSClient");
 			}

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using nsoftware.async.IPWorks;
 using TlsHandshake;
+using nsoftware.IPWorks;
 
 // ********************************************************************************
 
@@ -17,7 +18,7 @@ public class DTLSServer : System.ComponentModel.Component, EventHub2 {
 	/// Every property and method delegates to this channel. It is created in the constructor and is
 	/// never replaced.
 	/// </summary>
-	private ClientChannel obj;
+	private AsyncDtlsServerEngine obj;
 
     private static object GetHttpContext() {
         try {
@@ -86,7 +87,7 @@ public class DTLSServer : System.ComponentModel.Component, EventHub2 {
 			// runner, and then the runner's Context points back to the channel, which completes
 			// the two-way link.
 			syncObj = new EventCallRunner(objLock);
-			obj = new ClientChannel(this, syncObj);
+			obj = new AsyncDtlsServerEngine(this, syncObj);
 			syncObj.Context = obj;
 			// These calls set the channel's starting values. If one throws a MailException, the
 			// remaining calls are skipped and the channel keeps its own defaults.

@@ -881,6 +881,8 @@ objLock.IncrementActive();
 		}
 	}
 
+// NetCode's event args again; the copy in NetCode.cs is built.
+#if NETCLOCK_NETCODE_ARGS
 	#region NetCodeErrorEventArgs
 
 	public class NetCodeErrorEventArgs : AsyncEventArgs {
@@ -948,5 +950,6 @@ objLock.IncrementActive();
 	}
 
 	#endregion
+#endif
 
 }

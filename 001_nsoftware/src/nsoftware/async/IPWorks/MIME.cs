@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 using nsoftware.async.IPWorks;
 using Common;
 using TlsHandshake;
+using nsoftware.BribeNex;
+using nsoftware.IPWorks;
 
 namespace nsoftware.async.IPWorks {
 	/// <summary>
@@ -331,7 +333,7 @@ namespace nsoftware.async.IPWorks {
 			}
 		}
 
-		private MimeMessage obj;
+		private AsyncMimeEngine obj;
 		private EventCallRunner syncObj;
 
 		private bool disposed;
@@ -376,7 +378,7 @@ namespace nsoftware.async.IPWorks {
 			// license checks regardless.
 			try {
 				syncObj = new EventCallRunner(objLock);
-				obj = new MimeMessage(this, syncObj);
+				obj = new AsyncMimeEngine(this, syncObj);
 				// The runner and the message object refer to each other, so this back-reference is
 				// set only after both exist.
 				syncObj.Context = obj;
@@ -797,7 +799,7 @@ namespace nsoftware.async.IPWorks {
 
 			// obj is read once, so the whole call, including the finally block, works on one
 			// instance.
-			MimeMessage localObj = obj;
+			AsyncMimeEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("MIME");
 			}
@@ -883,7 +885,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed)
 				throw new ObjectDisposedException("MIME");
 
-			MimeMessage localObj = obj;
+			AsyncMimeEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("MIME");
 			}
@@ -944,7 +946,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed)
 				throw new ObjectDisposedException("MIME");
 
-			MimeMessage localObj = obj;
+			AsyncMimeEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("MIME");
 			}
@@ -1009,7 +1011,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed)
 				throw new ObjectDisposedException("MIME");
 
-			MimeMessage localObj = obj;
+			AsyncMimeEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("MIME");
 			}
@@ -1062,7 +1064,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed)
 				throw new ObjectDisposedException("MIME");
 
-			MimeMessage localObj = obj;
+			AsyncMimeEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("MIME");
 			}
@@ -1111,7 +1113,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed)
 				throw new ObjectDisposedException("MIME");
 
-			MimeMessage localObj = obj;
+			AsyncMimeEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("MIME");
 			}
@@ -1150,7 +1152,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed)
 				throw new ObjectDisposedException("MIME");
 
-			MimeMessage localObj = obj;
+			AsyncMimeEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("MIME");
 			}
@@ -1203,7 +1205,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed)
 				throw new ObjectDisposedException("MIME");
 
-			MimeMessage localObj = obj;
+			AsyncMimeEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("MIME");
 			}
@@ -1252,7 +1254,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed)
 				throw new ObjectDisposedException("MIME");
 
-			MimeMessage localObj = obj;
+			AsyncMimeEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("MIME");
 			}
@@ -1309,7 +1311,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed)
 				throw new ObjectDisposedException("MIME");
 
-			MimeMessage localObj = obj;
+			AsyncMimeEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("MIME");
 			}
@@ -1354,7 +1356,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed)
 				throw new ObjectDisposedException("MIME");
 
-			MimeMessage localObj = obj;
+			AsyncMimeEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("MIME");
 			}
@@ -1399,7 +1401,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed)
 				throw new ObjectDisposedException("MIME");
 
-			MimeMessage localObj = obj;
+			AsyncMimeEngine localObj = obj;
 			if (localObj == null) {
 				throw new ObjectDisposedException("MIME");
 			}

@@ -1,6 +1,7 @@
 namespace nsoftware.@async.IPWorks;
 
 using TlsHandshake;
+using nsoftware.IPWorks;
 using Common;
 using System;
 using System.ComponentModel;
@@ -37,7 +38,7 @@ public class XML : Component, EventSink2 {
   /// The engine this component wraps. Every property and async method forwards to it, and each
   /// async call copies it into a local first.
   /// </summary>
-  private SerializerFilter obj;
+  private AsyncXmlEngine obj;
   /// <summary>
   /// Built around objLock and then given obj as its Context, so engine callbacks and the public
   /// methods coordinate through one lock.
@@ -129,7 +130,7 @@ public class XML : Component, EventSink2 {
       // the filter is built with the runner, and only then is the runner pointed back at the
       // filter.
       syncObj = new EventCallRunner(objLock);
-      obj = new SerializerFilter(this, syncObj);
+      obj = new AsyncXmlEngine(this, syncObj);
       syncObj.Context = obj;
       // These starting values match the DefaultValue attributes on the public properties: BuildDOM
       // true, Overwrite false, Validate true, and the string properties empty. The designer skips
@@ -1375,7 +1376,7 @@ public class XML : Component, EventSink2 {
   public XMLDeclaration XMLDeclaration {
     get {
       try {
-        XmlDeclaration val = obj.GetDocType();
+        CertificateTools.NativeDeclaration val = obj.GetDocType();
         // Null maps to null in both directions. A non-null declaration gets a new wrapper on each
         // get and is unwrapped again on set.
         return val == null ? null : new XMLDeclaration(val);
@@ -1562,7 +1563,7 @@ public class XML : Component, EventSink2 {
       throw new ObjectDisposedException("XML");
     }
     // Read once so the whole call, including the finally, works on one engine instance.
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -1645,7 +1646,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -1696,7 +1697,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -1744,7 +1745,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -1791,7 +1792,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -1844,7 +1845,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -1896,7 +1897,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -1938,7 +1939,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -1985,7 +1986,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2032,7 +2033,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2080,7 +2081,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2136,7 +2137,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2185,7 +2186,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2234,7 +2235,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2290,7 +2291,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2339,7 +2340,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2386,7 +2387,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2433,7 +2434,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2474,7 +2475,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2515,7 +2516,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2562,7 +2563,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2613,7 +2614,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2660,7 +2661,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2708,7 +2709,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2749,7 +2750,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2791,7 +2792,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2840,7 +2841,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }
@@ -2882,7 +2883,7 @@ public class XML : Component, EventSink2 {
     if (disposed) {
       throw new System.ObjectDisposedException("XML");
     }
-    SerializerFilter localObj = obj;
+    AsyncXmlEngine localObj = obj;
     if (localObj == null) {
       throw new ObjectDisposedException("XML");
     }

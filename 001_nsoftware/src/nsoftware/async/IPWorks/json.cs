@@ -21,7 +21,7 @@ namespace nsoftware.@async.IPWorks {
     private static readonly object licenseManagerLock = new object();
     private static Object httpCtx = null;
 
-    private DnsJsonResponse obj;
+    private AsyncJsonEngine obj;
     private EventCallRunner syncObj;
 
     /// <summary>
@@ -79,7 +79,7 @@ namespace nsoftware.@async.IPWorks {
         // The lock given to syncObj is the same objLock that the public methods and the Fire
         // methods use.
         syncObj = new EventCallRunner(objLock);
-        obj = new DnsJsonResponse(this, syncObj);
+        obj = new AsyncJsonEngine(this, syncObj);
         syncObj.Context = obj;
         obj.SetProductName("IPWorks");
         obj.SetBuildNumber("9785");
