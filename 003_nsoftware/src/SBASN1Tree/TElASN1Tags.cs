@@ -325,6 +325,12 @@ namespace SBASN1Tree
 			return pos;
 		}
 
+		/// <summary>The four-argument form the EC key calls; its last argument does not change the load.</summary>
+		public int LoadFromBufferSingle(byte[] Buffer, int Start, int Size, bool Flag)
+		{
+			return LoadFromBufferSingle(Buffer, Start, Size);
+		}
+
 		public int LoadFromBufferSingle(byte[] Buffer)
 		{
 			return LoadFromBufferSingle(Buffer, 0, Buffer == null ? 0 : Buffer.Length);

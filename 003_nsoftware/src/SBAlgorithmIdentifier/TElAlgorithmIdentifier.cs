@@ -65,6 +65,27 @@ namespace SBAlgorithmIdentifier
 			set { SetAlgorithmOID(value); }
 		}
 
+		/// <summary>Loads the AlgorithmIdentifier SEQUENCE { OID, parameters } in Tag: the OID, then the subclass's parameters.</summary>
+		public void LoadFromTag(SBASN1Tree.TElASN1ConstrainedTag Tag)
+		{
+			if (Tag == null || !Tag.CheckType(0x30, true) || Tag.Count < 1 || !Tag.GetField(0).CheckType(6, false))
+				throw new EElAlgorithmIdentifierError("Invalid algorithm identifier");
+			SetAlgorithmOID(Tag.GetField(0).Content);
+			LoadParameters(Tag);
+		}
+
+		/// <summary>Writes the AlgorithmIdentifier SEQUENCE into Buffer (Size: room on entry, length on return).</summary>
+		public bool SaveToBuffer(ref byte[] Buffer, ref int Size)
+		{
+			SBASN1Tree.TElASN1ConstrainedTag Tag = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
+			Tag.TagId = 0x30;
+			SBASN1Tree.TElASN1SimpleTag Oid = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			Oid.TagId = 6;
+			Oid.Content = FAlgorithmOID;
+			SaveParameters(Tag);
+			return Tag.SaveToBuffer(ref Buffer, ref Size);
+		}
+
 		public virtual void Assign(TElAlgorithmIdentifier Source)
 		{
 			FAlgorithmOID = SBBufferUtils.__Global.CloneArray(Source.FAlgorithmOID);

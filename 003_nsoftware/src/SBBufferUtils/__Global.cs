@@ -89,6 +89,18 @@ namespace SBBufferUtils
 			return SBConcatArrays(new byte[] { A }, B);
 		}
 
+		public static byte[] SBConcatArrays(byte[] A, byte B)
+		{
+			return SBConcatArrays(A, new byte[] { B });
+		}
+
+		public static byte[] GetByteArrayFromDWordBE(uint Value)
+		{
+			return new byte[] { (byte)(Value >> 24), (byte)(Value >> 16), (byte)(Value >> 8), (byte)Value };
+		}
+
+		public static byte[] DigestToBinary128(SBTypes.TMessageDigest128 Digest) { return CloneArray(Digest.Bytes); }
+
 		public static byte[] GetByteArrayFromByte(byte Value)
 		{
 			return new byte[] { Value };

@@ -238,6 +238,10 @@ namespace SBConstants
 		public const int SB_ALGORITHM_DGST_BLAKE2B_384 = 28953;
 		public const int SB_ALGORITHM_DGST_BLAKE2B_512 = 28954;
 		public const int SB_ALGORITHM_UNKNOWN = 32767;
+		// Symmetric cipher codes (the known-OID table's codes for their CBC OIDs) and the PBKDF2 PRF OIDs, as SBPKCS5 names them.
+		public const int SB_ALGORITHM_CNT_DES = 28674, SB_ALGORITHM_CNT_3DES = 28675, SB_ALGORITHM_CNT_RC2 = 28676, SB_ALGORITHM_CNT_AES128 = 28677, SB_ALGORITHM_CNT_AES192 = 28678, SB_ALGORITHM_CNT_AES256 = 28679;
+		public static readonly byte[] SB_OID_RSA_HMACSHA1 = new byte[] { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x02, 0x07 }; // 1.2.840.113549.2.7
+		public static readonly byte[] SB_OID_RSA_HMACSHA256 = new byte[] { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x02, 0x09 }; // 1.2.840.113549.2.9
 
 		// The hash code GetSignatureHashAlgorithm gives when there is none (as the ML-DSA identifier returns it).
 		public const int SB_CERT_HASH_ALGORITHM_UNKNOWN = 32767;
@@ -512,6 +516,7 @@ namespace SBConstants
 		public static readonly byte[] SB_OID_ECDSA_SHA3_384_INT = new byte[0];
 		public static readonly byte[] SB_OID_ECDSA_SHA3_512_INT = new byte[0];
 		public static readonly byte[] SB_OID_IDENTITY_MIVAZO = new byte[0];
+		public static readonly byte[] SB_OID_MIVAZO_ALGS_NULL = new byte[0];
 		public static readonly byte[] SB_OID_MIVAZO_ALGS_HMAC_SHA3_224 = new byte[0];
 		public static readonly byte[] SB_OID_MIVAZO_ALGS_HMAC_SHA3_256 = new byte[0];
 		public static readonly byte[] SB_OID_MIVAZO_ALGS_HMAC_SHA3_384 = new byte[0];

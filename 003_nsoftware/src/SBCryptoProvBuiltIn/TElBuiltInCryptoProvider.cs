@@ -1,5 +1,5 @@
 // Written for the build (issue 21; lead's decision: the dispatch the RSA verify path needs): the built-in crypto provider and
-// its error class are absent from the first commit. The first commit's built-in context (SBCryptoProvBuiltIn/
+// its error class (EElBuiltInCryptoProviderError.cs) are absent from the first commit. The first commit's built-in context (SBCryptoProvBuiltIn/
 // TElBuiltInCryptoContext.cs, and its copy SBCryptoProvBI/) binds every family (symmetric factory, DSA/ElGamal/DH/EC/EdDSA/
 // GOST/ML cryptos, MAC keys) and stays out; this provider works through TElBuiltInPKICryptoContext instead, which holds the
 // first-commit public-key crypto. Dispatched: RSA keys (the first-commit TElBuiltInRSACryptoKey) and detached verification
@@ -11,14 +11,7 @@ using SBTypes;
 
 namespace SBCryptoProvBuiltIn
 {
-	public class EElBuiltInCryptoProviderError : EElCryptoProviderError
-	{
-		public EElBuiltInCryptoProviderError(string AMessage) : base(AMessage) { }
-		public EElBuiltInCryptoProviderError(int AErrorCode, string AMessage) : base(AErrorCode, AMessage) { }
-		public EElBuiltInCryptoProviderError(int AErrorCode, string AMessageFormat, string Param1) : base(AErrorCode, AMessageFormat, Param1) { }
-	}
-
-	public class TElBuiltInCryptoProvider : TElCustomCryptoProvider
+	public partial class TElBuiltInCryptoProvider : TElCustomCryptoProvider
 	{
 		const int SB_ALGORITHM_PK_RSA = 29697;
 		const int SB_CPERROR_UNSUPPORTED_ALGORITHM = 88081;
@@ -28,9 +21,16 @@ namespace SBCryptoProvBuiltIn
 			return new TElBuiltInCryptoProviderOptions();
 		}
 
+		// The built-in hash function raises for a code it does not know; the manager's probes want an answer.
+		private static bool IsHashAlgorithm(int Algorithm)
+		{
+			try { return SBCryptoProvBuiltInHash.TElBuiltInHashFunction.IsAlgorithmSupported(Algorithm); }
+			catch (SBHashFunction.EElHashFunctionUnsupportedError) { return false; }
+		}
+
 		public override bool IsAlgorithmSupported(int Algorithm, int Mode)
 		{
-			return Algorithm == SB_ALGORITHM_PK_RSA || SBCryptoProvBuiltInHash.TElBuiltInHashFunction.IsAlgorithmSupported(Algorithm);
+			return IsSymmetricAlgorithm(Algorithm) || Algorithm == SB_ALGORITHM_PK_RSA || IsHashAlgorithm(Algorithm);
 		}
 
 		/// <summary>Detached verification with an RSA key (or none yet), and key creation for RSA.</summary>
@@ -38,20 +38,24 @@ namespace SBCryptoProvBuiltIn
 		{
 			if (Algorithm != SB_ALGORITHM_PK_RSA || (Key != null && Key.CryptoProvider != this && !(Key is TElBuiltInCryptoKey)))
 				return false;
-			return Operation == __Global.SB_OPTYPE_VERIFY_DETACHED || Operation == __Global.SB_OPTYPE_KEY_CREATE;
+			return Operation == SBCryptoProv.__Global.SB_OPTYPE_VERIFY_DETACHED || Operation == SBCryptoProv.__Global.SB_OPTYPE_KEY_CREATE;
 		}
 
 		public override int GetAlgorithmClass(int Algorithm)
 		{
+			if (IsSymmetricAlgorithm(Algorithm))
+				return SBCryptoProv.__Global.SB_ALGCLASS_BLOCK;
 			if (Algorithm == SB_ALGORITHM_PK_RSA)
-				return __Global.SB_ALGCLASS_PUBLICKEY;
-			if (SBCryptoProvBuiltInHash.TElBuiltInHashFunction.IsAlgorithmSupported(Algorithm))
-				return __Global.SB_ALGCLASS_HASH;
-			return __Global.SB_ALGCLASS_NONE;
+				return SBCryptoProv.__Global.SB_ALGCLASS_PUBLICKEY;
+			if (IsHashAlgorithm(Algorithm))
+				return SBCryptoProv.__Global.SB_ALGCLASS_HASH;
+			return SBCryptoProv.__Global.SB_ALGCLASS_NONE;
 		}
 
 		public override TElCustomCryptoKey CreateKey(int Algorithm, int Mode, TElCPParameters Params = null)
 		{
+			if (IsSymmetricAlgorithm(Algorithm))
+				return CreateSymmetricKey(Algorithm);
 			if (Algorithm == SB_ALGORITHM_PK_RSA)
 				return new SBCryptoProvBuiltInPKI.TElBuiltInRSACryptoKey(this);
 			throw new EElBuiltInCryptoProviderError(SB_CPERROR_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", Algorithm.ToString());
@@ -174,11 +178,11 @@ namespace SBCryptoProvBuiltIn
 		public override void SetContextProp(byte[] PropID, byte[] Value)
 		{
 			var Rsa = (SBCryptoProvBuiltInPKI.TElBuiltInRSAPublicKeyCrypto)FPKICrypto;
-			if (SBBufferUtils.__Global.CompareContent(PropID, __Global.SB_CTXPROP_USE_ALGORITHM_PREFIX))
+			if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_USE_ALGORITHM_PREFIX))
 				Rsa.UseAlgorithmPrefix = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
-			else if (SBBufferUtils.__Global.CompareContent(PropID, __Global.SB_CTXPROP_INPUT_IS_HASH))
+			else if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_INPUT_IS_HASH))
 				FPKICrypto.InputIsHash = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
-			else if (SBBufferUtils.__Global.CompareContent(PropID, __Global.SB_CTXPROP_HASH_ALGORITHM))
+			else if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_HASH_ALGORITHM))
 			{
 				// As in the first-commit context: the SSL3 identifier selects the SSL3 type, any other value PKCS#1 with that hash.
 				if (SBBufferUtils.__Global.CompareContent(Value, SBConstants.__Global.SB_OID_SSL3))
@@ -189,7 +193,7 @@ namespace SBCryptoProvBuiltIn
 					Rsa.HashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(Value);
 				}
 			}
-			else if (SBBufferUtils.__Global.CompareContent(PropID, __Global.SB_CTXPROP_HASH_FUNC_OID))
+			else if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_HASH_FUNC_OID))
 				Rsa.HashFuncOID = Value;
 		}
 	}

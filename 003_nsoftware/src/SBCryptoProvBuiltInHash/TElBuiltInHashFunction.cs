@@ -11,6 +11,7 @@ using SBSHA2;
 using SBSHA3;
 using SBCRC;
 using SBCryptoProv;
+using SBHashFunction;
 using SBCryptoProvBuiltIn;
 using SBCryptoProvUtils;
 using SBGOST341194;

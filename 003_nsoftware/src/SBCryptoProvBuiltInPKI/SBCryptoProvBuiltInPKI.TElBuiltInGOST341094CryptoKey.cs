@@ -242,7 +242,7 @@ namespace SBCryptoProvBuiltInPKI {
 				if (i <= _stop1) {
 					_stop1++;
 					do {
-						SetKeyProp(Params.OIDs[i], Params[i]);
+						SetKeyProp(Params.get_OIDs(i), Params[i]);
 						i++;
 					} while (!(i == _stop1));
 				}

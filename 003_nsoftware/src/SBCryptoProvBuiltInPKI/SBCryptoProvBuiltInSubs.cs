@@ -5,6 +5,7 @@ using SBCryptoProvBuiltIn;
 using SBStreams;
 using SBUtils;
 using SBBufferUtils;
+using talvilin;
 
 #pragma warning disable CS0219
 #pragma warning disable CS0693

@@ -17,7 +17,7 @@ using static SBPKIAsync.__Global;
 using static SBCryptoProvBuiltInPKI.__Global;
 
 namespace SBCryptoProvBuiltInPKI {
-internal class TElBuiltInDSACryptoKey : TElBuiltInCryptoKey
+internal partial class TElBuiltInDSACryptoKey : TElBuiltInCryptoKey
 {
 	private const int SB_ERROR_INVALID_KEY = 88070;
 	private const int SB_ERROR_KEY_TOO_LONG = 88071;

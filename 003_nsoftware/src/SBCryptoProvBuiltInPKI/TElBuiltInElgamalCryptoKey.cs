@@ -4,7 +4,6 @@ using SBCryptoProv;
 using SBCryptoProvBuiltIn;
 using SBMath;
 using SBElgamal;
-using SBCryptoInterface;
 using SBTypes;
 using SBPKIAsync;
 using static SBUtils.__Global;

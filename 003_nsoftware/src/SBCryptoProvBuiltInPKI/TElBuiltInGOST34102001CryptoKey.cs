@@ -13,7 +13,6 @@ using SBASN1Tree;
 using SBUtils;
 using SBConstants;
 using SBTypes;
-using SBPKCS7;
 using SBGOST341001;
 using SBBufferUtils;
 

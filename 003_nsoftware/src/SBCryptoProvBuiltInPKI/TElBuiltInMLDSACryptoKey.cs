@@ -432,7 +432,7 @@ namespace SBCryptoProvBuiltInPKI
 			{
 				for (i = 0; i <= AParams.Count - 1; i++)
 				{
-					SetKeyProp(AParams.OIDs[i], AParams[i]);
+					SetKeyProp(AParams.get_OIDs(i), AParams[i]);
 				}
 			}
 			// Previous material and the cached validity are dropped after AParams are applied, so

@@ -4,6 +4,7 @@ using SBBufferUtils;
 using SBConstants;
 using SBCryptoProv;
 using SBStrUtils;
+using SBSymmetricCrypto;
 namespace SBCryptoProvBuiltInSym
 {
 	/// <summary>

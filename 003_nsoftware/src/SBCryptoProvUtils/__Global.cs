@@ -48,6 +48,12 @@ namespace SBCryptoProvUtils
 			return Result;
 		}
 
+		/// <summary>A key/object handle as text: the decimal form of Value.</summary>
+		public static string GetStringFromInt64(long Value)
+		{
+			return Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		}
+
 		public static byte[] GetBufferFromPointer(IntPtr Value)
 		{
 			return GetBufferFromInt64(Value.ToInt64());

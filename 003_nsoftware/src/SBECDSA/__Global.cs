@@ -10,7 +10,7 @@ using SBBaseClasses;
 using SBUtils;
 namespace SBECDSA
 {
-  public class __Global
+  public partial class __Global
   {
     public static bool GenerateEx(byte[] A, byte[] B, byte [] X, byte [] Y, byte [] N, byte [] P, int FldType, int Fld, ref byte [] D, ref int DSize, ref byte [] Qx, ref int QxSize, ref byte [] Qy, ref int QySize)
     {

@@ -14,6 +14,13 @@ namespace SBEncoding
 		internal int LineSize;
 		internal SBTypes.TSBEOLMarker EOL;
 		internal int Column;
+
+		/// <summary>Encoding: the bytes (0..2) held back until the group completes.</summary>
+		public int TailBytes { get { return PendingCount; } }
+		/// <summary>The codec writes no end-of-line after the last line.</summary>
+		public bool TrailingEol { get { return false; } }
+		/// <summary>Length of the end-of-line marker the encoder writes.</summary>
+		public int EOLSize { get { return EOL == SBTypes.TSBEOLMarker.emCRLF ? 2 : EOL == SBTypes.TSBEOLMarker.emNone ? 0 : 1; } }
 	}
 
 	public partial class __Global

@@ -2,7 +2,7 @@
 // commit. Only the static one-shot Hash, computed by the built-in provider's first-commit hash function.
 namespace SBHashFunction
 {
-	public class TElHashFunction : SBBaseClasses.TSBDisposableBase
+	public partial class TElHashFunction : SBBaseClasses.TSBDisposableBase
 	{
 		public static byte[] Hash(int Algorithm, byte[] Buffer, int StartIndex, int Count)
 		{

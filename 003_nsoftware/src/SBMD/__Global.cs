@@ -182,5 +182,10 @@ namespace SBMD
 			HashMD5(ref Context, Buffer, Count);
 			return FinalizeMD5(ref Context);
 		}
+
+		public static TMessageDigest128 HashMD5(byte[] Buffer)
+		{
+			return HashMD5(Buffer, (uint)(Buffer == null ? 0 : Buffer.Length));
+		}
 	}
 }

@@ -62,5 +62,42 @@ namespace SBPKCS7Utils
 				}
 			}
 		}
+
+		/// <summary>
+		/// Reads an AlgorithmIdentifier SEQUENCE { OID, parameters OPTIONAL } (any constructed tag when ImplicitTagging):
+		/// the OID content and the parameters' whole DER encoding (empty when absent). Returns 0, or 7694 on malformed input.
+		/// </summary>
+		public static int ProcessAlgorithmIdentifier(TElASN1CustomTag Tag, ref byte[] OID, ref byte[] Params, bool ImplicitTagging)
+		{
+			if (Tag == null || !Tag.IsConstrained || (!ImplicitTagging && !Tag.CheckType(48, true)) || Tag.Count < 1 || Tag.Count > 2
+				|| !Tag.GetField(0).CheckType(6, false))
+				return 7694;
+			OID = Tag.GetField(0).Content;
+			Params = Tag.Count > 1 ? Tag.GetField(1).Encode() : SBUtils.__Global.EmptyArray();
+			return 0;
+		}
+
+		/// <summary>
+		/// Writes an AlgorithmIdentifier into Tag (SEQUENCE, or ImplicitTag when nonzero): the OID, then Params (a DER
+		/// encoding) or, when Params is empty and WriteNullIfParamsAreEmpty, NULL.
+		/// </summary>
+		public static void SaveAlgorithmIdentifier(TElASN1ConstrainedTag Tag, byte[] OID, byte[] Params, byte ImplicitTag, bool WriteNullIfParamsAreEmpty)
+		{
+			Tag.TagId = ImplicitTag != 0 ? ImplicitTag : (byte)48;
+			TElASN1SimpleTag Oid = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			Oid.TagId = 6;
+			Oid.Content = OID;
+			if (Params != null && Params.Length > 0)
+			{
+				TElASN1SimpleTag P = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+				P.WriteHeader = false;
+				P.Content = Params;
+			}
+			else if (WriteNullIfParamsAreEmpty)
+			{
+				TElASN1SimpleTag P = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+				P.TagId = 5;
+			}
+		}
 	}
 }

@@ -50,6 +50,21 @@ namespace SBRDN
 			return FOIDs.Count - 1;
 		}
 
+		/// <summary>Appends an attribute whose value is an OCTET STRING (the built-in key container's attributes).</summary>
+		public int Add(byte[] OID, byte[] Value)
+		{
+			return Add(OID, Value, 4);
+		}
+
+		/// <summary>The index of the first attribute whose OID is OID, or -1.</summary>
+		public int IndexOf(byte[] OID)
+		{
+			for (int i = 0; i < Count; i++)
+				if (SBBufferUtils.__Global.CompareContent(FOIDs[i], OID))
+					return i;
+			return -1;
+		}
+
 		public void Clear()
 		{
 			FOIDs.Clear(); FValues.Clear(); FTags.Clear(); FGroups.Clear();

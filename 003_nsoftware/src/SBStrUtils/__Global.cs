@@ -118,5 +118,15 @@ namespace SBStrUtils
 		{
 			return Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		}
+
+		/// <summary>Count bytes of Buffer from Index (fewer when the buffer ends first).</summary>
+		public static byte[] SBCopy(byte[] Buffer, int Index, int Count)
+		{
+			int n = System.Math.Max(0, System.Math.Min(Count, (Buffer == null ? 0 : Buffer.Length) - Index));
+			byte[] Result = new byte[n];
+			if (n > 0)
+				System.Array.Copy(Buffer, Index, Result, 0, n);
+			return Result;
+		}
 }
 }

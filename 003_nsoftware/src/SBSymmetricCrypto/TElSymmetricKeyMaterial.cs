@@ -545,7 +545,7 @@ namespace SBSymmetricCrypto
 						}
 						break;
 					}
-				case TSBKeyDerivationAlgorithm.kdaHTScrypt:
+				case TSBKeyDerivationAlgorithm.kdaSCrypt:
 					// Iterations is widened to ulong and passed as the first cost argument. The
 					// requested length is Bits/8 bytes, so Bits = 100 yields 12 bytes.
 					Result = SBScrypt.__Global.scrypt(Password, Salt, (ulong)(long)Iterations, 8ul, 1ul, (uint)(Bits / 8));

@@ -139,6 +139,34 @@ namespace SBUtils
 			ReleaseArray(ref A4);
 		}
 
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2, ref byte[] A3, ref byte[] A4, ref byte[] A5)
+		{
+			ReleaseArrays(ref A1, ref A2, ref A3, ref A4);
+			ReleaseArray(ref A5);
+		}
+
+		/// <summary>Digest size in bytes of a hash algorithm code (MD2/MD5, SHA-1, SHA-2, RIPEMD-160); 0 for others.</summary>
+		public static int GetDigestSizeBytes(int Algorithm)
+		{
+			switch (Algorithm)
+			{
+				case SBConstants.__Global.SB_ALGORITHM_DGST_MD2: case SBConstants.__Global.SB_ALGORITHM_DGST_MD5: return 16;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA1: case SBConstants.__Global.SB_ALGORITHM_DGST_RIPEMD160: return 20;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA224: return 28;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA256: return 32;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA384: return 48;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA512: return 64;
+				default: return 0;
+			}
+		}
+
+		/// <summary>The unit's licence check, absent from the first commit: written to refuse (no key is accepted), so every
+		/// operation behind it fails with EElLicenseError.</summary>
+		public static void CheckLicenseKey()
+		{
+			throw new SBBaseClasses.EElLicenseError("No valid licence key is set");
+		}
+
 		public static int ConstLength(byte[] A)
 		{
 			return A == null ? 0 : A.Length;

@@ -562,7 +562,7 @@ namespace talvilin
 		public sealed class TElBuiltInDHCryptoKeyClass : SBCryptoProvBuiltIn.TElBuiltInCryptoKey.MetaClass
 		{
 			public TElBuiltInDHCryptoKeyClass() : base() {}
-			public override Type get_ActualType() { return typeof(TElBuiltInDHCryptoKey); }
+			public override Type ActualType() { return typeof(TElBuiltInDHCryptoKey); }
 			static TElBuiltInDHCryptoKeyClass() { Instance = new TElBuiltInDHCryptoKeyClass(); }
 			public override object @new(SBCryptoProv.TElCustomCryptoProvider provider) { return new TElBuiltInDHCryptoKey(provider); }
 			internal static readonly TElBuiltInDHCryptoKeyClass Instance;

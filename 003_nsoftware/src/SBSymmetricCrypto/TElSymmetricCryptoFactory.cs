@@ -1,0 +1,34 @@
+// Written from its callers (TElSymmetricCrypto.EncryptBuffer/DecryptBuffer, SBPKCS5.TElPKCS5PBE): the symmetric crypto factory
+// and the RC4 crypto class are absent from the first commit (only the members called). The factory gives a crypto for an
+// algorithm the provider supports, the RC4 class for RC4, and null otherwise (its callers test for null).
+namespace SBSymmetricCrypto
+{
+	public class TElSymmetricCryptoFactory : SBBaseClasses.TSBDisposableBase
+	{
+		public TElSymmetricCryptoFactory()
+		{
+		}
+
+		public TElSymmetricCrypto CreateInstance(int AlgID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault)
+		{
+			if (!TElSymmetricCrypto.IsAlgorithmSupported(AlgID))
+				return null;
+			if (AlgID == TElRC4SymmetricCrypto.SB_ALGORITHM_CNT_RC4)
+				return new TElRC4SymmetricCrypto(AlgID, Mode, null, null);
+			return new TElSymmetricCrypto(AlgID, Mode);
+		}
+	}
+
+	/// <summary>RC4 through the provider; a positive SkipKeystreamBytes discards that many keystream bytes first.</summary>
+	public class TElRC4SymmetricCrypto : TElSymmetricCrypto
+	{
+		internal const int SB_ALGORITHM_CNT_RC4 = 28673;
+
+		public TElRC4SymmetricCrypto(int AlgID, TSBSymmetricCryptoMode Mode, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+			: base(AlgID, Mode, Manager, CryptoProvider)
+		{
+		}
+
+		public int SkipKeystreamBytes { get; set; }
+	}
+}
