@@ -9,6 +9,7 @@ namespace Common {
 		public static long _Ech() { return GetTicks(); }
 		public static long NowMilliseconds() { return GetTicks(); }
 		public static long CurrentMillis() { return GetTicks(); }
+		public static long CurrentTicks() { return GetTicks(); }
 		// Milliseconds since 1970 (UTC).
 		public static long CurrentTimeMillis() { return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds; }
 	}

@@ -159,7 +159,7 @@ namespace Common
 			else return default(T);
 		}
 
-		public static object GetLastObject(ObjectList list)
+		public static object GetLastObject(Asn1Support.ObjectList list)
 		{
 			if(list.Count > 0) return list[list.Count - 1];
 			else return null;

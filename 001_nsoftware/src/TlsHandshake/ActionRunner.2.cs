@@ -29,7 +29,7 @@ namespace TlsHandshake
         /// <summary>
         /// Connect to the mail server and authenticate.
         /// </summary>
-        private async Task ConnectAndAuthenticateAsync()
+        private async Task NegotiateAsync()
         {
             if (IsConnected3())
                 return;
@@ -40,14 +40,14 @@ namespace TlsHandshake
                 localName = NetworkHelpers.GetLocalHostName();
 
             String accessToken = digestKey;
-            // Only bearer sign-in with a non-empty token refreshes it. Otherwise the configured
+            // Bearer sign-in with no configured token asks the OAuth settings for one. Otherwise the configured
             // value is used as it is.
-            if (Timeout2 == 7 && StringUtil.HasValue(accessToken))
+            if (Timeout2 == 7 && StringUtil.IsEmpty(accessToken))
             {
-                if (syncHolder.NeedsRefresh())
+                if (syncHolder.HasSettings())
                 {
-                    await syncHolder.RefreshAsync(true).ConfigureAwait(false);
-                    accessToken = syncHolder.GetAccessToken();
+                    await syncHolder.AuthorizeAsync(true).ConfigureAwait(false);
+                    accessToken = syncHolder.GetAccessToken2();
                 }
             }
 
@@ -96,7 +96,7 @@ namespace TlsHandshake
                 // the encrypted link.
                 await SendRawAsync(localName).ConfigureAwait(false);
 
-                Base64Armor connection = new Base64Armor(null, authContext);
+                Base64Armor connection = new Base64Armor(null, syncRoot);
                 connection.SetDirection(1);
                 // Wrapping is off so each encoded credential stays on one command line.
                 connection.SetWrapLines(false);
@@ -156,7 +156,7 @@ namespace TlsHandshake
                             saslToken = StringUtil.GetString(StringUtil.DecodeBase64(saslToken));
 
                             // send empty line.
-                            await SendDataAsync("\r\n").ConfigureAwait(false);
+                            await SendEncodedAsync("\r\n", 1).ConfigureAwait(false);
                             throw new MailException(ErrorSendFailed, "SMTP protocol error.  Invalid SASL XOAUTH2 credentials. " + saslToken + ".");
                         }
                         break;

@@ -3,7 +3,7 @@ using nsoftware.IPWorks;
 
 namespace TlsHandshake {
 internal partial class ActionRunner : TransferSession, IMailSession {
-    internal async System.Threading.Tasks.Task ForceDisconnectAsync() {
+    internal async System.Threading.Tasks.Task RetryAsync() {
       // Nothing is sent or closed when there is no connection.
       if (IsConnected3()) {
         try {
@@ -19,17 +19,17 @@ internal partial class ActionRunner : TransferSession, IMailSession {
         }
       }
     }
-    internal async System.Threading.Tasks.Task ExpandAsync() {
-      await ReadCommandAsync(formatter.BuildCommand("EXPN ", GetTo(), lineWidth)).ConfigureAwait(false);
+    internal async System.Threading.Tasks.Task CloseConnectionAsync() {
+      await ReadCommandAsync(EncodingHelper.EncodeHeaderLine("EXPN ", GetTo(), lineWidth)).ConfigureAwait(false);
     }
-    internal async System.Threading.Tasks.Task SendToAsync(string address) {
+    internal async System.Threading.Tasks.Task SendCommandAsync4(string address) {
       // Earlier recipients are dropped, so the list holds only this address.
       recipientList.Clear();
       recipientList.Add(new NamedTag("", address, "", 0));
       await DelayAsync4(5).ConfigureAwait(false);
     }
-    internal async System.Threading.Tasks.Task VerifyAsync() {
-      await ReadCommandAsync(formatter.BuildCommand("VRFY ", GetTo(), lineWidth)).ConfigureAwait(false);
+    internal async System.Threading.Tasks.Task ReadGreetingAsync3() {
+      await ReadCommandAsync(EncodingHelper.EncodeHeaderLine("VRFY ", GetTo(), lineWidth)).ConfigureAwait(false);
       recipientList.Clear();
       // After VRFY the recipient list holds one entry built from the server's response text.
       recipientList.Add(new NamedTag("", ResponseText, "", 0));
@@ -38,7 +38,7 @@ internal partial class ActionRunner : TransferSession, IMailSession {
     /// The message is built first, so a command other than 3, 7, 8 or 9 builds it but sends
     /// nothing.
     /// </summary>
-    internal async System.Threading.Tasks.Task SendMailAsync(int command) {
+    internal async System.Threading.Tasks.Task WaitAsync(int command) {
       BuildMessage(true);
       switch (command) {
         case 3:
@@ -59,7 +59,7 @@ internal partial class ActionRunner : TransferSession, IMailSession {
     /// A flag-form entry returns the option's current value as text; any other form sets it and
     /// returns an empty string.
     /// </summary>
-    internal async System.Threading.Tasks.Task<string> ProcessOptionAsync(ConfigEntry args) {
+    protected internal override async System.Threading.Tasks.Task<string> ProcessOptionAsync(ConfigEntry args) {
       if (args.KeyEquals("KeepQueue")) {
         if (args.IsFlag()) { return isConnected.ToString() ?? ""; } else { isConnected = args.GetBool(); return ""; }
       }
@@ -112,15 +112,15 @@ internal partial class ActionRunner : TransferSession, IMailSession {
       }
       // Options not matched above go to the connection layer first; only those it does not handle
       // reach the base session.
-      if (syncHolder.HandlesOption(args)) {
-        return await syncHolder.ProcessOptionAsync(args).ConfigureAwait(false);
+      if (syncHolder.IsOAuthSetting(args)) {
+        return await syncHolder.HandleRequestAsync(args).ConfigureAwait(false);
       }
-      return await ReadResponseAsync(args).ConfigureAwait(false);
+      return await base.ProcessOptionAsync(args).ConfigureAwait(false);
     }
-    internal async System.Threading.Tasks.Task ConnectToServerAsync() {
+    public override async System.Threading.Tasks.Task ShutdownAsync2() {
       await DelayAsync4(1).ConfigureAwait(false);
     }
-    internal async System.Threading.Tasks.Task DisconnectFromServerAsync() {
+    internal async System.Threading.Tasks.Task CloseAsync4() {
       await DelayAsync4(2).ConfigureAwait(false);
     }
   }

@@ -21,7 +21,7 @@ namespace TlsHandshake {
         await NotifyProgressAsync(2, message, _NRH()).ConfigureAwait(false);
       }
       else {
-        await _waf(new MailException(ErrorSendTimeout, "Error communicating with server.")).ConfigureAwait(false);
+        await ReportErrorAsync(new MailException(ErrorSendTimeout, "Error communicating with server.")).ConfigureAwait(false);
       }
     }
 
@@ -87,7 +87,7 @@ namespace TlsHandshake {
       // Segments is only indexed when a listener exists, so index must select an existing entry
       // only in that case.
       if (errorSink != null)
-        await errorSink.FireTransfer(index, offset, Segments[index]._zxe(offset), payload, token).ConfigureAwait(false);
+        await errorSink.FireTransfer(index, offset, Segments[index].ComputePercent(offset), payload, token).ConfigureAwait(false);
     }
   }
 }

@@ -4,7 +4,7 @@ using Common;
 namespace TlsHandshake {
     internal partial class ActionRunner : TransferSession, IMailSession {
 
-        public async Task SendCommandAsync(string line) {
+        public async Task ReadCommandAsync(string line) {
             await this.WriteToStreamAsync(line, null).ConfigureAwait(false);
         }
 
@@ -84,7 +84,7 @@ namespace TlsHandshake {
             }
         }
 
-        private async Task SendMessageAsync(string verb) {
+        private async Task WriteBodyAsync(string verb) {
             if(this.fromAddress.Length == 0) {
                 throw new MailException(ErrorNotConnected, "Please specify a sender (From).");
             }
@@ -118,7 +118,7 @@ namespace TlsHandshake {
                     // for each rank. Otherwise the error is rethrown and the message is abandoned
                     // before DATA.
                     if ((recipient.GetRank() == RecipientType.To && !this.isAutoFlush) || (recipient.GetRank() == RecipientType.Cc && !this.keepAlive) || (recipient.GetRank() == RecipientType.Bcc && !this.isAuthenticated)) {
-                        await this.HandleRecipientErrorAsync(ex).ConfigureAwait(false);
+                        await this.ReportErrorAsync(ex).ConfigureAwait(false);
                     }
                     else {
                         throw ex;
@@ -135,7 +135,7 @@ namespace TlsHandshake {
             if(num != 0 || hasStream) {
                 // The total is the remaining length plus the body, so a 1,000-byte body with 4,000
                 // bytes remaining gives 5,000.
-                this.Segments[0].TotalLength = num;
+                this.Segments[0].Total = num;
                 this.WriteOffset = 0L;
                 await this.FlushAsync(0, this.GetCancellationToken()).ConfigureAwait(false);
                 ByteBuffer buffer = new ByteBuffer().SetAllContent(body);
@@ -160,7 +160,7 @@ namespace TlsHandshake {
             await this.WriteToStreamAsync(".", this.connection).ConfigureAwait(false);
         }
 
-        private async Task SendGreetingAsync(string domain) {
+        private async Task SendRawAsync(string domain) {
             if(this.isEnabled) {
                 // Any failure of EHLO falls back to HELO.
                 try {

@@ -5,7 +5,7 @@ namespace TlsHandshake
 {
 	internal partial class ActionRunner : TransferSession, IMailSession
 	{
-		internal async Task RunActionAsync(int action)
+		internal async Task DelayAsync4(int action)
 		{
 			// Action 0 skips the busy check, so it can run while another action holds state.
 			if (action == 0)
@@ -14,7 +14,7 @@ namespace TlsHandshake
 				return;
 			}
 
-			lock (syncLock)
+			lock (syncRoot)
 			{
 				if (state != 0)
 				{
@@ -69,7 +69,7 @@ namespace TlsHandshake
 			}
 			finally
 			{
-				MailException error = lastError;
+				MailException error = LastError;
 				if (!keepConnection)
 				{
 					await RetryAsync().ConfigureAwait(false);
@@ -92,7 +92,7 @@ namespace TlsHandshake
 					state = 0;
 				}
 				// Reached only when no error was rethrown.
-				CompleteAction();
+				FinishOperation();
 			}
 		}
 	}

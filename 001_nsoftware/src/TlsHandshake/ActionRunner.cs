@@ -133,7 +133,7 @@ namespace TlsHandshake {
 
 		protected internal byte[] contentBytes = LicenseChecker.Empty;
 
-		private OAuthAuthenticator syncHolder;
+		private MailOAuthSession syncHolder;
 
 		private string hashAlgorithm = "SHA1";
 
@@ -182,7 +182,7 @@ namespace TlsHandshake {
 			encodeHeaders = true;
 			isBccIncluded = false;
 			digestKey = "";
-			syncHolder = new OAuthAuthenticator(this, new object());
+			syncHolder = new MailOAuthSession(this, new object());
 			hashAlgorithm = "SHA1";
 			SetTimeout8(60);
 			SetOutboundData(LicenseChecker.Default);
@@ -240,9 +240,9 @@ namespace TlsHandshake {
 			// With wrapping off the width is int.MaxValue, so header lines are never folded.
 			int by = (wrapLines ? lineWidth : int.MaxValue);
 			if (A_3) {
-				return EncodingHelper.FoldEncodedHeader(e, o, by);
+				return EncodingHelper.EncodeHeaderLine(e, o, by);
 			}
-			return EncodingHelper.FoldHeader(e + o, by);
+			return EncodingHelper.EncodeText(e + o, by);
 		}
 
 		private string GenerateMessageId()
@@ -280,14 +280,14 @@ namespace TlsHandshake {
 				if (fromAddress.Length > 0) {
 					o.AppendString(FormatHeader("From: ", fromAddress, true) + Crlf);
 				}
-				if (EncodingHelper.GetDefaultCharset().Length > 0) {
+				if (EncodingHelper.GetCharset().Length > 0) {
 					int num = GetBodyText().ToLower(CultureInfo.InvariantCulture).IndexOf("content-type:", StringComparison.Ordinal);
 					// Content-Type is added unless the body's first "content-type:" match (any
 					// case) sits at index 0 or directly after a CRLF, where it already counts as a
 					// header line.
 					if (num == -1 || (num > 0 && GetBodyText().LastIndexOf(Crlf, num, StringComparison.Ordinal) + 2 != num))
 					{
-						o.AppendString(FormatHeader("Content-Type: ", "text/plain; charset=" + EncodingHelper.GetDefaultCharset(), false) + Crlf);
+						o.AppendString(FormatHeader("Content-Type: ", "text/plain; charset=" + EncodingHelper.GetCharset(), false) + Crlf);
 					}
 				}
 
@@ -673,7 +673,7 @@ namespace TlsHandshake {
 			string text;
 			if (bodyBytes != null) {
 				try {
-					text = StringUtil.Decode(bodyBytes, EncodingHelper.GetDefaultCharset());
+					text = StringUtil.Decode(bodyBytes, EncodingHelper.GetCharset());
 				} catch (MailException) {
 					text = StringUtil.DecodeDefault(bodyBytes);
 				}
@@ -732,7 +732,7 @@ namespace TlsHandshake {
 
 		/// <summary>
 		/// Any stream that is already open is closed first, so at most one output stream is held.
-		/// IOException is turned into a MailException carrying FileErrorCode.
+		/// IOException is turned into a MailException carrying 303.
 		/// </summary>
 		private void OpenConnection(string e) {
 			lock (SyncRoot) {
@@ -740,7 +740,7 @@ namespace TlsHandshake {
 					CloseConnection();
 					connection = Common.StreamAdapter.Wrap(new Common.ForwardingStream(Common.StreamAdapter.GetStream(new Common.FileWriteAdapter(e))));
 				} catch (IOException ex) {
-					throw new MailException(FileErrorCode, ex.Message);
+					throw new MailException(303, ex.Message);
 				}
 			}
 		}

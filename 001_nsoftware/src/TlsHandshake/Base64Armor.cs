@@ -36,6 +36,33 @@ namespace TlsHandshake {
 		public void SetProgressStep(int value) { coder.SetProgressStep(value); }
 		public int GetFileCount() { return coder.GetFileCount(); }
 		public void HandleEventError(MailException error) { OnError(error); }
+		// The coder under the names the TCP engines use (TransferSession's CRAM-MD5 answer, LDAP's values):
+		// format, line wrapping, encoded/decoded data, and the action (1 decodes, 2 encodes).
+		public void _fSG(int format) { SetFormat(format); }
+		public void _QlE(bool wrap) { coder.SetWrap(wrap); }
+		public void _7Nf(byte[] value) { SetEncodedData(value); }
+		public void _qSA(byte[] value) { SetDecodedData(value); }
+		public byte[] _8BE() { return GetDecodedData(); }
+		public byte[] _aPC() { return GetEncodedData(); }
+		public void _C1D(int action) { if (action == 1) Run(() => coder.Decode()); else if (action == 2) Run(() => coder.Encode()); }
+		// The same under the mail engines' names (ActionRunner's AUTH LOGIN, MimeEncoding's encoded words), as the
+		// sync AuthBuffer has them: one input, an action (1 decodes, 2 encodes) and its output.
+		public void SetDirection(int format) { SetFormat(format); }
+		public void SetWrapLines(bool wrap) { coder.SetWrap(wrap); }
+		public void SetInputData(byte[] value) { coder.SetInput(value); }
+		public void SetInput(byte[] value) { coder.SetInput(value); }
+		public async Task EncodeAsync(int action) { Run(() => coder.Encode(action)); }
+		public void SetAction(int action) { Run(() => coder.Encode(action)); }
+		public byte[] GetOutputData() { return coder.GetOutput(); }
+		public byte[] GetOutput() { return coder.GetOutput(); }
+		// DigestAuthenticator2's names for the same coder (the sync AuthBuffer decodes leniently in any case).
+		public void SetStrict(bool strict) { }
+		public void SetEncodedInput(byte[] value) { SetEncodedData(value); }
+		public void SetDecodedInput(byte[] value) { SetDecodedData(value); }
+		public byte[] GetDecodedOutput() { return GetDecodedData(); }
+		public byte[] GetEncodedOutput() { return GetEncodedData(); }
+		// Directive's URL decoding: the byte written as two hex digits at pos ("%41" -> 'A').
+		public static byte _1qH(byte[] data, int pos) { return (byte)System.Convert.ToInt32(System.Text.Encoding.ASCII.GetString(data, pos, 2), 16); }
 
 		public async Task EncodeAsync() { Run(() => coder.Encode()); }
 		public async Task DecodeAsync() { Run(() => coder.Decode()); }

@@ -26,7 +26,7 @@ namespace TlsHandshake {
     {
       return MemberwiseClone();
     }
-    public override bool Equals9(object other)
+    public virtual bool Equals9(object other)
     {
       return base.Equals(other);
     }

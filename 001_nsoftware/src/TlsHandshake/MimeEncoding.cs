@@ -1,13 +1,14 @@
 using System;
 using System.Globalization;
 using Common;
+using static TlsHandshake.StringUtil;
 namespace TlsHandshake {
   /// <summary>
   /// Converts header text to and from MIME encoded words. It keeps a primary charset, used for
   /// decoding, and a fallback charset, used for encoding. Mode 0 leaves both unset, and mode 1 uses
   /// JapaneseCharset as the fallback.
   /// </summary>
-  internal class MimeEncoding : StringUtil
+  internal class MimeEncoding
   {
     private static ObjectList defaultCharsets;
     private int mode;

@@ -152,7 +152,7 @@ namespace TlsHandshake {
 
       internal async System.Threading.Tasks.Task SendEncodedAsync(string text,
                                                                   int sendMode) {
-         await ReceiveBufferAsync(_IqG._ysG(text), sendMode).ConfigureAwait(false);
+         await ReceiveBufferAsync(StringUtil._3hh(text, _fiE()), sendMode).ConfigureAwait(false);
       }
 
       internal async System.Threading.Tasks.Task SendCommandLineAsync(string line) {
@@ -161,7 +161,7 @@ namespace TlsHandshake {
 
       internal async System.Threading.Tasks.Task SendStringAsync(string text,
                                                                  StreamAdapter target) {
-         await SendBlockAsync(_IqG._ysG(text), 1, target).ConfigureAwait(false);
+         await SendBlockAsync(StringUtil._3hh(text, _fiE()), 1, target).ConfigureAwait(false);
       }
 
       internal async System.Threading.Tasks.Task SendDataAsync(byte[] data) {
@@ -244,7 +244,7 @@ namespace TlsHandshake {
          armor._7Nf(challenge);
          armor._C1D(1);
          // The secret is the HMAC key and the armored challenge is the message.
-         byte[] digest = CryptoProvider.ComputeHmac("hmacmd5", StringUtil._1wG(secret), armor._8BE());
+         byte[] digest = CertificateTools.CryptoFacade.ComputeHmac("hmacmd5", StringUtil._1wG(secret), armor._8BE());
          string hex = "";
          // Each byte's digit string is padded to two characters, so the 16-byte MD5 digest always
          // yields 32 characters, for example "0a" rather than "a".
@@ -292,8 +292,8 @@ namespace TlsHandshake {
          if (LocalPath != null && LocalPath.Length > 0) {
             LocalFile file = new LocalFile(LocalPath);
             // A missing file is an error here rather than a zero length.
-            if (!file._d2h())
-               throw new MailException(_FId, "Specified file does not exist.");
+            if (!file.Exists())
+               throw new MailException(303, "Specified file does not exist.");
             return file._wvc;
          }
 
@@ -432,8 +432,8 @@ namespace TlsHandshake {
          try {
             if (offset == 0) {
                file = new LocalFile(RemotePath);
-               if (file._d2h())
-                  file._lmG();
+               if (file.Exists())
+                  file.Delete();
             }
 
             outputFile = new FileWriter(RemotePath, "w");
@@ -448,7 +448,7 @@ namespace TlsHandshake {
             case 0:
                throw error;
             case 1:
-               await _waf(error).ConfigureAwait(false);
+               await ReportErrorAsync(error).ConfigureAwait(false);
                return;
             }
          }
@@ -505,7 +505,7 @@ namespace TlsHandshake {
                   LocalStream.WriteBuffer(terminator);
             } catch (System.IO.IOException) {
                CloseOutputs();
-               throw new MailException(_cQI, "Cannot write to local stream.");
+               throw new MailException(304, "Cannot write to local stream.");
             }
          }
          else if (outputFile != null) {
@@ -515,7 +515,7 @@ namespace TlsHandshake {
                   outputFile._2Hh(terminator);
             } catch (System.IO.IOException) {
                CloseOutputs();
-               throw new MailException(_cQI, "Cannot write file \"" + RemotePath + "\".");
+               throw new MailException(304, "Cannot write file \"" + RemotePath + "\".");
             }
          }
       }

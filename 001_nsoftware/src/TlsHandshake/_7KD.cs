@@ -219,8 +219,8 @@ namespace TlsHandshake {
 					string right = ((NameValuePair) list[j]).GetName();
 					if (string.Compare(left, right, StringComparison.Ordinal) > 0) {
 						object temp = list[i];
-						list._Vig(list[j], i);
-						list._Vig(temp, j);
+						list.SetAt(list[j], i);
+						list.SetAt(temp, j);
 					}
 				}
 			}

@@ -51,6 +51,8 @@ namespace TlsHandshake
     }
 
 
+    // KerberosLogger again (kbsecurityreference.cs holds the other copy); this one logs through HttpConnection, not in the build.
+#if KERBEROS_HTTP_LOGGER
     internal class KerberosLogger : ErrorText
     {   
         private HttpConnection connection; 
@@ -84,4 +86,5 @@ namespace TlsHandshake
             connection = null; 
         }
     }
+#endif
 }

@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 namespace nsoftware.@async.IPWorks {
 	using TlsHandshake;
 	using Common;
+	using Cookie = CertificateTools.Cookie;
 	using global::System.Collections;
 	using global::System.Collections.Generic;
 	using global::System.ComponentModel;
@@ -489,7 +490,7 @@ namespace nsoftware.@async.IPWorks {
 		/// </summary>
 		[DefaultValue("")]
 		public string Expiration { 
-			get { try { return obj.GetExpiration(); } 
+			get { try { return obj.GetExpires(); } 
 					catch(MailException _e) { throw new IPWorksException(_e); } }
 		}
 		/// <summary>
@@ -497,9 +498,9 @@ namespace nsoftware.@async.IPWorks {
 		/// </summary>
 		[DefaultValue("")]
 		public string Name { 
-			get { try { return obj.GetCookieName(); } 
+			get { try { return obj.GetName(); } 
 					catch(MailException _e) { throw new IPWorksException(_e); } }
-			set { try { obj.SetCookieName(value); } 
+			set { try { obj.SetName(value); } 
 					catch(MailException _e) { throw new IPWorksException(_e); } }
 		}
 		/// <summary>
@@ -523,9 +524,9 @@ namespace nsoftware.@async.IPWorks {
 		/// </summary>
 		[DefaultValue("")]
 		public string Value { 
-			get { try { return obj.GetCookieValue(); } 
+			get { try { return obj.GetValue(); } 
 					catch(MailException _e) { throw new IPWorksException(_e); } }
-			set { try { obj.SetCookieValue(value); } 
+			set { try { obj.SetValue(value); } 
 					catch(MailException _e) { throw new IPWorksException(_e); } }
 		}
 		/// <summary>
