@@ -392,6 +392,11 @@ namespace CertificateTools
         {
             return originalString;
         }
+        // The charset of text values (the sync LDAPAttribute's Value): the client's, UTF-8 (LDAPv3) without one.
+        public string GetEncodingName()
+        {
+            return client != null ? client.GetEncodingName() : "UTF-8";
+        }
         public void SetModOp(int value)
         {
             // Only 0 (replace), 1 (add) and 2 (delete) pass here; the constructors store modOp

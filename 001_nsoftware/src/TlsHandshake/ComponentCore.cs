@@ -170,7 +170,7 @@ namespace TlsHandshake {
 			}
 
 			// can only do one action at a time...
-			object obj = syncLock;
+			object obj = _pMe;
 			bool lockTaken = false;
 			try
 			{
@@ -208,7 +208,7 @@ namespace TlsHandshake {
 						throw new MailException(ErrorNoRemoteFile, "A valid remote file is required for this operation.");
 					}
 					responseBuffer.ResetBuffer();
-					SetOutboundData(LicenseChecker.Initial);
+					SetOutboundData(CertificateTools.ByteConstants.Newline);
 					// -1 tells SendPayloadAsync to hand incoming data to the base class, not the
 					// file, until the download header has been parsed.
 					bytesRemaining = -1;  // this is the # of bytes left to send/receive.
@@ -234,7 +234,7 @@ namespace TlsHandshake {
 							int x = ResponseText.IndexOf(' ', n);
 							try
 							{
-								bytesRemaining = System.Int32.Parse(StringUtil.Between(ResponseText, n, x));
+								bytesRemaining = System.Int32.Parse(StringUtil.Slice(ResponseText, n, x));
 							}
 							catch(Exception)
 							{
@@ -266,7 +266,7 @@ namespace TlsHandshake {
 							SetOutboundData(ConsoleSession.DelimiterBytes);
 							// The header takes the form "C0600 1234 name\n"; any reply text after
 							// it counts as a refusal.
-							await SendBytesAsync2(StringUtil.ToBytes("C" + fileMode + " " + localFile.FileSize + " " + remoteFile + "\n")).ConfigureAwait(false);
+							await SendBytesAsync2(StringUtil.ToBytes("C" + fileMode + " " + localFile.Length + " " + remoteFile + "\n")).ConfigureAwait(false);
 							if (ResponseText.Length > 0) {
 								throw new MailException(ErrorProtocol, "RCP protocol error. " + ResponseText + ".");
 							}
@@ -343,7 +343,7 @@ namespace TlsHandshake {
         public override async Task SendReplyAsync(int aType, string connectionId)
         {
             if(progressEvents != null)
-				await progressEvents.FireConnected(aType, connectionId, GetSessionInfo()).ConfigureAwait(false);
+				await progressEvents.FireConnected(aType, connectionId, GetCancellationToken()).ConfigureAwait(false);
 		}
 
 		public async override Task ConnectThroughProxyAsync(string remoteHost, int remotePort, string remoteIP,
@@ -356,7 +356,7 @@ namespace TlsHandshake {
         public override async Task SendAuthenticationAsync(int aType, string connectionId)
         {
             if(progressEvents != null)
-				await progressEvents.FireDisconnected(aType, connectionId, GetSessionInfo()).ConfigureAwait(false);
+				await progressEvents.FireDisconnected(aType, connectionId, GetCancellationToken()).ConfigureAwait(false);
 		}
 
 

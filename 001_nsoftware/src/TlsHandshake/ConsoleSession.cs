@@ -14,7 +14,7 @@ internal class ConsoleSession : TransferSession {
     private object pendingListener;
     private bool headerRead = false;	// first reply byte handled
     private int stderrPort;
-    private byte[] outboundData = LicenseChecker._hRF;
+    private byte[] outboundData = LicenseChecker.Empty;
     private ByteBuffer sideBuffer = new ByteBuffer();
     private ByteBuffer mainBuffer = new ByteBuffer();
     private bool stderrEnabled = true;
@@ -32,7 +32,7 @@ internal class ConsoleSession : TransferSession {
 
     internal ConsoleSession(object e) : base(null, e) {
       SetOutboundData(outboundData);
-      Transport2._0De(true);
+      Transport2.SetPaused(true);
     }	// ConsoleSession
 
 
@@ -399,7 +399,7 @@ internal class ConsoleSession : TransferSession {
           outboundData = LicenseChecker.Empty;
         } else {
           outboundData = new byte[u];
-          Common.Clock._kII(e, o, outboundData, 0, u);
+          Array.Copy(e, o, outboundData, 0, u);
         }
 
         if (stderrSocket != null) {
@@ -425,7 +425,7 @@ internal class ConsoleSession : TransferSession {
         if (u > 0) {
           byte[] t = e;
           e = new byte[u - 1];
-          Common.Clock._kII(t, 1, e, 0, u - 1);
+          Array.Copy(t, 1, e, 0, u - 1);
           if (t[0] != 0) {
             errorText = StringUtil._FXI(e);
           }

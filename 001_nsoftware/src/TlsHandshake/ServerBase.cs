@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 namespace TlsHandshake {
-internal abstract class ServerBase : LineClient {
+internal abstract class ServerBase : ProxyTunnel {
   public Thread listenThread;
 
   private Socket listenSocket = null;
@@ -16,7 +16,7 @@ internal abstract class ServerBase : LineClient {
   protected internal bool isListening;
   protected internal bool useDefaultHost;
   protected internal bool useFallbackAddress;
-  protected SocketAwaiter acceptor;
+  protected SocketAwaitable acceptor;
   protected internal bool exclusiveAddress = true;
   private string portRanges = "";
   private int activePort = -1;
@@ -24,19 +24,19 @@ internal abstract class ServerBase : LineClient {
 
 
   internal ServerBase(Object parent, Object owner) : base(parent, owner) {
-    acceptor = new SocketAwaiter(acceptArgs);
+    acceptor = new SocketAwaitable(acceptArgs);
   }
 
   internal ServerBase(Object owner) : this(null, owner) { }
 
-  protected internal override async Task<string> ReadMessageAsync(CredentialRequest request) {
-    return await base.ReadMessageAsync(request);
+  protected internal override async Task<string> ProcessOptionAsync(ConfigEntry request) {
+    return await base.ProcessOptionAsync(request);
   }
 
   public override void SetLocalPort(int port) {
     // The port is fixed once bound. It may only change while the server is stopped.
     if (isListening) {
-      throw new HandshakeException(106, "Cannot change LocalPort when Listening is true.");
+      throw new MailException(106, "Cannot change LocalPort when Listening is true.");
     }
 
     base.SetLocalPort(port);
@@ -44,11 +44,11 @@ internal abstract class ServerBase : LineClient {
 
   public override void SetLocalHost(string host) {
     if (isListening) {
-      throw new HandshakeException(107, "Cannot change LocalHost when Listening is true.");
+      throw new MailException(107, "Cannot change LocalHost when Listening is true.");
     }
 
-    _tah = host;
-    _EWA._Abd(ByteArrayUtil._Eec(host));
+    LocalHost = host;
+    Transport2.SetLocalHost(StringUtil.NormalizeHost(host));
   }
 
 
@@ -61,16 +61,16 @@ internal abstract class ServerBase : LineClient {
       return base.GetLocalPort();
     }
 
-    return DictionaryHelper._Fwg(listenSocket);
+    return NetworkHelpers.GetLocalPort(listenSocket);
   }
 
   public override string GetLocalHost() {
     if (isListening) {
-      return DictionaryHelper._Lff(listenSocket);
+      return NetworkHelpers.GetLocalAddressString(listenSocket);
     }
 
-    if (_tah != null && _tah.Length > 0) {
-      return _tah;
+    if (LocalHost != null && LocalHost.Length > 0) {
+      return LocalHost;
     }
 
     if (useDefaultHost) {
@@ -81,12 +81,12 @@ internal abstract class ServerBase : LineClient {
   }
 
   protected internal virtual string GetDefaultHost() {
-    return DictionaryHelper._5Lf();
+    return NetworkHelpers.GetLocalIPv4Address();
   }
 
 
   public void SetBacklog(int value) {
-    // Negative values are stored as 0, which StartListeningAsync treats as "use the default
+    // Negative values are stored as 0, which ListenAsync treats as "use the default
     // backlog".
     backlog = ((value > 0) ? value : 0);
   }
@@ -126,22 +126,22 @@ internal abstract class ServerBase : LineClient {
     return isListening;
   }
 
-  public virtual async Task StartListeningAsync(bool enable) {
+  public virtual async Task ListenAsync(bool enable) {
     if (enable) {
       // Starting while already listening restarts the server so the new settings take effect.
       if (isListening) {
         await StopServerAsync();
       }
 
-      _g6F();
+      UpdateIpVersionEffective();
       // Modes 0 and 1 need a certificate before the socket is opened, so that activation fails
       // early rather than at the first handshake.
-      if ((_zgA() == 1) || (_zgA() == 0)) {
-        if (_f3b() == null) {
+      if ((GetIpVersion() == 1) || (GetIpVersion() == 0)) {
+        if (GetClientCertificateBase() == null) {
           String message = "A valid certificate is required before the server can be activated.";
-          throw new HandshakeException(282, message);
+          throw new MailException(282, message);
         }
-        _3IE(_nwD(), _Ehd());
+        ProxyTunnel.ValidateCipherSuites(IsUsingInternalSecurity(), GetAllowedHosts());
       }
 
       IPAddress address = null;
@@ -149,7 +149,7 @@ internal abstract class ServerBase : LineClient {
       int port = GetLocalPort();
       Exception createError = null;
       try {
-        address = (_hyD()) ? System.Net.IPAddress.IPv6Any : System.Net.IPAddress.Any;
+        address = (GetKeepAliveFlag()) ? System.Net.IPAddress.IPv6Any : System.Net.IPAddress.Any;
         if (host.Length > 0) {
           // A literal IP is used as given. Otherwise the name is resolved, and the first address
           // of the wanted family (IPv6 or IPv4) is preferred, falling back to the first address
@@ -160,7 +160,7 @@ internal abstract class ServerBase : LineClient {
             if (entry.AddressList.Length > 0) {
               address = entry.AddressList[0];
               for (int i = 0; i < entry.AddressList.Length; i++) {
-                if (entry.AddressList[i].AddressFamily == ((_hyD()) ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork)) {
+                if (entry.AddressList[i].AddressFamily == ((GetKeepAliveFlag()) ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork)) {
                   address = entry.AddressList[i];
                   break;
                 }
@@ -180,7 +180,7 @@ internal abstract class ServerBase : LineClient {
         if (listenSocket == null) {
           if (host == null || host.Length == 0) {
             if (useFallbackAddress) {
-              address = Buffers.FallbackAddress._qHf();
+              address = Asn1Support.AddressHelper.GetLoopbackAddress();
               listenSocket = new Socket(address.AddressFamily, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
             }
           }
@@ -193,19 +193,19 @@ internal abstract class ServerBase : LineClient {
       if (listenSocket == null) {
         String createMessage = "Could not create server socket";
         if (createError != null) {
-          createMessage += ": " + HandshakeException._pTg(createError);
+          createMessage += ": " + MailException.GetMessage(createError);
         } else {
           createMessage += ".";
         }
 
-        throw new HandshakeException((createError is SocketException) ? HandshakeException._8FC(createError) : 0, createMessage);
+        throw new MailException((createError is SocketException) ? MailException.ErrorCodeOf(createError) : 0, createMessage);
       }
 
       try {
         try {
           // A mode value of 2 clears IPv6Only so that the IPv6 socket also accepts IPv4-mapped
           // connections. Failure here is ignored, because the socket still works for IPv6 alone.
-          if (address.AddressFamily == AddressFamily.InterNetworkV6 && _bMD() == 2) {
+          if (address.AddressFamily == AddressFamily.InterNetworkV6 && GetLinger() == 2) {
             listenSocket.SetSocketOption(SocketOptionLevel.IPv6, SocketOptionName.IPv6Only, false);
           }
         } catch (Exception) { /* Silently ignore exceptions here. */ }
@@ -223,9 +223,9 @@ internal abstract class ServerBase : LineClient {
         }
       } catch (Exception ex) {
         listenSocket = null;
-        String configureMessage = "Could not configure server socket: " + HandshakeException._pTg(ex);
+        String configureMessage = "Could not configure server socket: " + MailException.GetMessage(ex);
 
-        throw new HandshakeException((ex is SocketException) ? HandshakeException._8FC(ex) : 0, configureMessage);
+        throw new MailException((ex is SocketException) ? MailException.ErrorCodeOf(ex) : 0, configureMessage);
       }
 
       if (portRanges != null && portRanges.Length > 0) {
@@ -244,8 +244,8 @@ internal abstract class ServerBase : LineClient {
           activePort = port;
           break;
         } catch (Exception ex) {
-          int code = HandshakeException._8FC(ex);
-          String bindMessage = "Could not bind server socket: " + HandshakeException._pTg(ex);
+          int code = MailException.ErrorCodeOf(ex);
+          String bindMessage = "Could not bind server socket: " + MailException.GetMessage(ex);
           // With port ranges set, a failed bind logs the error and tries the next port. Without
           // ranges, the first failure is thrown.
           if (portRanges != null && portRanges.Length > 0) {
@@ -253,19 +253,19 @@ internal abstract class ServerBase : LineClient {
             // -1 means no entry in the ranges could be parsed, so there is nothing left to try.
             if (activePort == -1) {
               listenSocket = null;
-              throw new HandshakeException(code, bindMessage);
+              throw new MailException(code, bindMessage);
             }
             if (activePort == firstPort) {
               listenSocket = null;
-              throw new HandshakeException(code, bindMessage);
+              throw new MailException(code, bindMessage);
             }
             port = activePort;
-            _jdf(code, bindMessage);
+            OnProxyError(code, bindMessage);
             continue;
           }
 
           listenSocket = null;
-          throw new HandshakeException(code, bindMessage);
+          throw new MailException(code, bindMessage);
         }
       }
 
@@ -276,9 +276,9 @@ internal abstract class ServerBase : LineClient {
         Task.Run(new Func<Task>(RunAcceptLoopAsync));
 
         while (!isListening) {
-          await _Qvb(1);
+          await NetworkHelpers.DelayAsync(_pMe, 1);
         }
-      } catch (HandshakeException ex) {
+      } catch (MailException ex) {
         await StopServerAsync();
         throw ex;
       }
@@ -297,7 +297,7 @@ internal abstract class ServerBase : LineClient {
   /// returns 8000, then 8001, 8002, 9000, then wraps to 8000. Returns -1 only when no entry parses.
   /// </summary>
   private static int NextPort(string ranges, int current) {
-    string[] entries = ByteArrayUtil._AOC(ranges, ",", true);
+    string[] entries = StringUtil.Split(ranges, ",", true);
     int firstPort = -1;
 
     for (int i = 0; i < entries.Length; i++) {
@@ -309,7 +309,7 @@ internal abstract class ServerBase : LineClient {
         entries[i] += "65535";
       }
 
-      string[] bounds = ByteArrayUtil._AOC(entries[i], "-", true);
+      string[] bounds = StringUtil.Split(entries[i], "-", true);
       int low = 0;
       int high = 0;
       try {
@@ -355,27 +355,27 @@ internal abstract class ServerBase : LineClient {
         listenSocket.Close();
       } catch (IOException) { }
     }
-    DictionaryHelper._1bB(_L7C);
+    NetworkHelpers.ReleaseHandle(_pMe);
     if (waitForCompletion) {
       while (listenThread != null) {
-        await DictionaryHelper._PcG(_L7C, 20);
+        await NetworkHelpers.DelayAsync(_pMe, 20);
       }
 
       while (listenSocket != null) {
-        await _quC();
+        await NetworkHelpers.YieldAsync(_pMe);
       }
     }
   }
 
-  protected internal abstract bool TryReserveSlot();
+  protected internal abstract bool CanAcceptConnection();
 
-  protected internal abstract Task<bool> AuthorizeClientAsync(Socket client);
+  protected internal abstract Task<bool> AcceptSocketAsync(Socket client);
 
   /// <summary>
   ///   <para> Accepts incoming sockets and passes them on until listening stops. </para>
   /// </summary>
   protected internal virtual async Task AcceptLoopAsync() {
-    // Setting the flag here is what releases the polling loop in StartListeningAsync.
+    // Setting the flag here is what releases the polling loop in ListenAsync.
     isListening = true;
 
     while (isListening) {
@@ -383,14 +383,14 @@ internal abstract class ServerBase : LineClient {
         // AcceptSocket must be null before each accept, or the event args would try to reuse the
         // previous client socket.
         acceptArgs.AcceptSocket = null;
-        await SocketAcceptor._1OC(listenSocket, acceptor);
+        await listenSocket.AcceptAwaitable(acceptor);
 
         Socket client = acceptArgs.AcceptSocket;
 
         // When no slot is free the connection is closed at once. The loop carries on, so the
         // server keeps listening.
-        if (!TryReserveSlot()) {
-          _jdf(0, "Out of connection slots.");
+        if (!CanAcceptConnection()) {
+          OnProxyError(0, "Out of connection slots.");
           try {
             client.Shutdown(System.Net.Sockets.SocketShutdown.Both);
           } catch (Exception) {
@@ -405,7 +405,7 @@ internal abstract class ServerBase : LineClient {
         }
 
         try {
-          bool accepted = await AuthorizeClientAsync(client);
+          bool accepted = await AcceptSocketAsync(client);
           // A rejected client is shut down here. An accepted client is left open for the code that
           // authorized it.
           if (!accepted) {
@@ -426,7 +426,7 @@ internal abstract class ServerBase : LineClient {
           if (!isListening) {
             listenSocket = null;
             listenThread = null;
-            DictionaryHelper._1bB(_L7C);
+            NetworkHelpers.ReleaseHandle(_pMe);
             return;
           }
         } catch (Exception ex) {
@@ -441,21 +441,21 @@ internal abstract class ServerBase : LineClient {
             /* Just in case the socket has already been closed. */
           }
 
-          String errorMessage = "Listening error: " + HandshakeException._pTg(ex);
-          _jdf(0, errorMessage);
-          _U2e(ex);
+          String errorMessage = "Listening error: " + MailException.GetMessage(ex);
+          OnProxyError(0, errorMessage);
+          OnError(ex);
         }
         client = null;
       } catch (SocketException) {
       } catch (IOException) {
       } catch(Exception ex) { 
-        _jdf(0, HandshakeException._pTg(ex));
+        OnProxyError(0, MailException.GetMessage(ex));
       }
     }
 
     // Clearing these fields and signalling is what StopListeningAsync waits on.
     listenSocket = null;
-    DictionaryHelper._1bB(_L7C);
+    NetworkHelpers.ReleaseHandle(_pMe);
     listenThread = null;
   }
 

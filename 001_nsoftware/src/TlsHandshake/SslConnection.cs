@@ -18,17 +18,17 @@ namespace TlsHandshake
 
         public void LogMessage(String cipherSuites)
         {
-            if (Transport2._G1j() != null)
+            if (Transport2.GetActiveReader() != null)
             {
-                Transport2._G1j().SetExpectedHostName(cipherSuites);
+                Transport2.GetActiveReader().SetExpectedHostName(cipherSuites);
             }
         }
 
         public String GetLogName()
         {
-            if (Transport2._G1j() != null)
+            if (Transport2.GetActiveReader() != null)
             {
-                return ((ClientHandshake)Transport2._G1j()).GetExpectedHostName();
+                return ((SslStreamReader)Transport2.GetActiveReader()).GetExpectedHostName();
             }
             // With no handshake object present, "*" is returned instead of a host name.
             return "*";
@@ -158,7 +158,7 @@ namespace TlsHandshake
         public virtual Object Clone()
         {
             // Always throws, so callers must not rely on ICloneable here.
-            throw new MailException(_AQF, "Clone is not supported by Connection.");
+            throw new MailException(LicenseChecker.ErrorNotSupported, "Clone is not supported by Connection.");
         }
 
         private TcpServer _server;

@@ -38,6 +38,7 @@ namespace TlsHandshake {
 
     public void SetServerName(string value) { serverName = value ?? ""; }
     public void SetExpectedHostName(string value) { serverName = value ?? ""; }
+    public string GetExpectedHostName() { return serverName; }
     public void SetKeyProvider(Certificate2 value) { certificate = value; }
     public void SetCheckPeerCertificate(bool value) { checkPeer = value; }
     public void SetHandlerState(object value) { handlerState = value; }

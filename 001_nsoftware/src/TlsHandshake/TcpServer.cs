@@ -27,6 +27,9 @@ namespace TlsHandshake
 
 		public const int StatusCodeClosed = 108;
 
+		// The send buffer size set on newer systems (the sync engines' WebSocketFrame.DefaultBufferSize).
+		private const int DefaultBufferSize = 131072;
+
 		private bool disconnecting;
 
 		protected internal bool useSecureConnection;
@@ -98,7 +101,7 @@ namespace TlsHandshake
 		/// <summary>
 		/// Drops every tracked connection by replacing the dictionaries; nothing here closes them.
 		/// </summary>
-		public override async Task ResetAsync()
+		public override async Task ConnectAsync()
 		{
 			InitializeDefaults();
 		}
@@ -131,21 +134,20 @@ namespace TlsHandshake
 				SetIdleTimeout(65536);
 				SetPriority(DefaultBufferSize);
 			}
-			ReuseAddress = false;
-			AcceptData = true;
+			exclusiveAddress = false;
 		}
 
 		/// <summary>
 		/// Enabling a live server first drops all existing connections, blocking the caller until
 		/// DisconnectAllAsync finishes.
 		/// </summary>
-		public override void OnEnabledChanged(bool enabled)
+		public override void OnGuiAvailable(bool enabled)
 		{
-			if (enabled && !Disposed)
+			if (enabled && !IsDisposed)
 			{
 				SyncExtensions.WaitSync(DisconnectAllAsync());
 			}
-			base.OnEnabledChanged(enabled);
+			base.OnGuiAvailable(enabled);
 		}
 
 		/// <summary>
@@ -182,7 +184,7 @@ namespace TlsHandshake
 		/// </summary>
 		public virtual async Task SendStringAsync(object connectionId, string text)
 		{
-			await SendRawAsync(connectionId, StringUtil.GetBytes(text, GetCharset())).ConfigureAwait(false);
+			await SendRawAsync(connectionId, StringUtil._3hh(text, GetCharset())).ConfigureAwait(false);
 		}
 
 		public async Task SetOptionsAsync(object connectionId, StreamAdapter adapter)
@@ -192,9 +194,7 @@ namespace TlsHandshake
 
 		public async Task SendLineAsync(object connectionId, string line)
 		{
-			// Uses TextEncoding, not GetCharset(), so the same text can produce different bytes
-			// here and in SendStringAsync.
-			await GetConnection(connectionId).WriteAsync2(TextEncoding.GetBytes(line + "\r\n")).ConfigureAwait(false);
+			await GetConnection(connectionId).WriteAsync2(StringUtil._3hh(line + "\r\n", GetCharset())).ConfigureAwait(false);
 		}
 
 		public async Task ConfigureConnectionAsync(object connectionId, StreamAdapter adapter)
@@ -222,9 +222,9 @@ namespace TlsHandshake
 		/// being walked. A null value means the entry was removed mid-walk. Connections with a
 		/// buffer timeout of 0 or less get no elapsed-time update.
 		/// </summary>
-		internal override async Task TimeoutIdleAsync(int elapsed)
+		internal override async Task DelayAsync(int elapsed)
 		{
-			await base.TimeoutIdleAsync(elapsed).ConfigureAwait(false);
+			await base.DelayAsync(elapsed).ConfigureAwait(false);
 			ConcurrentDictionary<object, object> snapshot = connections;
 			IEnumerator enumerator = NetworkHelpers.GetKeysEnumerator(snapshot);
 			while (enumerator.MoveNext())
@@ -307,7 +307,7 @@ namespace TlsHandshake
 				{
 					await base.StartAsync().ConfigureAwait(false);
 				}
-				pendingRemovals.Clear();
+				pendingRemovals.ClearBag();
 			}
 			finally
 			{
@@ -318,15 +318,15 @@ namespace TlsHandshake
 		public async Task ResumeConnectionAsync(object connectionId)
 		{
 			ProxyTunnel connection = GetConnection(connectionId);
-			await connection.SendAsync(connection.GetTimeout()).ConfigureAwait(false);
+			await connection.ResetAsync().ConfigureAwait(false);
 		}
 
 		public async Task CloseConnectionAsync(object connectionId)
 		{
-			await GetConnection(connectionId).FlushAsync3().ConfigureAwait(false);
+			await GetConnection(connectionId).CloseAsync4().ConfigureAwait(false);
 		}
 
-		public override void SetSecure(bool value)
+		public void SetSecure(bool value)
 		{
 			useSecureConnection = value;
 		}
@@ -341,7 +341,7 @@ namespace TlsHandshake
 		/// returned as text; otherwise the value is applied and "" is returned. Unmatched keys fall
 		/// through to base.
 		/// </summary>
-		protected internal override async Task<string> GetSettingAsync(ConfigEntry entry)
+		protected internal override async Task<string> ProcessOptionAsync(ConfigEntry entry)
 		{
 			if (entry.KeyEquals("MaxConnections"))
 			{
@@ -515,9 +515,9 @@ namespace TlsHandshake
 				{
 					return "";
 				}
-				return await GetConnection(entry.GetBracketText()).GetNegotiatedInfoAsync(entry.GetKey()).ConfigureAwait(false);
+				return await GetConnection(entry.GetBracketText()).GetInfoAsync(entry).ConfigureAwait(false);
 			}
-			return await base.GetSettingAsync(entry).ConfigureAwait(false);
+			return await base.ProcessOptionAsync(entry).ConfigureAwait(false);
 		}
 
 		public byte[] GetCertificate()
@@ -575,7 +575,6 @@ namespace TlsHandshake
 		public virtual void SetLogLevel(int value)
 		{
 			logLevel = value;
-			Logger.SetEnabled(value > 0);
 		}
 
 		public int GetDefaultConnectionTimeout()
@@ -631,7 +630,7 @@ namespace TlsHandshake
 				{
 					throw new MailException(202, "TLS1.3 is not supported on the current version of Windows.");
 				}
-				ProxyTunnel.ValidateCipherSuites(IsServerMode(), GetAllowedHosts());
+				ProxyTunnel.ValidateCipherSuites(IsUsingInternalSecurity(), GetAllowedHosts());
 			}
 			await base.ListenAsync(listen).ConfigureAwait(false);
 		}
@@ -674,14 +673,12 @@ namespace TlsHandshake
 			worker.connection.SetIdleTimeout(GetIdleTimeout());
 			worker.connection.SetUseBlocking(GetUseBlocking());
 			worker.connection.SetTransferredBytes(GetTransferredBytes());
-			worker.connection.SetLineMode(GetLineMode());
 			worker.connection.SetCharset(GetCharset());
 			worker.connection.SetThreadCulture(GetThreadCulture());
 			worker.connection.SetThreadUiCulture(GetThreadUiCulture());
 			// Passes the base class value, not this class's maxConnections.
 			worker.connection.SetMaxConnections(base.GetMaxConnections());
 			worker.connection.SetFlag(IsFlagSet());
-			worker.connection.SetLocalAddress(LocalAddress);
 			worker.connection.SetProviderName(GetProviderName());
 			worker.connection.SetTimeout4(GetTimeout2());
 			worker.connection.SetAllowedHosts(GetAllowedHosts());
@@ -739,7 +736,6 @@ namespace TlsHandshake
 			{
 			}
 			SslConnection connection = (SslConnection)state;
-			connection.PrepareRun();
 			try
 			{
 				await connection.ConnectInternalAsync(true, false).ConfigureAwait(false);
@@ -828,7 +824,7 @@ namespace TlsHandshake
 			foreach (string value in array)
 			{
 				string text = value.Trim();
-				if (WildcardMatcher.Matches(address, text))
+				if (CertificateTools.PatternMatcher.Matches(address, text, true))
 				{
 					return true;
 				}
@@ -858,7 +854,7 @@ namespace TlsHandshake
 			foreach (string value in array)
 			{
 				string text = value.Trim();
-				if (WildcardMatcher.Matches(address, text))
+				if (CertificateTools.PatternMatcher.Matches(address, text, true))
 				{
 					return true;
 				}
@@ -880,7 +876,7 @@ namespace TlsHandshake
 		{
 			if (eventSink != null)
 			{
-				await eventSink.FireConnectionRequest(address, port, accept, GetOwner()).ConfigureAwait(continueOnCapturedContext: false);
+				await eventSink.FireConnectionRequest(address, port, accept, GetCancellationToken()).ConfigureAwait(continueOnCapturedContext: false);
 			}
 		}
 
@@ -913,7 +909,7 @@ namespace TlsHandshake
 		{
 			if (eventSink != null)
 			{
-				await eventSink.FireConnected(connectionId, statusCode, description, GetOwner()).ConfigureAwait(continueOnCapturedContext: false);
+				await eventSink.FireConnected(connectionId, statusCode, description, GetCancellationToken()).ConfigureAwait(continueOnCapturedContext: false);
 			}
 		}
 
@@ -926,7 +922,7 @@ namespace TlsHandshake
 		{
 			if (eventSink != null)
 			{
-				await eventSink.FireDataIn(connectionId, data, endOfLine, GetOwner()).ConfigureAwait(continueOnCapturedContext: false);
+				await eventSink.FireDataIn(connectionId, data, endOfLine, GetCancellationToken()).ConfigureAwait(continueOnCapturedContext: false);
 			}
 		}
 
@@ -955,7 +951,7 @@ namespace TlsHandshake
 		{
 			if (eventSink != null)
 			{
-				await eventSink.FireDisconnected(connectionId, statusCode, description, GetOwner()).ConfigureAwait(continueOnCapturedContext: false);
+				await eventSink.FireDisconnected(connectionId, statusCode, description, GetCancellationToken()).ConfigureAwait(continueOnCapturedContext: false);
 			}
 		}
 
@@ -968,7 +964,7 @@ namespace TlsHandshake
 		{
 			if (eventSink != null)
 			{
-				await eventSink.FireReadyToSend(connectionId, GetOwner()).ConfigureAwait(continueOnCapturedContext: false);
+				await eventSink.FireReadyToSend(connectionId, GetCancellationToken()).ConfigureAwait(continueOnCapturedContext: false);
 			}
 		}
 
@@ -983,16 +979,16 @@ namespace TlsHandshake
 			{
 				// Description is prefixed with the ID, e.g. "42: timeout". Server-level errors use
 				// "0" as the ID.
-				await eventSink.FireError(connectionId, statusCode, connectionId + ": " + description, GetOwner()).ConfigureAwait(continueOnCapturedContext: false);
+				await eventSink.FireError(connectionId, statusCode, connectionId + ": " + description, GetCancellationToken()).ConfigureAwait(continueOnCapturedContext: false);
 			}
 		}
 
-		public override async Task SendStatusAsync(int statusCode, string description, CancellationToken ct)
+		public override async Task OpenTunnelAsync(int statusCode, string description, CancellationToken ct)
 		{
 			await NotifyErrorAsync("0", statusCode, description).ConfigureAwait(continueOnCapturedContext: false);
 		}
 
-		public override void ReportError(int statusCode, string description)
+		public override void OnProxyError(int statusCode, string description)
 		{
 			// Blocks until the error handler finishes.
 			SyncExtensions.WaitSync(NotifyErrorAsync("0", statusCode, description));
@@ -1002,7 +998,7 @@ namespace TlsHandshake
 		{
 			if (SslHandler != null)
 			{
-				await SslHandler.FireSSLStatus((string)connectionId, status, GetOwner()).ConfigureAwait(false);
+				await SslHandler.FireSSLStatus((string)connectionId, status, GetCancellationToken()).ConfigureAwait(false);
 			}
 		}
 
@@ -1010,7 +1006,7 @@ namespace TlsHandshake
 		{
 			if (SslHandler != null)
 			{
-				await SslHandler.FireSSLClientAuthentication((string)connectionId, certEncoded, certSubject, certIssuer, status, accept, GetOwner()).ConfigureAwait(false);
+				await SslHandler.FireSSLClientAuthentication((string)connectionId, certEncoded, certSubject, certIssuer, status, accept, GetCancellationToken()).ConfigureAwait(false);
 			}
 		}
 
@@ -1018,7 +1014,7 @@ namespace TlsHandshake
 		{
 			if (SslHandler != null)
 			{
-				await SslHandler.FireSSLConnectionRequest((string)connectionId, supportedCipherSuites, supportedSignatureAlgs, certStoreType, certStore, certPassword, certSubject, GetOwner()).ConfigureAwait(false);
+				await SslHandler.FireSSLConnectionRequest((string)connectionId, supportedCipherSuites, supportedSignatureAlgs, certStoreType, certStore, certPassword, certSubject, GetCancellationToken()).ConfigureAwait(false);
 			}
 		}
 

@@ -27,6 +27,7 @@ namespace nsoftware.IPWorks
   public enum FileMailerSensitivities {esUnspecified = 0, esPersonal = 1, esPrivate = 2, esCompanyConfidential = 3};
   public enum GRPCFollowRedirects {frNever = 0, frAlways = 1, frSameScheme = 2};
   public enum GRPCSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum LDAPAttributeModOps {amoAdd = 0, amoDelete = 1, amoReplace = 2};
   public enum HTMLMailerAuthMechanisms {amUserPassword = 0, amCRAMMD5 = 1, amNTLM = 2, amAPOP = 3, amSASLPlain = 4, amSASLDigestMD5 = 5, amKerberos = 6, amXOAUTH2 = 7};
   public enum HTMLMailerImportances {miUnspecified = 0, miHigh = 1, miNormal = 2, miLow = 3};
   public enum HTMLMailerPriorities {epUnspecified = 0, epNormal = 1, epUrgent = 2, epNonUrgent = 3};

@@ -2,27 +2,27 @@ using System;
 using System.ComponentModel;
 namespace nsoftware.@async.IPWorks {
    /// <summary>
-   /// Wrapper over TlsHandshake.ResourceInfo for one directory entry. The getters rethrow
+   /// Wrapper over CertificateTools.ResourceInfo for one directory entry. The getters rethrow
    /// TlsHandshake.MailException as IPWorksException, so callers only ever see the library's
    /// exception.
    /// </summary>
    public class DirEntry : ICloneable, IDisposable, TlsHandshake.IDescriptor
    {
-      private TlsHandshake.ResourceInfo obj;
+      private CertificateTools.ResourceInfo obj;
 
       public DirEntry() {
-         obj = new TlsHandshake.ResourceInfo();
+         obj = new CertificateTools.ResourceInfo();
       }
 
       /// <summary>
       /// The given object is shared, not copied, so anything holding the same instance sees the
       /// same state.
       /// </summary>
-      internal DirEntry(TlsHandshake.ResourceInfo obj) {
+      internal DirEntry(CertificateTools.ResourceInfo obj) {
          this.obj = obj;
       }
 
-      internal TlsHandshake.ResourceInfo Unwrap() {
+      internal CertificateTools.ResourceInfo Unwrap() {
          return obj;
       }
 
@@ -42,7 +42,7 @@ namespace nsoftware.@async.IPWorks {
       public string FileName {
          get {
       try {
-            return obj.GetDisplayName();
+            return obj.GetContentType();
          }catch(TlsHandshake.MailException e) {
             throw new IPWorksException(e);
          }
@@ -53,7 +53,7 @@ namespace nsoftware.@async.IPWorks {
       public long FileSize {
          get {
       try {
-            return obj.GetContentLength();
+            return obj.GetLength();
          }catch(TlsHandshake.MailException e) {
             throw new IPWorksException(e);
          }
@@ -64,7 +64,7 @@ namespace nsoftware.@async.IPWorks {
       public string FileTime {
          get {
       try {
-            return obj.GetContentType();
+            return obj.GetETag();
          }catch(TlsHandshake.MailException e) {
             throw new IPWorksException(e);
          }
@@ -93,7 +93,7 @@ namespace nsoftware.@async.IPWorks {
          obj = null;
       }
       public object Clone() {
-         return new DirEntry((TlsHandshake.ResourceInfo)obj.Clone());
+         return new DirEntry((CertificateTools.ResourceInfo)obj.Clone());
       }
 
       [EditorBrowsable(EditorBrowsableState.Advanced)]    

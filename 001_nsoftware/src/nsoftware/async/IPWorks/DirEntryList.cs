@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace nsoftware.@async.IPWorks{
    /// <summary>
-   /// List view over an internal list of TlsHandshake.ResourceInfo items that exposes them as
+   /// List view over an internal list of CertificateTools.ResourceInfo items that exposes them as
    /// DirEntry. Wrappers are created on every read, so reference equality between two reads of one
    /// slot does not hold.
    /// </summary>
@@ -129,11 +129,11 @@ namespace nsoftware.@async.IPWorks{
          if (o is DirEntry) {
             return o;
          }
-         return new DirEntry((TlsHandshake.ResourceInfo)o);
+         return new DirEntry((CertificateTools.ResourceInfo)o);
       }
 
       private static object Unwrap(object o){
-         if (o is TlsHandshake.ResourceInfo) {
+         if (o is CertificateTools.ResourceInfo) {
             return o;
          }
          return ((DirEntry)o).Unwrap();

@@ -24,7 +24,7 @@ namespace nsoftware.@async.IPWorks {
         /// The session that does the protocol work. It is disposed in MyDispose but never set to
         /// null, so the disposed flag is what marks the component as unusable.
         /// </summary>
-        private TlsHandshake.FtpSession obj;
+        private TlsHandshake.AsyncFtpEngine obj;
         private TlsHandshake.EventCallRunner syncObj;
         private bool disposed;
 
@@ -103,7 +103,7 @@ namespace nsoftware.@async.IPWorks {
                 // The runner wraps objLock. Its Context is set only after the session exists,
                 // because the session constructor needs the runner first.
                 syncObj = new TlsHandshake.EventCallRunner(objLock);
-                obj = new TlsHandshake.FtpSession(this, syncObj);
+                obj = new TlsHandshake.AsyncFtpEngine(this, syncObj);
                 syncObj.Context = obj;
                 
                 obj.SetProductName("IPWorks");
@@ -845,7 +845,7 @@ namespace nsoftware.@async.IPWorks {
         public Firewall Firewall {
             get {
             try {
-                TlsHandshake.FirewallSettings ___val = obj.GetFirewall();
+                CertificateTools.FirewallSettings ___val = obj.GetFirewall();
                 // A null session value reads as null instead of an empty wrapper.
                 return (___val==null)? null : new Firewall(___val);
             }
@@ -1129,7 +1129,7 @@ namespace nsoftware.@async.IPWorks {
         public Certificate SSLAcceptServerCert {
             get {
             try {
-                TlsHandshake.Certificate2 ___val = obj.GetSSLAcceptServerCert();
+                CertificateTools.Certificate2 ___val = obj.GetSSLAcceptServerCert();
                 return (___val==null)? null : new Certificate(___val);
             }
             catch(TlsHandshake.MailException ___ex) {
@@ -1165,7 +1165,7 @@ namespace nsoftware.@async.IPWorks {
         public Certificate SSLCert {
             get {
             try {
-                TlsHandshake.Certificate2 ___val = obj.GetSSLCert();
+                CertificateTools.Certificate2 ___val = obj.GetSSLCert();
                 return (___val==null)? null : new Certificate(___val);
             }
             catch(TlsHandshake.MailException ___ex) {
@@ -1252,7 +1252,7 @@ namespace nsoftware.@async.IPWorks {
         public Certificate SSLServerCert {
             get {
             try {
-                TlsHandshake.Certificate2 ___val = obj.GetSSLServerCert();
+                CertificateTools.Certificate2 ___val = obj.GetSSLServerCert();
                 return (___val==null)? null : new Certificate(___val);
             }
             catch(TlsHandshake.MailException ___ex) {
@@ -1412,7 +1412,7 @@ namespace nsoftware.@async.IPWorks {
             }
             // Snapshot so the rest of the call uses one session instance even if the field
             // changes.
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1455,7 +1455,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1488,7 +1488,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1518,7 +1518,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1548,7 +1548,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1581,7 +1581,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1640,7 +1640,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1670,7 +1670,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1700,7 +1700,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1730,7 +1730,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1761,7 +1761,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1791,7 +1791,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1822,7 +1822,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1852,7 +1852,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1882,7 +1882,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1912,7 +1912,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1942,7 +1942,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -1975,7 +1975,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -2009,7 +2009,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -2043,7 +2043,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -2074,7 +2074,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -2107,7 +2107,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -2137,7 +2137,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -2170,7 +2170,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -2204,7 +2204,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -2240,7 +2240,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -2275,7 +2275,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }
@@ -2306,7 +2306,7 @@ namespace nsoftware.@async.IPWorks {
             if (disposed) {
                 throw new ObjectDisposedException("FTP");
             }
-            TlsHandshake.FtpSession localObj = obj;
+            TlsHandshake.AsyncFtpEngine localObj = obj;
             if (localObj == null) {
                 throw new ObjectDisposedException("FTP");
             }

@@ -5,6 +5,10 @@ using System.IO;
 using System.Net.Security;
 using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
+// The attribute and reference lists are the sync component's, over the sync engine's records (AsyncLdapEngine).
+using LDAPAttributeList = nsoftware.IPWorks.LDAPAttributeList;
+using LDAPReferenceList = nsoftware.IPWorks.LDAPReferenceList;
+
 namespace nsoftware.async.IPWorks
 {
 	using TlsHandshake;
@@ -920,7 +924,7 @@ namespace nsoftware.async.IPWorks
 				// be assigned after the connection exists, so these three lines must stay in this
 				// order.
 				syncObj = new EventCallRunner(objLock);
-				obj = new LdapConnection(this, syncObj);
+				obj = new AsyncLdapEngine(this, syncObj);
 				syncObj.Context = obj;
 				obj.SetProductName("IPWorks");
 				obj.SetBuildNumber("9785");
@@ -948,7 +952,7 @@ namespace nsoftware.async.IPWorks
 			// License handling runs in a fixed order, and the first case that applies ends the
 			// constructor: pre-licensed, then an explicit runtime key, then a hosted runtime
 			// context, then plain LicenseManager validation.
-			if (LicenseChecker.IsPreLicensed())
+			if (LicenseChecker.IsLicensed())
 			{
 				rtk_pass = true;
 				return;
@@ -1846,7 +1850,7 @@ namespace nsoftware.async.IPWorks
 
 		private static object httpCtx = null;
 		
-		LdapConnection obj;
+		AsyncLdapEngine obj;
 		EventCallRunner syncObj;
 
 		private bool disposed = false;
@@ -1872,7 +1876,7 @@ namespace nsoftware.async.IPWorks
 			// Every public method follows this shape. It takes a snapshot of obj so the whole call
 			// uses one connection, refuses to run after Dispose, and runs the license check before
 			// waiting on the lock so an unlicensed call never queues.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -1910,7 +1914,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task Add(System.Threading.CancellationToken cancellationToken)
 		{
 			// DN and Attributes are not checked here, so they must be set before the call.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -1941,7 +1945,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task<string> Attr(string attrType, System.Threading.CancellationToken cancellationToken)
 		{
 			// attrType is passed through unchecked, and null reaches the connection as it is.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -1972,7 +1976,7 @@ namespace nsoftware.async.IPWorks
 		{
 			// There are no arguments: the server, DN and password come from properties set
 			// earlier.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2003,7 +2007,7 @@ namespace nsoftware.async.IPWorks
 		{
 			// user, oldPassword and newPassword are passed through unchecked, and null values
 			// reach the connection as they are.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2030,7 +2034,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task Compare(System.Threading.CancellationToken cancellationToken)
 		{
 			// Uses the same lock, license and error shape as Abandon.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2060,7 +2064,7 @@ namespace nsoftware.async.IPWorks
 		/// <param name='configurationString'>The configuration setting to configure or query.</param>
 		public async System.Threading.Tasks.Task<string> Config(string configurationString, System.Threading.CancellationToken cancellationToken)
 		{
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			// These keys are answered locally, before the license check and the lock, so they work
@@ -2103,7 +2107,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task Connect(System.Threading.CancellationToken cancellationToken)
 		{
 			// Uses the same lock, license and error shape as Abandon.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2133,7 +2137,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task Delete(System.Threading.CancellationToken cancellationToken)
 		{
 			// Uses the same lock, license and error shape as Abandon.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2160,7 +2164,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task DoEvents(System.Threading.CancellationToken cancellationToken)
 		{
 			// Uses the same lock, license and error shape as Abandon.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2188,7 +2192,7 @@ namespace nsoftware.async.IPWorks
 		{
 			// requestName and requestValue are passed through unchecked. The array is handed over
 			// by reference.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2215,7 +2219,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task Interrupt(System.Threading.CancellationToken cancellationToken)
 		{
 			// Goes through the same lock as the operation it is meant to stop.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2242,7 +2246,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task ListComputers(System.Threading.CancellationToken cancellationToken)
 		{
 			// Uses the same lock, license and error shape as Abandon.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2270,7 +2274,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task ListGroupMembers(string @group, System.Threading.CancellationToken cancellationToken)
 		{
 			// group is passed through unchecked, and null reaches the connection as it is.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2297,7 +2301,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task ListGroups(System.Threading.CancellationToken cancellationToken)
 		{
 			// Uses the same lock, license and error shape as Abandon.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2325,7 +2329,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task ListUserGroups(string user, System.Threading.CancellationToken cancellationToken)
 		{
 			// user is passed through unchecked, and null reaches the connection as it is.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2356,7 +2360,7 @@ namespace nsoftware.async.IPWorks
 		{
 			// Attributes must hold the intended changes before the call, because nothing is passed
 			// in.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2386,7 +2390,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task ModifyRDN(string newRDN, System.Threading.CancellationToken cancellationToken)
 		{
 			// newRDN is passed through unchecked.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2416,7 +2420,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task MoveToDN(string newSuperior, System.Threading.CancellationToken cancellationToken)
 		{
 			// newSuperior is passed through unchecked.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2443,7 +2447,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task PauseData(System.Threading.CancellationToken cancellationToken)
 		{
 			// Uses the same lock, license and error shape as Abandon.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2470,7 +2474,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task ProcessData(System.Threading.CancellationToken cancellationToken)
 		{
 			// Uses the same lock, license and error shape as Abandon.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2497,7 +2501,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task Reset(System.Threading.CancellationToken cancellationToken)
 		{
 			// Uses the same lock, license and error shape as Abandon.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2527,7 +2531,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task Search(string searchFilter, System.Threading.CancellationToken cancellationToken)
 		{
 			// searchFilter is passed through unchanged, including null.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();
@@ -2554,7 +2558,7 @@ namespace nsoftware.async.IPWorks
 		public async System.Threading.Tasks.Task Unbind(System.Threading.CancellationToken cancellationToken)
 		{
 			// Uses the same lock, license and error shape as Abandon.
-			LdapConnection localObj = obj;
+			AsyncLdapEngine localObj = obj;
 			if (disposed) throw new System.ObjectDisposedException("LDAP");
 			if (localObj == null) throw new System.ObjectDisposedException("LDAP");
 			RTKCheck();

@@ -131,14 +131,14 @@ public class RCP : System.ComponentModel.Component, TlsHandshake.IProgressEvents
       // These core defaults should stay in step with the [DefaultValue] attributes on the
       // properties below. The designer serializes only values that differ from them. For example,
       // FileMode is "0600" here and in its attribute, and Timeout is 60 in both.
-      obj = new TlsHandshake.ComponentCore(this, syncObj); syncObj.Context = obj; obj.SetProductName(@"IPWorks");obj.SetBuildNumber(@"9785");obj.SetFileMode(@"0600");obj.SetRemotePath(@"");obj.SetPassword(@"");obj.SetProtocol(0);obj.SetRemoteFile(@"");obj.SetRemoteHost(@"");obj.SetTimeout8(60);obj.SetUser(@"");
+      obj = new TlsHandshake.ComponentCore(this, syncObj); syncObj.Context = obj; obj.SetProductName(@"IPWorks");obj.SetBuildNumber(@"9785");obj.SetFileMode(@"0600");obj.SetRemotePath(@"");obj.SetCommandArgs(@"");obj.SetProtocol(0);obj.SetRemoteFile(@"");obj.SetRemoteHost(@"");obj.SetTimeout8(60);obj.SetWorkingDirectory(@"");
     }
     catch(TlsHandshake.MailException)
     {
     }
 
     //licensing
-    if (TlsHandshake.LicenseChecker.IsLicensePresent())
+    if (TlsHandshake.LicenseChecker.IsLicensed())
     {
       this.rtk_pass = true;
     }
@@ -685,7 +685,7 @@ public class RCP : System.ComponentModel.Component, TlsHandshake.IProgressEvents
 		{
 			try
 			{
-				TlsHandshake.FirewallSettings settings = this.obj.GetProxy();
+				CertificateTools.FirewallSettings settings = this.obj.GetProxy();
 				// Each read builds a new Firewall wrapper around the core's settings, and returns
 				// null when the core has none.
 				return (settings != null) ? new Firewall(settings) : null;
@@ -878,7 +878,7 @@ public class RCP : System.ComponentModel.Component, TlsHandshake.IProgressEvents
 		{
 			try
 			{
-				return obj.GetPassword();
+				return obj.GetCommandArgs();
 			}
 			catch (TlsHandshake.MailException e)
 			{
@@ -890,7 +890,7 @@ public class RCP : System.ComponentModel.Component, TlsHandshake.IProgressEvents
 		{
 			try
 			{
-				obj.SetPassword(value);
+				obj.SetCommandArgs(value);
 			}
 			catch (TlsHandshake.MailException e)
 			{
@@ -1117,7 +1117,7 @@ public class RCP : System.ComponentModel.Component, TlsHandshake.IProgressEvents
 		{
 			try
 			{
-				return obj.GetUser();
+				return obj.GetWorkingDirectory();
 			}
 			catch (TlsHandshake.MailException e)
 			{
@@ -1129,7 +1129,7 @@ public class RCP : System.ComponentModel.Component, TlsHandshake.IProgressEvents
 		{
 			try
 			{
-				obj.SetUser(value);
+				obj.SetWorkingDirectory(value);
 			}
 			catch (TlsHandshake.MailException e)
 			{
@@ -1329,7 +1329,7 @@ public class RCP : System.ComponentModel.Component, TlsHandshake.IProgressEvents
 		{
 			if (__lockEnter) 
 				locObj.SetCancellationToken(cancellationToken);
-			await locObj.GetFileAsync();
+			await locObj.DownloadAsync();
 		}
     catch (TlsHandshake.MailException ex)
     {
@@ -1477,7 +1477,7 @@ public class RCP : System.ComponentModel.Component, TlsHandshake.IProgressEvents
 		{
 			if (__lockEnter) 
 				locObj.SetCancellationToken(cancellationToken);
-			await locObj.PutFileAsync();
+			await locObj.UploadAsync();
 		}
     catch (TlsHandshake.MailException ex)
     {

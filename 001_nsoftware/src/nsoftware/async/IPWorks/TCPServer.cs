@@ -99,11 +99,11 @@ namespace nsoftware.async.IPWorks {
 				this.obj.SetLocalOnly(false);
 				this.obj.SetLogLevel(0);
 				this.obj.SetKeepAlive(false);
-				this.obj.SetLinger(true);
+				this.obj.SetBlocking(true);
 				this.obj.SetLocalPort(0);
 				this.obj.SetSecure(false);
 				this.obj.SetSslProvider(0);
-				this.obj.SetSslStartMode(3);
+				this.obj.SetIpVersion(3);
 
 			}
 			catch (TlsHandshake.MailException e) {
@@ -669,12 +669,12 @@ namespace nsoftware.async.IPWorks {
 			get {
 				// Channel MailException is rethrown as IPWorksException, and every property
 				// accessor here follows the same rule.
-				try { return this.obj.GetConnectionBacklog();}
+				try { return this.obj.GetBacklog();}
 				catch (TlsHandshake.MailException e)
 				{throw new IPWorksException(e, "TCPServer");}
 			}
 			set {
-				try { this.obj.SetConnectionBacklog(value);}
+				try { this.obj.SetBacklog(value);}
 				catch (TlsHandshake.MailException e)
 				{throw new IPWorksException(e, "TCPServer");}
 			}
@@ -884,10 +884,10 @@ namespace nsoftware.async.IPWorks {
 		[Category("TCPServer")]
 		[Description("When set to True, connections are terminated gracefully.")]
 		public bool Linger {
-			get { try { return this.obj.GetLinger();}
+			get { try { return this.obj.IsBlocking();}
 				catch (TlsHandshake.MailException e) { throw new IPWorksException(e, "TCPServer"); }
 			}
-			set { try { this.obj.SetLinger(value);}
+			set { try { this.obj.SetBlocking(value);}
 				catch (TlsHandshake.MailException e) { throw new IPWorksException(e, "TCPServer"); }
 			}
 		}
@@ -1019,10 +1019,10 @@ namespace nsoftware.async.IPWorks {
 		public Certificate SSLCert {
 			// A null certificate from the channel reads as null rather than as an empty
 			// Certificate wrapper.
-			get { try { TlsHandshake.Certificate2 result = this.obj.GetSslCert(); return (result == null) ? null : new Certificate(result); }
+			get { try { CertificateTools.Certificate2 result = this.obj.GetClientCertificateBase(); return (result == null) ? null : new Certificate(result); }
 				catch (TlsHandshake.MailException e) { throw new IPWorksException(e, "TCPServer"); }
 			}
-			set { try { this.obj.SetSslCert((value == null) ? null : value.Unwrap()); }
+			set { try { this.obj.SetClientCertificate((value == null) ? null : value.Unwrap()); }
 				catch (TlsHandshake.MailException e) { throw new IPWorksException(e, "TCPServer"); }	    
 			}
 		}
@@ -1047,13 +1047,13 @@ namespace nsoftware.async.IPWorks {
 		[Category("TCPServer")]
 		[Description("This property indicates whether Transport Layer Security/Secure Sockets Layer (TLS/SSL) is enabled.")]
 		public bool SSLEnabled {
-			get { try { return this.obj.IsSslEnabled();}
+			get { try { return this.obj.IsIpv6Enabled();}
 				catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "TCPServer");
 				}
 			}
 			set {
-				try { this.obj.SetSslEnabled(value);}
+				try { this.obj.SetIpv6Enabled(value);}
 				catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "TCPServer");
 				}
@@ -1104,13 +1104,13 @@ namespace nsoftware.async.IPWorks {
 		public TCPServerSSLStartModes SSLStartMode {
 			get {
 				// Cast to and from int with no range check, as with SSLProvider.
-				try { return (TCPServerSSLStartModes)(this.obj.GetSslStartMode());}
+				try { return (TCPServerSSLStartModes)(this.obj.GetIpVersion());}
 				catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "TCPServer");
 				}
 			}
 			set {
-				try { this.obj.SetSslStartMode((int)value);}
+				try { this.obj.SetIpVersion((int)value);}
 				catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "TCPServer");
 				}
@@ -1342,7 +1342,7 @@ namespace nsoftware.async.IPWorks {
 			if (entered) objLock.AcquireKey();
 			try {
 				if (entered) locObj.SetCancellationToken(cancellationToken);
-				await locObj.ResetAsync();
+				await locObj.ConnectAsync();
 			}
 			catch (TlsHandshake.MailException e) { CheckCancelException(e); throw new IPWorksException(e, "TCPServer");}
 			finally {
