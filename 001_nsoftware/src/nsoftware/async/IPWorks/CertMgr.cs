@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Common;
 using TlsHandshake;
+using CertificateManager = TlsHandshake.AsyncCertificateManager;
 
 namespace nsoftware.async.IPWorks {
 	/// <summary>
@@ -151,7 +152,7 @@ namespace nsoftware.async.IPWorks {
 			// License checks run in a fixed order: a runtime-licensed process skips everything; an
 			// explicit key is checked now; otherwise the LicenseManager decides. Setting rtk_pass
 			// makes later RTKCheck calls do nothing.
-			if (LicenseChecker.IsRuntimeLicensed()) {
+			if (LicenseChecker.IsLicensed()) {
 				rtk_pass = true;
 				return;
 			}

@@ -6,6 +6,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using TlsHandshake;
 using Common;
+using WebSocketConnection = TlsHandshake.AsyncWebSocketClient;
+using ProxySettings = CertificateTools.ProxyConfiguration;
+using Proxy = nsoftware.IPWorks.Proxy;
+using HTTPCookieList = nsoftware.IPWorks.HTTPCookieList;
 
 namespace nsoftware.async.IPWorks {
 #pragma warning disable CA1052
@@ -106,7 +110,7 @@ public WSClient() : this(null, null) {}
 			}
 			// A MailException raised while the defaults above were applied is swallowed, so
 			// construction continues to the license check with whatever defaults were set.
-			if (! LicenseChecker.RTKAllSet()) {
+			if (! LicenseChecker.IsLicensed()) {
 				this.rtk = rtk;
 				if (this.rtk != null) {
 					RTKCheck();

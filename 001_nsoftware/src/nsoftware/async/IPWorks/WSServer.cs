@@ -6,6 +6,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using TlsHandshake;
 using Common;
+using WebSocketClient = TlsHandshake.AsyncWebSocketServer;
+using WSConnectionMap = nsoftware.IPWorks.WSConnectionMap;
 
 namespace nsoftware.async.IPWorks {
   /// <summary>

@@ -4,6 +4,9 @@ using System.ComponentModel;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using XMPPExtraValues = nsoftware.IPWorks.XMPPExtraValues;
+using XMPPBuddyList = nsoftware.IPWorks.XMPPBuddyList;
+using XMPPUserInfoMap = nsoftware.IPWorks.XMPPUserInfoMap;
 /// <summary>
 /// DefaultEvent picks the event a designer wires up by default. LicenseProvider names the provider
 /// that LicenseManager.Validate uses for this type in the constructor.
@@ -16,7 +19,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	/// disposes it but leaves the reference set, so calls made after disposal are stopped by the
 	/// disposed flag, not by the null check.
 	/// </summary>
-	private TlsHandshake.XmppSession obj;
+	private TlsHandshake.AsyncXmppClient obj;
 	/// <summary>
 	/// Runs event calls under objLock. It is created before the session because the session
 	/// constructor takes it, and its Context is filled in only once the session exists.
@@ -74,7 +77,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 		// goes on with whatever values were set before the failure.
 		try {
 			this.syncObj = new TlsHandshake.EventCallRunner(this.objLock);
-			this.obj = new TlsHandshake.XmppSession(this, syncObj);
+			this.obj = new TlsHandshake.AsyncXmppClient(this, syncObj);
 			// The runner and the session refer to each other, so this link can only be made after
 			// both exist.
 			this.syncObj.Context = obj;
@@ -954,7 +957,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public Firewall Firewall {
 		get {
 			try {
-				TlsHandshake.FirewallSettings __v = obj.GetProxy();
+				CertificateTools.FirewallSettings __v = obj.GetProxy();
 				// A null session value gives null rather than an empty Firewall.
 				return __v == null ? null : new Firewall(__v);
 			}
@@ -1270,7 +1273,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public Certificate SSLAcceptServerCert {
 		get {
 			try {
-				TlsHandshake.Certificate2 __v = obj.GetServerCertificate();
+				CertificateTools.Certificate2 __v = obj.GetServerCertificate();
 				return __v == null ? null : new Certificate(__v);
 			}
 			catch(TlsHandshake.MailException ex) { throw new IPWorksException(ex, "XMPP"); }
@@ -1297,7 +1300,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public Certificate SSLCert {
 		get {
 			try {
-				TlsHandshake.Certificate2 __v = obj.GetClientCertificateBase();
+				CertificateTools.Certificate2 __v = obj.GetClientCertificateBase();
 				return __v == null ? null : new Certificate(__v);
 			}
 			catch(TlsHandshake.MailException ex) { throw new IPWorksException(ex, "XMPP"); }
@@ -1361,7 +1364,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public Certificate SSLServerCert {
 		get {
 			try {
-				TlsHandshake.Certificate2 __v = obj.GetDefaultCertificate();
+				CertificateTools.Certificate2 __v = obj.GetDefaultCertificate();
 				return __v == null ? null : new Certificate(__v);
 			}
 			catch(TlsHandshake.MailException ex) { throw new IPWorksException(ex, "XMPP"); }
@@ -1488,7 +1491,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task Add(string jabberId, string name, string groups, CancellationToken cancellationToken) {
 		// The disposed flag is tested first. The session is then copied to a local so every later
 		// step, including the finally, uses the same instance.
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		// The license check comes before the lock, so a failing check never waits on the lock.
 		RTKCheck();
 		// WaitForLockAsync may return false. Then no key is taken, the session's token is left as
@@ -1516,7 +1519,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task Cancel(string jabberId) { await Cancel(jabberId, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/Cancel.xml'/>
 	public async Task Cancel(string jabberId, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1534,7 +1537,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task ChangePassword(string password) { await ChangePassword(password, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/ChangePassword.xml'/>
 	public async Task ChangePassword(string password, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1552,7 +1555,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task ChangePresence(int presenceCode, string status) { await ChangePresence(presenceCode, status, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/ChangePresence.xml'/>
 	public async Task ChangePresence(int presenceCode, string status, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1570,7 +1573,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task<string> Config(string configurationString) { return await Config(configurationString, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/Config.xml'/>
 	public async Task<string> Config(string configurationString, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		// These four names are answered here, with no lock and no runtime license check. The match
 		// is exact and case-sensitive, so "buildinfo" goes on to the session. LicenseInfo uses rtk
 		// as it stands, which may be null. The UseFIPSCompliantAPI test that follows trims the
@@ -1599,7 +1602,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task Connect() { await Connect(CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/Connect.xml'/>
 	public async Task Connect(CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1617,7 +1620,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task ConnectTo(string user, string password) { await ConnectTo(user, password, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/ConnectTo.xml'/>
 	public async Task ConnectTo(string user, string password, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1635,7 +1638,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task Disconnect() { await Disconnect(CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/Disconnect.xml'/>
 	public async Task Disconnect(CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1653,7 +1656,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task DoEvents() { await DoEvents(CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/DoEvents.xml'/>
 	public async Task DoEvents(CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1671,7 +1674,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task Interrupt() { await Interrupt(CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/Interrupt.xml'/>
 	public async Task Interrupt(CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1689,7 +1692,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task ProbePresence(string jabberId) { await ProbePresence(jabberId, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/ProbePresence.xml'/>
 	public async Task ProbePresence(string jabberId, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1707,7 +1710,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task QueryRegister(string XMPPServer) { await QueryRegister(XMPPServer, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/QueryRegister.xml'/>
 	public async Task QueryRegister(string XMPPServer, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1725,7 +1728,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task Register(string XMPPServer) { await Register(XMPPServer, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/Register.xml'/>
 	public async Task Register(string XMPPServer, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1743,7 +1746,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task Remove(string jabberId, string name, string group) { await Remove(jabberId, name, group, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/Remove.xml'/>
 	public async Task Remove(string jabberId, string name, string group, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1761,7 +1764,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task Reset() { await Reset(CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/Reset.xml'/>
 	public async Task Reset(CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1779,7 +1782,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task RetrieveRoster() { await RetrieveRoster(CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/RetrieveRoster.xml'/>
 	public async Task RetrieveRoster(CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1797,7 +1800,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task SendCommand(string command) { await SendCommand(command, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/SendCommand.xml'/>
 	public async Task SendCommand(string command, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1815,7 +1818,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task SendFile(string jabberId) { await SendFile(jabberId, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/SendFile.xml'/>
 	public async Task SendFile(string jabberId, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1833,7 +1836,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task<string> SendMessage(string jabberId) { return await SendMessage(jabberId, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/SendMessage.xml'/>
 	public async Task<string> SendMessage(string jabberId, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1852,7 +1855,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task SetReceiveStream(Stream receiveStream) { await SetReceiveStream(receiveStream, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/SetReceiveStream.xml'/>
 	public async Task SetReceiveStream(Stream receiveStream, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1870,7 +1873,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task SetSendStream(Stream sendStream, string fileName) { await SetSendStream(sendStream, fileName, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/SetSendStream.xml'/>
 	public async Task SetSendStream(Stream sendStream, string fileName, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1888,7 +1891,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task SetUserInputFieldName(string field, string value) { await SetUserInputFieldName(field, value, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/SetUserInputFieldName.xml'/>
 	public async Task SetUserInputFieldName(string field, string value, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1906,7 +1909,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task SubscribeTo(string jabberId) { await SubscribeTo(jabberId, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/SubscribeTo.xml'/>
 	public async Task SubscribeTo(string jabberId, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1924,7 +1927,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task Unregister() { await Unregister(CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/Unregister.xml'/>
 	public async Task Unregister(CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1942,7 +1945,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task UnsubscribeTo(string jabberId) { await UnsubscribeTo(jabberId, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/UnsubscribeTo.xml'/>
 	public async Task UnsubscribeTo(string jabberId, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();
@@ -1960,7 +1963,7 @@ public class XMPP : Component, TlsHandshake.ErrorEventSource, TlsHandshake.ISslE
 	public async Task UpdateBuddyGroup(int buddyIndex, string group) { await UpdateBuddyGroup(buddyIndex, group, CancellationToken.None); }
 	/// <include file='XMPP.xml' path='docs/methods/UpdateBuddyGroup.xml'/>
 	public async Task UpdateBuddyGroup(int buddyIndex, string group, CancellationToken cancellationToken) {
-		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.XmppSession localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
+		if (disposed) throw new ObjectDisposedException("XMPP"); TlsHandshake.AsyncXmppClient localObj = obj; if (localObj == null) throw new ObjectDisposedException("XMPP");
 		RTKCheck();
 		bool entered = await this.objLock.WaitForLockAsync(cancellationToken);
 		if (entered) this.objLock.AcquireKey();

@@ -39,7 +39,7 @@ internal class WSClientExtraValues: LicenseProvider {
       int len = 0;
 
       try {
-        key = LicenseHelper.GenerateLicenseKey(20, type, ref len);
+        key = LicenseHelper.GetRuntimeLicense(20, type, ref len);
       }
       catch (Exception ex) {}
 

@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using TlsHandshake;
+using Xunit;
+
+// The asynchronous CertMgr component's engine (AsyncCertificateManager, created in the component's constructor
+// behind the licence check): a self-signed certificate created into a PFX blob store and listed back from it;
+// a malformed certificate request.
+public class AsyncCertMgrTests {
+	class Sink : CertificateEventSink {
+		public readonly List<string> Listed = new List<string>();
+		public Task FireCertChain(byte[] c, string s, string i, string n, int ts, int ti, CancellationToken t) { return Task.CompletedTask; }
+		public Task FireCertList(byte[] c, string s, string i, string n, bool key, CancellationToken t) { Listed.Add(s + " " + key); return Task.CompletedTask; }
+		public Task FireKeyList(string c, int k, string a, int l, CancellationToken t) { return Task.CompletedTask; }
+		public Task FireError(int e, string d, CancellationToken t) { return Task.CompletedTask; }
+		public Task FireStoreList(string s, CancellationToken t) { return Task.CompletedTask; }
+		public Task FireLog(int l, string m, string k, CancellationToken t) { return Task.CompletedTask; }
+	}
+
+	[Fact]
+	public async Task CreatesCertificateIntoPfxBlobAndListsIt() {
+		Sink sink = new Sink();
+		AsyncCertificateManager m = new AsyncCertificateManager(sink, new EventCallRunner(new AsyncReentrantLock()));
+		m.SetStoreType(3); m.SetPassword("pw");
+		await m.CreateCertificateAsync("CN=a9 test", 7);
+		Assert.NotNull(m.GetCertificate());
+		Assert.True(m.GetStoreContent().Length > 100);
+		await m.ListPkcs11SlotsAsync();
+		Assert.Equal(new[] { "CN=a9 test True" }, sink.Listed);
+	}
+
+	[Fact]
+	public async Task MalformedRequestFails() {
+		AsyncCertificateManager m = new AsyncCertificateManager(new Sink(), null);
+		await Assert.ThrowsAsync<MailException>(() => m.ReadCertificateAsync("not a request"));
+	}
+}
