@@ -123,16 +123,25 @@ namespace SBASN1Tree
 #pragma warning restore 67
 
 		/// <summary>Processes the tags in Buffer[StartIndex..StartIndex+Count); returns the number of bytes consumed.</summary>
+		/// <summary>The number of bytes walked; -1 when the data is not valid ASN.1, a path is refused or a handler stops the walk
+		/// (the CRL loader tests for -1).</summary>
 		public int ProcessBuffer(byte[] Buffer, int StartIndex, int Count, bool SingleTag)
 		{
 			int pos = StartIndex;
 			int end = StartIndex + Count;
 			int index = 0;
-			while (pos < end)
+			try
 			{
-				pos = ProcessTag(Buffer, pos, end, index++, null);
-				if (SingleTag)
-					break;
+				while (pos < end)
+				{
+					pos = ProcessTag(Buffer, pos, end, index++, null);
+					if (SingleTag)
+						break;
+				}
+			}
+			catch (SBASN1.EElASN1Error)
+			{
+				return -1;
 			}
 			return pos - StartIndex;
 		}

@@ -8,6 +8,8 @@ namespace SBBaseClasses
 	public class TSBDisposableBase : IDisposable, IElDisposalTargetEx
 	{
 		protected internal TElDisposalHelper FDisposalHelper = new TElDisposalHelper();
+		/// <summary>Set by the subclasses' constructors (SBCRL, SBPKCS10) and destructors.</summary>
+		protected internal bool FDisposed;
 
 		public TSBDisposableBase()
 		{

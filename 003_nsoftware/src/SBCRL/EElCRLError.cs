@@ -1,21 +1,13 @@
 using System;
-using SBTypedList;
 using SBASN1Tree;
 using SBUtils;
 using SBConstants;
-using SBStringUtils;
-using SBDateTime;
 using SBStrUtils;
-using SBSRTBase;
 using SBASN1;
 using SBRDN;
 using SBCustomCertStorage;
-using SBBinaryReader;
-using SBAsn1Tree;
-using SBSRTTypes;
 using SBEncoding;
 using SBBaseClasses;
-using SBVCLAsn1;
 
 namespace SBCRL
 {

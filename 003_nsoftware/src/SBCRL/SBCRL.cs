@@ -1,14 +1,10 @@
 namespace SBCRL
 {
 	using SBUtils;
-	using SBPKIParser;
 	using SBASN1;
-	using SBCRLCommon;
 	using SBRDN;
 	using SBX509Ext;
 	using SBX509;
-	using SBCRLDistributionPoints;
-	using SBBitConverter;
 
 	public enum TElInstructionCode
 	{

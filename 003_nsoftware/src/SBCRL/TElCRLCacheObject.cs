@@ -1,20 +1,13 @@
 using SBBaseClasses;
-using SBStringUtils;
 using SBX509;
 using SBConstants;
 using SBUtils;
 using SBEncoding;
-using SBSRTBase;
 using SBASN1;
-using SBB64;
 using SBCRL;
-using SBCRLCommon;
 using SBRDN;
-using SBAsn1Tree;
-using SBUniCodeCommonFunctions;
 using SBStrUtils;
 using SBMath;
-using SBVCLAsn1;
 using SysCollGen = System.Collections.Generic;
 
 namespace SBCRL

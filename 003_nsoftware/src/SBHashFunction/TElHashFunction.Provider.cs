@@ -58,12 +58,19 @@ namespace SBHashFunction
 			Reset();
 		}
 
-		public TElHashFunction(int Algorithm, TElHMACKeyMaterial Key)
+		/// <summary>A MAC over Key; CryptoProvider (optional) is used instead of the key's provider.</summary>
+		public TElHashFunction(int Algorithm, TElHMACKeyMaterial Key, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null)
 		{
 			FAlgorithm = Algorithm;
 			FKey = Key.FCryptoKey;
-			FProvider = Key.FProvider != null ? Key.FProvider : SuitableProvider(Algorithm, null);
+			FProvider = CryptoProvider != null ? CryptoProvider : Key.FProvider != null ? Key.FProvider : SuitableProvider(Algorithm, null);
 			Reset();
+		}
+
+		/// <summary>Whether the default provider manager has a provider for the algorithm (SBPKCS10's external hashing).</summary>
+		public static bool IsAlgorithmSupported(int Algorithm)
+		{
+			return SBCryptoProvManager.__Global.DefaultCryptoProviderManager().IsAlgorithmSupported(Algorithm, 0);
 		}
 
 		public override void Destroy()

@@ -22,6 +22,15 @@ namespace SBLists
 			FList.RemoveAt(Index);
 		}
 
+		/// <summary>Index of the first entry with the same content as S, or -1.</summary>
+		public int IndexOf(byte[] S)
+		{
+			for (int i = 0; i < FList.Count; i++)
+				if (SBBufferUtils.__Global.CompareContent(FList[i], S))
+					return i;
+			return -1;
+		}
+
 		public int Count
 		{
 			get { return FList.Count; }

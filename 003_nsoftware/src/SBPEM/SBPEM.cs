@@ -7,17 +7,13 @@ using SBSymmetricCrypto;
 using SBTypes;
 using SBASN1;
 using SBRandom;
-using SBHash;
-using SBEncryptionAlgorithmIdentifier;
 using SBCustomCrypto;
 using SBCryptoProv;
-using SBRijndael;
 using SBASN1Tree;
 using SBPEM;
 using __Types = SBTypes.__Global;
 using __Strs = SBStrUtils.__Global;
 using __Utils = SBUtils.__Global;
-using __Config = SBConfiguration.__Global;
 using __Base = SBBaseClasses.__Global;
 using __PEM = SBPEM.__Global;
 namespace SBPEM {

@@ -12,7 +12,7 @@ using System.Text;
 
 namespace SBPEM
 {
-	public class __Global
+	public partial class __Global
 	{
 		const int PEM_DECODE_RESULT_INVALID_FORMAT = 7425;
 		const int PEM_DECODE_RESULT_NEED_MORE_DATA = 7426;

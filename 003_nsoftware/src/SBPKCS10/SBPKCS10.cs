@@ -3,24 +3,14 @@ using SBASN1Tree;
 using SBPublicKeyCrypto;
 using SBRSA;
 using SBDSA;
-using SBECC;
-using SBGOST;
 using SBEdDSA;
 using SBMLDSA;
-using SBASN1Utils;
 using SBAlgorithmIdentifier;
 using SBX509;
-using SBX509Extensions;
-using SBX509UtilsCertValidation;
-using SBX509Common;
 using SBUtils;
 using SBConstants;
 using SBCustomCertStorage;
-using SBX509CRLReceiver;
-using SBX509CertReceiver;
-using SBCRLCommon;
 using SBPKCS12;
-using SBNTPUtils;
 
 namespace SBPKCS10
 {

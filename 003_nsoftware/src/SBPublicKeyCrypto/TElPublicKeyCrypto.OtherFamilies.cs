@@ -1,6 +1,6 @@
 // Written for the build (issue 21): the DSA, DH, ElGamal and GOST key materials and the DSA, DH and GOST public-key cryptos are
 // absent from the first commit, and no built path reaches them: TElPublicKeyCryptoFactory registers and creates them, the
-// working thread and the ElGamal crypto test for them. Minimal declarations, the members those callers name only: the key
+// working thread and the ElGamal crypto test for them, SBX509 reads the key values. Minimal declarations, the members those callers name only: the key
 // materials hold no provider key (their Load/Save stay the base class's "Unsupported operation"), the cryptos claim no
 // algorithm, so the factory never picks them.
 using System;
@@ -13,6 +13,29 @@ namespace SBPublicKeyCrypto
 		public TElDSAKeyMaterial(TElCustomCryptoProvider Prov = null) : base(Prov) { }
 		public TElDSAKeyMaterial(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov) : base(Manager, Prov) { }
 		public TElDSAKeyMaterial(TElCustomCryptoKey Key, TElCustomCryptoProvider Prov) : base(Prov == null ? Key.CryptoProvider : Prov) { FCryptoKey = Key; }
+		// The key's values as SBX509 reads them (GetDSSParams, SaveKeyValueToBuffer): the provider key's properties.
+		public byte[] P { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_P); } }
+		public byte[] Q { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Q); } }
+		public byte[] G { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_G); } }
+		public byte[] Y { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Y); } }
+		public byte[] X { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_X); } }
+
+		/// <summary>P, Q, G and Y into the buffers (SBPKCS10's GetDSAParams); two-pass: a size too small is set to the length needed
+		/// and nothing is written.</summary>
+		public void ExportPublicKey(ref byte[] P, int PIndex, ref int PSize, ref byte[] Q, int QIndex, ref int QSize, ref byte[] G, int GIndex, ref int GSize,
+			ref byte[] Y, int YIndex, ref int YSize)
+		{
+			byte[] p = this.P, q = this.Q, g = this.G, y = this.Y;
+			if (PSize < p.Length || QSize < q.Length || GSize < g.Length || YSize < y.Length)
+			{
+				PSize = p.Length; QSize = q.Length; GSize = g.Length; YSize = y.Length;
+				return;
+			}
+			SBBufferUtils.__Global.SBMove(p, 0, P, PIndex, p.Length); PSize = p.Length;
+			SBBufferUtils.__Global.SBMove(q, 0, Q, QIndex, q.Length); QSize = q.Length;
+			SBBufferUtils.__Global.SBMove(g, 0, G, GIndex, g.Length); GSize = g.Length;
+			SBBufferUtils.__Global.SBMove(y, 0, Y, YIndex, y.Length); YSize = y.Length;
+		}
 		public string Passphrase { get; set; } = "";
 		protected internal void InternalGenerate(int Bits, int QBits) { throw new EElPublicKeyCryptoError("Unsupported operation"); }
 	}
@@ -22,6 +45,7 @@ namespace SBPublicKeyCrypto
 		public TElDHKeyMaterial(TElCustomCryptoProvider Prov = null) : base(Prov) { }
 		public TElDHKeyMaterial(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov) : base(Manager, Prov) { }
 		public TElDHKeyMaterial(TElCustomCryptoKey Key, TElCustomCryptoProvider Prov) : base(Prov == null ? Key.CryptoProvider : Prov) { FCryptoKey = Key; }
+		public byte[] X { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DH_X); } }
 	}
 
 	public class TElElGamalKeyMaterial : TElPublicKeyMaterial
@@ -36,6 +60,7 @@ namespace SBPublicKeyCrypto
 		public TElGOST94KeyMaterial(TElCustomCryptoProvider Prov = null) : base(Prov) { }
 		public TElGOST94KeyMaterial(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov) : base(Manager, Prov) { }
 		public TElGOST94KeyMaterial(TElCustomCryptoKey Key, TElCustomCryptoProvider Prov) : base(Prov == null ? Key.CryptoProvider : Prov) { FCryptoKey = Key; }
+		public byte[] X { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_X); } }
 	}
 
 	public class TElGOST2001KeyMaterial : TElPublicKeyMaterial
@@ -43,6 +68,7 @@ namespace SBPublicKeyCrypto
 		public TElGOST2001KeyMaterial(TElCustomCryptoProvider Prov = null) : base(Prov) { }
 		public TElGOST2001KeyMaterial(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov) : base(Manager, Prov) { }
 		public TElGOST2001KeyMaterial(TElCustomCryptoKey Key, TElCustomCryptoProvider Prov) : base(Prov == null ? Key.CryptoProvider : Prov) { FCryptoKey = Key; }
+		public byte[] D { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D); } }
 	}
 
 	public class TElDSAPublicKeyCrypto : TElPublicKeyCrypto

@@ -1,4 +1,4 @@
-// Written from its callers (TElPublicKeyCryptoFactory, TElRSAPublicKeyCrypto, and the X.509 unit's use of RSA keys): the RSA
+// Written from its callers (TElPublicKeyCryptoFactory, TElRSAPublicKeyCrypto, and the X.509 unit's use of RSA keys: raw key form, key values, private-key assembly): the RSA
 // key material is absent from the first commit. It follows its first-commit siblings (TElEdDSAKeyMaterial): the provider's
 // RSA key (algorithm 29697) holds the key; PEM input is decoded first (with Passphrase for encrypted blocks), then the DER
 // goes to the key's ImportPublic (SubjectPublicKeyInfo or RSAPublicKey) / ImportSecret (RSAPrivateKey).
@@ -44,6 +44,66 @@ namespace SBPublicKeyCrypto
 		{
 			get { return FPassphrase; }
 			set { FPassphrase = value; }
+		}
+
+		/// <summary>The public key is read and written as a bare RSAPublicKey (not a SubjectPublicKeyInfo): the provider key's property.</summary>
+		public bool RawPublicKey
+		{
+			get { return SBCryptoProvUtils.__Global.GetBoolFromBuffer(FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_RAWKEY), false); }
+			set { FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_RAWKEY, SBCryptoProvUtils.__Global.GetBufferFromBool(value)); }
+		}
+
+		public byte[] PublicModulus
+		{
+			get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_M); }
+		}
+
+		public byte[] PublicExponent
+		{
+			get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_E); }
+		}
+
+		public byte[] PrivateExponent
+		{
+			get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_D); }
+		}
+
+		/// <summary>The RSAPrivateKey DER of the given values (SBRSA's encoder; two-pass).</summary>
+		public bool EncodePrivateKey(byte[] Modulus, int ModulusIndex, int ModulusSize, byte[] PublicExponent, int PublicExponentIndex, int PublicExponentSize,
+			byte[] PrivateExponent, int PrivateExponentIndex, int PrivateExponentSize, byte[] P, int PIndex, int PSize, byte[] Q, int QIndex, int QSize,
+			ref byte[] OutBuffer, int OutIndex, ref int OutSize)
+		{
+			return SBRSA.__Global.EncodePrivateKey(Modulus, ModulusIndex, ModulusSize, PublicExponent, PublicExponentIndex, PublicExponentSize,
+				PrivateExponent, PrivateExponentIndex, PrivateExponentSize, P, PIndex, PSize, Q, QIndex, QSize, ref OutBuffer, OutIndex, ref OutSize);
+		}
+
+		/// <summary>An RSA, RSA-PSS or RSA-OAEP key identifier carries nothing the key needs (the certificate's key parsing passes it);
+		/// any other identifier is refused, as by the sibling key materials.</summary>
+		public override void LoadParameters(SBAlgorithmIdentifier.TElAlgorithmIdentifier AlgorithmIdentifier)
+		{
+			if (!(AlgorithmIdentifier is SBAlgorithmIdentifier.TElRSAAlgorithmIdentifier || AlgorithmIdentifier is SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier
+				|| AlgorithmIdentifier is SBAlgorithmIdentifier.TElRSAOAEPAlgorithmIdentifier))
+				throw new EElPublicKeyCryptoError("Invalid key parameters");
+		}
+
+		/// <summary>As the sibling key materials: the source's key is cloned by its own provider (SBX509's certificate Clone).</summary>
+		public override void Assign(TElKeyMaterial Source)
+		{
+			if ((Source as TElRSAKeyMaterial) == null)
+				throw new EElPublicKeyCryptoError("Invalid key material type");
+			FProvider.ReleaseKey(ref FCryptoKey);
+			FCryptoKey = (Source as TElRSAKeyMaterial).FCryptoKey.CryptoProvider.CloneKey((Source as TElRSAKeyMaterial).FCryptoKey);
+			FProvider = (Source as TElRSAKeyMaterial).FProvider;
+			FProviderManager = (Source as TElRSAKeyMaterial).FProviderManager;
+			FPassphrase = (Source as TElRSAKeyMaterial).FPassphrase;
+			FPEMEncode = (Source as TElRSAKeyMaterial).FPEMEncode;
+		}
+
+		public override TElKeyMaterial Clone()
+		{
+			TElKeyMaterial Result = new TElRSAKeyMaterial(FProvider);
+			Result.Assign(this);
+			return Result;
 		}
 
 		/// <summary>The PEM body when the input is PEM, else the input itself.</summary>

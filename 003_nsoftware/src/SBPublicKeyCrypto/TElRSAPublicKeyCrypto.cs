@@ -14,11 +14,19 @@ namespace SBPublicKeyCrypto
 
 		protected internal byte[] FOID;
 
-		/// <summary>The DigestInfo is always expected in front of the hash (PKCS#1 v1.5).</summary>
+		protected internal bool FUseAlgorithmPrefix = true;
+
+		/// <summary>Whether the DigestInfo is expected in front of the hash (PKCS#1 v1.5; SBX509's signature check sets it).</summary>
+		public bool UseAlgorithmPrefix
+		{
+			get { return FUseAlgorithmPrefix; }
+			set { FUseAlgorithmPrefix = value; }
+		}
+
 		protected internal override void AdjustContextProps(SBCryptoProv.TElCPParameters Params)
 		{
 			base.AdjustContextProps(Params);
-			Params.Add(SBCryptoProv.__Global.SB_CTXPROP_USE_ALGORITHM_PREFIX, SBCryptoProvUtils.__Global.GetBufferFromBool(true), 0);
+			Params.Add(SBCryptoProv.__Global.SB_CTXPROP_USE_ALGORITHM_PREFIX, SBCryptoProvUtils.__Global.GetBufferFromBool(FUseAlgorithmPrefix), 0);
 		}
 
 		protected internal override void VerifyInit(bool Detached, byte[] Signature, int Index, int SigSize)

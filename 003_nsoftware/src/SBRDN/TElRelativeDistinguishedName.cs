@@ -130,8 +130,8 @@ namespace SBRDN
 			return LoadFromTag(Tag, false);
 		}
 
-		/// <summary>Writes the Name into Tag as SEQUENCE OF SET (attributes of one group share a SET).</summary>
-		public void SaveToTag(TElASN1ConstrainedTag Tag)
+		/// <summary>Writes the Name into Tag as SEQUENCE OF SET (attributes of one group share a SET); true when written.</summary>
+		public bool SaveToTag(TElASN1ConstrainedTag Tag)
 		{
 			Tag.Clear();
 			Tag.TagId = 0x30;
@@ -152,6 +152,7 @@ namespace SBRDN
 				val.WriteHeader = FTags[i] != 0;
 				val.Content = FValues[i];
 			}
+			return true;
 		}
 
 		/// <summary>Loads the Name encoded in Buffer[Start..Start+Size). The last argument does not change the load.</summary>

@@ -1,5 +1,5 @@
 // Written from its callers (the built-in provider's RSA key and RSA public-key crypto, first commit): the SBRSA math unit is
-// absent from the first commit. Only the members they call, over System.Numerics.BigInteger: key encoding (RSAPublicKey,
+// absent from the first commit. Only the members they call (and SBX509's private-key assembly), over System.Numerics.BigInteger: key encoding (RSAPublicKey,
 // SubjectPublicKeyInfo, RSAPrivateKey, PKCS #1 / RFC 8017), key generation, the PKCS #1 v1.5, OAEP and PSS schemes.
 // The private key travels as its RSAPrivateKey DER (the key's blob). Outputs follow the callers' two-pass convention: when the
 // size given is smaller than the result, the size is set to what is needed and the call returns false without writing.
@@ -320,6 +320,19 @@ namespace SBRSA
 		{
 			return Der(0x30, DerInteger(0), DerInteger(N), DerInteger(E), DerInteger(D), DerInteger(P), DerInteger(Q),
 				DerInteger(D % (P - 1)), DerInteger(D % (Q - 1)), DerInteger(ModInverse(Q, P)));
+		}
+
+		/// <summary>The RSAPrivateKey of modulus, exponents and primes (SBX509's PVK/PKCS#15 key assembly). With DSize 0 the private
+		/// exponent is computed from E, P and Q.</summary>
+		public static bool EncodePrivateKey(byte[] M, int MIndex, int MSize, byte[] E, int EIndex, int ESize, byte[] D, int DIndex, int DSize,
+			byte[] P, int PIndex, int PSize, byte[] Q, int QIndex, int QSize, ref byte[] Out, int OutIndex, ref int OutSize)
+		{
+			BigInteger Ex = OS2IP(E, EIndex, ESize), Px = OS2IP(P, PIndex, PSize), Qx = OS2IP(Q, QIndex, QSize);
+			if (Px <= 1 || Qx <= 1)
+				return false;
+			BigInteger Dx = DSize > 0 ? OS2IP(D, DIndex, DSize)
+				: ModInverse(Ex, (Px - 1) * (Qx - 1) / BigInteger.GreatestCommonDivisor(Px - 1, Qx - 1));
+			return Put(EncodePrivate(OS2IP(M, MIndex, MSize), Ex, Dx, Px, Qx), ref Out, OutIndex, ref OutSize);
 		}
 
 		static bool IsProbablePrime(BigInteger N)

@@ -84,6 +84,12 @@ namespace SBSHA
 			return new TMessageDigest160 { Bytes = R };
 		}
 
+		/// <summary>One-shot SHA-1 of the whole Buffer.</summary>
+		public static TMessageDigest160 HashSHA1(byte[] Buffer)
+		{
+			return HashSHA1(Buffer, (uint)(Buffer == null ? 0 : Buffer.Length));
+		}
+
 		/// <summary>One-shot SHA-1 of the first Count bytes of Buffer.</summary>
 		public static TMessageDigest160 HashSHA1(byte[] Buffer, uint Count)
 		{

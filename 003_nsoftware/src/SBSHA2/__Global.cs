@@ -272,6 +272,11 @@ namespace SBSHA2
 			return FinalizeSHA224(ref C);
 		}
 
+		public static TMessageDigest256 HashSHA256(byte[] Buffer)
+		{
+			return HashSHA256(Buffer, 0, (uint)(Buffer == null ? 0 : Buffer.Length));
+		}
+
 		public static TMessageDigest256 HashSHA256(byte[] Buffer, int StartIndex, uint Count)
 		{
 			TSHA256Context C = default(TSHA256Context);

@@ -1,4 +1,4 @@
-// Written from its callers (ASN1DataSource): the SBStreams unit's __Global is absent from the first commit (only the members called).
+// Written from its callers (ASN1DataSource, SBPKCS10): the SBStreams unit's __Global is absent from the first commit (only the members called).
 namespace SBStreams
 {
 	public partial class __Global
@@ -36,6 +36,20 @@ namespace SBStreams
 		public static int StreamRead(System.IO.Stream Stream, byte[] Buffer, int StartIndex, int Count)
 		{
 			return StreamReadAvailable(Stream, Buffer, StartIndex, Count);
+		}
+
+		/// <summary>Copies Count bytes from Source's position to Dest (SBPKCS10's stream load).</summary>
+		public static void CopyStream(System.IO.Stream Source, System.IO.Stream Dest, long Count)
+		{
+			byte[] Buf = new byte[65536];
+			while (Count > 0)
+			{
+				int r = Source.Read(Buf, 0, (int)System.Math.Min(Buf.Length, Count));
+				if (r <= 0)
+					break;
+				Dest.Write(Buf, 0, r);
+				Count -= r;
+			}
 		}
 
 		public static long StreamBytesRemaining(System.IO.Stream Stream)

@@ -1,5 +1,5 @@
 // Written from its callers (TElSymmetricCrypto.EncryptBuffer/DecryptBuffer, SBPKCS5.TElPKCS5PBE): the symmetric crypto factory
-// and the RC4 crypto class are absent from the first commit (only the members called). The factory gives a crypto for an
+// and the RC4 and 3DES (SBX509) crypto classes are absent from the first commit (only the members called). The factory gives a crypto for an
 // algorithm the provider supports, the RC4 class for RC4, and null otherwise (its callers test for null).
 namespace SBSymmetricCrypto
 {
@@ -30,5 +30,15 @@ namespace SBSymmetricCrypto
 		}
 
 		public int SkipKeystreamBytes { get; set; }
+	}
+
+	/// <summary>3DES (EDE) through the provider: the OID form SBX509's PVK/PKCS#12 key decryption uses. The built-in provider has
+	/// no 3DES, so construction raises the base's "Unsupported algorithm".</summary>
+	public class TEl3DESSymmetricCrypto : TElSymmetricCrypto
+	{
+		public TEl3DESSymmetricCrypto(byte[] AlgOID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null)
+			: base(AlgOID, Mode, CryptoProvider)
+		{
+		}
 	}
 }

@@ -92,6 +92,18 @@ namespace SBUtils
 			return new string(c);
 		}
 
+		/// <summary>Src[Index..Index+Count) as a string, one character per byte.</summary>
+		public static string StringOfBytes(byte[] Src, int Index, int Count)
+		{
+			return StringOfBytes(SBBufferUtils.__Global.CloneArray(Src, Index, Count));
+		}
+
+		/// <summary>The class name of Obj (SBCRL picks the cached load for its own classes by name).</summary>
+		public static string GetObjectClassName(object Obj)
+		{
+			return Obj.GetType().Name;
+		}
+
 		public static long Min(long A, long B)
 		{
 			return A < B ? A : B;
@@ -165,6 +177,18 @@ namespace SBUtils
 		public static void CheckLicenseKey()
 		{
 			throw new SBBaseClasses.EElLicenseError("No valid licence key is set");
+		}
+
+		/// <summary>Whether a licence key is set (SBPKCS10's package check): written to refuse, so no key is ever set.</summary>
+		public static bool SwSLicenseKeySet()
+		{
+			return false;
+		}
+
+		/// <summary>Whether the set key includes package Package: written to refuse, so none is included.</summary>
+		public static bool SwSPackageIncluded(int Package)
+		{
+			return false;
 		}
 
 		public static int ConstLength(byte[] A)

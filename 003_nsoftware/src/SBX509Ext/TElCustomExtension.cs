@@ -1,5 +1,6 @@
 // Written from its callers (the extension classes of this unit): the base TElCustomExtension is absent from the first commit.
-// Only the members the subclasses use or override: the extension's OID, criticality and raw value (stored before a subclass decodes it).
+// Only the members the subclasses use or override: the extension's OID, criticality and raw value (stored before a subclass decodes it);
+// the CRL extension lists' SaveToTag/SaveDefaultASN1Tags.
 namespace SBX509Ext
 {
 	public class EElCertificateExtensionError : SBBaseClasses.ESecureBlackboxError
@@ -60,6 +61,33 @@ namespace SBX509Ext
 		{
 			get { return FCritical; }
 			set { FCritical = value; }
+		}
+
+		/// <summary>When set, SaveToTag also writes a FALSE criticality (the DER default, otherwise left out).</summary>
+		public bool SaveDefaultASN1Tags
+		{
+			get { return FSaveDefaultASN1Tags; }
+			set { FSaveDefaultASN1Tags = value; }
+		}
+
+		protected internal bool FSaveDefaultASN1Tags;
+
+		/// <summary>Writes Extension ::= SEQUENCE { extnID, critical BOOLEAN DEFAULT FALSE, extnValue OCTET STRING } into Tag.</summary>
+		public void SaveToTag(SBASN1Tree.TElASN1ConstrainedTag Tag)
+		{
+			Tag.TagId = 0x30;
+			SBASN1Tree.TElASN1SimpleTag Field = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			Field.TagId = 6;
+			Field.Content = OID;
+			if (FCritical || FSaveDefaultASN1Tags)
+			{
+				Field = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+				Field.TagId = 1;
+				Field.Content = new byte[] { (byte)(FCritical ? 0xFF : 0) };
+			}
+			Field = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			Field.TagId = 4;
+			Field.Content = Value;
 		}
 	}
 }

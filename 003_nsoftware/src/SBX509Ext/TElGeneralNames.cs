@@ -41,6 +41,16 @@ namespace SBX509Ext
 			}
 		}
 
+		/// <summary>True when a name of this list equals a name of Other (SBCRL's distribution point matching).</summary>
+		public bool HasCommon(TElGeneralNames Other)
+		{
+			foreach (TElGeneralName a in FNames)
+				foreach (TElGeneralName b in Other.FNames)
+					if (a.Equals(b))
+						return true;
+			return false;
+		}
+
 		/// <summary>Index of the first name of NameType from StartIndex on, or -1.</summary>
 		public int FindNameByType(TSBGeneralName NameType, int StartIndex)
 		{

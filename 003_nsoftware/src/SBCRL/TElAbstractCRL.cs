@@ -1,0 +1,81 @@
+// Written from its callers (TElCertificateRevocationList, TElRevocationItem, the CRL cache object and factory): the base class
+// TElAbstractCRL is absent from the first commit. Only the members they use: the loaded CRL's state (binary, TBS range, version,
+// signature algorithm and value, issuer, dates, extensions), the shared-cache links, the load options, the PEM load, and the
+// operations the subclass overrides.
+namespace SBCRL
+{
+	public abstract class TElAbstractCRL : SBBaseClasses.TSBDisposableBase
+	{
+		protected internal byte[] FCRLBinary;
+		protected internal int FTBSOffset;
+		protected internal int FTBSLen;
+		protected internal int FVersion;
+		protected internal SBAlgorithmIdentifier.TElAlgorithmIdentifier FSignatureAlgorithm;
+		protected internal byte[] FSignature;
+		protected internal SBRDN.TElRelativeDistinguishedName FIssuer = new SBRDN.TElRelativeDistinguishedName();
+		protected internal System.DateTime FThisUpdate;
+		protected internal System.DateTime FNextUpdate;
+		protected internal TElCRLExtensions FExtensions = new TElCRLExtensions();
+		/// <summary>The shared, read-only copy this CRL reads through (set by the CRL object factory), or null.</summary>
+		protected internal TElAbstractCRL FCachedObject;
+		/// <summary>True on a shared copy held by the factory: it refuses changes.</summary>
+		protected internal bool FIntCacheObject;
+		protected internal bool FUseDelayedLoad;
+		protected internal bool FUseLegacyLoadMode;
+		protected internal int FSource;
+		protected internal string FLocation = "";
+
+		protected internal abstract bool AddItemToList(TElRevocationItem Item);
+		public abstract void Assign(TElAbstractCRL Source);
+		public abstract TElAbstractCRL Clone();
+		public abstract bool IsPresent(SBX509.TElX509Certificate Certificate);
+		public abstract TElRevocationItem GetCertItem(SBX509.TElX509Certificate Certificate);
+		public abstract int LoadFromBufferUncached(byte[] Buffer, int StartIndex, int Size);
+		public abstract int LoadFromBuffer(byte[] Buffer, int StartIndex, int Size);
+		public abstract int LoadFromStream(System.IO.Stream Stream, int Count = 0);
+
+		/// <summary>Loads the CRL from a PEM block; the result is SBPEM.Decode's (7426 for an incomplete block) or the load's.</summary>
+		public int LoadFromBufferPEM(byte[] Buffer, string Passphrase)
+		{
+			byte[] Decoded = null;
+			int Size = Buffer == null ? 0 : Buffer.Length;
+			string Header = "";
+			SBUtils.__Global.SetLength(ref Decoded, Size);
+			int Result = SBPEM.__Global.Decode(Buffer, ref Decoded, Passphrase, ref Size, ref Header);
+			if (Result != 0)
+				return Result;
+			return LoadFromBuffer(Decoded, 0, Size);
+		}
+
+		public TElCRLExtensions Extensions
+		{
+			get { return FCachedObject != null ? FCachedObject.Extensions : FExtensions; }
+		}
+
+		public SBRDN.TElRelativeDistinguishedName Issuer
+		{
+			get { return FCachedObject != null ? FCachedObject.Issuer : FIssuer; }
+		}
+
+		public byte[] CRLBinary
+		{
+			get { return SBBufferUtils.__Global.CloneArray(FCachedObject != null ? FCachedObject.FCRLBinary : FCRLBinary); }
+		}
+
+		public int CRLSize
+		{
+			get { byte[] b = FCachedObject != null ? FCachedObject.FCRLBinary : FCRLBinary; return b == null ? 0 : b.Length; }
+		}
+
+		public override void Destroy()
+		{
+			object Obj = FExtensions;
+			SBUtils.__Global.FreeAndNil(ref Obj);
+			FExtensions = null;
+			Obj = FIssuer;
+			SBUtils.__Global.FreeAndNil(ref Obj);
+			FIssuer = null;
+			base.Destroy();
+		}
+	}
+}

@@ -1,0 +1,41 @@
+// Minimal declarations written for SBX509 (issue 21): the first-commit TElPKCS12Message.cs stays out of the build (it rests on the
+// absent certificate/CRL storages and algorithm units); EElPKCS12Error is absent. Only the members SBX509's PFX load/save and
+// format probe call: loading and saving raise EElPKCS12Error "unsupported", so those paths fail as the unit's own error.
+namespace SBPKCS12
+{
+	public class EElPKCS12Error : SBBaseClasses.ESecureBlackboxError
+	{
+		public EElPKCS12Error(string AMessage) : base(AMessage) { }
+		public EElPKCS12Error(int AErrorCode, string AMessage) : base(AErrorCode, AMessage) { }
+		public EElPKCS12Error(int AErrorCode, string AMessageFormat, int Param1) : base(AErrorCode, AMessageFormat, Param1) { }
+	}
+
+	public class TElPKCS12Message : SBBaseClasses.TSBDisposableBase
+	{
+		readonly SBCustomCertStorage.TElMemoryCertStorage FCertificates = new SBCustomCertStorage.TElMemoryCertStorage();
+
+		public string Password { get; set; }
+		public SBCryptoProv.TElCustomCryptoProviderManager CryptoProviderManager { get; set; }
+		public bool CheckFormatOnly { get; set; }
+		public int Iterations { get; set; }
+		public int KeyEncryptionAlgorithm { get; set; }
+		public int CertEncryptionAlgorithm { get; set; }
+		public int PBES2EncryptionAlgorithm { get; set; }
+		public int PBES2HashAlgorithm { get; set; }
+
+		public SBCustomCertStorage.TElMemoryCertStorage Certificates
+		{
+			get { return FCertificates; }
+		}
+
+		public int LoadFromBuffer(byte[] Buffer)
+		{
+			throw new EElPKCS12Error("PKCS#12 messages are not supported");
+		}
+
+		public int SaveToBuffer(ref byte[] Buffer, ref int Size)
+		{
+			throw new EElPKCS12Error("PKCS#12 messages are not supported");
+		}
+	}
+}
