@@ -1,4 +1,4 @@
-// Written from its callers (SBX509: PVK header, key comparison, PEM assembly, certificate equality): SBBufferUtils members
+// Written from its callers (SBX509: PVK header, key comparison, PEM assembly, certificate equality; SBMSKeyBlob's CNG blob): SBBufferUtils members
 // absent from the first commit.
 using System;
 
@@ -36,6 +36,32 @@ namespace SBBufferUtils
 				if (a != null)
 					r.AddRange(a);
 			return r.ToArray();
+		}
+
+		/// <summary>Three arrays one after the other (SBMSKeyBlob).</summary>
+		public static byte[] SBConcatArrays(byte[] A, byte[] B, byte[] C)
+		{
+			return SBConcatArrays(SBConcatArrays(A, B), C);
+		}
+
+		/// <summary>Value as 4 little-endian bytes.</summary>
+		public static byte[] GetByteArrayFromDWordLE(uint Value)
+		{
+			return new byte[] { (byte)Value, (byte)(Value >> 8), (byte)(Value >> 16), (byte)(Value >> 24) };
+		}
+
+		/// <summary>A copy of A grown to Size with PadByte: added after the data when PadRight, else in front (big-endian numbers).</summary>
+		public static byte[] PadByteArray(byte[] A, int Size, byte PadByte, bool PadRight)
+		{
+			int n = A == null ? 0 : A.Length;
+			if (n >= Size)
+				return CloneArray(A);
+			byte[] r = new byte[Size];
+			for (int i = 0; i < Size; i++)
+				r[i] = PadByte;
+			if (n > 0)
+				Array.Copy(A, 0, r, PadRight ? 0 : Size - n, n);
+			return r;
 		}
 
 		public static void ZeroBytes(byte[] Buffer, int Index, int Count)

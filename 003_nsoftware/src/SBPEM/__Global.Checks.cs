@@ -49,11 +49,14 @@ namespace SBPEM
 			return n > 0;
 		}
 
+		static readonly byte[] BeginLine = System.Text.Encoding.ASCII.GetBytes("-----BEGIN ");
+		static readonly byte[] EndLine = System.Text.Encoding.ASCII.GetBytes("-----END ");
+
 		/// <summary>True when Buffer holds a "-----BEGIN " line followed by a "-----END " line.</summary>
 		public static bool IsPEMSequence(byte[] Buffer)
 		{
-			int b = SBStrUtils.__Global.SBPos(SBX509Ext.__Global.PEM_BEGIN_LINE, Buffer, 0);
-			return b >= 0 && SBStrUtils.__Global.SBPos(SBX509Ext.__Global.PEM_END_LINE, Buffer, b) >= 0;
+			int b = SBStrUtils.__Global.SBPos(BeginLine, Buffer, 0);
+			return b >= 0 && SBStrUtils.__Global.SBPos(EndLine, Buffer, b) >= 0;
 		}
 
 		/// <summary>Raises EElPEMError for a nonzero Decode result.</summary>

@@ -98,6 +98,12 @@ namespace SBUtils
 			return StringOfBytes(SBBufferUtils.__Global.CloneArray(Src, Index, Count));
 		}
 
+		/// <summary>The length of a byte array (0 for null; SBMSKeyBlob).</summary>
+		public static int BytesOfObject(byte[] Obj)
+		{
+			return Obj == null ? 0 : Obj.Length;
+		}
+
 		/// <summary>The class name of Obj (SBCRL picks the cached load for its own classes by name).</summary>
 		public static string GetObjectClassName(object Obj)
 		{
