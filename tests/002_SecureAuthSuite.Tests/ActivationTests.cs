@@ -52,10 +52,16 @@ namespace SecureAuthSuite.Tests
             using var irp = new IrpServerStandIn { NodeStatusOnRegister = NodeStatus.APPROVED };
             dns.AddSrv("_irp._tcp.corp.test", "127.0.0.1", irp.Port);
             var activate = OpenActivation(new SecureAuthViewModel());
+            // The app logs the failure of the request; the licence error is 003's TElCertificateRequest.Generate refusing.
+            Exception refused = null;
+            var config = new NLog.Config.LoggingConfiguration();
+            config.AddRuleForAllLevels(new NLog.Targets.MethodCallTarget("refusal", (e, _) => refused ??= e.Exception as SBBaseClasses.EElLicenseError));
+            NLog.LogManager.Configuration = config;
 
             activate.StartRegisterCommand.Execute(null);
 
             Assert.True(AppHost.WaitFor(() => activate.ProcessState == ProcessState.ACTIVATE_ERROR), "no activation error");
+            Assert.NotNull(refused);
             Assert.Equal(AppResources.ErrActivationFailed, activate.ProcessError);
             using var db = new SASDbContext();
             Assert.Equal(DeviceStatus.APPROVED, db.Devices.Single(d => d.Product == Product.STRONG_DEVICE_AUTHENTICATION).Status);

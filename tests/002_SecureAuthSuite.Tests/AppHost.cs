@@ -1,5 +1,4 @@
 using System.Reflection;
-using System.Security.Cryptography.X509Certificates;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Dispatching;
@@ -14,8 +13,9 @@ namespace SecureAuthSuite.Tests
     public class AppCollection { }
 
     /// <summary>
-    /// The app's service locator with the platform services of a device, as MauiProgram wires them (the Android ones are
-    /// not built): small platform stand-ins below. The app's database goes to a temporary folder.
+    /// The app's service locator with the platform services of a device, as MauiProgram wires them: the app's own
+    /// certificate validation, and small stand-ins below for the Android ones that are not built. The app's database goes
+    /// to a temporary folder.
     /// </summary>
     internal static class AppHost
     {
@@ -35,7 +35,7 @@ namespace SecureAuthSuite.Tests
                 .AddSingleton<IDNSService, DeviceDns>()
                 .AddSingleton<IDeviceInformation, TestDevice>()
                 .AddSingleton<INotificationService>(Notifications)
-                .AddSingleton<ICertValidation, ChainValidation>();
+                .AddSingleton<ICertValidation, Secure.Auth.Suite.Mobile.Platforms.Services.CertValidation>();
             ServiceHelper.Initialize(services.BuildServiceProvider());
         }
 
@@ -87,13 +87,6 @@ namespace SecureAuthSuite.Tests
         public void RemoveNotificationForDevice(int deviceId) { }
         public void RemoveNotificationForCertificate(int certificateId) { }
         public void ReadPendingNotifications() { }
-    }
-
-    /// <summary>The platform's certificate check (Android, OCSP/CRL through SecureBlackbox: not built): a certificate within its validity passes.</summary>
-    internal sealed class ChainValidation : ICertValidation
-    {
-        public bool IsCertValid(X509Certificate2 cert) => cert != null && DateTime.UtcNow < cert.NotAfter.ToUniversalTime();
-        public bool IsCertRevoked(SBX509.TElX509Certificate telCert, string certPass) => false;
     }
 
     /// <summary>A main-thread dispatcher that runs the work at once (no UI thread here).</summary>

@@ -13,10 +13,10 @@ namespace IRP.Clients
 	/// </summary>
 	public class MemoryCertStorage
 	{
-		private const int PublicKeyAlgorithmRSA = 0;
-		private const int PublicKeyAlgorithmECDSA = 21;
-		private const int SignatureAlgorithmSHA256RSA = 28;
-		private const int SignatureAlgorithmSHA256ECDSA = 71;
+		private const int PublicKeyAlgorithmRSA = SBConstants.ConstantGroups.SB_CERT_ALGORITHM_ID_RSAENCRYPTION;
+		private const int PublicKeyAlgorithmECDSA = SBConstants.ConstantGroups.SB_CERT_ALGORITHM_EC;
+		private const int SignatureAlgorithmSHA256RSA = SBConstants.ConstantGroups.SB_CERT_ALGORITHM_SHA256_RSA_ENCRYPTION;
+		private const int SignatureAlgorithmSHA256ECDSA = SBConstants.ConstantGroups.SB_CERT_ALGORITHM_SHA256_ECDSA;
 
 		private readonly List<TElCertificateRequest> _requests = new List<TElCertificateRequest>();
 
@@ -37,12 +37,18 @@ namespace IRP.Clients
 		public static X509Certificate2 ReassociateCertificate(this TElCertificateRequest request, TElX509Certificate certificate, string password)
 		{
 			X509Certificate2 cert = X509CertificateLoader.LoadCertificate(certificate.CertificateBinary);
-			return request.PrivateKey switch
+			// The request's key is its DER secret: PKCS#1 RSAPrivateKey or SEC 1 ECPrivateKey by the key type.
+			if (!request.GetPrivateKey(out byte[] key))
+				return cert;
+			if (cert.GetKeyAlgorithm() == "1.2.840.113549.1.1.1")
 			{
-				System.Security.Cryptography.RSA rsa => cert.CopyWithPrivateKey(rsa),
-				System.Security.Cryptography.ECDsa ec => cert.CopyWithPrivateKey(ec),
-				_ => cert
-			};
+				var rsa = System.Security.Cryptography.RSA.Create();
+				rsa.ImportRSAPrivateKey(key, out _);
+				return cert.CopyWithPrivateKey(rsa);
+			}
+			var ec = System.Security.Cryptography.ECDsa.Create();
+			ec.ImportECPrivateKey(key, out _);
+			return cert.CopyWithPrivateKey(ec);
 		}
 	}
 }

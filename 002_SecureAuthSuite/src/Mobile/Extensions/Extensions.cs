@@ -104,6 +104,14 @@ namespace Secure.Auth.Suite.Mobile.Extensions
                 ? X509CertificateLoader.LoadPkcs12(content, "", X509KeyStorageFlags.Exportable)
                 : X509CertificateLoader.LoadCertificate(content);
 
+        /// <summary>The certificate as a SecureBlackbox certificate (loaded from its DER), as the platform's validation takes it.</summary>
+        public static SBX509.TElX509Certificate X509ToTelX509(this X509Certificate2 cert)
+        {
+            var telCert = new SBX509.TElX509Certificate();
+            telCert.LoadFromBuffer(cert.RawData);
+            return telCert;
+        }
+
         /// <summary>Hex SHA-256 of the issuer's distinguished name (DER).</summary>
         public static string ComputeIssuerDNHash(this X509Certificate2 cert) =>
             Convert.ToHexString(SHA256.HashData(cert.IssuerName.RawData));

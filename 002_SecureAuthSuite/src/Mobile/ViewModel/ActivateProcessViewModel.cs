@@ -785,7 +785,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
 
                 byte[] csrContent = new byte[0];
                 // A null request and a failed PEM export are both treated as an invalid CSR.
-                bool success = request?.SaveToBufferPEM(ref csrContent) ?? false;
+                bool success = request?.SaveToBufferPEM(out csrContent) ?? false;
 
                 if (!success)
                 {

@@ -95,7 +95,7 @@ namespace Secure.Auth.Suite.Mobile.Platforms.Services
 
             for (int i = 0; i < cert.Extensions.AuthorityInformationAccess.Count; i++)
             {
-                TElAccessDescription ad = cert.Extensions.AuthorityInformationAccess.get_AccessDescriptions(i);
+                TElAccessDescription ad = cert.Extensions.AuthorityInformationAccess[i];
                 if (ad.AccessMethod.SequenceEqual(ocspUri))
                 {
                     string ocspUrl = ad.AccessLocation.UniformResourceIdentifier;
@@ -143,7 +143,7 @@ namespace Secure.Auth.Suite.Mobile.Platforms.Services
             byte[] caIssuer = { 0x2B, 0x06, 0x01, 0x05, 0x05, 0x07, 0x30, 0x02 };
             for (int i = 0; i < cert.Extensions.AuthorityInformationAccess.Count; i++)
             {
-                TElAccessDescription ad = cert.Extensions.AuthorityInformationAccess.get_AccessDescriptions(i);
+                TElAccessDescription ad = cert.Extensions.AuthorityInformationAccess[i];
                 if (ad.AccessMethod.SequenceEqual(caIssuer))
                 {
                     string caUrl = ad.AccessLocation.UniformResourceIdentifier;
@@ -203,16 +203,16 @@ namespace Secure.Auth.Suite.Mobile.Platforms.Services
         {
             for (int i = 0; i < cert.Extensions.CRLDistributionPoints.Count; i++)
             {
-                TElGeneralNames name = cert.Extensions.CRLDistributionPoints.get_DistributionPoints(i).Name;
+                TElGeneralNames name = cert.Extensions.CRLDistributionPoints[i].Name;
                 if (name.Count >= 1)
                 {
-                    string crlFilename = name.get_Names(0).UniformResourceIdentifier; //only use the first CRL URI for now
+                    string crlFilename = name[0].UniformResourceIdentifier; //only use the first CRL URI for now
                     try
                     {
                         byte[] crl = DownloadData(crlFilename);
 
                         var telCrl = new TElCertificateRevocationList();
-                        if (telCrl.LoadFromBuffer(crl) != 0 && telCrl.LoadFromBufferPEM(crl, "") != 0)
+                        if (telCrl.LoadFromBuffer(crl, 0, crl.Length) != 0 && telCrl.LoadFromBufferPEM(crl, "") != 0)
                         {
                             continue; //invalid
                         }
