@@ -141,7 +141,7 @@ namespace CertificateTools
             // The parser and OPML reader must exist before Initialize, because Initialize calls
             // into the parser.
             xmlParser					= new XmlParser(this, pCP);
-            TextEncoder._hq("UTF-8"); // default encoding
+            TextEncoder._n1e("UTF-8"); // default encoding
             opmlReader = new OpmlReader(this, pCP);
             Initialize();
         }
@@ -644,17 +644,17 @@ namespace CertificateTools
             ByteStream lFile = null;
             try
             {
-                // The whole file is read into memory in buffers of _h2g bytes before parsing. A
+                // The whole file is read into memory in buffers of BufferSize bytes before parsing. A
                 // read failure becomes a NativeException, and errors on close are ignored.
                 lFile = ByteStream.FromStream(new RewindableStream(ByteStream.ToStream(new FileReadStream(pLocalFile))));
-                byte[] buffer = new byte[_h2g];
+                byte[] buffer = new byte[BufferSize];
                 int done = 0;
                 while ((done = lFile.ReadRange(buffer, 0, buffer.Length)) > 0)
                     content._fBg(buffer, 0, done);
             }
             catch (IOException)
             {
-                throw new NativeException(_GRD, "Can't read file \"" + pLocalFile + "\".");
+                throw new NativeException(ErrorFileAccess, "Can't read file \"" + pLocalFile + "\".");
             }
             finally
             {
@@ -689,7 +689,7 @@ namespace CertificateTools
             }
             catch (IOException)
             {
-                throw new NativeException(_K9f, "Can't write to file \"" + pLocalFile + "\".");
+                throw new NativeException(ErrorFileAccess, "Can't write to file \"" + pLocalFile + "\".");
             }
             finally
             {
@@ -835,8 +835,8 @@ namespace CertificateTools
                 string enc = StringUtil._kUA(isStr,
 					  pencoding, isStr.IndexOf("\"", pencoding, StringComparison.Ordinal));
 
-                TextEncoder._hq(enc);
-                isStr = TextEncoder._EgB(data);
+                System.Text.Encoding feedEncoding = TextEncoder._n1e(enc);
+                isStr = feedEncoding.GetString(data);
             }
 
             // The raw bytes are copied before Initialize because Initialize sets data back to an
@@ -1400,7 +1400,7 @@ namespace CertificateTools
         /// Children that implement ICloneable are cloned. All others are shared by reference
         /// between the original and the copy.
         /// </summary>
-        public override object Clone2()
+        public override object Clone()
         {
             RssChannel cln = new RssChannel();
             for (int n = 0; n < _ZFH(); n++)

@@ -119,7 +119,7 @@ internal class OpmlReader : ExpectSession
 			} else {
 				// Unrecognised attribute names are joined with commas, for example "foo,bar", and
 				// reported as one string.
-				if(badAtt.Length > 0) { badAtt.AppendString(","); }
+				if(badAtt.Size() > 0) { badAtt.AppendString(","); }
 				badAtt.AppendString(att.GetName());
 			}
 		}

@@ -10,6 +10,12 @@ using System.Threading.Tasks;
 using nsoftware.async.IPWorks;
 
 using TlsHandshake;
+using OAuthClient = TlsHandshake.AsyncOAuthEngine;
+using OAuthExtraValues = nsoftware.IPWorks.OAuthExtraValues;
+using OAuthParamList = nsoftware.IPWorks.OAuthParamList;
+using Proxy = nsoftware.IPWorks.Proxy;
+using HTTPCookieList = nsoftware.IPWorks.HTTPCookieList;
+using ProxySettings = CertificateTools.ProxyConfiguration;
 using Common;
 
 #endregion

@@ -4,6 +4,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using Common;
 using TlsHandshake;
+using ContentReader = TlsHandshake.AsyncRestEngine;
+using HTTPCookieList = nsoftware.IPWorks.HTTPCookieList;
+using Proxy = nsoftware.IPWorks.Proxy;
+using ProxySettings = CertificateTools.ProxyConfiguration;
+using XMLNamespaceList = nsoftware.IPWorks.XMLNamespaceList;
+using XMLAttributeList = nsoftware.IPWorks.XMLAttributeList;
+using XMLElementList = nsoftware.IPWorks.XMLElementList;
 
 
 namespace nsoftware.@async.IPWorks{
@@ -91,7 +98,7 @@ namespace nsoftware.@async.IPWorks{
             // once. An explicit runtime key is checked now, through RTKCheck. A web context at run
             // time is validated under a temporary runtime context. Otherwise the standard
             // LicenseManager check runs.
-            if (LicenseChecker.HasDevelopmentLicense()) {
+            if (LicenseChecker.IsLicensed()) {
                 rtk_pass = true;
             } else if (rtk != null) {
                 this.rtk = rtk;

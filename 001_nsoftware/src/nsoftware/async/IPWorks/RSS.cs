@@ -1,6 +1,14 @@
 using System;
 using Common;
 using TlsHandshake;
+using RssFeed = TlsHandshake.AsyncRssEngine;
+using RssChannel = CertificateTools.RssChannel;
+using RSSChannel = nsoftware.IPWorks.RSSChannel;
+using RSSItemList = nsoftware.IPWorks.RSSItemList;
+using XMLNamespaceList = nsoftware.IPWorks.XMLNamespaceList;
+using HTTPCookieList = nsoftware.IPWorks.HTTPCookieList;
+using Proxy = nsoftware.IPWorks.Proxy;
+using ProxySettings = CertificateTools.ProxyConfiguration;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Threading;
@@ -110,7 +118,7 @@ public class RSS : Component, IOpmlEvents, ISslEvents
     }
     // With license checks disabled, rtk_pass is set so RTKCheck never calls the helper. No
     // LicenseManager validation runs, and lob stays null.
-    if (LicenseChecker.IsLicenseCheckDisabled()) {
+    if (LicenseChecker.IsLicensed()) {
       rtk_pass = true;
       return;
     }

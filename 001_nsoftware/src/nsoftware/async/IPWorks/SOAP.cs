@@ -7,6 +7,14 @@ namespace nsoftware.@async.IPWorks {
   using System.Threading.Tasks;
   using TlsHandshake;
   using Common;
+  using SoapClient = TlsHandshake.AsyncSoapEngine;
+  using SOAPParamList = nsoftware.IPWorks.SOAPParamList;
+  using Proxy = nsoftware.IPWorks.Proxy;
+  using ProxySettings = CertificateTools.ProxyConfiguration;
+  using XMLAttributeList = nsoftware.IPWorks.XMLAttributeList;
+  using XMLElementList = nsoftware.IPWorks.XMLElementList;
+  using HTTPCookieList = nsoftware.IPWorks.HTTPCookieList;
+  using XMLNamespaceList = nsoftware.IPWorks.XMLNamespaceList;
 
   [DefaultEvent("OnTransfer")]
   [LicenseProvider(typeof(SOAPExtraValues))]
@@ -710,7 +718,7 @@ namespace nsoftware.@async.IPWorks {
         if (rtk != null && rtk.Length > 0) return rtk;
         try {
           int _ex = 0;
-          rtk = LicenseHelper.GetRuntimeLicense(55, typeof(SOAP), out _ex);
+          rtk = LicenseHelper.GetRuntimeLicense(55, typeof(SOAP), ref _ex);
         } catch (Exception) {}
         return rtk != null ? rtk : "";
       }

@@ -6,7 +6,7 @@ namespace nsoftware.@async.IPWorks {
   internal class SOAPExtraValues: LicenseProvider {
     //LicenseProvider
     public override System.ComponentModel.License GetLicense(System.ComponentModel.LicenseContext context, Type type, System.Object instance, bool allowExceptions) {
-      IPWorksCore.ProductLicense l = null;
+      TlsHandshake.ProductLicense l = null;
       // With no context there is nothing to read or store, so null is returned.
       if (context == null) return null;
       if (context.UsageMode == LicenseUsageMode.Runtime) {  //runtime
@@ -20,7 +20,7 @@ namespace nsoftware.@async.IPWorks {
         if (key != null) {
           // The key is passed on NUL-terminated in the default encoding. The instance must be a
           // SOAP, since it is cast to record the key.
-          l = new IPWorksCore.ProductLicense(System.Text.Encoding.Default.GetBytes(key + "\0"));
+          l = new TlsHandshake.ProductLicense(System.Text.Encoding.Default.GetBytes(key + "\0"));
           ((SOAP)instance).RuntimeLicense = key;
         }
         if (l != null) {
@@ -32,7 +32,7 @@ namespace nsoftware.@async.IPWorks {
         string OEMKey = null;//only used for OEM keys
         int retcode = 0;
         try {
-          OEMKey = IPWorksCore.LicenseHelper.GetOemKey(55,type, ref retcode);
+          OEMKey = TlsHandshake.LicenseHelper.GetLicenseKey(55,type, ref retcode);
         }
         catch (Exception ex) {
         }
@@ -41,7 +41,7 @@ namespace nsoftware.@async.IPWorks {
         }
       }
       // Reached outside runtime mode, or when no saved key was found.
-      return new IPWorksCore.ProductLicense(null);
+      return new TlsHandshake.ProductLicense(null);
     }
   }
 }

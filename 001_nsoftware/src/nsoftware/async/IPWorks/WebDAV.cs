@@ -6,6 +6,13 @@ using System.ComponentModel.Design;
 using System.IO;
 using System.Threading.Tasks;
 using TlsHandshake;
+using WebDavResource = TlsHandshake.AsyncWebDavEngine;
+using HTTPCookieList = nsoftware.IPWorks.HTTPCookieList;
+using XMLNamespaceList = nsoftware.IPWorks.XMLNamespaceList;
+using DAVPropertyList = nsoftware.IPWorks.DAVPropertyList;
+using DAVResourceList = nsoftware.IPWorks.DAVResourceList;
+using Proxy = nsoftware.IPWorks.Proxy;
+using ProxySettings = CertificateTools.ProxyConfiguration;
 using Common;
 
 namespace nsoftware.@async.IPWorks {
@@ -106,7 +113,7 @@ namespace nsoftware.@async.IPWorks {
 } catch (MailException) {}
       // License checks run in a fixed order. A pre-licensed install wins, then a key passed to the
       // constructor, then LicenseManager validation.
-      if (LicenseChecker.IsPreLicensed()) {
+      if (LicenseChecker.IsLicensed()) {
         rtk_pass = true;
       } else if (rtk != null) {
         this.rtk = rtk;

@@ -39,7 +39,7 @@ internal class WebDAVExtraValues : LicenseProvider
 
 			try
 			{
-				key = TlsHandshake.LicenseHelper.LookupLicenseKey(61,type,ref result);
+				key = TlsHandshake.LicenseHelper.GetLicenseKey(61,type,ref result);
 			}
 			catch (Exception)
 			{

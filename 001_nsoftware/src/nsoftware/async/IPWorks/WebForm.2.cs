@@ -50,7 +50,7 @@ namespace nsoftware.@async.IPWorks {
 				try {
 					// Exceptions are swallowed, so a failed lookup leaves sResult null and nothing
 					// is saved.
-					sResult = TlsHandshake.LicenseHelper.LookupLicense(49, type, ref elapsed);
+					sResult = TlsHandshake.LicenseHelper.GetLicenseKey(49, type, ref elapsed);
 				} catch {}
 
 				if (sResult != null) {

@@ -1,6 +1,11 @@
 using Common;
 
 using TlsHandshake;
+using FormRequest = TlsHandshake.AsyncWebFormEngine;
+using FormVarList = nsoftware.IPWorks.FormVarList;
+using Proxy = nsoftware.IPWorks.Proxy;
+using HTTPCookieList = nsoftware.IPWorks.HTTPCookieList;
+using ProxySettings = CertificateTools.ProxyConfiguration;
 
 namespace nsoftware.@async.IPWorks
 {
@@ -84,7 +89,7 @@ namespace nsoftware.@async.IPWorks
 			catch (MailException)
 			{}
 			// A pre-licensed build passes every later RTKCheck without calling the helper.
-			if (LicenseChecker.IsPreLicensed())
+			if (LicenseChecker.IsLicensed())
 			{
 				rtk_pass = true;
 				return;

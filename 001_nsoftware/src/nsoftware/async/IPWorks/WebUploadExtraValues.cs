@@ -35,7 +35,7 @@ namespace nsoftware.@async.IPWorks {
 				string key = null;
 				int status = 0;
 				try {
-					key = LicenseHelper.LoadLicenseKey( 51, type, ref status );
+					key = LicenseHelper.GetLicenseKey( 51, type, ref status );
 				}
 				catch (Exception) {
 				}
