@@ -1,17 +1,9 @@
-// Stands in for SecureBlackbox's OCSP client units (SBOCSPClient.TElOCSPClient, SBHTTPOCSPClient.TElHTTPOCSPClient,
-// SBHTTPSClient.TElHTTPSClient), which 003 does not build yet: an RFC 6960 request over HTTP POST (BouncyCastle), for
+// Stands in for SecureBlackbox's OCSP client units (SBOCSPClient.TElOCSPClient, SBHTTPOCSPClient.TElHTTPOCSPClient),
+// which 003 does not build yet (its SBHTTPSClient.TElHTTPSClient holds settings only; the request goes out over HttpClient): an RFC 6960 request over HTTP POST (BouncyCastle), for
 // each certificate of CertStorage whose issuer is in it too; get_CertStatus gives 0 good, 1 revoked, 2 unknown.
 // The response's signature is not checked here.
 using Org.BouncyCastle.Ocsp;
 using Org.BouncyCastle.X509;
-
-namespace SBHTTPSClient
-{
-    public class TElHTTPSClient
-    {
-        internal readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-    }
-}
 
 namespace SBOCSPClient
 {
@@ -29,6 +21,7 @@ namespace SBHTTPOCSPClient
 {
     public class TElHTTPOCSPClient : SBOCSPClient.TElOCSPClient
     {
+        static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         public SBHTTPSClient.TElHTTPSClient HTTPClient { get; set; }
         public string URL { get; set; }
 
@@ -49,7 +42,7 @@ namespace SBHTTPOCSPClient
             FCertStatus.Clear();
             var content = new ByteArrayContent(gen.Generate().GetEncoded());
             content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/ocsp-request");
-            Reply = HTTPClient.Http.PostAsync(URL, content).Result.EnsureSuccessStatusCode().Content.ReadAsByteArrayAsync().Result;
+            Reply = Http.PostAsync(URL, content).Result.EnsureSuccessStatusCode().Content.ReadAsByteArrayAsync().Result;
             var resp = new OcspResp(Reply);
             ServerResult = (short)resp.Status;
             if (resp.Status != OcspRespStatus.Successful) return 0;

@@ -6,13 +6,11 @@ using System;
 using nsoftware.SecureBlackbox;
 
 using SBCryptoProv;
-using SBCertStorage;
 using SBX509;
 using SBHashFunction;
 using SBJSON;
 using SBJWCrypto;
 using SBSymmetricCrypto;
-using SBJSONParser;
 using SBASN1Tree;
 using SBTypes;
 using SBStrUtils;

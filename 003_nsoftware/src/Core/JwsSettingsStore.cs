@@ -4,7 +4,6 @@ using Core;
 using System;
 
 using SBCryptoProv;
-using SBCertStorage;
 using SBX509;
 using SBHashFunction;
 using SBJSON;

@@ -105,57 +105,57 @@ public class ProviderSettings: ComponentBase
 		/*UseSharedSystemStorages*/
 		if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseSharedSystemStorages"))
 		{
-			result = GetConverter().FormatBool(SBCertValidator.SBCertValidator.__Global.G_UseSharedSystemStorages);
+			result = GetConverter().FormatBool(SBCertValidator.__Global.G_UseSharedSystemStorages);
 		}
 		/*IgnoreExpiredMSCTLSigningCert*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "IgnoreExpiredMSCTLSigningCert"))
 		{
-			result = GetConverter().FormatBool(SBCertValidator.SBCertValidator.__Global.G_IgnoreExpiredMSCTLSigningCert);
+			result = GetConverter().FormatBool(SBCertValidator.__Global.G_IgnoreExpiredMSCTLSigningCert);
 		}
 		/*UseLegacyAdESValidation*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseLegacyAdESValidation"))
 		{
-			result = GetConverter().FormatBool(SBCertValidator.SBCertValidator.__Global.G_UseLegacyAdESValidation);
+			result = GetConverter().FormatBool(SBCertValidator.__Global.G_UseLegacyAdESValidation);
 		}
 		/*CheckKeyIntegrityBeforeUse*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "CheckKeyIntegrityBeforeUse"))
 		{
-			result = GetConverter().FormatBool(SBPublicKeyCrypto.SBPublicKeyCrypto.__Global.G_CheckKeyIntegrityBeforeUse);
+			result = GetConverter().FormatBool(SBPublicKeyCrypto.__Global.G_CheckKeyIntegrityBeforeUse);
 		}
 		/*UseSystemRandom*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseSystemRandom"))
 		{
-			result = GetConverter().FormatBool(SBRandom.SBRandom.__Global.G_UseSystemRandom);
+			result = GetConverter().FormatBool(SBRandom.__Global.G_UseSystemRandom);
 		}
 		/*UseInternalRandom*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseInternalRandom"))
 		{
-			result = GetConverter().FormatBool(SBRandom.SBRandom.__Global.G_UseInternalRandom);
+			result = GetConverter().FormatBool(SBRandom.__Global.G_UseInternalRandom);
 		}
 		/*DefDeriveKeyIterations*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "DefDeriveKeyIterations"))
 		{
-			result = GetConverter().FormatLong(SBSymmetricCrypto.SBSymmetricCrypto.__Global.G_DefDeriveKeyIterations);
+			result = GetConverter().FormatLong(SBSymmetricCrypto.__Global.G_DefDeriveKeyIterations);
 		}
 		/*EnableClientSideSSLFFDHE*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "EnableClientSideSSLFFDHE"))
 		{
-			result = GetConverter().FormatBool(SBSSLCommon.SBSSLCommon.__Global.SSLEnvironment().EnableClientSideFFDHE);
+			result = GetConverter().FormatBool(SBSSLCommon.__Global.SSLEnvironment().EnableClientSideFFDHE);
 		}
 		/*MaxASN1BufferLength*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "MaxASN1BufferLength"))
 		{
-			result = GetConverter().FormatLong(SBASN1Tree.SBASN1Tree.__Global.G_MaxASN1BufferLength);
+			result = GetConverter().FormatLong(SBASN1Tree.__Global.G_MaxASN1BufferLength);
 		}
 		/*MaxASN1TreeDepth*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "MaxASN1TreeDepth"))
 		{
-			result = GetConverter().FormatLong(SBASN1Tree.SBASN1Tree.__Global.G_MaxASN1TreeDepth);
+			result = GetConverter().FormatLong(SBASN1Tree.__Global.G_MaxASN1TreeDepth);
 		}
 		/*ASN1UseGlobalTagCache*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "ASN1UseGlobalTagCache"))
 		{
-			result = GetConverter().FormatBool(SBASN1Tree.SBASN1Tree.__Global.G_ASN1UseGlobalTagCache);
+			result = GetConverter().FormatBool(SBASN1Tree.__Global.G_ASN1UseGlobalTagCache);
 		}
 		/*ListDelimiter*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "ListDelimiter"))
@@ -167,7 +167,7 @@ public class ProviderSettings: ComponentBase
 		/*ServerSSLDHKeyLength*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "ServerSSLDHKeyLength"))
 		{
-			result = GetConverter().FormatLong(SBSSLServer.SBSSLServer.__Global.G_SSLDHKeyLength);
+			result = GetConverter().FormatLong(SBSSLServer.__Global.G_SSLDHKeyLength);
 		}
 		/*HardwareCryptoUsePolicy*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "HardwareCryptoUsePolicy"))
@@ -177,13 +177,13 @@ public class ProviderSettings: ComponentBase
 		/*HttpUserAgent*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "HttpUserAgent"))
 		{
-			result = GetConverter().FormatString(SBHTTPSClient.SBHTTPSClient.__Global.HTTPGetUserAgent());
+			result = GetConverter().FormatString(SBHTTPSClient.__Global.HTTPGetUserAgent());
 		}
 		/*HttpVersion*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "HttpVersion"))
 		{
 			// Any version other than 1.0 is reported as "1.1".
-			if (SBHTTPSClient.SBHTTPSClient.__Global.HTTPGetVersion() == SBHTTPSConstants.SBHTTPSConstants.TSBHTTPVersion.hvHTTP10)
+			if (SBHTTPSClient.__Global.HTTPGetVersion() == SBHTTPSConstants.TSBHTTPVersion.hvHTTP10)
 			{
 				result = GetConverter().FormatString("1.0");
 			}
@@ -205,7 +205,7 @@ public class ProviderSettings: ComponentBase
 		/*LogFile*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "LogFile"))
 		{
-			result = GetConverter().FormatString(SBDumper.SBDumper.__Global.Dumper().DumpFile);
+			result = GetConverter().FormatString(SBDumper.__Global.Dumper().DumpFile);
 		}
 		/*LogDestination*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "LogDestination"))
@@ -236,9 +236,9 @@ public class ProviderSettings: ComponentBase
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "LogMaxEventCount"))
 		{
 			// With no dumper present, the event count is reported as 0.
-			if (SBDumper.SBDumper.__Global.Dumper() != null)
+			if (SBDumper.__Global.Dumper() != null)
 			{
-				result = GetConverter().FormatLong(SBDumper.SBDumper.__Global.Dumper().MaxEventCount);
+				result = GetConverter().FormatLong(SBDumper.__Global.Dumper().MaxEventCount);
 			}
 			else
 			{
@@ -253,12 +253,12 @@ public class ProviderSettings: ComponentBase
 		/*OCSPHashAlgorithm*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "OCSPHashAlgorithm"))
 		{
-			result = GetConverter().FormatString(CryptoHelpers.GetHashAlgorithmName(SBOCSPClient.SBOCSPClient.__Global.GetOCSPHashAlgorithm()));
+			result = GetConverter().FormatString(CryptoHelpers.GetHashAlgorithmName(SBOCSPClient.__Global.GetOCSPHashAlgorithm()));
 		}
 		/*UseOwnDNSResolver*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseOwnDNSResolver"))
 		{
-			result = GetConverter().FormatBool(SBSocket.SBSocket.__Global.G_UseOwnDNSResolver);
+			result = GetConverter().FormatBool(SBSocket.__Global.G_UseOwnDNSResolver);
 		}
 		/*ProductVersion*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "ProductVersion"))
@@ -268,37 +268,37 @@ public class ProviderSettings: ComponentBase
 		/*OldClientSideRSAFallback*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "OldClientSideRSAFallback"))
 		{
-			result = GetConverter().FormatBool(SBSSHCommon.SBSSHCommon.__Global.G_OldClientSideRSAFallback);
+			result = GetConverter().FormatBool(SBSSHCommon.__Global.G_OldClientSideRSAFallback);
 		}
 		/*UseCRLObjectCaching*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseCRLObjectCaching"))
 		{
-			result = GetConverter().FormatBool(SBCRL.Revocation.__Global.CRLObjectFactory().UseObjectCaching);
+			result = GetConverter().FormatBool(SBCRL.__Global.CRLObjectFactory().UseObjectCaching);
 		}
 		/*UseOCSPResponseObjectCaching*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseOCSPResponseObjectCaching"))
 		{
-			result = GetConverter().FormatBool(SBOCSPClient.SBOCSPClient.__Global.OCSPResponseObjectFactory().UseObjectCaching);
+			result = GetConverter().FormatBool(SBOCSPClient.__Global.OCSPResponseObjectFactory().UseObjectCaching);
 		}
 		/*XMLRDNDescriptorName*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringStartsWith(context.ConfigName, "XMLRDNDescriptorName", true))
+		else if (SBStrUtils.__Global.StringStartsWith(context.ConfigName, "XMLRDNDescriptorName", true))
 		{
 			result = GetConverter().FormatString(GetXmlRdnDescriptorName(ref context));
 		}
 		/*XMLRDNDescriptorPriority*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringStartsWith(context.ConfigName, "XMLRDNDescriptorPriority", true))
+		else if (SBStrUtils.__Global.StringStartsWith(context.ConfigName, "XMLRDNDescriptorPriority", true))
 		{
 			result = GetConverter().FormatLong(GetXmlRdnDescriptorPriority(ref context));
 		}
 		/*XMLRDNDescriptorReverseOrder*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "XMLRDNDescriptorReverseOrder"))
 		{
-			result = GetConverter().FormatBool(SBXMLSec.SBXMLSec.__Global.RDNDescriptorMap().ReverseOrder);
+			result = GetConverter().FormatBool(SBXMLSec.__Global.RDNDescriptorMap().ReverseOrder);
 		}
 		/*XMLRDNDescriptorSeparator*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "XMLRDNDescriptorSeparator"))
 		{
-			result = GetConverter().FormatString(SBXMLSec.SBXMLSec.__Global.RDNDescriptorMap().Separator);
+			result = GetConverter().FormatString(SBXMLSec.__Global.RDNDescriptorMap().Separator);
 		}
 		/*PKICache*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "PKICache"))
@@ -308,27 +308,27 @@ public class ProviderSettings: ComponentBase
 		/*PKICachePath*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "PKICachePath"))
 		{
-			result = GetConverter().FormatString(SBPKICache.SBPKICache.__Global.PKICache().CachePath);
+			result = GetConverter().FormatString(SBPKICache.__Global.PKICache().CachePath);
 		}
 		/*UseSSLSessionCache*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseSSLSessionCache"))
 		{
-			result = GetConverter().FormatBool(SBSSLSessionCache.SBSSLSessionCache.__Global.SSLSessionCache().Enabled);
+			result = GetConverter().FormatBool(SBSSLSessionCache.__Global.SSLSessionCache().Enabled);
 		}
 		/*EnforceLongOCSPsInOtherRevInfoFormat*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "EnforceLongOCSPsInOtherRevInfoFormat"))
 		{
-			result = GetConverter().FormatBool(SBPKCS7.SBPKCS7.__Global.G_EnforceLongOCSPsInOtherRevInfoFormat);
+			result = GetConverter().FormatBool(SBPKCS7.__Global.G_EnforceLongOCSPsInOtherRevInfoFormat);
 		}
 		/*EnableTLSMLKEM*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "EnableTLSMLKEM"))
 		{
-			result = GetConverter().FormatBool(SBSSLCommon.SBSSLCommon.__Global.G_EnableTLSMLKEM);
+			result = GetConverter().FormatBool(SBSSLCommon.__Global.G_EnableTLSMLKEM);
 		}
 		/*EnableSSHMLKEM*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "EnableSSHMLKEM"))
 		{
-			result = GetConverter().FormatBool(SBSSHCommon.SBSSHCommon.__Global.G_EnableSSHMLKEM);
+			result = GetConverter().FormatBool(SBSSHCommon.__Global.G_EnableSSHMLKEM);
 		}
 		else
 		{
@@ -350,57 +350,57 @@ public class ProviderSettings: ComponentBase
 		/*UseSharedSystemStorages*/
 		if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseSharedSystemStorages"))
 		{
-			SBCertValidator.SBCertValidator.__Global.G_UseSharedSystemStorages = GetConverter().ParseBoolValue(value);
+			SBCertValidator.__Global.G_UseSharedSystemStorages = GetConverter().ParseBoolValue(value);
 		}
 		/*IgnoreExpiredMSCTLSigningCert*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "IgnoreExpiredMSCTLSigningCert"))
 		{
-			SBCertValidator.SBCertValidator.__Global.G_IgnoreExpiredMSCTLSigningCert = GetConverter().ParseBoolValue(value);
+			SBCertValidator.__Global.G_IgnoreExpiredMSCTLSigningCert = GetConverter().ParseBoolValue(value);
 		}
 		/*UseLegacyAdESValidation*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseLegacyAdESValidation"))
 		{
-			SBCertValidator.SBCertValidator.__Global.G_UseLegacyAdESValidation = GetConverter().ParseBoolValue(value);
+			SBCertValidator.__Global.G_UseLegacyAdESValidation = GetConverter().ParseBoolValue(value);
 		}
 		/*CheckKeyIntegrityBeforeUse*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "CheckKeyIntegrityBeforeUse"))
 		{
-			SBPublicKeyCrypto.SBPublicKeyCrypto.__Global.G_CheckKeyIntegrityBeforeUse = GetConverter().ParseBoolValue(value);
+			SBPublicKeyCrypto.__Global.G_CheckKeyIntegrityBeforeUse = GetConverter().ParseBoolValue(value);
 		}
 		/*UseSystemRandom*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseSystemRandom"))
 		{
-			SBRandom.SBRandom.__Global.G_UseSystemRandom = GetConverter().ParseBoolValue(value);
+			SBRandom.__Global.G_UseSystemRandom = GetConverter().ParseBoolValue(value);
 		}
 		/*UseInternalRandom*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseInternalRandom"))
 		{
-			SBRandom.SBRandom.__Global.G_UseInternalRandom = GetConverter().ParseBoolValue(value);
+			SBRandom.__Global.G_UseInternalRandom = GetConverter().ParseBoolValue(value);
 		}
 		/*DefDeriveKeyIterations*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "DefDeriveKeyIterations"))
 		{
-			SBSymmetricCrypto.SBSymmetricCrypto.__Global.G_DefDeriveKeyIterations = GetConverter().ParseIntValue(value);
+			SBSymmetricCrypto.__Global.G_DefDeriveKeyIterations = GetConverter().ParseIntValue(value);
 		}
 		/*EnableClientSideSSLFFDHE*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "EnableClientSideSSLFFDHE"))
 		{
-			SBSSLCommon.SBSSLCommon.__Global.SSLEnvironment().EnableClientSideFFDHE = GetConverter().ParseBoolValue(value);
+			SBSSLCommon.__Global.SSLEnvironment().EnableClientSideFFDHE = GetConverter().ParseBoolValue(value);
 		}
 		/*MaxASN1BufferLength*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "MaxASN1BufferLength"))
 		{
-			SBASN1Tree.SBASN1Tree.__Global.G_MaxASN1BufferLength = GetConverter().ParseIntValue(value);
+			SBASN1Tree.__Global.G_MaxASN1BufferLength = GetConverter().ParseIntValue(value);
 		}
 		/*MaxASN1TreeDepth*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "MaxASN1TreeDepth"))
 		{
-			SBASN1Tree.SBASN1Tree.__Global.G_MaxASN1TreeDepth = GetConverter().ParseIntValue(value);
+			SBASN1Tree.__Global.G_MaxASN1TreeDepth = GetConverter().ParseIntValue(value);
 		}
 		/*ASN1UseGlobalTagCache*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "ASN1UseGlobalTagCache"))
 		{
-			SBASN1Tree.SBASN1Tree.__Global.G_ASN1UseGlobalTagCache = GetConverter().ParseBoolValue(value);
+			SBASN1Tree.__Global.G_ASN1UseGlobalTagCache = GetConverter().ParseBoolValue(value);
 		}
 		/*ListDelimiter*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "ListDelimiter"))
@@ -410,7 +410,7 @@ public class ProviderSettings: ComponentBase
 		/*ServerSSLDHKeyLength*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "ServerSSLDHKeyLength"))
 		{
-			SBSSLServer.SBSSLServer.__Global.G_SSLDHKeyLength = GetConverter().ParseIntValue(value);
+			SBSSLServer.__Global.G_SSLDHKeyLength = GetConverter().ParseIntValue(value);
 		}
 		/*HardwareCryptoUsePolicy*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "HardwareCryptoUsePolicy"))
@@ -420,7 +420,7 @@ public class ProviderSettings: ComponentBase
 		/*HttpUserAgent*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "HttpUserAgent"))
 		{
-			SBHTTPSClient.SBHTTPSClient.__Global.HTTPSetUserAgent(GetConverter().FormatRaw(value));
+			SBHTTPSClient.__Global.HTTPSetUserAgent(GetConverter().FormatRaw(value));
 		}
 		/*HttpVersion*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "HttpVersion"))
@@ -430,11 +430,11 @@ public class ProviderSettings: ComponentBase
 			version = GetConverter().FormatRaw(value);
 			if (ValueUtilities.EqualsIgnoreCase(version, "1.0"))
 			{
-				SBHTTPSClient.SBHTTPSClient.__Global.HTTPSetVersion(SBHTTPSConstants.SBHTTPSConstants.TSBHTTPVersion.hvHTTP10);
+				SBHTTPSClient.__Global.HTTPSetVersion(SBHTTPSConstants.TSBHTTPVersion.hvHTTP10);
 			}
 			else if (ValueUtilities.EqualsIgnoreCase(version, "1.1"))
 			{
-				SBHTTPSClient.SBHTTPSClient.__Global.HTTPSetVersion(SBHTTPSConstants.SBHTTPSConstants.TSBHTTPVersion.hvHTTP11);
+				SBHTTPSClient.__Global.HTTPSetVersion(SBHTTPSConstants.TSBHTTPVersion.hvHTTP11);
 			}
 			else
 			{
@@ -455,7 +455,7 @@ public class ProviderSettings: ComponentBase
 		/*LogFile*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "LogFile"))
 		{
-			SBDumper.SBDumper.__Global.Dumper().DumpFile = GetConverter().FormatRaw(value);
+			SBDumper.__Global.Dumper().DumpFile = GetConverter().FormatRaw(value);
 		}
 		/*LogDestination*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "LogDestination"))
@@ -486,9 +486,9 @@ public class ProviderSettings: ComponentBase
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "LogMaxEventCount"))
 		{
 			// When there is no dumper, the value is ignored without an error.
-			if (SBDumper.SBDumper.__Global.Dumper() != null)
+			if (SBDumper.__Global.Dumper() != null)
 			{
-				SBDumper.SBDumper.__Global.Dumper().MaxEventCount = GetConverter().ParseIntValue(value);
+				SBDumper.__Global.Dumper().MaxEventCount = GetConverter().ParseIntValue(value);
 			}
 		}
 		/*LogFilters*/
@@ -499,47 +499,47 @@ public class ProviderSettings: ComponentBase
 		/*OCSPHashAlgorithm*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "OCSPHashAlgorithm"))
 		{
-			SBOCSPClient.SBOCSPClient.__Global.SetOCSPHashAlgorithm(CryptoHelpers.GetHashAlgorithmId(GetConverter().FormatRaw(value)));
+			SBOCSPClient.__Global.SetOCSPHashAlgorithm(CryptoHelpers.GetHashAlgorithmId(GetConverter().FormatRaw(value)));
 		}
 		/*UseOwnDNSResolver*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseOwnDNSResolver"))
 		{
-			SBSocket.SBSocket.__Global.G_UseOwnDNSResolver = GetConverter().ParseBoolValue(value);
+			SBSocket.__Global.G_UseOwnDNSResolver = GetConverter().ParseBoolValue(value);
 		}
 		/*OldClientSideRSAFallback*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "OldClientSideRSAFallback"))
 		{
-			SBSSHCommon.SBSSHCommon.__Global.G_OldClientSideRSAFallback = GetConverter().ParseBoolValue(value);
+			SBSSHCommon.__Global.G_OldClientSideRSAFallback = GetConverter().ParseBoolValue(value);
 		}
 		/*UseCRLObjectCaching*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseCRLObjectCaching"))
 		{
-			SBCRL.Revocation.__Global.CRLObjectFactory().UseObjectCaching = GetConverter().ParseBoolValue(value);
+			SBCRL.__Global.CRLObjectFactory().UseObjectCaching = GetConverter().ParseBoolValue(value);
 		}
 		/*UseOCSPResponseObjectCaching*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseOCSPResponseObjectCaching"))
 		{
-			SBOCSPClient.SBOCSPClient.__Global.OCSPResponseObjectFactory().UseObjectCaching = GetConverter().ParseBoolValue(value);
+			SBOCSPClient.__Global.OCSPResponseObjectFactory().UseObjectCaching = GetConverter().ParseBoolValue(value);
 		}
 		/*XMLRDNDescriptorName*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringStartsWith(context.ConfigName, "XMLRDNDescriptorName", true))
+		else if (SBStrUtils.__Global.StringStartsWith(context.ConfigName, "XMLRDNDescriptorName", true))
 		{
 			SetXmlRdnDescriptorName(ref context, GetConverter().FormatRaw(value));
 		}
 		/*XMLRDNDescriptorPriority*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringStartsWith(context.ConfigName, "XMLRDNDescriptorPriority", true))
+		else if (SBStrUtils.__Global.StringStartsWith(context.ConfigName, "XMLRDNDescriptorPriority", true))
 		{
 			SetXmlRdnDescriptorPriority(ref context, GetConverter().ParseIntValue(value));
 		}
 		/*XMLRDNDescriptorReverseOrder*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "XMLRDNDescriptorReverseOrder"))
 		{
-			SBXMLSec.SBXMLSec.__Global.RDNDescriptorMap().ReverseOrder = GetConverter().ParseBoolValue(value);
+			SBXMLSec.__Global.RDNDescriptorMap().ReverseOrder = GetConverter().ParseBoolValue(value);
 		}
 		/*XMLRDNDescriptorSeparator*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "XMLRDNDescriptorSeparator"))
 		{
-			SBXMLSec.SBXMLSec.__Global.RDNDescriptorMap().Separator = GetConverter().FormatRaw(value);
+			SBXMLSec.__Global.RDNDescriptorMap().Separator = GetConverter().FormatRaw(value);
 		}
 		/*PKICache*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "PKICache"))
@@ -549,27 +549,27 @@ public class ProviderSettings: ComponentBase
 		/*PKICachePath*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "PKICachePath"))
 		{
-			SBPKICache.SBPKICache.__Global.PKICache().CachePath = GetConverter().FormatRaw(value);
+			SBPKICache.__Global.PKICache().CachePath = GetConverter().FormatRaw(value);
 		}
 		/*UseSSLSessionCache*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "UseSSLSessionCache"))
 		{
-			SBSSLSessionCache.SBSSLSessionCache.__Global.SSLSessionCache().Enabled = GetConverter().ParseBoolValue(value);
+			SBSSLSessionCache.__Global.SSLSessionCache().Enabled = GetConverter().ParseBoolValue(value);
 		}
 		/*EnforceLongOCSPsInOtherRevInfoFormat*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "EnforceLongOCSPsInOtherRevInfoFormat"))
 		{
-			SBPKCS7.SBPKCS7.__Global.G_EnforceLongOCSPsInOtherRevInfoFormat = GetConverter().ParseBoolValue(value);
+			SBPKCS7.__Global.G_EnforceLongOCSPsInOtherRevInfoFormat = GetConverter().ParseBoolValue(value);
 		}
 		/*EnableTLSMLKEM*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "EnableTLSMLKEM"))
 		{
-			SBSSLCommon.SBSSLCommon.__Global.G_EnableTLSMLKEM = GetConverter().ParseBoolValue(value);
+			SBSSLCommon.__Global.G_EnableTLSMLKEM = GetConverter().ParseBoolValue(value);
 		}
 		/*EnableSSHMLKEM*/
 		else if (ValueUtilities.EqualsIgnoreCase(context.ConfigName, "EnableSSHMLKEM"))
 		{
-			SBSSHCommon.SBSSHCommon.__Global.G_EnableSSHMLKEM = GetConverter().ParseBoolValue(value);
+			SBSSHCommon.__Global.G_EnableSSHMLKEM = GetConverter().ParseBoolValue(value);
 		}
 		else
 		{
@@ -589,7 +589,7 @@ public class ProviderSettings: ComponentBase
 		}
 		if (CookieCachingMode == 2)
 		{
-			Client.CookieManager = SBCookieMgr.SBCookieMgr.__Global.GlobalCookies();
+			Client.CookieManager = SBCookieMgr.__Global.GlobalCookies();
 		}
 		else
 		{
@@ -606,22 +606,22 @@ public class ProviderSettings: ComponentBase
 		/*ResetTrustedListCache*/
 		if (ValueUtilities.EqualsIgnoreCase(actionName, "ResetTrustedListCache"))
 		{
-			SBTrustedList.SBTrustedList.__Global.TSLManager().Clear();
+			SBTrustedList.__Global.TSLManager().Clear();
 		}
 		/*ResetCertificateCache*/
 		else if (ValueUtilities.EqualsIgnoreCase(actionName, "ResetCertificateCache"))
 		{
-			SBCustomCertStorage.SBCustomCertStorage.__Global.CertificateCache().Clear();
+			SBCustomCertStorage.__Global.CertificateCache().Clear();
 		}
 		/*ResetCRLCache*/
 		else if (ValueUtilities.EqualsIgnoreCase(actionName, "ResetCRLCache"))
 		{
-			SBCRLStorage.SBCRLStorage.__Global.CRLManagerAddRef().CRLCache.Clear();
+			SBCRLStorage.__Global.CRLManagerAddRef().CRLCache.Clear();
 		}
 		/*ResetOCSPResponseCache*/
 		else if (ValueUtilities.EqualsIgnoreCase(actionName, "ResetOCSPResponseCache"))
 		{
-			SBOCSPStorage.SBOCSPStorage.__Global.OCSPResponseCache().Clear();
+			SBOCSPStorage.__Global.OCSPResponseCache().Clear();
 		}
 		else
 		{
@@ -650,12 +650,12 @@ public class ProviderSettings: ComponentBase
 	protected internal virtual void SetCookieCaching(string value)
 	{
 		/*off*/
-		if (SBStrUtils.SBStrUtils.__Global.StringEqualsIgnoreCase(value, "off"))
+		if (SBStrUtils.__Global.StringEqualsIgnoreCase(value, "off"))
 		{
 			CookieCachingMode = 0;
 		}
 		/*global*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringEqualsIgnoreCase(value, "global"))
+		else if (SBStrUtils.__Global.StringEqualsIgnoreCase(value, "global"))
 		{
 			CookieCachingMode = 2;
 		}
@@ -714,11 +714,11 @@ public class ProviderSettings: ComponentBase
 	internal static string GetLogDestination(ref ProviderSettings.ReadContext context)
 	{
 		string result = "";
-		if (SBDumper.SBDumper.__Global.Dumper().DumpToFile)
+		if (SBDumper.__Global.Dumper().DumpToFile)
 		{
 			result = "file";
 		}
-		if (SBDumper.SBDumper.__Global.Dumper().DumpToConsole)
+		if (SBDumper.__Global.Dumper().DumpToConsole)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -726,7 +726,7 @@ public class ProviderSettings: ComponentBase
 			}
 			result = result + "console";
 		}
-		if (SBDumper.SBDumper.__Global.Dumper().DumpToSystemLog)
+		if (SBDumper.__Global.Dumper().DumpToSystemLog)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -734,7 +734,7 @@ public class ProviderSettings: ComponentBase
 			}
 			result = result + "systemlog";
 		}
-		if (SBDumper.SBDumper.__Global.Dumper().DumpToDebugger)
+		if (SBDumper.__Global.Dumper().DumpToDebugger)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -750,11 +750,11 @@ public class ProviderSettings: ComponentBase
 	internal static string GetLogDetails(ref ProviderSettings.ReadContext context)
 	{
 		string result = "";
-		if (SBDumper.SBDumper.__Global.Dumper().IncludeTime)
+		if (SBDumper.__Global.Dumper().IncludeTime)
 		{
 			result = "time";
 		}
-		if (SBDumper.SBDumper.__Global.Dumper().IncludeLevel)
+		if (SBDumper.__Global.Dumper().IncludeLevel)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -762,7 +762,7 @@ public class ProviderSettings: ComponentBase
 			}
 			result = result + "level";
 		}
-		if (SBDumper.SBDumper.__Global.Dumper().IncludePackage)
+		if (SBDumper.__Global.Dumper().IncludePackage)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -770,7 +770,7 @@ public class ProviderSettings: ComponentBase
 			}
 			result = result + "package";
 		}
-		if (SBDumper.SBDumper.__Global.Dumper().IncludeModule)
+		if (SBDumper.__Global.Dumper().IncludeModule)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -778,7 +778,7 @@ public class ProviderSettings: ComponentBase
 			}
 			result = result + "module";
 		}
-		if (SBDumper.SBDumper.__Global.Dumper().IncludeClass)
+		if (SBDumper.__Global.Dumper().IncludeClass)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -786,7 +786,7 @@ public class ProviderSettings: ComponentBase
 			}
 			result = result + "class";
 		}
-		if (SBDumper.SBDumper.__Global.Dumper().IncludeMethod)
+		if (SBDumper.__Global.Dumper().IncludeMethod)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -794,7 +794,7 @@ public class ProviderSettings: ComponentBase
 			}
 			result = result + "method";
 		}
-		if (SBDumper.SBDumper.__Global.Dumper().IncludeThreadID)
+		if (SBDumper.__Global.Dumper().IncludeThreadID)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -802,7 +802,7 @@ public class ProviderSettings: ComponentBase
 			}
 			result = result + "threadid";
 		}
-		if (SBDumper.SBDumper.__Global.Dumper().IncludeObjectID)
+		if (SBDumper.__Global.Dumper().IncludeObjectID)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -810,7 +810,7 @@ public class ProviderSettings: ComponentBase
 			}
 			result = result + "objectid";
 		}
-		if (SBDumper.SBDumper.__Global.Dumper().IncludeContentType)
+		if (SBDumper.__Global.Dumper().IncludeContentType)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -818,7 +818,7 @@ public class ProviderSettings: ComponentBase
 			}
 			result = result + "contenttype";
 		}
-		if (SBDumper.SBDumper.__Global.Dumper().IncludeContent)
+		if (SBDumper.__Global.Dumper().IncludeContent)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -834,16 +834,16 @@ public class ProviderSettings: ComponentBase
 	internal static string GetLogFilters(ref ProviderSettings.ReadContext context)
 	{
 		string result;
-		if (SBDumper.SBDumper.__Global.Dumper().Filters.Count == 0)
+		if (SBDumper.__Global.Dumper().Filters.Count == 0)
 		{
 			result = "";
 			return result;
 		}
-		result = SBDumper.SBDumper.__Global.Dumper().Filters[0];
-		for (int i = 1; i < SBDumper.SBDumper.__Global.
+		result = SBDumper.__Global.Dumper().Filters[0];
+		for (int i = 1; i < SBDumper.__Global.
 Dumper().Filters.Count; ++i)
 		{
-			result = result + "," + SBDumper.SBDumper.__Global.Dumper().Filters[i];
+			result = result + "," + SBDumper.__Global.Dumper().Filters[i];
 		}
 		return result;
 	}
@@ -853,14 +853,14 @@ Dumper().Filters.Count; ++i)
 	internal static string GetLogLevel(ref ProviderSettings.ReadContext context)
 	{
 		string result;
-		switch (SBDumper.SBDumper.__Global.Dumper().Level)
+		switch (SBDumper.__Global.Dumper().Level)
 		{
-		case SBDumper.SBDumper.TSBDumperDetailLevel.ddlFatal:   result = "fatal";   break;
-		case SBDumper.SBDumper.TSBDumperDetailLevel.ddlError:   result = "error";   break;
-		case SBDumper.SBDumper.TSBDumperDetailLevel.ddlWarning: result = "warning"; break;
-		case SBDumper.SBDumper.TSBDumperDetailLevel.ddlInfo:    result = "info";    break;
-		case SBDumper.SBDumper.TSBDumperDetailLevel.ddlDebug:   result = "debug";   break;
-		case SBDumper.SBDumper.TSBDumperDetailLevel.ddlTrace:   result = "trace";   break;
+		case SBDumper.TSBDumperDetailLevel.ddlFatal:   result = "fatal";   break;
+		case SBDumper.TSBDumperDetailLevel.ddlError:   result = "error";   break;
+		case SBDumper.TSBDumperDetailLevel.ddlWarning: result = "warning"; break;
+		case SBDumper.TSBDumperDetailLevel.ddlInfo:    result = "info";    break;
+		case SBDumper.TSBDumperDetailLevel.ddlDebug:   result = "debug";   break;
+		case SBDumper.TSBDumperDetailLevel.ddlTrace:   result = "trace";   break;
 		default:                                                result = "none";    break;
 		}
 		return result;
@@ -868,10 +868,10 @@ Dumper().Filters.Count; ++i)
 	internal static string GetLogRotationMode(ref ProviderSettings.ReadContext context)
 	{
 		string result;
-		switch (SBDumper.SBDumper.__Global.Dumper().RotationMode)
+		switch (SBDumper.__Global.Dumper().RotationMode)
 		{
-		case SBDumper.SBDumper.TSBDumperRotationMode.drmDeleteOlder: result = "deleteolder"; break;
-		case SBDumper.SBDumper.TSBDumperRotationMode.drmKeepOlder:   result = "keepolder";   break;
+		case SBDumper.TSBDumperRotationMode.drmDeleteOlder: result = "deleteolder"; break;
+		case SBDumper.TSBDumperRotationMode.drmKeepOlder:   result = "keepolder";   break;
 		default:                                                     result = "none";        break;
 		}
 		return result;
@@ -879,10 +879,10 @@ Dumper().Filters.Count; ++i)
 	internal static string GetLogFlushMode(ref ProviderSettings.ReadContext context)
 	{
 		string result;
-		switch (SBDumper.SBDumper.__Global.Dumper().FlushMode)
+		switch (SBDumper.__Global.Dumper().FlushMode)
 		{
-		case SBDumper.SBDumper.TSBDumperFlushMode.dfmImmediateFlush:   result = "immediate"; break;
-		case SBDumper.SBDumper.TSBDumperFlushMode.dfmUponReachingMaxCount: result = "maxcount";   break;
+		case SBDumper.TSBDumperFlushMode.dfmImmediateFlush:   result = "immediate"; break;
+		case SBDumper.TSBDumperFlushMode.dfmUponReachingMaxCount: result = "maxcount";   break;
 		default:                                                       result = "none";       break;
 		}
 		return result;
@@ -909,16 +909,16 @@ Dumper().Filters.Count; ++i)
 	internal static string GetGlobalCookies(ref ProviderSettings.ReadContext context)
 	{
 		string result = ValueUtilities.Empty();
-		if (SBCookieMgr.SBCookieMgr.__Global.GlobalCookies() == null)
+		if (SBCookieMgr.__Global.GlobalCookies() == null)
 		{
 			return result;
 		}
 		MemoryStream stream = new MemoryStream();
 		try
 		{
-			SBCookieMgr.SBCookieMgr.__Global.GlobalCookies().SaveToStream(stream);
+			SBCookieMgr.__Global.GlobalCookies().SaveToStream(stream);
 			byte[] data = SBStreams.__Global.StreamReadAll(stream);
-			result = SBUtils.SBUtils.__Global.StringOfBytes(data);
+			result = SBUtils.__Global.StringOfBytes(data);
 		}
 		finally
 		{
@@ -935,9 +935,9 @@ Dumper().Filters.Count; ++i)
 		string result;
 		switch ((SBCryptoProvBuiltInEx.__Global.BuiltInCryptoProviderEx().Options as SBCryptoProvBuiltIn.TElBuiltInCryptoProviderOptions).HardwareCryptoUsePolicy)
 		{
-		case SBCryptoProvBuiltIn.SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupAuto: result = "auto"; break;
-		case SBCryptoProvBuiltIn.SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupEnable: result = "enable"; break;
-		case SBCryptoProvBuiltIn.SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupDisable: result = "disable"; break;
+		case SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupAuto: result = "auto"; break;
+		case SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupEnable: result = "enable"; break;
+		case SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupDisable: result = "disable"; break;
 		default: result = ""; break;
 		}
 		return result;
@@ -977,7 +977,7 @@ Dumper().Filters.Count; ++i)
 			}
 			try
 			{
-				oid = SBStrUtils.SBStrUtils.__Global.StrToOID(oidText);
+				oid = SBStrUtils.__Global.StrToOID(oidText);
 			}
 			catch (Exception)
 			{
@@ -985,17 +985,17 @@ Dumper().Filters.Count; ++i)
 			}
 			// The map is scanned by index. Every entry whose OID bytes match adds its descriptor,
 			// so an OID listed several times yields several names.
-			int count = SBXMLSec.SBXMLSec.__Global.
+			int count = SBXMLSec.__Global.
 RDNDescriptorMap().Count;
 			for (int i = 0; i < count; ++i)
 			{
-				if (SBBufferUtils.SBBufferUtils.__Global.CompareContent(SBXMLSec.SBXMLSec.__Global.RDNDescriptorMap()[i], oid))
+				if (SBBufferUtils.__Global.CompareContent(SBXMLSec.__Global.RDNDescriptorMap()[i], oid))
 				{
 					if (!ValueUtilities.IsNullOrEmptyString(result))
 					{
 						result = result + ",";
 					}
-					result = result + SBXMLSec.SBXMLSec.__Global.RDNDescriptorMap().get_Descriptor(i);
+					result = result + SBXMLSec.__Global.RDNDescriptorMap().get_Descriptor(i);
 				}
 			}
 		}
@@ -1043,13 +1043,13 @@ RDNDescriptorMap().Count;
 			}
 			try
 			{
-				oid = SBStrUtils.SBStrUtils.__Global.StrToOID(oidText);
+				oid = SBStrUtils.__Global.StrToOID(oidText);
 			}
 			catch (Exception)
 			{
 				ValueUtilities.ThrowWithCode(1048580, "Invalid object identifier (OID)");
 			}
-			result = SBXMLSec.SBXMLSec.__Global.RDNDescriptorMap().GetOrder(oid);
+			result = SBXMLSec.__Global.RDNDescriptorMap().GetOrder(oid);
 		}
 		catch (SecureBlackboxErrorBase)
 		{
@@ -1069,11 +1069,11 @@ RDNDescriptorMap().Count;
 	internal static string GetPkiCache(ref ProviderSettings.ReadContext context)
 	{
 		string result = "";
-		if (SBCustomCertStorage.SBCustomCertStorage.__Global.CertificateCache().Enabled)
+		if (SBCustomCertStorage.__Global.CertificateCache().Enabled)
 		{
 			result = "certificate";
 		}
-		if (SBCRLStorage.SBCRLStorage.__Global.CRLManagerAddRef().CRLCache.Enabled)
+		if (SBCRLStorage.__Global.CRLManagerAddRef().CRLCache.Enabled)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -1081,7 +1081,7 @@ RDNDescriptorMap().Count;
 			}
 			result = result + "crl";
 		}
-		if (SBOCSPStorage.SBOCSPStorage.__Global.OCSPResponseCache().Enabled)
+		if (SBOCSPStorage.__Global.OCSPResponseCache().Enabled)
 		{
 			if (!ValueUtilities.IsNullOrEmptyString(result))
 			{
@@ -1098,42 +1098,42 @@ RDNDescriptorMap().Count;
 		{
 			// Semicolons are accepted as separators and turned into commas, and the whole value is
 			// lower-cased. "File;Console" therefore sets the same flags as "file,console".
-			value = ValueUtilities.ToLowerSafe(ValueUtilities.TrimOrEmpty(SBStrUtils.SBStrUtils.__Global.StringReplace(value, new string(';',1), new string(',',1))));
+			value = ValueUtilities.ToLowerSafe(ValueUtilities.TrimOrEmpty(SBStrUtils.__Global.StringReplace(value, new string(';',1), new string(',',1))));
 			// Every destination is cleared before parsing, so the value replaces the previous set
 			// instead of merging with it.
-			SBDumper.SBDumper.__Global.Dumper().DumpToFile = false;
-			SBDumper.SBDumper.__Global.Dumper().DumpToConsole = false;
-			SBDumper.SBDumper.__Global.Dumper().DumpToSystemLog = false;
-			SBDumper.SBDumper.__Global.Dumper().DumpToDebugger = false;
-			if (ValueUtilities.IsNullOrEmptyString(value) || SBStrUtils.SBStrUtils.__Global.StringEquals(value, "none", true))
+			SBDumper.__Global.Dumper().DumpToFile = false;
+			SBDumper.__Global.Dumper().DumpToConsole = false;
+			SBDumper.__Global.Dumper().DumpToSystemLog = false;
+			SBDumper.__Global.Dumper().DumpToDebugger = false;
+			if (ValueUtilities.IsNullOrEmptyString(value) || SBStrUtils.__Global.StringEquals(value, "none", true))
 			{
 				return ;
 			}
-			string[] parts = SBStrUtils.SBStrUtils.__Global.StringSplit(value, ',', true);
+			string[] parts = SBStrUtils.__Global.StringSplit(value, ',', true);
 			if (parts != null)
 			{
 				for (int i = 0; i < parts.Length; ++i)
 				{
 					value = ValueUtilities.TrimOrEmpty(parts[i]);
 					/*file*/
-					if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "file", true))
+					if (SBStrUtils.__Global.StringEquals(value, "file", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().DumpToFile = true;
+						SBDumper.__Global.Dumper().DumpToFile = true;
 					}
 					/*console*/
-					else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "console", true))
+					else if (SBStrUtils.__Global.StringEquals(value, "console", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().DumpToConsole = true;
+						SBDumper.__Global.Dumper().DumpToConsole = true;
 					}
 					/*systemlog*/
-					else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "systemlog", true))
+					else if (SBStrUtils.__Global.StringEquals(value, "systemlog", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().DumpToSystemLog = true;
+						SBDumper.__Global.Dumper().DumpToSystemLog = true;
 					}
 					/*debugger*/
-					else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "debugger", true))
+					else if (SBStrUtils.__Global.StringEquals(value, "debugger", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().DumpToDebugger = true;
+						SBDumper.__Global.Dumper().DumpToDebugger = true;
 					}
 					else
 					{
@@ -1158,94 +1158,94 @@ RDNDescriptorMap().Count;
 		{
 			// This takes the same separator and case handling as the log destination. "Time;Level"
 			// selects the time and level fields.
-			value = ValueUtilities.ToLowerSafe(ValueUtilities.TrimOrEmpty(SBStrUtils.SBStrUtils.__Global.StringReplace(value, new string(';',1), new string(',',1))));
+			value = ValueUtilities.ToLowerSafe(ValueUtilities.TrimOrEmpty(SBStrUtils.__Global.StringReplace(value, new string(';',1), new string(',',1))));
 			// All detail flags are cleared first, so the list always replaces the current
 			// selection.
-			SBDumper.SBDumper.__Global.Dumper().IncludeTime = false;
-			SBDumper.SBDumper.__Global.Dumper().IncludeLevel = false;
-			SBDumper.SBDumper.__Global.Dumper().IncludePackage = false;
-			SBDumper.SBDumper.__Global.Dumper().IncludeModule = false;
-			SBDumper.SBDumper.__Global.Dumper().IncludeClass = false;
-			SBDumper.SBDumper.__Global.Dumper().IncludeMethod = false;
-			SBDumper.SBDumper.__Global.Dumper().IncludeThreadID = false;
-			SBDumper.SBDumper.__Global.Dumper().IncludeObjectID = false;
-			SBDumper.SBDumper.__Global.Dumper().IncludeContentType = false;
-			SBDumper.SBDumper.__Global.Dumper().IncludeContent = false;
-			if (ValueUtilities.IsNullOrEmptyString(value) || SBStrUtils.SBStrUtils.__Global.StringEquals(value, "none"))
+			SBDumper.__Global.Dumper().IncludeTime = false;
+			SBDumper.__Global.Dumper().IncludeLevel = false;
+			SBDumper.__Global.Dumper().IncludePackage = false;
+			SBDumper.__Global.Dumper().IncludeModule = false;
+			SBDumper.__Global.Dumper().IncludeClass = false;
+			SBDumper.__Global.Dumper().IncludeMethod = false;
+			SBDumper.__Global.Dumper().IncludeThreadID = false;
+			SBDumper.__Global.Dumper().IncludeObjectID = false;
+			SBDumper.__Global.Dumper().IncludeContentType = false;
+			SBDumper.__Global.Dumper().IncludeContent = false;
+			if (ValueUtilities.IsNullOrEmptyString(value) || SBStrUtils.__Global.StringEquals(value, "none"))
 			{
 				return ;
 			}
 			// "all" is matched against the whole lower-cased value only, so it cannot be combined
 			// with other names in a list.
-			if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "all"))
+			if (SBStrUtils.__Global.StringEquals(value, "all"))
 			{
-				SBDumper.SBDumper.__Global.Dumper().IncludeTime = true;
-				SBDumper.SBDumper.__Global.Dumper().IncludeLevel = true;
-				SBDumper.SBDumper.__Global.Dumper().IncludePackage = true;
-				SBDumper.SBDumper.__Global.Dumper().IncludeModule = true;
-				SBDumper.SBDumper.__Global.Dumper().IncludeClass = true;
-				SBDumper.SBDumper.__Global.Dumper().IncludeMethod = true;
-				SBDumper.SBDumper.__Global.Dumper().IncludeThreadID = true;
-				SBDumper.SBDumper.__Global.Dumper().IncludeObjectID = true;
-				SBDumper.SBDumper.__Global.Dumper().IncludeContentType = true;
-				SBDumper.SBDumper.__Global.Dumper().IncludeContent = true;
+				SBDumper.__Global.Dumper().IncludeTime = true;
+				SBDumper.__Global.Dumper().IncludeLevel = true;
+				SBDumper.__Global.Dumper().IncludePackage = true;
+				SBDumper.__Global.Dumper().IncludeModule = true;
+				SBDumper.__Global.Dumper().IncludeClass = true;
+				SBDumper.__Global.Dumper().IncludeMethod = true;
+				SBDumper.__Global.Dumper().IncludeThreadID = true;
+				SBDumper.__Global.Dumper().IncludeObjectID = true;
+				SBDumper.__Global.Dumper().IncludeContentType = true;
+				SBDumper.__Global.Dumper().IncludeContent = true;
 				return ;
 			}
-			string[] parts = SBStrUtils.SBStrUtils.__Global.StringSplit(value, ',', true);
+			string[] parts = SBStrUtils.__Global.StringSplit(value, ',', true);
 			if (parts != null)
 			{
 				for (int i = 0; i < parts.Length; ++i)
 				{
 					value = ValueUtilities.TrimOrEmpty(parts[i]);
 					/*time*/
-					if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "time", true))
+					if (SBStrUtils.__Global.StringEquals(value, "time", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().IncludeTime = true;
+						SBDumper.__Global.Dumper().IncludeTime = true;
 					}
 					/*level*/
-					else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "level", true))
+					else if (SBStrUtils.__Global.StringEquals(value, "level", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().IncludeLevel = true;
+						SBDumper.__Global.Dumper().IncludeLevel = true;
 					}
 					/*package*/
-					else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "package", true))
+					else if (SBStrUtils.__Global.StringEquals(value, "package", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().IncludePackage = true;
+						SBDumper.__Global.Dumper().IncludePackage = true;
 					}
 					/*module*/
-					else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "module", true))
+					else if (SBStrUtils.__Global.StringEquals(value, "module", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().IncludeModule = true;
+						SBDumper.__Global.Dumper().IncludeModule = true;
 					}
 					/*class*/
-					else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "class", true))
+					else if (SBStrUtils.__Global.StringEquals(value, "class", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().IncludeClass = true;
+						SBDumper.__Global.Dumper().IncludeClass = true;
 					}
 					/*method*/
-					else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "method", true))
+					else if (SBStrUtils.__Global.StringEquals(value, "method", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().IncludeMethod = true;
+						SBDumper.__Global.Dumper().IncludeMethod = true;
 					}
 					/*threadid*/
-					else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "threadid", true))
+					else if (SBStrUtils.__Global.StringEquals(value, "threadid", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().IncludeThreadID = true;
+						SBDumper.__Global.Dumper().IncludeThreadID = true;
 					}
 					/*objectid*/
-					else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "objectid", true))
+					else if (SBStrUtils.__Global.StringEquals(value, "objectid", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().IncludeObjectID = true;
+						SBDumper.__Global.Dumper().IncludeObjectID = true;
 					}
 					/*contenttype*/
-					else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "contenttype", true))
+					else if (SBStrUtils.__Global.StringEquals(value, "contenttype", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().IncludeContentType = true;
+						SBDumper.__Global.Dumper().IncludeContentType = true;
 					}
 					/*content*/
-					else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "content", true))
+					else if (SBStrUtils.__Global.StringEquals(value, "content", true))
 					{
-						SBDumper.SBDumper.__Global.Dumper().IncludeContent = true;
+						SBDumper.__Global.Dumper().IncludeContent = true;
 					}
 					else
 					{
@@ -1265,14 +1265,14 @@ RDNDescriptorMap().Count;
 		{
 			// Filter entries are stored lower-cased and trimmed, one entry per comma- or
 			// semicolon-separated item.
-			value = ValueUtilities.ToLowerSafe(ValueUtilities.TrimOrEmpty(SBStrUtils.SBStrUtils.__Global.StringReplace(value, new string(';',1), new string(',',1))));
+			value = ValueUtilities.ToLowerSafe(ValueUtilities.TrimOrEmpty(SBStrUtils.__Global.StringReplace(value, new string(';',1), new string(',',1))));
 			// Existing filters are dropped first. An empty value leaves the filter list empty.
-			SBDumper.SBDumper.__Global.Dumper().Filters.Clear();
+			SBDumper.__Global.Dumper().Filters.Clear();
 			if (ValueUtilities.IsNullOrEmptyString(value))
 			{
 				return ;
 			}
-			string[] parts = SBStrUtils.SBStrUtils.__Global.StringSplit(value, ',', true);
+			string[] parts = SBStrUtils.__Global.StringSplit(value, ',', true);
 			if (parts != null)
 			{
 				for (int i = 0; i < parts.Length; ++i)
@@ -1280,7 +1280,7 @@ RDNDescriptorMap().Count;
 					value = ValueUtilities.TrimOrEmpty(parts[i]);
 					// Items are not checked against any fixed set, so any text is kept as a
 					// filter.
-					SBDumper.SBDumper.__Global.Dumper().Filters.Add(value);
+					SBDumper.__Global.Dumper().Filters.Add(value);
 				}
 			}
 		}
@@ -1294,39 +1294,39 @@ RDNDescriptorMap().Count;
 		// Empty input and "none" both map to the no-logging level. Any other unlisted word throws
 		// and leaves the level unchanged.
 		value = ValueUtilities.ToLowerSafe(ValueUtilities.TrimOrEmpty(value));
-		if (ValueUtilities.IsNullOrEmptyString(value) || SBStrUtils.SBStrUtils.__Global.StringEquals(value, "none", true))
+		if (ValueUtilities.IsNullOrEmptyString(value) || SBStrUtils.__Global.StringEquals(value, "none", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().Level = SBDumper.SBDumper.TSBDumperDetailLevel.ddlNone;
+			SBDumper.__Global.Dumper().Level = SBDumper.TSBDumperDetailLevel.ddlNone;
 		}
 		/*fatal*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "fatal", true))
+		else if (SBStrUtils.__Global.StringEquals(value, "fatal", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().Level = SBDumper.SBDumper.TSBDumperDetailLevel.ddlFatal;
+			SBDumper.__Global.Dumper().Level = SBDumper.TSBDumperDetailLevel.ddlFatal;
 		}
 		/*error*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "error", true))
+		else if (SBStrUtils.__Global.StringEquals(value, "error", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().Level = SBDumper.SBDumper.TSBDumperDetailLevel.ddlError;
+			SBDumper.__Global.Dumper().Level = SBDumper.TSBDumperDetailLevel.ddlError;
 		}
 		/*warning*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "warning", true))
+		else if (SBStrUtils.__Global.StringEquals(value, "warning", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().Level = SBDumper.SBDumper.TSBDumperDetailLevel.ddlWarning;
+			SBDumper.__Global.Dumper().Level = SBDumper.TSBDumperDetailLevel.ddlWarning;
 		}
 		/*info*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "info", true))
+		else if (SBStrUtils.__Global.StringEquals(value, "info", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().Level = SBDumper.SBDumper.TSBDumperDetailLevel.ddlInfo;
+			SBDumper.__Global.Dumper().Level = SBDumper.TSBDumperDetailLevel.ddlInfo;
 		}
 		/*debug*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "debug", true))
+		else if (SBStrUtils.__Global.StringEquals(value, "debug", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().Level = SBDumper.SBDumper.TSBDumperDetailLevel.ddlDebug;
+			SBDumper.__Global.Dumper().Level = SBDumper.TSBDumperDetailLevel.ddlDebug;
 		}
 		/*trace*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "trace", true))
+		else if (SBStrUtils.__Global.StringEquals(value, "trace", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().Level = SBDumper.SBDumper.TSBDumperDetailLevel.ddlTrace;
+			SBDumper.__Global.Dumper().Level = SBDumper.TSBDumperDetailLevel.ddlTrace;
 		}
 		else
 		{
@@ -1338,19 +1338,19 @@ RDNDescriptorMap().Count;
 		// Empty input or "none" turns rotation off. Unknown words throw before anything is
 		// changed.
 		value = ValueUtilities.ToLowerSafe(ValueUtilities.TrimOrEmpty(value));
-		if (ValueUtilities.IsNullOrEmptyString(value) || SBStrUtils.SBStrUtils.__Global.StringEquals(value, "none", true))
+		if (ValueUtilities.IsNullOrEmptyString(value) || SBStrUtils.__Global.StringEquals(value, "none", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().RotationMode = SBDumper.SBDumper.TSBDumperRotationMode.drmNoRotation;
+			SBDumper.__Global.Dumper().RotationMode = SBDumper.TSBDumperRotationMode.drmNoRotation;
 		}
 		/*deleteolder*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "deleteolder", true))
+		else if (SBStrUtils.__Global.StringEquals(value, "deleteolder", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().RotationMode = SBDumper.SBDumper.TSBDumperRotationMode.drmDeleteOlder;
+			SBDumper.__Global.Dumper().RotationMode = SBDumper.TSBDumperRotationMode.drmDeleteOlder;
 		}
 		/*keepolder*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "keepolder", true))
+		else if (SBStrUtils.__Global.StringEquals(value, "keepolder", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().RotationMode = SBDumper.SBDumper.TSBDumperRotationMode.drmKeepOlder;
+			SBDumper.__Global.Dumper().RotationMode = SBDumper.TSBDumperRotationMode.drmKeepOlder;
 		}
 		else
 		{
@@ -1362,19 +1362,19 @@ RDNDescriptorMap().Count;
 		// Empty input or "none" selects manual flushing. Unknown words throw and leave the mode as
 		// it was.
 		value = ValueUtilities.ToLowerSafe(ValueUtilities.TrimOrEmpty(value));
-		if (ValueUtilities.IsNullOrEmptyString(value) || SBStrUtils.SBStrUtils.__Global.StringEquals(value, "none", true))
+		if (ValueUtilities.IsNullOrEmptyString(value) || SBStrUtils.__Global.StringEquals(value, "none", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().FlushMode = SBDumper.SBDumper.TSBDumperFlushMode.dfmManual;
+			SBDumper.__Global.Dumper().FlushMode = SBDumper.TSBDumperFlushMode.dfmManual;
 		}
 		/*immediate*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "immediate", true))
+		else if (SBStrUtils.__Global.StringEquals(value, "immediate", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().FlushMode = SBDumper.SBDumper.TSBDumperFlushMode.dfmImmediateFlush;
+			SBDumper.__Global.Dumper().FlushMode = SBDumper.TSBDumperFlushMode.dfmImmediateFlush;
 		}
 		/*maxcount*/
-		else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "maxcount", true))
+		else if (SBStrUtils.__Global.StringEquals(value, "maxcount", true))
 		{
-			SBDumper.SBDumper.__Global.Dumper().FlushMode = SBDumper.SBDumper.TSBDumperFlushMode.dfmUponReachingMaxCount;
+			SBDumper.__Global.Dumper().FlushMode = SBDumper.TSBDumperFlushMode.dfmUponReachingMaxCount;
 		}
 		else
 		{
@@ -1384,7 +1384,7 @@ RDNDescriptorMap().Count;
 	internal static void SetGlobalCookies(ref ProviderSettings.WriteContext context, string value)
 	{
 		// When no global cookie manager exists, the value is dropped without an error.
-		if (SBCookieMgr.SBCookieMgr.__Global.GlobalCookies() == null)
+		if (SBCookieMgr.__Global.GlobalCookies() == null)
 		{
 			return ;
 		}
@@ -1393,12 +1393,12 @@ RDNDescriptorMap().Count;
 		{
 			// The cookie text is turned into bytes and written to a memory stream. The stream is
 			// then rewound so the cookie manager reads from the start.
-			byte[] bytes = SBUtils.SBUtils.__Global.BytesOfString(value);
+			byte[] bytes = SBUtils.__Global.BytesOfString(value);
 			SBStreams.__Global.StreamWrite((Stream)stream, bytes);
 			SBStreams.__Global.SetStreamPosition(stream, 0);
 			try
 			{
-				SBCookieMgr.SBCookieMgr.__Global.GlobalCookies().LoadFromStream(stream);
+				SBCookieMgr.__Global.GlobalCookies().LoadFromStream(stream);
 			}
 			catch (Exception ex)
 			{
@@ -1414,20 +1414,20 @@ RDNDescriptorMap().Count;
 	internal static void SetHardwareCryptoUsePolicy(ref ProviderSettings.WriteContext context, string value)
 	{
 		// The match is case-insensitive against "auto", "enable" and "disable".
-		if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "auto", true))
+		if (SBStrUtils.__Global.StringEquals(value, "auto", true))
 		{
 			(SBCryptoProvBuiltInEx.__Global.BuiltInCryptoProviderEx().Options as SBCryptoProvBuiltIn.TElBuiltInCryptoProviderOptions).HardwareCryptoUsePolicy = 
-			SBCryptoProvBuiltIn.SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupAuto;
+			SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupAuto;
 		}
-		else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "enable", true))
+		else if (SBStrUtils.__Global.StringEquals(value, "enable", true))
 		{
 			(SBCryptoProvBuiltInEx.__Global.BuiltInCryptoProviderEx().Options as SBCryptoProvBuiltIn.TElBuiltInCryptoProviderOptions).HardwareCryptoUsePolicy = 
-			SBCryptoProvBuiltIn.SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupEnable;
+			SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupEnable;
 		}
-		else if (SBStrUtils.SBStrUtils.__Global.StringEquals(value, "disable", true))
+		else if (SBStrUtils.__Global.StringEquals(value, "disable", true))
 		{
 			(SBCryptoProvBuiltInEx.__Global.BuiltInCryptoProviderEx().Options as SBCryptoProvBuiltIn.TElBuiltInCryptoProviderOptions).HardwareCryptoUsePolicy = 
-			SBCryptoProvBuiltIn.SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupDisable;
+			SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupDisable;
 		}
 	}
 
@@ -1464,7 +1464,7 @@ RDNDescriptorMap().Count;
 			{
 				// Any parse failure is reported as an invalid-OID error with the invalid-value
 				// code.
-				oid = SBStrUtils.SBStrUtils.__Global.StrToOID(oidText);
+				oid = SBStrUtils.__Global.StrToOID(oidText);
 			}
 			catch (Exception)
 			{
@@ -1473,7 +1473,7 @@ RDNDescriptorMap().Count;
 			// Existing descriptors for this OID are removed first, so the written list replaces
 			// the old one rather than adding to it. An empty or all-blank value leaves the OID
 			// with no descriptors at all.
-			SBXMLSec.SBXMLSec.__Global.RDNDescriptorMap().ClearOID(oid);
+			SBXMLSec.__Global.RDNDescriptorMap().ClearOID(oid);
 			remaining = ValueUtilities.TrimOrEmpty(value);
 			// Tokens are taken up to each comma and trimmed, and the rest is trimmed again before
 			// the next pass. "CN, commonName" adds "CN" and then "commonName" for the same OID, in
@@ -1495,7 +1495,7 @@ RDNDescriptorMap().Count;
 					token = remaining;
 					remaining = "";
 				}
-				SBXMLSec.SBXMLSec.__Global.RDNDescriptorMap().Add(oid, token);
+				SBXMLSec.__Global.RDNDescriptorMap().Add(oid, token);
 			}
 		}
 		catch (SecureBlackboxErrorBase)
@@ -1536,7 +1536,7 @@ RDNDescriptorMap().Count;
 			}
 			try
 			{
-				oid = SBStrUtils.SBStrUtils.__Global.StrToOID(oidText);
+				oid = SBStrUtils.__Global.StrToOID(oidText);
 			}
 			catch (Exception)
 			{
@@ -1544,7 +1544,7 @@ RDNDescriptorMap().Count;
 			}
 			// The same bracketed-name checks as the read path run before this call, so only a
 			// parsed OID reaches the map.
-			SBXMLSec.SBXMLSec.__Global.RDNDescriptorMap().SetOrder(value, oid);
+			SBXMLSec.__Global.RDNDescriptorMap().SetOrder(value, oid);
 		}
 		catch (SecureBlackboxErrorBase)
 		{
@@ -1560,11 +1560,11 @@ RDNDescriptorMap().Count;
 	{
 		// All three caches are switched off before the list is parsed. The value therefore names
 		// the full set that stays enabled, and "" or "none" turns every cache off.
-		SBCustomCertStorage.SBCustomCertStorage.__Global.CertificateCache().Enabled = false;
-		SBCRLStorage.SBCRLStorage.__Global.CRLManagerAddRef().CRLCache.Enabled = false;
-		SBOCSPStorage.SBOCSPStorage.__Global.OCSPResponseCache().Enabled = false;
+		SBCustomCertStorage.__Global.CertificateCache().Enabled = false;
+		SBCRLStorage.__Global.CRLManagerAddRef().CRLCache.Enabled = false;
+		SBOCSPStorage.__Global.OCSPResponseCache().Enabled = false;
 		value = ValueUtilities.ToLowerSafe(ValueUtilities.TrimOrEmpty(value));
-		if (ValueUtilities.IsNullOrEmptyString(value) || SBStrUtils.SBStrUtils.__Global.StringEquals(value, "none", true))
+		if (ValueUtilities.IsNullOrEmptyString(value) || SBStrUtils.__Global.StringEquals(value, "none", true))
 		{
 			return ;
 		}
@@ -1585,19 +1585,19 @@ RDNDescriptorMap().Count;
 				value = "";
 			}
 			/*certificate*/
-			if (SBStrUtils.SBStrUtils.__Global.StringEquals(token, "certificate", true))
+			if (SBStrUtils.__Global.StringEquals(token, "certificate", true))
 			{
-				SBCustomCertStorage.SBCustomCertStorage.__Global.CertificateCache().Enabled = true;
+				SBCustomCertStorage.__Global.CertificateCache().Enabled = true;
 			}
 			/*crl*/
-			else if (SBStrUtils.SBStrUtils.__Global.StringEquals(token, "crl", true))
+			else if (SBStrUtils.__Global.StringEquals(token, "crl", true))
 			{
-				SBCRLStorage.SBCRLStorage.__Global.CRLManagerAddRef().CRLCache.Enabled = true;
+				SBCRLStorage.__Global.CRLManagerAddRef().CRLCache.Enabled = true;
 			}
 			/*ocsp*/
-			else if (SBStrUtils.SBStrUtils.__Global.StringEquals(token, "ocsp", true))
+			else if (SBStrUtils.__Global.StringEquals(token, "ocsp", true))
 			{
-				SBOCSPStorage.SBOCSPStorage.__Global.OCSPResponseCache().Enabled = true;
+				SBOCSPStorage.__Global.OCSPResponseCache().Enabled = true;
 			}
 			else
 			{

@@ -11,6 +11,14 @@ namespace Core {
             throw new LicenseException(type, null, "The runtime license key for " + type.Name + " is not valid.");
         }
 
+        public static void ValidateKey(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
+        public static string RetrieveKey(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
         public static string GetRuntimeKey(int id, Type type, ref int rc) {
             rc = -1;
             return "";

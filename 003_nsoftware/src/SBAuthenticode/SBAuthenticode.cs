@@ -2,7 +2,6 @@ namespace SBAuthenticode
 {
 	using System;
 
-	using SBArrayUtils;
 	using SBPublicKeyCrypto;
 	using SBCustomCertStorage;
 	using SBUtils;
@@ -11,22 +10,10 @@ namespace SBAuthenticode
 	using SBX509;
 	using SBX509Ext;
 	using SBSymmetricCrypto;
-	using SBPublicKeyCert;
-	using SBPublicKeyCertMgr;
 	using SBConstants;
 	using SBCryptoProv;
 	using SBRDN;
-	using SBProvider;
-	using SBAttrCert;
-	using SBPKINamespace;
-	using SBCMS;
-	using SBPKIClient;
 
-	using TSBPublicKeyCertSaveOptions = SBProvider.TSBPublicKeyCertSaveOptions;
-	using TSBPublicKeyCertStorageOptions = SBProvider.TSBPublicKeyCertStorageOptions;
-	using TSBPublicKeyCertLibraryOptions = SBProvider.TSBPublicKeyCertLibraryOptions;
-	using TSBPublicKeyCertLocations = SBProvider.TSBPublicKeyCertLocations;
-	using TSBPublicKeyCertStorageSystemOptions = SBProvider.TSBPublicKeyCertStorageSystemOptions;
 
 
 	/// <summary>

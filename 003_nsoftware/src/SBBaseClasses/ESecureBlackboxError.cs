@@ -12,6 +12,10 @@ namespace SBBaseClasses
 		protected internal int FErrorCode;
 		protected internal int FSupplErrorCode;
 
+		public int ErrorCode { get { return FErrorCode; } }
+
+		public int SupplErrorCode { get { return FSupplErrorCode; } }
+
 		public ESecureBlackboxError(string AMessage) : base(AMessage) { }
 		public ESecureBlackboxError(int AErrorCode, string AMessage) : this(AErrorCode, 0, AMessage) { }
 		public ESecureBlackboxError(int AErrorCode, int ASupplErrorCode, string AMessage) : base(AMessage)

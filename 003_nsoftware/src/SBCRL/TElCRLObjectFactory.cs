@@ -6,6 +6,9 @@ namespace SBCRL
 {
 	public class TElCRLObjectFactory : SBBaseClasses.TSBDisposableBase
 	{
+		// The global setting Core.ProviderSettings reads and writes; this factory keeps no shared copies, so it is only held.
+		public bool UseObjectCaching;
+
 		public int LoadAndAcquireCRL(TElAbstractCRL CRL, byte[] Buffer, int StartIndex, int Size)
 		{
 			return CRL.LoadFromBufferUncached(Buffer, StartIndex, Size);

@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace SBDateUtils
 {
-	public class __Global
+	public partial class __Global
 	{
 		/// <summary>The empty date (DateTime.MinValue).</summary>
 		public static DateTime EmptyDateTime()

@@ -1,7 +1,6 @@
 using System.ComponentModel.Design;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
-using SBSSPI;
 using SBCryptoProv;
 using SBStrUtils;
 using SBCustomCertStorage;

@@ -22,6 +22,9 @@ namespace SBHashFunction
 			FProvider = Prov;
 		}
 
+		/// <summary>The MAC nonce (held for the key object; HMAC itself takes none).</summary>
+		public byte[] Nonce;
+
 		public byte[] Key
 		{
 			get { return FCryptoKey.Value; }
@@ -103,8 +106,13 @@ namespace SBHashFunction
 		/// <summary>The digest of everything updated since the last Reset.</summary>
 		public byte[] Finish()
 		{
-			return FProvider.HashFinal(FContext, null, null, null);
+			byte[] Digest = FProvider.HashFinal(FContext, null, null, null);
+			ApplyOutputEncoding(ref Digest);
+			return Digest;
 		}
+
+		/// <summary>The output encoding (TElHashFunction.Core.cs, where OutputEncoding is).</summary>
+		partial void ApplyOutputEncoding(ref byte[] Digest);
 
 		public static int GetDigestSizeBits(int Algorithm, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null)
 		{

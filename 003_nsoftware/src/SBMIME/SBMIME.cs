@@ -1,10 +1,6 @@
 using SBMIME;
-using SBMIMEEnc;
-using SBRndGen;
-using SBSimpleMIME;
 using SBStringList;
 using SBUtils;
-using SBUtils_10;
 
 namespace SBMIME
 {

@@ -22,6 +22,9 @@ namespace SBPKCS7
 
 	public partial class __Global
 	{
+		// Global setting Core.ProviderSettings reads and writes.
+		public static bool G_EnforceLongOCSPsInOtherRevInfoFormat;
+
 		public static void RaisePKCS7Error(int ErrorCode)
 		{
 			if (ErrorCode != 0)

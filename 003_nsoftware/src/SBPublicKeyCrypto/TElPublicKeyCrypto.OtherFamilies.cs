@@ -85,7 +85,7 @@ namespace SBPublicKeyCrypto
 		}
 	}
 
-	public class TElDHPublicKeyCrypto : TElPublicKeyCrypto
+	public partial class TElDHPublicKeyCrypto : TElPublicKeyCrypto
 	{
 		public TElDHPublicKeyCrypto(TElCustomCryptoProvider CryptoProvider = null) : base(CryptoProvider) { }
 		public override TElPublicKeyCrypto.MetaClass GetMetaClass() { return MetaClass.Instance; }

@@ -16,6 +16,9 @@ namespace SBPublicKeyCrypto
 
 		protected internal bool FUseAlgorithmPrefix = true;
 
+		/// <summary>The RSA scheme (the engine's setting, TElPublicKeyCrypto.Schemes.cs); only PKCS#1 v1.5 is in the build.</summary>
+		protected internal TSBRSAPublicKeyCryptoType FCryptoType = TSBRSAPublicKeyCryptoType.rsapktPKCS1;
+
 		/// <summary>Whether the DigestInfo is expected in front of the hash (PKCS#1 v1.5; SBX509's signature check sets it).</summary>
 		public bool UseAlgorithmPrefix
 		{
@@ -26,6 +29,8 @@ namespace SBPublicKeyCrypto
 		protected internal override void AdjustContextProps(SBCryptoProv.TElCPParameters Params)
 		{
 			base.AdjustContextProps(Params);
+			if (FCryptoType != TSBRSAPublicKeyCryptoType.rsapktPKCS1)
+				throw new EElPublicKeyCryptoError("Unsupported RSA scheme (only PKCS#1 v1.5 is in the build)");
 			Params.Add(SBCryptoProv.__Global.SB_CTXPROP_USE_ALGORITHM_PREFIX, SBCryptoProvUtils.__Global.GetBufferFromBool(FUseAlgorithmPrefix), 0);
 		}
 

@@ -3,7 +3,7 @@
 // stays out: it needs the absent SBAES, SBBigIntegerUtils and key-factory units.
 namespace SBRandom
 {
-	public class __Global
+	public partial class __Global
 	{
 		/// <summary>Fills Buffer[StartIndex..StartIndex+Count) with random bytes.</summary>
 		public static void SBRndGenerate(byte[] Buffer, int StartIndex, int Count)

@@ -337,7 +337,7 @@ public event OnNotificationHandler OnNotification;
 		// Each read wraps the core handle in a new CryptoKey. It returns null when no key is set.
 		get {
 			try {
-				Core.CryptoKeyHandle _lc_ = obj.GetKeyMaterial();
+				Core.CryptoKey2 _lc_ = obj.GetKeyMaterial();
 				return _lc_ != null ? new CryptoKey(_lc_) : null;
 			} catch(Core.SecureBlackboxException2 _e_x) {
 				throw new SecureBlackboxHashFunctionException(_e_x);
@@ -544,13 +544,13 @@ public string DoAction(string actionID, string actionParams) {
 			throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 		asyncMethodName = "HashAsync";
 		return Task.Factory.StartNew<byte[]>(() => {
-			nsoftware.SecureBlackbox.Core.SecureBlackboxException2 ex = null;
+			Core.SecureBlackboxException2 ex = null;
 			byte[] result = null;
 			try {
 				// Core errors are caught and not rethrown, so the task still completes and its
 				// result is null. Other exception types fault the task.
 				result = obj.ComputeHash(buffer);
-			} catch (nsoftware.SecureBlackbox.Core.SecureBlackboxException2 ex2) {
+			} catch (Core.SecureBlackboxException2 ex2) {
 				ex = ex2;
 			} finally {
 				// The flag is cleared before HashCompleted runs, so a handler may start the next
@@ -600,11 +600,11 @@ public string DoAction(string actionID, string actionParams) {
 			throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 		asyncMethodName = "HashFileAsync";
 		return Task.Factory.StartNew<byte[]>(() => {
-			nsoftware.SecureBlackbox.Core.SecureBlackboxException2 ex = null;
+			Core.SecureBlackboxException2 ex = null;
 			byte[] result = null;
 			try {
 				result = obj.ComputeFileHash(sourceFile);
-			} catch (nsoftware.SecureBlackbox.Core.SecureBlackboxException2 ex2) {
+			} catch (Core.SecureBlackboxException2 ex2) {
 				ex = ex2;
 			} finally {
 				asyncMethodName = "";
@@ -654,11 +654,11 @@ public string DoAction(string actionID, string actionParams) {
 		// The same pattern as HashAsync: core errors go to HashStreamCompleted and the result is
 		// null.
 		return Task.Factory.StartNew<byte[]>(() => {
-			nsoftware.SecureBlackbox.Core.SecureBlackboxException2 ex = null;
+			Core.SecureBlackboxException2 ex = null;
 			byte[] result = null;
 			try {
 				result = obj.ComputeStreamHash();
-			} catch (nsoftware.SecureBlackbox.Core.SecureBlackboxException2 ex2) {
+			} catch (Core.SecureBlackboxException2 ex2) {
 				ex = ex2;
 			} finally {
 				asyncMethodName = "";
@@ -725,10 +725,10 @@ public string DoAction(string actionID, string actionParams) {
 		// This task has no result, so a core failure is visible only through the ErrorCode and
 		// Description of UpdateCompleted.
 		return Task.Factory.StartNew(() => {
-			nsoftware.SecureBlackbox.Core.SecureBlackboxException2 ex = null;
+			Core.SecureBlackboxException2 ex = null;
 			try {
 				obj.Update(buffer);
-			} catch (nsoftware.SecureBlackbox.Core.SecureBlackboxException2 ex2) {
+			} catch (Core.SecureBlackboxException2 ex2) {
 				ex = ex2;
 			} finally {
 				asyncMethodName = "";
@@ -773,10 +773,10 @@ public string DoAction(string actionID, string actionParams) {
 		// Core errors go only to UpdateFileCompleted. The flag is cleared first so the handler can
 		// start another call.
 		return Task.Factory.StartNew(() => {
-			nsoftware.SecureBlackbox.Core.SecureBlackboxException2 ex = null;
+			Core.SecureBlackboxException2 ex = null;
 			try {
 				obj.UpdateFile(sourceFile);
-			} catch (nsoftware.SecureBlackbox.Core.SecureBlackboxException2 ex2) {
+			} catch (Core.SecureBlackboxException2 ex2) {
 				ex = ex2;
 			} finally {
 				asyncMethodName = "";
@@ -821,10 +821,10 @@ public string DoAction(string actionID, string actionParams) {
 		// Reads from InputStream on a worker thread, so the stream must not be used elsewhere
 		// until UpdateStreamCompleted fires.
 		return Task.Factory.StartNew(() => {
-			nsoftware.SecureBlackbox.Core.SecureBlackboxException2 ex = null;
+			Core.SecureBlackboxException2 ex = null;
 			try {
 				obj.UpdateStream();
-			} catch (nsoftware.SecureBlackbox.Core.SecureBlackboxException2 ex2) {
+			} catch (Core.SecureBlackboxException2 ex2) {
 				ex = ex2;
 			} finally {
 				asyncMethodName = "";

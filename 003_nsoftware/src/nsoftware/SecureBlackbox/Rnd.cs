@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using nsoftware.Neo;
 
 namespace nsoftware.SecureBlackbox {
 /// <summary>

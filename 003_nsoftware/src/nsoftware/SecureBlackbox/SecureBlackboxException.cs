@@ -8,5 +8,6 @@ namespace nsoftware.SecureBlackbox {
 		public SecureBlackboxException(string msg) : base(msg) {}
 		public SecureBlackboxException(string msg, Exception e) : base(msg, e) {}
 		internal SecureBlackboxException(Core.SecureBlackboxErrorBase e) : base(e.GetDescription(), e) {}
+		internal SecureBlackboxException(Core.SecureBlackboxException2 e) : base(e.GetDescription(), e) {}
 	}
 }

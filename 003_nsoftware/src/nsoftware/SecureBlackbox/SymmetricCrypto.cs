@@ -319,7 +319,7 @@ namespace nsoftware.SecureBlackbox {
 			get {
 		  		try {
 					// A null engine handle yields a null Key rather than an empty wrapper.
-					Core.CryptoKeyHandle ret = obj.GetKeyHolder()
+					Core.CryptoKey2 ret = obj.GetKeyHolder()
 		;return ret != null ? new CryptoKey(ret) : null; 
 				} catch (Core.SecureBlackboxException2 ex) {
 					throw new SecureBlackboxSymmetricCryptoException(ex);

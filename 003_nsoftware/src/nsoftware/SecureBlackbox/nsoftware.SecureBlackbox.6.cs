@@ -18,7 +18,7 @@ namespace nsoftware.SecureBlackbox {
         /// <summary>
         /// Wraps an internal error object so failures from the core keep their code and message.
         /// </summary>
-        internal SecureBlackboxSymmetricCryptoException(SecureBlackboxErrorBase e) : base(e) { }
+        internal SecureBlackboxSymmetricCryptoException(SecureBlackboxException2 e) : base(e) { }
     }
     public class SymmetricCryptoSupercoreInterceptEventArgs : EventArgs {
         internal string _charset; 

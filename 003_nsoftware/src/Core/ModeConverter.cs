@@ -1,0 +1,67 @@
+namespace Core {
+    /// <summary>
+    /// Written from its callers (absent from the first commit; Core.CryptoEngine): the public mode and padding codes of the
+    /// components (SymmetricCryptoModes, SymmetricCryptoPaddings) to and from the SBSymmetricCrypto enums, matched by name;
+    /// the text of a JWE decryption result. A code with no counterpart raises 1048580 "Invalid value".
+    /// </summary>
+    public static class ModeConverter {
+        static readonly SBSymmetricCrypto.TSBSymmetricCryptoMode[] Modes = {
+            SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmECB,
+            SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCTR,
+            SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCFB8, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM,
+            SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmAEADChaCha20Poly1305,
+            SBSymmetricCrypto.TSBSymmetricCryptoMode.cmOCB };
+
+        static readonly SBSymmetricCrypto.TSBSymmetricCipherPadding[] Paddings = {
+            SBSymmetricCrypto.TSBSymmetricCipherPadding.cpNone, SBSymmetricCrypto.TSBSymmetricCipherPadding.cpPKCS5,
+            SBSymmetricCrypto.TSBSymmetricCipherPadding.cpANSIX923 };
+
+        public static int GetSymmetricCryptoMode(SBSymmetricCrypto.TSBSymmetricCryptoMode value) {
+            int i = System.Array.IndexOf(Modes, value);
+            if (i < 0) ValueUtilities.ThrowWithCode(1048580, "Invalid value");
+            return i;
+        }
+
+        public static SBSymmetricCrypto.TSBSymmetricCryptoMode SetSymmetricCryptoMode(int value) {
+            if (value < 0 || value >= Modes.Length) ValueUtilities.ThrowWithCode(1048580, "Invalid value");
+            return Modes[value];
+        }
+
+        public static int GetSymmetricCipherPadding(SBSymmetricCrypto.TSBSymmetricCipherPadding value) {
+            int i = System.Array.IndexOf(Paddings, value);
+            if (i < 0) ValueUtilities.ThrowWithCode(1048580, "Invalid value");
+            return i;
+        }
+
+        public static SBSymmetricCrypto.TSBSymmetricCipherPadding SetSymmetricCipherPadding(int value) {
+            if (value < 0 || value >= Paddings.Length) ValueUtilities.ThrowWithCode(1048580, "Invalid value");
+            return Paddings[value];
+        }
+
+        /// <summary>A public-key verification result as the public SignatureValidationResult code (by name).</summary>
+        public static int ValidationResult(SBPublicKeyCrypto.TSBPublicKeyVerificationResult value) {
+            switch (value) {
+                case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess: return 0;          // svtValid
+                case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrInvalidSignature: return 2; // svtCorrupted
+                case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrKeyNotFound: return 3;      // svtSignerNotFound
+                default: return 4;                                                                    // svtFailure
+            }
+        }
+
+        /// <summary>A JWS validation result: JWS is not in the build (TElJWSignature.Validate raises before this is reached).</summary>
+        public static int ValidationResult(SBJWCrypto.TElJWSignature signature, ref SBJSON.TElJsonEntity protectedHeader, ref SBJSON.TElJsonEntity unprotectedHeader) {
+            throw new System.NotSupportedException("JWS validation is not in the build");
+        }
+
+        public static string DecryptionResult(SBJWCrypto.TSBJWDecryptionResult value) {
+            switch (value) {
+                case SBJWCrypto.TSBJWDecryptionResult.jwdrSuccess: return "Success";
+                case SBJWCrypto.TSBJWDecryptionResult.jwdrInvalidInput: return "Invalid input";
+                case SBJWCrypto.TSBJWDecryptionResult.jwdrKeyNotFound: return "Key not found";
+                case SBJWCrypto.TSBJWDecryptionResult.jwdrInvalidAuthTag: return "Invalid authentication tag";
+                case SBJWCrypto.TSBJWDecryptionResult.jwdrInvalidCompression: return "Invalid compression";
+                default: return "Decryption failure";
+            }
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+
+namespace Core {
+    /// <summary>
+    /// Written from its callers (absent from the first commit): the runtime-key store several CamelCase components name
+    /// (the others name RuntimeKeyStore). It is the same store: no key is known and no key passes.
+    /// </summary>
+    public static class RuntimeLicenseStore {
+        public static void SetRuntimeKey(int id, Type type, string rtk) {
+            RuntimeKeyStore.CheckLicense(id, type, rtk);
+        }
+
+        public static void ValidateLicense(int id, Type type, string rtk) {
+            RuntimeKeyStore.CheckLicense(id, type, rtk);
+        }
+
+        public static string GenerateRuntimeLicense(int id, Type type, ref int rc) {
+            return RuntimeKeyStore.GetRuntimeKey(id, type, ref rc);
+        }
+
+        public static void CheckRuntimeLicense(int id, Type type, string rtk) {
+            RuntimeKeyStore.CheckLicense(id, type, rtk);
+        }
+
+        public static string LookupRuntimeLicense(int id, Type type, ref int rc) {
+            return RuntimeKeyStore.GetRuntimeKey(id, type, ref rc);
+        }
+
+        public static string GetRuntimeKey(int id, Type type, ref int rc) {
+            return RuntimeKeyStore.GetRuntimeKey(id, type, ref rc);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Minimal declaration (issue 21): only the members Core.ProviderSettings (the global settings every CamelCase
+// component engine reads and writes) names. The first-commit unit stays out of the build; this holds the setting.
+namespace SBCertValidator
+{
+	public class __Global
+	{
+		public static bool G_UseSharedSystemStorages, G_IgnoreExpiredMSCTLSigningCert, G_UseLegacyAdESValidation;
+	}
+}

@@ -1,0 +1,18 @@
+// Minimal declaration (issue 21): only the members Core.ProviderSettings (the global settings every CamelCase
+// component engine reads and writes) names. The first-commit unit stays out of the build; this holds the setting.
+namespace SBCookieMgr
+{
+	public class TElCookieManager
+	{
+		// The cookie store format is the unit's own (not in the build): raises "unsupported".
+		public void LoadFromStream(System.IO.Stream stream) { throw new System.NotSupportedException("SBCookieMgr is not in the build"); }
+		public void SaveToStream(System.IO.Stream stream) { throw new System.NotSupportedException("SBCookieMgr is not in the build"); }
+	}
+
+	public class __Global
+	{
+		static readonly TElCookieManager G_Cookies = new TElCookieManager();
+
+		public static TElCookieManager GlobalCookies() { return G_Cookies; }
+	}
+}

@@ -1,0 +1,27 @@
+// Minimal declaration (issue 21): only the members Core.ProviderSettings (the global settings every CamelCase
+// component engine reads and writes) names. The first-commit unit stays out of the build; this holds the setting.
+namespace SBDumper
+{
+	public enum TSBDumperDetailLevel { ddlNone, ddlFatal, ddlError, ddlWarning, ddlInfo, ddlDebug, ddlTrace }
+	public enum TSBDumperFlushMode { dfmManual, dfmImmediateFlush, dfmUponReachingMaxCount }
+	public enum TSBDumperRotationMode { drmNoRotation, drmKeepOlder, drmDeleteOlder }
+
+	public class TElDumper
+	{
+		public string DumpFile = "";
+		public int MaxEventCount;
+		public bool DumpToFile, DumpToConsole, DumpToSystemLog, DumpToDebugger;
+		public bool IncludeClass, IncludeContent, IncludeContentType, IncludeLevel, IncludeMethod, IncludeModule, IncludeObjectID, IncludePackage, IncludeThreadID, IncludeTime;
+		public System.Collections.Generic.List<string> Filters = new System.Collections.Generic.List<string>();
+		public TSBDumperDetailLevel Level;
+		public TSBDumperFlushMode FlushMode;
+		public TSBDumperRotationMode RotationMode;
+	}
+
+	public class __Global
+	{
+		static readonly TElDumper G_Dumper = new TElDumper();
+
+		public static TElDumper Dumper() { return G_Dumper; }
+	}
+}

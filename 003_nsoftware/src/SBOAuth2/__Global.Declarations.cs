@@ -1,0 +1,12 @@
+// Minimal declaration (issue 21): only the members Core/CommonHelpers.cs (the helper class every CamelCase component
+// reaches through Core.ValueUtilities) names. The unit is not in the build.
+namespace SBOAuth2
+{
+	public class __Global
+	{
+		// The unit is not in the build, so it has no error table to register.
+		public static void RegisterErrors()
+		{
+		}
+	}
+}

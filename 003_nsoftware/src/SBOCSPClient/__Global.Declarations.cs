@@ -1,0 +1,19 @@
+// Minimal declaration (issue 21): only the members Core.ProviderSettings (the global settings every CamelCase
+// component engine reads and writes) names. The first-commit unit stays out of the build; this holds the setting.
+namespace SBOCSPClient
+{
+	public class TElOCSPResponseObjectFactory
+	{
+		public bool UseObjectCaching;
+	}
+
+	public class __Global
+	{
+		static int G_OCSPHashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA1;
+		static readonly TElOCSPResponseObjectFactory G_Factory = new TElOCSPResponseObjectFactory();
+
+		public static int GetOCSPHashAlgorithm() { return G_OCSPHashAlgorithm; }
+		public static void SetOCSPHashAlgorithm(int value) { G_OCSPHashAlgorithm = value; }
+		public static TElOCSPResponseObjectFactory OCSPResponseObjectFactory() { return G_Factory; }
+	}
+}

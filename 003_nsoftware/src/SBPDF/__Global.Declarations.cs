@@ -1,0 +1,27 @@
+// Minimal declaration (issue 21): only the members Core/CommonHelpers.cs (the helper class every CamelCase component
+// reaches through Core.ValueUtilities) names. The unit is not in the build.
+namespace SBPDF
+{
+	public class __Global
+	{
+		// The unit is not in the build, so it has no error table to register.
+		public static void RegisterErrors()
+		{
+		}
+
+		public static void Initialize()
+		{
+			throw new System.NotSupportedException("SBPDF is not in the build");
+		}
+
+		public static void RegisterSecurityHandler(object handlerClass)
+		{
+			throw new System.NotSupportedException("SBPDF is not in the build");
+		}
+
+		public static void UnregisterSecurityHandler(object handlerClass)
+		{
+			throw new System.NotSupportedException("SBPDF is not in the build");
+		}
+	}
+}

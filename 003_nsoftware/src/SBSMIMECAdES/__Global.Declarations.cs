@@ -1,0 +1,12 @@
+// Minimal declaration (issue 21): only the members Core/CommonHelpers.cs (the helper class every CamelCase component
+// reaches through Core.ValueUtilities) names. The unit is not in the build.
+namespace SBSMIMECAdES
+{
+	public class __Global
+	{
+		public static void Initialize()
+		{
+			throw new System.NotSupportedException("SBSMIMECAdES is not in the build");
+		}
+	}
+}
