@@ -18,6 +18,7 @@ internal class ConsoleSession : TransferSession {
     private ByteBuffer sideBuffer = new ByteBuffer();
     private ByteBuffer mainBuffer = new ByteBuffer();
     private bool stderrEnabled = true;
+    private bool streamOutput;	// ExecuteCommandAsync(e, true): the output is pumped here, no reply is read
     protected internal string currentCommand = "";
     protected internal string currentDirectory = "";
     protected internal string extraArgs = "";
@@ -282,7 +283,10 @@ internal class ConsoleSession : TransferSession {
             pendingListener = tmpSock;
           }
 
-          await ChangeSecurityAsync(true);
+          // Receive stays off until a read (ReadResponseAsync turns it on after clearing ResponseText), so a reply
+          // cannot arrive before the read and be cleared by it; a streamed command receives at once.
+          streamOutput = o;
+          await ChangeSecurityAsync(o);
           // Port, directory, extra arguments and command are each ended by a NUL. The listener
           // must be open first, because its port is part of this line; a port of 0 goes out when
           // none was opened.
@@ -453,7 +457,8 @@ internal class ConsoleSession : TransferSession {
 
       OnDataReceived(e, o);
 
-      await ChangeSecurityAsync(true);
+      // A reply leaves receive paused (TransferSession) until the next read; only streamed output turns it back on.
+      if (streamOutput) await ChangeSecurityAsync(true);
 
 
 

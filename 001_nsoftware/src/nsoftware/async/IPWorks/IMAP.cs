@@ -107,7 +107,7 @@ namespace nsoftware.async.IPWorks {
 		/// set it to null, so the disposed flag is what stops calls after disposal. The null checks
 		/// in the methods only guard against construction stopping before the client was assigned.
 		/// </summary>
-		private TlsHandshake.ImapClient obj;
+		private TlsHandshake.AsyncImapEngine obj;
 		/// <summary>
 		/// Runs the client's event callbacks under objLock. It must exist before the client is
 		/// built, because the client's constructor takes it.
@@ -214,7 +214,7 @@ namespace nsoftware.async.IPWorks {
 				// The order of these three lines matters. The runner must exist before ImapClient
 				// takes it, and its Context can only be assigned after the client exists.
 				syncObj = new TlsHandshake.EventCallRunner(objLock);
-				obj = new TlsHandshake.ImapClient(this, syncObj);
+				obj = new TlsHandshake.AsyncImapEngine(this, syncObj);
 				syncObj.Context = obj;
 				// The product name and build number are fixed strings. If either changes, change
 				// the About text and the BuildInfo and MajorVersion answers in Config to match.
@@ -1496,7 +1496,7 @@ namespace nsoftware.async.IPWorks {
 					// Each read builds a new Firewall wrapper around the client's settings, or
 					// returns null when the client has none. Changes to one wrapper are not seen
 					// through another unless the client shares the settings object.
-					TlsHandshake.FirewallSettings val = obj.GetProxy();
+					CertificateTools.FirewallSettings val = obj.GetProxy();
 					return val != null ? new Firewall(val) : null;
 				}
 				catch (TlsHandshake.MailException e) {
@@ -1726,12 +1726,12 @@ namespace nsoftware.async.IPWorks {
 		[Description("The property includes the collection of mailboxes listed by the server.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Browsable(false)]
-		public MailboxList MailboxList {
+		public nsoftware.IPWorks.MailboxList MailboxList {
 			get {
 				try {
 					// A new wrapper is made on every read. Hold the result in a local while
 					// iterating, instead of reading the property on each step.
-					return new MailboxList(obj.GetMailboxes(), true);
+					return new nsoftware.IPWorks.MailboxList(obj.GetMailboxes(), true);
 				}
 				catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "IMAP");
@@ -2190,11 +2190,11 @@ namespace nsoftware.async.IPWorks {
 		[Description("This property includes the collection of RFC 822-encoded headers of the message.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		[Browsable(false)]
-		public HeaderList MessageHeaders {
+		public nsoftware.BribeNex.HeaderList MessageHeaders {
 			get {
 				try {
 					// A new HeaderList wrapper is built on every read.
-					return new HeaderList(obj.GetHeaders(), false);
+					return new nsoftware.BribeNex.HeaderList(obj.GetHeaders(), false);
 				}
 				catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "IMAP");
@@ -2285,12 +2285,12 @@ namespace nsoftware.async.IPWorks {
 		[Description("This property includes the collection of messages retrieved by RetrieveMessageInfo .")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Browsable(false)]
-		public MessageInfoList MessageInfo {
+		public nsoftware.IPWorks.MessageInfoList MessageInfo {
 			get {
 				try {
 					// A new MessageInfoList wrapper is built on every read, so an index taken from
 					// one read is only meaningful while the client's list is unchanged.
-					return new MessageInfoList(obj.GetToList(), true);
+					return new nsoftware.IPWorks.MessageInfoList(obj.GetToList(), true);
 				}
 				catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "IMAP");
@@ -2366,11 +2366,11 @@ namespace nsoftware.async.IPWorks {
 		[Description("This property includes a collection of message parts collected by RetrieveMessageInfo .")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Browsable(false)]
-		public MessagePartList MessageParts {
+		public nsoftware.IPWorks.MessagePartList MessageParts {
 			get {
 				try {
 					// A new MessagePartList wrapper is built on every read.
-					return new MessagePartList(obj.GetAttachments(), true);
+					return new nsoftware.IPWorks.MessagePartList(obj.GetAttachments(), true);
 				}
 				catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "IMAP");
@@ -2391,11 +2391,11 @@ namespace nsoftware.async.IPWorks {
 		[Description("This property includes a collection of recipients for the current message.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Browsable(false)]
-		public MessageRecipientList MessageRecipients {
+		public nsoftware.IPWorks.MessageRecipientList MessageRecipients {
 			get {
 				try {
 					// A new MessageRecipientList wrapper is built on every read.
-					return new MessageRecipientList(obj.GetRecipients(), true);
+					return new nsoftware.IPWorks.MessageRecipientList(obj.GetRecipients(), true);
 				}
 				catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "IMAP");
@@ -2606,13 +2606,13 @@ namespace nsoftware.async.IPWorks {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[ReadOnly(true)]
 		[Browsable(false)]
-		public MailOAuthSettings OAuth {
+		public nsoftware.IPWorks.MailOAuthSettings OAuth {
 			get {
 				try {
 					// Read-only. Returns null when the client has no settings object, and
 					// otherwise a new MailOAuthSettings wrapper on each read.
-					TlsHandshake.TextFieldSet val = obj.GetFetchResult();
-					return val != null ? new MailOAuthSettings(val) : null;
+					CertificateTools.OAuthTokens val = obj.GetFetchResult();
+					return val != null ? new nsoftware.IPWorks.MailOAuthSettings(val) : null;
 				}
 				catch (TlsHandshake.MailException e) {
 					throw new IPWorksException(e, "IMAP");
@@ -2803,7 +2803,7 @@ namespace nsoftware.async.IPWorks {
 		public Certificate SSLAcceptServerCert {
 			get {
 				try {
-					TlsHandshake.Certificate2 val = obj.GetServerCertificate();
+					CertificateTools.Certificate2 val = obj.GetServerCertificate();
 					// Each read wraps the client's certificate in a new Certificate object, or
 					// returns null when none is set.
 					return val != null ? new Certificate(val) : null;
@@ -2848,7 +2848,7 @@ namespace nsoftware.async.IPWorks {
 		public Certificate SSLCert {
 			get {
 				try {
-					TlsHandshake.Certificate2 val = obj.GetClientCertificateBase();
+					CertificateTools.Certificate2 val = obj.GetClientCertificateBase();
 					// Each read wraps the client's certificate in a new Certificate object, or
 					// returns null when none is set.
 					return val != null ? new Certificate(val) : null;
@@ -2959,7 +2959,7 @@ namespace nsoftware.async.IPWorks {
 		public Certificate SSLServerCert {
 			get {
 				try {
-					TlsHandshake.Certificate2 val = obj.GetDefaultCertificate();
+					CertificateTools.Certificate2 val = obj.GetDefaultCertificate();
 					// Read-only. Each read builds a new wrapper, and the result is null when the
 					// client holds no certificate.
 					return val != null ? new Certificate(val) : null;
@@ -3206,7 +3206,7 @@ namespace nsoftware.async.IPWorks {
 			if (disposed) throw new ObjectDisposedException("IMAP");
 			// Read once, so the rest of the call, including the finally block, works on one client
 			// reference.
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			// The license check runs before the lock, so a failing check throws without holding
@@ -3262,7 +3262,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task AppendToMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3299,7 +3299,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task CheckMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3336,7 +3336,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task CloseMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3370,7 +3370,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task<string> Config(string configurationString, CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 		  // Each of these returns before RTKCheck, so they still answer when the runtime license
 		  // check would fail.
@@ -3450,7 +3450,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task Connect(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3493,7 +3493,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task CopyToMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3530,7 +3530,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task CreateMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3572,7 +3572,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task DeleteFromMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3609,7 +3609,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task DeleteMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3649,7 +3649,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task DeleteMailboxACL(string user, CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3691,7 +3691,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task Disconnect(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3728,7 +3728,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task DoEvents(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3765,7 +3765,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task ExamineMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3804,7 +3804,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task ExpungeMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3841,7 +3841,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task GetMailboxACL(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3886,7 +3886,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task Interrupt(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3925,7 +3925,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task ListMailboxes(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3963,7 +3963,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task ListSubscribedMailboxes(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -3996,7 +3996,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task<string> LocalizeDate(string dateTime, CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4032,7 +4032,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task MoveToMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4070,7 +4070,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task Noop(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4110,7 +4110,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task RenameMailbox(string newName, CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4147,7 +4147,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task Reset(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4184,7 +4184,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task ResetMessageFlags(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4235,7 +4235,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task RetrieveMessageHeaders(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4288,7 +4288,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task RetrieveMessageInfo(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4331,7 +4331,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task RetrieveMessagePart(string partId, CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4373,7 +4373,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task RetrieveMessagePartHeaders(string partId, CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4412,7 +4412,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task RetrieveMessageText(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4443,7 +4443,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task SearchMailbox(string searchCriteria, CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4482,7 +4482,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task SelectMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4524,7 +4524,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task SendCommand(string command, CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4565,7 +4565,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task SetMailboxACL(string user, string rights, CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4604,7 +4604,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task SetMessageStream(System.IO.Stream messageStream, CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4647,7 +4647,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task StartIdle(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4688,7 +4688,7 @@ namespace nsoftware.async.IPWorks {
 		/// </summary>
 		public async Task StopIdle(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4726,7 +4726,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task SubscribeMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4767,7 +4767,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task UnsetMessageFlags(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();
@@ -4805,7 +4805,7 @@ namespace nsoftware.async.IPWorks {
 		
 		public async Task UnsubscribeMailbox(CancellationToken cancellationToken) {
 			if (disposed) throw new ObjectDisposedException("IMAP");
-			TlsHandshake.ImapClient localObj = obj;
+			TlsHandshake.AsyncImapEngine localObj = obj;
 			if (localObj == null) throw new ObjectDisposedException("IMAP");
 
 			RTKCheck();

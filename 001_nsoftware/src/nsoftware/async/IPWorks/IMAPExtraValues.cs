@@ -34,7 +34,7 @@ namespace nsoftware.@async.IPWorks {
 				string license = null;
 				int cookie = 0;
 				// Any failure here counts as no key.
-				try { license = LicenseHelper.GetDesignTimeKey(31, type, ref cookie); }
+				try { license = LicenseHelper.GetLicenseKey(31, type, ref cookie); }
 				catch (Exception) { license = null; }
 				if (license != null) {
 					// A later runtime call reads this key back.

@@ -1171,13 +1171,13 @@ namespace nsoftware.async.IPWorks {
      Browsable(true),
      DesignerSerializationVisibility(DesignerSerializationVisibility.Content)
      ]
-     public Proxy Proxy {
+     public nsoftware.IPWorks.Proxy Proxy {
          get {
              try {
-                 ProxySettings val = 
+                 CertificateTools.ProxyConfiguration val = 
                         obj.GetProxyState();
                  // Same wrapper-per-read rule as Firewall; null stays null.
-                 return val == null ? null : new Proxy(val);
+                 return val == null ? null : new nsoftware.IPWorks.Proxy(val);
              }
              catch(MailException ex) {
                  throw new IPWorksException(ex, "GRPC");
@@ -1695,7 +1695,7 @@ namespace nsoftware.async.IPWorks {
         // lock, so an unlicensed call fails without waiting for another call to finish.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
         // Local copy: the rest of the call, including the finally, works on this one reference.
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         // obj is null only when creating the wire-call object threw a MailException, which the
         // constructor swallows. That case is reported as ObjectDisposedException too.
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
@@ -1750,7 +1750,7 @@ namespace nsoftware.async.IPWorks {
         // Same guard and lock sequence as BeginReadMessage. The result is the packed-field count
         // for wireType, and only fields of that wire type can then be read.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -1792,7 +1792,7 @@ namespace nsoftware.async.IPWorks {
         // Starts an empty outgoing message. WriteXxx calls only make sense between this and
         // EndWriteMessage.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -1829,7 +1829,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task BeginWritePacked(CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -1869,7 +1869,7 @@ namespace nsoftware.async.IPWorks {
         // Builds the authorization value from the URL. Calling it after changing the URL keeps
         // Authorization in step.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -1924,7 +1924,7 @@ namespace nsoftware.async.IPWorks {
         // a valid runtime license and while another call holds the lock. Matching is exact and
         // case-sensitive: "buildinfo" falls through to ConfigAsync.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         if (configurationString == "NodeID"){
               return NodeIdProvider.GetNodeId();
@@ -1945,7 +1945,7 @@ namespace nsoftware.async.IPWorks {
             // Reached for a FIPS assignment such as " usefipscompliantapi=true" (trimmed,
             // case-insensitive, '=' required after the name). A bare query without '=' skips this.
             // Either way the string then continues to ConfigAsync.
-            LicenseHelper.ApplyFipsLicense(rtk);
+            LicenseHelper.EnableFips(rtk);
         }
         // Every other configuration string, including the FIPS assignment, needs a passing license
         // check.
@@ -1989,7 +1989,7 @@ namespace nsoftware.async.IPWorks {
         // Processes queued events under objLock, so event handlers raised here run while this call
         // holds the lock.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2029,7 +2029,7 @@ namespace nsoftware.async.IPWorks {
         // Closes a read started by BeginReadMessage. It uses the same lock and token rules, so it
         // can't interleave with a ReadXxx from another caller.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2070,7 +2070,7 @@ namespace nsoftware.async.IPWorks {
         // Closes a packed read. The wire type read at the end must match the one given to
         // BeginReadPacked.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2111,7 +2111,7 @@ namespace nsoftware.async.IPWorks {
         // Assembles the outgoing body from the written fields, or from MessageDataB when that was
         // set instead.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2147,7 +2147,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task EndWritePacked(CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2187,7 +2187,7 @@ namespace nsoftware.async.IPWorks {
         // Checks a path without keeping it, unlike TryXPath, which goes through a different
         // wire-call member.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2228,7 +2228,7 @@ namespace nsoftware.async.IPWorks {
         // handler of a running call, entered is false and the running call's token stays
         // installed.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2271,7 +2271,7 @@ namespace nsoftware.async.IPWorks {
         // The URL argument is passed per call. This wrapper does not assign it to the URL
         // property.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2313,7 +2313,7 @@ namespace nsoftware.async.IPWorks {
         // Reads the next field as bool under the shared lock rules. The read position advances, so
         // call order must follow field order.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2352,7 +2352,7 @@ namespace nsoftware.async.IPWorks {
     public async Task<byte[]> ReadBytes(CancellationToken cancellationToken) {
         // Reads a length-delimited value as raw bytes; no charset is applied.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2392,7 +2392,7 @@ namespace nsoftware.async.IPWorks {
         // Double values cross this API as text, not System.Double, so this wrapper does no
         // binary-to-decimal rounding.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2432,7 +2432,7 @@ namespace nsoftware.async.IPWorks {
         // Call before each ReadXxx so the caller can pick the matching read or ReadSkip for fields
         // it doesn't handle.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2472,7 +2472,7 @@ namespace nsoftware.async.IPWorks {
         // fixed32 travels here as int, so an unsigned value above 2147483647 can't come back as a
         // positive number.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2512,7 +2512,7 @@ namespace nsoftware.async.IPWorks {
         // fixed64 travels here as long, so an unsigned value above 9223372036854775807 can't come
         // back as a positive number.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2551,7 +2551,7 @@ namespace nsoftware.async.IPWorks {
     public async Task<string> ReadFloat(CancellationToken cancellationToken) {
         // Float values cross this API as text, like ReadDouble.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2590,7 +2590,7 @@ namespace nsoftware.async.IPWorks {
     public async Task<int> ReadInt32(CancellationToken cancellationToken) {
         // Reads the next field as int32 under the shared lock rules.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2629,7 +2629,7 @@ namespace nsoftware.async.IPWorks {
     public async Task<long> ReadInt64(CancellationToken cancellationToken) {
         // Reads the next field as int64 under the shared lock rules.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2669,7 +2669,7 @@ namespace nsoftware.async.IPWorks {
         // For a field written as sint32, this is the matching read. ReadInt32 on such a field
         // would see the ZigZag form, for example 1 where -1 was sent.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2708,7 +2708,7 @@ namespace nsoftware.async.IPWorks {
     public async Task<long> ReadSint64(CancellationToken cancellationToken) {
         // Matching read for sint64 fields, for the same ZigZag reason as ReadSint32.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2748,7 +2748,7 @@ namespace nsoftware.async.IPWorks {
         // Moves the read position past the next value without returning it. Nested messages are
         // skipped whole.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2787,7 +2787,7 @@ namespace nsoftware.async.IPWorks {
     public async Task<string> ReadString(CancellationToken cancellationToken) {
         // Reads a length-delimited value as text.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2827,7 +2827,7 @@ namespace nsoftware.async.IPWorks {
         // Restores XPath to its default so a reused instance doesn't start from the previous
         // call's path.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2867,7 +2867,7 @@ namespace nsoftware.async.IPWorks {
         // Returns false instead of throwing when the field is absent, for paths that exist only in
         // some message types.
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2902,7 +2902,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task WriteBool(bool value, CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2938,7 +2938,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task WriteBytes(byte[] value, CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -2973,7 +2973,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task WriteDouble(string value, CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -3009,7 +3009,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task WriteFieldNumber(int value, CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -3045,7 +3045,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task WriteFixed32(int value, CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -3080,7 +3080,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task WriteFixed64(long value, CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -3115,7 +3115,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task WriteFloat(string value, CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -3151,7 +3151,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task WriteInt32(int value, CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -3186,7 +3186,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task WriteInt64(long value, CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -3222,7 +3222,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task WriteSint32(int value, CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -3258,7 +3258,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task WriteSint64(long value, CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -3294,7 +3294,7 @@ namespace nsoftware.async.IPWorks {
     /// </summary>
     public async Task WriteString(string value, CancellationToken cancellationToken) {
         if (disposed) { throw new System.ObjectDisposedException("GRPC"); }
-        GrpcWireCall localObj = obj;
+        AsyncGrpcEngine localObj = obj;
         if (localObj == null) { throw new System.ObjectDisposedException("GRPC"); }
         RTKCheck();
         var entered = await objLock.WaitForLockAsync(cancellationToken); // avoid double entry of sync/async method (or double callback)
@@ -3383,7 +3383,7 @@ namespace nsoftware.async.IPWorks {
              // The runner is created before the wire-call object, which takes it as an argument,
              // and gets its Context only afterwards, because each refers to the other.
              syncObj = new EventCallRunner(objLock);
-             obj = new GrpcWireCall(this, syncObj);
+             obj = new AsyncGrpcEngine(this, syncObj);
              syncObj.Context = obj;
              // These values mirror the DefaultValue attributes on the matching properties
              // (frNever, 0, empty bytes, sslpAutomatic, 60, 0, ""). The designer then treats a
@@ -3393,7 +3393,7 @@ namespace nsoftware.async.IPWorks {
          catch (MailException) { }
 
          // Check for design-time and run-time license validation
-         if (LicenseChecker.IsDesignTime()) { rtk_pass = true; return; }
+         if (LicenseChecker.IsLicensed()) { rtk_pass = true; return; }
          else if (rtk != null) { 
              // An explicit key is stored and checked at once. Design time returned earlier with
              // rtk_pass already true.
@@ -3522,7 +3522,7 @@ namespace nsoftware.async.IPWorks {
  /// Created in the constructor and never reassigned in this class; null only if that creation
  /// failed.
  /// </summary>
- private GrpcWireCall obj;
+ private AsyncGrpcEngine obj;
  /// <summary>
  /// Receives the same objLock instance this class uses, so event dispatch and public methods see
  /// one lock.
