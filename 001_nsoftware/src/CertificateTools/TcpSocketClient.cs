@@ -1063,12 +1063,16 @@ namespace CertificateTools
 					}
 
 					// Lets a send on another thread finish before the send side is shut down. The
-					// current sending thread breaks out to avoid waiting on itself.
+					// current sending thread breaks out to avoid waiting on itself. The sender takes
+					// m_lock to finish, so a caller holding it (the receive completion) lets it go
+					// while it waits.
 					while (m_bIsSending && (m_nLastStateChange != 0 && m_nLastStateChange != 2)){
 						if (m_SendingThread == ThreadWaiter.CurrentThread()){
 							break;
 						}
-						m_Control.WaitRemaining();
+						bool held = System.Threading.Monitor.IsEntered(m_lock);
+						if (held) System.Threading.Monitor.Exit(m_lock);
+						try { m_Control.WaitRemaining(); } finally { if (held) System.Threading.Monitor.Enter(m_lock); }
 					}
 
 					try{

@@ -13,6 +13,7 @@ namespace nsoftware.@async.BribeNex {
   using System.Collections.Generic;
   using System.Threading;
   using TlsHandshake;
+  using nsoftware.@async.IPWorks;
 
   using System.Runtime.InteropServices.ComTypes;
 
@@ -23,7 +24,7 @@ namespace nsoftware.@async.BribeNex {
 	{
         
 
-    private TlsHandshake.HtmlToMimeConverter obj = null;
+    private TlsHandshake.AsyncHtmlMailerEngine obj = null;
     private TlsHandshake.EventCallRunner syncObj = null;
 
     private readonly TlsHandshake.AsyncReentrantLock objLock = new TlsHandshake.AsyncReentrantLock();
@@ -85,7 +86,7 @@ namespace nsoftware.@async.BribeNex {
         // Construction order matters. The runner needs the lock, the converter needs the runner,
         // and the runner's Context can only point at the converter once the converter exists.
         syncObj = new TlsHandshake.EventCallRunner(objLock);
-        obj = new TlsHandshake.HtmlToMimeConverter(this, syncObj);
+        obj = new TlsHandshake.AsyncHtmlMailerEngine(this, syncObj);
 
         syncObj.Context = obj;
         // The initial values below must agree with each property's DefaultValue attribute.
@@ -648,12 +649,12 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
   
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
     [Browsable(false)]
-    public FileAttachmentList Attachments {
+    public nsoftware.IPWorks.FileAttachmentList Attachments {
       get {
         try {
           // Returns a new wrapper over the library's list on each get, so two reads are different
           // wrapper objects.
-          return new FileAttachmentList(this.obj.GetFileAttachments(), false);
+          return new nsoftware.IPWorks.FileAttachmentList(this.obj.GetFileAttachments(), false);
 				} catch(TlsHandshake.MailException e) {
 					throw new BribeNexException(e, "HTMLMailer");
 				}
@@ -782,7 +783,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
     public Firewall Firewall {
       get {
         try {
-          TlsHandshake.FirewallSettings retVal = this.obj.GetProxy();
+          CertificateTools.FirewallSettings retVal = this.obj.GetProxy();
           // A null from the library is passed on as null, and ShouldSerializeFirewall relies on
           // that.
           return retVal != null ? new Firewall(retVal) : null;
@@ -877,10 +878,10 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		[Description("This property includes the embedded images in the HTML message.")]
   		[Browsable(true)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-    public HTMLImageList Images {
+    public nsoftware.BribeNex.HTMLImageList Images {
       get {
         try {
-          return new HTMLImageList(this.obj.GetImages(), false);
+          return new nsoftware.BribeNex.HTMLImageList(this.obj.GetImages(), false);
 				} catch(TlsHandshake.MailException e) {
 					throw new BribeNexException(e, "HTMLMailer");
 				}
@@ -1071,10 +1072,10 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		[Description("This property includes the collection of recipients of the message.")]
   		[Browsable(true)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-    public MessageRecipientList MessageRecipients {
+    public nsoftware.IPWorks.MessageRecipientList MessageRecipients {
       get {
         try {
-          return new MessageRecipientList(this.obj.GetRecipients(), false);
+          return new nsoftware.IPWorks.MessageRecipientList(this.obj.GetRecipients(), false);
 				} catch(TlsHandshake.MailException e) {
 					throw new BribeNexException(e, "HTMLMailer");
 				}
@@ -1110,13 +1111,13 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		[ReadOnly(true)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[Browsable(false)]
-		public MailOAuthSettings OAuth {
+		public nsoftware.IPWorks.MailOAuthSettings OAuth {
       get {
         try {
           // Null from the library gives a null OAuth property rather than an empty settings
           // object.
-          TlsHandshake.TextFieldSet retVal = this.obj.GetAttachments();
-          return retVal != null ? new MailOAuthSettings(retVal) : null;
+          CertificateTools.OAuthTokens retVal = this.obj.GetAttachments();
+          return retVal != null ? new nsoftware.IPWorks.MailOAuthSettings(retVal) : null;
       } catch(TlsHandshake.MailException e) {
           throw new BribeNexException(e, "HTMLMailer");
         }
@@ -1324,7 +1325,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
     public Certificate SSLAcceptServerCert {
       get {
         try {
-          TlsHandshake.Certificate2 retVal = this.obj.GetServerCertificate();
+          CertificateTools.Certificate2 retVal = this.obj.GetServerCertificate();
           return retVal != null ? new Certificate(retVal) : null;
       } catch(TlsHandshake.MailException e) {
           throw new BribeNexException(e, "HTMLMailer");
@@ -1355,7 +1356,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
     public Certificate SSLCert {
       get {
         try {
-          TlsHandshake.Certificate2 retVal = this.obj.GetClientCertificateBase();
+          CertificateTools.Certificate2 retVal = this.obj.GetClientCertificateBase();
           return retVal != null ? new Certificate(retVal) : null;
       } catch(TlsHandshake.MailException e) {
           throw new BribeNexException(e, "HTMLMailer");
@@ -1433,7 +1434,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 			get {
 				try {
           // Reflects the last established connection, so this may be null before any connection.
-          TlsHandshake.Certificate2 retVal = this.obj.GetDefaultCertificate();
+          CertificateTools.Certificate2 retVal = this.obj.GetDefaultCertificate();
           return retVal != null ? new Certificate(retVal) : null;
       } catch(TlsHandshake.MailException e) {
 					throw new BribeNexException(e, "HTMLMailer");
@@ -1559,7 +1560,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 				throw new ObjectDisposedException("HTMLMailer");
 			// Works through a local copy of obj, so the rest of the method uses one instance
 			// throughout.
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			// The license is checked before waiting on the lock. A failing check throws without
@@ -1603,7 +1604,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		public async Tasks.Task CalcMessageText(CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			RTKCheck();
@@ -1637,7 +1638,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		public async Tasks.Task<string> Config(string configurationString, CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			// These diagnostic keys are answered directly. They never reach the license check or
@@ -1688,7 +1689,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		public async Tasks.Task Connect(CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			RTKCheck();
@@ -1720,7 +1721,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		public async Tasks.Task Disconnect(CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			RTKCheck();
@@ -1752,7 +1753,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		public async Tasks.Task DoEvents(CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			RTKCheck();
@@ -1784,7 +1785,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		public async Tasks.Task Interrupt(CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			RTKCheck();
@@ -1818,7 +1819,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		public async Tasks.Task ProcessQueue(string queueDir, CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			RTKCheck();
@@ -1852,7 +1853,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		public async Tasks.Task<string> Queue(string queueDir, CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			RTKCheck();
@@ -1885,7 +1886,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		public async Tasks.Task Reset(CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			RTKCheck();
@@ -1917,7 +1918,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		public async Tasks.Task ResetHeaders(CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			RTKCheck();
@@ -1949,7 +1950,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		public async Tasks.Task Send(CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			RTKCheck();
@@ -1983,7 +1984,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
 		public async Tasks.Task SendCommand(string command, CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			RTKCheck();
@@ -2018,7 +2019,7 @@ public delegate System.Threading.Tasks.Task AsyncEventHandler<TEventArgs>( objec
     public async Tasks.Task SetMessageHTMLStream(Stream messageStream, CancellationToken cancellationToken) {
 			if (disposed)
 				throw new ObjectDisposedException("HTMLMailer");
-			TlsHandshake.HtmlToMimeConverter localObj = obj;
+			TlsHandshake.AsyncHtmlMailerEngine localObj = obj;
 			if (localObj == null)
 				throw new ObjectDisposedException("HTMLMailer");
 			RTKCheck();

@@ -42,7 +42,7 @@ namespace nsoftware.async.IPWorks {
 
     #endregion
 
-    private TlsHandshake.MessageComposer obj;
+    private TlsHandshake.AsyncFileMailerEngine obj;
     private readonly TlsHandshake.AsyncReentrantLock objLock = new TlsHandshake.AsyncReentrantLock();
     private TlsHandshake.EventCallRunner syncObj;
     private bool disposed;
@@ -56,7 +56,7 @@ namespace nsoftware.async.IPWorks {
         syncObj = new TlsHandshake.EventCallRunner(objLock);
         // If anything before this assignment throws a MailException, obj stays null. The methods
         // below then report ObjectDisposedException rather than a null dereference.
-        obj = new TlsHandshake.MessageComposer(this, syncObj);
+        obj = new TlsHandshake.AsyncFileMailerEngine(this, syncObj);
         // The runner and the composer reference each other. The runner is built first with the
         // shared lock, the composer is built with the runner, and only then is the runner pointed
         // back at the composer.
@@ -689,12 +689,12 @@ private string rtk;
     }
     /// <summary>This property contains paths of the files to attach to the message.</summary>
     [Description("This property contains paths of the files to attach to the message."), Category("FileMailer"), Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-    public FileAttachmentList Attachments {
+    public nsoftware.IPWorks.FileAttachmentList Attachments {
       get {
         try {
           // Each read builds a new FileAttachmentList, so two reads never return the same object
           // and reference comparison between them fails.
-          return new FileAttachmentList(obj.GetAttachments2(), false);
+          return new nsoftware.IPWorks.FileAttachmentList(obj.GetAttachments2(), false);
         }
         catch(TlsHandshake.MailException e) {
           // Every property accessor turns a MailException into an IPWorksException tagged
@@ -813,7 +813,7 @@ private string rtk;
     public Firewall Firewall {
       get {
         try {
-          TlsHandshake.FirewallSettings ret0 = obj.GetProxy();
+          CertificateTools.FirewallSettings ret0 = obj.GetProxy();
           // A null from the composer maps to a null Firewall. A non-null one gets a new wrapper on
           // every read.
           return ret0 != null ? new Firewall(ret0) : null;
@@ -1009,12 +1009,12 @@ private string rtk;
     
     /// <summary>This property includes the collection of recipients of the message.</summary>
     [Description("This property includes the collection of recipients of the message."), Category("FileMailer"), Browsable(true), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-    public MessageRecipientList MessageRecipients {
+    public nsoftware.IPWorks.MessageRecipientList MessageRecipients {
       get {
         try {
           // Each read builds a new MessageRecipientList, so two reads never return the same
           // object.
-          return new MessageRecipientList(obj.GetRecipients(), false);
+          return new nsoftware.IPWorks.MessageRecipientList(obj.GetRecipients(), false);
         }
         catch(TlsHandshake.MailException e) {
           throw new IPWorksException(e, "FileMailer");
@@ -1045,11 +1045,11 @@ private string rtk;
     
     /// <summary>The OAuth settings.</summary>
     [Description("The OAuth settings."), Category("FileMailer"), Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), ReadOnly(true)]
-    public MailOAuthSettings OAuth {
+    public nsoftware.IPWorks.MailOAuthSettings OAuth {
       get {
         try {
-          TlsHandshake.TextFieldSet ret8 = obj.GetAttachments();
-          return ret8 != null ? new MailOAuthSettings(ret8) : null;
+          CertificateTools.OAuthTokens ret8 = obj.GetAttachments();
+          return ret8 != null ? new nsoftware.IPWorks.MailOAuthSettings(ret8) : null;
         }
         catch(TlsHandshake.MailException e) {
           throw new IPWorksException(e, "FileMailer");
@@ -1212,7 +1212,7 @@ private string rtk;
     public Certificate SSLAcceptServerCert {
       get {
         try {
-          TlsHandshake.Certificate2 ret24 = obj.GetServerCertificate();
+          CertificateTools.Certificate2 ret24 = obj.GetServerCertificate();
           return ret24 != null ? new Certificate(ret24) : null;
         }
         catch(TlsHandshake.MailException e) {
@@ -1237,7 +1237,7 @@ private string rtk;
     public Certificate SSLCert {
       get {
         try {
-          TlsHandshake.Certificate2 ret26 = obj.GetClientCertificateBase();
+          CertificateTools.Certificate2 ret26 = obj.GetClientCertificateBase();
           return ret26 != null ? new Certificate(ret26) : null;
         }
         catch(TlsHandshake.MailException e) {
@@ -1304,7 +1304,7 @@ private string rtk;
     public Certificate SSLServerCert {
       get {
         try {
-          TlsHandshake.Certificate2 ret29 = obj.GetDefaultCertificate();
+          CertificateTools.Certificate2 ret29 = obj.GetDefaultCertificate();
           return ret29 != null ? new Certificate(ret29) : null;
         }
         catch(TlsHandshake.MailException e) {
@@ -1415,7 +1415,7 @@ private string rtk;
       if (disposed) throw new ObjectDisposedException("FileMailer");
       // The composer is read once into a local. The whole call then works on one instance, and the
       // null check also covers a composer that was never created.
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       // The licence check comes before the lock wait, so an unlicensed call fails without queueing
       // behind work already in progress.
@@ -1457,7 +1457,7 @@ private string rtk;
     /// This method can be called at any time to set or retrieve a configuration setting based on its name.
     public async Task<string> Config(string configurationString, System.Threading.CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("FileMailer");
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       // These four keys are answered locally, before the disposed-state licence check and the
       // lock, and are matched exactly and case-sensitively. The value is returned without ever
@@ -1498,7 +1498,7 @@ private string rtk;
     /// Connects to a Mail Server (SMTP).
     public async Task Connect(System.Threading.CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("FileMailer");
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1529,7 +1529,7 @@ private string rtk;
     /// Disconnects from the Mail Server (SMTP).
     public async Task Disconnect(System.Threading.CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("FileMailer");
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1560,7 +1560,7 @@ private string rtk;
     /// Processes events from the internal message queue.
     public async Task DoEvents(System.Threading.CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("FileMailer");
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1591,7 +1591,7 @@ private string rtk;
     /// Interrupts the current action.
     public async Task Interrupt(System.Threading.CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("FileMailer");
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1624,7 +1624,7 @@ private string rtk;
     /// Processes all messages in the specified directory.
     public async Task ProcessQueue(string queueDir, System.Threading.CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("FileMailer");
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1656,7 +1656,7 @@ private string rtk;
     /// Creates a message in the queue from the current message settings.
     public async Task<string> Queue(string queueDir, System.Threading.CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("FileMailer");
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1687,7 +1687,7 @@ private string rtk;
     /// Resets the state of the component.
     public async Task Reset(System.Threading.CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("FileMailer");
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1718,7 +1718,7 @@ private string rtk;
     /// Resets all headers to their default value.
     public async Task ResetHeaders(System.Threading.CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("FileMailer");
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1749,7 +1749,7 @@ private string rtk;
     /// Sends a message to the recipients specified in the SendTo input property, as well as the Cc and BCc recipients.
     public async Task Send(System.Threading.CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("FileMailer");
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1780,7 +1780,7 @@ private string rtk;
     /// Sends a custom command to the server.
     public async Task SendCommand(string command, System.Threading.CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("FileMailer");
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1811,7 +1811,7 @@ private string rtk;
     /// Sets an alternate source for the message being sent.
     public async Task SetMessageStream(System.IO.Stream messageStream, System.Threading.CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("FileMailer");
-      TlsHandshake.MessageComposer localObj = obj;
+      TlsHandshake.AsyncFileMailerEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("FileMailer");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);

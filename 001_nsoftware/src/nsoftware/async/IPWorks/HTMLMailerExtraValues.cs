@@ -34,7 +34,7 @@ namespace nsoftware.@async.IPWorks
           // The key is passed as bytes with a trailing NUL added, so "AB" becomes three bytes. The
           // cast below requires the instance to be an HTMLMailer.
           l = new ProductLicense(System.Text.Encoding.Default.GetBytes(key + "\0"));
-          ((HTMLMailer)instance).RuntimeLicense = key;
+          ((nsoftware.@async.BribeNex.HTMLMailer)instance).RuntimeLicense = key;
         }
         // A saved runtime key ends the lookup here. Otherwise the code falls through to the
         // design-time path.

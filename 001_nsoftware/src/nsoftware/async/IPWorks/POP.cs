@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 namespace nsoftware.async.IPWorks {
 	// Callback classes
 	#region POP Classes
+	// The 12 POP*EventArgs again; the copy in IPWorksPing.cs is built.
+#if POP_ARGS_IN_POP_CS
 
 	/// <summary>The argument class for the POP's ConnectionStatus event.</summary>
 	public partial class POPConnectionStatusEventArgs : EventArgs {
@@ -343,6 +345,7 @@ namespace nsoftware.async.IPWorks {
 		}
 	} // POPTransferEventArgs
 	
+#endif
 	#endregion
 	
 	// Define the POP class.
@@ -897,7 +900,7 @@ private static object GetHttpContextBase() {
 private static readonly object licenseManagerLock = new object();
 private static object httpCtx = null;
 
-	private TlsHandshake.Pop3Session obj;
+	private TlsHandshake.AsyncPopEngine obj;
 	private TlsHandshake.EventCallRunner syncObj;
 	private bool disposed;
 	private License lob;
@@ -986,7 +989,7 @@ void CheckCancelException(Exception e) {
 			// Order matters: the runner is created first and handed to the session, and only then
 			// is the session assigned back as the runner's Context.
 			syncObj = new TlsHandshake.EventCallRunner(objLock);
-			obj = new TlsHandshake.Pop3Session(this, syncObj);
+			obj = new TlsHandshake.AsyncPopEngine(this, syncObj);
 			syncObj.Context = obj;
 			obj.SetProductName("IPWorks");
 			obj.SetBuildNumber("9785");
@@ -1230,10 +1233,10 @@ set {
 	public Firewall Firewall {
 		get {
 			try {
-				TlsHandshake.FirewallSettings retval = obj.GetProxy();
+				CertificateTools.FirewallSettings retval = obj.GetProxy();
 				// A null session object yields null here; otherwise a new wrapper is built on each
 				// read.
-				return (retval != null ? new nsoftware.async.IPWorks.Firewall(retval) : null);
+				return (retval != null ? new Firewall(retval) : null);
 			}
 			catch(TlsHandshake.MailException __ex) {
 				throw new IPWorksException(__ex, "POP");
@@ -1585,11 +1588,11 @@ set {
 	DesignerSerializationVisibility(DesignerSerializationVisibility.Visible),
 	Description("This property includes a collection of the message headers as retrieved from the server.")
 	]
-	public HeaderList MessageHeaders {
+	public nsoftware.BribeNex.HeaderList MessageHeaders {
 		get {
 			try {
 				// Each read builds a new HeaderList around what the session returns.
-				return new nsoftware.async.IPWorks.HeaderList(obj.GetMessages(), true);
+				return new nsoftware.BribeNex.HeaderList(obj.GetMessages(), true);
 			}
 			catch(TlsHandshake.MailException __ex) {
 				throw new IPWorksException(__ex, "POP");
@@ -1651,11 +1654,11 @@ set {
 	DesignerSerializationVisibility(DesignerSerializationVisibility.Visible),
 	Description("This property includes a collection of recipients for the current message.")
 	]
-	public MessageRecipientList MessageRecipients {
+	public nsoftware.IPWorks.MessageRecipientList MessageRecipients {
 		get {
 			try {
 				// Each read builds a new MessageRecipientList around what the session returns.
-				return new nsoftware.async.IPWorks.MessageRecipientList(obj.GetRecipients(), true);
+				return new nsoftware.IPWorks.MessageRecipientList(obj.GetRecipients(), true);
 			}
 			catch(TlsHandshake.MailException __ex) {
 				throw new IPWorksException(__ex, "POP");
@@ -1751,13 +1754,13 @@ set {
 	Description("The OAuth settings."),
 	ReadOnly(true)
 	]
-	public MailOAuthSettings OAuth {
+	public nsoftware.IPWorks.MailOAuthSettings OAuth {
 		get {
 			try {
-				TlsHandshake.TextFieldSet retval = obj.GetContext();
+				CertificateTools.OAuthTokens retval = obj.GetContext();
 				// A null session object yields null; otherwise a new wrapper is built on each
 				// read.
-				return (retval != null ? new nsoftware.async.IPWorks.MailOAuthSettings(retval) : null);
+				return (retval != null ? new nsoftware.IPWorks.MailOAuthSettings(retval) : null);
 			}
 			catch(TlsHandshake.MailException __ex) {
 				throw new IPWorksException(__ex, "POP");
@@ -1836,8 +1839,8 @@ set {
 	public Certificate SSLAcceptServerCert {
 		get {
 			try {
-				TlsHandshake.Certificate2 retval = obj.GetServerCertificate();
-				return (retval != null ? new nsoftware.async.IPWorks.Certificate(retval) : null);
+				CertificateTools.Certificate2 retval = obj.GetServerCertificate();
+				return (retval != null ? new Certificate(retval) : null);
 			}
 			catch(TlsHandshake.MailException __ex) {
 				throw new IPWorksException(__ex, "POP");
@@ -1870,8 +1873,8 @@ set {
 	public Certificate SSLCert {
 		get {
 			try {
-				TlsHandshake.Certificate2 retval = obj.GetClientCertificateBase();
-				return (retval != null ? new nsoftware.async.IPWorks.Certificate(retval) : null);
+				CertificateTools.Certificate2 retval = obj.GetClientCertificateBase();
+				return (retval != null ? new Certificate(retval) : null);
 			}
 			catch(TlsHandshake.MailException __ex) {
 				throw new IPWorksException(__ex, "POP");
@@ -1958,8 +1961,8 @@ set {
 	public Certificate SSLServerCert {
 		get {
 			try {
-				TlsHandshake.Certificate2 retval = obj.GetDefaultCertificate();
-				return (retval != null ? new nsoftware.async.IPWorks.Certificate(retval) : null);
+				CertificateTools.Certificate2 retval = obj.GetDefaultCertificate();
+				return (retval != null ? new Certificate(retval) : null);
 			}
 			catch(TlsHandshake.MailException __ex) {
 				throw new IPWorksException(__ex, "POP");
@@ -2072,7 +2075,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2141,7 +2144,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2171,7 +2174,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2207,7 +2210,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2243,7 +2246,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2283,7 +2286,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2321,7 +2324,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2359,7 +2362,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2395,7 +2398,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2427,7 +2430,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2457,7 +2460,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2487,7 +2490,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2523,7 +2526,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2563,7 +2566,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2593,7 +2596,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2629,7 +2632,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2665,7 +2668,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}
@@ -2701,7 +2704,7 @@ set {
 		if (disposed) {
 			throw new ObjectDisposedException("POP");
 		}
-		TlsHandshake.Pop3Session localObj = obj;
+		TlsHandshake.AsyncPopEngine localObj = obj;
 		if (localObj == null) {
 			throw new ObjectDisposedException("POP");
 		}

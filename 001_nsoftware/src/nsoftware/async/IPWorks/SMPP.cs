@@ -19,7 +19,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     /// Session that holds all protocol state. Every property and method forwards to it, and it is
     /// disposed together with the component.
     /// </summary>
-    private SmppSession obj; // core
+    private AsyncSmppEngine obj; // core
     /// <summary>
     /// Runs event callbacks under objLock. The constructor points it back at the session so
     /// callbacks reach this instance.
@@ -116,7 +116,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
       // this order.
       try {
         syncObj = new EventCallRunner(objLock);
-        obj = new SmppSession(this, syncObj);
+        obj = new AsyncSmppEngine(this, syncObj);
         syncObj.Context = obj;
 
 
@@ -940,11 +940,11 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     [Description("This property includes the list of message recipients.")]
     [Browsable(true)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-    public SMPPRecipientList Recipients {
+    public nsoftware.IPWorks.SMPPRecipientList Recipients {
       get {
         try {
           // Every read builds a new SMPPRecipientList over the session's list.
-          return new SMPPRecipientList(obj.GetRecipients(), false);
+          return new nsoftware.IPWorks.SMPPRecipientList(obj.GetRecipients(), false);
         } catch (MailException ex){
           throw new IPWorksException(ex, "SMPP");
         }
@@ -1398,7 +1398,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
       // Checks run in this order before the lock wait: disposal, then a missing session, then the
       // license. Reading obj once into a local keeps the same session for the rest of the call.
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       // A license failure throws here, before the lock is awaited.
       RTKCheck();
@@ -1434,7 +1434,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     public async Task CancelMessage(string messageId, CancellationToken cancellationToken) {
       // Same guard, lock, token and error handling as AddRecipient.
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1463,7 +1463,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     public async Task CheckLink(CancellationToken cancellationToken) {
       // Same guard, lock, token and error handling as AddRecipient.
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1491,7 +1491,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     ///  </summary>
     public async Task CheckMessageStatus(string messageId, CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1521,7 +1521,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     /// <remarks><para>This method sets or retrieves a configuration setting based on its name. The configuration settings are similar in functionality to properties, however they are rarely used.</para><para>To set a configuration setting named "ConfigurationString" to "value", for instance, the method would be invoked as follows:</para><para><c>component.Config("ConfigurationString=Value");</c></para><para>To retrieve the current value of the same setting, the method would be invoked as follows:</para><para><c>string myval = component.Config("ConfigurationString");</c></para><para>To override proper functioning of the component or override built in settings, custom configuration strings may be used. Use custom configuration strings only if you are advised to do so by nsoftware technical support. The application note section below includes proper syntax used for advanced configuration settings in this manner. These custom settings can be queried in two ways.</para><para>First, all of the configuration settings pertaining to a component may be retrieved by querying the "AllSettings" configuration setting in the following manner:</para><para><c>string val = component.Config("AllSettings");</c></para><para>This will return all of the configuration settings for that particular component.</para><para>Second, each configuration setting may be queried individually:</para><para><c>string val = component.Config("SettingName");</c></para><para> </para><para>All of the configuration settings applicable to this component are described below.</para><para> </para></remarks>
     public async Task<string> Config(string configurationString, CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       // These four names are matched exactly and case-sensitively. They are answered before the
       // license check and the lock, so they work even when the license is not valid.
@@ -1569,7 +1569,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     public async Task Connect(CancellationToken cancellationToken) {
       // Same guard, lock, token and error handling as AddRecipient.
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1597,7 +1597,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     ///  </summary>
     public async Task ConnectTo(string userId, string password, CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1625,7 +1625,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     ///  </summary>
     public async Task Disconnect(CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1655,7 +1655,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     /// <remarks><para>This method processes events from the network allowing an application to remain responsive during long-running operations. It will process all messages in the message queue, not just those related to the component.</para></remarks>
     public async Task DoEvents(CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1686,7 +1686,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     public async Task Interrupt(CancellationToken cancellationToken) {
       // Interrupt waits for the same lock as every other method.
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1714,7 +1714,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     ///  </summary>
     public async Task ReplaceMessage(string messageId, string newMessage, CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1744,7 +1744,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     /// <remarks><para>Calling this method will reset all of the properties to their default values.</para></remarks>
     public async Task Reset(CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1775,7 +1775,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     public async Task<byte[]> SendCommand(int commandId, byte[] payload, CancellationToken cancellationToken) {
       // The returned bytes come from the session unchanged.
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1805,7 +1805,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     /// <remarks><para>This method can transmit binary data directly to the server by setting the <i>Data</i> parameter. However, this is provided solely to allow the component the ability to alleviate legacy network protocol firewalls and gateways. Most general programmers will not use it. This method should <b>NOT</b> be confused with SendMessage(). The latter sends data encapuslated in an SMS command, and is the preferred method for sending data.</para></remarks>
     public async Task<string> SendData(byte[] data, CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);
@@ -1839,7 +1839,7 @@ public class SMPP : System.ComponentModel.Component  , ErrorSink, ISslEvents
     /// </para></remarks>
     public async Task<string> SendMessage(string message, CancellationToken cancellationToken) {
       if (disposed) throw new ObjectDisposedException("SMPP");
-      SmppSession localObj = obj;
+      AsyncSmppEngine localObj = obj;
       if (localObj == null) throw new ObjectDisposedException("SMPP");
       RTKCheck();
       bool entered = await objLock.WaitForLockAsync(cancellationToken);

@@ -23,7 +23,7 @@ public class SmppComponent : System.ComponentModel.Component, TlsHandshake.IFrag
   /// to it, and operations take turns on objLock. The handler calls back into the Fire methods,
   /// which raise the public async events. Handler errors reach callers as IPWorksException.
   /// </summary>
-  private TlsHandshake.StorageListingHandler obj;
+  private TlsHandshake.AsyncS3Engine obj;
   private TlsHandshake.EventCallRunner syncObj;
   private bool disposed;
   /// <summary>
@@ -132,7 +132,7 @@ private void CheckCancelException(Exception e)
       // objLock is a field initializer, so it already exists here. The runner shares it with the
       // Fire methods and all public operations.
       syncObj = new TlsHandshake.EventCallRunner(objLock);
-      obj = new TlsHandshake.StorageListingHandler(this, syncObj);
+      obj = new TlsHandshake.AsyncS3Engine(this, syncObj);
       // The runner and the handler each need the other. The runner's Context can be assigned only
       // after the handler exists.
       syncObj.Context = obj;
@@ -977,13 +977,13 @@ private void CheckCancelException(Exception e)
   [Description("This property includes the collection of buckets.")]
   [Browsable(false)]
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
-  public S3BucketList Buckets {
+  public nsoftware.BribeNex.S3BucketList Buckets {
     get
     {
       try {
         // Each read builds a new S3BucketList object. Two reads give different objects, so compare
         // their contents, not their references.
-        return new S3BucketList(obj.GetHeaders(), true);
+        return new nsoftware.BribeNex.S3BucketList(obj.GetHeaders(), true);
       }
       catch(TlsHandshake.MailException e) {
         throw new IPWorksException(e, "S3");
@@ -1132,7 +1132,7 @@ private void CheckCancelException(Exception e)
       try {
         // A null result from the handler stays null. Otherwise each read wraps the settings in a
         // new Firewall.
-        TlsHandshake.FirewallSettings ret = obj.GetFirewall();
+        CertificateTools.FirewallSettings ret = obj.GetFirewall();
         return ret == null ? null : new Firewall(ret);
       }
       catch(TlsHandshake.MailException e) {
@@ -1263,12 +1263,12 @@ private void CheckCancelException(Exception e)
   [Description("This property includes a collection of metadata items.")]
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
   [Browsable(false)]
-  public S3MetadataList Metadata {
+  public nsoftware.BribeNex.S3MetadataList Metadata {
     get
     {
       try {
         // Each read builds a new S3MetadataList object around the handler's collection.
-        return new S3MetadataList(obj.GetCustomHeaders(), false);
+        return new nsoftware.BribeNex.S3MetadataList(obj.GetCustomHeaders(), false);
       }
       catch(TlsHandshake.MailException e) {
         throw new IPWorksException(e, "S3");
@@ -1427,11 +1427,11 @@ private void CheckCancelException(Exception e)
   [Description("This property includes a collection of objects.")]
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
   [Browsable(false)]
-  public S3ObjectList Objects {
+  public nsoftware.BribeNex.S3ObjectList Objects {
     get
     {
       try {
-        return new S3ObjectList(obj.GetQueryParams(), false);
+        return new nsoftware.BribeNex.S3ObjectList(obj.GetQueryParams(), false);
       }
       catch(TlsHandshake.MailException e) {
         throw new IPWorksException(e, "S3");
@@ -1495,12 +1495,12 @@ private void CheckCancelException(Exception e)
   [Description("This property includes a collection of headers returned from the last request.")]
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
   [Browsable(false)]
-  public HeaderList ParsedHeaders {
+  public nsoftware.BribeNex.HeaderList ParsedHeaders {
     get
     {
       try {
         // Each read builds a new HeaderList object.
-        return new HeaderList(obj.GetParsedHeaders(), true);
+        return new nsoftware.BribeNex.HeaderList(obj.GetParsedHeaders(), true);
       }
       catch(TlsHandshake.MailException e) {
         throw new IPWorksException(e, "S3");
@@ -1538,12 +1538,12 @@ private void CheckCancelException(Exception e)
   [Description("This property includes a collection of multipart upload parts.")]
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
   [Browsable(false)]
-  public S3PartList Parts {
+  public nsoftware.IPWorks.S3PartList Parts {
     get
     {
       try {
         // Each read builds a new S3PartList object.
-        return new S3PartList(obj.GetResponseHeaders(), true);
+        return new nsoftware.IPWorks.S3PartList(obj.GetResponseHeaders(), true);
       }
       catch(TlsHandshake.MailException e) {
         throw new IPWorksException(e, "S3");
@@ -1556,14 +1556,14 @@ private void CheckCancelException(Exception e)
   [Description("A set of properties related to proxy access.")]
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
   [Browsable(true)]
-  public Proxy Proxy {
+  public nsoftware.IPWorks.Proxy Proxy {
     get
     {
       try {
-        TlsHandshake.ProxySettings ret = obj.GetProxy();
+        CertificateTools.ProxyConfiguration ret = obj.GetProxy();
         // A null result from the handler stays null. Otherwise each read wraps the settings in a
         // new Proxy.
-        return ret == null ? null : new Proxy(ret);
+        return ret == null ? null : new nsoftware.IPWorks.Proxy(ret);
       }
       catch(TlsHandshake.MailException e) {
         throw new IPWorksException(e, "S3");
@@ -1593,12 +1593,12 @@ private void CheckCancelException(Exception e)
   [Description("This property includes the additional query parameters to be included in the request.")]
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
   [Browsable(true)]
-  public S3QueryParamList QueryParams {
+  public nsoftware.IPWorks.S3QueryParamList QueryParams {
     get
     {
       try {
         // Each read builds a new S3QueryParamList object.
-        return new S3QueryParamList(obj.GetMetadataHeaders(), false);
+        return new nsoftware.IPWorks.S3QueryParamList(obj.GetMetadataHeaders(), false);
       }
       catch(TlsHandshake.MailException e) {
         throw new IPWorksException(e, "S3");
@@ -1720,7 +1720,7 @@ private void CheckCancelException(Exception e)
     get
     {
       try {
-        TlsHandshake.Certificate2 ret = obj.GetSslAcceptServerCert();
+        CertificateTools.Certificate2 ret = obj.GetSslAcceptServerCert();
         // A null result stays null. Otherwise each read creates a new Certificate wrapper.
         return ret == null ? null : new Certificate(ret);
       }
@@ -1758,7 +1758,7 @@ private void CheckCancelException(Exception e)
     get
     {
       try {
-        TlsHandshake.Certificate2 ret = obj.GetSslCert();
+        CertificateTools.Certificate2 ret = obj.GetSslCert();
         return ret == null ? null : new Certificate(ret);
       }
       catch(TlsHandshake.MailException e) {
@@ -1821,7 +1821,7 @@ private void CheckCancelException(Exception e)
     get
     {
       try {
-        TlsHandshake.Certificate2 ret = obj.GetSslServerCert();
+        CertificateTools.Certificate2 ret = obj.GetSslServerCert();
         return ret == null ? null : new Certificate(ret);
       }
       catch(TlsHandshake.MailException e) {
@@ -2015,7 +2015,7 @@ private void CheckCancelException(Exception e)
     // Works on a local copy so the same handler instance is used across all awaits. obj is null
     // only when the constructor's setup failed, and that case is also reported as
     // ObjectDisposedException.
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     // Runs before waiting for the lock, so a call with a rejected runtime key fails without
@@ -2068,7 +2068,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2106,7 +2106,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2143,7 +2143,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2182,7 +2182,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2220,7 +2220,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2256,7 +2256,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2293,7 +2293,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     // These four keys are answered locally, before the license check and without the lock, so they
@@ -2353,7 +2353,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2391,7 +2391,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2428,7 +2428,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2465,7 +2465,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2502,7 +2502,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2539,7 +2539,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2576,7 +2576,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2613,7 +2613,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2650,7 +2650,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2687,7 +2687,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2725,7 +2725,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2762,7 +2762,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2798,7 +2798,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2835,7 +2835,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2872,7 +2872,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2909,7 +2909,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2946,7 +2946,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -2983,7 +2983,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -3020,7 +3020,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -3057,7 +3057,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -3094,7 +3094,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -3131,7 +3131,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -3168,7 +3168,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -3205,7 +3205,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -3242,7 +3242,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -3280,7 +3280,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -3320,7 +3320,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -3356,7 +3356,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -3393,7 +3393,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
@@ -3431,7 +3431,7 @@ private void CheckCancelException(Exception e)
     if (disposed)
       throw new ObjectDisposedException("S3");
 
-    TlsHandshake.StorageListingHandler localObj = obj;
+    TlsHandshake.AsyncS3Engine localObj = obj;
     if (localObj == null)
       throw new ObjectDisposedException("S3");
     RTKCheck();
