@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using CalCalendarInfo = nsoftware.IPWorks.CalCalendarInfo;
 namespace nsoftware.BribeNex {
 /// <summary>
 /// Wraps a storage list so callers see CalCalendarInfo items. Every mutator checks the read-only

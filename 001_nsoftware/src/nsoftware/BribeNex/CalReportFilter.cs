@@ -4,6 +4,7 @@ using System;
 using System.ComponentModel;
 using CertificateTools;
 using Asn1Support;
+using VEventTypes = nsoftware.IPWorks.VEventTypes;
 
 #endregion
 

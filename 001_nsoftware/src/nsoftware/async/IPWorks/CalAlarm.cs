@@ -1,5 +1,6 @@
 using TlsHandshake;
 using Common;
+using CalendarAlarm = CertificateTools.CalendarAlarm;
 
 using System;
 using System.ComponentModel;
@@ -97,14 +98,14 @@ namespace nsoftware.@async.IPWorks {
                 try {
                     // Reads the inner format-type field. Nothing here checks Action or keeps this
                     // in step with Attachment.
-                    return obj.GetFormatType();
+                    return obj.GetAttachmentFormat();
                 } catch (MailException ex) {
                     throw new IPWorksException(ex);
                 }
             }
             set {
                 try {
-                    obj.SetFormatType(value);
+                    obj.SetAttachmentFormat(value);
                 } catch (MailException ex) {
                     throw new IPWorksException(ex);
                 }

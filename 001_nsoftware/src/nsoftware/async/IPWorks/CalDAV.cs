@@ -8,6 +8,20 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using TlsHandshake;
+using HTTPCookieList = nsoftware.IPWorks.HTTPCookieList;
+using Proxy = nsoftware.IPWorks.Proxy;
+using ProxySettings = CertificateTools.ProxyConfiguration;
+using CalCalendarInfoList = nsoftware.BribeNex.CalCalendarInfoList;
+using CalCustomPropList = nsoftware.BribeNex.CalCustomPropList;
+using CalFreeBusyList = nsoftware.BribeNex.CalFreeBusyList;
+using CalLock = nsoftware.BribeNex.CalLock;
+using ComponentBinding = CertificateTools.ComponentBinding;
+using CalRecurrence = nsoftware.BribeNex.CalRecurrence;
+using PostalAddress = CertificateTools.ContactRecord;
+using CalReportFilter = nsoftware.BribeNex.CalReportFilter;
+using ContentLine = CertificateTools.CalendarEventItem;
+using CalTimezone = nsoftware.IPWorks.CalTimezone;
+using TimeZoneComponent = CertificateTools.TimeZoneComponent;
 namespace nsoftware.@async.IPWorks {
 	/// <summary>
 	///   The CalDAV component provides a simple API for synchronizing calendar events with a CalDAV (RFC 4791) server.

@@ -34,14 +34,14 @@ namespace nsoftware.async.IPWorks {
 			if (exactLicense == null) {
 				int isEval = 0;
 				try {
-					licenseKey = LicenseHelper.ResolveLicenseKey(98, type, ref isEval);
+					licenseKey = LicenseHelper.GetLicenseKey(98, type, ref isEval);
 				} catch (Exception) { }
 
 				if (licenseKey != null) {
 					context.SetSavedLicenseKey(type, licenseKey);
 				}
 			}
-			exactLicense = new ProductLicense(licenseKey);
+			exactLicense = new ProductLicense(licenseKey == null ? null : Encoding.Default.GetBytes(licenseKey + "\0"));
 			return exactLicense;
 		}
 	}
