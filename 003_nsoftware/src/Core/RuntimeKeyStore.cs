@@ -19,6 +19,10 @@ namespace Core {
             return GetRuntimeKey(id, type, ref rc);
         }
 
+        public static string GetRuntimeLicense(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
         public static string GetRuntimeKey(int id, Type type, ref int rc) {
             rc = -1;
             return "";

@@ -10,7 +10,7 @@ namespace Core
     /// <summary>
     /// One named vault entry with plain properties, encrypted properties and a raw value.
     /// </summary>
-    public class VaultEntry : DisposableBase
+    public partial class VaultEntry : DisposableBase
     {
         protected internal string FName;
         protected internal SBRDN.TElRelativeDistinguishedName FProp;

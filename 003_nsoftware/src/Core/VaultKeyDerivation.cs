@@ -4,7 +4,7 @@ using SBSymmetricCrypto;
 
 namespace Core
 {
-    public class VaultKeyDerivation
+    public class PasswordKeyDerivation
     {
         /// <summary>
         /// Derives a 128-bit key from Password and Salt through the default crypto provider.

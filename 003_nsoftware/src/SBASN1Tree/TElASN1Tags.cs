@@ -310,6 +310,34 @@ namespace SBASN1Tree
 			return LoadFromBuffer(Buffer, 0, Buffer == null ? 0 : Buffer.Length);
 		}
 
+		/// <summary>The two-argument form the password vault calls; its flag does not change the load.</summary>
+		public bool LoadFromBuffer(byte[] Buffer, bool Flag)
+		{
+			return LoadFromBuffer(Buffer);
+		}
+
+		/// <summary>Loads the rest of Stream (at most Count bytes when Count is positive) as in LoadFromBuffer.</summary>
+		public bool LoadFromStream(System.IO.Stream Stream, bool Flag, long Count)
+		{
+			System.IO.MemoryStream ms = new System.IO.MemoryStream();
+			byte[] chunk = new byte[8192];
+			long left = Count > 0 ? Count : long.MaxValue;
+			int n;
+			while (left > 0 && (n = Stream.Read(chunk, 0, (int)System.Math.Min(chunk.Length, left))) > 0)
+			{
+				ms.Write(chunk, 0, n);
+				left -= n;
+			}
+			return LoadFromBuffer(ms.ToArray());
+		}
+
+		/// <summary>Writes this tag's DER encoding to Stream.</summary>
+		public void SaveToStream(System.IO.Stream Stream)
+		{
+			byte[] enc = Encode();
+			Stream.Write(enc, 0, enc.Length);
+		}
+
 		/// <summary>Loads the first element of the range as the only field; returns the offset after it, or -1.</summary>
 		public int LoadFromBufferSingle(byte[] Buffer, int Start, int Size)
 		{

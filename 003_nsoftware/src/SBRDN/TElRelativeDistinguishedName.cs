@@ -65,6 +65,12 @@ namespace SBRDN
 			return -1;
 		}
 
+		/// <summary>Removes attribute Index (the password vault's field removal).</summary>
+		public void Remove(int Index)
+		{
+			FOIDs.RemoveAt(Index); FValues.RemoveAt(Index); FTags.RemoveAt(Index); FGroups.RemoveAt(Index);
+		}
+
 		public void Clear()
 		{
 			FOIDs.Clear(); FValues.Clear(); FTags.Clear(); FGroups.Clear();
@@ -148,11 +154,20 @@ namespace SBRDN
 				oid.TagId = 6;
 				oid.Content = FOIDs[i];
 				TElASN1SimpleTag val = (TElASN1SimpleTag)atv.GetField(atv.AddField(false));
-				val.TagId = FTags[i];
-				val.WriteHeader = FTags[i] != 0;
+				// Tag 0 holds a DER-encoded constructed value (written as is); any other tag-0 value (the password
+				// vault's raw field bytes) is written as an OCTET STRING, so that it reads back unchanged.
+				bool raw = FTags[i] == 0 && IsConstructedElement(FValues[i]);
+				val.TagId = FTags[i] == 0 && !raw ? (byte)4 : FTags[i];
+				val.WriteHeader = !raw;
 				val.Content = FValues[i];
 			}
 			return true;
+		}
+
+		static bool IsConstructedElement(byte[] Value)
+		{
+			TElASN1ConstrainedTag t = TElASN1ConstrainedTag.CreateInstance();
+			return Value != null && t.LoadFromBuffer(Value) && t.Count == 1 && t.GetField(0).IsConstrained && t.GetField(0).Encode().Length == Value.Length;
 		}
 
 		/// <summary>Loads the Name encoded in Buffer[Start..Start+Size). The last argument does not change the load.</summary>
