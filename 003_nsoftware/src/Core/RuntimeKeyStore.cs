@@ -11,6 +11,10 @@ namespace Core {
             throw new LicenseException(type, null, "The runtime license key for " + type.Name + " is not valid.");
         }
 
+        public static void CheckRuntimeKey(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
         public static void ValidateKey(int id, Type type, string rtk) {
             CheckLicense(id, type, rtk);
         }

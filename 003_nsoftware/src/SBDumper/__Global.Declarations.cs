@@ -6,7 +6,7 @@ namespace SBDumper
 	public enum TSBDumperFlushMode { dfmManual, dfmImmediateFlush, dfmUponReachingMaxCount }
 	public enum TSBDumperRotationMode { drmNoRotation, drmKeepOlder, drmDeleteOlder }
 
-	public class TElDumper
+	public partial class TElDumper
 	{
 		public string DumpFile = "";
 		public int MaxEventCount;

@@ -4,9 +4,7 @@ using SBUtils;
 using SBConstants;
 using SBUsers;
 using SBStrUtils;
-using SBSimpleServer;
 using SBX509;
-using SBUniversalPacker;
 using SBBaseClasses;
 
 
