@@ -6,22 +6,11 @@ namespace TlsHandshake {
 	// HttpConnection, whose field block and request flow are absent, so this drives the built
 	// CertificateTools.OAuthClient (the sync OAuth's engine; each call below is the one the sync component makes for the same
 	// property or method) and relays its events to the component's IHttpEvents.
-	internal class AsyncOAuthEngine : LicenseChecker, CertificateTools.IBrowserEventListener {
-		private readonly IHttpEvents component;
-		private readonly CertificateTools.OAuthClient eng;
+	internal class AsyncOAuthEngine : AsyncHttpEngineBase<CertificateTools.OAuthClient, IHttpEvents>, CertificateTools.IBrowserEventListener {
+		internal AsyncOAuthEngine(object owner, object context) : base(owner, context, (listener, syncRoot) => new CertificateTools.OAuthClient(listener, syncRoot)) { }
 
-		internal AsyncOAuthEngine(object owner, object context) : base(owner) {
-			component = owner as IHttpEvents;
-			eng = new CertificateTools.OAuthClient(this, context);
-		}
-
-		public new void SetProductName(string value) { eng.SetProductName(value); }
-		public new void SetBuildNumber(string value) { eng.SetBuildNumber(value); }
-		public new string GetCharset() { return eng.GetCharset(); }
-		public new object GetSyncRoot() { return eng.GetSyncRoot(); }
-		public new void SetSyncRoot(object value) { eng.SetSyncRoot(value); }
 		// An exception of an event handler ends the running call, as in the sync engine.
-		public void SetHandlerError(MailException error) { eng.SetEventError(new CertificateTools.NativeException(error, error.GetErrorCode(), error.Message)); }
+		public void SetHandlerError(MailException error) { PassEventError(error); }
 
 		public string GetAuthorizationCode() { return eng.GetAccessToken(); }
 		public void SetAuthorizationCode(string value) { Run(() => eng.SetAccessToken(value)); }
@@ -36,22 +25,9 @@ namespace TlsHandshake {
 		public void SetGrantType(int value) { Run(() => eng.SetGrantType(value)); }
 		public string GetClientSecret() { return eng.GetClientSecret(); }
 		public void SetClientSecret(string value) { Run(() => eng.SetClientSecret(value)); }
-		public bool IsHttp2Available() { return eng.IsOpen(); }
-		public Asn1Support.ObjectList GetCookies() { return eng.GetCookies(); }
-		public CertificateTools.FirewallSettings GetFirewall() { return eng.GetFirewall(); }
-		public void SetFirewall(CertificateTools.FirewallSettings value) { Run(() => eng.SetFirewall(value)); }
-		public int GetRedirectMode() { return eng.GetFollowRedirects(); }
-		public void SetRedirectMode(int value) { Run(() => eng.SetFollowRedirects(value)); }
 		public int GetAuthState2() { return eng.GetAuthFlow(); }
 		public void SetAuthState(int value) { Run(() => eng.SetAuthFlow(value)); }
-		public bool IsAuthNone() { return eng.IsIdle(); }
-		public string GetLocalHost() { return eng.GetLocalHost(); }
-		public void SetLocalHost(string value) { Run(() => eng.SetLocalHost(value)); }
-		public string GetCookieValue() { return eng.GetOtherHeaders(); }
-		public void SetCookieValue(string value) { Run(() => eng.SetOtherHeaders(value)); }
 		public Asn1Support.ObjectList GetExtraParameters() { return eng.GetParameters(); }
-		public CertificateTools.ProxyConfiguration GetProxyState() { return eng.GetProxySettings(); }
-		public void SetProxyState(CertificateTools.ProxyConfiguration value) { Run(() => eng.SetProxySettings(value)); }
 		public string GetServerAuthUrl() { return eng.GetRefreshToken(); }
 		public void SetServerAuthUrl(string value) { Run(() => eng.SetRefreshToken(value)); }
 		public string GetServerTokenUrl() { return eng.GetRedirectUri(); }
@@ -62,15 +38,6 @@ namespace TlsHandshake {
 		public void SetTokenUri(string value) { Run(() => eng.SetServerTokenUrl(value)); }
 		public CertificateTools.Certificate2 GetAcceptedServerCert() { return eng.GetAcceptedServerCert(); }
 		public void SetAcceptedServerCert(CertificateTools.Certificate2 value) { Run(() => eng.SetAcceptedServerCert(value)); }
-		public CertificateTools.Certificate2 GetSslCert() { return eng.GetSslCert(); }
-		public void SetSslCert(CertificateTools.Certificate2 value) { Run(() => eng.SetSslCert(value)); }
-		public int GetSslProvider() { return eng.GetSslProvider(); }
-		public void SetSslProvider(int value) { Run(() => eng.SetSslProvider(value)); }
-		public CertificateTools.Certificate2 GetServerCert() { return eng.GetServerCert(); }
-		public int GetTimeout() { return eng.GetTimeout(); }
-		public void SetTimeout(int value) { Run(() => eng.SetTimeout(value)); }
-		public byte[] GetRequestBody() { return eng.GetResponseBody(); }
-		public string GetRawData() { return eng.GetTransferredHeaders(); }
 		public bool IsResponseTypeSet() { return eng.IsPkceEnabled(); }
 		public void SetResponseType(bool value) { Run(() => eng.SetPkceEnabled(value)); }
 		public int GetFlowState() { return eng.GetWebServerPort(); }
@@ -80,25 +47,13 @@ namespace TlsHandshake {
 		public bool IsFlowActive() { return eng.IsSecureWebServer(); }
 		public void SetFlowActive(bool value) { Run(() => eng.SetSecureWebServer(value)); }
 
-		public async Task SetCookieAsync(string name, string value) { Run(() => eng.AddCookie(name, value)); }
 		public async Task SetParameterAsync(string name, string value) { Run(() => eng.SetParameter(name, value)); }
 		public override async Task<string> ConfigAsync(string text) { return Run(() => eng.Configure(text)); }
-		public async Task DoEventsAsync() { Run(() => eng.DoEvents()); }
 		public async Task<string> GetTokenAsync() { return Run(() => eng.AcquireToken()); }
 		public async Task<string> GetSecretAsync() { return Run(() => eng.BuildAuthorizationUrl()); }
 		public async Task<string> GetParameterAsync(string name) { return Run(() => eng.GetParameter(name)); }
-		public async Task CloseAsync2() { Run(() => eng.CancelRequest()); }
-		public async Task InterruptAsync() { Run(() => eng.Reset()); }
 		public async Task BeginLoginAsync() { Run(() => eng.UseLocalRedirect()); }
 		public async Task CompleteLoginAsync() { Run(() => eng.StopWebServer()); }
-		public override void Dispose(bool disposing) { eng.Dispose(); base.Dispose(disposing); }
-
-		// The engine's errors carry its codes; they reach the caller as this engine's own.
-		private static void Run(Action action) { Run(() => { action(); return 0; }); }
-		private static T Run<T>(Func<T> action) {
-			try { return action(); }
-			catch (CertificateTools.NativeException e) { throw new MailException(e, e.GetErrorCode(), e.Message); }
-		}
 
 		public void FireConnected(int statusCode, string description) { Relay(component?.FireConnected(statusCode, description, Token)); }
 		public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { Relay(component?.FireConnectionStatus(connectionEvent, statusCode, description, Token)); }
@@ -111,11 +66,8 @@ namespace TlsHandshake {
 		public void FireRedirect(string location, bool[] accept) { Relay(component?.FireRedirect(location, accept, Token)); }
 		public void FireReturnURL(string URLPath, string queryString, string[] responseHeaders, string[] responseBody) { Relay(component?.FireReturnURL(URLPath, queryString, responseHeaders, responseBody, Token)); }
 		public void FireSetCookie(string name, string value, string expires, string domain, string path, bool secure) { Relay(component?.FireSetCookie(name, value, expires, domain, path, secure, Token)); }
-		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { Relay(component?.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept, Token)); }
-		public void FireSSLStatus(string message) { Relay(component?.FireSSLStatus(message, Token)); }
 		public void FireStartTransfer(int direction) { Relay(component?.FireStartTransfer(direction, Token)); }
 		public void FireStatus(string HTTPVersion, int statusCode, string description) { Relay(component?.FireStatus(HTTPVersion, statusCode, description, Token)); }
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) { Relay(component?.FireTransfer(direction, bytesTransferred, percentDone, text, Token)); }
-		private static void Relay(Task fired) { if (fired != null) fired.GetAwaiter().GetResult(); }
 	}
 }

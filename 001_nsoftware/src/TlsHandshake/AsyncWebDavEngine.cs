@@ -6,42 +6,16 @@ namespace TlsHandshake {
 	// HttpConnection, whose field block and request flow are absent, so this drives the built
 	// CertificateTools.DavClient (the sync WebDAV's engine; each call below is the one the sync component makes for the same
 	// property or method) and relays its events to the component's IWebDavEvents.
-	internal class AsyncWebDavEngine : LicenseChecker, CertificateTools.IWebDavEventListener {
-		private readonly IWebDavEvents component;
-		private readonly CertificateTools.DavClient eng;
+	internal class AsyncWebDavEngine : AsyncHttpEngineBase<CertificateTools.DavClient, IWebDavEvents>, CertificateTools.IWebDavEventListener {
+		internal AsyncWebDavEngine(object owner, object context) : base(owner, context, (listener, syncRoot) => new CertificateTools.DavClient(listener, syncRoot)) { }
 
-		internal AsyncWebDavEngine(object owner, object context) : base(owner) {
-			component = owner as IWebDavEvents;
-			eng = new CertificateTools.DavClient(this, context);
-		}
-
-		public new void SetProductName(string value) { eng.SetProductName(value); }
-		public new void SetBuildNumber(string value) { eng.SetBuildNumber(value); }
-		public new string GetCharset() { return eng.GetCharset(); }
-		public new object GetSyncRoot() { return eng.GetSyncRoot(); }
-		public new void SetSyncRoot(object value) { eng.SetSyncRoot(value); }
 		// An exception of an event handler ends the running call, as in the sync engine.
-		public void SetEventError(MailException error) { eng.ReportError(new CertificateTools.NativeException(error, error.GetErrorCode(), error.Message)); }
+		public void SetEventError(MailException error) { PassEventError(error); }
 
-		public string GetContentEncoding() { return eng.GetAccept(); }
-		public void SetContentEncoding(string value) { Run(() => eng.SetAccept(value)); }
-		public string GetAuthorizationHeader() { return eng.GetAuthorization(); }
-		public void SetAuthorization(string value) { Run(() => eng.SetAuthorization(value)); }
-		public int GetAuthScheme() { return eng.GetAuthScheme(); }
-		public void SetAuthScheme(int value) { Run(() => eng.SetAuthScheme(value)); }
-		public bool IsHttp2Available() { return eng.IsOpen(); }
-		public Asn1Support.ObjectList GetCookies() { return eng.GetCookies(); }
 		public int GetDepth() { return eng.GetDepth(); }
 		public void SetDepth(int value) { Run(() => eng.SetDepth(value)); }
-		public CertificateTools.FirewallSettings GetFirewall() { return eng.GetFirewallSettings(); }
-		public void SetFirewall(CertificateTools.FirewallSettings value) { Run(() => eng.SetFirewallSettings(value)); }
-		public int GetRedirectMode() { return eng.GetFollowRedirects(); }
-		public void SetRedirectMode(int value) { Run(() => eng.SetFollowRedirects(value)); }
-		public bool IsAuthNone() { return eng.IsIdle(); }
 		public String GetRequestBody2() { return eng.GetContentType3(); }
 		public void SetRequestBody(string value) { Run(() => eng.SetContentType3(value)); }
-		public string GetLocalHost() { return eng.GetLocalHost(); }
-		public void SetLocalHost(string value) { Run(() => eng.SetLocalHost(value)); }
 		public string GetLockOwner() { return eng.GetLockOwner(); }
 		public void SetLockOwner(String value) { Run(() => eng.SetLockOwner(value)); }
 		public string GetLockScope() { return eng.GetLockScope(); }
@@ -53,51 +27,20 @@ namespace TlsHandshake {
 		public string GetLockType() { return eng.GetLockType(); }
 		public void SetLockType(string value) { Run(() => eng.SetLockType(value)); }
 		public Asn1Support.ObjectList GetXmlNamespaces() { return eng.GetNamespaces(); }
-		public String GetCookieValue() { return eng.GetOtherHeaders(); }
-		public void SetCookieValue(String value) { Run(() => eng.SetOtherHeaders(value)); }
-		// The component's ParsedHeaders wraps each item as a Header over a Directive.
-		public System.Collections.ArrayList GetHeaders() {
-			System.Collections.ArrayList headers = new System.Collections.ArrayList();
-			foreach (CertificateTools.Header2 h in eng.GetRequestHeaders()) headers.Add(new Directive(h.GetHeaderName(), h.GetHeaderValue()));
-			return headers;
-		}
-		public String GetPassword() { return eng.GetPassword(); }
-		public void SetPassword(String value) { Run(() => eng.SetPassword(value)); }
 		public Asn1Support.ObjectList GetPropertyList() { return eng.GetProperties(); }
-		public CertificateTools.ProxyConfiguration GetProxyState() { return eng.GetProxySettings(); }
-		public void SetProxyState(CertificateTools.ProxyConfiguration value) { Run(() => eng.SetProxySettings(value)); }
-		public string GetReferrer() { return eng.GetReferer(); }
-		public void SetReferrer(string value) { Run(() => eng.SetReferer(value)); }
 		public byte[] GetContent() { return eng.GetContentBytes(); }
 		public void SetContent(byte[] value) { Run(() => eng.SetContentBytes(value)); }
 		public Asn1Support.ObjectList GetResourceList() { return eng.GetResources(); }
-		public CertificateTools.Certificate2 GetSslAcceptServerCert() { return eng.GetSSLAcceptServerCert(); }
-		public void SetSslAcceptServerCert(CertificateTools.Certificate2 value) { Run(() => eng.SetSSLAcceptServerCert(value)); }
-		public CertificateTools.Certificate2 GetSslCert() { return eng.GetSSLCert(); }
-		public void SetSslCert(CertificateTools.Certificate2 value) { Run(() => eng.SetSSLCert(value)); }
-		public int GetSslProvider() { return eng.GetSSLProvider(); }
-		public void SetSslProvider(int value) { Run(() => eng.SetSSLProvider(value)); }
-		public CertificateTools.Certificate2 GetSslServerCert() { return eng.GetSSLServerCert(); }
-		public string GetStatusLine() { return eng.GetStatusLine(); }
-		public int GetTimeout() { return eng.GetTimeout(); }
-		public void SetTimeout(int value) { Run(() => eng.SetTimeout(value)); }
-		public byte[] GetRequestBody() { return eng.GetResponseBody(); }
-		public string GetRawData() { return eng.GetTransferredHeaders(); }
-		public String GetUsername() { return eng.GetUsername(); }
-		public void SetUsername(String value) { Run(() => eng.SetUsername(value)); }
 
-		public async Task SetCookieAsync(string name, string value) { Run(() => eng.AddCookie(name, value)); }
 		public async Task AddNamespaceAsync(String e, String o) { Run(() => eng.AddNamespacePrefix(e, o)); }
 		public async Task<bool> ExistsAsync(String e) { return Run(() => eng.Exists(e)); }
 		public override async Task<string> ConfigAsync(string text) { return Run(() => eng.Config(text)); }
 		public async Task CopyAsync(String e, String o) { Run(() => eng.CopyResource(e, o)); }
 		public async Task DeleteAsync2(String e) { Run(() => eng.DeleteResource(e)); }
-		public async Task DoEventsAsync() { Run(() => eng.DoEvents()); }
 		public async Task FindPropertiesAsync(String e) { Run(() => eng.PropFindAll(e)); }
 		public async Task GetPropertyNamesAsync(string e) { Run(() => eng.PropFindNames(e)); }
 		public async Task<string> GetPropertyValueAsync(string e) { return Run(() => eng.GetPropertyValueByName(e)); }
 		public async Task GetAsync(string e) { Run(() => eng.GetFile(e)); }
-		public async Task CloseAsync2() { Run(() => eng.CancelRequest()); }
 		public async Task LoadResourcesAsync(String e) { Run(() => eng.PropFindSelected(e)); }
 		public async Task LockAsync(String e) { Run(() => eng.Lock(e)); }
 		public async Task MakeCollectionAsync(string e) { Run(() => eng.MakeCollection(e)); }
@@ -105,20 +48,11 @@ namespace TlsHandshake {
 		public async Task PatchPropertiesAsync(string e) { Run(() => eng.PropPatch(e)); }
 		public async Task PostAsync2(String e) { Run(() => eng.PutFile(e)); }
 		public async Task PutAsync2(String e) { Run(() => eng.PostFile(e)); }
-		public async Task InterruptAsync() { Run(() => eng.Reset()); }
 		public async Task ExecuteAsync2(String e, String o, String @as) { Run(() => eng.SendRequest(e, o, @as)); }
 		public async Task OnLogAsync(Common.StreamAdapter e) { Run(() => eng.SetDownloadStream(Asn1Support.ByteStream.FromStream(Common.StreamAdapter.GetStream(e)))); }
 		public async Task SetPropertyAsync(String e, String o) { Run(() => eng.SetPropertyValue(e, o)); }
 		public async Task HandleRedirectAsync(Common.StreamAdapter e) { Run(() => eng.SetUploadStream(Asn1Support.ByteStream.FromStream(Common.StreamAdapter.GetStream(e)))); }
 		public async Task UnlockAsync(string e) { Run(() => eng.Unlock(e)); }
-		public override void Dispose(bool disposing) { eng.Dispose(); base.Dispose(disposing); }
-
-		// The engine's errors carry its codes; they reach the caller as this engine's own.
-		private static void Run(Action action) { Run(() => { action(); return 0; }); }
-		private static T Run<T>(Func<T> action) {
-			try { return action(); }
-			catch (CertificateTools.NativeException e) { throw new MailException(e, e.GetErrorCode(), e.Message); }
-		}
 
 		public void FireConnected(int statusCode, string description) { Relay(component?.FireConnected(statusCode, description, Token)); }
 		public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { Relay(component?.FireConnectionStatus(connectionEvent, statusCode, description, Token)); }
@@ -131,11 +65,8 @@ namespace TlsHandshake {
 		public void FireRedirect(string location, bool[] accept) { Relay(component?.FireRedirect(location, accept, Token)); }
 		public void FireResourceProperties(string resourceURI, string resourceProperties) { Relay(component?.FireResourceProperties(resourceURI, resourceProperties, Token)); }
 		public void FireSetCookie(string name, string value, string expires, string domain, string path, bool secure) { Relay(component?.FireSetCookie(name, value, expires, domain, path, secure, Token)); }
-		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { Relay(component?.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept, Token)); }
-		public void FireSSLStatus(string message) { Relay(component?.FireSSLStatus(message, Token)); }
 		public void FireStartTransfer(int direction) { Relay(component?.FireStartTransfer(direction, Token)); }
 		public void FireStatus(string HTTPVersion, int statusCode, string description) { Relay(component?.FireStatus(HTTPVersion, statusCode, description, Token)); }
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) { Relay(component?.FireTransfer(direction, bytesTransferred, percentDone, text, Token)); }
-		private static void Relay(Task fired) { if (fired != null) fired.GetAwaiter().GetResult(); }
 	}
 }

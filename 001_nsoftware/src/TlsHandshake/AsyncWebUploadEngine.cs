@@ -6,96 +6,20 @@ namespace TlsHandshake {
 	// HttpConnection, whose field block and request flow are absent, so this drives the built
 	// CertificateTools.FileUploadRequest (the sync WebUpload's engine; each call below is the one the sync component makes for the same
 	// property or method) and relays its events to the component's IHttpUploadEvents.
-	internal class AsyncWebUploadEngine : LicenseChecker, CertificateTools.IUploadEventListener {
-		private readonly IHttpUploadEvents component;
-		private readonly CertificateTools.FileUploadRequest eng;
+	internal class AsyncWebUploadEngine : AsyncHttpEngineBase<CertificateTools.FileUploadRequest, IHttpUploadEvents>, CertificateTools.IUploadEventListener {
+		internal AsyncWebUploadEngine(object owner, object context) : base(owner, context, (listener, syncRoot) => new CertificateTools.FileUploadRequest(listener, syncRoot)) { }
 
-		internal AsyncWebUploadEngine(object owner, object context) : base(owner) {
-			component = owner as IHttpUploadEvents;
-			eng = new CertificateTools.FileUploadRequest(this, context);
-		}
-
-		public new void SetProductName(string value) { eng.SetProductName(value); }
-		public new void SetBuildNumber(string value) { eng.SetBuildNumber(value); }
-		public new string GetCharset() { return eng.GetCharset(); }
-		public new object GetSyncRoot() { return eng.GetSyncRoot(); }
-		public new void SetSyncRoot(object value) { eng.SetSyncRoot(value); }
 		// An exception of an event handler ends the running call, as in the sync engine.
-		public new void ReportError(MailException error) { eng.SetEventError(new CertificateTools.NativeException(error, error.GetErrorCode(), error.Message)); }
+		public new void ReportError(MailException error) { PassEventError(error); }
 
-		public string GetContentEncoding() { return eng.GetAccept(); }
-		public void SetContentEncoding(string value) { Run(() => eng.SetAccept(value)); }
-		public string GetAuthorizationHeader() { return eng.GetAuthorization(); }
-		public void SetAuthorization(string value) { Run(() => eng.SetAuthorization(value)); }
-		public int GetAuthScheme() { return eng.GetAuthScheme(); }
-		public void SetAuthScheme(int value) { Run(() => eng.SetAuthScheme(value)); }
-		public bool IsHttp2Available() { return eng.IsOpen(); }
-		public string GetUserAgent2() { return eng.GetContentType(); }
-		public void SetUserAgent(string value) { Run(() => eng.SetContentType(value)); }
-		public Asn1Support.ObjectList GetCookies() { return eng.GetCookies(); }
 		public Asn1Support.ObjectList GetFileVars() { return eng.GetFileVariables(); }
-		public CertificateTools.FirewallSettings GetFirewall() { return eng.GetFirewall(); }
-		public void SetFirewall(CertificateTools.FirewallSettings value) { Run(() => eng.SetFirewall(value)); }
-		public int GetRedirectMode() { return eng.GetFollowRedirects(); }
-		public void SetRedirectMode(int value) { Run(() => eng.SetFollowRedirects(value)); }
 		public Asn1Support.ObjectList GetFormVars() { return eng.GetFormFields(); }
-		public string GetRequestMethod() { return eng.GetFrom(); }
-		public void SetRequestMethod(string value) { Run(() => eng.SetFrom(value)); }
-		public bool IsAuthNone() { return eng.IsIdle(); }
-		public string GetLocalFile() { return eng.GetLocalFile(); }
-		public void SetLocalFile(string value) { Run(() => eng.SetLocalFile(value)); }
-		public string GetLocalHost() { return eng.GetLocalHost(); }
-		public void SetLocalHost(string value) { Run(() => eng.SetLocalHost(value)); }
-		public string GetCookieValue() { return eng.GetOtherHeaders(); }
-		public void SetCookieValue(string value) { Run(() => eng.SetOtherHeaders(value)); }
-		// The component's ParsedHeaders wraps each item as a Header over a Directive.
-		public System.Collections.ArrayList GetHeaders() {
-			System.Collections.ArrayList headers = new System.Collections.ArrayList();
-			foreach (CertificateTools.Header2 h in eng.GetRequestHeaders()) headers.Add(new Directive(h.GetHeaderName(), h.GetHeaderValue()));
-			return headers;
-		}
-		public String GetPassword() { return eng.GetPassword(); }
-		public void SetPassword(String value) { Run(() => eng.SetPassword(value)); }
-		public CertificateTools.ProxyConfiguration GetProxyState() { return eng.GetProxySettings(); }
-		public void SetProxyState(CertificateTools.ProxyConfiguration value) { Run(() => eng.SetProxySettings(value)); }
-		public string GetReferrer() { return eng.GetReferer(); }
-		public void SetReferrer(string value) { Run(() => eng.SetReferer(value)); }
-		public CertificateTools.Certificate2 GetAcceptServerCert() { return eng.GetAcceptServerCert(); }
-		public void SetAcceptServerCert(CertificateTools.Certificate2 value) { Run(() => eng.SetAcceptServerCert(value)); }
-		public CertificateTools.Certificate2 GetSslCert() { return eng.GetSslCert(); }
-		public void SetSslCert(CertificateTools.Certificate2 value) { Run(() => eng.SetSslCert(value)); }
-		public int GetSslProvider() { return eng.GetSslProvider(); }
-		public void SetSslProvider(int value) { Run(() => eng.SetSslProvider(value)); }
-		public CertificateTools.Certificate2 GetServerCert() { return eng.GetServerCert(); }
-		public string GetStatusLine() { return eng.GetStatusLine(); }
-		public int GetTimeout() { return eng.GetTimeout(); }
-		public void SetTimeout(int value) { Run(() => eng.SetTimeout(value)); }
-		public byte[] GetRequestBody() { return eng.GetResponseBody(); }
-		public long GetRangeOffset() { return eng.GetTransferredDataLimit(); }
-		public void SetRangeOffset(long value) { Run(() => eng.SetTransferredDataLimit(value)); }
-		public string GetRawData() { return eng.GetTransferredHeaders(); }
-		public string GetCurrentUrl() { return eng.GetUrl(); }
-		public void NavigateTo(string value) { Run(() => eng.SetUrl(value)); }
-		public String GetUsername() { return eng.GetUsername(); }
-		public void SetUsername(String value) { Run(() => eng.SetUsername(value)); }
 
-		public async Task SetCookieAsync(string name, string value) { Run(() => eng.AddCookie(name, value)); }
 		public async Task AddFileAsync(string name, string fileName) { Run(() => eng.AddFileVariable(name, fileName)); }
 		public async Task AddFormVarAsync(string name, string value) { Run(() => eng.AddFormField(name, value)); }
 		public override async Task<string> ConfigAsync(string text) { return Run(() => eng.Config(text)); }
-		public async Task DoEventsAsync() { Run(() => eng.DoEvents()); }
-		public async Task CloseAsync2() { Run(() => eng.CancelRequest()); }
-		public async Task InterruptAsync() { Run(() => eng.Reset()); }
 		public async Task SendAsync() { Run(() => eng.SendRequest()); }
 		public async Task SendToAsync(string url) { Run(() => eng.SendRequestToUrl(url)); }
-		public override void Dispose(bool disposing) { eng.Dispose(); base.Dispose(disposing); }
-
-		// The engine's errors carry its codes; they reach the caller as this engine's own.
-		private static void Run(Action action) { Run(() => { action(); return 0; }); }
-		private static T Run<T>(Func<T> action) {
-			try { return action(); }
-			catch (CertificateTools.NativeException e) { throw new MailException(e, e.GetErrorCode(), e.Message); }
-		}
 
 		public void FireConnected(int statusCode, string description) { Relay(component?.FireConnected(statusCode, description, Token)); }
 		public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { Relay(component?.FireConnectionStatus(connectionEvent, statusCode, description, Token)); }
@@ -106,12 +30,9 @@ namespace TlsHandshake {
 		public void FireLog(int logLevel, string message, string logType) { Relay(component?.FireLog(logLevel, message, logType, Token)); }
 		public void FireRedirect(string location, bool[] accept) { Relay(component?.FireRedirect(location, accept, Token)); }
 		public void FireSetCookie(string name, string value, string expires, string domain, string path, bool secure) { Relay(component?.FireSetCookie(name, value, expires, domain, path, secure, Token)); }
-		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { Relay(component?.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept, Token)); }
-		public void FireSSLStatus(string message) { Relay(component?.FireSSLStatus(message, Token)); }
 		public void FireStartTransfer(int direction) { Relay(component?.FireStartTransfer(direction, Token)); }
 		public void FireStatus(string HTTPVersion, int statusCode, string description) { Relay(component?.FireStatus(HTTPVersion, statusCode, description, Token)); }
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) { Relay(component?.FireTransfer(direction, bytesTransferred, percentDone, text, Token)); }
 		public void FireUploadProgress(int percentDone) { Relay(component?.FireUploadProgress(percentDone, Token)); }
-		private static void Relay(Task fired) { if (fired != null) fired.GetAwaiter().GetResult(); }
 	}
 }

@@ -5,58 +5,32 @@ namespace TlsHandshake {
 	// The engine the asynchronous CalDAV component creates (new CalDAVEngine(component, syncObj)), written from its calls.
 	// No shipped CalDAV engine exists, so each member drives the built CertificateTools.CalendarClient member with the
 	// same job, and the client's events are relayed to the component's ICalendarEvents.
-	internal class CalDAVEngine : LicenseChecker, CertificateTools.ICalendarEvents {
-		private readonly ICalendarEvents component;
-		private readonly CertificateTools.CalendarClient eng;
+	internal class CalDAVEngine : AsyncHttpEngineBase<CertificateTools.CalendarClient, ICalendarEvents>, CertificateTools.ICalendarEvents {
+		internal CalDAVEngine(object owner, object context) : base(owner, context, (listener, syncRoot) => new CertificateTools.CalendarClient(listener, syncRoot)) { }
 
-		internal CalDAVEngine(object owner, object context) : base(owner) {
-			component = owner as ICalendarEvents;
-			eng = new CertificateTools.CalendarClient(this, context);
-		}
-
-		public new void SetProductName(string value) { eng.SetProductName(value); }
-		public new void SetBuildNumber(string value) { eng.SetBuildNumber(value); }
-		public new string GetCharset() { return eng.GetCharset(); }
 		public object getSyncObject() { return eng.GetSyncRoot(); }
 		public void setSyncObject(object value) { eng.SetSyncRoot(value); }
 		// An exception of an event handler ends the running call, as in the sync engine.
-		public new void SetLastError(MailException error) { eng.ReportError(new CertificateTools.NativeException(error, error.GetErrorCode(), error.Message)); }
+		public new void SetLastError(MailException error) { PassEventError(error); }
 
-		// HTTP and connection settings: the DAV client's own.
+		// HTTP and connection settings under this component's own names (the shared ones are in AsyncHttpEngineBase).
 		public string GetAuthorization() { return eng.GetAuthorization(); }
-		public void SetAuthorization(string value) { Run(() => eng.SetAuthorization(value)); }
-		public int GetAuthScheme() { return eng.GetAuthScheme(); }
-		public void SetAuthScheme(int value) { Run(() => eng.SetAuthScheme(value)); }
 		public bool GetConnected() { return eng.IsOpen(); }
-		public Asn1Support.ObjectList GetCookies() { return eng.GetCookies(); }
 		public CertificateTools.FirewallSettings get_Firewall() { return eng.GetFirewallSettings(); }
 		public void set_Firewall(CertificateTools.FirewallSettings value) { Run(() => eng.SetFirewallSettings(value)); }
 		public int GetFollowRedirects() { return eng.GetFollowRedirects(); }
 		public void SetFollowRedirects(int value) { Run(() => eng.SetFollowRedirects(value)); }
 		public bool GetIdle() { return eng.IsIdle(); }
-		public string GetLocalHost() { return eng.GetLocalHost(); }
-		public void SetLocalHost(string value) { Run(() => eng.SetLocalHost(value)); }
 		public string GetOtherHeaders() { return eng.GetOtherHeaders(); }
 		public void SetOtherHeaders(string value) { Run(() => eng.SetOtherHeaders(value)); }
-		// The component's ParsedHeaders wraps each item as a Header over a Directive.
-		public System.Collections.ArrayList GetParsedHeaders() {
-			System.Collections.ArrayList headers = new System.Collections.ArrayList();
-			foreach (CertificateTools.Header2 h in eng.GetRequestHeaders()) headers.Add(new Directive(h.GetHeaderName(), h.GetHeaderValue()));
-			return headers;
-		}
-		public string GetPassword() { return eng.GetPassword(); }
-		public void SetPassword(string value) { Run(() => eng.SetPassword(value)); }
+		public System.Collections.ArrayList GetParsedHeaders() { return GetHeaders(); }
 		public CertificateTools.ProxyConfiguration get_Proxy() { return eng.GetProxySettings(); }
 		public void set_Proxy(CertificateTools.ProxyConfiguration value) { Run(() => eng.SetProxySettings(value)); }
 		public CertificateTools.Certificate2 get_SSLAcceptServerCert() { return eng.GetSSLAcceptServerCert(); }
 		public void set_SSLAcceptServerCert(CertificateTools.Certificate2 value) { Run(() => eng.SetSSLAcceptServerCert(value)); }
 		public CertificateTools.Certificate2 get_SSLCert() { return eng.GetSSLCert(); }
 		public void set_SSLCert(CertificateTools.Certificate2 value) { Run(() => eng.SetSSLCert(value)); }
-		public int GetSSLProvider() { return eng.GetSSLProvider(); }
-		public void SetSSLProvider(int value) { Run(() => eng.SetSSLProvider(value)); }
 		public CertificateTools.Certificate2 get_SSLServerCert() { return eng.GetSSLServerCert(); }
-		public int GetTimeout() { return eng.GetTimeout(); }
-		public void SetTimeout(int value) { Run(() => eng.SetTimeout(value)); }
 		public string GetUser() { return eng.GetUsername(); }
 		public void SetUser(string value) { Run(() => eng.SetUsername(value)); }
 		public string GetURL() { return eng.GetUrl(); }
@@ -144,14 +118,6 @@ namespace TlsHandshake {
 		public async Task UnLockCalendarA(string url) { Run(() => eng.PostXml(url)); }
 		public async Task UpdateCalendarA(string url, int index) { Run(() => eng.UpdateCalendar(url, index)); }
 		public async Task UpdateEventA(string url) { Run(() => eng.SendEvent(url)); }
-		public override void Dispose(bool disposing) { eng.Dispose(); base.Dispose(disposing); }
-
-		// The client's errors carry its codes; they reach the caller as this engine's own.
-		private static void Run(Action action) { Run(() => { action(); return 0; }); }
-		private static T Run<T>(Func<T> action) {
-			try { return action(); }
-			catch (CertificateTools.NativeException e) { throw new MailException(e, e.GetErrorCode(), e.Message); }
-		}
 
 		public void FireEventDetails(string resourceURI, string responseStatus, string ETag, string calendarData, string summary) { Relay(component?.FireEventDetails(resourceURI, responseStatus, ETag, calendarData, summary, Token)); }
 		public void FireFreeBusy(string busyType, string busyRange) { Relay(component?.FireFreeBusy(busyType, busyRange, Token)); }
@@ -164,11 +130,8 @@ namespace TlsHandshake {
 		public void FireLog(int logLevel, string message, string logType) { Relay(component?.FireLog(logLevel, message, logType, Token)); }
 		public void FireRedirect(string location, bool[] accept) { Relay(component?.FireRedirect(location, accept, Token)); }
 		public void FireSetCookie(string name, string value, string expires, string domain, string path, bool secure) { Relay(component?.FireSetCookie(name, value, expires, domain, path, secure, Token)); }
-		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { Relay(component?.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept, Token)); }
-		public void FireSSLStatus(string message) { Relay(component?.FireSSLStatus(message, Token)); }
 		public void FireStartTransfer(int direction) { Relay(component?.FireStartTransfer(direction, Token)); }
 		public void FireStatus(string HTTPVersion, int statusCode, string description) { Relay(component?.FireStatus(HTTPVersion, statusCode, description, Token)); }
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) { Relay(component?.FireTransfer(direction, bytesTransferred, percentDone, text, Token)); }
-		private static void Relay(Task fired) { if (fired != null) fired.GetAwaiter().GetResult(); }
 	}
 }
