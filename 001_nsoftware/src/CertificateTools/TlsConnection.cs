@@ -91,7 +91,7 @@ namespace CertificateTools {
 
 		public void SetCallback(ISocketChannel value) {
 			channel = value;
-			pipe = new RawPipe(this);
+			pipe = new RawPipe(SendRaw);
 			ssl = new SslStream(pipe, false, ValidatePeer);
 			lastError = null;
 			Thread t = new Thread(Handshake);
@@ -200,15 +200,16 @@ namespace CertificateTools {
 
 		private void SendRaw(byte[] data, int offset, int count) { channel.SendData(data, offset, count, 1, count); }
 
-		// The stream SslStream reads the channel's raw bytes from and writes records to.
-		private class RawPipe : Stream {
-			private readonly TlsConnection owner;
+		// The stream SslStream reads the channel's raw bytes from and writes records to (also the async channel's
+		// SslStreamReader's).
+		internal class RawPipe : Stream {
+			private readonly Action<byte[], int, int> write;
 			private readonly Queue<byte[]> chunks = new Queue<byte[]>();
 			private byte[] current;
 			private int pos;
 			private bool closed;
 
-			public RawPipe(TlsConnection owner) { this.owner = owner; }
+			public RawPipe(Action<byte[], int, int> write) { this.write = write; }
 
 			public void Push(byte[] data, int offset, int count) {
 				lock (chunks) {
@@ -233,7 +234,7 @@ namespace CertificateTools {
 				}
 			}
 
-			public override void Write(byte[] buffer, int offset, int count) { owner.SendRaw(buffer, offset, count); }
+			public override void Write(byte[] buffer, int offset, int count) { write(buffer, offset, count); }
 			public override void Flush() { }
 			public override bool CanRead { get { return true; } }
 			public override bool CanWrite { get { return true; } }

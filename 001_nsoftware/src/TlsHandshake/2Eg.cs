@@ -70,44 +70,6 @@ namespace TlsHandshake
 	{
 		CancellationToken GetCancellationToken();
 	}
-	internal interface ITlsConnection
-	{
-		bool HasPendingPlaintext();
-		/// <summary>
-		/// Follows the buffer, offset, count convention: the call works on buffer[offset] through
-		/// buffer[offset + count - 1].
-		/// </summary>
-		int ReadPlaintextBuffer(byte[] buffer,int offset,int count);
-		Task WriteAsync(byte[] buffer,int offset,int count);
-		Task WriteFragmentAsync(byte[] buffer,int offset,int count,int length);
-		object GetApplicationHandler();
-		object GetNoneValue();
-		Hashtable GetExtensionsTable();
-		Task SendHandshakeMessageAsync(HandshakeMessage2 message);
-		void SetExpectedHostName(string hostName);
-		void SetServerName(string serverName);
-		void SetServerMode(bool value);
-		void SetKeyProvider(Certificate2 value);
-		void SetApplicationHandler(object value);
-		void SetCipherOptions(int value);
-		void SetCertificateProvider(ConnectionSettings3 value);
-		void SetCheckPeerCertificate(bool value);
-		void SetSecureRenegotiation(bool value);
-		void SetPrivateKeyPem(string value);
-		void SetHandlerState(object value);
-		Task ReadHandshakeAsync();
-		void SetAllowResumption(bool value);
-	}
-	internal interface HandshakeMessage2
-	{
-		Task<int> ReadBufferedAsync(byte[] buffer,int offset,int count);
-		Task ReadFromSocketAsync(byte[] buffer,int offset,int count,int flags,int timeout);
-		void SendPending(byte[] data);
-		Task OnEarlyCloseAsync(MailException error);
-		Task OnNoOpAsync();
-		void ResetReader(bool value);
-		Task StopSessionAsync();
-	}
 	internal interface IChainHandler
 	{
 		Task HandleChainAsync(Certificate2 certificate, Certificate2 issuer, string hostName, string status, System.Collections.Generic.List<string> names, byte[] data, System.Collections.Generic.List<byte[]> chain, CancellationToken cancellationToken);

@@ -21,7 +21,7 @@ namespace TlsHandshake {
     private readonly ProxyTunnel session;
     private readonly int enabledProtocols;
     private HandshakeMessage2 transport;
-    private RawPipe pipe;
+    private CertificateTools.TlsConnection.RawPipe pipe;
     private SslStream ssl;
     private string serverName = "";
     private Certificate2 certificate;
@@ -63,7 +63,7 @@ namespace TlsHandshake {
     /// <summary>Starts the client handshake on its own thread.</summary>
     public Task SendHandshakeMessageAsync(HandshakeMessage2 message) {
       transport = message;
-      pipe = new RawPipe(this);
+      pipe = new CertificateTools.TlsConnection.RawPipe(SendRaw);
       ssl = new SslStream(pipe, false, ValidatePeer);
       Thread t = new Thread(Handshake);
       t.IsBackground = true;
@@ -137,50 +137,6 @@ namespace TlsHandshake {
 
     private void SendRaw(byte[] data, int offset, int count) {
       SyncExtensions.WaitSync(transport.ReadFromSocketAsync(data, offset, count, 1, count));
-    }
-
-    // The stream SslStream reads the transport's raw bytes from and writes records to.
-    private class RawPipe : Stream {
-      private readonly SslStreamReader owner;
-      private readonly Queue<byte[]> chunks = new Queue<byte[]>();
-      private byte[] current;
-      private int pos;
-      private bool closed;
-
-      public RawPipe(SslStreamReader owner) { this.owner = owner; }
-
-      public void Push(byte[] data, int offset, int count) {
-        lock (chunks) {
-          if (count == 0) closed = true;
-          else { byte[] c = new byte[count]; Buffer.BlockCopy(data, offset, c, 0, count); chunks.Enqueue(c); }
-          Monitor.PulseAll(chunks);
-        }
-      }
-
-      public override int Read(byte[] buffer, int offset, int count) {
-        lock (chunks) {
-          while ((current == null || pos == current.Length) && chunks.Count == 0 && !closed) Monitor.Wait(chunks);
-          if (current == null || pos == current.Length) {
-            if (chunks.Count == 0) return 0;
-            current = chunks.Dequeue();
-            pos = 0;
-          }
-          int n = Math.Min(count, current.Length - pos);
-          Buffer.BlockCopy(current, pos, buffer, offset, n);
-          pos += n;
-          return n;
-        }
-      }
-
-      public override void Write(byte[] buffer, int offset, int count) { owner.SendRaw(buffer, offset, count); }
-      public override void Flush() { }
-      public override bool CanRead { get { return true; } }
-      public override bool CanWrite { get { return true; } }
-      public override bool CanSeek { get { return false; } }
-      public override long Length { get { throw new NotSupportedException(); } }
-      public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-      public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
-      public override void SetLength(long value) { throw new NotSupportedException(); }
     }
   }
 }

@@ -3,8 +3,8 @@ using System.Threading.Tasks;
 
 namespace TlsHandshake
 {
-	// The TLS reader and transport contracts of the asynchronous TCP channel, as declared in 2Eg.cs (which
-	// stays out of the build with the async crypto layer), plus the three reader members the transport and
+	// The TLS reader and transport contracts of the asynchronous TCP channel, moved unchanged out of 2Eg.cs
+	// (which stays out of the build with the async crypto layer), plus the reader members the transport and
 	// the channel call.
 	internal interface ITlsConnection
 	{
