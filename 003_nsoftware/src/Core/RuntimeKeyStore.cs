@@ -27,6 +27,15 @@ namespace Core {
             return GetRuntimeKey(id, type, ref rc);
         }
 
+        // The hidden-name forms UserManager calls: the check (refuses) and the key lookup (no key).
+        public static void _I4A(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
+        public static string _ysA(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
         public static string GetRuntimeKey(int id, Type type, ref int rc) {
             rc = -1;
             return "";

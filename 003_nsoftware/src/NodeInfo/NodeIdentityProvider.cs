@@ -16,6 +16,11 @@ namespace NodeInfo {
 
     /// <summary>The same query under the name PublicKeyCrypto uses.</summary>
     public static class NodeIdentity {
+        /// <summary>The hidden-name form UserManager calls: no node identity is known.</summary>
+        public static string _Y2B() {
+            return NodeIdentityProvider.GetNodeId();
+        }
+
         public static string GetNodeId() {
             return NodeIdentityProvider.GetNodeId();
         }

@@ -14,7 +14,7 @@ namespace SBUsers
 	/// Holds users of the universal kind; new entries created through this collection are always
 	/// TElUniversalUser.
 	/// </summary>
-	public class TElUniversalUsers : TElUsers
+	public partial class TElUniversalUsers : TElUsers
 	{
 		protected  internal string FAuthRealm;
 

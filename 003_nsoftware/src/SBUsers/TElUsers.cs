@@ -46,7 +46,7 @@ namespace SBUsers
 	/// id set UserAccount2 maps names with). Salted passwords
 	/// (the salted storage form is not known here) raise "unsupported".
 	/// </summary>
-	public class TElUniversalUser : TElCustomUser
+	public partial class TElUniversalUser : TElCustomUser
 	{
 		protected internal string FPassword = "";
 		protected internal string FSalt = "";
@@ -100,7 +100,7 @@ namespace SBUsers
 			if (S == null)
 				return;
 			FPassword = S.FPassword; FSalt = S.FSalt; FUseSaltedPasswords = S.FUseSaltedPasswords;
-			Email = S.Email; BasePath = S.BasePath; Comment = S.Comment;
+			Email = S.Email; BasePath = S.BasePath; Comment = S.Comment; AuthRealm = S.AuthRealm;
 			OutgoingSpeedLimit = S.OutgoingSpeedLimit; IncomingSpeedLimit = S.IncomingSpeedLimit; HashAlgorithm = S.HashAlgorithm;
 			OTPValue = S.OTPValue; PasswordLen = S.PasswordLen; OTPAlgorithm = S.OTPAlgorithm;
 			Cert = SBBufferUtils.__Global.CloneArray(S.Cert); KeySecret = SBBufferUtils.__Global.CloneArray(S.KeySecret); SSHKey = SBBufferUtils.__Global.CloneArray(S.SSHKey);

@@ -72,10 +72,7 @@ namespace App.Events {
 
 	public delegate void FilenameHandler2(object Sender, string Filename);
 
-	public interface IStatusEvents2 {
-		void FireError(int ErrorCode, string Description);
-		void FireNotification(string EventID, string EventParam);
-	}
+	// IStatusEvents2 moved unchanged to IStatusEvents2.cs (built with UserManager).
 
 	public interface IRecipientEvents2 {
 		void FireRecipientFound(string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, bool CertFound);

@@ -3,6 +3,7 @@ namespace nsoftware.SecureBlackbox {
   using System.ComponentModel;
   using System.IO;
   using Core;
+  using IStatusEvents2 = App.Events.IStatusEvents2;
 
   /// <summary>
   /// Public wrapper around UserManagerCore; every public call forwards to the core and turns core
@@ -539,6 +540,7 @@ namespace nsoftware.SecureBlackbox {
 namespace Core {
   using System;
   using System.IO;
+  using IStatusEvents2 = App.Events.IStatusEvents2;
 
   [TypeInfoAttribute("UserManager", 285, "")]
   public class UserManagerCore: ProviderSettings {

@@ -1,0 +1,11 @@
+namespace SBBufferUtils
+{
+	// Written from its caller (UserManagerCore.ExportUser): bytes as hex text, the form Core.ValueUtilities writes byte arrays in.
+	public partial class __Global
+	{
+		public static string BinaryToString(byte[] Buffer, int Index, int Count)
+		{
+			return Core.ValueUtilities.BytesToHex(Buffer, Index, Count);
+		}
+	}
+}
