@@ -104,7 +104,7 @@ namespace Core {
             return result;
         }
         /// <summary>
-        /// Compares KeyData byte by byte and returns the first match, or -1 when the entry is null.
+        /// Compares PublicKeyBlob byte by byte and returns the first match, or -1 when the entry is null.
         /// </summary>
         public int IndexOfByKey(CertificateEntry entry) {
             CertificateList2 self = this;
@@ -118,7 +118,7 @@ namespace Core {
             if ((i <= last)) {
                 last++;
                 do {
-                    if (SBBufferUtils.__Global.CompareMem(entry.KeyData, self.GetItem2(i).KeyData)) {
+                    if (SBBufferUtils.__Global.CompareMem(entry.PublicKeyBlob, self.GetItem2(i).PublicKeyBlob)) {
                         result = i;
                         break;
                     }

@@ -1,26 +1,14 @@
 using System;
 using System.IO;
 
-using SBArrayUtils;
-using SBBinaryTreeDataStructure;
-using SBDecompMethods;
-using SBCharset;
-using SBTypeConversion;
 using SBCRL;
 using SBCryptoProv;
 using SBCustomCertStorage;
-using SBDateTime;
 using SBStrUtils;
 using SBConstants;
-using SBRTO;
-using SBRTOUtils;
 using SBTSPCommon;
 using SBTSPClient;
-using SBTSPServer;
 using SBX509;
-using SBX520;
-using SBX520Ext;
-using SBX520Attr;
 using SBPEM;
 using SBPKCS5;
 using SBPKCS10;
@@ -28,20 +16,10 @@ using SBASN1;
 using SBASN1Tree;
 using SBOCSPClient;
 using SBOCSPCommon;
-using SBOCSPServer;
 using System.Net.Sockets;
-using SBTLSClient;
-using SBTLSCommon;
-using SBProvider;
-using SBTLSServer;
 using SBHTTPSClient;
 using SBSocket;
-using SBHTTPCommon;
-using SBSessionCommon;
-using SBHTTPSServer;
 using SBSSLCommon;
-using SBWinsock;
-using SBX520CRMF;
 
 namespace Core {
 	public class CertificateLoader {
@@ -84,7 +62,7 @@ namespace Core {
 
 		public static void LoadCertificate(TElX509Certificate Cert, Stream CertStream, string Password) {
 			int ret;
-			ret = Cert.LoadFromStreamAuto(CertStream,Password);
+			ret = Cert.LoadFromStreamAuto(CertStream,Password,0);
 			if (ret!=0) ValueUtilities.ThrowWithCode(ret,"Failed to load the certificate");
 
 		}
@@ -92,11 +70,11 @@ namespace Core {
 		public static void LoadCertificate(TElX509Certificate Cert, Stream CertStream, Stream KeyStream, string Password) {
 			int ret;
 
-			ret = Cert.LoadFromStreamAuto(CertStream,Password);
+			ret = Cert.LoadFromStreamAuto(CertStream,Password,0);
 			if (ret!=0) ValueUtilities.ThrowWithCode(ret,"Failed to load the certificate");
 			// A null KeyStream skips the key load and keeps only the certificate.
 			if (KeyStream!=null) {
-				ret = Cert.LoadKeyFromStreamAuto(KeyStream,Password);
+				ret = Cert.LoadKeyFromStreamAuto(KeyStream,Password,0);
 				if (ret!=0) ValueUtilities.ThrowWithCode(ret,"Failed to load the private key");
 			}
 		}
@@ -344,7 +322,7 @@ namespace Core {
 		}
 		public static void LoadPrivateKey(TElX509Certificate Cert, Stream KeyStream, string Password) {
 			int ret;
-			ret = Cert.LoadKeyFromStreamAuto(KeyStream,Password);
+			ret = Cert.LoadKeyFromStreamAuto(KeyStream,Password,0);
 			if (ret!=0) ValueUtilities.ThrowWithCode(ret,"Failed to load the private key");
 		}
 

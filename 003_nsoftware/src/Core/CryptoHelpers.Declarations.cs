@@ -3,7 +3,8 @@ using System;
 namespace Core
 {
 	// The members of the first-commit CryptoHelpers.cs that the built CamelCase tranche names (ProviderSettings, CommonHelpers,
-	// the crypto engines and CryptoKey2), moved here unchanged (issue 21); the rest of the class stays out of the build in
+	// the crypto engines and CryptoKey2, CertificateManager's engine and entry), moved here unchanged (issue 21; one enum name's
+	// case mended: gnRegisteredID); the rest of the class stays out of the build in
 	// CryptoHelpers.cs (it names the X.509 validator, certificate/CRL/OCSP storages, CMS and DC units).
 	public partial class CryptoHelpers
 	{
@@ -695,6 +696,385 @@ namespace Core
 					result = (int)R;
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// Find common name RDN of certificate, try to return it 
+		/// </summary>
+		/// <param name="Rdn">
+		/// Rdn is the name the function will try to represent
+		/// </param>
+		public static string GetFriendlyNameFromRDN(SBRDN.TElRelativeDistinguishedName Rdn)
+		{
+			byte[] Representation;
+			string result;
+			if (!StreamUtils.IsNotNull(Rdn))
+			{
+				result = "";
+				return result;
+			}
+
+			Representation = Rdn.GetFirstValueByOID(SBConstants.__Global.SB_CERT_OID_COMMON_NAME);
+			if (((Representation == null) ? 0 : Representation.Length) == 0)
+				Representation = Rdn.GetFirstValueByOID(SBConstants.__Global.SB_CERT_OID_EMAIL);
+			if (((Representation == null) ? 0 : Representation.Length) == 0)
+				Representation = Rdn.GetFirstValueByOID(SBConstants.__Global.SB_CERT_OID_NAME);
+			if (((Representation == null) ? 0 : Representation.Length) > 0)
+				result = SBStrUtils.__Global.UTF8ToStr(Representation);
+			else
+				result = Rdn.SaveToDNString();
+			return result;
+		}
+
+		/// <summary>
+		/// Key usage bits are read only when Included has bit 4, and extended usage bits only when
+		/// Included has bit 2048. Without either, the result is 0.
+		/// </summary>
+		public static int ConvertKeyUsage(SBX509Ext.TElCertificateExtensions Extensions)
+		{
+			int Usage = 0;
+			if ((4 & Extensions.Included) == 4)
+			{
+				if (Extensions.KeyUsage.DigitalSignature)
+					Usage = Usage | 1;
+				if (Extensions.KeyUsage.NonRepudiation)
+					Usage = Usage | 2;
+				if (Extensions.KeyUsage.KeyEncipherment)
+					Usage = Usage | 4;
+				if (Extensions.KeyUsage.DataEncipherment)
+					Usage = Usage | 8;
+				if (Extensions.KeyUsage.KeyAgreement)
+					Usage = Usage | 16;
+				if (Extensions.KeyUsage.KeyCertSign)
+					Usage = Usage | 32;
+				if (Extensions.KeyUsage.CRLSign)
+					Usage = Usage | 64;
+				if (Extensions.KeyUsage.EncipherOnly)
+					Usage = Usage | 128;
+				if (Extensions.KeyUsage.DecipherOnly)
+					Usage = Usage | 256;
+			}
+			if ((2048 & Extensions.Included) == 2048)
+			{
+				if (Extensions.ExtendedKeyUsage.ServerAuthentication)
+					Usage = Usage | 512;
+				if (Extensions.ExtendedKeyUsage.ClientAuthentication)
+					Usage = Usage | 1024;
+				if (Extensions.ExtendedKeyUsage.CodeSigning)
+					Usage = Usage | 2048;
+				if (Extensions.ExtendedKeyUsage.EmailProtection)
+					Usage = Usage | 4096;
+				if (Extensions.ExtendedKeyUsage.TimeStamping)
+					Usage = Usage | 8192;
+				if (Extensions.ExtendedKeyUsage.OCSPSigning)
+					Usage = Usage | 16384;
+				if (Extensions.ExtendedKeyUsage.SmartCardLogon)
+					Usage = Usage | 32768;
+				if (Extensions.ExtendedKeyUsage.KeyPurposeClientAuth)
+					Usage = Usage | 65536;
+				if (Extensions.ExtendedKeyUsage.KeyPurposeKDC)
+					Usage = Usage | 131072;
+			}
+			return Usage;
+		}
+
+		/// <summary>
+		/// Sets or clears Included bits 4 and 2048 according to whether any flag of the group is
+		/// set, so an all-zero group removes that extension.
+		/// </summary>
+		public static void ConvertKeyUsageBack(int KeyUsage, SBX509Ext.TElCertificateExtensions Extensions)
+		{
+			Extensions.KeyUsage.DigitalSignature = TestKeyUsageBit(1, KeyUsage);
+			Extensions.KeyUsage.NonRepudiation = TestKeyUsageBit(2, KeyUsage);
+			Extensions.KeyUsage.KeyEncipherment = TestKeyUsageBit(4, KeyUsage);
+			Extensions.KeyUsage.DataEncipherment = TestKeyUsageBit(8, KeyUsage);
+			Extensions.KeyUsage.KeyAgreement = TestKeyUsageBit(16, KeyUsage);
+			Extensions.KeyUsage.KeyCertSign = TestKeyUsageBit(32, KeyUsage);
+			Extensions.KeyUsage.CRLSign = TestKeyUsageBit(64, KeyUsage);
+			Extensions.KeyUsage.EncipherOnly = TestKeyUsageBit(128, KeyUsage);
+			Extensions.KeyUsage.DecipherOnly = TestKeyUsageBit(256, KeyUsage);
+
+			if (Extensions.KeyUsage.DigitalSignature || Extensions.KeyUsage.NonRepudiation || Extensions.KeyUsage.KeyEncipherment
+					|| Extensions.KeyUsage.DataEncipherment || Extensions.KeyUsage.KeyAgreement || Extensions.KeyUsage.KeyCertSign
+					|| Extensions.KeyUsage.CRLSign || Extensions.KeyUsage.EncipherOnly || Extensions.KeyUsage.DecipherOnly)
+				Extensions.Included = Extensions.Included | 4;
+			else
+				Extensions.Included = Extensions.Included & ~4;
+
+			Extensions.ExtendedKeyUsage.ServerAuthentication = TestKeyUsageBit(512, KeyUsage);
+			Extensions.ExtendedKeyUsage.ClientAuthentication = TestKeyUsageBit(1024, KeyUsage);
+			Extensions.ExtendedKeyUsage.CodeSigning = TestKeyUsageBit(2048, KeyUsage);
+			Extensions.ExtendedKeyUsage.EmailProtection = TestKeyUsageBit(4096, KeyUsage);
+			Extensions.ExtendedKeyUsage.TimeStamping = TestKeyUsageBit(8192, KeyUsage);
+			Extensions.ExtendedKeyUsage.OCSPSigning = TestKeyUsageBit(16384, KeyUsage);
+			Extensions.ExtendedKeyUsage.SmartCardLogon = TestKeyUsageBit(32768, KeyUsage);
+			Extensions.ExtendedKeyUsage.KeyPurposeClientAuth = TestKeyUsageBit(65536, KeyUsage);
+			Extensions.ExtendedKeyUsage.KeyPurposeKDC = TestKeyUsageBit(131072, KeyUsage);
+			if (Extensions.ExtendedKeyUsage.ServerAuthentication || Extensions.ExtendedKeyUsage.ClientAuthentication
+					|| Extensions.ExtendedKeyUsage.CodeSigning || Extensions.ExtendedKeyUsage.EmailProtection
+					|| Extensions.ExtendedKeyUsage.TimeStamping || Extensions.ExtendedKeyUsage.OCSPSigning
+					|| Extensions.ExtendedKeyUsage.SmartCardLogon || Extensions.ExtendedKeyUsage.KeyPurposeClientAuth
+					|| Extensions.ExtendedKeyUsage.KeyPurposeKDC)
+				Extensions.Included = Extensions.Included | 2048;
+			else
+				Extensions.Included = Extensions.Included & ~2048;
+		}
+
+		/// <summary>
+		/// True only when every bit of Bit is set in KeyUsage. Callers pass single bits.
+		/// </summary>
+		internal static bool TestKeyUsageBit(int Bit, int KeyUsage)
+		{
+			bool R = ((int)Bit & KeyUsage) == Bit;
+			return R;
+		}
+
+		/// <summary>
+		/// Formats outside 1..4 throw.
+		/// </summary>
+		public static int MapCertificateFormat(int Format)
+		{
+			int result = 0;
+			switch (Format)
+			{
+				case 1:
+					result = 1;
+					break;
+				case 2:
+					result = 2;
+					break;
+				case 3:
+					result = 3;
+					break;
+				case 4:
+					result = 4;
+					break;
+				default:
+					ValueUtilities.ThrowError("Format not supported by X.509 certificates");
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Input 5 becomes 4 and 7 becomes 5. Inputs 3 and 4 are rejected.
+		/// </summary>
+		public static int MapPrivateKeyFormat(int Format)
+		{
+			int result = 0;
+			switch (Format)
+			{
+				case 1:
+					result = 1;
+					break;
+				case 2:
+					result = 2;
+					break;
+				case 5:
+					result = 4;
+					break;
+				case 7:
+					result = 5;
+					break;
+				case 6:
+					result = 6;
+					break;
+				default:
+					ValueUtilities.ThrowError("Format not supported by X.509 private keys");
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The loop bound assumes both tables hold at least 94 entries (indexes 0..93). It must
+		/// change together with the tables. An unmatched name returns 32767.
+		/// </summary>
+		public static int FindPublicKeyAlgorithmId(string Name)
+		{
+			int r = 32767;
+			int n = 93;
+			for (int i = 0; i <= n; i++)
+			{
+				if (SBStrUtils.__Global.StringCompareIgnoreCase(Name, AlgorithmTables.SB_CERT_PUBLICKEY_ALGORITHM_NAMES[i]) == 0)
+				{
+					r = AlgorithmTables.SB_CERT_PUBLICKEY_ALGORITHM_IDS[i];
+					break;
+				}
+			}
+			return r;
+		}
+
+		/// <summary>
+		/// Returns the first table entry whose id matches, so for a duplicated id the earlier name
+		/// wins.
+		/// </summary>
+		public static string FindPublicKeyAlgorithmName(int Algorithm)
+		{
+			string r = "Unknown";
+			int n = 93;
+			for (int i = 0; i <= n; i++)
+			{
+				if (Algorithm == AlgorithmTables.SB_CERT_PUBLICKEY_ALGORITHM_IDS[i])
+				{
+					r = AlgorithmTables.SB_CERT_PUBLICKEY_ALGORITHM_NAMES[i];
+					break;
+				}
+			}
+			return r;
+		}
+
+		public static void SetGeneralName(SBX509Ext.TElGeneralName Name, string Value)
+		{
+			// Order matters. A URI may contain '@', so "://" is tested first. The DN parse is
+			// tried last because it may accept loosely formed text.
+			if (SBStrUtils.__Global.StringIndexOf(Value, "://") >= 0)
+			{
+				Name.NameType = SBX509Ext.TSBGeneralName.gnUniformResourceIdentifier;
+				Name.UniformResourceIdentifier = Value;
+			}
+			else if (SBStrUtils.__Global.StringIndexOf(Value, '@') >= 0)
+			{
+				Name.NameType = SBX509Ext.TSBGeneralName.gnRFC822Name;
+				Name.RFC822Name = Value;
+			}
+			else if (SBPunycode.__Global.IsIPAddress(Value))
+			{
+				Name.NameType = SBX509Ext.TSBGeneralName.gnIPAddress;
+				Name.IpAddress = Value;
+			}
+			else if (CryptoHelpers.IsValidPunycodeName(Value))
+			{
+				Name.NameType = SBX509Ext.TSBGeneralName.gnDNSName;
+				Name.DNSName = Value;
+			}
+			else if (Name.DirectoryName.LoadFromDNString(Value, true))
+				Name.NameType = SBX509Ext.TSBGeneralName.gnDirectoryName;
+			else
+			{
+				Name.NameType = SBX509Ext.TSBGeneralName.gnOtherName;
+				Name.OtherName.Value = ValueUtilities._VLB(Value);
+			}
+		}
+
+		/// <summary>
+		/// Returns "" for a null name or a type that is not listed. EDI party and permanent
+		/// identifier values are joined with ';'.
+		/// </summary>
+		public static string GetGeneralName(SBX509Ext.TElGeneralName Name)
+		{
+			string result;
+			if (!StreamUtils.IsNotNull(Name))
+			{
+				result = "";
+				return result;
+			}
+
+			switch (Name.NameType)
+			{
+				case SBX509Ext.TSBGeneralName.gnRFC822Name:
+					result = Name.RFC822Name;
+					break;
+				case SBX509Ext.TSBGeneralName.gnDNSName:
+					result = Name.DNSName;
+					break;
+				case SBX509Ext.TSBGeneralName.gnDirectoryName:
+					if (StreamUtils.IsNotNull(Name.DirectoryName))
+						result = Name.DirectoryName.SaveToDNString();
+					else
+						result = "";
+					break;
+				case SBX509Ext.TSBGeneralName.gnEdiPartyName:
+					result = Name.EdiPartyName.NameAssigner + ";" + Name.EdiPartyName.PartyName;
+					break;
+				case SBX509Ext.TSBGeneralName.gnUniformResourceIdentifier:
+					result = Name.UniformResourceIdentifier;
+					break;
+				case SBX509Ext.TSBGeneralName.gnIPAddress:
+					result = Name.IpAddress;
+					break;
+				case SBX509Ext.TSBGeneralName.gnRegisteredID:
+					result = SBStrUtils.__Global.OIDToStr(Name.RegisteredID);
+					break;
+				case SBX509Ext.TSBGeneralName.gnOtherName:
+					result = SBBufferUtils.__Global.BinaryToString(Name.OtherName.Value);
+					break;
+				case SBX509Ext.TSBGeneralName.gnPermanentIdentifier:
+					result = SBBufferUtils.__Global.BinaryToString(Name.PermanentIdentifier.PermanentIdentifier) + ";" + SBStrUtils.__Global.OIDToStr(Name.PermanentIdentifier.Assigner);
+					break;
+				default:
+					result = "";
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Codes 1..5 pass through and everything else becomes 0.
+		/// </summary>
+		public static int NormalizeCode(int Code)
+		{
+			int r;
+			switch (Code)
+			{
+				case 1:
+					r = 1;
+					break;
+				case 2:
+					r = 2;
+					break;
+				case 3:
+					r = 3;
+					break;
+				case 4:
+					r = 4;
+					break;
+				case 5:
+					r = 5;
+					break;
+				default:
+					r = 0;
+					break;
+			}
+			return r;
+		}
+
+		public static string GetPSSSchemeParamsFromCSR(SBPKCS10.TElCertificateRequest Csr)
+		{
+			string Result = "";
+			// Only a CSR signed with an RSA-PSS identifier yields parameters. Otherwise the result
+			// is "".
+			if ((StreamUtils.IsNotNull(Csr))
+					&& ((object)Csr.SignatureAlgorithmIdentifier is SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier))
+				Result = Result + GetPSSSchemeParamsFromSigAlg(Csr.SignatureAlgorithmIdentifier);
+			return Result;
+		}
+
+		public static string GetPSSSchemeParamsFromSigAlg(SBAlgorithmIdentifier.TElAlgorithmIdentifier Alg)
+		{
+			string Result = "";
+			// Produces the same ";SaltSize=..;TrailerField=..;MGFAlgorithm=.." layout as
+			// GetPSSSchemeParamsFromCert. Other algorithm identifiers yield "".
+			if ((object)Alg is SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier)
+				Result = Result + ";SaltSize=" + ValueUtilities.IntToString((Alg as SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier).SaltSize) + ";TrailerField=" + ValueUtilities.IntToString((Alg as SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier).TrailerField) + ";MGFAlgorithm=" + ValueUtilities.IntToString((Alg as SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier).MGF);
+			return Result;
+		}
+
+		/// <summary>
+		/// Any exception from decoding counts as an invalid name, so arbitrary text makes this
+		/// return false instead of throwing.
+		/// </summary>
+		internal static bool IsValidPunycodeName(string Name)
+		{
+			try
+			{
+				SBPunycode.__Global.PunycodeDecode(Name);
+				return true;
+			}
+			catch (Exception)
+			{
+				return false;
+			}
 		}
 	}
 }

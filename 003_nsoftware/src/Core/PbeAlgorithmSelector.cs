@@ -4,7 +4,7 @@ namespace Core
     /// Turns a scheme setting into numeric cipher, MAC, key-derivation and hash identifiers; a
     /// fresh instance holds the defaults set in ResetDefaults.
     /// </summary>
-    internal class PbeAlgorithmSelector
+    internal class PbeAlgorithmSelector : System.IDisposable
     {
         protected int CipherAlgorithm;
         protected int MacAlgorithm;
@@ -111,5 +111,7 @@ namespace Core
         public int HashAlgorithmId {
             get { return HashAlgorithm; }
         }
+
+        public void Dispose() { }
     }
 }

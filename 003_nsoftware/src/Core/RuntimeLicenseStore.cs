@@ -29,5 +29,9 @@ namespace Core {
         public static string GetRuntimeKey(int id, Type type, ref int rc) {
             return RuntimeKeyStore.GetRuntimeKey(id, type, ref rc);
         }
+
+        public static string GetRuntimeLicense(int id, Type type, ref int rc) {
+            return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
+        }
     }
 }

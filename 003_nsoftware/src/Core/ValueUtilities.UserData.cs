@@ -8,5 +8,11 @@ namespace Core
         {
             return StringToBytes(value);
         }
+
+        // TLSSettings.SetPreSharedKey (CertificateManager's CRL loader takes the TLS settings): hex text to bytes.
+        public static byte[] HexToBytes(string value)
+        {
+            return StringToBytes(value);
+        }
     }
 }

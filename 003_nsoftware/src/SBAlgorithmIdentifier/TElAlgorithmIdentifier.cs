@@ -58,6 +58,7 @@ namespace SBAlgorithmIdentifier
 		public int Algorithm
 		{
 			get { return SBConstants.__Global.GetAlgorithmByOID(FAlgorithmOID); }
+			set { SetAlgorithmOID(SBConstants.__Global.GetOIDByAlgorithm(value)); }
 		}
 
 		public byte[] AlgorithmOID

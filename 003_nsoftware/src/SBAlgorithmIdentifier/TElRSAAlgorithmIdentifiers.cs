@@ -67,7 +67,15 @@ namespace SBAlgorithmIdentifier
 		public int HashAlgorithm
 		{
 			get { return FHashAlgorithm; }
+			set { FHashAlgorithm = value; }
 		}
+
+		// The RSASSA-PSS parameters the certificate manager sets and reads (RFC 4055 defaults); LoadParameters reads only the hash.
+		protected internal int FSaltSize = 20, FMGF = SBConstants.__Global.SB_CERT_MGF1, FMGFHashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, FTrailerField = 1;
+		public int SaltSize { get { return FSaltSize; } set { FSaltSize = value; } }
+		public int MGF { get { return FMGF; } set { FMGF = value; } }
+		public int MGFHashAlgorithm { get { return FMGFHashAlgorithm; } set { FMGFHashAlgorithm = value; } }
+		public int TrailerField { get { return FTrailerField; } set { FTrailerField = value; } }
 
 		public override void Assign(TElAlgorithmIdentifier Source)
 		{

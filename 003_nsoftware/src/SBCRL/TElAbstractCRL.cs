@@ -47,6 +47,14 @@ namespace SBCRL
 			return LoadFromBuffer(Decoded, 0, Size);
 		}
 
+		/// <summary>LoadFromBufferPEM over the rest of the stream.</summary>
+		public int LoadFromStreamPEM(System.IO.Stream Stream, string Passphrase)
+		{
+			System.IO.MemoryStream Buffer = new System.IO.MemoryStream();
+			Stream.CopyTo(Buffer);
+			return LoadFromBufferPEM(Buffer.ToArray(), Passphrase);
+		}
+
 		public TElCRLExtensions Extensions
 		{
 			get { return FCachedObject != null ? FCachedObject.Extensions : FExtensions; }

@@ -2,6 +2,9 @@
 // component engine reads and writes) names. The first-commit unit stays out of the build; this holds the setting.
 namespace SBCertValidator
 {
+	// Named (only) by CertificateManager's qualified-status lookup, which raises "unsupported"; the validator unit stays out.
+	public class TElX509CertificateValidator { }
+
 	public class __Global
 	{
 		public static bool G_UseSharedSystemStorages, G_IgnoreExpiredMSCTLSigningCert, G_UseLegacyAdESValidation;

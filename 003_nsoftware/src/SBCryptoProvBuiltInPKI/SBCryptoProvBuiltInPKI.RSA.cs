@@ -129,6 +129,20 @@ namespace SBCryptoProvBuiltInPKI
 		return Result;
 	}
 
+	// The key size is the modulus length in bits (leading zero octets and bits not counted).
+	protected internal override int GetBits()
+	{
+		int i = 0;
+		while (FM != null && i < FM.Length && FM[i] == 0)
+			i++;
+		if (FM == null || i == FM.Length)
+			return 0;
+		int Result = (FM.Length - i - 1) * 8;
+		for (int b = FM[i]; b != 0; b >>= 1)
+			Result++;
+		return Result;
+	}
+
 	protected internal override TElCustomCryptoKeyContainer GetKeyContainer()
 	{
 		TElCustomCryptoKeyContainer Result = null;

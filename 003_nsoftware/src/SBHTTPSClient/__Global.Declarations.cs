@@ -2,9 +2,19 @@
 // component engine reads and writes) names. The first-commit unit stays out of the build; this holds the setting.
 namespace SBHTTPSClient
 {
-	public class TElHTTPSClient
+	public class TElHTTPSClient : System.IDisposable
 	{
 		public SBCookieMgr.TElCookieManager CookieManager;
+		// CertificateLoader's CRL download; the HTTP transport unit stays out, so a request raises "unsupported".
+		public System.IO.Stream OutputStream;
+
+		public TElHTTPSClient() { }
+
+		public TElHTTPSClient(SBBaseClasses.TSBComponentBase Owner) { }
+
+		public int Get(string URL) { throw new System.NotSupportedException("HTTP requests are not supported"); }
+
+		public void Dispose() { }
 	}
 
 	public class __Global

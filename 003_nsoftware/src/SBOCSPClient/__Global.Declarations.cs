@@ -2,6 +2,12 @@
 // component engine reads and writes) names. The first-commit unit stays out of the build; this holds the setting.
 namespace SBOCSPClient
 {
+	// CertificateLoader's OCSP path; the response parser (SBOCSPClient's TElOCSPResponse) stays out, so loading raises "unsupported".
+	public class TElOCSPResponse
+	{
+		public void Load(byte[] Buffer, int StartIndex, int Count) { throw new System.NotSupportedException("OCSP responses are not supported"); }
+	}
+
 	public class TElOCSPResponseObjectFactory
 	{
 		public bool UseObjectCaching;

@@ -6,7 +6,7 @@ using SBASN1Tree;
 
 namespace SBRDN
 {
-	public class TElRelativeDistinguishedName : SBBaseClasses.TSBDisposableBase
+	public partial class TElRelativeDistinguishedName : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal List<byte[]> FOIDs = new List<byte[]>();
 		protected internal List<byte[]> FValues = new List<byte[]>();

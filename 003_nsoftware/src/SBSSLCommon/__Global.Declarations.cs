@@ -2,6 +2,11 @@
 // component engine reads and writes) names. The first-commit unit stays out of the build; this holds the setting.
 namespace SBSSLCommon
 {
+	// The two setting enums the TLS settings (nsoftware/SecureBlackbox/TLSSettings.cs) hold, in the order of its code mapping.
+	public enum TSBSSLPredefinedConfiguration { spcDefault, spcCompatible, spcComprehensiveInsecure, spcHighlySecure }
+
+	public enum TSBRenegotiationAttackPreventionMode { rapmCompatible, rapmStrict, rapmAuto }
+
 	public class TElSSLEnvironment
 	{
 		public bool EnableClientSideFFDHE;

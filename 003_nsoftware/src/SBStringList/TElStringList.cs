@@ -19,6 +19,9 @@ namespace SBStringList
 
 		public void Clear() { items.Clear(); }
 
+		/// <summary>The items, each followed by a line break.</summary>
+		public string Text { get { return string.Concat(items.ConvertAll(x => x + "\r\n")); } }
+
 		public int IndexOf(string s) { return items.FindIndex(x => string.Equals(x, s, StringComparison.OrdinalIgnoreCase)); }
 
 		public void Dispose() { }

@@ -1,11 +1,24 @@
 // Minimal declaration (issue 21): only the members Core.ProviderSettings (the global settings every CamelCase
-// component engine reads and writes) names. The first-commit unit stays out of the build; this holds the setting.
+// component engine reads and writes) names, and the qualified-status lookup CertificateManager's entry names. The
+// first-commit unit stays out of the build; this holds the setting, and the lookup (which needs the TSL downloads, XML
+// signature checks and the validator) raises "unsupported".
 namespace SBTrustedList
 {
+	public class TElTSLManager : SBPKICache.TElCacheSwitch
+	{
+		public string GetQualifiedStatusEx(SBX509.TElX509Certificate Certificate, object Storage, bool UseDefaultTSLs, SBStringList.TElStringList CustomTSLs,
+			SBHTTPSClient.TElHTTPSClient HTTPClient, SBCertValidator.TElX509CertificateValidator CertValidator, System.DateTime ValidationMoment,
+			ref SBTrustedListCore.TElTrustServiceStatusList StatusList, ref SBTrustedListCore.TElTSLTSPType TSP, ref SBTrustedListCore.TElTSLTSPService Service,
+			ref SBTrustedListCore.TElTSLServiceHistoryInstance HistoryInstance, ref bool DefinitelyNonQualified, ref bool Qualified)
+		{
+			throw new System.NotSupportedException("Trusted list lookups are not supported");
+		}
+	}
+
 	public class __Global
 	{
-		static readonly SBPKICache.TElCacheSwitch G_Manager = new SBPKICache.TElCacheSwitch();
+		static readonly TElTSLManager G_Manager = new TElTSLManager();
 
-		public static SBPKICache.TElCacheSwitch TSLManager() { return G_Manager; }
+		public static TElTSLManager TSLManager() { return G_Manager; }
 	}
 }

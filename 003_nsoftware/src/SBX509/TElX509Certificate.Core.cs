@@ -397,6 +397,11 @@ namespace SBX509
 			Buffer = SBBufferUtils.__Global.CloneArray(FPublicKeyBlob);
 		}
 
+		public byte[] GetPublicKeyBlob()
+		{
+			return SBBufferUtils.__Global.CloneArray(FPublicKeyBlob);
+		}
+
 		public bool CheckFormatOnly
 		{
 			get { return FCheckFormatOnly; }
@@ -405,12 +410,14 @@ namespace SBX509
 
 		/// <summary>
 		/// True when the key material holds a private key that can be taken out; a PFX save then exports it with the
-		/// certificate.
+		/// certificate. Setting it false keeps the key out (CertificateManager sets it before each save).
 		/// </summary>
 		public bool ExportKey
 		{
-			get { return PrivateKeyExtractable; }
+			get { return FExportKey && PrivateKeyExtractable; }
+			set { FExportKey = value; }
 		}
+		protected internal bool FExportKey = true;
 
 		public bool PrivateKeyExtractable
 		{
@@ -467,6 +474,7 @@ namespace SBX509
 		public byte[] SerialNumber
 		{
 			get { return FtbsCertificate.FSerialNumber; }
+			set { FtbsCertificate.FSerialNumber = value; }
 		}
 
 		public bool NegativeSerial

@@ -25,6 +25,11 @@ namespace SBX509Ext
 			return FNames.Count - 1;
 		}
 
+		public void Remove(int Index)
+		{
+			FNames.RemoveAt(Index);
+		}
+
 		public void Clear()
 		{
 			FNames.Clear();

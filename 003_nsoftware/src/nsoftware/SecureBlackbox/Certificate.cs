@@ -3,7 +3,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace nsoftware.SecureBlackbox {
     /// <summary>An X.509 certificate, loaded from a file (DER or PEM) or from its bytes.</summary>
-    public class Certificate {
+    public partial class Certificate {
         private readonly X509Certificate2 cert;
 
         public Certificate(string path) {

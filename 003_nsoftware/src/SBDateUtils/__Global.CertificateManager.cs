@@ -1,0 +1,11 @@
+namespace SBDateUtils
+{
+	// Written from its caller (issue 21: Core.CertificateEntry's default validity).
+	public partial class __Global
+	{
+		public static System.DateTime DateTimeAddYears(System.DateTime Value, int Years)
+		{
+			return Value.AddYears(Years);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace nsoftware.SecureBlackbox
+{
+	// Written from its caller (issue 21: TLSSettings.TLSMode, the TLS settings CertificateManager's CRL loader takes): only the
+	// member named.
+	public enum SSLModes
+	{
+		smDefault = 0
+	}
+}
