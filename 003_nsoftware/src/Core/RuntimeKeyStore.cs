@@ -36,6 +36,11 @@ namespace Core {
             return GetRuntimeKey(id, type, ref rc);
         }
 
+        // The stored-key lookup SSHKeyManager's RuntimeLicense getter calls: no key store, so no key.
+        public static string LoadRuntimeKey(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
         public static string GetRuntimeKey(int id, Type type, ref int rc) {
             rc = -1;
             return "";

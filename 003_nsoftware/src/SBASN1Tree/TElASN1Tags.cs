@@ -88,24 +88,88 @@ namespace SBASN1Tree
 
 		internal byte[] Encode()
 		{
-			byte[] content = GetEncodedContent();
-			if (!FWriteHeader)
-				return content;
-			List<byte> res = new List<byte>(content.Length + 6);
-			res.Add(FTagId);
-			int len = content.Length;
-			if (len < 0x80)
-				res.Add((byte)len);
-			else
+			System.IO.MemoryStream ms = new System.IO.MemoryStream();
+			WriteTo(ms);
+			return ms.ToArray();
+		}
+
+		// Written from the PKCS#7 message unit's calls (issue 21): indefinite-length output, the tag number without the
+		// constructed bit, the content size, stream output with content write events.
+		protected bool FUndefSize;
+
+		/// <summary>When set, a constrained tag is written with the indefinite length form (0x80 ... 00 00).</summary>
+		public bool UndefSize
+		{
+			get { return FUndefSize; }
+			set { FUndefSize = value; }
+		}
+
+		/// <summary>The identifier octet without the constructed bit (0x24 and 0x04 both give 0x04).</summary>
+		public byte TagNum
+		{
+			get { return (byte)(FTagId & 0xDF); }
+		}
+
+		/// <summary>Size of the content octets as they are written (a constrained tag's: its fields' encodings).</summary>
+		public virtual long TagContentSize
+		{
+			get { return GetEncodedContent().Length; }
+		}
+
+		public void SaveToStream(System.IO.Stream Stream)
+		{
+			WriteTo(Stream);
+		}
+
+		/// <summary>A simple tag's content as a data source (null for a constrained tag).</summary>
+		public virtual ASN1DataSource DataSource
+		{
+			get { return null; }
+		}
+
+		/// <summary>The content octets (a constrained tag's: its primitive fields' content joined). Two-pass: when Size
+		/// is less than needed, sets Size and returns false.</summary>
+		public virtual bool SaveContentToBuffer(ref byte[] Buffer, ref int Size)
+		{
+			byte[] c = Content;
+			if (Buffer == null || Size < c.Length || Buffer.Length < c.Length)
 			{
-				List<byte> l = new List<byte>();
-				for (int v = len; v > 0; v >>= 8)
-					l.Insert(0, (byte)v);
-				res.Add((byte)(0x80 | l.Count));
-				res.AddRange(l);
+				Size = c.Length;
+				return false;
 			}
-			res.AddRange(content);
-			return res.ToArray();
+			System.Array.Copy(c, Buffer, c.Length);
+			Size = c.Length;
+			return true;
+		}
+
+		internal static byte[] LengthOctets(long len)
+		{
+			if (len < 0x80)
+				return new byte[] { (byte)len };
+			List<byte> l = new List<byte>();
+			for (long v = len; v > 0; v >>= 8)
+				l.Insert(0, (byte)v);
+			l.Insert(0, (byte)(0x80 | l.Count));
+			return l.ToArray();
+		}
+
+		/// <summary>Size of the whole encoding as WriteTo writes it.</summary>
+		internal virtual long EncodedSize()
+		{
+			long c = TagContentSize;
+			return FWriteHeader ? 1 + LengthOctets(c).Length + c : c;
+		}
+
+		internal virtual void WriteTo(System.IO.Stream S)
+		{
+			byte[] content = GetEncodedContent();
+			if (FWriteHeader)
+			{
+				S.WriteByte(FTagId);
+				byte[] l = LengthOctets(content.Length);
+				S.Write(l, 0, l.Length);
+			}
+			S.Write(content, 0, content.Length);
 		}
 
 		/// <summary>Writes the encoding at Buffer[StartIndex]. When Size is less than needed, sets Size to the size needed and returns false.</summary>
@@ -194,8 +258,8 @@ namespace SBASN1Tree
 
 		public override byte[] Content
 		{
-			get { return FContent; }
-			set { FContent = value ?? new byte[0]; }
+			get { return FDataSource != null ? FDataSource.ToBuffer() : FContent; }
+			set { FContent = value ?? new byte[0]; if (FDataSource != null) FDataSource.Init(FContent); }
 		}
 
 		public static TElASN1SimpleTag CreateInstance()
@@ -205,7 +269,90 @@ namespace SBASN1Tree
 
 		protected override byte[] GetEncodedContent()
 		{
-			return FContent;
+			return FDataSource != null ? FDataSource.ToBuffer() : FContent;
+		}
+
+		// Written from the PKCS#7 message unit's calls (issue 21): the content as a data source (buffer, stream, virtual),
+		// fragmented output (a constructed string of FragmentSize pieces) and the content write events.
+		ASN1DataSource FDataSource;
+		int FFragmentSize;
+
+		/// <summary>The content as a data source; made on first use from the content octets.</summary>
+		public override ASN1DataSource DataSource
+		{
+			get
+			{
+				if (FDataSource == null)
+				{
+					FDataSource = new ASN1DataSource();
+					FDataSource.Init(FContent);
+				}
+				return FDataSource;
+			}
+		}
+
+		public int FragmentSize
+		{
+			get { return FFragmentSize; }
+			set { FFragmentSize = value; }
+		}
+
+		public event SBTypes.TNotifyEvent OnContentWriteBegin;
+		public event SBTypes.TNotifyEvent OnContentWriteEnd;
+
+		long DataSize()
+		{
+			return FDataSource != null ? FDataSource.Size : FContent.Length;
+		}
+
+		bool Fragmented
+		{
+			get { return FFragmentSize > 0 && DataSize() > FFragmentSize; }
+		}
+
+		public override long TagContentSize
+		{
+			get
+			{
+				if (!Fragmented)
+					return DataSize();
+				long n = DataSize(), r = 0;
+				for (long p = 0; p < n; p += FFragmentSize)
+				{
+					long c = System.Math.Min(FFragmentSize, n - p);
+					r += 1 + LengthOctets(c).Length + c;
+				}
+				return r;
+			}
+		}
+
+		internal override void WriteTo(System.IO.Stream S)
+		{
+			long size = DataSize();
+			if (FWriteHeader)
+			{
+				S.WriteByte(Fragmented ? (byte)(FTagId | 0x20) : FTagId);
+				byte[] l = LengthOctets(TagContentSize);
+				S.Write(l, 0, l.Length);
+			}
+			if (OnContentWriteBegin != null)
+				OnContentWriteBegin(this);
+			byte[] content = GetEncodedContent();
+			if (!Fragmented)
+				S.Write(content, 0, content.Length);
+			else
+			{
+				for (int p = 0; p < content.Length; p += FFragmentSize)
+				{
+					int c = System.Math.Min(FFragmentSize, content.Length - p);
+					S.WriteByte(0x04);
+					byte[] l = LengthOctets(c);
+					S.Write(l, 0, l.Length);
+					S.Write(content, p, c);
+				}
+			}
+			if (OnContentWriteEnd != null)
+				OnContentWriteEnd(this);
 		}
 	}
 
@@ -259,6 +406,95 @@ namespace SBASN1Tree
 			foreach (TElASN1CustomTag t in FList)
 				res.AddRange(t.Encode());
 			return res.ToArray();
+		}
+
+		// Written from the PKCS#7 message unit's calls (issue 21): indefinite-length output straight to a stream, the
+		// flattened content of a constructed string, the stream loads and their settings.
+		public override long TagContentSize
+		{
+			get
+			{
+				long r = 0;
+				foreach (TElASN1CustomTag t in FList)
+					r += t.EncodedSize();
+				return r;
+			}
+		}
+
+		internal override long EncodedSize()
+		{
+			if (!FWriteHeader)
+				return TagContentSize;
+			return FUndefSize ? 4 + TagContentSize : 1 + LengthOctets(TagContentSize).Length + TagContentSize;
+		}
+
+		internal override void WriteTo(System.IO.Stream S)
+		{
+			if (FWriteHeader)
+			{
+				S.WriteByte(FTagId);
+				byte[] l = FUndefSize ? new byte[] { 0x80 } : LengthOctets(TagContentSize);
+				S.Write(l, 0, l.Length);
+			}
+			foreach (TElASN1CustomTag t in FList)
+				t.WriteTo(S);
+			if (FWriteHeader && FUndefSize)
+			{
+				S.WriteByte(0);
+				S.WriteByte(0);
+			}
+		}
+
+		/// <summary>Set by a read-only stream load; the message unit passes it on to its content readers.</summary>
+		public bool ReadOnly { get; set; }
+
+		/// <summary>Held for the stream loads (the tree reads the whole input into memory).</summary>
+		public int MaxSimpleTagLength { get; set; }
+
+		void CollectContent(List<byte> Res)
+		{
+			foreach (TElASN1CustomTag t in FList)
+			{
+				if (t.IsConstrained)
+					((TElASN1ConstrainedTag)t).CollectContent(Res);
+				else
+					Res.AddRange(t.Content);
+			}
+		}
+
+		public override bool SaveContentToBuffer(ref byte[] Buffer, ref int Size)
+		{
+			List<byte> res = new List<byte>();
+			CollectContent(res);
+			if (Buffer == null || Size < res.Count || Buffer.Length < res.Count)
+			{
+				Size = res.Count;
+				return false;
+			}
+			res.CopyTo(Buffer, 0);
+			Size = res.Count;
+			return true;
+		}
+
+		/// <summary>Loads the first element of Stream (at most Count bytes when Count is positive) as the only field.</summary>
+		public bool LoadFromStreamSingle(System.IO.Stream Stream, long Count)
+		{
+			return LoadFromStreamSingle(Stream, false, Count);
+		}
+
+		public bool LoadFromStreamSingle(System.IO.Stream Stream, bool ReadOnly, long Count)
+		{
+			System.IO.MemoryStream ms = new System.IO.MemoryStream();
+			byte[] chunk = new byte[8192];
+			long left = Count > 0 ? Count : long.MaxValue;
+			int n;
+			while (left > 0 && (n = Stream.Read(chunk, 0, (int)System.Math.Min(chunk.Length, left))) > 0)
+			{
+				ms.Write(chunk, 0, n);
+				left -= n;
+			}
+			this.ReadOnly = ReadOnly;
+			return LoadFromBufferSingle(ms.ToArray()) >= 0;
 		}
 
 		internal bool ReadFields(byte[] Buffer, int Pos, int End, bool Single)
@@ -332,10 +568,9 @@ namespace SBASN1Tree
 		}
 
 		/// <summary>Writes this tag's DER encoding to Stream.</summary>
-		public void SaveToStream(System.IO.Stream Stream)
+		public new void SaveToStream(System.IO.Stream Stream)
 		{
-			byte[] enc = Encode();
-			Stream.Write(enc, 0, enc.Length);
+			WriteTo(Stream);
 		}
 
 		/// <summary>Loads the first element of the range as the only field; returns the offset after it, or -1.</summary>

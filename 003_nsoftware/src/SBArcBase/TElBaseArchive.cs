@@ -1,10 +1,5 @@
 using System;
 using System.IO;
-using SBArcCommon;
-using SBZLibTypes;
-using SBBZip2;
-using SBLowLevel;
-using SBBase;
 using SBCustomFSAdapter;
 using SBBaseClasses;
 using SBTypes;

@@ -5,7 +5,6 @@ using SBUtils;
 using SBConstants;
 using SBBaseClasses;
 
-using SBArchiveCommon;
 
 using SBArcBase;
 using SBDateUtils;

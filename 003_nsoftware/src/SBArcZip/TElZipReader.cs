@@ -47,6 +47,8 @@ namespace SBArcZip
 
         protected internal TElZipProcessor FZipProcessor;
 
+        protected internal TSBDisposableObjectList FProcessingUnits;
+
         protected internal bool FFirstCentralHeaderLoaded;
 
         protected internal bool FDirectoryCompressed;
@@ -989,9 +991,9 @@ namespace SBArcZip
         protected internal void ZipLocalFileHeaderLoaded(object Sender, TElZipLocalFileHeader Header)
         {
             // Names flagged with general-purpose bit 11 (0x800) are UTF-8 whatever
-            // FilenameOriginPreference says. Otherwise fopCentralDir converts with
-            // FilenamesCharset. fopHeader requires the Unicode path extra field with a valid CRC
-            // and fails without it. fopHeaderOrCentralDir tries that field and falls back to the
+            // FilenameOriginPreference says. Otherwise fopHeader converts with
+            // FilenamesCharset. fopExtension requires the Unicode path extra field with a valid CRC
+            // and fails without it. fopAuto tries that field and falls back to the
             // charset.
             TElZipArchiveDirectoryEntry _Entry;
             string _S = null;
@@ -1005,10 +1007,10 @@ namespace SBArcZip
             {
                 switch (FilenameOriginPreference)
                 {
-                    case TSBZipFilenameOriginPreference.fopCentralDir:
+                    case TSBZipFilenameOriginPreference.fopHeader:
                         _S = FilenameFromBytes(Header.FileName);
                         break;
-                    case TSBZipFilenameOriginPreference.fopHeader:
+                    case TSBZipFilenameOriginPreference.fopExtension:
                         {
                             var utf8Extension = Header.Extensions.ExtensionByType(0x7075, 0) as TElZipEntityUTF8FileNameExtension;
                             if (utf8Extension != null && utf8Extension.CRC32Valid)
@@ -1021,7 +1023,7 @@ namespace SBArcZip
                             }
                             break;
                         }
-                    case TSBZipFilenameOriginPreference.fopHeaderOrCentralDir:
+                    case TSBZipFilenameOriginPreference.fopAuto:
                         var utf8Ext = Header.Extensions.ExtensionByType(0x7075, 0) as TElZipEntityUTF8FileNameExtension;
                         if (utf8Ext != null && utf8Ext.CRC32Valid)
                         {
@@ -1073,10 +1075,10 @@ namespace SBArcZip
             {
                 switch (FilenameOriginPreference)
                 {
-                    case TSBZipFilenameOriginPreference.fopCentralDir:
+                    case TSBZipFilenameOriginPreference.fopHeader:
                         _S = FilenameFromBytes(Header.FileName);
                         break;
-                    case TSBZipFilenameOriginPreference.fopHeader:
+                    case TSBZipFilenameOriginPreference.fopExtension:
                         {
                             var utf8Extension = Header.Extensions.ExtensionByType(0x7075, 0) as TElZipEntityUTF8FileNameExtension;
                             if (utf8Extension != null && utf8Extension.CRC32Valid)
@@ -1089,7 +1091,7 @@ namespace SBArcZip
                             }
                             break;
                         }
-                    case TSBZipFilenameOriginPreference.fopHeaderOrCentralDir:
+                    case TSBZipFilenameOriginPreference.fopAuto:
                         var utf8Ext = Header.Extensions.ExtensionByType(0x7075, 0) as TElZipEntityUTF8FileNameExtension;
                         if (utf8Ext != null && utf8Ext.CRC32Valid)
                         {
@@ -1792,7 +1794,7 @@ namespace SBArcZip
             FCheckingArchive = false;
             FArchiveCheckFailed = false;
 
-            // With fopHeader, names without the UTF-8 flag need a valid Unicode path extra field.
+            // With fopHeader, names without the UTF-8 flag are converted with FilenamesCharset.
             FFilenameOriginPreference = TSBZipFilenameOriginPreference.fopHeader;
 
             FFlatFoldersMode = false;

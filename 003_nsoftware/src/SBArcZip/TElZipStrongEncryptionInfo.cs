@@ -3,10 +3,8 @@ using System;
 using SBUtils;
 using SBBaseClasses;
 
-using SBArchiveCommon;
 
 using SBArcBase;
-using SBZipEntityCore;
 namespace SBArcZip
 {
 	// various info used for strong encryption

@@ -14,5 +14,12 @@ namespace SBBCrypt
 		{
 			return Org.BouncyCastle.Crypto.Generators.BCrypt.Generate(Password ?? new byte[0], Salt, Cost);
 		}
+
+		/// <summary>Minimal declaration (issue 21; the SSH key storage's bcrypt_pbkdf calls it for passphrase-protected OpenSSH keys):
+		/// the 32-byte bcrypt_hash block of OpenBSD's bcrypt_pbkdf is written nowhere and no served library exposes it, so it raises.</summary>
+		public static void EncryptRaw32(byte[] SHA2Pass, byte[] SHA2Salt, ref byte[] Output)
+		{
+			throw new EElBCryptException("Unsupported operation: bcrypt_hash");
+		}
 	}
 }

@@ -3,7 +3,7 @@
 // from a running value: pass 0 to start, and the previous result to continue over more data.
 namespace SBCRC
 {
-	public class __Global
+	public partial class __Global
 	{
 		static readonly uint[] Table32 = MakeTable(0xEDB88320);
 		static readonly uint[] Table32C = MakeTable(0x82F63B78);

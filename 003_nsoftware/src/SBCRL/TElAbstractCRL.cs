@@ -1,7 +1,7 @@
 // Written from its callers (TElCertificateRevocationList, TElRevocationItem, the CRL cache object and factory): the base class
 // TElAbstractCRL is absent from the first commit. Only the members they use: the loaded CRL's state (binary, TBS range, version,
 // signature algorithm and value, issuer, dates, extensions), the shared-cache links, the load options, the PEM load, and the
-// operations the subclass overrides.
+// operations the subclass overrides, the DER save SBPKCS7 calls and the signed part SBCRLEx overrides.
 namespace SBCRL
 {
 	public abstract class TElAbstractCRL : SBBaseClasses.TSBDisposableBase
@@ -53,6 +53,32 @@ namespace SBCRL
 			System.IO.MemoryStream Buffer = new System.IO.MemoryStream();
 			Stream.CopyTo(Buffer);
 			return LoadFromBufferPEM(Buffer.ToArray(), Passphrase);
+		}
+
+		/// <summary>The signed part (TBSCertList) of the loaded CRL, a copy; SBCRLEx returns the bytes it signed instead.</summary>
+		protected internal virtual byte[] GetTBS()
+		{
+			if (FCachedObject != null)
+				return FCachedObject.GetTBS();
+			return FTBSLen > 0 ? SBBufferUtils.__Global.CloneArray(FCRLBinary, FTBSOffset, FTBSLen) : SBUtils.__Global.EmptyArray();
+		}
+
+		/// <summary>
+		/// The CRL's DER as loaded or last saved (SBPKCS7's originator CRLs, two-pass): with Size less than needed, Size is
+		/// set to the length needed and the result is false.
+		/// </summary>
+		public bool SaveToBuffer(ref byte[] Buffer, ref int Size)
+		{
+			byte[] b = FCachedObject != null ? FCachedObject.FCRLBinary : FCRLBinary;
+			int Len = b == null ? 0 : b.Length;
+			if (Buffer == null || Size < Len || Buffer.Length < Len)
+			{
+				Size = Len;
+				return false;
+			}
+			SBBufferUtils.__Global.SBMove(b, 0, Buffer, 0, Len);
+			Size = Len;
+			return true;
 		}
 
 		public TElCRLExtensions Extensions

@@ -1,20 +1,10 @@
 using SBCRLEx;
 using SBCRL;
-using SBAsn1Tree;
 using SBCustomCertStorage;
 using SBUtils;
-using SBSRTUtil;
-using SBSRTTypes;
-using SBSRTBase;
-using SBTypedList;
 using SBConstants;
 using SBSHA;
 using SBStrUtils;
-using SBSimpleDecimalMath;
-using SBStringUtils;
-using SBUniCodeCommonFunctions;
-using SBUnitsIndy;
-using SBUnits;
 
 namespace SBCRLEx
 {

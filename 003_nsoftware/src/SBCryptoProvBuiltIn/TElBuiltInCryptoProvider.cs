@@ -3,7 +3,7 @@
 // TElBuiltInCryptoContext.cs, and its copy SBCryptoProvBI/) binds every family (symmetric factory, DSA/ElGamal/DH/EC/EdDSA/
 // GOST/ML cryptos, MAC keys) and stays out; this provider works through TElBuiltInPKICryptoContext instead, which holds the
 // first-commit public-key crypto. Dispatched: RSA keys (the first-commit TElBuiltInRSACryptoKey) and detached verification
-// with the first-commit TElBuiltInRSAPublicKeyCrypto. Everything else is reported unsupported (IsOperationSupported false,
+// and signing (TElBuiltInCryptoProvider.Sign.cs) with the first-commit TElBuiltInRSAPublicKeyCrypto. Everything else is reported unsupported (IsOperationSupported false,
 // error 88081 from CreateKey), which lets the manager look for another provider.
 using System;
 using SBCryptoProv;
@@ -33,12 +33,13 @@ namespace SBCryptoProvBuiltIn
 			return IsSymmetricAlgorithm(Algorithm) || Algorithm == SB_ALGORITHM_PK_RSA || IsHashAlgorithm(Algorithm);
 		}
 
-		/// <summary>Detached verification with an RSA key (or none yet), and key creation for RSA.</summary>
+		/// <summary>Detached verification and signing with an RSA key (or none yet), and key creation for RSA.</summary>
 		public override bool IsOperationSupported(int Operation, int Algorithm, uint Mode, TElCustomCryptoKey Key, TElCPParameters Params)
 		{
 			if (Algorithm != SB_ALGORITHM_PK_RSA || (Key != null && Key.CryptoProvider != this && !(Key is TElBuiltInCryptoKey)))
 				return false;
-			return Operation == SBCryptoProv.__Global.SB_OPTYPE_VERIFY_DETACHED || Operation == SBCryptoProv.__Global.SB_OPTYPE_KEY_CREATE;
+			return Operation == SBCryptoProv.__Global.SB_OPTYPE_VERIFY_DETACHED || Operation == SBCryptoProv.__Global.SB_OPTYPE_KEY_CREATE ||
+				Operation == SBCryptoProv.__Global.SB_OPTYPE_SIGN_DETACHED;
 		}
 
 		public override int GetAlgorithmClass(int Algorithm)

@@ -132,7 +132,7 @@ namespace SBArcZip
 
 				// The second argument is passed as false to the issuer loader; if parsing the
 				// issuer fails, the same invalid-data error is raised.
-				if (!FIssuer.LoadFromTag(ASN1Tag.GetField(0), false))
+				if (!FIssuer.LoadFromTag((SBASN1Tree.TElASN1ConstrainedTag)ASN1Tag.GetField(0), false))
 					throw (new SBZipUtils.EElZipError(124959, "Invalid signature data"));
 
 				// The serial number and signature are stored in reverse byte order in the

@@ -2,7 +2,9 @@
 // component engine reads and writes) names. The first-commit unit stays out of the build; this holds the setting.
 namespace SBDumper
 {
-	public enum TSBDumperDetailLevel { ddlNone, ddlFatal, ddlError, ddlWarning, ddlInfo, ddlDebug, ddlTrace }
+	public enum TSBDumperDetailLevel { ddlNone, ddlFatal, ddlError, ddlWarning, ddlInfo, ddlDebug, ddlTrace,
+		// The XML units' data dumps: the levels TElXMLVerifier writes the same dumps at ((TSBDumperDetailLevel)5 and 6).
+		ddlDataDump = ddlDebug, ddlSensitive = ddlTrace }
 	public enum TSBDumperFlushMode { dfmManual, dfmImmediateFlush, dfmUponReachingMaxCount }
 	public enum TSBDumperRotationMode { drmNoRotation, drmKeepOlder, drmDeleteOlder }
 

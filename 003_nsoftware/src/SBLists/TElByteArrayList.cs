@@ -17,6 +17,14 @@ namespace SBLists
 			FList.Clear();
 		}
 
+		/// <summary>Replaces the entries with copies of Source's.</summary>
+		public void Assign(TElByteArrayList Source)
+		{
+			FList.Clear();
+			for (int i = 0; i < Source.Count; i++)
+				FList.Add(SBBufferUtils.__Global.CloneArray(Source[i]));
+		}
+
 		public void Delete(int Index)
 		{
 			FList.RemoveAt(Index);

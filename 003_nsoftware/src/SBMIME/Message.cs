@@ -4,13 +4,8 @@ using System;
 using SBUtils;
 using SBConstants;
 using System.Runtime.InteropServices;
-using SBMIMECommon;
-using SBSmartCardCrypto;
 using SBX509;
 using SBPublicKeyCrypto;
-using SBxSeriesCommon;
-using SBMessageClassBasic;
-using SBCMSMessages;
 
 namespace SBMIME
 {

@@ -112,6 +112,7 @@ namespace SBMIME
     public enum TElParseState : int
     {
         psMain,
+        psFieldName,
         psFieldValue,
         psComment,
         psQuotedString,

@@ -6,7 +6,6 @@ using SBMIMEStream;
 using SBChSConv;
 using SBChSConvBase;
 using SBStrUtils;
-using SBMIMEConst;
 using SBBaseClasses;
 using static SBUtils.__Global;
 

@@ -961,7 +961,7 @@ namespace SBMIME
 				{
 					if (fComments[count] == '(' || fComments[count] == ')')
 					{
-						SBStrUtils.__Global.StringRemove(fComments, count, 1);
+						fComments = SBStrUtils.__Global.StringRemove(fComments, count, 1);
 					}
 					else
 					{

@@ -3,7 +3,7 @@
 // holds 32-bit digits, least significant first (Digits[0]), Length of them in use.
 namespace SBMath
 {
-	public class __Global
+	public partial class __Global
 	{
 		public static void LCreate(out TLInt A)
 		{

@@ -1,26 +1,14 @@
 using System.Collections;
-using SBCAdES;
 using SBCRL;
-using SBCertificateManagement;
 using SBConstants;
 using SBCustomCertStorage;
-using SBCustomStreamsOverCalls;
 using SBEncoding;
-using SBHybridDecrypt;
 using SBLists;
-using SBMathUtils;
 using SBMessages;
-using SBOCSP;
 using SBPKCS7;
-using SBRCPTH;
-using SBRndGen;
 using SBStringList;
 using SBUtils;
-using SBUtils_10;
 using SBX509;
-using SBXMLBase;
-using SBXMLDefs;
-using SBXMLSec;
 
 namespace SBMessages
 {

@@ -6,6 +6,11 @@ namespace SBOCSPClient
 	public class TElOCSPResponse
 	{
 		public void Load(byte[] Buffer, int StartIndex, int Count) { throw new System.NotSupportedException("OCSP responses are not supported"); }
+		// The PKCS#7 messages' revocation info (issue 21): the OID a response was stored under; saving raises "unsupported" too.
+		public byte[] OriginalOID;
+		public bool IsBasic { get { return false; } }
+		public bool Save(ref byte[] Buffer, int StartIndex, ref int Size) { throw new System.NotSupportedException("OCSP responses are not supported"); }
+		public bool SaveFull(ref byte[] Buffer, int StartIndex, ref int Size) { throw new System.NotSupportedException("OCSP responses are not supported"); }
 	}
 
 	public class TElOCSPResponseObjectFactory

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Numerics;
-using SBSharedResource;
 using SBPGPExceptions;
 using SBPGPUtils;
 using SBBufferUtils;

@@ -5,7 +5,6 @@ using SBPKCS7Utils;
 using SBASN1;
 using SBASN1Tree;
 using SBPublicKeyCrypto;
-using SBCRLCommon;
 using SBCRLStorage;
 using SBCustomCertStorage;
 using SBX509;

@@ -3,22 +3,14 @@ using SBPKCS7;
 using SBConstants;
 using SBUtils;
 using SBBufferUtils;
-using SBPublicKeyUtils;
 using SBASN1Tree;
 using SBASN1;
 using SBCustomCertStorage;
-using SBAlgorithm;
-using SBHashAlgorithm;
-using SBSimpleBlockCipher;
-using SBCMSUtils;
 using SBMIME;
 using SBRandom;
 using SBX509;
-using SBBinaryTreeEncoder;
 using SBRSA;
-using SBECC;
 using SBDSA;
-using SBDH;
 using SBMath;
 
 namespace SBPKCS7

@@ -1,4 +1,5 @@
 using System;
+using SBASN1Tree;
 
 namespace SBPKCS7
 {

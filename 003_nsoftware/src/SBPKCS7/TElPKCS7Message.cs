@@ -1856,7 +1856,7 @@ namespace SBPKCS7
 			// Compression algorithm
 			ConstrainedTag.AddField(true);
 			(ConstrainedTag.GetField(1) as TElASN1ConstrainedTag).TagId = SB_ASN1_SEQUENCE;
-			((ConstrainedTag.GetField(1) as TElASN1ConstrainedTag).AddField(false));
+			(ConstrainedTag.GetField(1) as TElASN1ConstrainedTag).AddField(false);
 			((ConstrainedTag.GetField(1) as TElASN1ConstrainedTag).GetField(0) as TElASN1SimpleTag).TagId = SB_ASN1_OBJECT;
 			((ConstrainedTag.GetField(1) as TElASN1ConstrainedTag).GetField(0) as TElASN1SimpleTag).Content = (byte[])SB_OID_PKCS7_COMPRESSION_ZLIB;
 

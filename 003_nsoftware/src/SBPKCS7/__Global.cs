@@ -5,7 +5,6 @@ using SBConstants;
 using SBX509;
 using SBASN1;
 using SBASN1Tree;
-using SBASN1Template;
 using SBMIME;
 using SBPKCS7;
 using SBPKCS7Utils;
@@ -28,17 +27,17 @@ namespace SBPKCS7
 		public const TSBPKCS7RecipientType rtUnknown = TSBPKCS7RecipientType.rtUnknown;
 		public const TSBPKCS7RecipientType rtKeyTransportRecipient = TSBPKCS7RecipientType.rtKeyTransportRecipient;
 		public const TSBPKCS7RecipientType rtKeyAgreementRecipient = TSBPKCS7RecipientType.rtKeyAgreementRecipient;
-		public static readonly TByteArrayConst SB_OID_PKCS7_DATA = "";
-		public static readonly TByteArrayConst SB_OID_PKCS7_SIGNED_DATA = "";
-		public static readonly TByteArrayConst SB_OID_PKCS7_ENVELOPED_DATA = "";
-		public static readonly TByteArrayConst SB_OID_PKCS7_SIGNED_AND_ENVELOPED_DATA = "";
-		public static readonly TByteArrayConst SB_OID_PKCS7_DIGESTED_DATA = "";
-		public static readonly TByteArrayConst SB_OID_PKCS7_ENCRYPTED_DATA = "";
-		public static readonly TByteArrayConst SB_OID_PKCS7_AUTHENTICATED_DATA = "";
-		public static readonly TByteArrayConst SB_OID_PKCS7_COMPRESSED_DATA = "";
-		public static readonly TByteArrayConst SB_OID_PKCS7_AUTH_ENVELOPED_DATA = "";
-		public static readonly TByteArrayConst SB_OID_PKCS7_TIMESTAMPED_DATA = "";
-		public static readonly TByteArrayConst SB_OID_PKCS7_COMPRESSION_ZLIB = "";
+		public static readonly TByteArrayConst SB_OID_PKCS7_DATA = "\x2a\x86\x48\x86\xf7\x0d\x01\x07\x01";
+		public static readonly TByteArrayConst SB_OID_PKCS7_SIGNED_DATA = "\x2a\x86\x48\x86\xf7\x0d\x01\x07\x02";
+		public static readonly TByteArrayConst SB_OID_PKCS7_ENVELOPED_DATA = "\x2a\x86\x48\x86\xf7\x0d\x01\x07\x03";
+		public static readonly TByteArrayConst SB_OID_PKCS7_SIGNED_AND_ENVELOPED_DATA = "\x2a\x86\x48\x86\xf7\x0d\x01\x07\x04";
+		public static readonly TByteArrayConst SB_OID_PKCS7_DIGESTED_DATA = "\x2a\x86\x48\x86\xf7\x0d\x01\x07\x05";
+		public static readonly TByteArrayConst SB_OID_PKCS7_ENCRYPTED_DATA = "\x2a\x86\x48\x86\xf7\x0d\x01\x07\x06";
+		public static readonly TByteArrayConst SB_OID_PKCS7_AUTHENTICATED_DATA = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x01\x02";
+		public static readonly TByteArrayConst SB_OID_PKCS7_COMPRESSED_DATA = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x01\x09";
+		public static readonly TByteArrayConst SB_OID_PKCS7_AUTH_ENVELOPED_DATA = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x01\x17";
+		public static readonly TByteArrayConst SB_OID_PKCS7_TIMESTAMPED_DATA = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x01\x1f";
+		public static readonly TByteArrayConst SB_OID_PKCS7_COMPRESSION_ZLIB = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x03\x08";
 		public static bool ProcessContentInfo(TElASN1ConstrainedTag Tag, ref byte[] Buffer, ref int Size, ref byte[] ContentType)
 		{
 			{
@@ -447,7 +446,7 @@ namespace SBPKCS7
 		{
 			if (ErrorCode != 0)
 			{
-				throw new EElPKCS7Error(ErrorCode, sPKCS7Error, (object)ErrorCode);
+				throw new EElPKCS7Error(ErrorCode, sPKCS7Error, ErrorCode);
 			}
 		}
 		public const string sPKCS7Error = "PKCS#7 error #%d";

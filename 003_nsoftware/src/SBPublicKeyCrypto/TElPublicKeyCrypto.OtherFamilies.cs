@@ -38,6 +38,20 @@ namespace SBPublicKeyCrypto
 		}
 		public string Passphrase { get; set; } = "";
 		protected internal void InternalGenerate(int Bits, int QBits) { throw new EElPublicKeyCryptoError("Unsupported operation"); }
+
+		// The DSA private-key blob codec the SSH key storage calls (SBDSA's SEQUENCE { 0, p, q, g, y, x }; two-pass).
+		public bool DecodePrivateKey(byte[] Blob, int BlobIndex, int BlobSize, ref byte[] P, int PIndex, ref int PSize, ref byte[] Q, int QIndex, ref int QSize,
+			ref byte[] G, int GIndex, ref int GSize, ref byte[] X, int XIndex, ref int XSize, ref byte[] Y, int YIndex, ref int YSize)
+		{
+			return SBDSA.__Global.DecodePrivateKey(SBBufferUtils.__Global.CloneArray(Blob, BlobIndex, BlobSize), P, ref PSize, ref Q, ref QSize, ref G, ref GSize, ref Y, ref YSize, ref X, ref XSize);
+		}
+
+		public bool EncodePrivateKey(byte[] P, int PIndex, int PSize, byte[] Q, int QIndex, int QSize, byte[] G, int GIndex, int GSize, byte[] Y, int YIndex, int YSize,
+			byte[] X, int XIndex, int XSize, ref byte[] OutBuffer, int OutIndex, ref int OutSize)
+		{
+			return SBDSA.__Global.EncodePrivateKey(SBBufferUtils.__Global.CloneArray(P, PIndex, PSize), SBBufferUtils.__Global.CloneArray(Q, QIndex, QSize),
+				SBBufferUtils.__Global.CloneArray(G, GIndex, GSize), SBBufferUtils.__Global.CloneArray(Y, YIndex, YSize), SBBufferUtils.__Global.CloneArray(X, XIndex, XSize), ref OutBuffer, ref OutSize);
+		}
 	}
 
 	public class TElDHKeyMaterial : TElPublicKeyMaterial

@@ -1,8 +1,8 @@
 // Written from its callers (TElPublicKeyCryptoFactory and the X.509 path's signature check): the RSA public-key crypto is
 // absent from the first commit. Written after its first-commit sibling TElECDSAPublicKeyCrypto, for the verification the
 // built code calls: PKCS#1 v1.5 signatures, the data hashed by the provider (or given as a hash with InputIsHash), the hash
-// taken from the signature OID, or from the signature's DigestInfo for plain rsaEncryption. Signing and encryption are not
-// written (no built caller): they stay the base class's "Unsupported operation".
+// taken from the signature OID, or from the signature's DigestInfo for plain rsaEncryption. Signing: TElRSAPublicKeyCrypto.Sign.cs;
+// encryption is not written (no built caller): it stays the base class's "Unsupported operation".
 using System;
 
 namespace SBPublicKeyCrypto

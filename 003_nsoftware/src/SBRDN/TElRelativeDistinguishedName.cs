@@ -23,6 +23,10 @@ namespace SBRDN
 					int i = FOIDs.Count - 1;
 					FOIDs.RemoveAt(i); FValues.RemoveAt(i); FTags.RemoveAt(i); FGroups.RemoveAt(i);
 				}
+				while (FOIDs.Count < value)
+				{
+					FOIDs.Add(new byte[0]); FValues.Add(new byte[0]); FTags.Add(0); FGroups.Add(0);
+				}
 			}
 		}
 

@@ -1,6 +1,6 @@
 namespace SBSSHConstants
 {
-    public class __Global
+    public partial class __Global
     {
         /// <summary>
         /// Holds no state; the constructor does nothing.

@@ -1,10 +1,14 @@
-// Minimal declaration (issue 21): only the members Core/CommonHelpers.cs (the helper class every CamelCase component
-// reaches through Core.ValueUtilities) names. The unit is not in the build.
+// Minimal declaration (issue 21): the SBSSHKeyStorage unit's __Global is absent from the first commit; the members Core/CommonHelpers.cs
+// and Core.SshKeyManager name.
 namespace SBSSHKeyStorage
 {
-	public class __Global
+	public partial class __Global
 	{
-		// The unit is not in the build, so it has no error table to register.
+		/// <summary>Whether an OpenSSH EdDSA private key carries the public key after the secret (the OpenSSH layout), as
+		/// TElSSHKey writes it.</summary>
+		public static bool G_DuplicatePublicKeyInOpenSSHEdDSA = true;
+
+		// The unit has no error table to register.
 		public static void RegisterErrors()
 		{
 		}

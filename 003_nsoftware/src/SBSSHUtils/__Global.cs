@@ -2,7 +2,7 @@ using System;
 
 namespace SBSSHUtils
 {
-	public class __Global
+	public partial class __Global
 	{
 		public const int MILLISECONDS_PER_DAY = 86400000;
 

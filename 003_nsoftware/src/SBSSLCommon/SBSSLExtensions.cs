@@ -2,7 +2,6 @@ using SBSSLCommon;
 
 using System;
 
-using SBArrayUtils;
 using SBBaseClasses;
 using SBBufferUtils;
 using SBSSLConstants;

@@ -4,7 +4,6 @@ using SBConstants;
 using SBLists;
 using SBRDN;
 using SBSSLConstants;
-using SBSSLTypes;
 using SBTypes;
 
 /*

@@ -2,13 +2,8 @@ using System;
 using SBConstants;
 using SBUtils;
 using SBSSLCommon;
-using SBDTLSConstants;
 using SBX509;
-using SBKISSInterfaces;
 using SBSSLConstants;
-using SBTLSCommon;
-using SBSSLExtensions;
-using TypInfo;
 using SBBaseClasses;
 namespace SBSSLCommon
 {

@@ -17,7 +17,6 @@ using SBSSLCommon;
 
 using SBBaseClasses;
 
-using SBSharedResource;
 
 
 namespace SBSSLCommon

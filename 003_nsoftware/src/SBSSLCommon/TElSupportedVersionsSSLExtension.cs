@@ -4,16 +4,10 @@ using SBConstants;
 using SBTypes;
 using SBUtils;
 using SBBufferUtils;
-using SBVCLUtils;
 using SBStrUtils;
-using SBConstantTables;
 using SBASN1;
-using SBAttributes; 
 using SBPEM;
-using SBBinaryReader;
-using SBBinaryWriter;
 using SBMIME;
-using SBHTTPConstants;
 
 namespace SBSSLCommon
 {

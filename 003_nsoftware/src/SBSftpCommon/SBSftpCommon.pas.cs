@@ -4,10 +4,7 @@ using System.Runtime.InteropServices.ComTypes;
 using System.Security.Cryptography;
 using SBConstants;
 using SBUtils;
-using SBArrayBuilder;
 using SBX509;
-using SBStringUtils;
-using SBVCard;
 using SBSSHCommon;
 
 namespace SBSftpCommon

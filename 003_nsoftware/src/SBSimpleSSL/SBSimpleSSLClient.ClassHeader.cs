@@ -1,5 +1,3 @@
-using SBSimpleSSLEvents;
-using SBSimpleSSLConstants;
 using SBTypes;
 
 namespace SBSimpleSSL

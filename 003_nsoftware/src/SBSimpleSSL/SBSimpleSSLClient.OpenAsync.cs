@@ -1,9 +1,6 @@
 using SBBaseClasses;
 using SBUtils;
 using SBSocket;
-using SBSimpleSSLEvents;
-using SBSimpleSSLConstants;
-using SBLogger;
 using SBX509;
 using SBTypes;
 

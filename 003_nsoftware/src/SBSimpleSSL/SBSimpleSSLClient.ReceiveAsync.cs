@@ -3,8 +3,6 @@ using SBUtils;
 using SBX509;
 using SBCustomCertStorage;
 using SBEncoding;
-using SBSimpleSSLEvents;
-using SBSimpleSSLConstants;
 using SBPEM;
 using SBTypes;
 

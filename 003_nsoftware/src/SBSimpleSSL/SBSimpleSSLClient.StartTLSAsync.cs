@@ -2,10 +2,7 @@ using SBBaseClasses;
 using SBUtils;
 using SBCustomCertStorage;
 using SBX509;
-using SBSimpleSSLEvents;
-using SBSimpleSSLConstants;
 using SBTypes;
-using SBLogger;
 
 namespace SBSimpleSSL
 {

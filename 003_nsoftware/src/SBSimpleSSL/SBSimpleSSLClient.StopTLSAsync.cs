@@ -1,10 +1,8 @@
 using SBBaseClasses;
 using SBUtils;
 using SBConstants;
-using SBLogger;
 using SBTypes;
 using SBSocket;
-using SBSimpleSSLConstants;
 
 namespace SBSimpleSSL
 {

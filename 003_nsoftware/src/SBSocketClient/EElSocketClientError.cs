@@ -1,17 +1,11 @@
 using System;
-using SBSharedResource;
 using SBUtils;
 using SBTypes;
 using SBConstants;
-using SBArrayBuilder;
-using SBArrayList;
 using SBStringList;
-using SBUniTypes;
-using SBConverter;
 using SBBaseClasses;
 using SBStrUtils;
 using SBBufferUtils;
-using SBDateTime;
 using SBX509;
 using SBSocket;
 

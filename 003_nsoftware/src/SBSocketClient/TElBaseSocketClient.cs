@@ -1,19 +1,15 @@
 using System;
 
 using SBUtils;
-using SBDNSCommon;
 using SBConstants;
 using SBX509;
 using SBStrUtils;
 using SBTypes;
 using SBSocket;
 using SBBufferUtils;
-using SBMIMEUtils;
-using SBSystem;
 using SBDumper;
 using SBDateUtils;
 using SBStringList;
-using SBConverter;
 using SBDNSSECTypes;
 using SBPortKnock;
 using SBBaseClasses;

@@ -17,12 +17,32 @@ namespace SBStringList
 
 		public int Add(string s) { items.Add(s); return items.Count - 1; }
 
+		readonly List<object> objects = new List<object>();
+
+		/// <summary>Adds s with an object kept alongside it (the SFTP removal manager's error codes).</summary>
+		public int AddObject(string s, object o) { while (objects.Count < items.Count) objects.Add(null); objects.Add(o); return Add(s); }
+
 		public void Clear() { items.Clear(); }
 
+		/// <summary>Replaces the items with a copy of Source's (SSH key headers).</summary>
+		public void Assign(TElStringList Source) { items.Clear(); items.AddRange(Source.items); }
+
 		/// <summary>The items, each followed by a line break.</summary>
-		public string Text { get { return string.Concat(items.ConvertAll(x => x + "\r\n")); } }
+		public string Text
+		{
+			get { return string.Concat(items.ConvertAll(x => x + "\r\n")); }
+			// Set (the SSH key's headers and principals): one item per line, CR LF or LF separated.
+			set
+			{
+				items.Clear();
+				if (!string.IsNullOrEmpty(value))
+					items.AddRange(value.Replace("\r\n", "\n").TrimEnd('\n').Split('\n'));
+			}
+		}
 
 		public int IndexOf(string s) { return items.FindIndex(x => string.Equals(x, s, StringComparison.OrdinalIgnoreCase)); }
+
+		public void RemoveAt(int index) { items.RemoveAt(index); }
 
 		public void Dispose() { }
 	}

@@ -40,5 +40,20 @@ namespace SBSymmetricCrypto
 			: base(AlgOID, Mode, CryptoProvider)
 		{
 		}
+
+		/// <summary>The mode-only form the SSH key storage calls (its SSH1 key blob); 3DES by algorithm code.</summary>
+		public TEl3DESSymmetricCrypto(TSBSymmetricCryptoMode Mode, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+			: base(SBConstants.__Global.SB_ALGORITHM_CNT_3DES, Mode, CryptoProvider)
+		{
+		}
+	}
+
+	/// <summary>AES through the provider by algorithm code (the SSH key storage's key encryption).</summary>
+	public class TElAESSymmetricCrypto : TElSymmetricCrypto
+	{
+		public TElAESSymmetricCrypto(int AlgID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null)
+			: base(AlgID, Mode, CryptoProvider)
+		{
+		}
 	}
 }

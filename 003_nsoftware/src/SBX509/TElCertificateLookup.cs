@@ -64,5 +64,11 @@ namespace SBCustomCertStorage
 			get { return FCertificateHashAlgorithm; }
 			set { FCertificateHashAlgorithm = value; }
 		}
+
+		/// <summary>Compared when Criteria has 1024 (the message units look a signer/recipient up by issuer and serial).</summary>
+		public byte[] SerialNumber { get; set; }
+
+		/// <summary>Compared when Criteria has 128.</summary>
+		public byte[] SubjectKeyIdentifier { get; set; }
 	}
 }

@@ -1432,9 +1432,9 @@ namespace SBXMLSec
       int i = 0;
       byte[] Result = default;
       SBUtils.__Global.SetLength(ref Result, 0);
-      SBBufferUtils.__Global.StringToBinary(S, ref Result, ref i);
+      SBUtils.__Global.StringToBinary(S, ref Result, ref i);
       SBUtils.__Global.SetLength(ref Result, i);
-      SBBufferUtils.__Global.StringToBinary(S, ref Result, ref i);
+      SBUtils.__Global.StringToBinary(S, ref Result, ref i);
       SBUtils.__Global.SetLength(ref Result, i);
       if (Result[0] == 0)
       {

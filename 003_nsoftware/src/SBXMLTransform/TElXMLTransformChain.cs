@@ -9,11 +9,8 @@ using System.Xml.Serialization;
 using SBXMLDefs;
 using SBXMLUtils;
 using SBXMLCore;
-using SBXMLNS;
 using SBXMLEnc;
-using SBXMLXPath;
 using SBXMLSec;
-using SBXMLConst;
 
 using SBSHA;
 

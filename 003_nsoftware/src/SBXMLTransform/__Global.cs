@@ -4,7 +4,6 @@ using System.IO;
 using SBStrUtils;
 using SBSharedResource;
 using SBUtils;
-using SBLmtEngines;
 using SBXMLCore;
 
 namespace SBXMLTransform

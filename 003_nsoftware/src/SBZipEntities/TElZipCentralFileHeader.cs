@@ -4,7 +4,6 @@ namespace SBZipEntities {
 	using SBConstants;
 	using SBStrUtils;
 	using SBUtils;
-	using SBZip;
 	using SBZipUtils;
 	
 	public class TElZipCentralFileHeader : TElZipEntity {

@@ -2,7 +2,6 @@ using System;
 
 
 using SBUtils;
-using SBZipConst;
 
 namespace SBZipEntities
 {

@@ -1,0 +1,23 @@
+// Written from its callers (issue 21): SBBufferUtils members the SSH key storage and the SFTP common unit call, absent from the first commit.
+namespace SBBufferUtils
+{
+	public partial class __Global
+	{
+		/// <summary>A zero-filled array of Size bytes.</summary>
+		public static byte[] NewByteArray(int Size)
+		{
+			return new byte[Size];
+		}
+
+		/// <summary>The 8 big-endian bytes of Value (SFTP sizes and 64-bit fields).</summary>
+		public static byte[] GetByteArrayFromInt64BE(long Value)
+		{
+			return SBConcatArrays(GetByteArrayFromDWordBE((uint)((ulong)Value >> 32)), GetByteArrayFromDWordBE((uint)Value));
+		}
+
+		public static byte[] SBConcatArrays(byte[] A, byte[] B, byte[] C, byte[] D, byte[] E)
+		{
+			return SBConcatMultipleArrays(new byte[][] { A, B, C, D, E });
+		}
+	}
+}

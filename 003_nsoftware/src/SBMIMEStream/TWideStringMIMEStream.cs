@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+
+// Written from their callers (SBMIME: TElConverter, the header field and address list assemblers): the MIME unit's string streams,
+// absent from the first commit. The wide stream holds its text as UTF-16LE bytes, the ansi stream one byte per character.
+namespace SBMIMEStream
+{
+	public class TWideStringMIMEStream : MemoryStream
+	{
+		public TWideStringMIMEStream(long Capacity) : base((int)Math.Max(0L, Math.Min(Capacity, int.MaxValue)))
+		{
+		}
+
+		/// <summary>Setting replaces the content and rewinds; reading gives the whole content as text.</summary>
+		public string WideData
+		{
+			get
+			{
+				byte[] b = ToArray();
+				return System.Text.Encoding.Unicode.GetString(b, 0, b.Length & ~1);
+			}
+			set
+			{
+				byte[] b = System.Text.Encoding.Unicode.GetBytes(value ?? "");
+				SetLength(0);
+				Write(b, 0, b.Length);
+				Position = 0;
+			}
+		}
+	}
+
+	public class TAnsiStringMIMEStream : MemoryStream
+	{
+		public TAnsiStringMIMEStream(byte[] Data) : base()
+		{
+			if (Data != null && Data.Length > 0) Write(Data, 0, Data.Length);
+			Position = 0;
+		}
+	}
+}

@@ -1,0 +1,38 @@
+// Absent from the first commit (issue 21), written from its callers (SBPKCS7's signed data and CRL/revocation-info reader and
+// writer): the in-memory OCSP response storage. It owns the responses added to it.
+namespace SBOCSPStorage
+{
+	public class TElOCSPResponseStorage : SBBaseClasses.TSBDisposableBase
+	{
+		readonly SBLists.ArrayList FList = new SBLists.ArrayList();
+
+		public int Count { get { return FList.Count; } }
+
+		[System.Runtime.CompilerServices.IndexerName("Responses")]
+		public SBOCSPClient.TElOCSPResponse this[int Index] { get { return FList[Index] as SBOCSPClient.TElOCSPResponse; } }
+
+		public int Add(SBOCSPClient.TElOCSPResponse Response)
+		{
+			return FList.Add(Response);
+		}
+
+		public void Remove(int Index)
+		{
+			object r = FList[Index];
+			FList.RemoveAt(Index);
+			SBUtils.__Global.FreeAndNil(ref r);
+		}
+
+		public void Clear()
+		{
+			while (FList.Count > 0)
+				Remove(FList.Count - 1);
+		}
+
+		public override void Destroy()
+		{
+			Clear();
+			base.Destroy();
+		}
+	}
+}

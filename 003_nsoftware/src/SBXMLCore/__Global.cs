@@ -1,0 +1,14 @@
+// Written from its callers (issue 21; the unit's __Global is absent from the first commit; SBXMLCore's Unit holder
+// derives from it).
+namespace SBXMLCore
+{
+	public class __Global
+	{
+		// The part of a qualified name after its prefix.
+		public static string XMLGetLocalName(string QualifiedName)
+		{
+			int p = (QualifiedName ?? "").IndexOf(':');
+			return p < 0 ? (QualifiedName ?? "") : QualifiedName.Substring(p + 1);
+		}
+	}
+}
