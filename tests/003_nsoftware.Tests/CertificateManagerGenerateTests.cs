@@ -27,13 +27,14 @@ namespace Tests003
             Assert.Equal(1024, ((Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters)caCert.GetPublicKey()).Modulus.BitLength);
 
             var leaf = new Core.CertificateManager2(null, new object());
-            leaf.GenerateCertificate(1, "", "CN=Leaf");
+            leaf.GenerateCertificate(1, "tls", "CN=Leaf");              // TLS server sample: extended key usage serverAuth
             leaf.SetCaHolder(ca.GetPrimaryHolder());
             leaf.GenerateAndSign(1024);
             X509Certificate leafCert = Parse(leaf.ExportToBuffer(1, false, ""));
             leafCert.Verify(caCert.GetPublicKey());
             Assert.Equal(caCert.SubjectDN, leafCert.IssuerDN);
             Assert.Equal("CN=Leaf", leafCert.SubjectDN.ToString());
+            Assert.Equal("1.3.6.1.5.5.7.3.1", string.Join(",", leafCert.GetExtendedKeyUsage()));
         }
 
         [Fact]

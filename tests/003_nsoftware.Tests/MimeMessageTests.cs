@@ -9,7 +9,7 @@ namespace Tests003
     /// main part (what AssembleMessage runs after the check) and read back by the header parser and part factory (what ParseMessage runs).</summary>
     public class MimeMessageTests
     {
-        static SBMIME.TElMessagePart ReadBack(byte[] data, out int result)
+        internal static SBMIME.TElMessagePart ReadBack(byte[] data, out int result)
         {
             var source = new MemoryStream(data);
             var header = new SBMIME.TElMessageHeader { AllowLongLines = true, CombineParameters = true };

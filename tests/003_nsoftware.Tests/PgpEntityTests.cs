@@ -118,6 +118,24 @@ public class PgpEntityTests
     }
 
     [Fact]
+    public void OnePassSignaturePacketReadAndWritten()
+    {
+        var key = RsaKey();
+        var gen = new PgpSignatureGenerator(PublicKeyAlgorithmTag.RsaGeneral, HashAlgorithmTag.Sha256);
+        gen.InitSign(PgpSignature.BinaryDocument, key.PrivateKey);
+        var entity = new TElPGPOnePassSignatureEntity();
+        entity.LoadFromStream(new MemoryStream(gen.GenerateOnePassVersion(false).GetEncoded()));
+        Assert.Equal(3, entity.Version);
+        Assert.Equal(0, entity.SignatureClass);
+        Assert.Equal(8, entity.HashAlgorithm);
+        Assert.Equal(key.KeyId, BitConverter.ToInt64(Enumerable.Reverse(entity.KeyID).ToArray(), 0));
+        entity.Nested = 0; // another one-pass signature follows
+        var saved = new MemoryStream();
+        entity.Save(saved, null);
+        Assert.Equal(gen.GenerateOnePassVersion(true).GetEncoded(), saved.ToArray());
+    }
+
+    [Fact]
     public void CorruptedSessionPacketIsRejected()
     {
         byte[] message = Encrypt(new byte[] { 1 }, g => g.AddMethod("pw".ToCharArray(), HashAlgorithmTag.Sha1));

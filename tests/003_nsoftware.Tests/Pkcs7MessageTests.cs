@@ -20,7 +20,7 @@ namespace Tests003
     {
         static readonly byte[] Text = Encoding.ASCII.GetBytes("a CMS test message");
 
-        static (AsymmetricCipherKeyPair, X509Certificate) MakeCert(long serial)
+        internal static (AsymmetricCipherKeyPair, X509Certificate) MakeCert(long serial)
         {
             var gen = new RsaKeyPairGenerator();
             gen.Init(new KeyGenerationParameters(new SecureRandom(), 1024));

@@ -49,3 +49,40 @@ public class XmlDomTests
 		Assert.Equal(SBXMLDefs.__Global.SB_XML_ERROR_PARSE_FAILED_AT_POSITION, e.ErrorCode);
 	}
 }
+
+public class XmlReferenceTests
+{
+	// An enveloped signature over the whole document, made by the framework's SignedXml.
+	static string SignWithFramework(string xml)
+	{
+		XmlDocument d = new XmlDocument { PreserveWhitespace = true };
+		d.LoadXml(xml);
+		SignedXml sx = new SignedXml(d) { SigningKey = new System.Security.Cryptography.RSACryptoServiceProvider(1024) };
+		Reference r = new Reference("");
+		r.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+		sx.AddReference(r);
+		sx.ComputeSignature();
+		d.DocumentElement.AppendChild(d.ImportNode(sx.GetXml(), true));
+		return d.OuterXml;
+	}
+
+	static bool ReferenceHolds(string signed)
+	{
+		TElXMLDOMDocument doc = new TElXMLDOMDocument();
+		doc.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes(signed)), "", true);
+		SBXMLSec.TElXMLReference reference = new SBXMLSec.TElXMLReference();
+		reference.LoadFromXML((TElXMLDOMElement)doc.DocumentElement.FindNode("Reference", true));
+		byte[] stored = reference.DigestValue;
+		reference.URINode = doc.DocumentElement;
+		reference.UpdateDigestValue();
+		return System.Linq.Enumerable.SequenceEqual(stored, reference.DigestValue);
+	}
+
+	[Fact]
+	public void EnvelopedReferenceDigestMatchesAndTamperingBreaksIt()
+	{
+		string signed = SignWithFramework("<order xmlns=\"urn:shop\" xmlns:p=\"urn:p\">\n  <p:item qty=\"2\">book &amp; pen</p:item>\n  <note/>\n</order>");
+		Assert.True(ReferenceHolds(signed));
+		Assert.False(ReferenceHolds(signed.Replace("qty=\"2\"", "qty=\"3\"")));
+	}
+}

@@ -556,6 +556,7 @@ namespace Core {
                                             break;
                                         default:
                                             zipEntry = (FArchive as SBArcZip.TElZipWriter).Add(zipDir, file.DiskPath);
+                                            zipEntry.FileName = SBStrUtils.__Global.ZipPathLastComponent(file.FullPath);
                                             break;
                                     }
                                     // The modified time is applied only when a text form of it is

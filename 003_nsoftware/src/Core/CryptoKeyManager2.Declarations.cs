@@ -11,6 +11,22 @@ namespace Core
 
 		public CryptoKey2 KeyMaterial { get; set; }
 
+		// CryptoKeyStorage's engine (Core.Pkcs11KeyStorage) imports through these; the importer is in the engine not built.
+		public void ImportKeyBytes(byte[] data, int format, string algorithm, string curve, string schemeParams, int keyType, string password)
+		{
+			ValueUtilities.ThrowWithCode(1048577, "Unsupported operation: the CryptoKeyManager engine is not built");
+		}
+
+		public void ImportKeyFromFile(string fileName, int format, string algorithm, string curve, string schemeParams, int keyType, string password)
+		{
+			ValueUtilities.ThrowWithCode(1048577, "Unsupported operation: the CryptoKeyManager engine is not built");
+		}
+
+		public void ImportKeyFromStream(System.IO.Stream stream, int format, string algorithm, string curve, string schemeParams, int keyType, string password)
+		{
+			ValueUtilities.ThrowWithCode(1048577, "Unsupported operation: the CryptoKeyManager engine is not built");
+		}
+
 		public byte[] ExportKeyBytes(int format, int keyType, string password)
 		{
 			ValueUtilities.ThrowWithCode(1048577, "Unsupported operation: the CryptoKeyManager engine is not built");

@@ -3,21 +3,13 @@ using SBUtils;
 using SBBaseClasses;
 using SBTypes;
 using SBConstants;
-using SBSystem;
 using SBRDN;
-using SBPKIKeys;
-using SBPublicKeyCertificate;
 using SBStrUtils;
-using SBINIFile;
-using SBDateTime;
 using SBBufferUtils;
-using SBBaseFormatter;
-using SBMessageFormatter;
 using SBRandom;
 using SBCryptoProv;
 using SBX509;
 using SBASN1;
-using SBCTL;
 using SBCustomCertStorage;
 using SBCertValidator;
 
@@ -358,7 +350,7 @@ namespace Core
                 }
             }
             this_.LoadMailAddresses(Msg.From, this_.StateData.Bcc);
-            this_.LoadMailAddresses(Msg.To_, this_.StateData.OtherRecipients);
+            this_.LoadMailAddresses(Msg.To, this_.StateData.OtherRecipients);
             this_.LoadMailAddresses(Msg.CC, this_.StateData.Cc);
             this_.LoadMailAddresses(Msg.BCC, this_.StateData.To);
             this_.LoadMailAddresses(Msg.ReplyTo, this_.StateData.ReplyTo);

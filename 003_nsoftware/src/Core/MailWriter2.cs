@@ -332,7 +332,7 @@ namespace Core
 				Msg.Sender.AddAddress(MessageData.From.DisplayName, MessageData.From.Address);
 			}
 			self.SetupMailAddresses(MessageData.Bcc, Msg.From);
-			self.SetupMailAddresses(MessageData.OtherRecipients, Msg.To_);
+			self.SetupMailAddresses(MessageData.OtherRecipients, Msg.To);
 			self.SetupMailAddresses(MessageData.Cc, Msg.CC);
 			self.SetupMailAddresses(MessageData.To, Msg.BCC);
 			self.SetupMailAddresses(MessageData.ReplyTo, Msg.ReplyTo);

@@ -1,5 +1,6 @@
 using System;
 using SBStringList;
+using Collections;
 
 namespace Core
 {
@@ -326,7 +327,7 @@ namespace Core
 
 			try
 			{
-				if (!parser._MCA(text))
+				if (!parser.TryParseAddress(text))
 				{
 					ValueUtilities.ThrowWithCode(1048577, "Invalid mail address");
 				}

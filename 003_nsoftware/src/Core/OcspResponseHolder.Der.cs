@@ -11,7 +11,7 @@ namespace Core {
     /// The OCSP response behind the public OCSPResponse: a DER-parsed OCSPResponse / BasicOCSPResponse
     /// (RFC 6960), with the members the public class calls and the lookups the validator needs.
     /// </summary>
-    public class OcspResponseHolder : IDisposable {
+    public partial class OcspResponseHolder : IDisposable {
         internal const int StatusGood = 0, StatusRevoked = 1, StatusUnknown = 2;
 
         internal sealed class SingleResponse {

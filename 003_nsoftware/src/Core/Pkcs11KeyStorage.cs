@@ -409,7 +409,7 @@ namespace Core
 						FStorage.Open();
 					}
 				}
-				catch (ZalreNoErrorBase)
+				catch (SecureBlackboxErrorBase)
 				{
 					disposable = FStorage;
 					ValueUtilities.DisposeAndNull(ref disposable);
@@ -1529,7 +1529,7 @@ namespace Core
 		[MethodInfo("Select")]
 		public void Select(string filter, bool privateKeyNeeded, int maxCount)
 		{
-			throw new ZalreNoErrorBase("The method is not yet implemented");
+			throw new SecureBlackboxErrorBase("The method is not yet implemented");
 		}
 
 		/// <summary>

@@ -1,6 +1,4 @@
 using System;
-using SBError;
-using SBDateTime;
 using SBConstants;
 using SBUtils;
 using SBStrUtils;

@@ -41,6 +41,20 @@ namespace Core {
             return GetRuntimeKey(id, type, ref rc);
         }
 
+        // The check MailWriter/MailReader call (refuses).
+        public static void ValidateRuntimeKey(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
+        // The check and the key lookup ArchiveWriter calls (refuses; no key).
+        public static void Validate(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
+        public static string Retrieve(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
         public static string GetRuntimeKey(int id, Type type, ref int rc) {
             rc = -1;
             return "";

@@ -30,6 +30,11 @@ namespace Core {
             return RuntimeKeyStore.GetRuntimeKey(id, type, ref rc);
         }
 
+        // The check ArchiveReader calls (refuses).
+        public static void Validate(int id, Type type, string rtk) {
+            RuntimeKeyStore.CheckLicense(id, type, rtk);
+        }
+
         public static string GetRuntimeLicense(int id, Type type, ref int rc) {
             return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
         }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Collections;
 
-using SecureBlackbox;
 
 namespace Core {
 	// Object that manages access to SBArchive's file list.

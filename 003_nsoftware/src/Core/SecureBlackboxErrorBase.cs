@@ -12,6 +12,10 @@ namespace Core {
         public SecureBlackboxErrorBase(string description) : base(null, 0, description) {
         }
 
+        // The form Core/ArchiveConstants.cs's ArchiveException passes (issue 21): an inner error with a description.
+        public SecureBlackboxErrorBase(Exception inner, string description) : base(inner, -1, description) {
+        }
+
         public SecureBlackboxErrorBase(Exception error) : base(error, -1, error.Message) {
         }
     }

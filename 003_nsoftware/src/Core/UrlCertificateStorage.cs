@@ -277,7 +277,7 @@ namespace Core
 				url = SBStrUtils.__Global.StringSubstring(url, 8 + ValueUtilities.Zero());
 				OpenAppleKeychain(url);
 			}
-			catch (ZalreNoErrorBase)
+			catch (SecureBlackboxErrorBase)
 			{
 				// Library errors are rethrown unchanged. Any other exception is wrapped with a
 				// message. In both cases a half-built storage is disposed first, so IsOpen stays
@@ -439,7 +439,7 @@ namespace Core
 					ValueUtilities.ThrowWithCode(result, "Failed to open the certificate storage");
 				OpenedFormat = format;
 			}
-			catch (ZalreNoErrorBase)
+			catch (SecureBlackboxErrorBase)
 			{
 				obj = FStorage;
 				ValueUtilities.DisposeAndNull(ref obj);
@@ -516,7 +516,7 @@ namespace Core
 					(FStorage as TElWinCertStorage).SystemStores.EndUpdate();
 				}
 			}
-			catch (ZalreNoErrorBase)
+			catch (SecureBlackboxErrorBase)
 			{
 				obj = FStorage;
 				ValueUtilities.DisposeAndNull(ref obj);
@@ -764,7 +764,7 @@ namespace Core
 						PKCS11Login(session, user, Pin);
 				}
 			}
-			catch (ZalreNoErrorBase)
+			catch (SecureBlackboxErrorBase)
 			{
 				// On failure the selection is cleared and both the storage and the provider are
 				// disposed, so a half-loaded driver is never kept open.
@@ -1164,7 +1164,7 @@ namespace Core
 				if (keychainIndex >= 0)
 					(FStorage as TElAppleCertStorage).OpenKeychainByIndex(keychainIndex);
 			}
-			catch (ZalreNoErrorBase)
+			catch (SecureBlackboxErrorBase)
 			{
 				obj = FStorage;
 				ValueUtilities.DisposeAndNull(ref obj);
@@ -1322,7 +1322,7 @@ namespace Core
 					ValueUtilities.DisposeAndNull(ref obj);
 				}
 			}
-			catch (ZalreNoErrorBase)
+			catch (SecureBlackboxErrorBase)
 			{
 				obj = FStorage;
 				ValueUtilities.DisposeAndNull(ref obj);
@@ -2558,7 +2558,7 @@ namespace Core
 				OpenedLocation = Location;
 				RefreshCertificateItems();
 			}
-			catch (ZalreNoErrorBase)
+			catch (SecureBlackboxErrorBase)
 			{
 				throw;
 			}
@@ -3644,7 +3644,7 @@ namespace Core
 							FUniversalStorage.Add(target[i]);
 					}
 				}
-				catch (ZalreNoErrorBase)
+				catch (SecureBlackboxErrorBase)
 				{
 					throw;
 				}

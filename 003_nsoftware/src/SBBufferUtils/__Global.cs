@@ -19,6 +19,9 @@ namespace SBBufferUtils
 		/// <summary>Copies Count bytes from Src[SrcIndex] to Dst[DstIndex].</summary>
 		public static void SBMove(byte[] Src, int SrcIndex, byte[] Dst, int DstIndex, int Count)
 		{
+			// As the unit's Move: nothing to move is no error, wherever the indexes point (an SSH key line without a comment).
+			if (Count == 0)
+				return;
 			System.Array.Copy(Src, SrcIndex, Dst, DstIndex, Count);
 		}
 

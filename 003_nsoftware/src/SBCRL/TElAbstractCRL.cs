@@ -1,7 +1,8 @@
 // Written from its callers (TElCertificateRevocationList, TElRevocationItem, the CRL cache object and factory): the base class
 // TElAbstractCRL is absent from the first commit. Only the members they use: the loaded CRL's state (binary, TBS range, version,
 // signature algorithm and value, issuer, dates, extensions), the shared-cache links, the load options, the PEM load, and the
-// operations the subclass overrides, the DER save SBPKCS7 calls and the signed part SBCRLEx overrides.
+// operations the subclass overrides, the DER save SBPKCS7 calls, the signed part SBCRLEx overrides, and the CRL fields
+// Core.CrlHolder reads (dates, signature algorithm, source, type).
 namespace SBCRL
 {
 	public abstract class TElAbstractCRL : SBBaseClasses.TSBDisposableBase
@@ -79,6 +80,53 @@ namespace SBCRL
 			SBBufferUtils.__Global.SBMove(b, 0, Buffer, 0, Len);
 			Size = Len;
 			return true;
+		}
+
+		/// <summary>The CRL's DER as loaded or last saved (Core.CrlHolder.SaveToBytes).</summary>
+		public byte[] SaveToBuffer()
+		{
+			return CRLBinary;
+		}
+
+		/// <summary>The signed part of the loaded CRL (Core.CrlHolder).</summary>
+		public byte[] TBS
+		{
+			get { return GetTBS(); }
+		}
+
+		public System.DateTime ThisUpdate
+		{
+			get { return FCachedObject != null ? FCachedObject.ThisUpdate : FThisUpdate; }
+			set { FThisUpdate = value; }
+		}
+
+		public System.DateTime NextUpdate
+		{
+			get { return FCachedObject != null ? FCachedObject.NextUpdate : FNextUpdate; }
+			set { FNextUpdate = value; }
+		}
+
+		/// <summary>The signature algorithm code of the loaded CRL; SB_ALGORITHM_UNKNOWN when none is loaded.</summary>
+		public int SignatureAlgorithm
+		{
+			get
+			{
+				SBAlgorithmIdentifier.TElAlgorithmIdentifier Alg = FCachedObject != null ? FCachedObject.FSignatureAlgorithm : FSignatureAlgorithm;
+				return Alg != null ? Alg.Algorithm : SBConstants.ConstantGroups.SB_ALGORITHM_UNKNOWN;
+			}
+		}
+
+		/// <summary>Where the CRL came from (the loaders' source code; Core.CrlHolder normalises it).</summary>
+		public int Source
+		{
+			get { return FSource; }
+			set { FSource = value; }
+		}
+
+		/// <summary>A delta CRL carries the delta CRL indicator extension (Included bit crlDeltaCRLIndicator).</summary>
+		public TSBCRLType CRLType
+		{
+			get { return (Extensions.Included & __Global.crlDeltaCRLIndicator) != 0 ? TSBCRLType.crtDelta : TSBCRLType.crtComplete; }
 		}
 
 		public TElCRLExtensions Extensions

@@ -8,5 +8,16 @@ namespace SBCertValidator
 	public class __Global
 	{
 		public static bool G_UseSharedSystemStorages, G_IgnoreExpiredMSCTLSigningCert, G_UseLegacyAdESValidation;
+
+		// CertificateStorage's env:// and cache:// storages are the validator's shared storages: the validator is not built.
+		public static SBCustomCertStorage.TElCustomCertStorage GetEnvTrustedCertificates() { throw Unsupported(); }
+		public static SBCustomCertStorage.TElCustomCertStorage GetEnvKnownCertificates() { throw Unsupported(); }
+		public static SBCustomCertStorage.TElCustomCertStorage GetEnvBlockedCertificates() { throw Unsupported(); }
+		public static SBCustomCertStorage.TElCustomCertStorage GetCertificateCache() { throw Unsupported(); }
+
+		static SBCustomCertStorage.EElCertStorageError Unsupported()
+		{
+			return new SBCustomCertStorage.EElCertStorageError("The certificate validator's storages are not supported");
+		}
 	}
 }

@@ -13,6 +13,9 @@ namespace SBConstants
 			for (int Alg = 0; Alg < 1024; Alg++)
 				if (SBBufferUtils.__Global.CompareContent(GetOIDBySigAlgorithm(Alg), OID))
 					return Alg;
+			// rsaEncryption as a signature algorithm (the usual CMS signer form): code 0, which the message verifier treats as RSA.
+			if (SBBufferUtils.__Global.CompareContent(OID, SB_OID_RSAENCRYPTION))
+				return ConstantGroups.SB_CERT_ALGORITHM_ID_RSAENCRYPTION;
 			return ConstantGroups.SB_CERT_ALGORITHM_UNKNOWN;
 		}
 

@@ -75,6 +75,8 @@ namespace SBCryptoProv
 		public virtual void DecryptUpdate(TElCustomCryptoContext Context, byte[] Buffer, int StartIndex, int Count, ref byte[] OutBuffer, int OutStartIndex, ref int OutCount, TElCPParameters Params, TSBProgressFunc ProgressFunc, object ProgressData) { NotImplemented(); }
 		public virtual void DecryptFinal(TElCustomCryptoContext Context, ref byte[] Buffer, int StartIndex, ref int Count, TElCPParameters Params, TSBProgressFunc ProgressFunc, object ProgressData) { NotImplemented(); }
 
+		public virtual void SetProviderProp(byte[] PropID, byte[] Value) { NotImplemented(); }
+
 		public virtual TElCustomCryptoProvider.MetaClass GetMetaClass() { return TElCustomCryptoProvider.MetaClass.Instance; }
 
 		public class MetaClass

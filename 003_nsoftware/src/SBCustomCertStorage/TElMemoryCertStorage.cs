@@ -6,7 +6,7 @@ using SBX509;
 
 namespace SBCustomCertStorage
 {
-	public abstract class TElCustomCertStorage : SBBaseClasses.TSBControlBase
+	public abstract partial class TElCustomCertStorage : SBBaseClasses.TSBControlBase
 	{
 		int FLookupIndex = -1;
 

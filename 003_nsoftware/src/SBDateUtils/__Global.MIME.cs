@@ -28,5 +28,12 @@ namespace SBDateUtils
 		{
 			return Value.ToString("ddd, d MMM yyyy HH:mm:ss", CultureInfo.InvariantCulture) + " +0000";
 		}
+
+		/// <summary>A local time as RFC 822 date text with the local zone offset, "Tue, 15 Nov 1994 10:12:31 +0200".</summary>
+		public static string LocalDateTimeToRFC822DateTimeString(DateTime Value)
+		{
+			TimeSpan off = TimeZoneInfo.Local.GetUtcOffset(Value);
+			return Value.ToString("ddd, d MMM yyyy HH:mm:ss", CultureInfo.InvariantCulture) + " " + (off < TimeSpan.Zero ? "-" : "+") + Math.Abs(off.Hours).ToString("00") + Math.Abs(off.Minutes).ToString("00");
+		}
 	}
 }

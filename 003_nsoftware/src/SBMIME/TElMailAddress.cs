@@ -41,6 +41,19 @@ namespace SBMIME
 			return r;
 		}
 
+		/// <summary>Splits one address text, "Alias &lt;addr@host&gt;", "&lt;addr@host&gt;" or "addr@host", into its alias and
+		/// address (the alias unquoted); false when the text holds no address with an '@'.</summary>
+		public bool ParseMail(string Text, ref string Alias, ref string Address)
+		{
+			TElMailAddressList list = new TElMailAddressList();
+			if (list.Parse(Text ?? "") != 0 || list.Count != 1 || list.GroupsCount != 0) return false;
+			TElMailAddress a = list.GetAddress(0);
+			if (a.fAddress.IndexOf('@') <= 0) return false;
+			Alias = a.fAlias;
+			Address = a.fAddress;
+			return true;
+		}
+
 		public string Alias { get { return fAlias; } set { fAlias = value ?? ""; } }
 
 		public string Address { get { return fAddress; } set { fAddress = value ?? ""; } }
@@ -71,6 +84,13 @@ namespace SBMIME
 			r.fName = fName;
 			for (int i = 0; i < fAddresses.Count; i++) r.fAddresses.Add(((TElMailAddress)fAddresses[i]).Clone());
 			return r;
+		}
+
+		public TElMailAddress AddAddress(string Alias, string Address)
+		{
+			TElMailAddress a = new TElMailAddress(Alias, Address);
+			fAddresses.Add(a);
+			return a;
 		}
 
 		public string Name { get { return fName; } set { fName = value ?? ""; } }

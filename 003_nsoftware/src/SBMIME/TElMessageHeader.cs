@@ -45,7 +45,7 @@ namespace SBMIME
 			}
 		}
 
-		public int MailAddressListsCount
+		public int MailAddressListCount
 		{
 			get
 			{

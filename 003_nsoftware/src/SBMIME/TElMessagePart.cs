@@ -29,9 +29,17 @@ namespace SBMIME
 		public const int PARSE_OK = 0;
 		public const int PARSE_MALFORMED = 8;
 
+		/// <summary>A new data part is application/octet-stream (the writer then sets its type); text and multipart parts
+		/// start as text/plain and multipart/mixed.</summary>
 		public TElMessagePart() : base()
 		{
 			fHeader = new TElMessageHeader();
+			fHeader.SetField("Content-Type", DefaultContentType(), 0, false);
+		}
+
+		protected virtual string DefaultContentType()
+		{
+			return "application/octet-stream";
 		}
 
 		public TElMessagePart(TElMessage AMessage, TElMessagePart AParent) : this()
@@ -46,7 +54,13 @@ namespace SBMIME
 
 		public TElMessagePart Parent { get { return fParent; } }
 
-		public TElMessagePartHandler MessagePartHandler { get { return fMessagePartHandler; } }
+		public TElMessagePartHandler MessagePartHandler { get { return fMessagePartHandler; } set { fMessagePartHandler = value; } }
+
+		/// <summary>The Content-Type field (made when absent).</summary>
+		public TElMessageHeaderField HeaderContentTypeField
+		{
+			get { return fHeader.GetField("Content-Type", 0) ?? fHeader.SetField("Content-Type", DefaultContentType(), 0, false); }
+		}
 
 		public string ContentType { get { return __Global.GetContentTypePart(FieldValue("Content-Type")); } }
 
@@ -55,6 +69,50 @@ namespace SBMIME
 		public string ContentDisposition { get { return FieldValue("Content-Disposition"); } }
 
 		public string ContentTransferEncoding { get { return FieldValue("Content-Transfer-Encoding"); } }
+
+		public string ContentDescription { get { return FieldValue("Content-Description"); } }
+
+		/// <summary>The Content-ID without its angle brackets.</summary>
+		public string ContentID
+		{
+			get
+			{
+				string id = FieldValue("Content-ID");
+				__Global.DeleteParentheses(ref id);
+				return id;
+			}
+		}
+
+		/// <summary>The part's header field of that name (null when absent).</summary>
+		public TElMessageHeaderField this[string FieldName] { get { return fHeader.GetField(FieldName, 0); } }
+
+		public byte[] Data { get { return GetData(); } }
+
+		public bool IsText()
+		{
+			return !IsMultipart() && __Global.WideSameText(ContentType, "text");
+		}
+
+		public bool IsTextPlain()
+		{
+			return IsText() && __Global.WideSameText(ContentSubtype, "plain");
+		}
+
+		public bool IsTextHtml()
+		{
+			return IsText() && __Global.WideSameText(ContentSubtype, "html");
+		}
+
+		public bool IsApplication()
+		{
+			return __Global.WideSameText(ContentType, "application");
+		}
+
+		/// <summary>The text read in Charset when the part names none (the loader's text charset).</summary>
+		public string GetText(string Charset)
+		{
+			return fText ?? TextEncoding(CharsetOf(Charset)).GetString(fData);
+		}
 
 		protected string FieldValue(string Name)
 		{
@@ -388,13 +446,17 @@ namespace SBMIME
 	{
 		public TElPlainTextPart() : base()
 		{
+			fText = "";
 		}
 
 		public TElPlainTextPart(TElMessage AMessage, TElMessagePart AParent) : base(AMessage, AParent)
 		{
-			SetContentType("text", true);
-			SetContentSubtype("plain", true);
 			fText = "";
+		}
+
+		protected override string DefaultContentType()
+		{
+			return "text/plain";
 		}
 	}
 
@@ -408,8 +470,11 @@ namespace SBMIME
 
 		public TElMultiPartList(TElMessage AMessage, TElMessagePart AParent) : base(AMessage, AParent)
 		{
-			SetContentType("multipart", true);
-			SetContentSubtype("mixed", true);
+		}
+
+		protected override string DefaultContentType()
+		{
+			return "multipart/mixed";
 		}
 
 		public override bool IsMultipart()

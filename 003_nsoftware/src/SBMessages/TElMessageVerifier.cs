@@ -675,7 +675,7 @@ namespace SBMessages
 								if (tag.Count == 1 && tag.GetField(0).CheckType(
 									48, true))
 								{
-									val = tag.GetField(0);
+									val = (TElASN1ConstrainedTag)tag.GetField(0);
 									if (val.Count == 2 && val.GetField(0).CheckType(
 										48, true) && val.GetField(1).CheckType(
 										48, true))

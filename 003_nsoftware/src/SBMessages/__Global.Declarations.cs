@@ -2,7 +2,7 @@
 // reaches through Core.ValueUtilities) names. The unit is not in the build.
 namespace SBMessages
 {
-	public class __Global
+	public partial class __Global
 	{
 		// The unit is not in the build, so it has no error table to register.
 		public static void RegisterErrors()

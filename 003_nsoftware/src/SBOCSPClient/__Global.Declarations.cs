@@ -6,6 +6,8 @@ namespace SBOCSPClient
 	public class TElOCSPResponse
 	{
 		public void Load(byte[] Buffer, int StartIndex, int Count) { throw new System.NotSupportedException("OCSP responses are not supported"); }
+		// The OCSP response lists (Core.OcspResponseList) compare responses through it; no response is ever loaded here.
+		public bool EqualsTo(TElOCSPResponse Other) { throw new System.NotSupportedException("OCSP responses are not supported"); }
 		// The PKCS#7 messages' revocation info (issue 21): the OID a response was stored under; saving raises "unsupported" too.
 		public byte[] OriginalOID;
 		public bool IsBasic { get { return false; } }

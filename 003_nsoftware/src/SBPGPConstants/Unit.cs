@@ -1,7 +1,7 @@
 using SBConstants;
 namespace SBPGPConstants
 {
-	public class __Global
+	public partial class __Global
 	{
 		public const TSBPGPProtectionType ptNone = TSBPGPProtectionType.ptNone;
 		public const TSBPGPProtectionType ptLow = TSBPGPProtectionType.ptLow;

@@ -1,7 +1,6 @@
 using System;
 using SBUtils;
 using System.Security.Cryptography;
-using SBBigInt;
 using SBConstants;
 using SBX509;
 using SBRandom;
@@ -10,45 +9,21 @@ using SBPublicKeyCrypto;
 using SBSymmetricCrypto;
 using SBRSA;
 using SBDSA;
-using SBRCCommon;
 using SBRC2;
 using SBRC4;
 using SBAES;
 
-using SBConvert;
 
-using SBPKCS1;
 
-using SBPGPCommon;
-using SBUTF8;
-using SBUQScanCommon;
 using SBStrUtils;
-using SBCP;
-using SBDateTime;
-using SBDSABase;
-using SBBlowfish;
-using SBCAST;
-using SBCompression;
-using SBDef;
-using SBConstStr;
 
 using SBPGPUtils;
-using SBExpUtils;
-using SBPGPFormat;
 using SBPGPKeys;
-using SBECCKey;
-using SBECPointUtils;
 using SBECDSA;
-using SBECDH;
-using SBBase64;
 using SBHashFunction;
 
-using SBPGPCompression;
 using SBZlib;
 
-using SBPGPNotations;
-using SBCipher;
-using SBBlindSignatures;
 
 using SBPGPExceptions;
 
@@ -76,7 +51,7 @@ namespace SBPGPEntities
 
 		public TElPGPOnePassSignatureEntity() : base()
 		{
-			FPacketType = SBPGPConstants.PGP_PT_ONE_PASS_SIGNATURE;
+			FPacketType = SBPGPConstants.__Global.PGP_PT_ONE_PASS_SIGNATURE;
 			// Starts empty so BeforeSave sizes a version 6 body as 38 bytes when no salt was set.
 			FSalt = SBUtils.__Global.EmptyArray();
 		}
@@ -122,7 +97,7 @@ namespace SBPGPEntities
 
         protected internal override bool IsValidType(byte PacketType)
 		{
-			bool Result = PacketType == SBPGPConstants.PGP_PT_ONE_PASS_SIGNATURE;
+			bool Result = PacketType == SBPGPConstants.__Global.PGP_PT_ONE_PASS_SIGNATURE;
 			return Result;
 		}
 
@@ -150,7 +125,7 @@ namespace SBPGPEntities
             // Count tracks the bytes left after I, so each check below compares against what
             // remains.
             Count -= 4;
-			if (FVersion == SBPGPConstants.PGP_ALGORITHM_VERSION_6)
+			if (FVersion == SBPGPConstants.__Global.PGP_ALGORITHM_VERSION_6)
 			{
 				int SaltLength = FBuffer[I];
 				I++;
@@ -200,7 +175,7 @@ namespace SBPGPEntities
         /// </summary>
         protected internal override void BeforeSave()
 		{
-			if (FVersion == SBPGPConstants.PGP_ALGORITHM_VERSION_6)
+			if (FVersion == SBPGPConstants.__Global.PGP_ALGORITHM_VERSION_6)
 			{
 				// 38 = 4 header bytes + 1 salt length byte + 32 fingerprint bytes + 1 nested byte.
 				// With a 16-byte salt the body is 54 bytes.
@@ -215,7 +190,7 @@ namespace SBPGPEntities
 			FInternalBuffer[2] = (byte) FHashAlgorithm;
 			FInternalBuffer[3] = (byte) FPublicKeyAlgorithm;
 			int I = 4;
-			if (FVersion == SBPGPConstants.PGP_ALGORITHM_VERSION_6)
+			if (FVersion == SBPGPConstants.__Global.PGP_ALGORITHM_VERSION_6)
 			{
 				// The salt length is written as one byte, so a salt longer than 255 bytes writes a
 				// truncated length.
@@ -237,8 +212,7 @@ namespace SBPGPEntities
 				SBBufferUtils.__Global.SBMove(FKeyID, 0, FInternalBuffer, 4, 8);
 				I += 8;
 			}
-			// Writes 1 as the last byte whatever Nested holds.
-			FInternalBuffer[I] = 0x1;
+			FInternalBuffer[I] = FNested;
 		}
 		
 		public byte SignatureClass

@@ -7,5 +7,7 @@ namespace SBPGPKeys
 		public string Passphrase = "";
 
 		public bool PassphraseValid() { throw new System.NotSupportedException("SBPGPKeys is not in the build"); }
+
+		public SBPublicKeyCrypto.TElPublicKeyMaterial ExportKeyMaterial(bool Public) { throw new System.NotSupportedException("SBPGPKeys is not in the build"); }
 	}
 }

@@ -69,6 +69,19 @@ namespace SBPGPUtils
 			}
 		}
 
+		/// <summary>Salt size of v6 signatures for an OpenPGP hash number (RFC 9580 table 23): SHA-224/256 and
+		/// SHA3-256 16, SHA-384 24, SHA-512 and SHA3-512 32; 0 for hashes the table does not list.</summary>
+		public static int GetSaltLength(int HashAlgorithm)
+		{
+			switch (HashAlgorithm)
+			{
+				case 8: case 11: case 12: return 16;
+				case 9: return 24;
+				case 10: case 14: return 32;
+				default: return 0;
+			}
+		}
+
 		/// <summary>HKDF with SHA-256 (the OpenPGP v6 key derivation): Len bytes from Key, Info and Salt.</summary>
 		public static byte[] HKDF(byte[] Key, byte[] Info, byte[] Salt, int Len)
 		{

@@ -116,6 +116,7 @@ namespace SBPublicKeyCrypto
 	public class TElGOST94PublicKeyCrypto : TElPublicKeyCrypto
 	{
 		public TElGOST94PublicKeyCrypto(TElCustomCryptoProvider CryptoProvider = null) : base(CryptoProvider) { }
+		public TElGOST94PublicKeyCrypto(SBCryptoProv.TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : base(Manager, CryptoProvider) { }
 		public override TElPublicKeyCrypto.MetaClass GetMetaClass() { return MetaClass.Instance; }
 
 		new public class MetaClass : TElPublicKeyCrypto.MetaClass
@@ -130,6 +131,7 @@ namespace SBPublicKeyCrypto
 	public class TElGOST2001PublicKeyCrypto : TElPublicKeyCrypto
 	{
 		public TElGOST2001PublicKeyCrypto(TElCustomCryptoProvider CryptoProvider = null) : base(CryptoProvider) { }
+		public TElGOST2001PublicKeyCrypto(SBCryptoProv.TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : base(Manager, CryptoProvider) { }
 		public override TElPublicKeyCrypto.MetaClass GetMetaClass() { return MetaClass.Instance; }
 
 		new public class MetaClass : TElPublicKeyCrypto.MetaClass

@@ -161,6 +161,24 @@ namespace SBPublicKeyCrypto
 			Size = KeySize;
 		}
 
+		/// <summary>Written from its caller (TElX509Certificate.SaveKeyToBuffer, reached by SBMessages' key transport, issue 21):
+		/// the provider key's RSAPrivateKey blob, two-pass as SavePublic.</summary>
+		public override void SaveSecret(ref byte[] Buffer, int Index, ref int Size)
+		{
+			int KeySize = 0;
+			byte[] Key = null;
+			FCryptoKey.ExportSecret(ref Key, 0, ref KeySize, null);
+			SBUtils.__Global.SetLength(ref Key, KeySize);
+			FCryptoKey.ExportSecret(ref Key, 0, ref KeySize, null);
+			if (Size < KeySize)
+			{
+				Size = KeySize;
+				return;
+			}
+			SBBufferUtils.__Global.SBMove(Key, 0, Buffer, Index, KeySize);
+			Size = KeySize;
+		}
+
 		public override TElPublicKeyMaterial.MetaClass GetMetaClass()
 		{
 			return TElRSAKeyMaterial.MetaClass.Instance;
@@ -192,6 +210,41 @@ namespace SBPublicKeyCrypto
 			public override object Create()
 			{
 				return new TElRSAKeyMaterial();
+			}
+
+			/// <summary>Written from its caller (SBMessages' verifier, issue 21): RSASSA-PSS-params (RFC 4055): the hash, the MGF1
+			/// hash, the salt length and the trailer field, with their defaults (SHA-1, SHA-1, 20, 1). Padding mode: 0. False when
+			/// the parameters are not a SEQUENCE.</summary>
+			public bool ReadPSSParams(byte[] Params, int Index, int Size, ref int HashAlgorithm, ref int PaddingMode, ref int MGFHashAlgorithm, ref int SaltSize, ref int TrailerField)
+			{
+				HashAlgorithm = MGFHashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA1;
+				SaltSize = 20;
+				TrailerField = 1;
+				PaddingMode = 0;
+				if (Params == null || Size == 0)
+					return true;
+				SBASN1Tree.TElASN1ConstrainedTag root = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
+				if (!root.LoadFromBuffer(Params, Index, Size) || root.Count != 1)
+					return Size == 2 && Params[Index] == 5;
+				if (!root.GetField(0).CheckType(0x30, true))
+					return false;
+				SBASN1Tree.TElASN1CustomTag seq = root.GetField(0);
+				for (int i = 0; i < seq.Count; i++)
+				{
+					SBASN1Tree.TElASN1CustomTag f = seq.GetField(i);
+					if (f.Count != 1)
+						continue;
+					SBASN1Tree.TElASN1CustomTag v = f.GetField(0);
+					if (f.TagId == 0xA0 && v.Count > 0)
+						HashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(v.GetField(0).Content);
+					else if (f.TagId == 0xA1 && v.Count > 1 && v.GetField(1).Count > 0)
+						MGFHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(v.GetField(1).GetField(0).Content);
+					else if (f.TagId == 0xA2)
+						SaltSize = SBASN1Tree.__Global.ASN1ReadInteger((SBASN1Tree.TElASN1SimpleTag)v);
+					else if (f.TagId == 0xA3)
+						TrailerField = SBASN1Tree.__Global.ASN1ReadInteger((SBASN1Tree.TElASN1SimpleTag)v);
+				}
+				return true;
 			}
 		}
 	}

@@ -1,12 +1,22 @@
 using System;
 
 using SBCustomCertStorage;
+using SBFileStructures;
 using SBSftpCommon;
 using SBSSHCommon;
 using SBSSHKeyStorage;
+using SBSSHPacketConsts;
+using SBSSHPacketRoutines;
+using SBSSHPacketStructures;
+using SBSSHPacketUtils;
+using SBSSHPipes;
+using SBSSHPipesUtils;
+using SBStructUtils;
 using SBX509;
 using SBBufferUtils;
 using SBConstants;
+using SBCustomCertStorageBase;
+using SBSSHKeyStorageBase;
 using SBSSHUtils;
 using SBUtils;
 

@@ -39,5 +39,60 @@ namespace SBStrUtils
 			int I = Math.Max(Path.LastIndexOf('/'), Path.LastIndexOf('\\'));
 			return I < 0 ? "" : Path.Substring(0, I + 1);
 		}
+		/// <summary>The last part of a path ("a/b/c" gives "c"; '/' and '\' alike; a trailing separator is ignored).</summary>
+		public static string PathLastComponent(string Path)
+		{
+			string P = (Path ?? "").TrimEnd('/', '\\');
+			int I = Math.Max(P.LastIndexOf('/'), P.LastIndexOf('\\'));
+			return I < 0 ? P : P.Substring(I + 1);
+		}
+
+		/// <summary>The path without its last part ("a/b/c" gives "a/b"; "c" gives "").</summary>
+		public static string PathCutLastComponent(string Path)
+		{
+			string P = (Path ?? "").TrimEnd('/', '\\');
+			int I = Math.Max(P.LastIndexOf('/'), P.LastIndexOf('\\'));
+			return I < 0 ? "" : P.Substring(0, I);
+		}
+
+		/// <summary>Archive paths use '/' only.</summary>
+		public static string ZipPathNormalizeSlashes(string Path)
+		{
+			return (Path ?? "").Replace('\\', '/');
+		}
+
+		public static string ZipTrimLeadingSlash(string Path)
+		{
+			return ZipPathNormalizeSlashes(Path).TrimStart('/');
+		}
+
+		public static string ZipPathLastComponent(string Path)
+		{
+			return PathLastComponent(ZipPathNormalizeSlashes(Path));
+		}
+
+		public static string ZipPathCutLastComponent(string Path)
+		{
+			return PathCutLastComponent(ZipPathNormalizeSlashes(Path));
+		}
+
+		/// <summary>Joins two archive path parts with '/'.</summary>
+		public static string ZipPathConcatenate(string Path1, string Path2)
+		{
+			return ZipPathNormalizeSlashes(PathConcatenate(ZipPathNormalizeSlashes(Path1), ZipPathNormalizeSlashes(Path2)));
+		}
+
+		public static bool ZipPathMatchesMask(string Path, string Mask, bool CaseSensitive)
+		{
+			return PathMatchesMask(ZipPathNormalizeSlashes(Path), Mask, CaseSensitive);
+		}
+
+		/// <summary>The extension of a file name with its dot ("" when there is none).</summary>
+		public static string SBExtractFileExt(string Path)
+		{
+			string Name = PathLastComponent(Path);
+			int I = Name.LastIndexOf('.');
+			return I < 0 ? "" : Name.Substring(I);
+		}
 	}
 }

@@ -40,9 +40,35 @@ namespace SBStringList
 			}
 		}
 
-		public int IndexOf(string s) { return items.FindIndex(x => string.Equals(x, s, StringComparison.OrdinalIgnoreCase)); }
+		public int IndexOf(string s) { return items.FindIndex(x => string.Equals(x, s, CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase)); }
+
+		/// <summary>Whether IndexOf compares with case (off by default; the mail writer's group lookup sets it off).</summary>
+		public bool CaseSensitive { get; set; }
+
+		/// <summary>The object kept with item Index (null when none; the mail writer's address groups).</summary>
+		[System.Runtime.CompilerServices.SpecialName]
+		public object get_Objects(int Index) { return Index < objects.Count ? objects[Index] : null; }
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void set_Objects(int Index, object Value) { while (objects.Count <= Index) objects.Add(null); objects[Index] = Value; }
 
 		public void RemoveAt(int index) { items.RemoveAt(index); }
+
+		// CertificateStorage's engine: update bracketing (nothing is deferred here) and the value of a "name=value" line.
+		public void BeginUpdate() { }
+
+		public void EndUpdate() { }
+
+		public string Value(string Name)
+		{
+			foreach (string item in items)
+			{
+				int eq = item.IndexOf('=');
+				if (eq >= 0 && string.Equals(item.Substring(0, eq), Name, CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase))
+					return item.Substring(eq + 1);
+			}
+			return "";
+		}
 
 		public void Dispose() { }
 	}

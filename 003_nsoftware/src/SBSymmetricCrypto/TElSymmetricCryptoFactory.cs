@@ -9,6 +9,9 @@ namespace SBSymmetricCrypto
 		{
 		}
 
+		/// <summary>Held for the SBMessages chunked encrypting stream; the cryptos come from the default provider.</summary>
+		public SBCryptoProv.TElCustomCryptoProviderManager CryptoProviderManager { get; set; }
+
 		public TElSymmetricCrypto CreateInstance(int AlgID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault)
 		{
 			if (!TElSymmetricCrypto.IsAlgorithmSupported(AlgID))
@@ -16,6 +19,22 @@ namespace SBSymmetricCrypto
 			if (AlgID == TElRC4SymmetricCrypto.SB_ALGORITHM_CNT_RC4)
 				return new TElRC4SymmetricCrypto(AlgID, Mode, null, null);
 			return new TElSymmetricCrypto(AlgID, Mode);
+		}
+
+		/// <summary>The default key and block lengths in bytes of a cipher (the mail writer's S/MIME key size); false for an
+		/// unknown algorithm.</summary>
+		public bool GetDefaultKeyAndBlockLengths(int AlgID, ref int KeyLen, ref int BlockLen)
+		{
+			switch (AlgID)
+			{
+				case SBConstants.__Global.SB_ALGORITHM_CNT_AES128: KeyLen = 16; BlockLen = 16; return true;
+				case SBConstants.__Global.SB_ALGORITHM_CNT_AES192: KeyLen = 24; BlockLen = 16; return true;
+				case SBConstants.__Global.SB_ALGORITHM_CNT_AES256: KeyLen = 32; BlockLen = 16; return true;
+				case SBConstants.__Global.SB_ALGORITHM_CNT_3DES: KeyLen = 24; BlockLen = 8; return true;
+				case SBConstants.__Global.SB_ALGORITHM_CNT_DES: KeyLen = 8; BlockLen = 8; return true;
+				case TElRC4SymmetricCrypto.SB_ALGORITHM_CNT_RC4: KeyLen = 16; BlockLen = 1; return true;
+				default: return false;
+			}
 		}
 	}
 
@@ -44,6 +63,12 @@ namespace SBSymmetricCrypto
 		/// <summary>The mode-only form the SSH key storage calls (its SSH1 key blob); 3DES by algorithm code.</summary>
 		public TEl3DESSymmetricCrypto(TSBSymmetricCryptoMode Mode, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
 			: base(SBConstants.__Global.SB_ALGORITHM_CNT_3DES, Mode, CryptoProvider)
+		{
+		}
+
+		/// <summary>By algorithm code through a provider manager (SBXMLEnc's 3DES key wrap).</summary>
+		public TEl3DESSymmetricCrypto(int AlgID, TSBSymmetricCryptoMode Mode, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+			: base(AlgID, Mode, Manager, CryptoProvider)
 		{
 		}
 	}

@@ -70,5 +70,12 @@ namespace SBCustomCertStorage
 
 		/// <summary>Compared when Criteria has 128.</summary>
 		public byte[] SubjectKeyIdentifier { get; set; }
+
+		/// <summary>Set by CertificateStorage's Select filter; held only (TElCustomCertStorage's search compares the criteria above).</summary>
+		public byte[] AuthorityKeyIdentifier { get; set; }
+
+		public int KeyUsage { get; set; }
+
+		public SBStringList.TElStringList EmailAddresses { get; } = new SBStringList.TElStringList();
 	}
 }

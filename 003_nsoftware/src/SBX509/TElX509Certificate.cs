@@ -771,6 +771,7 @@ namespace SBX509
 			result = decodeResult;
 			if (decodeResult == 0)
 			{
+				SBUtils.__Global.SetLength(ref decoded, decodedSize);
 				try
 				{
 					self.LoadFromBuffer(decoded);

@@ -96,6 +96,15 @@ namespace SBX509Ex
 			return 0;
 		}
 
+		/// <summary>
+		/// The certificate's identifier in a PKWARE strong-encryption recipient list (the archive engines compare it with the
+		/// recipient hashes). Not written: the built archive units encrypt to no certificate, so it raises the unit's "unsupported".
+		/// </summary>
+		public byte[] GetZIPCertIdentifier()
+		{
+			throw new SBX509.EElX509Error(SBX509.__Global.SB_X509_ERROR_UNSUPPORTED_ALGORITHM, "Unsupported operation: archive certificate identifiers");
+		}
+
 		/// <summary>Self-signed: a new key of KeyAlgorithm (Flags = key bits; PreserveKeyMaterial keeps the key set by SetKeyMaterial), issuer = subject.</summary>
 		public void Generate(SBAlgorithmIdentifier.TElAlgorithmIdentifier KeyAlgorithm, SBAlgorithmIdentifier.TElAlgorithmIdentifier SignatureAlgorithm, int Flags)
 		{
@@ -186,11 +195,11 @@ namespace SBX509Ex
 			FCertificateExtensions.ClearExtensions();
 			if (Usage != 0)
 			{
-				// 0x800: the extended key usage bit of Included (as CertificateManager2 matches it).
+				// 0x800: the extended key usage bit of Included (as CertificateManager2 matches it). The container writes an
+				// extension's stored value, so the value is set (SEQUENCE OF KeyPurposeId); the extension parses it into its flags.
 				FCertificateExtensions.Included |= 0x800;
-				FCertificateExtensions.ExtendedKeyUsage.ServerAuthentication = Usage == 1;
-				FCertificateExtensions.ExtendedKeyUsage.ClientAuthentication = Usage == 2;
-				FCertificateExtensions.ExtendedKeyUsage.EmailProtection = Usage == 3;
+				byte[] purpose = Usage == 1 ? SBConstants.__Global.SB_OID_SERVER_AUTH : Usage == 2 ? SBConstants.__Global.SB_OID_CLIENT_AUTH : SBConstants.__Global.SB_OID_EMAIL_PROT;
+				FCertificateExtensions.ExtendedKeyUsage.Value = Sequence(Element(0x06, purpose));
 			}
 			FPreserveKeyMaterial = false;
 			Generate(0, DefaultKeyBits);

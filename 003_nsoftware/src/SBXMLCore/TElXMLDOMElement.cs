@@ -277,10 +277,29 @@ namespace SBXMLCore
 			Text.Length = 0;
 		}
 
+		// Whether the namespace this element was created in must be declared on it: no declaration of its prefix is on
+		// the element and the parent's scope binds the prefix otherwise.
+		protected internal bool NeedsNamespaceDeclaration()
+		{
+			if (fNamespaceURI == null)
+				return false;
+			string pfx = Prefix;
+			if (GetAttributeNode(pfx.Length == 0 ? "xmlns" : "xmlns:" + pfx) != null)
+				return false;
+			string outer = fParentNode != null ? fParentNode.LookupNamespaceURI(pfx) : "";
+			return outer != fNamespaceURI;
+		}
+
 		protected internal override void InternalSaveToStream(short aMethod)
 		{
 			Parser().Write('<');
 			Parser().Write(fNodeName);
+			if (NeedsNamespaceDeclaration())
+			{
+				Parser().Write(Prefix.Length == 0 ? " xmlns=\"" : " xmlns:" + Prefix + "=\"");
+				Parser().Write(TElXMLCanonicalizer.EscapeAttr(fNamespaceURI, false));
+				Parser().Write('"');
+			}
 			if (fAttributes != null)
 				for (int i = 0; i < fAttributes.Count; i++)
 					fAttributes[i].InternalSaveToStream(aMethod);

@@ -3,8 +3,6 @@ using SBUtils;
 using SBStrUtils;
 using SBXMLCore;
 using SBXMLDefs;
-using SBXMLTools;
-using SBHashtable;
 using SBXMLUtils;
 using SBXMLSec;
 

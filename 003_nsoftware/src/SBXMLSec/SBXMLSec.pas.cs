@@ -1314,7 +1314,7 @@ namespace SBXMLSec
             // rethrown, so the caller never receives it.
             try
             {
-              Data.LoadFromXML(Child);
+              Data.LoadFromXML(KeyValueElement);
               return Data;
             }
             catch (Exception)

@@ -4,13 +4,10 @@ using SBXMLCore;
 using SBXMLUtils;
 using SBXMLSig;
 using SBXMLAdESIntf;
-using SBXMLAdES;
 using SBASN1Tree;
 using SBASN1;
 using SBUtils;
 using SBXMLSec;
-using SBVariantOps;
-using SBX509Intf;
 using SBX509;
 using SBStrUtils;
 using SBCryptoProv;
@@ -19,10 +16,6 @@ using SBCustomCertStorage;
 using SBBaseClasses;
 using SBConstants;
 using SBRDN;
-using SBPublicKeyCryptoMessages;
-using SBPublicKeyCryptoMessagesBC;
-using SBPublicKeyCryptoMessagesCL;
-using SBPublicKeyCryptoMessagesU;
 using SBBufferUtils;
 namespace SBXMLSig
 {
@@ -1060,7 +1053,7 @@ namespace SBXMLSig
 				default:
 					throw new EElXMLSecurityError(725779, "Signature method not supported for this type of the certificate.");
 			}
-			crypto = new TElRSAPublicKeyCrypto(cryptoType, FCryptoProviderManager, null);
+			crypto = new TElRSAPublicKeyCrypto(FCryptoProviderManager, null);
 			try
 			{
 				crypto.KeyMaterial = KeyMaterial;

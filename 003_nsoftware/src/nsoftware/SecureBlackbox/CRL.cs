@@ -6,7 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace nsoftware.SecureBlackbox {
     /// <summary>A certificate revocation list (DER or PEM).</summary>
-    public class CRL {
+    public partial class CRL {
         private readonly X500DistinguishedName issuer;
         private readonly Dictionary<BigInteger, DateTime> revoked = new Dictionary<BigInteger, DateTime>();
         private ReadOnlyMemory<byte> tbs;

@@ -2,6 +2,6 @@ using System.Collections.ObjectModel;
 
 namespace nsoftware.SecureBlackbox {
     /// <summary>A list of CRLs (known or used by a component).</summary>
-    public sealed class CRLList : Collection<CRL> {
+    public sealed partial class CRLList : Collection<CRL> {
     }
 }

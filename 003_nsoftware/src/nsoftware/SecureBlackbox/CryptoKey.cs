@@ -14,5 +14,9 @@ namespace nsoftware.SecureBlackbox {
 		internal Core.CryptoKey2 Unwrap() {
 			return impl;
 		}
+
+		public CryptoKey Clone() {
+			return new CryptoKey((Core.CryptoKey2)impl.CloneItem());
+		}
 	}
 }

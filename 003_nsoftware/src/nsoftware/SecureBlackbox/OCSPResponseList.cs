@@ -2,6 +2,6 @@ using System.Collections.ObjectModel;
 
 namespace nsoftware.SecureBlackbox {
     /// <summary>A list of OCSP responses (known or used by a component).</summary>
-    public sealed class OCSPResponseList : Collection<OCSPResponse> {
+    public sealed partial class OCSPResponseList : Collection<OCSPResponse> {
     }
 }

@@ -1,0 +1,193 @@
+// Absent from the first commit (issue 21), written from its caller's calls (Core/SignerComponent.2.cs, the MessageSigner
+// engine, not in the build: it needs the TSP/TLS client and validator units): the CMS message signer over SBPKCS7's
+// TElPKCS7Message. Sign writes SignedData with one signer, the first certificate of CertStorage that has a private key
+// (issuer and serial number, RSA PKCS #1 v1.5 over the DER of the signed attributes: content type, signing time when set,
+// message digest), the content (omitted when Detached) and the signer's certificate. The hash is SHA-256 unless
+// HashAlgorithm is set (the caller names no default). MAC signatures, PSS and non-RSA keys return 8200 (unsupported
+// algorithm); no signing certificate 8194, as the decryptor's codes.
+using System.IO;
+using SBPKCS7;
+
+namespace SBMessages
+{
+	public class TElMessageSigner : SBBaseClasses.TSBControlBase
+	{
+		static readonly byte[] OID_CONTENT_TYPE = { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x09, 0x03 }; // 1.2.840.113549.1.9.3
+		static readonly byte[] OID_MESSAGE_DIGEST = { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x09, 0x04 }; // 1.2.840.113549.1.9.4
+		static readonly byte[] OID_SIGNING_TIME = { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x09, 0x05 }; // 1.2.840.113549.1.9.5
+
+		int FHashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+		System.DateTime FSigningTime;
+		bool FUseUndefSize;
+		bool FUsePSS;
+		bool FInputIsHash;
+		byte[] FContentType = (byte[])SBPKCS7.__Global.SB_OID_PKCS7_DATA;
+		TSBMessageSignatureType FSignatureType = TSBMessageSignatureType.mstPublicKey;
+		SBCustomCertStorage.TElCustomCertStorage FCertStorage;
+		readonly SBPKCS7Utils.TElPKCS7Attributes FAuthenticatedAttributes = new SBPKCS7Utils.TElPKCS7Attributes();
+		readonly SBPKCS7Utils.TElPKCS7Attributes FUbribemexatedAttributes = new SBPKCS7Utils.TElPKCS7Attributes();
+
+		public TElMessageSigner(SBBaseClasses.TSBComponentBase AOwner) : base()
+		{
+		}
+
+		public int HashAlgorithm { get { return FHashAlgorithm; } set { FHashAlgorithm = value; } }
+		public System.DateTime SigningTime { get { return FSigningTime; } set { FSigningTime = value; } }
+		public bool UseUndefSize { get { return FUseUndefSize; } set { FUseUndefSize = value; } }
+		public bool UsePSS { get { return FUsePSS; } set { FUsePSS = value; } }
+		public bool InputIsHash { get { return FInputIsHash; } set { FInputIsHash = value; } }
+		public byte[] ContentType { get { return FContentType; } set { FContentType = SBBufferUtils.__Global.CloneArray(value); } }
+		public TSBMessageSignatureType SignatureType { get { return FSignatureType; } set { FSignatureType = value; } }
+		public SBCustomCertStorage.TElCustomCertStorage CertStorage { get { return FCertStorage; } set { FCertStorage = value; } }
+		/// <summary>Attributes added to the signer's signed attributes (after content type, signing time and digest).</summary>
+		public SBPKCS7Utils.TElPKCS7Attributes AuthenticatedAttributes { get { return FAuthenticatedAttributes; } }
+		public SBPKCS7Utils.TElPKCS7Attributes UbribemexatedAttributes { get { return FUbribemexatedAttributes; } }
+		public event SBTypes.TSBProgressEvent OnProgress;
+
+		static byte[] SignatureOID(int Hash)
+		{
+			switch (Hash)
+			{
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA1: return SBConstants.__Global.SB_OID_SHA1_RSAENCRYPTION;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA224: return SBConstants.__Global.SB_OID_SHA224_RSAENCRYPTION;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA256: return SBConstants.__Global.SB_OID_SHA256_RSAENCRYPTION;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA384: return SBConstants.__Global.SB_OID_SHA384_RSAENCRYPTION;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA512: return SBConstants.__Global.SB_OID_SHA512_RSAENCRYPTION;
+			}
+			return null;
+		}
+
+		static void AddAttribute(SBPKCS7Utils.TElPKCS7Attributes Attrs, byte[] OID, byte[] Value)
+		{
+			int i = Attrs.Count;
+			Attrs.Count = i + 1;
+			Attrs.SetAttribute(i, OID);
+			Attrs.GetValues(i).Add(Value);
+		}
+
+		/// <summary>Signs InBuffer. Two-pass: OutSize less than needed gives 8196 and the size.</summary>
+		public int Sign(byte[] InBuffer, ref byte[] OutBuffer, ref int OutSize, bool Detached)
+		{
+			byte[] res;
+			int r = SignToBuffer(InBuffer, Detached, out res);
+			if (r != 0)
+				return r;
+			if (OutBuffer == null || OutSize < res.Length || OutBuffer.Length < res.Length)
+			{
+				OutSize = res.Length;
+				return 8196;
+			}
+			System.Array.Copy(res, OutBuffer, res.Length);
+			OutSize = res.Length;
+			return 0;
+		}
+
+		public int Sign(Stream InStream, Stream OutStream, bool Detached, long InCount = 0)
+		{
+			MemoryStream ms = new MemoryStream();
+			byte[] chunk = new byte[32768];
+			long left = InCount > 0 ? InCount : long.MaxValue;
+			int n;
+			while (left > 0 && (n = InStream.Read(chunk, 0, (int)System.Math.Min(chunk.Length, left))) > 0)
+			{
+				ms.Write(chunk, 0, n);
+				left -= n;
+			}
+			byte[] res;
+			int r = SignToBuffer(ms.ToArray(), Detached, out res);
+			if (r == 0)
+				OutStream.Write(res, 0, res.Length);
+			return r;
+		}
+
+		int SignToBuffer(byte[] Data, bool Detached, out byte[] Result)
+		{
+			Result = null;
+			Data = Data ?? new byte[0];
+			byte[] sigOID = SignatureOID(FHashAlgorithm);
+			if (FSignatureType != TSBMessageSignatureType.mstPublicKey || FUsePSS || FInputIsHash || sigOID == null)
+				return 8200;
+			SBX509.TElX509Certificate cert = null;
+			for (int i = 0; FCertStorage != null && i < FCertStorage.Count && cert == null; i++)
+				if (FCertStorage[i].PrivateKeyExists)
+					cert = FCertStorage[i];
+			if (cert == null)
+				return 8194;
+			SBPublicKeyCrypto.TElRSAKeyMaterial km = cert.KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial;
+			if (km == null)
+				return 8200;
+
+			TElPKCS7Message msg = new TElPKCS7Message();
+			try
+			{
+				msg.UseUndefSize = FUseUndefSize;
+				msg.ContentType = TSBPKCS7ContentType.ctSignedData;
+				TElPKCS7SignedData sd = msg.SignedData;
+				sd.Version = 1;
+				sd.ContentType = FContentType;
+				if (!Detached)
+					sd.Content = Data;
+				sd.Certificates.Add(cert, false);
+
+				TElPKCS7Signer signer = sd.get_Signers(sd.AddSigner());
+				signer.Version = 1;
+				signer.Issuer.Issuer.Assign(cert.IssuerRDN);
+				signer.Issuer.SerialNumber = cert.SerialNumber;
+				signer.DigestAlgorithm = SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
+				signer.DigestAlgorithmParams = new byte[] { 5, 0 };
+				signer.DigestEncryptionAlgorithm = SBConstants.__Global.SB_OID_RSAENCRYPTION;
+				signer.DigestEncryptionAlgorithmParams = new byte[] { 5, 0 };
+
+				SBPKCS7Utils.TElPKCS7Attributes attrs = signer.AuthenticatedAttributes;
+				AddAttribute(attrs, OID_CONTENT_TYPE, SBASN1Tree.__Global.FormatAttributeValue(SBASN1Tree.__Global.SB_ASN1_OBJECT, FContentType));
+				if (FSigningTime != System.DateTime.MinValue && FSigningTime.Ticks != 0)
+					AddAttribute(attrs, OID_SIGNING_TIME, SBASN1Tree.__Global.FormatAttributeValue(0x17,
+						System.Text.Encoding.ASCII.GetBytes(FSigningTime.ToUniversalTime().ToString("yyMMddHHmmss") + "Z")));
+				byte[] digest = SBHashFunction.TElHashFunction.Hash(FHashAlgorithm, Data, 0, Data.Length);
+				AddAttribute(attrs, OID_MESSAGE_DIGEST, SBASN1Tree.__Global.FormatAttributeValue(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, digest));
+				for (int i = 0; i < FAuthenticatedAttributes.Count; i++)
+					for (int j = 0; j < FAuthenticatedAttributes.GetValues(i).Count; j++)
+						AddAttribute(attrs, FAuthenticatedAttributes.GetAttribute(i), FAuthenticatedAttributes.GetValues(i)[j]);
+				FUbribemexatedAttributes.Copy(signer.UbribemexatedAttributes);
+				// DER: a SET OF is written in sorted order, and the signature covers that encoding.
+				attrs.SortLexicographically();
+				signer.RecalculateAuthenticatedAttributes();
+				byte[] signed = signer.AuthenticatedAttributesPlain;
+
+				SBPublicKeyCrypto.TElRSAPublicKeyCrypto crypto = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(sigOID);
+				crypto.KeyMaterial = km;
+				byte[] sig = null;
+				int sigSize = 0;
+				crypto.SignDetached(signed, 0, signed.Length, ref sig, 0, ref sigSize);
+				sig = new byte[sigSize];
+				crypto.SignDetached(signed, 0, signed.Length, ref sig, 0, ref sigSize);
+				SBUtils.__Global.SetLength(ref sig, sigSize);
+				signer.EncryptedDigest = sig;
+
+				bool cancel = false;
+				if (OnProgress != null)
+					OnProgress(this, Data.Length, Data.Length, ref cancel);
+
+				byte[] buf = null;
+				int size = 0;
+				msg.SaveToBuffer(ref buf, ref size);
+				buf = new byte[size];
+				msg.SaveToBuffer(ref buf, ref size);
+				SBUtils.__Global.SetLength(ref buf, size);
+				Result = buf;
+				return 0;
+			}
+			finally
+			{
+				msg.Free();
+			}
+		}
+
+		public override void Destroy()
+		{
+			FAuthenticatedAttributes.Free();
+			FUbribemexatedAttributes.Free();
+			base.Destroy();
+		}
+	}
+}

@@ -1,0 +1,24 @@
+// Written from its callers (issue 21; the SBSharedResource unit is absent from the first commit): the many-readers /
+// one-writer lock the XML transform registry takes (WaitToRead / WaitToWrite, then Done).
+using System.Threading;
+
+namespace SBSharedResource
+{
+	public class TElSharedResource : SBBaseClasses.TSBDisposableBase
+	{
+		readonly ReaderWriterLockSlim FLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
+
+		public void WaitToRead() { FLock.EnterReadLock(); }
+
+		public void WaitToWrite() { FLock.EnterWriteLock(); }
+
+		// Releases the lock the calling thread took last.
+		public void Done()
+		{
+			if (FLock.IsWriteLockHeld)
+				FLock.ExitWriteLock();
+			else if (FLock.IsReadLockHeld)
+				FLock.ExitReadLock();
+		}
+	}
+}
