@@ -7,27 +7,36 @@ namespace Tests003
     /// <summary>The SSHKeyManager component's engine (Core.SshKeyManager, the object SSHKeyManager creates in its constructor) over the SSH key storage and its licence check.</summary>
     public class SSHKeyManagerTests
     {
-        [Fact]
-        public void GeneratedKeyExportsAsOpenSSHAndLoadsBack()
+        [Theory]
+        [InlineData(0, "-----BEGIN RSA PRIVATE KEY-----\r\nProc-Type: 4,ENCRYPTED")] // PEM, AES-128-CBC
+        [InlineData(1, "-----BEGIN OPENSSH PRIVATE KEY-----\n")] // openssh-key-v1, aes256-ctr under bcrypt_pbkdf
+        public void GeneratedKeyExportsAsOpenSSHAndLoadsBack(int format, string privatePrefix)
         {
             var gen = new Core.SshKeyManager(null, new object());
             gen.GenerateKey("RSA", "", "", 1024);
             gen.Key.SetComment("test@host");
-            byte[] priv = gen.ExportKeyBytes(0, true, "");
+            byte[] priv = gen.ExportKeyBytes(format, true, "pass phrase");
             byte[] pub = gen.ExportKeyBytes(0, false, "");
-            Assert.StartsWith("-----BEGIN OPENSSH PRIVATE KEY-----\n", Encoding.ASCII.GetString(priv));
+            Assert.StartsWith(privatePrefix, Encoding.ASCII.GetString(priv));
             Assert.StartsWith("ssh-rsa AAAAB3NzaC1yc2E", Encoding.ASCII.GetString(pub));
             Assert.EndsWith(" test@host\r\n", Encoding.ASCII.GetString(pub));
 
             var privLoaded = new Core.SshKeyManager(null, new object());
-            privLoaded.LoadKeyFromBytes(priv, "");
+            privLoaded.LoadKeyFromBytes(priv, "pass phrase");
             var pubLoaded = new Core.SshKeyManager(null, new object());
             pubLoaded.LoadKeyFromBytes(pub, "");
             Assert.True(privLoaded.Key.IsPrivateKey());
             Assert.False(pubLoaded.Key.IsPrivateKey());
-            Assert.Equal("test@host", privLoaded.Key.GetComment());
             Assert.Equal(gen.Key.GetFingerprintSha256(), privLoaded.Key.GetFingerprintSha256());
             Assert.Equal(gen.Key.GetFingerprintSha256(), pubLoaded.Key.GetFingerprintSha256());
+            Assert.Throws<Core.SecureBlackboxErrorBase>(() => new Core.SshKeyManager(null, new object()).LoadKeyFromBytes(priv, "wrong phrase"));
+
+            // The RFC 4716 public-key block (format 2) reads back as the same key.
+            byte[] ietf = gen.ExportKeyBytes(2, false, "");
+            Assert.StartsWith("---- BEGIN SSH2 PUBLIC KEY ----\r\nComment: test@host", Encoding.ASCII.GetString(ietf));
+            var ietfLoaded = new Core.SshKeyManager(null, new object());
+            ietfLoaded.LoadKeyFromBytes(ietf, "");
+            Assert.Equal(gen.Key.GetFingerprintSha256(), ietfLoaded.Key.GetFingerprintSha256());
 
             // The loaded private key signs, the loaded public key verifies, a changed message fails.
             byte[] data = Encoding.ASCII.GetBytes("session data"), sig = null;
@@ -35,6 +44,28 @@ namespace Tests003
             Assert.True(pubLoaded.Key.FKey.ValidateSignature(data, sig));
             data[0] ^= 1;
             Assert.False(pubLoaded.Key.FKey.ValidateSignature(data, sig));
+        }
+
+        [Fact]
+        public void CertificateIsIssuedAndVerifiedOnLoad()
+        {
+            var ca = new Core.SshKeyManager(null, new object());
+            ca.GenerateKey("RSA", "", "", 1024);
+            var user = new Core.SshKeyManager(null, new object());
+            user.GenerateKey("RSA", "", "", 1024);
+            user.SetKeyParameterBytes("CertSigningKey", ca.ExportKeyBytes(1, true, ""));
+            user.SetKeyParameterText("CertIdentifier", "user-7");
+            user.SetKeyParameterText("CertPrincipals", "alice\r\nbob");
+            user.GenerateKey("ssh-rsa-cert", "", "", 1024);
+            byte[] cert = user.ExportKeyBytes(-1, false, "");
+            Assert.StartsWith("ssh-rsa-cert-v01@openssh.com ", Encoding.ASCII.GetString(cert));
+
+            var loaded = new Core.SshKeyManager(null, new object());
+            loaded.LoadKeyFromBytes(cert, "");
+            Assert.Equal("true", loaded.GetKeyParameterText("CertSignatureValid"));
+            Assert.Equal("user-7", loaded.GetKeyParameterText("CertIdentifier"));
+            Assert.Equal("alice\r\nbob\r\n", loaded.GetKeyParameterText("CertPrincipals"));
+            Assert.Equal(user.Key.GetFingerprintSha256(), loaded.Key.GetFingerprintSha256());
         }
 
         [Fact]

@@ -8,6 +8,106 @@ namespace Core
 	// CryptoHelpers.cs (it names the X.509 validator, certificate/CRL/OCSP storages, CMS and DC units).
 	public partial class CryptoHelpers
 	{
+		// CertificateStorage's engine (Core.UrlCertificateStorage): moved unchanged from CryptoHelpers.cs.
+		/// <summary>
+		/// cvInvalid becomes 2 (the moved code also mapped a cvChainIncomplete, a value the first-commit SBX509 enum does not
+		/// have; that label is dropped).
+		/// </summary>
+		public static int ConvertCertificateValidity(SBX509.TSBCertificateValidity Validity)
+		{
+			int result;
+			switch (Validity)
+			{
+				case SBX509.TSBCertificateValidity.cvOk:
+					result = 0;
+					break;
+				case SBX509.TSBCertificateValidity.cvSelfSigned:
+					result = 1;
+					break;
+				case SBX509.TSBCertificateValidity.cvInvalid:
+					result = 2;
+					break;
+				case SBX509.TSBCertificateValidity.cvChainUnvalidated:
+					result = 3;
+					break;
+				default:
+					result = 3;
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Codes outside 0..3 become cvInvalid.
+		/// </summary>
+		public static SBX509.TSBCertificateValidity ConvertCertificateValidity(int Validity)
+		{
+			SBX509.TSBCertificateValidity result;
+			switch (Validity)
+			{
+				case 0:
+					result = SBX509.TSBCertificateValidity.cvOk;
+					break;
+				case 1:
+					result = SBX509.TSBCertificateValidity.cvSelfSigned;
+					break;
+				case 2:
+					result = SBX509.TSBCertificateValidity.cvInvalid;
+					break;
+				case 3:
+					result = SBX509.TSBCertificateValidity.cvChainUnvalidated;
+					break;
+				// Unknown codes are treated as invalid rather than unvalidated.
+				default:
+					result = SBX509.TSBCertificateValidity.cvInvalid;
+					break;
+			}
+			return result;
+		}
+
+		public static int PassThroughInt(int Value)
+		{
+			int res = Value;
+			return res;
+		}
+
+		internal struct KeyUsageCounter
+		{
+			public int Mask;
+
+			public int Total;
+		}
+
+		/// <summary>
+		/// Adds Weight when all bits of Bit are present in Counter.Mask.
+		/// </summary>
+		internal static void AccumulateMatchingBit(ref CryptoHelpers.KeyUsageCounter Counter, int Bit, int Weight)
+		{
+			if (((int)Bit & Counter.Mask) == Bit)
+				Counter.Total = (int)(Counter.Total + Weight);
+		}
+
+		/// <summary>
+		/// Weights equal the bits, so the result is Mask restricted to its low nine bits. For
+		/// example, 0x205 gives 5.
+		/// </summary>
+		public static int CountMatchingBits(int Mask)
+		{
+			CryptoHelpers.KeyUsageCounter r = default(CryptoHelpers.KeyUsageCounter);
+			r.Mask = Mask;
+			r.Total = 0;
+			AccumulateMatchingBit(ref r, 1, 1);
+			AccumulateMatchingBit(ref r, 2, 2);
+			AccumulateMatchingBit(ref r, 4, 4);
+			AccumulateMatchingBit(ref r, 8, 8);
+			AccumulateMatchingBit(ref r, 16, 16);
+			AccumulateMatchingBit(ref r, 32, 32);
+			AccumulateMatchingBit(ref r, 64, 64);
+			AccumulateMatchingBit(ref r, 128, 128);
+			AccumulateMatchingBit(ref r, 256, 256);
+			return r.Total;
+		}
+
 		/// <summary>
 		/// Inverse of GetPublicKeyAlgorithmName lookup by id. Ids that are not listed give
 		/// "Unknown".

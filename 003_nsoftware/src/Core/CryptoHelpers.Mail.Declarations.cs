@@ -22,5 +22,42 @@ namespace Core
 			ValueUtilities.ThrowNotSupported();
 			return "";
 		}
+
+		// The validator settings' members Core.CertValidationSettings names (the mail reader's settings): applying them to a
+		// validator (a signature check), the revocation-cache policy text and the chain-state config values. Their first-commit
+		// bodies in Core/CryptoHelpers.cs need the validator unit (a declaration) and CRL/OCSP saving; they raise "unsupported".
+		public static void ApplySettings(SBCertValidator.TElX509CertificateValidator CertValidator, int RevocationCheck, bool OfflineMode, bool TolerateMinorChainIssues, int GracePeriod, bool UseSystemCertificates, bool IgnoreSystemTrust, bool UseMsCtl, SBCustomCertStorage.TElCustomCertStorage TrustedCerts, SBCustomCertStorage.TElCustomCertStorage KnownCerts, SBCRLStorage.TElCustomCRLStorage KnownCrls, SBOCSPStorage.TElOCSPResponseStorage KnownOcsps, SBCustomCertStorage.TElCustomCertStorage BlockedCerts, bool UseTLSSessionResumption, string TLSSessionGroup, int TLSSessionLifetime)
+		{
+			ValueUtilities.ThrowNotSupported();
+		}
+
+		public static string FormatRevocationCachePolicy(int DefCrlValidity, int DefCrlGracePeriod, int DefCrlNextUpdate, int DefOcspValidity, int DefOcspGracePeriod, int DefOcspNextUpdate, int CrlValidity, int CrlGracePeriod, int CrlNextUpdate, int OcspValidity, int OcspGracePeriod, int OcspNextUpdate)
+		{
+			ValueUtilities.ThrowNotSupported();
+			return "";
+		}
+
+		public static void ParseRevocationCachePolicy(string Value, int DefCrlValidity, int DefCrlGracePeriod, int DefCrlNextUpdate, int DefOcspValidity, int DefOcspGracePeriod, int DefOcspNextUpdate, ref int CrlValidity, ref int CrlGracePeriod, ref int CrlNextUpdate, ref int OcspValidity, ref int OcspGracePeriod, ref int OcspNextUpdate)
+		{
+			ValueUtilities.ThrowNotSupported();
+		}
+
+		public static string EncodeConfigCert(SBX509.TElX509Certificate Cert)
+		{
+			ValueUtilities.ThrowNotSupported();
+			return "";
+		}
+
+		public static string EncodeConfigCRL(SBCRL.TElAbstractCRL Crl)
+		{
+			ValueUtilities.ThrowNotSupported();
+			return "";
+		}
+
+		public static string EncodeConfigOCSP(SBOCSPClient.TElOCSPResponse Ocsp)
+		{
+			ValueUtilities.ThrowNotSupported();
+			return "";
+		}
 	}
 }

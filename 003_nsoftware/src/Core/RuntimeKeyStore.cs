@@ -46,6 +46,11 @@ namespace Core {
             CheckLicense(id, type, rtk);
         }
 
+        // The key registration MailReader calls: the key is checked first, and refused.
+        public static void RegisterRuntimeKey(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
         // The check and the key lookup ArchiveWriter calls (refuses; no key).
         public static void Validate(int id, Type type, string rtk) {
             CheckLicense(id, type, rtk);

@@ -18,6 +18,10 @@ namespace Core {
             return RuntimeKeyStore.GetRuntimeKey(id, type, ref rc);
         }
 
+        public static void CheckLicense(int id, Type type, string rtk) {
+            RuntimeKeyStore.CheckLicense(id, type, rtk);
+        }
+
         public static void CheckRuntimeLicense(int id, Type type, string rtk) {
             RuntimeKeyStore.CheckLicense(id, type, rtk);
         }
@@ -36,6 +40,11 @@ namespace Core {
         }
 
         public static string GetRuntimeLicense(int id, Type type, ref int rc) {
+            return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
+        }
+
+        // The lookup the public MessageDecompressor calls (forwards, so no key is found).
+        public static string RetrieveRuntimeLicense(int id, Type type, ref int rc) {
             return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
         }
     }

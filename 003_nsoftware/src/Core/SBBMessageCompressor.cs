@@ -1,3 +1,4 @@
+using App.Events;
 namespace Core {
 	using System;
 	using System.IO;
@@ -1052,7 +1053,7 @@ namespace nsoftware.SecureBlackbox {
 			// The "NodeID" query is answered locally and is never passed to the inner component's
 			// config handler.
 			if (configurationString == "NodeID") {
-				return NodeIdentityProvider.GetNodeId();
+				return NodeInfo.NodeIdentityProvider.GetNodeId();
 			}
 
 			try {

@@ -9,16 +9,5 @@ namespace Core
 		{
 			ValueUtilities.ThrowNotSupported();
 		}
-
-		// The validator settings' CRL/OCSP store copies (CertValidationSettings.CopyAllStores, run when a signature is checked).
-		public static void CopyCRLs(CrlList Source, SBCRLStorage.TElCustomCRLStorage Destination, bool ClearDestination)
-		{
-			ValueUtilities.ThrowNotSupported();
-		}
-
-		public static void CopyOCSPs(OcspResponseList Source, SBOCSPStorage.TElOCSPResponseStorage Destination, bool ClearDestination)
-		{
-			ValueUtilities.ThrowNotSupported();
-		}
 	}
 }

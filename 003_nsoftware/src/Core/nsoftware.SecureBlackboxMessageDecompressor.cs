@@ -3,9 +3,7 @@ using System.IO;
 
 using Core;
 
-using SBStrUtils = nsoftware.SecureBlackbox.SBStrUtils;
 
-using SBUtils = nsoftware.SecureBlackbox.SBUtils;
 
 using nsoftware.SecureBlackbox;
 

@@ -3,7 +3,7 @@
 namespace SBCertValidator
 {
 	// Named (only) by CertificateManager's qualified-status lookup, which raises "unsupported"; the validator unit stays out.
-	public class TElX509CertificateValidator { }
+	public partial class TElX509CertificateValidator { }
 
 	public class __Global
 	{

@@ -2,7 +2,7 @@ namespace SBCryptoProvPKCS11
 {
 	// Minimal declaration (issue 21): the provider type and its operation PIN, which CertificateManager's engine names. No
 	// PKCS#11 module is loaded here (the rest of the unit stays out), so no key is ever held by this provider.
-	public class TElPKCS11CryptoProvider : SBCryptoProv.TElCustomCryptoProvider
+	public partial class TElPKCS11CryptoProvider : SBCryptoProv.TElCustomCryptoProvider
 	{
 		protected internal override SBCryptoProv.TElCustomCryptoProviderOptions CreateOptions()
 		{
@@ -13,5 +13,8 @@ namespace SBCryptoProvPKCS11
 	public class TElPKCS11CryptoProviderOptions : SBCryptoProv.TElCustomCryptoProviderOptions
 	{
 		public string OperationPIN;
+		public bool EnforceProtectedPath, UseForPublicKeyOperations, UseForSymmetricKeyOperations, UseForHashingOperations, UseForNonPrivateOperations,
+			ForceUseForIndirectHashingOperations, DelayedPublicKeyImport, ThreadSafe, IgnoreReportedSupportedAlgorithms, NormalizeSourceLength,
+			AutoDetectStructAlignment, CreatePublicKeyObjects, SmartKeyImport, StoreKeys;
 	}
 }

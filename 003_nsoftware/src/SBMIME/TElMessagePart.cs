@@ -108,10 +108,11 @@ namespace SBMIME
 			return __Global.WideSameText(ContentType, "application");
 		}
 
-		/// <summary>The text read in Charset when the part names none (the loader's text charset).</summary>
-		public string GetText(string Charset)
+		/// <summary>The part's text into Text; returns 0 (the loader's result-code form).</summary>
+		public int GetText(ref string Text)
 		{
-			return fText ?? TextEncoding(CharsetOf(Charset)).GetString(fData);
+			Text = GetText();
+			return 0;
 		}
 
 		protected string FieldValue(string Name)

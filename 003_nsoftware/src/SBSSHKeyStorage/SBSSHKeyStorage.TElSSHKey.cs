@@ -44,11 +44,11 @@ namespace SBSSHKeyStorage
 
 				if (hashAlg ==  28932) 
 				{
-					algIDStr = (byte[])SBSSHConstants.__Global.SSH_RSA_SHA256_CERT_ID;
+					algIDStr = (byte[])SBSSHConstants.__Global.SSH_RSA_SHA256_ID;
 				} 
 				else if(hashAlg == 28934)
 				{
-					algIDStr = (byte[])SBSSHConstants.__Global.SSH_RSA_SHA512_CERT_ID;
+					algIDStr = (byte[])SBSSHConstants.__Global.SSH_RSA_SHA512_ID;
 				}
 				else
 				{

@@ -18,7 +18,7 @@ namespace SBSSHKeyStorage
 		{
 			byte[] result;
 			byte[] Res = null;
-			if ( (Buf[0] ) != 0 )
+			if ( (Buf[0] & 0x80) != 0 )
 			{
 				SBUtils.__Global.SetLength(ref Res, ( ( Buf == null ) ? 0 : Buf.Length ) + 1);
 				Res[0] = 0;

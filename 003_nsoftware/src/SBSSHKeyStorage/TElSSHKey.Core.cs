@@ -4,9 +4,13 @@
 // (OpenSSH line "type base64 comment", the SSH wire blob) and the OpenSSH private-key file ("openssh-key-v1", RFC 4251
 // encodings), the fingerprints. Return codes are the unit's: 3330 invalid key data, 3333 unsupported format or algorithm,
 // 3334 internal error, 3335 buffer too small (Size set to the size needed), 3336 no private key, 3337 invalid passphrase.
-// A passphrase-protected OpenSSH key needs bcrypt_pbkdf, whose bcrypt_hash block (TElBCrypt.EncryptRaw32) raises, so such
-// keys are neither written nor read. The PuTTY, IETF, SSH1, PKCS#8, certificate and security-key forms are in
-// TElSSHKey.Declarations.cs.
+// Private keys: kfOpenSSH2 is the OpenSSH key file ("openssh-key-v1"; a passphrase encrypts it with aes256-ctr under
+// bcrypt_pbkdf, the first-commit BCrypt_PBKDF); kfOpenSSH is the older OpenSSH form, a PEM "RSA PRIVATE KEY" block (the
+// component documents KeyProtectionAlgorithm, the PEM cipher, as applying to "OpenSSH 1" keys only; AES-128-CBC unless set);
+// keys other than RSA have no PEM form here and are written as kfOpenSSH2. kfPKCS8 reads RSA and DSA keys and writes RSA keys
+// (SBPKCS8). Public keys: the OpenSSH line and, in kfIETF, the RFC 4716 block. OpenSSH certificates are in TElSSHKey.Cert.cs,
+// PuTTY key files (read) in TElSSHKey.PuTTY.cs; SSH1 RSA public keys are the decimal line (FormatPublicKeyDecimal writes it);
+// the security-key and ML-DSA forms are declarations (TElSSHKey.Declarations.cs).
 using System;
 using System.IO;
 using SBBaseClasses;
@@ -232,7 +236,6 @@ namespace SBSSHKeyStorage
 			Dest.FSKFlags = FSKFlags;
 			Dest.FSKHandle = Cl(FSKHandle);
 			Dest.FCert = FCert;
-			Dest.FKeyMaterial = null;
 			Dest.FKeyProtectionAlgorithm = FKeyProtectionAlgorithm;
 			Dest.FKDFRounds = FKDFRounds;
 			Dest.FKDFSalt = Cl(FKDFSalt);
@@ -248,6 +251,7 @@ namespace SBSSHKeyStorage
 			Dest.FCertValidTo = FCertValidTo;
 			Dest.FCertSignatureKey = FCertSignatureKey;
 			Dest.FCertSignatureValid = FCertSignatureValid;
+			Dest.FKeyMaterial = FKeyMaterial == null ? null : Dest.TryBuildKeyMaterial();
 		}
 
 		static byte[] Cl(byte[] V)
@@ -564,6 +568,35 @@ namespace SBSSHKeyStorage
 			}
 		}
 
+		/// <summary>An SSH1 RSA public key line: decimal bits, exponent and modulus, then an optional comment (the form
+		/// FormatPublicKeyDecimal writes).</summary>
+		protected internal bool ParsePublicKeySSH1(byte[] Buffer, int Size)
+		{
+			string Line = System.Text.Encoding.ASCII.GetString(Buffer, 0, Size).TrimEnd('\r', '\n', '\0');
+			string[] F = Line.Split(new[] { ' ' }, 4);
+			System.Numerics.BigInteger E, N;
+			int Bits;
+			if (F.Length < 3 || !int.TryParse(F[0], System.Globalization.NumberStyles.None, null, out Bits) ||
+				!System.Numerics.BigInteger.TryParse(F[1], System.Globalization.NumberStyles.None, null, out E) ||
+				!System.Numerics.BigInteger.TryParse(F[2], System.Globalization.NumberStyles.None, null, out N) || N.IsZero)
+				return false;
+			FAlgorithm = KeyAlgorithmRsa;
+			FRSAPublicExponent = Magnitude(E);
+			FRSAPublicModulus = Magnitude(N);
+			FComment = F.Length > 3 ? SBStrUtils.__Global.StrToUTF8(F[3]) : new byte[0];
+			FKeyFormat = TSBSSHKeyFormat.kfSSH1;
+			return true;
+		}
+
+		static byte[] Magnitude(System.Numerics.BigInteger V)
+		{
+			byte[] B = V.ToByteArray();
+			Array.Reverse(B);
+			byte[] T = B;
+			trim(ref T);
+			return T;
+		}
+
 		static byte[] Next(byte[] Blob, ref int I, int Size)
 		{
 			byte[] R = SBSSHUtils.__Global.ReadBuffer(Blob, I, Size);
@@ -597,6 +630,16 @@ namespace SBSSHKeyStorage
 			{
 				case KeyAlgorithmEc: return SBBufferUtils.__Global.SBConcatArrays(new byte[] { UncompressedPointTag }, FECCQX, FECCQY);
 				case KeyAlgorithmEd25519: return Cl(FECEdPublic);
+				case KeyAlgorithmRsa:
+				{
+					var K = new TElRSAKeyMaterial();
+					byte[] Pub = null;
+					int Size = 0;
+					K.EncodePublicKey(FRSAPublicModulus, FRSAPublicExponent, SBUtils.__Global.EmptyArray(), ref Pub, ref Size, true);
+					Pub = new byte[Size];
+					K.EncodePublicKey(FRSAPublicModulus, FRSAPublicExponent, SBUtils.__Global.EmptyArray(), ref Pub, ref Size, true);
+					return Pub;
+				}
 				default: return FPublicKeyBlob;
 			}
 		}
@@ -620,19 +663,99 @@ namespace SBSSHKeyStorage
 			return M.ToArray();
 		}
 
-		/// <summary>The public key as an OpenSSH line ("type base64 comment" and the line end); other formats are unsupported.</summary>
+		/// <summary>The public key as an OpenSSH line ("type base64 comment" and the line end) or, in kfIETF, an RFC 4716 block
+		/// (the headers, Subject and Comment among them, then the base64 blob); other formats are unsupported.</summary>
 		public int SavePublicKey(ref byte[] Buffer, ref int Size, TSBEOLMarker EOL)
 		{
 			byte[] Blob = GetPublicKeyBlob();
 			if (Blob == null)
 				return ErrorInvalidKeyData;
-			if (FKeyFormat != TSBSSHKeyFormat.kfOpenSSH)
+			string Eol = EOL == TSBEOLMarker.emLF ? "\n" : (EOL == TSBEOLMarker.emCR ? "\r" : "\r\n");
+			if (FKeyFormat == TSBSSHKeyFormat.kfIETF)
+				return PutOut(System.Text.Encoding.UTF8.GetBytes(IETFPublicKey(Blob, Eol)), ref Buffer, ref Size);
+			if (FKeyFormat == TSBSSHKeyFormat.kfSSH1 && FAlgorithm == KeyAlgorithmRsa)
+			{
+				var Kb = new KeyBufferInfo { Key = this, Buffer = Buffer, Size = Size };
+				int R = FormatPublicKeyDecimal(ref Kb);
+				Size = Kb.Size;
+				return R;
+			}
+			if (FKeyFormat == TSBSSHKeyFormat.kfOpenSSHCert && FCertBody != null && FCertBody.Length > 0)
+				return PutOut(System.Text.Encoding.UTF8.GetBytes(SBStrUtils.__Global.UTF8ToStr(FCertKeyAlg) + " " + SBEncoding.__Global.Base64EncodeArray(FCertBody, false) +
+					(FComment != null && FComment.Length > 0 ? " " + Comment : "") + Eol), ref Buffer, ref Size);
+			if (FKeyFormat != TSBSSHKeyFormat.kfOpenSSH && FKeyFormat != TSBSSHKeyFormat.kfOpenSSH2)
 				return ErrorUnsupportedKeyFormat;
 			string Line = SBStrUtils.__Global.UTF8ToStr(AlgorithmName()) + " " + SBEncoding.__Global.Base64EncodeArray(Blob, false);
 			if (FComment != null && FComment.Length > 0)
 				Line += " " + Comment;
-			Line += EOL == TSBEOLMarker.emLF ? "\n" : (EOL == TSBEOLMarker.emCR ? "\r" : "\r\n");
+			Line += Eol;
 			return PutOut(System.Text.Encoding.UTF8.GetBytes(Line), ref Buffer, ref Size);
+		}
+
+		string IETFPublicKey(byte[] Blob, string Eol)
+		{
+			var Kb = new KeyBufferInfo { Key = this };
+			UpdateHeaders(ref Kb);
+			var Kp = new KeyPassphraseInfo { Key = this };
+			var Sb = new System.Text.StringBuilder("---- BEGIN SSH2 PUBLIC KEY ----").Append(Eol);
+			for (int i = 0; i < FHeaders.Count; i++)
+			{
+				int C = FHeaders[i].IndexOf(": ", StringComparison.Ordinal);
+				if (C > 0)
+					Sb.Append(FormatHeaderItem(ref Kp, FHeaders[i].Substring(0, C + 2), FHeaders[i].Substring(C + 2)));
+			}
+			Sb.Append(EncodeBase64Lines(Blob));
+			return Sb.Append("---- END SSH2 PUBLIC KEY ----").Append(Eol).ToString();
+		}
+
+		/// <summary>An RFC 4716 public key block ("---- BEGIN SSH2 PUBLIC KEY ----"): "Tag: value" headers (a trailing backslash
+		/// continues a line, quotes around a value are dropped; Subject and Comment also fill the key's fields), then the base64
+		/// wire blob. The SSH.com private-key envelope (IsPublic false) is not read.</summary>
+		protected internal bool ParseIETFEnvelopedKey(byte[] Buffer, int Size, bool IsPublic, string Passphrase)
+		{
+			if (!IsPublic)
+				return false;
+			string[] Lines = System.Text.Encoding.UTF8.GetString(Buffer, 0, Size).Replace("\r\n", "\n").Replace('\r', '\n').Split('\n');
+			var Body = new System.Text.StringBuilder();
+			bool End = false;
+			for (int i = 1; i < Lines.Length && !End; i++)
+			{
+				string L = Lines[i].Trim();
+				if (L.StartsWith("---- END SSH2 PUBLIC KEY ----", StringComparison.Ordinal))
+					End = true;
+				else if (L.IndexOf(':') > 0)
+				{
+					while (L.EndsWith("\\", StringComparison.Ordinal) && i + 1 < Lines.Length)
+						L = L.Substring(0, L.Length - 1) + Lines[++i].Trim();
+					int C = L.IndexOf(':');
+					string Tag = L.Substring(0, C).Trim(), Value = L.Substring(C + 1).Trim();
+					if (Value.Length >= 2 && Value[0] == '"' && Value[Value.Length - 1] == '"')
+						Value = Value.Substring(1, Value.Length - 2);
+					FHeaders.Add(Tag + ": " + Value);
+					if (string.Equals(Tag, "Comment", StringComparison.OrdinalIgnoreCase))
+						Comment = Value;
+					else if (string.Equals(Tag, "Subject", StringComparison.OrdinalIgnoreCase))
+						Subject = Value;
+				}
+				else
+					Body.Append(L);
+			}
+			bool R;
+			try
+			{
+				R = ParsePublicKeyBlob(Convert.FromBase64String(Body.ToString()));
+			}
+			catch (FormatException)
+			{
+				return false;
+			}
+			catch (ESecureBlackboxError)
+			{
+				return false;
+			}
+			if (R)
+				FKeyFormat = TSBSSHKeyFormat.kfIETF;
+			return R;
 		}
 
 		static int PutOut(byte[] Data, ref byte[] Buffer, ref int Size)
@@ -683,7 +806,7 @@ namespace SBSSHKeyStorage
 			}
 			int B = Text.IndexOf(OpenSSHBegin, StringComparison.Ordinal), E = Text.IndexOf(OpenSSHEnd, StringComparison.Ordinal);
 			if (B < 0 || E < B)
-				return LoadOtherPrivateKey(Buffer, Size, Passphrase);
+				return Text.Contains("-----BEGIN RSA PRIVATE KEY-----") ? LoadPEMPrivateKey(Buffer, Size, Passphrase) : LoadOtherPrivateKey(Buffer, Size, Passphrase);
 			byte[] Data;
 			try
 			{
@@ -790,7 +913,7 @@ namespace SBSSHKeyStorage
 			for (int P = 1; J < Sec.Length; P++, J++)
 				if (Sec[J] != (byte)P)
 					return ErrorInvalidKeyData;
-			FKeyFormat = TSBSSHKeyFormat.kfOpenSSH;
+			FKeyFormat = TSBSSHKeyFormat.kfOpenSSH2;
 			FIsPrivate = FIsPublic = true;
 			FKeyMaterial = TryBuildKeyMaterial();
 			return 0;
@@ -815,12 +938,13 @@ namespace SBSSHKeyStorage
 		{
 			if (!FIsPrivate)
 				return ErrorNoPrivateKey;
-			if (FKeyFormat != TSBSSHKeyFormat.kfOpenSSH)
+			if (FKeyFormat != TSBSSHKeyFormat.kfOpenSSH && FKeyFormat != TSBSSHKeyFormat.kfOpenSSH2 && !(FKeyFormat == TSBSSHKeyFormat.kfPKCS8 && FAlgorithm == KeyAlgorithmRsa))
 				return ErrorUnsupportedKeyFormat;
 			byte[] Key;
 			try
 			{
-				Key = WriteOpenSSHPrivateKey(Passphrase);
+				Key = FKeyFormat == TSBSSHKeyFormat.kfPKCS8 ? WritePKCS8PrivateKey(Passphrase) :
+					FKeyFormat == TSBSSHKeyFormat.kfOpenSSH && FAlgorithm == KeyAlgorithmRsa ? WritePEMPrivateKey(Passphrase) : WriteOpenSSHPrivateKey(Passphrase);
 			}
 			catch (ESecureBlackboxError)
 			{
@@ -880,6 +1004,89 @@ namespace SBSSHKeyStorage
 				Sb.Append(B64, i, Math.Min(70, B64.Length - i)).Append('\n');
 			Sb.Append(OpenSSHEnd).Append('\n');
 			return System.Text.Encoding.ASCII.GetBytes(Sb.ToString());
+		}
+
+		/// <summary>The older OpenSSH private key: a PEM "RSA PRIVATE KEY" block (RSAPrivateKey), optionally encrypted (DEK-Info).</summary>
+		int LoadPEMPrivateKey(byte[] Buffer, int Size, string Passphrase)
+		{
+			byte[] In = SBBufferUtils.__Global.CloneArray(Buffer, 0, Size), Blob = null;
+			int BlobSize = 0;
+			string Header = "";
+			SBPEM.__Global.Decode(In, ref Blob, Passphrase, ref BlobSize, ref Header);
+			Blob = new byte[BlobSize];
+			int R = SBPEM.__Global.Decode(In, ref Blob, Passphrase, ref BlobSize, ref Header);
+			if (R == 7428)
+				return ErrorInvalidPassphrase;
+			if (R != 0)
+				return ErrorInvalidKeyData;
+			ResetKey();
+			FAlgorithm = KeyAlgorithmRsa;
+			try
+			{
+				SetRSAPrivateBlob(SBBufferUtils.__Global.CloneArray(Blob, 0, BlobSize));
+			}
+			catch (ESecureBlackboxError)
+			{
+				return string.IsNullOrEmpty(Passphrase) ? ErrorInvalidKeyData : ErrorInvalidPassphrase;
+			}
+			FKeyFormat = TSBSSHKeyFormat.kfOpenSSH;
+			FIsPrivate = FIsPublic = true;
+			FKeyMaterial = TryBuildKeyMaterial();
+			return 0;
+		}
+
+		/// <summary>A PKCS#8 private key (PEM "PRIVATE KEY"/"ENCRYPTED PRIVATE KEY" or DER) holding an RSA or DSA key.</summary>
+		int LoadPKCS8PrivateKey(byte[] Buffer, int Size, string Passphrase)
+		{
+			var K = new SBPKCS8.TElPKCS8PrivateKey();
+			int R = K.LoadFromBuffer(Buffer, 0, Size, Passphrase);
+			if (R != 0)
+				return string.IsNullOrEmpty(Passphrase) || R == 7425 ? ErrorInvalidKeyData : ErrorInvalidPassphrase;
+			ResetKey();
+			if (SBBufferUtils.__Global.CompareContent(K.KeyAlgorithm, SBConstants.__Global.SB_OID_RSAENCRYPTION))
+			{
+				FAlgorithm = KeyAlgorithmRsa;
+				SetRSAPrivateBlob(K.KeyMaterial);
+			}
+			else if (SBBufferUtils.__Global.CompareContent(K.KeyAlgorithm, SBConstants.__Global.SB_OID_DSA))
+			{
+				FAlgorithm = KeyAlgorithmDsa;
+				if (!ExtractDSAParamsFromPKCS8(K))
+					return ErrorInvalidKeyData;
+			}
+			else
+				return ErrorUnsupportedKeyFormat;
+			FKeyFormat = TSBSSHKeyFormat.kfPKCS8;
+			FIsPrivate = FIsPublic = true;
+			FKeyMaterial = TryBuildKeyMaterial();
+			return 0;
+		}
+
+		/// <summary>An RSA key as a PKCS#8 PEM block (encrypted under PBES2 with Passphrase).</summary>
+		byte[] WritePKCS8PrivateKey(string Passphrase)
+		{
+			var K = new SBPKCS8.TElPKCS8PrivateKey();
+			K.KeyAlgorithm = SBConstants.__Global.SB_OID_RSAENCRYPTION;
+			K.KeyAlgorithmParams = new byte[] { 5, 0 };
+			K.KeyMaterial = FKeyBlob;
+			int Size = 0;
+			K.SaveToBuffer(null, 0, ref Size, Passphrase, true);
+			byte[] Out = new byte[Size];
+			if (K.SaveToBuffer(Out, 0, ref Size, Passphrase, true) != 0)
+				return null;
+			return SBBufferUtils.__Global.CloneArray(Out, 0, Size);
+		}
+
+		byte[] WritePEMPrivateKey(string Passphrase)
+		{
+			int Alg = string.IsNullOrEmpty(Passphrase) ? 28682 : (FKeyProtectionAlgorithm != 0 ? FKeyProtectionAlgorithm : SBConstants.__Global.SB_ALGORITHM_CNT_AES128);
+			byte[] Out = null;
+			int Size = 0;
+			SBPEM.__Global.EncodeEx(FKeyBlob, ref Out, ref Size, "RSA PRIVATE KEY", Alg, Passphrase);
+			Out = new byte[Size];
+			if (!SBPEM.__Global.EncodeEx(FKeyBlob, ref Out, ref Size, "RSA PRIVATE KEY", Alg, Passphrase))
+				return null;
+			return SBBufferUtils.__Global.CloneArray(Out, 0, Size);
 		}
 
 		public int LoadPrivateKey(string FileName, string Passphrase)

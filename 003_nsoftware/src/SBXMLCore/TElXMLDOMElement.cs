@@ -336,6 +336,8 @@ namespace SBXMLCore
 		protected internal string fXMLVersion = "";
 		protected internal string fEncodingName = "";
 		protected internal string fStandalone = "";
+		// Whether SaveToStream writes a byte-order mark before the text.
+		public bool WriteBOM;
 
 		public TElXMLDOMDocument() : base(null)
 		{
@@ -632,6 +634,10 @@ namespace SBXMLCore
 			string encName = !string.IsNullOrEmpty(AEncoding) ? AEncoding : fEncodingName;
 			Encoding enc = AMethod != 0 || string.IsNullOrEmpty(encName) || string.Equals(encName, "utf-8", StringComparison.OrdinalIgnoreCase)
 				? new UTF8Encoding(false) : Encoding.GetEncoding(encName);
+			byte[] bom = WriteBOM ? enc.GetPreamble() : new byte[0];
+			if (WriteBOM && bom.Length == 0 && enc is UTF8Encoding)
+				bom = new byte[] { 0xEF, 0xBB, 0xBF };
+			AStream.Write(bom, 0, bom.Length);
 			byte[] data = enc.GetBytes(text);
 			AStream.Write(data, 0, data.Length);
 		}

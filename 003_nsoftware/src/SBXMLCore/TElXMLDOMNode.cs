@@ -234,6 +234,56 @@ namespace SBXMLCore
 			return OldChild;
 		}
 
+		// Puts NewChild where OldChild was; returns OldChild, now detached.
+		public TElXMLDOMNode ReplaceChild(TElXMLDOMNode NewChild, TElXMLDOMNode OldChild)
+		{
+			InsertBefore(NewChild, OldChild);
+			return RemoveChild(OldChild);
+		}
+
+		public TElXMLDOMNode DetachChild(TElXMLDOMNode OldChild)
+		{
+			return RemoveChild(OldChild);
+		}
+
+		// The text of this node and its descendants.
+		public string TextContent
+		{
+			get
+			{
+				int t = GetNodeType();
+				if (t == 3 || t == 4 || t == 8 || t == 7 || t == 2)
+					return fNodeValue;
+				System.Text.StringBuilder sb = new System.Text.StringBuilder();
+				for (TElXMLDOMNode n = FirstChild; n != null; n = n.fNextSibling)
+					if (n.GetNodeType() != 8 && n.GetNodeType() != 7)
+						sb.Append(n.TextContent);
+				return sb.ToString();
+			}
+		}
+
+		// The nodes the XPath expression selects from this node (through SBXMLPath's TElXPath).
+		public TElXMLNodeSet SelectNodes(string XPath, TElXMLNamespaceMap NSMap)
+		{
+			TElXMLNodeSet Result = new TElXMLNodeSet(false);
+			SBXMLPath.TElXPath q = new SBXMLPath.TElXPath();
+			try
+			{
+				q.ProcessQuery(XPath, Result, this, NSMap);
+			}
+			finally
+			{
+				q.Free();
+			}
+			return Result;
+		}
+
+		public TElXMLDOMNode SelectFirstNode(string XPath, TElXMLNamespaceMap NSMap)
+		{
+			TElXMLNodeSet r = SelectNodes(XPath, NSMap);
+			return r.Count > 0 ? r[0] : null;
+		}
+
 		// The first element named AName (qualified name or local name) among the children, or, when Deep, the
 		// descendants in document order.
 		public TElXMLDOMNode FindNode(string AName, bool Deep)

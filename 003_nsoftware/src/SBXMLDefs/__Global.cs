@@ -4,7 +4,7 @@ using SBUtils;
 
 namespace SBXMLDefs
 {
-	public class __Global
+	public partial class __Global
 	{
 		/// <summary>
 		/// Canonicalization mode selectors run from 0 to 7. Zero means no canonicalization, and the

@@ -24,6 +24,7 @@ public class SecureBlackboxXMLDecryptorException : SecureBlackboxException {
 	public SecureBlackboxXMLDecryptorException() {}
 	public SecureBlackboxXMLDecryptorException(string msg) : base(msg) { }
 	public SecureBlackboxXMLDecryptorException(string msg, Exception e) : base(msg, e) { }
+	internal SecureBlackboxXMLDecryptorException(Core.SecureBlackboxException2 e) : base(e) { }
 	internal SecureBlackboxXMLDecryptorException(SecureBlackboxErrorBase e) : base(e) { }
 }
 

@@ -23,6 +23,10 @@ namespace nsoftware.SecureBlackbox {
 		{
 		}
 
+		internal SecureBlackboxXMLEncryptorException(Core.SecureBlackboxException2 e) : base(e)
+		{
+		}
+
 		/// <summary>
 		/// Internal, so only library code builds it from an error object.
 		/// </summary>

@@ -1,4 +1,5 @@
 using System;
+using App.Events;
 using System.IO;
 using System.Runtime;
 using System.ComponentModel;

@@ -1,0 +1,36 @@
+// Minimal declaration (issue 21): the Apple keychain storage (macOS Security framework) is absent from the build. Only the
+// members the storage engine names; creating one raises "unsupported", so an apple:// or macos:// storage fails to open.
+namespace SBAppleCertStorage
+{
+	public class TElAppleCertStorage : SBCustomCertStorage.TElMemoryCertStorage
+	{
+		public TElAppleCertStorage(SBBaseClasses.TSBComponentBase AOwner) : base(AOwner)
+		{
+			throw new SBCustomCertStorage.EElCertStorageError("Apple keychain storages are not supported");
+		}
+
+		public bool ReadOnly { get; set; }
+		public string LastPassword { get; set; }
+		public SBStringList.TElStringList Keychains { get; } = new SBStringList.TElStringList();
+
+		public void OpenKeychainByIndex(int Index)
+		{
+			throw new SBCustomCertStorage.EElCertStorageError("Apple keychain storages are not supported");
+		}
+
+		public int Add(SBX509.TElX509Certificate Certificate, bool CopyPrivateKey, bool BindToExistingPrivateKey)
+		{
+			throw new SBCustomCertStorage.EElCertStorageError("Apple keychain storages are not supported");
+		}
+
+		public new class MetaClass
+		{
+			public static readonly MetaClass Instance = new MetaClass();
+
+			public void CreateKeychain(string Path, string Password)
+			{
+				throw new SBCustomCertStorage.EElCertStorageError("Apple keychain storages are not supported");
+			}
+		}
+	}
+}

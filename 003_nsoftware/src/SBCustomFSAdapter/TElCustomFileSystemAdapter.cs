@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+
+namespace SBCustomFSAdapter
+{
+    /// <summary>
+    /// Base of the file system adapters (absent from the first commit, written from the archive units' calls): the operations
+    /// an archive needs on the file system it extracts to or reads from. Results are 0 on success, else an error code
+    /// that RaiseVFSAdapterErrorEx reports.
+    /// </summary>
+    public abstract class TElCustomFileSystemAdapter : SBBaseClasses.TSBDisposableBase
+    {
+        /// <summary>Mode 1 opens for reading, 3 for reading and writing, 4 creates (or truncates) for writing.</summary>
+        public abstract int GetFileStream(string Path, uint Mode, TSBFileShareMode ShareMode, ref Stream Stream);
+        public abstract bool FileExists(string Path);
+        public abstract bool DirectoryExists(string Path);
+        public abstract int DirectoryMake(string Path);
+        /// <summary>Which: bit 0 the attributes, bits 1..3 the modified, accessed and created times.</summary>
+        public abstract int SetEntryInformation(string Path, TElVFSEntryInformation Info, int Which);
+        public virtual void CloseAllFiles()
+        {
+        }
+
+        /// <summary>The files and folders of Directory whose names match Mask (and of its subfolders when Recursive).</summary>
+        public abstract int EnumDirectoryEntries(string Directory, string Mask, bool Recursive, out TElVFSEntryInformationList Entries);
+
+        public abstract int FileGetTimes(string Path, ref DateTime CreateTime, ref DateTime ModifyTime, ref DateTime AccessTime);
+    }
+
+    /// <summary>A list of entry informations (absent from the first commit, written from the archive engine's calls).</summary>
+    public class TElVFSEntryInformationList : SBBaseClasses.TSBDisposableBase
+    {
+        readonly System.Collections.Generic.List<TElVFSEntryInformation> FList = new System.Collections.Generic.List<TElVFSEntryInformation>();
+
+        public int Count { get { return FList.Count; } }
+        public TElVFSEntryInformation this[int Index] { get { return FList[Index]; } }
+        public void Add(TElVFSEntryInformation Info) { FList.Add(Info); }
+    }
+
+    public partial class __Global
+    {
+        public static void RaiseVFSAdapterErrorEx(TElCustomFileSystemAdapter Adapter, int ErrorCode, string Path)
+        {
+            throw new EElVFSAdapterError(ErrorCode, "File system error " + ErrorCode + " on " + Path);
+        }
+    }
+}
