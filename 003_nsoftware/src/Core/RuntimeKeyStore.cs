@@ -60,6 +60,11 @@ namespace Core {
             return GetRuntimeKey(id, type, ref rc);
         }
 
+        // The stored-key lookup Utils' RuntimeLicense getter calls: no key store, so no key.
+        public static string GetKey(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
         public static string GetRuntimeKey(int id, Type type, ref int rc) {
             rc = -1;
             return "";

@@ -7,6 +7,8 @@ namespace SBCookieMgr
 		// The cookie store format is the unit's own (not in the build): raises "unsupported".
 		public void LoadFromStream(System.IO.Stream stream) { throw new System.NotSupportedException("SBCookieMgr is not in the build"); }
 		public void SaveToStream(System.IO.Stream stream) { throw new System.NotSupportedException("SBCookieMgr is not in the build"); }
+		// TElHTTPSClient's Cookie header from a manager it was given: the manager's store is the unit's own (not in the build).
+		public string GetCookiesForURL(string URL, bool Secure, out int Format) { throw new System.NotSupportedException("SBCookieMgr is not in the build"); }
 	}
 
 	public class __Global

@@ -1,7 +1,7 @@
 // Written for the build (issue 21): the built-in provider's signing dispatch is absent from the first commit (its
 // TElBuiltInCryptoContext stays out). As the verification dispatch in TElBuiltInCryptoProvider.cs: a TElBuiltInPKICryptoContext
-// holding the first-commit TElBuiltInRSAPublicKeyCrypto, whose SignInit/SignUpdate/SignFinal do the PKCS#1 v1.5 (and PSS)
-// signing over SBRSA.
+// holding the first-commit TElBuiltInRSAPublicKeyCrypto (PKCS#1 v1.5 over SBRSA), TElBuiltInECDSAPublicKeyCrypto or
+// TElBuiltInEdDSAPublicKeyCrypto, which do the signing.
 using SBCryptoProv;
 using SBTypes;
 
@@ -24,10 +24,15 @@ namespace SBCryptoProvBuiltIn
 			return Context;
 		}
 
-		/// <summary>The data is hashed (or spooled, with InputIsHash); a detached signature writes nothing until SignFinal.</summary>
+		/// <summary>
+		/// The data is hashed (or spooled, with InputIsHash); a detached signature writes nothing until SignFinal. The data goes in
+		/// with the call that has no output buffer; the first-commit ECDSA/EdDSA cryptos call twice (no buffer for the size, then
+		/// their spool for the output), and the second call has nothing to add.
+		/// </summary>
 		public override void SignUpdate(TElCustomCryptoContext Context, byte[] Buffer, int StartIndex, int Count, ref byte[] OutBuffer, int OutStartIndex, ref int OutCount, TElCPParameters Params, TSBProgressFunc ProgressFunc, object ProgressData)
 		{
-			((TElBuiltInPKICryptoContext)Context).FPKICrypto.SignUpdate(Buffer, StartIndex, Count);
+			if (OutBuffer == null)
+				((TElBuiltInPKICryptoContext)Context).FPKICrypto.SignUpdate(Buffer, StartIndex, Count);
 			OutCount = 0;
 		}
 

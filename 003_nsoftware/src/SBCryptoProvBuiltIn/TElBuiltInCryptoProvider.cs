@@ -2,8 +2,9 @@
 // its error class (EElBuiltInCryptoProviderError.cs) are absent from the first commit. The first commit's built-in context (SBCryptoProvBuiltIn/
 // TElBuiltInCryptoContext.cs, and its copy SBCryptoProvBI/) binds every family (symmetric factory, DSA/ElGamal/DH/EC/EdDSA/
 // GOST/ML cryptos, MAC keys) and stays out; this provider works through TElBuiltInPKICryptoContext instead, which holds the
-// first-commit public-key crypto. Dispatched: RSA keys (the first-commit TElBuiltInRSACryptoKey) and detached verification
-// and signing (TElBuiltInCryptoProvider.Sign.cs) with the first-commit TElBuiltInRSAPublicKeyCrypto. Everything else is reported unsupported (IsOperationSupported false,
+// first-commit public-key crypto. Dispatched: RSA, EC and EdDSA keys (the first-commit TElBuiltInRSACryptoKey, TElBuiltInECCryptoKey,
+// TElBuiltInEdDSACryptoKey) and detached verification and signing (TElBuiltInCryptoProvider.Sign.cs) with the first-commit
+// TElBuiltInRSAPublicKeyCrypto, TElBuiltInECDSAPublicKeyCrypto and TElBuiltInEdDSAPublicKeyCrypto. Everything else is reported unsupported (IsOperationSupported false,
 // error 88081 from CreateKey), which lets the manager look for another provider.
 using System;
 using SBCryptoProv;
@@ -14,6 +15,15 @@ namespace SBCryptoProvBuiltIn
 	public partial class TElBuiltInCryptoProvider : TElCustomCryptoProvider
 	{
 		const int SB_ALGORITHM_PK_RSA = 29697;
+		// The EC key, ECDSA and EdDSA codes the first-commit key materials and cryptos use (TElECKeyMaterial, TElECDSAPublicKeyCrypto, SBEdDSAPublicKeyCrypto).
+		const int SB_ALGORITHM_PK_EC = 29701;
+		const int SB_ALGORITHM_PK_ECDSA = 29702;
+		const int SB_ALGORITHM_PK_EDDSA = 29707;
+
+		static bool IsPKAlgorithm(int Algorithm)
+		{
+			return Algorithm == SB_ALGORITHM_PK_RSA || Algorithm == SB_ALGORITHM_PK_EC || Algorithm == SB_ALGORITHM_PK_ECDSA || Algorithm == SB_ALGORITHM_PK_EDDSA;
+		}
 		const int SB_CPERROR_UNSUPPORTED_ALGORITHM = 88081;
 
 		protected internal override TElCustomCryptoProviderOptions CreateOptions()
@@ -30,13 +40,13 @@ namespace SBCryptoProvBuiltIn
 
 		public override bool IsAlgorithmSupported(int Algorithm, int Mode)
 		{
-			return IsSymmetricAlgorithm(Algorithm) || Algorithm == SB_ALGORITHM_PK_RSA || IsHashAlgorithm(Algorithm);
+			return IsSymmetricAlgorithm(Algorithm) || IsPKAlgorithm(Algorithm) || IsHashAlgorithm(Algorithm);
 		}
 
-		/// <summary>Detached verification and signing with an RSA key (or none yet), and key creation for RSA.</summary>
+		/// <summary>Detached verification and signing with an RSA, ECDSA or EdDSA key (or none yet), and key creation for RSA, EC and EdDSA.</summary>
 		public override bool IsOperationSupported(int Operation, int Algorithm, uint Mode, TElCustomCryptoKey Key, TElCPParameters Params)
 		{
-			if (Algorithm != SB_ALGORITHM_PK_RSA || (Key != null && Key.CryptoProvider != this && !(Key is TElBuiltInCryptoKey)))
+			if (!IsPKAlgorithm(Algorithm) || (Key != null && Key.CryptoProvider != this && !(Key is TElBuiltInCryptoKey)))
 				return false;
 			return Operation == SBCryptoProv.__Global.SB_OPTYPE_VERIFY_DETACHED || Operation == SBCryptoProv.__Global.SB_OPTYPE_KEY_CREATE ||
 				Operation == SBCryptoProv.__Global.SB_OPTYPE_SIGN_DETACHED;
@@ -46,7 +56,7 @@ namespace SBCryptoProvBuiltIn
 		{
 			if (IsSymmetricAlgorithm(Algorithm))
 				return SBCryptoProv.__Global.SB_ALGCLASS_BLOCK;
-			if (Algorithm == SB_ALGORITHM_PK_RSA)
+			if (IsPKAlgorithm(Algorithm))
 				return SBCryptoProv.__Global.SB_ALGCLASS_PUBLICKEY;
 			if (IsHashAlgorithm(Algorithm))
 				return SBCryptoProv.__Global.SB_ALGCLASS_HASH;
@@ -59,6 +69,10 @@ namespace SBCryptoProvBuiltIn
 				return CreateSymmetricKey(Algorithm);
 			if (Algorithm == SB_ALGORITHM_PK_RSA)
 				return new SBCryptoProvBuiltInPKI.TElBuiltInRSACryptoKey(this);
+			if (Algorithm == SB_ALGORITHM_PK_EC)
+				return new SBCryptoProvBuiltInPKI.TElBuiltInECCryptoKey(this);
+			if (Algorithm == SB_ALGORITHM_PK_EDDSA)
+				return new SBCryptoProvBuiltInPKI.TElBuiltInEdDSACryptoKey(this);
 			throw new EElBuiltInCryptoProviderError(SB_CPERROR_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", Algorithm.ToString());
 		}
 
@@ -96,18 +110,32 @@ namespace SBCryptoProvBuiltIn
 			return Context;
 		}
 
-		/// <summary>Detached verification produces no output: OutCount is set to 0.</summary>
+		/// <summary>
+		/// Detached verification produces no output: OutCount is set to 0. The data goes in with the call that has no output
+		/// buffer; the first-commit ECDSA/EdDSA cryptos call twice (no buffer for the size, then their spool), and the second
+		/// call has nothing to add.
+		/// </summary>
 		public override void VerifyUpdate(TElCustomCryptoContext Context, byte[] Buffer, int StartIndex, int Count, ref byte[] OutBuffer, int OutStartIndex, ref int OutCount, TElCPParameters Params, TSBProgressFunc ProgressFunc, object ProgressData)
 		{
-			((TElBuiltInPKICryptoContext)Context).FPKICrypto.VerifyUpdate(Buffer, StartIndex, Count);
+			if (OutBuffer == null)
+				((TElBuiltInPKICryptoContext)Context).FPKICrypto.VerifyUpdate(Buffer, StartIndex, Count);
 			OutCount = 0;
 		}
 
-		/// <summary>The public-key crypto's result (0 valid, 1 invalid signature) is an SB_VR_* code.</summary>
+		/// <summary>
+		/// The public-key crypto's result (0 valid, 1 invalid signature) is an SB_VR_* code. It is worked out once; a second call
+		/// (the first-commit ECDSA/EdDSA cryptos make two) gives the same result.
+		/// </summary>
 		public override int VerifyFinal(TElCustomCryptoContext Context, ref byte[] Buffer, int StartIndex, ref int Count, TElCPParameters Params, TSBProgressFunc ProgressFunc, object ProgressData)
 		{
 			Count = 0;
-			return ((TElBuiltInPKICryptoContext)Context).FPKICrypto.VerifyFinal();
+			var Ctx = (TElBuiltInPKICryptoContext)Context;
+			if (!Ctx.FVerified)
+			{
+				Ctx.FVerifyResult = Ctx.FPKICrypto.VerifyFinal();
+				Ctx.FVerified = true;
+			}
+			return Ctx.FVerifyResult;
 		}
 
 		public override TElCustomCryptoProvider.MetaClass GetMetaClass()
@@ -133,18 +161,27 @@ namespace SBCryptoProvBuiltIn
 	{
 		protected internal SBCryptoProvBuiltInPKI.TElBuiltInPublicKeyCrypto FPKICrypto;
 		protected internal int FAlgorithm;
+		protected internal bool FVerified;
+		protected internal int FVerifyResult;
 
 		public TElBuiltInPKICryptoContext(TElCustomCryptoProvider Provider, int Algorithm, TElCustomCryptoKey Key, TElCPParameters Params)
 		{
 			FProvider = Provider;
 			if (Provider.Options.MaxPublicKeySize > 0 && Key.Bits > Provider.Options.MaxPublicKeySize)
 				throw new EElBuiltInCryptoProviderError(88071, "Public key is too long");
-			if (Algorithm != 29697)
+			if (Algorithm == 29702)
+				FPKICrypto = new SBCryptoProvBuiltInPKI.TElBuiltInECDSAPublicKeyCrypto();
+			else if (Algorithm == 29707)
+				FPKICrypto = new SBCryptoProvBuiltInPKI.TElBuiltInEdDSAPublicKeyCrypto();
+			else if (Algorithm != 29697)
 				throw new EElBuiltInCryptoProviderError(88081, "Unsupported algorithm ({0})", Algorithm.ToString());
-			var Rsa = new SBCryptoProvBuiltInPKI.TElBuiltInRSAPublicKeyCrypto();
-			Rsa.AutoVerifyCreatedSignatures = (Provider.Options as TElBuiltInCryptoProviderOptions).AutoVerifyCreatedSignatures;
-			Rsa.HardwareCryptoUsePolicy = (Provider.Options as TElBuiltInCryptoProviderOptions).HardwareCryptoUsePolicy;
-			FPKICrypto = Rsa;
+			else
+			{
+				var Rsa = new SBCryptoProvBuiltInPKI.TElBuiltInRSAPublicKeyCrypto();
+				Rsa.AutoVerifyCreatedSignatures = (Provider.Options as TElBuiltInCryptoProviderOptions).AutoVerifyCreatedSignatures;
+				Rsa.HardwareCryptoUsePolicy = (Provider.Options as TElBuiltInCryptoProviderOptions).HardwareCryptoUsePolicy;
+				FPKICrypto = Rsa;
+			}
 			FPKICrypto.KeyMaterial = Key;
 			FAlgorithm = Algorithm;
 			if (Params != null)
@@ -175,14 +212,29 @@ namespace SBCryptoProvBuiltIn
 			return FPKICrypto.KeyMaterial != null ? FPKICrypto.KeyMaterial.Bits : 0;
 		}
 
-		/// <summary>Unknown property IDs are ignored, as the first-commit context does.</summary>
+		/// <summary>
+		/// Unknown property IDs are ignored, as the first-commit context does; as there, the hash algorithm sets the ECDSA
+		/// crypto's hash too, and the plain-ECDSA and EdDSA prehash/context properties go to their cryptos.
+		/// </summary>
 		public override void SetContextProp(byte[] PropID, byte[] Value)
 		{
-			var Rsa = (SBCryptoProvBuiltInPKI.TElBuiltInRSAPublicKeyCrypto)FPKICrypto;
-			if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_USE_ALGORITHM_PREFIX))
-				Rsa.UseAlgorithmPrefix = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
-			else if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_INPUT_IS_HASH))
+			var Rsa = FPKICrypto as SBCryptoProvBuiltInPKI.TElBuiltInRSAPublicKeyCrypto;
+			var Ecdsa = FPKICrypto as SBCryptoProvBuiltInPKI.TElBuiltInECDSAPublicKeyCrypto;
+			var EdDSA = FPKICrypto as SBCryptoProvBuiltInPKI.TElBuiltInEdDSAPublicKeyCrypto;
+			if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_INPUT_IS_HASH))
 				FPKICrypto.InputIsHash = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
+			else if (Ecdsa != null && SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_HASH_ALGORITHM))
+				Ecdsa.HashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(Value);
+			else if (Ecdsa != null && SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_EC_PLAIN_ECDSA))
+				Ecdsa.PlainECDSA = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
+			else if (EdDSA != null && SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_EDDSA_HASHED_EDDSA))
+				EdDSA.HashEdDSA = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
+			else if (EdDSA != null && SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_EDDSA_CONTEXT))
+				EdDSA.ContextData = Value;
+			else if (Rsa == null)
+				return;
+			else if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_USE_ALGORITHM_PREFIX))
+				Rsa.UseAlgorithmPrefix = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
 			else if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_HASH_ALGORITHM))
 			{
 				// As in the first-commit context: the SSL3 identifier selects the SSL3 type, any other value PKCS#1 with that hash.

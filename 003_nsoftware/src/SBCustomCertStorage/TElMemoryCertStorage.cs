@@ -1,7 +1,7 @@
 // Absent from the first commit (issue 21), written from the callers (SBX509's PFX/SPC loaders, SBPKCS7's messages, SBMessages'
 // decryptor/verifier, the message engines): the certificate storage base and the in-memory storage. A storage holds copies of
-// the certificates added to it; FindFirst/FindNext compare the lookup's criteria (1 issuer, 2 subject, 128 subject key
-// identifier, 1024 serial number, 4096 certificate SHA-1 hash). Chain building is not written: it raises "unsupported".
+// the certificates added to it; FindFirst/FindNext compare the lookup's criteria (1 issuer, 2 subject, 64 authority key
+// identifier, 128 subject key identifier, 1024 serial number, 4096 certificate hash with the lookup's hash algorithm). Chain building is not written: it raises "unsupported".
 using SBX509;
 
 namespace SBCustomCertStorage
@@ -78,9 +78,21 @@ namespace SBCustomCertStorage
 			if ((c & 128) != 0 && ((Cert.Extensions.Included & 2) != 2
 				|| !SBBufferUtils.__Global.CompareContent(Cert.Extensions.SubjectKeyIdentifier.KeyIdentifier, Lookup.SubjectKeyIdentifier)))
 				return false;
-			if ((c & 4096) != 0 && !SBBufferUtils.__Global.CompareContent(Cert.GetHashSHA1().Bytes, Lookup.CertificateHash))
+			if ((c & 64) != 0 && ((Cert.Extensions.Included & 1) != 1
+				|| !SBBufferUtils.__Global.CompareContent(Cert.Extensions.AuthorityKeyIdentifier.KeyIdentifier, Lookup.AuthorityKeyIdentifier)))
+				return false;
+			if ((c & 4096) != 0 && !SBBufferUtils.__Global.CompareContent(CertificateHash(Cert, Lookup.CertificateHashAlgorithm), Lookup.CertificateHash))
 				return false;
 			return true;
+		}
+
+		/// <summary>The certificate's DER hashed with Algorithm (SHA-1 when none is set).</summary>
+		static byte[] CertificateHash(TElX509Certificate Cert, int Algorithm)
+		{
+			if (Algorithm == 0 || Algorithm == SBConstants.__Global.SB_ALGORITHM_DGST_SHA1)
+				return Cert.GetHashSHA1().Bytes;
+			byte[] der = Cert.CertificateBinary;
+			return SBHashFunction.TElHashFunction.Hash(Algorithm, der, 0, der.Length);
 		}
 
 		public int ChainCount

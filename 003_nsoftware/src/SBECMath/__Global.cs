@@ -39,8 +39,11 @@ namespace SBECMath
 		/// <summary>(X1, Y1) = K * (X, Y) on y^2 = x^3 + A*x + b over GF(P).</summary>
 		public static void ECPFpExpJA(SBMath.TLInt X, SBMath.TLInt Y, SBMath.TLInt P, SBMath.TLInt A, SBMath.TLInt K, ref SBMath.TLInt X1, ref SBMath.TLInt Y1, int Fld)
 		{
-			ECCurve C = new FpCurve(Big(P), Big(A), BigInteger.Zero, null, null);
-			Result(C.CreatePoint(Big(X), Big(Y)).Multiply(Big(K)), ref X1, ref Y1);
+			// The curve's B is not passed; it follows from the point, which lies on the curve (BouncyCastle checks the result against it).
+			BigInteger p = Big(P), a = Big(A), x = Big(X), y = Big(Y);
+			BigInteger b = y.Multiply(y).Subtract(x.Multiply(x).Multiply(x)).Subtract(a.Multiply(x)).Mod(p);
+			ECCurve C = new FpCurve(p, a, b, null, null);
+			Result(C.CreatePoint(x, y).Multiply(Big(K)), ref X1, ref Y1);
 		}
 
 		/// <summary>(X1, Y1) = K * (X, Y) on y^2 + x*y = x^3 + A*x^2 + B over GF(2^m), P the reduction polynomial.</summary>

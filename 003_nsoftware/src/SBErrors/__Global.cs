@@ -11,5 +11,11 @@ namespace SBErrors
 			for (int Code = First; Code <= Last && Code - First < Descriptions.Length; Code++)
 				G_Errors.Add(Code, Descriptions[Code - First]);
 		}
+
+		// Core.MultipartMessage (the Utils component's engine): the registered description of a code, empty when unknown.
+		public static string GetErrorDescription(int ErrorCode)
+		{
+			return G_Errors.GetDescription(ErrorCode);
+		}
 	}
 }

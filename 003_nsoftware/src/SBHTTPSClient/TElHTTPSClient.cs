@@ -825,13 +825,13 @@ namespace SBHTTPSClient
                         SetRequestHeader("Connection", "keep-alive");
                         FCurrentKeepAlive = true;
                         break;
-                    case TSBHTTPKeepAlivePolicy.kapDontUse:
+                    case TSBHTTPKeepAlivePolicy.kapKeepAlivesDisabled:
                         SetRequestHeader("Connection", "Close");
                         FCurrentKeepAlive = false;
                         break;
-                    // kapAutomatic sends no Connection header and relies on the version default:
+                    // kapRelyOnServer sends no Connection header and relies on the version default:
                     // keep-alive for HTTP/1.1, close for HTTP/1.0.
-                    case TSBHTTPKeepAlivePolicy.kapAutomatic:
+                    case TSBHTTPKeepAlivePolicy.kapRelyOnServer:
                         if (FVersion == SBHTTPSConstants.TSBHTTPVersion.hvHTTP10)
                             FCurrentKeepAlive = false;
                         else

@@ -1,5 +1,4 @@
 using System.IO;
-using SBHeadersStorage;
 using SBStringList;
 
 

@@ -2,7 +2,7 @@
 // macos:// storage options): the query "a=1&b=2" (a leading '?' dropped) as "name=value" lines.
 namespace SBHTTPSCommon
 {
-	public class TElHTTPUtils
+	public partial class TElHTTPUtils
 	{
 		public static void ParseHTTPParameters(string Parameters, SBStringList.TElStringList List)
 		{

@@ -17,7 +17,7 @@ namespace SBMIME
 		}
 	}
 
-	public class TElMessagePart : SBBaseClasses.TSBDisposableBase
+	public partial class TElMessagePart : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal TElMessage fMessage;
 		protected internal TElMessagePart fParent;
@@ -419,7 +419,7 @@ namespace SBMIME
 			return m.ToArray();
 		}
 
-		public class MetaClass
+		public partial class MetaClass
 		{
 			public static readonly MetaClass Instance = new MetaClass();
 
@@ -587,6 +587,7 @@ namespace SBMIME
 			fParts.Clear();
 			string b = this.Boundary;
 			if (string.IsNullOrEmpty(b)) return PARSE_MALFORMED;
+			long srcStart = Source.CanSeek ? Source.Position : 0;
 			byte[] body = SBStrUtils.__Global.SBConcatAnsiStrings(SBConstants.__Global.CRLFByteArray, ReadAll(Source, -1));
 			byte[] delim = Encoding.ASCII.GetBytes("\r\n--" + b);
 			int pos = SBStrUtils.__Global.PosExSafe(delim, body, 0, -1);
@@ -607,6 +608,9 @@ namespace SBMIME
 				h.CombineParameters = Header.CombineParameters;
 				string cs = HeaderCharset;
 				h.Parse(hdr, ref cs, IgnoreHeaderNativeCharset);
+				// Where the part's (still encoded) body lies in Source, for readers that copy it from there (Core.MultipartMessage).
+				h.fStreamPosBegin = (int)srcStart + eol + (int)seg.Position;
+				h.fBodyLen = end - eol - 2 - (int)seg.Position;
 				TElMessagePart p = MetaClass.Instance.CreatePartForHeader(h, fMessage, this);
 				int pr = p.Parse(h, seg, b, HeaderCharset, BodyCharset, Options, IgnoreHeaderNativeCharset, IgnoreBodyNativeCharset, bActivatePartHandlers);
 				fParts.Add(p);

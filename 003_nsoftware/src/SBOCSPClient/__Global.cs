@@ -5,11 +5,9 @@ using SBPKCS7Utils;
 using SBCryptoProv;
 using SBPublicKeyCrypto;
 using SBX509;
-using SBBlobUtils;
 using SBHashFunction;
 using SBASN1;
 using SBUtils;
-using SBUtilsCore;
 using SBTypes;
 
 #pragma warning disable 0168

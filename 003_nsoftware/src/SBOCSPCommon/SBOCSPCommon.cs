@@ -5,7 +5,6 @@ using SBCustomCertStorage;
 using SBEncoding;
 using SBOCSPCommon;
 using SBUtils;
-using SBUtils_10;
 using SBX509;
 
 namespace SBOCSPCommon

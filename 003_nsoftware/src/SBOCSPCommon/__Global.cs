@@ -19,10 +19,10 @@ namespace SBOCSPCommon
         public const short csUnknown = 2;
         public const short ritName = 0;
         public const short ritKeyHash = 1;
-        public static readonly TByteArrayConst SB_OCSP_OID_BASIC_RESPONSE = (TByteArrayConst)"";
-        public static readonly TByteArrayConst SB_OCSP_OID_NONCE = (TByteArrayConst)"";
-        public static readonly TByteArrayConst SB_OCSP_OID_OCSP_RESPONSE = (TByteArrayConst)"";
-        public static readonly TByteArrayConst SB_OID_OCSP_RESPONSE = (TByteArrayConst)"";
+        public static readonly TByteArrayConst SB_OCSP_OID_BASIC_RESPONSE = (TByteArrayConst)"\x2b\x06\x01\x05\x05\x07\x30\x01\x01";
+        public static readonly TByteArrayConst SB_OCSP_OID_NONCE = (TByteArrayConst)"\x2b\x06\x01\x05\x05\x07\x30\x01\x02";
+        public static readonly TByteArrayConst SB_OCSP_OID_OCSP_RESPONSE = (TByteArrayConst)"\x2b\x06\x01\x05\x05\x07\x30\x01\x04";
+        public static readonly TByteArrayConst SB_OID_OCSP_RESPONSE = (TByteArrayConst)"\x2b\x06\x01\x05\x05\x07\x10\x02";
 
         public const int ERROR_FACILITY_OCSP = 0x13000;
         public const int ERROR_OCSP_PROTOCOL_ERROR_FLAG = 0x00000800;

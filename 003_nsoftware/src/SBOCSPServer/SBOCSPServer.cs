@@ -3,11 +3,9 @@ using SBASN1;
 using SBASN1Tree;
 using SBCustomCertStorage;
 using SBEncoding;
-using SBHTTPCharset;
 using SBOCSPCommon;
 using SBOCSPServer;
 using SBUtils;
-using SBUtils_10;
 using SBX509;
 
 namespace SBOCSPServer

@@ -4,16 +4,13 @@ using System;
 using SBX509;
 using SBOCSPClient;
 using SBASN1;
-using SBUnicode;
 using SBSHA;
 using SBASN1Tree;
 using SBRDN;
 using SBPublicKeyCrypto;
-using SBPKCS1;
 using SBCryptoProv;
 using SBHashFunction;
 using SBStrUtils;
-using SBLogger;
 using SBOCSPCommon;
 using SBTypes;
 

@@ -10,6 +10,12 @@ namespace SBPunycode
 			return System.Net.IPAddress.TryParse(S ?? "", out a);
 		}
 
+		public static bool IsIPv6Address(string S)
+		{
+			System.Net.IPAddress a;
+			return System.Net.IPAddress.TryParse(S ?? "", out a) && a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6;
+		}
+
 		/// <summary>The host name with its "xn--" labels decoded (IDNA); raises ArgumentException on a malformed label.</summary>
 		public static string PunycodeDecode(string S)
 		{

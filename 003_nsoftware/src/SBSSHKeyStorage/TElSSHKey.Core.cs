@@ -9,7 +9,7 @@
 // component documents KeyProtectionAlgorithm, the PEM cipher, as applying to "OpenSSH 1" keys only; AES-128-CBC unless set);
 // keys other than RSA have no PEM form here and are written as kfOpenSSH2. kfPKCS8 reads RSA and DSA keys and writes RSA keys
 // (SBPKCS8). Public keys: the OpenSSH line and, in kfIETF, the RFC 4716 block. OpenSSH certificates are in TElSSHKey.Cert.cs,
-// PuTTY key files (read) in TElSSHKey.PuTTY.cs; SSH1 RSA public keys are the decimal line (FormatPublicKeyDecimal writes it);
+// PuTTY key files in TElSSHKey.PuTTY.cs; SSH1 RSA public keys are the decimal line (FormatPublicKeyDecimal writes it);
 // the security-key and ML-DSA forms are declarations (TElSSHKey.Declarations.cs).
 using System;
 using System.IO;
@@ -386,6 +386,32 @@ namespace SBSSHKeyStorage
 			FPublicKeyBlob = Cl(FECEdPublic);
 			FKeyMaterial = M;
 			FIsPrivate = FIsPublic = true;
+		}
+
+		/// <summary>The key of an X.509 certificate (Core.SshKeyManager.ImportFromCertificate): an RSA key, with its private part
+		/// when the certificate holds one; the certificate is kept (Certificate) and the format becomes kfX509.</summary>
+		public void Import(TElX509Certificate Certificate)
+		{
+			var M = Certificate.KeyMaterial as TElRSAKeyMaterial;
+			if (M == null)
+				throw new ESecureBlackboxError(ErrorUnsupportedKeyFormat, "Unsupported certificate key algorithm");
+			ResetKey();
+			FAlgorithm = KeyAlgorithmRsa;
+			if (Certificate.PrivateKeyExists)
+			{
+				SetRSAFromMaterial(M);
+				FIsPrivate = true;
+			}
+			else
+			{
+				FRSAPublicModulus = M.PublicModulus;
+				FRSAPublicExponent = M.PublicExponent;
+				TrimParams();
+			}
+			FIsPublic = true;
+			FCert = Certificate;
+			FKeyMaterial = TryBuildKeyMaterial();
+			FKeyFormat = TSBSSHKeyFormat.kfX509;
 		}
 
 		#endregion
@@ -933,17 +959,20 @@ namespace SBSSHKeyStorage
 			return Out;
 		}
 
-		/// <summary>Writes the private key as an OpenSSH key file (encrypted with aes256-ctr under bcrypt_pbkdf when Passphrase is set).</summary>
+		/// <summary>Writes the private key in the key's format: kfOpenSSH2 (OpenSSH key file, aes256-ctr under bcrypt_pbkdf with a
+		/// passphrase), kfOpenSSH (PEM RSA key, else as kfOpenSSH2), kfPKCS8 (RSA), kfPuTTY/kfPuTTY3 (PuTTY key file).</summary>
 		public int SavePrivateKey(ref byte[] Buffer, ref int Size, string Passphrase)
 		{
 			if (!FIsPrivate)
 				return ErrorNoPrivateKey;
-			if (FKeyFormat != TSBSSHKeyFormat.kfOpenSSH && FKeyFormat != TSBSSHKeyFormat.kfOpenSSH2 && !(FKeyFormat == TSBSSHKeyFormat.kfPKCS8 && FAlgorithm == KeyAlgorithmRsa))
+			if (FKeyFormat != TSBSSHKeyFormat.kfOpenSSH && FKeyFormat != TSBSSHKeyFormat.kfOpenSSH2 && !(FKeyFormat == TSBSSHKeyFormat.kfPKCS8 && FAlgorithm == KeyAlgorithmRsa) &&
+				FKeyFormat != TSBSSHKeyFormat.kfPuTTY && FKeyFormat != TSBSSHKeyFormat.kfPuTTY3)
 				return ErrorUnsupportedKeyFormat;
 			byte[] Key;
 			try
 			{
-				Key = FKeyFormat == TSBSSHKeyFormat.kfPKCS8 ? WritePKCS8PrivateKey(Passphrase) :
+				Key = FKeyFormat == TSBSSHKeyFormat.kfPuTTY || FKeyFormat == TSBSSHKeyFormat.kfPuTTY3 ? WritePuTTYPrivateKey(Passphrase, FKeyFormat == TSBSSHKeyFormat.kfPuTTY3) :
+					FKeyFormat == TSBSSHKeyFormat.kfPKCS8 ? WritePKCS8PrivateKey(Passphrase) :
 					FKeyFormat == TSBSSHKeyFormat.kfOpenSSH && FAlgorithm == KeyAlgorithmRsa ? WritePEMPrivateKey(Passphrase) : WriteOpenSSHPrivateKey(Passphrase);
 			}
 			catch (ESecureBlackboxError)

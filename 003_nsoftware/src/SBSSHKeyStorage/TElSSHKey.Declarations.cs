@@ -1,6 +1,6 @@
 // Minimal declarations (issue 21): the TElSSHKey members the first-commit partials and Core.SshKeyManager name for the key
-// forms this build does not read or write: security-key (SK) and ML-DSA keys, keys from X.509 certificates.
-// The parsers answer "not this form" (false); the generator and the import raise the unit's "unsupported format" error.
+// forms this build does not read or write: security-key (SK) and ML-DSA keys. The parsers answer "not this form" (false);
+// the generator raises the unit's "unsupported format" error.
 using SBBaseClasses;
 
 namespace SBSSHKeyStorage
@@ -17,6 +17,5 @@ namespace SBSSHKeyStorage
 		protected internal bool ParsePublicKeyEdDSASK(byte[] Blob, int Size) { return false; }
 
 		public void GenerateMLDSA(int ParamSet) { throw Unsupported("ML-DSA"); }
-		public void Import(SBX509.TElX509Certificate Certificate) { throw Unsupported("X.509"); }
 	}
 }

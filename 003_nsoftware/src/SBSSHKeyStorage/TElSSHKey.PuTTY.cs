@@ -1,6 +1,6 @@
 // Absent from the first commit (issue 21), written from their caller, the first-commit TElSSHKey.ParsePuttyPrivateKey: the
-// PuTTY key file's names and helpers. A PuTTY key file is "Name: value" lines ("PuTTY-User-Key-File-2/3: <algorithm>",
-// Encryption, Comment, Public-Lines with the base64 public blob, for version 3 with encryption the Argon2 key derivation
+// PuTTY key file's names and helpers, and the writer of the same form (SavePrivateKey in kfPuTTY/kfPuTTY3). A PuTTY key
+// file is "Name: value" lines ("PuTTY-User-Key-File-2/3: <algorithm>", Encryption, Comment, Public-Lines with the base64 public blob, for version 3 with encryption the Argon2 key derivation
 // fields, Private-Lines with the base64 private blob, Private-MAC). Version 2: the AES-256-CBC key is SHA-1(0,0,0,0 |
 // passphrase) | SHA-1(0,0,0,1 | passphrase) cut to 32 bytes with a zero IV; the MAC is HMAC-SHA1 under SHA-1("putty-private-
 // key-file-mac-key" | passphrase). Version 3: Argon2 gives 80 bytes (key, IV, MAC key); the MAC is HMAC-SHA256 (empty key
@@ -171,6 +171,69 @@ namespace SBSSHKeyStorage
 		static bool CompareMD256(TMessageDigest256 A, TMessageDigest256 B)
 		{
 			return SBBufferUtils.__Global.CompareContent(A.Bytes, B.Bytes);
+		}
+
+		/// <summary>The key as a PuTTY key file, version 2 (AES-256-CBC with a passphrase) or 3 (Argon2id, 8192 KiB, 8 passes, one
+		/// lane, random salt, with a passphrase); the padding of an encrypted private blob is random.</summary>
+		byte[] WritePuTTYPrivateKey(string Passphrase, bool V3)
+		{
+			byte[] Priv;
+			switch (FAlgorithm)
+			{
+				case KeyAlgorithmRsa: Priv = Cat(EncodeMpint(FRSAPrivateExponent), EncodeMpint(FRSAP), EncodeMpint(FRSAQ), EncodeMpint(FRSAIQMP)); break;
+				case KeyAlgorithmDsa: Priv = EncodeMpint(DsaX); break;
+				case KeyAlgorithmEc: Priv = EncodeMpint(FECCD); break;
+				case KeyAlgorithmEd25519: Priv = EncodeString(FECEdPrivate); break;
+				default: return null;
+			}
+			bool Encrypt = !string.IsNullOrEmpty(Passphrase);
+			byte[] Alg = AlgorithmName(), Enc = Encrypt ? PUTTYKEY_ENCRYPTION_AES : PUTTYKEY_ENCRYPTION_NONE, Pub = GetPublicKeyBlob();
+			var Text = new System.Text.StringBuilder();
+			Text.Append(System.Text.Encoding.ASCII.GetString(V3 ? PUTTYKEY_ID_V3 : PUTTYKEY_ID_V2)).Append(SBStrUtils.__Global.UTF8ToStr(Alg)).Append("\r\n");
+			Text.Append("Encryption: ").Append(System.Text.Encoding.ASCII.GetString(Enc)).Append("\r\n").Append("Comment: ").Append(Comment).Append("\r\n");
+			AppendPuTTYLines(Text, "Public-Lines: ", Pub);
+			byte[] MacKey = null, Key = null, IV = new byte[16];
+			if (Encrypt)
+			{
+				byte[] Pad = new byte[(16 - Priv.Length % 16) % 16];
+				SBRandom.__Global.SBRndGenerate(Pad, 0, Pad.Length);
+				Priv = Cat(Priv, Pad);
+				if (V3)
+				{
+					byte[] Salt = new byte[16];
+					SBRandom.__Global.SBRndGenerate(Salt, 0, Salt.Length);
+					byte[] K = __Global.PuTTYDeriveKeyV3(Passphrase, Argon2idType, 8, 8192, 1, Salt);
+					Key = SBBufferUtils.__Global.CloneArray(K, 0, 32);
+					IV = SBBufferUtils.__Global.CloneArray(K, 32, 16);
+					MacKey = SBBufferUtils.__Global.CloneArray(K, 48, 32);
+					Text.Append("Key-Derivation: Argon2id\r\nArgon2-Memory: 8192\r\nArgon2-Passes: 8\r\nArgon2-Parallelism: 1\r\n");
+					Text.Append("Argon2-Salt: ").Append(BitConverter.ToString(Salt).Replace("-", "").ToLowerInvariant()).Append("\r\n");
+				}
+				else
+					Key = __Global.PuTTYDeriveKey(Passphrase);
+			}
+			byte[] MacData = Cat(EncodeString(Alg), EncodeString(Enc), EncodeString(FComment ?? new byte[0]), EncodeString(Pub), EncodeString(Priv));
+			byte[] Mac = V3 ? __Global.PuTTYHMACSimpleV3(MacKey, MacData).Bytes : __Global.PuTTYHMACSimple(Encrypt ? Passphrase : "", MacData).Bytes;
+			if (Encrypt)
+				using (var A = Aes.Create())
+				{
+					A.Mode = CipherMode.CBC;
+					A.Padding = PaddingMode.None;
+					using (ICryptoTransform T = A.CreateEncryptor(Key, IV))
+						Priv = T.TransformFinalBlock(Priv, 0, Priv.Length);
+				}
+			AppendPuTTYLines(Text, "Private-Lines: ", Priv);
+			Text.Append("Private-MAC: ").Append(BitConverter.ToString(Mac).Replace("-", "").ToLowerInvariant()).Append("\r\n");
+			return System.Text.Encoding.UTF8.GetBytes(Text.ToString());
+		}
+
+		static void AppendPuTTYLines(System.Text.StringBuilder Text, string Field, byte[] Data)
+		{
+			string B64 = Convert.ToBase64String(Data);
+			int Lines = (B64.Length + 63) / 64;
+			Text.Append(Field).Append(Lines).Append("\r\n");
+			for (int i = 0; i < B64.Length; i += 64)
+				Text.Append(B64, i, Math.Min(64, B64.Length - i)).Append("\r\n");
 		}
 
 		/// <summary>A PuTTY key file (version 2 or 3) or, failing that, a PKCS#8 key.</summary>

@@ -18,5 +18,12 @@ namespace SBSSLCommon
 		static readonly TElSSLEnvironment G_Environment = new TElSSLEnvironment();
 
 		public static TElSSLEnvironment SSLEnvironment() { return G_Environment; }
+
+		// The unit's error table is absent; the TLS client in this build reports a refused certificate by its TLS alert:
+		// bad_certificate, unsupported_certificate, certificate_revoked/expired/unknown, unknown_ca (RFC 8446 6.2).
+		public static bool IsCertificateValidationError(int ErrorCode)
+		{
+			return (ErrorCode >= 42 && ErrorCode <= 46) || ErrorCode == 48;
+		}
 	}
 }

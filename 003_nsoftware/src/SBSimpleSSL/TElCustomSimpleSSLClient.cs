@@ -18,7 +18,7 @@ using SBX509;
 
 namespace SBSimpleSSL
 {
-	public class TElCustomSimpleSSLClient : TElBaseSocketClient
+	public partial class TElCustomSimpleSSLClient : TElBaseSocketClient
 	{
 		protected internal bool FEnabled = true;
 		protected internal TlsClientProtocol FProtocol;

@@ -13,7 +13,7 @@ using SBStringList;
 
 namespace SBSocket
 {
-	public class TElSocket : TSBDisposableBase
+	public partial class TElSocket : TSBDisposableBase
 	{
 		protected internal Socket FSocket;
 		protected internal int FState;

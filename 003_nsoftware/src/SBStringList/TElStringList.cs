@@ -54,6 +54,8 @@ namespace SBStringList
 
 		public void RemoveAt(int index) { items.RemoveAt(index); }
 
+		public void Insert(int index, string s) { items.Insert(index, s); if (index < objects.Count) objects.Insert(index, null); }
+
 		// CertificateStorage's engine: update bracketing (nothing is deferred here) and the value of a "name=value" line.
 		public void BeginUpdate() { }
 

@@ -71,7 +71,7 @@ namespace SBCustomCertStorage
 		/// <summary>Compared when Criteria has 128.</summary>
 		public byte[] SubjectKeyIdentifier { get; set; }
 
-		/// <summary>Set by CertificateStorage's Select filter; held only (TElCustomCertStorage's search compares the criteria above).</summary>
+		/// <summary>Set by CertificateStorage's Select filter; TElCustomCertStorage's search compares it for criteria 64 (KeyUsage and EmailAddresses are held only).</summary>
 		public byte[] AuthorityKeyIdentifier { get; set; }
 
 		public int KeyUsage { get; set; }

@@ -62,7 +62,7 @@ namespace nsoftware.SecureBlackbox {
 			if (container != null) {
 				// Registering with the container lets the container dispose this instance together
 				// with its other components.
-				container.Add (this);
+				container.Add ((IComponent)this);
 			}
 			// The endpoint connection is made before the inner object is created and before any
 			// key is checked, so it happens even if a later step fails.

@@ -1,0 +1,89 @@
+// Absent from the first commit (issue 21), written from its callers (the OCSPManager engine Core/OCSPManager2.cs, which builds
+// a request with TElFileOCSPClient and answers it with TElOCSPServer): the OCSP request builder (RFC 6960 OCSPRequest,
+// unsigned, one Request per certificate of CertStorage, the nonce as a request extension). Sending the request
+// (PerformRequest of the HTTP client) is not written: the HTTP client unit is not in the build.
+using SBX509;
+using SBCustomCertStorage;
+
+namespace SBOCSPClient
+{
+	public class TElOCSPClient : SBOCSPCommon.TElOCSPClass
+	{
+		public TElCustomCertStorage CertStorage;
+		public TElCustomCertStorage IssuerCertStorage;
+		public byte[] Nonce;
+		public int HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA1;
+		/// <summary>True: issuers are taken from IssuerCertStorage only; false: from CertStorage too.</summary>
+		public bool ExplicitIssuerCert;
+		public TElOCSPResponse Response = new TElOCSPResponse();
+
+		public TElOCSPClient(SBBaseClasses.TSBComponentBase AOwner) : base(AOwner)
+		{
+		}
+
+		TElX509Certificate FindIssuer(TElX509Certificate Cert)
+		{
+			TElCustomCertStorage[] stores = ExplicitIssuerCert ? new TElCustomCertStorage[] { IssuerCertStorage } : new TElCustomCertStorage[] { IssuerCertStorage, CertStorage };
+			foreach (TElCustomCertStorage s in stores)
+				if (s != null)
+					for (int i = 0; i < s.Count; i++)
+						if (SBRDN.__Global.CompareRDN(s[i].SubjectRDN, Cert.IssuerRDN))
+							return s[i];
+			return null;
+		}
+
+		/// <summary>Writes the DER OCSPRequest into Request; 0 or an SB_OCSP_ERROR_* code.</summary>
+		public int CreateRequest(ref byte[] Request)
+		{
+			if (CertStorage == null || CertStorage.Count == 0)
+				return SBOCSPCommon.__Global.SB_OCSP_ERROR_NO_CERTIFICATES;
+			byte[][] requests = new byte[CertStorage.Count][];
+			for (int i = 0; i < CertStorage.Count; i++)
+			{
+				TElX509Certificate cert = CertStorage[i];
+				TElX509Certificate issuer = FindIssuer(cert);
+				if (issuer == null)
+					return SBOCSPCommon.__Global.SB_OCSP_ERROR_NO_ISSUER_CERTIFICATES;
+				byte[] nameHash = null, keyHash = null;
+				__Global.GetOCSPCertID(cert, issuer, HashAlgorithm, ref nameHash, ref keyHash);
+				byte[] certId = SBASN1.__Global.WriteArraySequence(new byte[][] {
+					__Global.WriteHashAlgorithm(SBConstants.__Global.GetOIDByHashAlgorithm(HashAlgorithm)),
+					SBASN1.__Global.WriteOctetString(nameHash), SBASN1.__Global.WriteOctetString(keyHash),
+					SBASN1.__Global.WriteInteger(cert.SerialNumber, 2) });
+				requests[i] = SBASN1.__Global.WriteArraySequence(new byte[][] { certId });
+			}
+			byte[] list = SBASN1.__Global.WriteArraySequence(requests);
+			byte[] tbs;
+			if (Nonce != null && Nonce.Length > 0)
+			{
+				byte[] ext = __Global.WriteExtension(SBOCSPCommon.__Global.SB_OCSP_OID_NONCE, Nonce, SBASN1.__Global.SB_ASN1_OCTETSTRING);
+				tbs = SBASN1.__Global.WriteArraySequence(new byte[][] { list, SBASN1.__Global.WritePrimitive(0xA2, SBASN1.__Global.WriteArraySequence(new byte[][] { ext })) });
+			}
+			else
+				tbs = SBASN1.__Global.WriteArraySequence(new byte[][] { list });
+			Request = SBASN1.__Global.WriteArraySequence(new byte[][] { tbs });
+			return 0;
+		}
+
+		public override void Destroy()
+		{
+			object r = Response;
+			SBUtils.__Global.FreeAndNil(ref r);
+			Response = null;
+			base.Destroy();
+		}
+	}
+
+	/// <summary>The OCSP client the engine builds requests with (no transport of its own is called).</summary>
+	public class TElFileOCSPClient : TElOCSPClient
+	{
+		public TElFileOCSPClient(SBBaseClasses.TSBComponentBase AOwner) : base(AOwner)
+		{
+		}
+	}
+
+	/// <summary>The unit's shared client manager (InitializeOCSPClientManager registers one); no member is called.</summary>
+	public class TElOCSPClientManager
+	{
+	}
+}

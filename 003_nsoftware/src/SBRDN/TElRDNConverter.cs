@@ -1,0 +1,24 @@
+// Written from its caller (Core.MultipartMessage's name-to-OID step for "rdn" name/value pairs): the SBRDN attribute-name
+// converter, absent from the first commit. Only the member called: the OID of a known short name ("CN", "O", ... the names
+// the DN text form writes), empty for any other name.
+namespace SBRDN
+{
+	public class TElRDNConverter : SBBaseClasses.TSBDisposableBase
+	{
+		public byte[] GetKnownOIDByName(string Name)
+		{
+			return TElRelativeDistinguishedName.KnownOIDByName(Name);
+		}
+	}
+
+	public partial class TElRelativeDistinguishedName
+	{
+		internal static byte[] KnownOIDByName(string Name)
+		{
+			foreach (string[] n in DNNames)
+				if (string.Equals(n[1], (Name ?? "").Trim(), System.StringComparison.OrdinalIgnoreCase))
+					return SBStrUtils.__Global.StrToOID(n[0]);
+			return new byte[0];
+		}
+	}
+}
