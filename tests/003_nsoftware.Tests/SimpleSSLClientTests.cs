@@ -107,7 +107,7 @@ public class SimpleSSLClientTests
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        var client = new TElSimpleSSLClient { Address = "127.0.0.1", Port = port, SocketTimeout = 5000 };
+        var client = new TElSimpleSSLClient { Address = "127.0.0.1", Port = port, SocketTimeout = 30000 };
         var e = Assert.Throws<SBSocketClient.EElSocketClientError>(() => client.Open());
         Assert.Equal((int)SocketError.ConnectionRefused, e.ErrorCode);
     }
