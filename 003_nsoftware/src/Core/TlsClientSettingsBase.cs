@@ -19,18 +19,11 @@ using SBSSLClient;
 using SBSSLConstants;
 using SBSocket;
 using SBTypes;
-using SBTypesInternal;
 using SBStrUtils;
 using SBLists;
-using SBHTTPFilters;
-using SBHTTPCommon;
-using SBHashedCollections;
-using SBCharsetEncoders;
 using SBSSLSessionCache;
 using SBSSLCommon;
-using SBLogger;
 using SBSocketClient;
-using SBWinsock;
 using nsoftware.SecureBlackbox;
 
 namespace Core {

@@ -1,7 +1,6 @@
 using System;
 using SBConstants;
 using SBUtils;
-using SBAlgorithm;
 using SBPKCS5;
 using SBASN1Tree;
 using SBASN1;

@@ -12,7 +12,9 @@ namespace SBStrUtils
 			ParseURL(URL, Flag, ref Protocol, ref Username, ref Password, ref Host, ref Port, ref Path, ref Anchor, ref Parameters);
 			if (Protocol.Length == 0)
 				Protocol = DefaultProtocol ?? "";
-			if ((URL ?? "").IndexOf('?') >= 0)
+			string u = URL ?? "";
+			int q = u.IndexOf('?'), h = u.IndexOf('#');
+			if (q >= 0 && (h < 0 || q < h))
 				Parameters = "?" + Parameters;
 		}
 
