@@ -6,7 +6,7 @@ namespace SBConstants
 	{
 		readonly byte[] FData;
 
-		TByteArrayConst(byte[] Data)
+		public TByteArrayConst(byte[] Data)
 		{
 			FData = Data;
 		}
@@ -27,6 +27,12 @@ namespace SBConstants
 		public static implicit operator byte[](TByteArrayConst C)
 		{
 			return C == null ? null : C.FData;
+		}
+
+		/// <summary>The constant's bytes followed by B (SBPKCS12's local key ID attribute value).</summary>
+		public static byte[] operator +(TByteArrayConst C, byte[] B)
+		{
+			return SBBufferUtils.__Global.SBConcatArrays((byte[])C, B);
 		}
 	}
 }

@@ -405,7 +405,7 @@ namespace SBPKCS12
 							AttrSeq = ((TElASN1ConstrainedTag)(TElASN1CustomTag)((TElASN1ConstrainedTag)(TElASN1CustomTag)AttrSet.GetField(i)).GetField(1));
 							if (AttrSeq.Count == 1 && AttrSeq.GetField(0).IsConstrained == false)
 							{
-								LocalName = SBASN1Tree.__Global.ASN1ReadString(((TElASN1SimpleTag)(TElASN1CustomTag)AttrSeq.GetField(0)).Content, AttrSeq.GetField(0).TagId);
+								LocalName = SBASN1Tree.__Global.ASN1ReadString((TElASN1SimpleTag)(TElASN1CustomTag)AttrSeq.GetField(0), AttrSeq.GetField(0).TagId);
 							};
 							break;
 						};
@@ -1295,6 +1295,7 @@ namespace SBPKCS12
 				SBMath.__Global.LCreate(out u);
 				TLInt v1;
 				SBMath.__Global.LCreate(out v1);
+				u.Digits[0] = 1; v1.Digits[0] = 1; // LCreate gives 0: u = 1 and v1 = 2^(8*TotalKeyLen) for I_j = (I_j + B + 1) mod 2^v
 				SBMath.__Global.LShiftLeft(ref v1, (uint)(TotalKeyLen >> 2));
 
 				for (int i = 1; i <= Rounds; i++)

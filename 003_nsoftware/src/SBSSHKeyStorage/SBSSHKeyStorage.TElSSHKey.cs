@@ -129,8 +129,8 @@ namespace SBSSHKeyStorage
 					SBUtils.__Global.SetLength(ref r, rLen);
 					SBUtils.__Global.SetLength(ref s, sLen);
 					// note that we do not encode the signature as ASN.1 for SSH
-					sigVal = SBBufferUtils.__Global.SBConcatArrays(SBSSHUtils.__Global.WriteString(r, false),
-						SBSSHUtils.__Global.WriteString(s, false));
+					sigVal = SBBufferUtils.__Global.SBConcatArrays(SBSSHUtils.__Global.WriteSSH2MPInt(r, r.Length),
+						SBSSHUtils.__Global.WriteSSH2MPInt(s, s.Length));
 				}
 				finally
 				{

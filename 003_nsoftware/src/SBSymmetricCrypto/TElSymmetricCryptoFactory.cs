@@ -48,6 +48,12 @@ namespace SBSymmetricCrypto
 		{
 		}
 
+		/// <summary>The mode-only form SBPKCS12's RC4 PBE calls.</summary>
+		public TElRC4SymmetricCrypto(TSBSymmetricCryptoMode Mode, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
+			: base(SB_ALGORITHM_CNT_RC4, Mode, CryptoProvider)
+		{
+		}
+
 		public int SkipKeystreamBytes { get; set; }
 	}
 

@@ -1,0 +1,12 @@
+// Minimal declaration (issue 21): the dumper's WriteBinary of a stream, which TElHTTPSClient calls when the dumper level is
+// not ddlNone. The first-commit SBDumper unit stays out of the build: writing a dump raises "unsupported".
+namespace SBDumper
+{
+	public partial class TElDumper
+	{
+		public void WriteBinary(TSBDumperDetailLevel Level, string ObjectID, string Package, string Module, string ClassName, string Method, System.IO.Stream Data)
+		{
+			throw new System.NotSupportedException("The dumper is not supported");
+		}
+	}
+}

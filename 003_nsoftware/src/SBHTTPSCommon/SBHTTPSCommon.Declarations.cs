@@ -1,0 +1,48 @@
+// Minimal declarations (issue 21): the HTTP common unit's multipart and SAML-adapter classes are absent; only what
+// TElHTTPSClient names. The multipart writer list holds the parts TElHTTPSClient.PostMultipart writes itself; reading a
+// multipart response raises "unsupported"; the SAML adapter base is abstract (its first-commit subclass
+// TElSAMLAdapter, SBXMLSAMLCommon, is not in the build).
+using System;
+using SBBaseClasses;
+
+namespace SBHTTPSCommon
+{
+	public class TElHTTPMultipartWriterList : TSBDisposableBase
+	{
+		readonly System.Collections.Generic.List<TElHTTPMultipartWriterPart> FItems = new System.Collections.Generic.List<TElHTTPMultipartWriterPart>();
+
+		public int Count { get { return FItems.Count; } }
+
+		public TElHTTPMultipartWriterPart this[int Index] { get { return FItems[Index]; } }
+
+		public int Add(TElHTTPMultipartWriterPart Part)
+		{
+			FItems.Add(Part);
+			return FItems.Count - 1;
+		}
+	}
+
+	public class TElHTTPMultipartReaderPart : TSBDisposableBase
+	{
+		public bool IsMultipart { get { throw new EElHTTPSError("Multipart responses are not supported"); } }
+		public byte[] Content { get { throw new EElHTTPSError("Multipart responses are not supported"); } }
+	}
+
+	public class TElHTTPMultipartReaderList : TSBDisposableBase
+	{
+		public int Count { get { return 0; } }
+
+		public TElHTTPMultipartReaderPart get_ValuesByIndex(int Index) { throw new EElHTTPSError("Multipart responses are not supported"); }
+
+		public void ParseStream(string ContentType, System.IO.Stream Stream) { throw new EElHTTPSError("Multipart responses are not supported"); }
+	}
+
+	public abstract class TElCustomSAMLAdapter : TSBComponentBase
+	{
+		public abstract void Reset();
+		public abstract void HandlePerformExchange(TElHTTPSClientParams Param);
+		public abstract void HandleDocumentEnd(TElHTTPSClientParams Param);
+		public abstract void HandleRedirection(TElHTTPSClientParams Param);
+		public abstract void HandleReadyData(byte[] Buf);
+	}
+}

@@ -1,0 +1,393 @@
+// Written from its callers (issue 21; absent from the first commit): the XML-DSig object model the first-commit
+// TElXMLVerifier (and TElXMLSigner) work on: the Signature element (SignedInfo with its canonicalization and signature
+// methods and references, SignatureValue, KeyInfo, Object), read from XML by LoadFromXML, and the processor base with
+// the state both share (signature/MAC method, key data and key material, canonical SignedInfo, references) and the
+// HMAC and DSA/ECDSA helpers. KeyInfo reads KeyName, KeyValue (SBXMLSec.__Global.LoadKeyValueFromXML) and X509Data
+// entries; other entries are skipped. DSA and ECDSA signature values are not verified here (no DSA/ECDSA XML key values
+// are read either): they report "signature method not supported".
+using System;
+using SBXMLCore;
+using SBXMLSec;
+using SBXMLDefs;
+using SBPublicKeyCrypto;
+
+namespace SBBaseClasses
+{
+	// The owner a component-style object is created with (the callers pass it on or null).
+	public class Component
+	{
+	}
+}
+
+namespace SBXMLSec
+{
+	public class TElXMLReferenceList : SBBaseClasses.TSBDisposableBase
+	{
+		protected internal SBLists.ArrayList FList = new SBLists.ArrayList();
+
+		public int Count { get { return FList.Count; } }
+
+		public TElXMLReference this[int Index] { get { return FList[Index] as TElXMLReference; } }
+
+		public int Add(TElXMLReference Reference) { return FList.Add(Reference); }
+
+		public void Clear()
+		{
+			for (int i = 0; i < FList.Count; i++)
+				(FList[i] as TElXMLReference).Free();
+			FList.Clear();
+		}
+
+		public override void Destroy()
+		{
+			Clear();
+			base.Destroy();
+		}
+	}
+
+	// Minimal declaration (issue 21): the HMAC key value (SBXMLSec_TElXMLKeyInfoHMACData.cs, the first-commit class, is a
+	// file joined with the WS-Security units, which are not built): only the key the processors read.
+	public class TElXMLKeyInfoHMACData : TElXMLKeyInfoData
+	{
+		public byte[] Key;
+
+		public TElXMLKeyInfoHMACData(bool OwnResources) : base(OwnResources) { }
+	}
+
+	public class TElXMLKeyInfo : SBBaseClasses.TSBDisposableBase
+	{
+		protected internal string FKeyName = "";
+		protected internal SBLists.ArrayList FItems = new SBLists.ArrayList();
+
+		public string KeyName
+		{
+			get { return FKeyName; }
+			set { FKeyName = value ?? ""; }
+		}
+
+		public int Count { get { return FItems.Count; } }
+
+		public TElXMLKeyInfoItem get_ItemsDefault(int Index) { return FItems[Index] as TElXMLKeyInfoItem; }
+
+		public TElXMLKeyInfoItem this[int Index] { get { return FItems[Index] as TElXMLKeyInfoItem; } }
+
+		public string ID = "";
+
+		public bool IsEmpty() { return FItems.Count == 0 && FKeyName.Length == 0; }
+
+		// The KeyInfo element with its KeyName and items.
+		public TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
+		{
+			TElXMLDOMElement Result = Document.CreateElementNS("http://www.w3.org/2000/09/xmldsig#", "KeyInfo");
+			if (ID.Length > 0)
+				Result["Id"] = ID;
+			if (FKeyName.Length > 0)
+			{
+				TElXMLDOMElement kn = Document.CreateElementNS("http://www.w3.org/2000/09/xmldsig#", "KeyName");
+				TElXMLCustomFormatter.AppendElementWithText(Formatter, Result, kn, FKeyName, 0);
+			}
+			for (int i = 0; i < FItems.Count; i++)
+			{
+				TElXMLDOMNode n = (FItems[i] as TElXMLKeyInfoItem).SaveToXML(Document, Formatter);
+				if (n != null)
+					Result.AppendChild(n);
+			}
+			return Result;
+		}
+
+		public int Add(TElXMLKeyInfoItem Item) { return FItems.Add(Item); }
+
+		public void Clear()
+		{
+			for (int i = 0; i < FItems.Count; i++)
+				(FItems[i] as TElXMLKeyInfoItem).Free();
+			FItems.Clear();
+			FKeyName = "";
+		}
+
+		public void LoadFromXML(TElXMLDOMElement Element)
+		{
+			Clear();
+			for (TElXMLDOMNode n = Element.FirstChild; n != null; n = n.NextSibling)
+			{
+				if (n.NodeType != 1)
+					continue;
+				if (n.LocalName == "KeyName")
+					FKeyName = SBXMLUtils.__Global.GetTextFromXMLElement((TElXMLDOMElement)n);
+				else if (n.LocalName == "KeyValue")
+					FItems.Add(SBXMLSec.__Global.LoadKeyValueFromXML((TElXMLDOMElement)n));
+				else if (n.LocalName == "RetrievalMethod")
+				{
+					TElXMLKeyInfoRetrievalMethod r = new TElXMLKeyInfoRetrievalMethod(true);
+					r.LoadFromXML(n);
+					FItems.Add(r);
+				}
+				else if (n.LocalName == "X509Data")
+				{
+					TElXMLKeyInfoX509Data x = new TElXMLKeyInfoX509Data(true);
+					x.LoadFromXML(n);
+					FItems.Add(x);
+				}
+			}
+		}
+
+		// Adds the certificates of the X509Data entries to Storage.
+		public void ExtractAllCertificates(SBCustomCertStorage.TElCustomCertStorage Storage)
+		{
+			for (int i = 0; i < FItems.Count; i++)
+			{
+				TElXMLKeyInfoX509Data x = FItems[i] as TElXMLKeyInfoX509Data;
+				if (x != null && x.Certificate != null)
+					Storage.Add(x.Certificate, true);
+			}
+		}
+
+		public override void Destroy()
+		{
+			Clear();
+			base.Destroy();
+		}
+	}
+}
+
+namespace SBXMLSig
+{
+	public class TElXMLSignatureMethodType
+	{
+		public string Algorithm = "";
+		public int HMACOutputLength;
+		public TElXMLAlgorithmParameters Parameters;
+	}
+
+	public class TElXMLSignatureValue
+	{
+		protected internal byte[] FValue;
+
+		public byte[] Value
+		{
+			get { return FValue; }
+			set { FValue = value; }
+		}
+	}
+
+	public class TElXMLSignedInfo : SBBaseClasses.TSBDisposableBase
+	{
+		public string CanonicalizationMethod = "";
+		public string InclusiveNamespacesPrefixList = "";
+		public TElXMLSignatureMethodType SignatureMethod = new TElXMLSignatureMethodType();
+		public TElXMLReferenceList References = new TElXMLReferenceList();
+
+		public void LoadFromXML(TElXMLDOMElement Element)
+		{
+			TElXMLDOMElement e = SBXMLSec.__Global.FindChildElementSig(Element, "CanonicalizationMethod");
+			if (e == null)
+				throw new EElXMLError(725010, "XML element '{0}' not found.", "SignedInfo\\CanonicalizationMethod");
+			CanonicalizationMethod = e["Algorithm"];
+			TElXMLDOMElement incl = SBXMLUtils.__Global.FindChildElement(e, "InclusiveNamespaces", "http://www.w3.org/2001/10/xml-exc-c14n#", "");
+			InclusiveNamespacesPrefixList = incl != null ? incl["PrefixList"] : "";
+			e = SBXMLSec.__Global.FindChildElementSig(Element, "SignatureMethod");
+			if (e == null)
+				throw new EElXMLError(725010, "XML element '{0}' not found.", "SignedInfo\\SignatureMethod");
+			SignatureMethod.Algorithm = e["Algorithm"];
+			TElXMLDOMElement len = SBXMLSec.__Global.FindChildElementSig(e, "HMACOutputLength");
+			if (len != null)
+				SignatureMethod.HMACOutputLength = SBStrUtils.__Global.StrToInt(SBXMLUtils.__Global.GetTextFromXMLElement(len).Trim());
+			References.Clear();
+			for (TElXMLDOMNode n = Element.FirstChild; n != null; n = n.NextSibling)
+				if (n.NodeType == 1 && n.LocalName == "Reference")
+				{
+					TElXMLReference r = new TElXMLReference();
+					r.LoadFromXML((TElXMLDOMElement)n);
+					References.Add(r);
+				}
+		}
+	}
+
+	public class TElXMLObject : SBBaseClasses.TSBDisposableBase
+	{
+		// The object's content nodes.
+		public SBLists.ArrayList DataList = new SBLists.ArrayList();
+
+		public void LoadFromXML(TElXMLDOMElement Element)
+		{
+			DataList.Clear();
+			for (TElXMLDOMNode n = Element.FirstChild; n != null; n = n.NextSibling)
+				DataList.Add(n);
+		}
+	}
+
+	public class TElXMLSignature : SBBaseClasses.TSBDisposableBase
+	{
+		protected internal TElXMLDOMElement FXMLElement;
+		public TElXMLSignedInfo SignedInfo = new TElXMLSignedInfo();
+		public TElXMLSignatureValue SignatureValue = new TElXMLSignatureValue();
+		public TElXMLKeyInfo KeyInfo = new TElXMLKeyInfo();
+		public TElXMLObjectList Objects = new TElXMLObjectList();
+		// Which signature syntax the element follows; 0: XML-DSig.
+		public short SignatureCompliance;
+
+		public TElXMLDOMElement XMLElement { get { return FXMLElement; } }
+
+		public void LoadFromXML(TElXMLDOMElement Element)
+		{
+			FXMLElement = Element;
+			TElXMLDOMElement e = SBXMLSec.__Global.FindChildElementSig(Element, "SignedInfo");
+			if (e == null)
+				throw new EElXMLError(725010, "XML element '{0}' not found.", "Signature\\SignedInfo");
+			SignedInfo.LoadFromXML(e);
+			e = SBXMLSec.__Global.FindChildElementSig(Element, "SignatureValue");
+			if (e == null)
+				throw new EElXMLError(725010, "XML element '{0}' not found.", "Signature\\SignatureValue");
+			SignatureValue.FValue = SBXMLUtils.__Global.ConvertFromBase64String(SBXMLUtils.__Global.GetTextFromXMLElement(e));
+			e = SBXMLSec.__Global.FindChildElementSig(Element, "KeyInfo");
+			if (e != null)
+				KeyInfo.LoadFromXML(e);
+			Objects.Clear();
+			for (TElXMLDOMNode n = Element.FirstChild; n != null; n = n.NextSibling)
+				if (n.NodeType == 1 && n.LocalName == "Object")
+				{
+					TElXMLObject o = new TElXMLObject();
+					o.LoadFromXML((TElXMLDOMElement)n);
+					Objects.Add(o);
+				}
+		}
+
+		public override void Destroy()
+		{
+			SignedInfo.References.Free();
+			KeyInfo.Free();
+			Objects.Free();
+			base.Destroy();
+		}
+	}
+
+	public class TElXMLSigProcessor : SBBaseClasses.TSBDisposableBase
+	{
+		protected internal TElXMLReferenceList FReferences;
+		protected internal bool FOwnReferences;
+		protected internal string FKeyName = "";
+		protected internal byte[] FSignedInfo;
+		protected internal TElXMLSignature FSignature;
+		protected internal short FSignatureMethodType;
+		protected internal short FSignatureMethod;
+		protected internal short FMACMethod;
+		protected internal short FCanonicalizationMethod = 1;
+		protected internal short FSignatureCompliance;
+		protected internal string FInclNSPrefixList = "";
+		protected internal TElXMLAlgorithmParameters FSignatureMethodParameters;
+		protected internal bool FOwnSignatureMethodParameters;
+		protected internal TElXMLKeyInfoData FKeyData;
+		protected internal TElXMLKeyInfoData FSignerKeyData;
+		protected internal TElPublicKeyMaterial FKeyMaterial;
+		protected internal SBX509.TElX509Certificate FSignerCertificate;
+		protected internal SBCryptoProv.TElCustomCryptoProviderManager FCryptoProviderManager;
+		protected internal TSBXMLResolveReferenceEvent FOnResolveReference;
+
+		public TElXMLSigProcessor(SBBaseClasses.Component AOwner)
+		{
+		}
+
+		public string InternalObjectID { get { return ""; } }
+
+		public SBCryptoProv.TElCustomCryptoProviderManager CryptoProviderManager
+		{
+			get { return FCryptoProviderManager; }
+			set { FCryptoProviderManager = value; }
+		}
+
+		public TElXMLKeyInfoData KeyData
+		{
+			get { return FKeyData; }
+			set { FKeyData = value; }
+		}
+
+		public TElXMLSignature Signature
+		{
+			get
+			{
+				if (FSignature == null)
+					FSignature = new TElXMLSignature();
+				return FSignature;
+			}
+		}
+
+		public event TSBXMLResolveReferenceEvent OnResolveReference
+		{
+			add { FOnResolveReference = (TSBXMLResolveReferenceEvent)Delegate.Combine(FOnResolveReference, value); }
+			remove { FOnResolveReference = (TSBXMLResolveReferenceEvent)Delegate.Remove(FOnResolveReference, value); }
+		}
+
+		protected internal void ClearSignatureMethodParameters()
+		{
+			if (FOwnSignatureMethodParameters && FSignatureMethodParameters != null)
+				FSignatureMethodParameters.Free();
+			FSignatureMethodParameters = null;
+			FOwnSignatureMethodParameters = false;
+		}
+
+		// The key material of the current key data: the certificate's key for X.509 data, the key value's for RSA.
+		protected internal void UpdateKeyMaterial(bool ForSigning, object Reserved)
+		{
+			FKeyMaterial = null;
+			FSignerKeyData = FKeyData;
+			if (FKeyData is TElXMLKeyInfoX509Data)
+			{
+				FSignerCertificate = ((TElXMLKeyInfoX509Data)FKeyData).Certificate;
+				if (FSignerCertificate != null)
+					FKeyMaterial = FSignerCertificate.KeyMaterial;
+			}
+			else if (FKeyData is TElXMLKeyInfoRSAData)
+				FKeyMaterial = ((TElXMLKeyInfoRSAData)FKeyData).RSAKeyMaterial;
+		}
+
+		// The HMAC of Buf under Key with the MAC method's hash (HMAC-SHA1/224/256/384/512).
+		protected internal byte[] CalculateHMAC(byte[] Buf, byte[] Key, short MACMethod)
+		{
+			int alg;
+			switch (MACMethod)
+			{
+				case 1: alg = SBConstants.ConstantGroups.SB_ALGORITHM_MAC_HMAC_SHA1; break;
+				case 2: alg = SBConstants.ConstantGroups.SB_ALGORITHM_MAC_HMAC_SHA224; break;
+				case 3: alg = SBConstants.ConstantGroups.SB_ALGORITHM_MAC_HMAC_SHA256; break;
+				case 4: alg = SBConstants.ConstantGroups.SB_ALGORITHM_MAC_HMAC_SHA384; break;
+				case 5: alg = SBConstants.ConstantGroups.SB_ALGORITHM_MAC_HMAC_SHA512; break;
+				default: throw new EElXMLSecurityError(725778, "HMAC method not supported");
+			}
+			SBHashFunction.TElHMACKeyMaterial key = new SBHashFunction.TElHMACKeyMaterial();
+			key.Key = Key;
+			SBHashFunction.TElHashFunction f = new SBHashFunction.TElHashFunction(alg, key);
+			try
+			{
+				f.Update(Buf, 0, Buf == null ? 0 : Buf.Length);
+				return f.Finish();
+			}
+			finally
+			{
+				f.Free();
+			}
+		}
+
+		protected internal TSBPublicKeyVerificationResult VerifyDsaSignature(byte[] Buf, byte[] Sig, TElDSAKeyMaterial KeyMaterial, short AMethod)
+		{
+			throw new EElXMLSecurityError(725779, "Signature method not supported for this type of the certificate.");
+		}
+
+		protected internal TSBPublicKeyVerificationResult VerifyEcdsaSignature(byte[] Buf, byte[] Sig, TElECKeyMaterial KeyMaterial, short AMethod)
+		{
+			throw new EElXMLSecurityError(725779, "Signature method not supported for this type of the certificate.");
+		}
+
+		// The hook references call for data they cannot resolve themselves; no external source: not handled.
+		protected internal void HandleReferenceProcessData(object Sender, SBHashFunction.TElHashFunction HashFunc, short CanonicalizationMethod, ref bool Handled)
+		{
+		}
+
+		public override void Destroy()
+		{
+			ClearSignatureMethodParameters();
+			if (FSignature != null)
+				FSignature.Free();
+			base.Destroy();
+		}
+	}
+}
