@@ -8,17 +8,19 @@ namespace Tests003
     public class SSHKeyManagerTests
     {
         [Theory]
-        [InlineData(0, "-----BEGIN RSA PRIVATE KEY-----\r\nProc-Type: 4,ENCRYPTED")] // PEM, AES-128-CBC
-        [InlineData(1, "-----BEGIN OPENSSH PRIVATE KEY-----\n")] // openssh-key-v1, aes256-ctr under bcrypt_pbkdf
-        public void GeneratedKeyExportsAsOpenSSHAndLoadsBack(int format, string privatePrefix)
+        [InlineData("RSA", "", 0, "-----BEGIN RSA PRIVATE KEY-----\r\nProc-Type: 4,ENCRYPTED", "ssh-rsa ")] // PEM, AES-128-CBC
+        [InlineData("RSA", "", 1, "-----BEGIN OPENSSH PRIVATE KEY-----\n", "ssh-rsa ")] // openssh-key-v1, aes256-ctr under bcrypt_pbkdf
+        [InlineData("EDDSA", "CURVE25519", 1, "-----BEGIN OPENSSH PRIVATE KEY-----\n", "ssh-ed25519 ")]
+        [InlineData("ECDSA", "NISTP256", 1, "-----BEGIN OPENSSH PRIVATE KEY-----\n", "ecdsa-sha2-nistp256 ")]
+        public void GeneratedKeyExportsAsOpenSSHAndLoadsBack(string algorithm, string curve, int format, string privatePrefix, string publicPrefix)
         {
             var gen = new Core.SshKeyManager(null, new object());
-            gen.GenerateKey("RSA", "", "", 1024);
+            gen.GenerateKey(algorithm, curve, "", 1024);
             gen.Key.SetComment("test@host");
             byte[] priv = gen.ExportKeyBytes(format, true, "pass phrase");
             byte[] pub = gen.ExportKeyBytes(0, false, "");
             Assert.StartsWith(privatePrefix, Encoding.ASCII.GetString(priv));
-            Assert.StartsWith("ssh-rsa AAAAB3NzaC1yc2E", Encoding.ASCII.GetString(pub));
+            Assert.StartsWith(publicPrefix, Encoding.ASCII.GetString(pub));
             Assert.EndsWith(" test@host\r\n", Encoding.ASCII.GetString(pub));
 
             var privLoaded = new Core.SshKeyManager(null, new object());

@@ -11,6 +11,12 @@ namespace SBConstants
 			FData = Data;
 		}
 
+		/// <summary>A constant over the given bytes (SBTSPCommon's OID constants are written as byte arrays).</summary>
+		public static implicit operator TByteArrayConst(byte[] B)
+		{
+			return new TByteArrayConst(B);
+		}
+
 		public static implicit operator TByteArrayConst(string S)
 		{
 			byte[] b = new byte[S == null ? 0 : S.Length];

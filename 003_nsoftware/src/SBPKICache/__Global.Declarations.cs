@@ -11,6 +11,7 @@ namespace SBPKICache
 	public class TElCacheSwitch
 	{
 		public bool Enabled;
+		public int PurgeInterval;
 		public void Clear() { }
 	}
 

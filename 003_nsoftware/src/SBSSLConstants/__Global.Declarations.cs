@@ -4,6 +4,9 @@ namespace SBSSLConstants
 {
 	public class __Global
 	{
+		// The SSL engine's cipher-suite name table (indexed by its suite codes) is in no file of the repo; it is empty.
+		public static readonly string[] SSLCipherSuiteNames = new string[0];
+
 		// The unit is not in the build, so it has no error table to register.
 		public static void RegisterErrors()
 		{

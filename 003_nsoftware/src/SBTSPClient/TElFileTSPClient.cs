@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using TElBufferedStream = System.IO.MemoryStream;
 using SBBaseClasses;
 using SBCustomCertStorage;
-using SBItemNames;
 using SBSharedResource;
 using SBStrUtils;
 using SBTSPCommon;

@@ -260,6 +260,21 @@ namespace SBXMLCore
 						sb.Append(n.TextContent);
 				return sb.ToString();
 			}
+			// Written from its callers (issue 21; CrlEntryInfo, AuthLogRecord): a node with a value takes the text, an element's
+			// children are replaced by one text node.
+			set
+			{
+				int t = GetNodeType();
+				if (t == 3 || t == 4 || t == 8 || t == 7 || t == 2)
+				{
+					fNodeValue = value;
+					return;
+				}
+				while (FirstChild != null)
+					RemoveChild(FirstChild);
+				if (!string.IsNullOrEmpty(value))
+					AppendChild(fOwnerDocument.CreateTextNode(value));
+			}
 		}
 
 		// The nodes the XPath expression selects from this node (through SBXMLPath's TElXPath).
@@ -286,6 +301,12 @@ namespace SBXMLCore
 
 		// The first element named AName (qualified name or local name) among the children, or, when Deep, the
 		// descendants in document order.
+		// Written from its caller (issue 21; CrlEntryInfo): the children only.
+		public TElXMLDOMNode FindNode(string AName)
+		{
+			return FindNode(AName, false);
+		}
+
 		public TElXMLDOMNode FindNode(string AName, bool Deep)
 		{
 			if (fChildNodes == null)
