@@ -72,9 +72,9 @@ public class OCSPManager2 : SlotHolderBase
 			int count = root.ChildNodes.Length;
 			for (int i = 0; i < count; i++)
 			{
-				if (root.ChildNodes.get_ItemDefault(i).NodeType == 1 && SBStrUtils.__Global.StringEquals(root.ChildNodes.get_ItemDefault(i).NodeName, "Entry"))
+				if (root.ChildNodes[i].NodeType == 1 && SBStrUtils.__Global.StringEquals(root.ChildNodes[i].NodeName, "Entry"))
 				{
-					TElXMLDOMElement element = root.ChildNodes.get_ItemDefault(i) as TElXMLDOMElement;
+					TElXMLDOMElement element = root.ChildNodes[i] as TElXMLDOMElement;
 					CrlEntryInfo entry = new CrlEntryInfo();
 					try
 					{
@@ -458,7 +458,7 @@ public class OCSPManager2 : SlotHolderBase
 			{
 				if (Entries.GetEntry(i).GetKeptCertificate() != null)
 				{
-					certStorage.Add(Entries.GetEntry(i).GetKeptCertificate(), Convert: false);
+					certStorage.Add(Entries.GetEntry(i).GetKeptCertificate(), CopyPrivateKey: false);
 				}
 			}
 			if (certStorage.Count == 0)
@@ -467,7 +467,7 @@ public class OCSPManager2 : SlotHolderBase
 			}
 			// Convert is true for the CA certificate only, and this storage also serves as the
 			// server's signing storage.
-			issuerStorage.Add((TElX509Certificate)Primary.NativeCertificate, Convert: true);
+			issuerStorage.Add((TElX509Certificate)Primary.NativeCertificate, CopyPrivateKey: true);
 			TElOCSPClient client = new TElFileOCSPClient((TSBComponentBase)null);
 			try
 			{
@@ -624,7 +624,7 @@ public class OCSPManager2 : SlotHolderBase
 							string url = description.AccessLocation.UniformResourceIdentifier;
 							// Only http and https responders are contacted; other schemes are
 							// skipped but still count as found.
-							if (SBStrUtils.__Global.StringStartsWith(url, "http://", NoCase: true) || SBStrUtils.__Global.StringStartsWith(url, "https://", NoCase: true))
+							if (SBStrUtils.__Global.StringStartsWith(url, "http://", IgnoreCase: true) || SBStrUtils.__Global.StringStartsWith(url, "https://", IgnoreCase: true))
 							{
 								TElHTTPOCSPClient ocspClient = new TElHTTPOCSPClient();
 								TElHTTPSClient httpClient = new TElHTTPSClient();
@@ -644,8 +644,8 @@ public class OCSPManager2 : SlotHolderBase
 										TElMemoryCertStorage issuerStorage = new TElMemoryCertStorage();
 										try
 										{
-											certStorage.Add(certificate, Convert: false);
-											issuerStorage.Add(caCertificate, Convert: false);
+											certStorage.Add(certificate, CopyPrivateKey: false);
+											issuerStorage.Add(caCertificate, CopyPrivateKey: false);
 											ocspClient.CertStorage = certStorage;
 											ocspClient.IssuerCertStorage = issuerStorage;
 											// Starts as a non-zero value so that a thrown request
@@ -736,7 +736,7 @@ public class OCSPManager2 : SlotHolderBase
 			int count = Entries.Count;
 			for (int i = 0; i < count; i++)
 			{
-				if (SBBufferUtils.__Global.CompareContent((Entries.get_Item(i) as CrlEntryInfo).SerialNumber, serialNumber))
+				if (SBBufferUtils.__Global.CompareContent((Entries[i] as CrlEntryInfo).SerialNumber, serialNumber))
 				{
 					index = i;
 					break;
@@ -972,10 +972,10 @@ public class OCSPManager2 : SlotHolderBase
 				{
 					TElXMLDOMElement element = document.CreateElement("Entry");
 					root.AppendChild((TElXMLDOMNode)element);
-					CrlEntryInfo entry = Entries.get_Item(i) as CrlEntryInfo;
+					CrlEntryInfo entry = Entries[i] as CrlEntryInfo;
 					entry.SaveToXML(document, element);
 				}
-				document.SaveToStream(target);
+				document.SaveToStream(target, 0, "");
 			}
 			finally
 			{

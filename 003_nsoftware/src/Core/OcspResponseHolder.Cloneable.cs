@@ -1,8 +1,8 @@
 namespace Core {
     // Written from its callers (issue 21): the written OCSP response holder (OcspResponseHolder.Der.cs) joins the first-commit
     // collections that keep responses as CloneableItems (Core/OcspResponseList.cs: CertificateStorage's OCSP cache and pinned
-    // list). A copy reloads the same DER. The native response object of the SB OCSP unit is not built (TElOCSPResponse is a
-    // declaration), so NativeResponse raises "unsupported".
+    // list). A copy reloads the same DER. NativeResponse is the SB OCSP unit's response object, loaded from the DER when first
+    // asked for (the OCSPManager engine reads its single responses through it).
     public partial class OcspResponseHolder : CloneableItem {
         public override CloneableItem NewInstance() {
             return new OcspResponseHolder();
@@ -18,8 +18,18 @@ namespace Core {
             signatureAlgorithmOverride = other.signatureAlgorithmOverride;
         }
 
+        private SBOCSPClient.TElOCSPResponse native;
+
         public SBOCSPClient.TElOCSPResponse NativeResponse {
-            get { throw new SecureBlackboxErrorBase(1048577, "Unsupported operation: OCSP response objects are not built"); }
+            get {
+                if (native == null) {
+                    native = new SBOCSPClient.TElOCSPResponse();
+                    if (bytes != null && bytes.Length > 0) {
+                        native.Load(bytes, 0, bytes.Length);
+                    }
+                }
+                return native;
+            }
         }
     }
 }

@@ -51,6 +51,11 @@ namespace Core {
             CheckLicense(id, type, rtk);
         }
 
+        // The key registration MessageTimestampVerifier calls: the key is checked first, and refused.
+        public static void RegisterKey(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
         // The check and the key lookup ArchiveWriter calls (refuses; no key).
         public static void Validate(int id, Type type, string rtk) {
             CheckLicense(id, type, rtk);

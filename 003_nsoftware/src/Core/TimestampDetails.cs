@@ -406,7 +406,7 @@ namespace Core
 					_lastIndex = _lastIndex + 1;
 					do
 					{
-						if ( !(CertificateItems.GetItem2( _i) .Source == 1) && !(CertificateItems.GetItem2( _i) .Source == 2) )
+						if ( !(CertificateItems.GetItem2( _i) .SourceOrigin == 1) && !(CertificateItems.GetItem2( _i) .SourceOrigin == 2) )
 						{
 							ContainsLongTermInfo = false;
 							return;
@@ -436,7 +436,7 @@ namespace Core
 					_lastIndex = _lastIndex + 1;
 					do
 					{
-						if ( !(OcspItems.GetResponse( _i) .Source == 1) && !(OcspItems.GetResponse( _i) .Source == 2) )
+						if ( !(OcspItems.GetResponse( _i) .GetSource() == 1) && !(OcspItems.GetResponse( _i) .GetSource() == 2) )
 						{
 							ContainsLongTermInfo = false;
 							return;
@@ -573,7 +573,7 @@ namespace Core
 			SBCustomCertStorage.TElCertificateLookup lookup;
 			int index;
 			SBX509.TElX509Certificate result = null;
-			lookup = new SBCustomCertStorage.TElCertificateLookup();
+			lookup = new SBCustomCertStorage.TElCertificateLookup(null);
 			try
 			{
 				lookup.Criteria = 0;

@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using SBUtils;
 using SBBaseClasses;
 using SBTSPClient;
-using SBHTTPTSPClient;
 using SBHTTPSClient;
 
 namespace Core

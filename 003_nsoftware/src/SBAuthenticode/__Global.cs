@@ -8,7 +8,7 @@ namespace SBAuthenticode
 	using SBConstants;
 	using SBUtils;
 
-	public static class __Global
+	public static partial class __Global
 	{
 #region Constants
 

@@ -2,22 +2,13 @@ namespace SBCMS
 {
 	using System;
 	using SBUtils;
-	using SBPKIParser;
 	using SBASN1;
 	using SBPKCS10;
-	using SBPKCS10Ext;
-	using SBBitConverter;
 	using SBX509Ext;
-	using SBPKIClientConverter;
 	using SBRDN;
-	using SBAttributeCertificate;
 	using SBASN1Tree;
 	using SBX509;
 	using SBStrUtils;
-	using SBArrayUtils;
-	using SBAttributeCertificateConverter;
-	using SBPublicKeyCryptoBase;
-	using SBProvider;
 	
 	public delegate void TSBCMSBeforeSignEvent (System.Object Sender, SBPublicKeyCrypto.TElPublicKeyCrypto Crypto);
 	public delegate void TSBCMSBeforeVerifyEvent(System.Object Sender, SBPublicKeyCrypto.TElPublicKeyCrypto Crypto);
@@ -37,7 +28,14 @@ namespace SBCMS
 		cvtArchive = 3,
 		cvtArchive2 = 4,
 		cvtArchive3 = 5,
-		cvtContent = 6
+		cvtContent = 6,
+		cttIetfContentIdentifier = 7,
+		cttIetfContentReference = 8,
+		cttCMSAuthTimestamp = 9,
+		cttCMSSigTimestampV1 = 10,
+		cttCMSSigTimestampV2 = 11,
+		cttEscTimeStampV1 = 12,
+		cttESSSigningTime = 13
 	}
 	
 	public enum TSBSigPolicyQualifierType

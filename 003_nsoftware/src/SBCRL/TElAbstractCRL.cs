@@ -5,7 +5,7 @@
 // Core.CrlHolder reads (dates, signature algorithm, source, type).
 namespace SBCRL
 {
-	public abstract class TElAbstractCRL : SBBaseClasses.TSBDisposableBase
+	public abstract partial class TElAbstractCRL : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal byte[] FCRLBinary;
 		protected internal int FTBSOffset;

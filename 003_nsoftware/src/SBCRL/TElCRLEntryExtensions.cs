@@ -1,10 +1,10 @@
 // Written from its callers (TElRevocationItem and TElCertificateRevocationList's entry parsing and saving): the CRL entry extensions
 // collection is absent from the first commit. Only the members called. Entry extensions are kept as they come (OID, criticality,
-// raw value, in order) and saved back the same way; no entry extension is decoded into a typed member (Included stays 0), since no
-// built caller reads one.
+// raw value, in order) and saved back the same way; only the reasonCode extension is read into a typed member (ReasonCode, with
+// Included bit 1; TElCRLEntryExtensions.ReasonCode.cs), for Core.CrlManager.
 namespace SBCRL
 {
-	public class TElCRLEntryExtensions : SBBaseClasses.TSBDisposableBase
+	public partial class TElCRLEntryExtensions : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal System.Collections.Generic.List<SBX509Ext.TElCustomExtension> FOtherExtensions = new System.Collections.Generic.List<SBX509Ext.TElCustomExtension>();
 		protected internal int FIncluded;
@@ -40,6 +40,9 @@ namespace SBCRL
 				byte[] Value = SBASN1Tree.TElASN1CustomTag.op_Implicit(Ext.GetField(j)).Content;
 				AddExtension(OID, 0, OID.Length, Critical, Value, 0, Value == null ? 0 : Value.Length);
 			}
+			// Bit 1 of Included marks a reasonCode extension (TElCRLEntryExtensions.ReasonCode.cs reads it).
+			if (FindReasonCode() != null)
+				FIncluded |= 1;
 			FLoaded = true;
 			return 0;
 		}
@@ -86,6 +89,7 @@ namespace SBCRL
 		public int Included
 		{
 			get { return FIncluded; }
+			set { FIncluded = value; }
 		}
 
 		public int OtherCount

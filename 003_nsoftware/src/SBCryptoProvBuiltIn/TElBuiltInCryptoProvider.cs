@@ -25,6 +25,8 @@ namespace SBCryptoProvBuiltIn
 			return Algorithm == SB_ALGORITHM_PK_RSA || Algorithm == SB_ALGORITHM_PK_EC || Algorithm == SB_ALGORITHM_PK_ECDSA || Algorithm == SB_ALGORITHM_PK_EDDSA;
 		}
 		const int SB_CPERROR_UNSUPPORTED_ALGORITHM = 88081;
+		// MAC keys (TElHMACKeyMaterial: SBPKCS12's MAC, SBPKCS5's PBKDF2) are keys of the MAC group, used by the keyed hash dispatch.
+		const int SB_ALGORITHM_MAC_GROUP = 29440;
 
 		protected internal override TElCustomCryptoProviderOptions CreateOptions()
 		{
@@ -40,7 +42,7 @@ namespace SBCryptoProvBuiltIn
 
 		public override bool IsAlgorithmSupported(int Algorithm, int Mode)
 		{
-			return IsSymmetricAlgorithm(Algorithm) || IsPKAlgorithm(Algorithm) || IsHashAlgorithm(Algorithm);
+			return IsSymmetricAlgorithm(Algorithm) || IsPKAlgorithm(Algorithm) || IsHashAlgorithm(Algorithm) || Algorithm == SB_ALGORITHM_MAC_GROUP;
 		}
 
 		/// <summary>Detached verification and signing with an RSA, ECDSA or EdDSA key (or none yet), and key creation for RSA, EC and EdDSA.</summary>
@@ -73,6 +75,8 @@ namespace SBCryptoProvBuiltIn
 				return new SBCryptoProvBuiltInPKI.TElBuiltInECCryptoKey(this);
 			if (Algorithm == SB_ALGORITHM_PK_EDDSA)
 				return new SBCryptoProvBuiltInPKI.TElBuiltInEdDSACryptoKey(this);
+			if (Algorithm == SB_ALGORITHM_MAC_GROUP)
+				return new SBCryptoProvBuiltInHash.TElBuiltInMACKey(this);
 			throw new EElBuiltInCryptoProviderError(SB_CPERROR_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", Algorithm.ToString());
 		}
 

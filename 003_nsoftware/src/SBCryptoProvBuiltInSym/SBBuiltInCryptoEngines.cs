@@ -1,6 +1,7 @@
 using System;
 using SBCryptoProv;
 using SBUtils;
+using SBSymmetricCrypto;
 
 namespace SBCryptoProvBuiltInSym {
 /// <summary>

@@ -30,6 +30,24 @@ namespace SBCryptoProvBuiltInSym
 			FMode = Mode == TSBBuiltInSymmetricCryptoMode.cmDefault ? TSBBuiltInSymmetricCryptoMode.cmCBC : Mode;
 		}
 
+		/// <summary>The OID form the Rabbit and DES classes (SBBuiltInCryptoEngines.cs) chain to; the subclass checks and stores the OID.</summary>
+		public TElBuiltInSymmetricCrypto(byte[] AlgOID, TSBBuiltInSymmetricCryptoMode Mode) : this(Mode)
+		{
+		}
+
+		/// <summary>Four words to a 16-byte block and back, little-endian as Block reads them (the Rabbit class's keystream calls).</summary>
+		protected internal void UIntsToBlock16(uint B0, uint B1, uint B2, uint B3, byte[] Block)
+		{
+			BitConverter.GetBytes(B0).CopyTo(Block, 0); BitConverter.GetBytes(B1).CopyTo(Block, 4);
+			BitConverter.GetBytes(B2).CopyTo(Block, 8); BitConverter.GetBytes(B3).CopyTo(Block, 12);
+		}
+
+		protected internal void BlockToUints16(byte[] Block, ref uint B0, ref uint B1, ref uint B2, ref uint B3)
+		{
+			B0 = BitConverter.ToUInt32(Block, 0); B1 = BitConverter.ToUInt32(Block, 4);
+			B2 = BitConverter.ToUInt32(Block, 8); B3 = BitConverter.ToUInt32(Block, 12);
+		}
+
 		protected internal virtual void SetKeyMaterial(TElCustomCryptoKey Material)
 		{
 			FKeyMaterial = Material;
@@ -45,6 +63,17 @@ namespace SBCryptoProvBuiltInSym
 		}
 
 		protected internal virtual void DecryptBlock16(ref uint B0, ref uint B1, ref uint B2, ref uint B3)
+		{
+			throw new EElSymmetricCryptoError(88081, "Unsupported algorithm");
+		}
+
+		/// <summary>An 8-byte block cipher's block (DES, 3DES: SBBuiltInCryptoEngines.cs) as two big-endian halves.</summary>
+		protected internal virtual void EncryptBlock8(ref uint B0, ref uint B1)
+		{
+			throw new EElSymmetricCryptoError(88081, "Unsupported algorithm");
+		}
+
+		protected internal virtual void DecryptBlock8(ref uint B0, ref uint B1)
 		{
 			throw new EElSymmetricCryptoError(88081, "Unsupported algorithm");
 		}
@@ -94,6 +123,11 @@ namespace SBCryptoProvBuiltInSym
 
 		void Block(byte[] Buf, int Index, bool Encrypt)
 		{
+			if (FBlockSize == 8)
+			{
+				Block8(Buf, Index, Encrypt);
+				return;
+			}
 			uint B0 = BitConverter.ToUInt32(Buf, Index), B1 = BitConverter.ToUInt32(Buf, Index + 4), B2 = BitConverter.ToUInt32(Buf, Index + 8), B3 = BitConverter.ToUInt32(Buf, Index + 12);
 			if (Encrypt)
 				EncryptBlock16(ref B0, ref B1, ref B2, ref B3);
@@ -101,6 +135,21 @@ namespace SBCryptoProvBuiltInSym
 				DecryptBlock16(ref B0, ref B1, ref B2, ref B3);
 			BitConverter.GetBytes(B0).CopyTo(Buf, Index); BitConverter.GetBytes(B1).CopyTo(Buf, Index + 4);
 			BitConverter.GetBytes(B2).CopyTo(Buf, Index + 8); BitConverter.GetBytes(B3).CopyTo(Buf, Index + 12);
+		}
+
+		void Block8(byte[] Buf, int Index, bool Encrypt)
+		{
+			uint B0 = (uint)(Buf[Index] << 24 | Buf[Index + 1] << 16 | Buf[Index + 2] << 8 | Buf[Index + 3]);
+			uint B1 = (uint)(Buf[Index + 4] << 24 | Buf[Index + 5] << 16 | Buf[Index + 6] << 8 | Buf[Index + 7]);
+			if (Encrypt)
+				EncryptBlock8(ref B0, ref B1);
+			else
+				DecryptBlock8(ref B0, ref B1);
+			for (int i = 0; i < 4; i++)
+			{
+				Buf[Index + i] = (byte)(B0 >> (24 - 8 * i));
+				Buf[Index + 4 + i] = (byte)(B1 >> (24 - 8 * i));
+			}
 		}
 
 		void NextCounter()

@@ -1,13 +1,13 @@
 // Written from its callers (the built-in crypto context, TElBuiltInExtendedSymmetricCryptoFactory): the built-in symmetric crypto
 // factory is absent from the first commit (only the members called). It keeps the registered cipher classes (their metaclasses)
 // and creates the first class that supports an algorithm; RegisterDefaultClasses registers the built-in ciphers that are in the
-// build (AES: the others need cipher units absent from the first commit).
+// build (AES; DES and 3DES over the written SBDES: the others need cipher units absent from the first commit).
 using System.Collections.Generic;
 using SBCryptoProvBuiltIn;
 
 namespace SBCryptoProvBuiltInSym
 {
-	public class TElBuiltInSymmetricCryptoFactory : SBBaseClasses.TSBDisposableBase
+	public partial class TElBuiltInSymmetricCryptoFactory : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal List<TElBuiltInSymmetricCrypto.MetaClass> FRegisteredClasses = new List<TElBuiltInSymmetricCrypto.MetaClass>();
 
@@ -19,7 +19,11 @@ namespace SBCryptoProvBuiltInSym
 		protected internal virtual void RegisterDefaultClasses()
 		{
 			RegisterClass(TElBuiltInAESSymmetricCrypto.MetaClass.Instance);
+			RegisterDESClasses();
 		}
+
+		/// <summary>DES and 3DES (TElBuiltInSymmetricCryptoFactory.DES.cs, when the DES classes are built).</summary>
+		partial void RegisterDESClasses();
 
 		public void RegisterClass(TElBuiltInSymmetricCrypto.MetaClass Cls)
 		{

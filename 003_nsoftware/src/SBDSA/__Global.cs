@@ -12,7 +12,7 @@ using BigInteger = Org.BouncyCastle.Math.BigInteger;
 
 namespace SBDSA
 {
-	public class __Global
+	public partial class __Global
 	{
 		static bool Out(BigInteger[] V, byte[][] Bufs, int[] Sizes)
 		{

@@ -2,7 +2,6 @@ using System;
 using SBBaseClasses;
 using SBHTTPSClient;
 using SBMD;
-using SBBlowfish;
 using System.IO;
 using SBOCSPClient;
 using SBUtils;

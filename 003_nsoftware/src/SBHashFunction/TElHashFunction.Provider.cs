@@ -10,7 +10,7 @@ namespace SBHashFunction
 		public EElHashFunctionUnsupportedError(int AErrorCode, string AMessageFormat, string Param1) : base(AErrorCode, AMessageFormat, Param1) { }
 	}
 
-	public class TElHMACKeyMaterial : SBCustomCrypto.TElKeyMaterial
+	public partial class TElHMACKeyMaterial : SBCustomCrypto.TElKeyMaterial
 	{
 		const int SB_ALGORITHM_MAC_GROUP = 29440;
 

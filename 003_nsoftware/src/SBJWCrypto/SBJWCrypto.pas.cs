@@ -18,9 +18,9 @@ namespace SBJWCrypto {
     public enum TSBJWKeyType:int {jwkUnknown, jwkEllipticCurve, jwkOctetSequence, jwkRSA, jwkAKP}
     public enum TSBJWKeyUse:int {jwuseUnknown, jwuseSignature, jwuseEncryption}
     /// <summary>
-    /// jwsalNone comes last, not first, so 0 means unknown rather than "no signature".
+    /// jwsalNone is not first, so 0 means unknown rather than "no signature".
     /// </summary>
-    public enum TSBJWSignAlgorithm:int {jwsalUnknown, jwsalHS256, jwsalHS384, jwsalHS512, jwsalRS256, jwsalRS384, jwsalRS512, jwsalES256, jwsalES384, jwsalES512, jwsalPS256, jwsalPS384, jwsalPS512, jwsalBP256R1, jwsalBP384R1, jwsalBP512R1, jwsalMLDSA44, jwsalMLDSA65, jwsalMLDSA87, jwsalNone}
+    public enum TSBJWSignAlgorithm:int {jwsalUnknown, jwsalHS256, jwsalHS384, jwsalHS512, jwsalRS256, jwsalRS384, jwsalRS512, jwsalES256, jwsalES384, jwsalES512, jwsalPS256, jwsalPS384, jwsalPS512, jwsalBP256R1, jwsalBP384R1, jwsalBP512R1, jwsalMLDSA44, jwsalMLDSA65, jwsalMLDSA87, jwsalNone, jwsalES256K, jwsalES512K, jwsalESKP, jwsalMLDSA65_RSA3072_PSS_SHA512, jwsalMLDSA65_ECDSA_BRAINPOOLP256R1_SHA512}
     /// <summary>
     /// jwvrNotSigned is separate from jwvrInvalidSignature, so a missing signature and a bad one
     /// can be told apart.

@@ -812,7 +812,7 @@ public class TElJWCryptoBase : TSBComponentBase
 		try
 		{
 			KM.Key = Key;
-			HMAC = new TElHashFunction(HashAlgID, KM, this.GetCPM(), null);
+			HMAC = new TElHashFunction(HashAlgID, KM);
 			try
 			{
 				HMAC.Update(HashInput);

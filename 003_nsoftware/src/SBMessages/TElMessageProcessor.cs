@@ -33,6 +33,20 @@ namespace SBMessages
 			remove { FOnProgress -= value; }
 		}
 
+		/// <summary>Reports progress; false when the handler cancels (TElMessageTimestamper).</summary>
+		protected internal bool DoProgress(long Total, long Current)
+		{
+			bool cancel = false;
+			if (FOnProgress != null)
+				FOnProgress(this, Total, Current, ref cancel);
+			return !cancel;
+		}
+
+		protected internal void RaiseCancelledByUserError()
+		{
+			throw new EElMessageError(8208, "Cancelled by user");
+		}
+
 		/// <summary>The content key of a key transport recipient, decrypted with Cert's private key (or by the remote handler).</summary>
 		protected internal bool DecryptKey(TElX509Certificate Cert, TElPKCS7Recipient Recipient, ref byte[] Key)
 		{

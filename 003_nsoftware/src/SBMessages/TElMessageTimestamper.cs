@@ -29,6 +29,7 @@ namespace SBMessages
 		internal bool FUseUndefSize;
 		internal TSBMessageTimestamperTimestampType FTimestampType;
 		internal bool FInputIsHash;
+		internal SBLists.TSBDisposableObjectList FTSPClientList;
 
 		protected internal TElCustomTSPClient GetTSPClients(int Index) 
 		{

@@ -21,6 +21,11 @@ namespace SBOCSPClient
 		{
 		}
 
+		// Written from its caller (issue 21; TElHTTPOCSPClient()).
+		public TElOCSPClient() : this((SBBaseClasses.TSBComponentBase)null)
+		{
+		}
+
 		TElX509Certificate FindIssuer(TElX509Certificate Cert)
 		{
 			TElCustomCertStorage[] stores = ExplicitIssuerCert ? new TElCustomCertStorage[] { IssuerCertStorage } : new TElCustomCertStorage[] { IssuerCertStorage, CertStorage };
@@ -62,6 +67,42 @@ namespace SBOCSPClient
 			else
 				tbs = SBASN1.__Global.WriteArraySequence(new byte[][] { list });
 			Request = SBASN1.__Global.WriteArraySequence(new byte[][] { tbs });
+			return 0;
+		}
+
+		// Written from its subclass (issue 21; SBHTTPOCSPClient's TElHTTPOCSPClient overrides both): this client has no
+		// transport, so it supports no location and a request gets no reply.
+		public virtual bool SupportsLocation(string URI)
+		{
+			return false;
+		}
+
+		public virtual int PerformRequest(ref short ServerResult, ref byte[] Reply)
+		{
+			return SBOCSPCommon.__Global.SB_OCSP_ERROR_NO_REPLY;
+		}
+
+		// Written from its caller (issue 21; TElHTTPOCSPClient.PerformRequest): where requests go, and the reply loaded into
+		// Response with ServerResult set to its responseStatus; an unreadable reply gives its EElOCSPError code.
+		protected internal string FURL = "";
+
+		public string URL
+		{
+			get { return FURL; }
+			set { FURL = value; }
+		}
+
+		protected internal int ProcessReply(byte[] Reply, ref short ServerResult)
+		{
+			try
+			{
+				Response.Load(Reply, 0, Reply.Length);
+			}
+			catch (SBOCSPCommon.EElOCSPError E)
+			{
+				return E.ErrorCode;
+			}
+			ServerResult = (short)Response.ResponseStatus;
 			return 0;
 		}
 

@@ -130,17 +130,6 @@ namespace App.Events {
 
 	public delegate void CertFoundHandler(object Sender, string Cert, string Location);
 
-	public interface ITimestampEvents {
-		void FireTLSCertValidate(string ServerHostname, string ServerIP, bool[] Accept);
-		void FireError(int ErrorCode, string Description);
-		void FireExternalSign(string OperationId, string HashAlgorithm, string Pars, string Data, string[] SignedData);
-		void FireNotification(string EventID, string EventParam);
-		/// <summary>
-		/// TimestampResponse and SuppressDefault are filled in by element for the caller to read.
-		/// </summary>
-		void FireTimestampRequest(string TSA, string TimestampRequest, string[] TimestampResponse, bool[] SuppressDefault);
-	}
-
 	public interface IHttpServerEvents : IConnectionEvents {
 		void FireAuthAttempt(long ConnectionId, string HTTPMethod, string URI, string AuthMethod, string Username, string Password, bool[] Allow);
 		void FireKeepAliveResponse(long ConnectionId);

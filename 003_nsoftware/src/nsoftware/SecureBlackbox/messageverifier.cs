@@ -124,7 +124,7 @@ public class MessageVerifier : IDisposable, ISignatureEvents, ISupercoreEvents{
 	    // The container is attached before anything else. It later disposes this instance through
 	    // the IDisposable implementation.
 	    if (container != null) {
-	      container.Add(this);
+	      container.Add((object)this as System.ComponentModel.IComponent);
 	    }
 		 
 		// The connection is made before the inner component is created, and again on every
