@@ -2,7 +2,7 @@ namespace Core {
     /// <summary>
     /// Written from its callers (absent from the first commit; Core.CryptoEngine): the public mode and padding codes of the
     /// components (SymmetricCryptoModes, SymmetricCryptoPaddings) to and from the SBSymmetricCrypto enums, matched by name;
-    /// the text of a JWE decryption result. A code with no counterpart raises 1048580 "Invalid value".
+    /// a JWS validation result; the text of a JWE decryption result. A code with no counterpart raises 1048580 "Invalid value".
     /// </summary>
     public static class ModeConverter {
         static readonly SBSymmetricCrypto.TSBSymmetricCryptoMode[] Modes = {
@@ -48,9 +48,21 @@ namespace Core {
             }
         }
 
-        /// <summary>A JWS validation result: JWS is not in the build (TElJWSignature.Validate raises before this is reached).</summary>
+        /// <summary>A JWS validation result as the public SignatureValidationResult code: valid when any signature verified, else
+        /// by the first result; the parsed headers are handed back as copies (the signature object is released after this).</summary>
         public static int ValidationResult(SBJWCrypto.TElJWSignature signature, ref SBJSON.TElJsonEntity protectedHeader, ref SBJSON.TElJsonEntity unprotectedHeader) {
-            throw new System.NotSupportedException("JWS validation is not in the build");
+            SBJWCrypto.TSBJWValidationResult[] results = signature.ValidationResults;
+            bool several = results != null && results.Length > 1;
+            protectedHeader = SBJSON.TElJsonEntity.Read(several ? signature.ProtectedHeaders.Write() : signature.ProtectedHeader.Write());
+            unprotectedHeader = SBJSON.TElJsonEntity.Read(several ? signature.UnprotectedHeaders.Write() : signature.UnprotectedHeader.Write());
+            if (results == null || results.Length == 0) return 4;                                    // svtFailure
+            if (System.Array.IndexOf(results, SBJWCrypto.TSBJWValidationResult.jwvrSuccess) >= 0) return 0; // svtValid
+            switch (results[0]) {
+                case SBJWCrypto.TSBJWValidationResult.jwvrInvalidSignature: return 2;               // svtCorrupted
+                case SBJWCrypto.TSBJWValidationResult.jwvrKeyNotFound: return 3;                    // svtSignerNotFound
+                case SBJWCrypto.TSBJWValidationResult.jwvrNotSigned: return 1;                      // svtUnknown
+                default: return 4;                                                                  // svtFailure
+            }
         }
 
         public static string DecryptionResult(SBJWCrypto.TSBJWDecryptionResult value) {

@@ -6,6 +6,17 @@ namespace SBCRL
 {
 	public class TElCRLNumberCRLExtension : SBX509Ext.TElCustomExtension
 	{
+		// The CRL number (RFC 5280, 5.2.3) read from the raw value; SBCMS' CRL identifiers compare it. 0 when the value is no INTEGER.
+		public int Number
+		{
+			get
+			{
+				SBASN1Tree.TElASN1ConstrainedTag Tag = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
+				if (!Tag.LoadFromBuffer(FValue) || Tag.Count != 1 || !Tag.GetField(0).CheckType(2, false))
+					return 0;
+				return SBASN1Tree.__Global.ASN1ReadInteger((SBASN1Tree.TElASN1SimpleTag)Tag.GetField(0));
+			}
+		}
 	}
 
 	public class TElDeltaCRLIndicatorCRLExtension : SBX509Ext.TElCustomExtension

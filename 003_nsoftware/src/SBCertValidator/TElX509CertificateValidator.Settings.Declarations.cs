@@ -20,11 +20,18 @@ namespace SBCertValidator
 		public class TLogger
 		{
 			public readonly SBStringList.TElStringList Log = new SBStringList.TElStringList();
+
+			public void Reset()
+			{
+				Log.Clear();
+			}
 		}
 
 		public readonly TLogger InternalLogger = new TLogger();
 
 		public SBCustomCertStorage.TElMemoryCertStorage UsedCertificates { get { return null; } }
+		public SBCRLStorage.TElMemoryCRLStorage UsedCRLs { get { return null; } }
+		public SBLists.ArrayList UsedOCSPResponses { get { return null; } }
 
 		public void Validate(SBX509.TElX509Certificate Certificate, SBCustomCertStorage.TElCustomCertStorage AdditionalCertificates, bool CompleteChainValidation, System.DateTime ValidityMoment, ref SBX509.TSBCertificateValidity Validity, ref int Reason)
 		{

@@ -185,11 +185,11 @@ namespace SBCustomCertStorage
 				msg.Password = Password;
 				for (int i = 0; i < Count; i++)
 					msg.Certificates.Add(this[i], true);
-				byte[] data = null;
-				int size = 0;
-				int result = msg.SaveToBuffer(ref data, ref size);
+				byte[] data;
+				int result = msg.SaveToBuffer(out data);
 				if (result != 0)
 					return result;
+				int size = data.Length;
 				if (Buffer == null || Buffer.Length - StartIndex < size)
 				{
 					Size = size;

@@ -1,6 +1,5 @@
 using System;
 using SBPublicKeyCrypto;
-using SBDCSec;
 using SBJAdESCore;
 using SBJSON;
 

@@ -5,8 +5,6 @@ using SBConstants;
 using SBJSON;
 
 
-using SBJOSE;
-using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 

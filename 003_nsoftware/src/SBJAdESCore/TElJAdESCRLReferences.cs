@@ -2,8 +2,6 @@ using System;
 using SBUtils;
 using SBJSON;
 
-using SBJOSE;
-using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 

@@ -7,8 +7,6 @@ using SBOCSPClient;
 using SBJSON;
 
 
-using SBJOSE;
-using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 

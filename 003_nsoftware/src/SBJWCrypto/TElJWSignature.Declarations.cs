@@ -12,6 +12,7 @@ namespace SBJWCrypto
 		public string KeyHeaderParams, UnprotectedHeaderParams;
 
 		public bool DetachedContent;
+		public TSBJWValidationResult[] ValidationResults = new TSBJWValidationResult[0];
 
 		public void Validate(string SignedText, TElJWKey Key)
 		{

@@ -106,6 +106,13 @@ namespace SBOCSPClient
 			return 0;
 		}
 
+		// Written from its caller (002's CertValidation): the status the last reply gives CertStorage's Index-th certificate.
+		public short get_CertStatus(int Index)
+		{
+			int i = Response.FindResponse(CertStorage[Index], FindIssuer(CertStorage[Index]));
+			return i < 0 ? SBOCSPCommon.__Global.csUnknown : Response[i].CertStatus;
+		}
+
 		public override void Destroy()
 		{
 			object r = Response;

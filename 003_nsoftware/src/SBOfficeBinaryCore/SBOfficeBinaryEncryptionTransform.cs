@@ -11,19 +11,13 @@ namespace SBOfficeBinaryCore
 	using SBDSA;
 	using SBCryptoProv;
 	using SBRandom;
-	using SBCipher;
-	using SBCMSUtils;
 	using SBConstants;
 	using SBMD;
 	using SBSHA;
 	using SBASN1;
 	using SBASN1Tree;
 
-	using SBOfficeTypes;
-	using SBOfficeBinaryTypes;
 	using SBOfficeCommon;
-	using SBOfficeConsts;
-	using Errors = SBOfficeErrors;
 
 	/// <summary>
 	/// Represents an Office Transformation info header.

@@ -1,12 +1,8 @@
 using System.IO;
 using SBOfficeCommon;
 using SBSHA;
-using SBSHA256;
 using SBSHA3;
-using SBSHA384;
-using SBSHA512;
 using SBUtils;
-using SBUtils_10;
 
 namespace SBOfficeCommon
 {

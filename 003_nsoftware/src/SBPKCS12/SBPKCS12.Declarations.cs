@@ -50,5 +50,10 @@ namespace SBPKCS12
 		{
 			throw new EElPKCS12Error("PKCS#12 messages are not supported");
 		}
+
+		public int SaveToBuffer(out byte[] Buffer)
+		{
+			throw new EElPKCS12Error("PKCS#12 messages are not supported");
+		}
 	}
 }

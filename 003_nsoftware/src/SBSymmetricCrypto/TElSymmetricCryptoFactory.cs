@@ -86,5 +86,11 @@ namespace SBSymmetricCrypto
 			: base(AlgID, Mode, CryptoProvider)
 		{
 		}
+
+		/// <summary>By algorithm code through a provider manager (the office standard encryption handler).</summary>
+		public TElAESSymmetricCrypto(int AlgID, TSBSymmetricCryptoMode Mode, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null)
+			: base(AlgID, Mode, Manager, CryptoProvider)
+		{
+		}
 	}
 }

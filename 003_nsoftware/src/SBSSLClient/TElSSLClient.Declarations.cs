@@ -1,0 +1,33 @@
+// Minimal declaration (issue 21): the SSL engine's client class as Core.TlsClientSettingsBase (the TLS settings base of the
+// CRL/OCSP managers) names it. The class is in no file of the repo: its settings and events are held, nothing is
+// negotiated (no member of the engine's record layer/handshake is declared).
+using SBSSLCommon;
+
+namespace SBSSLClient
+{
+	public class TElSSLClient : TElSSLClass
+	{
+		public string RemoteHost = "";
+		public string RemoteIP = "";
+		public short CurrentVersion;
+		public short CipherSuite;
+		public byte[] SessionID = new byte[0];
+		public SBCustomCertStorage.TElCustomCertStorage ClientCertStorage;
+		public readonly TElSSLRemoteSigningParams RemoteSigningParams = new TElSSLRemoteSigningParams();
+		public readonly TElClientSSLExtensions Extensions = new TElClientSSLExtensions();
+		public readonly TElSSLConnectionInfo ConnectionInfo = new TElSSLConnectionInfo();
+
+		public event TSBSSLRemoteSignEvent OnRemoteSign;
+		public event SBX509.TSBCertificateValidateEvent OnCertificateValidate;
+		public event TSBSSLCertValidatorPreparedEvent OnCertValidatorPrepared;
+		public event TSBSSLCertValidatorFinishedEvent OnCertValidatorFinished;
+		public event TSBClientKeyNeededEvent OnKeyNeeded;
+		public event TSBCertificateNeededExEvent OnCertificateNeededEx;
+		public event TSBExtensionsReceivedEvent OnExtensionsReceived;
+		public event TSBSSLInitSessionEvent OnInitSession;
+		public event TSBSSLOpenSessionEvent OnOpenSession;
+		public event TSBSSLCloseSessionEvent OnCloseSession;
+		public event TSBCiphersNegotiatedEvent OnCiphersNegotiated;
+		public event TSBCertificateStatusEvent OnCertificateStatus;
+	}
+}
