@@ -1,5 +1,6 @@
 using System;
 using SBPublicKeyCrypto;
+using SBDCSec;
 using SBJAdESCore;
 using SBJSON;
 

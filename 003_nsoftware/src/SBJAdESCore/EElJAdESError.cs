@@ -1,7 +1,11 @@
 using System;
 using SBUtils;
 using SBConstants;
+using SBFramework.Exceptions;
+using SBAbstracts;
+using SBException;
 using SBTypes;
+using SBJOSE;
 using SBJWCrypto;
 
 namespace SBJAdESCore

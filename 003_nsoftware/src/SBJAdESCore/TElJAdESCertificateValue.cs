@@ -7,6 +7,8 @@ using SBOCSPClient;
 using SBJSON;
 
 
+using SBJOSE;
+using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 

@@ -2,6 +2,8 @@ using System;
 using SBUtils;
 using SBJSON;
 
+using SBJOSE;
+using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 

@@ -5,6 +5,8 @@ using SBConstants;
 using SBJSON;
 
 
+using SBJOSE;
+using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 

@@ -8,6 +8,8 @@ using SBOCSPClient;
 using SBJSON;
 
 
+using SBJOSE;
+using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 

@@ -1,6 +1,7 @@
 using System;
 using SBUtils;
 using SBConstants;
+using SBAbstracts;
 using SBTypes;
 using SBStrUtils;
 using SBLists;

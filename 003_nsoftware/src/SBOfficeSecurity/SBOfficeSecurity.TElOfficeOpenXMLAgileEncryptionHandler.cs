@@ -412,7 +412,7 @@ namespace SBOfficeSecurity
 
 				hmacKey = new TElHMACKeyMaterial(FCryptoProviderManager, null);
 				hmacKey.Key = decryptedHmacKey;
-				hashFunc = new TElHashFunction(GetHMACAlgorithmByHashAlgorithm(FHashAlgorithm), hmacKey, this.CryptoProviderManager, null);
+				hashFunc = new TElHashFunction(GetHMACAlgorithmByHashAlgorithm(FHashAlgorithm), hmacKey);
 				try
 				{
 					// The HMAC covers the size prefix and then the ciphertext as read, before
@@ -513,7 +513,7 @@ namespace SBOfficeSecurity
 				SBRndGenerate(ref plainHMACKey, (plainHMACKey == null ? 0 : plainHMACKey.Length));
 				hmacKey = new TElHMACKeyMaterial(FCryptoProviderManager, null);
 				hmacKey.Key = plainHMACKey;
-				hashFunc = new TElHashFunction(GetHMACAlgorithmByHashAlgorithm(FHashAlgorithm), hmacKey, this.CryptoProviderManager, null);
+				hashFunc = new TElHashFunction(GetHMACAlgorithmByHashAlgorithm(FHashAlgorithm), hmacKey);
 				try
 				{
 					hashFunc.Update(encodedSize, 0, (encodedSize == null ? 0 : encodedSize.Length));

@@ -12,6 +12,9 @@ namespace SBXMLCharsets
 	{
 		protected internal string FText = "";
 
+		// Whether a document saved through this codec starts with a byte-order mark (the office agile descriptor clears it).
+		public bool WriteBOM = true;
+
 		// The character at Pos, or -1 past the end.
 		public virtual int GetChar(long Pos)
 		{

@@ -642,6 +642,16 @@ namespace SBXMLCore
 			AStream.Write(data, 0, data.Length);
 		}
 
+		// Writes the document as XML in the codec's encoding, with a byte-order mark if the codec asks for one (the office
+		// agile encryption descriptor).
+		public void SaveToStream(Stream AStream, TElXMLOutputKind AKind, TElXMLCodec ACodec)
+		{
+			bool old = WriteBOM;
+			WriteBOM = ACodec.WriteBOM;
+			try { SaveToStream(AStream, 0, ACodec.GetEncoding().WebName); }
+			finally { WriteBOM = old; }
+		}
+
 		public void SaveToFile(string AFileName, short AMethod, string AEncoding)
 		{
 			using (FileStream fs = new FileStream(AFileName, FileMode.Create, FileAccess.Write))
@@ -706,5 +716,11 @@ namespace SBXMLCore
 		{
 			return null;
 		}
+	}
+
+	// Written from its caller (absent from the first commit): the output kind SaveToStream takes with a codec.
+	public enum TElXMLOutputKind
+	{
+		okDocument
 	}
 }
