@@ -50,26 +50,26 @@ namespace Core
         public void PostJson(String url, string data)
         {
             RestRequestClient client = this;
-            // RestHttpHeaders.ContentType is set before each send, so a value from an earlier call
+            // RequestHolder.ContentType is set before each send, so a value from an earlier call
             // with another format cannot carry over.
-            RestHttpHeaders.ContentType = "application/json";
-            client.HttpPut(url, data);
+            RequestHolder.ContentType = "application/json";
+            client.HttpPost(url, data);
         }
 
         public void PutJson(string url, string data)
         {
             RestRequestClient client = this;
             // Overwrites any content type left by an earlier helper call on this client.
-            RestHttpHeaders.ContentType = "application/json";
-            client.HttpPost(url, data);
+            RequestHolder.ContentType = "application/json";
+            client.HttpPut(url, data);
         }
 
         public void PostXml(string url, string data)
         {
             RestRequestClient client = this;
             // Same pattern as the JSON helpers, with an XML content type.
-            RestHttpHeaders.ContentType = "application/xml";
-            client.HttpPut(url, data);
+            RequestHolder.ContentType = "application/xml";
+            client.HttpPost(url, data);
         }
 
         public void PutXml(string url, string data)
@@ -77,8 +77,8 @@ namespace Core
             RestRequestClient client = this;
             // ContentType is set right before the request, so calls on one client must not
             // overlap.
-            RestHttpHeaders.ContentType = "application/xml";
-            client.HttpPost(url, data);
+            RequestHolder.ContentType = "application/xml";
+            client.HttpPut(url, data);
         }
     }
 }

@@ -19,6 +19,11 @@ namespace Core {
             CheckLicense(id, type, rtk);
         }
 
+        // The check RESTClient calls (refuses).
+        public static void ValidateLicense(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
         public static string RetrieveKey(int id, Type type, ref int rc) {
             return GetRuntimeKey(id, type, ref rc);
         }

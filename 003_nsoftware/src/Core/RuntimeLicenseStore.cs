@@ -43,6 +43,15 @@ namespace Core {
             return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
         }
 
+        // The check and lookup HTTPClient/RESTClient call (refuses; no key is found).
+        public static void ApplyRuntimeKey(int id, Type type, string rtk) {
+            RuntimeKeyStore.CheckLicense(id, type, rtk);
+        }
+
+        public static string ReadRuntimeKey(int id, Type type, ref int rc) {
+            return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
+        }
+
         // The lookup the public MessageDecompressor calls (forwards, so no key is found).
         public static string RetrieveRuntimeLicense(int id, Type type, ref int rc) {
             return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using System.Windows.Forms;
 using System.IO;
 using System.Net;
 using System.Net.Security;
@@ -210,7 +209,7 @@ public class SecureHttpClient : TlsClientSettingsBase  {
         if (!ValueUtilities.IsNullOrEmptyString(psk_hint))
         {
           // The hint is stored even when no event sink is attached.
-          HandshakeData._44A = psk_hint;
+          HandshakeData.PreSharedIdentityHint = psk_hint;
           if (EventSink != null)
           {
             EventSink.FireNotification("TLSExtensions.PreSharedIdentityHint", psk_hint);
@@ -244,7 +243,7 @@ public class SecureHttpClient : TlsClientSettingsBase  {
       if (total == 0)
       {
         HandshakeData.Load(FClient.ConnectionInfo);
-        if (o.SessionSettings._fsB && FClient.ConnectionInfo.SecureConnection)
+        if (o.SessionSettings.AutoValidate && FClient.ConnectionInfo.SecureConnection)
           StorageCopier.CopyCertificates(FClient.ConnectionInfo.ServerChain, ReceivedStore, true);
       }
       if (EventSink != null)
@@ -304,14 +303,14 @@ public class SecureHttpClient : TlsClientSettingsBase  {
 
       // In this tunnel state the proxy's response headers and body are kept before the request
       // goes out.
-      if (ProtocolState._Oc == 3)
+      if (ProtocolState.proxyType == 3)
       {
-        ProtocolState._y7c = FClient.WebTunnelResponseHeaders.Text;
-        ProtocolState._1o = FClient.WebTunnelResponseBody;
+        ProtocolState.responseHeaders = FClient.WebTunnelResponseHeaders.Text;
+        ProtocolState.responseBody = FClient.WebTunnelResponseBody;
       }
 
       HandshakeData.Load(FClient.ConnectionInfo);
-      if (o.SessionSettings._fsB && FClient.ConnectionInfo.SecureConnection)
+      if (o.SessionSettings.AutoValidate && FClient.ConnectionInfo.SecureConnection)
         StorageCopier.CopyCertificates(FClient.ConnectionInfo.ServerChain, ReceivedStore, true);
 
       if (EventSink != null)
@@ -666,8 +665,8 @@ public class SecureHttpClient : TlsClientSettingsBase  {
     public SecureHttpClient(object owner, object context) : base(owner, context) {
       SecureHttpClient o = this;
       SetEventSink(owner, context);
-      HandshakeData._Uab += new SenderLengthHandler(GetBytesSent);
-      HandshakeData._jU += new SenderLengthHandler(GetBytesReceived);
+      HandshakeData.SentBytesHandler += new SenderLengthHandler(GetBytesSent);
+      HandshakeData.ReceivedBytesHandler += new SenderLengthHandler(GetBytesReceived);
       PreparedHeaders = new StringNameValuePairCollection();
       ReceivedHeaders = new StringNameValuePairCollection();
       o.ResetState6();

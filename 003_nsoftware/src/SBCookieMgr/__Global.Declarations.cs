@@ -9,6 +9,11 @@ namespace SBCookieMgr
 		public void SaveToStream(System.IO.Stream stream) { throw new System.NotSupportedException("SBCookieMgr is not in the build"); }
 		// TElHTTPSClient's Cookie header from a manager it was given: the manager's store is the unit's own (not in the build).
 		public string GetCookiesForURL(string URL, bool Secure, out int Format) { throw new System.NotSupportedException("SBCookieMgr is not in the build"); }
+		// Settings Core.SecureHttpClient sets and reads (held). The declared manager holds no cookies (loading raises), so
+		// Clear has nothing to remove.
+		public bool IgnoreSecureFlag;
+		public int DefClientCookieFmt;
+		public void Clear() { }
 	}
 
 	public class __Global

@@ -28,7 +28,7 @@ namespace SBHTTPSCommon
 	}
 
 	/// <summary>The request header values TElHTTPSClient sends (empty: not sent; ContentLength and the range -1: unset).</summary>
-	public class TElHTTPRequestParams : TSBDisposableBase
+	public partial class TElHTTPRequestParams : TSBDisposableBase
 	{
 		public string Accept = "";
 		public string AcceptCharset = "";

@@ -79,5 +79,6 @@ namespace SBSSLCommon
 		public bool SecureConnection { get; set; }
 		public string NamedECCurveName { get; set; } = "";
 		public bool ClientAuthRequested { get; set; }
+		public SBCustomCertStorage.TElCustomCertStorage ServerChain { get; set; } = new SBCustomCertStorage.TElMemoryCertStorage();
 	}
 }

@@ -25,7 +25,7 @@ namespace nsoftware.SecureBlackbox
 		/// <summary>
 		/// Internal constructor that carries a core error into the public exception.
 		/// </summary>
-		internal SecureBlackboxHTTPClientException(SecureBlackboxErrorBase e) : base(e) { }
+		internal SecureBlackboxHTTPClientException(SecureBlackboxException2 e) : base(e) { }
 	}
 
 	#endregion
