@@ -39,9 +39,9 @@ namespace Tests003
             var signer = new SBMessages.TElMessageSigner(null) { CertStorage = Storage(9, true, out var cert), SigningTime = System.DateTime.UtcNow };
             byte[] outBuf = null;
             int size = 0;
-            Assert.Equal(8196, signer.Sign(text, ref outBuf, ref size, false));
+            Assert.Equal(8196, signer.Sign(text, ref outBuf, ref size, true));
             outBuf = new byte[size];
-            Assert.Equal(0, signer.Sign(text, ref outBuf, ref size, false));
+            Assert.Equal(0, signer.Sign(text, ref outBuf, ref size, true));
 
             var cms = new CmsSignedData(outBuf);
             var ms = new System.IO.MemoryStream();

@@ -1,4 +1,3 @@
-using SBHTTPCommon;
 using SBHTTPSClient;
 using SBSimpleSSL;
 

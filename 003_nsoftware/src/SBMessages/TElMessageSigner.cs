@@ -2,7 +2,7 @@
 // engine, not in the build: it needs the TSP/TLS client and validator units): the CMS message signer over SBPKCS7's
 // TElPKCS7Message. Sign writes SignedData with one signer, the first certificate of CertStorage that has a private key
 // (issuer and serial number, RSA PKCS #1 v1.5 over the DER of the signed attributes: content type, signing time when set,
-// message digest), the content (omitted when Detached) and the signer's certificate. The hash is SHA-256 unless
+// message digest), the content (when IncludeContent: the engine passes true for embedded, false for detached signatures) and the signer's certificate. The hash is SHA-256 unless
 // HashAlgorithm is set (the caller names no default). MAC signatures, PSS and non-RSA keys return 8200 (unsupported
 // algorithm); no signing certificate 8194, as the decryptor's codes.
 using System.IO;
@@ -10,7 +10,7 @@ using SBPKCS7;
 
 namespace SBMessages
 {
-	public class TElMessageSigner : SBBaseClasses.TSBControlBase
+	public partial class TElMessageSigner : SBBaseClasses.TSBControlBase
 	{
 		static readonly byte[] OID_CONTENT_TYPE = { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x09, 0x03 }; // 1.2.840.113549.1.9.3
 		static readonly byte[] OID_MESSAGE_DIGEST = { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x09, 0x04 }; // 1.2.840.113549.1.9.4
@@ -66,10 +66,10 @@ namespace SBMessages
 		}
 
 		/// <summary>Signs InBuffer. Two-pass: OutSize less than needed gives 8196 and the size.</summary>
-		public int Sign(byte[] InBuffer, ref byte[] OutBuffer, ref int OutSize, bool Detached)
+		public int Sign(byte[] InBuffer, ref byte[] OutBuffer, ref int OutSize, bool IncludeContent)
 		{
 			byte[] res;
-			int r = SignToBuffer(InBuffer, Detached, out res);
+			int r = SignToBuffer(InBuffer, IncludeContent, out res);
 			if (r != 0)
 				return r;
 			if (OutBuffer == null || OutSize < res.Length || OutBuffer.Length < res.Length)
@@ -82,7 +82,7 @@ namespace SBMessages
 			return 0;
 		}
 
-		public int Sign(Stream InStream, Stream OutStream, bool Detached, long InCount = 0)
+		public int Sign(Stream InStream, Stream OutStream, bool IncludeContent, long InCount = 0)
 		{
 			MemoryStream ms = new MemoryStream();
 			byte[] chunk = new byte[32768];
@@ -94,13 +94,13 @@ namespace SBMessages
 				left -= n;
 			}
 			byte[] res;
-			int r = SignToBuffer(ms.ToArray(), Detached, out res);
+			int r = SignToBuffer(ms.ToArray(), IncludeContent, out res);
 			if (r == 0)
 				OutStream.Write(res, 0, res.Length);
 			return r;
 		}
 
-		int SignToBuffer(byte[] Data, bool Detached, out byte[] Result)
+		int SignToBuffer(byte[] Data, bool IncludeContent, out byte[] Result)
 		{
 			Result = null;
 			Data = Data ?? new byte[0];
@@ -125,7 +125,7 @@ namespace SBMessages
 				TElPKCS7SignedData sd = msg.SignedData;
 				sd.Version = 1;
 				sd.ContentType = FContentType;
-				if (!Detached)
+				if (IncludeContent)
 					sd.Content = Data;
 				sd.Certificates.Add(cert, false);
 

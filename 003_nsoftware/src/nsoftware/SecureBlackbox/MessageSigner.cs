@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 
-using nsoftware.async;
 using Neo;
 
 namespace nsoftware.SecureBlackbox {

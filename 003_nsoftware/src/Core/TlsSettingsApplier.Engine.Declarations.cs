@@ -1,0 +1,57 @@
+namespace Core
+{
+	// Minimal declaration (issue 21): Core.TlsClientSettingsBase (the TLS settings base of the CRL/OCSP managers and the
+	// HTTP client) names these. The first-commit TlsSettingsApplier.cs stays out: it sets the extension sets and options of
+	// the SSL engine's client, which is in no file of the repo; applying TLS settings to that client raises "unsupported".
+	// The simple SSL client's settings and the socket settings are applied by the first-commit members in
+	// TlsSettingsApplier.Client.cs.
+	public partial class TlsSettingsApplier
+	{
+		public static void ApplySettings(SBSSLClient.TElSSLClient Client, TlsSettingsData TLSSettings)
+		{
+			ValueUtilities.ThrowNotSupported();
+		}
+
+		public static void ApplySettings(SBSimpleFTPS.TElSimpleFTPSClient Client, TlsSettingsData TLSSettings)
+		{
+			ValueUtilities.ThrowNotSupported();
+		}
+
+		public static void ApplySocketSettings(SBSocket.TElSocket Socket, SocketSettingsStore SocketSettings)
+		{
+			ValueUtilities.ThrowNotSupported();
+		}
+
+		public static void ApplyTLSExtensions(SBSSLClient.TElSSLClient Client, string Extensions)
+		{
+			ValueUtilities.ThrowNotSupported();
+		}
+
+		// The written simple SSL client's data channel stands where the engine's client was (TElCustomSimpleSSLClient.Client).
+		// Its TLS (BouncyCastle) offers its default suites, groups and extensions: an empty list, the default, changes nothing
+		// (as in the first-commit members); a list that names any raises "unsupported".
+		protected internal static void ApplyTLSCiphersuites(SBSimpleSSL.TElSimpleSSLDataChannel Client, string Value)
+		{
+			if (!string.IsNullOrEmpty(Value))
+				ValueUtilities.ThrowNotSupported();
+		}
+
+		protected internal static void ApplyTLSECCurves(SBSimpleSSL.TElSimpleSSLDataChannel Client, string Value)
+		{
+			if (!string.IsNullOrEmpty(Value))
+				ValueUtilities.ThrowNotSupported();
+		}
+
+		public static void ApplyTLSExtensions(SBSimpleSSL.TElSimpleSSLDataChannel Client, string Extensions)
+		{
+			if (!string.IsNullOrEmpty(Extensions))
+				ValueUtilities.ThrowNotSupported();
+		}
+
+		public static int FindCipherSuiteIndex(string name)
+		{
+			ValueUtilities.ThrowNotSupported();
+			return -1;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+// Minimal declaration (issue 21): the remote-signing state the MessageSigner engine (Core.SignerComponent's async sign) saves
+// and reads back. The distributed-cryptography units are not in the build: a declared state cannot be saved.
+namespace Messaging
+{
+	public class TElDCAsyncState : SBBaseClasses.TSBDisposableBase
+	{
+		public void SaveToStream(System.IO.Stream Stream, object Encoding)
+		{
+			throw new SBBaseClasses.ESecureBlackboxError("Distributed cryptography (async states) is not supported");
+		}
+	}
+}

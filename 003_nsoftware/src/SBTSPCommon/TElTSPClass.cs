@@ -1,0 +1,11 @@
+// Written from its callers (issue 21): TElTSPClass, the base of the TSP client and server classes, is absent from the
+// first commit. The derived classes call only its parameterless constructor.
+namespace SBTSPCommon
+{
+	public class TElTSPClass : SBBaseClasses.TSBControlBase
+	{
+		public TElTSPClass() : base()
+		{
+		}
+	}
+}
