@@ -184,11 +184,11 @@ namespace Core {
     protected internal void ApplyRequestParameters() {
       int cookiesLength;
       cookiesLength  =  0;
-      if (this.RequestHolder.Cookies !=  null) {
-        cookiesLength  =  this.RequestHolder.Cookies.Length;
+      if (this.RequestHolder.Cookie !=  null) {
+        cookiesLength  =  this.RequestHolder.Cookie.Length;
       }
       if (cookiesLength  >  0) {
-        this.FClient.RequestParameters.Cookies.Text = this.RequestHolder.Cookies;
+        this.FClient.RequestParameters.Cookies.Text = this.RequestHolder.Cookie;
       }
       int contentTypeLength;
       contentTypeLength  =  0;
@@ -340,10 +340,10 @@ namespace Core {
       }
       // A single range is sent if either end is positive. For example, start 0 and end 99 gives
       // one range from 0 to 99.
-      if (this.RequestHolder.RangeStart  >  0 || this.RequestHolder.RangeEnd  >  0) {
+      if (this.RequestHolder.AcceptRangeStart  >  0 || this.RequestHolder.AcceptRangeEnd  >  0) {
         this.FClient.RequestParameters.AcceptRanges.RangeCount = 1;
-        this.FClient.RequestParameters.AcceptRanges.set_RangeStart(0, this.RequestHolder.RangeStart);
-        this.FClient.RequestParameters.AcceptRanges[0] = this.RequestHolder.RangeEnd;
+        this.FClient.RequestParameters.AcceptRanges.set_RangeStart(0, this.RequestHolder.AcceptRangeStart);
+        this.FClient.RequestParameters.AcceptRanges[0] = this.RequestHolder.AcceptRangeEnd;
       }
       int customHeadersLength;
       customHeadersLength  =  0;

@@ -97,12 +97,12 @@ namespace Core
         protected internal void CaptureResponse()
         {
             Pop3Session POP3Client = this;
-            if ((POP3Client.ProtocolState.ProxyKind == 3)) {
-                POP3Client.ProtocolState.TunnelResponseHeaders = POP3Client.FClient.WebTunnelResponseHeaders.Text;
-                POP3Client.ProtocolState.TunnelResponseBody = POP3Client.FClient.WebTunnelResponseBody;
+            if ((POP3Client.ProtocolState.proxyType == 3)) {
+                POP3Client.ProtocolState.responseHeaders = POP3Client.FClient.WebTunnelResponseHeaders.Text;
+                POP3Client.ProtocolState.responseBody = POP3Client.FClient.WebTunnelResponseBody;
             }
             
-            ConnectionInfoCopier.TakeInfo(POP3Client.FClient, POP3Client.HandshakeData);
+            POP3Client.HandshakeData.Load(POP3Client.FClient.ConnectionInfo);
         }
 
         /// <summary>
@@ -245,7 +245,7 @@ namespace Core
             // TlsMode 0 picks TLS from the port: 995 means implicit TLS, any other port means
             // plain text. 1 forces plain text, 2 upgrades with explicit TLS after connecting, and
             // 3 forces implicit TLS whatever the port.
-            switch (POP3Client.SessionState.TlsMode) {
+            switch (POP3Client.SessionState.TlsModeValue) {
                 case 0:
                     if (port == 995) {
                         POP3Client.FClient.UseSSL = true;
@@ -634,8 +634,8 @@ namespace Core
             POP3Client.MessageList = new EntryCollection();
             POP3Client.Tracker = new Pop3ServerState();
             // Byte counters read the live client and report 0 when no client exists.
-            POP3Client.HandshakeData.SentBytesRequested += new SenderLengthHandler(POP3Client.CountBytesSent);
-            POP3Client.HandshakeData.ReceivedBytesRequested += new SenderLengthHandler(POP3Client.CountBytesReceived);
+            POP3Client.HandshakeData.SentBytesHandler += new SenderLengthHandler(POP3Client.CountBytesSent);
+            POP3Client.HandshakeData.ReceivedBytesHandler += new SenderLengthHandler(POP3Client.CountBytesReceived);
             POP3Client.ResetState2();
         }
 

@@ -56,5 +56,14 @@ namespace Core {
         public static string RetrieveRuntimeLicense(int id, Type type, ref int rc) {
             return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
         }
+
+        // The check and lookup TLSClient calls (refuses; no key is found).
+        public static void ValidateRuntimeLicense(int id, Type type, string rtk) {
+            RuntimeKeyStore.CheckLicense(id, type, rtk);
+        }
+
+        public static string LoadRuntimeLicense(int id, Type type, ref int rc) {
+            return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
+        }
     }
 }

@@ -51,13 +51,13 @@ namespace Core
 			
 			// SslMode 0 is replaced by 3 before use, so an unset mode never reaches the native
 			// client.
-			if ( SessionState.SslMode == 0 )
+			if ( SessionState.TlsModeValue == 0 )
 			{
-				SessionState.SslMode = 3;
+				SessionState.TlsModeValue = 3;
 			}
 			
 			// TLS is switched off only for SslMode 1; every other mode opens with TLS enabled.
-			FClient.Enabled = !( SessionState.SslMode == 1 );
+			FClient.Enabled = !( SessionState.TlsModeValue == 1 );
 			self.RaiseIntercept( 0, "TLSClient.BeforeOpenSession.TLSClient", FClient );
 		}
 		
@@ -86,7 +86,7 @@ namespace Core
 				
 				if ( !ValueUtilities.IsNullOrEmptyString( hint ) )
 				{
-					HandshakeData.PskIdentityHint = hint;
+					HandshakeData.PreSharedIdentityHint = hint;
 					if ( EventSink != null )
 					{
 						EventSink.FireNotification( "TLSExtensions.PreSharedIdentityHint", hint );
@@ -302,8 +302,8 @@ namespace Core
 			}
 			
 			FClient = null;
-			HandshakeData.OnGetBytesSent += new SenderLengthHandler( GetBytesSent );
-			HandshakeData.OnGetBytesReceived += new SenderLengthHandler( GetBytesReceived );
+			HandshakeData.SentBytesHandler += new SenderLengthHandler( GetBytesSent );
+			HandshakeData.ReceivedBytesHandler += new SenderLengthHandler( GetBytesReceived );
 			self.CreateClient();
 		}
 

@@ -29,5 +29,31 @@ namespace SBSSLClient
 		public event TSBSSLCloseSessionEvent OnCloseSession;
 		public event TSBCiphersNegotiatedEvent OnCiphersNegotiated;
 		public event TSBCertificateStatusEvent OnCertificateStatus;
+
+		// The transport calls the first-commit WebSocket client (SBWebSocketClient) makes on its control: no engine stands
+		// here, so they raise; the simple SSL client's data channel (a connection that is up) overrides them. OnData
+		// receives what DataAvailable reads once the data channel's owner no longer takes it.
+		protected internal SBUtils.TSBDataEvent FOnData;
+
+		public event SBUtils.TSBDataEvent OnData
+		{
+			add { FOnData = (SBUtils.TSBDataEvent)System.Delegate.Combine(FOnData, value); }
+			remove { FOnData = (SBUtils.TSBDataEvent)System.Delegate.Remove(FOnData, value); }
+		}
+
+		public virtual void SendData(byte[] Buffer)
+		{
+			throw new System.NotSupportedException("The SSL engine is not in the build");
+		}
+
+		public virtual void DataAvailable()
+		{
+			throw new System.NotSupportedException("The SSL engine is not in the build");
+		}
+
+		public virtual void Close(bool Silent)
+		{
+			throw new System.NotSupportedException("The SSL engine is not in the build");
+		}
 	}
 }

@@ -108,7 +108,7 @@ namespace SBSimpleSSL
 	}
 
 	/// <summary>The object TElHTTPSClient polls as FClient: DataAvailable passes the received bytes to the owner's HandleIncomingData.</summary>
-	public class TElSimpleSSLDataChannel
+	public partial class TElSimpleSSLDataChannel : SBSSLClient.TElSSLClient
 	{
 		readonly TElCustomSimpleSSLClient FOwner;
 		public bool Detached;
@@ -118,13 +118,15 @@ namespace SBSimpleSSL
 			FOwner = Owner;
 		}
 
-		public void DataAvailable()
+		public override void DataAvailable()
 		{
 			do
 			{
 				byte[] Data = FOwner.ReadAvailable();
 				if (!Detached && Data.Length > 0)
 					FOwner.HandleIncomingData(this, Data);
+				else if (Data.Length > 0 && FOnData != null)
+					FOnData(this, Data);
 			}
 			while (FOwner.FProtocol != null && FOwner.FProtocol.ApplicationDataAvailable > 0);
 		}

@@ -7,7 +7,7 @@ namespace SBStringList
 	/// Written from its callers (absent from the first commit; Core.UrlParser): a list of strings with Add, Clear,
 	/// Count, the indexer and IndexOf, which, as a string list does by default, compares without regard to case.
 	/// </summary>
-	public class TElStringList : IDisposable
+	public partial class TElStringList : IDisposable
 	{
 		readonly List<string> items = new List<string>();
 

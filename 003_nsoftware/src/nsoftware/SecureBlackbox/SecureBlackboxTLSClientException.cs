@@ -16,6 +16,6 @@ namespace nsoftware.SecureBlackbox
 		/// <summary>
 		/// Internal so only library code can wrap its error objects.
 		/// </summary>
-		internal SecureBlackboxTLSClientException(SecureBlackboxErrorBase e) : base(e) {}
+		internal SecureBlackboxTLSClientException(SecureBlackboxException2 e) : base(e) {}
 	}
 }
