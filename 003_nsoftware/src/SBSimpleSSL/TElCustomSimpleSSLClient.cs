@@ -223,6 +223,22 @@ namespace SBSimpleSSL
 			{
 				return new Authentication(FOwner);
 			}
+
+			/// <summary>The session's outcome in the connection info the engines read (version as the unit's flag: 4 TLS 1.0 .. 32 TLS 1.3).</summary>
+			public override void NotifyHandshakeComplete()
+			{
+				base.NotifyHandshakeComplete();
+				SBSSLCommon.TElSSLConnectionInfo Info = FOwner.ConnectionInfo;
+				ProtocolVersion V = m_context.ServerVersion;
+				Info.Version = (short)(V.Equals(ProtocolVersion.TLSv13) ? 32 : V.Equals(ProtocolVersion.TLSv12) ? 16 : V.Equals(ProtocolVersion.TLSv11) ? 8 : 4);
+				FOwner.CurrentVersion = Info.Version;
+				Info.SessionID = m_context.SecurityParameters.SessionID;
+				FOwner.SessionID = Info.SessionID;
+				Info.ResumedSession = m_context.SecurityParameters.IsResumedSession;
+				Info.ConnectionEstablished = true;
+				Info.SecureConnection = true;
+				Info.ServerAuthenticated = true;
+			}
 		}
 
 		class Authentication : TlsAuthentication
