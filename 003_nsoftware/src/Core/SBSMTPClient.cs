@@ -64,10 +64,10 @@ SessionLogDetails = 1;
 TempPath = ValueUtilities.Empty();
 }protected internal void CopyTunnelResponse(){
 // Proxy response data is kept only in tunnel mode 3.
-if(ProtocolState._Oc==3) {
-ProtocolState._y7c = FClient.WebTunnelResponseHeaders.Text;
-ProtocolState._1o = FClient.WebTunnelResponseBody;
-}ConnectionInfoCopier.TakeInfo((object)FClient,HandshakeData);
+if(ProtocolState.proxyType==3) {
+ProtocolState.responseHeaders = FClient.WebTunnelResponseHeaders.Text;
+ProtocolState.responseBody = FClient.WebTunnelResponseBody;
+}HandshakeData.Load(FClient.ConnectionInfo);
 }protected internal void Authenticate(){
 SmtpComponent self;
 self = this;
@@ -129,7 +129,7 @@ FClient.Password = ClearPassword;
 try{
 self.RaiseIntercept((int)0L,"SMTPClient.BeforeLogin.Client",FClient);
 FClient.Login();
-OAuthState.Update((object)FClient);
+OAuthState.Update(FClient);
 if(EventSink!=null) {
 EventSink.FireAuthSucceeded(method);
 }return ;
@@ -187,7 +187,7 @@ FClient.SendBufferSize = SendBufferSize;
 self.ApplyTLSClientSettings(FClient);
 // Mode 0 infers TLS from the port: 465 uses implicit TLS, 587 uses STARTTLS, and any other port
 // uses plain text. Modes 1 to 3 force plain, explicit or implicit TLS regardless of port.
-switch (SessionState._zr) {
+switch (SessionState.TlsModeValue) {
 case 0:
 if(port==465) {
 FClient.UseSSL = true;
@@ -600,8 +600,8 @@ EventSink = (IProtocolClientEvents)owner;
 FLog = null;
 CurrentMessage = null;
 OAuthState = new SmtpExtensionInfo();
-HandshakeData._Uab += GetBytesSent;
-HandshakeData._jU += GetBytesReceived;
+HandshakeData.SentBytesHandler += GetBytesSent;
+HandshakeData.ReceivedBytesHandler += GetBytesReceived;
 self.ResetState10();
 }public override void DisposeManaged(){
 SmtpComponent self;
@@ -634,7 +634,7 @@ FClient.Open();
 }catch (System.Exception ex) {
 StreamUtils.RethrowIfError(ex);
 }self.CopyTunnelResponse();
-OAuthState.Update((object)FClient);
+OAuthState.Update(FClient);
 self.RaiseIntercept((int)0L,"SMTPClient.AfterConnect.Client",FClient);
 // Login runs only after the connection hooks, and only when it is forced or a user name or token
 // is present.

@@ -5,7 +5,7 @@ namespace SBBaseClasses
 {
 	/// <summary>
 	/// Base of the unit errors: a message, an error code and a supplementary code. The format
-	/// overloads fill %s/%d placeholders from the parameters in order.
+	/// overloads fill %s/%d (or {0}, {1} ...) placeholders from the parameters in order.
 	/// </summary>
 	public class ESecureBlackboxError : Exception
 	{
@@ -46,6 +46,8 @@ namespace SBBaseClasses
 
 		static string Fmt(string Format, params object[] Args)
 		{
+			if (Format.IndexOf("{0}", StringComparison.Ordinal) >= 0)
+				return string.Format(Format, Args);
 			StringBuilder sb = new StringBuilder();
 			int k = 0;
 			for (int i = 0; i < Format.Length; i++)

@@ -12,7 +12,8 @@ namespace SBHTTPSCommon
 		public TElHTTPRangeList AcceptRanges = new TElHTTPRangeList();
 	}
 
-	/// <summary>Ranges as start/end pairs; the indexer is a range's end.</summary>
+	/// <summary>Ranges as start/end pairs; the indexer is a range's end. A range not held reads 0 (the public store reads
+	/// range 0 whatever the count, e.g. before any range is set).</summary>
 	public class TElHTTPRangeList
 	{
 		long[] FStarts = new long[0];
@@ -24,13 +25,13 @@ namespace SBHTTPSCommon
 			set { Array.Resize(ref FStarts, value); Array.Resize(ref FEnds, value); }
 		}
 
-		public long get_RangeStart(int Index) { return FStarts[Index]; }
+		public long get_RangeStart(int Index) { return Index < FStarts.Length ? FStarts[Index] : 0; }
 
 		public void set_RangeStart(int Index, long Value) { FStarts[Index] = Value; }
 
 		public long this[int Index]
 		{
-			get { return FEnds[Index]; }
+			get { return Index < FEnds.Length ? FEnds[Index] : 0; }
 			set { FEnds[Index] = value; }
 		}
 	}

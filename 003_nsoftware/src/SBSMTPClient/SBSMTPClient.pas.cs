@@ -2,7 +2,6 @@ using System;
 
 using SBUtils;
 using SBASN1Tree;
-using SBUserContext;
 using SBCustomCertStorage;
 using SBX509;
 using SBRDN;
@@ -10,36 +9,19 @@ using SBCryptoProv;
 using SBRSA;
 using SBPKCS7;
 using SBPKCS7Utils;
-using SBSimpleSChannel;
-using SBURI;
-using SBHTTPUtils;
-using SBUtilUtils;
 using SBConstants;
-using SBIPPacketFilter;
 using SBRandom;
-using SBWinsock;
 using SBMIME;
-using SBMD5;
 using SBSHA;
 using SBMessages;
-using SBMessageConstants;
-using SBHTTPConstants;
-using SBHTTPClient;
-using SBMIMEConstants;
-using SBSimpleMIME;
 using SBSocket;
 using SBDSA;
-using SBDNSUtils;
-using SBBinaryTreeUtils;
 using SBTypes;
 using SBBaseClasses;
-using SBSIMD128;
-using SBLogger;
 
 
 using SBDateUtils;
 using SBBufferUtils;
-using SBSimpleSMIME;
 using SBCmdSSLClient;
 using SBSMTPClient;
 

@@ -72,6 +72,8 @@ namespace SBSimpleSSL
 		public virtual void StartTLS()
 		{
 			FProtocol = new TlsClientProtocol(new TransportStream(this));
+			if (OnTLSPrepare != null)
+				OnTLSPrepare(this);
 			try
 			{
 				FProtocol.Connect(new Peer(this));
@@ -96,7 +98,11 @@ namespace SBSimpleSSL
 		public virtual void StopTLS(bool Silent)
 		{
 			if (FProtocol != null && !Silent)
+			{
 				FProtocol.Close();
+				if (OnTLSShutdown != null)
+					OnTLSShutdown(this);
+			}
 			FProtocol = null;
 		}
 
