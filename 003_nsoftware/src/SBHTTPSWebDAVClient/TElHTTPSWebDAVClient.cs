@@ -4,7 +4,6 @@ using System.IO;
 using SBCustomCertStorage;
 using SBPEM;
 using SBASN1Tree;
-using SBBlackbox;
 using SBX509;
 using SBASN1;
 using SBUtils;
@@ -16,20 +15,12 @@ using SBSocket;
 using SBTypes;
 using SBDumper;
 using SBSSLCommon;
-using SBHTTPCommon;
 using SBHTTPSCommon;
-using SBServerConfigCacheCommon;
-using SBHTTPSServerConstants;
 using SBHTTPSClient;
-using SBHTTPSServer;
 using SBWebDAVCommon;
 using SBStringList;
-using SBX509Extensions;
 using SBXMLCore;
-using SBXMLTypes;
 using SBXMLUtils;
-using SBXMLWriter;
-using SBXMLReader;
 using SBXMLCharsets;
 
 namespace SBHTTPSWebDAVClient

@@ -1,7 +1,5 @@
 using System;
 using System.Security.Cryptography.X509Certificates;
-using SBRDNUtils;
-using SBDateTime;
 using SBX509;
 using SBStrUtils;
 using SBConstants;
@@ -14,10 +12,7 @@ using SBHashFunction;
 using SBTypes;
 using SBBaseClasses;
 using SBXMLDefs;
-using SBXMLParser;
-using SBXMLWriter;
 using System.Runtime.CompilerServices;
-using SBXMLTag;
 namespace SBWebDAVCommon
 {
 	/// <summary>

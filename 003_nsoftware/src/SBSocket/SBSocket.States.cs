@@ -1,0 +1,9 @@
+// Written from its caller (Core.WebSocketReaderThread): the SBSocket unit's socket state, in the int form TElSocket.State
+// holds (4: connected).
+namespace SBSocket
+{
+	public static class TSBSocketState
+	{
+		public const int ssConnected = 4;
+	}
+}
