@@ -7,7 +7,7 @@ namespace SBOAuth2
 	/// Error raised for an OAuth 2.0 error reported by the server; the four fields keep the
 	/// server's error details and are exposed read-only.
 	/// </summary>
-	public class EElOAuth2ServerError : ESecureBlackboxError
+	public partial class EElOAuth2ServerError : ESecureBlackboxError
 	{
 		/// <summary>
 		/// The fields are protected internal so code in this assembly can fill them in, since no

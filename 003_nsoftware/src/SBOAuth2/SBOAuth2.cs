@@ -1,12 +1,8 @@
 using SBOAuth2;
 using SBJSON;
-using SBMD5;
 using SBSHA;
-using SBSimpleHTTPS;
-using SBSimpleOAuth;
 using SBStringList;
 using SBUtils;
-using SBUtils_10;
 
 namespace SBOAuth2
 {

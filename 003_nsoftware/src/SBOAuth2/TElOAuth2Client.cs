@@ -218,7 +218,7 @@ namespace SBOAuth2
 				case TSBOAuth2GrantType.oidcHybridToken:
 					AppendParam(builder, "response_type", "code token");
 					break;
-				case TSBOAuth2GrantType.oidcHybridIDToken:
+				case TSBOAuth2GrantType.oidcHybridIdToken:
 					AppendParam(builder, "response_type", "code id_token");
 					break;
 				case TSBOAuth2GrantType.oidcHybridAll:
@@ -618,7 +618,7 @@ namespace SBOAuth2
 			switch (FGrantType) {
 			case TSBOAuth2GrantType.oauthAuthorizationCode:
 			case TSBOAuth2GrantType.oidcHybridToken:
-			case TSBOAuth2GrantType.oidcHybridIDToken:
+			case TSBOAuth2GrantType.oidcHybridIdToken:
 			case TSBOAuth2GrantType.oidcHybridAll:
 				// An empty code marks the first step after Start, which clears it. The redirect
 				// carrying the code is read here, and the code-for-token request is built.
@@ -794,7 +794,7 @@ namespace SBOAuth2
 				StartImplicitFlow(out Method, out URL);
 				break;
 			case TSBOAuth2GrantType.oidcHybridToken:
-			case TSBOAuth2GrantType.oidcHybridIDToken:
+			case TSBOAuth2GrantType.oidcHybridIdToken:
 			case TSBOAuth2GrantType.oidcHybridAll:
 				StartHybridFlow(out Method, out URL);
 				break;
