@@ -174,7 +174,7 @@ namespace SBJSON
 	}
 
 	/// <summary>A scalar: string, number (kept as its text), boolean or null.</summary>
-	public class TElJsonValue : TElJsonEntity
+	public partial class TElJsonValue : TElJsonEntity
 	{
 		protected internal TSBJsonType FType;
 		protected internal string FValue;
@@ -221,7 +221,7 @@ namespace SBJSON
 		}
 	}
 
-	public class TElJsonObject : TElJsonEntity
+	public partial class TElJsonObject : TElJsonEntity
 	{
 		protected internal List<string> FNames = new List<string>();
 		protected internal List<TElJsonEntity> FValues = new List<TElJsonEntity>();
