@@ -204,7 +204,7 @@ namespace Core
 					lastIndex = this.Users.Count - 1;
 					for (;;) 
 					{
-						if (SBStrUtils.__Global.StringEquals(userId, this.Users.GetUser(index).Username, false))
+						if (SBStrUtils.__Global.StringEquals(userId, this.Users.GetUser(index).Name, false))
 						{
 							if (this.Users.GetUser(index).NativeUser.IsValidPassword(password))
 							{
@@ -252,13 +252,13 @@ namespace Core
 					lastIndex = this.Users.Count - 1;
 					for (;;) 
 					{
-						if (SBStrUtils.__Global.StringEquals(userId, this.Users.GetUser(index).Username, false))
+						if (SBStrUtils.__Global.StringEquals(userId, this.Users.GetUser(index).Name, false))
 						{
 							otpServer = new OtpServerCore(null, null);
 							try
 							{
 								otpServer.Delta = this.DeltaSeconds;
-								if (otpServer.IsHOTPPasswordValid(this.Users.GetUser(index).GetSharedSecret(), this.Users.GetUser(index).GetOtpLength(), this.Users.GetUser(index).GetOtpValue(), password))
+								if (otpServer.IsHOTPPasswordValid(this.Users.GetUser(index).GetKeySecret(), this.Users.GetUser(index).GetPasswordLength(), this.Users.GetUser(index).GetOtpValue(), password))
 								{
 									result = 1;
 								}
@@ -311,14 +311,14 @@ namespace Core
 					lastIndex = this.Users.Count - 1;
 					for (;;) 
 					{
-						if (SBStrUtils.__Global.StringEquals(userId, this.Users.GetUser(index).Username, false))
+						if (SBStrUtils.__Global.StringEquals(userId, this.Users.GetUser(index).Name, false))
 						{
 							otpServer = new OtpServerCore(null, null);
 							try
 							{
 								otpServer.Delta = this.DeltaSeconds;
 								otpServer.BaseTime = ValueUtilities.FormatDateTime(this.BaseTimeValue);
-								if (otpServer.IsTOTPPasswordValid(this.Users.GetUser(index).GetSharedSecret(), this.Users.GetUser(index).GetOtpLength(), this.Users.GetUser(index).GetOtpValue(), this.Users.GetUser(index).GetHashAlgorithm(), password))
+								if (otpServer.IsTOTPPasswordValid(this.Users.GetUser(index).GetKeySecret(), this.Users.GetUser(index).GetPasswordLength(), this.Users.GetUser(index).GetOtpValue(), this.Users.GetUser(index).GetHashAlgorithm(), password))
 								{
 									result = 1;
 								}
@@ -948,7 +948,7 @@ namespace Core
 					lastIndex = this.Users.Count - 1;
 					for (;;) 
 					{
-						if (SBStrUtils.__Global.StringEquals(userId, this.Users.GetUser(index).Username, false))
+						if (SBStrUtils.__Global.StringEquals(userId, this.Users.GetUser(index).Name, false))
 						{
 							if (!SBStrUtils.__Global.StringIsEmpty(this.Users.GetUser(index).Password))
 							{

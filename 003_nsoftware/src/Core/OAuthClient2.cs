@@ -636,8 +636,8 @@ namespace Core {
             CustomParamStore = new StringNameValuePairCollection();
             // Byte counters are read live from the current transport, which InitializeClients may
             // replace later.
-            HandshakeData.OnBytesSent += new SenderLengthHandler(self.GetBytesSent);
-            HandshakeData.OnBytesReceived += new SenderLengthHandler(self.GetBytesReceived);
+            HandshakeData.SentBytesCounter += new SenderLengthHandler(self.GetBytesSent);
+            HandshakeData.ReceivedBytesCounter += new SenderLengthHandler(self.GetBytesReceived);
             self.InitializeClients();
         }
 

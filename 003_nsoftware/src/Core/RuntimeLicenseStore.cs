@@ -43,6 +43,15 @@ namespace Core {
             return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
         }
 
+        // The hidden-name forms Authenticator calls: the check (refuses) and the key lookup (no key).
+        public static void _I4A(int id, Type type, string rtk) {
+            RuntimeKeyStore.CheckLicense(id, type, rtk);
+        }
+
+        public static string _ysA(int id, Type type, ref int rc) {
+            return RuntimeKeyStore.GetRuntimeKey(id, type, ref rc);
+        }
+
         // The check and lookup HTTPClient/RESTClient call (refuses; no key is found).
         public static void ApplyRuntimeKey(int id, Type type, string rtk) {
             RuntimeKeyStore.CheckLicense(id, type, rtk);

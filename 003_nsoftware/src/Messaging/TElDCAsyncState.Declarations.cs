@@ -8,5 +8,11 @@ namespace Messaging
 		{
 			throw new SBBaseClasses.ESecureBlackboxError("Distributed cryptography (async states) is not supported");
 		}
+
+		// The state the Authenticator engine reads back (ContinueDcAuthentication): a declared state cannot be loaded.
+		public void LoadFromStream(System.IO.Stream Stream, object Encoding)
+		{
+			throw new SBBaseClasses.ESecureBlackboxError("Distributed cryptography (async states) is not supported");
+		}
 	}
 }

@@ -12,6 +12,11 @@ namespace NodeInfo {
         public static string GetNodeID() {
             return GetNodeId();
         }
+
+        /// <summary>The hidden-name form Authenticator calls: no node identity is known.</summary>
+        public static string _Y2B() {
+            return GetNodeId();
+        }
     }
 
     /// <summary>The same query under the name PublicKeyCrypto uses.</summary>

@@ -329,7 +329,7 @@ namespace SBXMLCore
 		}
 	}
 
-	public class TElXMLDOMDocument : TElXMLDOMNode
+	public partial class TElXMLDOMDocument : TElXMLDOMNode
 	{
 		protected internal TElXMLParser fParser;
 		protected internal TElXMLCodec fEnc;

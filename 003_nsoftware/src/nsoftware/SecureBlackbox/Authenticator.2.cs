@@ -1,4 +1,4 @@
-using nsoftware.Neo;
+using Neo;
 using System;
 using System.ComponentModel;
 
