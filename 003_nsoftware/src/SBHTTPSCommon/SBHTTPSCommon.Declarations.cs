@@ -20,12 +20,18 @@ namespace SBHTTPSCommon
 			FItems.Add(Part);
 			return FItems.Count - 1;
 		}
+
+		public void Insert(int Index, TElHTTPMultipartWriterPart Part) { FItems.Insert(Index, Part); }
+
+		// SOAP attachments (Core.SoapClient): declared, raises "unsupported".
+		public int AddContentStream(string ContentID, string ContentType, System.IO.Stream Stream, bool CloseStream) { throw new EElHTTPSError("Multipart attachments are not supported"); }
 	}
 
 	public class TElHTTPMultipartReaderPart : TSBDisposableBase
 	{
 		public bool IsMultipart { get { throw new EElHTTPSError("Multipart responses are not supported"); } }
 		public byte[] Content { get { throw new EElHTTPSError("Multipart responses are not supported"); } }
+		public string FileName { get { throw new EElHTTPSError("Multipart responses are not supported"); } }
 	}
 
 	public class TElHTTPMultipartReaderList : TSBDisposableBase

@@ -1,7 +1,5 @@
 using SBXMLSOAPCore;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 
