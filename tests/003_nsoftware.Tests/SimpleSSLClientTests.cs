@@ -24,7 +24,7 @@ using Xunit;
 // over TElBaseSocketClient's transport (TElSocket).
 public class SimpleSSLClientTests
 {
-    static X509Certificate2 ServerCertificate()
+    internal static X509Certificate2 ServerCertificate()
     {
         var gen = new RsaKeyPairGenerator();
         gen.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
@@ -44,7 +44,7 @@ public class SimpleSSLClientTests
         return new X509Certificate2(pfx.ToArray(), "test", X509KeyStorageFlags.Exportable);
     }
 
-    static Task<string> EchoServer(TcpListener listener, X509Certificate2 cert)
+    internal static Task<string> EchoServer(TcpListener listener, X509Certificate2 cert)
     {
         return Task.Run(() =>
         {

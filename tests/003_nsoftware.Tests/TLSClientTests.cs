@@ -1,21 +1,9 @@
 using System;
-using System.IO;
 using System.Net;
-using System.Net.Security;
 using System.Net.Sockets;
-using System.Security.Authentication;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
 using nsoftware.SecureBlackbox;
-using Org.BouncyCastle.Asn1.X509;
-using Org.BouncyCastle.Crypto;
-using Org.BouncyCastle.Crypto.Generators;
-using Org.BouncyCastle.Crypto.Operators;
-using Org.BouncyCastle.Math;
-using Org.BouncyCastle.Pkcs;
-using Org.BouncyCastle.Security;
-using Org.BouncyCastle.X509;
 using Xunit;
 
 // The TLSClient engine (Core.TlsClient, made as the component makes it, with the component as its event sink; the
@@ -23,51 +11,13 @@ using Xunit;
 // test RSA certificate. The certificate reaches the component's TLSCertValidate through the engine's validation callback.
 public class TLSClientTests
 {
-    static X509Certificate2 ServerCertificate()
-    {
-        var gen = new RsaKeyPairGenerator();
-        gen.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
-        AsymmetricCipherKeyPair key = gen.GenerateKeyPair();
-        var cg = new X509V3CertificateGenerator();
-        cg.SetSerialNumber(BigInteger.Three);
-        cg.SetIssuerDN(new X509Name("CN=localhost"));
-        cg.SetSubjectDN(new X509Name("CN=localhost"));
-        cg.SetNotBefore(DateTime.UtcNow.AddDays(-1));
-        cg.SetNotAfter(DateTime.UtcNow.AddDays(1));
-        cg.SetPublicKey(key.Public);
-        var cert = cg.Generate(new Asn1SignatureFactory("SHA256WITHRSA", key.Private));
-        var store = new Pkcs12StoreBuilder().Build();
-        store.SetKeyEntry("server", new AsymmetricKeyEntry(key.Private), new[] { new X509CertificateEntry(cert) });
-        var pfx = new MemoryStream();
-        store.Save(pfx, "test".ToCharArray(), new SecureRandom());
-        return new X509Certificate2(pfx.ToArray(), "test", X509KeyStorageFlags.Exportable);
-    }
-
-    static Task<string> EchoServer(TcpListener listener)
-    {
-        var cert = ServerCertificate();
-        return Task.Run(() =>
-        {
-            using (var peer = listener.AcceptTcpClient())
-            using (var ssl = new SslStream(peer.GetStream()))
-            {
-                ssl.ReadTimeout = 10000;
-                ssl.AuthenticateAsServer(cert, false, SslProtocols.Tls12, false);
-                var line = new StreamReader(ssl).ReadLine();
-                var back = Encoding.ASCII.GetBytes(line + "\n");
-                ssl.Write(back, 0, back.Length);
-                return line;
-            }
-        });
-    }
-
     [Fact]
     public void LineIsEchoedThroughTheEngine()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        var server = EchoServer(listener);
+        var server = SimpleSSLClientTests.EchoServer(listener, SimpleSSLClientTests.ServerCertificate());
         var component = new TLSClient();
         string host = null, events = "";
         component.OnTLSCertValidate += (s, e) => { host = e.ServerHost; e.Accept = true; };
@@ -88,7 +38,7 @@ public class TLSClientTests
         // Error paths: the component's own Connect stops at the licence check; a certificate left unaccepted is refused;
         // nobody listening.
         Assert.Throws<System.ComponentModel.LicenseException>(() => component.Connect("localhost", port));
-        server = EchoServer(listener);
+        server = SimpleSSLClientTests.EchoServer(listener, SimpleSSLClientTests.ServerCertificate());
         var refusing = new Core.TlsClient(new TLSClient(), new object());
         var err = Assert.Throws<Core.SecureBlackboxErrorBase>(() => refusing.Connect("localhost", port));
         Assert.StartsWith("Connection failed", err.Message);
