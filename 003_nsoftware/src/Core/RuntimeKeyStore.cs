@@ -75,6 +75,15 @@ namespace Core {
             return GetRuntimeKey(id, type, ref rc);
         }
 
+        // The deferred check-in TLSServer calls (refuses) and its stored-key lookup (no key).
+        public static void CheckIn(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
+        public static string GetLicensedRuntimeKey(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
         public static string GetRuntimeKey(int id, Type type, ref int rc) {
             rc = -1;
             return "";

@@ -74,5 +74,15 @@ namespace Core {
         public static string LoadRuntimeLicense(int id, Type type, ref int rc) {
             return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
         }
+
+        // The lookup XMLVerifier calls (no key is found).
+        public static string GetLicense(int id, Type type, ref int rc) {
+            return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
+        }
+
+        // The lookup WebDAVClient calls (no key is found).
+        public static string GetLicenseKey(int id, Type type, ref int rc) {
+            return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
+        }
     }
 }

@@ -868,21 +868,7 @@ namespace Core
 			return result;
 		}
 
-		public static string GetCipherSuiteName(int index)
-		{
-			string result;
-			// Indexes outside 0..241 give an empty string rather than an exception.
-			if ((index >= 0) && (index <= 241))
-			{
-				result = SBSSLConstants.__Global.SSLCipherSuiteNames[index];
-			}
-			else
-			{
-				result = "";
-			}
-
-			return result;
-		}
+		// GetCipherSuiteName moved unchanged to Core/TlsSettingsApplier.Server.cs (issue 21).
 
 		internal static int FindServerNameIndex(ref ServerNameContext context)
 		{

@@ -12,7 +12,7 @@ namespace Core {
 [TypeInfoAttribute("WebDAVClient", 2049, "")]
 public class WebDavClientComponent : TlsClientSettingsBase {
     protected internal ProgressEvent ProgressDelegate;
-    protected internal CertificateValidateHandler CertificateValidateDelegate;
+    protected internal AcceptEvent CertificateValidateDelegate;
     protected internal FilenameEvent ListEntryDelegate;
     protected internal IFileListEvents EventSink;
     protected internal SBWebDAVClient.TElWebDAVClient FClient;
@@ -551,9 +551,9 @@ public class WebDavClientComponent : TlsClientSettingsBase {
     /// reloaded.
     /// </summary>
     protected internal void SyncWebTunnelInfo() {
-        if (ProtocolState._Oc == 3) {
-            ProtocolState._y7c = FHTTPSClient.WebTunnelResponseHeaders.Text;
-            ProtocolState._1o = FHTTPSClient.WebTunnelResponseBody;
+        if (ProtocolState.proxyType == 3) {
+            ProtocolState.responseHeaders = FHTTPSClient.WebTunnelResponseHeaders.Text;
+            ProtocolState.responseBody = FHTTPSClient.WebTunnelResponseBody;
         }
 
         HandshakeData.Load(FHTTPSClient.ConnectionInfo);
@@ -910,9 +910,9 @@ public class WebDavClientComponent : TlsClientSettingsBase {
         finally {
             // This runs even when connecting fails, so tunnel data from a failed attempt stays
             // readable.
-            if (ProtocolState._Oc == 3) {
-                ProtocolState._y7c = FHTTPSClient.WebTunnelResponseHeaders.Text;
-                ProtocolState._1o = FHTTPSClient.WebTunnelResponseBody;
+            if (ProtocolState.proxyType == 3) {
+                ProtocolState.responseHeaders = FHTTPSClient.WebTunnelResponseHeaders.Text;
+                ProtocolState.responseBody = FHTTPSClient.WebTunnelResponseBody;
             }
         }
     }
@@ -1554,13 +1554,13 @@ public class WebDavClientComponent : TlsClientSettingsBase {
         }
     }
     [EventInfoAttribute("CertificateValidate")]
-    public event CertificateValidateHandler CertificateValidate {
+    public event AcceptEvent CertificateValidate {
         add {
-            CertificateValidateDelegate = System.Delegate.Combine(CertificateValidateDelegate, value) as CertificateValidateHandler;
+            CertificateValidateDelegate = System.Delegate.Combine(CertificateValidateDelegate, value) as AcceptEvent;
         }
 
         remove {
-            CertificateValidateDelegate = System.Delegate.Remove(CertificateValidateDelegate, value) as CertificateValidateHandler;
+            CertificateValidateDelegate = System.Delegate.Remove(CertificateValidateDelegate, value) as AcceptEvent;
         }
     }
     [EventInfoAttribute("ListEntry")]

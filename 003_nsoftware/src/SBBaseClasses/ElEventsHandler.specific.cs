@@ -1,11 +1,8 @@
 using SBBaseClasses;
-using SBAlgebra;
 using SBMath;
 using SBUtils;
 using SBBCrypt;
 using System.Security.Cryptography;
-using TSBRunnerMethod = SBUtils.TSBRunnerMethod;
-using SBThread;
 using System.Runtime.CompilerServices;
 
 namespace SBBaseClasses

@@ -525,53 +525,7 @@ namespace SBSSLCommon
 }
 
 
-namespace SBSSLCommon
-{
-	
-	public class TElSSLCertURL : TSBDisposableBase
-	{
-		
-		internal string FURL;
-		internal byte[] FHash;
-		internal TElPublicKeyMaterial FPrivateKey;
-		
-		internal void  SetHash(byte[] Value)
-		{
-			// The setter stores a copy, but the getter returns the stored array itself.
-			FHash = SBBufferUtils.__Global.CloneArray(Value);
-		}
-		
-		public override void  Destroy()
-		{
-			FURL = "";
-			SBUtils.__Global.ReleaseArray(ref FHash);
-			FPrivateKey = null;
-			base.Destroy();
-		}
-		
-		public string URL
-		{
-			get { return FURL; }
-			set { FURL = value; }
-		}
-		
-		public byte[] Hash
-		{
-			get { return FHash; }
-			set { SetHash(value); }
-		}
-		
-		public TElPublicKeyMaterial PrivateKey
-		{
-			get { return FPrivateKey; }
-			set { FPrivateKey = value; }
-		}
-		
-		public TElSSLCertURL() : base()
-		{
-		}
-	}
-}
+// TElSSLCertURL (namespace SBSSLCommon) moved unchanged to SBSSLCommon/TElSSLCertURL.cs (issue 21).
 
 
 namespace SBSSLCommon

@@ -41,12 +41,19 @@ namespace SBSSLCommon
 	public class TElSSLRemoteSigningParams
 	{
 		public int CertificateIndex = -1;
+
+		public void Assign(TElSSLRemoteSigningParams Source)
+		{
+			CertificateIndex = Source.CertificateIndex;
+		}
 	}
 
 	// The client's extension set, as far as the settings base reads it: the CA names the server sent in its
 	// certificate request. Nothing fills it while no handshake runs.
 	public class TElClientSSLExtensions
 	{
+		// The server name indication the FTPS client fills in (SBSimpleFTPS PrepareCtlClient).
+		public readonly TElServerNameSSLExtension ServerName = new TElServerNameSSLExtension();
 		readonly System.Collections.Generic.List<SBRDN.TElRelativeDistinguishedName> FAcceptableCAs = new System.Collections.Generic.List<SBRDN.TElRelativeDistinguishedName>();
 
 		public int AcceptableCACount { get { return FAcceptableCAs.Count; } }
@@ -80,5 +87,23 @@ namespace SBSSLCommon
 		public string NamedECCurveName { get; set; } = "";
 		public bool ClientAuthRequested { get; set; }
 		public SBCustomCertStorage.TElCustomCertStorage ServerChain { get; set; } = new SBCustomCertStorage.TElMemoryCertStorage();
+
+		public TElSSLConnectionInfo()
+		{
+		}
+
+		public TElSSLConnectionInfo(TElSSLClass Owner) : this()
+		{
+		}
+
+		/// <summary>Copies the negotiated values (the server chain's certificates as well).</summary>
+		public void Assign(TElSSLConnectionInfo Source)
+		{
+			foreach (System.Reflection.PropertyInfo P in typeof(TElSSLConnectionInfo).GetProperties())
+				if (P.CanWrite && P.Name != "ServerChain")
+					P.SetValue(this, P.GetValue(Source, null), null);
+			ServerChain.Clear();
+			Source.ServerChain.ExportTo(ServerChain);
+		}
 	}
 }

@@ -39,7 +39,7 @@ namespace SBSSLCommon
 					{
 						// Each profile goes out as two bytes, high byte first; only the low 16
 						// bits of the int are kept.
-						Result = SBBufferUtils.SBConcatArrays(Result, SBBufferUtils.GetByteArrayFromBytes((byte)((short)(FSrtpProtectionProfiles[i14]) >> 8), (byte)((short)(FSrtpProtectionProfiles[i14]) & 0xff)));
+						Result = SBBufferUtils.__Global.SBConcatArrays(Result, SBBufferUtils.__Global.GetByteArrayFromBytes((byte)((short)(FSrtpProtectionProfiles[i14]) >> 8), (byte)((short)(FSrtpProtectionProfiles[i14]) & 0xff)));
 						i14++;
 					}
 					while (i14 != stop14 + 1);
@@ -49,21 +49,21 @@ namespace SBSSLCommon
 			{
 				// The prefix is the byte count, not the profile count: three profiles give 6
 				// bytes, prefix 00 06.
-				Result = SBBufferUtils.SBConcatArrays(SBBufferUtils.GetByteArrayFromBytes((byte)((short)(L) >> 8), (byte)((short)(L) & 0xff)), Result);
+				Result = SBBufferUtils.__Global.SBConcatArrays(SBBufferUtils.__Global.GetByteArrayFromBytes((byte)((short)(L) >> 8), (byte)((short)(L) & 0xff)), Result);
 			}
 			else
 			{
 				// With no profiles, the list is still written with length 2 and a single 00 00
 				// profile, so the payload is never without a profile entry.
-				Result = SBBufferUtils.SBConcatArrays(SBBufferUtils.GetByteArrayFromBytes((byte)0x00, (byte)0x02), SBBufferUtils.GetByteArrayFromBytes((byte)0x00, (byte)0x00));
+				Result = SBBufferUtils.__Global.SBConcatArrays(SBBufferUtils.__Global.GetByteArrayFromBytes((byte)0x00, (byte)0x02), SBBufferUtils.__Global.GetByteArrayFromBytes((byte)0x00, (byte)0x00));
 			}
 			// The key identifier length is sent in one byte, so it is capped at 255; the cap
 			// shortens the stored field itself.
 			if ((((FSrtpMKI == null) ? 0 : FSrtpMKI.Length)) > 255)
-				SBUtils.SetLength(ref FSrtpMKI, 255);
+				SBUtils.__Global.SetLength(ref FSrtpMKI, 255);
 			// The key identifier is written as a one-byte length and then its bytes; the length is
 			// 0 when none is set.
-			Result = SBBufferUtils.SBConcatArrays(Result, SBBufferUtils.SBConcatArrays((byte)((((FSrtpMKI == null) ? 0 : FSrtpMKI.Length))), FSrtpMKI));
+			Result = SBBufferUtils.__Global.SBConcatArrays(Result, SBBufferUtils.__Global.SBConcatArrays((byte)((((FSrtpMKI == null) ? 0 : FSrtpMKI.Length))), FSrtpMKI));
 			return Result;
 		}
 		
@@ -119,14 +119,14 @@ namespace SBSSLCommon
 			if (!(Source is TElUseSRTPSSLExtension))
 				throw new SBBaseClasses.EConvertError(Convert.ToString("Invalid object type"));
 			base.Assign(Source);
-			FSrtpProtectionProfiles = SBBufferUtils.CloneArray((Source as TElUseSRTPSSLExtension).FSrtpProtectionProfiles);
-			FSrtpMKI = SBBufferUtils.CloneArray((Source as TElUseSRTPSSLExtension).FSrtpMKI);
+			FSrtpProtectionProfiles = SBBufferUtils.__Global.CloneArray((Source as TElUseSRTPSSLExtension).FSrtpProtectionProfiles);
+			FSrtpMKI = SBBufferUtils.__Global.CloneArray((Source as TElUseSRTPSSLExtension).FSrtpMKI);
 		}
 		
 		public void AddProfile(int ProfileID)
 		{
 			// Grows the list by one, starting from an empty list if none is set.
-			SBUtils.SetLength(ref FSrtpProtectionProfiles, (((FSrtpProtectionProfiles == null) ? 0 : FSrtpProtectionProfiles.Length)) + 1);
+			SBUtils.__Global.SetLength(ref FSrtpProtectionProfiles, (((FSrtpProtectionProfiles == null) ? 0 : FSrtpProtectionProfiles.Length)) + 1);
 			FSrtpProtectionProfiles[((FSrtpProtectionProfiles == null) ? 0 : FSrtpProtectionProfiles.Length) - 1] = ProfileID;
 		}
 

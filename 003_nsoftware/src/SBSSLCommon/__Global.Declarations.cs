@@ -21,6 +21,21 @@ namespace SBSSLCommon
 
 		// The unit's error table is absent; the TLS client in this build reports a refused certificate by its TLS alert:
 		// bad_certificate, unsupported_certificate, certificate_revoked/expired/unknown, unknown_ca (RFC 8446 6.2).
+		// The DTLS-SRTP protection profiles by their RFC 5764/7714 codes (the codes the TLS settings name); "" for others.
+		public static string GetSRTPProfileNameByID(int ID)
+		{
+			switch (ID)
+			{
+				case 1: return "SRTP_AES128_CM_HMAC_SHA1_80";
+				case 2: return "SRTP_AES128_CM_HMAC_SHA1_32";
+				case 5: return "SRTP_NULL_HMAC_SHA1_80";
+				case 6: return "SRTP_NULL_HMAC_SHA1_32";
+				case 7: return "SRTP_AEAD_AES_128_GCM";
+				case 8: return "SRTP_AEAD_AES_256_GCM";
+				default: return "";
+			}
+		}
+
 		public static bool IsCertificateValidationError(int ErrorCode)
 		{
 			return (ErrorCode >= 42 && ErrorCode <= 46) || ErrorCode == 48;

@@ -8,7 +8,6 @@ using SBConstants;
 
 using SBSSLCommon;
 
-using SBSSLExtensions;
 
 using SBBaseClasses;
 using ArrayOfByte = System.Byte[];
@@ -35,11 +34,11 @@ public class TElSimpleSSLServerConnectionInfo : TSBDisposableBase
     
     public override void Destroy()
     {
-       __Global.ReleaseString(ref this.FAddress);
+       SBUtils.__Global.ReleaseString(ref this.FAddress);
        // FreeAndNil takes an object reference, so the field goes through a temporary and is
        // written back as null.
        object tempVar = this.FConnectionInfo;
-       __Global.FreeAndNil(ref tempVar);
+       SBUtils.__Global.FreeAndNil(ref tempVar);
        this.FConnectionInfo = (TElSSLConnectionInfo)(tempVar);
        // Own members are released before the base destructor runs.
        base.Destroy();

@@ -9,7 +9,6 @@ using SBSSLConstants;
 using SBThreading;
 using SBCustomCertStorage;
 using SBBaseClasses;
-using SBErrorCodes;
 
 namespace SBSSLServer
 {

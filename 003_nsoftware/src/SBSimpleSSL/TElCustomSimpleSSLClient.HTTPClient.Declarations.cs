@@ -21,7 +21,7 @@ namespace SBSimpleSSL
 
 namespace SBSSLCommon
 {
-	public class TElServerSSLExtensions
+	public partial class TElServerSSLExtensions
 	{
 		public string PSKIdentityHint = "";
 	}

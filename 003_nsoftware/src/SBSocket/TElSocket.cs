@@ -198,9 +198,11 @@ namespace SBSocket
 		public bool ReuseAddress;
 		public int PortRangeFrom;
 		public int PortRangeTo;
+		public string PortRangeFilter = "";
 
 		public void Assign(TElClientSocketBinding Source)
 		{
+			PortRangeFilter = Source.PortRangeFilter;
 			LocalIntfAddress = Source.LocalIntfAddress;
 			Port = Source.Port;
 			ReuseAddress = Source.ReuseAddress;
@@ -221,6 +223,9 @@ namespace SBSocket
 	public class TElSocketSettings : TSBDisposableBase
 	{
 		protected internal TElSocket FSocket;
+
+		/// <summary>An IPv6 listening socket takes IPv4 connections as well.</summary>
+		public bool DualStack;
 
 		public TElSocketSettings(TElSocket Socket)
 		{

@@ -23,10 +23,8 @@ using System.Security.Cryptography;
 using SBConstants;
 using SBSocket;
 using SBUtils;
-using SBStringUtils;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Sockets;
-using SBSockets;
 
 namespace SBTCPServer
 {

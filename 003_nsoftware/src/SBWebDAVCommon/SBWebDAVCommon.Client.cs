@@ -50,8 +50,84 @@ namespace SBWebDAVCommon
 		public EElWebDAVError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1, string Param2) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2) { }
 	}
 
+	// A lock as RFC 4918 14.1 describes it (activelock): token, scope, depth, owner (kept as XML), timeout in seconds
+	// (0 = infinite) and the lock root.
 	public class TElWebDAVLock : TSBDisposableBase
 	{
+		public string Token = "";
+		public string Owner = "";
+		public string URL = "";
+		public TSBWebDAVLockScope Scope = TSBWebDAVLockScope.wlsExclusive;
+		public TSBWebDAVDepth Depth = TSBWebDAVDepth.wddZero;
+		public int Timeout = 0;
+
+		static string Escape(string S)
+		{
+			return System.Security.SecurityElement.Escape(S);
+		}
+
+		// The activelock element as one line of XML. WriteNamespace declares DAV: (on Prefix, or as the default
+		// namespace), WriteRoot adds the lockroot; without AllowHashSignInURL a '#' in the root URL is escaped.
+		public string ToXML(bool WriteNamespace, string Prefix, bool WriteRoot, bool AllowHashSignInURL)
+		{
+			string p = string.IsNullOrEmpty(Prefix) ? "" : Prefix + ":";
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			sb.Append('<').Append(p).Append("activelock");
+			if (WriteNamespace)
+				sb.Append(" xmlns").Append(p.Length > 0 ? ":" + Prefix : "").Append("=\"DAV:\"");
+			sb.Append('>');
+			sb.Append('<').Append(p).Append("lockscope><").Append(p).Append(Scope == TSBWebDAVLockScope.wlsShared ? "shared" : "exclusive").Append("/></").Append(p).Append("lockscope>");
+			sb.Append('<').Append(p).Append("locktype><").Append(p).Append("write/></").Append(p).Append("locktype>");
+			sb.Append('<').Append(p).Append("depth>").Append(__Global.DepthToStr(Depth)).Append("</").Append(p).Append("depth>");
+			if (!string.IsNullOrEmpty(Owner))
+				sb.Append('<').Append(p).Append("owner>").Append(Owner).Append("</").Append(p).Append("owner>");
+			sb.Append('<').Append(p).Append("timeout>").Append(TimeoutToString(Timeout)).Append("</").Append(p).Append("timeout>");
+			sb.Append('<').Append(p).Append("locktoken><").Append(p).Append("href>").Append(Escape(Token)).Append("</").Append(p).Append("href></").Append(p).Append("locktoken>");
+			if (WriteRoot && !string.IsNullOrEmpty(URL))
+			{
+				string root = AllowHashSignInURL ? URL : URL.Replace("#", "%23");
+				sb.Append('<').Append(p).Append("lockroot><").Append(p).Append("href>").Append(Escape(root)).Append("</").Append(p).Append("href></").Append(p).Append("lockroot>");
+			}
+			sb.Append("</").Append(p).Append("activelock>");
+			return sb.ToString();
+		}
+
+		static TElXMLDOMElement Child(TElXMLDOMNode Node, string LocalName)
+		{
+			for (TElXMLDOMNode n = Node == null ? null : Node.FirstChild; n != null; n = n.NextSibling)
+				if (n is TElXMLDOMElement && n.LocalName == LocalName && n.NamespaceURI == "DAV:")
+					return (TElXMLDOMElement)n;
+			return null;
+		}
+
+		static string HrefOf(TElXMLDOMNode Node)
+		{
+			TElXMLDOMElement href = Child(Node, "href");
+			return href == null ? "" : href.TextContent.Trim();
+		}
+
+		// Reads an activelock element (as ToXML writes it, or from a server's lockdiscovery).
+		public static TElWebDAVLock LoadFromXML(TElXMLDOMElement Element)
+		{
+			if (Element == null || Element.LocalName != "activelock" || Element.NamespaceURI != "DAV:")
+				throw new EElWebDAVError("Not a WebDAV lock: activelock element expected");
+			TElWebDAVLock Result = new TElWebDAVLock();
+			Result.Scope = Child(Child(Element, "lockscope"), "shared") != null ? TSBWebDAVLockScope.wlsShared : TSBWebDAVLockScope.wlsExclusive;
+			TElXMLDOMElement e = Child(Element, "depth");
+			string depth = e == null ? "" : e.TextContent.Trim();
+			Result.Depth = depth == "0" ? TSBWebDAVDepth.wddZero : depth == "1" ? TSBWebDAVDepth.wddOne : TSBWebDAVDepth.wddInfinity;
+			e = Child(Element, "owner");
+			Result.Owner = e == null ? "" : e.InnerXML;
+			e = Child(Element, "timeout");
+			string timeout = e == null ? "" : e.TextContent.Trim();
+			int seconds;
+			if (timeout.StartsWith("Second-", StringComparison.OrdinalIgnoreCase) && int.TryParse(timeout.Substring(7), out seconds))
+				Result.Timeout = seconds;
+			Result.Token = HrefOf(Child(Element, "locktoken"));
+			Result.URL = HrefOf(Child(Element, "lockroot"));
+			return Result;
+		}
+
 		// RFC 4918 10.7: a lock timeout in seconds; none (0 or less) asks for "Infinite".
 		public static string TimeoutToString(int Timeout)
 		{
@@ -67,6 +143,17 @@ namespace SBWebDAVCommon
 		public string Name = "";
 		public string Value = "";
 		public string Status = "";
+
+		public TElWebDAVPropertyInfo()
+		{
+		}
+
+		public TElWebDAVPropertyInfo(string NS, string Name, string Value)
+		{
+			this.NS = NS;
+			this.Name = Name;
+			this.Value = Value;
+		}
 	}
 
 	public class TElWebDAVPropertyInfoList : TSBDisposableBase
@@ -91,6 +178,11 @@ namespace SBWebDAVCommon
 			Info.Value = Value;
 			FList.Add(Info);
 			return Info;
+		}
+
+		public void Add(TElWebDAVPropertyInfo Info)
+		{
+			FList.Add(Info);
 		}
 	}
 

@@ -12,7 +12,7 @@ namespace nsoftware.SecureBlackbox {
 private static readonly object licenseManagerLock = new object();
 
 
-private Core.WebDAVClientComponent obj;
+private Core.WebDavClientComponent obj;
 private object syncObj;
 private string rtk;
 private bool rtk_pass;
@@ -60,15 +60,15 @@ public WebDAVClient(System.ComponentModel.IContainer container, string rtk)
 	// With a designer container the component is added to it first, so the container disposes it
 	// with the rest.
 	if (container != null)
-	container.Add(this);
+	container.Add((IComponent)this);
 	// The outer endpoint is connected before the inner component is built, so the component can
 	// rely on it during construction.
-	nsoftware.Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
+	Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 	try
 	{
 		// One lock object is shared with the inner component and handed to it at construction.
 		this.syncObj = new object();
-			obj = new Core.WebDAVClientComponent(this, syncObj);
+			obj = new Core.WebDavClientComponent(this, syncObj);
 		// These initial settings match the DefaultValue attributes on AuthTypes, CurrentLocks,
 		// EncodeURL, FIPSMode, LockTimeout, MoveToRename, OverwriteOnCopy, OverwriteOnMove,
 		// Password, ResourceOwner and Username. Keep both in step, or the designer will treat a
@@ -100,7 +100,7 @@ obj.SetUsername("");
 		this.rtk = rtk;
 Core.RuntimeLicenseStore.CheckLicense(704, typeof(WebDAVClient), rtk);
 		rtk_pass = true;
-		nsoftware.Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
+		Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 		return;
 	}
 }
@@ -2141,7 +2141,7 @@ Charset = obj.GetName();
 
 				if (!string.IsNullOrEmpty(rtk))
 				{
-					nsoftware.Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
+					Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 				}
 
 				if (rtk != null)
@@ -2157,7 +2157,7 @@ Charset = obj.GetName();
 				if (value == "-")
 				{
 					rtk = null;
-					nsoftware.Neo.NeoOuterLayerEndpoint.SetRtk("");
+					Neo.NeoOuterLayerEndpoint.SetRtk("");
 					return;
 				}
 				// null or empty assignments are ignored, so they cannot clear a key; use "-" for
@@ -2165,7 +2165,7 @@ Charset = obj.GetName();
 				if (value != null && value.Length > 0)
 				{
 					rtk = value;
-			nsoftware.Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
+			Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 				}
 			}
 		}

@@ -13,6 +13,6 @@ namespace nsoftware.SecureBlackbox
         /// <summary>
         /// Internal only: builds the exception from an internal error object.
         /// </summary>
-        internal SecureBlackboxWebDAVClientException(SecureBlackboxErrorBase e) : base(e) { }
+        internal SecureBlackboxWebDAVClientException(SecureBlackboxException2 e) : base(e) { }
     }
 }

@@ -3,31 +3,31 @@ using Core;
 
 namespace nsoftware.SecureBlackbox {
     /// <summary>
-    /// Public wrapper over a WebDAVEntryData held in obj. Every property forwards to it and
+    /// Public wrapper over a WebDavEntryData held in obj. Every property forwards to it and
     /// rethrows a library SecureBlackboxErrorBase as SecureBlackboxException, so callers only need
     /// to catch the public exception type.
     /// </summary>
     public class WebDAVListEntry : ICloneable, IDisposable, IDesignerProperties {
-		private WebDAVEntryData obj;
+		private WebDavEntryData obj;
 		/// <summary>
 		/// A new entry starts from an empty data object, so all strings are "", Size is 0 and every
 		/// flag is false, matching the DefaultValue attributes.
 		/// </summary>
 		public WebDAVListEntry() {
-			obj = new WebDAVEntryData();
+			obj = new WebDavEntryData();
 		}
 		/// <summary>
 		/// Wraps an existing data object without copying it, so changes made through this wrapper
 		/// are visible to every other holder of the same object.
 		/// </summary>
-		internal WebDAVListEntry(WebDAVEntryData obj) {
+		internal WebDAVListEntry(WebDavEntryData obj) {
 			this.obj = obj;
 		}
 		
         /// <summary>
         /// Returns the wrapped object itself rather than a copy. After Dispose this is null.
         /// </summary>
-        internal WebDAVEntryData Unwrap() {
+        internal WebDavEntryData Unwrap() {
             return obj;
         }
 		/// <summary>
@@ -291,7 +291,7 @@ namespace nsoftware.SecureBlackbox {
 		/// entry.
 		/// </summary>
 		public object Clone() {
-            return new WebDAVListEntry((WebDAVEntryData) obj.CloneObject());
+            return new WebDAVListEntry((WebDavEntryData) obj.CloneObject());
 		}
 
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -318,7 +318,7 @@ namespace Core {
     /// can write them directly, bypassing the setters.
     /// </summary>
     [ParamInfoAttribute("WebDAVListEntry", 2050, "")]
-    public class WebDAVEntryData : CloneableItem {
+    public class WebDavEntryData : CloneableItem {
         internal string DisplayName = "";
         internal string ATime = "";
         internal string CTime = "";
@@ -427,7 +427,7 @@ namespace Core {
         /// <summary>
         /// Repeats the field initialisers, so every string starts as "" rather than null.
         /// </summary>
-        public WebDAVEntryData() {
+        public WebDavEntryData() {
             DisplayName = "";
             ATime = "";
             CTime = "";
@@ -442,7 +442,7 @@ namespace Core {
         /// Takes every field in declaration order. Strings are stored as given, so passing null
         /// leaves null in that field.
         /// </summary>
-        public WebDAVEntryData(string displayname, string aTime, string cTime, string mTime, string contenttype, bool directory, string eTag, string fullURL, string parentURL, long size, bool supportsexclusiveLock, bool supportssharedLock, string uRL) {
+        public WebDavEntryData(string displayname, string aTime, string cTime, string mTime, string contenttype, bool directory, string eTag, string fullURL, string parentURL, long size, bool supportsexclusiveLock, bool supportssharedLock, string uRL) {
             DisplayName = displayname;
             ATime = aTime;
             CTime = cTime;
