@@ -7,7 +7,7 @@ using System.Text;
 // (System.Text.Encoding by name); the unit's own charset tables (cs* units, TPlCharset) are not used.
 namespace SBChSConv
 {
-	public class TPlConverter : SBBaseClasses.TSBDisposableBase
+	public partial class TPlConverter : SBBaseClasses.TSBDisposableBase
 	{
 		protected string FSrcCharsetName = "";
 		protected string FDstCharsetName = "";

@@ -1,13 +1,9 @@
 using System;
 using SBCustomCertStorage;
 using SBUtils;
-using SBSimpleSocket;
 using SBConstants;
-using SBURIUtils;
 using SBSSLConstants;
 using SBSSLCommon;
-using SBDateTime;
-using SBIMAPConsts;
 using SBStrUtils;
 using SBStringList;
 using SBTypes;

@@ -15,7 +15,7 @@ namespace SBStringList
 
 		public string this[int index] { get { return items[index]; } set { items[index] = value; } }
 
-		public int Add(string s) { items.Add(s); return items.Count - 1; }
+		public int Add(string s) { if (FSorted) return AddSorted(s); items.Add(s); return items.Count - 1; }
 
 		readonly List<object> objects = new List<object>();
 
