@@ -1,11 +1,11 @@
-using nsoftware.System.Collections;
+
 using System;
-using SBSimpleFTPS = nsoftware.SecureBlackbox.SimpleFTPS;
-using SBTypes = nsoftware.SecureBlackbox.Types;
-using SBStrUtils = nsoftware.SecureBlackbox.StrUtils;
-using SBUtils = nsoftware.SecureBlackbox.Utils;
-using SBSSLCommon = nsoftware.SecureBlackbox.SSLCommon;
-using SBLists = nsoftware.SecureBlackbox.Lists;
+
+
+
+
+
+
 
 namespace Core
 {
@@ -169,22 +169,22 @@ namespace Core
 			int result;
 			switch (Operation)
 			{
-				case SBSimpleFTPS.TSBFtpFileOperation.fsDownload:
+				case SBSimpleFTPS.TSBFtpFileOperation.ffoDownloadFile:
 				{
 					result = 0;
 					break;
 				}
-				case SBSimpleFTPS.TSBFtpFileOperation.fsUpload:
+				case SBSimpleFTPS.TSBFtpFileOperation.ffoUploadFile:
 				{
 					result = 1;
 					break;
 				}
-				case SBSimpleFTPS.TSBFtpFileOperation.fsRemove:
+				case SBSimpleFTPS.TSBFtpFileOperation.ffoDeleteFile:
 				{
 					result = 2;
 					break;
 				}
-				case SBSimpleFTPS.TSBFtpFileOperation.fsRename:
+				case SBSimpleFTPS.TSBFtpFileOperation.ffoMakeDir:
 				{
 					result = 3;
 					break;
@@ -2163,27 +2163,27 @@ namespace Core
 			// mode and address are applied, and before Open is called.
 			_here.ApplyFTPClientSettings(FClient);
 			_here.CopyStoresToNative();
-			switch (SessionState.SSLMode)
+			switch (SessionState.TlsModeValue)
 			{
-				case SBSSLCommon.TSBSSLMode.smNone:
+				case 1:
 				{
 					FClient.UseSSL = false;
 					break;
 				}
 				// smImplicitThenExplicit is not passed to the native client. It connects without
 				// TLS here, the same as smNone.
-				case SBSSLCommon.TSBSSLMode.smImplicitThenExplicit:
+				case 4:
 				{
 					FClient.UseSSL = false;
 					break;
 				}
-				case SBSSLCommon.TSBSSLMode.smImplicit:
+				case 3:
 				{
 					FClient.UseSSL = true;
 					FClient.SSLMode = SBSSLCommon.TSBSSLMode.smImplicit;
 					break;
 				}
-				case SBSSLCommon.TSBSSLMode.smExplicit:
+				case 2:
 				{
 					FClient.UseSSL = true;
 					FClient.SSLMode = SBSSLCommon.TSBSSLMode.smExplicit;
@@ -2259,10 +2259,10 @@ namespace Core
 			{
 				// The tunnel response and connection info are refreshed in finally, so they are
 				// available even after a failed connect.
-				if (ProtocolState.ConnectionMethod == SBTypes.TSBTargetConnMethod.tcmWebTunnel)
+				if (ProtocolState.proxyType == 3)
 				{
-					ProtocolState.WebTunnelResponseHeaders = FClient.WebTunnelResponseHeaders.Text;
-					ProtocolState.WebTunnelResponseBody = FClient.WebTunnelResponseBody;
+					ProtocolState.responseHeaders = FClient.WebTunnelResponseHeaders.Text;
+					ProtocolState.responseBody = FClient.WebTunnelResponseBody;
 				}
 				_here.ControlConnectionInfo.Load(FClient.ControlConnectionInfo);
 			}
@@ -2928,7 +2928,7 @@ namespace Core
 						// The full entry exists only while the host's ListEntry callback runs. It
 						// is released right after, so GetLastListEntry holds it only during that
 						// callback.
-						lastListEntry = new FtpListEntryData(info.Name, info.Path, info.Size, (int)info.FileType, info.CreationDate, info.ModificationDate, info.AccessDate, info.EntryFormat, info.RawData);
+						lastListEntry = new FtpListEntryData(info.Name, info.Path, info.Size, info.FileType, info.CreationDate, info.ModificationDate, info.AccessDate, info.EntryFormat, info.RawData);
 						try
 						{
 							eventSink.FireListEntry(lastListEntry.Name);

@@ -7,15 +7,8 @@ namespace Core
 	// TlsSettingsApplier.Client.cs.
 	public partial class TlsSettingsApplier
 	{
-		public static void ApplySettings(SBSSLClient.TElSSLClient Client, TlsSettingsData TLSSettings)
-		{
-			ValueUtilities.ThrowNotSupported();
-		}
-
-		public static void ApplySettings(SBSimpleFTPS.TElSimpleFTPSClient Client, TlsSettingsData TLSSettings)
-		{
-			ValueUtilities.ThrowNotSupported();
-		}
+		// ApplySettings(TElSSLClient, ...) and ApplySettings(TElSimpleFTPSClient, ...): the first-commit members, moved unchanged
+		// to TlsSettingsApplier.FTPS.cs (the FTPS client's SSL engine client holds the settings).
 
 		public static void ApplySocketSettings(SBSocket.TElSocket Socket, SocketSettingsStore SocketSettings)
 		{

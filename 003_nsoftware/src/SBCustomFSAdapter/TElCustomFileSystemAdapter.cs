@@ -25,6 +25,22 @@ namespace SBCustomFSAdapter
         public abstract int EnumDirectoryEntries(string Directory, string Mask, bool Recursive, out TElVFSEntryInformationList Entries);
 
         public abstract int FileGetTimes(string Path, ref DateTime CreateTime, ref DateTime ModifyTime, ref DateTime AccessTime);
+
+        // The path separators and file removal the FTPS client's multi-file operations use (written from their callers).
+        public virtual char PathSeparator { get { return System.IO.Path.DirectorySeparatorChar; } }
+        public virtual char PathSeparator2 { get { return System.IO.Path.AltDirectorySeparatorChar; } }
+        public virtual int FileDelete(string Path)
+        {
+            try
+            {
+                File.Delete(Path);
+                return 0;
+            }
+            catch (Exception)
+            {
+                return -1;
+            }
+        }
     }
 
     /// <summary>A list of entry informations (absent from the first commit, written from the archive engine's calls).</summary>
@@ -35,10 +51,16 @@ namespace SBCustomFSAdapter
         public int Count { get { return FList.Count; } }
         public TElVFSEntryInformation this[int Index] { get { return FList[Index]; } }
         public void Add(TElVFSEntryInformation Info) { FList.Add(Info); }
+        public void Remove(int Index) { FList.RemoveAt(Index); }
     }
 
     public partial class __Global
     {
+        public static void RaiseVFSAdapterError(int ErrorCode, string Path)
+        {
+            throw new EElVFSAdapterError(ErrorCode, "File system error " + ErrorCode + " on " + Path);
+        }
+
         public static void RaiseVFSAdapterErrorEx(TElCustomFileSystemAdapter Adapter, int ErrorCode, string Path)
         {
             throw new EElVFSAdapterError(ErrorCode, "File system error " + ErrorCode + " on " + Path);

@@ -4,7 +4,9 @@ namespace SBDumper
 {
 	public enum TSBDumperDetailLevel { ddlNone, ddlFatal, ddlError, ddlWarning, ddlInfo, ddlDebug, ddlTrace,
 		// The XML units' data dumps: the levels TElXMLVerifier writes the same dumps at ((TSBDumperDetailLevel)5 and 6).
-		ddlDataDump = ddlDebug, ddlSensitive = ddlTrace }
+		ddlDataDump = ddlDebug, ddlSensitive = ddlTrace,
+		// The FTPS client dumps received control bytes at this level.
+		ddlSecretKey = ddlTrace }
 	public enum TSBDumperFlushMode { dfmManual, dfmImmediateFlush, dfmUponReachingMaxCount }
 	public enum TSBDumperRotationMode { drmNoRotation, drmKeepOlder, drmDeleteOlder }
 

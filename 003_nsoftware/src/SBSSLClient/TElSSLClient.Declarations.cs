@@ -5,7 +5,7 @@ using SBSSLCommon;
 
 namespace SBSSLClient
 {
-	public class TElSSLClient : TElSSLClass
+	public partial class TElSSLClient : TElSSLClass
 	{
 		public string RemoteHost = "";
 		public string RemoteIP = "";
@@ -43,16 +43,22 @@ namespace SBSSLClient
 
 		public virtual void SendData(byte[] Buffer)
 		{
+			if (SendPlain(Buffer))
+				return;
 			throw new System.NotSupportedException("The SSL engine is not in the build");
 		}
 
 		public virtual void DataAvailable()
 		{
+			if (ReceivePlain())
+				return;
 			throw new System.NotSupportedException("The SSL engine is not in the build");
 		}
 
 		public virtual void Close(bool Silent)
 		{
+			if (ClosePlain(Silent))
+				return;
 			throw new System.NotSupportedException("The SSL engine is not in the build");
 		}
 	}

@@ -54,6 +54,8 @@ namespace SBSSLCommon
 	{
 		// The server name indication the FTPS client fills in (SBSimpleFTPS PrepareCtlClient).
 		public readonly TElServerNameSSLExtension ServerName = new TElServerNameSSLExtension();
+		// The DTLS-SRTP profiles the DTLS client offers (the DTLS client component reads it, issue 21).
+		public readonly TElUseSRTPSSLExtension UseSRTP = new TElUseSRTPSSLExtension();
 		readonly System.Collections.Generic.List<SBRDN.TElRelativeDistinguishedName> FAcceptableCAs = new System.Collections.Generic.List<SBRDN.TElRelativeDistinguishedName>();
 
 		public int AcceptableCACount { get { return FAcceptableCAs.Count; } }

@@ -8,7 +8,7 @@ namespace SBSimpleFTPS
 /// Error raised by the FTPS client; every overload passes its arguments straight to the base error
 /// and adds no state.
 /// </summary>
-public class EElFTPSError : EElSecureBlackboxError {
+public class EElFTPSError : SBBaseClasses.ESecureBlackboxError {
 
     /// <summary>
     /// Error code is fixed at 0 here, so callers that branch on the code cannot tell these errors

@@ -3,18 +3,18 @@ using System.Runtime.InteropServices.ComTypes;
 using System.Security.Cryptography;
 using SBConstants;
 using SBUtils;
-using SBArrayBuilder;
+
 using SBX509;
 using SBPDF;
-using SBUtilityTypes;
-using SBVCard;
-using SBStringUtils;
-using SBFTPSCommon;
+
+
+
+
 using System.Net.Sockets;
-using SBSockets;
+
 using SBSocket;
 using System.Runtime.CompilerServices;
-using SBDNSCommon;
+
 using SBPublicKeyCrypto;
 
 #if SBS_USEREGEX

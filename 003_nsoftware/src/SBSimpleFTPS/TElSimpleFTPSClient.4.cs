@@ -1,28 +1,28 @@
 #region Using directives
-using SBFTPLocalizationStrings;
-using SBFTPCommon;
-using SBFTPTypes;
-using SBAnsiStrUtils;
-using SBArithmetics;
+
+
+
+
+
 using SBASN1Tree;
-using SBASN1Utils;
+
 using SBBaseClasses;
-using SBBidirConns;
-using SBBIP;
-using SBBinUtils;
+
+
+
 using SBDateUtils;
 using SBDumper;
 using SBECCommon;
 using SBEncoding;
-using SBFTPS;
-using SBMemUtils;
-using SBMultiBuffer;
+
+
+
 using SBRandom;
 using SBSSLClient;
-using SBSSLTypes;
+
 using SBSocket;
 using SBSocketClient;
-using SBSpeedLimit;
+
 using SBStrUtils;
 using SBStreams;
 using SBThreading;
@@ -31,7 +31,7 @@ using SBUtils;
 using SBX509;
 using System;
 using System.IO;
-using SBErrorCodes;
+
 #endregion
 
 namespace SBSimpleFTPS

@@ -891,37 +891,37 @@ namespace SBSimpleFTPS
                 FOnAfterParseFileListEntry = (TSBFTPSAfterParseFileListEntry)(Delegate.Remove(FOnAfterParseFileListEntry, value));
             }
         }
-        public event SBSSLClient.TSBTLSPrepareEvent OnTLSPrepare
+        public event SBSSLCommon.TSBTLSPrepareEvent OnTLSPrepare
         {
             add
             {
-                FOnTLSPrepare = (SBSSLClient.TSBTLSPrepareEvent)(Delegate.Combine(FOnTLSPrepare, value));
+                FOnTLSPrepare = (SBSSLCommon.TSBTLSPrepareEvent)(Delegate.Combine(FOnTLSPrepare, value));
             }
             remove
             {
-                FOnTLSPrepare = (SBSSLClient.TSBTLSPrepareEvent)(Delegate.Remove(FOnTLSPrepare, value));
+                FOnTLSPrepare = (SBSSLCommon.TSBTLSPrepareEvent)(Delegate.Remove(FOnTLSPrepare, value));
             }
         }
-        public event SBSSLClient.TSBTLSEstablishedEvent OnTLSEstablished
+        public event SBSSLCommon.TSBTLSEstablishedEvent OnTLSEstablished
         {
             add
             {
-                FOnTLSEstablished = (SBSSLClient.TSBTLSEstablishedEvent)(Delegate.Combine(FOnTLSEstablished, value));
+                FOnTLSEstablished = (SBSSLCommon.TSBTLSEstablishedEvent)(Delegate.Combine(FOnTLSEstablished, value));
             }
             remove
             {
-                FOnTLSEstablished = (SBSSLClient.TSBTLSEstablishedEvent)(Delegate.Remove(FOnTLSEstablished, value));
+                FOnTLSEstablished = (SBSSLCommon.TSBTLSEstablishedEvent)(Delegate.Remove(FOnTLSEstablished, value));
             }
         }
-        public event SBSSLClient.TSBTLSShutdownEvent OnTLSShutdown
+        public event SBSSLCommon.TSBTLSShutdownEvent OnTLSShutdown
         {
             add
             {
-                FOnTLSShutdown = (SBSSLClient.TSBTLSShutdownEvent)(Delegate.Combine(FOnTLSShutdown, value));
+                FOnTLSShutdown = (SBSSLCommon.TSBTLSShutdownEvent)(Delegate.Combine(FOnTLSShutdown, value));
             }
             remove
             {
-                FOnTLSShutdown = (SBSSLClient.TSBTLSShutdownEvent)(Delegate.Remove(FOnTLSShutdown, value));
+                FOnTLSShutdown = (SBSSLCommon.TSBTLSShutdownEvent)(Delegate.Remove(FOnTLSShutdown, value));
             }
         }
         public override string Address

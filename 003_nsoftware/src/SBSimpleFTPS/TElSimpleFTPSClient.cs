@@ -69,9 +69,9 @@ namespace SBSimpleFTPS
 		protected internal TSBFTPSFileNameChangeNeededEvent FOnFileNameChangeNeeded;
 		protected internal TSBFTPSBeforeParseFileListEntry FOnBeforeParseFileListEntry;
 		protected internal TSBFTPSAfterParseFileListEntry FOnAfterParseFileListEntry;
-		protected internal SBSSLClient.TSBTLSPrepareEvent FOnTLSPrepare;
-		protected internal SBSSLClient.TSBTLSEstablishedEvent FOnTLSEstablished;
-		protected internal SBSSLClient.TSBTLSShutdownEvent FOnTLSShutdown;
+		protected internal SBSSLCommon.TSBTLSPrepareEvent FOnTLSPrepare;
+		protected internal SBSSLCommon.TSBTLSEstablishedEvent FOnTLSEstablished;
+		protected internal SBSSLCommon.TSBTLSShutdownEvent FOnTLSShutdown;
 		protected internal int FListenTimeout;
 		protected internal int FTransferTimeout;
 		protected internal int FCtlPollInterval;
@@ -408,7 +408,7 @@ namespace SBSimpleFTPS
 			FDataSocket.IncomingSpeedLimit = FIncomingSpeedLimit;
 			FDataSocket.OutgoingSpeedLimit = FOutgoingSpeedLimit;
 			FDataSocket.ApplySettings(FSocketSettings);
-			FDataSocket.OutgoingLocalBinding = FDataSocketBinding;
+			FDataSocket.OutgoingLocalBinding.Assign(FDataSocketBinding);
 			tun = (FDataSocket.UseSocks || FDataSocket.UseWebTunneling);
 			// A null AcceptCodes gives an empty FAsyncCodes, so no reply code counts as accepted.
 			SBUtils.__Global.SetLength(ref FAsyncCodes, AcceptCodes != null ? AcceptCodes.Length : 0);

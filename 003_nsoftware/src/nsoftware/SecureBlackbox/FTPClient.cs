@@ -33,7 +33,7 @@ namespace nsoftware.SecureBlackbox {
 		}
 	
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the ControlReceive event of an FTPClient component.</summary>
@@ -47,7 +47,7 @@ namespace nsoftware.SecureBlackbox {
 			get { return _TextLine; }
 		} 
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the ControlSend event of an FTPClient component.</summary>
@@ -61,7 +61,7 @@ namespace nsoftware.SecureBlackbox {
 			get { return _TextLine; }
 		} 
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the Error event of an FTPClient component.</summary>
@@ -82,7 +82,7 @@ namespace nsoftware.SecureBlackbox {
 			get { return _Description; }
 		} 
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the ExternalSign event of an FTPClient component.</summary>
@@ -122,7 +122,7 @@ namespace nsoftware.SecureBlackbox {
 			set { this._SignedData = value; }
 		}
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the FileNameChangeNeeded event of an FTPClient component.</summary>
@@ -149,7 +149,7 @@ namespace nsoftware.SecureBlackbox {
 			set { this._Force = value; }
 		}
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the FileOperation event of an FTPClient component.</summary>
@@ -195,7 +195,7 @@ namespace nsoftware.SecureBlackbox {
 			set { this._Cancel = value; }
 		}
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the FileOperationResult event of an FTPClient component.</summary>
@@ -242,7 +242,7 @@ namespace nsoftware.SecureBlackbox {
 			set { this._Cancel = value; }
 		}
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the ListEntry event of an FTPClient component.</summary>
@@ -256,7 +256,7 @@ namespace nsoftware.SecureBlackbox {
 			get { return _FileName; }
 		} 
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the Notification event of an FTPClient component.</summary>
@@ -275,7 +275,7 @@ namespace nsoftware.SecureBlackbox {
 			get { return _EventParam; }
 		} 
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the Progress event of an FTPClient component.</summary>
@@ -308,7 +308,7 @@ namespace nsoftware.SecureBlackbox {
 			set { this._Cancel = value; }
 		}
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the TextDataLine event of an FTPClient component.</summary>
@@ -322,7 +322,7 @@ namespace nsoftware.SecureBlackbox {
 			get { return _TextLine; }
 		} 
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the TLSCertNeeded event of an FTPClient component.</summary>
@@ -340,7 +340,7 @@ namespace nsoftware.SecureBlackbox {
 			get { return _CANames; }
 		}
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the TLSCertValidate event of an FTPClient component.</summary>
@@ -369,7 +369,7 @@ namespace nsoftware.SecureBlackbox {
 			set { this._Accept = value; }
 		}
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the TLSEstablished event of an FTPClient component.</summary>
@@ -407,7 +407,7 @@ namespace nsoftware.SecureBlackbox {
 			set { this._Abort = value; }
 		}
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the TLSHandshake event of an FTPClient component.</summary>
@@ -428,7 +428,7 @@ namespace nsoftware.SecureBlackbox {
 			set { this._Abort = value; }
 		}
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the TLSPSK event of an FTPClient component.</summary>
@@ -446,7 +446,7 @@ namespace nsoftware.SecureBlackbox {
 			get { return _Hint; }
 		}
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>Contains parameters for the TLSShutdown event of an FTPClient component.</summary>
@@ -459,7 +459,7 @@ namespace nsoftware.SecureBlackbox {
 			get { return _Host; }
 		}
 
-		public char Charset;
+		public string Charset;
 	}
 
 	/// <summary>
@@ -481,7 +481,7 @@ namespace nsoftware.SecureBlackbox {
 			get { return _Description; }
 		} 
 
-		public char Charset;
+		public string Charset;
 	}
 	// End of EventArgs classes
 	#endregion

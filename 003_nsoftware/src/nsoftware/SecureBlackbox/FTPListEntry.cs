@@ -10,7 +10,6 @@ using PaintEventArgs = System.EventArgs;
 using UIKit;
 using UITypeEditor = UIKit.UIView;
 #else
-using System.Windows.Forms.Design;
 #endif
 using nsoftware.SecureBlackbox;
 using Core;

@@ -13,7 +13,7 @@ namespace nsoftware.SecureBlackbox
 		public SecureBlackboxFTPClientException() : base() {}
 		public SecureBlackboxFTPClientException(String msg) : base(msg) {}
 		public SecureBlackboxFTPClientException(String msg, Exception e) : base(msg, e) {}
-		internal SecureBlackboxFTPClientException(Core.SecureBlackboxErrorBase e) : base(e) {}
+		internal SecureBlackboxFTPClientException(Core.SecureBlackboxException2 e) : base(e) {}
 	} // class SecureBlackboxFTPClientException
 
 } // namespace nsoftware.SecureBlackbox

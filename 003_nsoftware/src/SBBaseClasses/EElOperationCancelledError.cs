@@ -1,0 +1,10 @@
+// Written from its callers (issue 21): the error the FTPS client raises when a progress handler cancels a transfer.
+namespace SBBaseClasses
+{
+	public class EElOperationCancelledError : ESecureBlackboxError
+	{
+		public EElOperationCancelledError(string AMessage) : base(AMessage)
+		{
+		}
+	}
+}
