@@ -139,7 +139,7 @@ namespace Core
             // Chain and TLS state left over from an earlier operation is cleared, so data from a
             // previous signature does not leak into this one.
             ActiveNewSignature.ResetChainState();
-            TlsSessionInfo.Reset();
+            TlsSessionInfo.Initialize();
         }
 
         protected internal void SignCore(bool external)
@@ -597,7 +597,7 @@ namespace Core
             // policy from the current properties, so changes made between calls take effect. An
             // empty policy is sent as an empty byte array. HTTP settings, events and cookies are
             // set up only for network URLs.
-            if (!(sender is FileTspClient)) { return; } FileTspClient client; client = sender as FileTspClient; if (Listener != null) { Listener.FireNotification("BeforeTimestamp", ""); } client.MaxAttempts = TspAttemptCount; if (!ValueUtilities.IsNullOrEmptyString(TimestampHashOid)) { client.Url = TimestampHashOid; } if (!ValueUtilities.IsNullOrEmptyString(TspRequestPolicy)) { client.ReqPolicy = SBStrUtils.__Global.StrToOID(TspRequestPolicy); } else { client.ReqPolicy = SBUtils.__Global.EmptyArray(); } if (client.IsNetworkUrl()) { TlsSessionInfo.Reset(); SBHTTPSClient.TElHTTPSClient httpClient = client.HTTPClient; SetupHTTPClientEvents(httpClient); ApplyHTTPClientSettings(httpClient); SetupCookieCaching(httpClient); }
+            if (!(sender is FileTspClient)) { return; } FileTspClient client; client = sender as FileTspClient; if (Listener != null) { Listener.FireNotification("BeforeTimestamp", ""); } client.MaxAttempts = TspAttemptCount; if (!ValueUtilities.IsNullOrEmptyString(TimestampHashOid)) { client.Url = TimestampHashOid; } if (!ValueUtilities.IsNullOrEmptyString(TspRequestPolicy)) { client.ReqPolicy = SBStrUtils.__Global.StrToOID(TspRequestPolicy); } else { client.ReqPolicy = SBUtils.__Global.EmptyArray(); } if (client.IsNetworkUrl()) { TlsSessionInfo.Initialize(); SBHTTPSClient.TElHTTPSClient httpClient = client.HTTPClient; SetupHTTPClientEvents(httpClient); ApplyHTTPClientSettings(httpClient); SetupCookieCaching(httpClient); }
         }
 
         protected internal byte[] DoExternalSign(SBCAdES.TElCAdESSignatureProcessor Processor, byte[] Hash)

@@ -67,11 +67,11 @@ namespace Core
 		{
 			CadesVerifier self = null;
 			self = this;
-			if (owner is IHostObject)
+			if (owner is ILoadedSignatureEvents)
 			{
 				// Listener is set only when the owner is an IHostObject; it stays null when the
 				// owner does not implement ISignatureValidationEvents2.
-				Listener = (object)((IHostObject)owner) as ISignatureValidationEvents2;
+				Listener = (object)((ILoadedSignatureEvents)owner) as ISignatureValidationEvents2;
 			}
 			Label = "CAdESVerifier";
 			self.MarkInitialized();

@@ -420,7 +420,7 @@ namespace Core
 					abort = ValueUtilities.PackBool(false);
 					// The abort flag is created for the host to set, but this method does not read
 					// it afterwards.
-					this.TlsEstablishedSink.Invoke(info.Host, info.Version, info.CipherSuite, info.ConnectionId, abort);
+					this.TlsEstablishedSink.Invoke(info.PeerAddress, info.ProtocolVersion, info.CipherSuiteName, info.SessionId, abort);
 				}
 				finally
 				{
@@ -644,9 +644,9 @@ namespace Core
 		/// </summary>
 		protected internal void DetachFromTLSClient(TElCustomSimpleSSLClient Client)
 		{
-			Client.OnTLSPrepare -= new TSBTLSPrepareEvent(HandleTlsPrepare);
-			Client.OnTLSEstablished -= new TSBTLSEstablishedEvent(HandleTlsEstablished);
-			Client.OnTLSShutdown -= new TSBTLSShutdownEvent(HandleTlsShutdown);
+			Client.OnTLSPrepare -= new SBSSLCommon.TSBTLSPrepareEvent(HandleTlsPrepare);
+			Client.OnTLSEstablished -= new SBSSLCommon.TSBTLSEstablishedEvent(HandleTlsEstablished);
+			Client.OnTLSShutdown -= new SBSSLCommon.TSBTLSShutdownEvent(HandleTlsShutdown);
 			Client.OnCertificateNeededEx -= new TSBCertificateNeededExEvent(tsbCertificateNeededExEventCallback);
 			this.FClientChain.Clear();
 			this.ClientChainIndex = -1;
@@ -657,9 +657,9 @@ namespace Core
 			// Unsubscribing first keeps repeated attaches from adding the same handlers twice.
 			// Removing a handler that was never added changes nothing.
 			this.DetachFromTLSClient(Client);
-			Client.OnTLSPrepare += new TSBTLSPrepareEvent(HandleTlsPrepare);
-			Client.OnTLSEstablished += new TSBTLSEstablishedEvent(HandleTlsEstablished);
-			Client.OnTLSShutdown += new TSBTLSShutdownEvent(HandleTlsShutdown);
+			Client.OnTLSPrepare += new SBSSLCommon.TSBTLSPrepareEvent(HandleTlsPrepare);
+			Client.OnTLSEstablished += new SBSSLCommon.TSBTLSEstablishedEvent(HandleTlsEstablished);
+			Client.OnTLSShutdown += new SBSSLCommon.TSBTLSShutdownEvent(HandleTlsShutdown);
 			Client.OnCertificateNeededEx += new TSBCertificateNeededExEvent(tsbCertificateNeededExEventCallback);
 			this.FClientChain.Clear();
 			this.ClientChainIndex = -1;

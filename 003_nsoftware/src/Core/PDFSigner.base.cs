@@ -14,60 +14,22 @@ namespace Core
 	using SBX509;
 	using SBConstants;
 	using SBUtils;
-	using SBCrypto;
 	using SBCustomCrypto;
-	using SBCrypto_Utils;
 	using SBOCSPCommon;
-	using SBCertValid;
 	using SBMessages;
-	using SBAttributes;
 	using SBAlgorithmIdentifier;
 	using SBPKCS7;
 	using SBPKICommon;
-	using SBPDFConsts;
-	using SBPDFXMPUtil;
 	using SBPDFCore;
-	using SBPDFFilters;
 	using SBPDFSecurity;
-	using SBPDFConstants;
-	using SBPDFPreclusive;
 	using SBTSPCommon;
 	using SBTSPClient;
-	using SBPDFStorage;
-	using SBPDFContent;
-	using SBLicensedComponent;
 	using SBASN1Tree;
-	using SBCMSEnums;
-	using SBProgressProcessing;
-	using SBPDFSTM;
 	using SBWinCertStorage;
-	using SBWinCertX509;
 	using SBMIME;
 	using SBSHA2;
-	using SBSHA256;
-	using SBCustomCertStorageMem;
-	using SBProvOIDs;
-	using SBrsa;
 	using SBCertValidator;
-	using SBHTTPTypes;
-	using SBHTTPUtils;
-	using SBHTTPConnection;
-	using SBHTTPSConnection;
-	using SBDNS;
-	using SBBDC;
-	using SBHTTPClient;
 	using SBOCSPClient;
-	using SBCMC;
-	using SBCMC2;
-	using SBSMTP;
-	using SBNLDAP;
-	using SBLDAPTypes;
-	using SBX509Extensions;
-	using SBXMPDM;
-	using SBSP;
-	using SBMIMETypes;
-	using SBSMTPTypes;
-	using SBPDFCrypto;
 
 #if !BUILD_LITEECOMPONENTS	
 		/// <summary>
@@ -416,7 +378,7 @@ namespace Core
 		internal static void RegisterTimestampValues(ref ExtractionContext context, int SigIndex, SBCMS.TElCMSTimestamp Timestamp)
 		{
 			int index = context.Parent.RegisterEmbeddedTimestamp(SigIndex, Timestamp.Info, CryptoHelpers.ConvertTimestampType(Timestamp.TimestampType));
-			TimestampDetails details = context.Parent.Timestamps.GetTimestampAt(index);
+			TimestampDetails details = context.Parent.Timestamps.GetItemAt(index);
 			details.ChainIndexes = TspHelpers.MergeIntArrays(details.ChainIndexes, context.Parent.RegisterEmbeddedCertificates(Timestamp.Certificates), true);
 			details.CrlIndexes = context.Parent.RegisterEmbeddedCRLs(Timestamp.CRLs);
 			details.OcspIndexes = context.Parent.RegisterEmbeddedOCSPs(Timestamp.OCSPResponses);

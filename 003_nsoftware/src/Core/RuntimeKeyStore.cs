@@ -84,6 +84,29 @@ namespace Core {
             return GetRuntimeKey(id, type, ref rc);
         }
 
+        // The deferred check DTLSClient calls before its first operation and the eager one DTLSServer calls (both refuse).
+        public static void SetRuntimeKey(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
+        public static void Verify(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
+        // The check RESTServer calls (refuses) and the key its RuntimeLicense reads (none).
+        public static void CheckKey(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
+        public static string ReadKey(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
+        // The key HTTPServer's RuntimeLicense reads (none).
+        public static string ReadRuntimeKey(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
         public static string GetRuntimeKey(int id, Type type, ref int rc) {
             rc = -1;
             return "";

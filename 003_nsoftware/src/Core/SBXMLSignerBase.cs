@@ -566,7 +566,7 @@ namespace Core
 				first--;
 				do
 				{
-					if (SBStrUtils.__Global.StringEquals(Timestamps.GetTimestamp(idx).SignatureUri, signatureUri))
+					if (SBStrUtils.__Global.StringEquals(Timestamps.GetItemAt(idx).ParentEntity, signatureUri))
 					{
 						Timestamps.RemoveAt(idx);
 					}

@@ -18,6 +18,17 @@ namespace Core {
 
         public SecureBlackboxErrorBase(Exception error) : base(error, -1, error.Message) {
         }
+
+        // The code and text of any error, as the DTLS server session reports a failed datagram (issue 21).
+        public static int CodeOf(Exception error) {
+            if (error is SBBaseClasses.ESecureBlackboxError)
+                return (error as SBBaseClasses.ESecureBlackboxError).ErrorCode;
+            return error is SecureBlackboxException2 ? (error as SecureBlackboxException2).GetErrorCode() : 0;
+        }
+
+        public static string MessageOf(Exception error) {
+            return error.Message;
+        }
     }
 
     /// <summary>

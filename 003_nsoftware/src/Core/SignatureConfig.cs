@@ -517,7 +517,7 @@ namespace Core {
 				// The same guarded loop shape as above: Count - 1 is taken once, and an empty list
 				// passes with no iterations.
 				_i = 0; if (_i <= _to) do {
-					if (this.UsedCertificates.GetItem2(_i)._84A != 1 && this.UsedCertificates.GetItem2(_i)._84A != 2) {
+					if (this.UsedCertificates.GetItem2(_i).SourceOrigin != 1 && this.UsedCertificates.GetItem2(_i).SourceOrigin != 2) {
 					    this.OverallValid = false;
 					    return;
 					}
@@ -527,7 +527,7 @@ namespace Core {
 				// CRLs are checked only after every certificate has passed. The first failing CRL
 				// returns at once.
 				_i = 0; if (_i <= _to) do {
-					if (this.UsedCrls.GetCrl(_i)._VuA != 1 && this.UsedCrls.GetCrl(_i)._VuA != 2) {
+					if (this.UsedCrls.GetCrl(_i).Source != 1 && this.UsedCrls.GetCrl(_i).Source != 2) {
 						this.OverallValid = false;
 						return;
 					}
@@ -537,7 +537,7 @@ namespace Core {
 				// OCSP responses are checked last. Reaching the end of this loop leaves
 				// OverallValid true.
 				_i = 0; if (_i <= _to) do {
-					if (this.UsedOcspResponses.GetResponse(_i)._JLb != 1 && this.UsedOcspResponses.GetResponse(_i)._JLb != 2) {
+					if (this.UsedOcspResponses.GetResponse(_i).GetSource() != 1 && this.UsedOcspResponses.GetResponse(_i).GetSource() != 2) {
 						this.OverallValid = false;
 						return;
 					}

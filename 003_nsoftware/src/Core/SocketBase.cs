@@ -244,7 +244,7 @@ namespace Core
 						if (__self.Terminated)
 							return;
 						ChunkSent = 0;
-						RetCode = FSocket.SendTo(Message.Payload, BytesSent, BytesToReceive, ref ChunkSent, Message.LabelText, (ushort)Message.SequenceNumber, __self.Owner.NetworkOptions._SNb);
+						RetCode = FSocket.SendTo(Message.Payload, BytesSent, BytesToReceive, ref ChunkSent, Message.LabelText, (ushort)Message.SequenceNumber, __self.Owner.NetworkOptions.TimeoutValue);
 						if (__self.Terminated)
 							return;
 						if (RetCode != 0)
@@ -441,12 +441,13 @@ namespace Core
 		}
 
 
-		public WorkerThread(DtlsServer AOwner, bool ALoop) : base(false)
+		public WorkerThread(DtlsServer AOwner, bool ALoop) : base(true)
 		{
 			autoSignal = ALoop;
 			owner = AOwner;
 			wakeEvent = new System.Threading.ManualResetEvent(false);
 			doneEvent = new System.Threading.ManualResetEvent(false);
+			Resume();
 		}
 
 

@@ -230,20 +230,7 @@ namespace Core
 
 		// ApplySocketSettings(TElBaseSocketClient, ...) moved unchanged to TlsSettingsApplier.Client.cs (issue 21).
 
-		/// <summary>
-		/// Unlike the socket client overload, this one sets no timeout and no proxy.
-		/// </summary>
-		public static void ApplySocketSettings(SBSocket.TElSocket Socket, SocketSettingsStore SocketSettings)
-		{
-			if (SocketSettings != null)
-			{
-				Socket.OutgoingLocalBinding.LocalIntfAddress = SocketSettings.LocalAddress;
-				Socket.OutgoingLocalBinding.Port = SocketSettings.LocalPort;
-				Socket.IncomingSpeedLimit = SocketSettings.IncomingSpeedLimit;
-				Socket.OutgoingSpeedLimit = SocketSettings.OutgoingSpeedLimit;
-				Socket.UseIPv6 = SocketSettings.UseIPv6;
-			}
-		}
+		// ApplySocketSettings(TElSocket, ...) moved unchanged to TlsSettingsApplier.DTLS.cs (issue 21).
 
 		/// <summary>
 		/// Items are split on ';'. Each must start with '+' (enable), '-' (disable) or '*' (set or

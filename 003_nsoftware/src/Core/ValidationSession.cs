@@ -402,7 +402,7 @@ namespace Core
 				TlsClientSettingsBase.ClientHelper.Instance2.FillHandshakeInfo(client, info, TlsSessionInfo);
 				
 				bool[] abort = ValueUtilities.PackBool(false);
-				NotifyTlsEstablished(info._ecb, info._1vA, info._urB, info._Twb, abort);
+				NotifyTlsEstablished(info.PeerAddress, info.ProtocolVersion, info.CipherSuiteName, info.SessionId, abort);
 			}
 			finally
 			{
@@ -919,17 +919,17 @@ namespace Core
 			Client.OnCertificateValidate -= new SBX509.TSBCertificateValidateEvent(tsbCertificateValidateEventCallback);
 			Client.OnCertValidatorPrepared -= new SBSSLClient.TSBSSLCertValidatorPreparedEvent(tsbsslCertValidatorPreparedEventCallback);
 			Client.OnCertValidatorFinished -= new SBSSLClient.TSBSSLCertValidatorFinishedEvent(tsbsslCertValidatorFinishedEventCallback);
-			Client.OnTLSPrepare -= new SBSSLClient.TSBTLSPrepareEvent(HandleTlsPrepare);
-			Client.OnTLSEstablished -= new SBSSLClient.TSBTLSEstablishedEvent(HandleTlsEstablished);
-			Client.OnTLSShutdown -= new SBSSLClient.TSBTLSShutdownEvent(HandleTlsShutdown);
+			Client.OnTLSPrepare -= new SBSSLCommon.TSBTLSPrepareEvent(HandleTlsPrepare);
+			Client.OnTLSEstablished -= new SBSSLCommon.TSBTLSEstablishedEvent(HandleTlsEstablished);
+			Client.OnTLSShutdown -= new SBSSLCommon.TSBTLSShutdownEvent(HandleTlsShutdown);
 			Client.OnCertificateNeededEx -= new SBSSLClient.TSBCertificateNeededExEvent(tsbCertificateNeededExEventCallback);
 		
 			Client.OnCertificateValidate += new SBX509.TSBCertificateValidateEvent(tsbCertificateValidateEventCallback);
 			Client.OnCertValidatorPrepared += new SBSSLClient.TSBSSLCertValidatorPreparedEvent(tsbsslCertValidatorPreparedEventCallback);
 			Client.OnCertValidatorFinished += new SBSSLClient.TSBSSLCertValidatorFinishedEvent(tsbsslCertValidatorFinishedEventCallback);
-			Client.OnTLSPrepare += new SBSSLClient.TSBTLSPrepareEvent(HandleTlsPrepare);
-			Client.OnTLSEstablished += new SBSSLClient.TSBTLSEstablishedEvent(HandleTlsEstablished);
-			Client.OnTLSShutdown += new SBSSLClient.TSBTLSShutdownEvent(HandleTlsShutdown);
+			Client.OnTLSPrepare += new SBSSLCommon.TSBTLSPrepareEvent(HandleTlsPrepare);
+			Client.OnTLSEstablished += new SBSSLCommon.TSBTLSEstablishedEvent(HandleTlsEstablished);
+			Client.OnTLSShutdown += new SBSSLCommon.TSBTLSShutdownEvent(HandleTlsShutdown);
 			Client.OnCertificateNeededEx += new SBSSLClient.TSBCertificateNeededExEvent(tsbCertificateNeededExEventCallback);
 		}
 		

@@ -9,6 +9,12 @@ namespace Core
             return BytesToHex(data, start, length);
         }
 
+        // The same hex form, under the name the XML signature engines' remote-sign handler calls.
+        public static string EncodeBinaryValue(byte[] data, int start, int length)
+        {
+            return BytesToHex(data, start, length);
+        }
+
         public static byte[] DecodeBytes(string value)
         {
             return StringToBytes(value);

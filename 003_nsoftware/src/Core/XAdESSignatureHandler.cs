@@ -940,7 +940,7 @@ namespace Core {
                     index++;
                 } while (index != last);
             }
-            TlsSessionInfo.Reset();
+            TlsSessionInfo.Initialize();
         }
 
         /// <summary>

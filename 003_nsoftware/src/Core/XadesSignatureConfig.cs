@@ -1,6 +1,5 @@
 using System;
 
-using SBPDFStorage;
 using SBPDFCore;
 using SBPDFSecurity;
 using SBConstants;

@@ -2972,10 +2972,10 @@ namespace Core
         last++;
         do
         {
-          entry = context.NamespaceBindings.GetEntry(index);
+          entry = context.NamespaceBindings.GetNamespace(index);
           if (SBStrUtils.__Global.StringEquals(entry.Prefix, prefix))
           {
-            result = entry.NamespaceURI;
+            result = entry.NamespaceUri;
             return result;
           }
 
@@ -3001,8 +3001,8 @@ namespace Core
         last++;
         do
         {
-          entry = context.NamespaceBindings.GetEntry(index);
-          if (SBStrUtils.__Global.StringEquals(entry.NamespaceURI, namespaceUri))
+          entry = context.NamespaceBindings.GetNamespace(index);
+          if (SBStrUtils.__Global.StringEquals(entry.NamespaceUri, namespaceUri))
           {
             result = entry.Prefix;
             return result;

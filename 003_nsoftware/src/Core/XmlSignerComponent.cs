@@ -1,10 +1,8 @@
 using SBCustomCertStorage;
 using SBDC;
-using SBDCConstants;
 using SBDCJSONEnc;
 using SBDCSec;
 using SBDCXMLEnc;
-using SBHashtable;
 using SBMessages;
 using SBStrUtils;
 using SBUtils;
@@ -221,10 +219,10 @@ namespace Core
 		            if (IsXmlDataType()) LoadDataDocument(); else if (!ValueUtilities.IsNullOrEmptyString(dataFileName) || StreamUtils.IsNotNull(dataStream)) LoadDataBytes();
 		        }
 		        if (ARemoteSign) {
-		            if (AsyncDocumentState.AsyncSignMethod == 0) {
+		            if (AsyncDocumentState.Priority == 0) {
 		                FSigner.RemoteSigningParams.SignatureType = SBPublicKeyCrypto.TSBRemoteSignatureType.rstPKCS1;
 		            } else ValueUtilities.ThrowWithCode(1048578, "Unsupported async sign method");
-		            FSigner.RemoteSigningParams.ExternalHashCalculation = AsyncDocumentState.ExternalHashCalculation;
+		            FSigner.RemoteSigningParams.ExternalHashCalculation = AsyncDocumentState.Enabled;
 		            FSigner.OnRemoteSign += new SBXMLSig.TSBXMLRemoteSignEvent(HandleRemoteSign);
 		        }
 		        SBCustomCertStorage.TElMemoryCertStorage SigCertStorage = new SBCustomCertStorage.TElMemoryCertStorage(null);
@@ -369,25 +367,25 @@ namespace Core
 		                    } else if (StreamUtils.IsNotNull(SigLocationElement)) {
 		                        XMLDocRefNode = SigLocationElement;
 		                    }
-		                    SBDC.TSBDCAsyncSignMethod AsyncSignMethod = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
-		                    if (AsyncDocumentState.AsyncSignMethod == 0) {
-		                        AsyncSignMethod = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
+		                    Messaging.TSBDCAsyncSignMethod AsyncSignMethod = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
+		                    if (AsyncDocumentState.Priority == 0) {
+		                        AsyncSignMethod = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 		                    } else ValueUtilities.ThrowWithCode(1048578, "Unsupported async sign method");
 		                    SBDCSec.TElDCClientPSKRequestSignatureHandler SignatureHandler = new SBDCSec.TElDCClientPSKRequestSignatureHandler();
 		                    SBDCSec.TElDCParameters SigningParams = new SBDCSec.TElDCParameters();
 		                    try {
 		                        // The service parameter is sent only when it is non-empty.
-		                        if ((AsyncDocumentState.ServiceParameter == null ? 0 : AsyncDocumentState.ServiceParameter.Length) > 0) SigningParams.Parameters.Add(SBStrUtils.__Global.StrToUTF8("neocps"), SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.ServiceParameter), 0);
-		                        SignatureHandler.KeyID = AsyncDocumentState.KeyId;
-		                        SignatureHandler.KeySecret = AsyncDocumentState.KeySecret;
+		                        if ((AsyncDocumentState.Tag == null ? 0 : AsyncDocumentState.Tag.Length) > 0) SigningParams.Parameters.Add(SBStrUtils.__Global.StrToUTF8("neocps"), SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Tag), 0);
+		                        SignatureHandler.KeyID = AsyncDocumentState.Title;
+		                        SignatureHandler.KeySecret = AsyncDocumentState.Url;
 		                        SigningParams.AsyncSignMethod = AsyncSignMethod;
-		                        SigningParams.RequestedCertificates = SBDC.TSBDCRequestedCertificatesOption.rcoChain;
+		                        SigningParams.RequestedCertificates = Messaging.TSBDCRequestedCertificatesOption.rcoChain;
 		                        SigningParams.SecurityParameters.SignatureHandler = SignatureHandler;
 		                        SigningParams.SecurityParameters.UseAuthenticatedRequests = true;
-		                        SigningParams.SecurityParameters.HashAlgorithm = AsyncDocumentState.HashAlgorithm;
-		                        SigningParams.PublicKeyAlgorithm = AsyncDocumentState.PublicKeyAlgorithm;
-		                        SigningParams.DocumentID = AsyncDocumentState.DocumentId;
-		                        ___Result = FSigner.InitiateAsyncSign(SigningParams, ref XMLDocRefNode, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.RequestData));
+		                        SigningParams.SecurityParameters.HashAlgorithm = AsyncDocumentState.CodePage;
+		                        SigningParams.PublicKeyAlgorithm = AsyncDocumentState.Code;
+		                        SigningParams.DocumentID = AsyncDocumentState.Notes;
+		                        ___Result = FSigner.InitiateAsyncSign(SigningParams, ref XMLDocRefNode, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 		                    } finally {
 		                        {object tmp = SigningParams; ValueUtilities.DisposeAndNull(ref tmp); SigningParams = (SBDCSec.TElDCParameters)tmp;};
 		                        {object tmp = SignatureHandler; ValueUtilities.DisposeAndNull(ref tmp); SignatureHandler = (SBDCSec.TElDCClientPSKRequestSignatureHandler)tmp;};
@@ -438,7 +436,7 @@ namespace Core
 		}
 		
 		protected internal void HandleFormatText(object Sender, ref string Text, short ItemType, int ItemIndex, string ItemName) {
-		    Formatting.FormatText(ref Text, ItemType, ItemIndex, ItemName);
+		    Formatting.WrapBase64Lines(ref Text, ItemType, ItemIndex, ItemName);
 		    // The text is packed into an array so event handlers can replace it, and it is
 		    // unpacked back afterwards.
 		    string[] TextParts = ValueUtilities.PackString(Text);
@@ -461,14 +459,14 @@ namespace Core
 		    // Whitespace around the Signature element is appended to the document, to the
 		    // enveloped parent (kept ahead of a trailing blank text node), or before the reference
 		    // node, so the host document's indentation is preserved.
-		    if ((Level == 1 && (StartTagWhitespace == null ? 0 : StartTagWhitespace.Length) > 0) && Formatting.IsWhitespaceNeeded(FSigner.SignatureType != 2 && NewSignatures.Count == 0)) {
+		    if ((Level == 1 && (StartTagWhitespace == null ? 0 : StartTagWhitespace.Length) > 0) && Formatting.ShouldIndentBeforeMain(FSigner.SignatureType != 2 && NewSignatures.Count == 0)) {
 		        if (FSigner.SignatureType == 1 || (!(Formatting.ParentNode as SBXMLCore.TElXMLDOMElement != null))) Element.OwnerDocument.AppendChild(Element.OwnerDocument.CreateTextNode(StartTagWhitespace)); else
 		            if (FSigner.SignatureType == 4) {
 		            if (StreamUtils.IsNotNull(Formatting.ParentNode.LastChild) && Formatting.ParentNode.LastChild.NodeType == 3 && ValueUtilities.IsNullOrEmptyString(ValueUtilities.TrimOrEmpty(Formatting.ParentNode.LastChild.NodeValue)))
 		                SBXMLUtils.__Global.InsertTextBeforeXMLElement(StartTagWhitespace, Formatting.ParentNode as SBXMLCore.TElXMLDOMElement, Formatting.ParentNode.LastChild);
 		            else {
 		                SBXMLUtils.__Global.AddTextToXMLElement(StartTagWhitespace, Formatting.ParentNode as SBXMLCore.TElXMLDOMElement);
-		                SBXMLUtils.__Global.AddTextToXMLElement("\n" + Formatting.GetIndent(0), Formatting.ParentNode as SBXMLCore.TElXMLDOMElement);
+		                SBXMLUtils.__Global.AddTextToXMLElement("\n" + Formatting.GetIndentation(0), Formatting.ParentNode as SBXMLCore.TElXMLDOMElement);
 		            }
 		        } else if (StreamUtils.IsNotNull(Formatting.RefNode)) SBXMLUtils.__Global.InsertTextBeforeXMLElement(StartTagWhitespace, Formatting.ParentNode as SBXMLCore.TElXMLDOMElement, Formatting.RefNode); else
 		            SBXMLUtils.__Global.AddTextToXMLElement(StartTagWhitespace, Formatting.ParentNode as SBXMLCore.TElXMLDOMElement);
@@ -840,7 +838,7 @@ namespace Core
 		                    // saves it as XML.
 		                    System.IO.MemoryStream Mem = new System.IO.MemoryStream();
 		                    try {
-				        if (AsyncDocumentState.SerializationFormat == 4) {
+				        if (AsyncDocumentState.Version == 4) {
 				            AsyncState.SaveToStream(Mem, SBDCJSONEnc.__Global.DCJSONEncoding());
 				        } else {
 				            AsyncState.SaveToStream(Mem, SBDCXMLEnc.__Global.DCXMLEncoding());
@@ -881,7 +879,7 @@ namespace Core
 		            SigKeyData = null;
 		            // The state is chosen from the response by document ID, so a response holding
 		            // several states completes only this document.
-		            AsyncState = AsyncStateReplyHelper.FindStateByDocumentID(Response, AsyncDocumentState.DocumentId, AsyncDocumentState.SerializationFormat == 4);
+		            AsyncState = AsyncStateReplyHelper.FindStateByDocumentID(Response, AsyncDocumentState.Notes, AsyncDocumentState.Version == 4);
 		            try {
 		                if (StreamUtils.IsNotNull(SigningCertificateEntry) && (StreamUtils.IsNotNull(SigningCertificateEntry.NativeCertificate))) SigCertStorage.Add(SigningCertificateEntry.NativeCertificate, true);
 		                if ((KeyInfoX509ChainIndices == null ?  0 :  KeyInfoX509ChainIndices.Length) == 0) {
@@ -927,7 +925,7 @@ namespace Core
 		public string ExtractAsyncData(string Response) {
 			string ___Result = default(string);
 			try {
-				SBDC.TElDCAsyncState AsyncState = AsyncStateReplyHelper.FindStateByDocumentID(Response, AsyncDocumentState.DocumentId, AsyncDocumentState.SerializationFormat == 4);
+				SBDC.TElDCAsyncState AsyncState = AsyncStateReplyHelper.FindStateByDocumentID(Response, AsyncDocumentState.Notes, AsyncDocumentState.Version == 4);
 				try {
 					RaiseIntercept(0, Label + ".BeforeExtractAsyncData.AsyncState", AsyncState);
 					byte[] ExtractedData = SBMessages.TElMessageSigner.ExtractAdditionalDataFromAsyncState(AsyncState);

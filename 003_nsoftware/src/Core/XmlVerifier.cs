@@ -52,9 +52,9 @@ public class XmlVerifier : XmlSignatureProcessor {
 			// The most recently added new signature becomes the active one for the writer steps
 			// below.
 			if (NewSignatures.Count > 0) {
-				ActiveNewSignature = NewSignatures.GetAt(NewSignatures.Count - 1);
+				ActiveNewSignature = NewSignatures.GetEntry(NewSignatures.Count - 1);
 				((XmlSignatureWriter) (object) this).BindActiveStores();
-				((XmlSignatureWriter) (object) this).ApplyInfoTypes(ActiveNewSignature.Id,131072);
+				((XmlSignatureWriter) (object) this).ApplyInfoTypes(ActiveNewSignature.FullUri,131072);
 			}
 		}
 		finally {

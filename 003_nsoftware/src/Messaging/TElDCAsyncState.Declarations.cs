@@ -2,7 +2,8 @@
 // and reads back. The distributed-cryptography units are not in the build: a declared state cannot be saved.
 namespace Messaging
 {
-	public class TElDCAsyncState : SBBaseClasses.TSBDisposableBase
+	// Derives from SBDC's declared state, which SBCMS' signatures take (Core.CadesSigner hands this one over).
+	public class TElDCAsyncState : SBDC.TElDCAsyncState
 	{
 		public void SaveToStream(System.IO.Stream Stream, object Encoding)
 		{

@@ -3,6 +3,17 @@ namespace SBBufferUtils
 {
 	public partial class __Global
 	{
+		/// <summary>True when Buffer begins with Prefix (the SSH server's signature-name checks).</summary>
+		public static bool ArrayStartsWith(byte[] Prefix, byte[] Buffer)
+		{
+			if (Prefix == null || Buffer == null || Buffer.Length < Prefix.Length)
+				return false;
+			for (int i = 0; i < Prefix.Length; i++)
+				if (Buffer[i] != Prefix[i])
+					return false;
+			return true;
+		}
+
 		/// <summary>A zero-filled array of Size bytes.</summary>
 		public static byte[] NewByteArray(int Size)
 		{

@@ -2,7 +2,6 @@ namespace SBCAdES
 {
 	using System;
 
-	using SBArrayUtils;
 
 	using SBUtils;
 
@@ -13,77 +12,58 @@ namespace SBCAdES
 	using SBX509;
 	using SBX509Ext;
 
-	using SBPKIParser;
 
 	using SBPKICommon;
 
 	using SBSymmetricCrypto;
 	using SBHashFunction;
 	using SBMath;
-	using SBMAC;
 	using SBRandom;
 
 
 	using SBPublicKeyCrypto;
-	using SBPublicKeyCertMgr;
-	using SBPublicKeyCert;
 	using SBCustomCertStorage;
 
 
 
 	using SBRSA;
 	using SBDSA;
-	using SBECC;
-	using SBAlgorithm;
 
 	using SBPKCS7;
 	using SBPKCS8;
-	using SBPKCS1;
 	using SBPKCS12;
 
 	using SBCertValidator;
 	using SBOCSPClient;
-	using SBCAdESUtils;
 
-	using SBCertStorage;
 
 	using SBCMS;
 
 	using SBCRL;
 
-	using SBPE;
 
-	using SBSymmetricCryptoProv;
 
 	using SBCryptoProv;
 	using SBStrUtils;
 	using SBConstants;
 
-	using SBASN1Parser;
 
 	using SBPKCS10;
-	using SBPKCS10Ext;
 
-	using SBCryptoProvFileIO;
 
 	using SBTSPCommon;
 
 	using SBTSPClient;
 
-	using SBInternetTransport;
 
-	using SBAttributeCertificate;
 
 	using SBCMSUtils;
 
-	using SBPublicKeyCertStorage;
 
 	using SBBaseClasses;
 
-	using SBProvider;
 	using SBTypes;
 
-	using SBKeyMaterialReader;
 	using System.Security.Cryptography.X509Certificates;
 	
 	/// <summary>

@@ -156,7 +156,7 @@ public class TElSignedCMSMessage : SBCMS.TElCMSMessage
 		FMessage.SignedData.Version = 0;
 		// After a reset the message is an empty signed-data shell with plain data content and
 		// version 0, so BeforeSave will pick the version.
-		FMessage.SignedData.ContentType = (byte[])(object)(SBPKCS7.__Global.SB_OID_PKCS7_DATA);
+		FMessage.SignedData.ContentType = (byte[])(SBPKCS7.__Global.SB_OID_PKCS7_DATA);
 	}
 
 	internal struct CertExportState
@@ -326,7 +326,7 @@ public class TElSignedCMSMessage : SBCMS.TElCMSMessage
 	{
 		FSignatures = new SBLists.ArrayList();
 		FDetached = false;
-		FContentType = (byte[])(object)(SBPKCS7.__Global.SB_OID_PKCS7_DATA);
+		FContentType = (byte[])(SBPKCS7.__Global.SB_OID_PKCS7_DATA);
 		FContentVersion = 0;
 		FContentHash = new SBCMS.TElCMSContentHash();
 		FSerializeContentOnUpdate = false;
@@ -806,6 +806,8 @@ public class TElSignedCMSMessage : SBCMS.TElCMSMessage
 #pragma warning restore 0219, 0169
 }
 
+// SBXMLSec.TElXMLReferenceList repeats the built copy in SBXMLSig/TElXMLSigProcessor.cs (issue 21): kept out.
+#if SBCMS_XMLSEC_REFERENCE_LIST
 namespace SBXMLSec
 {
 
@@ -960,3 +962,4 @@ public class TElXMLReferenceList : SBBaseClasses.TSBDisposableBase
 }
 #pragma warning restore 0219, 0169
 }
+#endif

@@ -15,8 +15,8 @@ namespace SBCMS
 
     #region Internals
     #region GetSource
-    protected internal SBASN1Tree.TElASN1DataSource GetSource(int Index) {
-		SBASN1Tree.TElASN1DataSource retval = FSources[Index] as SBASN1Tree.TElASN1DataSource;
+    protected internal SBASN1Tree.ASN1DataSource GetSource(int Index) {
+		SBASN1Tree.ASN1DataSource retval = FSources[Index] as SBASN1Tree.ASN1DataSource;
 		return retval;
 	}
     #endregion
@@ -38,7 +38,7 @@ namespace SBCMS
 		long result = 0;
 		
 		for (i = 0; i <= FSources.Count - 1; ++i)
-			result += (FSources[i] as SBASN1Tree.TElASN1DataSource).Size;
+			result += (FSources[i] as SBASN1Tree.ASN1DataSource).Size;
 		return result;
 	}
     #endregion
@@ -75,14 +75,14 @@ namespace SBCMS
     /// </summary>
     public TElCMSContent(SBPKCS7.TElPKCS7SignedData Data) {
 		int i;
-		SBASN1Tree.TElASN1DataSource ds;
+		SBASN1Tree.ASN1DataSource ds;
 		
 		FSources = new SBLists.ArrayList();
 		
 		for (i = 0; i <= Data.ContentPartCount - 1; ++i)
 		{
-			ds = new SBASN1Tree.TElASN1DataSource();
-			Data[i].Clone(ds);
+			ds = new SBASN1Tree.ASN1DataSource();
+			Data.get_ContentParts(i).Clone(ds);
 			FSources.Add(ds);
 		}
 		
@@ -101,13 +101,13 @@ namespace SBCMS
     /// </summary>
     public TElCMSContent(SBPKCS7.TElPKCS7SignedAndEnvelopedData Data) {
 		int i;
-		SBASN1Tree.TElASN1DataSource ds;
+		SBASN1Tree.ASN1DataSource ds;
 		
 		FSources = new SBLists.ArrayList();
 		
 		for (i = 0; i <= Data.EncryptedContent.EncryptedContentPartCount - 1; ++i)
 		{
-			ds = new SBASN1Tree.TElASN1DataSource();
+			ds = new SBASN1Tree.ASN1DataSource();
 			Data.EncryptedContent[i].Clone(ds);
 			FSources.Add(ds);
 		}
@@ -144,7 +144,7 @@ namespace SBCMS
     public void Clear() {
 		int i;
 		for (i = 0; i <= FSources.Count - 1; ++i)
-			(FSources[i] as SBASN1Tree.TElASN1DataSource).Free();
+			(FSources[i] as SBASN1Tree.ASN1DataSource).Free();
 		SBUtils.__Global.ReleaseArray(ref FRawContent);
 		FSources.Clear();
 		this.ClearKnownHashes();
@@ -157,9 +157,9 @@ namespace SBCMS
     /// bytes of Stream from Offset.
     /// </summary>
     public void Init(System.IO.Stream Stream, long Offset, long Size) {
-		SBASN1Tree.TElASN1DataSource ds;
+		SBASN1Tree.ASN1DataSource ds;
 		this.Clear();
-		ds = new SBASN1Tree.TElASN1DataSource();
+		ds = new SBASN1Tree.ASN1DataSource();
 		ds.Init(Stream, Offset, Size);
 		FSources.Add(ds);
 	}
@@ -169,9 +169,9 @@ namespace SBCMS
 	/// StartIndex.
 	/// </summary>
 	public void Init(byte[] Buffer, int StartIndex, int Size) {
-		SBASN1Tree.TElASN1DataSource ds;
+		SBASN1Tree.ASN1DataSource ds;
 		this.Clear();
-		ds = new SBASN1Tree.TElASN1DataSource();
+		ds = new SBASN1Tree.ASN1DataSource();
 		ds.Init(Buffer, StartIndex, Size);
 		FSources.Add(ds);
 	}
@@ -184,7 +184,7 @@ namespace SBCMS
     /// </summary>
     public int Read(ref byte[] Buffer, int StartIndex, int Size, long Offset) {
 		long FirstBlockOffset = 0;
-		SBASN1Tree.TElASN1DataSource ds;
+		SBASN1Tree.ASN1DataSource ds;
 		int Bytes;
 		int I;
 		int i;
@@ -197,7 +197,7 @@ namespace SBCMS
 			// Size passes the end of the last part.
 			if (Size == 0)
 				break;
-			ds = FSources[i] as SBASN1Tree.TElASN1DataSource;
+			ds = FSources[i] as SBASN1Tree.ASN1DataSource;
 			// Parts that end at or before Offset are skipped. Their sizes still add to
 			// FirstBlockOffset, so a later part gets a local offset. Example: part sizes 10 and 20
 			// with Offset 15 start reading part two at local offset 5.

@@ -3,14 +3,10 @@ using System;
 using SBUtils;
 using SBPublicKeyCrypto;
 using SBX509;
-using SBCMSStructures;
-using SBSimpleBlobUtils;
 using SBCMSUtils;
-using SBCMSCommon;
 using SBDCSec;
 using SBDC;
 using SBConstants;
-using SBDCConstants;
 using SBStrUtils;
 using SBDCDef;
 using SBPKCS7;
@@ -21,7 +17,6 @@ using SBASN1;
 using SBASN1Tree;
 using SBLists;
 using SBCryptoProv;
-using SBCryptoProvDefs;
 using SBRandom;
 using SBPKCS7Utils;
 using SBPKCS12;
@@ -85,7 +80,7 @@ namespace SBCMS
 					digestIndex = -1;
 					for (int ripq = 0, ripqu = (int) (FPKCS7Signer.AuthenticatedAttributes.Count - 1); ripq <= ripqu; ripq++)
 					{
-						if (SBBufferUtils.__Global.CompareContent(FPKCS7Signer.AuthenticatedAttributes[ripq], SBConstants.__Global.SB_OID_MESSAGE_DIGEST))
+						if (SBBufferUtils.__Global.CompareContent(FPKCS7Signer.AuthenticatedAttributes[ripq], SBMessages.__Global.SB_OID_MESSAGE_DIGEST))
 						{
 							digestIndex = ripq;
 							break;
@@ -112,7 +107,7 @@ namespace SBCMS
 					}
 					if (certIndex < 0)
 					{
-						FPKCS7Signer.AuthenticatedAttributes[digestIndex] = SBConstants.__Global.SB_OID_MESSAGE_DIGEST;
+						FPKCS7Signer.AuthenticatedAttributes[digestIndex] = SBMessages.__Global.SB_OID_MESSAGE_DIGEST;
 						FPKCS7Signer.AuthenticatedAttributes.get_Values(digestIndex).Clear();
 
 						FPKCS7Signer.AuthenticatedAttributes.get_Values(digestIndex).Add(WrapInOctetString(ref pars, digest));
@@ -130,7 +125,7 @@ namespace SBCMS
 
 							FPKCS7Signer.AuthenticatedAttributes.get_Values(ripq + 1).AddRange(FPKCS7Signer.AuthenticatedAttributes.get_Values(ripq));
 						}
-						FPKCS7Signer.AuthenticatedAttributes[certIndex] = SBConstants.__Global.SB_OID_MESSAGE_DIGEST;
+						FPKCS7Signer.AuthenticatedAttributes[certIndex] = SBMessages.__Global.SB_OID_MESSAGE_DIGEST;
 						FPKCS7Signer.AuthenticatedAttributes.get_Values(certIndex).Clear();
 
 						FPKCS7Signer.AuthenticatedAttributes.get_Values(certIndex).Add(WrapInOctetString(ref pars, digest));
@@ -509,7 +504,7 @@ namespace SBCMS
 					value = SBASN1.__Global.WriteUTCTime(SBDateUtils.__Global.DateTimeToUTCTime(signingTime, false));
 				else
 					value = SBASN1.__Global.WritePrimitive(24, SBUtils.__Global.BytesOfString(SBDateUtils.__Global.DateTimeToGeneralizedTime(signingTime)));
-				AddAuthenticatedAttribute(ref countState, SBConstants.__Global.SB_OID_SIGNING_TIME, value);
+				AddAuthenticatedAttribute(ref countState, SBMessages.__Global.SB_OID_SIGNING_TIME, value);
 			}
 
 			if ((SigningOptions & 64) != 64)

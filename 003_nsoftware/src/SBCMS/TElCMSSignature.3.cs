@@ -12,7 +12,6 @@ using SBCRL;
 using SBAlgorithmIdentifier;
 using SBOCSPCommon;
 using SBOCSPClient;
-using SBX509Extensions;
 using SBUtils;
 using SBStrUtils;
 using SBSymmetricCrypto;
@@ -88,7 +87,7 @@ namespace SBCMS {
           int stop2 = FPKCS7Signer.AuthenticatedAttributes.Count - 1;
           for (i = 0; i <= stop2; i++)
           {
-              if (SBBufferUtils.__Global.CompareContent(FPKCS7Signer.AuthenticatedAttributes[i], SBConstants.__Global.SB_OID_MESSAGE_DIGEST))
+              if (SBBufferUtils.__Global.CompareContent(FPKCS7Signer.AuthenticatedAttributes[i], SBMessages.__Global.SB_OID_MESSAGE_DIGEST))
               {
                   if (FPKCS7Signer.AuthenticatedAttributes.get_Values(i).Count > 0)
                   {

@@ -45,7 +45,7 @@ namespace SBCMS
 						if (IgnoreTimestampsAfter == SBDateUtils.__Global.DateTimeFromOADate(0d) || get_Timestamps(i).Info.Time <= IgnoreTimestampsAfter)
 						{
 							data = get_Timestamps(i).Save();
-							UpdateHashWithAttribute(ref state, null, (byte[])SBConstants.__Global.SB_OID_TIMESTAMP_TOKEN, data, "01-signature-timestamp", altFunc, true);
+							UpdateHashWithAttribute(ref state, null, (byte[])SBMessages.__Global.SB_OID_TIMESTAMP_TOKEN, data, "01-signature-timestamp", altFunc, true);
 							SBUtils.__Global.ReleaseArray(ref data);
 						}
 					}
@@ -81,7 +81,7 @@ namespace SBCMS
 							// Only existing timestamp, certificate refs and revocation refs
 							// attributes are re-hashed, and only into Func. Any other unsigned
 							// attribute is ignored.
-							if (SBBufferUtils.__Global.CompareContent(state.TmpAttrs[i], SBConstants.__Global.SB_OID_TIMESTAMP_TOKEN))
+							if (SBBufferUtils.__Global.CompareContent(state.TmpAttrs[i], SBMessages.__Global.SB_OID_TIMESTAMP_TOKEN))
 							{
 								SBTSPClient.TElClientTSPInfo info = new SBTSPClient.TElClientTSPInfo();
 								try
@@ -92,7 +92,7 @@ namespace SBCMS
 									}
 									if (IgnoreTimestampsAfter == SBDateUtils.__Global.DateTimeFromOADate(0d) || info.Time <= IgnoreTimestampsAfter)
 									{
-										UpdateHashWithAttribute(ref state, null, (byte[])SBConstants.__Global.SB_OID_TIMESTAMP_TOKEN, state.TmpAttrs.get_Values(i)[0], "101-signature-timestamp", state.Func, false);
+										UpdateHashWithAttribute(ref state, null, (byte[])SBMessages.__Global.SB_OID_TIMESTAMP_TOKEN, state.TmpAttrs.get_Values(i)[0], "101-signature-timestamp", state.Func, false);
 									}
 								}
 								finally
@@ -217,7 +217,7 @@ namespace SBCMS
 					for (int i = 0; i < timestampCount; i++)
 					{
 						data = get_Timestamps(i).Save();
-						UpdateHashWithAttribute(ref state, null, (byte[])SBConstants.__Global.SB_OID_TIMESTAMP_TOKEN, data, "", null, true);
+						UpdateHashWithAttribute(ref state, null, (byte[])SBMessages.__Global.SB_OID_TIMESTAMP_TOKEN, data, "", null, true);
 						SBUtils.__Global.ReleaseArray(ref data);
 					}
 					UpdateHashWithAttribute(ref state, CertificateRefs, SBUtils.__Global.EmptyArray(), SBUtils.__Global.EmptyArray(), "", null, true);
@@ -298,11 +298,11 @@ namespace SBCMS
 					{
 						if ((131072 & SigningOptions) == 131072)
 						{
-							data = signedData.EnvelopedContentPrefixDER;
+							data = signedData.GetEnvelopedContentPrefixDER();
 						}
 						else
 						{
-							data = signedData.EnvelopedContentPrefix;
+							data = signedData.GetEnvelopedContentPrefix();
 						}
 						state.Func.Update(data);
 						// In this branch BuggyFunc is updated even without CalcBuggyValue; its
@@ -314,15 +314,15 @@ namespace SBCMS
 					AddToDigest(state.BuggyFunc, (subject as TElSignedCMSMessage).FContent, false);
 					if ((4096 & SigningOptions) == 0 && (131072 & SigningOptions) == 0)
 					{
-						data = signedData.EnvelopedContentPostfix;
+						data = signedData.GetEnvelopedContentPostfix();
 						state.Func.Update(data);
 						state.BuggyFunc.Update(data);
 						SBUtils.__Global.ReleaseArray(ref data);
 					}
-					state.Func.Update(signedData.EncodedCertificates);
-					state.BuggyFunc.Update(signedData.EncodedCertificates);
-					state.Func.Update(signedData.EncodedCRLs);
-					state.BuggyFunc.Update(signedData.EncodedCRLs);
+					state.Func.Update(signedData.GetEncodedCertificates());
+					state.BuggyFunc.Update(signedData.GetEncodedCertificates());
+					state.Func.Update(signedData.GetEncodedCRLs());
+					state.BuggyFunc.Update(signedData.GetEncodedCRLs());
 					state.Func.Update(FPKCS7Signer.ArchivalEncodedValue);
 					state.BuggyFunc.Update(FPKCS7Signer.ArchivalEncodedValue);
 					state.TmpAttrs = new SBPKCS7Utils.TElPKCS7Attributes();
@@ -446,7 +446,7 @@ namespace SBCMS
 					{
 						throw new EElCMSError(9251, "No signed data found");
 					}
-					data = SBASN1Tree.__Global.FormatAttributeValue(6, signedData.ContentType);
+					data = SBASN1Tree.__Global.FormatAttributeValue(6, signedData.GetContentType());
 					state.Func.Update(data);
 					// A hash of the content already known for this algorithm is reused; otherwise
 					// the content is hashed with a separate function.
@@ -617,18 +617,18 @@ namespace SBCMS
 			{
 				// The signing certificate is added only with option bit 16, chain certificates
 				// always. Certificates already present are not added twice.
-				if ((16 & SigningOptions) == 16 && signedData.Certificates.IndexOf(Cert) < 0)
+				if ((16 & SigningOptions) == 16 && signedData.GetCertificates().IndexOf(Cert) < 0)
 				{
-					signedData.Certificates.Add(Cert, true);
+					signedData.GetCertificates().Add(Cert, true);
 				}
 				if (Chain != null)
 				{
 					int chainCount = Chain.Count;
 					for (int i = 0; i < chainCount; i++)
 					{
-						if (signedData.Certificates.IndexOf(Chain[i]) < 0)
+						if (signedData.GetCertificates().IndexOf(Chain[i]) < 0)
 						{
-							signedData.Certificates.Add(Chain[i], true);
+							signedData.GetCertificates().Add(Chain[i], true);
 						}
 					}
 				}

@@ -144,7 +144,7 @@ namespace SBCMS
 				i = 0, __tmp0 = FPKCS7Signer.UbribemexatedAttributes.Count; i < __tmp0; i ++)
 			{
 				recognized = false;
-				if (SBBufferUtils.__Global.CompareContent(FPKCS7Signer.UbribemexatedAttributes[i], SBConstants.__Global.SB_OID_COUNTER_SIGNATURE))
+				if (SBBufferUtils.__Global.CompareContent(FPKCS7Signer.UbribemexatedAttributes[i], SBMessages.__Global.SB_OID_COUNTER_SIGNATURE))
 				{
 					// Every value becomes its own countersignature. If at least one value parses,
 					// the whole attribute counts as recognized and the values that failed are lost
@@ -173,7 +173,7 @@ namespace SBCMS
 					}
 				}
 				else
-				if (SBBufferUtils.__Global.CompareContent(FPKCS7Signer.UbribemexatedAttributes[i], SBConstants.__Global.SB_OID_TIMESTAMP_TOKEN))
+				if (SBBufferUtils.__Global.CompareContent(FPKCS7Signer.UbribemexatedAttributes[i], SBMessages.__Global.SB_OID_TIMESTAMP_TOKEN))
 				{
 					for (var j = 0; j < FPKCS7Signer.UbribemexatedAttributes.get_Values(i).Count; j ++)
 					{
@@ -234,7 +234,7 @@ namespace SBCMS
 								// and its children are the certificates.
 								if ((tagSet.Count == 1) && (tagSet.GetField(0).CheckType(48, true)))
 								{
-									tagItem = tagSet.GetField(0);
+									tagItem = (SBASN1Tree.TElASN1ConstrainedTag)tagSet.GetField(0);
 									for (var j = 0; j < tagItem.Count; j ++)
 									{
 										// Each child is re-encoded into attr, replacing the
@@ -539,7 +539,7 @@ namespace SBCMS
 					SBUtils.__Global.ReleaseArray(ref attr);
 				}
 				else
-				if (SBBufferUtils.__Global.CompareContent(FPKCS7Signer.AuthenticatedAttributes[i], SBConstants.__Global.SB_OID_SIGNING_TIME))
+				if (SBBufferUtils.__Global.CompareContent(FPKCS7Signer.AuthenticatedAttributes[i], SBMessages.__Global.SB_OID_SIGNING_TIME))
 				{
 					try
 					{
@@ -786,7 +786,7 @@ namespace SBCMS
 					}
 				}
 				else
-				if (SBBufferUtils.__Global.CompareContent(FPKCS7Signer.AuthenticatedAttributes[i], SBConstants.__Global.SB_OID_MESSAGE_DIGEST))
+				if (SBBufferUtils.__Global.CompareContent(FPKCS7Signer.AuthenticatedAttributes[i], SBMessages.__Global.SB_OID_MESSAGE_DIGEST))
 				{
 					// The messageDigest branch never sets recognized, so the attribute is also
 					// copied into FCustomSignedAttributes even when its value was read into

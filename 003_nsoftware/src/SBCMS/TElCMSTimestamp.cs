@@ -4,7 +4,6 @@ using SBUtils;
 
 using SBCustomCertStorage;
 
-using SBCertificate;
 
 using SBCRL;
 
@@ -14,7 +13,6 @@ using SBBaseClasses;
 
 using SBCRLStorage;
 
-using SBMessageDigest;
 
 using SBOCSPStorage;
 
@@ -36,17 +34,11 @@ using SBX509;
 
 using SBConstants;
 
-using SBAlgorithm;
 
-using SBOID;
 
-using SBSHA1;
 
-using SBMD2;
 
-using SBMD4;
 
-using SBMD5;
 
 using SBRIPEMD;
 
@@ -60,31 +52,23 @@ using SBTSPClient;
 
 using SBTSPCommon;
 
-using SBCMSStructures;
 
-using SBCryptoProvInit;
 
 using System.Runtime.CompilerServices;
 
 using SBLists;
 
-using SBPKCSCommon;
 
-using SBCMSEnums;
 
-using SBHTTPCommon;
 
-using SBHTTPSUtils;
 
 using SBBufferUtils;
 
 using SBPKICommon;
 
-using SBTSPServer;
 
 using SBOCSPCommon;
 
-using SBRTTI;
 
 using static SBUtils.__Global;
 

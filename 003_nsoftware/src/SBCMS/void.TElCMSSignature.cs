@@ -12,7 +12,7 @@ using SBDateUtils;
 using SBDC;
 using SBDCSec;
 using SBLists;
-using SBMIMEUtils;
+using TSBDCAsyncSignMethod = Messaging.TSBDCAsyncSignMethod;
 using SBOCSPClient;
 using SBPKICommon;
 using SBPKCS7;
@@ -90,9 +90,9 @@ namespace SBCMS
 						}
 					}
 					IElPKCS7SignedDataCommon signedData = GetSignedData();
-					if (signedData != null)
+					if (signedData is TElPKCS7SignedData)
 					{
-						signedData.PreSerialize(isNewMessage, noArchivalTimestamps);
+						(signedData as TElPKCS7SignedData).PreSerialize(isNewMessage, noArchivalTimestamps);
 					}
 				}
 

@@ -4,13 +4,8 @@ namespace SBCMSUtils
 
 	using SBX509;
 	using SBCustomCertStorage;
-	using SBCert;
 
-	using SBCertStorage;
 	using SBUtils;
-	using SBPKIParser;
-	using SBBitConverter;
-	using SBPublicKeyCertStorage;
 
 	/// <summary>
 	/// The handler resolves the lookup by assigning Cert.

@@ -33,6 +33,7 @@ namespace SBCRL
 		public abstract TElRevocationItem GetCertItem(SBX509.TElX509Certificate Certificate);
 		public abstract int LoadFromBufferUncached(byte[] Buffer, int StartIndex, int Size);
 		public abstract int LoadFromBuffer(byte[] Buffer, int StartIndex, int Size);
+		public int LoadFromBuffer(byte[] Buffer) { return LoadFromBuffer(Buffer, 0, Buffer == null ? 0 : Buffer.Length); }
 		public abstract int LoadFromStream(System.IO.Stream Stream, int Count = 0);
 
 		/// <summary>Loads the CRL from a PEM block; the result is SBPEM.Decode's (7426 for an incomplete block) or the load's.</summary>

@@ -4,41 +4,23 @@ namespace SBCertValidator
 	using SBUtils;
 	using SBPublicKeyCrypto;
 	using SBCMS;
-	using SBCertStorage;
-	using SBPublicKeyCertMgr;
 	using SBCustomCertStorage;
 	using SBX509Ext;
 	using SBASN1;
 	using SBRDN;
-	using SBHTTPProcessor;
 	using SBASN1Tree;
-	using SBHTTPConnection;
 	using SBHashFunction;
 	using SBRSA;
 	using SBDSA;
-	using SBECC;
-	using SBAlgorithm;
-	using SBPKIParser;
-	using SBPKIClientConverter;
 	using SBCertRetriever;
 	using SBCRLStorage;
-	using SBCRLDistributionPoints;
-	using SBPublicKeyCert;
 	using SBX509;
 	using SBCRL;
 	using SBConstants;
-	using SBPublicKeyCertMgrDefs;
-	using SBP12CertBagConverter;
 	using SBOCSPClient;
-	using SBInternetTransport;
-	using SBProvider;
 
 
-	using TElBackgroundDownloader = SBInternetTransport.TElBackgroundDownloader;
 
-	using NeoCommonCertificate = NeoCommonComponent.Certificate;
-	using NeoAdESCertificate = NeoAdES.Certificate;
-	using NeoAdESSignature = NeoAdES.Signature;
 	using SBBaseClasses;
 
 	public delegate void TSBAfterCRLUseEvent(Object Sender, TElX509Certificate Certificate, TElX509Certificate CACertificate, TElAbstractCRL CRL);

@@ -5,6 +5,8 @@ namespace SBConstants
 {
 	public partial class __Global
 	{
+		/// <summary>TSTInfo content type (RFC 3161), 1.2.840.113549.1.9.16.1.4.</summary>
+		public static readonly byte[] SB_OID_TSTINFO = new byte[] { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x09, 0x10, 0x01, 0x04 };
 		/// <summary>CAdES archive timestamp (v1), 1.2.840.113549.1.9.16.2.27.</summary>
 		public static readonly byte[] SB_OID_ARCHIVETIMESTAMP = new byte[] { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x09, 0x10, 0x02, 0x1b };
 		/// <summary>CAdES archive timestamp v2, 1.2.840.113549.1.9.16.2.48.</summary>

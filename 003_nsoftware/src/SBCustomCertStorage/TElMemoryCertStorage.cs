@@ -35,6 +35,18 @@ namespace SBCustomCertStorage
 			return -1;
 		}
 
+		/// <summary>Index of the certificate that issued Certificate (subject = its issuer, and its key verifies the signature), or -1.</summary>
+		public int GetIssuerCertificate(TElX509Certificate Certificate)
+		{
+			for (int i = 0; i < Count; i++)
+			{
+				TElX509Certificate c = this[i];
+				if (SBRDN.__Global.CompareRDN(c.SubjectRDN, Certificate.IssuerRDN) && Certificate.ValidateWithCA(c))
+					return i;
+			}
+			return -1;
+		}
+
 		public void CopyFrom(TElCustomCertStorage Source)
 		{
 			for (int i = 0; i < Source.Count; i++)

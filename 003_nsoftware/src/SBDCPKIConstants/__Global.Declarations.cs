@@ -5,5 +5,7 @@ namespace SBDCPKIConstants
 	public class __Global
 	{
 		public static readonly byte[] SB_OID_DC_SIGNING_CERTIFICATE = new byte[0];
+		// SBCMS' remote-signing completion (TElCMSSignature.CompleteAsyncSign), also a private OID.
+		public static readonly byte[] SB_OID_DC_CERTIFICATE = new byte[0];
 	}
 }

@@ -15,7 +15,8 @@ namespace SBDateUtils
 
 		public static bool IsEmptyDateTime(DateTime Value)
 		{
-			return Value == DateTime.MinValue;
+			// The first-commit units also use the OLE date origin (DateTimeFromOADate(0)) as the empty date (SBCMS' signing time).
+			return Value == DateTime.MinValue || Value == DateTimeFromOADate(0);
 		}
 
 		public static DateTime DateTimeUtcNow()

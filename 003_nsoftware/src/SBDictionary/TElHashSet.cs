@@ -19,5 +19,14 @@ namespace SBDictionary
 		public void Add(object Item) { FSet.Add(Item); }
 
 		public bool Contains(object Item) { return Item != null && FSet.Contains(Item); }
+
+		// For the PDF document's object walks.
+		public TElHashSet() { }
+
+		public void Remove(object Item) { FSet.Remove(Item); }
+
+		public void Clear() { FSet.Clear(); }
+
+		public void CopyTo(SBLists.ArrayList List) { foreach (object o in FSet) List.Add(o); }
 	}
 }

@@ -8,6 +8,10 @@ namespace SBDiskFSAdapter
     public class TElDiskFileSystemAdapter : TElCustomFileSystemAdapter
     {
         const int ErrorFileNotFound = 2;
+        // Held setting (the PDF font lookup sets it); paths are compared as the file system does.
+        public bool CaseSensitive = true;
+        // Held setting (the HTTP server's DocumentRoot); paths are taken as given.
+        public string BasePath = "";
         const int ErrorAccess = 5;
 
         static FileShare Share(TSBFileShareMode Mode)

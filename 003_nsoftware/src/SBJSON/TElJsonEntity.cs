@@ -394,6 +394,7 @@ namespace SBJSON
 		protected internal List<TElJsonEntity> FItems = new List<TElJsonEntity>();
 
 		public int Length { get { return FItems.Count; } }
+		public TElJsonEntity this[int Index] { get { return (TElJsonEntity)FItems[Index]; } }
 
 		/// <summary>The array takes the entity (callers append fresh objects or clones).</summary>
 		public void Append(TElJsonEntity Value)

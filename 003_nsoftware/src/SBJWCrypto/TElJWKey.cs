@@ -84,6 +84,12 @@ namespace SBJWCrypto
 		}
 
 		/// <summary>A copy of the material is kept (the caller keeps and frees its own).</summary>
+		/// <summary>A copy of the other key, through its JSON form.</summary>
+		public void Assign(TElJWKey Source)
+		{
+			LoadFromJSON(Source.SaveToJSON(true, true), Source.KeyUse, Source.KeyType);
+		}
+
 		public void LoadFromKeyMaterial(SBCustomCrypto.TElKeyMaterial KeyMaterial)
 		{
 			TSBJWKeyType NewType = TypeOf(KeyMaterial);

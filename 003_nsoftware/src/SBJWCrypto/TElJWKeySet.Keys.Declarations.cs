@@ -18,6 +18,24 @@ namespace SBJWCrypto
 			throw new EElJWCryptoError("JSON Web Key sets are not in the build");
 		}
 
+		// The HTTP server's token validation keys (TElSimpleHTTPSServer): clearing the empty set does nothing; adding a key or
+		// saving the set raises "unsupported".
+		public void Clear()
+		{
+		}
+
+		public void AddKey(TElJWKey Key)
+		{
+			throw new EElJWCryptoError("JSON Web Key sets are not in the build");
+		}
+
+		public TElJWKey this[int Index] { get { return GetKey(Index); } }
+
+		public SBJSON.TElJsonObject SaveToJSON(bool IncludePrivate, bool IncludeUse)
+		{
+			throw new EElJWCryptoError("JSON Web Key sets are not in the build");
+		}
+
 		public TElJWKey GetKey(int Index)
 		{
 			throw new System.ArgumentOutOfRangeException("Index");

@@ -100,5 +100,19 @@ namespace SBJWCrypto
 			}
 			return Base64UrlDecodeBytes(Source.GetStringValue(Name));
 		}
+
+		// Used by the PDF build-properties export (Core's PDF option helper).
+		public static void SaveStringToJSON(TElJsonObject Json, string Name, string Value)
+		{
+			Json.SetStringValue(Name, Value ?? "");
+		}
+
+		public static void SaveStringListToJSON(TElJsonObject Json, string Name, SBStringList.TElStringList Value)
+		{
+			TElJsonArray a = new TElJsonArray();
+			for (int i = 0; i < Value.Count; i++)
+				a.Append(Value[i]);
+			Json.SetArray(Name, a);
+		}
 	}
 }

@@ -6,21 +6,14 @@ using SBBufferUtils;
 using System.IO;
 using SBKMIPMessageEncoding;
 using SBStrUtils;
-using SBSimpleExpressionObject;
-using SBSimpleExpression;
-using SBSimpleVariable;
 using SBASN1Tree;
 using SBStreams;
-using SBAttributes;
-using SBNameUtils;
 using SBASN1;
 using SBDumper;
-using SBXMLConsts;
 using SBXMLCore;
 using SBXMLDefs;
 using SBX509;
 using SBXMLUtils;
-using SBSimpleBase64;
 
 namespace SBKMIPMessageXMLEncoding
 {
@@ -187,9 +180,9 @@ namespace SBKMIPMessageXMLEncoding
                     i = 0;
                     // The first call leaves the needed length in i, the buffer is sized to it, and
                     // the second call fills it; the final SetLength trims to what was written.
-                    SBBufferUtils.__Global.StringToBinary(s, ref result, ref i);
+                    SBUtils.__Global.StringToBinary(s, ref result, ref i);
                     SBUtils.__Global.SetLength(ref result, i);
-                    SBBufferUtils.__Global.StringToBinary(s, ref result, ref i);
+                    SBUtils.__Global.StringToBinary(s, ref result, ref i);
                     SBUtils.__Global.SetLength(ref result, i);
                 }
                 else if (AXMLNode["name"] != "")
@@ -371,9 +364,9 @@ namespace SBKMIPMessageXMLEncoding
                     {
                         // This uses the same two-call sizing as the tag parsing in GetNodeTagName.
                         l = 0;
-                        SBBufferUtils.__Global.StringToBinary(AXMLNode["value"], ref tmp,ref l);
+                        SBUtils.__Global.StringToBinary(AXMLNode["value"], ref tmp,ref l);
                         SBUtils.__Global.SetLength(ref tmp, l);
-                        SBBufferUtils.__Global.StringToBinary(AXMLNode["value"], ref tmp, ref l);
+                        SBUtils.__Global.StringToBinary(AXMLNode["value"], ref tmp, ref l);
                         SBUtils.__Global.SetLength(ref tmp , l);
                         ANode.ValueAsByteArray = tmp;
                         break;

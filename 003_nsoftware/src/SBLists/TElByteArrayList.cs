@@ -25,6 +25,13 @@ namespace SBLists
 				FList.Add(SBBufferUtils.__Global.CloneArray(Source[i]));
 		}
 
+		/// <summary>Appends copies of Source's entries (SBCMS' signed-attribute reordering).</summary>
+		public void AddRange(TElByteArrayList Source)
+		{
+			for (int i = 0; i < Source.Count; i++)
+				FList.Add(SBBufferUtils.__Global.CloneArray(Source[i]));
+		}
+
 		public void Delete(int Index)
 		{
 			FList.RemoveAt(Index);

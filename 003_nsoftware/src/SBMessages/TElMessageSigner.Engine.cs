@@ -14,5 +14,7 @@ namespace SBMessages
 		public int InitiateAsyncSign(Stream InStream, Stream OutStream, bool IncludeContent, SBDCSec.TElDCParameters Pars, byte[] AdditionalData, ref Messaging.TElDCAsyncState State, long InCount = 0) { return 8200; }
 		public int CompleteAsyncSign(Stream InStream, Stream OutStream, Messaging.TElDCAsyncState State, long InCount = 0) { return 8200; }
 		public static byte[] ExtractAdditionalDataFromAsyncState(Messaging.TElDCAsyncState State) { throw new EElMessageError(8200, "Remote signing is not supported"); }
+		// The form the XML signer engine passes (its state is typed SBDC.TElDCAsyncState).
+		public static byte[] ExtractAdditionalDataFromAsyncState(SBDC.TElDCAsyncState State) { throw new EElMessageError(8200, "Remote signing is not supported"); }
 	}
 }

@@ -22,7 +22,7 @@ namespace SBOCSPClient
 		public DateTime NextUpdate = SBDateUtils.__Global.EmptyDateTime();
 	}
 
-	public class TElOCSPResponse : SBBaseClasses.TSBDisposableBase
+	public partial class TElOCSPResponse : SBBaseClasses.TSBDisposableBase
 	{
 		byte[] FData;
 		byte[] FBasic;
@@ -233,6 +233,27 @@ namespace SBOCSPClient
 		}
 
 		/// <summary>Index of the single response for Certificate (by serial; with Issuer also by the issuer key hash), or -1.</summary>
+		/// <summary>FindResponse for a certificate known by its CMS signer identifier (serial number), issued by Issuer (SBCMS' validation data).</summary>
+		public int FindResponse(SBPKCS7Utils.TElPKCS7Issuer Signer, TElX509Certificate Issuer)
+		{
+			for (int i = 0; i < FResponses.Count; i++)
+			{
+				TElOCSPSingleResponse r = FResponses[i];
+				if (!SBBufferUtils.__Global.CompareContent(r.SerialNumber, Signer.SerialNumber))
+					continue;
+				if (Issuer != null)
+				{
+					// Only the issuer key hash of the CertID is compared (it depends on Issuer alone).
+					byte[] nameHash = null, keyHash = null;
+					__Global.GetOCSPCertID(Issuer, Issuer, SBConstants.__Global.GetHashAlgorithmByOID(r.HashAlgorithmOID), ref nameHash, ref keyHash);
+					if (!SBBufferUtils.__Global.CompareContent(keyHash, r.IssuerKeyHash))
+						continue;
+				}
+				return i;
+			}
+			return -1;
+		}
+
 		public int FindResponse(TElX509Certificate Certificate, TElX509Certificate Issuer)
 		{
 			for (int i = 0; i < FResponses.Count; i++)
@@ -250,6 +271,15 @@ namespace SBOCSPClient
 				return i;
 			}
 			return -1;
+		}
+
+		/// <summary>The hash of the response's DER: the whole OCSPResponse, or with Basic the BasicOCSPResponse (ATS hash index).</summary>
+		public byte[] GetOCSPResponseHash(int HashAlgorithm, bool Basic)
+		{
+			byte[] data = Basic ? FBasic : FData;
+			SBHashFunction.TElHashFunction hf = new SBHashFunction.TElHashFunction(HashAlgorithm, (SBCryptoProv.TElCustomCryptoProvider)null);
+			hf.Update(data, 0, data == null ? 0 : data.Length);
+			return hf.Finish();
 		}
 
 		/// <summary>Checks the response signature with CACertificate's key, else with the included certificate the responder id names.</summary>

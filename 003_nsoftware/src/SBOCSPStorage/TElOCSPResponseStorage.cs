@@ -11,6 +11,17 @@ namespace SBOCSPStorage
 		[System.Runtime.CompilerServices.IndexerName("Responses")]
 		public SBOCSPClient.TElOCSPResponse this[int Index] { get { return FList[Index] as SBOCSPClient.TElOCSPResponse; } }
 
+		/// <summary>Adds copies of every response to Storage (SBCMS' timestamp validation data).</summary>
+		public void ExportTo(TElOCSPResponseStorage Storage)
+		{
+			for (int i = 0; i < Count; i++)
+			{
+				SBOCSPClient.TElOCSPResponse r = new SBOCSPClient.TElOCSPResponse();
+				r.Assign(this[i]);
+				Storage.Add(r);
+			}
+		}
+
 		public int Add(SBOCSPClient.TElOCSPResponse Response)
 		{
 			return FList.Add(Response);

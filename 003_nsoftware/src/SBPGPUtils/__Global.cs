@@ -13,7 +13,7 @@ namespace SBPGPUtils
 		public byte[] Value1;
 	}
 
-	public class __Global
+	public partial class __Global
 	{
 		/// <summary>Size in bytes of the MPI at Index (two-byte bit count plus the value); Size is what remains of
 		/// the buffer. A header that does not fit, or a value longer than what remains, is an invalid packet.</summary>

@@ -7,6 +7,8 @@ namespace SBPKICommon
 		csvValid,
 		csvInvalid,
 		csvSignerNotFound,
-		csvGeneralFailure
+		csvGeneralFailure,
+		// The first-commit SBCMS names the invalid-signature value so.
+		csvSignatureCorrupted = csvInvalid
 	}
 }

@@ -14,11 +14,30 @@ namespace SBPublicKeyCrypto
 		public TElDSAKeyMaterial(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov) : base(Manager, Prov) { }
 		public TElDSAKeyMaterial(TElCustomCryptoKey Key, TElCustomCryptoProvider Prov) : base(Prov == null ? Key.CryptoProvider : Prov) { FCryptoKey = Key; }
 		// The key's values as SBX509 reads them (GetDSSParams, SaveKeyValueToBuffer): the provider key's properties.
-		public byte[] P { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_P); } }
-		public byte[] Q { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Q); } }
-		public byte[] G { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_G); } }
-		public byte[] Y { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Y); } }
+		public byte[] P { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_P); } set { throw new EElPublicKeyCryptoError("Unsupported operation"); } }
+		public byte[] Q { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Q); } set { throw new EElPublicKeyCryptoError("Unsupported operation"); } }
+		public byte[] G { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_G); } set { throw new EElPublicKeyCryptoError("Unsupported operation"); } }
+		public byte[] Y { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Y); } set { throw new EElPublicKeyCryptoError("Unsupported operation"); } }
 		public byte[] X { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_X); } }
+		// The hash the key's Q size calls for (SBCMS checks the signer's digest against it): 160 bits SHA-1, 224 SHA-224, else SHA-256.
+		public int HashAlgorithm
+		{
+			get { int q = QBits; return q <= 160 ? SBConstants.__Global.SB_ALGORITHM_DGST_SHA1 : q <= 224 ? SBConstants.__Global.SB_ALGORITHM_DGST_SHA224 : SBConstants.__Global.SB_ALGORITHM_DGST_SHA256; }
+		}
+		// The size of Q in bits (the XML signer picks the DSA hash by it).
+		public int QBits
+		{
+			get
+			{
+				byte[] q = Q;
+				int i = 0;
+				while (i < q.Length && q[i] == 0) i++;
+				if (i == q.Length) return 0;
+				int bits = (q.Length - i - 1) * 8;
+				for (int b = q[i]; b != 0; b >>= 1) bits++;
+				return bits;
+			}
+		}
 
 		/// <summary>P, Q, G and Y into the buffers (SBPKCS10's GetDSAParams); two-pass: a size too small is set to the length needed
 		/// and nothing is written.</summary>
@@ -88,6 +107,7 @@ namespace SBPublicKeyCrypto
 	public class TElDSAPublicKeyCrypto : TElPublicKeyCrypto
 	{
 		public TElDSAPublicKeyCrypto(TElCustomCryptoProvider CryptoProvider = null) : base(CryptoProvider) { }
+		public TElDSAPublicKeyCrypto(int Alg, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : base(CryptoProvider) { }
 		public override TElPublicKeyCrypto.MetaClass GetMetaClass() { return MetaClass.Instance; }
 
 		new public class MetaClass : TElPublicKeyCrypto.MetaClass

@@ -1,5 +1,6 @@
 // Written from its callers (issue 21): the TElRSAKeyMaterial blob members the SSH key storage (SBSSHKeyStorage.TElSSHKey)
-// calls, absent from the first commit: the RSAPrivateKey's eight values (two-pass: sizes first) and the public-key encoder.
+// calls, absent from the first commit: the RSAPrivateKey's eight values (two-pass: sizes first) and the public-key encoder;
+// the public key from its values (the SSH server's user-auth signature check).
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Pkcs;
 
@@ -42,6 +43,18 @@ namespace SBPublicKeyCrypto
 				System.Array.Copy(B, 0, Buf, Index, B.Length);
 			Size = B.Length;
 			return Fits;
+		}
+
+		/// <summary>Loads the public key (modulus, exponent), as a SubjectPublicKeyInfo (the SSH server's user-auth check).</summary>
+		public void LoadPublic(byte[] Modulus, int ModulusIndex, int ModulusSize, byte[] Exponent, int ExponentIndex, int ExponentSize)
+		{
+			byte[] Spki = null;
+			int Size = 0;
+			byte[] M = SBBufferUtils.__Global.CloneArray(Modulus, ModulusIndex, ModulusSize), E = SBBufferUtils.__Global.CloneArray(Exponent, ExponentIndex, ExponentSize);
+			EncodePublicKey(M, E, SBConstants.__Global.SB_OID_RSAENCRYPTION, ref Spki, ref Size, false);
+			Spki = new byte[Size];
+			EncodePublicKey(M, E, SBConstants.__Global.SB_OID_RSAENCRYPTION, ref Spki, ref Size, false);
+			LoadPublic(Spki, 0, Size);
 		}
 
 		/// <summary>SBRSA's public-key encoder (Raw: the bare RSAPublicKey; else a SubjectPublicKeyInfo).</summary>

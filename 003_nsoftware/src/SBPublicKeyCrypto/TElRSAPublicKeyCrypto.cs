@@ -119,7 +119,7 @@ namespace SBPublicKeyCrypto
 		}
 
 		public TElRSAPublicKeyCrypto(int Alg, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
-			: this(SBConstants.__Global.GetOIDBySigAlgorithm(Alg), Manager, CryptoProvider)
+			: this(Alg == SBConstants.ConstantGroups.SB_CERT_ALGORITHM_ID_RSAENCRYPTION ? (byte[])SBConstants.__Global.SB_OID_RSAENCRYPTION : SBConstants.__Global.GetOIDBySigAlgorithm(Alg), Manager, CryptoProvider)
 		{
 		}
 

@@ -10,7 +10,6 @@ using SBPEM;
 using SBCryptoProv;
 using SBCustomCertStorage;
 using SBPublicKeyCrypto;
-using SBKeyboardInteractiveProvider;
 using SBX509;
 using SBTypes;
 

@@ -270,9 +270,9 @@ namespace SBSSHServer
 						MacFailed = true;
 
 					// And mac again
-					if ((FSSH2Params.MacAlgorithmCS == 4) ||
+					if (!((FSSH2Params.MacAlgorithmCS == 4) ||
 						(FSSH2Params.MacAlgorithmCS == 16) || (FSSH2Params.MacAlgorithmCS == 17) ||
-						(FSSH2Params.MacAlgorithmCS == 18) || (FSSH2Params.MacAlgorithmCS == 19))
+						(FSSH2Params.MacAlgorithmCS == 18) || (FSSH2Params.MacAlgorithmCS == 19) || (FSSH2Params.MacAlgorithmCS == 20)))
 					{
 						if ((this.FInBufferIndex - SBSSHConstants.__Global.SSH2MacDigestSizes[FSSH2Params.MacAlgorithmCS] < 0))
 						{

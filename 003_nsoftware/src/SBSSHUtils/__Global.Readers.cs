@@ -22,6 +22,13 @@ namespace SBSSHUtils
 			return SBBufferUtils.__Global.CloneArray(P, Index + 4, (int)Len);
 		}
 
+		/// <summary>The SSH mpint (or key string) at Index: its bytes as they stand; LenSize is set to the size of its length field.</summary>
+		public static byte[] ReadSSH2MPInt(byte[] P, int Index, int Size, ref int LenSize)
+		{
+			LenSize = 4;
+			return ReadBuffer(P, Index, Size);
+		}
+
 		/// <summary>The big-endian 64-bit number at Index.</summary>
 		public static long ReadUINT64(byte[] P, int Index, int Size)
 		{

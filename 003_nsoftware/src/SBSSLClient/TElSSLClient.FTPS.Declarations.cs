@@ -74,7 +74,7 @@ namespace SBSSLClient
 
 		/// <summary>Enabled: starts the TLS handshake (the client hello goes out through OnSend; Active once the server's
 		/// answer has come in through DataAvailable). Disabled: the connection is plain and Active at once.</summary>
-		public void Open()
+		public virtual void Open()
 		{
 			if (Enabled)
 			{

@@ -36,6 +36,15 @@ namespace SBSSLCommon
 			}
 		}
 
+		// The code of a profile name GetSRTPProfileNameByID gives (ignoring case); -1 for other names.
+		public static int GetSRTPProfileIDByName(string Name)
+		{
+			foreach (int ID in new[] { 1, 2, 5, 6, 7, 8 })
+				if (string.Equals(GetSRTPProfileNameByID(ID), Name, System.StringComparison.OrdinalIgnoreCase))
+					return ID;
+			return -1;
+		}
+
 		public static bool IsCertificateValidationError(int ErrorCode)
 		{
 			return (ErrorCode >= 42 && ErrorCode <= 46) || ErrorCode == 48;

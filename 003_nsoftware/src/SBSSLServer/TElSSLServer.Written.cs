@@ -384,6 +384,9 @@ namespace SBSSLServer
 					if (Fits && (!Tls13 || Alg.Hash != HashAlgorithm.sha1))
 						return new BcDefaultTlsCredentialedSigner(new TlsCryptoParameters(m_context), (BcTlsCrypto)Crypto, Key, Chain, Alg);
 				}
+				// Before TLS 1.2 (and DTLS 1.2) the client names no signature algorithms: the version's own signature is used.
+				if (!TlsUtilities.IsTlsV12(m_context))
+					return new BcDefaultTlsCredentialedSigner(new TlsCryptoParameters(m_context), (BcTlsCrypto)Crypto, Key, Chain, null);
 				return null;
 			}
 

@@ -59,6 +59,7 @@ namespace SBSSLServer
 		public event TSBErrorEvent OnSSLError { add { FOnSSLError += value; } remove { FOnSSLError -= value; } }
 		public event TSBExtensionsReceivedEvent OnExtensionsReceived { add { FOnExtensionsReceived += value; } remove { FOnExtensionsReceived -= value; } }
 		public event TSBExtensionsPreparedEvent OnExtensionsPrepared { add { FOnExtensionsPrepared += value; } remove { FOnExtensionsPrepared -= value; } }
+		public event TSBRenegotiationStartEvent OnRenegotiationStart { add { FOnRenegotiationStart += value; } remove { FOnRenegotiationStart -= value; } }
 		public event TSBCertificateValidateEvent OnCertificateValidate { add { FOnCertificateValidate += value; } remove { FOnCertificateValidate -= value; } }
 		public event TSBServerKeyNeededEvent OnKeyNeeded { add { FOnKeyNeeded += value; } remove { FOnKeyNeeded -= value; } }
 		public event TSBDataEvent OnData { add { FOnData += value; } remove { FOnData -= value; } }

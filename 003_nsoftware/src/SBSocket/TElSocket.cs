@@ -199,6 +199,8 @@ namespace SBSocket
 		public int PortRangeFrom;
 		public int PortRangeTo;
 		public string PortRangeFilter = "";
+		// An IPv6 listening datagram socket takes IPv4 peers as well (the DTLS server's ListenBinding, issue 21).
+		public bool DualStack;
 
 		public void Assign(TElClientSocketBinding Source)
 		{

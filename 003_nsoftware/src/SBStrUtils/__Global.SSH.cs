@@ -3,6 +3,12 @@ namespace SBStrUtils
 {
 	public partial class __Global
 	{
+		/// <summary>Zero-based index of the first byte C in P, -1 when absent (the SSH server's identification line).</summary>
+		public static int SBPos(byte C, byte[] P)
+		{
+			return P == null ? -1 : System.Array.IndexOf(P, C);
+		}
+
 		/// <summary>A copy of the whole buffer.</summary>
 		public static byte[] SBCopy(byte[] Buffer)
 		{

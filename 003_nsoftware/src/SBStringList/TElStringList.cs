@@ -20,9 +20,9 @@ namespace SBStringList
 		readonly List<object> objects = new List<object>();
 
 		/// <summary>Adds s with an object kept alongside it (the SFTP removal manager's error codes).</summary>
-		public int AddObject(string s, object o) { while (objects.Count < items.Count) objects.Add(null); objects.Add(o); return Add(s); }
+		public int AddObject(string s, object o) { int i = Add(s); set_Objects(i, o); return i; }
 
-		public void Clear() { items.Clear(); }
+		public void Clear() { items.Clear(); objects.Clear(); }
 
 		/// <summary>Replaces the items with a copy of Source's (SSH key headers).</summary>
 		public void Assign(TElStringList Source) { items.Clear(); items.AddRange(Source.items); }
@@ -52,7 +52,7 @@ namespace SBStringList
 		[System.Runtime.CompilerServices.SpecialName]
 		public void set_Objects(int Index, object Value) { while (objects.Count <= Index) objects.Add(null); objects[Index] = Value; }
 
-		public void RemoveAt(int index) { items.RemoveAt(index); }
+		public void RemoveAt(int index) { items.RemoveAt(index); if (index < objects.Count) objects.RemoveAt(index); }
 
 		public void Insert(int index, string s) { items.Insert(index, s); if (index < objects.Count) objects.Insert(index, null); }
 

@@ -25,7 +25,7 @@ namespace SBTCPServer
 		}
 	}
 
-	public class TElTCPServer : TSBDisposableBase
+	public partial class TElTCPServer : TSBDisposableBase
 	{
 		protected internal TcpListener FListener;
 		protected internal System.Threading.Thread FListenThread;

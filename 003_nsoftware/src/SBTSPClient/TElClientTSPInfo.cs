@@ -47,6 +47,34 @@ namespace SBTSPClient
 		public byte[] GetSignerSerialNumber() { return FSignerSerial; }
 		public byte[] GetSignerSubjectKeyIdentifier() { return FSignerKeyID; }
 
+		// The token signer's identifier and a lookup in a given storage (Core.ValidationSession).
+		protected internal SBPKCS7Utils.TElPKCS7Issuer FSignerID = new SBPKCS7Utils.TElPKCS7Issuer();
+		public SBPKCS7Utils.TElPKCS7Issuer GetSignerID() { return FSignerID; }
+
+		public SBX509.TElX509Certificate GetSignerCertificate(SBCustomCertStorage.TElCustomCertStorage Storage)
+		{
+			if (Storage == null)
+				return null;
+			for (int i = 0; i < Storage.Count; i++)
+			{
+				SBX509.TElX509Certificate C = Storage[i];
+				if (FSignerID.IssuerType == SBPKCS7Utils.TSBPKCS7IssuerType.itIssuerAndSerialNumber
+					? SBRDN.__Global.CompareRDN(FSignerID.Issuer, C.IssuerRDN) && SBBufferUtils.__Global.CompareContent(C.SerialNumber, FSignerID.SerialNumber)
+					: (C.Extensions.Included & 2) == 2 && SBBufferUtils.__Global.CompareContent(C.Extensions.SubjectKeyIdentifier.KeyIdentifier, FSignerID.SubjectKeyIdentifier))
+					return C;
+			}
+			return null;
+		}
+
+		/// <summary>ParseCMS of a token given as a bare SignedData when NoOuterContentInfo (SBCMS' timestamps), wrapped in its ContentInfo here.</summary>
+		public int ParseCMS(byte[] Buffer, bool NoOuterContentInfo)
+		{
+			if (!NoOuterContentInfo)
+				return ParseCMS(Buffer);
+			byte[] body = SBBufferUtils.__Global.SBConcatArrays(SBASN1.__Global.WritePrimitive(6, SBPKCS7.__Global.SB_OID_PKCS7_SIGNED_DATA), SBASN1.__Global.WriteExplicit(Buffer));
+			return ParseCMS(SBASN1.__Global.WritePrimitive(48, body));
+		}
+
 		/// <summary>Reads a timestamp token; 0 on success, else SB_TSP_ERROR_UNRECOGNIZED_FORMAT (also kept in LastValidationResult).</summary>
 		public int ParseCMS(byte[] Buffer)
 		{
@@ -68,6 +96,7 @@ namespace SBTSPClient
 					FSignerSerial = Msg.SignedData.get_Signers(0).Issuer.SerialNumber;
 					FSignerKeyID = Msg.SignedData.get_Signers(0).Issuer.SubjectKeyIdentifier;
 					FSignerIssuerRDN = Msg.SignedData.get_Signers(0).Issuer.Issuer.SaveToDNString();
+					FSignerID.Assign(Msg.SignedData.get_Signers(0).Issuer);
 				}
 				if (!Tag.LoadFromBuffer(Msg.SignedData.Content) || Tag.Count != 1 || !Tag.GetField(0).CheckType(48, true))
 					return FLastValidationResult;

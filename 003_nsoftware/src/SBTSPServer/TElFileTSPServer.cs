@@ -6,7 +6,6 @@ using System.IO;
 using SBStreams;
 using SBUtils;
 using SBConstants;
-using SBSystem;
 
 namespace SBTSPServer
 {

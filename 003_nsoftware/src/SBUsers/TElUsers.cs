@@ -61,6 +61,7 @@ namespace SBUsers
 		}
 
 		public string Email, BasePath, Comment;
+		public string PasswordHA1 = "";
 		public int OutgoingSpeedLimit, IncomingSpeedLimit, HashAlgorithm, OTPValue, PasswordLen, OTPAlgorithm;
 		public byte[] Cert, KeySecret, SSHKey;
 
@@ -176,6 +177,12 @@ namespace SBUsers
 				throw new EElUserStorageError("User already exists");
 			FUsers.Add(User);
 			return FUsers.Count - 1;
+		}
+
+		/// <summary>Adds the universal user as it is; lists of other user classes make their own from it.</summary>
+		public virtual void AddUniversalUser(TElUniversalUser User)
+		{
+			AddUser(User);
 		}
 
 		public void DeleteUser(string UserName)

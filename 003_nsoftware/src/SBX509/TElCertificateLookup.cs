@@ -68,6 +68,10 @@ namespace SBCustomCertStorage
 		/// <summary>Compared when Criteria has 1024 (the message units look a signer/recipient up by issuer and serial).</summary>
 		public byte[] SerialNumber { get; set; }
 
+		/// <summary>The responder key hash SBCMS' OCSP check sets with criteria 2048 (held).</summary>
+		public byte[] PublicKeyHash { get; set; }
+		public int PublicKeyHashAlgorithm { get; set; }
+
 		/// <summary>Compared when Criteria has 128.</summary>
 		public byte[] SubjectKeyIdentifier { get; set; }
 

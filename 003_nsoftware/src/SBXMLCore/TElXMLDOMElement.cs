@@ -36,6 +36,18 @@ namespace SBXMLCore
 			return GetOuterXMLCanonical(AMethod, "", ReferenceNode);
 		}
 
+		// The forms the XML signature engines' config queries name, with a "raw tree" flag whose meaning is not shown
+		// by any caller: declared, they raise "not implemented".
+		public string GetOuterXMLCanonical(bool ARawTree, short AMethod)
+		{
+			throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
+		}
+
+		public string GetInnerXMLCanonical(bool ARawTree, short AMethod)
+		{
+			throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
+		}
+
 		public string GetOuterXMLCanonical(short AMethod, string InclNSPrefixList, TElXMLDOMNode ReferenceNode)
 		{
 			if (AMethod == 0)
@@ -393,6 +405,12 @@ namespace SBXMLCore
 			return Result;
 		}
 
+		// The form the XML signer engine names for object text, with a flag whose meaning no caller shows: declared.
+		public TElXMLDOMText CreateTextNode(string Data, bool AFlag)
+		{
+			throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
+		}
+
 		public TElXMLDOMComment CreateComment(string Data)
 		{
 			TElXMLDOMComment Result = new TElXMLDOMComment(this);
@@ -585,6 +603,8 @@ namespace SBXMLCore
 			LoadFromStream(AStream, "", true);
 		}
 
+		public void LoadFromFile(string AFileName) { LoadFromFile(AFileName, "", true); }
+
 		public void LoadFromFile(string AFileName, string AEncoding, bool ANormalizeNewLines)
 		{
 			using (FileStream fs = new FileStream(AFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
@@ -683,6 +703,8 @@ namespace SBXMLCore
 		public int Count { get { return FList.Count; } }
 
 		public TElXMLDOMNode this[int Index] { get { return FList[Index]; } }
+
+		public TElXMLDOMNode get_NodeDefault(int Index) { return FList[Index]; }
 
 		public int Add(TElXMLDOMNode Node)
 		{

@@ -299,6 +299,16 @@ namespace SBXMLCore
 			return r.Count > 0 ? r[0] : null;
 		}
 
+		// The first element the XPath expression selects (null: none).
+		public TElXMLDOMElement SelectFirstElement(string XPath, TElXMLNamespaceMap NSMap)
+		{
+			TElXMLNodeSet r = SelectNodes(XPath, NSMap);
+			for (int i = 0; i < r.Count; i++)
+				if (r[i] is TElXMLDOMElement)
+					return (TElXMLDOMElement)r[i];
+			return null;
+		}
+
 		// The first element named AName (qualified name or local name) among the children, or, when Deep, the
 		// descendants in document order.
 		// Written from its caller (issue 21; CrlEntryInfo): the children only.
@@ -417,6 +427,8 @@ namespace SBXMLCore
 		public int Length { get { return FList.Count; } }
 
 		public TElXMLDOMNode this[int Index] { get { return FList[Index]; } }
+
+		public TElXMLDOMNode get_ItemDefault(int Index) { return FList[Index]; }
 
 		public TElXMLDOMNode GetFirstNode() { return FList.Count > 0 ? FList[0] : null; }
 

@@ -1,7 +1,7 @@
 // Minimal declaration (issue 21): the XPath expression tree TElXPath (SBXMLCore/XMLCore.cs) builds and evaluates. The
 // first-commit SBXMLPath node classes (TElStepNode, TElLocationPathNode, TElPrimaryExprNode) rest on the absent
-// expression nodes (union, path, filter, function, compound text ...) and stay out: parsing a query raises
-// "Not implemented", which TElXPath.ParseQuery hands to the default exception handler.
+// expression nodes (union, path, filter, function, compound text ...) and stay out. The query node TElXPath builds is the
+// written TElUnionExprNode (TElUnionExprNode.cs: location paths without predicates).
 using SBXMLCore;
 
 namespace SBXMLPath
@@ -15,14 +15,6 @@ namespace SBXMLPath
 		}
 
 		public virtual SBLists.ArrayList GetResultList(SBLists.ArrayList ContextList)
-		{
-			throw new SBXMLDefs.EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
-		}
-	}
-
-	public class TElUnionExprNode : TElXPathNode
-	{
-		public static TElXPathNode CreateNode(string sQuery, TElXPath XPath)
 		{
 			throw new SBXMLDefs.EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
 		}

@@ -31,6 +31,17 @@ namespace SBXMLSec
 
 		public int Add(TElXMLReference Reference) { return FList.Add(Reference); }
 
+		public void Insert(int Index, TElXMLReference Reference) { FList.Insert(Index, Reference); }
+
+		// Removes (and frees) the reference at Index.
+		public void Delete(int Index)
+		{
+			TElXMLReference r = FList[Index] as TElXMLReference;
+			FList.RemoveAt(Index);
+			if (r != null)
+				r.Free();
+		}
+
 		public void Clear()
 		{
 			for (int i = 0; i < FList.Count; i++)
@@ -46,15 +57,15 @@ namespace SBXMLSec
 	}
 
 	// Minimal declaration (issue 21): the HMAC key value (SBXMLSec_TElXMLKeyInfoHMACData.cs, the first-commit class, is a
-	// file joined with the WS-Security units, which are not built): only the key the processors read.
+	// file joined with the WS-Security units, which are not built): only the key material the processors and engines use.
 	public class TElXMLKeyInfoHMACData : TElXMLKeyInfoData
 	{
-		public byte[] Key;
+		public SBHashFunction.TElHMACKeyMaterial Key = new SBHashFunction.TElHMACKeyMaterial((SBCryptoProv.TElCustomCryptoProvider)null);
 
 		public TElXMLKeyInfoHMACData(bool OwnResources) : base(OwnResources) { }
 	}
 
-	public class TElXMLKeyInfo : SBBaseClasses.TSBDisposableBase
+	public class TElXMLKeyInfo : SBXMLCore.TElXMLCustomElement
 	{
 		protected internal string FKeyName = "";
 		protected internal SBLists.ArrayList FItems = new SBLists.ArrayList();
@@ -76,7 +87,7 @@ namespace SBXMLSec
 		public bool IsEmpty() { return FItems.Count == 0 && FKeyName.Length == 0; }
 
 		// The KeyInfo element with its KeyName and items.
-		public TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
+		public override TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
 		{
 			TElXMLDOMElement Result = Document.CreateElementNS("http://www.w3.org/2000/09/xmldsig#", "KeyInfo");
 			if (ID.Length > 0)
@@ -97,7 +108,14 @@ namespace SBXMLSec
 
 		public int Add(TElXMLKeyInfoItem Item) { return FItems.Add(Item); }
 
-		public void Clear()
+		// The signer's key entry (KeyValue or X509Data from the key data): declared; the signing that reaches it begins
+		// with TElXMLSigner's refusing licence check.
+		public void SetKeyData(TElXMLKeyInfoData KeyData)
+		{
+			throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
+		}
+
+		public override void Clear()
 		{
 			for (int i = 0; i < FItems.Count; i++)
 				(FItems[i] as TElXMLKeyInfoItem).Free();
@@ -105,9 +123,10 @@ namespace SBXMLSec
 			FKeyName = "";
 		}
 
-		public void LoadFromXML(TElXMLDOMElement Element)
+		public override void LoadFromXML(TElXMLDOMElement Element)
 		{
 			Clear();
+			FXMLElement = Element;
 			for (TElXMLDOMNode n = Element.FirstChild; n != null; n = n.NextSibling)
 			{
 				if (n.NodeType != 1)
@@ -162,6 +181,16 @@ namespace SBXMLSig
 	public class TElXMLSignatureValue
 	{
 		protected internal byte[] FValue;
+		protected internal TElXMLDOMElement FXMLElement;
+		public string ID = "";
+
+		public TElXMLDOMElement XMLElement { get { return FXMLElement; } }
+
+		// Declared: written only by TElXMLSigner, whose signing begins with its refusing licence check.
+		public TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
+		{
+			throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
+		}
 
 		public byte[] Value
 		{
@@ -176,9 +205,20 @@ namespace SBXMLSig
 		public string InclusiveNamespacesPrefixList = "";
 		public TElXMLSignatureMethodType SignatureMethod = new TElXMLSignatureMethodType();
 		public TElXMLReferenceList References = new TElXMLReferenceList();
+		public string ID = "";
+		public string ExclusiveCanonicalizationPrefix = "";
+		// The reference to the XAdES SignedProperties (held for the XAdES signer, which is not built) and its index.
+		protected internal TElXMLReference FSigPropRef;
+		protected internal int FSigPropRefIndex;
+		protected internal TElXMLDOMElement FXMLElement;
+
+		public TElXMLReference SigPropRef { get { return FSigPropRef; } }
+		public TElXMLDOMElement XMLElement { get { return FXMLElement; } }
 
 		public void LoadFromXML(TElXMLDOMElement Element)
 		{
+			FXMLElement = Element;
+			ID = Element["Id"];
 			TElXMLDOMElement e = SBXMLSec.__Global.FindChildElementSig(Element, "CanonicalizationMethod");
 			if (e == null)
 				throw new EElXMLError(725010, "XML element '{0}' not found.", "SignedInfo\\CanonicalizationMethod");
@@ -207,30 +247,62 @@ namespace SBXMLSig
 	{
 		// The object's content nodes.
 		public SBLists.ArrayList DataList = new SBLists.ArrayList();
-
-		public void LoadFromXML(TElXMLDOMElement Element)
-		{
-			DataList.Clear();
-			for (TElXMLDOMNode n = Element.FirstChild; n != null; n = n.NextSibling)
-				DataList.Add(n);
-		}
-	}
-
-	public class TElXMLSignature : SBBaseClasses.TSBDisposableBase
-	{
+		public string ID = "";
+		public string MimeType = "";
+		public string Encoding = "";
 		protected internal TElXMLDOMElement FXMLElement;
-		public TElXMLSignedInfo SignedInfo = new TElXMLSignedInfo();
-		public TElXMLSignatureValue SignatureValue = new TElXMLSignatureValue();
-		public TElXMLKeyInfo KeyInfo = new TElXMLKeyInfo();
-		public TElXMLObjectList Objects = new TElXMLObjectList();
-		// Which signature syntax the element follows; 0: XML-DSig.
-		public short SignatureCompliance;
 
 		public TElXMLDOMElement XMLElement { get { return FXMLElement; } }
 
 		public void LoadFromXML(TElXMLDOMElement Element)
 		{
 			FXMLElement = Element;
+			ID = Element["Id"];
+			MimeType = Element["MimeType"];
+			Encoding = Element["Encoding"];
+			DataList.Clear();
+			for (TElXMLDOMNode n = Element.FirstChild; n != null; n = n.NextSibling)
+				DataList.Add(n);
+		}
+	}
+
+	public class TElXMLSignature : SBXMLCore.TElXMLCustomElement
+	{
+		public TElXMLSignedInfo SignedInfo = new TElXMLSignedInfo();
+		public TElXMLSignatureValue SignatureValue = new TElXMLSignatureValue();
+		public TElXMLKeyInfo KeyInfo = new TElXMLKeyInfo();
+		public TElXMLObjectList Objects = new TElXMLObjectList();
+		// Which signature syntax the element follows; 0: XML-DSig.
+		public short SignatureCompliance;
+		public string ID = "";
+		public string SignaturePrefix = "ds";
+		public string QualifyingPropertiesObjectID = "";
+		// The XAdES qualifying properties (held: the XAdES units are declarations, nothing loads or writes them).
+		protected internal SBXMLAdES.TElXMLQualifyingProperties FQualifyingProperties;
+		public SBXMLAdES.TElXMLQualifyingPropertiesReferenceList QualifyingPropertiesReferences;
+
+		public SBXMLAdES.TElXMLQualifyingProperties QualifyingProperties
+		{
+			get { return FQualifyingProperties; }
+			set { FQualifyingProperties = value; }
+		}
+
+		// Declared: the XAdES SignedProperties reference and the Signature element are written only by TElXMLSigner, whose
+		// signing begins with its refusing licence check.
+		public void SetSignaturePropertiesReference()
+		{
+			throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
+		}
+
+		public override TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
+		{
+			throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
+		}
+
+		public override void LoadFromXML(TElXMLDOMElement Element)
+		{
+			FXMLElement = Element;
+			ID = Element["Id"];
 			TElXMLDOMElement e = SBXMLSec.__Global.FindChildElementSig(Element, "SignedInfo");
 			if (e == null)
 				throw new EElXMLError(725010, "XML element '{0}' not found.", "Signature\\SignedInfo");
@@ -239,6 +311,8 @@ namespace SBXMLSig
 			if (e == null)
 				throw new EElXMLError(725010, "XML element '{0}' not found.", "Signature\\SignatureValue");
 			SignatureValue.FValue = SBXMLUtils.__Global.ConvertFromBase64String(SBXMLUtils.__Global.GetTextFromXMLElement(e));
+			SignatureValue.FXMLElement = e;
+			SignatureValue.ID = e["Id"];
 			e = SBXMLSec.__Global.FindChildElementSig(Element, "KeyInfo");
 			if (e != null)
 				KeyInfo.LoadFromXML(e);
@@ -341,7 +415,7 @@ namespace SBXMLSig
 		}
 
 		// The HMAC of Buf under Key with the MAC method's hash (HMAC-SHA1/224/256/384/512).
-		protected internal byte[] CalculateHMAC(byte[] Buf, byte[] Key, short MACMethod)
+		protected internal byte[] CalculateHMAC(byte[] Buf, SBHashFunction.TElHMACKeyMaterial KeyMaterial, short MACMethod)
 		{
 			int alg;
 			switch (MACMethod)
@@ -353,9 +427,7 @@ namespace SBXMLSig
 				case 5: alg = SBConstants.ConstantGroups.SB_ALGORITHM_MAC_HMAC_SHA512; break;
 				default: throw new EElXMLSecurityError(725778, "HMAC method not supported");
 			}
-			SBHashFunction.TElHMACKeyMaterial key = new SBHashFunction.TElHMACKeyMaterial();
-			key.Key = Key;
-			SBHashFunction.TElHashFunction f = new SBHashFunction.TElHashFunction(alg, key);
+			SBHashFunction.TElHashFunction f = new SBHashFunction.TElHashFunction(alg, KeyMaterial);
 			try
 			{
 				f.Update(Buf, 0, Buf == null ? 0 : Buf.Length);
@@ -373,6 +445,16 @@ namespace SBXMLSig
 		}
 
 		protected internal TSBPublicKeyVerificationResult VerifyEcdsaSignature(byte[] Buf, byte[] Sig, TElECKeyMaterial KeyMaterial, short AMethod)
+		{
+			throw new EElXMLSecurityError(725779, "Signature method not supported for this type of the certificate.");
+		}
+
+		protected internal byte[] ComputeDsaSignatureValue(byte[] Buf, TElDSAKeyMaterial KeyMaterial, short AMethod)
+		{
+			throw new EElXMLSecurityError(725779, "Signature method not supported for this type of the certificate.");
+		}
+
+		protected internal byte[] ComputeEcdsaSignatureValue(byte[] Buf, TElECKeyMaterial KeyMaterial, short AMethod)
 		{
 			throw new EElXMLSecurityError(725779, "Signature method not supported for this type of the certificate.");
 		}

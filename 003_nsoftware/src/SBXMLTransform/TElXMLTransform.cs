@@ -142,6 +142,13 @@ namespace SBXMLTransform
 			set { FInclusiveNamespacesPrefixList = value ?? ""; }
 		}
 
+		// The name the XML signature engines set the exclusive canonicalization's InclusiveNamespaces prefix list under.
+		public string ExclusiveCanonicalizationPrefix
+		{
+			get { return FInclusiveNamespacesPrefixList; }
+			set { FInclusiveNamespacesPrefixList = value ?? ""; }
+		}
+
 		protected internal override TElXMLTransform Clone()
 		{
 			TElXMLC14NTransform Result = new TElXMLC14NTransform(FCanonicalizationMethod);
@@ -422,6 +429,18 @@ namespace SBXMLTransform
 		{
 			return new TElXMLXPathTransform();
 		}
+
+		// The expression and its prefixes (held: the transform itself is not supported).
+		public string XPath = "";
+		public TElXMLNamespaceMap NamespaceMap = new TElXMLNamespaceMap();
+	}
+
+	// One XPath Filter 2.0 expression with its filter kind (1 intersect, 2 subtract, 4 union) and prefixes (held).
+	public class TElXMLXPathFilterItem : SBBaseClasses.TSBDisposableBase
+	{
+		public string XPath = "";
+		public short Filter;
+		public TElXMLNamespaceMap NamespaceMap = new TElXMLNamespaceMap();
 	}
 
 	public class TElXMLXPathFilter2Transform : TElXMLTransform
@@ -439,6 +458,17 @@ namespace SBXMLTransform
 		public override TElXMLTransform CreateInstance()
 		{
 			return new TElXMLXPathFilter2Transform();
+		}
+
+		protected internal SBLists.ArrayList FItems = new SBLists.ArrayList();
+
+		public int Count { get { return FItems.Count; } }
+
+		public TElXMLXPathFilterItem this[int Index] { get { return FItems[Index] as TElXMLXPathFilterItem; } }
+
+		public int Add(TElXMLXPathFilterItem Item)
+		{
+			return FItems.Add(Item);
 		}
 
 		// Whether an expression calls here() (which must come first in a chain); expressions are not read here.

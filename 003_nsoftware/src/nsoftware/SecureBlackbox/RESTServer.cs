@@ -1,5 +1,4 @@
 namespace nsoftware.SecureBlackbox {
-	using  nsoftware.Async;
 	using  System;
 	using  System.ComponentModel;
 	using  System.Security.Permissions;

@@ -19,6 +19,8 @@ namespace nsoftware.SecureBlackbox {
         /// message constructors.
         /// </summary>
         internal SecureBlackboxXMLSignerException(SecureBlackboxErrorBase e) : base(e) { }
+
+        internal SecureBlackboxXMLSignerException(SecureBlackboxException2 e) : base(e) { }
     }
     #endregion
 }

@@ -20,5 +20,7 @@ namespace nsoftware.SecureBlackbox {
     /// way.
     /// </summary>
     internal SecureBlackboxXMLVerifierException(Core.SecureBlackboxErrorBase e) : base(e) { }
+
+    internal SecureBlackboxXMLVerifierException(Core.SecureBlackboxException2 e) : base(e) { }
   }
 }

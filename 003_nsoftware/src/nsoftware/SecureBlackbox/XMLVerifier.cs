@@ -73,7 +73,7 @@ namespace nsoftware.SecureBlackbox {
 			}
 			// Connects to the supercore before the core object is built, so that the core
 			// constructor below runs against a live connection.
-			nsoftware.Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
+			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 			try  {
 				syncObj = new Object();
 				// The core object is handed this instance as its event sink. It calls back through
@@ -106,7 +106,7 @@ namespace nsoftware.SecureBlackbox {
 				this.rtk = rtk;
 				Core.RuntimeLicenseStore.CheckLicense(783, typeof(XMLVerifier), rtk);
 				rtk_pass = true;
-				nsoftware.Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
+				Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 				return;
 			}
 		}
@@ -154,7 +154,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				// The supercore receives the key only when the store actually produced one.
 				if (!String.IsNullOrEmpty(rtk)) {
-					nsoftware.Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
+					Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 				}
 				// Callers always get a non-null string.
 				if (rtk != null) {
@@ -167,14 +167,14 @@ namespace nsoftware.SecureBlackbox {
 				// supercore key to an empty string.
 				if (value == "-") {
 					rtk = null;
-					nsoftware.Neo.NeoOuterLayerEndpoint.SetRtk("");
+					Neo.NeoOuterLayerEndpoint.SetRtk("");
 					return;
 				}
 				// Null and empty values are ignored, so they cannot clear a key. Use "-" to clear
 				// it.
 				if (value != null && value.Length > 0) {
 					rtk = value;
-					nsoftware.Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
+					Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 				}
 			}
 		}

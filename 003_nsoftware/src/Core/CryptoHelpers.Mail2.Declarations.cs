@@ -1,6 +1,6 @@
 namespace Core
 {
-	// Minimal declarations (issue 21): the remote-signing helpers Core.MailWriter2's external signer names. Their first-commit
+	// Minimal declarations (issue 21; replaces CryptoHelpers.Mail.Declarations.cs, without ApplySettings): the remote-signing helpers Core.MailWriter2's external signer names. Their first-commit
 	// bodies in Core/CryptoHelpers.cs (not built) need the DC units (SBDCSec); the signer is only reached through the S/MIME
 	// declarations, which raise "unsupported", and so do these.
 	public partial class CryptoHelpers
@@ -23,14 +23,9 @@ namespace Core
 			return "";
 		}
 
-		// The validator settings' members Core.CertValidationSettings names (the mail reader's settings): applying them to a
-		// validator (a signature check), the revocation-cache policy text and the chain-state config values. Their first-commit
+		// The validator settings' members Core.CertValidationSettings names (the mail reader's settings): the revocation-cache
+		// policy text and the chain-state config values (ApplySettings: the first-commit body, in CryptoHelpers.Validator.cs). Their first-commit
 		// bodies in Core/CryptoHelpers.cs need the validator unit (a declaration) and CRL/OCSP saving; they raise "unsupported".
-		public static void ApplySettings(SBCertValidator.TElX509CertificateValidator CertValidator, int RevocationCheck, bool OfflineMode, bool TolerateMinorChainIssues, int GracePeriod, bool UseSystemCertificates, bool IgnoreSystemTrust, bool UseMsCtl, SBCustomCertStorage.TElCustomCertStorage TrustedCerts, SBCustomCertStorage.TElCustomCertStorage KnownCerts, SBCRLStorage.TElCustomCRLStorage KnownCrls, SBOCSPStorage.TElOCSPResponseStorage KnownOcsps, SBCustomCertStorage.TElCustomCertStorage BlockedCerts, bool UseTLSSessionResumption, string TLSSessionGroup, int TLSSessionLifetime)
-		{
-			ValueUtilities.ThrowNotSupported();
-		}
-
 		public static string FormatRevocationCachePolicy(int DefCrlValidity, int DefCrlGracePeriod, int DefCrlNextUpdate, int DefOcspValidity, int DefOcspGracePeriod, int DefOcspNextUpdate, int CrlValidity, int CrlGracePeriod, int CrlNextUpdate, int OcspValidity, int OcspGracePeriod, int OcspNextUpdate)
 		{
 			ValueUtilities.ThrowNotSupported();

@@ -1,0 +1,351 @@
+// Absent from the first commit (issue 21), written from its callers (Core.CadesSigner, Core.CadesDocument, Core.MailWriter2):
+// the CAdES processor over one SBCMS.TElCMSSignature. It makes BES/EPES/T-level (and baseline/extended B and T) signatures
+// with the first-commit TElCMSSignature, tells the level of a signature from its attributes, and validates it, raising the
+// events the engines handle. Levels that embed validation data (C, X, XL, A, baseline LT/LTA) need the certificate validator,
+// which is not built (SBCertValidator is a declaration): making or upgrading to them raises "unsupported", as do the remote
+// (DC) asynchronous forms.
+using System;
+using SBCMS;
+using SBX509;
+using SBCustomCertStorage;
+
+namespace SBCAdES
+{
+	public class TElCAdESSignatureProcessor : SBBaseClasses.TSBDisposableBase
+	{
+		public class TRemoteSigningParams
+		{
+			public bool ExternalHashCalculation;
+			public SBPublicKeyCrypto.TSBRemoteSignatureType SignatureType;
+		}
+
+		public class TSignature
+		{
+			public bool UsePSS;
+		}
+
+		// Signing options of TElCMSSignature: 1 signed attributes, 2 signing time, 4 content type, 16 include the signing
+		// certificate, 32 signing-certificate attribute, 128 signing-certificate v2.
+		const int OptionsBES = 1 | 2 | 4 | 16 | 32;
+		const int OptionsV2 = OptionsBES | 128;
+		static readonly byte[] OID_SPURI = { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x09, 0x10, 0x05, 0x01 };
+		static readonly byte[] OID_SPUSERNOTICE = { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x09, 0x10, 0x05, 0x02 };
+
+		protected internal TElCMSSignature FCMSSignature;
+
+		public event TSBCAdESRemoteSignEvent OnRemoteSign;
+		public event TSBCAdESCertValidatorPreparedEvent OnCertValidatorPrepared;
+		public event TSBCAdESCertValidatorFinishedEvent OnCertValidatorFinished;
+		public event TSBCAdESBeforeSignEvent OnBeforeSign;
+		public event TSBCAdESBeforeAddValidationTimestampEvent OnBeforeAddValidationTimestamp;
+		public event TSBCAdESBeforeSignatureValidateEvent OnBeforeSignatureValidate;
+		public event TSBCAdESAfterSignatureValidateEvent OnAfterSignatureValidate;
+		public event TSBCAdESBeforeChainValidateEvent OnBeforeChainValidate;
+		public event TSBCAdESAfterChainValidateEvent OnAfterChainValidate;
+		public event TSBCAdESBeforeTimestampValidateEvent OnBeforeTimestampValidate;
+		public event TSBCAdESAfterTimestampValidateEvent OnAfterTimestampValidate;
+		public event TSBCAdESSignatureValidationResultEvent OnSignatureValidationResult;
+		public event TSBCAdESTimestampValidationResultEvent OnTimestampValidationResult;
+
+		public bool RemoteSigningMode;
+		public readonly TRemoteSigningParams RemoteSigningParams = new TRemoteSigningParams();
+		public readonly TSignature Signature = new TSignature();
+
+		public bool ForceCompleteChainValidation, IgnoreChainValidationErrors, DeepTimestampValidation, DeepCountersignatureValidation,
+			AllowPartialValidationInfo, SkipValidationTimestampedSignatures, ReportInvalidTimestamps, AddReferenceToSigningCert,
+			AddReferencesToIrrevocableCerts, AddReferencesToAllUsedCertsAndRevInfo, UseArchivalTimestampV3, PerformRevocationCheck, OfflineMode;
+		public int GracePeriod;
+		public DateTime ValidationMoment = DateTime.MinValue;
+		public TElCustomCertStorage TrustedCertificates;
+		/// <summary>Compatibility problems found by the last level check (flag bits; none are detected).</summary>
+		public int CompatibilityErrors;
+
+		public TElCAdESSignatureProcessor(TElCMSSignature Signature) : base()
+		{
+			FCMSSignature = Signature;
+		}
+
+		/// <summary>MailWriter2's form: the signature this processor was made for, baseline B, no chain.</summary>
+		public void CreateBaselineB(TElX509Certificate Certificate)
+		{
+			CreateBaselineB(Certificate, null, null);
+		}
+
+		public void CreateBES(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType)
+		{
+			Sign(Certificate, Chain, ContentType, OptionsBES);
+		}
+
+		public void CreateExtendedBES(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType)
+		{
+			Sign(Certificate, Chain, ContentType, OptionsV2);
+		}
+
+		public void CreateBaselineB(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType)
+		{
+			Sign(Certificate, Chain, ContentType, OptionsV2);
+		}
+
+		public void CreateEPES(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, byte[] PolicyID, int PolicyHashAlgorithm,
+			byte[] PolicyHash, string PolicyURI, string NoticeOrganization, int[] NoticeNumbers, string ExplicitText)
+		{
+			SetPolicy(PolicyID, PolicyHashAlgorithm, PolicyHash, PolicyURI, NoticeOrganization, NoticeNumbers, ExplicitText);
+			Sign(Certificate, Chain, ContentType, OptionsBES);
+		}
+
+		public void CreateExtendedEPES(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, byte[] PolicyID, int PolicyHashAlgorithm,
+			byte[] PolicyHash, string PolicyURI, string NoticeOrganization, int[] NoticeNumbers, string ExplicitText)
+		{
+			SetPolicy(PolicyID, PolicyHashAlgorithm, PolicyHash, PolicyURI, NoticeOrganization, NoticeNumbers, ExplicitText);
+			Sign(Certificate, Chain, ContentType, OptionsV2);
+		}
+
+		public void CreateT(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient)
+		{
+			CreateBES(Certificate, Chain, ContentType);
+			UpgradeToT(TSPClient);
+		}
+
+		public void CreateExtendedT(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient)
+		{
+			CreateExtendedBES(Certificate, Chain, ContentType);
+			UpgradeToT(TSPClient);
+		}
+
+		public void CreateBaselineT(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient)
+		{
+			CreateBaselineB(Certificate, Chain, ContentType);
+			UpgradeToT(TSPClient);
+		}
+
+		public void CreateC(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, bool IncludeValues) { NeedsValidator(); }
+		public void CreateExtendedC(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, bool IncludeValues) { NeedsValidator(); }
+		public void CreateXType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void CreateXType2(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void CreateXLType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void CreateXLType2(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void CreateA(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void CreateExtendedXType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void CreateExtendedXType2(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void CreateExtendedXLType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void CreateExtendedXLType2(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void CreateBaselineLT(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient) { NeedsValidator(); }
+		public void CreateBaselineLTA(TElX509Certificate Certificate, TElCustomCertStorage Chain, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void CreateExtendedA(TElX509Certificate Certificate, TElCustomCertStorage Chain, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+
+		public void UpgradeToC(SBTSPClient.TElCustomTSPClient TSPClient, bool IncludeValues) { NeedsValidator(); }
+		public void UpgradeToXType1(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void UpgradeToXType2(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void UpgradeToXLType1(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void UpgradeToXLType2(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void UpgradeToBaselineLT(SBTSPClient.TElCustomTSPClient TSPClient) { NeedsValidator(); }
+		public void UpgradeToBaselineLTA(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void UpgradeToExtendedA(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void UpgradeToA(SBTSPClient.TElCustomTSPClient TSPClient) { NeedsValidator(); }
+		public void ArchiveBaseline(SBTSPClient.TElCustomTSPClient TSPClient) { NeedsValidator(); }
+		public void ArchiveExtended(SBTSPClient.TElCustomTSPClient TSPClient) { NeedsValidator(); }
+
+		/// <summary>Adds a signature timestamp (the first-commit TElCMSSignature.AddTimestamp) over the signed signature.</summary>
+		public void UpgradeToT(SBTSPClient.TElCustomTSPClient TSPClient)
+		{
+			if (TSPClient == null)
+				throw new EElCMSError(9228, "No timestamping client");
+			if (FCMSSignature.AddTimestamp(TSPClient) < 0)
+				throw new EElCMSError(9265, "Failed to timestamp signature");
+		}
+
+		public Messaging.TElDCAsyncState CreateBESAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData) { throw RemoteUnsupported(); }
+		public Messaging.TElDCAsyncState CreateBaselineBAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData) { throw RemoteUnsupported(); }
+		public Messaging.TElDCAsyncState CreateExtendedBESAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData) { throw RemoteUnsupported(); }
+		public Messaging.TElDCAsyncState CreateEPESAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] PolicyID, int PolicyHashAlgorithm, byte[] PolicyHash, string PolicyURI,
+			string NoticeOrganization, int[] NoticeNumbers, string ExplicitText, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData) { throw RemoteUnsupported(); }
+		public Messaging.TElDCAsyncState CreateExtendedEPESAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] PolicyID, int PolicyHashAlgorithm, byte[] PolicyHash, string PolicyURI,
+			string NoticeOrganization, int[] NoticeNumbers, string ExplicitText, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData) { throw RemoteUnsupported(); }
+
+		static EElCMSError RemoteUnsupported()
+		{
+			return new EElCMSError(9291, "Asynchronous (remote) CAdES signing is not supported");
+		}
+
+		static void NeedsValidator()
+		{
+			throw new EElCMSError(9291, "This CAdES level needs the certificate validator, which is not supported");
+		}
+
+		void Sign(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, int Options)
+		{
+			TElCMSSignature sig = FCMSSignature;
+			sig.SigningOptions = sig.SigningOptions | Options;
+			sig.UsePSS = Signature.UsePSS;
+			if (ContentType != null && ContentType.Length > 0)
+				sig.ContentType = ContentType;
+			if (OnBeforeSign != null)
+				OnBeforeSign(this, sig, Certificate, Chain);
+			if (RemoteSigningMode)
+			{
+				if (OnRemoteSign == null)
+					throw new EElCMSError(9266, "Remote signing failed");
+				sig.SignRemote(Certificate, RemoteCallback, RemoteSigningParams.ExternalHashCalculation, null, Chain);
+			}
+			else
+				sig.Sign(Certificate, Chain);
+		}
+
+		bool RemoteCallback(object Sender, object Param, byte[] Hash, ref byte[] SignedHash)
+		{
+			OnRemoteSign(this, Hash, ref SignedHash);
+			return SignedHash != null && SignedHash.Length > 0;
+		}
+
+		/// <summary>The signature-policy-identifier attribute: policy OID, its hash, and the URI and user-notice qualifiers given.</summary>
+		void SetPolicy(byte[] PolicyID, int PolicyHashAlgorithm, byte[] PolicyHash, string PolicyURI, string NoticeOrganization, int[] NoticeNumbers, string ExplicitText)
+		{
+			if (PolicyID == null || PolicyID.Length == 0)
+				throw new EElCMSError(9228, "No signature policy identifier");
+			byte[] hashAlg = SBASN1.__Global.WritePrimitive(48, SBASN1.__Global.WritePrimitive(6, SBConstants.__Global.GetOIDByHashAlgorithm(PolicyHashAlgorithm)));
+			byte[] body = SBBufferUtils.__Global.SBConcatArrays(SBASN1.__Global.WritePrimitive(6, PolicyID),
+				SBASN1.__Global.WritePrimitive(48, SBBufferUtils.__Global.SBConcatArrays(hashAlg, SBASN1.__Global.WriteOctetString(PolicyHash ?? new byte[0]))));
+			byte[] qualifiers = new byte[0];
+			if (!string.IsNullOrEmpty(PolicyURI))
+				qualifiers = SBBufferUtils.__Global.SBConcatArrays(qualifiers, SBASN1.__Global.WritePrimitive(48, SBBufferUtils.__Global.SBConcatArrays(
+					SBASN1.__Global.WritePrimitive(6, OID_SPURI), SBASN1.__Global.WritePrimitive(0x16, SBUtils.__Global.BytesOfString(PolicyURI)))));
+			if (!string.IsNullOrEmpty(NoticeOrganization) || !string.IsNullOrEmpty(ExplicitText))
+			{
+				byte[] notice = new byte[0];
+				if (!string.IsNullOrEmpty(NoticeOrganization))
+				{
+					byte[] numbers = new byte[0];
+					for (int i = 0; NoticeNumbers != null && i < NoticeNumbers.Length; i++)
+						numbers = SBBufferUtils.__Global.SBConcatArrays(numbers, SBASN1.__Global.WritePrimitive(2, IntegerContent(NoticeNumbers[i])));
+					notice = SBASN1.__Global.WritePrimitive(48, SBBufferUtils.__Global.SBConcatArrays(
+						SBASN1.__Global.WritePrimitive(12, SBStrUtils.__Global.StrToUTF8(NoticeOrganization)), SBASN1.__Global.WritePrimitive(48, numbers)));
+				}
+				if (!string.IsNullOrEmpty(ExplicitText))
+					notice = SBBufferUtils.__Global.SBConcatArrays(notice, SBASN1.__Global.WritePrimitive(12, SBStrUtils.__Global.StrToUTF8(ExplicitText)));
+				qualifiers = SBBufferUtils.__Global.SBConcatArrays(qualifiers, SBASN1.__Global.WritePrimitive(48, SBBufferUtils.__Global.SBConcatArrays(
+					SBASN1.__Global.WritePrimitive(6, OID_SPUSERNOTICE), SBASN1.__Global.WritePrimitive(48, notice))));
+			}
+			if (qualifiers.Length > 0)
+				body = SBBufferUtils.__Global.SBConcatArrays(body, SBASN1.__Global.WritePrimitive(48, qualifiers));
+			FCMSSignature.SignaturePolicy.SetValue(SBASN1.__Global.WritePrimitive(48, body));
+			FCMSSignature.SignaturePolicy.Included = true;
+			FCMSSignature.SignaturePolicy.Signed = true;
+		}
+
+		static byte[] IntegerContent(int Value)
+		{
+			byte[] be = BitConverter.GetBytes(Value);
+			if (BitConverter.IsLittleEndian)
+				Array.Reverse(be);
+			int start = 0;
+			while (start < 3 && ((be[start] == 0 && (be[start + 1] & 0x80) == 0) || (be[start] == 0xff && (be[start + 1] & 0x80) != 0)))
+				start++;
+			return SBBufferUtils.__Global.CloneArray(be, start, 4 - start);
+		}
+
+		// Level checks, from the attributes the signature carries.
+		TElCMSSignature S { get { return FCMSSignature; } }
+		bool HasSigningCertificate { get { return S.SigningCertificate.Included; } }
+		bool HasSigningCertificateV2 { get { return S.SigningCertificate.Included && S.SigningCertificate.SigningCertificateType == TSBCMSSigningCertificateType.sctESSSigningCertificateV2; } }
+		bool HasValidationTimestamp(TSBCMSTimestampType Type)
+		{
+			for (int i = 0; i < S.ValidationTimestampCount; i++)
+				if (S.get_ValidationTimestamps(i).TimestampType == Type)
+					return true;
+			return false;
+		}
+		bool HasRefs { get { return S.CertificateRefs.Included && S.RevocationRefs.Included; } }
+		bool HasValues { get { return S.CertificateValues.Count > 0 || S.RevocationValues.Included; } }
+		bool HasArchive { get { return HasValidationTimestamp(TSBCMSTimestampType.cvtArchive) || HasValidationTimestamp(TSBCMSTimestampType.cvtArchive2) || HasValidationTimestamp(TSBCMSTimestampType.cvtArchive3); } }
+
+		public bool IsBES() { return S.Signer != null && HasSigningCertificate; }
+		public bool IsEPES() { return IsBES() && S.SignaturePolicy.Included; }
+		public bool IsT() { return IsBES() && S.TimestampCount > 0; }
+		public bool IsC(bool Strict) { return IsT() && HasRefs; }
+		public bool IsXType1(bool Strict) { return IsC(Strict) && HasValidationTimestamp(TSBCMSTimestampType.cvtESC); }
+		public bool IsXType2(bool Strict) { return IsC(Strict) && HasValidationTimestamp(TSBCMSTimestampType.cvtCertsAndCRLs); }
+		public bool IsXLType1(bool Strict) { return IsXType1(Strict) && HasValues; }
+		public bool IsXLType2(bool Strict) { return IsXType2(Strict) && HasValues; }
+		public bool IsA(bool Strict) { return (IsXLType1(Strict) || IsXLType2(Strict)) && HasArchive; }
+		public bool IsBaselineB() { return HasSigningCertificateV2 && !SBDateUtils.__Global.IsEmptyDateTime(S.SigningTime); }
+		public bool IsBaselineT() { return IsBaselineB() && S.TimestampCount > 0; }
+		public bool IsBaselineLT(bool Strict) { return IsBaselineT() && HasValues; }
+		public bool IsBaselineLTA(bool Strict) { return IsBaselineLT(Strict) && HasArchive; }
+		public bool IsExtendedBES() { return IsBES() && HasSigningCertificateV2; }
+		public bool IsExtendedEPES() { return IsExtendedBES() && S.SignaturePolicy.Included; }
+		public bool IsExtendedT() { return IsExtendedBES() && S.TimestampCount > 0; }
+		public bool IsExtendedC(bool Strict) { return IsExtendedT() && HasRefs; }
+		public bool IsExtendedXType1(bool Strict) { return IsExtendedC(Strict) && HasValidationTimestamp(TSBCMSTimestampType.cvtESC); }
+		public bool IsExtendedXType2(bool Strict) { return IsExtendedC(Strict) && HasValidationTimestamp(TSBCMSTimestampType.cvtCertsAndCRLs); }
+		public bool IsExtendedXLType1(bool Strict) { return IsExtendedXType1(Strict) && HasValues; }
+		public bool IsExtendedXLType2(bool Strict) { return IsExtendedXType2(Strict) && HasValues; }
+		public bool IsExtendedA(bool Strict) { return (IsExtendedXLType1(Strict) || IsExtendedXLType2(Strict)) && HasArchive; }
+
+		/// <summary>A countersignature, or a main signature.</summary>
+		TSBCAdESSignatureType SignatureType
+		{
+			get { return FCMSSignature.IsCountersignature() ? TSBCAdESSignatureType.cstCountersignature : TSBCAdESSignatureType.cstMain; }
+		}
+
+		/// <summary>
+		/// Validates the signature value (the first-commit TElCMSSignature.Validate), then, unless the BeforeSignatureValidate
+		/// handler turns it off, the signer's chain with a certificate validator, then the signature timestamps.
+		/// </summary>
+		public void Validate()
+		{
+			TElCMSSignature sig = FCMSSignature;
+			TSBCAdESSignatureType type = SignatureType;
+			TElX509Certificate cert = sig.FindSigningCertificate();
+			bool validateSignature = true, validateChain = true;
+			if (OnBeforeSignatureValidate != null)
+				OnBeforeSignatureValidate(this, sig, type, true, cert != null, ref validateSignature, ref validateChain);
+			SBPKICommon.TSBCMSSignatureValidity result = SBPKICommon.TSBCMSSignatureValidity.csvValid;
+			if (validateSignature)
+			{
+				result = sig.Validate();
+				if (OnAfterSignatureValidate != null)
+					OnAfterSignatureValidate(this, sig, type, true, result);
+			}
+			TSBCertificateValidity chainValidity = TSBCertificateValidity.cvChainUnvalidated;
+			int chainReason = 0;
+			if (validateChain && cert != null)
+			{
+				if (OnBeforeChainValidate != null)
+					OnBeforeChainValidate(this, sig, type, true, cert);
+				SBCertValidator.TElX509CertificateValidator validator = new SBCertValidator.TElX509CertificateValidator();
+				try
+				{
+					if (OnCertValidatorPrepared != null)
+						OnCertValidatorPrepared(this, ref validator, cert);
+					validator.Validate(cert, sig.GetSignedCMSMessage().Certificates, ForceCompleteChainValidation,
+						ValidationMoment == DateTime.MinValue ? DateTime.UtcNow : ValidationMoment, ref chainValidity, ref chainReason);
+					if (OnCertValidatorFinished != null)
+						OnCertValidatorFinished(this, validator, cert, chainValidity, chainReason);
+				}
+				finally
+				{
+					object o = validator;
+					SBUtils.__Global.FreeAndNil(ref o);
+				}
+				if (OnAfterChainValidate != null)
+					OnAfterChainValidate(this, sig, type, true, cert, chainValidity, chainReason);
+			}
+			if (OnSignatureValidationResult != null)
+				OnSignatureValidationResult(this, sig, type, true, result == SBPKICommon.TSBCMSSignatureValidity.csvValid, chainValidity, chainReason);
+			for (int i = 0; i < sig.TimestampCount; i++)
+			{
+				TElCMSTimestamp ts = sig.get_Timestamps(i);
+				bool validateTs = true, validateTsChain = false;
+				if (OnBeforeTimestampValidate != null)
+					OnBeforeTimestampValidate(this, sig, ts, i == sig.TimestampCount - 1, ref validateTs, ref validateTsChain);
+				if (!validateTs)
+					continue;
+				bool valid = ts.Validate();
+				if (OnAfterTimestampValidate != null)
+					OnAfterTimestampValidate(this, sig, ts, i == sig.TimestampCount - 1, valid);
+				if (OnTimestampValidationResult != null)
+					OnTimestampValidationResult(this, ts, i == sig.TimestampCount - 1, valid, TSBCertificateValidity.cvChainUnvalidated, 0);
+			}
+		}
+	}
+}
