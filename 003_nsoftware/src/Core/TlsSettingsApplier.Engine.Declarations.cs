@@ -10,9 +10,20 @@ namespace Core
 		// ApplySettings(TElSSLClient, ...) and ApplySettings(TElSimpleFTPSClient, ...): the first-commit members, moved unchanged
 		// to TlsSettingsApplier.FTPS.cs (the FTPS client's SSL engine client holds the settings).
 
+		// The first-commit member, moved unchanged out of TlsSettingsApplier.cs (the DTLS client's datagram socket, issue 21).
+		/// <summary>
+		/// Unlike the socket client overload, this one sets no timeout and no proxy.
+		/// </summary>
 		public static void ApplySocketSettings(SBSocket.TElSocket Socket, SocketSettingsStore SocketSettings)
 		{
-			ValueUtilities.ThrowNotSupported();
+			if (SocketSettings != null)
+			{
+				Socket.OutgoingLocalBinding.LocalIntfAddress = SocketSettings.LocalAddress;
+				Socket.OutgoingLocalBinding.Port = SocketSettings.LocalPort;
+				Socket.IncomingSpeedLimit = SocketSettings.IncomingSpeedLimit;
+				Socket.OutgoingSpeedLimit = SocketSettings.OutgoingSpeedLimit;
+				Socket.UseIPv6 = SocketSettings.UseIPv6;
+			}
 		}
 
 		public static void ApplyTLSExtensions(SBSSLClient.TElSSLClient Client, string Extensions)

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using Core;
 namespace nsoftware.SecureBlackbox {
-  public class DTLSClient : IDisposable, ITlsEvents, ISupercoreEvents {
+  public class DTLSClient : IDisposable, ITlsEvents2, ISupercoreEvents {
     private DtlsClientComponent obj;
     private object syncObj;
     private String rtk;
@@ -39,7 +39,7 @@ namespace nsoftware.SecureBlackbox {
     public DTLSClient(IContainer container, string rtk) {
 
       if (container != null)
-        container.Add(this);
+        container.Add(this as System.ComponentModel.IComponent);
 
       Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 

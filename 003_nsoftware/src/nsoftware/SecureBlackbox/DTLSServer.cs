@@ -1689,6 +1689,7 @@ namespace nsoftware.SecureBlackbox {
 
     }
 
+#if DTLSSERVER_ARGS_2 // the component's event args as _DTLSServer.cs has them, in full (this copy's ExternalSign args derive from an absent base)
     /// <summary>
     /// The event args classes have internal fields, filled only by the Fire* methods of this
     /// assembly. Handlers can change only the members with a public setter, and only those changes
@@ -2004,4 +2005,5 @@ namespace nsoftware.SecureBlackbox {
 
         public DTLSServerSupercoreInterceptEventArgs() {}
     }
+#endif
 }

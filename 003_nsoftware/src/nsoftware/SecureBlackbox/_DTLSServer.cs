@@ -321,7 +321,7 @@ namespace nsoftware.SecureBlackbox {
 namespace Core {
 
   public class DtlsClientComponent : TlsClientSettingsBase {
-    protected internal ITlsEvents EventSink;
+    protected internal ITlsEvents2 EventSink;
     protected internal SBDTLSClient.TElDTLSClient FClient;
     protected internal SBSocket.TElSocket FSocket;
     protected internal int DatagramSize;
@@ -345,9 +345,9 @@ namespace Core {
     /// </summary>
     internal void ApplyDefaults() {
       DtlsClientComponent b = this;
-      SessionState._apB = 4;
-      SessionState._I8b = true;
-      SocketState._SNb = 10000;
+      SessionState.VersionFlags = 4;
+      SessionState.InsecureModeAllowed = true;
+      SocketState.TimeoutValue = 10000;
       DatagramSize = 1500;
       HasFatalError = false;
       RetransmissionInterval = 0;
@@ -377,7 +377,7 @@ namespace Core {
       PlainLength = 0;
       SrtpEnabled = false;
       ReceivedStore.Clear();
-      HandshakeData._3i();
+      HandshakeData.Initialize();
       b.ClearNativeStores();
       object a = FClient;
       ValueUtilities.DisposeAndNull(ref a);
@@ -448,7 +448,7 @@ namespace Core {
       if (Disposition == SBSSLCommon.TSBSSLExtensionDisposition.tedServerHello) {
         string a = FClient.PeerExtensions.PSKIdentityHint;
         if (!ValueUtilities.IsNullOrEmptyString(a)) {
-          HandshakeData._44A = a;
+          HandshakeData.PreSharedIdentityHint = a;
           if (EventSink != null) {
             EventSink.FireNotification("TLSExtensions.PreSharedIdentityHint", a);
             EventSink.FireTLSPSK(FClient.RemoteHost, a);
@@ -503,7 +503,7 @@ namespace Core {
       if (SrtpEnabled) {
         byte[] b = i.GetSrtpKeyMaterial();
         if (EventSink != null) {
-          ITlsEvents c = EventSink;
+          ITlsEvents2 c = EventSink;
           string d = "SRTPKeyMaterial";
           byte[] e = b;
           int f = 0;
@@ -534,8 +534,8 @@ namespace Core {
         if (b) {
           // A timeout setting of zero is turned into -1 for the socket wait, while a non-blocking
           // call waits 0.
-          if (SocketState._SNb == 0) c = -1;
-          else c = SocketState._SNb;
+          if (SocketState.TimeoutValue == 0) c = -1;
+          else c = SocketState.TimeoutValue;
         }
         else {
           c = 0;
@@ -664,10 +664,10 @@ namespace Core {
         try {
           // The writability check runs only when a positive timeout is configured; with zero the
           // send call is made straight away.
-          if (SocketState._SNb > 0 ? !FSocket.CanSend(SocketState._SNb) : false) {
+          if (SocketState.TimeoutValue > 0 ? !FSocket.CanSend(SocketState.TimeoutValue) : false) {
             throw new SBSocket.EElSocketError(96270, "Connection timeout");
           }
-          e = FSocket.SendTo(b, f - c, c, ref d, FSocket.Address, (ushort)FSocket.Port, SocketState._SNb);
+          e = FSocket.SendTo(b, f - c, c, ref d, FSocket.Address, (ushort)FSocket.Port, SocketState.TimeoutValue);
           if (e != 0) throw new SBSocket.EElSocketError(e, "Failed to send data");
           c -= d;
         }
@@ -680,7 +680,7 @@ namespace Core {
       // Plain (unencrypted) datagrams are buffered only in the session mode that allows plain
       // data, matching the AllowPlainData flag set in CreateClient; in other modes they are
       // dropped.
-      if (SessionState._zr == 4) {
+      if (SessionState.TlsModeValue == 4) {
         byte[] d = b;
         int e;
         if (b != null) e = ((System.Array)d).Length;
@@ -777,12 +777,12 @@ namespace Core {
     /// </summary>
     public DtlsClientComponent(object a, object b) : base(a, b) {
       DtlsClientComponent c = this;
-      if (a is ITlsEvents) {
-        EventSink = (ITlsEvents)a;
+      if (a is ITlsEvents2) {
+        EventSink = (ITlsEvents2)a;
       }
       FClient = null;
-      HandshakeData._Uab += new SenderLengthHandler(GetBytesSent);
-      HandshakeData._jU += new SenderLengthHandler(GetBytesReceived);
+      HandshakeData.SentBytesHandler += new SenderLengthHandler(GetBytesSent);
+      HandshakeData.ReceivedBytesHandler += new SenderLengthHandler(GetBytesReceived);
       c.ApplyDefaults();
     }
     public override void DisposeManaged() {
@@ -807,17 +807,17 @@ namespace Core {
       CreateClient(a, b);
       // The client starts enabled unless the session mode turns TLS off; modes 0, 3 and 4 enable
       // it.
-      FClient.Enabled = !(SessionState._zr != 0 ? SessionState._zr == 3 : true) ? SessionState._zr == 4 : true;
+      FClient.Enabled = !(SessionState.TlsModeValue != 0 ? SessionState.TlsModeValue == 3 : true) ? SessionState.TlsModeValue == 4 : true;
       j.RaiseIntercept(0, "DTLSClient.BeforeConnect.Socket", FSocket);
       j.RaiseIntercept(0, "DTLSClient.BeforeConnect.Client", FClient);
       try {
         FSocket.Bind(true);
         int c;
-        if (SocketState._SNb == 0) c = -1;
-        else c = SocketState._SNb;
+        if (SocketState.TimeoutValue == 0) c = -1;
+        else c = SocketState.TimeoutValue;
         // A stored session is resumed only when resumption is switched on and the client reports
         // it can resume; otherwise a full handshake runs.
-        if (!SessionState._xhB ? false : FClient.CanResume) {
+        if (!SessionState.ResumptionEnabled ? false : FClient.CanResume) {
           FClient.Resume();
         }
         else {
@@ -877,8 +877,8 @@ namespace Core {
         IsReceiving = true;
         int c;
         if (b) {
-          if (SocketState._SNb == 0) c = -1;
-          else c = SocketState._SNb;
+          if (SocketState.TimeoutValue == 0) c = -1;
+          else c = SocketState.TimeoutValue;
         }
         else {
           c = 0;
@@ -1008,8 +1008,8 @@ namespace Core {
         FClient.Enabled = true;
         ((SBSSLClient.TElSSLClient)FClient).Open();
         int a;
-        if (SocketState._SNb == 0) a = -1;
-        else a = SocketState._SNb;
+        if (SocketState.TimeoutValue == 0) a = -1;
+        else a = SocketState.TimeoutValue;
         while (!FClient.Active) {
           if (!FSocket.CanReceive(a)) throw new SBSocket.EElSocketError(96270, "Connection timeout");
           ((SBSSLClient.TElSSLClient)FClient).DataAvailable();
@@ -1090,7 +1090,7 @@ namespace Core {
       FClient.AutoAdjustTimerValue = false;
       FClient.DatagramSize = DatagramSize;
       FClient.SplitLongData = SplitLongData;
-      FClient.AllowPlainData = SessionState._zr == 4;
+      FClient.AllowPlainData = SessionState.TlsModeValue == 4;
       if (RetransmissionInterval == 0) {
         FClient.UseRetransmissionTimer = false;
       }
