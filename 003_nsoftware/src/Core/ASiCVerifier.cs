@@ -85,7 +85,7 @@ namespace Core
                                     signedFiles.Add(obj.GetSignatureRecords()[i].FSignedFiles[ii]);
                                     // Validity 0 is treated here as the validly signed state that
                                     // mode 3 selects.
-                                    if (obj.GetSignatureRecords()[i].Validity == 0)
+                                    if (obj.GetSignatureRecords()[i].SignatureValidityState == 0)
                                     {
                                         signedSectionFiles.Add(obj.GetSignatureRecords()[i].FSignedFiles[ii]);
                                     }
@@ -339,7 +339,7 @@ namespace Core
             {
                 obj.VerifySignatures();
                 // After verification, the last signature in NewSignatures becomes the active one.
-                obj.ActiveNewSignature = obj.NewSignatures.ItemAt(obj.NewSignatures.Count - 1);
+                obj.ActiveNewSignature = obj.NewSignatures.GetEntry(obj.NewSignatures.Count - 1);
             }
             obj.ExtractDocuments();
         }
@@ -364,7 +364,7 @@ namespace Core
                     if (obj.NewSignatures.Count > 0)
                     {
                         obj.VerifySignatures();
-                        obj.ActiveNewSignature = obj.NewSignatures.ItemAt(obj.NewSignatures.Count - 1);
+                        obj.ActiveNewSignature = obj.NewSignatures.GetEntry(obj.NewSignatures.Count - 1);
                     }
                     obj.ExtractDocuments();
                 }

@@ -18,7 +18,7 @@ namespace Core {
 			SBCMS.TElCMSSignature cmsSignature;
 			SBTSPClient.TElCustomTSPClient tspClient;
 			int result;
-			int index = request.Signer.NewSignatures._sCb (TspHelpers.ToSequenceName (request.SignatureId));
+			int index = request.Signer.NewSignatures.IndexOfName (TspHelpers.ToSequenceName (request.SignatureId));
 			if (index < 0) {
 				TspHelpers.RaiseInvalidEntityLabel ();
 			}
@@ -54,7 +54,7 @@ namespace Core {
 
 							// The record is fetched by the same flat index, so SignatureRecords
 							// must stay aligned with the container's entry order.
-							record = request.Signer.SignatureRecords._rXA (index);
+							record = request.Signer.SignatureRecords.GetItemAt (index);
 							// Chain validation callbacks during timestamping report into
 							// ActiveNewSignature, so it has to point at the record being
 							// timestamped until the finally block restores it.
@@ -122,7 +122,7 @@ namespace Core {
 								continue;
 							}
 
-							record = request.Signer.SignatureRecords._rXA (index);
+							record = request.Signer.SignatureRecords.GetItemAt (index);
 							// Entries that sit under a XAdES container signature must also have a
 							// XAdES-capable level recorded. Otherwise the call is rejected before
 							// any state changes.
@@ -252,7 +252,7 @@ namespace Core {
 			SBTSPClient.TElCustomTSPClient tspClient;
 			SBTSPClient.TElCustomTSPClient validationClient;
 			int level;
-			int index = request.Signer.NewSignatures._sCb (TspHelpers.ToSequenceName (request.SignatureId));
+			int index = request.Signer.NewSignatures.IndexOfName (TspHelpers.ToSequenceName (request.SignatureId));
 			if (index < 0) {
 				TspHelpers.RaiseInvalidEntityLabel ();
 			}
@@ -279,7 +279,7 @@ namespace Core {
 								continue;
 							}
 
-							record = request.Signer.SignatureRecords._rXA (index);
+							record = request.Signer.SignatureRecords.GetItemAt (index);
 							request.Signer.ActiveNewSignature = record;
 							try {
 								cmsSignature = cadesSignature [k].Signature;
@@ -391,7 +391,7 @@ namespace Core {
 								continue;
 							}
 
-							record = request.Signer.SignatureRecords._rXA (index);
+							record = request.Signer.SignatureRecords.GetItemAt (index);
 							if (!TspHelpers.IsAllowedChar (record.AdesSignatureLevels)) {
 								ValueUtilities.ThrowWithCode (1048579, "The signature is not a XAdES signature");
 							}
@@ -968,7 +968,7 @@ namespace Core {
 						entry = FContainer.Directory [k];
 						// mimetype and everything under META-INF are container metadata and are
 						// never treated as signed data.
-						if ((!SBStrUtils.__Global.StringEquals (entry.FileName, "mimetype") && !SBStrUtils.__Global.StringEquals (entry.FileName, "META-INF") && !SBStrUtils.__Global.StringStartsWith (entry.UnparsedPath, "META-INF")) && (referencedPaths.IndexOf (entry.Path) < 0)) {
+						if ((!SBStrUtils.__Global.StringEquals (entry.FileName, "mimetype") && !SBStrUtils.__Global.StringEquals (entry.FileName, "META-INF") && !SBStrUtils.__Global.StringStartsWith (entry.Path, "META-INF")) && (referencedPaths.IndexOf (entry.Path) < 0)) {
 							addManifest = true;
 							break;
 						}
@@ -985,7 +985,7 @@ namespace Core {
 						entryCount = FContainer.Directory.EntriesCount;
 						for (int k = 0; k < entryCount; k++) {
 							entry = FContainer.Directory [k];
-							if (!SBStrUtils.__Global.StringEquals (entry.FileName, "mimetype") && !SBStrUtils.__Global.StringEquals (entry.FileName, "META-INF") && !SBStrUtils.__Global.StringStartsWith (entry.UnparsedPath, "META-INF")) {
+							if (!SBStrUtils.__Global.StringEquals (entry.FileName, "mimetype") && !SBStrUtils.__Global.StringEquals (entry.FileName, "META-INF") && !SBStrUtils.__Global.StringStartsWith (entry.Path, "META-INF")) {
 								if (ValueUtilities.EqualsIgnoreCase (ManifestHandlingMode, "always") || ValueUtilities.EqualsIgnoreCase (ManifestHandlingMode, "auto") || (referencedPaths.IndexOf (entry.Path) < 0)) {
 									NotifyNotification ("AddReference", entry.Path);
 									manifest.AddReference (entry, RefMimeType);
@@ -1008,7 +1008,7 @@ namespace Core {
 						entryCount = FContainer.Directory.EntriesCount;
 						for (int k = 0; k < entryCount; k++) {
 							entry = FContainer.Directory [k];
-							if (!SBStrUtils.__Global.StringEquals (entry.FileName, "mimetype") && !SBStrUtils.__Global.StringEquals (entry.FileName, "META-INF") && !SBStrUtils.__Global.StringStartsWith (entry.UnparsedPath, "META-INF")) {
+							if (!SBStrUtils.__Global.StringEquals (entry.FileName, "mimetype") && !SBStrUtils.__Global.StringEquals (entry.FileName, "META-INF") && !SBStrUtils.__Global.StringStartsWith (entry.Path, "META-INF")) {
 								if ((manifest != null) && (ValueUtilities.EqualsIgnoreCase (ManifestHandlingMode, "always") || ValueUtilities.EqualsIgnoreCase (ManifestHandlingMode, "auto") || (referencedPaths.IndexOf (entry.Path) < 0))) {
 									NotifyNotification ("AddReference", entry.Path);
 									manifest.AddReference (entry, RefMimeType);
@@ -1032,7 +1032,7 @@ namespace Core {
 						entryCount = FContainer.Directory.EntriesCount;
 						for (int k = 0; k < entryCount; k++) {
 							entry = FContainer.Directory [k];
-							if (!SBStrUtils.__Global.StringEquals (entry.FileName, "mimetype") && !SBStrUtils.__Global.StringEquals (entry.FileName, "META-INF") && !SBStrUtils.__Global.StringStartsWith (entry.UnparsedPath, "META-INF")) {
+							if (!SBStrUtils.__Global.StringEquals (entry.FileName, "mimetype") && !SBStrUtils.__Global.StringEquals (entry.FileName, "META-INF") && !SBStrUtils.__Global.StringStartsWith (entry.Path, "META-INF")) {
 								if (ValueUtilities.EqualsIgnoreCase (ManifestHandlingMode, "always") || ValueUtilities.EqualsIgnoreCase (ManifestHandlingMode, "auto") || (referencedPaths.IndexOf (entry.Path) < 0)) {
 									NotifyNotification ("AddReference", entry.Path);
 									manifest.AddReference (entry, RefMimeType);
@@ -1152,11 +1152,11 @@ namespace Core {
 
 			int referenceCount = Signer.References.Count;
 			for (int i = 0; i < referenceCount; i++) {
-				NotifyNotification ("AddXMLReference", Signer.References.get_ReferenceDefault (i).URI);
+				NotifyNotification ("AddXMLReference", Signer.References[i].URI);
 				// A custom reference ID, when set, is given to every reference, so more than one
 				// reference then shares the same ID.
 				if ((XmlRefId != null ? XmlRefId.Length : 0) > 0) {
-					Signer.References.get_ReferenceDefault (i).ID = XmlRefId;
+					Signer.References[i].ID = XmlRefId;
 				}
 			}
 
@@ -1216,12 +1216,12 @@ namespace Core {
 			SBDCSec.TElDCClientPSKRequestSignatureHandler handler = new SBDCSec.TElDCClientPSKRequestSignatureHandler ();
 			parameters = new SBDCSec.TElDCParameters ();
 			try {
-				SBDC.TSBDCAsyncSignMethod method;
+				Messaging.TSBDCAsyncSignMethod method;
 				if (AsyncDocumentState.Priority == 0) {
-					method = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
+					method = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 				} else {
 					ValueUtilities.ThrowWithCode (1048578, "Unsupported async sign method");
-					method = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
+					method = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 				}
 
 				if ((AsyncDocumentState.Tag != null ? AsyncDocumentState.Tag.Length : 0) > 0) {
@@ -1231,7 +1231,7 @@ namespace Core {
 				handler.KeyID = AsyncDocumentState.Title;
 				handler.KeySecret = AsyncDocumentState.Url;
 				parameters.AsyncSignMethod = method;
-				parameters.RequestedCertificates = SBDC.TSBDCRequestedCertificatesOption.rcoChain;
+				parameters.RequestedCertificates = Messaging.TSBDCRequestedCertificatesOption.rcoChain;
 				parameters.SecurityParameters.SignatureHandler = handler;
 				parameters.SecurityParameters.UseAuthenticatedRequests = true;
 				parameters.SecurityParameters.HashAlgorithm = AsyncDocumentState.CodePage;
@@ -1290,14 +1290,14 @@ namespace Core {
 				// Async mode supports only the B-level and policy-based levels, which need no
 				// timestamp or validation data at creation time.
 				if (InitiateAsync) {
-					SBDC.TSBDCAsyncSignMethod method;
+					Messaging.TSBDCAsyncSignMethod method;
 					if (AsyncDocumentState.Priority == 1) {
-						method = SBDC.TSBDCAsyncSignMethod.asmPKCS7;
+						method = Messaging.TSBDCAsyncSignMethod.asmPKCS7;
 					} else if (AsyncDocumentState.Priority == 0) {
-						method = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
+						method = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 					} else {
 						ValueUtilities.ThrowWithCode (1048578, "Unsupported async sign method");
-						method = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
+						method = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 					}
 
 					handler = new SBDCSec.TElDCClientPSKRequestSignatureHandler ();
@@ -1309,7 +1309,7 @@ namespace Core {
 					handler.KeyID = AsyncDocumentState.Title;
 					handler.KeySecret = AsyncDocumentState.Url;
 					parameters.AsyncSignMethod = method;
-					parameters.RequestedCertificates = SBDC.TSBDCRequestedCertificatesOption.rcoChain;
+					parameters.RequestedCertificates = Messaging.TSBDCRequestedCertificatesOption.rcoChain;
 					parameters.SecurityParameters.SignatureHandler = handler;
 					parameters.SecurityParameters.UseAuthenticatedRequests = true;
 					parameters.SecurityParameters.HashAlgorithm = AsyncDocumentState.CodePage;
@@ -1349,7 +1349,7 @@ namespace Core {
 						case 5:
 						// No chain is passed for baseline LTA; the same TSP client serves both
 						// timestamp roles.
-						processor.CreateBaselineLTA (SigningCertificate, tspClient, tspClient);
+						processor.CreateBaselineLTA (SigningCertificate, null, tspClient, tspClient);
 						break;
 						case 6:
 						processor.CreateBES (SigningCertificate, Chain, contentType);

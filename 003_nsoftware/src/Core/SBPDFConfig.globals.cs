@@ -5,253 +5,253 @@ using System.Runtime;
 
 using SBUtils;
 using SBTypes;
-using SBVariantUtils;
-using SBArrayUtils;
+
+
 using SBBaseClasses;
 using SBConstants;
 using SBX509;
 using SBStrUtils;
 using SBStreams;
-using SBSocketCore;
-using SBTimer;
-using SBTimerAPI;
-using SBURL;
-using SBHTTPCore;
-using SBHTTPClient;
+
+
+
+
+
+
 using SBCustomCertStorage;
-using SBParser;
+
 using SBMIME;
-using SBCompressionCommon;
-using SBCompression;
-using SBZipCompressor;
-using SBCodePages;
-using SBBuiltInCompression;
+
+
+
+
+
 using SBCRL;
 using SBASN1Tree;
 using SBASN1;
-using SBASN1CT;
+
 using SBMessages;
-using SBConstantsEx;
+
 using SBCryptoProv;
-using SBOID;
-using SBCustomMailAdapter;
+
+
 using SBRDN;
-using SBCustomCertStorageCommonAdapter;
+
 using SBAlgorithmIdentifier;
-using SBProgressWatcher;
-using SBOCSPMessages;
-using SBCMSStructures;
+
+
+
 using SBPKCS7;
-using SBEdwardsCurves;
-using SBCryptoProvEx;
-using SBUILDER_CONFIG;
+
+
+
 using SBWinCertStorage;
-using SBFastWinCryptCertStorage;
+
 using SBSSLCommon;
-using SBSSLAPI;
-using SBHTTPRelays;
+
+
 using SBHTTPSClient;
-using SBSSLCommonClient;
-using SBTrustedCerts;
-using SBLDAPUtils;
-using SBLDAPController;
-using SBFTPConst;
-using SBFTPUtils;
-using SBFTPCommon;
-using SBFTPCommonClient;
-using SBFTPClient;
-using SBSFTPCommonClient;
-using SBSFTPClient;
-using SBCustomDataSources;
+
+
+
+
+
+
+
+
+
+
+
+
 using SBCustomFSAdapter;
 using SBDiskFSAdapter;
-using SBSHCommon;
-using SBSHCommonClient;
-using SBSSHAPI;
+
+
+
 using SBSSHKeyStorage;
-using SBSSHClient;
-using SBLDAP;
-using SBCrypto;
-using SBASN1Syntax;
-using SBASN1Template;
-using SBLicKeyClasses;
-using SBLDAPCertStorage;
-using SBLDAPCRLStorage;
-using SBRndCrypto;
+
+
+
+
+
+
+
+
+
 using SBHashFunction;
-using SBHMAC;
-using SBMAC;
-using SBCMACCommon;
-using SBCMAC;
+
+
+
+
 using SBRSA;
 using SBDSA;
-using SBDH;
-using SBECC;
-using SBKDFCommon;
-using SBSP800_108;
-using SBSP800_56A;
-using SBPBKDF2;
-using SBFlurry;
-using SBMerkleTree;
+
+
+
+
+
+
+
+
 using SBSHA3;
-using SBSPHINCSPlusCommon;
-using SBSPHINCSPlusConfig;
-using SBSPHINCSPlus;
+
+
+
 using SBMLDSA;
-using SBEDDSA;
-using SBDigitalSignature;
-using SBRDN2;
-using SBSubjectFilters;
-using SBWinBioCommon;
-using SBX9;
-using SBX501;
-using SBX9Extensions;
-using SBX501Extensions;
-using SBX509Extensions;
+
+
+
+
+
+
+
+
+
+
 using SBCertValidator;
-using SBSLSession;
+
 using SBSSLClient;
-using SBSSLCommonServer;
+
 using SBSSLServer;
 using SBPGPKeys;
-using SBPGPFingerprint;
-using SBStructuredToken;
-using SBLicUtils;
-using SBLDAPStorage;
-using SBPFXUtils;
-using SBCAdESCommon;
-using SBCAdESUtils;
+
+
+
+
+
+
+
 using SBCAdES;
-using SBPAdESCommon;
-using SBPAdESUtils;
-using PAdES;
-using SBJOSEAlgs;
+
+
+
+
 using SBJWCrypto;
-using SBBCrypto;
-using SBPVerifier;
-using SBPKCS11;
-using SBPKCS11Management;
-using SBPEBuilder;
-using SBPEUtils;
-using SBJSBoolExpr;
+
+
+
+
+
+
+
 using SBPKCS12;
 using SBXMLDefs;
-using SBBaseFileWriteStream;
-using SBZip;
-using SBJSONUtils;
+
+
+
 using SBJSON;
-using SBFTPServer;
-using SBSSHServer;
-using SBIdentityCore;
-using SBXKMS;
-using SBJWTClaims;
-using SBSCT;
-using SBOpenSSLUtils;
-using SBBTCKeys;
-using SBGOST28147;
-using SBPEMKeyLicUtils;
-using SBEncryptionCommon;
-using SBQRCodeCore;
-using SBJIObjects;
-using SBASN1TreePDFStreamingProcessor;
-using SBPEMKeys;
-using SBPEMKeyUtils;
-using SBPEMKeyMaterialReader;
-using SBCAdESCMSVerifier;
-using SBtbsCertificate;
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
 using SBTSPCommon;
 using SBTSPClient;
-using SBTSPClientReceiver;
-using SBMessageDigests;
-using SBCAdESTimestamps;
-using SBSignTools;
-using SBSTFilters;
-using SBPDFStreamingAPI;
-using SBBitStream;
-using SBPDFCMapDecoder;
-using SBHuffman;
-using SBCCITT;
-using SBPDFGraphicContext;
-using SBPDFStreamingUtils;
-using SBPDFGraphicPath;
-using SBPDFTextExtractor;
-using SBGraphicObjectTokenizer;
-using SBCryptography;
-using SBMime;
-using SBPDFText;
-using SBPDFDestAndOutline;
-using SBPDFFont;
-using SBPDFEncryptionUtils;
-using SBPDFStreamingCryptoStream;
-using SBPDFClasses;
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
 using SBPDFUtils;
-using SBUtils2;
-using SBHTTPCommon;
-using SBSinglePartReadStream;
-using SBPDFTemplates;
-using SBPDFStreamingEncodingMap;
-using SBAbstractMessageFilter;
-using SBMessageFilters;
-using SBPDFStreamingPages;
-using SBPDFAnnot;
-using SBTSAParams;
-using SBPDFStreamingSignatureUtils;
-using SBPDFBuildInfo;
-using SBPDFCRLBdCtx;
-using SBPDFExtensions;
-using SBPDFSecurityHandler;
-using SBPDFDictGate;
-using SBPDFBox;
-using SBPDF2Img;
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
 using System.Runtime.CompilerServices;
 using SBCRLStorage;
-using SBDNSCore;
-using SBSPHINCSPlusAdapter;
-using SBMLDSAAdapter;
-using SBEDDSAAdapter;
-using SBPDFTypes;
-using SBTLSConstants;
-using SBHMAC2;
-using SBPops;
-using SBCustomCertStorageRevocationAdapter;
+
+
+
+
+
+
+
+
+
 using SBAES;
-using SBIdentityTransport;
-using SBSDPCommon;
-using SBSDP;
+
+
+
 using SBSSLConstants;
-using SBTLSCrypto;
-using SBAsyncSocket;
-using SBAsyncSocketImpl;
-using SBHTTPAsyncClient;
-using SBTLSSocketCore;
-using SBUniTLSConstants;
-using SBHTTPAsyncClientTransport;
-using SBFTPAsyncClient;
-using SBServerCertStorage;
-using SBTLSServerAsyncSocketCore;
-using SBUniTLSParameters;
-using SBFTPAsyncServer;
-using SBHTTPRecord;
-using SBHTTPPlugin;
-using SBHttpUtils;
-using SBLDAPBER;
-using SBLDAPClient;
-using SBNTKS;
-using SBPFX;
-using SBPGPKR;
-using SBPGPKeyValidator;
-using SBSHCommonServer;
-using SBSHServerBase;
-using SBHKDF;
-using SBSSHPacketParser;
-using SBSCLAlgorithms;
-using SBSHTransformSESetup;
-using SBSSHAsyncClient;
-using SBSSHAsyncServer;
-using SBUniTLSHelpers;
-using SBLDAPController2;
-using SBBLEFileUploader;
-using SBLDAPCache;
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
 namespace Core {
     /// <summary>
     /// Converts between option flag integers and the comma-separated text used by configuration

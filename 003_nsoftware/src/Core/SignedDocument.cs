@@ -1167,7 +1167,7 @@ namespace Core
 					// Timestamps belong to the removed signature when their ID equals its FullUri
 					// or starts with that URI plus the separator; for URI "S1", IDs "S1" and "S1"
 					// + separator + "x" are removed, while "S10" is kept.
-					SignatureID = Timestamps._83(lcv12)._UnB;
+					SignatureID = Timestamps.GetItemAt(lcv12).ParentEntity;
 					if (!SBStrUtils.__Global.StringEquals(SignatureID, BaseSignatureID) ? SBStrUtils.__Global.StringStartsWith(SignatureID, BaseSignatureID + new string(TspHelpers.GetSeparator(), 1)) : true)
 					{
 						// The index is not advanced after RemoveAt, because the next timestamp has

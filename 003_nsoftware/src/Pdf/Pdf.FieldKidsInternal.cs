@@ -9,7 +9,7 @@ using SBASN1Tree;
 using SBX509;
 
 using SBPDFCore;
-using SBPDFStorage;
+
 
 using SBStrUtils;
 using SBCryptoProv;

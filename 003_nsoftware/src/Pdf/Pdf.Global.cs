@@ -6,17 +6,17 @@ using SBUtils;
 using SBConstants;
 using SBPDFCore;
 
-using SBPKCS11;
+
 using SBX509;
 using SBRandom;
 using SBHashFunction;
-using SBHMAC;
+
 using SBCustomCertStorage;
-using SBTimestampCore;
+
 using SBPKCS7;
 using SBCMS;
 using SBStrUtils;
-using SBWinCryptEnumerator;
+
 
 using System.Collections;
 
@@ -28,16 +28,16 @@ namespace Pdf
 		/// These re-export SBPDFCore enum members so callers can write them without the enum type
 		/// prefix. Each value is the SBPDFCore member itself.
 		/// </summary>
-		public const SBPDFCore.TSBPDFImageType pitJPEG2000 = SBPDFCore.TSBPDFImageType.pitJPEG2000;
-		public const SBPDFCore.TSBPDFImageType pitJPEG = SBPDFCore.TSBPDFImageType.pitJPEG;
-		public const SBPDFCore.TSBPDFImageType pitMask = SBPDFCore.TSBPDFImageType.pitMask;
-		public const SBPDFCore.TSBPDFImageType pitMaskInverted = SBPDFCore.TSBPDFImageType.pitMaskInverted;
-		public const SBPDFCore.TSBPDFImageType pitCustom = SBPDFCore.TSBPDFImageType.pitCustom;
+		public const TSBPDFImageType pitJPEG2000 = TSBPDFImageType.pitJPEG2000;
+		public const TSBPDFImageType pitJPEG = TSBPDFImageType.pitJPEG;
+		public const TSBPDFImageType pitMask = TSBPDFImageType.pitMask;
+		public const TSBPDFImageType pitMaskInverted = TSBPDFImageType.pitMaskInverted;
+		public const TSBPDFImageType pitCustom = TSBPDFImageType.pitCustom;
 		
-		public const SBPDFCore.TSBPDFColorSpaceType pcstNone = SBPDFCore.TSBPDFColorSpaceType.pcstNone;
-		public const SBPDFCore.TSBPDFColorSpaceType pcstGray = SBPDFCore.TSBPDFColorSpaceType.pcstGray;
-		public const SBPDFCore.TSBPDFColorSpaceType pcstRGB = SBPDFCore.TSBPDFColorSpaceType.pcstRGB;
-		public const SBPDFCore.TSBPDFColorSpaceType pcstCMYK = SBPDFCore.TSBPDFColorSpaceType.pcstCMYK;
+		public const TSBPDFColorSpaceType pcstNone = TSBPDFColorSpaceType.pcstNone;
+		public const TSBPDFColorSpaceType pcstGray = TSBPDFColorSpaceType.pcstGray;
+		public const TSBPDFColorSpaceType pcstRGB = TSBPDFColorSpaceType.pcstRGB;
+		public const TSBPDFColorSpaceType pcstCMYK = TSBPDFColorSpaceType.pcstCMYK;
 		
 		public const SBPDFCore.TSBPDFStandardType1Font psfUnknown = SBPDFCore.TSBPDFStandardType1Font.psfUnknown;
 		public const SBPDFCore.TSBPDFStandardType1Font psfHelvetica = SBPDFCore.TSBPDFStandardType1Font.psfHelvetica;
@@ -55,19 +55,19 @@ namespace Pdf
 		public const SBPDFCore.TSBPDFStandardType1Font psfSymbol = SBPDFCore.TSBPDFStandardType1Font.psfSymbol;
 		public const SBPDFCore.TSBPDFStandardType1Font psfZapfDingbats = SBPDFCore.TSBPDFStandardType1Font.psfZapfDingbats;
 				
-		public const SBPDFCore.TSBPDFWidgetBackgroundStyle pbsDefault = SBPDFCore.TSBPDFWidgetBackgroundStyle.pbsDefault;
-		public const SBPDFCore.TSBPDFWidgetBackgroundStyle pbsNoBackground = SBPDFCore.TSBPDFWidgetBackgroundStyle.pbsNoBackground;
-		public const SBPDFCore.TSBPDFWidgetBackgroundStyle pbsCustom = SBPDFCore.TSBPDFWidgetBackgroundStyle.pbsCustom;
+		public const TSBPDFWidgetBackgroundStyle pbsDefault = TSBPDFWidgetBackgroundStyle.pbsDefault;
+		public const TSBPDFWidgetBackgroundStyle pbsNoBackground = TSBPDFWidgetBackgroundStyle.pbsNoBackground;
+		public const TSBPDFWidgetBackgroundStyle pbsCustom = TSBPDFWidgetBackgroundStyle.pbsCustom;
 		
-		public const SBPDFCore.TSBPDFWidgetBackgroundPosition pbpCenter = SBPDFCore.TSBPDFWidgetBackgroundPosition.pbpCenter;
-		public const SBPDFCore.TSBPDFWidgetBackgroundPosition pbpCustom = SBPDFCore.TSBPDFWidgetBackgroundPosition.pbpCustom;
+		public const TSBPDFWidgetBackgroundPosition pbpCenter = TSBPDFWidgetBackgroundPosition.pbpCenter;
+		public const TSBPDFWidgetBackgroundPosition pbpCustom = TSBPDFWidgetBackgroundPosition.pbpCustom;
 		
-		public const SBPDFCore.TSBPDFWidgetPositionAnchor ppaDefault = SBPDFCore.TSBPDFWidgetPositionAnchor.ppaDefault;
-		public const SBPDFCore.TSBPDFWidgetPositionAnchor ppaBottomLeft = SBPDFCore.TSBPDFWidgetPositionAnchor.ppaBottomLeft;
-		public const SBPDFCore.TSBPDFWidgetPositionAnchor ppaBottomRight = SBPDFCore.TSBPDFWidgetPositionAnchor.ppaBottomRight;
-		public const SBPDFCore.TSBPDFWidgetPositionAnchor ppaTopLeft = SBPDFCore.TSBPDFWidgetPositionAnchor.ppaTopLeft;
-		public const SBPDFCore.TSBPDFWidgetPositionAnchor ppaTopRight = SBPDFCore.TSBPDFWidgetPositionAnchor.ppaTopRight;
-		public const SBPDFCore.TSBPDFWidgetPositionAnchor ppaCenter = SBPDFCore.TSBPDFWidgetPositionAnchor.ppaCenter;
+		public const TSBPDFWidgetPositionAnchor ppaDefault = TSBPDFWidgetPositionAnchor.ppaDefault;
+		public const TSBPDFWidgetPositionAnchor ppaBottomLeft = TSBPDFWidgetPositionAnchor.ppaBottomLeft;
+		public const TSBPDFWidgetPositionAnchor ppaBottomRight = TSBPDFWidgetPositionAnchor.ppaBottomRight;
+		public const TSBPDFWidgetPositionAnchor ppaTopLeft = TSBPDFWidgetPositionAnchor.ppaTopLeft;
+		public const TSBPDFWidgetPositionAnchor ppaTopRight = TSBPDFWidgetPositionAnchor.ppaTopRight;
+		public const TSBPDFWidgetPositionAnchor ppaCenter = TSBPDFWidgetPositionAnchor.ppaCenter;
 		
 		public const SBPDFCore.TSBPDFSecurityHandlerEncryptionMethod emNone = SBPDFCore.TSBPDFSecurityHandlerEncryptionMethod.emNone;
 		public const SBPDFCore.TSBPDFSecurityHandlerEncryptionMethod emV2 = SBPDFCore.TSBPDFSecurityHandlerEncryptionMethod.emV2;

@@ -66,7 +66,7 @@ namespace Pdf
             lowBound = lowBound - 1;
             do
             {
-              this.RemoveSignatureFromField(ref state, (fields as SBPDFCore.TElPDFArray)[i], (fields as SBPDFCore.TElPDFArray));
+              TElPDFDocument.RemoveSignatureFromField(ref state, (fields as SBPDFCore.TElPDFArray)[i], (fields as SBPDFCore.TElPDFArray));
               i--;
             }
             while (i != lowBound);
@@ -76,7 +76,7 @@ namespace Pdf
           // marked as visited.
           state.Processed.Clear();
           if (state.Removed.Count > 0)
-            this.PurgeRemovedReferences(ref state, FPDFFile.Trailer);
+            TElPDFDocument.PurgeRemovedReferences(ref state, FPDFFile.Trailer);
         }
         finally
         {

@@ -791,7 +791,7 @@ namespace Pdf
 				SBUtils.__Global.ReleaseString(ref oldSigNames);
 			}
 			
-			SBPDFCore.TElPDFRef ObjAbs;
+			SBPDFCore.TElPDFIndirect ObjAbs;
 			
 			int cki, stop;
 			
@@ -815,7 +815,7 @@ namespace Pdf
 								throw new EElPDFSignatureError(721179, "Failed to reload a signature");
 							}
 							
-							(FEmptySigFields[cki] as TElPDFSignatureInfo).FAnnotObject = ObjAbs.Obj.Obj;
+							(FEmptySigFields[cki] as TElPDFSignatureInfo).FAnnotObject = ObjAbs.Obj;
 						}
 					}
 					
@@ -843,7 +843,7 @@ namespace Pdf
 								throw new EElPDFSignatureError(721179, "Failed to reload a signature");
 							}
 							
-							(FSignatureEntries[cki] as TElPDFSignature).FObject = ObjAbs.Obj.Obj;
+							(FSignatureEntries[cki] as TElPDFSignature).FObject = ObjAbs.Obj;
 						}
 					}
 					

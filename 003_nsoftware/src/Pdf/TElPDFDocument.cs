@@ -3,58 +3,58 @@ using System.Collections.Concurrent;
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
-using SBDigest;
+
 using SBBaseClasses;
 using SBCustomCertStorage;
-using SBConverter;
+
 using SBEncoding;
 using SBPDFCore;
-using SBPDFGraph;
-using SBPDFText;
-using SBPDFCrossRef;
-using SBPDFCryptoEngine;
-using SBGraphicUtils;
-using SBRC;
+
+
+
+
+
+
 using SBRandom;
 using SBUtils;
-using SBStringUtils;
+
 using SBStreams;
 using SBX509;
 using SBASN1;
 using SBASN1Tree;
 using SBPKCS12;
-using SBLicBase;
-using SBProgressUpdater;
+
+
 using SBMessages;
 using SBStringList;
-using SBByteVector;
-using SBBase64;
-using SBPointerArrayUtil;
-using SBFilters;
+
+
+
+
 using SBLists;
 using SBSharedResource;
 using SBTypes;
-using SBOcspCommon;
-using SBOcspClient;
-using SBOCSPResponder;
-using SBURI;
-using SBStreamFilter;
-using SBCustomCertStorageUtils;
-using SBCertStorage;
-using Messaging;
+
+
+
+
+
+
+
+using SBDC;
 using SBDCSec;
 using SBCAdES;
-using SBTimestampTypes;
+
 using SBPAdES;
-using SBHash;
-using SBCMSTypes;
-using SBMIMETypes;
+
+
+
 using SBOCSPClient;
 using Pdf;
-using SBHTTPCommon;
-using SBFTP;
-using SBWSHelpers;
-using SBWebSocket;
+
+
+
+
 using SBCMS;
 
 namespace Pdf
@@ -114,10 +114,6 @@ namespace Pdf
 		protected internal String FSignatureCustomDataName;
 		protected internal TElPDFPublicKeyRevocationInfo FDSSRevocationInfo;
 	
-		public Boolean Encrypted
-		{
-			get { return this.GetEncrypted(); }
-		}
 	
 		/// <summary>
 		/// Removes the handler from the activated list before freeing it, so the list never keeps a

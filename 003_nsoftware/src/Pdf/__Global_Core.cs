@@ -5,166 +5,166 @@ using System.IO;
 using System.Collections;
 using SBCustomCertStorage;
 using SBX509;
-using SBTrustedCertsStoreBase;
-using SBCertValidation;
+
+
 using SBStringList;
 using SBLists;
 using SBTypes;
 using SBASN1;
 using SBASN1Tree;
-using SBASN1TaggedData;
-using SBASN1MIME;
-using SBASN1Types;
-using SBBinaryTreeCollection;
+
+
+
+
 using SBStrUtils;
-using SBQueue;
-using SBHTTPS;
+
+
 using SBSSLCommon;
 using SBSymmetricCrypto;
 using SBHTTPSCommon;
 using SBPublicKeyCrypto;
 using SBEncoding;
-using SBBinaryTreeWriter;
-using SBDateTime;
+
+
 using SBMath;
 using SBPDFCore;
 using SBDSA;
-using SBECC;
+
 using SBRSA;
-using SBMD2;
-using SBMD4;
-using SBMD5;
+
+
+
 using SBSHA;
-using SBHMAC;
+
 using SBHashFunction;
-using SBPointStuff;
-using SBClientServer;
-using SBRelativeURI;
-using SBZLIB;
-using SBGDIDouble;
-using SBGrayscale;
-using SBPDFEncryptor;
-using SBPDFDecryptor;
-using SBPKCS11;
-using SBPerformanceCounter;
-using SBSimpleBinaryReader;
-using SBTTF;
-using SBARC4;
-using SBSimpleSymmetricCrypto;
+
+
+
+
+
+
+
+
+
+
+
+
+
+
 using SBCryptoProv;
-using SBMultiCrypto;
-using SBSelfExecutingArchives;
-using SBMultipleSign;
+
+
+
 using SBPKCS12;
-using SBES;
-using SBPDFStorage;
-using SBCertStorage;
+
+
+
 using SBWinCertStorage;
 using SBECDSA;
-using SBX509Extensions;
-using SBTimestamping;
-using SBSignedBlob;
-using SBWinsockHandle;
+
+
+
+
 using SBSocket;
-using SBSMTPServer;
-using SBFTPCommandFactory;
-using SBFTPClient;
-using SBTar;
-using SBAVLTrees;
-using SBMapFile;
-using SBThreadPool;
-using SBFTPClientTransport;
-using SBFastSegments;
-using SBClientSSH;
-using SBServerSSHKeyMaterial;
-using SBFTPServerCommand;
-using SBSimpleProgressStream;
-using SBAttributeStream;
-using SBSimpleAttributes;
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
 using SBHTTPSClient;
-using SBHTTPSFetchTransports;
-using SBStreamPipe;
-using SBTCPConnectivity;
-using SBH2SettingsAttributes;
-using SBCompoundFileBlockDevice;
-using SBLDAPAttributes;
-using SBCompoundFileStorageAttributes;
-using SBCompoundFileStorage;
-using SBPKCS7AttributesA;
-using SBFTPServer;
-using SBJson;
-using SBJavaScriptData;
-using SBConfigurationFile;
-using SBFilteredStream;
-using SBCopyrightLine;
-using SBX509Utils;
-using SBFTPOperationProcessors;
-using SBFTPServerBackendClasses;
-using SBRADIUSAttribute;
-using SBRADIUSClient;
-using SBRADIUSCommon;
-using SBRADIUSMessage;
-using SBRADIUSUtils;
-using SBLDIF;
-using SBLDAPClient;
-using SBLDAPServerCommand;
-using SBLDAPFilter;
-using SBMemoryPassword;
-using SBPDFSecurityHandler;
-using SBPDFSignatureHandler;
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
 using SBOpenTypeFont;
-using SBPDFStamper;
+
 using SBPDFUtils;
 using SBRDN;
-using SBLDAPTLVReader;
-using SBLDAPTLVWriter;
-using SBDataBlockProvider;
-using SBLDAPV3CommunicationTransports;
-using SBLDAPDataSourceManager;
-using SBLDAPDirectoryHub;
-using SBLDAPServerCommandFactory;
-using SBLDAPUtils;
-using SBLDAPServer;
-using SBLDAPServerBackendClasses;
-using SBLDAPv3;
-using SBSDFSignedData;
+
+
+
+
+
+
+
+
+
+
+
+
 using SBAlgorithmIdentifier;
-using SBAttributeCertificate;
-using SBCertificateRevocationListEntry;
-using SBCertificateRevocationList;
-using SBDistributionPoint;
-using SBExtendedKeyUsage;
-using SBGeneralName;
-using SBGeneralSubtree;
-using SBHashAlgorithmResolver;
-using SBHoldInstruction;
-using SBLDAPURL;
-using SBNameConstraints;
-using SBObjectDigestInfo;
-using SBOtherRecipientInfo;
-using SBPolicyMappings;
-using SBPolicyQualifier;
-using SBPolicyQualifierInfo;
-using SBStandardCertExtensions;
-using SBStandardExtensions;
-using SBEncryptedData;
-using SBEncryptedPrivateKeyInfo;
-using SBX501Name;
-using SBFileURLToAttribute;
-using SBHTTPURLToAttribute;
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
 using SBRC4;
-using SBRSAKeyMaterial;
-using SBRSACrypto;
-using SBRSAKeyGen;
-using SBSCEPClient;
-using SBSCEPURL;
-using SBTripleDES;
-using SecureBlackbox.X509;
+
+
+
+
+
+
+
 using SBCMS;
-using SBSMIME;
-using SBASN1Parser;
+
+
 using SBBaseClasses;
-using SBClientTransportFactory;
+
 namespace Pdf
 {
 	public partial class __Global
@@ -173,10 +173,6 @@ namespace Pdf
 		internal static readonly string[] GlyphNamesStr;
 		
 		internal static readonly ushort[] GlyphNamesIdx;
-		
-		internal static SBLists.ArrayList KnownSecurityHandlers;
-		
-		internal static SBSharedResource.TElSharedResource KnownSecurityHandlersSynchronizer;
 		
 		internal static TElPDFSecurityHandler.MetaClass FindSecurityHandlerClass(string Name, bool EncryptionHandler, bool SignatureHandler)
 		{
@@ -609,6 +605,8 @@ namespace SBOpenTypeFont
 	}
 	
 }
+// SBCMS's commitment-type attribute (the PAdES signer's): kept out until SBCMS's TElCMSProperty and __Global are built.
+#if SB_PDF_CMS_COMMITMENT
 namespace SBCMS
 {
 	
@@ -987,3 +985,4 @@ namespace SBCMS
 	}
 	
 }
+#endif

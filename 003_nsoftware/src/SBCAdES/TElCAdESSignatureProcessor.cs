@@ -22,7 +22,12 @@ namespace SBCAdES
 		public class TSignature
 		{
 			public bool UsePSS;
+			/// <summary>Signing option bits added to those of the level (the ASiC engine sets 262144).</summary>
+			public int SigningOptions;
 		}
+
+		/// <summary>Adds option bit 128 (signing-certificate v2 whatever the fingerprint algorithm) when set.</summary>
+		public bool ForceSigningCertificateV2;
 
 		// Signing options of TElCMSSignature: 1 signed attributes, 2 signing time, 4 content type, 16 include the signing
 		// certificate, 32 signing-certificate attribute, 128 signing-certificate v2.
@@ -175,7 +180,7 @@ namespace SBCAdES
 		void Sign(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, int Options)
 		{
 			TElCMSSignature sig = FCMSSignature;
-			sig.SigningOptions = sig.SigningOptions | Options;
+			sig.SigningOptions = sig.SigningOptions | Options | Signature.SigningOptions | (ForceSigningCertificateV2 ? 128 : 0);
 			sig.UsePSS = Signature.UsePSS;
 			if (ContentType != null && ContentType.Length > 0)
 				sig.ContentType = ContentType;

@@ -4,7 +4,7 @@
 // AssignAndAcqureCRL (reached only through such a CRL) reloads the target from the source's binary.
 namespace SBCRL
 {
-	public class TElCRLObjectFactory : SBBaseClasses.TSBDisposableBase
+	public partial class TElCRLObjectFactory : SBBaseClasses.TSBDisposableBase
 	{
 		// The global setting Core.ProviderSettings reads and writes; this factory keeps no shared copies, so it is only held.
 		public bool UseObjectCaching;

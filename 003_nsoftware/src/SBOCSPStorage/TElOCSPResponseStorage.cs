@@ -2,7 +2,7 @@
 // writer): the in-memory OCSP response storage. It owns the responses added to it.
 namespace SBOCSPStorage
 {
-	public class TElOCSPResponseStorage : SBBaseClasses.TSBDisposableBase
+	public partial class TElOCSPResponseStorage : SBBaseClasses.TSBDisposableBase
 	{
 		readonly SBLists.ArrayList FList = new SBLists.ArrayList();
 

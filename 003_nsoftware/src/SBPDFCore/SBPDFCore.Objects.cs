@@ -11,6 +11,22 @@ namespace SBPDFCore
 		public EElPDFError(string AMessage) : base(AMessage) { }
 		public EElPDFError(int AErrorCode, string AMessage) : base(AErrorCode, AMessage) { }
 		public EElPDFError(int AErrorCode, string AMessageFormat, string Param1) : base(AErrorCode, AMessageFormat, Param1) { }
+		public EElPDFError(int AErrorCode, int ASupplErrorCode, string AMessage) : base(AErrorCode, ASupplErrorCode, AMessage) { }
+		public EElPDFError(int AErrorCode, string AMessage, Exception InnerException) : base(AErrorCode, AMessage, InnerException) { }
+		public EElPDFError(int AErrorCode, string AMessage, bool AInsertErrorCodeToMessage) : base(AErrorCode, AMessage, AInsertErrorCodeToMessage) { }
+		public EElPDFError(int AErrorCode, string AMessageFormat, int Param1) : base(AErrorCode, AMessageFormat, Param1) { }
+		public EElPDFError(int AErrorCode, string AMessageFormat, string Param1, int Param2) : base(AErrorCode, AMessageFormat, Param1, Param2) { }
+		public EElPDFError(int AErrorCode, string AMessageFormat, int Param1, string Param2) : base(AErrorCode, AMessageFormat, Param1, Param2) { }
+		public EElPDFError(int AErrorCode, string AMessageFormat, int Param1, int Param2) : base(AErrorCode, AMessageFormat, Param1, Param2) { }
+		public EElPDFError(int AErrorCode, string AMessageFormat, string Param1, string Param2) : base(AErrorCode, AMessageFormat, Param1, Param2) { }
+		public EElPDFError(int AErrorCode, string AMessageFormat, string Param1, int Param2, int Param3) : base(AErrorCode, AMessageFormat, Param1, Param2, Param3) { }
+		public EElPDFError(int AErrorCode, string AMessageFormat, int Param1, int Param2, int Param3) : base(AErrorCode, AMessageFormat, Param1, Param2, Param3) { }
+		public EElPDFError(int AErrorCode, string AMessageFormat, int Param1, int Param2, int Param3, int Param4) : base(AErrorCode, AMessageFormat, Param1, Param2, Param3, Param4) { }
+		public EElPDFError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1) { }
+		public EElPDFError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1) { }
+		public EElPDFError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1, int Param2) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2) { }
+		public EElPDFError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1, string Param2) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2) { }
+		public EElPDFError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1, string Param2) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2) { }
 	}
 
 	public class EElPDFTypeError : EElPDFError
@@ -33,6 +49,9 @@ namespace SBPDFCore
 		}
 
 		public TElPDFObject Parent { get { return FParent; } }
+
+		/// <summary>The object's serialized form.</summary>
+		public byte[] Data { get { MemoryStream ms = new MemoryStream(); WriteBody(ms); return ms.ToArray(); } }
 
 		public virtual TElPDFObject CreateCopy()
 		{
@@ -75,6 +94,7 @@ namespace SBPDFCore
 		public double Value;
 		public TElPDFReal(TElPDFFile Owner) : base(Owner) { }
 		public long IntValue { get { return (long)Value; } set { Value = value; } }
+		public double RealValue { get { return Value; } set { Value = value; } }
 		public override TElPDFObject CreateCopy() { TElPDFReal r = new TElPDFReal(FFile); r.Value = Value; return r; }
 		protected internal override void WriteBody(Stream S)
 		{
@@ -127,6 +147,8 @@ namespace SBPDFCore
 		protected internal SBLists.ArrayList FList = new SBLists.ArrayList();
 		// Bytes written between the items.
 		public byte[] Between;
+		// Bytes written before the array's first item.
+		public byte[] Before;
 		public TElPDFArray(TElPDFFile Owner) : base(Owner) { }
 		public int Count { get { return FList.Count; } }
 		public TElPDFObject this[long Index] { get { return FList[(int)Index] as TElPDFObject; } set { SetItem(Index, value); } }
@@ -173,6 +195,21 @@ namespace SBPDFCore
 		public void AddInt(string Name, long Value) { TElPDFReal r = new TElPDFReal(FFile); r.Value = Value; Add(Name, r); }
 		public void AddBoolean(string Name, bool Value) { TElPDFBoolean r = new TElPDFBoolean(FFile); r.Bool = Value; Add(Name, r); }
 		public void AddString(string Name, string Value) { TElPDFString r = new TElPDFString(FFile); r.Str = Value; Add(Name, r); }
+
+		// With Replace an existing entry of the name is replaced, else it is kept and nothing is added.
+		public void AddInt(string Name, long Value, bool Replace) { if (Replace || GetItemByName(Name) == null) SetItemByName(Name, new TElPDFReal(FFile) { Value = Value }); }
+		public void AddBoolean(string Name, bool Value, bool Replace) { if (Replace || GetItemByName(Name) == null) SetItemByName(Name, new TElPDFBoolean(FFile) { Bool = Value }); }
+		public void AddString(string Name, string Value, TPDFStringEncoding Encoding, bool Replace)
+		{
+			if (!Replace && GetItemByName(Name) != null) return;
+			TElPDFString r = new TElPDFString(FFile);
+			r.Str = Value;
+			r.Encoding = Encoding;
+			SetItemByName(Name, r);
+		}
+
+		/// <summary>The value of the Index-th entry.</summary>
+		public TElPDFObject this[int Index] { get { return FValues[Index] as TElPDFObject; } }
 
 		public TElPDFObject GetItemByName(string Name)
 		{
@@ -231,6 +268,23 @@ namespace SBPDFCore
 		public byte[] Stream = new byte[0];
 		public TElPDFStream(TElPDFFile Owner) : base(Owner) { Dict = new TElPDFDictionary(Owner); }
 		public TElPDFDictionary Dict { get { return FDict; } set { FDict = value; if (value != null) value.FParent = this; } }
+
+		/// <summary>The stream's data with its /FlateDecode filter undone (other filters are left as they are).</summary>
+		public byte[] DecompressedStream
+		{
+			get
+			{
+				TElPDFObject f = FDict.GetItemByName("Filter");
+				if (f is TElPDFRef) f = (f as TElPDFRef).Obj == null ? null : (f as TElPDFRef).Obj.Obj;
+				if (f is TElPDFArray && (f as TElPDFArray).Count == 1) f = (f as TElPDFArray)[0];
+				if (!(f is TElPDFName) || (f as TElPDFName).Name != "FlateDecode")
+					return Stream;
+				MemoryStream ms = new MemoryStream();
+				using (Org.BouncyCastle.Utilities.Zlib.ZInputStream z = new Org.BouncyCastle.Utilities.Zlib.ZInputStream(new MemoryStream(Stream)))
+					z.CopyTo(ms);
+				return ms.ToArray();
+			}
+		}
 		public override TElPDFObject CreateCopy() { TElPDFStream r = new TElPDFStream(FFile); r.Dict = FDict.CreateCopy() as TElPDFDictionary; r.Stream = (byte[])Stream.Clone(); return r; }
 		protected internal override void WriteBody(Stream S)
 		{
@@ -254,6 +308,9 @@ namespace SBPDFCore
 		public TElPDFObject Obj { get { return FObj; } set { FObj = value; if (value != null) value.FParent = this; } }
 		// Marks the object for the next incremental update.
 		public void XrefAdd() { FXrefAdded = true; }
+		protected internal bool FXrefFree;
+		/// <summary>Frees the object: the next save writes it as a free cross-reference entry.</summary>
+		public void XrefFree() { FXrefFree = true; }
 		public bool XrefAdded() { return FXrefAdded; }
 		protected internal override void WriteBody(Stream S)
 		{
@@ -276,4 +333,38 @@ namespace SBPDFCore
 		public override TElPDFObject CreateCopy() { TElPDFRef r = new TElPDFRef(FFile); r.SetNumbers(FObjNumber, FGenNumber); return r; }
 		protected internal override void WriteBody(Stream S) { WriteText(S, FObjNumber + " " + FGenNumber + " R"); }
 	}
+
+	/// <summary>A comment line of the file ("%...").</summary>
+	public class TElPDFComment : TElPDFObject
+	{
+		public string Text = "";
+		public TElPDFComment(TElPDFFile Owner) : base(Owner) { }
+		protected internal override void WriteBody(Stream S) { WriteText(S, "%" + Text); }
+	}
+
+	// The unit's enums and event types (absent from the repo), written from their callers.
+
+	public enum TSBPDFStandardType1Font { psfUnknown, psfTimesRoman, psfTimesBold, psfTimesItalic, psfTimesBoldItalic, psfHelvetica, psfHelveticaBold, psfHelveticaOblique, psfHelveticaBoldOblique, psfCourier, psfCourierBold, psfCourierOblique, psfCourierBoldOblique, psfSymbol, psfZapfDingbats }
+
+
+
+
+	/// <summary>The standard security handler's crypt methods: none, RC4 (V2), AES-128 (AESV2), AES-256 (AESV3, AESV4 the ISO 32000-2 name).</summary>
+	public enum TSBPDFSecurityHandlerEncryptionMethod { emNone, emUnknown, emV2, emAESV2, emAESV3, emAESV4 }
+
+	public enum TSBPDFEncryptionSubject { esString, esStream }
+
+	/// <summary>Called for each string or stream object when the document is encrypted or decrypted; false stops the walk.</summary>
+	public delegate bool TSBPDFCallbackFunc(TElPDFObject Obj);
+
+	public delegate void TSBPDFProgressEvent(object Sender, int Progress, ref bool Cancel);
+
+	public delegate void TSBPDFCreateTemporaryStreamEvent(object Sender, ref Stream Stream, ref bool FreeOnFinish);
+
+	public delegate void TSBPDFDecryptionInfoNeededEvent(object Sender);
+
+	public enum TPDFXrefEntryType { etFree, etNormal, etObjStream }
+
+	/// <summary>How the file is saved: changes appended as an incremental update, or the whole file rewritten.</summary>
+	public enum TPDFAssembleType { atAppendChanges, atReassemble }
 }

@@ -13,9 +13,12 @@ namespace SBPDFCore
 		public int ObjN;
 		public int GenN;
 		public long Ofs;
+		public TPDFXrefEntryType EntryType = TPDFXrefEntryType.etNormal;
+		// For an object kept in an object stream: that stream's object number (Ofs is then the index in it).
+		public int StmObjN;
 	}
 
-	public class TElPDFFile : SBBaseClasses.TSBDisposableBase
+	public partial class TElPDFFile : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal object FOwner;
 		protected internal List<byte[]> FWhitespaces = new List<byte[]>();
@@ -30,6 +33,26 @@ namespace SBPDFCore
 		public string NewLine = "\r\n";
 		public int Version;
 		public bool ContainsObjectStreams;
+		// How Save writes: appended as an incremental update, or the whole file rewritten as one revision.
+		public TPDFAssembleType AssembleType = TPDFAssembleType.atAppendChanges;
+		public bool PromptReassemble, SplitHybridReferenceSection, SkipObjLoadingFromObjStream;
+		protected internal Dictionary<long, TElPDFXrefEntry> FEntries = new Dictionary<long, TElPDFXrefEntry>();
+		protected internal TSBPDFProgressEvent FOnProgress;
+		protected internal TSBPDFCallbackFunc FOnDecryptStream;
+		protected internal TSBPDFCreateTemporaryStreamEvent FOnCreateTemporaryStream;
+
+		public event TSBPDFProgressEvent OnProgress { add { FOnProgress += value; } remove { FOnProgress -= value; } }
+		public event TSBPDFCallbackFunc OnDecryptStream { add { FOnDecryptStream += value; } remove { FOnDecryptStream -= value; } }
+		public event TSBPDFCreateTemporaryStreamEvent OnCreateTemporaryStream { add { FOnCreateTemporaryStream += value; } remove { FOnCreateTemporaryStream -= value; } }
+
+		/// <summary>Hybrid files (a classic table plus an XRefStm cross-reference stream) are not read, so never true.</summary>
+		public bool HybridXRefUsed { get { return false; } }
+
+		public TElPDFXrefEntry GetXRefEntry(int ObjNumber, int GenNumber)
+		{
+			TElPDFXrefEntry e;
+			return FEntries.TryGetValue(((long)ObjNumber << 16) | (uint)GenNumber, out e) ? e : null;
+		}
 
 		public TElPDFFile(object Owner)
 		{
@@ -121,18 +144,28 @@ namespace SBPDFCore
 				ofs = prev != null ? prev.IntValue : -1;
 			}
 			List<TElPDFXrefEntry> list = new List<TElPDFXrefEntry>();
+			FEntries.Clear();
 			foreach (TElPDFXrefEntry e in entries.Values)
-				if (e != null) list.Add(e);
+				if (e != null) { list.Add(e); FEntries[((long)e.ObjN << 16) | (uint)e.GenN] = e; }
 			list.Sort((a, b) => new TXrefSortByOfs().Compare(a, b));
 			foreach (TElPDFXrefEntry e in list)
 			{
+				if (e.EntryType == TPDFXrefEntryType.etObjStream)
+					continue;
 				TElPDFIndirect obj = ReadIndirect(e.Ofs);
 				if (obj.ObjNumber != e.ObjN)
 					throw new EElPDFError("Invalid cross-reference entry for object " + e.ObjN.ToString());
 				obj.FOffset = e.Ofs;
 				Add(obj);
 			}
+			LoadObjectStreams(list);
 		}
+
+		// Cross-reference streams and object streams (TElPDFFile.XRefStreams.cs): without that file a cross-reference
+		// stream is refused below.
+		partial void ReadXRefStream(long Offset, Dictionary<long, TElPDFXrefEntry> Entries, ref TElPDFXRef Section);
+
+		partial void LoadObjectStreams(List<TElPDFXrefEntry> Entries);
 
 		protected internal TElPDFXRef ReadXRefSection(long Offset, Dictionary<long, TElPDFXrefEntry> Entries)
 		{
@@ -142,6 +175,10 @@ namespace SBPDFCore
 			SkipWhitespace();
 			if (!ReadKeyword("xref"))
 			{
+				TElPDFXRef stream = null;
+				ReadXRefStream(Offset, Entries, ref stream);
+				if (stream != null)
+					return stream;
 				ContainsObjectStreams = true;
 				throw new EElPDFError("Cross-reference streams are not supported");
 			}
@@ -442,10 +479,18 @@ namespace SBPDFCore
 		/// </summary>
 		public void Save()
 		{
+			if (AssembleType == TPDFAssembleType.atReassemble)
+			{
+				SaveReassembled();
+				return;
+			}
 			List<TElPDFXrefEntry> written = new List<TElPDFXrefEntry>();
 			List<TElPDFIndirect> changed = new List<TElPDFIndirect>();
 			foreach (TElPDFIndirect o in FObjects.Values)
-				if (o.FXrefAdded) changed.Add(o);
+				if (o.FXrefFree)
+					written.Add(new TElPDFXrefEntry { ObjN = o.ObjNumber, GenN = o.GenNumber + 1, EntryType = TPDFXrefEntryType.etFree });
+				else if (o.FXrefAdded) changed.Add(o);
+			RemoveFreed();
 			changed.Sort((a, b) => a.ObjNumber - b.ObjNumber);
 			Stream.Seek(0, SeekOrigin.End);
 			byte[] nl = NewLineBytes;
@@ -467,7 +512,7 @@ namespace SBPDFCore
 				while (j + 1 < written.Count && written[j + 1].ObjN == written[j].ObjN + 1) j++;
 				sb.Append(written[i].ObjN).Append(' ').Append(j - i + 1).Append('\n');
 				for (int k = i; k <= j; k++)
-					sb.Append(written[k].Ofs.ToString("D10")).Append(' ').Append(written[k].GenN.ToString("D5")).Append(" n\r\n");
+					sb.Append(written[k].Ofs.ToString("D10")).Append(' ').Append(written[k].GenN.ToString("D5")).Append(written[k].EntryType == TPDFXrefEntryType.etFree ? " f\r\n" : " n\r\n");
 				i = j + 1;
 			}
 			sb.Append("trailer\n");
@@ -480,6 +525,62 @@ namespace SBPDFCore
 			TElPDFXRef section = new TElPDFXRef(this);
 			section.Trailer = trailer;
 			FXRefs.Insert(0, section);
+			FTrailer = trailer;
+			FStartXRef = xrefOfs;
+		}
+	
+		/// <summary>Objects freed by XrefFree leave the file's object table.</summary>
+		protected internal void RemoveFreed()
+		{
+			List<TElPDFIndirect> freed = new List<TElPDFIndirect>();
+			foreach (TElPDFIndirect o in FObjects.Values)
+				if (o.FXrefFree) freed.Add(o);
+			foreach (TElPDFIndirect o in freed)
+			{
+				FObjects.Remove(((long)o.ObjNumber << 16) | (uint)o.GenNumber);
+				TElPDFObject r = FRoot.Find(o.ObjNumber, o.GenNumber);
+				if (r != null) FRoot.Remove(r);
+			}
+		}
+
+		/// <summary>Rewrites the whole stream as one revision: header, every object, one cross-reference table and a
+		/// trailer without Prev.</summary>
+		protected internal void SaveReassembled()
+		{
+			RemoveFreed();
+			List<TElPDFIndirect> objs = new List<TElPDFIndirect>(FObjects.Values);
+			objs.Sort((a, b) => a.ObjNumber - b.ObjNumber);
+			Stream.SetLength(0);
+			Stream.Position = 0;
+			TElPDFObject.WriteText(Stream, "%PDF-" + (Version / 100) + "." + (Version / 10 % 10) + "\n");
+			Stream.Write(new byte[] { 0x25, 0xE2, 0xE3, 0xCF, 0xD3, 0x0A }, 0, 6);
+			int last = GetLastObjectNum();
+			long[] offs = new long[last + 1];
+			int[] gens = new int[last + 1];
+			foreach (TElPDFIndirect o in objs)
+			{
+				o.FOffset = offs[o.ObjNumber] = Stream.Position;
+				gens[o.ObjNumber] = o.GenNumber;
+				o.WriteTo(Stream);
+				Stream.Write(NewLineBytes, 0, NewLineBytes.Length);
+				o.FXrefAdded = false;
+			}
+			long xrefOfs = Stream.Position;
+			StringBuilder sb = new StringBuilder("xref\n0 " + (last + 1) + "\n0000000000 65535 f\r\n");
+			for (int i = 1; i <= last; i++)
+				sb.Append(offs[i] > 0 ? offs[i].ToString("D10") + " " + gens[i].ToString("D5") + " n\r\n" : "0000000000 00001 f\r\n");
+			sb.Append("trailer\n");
+			TElPDFObject.WriteText(Stream, sb.ToString());
+			TElPDFDictionary trailer = FTrailer.CreateCopy() as TElPDFDictionary;
+			trailer.SetItemByName("Size", new TElPDFReal(this) { Value = last + 1 });
+			trailer.RemoveItemByName("Prev");
+			trailer.RemoveItemByName("XRefStm");
+			trailer.WriteTo(Stream);
+			TElPDFObject.WriteText(Stream, "\nstartxref\n" + xrefOfs + "\n%%EOF\n");
+			TElPDFXRef section = new TElPDFXRef(this);
+			section.Trailer = trailer;
+			FXRefs.Clear();
+			FXRefs.Add(section);
 			FTrailer = trailer;
 			FStartXRef = xrefOfs;
 		}

@@ -8,7 +8,7 @@ using SBASN1Tree;
 
 namespace SBTSPClient
 {
-	public class TElClientTSPInfo : SBTSPCommon.TElTSPInfo
+	public partial class TElClientTSPInfo : SBTSPCommon.TElTSPInfo
 	{
 		protected internal byte[] FMessageImprint;
 		protected internal byte[] FHashedData;

@@ -1,0 +1,180 @@
+// The absent half of TElPDFDocument (issue 21), written from its callers in the other partial files: field names,
+// the duplicate-signature check, the embedded-file list (/Names /EmbeddedFiles) read on open and written back on save,
+// and the two signing steps, which need a signature handler (none is in the repo) and raise.
+using System;
+using SBPDFCore;
+
+namespace Pdf
+{
+	public partial class TElPDFDocument
+	{
+		/// <summary>The field's fully qualified name: the T names of its /Parent chain joined by dots, then Value.</summary>
+		protected internal string BuildFullNameFromSigValue(TElPDFDictionary Dict, string Value)
+		{
+			string result = Value ?? "";
+			TElPDFDictionary parent = Dict == null ? null : SBPDFCore.__Global.UnwrapPDFObject(Dict.GetItemByName("Parent")) as TElPDFDictionary;
+			for (int depth = 0; parent != null && depth < 64; depth++)
+			{
+				string t = SBPDFCore.__Global.DecodeTextString(SBPDFCore.__Global.GetStringObjectFromDictionary(parent, "T", false));
+				if (t.Length > 0)
+					result = t + "." + result;
+				parent = SBPDFCore.__Global.UnwrapPDFObject(parent.GetItemByName("Parent")) as TElPDFDictionary;
+			}
+			return result;
+		}
+
+		protected internal bool IsSignatureAlreadyPresent(TElPDFObject V)
+		{
+			for (int i = 0; i < FSignatureEntries.Count; i++)
+				if ((FSignatureEntries[i] as TElPDFSignature).FObject == V)
+					return true;
+			return false;
+		}
+
+		TElPDFArray EmbeddedFileNames(bool Create)
+		{
+			TElPDFDictionary catalog = GetDocumentCatalog();
+			if (catalog == null) return null;
+			TElPDFDictionary names = SBPDFCore.__Global.GetDictionaryObjectFromDictionary(catalog, "Names", false);
+			if (names == null && Create)
+			{
+				names = new TElPDFDictionary(FPDFFile);
+				catalog.SetItemByName("Names", names);
+				if (catalog.Parent is TElPDFIndirect) (catalog.Parent as TElPDFIndirect).XrefAdd();
+			}
+			TElPDFDictionary ef = names == null ? null : SBPDFCore.__Global.GetDictionaryObjectFromDictionary(names, "EmbeddedFiles", false);
+			if (ef == null && Create)
+			{
+				ef = new TElPDFDictionary(FPDFFile);
+				names.SetItemByName("EmbeddedFiles", ef);
+			}
+			TElPDFArray arr = ef == null ? null : SBPDFCore.__Global.GetArrayObjectFromDictionary(ef, "Names", false);
+			if (arr == null && Create)
+			{
+				arr = new TElPDFArray(FPDFFile);
+				ef.SetItemByName("Names", arr);
+			}
+			if (Create)
+				for (TElPDFObject o = arr; o != null; o = o.Parent)
+					if (o is TElPDFIndirect) { (o as TElPDFIndirect).XrefAdd(); break; }
+			return arr;
+		}
+
+		/// <summary>Reads the embedded files of the name tree's leaf array (name, file specification pairs).</summary>
+		protected internal void ExtractAttachedFilesInformation()
+		{
+			ClearAttachedFiles();
+			TElPDFArray arr = EmbeddedFileNames(false);
+			for (int i = 0; arr != null && i + 1 < arr.Count; i += 2)
+			{
+				TElPDFDictionary spec = SBPDFCore.__Global.UnwrapPDFObject(arr[i + 1]) as TElPDFDictionary;
+				TElPDFString name = SBPDFCore.__Global.UnwrapPDFObject(arr[i]) as TElPDFString;
+				if (spec == null || name == null) continue;
+				TElPDFFileAttachment a = new TElPDFFileAttachment();
+				a.FObjectName = SBPDFCore.__Global.DecodeTextString(name.BinaryValue);
+				a.FFilename = SBPDFCore.__Global.DecodeTextString(SBPDFCore.__Global.GetStringObjectFromDictionary(spec, "F", false));
+				a.FUnicodeFilename = SBPDFCore.__Global.DecodeTextString(SBPDFCore.__Global.GetStringObjectFromDictionary(spec, "UF", false));
+				a.FDescription = SBPDFCore.__Global.DecodeTextString(SBPDFCore.__Global.GetStringObjectFromDictionary(spec, "Desc", false));
+				a.FAttObj = spec;
+				a.FNamesObj = arr;
+				TElPDFDictionary efd = SBPDFCore.__Global.GetDictionaryObjectFromDictionary(spec, "EF", false);
+				a.FStreamObj = efd == null ? null : SBPDFCore.__Global.UnwrapPDFObject(efd.GetItemByName("F")) as TElPDFStream;
+				if (a.FStreamObj != null)
+				{
+					a.FSubType = SBPDFCore.__Global.GetNameObjectFromDictionary(a.FStreamObj.Dict, "Subtype", "", false);
+					TElPDFDictionary p = SBPDFCore.__Global.GetDictionaryObjectFromDictionary(a.FStreamObj.Dict, "Params", false);
+					a.FSize = SBPDFCore.__Global.GetIntObjectFromDictionary(p, "Size", 0, false);
+					a.FCreationDate = SBPDFCore.__Global.DecodePDFDate(SBPDFCore.__Global.DecodeTextString(SBPDFCore.__Global.GetStringObjectFromDictionary(p, "CreationDate", false)));
+					a.FModificationDate = SBPDFCore.__Global.DecodePDFDate(SBPDFCore.__Global.DecodeTextString(SBPDFCore.__Global.GetStringObjectFromDictionary(p, "ModDate", false)));
+				}
+				a.FModified = false;
+				FAttachedFiles.Add(a);
+			}
+		}
+
+		/// <summary>Writes removed, new and changed attachments into the name tree; true when anything changed.</summary>
+		protected internal bool RefreshAttachedFiles()
+		{
+			bool changed = false;
+			for (int i = 0; i < FRemovedAttachedFiles.Count; i++)
+			{
+				TElPDFFileAttachment a = FRemovedAttachedFiles[i] as TElPDFFileAttachment;
+				if (a == null || a.FNamesObj == null || a.FAttObj == null) continue;
+				for (int k = 0; k + 1 < a.FNamesObj.Count; k += 2)
+					if (SBPDFCore.__Global.UnwrapPDFObject(a.FNamesObj[k + 1]) == a.FAttObj)
+					{
+						TElPDFObject n = a.FNamesObj[k], v = a.FNamesObj[k + 1];
+						a.FNamesObj.Remove(n);
+						a.FNamesObj.Remove(v);
+						for (TElPDFObject o = a.FNamesObj; o != null; o = o.Parent)
+							if (o is TElPDFIndirect) { (o as TElPDFIndirect).XrefAdd(); break; }
+						changed = true;
+						break;
+					}
+			}
+			FRemovedAttachedFiles.Clear();
+			for (int i = 0; i < FAttachedFiles.Count; i++)
+			{
+				TElPDFFileAttachment a = FAttachedFiles[i] as TElPDFFileAttachment;
+				if (a == null || !a.FModified || a.FDataStream == null) continue;
+				int n = 0, g = 0;
+				TElPDFStream st = SBPDFCore.__Global.CreateStream(FPDFFile);
+				st.Stream = a.FDataStream.ToArray();
+				SBPDFCore.__Global.AddNameObjectToDictionary(st.Dict, "Type", "EmbeddedFile");
+				if (!string.IsNullOrEmpty(a.FSubType))
+					SBPDFCore.__Global.AddNameObjectToDictionary(st.Dict, "Subtype", a.FSubType);
+				TElPDFDictionary p = new TElPDFDictionary(FPDFFile);
+				SBPDFCore.__Global.AddIntObjectToDictionary(p, "Size", st.Stream.Length);
+				bool utc = (2 & FAssemblyOptions) == 2;
+				if (a.FCreationDate != DateTime.MinValue && a.FCreationDate.Year > 1)
+					SBPDFCore.__Global.AddStringObjectToDictionary(p, "CreationDate", SBPDFCore.__Global.EncodeTextString(SBPDFCore.__Global.EncodePDFDate(a.FCreationDate, utc)), TPDFStringEncoding.seBinary);
+				if (a.FModificationDate != DateTime.MinValue && a.FModificationDate.Year > 1)
+					SBPDFCore.__Global.AddStringObjectToDictionary(p, "ModDate", SBPDFCore.__Global.EncodeTextString(SBPDFCore.__Global.EncodePDFDate(a.FModificationDate, utc)), TPDFStringEncoding.seBinary);
+				st.Dict.Add("Params", p);
+				SBPDFCore.__Global.CompressStream(st, false);
+				CreateIndirectObject(st, ref n, ref g);
+				TElPDFDictionary spec = new TElPDFDictionary(FPDFFile);
+				SBPDFCore.__Global.AddNameObjectToDictionary(spec, "Type", "Filespec");
+				SBPDFCore.__Global.AddStringObjectToDictionary(spec, "F", SBPDFCore.__Global.EncodeTextString(a.FFilename), TPDFStringEncoding.seBinary);
+				SBPDFCore.__Global.AddStringObjectToDictionary(spec, "UF", SBPDFCore.__Global.EncodeTextString(string.IsNullOrEmpty(a.FUnicodeFilename) ? a.FFilename : a.FUnicodeFilename), TPDFStringEncoding.seBinary);
+				if (!string.IsNullOrEmpty(a.FDescription))
+					SBPDFCore.__Global.AddStringObjectToDictionary(spec, "Desc", SBPDFCore.__Global.EncodeTextString(a.FDescription), TPDFStringEncoding.seBinary);
+				TElPDFDictionary ef = new TElPDFDictionary(FPDFFile);
+				SBPDFCore.__Global.AddReferenceToDictionary(ef, "F", CreateReference(n, g));
+				spec.Add("EF", ef);
+				CreateIndirectObject(spec, ref n, ref g);
+				TElPDFArray arr = a.FNamesObj ?? EmbeddedFileNames(true);
+				int at = -1;
+				for (int k = 0; a.FAttObj != null && k + 1 < arr.Count; k += 2)
+					if (SBPDFCore.__Global.UnwrapPDFObject(arr[k + 1]) == a.FAttObj) at = k + 1;
+				if (at >= 0)
+					arr[at] = CreateReference(n, g);
+				else
+				{
+					SBPDFCore.__Global.AddStringObjectToArray(arr, SBPDFCore.__Global.EncodeTextString(string.IsNullOrEmpty(a.FObjectName) ? a.FFilename : a.FObjectName), TPDFStringEncoding.seBinary);
+					arr.Add(CreateReference(n, g));
+				}
+				for (TElPDFObject o = arr; o != null; o = o.Parent)
+					if (o is TElPDFIndirect) { (o as TElPDFIndirect).XrefAdd(); break; }
+				a.FNamesObj = arr;
+				a.FAttObj = spec;
+				a.FStreamObj = st;
+				a.FModified = false;
+				changed = true;
+			}
+			return changed;
+		}
+
+		// Filling the signature placeholders needs the signature handler's signing (the PAdES/public-key handlers are
+		// not in the repo).
+		protected internal void InsertActualSignatureInformation(bool MDP)
+		{
+			throw new EElPDFSignatureError(721162, "Security handler not intended for signing");
+		}
+
+		protected internal void RefreshUpdatedSignatures()
+		{
+			throw new EElPDFSignatureError(721162, "Security handler not intended for signing");
+		}
+	}
+}

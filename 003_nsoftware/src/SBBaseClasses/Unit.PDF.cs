@@ -1,0 +1,8 @@
+// SBBaseClasses' unit class (absent from the unit's files; issue 21): the name the PDF document reaches
+// DefaultExceptionHandler through.
+namespace SBBaseClasses
+{
+	public class Unit : __Global
+	{
+	}
+}

@@ -1,0 +1,12 @@
+// Written from the JAdES units' callers (issue 21).
+namespace SBCRL
+{
+	public partial class TElCRLObjectFactory
+	{
+		/// <summary>A new, empty X.509 CRL object the caller owns.</summary>
+		public TElAbstractCRL CreateDefaultCRLObject()
+		{
+			return new TElCertificateRevocationList();
+		}
+	}
+}
