@@ -40,5 +40,11 @@ namespace SBBufferUtils
 					return false;
 			return true;
 		}
+
+		/// <summary>The length of Buffer (0 for null).</summary>
+		public static int Length(byte[] Buffer)
+		{
+			return Buffer == null ? 0 : Buffer.Length;
+		}
 	}
 }

@@ -3,7 +3,6 @@ using SBKMIPConstants;
 using SBKMIPEncodingCommon;
 using static SBKMIPEncodingCommon.__Global;
 using SBBufferUtils;
-using SBStringUtils;
 using SBUtils;
 namespace SBKMIPAttributes
 {

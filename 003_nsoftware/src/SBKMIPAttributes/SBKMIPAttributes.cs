@@ -2,8 +2,6 @@ using System;
 using SBLists;
 using SBUtils;
 using SBSharedResource;
-using SBHTTPServer;
-using SBXMLTree;
 using SBKMIPEncodingCommon;
 using SBBaseClasses;
 using SBKMIPAttributes;

@@ -787,7 +787,7 @@ namespace SBKMIPAttributes
 		public TElKMIPCompromiseDateAttribute()
 			: base()
 		{
-			FName = "Compromise  Date";
+			FName = "Compromise Date";
 			FReadOnly = true;
 		}
 		

@@ -1,6 +1,5 @@
 using System;
 using SBKMIPAttributes;
-using SBKMIPBaseAttributes;
 using SBKMIPConstants;
 using SBUtils;
 using SBBufferUtils;
@@ -41,10 +40,10 @@ namespace SBKMIPAttributes
 				case SBKMIPConstants.TSBKMIPTemplateAttributeType.tatCommon:
 					ANode.TagName = SB_KMIP_TAG_COMMON_TEMPLATE_ATTRIBUTE;
 					break;
-				case SBKMIPConstants.TSBKMIPTemplateAttributeType.tatPrivateKey:
+				case SBKMIPConstants.TSBKMIPTemplateAttributeType.tatPrivate:
 					ANode.TagName = SB_KMIP_TAG_PRIVATE_KEY_TEMPLATE_ATTRIBUTE;
 					break;
-				case SBKMIPConstants.TSBKMIPTemplateAttributeType.tatPublicKey:
+				case SBKMIPConstants.TSBKMIPTemplateAttributeType.tatPublic:
 					ANode.TagName = SB_KMIP_TAG_PUBLIC_KEY_TEMPLATE_ATTRIBUTE;
 					break;
 				// Any other type leaves the tag the node already had; only the structure type is

@@ -19,11 +19,11 @@ namespace SBKMIPCommon {
     {
       // The buffer is resized to the input length first, so a null or empty input leaves FD empty
       // and IsSet then reports false.
-      SBUtils.SetArrayLength(ref FD, ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
+      SBUtils.__Global.SetArrayLength(ref FD, ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
       // The copy goes into this object's own array, so later changes to the caller's buffer do not
       // reach the key.
-      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)) > 0))
-        Buffer.BlockCopy(Value, (int)(0), FD, (int)(0), ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
+      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)) > 0))
+        Buffer.BlockCopy(Value, (int)(0), FD, (int)(0), ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
     } // SetD
     
     protected internal override void Clear()
@@ -31,7 +31,7 @@ namespace SBKMIPCommon {
       // The base is cleared first so attributes are reset along with the curve and private value.
       base.Clear();
       FRecommendedCurve = (int)(0);
-      FD = SBUtils.EmptyArray();
+      FD = SBUtils.__Global.EmptyArray();
     } // Clear
     
     public TElKMIPTransparentECPrivateKeyValue()  : base()
@@ -66,13 +66,13 @@ namespace SBKMIPCommon {
       if (!IsSet())
         throw new SBKMIPConstants.EElKMIPError("Invalid Key Value");
       // The tag is cloned so that later edits to the node cannot change the shared tag constant.
-      ANode.TagName = (byte[]) SBKMIPEncodingCommon.SB_KMIP_TAG_KEY_VALUE.Clone();
-      ANode.TagType = (byte)(SBKMIPConstants.SB_KMIP_TYPE_STRUCTURE);
-      kyChild = ANode.AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_KEY_MATERIAL));
-      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_RECOMMENDED_CURVE, (byte)(SBKMIPConstants.SB_KMIP_TYPE_ENUMERATION), FRecommendedCurve, null));
+      ANode.TagName = (byte[]) SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_KEY_VALUE.Clone();
+      ANode.TagType = (byte)(SBKMIPEncodingCommon.__Global.SB_KMIP_TYPE_STRUCTURE);
+      kyChild = ANode.AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_KEY_MATERIAL));
+      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_RECOMMENDED_CURVE, (byte)(SBKMIPEncodingCommon.__Global.SB_KMIP_TYPE_ENUMERATION), FRecommendedCurve, null));
       // D is written with type code 4, while the EC public key writes its point with the named
       // byte-string type.
-      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_D, (byte)(4), FD));
+      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_D, (byte)(4), FD));
       // Attributes are appended only when present, after the key material child.
       if (FAttributes.IsSet())
         FAttributes.SaveToParentNode(ANode);
@@ -83,7 +83,7 @@ namespace SBKMIPCommon {
       int pAttrsChild = 0;
       int idx = 0;
       int xInt = 0;
-      if (SBBufferUtils.CompareContent(ANode.TagName, (byte[]) SBKMIPEncodingCommon.SB_KMIP_TAG_KEY_VALUE))
+      if (SBBufferUtils.__Global.CompareContent(ANode.TagName, (byte[]) SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_KEY_VALUE))
       {
         // Clear runs before parsing so fields from an earlier load cannot survive when the node
         // lacks them.
@@ -94,7 +94,7 @@ namespace SBKMIPCommon {
         SBKMIPEncodingCommon.TElKMIPNode kmChild = ANode[pAttrsChild];
         for (idx = (int)(0); idx <= (int)(kmChild.ChildNodesCount - 1); idx++)
         {
-          if (SBBufferUtils.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.SB_KMIP_TAG_RECOMMENDED_CURVE))
+          if (SBBufferUtils.__Global.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_RECOMMENDED_CURVE))
           {
             // The integer is narrowed to int before the range check, so a value that does not fit
             // may wrap before it is tested.
@@ -106,11 +106,11 @@ namespace SBKMIPCommon {
               throw new SBKMIPConstants.EElKMIPError("Unknown Recommended Curve");
           }
           // Unknown tags are ignored; if a tag repeats, the last one read wins.
-          if (SBBufferUtils.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.SB_KMIP_TAG_D))
+          if (SBBufferUtils.__Global.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_D))
           {
-            SBUtils.SetArrayLength(ref FD, (SBBufferUtils.Length(kmChild[idx].ValueAsByteArray)));
-            if (SBBufferUtils.Length(FD) > 0)
-              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FD, (int)(0), SBBufferUtils.Length(kmChild[idx].ValueAsByteArray));
+            SBUtils.__Global.SetArrayLength(ref FD, (SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray)));
+            if (SBBufferUtils.__Global.Length(FD) > 0)
+              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FD, (int)(0), SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray));
           }
         }
         // Loading fails if either the curve or D was missing or empty after the scan.
@@ -157,39 +157,39 @@ namespace SBKMIPCommon {
     protected internal byte[] FY;
     protected internal void SetP(byte[] Value)
     {
-      SBUtils.SetArrayLength(ref FP, ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
-      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)) > 0))
-        Buffer.BlockCopy(Value, (int)(0), FP, (int)(0), ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
+      SBUtils.__Global.SetArrayLength(ref FP, ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
+      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)) > 0))
+        Buffer.BlockCopy(Value, (int)(0), FP, (int)(0), ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
     } // SetP
     
     protected internal void SetQ(byte[] Value)
     {
-      SBUtils.SetArrayLength(ref FQ, ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
-      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)) > 0))
-        Buffer.BlockCopy(Value, (int)(0), FQ, (int)(0), ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
+      SBUtils.__Global.SetArrayLength(ref FQ, ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
+      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)) > 0))
+        Buffer.BlockCopy(Value, (int)(0), FQ, (int)(0), ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
     } // SetQ
     
     protected internal void SetG(byte[] Value)
     {
-      SBUtils.SetArrayLength(ref FG, ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
-      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)) > 0))
-        Buffer.BlockCopy(Value, (int)(0), FG, (int)(0), ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
+      SBUtils.__Global.SetArrayLength(ref FG, ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
+      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)) > 0))
+        Buffer.BlockCopy(Value, (int)(0), FG, (int)(0), ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
     } // SetG
     
     protected internal void SetY(byte[] Value)
     {
-      SBUtils.SetArrayLength(ref FY, ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
-      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)) > 0))
-        Buffer.BlockCopy(Value, (int)(0), FY, (int)(0), ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
+      SBUtils.__Global.SetArrayLength(ref FY, ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
+      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)) > 0))
+        Buffer.BlockCopy(Value, (int)(0), FY, (int)(0), ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
     } // SetY
     
     protected internal override void Clear()
     {
       base.Clear();
-      FP = SBUtils.EmptyArray();
-      FQ = SBUtils.EmptyArray();
-      FG = SBUtils.EmptyArray();
-      FY = SBUtils.EmptyArray();
+      FP = SBUtils.__Global.EmptyArray();
+      FQ = SBUtils.__Global.EmptyArray();
+      FG = SBUtils.__Global.EmptyArray();
+      FY = SBUtils.__Global.EmptyArray();
     } // Clear
     
     /// <summary>
@@ -198,10 +198,10 @@ namespace SBKMIPCommon {
     /// </summary>
     public TElKMIPTransparentDSAPublicKeyValue(byte[] P = null, byte[] Q = null, byte[] G = null, byte[] Y = null)  : base()
     {
-      FP = SBBufferUtils.CloneArray(P);
-      FQ = SBBufferUtils.CloneArray(Q);
-      FG = SBBufferUtils.CloneArray(G);
-      FY = SBBufferUtils.CloneArray(Y);
+      FP = SBBufferUtils.__Global.CloneArray(P);
+      FQ = SBBufferUtils.__Global.CloneArray(Q);
+      FG = SBBufferUtils.__Global.CloneArray(G);
+      FY = SBBufferUtils.__Global.CloneArray(Y);
     } // Create
     
     public override bool IsSet()
@@ -218,14 +218,14 @@ namespace SBKMIPCommon {
       int kyChild = 0;
       if (!IsSet())
         throw new SBKMIPConstants.EElKMIPError("Invalid Key Value");
-      ANode.TagName = (byte[]) SBKMIPEncodingCommon.SB_KMIP_TAG_KEY_VALUE.Clone();
-      ANode.TagType = (byte)(SBKMIPConstants.SB_KMIP_TYPE_STRUCTURE);
-      kyChild = ANode.AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_KEY_MATERIAL));
+      ANode.TagName = (byte[]) SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_KEY_VALUE.Clone();
+      ANode.TagType = (byte)(SBKMIPEncodingCommon.__Global.SB_KMIP_TYPE_STRUCTURE);
+      kyChild = ANode.AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_KEY_MATERIAL));
       // The fields are written in P, Q, G, Y order, each with type code 4.
-      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_P, (byte)(4), FP));
-      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_Q, (byte)(4), FQ));
-      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_G, (byte)(4), FG));
-      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_Y, (byte)(4), FY));
+      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_P, (byte)(4), FP));
+      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_Q, (byte)(4), FQ));
+      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_G, (byte)(4), FG));
+      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_Y, (byte)(4), FY));
       if (FAttributes.IsSet())
         FAttributes.SaveToParentNode(ANode);
     } // SaveToNode
@@ -234,7 +234,7 @@ namespace SBKMIPCommon {
     {
       int pAttrsChild = 0;
       int idx = 0;
-      if (SBBufferUtils.CompareContent(ANode.TagName, (byte[]) SBKMIPEncodingCommon.SB_KMIP_TAG_KEY_VALUE))
+      if (SBBufferUtils.__Global.CompareContent(ANode.TagName, (byte[]) SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_KEY_VALUE))
       {
         // Clear resets all four fields so a partial node cannot mix with values from an earlier
         // load.
@@ -243,29 +243,29 @@ namespace SBKMIPCommon {
         SBKMIPEncodingCommon.TElKMIPNode kmChild = ANode[pAttrsChild];
         for (idx = (int)(0); idx <= (int)(kmChild.ChildNodesCount - 1); idx++)
         {
-          if (SBBufferUtils.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.SB_KMIP_TAG_P))
+          if (SBBufferUtils.__Global.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_P))
           {
-            SBUtils.SetArrayLength(ref FP, (SBBufferUtils.Length(kmChild[idx].ValueAsByteArray)));
-            if (SBBufferUtils.Length(FP) > 0)
-              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FP, (int)(0), SBBufferUtils.Length(kmChild[idx].ValueAsByteArray));
+            SBUtils.__Global.SetArrayLength(ref FP, (SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray)));
+            if (SBBufferUtils.__Global.Length(FP) > 0)
+              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FP, (int)(0), SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray));
           }
-          if (SBBufferUtils.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.SB_KMIP_TAG_Q))
+          if (SBBufferUtils.__Global.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_Q))
           {
-            SBUtils.SetArrayLength(ref FQ, (SBBufferUtils.Length(kmChild[idx].ValueAsByteArray)));
-            if (SBBufferUtils.Length(FQ) > 0)
-              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FQ, (int)(0), SBBufferUtils.Length(kmChild[idx].ValueAsByteArray));
+            SBUtils.__Global.SetArrayLength(ref FQ, (SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray)));
+            if (SBBufferUtils.__Global.Length(FQ) > 0)
+              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FQ, (int)(0), SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray));
           }
-          if (SBBufferUtils.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.SB_KMIP_TAG_G))
+          if (SBBufferUtils.__Global.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_G))
           {
-            SBUtils.SetArrayLength(ref FG, (SBBufferUtils.Length(kmChild[idx].ValueAsByteArray)));
-            if (SBBufferUtils.Length(FG) > 0)
-              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FG, (int)(0), SBBufferUtils.Length(kmChild[idx].ValueAsByteArray));
+            SBUtils.__Global.SetArrayLength(ref FG, (SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray)));
+            if (SBBufferUtils.__Global.Length(FG) > 0)
+              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FG, (int)(0), SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray));
           }
-          if (SBBufferUtils.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.SB_KMIP_TAG_Y))
+          if (SBBufferUtils.__Global.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_Y))
           {
-            SBUtils.SetArrayLength(ref FY, (SBBufferUtils.Length(kmChild[idx].ValueAsByteArray)));
-            if (SBBufferUtils.Length(FY) > 0)
-              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FY, (int)(0), SBBufferUtils.Length(kmChild[idx].ValueAsByteArray));
+            SBUtils.__Global.SetArrayLength(ref FY, (SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray)));
+            if (SBBufferUtils.__Global.Length(FY) > 0)
+              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FY, (int)(0), SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray));
           }
         }
         // All four parameters must have been found with non-empty values, or the load fails.
@@ -318,23 +318,23 @@ namespace SBKMIPCommon {
     protected internal byte[] FPublicExponent;
     protected internal void SetModulus(byte[] Value)
     {
-      SBUtils.SetArrayLength(ref FModulus, ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
-      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)) > 0))
-        Buffer.BlockCopy(Value, (int)(0), FModulus, (int)(0), ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
+      SBUtils.__Global.SetArrayLength(ref FModulus, ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
+      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)) > 0))
+        Buffer.BlockCopy(Value, (int)(0), FModulus, (int)(0), ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
     } // SetModulus
     
     protected internal void SetPublicExponent(byte[] Value)
     {
-      SBUtils.SetArrayLength(ref FPublicExponent, ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
-      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)) > 0))
-        Buffer.BlockCopy(Value, (int)(0), FPublicExponent, (int)(0), ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
+      SBUtils.__Global.SetArrayLength(ref FPublicExponent, ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
+      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)) > 0))
+        Buffer.BlockCopy(Value, (int)(0), FPublicExponent, (int)(0), ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
     } // SetPublicExponent
     
     protected internal override void Clear()
     {
       base.Clear();
-      FModulus = SBUtils.EmptyArray();
-      FPublicExponent = SBUtils.EmptyArray();
+      FModulus = SBUtils.__Global.EmptyArray();
+      FPublicExponent = SBUtils.__Global.EmptyArray();
     } // Clear
     
     /// <summary>
@@ -342,8 +342,8 @@ namespace SBKMIPCommon {
     /// </summary>
     public TElKMIPTransparentRSAPublicKeyValue(byte[] Modulus = null, byte[] PublicExponent = null)  : base()
     {
-      FModulus = SBBufferUtils.CloneArray(Modulus);
-      FPublicExponent = SBBufferUtils.CloneArray(PublicExponent);
+      FModulus = SBBufferUtils.__Global.CloneArray(Modulus);
+      FPublicExponent = SBBufferUtils.__Global.CloneArray(PublicExponent);
     } // Create
     
     public override bool IsSet()
@@ -358,12 +358,12 @@ namespace SBKMIPCommon {
       int kyChild = 0;
       if (!IsSet())
         throw new SBKMIPConstants.EElKMIPError("Invalid Key Value");
-      ANode.TagName = (byte[]) SBKMIPEncodingCommon.SB_KMIP_TAG_KEY_VALUE.Clone();
-      ANode.TagType = (byte)(SBKMIPConstants.SB_KMIP_TYPE_STRUCTURE);
-      kyChild = ANode.AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_KEY_MATERIAL));
+      ANode.TagName = (byte[]) SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_KEY_VALUE.Clone();
+      ANode.TagType = (byte)(SBKMIPEncodingCommon.__Global.SB_KMIP_TYPE_STRUCTURE);
+      kyChild = ANode.AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_KEY_MATERIAL));
       // The modulus is written before the exponent, each with type code 4.
-      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_MODULUS, (byte)(4), FModulus));
-      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_PUBLIC_EXPONENT, (byte)(4), FPublicExponent));
+      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_MODULUS, (byte)(4), FModulus));
+      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_PUBLIC_EXPONENT, (byte)(4), FPublicExponent));
       if (FAttributes.IsSet())
         FAttributes.SaveToParentNode(ANode);
     } // SaveToNode
@@ -372,7 +372,7 @@ namespace SBKMIPCommon {
     {
       int pAttrsChild = 0;
       int idx = 0;
-      if (SBBufferUtils.CompareContent(ANode.TagName, (byte[]) SBKMIPEncodingCommon.SB_KMIP_TAG_KEY_VALUE))
+      if (SBBufferUtils.__Global.CompareContent(ANode.TagName, (byte[]) SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_KEY_VALUE))
       {
         // Both fields are cleared first, so a node lacking one of them fails the check after the
         // loop.
@@ -381,17 +381,17 @@ namespace SBKMIPCommon {
         SBKMIPEncodingCommon.TElKMIPNode kmChild = ANode[pAttrsChild];
         for (idx = (int)(0); idx <= (int)(kmChild.ChildNodesCount - 1); idx++)
         {
-          if (SBBufferUtils.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.SB_KMIP_TAG_MODULUS))
+          if (SBBufferUtils.__Global.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_MODULUS))
           {
-            SBUtils.SetArrayLength(ref FModulus, (SBBufferUtils.Length(kmChild[idx].ValueAsByteArray)));
-            if (SBBufferUtils.Length(FModulus) > 0)
-              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FModulus, (int)(0), SBBufferUtils.Length(kmChild[idx].ValueAsByteArray));
+            SBUtils.__Global.SetArrayLength(ref FModulus, (SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray)));
+            if (SBBufferUtils.__Global.Length(FModulus) > 0)
+              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FModulus, (int)(0), SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray));
           }
-          if (SBBufferUtils.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.SB_KMIP_TAG_PUBLIC_EXPONENT))
+          if (SBBufferUtils.__Global.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_PUBLIC_EXPONENT))
           {
-            SBUtils.SetArrayLength(ref FPublicExponent, (SBBufferUtils.Length(kmChild[idx].ValueAsByteArray)));
-            if (SBBufferUtils.Length(FPublicExponent) > 0)
-              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FPublicExponent, (int)(0), SBBufferUtils.Length(kmChild[idx].ValueAsByteArray));
+            SBUtils.__Global.SetArrayLength(ref FPublicExponent, (SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray)));
+            if (SBBufferUtils.__Global.Length(FPublicExponent) > 0)
+              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FPublicExponent, (int)(0), SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray));
           }
         }
         // Loading fails unless both the modulus and the exponent were found with non-empty values.
@@ -439,16 +439,16 @@ namespace SBKMIPCommon {
     
     protected internal void SetQString(byte[] Value)
     {
-      SBUtils.SetArrayLength(ref FQString, ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
-      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)) > 0))
-        Buffer.BlockCopy(Value, (int)(0), FQString, (int)(0), ((Value != null)  ?  SBBufferUtils.Length(Value) : (int)(0)));
+      SBUtils.__Global.SetArrayLength(ref FQString, ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
+      if (((Value != null)) && (((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)) > 0))
+        Buffer.BlockCopy(Value, (int)(0), FQString, (int)(0), ((Value != null)  ?  SBBufferUtils.__Global.Length(Value) : (int)(0)));
     } // SetQString
     
     protected internal override void Clear()
     {
       base.Clear();
       FRecommendedCurve = (int)(0);
-      FQString = SBUtils.EmptyArray();
+      FQString = SBUtils.__Global.EmptyArray();
     } // Clear
     
     public TElKMIPTransparentECPublicKeyValue()  : base()
@@ -476,13 +476,13 @@ namespace SBKMIPCommon {
       int kyChild = 0;
       if (!IsSet())
         throw new SBKMIPConstants.EElKMIPError("Invalid Key Value");
-      ANode.TagName = (byte[]) SBKMIPEncodingCommon.SB_KMIP_TAG_KEY_VALUE.Clone();
-      ANode.TagType = (byte)(SBKMIPConstants.SB_KMIP_TYPE_STRUCTURE);
-      kyChild = ANode.AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_KEY_MATERIAL));
-      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_RECOMMENDED_CURVE, (byte)(SBKMIPConstants.SB_KMIP_TYPE_ENUMERATION), FRecommendedCurve, null));
+      ANode.TagName = (byte[]) SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_KEY_VALUE.Clone();
+      ANode.TagType = (byte)(SBKMIPEncodingCommon.__Global.SB_KMIP_TYPE_STRUCTURE);
+      kyChild = ANode.AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_KEY_MATERIAL));
+      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_RECOMMENDED_CURVE, (byte)(SBKMIPEncodingCommon.__Global.SB_KMIP_TYPE_ENUMERATION), FRecommendedCurve, null));
       // QString uses the named byte-string type constant for its node, unlike the literal 4 used
       // for the private value D.
-      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.SB_KMIP_TAG_Q_STRING, (byte)(SBKMIPConstants.SB_KMIP_TYPE_BYTE_STRING), FQString));
+      ANode[kyChild].AddChildNode(new SBKMIPEncodingCommon.TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_Q_STRING, (byte)(SBKMIPEncodingCommon.__Global.SB_KMIP_TYPE_BYTE_STRING), FQString));
       if (FAttributes.IsSet())
         FAttributes.SaveToParentNode(ANode);
     } // SaveToNode
@@ -492,14 +492,14 @@ namespace SBKMIPCommon {
       int pAttrsChild = 0;
       int idx = 0;
       int xInt = 0;
-      if (SBBufferUtils.CompareContent(ANode.TagName, (byte[]) SBKMIPEncodingCommon.SB_KMIP_TAG_KEY_VALUE))
+      if (SBBufferUtils.__Global.CompareContent(ANode.TagName, (byte[]) SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_KEY_VALUE))
       {
         Clear();
         pAttrsChild = LoadAttributesFromNode(ANode);
         SBKMIPEncodingCommon.TElKMIPNode kmChild = ANode[pAttrsChild];
         for (idx = (int)(0); idx <= (int)(kmChild.ChildNodesCount - 1); idx++)
         {
-          if (SBBufferUtils.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.SB_KMIP_TAG_RECOMMENDED_CURVE))
+          if (SBBufferUtils.__Global.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_RECOMMENDED_CURVE))
           {
             // The value is narrowed to int before the 1..68 check.
             xInt = (int)(kmChild[idx].ValueAsInteger);
@@ -508,11 +508,11 @@ namespace SBKMIPCommon {
             else
               throw new SBKMIPConstants.EElKMIPError("Unknown Recommended Curve");
           }
-          if (SBBufferUtils.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.SB_KMIP_TAG_Q_STRING))
+          if (SBBufferUtils.__Global.CompareContent(kmChild[idx].TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_Q_STRING))
           {
-            SBUtils.SetArrayLength(ref FQString, (SBBufferUtils.Length(kmChild[idx].ValueAsByteArray)));
-            if (SBBufferUtils.Length(FQString) > 0)
-              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FQString, (int)(0), SBBufferUtils.Length(kmChild[idx].ValueAsByteArray));
+            SBUtils.__Global.SetArrayLength(ref FQString, (SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray)));
+            if (SBBufferUtils.__Global.Length(FQString) > 0)
+              Buffer.BlockCopy(kmChild[idx].ValueAsByteArray, (int)(0), FQString, (int)(0), SBBufferUtils.__Global.Length(kmChild[idx].ValueAsByteArray));
           }
         }
         // Loading fails if the curve or the point was missing or empty.

@@ -4,23 +4,11 @@ namespace SBKMIPCommon
 	using System.Numerics;
 	using System.Collections.Generic;
 	using SBBaseClasses;
-	using SBBaseConstants;
-	using SBDynArray;
-	using SBJSONBase;
 	using SBJSON;
-	using SBTypedList;
 	using SBKMIPCommon;
 	using SBKMIPConstants;
 	using SBKMIPEncodingCommon;
-	using SBKMIPStructures;
-	using SBKMIPTransportCommon;
-	using SBNCBPool;
-	using SBPools;
-	using SBProvNtf;
-	using SBPublicTypes;
 	using SBStringList;
-	using SBTimestampClient;
-	using SBUTF8Strings;
 	using SBUtils;
 	using static SBKMIPEncodingCommon.__Global;
 	

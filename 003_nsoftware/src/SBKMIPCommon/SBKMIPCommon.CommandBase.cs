@@ -5,17 +5,10 @@ using SBASN1Tree;
 using SBRandom;
 using SBUtils;
 using SBCustomCertStorage;
-using SBKMIPEncoding;
 using SBKMIPEncodingCommon;
-using SBKMIPWSDLTypes;
-using SBKMIPTransport;
-using SBAttributes;
 using SBKMIPAttributes;
-using SBBinaryReader;
-using SBSOAPClient;
 using SBKMIPConstants;
 using SBX509;
-using SBStorageProviderBase;
 
 namespace SBKMIPCommon
 {

@@ -2,8 +2,6 @@ using System;
 
 using SBStrUtils;
 using SBBufferUtils;
-using SBLogger;
-using SBDataTypes;
 using SBBaseClasses;
 using SBKMIPEncodingCommon;
 using SBKMIPCommon;

@@ -1,7 +1,5 @@
 using SBStrUtils;
 using SBBufferUtils;
-using SBLogger;
-using SBDataTypes;
 using SBBaseClasses;
 using SBKMIPEncodingCommon;
 using SBKMIPCommon;

@@ -1,13 +1,9 @@
 using System;
-using SBArrayUtils;
 using SBBaseClasses;
 using SBBufferUtils;
 using SBConstants;
-using SBHTTPCommon;
-using SBHTTPConstants;
 using SBKMIPConstants;
 using SBKMIPEncodingCommon;
-using SBSiliconEncodingCommon;
 using SBStrUtils;
 using SBUtils;
 

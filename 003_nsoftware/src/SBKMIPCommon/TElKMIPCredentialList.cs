@@ -1,9 +1,7 @@
 using System;
 using System.Text;
 using SBUtils;
-using SBKMIP;
 using SBBaseClasses;
-using SBMemory;
 using SBLists;
 using SBDumper;
 using SBStrUtils;

@@ -2,7 +2,6 @@ using System;
 
 using SBBaseClasses;
 using SBBufferUtils;
-using SBDateTime;
 using SBKMIPConstants;
 using SBKMIPEncodingCommon;
 

@@ -1,8 +1,6 @@
 using SBBaseClasses;
 using SBBufferUtils;
 using SBConstants;
-using SBHTTPCommon;
-using SBHTTPConstants;
 using SBKMIPConstants;
 using SBKMIPEncodingCommon;
 using SBStrUtils;

@@ -7,7 +7,6 @@ using SBBaseClasses;
 using SBUtils;
 using SBConstants;
 using SBSharedResource;
-using SBSharedMethods;
 using SBTypes;
 
 using System.Runtime.CompilerServices;

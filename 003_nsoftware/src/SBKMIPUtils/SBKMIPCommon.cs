@@ -9,17 +9,14 @@ using SBConstants;
 
 using SBDumper;
 
-using SBKMIPEnums;
 
 using SBLists;
 
-using SBServer;
 
 using SBStrUtils;
 
 using SBUtils;
 
-using SBThread;
 
 using SBKMIPUtils;
 
