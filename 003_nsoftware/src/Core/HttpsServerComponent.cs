@@ -256,7 +256,7 @@ namespace Core
 			HttpsServerComponent self = this;
 			// Only in mode 1 is the decision replaced: client-initiated renegotiation is allowed
 			// and server-initiated is refused. Other modes leave Allow as the server set it.
-			if (self.Options.RenegotiationAttackPreventionMode == 1)
+			if (self.Options.GetRenegotiationAttackPreventionModeCode() == 1)
 			{
 				Allow = ClientInitiated;
 			}

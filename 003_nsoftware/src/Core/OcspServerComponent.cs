@@ -136,7 +136,7 @@ namespace Core
 			byte[] buffer = default(byte[]);
 			try
 			{
-				certificate.NativeCertificate.IssuerRDN.SaveToTag((TElASN1CustomTag)tag);
+				certificate.NativeCertificate.IssuerRDN.SaveToTag(tag);
 				size = 0;
 				tag.SaveToBuffer(ref buffer, ref size);
 				buffer = ValueUtilities.ResizeBytes(buffer, size);

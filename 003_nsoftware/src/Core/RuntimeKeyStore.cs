@@ -107,6 +107,11 @@ namespace Core {
             return GetRuntimeKey(id, type, ref rc);
         }
 
+        // The key JAdESSigner's RuntimeLicense reads (none).
+        public static string LoadKey(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
         public static string GetRuntimeKey(int id, Type type, ref int rc) {
             rc = -1;
             return "";

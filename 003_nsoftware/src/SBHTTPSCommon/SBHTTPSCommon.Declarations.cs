@@ -32,6 +32,8 @@ namespace SBHTTPSCommon
 		public bool IsMultipart { get { throw new EElHTTPSError("Multipart responses are not supported"); } }
 		public byte[] Content { get { throw new EElHTTPSError("Multipart responses are not supported"); } }
 		public string FileName { get { throw new EElHTTPSError("Multipart responses are not supported"); } }
+		public long ContentStartPos { get { throw new EElHTTPSError("Multipart responses are not supported"); } }
+		public long ContentSize { get { throw new EElHTTPSError("Multipart responses are not supported"); } }
 	}
 
 	public class TElHTTPMultipartReaderList : TSBDisposableBase
@@ -39,6 +41,11 @@ namespace SBHTTPSCommon
 		public int Count { get { return 0; } }
 
 		public TElHTTPMultipartReaderPart get_ValuesByIndex(int Index) { throw new EElHTTPSError("Multipart responses are not supported"); }
+
+		// The HTTP server's request filters (TElSimpleHTTPSServer): declared, raise "unsupported".
+		public TElHTTPMultipartReaderPart this[string Name] { get { throw new EElHTTPSError("Multipart responses are not supported"); } }
+
+		public TElHTTPMultipartReaderPart get_ValuesByFileName(string FileName) { throw new EElHTTPSError("Multipart responses are not supported"); }
 
 		public void ParseStream(string ContentType, System.IO.Stream Stream) { throw new EElHTTPSError("Multipart responses are not supported"); }
 	}

@@ -12,34 +12,17 @@ using SBSSLServer;
 using SBSSLConstants;
 using SBTypes;
 using SBHTTPSClient;
-using SBX509Crypt;
-using SBHTTPSExtCommon;
 using SBRandom;
-using SBBinarySearch;
 using SBSharedResource;
 using SBASN1;
 using SBASN1Tree;
 using SBMath;
-using SBPKCS11;
 using SBSHA;
 using SBSymmetricCrypto;
 using SBCustomCertStorage;
-using SBCertValidation;
-using SBCertChainValidator;
-using SBBufferedStreamReader;
-using SBMessageUtils;
 using SBCryptoProv;
-using SBECC;
-using SBX509Extensions;
-using SBASN1Template;
-using SBHTTPSServerExtCommon;
-using SBSchemaAutomation;
 using SBSSLSessionCache;
-using SBWebSocket;
-using SBHTTPCommon;
-using SBSSLExtensions;
 using SBEncoding;
-using SBHTTPServer;
 
 namespace SBHTTPSServer
 {

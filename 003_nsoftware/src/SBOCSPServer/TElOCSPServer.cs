@@ -28,6 +28,15 @@ namespace SBOCSPServer
 		{
 		}
 
+		// The OCSP server engine (Core.OcspServerComponent): made without an owner, tagged with the HTTP connection it
+		// answers; ProduceBasicRespOnly: the reply is the BasicOCSPResponse itself, not wrapped in an OCSPResponse.
+		public TElOCSPServer() : this(null)
+		{
+		}
+
+		public long ConnectionId;
+		public bool ProduceBasicRespOnly;
+
 		static byte[] Seq(byte[][] Elements)
 		{
 			return SBASN1.__Global.WriteArraySequence(System.Array.FindAll(Elements, e => e != null));
@@ -136,7 +145,7 @@ namespace SBOCSPServer
 			}
 			byte[] basic = Seq(new byte[][] { tbsData,
 				__Global.WriteHashAlgorithm(SBConstants.__Global.GetOIDBySigAlgorithm(sigAlg), signer.KeyMaterial), SBASN1.__Global.WriteBitString(signature), certs });
-			Reply = __Global.WriteResponse(SBOCSPCommon.__Global.oseSuccessful, basic);
+			Reply = ProduceBasicRespOnly ? basic : __Global.WriteResponse(SBOCSPCommon.__Global.oseSuccessful, basic);
 			return 0;
 		}
 
