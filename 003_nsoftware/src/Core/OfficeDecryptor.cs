@@ -10,36 +10,19 @@ namespace Core
     using System;
     using SBUtils;
     using SBSocket;
-    using SBGreylistingCommon;
     using SBSMTPClient;
     using SBMessages;
-    using SBProvider;
     using SBCustomCrypto;
-    using SBCrypto;
     using SBStrUtils;
-    using SBSPKIPDUs;
-    using SBSPKIObjects;
     using SBCustomCertStorage;
     using SBASN1;
-    using SBDNSCommon;
     using SBPEM;
     using SBRandom;
-    using SBBlackbox;
-    using SBHTTPCommon;
-    using SBBlackboxCommon;
     using SBEncoding;
     using SBCryptoProv;
     using SBWinCertStorage;
-    using SBSubsystem;
-    using SBHTTPS;
     using SBPDF;
-    using SBZipTypes;
-    using SBLDAPConsts;
-    using SBNLDAPSecurity;
     using SBPGPKeys;
-    using SBPGPKeysUI;
-    using SBJWT;
-    using SBCKR;
 
     /// <summary>
     /// Component that opens an encrypted office document, finds a password its handler accepts and

@@ -10,37 +10,20 @@ namespace Core
     using System;
     using SBUtils;
     using SBSocket;
-    using SBGreylistingCommon;
     using SBSMTPClient;
     using SBMessages;
     using System.Runtime.InteropServices;
-    using SBProvider;
     using SBCustomCrypto;
-    using SBCrypto;
     using SBStrUtils;
-    using SBSPKIPDUs;
-    using SBSPKIObjects;
     using SBCustomCertStorage;
     using SBASN1;
-    using SBDNSCommon;
     using SBPEM;
     using SBRandom;
-    using SBBlackbox;
-    using SBHTTPCommon;
-    using SBBlackboxCommon;
     using SBEncoding;
     using SBCryptoProv;
     using SBWinCertStorage;
-    using SBSubsystem;
-    using SBHTTPS;
     using SBPDF;
-    using SBZipTypes;
-    using SBLDAPConsts;
-    using SBNLDAPSecurity;
     using SBPGPKeys;
-    using SBPGPKeysUI;
-    using SBJWT;
-    using SBCKR;
 
     /// <summary>
     /// Shared input handling for office components: one source from a file, a stream or a byte
@@ -482,37 +465,20 @@ namespace nsoftware.SecureBlackbox
     using System;
     using SBUtils;
     using SBSocket;
-    using SBGreylistingCommon;
     using SBSMTPClient;
     using SBMessages;
     using System.Runtime.InteropServices;
-    using SBProvider;
     using SBCustomCrypto;
-    using SBCrypto;
     using SBStrUtils;
-    using SBSPKIPDUs;
-    using SBSPKIObjects;
     using SBCustomCertStorage;
     using SBASN1;
-    using SBDNSCommon;
     using SBPEM;
     using SBRandom;
-    using SBBlackbox;
-    using SBHTTPCommon;
-    using SBBlackboxCommon;
     using SBEncoding;
     using SBCryptoProv;
     using SBWinCertStorage;
-    using SBSubsystem;
-    using SBHTTPS;
     using SBPDF;
-    using SBZipTypes;
-    using SBLDAPConsts;
-    using SBNLDAPSecurity;
     using SBPGPKeys;
-    using SBPGPKeysUI;
-    using SBJWT;
-    using SBCKR;
 
     [ComVisible(false)]
     public class AboutOfficeDecryptorTypeEditor: Core.TypeEditorBase

@@ -62,5 +62,13 @@ namespace SBOfficeSecurity
 				throw new EElOfficeSecurityError(733448, "Invalid hash algorithm");
 			return HashCodes[i];
 		}
+
+		/// <summary>Registers the built Open XML encryption handlers (standard, agile) with the office document, which picks
+		/// the one accepting an encrypted document's EncryptionInfo version (written from the callers: Core.OfficeDocumentBase).</summary>
+		public static void Initialize()
+		{
+			SBOffice.TElOfficeDocument.RegisterEncryptionHandler(TElOfficeOpenXMLStandardEncryptionHandler.MetaClass.Instance);
+			SBOffice.TElOfficeDocument.RegisterEncryptionHandler(TElOfficeOpenXMLAgileEncryptionHandler.MetaClass.Instance);
+		}
 	}
 }
