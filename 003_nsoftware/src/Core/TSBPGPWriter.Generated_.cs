@@ -1,6 +1,5 @@
 using System;
 using SBPGPKeys;
-using SBHashTable;
 using SBDiskFSAdapter;
 using Pgp;
 using SBStringList;
@@ -203,13 +202,13 @@ namespace Core
 					for (int i = 0; i < this.EncryptingKeyEntries.Count; i++)
 					{
 						// An entry is skipped unless both of these flags are set. Which native key
-						// supplies its public part depends on _JsB and _eb, as they stand.
-						if (this.EncryptingKeyEntries[i]._FKb && this.EncryptingKeyEntries[i]._k2)
+						// supplies its public part depends on IsSubkey and IsSecret, as they stand.
+						if (this.EncryptingKeyEntries[i].Enabled && this.EncryptingKeyEntries[i].CanEncrypt)
 						{
 							TElPGPPublicKey publicKey = null;
-							if (!this.EncryptingKeyEntries[i]._JsB)
+							if (!this.EncryptingKeyEntries[i].IsSubkey)
 							{
-								if (this.EncryptingKeyEntries[i]._eb)
+								if (this.EncryptingKeyEntries[i].IsSecret)
 								{
 									publicKey = (this.EncryptingKeyEntries[i].NativeSecretKey as TElPGPSecretKey).PublicKey;
 								}
@@ -231,9 +230,9 @@ namespace Core
 								this.FNativeEncryptingKeys.AddPublicKey(publicKey);
 								// Duplicate entry IDs are collected only once, so a repeated entry
 								// cannot enable a second key.
-								if (selection.KeyIDs.IndexOf(this.EncryptingKeyEntries[i]._xdb) < 0)
+								if (selection.KeyIDs.IndexOf(this.EncryptingKeyEntries[i].LongKeyId) < 0)
 								{
-									selection.KeyIDs.Add(this.EncryptingKeyEntries[i]._xdb);
+									selection.KeyIDs.Add(this.EncryptingKeyEntries[i].LongKeyId);
 								}
 							}
 						}
@@ -276,9 +275,9 @@ namespace Core
 								}
 								this.FNativeSigningKeys.AddSecretKey(this.SigningKeyEntries[l].NativeMainSecretKey);
 							}
-							if (selection.KeyIDs.IndexOf(this.SigningKeyEntries[l]._xdb) < 0)
+							if (selection.KeyIDs.IndexOf(this.SigningKeyEntries[l].LongKeyId) < 0)
 							{
-								selection.KeyIDs.Add(this.SigningKeyEntries[l]._xdb);
+								selection.KeyIDs.Add(this.SigningKeyEntries[l].LongKeyId);
 							}
 						}
 					}
