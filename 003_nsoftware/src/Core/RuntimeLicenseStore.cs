@@ -75,6 +75,11 @@ namespace Core {
             return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);
         }
 
+        // The check ASiCSigner calls (refuses).
+        public static void CheckRuntimeKey(int id, Type type, string rtk) {
+            RuntimeKeyStore.CheckLicense(id, type, rtk);
+        }
+
         // The lookup XMLVerifier calls (no key is found).
         public static string GetLicense(int id, Type type, ref int rc) {
             return RuntimeKeyStore.GetRuntimeLicense(id, type, ref rc);

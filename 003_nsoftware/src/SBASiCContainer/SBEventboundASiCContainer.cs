@@ -6,8 +6,6 @@ using SBXMLCore;
 using SBXMLSig;
 using SBXMLAdESIntf;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 namespace SBASiCContainer {

@@ -1,5 +1,3 @@
-using SBAlgebraicMath;
-using SBArray;
 using SBBaseClasses;
 using SBUtils;
 namespace SBASiCContainer

@@ -35,6 +35,7 @@ namespace nsoftware.SecureBlackbox
         /// Internal, so only the library itself can wrap its own error objects in this exception.
         /// </summary>
         internal SecureBlackboxASiCSignerException(Core.SecureBlackboxErrorBase e) : base(e) {}
+        internal SecureBlackboxASiCSignerException(Core.SecureBlackboxException2 e) : base(e) {}
     }
     #endregion
 }

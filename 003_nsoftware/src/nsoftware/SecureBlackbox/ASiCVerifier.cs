@@ -19,7 +19,11 @@ namespace nsoftware.SecureBlackbox {
 
 		internal SecureBlackboxASiCVerifierException(SecureBlackboxErrorBase e) : base(e) {
 		}
+
+		internal SecureBlackboxASiCVerifierException(Core.SecureBlackboxException2 e) : base(e) {
+		}
 	}
+#if ASICVERIFIER_EVENTARGS_REPEAT // repeats of the event args ASiCVerifier.2.cs declares with the component
 
 	/// <summary>
 	///   The event args class for ASiCVerifier's SupercoreIntercept event.
@@ -521,6 +525,7 @@ namespace nsoftware.SecureBlackbox {
 			get { return _CANames; }
 		}
 	}
+#endif
 	[ComVisible(false)]
 	public class AboutASiCSignerTypeEditor : TypeEditorBase {
 		public AboutASiCSignerTypeEditor()
