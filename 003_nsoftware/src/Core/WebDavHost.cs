@@ -209,31 +209,31 @@ namespace Core {
                 // Turns the method enum into the verb text the host sees. A custom verb comes from
                 // CustomMethod. Any enum value not listed leaves method null.
                 switch (Params.Method) {
-                case SBHTTPSConstants.TSBHTTPMethod.mtGet:
+                case SBHTTPSCommon.TSBHTTPMethod.hmGet:
                     method = "GET";
                     break;
-                case SBHTTPSConstants.TSBHTTPMethod.mtPost:
+                case SBHTTPSCommon.TSBHTTPMethod.hmPost:
                     method = "POST";
                     break;
-                case SBHTTPSConstants.TSBHTTPMethod.mtHead:
+                case SBHTTPSCommon.TSBHTTPMethod.hmHead:
                     method = "HEAD";
                     break;
-                case SBHTTPSConstants.TSBHTTPMethod.mtOptions:
+                case SBHTTPSCommon.TSBHTTPMethod.hmOptions:
                     method = "OPTIONS";
                     break;
-                case SBHTTPSConstants.TSBHTTPMethod.mtDelete:
+                case SBHTTPSCommon.TSBHTTPMethod.hmDelete:
                     method = "DELETE";
                     break;
-                case SBHTTPSConstants.TSBHTTPMethod.mtTrace:
+                case SBHTTPSCommon.TSBHTTPMethod.hmTrace:
                     method = "TRACE";
                     break;
-                case SBHTTPSConstants.TSBHTTPMethod.mtPut:
+                case SBHTTPSCommon.TSBHTTPMethod.hmPut:
                     method = "PUT";
                     break;
-                case SBHTTPSConstants.TSBHTTPMethod.mtConnect:
+                case SBHTTPSCommon.TSBHTTPMethod.hmConnect:
                     method = "CONNECT";
                     break;
-                case SBHTTPSConstants.TSBHTTPMethod.mtCustom:
+                case SBHTTPSCommon.TSBHTTPMethod.hmCustom:
                     method = Params.CustomMethod;
                     break;
                 }

@@ -10,6 +10,8 @@ namespace SBCustomFSAdapter
     /// </summary>
     public abstract class TElCustomFileSystemAdapter : SBBaseClasses.TSBDisposableBase
     {
+        // Held setting (the HTTP/WebDAV servers' DocumentRoot, MetadataRoot); paths are taken as given.
+        public string BasePath = "";
         /// <summary>Mode 1 opens for reading, 3 for reading and writing, 4 creates (or truncates) for writing.</summary>
         public abstract int GetFileStream(string Path, uint Mode, TSBFileShareMode ShareMode, ref Stream Stream);
         public abstract bool FileExists(string Path);

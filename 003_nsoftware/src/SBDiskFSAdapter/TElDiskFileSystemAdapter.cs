@@ -4,14 +4,20 @@ using SBCustomFSAdapter;
 
 namespace SBDiskFSAdapter
 {
+    public delegate void TSBWriteFileTagEvent(object Sender, string Path, string TagName, string TagValue, ref int ResultCode);
+    public delegate void TSBReadFileTagEvent(object Sender, string Path, string TagName, ref string TagValue, ref int ResultCode);
+    public delegate void TSBDeleteFileTagEvent(object Sender, string Path, string TagName, ref int ResultCode);
+
     /// <summary>The local disk adapter (absent from the first commit, written from the archive units' calls) over System.IO.</summary>
     public class TElDiskFileSystemAdapter : TElCustomFileSystemAdapter
     {
         const int ErrorFileNotFound = 2;
         // Held setting (the PDF font lookup sets it); paths are compared as the file system does.
         public bool CaseSensitive = true;
-        // Held setting (the HTTP server's DocumentRoot); paths are taken as given.
-        public string BasePath = "";
+        // Held (the WebDAV server's tag handlers): the adapter itself keeps no file tags.
+        public event TSBWriteFileTagEvent OnWriteFileTag;
+        public event TSBReadFileTagEvent OnReadFileTag;
+        public event TSBDeleteFileTagEvent OnDeleteFileTag;
         const int ErrorAccess = 5;
 
         static FileShare Share(TSBFileShareMode Mode)

@@ -84,13 +84,15 @@ namespace SBTCPServer
 		public bool Active
 		{
 			get { return FListener != null; }
-			set
-			{
-				if (value && FListener == null)
-					Start();
-				else if (!value && FListener != null)
-					Stop();
-			}
+			set { SetActive(value); }
+		}
+
+		protected internal virtual void SetActive(bool Value)
+		{
+			if (Value && FListener == null)
+				Start();
+			else if (!Value && FListener != null)
+				Stop();
 		}
 
 		/// <summary>The thread that serves one connection; the servers built on this one make their own.</summary>

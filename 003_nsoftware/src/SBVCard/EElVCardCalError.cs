@@ -3,7 +3,6 @@ namespace SBVCard
 using System;
 
 using SBUtils;
-using SBUtilsCore;
 using SBBaseClasses;
 using SBStrUtils;
 using SBLists;

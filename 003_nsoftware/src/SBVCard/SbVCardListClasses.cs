@@ -4,7 +4,6 @@ using System;
 using SBStrUtils;
 using SBLists;
 using SBConstants;
-using SBUtilsCore;
 using SBUtils;
 using SBBaseClasses;
 

@@ -14,6 +14,14 @@ namespace SBWebDAVCommon
 		{
 		}
 
+		// A path without its trailing slash ("/" itself stays), so "/docs/" and "/docs" name one resource.
+		public static string URLRemoveSlash(string URL)
+		{
+			if (URL != null && URL.Length > 1 && URL[URL.Length - 1] == '/')
+				return URL.Substring(0, URL.Length - 1);
+			return URL;
+		}
+
 		// RFC 4918 10.2: the Depth header value.
 		public static string DepthToStr(TSBWebDAVDepth Depth)
 		{

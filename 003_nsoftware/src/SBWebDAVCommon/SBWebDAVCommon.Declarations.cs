@@ -13,6 +13,11 @@ namespace SBWebDAVCommon
 		}
 	}
 
+	/// <summary>The ACL restrictions the WebDAV server's GetACLRestrictions event delegate names (held).</summary>
+	public class TElWebDAVACLRestrictions : TSBDisposableBase
+	{
+	}
+
 	public class TElCardDavFilter : TSBDisposableBase
 	{
 		public void SaveToXML(TElXMLDOMNode Node)

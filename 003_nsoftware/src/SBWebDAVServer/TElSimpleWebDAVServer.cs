@@ -6,27 +6,20 @@ using System.IO;
  
 using SBWebDAVCommon;
 using SBMIME;
-using SBMIMEUtils;
-using SBWebDAVTypes;
-using SBHTTPSTypes;
 using SBHTTPSCommon;
 using SBCustomCertStorage;
-using SBSimpleServerTypes;
 using SBSSLServer;
-using SBSimpleStream;
 using SBDiskFSAdapter;
 using SBTypes;
 using SBUtils;
 using SBTimer;
-using SBVCL;
 using SBHTTPSServer;
 using SBX509;
 using SBX509Ext;
-using SBDNSTypes;
 using SBStrUtils;
 using SBMath;
 using SBCustomFSAdapter;
-using SBWebDAVServerCore;
+using SBWebDAVServerCore = SBWebDAVServer;
 using SBWebDAVServer;
 
 namespace SBWebDAVServer
