@@ -30,5 +30,7 @@ namespace Core {
 	}
 
 	public interface IDocumentEncryptionEvents {
+		void FireDocumentLoaded(bool[] Cancel);
+		void FireEncrypted(bool CertUsed, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, bool NeedCredential, bool[] SkipThis);
 	}
 }

@@ -8,8 +8,8 @@ using SBCRLEx;
 using SBCRLStorage;
 using SBCustomCertStorage;
 using SBOCSPClient;
-using SBPAdES;
-using SBPDF;
+using PAdES;
+using Pdf;
 using SBPDFSecurity;
 using SBPKCS7Utils;
 using SBStringList;
@@ -661,7 +661,7 @@ namespace Core
 					{
 						do 
 						{
-							TimestampDetails verifyInfo = Timestamps.GetTimestamp(k);
+							TimestampDetails verifyInfo = Timestamps.GetItemAt(k);
 							// Timestamps holds the entries of every signature, so k counts across
 							// the whole list while timestampIndex counts only those that belong to
 							// this signature.
@@ -1711,7 +1711,7 @@ namespace Core
 						value = ValueUtilities.EmptyBytes();
 					}
 					string name = SBStrUtils.__Global.OIDToStr(AAttributes.GetAttribute(attributeIndex));
-					AUtils.SetValueByName(name, ValueUtilities.BytesToText(value, 0, value != null ? value.Length : 0));
+					AUtils.SetValueByName(name, ValueUtilities.BytesToHex(value, 0, value != null ? value.Length : 0));
 				}
 				catch (System.Exception)
 				{

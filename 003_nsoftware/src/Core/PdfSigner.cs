@@ -4,6 +4,7 @@ using SBUtils;
 
 namespace Core
 {
+using SBPDF = Pdf; using SBPAdES = PAdES;
 /// <summary>
 /// Component that opens a PDF, adds a basic, policy-based, timestamped or long-term signature or a
 /// document timestamp, and writes the result through SaveOutput. A document is open in FPDFDocument
@@ -246,7 +247,7 @@ public class PdfSigner : PdfSignatureComponent
 	PdfSigner self = this;
 	SBDCSec.TElDCParameters parameters;
 	SBDCSec.TElDCClientPSKRequestSignatureHandler signHandler;
-	SBDC.TSBDCAsyncSignMethod method;
+	Messaging.TSBDCAsyncSignMethod method;
 	SBDC.TElDCAsyncState state = null;
 	object item;
 	try {try {if (SaveChanges)
@@ -256,15 +257,15 @@ public class PdfSigner : PdfSignatureComponent
 	// The async path applies only when changes are kept. A discarded async sign falls through to a
 	// plain Close(false).
 	if (!AsyncSign ? false : SaveChanges)
-	{method = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
+	{method = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 	// Priority selects the async sign method. Values other than 0 and 1 are rejected before any DC
 	// object is created.
 	if (AsyncDocumentState.Priority == 1)
-	{method = SBDC.TSBDCAsyncSignMethod.asmPKCS7;
+	{method = Messaging.TSBDCAsyncSignMethod.asmPKCS7;
 	} 
 	else
 	{if (AsyncDocumentState.Priority == 0)
-	{method = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
+	{method = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 	} 
 	else
 	{ValueUtilities.ThrowWithCode(1048578, "Unsupported async sign method");
@@ -291,7 +292,7 @@ public class PdfSigner : PdfSignatureComponent
 	} 
 	
 	parameters.AsyncSignMethod = method;
-	parameters.RequestedCertificates = SBDC.TSBDCRequestedCertificatesOption.rcoChain;
+	parameters.RequestedCertificates = Messaging.TSBDCRequestedCertificatesOption.rcoChain;
 	parameters.SecurityParameters.SignatureHandler = signHandler;
 	parameters.SecurityParameters.UseAuthenticatedRequests = true;
 	parameters.SecurityParameters.HashAlgorithm = AsyncDocumentState.CodePage;
@@ -330,7 +331,7 @@ public class PdfSigner : PdfSignatureComponent
 	/// </summary>
 	protected internal void BeginEdit(bool editMode) {
 	PdfSigner self = this;
-	ZalreNoErrorBase error;
+	SecureBlackboxErrorBase error;
 	System.Exception ex;
 	if (documentFlags == 0)
 	{
@@ -363,7 +364,7 @@ public class PdfSigner : PdfSignatureComponent
 	} 
 	
 	} 
-	catch(ZalreNoErrorBase caught)
+	catch(SecureBlackboxErrorBase caught)
 	{error = caught;
 	throw;} 
 	catch(System.Exception caught)
@@ -383,7 +384,7 @@ public class PdfSigner : PdfSignatureComponent
 	self.LoadPagesAndAttachments();
 	self.LoadSignatures();
 	self.RaiseDocumentLoaded();}
-	catch(ZalreNoErrorBase caught)
+	catch(SecureBlackboxErrorBase caught)
 	{error = caught;
 	throw;}
 	catch(System.Exception caught)
@@ -868,7 +869,7 @@ public class PdfSigner : PdfSignatureComponent
 	// outlive it.
 	self.ClearNativeStorages();} 
 	}
-	catch(ZalreNoErrorBase)
+	catch(SecureBlackboxErrorBase)
 	{throw;}
 	catch(System.Exception failure)
 	{ex = failure;
@@ -1058,7 +1059,7 @@ public class PdfSigner : PdfSignatureComponent
 	// Marks the session as changed, so a nested close and the final Close save the result.
 	validateOnLoad = true;
 	}
-	catch(ZalreNoErrorBase)
+	catch(SecureBlackboxErrorBase)
 	{throw;}
 	catch(System.Exception ex)
 	{StreamUtils.ThrowWithMessage(ex, "Operation failed");} 
@@ -1247,13 +1248,13 @@ public class PdfSigner : PdfSignatureComponent
 	// The secondary caption names the font. An empty caption or an invisible widget uses
 	// Helvetica.
 	if (!ValueUtilities.IsNullOrEmptyString(WidgetProperties.SecondaryCaption) ? WidgetProperties.Invisible : true)
-	{Sig.WidgetProps.StandardFont = SBPDF.TSBPDFStandardType1Font.psfHelvetica;
+	{Sig.WidgetProps.StandardFont = SBPDFCore.TSBPDFStandardType1Font.psfHelvetica;
 	} 
 	else
 	{Sig.WidgetProps.StandardFont = SBPDF.__Global.GetPDFStandardType1Font(WidgetProperties.SecondaryCaption);
 	// A name that is not a standard Type 1 font is loaded as TrueType. A document at version 120
 	// or below is raised to 160 first, so embedding that font is allowed by its version.
-	if (Sig.WidgetProps.StandardFont == SBPDF.TSBPDFStandardType1Font.psfUnknown)
+	if (Sig.WidgetProps.StandardFont == SBPDFCore.TSBPDFStandardType1Font.psfUnknown)
 	{if (FPDFDocument.DocumentVersion <= 120)
 	{FPDFDocument.DocumentVersion = 160;
 	} 
@@ -2698,14 +2699,14 @@ public class PdfSigner : PdfSignatureComponent
 	if (!ValueUtilities.IsNullOrEmptyString(fontName))
 	{widgetText = WidgetProperties.FSignature.WidgetProps.CustomText[result];
 	widgetText.StandardFont = SBPDF.__Global.GetPDFStandardType1Font(fontName);
-	if (widgetText.StandardFont == SBPDF.TSBPDFStandardType1Font.psfUnknown)
+	if (widgetText.StandardFont == SBPDFCore.TSBPDFStandardType1Font.psfUnknown)
 	{widgetText.TrueTypeFont = self.GetTrueTypeFont(fontName);
 	} 
 	
 	} 
 	
 	}
-	catch(ZalreNoErrorBase)
+	catch(SecureBlackboxErrorBase)
 	{throw;}
 	catch(System.Exception ex)
 	{StreamUtils.ThrowWithCode(ex, 1048577, "Invalid value");} 
@@ -2780,7 +2781,7 @@ public class PdfSigner : PdfSignatureComponent
 	
 	try {SigningData = ValueUtilities.EmptyBytes();
 	self.BeginEdit(true);}
-	catch(ZalreNoErrorBase)
+	catch(SecureBlackboxErrorBase)
 	{throw;}
 	catch(System.Exception ex)
 	{StreamUtils.ThrowWithMessage(ex, "Operation failed");} 
@@ -2800,7 +2801,7 @@ public class PdfSigner : PdfSignatureComponent
 	}
 	finally{self.ClearNativeStorages();} 
 	}
-	catch(ZalreNoErrorBase)
+	catch(SecureBlackboxErrorBase)
 	{throw;}
 	catch(System.Exception ex)
 	{StreamUtils.ThrowWithMessage(ex, "Operation failed");} 
@@ -2862,7 +2863,7 @@ public class PdfSigner : PdfSignatureComponent
 	PdfSigner self = this;
 	SBDCSec.TElDCParameters parameters;
 	SBDCSec.TElDCClientPSKRequestSignatureHandler signHandler;
-	SBDC.TSBDCAsyncSignMethod method;
+	Messaging.TSBDCAsyncSignMethod method;
 	SBDC.TElDCAsyncState state = null;
 	if (!StreamUtils.IsNotNull(FPDFDocument))
 	{return state;
@@ -2874,12 +2875,12 @@ public class PdfSigner : PdfSignatureComponent
 	self.ApplyReassembleMode();
 	} 
 	if (!AsyncSign ? false : SaveChanges)
-	{method = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
+	{method = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 	if (AsyncDocumentState.Priority == 1)
-	{method = SBDC.TSBDCAsyncSignMethod.asmPKCS7;
+	{method = Messaging.TSBDCAsyncSignMethod.asmPKCS7;
 	} 
 	else if (AsyncDocumentState.Priority == 0)
-	{method = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
+	{method = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 	} 
 	else
 	{ValueUtilities.ThrowWithCode(1048578, "Unsupported async sign method");
@@ -2903,7 +2904,7 @@ public class PdfSigner : PdfSignatureComponent
 	} 
 	
 	parameters.AsyncSignMethod = method;
-	parameters.RequestedCertificates = SBDC.TSBDCRequestedCertificatesOption.rcoChain;
+	parameters.RequestedCertificates = Messaging.TSBDCRequestedCertificatesOption.rcoChain;
 	parameters.SecurityParameters.SignatureHandler = signHandler;
 	parameters.SecurityParameters.UseAuthenticatedRequests = true;
 	parameters.SecurityParameters.HashAlgorithm = AsyncDocumentState.CodePage;
@@ -3109,7 +3110,7 @@ return state;
 	string fontSize;
 	double size = 0;
 	fontSize = ValueUtilities.TrimOrEmpty(context.Parameters.FindValue("FontSize"));
-	SBPDF.TSBPDFStandardType1Font standardFont;
+	SBPDFCore.TSBPDFStandardType1Font standardFont;
 	SBOpenTypeFont.TElOTFFileInfo fontInfo;
 	SBOpenTypeFont.TElOTFSubset subset;
 	if (!ValueUtilities.IsNullOrEmptyString(fontSize))
@@ -3136,7 +3137,7 @@ return state;
 	} 
 	
 	standardFont = SBPDF.__Global.GetPDFStandardType1Font(fontName);
-	if (standardFont != SBPDF.TSBPDFStandardType1Font.psfUnknown)
+	if (standardFont != SBPDFCore.TSBPDFStandardType1Font.psfUnknown)
 	{if (!ValueUtilities.IsNullOrEmptyString(fontSize))
 	{result = context.Owner.GetConverter().FormatDouble(SBPDF.__Global.GetPDFTextWidth(text, size, standardFont));
 	} 
@@ -3174,7 +3175,7 @@ return state;
 	{ValueUtilities.ThrowWithCode(1048577, "Invalid value");
 	} 
 	
-	SBPDF.TSBPDFStandardType1Font standardFont;
+	SBPDFCore.TSBPDFStandardType1Font standardFont;
 	SBOpenTypeFont.TElOTFFileInfo fontInfo;
 	SBOpenTypeFont.TElOTFSubset subset;
 	bool result;
@@ -3183,7 +3184,7 @@ return state;
 	} 
 	
 	standardFont = SBPDF.__Global.GetPDFStandardType1Font(fontName);
-	if (standardFont != SBPDF.TSBPDFStandardType1Font.psfUnknown)
+	if (standardFont != SBPDFCore.TSBPDFStandardType1Font.psfUnknown)
 	{result = true;
 	} 
 	else

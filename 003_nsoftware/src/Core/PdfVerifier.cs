@@ -181,7 +181,7 @@ namespace Core
 			if (!StreamUtils.IsNotNull(FPDFDocument)) {
 				ValueUtilities.ThrowWithCode(0x10_0003, "The document is not opened");
 			}
-			int b = NewSignatures._sCb(TspHelpers.ToSequenceName(a));
+			int b = NewSignatures.IndexOfName(TspHelpers.ToSequenceName(a));
 			if (b < 0) {
 				TspHelpers.RaiseInvalidEntityLabel();
 			}
@@ -323,7 +323,7 @@ namespace Core
 				a.Owner.Timestamps.Clear();
 			} else {
 				int i;
-				int j = a.Owner.NewSignatures._sCb(TspHelpers.ToSequenceName(a.SignatureName));
+				int j = a.Owner.NewSignatures.IndexOfName(TspHelpers.ToSequenceName(a.SignatureName));
 				if (j < 0) {
 					TspHelpers.RaiseInvalidEntityLabel();
 				}
@@ -332,13 +332,13 @@ namespace Core
 				}
 				// The signature's key is read before removal so timestamps linked to it can be
 				// dropped afterwards.
-				string k = a.Owner.NewSignatures._ywA(j)._ObC;
+				string k = a.Owner.NewSignatures.GetEntry(j).FullUri;
 				a.Owner.FPDFDocument.RemoveSignature(j, (short)b);
 				a.Owner.NewSignatures.RemoveAt(j);
 				// i advances only when nothing is removed, because RemoveAt shifts the next item
 				// into position i.
 				for (i = 0; i < a.Owner.Timestamps.Count; ) {
-					if (SBStrUtils.__Global.StringEquals(k, a.Owner.Timestamps._83(i)._UnB)) {
+					if (SBStrUtils.__Global.StringEquals(k, a.Owner.Timestamps.GetItemAt(i).ParentEntity)) {
 						a.Owner.Timestamps.RemoveAt(i);
 					} else {
 						++i;
@@ -379,7 +379,7 @@ namespace Core
 						a.Owner.FPDFDocument.RemoveSignature(0, (short)b);
 					}
 				} else {
-					int i = a.Owner.NewSignatures._sCb(TspHelpers.ToSequenceName(a.SignatureName));
+					int i = a.Owner.NewSignatures.IndexOfName(TspHelpers.ToSequenceName(a.SignatureName));
 					if (i < 0) {
 						TspHelpers.RaiseInvalidEntityLabel();
 					}

@@ -8,7 +8,7 @@ using SBPDFCore;
 namespace Pdf
 {
 	/// <summary>A signature (/Sig value) of the document: the values read from or written to its dictionary.</summary>
-	public class TElPDFSignature : SBBaseClasses.TSBDisposableBase
+	public partial class TElPDFSignature : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal TElPDFDocument FOwner;
 		protected internal TElPDFSignatureWidgetProps FWidgetProps = new TElPDFSignatureWidgetProps();
@@ -165,7 +165,7 @@ namespace Pdf
 	}
 
 	/// <summary>An empty (not yet signed) signature field: its names, widget rectangle and seed-value requirements.</summary>
-	public class TElPDFSignatureInfo : SBBaseClasses.TSBDisposableBase
+	public partial class TElPDFSignatureInfo : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal string FFieldName = "", FFullFieldName = "", FMappingName = "", FAlternateName = "", FRequiredFilter = "", FTSPURL = "";
 		protected internal TElPDFObject FAnnotObject;

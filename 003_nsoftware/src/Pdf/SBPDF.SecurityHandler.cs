@@ -179,6 +179,11 @@ namespace Pdf
 
 		public virtual void HashBlock(byte[] Buffer, int Offset, int Count) { }
 
+		// The signature value over the blocks hashed since the last call (the signing handlers override it), and its check.
+		public virtual byte[] CalculateSignature() { throw new EElPDFSecurityHandlerError("Security handler not intended for signing"); }
+
+		public virtual bool ValidateSignature(TElPDFSignature Signature) { return false; }
+
 		/// <summary>The signer, details and algorithm shown on a widget; false when the handler has none.</summary>
 		public virtual bool GetSignatureInfo(ref string Signer, ref string Info, ref string Algorithm) { return false; }
 

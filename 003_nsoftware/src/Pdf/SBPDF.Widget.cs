@@ -15,11 +15,11 @@ namespace Pdf
 	public class TElPDFSignatureWidgetText : SBBaseClasses.TSBDisposableBase
 	{
 		public string Text = "";
-		public byte[] CustomData = new byte[0];
+		public string CustomData = "";
 		public double X, Y, FontSizeX = 10, FontSizeY = 10;
 		public string FontResourceName = "";
 		public TSBPDFStandardType1Font StandardFont = TSBPDFStandardType1Font.psfUnknown;
-		public TElPDFCustomFont TrueTypeFont;
+		public SBOpenTypeFont.TElOTFFileInfo TrueTypeFont;
 		protected internal SBOpenTypeFont.TElOTFSubset FFontSubset;
 	}
 
@@ -32,7 +32,7 @@ namespace Pdf
 		public TSBPDFWidgetBackgroundPosition BackgroundPosition;
 		public TSBPDFWidgetPositionAnchor PositionAnchor;
 		public TSBPDFStandardType1Font StandardFont = TSBPDFStandardType1Font.psfHelvetica;
-		public TElPDFCustomFont TrueTypeFont;
+		public SBOpenTypeFont.TElOTFFileInfo TrueTypeFont;
 		public double OffsetXReal, OffsetYReal, WidthReal, HeightReal, StretchX, StretchY, BackgroundOffsetX, BackgroundOffsetY;
 		public double TitleFontSize, SectionTitleFontSize, SectionTextFontSize, TimestampFontSize;
 		public string CustomBackgroundContentStream = "";

@@ -1,6 +1,6 @@
 // The absent half of TElPDFDocument (issue 21), written from its callers in the other partial files: field names,
 // the duplicate-signature check, the embedded-file list (/Names /EmbeddedFiles) read on open and written back on save,
-// and the two signing steps, which need a signature handler (none is in the repo) and raise.
+// filling a new signature's byte ranges and value through its handler; refreshing updated signatures (LTV) raises.
 using System;
 using SBPDFCore;
 
@@ -165,11 +165,52 @@ namespace Pdf
 			return changed;
 		}
 
-		// Filling the signature placeholders needs the signature handler's signing (the PAdES/public-key handlers are
-		// not in the repo).
+		// Fills the placeholders of the signature just saved (the first one not yet calculated): the /ByteRange gets the
+		// two ranges around its /Contents string (written over the reserved spaces, so no offset moves), the handler
+		// hashes those ranges (HashBlock) and its signature value is written as hex into the zero-filled /Contents.
 		protected internal void InsertActualSignatureInformation(bool MDP)
 		{
-			throw new EElPDFSignatureError(721162, "Security handler not intended for signing");
+			TElPDFSignature sig = null;
+			for (int i = 0; i < FSignatureEntries.Count && sig == null; i++)
+				if (!(FSignatureEntries[i] as TElPDFSignature).FCalculated)
+					sig = FSignatureEntries[i] as TElPDFSignature;
+			if (sig == null) return;
+			SBPDFCore.TElPDFObject o = sig.FContentsObj;
+			while (o != null && !(o is SBPDFCore.TElPDFIndirect)) o = o.Parent;
+			if (o == null || sig.FByteRangeObj == null || sig.Handler == null)
+				throw new EElPDFSignatureError(721186, "Invalid signature information");
+			long start = (o as SBPDFCore.TElPDFIndirect).FOffset, length = FStream.Length;
+			byte[] tail = new byte[length - start];
+			FStream.Position = start;
+			SBStreams.__Global.StreamReadAvailable(FStream, tail, 0, tail.Length);
+			string text = System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(tail);
+			int end = text.IndexOf("endobj", StringComparison.Ordinal);
+			int key = text.IndexOf("/Contents", StringComparison.Ordinal);
+			int open = key < 0 ? -1 : text.IndexOf('<', key), close = open < 0 ? -1 : text.IndexOf('>', open);
+			int rkey = text.IndexOf("/ByteRange", StringComparison.Ordinal);
+			int ropen = rkey < 0 ? -1 : text.IndexOf('[', rkey), rclose = ropen < 0 ? -1 : text.IndexOf(']', ropen);
+			if (close < 0 || rclose < 0 || (end >= 0 && (close > end || rclose > end)))
+				throw new EElPDFSignatureError(721186, "Invalid signature information");
+			long c0 = start + open, c1 = start + close + 1;
+			string ranges = "0 " + c0 + " " + c1 + " " + (length - c1);
+			int room = rclose - ropen - 1;
+			if (ranges.Length > room)
+				throw new EElPDFSignatureError(721187, Pdf.__Global.SPDFInvalidSignatureByteRange);
+			byte[] rb = SBUtils.__Global.BytesOfString(ranges.PadRight(room));
+			FStream.Position = start + ropen + 1;
+			FStream.Write(rb, 0, rb.Length);
+			sig.ClearByteRanges();
+			sig.AddByteRange(0, (int)c0);
+			sig.AddByteRange((int)c1, (int)(length - c1));
+			HashStreamRange(sig.Handler, 0, (int)c0);
+			HashStreamRange(sig.Handler, (int)c1, (int)(length - c1));
+			byte[] value = sig.Handler.CalculateSignature();
+			if (value.Length * 2 > c1 - c0 - 2)
+				throw new EElPDFSignatureError(721188, "The signature does not fit the space reserved for it");
+			byte[] hex = SBUtils.__Global.BytesOfString(SBBufferUtils.__Global.BinaryToString(value));
+			FStream.Position = c0 + 1;
+			FStream.Write(hex, 0, hex.Length);
+			sig.FContentsObj.BinaryValue = value;
 		}
 
 		protected internal void RefreshUpdatedSignatures()

@@ -236,7 +236,7 @@ namespace SBAuthenticode
 			switch (Signature.Validate())
 			{
 				
-				case SBCMS.TSBCMSSignatureValidity.svValid: 
+				case SBPKICommon.TSBCMSSignatureValidity.csvValid: 
 						if (SBBufferUtils.__Global.CompareMem(FActualDigest, FFileDigest))
 							FValidity = TSBAuthenticodeValidity.acvValid;
 						else
@@ -244,12 +244,12 @@ namespace SBAuthenticode
 						break;
 					
 				
-				case SBCMS.TSBCMSSignatureValidity.svInvalid: 
+				case SBPKICommon.TSBCMSSignatureValidity.csvInvalid: 
 						FValidity = TSBAuthenticodeValidity.acvInvalid;
 						break;
 					
 				
-				case SBCMS.TSBCMSSignatureValidity.svNoSigner: 
+				case SBPKICommon.TSBCMSSignatureValidity.csvSignerNotFound: 
 						FValidity = TSBAuthenticodeValidity.acvNoSigner;
 						break;
 					
@@ -574,17 +574,17 @@ namespace SBAuthenticode
 				switch (Signature.Validate())
 				{
 					
-					case SBCMS.TSBCMSSignatureValidity.svValid: 
+					case SBPKICommon.TSBCMSSignatureValidity.csvValid: 
 							FValidity = TSBAuthenticodeValidity.acvValid;
 							break;
 						
 					
-					case SBCMS.TSBCMSSignatureValidity.svInvalid: 
+					case SBPKICommon.TSBCMSSignatureValidity.csvInvalid: 
 							FValidity = TSBAuthenticodeValidity.acvInvalid;
 							break;
 						
 					
-					case SBCMS.TSBCMSSignatureValidity.svNoSigner: 
+					case SBPKICommon.TSBCMSSignatureValidity.csvSignerNotFound: 
 							FValidity = TSBAuthenticodeValidity.acvNoSigner;
 							break;
 						

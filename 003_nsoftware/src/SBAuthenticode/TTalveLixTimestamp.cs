@@ -1,7 +1,6 @@
 namespace SBAuthenticode {
 using System;
 using SBCustomCertStorage;
-using SBClient;
 using SBPKCS7Utils;
 using SBPKCS12;
 using SBX509;
@@ -9,21 +8,11 @@ using SBUtils;
 using SBStrUtils;
 using SBConstants;
 using SBRDN;
-using SBPFXUtils;
 using SBCMS;
-using SBPEUtils;
 using SBASN1;
-using SBSignTools;
-using SBHash;
-using SBChecksums;
-using SBBlackbox;
 using SBBufferUtils;
 using SBAuthenticode;
-using SBPEFile;
-using SBSPC;
-using SBDateTime;
 using SBPKICommon;
-using SBPersistence;
 
 using SBBaseClasses;
 public class TTalveLixTimestamp  : TSBDisposableBase  {
@@ -109,7 +98,7 @@ public class TTalveLixTimestamp  : TSBDisposableBase  {
 			case TSBCMSSignatureValidity.csvInvalid:
 				FValidity = TSBAuthenticodeValidity.acvInvalid;
 				break;
-			case TSBCMSSignatureValidity.csvNoSigner:
+			case TSBCMSSignatureValidity.csvSignerNotFound:
 				FValidity = TSBAuthenticodeValidity.acvNoSigner;
 				break;
 			// Any CMS result with no Authenticode counterpart is reported as corrupted.

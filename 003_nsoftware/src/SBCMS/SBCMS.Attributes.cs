@@ -55,7 +55,10 @@ namespace SBCMS
 
 		public int NoticeNumberCount { get { return FNoticeNumbers.Count; } }
 
-		public int this[int Index] { get { return FNoticeNumbers[Index]; } }
+		public int this[int Index] { get { return FNoticeNumbers[Index]; } set { FNoticeNumbers[Index] = value; } }
+
+		// The PDF signer engine's policy setup (Core/PdfSigner.cs): a notice number added, then set by index.
+		public int AddNoticeNumber() { FNoticeNumbers.Add(0); return FNoticeNumbers.Count - 1; }
 	}
 
 	/// <summary>
@@ -73,6 +76,10 @@ namespace SBCMS
 		public int QualifierCount { get { return FQualifiers.Count; } }
 
 		public TElCMSSigPolicyQualifier this[int Index] { get { return FQualifiers[Index]; } }
+
+		// The PDF signer engine's policy setup (Core/PdfSigner.cs): a qualifier added, then filled by index. Held: the
+		// value written is the one set (SetValue).
+		public int AddQualifier() { FQualifiers.Add(new TElCMSSigPolicyQualifier()); return FQualifiers.Count - 1; }
 
 		public override void Clear()
 		{
@@ -176,6 +183,11 @@ namespace SBCMS
 	public class TElCMSCommitmentTypeIndication : TElCMSRawValueProperty
 	{
 		readonly SBLists.TElByteArrayList FValues = new SBLists.TElByteArrayList();
+
+		// The PDF signer engine's commitment flags and custom commitment OIDs (Core/PdfSigner.cs), held: the values written are
+		// those set through SetValues.
+		public bool ProofOfOrigin, ProofOfReceipt, ProofOfDelivery, ProofOfSender, ProofOfApproval, ProofOfCreation;
+		public readonly SBLists.TElByteArrayList CustomIdentifiers = new SBLists.TElByteArrayList();
 
 		public void GetValues(SBLists.TElByteArrayList Values)
 		{

@@ -4,7 +4,6 @@ using SBL = SBLists;
 using SBC = SBCustomCertStorage;
 using SBR = SBRDN;
 using SBX = SBX509;
-using SBX509Ext = SBX509Ext;
 using SBU = SBUtils;
 using SBBuf = SBBufferUtils;
 using SBD = SBDateUtils;
@@ -439,10 +438,10 @@ public partial class TElX509CertificateValidator : SBB.TSBControlBase {
 		return result;
 	}
 	
-	static internal SBCRLStor.TElCustomCRLRetriever
+	static internal SBCertRetriever.TElCustomCRLRetriever
 	GetCrlRetriever(ref TElX509CertificateValidator.CrlRetrievalContext context, SBX509Ext.TSBGeneralName NameType, string Location)
 	{
-		SBCRLStor.TElCustomCRLRetriever Result = null;
+		SBCertRetriever.TElCustomCRLRetriever Result = null;
 
 		if (context.Validator.FOfflineMode)
 		{
@@ -453,9 +452,9 @@ public partial class TElX509CertificateValidator : SBB.TSBControlBase {
 		for (int __I = 0, __stop = context.Validator.FCRLRetrievers.Count - 1; __I <= __stop; __I++)
 		{
 			I = __I;
-			if ((context.Validator.FCRLRetrievers[I] as SBCRLStor.TElCustomCRLRetriever).Supports(NameType, Location))
+			if ((context.Validator.FCRLRetrievers[I] as SBCertRetriever.TElCustomCRLRetriever).Supports(NameType, Location))
 			{
-				Result = context.Validator.FCRLRetrievers[I] as SBCRLStor.TElCustomCRLRetriever;
+				Result = context.Validator.FCRLRetrievers[I] as SBCertRetriever.TElCustomCRLRetriever;
 
 				// A matching retriever is taken out of the validator's pool, so each pooled
 				// retriever is handed out at most once. Later requests fall back to the manager.

@@ -9,7 +9,6 @@ using SBConstants;
 using SBCustomCertStorage;
 using SBRDN;
 using SBUtils;
-using SBSettings;
 using SBStrUtils;
 using SBPKCS7Utils;
 using SBBaseClasses;

@@ -7,7 +7,6 @@ using SBConstants;
 using SBCustomCertStorage;
 using SBRDN;
 using SBUtils;
-using SBSettings;
 using SBStrUtils;
 using SBPKCS7Utils;
 using SBBaseClasses;

@@ -1,20 +1,15 @@
 using System;
 using SBX509;
-using SBLicKey;
 using SBCRLStorage;
 using SBOCSPCommon;
-using SBCRLCommon;
-using SBCertValidation;
 using SBTypes;
 using SBBaseClasses;
 using SBLists;
 using SBConstants;
-using SBExcKey;
 using SBUtils;
 using SBCustomCertStorage;
 using SBDateUtils;
 using SBCertRetriever;
-using SBTransform;
 
 namespace SBCertValidator
 {
@@ -691,7 +686,7 @@ namespace SBCertValidator
         }
 
         protected internal virtual void TriggerBeforeCRLRetrieverUse(SBX509.TElX509Certificate Certificate, SBX509.TElX509Certificate CACertificate,
-            SBX509Ext.TSBGeneralName NameType, string Location, ref SBCRLStorage.TElCustomCRLRetriever Retriever)
+            SBX509Ext.TSBGeneralName NameType, string Location, ref SBCertRetriever.TElCustomCRLRetriever Retriever)
         {
             if (FOnBeforeCRLRetrieverUse != null)
                 FOnBeforeCRLRetrieverUse(this, Certificate, CACertificate, NameType, Location, ref Retriever);
@@ -785,7 +780,7 @@ namespace SBCertValidator
         }
 
         protected internal virtual void TriggerCRLError(SBX509.TElX509Certificate Certificate, string Location,
-            SBCRLStorage.TElCustomCRLRetriever Retriever, int ErrorCode)
+            SBCertRetriever.TElCustomCRLRetriever Retriever, int ErrorCode)
         {
             if (FOnCRLError != null)
                 FOnCRLError(this, Certificate, Location, Retriever, ErrorCode);

@@ -5,12 +5,10 @@ using SBCertValidator;
 using SBConstants;
 using SBCRL;
 using SBDateUtils;
-using SBDTF;
 using SBHashFunction;
 using SBPKICommon;
 using SBRDN;
 using SBStrUtils;
-using SBTimeValidationCertPathTools;
 using SBUtils;
 using SBX509;
 

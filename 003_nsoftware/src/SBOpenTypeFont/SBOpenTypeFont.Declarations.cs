@@ -18,7 +18,7 @@ namespace SBOpenTypeFont
 
 	public class TElOTFSubset : SBBaseClasses.TSBDisposableBase
 	{
-		public TElOTFSubset(Pdf.TElPDFCustomFont Font)
+		public TElOTFSubset(TElOTFFileInfo Font)
 		{
 			throw new EElOTFError("TrueType/OpenType font subsets are not supported");
 		}
@@ -40,6 +40,21 @@ namespace SBOpenTypeFont
 		public string EncodeText(string Text)
 		{
 			return Text;
+		}
+
+		public int GetTextWidth(string Text)
+		{
+			return 0;
+		}
+
+		public double GetTextWidth(string Text, double FontSize)
+		{
+			return 0;
+		}
+
+		public bool IsAllGlyphsAvailable()
+		{
+			return false;
 		}
 	}
 }

@@ -2,8 +2,8 @@ using System;
 using System.IO;
 using System.Drawing;
 using System.Drawing.Design;
-using System.Windows.Forms;
-using System.Windows.Forms.Design;
+
+
 using System.ComponentModel;
 using nsoftware.SecureBlackbox;
 using Core;

@@ -1,4 +1,4 @@
-using nsoftware.Async;
+
 
 namespace nsoftware.SecureBlackbox {
   /// <summary>

@@ -1,6 +1,8 @@
-// Minimal declaration (issue 21): the public-key (certificate) security handler exists in no file of the repo; only the
-// names the unit's own __Global, its error classes, Core/CommonHelpers.cs (handler registration) and the PDF engines use. It registers
-// under its filter name; adding recipients, encrypting or decrypting with it raise "unsupported".
+// The public-key (certificate) security handler (issue 21) exists in no file of the repo; written from its callers (the
+// unit's own __Global, its error classes, Core/CommonHelpers.cs (handler registration), the PDF engines). It registers
+// under its filter name; as an encryption handler it is a declaration: adding recipients, encrypting or decrypting with
+// it raise "unsupported". Its signing half (CMS signatures over the signed byte ranges) is
+// TElPDFPublicKeySecurityHandler.Signing.cs. Replaces TElPDFPublicKeySecurityHandler.Declarations.cs.
 namespace SBPDFSecurity
 {
 	public enum TSBPDFPublicKeySignatureType { pstPKCS7SHA1, pstPKCS1SHA1, pstX509RSASHA1 }
@@ -10,7 +12,7 @@ namespace SBPDFSecurity
 		public EElPDFPublicKeySecurityHandlerError() : base(__Global.SPDFUnsupportedFeature) { }
 	}
 
-	public class TElPDFPublicKeySecurityHandler : Pdf.TElPDFSecurityHandler
+	public partial class TElPDFPublicKeySecurityHandler : Pdf.TElPDFSecurityHandler
 	{
 		public new class MetaClass : Pdf.TElPDFSecurityHandler.MetaClass
 		{
@@ -39,10 +41,6 @@ namespace SBPDFSecurity
 			get { throw new EElPDFPublicKeySecurityHandlerError(); }
 		}
 
-		public SBCustomCertStorage.TElCustomCertStorage CertStorage
-		{
-			set { throw new EElPDFPublicKeySecurityHandlerError(); }
-		}
 	}
 
 	public class TElPDFPublicKeyRecipientGroup : SBBaseClasses.TSBDisposableBase
