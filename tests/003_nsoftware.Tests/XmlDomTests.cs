@@ -186,7 +186,8 @@ public class XmlEncryptionTests
 		SBXMLEnc.TElXMLDecryptor bad = new SBXMLEnc.TElXMLDecryptor();
 		bad.KeyData = Key(key);
 		bad.Load(Load(encrypted).DocumentElement);
-		Assert.NotEqual(0, bad.InternalDecrypt(doc));
+		// The IV is random: about one wrong key in 256 meets valid CBC padding, and then what comes out is not the element.
+		Assert.True(bad.InternalDecrypt(doc) != 0 || bad.DecryptedNode == null || !bad.DecryptedNode.OuterXML.Contains("secret"));
 	}
 }
 

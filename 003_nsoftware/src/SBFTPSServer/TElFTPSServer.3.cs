@@ -3,12 +3,12 @@ using SBConstants;
 using SBBaseClasses;
 using SBSocket;
 using SBFTPSCommon;
-using SBFTPSConstants;
+
 using SBUtils;
 using SBBufferUtils;
-using SBFTPSMessages;
+
 using SBStrUtils;
-using SBFTPSServerMessageTable;
+
 using SBDumper;
 namespace SBFTPSServer
 {

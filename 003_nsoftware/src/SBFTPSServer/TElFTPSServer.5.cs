@@ -364,7 +364,7 @@ namespace SBFTPSServer
 			FTplServer.SessionPool = Value;
 		}
 
-		public SBPublicKeyCrypto.TElRemoteSigningParams GetRemoteSigningParams()
+		public SBSSLCommon.TElSSLRemoteSigningParams GetRemoteSigningParams()
 		{
 			return FTplServer.RemoteSigningParams;
 		}

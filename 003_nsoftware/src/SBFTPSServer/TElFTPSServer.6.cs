@@ -9,18 +9,18 @@ using SBStrUtils;
 using SBSocket;
 using SBTypes;
 using SBX509;
-using SBTimerList;
-using SBEncodingUtils;
+
+
 using SBSSLServer;
 using SBSessionPool;
 using SBSSLCommon;
 using SBSSLConstants;
 using SBCustomCertStorage;
-using SBSRPCommon;
-using SBFTPCommon;
+
+
 using SBUtils;
 using SBSharedResource;
-using SBProviderInterfaces;
+
 using SBPublicKeyCrypto;
 using SBBaseClasses;
 
@@ -463,7 +463,7 @@ namespace SBFTPSServer
 		/// RemoteSigningParams has no setter, so the object cannot be replaced through this
 		/// property.
 		/// </summary>
-		public TElRemoteSigningParams RemoteSigningParams
+		public SBSSLCommon.TElSSLRemoteSigningParams RemoteSigningParams
 		{
 			get
 			{

@@ -5,42 +5,42 @@ using SBBaseClasses;
 using SBFTPSCommon;
 using SBSSLCommon;
 using SBSSLServer;
-using SBHTTPCommon;
+
 using SBUtils;
 using SBDumper;
-using SBFatalErrors;
+
 using SBTypes;
 using SBX509;
 using SBSSLConstants;
-using SBAlgorithm;
+
 using SBDateUtils;
 using SBStrUtils;
 using SBBufferUtils;
 using SBConstants;
-using SBWinCryptCertStore;
-using SBX509Storage;
+
+
 using SBRandom;
-using SBWinCert;
-using SBHash;
+
+
 using SBCryptoProv;
 using SBWinCertStorage;
-using SBPFX;
+
 using SBCustomCertStorage;
-using SBAsn1;
-using SBPublicKeyCert;
-using SBInetUtil;
-using SBUtilsCore;
+
+
+
+
 using SBASN1Tree;
-using SBCharset;
+
 using System.IO;
-using SBX509Extensions;
-using SBHMAC;
+
+
 using SBPKCS7Utils;
 using SBPKCS12;
-using SBPrivateKeyInfo;
+
 using SBSymmetricCrypto;
 using SBPEM;
-using SBCustomCryptoProvAlgorithms;
+
 using static SBStrUtils.__Global;
 using static SBUtils.__Global;
 using static SBFTPSCommon.__Global;

@@ -31,6 +31,7 @@ namespace SBSSLCommon
 	}
 
 	public delegate void TSBSSLRemoteSignEvent(object Sender, SBPublicKeyCrypto.TElPublicKeyMaterial KeyMaterial, SBPublicKeyCrypto.TElPublicKeyCrypto Crypto, byte[] Hash, ref byte[] SignedHash);
+	public delegate void TSBSSLRemoteDecryptEvent(object Sender, SBPublicKeyCrypto.TElPublicKeyMaterial KeyMaterial, SBPublicKeyCrypto.TElPublicKeyCrypto Crypto, byte[] Data, ref byte[] DecryptedData);
 	public delegate void TSBCiphersNegotiatedEvent(object Sender);
 	public delegate void TSBTLSPrepareEvent(object Sender);
 	public delegate void TSBTLSEstablishedEvent(object Sender);

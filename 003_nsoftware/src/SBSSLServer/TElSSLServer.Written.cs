@@ -116,7 +116,7 @@ namespace SBSSLServer
 		public event TSBRenegotiationStartEvent OnRenegotiationStart;
 		public event TSBCertificateURLsEvent OnCertificateURLs;
 		public event TSBSSLRemoteSignEvent OnRemoteSign;
-		public event TSBSSLRemoteSignEvent OnRemoteDecrypt;
+		public event TSBSSLRemoteDecryptEvent OnRemoteDecrypt;
 
 		public TElSSLConnectionInfo ConnectionInfo { get { return FConnectionInfo; } }
 		public TElServerSSLExtensions Extensions { get { return FExtensions; } }

@@ -4,16 +4,16 @@ using System.Runtime.InteropServices.ComTypes;
 using System.Security.Cryptography;
 using SBConstants;
 using SBUtils;
-using SBArrayBuilder;
+
 using SBX509;
 using SBSocket;
-using SBSocks5;
-using SBSocks4;
-using SBHTTPConnector;
-using SBStringUtils;
+
+
+
+
 using SBFTPSServer;
 using System.Net.Sockets;
-using SBSockets;
+
 
 namespace SBSimpleFTPSServer
 {

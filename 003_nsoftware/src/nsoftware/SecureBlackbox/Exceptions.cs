@@ -30,7 +30,7 @@ namespace nsoftware.SecureBlackbox {
 		/// Internal, so only this assembly can wrap a core error; outside code uses the
 		/// message-based constructors.
 		/// </summary>
-		internal SecureBlackboxFTPServerException(Core.SecureBlackboxErrorBase e) : base(e) {
+		internal SecureBlackboxFTPServerException(Core.SecureBlackboxException2 e) : base(e) {
 		}
 	}
 }
