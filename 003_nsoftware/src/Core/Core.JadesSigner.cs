@@ -309,7 +309,7 @@ namespace Core
                     ValueUtilities.ThrowWithCode((int)1048578, "No signing certificate is provided");
                 }
 
-				SBJAdES.TElJAdESSignature parentSignature = null;
+				SBJAdES.TElJAdESSignatureInfo parentSignature = null;
 				SBJAdES.TElJAdESSignatureInfo sigInfo = null;
 				SBDC.TElDCAsyncState asyncState = null;
 				SBJAdES.TElJAdESSignatureSettings settings = null;
@@ -322,7 +322,7 @@ namespace Core
 					// alongside them.
 					for (int position = 0; position <= (NewSignatures.Count - 1); position++)
 					{
-						if (signer.Signatures.GetItem(position).SignedDataType != context.Signature.SignedDataType)
+						if (signer.Signatures.GetSignatureAt(position).SignedDataType != context.Signature.SignedDataType)
 						{
 							ValueUtilities.ThrowWithCode((int)1048578, "Invalid JAdES signed data type");
 						}
@@ -378,12 +378,12 @@ namespace Core
 							}
 							else
 							{
-								SBDC.TSBDCAsyncSignMethod signMethod = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
+								Messaging.TSBDCAsyncSignMethod signMethod = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 								// Only priority 0 maps to an async sign method; any other value is
 								// rejected before the request is built.
 								if (AsyncDocumentState.Priority == 0)
 								{
-									signMethod = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
+									signMethod = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 								}
 								else
 								{
@@ -401,7 +401,7 @@ namespace Core
 									handler.KeyID = AsyncDocumentState.Title;
 									handler.KeySecret = AsyncDocumentState.Url;
 									settings.AsyncParams.AsyncSignMethod = signMethod;
-									settings.AsyncParams.RequestedCertificates = SBDC.TSBDCRequestedCertificatesOption.rcoChain;
+									settings.AsyncParams.RequestedCertificates = Messaging.TSBDCRequestedCertificatesOption.rcoChain;
 									settings.AsyncParams.SecurityParameters.SignatureHandler = handler;
 									settings.AsyncParams.SecurityParameters.UseAuthenticatedRequests = true;
 									settings.AsyncParams.SecurityParameters.HashAlgorithm = AsyncDocumentState.CodePage;
@@ -967,7 +967,7 @@ namespace Core
 						ValueUtilities.ThrowError("Failed to load signature data");
 					}
                     JAdESSignatureCore signature;
-					ActiveNewSignature = NewSignatures.GetItem(index);
+					ActiveNewSignature = NewSignatures.GetEntry(index);
 					signature = (JAdESSignatureCore)(ActiveNewSignature);
 					SBJAdES.TElJAdESSignatureInfo sigInfo = signer.GetNativeSignature(index);
 
@@ -1030,7 +1030,7 @@ namespace Core
 						ValueUtilities.ThrowError("Failed to load signature data");
 					}
                     JAdESSignatureCore signature;
-					ActiveNewSignature = NewSignatures.GetItem(index);
+					ActiveNewSignature = NewSignatures.GetEntry(index);
 					signature = (JAdESSignatureCore)(ActiveNewSignature);
 					SBJAdES.TElJAdESSignatureInfo sigInfo = signer.GetNativeSignature(index);
 

@@ -1,16 +1,6 @@
 using SBUtils;
-using SBStructUtils;
 using SBStrUtils;
-using SBRadix64;
-using SBDateTime;
 using SBConstants;
-using SBError;
-using SBProgress;
-using SBMessageAbstractClasses;
-using SBPasswordedFile;
-using SBActiveUtils;
-using SBProvider;
-using SBHTTPUtils;
 using SBCustomCertStorage;
 using SBX509;
 using SBStringList;
@@ -20,26 +10,16 @@ using SBASN1;
 using SBOCSPCommon;
 using SBOCSPClient;
 using SBTSPClient;
-using SBIPAddress;
-using SBHTTPClient;
 using SBPublicKeyCrypto;
-using SBCipher;
-using SBSecureBlackbox;
 using SBCertValidator;
-using SBCRLCommon;
 using SBTSPCommon;
 using SBCMSUtils;
-using SBPDFStructure;
 using SBCMS;
 using SBPDFSecurity;
-using SBPDFSignature;
 using SBJAdES;
 using SBJAdESCore;
-using SBAdES;
-using SBAdESCommon;
 using SBCAdES;
 using SBSocket;
-using SBAttributeCryptoMessageEvents;
 
 namespace Core
 {

@@ -1,29 +1,21 @@
 using System;
 using System.Linq;
-using SBHTTPCommon;
 #if MONOANDROID
 using SBSystemShim.Android;
 #elif MONOIOS
 using SBSystemShim.iOS;
 #endif
 #if !NO_OPENSSL_SHIMS
-using SBOpenSSLShim;
 #endif
 using SBJAdES;
-using SBLicensingCommon;
-using SBLicensingLite;
 using SBUtils;
-using SBSystemShared;
 using SBJAdESCore;
 using SBConstants;
 using SBXMLUtils;
 using SBCryptoProv;
-using SBHashHelper;
 using SBPDFCore;
 using SBASN1;
-using SBRTC;
 #if !NO_SSL
-using SBX509Logger;
 #endif
 #pragma warning disable 109, 114, 219, 429, 162
 	namespace SBJAdES
@@ -181,6 +173,7 @@ using SBX509Logger;
 				#endregion
 			}
 
+#if SBJADES_INLINES_TIMESTAMP_CONTEXT
 			internal struct TimestampContext
 			{
 				public TElJAdESSignatureInfo Signature;
@@ -190,6 +183,7 @@ using SBX509Logger;
 				public SBCRLStorage.TElCustomCRLStorage CollectedCRLs;
 				public SBOCSPStorage.TElOCSPResponseStorage CollectedOCSPResponses;
 			}
+#endif
 
 			internal static TSBJAdESValidity AggregateCountersignatureValidity(ref TElJAdESSignatureInfo.ValidationContext Context, ref int Reasons)
 			{

@@ -3,34 +3,22 @@ using System.Linq;
 using System.Collections.Generic;
 
 using SBJAdESCore;
-using SBAlgorithm;
-using SBCertTimestamper;
 using SBConstants;
 using SBCAdES;
-using SBCAdESCore;
-using SBCMSExt;
 using SBCustomCertStorage;
-using Messaging;
-using SBHMAC;
+using SBDC;
 using SBJSON;
-using SBJWS;
 using SBLists;
 using SBMessages;
-using SBPad;
 using SBRandom;
 using SBRSA;
 using SBSHA;
-using SBSignedBlobHelpers;
 using SBStrUtils;
-using SBTimestampReaderHelpers;
-using SBTimestampReaders;
 using SBTSPClient;
 using SBUtils;
 using SBX509;
-using SBVariantUtil;
 using SBCRL;
 using SBCRLStorage;
-using SBOCSP;
 using SBOCSPStorage;
 
 namespace SBJAdES

@@ -1,10 +1,6 @@
 using SBUtils;
 using SBConstants;
-using SBFramework.Exceptions;
-using SBAbstracts;
-using SBException;
 using SBTypes;
-using SBJOSE;
 using SBJWCrypto;
 using SBJAdESCore;
 using SBJSON;

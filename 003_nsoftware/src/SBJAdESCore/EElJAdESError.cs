@@ -1,11 +1,7 @@
 using System;
 using SBUtils;
 using SBConstants;
-using SBFramework.Exceptions;
-using SBAbstracts;
-using SBException;
 using SBTypes;
-using SBJOSE;
 using SBJWCrypto;
 
 namespace SBJAdESCore

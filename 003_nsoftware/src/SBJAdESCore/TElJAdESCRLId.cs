@@ -5,8 +5,6 @@ using SBConstants;
 using SBJSON;
 
 
-using SBJOSE;
-using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 
@@ -31,10 +29,10 @@ namespace SBJAdESCore
 		/// </summary>
 		public TElJAdESCRLId() : base()
 		{
-			FIssueTime = SBDateUtils.Unit.EmptyDateTime();
+			FIssueTime = SBDateUtils.__Global.EmptyDateTime();
             FNumber = -1;
-            FIssuer = SBUtils.Unit.EmptyArray();
-            FURI = SBStrUtils.Unit.EmptyString;
+            FIssuer = SBUtils.__Global.EmptyArray();
+            FURI = SBStrUtils.__Global.EmptyString;
         }
 
 		/// <summary>
@@ -42,8 +40,8 @@ namespace SBJAdESCore
 		/// </summary>
         public override void Destroy()
         {
-            SBUtils.Unit.ReleaseArray(ref FIssuer);
-            SBUtils.Unit.ReleaseString(ref FURI);
+            SBUtils.__Global.ReleaseArray(ref FIssuer);
+            SBUtils.__Global.ReleaseString(ref FURI);
             base.Destroy();
         }
 
@@ -52,10 +50,10 @@ namespace SBJAdESCore
 		/// </summary>
         public override void Clear()
         {
-            FIssueTime = SBDateUtils.Unit.EmptyDateTime();
+            FIssueTime = SBDateUtils.__Global.EmptyDateTime();
             FNumber = -1;
-            FIssuer = SBUtils.Unit.EmptyArray();
-            FURI = SBStrUtils.Unit.EmptyString;
+            FIssuer = SBUtils.__Global.EmptyArray();
+            FURI = SBStrUtils.__Global.EmptyString;
         }
         
         /// <summary>
@@ -65,7 +63,7 @@ namespace SBJAdESCore
         public override bool IsEmpty()
         {
             byte[] FIssuerTmp = FIssuer;
-            bool result = ((FIssuerTmp != null) ? FIssuerTmp.Length : 0) == 0 && SBDateUtils.Unit.IsEmptyDateTime(FIssueTime);
+            bool result = ((FIssuerTmp != null) ? FIssuerTmp.Length : 0) == 0 && SBDateUtils.__Global.IsEmptyDateTime(FIssueTime);
             return result;
         }
 		
@@ -83,18 +81,18 @@ namespace SBJAdESCore
             }
 
             // The issuer is read as a URL-safe base64 byte array.
-            FIssuer = SBJWCrypto.Unit.GetJSONByteArrayUrl(JSON, "issuer", false);
-            string value = SBJWCrypto.Unit.GetJSONValueIfExists(JSON, "issueTime", SBStrUtils.Unit.EmptyString);
+            FIssuer = SBJWCrypto.__Global.GetJSONByteArrayUrl(JSON, "issuer", false);
+            string value = SBJWCrypto.__Global.GetJSONValueIfExists(JSON, "issueTime", SBStrUtils.__Global.EmptyString);
             // An absent or empty issueTime keeps the empty date, so it is not written back on
             // save.
             if (value.Length > 0)
 			{
-                FIssueTime = SBDateUtils.Unit.ISO8601TimeToDateTime(value);
+                FIssueTime = SBDateUtils.__Global.ISO8601TimeToDateTime(value);
             }
 
             // A missing number loads as -1, the same value as unset.
             FNumber = (int)(JSON.GetIntegerValue("number", -1));
-            FURI = SBJWCrypto.Unit.GetJSONValueIfExists(JSON, "uri", SBStrUtils.Unit.EmptyString);
+            FURI = SBJWCrypto.__Global.GetJSONValueIfExists(JSON, "uri", SBStrUtils.__Global.EmptyString);
 		}
 		
 		/// <summary>
@@ -105,11 +103,11 @@ namespace SBJAdESCore
         public override TElJsonObject SaveToJSON(Int16 Version)
 		{
 			TElJsonObject result = new TElJsonObject();
-			SBJWCrypto.Unit.SaveByteArrayToJSON(result, "issuer", FIssuer);
+			SBJWCrypto.__Global.SaveByteArrayToJSON(result, "issuer", FIssuer);
 
-            if (!SBDateUtils.Unit.IsEmptyDateTime(FIssueTime))
+            if (!SBDateUtils.__Global.IsEmptyDateTime(FIssueTime))
             {
-                SBJWCrypto.Unit.SaveStringToJSON(result, "issueTime", SBDateUtils.Unit.DateTimeToISO8601Time(FIssueTime, false));
+                SBJWCrypto.__Global.SaveStringToJSON(result, "issueTime", SBDateUtils.__Global.DateTimeToISO8601Time(FIssueTime, false));
             }
                 
 			// Only non-negative numbers are written, so -1 (or any negative value set through
@@ -119,7 +117,7 @@ namespace SBJAdESCore
 				result.SetIntegerValue("number", FNumber);
             }
 
-			SBJWCrypto.Unit.SaveStringToJSON(result, "uri", FURI);
+			SBJWCrypto.__Global.SaveStringToJSON(result, "uri", FURI);
 			return result;
 		}
 		

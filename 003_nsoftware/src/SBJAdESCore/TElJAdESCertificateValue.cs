@@ -7,8 +7,6 @@ using SBOCSPClient;
 using SBJSON;
 
 
-using SBJOSE;
-using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 
@@ -41,10 +39,10 @@ namespace SBJAdESCore
         public override void Destroy()
         {
             object tmpFX509Cert = FX509Cert;
-            SBUtils.Unit.FreeAndNil(ref tmpFX509Cert);
+            SBUtils.__Global.FreeAndNil(ref tmpFX509Cert);
             FX509Cert = (TElJAdESPKIObject)tmpFX509Cert;
             object tmpFOtherCert = FOtherCert;
-            SBUtils.Unit.FreeAndNil(ref tmpFOtherCert);
+            SBUtils.__Global.FreeAndNil(ref tmpFOtherCert);
             FOtherCert = (TElJAdESPKIObject)tmpFOtherCert;
 
 				base.Destroy();

@@ -2,8 +2,6 @@ using System;
 using SBUtils;
 using SBJSON;
 
-using SBJOSE;
-using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 
@@ -65,7 +63,7 @@ namespace SBJAdESCore
             // FItems is gone.
             Clear();
             object tmpFItems = FItems;
-            SBUtils.Unit.FreeAndNil(ref tmpFItems);
+            SBUtils.__Global.FreeAndNil(ref tmpFItems);
             FItems = (ArrayList)tmpFItems;
 
 				base.Destroy();
@@ -123,7 +121,7 @@ namespace SBJAdESCore
 		    	// becomes unusable after Delete.
 		    	TElJAdESCertificateId item = FItems[Index] as TElJAdESCertificateId;
                 object tmpItem = item;
-                SBUtils.Unit.FreeAndNil(ref tmpItem);
+                SBUtils.__Global.FreeAndNil(ref tmpItem);
                 item = (TElJAdESCertificateId)tmpItem;
 				FItems.RemoveAt(Index);
             }
@@ -148,7 +146,7 @@ namespace SBJAdESCore
                 // object, even briefly.
                 FItems[K] = null;
                 object tmpItem = item;
-                SBUtils.Unit.FreeAndNil(ref tmpItem);
+                SBUtils.__Global.FreeAndNil(ref tmpItem);
                 item = (TElJAdESCertificateId)tmpItem;
             }
 
@@ -196,7 +194,7 @@ namespace SBJAdESCore
                 catch (System.Exception)
                 {
                     object tmpItem = item;
-                    SBUtils.Unit.FreeAndNil(ref tmpItem);
+                    SBUtils.__Global.FreeAndNil(ref tmpItem);
                     item = (TElJAdESCertificateId)tmpItem;
                     throw;
                 }

@@ -2,8 +2,6 @@ using System;
 using SBUtils;
 using SBJSON;
 
-using SBJOSE;
-using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 
@@ -38,13 +36,13 @@ namespace SBJAdESCore
 		public override void Destroy() 
 		{
 			object tmpFCRLReferences = FCRLReferences;
-			SBUtils.Unit.FreeAndNil(ref tmpFCRLReferences);
+			SBUtils.__Global.FreeAndNil(ref tmpFCRLReferences);
 			FCRLReferences = (TElJAdESCRLReferences)tmpFCRLReferences;
 			object tmpFOCSPReferences = FOCSPReferences;
-			SBUtils.Unit.FreeAndNil(ref tmpFOCSPReferences);
+			SBUtils.__Global.FreeAndNil(ref tmpFOCSPReferences);
 			FOCSPReferences = (TElJAdESOCSPReferences)tmpFOCSPReferences;
 			object tmpFOtherReferences = FOtherReferences;
-			SBUtils.Unit.FreeAndNil(ref tmpFOtherReferences);
+			SBUtils.__Global.FreeAndNil(ref tmpFOtherReferences);
 			FOtherReferences = (TElJsonArray)tmpFOtherReferences;
 				
 			base.Destroy();

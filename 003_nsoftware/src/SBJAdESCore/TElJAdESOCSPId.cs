@@ -5,8 +5,6 @@ using SBConstants;
 using SBJSON;
 
 
-using SBJOSE;
-using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 
@@ -30,8 +28,8 @@ namespace SBJAdESCore
 		/// </summary>
 		public TElJAdESOCSPId() : base()
 		{
-			FProducedAt = SBDateUtils.Unit.EmptyDateTime();
-			FURI = SBStrUtils.Unit.EmptyString;
+			FProducedAt = SBDateUtils.__Global.EmptyDateTime();
+			FURI = SBStrUtils.__Global.EmptyString;
 			FResponderId = new TElJAdESResponderId();
         }
 
@@ -40,9 +38,9 @@ namespace SBJAdESCore
 		/// </summary>
         public override void Destroy()
         {
-            SBUtils.Unit.ReleaseString(ref FURI);
+            SBUtils.__Global.ReleaseString(ref FURI);
             object tmpFResponderId = FResponderId;
-            SBUtils.Unit.FreeAndNil(ref tmpFResponderId);
+            SBUtils.__Global.FreeAndNil(ref tmpFResponderId);
             FResponderId = (TElJAdESResponderId)tmpFResponderId;
 
 				base.Destroy();
@@ -53,8 +51,8 @@ namespace SBJAdESCore
 		/// </summary>
         public override void Clear()
         {
-            FProducedAt = SBDateUtils.Unit.EmptyDateTime();
-            FURI = SBStrUtils.Unit.EmptyString;
+            FProducedAt = SBDateUtils.__Global.EmptyDateTime();
+            FURI = SBStrUtils.__Global.EmptyString;
             FResponderId.Clear();
         }
         
@@ -63,7 +61,7 @@ namespace SBJAdESCore
         /// </summary>
         public override bool IsEmpty()
         {
-            bool result = FResponderId.IsEmpty() && SBDateUtils.Unit.IsEmptyDateTime(FProducedAt);
+            bool result = FResponderId.IsEmpty() && SBDateUtils.__Global.IsEmptyDateTime(FProducedAt);
             return result;
         }
 		
@@ -87,15 +85,15 @@ namespace SBJAdESCore
 			    FResponderId.LoadFromJSON(chunk, Version);
             }
 
-            string value = SBJWCrypto.Unit.GetJSONValueIfExists(JSON, "producedAt", SBStrUtils.Unit.EmptyString);
+            string value = SBJWCrypto.__Global.GetJSONValueIfExists(JSON, "producedAt", SBStrUtils.__Global.EmptyString);
             // An absent or empty producedAt keeps the empty date, so it is not written back on
             // save.
-            if (!SBStrUtils.Unit.StringIsEmpty(value))
+            if (!SBStrUtils.__Global.StringIsEmpty(value))
 			{
-                FProducedAt = SBDateUtils.Unit.ISO8601TimeToDateTime(value);
+                FProducedAt = SBDateUtils.__Global.ISO8601TimeToDateTime(value);
             }
 
-            FURI = SBJWCrypto.Unit.GetJSONValueIfExists(JSON, "uri", SBStrUtils.Unit.EmptyString);
+            FURI = SBJWCrypto.__Global.GetJSONValueIfExists(JSON, "uri", SBStrUtils.__Global.EmptyString);
 		}
 		
 		/// <summary>
@@ -113,12 +111,12 @@ namespace SBJAdESCore
                 result.SetValue("responderId", FResponderId.SaveToJSON(Version));
             }
 
-            if ( !(SBDateUtils.Unit.IsEmptyDateTime(FProducedAt)))
+            if ( !(SBDateUtils.__Global.IsEmptyDateTime(FProducedAt)))
 			{
-                SBJWCrypto.Unit.SaveStringToJSON(result, "producedAt", SBDateUtils.Unit.DateTimeToISO8601Time(FProducedAt, false));
+                SBJWCrypto.__Global.SaveStringToJSON(result, "producedAt", SBDateUtils.__Global.DateTimeToISO8601Time(FProducedAt, false));
             }
 
-            SBJWCrypto.Unit.SaveStringToJSON(result, "uri", FURI);
+            SBJWCrypto.__Global.SaveStringToJSON(result, "uri", FURI);
 			return result;
 		}
 		

@@ -8,8 +8,6 @@ using SBOCSPClient;
 using SBJSON;
 
 
-using SBJOSE;
-using SBJOSEJWC;
 using SBJWCrypto;
 using SBJAdES;
 
@@ -34,9 +32,9 @@ namespace SBJAdESCore
 		/// </summary>
 		public TElJAdESPKIObject() : base()
 		{
-			FEncoding = SBStrUtils.Unit.EmptyString;
-			FSpecReference = SBStrUtils.Unit.EmptyString;
-			FValue = SBUtils.Unit.EmptyArray();
+			FEncoding = SBStrUtils.__Global.EmptyString;
+			FSpecReference = SBStrUtils.__Global.EmptyString;
+			FValue = SBUtils.__Global.EmptyArray();
         }
 
 		/// <summary>
@@ -44,9 +42,9 @@ namespace SBJAdESCore
 		/// </summary>
         public override void Destroy()
         {
-            SBUtils.Unit.ReleaseString(ref FEncoding);
-            SBUtils.Unit.ReleaseString(ref FSpecReference);
-            SBUtils.Unit.ReleaseArray(ref FValue);
+            SBUtils.__Global.ReleaseString(ref FEncoding);
+            SBUtils.__Global.ReleaseString(ref FSpecReference);
+            SBUtils.__Global.ReleaseArray(ref FValue);
             base.Destroy();
         }
 
@@ -55,9 +53,9 @@ namespace SBJAdESCore
 		/// </summary>
         public override void Clear()
         {
-            FEncoding = SBStrUtils.Unit.EmptyString;
-            FSpecReference = SBStrUtils.Unit.EmptyString;
-            FValue = SBUtils.Unit.EmptyArray();
+            FEncoding = SBStrUtils.__Global.EmptyString;
+            FSpecReference = SBStrUtils.__Global.EmptyString;
+            FValue = SBUtils.__Global.EmptyArray();
         }
         
         public override bool IsEmpty()
@@ -80,11 +78,11 @@ namespace SBJAdESCore
                 throw new EElJAdESError(738565, "No JSON object available.");
             }
 
-            FEncoding = SBJWCrypto.Unit.GetJSONValueIfExists(JSON, "encoding", SBStrUtils.Unit.EmptyString);
-            FSpecReference = SBJWCrypto.Unit.GetJSONValueIfExists(JSON, "specRef", SBStrUtils.Unit.EmptyString);
+            FEncoding = SBJWCrypto.__Global.GetJSONValueIfExists(JSON, "encoding", SBStrUtils.__Global.EmptyString);
+            FSpecReference = SBJWCrypto.__Global.GetJSONValueIfExists(JSON, "specRef", SBStrUtils.__Global.EmptyString);
             // The value is read as a URL-safe base64 byte array; encoding and specRef default to
             // empty strings when absent.
-            FValue = SBJWCrypto.Unit.GetJSONByteArrayUrl(JSON, "val", true);
+            FValue = SBJWCrypto.__Global.GetJSONByteArrayUrl(JSON, "val", true);
 		}
 		
 		/// <summary>
@@ -95,9 +93,9 @@ namespace SBJAdESCore
         public override TElJsonObject SaveToJSON(Int16 Version)
 		{
 			TElJsonObject result = new TElJsonObject();
-			SBJWCrypto.Unit.SaveStringToJSON(result, "encoding", FEncoding);
-			SBJWCrypto.Unit.SaveStringToJSON(result, "specRef", FSpecReference);
-			SBJWCrypto.Unit.SaveByteArrayToJSON(result, "val", FValue);
+			SBJWCrypto.__Global.SaveStringToJSON(result, "encoding", FEncoding);
+			SBJWCrypto.__Global.SaveStringToJSON(result, "specRef", FSpecReference);
+			SBJWCrypto.__Global.SaveByteArrayToJSON(result, "val", FValue);
 			return result;
 		}
 		
@@ -118,7 +116,7 @@ namespace SBJAdESCore
             catch (System.Exception)
             {
                 object tmpResult = result;
-                SBUtils.Unit.FreeAndNil(ref tmpResult);
+                SBUtils.__Global.FreeAndNil(ref tmpResult);
                 result = (TElX509Certificate)tmpResult;
                 throw;
             }
@@ -135,7 +133,7 @@ namespace SBJAdESCore
             Clear();
             // The bytes are copied, so later changes to the certificate do not affect this object;
             // any encoding or specRef is dropped by Clear.
-            FValue = SBBufferUtils.Unit.CloneArray(Cert.CertificateBinary);
+            FValue = SBBufferUtils.__Global.CloneArray(Cert.CertificateBinary);
         }
 
         /// <summary>
@@ -145,7 +143,7 @@ namespace SBJAdESCore
         public TElAbstractCRL GetCRL()
         {
             // The CRL object is freed if parsing fails; on success the caller owns it.
-            TElAbstractCRL result = SBCRL.Unit.CRLObjectFactory().CreateDefaultCRLObject();
+            TElAbstractCRL result = SBCRL.__Global.CRLObjectFactory().CreateDefaultCRLObject();
             try
             {
                 result.LoadFromBuffer(FValue);
@@ -154,7 +152,7 @@ namespace SBJAdESCore
             catch (System.Exception)
             {
                 object tmpResult = result;
-                SBUtils.Unit.FreeAndNil(ref tmpResult);
+                SBUtils.__Global.FreeAndNil(ref tmpResult);
                 result = (TElAbstractCRL)tmpResult;
                 throw;
             }
@@ -175,16 +173,16 @@ namespace SBJAdESCore
                 // The first call with a length of 0 asks for the needed size in L; the buffer is
                 // then sized and the CRL written in the second call.
                 ACRL.SaveToBuffer(ref FValue, ref L);
-                SBUtils.Unit.SetLength(ref FValue, L);
+                SBUtils.__Global.SetLength(ref FValue, L);
                 ACRL.SaveToBuffer(ref FValue, ref L);
-                SBUtils.Unit.SetLength(ref FValue, L);
+                SBUtils.__Global.SetLength(ref FValue, L);
             }
 
             catch (System.Exception)
             {
                 // On failure the value is released, leaving the object empty instead of holding a
                 // partial encoding.
-                SBUtils.Unit.ReleaseArray(ref FValue);
+                SBUtils.__Global.ReleaseArray(ref FValue);
                 throw;
             }
         }
@@ -205,7 +203,7 @@ namespace SBJAdESCore
             catch (System.Exception)
             {
                 object tmpResult = result;
-                SBUtils.Unit.FreeAndNil(ref tmpResult);
+                SBUtils.__Global.FreeAndNil(ref tmpResult);
                 result = (TElOCSPResponse)tmpResult;
                 throw;
             }
@@ -226,16 +224,16 @@ namespace SBJAdESCore
                 // As with the CRL, the first call only reports the needed length; the second fills
                 // the buffer of that size.
                 AOCSPResponse.SaveFull(ref FValue, 0, ref L);
-                SBUtils.Unit.SetLength(ref FValue, L);
+                SBUtils.__Global.SetLength(ref FValue, L);
                 AOCSPResponse.SaveFull(ref FValue, 0, ref L);
-                SBUtils.Unit.SetLength(ref FValue, L);
+                SBUtils.__Global.SetLength(ref FValue, L);
             }
 
             catch (System.Exception)
             {
                 // On failure the value is released, leaving the object empty instead of holding a
                 // partial encoding.
-                SBUtils.Unit.ReleaseArray(ref FValue);
+                SBUtils.__Global.ReleaseArray(ref FValue);
                 throw;
             }
         }

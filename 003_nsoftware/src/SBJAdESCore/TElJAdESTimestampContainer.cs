@@ -1,7 +1,6 @@
 using System;
 using SBUtils;
 using SBConstants;
-using SBAbstracts;
 using SBTypes;
 using SBStrUtils;
 using SBLists;

@@ -313,7 +313,7 @@ namespace SBJSON
 			return FValues[I];
 		}
 
-		TElJsonValue GetScalar(string Name)
+		internal TElJsonValue GetScalar(string Name)
 		{
 			TElJsonValue V = Get(Name) as TElJsonValue;
 			if (V == null)
@@ -389,12 +389,12 @@ namespace SBJSON
 		}
 	}
 
-	public class TElJsonArray : TElJsonEntity
+	public partial class TElJsonArray : TElJsonEntity
 	{
 		protected internal List<TElJsonEntity> FItems = new List<TElJsonEntity>();
 
-		public int Length { get { return FItems.Count; } }
-		public TElJsonEntity this[int Index] { get { return (TElJsonEntity)FItems[Index]; } }
+		public int Length { get { return FItems.Count; } set { while (FItems.Count < value) FItems.Add(new TElJsonValue(TSBJsonType.jsonNull, "null")); if (FItems.Count > value) FItems.RemoveRange(value, FItems.Count - value); } }
+		public TElJsonEntity this[int Index] { get { return (TElJsonEntity)FItems[Index]; } set { FItems[Index] = value; } }
 
 		/// <summary>The array takes the entity (callers append fresh objects or clones).</summary>
 		public void Append(TElJsonEntity Value)

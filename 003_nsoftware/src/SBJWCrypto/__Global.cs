@@ -7,7 +7,7 @@ using SBJSON;
 
 namespace SBJWCrypto
 {
-	public class __Global
+	public partial class __Global
 	{
 		// Indexed by TSBJWSignAlgorithm.
 		public static readonly string[] SSignAlgorithmValues = new string[] {
@@ -86,7 +86,8 @@ namespace SBJWCrypto
 
 		public static string GetJSONValueIfExists(TElJsonObject Source, string Name, string DefValue)
 		{
-			return Source.ValueExists(Name) ? Source.GetStringValue(Name) : DefValue;
+			// Any scalar gives its text (JAdES reads the NumericDate "iat" through here); objects and arrays raise.
+			return Source.ValueExists(Name) ? Source.GetScalar(Name).AsString : DefValue;
 		}
 
 		/// <summary>A base64url member decoded; an absent one raises when MustExist, else gives an empty array.</summary>
@@ -104,7 +105,9 @@ namespace SBJWCrypto
 		// Used by the PDF build-properties export (Core's PDF option helper).
 		public static void SaveStringToJSON(TElJsonObject Json, string Name, string Value)
 		{
-			Json.SetStringValue(Name, Value ?? "");
+			// An empty value is not written (the JAdES header writer relies on it for optional members such as "cty", "x5u").
+			if (!string.IsNullOrEmpty(Value))
+				Json.SetStringValue(Name, Value);
 		}
 
 		public static void SaveStringListToJSON(TElJsonObject Json, string Name, SBStringList.TElStringList Value)

@@ -13,6 +13,8 @@ public class SecureBlackboxJAdESVerifierException : SecureBlackboxException {
 	}
 	internal SecureBlackboxJAdESVerifierException(Core.SecureBlackboxErrorBase e) : base(e) {
 	}
+	internal SecureBlackboxJAdESVerifierException(Core.SecureBlackboxException2 e) : base(e) {
+	}
 
 }
 

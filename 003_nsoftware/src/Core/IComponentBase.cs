@@ -1,0 +1,8 @@
+// Written from its callers (issue 21): the marker Core.JAdESVerifier2 tests its owner against (JAdESVerifier implements it);
+// no member is named anywhere.
+namespace Core
+{
+	public interface IComponentBase
+	{
+	}
+}

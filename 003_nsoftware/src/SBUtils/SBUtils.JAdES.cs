@@ -1,0 +1,11 @@
+// Written from the JAdES units' callers (issue 21).
+namespace SBUtils
+{
+	public partial class __Global
+	{
+		public static void SetLength(ref System.DateTime[] Arr, int NewLength)
+		{
+			System.Array.Resize(ref Arr, NewLength);
+		}
+	}
+}

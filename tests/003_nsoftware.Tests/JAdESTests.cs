@@ -1,0 +1,70 @@
+using System;
+using System.Text;
+using Xunit;
+
+namespace Tests003
+{
+    /// <summary>JAdES: a JWS signature made by the signer engine Core.JadesSigner as JAdESSigner creates it, checked by hand and
+    /// by the verifier engine Core.JAdESVerifier2 as JAdESVerifier creates it (the components' own Sign/Verify begin with the
+    /// refusing licence check).</summary>
+    public class JAdESTests
+    {
+        static byte[] Sign(byte[] payload)
+        {
+            var signer = new Core.JadesSigner(new nsoftware.SecureBlackbox.JAdESSigner(), new object());
+            signer.SetInputData(payload);
+            signer.SetSigningCertificate(CAdESTests.Signer(true));
+            signer.Sign();
+            return signer.GetSigningData();
+        }
+
+        /// <summary>The component is the engine's event sink; its SignatureFound handler turns chain validation off (the
+        /// certificate validator is not built).</summary>
+        static int Verify(byte[] signed)
+        {
+            var component = new nsoftware.SecureBlackbox.JAdESVerifier();
+            int validity = -1;
+            component.OnSignatureFound += (s, e) => e.ValidateChain = false;
+            component.OnSignatureValidated += (s, e) => validity = e.ValidationResult;
+            var engine = new Core.JAdESVerifier2(component, new object());
+            engine.SetRawCertificate(signed);
+            engine.Verify();
+            return validity;
+        }
+
+        static byte[] B64Url(string s)
+        {
+            s = s.Replace('-', '+').Replace('_', '/');
+            return Convert.FromBase64String(s + new string('=', (4 - s.Length % 4) % 4));
+        }
+
+        [Fact]
+        public void SignerEngineSignsAndVerifierEngineDetectsTampering()
+        {
+            byte[] payload = Encoding.UTF8.GetBytes("{\"order\":42}");
+            byte[] signed = Sign(payload);
+            // JWS JSON serialization (RFC 7515): the protected header names RS256 and carries the signer in x5c; the signature
+            // is RSASSA-PKCS1-v1_5 SHA-256 over "protected.payload", checked here with the certificate's key.
+            var jws = (SBJSON.TElJsonObject)SBJSON.TElJsonEntity.Read(signed);
+            string prot = jws.GetStringValue("protected"), body = jws.GetStringValue("payload");
+            Assert.Equal(payload, B64Url(body));
+            var header = (SBJSON.TElJsonObject)SBJSON.TElJsonEntity.Read(B64Url(prot));
+            Assert.Equal("RS256", header.GetStringValue("alg"));
+            Assert.False(header.ValueExists("x5u") || header.ValueExists("cty")); // unset optional members are not written
+            var cert = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(Convert.FromBase64String(header.GetArray("x5c").GetStringValue(0)));
+            var check = Org.BouncyCastle.Security.SignerUtilities.GetSigner("SHA256withRSA");
+            check.Init(false, cert.GetPublicKey());
+            byte[] input = Encoding.ASCII.GetBytes(prot + "." + body);
+            check.BlockUpdate(input, 0, input.Length);
+            Assert.True(check.VerifySignature(B64Url(jws.GetStringValue("signature"))));
+            Assert.Equal(0, Verify(signed));
+
+            // Error path: another payload under the same protected header and signature (2: the signature does not match).
+            string tampered = Encoding.UTF8.GetString(signed).Replace(body, "eyJvcmRlciI6NDN9");
+            Assert.Equal(2, Verify(Encoding.UTF8.GetBytes(tampered)));
+            // The components' own entry points stop at the refusing licence check.
+            Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.SecureBlackbox.JAdESSigner().Sign());
+            Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.SecureBlackbox.JAdESVerifier().Verify());
+        }
+    }
+}
