@@ -72,14 +72,14 @@ namespace Core
 			signer.TlsSession.TlsEstablished += signer.OnTlsEstablished;
 			signer.TlsSession.TlsShutdown += signer.OnTlsShutdown;
 			signer.TlsSession.CertificateNeeded += signer.OnTlsCertNeeded;
-			signer.TlsSession.ChainState.ElementNeeded += signer.OnChainElementNeeded;
-			signer.TlsSession.ChainState.ElementDownload += signer.OnChainElementDownload;
-			signer.TlsSession.ChainState.ValidationProgress += signer.OnChainValidationProgress;
-			signer.TlsSession.ChainState.Error += signer.OnTlsError;
-			signer.TlsSession.ChainState.TlsHandshake += signer.OnTlsHandshake;
-			signer.TlsSession.ChainState.TlsEstablished += signer.OnTlsEstablished;
-			signer.TlsSession.ChainState.TlsShutdown += signer.OnTlsShutdown;
-			signer.TlsSession.ChainState.CertificateNeeded += signer.OnTlsCertNeeded;
+			signer.TlsSession.ChainState.ChainNeeded += signer.OnChainElementNeeded;
+			signer.TlsSession.ChainState.RetrievalRequested += signer.OnChainElementDownload;
+			signer.TlsSession.ChainState.ProgressChanged += signer.OnChainValidationProgress;
+			signer.TlsSession.ChainState.ErrorRaised += signer.OnTlsError;
+			signer.TlsSession.ChainState.TlsPrepareRequested += signer.OnTlsHandshake;
+			signer.TlsSession.ChainState.TlsEstablishedRaised += signer.OnTlsEstablished;
+			signer.TlsSession.ChainState.TlsShutdownRaised += signer.OnTlsShutdown;
+			signer.TlsSession.ChainState.ClientCertificateRequested += signer.OnTlsCertNeeded;
 			// Defaults are SHA256 digest, signature index -1 (all signatures), statement kind 1,
 			// timestamp kind 2, one TSP attempt and a 1 MiB (1048576 byte) buffer.
 			signer.SigningDate = ValueUtilities.ZeroDate();
@@ -211,7 +211,7 @@ namespace Core
 			{
 				// Connection state is reset per attempt so results from a previous attempt do not
 				// leak into this one.
-				signer.TlsSession.ConnectionState.Reset();
+				signer.TlsSession.ConnectionState.Initialize();
 				SBHTTPSClient.TElHTTPSClient httpClient = client.HTTPClient;
 				signer.TlsSession.SetupHTTPClientEvents(httpClient);
 				signer.TlsSession.ApplyHTTPClientSettings(httpClient);
@@ -841,7 +841,7 @@ namespace Core
 				try
 				{
 					signer.TlsSession.ResetLabel();
-					signer.TlsSession.ConnectionState.Reset();
+					signer.TlsSession.ConnectionState.Initialize();
 					if (signer.TimestampKind == 1)
 					{
 						response = signer.TimestampLegacy(request);

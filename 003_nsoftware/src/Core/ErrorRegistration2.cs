@@ -24,7 +24,7 @@ namespace Core
 
 		public static void RegisterErrorMessages()
 		{
-			__Global.RegisterErrors((string[])(object)ErrorMessages, 27262977, 27262982);
+			SBErrors.__Global.RegisterErrors((string[])(object)ErrorMessages, 27262977, 27262982);
 		}
 	}
 	public class CustomerKind
@@ -294,7 +294,7 @@ namespace Core
 				{
 					TlsClientSettingsBase.ClientHelper.Instance2.FillHandshakeInfo(a, context, connectionState);
 					bool[] array = ValueUtilities.PackBool(false);
-					tlsEstablishedHandler(context.Host, context.Version, context.CipherSuite, context.ConnectionId, array);
+					tlsEstablishedHandler(context.PeerAddress, context.ProtocolVersion, context.CipherSuiteName, context.SessionId, array);
 				}
 				finally
 				{
@@ -327,7 +327,7 @@ namespace Core
 			connectionState.ChainValidationDetailsValue = CryptoHelpers.PassThroughInt(Reason);
 			connectionState.ClientAuthRequested2 = tElCustomSimpleSSLClient.ConnectionInfo.ClientAuthRequested;
 			StorageCopier.CopyCertificates(Cert, chainCertStore, true);
-			if (self.NetworkSettingsState.Enabled)
+			if (self.NetworkSettingsState.AutoValidate)
 			{
 				bool[] array;
 				bool isValid;

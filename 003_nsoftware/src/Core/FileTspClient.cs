@@ -9,7 +9,7 @@ using SBHTTPSClient;
 
 namespace Core
 {
-    public class FileTspClient : SBTSPClient.TElFileTSPClient
+    public partial class FileTspClient : SBTSPClient.TElFileTSPClient
     {
         internal SBHTTPTSPClient.TElHTTPTSPClient FHTTPTSPClient;
         internal SBHTTPSClient.TElHTTPSClient FHTTPClient;

@@ -782,7 +782,7 @@ namespace SBAuthenticode
 				SBStreams.__Global.StreamWrite(NewStream, Buffer);
 				Checksum.Update(Buffer);
 				SBUtils.__Global.ReleaseArray(ref Buffer);
-				Buffer = __Global.UInt32ToBytes(0x00020100);
+				Buffer = __Global.UInt32ToBytes(0x00020200);
 				SBStreams.__Global.StreamWrite(NewStream, Buffer);
 				Checksum.Update(Buffer);
 				SBUtils.__Global.ReleaseArray(ref Buffer);

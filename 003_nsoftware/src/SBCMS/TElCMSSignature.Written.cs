@@ -188,13 +188,23 @@ namespace SBCMS
 			RaiseItemValidated(ref Context, ItemType, Item, ref Valid);
 		}
 
-		/// <summary>The digest of the message content with the signer's digest algorithm.</summary>
+		/// <summary>The digest of the message content with the signer's digest algorithm. In AuthenticodeMode the content is
+		/// held as its whole DER element (PKCS#7 v1.5 content of type ANY) and, as PKCS#7 digests content octets, the element's
+		/// value is hashed without its tag and length.</summary>
 		protected internal byte[] CalculateDigest(TElCMSContent Data)
 		{
 			SBHashFunction.TElHashFunction hf = new SBHashFunction.TElHashFunction(FPKCS7Signer.DigestAlgorithm, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try
 			{
-				AddToDigest(hf, Data, false);
+				if (FAuthenticodeMode && Data != null && Data.Size > 2)
+				{
+					byte[] buf = new byte[Data.Size];
+					Data.Read(ref buf, 0, buf.Length, 0);
+					int header = (buf[1] & 0x80) == 0 ? 2 : 2 + (buf[1] & 0x7F);
+					hf.Update(buf, header, buf.Length - header);
+				}
+				else
+					AddToDigest(hf, Data, false);
 				return hf.Finish();
 			}
 			finally
