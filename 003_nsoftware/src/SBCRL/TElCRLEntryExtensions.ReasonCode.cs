@@ -53,5 +53,16 @@ namespace SBCRL
 			}
 			set { FOwner.SetReasonCode(SBOCSPCommon.__Global.ReasonFlagToEnum(value)); }
 		}
+
+		// (br) The certificate validator: reasonCode removeFromCRL (8, RFC 5280 5.3.1) in a delta CRL lifts a hold.
+		public bool RemoveFromCRL
+		{
+			get
+			{
+				SBX509Ext.TElCustomExtension Ext = FOwner.FindReasonCode();
+				byte[] v = Ext != null ? Ext.Value : null;
+				return v != null && v.Length == 3 && v[0] == 0x0A && v[1] == 1 && v[2] == 8;
+			}
+		}
 	}
 }

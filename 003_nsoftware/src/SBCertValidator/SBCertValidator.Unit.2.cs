@@ -173,7 +173,7 @@ namespace SBCertValidator {
         /// <summary>
         /// pksNone and any value not listed below map to "Unknown".
         /// </summary>
-        internal static string PKISourceToString(short Source)
+        internal static string PKISourceToString(int Source)
         {
             string _s_ = "";
             switch (Source)

@@ -345,9 +345,9 @@ public class __Global
    /// A zero source counts as unset, so the other source is taken. Otherwise the lower value wins.
    /// For example, (0, 3) gives 3 and (5, 2) gives 2.
    /// </summary>
-   public static short ChooseBestPKISource(short Source1, short Source2)
+   public static int ChooseBestPKISource(int Source1, int Source2)
    {
-      short result;
+      int result;
       if (Source1 == 0)
          result = Source2;
       else

@@ -12,6 +12,7 @@ using SBDateUtils;
 using SBOCSPStorage;
 using SBLists;
 using SBRDN;
+using SBCertRetriever;
 using static SBUtils.__Global;
 using static SBDateUtils.__Global;
 using static SBPKICommon.__Global;

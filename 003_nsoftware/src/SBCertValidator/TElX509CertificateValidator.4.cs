@@ -246,7 +246,7 @@ namespace SBCertValidator
                                     this.GetDefaultLogger().AddLogEntry("Using the cached validation result for the current subpath and jumping over to the next subpath");
                                     // now let's calculate the 'virtual cache validity' - i.e. what would be in validity and reason variables if we
                                     // really validated the current row. 
-                                    this.CombineValidity(ref recursionData, currentValidity, currentReason, cacheValidity, cacheReason, ref cacheValidity, ref cacheReason);
+                                    CombineValidity(ref recursionData, currentValidity, currentReason, cacheValidity, cacheReason, ref cacheValidity, ref cacheReason);
 
                                     this.GetDefaultLogger().AddLogEntry("Cumulative validity (current + cached) is " + this.GetDefaultLogger().GetValidityString(cacheValidity)
                                         + ", reason is " + this.GetDefaultLogger().GetValidityReasonString(cacheReason));
@@ -259,7 +259,7 @@ namespace SBCertValidator
                                     }
 
                                     levelValidationResults.Add(recursionData.CurrentCertificate, ValidityMoment, cacheValidity, cacheReason, false, true, false);
-                                    this.AddUsedCertificate(ref recursionData, recursionData.CurrentCertificate);
+                                    AddUsedCertificate(ref recursionData, recursionData.CurrentCertificate);
                                 }
                                 else
                                 {
@@ -278,7 +278,7 @@ namespace SBCertValidator
                                     this.TriggerBeforeProcessing(recursionData.CurrentCertificate, validationChain[k].Validity, validationChain[k].Reason);
                                     this.GetDefaultLogger().CertificateProcessingBegin(recursionData.CurrentCertificate, validationChain[k].Validity, validationChain[k].Reason);
 
-                                    this.AddUsedCertificate(ref recursionData, recursionData.CurrentCertificate);
+                                    AddUsedCertificate(ref recursionData, recursionData.CurrentCertificate);
 
                                     // skipValidation suppresses only the signature, CA and
                                     // revocation checks against each CA. CA lookup and result
@@ -312,7 +312,7 @@ namespace SBCertValidator
                                     // mode a weak algorithm makes the certificate invalid, and in
                                     // the other non-ignore modes it only sets reason 0x4000.
                                     if (!skipValidation && (!currentIsTrusted || CheckStrongAlgorithmForTrusted) && FWeakAlgorithmHandlingMode != TSBWeakAlgorithmHandlingMode.wahIgnore
-                                        && !this.IsAllowedSignatureAlgorithm(ref recursionData, recursionData.CurrentCertificate))
+                                        && !IsAllowedSignatureAlgorithm(ref recursionData, recursionData.CurrentCertificate))
                                     {
                                         currentReason |= 0x4000;
                                         if (FWeakAlgorithmHandlingMode == TSBWeakAlgorithmHandlingMode.wahError)
@@ -562,7 +562,7 @@ namespace SBCertValidator
                                                 // CA constraints are checked before the signature. A
                                                 // constraint failure sets 0x40 and skips the
                                                 // signature check.
-                                                bool cext = this.CheckCaConstraints(ref recursionData, recursionData.CurrentCertificate, CA);
+                                                bool cext = CheckCaConstraints(ref recursionData, recursionData.CurrentCertificate, CA);
                                                 if (!cext)
                                                 {
                                                     certValidity = TSBCertificateValidity.cvInvalid;

@@ -262,7 +262,7 @@ namespace SBCertValidator
                                                             // and the current hash is not already 28929, so a
                                                             // client already set to 28929 never loops.
                                                             if (FUseOCSPAlgorithmFallback && result == 0 && (serverStatus == 6 || serverStatus == 2 || serverStatus == 1 ||
-                                                                (serverStatus == 0 && client[0] == 2)) && client.HashAlgorithm != 28929)
+                                                                (serverStatus == 0 && client.get_CertStatus(0) == 2)) && client.HashAlgorithm != 28929)
                                                             {
                                                                 GetDefaultLogger().AddLogEntry("Failed to retrieve OCSP response, got unauthorized server result, trying to retrieve again using SHA1 algorithm");
                                                                 int hashAlg = client.HashAlgorithm;
@@ -475,6 +475,7 @@ namespace SBCertValidator
                     SBCRL.TElAbstractCRL bestDeltaCRL;
                     int indextodelta;
                     bool allSourcesWorking;
+                    bool deltaCrlRequired = false;
 
                     try
                     {
@@ -482,7 +483,7 @@ namespace SBCertValidator
                         SBUtils.__Global.SetLength(ref cachedTimes, 0);
 
                         locationUrl = "";
-                        bool deltaCrlRequired = false;
+                        deltaCrlRequired = false;
                         bool foundOnPrimarySourcesCompleteCrl = false;
                         bool foundOnPrimarySourcesDeltaCrl = false;
 

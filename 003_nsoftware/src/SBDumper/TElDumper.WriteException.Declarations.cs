@@ -8,5 +8,11 @@ namespace SBDumper
 		{
 			throw new System.NotSupportedException("The dumper is not supported");
 		}
+
+		// (br) The certificate validator's static form (no object ID).
+		public void WriteException(TSBDumperDetailLevel Level, string Package, string Module, string ClassName, string Method, System.Exception E)
+		{
+			WriteException(Level, "", Package, Module, ClassName, Method, E);
+		}
 	}
 }

@@ -16,6 +16,8 @@ namespace SBOCSPClient
 		/// <summary>True: issuers are taken from IssuerCertStorage only; false: from CertStorage too.</summary>
 		public bool ExplicitIssuerCert;
 		public TElOCSPResponse Response = new TElOCSPResponse();
+		// (br) The certificate validator attaches its certificate lookup here for the clients the manager hands out.
+		public event SBCMSUtils.TSBCMSCertificateNeededEvent OnCertificateNeededEx;
 
 		public TElOCSPClient(SBBaseClasses.TSBComponentBase AOwner) : base(AOwner)
 		{
@@ -130,8 +132,26 @@ namespace SBOCSPClient
 		}
 	}
 
-	/// <summary>The unit's shared client manager (InitializeOCSPClientManager registers one); no member is called.</summary>
+	/// <summary>The unit's shared client manager (InitializeOCSPClientManager registers one). (br) The certificate validator asks it
+	/// for a client serving a location; the OCSP transports register their clients here (the HTTP one is a declaration in this build).</summary>
 	public class TElOCSPClientManager
 	{
+		readonly SBLists.ArrayList FClients = new SBLists.ArrayList();
+
+		public void RegisterClient(TElOCSPClient Client)
+		{
+			lock (FClients)
+				if (FClients.IndexOf(Client) < 0)
+					FClients.Add(Client);
+		}
+
+		public TElOCSPClient FindOCSPClientByLocation(string Location, SBBaseClasses.TSBComponentBase Validator)
+		{
+			lock (FClients)
+				for (int i = 0; i < FClients.Count; i++)
+					if ((FClients[i] as TElOCSPClient).SupportsLocation(Location))
+						return FClients[i] as TElOCSPClient;
+			return null;
+		}
 	}
 }

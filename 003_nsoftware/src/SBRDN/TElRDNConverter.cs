@@ -9,6 +9,18 @@ namespace SBRDN
 		{
 			return TElRelativeDistinguishedName.KnownOIDByName(Name);
 		}
+
+		// (br) The certificate validator writes a directory name as an LDAP location: the DN text with Separator between the
+		// attributes (a leading one when InsertSeparatorPrefix).
+		public string Separator = ", ";
+		public bool InsertSeparatorPrefix;
+
+		public string SaveToDNString(TElRelativeDistinguishedName Name)
+		{
+			string[] parts = System.Text.RegularExpressions.Regex.Split(Name.SaveToDNString(), @"(?<!\\), ");
+			string s = string.Join(Separator, parts);
+			return InsertSeparatorPrefix && s.Length > 0 ? Separator + s : s;
+		}
 	}
 
 	public partial class TElRelativeDistinguishedName

@@ -13,6 +13,25 @@ namespace SBTrustedList
 		{
 			throw new System.NotSupportedException("Trusted list lookups are not supported");
 		}
+
+		// (br) The certificate validator's trusted-list lookups (only with CheckTrustedLists): declarations, raising as above.
+		public SBX509.TElX509Certificate FindCACertificate(SBX509.TElX509Certificate Certificate, bool UseDefaultTSLs, SBStringList.TElStringList CustomTSLs,
+			bool OfflineMode, SBHTTPSClient.TElHTTPSClient HTTPClient, SBCertValidator.TElX509CertificateValidator CertValidator, System.DateTime ValidationMoment, ref bool Trusted)
+		{
+			throw new System.NotSupportedException("Trusted list lookups are not supported");
+		}
+
+		public SBX509.TElX509Certificate FindCertificate(SBCustomCertStorage.TElCertificateLookup Lookup, bool UseDefaultTSLs, SBStringList.TElStringList CustomTSLs,
+			bool OfflineMode, SBHTTPSClient.TElHTTPSClient HTTPClient, SBCertValidator.TElX509CertificateValidator CertValidator, System.DateTime ValidationMoment, ref bool Trusted)
+		{
+			throw new System.NotSupportedException("Trusted list lookups are not supported");
+		}
+
+		public bool IsTrustedCertificate(SBX509.TElX509Certificate Certificate, bool UseDefaultTSLs, SBStringList.TElStringList CustomTSLs,
+			bool OfflineMode, SBHTTPSClient.TElHTTPSClient HTTPClient, SBCertValidator.TElX509CertificateValidator CertValidator, System.DateTime ValidationMoment)
+		{
+			throw new System.NotSupportedException("Trusted list lookups are not supported");
+		}
 	}
 
 	public class __Global

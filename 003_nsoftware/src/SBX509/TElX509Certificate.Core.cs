@@ -553,6 +553,8 @@ namespace SBX509
 		public TElX509CertificateChain Chain
 		{
 			get { return FChain; }
+			// (br) The certificate validator detaches the chain of its working copies.
+			set { FChain = value; }
 		}
 
 		public TElBaseCertStorage CertStorage
