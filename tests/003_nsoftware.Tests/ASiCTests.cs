@@ -40,7 +40,7 @@ namespace Tests003
             return signer.GetSigningData();
         }
 
-        /// <summary>The component's SignatureFound handler turns chain validation off (the certificate validator is not built).</summary>
+        /// <summary>The component's SignatureFound handler turns chain validation off (chains are CertValidatorTests' job).</summary>
         static int Verify(byte[] container)
         {
             var component = new nsoftware.SecureBlackbox.ASiCVerifier();

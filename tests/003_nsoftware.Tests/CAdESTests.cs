@@ -45,7 +45,7 @@ namespace Tests003
         }
 
         /// <summary>The verifier engine Core.CadesVerifier as CAdESVerifier creates it (the component as its event sink); the
-        /// component's SignatureFound handler turns chain validation off (the certificate validator is not built).</summary>
+        /// component's SignatureFound handler turns chain validation off (chains are CertValidatorTests' job).</summary>
         static int Verify(byte[] signed)
         {
             var component = new nsoftware.SecureBlackbox.CAdESVerifier();

@@ -18,8 +18,8 @@ namespace Tests003
             return signer.GetSigningData();
         }
 
-        /// <summary>The component is the engine's event sink; its SignatureFound handler turns chain validation off (the
-        /// certificate validator is not built).</summary>
+        /// <summary>The component is the engine's event sink; its SignatureFound handler turns chain validation off (chains
+        /// are CertValidatorTests' job).</summary>
         static int Verify(byte[] signed)
         {
             var component = new nsoftware.SecureBlackbox.JAdESVerifier();

@@ -9,7 +9,7 @@ namespace Tests003
     /// <summary>PDFSigner's engine (Core.PdfSigner) signs a PDF the test writes with the PAdES handler (a detached CMS over
     /// the /ByteRange), PDFVerifier's engine (Core.PdfVerifier, the component as its event sink) checks it. The document's
     /// Open and Close begin with the refusing licence check, so the test takes their steps after it; chain validation is
-    /// turned off in SignatureFound (the certificate validator is a declaration).</summary>
+    /// turned off in SignatureFound (chains are CertValidatorTests' job).</summary>
     public class PDFSignerTests
     {
         const string Content = "BT /F1 12 Tf 72 712 Td (Hello) Tj ET";

@@ -19,7 +19,7 @@ public class XMLVerifierEngineTests
 
 	// Open loads the document and finds the signature (XPath search); then Verify's steps for that signature, with the
 	// unit's check behind ValidateSignature's licence check (InternalValidateSignature). Validating on Open is off: it
-	// attaches a certificate validator, whose binding (Core.CertValidatorBinding) is a declaration raising "unsupported".
+	// also validates the chain (CertValidatorTests' job).
 	static bool OpenAndVerify(string signed, out Sink sink, out Core.XmlVerifier engine)
 	{
 		sink = new Sink();
