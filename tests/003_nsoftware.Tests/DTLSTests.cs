@@ -3,14 +3,6 @@ using System.Collections.Concurrent;
 using System.Text;
 using System.Threading;
 using nsoftware.SecureBlackbox;
-using Org.BouncyCastle.Asn1.X509;
-using Org.BouncyCastle.Crypto;
-using Org.BouncyCastle.Crypto.Generators;
-using Org.BouncyCastle.Crypto.Operators;
-using Org.BouncyCastle.Math;
-using Org.BouncyCastle.Pkcs;
-using Org.BouncyCastle.Security;
-using Org.BouncyCastle.X509;
 using Xunit;
 
 // A DTLS client/server pair on 127.0.0.1: the DTLSServer engine (Core.DtlsServer, whose per-client sessions run the
@@ -19,24 +11,6 @@ using Xunit;
 // licence check). The server answers each datagram upper-cased.
 public class DTLSTests
 {
-    static Core.CertificateEntry ServerCertificate()
-    {
-        var gen = new RsaKeyPairGenerator();
-        gen.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
-        AsymmetricCipherKeyPair key = gen.GenerateKeyPair();
-        var cg = new X509V3CertificateGenerator();
-        cg.SetSerialNumber(BigInteger.Three);
-        cg.SetIssuerDN(new X509Name("CN=localhost"));
-        cg.SetSubjectDN(new X509Name("CN=localhost"));
-        cg.SetNotBefore(DateTime.UtcNow.AddDays(-1));
-        cg.SetNotAfter(DateTime.UtcNow.AddDays(1));
-        cg.SetPublicKey(key.Public);
-        byte[] der = cg.Generate(new Asn1SignatureFactory("SHA256WITHRSA", key.Private)).GetEncoded();
-        var entry = new Core.CertificateEntry(der, 0, der.Length);
-        entry.NativeCertificate.LoadKeyFromBuffer(PrivateKeyInfoFactory.CreatePrivateKeyInfo(key.Private).ParsePrivateKey().GetEncoded());
-        return entry;
-    }
-
     static Core.DtlsServer StartServer(DTLSServer component, Core.CertificateEntry certificate)
     {
         var engine = new Core.DtlsServer(component, new object());
@@ -62,7 +36,7 @@ public class DTLSTests
         var events = new ConcurrentQueue<string>();
         component.OnConnect += (s, e) => events.Enqueue("connect " + e.RemoteAddress);
         component.OnTLSEstablished += (s, e) => events.Enqueue("established");
-        var server = StartServer(component, ServerCertificate());
+        var server = StartServer(component, TLSServerTests.ServerCertificate());
         var client = Client();
         client.Connect("127.0.0.1", server.GetBoundPort());
         client.SendString("hello server");

@@ -19,7 +19,7 @@ using Xunit;
 // licence check). The server answers what it gets upper-cased.
 public class TLSServerTests
 {
-    static Core.CertificateEntry ServerCertificate()
+    internal static Core.CertificateEntry ServerCertificate()
     {
         var gen = new RsaKeyPairGenerator();
         gen.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
