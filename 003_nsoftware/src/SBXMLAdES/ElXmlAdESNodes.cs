@@ -696,8 +696,8 @@ namespace SBXMLAdES
 				
 				for (int i = 0, _for_i_end = FCertifiedRoles.Count - 1; i <= _for_i_end; i++)
 				{
-					FCertifiedRoles[i].FName = "CertifiedRole";
-					TElXMLCustomFormatter.AppendElement(Formatter, elem, FCertifiedRoles[i] as TElXMLCustomElement, Document);
+					FCertifiedRoles.GetPKIData(i).FName = "CertifiedRole";
+					TElXMLCustomFormatter.AppendElement(Formatter, elem, FCertifiedRoles.GetPKIData(i) as TElXMLCustomElement, Document);
 				}
 				
 				TElXMLCustomFormatter.Pop(Formatter);

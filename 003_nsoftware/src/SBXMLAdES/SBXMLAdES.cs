@@ -108,7 +108,7 @@ namespace SBXMLAdES
             // stores the certificate as Base64.
             if (AXAdESVersion != 1)
             {
-                pkidata.Encoding = EXAdESEncodingAlgorithm.aeBase64;
+                pkidata.Encoding = 1;
             }
             Result = Add(pkidata);
             
@@ -292,7 +292,7 @@ namespace SBXMLAdES
             certRole = new TElXMLCertifiedRoleV2(AXAdESVersion);
             certRole.X509AttributeCertificate.Data = certBinary;
             // Attribute certificates added here are always Base64-encoded, whatever the version.
-            certRole.X509AttributeCertificate.Encoding = EXAdESEncodingAlgorithm.aeBase64;
+            certRole.X509AttributeCertificate.Encoding = 1;
             Result = Add(certRole);
             
             return Result;
@@ -409,7 +409,7 @@ namespace SBXMLAdES
             {
                 return new TElXMLCompleteCertificateRefsV2(AVersion, AName);
             }
-            public override object @new(short AVersion, string AName, bool SupportedV141)
+            public override object Create(short AVersion, string AName, bool SupportedV141)
             {
                 return new TElXMLCompleteCertificateRefsV2(AVersion, AName, SupportedV141);
             }

@@ -1,7 +1,6 @@
 using System;
 using SBXMLDefs;
 using SBXMLCore;
-using SBXMLTypes;
 using SBXMLUtils;
 using SBUtils;
 using SBStrUtils;
@@ -119,11 +118,11 @@ namespace SBXMLAdES
 			{
 				return aInst.ActualType();
 			}
-			public object Create(short AVersion)
+			public virtual object Create(short AVersion)
 			{
 				throw new Exception("abstract method");
 			}
-			public object Create(short AVersion, string AName)
+			public virtual object Create(short AVersion, string AName)
 			{
 				throw new Exception("abstract method");
 			}

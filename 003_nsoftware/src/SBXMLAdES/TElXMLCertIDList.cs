@@ -4,7 +4,6 @@ using SBUtils;
 using SBX509;
 using SBASN1Tree;
 using SBBufferUtils;
-using SBHash;
 using SBHashFunction;
 using SBXMLSec;
 using SBPublicKeyCrypto;

@@ -1,7 +1,6 @@
 using System;
 using SBXMLDefs;
 using SBXMLCore;
-using SBXMLTypes;
 using SBXMLUtils;
 using SBXMLSec;
 using SBUtils;

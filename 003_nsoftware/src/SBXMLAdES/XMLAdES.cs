@@ -268,7 +268,7 @@ namespace SBXMLAdES {
 				return new TElXMLValidationData(AVersion, AName);
 			}
 			
-			public override Object NewElement(Int16 AVersion, String AName, Boolean SupportedV141)
+			public override Object Create(Int16 AVersion, String AName, Boolean SupportedV141)
 			{
 				return new TElXMLValidationData(AVersion, AName, SupportedV141);
 			}
@@ -336,7 +336,7 @@ namespace SBXMLAdES {
 				return new TElXMLAnyValidationData(AVersion, AName);
 			}
 			
-			public override Object NewElement(Int16 AVersion, String AName, Boolean SupportedV141)
+			public override Object Create(Int16 AVersion, String AName, Boolean SupportedV141)
 			{
 				return new TElXMLAnyValidationData(AVersion, AName, SupportedV141);
 			}

@@ -1,0 +1,269 @@
+// Minimal declarations (issue 21): the parts of the XAdES model the XML signature engines name (Core.XAdESSignatureHandler,
+// XmlSignatureHelper, XadesSignatureConfig, TElXMLSigner) that neither the first-commit SBXMLAdES files nor the written model
+// (SBXMLAdES.Model.cs, SBXMLAdES.Properties.cs) hold: the form comparisons, commitment type indications, counter signatures,
+// qualifying-properties references, policy notices and CRL/OCSP references. Values are held; operations raise "unsupported".
+// (Replaces SBXMLAdES.Declarations.cs, whose other classes are now the first-commit or written ones.)
+using System;
+using System.Collections;
+
+namespace SBXMLAdES
+{
+	public partial class __Global
+	{
+		internal static void NotSupported()
+		{
+			throw new SBXMLDefs.EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "XAdES is not supported");
+		}
+
+		public static bool IsExtendedXAdESForm(short Form)
+		{
+			NotSupported();
+			return false;
+		}
+
+		public static bool XAdESFormGreaterThan(short Form1, short Form2)
+		{
+			NotSupported();
+			return false;
+		}
+
+		public static bool XAdESFormGreaterOrEqual(short Form1, short Form2)
+		{
+			NotSupported();
+			return false;
+		}
+
+		public static short XAdESFormToStandardForm(short Form)
+		{
+			NotSupported();
+			return 0;
+		}
+	}
+
+
+
+	/// <summary>A list of model elements (held only).</summary>
+	public class TElXMLAdESElementList<T> : SBBaseClasses.TSBDisposableBase where T : class
+	{
+		protected internal ArrayList FList = new ArrayList();
+
+		public int Count
+		{
+			get { return FList.Count; }
+		}
+
+		public T this[int Index]
+		{
+			get { return (T)FList[Index]; }
+		}
+
+		public int Add(T Item)
+		{
+			return FList.Add(Item);
+		}
+
+		public void Delete(int Index)
+		{
+			FList.RemoveAt(Index);
+		}
+
+		public void Clear()
+		{
+			FList.Clear();
+		}
+
+		public void Assign(TElXMLAdESElementList<T> Source)
+		{
+			FList.Clear();
+			FList.AddRange(Source.FList);
+		}
+	}
+
+
+
+
+
+
+
+
+
+
+
+	public class TElXMLDocumentationReferences
+	{
+		public string Text { get; set; }
+		public int Count { get { return string.IsNullOrEmpty(Text) ? 0 : 1; } }
+	}
+
+	public class TElXMLObjectIdentifier
+	{
+		public bool IsEmpty()
+		{
+			return string.IsNullOrEmpty(Identifier);
+		}
+
+		public void Clear()
+		{
+			Identifier = "";
+			IdentifierQualifier = 0;
+			Description = "";
+			DocumentationReferences.Text = "";
+		}
+
+		public SBXMLCore.TElXMLDOMElement SaveToXML(SBXMLCore.TElXMLDOMDocument Document)
+		{
+			__Global.NotSupported();
+			return null;
+		}
+
+		public string Identifier { get; set; }
+		public short IdentifierQualifier { get; set; }
+		public string Description { get; set; }
+		public TElXMLDocumentationReferences DocumentationReferences { get; } = new TElXMLDocumentationReferences();
+	}
+
+
+
+	public class TElXMLDataObjectFormatList : TElXMLAdESElementList<TElXMLDataObjectFormat>
+	{
+	}
+
+	public class TElXMLObjectReference
+	{
+		public string Text { get; set; }
+	}
+
+	public class TElXMLCommitmentTypeIndication : TElXMLAdESElement
+	{
+		public override bool IsEmpty()
+		{
+			return true;
+		}
+
+		public TElXMLCommitmentTypeIndication(short AVersion) : base(AVersion)
+		{
+		}
+
+		public bool AllSignedDataObjects { get; set; }
+		public TElXMLObjectReference ObjectReference { get; } = new TElXMLObjectReference();
+		public TElXMLObjectIdentifier CommitmentTypeId { get; } = new TElXMLObjectIdentifier();
+		public TElXMLAnyTypeList CommitmentTypeQualifiers { get; } = new TElXMLAnyTypeList();
+	}
+
+	public class TElXMLCommitmentTypeIndicationList : TElXMLAdESElementList<TElXMLCommitmentTypeIndication>
+	{
+	}
+
+	public class TElXMLQualifyingPropertiesReference : TElXMLAdESElement
+	{
+		public override bool IsEmpty()
+		{
+			return true;
+		}
+
+		public TElXMLQualifyingPropertiesReference(short AVersion) : base(AVersion)
+		{
+		}
+
+		public string ID { get; set; }
+
+		public string URI { get; set; }
+		public string XAdESPrefix { get; set; }
+	}
+
+	public class TElXMLQualifyingPropertiesReferenceList : TElXMLAdESElementList<TElXMLQualifyingPropertiesReference>
+	{
+	}
+
+	public class TElXMLNoticeRef
+	{
+		public string Organization { get; set; }
+		public int[] NoticeNumbers { get; set; }
+	}
+
+	public class TElXMLSigPolicyUserNotice
+	{
+		public string ExplicitText { get; set; }
+		public TElXMLNoticeRef NoticeRef { get; } = new TElXMLNoticeRef();
+	}
+
+	public class TElXMLSPURI
+	{
+		public string URI { get; set; }
+	}
+
+	public class TElXMLSigPolicyQualifier : TElXMLAnyType
+	{
+		public TElXMLSigPolicyQualifier(short AVersion) : base(AVersion)
+		{
+		}
+
+		public int QualifierType { get; set; }
+		public TElXMLSPURI SigPolicyURI { get; } = new TElXMLSPURI();
+		public TElXMLSigPolicyUserNotice SigPolicyUserNotice { get; } = new TElXMLSigPolicyUserNotice();
+	}
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+	public class TElXMLCounterSignature : TElXMLAdESElement
+	{
+		public override bool IsEmpty()
+		{
+			return true;
+		}
+
+		public TElXMLCounterSignature(short AVersion) : base(AVersion)
+		{
+		}
+
+		public SBXMLSig.TElXMLSignature Signature { get; set; }
+	}
+
+	public class TElXMLCounterSignatureList : TElXMLAdESElementList<TElXMLCounterSignature>
+	{
+	}
+
+
+
+
+
+
+
+
+
+
+
+	public class TElXMLCRLRef : SBBaseClasses.TSBDisposableBase
+	{
+		public bool IsMatch(SBCRL.TElAbstractCRL CRL)
+		{
+			__Global.NotSupported();
+			return false;
+		}
+	}
+
+	public class TElXMLOCSPRef : SBBaseClasses.TSBDisposableBase
+	{
+		public bool IsMatch(SBOCSPClient.TElOCSPResponse Response)
+		{
+			__Global.NotSupported();
+			return false;
+		}
+	}
+}
