@@ -363,10 +363,13 @@ namespace SBSSHKeyStorage
 			ResetKey();
 			FAlgorithm = KeyAlgorithmEc;
 			FCurveID = CurveID;
-			FECCD = M.D; FECCQX = M.QX; FECCQY = M.QY;
+			// The key material's QX/QY drop leading zero bytes; the encoded point keeps each coordinate at the curve's length.
+			byte[] Q = M.Q;
+			int L = SBSSHConstants.__Global.SSH2EllipticCurvesKeyLengthsTable[CurveID];
+			FECCD = M.D; FECCQX = SBBufferUtils.__Global.CloneArray(Q, 1, L); FECCQY = SBBufferUtils.__Global.CloneArray(Q, 1 + L, L);
 			TrimParams();
 			FKeyBlob = Cl(FECCD);
-			FPublicKeyBlob = SBBufferUtils.__Global.SBConcatArrays(new byte[] { UncompressedPointTag }, FECCQX, FECCQY);
+			FPublicKeyBlob = Q;
 			FKeyMaterial = M;
 			FIsPrivate = FIsPublic = true;
 		}
