@@ -60,5 +60,7 @@ namespace Core
 
             return result;
         }
+
+        // ParseSignatureOptions and FormatSignatureOptions moved unchanged to SignatureOptionsConverter (issue 21).
     }
 }
