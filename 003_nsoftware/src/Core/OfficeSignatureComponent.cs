@@ -588,7 +588,7 @@ namespace Core {
                 // Walked from the end so RemoveAt does not shift entries that have not been
                 // checked yet.
                 for (int i = Timestamps.Count - 1, first = 0; i >= first; i--) {
-                    if (SBStrUtils.__Global.StringEquals(Timestamps.GetItem(i).SignatureUri, signatureUri)) {
+                    if (SBStrUtils.__Global.StringEquals(Timestamps.GetItemAt(i).ParentEntity, signatureUri)) {
                         Timestamps.RemoveAt(i);
                     }
                 }

@@ -174,7 +174,7 @@ namespace Core
 					{
 						ValueUtilities.ThrowError("Failed to load signature data");
 					}
-					ActiveNewSignature = NewSignatures.GetItem(index);
+					ActiveNewSignature = NewSignatures.GetEntry(index);
 					OfficeSignatureCore signature = (OfficeSignatureCore)(object)ActiveNewSignature;
 					SBOffice.TElOfficeCustomSignatureHandler handler = FDocument[index];
 					SBXMLAdESIntf.TElXAdESVerifier verifier = signer.GetXAdESVerifier(handler);
@@ -243,7 +243,7 @@ namespace Core
 					{
 						ValueUtilities.ThrowError("Failed to load signature data");
 					}
-					ActiveNewSignature = NewSignatures.GetItem(index);
+					ActiveNewSignature = NewSignatures.GetEntry(index);
 					OfficeSignatureCore signature = (OfficeSignatureCore)(object)ActiveNewSignature;
 					SBOffice.TElOfficeCustomSignatureHandler handler = FDocument[index];
 					SBXMLAdESIntf.TElXAdESVerifier verifier = signer.GetXAdESVerifier(handler);

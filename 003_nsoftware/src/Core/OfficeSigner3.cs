@@ -94,7 +94,7 @@ namespace Core
 				if (AAsyncSign)
 				{
 					asyncMethod = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
-					if (AsyncDocumentState.AsyncSignMethod == 0)
+					if (AsyncDocumentState.Priority == 0)
 					{
 						asyncMethod = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 					}
@@ -106,12 +106,12 @@ namespace Core
 					dcParameters = new SBDCSec.TElDCParameters();
 					// The CPS parameter is sent only when it is non-empty. Its name and value are
 					// both sent as UTF-8 bytes.
-					if (!string.IsNullOrEmpty(AsyncDocumentState.CpsParameter))
+					if (!string.IsNullOrEmpty(AsyncDocumentState.Tag))
 					{
-						dcParameters.Parameters.Add(SBStrUtils.__Global.StrToUTF8("neocps"), SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.CpsParameter), 0);
+						dcParameters.Parameters.Add(SBStrUtils.__Global.StrToUTF8("neocps"), SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Tag), 0);
 					}
-					pskHandler.KeyID = AsyncDocumentState.KeyId;
-					pskHandler.KeySecret = AsyncDocumentState.KeySecret;
+					pskHandler.KeyID = AsyncDocumentState.Title;
+					pskHandler.KeySecret = AsyncDocumentState.Url;
 					dcParameters.AsyncSignMethod = asyncMethod;
 					dcParameters.RequestedCertificates = Messaging.TSBDCRequestedCertificatesOption.rcoChain;
 					dcParameters.SecurityParameters.SignatureHandler = pskHandler;
@@ -119,9 +119,9 @@ namespace Core
 					// carried by the PSK handler, and the full certificate chain is requested
 					// back.
 					dcParameters.SecurityParameters.UseAuthenticatedRequests = true;
-					dcParameters.SecurityParameters.HashAlgorithm = AsyncDocumentState.HashAlgorithm;
-					dcParameters.PublicKeyAlgorithm = AsyncDocumentState.PublicKeyAlgorithm;
-					dcParameters.DocumentID = AsyncDocumentState.DocumentId;
+					dcParameters.SecurityParameters.HashAlgorithm = AsyncDocumentState.CodePage;
+					dcParameters.PublicKeyAlgorithm = AsyncDocumentState.Code;
+					dcParameters.DocumentID = AsyncDocumentState.Notes;
 				}
 				try
 				{
@@ -150,7 +150,7 @@ namespace Core
 							RaiseIntercept(0, Label + ".BeforeSign.OfficeBinaryCryptoAPISignatureHandler", cryptoApiHandler);
 							if (AAsyncSign)
 							{
-								cryptoApiHandler.InitiateAsyncSign(dcParameters, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.AdditionalData));
+								cryptoApiHandler.InitiateAsyncSign(dcParameters, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 							else
 							{
@@ -174,11 +174,11 @@ namespace Core
 								// Otherwise the whole chain storage is passed.
 								if (FNativeSigningChain.Count == 1)
 								{
-									binaryXmlHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], true, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.AdditionalData));
+									binaryXmlHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], true, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 								}
 								else
 								{
-									binaryXmlHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.AdditionalData));
+									binaryXmlHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 								}
 							}
 							else if (FNativeSigningChain.Count == 1)
@@ -254,11 +254,11 @@ namespace Core
 							{
 								// OpenXML embeds the certificate inside the signature, while XPS
 								// below embeds it in a separate certificate part.
-								openXmlHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.AdditionalData));
+								openXmlHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 							else
 							{
-								openXmlHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.AdditionalData));
+								openXmlHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 						}
 						else if (FNativeSigningChain.Count == 1)
@@ -301,11 +301,11 @@ namespace Core
 						{
 							if (FNativeSigningChain.Count == 1)
 							{
-								xpsHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.AdditionalData));
+								xpsHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 							else
 							{
-								xpsHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.AdditionalData));
+								xpsHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 						}
 						else if (FNativeSigningChain.Count == 1)
@@ -336,11 +336,11 @@ namespace Core
 						{
 							if (FNativeSigningChain.Count == 1)
 							{
-								openOfficeHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.AdditionalData));
+								openOfficeHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 							else
 							{
-								openOfficeHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.AdditionalData));
+								openOfficeHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 						}
 						else if (FNativeSigningChain.Count == 1)
@@ -430,7 +430,7 @@ namespace Core
 		{
 			if (RemoteSign)
 			{
-				if (AsyncDocument.AsyncSignMethod == 0)
+				if (AsyncDocument.Priority == 0)
 				{
 					Signer.RemoteSigningParams.SignatureType = SBPublicKeyCrypto.TSBRemoteSignatureType.rstPKCS1;
 				}
@@ -440,7 +440,7 @@ namespace Core
 				}
 				// Whether the hash is computed outside the component is taken from the stored
 				// async document state.
-				Signer.RemoteSigningParams.ExternalHashCalculation = AsyncDocumentState.ExternalHashCalculation;
+				Signer.RemoteSigningParams.ExternalHashCalculation = AsyncDocumentState.Enabled;
 				Signer.OnRemoteSign += new SBXMLSig.TSBXMLRemoteSignEvent(HandleRemoteSign);
 			}
 		}
@@ -569,7 +569,7 @@ namespace Core
 			{
 				InternalSign(false, false);
 			}
-			catch (ZalreNoErrorBase)
+			catch (SecureBlackboxErrorBase)
 			{
 				throw;
 			}
@@ -589,7 +589,7 @@ namespace Core
 			{
 				InternalSign(true, false);
 			}
-			catch (ZalreNoErrorBase)
+			catch (SecureBlackboxErrorBase)
 			{
 				throw;
 			}
@@ -622,7 +622,7 @@ namespace Core
 						// Encoding 4 writes the state as JSON and every other value writes XML.
 						// SignAsyncEnd and ExtractAsyncData must read it back with the same
 						// setting.
-						if (AsyncDocumentState.StateEncoding == 4)
+						if (AsyncDocumentState.Version == 4)
 						{
 							asyncState.SaveToStream(stream, SBDCJSONEnc.__Global.DCJSONEncoding());
 						}
@@ -650,7 +650,7 @@ namespace Core
 					asyncState = (Messaging.TElDCAsyncState)toFree;
 				}
 			}
-			catch (ZalreNoErrorBase)
+			catch (SecureBlackboxErrorBase)
 			{
 				throw;
 			}
@@ -684,7 +684,7 @@ namespace Core
 					// The reply is matched to this document through the stored document ID. The
 					// state encoding value 4 selects JSON here and in SignAsyncBegin, so both
 					// steps must be run with the same setting.
-					asyncState = AsyncStateReplyHelper.FindStateByDocumentID(asyncReply, AsyncDocumentState.DocumentId, AsyncDocumentState.StateEncoding == 4);
+					asyncState = AsyncStateReplyHelper.FindStateByDocumentID(asyncReply, AsyncDocumentState.Notes, AsyncDocumentState.Version == 4);
 					try
 					{
 						// Completing requires at least one handler that was added by an earlier
@@ -743,7 +743,7 @@ namespace Core
 					EndSession(succeeded);
 				}
 			}
-			catch (ZalreNoErrorBase)
+			catch (SecureBlackboxErrorBase)
 			{
 				throw;
 			}
@@ -767,7 +767,7 @@ namespace Core
 
 			try
 			{
-				asyncState = AsyncStateReplyHelper.FindStateByDocumentID(asyncReply, AsyncDocumentState.DocumentId, AsyncDocumentState.StateEncoding == 4);
+				asyncState = AsyncStateReplyHelper.FindStateByDocumentID(asyncReply, AsyncDocumentState.Notes, AsyncDocumentState.Version == 4);
 				try
 				{
 					RaiseIntercept(0, Label + ".BeforeExtractAsyncData.AsyncState", asyncState);
@@ -783,7 +783,7 @@ namespace Core
 					asyncState = (Messaging.TElDCAsyncState)toFree;
 				}
 			}
-			catch (ZalreNoErrorBase)
+			catch (SecureBlackboxErrorBase)
 			{
 				throw;
 			}

@@ -81,9 +81,9 @@ namespace Core
 							// The last entry in NewSignatures becomes the active one, e.g. with 3
 							// entries the item at index 2.
 							if (NewSignatures.Count > 0) {
-								ActiveNewSignature = NewSignatures.GetItem(NewSignatures.Count - 1);
+								ActiveNewSignature = NewSignatures.GetEntry(NewSignatures.Count - 1);
 								BindActiveStores();
-								ApplyInfoTypes(ActiveNewSignature.Identifier, 262144);
+								ApplyInfoTypes(ActiveNewSignature.FullUri, 262144);
 							}
 						} finally {
 							// The session is ended without saving and native storages are cleared

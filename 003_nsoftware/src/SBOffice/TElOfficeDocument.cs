@@ -15,7 +15,7 @@ namespace SBOffice
 	/// document. Open XML packages are encrypted into and decrypted from the compound-file layout
 	/// TElOfficeOpenXMLDocument.EncryptTo writes; binary, XPS and OpenDocument encryption are not built here.
 	/// </summary>
-	public class TElOfficeDocument : SBBaseClasses.TSBDisposableBase
+	public partial class TElOfficeDocument : SBBaseClasses.TSBDisposableBase
 	{
 		static readonly System.Collections.ArrayList FEncryptionHandlerClasses = new System.Collections.ArrayList();
 

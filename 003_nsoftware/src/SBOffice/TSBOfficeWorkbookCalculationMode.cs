@@ -1,17 +1,7 @@
 using System.Security;
-using SBBinaryWriter;
 using SBOffice;
-using SBOfficeBinary;
 using SBOfficeCommon;
-using SBOfficeDecompressor;
-using SBOfficeDrawingBinary;
-using SBOfficeFile;
-using SBOfficeOpenDocument;
-using SBOfficeOpenXML;
-using SBOfficeOpenXPS;
-using SBOfficeStorage;
 using SBUtils;
-using SBUtils_10;
 
 namespace SBOffice
 {

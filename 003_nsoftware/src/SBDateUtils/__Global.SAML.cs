@@ -1,0 +1,13 @@
+// Written from its callers (issue 21: the SAML assertion statement's default session end, one hour ahead).
+using System;
+
+namespace SBDateUtils
+{
+	public partial class __Global
+	{
+		public static DateTime DateTimeAddHours(DateTime Value, int Hours)
+		{
+			return Value.AddHours(Hours);
+		}
+	}
+}

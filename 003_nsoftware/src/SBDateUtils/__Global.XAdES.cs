@@ -1,0 +1,13 @@
+// Written from the XAdES signer's callers (issue 21): the current time in UTC.
+using System;
+
+namespace SBDateUtils
+{
+	public partial class __Global
+	{
+		public static DateTime UTCNow()
+		{
+			return DateTime.UtcNow;
+		}
+	}
+}

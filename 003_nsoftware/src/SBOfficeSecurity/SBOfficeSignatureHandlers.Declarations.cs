@@ -1,0 +1,177 @@
+using System;
+using SBCustomCertStorage;
+using SBDC;
+using SBDCSec;
+using SBOffice;
+using SBOfficeCommon;
+using SBX509;
+using SBXMLAdESIntf;
+
+namespace SBOfficeSecurity
+{
+	/// <summary>
+	/// Minimal declarations of the office signature handlers and their signed parts/entries, holding the members the
+	/// Office signer/verifier engines name. The first-commit handler files (TElOfficeOpenXMLBaseSignatureHandler.cs,
+	/// TElOfficeBinaryXMLSignatureHandler.cs, TElOfficeBinaryCryptoAPISignatureHandler.cs, TElOfficeOpenXPSSignatureHandler.cs)
+	/// are not built: they rest on the absent OPC package layer (package parts, relationships, content types, core
+	/// properties), the signature-handler bases, the signed-part classes and the relationship transform; the OpenXML
+	/// and OpenDocument handlers are absent from the first commit. Settings are held; signing, validating and adding parts
+	/// raise "unsupported". The document never lists such a handler (TElOfficeDocument.AddSignature raises first).
+	/// </summary>
+	public abstract class TElOfficeUnsupportedSignatureHandler : TElOfficeCustomSignatureHandler
+	{
+		protected internal TElMemoryCertStorage FCertificates = new TElMemoryCertStorage();
+		protected internal TSBOfficeXMLPrepareSignatureEvent FOnPrepareSignature;
+
+		public TElOfficeUnsupportedSignatureHandler(SBBaseClasses.TSBComponentBase Owner) : base(Owner) { }
+
+		protected internal Exception Unsupported()
+		{
+			return new EElOfficeSecurityError(733202, "Unsupported signature handler: " + GetName());
+		}
+
+		public short DigestMethod { get; set; }
+		public TElXAdESProcessor XAdESProcessor { get; set; }
+		public bool OwnXAdESProcessor { get; set; }
+		public TElCustomCertStorage CertStorage { get; set; }
+		public TElMemoryCertStorage Certificates { get { return FCertificates; } }
+		public TElX509Certificate SignerCertificate { get { return null; } }
+		public SBXMLSig.TElXMLVerifier Verifier { get { return null; } }
+		public SBOfficeXMLCore.TElOfficeXMLSignatureTime SignatureTime { get; } = new SBOfficeXMLCore.TElOfficeXMLSignatureTime();
+		public string SignatureId { get; set; }
+
+		public event TSBOfficeXMLPrepareSignatureEvent OnPrepareSignature { add { FOnPrepareSignature += value; } remove { FOnPrepareSignature -= value; } }
+
+		public void Sign(TElX509Certificate Certificate) { throw Unsupported(); }
+		public void Sign(TElCustomCertStorage CertStorage) { throw Unsupported(); }
+		public void UpdateSignature() { throw Unsupported(); }
+		public void AddDocument() { throw Unsupported(); }
+		public bool IsDocumentSigned() { return false; }
+	}
+
+	public class TElOfficeOpenXMLBaseSignatureHandler : TElOfficeUnsupportedSignatureHandler
+	{
+		public TElOfficeOpenXMLBaseSignatureHandler(SBBaseClasses.TSBComponentBase Owner) : base(Owner) { }
+
+		public override string GetName() { return "OpenXML"; }
+
+		public string SignaturePartName { get; set; }
+		public int SignedPartCount { get { return 0; } }
+		public TElOfficeOpenXMLSignedPart this[int Index] { get { throw new EElOfficeSecurityError(733187, "Index out of bounds ({0})", Index); } }
+
+		public void AddCoreProperties() { throw Unsupported(); }
+		public bool IsCorePropertiesSigned() { return false; }
+		public TSBOfficeOpenXMLSignatureValidationStatus Validate() { throw Unsupported(); }
+		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, TElX509Certificate Certificate, TSBOfficeOpenXMLEmbedCertificate EmbedCertificate, byte[] AdditionalData) { throw Unsupported(); }
+		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, TElCustomCertStorage CertStorage, TSBOfficeOpenXMLEmbedCertificate EmbedCertificate, byte[] AdditionalData) { throw Unsupported(); }
+	}
+
+	public class TElOfficeOpenXMLSignatureHandler : TElOfficeOpenXMLBaseSignatureHandler
+	{
+		public TElOfficeOpenXMLSignatureHandler(SBBaseClasses.TSBComponentBase Owner) : base(Owner) { }
+
+		public SBOfficeXMLCore.TElOfficeXMLSignatureInfoV1 SignatureInfoV1 { get; } = new SBOfficeXMLCore.TElOfficeXMLSignatureInfoV1();
+
+		public int AddPart(SBOfficePackage.TElOfficePackagePart Part) { throw Unsupported(); }
+	}
+
+	public class TElOfficeOpenXPSSignatureHandler : TElOfficeOpenXMLBaseSignatureHandler
+	{
+		public TElOfficeOpenXPSSignatureHandler(SBBaseClasses.TSBComponentBase Owner) : base(Owner) { }
+
+		public override string GetName() { return "OpenXPS"; }
+
+		public void AddSignatureOrigin() { throw Unsupported(); }
+		public bool IsSignatureOriginSigned() { return false; }
+	}
+
+	public class TElOfficeBinaryXMLSignatureHandler : TElOfficeUnsupportedSignatureHandler
+	{
+		public TElOfficeBinaryXMLSignatureHandler(SBBaseClasses.TSBComponentBase Owner) : base(Owner) { }
+
+		public override string GetName() { return "BinaryXML"; }
+
+		public SBOfficeXMLCore.TElOfficeXMLSignatureInfoV1 SignatureInfoV1 { get; } = new SBOfficeXMLCore.TElOfficeXMLSignatureInfoV1();
+		public int SignedEntryCount { get { return 0; } }
+		public TElOfficeBinarySignedEntry this[int Index] { get { throw new EElOfficeSecurityError(733187, "Index out of bounds ({0})", Index); } }
+
+		public TSBOfficeBinarySignatureValidationStatus Validate() { throw Unsupported(); }
+		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, TElX509Certificate Certificate, bool IncludeKey, byte[] AdditionalData) { throw Unsupported(); }
+		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, TElCustomCertStorage CertStorage, byte[] AdditionalData) { throw Unsupported(); }
+	}
+
+	public class TElOpenOfficeSignatureHandler : TElOfficeUnsupportedSignatureHandler
+	{
+		public TElOpenOfficeSignatureHandler(SBBaseClasses.TSBComponentBase Owner) : base(Owner) { }
+
+		public override string GetName() { return "OpenOffice"; }
+
+		public int SignedEntryCount { get { return 0; } }
+		public TElOpenOfficeSignedEntry this[int Index] { get { throw new EElOfficeSecurityError(733187, "Index out of bounds ({0})", Index); } }
+
+		public TSBOpenOfficeSignatureValidationStatus Validate() { throw Unsupported(); }
+		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, TElX509Certificate Certificate, byte[] AdditionalData) { throw Unsupported(); }
+		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, TElCustomCertStorage CertStorage, byte[] AdditionalData) { throw Unsupported(); }
+	}
+
+	public class TElOfficeBinaryCryptoAPISignatureHandler : TElOfficeCustomSignatureHandler
+	{
+		public TElOfficeBinaryCryptoAPISignatureHandler(SBBaseClasses.TSBComponentBase Owner) : base(Owner) { }
+
+		public override string GetName() { return "BinaryCryptoAPI"; }
+
+		public DateTime SignTime { get; set; }
+		public DateTime ExpireTime { get; set; }
+		public TElX509Certificate Certificate { get; set; }
+		public TElX509Certificate SignerCertificate { get { return null; } }
+		public TElCustomCertStorage CertStorage { get; set; }
+		public TElMemoryCertStorage IntermediateCertificatesStorage { get; } = new TElMemoryCertStorage();
+
+		public void Sign() { throw new EElOfficeSecurityError(733202, "Unsupported signature handler: " + GetName()); }
+		public TSBOfficeBinarySignatureValidationStatus Validate() { throw new EElOfficeSecurityError(733202, "Unsupported signature handler: " + GetName()); }
+		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, byte[] AdditionalData) { throw new EElOfficeSecurityError(733202, "Unsupported signature handler: " + GetName()); }
+	}
+
+	public class TElOfficeOpenXMLSignedPart
+	{
+		public short CanonicalizationMethod;
+		public short DigestMethod;
+		public string URI;
+		public string ContentType;
+		public bool IsRelationshipPart;
+		public TSBOfficeOpenXMLPartValidationStatus ValidationStatus;
+	}
+
+	public class TElOfficeBinarySignedEntry
+	{
+		public short DigestMethod;
+		public string Path;
+		public string ContentType;
+		public TSBOfficeBinaryEntryValidationStatus ValidationStatus;
+	}
+
+	public class TElOpenOfficeSignedEntry
+	{
+		public short DigestMethod;
+		public string Path;
+		public TSBOpenOfficeEntryValidationStatus ValidationStatus;
+	}
+
+	public enum TSBOpenOfficeSignatureValidationStatus : int
+	{
+		Unknown,
+		Valid,
+		InvalidSignature,
+		NoCertificate,
+		InvalidReferenceDigest,
+	}
+}
+
+namespace SBOfficeXMLCore
+{
+	/// <summary>Declaration: the signature time of an Office XML signature (absent from the first commit).</summary>
+	public class TElOfficeXMLSignatureTime
+	{
+		public DateTime ValueUTC { get; set; }
+	}
+}
