@@ -242,13 +242,13 @@ namespace Core
                 int ubound = Conditions.Count - 1;
                 for(i = 0; i <= ubound; i++)
                 {
-                    if(Conditions[i]._dBc == 3)
+                    if(Conditions[i].ConditionKind == 3)
                     {
-                        Dest.Conditions.NotBefore = ValueUtilities.ParseDateTime(Conditions[i]._rwB);
+                        Dest.Conditions.NotBefore = ValueUtilities.ParseDateTime(Conditions[i].ConditionValue);
                     }
-                    else if(Conditions[i]._dBc == 4)
+                    else if(Conditions[i].ConditionKind == 4)
                     {
-                        Dest.Conditions.NotOnOrAfter = ValueUtilities.ParseDateTime(Conditions[i]._rwB);
+                        Dest.Conditions.NotOnOrAfter = ValueUtilities.ParseDateTime(Conditions[i].ConditionValue);
                     }
                     else
                     {

@@ -1,5 +1,4 @@
 using SBConstants;
-using SBSAMLCommon;
 using SBStrUtils;
 using SBUtils;
 
@@ -85,7 +84,7 @@ namespace Core {
         /// Fields go out in a fixed order and empty ones are skipped. For example, Value "alice"
         /// and Format "f" give "Value=alice;Format=f". All fields empty gives the empty value.
         /// </summary>
-        public override string BuildString() {
+        public virtual string BuildString() {
             string result; result = ValueUtilities.Empty(); if (!ValueUtilities.IsNullOrEmptyString(ValueText)) result = result + "Value=" + ValueText + ";"; if (!ValueUtilities.IsNullOrEmptyString(NameQualifierText)) result = result + "NameQualifier=" + NameQualifierText + ";"; if (!ValueUtilities.IsNullOrEmptyString(SpNameQualifierText)) result = result + "SPNameQualifier=" + SpNameQualifierText + ";"; if (!ValueUtilities.IsNullOrEmptyString(FormatText)) result = result + "Format=" + FormatText + ";"; if (!ValueUtilities.IsNullOrEmptyString(SpProvidedIdText)) result = result + "SPProvidedID=" + SpProvidedIdText + ";"; if (!ValueUtilities.IsNullOrEmptyString(IdTypeText)) result = result + "IDType=" + IdTypeText + ";";
             // Drops the separator left after the last pair.
             if (SBStrUtils.__Global.StringEndsWith(result, new string(';', 1))) result = ValueUtilities.SubstringSafe(result, ValueUtilities.Zero(), (result != null ? result.Length : 0) - 1);
@@ -123,9 +122,9 @@ namespace Core {
         /// </summary>
         public IdentifierElement() { ResetFields(); }
         /// <summary>
-        /// This only defers to the base class. The six fields are reset only by ResetFields.
+        /// Clears nothing: the six fields are reset only by ResetFields.
         /// </summary>
-        public override void Clear() { base.Clear(); }
+        public virtual void Clear() { }
         /// <summary>
         /// Returns true only when all six fields, IDType included, are null or empty.
         /// </summary>

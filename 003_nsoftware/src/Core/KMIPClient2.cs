@@ -1159,7 +1159,7 @@ namespace Core
 				string hint = ((FTransport as TElKMIPHTTPTransport).Client.PeerExtensions as TElServerSSLExtensions).PSKIdentityHint;
 				if (!ValueUtilities.IsNullOrEmptyString(hint))
 				{
-					HandshakeData.PskIdentityHint = hint;
+					HandshakeData.PreSharedIdentityHint = hint;
 					if (Listener != null)
 					{
 						Listener.FireNotification("TLSExtensions.PreSharedIdentityHint", hint);

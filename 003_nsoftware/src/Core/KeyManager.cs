@@ -154,7 +154,7 @@ namespace Core {
                                         PgpSignatureCore keySignature = new PgpSignatureCore();
                                         // Key-level signatures use the primary key ID as their
                                         // Target.
-                                        keySignature.AssignSignature(publicKey[index], CurrentKey.KeyId, false);
+                                        keySignature.AssignSignature(publicKey.get_Signatures(index), CurrentKey.KeyId, false);
                                         SignatureEntries.AppendReference(keySignature);
                                         ++index;
                                     } while (index != last);
@@ -2058,7 +2058,7 @@ namespace Core {
                 // list. The local object is then disposed in the finally block.
                 int signatureIndex = publicKey.AddSignature(signature);
                 PgpSignatureCore entry = new PgpSignatureCore();
-                entry.AssignSignature(publicKey[signatureIndex], CurrentKey.KeyId, false);
+                entry.AssignSignature(publicKey.get_Signatures(signatureIndex), CurrentKey.KeyId, false);
                 SignatureEntries.AppendReference(entry);
             } finally {
                 object signatureObject = signature;
@@ -2434,7 +2434,7 @@ namespace Core {
                 }
                 int signatureIndex = publicKey.AddSignature(signature);
                 PgpSignatureCore entry = new PgpSignatureCore();
-                entry.AssignSignature(publicKey[signatureIndex], CurrentKey.KeyId, false);
+                entry.AssignSignature(publicKey.get_Signatures(signatureIndex), CurrentKey.KeyId, false);
                 SignatureEntries.AppendReference(entry);
             } finally {
                 object signatureObject = signature;

@@ -24,6 +24,11 @@ namespace Core {
             CheckLicense(id, type, rtk);
         }
 
+        // The key lookup PGPKeyManager's RuntimeLicense getter calls (no key).
+        public static string DeriveKey(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
         public static string RetrieveKey(int id, Type type, ref int rc) {
             return GetRuntimeKey(id, type, ref rc);
         }
@@ -109,6 +114,11 @@ namespace Core {
 
         // The key JAdESSigner's RuntimeLicense reads (none).
         public static string LoadKey(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
+        // The key SFTPServer's RuntimeLicense reads (none).
+        public static string GetLicense(int id, Type type, ref int rc) {
             return GetRuntimeKey(id, type, ref rc);
         }
 

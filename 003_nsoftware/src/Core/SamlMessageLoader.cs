@@ -167,7 +167,7 @@ namespace Core
         {
             // Both targets are cleared even when Src is null, so a message without a subject never
             // shows the previous subject.
-            DestID.Reset();
+            DestID.ResetFields();
             DestConfs.Clear();
             if (Src != null) {
                 if (Src.ID != null) {
@@ -213,7 +213,7 @@ namespace Core
             } else if (Elem is SBXMLSAMLCore.TElSAMLEvidenceElement) {
                 FAssertionsList = (Elem as SBXMLSAMLCore.TElSAMLEvidenceElement).GetAssertions();
             } else {
-                throw new ZalreNoErrorBase(30408709, "Invalid input data");
+                throw new SecureBlackboxErrorBase(30408709, "Invalid input data");
             }
             AssertionCount = FAssertionsList.Count;
         }
@@ -228,14 +228,14 @@ namespace Core
             Assertion.Signed = Elem.Signed;
             if (Elem.Handler != null) {
                 Holder.CanonicalizationMethod = SBXMLUtils.__Global.CanonicalizationMethodToURI((Elem.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).CanonicalizationMethod);
-                Holder.SignaturePositionFlags = 0;
+                Holder.Flags = 0;
                 if ((Elem.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureAfterIssuer) {
-                    Holder.SignaturePositionFlags = Holder.SignaturePositionFlags | 1;
+                    Holder.Flags = Holder.Flags | 1;
                 }
                 if ((Elem.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureBeforeDescriptor) {
-                    Holder.SignaturePositionFlags = Holder.SignaturePositionFlags | 2;
+                    Holder.Flags = Holder.Flags | 2;
                 }
-                Holder.SignatureMethod = SBXMLSec.__Global.SignatureMethodToURI((Elem.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureMethod);
+                Holder.SigMethod = SBXMLSec.__Global.SignatureMethodToURI((Elem.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureMethod);
                 Holder.DigestMethod = SBXMLSec.__Global.DigestMethodToURI((Elem.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).DigestMethod);
                 Assertion.ValidationResult = SamlBindingConverters.ConvertSignatureValidity((Elem.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).ValidateSignatureDetailedResult);
                 SetSigningCertificate((Elem.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).Certificate);
@@ -413,7 +413,7 @@ namespace Core
                 MessageHeader.InResponseToValue = response.InResponseTo;
                 MessageHeader.IssuerNameIdCore.AssignNative(response.Issuer, FEncryptionHandler);
             } else {
-                throw new ZalreNoErrorBase(30408709, "Invalid input data");
+                throw new SecureBlackboxErrorBase(30408709, "Invalid input data");
             }
         }
 
@@ -529,7 +529,7 @@ namespace Core
                     MessageHeader.ContentTypeCodeValue = 10;
                     Artifact = (Elem as SBXMLSAMLProtocol.TElSAMLArtifactResolveElement).Artifact;
                 } else {
-                    throw new ZalreNoErrorBase(30408709, "Invalid input data");
+                    throw new SecureBlackboxErrorBase(30408709, "Invalid input data");
                 }
             } else if (Elem is SBXMLSAMLProtocol.TElSAMLStatusResponseType) {
                 MessageHeader.ContentTypeCodeValue = 11;
@@ -553,7 +553,7 @@ namespace Core
                     LoadAssertions(Elem);
                 }
             } else {
-                throw new ZalreNoErrorBase(30408709, "Invalid input data");
+                throw new SecureBlackboxErrorBase(30408709, "Invalid input data");
             }
         }
 
@@ -620,14 +620,14 @@ namespace Core
             // Signature position is a bit set: 1 when the signature follows the issuer, 2 when it
             // precedes the descriptor, so both give 3.
             Holder.CanonicalizationMethod = SBXMLUtils.__Global.CanonicalizationMethodToURI(handler.CanonicalizationMethod);
-            Holder.SignaturePositionFlags = 0;
+            Holder.Flags = 0;
             if (handler.SignatureAfterIssuer) {
-                Holder.SignaturePositionFlags = Holder.SignaturePositionFlags | 1;
+                Holder.Flags = Holder.Flags | 1;
             }
             if (handler.SignatureBeforeDescriptor) {
-                Holder.SignaturePositionFlags = Holder.SignaturePositionFlags | 2;
+                Holder.Flags = Holder.Flags | 2;
             }
-            Holder.SignatureMethod = SBXMLSec.__Global.SignatureMethodToURI(handler.SignatureMethod);
+            Holder.SigMethod = SBXMLSec.__Global.SignatureMethodToURI(handler.SignatureMethod);
             Holder.DigestMethod = SBXMLSec.__Global.DigestMethodToURI(handler.DigestMethod);
             if (Listener != null) {
                 // Target 1 means the message signature handler. Any other sender gets 2, and 3 is
@@ -1284,7 +1284,7 @@ namespace Core
                     // With detection on, input that none of the three bindings recognises is
                     // rejected, even if it would be valid raw XML.
                     if (binding == null) {
-                        throw new ZalreNoErrorBase(30408706, "Invalid binding type");
+                        throw new SecureBlackboxErrorBase(30408706, "Invalid binding type");
                     }
                     if (dataType == SBXMLSAMLBind.TSBSAMLDataType.sdtRequest) {
                         message = binding.LoadRequest(InputData);
@@ -1379,7 +1379,7 @@ namespace Core
                             || SBStrUtils.__Global.StringEquals(rootName, "NameIDMappingResponse")) {
                             dataType = SBXMLSAMLBind.TSBSAMLDataType.sdtResponse;
                         } else {
-                            throw new ZalreNoErrorBase(30408709, "Invalid input data");
+                            throw new SecureBlackboxErrorBase(30408709, "Invalid input data");
                         }
                     }
                     // Every non-request data type falls through to the response parser. A null
@@ -1392,7 +1392,7 @@ namespace Core
                         FLoadedElement = response;
                     }
                     if (FLoadedElement == null) {
-                        throw new ZalreNoErrorBase(30408709, "Invalid input data");
+                        throw new SecureBlackboxErrorBase(30408709, "Invalid input data");
                     }
                     // The first parse runs with no handler, so no signature work happens yet. It
                     // exists only to fill the header (issuer, ID, destination) through LoadIssuer.
@@ -1415,14 +1415,14 @@ namespace Core
                     // earlier load or pinned assertion left in it.
                     if (MessageHeader.SignedValue && FSignHandler != null) {
                         Holder.CanonicalizationMethod = SBXMLUtils.__Global.CanonicalizationMethodToURI((FSignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).CanonicalizationMethod);
-                        Holder.SignaturePositionFlags = 0;
+                        Holder.Flags = 0;
                         if ((FSignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureAfterIssuer) {
-                            Holder.SignaturePositionFlags = Holder.SignaturePositionFlags | 1;
+                            Holder.Flags = Holder.Flags | 1;
                         }
                         if ((FSignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureBeforeDescriptor) {
-                            Holder.SignaturePositionFlags = Holder.SignaturePositionFlags | 2;
+                            Holder.Flags = Holder.Flags | 2;
                         }
-                        Holder.SignatureMethod = SBXMLSec.__Global.SignatureMethodToURI((FSignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureMethod);
+                        Holder.SigMethod = SBXMLSec.__Global.SignatureMethodToURI((FSignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureMethod);
                         Holder.DigestMethod = SBXMLSec.__Global.DigestMethodToURI((FSignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).DigestMethod);
                     }
                 }
@@ -1436,7 +1436,7 @@ namespace Core
                 disposable = FLoadedDoc;
                 ValueUtilities.DisposeAndNull(ref disposable);
                 FLoadedDoc = (SBXMLCore.TElXMLDOMDocument)disposable;
-                throw new ZalreNoErrorBase(ex);
+                throw new SecureBlackboxErrorBase(ex);
             }
         }
 
@@ -1482,7 +1482,7 @@ namespace Core
             // A message loaded from an artifact or a request without evidence has AssertionCount
             // 0, so it is reported as not loaded.
             if (FLoadedElement == null || AssertionCount == 0) {
-                throw new ZalreNoErrorBase(30408710, "Data is not loaded");
+                throw new SecureBlackboxErrorBase(30408710, "Data is not loaded");
             }
             if (index < 0 || index >= AssertionCount) {
                 ValueUtilities.ThrowIndexOutOfBounds(index, "Assertion index is out of bounds");

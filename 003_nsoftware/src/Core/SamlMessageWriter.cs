@@ -485,11 +485,11 @@ namespace Core {
             if ((FEncryptionHandler as SBXMLSAMLCore.TElSAMLEncryptionHandler).Certificate != null) {
                 Span span = new Span();
                 try {
-                    if (CommonHelpers.TryParseEncryptionAlgorithm(Holder.EncryptionAlgorithm, span)) {
+                    if (CommonHelpers.TryParseEncryptionAlgorithm(Holder.EncryptionMethod, span)) {
                         (FEncryptionHandler as SBXMLSAMLCore.TElSAMLEncryptionHandler).EncryptionMethod = (short)span.Start;
                         (FEncryptionHandler as SBXMLSAMLCore.TElSAMLEncryptionHandler).KeyBits = span.End;
                     } else {
-                        ValueUtilities.ThrowWithCode(1048584, "Unsupported encryption algorithm: " + Holder.EncryptionAlgorithm);
+                        ValueUtilities.ThrowWithCode(1048584, "Unsupported encryption algorithm: " + Holder.EncryptionMethod);
                     }
                 } finally {
                     object disposable = span;
@@ -534,7 +534,7 @@ namespace Core {
                 if (canonicalizationLength > 0) {
                     (service.SignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).CanonicalizationMethod = SBXMLUtils.__Global.URIToCanonicalizationMethod(Holder.CanonicalizationMethod);
                 }
-                string signatureMethod = Holder.SignatureMethod;
+                string signatureMethod = Holder.SigMethod;
                 int signatureMethodLength;
                 if (signatureMethod != null) {
                     signatureMethodLength = signatureMethod.Length;
@@ -544,7 +544,7 @@ namespace Core {
                 // With no explicit SigMethod, an EC signing certificate defaults to ECDSA-SHA256.
                 // Other key types keep the handler default.
                 if (signatureMethodLength > 0) {
-                    (service.SignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureMethod = SBXMLSec.__Global.URIToSignatureMethod(Holder.SignatureMethod);
+                    (service.SignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureMethod = SBXMLSec.__Global.URIToSignatureMethod(Holder.SigMethod);
                 } else if (service.NativeCert != null && service.NativeCert.KeyMaterial is SBPublicKeyCrypto.TElECKeyMaterial) {
                     (service.SignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureMethod = SBXMLSec.__Global.URIToSignatureMethod("http://www.w3.org/2001/04/xmldsig-more#ecdsa-sha256");
                 }
@@ -563,8 +563,8 @@ namespace Core {
                     }
                     (service.SignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).DigestMethod = SBXMLSec.__Global.URIToDigestMethod(Holder.DigestMethod);
                 }
-                (service.SignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureAfterIssuer = (Holder.SigningFlags & 1) == 1;
-                (service.SignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureBeforeDescriptor = (Holder.SigningFlags & 2) == 2;
+                (service.SignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureAfterIssuer = (Holder.Flags & 1) == 1;
+                (service.SignHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureBeforeDescriptor = (Holder.Flags & 2) == 2;
             }
             string keyData = KeyDataElements;
             int keyDataLength;
@@ -580,19 +580,19 @@ namespace Core {
                 service.IncludeOptions = KeyDataElements;
             } else {
                 string options = "";
-                if ((Holder.SigningFlags & 4) == 4) {
+                if ((Holder.Flags & 4) == 4) {
                     options += "IssuerSerial,";
                 }
-                if ((Holder.SigningFlags & 8) == 8) {
+                if ((Holder.Flags & 8) == 8) {
                     options += "SKI,";
                 }
-                if ((Holder.SigningFlags & 16) == 16) {
+                if ((Holder.Flags & 16) == 16) {
                     options += "SubjectName,";
                 }
-                if ((Holder.SigningFlags & 32) == 32) {
+                if ((Holder.Flags & 32) == 32) {
                     options += "Certificate,";
                 }
-                if ((Holder.SigningFlags & 64) == 64) {
+                if ((Holder.Flags & 64) == 64) {
                     options += "CRL,";
                 }
                 string optionsText = options;
@@ -697,13 +697,13 @@ namespace Core {
 
         public void SetCanonicalizationMethod(string value) { Holder.CanonicalizationMethod = value; }
 
-        public bool IsSignatureAfterIssuer() { bool result = (Holder.SigningFlags & 1) == 1; return result; }
+        public bool IsSignatureAfterIssuer() { bool result = (Holder.Flags & 1) == 1; return result; }
 
-        public void SetSignatureAfterIssuer(bool value) { if (value) { Holder.SigningFlags = Holder.SigningFlags | 1; } else { Holder.SigningFlags = Holder.SigningFlags & ~1; } }
+        public void SetSignatureAfterIssuer(bool value) { if (value) { Holder.Flags = Holder.Flags | 1; } else { Holder.Flags = Holder.Flags & ~1; } }
 
-        public string GetSignatureMethod() { string result = Holder.SignatureMethod; return result; }
+        public string GetSignatureMethod() { string result = Holder.SigMethod; return result; }
 
-        public void SetSignatureMethod(string value) { Holder.SignatureMethod = value; }
+        public void SetSignatureMethod(string value) { Holder.SigMethod = value; }
 
         public string GetDigestMethod() { string result = Holder.DigestMethod; return result; }
 
@@ -1522,7 +1522,7 @@ namespace Core {
             }
         }
 
-        public string BuildNameIdentifier(string value, string format, string nameQualifier, string spNameQualifier, string spProvidedId, string idType) { string result = IdentifierElement.BuildNameId(value, format, nameQualifier, spNameQualifier, spProvidedId, idType); return result; }
+        public string BuildNameIdentifier(string value, string format, string nameQualifier, string spNameQualifier, string spProvidedId, string idType) { string result = IdentifierElement.Create(value, idType, format, nameQualifier, spNameQualifier, spProvidedId); return result; }
 
         public ConditionCollection ConditionList {
             get { return GetConditionList(); }

@@ -64,11 +64,11 @@ namespace Core{
       else throw new SecureBlackboxErrorBase(0x100004,"Invalid value : " + "SubjectConfirmation.Method");
       // The identifier is written only when the guard call on IdentifierData returns false.
       // Otherwise Dest keeps no ID after the Clear above.
-      if (!IdentifierData._rxA()) {
+      if (!IdentifierData.IsEmpty()) {
         // When every listed identifier field is null or empty, a base ID element is created. If
         // any of them holds text, a name ID element is created instead. Both are then filled by
         // the same export call.
-        if ((ValueUtilities.IsNullOrEmptyString(IdentifierData._cpb) && ValueUtilities.IsNullOrEmptyString(IdentifierData._zOc)) && (ValueUtilities.IsNullOrEmptyString(IdentifierData._6qB) && ValueUtilities.IsNullOrEmptyString(IdentifierData._zOc)) && (ValueUtilities.IsNullOrEmptyString(IdentifierData._pA) && ValueUtilities.IsNullOrEmptyString(IdentifierData._LkB)) && ValueUtilities.IsNullOrEmptyString(IdentifierData._LpA)) Dest.ID = new SBXMLSAMLCore.TElSAMLBaseIDElement();
+        if ((ValueUtilities.IsNullOrEmptyString(IdentifierData.ValueText) && ValueUtilities.IsNullOrEmptyString(IdentifierData.NameQualifierText)) && (ValueUtilities.IsNullOrEmptyString(IdentifierData.SpNameQualifierText) && ValueUtilities.IsNullOrEmptyString(IdentifierData.NameQualifierText)) && (ValueUtilities.IsNullOrEmptyString(IdentifierData.FormatText) && ValueUtilities.IsNullOrEmptyString(IdentifierData.SpProvidedIdText)) && ValueUtilities.IsNullOrEmptyString(IdentifierData.IdTypeText)) Dest.ID = new SBXMLSAMLCore.TElSAMLBaseIDElement();
         else Dest.ID = new SBXMLSAMLCore.TElSAMLNameIDElement();
         IdentifierData.ExportNative(Dest.ID, Handler);
       }
@@ -90,7 +90,7 @@ namespace Core{
     public string GetIdentifier(){
       string result;
       
-      result = IdentifierData._mEA();
+      result = IdentifierData.BuildString();
       return result;
     } //function GetIdentifier
     

@@ -54,7 +54,7 @@ namespace Core {
         }
 
         public string CombineIds(string first, string second) {
-            return IdentifierElement.Combine(first, second);
+            return IdentifierElement.GetPropertyFromString(first, second);
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace Core {
             try {
                 ((SamlNameId.NameIdDescriptor) this.GetConverter()).ParseInto(first, firstId);
                 ((SamlNameId.NameIdDescriptor) this.GetConverter()).ParseInto(second, secondId);
-                return firstId.SameAs(secondId);
+                return firstId.IsEqualTo(secondId);
             }
             finally {
                 object item = firstId;
@@ -153,13 +153,13 @@ namespace Core {
                                             item.Value = pair[1];
                                         }
                                     } else {
-                                        item.SPProvidedId = pair[1];
+                                        item.SPProvidedID = pair[1];
                                     }
                                 } else {
                                     item.SPNameQualifier = pair[1];
                                 }
                             } else {
-                                item.IdType = pair[1];
+                                item.IDType = pair[1];
                             }
                         } else {
                             item.NameQualifier = pair[1];

@@ -5,24 +5,17 @@ namespace Core
 	using SBCMS;
 	using SBConstants;
 	using SBCustomCertStorage;
-	using SBHTTPCommon;
 	using SBTSPClient;
 	using SBTSPCommon;
 	using SBUtils;
 	using SBX509;
-	using SBXAdES;
 	using SBXMLAdESIntf;
 	using SBXMLCore;
-	using SBXMLDsigCore;
 	using SBXMLEnc;
-	using SBSystem;
-	using SBExcep;
 	using SBXMLSec;
 	using SBXMLSig;
-	using SBXMLTimestamps;
 	using System.Resources;
 	using SBBaseClasses;
-	using SBClientServer;
 
 	[TypeInfo("XAdESSigner", 1795, "")]
 	public class XAdESSigner2 : XmlSignerComponent

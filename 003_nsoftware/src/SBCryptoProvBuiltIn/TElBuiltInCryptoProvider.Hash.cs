@@ -49,5 +49,11 @@ namespace SBCryptoProvBuiltIn
 		protected internal override int GetDigestSize() { return SBCryptoProvBuiltInHash.TElBuiltInHashFunction.GetDigestSizeBits(FHashFunction.Algorithm); }
 
 		public override long EstimateOutputSize(long InSize) { return GetDigestSize() >> 3; }
+
+		/// <summary>A copy that goes on from the current digest state (the first-commit context clones hash contexts so).</summary>
+		public override TElCustomCryptoContext Clone(TElCPParameters AParams = null)
+		{
+			return new TElBuiltInHashCryptoContext(FProvider, FHashFunction.Clone());
+		}
 	}
 }

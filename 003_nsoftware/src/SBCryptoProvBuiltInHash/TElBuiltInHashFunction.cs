@@ -1344,8 +1344,9 @@ namespace SBCryptoProvBuiltInHash
 		public static bool IsAlgorithmSupported(int Algorithm)
 		{
 			// An unknown algorithm makes GetDigestSizeBits throw, so this method raises an
-			// exception rather than returning false in that case.
-			Boolean Result = GetDigestSizeBits(Algorithm) > 0;
+			// exception rather than returning false in that case. "None" (size 0) is supported:
+			// the data is passed through.
+			Boolean Result = GetDigestSizeBits(Algorithm) >= 0;
 
 			return Result;
 		}

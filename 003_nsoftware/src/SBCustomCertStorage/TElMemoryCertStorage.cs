@@ -107,14 +107,30 @@ namespace SBCustomCertStorage
 			return SBHashFunction.TElHashFunction.Hash(Algorithm, der, 0, der.Length);
 		}
 
+		// The chains the storage holds, each named by the index of its end certificate: one that issued no other
+		// certificate of the storage.
 		public int ChainCount
 		{
-			get { throw new EElCertStorageError("Certificate chains are not supported"); }
+			get { return ChainEnds().Count; }
 		}
 
 		public int get_Chains(int Index)
 		{
-			throw new EElCertStorageError("Certificate chains are not supported");
+			return ChainEnds()[Index];
+		}
+
+		System.Collections.Generic.List<int> ChainEnds()
+		{
+			var ends = new System.Collections.Generic.List<int>();
+			for (int i = 0; i < Count; i++)
+			{
+				bool issuer = false;
+				for (int j = 0; j < Count && !issuer; j++)
+					issuer = j != i && SBRDN.__Global.CompareRDN(this[j].IssuerRDN, this[i].SubjectRDN) && !SBRDN.__Global.CompareRDN(this[j].SubjectRDN, this[j].IssuerRDN);
+				if (!issuer)
+					ends.Add(i);
+			}
+			return ends;
 		}
 	}
 

@@ -6,7 +6,9 @@ namespace SBDumper
 		// The XML units' data dumps: the levels TElXMLVerifier writes the same dumps at ((TSBDumperDetailLevel)5 and 6).
 		ddlDataDump = ddlDebug, ddlSensitive = ddlTrace,
 		// The FTPS client dumps received control bytes at this level.
-		ddlSecretKey = ddlTrace }
+		ddlSecretKey = ddlTrace,
+		// The KMIP server dumps key and data bytes at this level, above ddlTrace.
+		ddlExtraTrace = ddlTrace + 1 }
 	public enum TSBDumperFlushMode { dfmManual, dfmImmediateFlush, dfmUponReachingMaxCount }
 	public enum TSBDumperRotationMode { drmNoRotation, drmKeepOlder, drmDeleteOlder }
 

@@ -1,5 +1,6 @@
 // Written from its callers (issue 21; SBCMS' signature and timestamp code): a hash function on the default provider, and a
-// copy of a running hash. The provider contexts here cannot copy a hash state, so Clone raises the unsupported error.
+// copy of a running hash: a copy of the provider's hash context (keyed hashes and contexts that cannot copy raise the unsupported
+// error).
 namespace SBHashFunction
 {
 	public partial class TElHashFunction
@@ -10,6 +11,18 @@ namespace SBHashFunction
 
 		public TElHashFunction Clone()
 		{
+			if (FKey == null)
+				try
+				{
+					SBCryptoProv.TElCustomCryptoContext Context = FContext.Clone(null);
+					TElHashFunction Result = new TElHashFunction(FAlgorithm, FProvider);
+					Result.FProvider.ReleaseCryptoContext(ref Result.FContext);
+					Result.FContext = Context;
+					return Result;
+				}
+				catch (SBCryptoProv.EElCryptoProviderError)
+				{
+				}
 			throw new EElHashFunctionUnsupportedError(88082, "Copying a running hash is not supported (%s)", FAlgorithm.ToString());
 		}
 	}

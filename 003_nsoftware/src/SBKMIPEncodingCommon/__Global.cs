@@ -115,6 +115,10 @@ namespace SBKMIPEncodingCommon
 		public static readonly byte[] SB_KMIP_TAG_MACSIGNATURE = new byte[] { 0x42, 0x00, 0x4D };
 		public static readonly byte[] SB_KMIP_TAG_MACSIGNATURE_KEY_INFORMATION = new byte[] { 0x42, 0x00, 0x4E };
 		public static readonly byte[] SB_KMIP_TAG_MAC_DATA = new byte[] { 0x42, 0x00, 0xC6 };
+		public static readonly byte[] SB_KMIP_TAG_MAXIMUM_ITEMS = new byte[] { 0x42, 0x00, 0x4F };
+		public static readonly byte[] SB_KMIP_TAG_LOCATED_ITEMS = new byte[] { 0x42, 0x00, 0xD5 };
+		public static readonly byte[] SB_KMIP_TAG_OFFSET_ITEMS = new byte[] { 0x42, 0x00, 0xD4 };
+		public static readonly byte[] SB_KMIP_TAG_OBJECT_GROUP_MEMBER = new byte[] { 0x42, 0x00, 0xAC };
 		public static readonly byte[] SB_KMIP_TAG_MAXIMUM_RESPONSE_SIZE = new byte[] { 0x42, 0x00, 0x50 };
 		public static readonly byte[] SB_KMIP_TAG_MEDIA_IDENTIFIER = new byte[] { 0x42, 0x00, 0xAA };
 		public static readonly byte[] SB_KMIP_TAG_MESSAGE_EXTENSION = new byte[] { 0x42, 0x00, 0x51 };

@@ -306,7 +306,7 @@ namespace SBKMIPMessage
 			FIsSetTimeStamp = Source.IsSetTimeStamp;
 			int tempset = Source.AttestationTypeCount - 1;
 			for (int i = 0; i <= tempset; i++)
-				AddAttestationType(Source[i]);
+				AddAttestationType(Source.GetAttestationTypes(i));
 			SBKMIPOperations.TElKMIPBatchItemFactory batchItem = new TElKMIPBatchItemFactory();
 			try
 			{

@@ -15,16 +15,13 @@ using SBLists;
 
 using SBSocket;
 
-using SBPEMUtils;
 
 
-using SBTimZone;
 
 using SBConstants;
 
 using SBStrUtils;
 
-using SBBinaryTreeUtils;
 
 using SBASN1;
 
@@ -32,7 +29,6 @@ using SBBufferUtils;
 
 using SBASN1Tree;
 
-using SBASN1Parser;
 
 using SBX509;
 
@@ -42,189 +38,119 @@ using SBDateUtils;
 
 using SBSharedResource;
 
-using SBMessageImprint;
 
 using SBPKCS7;
 
-using SBTSConstants;
 
 using SBRDN;
 
-using SBIP;
 
-using SBGeneralName;
 
-using SBOCSPMessages;
 
-using SBAccessDescription;
 
-using SBConfigurationBase;
 
-using SBCertificateCredential;
 
-using SBSocketBase;
 
-using SBSocketList;
 
-using SBHTTPServer;
 
 using SBSSLConstants;
 
-using SBBase64;
 
 using SBSymmetricCrypto;
 
 using SBRSA;
 
-using SBSecondaryCrypto;
 
-using SBHTTPCommon;
 
-using SBSimpleServer;
 
 using SBCustomCertStorage;
 
-using SBX509Extensions;
 
-using SBConnection;
 
-using SBPKCS11;
 
-using SBEncryptedPrivateKeyInfo;
 
-using SBHTTPClient;
 
-using SBProtocolSwitchServer;
 
 using SBSSLServer;
 
 using SBSSLCommon;
 
-using SBDecryptedPrivateKeyInfo;
 
-using SBConstantsCore;
 
 using SBCryptoProv;
 
-using SBSecretCrypto;
 
-using SBHTTPConnection;
 
-using SBHTTPCommonConstants;
 
-using SBDNSClient;
 
-using SBSecureSocketAdapter;
 
-using SBProtocolSwitchClient;
 
 using SBWebSocketServer;
 
 using SBWebSocketCommon;
 
-using SBWebSocketConstants;
 
 using SBAES;
 
-using SBEAXModes;
 
-using SBSimpleSSLServer;
 
-using SBMIMEBase;
 
-using SBPEMKeyCertStorage;
 
-using SBPublicKeyCertStorage;
 
-using SBHTTPUtils;
 
-using SBHTTPConstants;
 
-using SBSSLParameters;
 
-using SBRegistryConstants;
 
-using SBRecipientInfo;
 
 using SBPGPUtils;
 
 using SBEncoding;
 
-using SBHTTPAuthentication;
 
-using SBMSKeyFormats;
 
-using SBSessionContext;
 
-using SBDigitalSignature;
 
-using SBDigest;
 
-using SBSignedAttributes;
 
 using SBPublicKeyCrypto;
 
-using SBASN1Builder;
 
 using SBRC2;
 
-using SBASN1Spec;
 
-using SBECC;
 
-using SBECC186;
 
-using SBPublicKeyAlgorithm;
 
-using SBCertificateValidator;
 
-using SBTrustAndSave;
 
-using SBFileTrustProvider;
 
-using SBTLSConstants;
 
-using SBCMSMessages;
 
-using SBUTF8;
 
-using SBInetUtils;
 
-using SBX509Crl;
 
-using SBX509CRLExtensions;
 
 using SBOCSPClient;
 
-using SBCMSEnvelopedStream;
 
-using SBBlockCipher;
 
-using SBEventNotificationCrypto;
 
 using SBKMIPUtils;
 
-using SBCS;
 
-using SBKMIPClient;
 
 using SBTSPClient;
 
-using SBRFC6960Constants;
 
-using SBOCSPBasicMessages;
 
 using SBMIME;
 
 using SBPGPConstants;
 
-using SBPGPKeyRing;
 
-using SBHashedMessage;
 
 using SBSSLClient;
 
-using SBSecureBlackbox;
 
 using static SBUtils.__Global;
 
@@ -648,7 +574,7 @@ namespace SBKMIPMessage {
 			int I;
 			int _for_range_;
 			for (I = 0, _for_range_ = Source.AttestationTypeCount - 1; I <= _for_range_; ++I)  {
-				AddAttestationType(Source[I]);
+				AddAttestationType(Source.GetAttestationTypes(I));
 			}
 			TElKMIPBatchItemFactory Factory = new TElKMIPBatchItemFactory();
 			try {

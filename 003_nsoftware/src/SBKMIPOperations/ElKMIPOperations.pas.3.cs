@@ -2,11 +2,8 @@ namespace SBKMIPOperations {
 using System;
 using System.Collections.Generic;
 using SBUtils;
-using SBStringUtils;
 using SBConstants;
-using SBVariantUtils;
 using SBStrUtils;
-using SBUtilsCore;
 using SBBufferUtils;
 using SBKMIPCommon;
 using SBKMIPConstants;

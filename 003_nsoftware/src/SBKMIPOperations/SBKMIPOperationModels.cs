@@ -1,11 +1,7 @@
 using SBConstants;
 using SBKMIPCommon;
 using SBKMIPConstants;
-using SBKMIPEnumerations;
-using SBKMIPStructures;
 using SBKMIPEncodingCommon;
-using SBKMIPAttributeFunctions;
-using SBKMIPKeyFormatDataStructures;
 using SBBufferUtils;
 
 

@@ -2,27 +2,12 @@ using System;
 using SBKMIPCommon;
 using SBKMIPAttributes;
 using SBKMIPConstants;
-using SBAlgorithmicUtils;
-using SBItemArray;
 using SBCustomCertStorage;
 using SBUtils;
-using SBInetUtils;
 using SBConstants;
 using SBX509;
 using SBBufferUtils;
 using SBKMIPEncodingCommon;
-using SBKMIPAuthenticationCredential;
-using SBKMIPKeyMaterial;
-using SBKMIPTypes;
-using SBKMIPCertificates;
-using SBKMIPSecretData;
-using SBKMIPOpaqueObject;
-using SBKMIPCommonTemplateAttribute;
-using SBKMIPDefaultTemplateAttribute;
-using SBKMIPBatchItem;
-using SBKMIPInterfaces;
-using SBKMIPExtBufferUtils;
-using SBKMIPExtUtils;
 
 namespace SBKMIPOperations
 {

@@ -2,7 +2,6 @@ using SBUtils;
 using SBCustomCertStorage;
 using SBKMIPConstants;
 using SBKMIPCommon;
-using SBKMIPMessages;
 
 namespace SBKMIPOperations
 {

@@ -106,7 +106,7 @@ namespace SBKMIPOperations
         /// Byte fields start as empty arrays rather than null, so length checks and saving work on
         /// a new request.
         /// </summary>
-        public TElKMIPDecryptRequest(string UniqueIdentifier = "", byte[] UniqueID = null) : base((uint)BatchItemOperation.biDecrypt, UniqueID)
+        public TElKMIPDecryptRequest(string UniqueIdentifier = "", byte[] UniqueID = null) : base((int)BatchItemOperation.biDecrypt, UniqueID)
         {
             FCryptographicParameters = null;
             FData = EmptyArray();
@@ -149,15 +149,15 @@ namespace SBKMIPOperations
             base.SaveToNode(ANode);
             int requestPayloadIndex = ANode.AddChildNode(new TElKMIPNode(SB_KMIP_TAG_REQUEST_PAYLOAD));
             if (FUniqueIdentifier != "")
-                ANode[requestPayloadIndex].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_UNIQUE_IDENTIFIER, (uint)EncodingType.etTextString, FUniqueIdentifier));
+                ANode[requestPayloadIndex].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_UNIQUE_IDENTIFIER, (int)EncodingType.etTextString, FUniqueIdentifier));
             if (FCryptographicParameters != null)
                 FCryptographicParameters.SaveToNode(ANode[requestPayloadIndex][ANode[requestPayloadIndex].AddChildNode(null)], false);
             if ((FData != null ? FData.Length : 0) > 0)
-                ANode[requestPayloadIndex].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_DATA, (uint)EncodingType.etLongString, FData));
+                ANode[requestPayloadIndex].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_DATA, (int)EncodingType.etLongString, FData));
             if ((FIVCounterNonce != null ? FIVCounterNonce.Length : 0) > 0)
-                ANode[requestPayloadIndex].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_IVCOUNTERNONCE, (uint)EncodingType.etLongString, FIVCounterNonce));
+                ANode[requestPayloadIndex].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_IVCOUNTERNONCE, (int)EncodingType.etLongString, FIVCounterNonce));
             if ((FCorrelationValue != null ? FCorrelationValue.Length : 0) > 0)
-                ANode[requestPayloadIndex].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_CORRELATION_VALUE, (uint)EncodingType.etLongString, FCorrelationValue));
+                ANode[requestPayloadIndex].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_CORRELATION_VALUE, (int)EncodingType.etLongString, FCorrelationValue));
             // A false indicator is treated as absent, so an explicit false is never sent.
             if (FInitIndicator != default)
                 ANode[requestPayloadIndex].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_INIT_INDICATOR, FInitIndicator));

@@ -41,7 +41,7 @@ namespace SBKMIPOperations
         /// Both arguments are optional, but an item built without a correlation value fails IsSet
         /// and cannot be saved until one is set.
         /// </summary>
-        public TElKMIPPollRequest(byte[] AsynchronousCorrelationValue = null, byte[] UniqueID = null) : base((uint)BatchItemOperation.biPoll, UniqueID)
+        public TElKMIPPollRequest(byte[] AsynchronousCorrelationValue = null, byte[] UniqueID = null) : base((int)BatchItemOperation.biPoll, UniqueID)
         {
             FAsyncCorrelationValue = CloneArray(AsynchronousCorrelationValue);
         }
@@ -65,7 +65,7 @@ namespace SBKMIPOperations
                 throw new EElKMIPError("Invalid Batch Item");
             base.SaveToNode(ANode);
             int requestPayloadIndex = ANode.AddChildNode(new TElKMIPNode(SB_KMIP_TAG_REQUEST_PAYLOAD));
-            ANode[requestPayloadIndex].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_ASYNCHRONOUS_CORRELATION_VALUE, (uint)EncodingType.etLongString, FAsyncCorrelationValue));
+            ANode[requestPayloadIndex].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_ASYNCHRONOUS_CORRELATION_VALUE, (int)EncodingType.etLongString, FAsyncCorrelationValue));
         }
 
         /// <summary>

@@ -8,8 +8,6 @@ using SBKMIPEncodingCommon;
 using SBKMIPAttributes;
 using SBKMIPConstants;
 using SBKMIPCommon;
-using SBKMIPOperationsCommon;
-using SBKMIPTypes;
 using SBTypes;
 using SBUtils;
 

@@ -6,13 +6,10 @@ using SBKMIPConstants;
 using SBKMIPMessage;
 using SBKMIPOperations;
 using SBKMIPServer;
-using SBKMIPServerTransports;
 using SBKMIPUtils;
 using SBRandom;
-using SBSettings;
 using SBSymmetricCrypto;
 using SBUtils;
-using SBUtils_10;
 using SBWinCertStorage;
 using SBX509;
 

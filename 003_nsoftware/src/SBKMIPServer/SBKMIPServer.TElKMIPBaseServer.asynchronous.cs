@@ -2,12 +2,7 @@ using System;
 using SBUtils;
 using SBConstants;
 using SBTypes;
-using SBBase;
-using SBPEMUtils;
-using SBBinaryReader;
-using SBBinaryWriter;
 using SBSocket;
-using SBBinaryMessage;
 using Type = System.Type;
 #pragma warning disable 1591
 

@@ -11,7 +11,7 @@ namespace SBKMIPServer
 	/// Base for server components that add response batch items to FResponseMessage, one per public
 	/// method. Each method traces its inputs when tracing is on and rejects items that fail IsSet.
 	/// </summary>
-	public abstract class TElKMIPBaseServer : SBBaseClasses.TSBComponentBase
+	public abstract partial class TElKMIPBaseServer : SBBaseClasses.TSBComponentBase
 	{
 		/// <summary>
 		/// Holds the identifier taken from the most recent successful response built here.

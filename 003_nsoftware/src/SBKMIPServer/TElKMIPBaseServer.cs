@@ -473,7 +473,7 @@ namespace SBKMIPServer
 			}
 			// The item is added before it is validated, so its position is known for removal if it
 			// turns out incomplete.
-			int Position = FResponseMessage.AddBatchItem(Operation);
+			int Position = FResponseMessage.AddBatchItem(Operation, SBKMIPConstants.TSBKMIPResultStatus.rsOperationFailed);
 			FResponseMessage[Position].ResultReason = ResultReason;
 			FResponseMessage[Position].ResultMessage = ResultMessage;
 			FResponseMessage[Position].UniqueID = UniqueID;

@@ -1,27 +1,14 @@
 using System;
 using System.Collections.Generic;
 using SBKMIPConstants;
-using SBKMIPTypes;
 using SBUtils;
 using SBConstants;
 using SBSocket;
-using SBDefinedSocket;
-using SBTCPSocket;
-using SBSSLSocket;
-using SBSocketServer;
-using SBTCPSocketServer;
-using SBSSLSocketServer;
-using SBTLSSocketServer;
 using SBX509;
-using SBX509Common;
 using SBPEM;
 using SBKMIPCommon;
-using SBKMIPProtocol;
 using SBKMIPMessage;
-using SBKMIPCoreClient;
-using SBKMIPBaseClient;
 using SBKMIPServer;
-using SBBitConverter;
 namespace SBKMIPServer
 {
 	/// <summary>

@@ -1,4 +1,3 @@
-using SBUtils_10;
 
 namespace SBKMIPServerTransports
 {

@@ -13,7 +13,6 @@ using SBKMIPCommon;
 
 using SBKMIPMessages;
 
-using SBKMIPStructures;
 
 using SBKMIPUtils;
 

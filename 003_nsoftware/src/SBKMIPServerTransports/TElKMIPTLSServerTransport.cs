@@ -225,9 +225,9 @@ namespace SBKMIPServerTransports
 			FServer.HandshakeTimeout = Value;
 		}
 		
-		protected internal TElRemoteSigningParams GetRemoteSigningParams()
+		protected internal TElSSLRemoteSigningParams GetRemoteSigningParams()
 		{
-			TElRemoteSigningParams result = FServer.RemoteSigningParams;
+			TElSSLRemoteSigningParams result = FServer.RemoteSigningParams;
 			return result;
 		}
 		
@@ -448,7 +448,7 @@ namespace SBKMIPServerTransports
 		
 		protected internal short GetSSLOptions()
 		{
-			short result = FServer.Options;
+			short result = (short)FServer.Options;
 			return result;
 		}
 		
@@ -651,7 +651,7 @@ namespace SBKMIPServerTransports
 			}
 		}
 		
-		public TElRemoteSigningParams RemoteSigningParams 
+		public TElSSLRemoteSigningParams RemoteSigningParams 
 		{
 			get
 			{

@@ -6,28 +6,12 @@ using SBKMIPAttributes;
 using SBKMIPConstants;
 #if SBDEBUG
 #endif
-using SBAlgorithmicUtils;
-using SBItemArray;
 using SBCustomCertStorage;
-using SBInetUtils;
 using SBConstants;
 using SBX509;
 using SBBufferUtils;
 using SBKMIPEncodingCommon;
-using SBKMIPAuthenticationCredential;
-using SBKMIPKeyMaterial;
-using SBKMIPTypes;
-using SBKMIPCertificates;
-using SBKMIPSecretData;
-using SBKMIPOpaqueObject;
-using SBKMIPCommonTemplateAttribute;
-using SBKMIPDefaultTemplateAttribute;
-using SBKMIPBatchItem;
-using SBKMIPInterfaces;
-using SBKMIPExtBufferUtils;
-using SBKMIPExtUtils;
 using SBUtils;
-using SBUtils.SBDelegates;
 
 namespace SBKMIPTransports
 {

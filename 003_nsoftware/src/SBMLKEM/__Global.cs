@@ -46,6 +46,14 @@ namespace SBMLKEM
 			Put(Priv.GetEncoded(), SecretKey);
 		}
 
+		/// <summary>A fresh key pair: the deterministic key pair of a random 64-byte seed (d || z).</summary>
+		public static void ML_KEM_Keypair(TSBMLKEMParams Params, byte[] PublicKey, byte[] SecretKey)
+		{
+			byte[] Seed = new byte[64];
+			SBRandom.__Global.SBRndGenerate(Seed, 0, 64);
+			ML_KEM_KeypairDeterministic(Params, PublicKey, SecretKey, Seed);
+		}
+
 		/// <summary>The encapsulation key held inside a decapsulation key.</summary>
 		public static void ML_KEM_ExtractPublicKeyFromSecretKey(TSBMLKEMParams Params, byte[] PublicKey, byte[] SecretKey)
 		{

@@ -9,6 +9,8 @@ namespace SBMath
 		{
 			A = new TLInt();
 			A.Length = 1;
+			// Sign set means non-negative (the convention SBXMLUtils' big-integer conversions read).
+			A.Sign = true;
 		}
 
 		public static void LDestroy(ref TLInt A)
@@ -25,7 +27,7 @@ namespace SBMath
 		public static void PointerToLInt(ref TLInt A, byte[] P, int Index, int Size)
 		{
 			System.Array.Clear(A.Digits, 0, A.Digits.Length);
-			A.Sign = false;
+			A.Sign = true;
 			int n = 0;
 			for (int i = 0; i < Size; i++)
 			{

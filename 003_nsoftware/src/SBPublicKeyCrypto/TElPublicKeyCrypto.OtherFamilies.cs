@@ -19,6 +19,8 @@ namespace SBPublicKeyCrypto
 		public byte[] G { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_G); } set { throw new EElPublicKeyCryptoError("Unsupported operation"); } }
 		public byte[] Y { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Y); } set { throw new EElPublicKeyCryptoError("Unsupported operation"); } }
 		public byte[] X { get { return FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_X); } }
+		// DSA keys are not loaded (as the P/Q/G/Y setters above).
+		public void ImportPublicKey(byte[] P, int PIndex, int PSize, byte[] Q, int QIndex, int QSize, byte[] G, int GIndex, int GSize, byte[] Y, int YIndex, int YSize) { throw new EElPublicKeyCryptoError("Unsupported operation"); }
 		// The hash the key's Q size calls for (SBCMS checks the signer's digest against it): 160 bits SHA-1, 224 SHA-224, else SHA-256.
 		public int HashAlgorithm
 		{
@@ -108,6 +110,30 @@ namespace SBPublicKeyCrypto
 	{
 		public TElDSAPublicKeyCrypto(TElCustomCryptoProvider CryptoProvider = null) : base(CryptoProvider) { }
 		public TElDSAPublicKeyCrypto(int Alg, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : base(CryptoProvider) { }
+		public TElDSAPublicKeyCrypto(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : base(CryptoProvider) { }
+		// The DER form of a DSA signature (r, s), as TElECDSAPublicKeyCrypto's: SigSize goes out as the encoded size; bytes are copied when they fit.
+		public void EncodeSignature(byte[] R, int RIndex, int RSize, byte[] S, int SIndex, int SSize, ref byte[] Sig, int SigIndex, ref int SigSize)
+		{
+			byte[] Buf = new byte[SigSize];
+			int Size = SigSize;
+			SBDSA.__Global.EncodeSignature(SBBufferUtils.__Global.CloneArray(R, RIndex, RSize), SBBufferUtils.__Global.CloneArray(S, SIndex, SSize), ref Buf, ref Size);
+			if (Size <= SigSize)
+				SBBufferUtils.__Global.SBMove(Buf, 0, Sig, SigIndex, Size);
+			SigSize = Size;
+		}
+		public void DecodeSignature(byte[] Sig, int SigIndex, int SigSize, ref byte[] R, int RIndex, ref int RSize, ref byte[] S, int SIndex, ref int SSize)
+		{
+			byte[] RVal = new byte[RSize], SVal = new byte[SSize];
+			int RLen = RSize, SLen = SSize;
+			SBDSA.__Global.DecodeSignature(SBBufferUtils.__Global.CloneArray(Sig, SigIndex, SigSize), ref RVal, ref RLen, ref SVal, ref SLen);
+			if (RLen <= RSize && SLen <= SSize)
+			{
+				SBBufferUtils.__Global.SBMove(RVal, 0, R, RIndex, RLen);
+				SBBufferUtils.__Global.SBMove(SVal, 0, S, SIndex, SLen);
+			}
+			RSize = RLen;
+			SSize = SLen;
+		}
 		public override TElPublicKeyCrypto.MetaClass GetMetaClass() { return MetaClass.Instance; }
 
 		new public class MetaClass : TElPublicKeyCrypto.MetaClass

@@ -4,38 +4,12 @@ using SBCustomCertStorage;
 using SBSSHCommon;
 using SBSSHClient;
 using SBSSHConstants;
-using SBSSHCrypto;
 using SBSSHKeyStorage;
-using SBSSHPacketRoutines;
-using SBSSHPacketStructures;
-using SBSSHPacketUtils;
-using SBSSHPipes;
-using SBSSHPipesUtils;
-using SBSSHPublicKeyUtils;
-using SBAsn1;
-using SBAsn1Tree;
-using SBBinaryReader;
-using SBBitConverter;
 using SBBufferUtils;
 using SBConstants;
-using SBCurveCB;
-using SBCurveEd;
-using SBCurveU;
-using SBCustomCertStorageBase;
-using SBDiffieHellman;
-using SBDigitalSignatureConverter;
-using SBDigitalSignatureUtils;
-using SBECC;
-using SBPrivateKeyUtils;
 using SBRandom;
-using SBRijndael;
-using SBSSHKeyPairReader;
-using SBSSHKeyPairWriter;
-using SBSSHKeyStorageBase;
-using SBSSHKeyUtils;
 using SBSSHUtils;
 using SBSymmetricCrypto;
-using SBTripleDES;
 using SBUtils;
 using SBX509;
 
@@ -236,7 +210,7 @@ namespace SBSSHClient
 					// buffer sends it then.
 					if (Self.SendEOFWhenDataIsSent && GetWindowBufferLength() == 0) {
 						(Self.Parent as TElSSHClient).SendTunnelEOF(Self.RemoteChannel);
-						FEOFSent = true;
+						EOFSent = true;
 					}
 					// DoClose runs before CloseTunnel, and only once everything queued has been
 					// sent.
@@ -335,7 +309,7 @@ namespace SBSSHClient
 					}
 					if (Self.SendEOFWhenDataIsSent && GetWindowBufferLength() == 0) {
 						(Self.Parent as TElSSHClient).SendTunnelEOF(Self.RemoteChannel);
-						FEOFSent = true;
+						EOFSent = true;
 					}
 					if (Self.CloseWhenDataIsSent && GetWindowBufferLength() == 0) {
 						DoClose(TSSHCloseType.ctReturn);

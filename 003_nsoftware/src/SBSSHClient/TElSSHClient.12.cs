@@ -4,13 +4,9 @@ using SBConstants;
 using SBSSHCommon;
 using SBPublicKeyCrypto;
 using SBBufferUtils;
-using SBConstantsUtils;
-using SBAlgorithm;
 using SBSSHConstants;
 using SBSSHKeyStorage;
-using SBSock;
 using SBUtils;
-using SBUtilsCore;
 using SBSessionPool;
 #pragma warning disable
 namespace SBSSHClient {

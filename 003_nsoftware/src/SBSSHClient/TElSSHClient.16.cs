@@ -580,7 +580,7 @@ namespace SBSSHClient
 				}
 			}						
 			P = 8;
-			SBUtils.__Global.SwapUInt32(FSSH2ClientSequenceNumber, ref Result, ref P);
+			SBUtils.__Global.SwapUInt32((uint)FSSH2ClientSequenceNumber, ref Result, ref P);
 			return Result;
 		}
 
@@ -688,7 +688,7 @@ namespace SBSSHClient
 				}
 			}			
 			P = 8;
-			SBUtils.__Global.SwapUInt32(FSSH2ServerSequenceNumber, ref Result, ref P);
+			SBUtils.__Global.SwapUInt32((uint)FSSH2ServerSequenceNumber, ref Result, ref P);
 			return Result;
 		}
 

@@ -567,7 +567,7 @@ public partial class TElSSHClient : TElSSHClass
                 // relies on -1 to route data to stdin instead of a numbered channel.
                 Tunnel.SetLocalChannel(-1);
                 Tunnel.SetRemoteChannel(-1);
-                Tunnel.SetInternalType((int)(TSSHTunnelType.sttCommandShell));
+                Tunnel.SetInternalType(SBSSHConstants.__Global.SSH_CONN_INTERNAL_TYPE_SHELL);
                 this.FChannels.Add(Tunnel);
                 Tunnel.Tunnel.ConnectionsList.Add(Tunnel);
                 this.FTunnelList[FSSH1ShellTunnelIndex].DoOpen(Tunnel);
@@ -579,7 +579,7 @@ public partial class TElSSHClient : TElSSHClass
                 Tunnel.SetParent(this as TElSSHClass);
                 Tunnel.SetLocalChannel(-1);
                 Tunnel.SetRemoteChannel(-1);
-                Tunnel.SetInternalType((int)(TSSHTunnelType.sttCommand));
+                Tunnel.SetInternalType(SBSSHConstants.__Global.SSH_CONN_INTERNAL_TYPE_COMMAND);
                 this.FChannels.Add(Tunnel);
                 Tunnel.Tunnel.AddConnection(Tunnel);
                 this.FTunnelList[FSSH1ShellTunnelIndex].DoOpen(Tunnel);

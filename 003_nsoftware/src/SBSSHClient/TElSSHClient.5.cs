@@ -9,14 +9,10 @@ using SBUtils;
 using SBPublicKeyCrypto;
 using SBRSA;
 using SBDSA;
-using SBLDAPConstants;
 using GssApi;
 using SBASN1Tree;
-using SBProviderInterface;
 using SBHashFunction;
-using SBHMAC;
 using SBStringList;
-using SBPuTTYKey;
 using SBRandom;
 using SBSSHConstants;
 using SBSSHKeyStorage;
@@ -83,7 +79,7 @@ namespace SBSSHClient
 
                         if (HostKey is TElRSAKeyMaterial)
                         {
-                            RSA = new TElRSAPublicKeyCrypto(FCryptoProviderManager);
+                            RSA = new TElRSAPublicKeyCrypto(FCryptoProviderManager, null);
                             try
                             {
                                 RSA.KeyMaterial = HostKey;
@@ -105,7 +101,7 @@ namespace SBSSHClient
                             // output buffer for the encoded signature.
                             R1 = SBBufferUtils.__Global.CloneArray(Hash, 0, 20);
                             R2 = SBBufferUtils.__Global.CloneArray(Hash, 20, 20);
-                            DSA = new TElDSAPublicKeyCrypto(FCryptoProviderManager);
+                            DSA = new TElDSAPublicKeyCrypto(FCryptoProviderManager, null);
                             try
                             {
                                 // Two passes. With SigSize at 0 the first call only reports the
@@ -135,7 +131,7 @@ namespace SBSSHClient
                             // starts 4 bytes past the end of r.
                             R2 = SBSSHUtils.__Global.ReadBuffer(Hash, 4 + ((R1 != null) ? R1.Length : 0), (Hash != null) ? Hash.Length : 0);
 
-                            ECDSA = new TElECDSAPublicKeyCrypto(FCryptoProviderManager);
+                            ECDSA = new TElECDSAPublicKeyCrypto(FCryptoProviderManager, null);
                             try
                             {
                                 // Same two-pass sizing as the DSA branch. R1 and R2 are separate
@@ -289,7 +285,7 @@ namespace SBSSHClient
                 // The all-ones value is one below zero, so the next unchecked increment wraps it
                 // to 0. Strict key exchange requires the sequence number to restart at 0 after
                 // NEWKEYS.
-                FSSH2ServerSequenceNumber = uint.MaxValue;
+                FSSH2ServerSequenceNumber = unchecked((int)uint.MaxValue);
             }
 
         }

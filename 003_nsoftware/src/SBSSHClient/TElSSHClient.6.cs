@@ -4,7 +4,6 @@ using SBUtils;
 using SBSSHUtils;
 using SBSSHConstants;
 using SBSSHCommon;
-using SBGSSAPIBase;
 using SBBufferUtils;
 using SBStrUtils;
 

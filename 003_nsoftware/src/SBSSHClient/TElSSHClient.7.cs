@@ -50,19 +50,19 @@ namespace SBSSHClient
 			// server's list.
 			if (FAuthOrder != SBSSHCommon.TSBSSHAuthOrder.aoCustom)
 			{
-				if (((((((FSSH2EnabledAuthTypes & 64) > 0) && ((FAuthenticationTypes & 64) > 0)) && (AuthTypes.IndexOf((string)SBSSHConstants.__Global.SSH_CONST_BUF_GSSAPI_KEYEX) >= 0)) && (FGSSMechanism != default(GssApi.TElGSSBaseMechanism))) && (FGSSKEXContext != default(GssApi.TElGSSCustomContext))))
+				if (((((((FSSH2EnabledAuthTypes & 64) > 0) && ((FAuthenticationTypes & 64) > 0)) && (AuthTypes.IndexOf(SBUtils.__Global.StringOfBytes(SBSSHConstants.__Global.SSH_CONST_BUF_GSSAPI_KEYEX)) >= 0)) && (FGSSMechanism != default(GssApi.TElGSSBaseMechanism))) && (FGSSKEXContext != default(GssApi.TElGSSCustomContext))))
 				{
 					Client.SSH2EstablishAuthGSSAPIKeyExchange();
 				}
-				else if ((((((FSSH2EnabledAuthTypes & 32) > 0) && ((FAuthenticationTypes & 32) > 0)) && (AuthTypes.IndexOf((string)SBSSHConstants.__Global.SSH_CONST_BUF_GSSAPI_WITH_MIC) >= 0)) && (FGSSMechanism != default(GssApi.TElGSSBaseMechanism))))
+				else if ((((((FSSH2EnabledAuthTypes & 32) > 0) && ((FAuthenticationTypes & 32) > 0)) && (AuthTypes.IndexOf(SBUtils.__Global.StringOfBytes(SBSSHConstants.__Global.SSH_CONST_BUF_GSSAPI_WITH_MIC)) >= 0)) && (FGSSMechanism != default(GssApi.TElGSSBaseMechanism))))
 				{
 					Client.SSH2EstablishAuthGSSAPIWithMic();
 				}
-				else if ((((((FSSH2EnabledAuthTypes & 16) > 0) && ((FAuthenticationTypes & 16) > 0)) && (FAuthOrder == SBSSHCommon.TSBSSHAuthOrder.aoDefault)) && (AuthTypes.IndexOf((string)SBSSHConstants.__Global.SSH_CONST_BUF_KEYBOARD_INTERACTIVE) >= 0)))
+				else if ((((((FSSH2EnabledAuthTypes & 16) > 0) && ((FAuthenticationTypes & 16) > 0)) && (FAuthOrder == SBSSHCommon.TSBSSHAuthOrder.aoDefault)) && (AuthTypes.IndexOf(SBUtils.__Global.StringOfBytes(SBSSHConstants.__Global.SSH_CONST_BUF_KEYBOARD_INTERACTIVE)) >= 0)))
 				{
 					Client.SSH2EstablishAuthKeyboardInteractive();
 				}
-				else if ((((FSSH2EnabledAuthTypes & 2) > 0) && ((FAuthenticationTypes & 2) > 0)) && (AuthTypes.IndexOf((string)SBSSHConstants.__Global.SSH_CONST_BUF_PUBLICKEY) >= 0))
+				else if ((((FSSH2EnabledAuthTypes & 2) > 0) && ((FAuthenticationTypes & 2) > 0)) && (AuthTypes.IndexOf(SBUtils.__Global.StringOfBytes(SBSSHConstants.__Global.SSH_CONST_BUF_PUBLICKEY)) >= 0))
 				{
 					// A different method was tried last time, so start again from the first key. A
 					// repeat call goes on from FSSH2LastKeyIndex.
@@ -73,11 +73,11 @@ namespace SBSSHClient
 					} // if; 
 					Client.SSH2EstablishAuthPublicKey(FSSH2LastKeyIndex);
 				}
-				else if ((((FSSH2EnabledAuthTypes & 4) > 0) && ((FAuthenticationTypes & 4) > 0)) && (AuthTypes.IndexOf((string)SBSSHConstants.__Global.SSH_CONST_BUF_PASSWORD) >= 0))
+				else if ((((FSSH2EnabledAuthTypes & 4) > 0) && ((FAuthenticationTypes & 4) > 0)) && (AuthTypes.IndexOf(SBUtils.__Global.StringOfBytes(SBSSHConstants.__Global.SSH_CONST_BUF_PASSWORD)) >= 0))
 				{
 					Client.SSH2SendUserauthRequestPassword(false, "");
 				}
-				else if ((((FSSH2EnabledAuthTypes & 8) > 0) && ((FAuthenticationTypes & 8) > 0)) && (AuthTypes.IndexOf((string)SBSSHConstants.__Global.SSH_CONST_BUF_HOSTBASED) >= 0))
+				else if ((((FSSH2EnabledAuthTypes & 8) > 0) && ((FAuthenticationTypes & 8) > 0)) && (AuthTypes.IndexOf(SBUtils.__Global.StringOfBytes(SBSSHConstants.__Global.SSH_CONST_BUF_HOSTBASED)) >= 0))
 				{
 					// Same rule for host keys. The key index restarts only when switching in from
 					// another method.
@@ -86,7 +86,7 @@ namespace SBSSHClient
 					} // if; 
 					Client.SSH2EstablishAuthHostbased(FSSH2LastKeyIndex);
 				}
-				else if ((((((FSSH2EnabledAuthTypes & 16) > 0) && ((FAuthenticationTypes & 16) > 0)) && (FAuthOrder == SBSSHCommon.TSBSSHAuthOrder.aoKbdIntLast)) && (AuthTypes.IndexOf((string)SBSSHConstants.__Global.SSH_CONST_BUF_KEYBOARD_INTERACTIVE) >= 0)))
+				else if ((((((FSSH2EnabledAuthTypes & 16) > 0) && ((FAuthenticationTypes & 16) > 0)) && (FAuthOrder == SBSSHCommon.TSBSSHAuthOrder.aoKbdIntLast)) && (AuthTypes.IndexOf(SBUtils.__Global.StringOfBytes(SBSSHConstants.__Global.SSH_CONST_BUF_KEYBOARD_INTERACTIVE)) >= 0)))
 				{
 					Client.SSH2EstablishAuthKeyboardInteractive();
 				}
@@ -185,7 +185,7 @@ namespace SBSSHClient
 				FSSH2ClientLastMessage = FOutBuffer[5];
 				// Types 50 and 61 are logged without their body so that authentication data never
 				// reaches the log.
-				if (SBDumper.__Global.Dumper() != default(SBDumper.TElClassDumper) && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone)				{
+				if (SBDumper.__Global.Dumper() != default(SBDumper.TElDumper) && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone)				{
 					SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Client.InternalObjectID, "SSH", "SBSSHClient", "TElSSHClient", "SSH2SendOnTransportLayer", "outgoing #" + SBStrUtils.__Global.IntToStr(FSSH2ClientSequenceNumber) + ", type: " + SBStrUtils.__Global.IntToStr(FSSH2ClientLastMessage) + " / 0x" + SBUtils.__Global.IntToHex((Int64)(FSSH2ClientLastMessage), 2) + " (" + SBSSHConstants.__Global.GetSSHPacketNameByCode(FSSH2ClientLastMessage) + "), size = " + SBStrUtils.__Global.IntToStr(Size - 1) + "\r\n\t" + (((FSSH2ClientLastMessage == 50) || (FSSH2ClientLastMessage == 61)) ? "<authentication data omitted>" : SBStrUtils.__Global.StringTrimEnd(SBStrUtils.__Global.StringReplace(SBBufferUtils.__Global.HexDump(FOutBuffer, 6, (uint)(Size - 1), true, true, true), "\r\n", "\r\n\t"))));
 				} // if; 
 				// Compression is used only once encryption is on and zlib has been set up. It
@@ -275,7 +275,7 @@ namespace SBSSHClient
 		{
 			TElSSHClient Client = this;
 			int Size = 0;
-			if (SBDumper.__Global.Dumper() != default(SBDumper.TElClassDumper) && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone)			{
+			if (SBDumper.__Global.Dumper() != default(SBDumper.TElDumper) && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone)			{
 				SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Client.InternalObjectID, "SSH", "SBSSHClient", "TElSSHClient", "SSH2SendDisconnect", SBStrUtils.__Global.IntToStr(ReasonCode) + ", " + SBStrUtils.__Global.UTF8ToStr(Desc));
 			} // if; 
 			// The body is the reason code as a big-endian uint32, the description string, and an
@@ -440,7 +440,7 @@ namespace SBSSHClient
 			// E = G^X mod P. It is computed here because the init message is the first place E is
 			// needed.
 			SBMath.__Global.LMModPower(FDHParams.G, FDHParams.X, FDHParams.P, ref FDHParams.E, null, null, false);
-			if (SBDumper.__Global.Dumper() != default(SBDumper.TElClassDumper) && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone)			{
+			if (SBDumper.__Global.Dumper() != default(SBDumper.TElDumper) && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone)			{
 				SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Client.InternalObjectID, "SSH", "SBSSHClient", "TElSSHClient", "SSH2SendKexDHGexInit", "");
 				SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Client.InternalObjectID, "SSH", "SBSSHClient", "TElSSHClient", "SSH2SendKexDHGexInit", "DHG=" + SBMath.__Global.LToStr(FDHParams.G));
 				SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Client.InternalObjectID, "SSH", "SBSSHClient", "TElSSHClient", "SSH2SendKexDHGexInit", "DHP=" + SBMath.__Global.LToStr(FDHParams.P));
@@ -534,7 +534,7 @@ namespace SBSSHClient
 			SBBufferUtils.__Global.SBMove(tempBuf0, 0, FOutBuffer, Offset, (tempBuf0 != default(byte[])) ? tempBuf0.Length : 0);
 			Offset = Offset + ((tempBuf0 != default(byte[])) ? tempBuf0.Length : 0);
 			SBMath.__Global.LMModPower(FDHParams.G, FDHParams.X, FDHParams.P, ref FDHParams.E, null, null, false);
-			if (SBDumper.__Global.Dumper() != default(SBDumper.TElClassDumper) && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone)			{
+			if (SBDumper.__Global.Dumper() != default(SBDumper.TElDumper) && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone)			{
 				SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Client.InternalObjectID, "SSH", "SBSSHClient", "TElSSHClient", "SSH2SendKexGSSInit", "Running SSH2SendKexGSSInit()");
 				SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Client.InternalObjectID, "SSH", "SBSSHClient", "TElSSHClient", "SSH2SendKexGSSInit", "DHG=" + SBMath.__Global.LToStr(FDHParams.G));
 				SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Client.InternalObjectID, "SSH", "SBSSHClient", "TElSSHClient", "SSH2SendKexGSSInit", "DHP=" + SBMath.__Global.LToStr(FDHParams.P));

@@ -6,7 +6,6 @@ using SBSSHCommon;
 using SBSSHTerm;
 using SBStrUtils;
 using SBBufferUtils;
-using SBGSSAPIBase;
 using SBDumper;
 using SBStringList;
 

@@ -10,7 +10,6 @@ using SBTypes;
 using SBPublicKeyCrypto;
 using SBSSHClient;
 using SBSSHCommon;
-using SBCommon;
 using GssApi;
 
 namespace SBSSHClient

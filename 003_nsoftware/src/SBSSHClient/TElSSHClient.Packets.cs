@@ -4,23 +4,6 @@ namespace SBSSHClient
 {
 	public partial class TElSSHClient : SBSSHCommon.TElSSHClass
 	{
-		protected internal string FErrorString;
-		protected internal bool FIsOpenSSH;
-		protected internal bool FIsPMPServer;
-		/// <summary>
-		/// Remote forwardings awaiting the server's reply. Each request success is matched to the
-		/// head entry.
-		/// </summary>
-		protected internal SBLists.ArrayList FRequestedRemoteForwardings;
-		/// <summary>
-		/// The amount added to a channel's local window on each top-up; see
-		/// SSH2ParseServerChannelData.
-		/// </summary>
-		protected internal int FDefaultWindowSize;
-		/// <summary>
-		/// Level below which incoming data triggers a window top-up.
-		/// </summary>
-		protected internal int FMinWindowSize;
 
 		protected internal void SSH2ParseServerChannelSuccess(byte[] Buffer, int Size)
 		{

@@ -205,8 +205,8 @@ public partial class TElSSHClient : TElSSHClass
           ClearAllAlgorithms();
           set_PublicKeyAlgorithms(1, true);
           set_PublicKeyAlgorithms(0, true);
-          this[15] = true;
-          this[0] = true;
+          this[(short)15] = true;
+          this[(short)0] = true;
           set_KexAlgorithms(1, true);
           set_MacAlgorithms(0, true);
           set_MacAlgorithms(2, true);
@@ -215,14 +215,14 @@ public partial class TElSSHClient : TElSSHClass
         }
       }  //for
       if ((SBStrUtils.__Global.StringIndexOf(Ver, "SSH Secure Shell Windows NT Server") >= 0) || (SBStrUtils.__Global.StringIndexOf(Ver, "OpenSSH_3.6.1p2") >= 0)) {
-        this[7] = true;
-        this[5] = true;
+        this[(short)7] = true;
+        this[(short)5] = true;
       }
       if (SBStrUtils.__Global.StringIndexOf(Ver, "mod_sftp/0.9.") >= 0) {
         if (SBStrUtils.__Global.StringIndexOf(Ver, "mod_sftp/0.9.7") >= 0) {
-          this[7] = true;
-          this[16] = true;
-          this[5] = true;
+          this[(short)7] = true;
+          this[(short)16] = true;
+          this[(short)5] = true;
           set_KexAlgorithms(2, true);
         }
         try {
@@ -239,10 +239,10 @@ public partial class TElSSHClient : TElSSHClass
           j = 7;
         }
         if (j >= 8) {
-          this[7] = true;
-          this[5] = true;
-          this[16] = true;
-          this[18] = true;
+          this[(short)7] = true;
+          this[(short)5] = true;
+          this[(short)16] = true;
+          this[(short)18] = true;
           set_KexAlgorithms(2, true);
           // At 9 or above, both tiers apply: the set for 8 and these extra algorithms.
           if (j >= 9) {
@@ -257,15 +257,15 @@ public partial class TElSSHClient : TElSSHClass
         }
       }
       if (SBStrUtils.__Global.StringIndexOf(Ver, "SecureLink SSH Server") >= 0) {
-        this[29] = false;
-        this[30] = false;
+        this[(short)29] = false;
+        this[(short)30] = false;
       }
       if (SBStrUtils.__Global.StringIndexOf(Ver, "Integrated SSH Server") >= 0) {
-        this[29] = false;
-        this[30] = false;
-        this[2] = false;
-        this[3] = false;
-        this[4] = false;
+        this[(short)29] = false;
+        this[(short)30] = false;
+        this[(short)2] = false;
+        this[(short)3] = false;
+        this[(short)4] = false;
       }
       // A legacy match skips the NOS-SSH and Tru64 checks and all the flag-based tweaks below.
       if (WorkVer2Known)
@@ -274,15 +274,15 @@ public partial class TElSSHClient : TElSSHClass
         ClearAllAlgorithms();
         set_PublicKeyAlgorithms(1, true);
         set_PublicKeyAlgorithms(0, true);
-        this[0] = true;
+        this[(short)0] = true;
         set_KexAlgorithms(1, true);
         set_MacAlgorithms(0, true);
         WorkVer2Known = true;
       }
       if (SBStrUtils.__Global.StringIndexOf(Ver, "Tru64") >= 0) {
         ClearAllAlgorithms();
-        this[15] = true;
-        this[0] = true;
+        this[(short)15] = true;
+        this[(short)0] = true;
         set_KexAlgorithms(1, true);
         set_KexAlgorithms(0, true);
         set_MacAlgorithms(2, true);
@@ -301,8 +301,8 @@ public partial class TElSSHClient : TElSSHClass
         ClearAllAlgorithms();
         set_PublicKeyAlgorithms(1, true);
         set_PublicKeyAlgorithms(0, true);
-        this[0] = true;
-        this[15] = true;
+        this[(short)0] = true;
+        this[(short)15] = true;
         set_KexAlgorithms(1, true);
         set_KexAlgorithms(0, true);
         set_MacAlgorithms(0, true);
@@ -325,13 +325,13 @@ public partial class TElSSHClient : TElSSHClass
       if (FIsCisco) {
         // An entry is swapped only if it was enabled, so a disabled algorithm is never turned on
         // by this step.
-        if (this[31]) {
-          this[31] = false;
-          this[33] = true;
+        if (this[(short)31]) {
+          this[(short)31] = false;
+          this[(short)33] = true;
         }
-        if (this[32]) {
-          this[32] = false;
-          this[34] = true;
+        if (this[(short)32]) {
+          this[(short)32] = false;
+          this[(short)34] = true;
         }
       }
     }

@@ -4,7 +4,6 @@ using SBUtils;
 using SBASN1;
 using SBMD;
 using SBMath;
-using SBCrypto;
 using SBCryptoProv;
 using SBHashFunction;
 using SBRSA;

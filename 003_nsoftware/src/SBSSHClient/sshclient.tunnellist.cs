@@ -1,15 +1,7 @@
-using SBActiveX;
-using SBATL;
-using SBCertificateValidator;
-using SBCertificateValidatorActiveX;
 using SBConstants;
-using SBCrypto;
 using SBCryptoProv;
 using SBCustomCertStorage;
-using SBCustomCertStorageActiveX;
-using SBEngineConfigActiveX;
 using SBWinCertStorage;
-using SBWinCertStorageActiveX;
 using SBX509;
 using SBUtils;
 using SBSSHCommon;

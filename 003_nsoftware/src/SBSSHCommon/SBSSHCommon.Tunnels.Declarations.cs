@@ -3,12 +3,12 @@
 // TElCustomSSHTunnel moved here from SBSSHCommon.Declarations.cs, which SBSSHCommon.cs (now built) replaces.
 namespace SBSSHCommon
 {
-	public class TElCustomSSHTunnel : SBBaseClasses.TSBDisposableBase
+	public partial class TElCustomSSHTunnel : SBBaseClasses.TSBDisposableBase
 	{
 	}
 
 	/// <summary>A handler that may claim a user-auth key: none is registered on the built path, so the base claims none.</summary>
-	public class TElSSHAuthHandler : SBBaseClasses.TSBDisposableBase
+	public partial class TElSSHAuthHandler : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal virtual bool ServerValidateClientSignature(byte[] Algorithm, byte[] KeyBlob, byte[] Signature, byte[] Hash, ref bool Valid)
 		{

@@ -2,7 +2,7 @@
 // component engine reads and writes) names. The first-commit unit stays out of the build; this holds the setting.
 namespace SBSSHCommon
 {
-	public class __Global
+	public partial class __Global
 	{
 		public static bool G_EnableSSHMLKEM, G_OldClientSideRSAFallback;
 	}

@@ -48,7 +48,7 @@ namespace SBSSHKeyStorage
 
 		#region properties
 
-		public int Algorithm { get { return FAlgorithm; } }
+		public int Algorithm { get { return FAlgorithm; } set { FAlgorithm = value; } }
 		public TSBSSHKeyFormat KeyFormat { get { return FKeyFormat; } set { FKeyFormat = value; } }
 		public bool IsPrivate { get { return FIsPrivate; } }
 		public bool IsPublic { get { return FIsPublic; } }
@@ -63,22 +63,22 @@ namespace SBSSHKeyStorage
 		public int HashAlgorithm { get { return FHashAlgorithm; } set { FHashAlgorithm = value; } }
 		public bool PreserveLoadedKeyParams { get { return FPreserveLoadedKeyParams; } set { FPreserveLoadedKeyParams = value; } }
 		public bool UseDraftCertAlgorithmIDs { get { return FUseDraftCertAlgorithmIDs; } set { FUseDraftCertAlgorithmIDs = value; } }
-		public byte[] RSAPublicExponent { get { return FRSAPublicExponent; } }
-		public byte[] RSAPublicModulus { get { return FRSAPublicModulus; } }
+		public byte[] RSAPublicExponent { get { return FRSAPublicExponent; } set { FRSAPublicExponent = value; } }
+		public byte[] RSAPublicModulus { get { return FRSAPublicModulus; } set { FRSAPublicModulus = value; } }
 		public byte[] RSAPrivateExponent { get { return FRSAPrivateExponent; } }
 		public byte[] RSAIQMP { get { return FRSAIQMP; } }
 		public byte[] RSAP { get { return FRSAP; } }
 		public byte[] RSAQ { get { return FRSAQ; } }
-		public byte[] DSSP { get { return DsaP; } }
-		public byte[] DSSQ { get { return DsaQ; } }
-		public byte[] DSSG { get { return DsaG; } }
-		public byte[] DSSY { get { return FDSSY; } }
+		public byte[] DSSP { get { return DsaP; } set { DsaP = value; } }
+		public byte[] DSSQ { get { return DsaQ; } set { DsaQ = value; } }
+		public byte[] DSSG { get { return DsaG; } set { DsaG = value; } }
+		public byte[] DSSY { get { return FDSSY; } set { FDSSY = value; } }
 		public byte[] DSSX { get { return DsaX; } }
-		public int CurveID { get { return FCurveID; } }
+		public int CurveID { get { return FCurveID; } set { FCurveID = value; } }
 		public byte[] ECCD { get { return FECCD; } }
-		public byte[] ECCQX { get { return FECCQX; } }
-		public byte[] ECCQY { get { return FECCQY; } }
-		public byte[] EdPublic { get { return FECEdPublic; } }
+		public byte[] ECCQX { get { return FECCQX; } set { FECCQX = value; } }
+		public byte[] ECCQY { get { return FECCQY; } set { FECCQY = value; } }
+		public byte[] EdPublic { get { return FECEdPublic; } set { FECEdPublic = value; } }
 		public byte[] EdPrivate { get { return FECEdPrivate; } }
 		public TElX509Certificate Certificate { get { return FCert; } }
 		public ulong CertSerialNumber { get { return FCertSerialNumber; } set { FCertSerialNumber = value; } }

@@ -10,7 +10,13 @@ namespace SBSSHKeyStorage
 			{
 				byte[] B = SBBufferUtils.__Global.CloneArray(Blob, 0, Size);
 				string Name = SBSSHUtils.__Global.ReadString(B, 0, Size);
-				return Name.Contains("-cert-v0") ? ParseSSHCert(B, Size) : ParsePublicKeyBlob(B);
+				bool Result = Name.Contains("-cert-v0") ? ParseSSHCert(B, Size) : ParsePublicKeyBlob(B);
+				if (Result)
+				{
+					FIsPublic = true;
+					FKeyMaterial = TryBuildKeyMaterial();
+				}
+				return Result;
 			}
 			catch (SBBaseClasses.ESecureBlackboxError)
 			{

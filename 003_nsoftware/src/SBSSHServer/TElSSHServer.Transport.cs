@@ -222,7 +222,7 @@ namespace SBSSHServer
 					case 98: SSH2ParseChannelRequest(P); break;
 					case 94: Channel(P).DoData(SBSSHUtils.__Global.ReadBuffer(P, 5, P.Length)); break;
 					case 93: SSH2ParseChannelWindowAdjust(P); break;
-					case 96: break; // CHANNEL_EOF
+					case 96: SSH2ParseChannelEOF(P); break; // CHANNEL_EOF
 					case 97: SSH2ParseChannelClose(P); break;
 					default:
 						SSH2SendMessage(new byte[] { 3 }, U32(FSSH2ClientSequenceNumber - 1)); // UNIMPLEMENTED
@@ -386,6 +386,7 @@ namespace SBSSHServer
 			string Request = SBSSHUtils.__Global.ReadString(P, 5, P.Length);
 			int Index = 5 + 4 + SBUtils.__Global.BytesOfString(Request).Length;
 			bool WantReply = SBSSHUtils.__Global.ReadBoolean(P, Index, P.Length);
+			if (Request == "subsystem") { SSH2ParseSubsystemRequest(Conn, P, Index, WantReply); return; }
 			bool Accepted = Request == "exec" && FOnOpenCommand != null;
 			if (WantReply)
 				SSH2SendMessage(new byte[] { (byte)(Accepted ? 99 : 100) }, U32(Conn.RemoteChannel));

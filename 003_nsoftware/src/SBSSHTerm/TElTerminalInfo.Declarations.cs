@@ -2,7 +2,7 @@
 // unit holds only its change event. A name only: the built server refuses "pty-req".
 namespace SBSSHTerm
 {
-	public class TElTerminalInfo : SBBaseClasses.TSBDisposableBase
+	public partial class TElTerminalInfo : SBBaseClasses.TSBDisposableBase
 	{
 	}
 }

@@ -12,7 +12,7 @@ using SBX509;
 
 namespace SBSSLServer
 {
-	public class TElSimpleSSLServer : TElTCPServer
+	public partial class TElSimpleSSLServer : TElTCPServer
 	{
 		protected internal TSBSSLPredefinedConfiguration FConfiguration = TSBSSLPredefinedConfiguration.spcDefault;
 		protected internal TSBErrorEvent FOnSSLError;

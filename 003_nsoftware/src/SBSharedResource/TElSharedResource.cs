@@ -8,6 +8,9 @@ namespace SBSharedResource
 	{
 		readonly ReaderWriterLockSlim FLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
 
+		/// <summary>The SSH client's thread-safety switch: held (the lock is always taken).</summary>
+		public bool Enabled { get; set; } = true;
+
 		public void WaitToRead() { FLock.EnterReadLock(); }
 
 		public void WaitToWrite() { FLock.EnterWriteLock(); }

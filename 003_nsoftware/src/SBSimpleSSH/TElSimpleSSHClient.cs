@@ -1,26 +1,21 @@
 using System;
 using SBBaseClasses;
-using SBBlackboxClasses;
 using SBDumper;
 using SBSharedResource;
 using SBDateUtils;
 using SBSSHCommon;
 using SBConstants;
-using SBSSHTransport;
 using SBTypes;
 using SBSimpleSSH;
 using SBUtils;
 using SBStrUtils;
 using SBSSHConstants;
-using SBArrayUtils;
 using SBSSHKeyStorage;
 using SBSSHClient;
 using SBThreading;
 using SBX509;
-using SBSSHKeys;
 using SBBufferUtils;
 using SBSSHTerm;
-using SBSet;
 using SBStringList;
 
 namespace SBSimpleSSH {

@@ -1,27 +1,17 @@
 using SBUtils;
 using SBConstants;
-using SBArrayBuilder;
 using SBMessages;
-using SBTPParser;
 using SBCustomCertStorage;
 using SBX509;
 using SBASN1Tree;
 using SBStringList;
-using SBStringUtils;
 using SBSocket;
-using SBSSHPacketReader;
-using SBSSHPacketWriter;
-using SBSSHPipe;
 using SBSSHConstants;
 using SBSSHCommon;
-using SBSSHChannels;
 using SBSymmetricCrypto;
 using SBPublicKeyCrypto;
 using SBSSHKeyStorage;
-using SBSSHShellChannels;
-using SBSimpleSSH;
 using System.Net.Sockets;
-using SBSockets;
 
 namespace SBSimpleSSHServer
 {

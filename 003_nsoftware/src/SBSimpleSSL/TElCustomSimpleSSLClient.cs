@@ -149,6 +149,10 @@ namespace SBSimpleSSL
 		{
 			if (FProtocol != null && FProtocol.ApplicationDataAvailable > 0)
 				return true;
+			// Under TLS the socket carries records that ReceiveData reads through the protocol: the base check would wait
+			// for its plain-data buffer, which DoDataAvailable never fills here, looping while the socket stays readable.
+			if (FProtocol != null)
+				return FSocket != null && FSocket.CanReceive(Timeout);
 			return base.CanReceive(Timeout);
 		}
 

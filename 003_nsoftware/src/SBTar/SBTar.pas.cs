@@ -1,10 +1,7 @@
 using System;
 using SBUtils;
-using SBFileSecurity;
 using SBConstants;
 using SBTypes;
-using SBCRC32;
-using SBStringUtils;
 
 namespace SBTar
 {

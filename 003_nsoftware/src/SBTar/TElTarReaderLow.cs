@@ -5,12 +5,9 @@ using SBTypes;
 using SBBaseClasses;
 using SBUtils;
 
-using SBExpUtils;
 using SBDateUtils;
-using SBDateTime;
 
 using SBStrUtils;
-using SBConstStr;
 
 using SBBufferUtils;
 using SBTarUtils;

@@ -1,7 +1,8 @@
 // Minimal declarations (issue 21): the parts of the XAdES model the XML signature engines name (Core.XAdESSignatureHandler,
 // XmlSignatureHelper, XadesSignatureConfig, TElXMLSigner) that neither the first-commit SBXMLAdES files nor the written model
-// (SBXMLAdES.Model.cs, SBXMLAdES.Properties.cs) hold: the form comparisons, commitment type indications, counter signatures,
-// qualifying-properties references, policy notices and CRL/OCSP references. Values are held; operations raise "unsupported".
+// (SBXMLAdES.Model.cs, SBXMLAdES.Properties.cs) hold: commitment type indications, counter signatures, qualifying-properties references,
+// policy notices and CRL/OCSP references. Values are held; operations raise "unsupported". The form numbering and comparisons
+// (written from the processor's and verifier's use of them) are real.
 // (Replaces SBXMLAdES.Declarations.cs, whose other classes are now the first-commit or written ones.)
 using System;
 using System.Collections;
@@ -15,28 +16,45 @@ namespace SBXMLAdES
 			throw new SBXMLDefs.EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "XAdES is not supported");
 		}
 
+		// The forms (the XAdESForm numbering the processor uses): 1 basic, 2 BES, 3 EPES, 4 T, 5 C, 6 X, 7 X-L, 8 A;
+		// 9..16 their extended counterparts (V2 signed properties), 14 and 15 both extended X-L.
 		public static bool IsExtendedXAdESForm(short Form)
 		{
-			NotSupported();
-			return false;
+			return Form >= 9 && Form <= 16;
 		}
 
 		public static bool XAdESFormGreaterThan(short Form1, short Form2)
 		{
-			NotSupported();
-			return false;
+			return XAdESFormToStandardForm(Form1) > XAdESFormToStandardForm(Form2);
 		}
 
 		public static bool XAdESFormGreaterOrEqual(short Form1, short Form2)
 		{
-			NotSupported();
-			return false;
+			return XAdESFormToStandardForm(Form1) >= XAdESFormToStandardForm(Form2);
 		}
 
 		public static short XAdESFormToStandardForm(short Form)
 		{
-			NotSupported();
-			return 0;
+			if (!IsExtendedXAdESForm(Form))
+				return Form;
+			return Form >= 14 ? (short)(Form - 8 + (Form == 14 ? 1 : 0)) : (short)(Form - 7);
+		}
+
+		public static short XAdESFormToExtendedForm(short Form)
+		{
+			if (Form < 2 || Form > 8)
+				return Form;
+			return Form >= 7 ? (short)(Form + 8) : (short)(Form + 7);
+		}
+
+		// The timestamp list of a version's timestamp class (1: hash-data infos, 2: includes, 3/4: generic).
+		public static TElXMLCustomTimestampList NewTimestampList(short Version)
+		{
+			if (Version == 1)
+				return new TElXMLTimestampList();
+			if (Version == 2)
+				return new TElXMLTimestampList_v1_2_2();
+			return new TElXMLGenericTimestampList();
 		}
 	}
 
@@ -251,6 +269,8 @@ namespace SBXMLAdES
 
 	public class TElXMLCRLRef : SBBaseClasses.TSBDisposableBase
 	{
+		public TElXMLCRLIdentifier CRLIdentifier { get; } = new TElXMLCRLIdentifier(3);
+
 		public bool IsMatch(SBCRL.TElAbstractCRL CRL)
 		{
 			__Global.NotSupported();
@@ -260,6 +280,8 @@ namespace SBXMLAdES
 
 	public class TElXMLOCSPRef : SBBaseClasses.TSBDisposableBase
 	{
+		public TElXMLOCSPIdentifier OCSPIdentifier { get; } = new TElXMLOCSPIdentifier(3);
+
 		public bool IsMatch(SBOCSPClient.TElOCSPResponse Response)
 		{
 			__Global.NotSupported();

@@ -292,6 +292,10 @@ namespace SBXMLAdES
 		public string ID { get; set; }
 		public TElXMLDataObjectFormatList DataObjectFormats { get; } = new TElXMLDataObjectFormatList();
 		public TElXMLCommitmentTypeIndicationList CommitmentTypeIndications { get; } = new TElXMLCommitmentTypeIndicationList();
+		// Data object timestamps are held only (written or read, they raise "unsupported" above).
+		TElXMLCustomTimestampList FIndividualDataObjectsTimestamps, FAllDataObjectsTimestamps;
+		public TElXMLCustomTimestampList IndividualDataObjectsTimestamps { get { return FIndividualDataObjectsTimestamps ?? (FIndividualDataObjectsTimestamps = __Global.NewTimestampList(FVersion)); } }
+		public TElXMLCustomTimestampList AllDataObjectsTimestamps { get { return FAllDataObjectsTimestamps ?? (FAllDataObjectsTimestamps = __Global.NewTimestampList(FVersion)); } }
 	}
 
 	/// <summary>SignedProperties (Id): SignedSignatureProperties and, when not empty, SignedDataObjectProperties.</summary>
@@ -348,14 +352,20 @@ namespace SBXMLAdES
 
 		public override bool IsEmpty()
 		{
-			return CounterSignatures.Count == 0;
+			return CounterSignatures.Count == 0 && SignatureTimestamps.Count == 0 && RefsOnlyTimestamps.Count == 0 && SigAndRefsTimestamps.Count == 0 &&
+				ArchiveTimestamps.Count == 0 && RefsOnlyTimestampsV2.Count == 0 && SigAndRefsTimestampsV2.Count == 0 && ArchiveTimestampsV141.Count == 0 &&
+				CompleteCertificateRefs.IsEmpty() && CompleteCertificateRefsV2.IsEmpty() && AttributeCertificateRefs.IsEmpty() && AttributeCertificateRefsV2.IsEmpty() &&
+				CompleteRevocationRefs.IsEmpty() && AttributeRevocationRefs.IsEmpty() && CertificateValues.IsEmpty() && AttrAuthoritiesCertValues.IsEmpty() &&
+				RevocationValues.IsEmpty() && AttributeRevocationValues.IsEmpty() && TimeStampValidationDataList.Count == 0 && AnyValidationDataList.Count == 0;
 		}
 
+		// The properties of the -T/-C/-X/-XL/-A forms are not read: an element holding any raises "unsupported".
 		public override void LoadFromXML(TElXMLDOMElement Element)
 		{
 			base.LoadFromXML(Element);
-			if (Element.FirstChild != null && SBXMLSec.__Global.FindChildElementXAdES(Element, "CounterSignature", FNamespaceURI) != null)
-				__Global.NotSupported();
+			for (TElXMLDOMNode Node = Element.FirstChild; Node != null; Node = Node.NextSibling)
+				if (Node.NodeType == SBXMLCore.TXMLNodeType.ELEMENT_NODE)
+					__Global.NotSupported();
 		}
 
 		public override TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
@@ -366,6 +376,33 @@ namespace SBXMLAdES
 		}
 
 		public TElXMLCounterSignatureList CounterSignatures { get; } = new TElXMLCounterSignatureList();
+		TElXMLCustomTimestampList FSignatureTimestamps, FRefsOnlyTimestamps, FSigAndRefsTimestamps, FArchiveTimestamps;
+		public TElXMLCustomTimestampList SignatureTimestamps { get { return FSignatureTimestamps ?? (FSignatureTimestamps = __Global.NewTimestampList(FVersion)); } }
+		public TElXMLCustomTimestampList RefsOnlyTimestamps { get { return FRefsOnlyTimestamps ?? (FRefsOnlyTimestamps = __Global.NewTimestampList(FVersion)); } }
+		public TElXMLCustomTimestampList SigAndRefsTimestamps { get { return FSigAndRefsTimestamps ?? (FSigAndRefsTimestamps = __Global.NewTimestampList(FVersion)); } }
+		public TElXMLCustomTimestampList ArchiveTimestamps { get { return FArchiveTimestamps ?? (FArchiveTimestamps = __Global.NewTimestampList(FVersion)); } }
+		public TElXMLGenericTimestampList RefsOnlyTimestampsV2 { get; } = new TElXMLGenericTimestampList();
+		public TElXMLGenericTimestampList SigAndRefsTimestampsV2 { get; } = new TElXMLGenericTimestampList();
+		public TElXMLGenericTimestampList ArchiveTimestampsV141 { get; } = new TElXMLGenericTimestampList();
+		TElXMLCompleteCertificateRefs FCompleteCertificateRefs, FAttributeCertificateRefs;
+		TElXMLCompleteCertificateRefsV2 FCompleteCertificateRefsV2, FAttributeCertificateRefsV2;
+		TElXMLCompleteRevocationRefs FCompleteRevocationRefs, FAttributeRevocationRefs;
+		TElXMLCertificateValues FCertificateValues, FAttrAuthoritiesCertValues;
+		TElXMLRevocationValues FRevocationValues, FAttributeRevocationValues;
+		public TElXMLCompleteCertificateRefs CompleteCertificateRefs { get { return FCompleteCertificateRefs ?? (FCompleteCertificateRefs = new TElXMLCompleteCertificateRefs(FVersion)); } }
+		public TElXMLCompleteCertificateRefs AttributeCertificateRefs { get { return FAttributeCertificateRefs ?? (FAttributeCertificateRefs = new TElXMLCompleteCertificateRefs(FVersion, "AttributeCertificateRefs")); } }
+		public TElXMLCompleteCertificateRefsV2 CompleteCertificateRefsV2 { get { return FCompleteCertificateRefsV2 ?? (FCompleteCertificateRefsV2 = new TElXMLCompleteCertificateRefsV2(FVersion)); } }
+		public TElXMLCompleteCertificateRefsV2 AttributeCertificateRefsV2 { get { return FAttributeCertificateRefsV2 ?? (FAttributeCertificateRefsV2 = new TElXMLCompleteCertificateRefsV2(FVersion, "AttributeCertificateRefsV2")); } }
+		public TElXMLCompleteRevocationRefs CompleteRevocationRefs { get { return FCompleteRevocationRefs ?? (FCompleteRevocationRefs = new TElXMLCompleteRevocationRefs(FVersion)); } }
+		public TElXMLCompleteRevocationRefs AttributeRevocationRefs { get { return FAttributeRevocationRefs ?? (FAttributeRevocationRefs = new TElXMLCompleteRevocationRefs(FVersion, "AttributeRevocationRefs")); } }
+		public TElXMLCertificateValues CertificateValues { get { return FCertificateValues ?? (FCertificateValues = new TElXMLCertificateValues(FVersion)); } }
+		public TElXMLCertificateValues AttrAuthoritiesCertValues { get { return FAttrAuthoritiesCertValues ?? (FAttrAuthoritiesCertValues = new TElXMLCertificateValues(FVersion, "AttrAuthoritiesCertValues")); } }
+		public TElXMLRevocationValues RevocationValues { get { return FRevocationValues ?? (FRevocationValues = new TElXMLRevocationValues(FVersion)); } }
+		public TElXMLRevocationValues AttributeRevocationValues { get { return FAttributeRevocationValues ?? (FAttributeRevocationValues = new TElXMLRevocationValues(FVersion, "AttributeRevocationValues")); } }
+		public TElXMLTimeStampValidationDataList TimeStampValidationDataList { get; } = new TElXMLTimeStampValidationDataList();
+		public TElXMLAnyValidationDataList AnyValidationDataList { get; } = new TElXMLAnyValidationDataList();
+		/// <summary>The form the processor records (BES/EPES here: the later forms' elements are not read).</summary>
+		public short XAdESForm { get; set; } = 1;
 	}
 
 	public class TElXMLUnsignedProperties : TElXMLAdESElement

@@ -127,5 +127,10 @@ namespace SBXMLAdES
 		{
 			get { return FTimestamps.Count; }
 		}
+
+		public TElXMLCustomTimestamp this[int Index]
+		{
+			get { return (TElXMLCustomTimestamp)FTimestamps[Index]; }
+		}
 	}
 }

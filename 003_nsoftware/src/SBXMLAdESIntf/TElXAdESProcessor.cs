@@ -4920,7 +4920,7 @@ namespace SBXMLAdESIntf
 			// This result is returned without being stored in FCachedSignerCertificate.
 			if ((FSigningCertificates != null) && (FSigningCertificates.Count > 0) && (FSigningCertificates.ChainCount > 0))
 			{
-				certificate = FSigningCertificates[FSigningCertificates.Chains[0]];
+				certificate = FSigningCertificates[FSigningCertificates.get_Chains(0)];
 				return certificate;
 			}
 			if (FQualifyingProperties == null)
@@ -4965,7 +4965,7 @@ namespace SBXMLAdESIntf
 				// SHA-1 hash. That cached instance is returned and remembered for later calls.
 				if (certs.Count > 0 && certs.ChainCount > 0)
 				{
-					var c2 = certs[certs.Chains[0]];
+					var c2 = certs[certs.get_Chains(0)];
 					var c3 = FCachedCertificates.FindByHashSHA1(c2.GetHashSHA1());
 					if (c3 >= 0)
 					{

@@ -1,3 +1,5 @@
+// The unit is built whole (issue 21): its bodies stand behind this symbol.
+#define SBS_XMLAD
 using System;
 
 using SBXMLAdES;

@@ -11,6 +11,18 @@ namespace SBXMLCore
 {
 	public class TElXMLDOMElement : TElXMLDOMNode
 	{
+		// The element's position among its parent's children (the order XAdES unsigned properties are compared in).
+		public int RelativeIndex
+		{
+			get
+			{
+				int i = 0;
+				for (TElXMLDOMNode n = PreviousSibling; n != null; n = n.PreviousSibling)
+					i++;
+				return i;
+			}
+		}
+
 		protected internal TElXMLDOMNamedNodeMap fAttributes;
 
 		protected internal TElXMLDOMElement(TElXMLDOMDocument aOwner) : base(aOwner) { }
@@ -140,6 +152,28 @@ namespace SBXMLCore
 				Attributes.SetNamedItem(a);
 			}
 			a.fNodeValue = Value ?? "";
+		}
+
+		// Attaches the attribute node, replacing one of the same name (issue 21: SAML's arbitrary attributes).
+		public TElXMLDOMAttr SetAttributeNode(TElXMLDOMAttr NewAttr)
+		{
+			return Attributes.SetNamedItem(NewAttr) as TElXMLDOMAttr;
+		}
+
+		// The text of the element's content with Separator between the text pieces (issue 21: SAML 1.x ConfirmationMethod).
+		public string InnerText(string Separator)
+		{
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			for (TElXMLDOMNode n = FirstChild; n != null; n = n.fNextSibling)
+			{
+				string t = n.TextContent;
+				if (string.IsNullOrEmpty(t))
+					continue;
+				if (sb.Length > 0)
+					sb.Append(Separator);
+				sb.Append(t);
+			}
+			return sb.ToString();
 		}
 
 		public void RemoveAttribute(string Name)
@@ -672,6 +706,13 @@ namespace SBXMLCore
 			finally { WriteBOM = old; }
 		}
 
+		// The one-argument form SAML's writer calls (issue 21): as SaveToStream(Stream) does, to a new file.
+		public void SaveToFile(string AFileName)
+		{
+			using (FileStream fs = new FileStream(AFileName, FileMode.Create, FileAccess.Write))
+				SaveToStream(fs);
+		}
+
 		public void SaveToFile(string AFileName, short AMethod, string AEncoding)
 		{
 			using (FileStream fs = new FileStream(AFileName, FileMode.Create, FileAccess.Write))
@@ -713,6 +754,8 @@ namespace SBXMLCore
 		}
 
 		public void Clear() { FList.Clear(); }
+
+		public void Insert(int Index, TElXMLDOMNode Node) { FList.Insert(Index, Node); }
 	}
 
 	// An object that writes itself as an XML element and reads itself back (the signature/encryption structures).
@@ -737,6 +780,12 @@ namespace SBXMLCore
 		public virtual TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
 		{
 			return null;
+		}
+
+		// The one-argument form the SAML units call (issue 21): no formatter.
+		public TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document)
+		{
+			return SaveToXML(Document, null);
 		}
 	}
 

@@ -363,8 +363,9 @@ namespace SBXMLCore
 		// canonicalization treats inclusively ("#default" for the default namespace).
 		public string GetOuterXMLCanonical(short AMethod, string InclNSPrefixList)
 		{
+			// xcmNone: the node's XML as it stands (the SAML redirect/SOAP bindings write their messages so).
 			if (AMethod == 0)
-				throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NO_C14N_METHOD, "No canonicalization method used");
+				return OuterXML;
 			if (AMethod < 0 || AMethod > 7)
 				throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_INVALID_C14N_METHOD, "Invalid canonicalization method");
 			TElXMLCanonicalizer c = new TElXMLCanonicalizer(AMethod, InclNSPrefixList);
@@ -486,6 +487,15 @@ namespace SBXMLCore
 		{
 			FList.Add(Node);
 			return FList.Count - 1;
+		}
+
+		// The item with local name ALocalName in namespace ANamespaceURI ("" = no namespace) (issue 21: SAML's BaseID).
+		public TElXMLDOMNode GetNamedItemNS(string ANamespaceURI, string ALocalName)
+		{
+			for (int i = 0; i < FList.Count; i++)
+				if (FList[i].GetLocalName() == ALocalName && FList[i].NamespaceURI == (ANamespaceURI ?? ""))
+					return FList[i];
+			return null;
 		}
 
 		// Adds Node, replacing an item of the same name; returns the replaced item.

@@ -1,7 +1,5 @@
 using SBXMLSAMLBind;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 

@@ -22,7 +22,9 @@ namespace SBXMLSAMLBind
     /// <summary>
     /// The handler may rewrite the received XML before it is parsed.
     /// </summary>
+#if SB_SAML_DUPLICATE_DELEGATES
     public delegate void TSBSAMLBindingXMLReceivedEvent(object Sender, bool Request, ref String XML);
+#endif
     public enum TSBSAMLDataType
     {
         sdtNone = 0,

@@ -217,8 +217,8 @@ namespace SBXMLSAMLBind
 			SBUtils.__Global.SetLength(ref FGZBuffer, 0);
 			if (FIsEncoder)
 			{
-				// Window bits 15 for compression.
-				SBZlib.__Global.InitializeCompressionEx(ref FCtx, FCompLevel, 15);
+				// Raw DEFLATE for compression (the written SBZlib takes negative window bits for it).
+				SBZlib.__Global.InitializeCompressionEx(ref FCtx, FCompLevel, -15);
 				FFirstCall = true;
 				// CRC32 seed of all ones, inverted again when the trailer is written.
 				FCRC32Res = uint.MaxValue;

@@ -1,7 +1,5 @@
 using SBXMLSAMLCore;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 

@@ -28,8 +28,10 @@ public enum TSBSAMLDecision : int {
 	/// ProtectionMode tells which direction of work finished, applying protection or removing it.
 	/// </summary>
 	public delegate void TSBSAMLSecurityHandlerWorkCompletedEvent(Object Sender, bool ProtectionMode);
+#if SB_SAML_DUPLICATE_DELEGATES
 	public delegate void TSBSAMLXMLDecryptorPreparedEvent(Object Sender, ref SBXMLEnc.TElXMLDecryptor Decryptor);
 	public delegate void TSBSAMLXMLEncryptorPreparedEvent(Object Sender, ref SBXMLEnc.TElXMLEncryptor Encryptor);
+#endif
 	/// <summary>
 	/// The certificate is identified by issuer, serial and key ID. Any of these may be absent when
 	/// CertFound is false.

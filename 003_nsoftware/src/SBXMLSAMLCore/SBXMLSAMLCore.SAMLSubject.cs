@@ -5,43 +5,18 @@ using System.Xml.Serialization;
 using System.Xml.Schema;
 
 
-using SBArrayList;
 using SBConstants;
 using SBDumper;
-using SBGuidUtils;
 using SBStrUtils;
 using SBUtils;
-using SBVariant;
 using SBXMLUtils;
 using SBXMLDefs;
-using SBUtils.Unit;
 #nullable disable
 
-using SBBinaryTreeUtils;
-using SBHashTable;
 using SBHashFunction;
 using SBLists;
-using SBSimpleBinList;
-using SBSimpleCollections;
-using SBExpressions;
-using SBLDAPUtils;
-using SBIPC;
-using SBThreadUtils;
-using SBAsyncDNSCommon;
-using SBFTPCommon;
-using SBSockets;
-using SBHTTPConst;
-using SBHTTPSConst;
-using SBHTTPCommon;
-using SBHTTPParser;
-using SBHTTPCommon2;
 
-using SBWinINet;
 
-using SBSimpleSftpBase;
-using SBSimpleSftpClient;
-using SBSimpleSftpCommon;
-using SBZLibCommon;
 
 using SBRandom;
 

@@ -46,7 +46,7 @@ namespace SBXMLSAMLCore
 			object freed;
 			
 			freeEnc = true;
-			xmlEncOld = new SBXMLEnc.TElXMLEncryptor();
+			xmlEncOld = new SBXMLEnc.TElXMLEncryptor(null);
 			try {
 				xmlEncOld.EncryptedDataType = 0;
 				xmlEncOld.EncryptKey = true;

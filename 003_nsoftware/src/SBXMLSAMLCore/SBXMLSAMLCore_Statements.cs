@@ -158,7 +158,7 @@ namespace SBXMLSAMLCore
 				throw new EElSAMLError("Missing required attribute");
 
 			// Reading Evidence XML element
-			ANode = __Global.SamlFindChildElement(Element, "Evidence", SAML20_NS_ASSERTION);
+			ANode = __Global.SamlFindChildElement(Element, "Evidence", __Global.SAML20_NS_ASSERTION);
 			if (ANode != null)
 			{
 				FEvidence = new TElSAMLEvidenceElement();
@@ -171,7 +171,7 @@ namespace SBXMLSAMLCore
 			Res = default(TElXMLNodeSet);
 			try
 			{
-				NS.AddNamespace("saml", SAML20_NS_ASSERTION);
+				NS.AddNamespace("saml", __Global.SAML20_NS_ASSERTION);
 
 				// Reading Action elements
 				Res = Element.SelectNodes("saml:Action", NS);
@@ -209,7 +209,7 @@ namespace SBXMLSAMLCore
 			if ((SBDumper.__Global.Dumper() != null) && (SBDumper.__Global.Dumper().Level != TSBDumperDetailLevel.ddlNone) && (Document != null))
 				SBDumper.__Global.Dumper().WriteString(TSBDumperDetailLevel.ddlTrace, "", "SAMLCommon", "SBXMLSAMLCore", "TElSAMLAuthzDecisionStatementElement", "SaveToXML", "Document: " + Document.InnerXML);
 
-			Result = __Global.CreateElementNS(Document, SAML20_NS_ASSERTION, "AuthzDecisionStatement", FCustomPrefix);
+			Result = __Global.CreateElementNS(Document, __Global.SAML20_NS_ASSERTION, "AuthzDecisionStatement", FCustomPrefix);
 			Result.SetAttribute("Resource", FResource);
 			Result.SetAttribute("Decision", DecisionToStr(FDecision));
 
@@ -368,7 +368,7 @@ namespace SBXMLSAMLCore
 			if ((SBDumper.__Global.Dumper() != null) && (SBDumper.__Global.Dumper().Level != TSBDumperDetailLevel.ddlNone) && (Document != null))
 				SBDumper.__Global.Dumper().WriteString(TSBDumperDetailLevel.ddlTrace, "", "SAMLCommon", "SBXMLSAMLCore", "TElSAMLActionElement", "SaveToXML", "Document: " + Document.InnerXML);
 
-			Result = __Global.CreateElementNS(Document, SAML20_NS_ASSERTION, "Action", FCustomPrefix);
+			Result = __Global.CreateElementNS(Document, __Global.SAML20_NS_ASSERTION, "Action", FCustomPrefix);
 			Result.SetAttribute("Namespace", FNamespace);
 			Result.TextContent = FValue;
 
@@ -461,7 +461,7 @@ namespace SBXMLSAMLCore
 			if ((SBDumper.__Global.Dumper() != null) && (SBDumper.__Global.Dumper().Level != TSBDumperDetailLevel.ddlNone) && (Document != null))
 				SBDumper.__Global.Dumper().WriteString(TSBDumperDetailLevel.ddlTrace, "", "SAMLCommon", "SBXMLSAMLCore", "TElSAMLSubjectLocalityElement", "SaveToXML", "Document: " + Document.InnerXML);
 
-			Result = __Global.CreateElementNS(Document, SAML20_NS_ASSERTION, "SubjectLocality", FCustomPrefix);
+			Result = __Global.CreateElementNS(Document, __Global.SAML20_NS_ASSERTION, "SubjectLocality", FCustomPrefix);
 			// An empty address or DNS name is omitted, not written as an empty attribute.
 			if (FAddress != "")
 				Result.SetAttribute("Address", FAddress);
@@ -580,7 +580,7 @@ namespace SBXMLSAMLCore
 			ANode = Element.FirstChild;
 			while (ANode != null)
 			{
-				if ((ANode is TElXMLDOMElement) && (ANode.NamespaceURI == SAML20_NS_ASSERTION))
+				if ((ANode is TElXMLDOMElement) && (ANode.NamespaceURI == __Global.SAML20_NS_ASSERTION))
 				{
 					if (ANode.LocalName == "AssertionIDRef")
 						A = new TElSAMLAssertionIDRefElement();
@@ -610,7 +610,7 @@ namespace SBXMLSAMLCore
 			if ((SBDumper.__Global.Dumper() != null) && (SBDumper.__Global.Dumper().Level != TSBDumperDetailLevel.ddlNone) && (Document != null))
 				SBDumper.__Global.Dumper().WriteString(TSBDumperDetailLevel.ddlTrace, "", "SAMLCommon", "SBXMLSAMLCore", "TElSAMLEvidenceElement", "SaveToXML", "Document: " + Document.InnerXML);
 
-			Result = __Global.CreateElementNS(Document, SAML20_NS_ASSERTION, "Evidence", FCustomPrefix);
+			Result = __Global.CreateElementNS(Document, __Global.SAML20_NS_ASSERTION, "Evidence", FCustomPrefix);
 
 			int stop = FAssertions.Count - 1;
 			for (I = 0; I <= stop; I++)

@@ -4,10 +4,6 @@ using System.Collections.Generic;
 
 using Core;
 
-using SBUtils = SecureBlackbox.SBUtils;
-using SBDumper = SecureBlackbox.SBDumper;
-using SBXMLCore = SecureBlackbox.SBXMLCore;
-using SBLists = SecureBlackbox.SBLists;
 
 namespace SBXMLSAMLCore
 {

@@ -1,4 +1,3 @@
-using SBLDAPTools;
 using System.Security.Cryptography.X509Certificates;
 using SBUtils;
 using SBXMLSAMLCore;
@@ -7,11 +6,8 @@ using SBXMLDefs;
 using SBXMLCore;
 using SBCustomCertStorage;
 using SBStrUtils;
-using SBUtilsCore;
 using SBMessages;
-using SBBinaryConvert;
 using SBMath;
-using SBDateTime;
 using System.Security.Cryptography;
 
 

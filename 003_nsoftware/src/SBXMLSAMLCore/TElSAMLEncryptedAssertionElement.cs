@@ -1,5 +1,4 @@
 using System;
-using SBLDAPTools;
 using System.Security.Cryptography.X509Certificates;
 using SBUtils;
 using SBXMLSAMLCore;
@@ -8,10 +7,8 @@ using SBXMLDefs;
 using SBXMLCore;
 using SBCustomCertStorage;
 using SBStrUtils;
-using SBUtilsCore;
 using SBMessages;
 using SBMath;
-using SBDateTime;
 using System.Security.Cryptography;
 
 

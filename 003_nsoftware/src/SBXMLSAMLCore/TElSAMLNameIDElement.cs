@@ -2,8 +2,6 @@ using SBConstants;
 using SBUtils;
 using SBXMLDefs;
 using SBXMLCore;
-using SBSAMLCore;
-using SBSAML;
 
 
 namespace SBXMLSAMLCore {

@@ -6,23 +6,17 @@ using SBConstants;
 using SBStrUtils;
 using SBSharedResource;
 using SBTypes;
-using SBArrayBuilder;
 using SBMath;
 
 using SBX509;
 
 using SBXMLUtils;
 using SBXMLDefs;
-using SBXMLEvents;
-using SBXMLConsts;
 using SBXMLCore;
-using SBUTF8;
 
 using SBXMLSec;
-using SBXMLC14N;
 
 using SBXMLSAMLCore;
-using SBXMLSAML;
 
 namespace SBXMLSAMLProtocol
 {

@@ -1,8 +1,6 @@
 using SBXMLCore;
 using SBXMLDefs;
-using SBXMLEvents;
 using SBXMLSec;
-using SBXMLC14N;
 using SBX509;
 using SBConstants;
 using SBXMLSAMLCore;

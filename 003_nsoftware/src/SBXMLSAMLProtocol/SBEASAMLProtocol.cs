@@ -1,7 +1,5 @@
 using SBXMLSAMLProtocol;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 

@@ -2,29 +2,16 @@ using System.Xml.Serialization;
 using System.Xml.Schema;
 
 
-using SBArrayList;
 using SBConstants;
 using SBDumper;
-using SBGuidUtils;
 using SBStrUtils;
 using SBUtils;
-using SBVariant;
 using SBXMLCore;
 using SBXMLUtils;
 using SBXMLDefs;
-using SBBinaryTreeUtils;
-using SBHashTable;
 using SBHashFunction;
-using SBIPC;
-using SBThreadUtils;
 
-using SBAdvancedDCFilter;
-using SBLDAPUtils;
-using SBAttrListFilter;
-using SBExtAttrDCTask;
-using SBMapFilter;
 
-using SBException;
 
 using System.Security;
 using System.Diagnostics.CodeAnalysis;

@@ -242,7 +242,7 @@ namespace SBXMLSAMLProtocol
             if (AttrNode != null)
                 FID = (AttrNode as TElXMLDOMAttr).Value;
             else if (Element.NamespaceURI == "urn:oasis:names:tc:SAML:1.1:protocol" || Element.NamespaceURI == "urn:oasis:names:tc:SAML:1.0:protocol")
-                FID = __Global.SubstituteID(Element, ref IDAttrName);
+                FID = SBXMLSAMLCore.__Global.SubstituteID(Element, ref IDAttrName);
             else 
                 throw new EElSAMLError("Missing required attribute: ID");
 

@@ -1,8 +1,6 @@
 using SBXMLDefs;
 using SBUtils;
-using SBHTTPServer;
 using SBXMLCore;
-using SBSAMLCore;
 using SBXMLSAMLCore;
 using SBTypes;
 using SBX509;

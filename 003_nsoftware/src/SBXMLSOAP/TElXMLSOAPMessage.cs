@@ -30,6 +30,22 @@ namespace SBXMLSOAP
 			FVersion = version;
 		}
 
+		// The same for an Envelope element given directly (issue 21: the SAML SOAP binding).
+		public void LoadFromXML(TElXMLDOMElement Element)
+		{
+			FEnvelope = null;
+			FVersion = 0;
+			if (Element == null)
+				throw new EElXMLSOAPError(725003, "No XML element available.");
+			short version = SBXMLSOAPCore.__Global.GetSOAPVersion(Element.NamespaceURI);
+			if (version == 0)
+				throw new EElXMLSOAPError(725009, "Invalid XML element.");
+			TElXMLSOAPEnvelope envelope = new TElXMLSOAPEnvelope(version, Element.NamespaceURI);
+			envelope.LoadFromXML(Element);
+			FEnvelope = envelope;
+			FVersion = version;
+		}
+
 		public void CreateEnvelope(TElXMLDOMDocument Document, short AVersion)
 		{
 			CreateEnvelope(Document, AVersion, "soap");

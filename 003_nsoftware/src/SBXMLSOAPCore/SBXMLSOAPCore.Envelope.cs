@@ -117,6 +117,13 @@ namespace SBXMLSOAPCore
 			FBody.LoadFromXML(element);
 		}
 
+		// An empty Header, before the Body (issue 21: the SAML SOAP binding always writes one).
+		public void CreateHeader()
+		{
+			TElXMLDOMElement element = FXMLElement.OwnerDocument.CreateElementNS(FNamespaceURI, __Global.Qualify(FXMLElement, "Header"));
+			FXMLElement.InsertBefore(element, FXMLElement.FirstChild);
+		}
+
 		public TElXMLSOAPBody Body { get { return FBody; } }
 	}
 }

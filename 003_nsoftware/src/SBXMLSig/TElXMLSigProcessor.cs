@@ -29,6 +29,8 @@ namespace SBXMLSec
 
 		public TElXMLReference this[int Index] { get { return FList[Index] as TElXMLReference; } }
 
+		public TElXMLReference get_ReferenceDefault(int Index) { return this[Index]; }
+
 		public int Add(TElXMLReference Reference) { return FList.Add(Reference); }
 
 		public void Insert(int Index, TElXMLReference Reference) { FList.Insert(Index, Reference); }
@@ -84,7 +86,10 @@ namespace SBXMLSec
 
 		public string ID = "";
 
-		public bool IsEmpty() { return FItems.Count == 0 && FKeyName.Length == 0; }
+		public bool IsEmpty() { return FItems.Count == 0 && FKeyName.Length == 0 && FKeyData == null; }
+
+		// The signer's key data (not owned: the signer's caller frees it), written before the items.
+		protected internal TElXMLKeyInfoData FKeyData;
 
 		// The KeyInfo element with its KeyName and items.
 		public override TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
@@ -97,22 +102,28 @@ namespace SBXMLSec
 				TElXMLDOMElement kn = Document.CreateElementNS("http://www.w3.org/2000/09/xmldsig#", "KeyName");
 				TElXMLCustomFormatter.AppendElementWithText(Formatter, Result, kn, FKeyName, 0);
 			}
+			if (FKeyData != null)
+			{
+				TElXMLDOMNode kd = FKeyData.SaveToXML(Document, Formatter);
+				if (kd != null)
+					Result.AppendChild(kd);
+			}
 			for (int i = 0; i < FItems.Count; i++)
 			{
 				TElXMLDOMNode n = (FItems[i] as TElXMLKeyInfoItem).SaveToXML(Document, Formatter);
 				if (n != null)
 					Result.AppendChild(n);
 			}
+			FXMLElement = Result;
 			return Result;
 		}
 
 		public int Add(TElXMLKeyInfoItem Item) { return FItems.Add(Item); }
 
-		// The signer's key entry (KeyValue or X509Data from the key data): declared; the signing that reaches it begins
-		// with TElXMLSigner's refusing licence check.
+		// The signer's key entry (KeyValue or X509Data from the key data), written with KeyInfo.
 		public void SetKeyData(TElXMLKeyInfoData KeyData)
 		{
-			throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
+			FKeyData = KeyData;
 		}
 
 		public override void Clear()
@@ -121,6 +132,7 @@ namespace SBXMLSec
 				(FItems[i] as TElXMLKeyInfoItem).Free();
 			FItems.Clear();
 			FKeyName = "";
+			FKeyData = null;
 		}
 
 		public override void LoadFromXML(TElXMLDOMElement Element)
@@ -148,6 +160,18 @@ namespace SBXMLSec
 					FItems.Add(x);
 				}
 			}
+		}
+
+		// Whether an X509Data entry holds Certificate.
+		public bool IsCertificatePresent(SBX509.TElX509Certificate Certificate)
+		{
+			for (int i = 0; i < FItems.Count; i++)
+			{
+				TElXMLKeyInfoX509Data x = FItems[i] as TElXMLKeyInfoX509Data;
+				if (x != null && x.Certificate != null && x.Certificate.Equals(Certificate))
+					return true;
+			}
+			return false;
 		}
 
 		// Adds the certificates of the X509Data entries to Storage.
@@ -186,10 +210,15 @@ namespace SBXMLSig
 
 		public TElXMLDOMElement XMLElement { get { return FXMLElement; } }
 
-		// Declared: written only by TElXMLSigner, whose signing begins with its refusing licence check.
+		// The SignatureValue element (Id, base64 value).
 		public TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
 		{
-			throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
+			TElXMLDOMElement Result = Document.CreateElementNS("http://www.w3.org/2000/09/xmldsig#", "SignatureValue");
+			if (ID.Length > 0)
+				Result["Id"] = ID;
+			Result.AppendChild(Document.CreateTextNode(SBXMLUtils.__Global.ConvertToBase64String(FValue)));
+			FXMLElement = Result;
+			return Result;
 		}
 
 		public byte[] Value
@@ -214,6 +243,41 @@ namespace SBXMLSig
 
 		public TElXMLReference SigPropRef { get { return FSigPropRef; } }
 		public TElXMLDOMElement XMLElement { get { return FXMLElement; } }
+
+		// The SignedInfo element: canonicalization and signature methods, then the references with the SignedProperties
+		// reference at its index (at the end when the index is outside the list).
+		public TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
+		{
+			const string ds = "http://www.w3.org/2000/09/xmldsig#";
+			TElXMLDOMElement Result = Document.CreateElementNS(ds, "SignedInfo");
+			FXMLElement = Result;
+			if (ID.Length > 0)
+				Result["Id"] = ID;
+			TElXMLDOMElement e = Document.CreateElementNS(ds, "CanonicalizationMethod");
+			e["Algorithm"] = CanonicalizationMethod;
+			if (InclusiveNamespacesPrefixList.Length > 0)
+			{
+				TElXMLDOMElement incl = Document.CreateElementNS("http://www.w3.org/2001/10/xml-exc-c14n#", "InclusiveNamespaces");
+				incl["PrefixList"] = InclusiveNamespacesPrefixList;
+				e.AppendChild(incl);
+			}
+			TElXMLCustomFormatter.AppendElement(Formatter, Result, e);
+			e = Document.CreateElementNS(ds, "SignatureMethod");
+			e["Algorithm"] = SignatureMethod.Algorithm;
+			if (SignatureMethod.HMACOutputLength > 0)
+				TElXMLCustomFormatter.AppendElementWithText(Formatter, e, Document.CreateElementNS(ds, "HMACOutputLength"), SBStrUtils.__Global.IntToStr(SignatureMethod.HMACOutputLength), 0);
+			TElXMLCustomFormatter.AppendElement(Formatter, Result, e);
+			int n = References != null ? References.Count : 0;
+			for (int i = 0; i < n; i++)
+			{
+				if (FSigPropRef != null && FSigPropRefIndex == i)
+					TElXMLCustomFormatter.AppendElement(Formatter, Result, FSigPropRef, Document);
+				TElXMLCustomFormatter.AppendElement(Formatter, Result, References[i], Document);
+			}
+			if (FSigPropRef != null && (FSigPropRefIndex < 0 || FSigPropRefIndex >= n))
+				TElXMLCustomFormatter.AppendElement(Formatter, Result, FSigPropRef, Document);
+			return Result;
+		}
 
 		public void LoadFromXML(TElXMLDOMElement Element)
 		{
@@ -279,7 +343,7 @@ namespace SBXMLSig
 		public string QualifyingPropertiesObjectID = "";
 		// The XAdES qualifying properties (held: the XAdES units are declarations, nothing loads or writes them).
 		protected internal SBXMLAdES.TElXMLQualifyingProperties FQualifyingProperties;
-		public SBXMLAdES.TElXMLQualifyingPropertiesReferenceList QualifyingPropertiesReferences;
+		public SBXMLAdES.TElXMLQualifyingPropertiesReferenceList QualifyingPropertiesReferences = new SBXMLAdES.TElXMLQualifyingPropertiesReferenceList();
 
 		public SBXMLAdES.TElXMLQualifyingProperties QualifyingProperties
 		{
@@ -287,16 +351,62 @@ namespace SBXMLSig
 			set { FQualifyingProperties = value; }
 		}
 
-		// Declared: the XAdES SignedProperties reference and the Signature element are written only by TElXMLSigner, whose
-		// signing begins with its refusing licence check.
+		// The reference to the XAdES SignedProperties ("#Id", type SignedProperties), made when there are signed properties;
+		// the properties get an Id when they have none.
 		public void SetSignaturePropertiesReference()
 		{
-			throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
+			if (FQualifyingProperties == null || FQualifyingProperties.SignedProperties.IsEmpty())
+			{
+				SignedInfo.FSigPropRef = null;
+				return;
+			}
+			if (string.IsNullOrEmpty(FQualifyingProperties.SignedProperties.ID))
+				FQualifyingProperties.SignedProperties.ID = "SignedProperties-" + SBStrUtils.__Global.IntToStr(SBRandom.__Global.SBRndGenerate(2147483647));
+			if (SignedInfo.FSigPropRef == null)
+				SignedInfo.FSigPropRef = new TElXMLReference();
+			SignedInfo.FSigPropRef.URI = "#" + FQualifyingProperties.SignedProperties.ID;
+			SignedInfo.FSigPropRef.RefType = "http://uri.etsi.org/01903#SignedProperties";
 		}
 
+		// The Signature element: SignedInfo, SignatureValue, KeyInfo, the objects and, in an Object of its own, the XAdES
+		// qualifying properties (the SignedProperties reference then points at the written SignedProperties).
 		public override TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
 		{
-			throw new EElXMLError(SBXMLDefs.__Global.SB_XML_ERROR_NOT_IMPLEMENTED, "Not implemented");
+			const string ds = "http://www.w3.org/2000/09/xmldsig#";
+			TElXMLDOMElement Result = Document.CreateElementNS(ds, "Signature");
+			FXMLElement = Result;
+			if (ID.Length > 0)
+				Result["Id"] = ID;
+			TElXMLCustomFormatter.AppendElement(Formatter, Result, SignedInfo.SaveToXML(Document, Formatter));
+			TElXMLCustomFormatter.AppendElement(Formatter, Result, SignatureValue.SaveToXML(Document, Formatter));
+			if (!KeyInfo.IsEmpty())
+				TElXMLCustomFormatter.AppendElement(Formatter, Result, KeyInfo, Document);
+			for (int i = 0; i < Objects.Count; i++)
+			{
+				TElXMLObject o = Objects[i];
+				TElXMLDOMElement oe = Document.CreateElementNS(ds, "Object");
+				if (!string.IsNullOrEmpty(o.ID))
+					oe["Id"] = o.ID;
+				if (!string.IsNullOrEmpty(o.MimeType))
+					oe["MimeType"] = o.MimeType;
+				if (!string.IsNullOrEmpty(o.Encoding))
+					oe["Encoding"] = o.Encoding;
+				for (int j = 0; j < o.DataList.Count; j++)
+					oe.AppendChild((TElXMLDOMNode)o.DataList[j]);
+				o.FXMLElement = oe;
+				TElXMLCustomFormatter.AppendElement(Formatter, Result, oe);
+			}
+			if (FQualifyingProperties != null && !FQualifyingProperties.IsEmpty())
+			{
+				TElXMLDOMElement oe = Document.CreateElementNS(ds, "Object");
+				if (!string.IsNullOrEmpty(QualifyingPropertiesObjectID))
+					oe["Id"] = QualifyingPropertiesObjectID;
+				TElXMLCustomFormatter.AppendElement(Formatter, oe, FQualifyingProperties, Document);
+				TElXMLCustomFormatter.AppendElement(Formatter, Result, oe);
+				if (SignedInfo.FSigPropRef != null)
+					SignedInfo.FSigPropRef.URINode = FQualifyingProperties.SignedProperties.XMLElement;
+			}
+			return Result;
 		}
 
 		public override void LoadFromXML(TElXMLDOMElement Element)
@@ -323,6 +433,15 @@ namespace SBXMLSig
 					TElXMLObject o = new TElXMLObject();
 					o.LoadFromXML((TElXMLDOMElement)n);
 					Objects.Add(o);
+					// XAdES: the qualifying properties an Object holds (version from the namespace: 1.1.1, 1.2.2, else 1.3.2).
+					for (TElXMLDOMNode q = n.FirstChild; q != null && FQualifyingProperties == null; q = q.NextSibling)
+						if (q.NodeType == 1 && q.LocalName == "QualifyingProperties" && q.NamespaceURI.StartsWith("http://uri.etsi.org/01903/v"))
+						{
+							short v = (short)(q.NamespaceURI == SBXMLAdES.__Global.XAdES111NamespaceURI ? 1 : q.NamespaceURI == SBXMLAdES.__Global.XAdES122NamespaceURI ? 2 : 3);
+							FQualifyingProperties = new SBXMLAdES.TElXMLQualifyingProperties(v);
+							FQualifyingProperties.LoadFromXML((TElXMLDOMElement)q);
+							QualifyingPropertiesObjectID = o.ID;
+						}
 				}
 		}
 
@@ -335,7 +454,7 @@ namespace SBXMLSig
 		}
 	}
 
-	public class TElXMLSigProcessor : SBBaseClasses.TSBDisposableBase
+	public class TElXMLSigProcessor : SBXMLSec.TElXMLProcessor
 	{
 		protected internal TElXMLReferenceList FReferences;
 		protected internal bool FOwnReferences;
@@ -357,7 +476,7 @@ namespace SBXMLSig
 		protected internal SBCryptoProv.TElCustomCryptoProviderManager FCryptoProviderManager;
 		protected internal TSBXMLResolveReferenceEvent FOnResolveReference;
 
-		public TElXMLSigProcessor(SBBaseClasses.Component AOwner)
+		public TElXMLSigProcessor(SBBaseClasses.Component AOwner) : base(AOwner)
 		{
 		}
 
@@ -407,6 +526,11 @@ namespace SBXMLSig
 			if (FKeyData is TElXMLKeyInfoX509Data)
 			{
 				FSignerCertificate = ((TElXMLKeyInfoX509Data)FKeyData).Certificate;
+				// Key data holding a certificate storage (the engines' form): its first certificate with a private key, else its first.
+				SBCustomCertStorage.TElCustomCertStorage st = ((TElXMLKeyInfoX509Data)FKeyData).CertStorage;
+				for (int i = 0; FSignerCertificate == null && st != null && i < st.Count; i++)
+					if (st[i].PrivateKeyExists || i == st.Count - 1)
+						FSignerCertificate = st[i].PrivateKeyExists ? st[i] : st[0];
 				if (FSignerCertificate != null)
 					FKeyMaterial = FSignerCertificate.KeyMaterial;
 			}

@@ -460,7 +460,7 @@ namespace Core {
         /// </summary>
         public string GetIssuer()
         {
-            string result = IssuerNode.GetText();
+            string result = IssuerNode.BuildString();
             return result;
         }
         public void SetIssuer(string value)
@@ -469,7 +469,7 @@ namespace Core {
         }
         public string GetSubject()
         {
-            string result = SubjectNode.GetText();
+            string result = SubjectNode.BuildString();
             return result;
         }
         public void SetSubject(string value)

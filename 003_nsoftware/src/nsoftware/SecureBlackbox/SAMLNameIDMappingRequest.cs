@@ -251,7 +251,7 @@ Dest.NameIDPolicy.SPNameQualifier = SpQualifierStore;
         }
         public string GetNameId()
         {
-            string result = NameIdNode.GetText();
+            string result = NameIdNode.BuildString();
             return result;
         }
         /// <summary>

@@ -1035,7 +1035,7 @@ public class SAMLReader: IDisposable, ISupercoreEvents, IEncryptedSignatureEvent
       rtk_pass = true;
     }
     try {
-      _wrapped.OpenString(input);
+      _wrapped.LoadFromString(input);
     }
     catch (SecureBlackboxErrorBase _e) {
       throw new SecureBlackboxSAMLReaderException(_e);
@@ -1051,7 +1051,7 @@ public class SAMLReader: IDisposable, ISupercoreEvents, IEncryptedSignatureEvent
       rtk_pass = true;
     }
     try {
-      _wrapped.OpenBytes(inputBytes);
+      _wrapped.LoadFromBytes(inputBytes);
     }
     catch (SecureBlackboxErrorBase _e) {
       throw new SecureBlackboxSAMLReaderException(_e);
@@ -1067,7 +1067,7 @@ public class SAMLReader: IDisposable, ISupercoreEvents, IEncryptedSignatureEvent
       rtk_pass = true;
     }
     try {
-      _wrapped.OpenFile(inputFile);
+      _wrapped.LoadFromFile(inputFile);
     }
     catch (SecureBlackboxErrorBase _e) {
       throw new SecureBlackboxSAMLReaderException(_e);
@@ -1083,7 +1083,7 @@ public class SAMLReader: IDisposable, ISupercoreEvents, IEncryptedSignatureEvent
       rtk_pass = true;
     }
     try {
-      _wrapped.OpenStream(inStrm);
+      _wrapped.LoadFromStream(inStrm);
     }
     catch (SecureBlackboxErrorBase _e) {
       throw new SecureBlackboxSAMLReaderException(_e);

@@ -345,7 +345,7 @@ NameIdNode.ExportNative((Dest as SBXMLSAMLProtocol.TElSAMLNameIDMappingResponseE
 }
         public string GetNameId()
         {
-            string result = NameIdNode.GetText();
+            string result = NameIdNode.BuildString();
             return result;
         }
         public void SetNameId(string value)

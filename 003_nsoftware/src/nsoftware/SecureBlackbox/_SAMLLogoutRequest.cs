@@ -216,7 +216,7 @@ namespace Core
 		
 		public void ResetFields()
 		{
-			this.NameId.Reset();
+			this.NameId.ResetFields();
 			this.SessionIndexText = "";
 			this.Reason = "";
 			this.NotOnOrAfter = "";
@@ -301,7 +301,7 @@ namespace Core
 		
 		public string GetNameId()
 		{
-			string retval0_ = NameId.ToText();
+			string retval0_ = NameId.BuildString();
 			return retval0_;
 		}
 		

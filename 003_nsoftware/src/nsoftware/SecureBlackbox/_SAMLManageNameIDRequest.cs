@@ -214,7 +214,7 @@ namespace Core
 		
 		public void ResetFields()
 		{
-			this.NameId.Reset();
+			this.NameId.ResetFields();
 			this.NewId = "";
 			this.NewEncryptedId = "";
 			this.TerminateText = "";
@@ -305,7 +305,7 @@ namespace Core
 		
 		public string GetNameId()
 		{
-			string retval0_ = NameId.ToText();
+			string retval0_ = NameId.BuildString();
 			return retval0_;
 		}
 		

@@ -475,8 +475,8 @@ namespace Core
 			// and so sets what the public enum properties report by default.
 			this.ContentTypeCode = 0;
 			this.Id = "";
-			this.IssuerNameId.Reset();
-			this.SubjectNameId.Reset();
+			this.IssuerNameId.ResetFields();
+			this.SubjectNameId.ResetFields();
 			this.ContentTypeString = "";
 			this.InResponseTo = "";
 			this.IssueInstant = "";
@@ -575,7 +575,7 @@ namespace Core
 		
 		public string GetIssuer()
 		{
-			string retval0_ = this.IssuerNameId.ToText();
+			string retval0_ = this.IssuerNameId.BuildString();
 			return retval0_;
 		}
 		
@@ -588,7 +588,7 @@ namespace Core
 		
 		public string GetSubject()
 		{
-			string retval0_ = this.SubjectNameId.ToText();
+			string retval0_ = this.SubjectNameId.BuildString();
 			return retval0_;
 		}
 		

@@ -1,0 +1,8 @@
+// Written from its callers (issue 21; absent from the first commit): the marker the XAdESVerifier component carries so that
+// its engine (Core.XAdesVerifier.AttachOwner) routes the signature validation events to it.
+namespace Core
+{
+	public interface VerifierOwner
+	{
+	}
+}
