@@ -17,8 +17,9 @@ namespace SecureBlackbox.Tests
     /// <summary>
     /// The first-commit SSH client TElSSHClient (transport, key exchange, dispatcher written from its callers) against the
     /// first-commit TElSSHServer on 127.0.0.1, each driven through its OnSend/OnReceive events by a socket; and the SFTP client
-    /// TElSftpClient over a "sftp" subsystem channel to the server's SFTP subsystem. TElSSHClient.Open begins with the refusing
-    /// licence check, so the test does Open's resets behind it.
+    /// TElSftpClient over a "sftp" subsystem channel to the server's SFTP subsystem; and TElSimpleSSHClient over the written
+    /// socket base TElSSHBaseClient. TElSSHClient.Open begins with the refusing licence check, so the tests do Open's resets
+    /// behind it.
     /// </summary>
     public class SSHClientTests
     {
@@ -31,46 +32,8 @@ namespace SecureBlackbox.Tests
 
             public Pair(string password, TElSSHKey userKey, TElCustomSSHTunnel tunnel, string sftpRoot = null)
             {
-                var hostKey = new TElSSHKey();
-                hostKey.GenerateEdDSA(12);
-                var srv = new TElSSHServer { KeyStorage = new TElSSHCustomKeyStorage() };
-                srv.KeyStorage.Add(hostKey);
-                srv.OnAuthPassword = (object s, string user, string pass, ref bool accept, ref bool change) => accept = user == "user" && pass == "secret";
-                srv.OnAuthPublicKey = (object s, string user, TElSSHKey key, ref bool accept) => accept = user == "user";
-                srv.OnOpenCommand = (s, conn, command) =>
-                {
-                    conn.SendData(Encoding.UTF8.GetBytes("ran " + command));
-                    conn.ExitStatus = 7;
-                    conn.Close(true);
-                };
-                srv.OnOpenSubsystem = (s, conn, name) =>
-                {
-                    var sftp = new SBSftpServer.TElSFTPServer(conn) { BaseDir = sftpRoot };
-                    conn.OnData = (s2, data) => sftp.DataReceived(data);
-                };
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                serverThread = new Thread(() =>
-                {
-                    using (var peer = listener.AcceptSocket())
-                    {
-                        listener.Stop();
-                        peer.ReceiveTimeout = 20000;
-                        bool closed = false;
-                        srv.OnSend = (s, buf) => { try { peer.Send(buf); } catch (SocketException) { closed = true; } };
-                        srv.OnReceive = (object s, ref byte[] buf, int max, out int written) =>
-                        {
-                            try { written = peer.Receive(buf, 0, max, SocketFlags.None); } catch (SocketException) { written = 0; }
-                            closed = written == 0;
-                        };
-                        srv.OnCloseConnection = s => closed = true;
-                        srv.Open();
-                        while (!closed)
-                            srv.DataAvailable();
-                    }
-                }) { IsBackground = true };
-                serverThread.Start();
-
+                int port;
+                serverThread = StartServer(sftpRoot, out port);
                 var c = Client = new TElSSHClient { UserName = "user", Password = password };
                 if (userKey != null)
                 {
@@ -80,7 +43,7 @@ namespace SecureBlackbox.Tests
                 tunnel.TunnelList = c.TunnelList = new TElSSHClientTunnelList();
                 c.OnKeyValidate += (object s, TElSSHKey key, ref bool valid) => valid = key.Algorithm == 3;
                 socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                socket.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                socket.Connect(IPAddress.Loopback, port);
                 socket.ReceiveTimeout = 20000;
                 c.OnSend = (s, buf) => socket.Send(buf);
                 c.OnReceive = (object s, ref byte[] buf, int max, out int written) =>
@@ -89,12 +52,7 @@ namespace SecureBlackbox.Tests
                     Closed |= written == 0;
                 };
                 c.OnCloseConnection = s => Closed = true;
-                Assert.Throws<SBBaseClasses.EElLicenseError>(() => c.Open());
-                // Open's resets after the licence check.
-                c.FInBufferIndex = 0;
-                c.FInBufferNeeded = 255;
-                c.FClientState = TSSHClientState.csBefore;
-                c.SetDefaultCipherPreferences();
+                OpenBehindLicenceCheck(c);
             }
 
             /// <summary>One read from the server; false once the connection has ended.</summary>
@@ -110,6 +68,62 @@ namespace SecureBlackbox.Tests
                 socket.Close();
                 serverThread.Join(20000);
             }
+        }
+
+        /// <summary>TElSSHClient.Open refuses at the licence check; these are its resets after it.</summary>
+        static void OpenBehindLicenceCheck(TElSSHClient c, Action open = null)
+        {
+            Assert.Throws<SBBaseClasses.EElLicenseError>(open ?? c.Open);
+            c.FInBufferIndex = 0;
+            c.FInBufferNeeded = 255;
+            c.FClientState = TSSHClientState.csBefore;
+            c.SetDefaultCipherPreferences();
+        }
+
+        /// <summary>TElSSHServer on 127.0.0.1 (one connection): password/key users, "exec" answers "ran " + command, "sftp" subsystem.</summary>
+        static Thread StartServer(string sftpRoot, out int port)
+        {
+            var hostKey = new TElSSHKey();
+            hostKey.GenerateEdDSA(12);
+            var srv = new TElSSHServer { KeyStorage = new TElSSHCustomKeyStorage() };
+            srv.KeyStorage.Add(hostKey);
+            srv.OnAuthPassword = (object s, string user, string pass, ref bool accept, ref bool change) => accept = user == "user" && pass == "secret";
+            srv.OnAuthPublicKey = (object s, string user, TElSSHKey key, ref bool accept) => accept = user == "user";
+            srv.OnOpenCommand = (s, conn, command) =>
+            {
+                conn.SendData(Encoding.UTF8.GetBytes("ran " + command));
+                conn.ExitStatus = 7;
+                conn.Close(true);
+            };
+            srv.OnOpenSubsystem = (s, conn, name) =>
+            {
+                var sftp = new SBSftpServer.TElSFTPServer(conn) { BaseDir = sftpRoot };
+                conn.OnData = (s2, data) => sftp.DataReceived(data);
+            };
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var thread = new Thread(() =>
+            {
+                using (var peer = listener.AcceptSocket())
+                {
+                    listener.Stop();
+                    peer.ReceiveTimeout = 20000;
+                    bool closed = false;
+                    srv.OnSend = (s, buf) => { try { peer.Send(buf); } catch (SocketException) { closed = true; } };
+                    srv.OnReceive = (object s, ref byte[] buf, int max, out int written) =>
+                    {
+                        try { written = peer.Receive(buf, 0, max, SocketFlags.None); } catch (SocketException) { written = 0; }
+                        closed = written == 0;
+                    };
+                    srv.OnCloseConnection = s => closed = true;
+                    srv.Open();
+                    while (!closed)
+                        srv.DataAvailable();
+                }
+            }) { IsBackground = true };
+            thread.Start();
+            return thread;
         }
 
         /// <summary>Logs in and runs Command; returns the output, or null when the connection ends without a channel.</summary>
@@ -161,6 +175,37 @@ namespace SecureBlackbox.Tests
             TElSSHTunnelConnection channel;
             Assert.Null(Run("wrong", null, out client, out channel));
             Assert.Equal(SBSSHConstants.__Global.ERROR_SSH_NO_MORE_AUTH_METHODS_AVAILABLE, client.LastError);
+        }
+
+        [Fact]
+        public void SimpleClientReceivesCommandOutput()
+        {
+            int port;
+            var serverThread = StartServer(null, out port);
+            // No pty: the default terminal-mode table (SBSSHConstants.PtyCodesFirsts/Seconds) is absent from the first commit.
+            var c = new SBSimpleSSH.TElSimpleSSHClient { Address = "127.0.0.1", Port = port, Username = "user", Password = "secret", Command = "hello", RequestTerminal = false };
+            c.OnKeyValidate = (object s, TElSSHKey key, ref bool valid) => valid = key.Algorithm == 3;
+            // TElSimpleSSHClient.Open connects and prepares the tunnel, then stops at TElSSHClient.Open's licence check;
+            // behind it, Open's remaining steps: the session, then the command channel.
+            OpenBehindLicenceCheck(c.FClient, c.Open);
+            while (c.FConnection == null && c.DoMessageLoop(false)) { }
+            Assert.Equal("ran hello", c.ReceiveText());
+            c.Close();
+            serverThread.Join(20000);
+        }
+
+        [Fact]
+        public void SimpleClientRefusesHostKeyWithoutValidationHandler()
+        {
+            int port;
+            var serverThread = StartServer(null, out port);
+            var c = new SBSimpleSSH.TElSimpleSSHClient { Address = "127.0.0.1", Port = port, Username = "user", Password = "secret", Command = "hello" };
+            OpenBehindLicenceCheck(c.FClient, c.Open);
+            while (c.DoMessageLoop(false)) { }
+            Assert.Equal(SBSSHConstants.__Global.ERROR_SSH_ONKEYVALIDATE_NOT_ASSIGNED, c.FErrorCode);
+            Assert.False(c.Active);
+            c.Close();
+            serverThread.Join(20000);
         }
 
         // SFTP v3 open flags (pflags).

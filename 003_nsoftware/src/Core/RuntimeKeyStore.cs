@@ -122,6 +122,15 @@ namespace Core {
             return GetRuntimeKey(id, type, ref rc);
         }
 
+        // The check and the key lookup KMIPClient calls (refuses / no key).
+        public static void CheckRuntimeLicense(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
+        public static string FindRuntimeLicense(int id, Type type, ref int rc) {
+            return GetRuntimeKey(id, type, ref rc);
+        }
+
         public static string GetRuntimeKey(int id, Type type, ref int rc) {
             rc = -1;
             return "";

@@ -45,7 +45,7 @@ namespace SBSimpleSSHServer
 		{
 			FOwner = Owner;
 			FSocket = Socket;
-			FSocket.NoDelay = true;
+			FSocket.NoDelay = true; // each SSH packet is its own send: no wait for the peer's delayed ACK
 			this.ID = ID;
 			var EP = (IPEndPoint)Socket.RemoteEndPoint;
 			RemoteAddress = EP.Address.ToString();
