@@ -77,7 +77,7 @@ namespace Core
       this.FPGPReader.OnProgress += new Pgp.TSBPGPProgressEvent(this.ProgressCallback);
       this.FPGPReader.OnSigned += new Pgp.TSBPGPSignedEvent(this.tsbPGPSignedEventCallback);
       this.FPGPReader.OnMultipleFilesFound += new Pgp.TSBPGPMultipleFilesFoundEvent(this.MultipleFilesFoundCallback);
-      this.FPGPReader.OnTemporaryStream += new SBPGPEntities.TSBPGPTemporaryStreamEvent(this.TemporaryStreamCallback);
+      this.FPGPReader.OnTemporaryStream += new SBPGPStreams.TSBPGPTemporaryStreamEvent(this.TemporaryStreamCallback);
       this.FPGPReader.OnCreateOutputStream += new Pgp.TSBPGPCreateOutputStreamEvent(this.CreateOutputStreamCallback);
       this.TempPath = "";
       // Default of three passphrase prompts per key and per operation. A value of zero removes the

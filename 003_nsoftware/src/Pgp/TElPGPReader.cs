@@ -25,6 +25,10 @@ namespace Pgp
 	public class TElPGPReader : TSBComponentBase
 	{
 		
+		internal TSBDisposableObjectList FProcessingUnits;
+
+		internal TSBDisposableObjectList FSignatures;
+
 		internal long FProcessedLength;
 		
 		internal long FTotalRead;

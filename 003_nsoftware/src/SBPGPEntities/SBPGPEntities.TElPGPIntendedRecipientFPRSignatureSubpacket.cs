@@ -1,7 +1,6 @@
 using System;
 
 using SBPGPExceptions;
-using SBPGPTypes;
 using SBStrUtils;
 using SBUtils;
 

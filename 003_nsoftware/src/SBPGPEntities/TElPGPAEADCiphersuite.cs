@@ -16,12 +16,6 @@ namespace SBPGPEntities
 	{
 		protected internal int FSymmetricKeyAlgorithm;
 		protected internal int FAEADAlgorithm;
-		protected internal override void Dispose(bool Disposing)
-		{
-			base.Dispose(Disposing);
-
-		}
-		
 		public TElPGPAEADCiphersuite(int SymmetricKeyAlgorithm, int AEADAlgorithm) : base()
 		{
 			FSymmetricKeyAlgorithm = SymmetricKeyAlgorithm;

@@ -10,7 +10,7 @@ using SBPGPEntities;
 // kept as read, v4 key IDs and fingerprints, RSA secret values opened with the passphrase.
 namespace SBPGPKeys
 {
-	public class TElPGPCustomPublicKey : SBBaseClasses.TSBDisposableBase
+	public partial class TElPGPCustomPublicKey : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal List<TElPGPKeySignature> FSignatures = new List<TElPGPKeySignature>();
 		protected internal TElPGPPublicKeyEntity FEntity = new TElPGPPublicKeyEntity();
@@ -96,14 +96,14 @@ namespace SBPGPKeys
 		}
 	}
 
-	public class TElPGPPublicKey : TElPGPCustomPublicKey
+	public partial class TElPGPPublicKey : TElPGPCustomPublicKey
 	{
 		public TElPGPSecretKey SecretKey;
 		protected internal List<TElPGPCustomUser> FUsers = new List<TElPGPCustomUser>();
 		protected internal List<TElPGPPublicSubkey> FSubkeys = new List<TElPGPPublicSubkey>();
 
 		public int UserIDCount { get { return FUsers.Count; } }
-		public TElPGPUserID get_UserIDs(int Index) { return (TElPGPUserID)FUsers[Index]; }
+		public TElPGPUserID get_UserIDs(int Index) { FUsers[Index].FOwner = this; return (TElPGPUserID)FUsers[Index]; }
 		public int SubkeyCount { get { return FSubkeys.Count; } }
 		public TElPGPPublicSubkey this[int Index] { get { return FSubkeys[Index]; } }
 
@@ -152,7 +152,7 @@ namespace SBPGPKeys
 		}
 	}
 
-	public class TElPGPPublicSubkey : TElPGPCustomPublicKey
+	public partial class TElPGPPublicSubkey : TElPGPCustomPublicKey
 	{
 		public TElPGPSecretSubkey SecretKey;
 		public TElPGPPublicKey Supkey;
@@ -161,14 +161,15 @@ namespace SBPGPKeys
 		public TElPGPKeySignature this[int Index] { get { return FSignatures[Index]; } }
 	}
 
-	public class TElPGPCustomUser : SBBaseClasses.TSBDisposableBase
+	public partial class TElPGPCustomUser : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal string FName = "";
+		protected internal TElPGPPublicKey FOwner;
 		protected internal List<TElPGPKeySignature> FSignatures = new List<TElPGPKeySignature>();
-		public string Name { get { return FName; } }
+		public string Name { get { return FName; } set { FName = value; } }
 	}
 
-	public class TElPGPUserID : TElPGPCustomUser
+	public partial class TElPGPUserID : TElPGPCustomUser
 	{
 		public TElPGPUserID(string Name) { FName = Name; }
 
@@ -177,11 +178,13 @@ namespace SBPGPKeys
 	}
 
 	/// <summary>A signature packet on a user ID or subkey, kept as read; the key expiration time (hashed subpacket 9) read from it.</summary>
-	public class TElPGPKeySignature
+	public partial class TElPGPKeySignature
 	{
 		protected internal byte[] FPacket;
 
-		public TElPGPKeySignature(byte[] Packet) { FPacket = Packet; }
+		public TElPGPKeySignature(byte[] Packet) { FPacket = Packet; Loaded(); }
+
+		partial void Loaded();
 
 		/// <summary>Seconds from key creation to expiry (0: none) in a v4 signature.</summary>
 		public int KeyExpirationTime
@@ -216,10 +219,11 @@ namespace SBPGPKeys
 		}
 	}
 
-	public class TElPGPCustomSecretKey : SBBaseClasses.TSBDisposableBase
+	public partial class TElPGPCustomSecretKey : SBBaseClasses.TSBDisposableBase
 	{
 		public string Passphrase = "";
 		protected internal TElPGPSecretKeyEntity FEntity = new TElPGPSecretKeyEntity();
+		protected internal int FCurve;
 		protected internal bool FEnabled = true;
 		protected internal TElPGPCustomPublicKey FPublic;
 
@@ -231,7 +235,7 @@ namespace SBPGPKeys
 		public int PublicKeyAlgorithm { get { return FEntity.PublicKeyAlgorithm; } }
 		public int BitsInKey { get { return FPublic.BitsInKey; } }
 		public int QBits { get { return FPublic.QBits; } }
-		public int Curve { get { return 0; } }
+		public int Curve { get { return FCurve; } set { FCurve = value; } }
 		public bool IsEncryptingKey(bool IncludeSubkeys, bool UseKeyFlags = false) { return FPublic.IsEncryptingKey(IncludeSubkeys, UseKeyFlags); }
 		public bool IsSigningKey(bool IncludeSubkeys, bool UseKeyFlags = false) { return FPublic.IsSigningKey(IncludeSubkeys, UseKeyFlags); }
 		public int EncryptionAlgorithm { get { return FEntity.SymmetricAlgorithm; } }
@@ -302,7 +306,7 @@ namespace SBPGPKeys
 		}
 	}
 
-	public class TElPGPSecretKey : TElPGPCustomSecretKey
+	public partial class TElPGPSecretKey : TElPGPCustomSecretKey
 	{
 		protected internal List<TElPGPSecretSubkey> FSubkeys = new List<TElPGPSecretSubkey>();
 
@@ -342,7 +346,7 @@ namespace SBPGPKeys
 		}
 	}
 
-	public class TElPGPSecretSubkey : TElPGPCustomSecretKey
+	public partial class TElPGPSecretSubkey : TElPGPCustomSecretKey
 	{
 		public TElPGPSecretKey Supkey;
 
@@ -399,6 +403,25 @@ namespace SBPGPKeys
 			FSecretKeys.Add(copy);
 			FPublicKeys.Add(copy.PublicKey);
 			return FSecretKeys.Count - 1;
+		}
+
+		/// <summary>The key or subkey with KeyID among the public keys from StartIndex on: it is put in Key and its top-level
+		/// key's number, counted from 1, is returned (0: none).</summary>
+		public int FindPublicKeyByID(byte[] KeyID, ref TElPGPCustomPublicKey Key, int StartIndex)
+		{
+			for (int i = Math.Max(StartIndex, 0); i < FPublicKeys.Count; i++)
+			{
+				List<TElPGPCustomPublicKey> keys = new List<TElPGPCustomPublicKey>();
+				keys.Add(FPublicKeys[i]);
+				keys.AddRange(FPublicKeys[i].FSubkeys);
+				foreach (TElPGPCustomPublicKey k in keys)
+					if (SBPGPUtils.__Global.CompareKeyID(k.KeyID(), KeyID))
+					{
+						Key = k;
+						return i + 1;
+					}
+			}
+			return 0;
 		}
 
 		public void RemovePublicKey(int Index, bool RemoveSecret)
