@@ -419,6 +419,9 @@ namespace SBSimpleFTPS
 		/// FAsyncReply; a final reply the waiting command does not accept leaves the client idle.</summary>
 		protected internal void HandleCtlSocketReply(object Sender, SBSocket.TElSocket Socket, int Timeout, ref bool Idle)
 		{
+			// after the preliminary reply, the transfer's final reply (226) stays buffered for the command's reply loop
+			if ((FAsyncReply != 0) && (FAsyncReply < 200))
+				return;
 			short code = GetReply(false, Timeout);
 			if (code == 0)
 				return;
