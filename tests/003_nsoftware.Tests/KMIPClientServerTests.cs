@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests003
 {
     /// <summary>
-    /// KMIP: the client (TElKMIPClient over the TLS transport) and the server (TElKMIPServer.Process behind the TLS server
+    /// KMIP: the client engine (TElKMIPClient over the TLS transport) and the server (TElKMIPServer.Process behind the TLS server
     /// transport) on 127.0.0.1, with the messages in the TTLV encoding.
     /// </summary>
     public class KMIPClientServerTests
@@ -43,6 +43,7 @@ namespace Tests003
         internal static SBKMIPServer.TElKMIPServer KeyServer(System.Collections.Generic.Dictionary<string, TElKMIPObject> store)
         {
             var server = new SBKMIPServer.TElKMIPServer();
+            var attributes = new System.Collections.Generic.Dictionary<string, SBKMIPAttributes.TElKMIPAttributesList>();
             server.ResponseMessage.ProtocolVersion.Major = 1;
             server.ResponseMessage.ProtocolVersion.Minor = 4;
             server.ObribeMexationValidate += (object s, long c, TElKMIPCredentialList a, ref bool ok) => ok = a.Count == 1;
@@ -50,7 +51,20 @@ namespace Tests003
             {
                 string id = (store.Count + 1).ToString();
                 store[id] = r.RegisteredObject;
+                attributes[id] = new SBKMIPAttributes.TElKMIPAttributesList();
+                attributes[id].AddState(1);
                 server.RegisterObject(0, id, null, r.UniqueID);
+            };
+            server.OnCreateObject += (object s, long c, TElKMIPCreateRequest r, ref int st) =>
+            {
+                var bits = (SBKMIPAttributes.TElKMIPCryptographicLengthAttribute)r.TemplateAttribute.GetItemByName("Cryptographic Length");
+                var material = new byte[bits.Value / 8];
+                new Random(1).NextBytes(material);
+                string id = (store.Count + 1).ToString();
+                store[id] = AesKey(material);
+                attributes[id] = new SBKMIPAttributes.TElKMIPAttributesList();
+                attributes[id].AddState(1);
+                server.CreateObject(0, r.ObjectType, id, null, r.UniqueID);
             };
             server.OnGetObject += (object s, long c, TElKMIPGetRequest r, ref int st) =>
             {
@@ -62,6 +76,20 @@ namespace Tests003
                 var ids = new SBStringList.TElStringList();
                 foreach (var k in store.Keys) ids.Add(k);
                 server.Locate(0, ids, 0, r.UniqueID);
+            };
+            server.OnGetAttributes += (object s, long c, TElKMIPGetAttributesRequest r, ref int st) =>
+            {
+                if (!attributes.TryGetValue(r.UniqueIdentifier, out var all)) { st = server.BaseFailureResponse(r.Operation, (int)TElKMIPResultReason.mrrItemNotFound, r.UniqueID); return; }
+                var named = new SBKMIPAttributes.TElKMIPAttributesList();
+                for (int i = 0; i < all.Count; i++)
+                    for (int j = 0; j < r.AttributeNamesCount; j++)
+                        if (all[i].Name == r[j]) named.Add(all[i]);
+                server.GetAttributes(0, r.UniqueIdentifier, named, r.UniqueID);
+            };
+            server.OnAddAttribute += (object s, long c, TElKMIPAddAttributeRequest r, ref int st) =>
+            {
+                attributes[r.UniqueIdentifier].Add(r.Attribute);
+                server.AddAttribute(0, r.UniqueIdentifier, r.Attribute, r.UniqueID);
             };
             server.OnDestroyObject += (object s, long c, TElKMIPDestroyRequest r, ref int st) =>
             {
@@ -84,61 +112,57 @@ namespace Tests003
             Assert.Equal("Error checking authentication", denied[0].ResultMessage);
         }
 
-        [Fact]
-        public void ClientAndServerPairOverTls()
+        /// <summary>TElKMIPServer behind the TLS server transport on 127.0.0.1 (the owner's part of the simple server: decode, process, encode, submit).</summary>
+        static SBKMIPServerTransports.TElKMIPTLSServerTransport Listen(System.Collections.Generic.Dictionary<string, TElKMIPObject> store)
         {
-            var store = new System.Collections.Generic.Dictionary<string, TElKMIPObject>();
             var server = KeyServer(store);
             var listener = new SBKMIPServerTransports.TElKMIPTLSServerTransport { Host = "127.0.0.1", UseTLS = true };
             var certs = new SBCustomCertStorage.TElMemoryCertStorage();
             certs.Add(TLSServerTests.ServerCertificate().NativeCertificate, true);
             listener.CertStorage = certs;
-            // The owner's part of the simple server: decode, process, encode, submit.
             listener.OnRequestReceived += (id, type, data, reply) => reply.Submit(type, Wire(server.Process(Read<TElKMIPRequestMessage>(data))));
             listener.Start(0);
+            return listener;
+        }
+
+        [Fact]
+        public void ClientEngineAddsListsReadsAndRemovesKeys()
+        {
+            var store = new System.Collections.Generic.Dictionary<string, TElKMIPObject>();
+            var listener = Listen(store);
             try
             {
-                // The client side as the client engine wires it: TElKMIPClient builds, the TLS transport carries.
-                var client = new SBKMIPClient.TElKMIPClient();
-                var transport = new SBKMIPTransports.TElKMIPTLSTransport { BaseURL = "127.0.0.1:" + listener.BoundPort };
-                transport.Client.Enabled = true;
-                transport.Client.OnCertificateValidate += (object s, SBX509.TElX509Certificate c, ref SBX509.TSBCertificateValidity v, ref int r) => v = SBX509.TSBCertificateValidity.cvOk;
-                transport.OnGetResponse += (s, stream) => client.ProcessResponse(Read<TElKMIPResponseMessage>(SBStreams.__Global.StreamReadAll(stream)));
-                var log = new System.Collections.Generic.List<string>();
-                TElKMIPObject fetched = null;
-                client.OnRegisterObjectCompleted += (s, r) => log.Add("registered " + r.UniqueIdentifier);
-                client.OnGetObjectCompleted += (s, r) => { log.Add("get " + r.ResultStatus + " " + r.ResultMessage); fetched = r.ReturnedObject; };
-                client.OnLocateCompleted += (s, r) => log.Add("located " + r.UniqueIdentifiersCount);
-                client.OnDestroyObjectCompleted += (s, r) => log.Add("destroyed " + r.UniqueIdentifier);
-                void Send()
-                {
-                    TElKMIPRequestMessage m = null;
-                    client.CompleteRequest(ref m);
-                    m.TimeStamp = DateTime.UtcNow;
-                    Assert.Equal(200, transport.PerformRequest(new System.IO.MemoryStream(Wire(m))));
-                }
+                // The engine as the KMIPClient component makes it, the component as its event sink.
+                var component = new nsoftware.SecureBlackbox.KMIPClient();
+                component.OnTLSCertValidate += (s, e) => e.Accept = true;
+                var engine = new Core.KMIPClient2(component, new object());
+                engine.SetServerUrl("kmips://127.0.0.1:" + listener.BoundPort);
+                engine.SetUserName("user");
+                engine.SetPassword("secret");
+                byte[] material = new byte[32];
+                new Random(9).NextBytes(material);
+                var key = new SBSymmetricCrypto.TElSymmetricKeyMaterial(SBConstants.__Global.SB_ALGORITHM_CNT_AES256) { Key = material };
+                var pinned = new Core.CryptoKey2();
+                pinned.AssignKey(key);
+                engine.SetPinnedKey(pinned);
 
-                byte[] material = new byte[16];
-                new Random(5).NextBytes(material);
-                client.InitRequest(1, 4, false, false, 2, false);
-                client.AddAuthentication(new TElKMIPPasswordCredential("user", "secret"));
-                client.RegisterObject(2, AesKey(material), null, null);
-                Send();
-                client.InitRequest(1, 4, false, false, 2, false);
-                client.AddAuthentication(new TElKMIPPasswordCredential("user", "secret"));
-                client.GetObject("1", null, null);
-                client.Locate(null, 10, 0, 1, 0, null);
-                client.DestroyObject("1", null);
-                Send();
-                Assert.Equal(material, ((TElKMIPPlaintextKeyValue)((TElKMIPSymmetricKeyObject)fetched).KeyBlock.KeyValue).KeyMaterial);
-
-                // An unknown object id: the server's Item Not Found reaches the Get completion as a failure.
-                client.InitRequest(1, 4, false, false, 2, false);
-                client.AddAuthentication(new TElKMIPPasswordCredential("user", "secret"));
-                client.GetObject("1", null, null);
-                Send();
-                Assert.Equal(new[] { "registered 1", "get 0 ", "located 1", "destroyed 1", "get 1 Object not found" }, log);
-                Assert.Empty(store);
+                string id = engine.AddKey("", false);
+                Assert.Equal("1", id);
+                Assert.Equal("2", engine.GenerateKey("AES", "", "", 128, "", false));
+                engine.List(0, "objectid", 0, 0, false);
+                Assert.Equal(2, engine.GetObjectCache().Count);
+                engine.SetPinnedKey(null);
+                engine.ReadKey(id);
+                Assert.Equal(material, ((SBSymmetricCrypto.TElSymmetricKeyMaterial)engine.GetPinnedKey().NativeKey).Key);
+                engine.SetAttribute(id, "Object Group", "keys", false);
+                Assert.Equal("keys", engine.ReadAttribute(id, "Object Group"));
+                engine.Remove(id);
+                Assert.Equal(new[] { "2" }, store.Keys);
+                // An unknown object id: the server's Item Not Found comes back as the engine's error.
+                var e = Assert.ThrowsAny<Exception>(() => engine.ReadKey(id));
+                Assert.Contains("Object not found", e.Message);
+                // The component's own methods stop at the refusing licence check.
+                Assert.Throws<System.ComponentModel.LicenseException>(() => component.ReadKey(id));
             }
             finally
             {
@@ -147,4 +171,3 @@ namespace Tests003
         }
     }
 }
-

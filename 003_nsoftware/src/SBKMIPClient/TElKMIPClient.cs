@@ -95,6 +95,42 @@ namespace SBKMIPClient
 				Item.Attributes.Assign(Attributes);
 		}
 
+		public void GetAttributes(string UniqueIdentifier, string[] AttributeNames, TElKMIPMessageExtension MessageExtension)
+		{
+			TElKMIPGetAttributesRequest Item = (TElKMIPGetAttributesRequest)AddItem(TSBKMIPOperation.koGetAttributes, MessageExtension);
+			Item.UniqueIdentifier = UniqueIdentifier;
+			if (AttributeNames != null)
+				foreach (string Name in AttributeNames)
+					Item.AddAttributeName(Name);
+		}
+
+		public void ActivateObject(string UniqueIdentifier, TElKMIPMessageExtension MessageExtension)
+		{
+			((TElKMIPActivateRequest)AddItem(TSBKMIPOperation.koActivate, MessageExtension)).UniqueIdentifier = UniqueIdentifier;
+		}
+
+		public void AddAttribute(TElKMIPAttribute Attribute, string UniqueIdentifier, TElKMIPMessageExtension MessageExtension)
+		{
+			TElKMIPAddAttributeRequest Item = (TElKMIPAddAttributeRequest)AddItem(TSBKMIPOperation.koAddAttribute, MessageExtension);
+			Item.UniqueIdentifier = UniqueIdentifier;
+			Item.Attribute = Attribute;
+		}
+
+		public void ModifyAttribute(TElKMIPAttribute Attribute, string UniqueIdentifier, TElKMIPMessageExtension MessageExtension)
+		{
+			TElKMIPModifyAttributeRequest Item = (TElKMIPModifyAttributeRequest)AddItem(TSBKMIPOperation.koModifyAttribute, MessageExtension);
+			Item.UniqueIdentifier = UniqueIdentifier;
+			Item.Attribute = Attribute;
+		}
+
+		public void DeleteAttribute(string AttributeName, int AttributeIndex, string UniqueIdentifier, TElKMIPMessageExtension MessageExtension)
+		{
+			TElKMIPDeleteAttributeRequest Item = (TElKMIPDeleteAttributeRequest)AddItem(TSBKMIPOperation.koDeleteAttribute, MessageExtension);
+			Item.UniqueIdentifier = UniqueIdentifier;
+			Item.AttributeName = AttributeName;
+			Item.AttributeIndex = AttributeIndex;
+		}
+
 		public void DestroyObject(string UniqueIdentifier, TElKMIPMessageExtension MessageExtension)
 		{
 			((TElKMIPDestroyRequest)AddItem(TSBKMIPOperation.koDestroy, MessageExtension)).UniqueIdentifier = UniqueIdentifier;
@@ -148,11 +184,6 @@ namespace SBKMIPClient
 		}
 
 		// The operations whose request items are declarations only (SBKMIPOperations.Declarations.cs).
-		public void ActivateObject(string UniqueIdentifier, TElKMIPMessageExtension MessageExtension) { throw new EElKMIPError("Operation is not supported"); }
-		public void AddAttribute(TElKMIPAttribute Attribute, string UniqueIdentifier, TElKMIPMessageExtension MessageExtension) { throw new EElKMIPError("Operation is not supported"); }
-		public void ModifyAttribute(TElKMIPAttribute Attribute, string UniqueIdentifier, TElKMIPMessageExtension MessageExtension) { throw new EElKMIPError("Operation is not supported"); }
-		public void DeleteAttribute(string AttributeName, int AttributeIndex, string UniqueIdentifier, TElKMIPMessageExtension MessageExtension) { throw new EElKMIPError("Operation is not supported"); }
-		public void GetAttributes(string UniqueIdentifier, string[] AttributeNames, TElKMIPMessageExtension MessageExtension) { throw new EElKMIPError("Operation is not supported"); }
 		public void CreateKeyPair(TElKMIPTemplateAttribute CommonTemplateAttribute, TElKMIPTemplateAttribute PrivateKeyTemplateAttribute, TElKMIPTemplateAttribute PublicKeyTemplateAttribute, TElKMIPMessageExtension MessageExtension) { throw new EElKMIPError("Operation is not supported"); }
 		public void Certify(string UniqueIdentifier, TElKMIPTemplateAttribute TemplateAttribute, TElKMIPMessageExtension MessageExtension) { throw new EElKMIPError("Operation is not supported"); }
 

@@ -35,24 +35,18 @@ namespace SBKMIPOperations
 		public int CryptographicUsageMask, LeaseTime;
 		public long UsageLimitsCount;
 		public TElKMIPTemplateAttribute TemplateAttribute = new TElKMIPTemplateAttribute();
-		public TElKMIPAttributesList Attributes = new TElKMIPAttributesList();
 	}
 
-	public class TElKMIPActivateRequest : TElKMIPDeclaredRequest { public TElKMIPActivateRequest(string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koActivate, UniqueID) { } }
-	public class TElKMIPAddAttributeRequest : TElKMIPDeclaredRequest { public TElKMIPAddAttributeRequest(string UniqueIdentifier, TElKMIPAttribute Attribute, byte[] UniqueID) : base(TSBKMIPOperation.koAddAttribute, UniqueID) { } }
 	public class TElKMIPArchiveRequest : TElKMIPDeclaredRequest { public TElKMIPArchiveRequest(string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koArchive, UniqueID) { } }
 	public class TElKMIPCancelRequest : TElKMIPDeclaredRequest { public TElKMIPCancelRequest(byte[] AsynchronousCorrelationValue, byte[] UniqueID) : base(TSBKMIPOperation.koCancel, UniqueID) { } }
 	public class TElKMIPCertifyRequest : TElKMIPDeclaredRequest { public TElKMIPCertifyRequest(string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koCertify, UniqueID) { } }
 	public class TElKMIPCheckRequest : TElKMIPDeclaredRequest { public TElKMIPCheckRequest(string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koCheck, UniqueID) { } }
 	public class TElKMIPCreateKeyPairRequest : TElKMIPDeclaredRequest { public TElKMIPCreateKeyPairRequest(byte[] UniqueID) : base(TSBKMIPOperation.koCreateKeyPair, UniqueID) { } }
 	public class TElKMIPCreateSplitKeyRequest : TElKMIPDeclaredRequest { public TElKMIPCreateSplitKeyRequest(byte[] UniqueID) : base(TSBKMIPOperation.koCreateSplitKey, UniqueID) { } }
-	public class TElKMIPDeleteAttributeRequest : TElKMIPDeclaredRequest { public TElKMIPDeleteAttributeRequest(string UniqueIdentifier, string AttributeName, byte[] UniqueID) : base(TSBKMIPOperation.koDeleteAttribute, UniqueID) { } }
 	public class TElKMIPDiscoverVersionsRequest : TElKMIPDeclaredRequest { public TElKMIPDiscoverVersionsRequest(byte[] UniqueID) : base(TSBKMIPOperation.koDiscoverVersions, UniqueID) { } }
 	public class TElKMIPGetAttributeListRequest : TElKMIPDeclaredRequest { public TElKMIPGetAttributeListRequest(string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koGetAttributeList, UniqueID) { } }
-	public class TElKMIPGetAttributesRequest : TElKMIPDeclaredRequest { public TElKMIPGetAttributesRequest(string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koGetAttributes, UniqueID) { } }
 	public class TElKMIPGetUsageAllocationRequest : TElKMIPDeclaredRequest { public TElKMIPGetUsageAllocationRequest(long UsageLimitsCount, string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koGetUsageAllocation, UniqueID) { } }
 	public class TElKMIPJoinSplitKeyRequest : TElKMIPDeclaredRequest { public TElKMIPJoinSplitKeyRequest(byte[] UniqueID) : base(TSBKMIPOperation.koJoinSplitKey, UniqueID) { } }
-	public class TElKMIPModifyAttributeRequest : TElKMIPDeclaredRequest { public TElKMIPModifyAttributeRequest(string UniqueIdentifier, TElKMIPAttribute Attribute, byte[] UniqueID) : base(TSBKMIPOperation.koModifyAttribute, UniqueID) { } }
 	public class TElKMIPObtainLeaseRequest : TElKMIPDeclaredRequest { public TElKMIPObtainLeaseRequest(string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koObtainLease, UniqueID) { } }
 	public class TElKMIPQueryRequest : TElKMIPDeclaredRequest { public TElKMIPQueryRequest(byte[] UniqueID) : base(TSBKMIPOperation.koQuery, UniqueID) { } }
 	public class TElKMIPReCertifyRequest : TElKMIPDeclaredRequest { public TElKMIPReCertifyRequest(string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koReCertify, UniqueID) { } }
@@ -61,17 +55,12 @@ namespace SBKMIPOperations
 	public class TElKMIPRevokeRequest : TElKMIPDeclaredRequest { public TElKMIPRevokeRequest(byte[] UniqueID) : base(TSBKMIPOperation.koRevoke, UniqueID) { } }
 	public class TElKMIPValidateRequest : TElKMIPDeclaredRequest { public TElKMIPValidateRequest(byte[] UniqueID) : base(TSBKMIPOperation.koValidate, UniqueID) { } }
 
-	public class TElKMIPActivateResponse : TElKMIPDeclaredResponse { public TElKMIPActivateResponse(int ResultStatus, string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koActivate, ResultStatus, UniqueID) { } }
-	public class TElKMIPAddAttributeResponse : TElKMIPDeclaredResponse { public TElKMIPAddAttributeResponse(int ResultStatus, string UniqueIdentifier, TElKMIPAttribute Attribute, byte[] UniqueID) : base(TSBKMIPOperation.koAddAttribute, ResultStatus, UniqueID) { } }
 	public class TElKMIPArchiveResponse : TElKMIPDeclaredResponse { public TElKMIPArchiveResponse(int ResultStatus, string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koArchive, ResultStatus, UniqueID) { } }
 	public class TElKMIPCheckResponse : TElKMIPDeclaredResponse { public TElKMIPCheckResponse(int ResultStatus, string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koCheck, ResultStatus, UniqueID) { } }
-	public class TElKMIPDeleteAttributeResponse : TElKMIPDeclaredResponse { public TElKMIPDeleteAttributeResponse(int ResultStatus, string UniqueIdentifier, TElKMIPAttribute Attribute, byte[] UniqueID) : base(TSBKMIPOperation.koDeleteAttribute, ResultStatus, UniqueID) { } }
 	public class TElKMIPDeriveKeyResponse : TElKMIPDeclaredResponse { public TElKMIPDeriveKeyResponse(int ResultStatus, string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koDeriveKey, ResultStatus, UniqueID) { } }
 	public class TElKMIPDecryptResponse : TElKMIPDeclaredResponse { public TElKMIPDecryptResponse(int ResultStatus, string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koDecrypt, ResultStatus, UniqueID) { } }
 	public class TElKMIPEncryptResponse : TElKMIPDeclaredResponse { public TElKMIPEncryptResponse(int ResultStatus, string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koEncrypt, ResultStatus, UniqueID) { } }
-	public class TElKMIPGetAttributesResponse : TElKMIPDeclaredResponse { public TElKMIPGetAttributesResponse(int ResultStatus, string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koGetAttributes, ResultStatus, UniqueID) { } }
 	public class TElKMIPGetUsageAllocationResponse : TElKMIPDeclaredResponse { public TElKMIPGetUsageAllocationResponse(int ResultStatus, string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koGetUsageAllocation, ResultStatus, UniqueID) { } }
-	public class TElKMIPModifyAttributeResponse : TElKMIPDeclaredResponse { public TElKMIPModifyAttributeResponse(int ResultStatus, string UniqueIdentifier, TElKMIPAttribute Attribute, byte[] UniqueID) : base(TSBKMIPOperation.koModifyAttribute, ResultStatus, UniqueID) { } }
 	public class TElKMIPObtainLeaseResponse : TElKMIPDeclaredResponse { public TElKMIPObtainLeaseResponse(int ResultStatus, byte[] UniqueID) : base(TSBKMIPOperation.koObtainLease, ResultStatus, UniqueID) { } }
 	public class TElKMIPQueryResponse : TElKMIPDeclaredResponse { public TElKMIPQueryResponse(int ResultStatus, byte[] UniqueID) : base(TSBKMIPOperation.koQuery, ResultStatus, UniqueID) { } }
 	public class TElKMIPReCertifyResponse : TElKMIPDeclaredResponse { public TElKMIPReCertifyResponse(int ResultStatus, string UniqueIdentifier, byte[] UniqueID) : base(TSBKMIPOperation.koReCertify, ResultStatus, UniqueID) { } }

@@ -7,7 +7,7 @@ using static SBBufferUtils.__Global;
 using static SBKMIPEncodingCommon.__Global;
 
 // Written from their callers (the batch item factory, the servers' Do*/completion methods, the client engine): the
-// Register, Get, Locate and Destroy request/response items of the KMIP specification, absent from the first commit,
+// Register, Get, Get Attributes, Add/Modify/Delete Attribute, Activate, Locate and Destroy request/response items of the KMIP specification, absent from the first commit,
 // in the style of the first-commit Create request and Register response (fields checked by IsSet, parse problems
 // reported through ParsingError, failed replies without payload).
 namespace SBKMIPOperations
@@ -558,6 +558,413 @@ namespace SBKMIPOperations
 		{
 			get { return FReturnedObject; }
 			set { FReturnedObject = value; }
+		}
+	}
+
+	/// <summary>Get Attributes: Unique Identifier and the names of the attributes asked for (none: all).</summary>
+	public class TElKMIPGetAttributesRequest : TElKMIPUniqueIdentifierRequest
+	{
+		protected internal System.Collections.Generic.List<string> FAttributeNames = new System.Collections.Generic.List<string>();
+
+		public TElKMIPGetAttributesRequest(string UniqueIdentifier = "", byte[] UniqueID = null) : base(TSBKMIPOperation.koGetAttributes, UniqueIdentifier, UniqueID)
+		{
+		}
+
+		protected internal override void Clear()
+		{
+			base.Clear();
+			FAttributeNames.Clear();
+		}
+
+		public int AddAttributeName(string Name)
+		{
+			FAttributeNames.Add(Name);
+			return FAttributeNames.Count - 1;
+		}
+
+		protected internal override void SavePayload(TElKMIPNode APayload)
+		{
+			base.SavePayload(APayload);
+			foreach (string Name in FAttributeNames)
+				APayload.AddChildNode(new TElKMIPNode(SB_KMIP_TAG_ATTRIBUTE_NAME, SB_KMIP_TYPE_TEXT_STRING, Name));
+		}
+
+		protected internal override bool LoadPayloadField(TElKMIPNode AField)
+		{
+			if (!CompareContent(AField.TagName, SB_KMIP_TAG_ATTRIBUTE_NAME))
+				return base.LoadPayloadField(AField);
+			FAttributeNames.Add(AField.ValueAsString);
+			return true;
+		}
+
+		public override void Assign(TElKMIPRequestBatchItem Source)
+		{
+			base.Assign(Source);
+			FAttributeNames.Clear();
+			FAttributeNames.AddRange(((TElKMIPGetAttributesRequest)Source).FAttributeNames);
+		}
+
+		public int AttributeNamesCount
+		{
+			get { return FAttributeNames.Count; }
+		}
+
+		[System.Runtime.CompilerServices.IndexerName("AttributeNames")]
+		public string this[int Index]
+		{
+			get { return FAttributeNames[Index]; }
+		}
+	}
+
+	/// <summary>Get Attributes response: Unique Identifier and the attributes found.</summary>
+	public class TElKMIPGetAttributesResponse : TElKMIPResponseBatchItem
+	{
+		protected internal string FUniqueIdentifier;
+		protected internal TElKMIPAttributesList FAttributes = new TElKMIPAttributesList();
+
+		public TElKMIPGetAttributesResponse(int ResultStatus, string UniqueIdentifier = "", byte[] UniqueID = null) : base(TSBKMIPOperation.koGetAttributes, ResultStatus, UniqueID)
+		{
+			FUniqueIdentifier = UniqueIdentifier;
+		}
+
+		protected internal override void Clear()
+		{
+			base.Clear();
+			FUniqueIdentifier = "";
+			FAttributes.Clear();
+		}
+
+		public override bool IsSet()
+		{
+			return base.IsSet() && (FResultStatus == TSBKMIPResultStatus.rsOperationFailed || FUniqueIdentifier != "");
+		}
+
+		public override void SaveToNode(TElKMIPNode ANode)
+		{
+			if (!IsSet())
+				throw new EElKMIPError("Invalid Batch Item");
+			base.SaveToNode(ANode);
+			if (FResultStatus == TSBKMIPResultStatus.rsOperationFailed)
+				return;
+			int P = ANode.AddChildNode(new TElKMIPNode(SB_KMIP_TAG_RESPONSE_PAYLOAD));
+			ANode[P].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_UNIQUE_IDENTIFIER, SB_KMIP_TYPE_TEXT_STRING, FUniqueIdentifier));
+			FAttributes.SaveToParentNode(ANode[P]);
+		}
+
+		public override void LoadFromNode(TElKMIPNode ANode, bool LiberalMode = true)
+		{
+			if (!CompareContent(ANode.TagName, SB_KMIP_TAG_BATCH_ITEM))
+			{
+				SBKMIPCommon.__Global.ParsingError(TSBKMIPLoadErrors.laeParsingError, "Wrong Tag Name", LiberalMode, ref FLoadResult, ref FLoadErrorMessage);
+				return;
+			}
+			Clear();
+			int P = BaseLoadFromNode(ANode, LiberalMode);
+			if (P < 0)
+				return;
+			TElKMIPAttributeFactory Factory = new TElKMIPAttributeFactory();
+			for (int i = 0; i < ANode[P].ChildNodesCount; i++)
+			{
+				TElKMIPNode Field = ANode[P][i];
+				if (CompareContent(Field.TagName, SB_KMIP_TAG_UNIQUE_IDENTIFIER))
+					FUniqueIdentifier = Field.ValueAsString;
+				else if (CompareContent(Field.TagName, SB_KMIP_TAG_ATTRIBUTE))
+				{
+					try
+					{
+						TElKMIPAttribute Attribute = Factory.CreateInstance(Field);
+						Attribute.LoadFromNode(Field);
+						FAttributes.Add(Attribute);
+					}
+					catch (Exception)
+					{
+						SBKMIPCommon.__Global.ParsingError(TSBKMIPLoadErrors.laeParsingError, "Invalid Attribute", LiberalMode, ref FLoadResult, ref FLoadErrorMessage);
+					}
+				}
+				else
+					SBKMIPCommon.__Global.ParsingError(TSBKMIPLoadErrors.laeUnknownField, "Message contains unknown field(s)", LiberalMode, ref FLoadResult, ref FLoadErrorMessage);
+			}
+		}
+
+		public override void Assign(TElKMIPResponseBatchItem Source)
+		{
+			if (!(Source is TElKMIPGetAttributesResponse))
+				throw new EElKMIPError("Invalid type cast");
+			base.Assign(Source);
+			FUniqueIdentifier = ((TElKMIPGetAttributesResponse)Source).FUniqueIdentifier;
+			FAttributes.Assign(((TElKMIPGetAttributesResponse)Source).FAttributes);
+		}
+
+		public string UniqueIdentifier
+		{
+			get { return FUniqueIdentifier; }
+			set { FUniqueIdentifier = value; }
+		}
+
+		public TElKMIPAttributesList Attributes
+		{
+			get { return FAttributes; }
+		}
+	}
+
+	/// <summary>Activate: the Unique Identifier only.</summary>
+	public class TElKMIPActivateRequest : TElKMIPUniqueIdentifierRequest
+	{
+		public TElKMIPActivateRequest(string UniqueIdentifier = "", byte[] UniqueID = null) : base(TSBKMIPOperation.koActivate, UniqueIdentifier, UniqueID)
+		{
+		}
+	}
+
+	/// <summary>Requests carrying a Unique Identifier and one Attribute (Add Attribute, Modify Attribute).</summary>
+	public class TElKMIPAttributeRequest : TElKMIPUniqueIdentifierRequest
+	{
+		protected internal TElKMIPAttribute FAttribute;
+
+		public TElKMIPAttributeRequest(int Operation, string UniqueIdentifier, TElKMIPAttribute Attribute, byte[] UniqueID) : base(Operation, UniqueIdentifier, UniqueID)
+		{
+			FAttribute = TElKMIPAttributeResponse.CopyAttribute(Attribute);
+		}
+
+		protected internal override void Clear()
+		{
+			base.Clear();
+			FAttribute = null;
+		}
+
+		public override bool IsSet()
+		{
+			return base.IsSet() && FAttribute != null;
+		}
+
+		protected internal override void SavePayload(TElKMIPNode APayload)
+		{
+			base.SavePayload(APayload);
+			FAttribute.SaveToNode(APayload[APayload.AddChildNode(null)], true);
+		}
+
+		protected internal override bool LoadPayloadField(TElKMIPNode AField)
+		{
+			if (!CompareContent(AField.TagName, SB_KMIP_TAG_ATTRIBUTE))
+				return base.LoadPayloadField(AField);
+			FAttribute = TElKMIPAttributeResponse.LoadAttribute(AField);
+			return true;
+		}
+
+		public override void Assign(TElKMIPRequestBatchItem Source)
+		{
+			base.Assign(Source);
+			FAttribute = TElKMIPAttributeResponse.CopyAttribute(((TElKMIPAttributeRequest)Source).FAttribute);
+		}
+
+		public TElKMIPAttribute Attribute
+		{
+			get { return FAttribute; }
+			set { FAttribute = TElKMIPAttributeResponse.CopyAttribute(value); }
+		}
+	}
+
+	public class TElKMIPAddAttributeRequest : TElKMIPAttributeRequest
+	{
+		public TElKMIPAddAttributeRequest(string UniqueIdentifier = "", TElKMIPAttribute Attribute = null, byte[] UniqueID = null) : base(TSBKMIPOperation.koAddAttribute, UniqueIdentifier, Attribute, UniqueID)
+		{
+		}
+	}
+
+	public class TElKMIPModifyAttributeRequest : TElKMIPAttributeRequest
+	{
+		public TElKMIPModifyAttributeRequest(string UniqueIdentifier = "", TElKMIPAttribute Attribute = null, byte[] UniqueID = null) : base(TSBKMIPOperation.koModifyAttribute, UniqueIdentifier, Attribute, UniqueID)
+		{
+		}
+	}
+
+	/// <summary>Delete Attribute: Unique Identifier, Attribute Name and an optional Attribute Index.</summary>
+	public class TElKMIPDeleteAttributeRequest : TElKMIPUniqueIdentifierRequest
+	{
+		protected internal string FAttributeName;
+		protected internal int FAttributeIndex;
+
+		public TElKMIPDeleteAttributeRequest(string UniqueIdentifier = "", string AttributeName = "", byte[] UniqueID = null) : base(TSBKMIPOperation.koDeleteAttribute, UniqueIdentifier, UniqueID)
+		{
+			FAttributeName = AttributeName;
+		}
+
+		protected internal override void Clear()
+		{
+			base.Clear();
+			FAttributeName = "";
+			FAttributeIndex = 0;
+		}
+
+		public override bool IsSet()
+		{
+			return base.IsSet() && FAttributeName != "";
+		}
+
+		protected internal override void SavePayload(TElKMIPNode APayload)
+		{
+			base.SavePayload(APayload);
+			APayload.AddChildNode(new TElKMIPNode(SB_KMIP_TAG_ATTRIBUTE_NAME, SB_KMIP_TYPE_TEXT_STRING, FAttributeName));
+			if (FAttributeIndex > 0)
+				APayload.AddChildNode(new TElKMIPNode(SB_KMIP_TAG_ATTRIBUTE_INDEX, SB_KMIP_TYPE_INTEGER, FAttributeIndex, null));
+		}
+
+		protected internal override bool LoadPayloadField(TElKMIPNode AField)
+		{
+			if (CompareContent(AField.TagName, SB_KMIP_TAG_ATTRIBUTE_NAME))
+				FAttributeName = AField.ValueAsString;
+			else if (CompareContent(AField.TagName, SB_KMIP_TAG_ATTRIBUTE_INDEX))
+				FAttributeIndex = AField.ValueAsInteger;
+			else
+				return base.LoadPayloadField(AField);
+			return true;
+		}
+
+		public override void Assign(TElKMIPRequestBatchItem Source)
+		{
+			base.Assign(Source);
+			FAttributeName = ((TElKMIPDeleteAttributeRequest)Source).FAttributeName;
+			FAttributeIndex = ((TElKMIPDeleteAttributeRequest)Source).FAttributeIndex;
+		}
+
+		public string AttributeName
+		{
+			get { return FAttributeName; }
+			set { FAttributeName = value; }
+		}
+
+		public int AttributeIndex
+		{
+			get { return FAttributeIndex; }
+			set { FAttributeIndex = value; }
+		}
+	}
+
+	/// <summary>Responses carrying a Unique Identifier and, except Activate's, the Attribute concerned.</summary>
+	public class TElKMIPAttributeResponse : TElKMIPResponseBatchItem
+	{
+		protected internal string FUniqueIdentifier;
+		protected internal TElKMIPAttribute FAttribute;
+
+		public TElKMIPAttributeResponse(int Operation, int ResultStatus, string UniqueIdentifier, TElKMIPAttribute Attribute, byte[] UniqueID) : base(Operation, ResultStatus, UniqueID)
+		{
+			FUniqueIdentifier = UniqueIdentifier;
+			FAttribute = CopyAttribute(Attribute);
+		}
+
+		internal static TElKMIPAttribute CopyAttribute(TElKMIPAttribute Source)
+		{
+			if (Source == null)
+				return null;
+			TElKMIPAttribute Result = new TElKMIPAttributeFactory().CreateInstance(Source);
+			Result.Assign(Source);
+			return Result;
+		}
+
+		internal static TElKMIPAttribute LoadAttribute(TElKMIPNode ANode)
+		{
+			TElKMIPAttribute Result = new TElKMIPAttributeFactory().CreateInstance(ANode);
+			Result.LoadFromNode(ANode);
+			return Result;
+		}
+
+		protected internal override void Clear()
+		{
+			base.Clear();
+			FUniqueIdentifier = "";
+			FAttribute = null;
+		}
+
+		public override bool IsSet()
+		{
+			return base.IsSet() && (FResultStatus == TSBKMIPResultStatus.rsOperationFailed || FUniqueIdentifier != "");
+		}
+
+		public override void SaveToNode(TElKMIPNode ANode)
+		{
+			if (!IsSet())
+				throw new EElKMIPError("Invalid Batch Item");
+			base.SaveToNode(ANode);
+			if (FResultStatus == TSBKMIPResultStatus.rsOperationFailed)
+				return;
+			int P = ANode.AddChildNode(new TElKMIPNode(SB_KMIP_TAG_RESPONSE_PAYLOAD));
+			ANode[P].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_UNIQUE_IDENTIFIER, SB_KMIP_TYPE_TEXT_STRING, FUniqueIdentifier));
+			if (FAttribute != null)
+				FAttribute.SaveToNode(ANode[P][ANode[P].AddChildNode(null)], true);
+		}
+
+		public override void LoadFromNode(TElKMIPNode ANode, bool LiberalMode = true)
+		{
+			if (!CompareContent(ANode.TagName, SB_KMIP_TAG_BATCH_ITEM))
+			{
+				SBKMIPCommon.__Global.ParsingError(TSBKMIPLoadErrors.laeParsingError, "Wrong Tag Name", LiberalMode, ref FLoadResult, ref FLoadErrorMessage);
+				return;
+			}
+			Clear();
+			int P = BaseLoadFromNode(ANode, LiberalMode);
+			if (P < 0)
+				return;
+			for (int i = 0; i < ANode[P].ChildNodesCount; i++)
+			{
+				TElKMIPNode Field = ANode[P][i];
+				if (CompareContent(Field.TagName, SB_KMIP_TAG_UNIQUE_IDENTIFIER))
+					FUniqueIdentifier = Field.ValueAsString;
+				else if (CompareContent(Field.TagName, SB_KMIP_TAG_ATTRIBUTE))
+				{
+					try { FAttribute = LoadAttribute(Field); }
+					catch (Exception) { SBKMIPCommon.__Global.ParsingError(TSBKMIPLoadErrors.laeParsingError, "Invalid Attribute", LiberalMode, ref FLoadResult, ref FLoadErrorMessage); }
+				}
+				else
+					SBKMIPCommon.__Global.ParsingError(TSBKMIPLoadErrors.laeUnknownField, "Message contains unknown field(s)", LiberalMode, ref FLoadResult, ref FLoadErrorMessage);
+			}
+		}
+
+		public override void Assign(TElKMIPResponseBatchItem Source)
+		{
+			if (!(Source is TElKMIPAttributeResponse))
+				throw new EElKMIPError("Invalid type cast");
+			base.Assign(Source);
+			FUniqueIdentifier = ((TElKMIPAttributeResponse)Source).FUniqueIdentifier;
+			FAttribute = CopyAttribute(((TElKMIPAttributeResponse)Source).FAttribute);
+		}
+
+		public string UniqueIdentifier
+		{
+			get { return FUniqueIdentifier; }
+			set { FUniqueIdentifier = value; }
+		}
+
+		public TElKMIPAttribute Attribute
+		{
+			get { return FAttribute; }
+			set { FAttribute = CopyAttribute(value); }
+		}
+	}
+
+	public class TElKMIPActivateResponse : TElKMIPAttributeResponse
+	{
+		public TElKMIPActivateResponse(int ResultStatus, string UniqueIdentifier = "", byte[] UniqueID = null) : base(TSBKMIPOperation.koActivate, ResultStatus, UniqueIdentifier, null, UniqueID)
+		{
+		}
+	}
+
+	public class TElKMIPAddAttributeResponse : TElKMIPAttributeResponse
+	{
+		public TElKMIPAddAttributeResponse(int ResultStatus, string UniqueIdentifier = "", TElKMIPAttribute Attribute = null, byte[] UniqueID = null) : base(TSBKMIPOperation.koAddAttribute, ResultStatus, UniqueIdentifier, Attribute, UniqueID)
+		{
+		}
+	}
+
+	public class TElKMIPModifyAttributeResponse : TElKMIPAttributeResponse
+	{
+		public TElKMIPModifyAttributeResponse(int ResultStatus, string UniqueIdentifier = "", TElKMIPAttribute Attribute = null, byte[] UniqueID = null) : base(TSBKMIPOperation.koModifyAttribute, ResultStatus, UniqueIdentifier, Attribute, UniqueID)
+		{
+		}
+	}
+
+	public class TElKMIPDeleteAttributeResponse : TElKMIPAttributeResponse
+	{
+		public TElKMIPDeleteAttributeResponse(int ResultStatus, string UniqueIdentifier = "", TElKMIPAttribute Attribute = null, byte[] UniqueID = null) : base(TSBKMIPOperation.koDeleteAttribute, ResultStatus, UniqueIdentifier, Attribute, UniqueID)
+		{
 		}
 	}
 }

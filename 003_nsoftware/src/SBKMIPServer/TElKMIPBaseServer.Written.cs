@@ -45,6 +45,63 @@ namespace SBKMIPServer
 				FIDPlaceholder = UniqueIdentifier;
 		}
 
+		/// <summary>Adds a get-attributes response with copies of the attributes found.</summary>
+		public void GetAttributes(int ResultStatus, string UniqueIdentifier, TElKMIPAttributesList Attributes, byte[] UniqueID = null, TElKMIPMessageExtension MessageExtension = null, byte[] AsynchronousCorrelationValue = null)
+		{
+			int Index = FResponseMessage.AddBatchItem(SBKMIPConstants.TSBKMIPOperation.koGetAttributes, ResultStatus);
+			TElKMIPGetAttributesResponse Item = (TElKMIPGetAttributesResponse)FResponseMessage[Index];
+			Item.UniqueID = UniqueID;
+			Item.UniqueIdentifier = UniqueIdentifier;
+			if (Attributes != null)
+				Item.Attributes.Assign(Attributes);
+			CompleteItem(Index, MessageExtension, AsynchronousCorrelationValue);
+		}
+
+		public void ActivateObject(int ResultStatus, string UniqueIdentifier, byte[] UniqueID = null, TElKMIPMessageExtension MessageExtension = null, byte[] AsynchronousCorrelationValue = null)
+		{
+			AttributeResponse(SBKMIPConstants.TSBKMIPOperation.koActivate, ResultStatus, UniqueIdentifier, null, UniqueID, MessageExtension, AsynchronousCorrelationValue);
+		}
+
+		public void AddAttribute(int ResultStatus, string UniqueIdentifier, TElKMIPAttribute Attribute, byte[] UniqueID = null, TElKMIPMessageExtension MessageExtension = null, byte[] AsynchronousCorrelationValue = null)
+		{
+			AttributeResponse(SBKMIPConstants.TSBKMIPOperation.koAddAttribute, ResultStatus, UniqueIdentifier, Attribute, UniqueID, MessageExtension, AsynchronousCorrelationValue);
+		}
+
+		public void ModifyAttribute(int ResultStatus, string UniqueIdentifier, TElKMIPAttribute Attribute, byte[] UniqueID = null, TElKMIPMessageExtension MessageExtension = null, byte[] AsynchronousCorrelationValue = null)
+		{
+			AttributeResponse(SBKMIPConstants.TSBKMIPOperation.koModifyAttribute, ResultStatus, UniqueIdentifier, Attribute, UniqueID, MessageExtension, AsynchronousCorrelationValue);
+		}
+
+		public void DeleteAttribute(int ResultStatus, string UniqueIdentifier, TElKMIPAttribute Attribute, byte[] UniqueID = null, TElKMIPMessageExtension MessageExtension = null, byte[] AsynchronousCorrelationValue = null)
+		{
+			AttributeResponse(SBKMIPConstants.TSBKMIPOperation.koDeleteAttribute, ResultStatus, UniqueIdentifier, Attribute, UniqueID, MessageExtension, AsynchronousCorrelationValue);
+		}
+
+		void AttributeResponse(int Operation, int ResultStatus, string UniqueIdentifier, TElKMIPAttribute Attribute, byte[] UniqueID, TElKMIPMessageExtension MessageExtension, byte[] AsynchronousCorrelationValue)
+		{
+			int Index = FResponseMessage.AddBatchItem(Operation, ResultStatus);
+			TElKMIPAttributeResponse Item = (TElKMIPAttributeResponse)FResponseMessage[Index];
+			Item.UniqueID = UniqueID;
+			Item.UniqueIdentifier = UniqueIdentifier;
+			Item.Attribute = Attribute;
+			CompleteItem(Index, MessageExtension, AsynchronousCorrelationValue);
+		}
+
+		/// <summary>Adds a create response with the new object's type and identifier (and the attributes the server set).</summary>
+		public void CreateObject(int ResultStatus, int ObjectType, string UniqueIdentifier, TElKMIPTemplateAttribute TemplateAttribute = null, byte[] UniqueID = null, TElKMIPMessageExtension MessageExtension = null, byte[] AsynchronousCorrelationValue = null)
+		{
+			int Index = FResponseMessage.AddBatchItem(SBKMIPConstants.TSBKMIPOperation.koCreate, ResultStatus);
+			TElKMIPCreateResponse Item = (TElKMIPCreateResponse)FResponseMessage[Index];
+			Item.UniqueID = UniqueID;
+			Item.ObjectType = ObjectType;
+			Item.UniqueIdentifier = UniqueIdentifier;
+			if (TemplateAttribute != null)
+				Item.TemplateAttribute.Assign(TemplateAttribute);
+			CompleteItem(Index, MessageExtension, AsynchronousCorrelationValue);
+			if (ResultStatus == 0)
+				FIDPlaceholder = UniqueIdentifier;
+		}
+
 		/// <summary>Adds a destroy response naming the destroyed object.</summary>
 		public void DestroyObject(int ResultStatus, string UniqueIdentifier, byte[] UniqueID = null, TElKMIPMessageExtension MessageExtension = null, byte[] AsynchronousCorrelationValue = null)
 		{
