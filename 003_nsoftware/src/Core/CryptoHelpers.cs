@@ -246,29 +246,7 @@ namespace Core
 			return result;
 		}
 
-		public static int ConvertPublicKeyVerificationResult(SBPublicKeyCrypto.TSBPublicKeyVerificationResult VR)
-		{
-			int result;
-			switch (VR)
-			{
-				case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess:
-					result = 0;
-					break;
-				case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrInvalidSignature:
-					result = 2;
-					break;
-				case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrKeyNotFound:
-					result = 3;
-					break;
-				case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrFailure:
-					result = 4;
-					break;
-				default:
-					result = 1;
-					break;
-			}
-			return result;
-		}
+		// ConvertPublicKeyVerificationResult moved unchanged to CryptoHelpers.SAML.cs (issue 21).
 
 		/// <summary>
 		/// Code 1 has no matching result here and becomes pkvrFailure, like every other unknown

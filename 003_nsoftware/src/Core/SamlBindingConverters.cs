@@ -1,7 +1,6 @@
 // Moved unchanged (issue 21) from Core/ca29308124e7dc358431d975c48a2921815c5baf88e114387f120bcde773951d_0.output.cs, which
 // stays out of the build: the converters the SAML reader/writer engines call. Left there: the SP/IdP session-stage
-// and signature-policy converters (SBSAMLServiceProvider/SBSAMLIdentityProvider/SBXMLSAMLCommon are not built). Made partial: FlagChar,
-// absent everywhere, is written in SamlBindingConverters.Written.cs.
+// and signature-policy converters (SBSAMLServiceProvider/SBSAMLIdentityProvider/SBXMLSAMLCommon are not built).
 using SBXMLSAMLCore;
 using SBStringList;
 
@@ -10,7 +9,7 @@ namespace Core {
 	/// Converts between the toolkit's SAML enums and the plain integer and short codes callers use,
 	/// raising coded errors on values outside each mapping.
 	/// </summary>
-	public partial class SamlBindingConverters {
+	public class SamlBindingConverters {
 		/// <summary>
 		/// Accepts a comma- or semicolon-separated list such as "post,-soap", case-insensitively.
 		/// Names are applied in order, so a later "-X" clears a flag an earlier "X" set:
@@ -449,6 +448,20 @@ namespace Core {
 			default:
 				result = SBXMLSAMLCore.TSBSAMLXMLSignatureValidity.ssvUnknown;
 				break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Returns '+' when any bit of flag is set in flags. A negative short result from the mask
+		/// would give '-', but only bits 2 to 32 are passed here.
+		/// </summary>
+		internal static char FlagChar(short flag, short flags) {
+			char result;
+			if ((flags & flag) > 0) {
+				result = '+';
+			} else {
+				result = '-';
 			}
 			return result;
 		}
