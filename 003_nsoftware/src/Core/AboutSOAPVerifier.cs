@@ -276,6 +276,9 @@ namespace nsoftware.SecureBlackbox
         {
         }
     }
+    // The SSH client's exception and event args repeated here belong to the SSHClient component (its own files):
+    // left out of this file's build.
+#if SOAPVERIFIER_SSHCLIENT_REPEAT
     [System.Serializable]
     public class SecureBlackboxSSHClientException : SecureBlackboxException
     {
@@ -483,4 +486,5 @@ namespace nsoftware.SecureBlackbox
         public string Description { get { return _Description; } }
         public SSHClientAsyncCompletedEventArgs() : base() { }
     }
+#endif
 }

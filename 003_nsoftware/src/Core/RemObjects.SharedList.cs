@@ -112,9 +112,9 @@ namespace Core
 		protected internal virtual void DoAfterSign(SBXMLSig.TElXMLSigner Signer)
 		{}
 		
-		protected internal Messaging.TElDCAsyncState InternalSign(bool ARemoteSign, bool AAsyncSign)
+		protected internal SBDC.TElDCAsyncState InternalSign(bool ARemoteSign, bool AAsyncSign)
 		{
-			Messaging.TElDCAsyncState state = null;
+			SBDC.TElDCAsyncState state = null;
 			SoapSigner self = this;
 			
 			// Per-call outputs are reset before any validation, so a failed call never leaves the
@@ -296,7 +296,7 @@ namespace Core
 								Messaging.TSBDCAsyncSignMethod signMethod = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 								// Only method 0 (PKCS#1) is accepted. Any other value throws
 								// before a remote request is built.
-								if (AsyncDocumentState.AsyncSignMethod == 0)
+								if (AsyncDocumentState.Priority == 0)
 								{
 									signMethod = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
 								}
@@ -310,19 +310,19 @@ namespace Core
 									SBDCSec.TElDCParameters parameters = new SBDCSec.TElDCParameters();
 									try
 									{
-										if ((AsyncDocumentState.NeocpsParameter != null) && (AsyncDocumentState.NeocpsParameter.Length > 0))
+										if ((AsyncDocumentState.Tag != null) && (AsyncDocumentState.Tag.Length > 0))
 										{
-											parameters.Parameters.Add(SBStrUtils.__Global.StrToUTF8("neocps"), SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.NeocpsParameter), 0);
+											parameters.Parameters.Add(SBStrUtils.__Global.StrToUTF8("neocps"), SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Tag), 0);
 										}
-										pskHandler.KeyID = AsyncDocumentState.KeyId;
-										pskHandler.KeySecret = AsyncDocumentState.KeySecret;
+										pskHandler.KeyID = AsyncDocumentState.Title;
+										pskHandler.KeySecret = AsyncDocumentState.Url;
 										parameters.AsyncSignMethod = signMethod;
 										parameters.RequestedCertificates = Messaging.TSBDCRequestedCertificatesOption.rcoChain;
 										parameters.SecurityParameters.SignatureHandler = pskHandler;
 										parameters.SecurityParameters.UseAuthenticatedRequests = true;
-										parameters.SecurityParameters.HashAlgorithm = AsyncDocumentState.HashAlgorithm;
-										parameters.PublicKeyAlgorithm = AsyncDocumentState.PublicKeyAlgorithm;
-										parameters.DocumentID = AsyncDocumentState.DocumentId;
+										parameters.SecurityParameters.HashAlgorithm = AsyncDocumentState.CodePage;
+										parameters.PublicKeyAlgorithm = AsyncDocumentState.Code;
+										parameters.DocumentID = AsyncDocumentState.Notes;
 										if (settings.SignatureTypeCode == 1)
 										{
 											if (FBinarySecurityTokenType == SBXMLWSSCore.TSBXMLWSSETokenType.Unknown)
@@ -331,21 +331,21 @@ namespace Core
 												// is embedded as X509v3 and a longer chain as PKCS7.
 												if (FNativeSigningChain.Count == 1)
 												{
-													state = (handler as SBXMLSOAPSecurity.TElXMLWSSSignatureHandler).InitiateAsyncSign(parameters, FNativeSigningChain[0], FEmbedCertificate, SBXMLWSSCore.TSBXMLWSSETokenType.X509v3, settings.BinarySecurityTokenId, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.ExternalData));
+													state = (handler as SBXMLSOAPSecurity.TElXMLWSSSignatureHandler).InitiateAsyncSign(parameters, FNativeSigningChain[0], FEmbedCertificate, SBXMLWSSCore.TSBXMLWSSETokenType.X509v3, settings.BinarySecurityTokenId, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 												}
 												else
 												{
-													state = (handler as SBXMLSOAPSecurity.TElXMLWSSSignatureHandler).InitiateAsyncSign(parameters, FNativeSigningChain, FEmbedCertificate, SBXMLWSSCore.TSBXMLWSSETokenType.PKCS7, settings.BinarySecurityTokenId, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.ExternalData));
+													state = (handler as SBXMLSOAPSecurity.TElXMLWSSSignatureHandler).InitiateAsyncSign(parameters, FNativeSigningChain, FEmbedCertificate, SBXMLWSSCore.TSBXMLWSSETokenType.PKCS7, settings.BinarySecurityTokenId, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 												}
 											}
 											else
 											{
-												state = (handler as SBXMLSOAPSecurity.TElXMLWSSSignatureHandler).InitiateAsyncSign(parameters, FNativeSigningChain, FEmbedCertificate, FBinarySecurityTokenType, settings.BinarySecurityTokenId, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.ExternalData));
+												state = (handler as SBXMLSOAPSecurity.TElXMLWSSSignatureHandler).InitiateAsyncSign(parameters, FNativeSigningChain, FEmbedCertificate, FBinarySecurityTokenType, settings.BinarySecurityTokenId, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 											}
 										}
 										else
 										{
-											state = (handler as SBXMLSOAPSecurity.TElXMLSOAPSignatureHandler).InitiateAsyncSign(parameters, FNativeSigningChain, IncludeKey, IncludeKeyValue, KeyInfoDetails, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.ExternalData));
+											state = (handler as SBXMLSOAPSecurity.TElXMLSOAPSignatureHandler).InitiateAsyncSign(parameters, FNativeSigningChain, IncludeKey, IncludeKeyValue, KeyInfoDetails, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 										}
 									}
 									finally
@@ -440,7 +440,7 @@ namespace Core
 		/// </summary>
 		protected internal void FormatTextCallback(object sender, ref string text, short textType, int level, string path)
 		{
-			Formatting.FormatText(ref text, textType, level, path);
+			Formatting.WrapBase64Lines(ref text, textType, level, path);
 			string[] packed = ValueUtilities.PackString(text);
 			FireFormatText2(packed, textType, level, path);
 			text = ValueUtilities.UnpackString(packed);
@@ -467,7 +467,7 @@ namespace Core
 						// When the parent ends in whitespace-only text, the new nodes are inserted
 						// before that text so the closing indentation stays last. Otherwise they
 						// are appended.
-						if (StreamUtils.IsNotNull(Formatting.ParentNode.LastChild) && (Formatting.ParentNode.LastChild.NodeType == SBXMLDefs.ntText) && ValueUtilities.IsNullOrEmptyString(ValueUtilities.TrimOrEmpty(Formatting.ParentNode.LastChild.NodeValue)))
+						if (StreamUtils.IsNotNull(Formatting.ParentNode.LastChild) && (Formatting.ParentNode.LastChild.NodeType == SBXMLDefs.__Global.XML_TEXT_NODE) && ValueUtilities.IsNullOrEmptyString(ValueUtilities.TrimOrEmpty(Formatting.ParentNode.LastChild.NodeValue)))
 						{
 							node = nodes.GetFirstNode();
 							while (StreamUtils.IsNotNull(node))
@@ -499,9 +499,9 @@ namespace Core
 			// Indentation is added after the signature element only when formatting allows it and
 			// the parent is an element. It follows the same whitespace-tail rule as the custom XML
 			// insertion.
-			if ((Level == 1) && ((null != (whitespace = StartTagWhitespace)) && (whitespace.Length > 0)) && Formatting.CanAddWhitespace(true) && (Formatting.ParentNode is SBXMLCore.TElXMLDOMElement))
+			if ((Level == 1) && ((null != (whitespace = StartTagWhitespace)) && (whitespace.Length > 0)) && Formatting.ShouldIndentBeforeMain(true) && (Formatting.ParentNode is SBXMLCore.TElXMLDOMElement))
 			{
-				if (StreamUtils.IsNotNull(Formatting.ParentNode.LastChild) && (Formatting.ParentNode.LastChild.NodeType == SBXMLDefs.ntText) && ValueUtilities.IsNullOrEmptyString(ValueUtilities.TrimOrEmpty(Formatting.ParentNode.LastChild.NodeValue)))
+				if (StreamUtils.IsNotNull(Formatting.ParentNode.LastChild) && (Formatting.ParentNode.LastChild.NodeType == SBXMLDefs.__Global.XML_TEXT_NODE) && ValueUtilities.IsNullOrEmptyString(ValueUtilities.TrimOrEmpty(Formatting.ParentNode.LastChild.NodeValue)))
 				{
 					SBXMLUtils.__Global.InsertTextBeforeXMLElement(StartTagWhitespace, Formatting.ParentNode as SBXMLCore.TElXMLDOMElement, Formatting.ParentNode.LastChild);
 				}
@@ -510,7 +510,7 @@ namespace Core
 					SBXMLUtils.__Global.AddTextToXMLElement(StartTagWhitespace, Formatting.ParentNode as SBXMLCore.TElXMLDOMElement);
 					// A newline plus the level-0 indent is appended so that the parent's closing
 					// tag lands on its own line.
-					SBXMLUtils.__Global.AddTextToXMLElement("\n" + Formatting.GetIndent(0), Formatting.ParentNode as SBXMLCore.TElXMLDOMElement);
+					SBXMLUtils.__Global.AddTextToXMLElement("\n" + Formatting.GetIndentation(0), Formatting.ParentNode as SBXMLCore.TElXMLDOMElement);
 				}
 			}
 		}
@@ -594,7 +594,7 @@ namespace Core
 					parentNode = parentNode.LastChild;
 					while (StreamUtils.IsNotNull(parentNode))
 					{
-						if ((parentNode.NodeType == SBXMLDefs.ntElement) && (parentNode.LocalName == "Signature") && (parentNode.NamespaceURI == "http://schemas.xmlsoap.org/soap/security/2000-12"))
+						if ((parentNode.NodeType == SBXMLDefs.__Global.XML_ELEMENT_NODE) && (parentNode.LocalName == "Signature") && (parentNode.NamespaceURI == "http://schemas.xmlsoap.org/soap/security/2000-12"))
 						{
 							break ;
 						}
@@ -1061,7 +1061,7 @@ namespace Core
 			
 			try
 			{
-				Messaging.TElDCAsyncState state = null;
+				SBDC.TElDCAsyncState state = null;
 				try
 				{
 					state = self.InternalSign(false, true);
@@ -1069,7 +1069,7 @@ namespace Core
 					try
 					{
 						// Encoding 4 selects JSON. Any other value serializes the state as XML.
-						if (AsyncDocumentState.DataEncoding == 4)
+						if (AsyncDocumentState.Version == 4)
 						{
 							state.SaveToStream(stream, SBDCJSONEnc.__Global.DCJSONEncoding());
 						}
@@ -1126,7 +1126,7 @@ namespace Core
 					}
 					// The reply is matched to this document by DocumentId. A reply for another
 					// document cannot be applied here.
-					Messaging.TElDCAsyncState state = AsyncStateReplyHelper.FindStateByDocumentID(asyncReply, AsyncDocumentState.DocumentId, AsyncDocumentState.DataEncoding == 4);
+					Messaging.TElDCAsyncState state = AsyncStateReplyHelper.FindStateByDocumentID(asyncReply, AsyncDocumentState.Notes, AsyncDocumentState.Version == 4);
 					try
 					{
 						try
@@ -1181,7 +1181,7 @@ namespace Core
 			
 			try
 			{
-				Messaging.TElDCAsyncState state = AsyncStateReplyHelper.FindStateByDocumentID(asyncReply, AsyncDocumentState.DocumentId, AsyncDocumentState.DataEncoding == 4);
+				Messaging.TElDCAsyncState state = AsyncStateReplyHelper.FindStateByDocumentID(asyncReply, AsyncDocumentState.Notes, AsyncDocumentState.Version == 4);
 				try
 				{
 					self.RaiseIntercept(0, Label + ".BeforeExtractAsyncData.AsyncState", state);

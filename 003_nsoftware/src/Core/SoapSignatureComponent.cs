@@ -123,7 +123,7 @@ namespace Core
 			{
 				return;
 			}
-			SigFile = this.DataObjects._O0B(Idx);
+			SigFile = this.DataObjects.GetReference(Idx);
 			// TargetType 0 resolves to an element when a custom path is set and to raw data
 			// otherwise, 1 only to an element, and 2 only to raw data.
 			if (SigFile.TargetType == 0)
@@ -548,7 +548,7 @@ namespace Core
 					Stop -= 1;
 					do
 					{
-						if (SBStrUtils.__Global.StringEquals(this.Timestamps._83(Idx)._UnB, sig))
+						if (SBStrUtils.__Global.StringEquals(this.Timestamps.GetItemAt(Idx).ParentEntity, sig))
 						{
 							this.Timestamps.RemoveAt(Idx);
 						}
@@ -820,7 +820,7 @@ namespace Core
 						r = h.References[I];
 						if (fi >= 0)
 						{
-							this.CurrentReferences._O0B(fi).IsCached = true;
+							this.CurrentReferences.GetReference(fi).IsCached = true;
 						}
 
 						this.RaiseReferenceValidated(fi, r.ID, r.URI, r.RefType, true);
@@ -849,7 +849,7 @@ namespace Core
 						bool ValRes2 = h.Verifier.ValidateReference(r);
 						if (fi >= 0)
 						{
-							this.CurrentReferences._O0B(fi).IsCached = ValRes2;
+							this.CurrentReferences.GetReference(fi).IsCached = ValRes2;
 						}
 
 						this.RaiseReferenceValidated(I, r.ID, r.URI, r.RefType, ValRes2);

@@ -32,7 +32,8 @@ namespace SBStrUtils
 		/// <summary>The rest of S from the zero-based StartIndex.</summary>
 		public static string StringSubstring(string S, int StartIndex)
 		{
-			return (S ?? "").Substring(StartIndex);
+			// A start past the end gives "" (the first-commit callers, e.g. SBXMLUtils.AddPrefixes, cut the rest after the last token).
+			return StartIndex > (S ?? "").Length ? "" : (S ?? "").Substring(StartIndex);
 		}
 
 		/// <summary>Splits protocol://user:password@host:port/path?parameters#anchor into its parts (absent parts empty, port 0).

@@ -80,6 +80,10 @@ namespace SBXMLCore
 			SetAttribute(QualifiedName, Value);
 			if (!string.IsNullOrEmpty(ANamespaceURI))
 				GetAttributeNode(QualifiedName).fNamespaceURI = ANamespaceURI;
+			// A prefix not bound to the namespace here is declared on the element (as element names are).
+			int colon = QualifiedName.IndexOf(':');
+			if (colon > 0 && !string.IsNullOrEmpty(ANamespaceURI) && QualifiedName.Substring(0, colon) != "xmlns" && LookupNamespaceURI(QualifiedName.Substring(0, colon)) != ANamespaceURI)
+				SetAttribute("xmlns:" + QualifiedName.Substring(0, colon), ANamespaceURI);
 		}
 
 		// The namespace URI APrefix ("" = default) is bound to here.
@@ -180,6 +184,16 @@ namespace SBXMLCore
 		{
 			if (fAttributes != null)
 				fAttributes.RemoveNamedItem(Name);
+		}
+
+		// Removes the attribute ALocalName in ANamespaceURI; with no namespace, also one of that qualified name (e.g. "xmlns:p").
+		public void RemoveAttributeNS(string ANamespaceURI, string ALocalName)
+		{
+			TElXMLDOMAttr a = GetAttributeNodeNS(ANamespaceURI, ALocalName);
+			if (a == null && string.IsNullOrEmpty(ANamespaceURI))
+				a = GetAttributeNode(ALocalName);
+			if (a != null)
+				fAttributes.RemoveNamedItem(a.NodeName);
 		}
 
 		// The attribute with local name ALocalName in namespace ANamespaceURI ("" = no namespace).

@@ -6,7 +6,7 @@ using SBXMLSOAPCore;
 
 namespace SBXMLSOAP
 {
-	public class TElXMLSOAPMessage : SBBaseClasses.TSBDisposableBase
+	public partial class TElXMLSOAPMessage : SBBaseClasses.TSBDisposableBase
 	{
 		private TElXMLSOAPEnvelope FEnvelope;
 		private short FVersion;
@@ -28,6 +28,7 @@ namespace SBXMLSOAP
 			envelope.LoadFromXML(root);
 			FEnvelope = envelope;
 			FVersion = version;
+			LoadSecurity();
 		}
 
 		// The same for an Envelope element given directly (issue 21: the SAML SOAP binding).
@@ -44,6 +45,7 @@ namespace SBXMLSOAP
 			envelope.LoadFromXML(Element);
 			FEnvelope = envelope;
 			FVersion = version;
+			LoadSecurity();
 		}
 
 		public void CreateEnvelope(TElXMLDOMDocument Document, short AVersion)

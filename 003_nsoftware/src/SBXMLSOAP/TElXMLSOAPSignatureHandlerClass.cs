@@ -1,7 +1,5 @@
 using SBXMLSOAP;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 

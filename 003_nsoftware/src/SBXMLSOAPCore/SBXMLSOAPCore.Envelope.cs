@@ -82,7 +82,7 @@ namespace SBXMLSOAPCore
 		public TElXMLSOAPBodyEntry this[int Index] { get { return FEntries[Index]; } }
 	}
 
-	public class TElXMLSOAPEnvelope : TElXMLSOAPElement
+	public partial class TElXMLSOAPEnvelope : TElXMLSOAPElement
 	{
 		private TElXMLSOAPBody FBody;
 

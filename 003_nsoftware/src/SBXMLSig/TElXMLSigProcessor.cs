@@ -159,6 +159,13 @@ namespace SBXMLSec
 					x.LoadFromXML(n);
 					FItems.Add(x);
 				}
+				else
+				{
+					// Any other entry (e.g. wsse:SecurityTokenReference) is kept as its node.
+					TElXMLKeyInfoNode kn = new TElXMLKeyInfoNode(true);
+					kn.LoadFromXML(n);
+					FItems.Add(kn);
+				}
 			}
 		}
 

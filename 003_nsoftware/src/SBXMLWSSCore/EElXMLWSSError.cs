@@ -5,5 +5,6 @@ namespace SBXMLWSSCore
 	public class EElXMLWSSError : SBXMLDefs.EElXMLError
 	{
 		public EElXMLWSSError(int AErrorCode, string AMessage) : base(AErrorCode, AMessage) { }
+		public EElXMLWSSError(int AErrorCode, string AFormat, params object[] AArgs) : base(AErrorCode, string.Format(AFormat, AArgs)) { }
 	}
 }

@@ -1,7 +1,5 @@
 using SBXMLWSSCore;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 

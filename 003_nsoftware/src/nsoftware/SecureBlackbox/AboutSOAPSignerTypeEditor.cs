@@ -25,6 +25,8 @@ namespace nsoftware.SecureBlackbox {
     public SecureBlackboxSOAPVerifierException(String msg, Exception e) : base(msg, e) {}
 
     internal SecureBlackboxSOAPVerifierException(SecureBlackboxErrorBase e) : base(e) {}
+
+    internal SecureBlackboxSOAPVerifierException(Core.SecureBlackboxException2 e) : base(e) {}
   }
 
   /// <summary>

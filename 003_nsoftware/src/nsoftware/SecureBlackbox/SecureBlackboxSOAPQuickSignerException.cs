@@ -20,6 +20,8 @@ public class SecureBlackboxSOAPQuickSignerException : SecureBlackboxException {
 	/// use the public constructors that take a message.
 	/// </summary>
 	internal SecureBlackboxSOAPQuickSignerException(SecureBlackboxErrorBase _e) : base(_e){}
+
+	internal SecureBlackboxSOAPQuickSignerException(Core.SecureBlackboxException2 _e) : base(_e){}
 }
 
 }

@@ -1,0 +1,9 @@
+// Written from its callers (issue 21; absent from the first commit): the SOAP security error the signature handlers
+// raise.
+namespace SBXMLSOAPCore
+{
+	public class EElXMLSOAPSecurityError : EElXMLSOAPError
+	{
+		public EElXMLSOAPSecurityError(int AErrorCode, string AMessage) : base(AErrorCode, AMessage) { }
+	}
+}
