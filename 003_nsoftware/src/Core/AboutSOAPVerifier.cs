@@ -276,9 +276,6 @@ namespace nsoftware.SecureBlackbox
         {
         }
     }
-    // The SSH client's exception and event args repeated here belong to the SSHClient component (its own files):
-    // left out of this file's build.
-#if SOAPVERIFIER_SSHCLIENT_REPEAT
     [System.Serializable]
     public class SecureBlackboxSSHClientException : SecureBlackboxException
     {
@@ -486,5 +483,4 @@ namespace nsoftware.SecureBlackbox
         public string Description { get { return _Description; } }
         public SSHClientAsyncCompletedEventArgs() : base() { }
     }
-#endif
 }

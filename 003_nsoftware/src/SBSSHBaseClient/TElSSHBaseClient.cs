@@ -9,7 +9,7 @@ using SBSSHCommon;
 
 namespace SBSSHBaseClient
 {
-	public class TElSSHBaseClient : SBBaseClasses.TSBControlBase
+	public partial class TElSSHBaseClient : SBBaseClasses.TSBControlBase
 	{
 		protected internal SBSSHClient.TElSSHClient FClient;
 		protected internal TElCustomSSHTunnel FTunnel;
@@ -53,6 +53,7 @@ namespace SBSSHBaseClient
 				if (FSocket != null)
 					FSocket.Close(FSocketSilentClose);
 				FSocket = null;
+				DoCloseConnection();
 			};
 			FClient.OnKeyValidate += (object Sender, SBSSHKeyStorage.TElSSHKey Key, ref bool Validate) =>
 			{
@@ -77,6 +78,7 @@ namespace SBSSHBaseClient
 		public TSSHKeyValidateEvent OnKeyValidate { get { return FOnKeyValidate; } set { FOnKeyValidate = value; } }
 		public TSSHErrorEvent OnError { get { return FOnError; } set { FOnError = value; } }
 		public bool Active { get { return GetActive(); } }
+		public SBSocket.TElSocket InternalSocket { get { return FSocket; } }
 
 		protected internal void SetAddress(string Value) { FAddress = Value; }
 		protected internal void SetPortValue(int Value) { FPort = Value; }
@@ -93,6 +95,7 @@ namespace SBSSHBaseClient
 			FSocket = new SBSocket.TElSocket();
 			FSocket.Address = FAddress;
 			FSocket.Port = FPort;
+			ApplySocketSettings();
 			int Res = FSocket.Connect(FSocketTimeout);
 			if (Res != 0)
 			{

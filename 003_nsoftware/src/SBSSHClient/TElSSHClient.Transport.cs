@@ -463,6 +463,7 @@ namespace SBSSHClient
 				return;
 			}
 			FHandshakeParams.ServerKexInit = SBBufferUtils.__Global.CloneArray(Buffer, 0, Size);
+			DoKexInitReceived(Lists);
 			FPeerSupportsStrictKex = Array.IndexOf(Lists[0].Split(','), "kex-strict-s-v00@openssh.com") >= 0;
 			FSSH2Params.KexAlgorithm = Choose(FSortedKexAlgorithms, SBSSHConstants.__Global.SSH2KexStrings, Lists[0]);
 			FSSH2Params.ServerHostKeyAlgorithm = Choose(FSortedPublicKeyAlgorithms, SBSSHConstants.__Global.SSH2PublicStrings, Lists[1]);

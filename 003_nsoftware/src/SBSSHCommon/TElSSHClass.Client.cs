@@ -141,6 +141,7 @@ namespace SBSSHCommon
 			FSortedPublicKeyAlgorithms = Sorted(FPublicKeyAlgorithms, SBSSHConstants.__Global.SSH_PK_ED25519);
 			FSortedEncryptionAlgorithms = FSortedRevEncryptionAlgorithms = Sorted(FEncryptionAlgorithms, SBSSHConstants.__Global.SSH_EA_AES128_CTR);
 			FSortedMacAlgorithms = FSortedRevMacAlgorithms = Sorted(FMacAlgorithms, SBSSHConstants.__Global.SSH_MA_HMAC_SHA2_256);
+			ApplyAlgorithmPriorities();
 		}
 
 		public bool get_KexAlgorithms(short Index) { return FKexAlgorithms[Index]; }

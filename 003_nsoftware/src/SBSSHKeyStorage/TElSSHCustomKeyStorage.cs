@@ -7,6 +7,7 @@ namespace SBSSHKeyStorage
 		readonly System.Collections.Generic.List<TElSSHKey> FKeys = new System.Collections.Generic.List<TElSSHKey>();
 
 		public int Add(TElSSHKey Key) { FKeys.Add(Key); return FKeys.Count - 1; }
+		public void Clear() { FKeys.Clear(); }
 		public int Count { get { return FKeys.Count; } }
 		public TElSSHKey this[int Index] { get { return FKeys[Index]; } }
 	}

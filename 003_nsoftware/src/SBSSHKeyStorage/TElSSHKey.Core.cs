@@ -64,7 +64,7 @@ namespace SBSSHKeyStorage
 		public bool PreserveLoadedKeyParams { get { return FPreserveLoadedKeyParams; } set { FPreserveLoadedKeyParams = value; } }
 		public bool UseDraftCertAlgorithmIDs { get { return FUseDraftCertAlgorithmIDs; } set { FUseDraftCertAlgorithmIDs = value; } }
 		public byte[] RSAPublicExponent { get { return FRSAPublicExponent; } set { FRSAPublicExponent = value; } }
-		public byte[] RSAPublicModulus { get { return FRSAPublicModulus; } set { FRSAPublicModulus = value; } }
+		public byte[] RSAPublicModulus { get { return FRSAPublicModulus; } set { FRSAPublicModulus = value; FIsPublic = true; } }
 		public byte[] RSAPrivateExponent { get { return FRSAPrivateExponent; } }
 		public byte[] RSAIQMP { get { return FRSAIQMP; } }
 		public byte[] RSAP { get { return FRSAP; } }
@@ -72,13 +72,13 @@ namespace SBSSHKeyStorage
 		public byte[] DSSP { get { return DsaP; } set { DsaP = value; } }
 		public byte[] DSSQ { get { return DsaQ; } set { DsaQ = value; } }
 		public byte[] DSSG { get { return DsaG; } set { DsaG = value; } }
-		public byte[] DSSY { get { return FDSSY; } set { FDSSY = value; } }
+		public byte[] DSSY { get { return FDSSY; } set { FDSSY = value; FIsPublic = true; } }
 		public byte[] DSSX { get { return DsaX; } }
 		public int CurveID { get { return FCurveID; } set { FCurveID = value; } }
 		public byte[] ECCD { get { return FECCD; } }
-		public byte[] ECCQX { get { return FECCQX; } set { FECCQX = value; } }
-		public byte[] ECCQY { get { return FECCQY; } set { FECCQY = value; } }
-		public byte[] EdPublic { get { return FECEdPublic; } set { FECEdPublic = value; } }
+		public byte[] ECCQX { get { return FECCQX; } set { FECCQX = value; FIsPublic = true; } }
+		public byte[] ECCQY { get { return FECCQY; } set { FECCQY = value; FIsPublic = true; } }
+		public byte[] EdPublic { get { return FECEdPublic; } set { FECEdPublic = value; FIsPublic = true; } }
 		public byte[] EdPrivate { get { return FECEdPrivate; } }
 		public TElX509Certificate Certificate { get { return FCert; } }
 		public ulong CertSerialNumber { get { return FCertSerialNumber; } set { FCertSerialNumber = value; } }

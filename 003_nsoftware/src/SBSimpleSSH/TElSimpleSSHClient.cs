@@ -21,7 +21,7 @@ using SBStringList;
 namespace SBSimpleSSH {
 	#pragma warning disable
 	[SBTypes.PopulateAsyncMethods(true)]
-	public class TElSimpleSSHClient : SBSSHBaseClient.TElSSHBaseClient {
+	public partial class TElSimpleSSHClient : SBSSHBaseClient.TElSSHBaseClient {
 		protected internal SBSSHCommon.TElSSHTunnelConnection FConnection;
 		protected internal SBSSHCommon.TElSSHTunnelConnection FSecondConnection;
 		protected internal bool FSecondaryConnUsed;

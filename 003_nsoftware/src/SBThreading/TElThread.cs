@@ -79,15 +79,3 @@ namespace SBThreading
 	
 }
 }
-
-namespace SBThreading
-{
-	public static class __Global
-	{
-		/// <summary>Suspends the calling thread for Milliseconds (the async End* calls poll with it).</summary>
-		public static void Sleep(int Milliseconds)
-		{
-			System.Threading.Thread.Sleep(Milliseconds);
-		}
-	}
-}
