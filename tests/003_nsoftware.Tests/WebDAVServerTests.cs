@@ -6,9 +6,9 @@ using Xunit;
 namespace Tests003;
 
 // The WebDAV server engine (Core.WebDavHost over the first-commit TElSimpleWebDAVServer; no public WebDAVServer component
-// is in the tree, so the engine is made with a plain owner). Its protocol core (TElWebDAVServer) is a declaration, so the
-// tests stay at the unit level: the engine listens on 127.0.0.1 over its document and metadata roots, refuses equal roots,
-// and the dead properties (file tags) it keeps go under the metadata root when it stops and come back in a new server.
+// is in the tree, so the engine is made with a plain owner) at the unit level: the engine listens on 127.0.0.1 over its
+// document and metadata roots, refuses equal roots, and the dead properties (file tags) it keeps go under the metadata
+// root when it stops and come back in a new server. The protocol itself: WebDAVServerCoreTests.cs.
 public class WebDAVServerTests
 {
     static string TempDir()

@@ -43,6 +43,58 @@ namespace SBCustomFSAdapter
                 return -1;
             }
         }
+
+        // The folder removal (with its contents), move and copy the WebDAV server core uses (written from its callers).
+        public virtual int DirectoryRemove(string Path)
+        {
+            try
+            {
+                Directory.Delete(Path, true);
+                return 0;
+            }
+            catch (Exception)
+            {
+                return -1;
+            }
+        }
+
+        public virtual int FileMove(string Source, string Destination)
+        {
+            try
+            {
+                if (Directory.Exists(Source))
+                    Directory.Move(Source, Destination);
+                else
+                    File.Move(Source, Destination);
+                return 0;
+            }
+            catch (Exception)
+            {
+                return -1;
+            }
+        }
+
+        /// <summary>Copies a file, or a folder with everything in it.</summary>
+        public virtual int FileCopy(string Source, string Destination)
+        {
+            try
+            {
+                if (!Directory.Exists(Source))
+                {
+                    File.Copy(Source, Destination);
+                    return 0;
+                }
+                Directory.CreateDirectory(Destination);
+                foreach (string Entry in Directory.GetFileSystemEntries(Source))
+                    if (FileCopy(Entry, System.IO.Path.Combine(Destination, System.IO.Path.GetFileName(Entry))) != 0)
+                        return -1;
+                return 0;
+            }
+            catch (Exception)
+            {
+                return -1;
+            }
+        }
     }
 
     /// <summary>A list of entry informations (absent from the first commit, written from the archive engine's calls).</summary>

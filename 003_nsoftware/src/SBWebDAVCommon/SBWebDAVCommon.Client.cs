@@ -22,6 +22,17 @@ namespace SBWebDAVCommon
 			return URL;
 		}
 
+		// The Depth header's value read back ("0", "1"; anything else is infinity), as the WebDAV server core reads it.
+		public static TSBWebDAVDepth StrToDepth(string S)
+		{
+			switch ((S ?? "").Trim())
+			{
+				case "0": return TSBWebDAVDepth.wddZero;
+				case "1": return TSBWebDAVDepth.wddOne;
+				default: return TSBWebDAVDepth.wddInfinity;
+			}
+		}
+
 		// RFC 4918 10.2: the Depth header value.
 		public static string DepthToStr(TSBWebDAVDepth Depth)
 		{
@@ -72,6 +83,18 @@ namespace SBWebDAVCommon
 		static string Escape(string S)
 		{
 			return System.Security.SecurityElement.Escape(S);
+		}
+
+		// The WebDAV server core's lock checks: the lock covers URL (its root, or below it with depth infinity), and two
+		// locks cannot both be held (an exclusive one with any other).
+		public bool LocksURL(string URL)
+		{
+			return URL == this.URL || (Depth == TSBWebDAVDepth.wddInfinity && URL.StartsWith(this.URL.TrimEnd('/') + "/"));
+		}
+
+		public bool ConflictsWith(TElWebDAVLock Other)
+		{
+			return Scope == TSBWebDAVLockScope.wlsExclusive || Other.Scope == TSBWebDAVLockScope.wlsExclusive;
 		}
 
 		// The activelock element as one line of XML. WriteNamespace declares DAV: (on Prefix, or as the default

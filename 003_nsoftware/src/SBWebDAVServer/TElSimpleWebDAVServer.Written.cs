@@ -1,5 +1,6 @@
 // Absent from every file (issue 21), written from their callers (the first-commit TElSimpleWebDAVServer and
-// Core.WebDavHost): the server's error, its connection thread, the lock lists (held) and the resource storage that keeps
+// Core.WebDavHost, and the WebDAV core TElWebDAVServer.Written.cs): the server's error, its connection thread (the core as
+// its transport, with the owner's settings, events and Basic authentication), the lock lists and the resource storage that keeps
 // the dead properties (file tags) of the documents. The storage keeps them in memory and Flush writes them under the
 // metadata root: one file per resource, "<resource path>.props" (UTF-8 lines "name=value", both %-escaped), read back on
 // first use.
@@ -25,13 +26,82 @@ namespace SBWebDAVCommon
 namespace SBWebDAVServer
 {
 
-	/// <summary>Lock storage base: held (the protocol core that takes locks is not built).</summary>
-	public class TElWebDAVCustomLockList : TSBDisposableBase
+	/// <summary>Lock storage: the locks the WebDAV core grants, by token; Enter/Done hold the list across a check and its
+	/// change (the first-commit core's calls).</summary>
+	public abstract class TElWebDAVCustomLockList : TSBDisposableBase
 	{
+		public abstract void Enter(bool ReadOnly);
+		public abstract void Done();
+		public abstract void Add(TElWebDAVLock Lock);
+		public abstract void Remove(TElWebDAVLock Lock);
+		/// <summary>The lock of that token, or null.</summary>
+		public abstract TElWebDAVLock Find(string Token);
+		/// <summary>The locks that cover URL: rooted at it, or at a collection above it with depth infinity.</summary>
+		public abstract System.Collections.ArrayList FindAll(string URL);
+		/// <summary>Restarts a lock's timeout (seconds, 0: infinite).</summary>
+		public abstract void Refresh(TElWebDAVLock Lock, int Timeout);
+		/// <summary>Drops the locks rooted at URL or below it (the resource was removed or moved away).</summary>
+		public abstract void RemoveAll(string URL);
 	}
 
+	/// <summary>The locks kept in memory; an expired lock is dropped when next looked up.</summary>
 	public class TElWebDAVMemoryLockList : TElWebDAVCustomLockList
 	{
+		protected internal readonly Dictionary<TElWebDAVLock, DateTime> FLocks = new Dictionary<TElWebDAVLock, DateTime>();
+
+		public override void Enter(bool ReadOnly) { System.Threading.Monitor.Enter(FLocks); }
+
+		public override void Done() { System.Threading.Monitor.Exit(FLocks); }
+
+		static DateTime Expiry(int Timeout)
+		{
+			return Timeout <= 0 ? DateTime.MaxValue : DateTime.UtcNow.AddSeconds(Timeout);
+		}
+
+		public override void Add(TElWebDAVLock Lock) { lock (FLocks) FLocks[Lock] = Expiry(Lock.Timeout); }
+
+		public override void Remove(TElWebDAVLock Lock) { lock (FLocks) FLocks.Remove(Lock); }
+
+		public override void Refresh(TElWebDAVLock Lock, int Timeout)
+		{
+			lock (FLocks)
+			{
+				Lock.Timeout = Timeout;
+				FLocks[Lock] = Expiry(Timeout);
+			}
+		}
+
+		protected internal List<TElWebDAVLock> Live()
+		{
+			foreach (KeyValuePair<TElWebDAVLock, DateTime> L in new List<KeyValuePair<TElWebDAVLock, DateTime>>(FLocks))
+				if (L.Value < DateTime.UtcNow)
+					FLocks.Remove(L.Key);
+			return new List<TElWebDAVLock>(FLocks.Keys);
+		}
+
+		public override TElWebDAVLock Find(string Token)
+		{
+			lock (FLocks)
+				return Live().Find(L => L.Token == Token);
+		}
+
+		public override System.Collections.ArrayList FindAll(string URL)
+		{
+			System.Collections.ArrayList Result = new System.Collections.ArrayList();
+			lock (FLocks)
+				foreach (TElWebDAVLock L in Live())
+					if (L.LocksURL(URL))
+						Result.Add(L);
+			return Result;
+		}
+
+		public override void RemoveAll(string URL)
+		{
+			lock (FLocks)
+				foreach (TElWebDAVLock L in Live())
+					if (L.URL == URL || L.URL.StartsWith(URL.TrimEnd('/') + "/"))
+						FLocks.Remove(L);
+		}
 	}
 
 	public abstract class TElWebDAVCustomResourceStorage : TSBDisposableBase
@@ -40,6 +110,12 @@ namespace SBWebDAVServer
 		public abstract bool Read(string Path, string Name, ref string Value);
 		public abstract void Delete(string Path, string Name);
 		public abstract void Flush();
+
+		/// <summary>The names of the properties a resource has (the WebDAV core's allprop and MOVE/COPY read them).</summary>
+		public virtual string[] ListNames(string Path)
+		{
+			return new string[0];
+		}
 	}
 
 	public class TElWebDAVDiskResourceStorage : TElWebDAVCustomResourceStorage
@@ -113,6 +189,12 @@ namespace SBWebDAVServer
 			}
 		}
 
+		public override string[] ListNames(string Path)
+		{
+			lock (FProps)
+				return new List<string>(Props(Path).Keys).ToArray();
+		}
+
 		/// <summary>Writes the changed resources' metadata files (a resource left with no property loses its file).</summary>
 		public override void Flush()
 		{
@@ -147,9 +229,8 @@ namespace SBWebDAVServer
 	}
 
 	/// <summary>
-	/// The connection thread: the simple SSL server's thread with the WebDAV protocol core as its transport (the core is a
-	/// declaration, so serving a connection raises "unsupported"). UserStatusCode is the status the host set for the request
-	/// in progress.
+	/// The connection thread: the simple SSL server's thread with the WebDAV protocol core as its transport. UserStatusCode
+	/// is the status the host set for the request in progress.
 	/// </summary>
 	public class TElSimpleWebDAVServerThread : TElSimpleSSLServerThread
 	{
@@ -177,21 +258,141 @@ namespace SBWebDAVServer
 			return FDAVServer;
 		}
 
+		/// <summary>The owner's documents, its events (this thread as their sender, so the host finds the connection) and
+		/// the Basic authentication check go to the core.</summary>
+		protected internal override void Setup()
+		{
+			base.Setup();
+			TElSimpleWebDAVServer S = Owner;
+			FDAVServer.FileSystemAdapter = S.CurrentFSAdapter();
+			FDAVServer.ResourceStorage = S.FResourceStorage;
+			FDAVServer.DeleteWithProperties = S.FDeleteWithProperties;
+			FDAVServer.LockList = S.CurrentLockList();
+			FDAVServer.DefaultLockTimeout = S.FDefaultLockTimeout;
+			FDAVServer.AllowInfinity = S.FAllowInfinity;
+			FDAVServer.OnBeforeLockResource = (object Sender, string Path, ref int A) => { if (S.FOnBeforeLockResource != null) S.FOnBeforeLockResource(this, Path, ref A); };
+			FDAVServer.OnLockResource = (object Sender, string Path, string O, SBWebDAVCommon.TSBWebDAVLockScope Sc, SBWebDAVCommon.TSBWebDAVDepth D, long T, ref string Token) => { if (S.FOnLockResource != null) S.FOnLockResource(this, Path, O, Sc, D, T, ref Token); };
+			FDAVServer.OnAfterLockResource = (object Sender, string Path, ref int C) => { if (S.FOnAfterLockResource != null) S.FOnAfterLockResource(this, Path, ref C); };
+			FDAVServer.OnBeforeRefreshLock = (object Sender, string Path, ref int A) => { if (S.FOnBeforeRefreshLock != null) S.FOnBeforeRefreshLock(this, Path, ref A); };
+			FDAVServer.OnRefreshLock = (object Sender, string Path, string Token, long T, ref bool F) => { if (S.FOnRefreshLock != null) S.FOnRefreshLock(this, Path, Token, T, ref F); };
+			FDAVServer.OnAfterRefreshLock = (object Sender, string Path, ref int C) => { if (S.FOnAfterRefreshLock != null) S.FOnAfterRefreshLock(this, Path, ref C); };
+			FDAVServer.OnBeforeUnlockResource = (object Sender, string Path, ref int A) => { if (S.FOnBeforeUnlockResource != null) S.FOnBeforeUnlockResource(this, Path, ref A); };
+			FDAVServer.OnUnlockResource = (object Sender, string Path, string Token, ref bool F) => { if (S.FOnUnlockResource != null) S.FOnUnlockResource(this, Path, Token, ref F); };
+			FDAVServer.OnAfterUnlockResource = (object Sender, string Path, ref int C) => { if (S.FOnAfterUnlockResource != null) S.FOnAfterUnlockResource(this, Path, ref C); };
+			FDAVServer.OnBeforeWriteProperties = (object Sender, string Path, ref int A) => { if (S.FOnBeforeWriteProperties != null) S.FOnBeforeWriteProperties(this, Path, ref A); };
+			FDAVServer.OnWriteProperty = S.FOnWriteProperty == null ? null : (TSBWebDAVWritePropertyEvent)((object Sender, string Path, string NS, string Name, string Value, ref int E) => S.FOnWriteProperty(this, Path, NS, Name, Value, ref E));
+			FDAVServer.OnRemoveProperty = S.FOnRemoveProperty == null ? null : (TSBWebDAVRemovePropertyEvent)((object Sender, string Path, string NS, string Name, ref int E) => S.FOnRemoveProperty(this, Path, NS, Name, ref E));
+			FDAVServer.OnAfterWriteProperties = (object Sender, string Path, ref int C) => { if (S.FOnAfterWriteProperties != null) S.FOnAfterWriteProperties(this, Path, ref C); };
+			FDAVServer.OnBeforeCustomRequest = (object Sender, string M, string Path, ref int A) => { if (S.FOnBeforeCustomRequest != null) S.FOnBeforeCustomRequest(this, M, Path, ref A); };
+			FDAVServer.OnCustomRequest = S.FOnCustomRequest == null ? null : (TSBWebDAVCustomRequestEvent)((object Sender, string M, string Path, ref int E) => S.FOnCustomRequest(this, M, Path, ref E));
+			FDAVServer.OnAfterCustomRequest = (object Sender, string M, string Path, ref int C) => { if (S.FOnAfterCustomRequest != null) S.FOnAfterCustomRequest(this, M, Path, ref C); };
+			FDAVServer.OnReadProperty = S.FOnReadProperty == null ? null : (TSBWebDAVReadPropertyEvent)((object Sender, string Path, string NS, string Name, ref string Value, ref int E) => S.FOnReadProperty(this, Path, NS, Name, ref Value, ref E));
+			FDAVServer.OnBeforeRequest = DoBeforeRequest;
+			FDAVServer.OnPreparedHeaders = Headers => { if (S.FOnPreparedHeaders != null) S.FOnPreparedHeaders(S, ConnectionId, Headers); };
+			FDAVServer.OnStatusCode = (object Sender, ref int Code, SBHTTPSServer.TElHTTPServerRequestParams Rq, SBHTTPSServer.TElHTTPServerResponseParams Rs) => { if (S.FOnStatusCode != null) S.FOnStatusCode(this, ref Code, Rq, Rs); };
+			FDAVServer.OnBeforeCreateCollection = (object Sender, string Path, ref int A) => { if (S.FOnBeforeCreateCollection != null) S.FOnBeforeCreateCollection(this, Path, ref A); };
+			FDAVServer.OnCreateCollection = S.FOnCreateCollection == null ? null : (TSBWebDAVCreateCollectionEvent)((object Sender, string Path, ref int E) => S.FOnCreateCollection(this, Path, ref E));
+			FDAVServer.OnAfterCreateCollection = (object Sender, string Path, ref int C) => { if (S.FOnAfterCreateCollection != null) S.FOnAfterCreateCollection(this, Path, ref C); };
+			FDAVServer.OnBeforeRemoveResource = (object Sender, string Path, ref int A) => { if (S.FOnBeforeRemoveResource != null) S.FOnBeforeRemoveResource(this, Path, ref A); };
+			FDAVServer.OnRemoveResource = S.FOnRemoveResource == null ? null : (TSBWebDAVRemoveResourceEvent)((object Sender, string Path, ref int E) => S.FOnRemoveResource(this, Path, ref E));
+			FDAVServer.OnAfterRemoveResource = (object Sender, string Path, ref int C) => { if (S.FOnAfterRemoveResource != null) S.FOnAfterRemoveResource(this, Path, ref C); };
+			FDAVServer.OnBeforeDownloadResource = (object Sender, ref string Path, ref int A) => { if (S.FOnBeforeDownloadResource != null) S.FOnBeforeDownloadResource(this, ref Path, ref A); };
+			FDAVServer.OnDownloadResource = S.FOnDownloadResource == null ? null : (TSBWebDAVDownloadResourceEvent)((object Sender, string Path, long At, ref int E) => S.FOnDownloadResource(this, Path, At, ref E));
+			FDAVServer.OnReadResource = S.FOnReadResource == null ? null : (TSBWebDAVReadResourceEvent)((object Sender, ref byte[] B, int Max, out int W, ref int E) => S.FOnReadResource(this, ref B, Max, out W, ref E));
+			FDAVServer.OnDownloadResourceCompleted = (object Sender, string Path, ref int E) => { if (S.FOnDownloadResourceCompleted != null) S.FOnDownloadResourceCompleted(this, Path, ref E); };
+			FDAVServer.OnUploadResource = S.FOnUploadResource == null ? null : (TSBWebDAVUploadResourceEvent)((object Sender, string Path, long At, uint Mode, ref int E) => S.FOnUploadResource(this, Path, At, Mode, ref E));
+			FDAVServer.OnWriteResource = S.FOnWriteResource == null ? null : (TSBWebDAVWriteResourceEvent)((object Sender, byte[] B, ref int E) => S.FOnWriteResource(this, B, ref E));
+			FDAVServer.OnUploadResourceCompleted = (object Sender, string Path, ref int E) => { if (S.FOnUploadResourceCompleted != null) S.FOnUploadResourceCompleted(this, Path, ref E); };
+			FDAVServer.OnAfterDownloadResource = (object Sender, string Path, ref int C) => { if (S.FOnAfterDownloadResource != null) S.FOnAfterDownloadResource(this, Path, ref C); };
+			FDAVServer.OnBeforeUploadResource = (object Sender, ref string Path, ref int A) => { if (S.FOnBeforeUploadResource != null) S.FOnBeforeUploadResource(this, ref Path, ref A); };
+			FDAVServer.OnAfterUploadResource = (object Sender, string Path, ref int C) => { if (S.FOnAfterUploadResource != null) S.FOnAfterUploadResource(this, Path, ref C); };
+			FDAVServer.OnBeforeRenameResource = (object Sender, string Old, string New, ref int A) => { if (S.FOnBeforeRenameResource != null) S.FOnBeforeRenameResource(this, Old, New, ref A); };
+			FDAVServer.OnRenameResource = S.FOnRenameResource == null ? null : (TSBWebDAVRenameResourceEvent)((object Sender, string Old, string New, bool O, ref int E) => S.FOnRenameResource(this, Old, New, O, ref E));
+			FDAVServer.OnAfterRenameResource = (object Sender, string Old, string New, ref int C) => { if (S.FOnAfterRenameResource != null) S.FOnAfterRenameResource(this, Old, New, ref C); };
+			FDAVServer.OnBeforeCopyResource = (object Sender, string Old, string New, ref int A) => { if (S.FOnBeforeCopyResource != null) S.FOnBeforeCopyResource(this, Old, New, ref A); };
+			FDAVServer.OnCopyResource = S.FOnCopyResource == null ? null : (TSBWebDAVCopyResourceEvent)((object Sender, string Old, string New, bool O, SBWebDAVCommon.TSBWebDAVDepth D, ref int E) => S.FOnCopyResource(this, Old, New, O, D, ref E));
+			FDAVServer.OnAfterCopyResource = (object Sender, string Old, string New, ref int C) => { if (S.FOnAfterCopyResource != null) S.FOnAfterCopyResource(this, Old, New, ref C); };
+			FDAVServer.OnBeforeReadProperties = (object Sender, string Path, ref int A) => { if (S.FOnBeforeReadProperties != null) S.FOnBeforeReadProperties(this, Path, ref A); };
+			FDAVServer.OnAfterReadProperties = (object Sender, string Path, ref int C) => { if (S.FOnAfterReadProperties != null) S.FOnAfterReadProperties(this, Path, ref C); };
+		}
+
+		/// <summary>The decrypted bytes are HTTP for the core, not the simple SSL server's data events.</summary>
+		protected internal override void DoData(object Sender, byte[] Buffer)
+		{
+			FDAVServer.DataReceived(Sender, Buffer);
+		}
+
+		/// <summary>Basic credentials checked against the owner's users (OnAuthAttempt has the last word; 401 with the realm
+		/// when refused; without AuthBasic and AuthDigest every request passes), then the owner's OnBeforeRequest.</summary>
+		protected internal void DoBeforeRequest(object Sender, SBHTTPSServer.TElHTTPServerRequestParams Params, ref bool Accept, ref int StatusCode, ref string ReasonPhrase)
+		{
+			TElSimpleWebDAVServer S = Owner;
+			FUsername = "";
+			UserStatusCode = 0;
+			// Digest is not supported: with AuthDigest alone every request is refused.
+			if ((S.AuthBasic || S.AuthDigest) && !Authorize(S, Params))
+			{
+				Accept = false;
+				StatusCode = 401;
+				if (S.AuthBasic)
+					FDAVServer.CurrentResponse.SetHeader("WWW-Authenticate", "Basic realm=\"" + S.AuthRealm + "\"");
+				return;
+			}
+			if (S.FOnBeforeRequest != null)
+				S.FOnBeforeRequest(this, ConnectionId, Params, ref Accept, ref StatusCode, ref ReasonPhrase);
+		}
+
+		protected internal bool Authorize(TElSimpleWebDAVServer S, SBHTTPSServer.TElHTTPServerRequestParams Params)
+		{
+			string Auth = Params.GetHeader("Authorization");
+			if (!S.AuthBasic || !Auth.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+				return false;
+			string Pair;
+			try
+			{
+				Pair = Encoding.UTF8.GetString(Convert.FromBase64String(Auth.Substring(6).Trim()));
+			}
+			catch (FormatException)
+			{
+				return false;
+			}
+			int Colon = Pair.IndexOf(':');
+			if (Colon < 0)
+				return false;
+			string User = Pair.Substring(0, Colon), Password = Pair.Substring(Colon + 1);
+			int Index = S.Users.IndexOfUser(User);
+			bool Allow = Index >= 0 && S.Users[Index].IsValidPassword(Password);
+			if (S.FOnAuthAttempt != null)
+				S.FOnAuthAttempt(S, ConnectionId, Params.MethodStr, Params.URL, "Basic", User, Password, ref Allow);
+			if (Allow)
+				FUsername = User;
+			return Allow;
+		}
+
 		static EElWebDAVServerError NoRequest()
 		{
 			return new EElWebDAVServerError("No request is in progress on this connection");
 		}
 
-		public string GetRequestHeader(string Header) { throw NoRequest(); }
-		public byte[] GetRequestBytes() { throw NoRequest(); }
-		public string GetRequestString() { throw NoRequest(); }
-		public Stream GetRequestStream() { throw NoRequest(); }
-		public string GetResponseHeader(string Header) { throw NoRequest(); }
-		public bool SetResponseHeader(string Header, string Value) { throw NoRequest(); }
-		public void SetResponseBytes(byte[] Data, string ContentType, string ResponseFilter) { throw NoRequest(); }
-		public void SetResponseFile(string FilePath, string ContentType, string ResponseFilter) { throw NoRequest(); }
-		public void SetResponseString(string Data, string ContentType, string ResponseFilter) { throw NoRequest(); }
-		public void SetResponseStream(Stream Data, bool CloseStream, string ContentType, string ResponseFilter) { throw NoRequest(); }
+		/// <summary>The core's request in progress (its response when Response); "no request in progress" when none.</summary>
+		protected internal TElWebDAVServer Current()
+		{
+			if (FDAVServer == null || FDAVServer.CurrentRequest == null || FDAVServer.CurrentResponse == null)
+				throw NoRequest();
+			return FDAVServer;
+		}
+
+		public string GetRequestHeader(string Header) { return Current().CurrentRequest.GetHeader(Header); }
+		public byte[] GetRequestBytes() { return Current().RequestData.ToArray(); }
+		public string GetRequestString() { return Encoding.UTF8.GetString(GetRequestBytes()); }
+		public Stream GetRequestStream() { Current().RequestData.Position = 0; return FDAVServer.RequestData; }
+		public string GetResponseHeader(string Header) { return Current().CurrentResponse.GetHeader(Header); }
+		public bool SetResponseHeader(string Header, string Value) { Current().CurrentResponse.SetHeader(Header, Value); return true; }
+		// ResponseFilter (the response's content filter) is held: the written HTTP layer applies none.
+		public void SetResponseBytes(byte[] Data, string ContentType, string ResponseFilter) { Current().SetResponseBody(new MemoryStream(Data ?? new byte[0]), true, ContentType); }
+		public void SetResponseFile(string FilePath, string ContentType, string ResponseFilter) { Current().SetResponseBody(new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read), true, ContentType); }
+		public void SetResponseString(string Data, string ContentType, string ResponseFilter) { SetResponseBytes(Encoding.UTF8.GetBytes(Data ?? ""), ContentType, ResponseFilter); }
+		public void SetResponseStream(Stream Data, bool CloseStream, string ContentType, string ResponseFilter) { Current().SetResponseBody(Data, CloseStream, ContentType); }
 
 		public byte[] ProcessGenericRequest(long ConnectionId, byte[] RequestData)
 		{
