@@ -1,4 +1,3 @@
-using nsoftware.async;
 
 namespace Core {
 	internal class SftpErrorRegistrar {

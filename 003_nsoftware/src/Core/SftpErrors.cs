@@ -1,4 +1,3 @@
-using nsoftware.async;
 
 namespace Core {
 	public class SftpErrors {

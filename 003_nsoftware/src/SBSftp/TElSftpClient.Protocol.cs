@@ -192,6 +192,7 @@ namespace SBSftp
 					PopRequest(Id, out Request);
 					TElSftpFileAttributes Attributes = new TElSftpFileAttributes();
 					Attributes.LoadFromBuffer(SBBufferUtils.__Global.CloneArray(P, 5, P.Length - 5), P.Length - 5, (int)FSFTPVersion);
+					FLastSyncAttributes = Attributes;
 					if (FOnFileAttributes != null)
 						FOnFileAttributes(this, Attributes);
 					if (FSynchronousMode)
@@ -201,6 +202,9 @@ namespace SBSftp
 					}
 					break;
 				}
+				case SSH_FXP_NAME:
+					ParseName(P, Id);
+					break;
 				default:
 					DoError(120845, "Unexpected reply " + P[0]);
 					break;

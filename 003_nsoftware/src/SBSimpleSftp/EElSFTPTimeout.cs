@@ -1,21 +1,14 @@
 using System;
 
 using SBSharedResource;
-using SBSimpleSSHClient;
 using SBUtils;
 using SBSSHCommon;
 using SBTypes;
 using SBStrUtils;
-using SBComparableObjectList;
 using SBConstants;
-using SBArrayBuilder;
-using SBArrayList;
 using SBStringList;
-using SBUniTypes;
-using SBConverter;
 using SBBaseClasses;
 using SBBufferUtils;
-using SBDateTime;
 using SBX509;
 using SBSocket;
 using SBSocketClient;
