@@ -152,6 +152,22 @@ namespace SBHTTPSServer
 			string Auth = RequestInfo.GetHeader("Authorization");
 			if (!Server.AuthBasic || !Auth.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
 				return false;
+			string User, Password;
+			if (!DecodeBasicCredentials(Auth, out User, out Password))
+				return false;
+			int Index = Server.Users.IndexOfUser(User);
+			bool Allow = Index >= 0 && Server.Users[Index].IsValidPassword(Password);
+			if (Server.FOnAuthAttempt != null)
+				Server.FOnAuthAttempt(Server, ConnectionId, RequestInfo.MethodStr, RequestInfo.URL, "Basic", User, Password, ref Allow);
+			if (Allow)
+				FUsername = User;
+			return Allow;
+		}
+
+		/// <summary>The user and password a "Basic " Authorization value carries; false when they cannot be read.</summary>
+		internal static bool DecodeBasicCredentials(string Auth, out string User, out string Password)
+		{
+			User = Password = null;
 			string Pair;
 			try
 			{
@@ -164,14 +180,9 @@ namespace SBHTTPSServer
 			int Colon = Pair.IndexOf(':');
 			if (Colon < 0)
 				return false;
-			string User = Pair.Substring(0, Colon), Password = Pair.Substring(Colon + 1);
-			int Index = Server.Users.IndexOfUser(User);
-			bool Allow = Index >= 0 && Server.Users[Index].IsValidPassword(Password);
-			if (Server.FOnAuthAttempt != null)
-				Server.FOnAuthAttempt(Server, ConnectionId, RequestInfo.MethodStr, RequestInfo.URL, "Basic", User, Password, ref Allow);
-			if (Allow)
-				FUsername = User;
-			return Allow;
+			User = Pair.Substring(0, Colon);
+			Password = Pair.Substring(Colon + 1);
+			return true;
 		}
 
 		/// <summary>GET/HEAD of a file under DocumentRoot ("/" is HomePage, ".." is refused); else 404, or 405 for other

@@ -347,19 +347,9 @@ namespace SBWebDAVServer
 			string Auth = Params.GetHeader("Authorization");
 			if (!S.AuthBasic || !Auth.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
 				return false;
-			string Pair;
-			try
-			{
-				Pair = Encoding.UTF8.GetString(Convert.FromBase64String(Auth.Substring(6).Trim()));
-			}
-			catch (FormatException)
-			{
+			string User, Password;
+			if (!SBHTTPSServer.TElSimpleHTTPSServerThread.DecodeBasicCredentials(Auth, out User, out Password))
 				return false;
-			}
-			int Colon = Pair.IndexOf(':');
-			if (Colon < 0)
-				return false;
-			string User = Pair.Substring(0, Colon), Password = Pair.Substring(Colon + 1);
 			int Index = S.Users.IndexOfUser(User);
 			bool Allow = Index >= 0 && S.Users[Index].IsValidPassword(Password);
 			if (S.FOnAuthAttempt != null)
