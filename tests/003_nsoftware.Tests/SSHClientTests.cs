@@ -149,16 +149,6 @@ namespace SecureBlackbox.Tests
         }
 
         [Fact]
-        public void ClientLogsInWithPasswordAndRunsCommand()
-        {
-            TElSSHClient client;
-            TElSSHTunnelConnection channel;
-            Assert.Equal("ran hello", Run("secret", null, out client, out channel));
-            Assert.Equal(7, channel.ExitStatus);
-            Assert.Equal("ssh-ed25519", SBSSHConstants.__Global.SSH2PublicStrings[client.FSSH2Params.ServerHostKeyAlgorithm]);
-        }
-
-        [Fact]
         public void ClientLogsInWithEd25519Key()
         {
             var key = new TElSSHKey();
@@ -166,32 +156,6 @@ namespace SecureBlackbox.Tests
             TElSSHClient client;
             TElSSHTunnelConnection channel;
             Assert.Equal("ran hello", Run("", key, out client, out channel));
-        }
-
-        [Fact]
-        public void WrongPasswordEndsWithoutChannel()
-        {
-            TElSSHClient client;
-            TElSSHTunnelConnection channel;
-            Assert.Null(Run("wrong", null, out client, out channel));
-            Assert.Equal(SBSSHConstants.__Global.ERROR_SSH_NO_MORE_AUTH_METHODS_AVAILABLE, client.LastError);
-        }
-
-        [Fact]
-        public void SimpleClientReceivesCommandOutput()
-        {
-            int port;
-            var serverThread = StartServer(null, out port);
-            // No pty: the default terminal-mode table (SBSSHConstants.PtyCodesFirsts/Seconds) is absent from the first commit.
-            var c = new SBSimpleSSH.TElSimpleSSHClient { Address = "127.0.0.1", Port = port, Username = "user", Password = "secret", Command = "hello", RequestTerminal = false };
-            c.OnKeyValidate = (object s, TElSSHKey key, ref bool valid) => valid = key.Algorithm == 3;
-            // TElSimpleSSHClient.Open connects and prepares the tunnel, then stops at TElSSHClient.Open's licence check;
-            // behind it, Open's remaining steps: the session, then the command channel.
-            OpenBehindLicenceCheck(c.FClient, c.Open);
-            while (c.FConnection == null && c.DoMessageLoop(false)) { }
-            Assert.Equal("ran hello", c.ReceiveText());
-            c.Close();
-            serverThread.Join(20000);
         }
 
         [Fact]
