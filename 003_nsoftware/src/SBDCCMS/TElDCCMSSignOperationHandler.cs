@@ -2,9 +2,8 @@ using System;
 using System.IO;
 using SBCMS;
 using SBCustomCertStorage;
-using SBDC;
+using SBDC; using TSBDCOperation = Messaging.TSBDCOperation; using TSBDCRequestedCertificatesOption = Messaging.TSBDCRequestedCertificatesOption;
 using SBDCDef;
-using SBDCError;
 using SBDCServer;
 using SBDCPKIConstants;
 using SBDumper;
@@ -13,17 +12,13 @@ using SBRDN;
 using SBStrUtils;
 using SBStreams;
 using SBUtils;
-using SBAttributes;
-using SBLDAPAttrSchema;
 using SBConstants;
 using SBBaseClasses;
 using SBBufferUtils;
 using SBStringList;
-using SBNamedValueArray;
 using SBDateUtils;
 using SBLists;
 using SBTSPClient;
-using SBCMC;
 namespace SBDCCMS
 {
 	/// <summary>

@@ -11,8 +11,6 @@ using SBPKICommon;
 using SBUtils;
 using SBDumper;
 using SBConstants;
-using SBDCConstants;
-using SBDCUtils;
 using SBStrUtils;
 using SBCustomCertStorage;
 using SBX509;

@@ -11,8 +11,6 @@ using SBDateUtils;
 using SBUtils;
 using SBDumper;
 using SBConstants;
-using SBDCConstants;
-using SBDCUtils;
 using SBStreams;
 using SBStrUtils;
 using SBX509;

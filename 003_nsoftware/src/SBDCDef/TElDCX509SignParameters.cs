@@ -83,23 +83,23 @@ namespace SBDCDef
 				}
 				if (SBBufferUtils.__Global.CompareContent(Rdn.get_OIDs(i), SBDCPKIConstants.__Global.SB_OID_DC_X509_DSA_SIGNATURE_RAW_FORMAT))
 				{
-					FDSASignatureRawFormat = Messaging.__Global.DCByteArrayToBool(Rdn[i], false);
+					FDSASignatureRawFormat = SBDC.__Global.DCByteArrayToBool(Rdn[i], false);
 					continue;
 				}
 				if (SBBufferUtils.__Global.CompareContent(Rdn.get_OIDs(i), SBDCPKIConstants.__Global.SB_OID_DC_X509_EXTERNAL_HASH_CALCULATION))
 				{
-					FExternalHashCalculation = Messaging.__Global.DCByteArrayToBool(Rdn[i], false);
+					FExternalHashCalculation = SBDC.__Global.DCByteArrayToBool(Rdn[i], false);
 					continue;
 				}
 				if (SBBufferUtils.__Global.CompareContent(Rdn.get_OIDs(i), SBDCPKIConstants.__Global.SB_OID_DC_X509_USE_PSS))
 				{
 					// The current field value is the fallback, so an undecodable PSS entry leaves
 					// the setting as it was rather than resetting it to false.
-					FUsePSS = Messaging.__Global.DCByteArrayToBool(Rdn[i], FUsePSS);
+					FUsePSS = SBDC.__Global.DCByteArrayToBool(Rdn[i], FUsePSS);
 				}
 				else if (SBBufferUtils.__Global.CompareContent(Rdn.get_OIDs(i), SBDCPKIConstants.__Global.SB_OID_DC_X509_FIXED_PSS_PARAMS))
 				{
-					FFixedPSSParams = Messaging.__Global.DCByteArrayToBool(Rdn[i], FFixedPSSParams);
+					FFixedPSSParams = SBDC.__Global.DCByteArrayToBool(Rdn[i], FFixedPSSParams);
 				}
 				else if (SBBufferUtils.__Global.CompareContent(Rdn.get_OIDs(i), SBDCPKIConstants.__Global.SB_OID_DC_X509_PSS_SALT_SIZE))
 				{
@@ -223,7 +223,7 @@ namespace SBDCDef
 
 		internal static void AddBoolAttribute(ref SignAttributeSet attributeSet, byte[] ParID, bool Value)
 		{
-			AddAttribute(ref attributeSet, ParID, Messaging.__Global.DCBoolToByteArray(Value));
+			AddAttribute(ref attributeSet, ParID, SBDC.__Global.DCBoolToByteArray(Value));
 		}
 		internal static void AddIntAttribute(ref SignAttributeSet attributeSet, byte[] ParID, int Value)
 		{

@@ -215,7 +215,7 @@ namespace SBDCPKI
     {
         protected internal SBCustomCertStorage.TElCustomCertStorage FCertStorage;
 
-        protected internal override byte[] Sign(byte[] Data, byte[] HashAlg, SBDC.TSBDCRequestedCertificatesOption RequestedCertificates,
+        protected internal override byte[] Sign(byte[] Data, byte[] HashAlg, Messaging.TSBDCRequestedCertificatesOption RequestedCertificates,
             TElRelativeDistinguishedName SigningCertInfo, TElRelativeDistinguishedName InputPars, TElRelativeDistinguishedName Keys, TElRelativeDistinguishedName OutputPars)
         {
             byte[] result = null;
@@ -419,7 +419,7 @@ namespace SBDCPKI
                 // The signing certificate is attached only when some certificates were requested
                 // and a local certificate exists. The extra certificates gathered by
                 // PrepareCertificates are added in storage order under a separate OID.
-                if ((RequestedCertificates != SBDC.TSBDCRequestedCertificatesOption.rcoNone) && (cert != null))
+                if ((RequestedCertificates != Messaging.TSBDCRequestedCertificatesOption.rcoNone) && (cert != null))
                 {
                     AddCertToRDN(cert, Keys, SBDCPKIConstants.__Global.SB_OID_DC_SIGNING_CERTIFICATE);
                 }

@@ -3,7 +3,6 @@ using SBDCServer;
 using SBDCEnc;
 using SBUtils;
 using SBBaseClasses;
-using SBTSP;
 using SBRDN;
 
 namespace SBDCServer

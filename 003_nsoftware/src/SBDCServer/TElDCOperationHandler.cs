@@ -1,4 +1,4 @@
-using SBDC;
+using SBDC; using TSBDCOperation = Messaging.TSBDCOperation; using TSBDCRequestedCertificatesOption = Messaging.TSBDCRequestedCertificatesOption;
 using SBStringList;
 namespace SBDCServer
 {

@@ -58,10 +58,10 @@ namespace SBDCServer
 			{
 				TElDumper.Dumper().WriteBinary(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCServerPKCS1RequestSignatureHandler", "ValidateSignature", "Signature:", Signature, 0, Signature == null ? 0 : Signature.Length);
 				TElDumper.Dumper().WriteBinary(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCServerPKCS1RequestSignatureHandler", "ValidateSignature", "Hash:", Hash, 0, Hash == null ? 0 : Hash.Length);
-				TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCServerPKCS1RequestSignatureHandler", "ValidateSignature", "HashAlgorithm: " + SBStrUtils.IntToStr(HashAlgorithm));
+				TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCServerPKCS1RequestSignatureHandler", "ValidateSignature", "HashAlgorithm: " + SBStrUtils.__Global.IntToStr(HashAlgorithm));
 				if (SigParams != null)
 				{
-					TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCServerPKCS1RequestSignatureHandler", "ValidateSignature", "SigParams: " + SBStrUtils.IntToStr(SigParams.Count));
+					TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCServerPKCS1RequestSignatureHandler", "ValidateSignature", "SigParams: " + SBStrUtils.__Global.IntToStr(SigParams.Count));
 					for (i = 0; i <= SigParams.Count-1; i++)
 					{
 						TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCServerPKCS1RequestSignatureHandler", "ValidateSignature", SigParams[i]);
@@ -80,9 +80,9 @@ namespace SBDCServer
 				{
 					// The first SigningCertificate entry that loads is used. If one fails to load,
 					// SigningCert returns to null and a later entry can still supply it.
-					if (SBStrUtils.StringEquals(SigParams.Name(i), "SigningCertificate") && SigningCert == null)
+					if (SBStrUtils.__Global.StringEquals(SigParams.Name(i), "SigningCertificate") && SigningCert == null)
 					{
-						byte[] Data = SBEncoding.Base16DecodeString(SigParams.Value(i));
+						byte[] Data = SBEncoding.__Global.Base16DecodeString(SigParams.Value(i));
 						SigningCert = new TElX509Certificate(null);
 						try
 						{
@@ -90,12 +90,12 @@ namespace SBDCServer
 						}
 						catch
 						{
-							SBUtils.FreeAndNil(ref SigningCert);
+							SBUtils.__Global.FreeAndNil(ref SigningCert);
 						}
 					}
-					else if (SBStrUtils.StringEquals(SigParams.Name(i), "OtherCertificate"))
+					else if (SBStrUtils.__Global.StringEquals(SigParams.Name(i), "OtherCertificate"))
 					{
-						byte[] Data = SBEncoding.Base16DecodeString(SigParams.Value(i));
+						byte[] Data = SBEncoding.__Global.Base16DecodeString(SigParams.Value(i));
 						try
 						{
 							// An OtherCertificate entry that fails to load is skipped without
@@ -141,19 +141,19 @@ namespace SBDCServer
 				}
 				finally
 				{
-					SBUtils.FreeAndNil(ref io);
+					SBUtils.__Global.FreeAndNil(ref io);
 				}
 			}
 			finally
 			{
-				SBUtils.FreeAndNil(ref OtherCerts);
-				SBUtils.FreeAndNil(ref OtherCert);
+				SBUtils.__Global.FreeAndNil(ref OtherCerts);
+				SBUtils.__Global.FreeAndNil(ref OtherCert);
 				// A certificate loaded from the parameters is always freed, because FreeCert
 				// starts true. One supplied by the event is freed only if the handler asked for
 				// it.
 				if (FreeCert)
 				{
-					SBUtils.FreeAndNil(ref SigningCert);
+					SBUtils.__Global.FreeAndNil(ref SigningCert);
 				}
 			}
 		}

@@ -1,8 +1,7 @@
 using System;
 using System.Collections;
-using SBDC;
+using SBDC; using TSBDCOperation = Messaging.TSBDCOperation; using TSBDCRequestedCertificatesOption = Messaging.TSBDCRequestedCertificatesOption;
 using SBDCEnc;
-using SBDCError;
 using SBDCPKIConstants;
 using SBDCServer;
 using SBDumper;
@@ -10,19 +9,15 @@ using SBRDN;
 using SBStrUtils;
 using SBStreams;
 using SBUtils;
-using SBAttributes;
-using SBLDAPAttrSchema;
 using SBBufferUtils;
 using SBConstants;
 using SBBaseClasses;
 using SBX509;
-using SBNamedValueArray;
 using SBDateUtils;
 using SBLists;
 using SBPublicKeyCrypto;
 using SBStringList;
 using SBTSPClient;
-using SBTSP;
 
 namespace SBDCServer
 {

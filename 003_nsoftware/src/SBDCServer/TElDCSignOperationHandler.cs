@@ -1,6 +1,6 @@
 using System;
 
-using SBDC;
+using SBDC; using TSBDCOperation = Messaging.TSBDCOperation; using TSBDCRequestedCertificatesOption = Messaging.TSBDCRequestedCertificatesOption;
 using SBDumper;
 using SBRDN;
 using SBX509;

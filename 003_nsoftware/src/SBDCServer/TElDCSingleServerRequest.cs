@@ -1,16 +1,13 @@
 using System;
-using SBServerSocket;
 using SBCryptoProv;
 using SBDCEnc;
-using SBDC;
-using SBSimpleBuffer;
+using SBDC; using TSBDCOperation = Messaging.TSBDCOperation; using TSBDCRequestedCertificatesOption = Messaging.TSBDCRequestedCertificatesOption;
 using SBDCServer;
 using SBDumper;
 using SBStrUtils;
 using SBRDN;
 using SBUtils;
 using SBConstants;
-using SBDumpExternal;
 using SBX509;
 using SBHashFunction;
 using SBBufferUtils;

@@ -41,7 +41,7 @@ namespace SBDCServer
 					TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCStandardServer", "InternalProcessState", "StateIn StateType: " + StateIn.StateType);
 					TElDumper.Dumper().WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "DC", "SBDCServer", "TElDCStandardServer", "InternalProcessState", "StateIn UserData:", StateIn.UserData, 0, StateIn.UserData == null ? 0 : StateIn.UserData.Length);
 					TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCStandardServer", "InternalProcessState", "StateIn Generator: " + StateIn.Generator);
-					TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCStandardServer", "InternalProcessState", "StateIn Messages Count: " + SBStrUtils.IntToStr(
+					TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCStandardServer", "InternalProcessState", "StateIn Messages Count: " + SBStrUtils.__Global.IntToStr(
 						StateIn.Messages.Count));
 				}
 			}
@@ -49,7 +49,7 @@ namespace SBDCServer
 			bool BMessageProcessed = false;
 			// The client's UserData goes back as a separate copy, not a shared reference to the
 			// input buffer.
-			StateOut.UserData = SBBufferUtils.CloneArray(StateIn.UserData);
+			StateOut.UserData = SBBufferUtils.__Global.CloneArray(StateIn.UserData);
 
 			for (i = 0; i <= StateIn.Messages.Count - 1; i++)
 			{
@@ -130,7 +130,7 @@ namespace SBDCServer
 					TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCStandardServer", "InternalProcessState", "StateOut StateType: " + StateOut.StateType);
 					TElDumper.Dumper().WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "DC", "SBDCServer", "TElDCStandardServer", "InternalProcessState", "StateOut UserData:", StateOut.UserData, 0, StateOut.UserData == null ? 0 : StateOut.UserData.Length);
 					TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCStandardServer", "InternalProcessState", "StateOut Generator: " + StateOut.Generator);
-					TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCStandardServer", "InternalProcessState", "StateOut Messages Count: " + SBStrUtils.IntToStr(
+					TElDumper.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCStandardServer", "InternalProcessState", "StateOut Messages Count: " + SBStrUtils.__Global.IntToStr(
 						StateOut.Messages.Count));
 				}
 			}
@@ -171,10 +171,10 @@ namespace SBDCServer
 
 		public override void Destroy()
 		{
-			SBUtils.FreeAndNil(ref FOperationHandlers);
-			SBUtils.FreeAndNil(ref FState);
-			SBUtils.FreeAndNil(ref FSecurityParameters);
-			SBUtils.FreeAndNil(ref FRequestSignatureHandlers);
+			SBUtils.__Global.FreeAndNil(ref FOperationHandlers);
+			SBUtils.__Global.FreeAndNil(ref FState);
+			SBUtils.__Global.FreeAndNil(ref FSecurityParameters);
+			SBUtils.__Global.FreeAndNil(ref FRequestSignatureHandlers);
 
 			base.Destroy();
 		}
@@ -185,8 +185,8 @@ namespace SBDCServer
 		/// </summary>
 		public void Process(Stream InStream, Stream OutStream, TElDCEncoding InEncoding, TElDCEncoding OutEncoding)
 		{
-			SBUtils.CheckLicenseKey();
-			if (SBUtils.SwSLicenseKeySet() && !SBUtils.SwSPackageIncluded(26))
+			SBUtils.__Global.CheckLicenseKey();
+			if (SBUtils.__Global.SwSLicenseKeySet() && !SBUtils.__Global.SwSPackageIncluded(26))
 			{
 				throw new SBBaseClasses.EElLicenseError("Your SecureBlackbox license key doesn't enable the requested functionality. Please check if you have a license for the components that you are trying to use.");
 			}
@@ -200,7 +200,7 @@ namespace SBDCServer
             }
 			finally
 			{
-				SBUtils.FreeAndNil(ref Request);
+				SBUtils.__Global.FreeAndNil(ref Request);
 			}
 		}
 
@@ -215,13 +215,13 @@ namespace SBDCServer
 		/// </summary>
 		public TElDCServerRequest BeginProcess(Stream InStream, TElDCEncoding InEncoding)
 		{
-			SBUtils.CheckLicenseKey();
-			if (SBUtils.SwSLicenseKeySet() && !SBUtils.SwSPackageIncluded(26))
+			SBUtils.__Global.CheckLicenseKey();
+			if (SBUtils.__Global.SwSLicenseKeySet() && !SBUtils.__Global.SwSPackageIncluded(26))
 			{
 				throw new SBBaseClasses.EElLicenseError("Your SecureBlackbox license key doesn't enable the requested functionality. Please check if you have a license for the components that you are trying to use.");
 			}
 
-			SBRandom.SBRndSeed(SBUtils.EmptyArray());
+			SBRandom.__Global.SBRndSeed(SBUtils.__Global.EmptyArray());
 			TElDCNode Node = new TElDCNode();
 			try
 			{
@@ -231,15 +231,15 @@ namespace SBDCServer
 			}
 			catch (Exception)
 			{
-				SBUtils.FreeAndNil(ref Node);
+				SBUtils.__Global.FreeAndNil(ref Node);
 				throw;
 			}
 
 			TElDCServerRequest Request;
 			// The root name is compared case-insensitively. Only a single state or a state
 			// collection is accepted, and anything else is freed and rejected.
-			if ((SBStrUtils.CompareStr(SBStrUtils.LowerCase(Node.Name), "secureblackboxasyncstatecollection") == 0) ||
-				(SBStrUtils.CompareStr(SBStrUtils.LowerCase(Node.Name), "secureblackboxasyncstate") == 0))
+			if ((SBStrUtils.__Global.CompareStr(SBStrUtils.__Global.LowerCase(Node.Name), "secureblackboxasyncstatecollection") == 0) ||
+				(SBStrUtils.__Global.CompareStr(SBStrUtils.__Global.LowerCase(Node.Name), "secureblackboxasyncstate") == 0))
 			{
 				Request = new TElDCServerRequest(this, Node);
 				try
@@ -248,13 +248,13 @@ namespace SBDCServer
 				}
 				catch
 				{
-					SBUtils.FreeAndNil(ref Request);
+					SBUtils.__Global.FreeAndNil(ref Request);
 					throw;
 				}
 			}
 			else
 			{
-				SBUtils.FreeAndNil(ref Node);
+				SBUtils.__Global.FreeAndNil(ref Node);
 				throw new EElDCServerError("Unsupported state type");
 			}
 
@@ -291,7 +291,7 @@ namespace SBDCServer
 					}
 					finally
 					{
-						SBUtils.FreeAndNil(ref State);
+						SBUtils.__Global.FreeAndNil(ref State);
 					}
 
 				}
@@ -311,7 +311,7 @@ namespace SBDCServer
 							{
 								// A state that failed was never added to States, so it has to be
 								// freed here.
-								SBUtils.FreeAndNil(ref State);
+								SBUtils.__Global.FreeAndNil(ref State);
 								throw;
 							}
 
@@ -322,7 +322,7 @@ namespace SBDCServer
 					}
 					finally
 					{
-						SBUtils.FreeAndNil(ref States);
+						SBUtils.__Global.FreeAndNil(ref States);
 					}
 
 					Node.SaveToStream(OutStream, OutEncoding);
@@ -330,7 +330,7 @@ namespace SBDCServer
 			}
 			finally
 			{
-				SBUtils.FreeAndNil(ref Node);
+				SBUtils.__Global.FreeAndNil(ref Node);
 			}
 		}
 

@@ -8,7 +8,9 @@ namespace SBDumper
 		// The FTPS client dumps received control bytes at this level.
 		ddlSecretKey = ddlTrace,
 		// The KMIP server dumps key and data bytes at this level, above ddlTrace.
-		ddlExtraTrace = ddlTrace + 1 }
+		ddlExtraTrace = ddlTrace + 1,
+		// The DC server units dump request details at these levels (cf).
+		ddlDebug5 = ddlTrace + 1, ddlDebug6 = ddlTrace + 1 }
 	public enum TSBDumperFlushMode { dfmManual, dfmImmediateFlush, dfmUponReachingMaxCount }
 	public enum TSBDumperRotationMode { drmNoRotation, drmKeepOlder, drmDeleteOlder }
 
