@@ -417,7 +417,7 @@ namespace Core {
         /// Network settings are applied to the retriever's HTTP or LDAP client before any intercept
         /// or event runs. A retriever of another type, or one without a client, is left unchanged.
         /// </summary>
-        protected internal void tsbBeforeCRLRetrieverUseEventCallback(object Sender, SBX509.TElX509Certificate Certificate, SBX509.TElX509Certificate CACertificate, SBX509Ext.TSBGeneralName NameType, string Location, ref SBCRLStorage.TElCustomCRLRetriever Retriever) {
+        protected internal void tsbBeforeCRLRetrieverUseEventCallback(object Sender, SBX509.TElX509Certificate Certificate, SBX509.TElX509Certificate CACertificate, SBX509Ext.TSBGeneralName NameType, string Location, ref SBCertRetriever.TElCustomCRLRetriever Retriever) {
             if ((Retriever is SBHTTPCRL.TElHTTPCRLRetriever) && !((Retriever as SBHTTPCRL.TElHTTPCRLRetriever).HTTPClient == null)) {
                 HttpProxyConfigurator.ApplySettings((Retriever as SBHTTPCRL.TElHTTPCRLRetriever).HTTPClient, NetworkOptions, RetrievalOptions, ProxyOptions);
             } else if ((Retriever is SBLDAPCRL.TElLDAPCRLRetriever) && !((Retriever as SBLDAPCRL.TElLDAPCRLRetriever).LDAPSClient == null)) {
@@ -688,7 +688,7 @@ namespace Core {
         /// CRL and OCSP errors go to the listener's error event with their own codes; they do not
         /// throw here. The location is copied into the message exactly as received.
         /// </summary>
-        protected internal void tsbCertificateValidatorCRLErrorEventCallback(object Sender, SBX509.TElX509Certificate Certificate, string Location, SBCRLStorage.TElCustomCRLRetriever Retriever, int ErrorCode) {
+        protected internal void tsbCertificateValidatorCRLErrorEventCallback(object Sender, SBX509.TElX509Certificate Certificate, string Location, SBCertRetriever.TElCustomCRLRetriever Retriever, int ErrorCode) {
             this.RaiseIntercept(0, "CertificateValidator.CRLError.Validator", FValidator);
             this.RaiseIntercept(0, "CertificateValidator.CRLError.Certificate", Certificate);
             this.RaiseIntercept(0, "CertificateValidator.CRLError.Retriever", Retriever);

@@ -121,94 +121,7 @@ namespace Core
 
 		// KeyUsageCounter, AccumulateMatchingBit and CountMatchingBits moved unchanged to CryptoHelpers.Declarations.cs (issue 21).
 
-		/// <summary>
-		/// Any strategy that is not listed, including no cross-certification, becomes 3.
-		/// </summary>
-		public static int ConvertCrossCertificationValidationStrategy(SBCertValidator.TSBX509CrossCertificationValidationStrategy Strategy)
-		{
-			int result;
-			switch (Strategy)
-			{
-				case SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsSmart:
-					result = 0;
-					break;
-				case SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsOptimistic:
-					result = 1;
-					break;
-				case SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsPessimistic:
-					result = 2;
-					break;
-				default:
-					result = 3;
-					break;
-			}
-			return result;
-		}
-
-		/// <summary>
-		/// Any code other than 0, 1 or 2 turns cross-certification off.
-		/// </summary>
-		public static SBCertValidator.TSBX509CrossCertificationValidationStrategy ConvertCrossCertificationValidationStrategyBack(int Strategy)
-		{
-			SBCertValidator.TSBX509CrossCertificationValidationStrategy result;
-			switch (Strategy)
-			{
-				case 1:
-					result = SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsOptimistic;
-					break;
-				case 2:
-					result = SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsPessimistic;
-					break;
-				case 0:
-					result = SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsSmart;
-					break;
-				default:
-					result = SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsNoCrossCertification;
-					break;
-			}
-			return result;
-		}
-
-		public static int ConvertWeakAlgorithmHandlingMode(SBCertValidator.TSBWeakAlgorithmHandlingMode Mode)
-		{
-			int result;
-			switch (Mode)
-			{
-				case SBCertValidator.TSBWeakAlgorithmHandlingMode.wahWarning:
-					result = 1;
-					break;
-				case SBCertValidator.TSBWeakAlgorithmHandlingMode.wahError:
-					result = 2;
-					break;
-				default:
-					result = 0;
-					break;
-			}
-			return result;
-		}
-
-		/// <summary>
-		/// Unknown codes fall back to ignoring weak algorithms.
-		/// </summary>
-		public static SBCertValidator.TSBWeakAlgorithmHandlingMode ConvertWeakAlgorithmHandlingModeBack(int Mode)
-		{
-			SBCertValidator.TSBWeakAlgorithmHandlingMode result;
-			switch (Mode)
-			{
-				case 1:
-					result = SBCertValidator.TSBWeakAlgorithmHandlingMode.wahWarning;
-					break;
-
-				case 2:
-					result = SBCertValidator.TSBWeakAlgorithmHandlingMode.wahError;
-					break;
-
-				default:
-					result = SBCertValidator.TSBWeakAlgorithmHandlingMode.wahIgnore;
-					break;
-			}
-			return result;
-		}
+		// ConvertCrossCertificationValidationStrategy(Back) and ConvertWeakAlgorithmHandlingMode(Back) moved unchanged to CryptoHelpers.CertificateValidator.cs (issue 21).
 
 		/// <summary>
 		/// Code 0 covers every timestamp type that is not listed.
@@ -833,31 +746,7 @@ namespace Core
 			return Result;
 		}
 
-		/// <summary>
-		/// When Scheme appears more than once, the last value wins. An entry without '=' throws,
-		/// and empty input returns "".
-		/// </summary>
-		public static string GetSchemeFromParams(string Params)
-		{
-			string[] ParamList;
-			string PName, PVal;
-			int i;
-			string R = "";
-
-			if (SBStrUtils.__Global.StringIsEmpty(Params))
-				return R;
-
-			ParamList = SBStrUtils.__Global.StringSplit(Params, ';', true);
-			if (ParamList != null)
-				for (i = 0; i < ParamList.Length; i++)
-				{
-					if (!SBStrUtils.__Global.StringSplitPV(ParamList[i], out PName, out PVal, '='))
-						ValueUtilities.ThrowWithCode(0x00100002, "Invalid scheme params value");
-					if (SBStrUtils.__Global.StringEquals(ValueUtilities.TrimOrEmpty(PName), "Scheme", true))
-						R = ValueUtilities.TrimOrEmpty(PVal);
-				}
-			return R;
-		}
+		// GetSchemeFromParams moved unchanged to CryptoHelpers.DC.cs (issue 21).
 
 
 		public static string GetPSSSchemeParamsFromCert(SBX509.TElX509Certificate Cert)

@@ -4,7 +4,7 @@
 // signature checks and the validator) raises "unsupported".
 namespace SBTrustedList
 {
-	public class TElTSLManager : SBPKICache.TElCacheSwitch
+	public partial class TElTSLManager : SBPKICache.TElCacheSwitch
 	{
 		public string GetQualifiedStatusEx(SBX509.TElX509Certificate Certificate, object Storage, bool UseDefaultTSLs, SBStringList.TElStringList CustomTSLs,
 			SBHTTPSClient.TElHTTPSClient HTTPClient, SBCertValidator.TElX509CertificateValidator CertValidator, System.DateTime ValidationMoment,
@@ -32,6 +32,25 @@ namespace SBTrustedList
 		{
 			throw new System.NotSupportedException("Trusted list lookups are not supported");
 		}
+	}
+
+	// (ch) Named by Core.CertificateValidator2's qualified-status lookup: the manager's offline switch, lock, TSL download/store
+	// events and its retrieve/validation logs (empty: nothing is retrieved), held.
+	public delegate void TSBTSLManagerStoreTSLEvent(object Sender, string URL, System.IO.Stream ContentStream);
+
+	public delegate void TSBTSLManagerDownloadTSLEvent(object Sender, string URL, System.IO.Stream ContentStream);
+
+	public partial class TElTSLManager
+	{
+		public bool OfflineMode;
+		public event TSBTSLManagerDownloadTSLEvent OnDownloadTSL;
+		public event TSBTSLManagerStoreTSLEvent OnStoreTSL;
+		public readonly SBStringList.TElStringList RetrieveLog = new SBStringList.TElStringList();
+		public readonly SBStringList.TElStringList ValidationLog = new SBStringList.TElStringList();
+		readonly object FLockObject = new object();
+
+		public void Lock() { System.Threading.Monitor.Enter(FLockObject); }
+		public void Unlock() { System.Threading.Monitor.Exit(FLockObject); }
 	}
 
 	public class __Global

@@ -6,8 +6,10 @@ namespace nsoftware.SecureBlackbox {
 /// <summary>
 ///   Validates X.509 certificate chains, with revocation checks through CRLs and OCSP.
 /// </summary>
-public class CertificateValidator : IDisposable {
-  private Core.CertificateValidatorEngine obj;
+public class CertificateValidator : Core.ICertificateValidationEvents, IDisposable {
+  private Core.CertificateValidator2 obj;
+  private Certificate certificate;
+  private readonly CertificateList trusted = new CertificateList();
   private object syncObj;
   private string rtk;
   private bool rtk_pass;
@@ -35,37 +37,7 @@ public class CertificateValidator : IDisposable {
   public CertificateValidator(IContainer container, string rtk) {
     Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
     syncObj = new object();
-    obj = new Core.CertificateValidatorEngine();
-    obj.Notification = (id, param) => {
-      if (OnNotification != null) {
-        OnNotification(this, new CertificateValidatorNotificationEventArgs { _EventID = id, _EventParam = param });
-      }
-    };
-    obj.BeforeCertificateProcessing = (c, v, d) => {
-      if (OnBeforeCertificateProcessing != null) {
-        OnBeforeCertificateProcessing(this, new CertificateValidatorBeforeCertificateProcessingEventArgs { _Cert = c.Subject, _Validity = v, _ValidationDetails = d });
-      }
-    };
-    obj.AfterCertificateProcessing = (c, v, d) => {
-      if (OnAfterCertificateProcessing != null) {
-        OnAfterCertificateProcessing(this, new CertificateValidatorAfterCertificateProcessingEventArgs { _Cert = c.Subject, _Validity = v, _ValidationDetails = d });
-      }
-    };
-    obj.BeforeCertificateValidation = (c, ca) => {
-      if (OnBeforeCertificateValidation != null) {
-        OnBeforeCertificateValidation(this, new CertificateValidatorBeforeCertificateValidationEventArgs { _Cert = c.Subject, _CACert = ca != null ? ca.Subject : "" });
-      }
-    };
-    obj.AfterCertificateValidation = (c, ca, v, d) => {
-      if (OnAfterCertificateValidation != null) {
-        OnAfterCertificateValidation(this, new CertificateValidatorAfterCertificateValidationEventArgs { _Cert = c.Subject, _CACert = ca != null ? ca.Subject : "", _Validity = v, _ValidationDetails = d });
-      }
-    };
-    obj.BeforeCRLDownload = (c, ca, location) => {
-      if (OnBeforeCRLDownload != null) {
-        OnBeforeCRLDownload(this, new CertificateValidatorBeforeCRLDownloadEventArgs { _Cert = c.Subject, _CACert = ca.Subject, _Location = location });
-      }
-    };
+    obj = new Core.CertificateValidator2(this, syncObj);
 
     // When the feature check passes, the license is treated as satisfied.
     if (Core.FeatureFlags.IsSupported()) {
@@ -82,6 +54,9 @@ public class CertificateValidator : IDisposable {
   }
 
   public void Dispose() {
+    if (obj != null) {
+      obj.Dispose();
+    }
     obj = null;
   }
 
@@ -111,37 +86,37 @@ public class CertificateValidator : IDisposable {
 
   /// <summary>The certificate to validate.</summary>
   public Certificate Certificate {
-    get { return obj.Certificate; }
-    set { obj.Certificate = value; }
+    get { return certificate; }
+    set { certificate = value; obj.SetCertificate(value != null ? value.Unwrap() : null); }
   }
 
   /// <summary>Which revocation sources are consulted and which are mandatory.</summary>
   public CertificateValidatorRevocationChecks RevocationCheck {
-    get { return (CertificateValidatorRevocationChecks)obj.RevocationCheck; }
-    set { obj.RevocationCheck = (int)value; }
+    get { return (CertificateValidatorRevocationChecks)obj.GetRevocationCheck(); }
+    set { obj.SetRevocationCheck((int)value); }
   }
 
   /// <summary>Whether the system's root and CA stores take part in chain building.</summary>
   public bool UseSystemCertificates {
-    get { return obj.UseSystemCertificates; }
-    set { obj.UseSystemCertificates = value; }
+    get { return obj.GetUseSystemStorages(); }
+    set { obj.SetUseSystemStorages(value); }
   }
 
-  public CertificateList TrustedCertificates { get { return obj.TrustedCertificates; } }
+  public CertificateList TrustedCertificates { get { return trusted; } }
 
-  public CertificateList UsedCertificates { get { return obj.UsedCertificates; } }
+  public CertificateList UsedCertificates { get { return new CertificateList(obj.GetUsedCertificates(), true, 0); } }
 
-  public CRLList UsedCRLs { get { return obj.UsedCRLs; } }
+  public CRLList UsedCRLs { get { return new CRLList(obj.GetUsedCrls(), true, 0); } }
 
-  public OCSPResponseList UsedOCSPs { get { return obj.UsedOCSPs; } }
+  public OCSPResponseList UsedOCSPs { get { return new OCSPResponseList(obj.GetUsedOcspResponses(), true, 0); } }
 
   public CertificateValidatorChainValidationResults ChainValidationResult {
-    get { return (CertificateValidatorChainValidationResults)obj.ChainValidationResult; }
+    get { return (CertificateValidatorChainValidationResults)obj.GetValidationDetails(); }
   }
 
-  public int ChainValidationDetails { get { return obj.ChainValidationDetails; } }
+  public int ChainValidationDetails { get { return obj.GetValidityReasonCode(); } }
 
-  public string ValidationLog { get { return obj.ValidationLog; } }
+  public string ValidationLog { get { return obj.GetLogText(); } }
 
   /// <summary>Validates the chain of Certificate; the result is in ChainValidationResult.</summary>
   public CertificateValidatorChainValidationResults Validate() {
@@ -151,10 +126,58 @@ public class CertificateValidator : IDisposable {
       this.rtk_pass = true;
     }
     try {
+      obj.SetTrustedList(trusted.GetUnderlyingObject());
       return (CertificateValidatorChainValidationResults)obj.Validate();
     } catch (Core.SecureBlackboxErrorBase e) {
       throw new SecureBlackboxCertificateValidatorException(e);
     }
   }
+
+  // The engine's events (Core.ICertificateValidationEvents), raised as this component's events; the rest have no event here.
+  void Core.ICertificateValidationEvents.FireNotification(string EventID, string EventParam) {
+    if (OnNotification != null) {
+      OnNotification(this, new CertificateValidatorNotificationEventArgs { _EventID = EventID, _EventParam = EventParam });
+    }
+  }
+
+  void Core.ICertificateValidationEvents.FireBeforeCertificateProcessing(string Cert, int Validity, int ValidationDetails) {
+    if (OnBeforeCertificateProcessing != null) {
+      OnBeforeCertificateProcessing(this, new CertificateValidatorBeforeCertificateProcessingEventArgs { _Cert = Cert, _Validity = Validity, _ValidationDetails = ValidationDetails });
+    }
+  }
+
+  void Core.ICertificateValidationEvents.FireAfterCertificateProcessing(string Cert, int Validity, int ValidationDetails) {
+    if (OnAfterCertificateProcessing != null) {
+      OnAfterCertificateProcessing(this, new CertificateValidatorAfterCertificateProcessingEventArgs { _Cert = Cert, _Validity = Validity, _ValidationDetails = ValidationDetails });
+    }
+  }
+
+  void Core.ICertificateValidationEvents.FireBeforeCertificateValidation(string Cert, string CACert) {
+    if (OnBeforeCertificateValidation != null) {
+      OnBeforeCertificateValidation(this, new CertificateValidatorBeforeCertificateValidationEventArgs { _Cert = Cert, _CACert = CACert });
+    }
+  }
+
+  void Core.ICertificateValidationEvents.FireAfterCertificateValidation(string Cert, string CACert, int Validity, int ValidationDetails) {
+    if (OnAfterCertificateValidation != null) {
+      OnAfterCertificateValidation(this, new CertificateValidatorAfterCertificateValidationEventArgs { _Cert = Cert, _CACert = CACert, _Validity = Validity, _ValidationDetails = ValidationDetails });
+    }
+  }
+
+  void Core.ICertificateValidationEvents.FireBeforeCRLDownload(string Cert, string CACert, string Location) {
+    if (OnBeforeCRLDownload != null) {
+      OnBeforeCRLDownload(this, new CertificateValidatorBeforeCRLDownloadEventArgs { _Cert = Cert, _CACert = CACert, _Location = Location });
+    }
+  }
+
+  void Core.ICertificateValidationEvents.FireCRLNeeded(string Cert, string CACert) { }
+  void Core.ICertificateValidationEvents.FireCACertificateNeeded(string Cert) { }
+  void Core.ICertificateValidationEvents.FireCRLDownloaded(string Cert, string CACert, string Location) { }
+  void Core.ICertificateValidationEvents.FireBeforeCACertificateDownload(string Cert, string Location) { }
+  void Core.ICertificateValidationEvents.FireCACertificateDownloaded(string Cert, string Location) { }
+  void Core.ICertificateValidationEvents.FireBeforeOCSPDownload(string Cert, string CACert, string Location) { }
+  void Core.ICertificateValidationEvents.FireOCSPDownloaded(string Cert, string CACert, string Location) { }
+  void Core.ICertificateValidationEvents.FireError(int ErrorCode, string Description) { }
+  void Core.ICertificateValidationEvents.FireTLSCertValidate(string ServerHostname, string ServerIP, bool[] Accept) { }
 }
 }

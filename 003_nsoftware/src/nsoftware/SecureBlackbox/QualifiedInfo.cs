@@ -326,7 +326,7 @@ namespace Core {
 		protected internal int ServiceStatusCode;
 		protected internal bool QualifiedFlag;
 		protected internal bool TrustedFlag;
-		protected internal SBTrustedList.TElTrustServiceStatusList TrustServiceList;
+		protected internal SBTrustedListCore.TElTrustServiceStatusList TrustServiceList;
 		protected internal SBTrustedListCore.TElTSLTSPType TrustServiceProvider;
 		protected internal SBTrustedListCore.TElTSLTSPService FTSPService;
 		protected internal SBTrustedListCore.TElTSLServiceHistoryInstance FTSPServiceHistoryInstance;
@@ -499,7 +499,7 @@ namespace Core {
 			this.ServiceStatusCode = 0;
 			this.QualifiedFlag = false;
 			this.TrustedFlag = false;
-			this.TrustServiceList = default(SBTrustedList.TElTrustServiceStatusList);
+			this.TrustServiceList = default(SBTrustedListCore.TElTrustServiceStatusList);
 			this.TrustServiceProvider = default(SBTrustedListCore.TElTSLTSPType);
 			this.FTSPService = default(SBTrustedListCore.TElTSLTSPService);
 			this.FTSPServiceHistoryInstance = default(SBTrustedListCore.TElTSLServiceHistoryInstance);
@@ -516,7 +516,7 @@ namespace Core {
 			this.FCustomTrustedLists = (SBStringList.TElStringList)copyOfFCustomTrustedLists;
 			// The trust list, provider, service and history references are only dropped here, not
 			// disposed; this object does not treat them as owned.
-			this.TrustServiceList = default(SBTrustedList.TElTrustServiceStatusList);
+			this.TrustServiceList = default(SBTrustedListCore.TElTrustServiceStatusList);
 			this.TrustServiceProvider = default(SBTrustedListCore.TElTSLTSPType);
 			this.FTSPService = default(SBTrustedListCore.TElTSLTSPService);
 			this.FTSPServiceHistoryInstance = default(SBTrustedListCore.TElTSLServiceHistoryInstance);
@@ -532,7 +532,7 @@ namespace Core {
 			this.ServiceStatusCode = 0;
 			this.QualifiedFlag = false;
 			this.TrustedFlag = false;
-			this.TrustServiceList = default(SBTrustedList.TElTrustServiceStatusList);
+			this.TrustServiceList = default(SBTrustedListCore.TElTrustServiceStatusList);
 			this.TrustServiceProvider = default(SBTrustedListCore.TElTSLTSPType);
 			this.FTSPService = default(SBTrustedListCore.TElTSLTSPService);
 			this.FTSPServiceHistoryInstance = default(SBTrustedListCore.TElTSLServiceHistoryInstance);
