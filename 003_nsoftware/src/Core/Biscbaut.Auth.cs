@@ -4,6 +4,7 @@ using System.IO;
 using SBCustomCertStorage;
 using Messaging;
 using EvsaVel;
+using TElDCAsyncState = SBDC.TElDCAsyncState;
 using SBX509;
 
 namespace Core

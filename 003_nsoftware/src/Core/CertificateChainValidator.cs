@@ -41,7 +41,7 @@ namespace Core
 			try
 			{
 				CopyAllStores();
-				CertValidatorRegistry.Attach(FCertificateValidator);
+				ChainStateStore.Attach(FCertificateValidator);
 
 				// The validator is cleared of trusted, blocked and known items before the
 				// configured settings are applied, so it holds only what
@@ -74,7 +74,7 @@ namespace Core
 			finally
 			{
 				// Detach runs before disposal, and ClearStores runs even when validation throws.
-				CertValidatorRegistry.Detach(FCertificateValidator);
+				ChainStateStore.Detach(FCertificateValidator);
 				var localFCertificateValidator = (object)FCertificateValidator;
 				ValueUtilities.DisposeAndNull(ref localFCertificateValidator);
 				FCertificateValidator = (TElX509CertificateValidator)localFCertificateValidator;

@@ -11,7 +11,6 @@ using SBASN1;
 
 using SBASN1Tree;
 
-using SBCrypto;
 
 using SBHashFunction;
 
@@ -52,11 +51,8 @@ using SBDateUtils;
 
 using SBCustomCrypto;
 
-using SBPEMUtils;
 
-using SBPrivateKeyCrypto;
 
-using SBConverter;
 
 using SBDumper;
 
@@ -64,7 +60,6 @@ using SBBaseClasses;
 
 using SBDC;
 
-using SBSettings;
 
 namespace EvsaVel
 {
@@ -107,8 +102,8 @@ namespace EvsaVel
 					dcSignatureHandler = new SBDCSec.TElDCClientPSKRequestSignatureHandler();
 					dcSignatureHandler.KeyID = FKeyID;
 					dcSignatureHandler.KeySecret = FKeySecret;
-					dcParams.AsyncSignMethod = SBDC.TSBDCAsyncSignMethod.asmPKCS1;
-					dcParams.RequestedCertificates = SBDC.TSBDCRequestedCertificatesOption.rcoChain;
+					dcParams.AsyncSignMethod = Messaging.TSBDCAsyncSignMethod.asmPKCS1;
+					dcParams.RequestedCertificates = Messaging.TSBDCRequestedCertificatesOption.rcoChain;
 					dcParams.SecurityParameters.SignatureHandler = dcSignatureHandler;
 					dcParams.SecurityParameters.UseAuthenticatedRequests = true;
 					dcParams.SecurityParameters.HashAlgorithm = FHashAlgorithm;

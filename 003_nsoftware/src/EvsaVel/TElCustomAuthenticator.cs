@@ -1,6 +1,6 @@
 namespace EvsaVel {
   using SBBaseClasses;
-  using Messaging;
+  using SBDC;
   using SBUtils;
 
   /// <summary>
@@ -44,7 +44,7 @@ namespace EvsaVel {
     public TElDCAsyncState StartAuthentication() {
       TElDCAsyncState result = default (TElDCAsyncState);
       // Passes an empty array rather than null, so overrides get a usable Data value.
-      result = CreateFirstState(__Global.EmptyArray());
+      result = CreateFirstState(SBUtils.__Global.EmptyArray());
     return result;
     }
 

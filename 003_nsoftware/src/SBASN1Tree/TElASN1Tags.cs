@@ -567,6 +567,12 @@ namespace SBASN1Tree
 			return LoadFromBuffer(ms.ToArray());
 		}
 
+		// The two-argument form EvsaVel's TElDCAuthToken.LoadFromStream calls.
+		public bool LoadFromStream(System.IO.Stream Stream, long Count)
+		{
+			return LoadFromStream(Stream, false, Count);
+		}
+
 		/// <summary>Writes this tag's DER encoding to Stream.</summary>
 		public new void SaveToStream(System.IO.Stream Stream)
 		{

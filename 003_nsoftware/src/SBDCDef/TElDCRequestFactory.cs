@@ -32,6 +32,39 @@ namespace SBDCDef
 			return MakeState(Op, AdditionalData, DCPars);
 		}
 
+		// The form EvsaVel's DC authenticator calls: no X.509 signing parameters.
+		public SBDC.TElDCAsyncState CreatePKCS1SignRequest(string OperationID, byte[] Hash, int HashAlgorithm, bool IncludeKeysRDN, byte[] AdditionalData, SBDCSec.TElDCParameters DCPars, ref string Error)
+		{
+			return CreatePKCS1SignRequest(OperationID, Hash, HashAlgorithm, null, IncludeKeysRDN, AdditionalData, DCPars, ref Error);
+		}
+
+		// Written from its caller (EvsaVel's DC authenticator, cj): reads a server's reply to a PKCS #1 request: the signed
+		// hash and its algorithm (from the original request the reply carries), the signature, the additional data passed
+		// back, and the certificates of KeysRDN: the first signing-certificate entry to SigningCertificates, certificate
+		// entries to Certificates (as SBCMS' raw-signature completion reads them). A reply without an operation response
+		// raises EElDCProcessingError with the server's error message.
+		public void ProcessPKCS1SignResponse(SBDC.TElDCAsyncState State, ref byte[] Hash, ref int HashAlgorithm, ref byte[] Signature, ref byte[] AdditionalData, SBLists.TElByteArrayList Certificates, SBLists.TElByteArrayList SigningCertificates)
+		{
+			TElDCOperationResponseMessage Resp = State.FindMessageByType(TElDCOperationResponseMessage.MetaClass.Instance) as TElDCOperationResponseMessage;
+			TElDCOperationRequestMessage Req = Resp == null ? null : Resp.OriginalMessage as TElDCOperationRequestMessage;
+			if (Req == null)
+			{
+				TElDCErrorMessage Err = State.FindMessageByType(TElDCErrorMessage.MetaClass.Instance) as TElDCErrorMessage;
+				throw new EElDCProcessingError(Err != null ? Err.ErrorMessage : "No operation response in the state");
+			}
+			Hash = (byte[])Req.Source.Clone();
+			HashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(Req.HashAlgorithm);
+			Signature = (byte[])Resp.OperationResult.Clone();
+			AdditionalData = ExtractAdditionalData(State);
+			for (int i = 0; i < Resp.KeysRDN.Count; i++)
+			{
+				if (SigningCertificates.Count == 0 && SBBufferUtils.__Global.CompareContent(Resp.KeysRDN.get_OIDs(i), SBDCPKIConstants.__Global.SB_OID_DC_SIGNING_CERTIFICATE))
+					SigningCertificates.Add(Resp.KeysRDN[i]);
+				else if (SBBufferUtils.__Global.CompareContent(Resp.KeysRDN.get_OIDs(i), SBDCPKIConstants.__Global.SB_OID_DC_CERTIFICATE))
+					Certificates.Add(Resp.KeysRDN[i]);
+			}
+		}
+
 		public byte[] ExtractAdditionalData(SBDC.TElDCAsyncState State)
 		{
 			for (int i = 0; i < State.Messages.Count; i++)
