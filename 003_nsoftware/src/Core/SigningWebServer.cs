@@ -1,5 +1,4 @@
 using SBBaseClasses;
-using SBConverter;
 using SBJSON;
 using SBStreams;
 using SBEncoding;
@@ -67,7 +66,7 @@ namespace Core {
 			ValueUtilities.DisposeAndNull(ref oldServer);
 			Server = (RestHttpsServer)oldServer;
 		}
-		Server = new RestHttpsServer(null, null);
+		Server = new RestHttpsServer(this, null);
 		Server.SetPort(8888);
 		Server.HandleConfig("AllowOptionsResponseWithoutAuth=true");
 		FSystemStoresSelected.Clear();
@@ -95,7 +94,7 @@ namespace Core {
 		StorageEnabled = true;
 		Use64BitService = false;
 		ReadOnlyMode = true;
-		Options.Mode = 3;
+		Options.Version = 3;
 		Is64BitProcess = false;
 	}
 

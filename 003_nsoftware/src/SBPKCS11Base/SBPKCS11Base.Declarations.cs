@@ -44,6 +44,7 @@ namespace SBPKCS11Base
 		public void Login(int UserType, string Pin) { Unsupported(); }
 		public void Login(int UserType, string Pin, bool EnforceProtectedPath) { Unsupported(); }
 		public void Logout() { Unsupported(); }
+		public void Close() { Unsupported(); }
 		public void InitPIN(string Pin) { Unsupported(); }
 		public void SetPIN(string OldPin, string NewPin) { Unsupported(); }
 	}

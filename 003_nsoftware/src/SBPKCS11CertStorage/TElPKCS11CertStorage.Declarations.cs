@@ -47,6 +47,11 @@ namespace SBPKCS11CertStorage
 			throw new SBPKCS11Base.EElPKCS11Error("PKCS#11 is not supported");
 		}
 
+		public void Close()
+		{
+			throw new SBPKCS11Base.EElPKCS11Error("PKCS#11 is not supported");
+		}
+
 		public void CloseSession(SBPKCS11Base.TElPKCS11SessionInfo Session)
 		{
 			throw new SBPKCS11Base.EElPKCS11Error("PKCS#11 is not supported");

@@ -89,6 +89,7 @@ namespace SBSSLCommon
 		public bool SecureConnection { get; set; }
 		public string NamedECCurveName { get; set; } = "";
 		public bool ClientAuthRequested { get; set; }
+		public string ValidationLog { get; set; } = "";
 		public SBCustomCertStorage.TElCustomCertStorage ServerChain { get; set; } = new SBCustomCertStorage.TElMemoryCertStorage();
 
 		public TElSSLConnectionInfo()

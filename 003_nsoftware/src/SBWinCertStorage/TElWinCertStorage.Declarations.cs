@@ -9,6 +9,15 @@ namespace SBWinCertStorage
 			throw new SBCustomCertStorage.EElCertStorageError("System certificate stores are not supported");
 		}
 
+		public TElWinCertStorage() : this(null)
+		{
+		}
+
+		public void PreloadCertificates()
+		{
+			throw new SBCustomCertStorage.EElCertStorageError("System certificate stores are not supported");
+		}
+
 		public TSBStorageAccessType AccessType { get; set; }
 		public bool ReadOnly { get; set; }
 		public SBStringList.TElStringList SystemStores { get; } = new SBStringList.TElStringList();

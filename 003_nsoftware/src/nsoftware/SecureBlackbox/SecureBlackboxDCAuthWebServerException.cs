@@ -22,7 +22,7 @@ namespace nsoftware.SecureBlackbox
 		/// Internal so only library code can wrap its own internal exception type; callers use the
 		/// public constructors.
 		/// </summary>
-		internal SecureBlackboxDCAuthWebServerException(Internal.SecureBlackboxException2 e) : base(e)
+		internal SecureBlackboxDCAuthWebServerException(Core.SecureBlackboxException2 e) : base(e)
 		{
 		}
 	}
