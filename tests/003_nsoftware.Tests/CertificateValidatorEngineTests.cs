@@ -12,12 +12,13 @@ namespace Tests003
     /// <summary>
     /// Core.CertificateValidator2, the engine CertificateValidator creates (with itself as the event listener), set up the way
     /// 028's Form1 sets up the component, behind its licence check. The test fetches the CA's CRL and OCSP answers from where
-    /// the leaves point and hands them to the engine as known items (the engine has no online retrievers).
+    /// the leaves point and hands them to the engine as known items. Online, the engine's HTTP CRL retriever / OCSP client
+    /// (registered by RetrieverRegistrar) download through TElHTTPSClient, whose request methods begin with the refusing licence check.
     /// </summary>
     public class CertificateValidatorEngineTests : IClassFixture<TestPki>, ICertificateValidationEvents
     {
         private readonly TestPki pki;
-        private string processed = "";
+        private string processed = "", downloads = "";
 
         public CertificateValidatorEngineTests(TestPki pki) { this.pki = pki; }
 
@@ -126,19 +127,34 @@ namespace Tests003
         public void MandatoryCrlWithoutSourceIsInvalid()
         {
             var e = Engine(pki.UnreachableLeaf, CertificateValidatorRevocationChecks.crcAllCRL);
+            e.SetOfflineMode(true);
             Assert.Equal((int)CertificateValidatorChainValidationResults.cvtInvalid, e.Validate());
             Assert.Equal(SBX509.__Global.vrCRLNotVerified, e.GetValidityReasonCode());
-            Assert.Contains("no suitable CRL retrievers", e.GetLogText());
+            Assert.Contains("offline mode is enabled", e.GetLogText());
+            Assert.Equal("", downloads);
+        }
+
+        // The leaf's CRL distribution point / OCSP location (the test PKI's listener on 127.0.0.1) goes to the registered HTTP
+        // CRL retriever / OCSP client; its TElHTTPSClient request refuses at the licence check, which ends the validation.
+        [Theory]
+        [InlineData(CertificateValidatorRevocationChecks.crcAllCRL, "2.5.29.31")]
+        [InlineData(CertificateValidatorRevocationChecks.crcAllOCSP, "1.3.6.1.5.5.7.1.1")]
+        public void OnlineRevocationCheckReachesTheHttpClientLicenceCheck(CertificateValidatorRevocationChecks check, string oid)
+        {
+            var e = Engine(pki.Leaf, check);
+            var error = Assert.Throws<SBBaseClasses.EElLicenseError>(() => e.Validate());
+            Assert.Contains("TElHTTPSClient", error.StackTrace);
+            Assert.Equal(Url(pki.Leaf, oid) + ";", downloads);
         }
 
         // The host's side of the engine's events (the component raises these as its On* events).
         void ICertificateValidationEvents.FireCRLNeeded(string Cert, string CACert) { }
         void ICertificateValidationEvents.FireCACertificateNeeded(string Cert) { }
-        void ICertificateValidationEvents.FireBeforeCRLDownload(string Cert, string CACert, string Location) { }
+        void ICertificateValidationEvents.FireBeforeCRLDownload(string Cert, string CACert, string Location) { downloads += Location + ";"; }
         void ICertificateValidationEvents.FireCRLDownloaded(string Cert, string CACert, string Location) { }
         void ICertificateValidationEvents.FireBeforeCACertificateDownload(string Cert, string Location) { }
         void ICertificateValidationEvents.FireCACertificateDownloaded(string Cert, string Location) { }
-        void ICertificateValidationEvents.FireBeforeOCSPDownload(string Cert, string CACert, string Location) { }
+        void ICertificateValidationEvents.FireBeforeOCSPDownload(string Cert, string CACert, string Location) { downloads += Location + ";"; }
         void ICertificateValidationEvents.FireOCSPDownloaded(string Cert, string CACert, string Location) { }
         void ICertificateValidationEvents.FireBeforeCertificateProcessing(string Cert, int Validity, int ValidationDetails) { processed += Cert + ";"; }
         void ICertificateValidationEvents.FireAfterCertificateProcessing(string Cert, int Validity, int ValidationDetails) { }

@@ -579,14 +579,6 @@ public abstract class TElPKICacheItem : SBBaseClasses.TSBLightweightDisposableBa
 namespace SBCRLStorage
 {
 	
-public abstract class TElCustomCRLRetrieverFactory
-{
-	public abstract bool Supports(SBX509Ext.TSBGeneralName NameType, string Location);
-	public abstract TElCustomCRLRetriever GetRetrieverInstance(object Validator);
-	protected internal TElCustomCRLRetrieverFactory() : base()
-	{
-	}
-	
-}
+// TElCustomCRLRetrieverFactory moved unchanged (but for the retriever type named where it is built) to TElCustomCRLRetrieverFactory.cs.
 
 }

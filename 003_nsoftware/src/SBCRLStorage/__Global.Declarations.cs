@@ -6,8 +6,8 @@ namespace SBCRLStorage
 	{
 		public readonly SBPKICache.TElCacheSwitch CRLCache = new SBPKICache.TElCacheSwitch();
 
-		// (br) The certificate validator's calls: the registry of CRL retrievers (the HTTP/LDAP ones are declarations in this build,
-		// so none registers) and the cache purge.
+		// (br) The certificate validator's calls: the registry of CRL retrievers (the HTTP one comes through its
+		// registered factory; the LDAP one is a declaration) and the cache purge.
 		readonly SBLists.ArrayList FRetrievers = new SBLists.ArrayList();
 
 		public void RegisterRetriever(SBCertRetriever.TElCustomCRLRetriever Retriever)
@@ -23,7 +23,22 @@ namespace SBCRLStorage
 				for (int i = 0; i < FRetrievers.Count; i++)
 					if ((FRetrievers[i] as SBCertRetriever.TElCustomCRLRetriever).Supports(NameType, Location))
 						return FRetrievers[i] as SBCertRetriever.TElCustomCRLRetriever;
+			// (ci) Then the registered factories (SBHTTPCRL's, SBLDAPCRL's): a new retriever bound to the validator.
+			lock (FFactories)
+				for (int i = 0; i < FFactories.Count; i++)
+					if ((FFactories[i] as TElCustomCRLRetrieverFactory).Supports(NameType, Location))
+						return (FFactories[i] as TElCustomCRLRetrieverFactory).GetRetrieverInstance(Validator);
 			return null;
+		}
+
+		// (ci) The retriever units' registration (RegisterHTTPCRLRetrieverFactory): each factory once.
+		readonly SBLists.ArrayList FFactories = new SBLists.ArrayList();
+
+		public void RegisterCRLRetrieverFactory(TElCustomCRLRetrieverFactory Factory)
+		{
+			lock (FFactories)
+				if (FFactories.IndexOf(Factory) < 0)
+					FFactories.Add(Factory);
 		}
 
 		public void PurgeExpiredCRLs()

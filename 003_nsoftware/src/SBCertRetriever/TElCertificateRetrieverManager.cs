@@ -1,6 +1,6 @@
 // Absent from the first commit (issue 21), written from its caller (the certificate validator): the registry of certificate
 // retrievers a validator falls back to when none of its own supports a location. Retriever units register themselves here;
-// the HTTP/LDAP retrievers are declarations in this build, so none registers.
+// the HTTP retriever registers its factory (the LDAP one is a declaration).
 namespace SBCertRetriever
 {
 	public class TElCertificateRetrieverManager
@@ -22,7 +22,22 @@ namespace SBCertRetriever
 				for (int i = 0; i < FRetrievers.Count; i++)
 					if ((FRetrievers[i] as TElCustomCertificateRetriever).SupportsLocation(NameType, Location))
 						return FRetrievers[i] as TElCustomCertificateRetriever;
+			// (ci) Then the registered factories (SBHTTPCertRetriever's, SBLDAPCertRetriever's): a new retriever bound to the validator.
+			lock (FFactories)
+				for (int i = 0; i < FFactories.Count; i++)
+					if ((FFactories[i] as TElCustomCertificateRetrieverFactory).SupportsLocation(NameType, Location))
+						return (FFactories[i] as TElCustomCertificateRetrieverFactory).GetClientInstance(Validator);
 			return null;
+		}
+
+		// (ci) The retriever units' registration (RegisterHTTPCertificateRetrieverFactory): each factory once.
+		readonly SBLists.ArrayList FFactories = new SBLists.ArrayList();
+
+		public void RegisterCertificateRetrieverFactory(TElCustomCertificateRetrieverFactory Factory)
+		{
+			lock (FFactories)
+				if (FFactories.IndexOf(Factory) < 0)
+					FFactories.Add(Factory);
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Absent from the first commit (issue 21), written from their callers (SBCertValidator's retriever events, Core.CertValidatorBinding,
-// the first-commit HTTP/LDAP retrievers that derive from them): the abstract bases of CRL and certificate retrievers. No built
-// caller retrieves through them (the retrievers are declarations), so they declare no members.
+// the first-commit HTTP/LDAP retrievers that derive from them): the abstract bases of CRL and certificate retrievers. The validator
+// retrieves through them; the built HTTP retrievers override these members.
 namespace SBCertRetriever
 {
 	public abstract class TElCustomCRLRetriever : SBBaseClasses.TSBComponentBase
@@ -19,6 +19,9 @@ namespace SBCertRetriever
 	public abstract class TElCustomCertificateRetriever : SBBaseClasses.TSBComponentBase
 	{
 		protected TElCustomCertificateRetriever() : base() { }
+
+		// (ci) The owner form the first-commit TElHTTPCertificateRetriever(AOwner) calls; the base keeps no owner.
+		protected TElCustomCertificateRetriever(SBBaseClasses.TSBComponentBase AOwner) : base() { }
 
 		// (br) As TElCustomCRLRetriever.Supports; retrieving belongs to the derived retrievers.
 		public virtual bool SupportsLocation(SBX509Ext.TSBGeneralName NameType, string Location) { return false; }

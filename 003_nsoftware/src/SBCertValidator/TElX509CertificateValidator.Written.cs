@@ -92,7 +92,7 @@ namespace SBCertValidator
 			Validity = TSBCertificateValidity.cvChainUnvalidated;
 			Reason = 0;
 			FValidationStart = SBDateUtils.__Global.GetTickCount();
-			FCurrentValidationStack.Clear();
+			FCurrentValidationStack = new ArrayList();
 			InternalValidate(Certificate, AdditionalCertificates, CompleteChainValidation, ValidityMoment, InternalValidityMoment,
 				SBDateUtils.__Global.EmptyDateTime(), FCurrentValidationStack, ref Validity, ref Reason);
 		}

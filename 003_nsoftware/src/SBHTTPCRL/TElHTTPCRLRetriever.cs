@@ -3,6 +3,7 @@ using System.IO;
 
 using SBCRL;
 using SBCRLStorage;
+using SBCertRetriever;
 using SBHTTPSClient;
 using SBUtils;
 using SBX509;

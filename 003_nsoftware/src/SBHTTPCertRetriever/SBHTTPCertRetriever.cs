@@ -126,6 +126,7 @@ namespace SBHTTPCertRetriever
 #endregion
 
 #region HTTPSClient 
+#if SBHTTPSCLIENT_REPEATED // both classes are built from SBHTTPSCommon.cs/SBHTTPSClient.cs
 
 namespace SBHTTPSCommon
 {
@@ -243,6 +244,7 @@ namespace SBHTTPSClient
 		}
 	}
 }
+#endif
 #endregion
 
 #region HTTPCRL
@@ -259,9 +261,9 @@ namespace SBHTTPCRL
 			return Result;
 		}
 		
-		public override SBCRLStorage.TElCustomCRLRetriever GetRetrieverInstance(Object Validator)
+		public override SBCertRetriever.TElCustomCRLRetriever GetRetrieverInstance(Object Validator)
 		{
-			SBCRLStorage.TElCustomCRLRetriever Result = new TElHTTPCRLRetriever();
+			SBCertRetriever.TElCustomCRLRetriever Result = new TElHTTPCRLRetriever();
 			(Result as TElHTTPCRLRetriever).FValidator = Validator as SBCertValidator.TElX509CertificateValidator;
 			return Result;
 		}

@@ -4,19 +4,12 @@ using SBTypes;
 using SBCryptoProv;
 using SBSimpleSSL;
 using SBX509;
-using SBHTTPHelpers;
-using SBTCP;
-using SBTCPCommon;
-using SBHTTPS;
 using SBASN1;
 using SBASN1Tree;
 using SBOCSPCommon;
 using SBOCSPClient;
 using SBX509Ext;
 using SBPKICommon;
-using SBHTTPTypes;
-using SBHTTPConnectionManager;
-using SBHTTPClient;
 
 namespace SBHTTPOCSPClient
 {

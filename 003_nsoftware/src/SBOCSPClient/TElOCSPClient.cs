@@ -133,7 +133,7 @@ namespace SBOCSPClient
 	}
 
 	/// <summary>The unit's shared client manager (InitializeOCSPClientManager registers one). (br) The certificate validator asks it
-	/// for a client serving a location; the OCSP transports register their clients here (the HTTP one is a declaration in this build).</summary>
+	/// for a client serving a location; the OCSP transports register their clients or factories here (the HTTP one a factory).</summary>
 	public class TElOCSPClientManager
 	{
 		readonly SBLists.ArrayList FClients = new SBLists.ArrayList();
@@ -151,7 +151,22 @@ namespace SBOCSPClient
 				for (int i = 0; i < FClients.Count; i++)
 					if ((FClients[i] as TElOCSPClient).SupportsLocation(Location))
 						return FClients[i] as TElOCSPClient;
+			// (ci) Then the registered factories (SBHTTPOCSPClient's): a new client bound to the validator.
+			lock (FFactories)
+				for (int i = 0; i < FFactories.Count; i++)
+					if ((FFactories[i] as TElCustomOCSPClientFactory).SupportsLocation(Location))
+						return (FFactories[i] as TElCustomOCSPClientFactory).GetClientInstance(Validator);
 			return null;
+		}
+
+		// (ci) The client units' registration (RegisterHTTPOCSPClientFactory): each factory once.
+		readonly SBLists.ArrayList FFactories = new SBLists.ArrayList();
+
+		public void RegisterOCSPClientFactory(TElCustomOCSPClientFactory Factory)
+		{
+			lock (FFactories)
+				if (FFactories.IndexOf(Factory) < 0)
+					FFactories.Add(Factory);
 		}
 	}
 }
