@@ -126,7 +126,6 @@ namespace SBHTTPCertRetriever
 #endregion
 
 #region HTTPSClient 
-#if SBHTTPSCLIENT_REPEATED // both classes are built from SBHTTPSCommon.cs/SBHTTPSClient.cs
 
 namespace SBHTTPSCommon
 {
@@ -156,6 +155,7 @@ namespace SBHTTPSCommon
 
 }
 
+#if SBHTTPSCLIENT_REPEATED // EElHTTPSConnectionShutdownError is built from SBHTTPSClient.cs (written with the forms its callers use: the error bases it needs are absent)
 namespace SBHTTPSClient
 {
 	public class EElHTTPSConnectionShutdownError : EElHTTPSClientError

@@ -93,15 +93,9 @@ namespace SBHTTPSCommon
 		public SBLists.TSBObjectList SentStreams;
 	}
 
-	/// <summary>A coding stage: DecodeData takes Size bytes at Start, returns the decoded bytes, sets Processed to the input
-	/// bytes consumed (the rest is passed again with more data) and NoMoreData once the coding's end was read.</summary>
-	public class TElHTTPEncodingProcessor : TSBDisposableBase
-	{
-		public virtual byte[] DecodeData(byte[] Buffer, int Start, int Size, ref int Processed, ref bool NoMoreData)
-		{
-			throw new EElHTTPSError(100361, "Unknown encoding in Transfer-Encoding header");
-		}
-	}
+	// The coding stages derive from the first-commit TElHTTPEncodingProcessor (SBHTTPCertRetriever/SBHTTPCertRetriever.cs): DecodeData
+	// returns the decoded bytes, sets Processed to the input bytes consumed (the rest is passed again with more data) and its
+	// last argument once the coding's end was read.
 
 	public class TElHTTPChunkedProcessor : TElHTTPEncodingProcessor
 	{
@@ -109,7 +103,7 @@ namespace SBHTTPSCommon
 		long FChunkLeft;
 		int FStage; // 0 size line, 1 chunk data, 2 CRLF after the data, 3 trailer, 4 done
 
-		public void Initialize(bool Encoding)
+		public override void Initialize(bool Encoding)
 		{
 			FEncoding = Encoding;
 			FChunkLeft = 0;
@@ -117,7 +111,7 @@ namespace SBHTTPSCommon
 		}
 
 		/// <summary>One chunk: the size in hex, CRLF, the data, CRLF (nothing for an empty block).</summary>
-		public byte[] EncodeData(byte[] Buffer, int Start, int Count)
+		public override byte[] EncodeData(byte[] Buffer, int Start, int Count)
 		{
 			if (Count <= 0)
 				return SBUtils.__Global.EmptyArray();
@@ -204,7 +198,7 @@ namespace SBHTTPSCommon
 		byte[] FHeader;
 		ZStream FStream;
 
-		public void Initialize(bool Encoding)
+		public override void Initialize(bool Encoding)
 		{
 			FEncoding = Encoding;
 			Reset();
@@ -300,7 +294,7 @@ namespace SBHTTPSCommon
 		}
 
 		/// <summary>Compresses one block of a request body as a complete gzip member or zlib stream.</summary>
-		public byte[] EncodeData(byte[] Buffer, int Start, int Count)
+		public override byte[] EncodeData(byte[] Buffer, int Start, int Count)
 		{
 			MemoryStream Res = new MemoryStream();
 			if (Gzipped)
