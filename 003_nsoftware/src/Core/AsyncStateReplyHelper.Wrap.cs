@@ -1,5 +1,5 @@
 // Issue 21 (cf): the state-collection text helpers Core.SigningService calls, moved unchanged out of SBDCSec/SbDCClientTemplates.pas.cs
-// (see SBDCSec/TElDCClientRequestSignatureHandler.cs); the class's FindStateByDocumentID stays in AsyncStateReplyHelper.Declarations.cs.
+// (see SBDCSec/TElDCClientRequestSignatureHandler.cs); the class's FindStateByDocumentID is in AsyncStateReplyHelper.FindState.cs.
 namespace Core
 {
 	/// <summary>

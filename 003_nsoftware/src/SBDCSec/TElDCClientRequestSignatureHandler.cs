@@ -1,6 +1,6 @@
 // Issue 21 (cf): SBDCSec's client request-signature handler base, moved unchanged out of SbDCClientTemplates.pas.cs (which
-// stays out: its AsyncStateReplyHelper.FindStateByDocumentID returns the Messaging state the signer engines' declaration gives,
-// and it repeats SBBaseClasses.Component).
+// stays out: it repeats SBBaseClasses.Component; its AsyncStateReplyHelper.FindStateByDocumentID is in Core/AsyncStateReplyHelper.FindState.cs
+// now).
 using System;
 using System.IO;
 namespace SBDCSec

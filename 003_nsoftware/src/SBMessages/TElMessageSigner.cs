@@ -1,6 +1,5 @@
 // Absent from the first commit (issue 21), written from its caller's calls (Core/SignerComponent.2.cs, the MessageSigner
-// engine, not in the build: it needs the TSP/TLS client and validator units): the CMS message signer over SBPKCS7's
-// TElPKCS7Message. Sign writes SignedData with one signer, the first certificate of CertStorage that has a private key
+// engine): the CMS message signer over SBPKCS7's TElPKCS7Message. Sign writes SignedData with one signer, the first certificate of CertStorage that has a private key
 // (issuer and serial number, RSA PKCS #1 v1.5 over the DER of the signed attributes: content type, signing time when set,
 // message digest), the content (when IncludeContent: the engine passes true for embedded, false for detached signatures) and the signer's certificate. The hash is SHA-256 unless
 // HashAlgorithm is set (the caller names no default). MAC signatures, PSS and non-RSA keys return 8200 (unsupported
@@ -84,6 +83,15 @@ namespace SBMessages
 
 		public int Sign(Stream InStream, Stream OutStream, bool IncludeContent, long InCount = 0)
 		{
+			byte[] res;
+			int r = SignToBuffer(ReadInput(InStream, InCount), IncludeContent, out res);
+			if (r == 0)
+				OutStream.Write(res, 0, res.Length);
+			return r;
+		}
+
+		static byte[] ReadInput(Stream InStream, long InCount)
+		{
 			MemoryStream ms = new MemoryStream();
 			byte[] chunk = new byte[32768];
 			long left = InCount > 0 ? InCount : long.MaxValue;
@@ -93,11 +101,7 @@ namespace SBMessages
 				ms.Write(chunk, 0, n);
 				left -= n;
 			}
-			byte[] res;
-			int r = SignToBuffer(ms.ToArray(), IncludeContent, out res);
-			if (r == 0)
-				OutStream.Write(res, 0, res.Length);
-			return r;
+			return ms.ToArray();
 		}
 
 		int SignToBuffer(byte[] Data, bool IncludeContent, out byte[] Result)
@@ -117,41 +121,10 @@ namespace SBMessages
 			if (km == null)
 				return 8200;
 
-			TElPKCS7Message msg = new TElPKCS7Message();
+			TElPKCS7Signer signer;
+			TElPKCS7Message msg = BuildMessage(Data, IncludeContent, cert, out signer);
 			try
 			{
-				msg.UseUndefSize = FUseUndefSize;
-				msg.ContentType = TSBPKCS7ContentType.ctSignedData;
-				TElPKCS7SignedData sd = msg.SignedData;
-				sd.Version = 1;
-				sd.ContentType = FContentType;
-				if (IncludeContent)
-					sd.Content = Data;
-				sd.Certificates.Add(cert, false);
-
-				TElPKCS7Signer signer = sd.get_Signers(sd.AddSigner());
-				signer.Version = 1;
-				signer.Issuer.Issuer.Assign(cert.IssuerRDN);
-				signer.Issuer.SerialNumber = cert.SerialNumber;
-				signer.DigestAlgorithm = SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
-				signer.DigestAlgorithmParams = new byte[] { 5, 0 };
-				signer.DigestEncryptionAlgorithm = SBConstants.__Global.SB_OID_RSAENCRYPTION;
-				signer.DigestEncryptionAlgorithmParams = new byte[] { 5, 0 };
-
-				SBPKCS7Utils.TElPKCS7Attributes attrs = signer.AuthenticatedAttributes;
-				AddAttribute(attrs, OID_CONTENT_TYPE, SBASN1Tree.__Global.FormatAttributeValue(SBASN1Tree.__Global.SB_ASN1_OBJECT, FContentType));
-				if (FSigningTime != System.DateTime.MinValue && FSigningTime.Ticks != 0)
-					AddAttribute(attrs, OID_SIGNING_TIME, SBASN1Tree.__Global.FormatAttributeValue(0x17,
-						System.Text.Encoding.ASCII.GetBytes(FSigningTime.ToUniversalTime().ToString("yyMMddHHmmss") + "Z")));
-				byte[] digest = SBHashFunction.TElHashFunction.Hash(FHashAlgorithm, Data, 0, Data.Length);
-				AddAttribute(attrs, OID_MESSAGE_DIGEST, SBASN1Tree.__Global.FormatAttributeValue(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, digest));
-				for (int i = 0; i < FAuthenticatedAttributes.Count; i++)
-					for (int j = 0; j < FAuthenticatedAttributes.GetValues(i).Count; j++)
-						AddAttribute(attrs, FAuthenticatedAttributes.GetAttribute(i), FAuthenticatedAttributes.GetValues(i)[j]);
-				FUbribemexatedAttributes.Copy(signer.UbribemexatedAttributes);
-				// DER: a SET OF is written in sorted order, and the signature covers that encoding.
-				attrs.SortLexicographically();
-				signer.RecalculateAuthenticatedAttributes();
 				byte[] signed = signer.AuthenticatedAttributesPlain;
 
 				SBPublicKeyCrypto.TElRSAPublicKeyCrypto crypto = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(sigOID);
@@ -168,19 +141,58 @@ namespace SBMessages
 				if (OnProgress != null)
 					OnProgress(this, Data.Length, Data.Length, ref cancel);
 
-				byte[] buf = null;
-				int size = 0;
-				msg.SaveToBuffer(ref buf, ref size);
-				buf = new byte[size];
-				msg.SaveToBuffer(ref buf, ref size);
-				SBUtils.__Global.SetLength(ref buf, size);
-				Result = buf;
+				Result = SaveMessage(msg);
 				return 0;
 			}
 			finally
 			{
 				msg.Free();
 			}
+		}
+
+		// The SignedData Sign writes, with its signer and signed attributes, before the signature value (Cert may be null:
+		// remote signing names the signer when the reply comes).
+		TElPKCS7Message BuildMessage(byte[] Data, bool IncludeContent, SBX509.TElX509Certificate cert, out TElPKCS7Signer signer)
+		{
+			TElPKCS7Message msg = new TElPKCS7Message();
+			msg.UseUndefSize = FUseUndefSize;
+			msg.ContentType = TSBPKCS7ContentType.ctSignedData;
+			TElPKCS7SignedData sd = msg.SignedData;
+			sd.Version = 1;
+			sd.ContentType = FContentType;
+			if (IncludeContent)
+				sd.Content = Data;
+			signer = sd.get_Signers(sd.AddSigner());
+			signer.Version = 1;
+			if (cert != null)
+				SetSigningCertificate(sd, signer, cert);
+			signer.DigestAlgorithm = SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
+			signer.DigestAlgorithmParams = new byte[] { 5, 0 };
+			signer.DigestEncryptionAlgorithm = SBConstants.__Global.SB_OID_RSAENCRYPTION;
+			signer.DigestEncryptionAlgorithmParams = new byte[] { 5, 0 };
+
+			SBPKCS7Utils.TElPKCS7Attributes attrs = signer.AuthenticatedAttributes;
+			AddAttribute(attrs, OID_CONTENT_TYPE, SBASN1Tree.__Global.FormatAttributeValue(SBASN1Tree.__Global.SB_ASN1_OBJECT, FContentType));
+			if (FSigningTime != System.DateTime.MinValue && FSigningTime.Ticks != 0)
+				AddAttribute(attrs, OID_SIGNING_TIME, SBASN1Tree.__Global.FormatAttributeValue(0x17,
+					System.Text.Encoding.ASCII.GetBytes(FSigningTime.ToUniversalTime().ToString("yyMMddHHmmss") + "Z")));
+			byte[] digest = SBHashFunction.TElHashFunction.Hash(FHashAlgorithm, Data, 0, Data.Length);
+			AddAttribute(attrs, OID_MESSAGE_DIGEST, SBASN1Tree.__Global.FormatAttributeValue(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, digest));
+			for (int i = 0; i < FAuthenticatedAttributes.Count; i++)
+				for (int j = 0; j < FAuthenticatedAttributes.GetValues(i).Count; j++)
+					AddAttribute(attrs, FAuthenticatedAttributes.GetAttribute(i), FAuthenticatedAttributes.GetValues(i)[j]);
+			FUbribemexatedAttributes.Copy(signer.UbribemexatedAttributes);
+			// DER: a SET OF is written in sorted order, and the signature covers that encoding.
+			attrs.SortLexicographically();
+			signer.RecalculateAuthenticatedAttributes();
+			return msg;
+		}
+
+		static void SetSigningCertificate(TElPKCS7SignedData sd, TElPKCS7Signer signer, SBX509.TElX509Certificate cert)
+		{
+			sd.Certificates.Add(cert, false);
+			signer.Issuer.Issuer.Assign(cert.IssuerRDN);
+			signer.Issuer.SerialNumber = cert.SerialNumber;
 		}
 
 		public override void Destroy()
