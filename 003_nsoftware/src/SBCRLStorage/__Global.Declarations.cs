@@ -7,7 +7,7 @@ namespace SBCRLStorage
 		public readonly SBPKICache.TElCacheSwitch CRLCache = new SBPKICache.TElCacheSwitch();
 
 		// (br) The certificate validator's calls: the registry of CRL retrievers (the HTTP one comes through its
-		// registered factory; the LDAP one is a declaration) and the cache purge.
+		// registered factory, the LDAP one likewise) and the cache purge.
 		readonly SBLists.ArrayList FRetrievers = new SBLists.ArrayList();
 
 		public void RegisterRetriever(SBCertRetriever.TElCustomCRLRetriever Retriever)

@@ -1,6 +1,6 @@
 // Absent from the first commit (issue 21), written from its caller (the certificate validator): the registry of certificate
 // retrievers a validator falls back to when none of its own supports a location. Retriever units register themselves here;
-// the HTTP retriever registers its factory (the LDAP one is a declaration).
+// the HTTP and LDAP retrievers register their factories.
 namespace SBCertRetriever
 {
 	public class TElCertificateRetrieverManager

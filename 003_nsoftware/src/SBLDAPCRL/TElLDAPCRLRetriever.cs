@@ -4,6 +4,7 @@ using System.Linq;
 
 using SBCRL;
 using SBCRLStorage;
+using SBCertRetriever;
 using SBLDAPSClient;
 using SBLDAPSCore;
 using SBUtils;
@@ -247,7 +248,7 @@ public class TElLDAPCRLRetriever : TElCustomCRLRetriever
 													        if (ret != 0)
 													        {
 														        MS.Position = 0;
-														        ret = RetVal.LoadFromStreamPEM(MS, "", 0);
+														        ret = RetVal.LoadFromStreamPEM(MS, "");
 														        if (ret != 0)
 														        {
 															        {

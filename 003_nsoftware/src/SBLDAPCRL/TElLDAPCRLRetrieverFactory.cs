@@ -5,36 +5,17 @@ using SBBaseClasses;
 using SBTypes;
 using SBLists;
 using SBASN1Tree;
-using SBSimpleCore;
-using SBProviderInterface;
 using SBX509;
-using SBHTTPS;
 using SBWinCertStorage;
-using SBCertificateRevocation;
 using SBRDN;
 using SBLDAPSClient;
-using SBTransmission;
 using SBLDAPSCore;
-using SBLDAPResolver;
-using SBLDAPDefinitions;
-using SBADERoutines;
 using SBStrUtils;
 using SBMIME;
-using SBHTTPCommon;
-using SBConverter;
-using SBSimpleBlackbox;
-using SBHTTPServer;
 using SBMessages;
-using SBDASClient;
-using SBDumpUtils;
-using SBAttributeRecord;
-using SBDASStructs;
 using SBDumper;
-using SBFileStorage;
-using SBLDAPCertStorage;
 using SBCRLStorage;
 using SBLDAPCRL;
-using SBLDIF;
 
 namespace SBLDAPCRL
 {
@@ -61,10 +42,10 @@ namespace SBLDAPCRL
 			return Result;
 		}
 		
-		public override SBCRLStorage.TElCustomCRLRetriever GetRetrieverInstance(object Validator)
+		public override SBCertRetriever.TElCustomCRLRetriever GetRetrieverInstance(object Validator)
 		{
 			// Returns a new retriever on every call; Validator is not used.
-			SBCRLStorage.TElCustomCRLRetriever Result = new TElLDAPCRLRetriever();
+			SBCertRetriever.TElCustomCRLRetriever Result = new TElLDAPCRLRetriever();
 			return Result;
 		}
 	}

@@ -11,7 +11,6 @@ using SBEncoding;
 
 using SBLDAPSClient;
 
-using SBLDAPUtils;
 
 using SBPEM;
 
@@ -23,7 +22,6 @@ using SBUtils;
 
 using SBX509Ext;
 
-using SBSystem;
 
 namespace SBLDAPCertRetriever
 {

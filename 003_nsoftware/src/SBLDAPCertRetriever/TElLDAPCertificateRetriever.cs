@@ -3,7 +3,6 @@ using SBUtils;
 using SBStrUtils;
 using SBSimpleSSL;
 using SBCertRetriever;
-using SBString;
 using SBLDAPSClient;
 using SBDumper;
 using SBBaseClasses;

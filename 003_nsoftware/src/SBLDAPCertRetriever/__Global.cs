@@ -9,15 +9,8 @@ using SBSimpleSSL;
 using SBX509;
 using SBX509Ext;
 using SBPKCS12;
-using SBDSAUtils;
-using SBECDSAUtils;
-using SBRDNUtils;
 using SBCustomCertStorage;
 using SBCRLStorage;
-using SBLDAPConnection;
-using SBLDAPTypes;
-using SBLDAPReadWriter;
-using SBLDAPUtils;
 
 namespace SBLDAPCertRetriever
 {

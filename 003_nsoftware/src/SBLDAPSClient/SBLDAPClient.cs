@@ -13,19 +13,13 @@ using SBDumper;
 
 using SBEncoding;
 
-using SBLDAPCommon;
 
-using SBLDAPConsts;
 
-using SBLDAPIO;
 
-using SBLDAPMessages;
 
 using SBLDAPSCore;
 
-using SBLDAPUtils;
 
-using SBLDAPStructures;
 
 using SBLists;
 
@@ -163,7 +157,7 @@ namespace SBLDAPSClient
 
 			try
 			{
-				SBStrUtils.__Global.ParseURL(URL, true, ref Proto, ref U, ref P, ref vHost, ref vPort, ref Path, ref Query, ref Anchor);
+				SBStrUtils.__Global.ParseURL(URL, true, ref Proto, ref U, ref P, ref vHost, ref vPort, ref Path, ref Query, ref Anchor, "");
 				// A URL with no port gets 389.
 				if (vPort == 0)
 					vPort = 389;

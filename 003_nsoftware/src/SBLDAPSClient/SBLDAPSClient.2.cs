@@ -1,15 +1,9 @@
 using SBASN1Tree;
-using SBLDAPS;
 using SBLDAPSClient;
 using SBLDAPSCore;
-using SBLDAPSUtils;
 using SBMath;
-using SBSimpleLDAPS;
 using SBStringList;
-using SBTCPLDAPSSvrCore;
-using SBTCPLDAPSSvrTransport;
 using SBUtils;
-using SBUtils_10;
 using SBX509;
 
 namespace SBLDAPSClient

@@ -3,19 +3,27 @@ using SBDumper;
 using SBLDAPSCore;
 using SBUtils;
 using SBBaseClasses;
-using SBLDAPClient;
 using SBSASL;
 using SBSocket;
 using SBStrUtils;
 using SBStringList;
 using SBCustomCertStorage;
-using SBSSL;
 using SBRandom;
 using SBX509;
 using SBConstants;
 using SBSimpleSSL;
 
 namespace SBLDAPSClient {
+// The unit names of the other units' helpers, as this file calls them (SBUtils.SetLength, SBLDAPSCore.GetMessageLen, Dumper(), ...).
+using SBUtils = SBUtils.__Global;
+using SBStrUtils = SBStrUtils.__Global;
+using SBLDAPSCore = SBLDAPSCore.__Global;
+using SBRandom = SBRandom.__Global;
+using SBBaseClasses = SBBaseClasses.__Global;
+using static SBDumper.__Global;
+using static SBUtils.__Global;
+using static SBSASL.__Global;
+using static SBLDAPSClient.__Global;
 
 #region Next-gen types
 
@@ -149,7 +157,7 @@ public class TElLDAPSClient : TElSimpleSSLClient
 				if ((Dumper() != null) && ((Dumper().Level != TSBDumperDetailLevel.ddlNone)))
 				{
 					Dumper().WriteString(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "LDAP", "SBLDAPSClient", "TElLDAPSClient", "GetResponse", "Buf:");
-					Dumper().WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "LDAP", "SBLDAPSClient", "TElLDAPSClient", "GetResponse", Buf);
+					Dumper().WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "LDAP", "SBLDAPSClient", "TElLDAPSClient", "GetResponse", Buf, 0, Buf.Length);
 					Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "LDAP", "SBLDAPSClient", "TElLDAPSClient", "GetResponse", "Offset: " + SBStrUtils.IntToStr(FOffset));
 				}
 				// An unknown tag throws. Messages already added to Resp stay there.
@@ -232,8 +240,8 @@ public class TElLDAPSClient : TElSimpleSSLClient
 		}
 		finally
 		{
-			Req = (TElLDAPMessage)SBUtils.FreeAndNil(Req);
-			Resp = (TElLDAPResponse)SBUtils.FreeAndNil(Resp);
+			SBUtils.FreeAndNil(ref Req);
+			SBUtils.FreeAndNil(ref Resp);
 		}
 	}
 	
@@ -273,7 +281,7 @@ public class TElLDAPSClient : TElSimpleSSLClient
 			if ((Dumper() != null) && ((Dumper().Level != TSBDumperDetailLevel.ddlNone)))
 			{
 				Dumper().WriteString(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "LDAP", "SBLDAPSClient", "TElLDAPSClient", "BindSASL", "Response:");
-				Dumper().WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "LDAP", "SBLDAPSClient", "TElLDAPSClient", "BindSASL", ServerSaslCreds);
+				Dumper().WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "LDAP", "SBLDAPSClient", "TElLDAPSClient", "BindSASL", ServerSaslCreds, 0, (ServerSaslCreds == null) ? 0 : ServerSaslCreds.Length);
 			}
 			Req = new TElLDAPSASLBindMessage(FCurrentMessageID, FLDAPDN, FPassword, FSASLMechanism, ServerSaslCreds, (ServerSaslCreds == null) ? 0 : ServerSaslCreds.Length);
 			Resp = new TElLDAPResponse();
@@ -290,8 +298,8 @@ public class TElLDAPSClient : TElSimpleSSLClient
 			}
 			finally
 			{
-				Req = (TElLDAPMessage)SBUtils.FreeAndNil(Req);
-				Resp = (TElLDAPResponse)SBUtils.FreeAndNil(Resp);
+				SBUtils.FreeAndNil(ref Req);
+				SBUtils.FreeAndNil(ref Resp);
 			}
 			// Each round feeds the server's credentials from the last bind response into the
 			// mechanism.
@@ -315,7 +323,7 @@ public class TElLDAPSClient : TElSimpleSSLClient
 					}
 					finally
 					{
-						Req = (TElLDAPMessage)SBUtils.FreeAndNil(Req);
+						SBUtils.FreeAndNil(ref Req);
 					}
 					break;
 				}
@@ -328,7 +336,7 @@ public class TElLDAPSClient : TElSimpleSSLClient
 						if ((Dumper() != null) && ((Dumper().Level != TSBDumperDetailLevel.ddlNone)))
 						{
 							Dumper().WriteString(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "LDAP", "SBLDAPSClient", "TElLDAPSClient", "BindSASL", "Response:");
-							Dumper().WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "LDAP", "SBLDAPSClient", "TElLDAPSClient", "BindSASL", ServerSaslCreds);
+							Dumper().WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "LDAP", "SBLDAPSClient", "TElLDAPSClient", "BindSASL", ServerSaslCreds, 0, (ServerSaslCreds == null) ? 0 : ServerSaslCreds.Length);
 						}
 						SendRequest(ref Req);
 						GetResponse(ref Resp);
@@ -341,8 +349,8 @@ public class TElLDAPSClient : TElSimpleSSLClient
 					}
 					finally
 					{
-						Req = (TElLDAPMessage)SBUtils.FreeAndNil(Req);
-						Resp = (TElLDAPResponse)SBUtils.FreeAndNil(Resp);
+						SBUtils.FreeAndNil(ref Req);
+						SBUtils.FreeAndNil(ref Resp);
 					}
 				}
 				else
@@ -355,7 +363,7 @@ public class TElLDAPSClient : TElSimpleSSLClient
 		}
 		finally
 		{
-			SASLClient = (TElSASLClient)SBUtils.FreeAndNil(SASLClient);
+			SBUtils.FreeAndNil(ref SASLClient);
 			SBUtils.ReleaseArray(ref ClientSaslCreds);
 			SBUtils.ReleaseArray(ref ServerSaslCreds);
 		}
@@ -370,7 +378,7 @@ public class TElLDAPSClient : TElSimpleSSLClient
 		FAttrs = s;
 		FAttrsList.Clear();
 		if (!(SBStrUtils.StringIsEmpty(FAttrs)))
-			SBStringList.Split(FAttrs, ',', new char[]{' '}, ref FAttrsList);
+			__Global.Split(FAttrs, ',', new char[]{' '}, ref FAttrsList);
 	}
 	
 	
@@ -406,7 +414,7 @@ public class TElLDAPSClient : TElSimpleSSLClient
 	/// </summary>
 	public override void Destroy()
 	{
-		FAttrsList = (TElStringList)SBUtils.FreeAndNil(FAttrsList);
+		SBUtils.FreeAndNil(ref FAttrsList);
 		FLDAPDN = "";
 		FPassword = "";
 		FBaseDN = "";
@@ -448,7 +456,7 @@ public class TElLDAPSClient : TElSimpleSSLClient
 			}
 			finally
 			{
-				Req = (TElLDAPMessage)SBUtils.FreeAndNil(Req);
+				SBUtils.FreeAndNil(ref Req);
 			}
 		}
 		Close(false);
@@ -490,12 +498,12 @@ public class TElLDAPSClient : TElSimpleSSLClient
 		}
 		catch (Exception)
 		{
-			Resp = (TElLDAPResponse)SBUtils.FreeAndNil(Resp);
+			SBUtils.FreeAndNil(ref Resp);
 			throw;
 		}
 		finally
 		{
-			Req = (TElLDAPMessage)SBUtils.FreeAndNil(Req);
+			SBUtils.FreeAndNil(ref Req);
 		}
 		return Resp;
 	}
@@ -570,8 +578,8 @@ public class TElLDAPSClient : TElSimpleSSLClient
 		}
 		finally
 		{
-			Client = (TElLDAPSClient)SBUtils.FreeAndNil(Client);
-			Parsed = (TElLDAPURL)SBUtils.FreeAndNil(Parsed);
+			SBUtils.FreeAndNil(ref Client);
+			SBUtils.FreeAndNil(ref Parsed);
 			SBUtils.ReleaseArray(ref AttrsArray);
 		}
 		return Response;
@@ -602,8 +610,8 @@ public class TElLDAPSClient : TElSimpleSSLClient
 		}
 		finally
 		{
-			Req = (TElLDAPMessage)SBUtils.FreeAndNil(Req);
-			Resp = (TElLDAPResponse)SBUtils.FreeAndNil(Resp);
+			SBUtils.FreeAndNil(ref Req);
+			SBUtils.FreeAndNil(ref Resp);
 		}
 	}
 	
@@ -632,8 +640,8 @@ public class TElLDAPSClient : TElSimpleSSLClient
 		}
 		finally
 		{
-			Req = (TElLDAPMessage)SBUtils.FreeAndNil(Req);
-			Resp = (TElLDAPResponse)SBUtils.FreeAndNil(Resp);
+			SBUtils.FreeAndNil(ref Req);
+			SBUtils.FreeAndNil(ref Resp);
 		}
 	}
 	
@@ -662,8 +670,8 @@ public class TElLDAPSClient : TElSimpleSSLClient
 		}
 		finally
 		{
-			Req = (TElLDAPMessage)SBUtils.FreeAndNil(Req);
-			Resp = (TElLDAPResponse)SBUtils.FreeAndNil(Resp);
+			SBUtils.FreeAndNil(ref Req);
+			SBUtils.FreeAndNil(ref Resp);
 		}
 	}
 	

@@ -1,14 +1,7 @@
 using SBASN1Tree;
-using SBHTTPServer;
-using SBHTTPSPacket;
-using SBLDAPS;
 using SBLDAPSCore;
-using SBLDAPSUtils;
 using SBMath;
-using SBTCPLDAPSSvrCore;
-using SBTCPLDAPSSvrTransport;
 using SBUtils;
-using SBUtils_10;
 using SBX509;
 
 namespace SBLDAPSCore

@@ -78,7 +78,7 @@ namespace SBLDAPSCore
 			}
 			try
 			{
-				TElASN1SimpleTag serverCreds = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(FOpTag).GetField(ldapCredIdx));
+				TElASN1SimpleTag serverCreds = ldapCredIdx < FOpTag.Count ? SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(FOpTag).GetField(ldapCredIdx)) : null;
 				// Only a field tagged as server SASL credentials is taken; any other field at that
 				// index leaves ServerSaslCreds null.
 				if (serverCreds != null && serverCreds.CheckType(ServerSaslCredsTag, false))

@@ -146,7 +146,7 @@ public class TElLDAPPartialAttribute : TSBDisposableBase
 				case TSBLDAPModifyOperation.moAdd :
 					SBASN1Tree.__Global.ASN1WriteInteger(Tag1, 0);
 					break;
-				case TSBLDAPModifyOperation.moRemove :
+				case TSBLDAPModifyOperation.moDelete :
 					SBASN1Tree.__Global.ASN1WriteInteger(Tag1, 1);
 					break;
 				case TSBLDAPModifyOperation.moReplace :

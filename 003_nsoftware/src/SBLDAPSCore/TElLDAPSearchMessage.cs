@@ -1,34 +1,17 @@
-using SBHTTP;
 using System;
 using SBConstants;
-using SBHTTPCommon;
 using SBBaseClasses;
 using SBHTTPSClient;
 using SBMessages;
 using SBTypes;
 using SBLDAPSClient;
 using SBX509;
-using SBTransmission;
 using SBASN1Tree;
-using SBSimpleCore;
-using SBProviderInterface;
 using SBUtils;
-using SBConverter;
 using SBLists;
 using SBStrUtils;
-using SBHTTPServer;
-using SBTransmissionServer;
 using SBMIME;
-using SBHTTPConnectionServer;
-using SBDASClient;
 using SBLDAPSCore;
-using SBDASCore;
-using SBDAPClient;
-using SBDASStructs;
-using SBDumpUtils;
-using SBFileStorage;
-using SBAttributeRecord;
-using SBSASLDef;
 
 namespace SBLDAPSCore
 {
@@ -58,7 +41,7 @@ namespace SBLDAPSCore
 				// Scope is written as 0, 1 or 2 and then tagged as ENUMERATED (10).
 				switch (Scope)
 				{
-					case TSBLDAPScope.scBaseObject:
+					case TSBLDAPScope.scBase:
 					{
 						SBASN1Tree.__Global.ASN1WriteInteger(SimpleTag, 0);
 						break;
@@ -70,7 +53,7 @@ namespace SBLDAPSCore
 						break;
 					}
 					
-					case TSBLDAPScope.scWholeSubtree:
+					case TSBLDAPScope.scSubTree:
 					{
 						SBASN1Tree.__Global.ASN1WriteInteger(SimpleTag, 2);
 						break;

@@ -149,11 +149,9 @@ namespace SBSimpleSSL
 		{
 			if (FProtocol != null && FProtocol.ApplicationDataAvailable > 0)
 				return true;
-			// Under TLS the socket carries records that ReceiveData reads through the protocol: the base check would wait
-			// for its plain-data buffer, which DoDataAvailable never fills here, looping while the socket stays readable.
-			if (FProtocol != null)
-				return FSocket != null && FSocket.CanReceive(Timeout);
-			return base.CanReceive(Timeout);
+			// ReceiveData reads the socket itself (under TLS through the protocol): the base check would wait for its
+			// plain-data buffer, which DoDataAvailable never fills here, looping while the socket stays readable.
+			return FSocket != null && FSocket.CanReceive(Timeout);
 		}
 
 		public override void Close(bool Silent = false)
