@@ -1,9 +1,0 @@
-// Minimal declaration (issue 21): the retriever Core.CertValidatorBinding configures before the validator uses it (its client, for
-// the host's TLS settings). The first-commit TElLDAPCRLRetriever rests on client units that are not built; no retriever is created.
-namespace SBLDAPCRL
-{
-	public class TElLDAPCRLRetriever : SBCertRetriever.TElCustomCRLRetriever
-	{
-		public SBSimpleSSL.TElCustomSimpleSSLClient LDAPSClient;
-	}
-}
