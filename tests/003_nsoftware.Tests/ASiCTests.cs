@@ -41,7 +41,7 @@ namespace Tests003
         }
 
         /// <summary>The component's SignatureFound handler turns chain validation off (chains are CertValidatorTests' job).</summary>
-        static int Verify(byte[] container)
+        internal static int Verify(byte[] container)
         {
             var component = new nsoftware.SecureBlackbox.ASiCVerifier();
             int validity = -1;

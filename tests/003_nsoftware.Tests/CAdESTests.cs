@@ -46,7 +46,7 @@ namespace Tests003
 
         /// <summary>The verifier engine Core.CadesVerifier as CAdESVerifier creates it (the component as its event sink); the
         /// component's SignatureFound handler turns chain validation off (chains are CertValidatorTests' job).</summary>
-        static int Verify(byte[] signed)
+        internal static int Verify(byte[] signed)
         {
             var component = new nsoftware.SecureBlackbox.CAdESVerifier();
             int validity = -1;

@@ -12,7 +12,7 @@ namespace Tests003
     /// the engine's steps after it with the first-commit base sign handler signing in its OnSignRequest event.</summary>
     public class MessageSignerAsyncTests
     {
-        static Core.CertificateEntry Entry(Org.BouncyCastle.X509.X509Certificate cert, Org.BouncyCastle.Crypto.AsymmetricKeyParameter key)
+        internal static Core.CertificateEntry Entry(Org.BouncyCastle.X509.X509Certificate cert, Org.BouncyCastle.Crypto.AsymmetricKeyParameter key)
         {
             byte[] der = cert.GetEncoded();
             var entry = new Core.CertificateEntry(der, 0, der.Length);
@@ -22,7 +22,7 @@ namespace Tests003
         }
 
         // DCAuth's engine with the client's pre-shared key; the signing key is the server's.
-        static string Answer(string request, SBPublicKeyCrypto.TElPublicKeyMaterial key)
+        internal static string Answer(string request, SBPublicKeyCrypto.TElPublicKeyMaterial key)
         {
             var dc = new Core.SigningService(null, null);
             dc.SetPskKeyId("client1");

@@ -2,8 +2,8 @@
 // the CAdES processor over one SBCMS.TElCMSSignature. It makes BES/EPES/T-level (and baseline/extended B and T) signatures
 // with the first-commit TElCMSSignature, tells the level of a signature from its attributes, and validates it, raising the
 // events the engines handle. Levels that embed validation data (C, X, XL, A, baseline LT/LTA) need the certificate validator,
-// which is not built (SBCertValidator is a declaration): making or upgrading to them raises "unsupported", as do the remote
-// (DC) asynchronous forms.
+// which is not built (SBCertValidator is a declaration): making or upgrading to them raises "unsupported". The remote (DC)
+// asynchronous forms (BES/EPES, baseline/extended B) go over the first-commit TElCMSSignature.InitiateAsyncSign.
 using System;
 using SBCMS;
 using SBX509;
@@ -159,17 +159,33 @@ namespace SBCAdES
 				throw new EElCMSError(9265, "Failed to timestamp signature");
 		}
 
-		public Messaging.TElDCAsyncState CreateBESAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData) { throw RemoteUnsupported(); }
-		public Messaging.TElDCAsyncState CreateBaselineBAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData) { throw RemoteUnsupported(); }
-		public Messaging.TElDCAsyncState CreateExtendedBESAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData) { throw RemoteUnsupported(); }
-		public Messaging.TElDCAsyncState CreateEPESAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] PolicyID, int PolicyHashAlgorithm, byte[] PolicyHash, string PolicyURI,
-			string NoticeOrganization, int[] NoticeNumbers, string ExplicitText, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData) { throw RemoteUnsupported(); }
-		public Messaging.TElDCAsyncState CreateExtendedEPESAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] PolicyID, int PolicyHashAlgorithm, byte[] PolicyHash, string PolicyURI,
-			string NoticeOrganization, int[] NoticeNumbers, string ExplicitText, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData) { throw RemoteUnsupported(); }
-
-		static EElCMSError RemoteUnsupported()
+		public Messaging.TElDCAsyncState CreateBESAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData)
 		{
-			return new EElCMSError(9291, "Asynchronous (remote) CAdES signing is not supported");
+			return SignAsync(Certificate, Chain, ContentType, OptionsBES, Pars, AdditionalData);
+		}
+
+		public Messaging.TElDCAsyncState CreateBaselineBAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData)
+		{
+			return SignAsync(Certificate, Chain, ContentType, OptionsV2, Pars, AdditionalData);
+		}
+
+		public Messaging.TElDCAsyncState CreateExtendedBESAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData)
+		{
+			return SignAsync(Certificate, Chain, ContentType, OptionsV2, Pars, AdditionalData);
+		}
+
+		public Messaging.TElDCAsyncState CreateEPESAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] PolicyID, int PolicyHashAlgorithm, byte[] PolicyHash, string PolicyURI,
+			string NoticeOrganization, int[] NoticeNumbers, string ExplicitText, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData)
+		{
+			SetPolicy(PolicyID, PolicyHashAlgorithm, PolicyHash, PolicyURI, NoticeOrganization, NoticeNumbers, ExplicitText);
+			return SignAsync(Certificate, Chain, ContentType, OptionsBES, Pars, AdditionalData);
+		}
+
+		public Messaging.TElDCAsyncState CreateExtendedEPESAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] PolicyID, int PolicyHashAlgorithm, byte[] PolicyHash, string PolicyURI,
+			string NoticeOrganization, int[] NoticeNumbers, string ExplicitText, byte[] ContentType, SBDCSec.TElDCParameters Pars, byte[] AdditionalData)
+		{
+			SetPolicy(PolicyID, PolicyHashAlgorithm, PolicyHash, PolicyURI, NoticeOrganization, NoticeNumbers, ExplicitText);
+			return SignAsync(Certificate, Chain, ContentType, OptionsV2, Pars, AdditionalData);
 		}
 
 		static void NeedsValidator()
@@ -177,7 +193,7 @@ namespace SBCAdES
 			throw new EElCMSError(9291, "This CAdES level needs the certificate validator, which is not supported");
 		}
 
-		void Sign(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, int Options)
+		TElCMSSignature Prepare(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, int Options)
 		{
 			TElCMSSignature sig = FCMSSignature;
 			sig.SigningOptions = sig.SigningOptions | Options | Signature.SigningOptions | (ForceSigningCertificateV2 ? 128 : 0);
@@ -186,6 +202,27 @@ namespace SBCAdES
 				sig.ContentType = ContentType;
 			if (OnBeforeSign != null)
 				OnBeforeSign(this, sig, Certificate, Chain);
+			return sig;
+		}
+
+		/// <summary>
+		/// The signed attributes of the level, signed by a DC server: the first-commit TElCMSSignature.InitiateAsyncSign makes
+		/// the request (the method Pars names; PKCS #1 without Pars) and marks the signature with its async ID; the state is
+		/// returned as the engines' Messaging state.
+		/// </summary>
+		Messaging.TElDCAsyncState SignAsync(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, int Options, SBDCSec.TElDCParameters Pars, byte[] AdditionalData)
+		{
+			SBDC.TElDCAsyncState state = null;
+			Prepare(Certificate, Chain, ContentType, Options).InitiateAsyncSign(Certificate, Chain, Pars, Messaging.TSBDCAsyncSignMethod.asmPKCS1, AdditionalData, ref state);
+			Messaging.TElDCAsyncState result = new Messaging.TElDCAsyncState();
+			result.Assign(state, true);
+			state.Free();
+			return result;
+		}
+
+		void Sign(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, int Options)
+		{
+			TElCMSSignature sig = Prepare(Certificate, Chain, ContentType, Options);
 			if (RemoteSigningMode)
 			{
 				if (OnRemoteSign == null)

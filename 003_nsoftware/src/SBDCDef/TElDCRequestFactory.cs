@@ -2,7 +2,8 @@
 // TElDCX509SignParameters.cs/TElDCPKCS7SignParameters.cs): SBDCDef's DC request factory the signer units (SBCMS, the XML
 // signer, JAdES, Office, Core.CryptoHelpers) call for remote signing. A request is a "standard" state holding one operation
 // request (raw PKCS #1 or PKCS #7 signing of Hash by a DC server), the DC parameters as a parameters message, the caller's
-// additional data as a data message named "AdditionalData" (a server passes data messages back unchanged), and, when the
+// additional data as a data message named "AdditionalData" (a server passes data messages back unchanged), the subtype
+// "pkcs1sig" or "pkcs7sig" SBCMS' CompleteAsyncSign requires (a server copies subtypes into its reply), and, when the
 // security parameters ask for authenticated requests, a request signature over all messages: for each message in ID order
 // its ID and its canonical form (SBDCCanonEnc) are hashed, as SBDCServer's TElDCSingleServerRequest checks it. The first
 // argument ("MainOperation" from every caller) names the request message: as the request's operation ID it would be refused
@@ -21,7 +22,7 @@ namespace SBDCDef
 				Pars.SaveToRDN(Op.Pars);
 			if (!IncludeKeysRDN)
 				Op.RequestedCertificates = Messaging.TSBDCRequestedCertificatesOption.rcoNone;
-			return MakeState(Op, AdditionalData, DCPars);
+			return MakeState(Op, AdditionalData, DCPars, "pkcs1sig");
 		}
 
 		public SBDC.TElDCAsyncState CreatePKCS7SignRequest(string OperationID, byte[] Hash, int HashAlgorithm, TElDCPKCS7SignParameters Pars, byte[] AdditionalData, SBDCSec.TElDCParameters DCPars, ref string Error)
@@ -29,7 +30,7 @@ namespace SBDCDef
 			TElDCOperationRequestMessage Op = NewOperation(Messaging.TSBDCOperation.dcPKCS7Sign, OperationID, Hash, HashAlgorithm, DCPars);
 			if (Pars != null)
 				Pars.SaveToRDN(Op.Pars);
-			return MakeState(Op, AdditionalData, DCPars);
+			return MakeState(Op, AdditionalData, DCPars, "pkcs7sig");
 		}
 
 		// The form EvsaVel's DC authenticator calls: no X.509 signing parameters.
@@ -88,10 +89,11 @@ namespace SBDCDef
 			return Op;
 		}
 
-		static SBDC.TElDCAsyncState MakeState(TElDCOperationRequestMessage Op, byte[] AdditionalData, SBDCSec.TElDCParameters DCPars)
+		static SBDC.TElDCAsyncState MakeState(TElDCOperationRequestMessage Op, byte[] AdditionalData, SBDCSec.TElDCParameters DCPars, string Subtype)
 		{
 			SBDC.TElDCAsyncState State = new SBDC.TElDCAsyncState();
 			State.StateType = "standard";
+			State.StateSubtypes.Add(Subtype);
 			State.Messages.Add(Op, false);
 			if (DCPars != null && DCPars.Parameters.Count > 0)
 			{

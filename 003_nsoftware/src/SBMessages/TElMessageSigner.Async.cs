@@ -38,7 +38,6 @@ namespace SBMessages
 				string error = null;
 				SBDC.TElDCAsyncState Request = SBDCDef.__Global.DefaultDCRequestFactory().CreatePKCS1SignRequest("MainOperation",
 					SBHashFunction.TElHashFunction.Hash(FHashAlgorithm, signed, 0, signed.Length), FHashAlgorithm, SignPars, true, AdditionalData, Pars, ref error);
-				Request.StateSubtypes.Add("pkcs1sig");
 				Request.UserData = SaveMessage(msg);
 				State = new Messaging.TElDCAsyncState();
 				State.Assign(Request, true);
