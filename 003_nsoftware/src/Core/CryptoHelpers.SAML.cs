@@ -1,6 +1,6 @@
 namespace Core
 {
-	// The member of the first-commit CryptoHelpers.cs the SAML reader engine (Core.SamlMessageLoader) names, moved here
+	// The members of the first-commit CryptoHelpers.cs the SAML reader engine (Core.SamlMessageLoader) and the SAML SP host name, moved here
 	// unchanged (issue 21).
 	public partial class CryptoHelpers
 	{
@@ -23,6 +23,34 @@ namespace Core
 					break;
 				default:
 					result = 1;
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Code 1 has no matching result here and becomes pkvrFailure, like every other unknown
+		/// code.
+		/// </summary>
+		public static SBPublicKeyCrypto.TSBPublicKeyVerificationResult ConvertPublicKeyVerificationResultBack(int VR)
+		{
+			SBPublicKeyCrypto.TSBPublicKeyVerificationResult result;
+			switch (VR)
+			{
+				case 0:
+					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess;
+					break;
+				case 2:
+					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrInvalidSignature;
+					break;
+				case 3:
+					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrKeyNotFound;
+					break;
+				case 4:
+					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrFailure;
+					break;
+				default:
+					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrFailure;
 					break;
 			}
 			return result;

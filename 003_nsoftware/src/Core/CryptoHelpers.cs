@@ -161,33 +161,7 @@ namespace Core
 
 		// ConvertPublicKeyVerificationResult moved unchanged to CryptoHelpers.SAML.cs (issue 21).
 
-		/// <summary>
-		/// Code 1 has no matching result here and becomes pkvrFailure, like every other unknown
-		/// code.
-		/// </summary>
-		public static SBPublicKeyCrypto.TSBPublicKeyVerificationResult ConvertPublicKeyVerificationResultBack(int VR)
-		{
-			SBPublicKeyCrypto.TSBPublicKeyVerificationResult result;
-			switch (VR)
-			{
-				case 0:
-					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess;
-					break;
-				case 2:
-					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrInvalidSignature;
-					break;
-				case 3:
-					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrKeyNotFound;
-					break;
-				case 4:
-					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrFailure;
-					break;
-				default:
-					result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrFailure;
-					break;
-			}
-			return result;
-		}
+		// ConvertPublicKeyVerificationResultBack moved unchanged to CryptoHelpers.SAML.cs (issue 21).
 
 		internal struct RevocationCachePolicy
 		{

@@ -9,7 +9,7 @@ namespace Core {
 	/// Converts between the toolkit's SAML enums and the plain integer and short codes callers use,
 	/// raising coded errors on values outside each mapping.
 	/// </summary>
-	public class SamlBindingConverters {
+	public partial class SamlBindingConverters {
 		/// <summary>
 		/// Accepts a comma- or semicolon-separated list such as "post,-soap", case-insensitively.
 		/// Names are applied in order, so a later "-X" clears a flag an earlier "X" set:

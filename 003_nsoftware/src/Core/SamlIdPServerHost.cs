@@ -642,10 +642,10 @@ namespace Core {
         if (!String.IsNullOrEmpty(GetArtifacts().GetCanonicalizationMethod())) {
           (Metadata.Handler as TElSAMLSignatureHandler).CanonicalizationMethod = SBXMLUtils.__Global.URIToCanonicalizationMethod(GetArtifacts().GetCanonicalizationMethod());
         }
-        (Metadata.Handler as TElSAMLSignatureHandler).SignatureAfterIssuer = (GetArtifacts().GetMetadataSignatureOptions() & 1) > 0;
-        (Metadata.Handler as TElSAMLSignatureHandler).SignatureBeforeDescriptor = (GetArtifacts().GetMetadataSignatureOptions() & 2) > 0;
-        if (!String.IsNullOrEmpty(GetArtifacts().GetSignatureMethod())) {
-          (Metadata.Handler as TElSAMLSignatureHandler).SignatureMethod = SBXMLSec.__Global.URIToSignatureMethod(GetArtifacts().GetSignatureMethod());
+        (Metadata.Handler as TElSAMLSignatureHandler).SignatureAfterIssuer = (GetArtifacts().GetFlags() & 1) > 0;
+        (Metadata.Handler as TElSAMLSignatureHandler).SignatureBeforeDescriptor = (GetArtifacts().GetFlags() & 2) > 0;
+        if (!String.IsNullOrEmpty(GetArtifacts().GetSigMethod())) {
+          (Metadata.Handler as TElSAMLSignatureHandler).SignatureMethod = SBXMLSec.__Global.URIToSignatureMethod(GetArtifacts().GetSigMethod());
         }
         if (!String.IsNullOrEmpty(GetArtifacts().GetDigestMethod())) {
           (Metadata.Handler as TElSAMLSignatureHandler).DigestMethod = SBXMLSec.__Global.URIToDigestMethod(GetArtifacts().GetDigestMethod());
@@ -1439,8 +1439,8 @@ namespace Core {
         if (!String.IsNullOrEmpty(Artifacts.CanonicalizationMethod)) {
           Handler.CanonicalizationMethod = SBXMLUtils.__Global.URIToCanonicalizationMethod(Artifacts.CanonicalizationMethod);
         }
-        if (!String.IsNullOrEmpty(Artifacts.SignatureMethod)) {
-          Handler.SignatureMethod = SBXMLSec.__Global.URIToSignatureMethod(Artifacts.SignatureMethod);
+        if (!String.IsNullOrEmpty(Artifacts.SigMethod)) {
+          Handler.SignatureMethod = SBXMLSec.__Global.URIToSignatureMethod(Artifacts.SigMethod);
         }
         if (!String.IsNullOrEmpty(Artifacts.DigestMethod)) {
           // A digest given as a short name is turned into its URI and stored back, so the next
@@ -1678,8 +1678,8 @@ namespace Core {
     protected internal void HandleCredentialValidation(Object sender, String login, String password, ref Boolean valid) {
       int index;
       for (index = 0; index < AuthSourceStore.Count; index++) {
-        if (ValueUtilities.EqualsIgnoreCase(AuthSourceStore[index].UserName, login)) {
-          valid = AuthSourceStore[index].CheckPassword(password);
+        if (ValueUtilities.EqualsIgnoreCase(AuthSourceStore[index].GetName(), login)) {
+          valid = AuthSourceStore[index].ValidatePassword(password);
           break;
         }
       }
@@ -1727,7 +1727,7 @@ namespace Core {
       object obj;
       try {
         for (i = 0; i < SpServices.Count; i++) {
-          service = SpServices.GetServiceAt(i);
+          service = SpServices.GetServiceInfo(i);
           providerInfo = null;
           // Several service entries may share an entity ID, and they are merged into a single
           // provider record.
@@ -1827,7 +1827,7 @@ namespace Core {
       FServer.SingleSignOnServiceBindings = (Int16)0;
       FServer.SingleLogoutServiceBindings = (Int16)0;
       for (i = 0; i < IdpServices.Count; i++) {
-        service = IdpServices.GetServiceAt(i);
+        service = IdpServices.GetServiceInfo(i);
         if (!SBStrUtils.__Global.StringStartsWith(service.Location, "http://") && !SBStrUtils.__Global.StringStartsWith(service.Location, "https://")) {
           location = GetUrl();
           if (SBStrUtils.__Global.StringEndsWith(location, new String('/', 1))) {
@@ -1896,9 +1896,9 @@ namespace Core {
       FServer.MetadataURL = GetMetadataUrl();
       FServer.SignatureValidationPolicy = SamlBindingConverters.ConvertSignaturePolicyBack(GetArtifacts().GetSignaturePolicy());
       for (i = 0; i < AuthSourceStore.Count; i++) {
-        FAuthSource.Add(AuthSourceStore[i].UserName, AuthSourceStore[i].Password);
+        FAuthSource.Add(AuthSourceStore[i].GetName(), AuthSourceStore[i].Password);
         if (!String.IsNullOrEmpty(AuthSourceStore[i].GetEmail())) {
-          FAuthSource.SetIdentifier(AuthSourceStore[i].UserName, "urn:oasis:names:tc:SAML:2.0:nameid-format:email", AuthSourceStore[i].GetEmail(), true);
+          FAuthSource.SetIdentifier(AuthSourceStore[i].GetName(), "urn:oasis:names:tc:SAML:2.0:nameid-format:email", AuthSourceStore[i].GetEmail(), true);
         }
       }
     }
@@ -3012,7 +3012,7 @@ namespace Core {
           else if (SBStrUtils.__Global.StringEquals(name, "FormattedNameID", true)) {
             if (idpSession.NameID != null) {
               if (idpSession.NameID is TElSAMLNameIDElement) {
-                result = GetConverter().FormatString(IdentifierElement.FormatNameId((idpSession.NameID as TElSAMLNameIDElement).Value, "", (idpSession.NameID as TElSAMLNameIDElement).Format, (idpSession.NameID as TElSAMLNameIDElement).NameQualifier, (idpSession.NameID as TElSAMLNameIDElement).SPNameQualifier, (idpSession.NameID as TElSAMLNameIDElement).SPProvidedID));
+                result = GetConverter().FormatString(IdentifierElement.Create((idpSession.NameID as TElSAMLNameIDElement).Value, "", (idpSession.NameID as TElSAMLNameIDElement).Format, (idpSession.NameID as TElSAMLNameIDElement).NameQualifier, (idpSession.NameID as TElSAMLNameIDElement).SPNameQualifier, (idpSession.NameID as TElSAMLNameIDElement).SPProvidedID));
               }
               else {
                 result = "";

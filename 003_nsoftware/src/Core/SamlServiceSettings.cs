@@ -172,7 +172,7 @@ namespace Core {
       }
       for (int i = 0; i < Keys.Count; i++) {
         foreach (string part in parts) {
-          if ((ValueUtilities.EqualsIgnoreCase(Keys[i].GetFingerprint(), part) || ValueUtilities.EqualsIgnoreCase(part, "*"))
+          if ((ValueUtilities.EqualsIgnoreCase(Keys[i].GetFingerprintHex(), part) || ValueUtilities.EqualsIgnoreCase(part, "*"))
               && Keys[i].NativeKey is SBPublicKeyCrypto.TElPublicKeyMaterial) {
             return Keys[i].NativeKey as SBPublicKeyCrypto.TElPublicKeyMaterial;
           }
@@ -180,7 +180,7 @@ namespace Core {
       }
       for (int i = 0; i < Certificates.Count; i++) {
         foreach (string part in parts) {
-          if (ValueUtilities.EqualsIgnoreCase(Certificates[i].GetFingerprint(), part)
+          if (ValueUtilities.EqualsIgnoreCase(Certificates[i].GetThumbprintSha1(), part)
               && Certificates[i].NativeCertificate.KeyMaterial != null) {
             return Certificates[i].NativeCertificate.KeyMaterial;
           }

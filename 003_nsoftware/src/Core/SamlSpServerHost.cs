@@ -771,9 +771,9 @@ namespace Core
                 {
                     (Metadata.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).CanonicalizationMethod = SBXMLUtils.__Global.URIToCanonicalizationMethod(self.GetArtifacts().GetCanonicalizationMethod());
                 }
-                (Metadata.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureAfterIssuer = (self.GetArtifacts().GetSigningOptions() & 1) > 0;
-                (Metadata.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureBeforeDescriptor = (self.GetArtifacts().GetSigningOptions() & 2) > 0;
-                string signatureMethod = self.GetArtifacts().GetSignatureMethod();
+                (Metadata.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureAfterIssuer = (self.GetArtifacts().GetFlags() & 1) > 0;
+                (Metadata.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureBeforeDescriptor = (self.GetArtifacts().GetFlags() & 2) > 0;
+                string signatureMethod = self.GetArtifacts().GetSigMethod();
                 int signatureMethodLength;
                 if (signatureMethod != null)
                 {
@@ -785,7 +785,7 @@ namespace Core
                 }
                 if (signatureMethodLength > 0)
                 {
-                    (Metadata.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureMethod = SBXMLSec.__Global.URIToSignatureMethod(self.GetArtifacts().GetSignatureMethod());
+                    (Metadata.Handler as SBXMLSAMLCore.TElSAMLSignatureHandler).SignatureMethod = SBXMLSec.__Global.URIToSignatureMethod(self.GetArtifacts().GetSigMethod());
                 }
                 string digestMethod = self.GetArtifacts().GetDigestMethod();
                 int digestMethodLength;
@@ -1534,9 +1534,9 @@ namespace Core
                     Handler.CanonicalizationMethod = SBXMLUtils.__Global.URIToCanonicalizationMethod(Artifacts.CanonicalizationMethod);
                 }
                 int signatureMethodLength;
-                if (Artifacts.SignatureMethod != null)
+                if (Artifacts.sigMethod != null)
                 {
-                    signatureMethodLength = Artifacts.SignatureMethod.Length;
+                    signatureMethodLength = Artifacts.sigMethod.Length;
                 }
                 else
                 {
@@ -1544,7 +1544,7 @@ namespace Core
                 }
                 if (signatureMethodLength > 0)
                 {
-                    Handler.SignatureMethod = SBXMLSec.__Global.URIToSignatureMethod(Artifacts.SignatureMethod);
+                    Handler.SignatureMethod = SBXMLSec.__Global.URIToSignatureMethod(Artifacts.sigMethod);
                 }
                 int digestMethodLength;
                 if (Artifacts.DigestMethod != null)
@@ -1568,8 +1568,8 @@ namespace Core
                 }
                 // SigningOptions bit 1 places the signature after the Issuer element and bit 2
                 // before the descriptor. The metadata callback reads the same bits.
-                Handler.SignatureAfterIssuer = (Artifacts.SigningOptions & 1) == 1;
-                Handler.SignatureBeforeDescriptor = (Artifacts.SigningOptions & 2) == 2;
+                Handler.SignatureAfterIssuer = (Artifacts.flags & 1) == 1;
+                Handler.SignatureBeforeDescriptor = (Artifacts.flags & 2) == 2;
             }
         }
 
@@ -1584,23 +1584,23 @@ namespace Core
             if (Signer.KeyData is SBXMLSec.TElXMLKeyInfoX509Data)
             {
                 (Signer.KeyData as SBXMLSec.TElXMLKeyInfoX509Data).IncludeDataParams = 0;
-                if ((self.GetArtifacts().SigningOptions & 4) == 4)
+                if ((self.GetArtifacts().flags & 4) == 4)
                 {
                     (Signer.KeyData as SBXMLSec.TElXMLKeyInfoX509Data).IncludeDataParams = (short)((Signer.KeyData as SBXMLSec.TElXMLKeyInfoX509Data).IncludeDataParams | 1);
                 }
-                if ((self.GetArtifacts().SigningOptions & 8) == 8)
+                if ((self.GetArtifacts().flags & 8) == 8)
                 {
                     (Signer.KeyData as SBXMLSec.TElXMLKeyInfoX509Data).IncludeDataParams = (short)((Signer.KeyData as SBXMLSec.TElXMLKeyInfoX509Data).IncludeDataParams | 2);
                 }
-                if ((self.GetArtifacts().SigningOptions & 16) == 16)
+                if ((self.GetArtifacts().flags & 16) == 16)
                 {
                     (Signer.KeyData as SBXMLSec.TElXMLKeyInfoX509Data).IncludeDataParams = (short)((Signer.KeyData as SBXMLSec.TElXMLKeyInfoX509Data).IncludeDataParams | 4);
                 }
-                if ((self.GetArtifacts().SigningOptions & 32) == 32)
+                if ((self.GetArtifacts().flags & 32) == 32)
                 {
                     (Signer.KeyData as SBXMLSec.TElXMLKeyInfoX509Data).IncludeDataParams = (short)((Signer.KeyData as SBXMLSec.TElXMLKeyInfoX509Data).IncludeDataParams | 8);
                 }
-                if ((self.GetArtifacts().SigningOptions & 64) == 64)
+                if ((self.GetArtifacts().flags & 64) == 64)
                 {
                     (Signer.KeyData as SBXMLSec.TElXMLKeyInfoX509Data).IncludeDataParams = (short)((Signer.KeyData as SBXMLSec.TElXMLKeyInfoX509Data).IncludeDataParams | 16);
                 }
@@ -1762,7 +1762,7 @@ namespace Core
             }
             // Mode 3 turns redirect-binding signature checking off by default. The host can still
             // flip GoAhead through the event.
-            GoAhead = Artifacts.SignatureValidationMode != 3;
+            GoAhead = Artifacts.signaturePolicy != 3;
             if (EventSink != null)
             {
                 bool[] goAheadRef = ValueUtilities.PackBool(GoAhead);
@@ -1902,7 +1902,7 @@ namespace Core
             int last = IdpServices.Count - 1;
             for (index = 0; index <= last; index++)
             {
-                SamlServiceCore service = IdpServices.GetItem(index);
+                SamlServiceCore service = IdpServices.GetServiceInfo(index);
                 endpoint = new SBXMLSAMLMetadata.TElSAMLEndpoint();
                 endpoint.Location = service.GetLocation();
                 endpoint.Binding = SamlBindingConverters.BindingIndexToFlag(service.Binding);
@@ -2022,7 +2022,7 @@ namespace Core
             last = SpServices.Count - 1;
             for (index = 0; index <= last; index++)
             {
-                SamlServiceCore service = SpServices.GetItem(index);
+                SamlServiceCore service = SpServices.GetServiceInfo(index);
                 string location;
                 if (!SBStrUtils.__Global.StringStartsWith(service.Location, "http://") && !SBStrUtils.__Global.StringStartsWith(service.Location, "https://"))
                 {
@@ -2141,9 +2141,9 @@ namespace Core
             // SigningOptions bits 65536, 131072 and 262144 switch signing of AuthnRequest,
             // ArtifactResolve and LogoutRequest messages. ReloadEndpoints sets the same bits back
             // from the server.
-            FServer.SignAuthnRequests = (self.GetArtifacts().SigningOptions & 65536) == 65536;
-            FServer.SignLogoutRequests = (self.GetArtifacts().SigningOptions & 262144) == 262144;
-            FServer.SignArtifactResolveRequests = (self.GetArtifacts().SigningOptions & 131072) == 131072;
+            FServer.SignAuthnRequests = (self.GetArtifacts().flags & 65536) == 65536;
+            FServer.SignLogoutRequests = (self.GetArtifacts().flags & 262144) == 262144;
+            FServer.SignArtifactResolveRequests = (self.GetArtifacts().flags & 131072) == 131072;
             int entityIdLength;
             if (MetadataSourceRef.EntityId != null)
             {
@@ -2463,15 +2463,15 @@ namespace Core
                 {
                     // Signing flags are only ORed in here and never cleared, so a flag set earlier
                     // stays on even when the loaded metadata does not ask for signing.
-                    self.GetArtifacts().SigningOptions = self.GetArtifacts().SigningOptions | 65536;
+                    self.GetArtifacts().flags = self.GetArtifacts().flags | 65536;
                 }
                 if (FServer.SignLogoutRequests)
                 {
-                    self.GetArtifacts().SigningOptions = self.GetArtifacts().SigningOptions | 262144;
+                    self.GetArtifacts().flags = self.GetArtifacts().flags | 262144;
                 }
                 if (FServer.SignArtifactResolveRequests)
                 {
-                    self.GetArtifacts().SigningOptions = self.GetArtifacts().SigningOptions | 131072;
+                    self.GetArtifacts().flags = self.GetArtifacts().flags | 131072;
                 }
                 self.SetMetadataUrl(SBXMLSAMLCommon.__Global.ComposeEndpointURL(baseUrl, FServer.MetadataURL));
             }
@@ -3454,7 +3454,7 @@ namespace Core
                         if (session.NameID is SBXMLSAMLCore.TElSAMLNameIDElement)
                         {
                             SBXMLSAMLCore.TElSAMLNameIDElement nameId = session.NameID as SBXMLSAMLCore.TElSAMLNameIDElement;
-                            result = GetConverter().FormatString(IdentifierElement.FormatNameId(nameId.Value, "", nameId.Format, nameId.NameQualifier, nameId.SPNameQualifier, nameId.SPProvidedID));
+                            result = GetConverter().FormatString(IdentifierElement.Create(nameId.Value, "", nameId.Format, nameId.NameQualifier, nameId.SPNameQualifier, nameId.SPProvidedID));
                         }
                         else
                         {
@@ -3904,7 +3904,7 @@ namespace Core
                 ValueUtilities.ThrowWithCode(30408716, "Could not find appropriate IdP SLO service in the list");
             }
             // Only the Value field of the formatted name identifier is passed to the server.
-            string nameIdValue = IdentifierElement.GetField(nameId, "Value");
+            string nameIdValue = IdentifierElement.GetPropertyFromString(nameId, "Value");
             bool redirect = false;
             string session = sessionId;
             SBXMLSAMLCommon.TSBSAMLRequestProcessingResult processingResult = FServer.InitiateLogout(connectionId, ref session, serviceIndex, relayState, nameIdValue, sessionIndex, ref response, ref redirect);

@@ -9,7 +9,7 @@ namespace SBDiskFSAdapter
     public delegate void TSBDeleteFileTagEvent(object Sender, string Path, string TagName, ref int ResultCode);
 
     /// <summary>The local disk adapter (absent from the first commit, written from the archive units' calls) over System.IO.</summary>
-    public class TElDiskFileSystemAdapter : TElCustomFileSystemAdapter
+    public partial class TElDiskFileSystemAdapter : TElCustomFileSystemAdapter
     {
         const int ErrorFileNotFound = 2;
         // Held setting (the PDF font lookup sets it); paths are compared as the file system does.

@@ -8,5 +8,12 @@ namespace SBHTTPSCommon
 		public static void RegisterErrors()
 		{
 		}
+
+		// Written from its callers (issue 21, the SAML SP/IdP hosts' resource events): the method's name as the
+		// request line has it (custom methods give "").
+		public static string GetHTTPMethodString(TSBHTTPMethod Method)
+		{
+			return Method == TSBHTTPMethod.hmConnect ? "CONNECT" : (int)Method < SBHTTPSConstants.__Global.HTTPCommandStrings.Length ? SBHTTPSConstants.__Global.HTTPCommandStrings[(int)Method] : "";
+		}
 	}
 }

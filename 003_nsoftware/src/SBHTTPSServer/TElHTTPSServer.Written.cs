@@ -45,7 +45,7 @@ namespace SBHTTPSServer
 	}
 
 	/// <summary>A received request: its line, headers ("Name: Value" lines) and body state.</summary>
-	public class TElHTTPServerRequestParams : TSBDisposableBase
+	public partial class TElHTTPServerRequestParams : TSBDisposableBase
 	{
 		public TSBHTTPMethod Method;
 		public string MethodStr = "";
@@ -76,11 +76,16 @@ namespace SBHTTPSServer
 	}
 
 	/// <summary>The response being prepared: status, content type and extra headers ("Name: Value" lines).</summary>
-	public class TElHTTPServerResponseParams : TSBDisposableBase
+	public partial class TElHTTPServerResponseParams : TSBDisposableBase
 	{
 		public int StatusCode = 200;
 		public string ContentType = "";
 		public TElStringList Headers = new TElStringList();
+		// Set-Cookie values (additive, issue 21: the SAML identity provider adds its expired session cookie here).
+		public TElStringList Cookies = new TElStringList();
+		// Set by the KMIP HTTP transport on its error replies (held; the written server sends the standard phrase).
+		public string ReasonPhrase = "";
+		public long ContentLength = -1;
 
 		public string GetHeader(string Name)
 		{

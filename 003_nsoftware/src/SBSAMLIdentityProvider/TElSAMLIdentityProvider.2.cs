@@ -245,7 +245,7 @@ namespace SBSAMLIdentityProvider
             {
                 Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLIDP", "SBSAMLIdentityProvider", "TElSAMLIdentityProvider", "DestroySession", "S URL: " + S.URL);
                 Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLIDP", "SBSAMLIdentityProvider", "TElSAMLIdentityProvider", "DestroySession", "S Session: " + S.Session);
-                Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLIDP", "SBSAMLIdentityProvider", "TElSAMLIdentityProvider", "DestroySession", "S Expires: " + DateTimeToString(S.Expires));
+                Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLIDP", "SBSAMLIdentityProvider", "TElSAMLIdentityProvider", "DestroySession", "S Expires: " + SBXMLSAMLCore.__Global.DateTimeToString(S.Expires));
             }
 
             bool Result = true;

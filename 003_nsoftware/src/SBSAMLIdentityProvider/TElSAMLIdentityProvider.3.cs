@@ -176,7 +176,7 @@ namespace SBSAMLIdentityProvider
               if (string.IsNullOrEmpty(FSLS) || SBStrUtils.__Global.StringEquals(SLS.Location, FSLS))
                 {
                   FSLS = SLS.Location;
-                  FSLSBindings = FSLSBindings + SBXMLSAMLBind.TElSAMLBinding.StrToBinding(SLS.Binding);
+                  FSLSBindings = (short)(FSLSBindings + SBXMLSAMLBind.TElSAMLBinding.StrToBinding(SLS.Binding));
                 }
             }
         }
@@ -191,7 +191,7 @@ namespace SBSAMLIdentityProvider
               if (string.IsNullOrEmpty(FSSO) || SBStrUtils.__Global.StringEquals(SSO.Location, FSSO))
                 {
                   FSSO = SSO.Location;
-                  FSSOBindings = FSSOBindings + SBXMLSAMLBind.TElSAMLBinding.StrToBinding(SSO.Binding);
+                  FSSOBindings = (short)(FSSOBindings + SBXMLSAMLBind.TElSAMLBinding.StrToBinding(SSO.Binding));
                 }
             }
         }
@@ -206,7 +206,7 @@ namespace SBSAMLIdentityProvider
               if (string.IsNullOrEmpty(FARS) || SBStrUtils.__Global.StringEquals(ARS.Location, FARS))
                 {
                   FARS = ARS.Location;
-                  FARSBindings = FARSBindings + SBXMLSAMLBind.TElSAMLBinding.StrToBinding(ARS.Binding);
+                  FARSBindings = (short)(FARSBindings + SBXMLSAMLBind.TElSAMLBinding.StrToBinding(ARS.Binding));
                 }
             }
         }

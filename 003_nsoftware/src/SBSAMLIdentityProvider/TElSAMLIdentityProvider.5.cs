@@ -1,19 +1,12 @@
 using System;
-using SBDynArrays;
 using SBUtils;
-using SBSAMLUtils;
 using SBXMLSAMLMetadata;
 using SBXMLSAMLCommon;
-using SBXMLSAMLTypes;
 using SBXMLUtils;
-using SBWebUtils;
 using SBX509;
 using SBConstants;
-using SBStringUtils;
-using SBSAMLProtocol;
 using SBTypes;
 using System.Collections.Generic;
-using SBMIMETypes;
 
 namespace SBSAMLIdentityProvider
 {

@@ -23,7 +23,7 @@ namespace SBSAMLIdentityProvider
 	/// <summary>
 	/// The TElSimpleSAMLIdPServer component implements a simple standalone SAML Identity Provider service.
 	/// </summary>
-	public class TElSimpleSAMLIdPServer : TElSimpleSAMLServer
+	public partial class TElSimpleSAMLIdPServer : TElSimpleSAMLServer
 	{
 		#region Attributes
 

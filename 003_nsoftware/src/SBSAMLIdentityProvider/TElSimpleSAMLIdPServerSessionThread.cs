@@ -2,10 +2,8 @@ using System;
 using System.Resources;
 
 using SBUtils;
-using SBSimpleServer;
 using SBSSLServer;
 using SBConstants;
-using SBUDPServer;
 using SBTimer;
 using SBWebSocketServer;
 using SBWebSocketCommon;
@@ -13,10 +11,8 @@ using SBStrUtils;
 using SBX509;
 using SBX509Ext;
 using SBPublicKeyCrypto;
-using SBHTTPServer;
 using SBHTTPSServer;
 using SBSharedResource;
-using SBSimpleSAMLClientAPI;
 using SBXMLSAMLCommon;
 using SBXMLSAMLProtocol;
 using SBXMLSAMLBind;
@@ -266,7 +262,7 @@ namespace SBSAMLIdentityProvider
 			}
 		}
 
-		protected internal void DoSrvChooseNameIDPolicyFormat(System.Object Sender, SBXMLSAMLIdentityProvider.TElSAMLIDPSession Session, ref System.String NameIDPolicy)
+		protected internal void DoSrvChooseNameIDPolicyFormat(System.Object Sender, SBSAMLIdentityProvider.TElSAMLIDPSession Session, ref System.String NameIDPolicy)
 		{
 			if (GetOwner().FOnChooseNameIDPolicyFormat != null)
 				GetOwner().FOnChooseNameIDPolicyFormat(this, Session, ref NameIDPolicy);
@@ -312,7 +308,7 @@ namespace SBSAMLIdentityProvider
 				GetOwner().FOnLoginFormReceived(this, ref Form, ref Action);
 		}
 
-		protected internal void DoSrvChangeSessionStage(System.Object Sender, SBXMLSAMLIdentityProvider.TElSAMLIDPSession Session, TSBSAMLIDPStage Stage)
+		protected internal void DoSrvChangeSessionStage(System.Object Sender, SBSAMLIdentityProvider.TElSAMLIDPSession Session, TSBSAMLIDPStage Stage)
 		{
 			if (GetOwner().FOnChangeSessionStage != null)
 				GetOwner().FOnChangeSessionStage(this, Session, Stage);
@@ -357,7 +353,7 @@ namespace SBSAMLIdentityProvider
 				GetOwner().FOnResourceClose(this, Handle);
 		}
 
-		protected internal void DoSrvServiceProviderInfoUpdate(System.Object Sender, SBXMLSAMLIdentityProvider.TElSAMLServiceProviderInfo ProvInfo)
+		protected internal void DoSrvServiceProviderInfoUpdate(System.Object Sender, SBSAMLIdentityProvider.TElSAMLServiceProviderInfo ProvInfo)
 		{
 			if (GetOwner().FOnServiceProviderInfoUpdate != null)
 				GetOwner().FOnServiceProviderInfoUpdate(this, ProvInfo);

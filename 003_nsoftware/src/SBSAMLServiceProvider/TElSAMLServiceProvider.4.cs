@@ -144,7 +144,7 @@ namespace SBSAMLServiceProvider
 						{
 							ms.Write(data, 0, (data != null)?data.Length:0);
 		                    ms.Position = 0;
-		                    mDoc.LoadFromStream(ms, true, 0);
+		                    mDoc.LoadFromStream(ms);
 		                }
 						catch (Exception E)
 						{

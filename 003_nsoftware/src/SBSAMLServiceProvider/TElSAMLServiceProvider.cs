@@ -274,7 +274,7 @@ namespace SBSAMLServiceProvider
 							B = SBStrUtils.__Global.StrToUTF8(FinalXML);
 							MS.Write(B, 0, (B != null) ? B.Length : 0);
 							MS.Position = 0;
-							doc.LoadFromStream(MS, true, 0);
+							doc.LoadFromStream(MS);
 						}
 						catch (Exception)
 						{

@@ -3,7 +3,6 @@ namespace SBSAMLServiceProvider
 	using SBUtils;
 	using SBStrUtils;
 
-    using SBSAMLCommon;
 	
 	/// <summary>
 	/// Each constant aliases the enum member of the same name.

@@ -4,33 +4,22 @@ using SBUtils;
 using SBSSLServer;
 using SBSSLCommon;
 using SBBaseClasses;
-using SBStringUtils;
 using SBCustomCertStorage;
-using SBCertGenTypes;
-using SBSMIMECommon;
 using SBXMLCore;
 using SBXMLDefs;
 using SBThreading;
 using SBXMLSAMLCommon;
 using SBXMLSAMLCore;
-using SBAdvArrayLists;
-using SBUniUtilities;
 using SBConstants;
 using SBX509Ext;
 using SBHTTPSCommon;
 using SBXMLSAMLProtocol;
 using SBXMLSAMLMetadata;
-using SBSAMLCommon;
-using SBAttrCert;
 using SBX509;
 using SBPublicKeyCrypto;
 using SBXMLSAMLBind;
-using SBXMLSAMLSubjectConfirmation;
-using SBDateTimeUtils;
 using SBHTTPSClient;
 using SBHTTPSServer;
-using SBTransportTCP;
-using SBPredicates;
 
 namespace SBSAMLServiceProvider
 {

@@ -272,7 +272,7 @@ namespace SBTCPServer
 		}
 	}
 
-	public class TElTCPServerClientThread : TElThread
+	public partial class TElTCPServerClientThread : TElThread
 	{
 		protected internal TElTCPServer FOwner;
 		protected internal TElSocket FSocket;
@@ -286,7 +286,7 @@ namespace SBTCPServer
 		{
 		}
 
-		public long ConnectionId { get { return FConnectionId; } }
+		public long ConnectionId { get { return FConnectionId; } set { FConnectionId = value; } }
 		public string Address { get { return FAddress; } }
 		public int Port { get { return FPort; } }
 		public TElSocket Socket { get { return FSocket; } }

@@ -1,7 +1,5 @@
 using SBXMLSAMLCommon;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 

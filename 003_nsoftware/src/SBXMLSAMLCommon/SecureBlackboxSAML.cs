@@ -11,6 +11,7 @@ namespace SBXMLSAMLCommon
 	#region Unit SBXMLSAMLCommon
 
 
+#if SB_SAML_DUPLICATE_ENUMS // the four enums are built from SecureBlackbox.XMLSAMLCommon.2.cs and SBXMLSAMLCommon.cs
 	#region Types and Consts
 
 	public enum TSBSAMLAccessLevel { salDomain, salExactURL };
@@ -32,6 +33,7 @@ namespace SBXMLSAMLCommon
 
 	#endregion
 
+#endif
 	public class __Global
 	{
 		public const TSBSAMLAccessLevel salDomain = TSBSAMLAccessLevel.salDomain;

@@ -11,7 +11,7 @@ namespace SBXMLSAMLCommon
 	/// the exceptions: they are kept on the server itself, so they are not part of the provider
 	/// object that CreateProviderConfig returns.
 	/// </summary>
-	public abstract class TElSimpleSAMLServer : SBSSLServer.TElSimpleSSLServer
+	public abstract partial class TElSimpleSAMLServer : SBSSLServer.TElSimpleSSLServer
 	{
 		protected internal TElSAMLBaseProvider FProviderConfig;
 		protected internal bool FCacheMetadata;

@@ -5,12 +5,10 @@ using SBHTTPSCommon;
 using SBHTTPSServer;
 using SBPublicKeyCrypto;
 using SBX509;
-using SBXMLSAMLBase;
 using SBXMLSAMLCore;
 using SBXMLSAMLProtocol;
 using SBXMLSAMLMetadata;
 using SBXMLSAMLBind;
-using SBXMLSAMLMessages;
 using SBStrUtils;
 
 namespace SBXMLSAMLCommon

@@ -5,7 +5,7 @@ using SBXMLCore;
 
 
 namespace SBXMLSAMLCore {
-	public class TElSAMLNameIDElement : TElSAMLID
+	public partial class TElSAMLNameIDElement : TElSAMLID
 	{
 		protected internal string FElementName;
 		protected internal string FAltElementName;

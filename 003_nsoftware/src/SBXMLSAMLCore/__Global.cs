@@ -7,7 +7,7 @@ using SBXMLCore;
 
 namespace SBXMLSAMLCore
 {
-	public class __Global
+	public partial class __Global
 	{
 		public const string SAML20_NS_ASSERTION = "urn:oasis:names:tc:SAML:2.0:assertion";
 

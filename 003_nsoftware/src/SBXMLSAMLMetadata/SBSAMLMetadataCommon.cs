@@ -1,13 +1,7 @@
 using SBUtils;
 using SBXMLUtils;
 using SBXMLDefs;
-using SBLDAPUtils;
-using SBSAMLTypes;
-using SBMIMETypes;
-using SBXMLSignature;
-using SBXMLEncryption;
 using SBConstants;
-using SBSAMLUtils;
 
 namespace SBXMLSAMLMetadata
 {

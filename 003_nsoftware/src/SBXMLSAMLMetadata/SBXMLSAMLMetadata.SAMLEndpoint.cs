@@ -4,38 +4,17 @@ using System.Xml.Schema;
 
 
 
-using SBArrayList;
 using SBConstants;
-using SBDateTime;
-using SBDNUtils;
 using SBDumper;
-using SBGuidUtils;
-using SBHashTable;
-using SBPKIUtils;
 using SBRDN;
-using SBRelativeDistinguishedNameUtils;
-using SBRegEx;
-using SBServices;
 using SBStrUtils;
 using SBUtils;
-using SBVariant;
 using SBX509;
 using SBXMLCore;
 using SBXMLUtils;
 using SBXMLDefs;
-using SBPEBuilder;
-using SBPEFile;
-using SBBinaryTreeUtils;
 using SBHashFunction;
-using SBIPC;
-using SBThreadUtils;
-using SBSimpleBinList;
-using SBSoftwareKeyCertStorage;
-using SBProvInt;
-using SBSPIURLPrefixBase;
-using SBSPIStructs;
 
-using SBException;
 
 using System.Security;
 using System.Diagnostics.CodeAnalysis;

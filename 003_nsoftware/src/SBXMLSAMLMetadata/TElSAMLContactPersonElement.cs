@@ -2,7 +2,6 @@ using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 using SBUtils;
 using SBXMLCore;
-using SBXMLSAML;
 using SBCustomCertStorage;
 using SBStrUtils;
 using SBAlgorithmIdentifier;

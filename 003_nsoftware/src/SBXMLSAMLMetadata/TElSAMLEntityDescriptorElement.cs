@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using System.Collections;
 using System.Security.Cryptography.X509Certificates;
 using SBUtils;
-using Unit = System.Int32;
 namespace SBXMLSAMLMetadata {
 /// <summary>
 /// Entity record of SAML metadata. Children are owned here: Cleanup releases them on Clear and
@@ -123,7 +122,7 @@ public class TElSAMLEntityDescriptorElement : TElSAMLMetadataRootElement {
 		SBXMLCore.TElXMLNodeSet nodeSet = null;
 		SBXMLCore.TElXMLDOMElement elTemp;
 		SBXMLSAMLCore.TElSAMLElement new_element;
-		Unit i;
+		int i;
 		string ns;
 		
 		// An empty or unknown namespace falls back to SAML 2.0 for every child lookup that uses
@@ -300,7 +299,7 @@ public class TElSAMLEntityDescriptorElement : TElSAMLMetadataRootElement {
 		if ((SBDumper.__Global.Dumper() != null) && (SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone) && (Document != null)) 
 			SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, "", "SAMLCommon", "SBXMLSAMLMetadata", "TElSAMLEntityDescriptorElement", "SaveToXML", "Document: " + Document.InnerXML);
 		SBXMLCore.TElXMLDOMElement elTemp, result;
-		Unit i;
+		int i;
 		
 		// Always written in the SAML 2.0 namespace, even when the element was loaded from 1.1.
 		result = SBXMLSAMLCore.__Global.CreateElementNS(Document, "urn:oasis:names:tc:SAML:2.0:metadata", FElementName, FCustomPrefix);
@@ -353,7 +352,7 @@ public class TElSAMLEntityDescriptorElement : TElSAMLMetadataRootElement {
 		}
 		
 		i = FContactPersons.Count - 1;
-		Unit contactIndex = 0;
+		int contactIndex = 0;
 		while (contactIndex <= i) {
 			SBXMLCore.TElXMLDOMElement new_elem = ((FContactPersons[contactIndex] as SBXMLSAMLCore.TElSAMLElement)).SaveToXML(Document);
 			result.AppendChild(new_elem);

@@ -1,6 +1,5 @@
 using SBUtils;
 using SBXMLCore;
-using SBXMLSAML;
 using SBCustomCertStorage;
 using SBStrUtils;
 using SBAlgorithmIdentifier;

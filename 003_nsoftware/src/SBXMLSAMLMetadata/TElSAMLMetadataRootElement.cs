@@ -1,6 +1,5 @@
 using SBUtils;
 using SBXMLCore;
-using SBXMLSAML;
 using SBXMLSAMLCore;
 using SBCustomCertStorage;
 using SBStrUtils;

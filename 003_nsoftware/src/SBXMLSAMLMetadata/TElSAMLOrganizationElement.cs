@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using SBUtils;
 using SBXMLCore;
 using SBXMLSAMLCore;
-using SBXMLSAML;
 using SBCustomCertStorage;
 using SBStrUtils;
 using SBAlgorithmIdentifier;

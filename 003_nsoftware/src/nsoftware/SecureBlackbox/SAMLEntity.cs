@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 
 
-using nsoftware.SecureBlackbox.Internal;
 using Core;
 
 namespace nsoftware.SecureBlackbox {
@@ -400,7 +399,7 @@ namespace Core {
 /// <summary>
 /// Flat store for one entity's metadata fields. Strings start as "" rather than null.
 /// </summary>
-public class SamlEntityData: CloneableItem {
+public partial class SamlEntityData: CloneableItem {
   protected internal SimpleEventHandler2 ChangedDelegate;
   protected internal string ContactPersonData;
   protected internal string EncryptionKeyData;
@@ -458,54 +457,7 @@ public class SamlEntityData: CloneableItem {
   /// Handlers are combined into a single delegate, and removing a handler takes it back out.
   /// </summary>
   public event SimpleEventHandler2 Changed { add { ChangedDelegate = System.Delegate.Combine(ChangedDelegate, value) as SimpleEventHandler2;	 } remove { ChangedDelegate = System.Delegate.Remove(ChangedDelegate, value) as SimpleEventHandler2;     } }
-  /// <summary>
-  /// Fills every field from an SP record. Key fields hold the SHA-256 hash of each certificate and
-  /// are "" when the certificate is absent.
-  /// </summary>
-  public void InitForSPEntry(SBSAMLIdentityProvider.TElSAMLServiceProviderInfo SPInfo)
-    {
-      ContactPersonData = SPInfo.ContactPerson;
-      if (SPInfo.EncryptionCertificate != null)
-      {
-        EncryptionKeyData = SBBufferUtils.__Global.BinaryToString(SBBufferUtils.__Global.DigestToByteArray256(SPInfo.EncryptionCertificate.GetHashSHA256()));
-      }
-      else
-      {
-        EncryptionKeyData = "";
-      }
-      if (SPInfo.SigningCertificate != null)
-      {
-        SigningKeyData = SBBufferUtils.__Global.BinaryToString(SBBufferUtils.__Global.DigestToByteArray256(SPInfo.SigningCertificate.GetHashSHA256()));
-      }
-      else
-      {
-        SigningKeyData = "";
-      }
-      EncryptionMethodsData = SPInfo.EncryptionMethods;
-      EntityIdData = SPInfo.EntityID;
-      // Flags are not taken from the SP record and are always reset to 0.
-      FlagsData = 0;
-      NameIdFormatsData = SPInfo.NameIDFormats;
-      OrganizationDisplayNameData = SPInfo.OrganizationDisplayName;
-      OrganizationNameData = SPInfo.OrganizationName;
-      OrganizationUrlData = SPInfo.OrganizationURL;
-      OrganizationLangData = SPInfo.OrganizationLang;
-      SignatureValidationData = SamlBindingConverters.ConvertSignatureValidity(SPInfo.SignatureValidationResult);
-      SignedData = SPInfo.Signed;
-      // SignedWith is filled only when the record is signed and also carries its signing
-      // certificate. Otherwise it is "".
-      if ((SPInfo.Signed) && (SPInfo.MetaSigningCertificate != null))
-      {
-        SignedWithData = SBBufferUtils.__Global.BinaryToString(SBBufferUtils.__Global.DigestToByteArray256(SPInfo.MetaSigningCertificate.GetHashSHA256()));
-      }
-      else
-      {
-        SignedWithData = "";
-      }
-      // The SP record supplies no expiry, so ValidUntil is cleared.
-      ValidUntilData = "";
-    }
-
+  // InitForSPEntry moved unchanged (issue 21) to SAMLEntity.SPEntry.cs (it names the identity provider's SP record).
   public string ContactPerson { get { return (this.GetContactPerson()); } set { this.SetContactPerson(value); } }
   public string EncryptionKey { get { return (this.GetEncryptionKey()); } set { this.SetEncryptionKey(value); } }
   public string EncryptionMethods { get { return (this.GetEncryptionMethods()); } set { this.SetEncryptionMethods(value); } }

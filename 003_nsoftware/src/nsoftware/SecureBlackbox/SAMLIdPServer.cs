@@ -1,5 +1,5 @@
 using System;
-using nsoftware.Neo;
+using Neo;
 
 namespace nsoftware.SecureBlackbox {
 /// <summary>

@@ -1940,7 +1940,7 @@ namespace nsoftware.SecureBlackbox
                 {
                     // A null key from the host is returned as null, not as an empty wrapper. The
                     // same null handling applies to the other object-valued getters below.
-                    Core.CryptoKeyHandle key = this.obj.GetSigningKey();
+                    Core.CryptoKey2 key = this.obj.GetSigningKey();
                     return key == null ? null : new CryptoKey(key);
 
                 }
@@ -2440,7 +2440,7 @@ namespace nsoftware.SecureBlackbox
             {
                 try
                 {
-                    Core.SamlEntityData entity = this.obj.GetSpSettings();
+                    Core.SamlEntityData entity = this.obj.GetMetadataSource();
                     return entity == null ? null : new SAMLEntity(entity);
 
                 }

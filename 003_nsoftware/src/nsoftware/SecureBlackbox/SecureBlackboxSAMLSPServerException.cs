@@ -11,7 +11,7 @@ namespace nsoftware.SecureBlackbox
     /// <summary>
     /// Internal, so only library code can build it from a core error.
     /// </summary>
-    internal SecureBlackboxSAMLSPServerException(Core.SecureBlackboxErrorBase e) : base(e) { }
+    internal SecureBlackboxSAMLSPServerException(Core.SecureBlackboxException2 e) : base(e) { }
     public SecureBlackboxSAMLSPServerException(string msg) : base(msg) { }
     public SecureBlackboxSAMLSPServerException(string msg, Exception e) : base(msg, e) { }
   }
