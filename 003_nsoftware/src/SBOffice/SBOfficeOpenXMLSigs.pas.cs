@@ -1,16 +1,8 @@
 using SBConstants;
 using SBXMLDefs;
-using SBXMLParser;
-using SBXMLTree;
-using SBXMLWriter;
-using SBZip;
 using SBMIME;
 using SBBaseClasses;
 using SBOfficeCommon;
-using SBOfficeOpenXMLCommon;
-using SBOfficeOpenXMLConstants;
-using SBOfficeOpenXMLPhysical;
-using SBOfficeOpenXMLSubpackages;
 
 namespace SBOffice
 {

@@ -48,6 +48,7 @@ namespace SBOffice
 			Close();
 			FStream = Stream;
 			FOwnStream = OwnStream;
+			FReadOnly = ReadOnly;
 			byte[] Sig = new byte[8];
 			Stream.Position = 0;
 			int Len = Stream.Read(Sig, 0, 8);
@@ -155,6 +156,7 @@ namespace SBOffice
 
 		public void Close()
 		{
+			CloseSignatureDocuments();
 			if (FCompoundFile != null)
 			{
 				FCompoundFile.Free();
@@ -368,5 +370,6 @@ namespace SBOffice
 	{
 		public EElOfficeDocumentError(int AErrorCode, string AMessage) : base(AErrorCode, AMessage) { }
 		public EElOfficeDocumentError(int AErrorCode, string AMessageFormat, int Param1) : base(AErrorCode, AMessageFormat, Param1) { }
+		public EElOfficeDocumentError(int AErrorCode, string AMessageFormat, object Param1) : base(AErrorCode, string.Format(AMessageFormat, Param1)) { }
 	}
 }

@@ -2,7 +2,6 @@ using System.IO;
 using SBOfficeCommon;
 using SBOfficePackage;
 using SBUtils;
-using SBUtils_10;
 
 namespace SBOfficePackage
 {

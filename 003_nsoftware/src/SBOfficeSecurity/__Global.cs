@@ -69,6 +69,18 @@ namespace SBOfficeSecurity
 		{
 			SBOffice.TElOfficeDocument.RegisterEncryptionHandler(TElOfficeOpenXMLStandardEncryptionHandler.MetaClass.Instance);
 			SBOffice.TElOfficeDocument.RegisterEncryptionHandler(TElOfficeOpenXMLAgileEncryptionHandler.MetaClass.Instance);
+			// The Open XML signature handler a loaded package signature is read with, and the relationship transform
+			// its relationships-part references use.
+			SBOffice.__Global.RegisterSignatureHandler(TElOfficeOpenXMLSignatureHandler.MetaClass.Instance);
+			SBOffice.__Global.RegisterSignatureHandler(TElOfficeOpenXPSSignatureHandler.MetaClass.Instance);
+			if (SBXMLTransform.__Global.FindTransform(TElOfficeOpenXMLRelationshipTransform.RelationshipTransformURI) == null)
+				SBXMLTransform.__Global.RegisterTransform(new TElOfficeOpenXMLRelationshipTransform());
+		}
+
+		/// <summary>The signing certificate an async state carries (named by the signature handler's CompleteAsyncSign).</summary>
+		public static SBX509.TElX509Certificate ExtractCertificateFromAsyncState(SBDC.TElDCAsyncState State)
+		{
+			return SBXMLUtils.__Global.ExtractSigningCertificateFromAsyncState(State);
 		}
 	}
 }

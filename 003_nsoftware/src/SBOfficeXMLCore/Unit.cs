@@ -4,7 +4,6 @@ using SBStrUtils;
 using SBXMLDefs;
 using SBSharedResource;
 using SBUtils;
-using SBLmtEngines;
 using SBXMLCore;
 
 namespace SBOfficeXMLCore

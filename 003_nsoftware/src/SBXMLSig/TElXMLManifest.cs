@@ -38,6 +38,46 @@ namespace SBXMLSig
 		{
 			return FProperties.Add(Property);
 		}
+
+		// (issue 21, office signing) The indexer the office signature handler reads, and the element form an Object's
+		// DataList entry is written as and read from: SignatureProperties with SignatureProperty (Id, Target) children;
+		// a property's node is the wrapper its content was put in (written: its children) or the SignatureProperty read.
+		public SBXMLSec.TElXMLProperty this[int Index] { get { return get_PropertiesDefault(Index); } }
+
+		public TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document)
+		{
+			const string ds = "http://www.w3.org/2000/09/xmldsig#";
+			FXMLElement = Document.CreateElementNS(ds, "SignatureProperties");
+			if (ID.Length > 0)
+				FXMLElement["Id"] = ID;
+			for (int i = 0; i < Count; i++)
+			{
+				TElXMLDOMElement e = Document.CreateElementNS(ds, "SignatureProperty");
+				if (this[i].ID.Length > 0)
+					e["Id"] = this[i].ID;
+				e["Target"] = this[i].Target;
+				if (this[i].PropertyNode != null)
+					for (TElXMLDOMNode n = this[i].PropertyNode.FirstChild; n != null; n = n.NextSibling)
+						e.AppendChild(n.CloneNode(true, Document));
+				FXMLElement.AppendChild(e);
+			}
+			return FXMLElement;
+		}
+
+		public void LoadFromXML(TElXMLDOMElement Element)
+		{
+			FXMLElement = Element;
+			ID = Element["Id"];
+			for (TElXMLDOMNode n = Element.FirstChild; n != null; n = n.NextSibling)
+				if (n.NodeType == 1 && n.LocalName == "SignatureProperty")
+				{
+					SBXMLSec.TElXMLProperty p = new SBXMLSec.TElXMLProperty();
+					p.ID = ((TElXMLDOMElement)n)["Id"];
+					p.Target = ((TElXMLDOMElement)n)["Target"];
+					p.PropertyNode = (TElXMLDOMElement)n;
+					Add(p);
+				}
+		}
 	}
 
 	public class TElXMLManifest : SBBaseClasses.TSBDisposableBase
@@ -53,6 +93,33 @@ namespace SBXMLSig
 		public int Add(SBXMLSec.TElXMLReference Reference)
 		{
 			return FReferences.Add(Reference);
+		}
+
+		// (issue 21, office signing) The indexer the office signature handler reads, and the element form: Manifest
+		// with its Reference elements.
+		public SBXMLSec.TElXMLReference this[int Index] { get { return FReferences[Index]; } }
+
+		public TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document)
+		{
+			FXMLElement = Document.CreateElementNS("http://www.w3.org/2000/09/xmldsig#", "Manifest");
+			if (ID.Length > 0)
+				FXMLElement["Id"] = ID;
+			for (int i = 0; i < Count; i++)
+				FXMLElement.AppendChild(FReferences[i].SaveToXML(Document, null));
+			return FXMLElement;
+		}
+
+		public void LoadFromXML(TElXMLDOMElement Element)
+		{
+			FXMLElement = Element;
+			ID = Element["Id"];
+			for (TElXMLDOMNode n = Element.FirstChild; n != null; n = n.NextSibling)
+				if (n.NodeType == 1 && n.LocalName == "Reference")
+				{
+					SBXMLSec.TElXMLReference r = new SBXMLSec.TElXMLReference();
+					r.LoadFromXML((TElXMLDOMElement)n);
+					Add(r);
+				}
 		}
 	}
 }

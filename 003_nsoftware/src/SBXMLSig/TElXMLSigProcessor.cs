@@ -333,7 +333,24 @@ namespace SBXMLSig
 			Encoding = Element["Encoding"];
 			DataList.Clear();
 			for (TElXMLDOMNode n = Element.FirstChild; n != null; n = n.NextSibling)
-				DataList.Add(n);
+			{
+				// Manifest and SignatureProperties are kept in their object form (the form the signature objects
+				// settings and the office signature handler look for); other nodes as they are.
+				if (n.NodeType == 1 && n.LocalName == "Manifest" && n.NamespaceURI == "http://www.w3.org/2000/09/xmldsig#")
+				{
+					TElXMLManifest m = new TElXMLManifest();
+					m.LoadFromXML((TElXMLDOMElement)n);
+					DataList.Add(m);
+				}
+				else if (n.NodeType == 1 && n.LocalName == "SignatureProperties" && n.NamespaceURI == "http://www.w3.org/2000/09/xmldsig#")
+				{
+					TElXMLSignatureProperties p = new TElXMLSignatureProperties();
+					p.LoadFromXML((TElXMLDOMElement)n);
+					DataList.Add(p);
+				}
+				else
+					DataList.Add(n);
+			}
 		}
 	}
 
@@ -399,7 +416,12 @@ namespace SBXMLSig
 				if (!string.IsNullOrEmpty(o.Encoding))
 					oe["Encoding"] = o.Encoding;
 				for (int j = 0; j < o.DataList.Count; j++)
-					oe.AppendChild((TElXMLDOMNode)o.DataList[j]);
+					if (o.DataList[j] is TElXMLManifest)
+						oe.AppendChild(((TElXMLManifest)o.DataList[j]).SaveToXML(Document));
+					else if (o.DataList[j] is TElXMLSignatureProperties)
+						oe.AppendChild(((TElXMLSignatureProperties)o.DataList[j]).SaveToXML(Document));
+					else
+						oe.AppendChild((TElXMLDOMNode)o.DataList[j]);
 				o.FXMLElement = oe;
 				TElXMLCustomFormatter.AppendElement(Formatter, Result, oe);
 			}

@@ -10,12 +10,11 @@ using SBXMLAdESIntf;
 namespace SBOfficeSecurity
 {
 	/// <summary>
-	/// Minimal declarations of the office signature handlers and their signed parts/entries, holding the members the
-	/// Office signer/verifier engines name. The first-commit handler files (TElOfficeOpenXMLBaseSignatureHandler.cs,
-	/// TElOfficeBinaryXMLSignatureHandler.cs, TElOfficeBinaryCryptoAPISignatureHandler.cs, TElOfficeOpenXPSSignatureHandler.cs)
-	/// are not built: they rest on the absent OPC package layer (package parts, relationships, content types, core
-	/// properties), the signature-handler bases, the signed-part classes and the relationship transform; the OpenXML
-	/// and OpenDocument handlers are absent from the first commit. Settings are held; signing, validating and adding parts
+	/// (Replaces SBOfficeSignatureHandlers.Declarations.cs: the Open XML and XPS handlers, their first-commit base, the
+	/// signed parts and the signature time are built now.) Minimal declarations of the other office signature handlers
+	/// and their signed entries, holding the members the Office signer/verifier engines name. The first-commit binary
+	/// XML and CryptoAPI handler files are not built (the binary document and compound-file signature streams are
+	/// absent); the OpenDocument handler is absent from the first commit. Settings are held; signing, validating and adding parts
 	/// raise "unsupported". The document never lists such a handler (TElOfficeDocument.AddSignature raises first).
 	/// </summary>
 	public abstract class TElOfficeUnsupportedSignatureHandler : TElOfficeCustomSignatureHandler
@@ -29,6 +28,12 @@ namespace SBOfficeSecurity
 		{
 			return new EElOfficeSecurityError(733202, "Unsupported signature handler: " + GetName());
 		}
+
+		protected internal override TElOfficeCustomSecurityHandler NewInstance() { throw Unsupported(); }
+
+		public override void Reset() { }
+
+		public override TElOfficeCustomSecurityHandler.MetaClass GetMetaClass() { throw Unsupported(); }
 
 		public short DigestMethod { get; set; }
 		public TElXAdESProcessor XAdESProcessor { get; set; }
@@ -47,42 +52,6 @@ namespace SBOfficeSecurity
 		public void UpdateSignature() { throw Unsupported(); }
 		public void AddDocument() { throw Unsupported(); }
 		public bool IsDocumentSigned() { return false; }
-	}
-
-	public class TElOfficeOpenXMLBaseSignatureHandler : TElOfficeUnsupportedSignatureHandler
-	{
-		public TElOfficeOpenXMLBaseSignatureHandler(SBBaseClasses.TSBComponentBase Owner) : base(Owner) { }
-
-		public override string GetName() { return "OpenXML"; }
-
-		public string SignaturePartName { get; set; }
-		public int SignedPartCount { get { return 0; } }
-		public TElOfficeOpenXMLSignedPart this[int Index] { get { throw new EElOfficeSecurityError(733187, "Index out of bounds ({0})", Index); } }
-
-		public void AddCoreProperties() { throw Unsupported(); }
-		public bool IsCorePropertiesSigned() { return false; }
-		public TSBOfficeOpenXMLSignatureValidationStatus Validate() { throw Unsupported(); }
-		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, TElX509Certificate Certificate, TSBOfficeOpenXMLEmbedCertificate EmbedCertificate, byte[] AdditionalData) { throw Unsupported(); }
-		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, TElCustomCertStorage CertStorage, TSBOfficeOpenXMLEmbedCertificate EmbedCertificate, byte[] AdditionalData) { throw Unsupported(); }
-	}
-
-	public class TElOfficeOpenXMLSignatureHandler : TElOfficeOpenXMLBaseSignatureHandler
-	{
-		public TElOfficeOpenXMLSignatureHandler(SBBaseClasses.TSBComponentBase Owner) : base(Owner) { }
-
-		public SBOfficeXMLCore.TElOfficeXMLSignatureInfoV1 SignatureInfoV1 { get; } = new SBOfficeXMLCore.TElOfficeXMLSignatureInfoV1();
-
-		public int AddPart(SBOfficePackage.TElOfficePackagePart Part) { throw Unsupported(); }
-	}
-
-	public class TElOfficeOpenXPSSignatureHandler : TElOfficeOpenXMLBaseSignatureHandler
-	{
-		public TElOfficeOpenXPSSignatureHandler(SBBaseClasses.TSBComponentBase Owner) : base(Owner) { }
-
-		public override string GetName() { return "OpenXPS"; }
-
-		public void AddSignatureOrigin() { throw Unsupported(); }
-		public bool IsSignatureOriginSigned() { return false; }
 	}
 
 	public class TElOfficeBinaryXMLSignatureHandler : TElOfficeUnsupportedSignatureHandler
@@ -120,6 +89,12 @@ namespace SBOfficeSecurity
 
 		public override string GetName() { return "BinaryCryptoAPI"; }
 
+		protected internal override TElOfficeCustomSecurityHandler NewInstance() { throw new EElOfficeSecurityError(733202, "Unsupported signature handler: " + GetName()); }
+
+		public override void Reset() { }
+
+		public override TElOfficeCustomSecurityHandler.MetaClass GetMetaClass() { throw new EElOfficeSecurityError(733202, "Unsupported signature handler: " + GetName()); }
+
 		public DateTime SignTime { get; set; }
 		public DateTime ExpireTime { get; set; }
 		public TElX509Certificate Certificate { get; set; }
@@ -130,16 +105,6 @@ namespace SBOfficeSecurity
 		public void Sign() { throw new EElOfficeSecurityError(733202, "Unsupported signature handler: " + GetName()); }
 		public TSBOfficeBinarySignatureValidationStatus Validate() { throw new EElOfficeSecurityError(733202, "Unsupported signature handler: " + GetName()); }
 		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, byte[] AdditionalData) { throw new EElOfficeSecurityError(733202, "Unsupported signature handler: " + GetName()); }
-	}
-
-	public class TElOfficeOpenXMLSignedPart
-	{
-		public short CanonicalizationMethod;
-		public short DigestMethod;
-		public string URI;
-		public string ContentType;
-		public bool IsRelationshipPart;
-		public TSBOfficeOpenXMLPartValidationStatus ValidationStatus;
 	}
 
 	public class TElOfficeBinarySignedEntry
@@ -164,14 +129,5 @@ namespace SBOfficeSecurity
 		InvalidSignature,
 		NoCertificate,
 		InvalidReferenceDigest,
-	}
-}
-
-namespace SBOfficeXMLCore
-{
-	/// <summary>Declaration: the signature time of an Office XML signature (absent from the first commit).</summary>
-	public class TElOfficeXMLSignatureTime
-	{
-		public DateTime ValueUTC { get; set; }
 	}
 }

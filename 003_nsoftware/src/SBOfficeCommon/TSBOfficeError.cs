@@ -1,0 +1,13 @@
+namespace SBOfficeCommon
+{
+	/// <summary>
+	/// The office units' error codes (absent from the first commit; named by the DataSpaces version record): the codes
+	/// of SBOfficeConstants' binary-core error descriptions, which begin at 733953 ("Output buffer too small").
+	/// </summary>
+	public enum TSBOfficeError : int
+	{
+		NoStream = 733956,
+		InvalidDataSpacesFeatureIdentifier = 733958,
+		InvalidDataSpacesReaderVersion = 733959,
+	}
+}
