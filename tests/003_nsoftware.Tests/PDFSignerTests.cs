@@ -14,7 +14,7 @@ namespace Tests003
     {
         const string Content = "BT /F1 12 Tf 72 712 Td (Hello) Tj ET";
 
-        static byte[] MinimalPdf()
+        internal static byte[] MinimalPdf()
         {
             var objs = new[] {
                 "<< /Type /Catalog /Pages 2 0 R >>",
@@ -32,7 +32,7 @@ namespace Tests003
         }
 
         // TElPDFDocument.Open after its licence check, with the engines' settings.
-        static TElPDFDocument Open(byte[] pdf)
+        internal static TElPDFDocument Open(byte[] pdf)
         {
             var doc = new TElPDFDocument { DecryptionMode = 2, OwnActivatedSecurityHandlers = true };
             doc.Reset();
@@ -61,7 +61,7 @@ namespace Tests003
         }
 
         // PdfVerifier.Verify between OpenDocument and CloseDocument; the ValidationResult of SignatureValidated.
-        static int Verify(byte[] signed)
+        internal static int Verify(byte[] signed)
         {
             var component = new nsoftware.SecureBlackbox.PDFVerifier();
             int validity = -1;

@@ -4,7 +4,8 @@
 // enhanced ones ETSI.CAdES.detached with an ESS signing-certificate-v2 attribute, and the BeforeSign hook lets the
 // engine add its policy and commitment attributes; a TSP client adds a signature timestamp. Held only: the
 // revocation-info collection settings (the DSS/VRI writer and the certificate validator are not in the build), the
-// remote-signing parameters. Document timestamps and remote signing raise "unsupported".
+// remote-signing parameters. Document timestamps and remote signing through OnRemoteSign raise "unsupported"; DC (async)
+// signing goes over the public-key handler's CMS async forms.
 using System;
 using SBCMS;
 using SBX509;
@@ -89,9 +90,10 @@ namespace PAdES
 				OnBeforeSign(this, FCMS);
 		}
 
-		public override byte[] CalculateSignature()
+		// A signature timestamp is added once the signature value is there (at CompleteAsyncSign for a DC signature).
+		protected internal override byte[] SaveSignature()
 		{
-			byte[] value = base.CalculateSignature();
+			byte[] value = base.SaveSignature();
 			if (TSPClient == null)
 				return value;
 			try
@@ -103,9 +105,7 @@ namespace PAdES
 				if (!IgnoreTimestampFailure) throw;
 				return value;
 			}
-			System.IO.MemoryStream ms = new System.IO.MemoryStream();
-			FCMS.Save(ms);
-			return ms.ToArray();
+			return base.SaveSignature();
 		}
 
 		// The VRI timestamp is never read (VRITimestamp stays null), so there is nothing to check.

@@ -187,6 +187,13 @@ namespace Pdf
 		/// <summary>The signer, details and algorithm shown on a widget; false when the handler has none.</summary>
 		public virtual bool GetSignatureInfo(ref string Signer, ref string Info, ref string Algorithm) { return false; }
 
+		/// <summary>The pre-signed value for /Contents over the blocks hashed since the last call; State gets the DC
+		/// request for its signature value, carrying AdditionalData (async mode of the document).</summary>
+		public virtual byte[] InitiateAsyncSign(SBDC.TSBDCAsyncSignMethod Method, SBDCSec.TElDCParameters Pars, byte[] AdditionalData, ref SBDC.TElDCAsyncState State)
+		{
+			throw new EElPDFSecurityHandlerError("Security handler not intended for signing");
+		}
+
 		public virtual byte[] ExtractAsyncData(SBDC.TElDCAsyncState AsyncState)
 		{
 			throw new EElPDFSecurityHandlerError("Security handler not intended for signing");

@@ -63,9 +63,12 @@ namespace Pdf
 
 	public partial class __Global
 	{
-		// The distributed-signing state's private attribute OIDs: their values are not in the repo, so they stay empty.
-		public static readonly byte[] SB_OID_DC_PDF_USER_DATA = new byte[0];
-		public static readonly byte[] SB_OID_DC_PDF_SIGNATURE_OFFSET = new byte[0];
-		public static readonly byte[] SB_OID_DC_PDF_SIGNATURE_LENGTH = new byte[0];
+		// The distributed-signing state's private attribute OIDs: their values are not in the repo. Only this unit writes
+		// (TElPDFDocument.InsertActualSignatureInformation) and reads (CompleteAsyncOperation,
+		// ExtractAdditionalDataFromAsyncState) these entries, which it tells apart by OID alone, so each has its own
+		// UUID-derived OID (X.667 arc 2.25, no registration needed) rather than an empty one.
+		public static readonly byte[] SB_OID_DC_PDF_USER_DATA = new byte[] { 0x69, 0x81, 0xB9, 0xEE, 0x8C, 0xF4, 0x9F, 0xAB, 0x8A, 0xBF, 0xB1, 0x92, 0xDE, 0xF2, 0xF3, 0xE0, 0x9A, 0xA1, 0xC1, 0x6D };
+		public static readonly byte[] SB_OID_DC_PDF_SIGNATURE_OFFSET = new byte[] { 0x69, 0x81, 0xF7, 0xB8, 0xF2, 0xC2, 0x8B, 0xF8, 0xB2, 0xAC, 0xD9, 0xBF, 0xBA, 0x97, 0x91, 0xFF, 0xCA, 0x9D, 0x82, 0x62 };
+		public static readonly byte[] SB_OID_DC_PDF_SIGNATURE_LENGTH = new byte[] { 0x69, 0x81, 0x90, 0xF9, 0xFA, 0xC4, 0xF4, 0xCA, 0xE2, 0xB2, 0xF1, 0x89, 0x88, 0xD8, 0x97, 0xB4, 0x9A, 0xBC, 0xF2, 0x78 };
 	}
 }

@@ -1,6 +1,7 @@
 // The absent half of TElPDFDocument (issue 21), written from its callers in the other partial files: field names,
 // the duplicate-signature check, the embedded-file list (/Names /EmbeddedFiles) read on open and written back on save,
-// filling a new signature's byte ranges and value through its handler; refreshing updated signatures (LTV) raises.
+// filling a new signature's byte ranges and value through its handler (or its pre-signed value and DC state in async
+// mode); refreshing updated signatures (LTV) raises.
 using System;
 using SBPDFCore;
 
@@ -204,13 +205,26 @@ namespace Pdf
 			sig.AddByteRange((int)c1, (int)(length - c1));
 			HashStreamRange(sig.Handler, 0, (int)c0);
 			HashStreamRange(sig.Handler, (int)c1, (int)(length - c1));
-			byte[] value = sig.Handler.CalculateSignature();
+			byte[] value = FAsyncMode ? InitiateAsyncSignature(sig, c0, (int)(c1 - c0 - 2)) : sig.Handler.CalculateSignature();
 			if (value.Length * 2 > c1 - c0 - 2)
 				throw new EElPDFSignatureError(721188, "The signature does not fit the space reserved for it");
 			byte[] hex = SBUtils.__Global.BytesOfString(SBBufferUtils.__Global.BinaryToString(value));
 			FStream.Position = c0 + 1;
 			FStream.Write(hex, 0, hex.Length);
 			sig.FContentsObj.BinaryValue = value;
+		}
+
+		// Async mode (InternalInitiateAsyncOperation): the handler pre-signs, asking a DC server for the signature value
+		// through FAsyncState; the state's additional data says where the /Contents hex digits are (and holds the
+		// caller's user data), which CompleteAsyncOperation reads back to put the finished signature there.
+		byte[] InitiateAsyncSignature(TElPDFSignature Sig, long Offset, int Length)
+		{
+			SBRDN.TElRelativeDistinguishedName rdn = new SBRDN.TElRelativeDistinguishedName();
+			rdn.Add(__Global.SB_OID_DC_PDF_USER_DATA, FAsyncUserData ?? new byte[0]);
+			rdn.Add(__Global.SB_OID_DC_PDF_SIGNATURE_OFFSET, SBUtils.__Global.BytesOfString(Offset.ToString()));
+			rdn.Add(__Global.SB_OID_DC_PDF_SIGNATURE_LENGTH, SBUtils.__Global.BytesOfString(Length.ToString()));
+			FAsyncState = null;
+			return Sig.Handler.InitiateAsyncSign(FAsyncSignMethod, FAsyncPars, rdn.SaveToBuffer(), ref FAsyncState);
 		}
 
 		protected internal void RefreshUpdatedSignatures()

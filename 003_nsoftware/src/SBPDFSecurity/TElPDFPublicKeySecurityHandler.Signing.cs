@@ -1,7 +1,8 @@
 // The signing half of the public-key security handler (issue 21), absent from the repo: written from its callers (the
 // document's signing steps, Core/PdfSigner.cs, Core/PdfSignatureComponent.cs). A signature is a detached CMS SignedData
 // (SBCMS' TElSignedCMSMessage) over the signed byte ranges, which the document hands in through HashBlock; it is read
-// back from the /Contents string and checked over the same ranges.
+// back from the /Contents string and checked over the same ranges. Remote (DC) signing: a pre-signed CMS goes into
+// /Contents with the DC state, and the server's answer completes it there.
 using System.IO;
 using SBCMS;
 using SBCustomCertStorage;
@@ -71,6 +72,13 @@ namespace SBPDFSecurity
 		{
 			if (CertStorage == null || CertStorage.Count == 0 || !CertStorage[0].PrivateKeyExists)
 				throw new EElPDFPublicKeySecurityHandlerError();
+			NewSignature().Sign(CertStorage[0], CertStorage);
+			return SaveSignature();
+		}
+
+		// A new detached CMS over the blocks hashed since the last call, with its signature set up.
+		protected internal TElCMSSignature NewSignature()
+		{
 			byte[] data = FSignedData != null ? FSignedData.ToArray() : new byte[0];
 			FSignedData = null;
 			FCMS = new TElSignedCMSMessage();
@@ -80,10 +88,46 @@ namespace SBPDFSecurity
 			sig.DigestAlgorithm = HashAlgorithm;
 			sig.SigningTime = SBDateUtils.__Global.DateTimeUtcNow();
 			BeforeSign(sig);
-			sig.Sign(CertStorage[0], CertStorage);
+			return sig;
+		}
+
+		/// <summary>The signed CMS as it goes into /Contents (the PAdES handler adds its timestamp first).</summary>
+		protected internal virtual byte[] SaveSignature()
+		{
 			MemoryStream ms = new MemoryStream();
 			FCMS.Save(ms);
 			return ms.ToArray();
+		}
+
+		/// <summary>The CMS of CalculateSignature, its signature value asked of a DC server (the first-commit
+		/// TElCMSSignature.InitiateAsyncSign, which marks it with the request's async ID): no private key is needed.</summary>
+		public override byte[] InitiateAsyncSign(SBDC.TSBDCAsyncSignMethod Method, SBDCSec.TElDCParameters Pars, byte[] AdditionalData, ref SBDC.TElDCAsyncState State)
+		{
+			TElX509Certificate cert = CertStorage != null && CertStorage.Count > 0 ? CertStorage[0] : null;
+			NewSignature().InitiateAsyncSign(cert, CertStorage, Pars, (Messaging.TSBDCAsyncSignMethod)(int)Method, AdditionalData, ref State);
+			MemoryStream ms = new MemoryStream();
+			FCMS.Save(ms);
+			return ms.ToArray();
+		}
+
+		public override byte[] ExtractAsyncData(SBDC.TElDCAsyncState AsyncState)
+		{
+			return TElCMSSignature.ExtractAdditionalDataFromAsyncState(AsyncState);
+		}
+
+		/// <summary>Puts the DC server's answer into the pre-signed CMS read from /Contents (Data, zero-padded); the
+		/// result is padded as well, so it fills the placeholder it replaces.</summary>
+		public override byte[] CompleteAsyncSign(byte[] Data, SBDC.TElDCAsyncState AsyncState)
+		{
+			FCMS = new TElSignedCMSMessage();
+			FCMS.Open(new MemoryStream(Data, 0, DerLength(Data)), null);
+			if (FCMS.SignatureCount == 0)
+				throw new Pdf.EElPDFSecurityHandlerError(721211, Pdf.__Global.SPDFBadAsyncState);
+			FCMS[0].CompleteAsyncSign(AsyncState);
+			byte[] value = SaveSignature();
+			if (value.Length < Data.Length)
+				System.Array.Resize(ref value, Data.Length);
+			return value;
 		}
 
 		/// <summary>Reads the CMS from /Contents: the DER value without the zero padding after it.</summary>
