@@ -67,7 +67,7 @@ namespace Tests003
         /// <summary>The verifier engine loads the envelope and its signature (the WSS handler claims the ds:Signature in
         /// wsse:Security; its certificate comes from the BinarySecurityToken the SecurityTokenReference points to); then the
         /// handler's Validate steps after the licence checks (its own and the XML verifier's).</summary>
-        static SBXMLSOAP.TSBXMLSOAPSignatureValidationStatus Verify(string signed)
+        internal static SBXMLSOAP.TSBXMLSOAPSignatureValidationStatus Verify(string signed)
         {
             var engine = new Core.SoapVerifier(null, new object());
             engine.SetRawCertificate(Encoding.UTF8.GetBytes(signed));
