@@ -11,7 +11,7 @@ namespace Tests003
     /// the check (as do the XMLSigner/XMLVerifier tests).</summary>
     public class XAdESEngineTests
     {
-        static string Sign(string xml)
+        internal static string Sign(string xml)
         {
             var component = new nsoftware.SecureBlackbox.XAdESSigner();
             var engine = new Core.XAdESSigner2(component, new object());
@@ -51,7 +51,7 @@ namespace Tests003
         /// <summary>Open finds the signature and loads its qualifying properties through the XAdES verifier; then Verify's steps
         /// behind TElXMLVerifier's licence check: the signature value, the references (the SignedProperties among them) and
         /// the XAdES check of the signing certificate named in the signed properties against the KeyInfo certificate.</summary>
-        static bool Verify(string signed, out SBXMLAdESIntf.TElXAdESVerifier xades)
+        internal static bool Verify(string signed, out SBXMLAdESIntf.TElXAdESVerifier xades)
         {
             var engine = new Core.XAdesVerifier(new nsoftware.SecureBlackbox.XAdESVerifier(), new object());
             engine.SetRawCertificate(Encoding.UTF8.GetBytes(signed));

@@ -8,7 +8,7 @@ using Xunit;
 
 // The XAdES model (SBXMLAdES): XAdES-BES qualifying properties (SigningTime, SigningCertificate) written by the model's
 // save side into a document signed by the framework's SignedXml (which signs the SignedProperties by Id), then read
-// back from the signed document. The XAdES processor/signer/verifier are declarations (see README).
+// back from the signed document.
 public class XAdESModelTests
 {
 	static SBX509.TElX509Certificate Load(string path)

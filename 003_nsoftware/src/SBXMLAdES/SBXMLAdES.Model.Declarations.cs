@@ -1,7 +1,8 @@
 // Minimal declarations (issue 21): the parts of the XAdES model the XML signature engines name (Core.XAdESSignatureHandler,
 // XmlSignatureHelper, XadesSignatureConfig, TElXMLSigner) that neither the first-commit SBXMLAdES files nor the written model
-// (SBXMLAdES.Model.cs, SBXMLAdES.Properties.cs) hold: commitment type indications, counter signatures, qualifying-properties references,
-// policy notices and CRL/OCSP references. Values are held; operations raise "unsupported". The form numbering and comparisons
+// (SBXMLAdES.Model.cs, SBXMLAdES.Properties.cs) hold: commitment type indications and policy notices (read and written), counter
+// signatures (read; the processor writes them), CRL/OCSP references (read, written and matched by digest) and qualifying-properties
+// references (held). The form numbering and comparisons
 // (written from the processor's and verifier's use of them) are real.
 // (Replaces SBXMLAdES.Declarations.cs, whose other classes are now the first-commit or written ones.)
 using System;
@@ -45,6 +46,22 @@ namespace SBXMLAdES
 			if (Form < 2 || Form > 8)
 				return Form;
 			return Form >= 7 ? (short)(Form + 8) : (short)(Form + 7);
+		}
+
+		// The non-empty lines of a text list (ObjectReference, DocumentationReferences).
+		internal static string[] Lines(string Text)
+		{
+			return (Text ?? "").Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+		}
+
+		// The texts of an element's children of the given name.
+		internal static string[] ChildTexts(SBXMLCore.TElXMLDOMElement Element, string NamespaceURI, string Name)
+		{
+			ArrayList Result = new ArrayList();
+			for (SBXMLCore.TElXMLDOMNode Node = Element.FirstChild; Node != null; Node = Node.NextSibling)
+				if (Node.NodeType == SBXMLCore.TXMLNodeType.ELEMENT_NODE && Node.LocalName == Name && Node.NamespaceURI == NamespaceURI)
+					Result.Add(SBXMLUtils.__Global.GetTextFromXMLElement((SBXMLCore.TElXMLDOMElement)Node).Trim());
+			return (string[])Result.ToArray(typeof(string));
 		}
 
 		// The timestamp list of a version's timestamp class (1: hash-data infos, 2: includes, 3/4: generic).
@@ -134,6 +151,42 @@ namespace SBXMLAdES
 			return null;
 		}
 
+		// An ObjectIdentifierType element (CommitmentTypeId ...): Identifier (Qualifier OIDAsURN 2 / OIDAsURI 3), Description and
+		// DocumentationReferences (one reference a line).
+		internal void LoadFromXML(SBXMLCore.TElXMLDOMElement Element, string NamespaceURI)
+		{
+			Clear();
+			if (Element == null)
+				return;
+			SBXMLCore.TElXMLDOMElement C = SBXMLSec.__Global.FindChildElementXAdES(Element, "Identifier", NamespaceURI);
+			if (C != null)
+			{
+				Identifier = SBXMLUtils.__Global.GetTextFromXMLElement(C).Trim();
+				IdentifierQualifier = C["Qualifier"] == "OIDAsURN" ? (short)2 : C["Qualifier"] == "OIDAsURI" ? (short)3 : (short)1;
+			}
+			Description = XAdESText.Read(Element, "Description", NamespaceURI);
+			C = SBXMLSec.__Global.FindChildElementXAdES(Element, "DocumentationReferences", NamespaceURI);
+			DocumentationReferences.Text = C == null ? "" : string.Join("\r\n", __Global.ChildTexts(C, NamespaceURI, "DocumentationReference"));
+		}
+
+		internal SBXMLCore.TElXMLDOMElement SaveToXML(SBXMLCore.TElXMLDOMDocument Document, SBXMLCore.TElXMLCustomFormatter Formatter, string NamespaceURI, string Name)
+		{
+			SBXMLCore.TElXMLDOMElement Result = Document.CreateElementNS(NamespaceURI, Name);
+			SBXMLCore.TElXMLDOMElement C = Document.CreateElementNS(NamespaceURI, "Identifier");
+			if (IdentifierQualifier == 2 || IdentifierQualifier == 3)
+				C.SetAttribute("Qualifier", IdentifierQualifier == 2 ? "OIDAsURN" : "OIDAsURI");
+			SBXMLCore.TElXMLCustomFormatter.AppendElementWithText(Formatter, Result, C, Identifier, 0);
+			XAdESText.Write(Formatter, Document, Result, NamespaceURI, "Description", Description);
+			if (__Global.Lines(DocumentationReferences.Text).Length > 0)
+			{
+				C = Document.CreateElementNS(NamespaceURI, "DocumentationReferences");
+				foreach (string Reference in __Global.Lines(DocumentationReferences.Text))
+					XAdESText.Write(Formatter, Document, C, NamespaceURI, "DocumentationReference", Reference);
+				SBXMLCore.TElXMLCustomFormatter.AppendElement(Formatter, Result, C);
+			}
+			return Result;
+		}
+
 		public string Identifier { get; set; }
 		public short IdentifierQualifier { get; set; }
 		public string Description { get; set; }
@@ -151,15 +204,83 @@ namespace SBXMLAdES
 		public string Text { get; set; }
 	}
 
+	/// <summary>CommitmentTypeIndication: CommitmentTypeId (Identifier with its qualifier, Description, DocumentationReferences),
+	/// the ObjectReference URIs (one a line) or AllSignedDataObjects, and CommitmentTypeQualifiers.</summary>
 	public class TElXMLCommitmentTypeIndication : TElXMLAdESElement
 	{
 		public override bool IsEmpty()
 		{
-			return true;
+			return CommitmentTypeId.IsEmpty();
 		}
 
-		public TElXMLCommitmentTypeIndication(short AVersion) : base(AVersion)
+		public TElXMLCommitmentTypeIndication(short AVersion) : base(AVersion, "CommitmentTypeIndication")
 		{
+			CommitmentTypeId.Clear();
+			ObjectReference.Text = "";
+		}
+
+		protected internal override TElXMLAdESElement CreateInstance(short AVersion)
+		{
+			return new TElXMLCommitmentTypeIndication(AVersion);
+		}
+
+		public override void Assign(TElXMLAdESElement Source)
+		{
+			base.Assign(Source);
+			TElXMLCommitmentTypeIndication Src = (TElXMLCommitmentTypeIndication)Source;
+			AllSignedDataObjects = Src.AllSignedDataObjects;
+			ObjectReference.Text = Src.ObjectReference.Text;
+			CommitmentTypeId.Identifier = Src.CommitmentTypeId.Identifier;
+			CommitmentTypeId.IdentifierQualifier = Src.CommitmentTypeId.IdentifierQualifier;
+			CommitmentTypeId.Description = Src.CommitmentTypeId.Description;
+			CommitmentTypeId.DocumentationReferences.Text = Src.CommitmentTypeId.DocumentationReferences.Text;
+			CommitmentTypeQualifiers.Assign(Src.CommitmentTypeQualifiers, FVersion);
+		}
+
+		public override void Clear()
+		{
+			base.Clear();
+			AllSignedDataObjects = false;
+			ObjectReference.Text = "";
+			CommitmentTypeId.Clear();
+			CommitmentTypeQualifiers.Clear();
+		}
+
+		public override void LoadFromXML(SBXMLCore.TElXMLDOMElement Element)
+		{
+			base.LoadFromXML(Element);
+			CommitmentTypeId.LoadFromXML(SBXMLSec.__Global.FindChildElementXAdES(Element, "CommitmentTypeId", FNamespaceURI), FNamespaceURI);
+			ObjectReference.Text = string.Join("\r\n", __Global.ChildTexts(Element, FNamespaceURI, "ObjectReference"));
+			AllSignedDataObjects = SBXMLSec.__Global.FindChildElementXAdES(Element, "AllSignedDataObjects", FNamespaceURI) != null;
+			SBXMLCore.TElXMLDOMElement C = SBXMLSec.__Global.FindChildElementXAdES(Element, "CommitmentTypeQualifiers", FNamespaceURI);
+			for (SBXMLCore.TElXMLDOMNode Node = C == null ? null : C.FirstChild; Node != null; Node = Node.NextSibling)
+				if (Node.NodeType == SBXMLCore.TXMLNodeType.ELEMENT_NODE && Node.LocalName == "CommitmentTypeQualifier")
+				{
+					TElXMLCommitmentTypeQualifier Q = new TElXMLCommitmentTypeQualifier(FVersion);
+					Q.LoadFromXML((SBXMLCore.TElXMLDOMElement)Node);
+					CommitmentTypeQualifiers.Add(Q);
+				}
+		}
+
+		public override SBXMLCore.TElXMLDOMElement SaveToXML(SBXMLCore.TElXMLDOMDocument Document, SBXMLCore.TElXMLCustomFormatter Formatter)
+		{
+			SBXMLCore.TElXMLDOMElement Result = base.SaveToXML(Document, Formatter);
+			SBXMLCore.TElXMLCustomFormatter.Push(Formatter, Result);
+			SBXMLCore.TElXMLCustomFormatter.AppendElement(Formatter, Result, CommitmentTypeId.SaveToXML(Document, Formatter, FNamespaceURI, "CommitmentTypeId"));
+			if (AllSignedDataObjects)
+				SBXMLCore.TElXMLCustomFormatter.AppendElement(Formatter, Result, Document.CreateElementNS(FNamespaceURI, "AllSignedDataObjects"));
+			else
+				foreach (string URI in __Global.Lines(ObjectReference.Text))
+					XAdESText.Write(Formatter, Document, Result, FNamespaceURI, "ObjectReference", URI);
+			if (CommitmentTypeQualifiers.Count > 0)
+			{
+				SBXMLCore.TElXMLDOMElement C = Document.CreateElementNS(FNamespaceURI, "CommitmentTypeQualifiers");
+				for (int i = 0; i < CommitmentTypeQualifiers.Count; i++)
+					SBXMLCore.TElXMLCustomFormatter.AppendElement(Formatter, C, CommitmentTypeQualifiers[i], Document);
+				SBXMLCore.TElXMLCustomFormatter.AppendElement(Formatter, Result, C);
+			}
+			SBXMLCore.TElXMLCustomFormatter.Pop(Formatter);
+			return Result;
 		}
 
 		public bool AllSignedDataObjects { get; set; }
@@ -216,6 +337,24 @@ namespace SBXMLAdES
 		{
 		}
 
+		protected internal override TElXMLAdESElement CreateInstance(short AVersion)
+		{
+			return new TElXMLSigPolicyQualifier(AVersion);
+		}
+
+		public override void Assign(TElXMLAdESElement Source)
+		{
+			base.Assign(Source);
+			TElXMLSigPolicyQualifier Src = Source as TElXMLSigPolicyQualifier;
+			if (Src == null)
+				return;
+			QualifierType = Src.QualifierType;
+			SigPolicyURI.URI = Src.SigPolicyURI.URI;
+			SigPolicyUserNotice.ExplicitText = Src.SigPolicyUserNotice.ExplicitText;
+			SigPolicyUserNotice.NoticeRef.Organization = Src.SigPolicyUserNotice.NoticeRef.Organization;
+			SigPolicyUserNotice.NoticeRef.NoticeNumbers = Src.SigPolicyUserNotice.NoticeRef.NoticeNumbers;
+		}
+
 		public int QualifierType { get; set; }
 		public TElXMLSPURI SigPolicyURI { get; } = new TElXMLSPURI();
 		public TElXMLSigPolicyUserNotice SigPolicyUserNotice { get; } = new TElXMLSigPolicyUserNotice();
@@ -239,18 +378,32 @@ namespace SBXMLAdES
 
 
 
+	/// <summary>CounterSignature: the container of a ds:Signature over this signature's value (Signature is that element once
+	/// written; the processor's signer writes it into the container).</summary>
 	public class TElXMLCounterSignature : TElXMLAdESElement
 	{
 		public override bool IsEmpty()
 		{
-			return true;
+			return Signature == null;
 		}
 
-		public TElXMLCounterSignature(short AVersion) : base(AVersion)
+		public TElXMLCounterSignature(short AVersion) : base(AVersion, "CounterSignature")
 		{
 		}
 
-		public SBXMLSig.TElXMLSignature Signature { get; set; }
+		public override void Clear()
+		{
+			base.Clear();
+			Signature = null;
+		}
+
+		public override void LoadFromXML(SBXMLCore.TElXMLDOMElement Element)
+		{
+			base.LoadFromXML(Element);
+			Signature = SBXMLSec.__Global.FindChildElementSig(Element, "Signature");
+		}
+
+		public SBXMLCore.TElXMLDOMElement Signature { get; set; }
 	}
 
 	public class TElXMLCounterSignatureList : TElXMLAdESElementList<TElXMLCounterSignature>
@@ -267,25 +420,94 @@ namespace SBXMLAdES
 
 
 
-	public class TElXMLCRLRef : SBBaseClasses.TSBDisposableBase
+	/// <summary>CRLRef: the digest of a CRL's encoding (DigestAlgAndValue) and its CRLIdentifier.</summary>
+	public class TElXMLCRLRef : TElXMLAdESElement
 	{
-		public TElXMLCRLIdentifier CRLIdentifier { get; } = new TElXMLCRLIdentifier(3);
+		public TElXMLCRLRef(short AVersion) : base(AVersion, "CRLRef")
+		{
+			DigestAlgAndValue = new TElXMLDigestAlgAndValue(AVersion, "DigestAlgAndValue");
+			CRLIdentifier = new TElXMLCRLIdentifier(AVersion);
+		}
+
+		public TElXMLDigestAlgAndValue DigestAlgAndValue { get; }
+		public TElXMLCRLIdentifier CRLIdentifier { get; }
+
+		public override bool IsEmpty()
+		{
+			return DigestAlgAndValue.IsEmpty() && CRLIdentifier.IsEmpty();
+		}
+
+		public override void LoadFromXML(SBXMLCore.TElXMLDOMElement Element)
+		{
+			base.LoadFromXML(Element);
+			DigestAlgAndValue.LoadFromXML(SBXMLSec.__Global.FindChildElementXAdES(Element, "DigestAlgAndValue", FNamespaceURI));
+			SBXMLCore.TElXMLDOMElement C = SBXMLSec.__Global.FindChildElementXAdES(Element, "CRLIdentifier", FNamespaceURI);
+			if (C != null)
+				CRLIdentifier.LoadFromXML(C);
+		}
+
+		public override SBXMLCore.TElXMLDOMElement SaveToXML(SBXMLCore.TElXMLDOMDocument Document, SBXMLCore.TElXMLCustomFormatter Formatter)
+		{
+			SBXMLCore.TElXMLDOMElement Result = base.SaveToXML(Document, Formatter);
+			SBXMLCore.TElXMLCustomFormatter.Push(Formatter, Result);
+			SBXMLCore.TElXMLCustomFormatter.AppendElement(Formatter, Result, DigestAlgAndValue, Document);
+			if (!CRLIdentifier.IsEmpty())
+				SBXMLCore.TElXMLCustomFormatter.AppendElement(Formatter, Result, CRLIdentifier, Document);
+			SBXMLCore.TElXMLCustomFormatter.Pop(Formatter);
+			return Result;
+		}
 
 		public bool IsMatch(SBCRL.TElAbstractCRL CRL)
 		{
-			__Global.NotSupported();
-			return false;
+			return CRL != null && __Global.DigestMatches(DigestAlgAndValue, CRL.CRLBinary);
 		}
 	}
 
-	public class TElXMLOCSPRef : SBBaseClasses.TSBDisposableBase
+	/// <summary>OCSPRef: the OCSPIdentifier of a response and the digest of its encoding (DigestAlgAndValue).</summary>
+	public class TElXMLOCSPRef : TElXMLAdESElement
 	{
-		public TElXMLOCSPIdentifier OCSPIdentifier { get; } = new TElXMLOCSPIdentifier(3);
+		public TElXMLOCSPRef(short AVersion) : base(AVersion, "OCSPRef")
+		{
+			OCSPIdentifier = new TElXMLOCSPIdentifier(AVersion);
+			DigestAlgAndValue = new TElXMLDigestAlgAndValue(AVersion, "DigestAlgAndValue");
+		}
 
+		public TElXMLOCSPIdentifier OCSPIdentifier { get; }
+		public TElXMLDigestAlgAndValue DigestAlgAndValue { get; }
+
+		public override bool IsEmpty()
+		{
+			return DigestAlgAndValue.IsEmpty() && OCSPIdentifier.IsEmpty();
+		}
+
+		public override void LoadFromXML(SBXMLCore.TElXMLDOMElement Element)
+		{
+			base.LoadFromXML(Element);
+			OCSPIdentifier.LoadFromXML(SBXMLSec.__Global.FindChildElementXAdES(Element, "OCSPIdentifier", FNamespaceURI));
+			SBXMLCore.TElXMLDOMElement C = SBXMLSec.__Global.FindChildElementXAdES(Element, "DigestAlgAndValue", FNamespaceURI);
+			if (C != null)
+				DigestAlgAndValue.LoadFromXML(C);
+		}
+
+		public override SBXMLCore.TElXMLDOMElement SaveToXML(SBXMLCore.TElXMLDOMDocument Document, SBXMLCore.TElXMLCustomFormatter Formatter)
+		{
+			SBXMLCore.TElXMLDOMElement Result = base.SaveToXML(Document, Formatter);
+			SBXMLCore.TElXMLCustomFormatter.Push(Formatter, Result);
+			SBXMLCore.TElXMLCustomFormatter.AppendElement(Formatter, Result, OCSPIdentifier, Document);
+			if (!DigestAlgAndValue.IsEmpty())
+				SBXMLCore.TElXMLCustomFormatter.AppendElement(Formatter, Result, DigestAlgAndValue, Document);
+			SBXMLCore.TElXMLCustomFormatter.Pop(Formatter);
+			return Result;
+		}
+
+		// Without a digest a reference names its response by the production time alone.
 		public bool IsMatch(SBOCSPClient.TElOCSPResponse Response)
 		{
-			__Global.NotSupported();
-			return false;
+			if (Response == null)
+				return false;
+			if (!DigestAlgAndValue.IsEmpty())
+				return __Global.DigestMatches(DigestAlgAndValue, __Global.OCSPBinary(Response));
+			return SBDateUtils.__Global.DateTimeEquals(OCSPIdentifier.ProducedAtUTC, Response.ProducedAt);
 		}
 	}
 }

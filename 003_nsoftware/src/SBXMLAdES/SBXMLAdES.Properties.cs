@@ -17,6 +17,22 @@ namespace SBXMLAdES
 			return C == null ? "" : SBXMLUtils.__Global.GetTextFromXMLElement(C);
 		}
 
+		// A timestamp element of a signature's version (1: hash-data infos, 2: includes, 3/4: generic; the v1.4.1 kinds generic in that namespace).
+		internal static void LoadTimestamp(short Version, TElXMLCustomTimestampList List, TElXMLDOMElement E)
+		{
+			TElXMLCustomTimestamp T;
+			if (E.NamespaceURI == __Global.XAdES141NamespaceURI)
+				T = new TElXMLGenericTimestamp(4, E.LocalName, true);
+			else if (Version == 1)
+				T = new TElXMLTimestamp(Version, E.LocalName);
+			else if (Version == 2)
+				T = new TElXMLTimestamp_v1_2_2(Version, E.LocalName);
+			else
+				T = new TElXMLGenericTimestamp(Version, E.LocalName);
+			T.LoadFromXML(E);
+			List.FTimestamps.Add(T);
+		}
+
 		internal static void Write(TElXMLCustomFormatter Formatter, TElXMLDOMDocument Document, TElXMLDOMElement Parent, string NamespaceURI, string Name, string Value)
 		{
 			if (string.IsNullOrEmpty(Value))
@@ -26,7 +42,7 @@ namespace SBXMLAdES
 		}
 	}
 
-	/// <summary>SignaturePolicyId: SigPolicyId (Identifier, Description) and SigPolicyHash; qualifiers are held.</summary>
+	/// <summary>SignaturePolicyId: SigPolicyId (Identifier, Description), SigPolicyHash and SigPolicyQualifiers (SPURI, SPUserNotice).</summary>
 	public class TElXMLSignaturePolicyId : TElXMLAdESElement
 	{
 		protected internal TElXMLObjectIdentifier FSigPolicyId = new TElXMLObjectIdentifier();
@@ -80,6 +96,33 @@ namespace SBXMLAdES
 			C = SBXMLSec.__Global.FindChildElementXAdES(Element, "SigPolicyHash", FNamespaceURI);
 			if (C != null)
 				FSigPolicyHash.LoadFromXML(C);
+			C = SBXMLSec.__Global.FindChildElementXAdES(Element, "SigPolicyQualifiers", FNamespaceURI);
+			for (TElXMLDOMNode Node = C == null ? null : C.FirstChild; Node != null; Node = Node.NextSibling)
+				if (Node.NodeType == SBXMLCore.TXMLNodeType.ELEMENT_NODE && Node.LocalName == "SigPolicyQualifier")
+				{
+					TElXMLSigPolicyQualifier Q = new TElXMLSigPolicyQualifier(FVersion);
+					Q.LoadFromXML((TElXMLDOMElement)Node);
+					TElXMLDOMElement URI = SBXMLSec.__Global.FindChildElementXAdES((TElXMLDOMElement)Node, "SPURI", FNamespaceURI);
+					TElXMLDOMElement Notice = SBXMLSec.__Global.FindChildElementXAdES((TElXMLDOMElement)Node, "SPUserNotice", FNamespaceURI);
+					if (URI != null)
+					{
+						Q.QualifierType = 1;
+						Q.SigPolicyURI.URI = SBXMLUtils.__Global.GetTextFromXMLElement(URI).Trim();
+					}
+					else if (Notice != null)
+					{
+						Q.QualifierType = 2;
+						Q.SigPolicyUserNotice.ExplicitText = XAdESText.Read(Notice, "ExplicitText", FNamespaceURI);
+						TElXMLDOMElement Ref = SBXMLSec.__Global.FindChildElementXAdES(Notice, "NoticeRef", FNamespaceURI);
+						if (Ref != null)
+						{
+							Q.SigPolicyUserNotice.NoticeRef.Organization = XAdESText.Read(Ref, "Organization", FNamespaceURI);
+							TElXMLDOMElement Numbers = SBXMLSec.__Global.FindChildElementXAdES(Ref, "NoticeNumbers", FNamespaceURI);
+							Q.SigPolicyUserNotice.NoticeRef.NoticeNumbers = Numbers == null ? new int[0] : Array.ConvertAll(__Global.ChildTexts(Numbers, FNamespaceURI, "int"), int.Parse);
+						}
+					}
+					FSigPolicyQualifiers.Add(Q);
+				}
 		}
 
 		public override TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
@@ -93,7 +136,47 @@ namespace SBXMLAdES
 			TElXMLCustomFormatter.Pop(Formatter);
 			TElXMLCustomFormatter.AppendElement(Formatter, Result, C);
 			TElXMLCustomFormatter.AppendElement(Formatter, Result, FSigPolicyHash, Document);
+			if (FSigPolicyQualifiers.Count > 0)
+				TElXMLCustomFormatter.AppendElement(Formatter, Result, SaveQualifiers(Document, Formatter));
 			TElXMLCustomFormatter.Pop(Formatter);
+			return Result;
+		}
+
+		// SigPolicyQualifiers: SPURI (type 1), SPUserNotice (type 2: NoticeRef with Organization and NoticeNumbers, ExplicitText),
+		// any other qualifier as loaded.
+		TElXMLDOMElement SaveQualifiers(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
+		{
+			TElXMLDOMElement Result = Document.CreateElementNS(FNamespaceURI, "SigPolicyQualifiers");
+			for (int i = 0; i < FSigPolicyQualifiers.Count; i++)
+			{
+				TElXMLSigPolicyQualifier Q = FSigPolicyQualifiers[i] as TElXMLSigPolicyQualifier;
+				if (Q == null || (Q.QualifierType != 1 && Q.QualifierType != 2))
+				{
+					TElXMLCustomFormatter.AppendElement(Formatter, Result, FSigPolicyQualifiers[i], Document);
+					continue;
+				}
+				TElXMLDOMElement E = Document.CreateElementNS(FNamespaceURI, "SigPolicyQualifier");
+				if (Q.QualifierType == 1)
+					XAdESText.Write(Formatter, Document, E, FNamespaceURI, "SPURI", Q.SigPolicyURI.URI);
+				else
+				{
+					TElXMLDOMElement Notice = Document.CreateElementNS(FNamespaceURI, "SPUserNotice");
+					TElXMLSigPolicyUserNotice N = Q.SigPolicyUserNotice;
+					if (!string.IsNullOrEmpty(N.NoticeRef.Organization) || (N.NoticeRef.NoticeNumbers != null && N.NoticeRef.NoticeNumbers.Length > 0))
+					{
+						TElXMLDOMElement Ref = Document.CreateElementNS(FNamespaceURI, "NoticeRef");
+						TElXMLCustomFormatter.AppendElementWithText(Formatter, Ref, Document.CreateElementNS(FNamespaceURI, "Organization"), N.NoticeRef.Organization ?? "", 0);
+						TElXMLDOMElement Numbers = Document.CreateElementNS(FNamespaceURI, "NoticeNumbers");
+						foreach (int Number in N.NoticeRef.NoticeNumbers ?? new int[0])
+							XAdESText.Write(Formatter, Document, Numbers, FNamespaceURI, "int", Number.ToString());
+						TElXMLCustomFormatter.AppendElement(Formatter, Ref, Numbers);
+						TElXMLCustomFormatter.AppendElement(Formatter, Notice, Ref);
+					}
+					XAdESText.Write(Formatter, Document, Notice, FNamespaceURI, "ExplicitText", N.ExplicitText);
+					TElXMLCustomFormatter.AppendElement(Formatter, E, Notice);
+				}
+				TElXMLCustomFormatter.AppendElement(Formatter, Result, E);
+			}
 			return Result;
 		}
 
@@ -242,7 +325,7 @@ namespace SBXMLAdES
 		public TElXMLObjectIdentifier ObjectIdentifier { get; } = new TElXMLObjectIdentifier();
 	}
 
-	/// <summary>SignedDataObjectProperties: data object formats (commitment type indications are not read or written).</summary>
+	/// <summary>SignedDataObjectProperties: data object formats, commitment type indications and data object timestamps.</summary>
 	public class TElXMLSignedDataObjectProperties : TElXMLAdESElement
 	{
 		public TElXMLSignedDataObjectProperties(short AVersion) : base(AVersion, "SignedDataObjectProperties")
@@ -252,13 +335,16 @@ namespace SBXMLAdES
 
 		public override bool IsEmpty()
 		{
-			return DataObjectFormats.Count == 0 && CommitmentTypeIndications.Count == 0;
+			return DataObjectFormats.Count == 0 && CommitmentTypeIndications.Count == 0 && AllDataObjectsTimestamps.Count == 0 && IndividualDataObjectsTimestamps.Count == 0;
 		}
 
 		public override void LoadFromXML(TElXMLDOMElement Element)
 		{
 			base.LoadFromXML(Element);
 			DataObjectFormats.Clear();
+			CommitmentTypeIndications.Clear();
+			IndividualDataObjectsTimestamps.Clear();
+			AllDataObjectsTimestamps.Clear();
 			ID = Element["Id"];
 			for (TElXMLDOMNode Node = Element.FirstChild; Node != null; Node = Node.NextSibling)
 			{
@@ -270,6 +356,16 @@ namespace SBXMLAdES
 					F.LoadFromXML((TElXMLDOMElement)Node);
 					DataObjectFormats.Add(F);
 				}
+				else if (Node.LocalName == "CommitmentTypeIndication")
+				{
+					TElXMLCommitmentTypeIndication C = new TElXMLCommitmentTypeIndication(FVersion);
+					C.LoadFromXML((TElXMLDOMElement)Node);
+					CommitmentTypeIndications.Add(C);
+				}
+				else if (Node.LocalName == "AllDataObjectsTimeStamp")
+					XAdESText.LoadTimestamp(FVersion, AllDataObjectsTimestamps, (TElXMLDOMElement)Node);
+				else if (Node.LocalName == "IndividualDataObjectsTimeStamp")
+					XAdESText.LoadTimestamp(FVersion, IndividualDataObjectsTimestamps, (TElXMLDOMElement)Node);
 				else
 					__Global.NotSupported();
 			}
@@ -277,14 +373,17 @@ namespace SBXMLAdES
 
 		public override TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
 		{
-			if (CommitmentTypeIndications.Count > 0)
-				__Global.NotSupported();
 			TElXMLDOMElement Result = base.SaveToXML(Document, Formatter);
 			if (ID.Length > 0)
 				Result.SetAttribute("Id", ID);
 			TElXMLCustomFormatter.Push(Formatter, Result);
 			for (int i = 0; i < DataObjectFormats.Count; i++)
 				TElXMLCustomFormatter.AppendElement(Formatter, Result, DataObjectFormats[i], Document);
+			for (int i = 0; i < CommitmentTypeIndications.Count; i++)
+				TElXMLCustomFormatter.AppendElement(Formatter, Result, CommitmentTypeIndications[i], Document);
+			foreach (TElXMLCustomTimestampList L in new TElXMLCustomTimestampList[] { AllDataObjectsTimestamps, IndividualDataObjectsTimestamps })
+				for (int i = 0; i < L.Count; i++)
+					TElXMLCustomFormatter.AppendElement(Formatter, Result, L[i], Document);
 			TElXMLCustomFormatter.Pop(Formatter);
 			return Result;
 		}
@@ -292,7 +391,7 @@ namespace SBXMLAdES
 		public string ID { get; set; }
 		public TElXMLDataObjectFormatList DataObjectFormats { get; } = new TElXMLDataObjectFormatList();
 		public TElXMLCommitmentTypeIndicationList CommitmentTypeIndications { get; } = new TElXMLCommitmentTypeIndicationList();
-		// Data object timestamps are held only (written or read, they raise "unsupported" above).
+		// Data object timestamps (the signer's processor writes them into the element; read back here).
 		TElXMLCustomTimestampList FIndividualDataObjectsTimestamps, FAllDataObjectsTimestamps;
 		public TElXMLCustomTimestampList IndividualDataObjectsTimestamps { get { return FIndividualDataObjectsTimestamps ?? (FIndividualDataObjectsTimestamps = __Global.NewTimestampList(FVersion)); } }
 		public TElXMLCustomTimestampList AllDataObjectsTimestamps { get { return FAllDataObjectsTimestamps ?? (FAllDataObjectsTimestamps = __Global.NewTimestampList(FVersion)); } }
@@ -343,7 +442,10 @@ namespace SBXMLAdES
 		public TElXMLSignedDataObjectProperties SignedDataObjectProperties { get; }
 	}
 
-	/// <summary>UnsignedSignatureProperties: counter signatures are held; their content is not read or written.</summary>
+	/// <summary>UnsignedSignatureProperties: the timestamps (signature, refs-only, sig-and-refs, archive, their V2/v1.4.1
+	/// kinds), the -C/-X-L references and values and the v1.4.1 validation data, each read and written by its element class;
+	/// the form is the highest one the elements present reach. Counter signatures are read (their ds:Signature element); a
+	/// whole element holding them is not written (the processor writes them into the document).</summary>
 	public class TElXMLUnsignedSignatureProperties : TElXMLAdESElement
 	{
 		public TElXMLUnsignedSignatureProperties(short AVersion) : base(AVersion, "UnsignedSignatureProperties")
@@ -359,20 +461,102 @@ namespace SBXMLAdES
 				RevocationValues.IsEmpty() && AttributeRevocationValues.IsEmpty() && TimeStampValidationDataList.Count == 0 && AnyValidationDataList.Count == 0;
 		}
 
-		// The properties of the -T/-C/-X/-XL/-A forms are not read: an element holding any raises "unsupported".
+		public override void Clear()
+		{
+			base.Clear();
+			foreach (TElXMLCustomTimestampList L in new TElXMLCustomTimestampList[] { FSignatureTimestamps, FRefsOnlyTimestamps, FSigAndRefsTimestamps, FArchiveTimestamps, RefsOnlyTimestampsV2, SigAndRefsTimestampsV2, ArchiveTimestampsV141 })
+				if (L != null)
+					L.Clear();
+			foreach (TElXMLAdESElement E in new TElXMLAdESElement[] { FCompleteCertificateRefs, FAttributeCertificateRefs, FCompleteCertificateRefsV2, FAttributeCertificateRefsV2, FCompleteRevocationRefs, FAttributeRevocationRefs, FCertificateValues, FAttrAuthoritiesCertValues, FRevocationValues, FAttributeRevocationValues })
+				if (E != null)
+					E.Clear();
+			TimeStampValidationDataList.Clear();
+			AnyValidationDataList.Clear();
+			CounterSignatures.Clear();
+			XAdESForm = 1;
+		}
+
+		void LoadTimestamp(TElXMLCustomTimestampList List, TElXMLDOMElement E)
+		{
+			XAdESText.LoadTimestamp(FVersion, List, E);
+		}
+
 		public override void LoadFromXML(TElXMLDOMElement Element)
 		{
 			base.LoadFromXML(Element);
+			short Form = FVersion == 1 ? (short)1 : (short)3;
 			for (TElXMLDOMNode Node = Element.FirstChild; Node != null; Node = Node.NextSibling)
-				if (Node.NodeType == SBXMLCore.TXMLNodeType.ELEMENT_NODE)
-					__Global.NotSupported();
+			{
+				if (Node.NodeType != SBXMLCore.TXMLNodeType.ELEMENT_NODE)
+					continue;
+				TElXMLDOMElement E = (TElXMLDOMElement)Node;
+				bool V141 = E.NamespaceURI == __Global.XAdES141NamespaceURI;
+				short F = 0;
+				switch (E.LocalName)
+				{
+					case "CounterSignature":
+						TElXMLCounterSignature S = new TElXMLCounterSignature(FVersion);
+						S.LoadFromXML(E);
+						CounterSignatures.Add(S);
+						break;
+					case "SignatureTimeStamp": LoadTimestamp(SignatureTimestamps, E); F = 4; break;
+					case "CompleteCertificateRefs": CompleteCertificateRefs.LoadFromXML(E); F = 5; break;
+					case "CompleteCertificateRefsV2": CompleteCertificateRefsV2.LoadFromXML(E); F = 5; break;
+					case "CompleteRevocationRefs": CompleteRevocationRefs.LoadFromXML(E); F = 5; break;
+					case "AttributeCertificateRefs": AttributeCertificateRefs.LoadFromXML(E); F = 5; break;
+					case "AttributeCertificateRefsV2": AttributeCertificateRefsV2.LoadFromXML(E); F = 5; break;
+					case "AttributeRevocationRefs": AttributeRevocationRefs.LoadFromXML(E); F = 5; break;
+					case "RefsOnlyTimeStamp": LoadTimestamp(RefsOnlyTimestamps, E); F = 6; break;
+					case "SigAndRefsTimeStamp": LoadTimestamp(SigAndRefsTimestamps, E); F = 6; break;
+					case "RefsOnlyTimeStampV2": LoadTimestamp(RefsOnlyTimestampsV2, E); F = 6; break;
+					case "SigAndRefsTimeStampV2": LoadTimestamp(SigAndRefsTimestampsV2, E); F = 6; break;
+					case "CertificateValues": CertificateValues.LoadFromXML(E); F = 7; break;
+					case "RevocationValues": RevocationValues.LoadFromXML(E); F = 7; break;
+					case "AttrAuthoritiesCertValues": AttrAuthoritiesCertValues.LoadFromXML(E); F = 7; break;
+					case "AttributeRevocationValues": AttributeRevocationValues.LoadFromXML(E); F = 7; break;
+					case "ArchiveTimeStamp": LoadTimestamp(V141 ? ArchiveTimestampsV141 : ArchiveTimestamps, E); F = 8; break;
+					case "TimeStampValidationData":
+						TElXMLTimeStampValidationData V = new TElXMLTimeStampValidationData(4);
+						V.LoadFromXML(E);
+						TimeStampValidationDataList.Add(V);
+						break;
+					case "AnyValidationData":
+						TElXMLAnyValidationData A = new TElXMLAnyValidationData(4);
+						A.LoadFromXML(E);
+						AnyValidationDataList.Add(A);
+						break;
+					default: __Global.NotSupported(); break;
+				}
+				if (F > Form)
+					Form = F;
+			}
+			XAdESForm = Form;
 		}
 
 		public override TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
 		{
-			if (!IsEmpty())
+			if (CounterSignatures.Count > 0)
 				__Global.NotSupported();
-			return base.SaveToXML(Document, Formatter);
+			TElXMLDOMElement Result = base.SaveToXML(Document, Formatter);
+			TElXMLCustomFormatter.Push(Formatter, Result);
+			foreach (object P in new object[] { FSignatureTimestamps, FCompleteCertificateRefs, FCompleteCertificateRefsV2, FCompleteRevocationRefs, FAttributeCertificateRefs,
+				FAttributeCertificateRefsV2, FAttributeRevocationRefs, FSigAndRefsTimestamps, SigAndRefsTimestampsV2, FRefsOnlyTimestamps, RefsOnlyTimestampsV2,
+				FCertificateValues, FRevocationValues, FAttrAuthoritiesCertValues, FAttributeRevocationValues, FArchiveTimestamps, ArchiveTimestampsV141 })
+			{
+				if (P is TElXMLCustomTimestampList)
+				{
+					for (int i = 0; i < ((TElXMLCustomTimestampList)P).Count; i++)
+						TElXMLCustomFormatter.AppendElement(Formatter, Result, ((TElXMLCustomTimestampList)P)[i], Document);
+				}
+				else if (P != null && !((TElXMLAdESElement)P).IsEmpty())
+					TElXMLCustomFormatter.AppendElement(Formatter, Result, (TElXMLAdESElement)P, Document);
+			}
+			for (int i = 0; i < TimeStampValidationDataList.Count; i++)
+				TElXMLCustomFormatter.AppendElement(Formatter, Result, TimeStampValidationDataList[i], Document);
+			for (int i = 0; i < AnyValidationDataList.Count; i++)
+				TElXMLCustomFormatter.AppendElement(Formatter, Result, AnyValidationDataList[i], Document);
+			TElXMLCustomFormatter.Pop(Formatter);
+			return Result;
 		}
 
 		public TElXMLCounterSignatureList CounterSignatures { get; } = new TElXMLCounterSignatureList();
@@ -401,7 +585,7 @@ namespace SBXMLAdES
 		public TElXMLRevocationValues AttributeRevocationValues { get { return FAttributeRevocationValues ?? (FAttributeRevocationValues = new TElXMLRevocationValues(FVersion, "AttributeRevocationValues")); } }
 		public TElXMLTimeStampValidationDataList TimeStampValidationDataList { get; } = new TElXMLTimeStampValidationDataList();
 		public TElXMLAnyValidationDataList AnyValidationDataList { get; } = new TElXMLAnyValidationDataList();
-		/// <summary>The form the processor records (BES/EPES here: the later forms' elements are not read).</summary>
+		/// <summary>The form the loaded elements reach (1 basic, 3 EPES, 4 T, 5 C, 6 X, 7 X-L, 8 A), which the processor and verifier read.</summary>
 		public short XAdESForm { get; set; } = 1;
 	}
 
