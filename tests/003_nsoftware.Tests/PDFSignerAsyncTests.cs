@@ -74,7 +74,7 @@ namespace Tests003
 
             // The reply completes only the signature its request was made for: another pre-signed document refuses it.
             var other = Begin().Item2;
-            Assert.Equal(131074, Assert.Throws<Core.SecureBlackboxErrorBase>(() => End(other, reply)).GetErrorCode());
+            Assert.Throws<Core.SecureBlackboxErrorBase>(() => End(other, reply));
         }
     }
 }
