@@ -113,9 +113,8 @@ namespace Tests003
         }
 
         /// <summary>TElKMIPServer behind the TLS server transport on 127.0.0.1 (the owner's part of the simple server: decode, process, encode, submit).</summary>
-        static SBKMIPServerTransports.TElKMIPTLSServerTransport Listen(System.Collections.Generic.Dictionary<string, TElKMIPObject> store)
+        internal static SBKMIPServerTransports.TElKMIPTLSServerTransport Listen(SBKMIPServer.TElKMIPServer server)
         {
-            var server = KeyServer(store);
             var listener = new SBKMIPServerTransports.TElKMIPTLSServerTransport { Host = "127.0.0.1", UseTLS = true };
             var certs = new SBCustomCertStorage.TElMemoryCertStorage();
             certs.Add(TLSServerTests.ServerCertificate().NativeCertificate, true);
@@ -129,7 +128,7 @@ namespace Tests003
         public void ClientEngineAddsListsReadsAndRemovesKeys()
         {
             var store = new System.Collections.Generic.Dictionary<string, TElKMIPObject>();
-            var listener = Listen(store);
+            var listener = Listen(KeyServer(store));
             try
             {
                 // The engine as the KMIPClient component makes it, the component as its event sink.

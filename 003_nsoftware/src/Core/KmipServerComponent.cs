@@ -946,7 +946,7 @@ namespace Core
 			// matching user, Validate keeps the value the server passed in.
 			for (int index = 0; index < UserRepository.Count; index++)
 			{
-				if (SBStrUtils.__Global.StringEquals(UserRepository[index].UserName, username, true))
+				if (SBStrUtils.__Global.StringEquals(UserRepository[index].Name, username, true))
 				{
 					Validate = UserRepository[index].NativeUser.IsValidPassword(password);
 					break;

@@ -38,6 +38,26 @@ namespace Core {
             return Paddings[value];
         }
 
+        /// <summary>The text of a mode as the KMIP server's events give it: the enum name without "cm" (CBC, ECB, GCM ...).</summary>
+        public static string GetSymmetricCryptoModeStr(SBSymmetricCrypto.TSBSymmetricCryptoMode value) {
+            return value.ToString().Substring(2);
+        }
+
+        /// <summary>The text of a padding as the KMIP server's events give it: the enum name without "cp" (None, PKCS5 ...).</summary>
+        public static string GetSymmetricCipherPaddingStr(SBSymmetricCrypto.TSBSymmetricCipherPadding value) {
+            return value.ToString().Substring(2);
+        }
+
+        /// <summary>The public-key verification result of a SignatureValidationResult code (inverse of ValidationResult).</summary>
+        public static SBPublicKeyCrypto.TSBPublicKeyVerificationResult VerificationResult(int value) {
+            switch (value) {
+                case 0: return SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess;
+                case 2: return SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrInvalidSignature;
+                case 3: return SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrKeyNotFound;
+                default: return SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrFailure;
+            }
+        }
+
         /// <summary>A public-key verification result as the public SignatureValidationResult code (by name).</summary>
         public static int ValidationResult(SBPublicKeyCrypto.TSBPublicKeyVerificationResult value) {
             switch (value) {

@@ -127,6 +127,11 @@ namespace Core {
             CheckLicense(id, type, rtk);
         }
 
+        // The check KMIPServer calls (refuses).
+        public static void ValidateRuntimeLicense(int id, Type type, string rtk) {
+            CheckLicense(id, type, rtk);
+        }
+
         public static string FindRuntimeLicense(int id, Type type, ref int rc) {
             return GetRuntimeKey(id, type, ref rc);
         }

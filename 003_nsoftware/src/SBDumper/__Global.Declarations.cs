@@ -9,6 +9,8 @@ namespace SBDumper
 		ddlSecretKey = ddlTrace,
 		// The KMIP server dumps key and data bytes at this level, above ddlTrace.
 		ddlExtraTrace = ddlTrace + 1,
+		// The KMIP simple server dumps raw request and response bytes at this level.
+		ddlDump = ddlExtraTrace,
 		// The DC server units dump request details at these levels (cf).
 		ddlDebug5 = ddlTrace + 1, ddlDebug6 = ddlTrace + 1 }
 	public enum TSBDumperFlushMode { dfmManual, dfmImmediateFlush, dfmUponReachingMaxCount }

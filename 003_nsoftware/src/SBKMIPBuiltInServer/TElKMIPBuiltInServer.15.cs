@@ -8,7 +8,7 @@ namespace SBKMIPBuiltInServer
 	/// After handlers around each operation, and MatchesSearchParam filters stored attribute values
 	/// during searches.
 	/// </summary>
-	public class TElKMIPBuiltInServer : TElKMIPBaseServer
+	public partial class TElKMIPBuiltInServer : TElKMIPBaseServer
 	{
 		/// <summary>
 		/// Each operation has a Before/After pair of hook fields. All of them start as null,

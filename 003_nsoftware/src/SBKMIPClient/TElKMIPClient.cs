@@ -183,9 +183,25 @@ namespace SBKMIPClient
 			Item.FinalIndicator = FinalIndicator;
 		}
 
-		// The operations whose request items are declarations only (SBKMIPOperations.Declarations.cs).
-		public void CreateKeyPair(TElKMIPTemplateAttribute CommonTemplateAttribute, TElKMIPTemplateAttribute PrivateKeyTemplateAttribute, TElKMIPTemplateAttribute PublicKeyTemplateAttribute, TElKMIPMessageExtension MessageExtension) { throw new EElKMIPError("Operation is not supported"); }
-		public void Certify(string UniqueIdentifier, TElKMIPTemplateAttribute TemplateAttribute, TElKMIPMessageExtension MessageExtension) { throw new EElKMIPError("Operation is not supported"); }
+		public void CreateKeyPair(TElKMIPTemplateAttribute CommonTemplateAttribute, TElKMIPTemplateAttribute PrivateKeyTemplateAttribute, TElKMIPTemplateAttribute PublicKeyTemplateAttribute, TElKMIPMessageExtension MessageExtension)
+		{
+			TElKMIPCreateKeyPairRequest Item = (TElKMIPCreateKeyPairRequest)AddItem(TSBKMIPOperation.koCreateKeyPair, MessageExtension);
+			if (CommonTemplateAttribute != null)
+				Item.CommonTemplateAttribute.Assign(CommonTemplateAttribute);
+			if (PrivateKeyTemplateAttribute != null)
+				Item.PrivateKeyTemplateAttribute.Assign(PrivateKeyTemplateAttribute);
+			if (PublicKeyTemplateAttribute != null)
+				Item.PublicKeyTemplateAttribute.Assign(PublicKeyTemplateAttribute);
+		}
+
+		/// <summary>Certify the public key UniqueIdentifier (no certificate request: the server builds the certificate from the key and the template).</summary>
+		public void Certify(string UniqueIdentifier, TElKMIPTemplateAttribute TemplateAttribute, TElKMIPMessageExtension MessageExtension)
+		{
+			TElKMIPCertifyRequest Item = (TElKMIPCertifyRequest)AddItem(TSBKMIPOperation.koCertify, MessageExtension);
+			Item.UniqueIdentifier = UniqueIdentifier;
+			if (TemplateAttribute != null)
+				Item.TemplateAttribute.Assign(TemplateAttribute);
+		}
 
 		/// <summary>Raises the completion event of each batch item of a loaded response, in batch order.</summary>
 		public void ProcessResponse(TElKMIPResponseMessage Message)

@@ -4,7 +4,7 @@ using SBKMIPEncodingCommon;
 // Written from its callers (the KMIP objects, operations and messages): the absent __Global of SBKMIPCommon.
 namespace SBKMIPCommon
 {
-	public class __Global
+	public partial class __Global
 	{
 		public const int SB_KMIP_OP_SIGN = 33;
 		public const int SB_KMIP_OP_SIGNATURE_VERIFY = 34;

@@ -231,6 +231,15 @@ namespace SBKMIPEncodingCommon
 		public static readonly byte[] SB_KMIP_TAG_OPAQUE_DATA_TYPE = new byte[] { 0x42, 0x00, 0x59 };
 		public static readonly byte[] SB_KMIP_TAG_OPAQUE_DATA_VALUE = new byte[] { 0x42, 0x00, 0x5A };
 		public static readonly byte[] SB_KMIP_TAG_PGP_KEY_VERSION = new byte[] { 0x42, 0x00, 0xBE };
+		// (cr) The tags of the operation items written in SBKMIPOperations.Items.cs.
+		public static readonly byte[] SB_KMIP_TAG_CERTIFICATE_REQUEST = new byte[] { 0x42, 0x00, 0x18 };
+		public static readonly byte[] SB_KMIP_TAG_CERTIFICATE_REQUEST_TYPE = new byte[] { 0x42, 0x00, 0x19 };
+		public static readonly byte[] SB_KMIP_TAG_COMPROMISE_OCCURRENCE_DATE = new byte[] { 0x42, 0x00, 0x21 };
+		public static readonly byte[] SB_KMIP_TAG_LAST_CHANGE_DATE = new byte[] { 0x42, 0x00, 0x48 };
+		public static readonly byte[] SB_KMIP_TAG_LEASE_TIME = new byte[] { 0x42, 0x00, 0x49 };
+		public static readonly byte[] SB_KMIP_TAG_PRIME_FIELD_SIZE = new byte[] { 0x42, 0x00, 0x62 };
+		public static readonly byte[] SB_KMIP_TAG_QUERY_FUNCTION = new byte[] { 0x42, 0x00, 0x74 };
+		public static readonly byte[] SB_KMIP_TAG_VALIDITY_DATE = new byte[] { 0x42, 0x00, 0x9A };
 
 		// The tag table: value (3 bytes, big-endian) and the specification's name.
 		static readonly int[] TagValues = {

@@ -13,5 +13,7 @@ namespace SBKMIPMessageJSONEncoding
 		public override byte[] Encode(TElKMIPNode AMessageNode) { throw new EElKMIPError("Operation is not supported"); }
 		public override void Decode(Stream AMessage, TElKMIPNode AMessageNode) { throw new EElKMIPError("Operation is not supported"); }
 		public override void Decode(byte[] AMessage, TElKMIPNode AMessageNode) { throw new EElKMIPError("Operation is not supported"); }
+		/// <summary>The media type of JSON-encoded KMIP messages (the simple server picks the encoder by it).</summary>
+		public static string GetContentType() { return "application/json"; }
 	}
 }

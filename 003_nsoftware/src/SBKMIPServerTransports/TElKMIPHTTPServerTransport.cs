@@ -11,7 +11,6 @@ using SBDumper;
 
 using SBKMIPCommon;
 
-using SBKMIPMessages;
 
 
 using SBKMIPUtils;

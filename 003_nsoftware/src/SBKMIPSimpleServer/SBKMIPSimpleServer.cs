@@ -6,10 +6,8 @@ using SBKMIPConstants;
 using SBKMIPMessage;
 using SBKMIPOperations;
 using SBKMIPServer;
-using SBSimpleServer;
 using SBStringList;
 using SBUtils;
-using SBUtils_10;
 using SBX509;
 
 namespace SBKMIPSimpleServer

@@ -77,7 +77,7 @@ namespace SBKMIPSimpleServer
 			// -1 means no curve. It stays -1 for non-EC algorithms, and for EC algorithms when
 			// neither the private nor the common template names a recommended curve.
 			Curve = -1;
-			if (((Algorithm == SBKMIPCommon.KMIP_CRYPTOALG_EC) || (Algorithm == SBKMIPCommon.KMIP_CRYPTOALG_ECDSA) || (Algorithm == SBKMIPCommon.KMIP_CRYPTOALG_ECDH)))
+			if (((Algorithm == SBKMIPCommon.__Global.KMIP_CRYPTOALG_EC) || (Algorithm == SBKMIPCommon.__Global.KMIP_CRYPTOALG_ECDSA) || (Algorithm == SBKMIPCommon.__Global.KMIP_CRYPTOALG_ECDH)))
 			{
 				// For EC algorithms the curve comes from the private template first, then from the
 				// common template. The public template is never consulted for the curve.
@@ -122,7 +122,7 @@ namespace SBKMIPSimpleServer
 				DoAfterGenerateKeyPair(Sender, ConnectionId, ref PublicKeyID, ref PrivateKeyID, ref OperationStatus);
 				if (OperationStatus == 0)
 				{
-		     		(Sender as SBKMIPServer.TElKMIPServer).CreateKeyPair(SBKMIPCommon.KMIP_STATUS_SUCCESS, PublicKeyID, PrivateKeyID, null, null, Request.UniqueID, null, null);
+		     		(Sender as SBKMIPServer.TElKMIPServer).CreateKeyPair(SBKMIPCommon.__Global.KMIP_STATUS_SUCCESS, PublicKeyID, PrivateKeyID, null, null, Request.UniqueID, null, null);
 				}
 				else
 				{
@@ -167,7 +167,7 @@ namespace SBKMIPSimpleServer
 			OperationStatus = 5;
 			switch (Request.ObjectType)
 			{
-				case SBKMIPCommon.KMIP_OBJTYPE_CERTIFICATE:
+				case SBKMIPCommon.__Global.KMIP_OBJTYPE_CERTIFICATE:
 					// The declared object type has to match the runtime class of the supplied
 					// object. A mismatch is refused with reason 7 before any conversion is tried.
 					if (!((object)Request.RegisteredObject is SBKMIPCommon.TElKMIPCertificateObject)) {
@@ -206,7 +206,7 @@ namespace SBKMIPSimpleServer
 						CryptoCertificate = (SBX509.TElX509Certificate)Obj;
 					}
 					break; 
-				case SBKMIPCommon.KMIP_OBJTYPE_SYM_KEY:
+				case SBKMIPCommon.__Global.KMIP_OBJTYPE_SYM_KEY:
 					if (!((object)Request.RegisteredObject is SBKMIPCommon.TElKMIPSymmetricKeyObject)) {
 						OperationStatus = (Sender as SBKMIPServer.TElKMIPServer).FailureResponse(Request.Operation, 7, "Object type does not match type of cryptographic object provided", Request.UniqueID, null);
 						return;
@@ -238,7 +238,7 @@ namespace SBKMIPSimpleServer
 						CryptoKey = (SBCustomCrypto.TElKeyMaterial)Obj;
 					}
 					break; 
-				case SBKMIPCommon.KMIP_OBJTYPE_PRIVATE_KEY:
+				case SBKMIPCommon.__Global.KMIP_OBJTYPE_PRIVATE_KEY:
 					if (!((object)Request.RegisteredObject is SBKMIPCommon.TElKMIPPrivateKeyObject)) {
 						OperationStatus = (Sender as SBKMIPServer.TElKMIPServer).FailureResponse(Request.Operation, 7, "Object type does not match type of cryptographic object provided", Request.UniqueID, null);
 						return;
@@ -270,7 +270,7 @@ namespace SBKMIPSimpleServer
 						CryptoKey = (SBCustomCrypto.TElKeyMaterial)Obj;
 					}
 					break; 
-				case SBKMIPCommon.KMIP_OBJTYPE_PUBLIC_KEY:
+				case SBKMIPCommon.__Global.KMIP_OBJTYPE_PUBLIC_KEY:
 					if (!((object)Request.RegisteredObject is SBKMIPCommon.TElKMIPPublicKeyObject)) {
 						OperationStatus = (Sender as SBKMIPServer.TElKMIPServer).FailureResponse(Request.Operation, 7, "Object type does not match type of cryptographic object provided", Request.UniqueID, null);
 						return;
@@ -310,7 +310,7 @@ namespace SBKMIPSimpleServer
 			}
 			if (OperationStatus == 0)
 			{
-		     	(Sender as SBKMIPServer.TElKMIPServer).RegisterObject(SBKMIPCommon.KMIP_STATUS_SUCCESS, UniqueIdentifier, null, Request.UniqueID, null, null);
+		     	(Sender as SBKMIPServer.TElKMIPServer).RegisterObject(SBKMIPCommon.__Global.KMIP_STATUS_SUCCESS, UniqueIdentifier, null, Request.UniqueID, null, null);
 			}
 			else
 			{
@@ -352,7 +352,7 @@ namespace SBKMIPSimpleServer
 				DoAfterRekey(Sender, ConnectionId, ref UniqueIdentifier, ref OperationStatus);
 				if (OperationStatus == 0)
 				{
-		     		(Sender as SBKMIPServer.TElKMIPServer).Rekey(SBKMIPCommon.KMIP_STATUS_SUCCESS, UniqueIdentifier, null, Request.UniqueID, null, null);
+		     		(Sender as SBKMIPServer.TElKMIPServer).Rekey(SBKMIPCommon.__Global.KMIP_STATUS_SUCCESS, UniqueIdentifier, null, Request.UniqueID, null, null);
 				}
 				else
 				{
@@ -401,7 +401,7 @@ namespace SBKMIPSimpleServer
 				DoAfterRekeyKeyPair(Sender, ConnectionId, ref PublicKeyID, ref PrivateKeyID, ref OperationStatus);
 				if (OperationStatus == 0)
 				{
-		     		(Sender as SBKMIPServer.TElKMIPServer).RekeyKeyPair(SBKMIPCommon.KMIP_STATUS_SUCCESS, PublicKeyID, PrivateKeyID, null, null, Request.UniqueID, null, null);
+		     		(Sender as SBKMIPServer.TElKMIPServer).RekeyKeyPair(SBKMIPCommon.__Global.KMIP_STATUS_SUCCESS, PublicKeyID, PrivateKeyID, null, null, Request.UniqueID, null, null);
 				}
 				else
 				{
@@ -448,7 +448,7 @@ namespace SBKMIPSimpleServer
 					DoAfterDeriveKey(Sender, ConnectionId, ref UniqueIdentifier, ref OperationStatus);
 					if (OperationStatus == 0)
 					{
-		     			(Sender as SBKMIPServer.TElKMIPServer).DeriveKey(SBKMIPCommon.KMIP_STATUS_SUCCESS, UniqueIdentifier, null, Request.UniqueID, null, null);
+		     			(Sender as SBKMIPServer.TElKMIPServer).DeriveKey(SBKMIPCommon.__Global.KMIP_STATUS_SUCCESS, UniqueIdentifier, null, Request.UniqueID, null, null);
 					}
 					else
 					{
@@ -595,7 +595,7 @@ namespace SBKMIPSimpleServer
 			DoAfterGenerateCertificate(Sender, ConnectionId, ref UniqueIdentifier, ref OperationStatus);
 			if (OperationStatus == 0)
 			{
-		     	(Sender as SBKMIPServer.TElKMIPServer).Certify(SBKMIPCommon.KMIP_STATUS_SUCCESS, UniqueIdentifier, null, Request.UniqueID, null, null);
+		     	(Sender as SBKMIPServer.TElKMIPServer).Certify(SBKMIPCommon.__Global.KMIP_STATUS_SUCCESS, UniqueIdentifier, null, Request.UniqueID, null, null);
 			}
 			else
 			{
@@ -672,7 +672,7 @@ namespace SBKMIPSimpleServer
 				DoAfterReCertify(Sender, ConnectionId, ref UniqueIdentifier, ref OperationStatus);
 				if (OperationStatus == 0)
 				{
-		     		(Sender as SBKMIPServer.TElKMIPServer).ReCertify(SBKMIPCommon.KMIP_STATUS_SUCCESS, UniqueIdentifier, null, Request.UniqueID, null, null);
+		     		(Sender as SBKMIPServer.TElKMIPServer).ReCertify(SBKMIPCommon.__Global.KMIP_STATUS_SUCCESS, UniqueIdentifier, null, Request.UniqueID, null, null);
 				}
 				else
 				{
@@ -704,17 +704,17 @@ namespace SBKMIPSimpleServer
 			{
 				switch ((A as SBKMIPAttributes.TElKMIPObjectTypeAttribute).Value)
 				{
-					case SBKMIPCommon.KMIP_OBJTYPE_CERTIFICATE:
-						ObjectType = SBKMIPCommon.KMIP_OBJTYPE_CERTIFICATE;
+					case SBKMIPCommon.__Global.KMIP_OBJTYPE_CERTIFICATE:
+						ObjectType = SBKMIPCommon.__Global.KMIP_OBJTYPE_CERTIFICATE;
 						break;
-					case SBKMIPCommon.KMIP_OBJTYPE_SYM_KEY:
-						ObjectType = SBKMIPCommon.KMIP_OBJTYPE_SYM_KEY;
+					case SBKMIPCommon.__Global.KMIP_OBJTYPE_SYM_KEY:
+						ObjectType = SBKMIPCommon.__Global.KMIP_OBJTYPE_SYM_KEY;
 						break;
-					case SBKMIPCommon.KMIP_OBJTYPE_PUBLIC_KEY:
-						ObjectType = SBKMIPCommon.KMIP_OBJTYPE_PUBLIC_KEY;
+					case SBKMIPCommon.__Global.KMIP_OBJTYPE_PUBLIC_KEY:
+						ObjectType = SBKMIPCommon.__Global.KMIP_OBJTYPE_PUBLIC_KEY;
 						break;
-					case SBKMIPCommon.KMIP_OBJTYPE_PRIVATE_KEY:
-						ObjectType = SBKMIPCommon.KMIP_OBJTYPE_PRIVATE_KEY;
+					case SBKMIPCommon.__Global.KMIP_OBJTYPE_PRIVATE_KEY:
+						ObjectType = SBKMIPCommon.__Global.KMIP_OBJTYPE_PRIVATE_KEY;
 						break;
 					default:
 						ObjectType = 0;
@@ -727,17 +727,17 @@ namespace SBKMIPSimpleServer
 			}
 			// If both online and archived bits are set, the result is 0, meaning both. Archived
 			// alone gives archived. Every other mask, including 0, falls back to online only.
-			if (((Request.StorageStatusMask & SBKMIPCommon.KMIP_SSM_ONLINE) != 0) && ((Request.StorageStatusMask & SBKMIPCommon.KMIP_SSM_ARCHIVED) != 0))
+			if (((Request.StorageStatusMask & SBKMIPCommon.__Global.KMIP_SSM_ONLINE) != 0) && ((Request.StorageStatusMask & SBKMIPCommon.__Global.KMIP_SSM_ARCHIVED) != 0))
 			{
 				StorageStatus = 0;
 			}
-			else if ((Request.StorageStatusMask & SBKMIPCommon.KMIP_SSM_ARCHIVED) != 0)
+			else if ((Request.StorageStatusMask & SBKMIPCommon.__Global.KMIP_SSM_ARCHIVED) != 0)
 			{
-				StorageStatus = SBKMIPCommon.KMIP_SSM_ARCHIVED;
+				StorageStatus = SBKMIPCommon.__Global.KMIP_SSM_ARCHIVED;
 			}
 			else
 			{
-				StorageStatus = SBKMIPCommon.KMIP_SSM_ONLINE;
+				StorageStatus = SBKMIPCommon.__Global.KMIP_SSM_ONLINE;
 			}
 			// Only the value 1 counts as group membership. Any other value is treated as false.
 			ObjectGroupMember = Request.ObjectGroupMember == 1;
@@ -766,7 +766,7 @@ namespace SBKMIPSimpleServer
 					DoAfterList(Sender, ConnectionId, ObjectType, StorageStatus, ObjectGroupMember, Identifiers, ref OperationStatus);
 					if (OperationStatus == 0)
 					{
-		     			(Sender as SBKMIPServer.TElKMIPServer).Locate(SBKMIPCommon.KMIP_STATUS_SUCCESS, Identifiers, Located, Request.UniqueID, null, null);
+		     			(Sender as SBKMIPServer.TElKMIPServer).Locate(SBKMIPCommon.__Global.KMIP_STATUS_SUCCESS, Identifiers, Located, Request.UniqueID, null, null);
 					}
 					else
 					{
@@ -808,7 +808,7 @@ namespace SBKMIPSimpleServer
 			{
 				if (((UsageLimitsCount == 0) && (CryptographicUsageMask == 0) && (LeaseTime == 0)))
 				{
-		     		(Sender as SBKMIPServer.TElKMIPServer).Check(SBKMIPCommon.KMIP_STATUS_SUCCESS, Request.UniqueIdentifier, Request.UniqueID, null, null);
+		     		(Sender as SBKMIPServer.TElKMIPServer).Check(SBKMIPCommon.__Global.KMIP_STATUS_SUCCESS, Request.UniqueIdentifier, Request.UniqueID, null, null);
 				}
 				else
 				{

@@ -10,18 +10,14 @@ using SBSSLCommon;
 using SBSSLServer;
 using SBRandom;
 using SBX509;
-using SBSessions;
-using SBTypedSessions;
 
 using SBCustomCertStorage;
 
 using SBConstants;
 using SBUtils;
-using SBClient;
 using SBSessionPool;
 
 using SBStrUtils;
-using SBVCLUtils;
 
 using SBASN1;
 using SBASN1Tree;
@@ -33,10 +29,8 @@ using SBX509Ex;
 
 using SBKMIPCommon;
 using SBKMIPConstants;
-using SBKMIPExtension;
 using SBKMIPMessage;
 using SBKMIPOperations;
-using SBKMIPSubscriber;
 
 using SBKMIPBuiltInServer;
 using SBKMIPServer;
@@ -577,9 +571,9 @@ public partial class TElKMIPSimpleServer : TSBComponentBase
 		FKMIPTransport.HandshakeTimeout = Value;
 	}
 
-	protected internal TElRemoteSigningParams GetRemoteSigningParams()
+	protected internal TElSSLRemoteSigningParams GetRemoteSigningParams()
 	{
-		TElRemoteSigningParams result = FKMIPTransport.RemoteSigningParams;
+		TElSSLRemoteSigningParams result = FKMIPTransport.RemoteSigningParams;
 
 		return result;
 	}

@@ -325,7 +325,7 @@ namespace SBKMIPSimpleServer {
 		/// <summary>
 		/// No setter: the returned object is configured in place by the caller.
 		/// </summary>
-		public SBPublicKeyCrypto.TElRemoteSigningParams RemoteSigningParams {
+		public SBSSLCommon.TElSSLRemoteSigningParams RemoteSigningParams {
 			get {
 				var I = this;
 				return I.GetRemoteSigningParams();

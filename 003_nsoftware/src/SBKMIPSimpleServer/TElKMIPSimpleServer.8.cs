@@ -8,7 +8,6 @@ using SBX509;
 using System.Collections.Generic;
 using System.Resources;
 
-using SBUniClasses;
 
 namespace SBKMIPSimpleServer
 {

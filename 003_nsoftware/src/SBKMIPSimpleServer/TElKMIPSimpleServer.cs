@@ -32,6 +32,7 @@ namespace SBKMIPSimpleServer
         protected internal SBKMIPServer.TSBKMIPAuthenticationValidateEvent FObribeMexationValidate;
         protected internal SBKMIPServer.TSBKMIPOperationAttemptEvent FOnOperationAttempt;
 
+#if SBKMIPSIMPLESERVER_REPEATED // ReadOnly and CACertificate are repeated in TElKMIPSimpleServer.6.cs (built)
         /// <summary>
         /// Copied into each new server when a request arrives, so a change applies from the next
         /// request on.
@@ -60,6 +61,7 @@ namespace SBKMIPSimpleServer
             }
         }
 
+#endif
         /// <summary>
         /// Prrocesses request on the KMIP server
         /// </summary>

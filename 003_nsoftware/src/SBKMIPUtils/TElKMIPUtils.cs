@@ -7,12 +7,19 @@ using C = SBConstants.__Global;
 
 // Written from its callers (the KMIP client engine and the KMIP crypto provider): conversions between the library's
 // key and certificate objects and KMIP managed objects, absent from the first commit. Symmetric keys travel as a Raw
-// key block with a plaintext key value, certificates as X.509 DER. Public and private keys (their KMIP key formats)
-// are not converted: those calls raise EElKMIPError "Operation is not supported".
+// key block with a plaintext key value, certificates as X.509 DER, RSA public keys as SubjectPublicKeyInfo (X.509 key
+// format) and RSA private keys as RSAPrivateKey (PKCS#1); other public-key algorithms and formats raise EElKMIPError
+// "Operation is not supported".
 namespace SBKMIPUtils
 {
 	public class TElKMIPUtils
 	{
+		/// <summary>A KMIP Object Type value as the servers' events pass it.</summary>
+		public static short GetObjectType(int ObjectType)
+		{
+			return (short)ObjectType;
+		}
+
 		/// <summary>The HTTP content type of an encoder's messages.</summary>
 		public static string GetEncoderContentType(TElKMIPEncoder Encoder)
 		{
@@ -23,7 +30,7 @@ namespace SBKMIPUtils
 			throw new EElKMIPError("Operation is not supported");
 		}
 
-		/// <summary>A Symmetric Key object: KMIP Cryptographic Algorithm (DES 1, 3DES 2, AES 3, RC2 21), length and key bytes.</summary>
+		/// <summary>A Symmetric Key object: KMIP Cryptographic Algorithm (DES 1, 3DES 2, AES 3, RC2 21), length and key bytes; key format Raw (1) when the request names none (0).</summary>
 		public static TElKMIPSymmetricKeyObject SetSymmetricKey(TElSymmetricKeyMaterial Key, int KeyFormatType)
 		{
 			int Algorithm;
@@ -38,7 +45,7 @@ namespace SBKMIPUtils
 				default: throw new EElKMIPError("Unsupported symmetric algorithm");
 			}
 			byte[] Value = Key.Key;
-			TElKMIPSymmetricKeyObject Result = new TElKMIPSymmetricKeyObject(KeyFormatType);
+			TElKMIPSymmetricKeyObject Result = new TElKMIPSymmetricKeyObject(KeyFormatType > 0 ? KeyFormatType : 1);
 			Result.KeyBlock.CryptographicAlgorithm = Algorithm;
 			Result.KeyBlock.CryptographicLength = (Value == null ? 0 : Value.Length) * 8;
 			Result.KeyBlock.KeyValue = new TElKMIPPlaintextKeyValue(Value);
@@ -85,24 +92,64 @@ namespace SBKMIPUtils
 			return Result;
 		}
 
+		/// <summary>An RSA Private Key object: the key's RSAPrivateKey (Key Format Type PKCS#1, 3), KMIP algorithm RSA (4).</summary>
 		public static TElKMIPPrivateKeyObject SetPrivateKey(SBPublicKeyCrypto.TElPublicKeyMaterial Key, int KeyFormatType)
 		{
-			throw new EElKMIPError("Operation is not supported");
+			TElKMIPPrivateKeyObject Result = new TElKMIPPrivateKeyObject(RSAKeyFormat(Key, KeyFormatType, 3));
+			FillKeyBlock(Result.KeyBlock, Key, true);
+			return Result;
 		}
 
+		/// <summary>An RSA Public Key object: the key's SubjectPublicKeyInfo (Key Format Type X.509, 5), KMIP algorithm RSA (4).</summary>
 		public static TElKMIPPublicKeyObject SetPublicKey(SBPublicKeyCrypto.TElPublicKeyMaterial Key, int KeyFormatType)
 		{
-			throw new EElKMIPError("Operation is not supported");
+			TElKMIPPublicKeyObject Result = new TElKMIPPublicKeyObject(RSAKeyFormat(Key, KeyFormatType, 5));
+			FillKeyBlock(Result.KeyBlock, Key, false);
+			return Result;
 		}
 
 		public static SBPublicKeyCrypto.TElPublicKeyMaterial GetPrivateKey(TElKMIPPrivateKeyObject Obj)
 		{
-			throw new EElKMIPError("Operation is not supported");
+			SBPublicKeyCrypto.TElRSAKeyMaterial Result = new SBPublicKeyCrypto.TElRSAKeyMaterial();
+			byte[] Value = RSAKeyValue(Obj.KeyBlock);
+			Result.LoadSecret(Value, 0, Value.Length);
+			return Result;
 		}
 
 		public static SBPublicKeyCrypto.TElPublicKeyMaterial GetPublicKey(TElKMIPPublicKeyObject Obj)
 		{
-			throw new EElKMIPError("Operation is not supported");
+			SBPublicKeyCrypto.TElRSAKeyMaterial Result = new SBPublicKeyCrypto.TElRSAKeyMaterial();
+			byte[] Value = RSAKeyValue(Obj.KeyBlock);
+			Result.LoadPublic(Value, 0, Value.Length);
+			return Result;
+		}
+
+		// RSA keys only (the KMIP algorithm 4), in the one format the built-in key saves (0 asks for it).
+		static int RSAKeyFormat(SBPublicKeyCrypto.TElPublicKeyMaterial Key, int KeyFormatType, int Format)
+		{
+			if (!(Key is SBPublicKeyCrypto.TElRSAKeyMaterial) || (KeyFormatType != 0 && KeyFormatType != Format))
+				throw new EElKMIPError("Operation is not supported");
+			return Format;
+		}
+
+		static void FillKeyBlock(TElKMIPKeyBlock Block, SBPublicKeyCrypto.TElPublicKeyMaterial Key, bool Secret)
+		{
+			byte[] Value = null;
+			int Size = 0;
+			if (Secret) Key.SaveSecret(ref Value, 0, ref Size); else Key.SavePublic(ref Value, 0, ref Size);
+			Value = new byte[Size];
+			if (Secret) Key.SaveSecret(ref Value, 0, ref Size); else Key.SavePublic(ref Value, 0, ref Size);
+			Block.CryptographicAlgorithm = 4;
+			Block.CryptographicLength = Key.Bits;
+			Block.KeyValue = new TElKMIPPlaintextKeyValue(SBStrUtils.__Global.SBCopy(Value, 0, Size));
+		}
+
+		static byte[] RSAKeyValue(TElKMIPKeyBlock Block)
+		{
+			TElKMIPPlaintextKeyValue Value = Block.KeyValue as TElKMIPPlaintextKeyValue;
+			if (Value == null || Block.CryptographicAlgorithm != 4)
+				throw new EElKMIPError("Operation is not supported");
+			return Value.KeyMaterial;
 		}
 
 		/// <summary>The bytes an object carries: the certificate's DER, a key's plaintext key material, opaque data.</summary>

@@ -406,7 +406,7 @@ namespace SBSymmetricCrypto
 				MS.Position = 0;
 				SBCustomCrypto.TElKeyMaterial tempObject;
 				tempObject = new TElSymmetricKeyMaterial(Algorithm, CryptoProvider);
-				tempObject.Load(MS, 0);
+				((TElSymmetricKeyMaterial)tempObject).Load(MS.ToArray(), 0, (int)MS.Length);
 				Result = tempObject;
 			}
 			finally
