@@ -35,7 +35,7 @@ namespace Tests003
         }
 
         // TElMessageVerifier.InternalVerify's SignedData steps after the licence check, then the engine's steps after Verify.
-        static int Run(Core.MessageVerifierComponent engine, byte[] der, byte[] content)
+        internal static int Run(Core.MessageVerifierComponent engine, byte[] der, byte[] content)
         {
             var v = engine.FMessageVerifier;
             v.Reset();

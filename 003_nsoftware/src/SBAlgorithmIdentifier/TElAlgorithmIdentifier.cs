@@ -54,10 +54,11 @@ namespace SBAlgorithmIdentifier
 			return SBConstants.ConstantGroups.SB_ALGORITHM_UNKNOWN;
 		}
 
-		/// <summary>The algorithm code of the OID (SBConstants' known-OID table; 32767 when unknown).</summary>
+		/// <summary>The algorithm code of the OID (SBConstants' known-OID table; 32767 when unknown); the EC key OID's table code
+		/// (29701) is given as SB_CERT_ALGORITHM_EC, the code SBX509 reads keys by.</summary>
 		public int Algorithm
 		{
-			get { return SBConstants.__Global.GetAlgorithmByOID(FAlgorithmOID); }
+			get { int a = SBConstants.__Global.GetAlgorithmByOID(FAlgorithmOID); return a == 29701 ? SBConstants.ConstantGroups.SB_CERT_ALGORITHM_EC : a; }
 			set { SetAlgorithmOID(SBConstants.__Global.GetOIDByAlgorithm(value)); }
 		}
 
@@ -101,7 +102,7 @@ namespace SBAlgorithmIdentifier
 				Result = new TElDSAAlgorithmIdentifier { FSigAlgorithm = IsSig ? Alg : SBConstants.ConstantGroups.SB_CERT_ALGORITHM_UNKNOWN };
 			else if (KeyAlg == SBConstants.ConstantGroups.SB_CERT_ALGORITHM_EC && IsSig)
 				Result = new TElECDSAAlgorithmIdentifier { FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmBySigAlgorithm(Alg) };
-			else if (KeyAlg == SBConstants.ConstantGroups.SB_CERT_ALGORITHM_EC)
+			else if (KeyAlg == SBConstants.ConstantGroups.SB_CERT_ALGORITHM_EC || KeyAlg == 29701) // the EC key OID's table code
 				Result = new TElECAlgorithmIdentifier();
 			else if ((KeyAlg == SBConstants.ConstantGroups.SB_CERT_ALGORITHM_GOST_R3410_1994 || KeyAlg == SBConstants.ConstantGroups.SB_CERT_ALGORITHM_GOST_R3410_2001) && IsSig)
 				Result = new TElGOST3411WithGOST3410AlgorithmIdentifier();

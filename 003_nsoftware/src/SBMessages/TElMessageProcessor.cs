@@ -3,7 +3,8 @@
 // progress) and the operations they call. Key transport: RSA PKCS #1 v1.5 with the certificate's private key (OAEP and key
 // agreement recipients: not decrypted). Content: the CBC ciphers of the built-in provider, the IV from the parameters'
 // OCTET STRING. Digests and MACs over a buffer, the signed data's content parts or a data source. Signatures: RSA PKCS #1 v1.5
-// (the signer's digest recovered from its DigestInfo); RSA-PSS, DSA, ECDSA and GOST signatures raise "unsupported algorithm".
+// (the signer's digest recovered from its DigestInfo), RSA-PSS (SBRSA's VerifyPSS, MGF1 with the signature's hash) and ECDSA
+// (the built-in provider's, over the digest); DSA and GOST signatures raise "unsupported algorithm".
 using System.IO;
 using SBPKCS7;
 using SBX509;
@@ -210,12 +211,8 @@ namespace SBMessages
 		/// OCTET STRING.</summary>
 		protected internal bool DecryptRSAForSigner(TElX509Certificate Cert, TElPKCS7Signer Signer, ref byte[] Hash)
 		{
-			byte[] m = null, e = null;
-			int mSize = 0, eSize = 0;
-			Cert.GetRSAParams(ref m, ref mSize, ref e, ref eSize);
-			m = new byte[mSize];
-			e = new byte[eSize];
-			if (mSize == 0 || !Cert.GetRSAParams(ref m, ref mSize, ref e, ref eSize))
+			byte[] m, e;
+			if (!RSAParams(Cert, out m, out e))
 				return false;
 			byte[] outBuf = null;
 			int size = 0;
@@ -232,9 +229,25 @@ namespace SBMessages
 			return true;
 		}
 
+		static bool RSAParams(TElX509Certificate Cert, out byte[] m, out byte[] e)
+		{
+			m = e = null;
+			int mSize = 0, eSize = 0;
+			Cert.GetRSAParams(ref m, ref mSize, ref e, ref eSize);
+			m = new byte[mSize];
+			e = new byte[eSize];
+			return mSize != 0 && Cert.GetRSAParams(ref m, ref mSize, ref e, ref eSize);
+		}
+
+		/// <summary>The salt length and MGF1 hash come again from the signer's RSASSA-PSS-params (the caller passes the hash only);
+		/// an MGF1 hash other than HashAlgorithm or a trailer other than 1 fails.</summary>
 		protected internal bool VerifyRSAPSS(TElX509Certificate Cert, TElPKCS7Signer Signer, byte[] Hash, int HashAlgorithm, int PaddingMode)
 		{
-			throw new EElMessageError(8200, 0, "Unsupported algorithm: {0}", HashAlgorithm);
+			int h = 0, pm = 0, mgf = 0, salt = 0, trailer = 0;
+			byte[] m, e, p = Signer.DigestEncryptionAlgorithmParams, sig = Signer.EncryptedDigest ?? new byte[0];
+			return RSAParams(Cert, out m, out e) && SBPublicKeyCrypto.TElRSAKeyMaterial.MetaClass.Instance.ReadPSSParams(p, 0, p == null ? 0 : p.Length,
+				ref h, ref pm, ref mgf, ref salt, ref trailer) && mgf == HashAlgorithm && trailer == 1
+				&& SBRSA.__Global.VerifyPSS(Hash, 0, Hash.Length, HashAlgorithm, salt, m, 0, m.Length, e, 0, e.Length, sig, 0, sig.Length, mgf);
 		}
 
 		protected internal bool VerifyDSA(TElX509Certificate Cert, TElPKCS7Signer Signer, byte[] Hash)
@@ -242,9 +255,21 @@ namespace SBMessages
 			throw new EElMessageError(8200, "Unsupported algorithm: DSA");
 		}
 
+		/// <summary>The ECDSA-Sig-Value over the digest, with the certificate's EC key.</summary>
 		protected internal bool VerifyECDSA(TElX509Certificate Cert, TElPKCS7Signer Signer, byte[] Hash)
 		{
-			throw new EElMessageError(8200, "Unsupported algorithm: ECDSA");
+			SBPublicKeyCrypto.TElECDSAPublicKeyCrypto crypto = new SBPublicKeyCrypto.TElECDSAPublicKeyCrypto();
+			try
+			{
+				crypto.KeyMaterial = Cert.KeyMaterial;
+				crypto.InputIsHash = true;
+				byte[] sig = Signer.EncryptedDigest ?? new byte[0];
+				return crypto.VerifyDetached(Hash, 0, Hash.Length, sig, 0, sig.Length) == SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess;
+			}
+			finally
+			{
+				crypto.Free();
+			}
 		}
 
 		protected internal bool VerifyGOST2001(TElX509Certificate Cert, TElPKCS7Signer Signer, byte[] Hash)

@@ -1,8 +1,9 @@
 // Absent from the first commit (issue 21), written from its caller's calls (Core/SignerComponent.2.cs, the MessageSigner
 // engine): the CMS message signer over SBPKCS7's TElPKCS7Message. Sign writes SignedData with one signer, the first certificate of CertStorage that has a private key
-// (issuer and serial number, RSA PKCS #1 v1.5 over the DER of the signed attributes: content type, signing time when set,
+// (issuer and serial number, RSA PKCS #1 v1.5, RSA-PSS with UsePSS (SBRSA's SignPSS, salt as long as the hash, MGF1 with it)
+// or ECDSA (the built-in provider's) over the DER of the signed attributes: content type, signing time when set,
 // message digest), the content (when IncludeContent: the engine passes true for embedded, false for detached signatures) and the signer's certificate. The hash is SHA-256 unless
-// HashAlgorithm is set (the caller names no default). MAC signatures, PSS and non-RSA keys return 8200 (unsupported
+// HashAlgorithm is set (the caller names no default). MAC signatures and other keys return 8200 (unsupported
 // algorithm); no signing certificate 8194, as the decryptor's codes.
 using System.IO;
 using SBPKCS7;
@@ -109,7 +110,7 @@ namespace SBMessages
 			Result = null;
 			Data = Data ?? new byte[0];
 			byte[] sigOID = SignatureOID(FHashAlgorithm);
-			if (FSignatureType != TSBMessageSignatureType.mstPublicKey || FUsePSS || FInputIsHash || sigOID == null)
+			if (FSignatureType != TSBMessageSignatureType.mstPublicKey || FInputIsHash || sigOID == null)
 				return 8200;
 			SBX509.TElX509Certificate cert = null;
 			for (int i = 0; FCertStorage != null && i < FCertStorage.Count && cert == null; i++)
@@ -117,8 +118,9 @@ namespace SBMessages
 					cert = FCertStorage[i];
 			if (cert == null)
 				return 8194;
-			SBPublicKeyCrypto.TElRSAKeyMaterial km = cert.KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial;
-			if (km == null)
+			SBPublicKeyCrypto.TElPublicKeyMaterial km = cert.KeyMaterial;
+			bool ec = km is SBPublicKeyCrypto.TElECKeyMaterial;
+			if (!ec && !(km is SBPublicKeyCrypto.TElRSAKeyMaterial))
 				return 8200;
 
 			TElPKCS7Signer signer;
@@ -126,15 +128,35 @@ namespace SBMessages
 			try
 			{
 				byte[] signed = signer.AuthenticatedAttributesPlain;
-
-				SBPublicKeyCrypto.TElRSAPublicKeyCrypto crypto = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(sigOID);
-				crypto.KeyMaterial = km;
 				byte[] sig = null;
 				int sigSize = 0;
-				crypto.SignDetached(signed, 0, signed.Length, ref sig, 0, ref sigSize);
-				sig = new byte[sigSize];
-				crypto.SignDetached(signed, 0, signed.Length, ref sig, 0, ref sigSize);
-				SBUtils.__Global.SetLength(ref sig, sigSize);
+				if (FUsePSS && !ec)
+				{
+					byte[] h = SBHashFunction.TElHashFunction.Hash(FHashAlgorithm, signed, 0, signed.Length), blob;
+					signer.DigestEncryptionAlgorithm = SBConstants.__Global.SB_OID_RSAPSS;
+					signer.DigestEncryptionAlgorithmParams = SBPublicKeyCrypto.TElRSAKeyMaterialParams.WritePSSParams(SBPublicKeyCrypto.TElRSAKeyMaterial.MetaClass.Instance, FHashAlgorithm, h.Length, FHashAlgorithm, 1);
+					cert.SaveKeyToBuffer(out blob);
+					SBRSA.__Global.SignPSS(h, 0, h.Length, FHashAlgorithm, h.Length, blob, 0, blob.Length, ref sig, 0, ref sigSize, null);
+					sig = new byte[sigSize];
+					if (!SBRSA.__Global.SignPSS(h, 0, h.Length, FHashAlgorithm, h.Length, blob, 0, blob.Length, ref sig, 0, ref sigSize, null))
+						return 8200;
+				}
+				else
+				{
+					if (ec)
+					{
+						signer.DigestEncryptionAlgorithm = SBConstants.__Global.GetOIDBySigAlgorithm(SBConstants.__Global.GetSigAlgorithmByHashAlgorithm(SBConstants.ConstantGroups.SB_CERT_ALGORITHM_EC, FHashAlgorithm));
+						signer.DigestEncryptionAlgorithmParams = new byte[0];
+						signer.FWriteNullInDigestEncryptionAlgID = false; // ECDSA identifiers carry no parameters (RFC 5754)
+					}
+					SBPublicKeyCrypto.TElPublicKeyCrypto crypto = ec ? (SBPublicKeyCrypto.TElPublicKeyCrypto)new SBPublicKeyCrypto.TElECDSAPublicKeyCrypto(signer.DigestEncryptionAlgorithm)
+						: new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(sigOID);
+					crypto.KeyMaterial = km;
+					crypto.SignDetached(signed, 0, signed.Length, ref sig, 0, ref sigSize);
+					sig = new byte[sigSize];
+					crypto.SignDetached(signed, 0, signed.Length, ref sig, 0, ref sigSize);
+					SBUtils.__Global.SetLength(ref sig, sigSize);
+				}
 				signer.EncryptedDigest = sig;
 
 				bool cancel = false;
