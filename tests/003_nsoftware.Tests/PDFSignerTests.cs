@@ -45,10 +45,10 @@ namespace Tests003
 
         // PdfSigner.Sign (SignInternal) between OpenDocument and the closing save, then TElPDFDocument.Close(true) after its
         // licence check for one new signature: an incremental update, its placeholders filled through the handler.
-        static byte[] Sign(byte[] pdf)
+        internal static byte[] Sign(byte[] pdf, Core.CertificateEntry cert = null)
         {
             var signer = new Core.PdfSigner(null, new object());
-            signer.SetSigningCertificate(CAdESTests.Signer(true));
+            signer.SetSigningCertificate(cert ?? CAdESTests.Signer(true));
             var doc = Open(pdf);
             signer.FPDFDocument = doc;
             signer.SignInternal(false);
@@ -60,13 +60,13 @@ namespace Tests003
             return ((MemoryStream)doc.FTempStream).ToArray();
         }
 
-        // PdfVerifier.Verify between OpenDocument and CloseDocument; the ValidationResult of SignatureValidated.
+        // PdfVerifier.Verify between OpenDocument and CloseDocument; the worst ValidationResult of SignatureValidated.
         internal static int Verify(byte[] signed)
         {
             var component = new nsoftware.SecureBlackbox.PDFVerifier();
             int validity = -1;
             component.OnSignatureFound += (s, e) => e.ValidateChain = false;
-            component.OnSignatureValidated += (s, e) => validity = e.ValidationResult;
+            component.OnSignatureValidated += (s, e) => validity = System.Math.Max(validity, e.ValidationResult);
             var engine = new Core.PdfVerifier(component, new object());
             engine.SetIsClosing(true);
             engine.FPDFDocument = Open(signed);

@@ -1,7 +1,7 @@
 // The absent half of TElPDFDocument (issue 21), written from its callers in the other partial files: field names,
 // the duplicate-signature check, the embedded-file list (/Names /EmbeddedFiles) read on open and written back on save,
 // filling a new signature's byte ranges and value through its handler (or its pre-signed value and DC state in async
-// mode); refreshing updated signatures (LTV) raises.
+// mode); validation data (LTV) added to the catalog's /DSS; refreshing signatures updated in place raises.
 using System;
 using SBPDFCore;
 
@@ -225,6 +225,59 @@ namespace Pdf
 			rdn.Add(__Global.SB_OID_DC_PDF_SIGNATURE_LENGTH, SBUtils.__Global.BytesOfString(Length.ToString()));
 			FAsyncState = null;
 			return Sig.Handler.InitiateAsyncSign(FAsyncSignMethod, FAsyncPars, rdn.SaveToBuffer(), ref FAsyncState);
+		}
+
+		/// <summary>Validation data of a signature's LTV update (TElPDFSignature.Update): each certificate, CRL and OCSP response
+		/// not yet in the catalog's /DSS goes into its /Certs, /CRLs or /OCSPs array as a stream; Close saves the change as an
+		/// incremental update (a change made for the handler).</summary>
+		protected internal void AddToDSS(SBCustomCertStorage.TElCustomCertStorage Certs, SBCRLStorage.TElCustomCRLStorage CRLs, SBLists.ArrayList OCSPs)
+		{
+			TElPDFDictionary cat = GetDocumentCatalog();
+			TElPDFDictionary dss = SBPDFCore.__Global.GetDictionaryObjectFromDictionary(cat, "DSS", false);
+			if (dss == null) cat.Add("DSS", dss = new TElPDFDictionary(FPDFFile));
+			for (int i = 0; i < Certs.Count; i++)
+				if (FDSSRevocationInfo.Certificates.IndexOf(Certs[i]) < 0)
+				{
+					FDSSRevocationInfo.Certificates.Add(Certs[i], true);
+					AddDSSStream(dss, "Certs", Certs[i].CertificateBinary);
+				}
+			for (int i = 0; i < CRLs.Count; i++)
+			{
+				bool known = false;
+				for (int k = 0; k < FDSSRevocationInfo.CRLCount; k++)
+					known = known || SBBufferUtils.__Global.CompareContent(FDSSRevocationInfo[k].CRLBinary, CRLs[i].CRLBinary);
+				if (known) continue;
+				FDSSRevocationInfo[FDSSRevocationInfo.AddCRL()].LoadFromBuffer(CRLs[i].CRLBinary);
+				AddDSSStream(dss, "CRLs", CRLs[i].CRLBinary);
+			}
+			for (int i = 0; i < OCSPs.Count; i++)
+			{
+				byte[] b = null;
+				int n = 0;
+				(OCSPs[i] as SBOCSPClient.TElOCSPResponse).SaveFull(ref b, 0, ref n);
+				b = new byte[n];
+				(OCSPs[i] as SBOCSPClient.TElOCSPResponse).SaveFull(ref b, 0, ref n);
+				bool known = false;
+				for (int k = 0; k < FDSSRevocationInfo.OCSPResponseCount; k++)
+					known = known || SBBufferUtils.__Global.CompareContent(FDSSRevocationInfo.get_OCSPResponses(k), b);
+				if (known) continue;
+				FDSSRevocationInfo.set_OCSPResponses(FDSSRevocationInfo.AddOCSPResponse(), b);
+				AddDSSStream(dss, "OCSPs", b);
+			}
+			FDocChangedBySecHandler = true;
+		}
+
+		void AddDSSStream(TElPDFDictionary DSS, string Name, byte[] Data)
+		{
+			TElPDFArray arr = SBPDFCore.__Global.GetArrayObjectFromDictionary(DSS, Name, false);
+			if (arr == null) DSS.Add(Name, arr = new TElPDFArray(FPDFFile));
+			TElPDFStream st = SBPDFCore.__Global.CreateStream(FPDFFile);
+			st.Stream = Data;
+			int n = 0, g = 0;
+			CreateIndirectObject(st, ref n, ref g);
+			arr.Add(CreateReference(n, g));
+			for (TElPDFObject o = arr; o != null; o = o.Parent)
+				if (o is TElPDFIndirect) { (o as TElPDFIndirect).XrefAdd(); break; }
 		}
 
 		protected internal void RefreshUpdatedSignatures()

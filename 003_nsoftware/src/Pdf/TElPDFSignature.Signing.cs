@@ -1,6 +1,7 @@
 // SBPDF's signature members the signer/verifier engines (Core/PdfSigner.cs, PdfSignatureComponent.cs, PdfSignatureSettings.cs,
 // PdfVerifier.cs) name, absent from the repo: written from their callers. Validate hands the signed byte ranges of the
-// document to the handler (through HashBlock, as the document does when signing) and lets it check the signature value.
+// document to the handler (through HashBlock, as the document does when signing) and lets it check the signature value;
+// Update adds the signature's validation data to the document's DSS (LTV).
 using System;
 using SBPDFCore;
 
@@ -61,11 +62,14 @@ namespace Pdf
 			SBStreams.__Global.CopyStream(FOwner.FStream, Stream, 0, end, true);
 		}
 
-		// Updating a signature's revocation data (LTV) and timestamping it need the validation-data writer (DSS/VRI),
-		// which is in no file of the repo.
+		// The LTV update: the PAdES handler validates the signing chain and the validation data it used goes into the
+		// document's /DSS. Timestamping a loaded signature would rewrite its /Contents in place: not written.
 		public void Update()
 		{
-			throw new EElPDFSignatureError(721162, "Updating signatures is not supported");
+			PAdES.TElPDFAdvancedPublicKeySecurityHandler h = Handler as PAdES.TElPDFAdvancedPublicKeySecurityHandler;
+			if (h == null || FOwner == null || !FCalculated)
+				throw new EElPDFSignatureError(721162, "Updating signatures is not supported");
+			h.CollectValidationData(FOwner);
 		}
 
 		public void Timestamp()
