@@ -72,7 +72,7 @@ namespace Tests003
 
         /// <summary>The signer engine's event sink (the CAdESSigner component is absent): the TSA answers the engine's
         /// TimestampRequest event (hex request and reply), as BouncyCastle's TSA.</summary>
-        class SignerEvents : Core.ITimestampRequestEvents, Core.ISignatureValidationEvents2
+        internal class SignerEvents : Core.ITimestampRequestEvents, Core.ISignatureValidationEvents2
         {
             public void FireTimestampRequest(string tsa, string request, string[] response, bool[] suppress)
             {

@@ -1,9 +1,14 @@
 // Absent from the first commit (issue 21), written from its callers (Core.CadesSigner, Core.CadesDocument, Core.MailWriter2):
 // the CAdES processor over one SBCMS.TElCMSSignature. It makes BES/EPES/T-level (and baseline/extended B and T) signatures
 // with the first-commit TElCMSSignature, tells the level of a signature from its attributes, and validates it, raising the
-// events the engines handle. Levels that embed validation data (C, X, XL, A, baseline LT/LTA) need the certificate validator,
-// which is not built (SBCertValidator is a declaration): making or upgrading to them raises "unsupported". The remote (DC)
-// asynchronous forms (BES/EPES, baseline/extended B) go over the first-commit TElCMSSignature.InitiateAsyncSign.
+// events the engines handle. The levels that embed validation data (C, X type 1/2, XL type 1/2 and their extended forms,
+// baseline LT; made or upgraded to) validate the signer's chain with the first-commit certificate validator (SBCertValidator,
+// set up by the OnCertValidatorPrepared handler) and add the certificates, CRLs and OCSP responses it used through the
+// first-commit TElCMSSignature.AddCompleteValidationData (C/X: complete references, XL and C with values: also the values,
+// baseline LT: the values only), X adding a CAdES-C or certificates-and-CRLs timestamp (TElCMSSignature.AddValidationTimestamp);
+// a chain that does not validate raises 9283 unless IgnoreChainValidationErrors. Archive timestamps (A, extended A, baseline
+// LTA, Archive*) raise "unsupported" (NoArchive). The remote (DC) asynchronous forms (BES/EPES, baseline/extended B) go over
+// the first-commit TElCMSSignature.InitiateAsyncSign.
 using System;
 using SBCMS;
 using SBX509;
@@ -123,32 +128,149 @@ namespace SBCAdES
 			UpgradeToT(TSPClient);
 		}
 
-		public void CreateC(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, bool IncludeValues) { NeedsValidator(); }
-		public void CreateExtendedC(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, bool IncludeValues) { NeedsValidator(); }
-		public void CreateXType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void CreateXType2(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void CreateXLType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void CreateXLType2(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void CreateA(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void CreateExtendedXType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void CreateExtendedXType2(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void CreateExtendedXLType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void CreateExtendedXLType2(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void CreateBaselineLT(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient) { NeedsValidator(); }
-		public void CreateBaselineLTA(TElX509Certificate Certificate, TElCustomCertStorage Chain, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void CreateExtendedA(TElX509Certificate Certificate, TElCustomCertStorage Chain, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
+		public void CreateC(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, bool IncludeValues)
+		{
+			CreateBES(Certificate, Chain, ContentType);
+			UpgradeToC(TSPClient, IncludeValues);
+		}
 
-		public void UpgradeToC(SBTSPClient.TElCustomTSPClient TSPClient, bool IncludeValues) { NeedsValidator(); }
-		public void UpgradeToXType1(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void UpgradeToXType2(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void UpgradeToXLType1(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void UpgradeToXLType2(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void UpgradeToBaselineLT(SBTSPClient.TElCustomTSPClient TSPClient) { NeedsValidator(); }
-		public void UpgradeToBaselineLTA(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void UpgradeToExtendedA(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NeedsValidator(); }
-		public void UpgradeToA(SBTSPClient.TElCustomTSPClient TSPClient) { NeedsValidator(); }
-		public void ArchiveBaseline(SBTSPClient.TElCustomTSPClient TSPClient) { NeedsValidator(); }
-		public void ArchiveExtended(SBTSPClient.TElCustomTSPClient TSPClient) { NeedsValidator(); }
+		public void CreateExtendedC(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, bool IncludeValues)
+		{
+			CreateExtendedBES(Certificate, Chain, ContentType);
+			UpgradeToC(TSPClient, IncludeValues);
+		}
+
+		public void CreateXType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
+		{
+			CreateBES(Certificate, Chain, ContentType);
+			UpgradeToXType1(TSPClient, ValidationTSPClient);
+		}
+
+		public void CreateXType2(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
+		{
+			CreateBES(Certificate, Chain, ContentType);
+			UpgradeToXType2(TSPClient, ValidationTSPClient);
+		}
+
+		public void CreateXLType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
+		{
+			CreateBES(Certificate, Chain, ContentType);
+			UpgradeToXLType1(TSPClient, ValidationTSPClient);
+		}
+
+		public void CreateXLType2(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
+		{
+			CreateBES(Certificate, Chain, ContentType);
+			UpgradeToXLType2(TSPClient, ValidationTSPClient);
+		}
+
+		public void CreateA(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NoArchive(); }
+
+		public void CreateExtendedXType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
+		{
+			CreateExtendedBES(Certificate, Chain, ContentType);
+			UpgradeToXType1(TSPClient, ValidationTSPClient);
+		}
+
+		public void CreateExtendedXType2(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
+		{
+			CreateExtendedBES(Certificate, Chain, ContentType);
+			UpgradeToXType2(TSPClient, ValidationTSPClient);
+		}
+
+		public void CreateExtendedXLType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
+		{
+			CreateExtendedBES(Certificate, Chain, ContentType);
+			UpgradeToXLType1(TSPClient, ValidationTSPClient);
+		}
+
+		public void CreateExtendedXLType2(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
+		{
+			CreateExtendedBES(Certificate, Chain, ContentType);
+			UpgradeToXLType2(TSPClient, ValidationTSPClient);
+		}
+
+		public void CreateBaselineLT(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient)
+		{
+			CreateBaselineB(Certificate, Chain, ContentType);
+			UpgradeToBaselineLT(TSPClient);
+		}
+
+		public void CreateBaselineLTA(TElX509Certificate Certificate, TElCustomCertStorage Chain, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NoArchive(); }
+		public void CreateExtendedA(TElX509Certificate Certificate, TElCustomCertStorage Chain, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NoArchive(); }
+
+		// Upgrades: TSPClient timestamps the signature when it has no signature timestamp yet (the callers pass null when it
+		// has), ValidationTSPClient makes the CAdES-X timestamp.
+		public void UpgradeToC(SBTSPClient.TElCustomTSPClient TSPClient, bool IncludeValues) { AddValidationData(TSPClient, true, IncludeValues); }
+		public void UpgradeToXType1(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { UpgradeToX(TSPClient, false, ValidationTSPClient, TSBCMSTimestampType.cvtESC); }
+		public void UpgradeToXType2(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { UpgradeToX(TSPClient, false, ValidationTSPClient, TSBCMSTimestampType.cvtCertsAndCRLs); }
+		public void UpgradeToXLType1(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { UpgradeToX(TSPClient, true, ValidationTSPClient, TSBCMSTimestampType.cvtESC); }
+		public void UpgradeToXLType2(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { UpgradeToX(TSPClient, true, ValidationTSPClient, TSBCMSTimestampType.cvtCertsAndCRLs); }
+		public void UpgradeToBaselineLT(SBTSPClient.TElCustomTSPClient TSPClient) { AddValidationData(TSPClient, false, true); }
+
+		public void UpgradeToBaselineLTA(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NoArchive(); }
+		public void UpgradeToExtendedA(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NoArchive(); }
+		public void UpgradeToA(SBTSPClient.TElCustomTSPClient TSPClient) { NoArchive(); }
+		public void ArchiveBaseline(SBTSPClient.TElCustomTSPClient TSPClient) { NoArchive(); }
+		public void ArchiveExtended(SBTSPClient.TElCustomTSPClient TSPClient) { NoArchive(); }
+
+		/// <summary>Archive timestamps (CAdES-A, baseline LTA): the first-commit archive v2/v3 imprint
+		/// (TElCMSSignature.CalculateValidationTimestampImprint) is not reproduced from the saved signature, so they are refused.</summary>
+		static void NoArchive()
+		{
+			throw new EElCMSError(9291, "CAdES archive timestamps (A, baseline LTA) are not supported");
+		}
+
+		void UpgradeToX(SBTSPClient.TElCustomTSPClient TSPClient, bool Values, SBTSPClient.TElCustomTSPClient ValidationTSPClient, TSBCMSTimestampType Type)
+		{
+			AddValidationData(TSPClient, true, Values);
+			if (!HasValidationTimestamp(Type))
+				AddValidationTimestamp(ValidationTSPClient, Type);
+		}
+
+		/// <summary>
+		/// Timestamps the signature when it has none, validates the signer's chain (ValidateChain) and adds the certificates, CRLs
+		/// and OCSP responses the validator used with the first-commit TElCMSSignature.AddCompleteValidationData: complete
+		/// references (Refs; references present are kept as they are, as CAdES-X timestamps cover them) and values (Values).
+		/// </summary>
+		void AddValidationData(SBTSPClient.TElCustomTSPClient TSPClient, bool Refs, bool Values)
+		{
+			if (S.TimestampCount == 0)
+				UpgradeToT(TSPClient);
+			if ((!Refs || HasRefs) && (!Values || HasValues))
+				return;
+			byte[] certRefs = HasRefs ? S.CertificateRefs.GetValue() : null, revRefs = HasRefs ? S.RevocationRefs.GetValue() : null;
+			TSBCertificateValidity validity = TSBCertificateValidity.cvChainUnvalidated;
+			int reason = 0;
+			SBCertValidator.TElX509CertificateValidator validator = ValidateChain(S.FindSigningCertificate(), true, ref validity, ref reason);
+			try
+			{
+				if (validity != TSBCertificateValidity.cvOk && validity != TSBCertificateValidity.cvSelfSigned && !IgnoreChainValidationErrors)
+					throw new EElCMSError(9283, "Signing certificate chain is not valid (validity {0}, reason {1})", (int)validity, reason);
+				S.AddCompleteValidationData(validator.UsedCertificates, validator.UsedCRLs, validator.UsedOCSPResponses, !Values);
+			}
+			finally
+			{
+				object o = validator;
+				SBUtils.__Global.FreeAndNil(ref o);
+			}
+			if (certRefs != null)
+			{
+				S.CertificateRefs.SetValue(certRefs);
+				S.RevocationRefs.SetValue(revRefs);
+			}
+			S.CertificateRefs.Included = S.RevocationRefs.Included = Refs || certRefs != null;
+		}
+
+		void AddValidationTimestamp(SBTSPClient.TElCustomTSPClient TSPClient, TSBCMSTimestampType Type)
+		{
+			if (TSPClient == null)
+				throw new EElCMSError(9228, "No timestamping client");
+			if (OnBeforeAddValidationTimestamp != null)
+				OnBeforeAddValidationTimestamp(this, S, Type, TSPClient);
+			if (S.AddValidationTimestamp(TSPClient, Type) < 0)
+				throw new EElCMSError(9265, "Failed to timestamp signature");
+		}
 
 		/// <summary>Adds a signature timestamp (the first-commit TElCMSSignature.AddTimestamp) over the signed signature.</summary>
 		public void UpgradeToT(SBTSPClient.TElCustomTSPClient TSPClient)
@@ -186,11 +308,6 @@ namespace SBCAdES
 		{
 			SetPolicy(PolicyID, PolicyHashAlgorithm, PolicyHash, PolicyURI, NoticeOrganization, NoticeNumbers, ExplicitText);
 			return SignAsync(Certificate, Chain, ContentType, OptionsV2, Pars, AdditionalData);
-		}
-
-		static void NeedsValidator()
-		{
-			throw new EElCMSError(9291, "This CAdES level needs the certificate validator, which is not supported");
 		}
 
 		TElCMSSignature Prepare(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, int Options)
@@ -311,7 +428,8 @@ namespace SBCAdES
 		public bool IsA(bool Strict) { return (IsXLType1(Strict) || IsXLType2(Strict)) && HasArchive; }
 		public bool IsBaselineB() { return HasSigningCertificateV2 && !SBDateUtils.__Global.IsEmptyDateTime(S.SigningTime); }
 		public bool IsBaselineT() { return IsBaselineB() && S.TimestampCount > 0; }
-		public bool IsBaselineLT(bool Strict) { return IsBaselineT() && HasValues; }
+		/// <summary>Baseline LT carries values, never complete references (ETSI EN 319 122-1): those make it C/X/XL.</summary>
+		public bool IsBaselineLT(bool Strict) { return IsBaselineT() && HasValues && !HasRefs; }
 		public bool IsBaselineLTA(bool Strict) { return IsBaselineLT(Strict) && HasArchive; }
 		public bool IsExtendedBES() { return IsBES() && HasSigningCertificateV2; }
 		public bool IsExtendedEPES() { return IsExtendedBES() && S.SignaturePolicy.Included; }
@@ -322,6 +440,19 @@ namespace SBCAdES
 		public bool IsExtendedXLType1(bool Strict) { return IsExtendedXType1(Strict) && HasValues; }
 		public bool IsExtendedXLType2(bool Strict) { return IsExtendedXType2(Strict) && HasValues; }
 		public bool IsExtendedA(bool Strict) { return (IsExtendedXLType1(Strict) || IsExtendedXLType2(Strict)) && HasArchive; }
+
+		/// <summary>Validates Cert's chain with a certificate validator the OnCertValidatorPrepared handler sets up (or swaps), over the
+		/// message's certificates at ValidationMoment (empty: now); the caller frees the validator, which holds what it used.</summary>
+		SBCertValidator.TElX509CertificateValidator ValidateChain(TElX509Certificate Cert, bool Complete, ref TSBCertificateValidity Validity, ref int Reason)
+		{
+			SBCertValidator.TElX509CertificateValidator validator = new SBCertValidator.TElX509CertificateValidator();
+			if (OnCertValidatorPrepared != null)
+				OnCertValidatorPrepared(this, ref validator, Cert);
+			validator.Validate(Cert, S.GetSignedCMSMessage().Certificates, Complete, ValidationMoment == DateTime.MinValue ? DateTime.UtcNow : ValidationMoment, ref Validity, ref Reason);
+			if (OnCertValidatorFinished != null)
+				OnCertValidatorFinished(this, validator, Cert, Validity, Reason);
+			return validator;
+		}
 
 		/// <summary>A countersignature, or a main signature.</summary>
 		TSBCAdESSignatureType SignatureType
@@ -354,21 +485,8 @@ namespace SBCAdES
 			{
 				if (OnBeforeChainValidate != null)
 					OnBeforeChainValidate(this, sig, type, true, cert);
-				SBCertValidator.TElX509CertificateValidator validator = new SBCertValidator.TElX509CertificateValidator();
-				try
-				{
-					if (OnCertValidatorPrepared != null)
-						OnCertValidatorPrepared(this, ref validator, cert);
-					validator.Validate(cert, sig.GetSignedCMSMessage().Certificates, ForceCompleteChainValidation,
-						ValidationMoment == DateTime.MinValue ? DateTime.UtcNow : ValidationMoment, ref chainValidity, ref chainReason);
-					if (OnCertValidatorFinished != null)
-						OnCertValidatorFinished(this, validator, cert, chainValidity, chainReason);
-				}
-				finally
-				{
-					object o = validator;
-					SBUtils.__Global.FreeAndNil(ref o);
-				}
+				object o = ValidateChain(cert, ForceCompleteChainValidation, ref chainValidity, ref chainReason);
+				SBUtils.__Global.FreeAndNil(ref o);
 				if (OnAfterChainValidate != null)
 					OnAfterChainValidate(this, sig, type, true, cert, chainValidity, chainReason);
 			}

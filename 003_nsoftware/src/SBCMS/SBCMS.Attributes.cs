@@ -212,6 +212,8 @@ namespace SBCMS
 	{
 		readonly SBLists.ArrayList FCertIDs = new SBLists.ArrayList();
 
+		protected internal override byte[] GetObjectID() { return SBConstants.__Global.SB_OID_CERTIFICATE_REFS; }
+
 		protected internal override byte[] GetValue()
 		{
 			byte[] content = SBUtils.__Global.EmptyArray();
@@ -273,6 +275,8 @@ namespace SBCMS
 		readonly SBLists.ArrayList FRefs = new SBLists.ArrayList();
 		public bool AddASN1ExplicitTagsForEmptyRecords;
 		public TSBCMSRevocationRefsWriteMode WriteMode = TSBCMSRevocationRefsWriteMode.rrwmWriteAll;
+
+		protected internal override byte[] GetObjectID() { return SBConstants.__Global.SB_OID_REVOCATION_REFS; }
 
 		protected internal override byte[] GetValue()
 		{

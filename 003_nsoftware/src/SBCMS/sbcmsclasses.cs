@@ -34,7 +34,8 @@ public class TElCMSCRLIdentifier : TSBDisposableBase
 		}
 		FIssuer.LoadFromTag(((TElASN1ConstrainedTag)(Tag.GetField(0))), false);
 		FTime = SBDateUtils.__Global.UTCTimeToDateTime(SBUtils.__Global.StringOfBytes((((TElASN1SimpleTag)(Tag.GetField(1))).Content)), false);
-		// A third field that is not an INTEGER is ignored, leaving Number at the 0 set by Clear.
+		// No third INTEGER field: Number -1, so none is written back (Clear's 0 would add one).
+		FNumber = -1;
 		if ((Tag.Count == 3) && Tag.GetField(2).CheckType((byte)SB_ASN1_INTEGER, false))
 		{
 			FNumber = SBASN1Tree.__Global.ASN1ReadInteger(((TElASN1SimpleTag)(Tag.GetField(2))));
