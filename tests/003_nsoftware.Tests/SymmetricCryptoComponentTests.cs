@@ -8,14 +8,14 @@ namespace Tests003
     /// <summary>The SymmetricCrypto component's engine (Core.CryptoEngine, the object SymmetricCrypto creates in its constructor).</summary>
     public class SymmetricCryptoComponentTests
     {
-        private static byte[] Rnd(int n)
+        internal static byte[] Rnd(int n)
         {
             var b = new byte[n];
             using (var r = RandomNumberGenerator.Create()) r.GetBytes(b);
             return b;
         }
 
-        private static Core.CryptoEngine Engine(byte[] key, byte[] iv)
+        internal static Core.CryptoEngine Engine(byte[] key, byte[] iv)
         {
             var km = new SBSymmetricCrypto.TElSymmetricKeyMaterial(null);
             km.Key = key;
