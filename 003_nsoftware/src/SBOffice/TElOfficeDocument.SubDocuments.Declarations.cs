@@ -7,7 +7,7 @@ namespace SBOffice
 	/// <summary>
 	/// (Replaces TElOfficeDocument.SigningSide.Declarations.cs: the document's signing side is TElOfficeDocument.Signing.cs
 	/// now.) Minimal declarations of the sub-documents the Office signer/verifier engines name whose units are not built
-	/// (TElOfficeBinaryDocument, the OpenDocument document) and the binary invalid signature handler: the document never
+	/// (TElOfficeBinaryDocument; the OpenDocument document is TElOpenOfficeDocument.cs now) and the binary invalid signature handler: the document never
 	/// makes them.
 	/// </summary>
 	public class TElOfficeBinaryInvalidSignatureHandler : TElOfficeCustomSignatureHandler
@@ -28,11 +28,5 @@ namespace SBOffice
 	/// <summary>Declaration of the unbuilt first-commit TElOfficeBinaryDocument (no member is named).</summary>
 	public class TElOfficeBinaryDocument
 	{
-	}
-
-	/// <summary>Declaration: the OpenDocument document (absent from the first commit): its package.</summary>
-	public class TElOpenOfficeDocument
-	{
-		public SBOfficePackage.TElOfficeZipPackage Package { get { return null; } }
 	}
 }

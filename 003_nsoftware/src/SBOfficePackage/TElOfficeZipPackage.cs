@@ -220,7 +220,7 @@ namespace SBOfficePackage
 			FModified = false;
 		}
 
-		void FlushParts()
+		protected internal virtual void FlushParts()
 		{
 			FlushCoreProperties();
 			FlushRelationships();
@@ -234,11 +234,14 @@ namespace SBOfficePackage
 			List<string> Names = new List<string>(FNames);
 			if (Names.Remove("[Content_Types].xml"))
 				Names.Insert(0, "[Content_Types].xml");
+			// An OpenDocument package's mimetype entry comes first, without compression (ODF 1.2 part 3, 3.3; Mono still deflates it).
+			if (Names.Remove("mimetype"))
+				Names.Insert(0, "mimetype");
 			using (ZipArchive Zip = new ZipArchive(Output, ZipArchiveMode.Create, true))
 				foreach (string Name in Names)
 				{
 					MemoryStream Data = FEntries[Name];
-					using (Stream S = Zip.CreateEntry(Name, Level).Open())
+					using (Stream S = Zip.CreateEntry(Name, Name == "mimetype" ? System.IO.Compression.CompressionLevel.NoCompression : Level).Open())
 						S.Write(Data.GetBuffer(), 0, (int)Data.Length);
 				}
 		}

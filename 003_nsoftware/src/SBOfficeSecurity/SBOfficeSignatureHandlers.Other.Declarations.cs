@@ -14,7 +14,7 @@ namespace SBOfficeSecurity
 	/// signed parts and the signature time are built now.) Minimal declarations of the other office signature handlers
 	/// and their signed entries, holding the members the Office signer/verifier engines name. The first-commit binary
 	/// XML and CryptoAPI handler files are not built (the binary document and compound-file signature streams are
-	/// absent); the OpenDocument handler is absent from the first commit. Settings are held; signing, validating and adding parts
+	/// absent; the OpenDocument handler is TElOpenOfficeSignatureHandler.cs now). Settings are held; signing, validating and adding parts
 	/// raise "unsupported". The document never lists such a handler (TElOfficeDocument.AddSignature raises first).
 	/// </summary>
 	public abstract class TElOfficeUnsupportedSignatureHandler : TElOfficeCustomSignatureHandler
@@ -69,20 +69,6 @@ namespace SBOfficeSecurity
 		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, TElCustomCertStorage CertStorage, byte[] AdditionalData) { throw Unsupported(); }
 	}
 
-	public class TElOpenOfficeSignatureHandler : TElOfficeUnsupportedSignatureHandler
-	{
-		public TElOpenOfficeSignatureHandler(SBBaseClasses.TSBComponentBase Owner) : base(Owner) { }
-
-		public override string GetName() { return "OpenOffice"; }
-
-		public int SignedEntryCount { get { return 0; } }
-		public TElOpenOfficeSignedEntry this[int Index] { get { throw new EElOfficeSecurityError(733187, "Index out of bounds ({0})", Index); } }
-
-		public TSBOpenOfficeSignatureValidationStatus Validate() { throw Unsupported(); }
-		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, TElX509Certificate Certificate, byte[] AdditionalData) { throw Unsupported(); }
-		public TElDCAsyncState InitiateAsyncSign(TElDCParameters Pars, TElCustomCertStorage CertStorage, byte[] AdditionalData) { throw Unsupported(); }
-	}
-
 	public class TElOfficeBinaryCryptoAPISignatureHandler : TElOfficeCustomSignatureHandler
 	{
 		public TElOfficeBinaryCryptoAPISignatureHandler(SBBaseClasses.TSBComponentBase Owner) : base(Owner) { }
@@ -113,21 +99,5 @@ namespace SBOfficeSecurity
 		public string Path;
 		public string ContentType;
 		public TSBOfficeBinaryEntryValidationStatus ValidationStatus;
-	}
-
-	public class TElOpenOfficeSignedEntry
-	{
-		public short DigestMethod;
-		public string Path;
-		public TSBOpenOfficeEntryValidationStatus ValidationStatus;
-	}
-
-	public enum TSBOpenOfficeSignatureValidationStatus : int
-	{
-		Unknown,
-		Valid,
-		InvalidSignature,
-		NoCertificate,
-		InvalidReferenceDigest,
 	}
 }
