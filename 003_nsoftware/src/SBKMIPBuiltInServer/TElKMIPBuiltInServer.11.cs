@@ -6,7 +6,6 @@ namespace SBKMIPBuiltInServer
     #region Import Assemblies
 
     using SBDumper;
-    using SBLDAPCommon;
     using SBPublicKeyCrypto;
     using SBUniversalCertStorage;
     using SBUtils;

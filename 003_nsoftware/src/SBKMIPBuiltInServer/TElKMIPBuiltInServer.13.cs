@@ -3,7 +3,6 @@ using System; using System.Runtime.InteropServices;
 
 using SBUtils;
 
-using SBVSStore;
 
 using SBX509;
 
@@ -12,28 +11,21 @@ using SBCryptoProv;
 using SBASN1Tree;
 using SBASN1;
 using SBStrUtils;
-using SBBlobUtils;
 using SBConstants;
 using SBCustomCertStorage;
 using SBX509;
 using SBPublicKeyCrypto;
 using SBRSA;
 using SBDSA;
-using SBDH;
-using SBDHParam;
 using SBSHA;
 using SBHashFunction;
-using SBHMAC;
-using SBBlowfish;
 using SBRandom;
 
 using SBRC2;
 
-using SBRC5;
 
 using SBDES;
 
-using SBMD5;
 
 using SBSHA;
 
@@ -44,25 +36,20 @@ using SBDateUtils;
 
 using SBSymmetricCrypto;
 
-using SBHMAC;
 
 using SBX509Ext;
 
-using SBTripleDES;
 
 using SBRC4;
 
 using SBKMIPCommon;
 
-using SBKMIPEnums;
 
-using SBKMIPValues;
 
 using SBKMIPAttributes;
 
 using SBKMIPOperations;
 
-using SBKMIPMessages;
 
 using SBKMIPServer;
 
@@ -153,9 +140,9 @@ DT = GetIntegerAttributeValue(Storage, Idx, "Object Type", 0);
 }
 catch (Exception )
 {
-DT = (int)TSBKMIPObjectType.otUndefined;
+DT = 0;
 }
-if (DT != (int)TSBKMIPObjectType.otSymmetricKey)
+if (DT != SBKMIPConstants.TSBKMIPObjectType.otSymmetricKey)
 {
 OperationStatus = FailureResponse(RequestOperation.Operation, (int)TSBKMIPResultReason.rrPermissionDenied, "Object specified is not able to be used for generate MAC", RequestOperation.UniqueID, null);
 return;
@@ -393,9 +380,9 @@ DT = GetIntegerAttributeValue(Storage, Idx, "Object Type", 0);
 }
 catch (Exception )
 {
-DT = (int)TSBKMIPObjectType.otUndefined;
+DT = 0;
 }
-if (DT != (int)TSBKMIPObjectType.otSymmetricKey)
+if (DT != SBKMIPConstants.TSBKMIPObjectType.otSymmetricKey)
 {
 OperationStatus = FailureResponse(RequestOperation.Operation, (int)TSBKMIPResultReason.rrPermissionDenied, "Object specified is not able to be used for generate MAC", RequestOperation.UniqueID, null);
 return;
@@ -461,7 +448,7 @@ TElHMACKeyMaterial key = new TElHMACKeyMaterial((TElCustomCryptoProvider)null);
 try
 {
 key.Key = SBBufferUtils.__Global.CloneArray((FStorage[Idx] as TElSymmetricKeyMaterial).Key);
-outData = TElHashFunction.Hash((int)alg, key, RequestOperation.Data, 0, RequestOperation.Data != null ? RequestOperation.Data.Length : 0);
+outData = HashMAC((int)alg, key, RequestOperation.Data, 0, RequestOperation.Data != null ? RequestOperation.Data.Length : 0);
 }
 finally
 {
@@ -542,7 +529,7 @@ int DataLength;
 try
 {
 DataLength = RequestOperation.Data != null ? RequestOperation.Data.Length : 0;
-SBRandom.__Global.SBRndSeed(RequestOperation.Data, 0, DataLength);
+SBRandom.__Global.SBRndSeed(RequestOperation.Data ?? SBUtils.__Global.EmptyArray());
 }
 catch (Exception E)
 {

@@ -536,7 +536,7 @@ namespace SBKMIPBuiltInServer
 
 								if (Algo != 32767)
 								{
-									hashres = SBHashFunction.TElHashFunction.Hash(Algo, mac, RequestOperation.DerivationParameters.DerivationData, 0, (RequestOperation.DerivationParameters.DerivationData != null) ? (RequestOperation.DerivationParameters.DerivationData.Length) : (0));
+									hashres = HashMAC(Algo, mac, RequestOperation.DerivationParameters.DerivationData, 0, (RequestOperation.DerivationParameters.DerivationData != null) ? (RequestOperation.DerivationParameters.DerivationData.Length) : (0));
 								}
 								else
 								{

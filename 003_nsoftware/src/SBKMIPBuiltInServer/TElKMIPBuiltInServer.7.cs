@@ -2,24 +2,14 @@ namespace SBKMIPBuiltInServer {
 	using System;
 
 	using SBStrUtils;
-	using SBUniversalDataBuffer;
-	using SBUniversalDataReader;
-	using SBUniversalDataWriter;
 	using SBX509;
 	using SBCertValidator;
-	using SBKMIPConsts;
 	using SBKMIPMessage;
-	using SBKMIPResultMessage;
 	using SBKMIPAttributes;
 	using SBKMIPOperations;
-	using SBKMIPReqRespElements;
-	using SBKMIPServerInfo;
-	using SBKMIPKeyValue;
-	using SBKMIPTemplates;
 	using SBKMIPCommon;
 	using SBKMIPUtils;
 	using SBKMIPServer;
-	using SBKMIPExtensionSupport;
 	using SBUniversalCertStorage;
 	using SBCustomCertStorage;
 	using SBDumper;

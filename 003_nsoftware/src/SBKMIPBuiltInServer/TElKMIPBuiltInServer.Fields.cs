@@ -8,8 +8,8 @@ using SBX509Ex;
 
 // Written from their callers (issue 21): the fields of TElKMIPBuiltInServer that its first-commit parts use and no file of
 // the tree declares (the event fields are those its `event` accessors add to and remove from), and the base hooks for
-// authentication, operation attempts and message start/finish/undo, which no first-commit part overrides: they raise the
-// same events as TElKMIPServer's (the built-in server has no start/finish/undo events, so those hooks do nothing).
+// authentication, operation attempts and undo, which no first-commit part overrides: they raise the same events as
+// TElKMIPServer's (the built-in server has no undo event, so that hook does nothing; start/finish: Storage.cs).
 namespace SBKMIPBuiltInServer
 {
 	public partial class TElKMIPBuiltInServer
@@ -75,14 +75,6 @@ namespace SBKMIPBuiltInServer
 		}
 
 		protected internal override void DoUndoResponeses(TElKMIPResponseMessage ResponseMessage)
-		{
-		}
-
-		protected internal override void DoStartProcess()
-		{
-		}
-
-		protected internal override void DoFinishProcess(int OperationStatus)
 		{
 		}
 

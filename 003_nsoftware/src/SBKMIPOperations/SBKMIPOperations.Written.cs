@@ -238,6 +238,9 @@ namespace SBKMIPOperations
 			get { return FKeyFormatType; }
 			set { FKeyFormatType = value; }
 		}
+
+		/// <summary>Read by the built-in server's dump only; not carried in the payload here (0).</summary>
+		public int KeyCompressionType { get; set; }
 	}
 
 	public class TElKMIPDestroyRequest : TElKMIPUniqueIdentifierRequest
@@ -837,6 +840,9 @@ namespace SBKMIPOperations
 			get { return FAttributeIndex; }
 			set { FAttributeIndex = value; }
 		}
+
+		/// <summary>Whether an Attribute Index is given (an index of 0 is not written, as SavePayload does).</summary>
+		public bool IsSetAttributeIndex { get { return FAttributeIndex > 0; } }
 	}
 
 	/// <summary>Responses carrying a Unique Identifier and, except Activate's, the Attribute concerned.</summary>
