@@ -151,6 +151,52 @@ namespace Tests003
             Assert.Equal("Quarterly report", ((TElPDFString)((TElPDFDictionary)doc.PDFFile.FindObj(5, 0).Obj).GetItemByName("Title")).Str);
         }
 
+        static Core.CertificateEntry Entry(Org.BouncyCastle.X509.X509Certificate cert, Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair key)
+        {
+            byte[] der = cert.GetEncoded();
+            var entry = new Core.CertificateEntry(der, 0, der.Length);
+            if (key != null) entry.NativeCertificate.LoadKeyFromBuffer(Org.BouncyCastle.Pkcs.PrivateKeyInfoFactory.CreatePrivateKeyInfo(key.Private).ParsePrivateKey().GetEncoded());
+            return entry;
+        }
+
+        // PdfEncryptionEngine.Encrypt's certificate branch between OpenDocument and CloseDocument, then the decryptor
+        // engine with the recipient's key; a certificate that is no recipient is refused.
+        [Theory]
+        [InlineData(null)]  // AES-256, adbe.pkcs7.s5
+        [InlineData("RC4")] // adbe.pkcs7.s4
+        public void CertificateEncryptedDocumentIsDecryptedWithTheRecipientsKey(string algorithm)
+        {
+            var (key, cert) = Pkcs7MessageTests.MakeCert(0x51);
+            var engine = new Core.PdfEncryptionEngine(null, new object()) { Certificate = Entry(cert, null), Permissions = 64 };
+            if (algorithm != null) engine.EncryptionAlgorithm = algorithm;
+            var doc = Open(MinimalPdf());
+            var handler = new TElPDFPublicKeySecurityHandler();
+            doc.EncryptionHandler = handler;
+            engine.ApplySecurityHandler(handler);
+            int group = handler.AddRecipientGroup();
+            handler[group].AddRecipient(engine.Certificate.NativeCertificate);
+            Core.PdfOptionHelper.SavePermissions(engine.Permissions, handler[group].Permissions);
+            handler.CustomName = "Adobe.PPKLite";
+            doc.Encrypt();
+            byte[] encrypted = Save(doc);
+            string text = Encoding.GetEncoding(28591).GetString(encrypted);
+            Assert.Contains("/SubFilter /adbe.pkcs7." + (algorithm == null ? "s5" : "s4"), text);
+            Assert.DoesNotContain("(Hello) Tj", text);
+
+            var decryptor = new Core.PdfDecryptorCore(null, new object()) { DecryptionCertificate = Entry(cert, key) };
+            decryptor.FPDFDocument = Open(encrypted);
+            decryptor.EnsureDecrypted();
+            Assert.Equal(2, decryptor.GetEncryptionInfo().HandlerKind);
+            Assert.Equal(64, decryptor.GetEncryptionInfo().Permissions);
+            var plain = Open(Save(decryptor.FPDFDocument));
+            Assert.Equal(Content, Encoding.ASCII.GetString(((TElPDFStream)plain.PDFFile.FindObj(4, 0).Obj).Stream));
+
+            var (otherKey, other) = Pkcs7MessageTests.MakeCert(0x52);
+            decryptor = new Core.PdfDecryptorCore(null, new object()) { DecryptionCertificate = Entry(other, otherKey) };
+            decryptor.FPDFDocument = Open(encrypted);
+            Assert.Equal(26214406, Assert.Throws<Core.SecureBlackboxErrorBase>(() => decryptor.EnsureDecrypted()).GetErrorCode());
+        }
+
         [Fact]
         public void LicenceCheckWrongPasswordAndEncryptedInputAreRefused()
         {
