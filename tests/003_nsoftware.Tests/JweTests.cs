@@ -6,7 +6,7 @@ namespace Tests003
     /// <summary>JWE (TElJWEncryption) through the SymmetricCrypto component's engine (Core.CryptoEngine): encodings 3 (compact) and 4 (JSON).</summary>
     public class JweTests
     {
-        private static Core.CryptoEngine Jwe(byte[] key, string keyAlg, int encoding, bool decrypt)
+        internal static Core.CryptoEngine Jwe(byte[] key, string keyAlg, int encoding, bool decrypt)
         {
             var engine = SymmetricCryptoComponentTests.Engine(key, new byte[16]);
             engine.SetAlgorithmName("AES128");

@@ -1,7 +1,8 @@
 // Written for the build (issue 21): a symmetric operation context of the built-in provider, as 003g's narrow public-key context
 // (TElBuiltInPKICryptoContext) is for public-key operations; the first-commit TElBuiltInCryptoContext binds every family and stays
 // out. It holds the built-in cipher the factory creates for the algorithm and mode, keyed with the caller's key, initialized for
-// encryption or decryption; block and key sizes, mode and padding are the cipher's, the CTR byte order is a context property.
+// encryption or decryption; block and key sizes, mode and padding are the cipher's, the CTR byte order is a context property, and
+// so are GCM's nonce, tag size and associated-data phase.
 using SBCryptoProv;
 using SBCryptoProvBuiltIn;
 
@@ -77,6 +78,7 @@ namespace SBCryptoProvBuiltInSym
 				case TSBBuiltInSymmetricCryptoMode.cmCBC: return SBCryptoProv.__Global.SB_SYMENC_MODE_CBC;
 				case TSBBuiltInSymmetricCryptoMode.cmCTR: return SBCryptoProv.__Global.SB_SYMENC_MODE_CTR;
 				case TSBBuiltInSymmetricCryptoMode.cmCFB8: return SBCryptoProv.__Global.SB_SYMENC_MODE_CFB8;
+				case TSBBuiltInSymmetricCryptoMode.cmGCM: return SBCryptoProv.__Global.SB_SYMENC_MODE_GCM;
 				default: return SBCryptoProv.__Global.SB_SYMENC_MODE_DEFAULT;
 			}
 		}
@@ -88,6 +90,12 @@ namespace SBCryptoProvBuiltInSym
 		{
 			if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_CTR_LITTLE_ENDIAN))
 				return SBCryptoProvUtils.__Global.GetBufferFromBool(FSymCrypto.CTRLittleEndian);
+			if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEAD_NONCE))
+				return SBBufferUtils.__Global.CloneArray(FSymCrypto.Nonce);
+			if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEAD_TAG_SIZE))
+				return SBCryptoProvUtils.__Global.GetBufferFromInteger(FSymCrypto.TagSize);
+			if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEAD_ASSOCIATED_DATA))
+				return SBCryptoProvUtils.__Global.GetBufferFromBool(FSymCrypto.AssociatedData);
 			return Default;
 		}
 
@@ -96,6 +104,12 @@ namespace SBCryptoProvBuiltInSym
 		{
 			if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_CTR_LITTLE_ENDIAN))
 				FSymCrypto.CTRLittleEndian = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
+			else if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEAD_NONCE))
+				FSymCrypto.Nonce = SBBufferUtils.__Global.CloneArray(Value);
+			else if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEAD_TAG_SIZE))
+				FSymCrypto.TagSize = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(Value, 16);
+			else if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEAD_ASSOCIATED_DATA))
+				FSymCrypto.AssociatedData = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
 		}
 
 		public void Update(byte[] Buffer, int StartIndex, int Count, ref byte[] OutBuffer, int OutStartIndex, ref int OutCount, bool Encrypt)

@@ -1,7 +1,6 @@
 #if !SBFIPS
 
 using SBConstants;
-using SBBlockCipher;
 using SBUtils;
 using SBSymmetricCrypto;
 

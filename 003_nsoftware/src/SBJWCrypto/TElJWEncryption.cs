@@ -1,8 +1,9 @@
 // Written from its callers (issue 21; replaces TElJWEncryption.Declarations.cs): TElJWEncryption is absent from the first commit.
 // Only the members Core.CryptoEngine names: JWE (RFC 7516) in compact and flattened JSON serialization (the general JSON form's
 // "recipients" are read too), with "oct" keys: key management "dir" and A128KW/A192KW/A256KW (RFC 3394 over the built-in AES),
-// content encryption A128CBC-HS256/A192CBC-HS384/A256CBC-HS512 (RFC 7518 5.2), "zip":"DEF" (raw deflate). The other key
-// algorithms and the AxxxGCM contents raise: the engine hands over "oct" keys only and the built-in provider has no GCM.
+// content encryption A128CBC-HS256/A192CBC-HS384/A256CBC-HS512 (RFC 7518 5.2), "zip":"DEF" (raw deflate). AxxxGCM contents
+// (RFC 7518 5.3) and A128GCMKW/A192GCMKW/A256GCMKW ("iv" and "tag" header parameters, 4.7) run on the built-in provider's GCM.
+// The other key algorithms raise: the engine hands over "oct" keys only.
 namespace SBJWCrypto {
     using System;
 
@@ -53,6 +54,39 @@ namespace SBJWCrypto {
         
         private static int AESAlgorithm(int KeyLength) {
             return SBConstants.__Global.SB_ALGORITHM_CNT_AES128 + (KeyLength - 16) / 8;
+        }
+        
+        /// <summary>
+        /// AES-GCM with a 16-byte tag: the ciphertext with the tag appended, or the plaintext of ciphertext || tag, null when
+        /// the tag is wrong.
+        /// </summary>
+        protected internal byte[] AESGCM(byte[] Key, byte[] IV, byte[] Aad, byte[] Data, bool Encrypt) {
+            SBSymmetricCrypto.TElSymmetricKeyMaterial KM = new SBSymmetricCrypto.TElSymmetricKeyMaterial(GetCPM(), null);
+            SBSymmetricCrypto.TElSymmetricCrypto Crypto = new SBSymmetricCrypto.TElSymmetricCrypto(AESAlgorithm(Key.Length), SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM, GetCPM(), null);
+            try {
+                KM.Key = Key;
+                Crypto.KeyMaterial = KM;
+                Crypto.Nonce = IV;
+                byte[] Out = new byte[Data.Length + 16];
+                int Size = Out.Length;
+                if (Encrypt) {
+                    Crypto.EncryptAEAD(Aad, 0, Aad.Length, Data, 0, Data.Length, ref Out, 0, ref Size);
+                }
+                else {
+                    Crypto.DecryptAEAD(Aad, 0, Aad.Length, Data, 0, Data.Length, ref Out, 0, ref Size);
+                }
+                return SBBufferUtils.__Global.CloneArray(Out, 0, Size);
+            }
+            catch (SBSymmetricCrypto.EElSymmetricCryptoError) {
+                if (Encrypt) {
+                    throw;
+                }
+                return null;
+            }
+            finally {
+                Crypto.Free();
+                KM.Free();
+            }
         }
         
         /// <summary>
@@ -153,11 +187,8 @@ namespace SBJWCrypto {
             if (CurrentKey == null) {
                 throw new EElJWCryptoError("Unsupported key type");
             }
-            if (FEncAlgorithm > TSBJWEncAlgorithm.jwealA256CBC_HS512) {
-                throw new EElJWCryptoError("Unsupported encryption algorithm");
-            }
             byte[] Kek = CurrentKey.KeyValue;
-            byte[] Cek;
+            byte[] Cek, KwIV = null, KwTag = null;
             int CekLength = EncKeyLengths[(int) FEncAlgorithm];
             TSBJWKeyAlgorithm Algorithm = FKeyAlgorithm;
             if (Algorithm == TSBJWKeyAlgorithm.jwkalUnknown) {
@@ -166,6 +197,13 @@ namespace SBJWCrypto {
             if (Algorithm == TSBJWKeyAlgorithm.jwkalDirect) {
                 Cek = Kek;
                 FEncryptedKey = SBUtils.__Global.EmptyArray();
+            }
+            else if (Algorithm >= TSBJWKeyAlgorithm.jwkalA128GCMKW && Algorithm <= TSBJWKeyAlgorithm.jwkalA256GCMKW) {
+                Cek = GetRandom(CekLength);
+                KwIV = GetRandom(12);
+                byte[] Sealed = Kek.Length == 16 + 8 * (Algorithm - TSBJWKeyAlgorithm.jwkalA128GCMKW) ? AESGCM(Kek, KwIV, SBUtils.__Global.EmptyArray(), Cek, true) : null;
+                FEncryptedKey = Sealed != null ? SBBufferUtils.__Global.CloneArray(Sealed, 0, CekLength) : null;
+                KwTag = Sealed != null ? SBBufferUtils.__Global.CloneArray(Sealed, CekLength, 16) : null;
             }
             else {
                 if (Algorithm < TSBJWKeyAlgorithm.jwkalA128KW || Algorithm > TSBJWKeyAlgorithm.jwkalA256KW) {
@@ -182,6 +220,10 @@ namespace SBJWCrypto {
                 Header.Assign(FProtectedHeader);
                 UpdateHeadersFromKey(Header, UnprotectedHeader, null, CurrentKey);
                 SetStringValueInHeaders(Header, UnprotectedHeader, null, "alg", SKeyAlgorithmValues[(int) Algorithm]);
+                if (KwIV != null) {
+                    SetStringValueInHeaders(Header, UnprotectedHeader, null, "iv", __Global.Base64UrlEncodeBytes(KwIV));
+                    SetStringValueInHeaders(Header, UnprotectedHeader, null, "tag", __Global.Base64UrlEncodeBytes(KwTag));
+                }
                 Header.SetStringValue("enc", SEncAlgorithmValues[(int) FEncAlgorithm]);
                 if (FCompression == TSBJWCompression.jwcDeflate) {
                     Header.SetStringValue("zip", "DEF");
@@ -194,8 +236,16 @@ namespace SBJWCrypto {
             finally {
                 Header.Free();
             }
+            byte[] Data = FCompression == TSBJWCompression.jwcDeflate ? Deflate(FData, true) : FData;
+            if (FEncAlgorithm > TSBJWEncAlgorithm.jwealA256CBC_HS512) {
+                FIV = GetRandom(12);
+                byte[] Sealed = AESGCM(Cek, FIV, GetAad(), Data, true);
+                FCiphertext = SBBufferUtils.__Global.CloneArray(Sealed, 0, Data.Length);
+                FTag = SBBufferUtils.__Global.CloneArray(Sealed, Data.Length, 16);
+                return;
+            }
             FIV = GetRandom(16);
-            FCiphertext = SBSymmetricCrypto.TElSymmetricCrypto.Encrypt(AESAlgorithm(CekLength / 2), SBBufferUtils.__Global.CloneArray(Cek, CekLength / 2, CekLength / 2), FIV, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC, FCompression == TSBJWCompression.jwcDeflate ? Deflate(FData, true) : FData);
+            FCiphertext = SBSymmetricCrypto.TElSymmetricCrypto.Encrypt(AESAlgorithm(CekLength / 2), SBBufferUtils.__Global.CloneArray(Cek, CekLength / 2, CekLength / 2), FIV, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC, Data);
             FTag = CalcTag(FEncAlgorithm, Cek, GetAad());
         }
         
@@ -207,11 +257,8 @@ namespace SBJWCrypto {
             int Alg = Array.IndexOf(SKeyAlgorithmValues, GetStringValueFromHeaders(Header, UnprotectedHeader, PerRecipientHeader, false, "alg", ""));
             int Enc = Array.IndexOf(SEncAlgorithmValues, GetStringValueFromHeaders(Header, UnprotectedHeader, PerRecipientHeader, false, "enc", ""));
             string Zip = GetStringValueFromHeaders(Header, UnprotectedHeader, PerRecipientHeader, false, "zip", "");
-            if (Alg <= 0 || Enc < 0 || FIV.Length != 16) {
+            if (Alg <= 0 || Enc < 0 || FIV.Length != (Enc > (int) TSBJWEncAlgorithm.jwealA256CBC_HS512 ? 12 : 16)) {
                 return TSBJWDecryptionResult.jwdrInvalidInput;
-            }
-            if (Enc > (int) TSBJWEncAlgorithm.jwealA256CBC_HS512) {
-                throw new EElJWCryptoError("Unsupported encryption algorithm");
             }
             TElJWKey CurrentKey = GetKey("", TSBJWKeyType.jwkOctetSequence, 0, 0, Key, null);
             byte[] Kek = CurrentKey != null ? CurrentKey.KeyValue : null;
@@ -225,17 +272,27 @@ namespace SBJWCrypto {
                     return TSBJWDecryptionResult.jwdrInvalidAuthTag;
                 }
             }
+            else if (Kek != null && Alg >= (int) TSBJWKeyAlgorithm.jwkalA128GCMKW && Alg <= (int) TSBJWKeyAlgorithm.jwkalA256GCMKW && Kek.Length == 16 + 8 * (Alg - (int) TSBJWKeyAlgorithm.jwkalA128GCMKW)) {
+                byte[] KwTag = __Global.Base64UrlDecodeBytes(GetStringValueFromHeaders(Header, UnprotectedHeader, PerRecipientHeader, false, "tag", ""));
+                Cek = KwTag.Length == 16 ? AESGCM(Kek, __Global.Base64UrlDecodeBytes(GetStringValueFromHeaders(Header, UnprotectedHeader, PerRecipientHeader, false, "iv", "")), SBUtils.__Global.EmptyArray(), SBBufferUtils.__Global.SBConcatArrays(FEncryptedKey, KwTag), false) : null;
+                if (Cek == null) {
+                    return TSBJWDecryptionResult.jwdrInvalidAuthTag;
+                }
+            }
             if (Cek == null || Cek.Length != EncKeyLengths[Enc]) {
                 return TSBJWDecryptionResult.jwdrKeyNotFound;
             }
-            // The tag is compared in full before anything is decrypted.
-            byte[] Tag = CalcTag((TSBJWEncAlgorithm) Enc, Cek, GetAad());
+            // GCM opens and checks its tag in one call (a failed check gives no tag to match); the CBC-HMAC tag is compared in
+            // full before anything is decrypted.
+            bool Gcm = Enc > (int) TSBJWEncAlgorithm.jwealA256CBC_HS512;
+            byte[] Data = Gcm && FTag.Length == 16 ? AESGCM(Cek, FIV, GetAad(), SBBufferUtils.__Global.SBConcatArrays(FCiphertext, FTag), false) : null;
+            byte[] Tag = Gcm ? (Data != null ? FTag : SBUtils.__Global.EmptyArray()) : CalcTag((TSBJWEncAlgorithm) Enc, Cek, GetAad());
             int Diff = Tag.Length ^ FTag.Length;
             for (int K = 0; K < Tag.Length && K < FTag.Length; K++) Diff |= Tag[K] ^ FTag[K];
             if (Diff != 0) {
                 return TSBJWDecryptionResult.jwdrInvalidAuthTag;
             }
-            byte[] Data = SBSymmetricCrypto.TElSymmetricCrypto.Decrypt(AESAlgorithm(Cek.Length / 2), SBBufferUtils.__Global.CloneArray(Cek, Cek.Length / 2, Cek.Length / 2), FIV, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC, FCiphertext);
+            Data = Data ?? SBSymmetricCrypto.TElSymmetricCrypto.Decrypt(AESAlgorithm(Cek.Length / 2), SBBufferUtils.__Global.CloneArray(Cek, Cek.Length / 2, Cek.Length / 2), FIV, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC, FCiphertext);
             if (Zip.Length > 0) {
                 try {
                     Data = Zip == "DEF" ? Deflate(Data, false) : null;
