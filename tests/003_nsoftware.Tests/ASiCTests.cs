@@ -62,7 +62,7 @@ namespace Tests003
         }
 
         /// <summary>The container with doc.txt's content replaced.</summary>
-        static byte[] Tamper(byte[] zip)
+        internal static byte[] Tamper(byte[] zip)
         {
             var output = new MemoryStream();
             using (var a = new ZipArchive(new MemoryStream(zip)))

@@ -19,7 +19,9 @@ namespace SBASiCContainer
 	/// CAdES signature META-INF/signature*.p7s or timestamp token META-INF/timestamp*.tst). New signatures are made when the
 	/// container is compressed: the signed content (the file, or the manifest) goes into a detached CMS message and
 	/// OnExternalCAdESSign signs it (or, with no handler, the entry's certificate), or its digest is timestamped by the
-	/// TSP client. XAdES signatures need the XAdES model, which is not built: adding or loading them raises "unsupported".
+	/// TSP client. XAdES signatures are META-INF/signatures*.xml (an asic:XAdESSignatures element holding ds:Signature
+	/// elements whose detached references name the container entries), made through TElXMLSigner and TElXAdESSigner
+	/// and checked through TElXMLVerifier and TElXAdESVerifier.
 	/// </summary>
 	public class TElASiCContainer : TElZipWriter
 	{
@@ -120,7 +122,7 @@ namespace SBASiCContainer
 				if (Name.StartsWith("signature") && (Name.EndsWith(".p7s") || Name.EndsWith(".p7m")))
 					LoadCAdESSignature(E);
 				else if (Name.StartsWith("signature") && Name.EndsWith(".xml"))
-					throw new EElASiCError(SB_ASIC_ERROR_UNSUPPORTED, "XAdES signatures in ASiC containers are not supported");
+					LoadXAdESSignature(E);
 				else if (Name.StartsWith("timestamp") && Name.EndsWith(".tst"))
 					LoadTimestamp(E);
 			}
@@ -209,6 +211,23 @@ namespace SBASiCContainer
 				Entry.FSigningCertificate = Entry.FSignature.FindSigningCertificate();
 				Sig.FEntries.Add(Entry);
 			}
+			FSignatures.Add(Sig);
+		}
+
+		/// <summary>Each ds:Signature element of the signatures file is an entry, read through its XML/XAdES verifiers.</summary>
+		protected internal void LoadXAdESSignature(TElZipArchiveDirectoryEntry E)
+		{
+			TElASiCXAdESSignature Sig = new TElASiCXAdESSignature(this);
+			LoadSignedContent(Sig, E);
+			Sig.FXMLDocument = new SBXMLCore.TElXMLDOMDocument();
+			Sig.FXMLDocument.LoadFromStream(new MemoryStream(Sig.FContents));
+			for (SBXMLCore.TElXMLDOMNode N = Sig.FXMLDocument.DocumentElement.FirstChild; N != null; N = N.NextSibling)
+				if (N is SBXMLCore.TElXMLDOMElement && ((SBXMLCore.TElXMLDOMElement)N).LocalName == "Signature")
+				{
+					TElASiCXAdESSignatureEntry Entry = new TElASiCXAdESSignatureEntry(this);
+					Entry.Load((SBXMLCore.TElXMLDOMElement)N);
+					Sig.FEntries.Add(Entry);
+				}
 			FSignatures.Add(Sig);
 		}
 
@@ -332,9 +351,20 @@ namespace SBASiCContainer
 			return Sig;
 		}
 
+		/// <summary>A signatures file with one entry, signed when the container is written; references are added to the entry (ASiC-S: the data file when none is).</summary>
 		public TElASiCXAdESSignature AddXAdESSignature(TElX509Certificate Certificate, TElCustomCertStorage Chain, int SignatureMethod, int HashAlgorithm)
 		{
-			throw new EElASiCError(SB_ASIC_ERROR_UNSUPPORTED, "XAdES signatures in ASiC containers are not supported");
+			if (FSignatureForm == TSBASiCSignatureForm.asfSimple && FSignatures.Count > 0)
+				throw new EElASiCError(SB_ASIC_ERROR_INVALID_FORM, "An ASiC-S container holds one signature only");
+			TElASiCXAdESSignature Sig = new TElASiCXAdESSignature(this);
+			TElASiCXAdESSignatureEntry Entry = new TElASiCXAdESSignatureEntry(this);
+			Entry.FSigningCertificate = Certificate;
+			Entry.FSignatureMethod = (short)SignatureMethod;
+			Entry.FHashAlgorithm = HashAlgorithm;
+			Sig.FEntries.Add(Entry);
+			Sig.FNew = true;
+			FSignatures.Add(Sig);
+			return Sig;
 		}
 
 		/// <summary>A timestamp token (META-INF/timestamp*.tst) over the data file or its manifest, requested from Client when the container is written.</summary>
@@ -421,9 +451,18 @@ namespace SBASiCContainer
 			return Result;
 		}
 
+		/// <summary>Each loaded entry's signature value (TElXMLVerifier.ValidateSignature), then its references; returns the weakest.</summary>
 		public TSBASiCSignatureValidity Validate(TElASiCXAdESSignature Signature)
 		{
-			throw new EElASiCError(SB_ASIC_ERROR_UNSUPPORTED, "XAdES signatures in ASiC containers are not supported");
+			TSBASiCSignatureValidity Result = Signature.SignatureEntryCount == 0 ? TSBASiCSignatureValidity.asvUnknown : TSBASiCSignatureValidity.asvValidSignatureAndHash;
+			for (int i = 0; i < Signature.SignatureEntryCount; i++)
+			{
+				TElASiCXAdESSignatureEntry Entry = Signature[i];
+				Entry.FValidity = Entry.FVerifier == null ? TSBASiCSignatureValidity.asvUnknown : Entry.CheckReferences(Entry.FVerifier.ValidateSignature());
+				if (Entry.FValidity < Result)
+					Result = Entry.FValidity;
+			}
+			return Result;
 		}
 
 		/// <summary>The token's CMS signature, then its message imprint against the covered content (and, for ASiC-E, the manifest's digests).</summary>
@@ -506,12 +545,17 @@ namespace SBASiCContainer
 			for (int i = 0; i < FSignatures.Count; i++)
 			{
 				TElASiCSignature Sig = FSignatures[i] as TElASiCSignature;
-				if (!Sig.FNew || !(Sig is TElASiCCAdESSignature || Sig is TElASiCTimestamp))
+				if (!Sig.FNew)
 					continue;
 				bool IsTimestamp = Sig is TElASiCTimestamp;
 				byte[] Content;
 				string SigName;
-				if (FSignatureForm == TSBASiCSignatureForm.asfExtended)
+				if (Sig is TElASiCXAdESSignature)
+				{
+					SigName = FreeName("META-INF/signatures", ".xml");
+					Content = null;
+				}
+				else if (FSignatureForm == TSBASiCSignatureForm.asfExtended)
 				{
 					if (Sig.FManifest == null)
 						throw new EElASiCError(SB_ASIC_ERROR_INVALID_FORM, "An ASiC-E signature needs a manifest");
@@ -530,6 +574,8 @@ namespace SBASiCContainer
 				Sig.FSignedContent = Content;
 				if (IsTimestamp)
 					Stamp(Sig as TElASiCTimestamp, Content);
+				else if (Sig is TElASiCXAdESSignature)
+					(Sig as TElASiCXAdESSignature).Sign();
 				else
 					(Sig as TElASiCCAdESSignature).Sign(Content);
 				Sig.FFileName = SigName;
@@ -742,32 +788,179 @@ namespace SBASiCContainer
 		public TElASiCCAdESSignatureEntry this[int Index] { get { return FEntries[Index] as TElASiCCAdESSignatureEntry; } }
 	}
 
-	/// <summary>Declared: XAdES signatures need the XAdES model, which is not built; the container refuses them.</summary>
+	/// <summary>A XAdES signatures file (META-INF/signatures*.xml): an asic:XAdESSignatures element whose ds:Signature elements are the entries.</summary>
 	public class TElASiCXAdESSignature : TElASiCSignature
 	{
-		public TElASiCXAdESSignature() { FSignatureType = TSBASiCSignatureType.astXAdES; }
-		public int SignatureEntryCount { get { return 0; } }
-		public TElASiCXAdESSignatureEntry this[int Index] { get { throw new EElASiCError(TElASiCContainer.SB_ASIC_ERROR_UNSUPPORTED, "XAdES signatures in ASiC containers are not supported"); } }
-		public SBXMLCore.TElXMLDOMDocument XMLDocument { get { return null; } }
+		protected internal SBLists.ArrayList FEntries = new SBLists.ArrayList();
+		protected internal SBXMLCore.TElXMLDOMDocument FXMLDocument;
+
+		public TElASiCXAdESSignature(TElASiCContainer Container)
+		{
+			FContainer = Container;
+			FSignatureType = TSBASiCSignatureType.astXAdES;
+		}
+
+		public override void Destroy()
+		{
+			for (int i = 0; i < FEntries.Count; i++)
+				(FEntries[i] as IDisposable).Dispose();
+			FEntries.Clear();
+			base.Destroy();
+		}
+
+		/// <summary>A new XAdESSignatures document; each entry's signature is made into it and the document becomes the file's bytes.</summary>
+		protected internal void Sign()
+		{
+			FXMLDocument = new SBXMLCore.TElXMLDOMDocument();
+			SBXMLCore.TElXMLDOMElement Root = FXMLDocument.CreateElementNS(TElASiCContainer.ManifestNamespace, "asic:XAdESSignatures");
+			FXMLDocument.AppendChild(Root);
+			for (int i = 0; i < FEntries.Count; i++)
+				this[i].Sign(Root);
+			UpdateSignature();
+		}
+
+		/// <summary>Writes the (changed) XML document back as the file's bytes and into its container entry.</summary>
 		public void UpdateSignature()
 		{
-			throw new EElASiCError(TElASiCContainer.SB_ASIC_ERROR_UNSUPPORTED, "XAdES signatures in ASiC containers are not supported");
+			MemoryStream S = new MemoryStream();
+			FXMLDocument.SaveToStream(S);
+			FContents = S.ToArray();
+			if (FEntry != null)
+			{
+				FEntry.InputData = FContents;
+				FEntry.FileSize = (ulong)FContents.Length;
+				FEntry.FAlreadyCompressed = false;
+			}
 		}
+
+		public int SignatureEntryCount { get { return FEntries.Count; } }
+		public TElASiCXAdESSignatureEntry this[int Index] { get { return FEntries[Index] as TElASiCXAdESSignatureEntry; } }
+		public SBXMLCore.TElXMLDOMDocument XMLDocument { get { return FXMLDocument; } }
 	}
 
-	/// <summary>Declared with TElASiCXAdESSignature.</summary>
+	/// <summary>
+	/// One XAdES signature of a signatures file: its detached references to container entries (URI: the entry path, digest
+	/// of the entry bytes), made with TElXMLSigner/TElXAdESSigner (certificate in KeyInfo) or read with
+	/// TElXMLVerifier/TElXAdESVerifier.
+	/// </summary>
 	public class TElASiCXAdESSignatureEntry : SBBaseClasses.TSBDisposableBase
 	{
-		public SBXMLSig.TElXMLVerifier Verifier { get { return null; } }
-		public SBXMLAdESIntf.TElXAdESProcessor XAdESProcessor { get { return null; } }
-		public SBX509.TElX509Certificate SigningCertificate { get { return null; } }
-		public int HashAlgorithm { get { return SBConstants.__Global.SB_ALGORITHM_UNKNOWN; } }
-		public TSBASiCSignatureValidity Validity { get { return TSBASiCSignatureValidity.asvUnknown; } }
-		public int ReferenceCount { get { return 0; } }
-		public TElASiCManifestReference this[int Index] { get { throw new EElASiCError(TElASiCContainer.SB_ASIC_ERROR_UNSUPPORTED, "XAdES signatures in ASiC containers are not supported"); } }
+		protected internal TElASiCContainer FContainer;
+		protected internal SBXMLSig.TElXMLVerifier FVerifier;
+		protected internal SBXMLAdESIntf.TElXAdESProcessor FXAdESProcessor;
+		protected internal TElX509Certificate FSigningCertificate;
+		protected internal short FSignatureMethod;
+		protected internal int FHashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+		protected internal TSBASiCSignatureValidity FValidity = TSBASiCSignatureValidity.asvUnknown;
+		protected internal SBLists.ArrayList FReferences = new SBLists.ArrayList();
+
+		public TElASiCXAdESSignatureEntry(TElASiCContainer Container) { FContainer = Container; }
+
+		public SBXMLSig.TElXMLVerifier Verifier { get { return FVerifier; } }
+		public SBXMLAdESIntf.TElXAdESProcessor XAdESProcessor { get { return FXAdESProcessor; } }
+		public TElX509Certificate SigningCertificate { get { return FSigningCertificate; } }
+		public int HashAlgorithm { get { return FHashAlgorithm; } }
+		public TSBASiCSignatureValidity Validity { get { return FValidity; } }
+		public int ReferenceCount { get { return FReferences.Count; } }
+		public TElASiCManifestReference this[int Index] { get { return FReferences[Index] as TElASiCManifestReference; } }
+
 		public void AddReference(TElZipArchiveDirectoryEntry Entry, string MimeType = "")
 		{
-			throw new EElASiCError(TElASiCContainer.SB_ASIC_ERROR_UNSUPPORTED, "XAdES signatures in ASiC containers are not supported");
+			TElASiCManifestReference Ref = new TElASiCManifestReference();
+			Ref.FEntry = Entry;
+			Ref.FURI = Entry.Path;
+			Ref.FMimeType = MimeType;
+			Ref.FHashAlgorithm = FHashAlgorithm;
+			FReferences.Add(Ref);
+		}
+
+		/// <summary>
+		/// The references (an ASiC-S signature without one covers the data file), the container's OnPrepareXAdESSignature
+		/// (the XAdES signer's properties are generated after it when it did not), GenerateSignature, OnBeforeXAdESSign,
+		/// then the signature saved under Root; with OnExternalXAdESSign set, the handler generates and saves it instead.
+		/// </summary>
+		protected internal void Sign(SBXMLCore.TElXMLDOMElement Root)
+		{
+			TElASiCContainer C = FContainer;
+			if (FReferences.Count == 0 && C.FSignatureForm != TSBASiCSignatureForm.asfExtended && C.ASiCSSignedEntry() != null)
+				AddReference(C.ASiCSSignedEntry());
+			SBXMLSig.TElXMLSigner Signer = new SBXMLSig.TElXMLSigner(null);
+			SBXMLAdESIntf.TElXAdESSigner XAdES = new SBXMLAdESIntf.TElXAdESSigner(null);
+			Signer.XAdESProcessor = XAdES;
+			FXAdESProcessor = XAdES;
+			Signer.CanonicalizationMethod = 1;
+			Signer.SignatureMethod = FSignatureMethod;
+			Signer.IncludeKey = true;
+			SBXMLSec.TElXMLKeyInfoX509Data KI = new SBXMLSec.TElXMLKeyInfoX509Data(false);
+			KI.Certificate = FSigningCertificate;
+			KI.IncludeDataParams = SBXMLSec.__Global.xkidX509Certificate;
+			Signer.KeyData = KI;
+			short Method = SBXMLSec.__Global.HashAlgorithmToDigestMethod(FHashAlgorithm);
+			for (int i = 0; i < FReferences.Count; i++)
+			{
+				TElASiCManifestReference Ref = this[i];
+				SBXMLSec.TElXMLReference R = new SBXMLSec.TElXMLReference();
+				R.URI = Uri.EscapeUriString(Ref.FURI);
+				R.DigestMethod = Method;
+				R.DigestValue = Ref.FDigestValue = SBXMLSec.__Global.CalculateDigest(C.GetEntryData(Ref.FEntry), Method);
+				Signer.References.Add(R);
+			}
+			if (C.FOnPrepareXAdESSignature != null)
+				C.FOnPrepareXAdESSignature(C, Signer, XAdES);
+			if (XAdES.QualifyingProperties == null)
+				XAdES.Generate();
+			if (C.FOnExternalXAdESSign == null)
+				Signer.GenerateSignature();
+			if (C.FOnBeforeXAdESSign != null)
+				C.FOnBeforeXAdESSign(C, Signer, XAdES);
+			SBXMLCore.TElXMLDOMNode Node = Root;
+			if (C.FOnExternalXAdESSign != null)
+				C.FOnExternalXAdESSign(C, Signer, XAdES, Root);
+			else
+				Signer.Save(ref Node);
+		}
+
+		/// <summary>Reads a ds:Signature element: the verifiers, the references to container entries and the first KeyInfo certificate.</summary>
+		protected internal void Load(SBXMLCore.TElXMLDOMElement Element)
+		{
+			FVerifier = new SBXMLSig.TElXMLVerifier(null);
+			SBXMLAdESIntf.TElXAdESVerifier XAdES = new SBXMLAdESIntf.TElXAdESVerifier(null);
+			FVerifier.XAdESProcessor = XAdES;
+			FXAdESProcessor = XAdES;
+			FVerifier.Load(Element);
+			for (int i = 0; i < FVerifier.References.Count; i++)
+			{
+				SBXMLSec.TElXMLReference R = FVerifier.References[i];
+				if (string.IsNullOrEmpty(R.URI) || R.URI.StartsWith("#"))
+					continue;
+				TElASiCManifestReference Ref = new TElASiCManifestReference();
+				Ref.FURI = Uri.UnescapeDataString(R.URI);
+				Ref.FEntry = FContainer.Directory.EntryWithPath(Ref.FURI);
+				Ref.FHashAlgorithm = FHashAlgorithm = SBXMLSec.__Global.DigestMethodToHashAlgorithm(R.DigestMethod);
+				Ref.FDigestValue = R.DigestValue;
+				FReferences.Add(Ref);
+			}
+			TElMemoryCertStorage Certs = new TElMemoryCertStorage();
+			FVerifier.Signature.KeyInfo.ExtractAllCertificates(Certs);
+			if (Certs.Count > 0)
+				FSigningCertificate = Certs[0];
+		}
+
+		/// <summary>The steps after the signature value check: the same-document references (the signed properties), then each entry's digest.</summary>
+		protected internal TSBASiCSignatureValidity CheckReferences(bool SignatureValid)
+		{
+			if (!SignatureValid)
+				return TSBASiCSignatureValidity.asvInvalidSignature;
+			for (int i = 0; i < FVerifier.References.Count; i++)
+			{
+				SBXMLSec.TElXMLReference R = FVerifier.References[i];
+				if ((string.IsNullOrEmpty(R.URI) || R.URI.StartsWith("#")) && !FVerifier.ValidateReference(R))
+					return TSBASiCSignatureValidity.asvInvalidHash;
+			}
+			for (int i = 0; i < FReferences.Count; i++)
+				if (this[i].FEntry == null || !SBBufferUtils.__Global.CompareMem(TElASiCContainer.Digest(this[i].FHashAlgorithm, FContainer.GetEntryData(this[i].FEntry)), this[i].FDigestValue))
+					return TSBASiCSignatureValidity.asvInvalidHash;
+			return TSBASiCSignatureValidity.asvValidSignatureAndHash;
 		}
 	}
 
