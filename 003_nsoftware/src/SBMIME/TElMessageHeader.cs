@@ -16,6 +16,10 @@ namespace SBMIME
 		protected internal int fStreamPosBegin;
 		protected internal int fBodyLen;
 
+		public int StreamPosBegin { get { return fStreamPosBegin; } set { fStreamPosBegin = value; } }
+
+		public int BodyLen { get { return fBodyLen; } set { fBodyLen = value; } }
+
 		public TElMessageHeader() : base()
 		{
 		}

@@ -9,11 +9,80 @@ using SBLists;
 // Parse returns 8 for a multipart body without its boundary.
 namespace SBMIME
 {
+	/// <summary>A handler on a part writes the part in its place (OnAssemble) and, when the parser activates handlers, is made
+	/// from the registered handler classes for a part it handles (CanHandle) and decodes it after the part is parsed (OnParse,
+	/// pstDecode); an error of the decode (not a licence refusal) is kept in IsError/ErrorCode (its supplementary code when there is one).</summary>
 	public class TElMessagePartHandler : SBBaseClasses.TSBDisposableBase
 	{
 		public class MetaClass
 		{
 			public static readonly MetaClass Instance = new MetaClass();
+
+			public virtual Type ActualType() { return typeof(TElMessagePartHandler); }
+
+			public virtual object @new(object aParams) { return new TElMessagePartHandler(); }
+
+			public virtual string GetDescription() { return ""; }
+		}
+
+		protected internal TElMessagePart fElMessagePart;
+		protected internal bool fIsError;
+		protected internal int fErrorCode;
+		protected internal string fErrorText = "";
+
+		public virtual MetaClass GetMetaClass() { return MetaClass.Instance; }
+
+		protected internal virtual bool CanHandle(TElMessagePart Part) { return false; }
+
+		public bool IsBody()
+		{
+			return fElMessagePart != null && (fElMessagePart.fData.Length > 0 || (fElMessagePart.Stream != null && fElMessagePart.BodyLen > 0));
+		}
+
+		protected internal virtual int OnParse(Stream Source, string Boundary, string HeaderCharset, string BodyCharset, short AOptions, bool IgnoreHeaderNativeCharset, bool IgnoreBodyNativeCharset, bool bActivatePartHandlers, TElOnParseState State, int Item, ref bool bIsHandled, ref bool bStopParse)
+		{
+			return 0;
+		}
+
+		/// <summary>Writes the part as it is without the handler.</summary>
+		protected internal virtual int OnAssemble(TElMessagePart Part, Stream Destination, string Charset, TElHeaderEncoding HeaderEncoding, string BodyEncoding, string AttachEncoding)
+		{
+			Part.fMessagePartHandler = null;
+			try { return Part.Assemble(Destination, Charset, HeaderEncoding, BodyEncoding, AttachEncoding); }
+			finally { Part.fMessagePartHandler = this; }
+		}
+
+		/// <summary>The decode step (result 0, 1 or 9; 9 also when it raised).</summary>
+		protected internal int RunDecode(Stream Source, string Boundary, string HeaderCharset, string BodyCharset, short AOptions, bool IgnoreHeaderNativeCharset, bool IgnoreBodyNativeCharset, bool bActivatePartHandlers)
+		{
+			bool handled = false, stop = false;
+			fIsError = false;
+			fErrorCode = 0;
+			try
+			{
+				return OnParse(Source, Boundary, HeaderCharset, BodyCharset, AOptions, IgnoreHeaderNativeCharset, IgnoreBodyNativeCharset, bActivatePartHandlers, TElOnParseState.pstDecode, 0, ref handled, ref stop);
+			}
+			catch (SBBaseClasses.ESecureBlackboxError E) when (!(E is SBBaseClasses.EElLicenseError))
+			{
+				fIsError = true;
+				fErrorCode = E.SupplErrorCode != 0 ? E.SupplErrorCode : E.ErrorCode;
+				fErrorText = E.Message;
+				return 9;
+			}
+		}
+
+		/// <summary>The first registered handler class that handles the parsed part is put on it and decodes it.</summary>
+		protected internal static int ActivateHandler(TElMessagePart Part, int Result, Stream Source, string Boundary, string HeaderCharset, string BodyCharset, short AOptions, bool IgnoreHeaderNativeCharset, bool IgnoreBodyNativeCharset)
+		{
+			for (int i = 0; Result == TElMessagePart.PARSE_OK && i < __Global.RegisteredMessagePartHandlers.GetHandlersCount(); i++)
+			{
+				TElMessagePartHandler h = __Global.RegisteredMessagePartHandlers.GetHandlerClass(i).@new(null) as TElMessagePartHandler;
+				if (h == null || !h.CanHandle(Part)) continue;
+				h.fElMessagePart = Part;
+				Part.fMessagePartHandler = h;
+				return h.RunDecode(Source, Boundary, HeaderCharset, BodyCharset, AOptions, IgnoreHeaderNativeCharset, IgnoreBodyNativeCharset, true);
+			}
+			return Result;
 		}
 	}
 
@@ -54,7 +123,7 @@ namespace SBMIME
 
 		public TElMessagePart Parent { get { return fParent; } }
 
-		public TElMessagePartHandler MessagePartHandler { get { return fMessagePartHandler; } set { fMessagePartHandler = value; } }
+		public TElMessagePartHandler MessagePartHandler { get { return fMessagePartHandler; } set { fMessagePartHandler = value; if (value != null) value.fElMessagePart = this; } }
 
 		/// <summary>The Content-Type field (made when absent).</summary>
 		public TElMessageHeaderField HeaderContentTypeField
@@ -86,7 +155,7 @@ namespace SBMIME
 		/// <summary>The part's header field of that name (null when absent).</summary>
 		public TElMessageHeaderField this[string FieldName] { get { return fHeader.GetField(FieldName, 0); } }
 
-		public byte[] Data { get { return GetData(); } }
+		public byte[] Data { get { return GetData(); } set { SetData(value ?? new byte[0], 0, value == null ? 0 : value.Length); } }
 
 		public bool IsText()
 		{
@@ -242,7 +311,8 @@ namespace SBMIME
 			return fText == null ? (byte[])fData.Clone() : TextEncoding(CharsetOf(fMessage == null ? "" : fMessage.Charset)).GetBytes(fText);
 		}
 
-		public int DataSize { get { return GetData().Length; } }
+		/// <summary>The size of the data (set along with Data by the S/MIME handler; the data itself gives it).</summary>
+		public int DataSize { get { return GetData().Length; } set { } }
 
 		public virtual void SetText(string Text)
 		{
@@ -304,6 +374,7 @@ namespace SBMIME
 		/// Content-Type charset, else Charset (us-ascii text that needs more: UTF-8), which is then named there.</summary>
 		public virtual int Assemble(Stream Destination, string Charset, TElHeaderEncoding HeaderEncoding, string BodyEncoding, string AttachEncoding, bool bAssembleSource = false)
 		{
+			if (fMessagePartHandler != null) return fMessagePartHandler.OnAssemble(this, Destination, Charset, HeaderEncoding, BodyEncoding, AttachEncoding);
 			byte[] body;
 			bool isText = fText != null;
 			if (isText)
@@ -344,7 +415,7 @@ namespace SBMIME
 				fText = null;
 				fData = raw;
 			}
-			return PARSE_OK;
+			return bActivatePartHandlers ? TElMessagePartHandler.ActivateHandler(this, PARSE_OK, Source, Boundary, HeaderCharset, BodyCharset, Options, IgnoreHeaderNativeCharset, IgnoreBodyNativeCharset) : PARSE_OK;
 		}
 
 		protected static bool Is7Bit(byte[] b)
@@ -559,6 +630,7 @@ namespace SBMIME
 		/// "--boundary" line and the closing "--boundary--" line.</summary>
 		public override int Assemble(Stream Destination, string Charset, TElHeaderEncoding HeaderEncoding, string BodyEncoding, string AttachEncoding, bool bAssembleSource = false)
 		{
+			if (fMessagePartHandler != null) return fMessagePartHandler.OnAssemble(this, Destination, Charset, HeaderEncoding, BodyEncoding, AttachEncoding);
 			string b = Boundary;
 			if (string.IsNullOrEmpty(b))
 			{
@@ -585,6 +657,7 @@ namespace SBMIME
 		{
 			fHeader = Header;
 			fParts.Clear();
+			fStream = Source;
 			string b = this.Boundary;
 			if (string.IsNullOrEmpty(b)) return PARSE_MALFORMED;
 			long srcStart = Source.CanSeek ? Source.Position : 0;
@@ -609,16 +682,18 @@ namespace SBMIME
 				string cs = HeaderCharset;
 				h.Parse(hdr, ref cs, IgnoreHeaderNativeCharset);
 				// Where the part's (still encoded) body lies in Source, for readers that copy it from there (Core.MultipartMessage).
-				h.fStreamPosBegin = (int)srcStart + eol + (int)seg.Position;
-				h.fBodyLen = end - eol - 2 - (int)seg.Position;
+				h.fStreamPosBegin = (int)srcStart + eol;
+				h.fBodyLen = (int)seg.Position;
 				TElMessagePart p = MetaClass.Instance.CreatePartForHeader(h, fMessage, this);
+				p.fStreamPosBegin = (int)srcStart + eol + (int)seg.Position;
+				p.fBodyLen = end - eol - 2 - (int)seg.Position;
 				int pr = p.Parse(h, seg, b, HeaderCharset, BodyCharset, Options, IgnoreHeaderNativeCharset, IgnoreBodyNativeCharset, bActivatePartHandlers);
 				fParts.Add(p);
 				if (result == PARSE_OK) result = pr;
 				if (next < 0) break;
 				pos = next;
 			}
-			return result;
+			return bActivatePartHandlers ? TElMessagePartHandler.ActivateHandler(this, result, Source, Boundary, HeaderCharset, BodyCharset, Options, IgnoreHeaderNativeCharset, IgnoreBodyNativeCharset) : result;
 		}
 	}
 }

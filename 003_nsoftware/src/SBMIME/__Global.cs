@@ -36,6 +36,9 @@ namespace SBMIME
 	{
 		public static readonly Random Random = new Random();
 
+		/// <summary>The part handler classes the parser tries on each part (the S/MIME units register theirs).</summary>
+		public static readonly TElRegisteredMessagePartHandlers RegisteredMessagePartHandlers = new TElRegisteredMessagePartHandlers();
+
 		private static bool bIsInit;
 
 		/// <summary>The unit's registration: the charset tables the converter reads.</summary>
@@ -180,6 +183,11 @@ namespace SBMIME
 
 		/// <summary>Reads the header block from Source: its lines up to the empty line, which is consumed (the stream is left at
 		/// the body); at most MaxSize bytes. The result ends with the last field's CRLF.</summary>
+		public static byte[] GetHeaderFromStream(Stream Source)
+		{
+			return GetHeaderFromStream(Source, 32768);
+		}
+
 		public static byte[] GetHeaderFromStream(Stream Source, int MaxSize)
 		{
 			MemoryStream m = new MemoryStream();

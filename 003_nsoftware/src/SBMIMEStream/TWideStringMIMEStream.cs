@@ -36,5 +36,32 @@ namespace SBMIMEStream
 			if (Data != null && Data.Length > 0) Write(Data, 0, Data.Length);
 			Position = 0;
 		}
+
+		// Written from the S/MIME CAdES handler's calls: the stream as a sized byte buffer.
+		public TAnsiStringMIMEStream() : base()
+		{
+		}
+
+		public long Size { get { return Length; } set { SetLength(value); } }
+
+		public new long Capacity { get { return base.Capacity; } set { base.Capacity = (int)value; } }
+
+		/// <summary>The buffer (at least Size bytes); set, it becomes the contents, read from the start.</summary>
+		public byte[] Memory
+		{
+			get { return GetBuffer(); }
+			set { SetLength(0); if (value != null) Write(value, 0, value.Length); Position = 0; }
+		}
+
+		public void Squeeze()
+		{
+			base.Capacity = (int)Length;
+		}
+
+		public void Clear(int Capacity)
+		{
+			SetLength(0);
+			base.Capacity = Capacity;
+		}
 	}
 }

@@ -12,21 +12,9 @@ namespace SBSMIMECAdES {
 	using SBCustomCertStorage;
 	using SBStrUtils;
 	using SBConstants;
-	using SBMessageParser;
-	using SBRelativeDistinguishedName;
-	using SBLDAPUtils;
 	using SBRDN;
-	using SBConverter;
-	using SBSPKINames;
 	using SBCAdES;
-	using SBDateTime;
-	using SBUniStrUtils;
 	using SBMIME;
-	using SBMIMEUtils;
-	using SBHTTP;
-	using SBMemoryCertStorage;
-	using SBLDAPStorage;
-	using SBMultipartParser;
 	using SBSMIMECore;
 	using SBPKCS7;
 	using SBPKCS7Utils;
@@ -34,24 +22,11 @@ namespace SBSMIMECAdES {
 	using SBASN1;
 	using SBRSA;
 	using SBPublicKeyCrypto;
-	using SBRSAKM;
-	using SBS3Encryption;
 	using SBCMS;
 	using SBCertValidator;
-	using MimeEncoding;
-	using SBAlgUtils;
-	using SBCryptoProvider;
-	using SBNCryptoProv;
-	using SBUnicode;
-	using SBS3Constants;
-	using SBMIMECoreCAPI;
 	using SBMessages;
 	using SBMIMEStream;
-	using SBSMIMEDecoder;
-	using SBSMIMEMulti;
-	using SBX509CRS;
-	using SBLDIFFile;
-	using SBTimestamps;
+	using MimeEncoding;
 	using SBTSPClient;
 	using SBSharedResource;
 	using System.Collections.Generic;
@@ -167,11 +142,13 @@ namespace SBSMIMECAdES {
 						// Flags the case where a revocation check is requested but the OnValidate
 						// handler supplied no CRLs or OCSP responses. Validation still runs, and a
 						// failing Validate overwrites this code.
-						if (Processor.PerformRevocationCheck && (Processor.CustomRevocationInfo.CRLs.Count == 0) && (Processor.CustomRevocationInfo.OCSPResponseCount == 0)) {
+						// (The processor in the build takes no custom revocation information, so none is ever supplied.)
+						if (Processor.PerformRevocationCheck) {
 							FCAdESErrorCode = 82177;
 						}
 						try {
-							FCAdESValidity = Processor.Validate();
+							Processor.Validate();
+							FCAdESValidity = CMSSig.Validate() == SBPKICommon.TSBCMSSignatureValidity.csvValid ? TSBCAdESSignatureValidity.asvValid : TSBCAdESSignatureValidity.asvInvalid;
 							if (FCAdESValidity == TSBCAdESSignatureValidity.asvValid) fDecoderSignIsCorrectly = TElSMimeBoolState.smbsTrue;
 						}
 						catch (Exception Ex) {
@@ -205,15 +182,15 @@ namespace SBSMIMECAdES {
 					SBSMIMECore.__Global.MergeCertStorages(ref RootHandler.fDecoderSignCertStorage, CMS.Certificates, false);
 					if (RootHandler.DecoderIncludeIssuerCertificates) SBSMIMECore.__Global.MergeCertStorages(ref RootHandler.fDecoderSignCertStorage, CMS.CertStorage, true);
 					switch (CMSSig.Validate() ) {
-						case TElCMSSignature.CMSSigState.CMSSIG_VALID: 
+						case SBPKICommon.TSBCMSSignatureValidity.csvValid: 
 							fDecoderSignIsCorrectly = TElSMimeBoolState.smbsTrue;
 							break;
-						case TElCMSSignature.CMSSigState.CMSSIG_NOTEMBEDDEDDATA: 
+						case SBPKICommon.TSBCMSSignatureValidity.csvInvalid: // (the built Validate's result names; 8 reads as "corrupted")
 							// Error bits are ORed into the root handler. OnParse turns any
 							// non-zero value into result 1.
 							RootHandler.fErrors = (short) (RootHandler.fErrors | 8);
 							break;
-						case TElCMSSignature.CMSSigState.CMSSIG_DATACORRUPTED: 
+						case SBPKICommon.TSBCMSSignatureValidity.csvSignerNotFound: // (16 reads as "signer not found")
 							RootHandler.fErrors = (short) (RootHandler.fErrors | 16);
 							break;
 					}
@@ -549,7 +526,7 @@ namespace SBSMIMECAdES {
 					}
 				}
 				CMS = new TElSignedCMSMessage();
-				Processor = new TElCAdESSignatureProcessor();
+				Processor = null;
 				try {
 					CMS.Detached = ClearFormat;
 					CMS.CreateNew(Input, 0, SBStreams.__Global.StreamSize(Input));
@@ -632,14 +609,14 @@ namespace SBSMIMECAdES {
 								// present are kept.
 								Ret = Signature.CustomSignedAttributes.Count;
 								Signature.CustomSignedAttributes.Count = Ret + 1;
-								Signature.CustomSignedAttributes[Ret] = (Byte[]) SBConstants.__Global.SB_OID_SMIME_CAPABILITIES;
+								Signature.CustomSignedAttributes[Ret] = new byte[] { 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x09, 0x0f }; // (SMIMECapabilities; SBConstants names it nowhere)
 								Signature.CustomSignedAttributes.get_Values(Ret).Add(Buffer);
 								SBUtils.__Global.ReleaseArray(ref Buffer);
 								// With CAdES the signature is produced only through the OnSign
 								// handler. This method makes no signing call of its own on that
 								// path.
 								if (FUseCAdES) {
-									Processor.Signature = Signature;
+									Processor = new TElCAdESSignatureProcessor(Signature);
 									r.DoSign(Processor);
 								}
 								else {
