@@ -499,7 +499,8 @@ namespace Core {
                                                     (FArchive as SBArcTar.TElTarWriter).Add(tarEntry, SBUtils.__Global.EmptyArray(), 0, 0, file.FileName, 0, null);
                                                     break;
                                                 default:
-                                                    (FArchive as SBArcTar.TElTarWriter).Add(tarEntry, file.DiskPath, 0, null);
+                                                    tarEntry = (FArchive as SBArcTar.TElTarWriter).Add(tarEntry, file.DiskPath, 0, null);
+                                                    tarEntry.FileName = SBStrUtils.__Global.ZipPathLastComponent(file.FullPath);
                                                     break;
                                             }
                                             break;
@@ -592,6 +593,7 @@ namespace Core {
                                             break;
                                         default:
                                             tarEntry = (FArchive as SBArcTar.TElTarWriter).Add(tarEntry, file.DiskPath, 0, null);
+                                            tarEntry.FileName = SBStrUtils.__Global.ZipPathLastComponent(file.FullPath);
                                             break;
                                     }
                                     if (!SBStrUtils.__Global.StringIsEmpty(file.ModifiedTimeText)) {

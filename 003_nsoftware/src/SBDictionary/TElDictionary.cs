@@ -21,5 +21,10 @@ namespace SBDictionary
 		public void Add(string Key, object Value) { FItems[Key ?? ""] = Value; }
 
 		public void Clear() { FItems.Clear(); }
+
+		/// <summary>Sets the object under Key (SBArcTar's entry lookups).</summary>
+		public void SetItem(string Key, object Value) { FItems[Key ?? ""] = Value; }
+
+		public void Remove(string Key) { FItems.Remove(Key ?? ""); }
 	}
 }

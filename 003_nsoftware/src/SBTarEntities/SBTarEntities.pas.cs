@@ -1,15 +1,10 @@
 using System.Runtime.CompilerServices;
 
-using SBArrayBuilder;
 using SBConstants;
 using SBZlib;
-using SBGZIP;
-using SBIOStreams;
-using SBStringTree;
 using SBStrUtils;
 using SBTar;
 using SBUtils;
-using SBStringUtils;
 using SBTypes;
 using SBStringList;
 

@@ -293,7 +293,7 @@ namespace SBTarEntities
 
 namespace SBTarUtils
 {
-	public class __Global
+	public partial class __Global
 	{
 public const string SInvalidClassOwner = "Invalid class owner"; 
 public const string SInternalError = "Internal error"; 
