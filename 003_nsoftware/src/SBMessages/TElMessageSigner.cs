@@ -3,8 +3,8 @@
 // (issuer and serial number, RSA PKCS #1 v1.5, RSA-PSS with UsePSS (SBRSA's SignPSS, salt as long as the hash, MGF1 with it)
 // or ECDSA (the built-in provider's) over the DER of the signed attributes: content type, signing time when set,
 // message digest), the content (when IncludeContent: the engine passes true for embedded, false for detached signatures) and the signer's certificate. The hash is SHA-256 unless
-// HashAlgorithm is set (the caller names no default). MAC signatures and other keys return 8200 (unsupported
-// algorithm); no signing certificate 8194, as the decryptor's codes.
+// HashAlgorithm is set (the caller names no default). Other keys return 8200 (unsupported algorithm); no signing
+// certificate 8194, as the decryptor's codes. Countersigning and MAC signing: TElMessageSigner.Engine.cs.
 using System.IO;
 using SBPKCS7;
 
@@ -109,56 +109,18 @@ namespace SBMessages
 		{
 			Result = null;
 			Data = Data ?? new byte[0];
-			byte[] sigOID = SignatureOID(FHashAlgorithm);
-			if (FSignatureType != TSBMessageSignatureType.mstPublicKey || FInputIsHash || sigOID == null)
-				return 8200;
-			SBX509.TElX509Certificate cert = null;
-			for (int i = 0; FCertStorage != null && i < FCertStorage.Count && cert == null; i++)
-				if (FCertStorage[i].PrivateKeyExists)
-					cert = FCertStorage[i];
-			if (cert == null)
-				return 8194;
-			SBPublicKeyCrypto.TElPublicKeyMaterial km = cert.KeyMaterial;
-			bool ec = km is SBPublicKeyCrypto.TElECKeyMaterial;
-			if (!ec && !(km is SBPublicKeyCrypto.TElRSAKeyMaterial))
-				return 8200;
-
+			if (FSignatureType == TSBMessageSignatureType.mstMAC && !FInputIsHash)
+				return MacToBuffer(Data, IncludeContent, out Result);
+			SBX509.TElX509Certificate cert;
+			int r = FindSigningCertificate(out cert);
+			if (r != 0)
+				return r;
 			TElPKCS7Signer signer;
 			TElPKCS7Message msg = BuildMessage(Data, IncludeContent, cert, out signer);
 			try
 			{
-				byte[] signed = signer.AuthenticatedAttributesPlain;
-				byte[] sig = null;
-				int sigSize = 0;
-				if (FUsePSS && !ec)
-				{
-					byte[] h = SBHashFunction.TElHashFunction.Hash(FHashAlgorithm, signed, 0, signed.Length), blob;
-					signer.DigestEncryptionAlgorithm = SBConstants.__Global.SB_OID_RSAPSS;
-					signer.DigestEncryptionAlgorithmParams = SBPublicKeyCrypto.TElRSAKeyMaterialParams.WritePSSParams(SBPublicKeyCrypto.TElRSAKeyMaterial.MetaClass.Instance, FHashAlgorithm, h.Length, FHashAlgorithm, 1);
-					cert.SaveKeyToBuffer(out blob);
-					SBRSA.__Global.SignPSS(h, 0, h.Length, FHashAlgorithm, h.Length, blob, 0, blob.Length, ref sig, 0, ref sigSize, null);
-					sig = new byte[sigSize];
-					if (!SBRSA.__Global.SignPSS(h, 0, h.Length, FHashAlgorithm, h.Length, blob, 0, blob.Length, ref sig, 0, ref sigSize, null))
-						return 8200;
-				}
-				else
-				{
-					if (ec)
-					{
-						signer.DigestEncryptionAlgorithm = SBConstants.__Global.GetOIDBySigAlgorithm(SBConstants.__Global.GetSigAlgorithmByHashAlgorithm(SBConstants.ConstantGroups.SB_CERT_ALGORITHM_EC, FHashAlgorithm));
-						signer.DigestEncryptionAlgorithmParams = new byte[0];
-						signer.FWriteNullInDigestEncryptionAlgID = false; // ECDSA identifiers carry no parameters (RFC 5754)
-					}
-					SBPublicKeyCrypto.TElPublicKeyCrypto crypto = ec ? (SBPublicKeyCrypto.TElPublicKeyCrypto)new SBPublicKeyCrypto.TElECDSAPublicKeyCrypto(signer.DigestEncryptionAlgorithm)
-						: new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(sigOID);
-					crypto.KeyMaterial = km;
-					crypto.SignDetached(signed, 0, signed.Length, ref sig, 0, ref sigSize);
-					sig = new byte[sigSize];
-					crypto.SignDetached(signed, 0, signed.Length, ref sig, 0, ref sigSize);
-					SBUtils.__Global.SetLength(ref sig, sigSize);
-				}
-				signer.EncryptedDigest = sig;
-
+				if ((r = SignAttributes(signer, cert)) != 0)
+					return r;
 				bool cancel = false;
 				if (OnProgress != null)
 					OnProgress(this, Data.Length, Data.Length, ref cancel);
@@ -170,6 +132,62 @@ namespace SBMessages
 			{
 				msg.Free();
 			}
+		}
+
+		// The first certificate of CertStorage with a private key, an RSA or EC one.
+		int FindSigningCertificate(out SBX509.TElX509Certificate cert)
+		{
+			cert = null;
+			if (FSignatureType != TSBMessageSignatureType.mstPublicKey || FInputIsHash || SignatureOID(FHashAlgorithm) == null)
+				return 8200;
+			for (int i = 0; FCertStorage != null && i < FCertStorage.Count && cert == null; i++)
+				if (FCertStorage[i].PrivateKeyExists)
+					cert = FCertStorage[i];
+			if (cert == null)
+				return 8194;
+			SBPublicKeyCrypto.TElPublicKeyMaterial km = cert.KeyMaterial;
+			if (!(km is SBPublicKeyCrypto.TElECKeyMaterial) && !(km is SBPublicKeyCrypto.TElRSAKeyMaterial))
+				return 8200;
+			return 0;
+		}
+
+		// Signs the signer's signed attributes with cert's key into its signature value.
+		int SignAttributes(TElPKCS7Signer signer, SBX509.TElX509Certificate cert)
+		{
+			SBPublicKeyCrypto.TElPublicKeyMaterial km = cert.KeyMaterial;
+			bool ec = km is SBPublicKeyCrypto.TElECKeyMaterial;
+			byte[] signed = signer.AuthenticatedAttributesPlain;
+			byte[] sig = null;
+			int sigSize = 0;
+			if (FUsePSS && !ec)
+			{
+				byte[] h = SBHashFunction.TElHashFunction.Hash(FHashAlgorithm, signed, 0, signed.Length), blob;
+				signer.DigestEncryptionAlgorithm = SBConstants.__Global.SB_OID_RSAPSS;
+				signer.DigestEncryptionAlgorithmParams = SBPublicKeyCrypto.TElRSAKeyMaterialParams.WritePSSParams(SBPublicKeyCrypto.TElRSAKeyMaterial.MetaClass.Instance, FHashAlgorithm, h.Length, FHashAlgorithm, 1);
+				cert.SaveKeyToBuffer(out blob);
+				SBRSA.__Global.SignPSS(h, 0, h.Length, FHashAlgorithm, h.Length, blob, 0, blob.Length, ref sig, 0, ref sigSize, null);
+				sig = new byte[sigSize];
+				if (!SBRSA.__Global.SignPSS(h, 0, h.Length, FHashAlgorithm, h.Length, blob, 0, blob.Length, ref sig, 0, ref sigSize, null))
+					return 8200;
+			}
+			else
+			{
+				if (ec)
+				{
+					signer.DigestEncryptionAlgorithm = SBConstants.__Global.GetOIDBySigAlgorithm(SBConstants.__Global.GetSigAlgorithmByHashAlgorithm(SBConstants.ConstantGroups.SB_CERT_ALGORITHM_EC, FHashAlgorithm));
+					signer.DigestEncryptionAlgorithmParams = new byte[0];
+					signer.FWriteNullInDigestEncryptionAlgID = false; // ECDSA identifiers carry no parameters (RFC 5754)
+				}
+				SBPublicKeyCrypto.TElPublicKeyCrypto crypto = ec ? (SBPublicKeyCrypto.TElPublicKeyCrypto)new SBPublicKeyCrypto.TElECDSAPublicKeyCrypto(signer.DigestEncryptionAlgorithm)
+					: new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(SignatureOID(FHashAlgorithm));
+				crypto.KeyMaterial = km;
+				crypto.SignDetached(signed, 0, signed.Length, ref sig, 0, ref sigSize);
+				sig = new byte[sigSize];
+				crypto.SignDetached(signed, 0, signed.Length, ref sig, 0, ref sigSize);
+				SBUtils.__Global.SetLength(ref sig, sigSize);
+			}
+			signer.EncryptedDigest = sig;
+			return 0;
 		}
 
 		// The SignedData Sign writes, with its signer and signed attributes, before the signature value (Cert may be null:
