@@ -92,4 +92,25 @@ public class TLSServerTests
         Assert.Equal("80 local", error);
         server.Stop();
     }
+
+    [Fact]
+    public void ClientReportsTheNegotiatedSuiteInTLSEstablished()
+    {
+        var server = StartServer(new TLSServer(), ServerCertificate());
+        var component = new TLSClient();
+        string established = null;
+        component.OnTLSCertValidate += (s, e) => e.Accept = true;
+        component.OnTLSEstablished += (s, e) => established = e.Host + " " + e.Version + " " + e.Ciphersuite;
+        var client = new Core.TlsClient(component, new object());
+        client.Connect("localhost", server.GetBoundPort());
+        Assert.Equal("localhost TLS 1.2 TLS_ECDHE_RSA_WITH_AES_128_GCM_SHA256", established);
+        Assert.Equal("TLS_ECDHE_RSA_WITH_AES_128_GCM_SHA256", new TLSConnectionInfo(client.GetHandshakeInfo()).Ciphersuite);
+        client.Disconnect();
+
+        // Error path: a client that accepts only ECDSA suites finds none the server (an RSA certificate) can use.
+        client = Client();
+        client.GetSessionSettings().SetCipherSuites("TLS_ECDHE_ECDSA_WITH_AES_128_GCM_SHA256");
+        Assert.Throws<Core.SecureBlackboxErrorBase>(() => client.Connect("localhost", server.GetBoundPort()));
+        server.Stop();
+    }
 }

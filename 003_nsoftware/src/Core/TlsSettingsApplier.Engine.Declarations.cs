@@ -32,14 +32,10 @@ namespace Core
 		}
 
 		// The written simple SSL client's data channel stands where the engine's client was (TElCustomSimpleSSLClient.Client).
-		// Its TLS (BouncyCastle) offers its default suites, groups and extensions: an empty list, the default, changes nothing
-		// (as in the first-commit members); a list that names any raises "unsupported".
-		protected internal static void ApplyTLSCiphersuites(SBSimpleSSL.TElSimpleSSLDataChannel Client, string Value)
-		{
-			if (!string.IsNullOrEmpty(Value))
-				ValueUtilities.ThrowNotSupported();
-		}
-
+		// Its cipher suites are set by the first-commit ApplyTLSCiphersuites (TlsSettingsApplier.FTPS.cs; the channel is an
+		// engine client) and offered by the written client. Its TLS (BouncyCastle) offers its default groups and extensions:
+		// an empty list, the default, changes nothing (as in the first-commit members); a list that names any raises
+		// "unsupported".
 		protected internal static void ApplyTLSECCurves(SBSimpleSSL.TElSimpleSSLDataChannel Client, string Value)
 		{
 			if (!string.IsNullOrEmpty(Value))
@@ -50,12 +46,6 @@ namespace Core
 		{
 			if (!string.IsNullOrEmpty(Extensions))
 				ValueUtilities.ThrowNotSupported();
-		}
-
-		public static int FindCipherSuiteIndex(string name)
-		{
-			ValueUtilities.ThrowNotSupported();
-			return -1;
 		}
 	}
 }

@@ -1,5 +1,5 @@
 // Moved unchanged from Core/TlsSettingsApplier.cs (issue 21; that file stays out of the build): the cipher-suite name
-// lookup the TLS server host (Core/TlsServerHost.cs) calls.
+// lookups the TLS server host (Core/TlsServerHost.cs) and the TLS settings base (Core/TlsClientSettingsBase.cs) call.
 namespace Core
 {
 	public partial class TlsSettingsApplier
@@ -15,6 +15,23 @@ namespace Core
 			else
 			{
 				result = "";
+			}
+
+			return result;
+		}
+
+		public static int FindCipherSuiteIndex(string name)
+		{
+			// An unknown name returns 0, the same as a match at index 0, so callers cannot tell
+			// them apart.
+			int result = 0;
+			for (int index = 0; index <= 241; index++)
+			{
+				if (SBStrUtils.__Global.StringEquals(name, SBSSLConstants.__Global.SSLCipherSuiteNames[index], true))
+				{
+					result = index;
+					break;
+				}
 			}
 
 			return result;

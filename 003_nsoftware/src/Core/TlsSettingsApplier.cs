@@ -683,22 +683,7 @@ namespace Core
 			return result;
 		}
 
-		public static int FindCipherSuiteIndex(string name)
-		{
-			// An unknown name returns 0, the same as a match at index 0, so callers cannot tell
-			// them apart.
-			int result = 0;
-			for (int index = 0; index <= 241; index++)
-			{
-				if (SBStrUtils.__Global.StringEquals(name, SBSSLConstants.__Global.SSLCipherSuiteNames[index], true))
-				{
-					result = index;
-					break;
-				}
-			}
-
-			return result;
-		}
+		// FindCipherSuiteIndex moved unchanged to Core/TlsSettingsApplier.Server.cs (issue 21).
 
 		// GetCipherSuiteName moved unchanged to Core/TlsSettingsApplier.Server.cs (issue 21).
 

@@ -139,6 +139,8 @@ namespace SBSSLClient
 				FClient.CurrentVersion = Info.Version;
 				Info.SessionID = m_context.SecurityParameters.SessionID ?? new byte[0];
 				FClient.SessionID = Info.SessionID;
+				FClient.CipherSuite = SBSSLConstants.__Global.CipherSuiteOfIANACode(m_context.SecurityParameters.CipherSuite);
+				Info.CiphersuiteName = SBSSLConstants.__Global.SSLCipherSuiteNames[FClient.CipherSuite];
 				Info.ConnectionEstablished = true;
 				Info.SecureConnection = true;
 				Info.ServerAuthenticated = true;

@@ -2,7 +2,8 @@
 // in no file of the repo. Disabled (Enabled = false) it passes plain FTP channels through unchanged (Open/Resume make it
 // active at once; data goes through OnSend/OnReceive/OnData). Enabled (the default), Open runs TLS over BouncyCastle's
 // client protocol in its non-blocking form, carried by the same events (as the simple SSL client runs it over the socket).
-// The cipher-suite, curve and option settings are held; BouncyCastle offers its defaults. Renegotiation and
+// The cipher-suite, curve and option settings are held; BouncyCastle offers its defaults (the negotiated suite is named from
+// SBSSLConstants' table). Renegotiation and
 // heartbeat-style empty records raise "unsupported". Until Open has started a session, SendData/DataAvailable/Close
 // raise as the declaration always did.
 namespace SBSSLClient
@@ -285,6 +286,8 @@ namespace SBSSLClient
 				FOwner.CurrentVersion = info.Version;
 				info.SessionID = m_context.SecurityParameters.SessionID;
 				FOwner.SessionID = info.SessionID;
+				FOwner.CipherSuite = SBSSLConstants.__Global.CipherSuiteOfIANACode(m_context.SecurityParameters.CipherSuite);
+				info.CiphersuiteName = SBSSLConstants.__Global.SSLCipherSuiteNames[FOwner.CipherSuite];
 				info.ConnectionEstablished = true;
 				info.SecureConnection = true;
 				info.ServerAuthenticated = true;

@@ -448,6 +448,7 @@ namespace SBSSLServer
 				ProtocolVersion V = m_context.ServerVersion;
 				Info.Version = (short)(V.Equals(ProtocolVersion.TLSv13) ? 32 : V.Equals(ProtocolVersion.TLSv12) ? 16 : V.Equals(ProtocolVersion.TLSv11) ? 8 : 4);
 				Info.SessionID = m_context.SecurityParameters.SessionID;
+				Info.CiphersuiteName = SBSSLConstants.__Global.SSLCipherSuiteNames[SBSSLConstants.__Global.CipherSuiteOfIANACode(m_context.SecurityParameters.CipherSuite)];
 				Info.ResumedSession = m_context.SecurityParameters.IsResumedSession;
 				Info.ConnectionEstablished = true;
 				Info.SecureConnection = true;

@@ -165,9 +165,9 @@ namespace SBSimpleFTPS
 			}
 			if (!FClient.Active)
 				return false;
-			// OnTLSEstablished is not raised: the engine's handler names the cipher suite from the SSL engine's name table,
-			// which is in no file of the repo (as with the simple SSL client).
 			FState = 1;
+			if (FOnTLSEstablished != null)
+				FOnTLSEstablished(this);
 			return true;
 		}
 
@@ -616,7 +616,7 @@ namespace SBSimpleFTPS
 			Array.Copy(Buffer, 0, FRecvBufferD, old, Buffer.Length);
 		}
 
-		// The data channel is up (TLS negotiated or plain); OnTLSEstablished is not raised (see EstablishImplicitSession).
+		// The data channel is up (TLS negotiated or plain); OnTLSEstablished is raised for the control channel only.
 		protected internal void HandleSecureClientOpenConnectionD(object Sender)
 		{
 		}

@@ -4,7 +4,9 @@
 // (TLS 1.2/1.3), carried by TElBaseSocketClient's own transport (DoSend/DoReceive). The client hello names the host with
 // SBSSLCommon's server_name extension. The server certificate is loaded into a TElX509Certificate and handed to
 // OnCertificateValidate; unless the handler answers cvOk the handshake is refused (bad_certificate; with no handler,
-// the unit's "validation handler is not assigned" error).
+// the unit's "validation handler is not assigned" error). The suites offered are those the cipher-suite settings enabled on
+// the data channel (BouncyCastle's defaults when none is); the negotiated one is named from SBSSLConstants' table, and
+// OnTLSEstablished is raised once the handshake is done.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,6 +79,8 @@ namespace SBSimpleSSL
 			try
 			{
 				FProtocol.Connect(new Peer(this));
+				if (OnTLSEstablished != null)
+					OnTLSEstablished(this);
 			}
 			catch (TlsFatalAlert E)
 			{
@@ -232,6 +236,21 @@ namespace SBSimpleSSL
 				return new Authentication(FOwner);
 			}
 
+			/// <summary>The suites the cipher-suite settings enabled on the data channel (by their codes in SBSSLConstants'
+			/// table; an unnamed suite goes by code 0); with none enabled, BouncyCastle's defaults.</summary>
+			protected override int[] GetSupportedCipherSuites()
+			{
+				int[] Suites = base.GetSupportedCipherSuites();
+				List<int> Enabled = new List<int>();
+				foreach (int Suite in Suites)
+					if (FOwner.FClient[SBSSLConstants.__Global.CipherSuiteOfIANACode(Suite)])
+						Enabled.Add(Suite);
+				for (short i = 0; i <= 241; i++)
+					if (FOwner.FClient[i])
+						return Enabled.ToArray();
+				return Suites;
+			}
+
 			/// <summary>The session's outcome in the connection info the engines read (version as the unit's flag: 4 TLS 1.0 .. 32 TLS 1.3).</summary>
 			public override void NotifyHandshakeComplete()
 			{
@@ -242,6 +261,8 @@ namespace SBSimpleSSL
 				FOwner.CurrentVersion = Info.Version;
 				Info.SessionID = m_context.SecurityParameters.SessionID;
 				FOwner.SessionID = Info.SessionID;
+				FOwner.CipherSuite = SBSSLConstants.__Global.CipherSuiteOfIANACode(m_context.SecurityParameters.CipherSuite);
+				Info.CiphersuiteName = SBSSLConstants.__Global.SSLCipherSuiteNames[FOwner.CipherSuite];
 				Info.ResumedSession = m_context.SecurityParameters.IsResumedSession;
 				Info.ConnectionEstablished = true;
 				Info.SecureConnection = true;
