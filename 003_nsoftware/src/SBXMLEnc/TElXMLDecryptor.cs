@@ -544,32 +544,20 @@ namespace SBXMLEnc
 			throw new EElXMLDecryptionError(XMLDERR_UNKNOWN_KW_METHOD, "The Key Wrap method is incorrect.");
 		}
 		
+		// Mend (issue 21): the built TElRSAPublicKeyCrypto does not decrypt, so the key is decrypted by SBRSA (PKCS #1 v1.5
+		// or OAEP with the key's hash and label) with the key's RSAPrivateKey blob.
 		protected internal byte[] KeyTransportDecrypt(byte[] EncryptedTransportedKey, SBPublicKeyCrypto.TElRSAKeyMaterial RSAKey, short AMethod)
 		{
-			SBPublicKeyCrypto.TElRSAPublicKeyCrypto RSACrypto;
-			int OutSize;
-			byte[] Result;
-			object TempObj;
-			Result = null;
-			RSACrypto = new TElRSAPublicKeyCrypto(FCryptoProviderManager, null);
-			try {
-				RSACrypto.KeyMaterial = RSAKey;
-				RSACrypto.InputEncoding = SBPublicKeyCrypto.TSBPublicKeyCryptoEncoding.pkeBinary;
-				RSACrypto.OutputEncoding = SBPublicKeyCrypto.TSBPublicKeyCryptoEncoding.pkeBinary;
-				if (AMethod == TSBXMLKeyTransportMethod.xktmPKCS1v1_5)
-					RSACrypto.CryptoType = SBPublicKeyCrypto.TSBRSAPublicKeyCryptoType.rsapktPKCS1;
-				else
-					RSACrypto.CryptoType = SBPublicKeyCrypto.TSBRSAPublicKeyCryptoType.rsapktOAEP;
-				OutSize = 0;
-				RSACrypto.Decrypt(EncryptedTransportedKey, 0, LengthOf(EncryptedTransportedKey), ref Result, 0, ref OutSize);
-				SBUtils.__Global.SetLength(ref Result, OutSize);
-				RSACrypto.Decrypt(EncryptedTransportedKey, 0, LengthOf(EncryptedTransportedKey), ref Result, 0, ref OutSize);
-				SBUtils.__Global.SetLength(ref Result, OutSize);
-			} finally {
-				TempObj = RSACrypto;
-				SBUtils.__Global.FreeAndNil(ref TempObj);
-				RSACrypto = (SBPublicKeyCrypto.TElRSAPublicKeyCrypto)TempObj;
-			}
+			byte[] Blob = null, Label = SBUtils.__Global.BytesOfString(RSAKey.StrLabel), Result = new byte[LengthOf(EncryptedTransportedKey)];
+			int OutSize = 0;
+			RSAKey.SaveSecret(ref Blob, 0, ref OutSize);
+			Blob = new byte[OutSize];
+			RSAKey.SaveSecret(ref Blob, 0, ref OutSize);
+			int Size = Result.Length;
+			if (AMethod == TSBXMLKeyTransportMethod.xktmPKCS1v1_5 ? !SBRSA.__Global.Decrypt(EncryptedTransportedKey, Blob, ref Result, ref Size, null)
+				: !SBRSA.__Global.DecryptOAEP(EncryptedTransportedKey, 0, LengthOf(EncryptedTransportedKey), Blob, 0, OutSize, Label, 0, Label.Length, RSAKey.HashAlgorithm, ref Result, 0, ref Size, null))
+				throw new EElXMLDecryptionError(XMLDERR_UNABLE_TO_DECRYPT, "The encrypted data is corrupted or Key is incorrect.");
+			SBUtils.__Global.SetLength(ref Result, Size);
 			return Result;
 		}
 		

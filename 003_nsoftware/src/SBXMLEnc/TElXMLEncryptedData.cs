@@ -4,8 +4,10 @@
 // data-type, encryption-method and key-encryption codes (the values of SBXMLSec's xedt*/xem*/xet*/xkt*/xwm* codes); and
 // TElXMLEncryptor, written from the XML encryptor engine's calls (Core/XmlEncryptor.cs): it encrypts an element, an
 // element's content or binary data with the symmetric key data it is given (CBC: the IV first, then the cipher text, as
-// the decryptor reads it; GCM: the 12-byte nonce first). Encrypting the key itself (RSA transport or key wrap) raises
-// "unsupported key encryption".
+// the decryptor reads it; GCM: the 12-byte nonce first). With EncryptKey, the key goes in an EncryptedKey inside KeyInfo:
+// RSA key transport (rsa-1_5 or rsa-oaep-mgf1p, over SBRSA) for the key encryption key data's RSA key, or the RFC 3394
+// AES key wrap (kw-aes128/192/256) with its symmetric key; the other key wraps (3DES, Camellia, SEED) raise "unsupported
+// key encryption".
 using System;
 using SBXMLCore;
 using SBXMLSec;
@@ -203,6 +205,18 @@ namespace SBXMLEnc
 			if (ek != null)
 				EncryptedKey.LoadFromXML(ek);
 		}
+
+		protected internal override void SaveKeyInfo(TElXMLDOMElement Parent, TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
+		{
+			if (FEncryptedKey == null || FEncryptedKey.IsEmpty())
+			{
+				base.SaveKeyInfo(Parent, Document, Formatter);
+				return;
+			}
+			TElXMLDOMElement ki = KeyInfo.SaveToXML(Document, Formatter);
+			TElXMLCustomFormatter.AppendElement(Formatter, ki, FEncryptedKey, Document);
+			TElXMLCustomFormatter.AppendElement(Formatter, Parent, ki);
+		}
 	}
 
 	public class TElXMLEncryptor : TElXMLEncProcessor
@@ -321,8 +335,6 @@ namespace SBXMLEnc
 			TElXMLKeyInfoSymmetricData key = FKeyData as TElXMLKeyInfoSymmetricData;
 			if (key == null)
 				throw new EElXMLEncryptionError(726026, "No Key Encryption Key (KEK) data available");
-			if (FEncryptKey)
-				throw new EElXMLEncryptionError(726031, "Unsupported Key Encryption Key (KEK) type");
 			TElXMLEncryptedData ed = EncryptedData;
 			ed.Clear();
 			ed.DataType = FEncryptedDataType == TSBXMLDataType.xdtElement ? "http://www.w3.org/2001/04/xmlenc#Element"
@@ -330,8 +342,85 @@ namespace SBXMLEnc
 			if (FEncryptedDataType == TSBXMLDataType.xdtBinary)
 				ed.MimeType = FMIMEType;
 			ed.EncryptionMethod.FAlgorithm = AlgorithmURI(FEncryptionMethod, LengthOf(key.Key.Key));
-			ed.KeyInfo.KeyName = FKeyName;
 			ed.CipherData.CipherValue = EncryptData(Data, key.Key, FEncryptionMethod);
+			if (FEncryptKey)
+				EncryptSessionKey(ed.EncryptedKey, key.Key.Key);
+			else
+				ed.KeyInfo.KeyName = FKeyName;
+		}
+
+		// The session key encrypted for the key encryption key data (the decryptor's counterpart).
+		void EncryptSessionKey(TElXMLEncryptedKey EncryptedKey, byte[] Key)
+		{
+			EncryptedKey.Clear();
+			EncryptedKey.KeyInfo.KeyName = FKeyName;
+			if (FKeyEncryptionType == TSBXMLKeyEncryptionType.xketRSA)
+			{
+				UpdateRSAKeyMaterial(false);
+				if (FRSAKeyMaterial == null)
+					throw new EElXMLEncryptionError(726026, "No Key Encryption Key (KEK) data available");
+				byte[] m = FRSAKeyMaterial.PublicModulus, e = FRSAKeyMaterial.PublicExponent, label = SBUtils.__Global.BytesOfString(FRSAKeyMaterial.StrLabel);
+				byte[] output = new byte[LengthOf(m)];
+				int size = output.Length;
+				bool oaep = FKeyTransportMethod == TSBXMLKeyTransportMethod.xktmOAEP;
+				if (oaep ? !SBRSA.__Global.EncryptOAEP(Key, 0, LengthOf(Key), m, 0, LengthOf(m), e, 0, LengthOf(e), label, 0, LengthOf(label), FRSAKeyMaterial.HashAlgorithm, output, 0, ref size)
+					: !SBRSA.__Global.Encrypt(Key, m, e, ref output, ref size))
+					throw new EElXMLEncryptionError(726038, "Unable to encrypt the key with the Key Encryption Key (KEK).");
+				SBUtils.__Global.SetLength(ref output, size);
+				EncryptedKey.CipherData.CipherValue = output;
+				EncryptedKey.EncryptionMethod.FAlgorithm = oaep ? "http://www.w3.org/2001/04/xmlenc#rsa-oaep-mgf1p" : "http://www.w3.org/2001/04/xmlenc#rsa-1_5";
+				if (oaep)
+				{
+					EncryptedKey.EncryptionMethod.FDigestMethod = SBXMLSec.__Global.DigestMethodToURI(SBXMLSec.__Global.HashAlgorithmToDigestMethod(FRSAKeyMaterial.HashAlgorithm));
+					EncryptedKey.EncryptionMethod.FOAEPparams = label;
+				}
+				return;
+			}
+			TElXMLKeyInfoSymmetricData kek = FKCKeyData as TElXMLKeyInfoSymmetricData;
+			if (kek == null)
+				throw new EElXMLEncryptionError(726026, "No Key Encryption Key (KEK) data available");
+			if (FKeyWrapMethod < TSBXMLKeyWrapMethod.xkwAES128 || FKeyWrapMethod > TSBXMLKeyWrapMethod.xkwAES256)
+				throw new EElXMLEncryptionError(726031, "Unsupported Key Encryption Key (KEK) type");
+			if (LengthOf(kek.Key.Key) != 8 + 8 * FKeyWrapMethod)
+				throw new EElXMLEncryptionError(726028, "The Key Wrap method is incorrect for the current Key Encryption Key (KEK).");
+			EncryptedKey.EncryptionMethod.FAlgorithm = "http://www.w3.org/2001/04/xmlenc#kw-aes" + (64 + 64 * FKeyWrapMethod);
+			EncryptedKey.CipherData.CipherValue = KeyWrap(28676 + FKeyWrapMethod, Key, kek.Key.Key);
+		}
+
+		// RFC 3394 key wrap with the default IV A6A6A6A6A6A6A6A6.
+		byte[] KeyWrap(int Algorithm, byte[] Key, byte[] KeyEncryptionKey)
+		{
+			int n = LengthOf(Key) / 8;
+			SBSymmetricCrypto.TElSymmetricCrypto crypto = new SBSymmetricCrypto.TElSymmetricCrypto(Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmECB, FCryptoProviderManager, null);
+			SBSymmetricCrypto.TElSymmetricKeyMaterial km = new SBSymmetricCrypto.TElSymmetricKeyMaterial(FCryptoProviderManager, null);
+			try
+			{
+				crypto.Padding = SBSymmetricCrypto.TSBSymmetricCipherPadding.cpNone;
+				km.Key = KeyEncryptionKey;
+				crypto.KeyMaterial = km;
+				byte[] Result = new byte[8 * (n + 1)], b = new byte[16], o = new byte[16];
+				for (int k = 0; k < 8; k++)
+					Result[k] = 0xA6;
+				Array.Copy(Key, 0, Result, 8, 8 * n);
+				for (int j = 0; j <= 5; j++)
+					for (int i = 1; i <= n; i++)
+					{
+						Array.Copy(Result, 0, b, 0, 8);
+						Array.Copy(Result, 8 * i, b, 8, 8);
+						int size = 16;
+						crypto.Encrypt(b, 0, 16, ref o, 0, ref size);
+						long t = (long)n * j + i;
+						for (int k = 0; k < 8; k++)
+							Result[k] = (byte)(o[k] ^ (byte)(t >> (8 * (7 - k))));
+						Array.Copy(o, 8, Result, 8 * i, 8);
+					}
+				return Result;
+			}
+			finally
+			{
+				crypto.Free();
+				km.Free();
+			}
 		}
 
 		// Encrypts binary data (data type binary).
