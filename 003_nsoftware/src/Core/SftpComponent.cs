@@ -2813,9 +2813,9 @@ public class SftpComponent : ProviderSettings
 		}
 
 		g.EnsureConnected();
-		// Local masks split at '\\'; an existing file path is split into its folder and its own
+		// Local masks split at the local path separator; an existing file path is split into its folder and its own
 		// name.
-		g.SplitFileMask(a, File.Exists(a), '\\');
+		g.SplitFileMask(a, File.Exists(a), Path.DirectorySeparatorChar);
 		// The error-handling mode is set on the client and stays in effect for later batch calls.
 		FClient.OperationErrorHandling =  StreamUtils.ConvertOperationErrorHandling(d);
 		try

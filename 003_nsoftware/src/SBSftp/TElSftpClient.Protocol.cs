@@ -205,6 +205,9 @@ namespace SBSftp
 				case SSH_FXP_NAME:
 					ParseName(P, Id);
 					break;
+				case SSH_FXP_EXTENDED_REPLY:
+					ParseExtendedReply(P, Id);
+					break;
 				default:
 					DoError(120845, "Unexpected reply " + P[0]);
 					break;

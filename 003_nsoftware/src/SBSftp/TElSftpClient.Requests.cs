@@ -1,7 +1,8 @@
 // Written from its callers (issue 21; the simple SFTP client TElSimpleSFTPClient, SBSimpleSftp, written from Core.SftpComponent):
 // the SFTP v3 requests of TElSftpClient absent from every file besides the ones TElSftpStream and the managers send
 // (TElSftpClient.Protocol.cs): OPENDIR/READDIR with their NAME reply, REALPATH, STAT/LSTAT, SETSTAT, MKDIR, RMDIR, REMOVE and
-// RENAME, each waiting through MessageLoop as the synchronous calls of TElSftpClient.Protocol.cs do.
+// RENAME, READLINK and SYMLINK, and EXTENDED with its EXTENDED_REPLY (the OpenSSH extensions), each waiting through MessageLoop
+// as the synchronous calls of TElSftpClient.Protocol.cs do.
 using System;
 using SBSftpCommon;
 
@@ -10,10 +11,12 @@ namespace SBSftp
 	public partial class TElSftpClient
 	{
 		const byte SSH_FXP_LSTAT = 7, SSH_FXP_SETSTAT = 9, SSH_FXP_OPENDIR = 11, SSH_FXP_READDIR = 12, SSH_FXP_MKDIR = 14,
-			SSH_FXP_RMDIR = 15, SSH_FXP_REALPATH = 16, SSH_FXP_STAT = 17, SSH_FXP_RENAME = 18, SSH_FXP_NAME = 104;
+			SSH_FXP_RMDIR = 15, SSH_FXP_REALPATH = 16, SSH_FXP_STAT = 17, SSH_FXP_RENAME = 18, SSH_FXP_NAME = 104,
+			SSH_FXP_READLINK = 19, SSH_FXP_SYMLINK = 20, SSH_FXP_EXTENDED = 200, SSH_FXP_EXTENDED_REPLY = 201;
 
 		protected internal TElSftpFileInfo[] FLastSyncNames;
 		protected internal TElSftpFileAttributes FLastSyncAttributes;
+		protected internal byte[] FLastSyncExtReply;
 
 		/// <summary>SSH_FXP_NAME: count, then name, long name and attributes of each entry.</summary>
 		void ParseName(byte[] P, uint Id)
@@ -114,6 +117,37 @@ namespace SBSftp
 			BeginSync(TElSftpOperation.soRenameFile);
 			SendRequest(SSH_FXP_RENAME, Str(EncodeString(OldPath)), Str(EncodeString(NewPath)));
 			WaitSync();
+		}
+	
+
+		/// <summary>SSH_FXP_SYMLINK with the target first, as OpenSSH's sftp-server reads it (the draft names the link first).</summary>
+		protected internal void CreateSymLinkSync(string LinkPath, string TargetPath)
+		{
+			BeginSync(TElSftpOperation.soCreateSymLink);
+			SendRequest(SSH_FXP_SYMLINK, Str(EncodeString(TargetPath)), Str(EncodeString(LinkPath)));
+			WaitSync();
+		}
+
+		/// <summary>SSH_FXP_EXTENDED: the request name and its data; returns the EXTENDED_REPLY's data (empty on a STATUS OK).</summary>
+		protected internal byte[] ExtensionSync(string Name, byte[] Data)
+		{
+			BeginSync(TElSftpOperation.soExtension);
+			FLastSyncExtReply = new byte[0];
+			SendRequest(SSH_FXP_EXTENDED, Str(SBStrUtils.__Global.StrToUTF8(Name)), Data ?? new byte[0]);
+			WaitSync();
+			return FLastSyncExtReply;
+		}
+
+		void ParseExtendedReply(byte[] P, uint Id)
+		{
+			TSBSftpRequestInfo Request;
+			PopRequest(Id, out Request);
+			FLastSyncExtReply = SBBufferUtils.__Global.CloneArray(P, 5, P.Length - 5);
+			if (FSynchronousMode)
+			{
+				FLastSyncError = 0;
+				FSyncRequestComplete = FSyncRequest;
+			}
 		}
 	}
 }

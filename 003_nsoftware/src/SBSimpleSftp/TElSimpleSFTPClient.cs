@@ -6,8 +6,10 @@
 // the multi-file upload/download/removal by mask (recursive, copy modes, case conversion, OperationErrorHandling).
 // The connection settings, user-auth settings, negotiated algorithms and session events are the base client's. The SFTP
 // settings the engine only passes on (versions, block sizes, text mode, charsets, file times, keep-alive, server executable
-// locations, ...) are held. Links, extension commands, the extended queries (hash, space, statvfs,
-// home/temp folder) and SSH commands raise "unsupported".
+// locations, ...) are held. Symbolic links (SSH_FXP_SYMLINK), extension commands (SSH_FXP_EXTENDED), hard links and statvfs
+// over OpenSSH's hardlink@openssh.com and statvfs@openssh.com, the home directory over its "home-directory", and SSH commands
+// on an "exec" channel beside the SFTP one; the other extended queries (hash, space, temp folder), which OpenSSH's server
+// does not offer, raise "unsupported".
 using System;
 using System.IO;
 using SBSftpCommon;
@@ -652,17 +654,95 @@ namespace SBSimpleSftp
 			return new EElSimpleSFTPClientError(SFTP_ERROR_UNSUPPORTED, Operation + " is not supported");
 		}
 
-		public void CreateSymLink(string LinkPath, string TargetPath) { throw Unsupported("CreateSymLink"); }
-		public void CreateHardLink(string LinkPath, string TargetPath) { throw Unsupported("CreateHardLink"); }
-		public void ExtensionCmd(string Extension, byte[] Data, Stream Reply) { throw Unsupported("ExtensionCmd"); }
 		public void RequestFileHash(string Path, int HashAlgorithm, TElSftpCheckFileReply Reply) { throw Unsupported("RequestFileHash"); }
 		public void QueryAvailableSpace(string Path, TElSftpSpaceAvailableReply Reply) { throw Unsupported("QueryAvailableSpace"); }
-		public void QueryStatVFS(string Path, TElSftpStatVFSReply Reply) { throw Unsupported("QueryStatVFS"); }
-		public void QueryHomeDirectory(string User, TElSftpFileInfo Info) { throw Unsupported("QueryHomeDirectory"); }
 		public void RequestTempFolder(TElSftpFileInfo Info) { throw Unsupported("RequestTempFolder"); }
-		public byte[] ExecuteSSHCommand(string Command) { throw Unsupported("ExecuteSSHCommand"); }
-		public byte[] ExecuteSSHCommand(string Command, ref byte[] StdErrData) { throw Unsupported("ExecuteSSHCommand"); }
 		public void RenegotiateCiphers() { FClient.RenegotiateCiphers(); }
+
+		#endregion
+
+		#region links, extensions and commands
+
+		byte[] Str(string S) { return SBSSHUtils.__Global.WriteString(FSftpClient.EncodeString(S), false); }
+
+		public void CreateSymLink(string LinkPath, string TargetPath)
+		{
+			CheckActive();
+			FSftpClient.CreateSymLinkSync(LinkPath, TargetPath);
+		}
+
+		public void CreateHardLink(string LinkPath, string TargetPath)
+		{
+			CheckActive();
+			FSftpClient.ExtensionSync("hardlink@openssh.com", SBBufferUtils.__Global.SBConcatArrays(Str(TargetPath), Str(LinkPath)));
+		}
+
+		public void ExtensionCmd(string Extension, byte[] Data, Stream Reply)
+		{
+			CheckActive();
+			byte[] Result = FSftpClient.ExtensionSync(Extension, Data);
+			Reply.Write(Result, 0, Result.Length);
+		}
+
+		public void QueryStatVFS(string Path, TElSftpStatVFSReply Reply)
+		{
+			CheckActive();
+			Reply.ReplyData = FSftpClient.ExtensionSync("statvfs@openssh.com", Str(Path));
+			Reply.LoadFromBuffer();
+		}
+
+		/// <summary>OpenSSH's "home-directory" extension, answered by an SSH_FXP_NAME.</summary>
+		public void QueryHomeDirectory(string User, TElSftpFileInfo Info)
+		{
+			CheckActive();
+			FSftpClient.ExtensionSync("home-directory", Str(User));
+			Info.Path = FSftpClient.FLastSyncNames[0].Name;
+		}
+
+		public byte[] ExecuteSSHCommand(string Command)
+		{
+			byte[] StdErrData = null;
+			return ExecuteSSHCommand(Command, true, ref StdErrData);
+		}
+
+		public byte[] ExecuteSSHCommand(string Command, ref byte[] StdErrData)
+		{
+			return ExecuteSSHCommand(Command, false, ref StdErrData);
+		}
+
+		/// <summary>Runs Command on an "exec" channel of the session; its output (with stderr when Redirect) once the channel closes.</summary>
+		byte[] ExecuteSSHCommand(string Command, bool Redirect, ref byte[] StdErrData)
+		{
+			CheckActive();
+			MemoryStream Output = new MemoryStream(), Errors = Redirect ? Output : new MemoryStream();
+			bool Closed = false;
+			int Error = 0;
+			TElCommandSSHTunnel Tunnel = new TElCommandSSHTunnel(null);
+			Tunnel.Command = Command;
+			Tunnel.AutoOpen = false;
+			Tunnel.TunnelList = FTunnelList;
+			Tunnel.OnOpen += (Sender, Conn) =>
+			{
+				Conn.OnData = (S, Data) => Output.Write(Data, 0, Data.Length);
+				Conn.OnExtendedData = (S, Data) => Errors.Write(Data, 0, Data.Length);
+				Conn.OnClose = (S, CloseType) => Closed = true;
+			};
+			Tunnel.OnError += (Sender, Code, Data) => Error = Code;
+			try
+			{
+				Tunnel.Open(null);
+				while (!Closed && Error == 0 && DoMessageLoop(false)) { }
+			}
+			finally
+			{
+				Tunnel.TunnelList = null;
+			}
+			int Code = Error != 0 ? Error : FErrorCode != 0 ? FErrorCode : 501;
+			if (!Closed)
+				throw new EElSimpleSFTPClientError(Code, "Failed to open SSH tunnel due to error %d", Code);
+			StdErrData = Errors.ToArray();
+			return Output.ToArray();
+		}
 
 		#endregion
 	}
