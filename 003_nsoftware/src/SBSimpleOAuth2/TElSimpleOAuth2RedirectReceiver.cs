@@ -263,6 +263,8 @@ namespace SBSimpleOAuth2
 				if (R != 0)
 					throw new EElOAuth2RedirectReceiverError(2572, R,
 						"Failed to receive data from the browser due to socket error {0}", R);
+				if (Buff == 0)
+					break; // a zero-byte read: the browser closed its side (or the buffer is full)
 				FBufferTail += Buff;
 			}
 		}

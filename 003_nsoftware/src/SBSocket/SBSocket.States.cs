@@ -5,7 +5,7 @@ namespace SBSocket
 	public static class TSBSocketState
 	{
 		public const int ssConnected = 4;
-		// The redirect receiver's names (SBSimpleOAuth2): listening (no listening socket is written) and connected.
+		// The redirect receiver's names (SBSimpleOAuth2): listening (TElSocket.Listen) and connected.
 		public const int lisListening = 5;
 		public const int lisConnectedConnected = 4;
 	}

@@ -9,7 +9,7 @@ namespace SBSocket
 {
 	public partial class TElSocket
 	{
-		/// <summary>Creates the UDP socket. Outgoing (a client): bound to OutgoingLocalBinding (any address/port when
+		/// <summary>Creates the UDP socket (TCP unless SocketType is 1: Bind()). Outgoing (a client): bound to OutgoingLocalBinding (any address/port when
 		/// unset), of the family Address resolves to. Otherwise (a server): bound to ListenBinding's address and port, or
 		/// to the first free port of its port range when Port is 0 and a range is set. 0 on success.</summary>
 		public int Bind(bool Outgoing)
@@ -24,7 +24,8 @@ namespace SBSocket
 					Local = Resolve(Address).AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any;
 				else
 					Local = UseIPv6 || Binding.DualStack ? IPAddress.IPv6Any : IPAddress.Any;
-				FSocket = new Socket(Local.AddressFamily, System.Net.Sockets.SocketType.Dgram, ProtocolType.Udp);
+				FSocket = SocketType == 1 ? new Socket(Local.AddressFamily, System.Net.Sockets.SocketType.Dgram, ProtocolType.Udp)
+					: new Socket(Local.AddressFamily, System.Net.Sockets.SocketType.Stream, ProtocolType.Tcp);
 				FState = 2;
 				if (Local.AddressFamily == AddressFamily.InterNetworkV6 && Binding.DualStack)
 					FSocket.DualMode = true;
