@@ -1,8 +1,8 @@
 // Minimal declaration (issue 21): the first-commit SBHTTPAuth/__Global.cs stays out: NTLM and Negotiate run over Windows
-// SSPI (the SBSSPI unit is absent from the repo) and Digest over SBSASL's digest client (not in the build). Only what
-// TElHTTPSClient names: the conversation record, its start/end (nothing to free: no SSPI handle is ever taken), and the
-// scheme list check, which keeps Basic and Digest only (no SSPI package is available). A challenge answer for
-// NTLM/Digest/Negotiate raises "unsupported"; Basic is TElHTTPSClient's own.
+// SSPI (the SBSSPI unit is absent from the repo). Only what TElHTTPSClient names: the conversation record, its start/end
+// (nothing to free: no SSPI handle is ever taken), the scheme list check, which keeps Basic and Digest only (no SSPI
+// package is available), and the challenge answer: Digest over SBSASL's digest client as the first commit has it,
+// NTLM/Negotiate raise "unsupported"; Basic is TElHTTPSClient's own.
 namespace SBHTTPAuth
 {
 	public enum TSBUsernameOption { unoSplitUsername, unoFullUsernameNoDomain, unoFullUsernameAndDomain }
@@ -64,9 +64,22 @@ namespace SBHTTPAuth
 					ls.RemoveAt(i);
 		}
 
+		// The first commit's Digest branch (AuthConverse): a new SASL digest client for the request answers the raw challenge.
 		public static bool AddAuthorizationHeader(ref string Str, string Scheme, string AuthData, string UserName, string Password, string WebDomain, ref bool NeedMoreData, bool ForProxy, ref AUTH_SEQ aSeq)
 		{
-			throw new System.NotSupportedException("HTTP " + Scheme + " authentication is not supported (SSPI/SASL units not in the build)");
+			if (!string.Equals(Scheme, "Digest", System.StringComparison.OrdinalIgnoreCase))
+				throw new System.NotSupportedException("HTTP " + Scheme + " authentication is not supported (no SSPI unit in the build)");
+			SBSASL.TElSASLDigestMD5Client digest = new SBSASL.TElSASLDigestMD5Client();
+			digest.UserName = UserName;
+			digest.Password = Password;
+			digest.RequestURI = aSeq.RequestURI;
+			digest.RequestMethod = aSeq.RequestMethod;
+			digest.CustomRequestMethod = aSeq.cRequest;
+			byte[] BuffOut;
+			digest.ProcessChallenge(SBUtils.__Global.BytesOfString(AuthData), out BuffOut);
+			NeedMoreData = !digest.Complete;
+			Str = (ForProxy ? "Proxy-Authorization: " : "Authorization: ") + Scheme + " " + SBUtils.__Global.StringOfBytes(BuffOut);
+			return true;
 		}
 	}
 }

@@ -3,8 +3,8 @@
 // HandleExchangeError read). A complete header block (up to the empty line) in Buffer gives: the status line (server
 // version, status code, reason phrase), the header lines in ResponseHeaders, Content-Length, the transfer codings (upper
 // case, in order; "chunked" ends the message by itself, RFC 9112 6.3), the content coding (gzip/deflate: the content
-// decoder is set), Connection (close / keep-alive over the version default), Date, one OnCookie per Set-Cookie, then
-// OnReceivingHeaders; FContentStart is the body's offset. An incomplete block leaves FHeaderParsed false.
+// decoder is set), Connection (close / keep-alive over the version default), Date, one OnCookie per Set-Cookie, the
+// challenges of a 401/407, then OnReceivingHeaders; FContentStart is the body's offset. An incomplete block leaves FHeaderParsed false.
 using System;
 using SBStringList;
 using SBHTTPSCommon;
@@ -100,6 +100,13 @@ namespace SBHTTPSClient
 			TElHTTPUtils.GetHeadersByName(FResponseHeaders, "Set-Cookie", Values);
 			for (int i = 0; i < Values.Count; i++)
 				RaiseCookieReceived(Values[i]);
+			// A 401/407's challenges are the ones AuthModifyBefore answers on the next request.
+			if (Code == 401 || Code == 407)
+			{
+				TElStringList Challenges = Code == 401 ? AuthorizationRequest : ProxyAuthRequest;
+				Challenges.Clear();
+				TElHTTPUtils.GetHeadersByName(FResponseHeaders, Code == 401 ? "WWW-Authenticate" : "Proxy-Authenticate", Challenges);
+			}
 
 			RaiseReceivingHeaders(FResponseHeaders);
 			FContentStart = Eoh + 4;

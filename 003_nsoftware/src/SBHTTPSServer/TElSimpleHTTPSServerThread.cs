@@ -1,13 +1,13 @@
 // Absent from the first commit (issue 21): the simple HTTP(S) server's connection thread, written from its callers (the
 // first-commit TElSimpleHTTPSServer, Core.HttpsServerComponent). It is the simple SSL server's thread with the HTTP layer
 // (TElHTTPSServer) as its transport: the TLS engine under it is configured and wired by the first-commit Setup, the
-// decrypted data goes to the HTTP parser, and each complete request is handled here: Basic authentication against the
-// server's users (OnAuthAttempt has the last word), custom methods refused (405) unless allowed, then OnRequest; a request
+// decrypted data goes to the HTTP parser, and each complete request is handled here: Basic and Digest authentication against
+// the server's users (OnAuthAttempt has the last word), custom methods refused (405) unless allowed, then OnRequest; a request
 // the handler leaves unhandled (and gives no other status or body) is served from DocumentRoot (GET/HEAD; "/" is
 // HomePage), else 404 (405 for other methods).
 // The response the handler prepares (status, headers, string/bytes/file/stream body) goes out when the handler returns.
 // With AllowWebSockets a WebSocket opening handshake is answered 101 and the connection goes over to TElWebSocketServer.
-// Digest and OAuth2 authentication, compression and chunked responses are not supported (requests needing them are
+// OAuth2 authentication, compression and chunked responses are not supported (requests needing them are
 // refused: 401).
 using System;
 using System.IO;
@@ -84,7 +84,10 @@ namespace SBHTTPSServer
 			if (!Authorize(Server, RequestInfo))
 			{
 				FResponse.StatusCode = 401;
-				FResponse.SetHeader("WWW-Authenticate", "Basic realm=\"" + Server.AuthRealm + "\"");
+				if (Server.AuthBasic)
+					FResponse.SetHeader("WWW-Authenticate", "Basic realm=\"" + Server.AuthRealm + "\"");
+				if (Server.AuthDigest)
+					FResponse.Headers.Add("WWW-Authenticate: " + TElDigestAuth.Challenge(Server.AuthRealm));
 			}
 			else if (RequestInfo.Method == TSBHTTPMethod.hmCustom && !Server.AllowCustomRequests)
 				FResponse.StatusCode = 405;
@@ -141,8 +144,8 @@ namespace SBHTTPSServer
 				Server.FOnWebSocketOpenConnection(Server, Id, WS);
 		}
 
-		/// <summary>Basic credentials checked against the server's users; OnAuthAttempt decides last. Without Basic (and
-		/// Digest/OAuth2, which are not supported) every request passes.</summary>
+		/// <summary>Basic or Digest credentials checked against the server's users; OnAuthAttempt decides last. Without Basic,
+		/// Digest (and OAuth2, which is not supported) every request passes.</summary>
 		protected internal bool Authorize(TElSimpleHTTPSServer Server, TElHTTPServerRequestParams RequestInfo)
 		{
 			if (!Server.AuthBasic && !Server.AuthDigest && !Server.AuthOAuth2)
@@ -150,15 +153,21 @@ namespace SBHTTPSServer
 			if (RequestInfo.Method == TSBHTTPMethod.hmOptions && Server.AllowOptionsResponseWithoutAuth)
 				return true;
 			string Auth = RequestInfo.GetHeader("Authorization");
-			if (!Server.AuthBasic || !Auth.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
-				return false;
-			string User, Password;
-			if (!DecodeBasicCredentials(Auth, out User, out Password))
-				return false;
-			int Index = Server.Users.IndexOfUser(User);
-			bool Allow = Index >= 0 && Server.Users[Index].IsValidPassword(Password);
+			string User, Password = "";
+			bool Allow, Digest = Server.AuthDigest && Auth.StartsWith("Digest ", StringComparison.OrdinalIgnoreCase);
+			if (Digest)
+				Allow = TElDigestAuth.Check(Server.Users, Server.AuthRealm, Server.AuthDigestExpire, RequestInfo, Auth, out User);
+			else
+			{
+				if (!Server.AuthBasic || !Auth.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+					return false;
+				if (!DecodeBasicCredentials(Auth, out User, out Password))
+					return false;
+				int Index = Server.Users.IndexOfUser(User);
+				Allow = Index >= 0 && Server.Users[Index].IsValidPassword(Password);
+			}
 			if (Server.FOnAuthAttempt != null)
-				Server.FOnAuthAttempt(Server, ConnectionId, RequestInfo.MethodStr, RequestInfo.URL, "Basic", User, Password, ref Allow);
+				Server.FOnAuthAttempt(Server, ConnectionId, RequestInfo.MethodStr, RequestInfo.URL, Digest ? "Digest" : "Basic", User, Password, ref Allow);
 			if (Allow)
 				FUsername = User;
 			return Allow;

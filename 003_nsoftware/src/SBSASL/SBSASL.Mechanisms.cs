@@ -4,7 +4,8 @@ using System.Text;
 // Written from their caller (issue 21): the SASL mechanism clients that the first-commit SBSASL.__Global.CreateSASLClient
 // (in SBIMAPClient/SBIMAPClient.cs) names and that are in no file of the repo. Each works on the client's named values
 // ("UserName", "Password", "AccessToken", "AuthID", "Realm", "URI") and the unit's own helpers (DigestMD5Parse, the Scram*
-// functions, the error codes): LOGIN (user name, then password), CRAM-MD5 (RFC 2195), DIGEST-MD5 (RFC 2831, qop=auth),
+// functions, the error codes): LOGIN (user name, then password), CRAM-MD5 (RFC 2195), DIGEST-MD5 (RFC 2831, qop=auth; with
+// the request members the first-commit SBHTTPAuth sets, HTTP Digest: RFC 7616/2617, MD5, qop=auth),
 // XOAUTH2 (the bearer-token initial response), SCRAM-SHA-1/SHA-256 (RFC 5802/7677, no channel binding). NTLM needs the
 // Windows/NTLM message engine, in no file of the repo: its client raises "unsupported". An empty first challenge asks
 // for the initial response (empty where the mechanism has none).
@@ -95,6 +96,14 @@ namespace SBSASL
 	{
 		protected internal string FCNonce = "";
 		protected internal string FRspAuth;
+		// HTTP Digest (RFC 7616/2617; SBHTTPAuth's caller): with a RequestURI the challenge is answered for that request.
+		public string RequestURI;
+		public int RequestMethod;
+		public string CustomRequestMethod = "";
+
+		public string UserName { get { return GetValue("UserName"); } set { SetValue("UserName", value); } }
+
+		public string Password { get { return GetValue("Password"); } set { SetValue("Password", value); } }
 
 		protected internal override string GetMechanismName()
 		{
@@ -148,6 +157,15 @@ namespace SBSASL
 				FCNonce = NewNonce();
 			string User = RequestValue("UserName"), AuthzID = RequestValue("AuthID"), Uri = RequestValue("URI");
 			const string NC = "00000001", Qop = __Global.SB_SASL_DIGEST_MD5_QOP_AUTH;
+			if (RequestURI != null)
+			{
+				string Method = RequestMethod != 0 ? SBHTTPSConstants.__Global.HTTPCommandStrings[RequestMethod - 1] : CustomRequestMethod, Opaque = Options.Value("opaque");
+				string HA = Hex(MD5(UTF8(Hex(MD5(UTF8(User + ":" + Realm + ":" + RequestValue("Password")))) + ":" + Nonce + ":" + NC + ":" + FCNonce + ":" + Qop + ":" + Hex(MD5(UTF8(Method + ":" + RequestURI))))));
+				Response = UTF8("username=\"" + User + "\", realm=\"" + Realm + "\", nonce=\"" + Nonce + "\", uri=\"" + RequestURI + "\", qop=" + Qop + ", nc=" + NC +
+					", cnonce=\"" + FCNonce + "\", response=\"" + HA + "\"" + (Opaque.Length > 0 ? ", opaque=\"" + Opaque + "\"" : ""));
+				FComplete = true;
+				return;
+			}
 			byte[] A1 = Concat(MD5(UTF8(User + ":" + Realm + ":" + RequestValue("Password"))), UTF8(":" + Nonce + ":" + FCNonce
 				+ (string.IsNullOrEmpty(AuthzID) || AuthzID == User ? "" : ":" + AuthzID)));
 			string HA1 = Hex(MD5(A1)), Tail = ":" + Nonce + ":" + NC + ":" + FCNonce + ":" + Qop + ":";

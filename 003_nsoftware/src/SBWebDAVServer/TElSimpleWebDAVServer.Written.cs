@@ -1,6 +1,6 @@
 // Absent from every file (issue 21), written from their callers (the first-commit TElSimpleWebDAVServer and
 // Core.WebDavHost, and the WebDAV core TElWebDAVServer.Written.cs): the server's error, its connection thread (the core as
-// its transport, with the owner's settings, events and Basic authentication), the lock lists and the resource storage that keeps
+// its transport, with the owner's settings, events and Basic or Digest authentication), the lock lists and the resource storage that keeps
 // the dead properties (file tags) of the documents. The storage keeps them in memory and Flush writes them under the
 // metadata root: one file per resource, "<resource path>.props" (UTF-8 lines "name=value", both %-escaped), read back on
 // first use.
@@ -322,20 +322,21 @@ namespace SBWebDAVServer
 			FDAVServer.DataReceived(Sender, Buffer);
 		}
 
-		/// <summary>Basic credentials checked against the owner's users (OnAuthAttempt has the last word; 401 with the realm
+		/// <summary>Basic or Digest credentials checked against the owner's users (OnAuthAttempt has the last word; 401 with the realm
 		/// when refused; without AuthBasic and AuthDigest every request passes), then the owner's OnBeforeRequest.</summary>
 		protected internal void DoBeforeRequest(object Sender, SBHTTPSServer.TElHTTPServerRequestParams Params, ref bool Accept, ref int StatusCode, ref string ReasonPhrase)
 		{
 			TElSimpleWebDAVServer S = Owner;
 			FUsername = "";
 			UserStatusCode = 0;
-			// Digest is not supported: with AuthDigest alone every request is refused.
 			if ((S.AuthBasic || S.AuthDigest) && !Authorize(S, Params))
 			{
 				Accept = false;
 				StatusCode = 401;
 				if (S.AuthBasic)
 					FDAVServer.CurrentResponse.SetHeader("WWW-Authenticate", "Basic realm=\"" + S.AuthRealm + "\"");
+				if (S.AuthDigest)
+					FDAVServer.CurrentResponse.Headers.Add("WWW-Authenticate: " + SBHTTPSServer.TElDigestAuth.Challenge(S.AuthRealm));
 				return;
 			}
 			if (S.FOnBeforeRequest != null)
@@ -345,15 +346,21 @@ namespace SBWebDAVServer
 		protected internal bool Authorize(TElSimpleWebDAVServer S, SBHTTPSServer.TElHTTPServerRequestParams Params)
 		{
 			string Auth = Params.GetHeader("Authorization");
-			if (!S.AuthBasic || !Auth.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
-				return false;
-			string User, Password;
-			if (!SBHTTPSServer.TElSimpleHTTPSServerThread.DecodeBasicCredentials(Auth, out User, out Password))
-				return false;
-			int Index = S.Users.IndexOfUser(User);
-			bool Allow = Index >= 0 && S.Users[Index].IsValidPassword(Password);
+			string User, Password = "";
+			bool Allow, Digest = S.AuthDigest && Auth.StartsWith("Digest ", StringComparison.OrdinalIgnoreCase);
+			if (Digest)
+				Allow = SBHTTPSServer.TElDigestAuth.Check(S.Users, S.AuthRealm, S.AuthDigestExpire, Params, Auth, out User);
+			else
+			{
+				if (!S.AuthBasic || !Auth.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+					return false;
+				if (!SBHTTPSServer.TElSimpleHTTPSServerThread.DecodeBasicCredentials(Auth, out User, out Password))
+					return false;
+				int Index = S.Users.IndexOfUser(User);
+				Allow = Index >= 0 && S.Users[Index].IsValidPassword(Password);
+			}
 			if (S.FOnAuthAttempt != null)
-				S.FOnAuthAttempt(S, ConnectionId, Params.MethodStr, Params.URL, "Basic", User, Password, ref Allow);
+				S.FOnAuthAttempt(S, ConnectionId, Params.MethodStr, Params.URL, Digest ? "Digest" : "Basic", User, Password, ref Allow);
 			if (Allow)
 				FUsername = User;
 			return Allow;
