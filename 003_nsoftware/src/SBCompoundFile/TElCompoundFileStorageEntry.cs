@@ -85,6 +85,16 @@ namespace SBCompoundFile
 			return Find(Name) as TElCompoundFileStorageEntry;
 		}
 
+		public bool StreamExists(string Name)
+		{
+			return GetStream(Name) != null;
+		}
+
+		public bool SubStorageExists(string Name)
+		{
+			return GetSubStorage(Name) != null;
+		}
+
 		public TElCompoundFileCustomEntry GetFirstChild()
 		{
 			return FChildren.Count > 0 ? FChildren[0] : null;

@@ -32,6 +32,28 @@ namespace SBCompoundFile
 			return Name.IndexOfAny(new char[] { '/', '\\', ':', '!' }) < 0;
 		}
 
+		public static int CompareDirectoryEntryNames(string A, string B)
+		{
+			return CompareEntryNames(A, B);
+		}
+
+		/// <summary>Copies the streams and sub-storages under Source, at any depth, into Dest.</summary>
+		public static void CopyStorage(TElCompoundFileStorageEntry Source, TElCompoundFileStorageEntry Dest)
+		{
+			for (TElCompoundFileCustomEntry Entry = Source.GetFirstChild(); Entry != null; Entry = Source.GetNextEntry(Entry))
+			{
+				if (Entry is TElCompoundFileStorageEntry)
+					CopyStorage((TElCompoundFileStorageEntry)Entry, Dest.CreateSubStorage(Entry.Name));
+				else
+				{
+					TElCompoundFileVirtualStream From = ((TElCompoundFileStreamEntry)Entry).Stream, To = Dest.CreateStream(Entry.Name).Stream;
+					SBStreams.__Global.CopyStream(From, To, 0, From.Size, true);
+					From.Close();
+					To.Close();
+				}
+			}
+		}
+
 		/// <summary>Directory order: a shorter name first, then the upper-cased names by code unit.</summary>
 		public static int CompareEntryNames(string A, string B)
 		{

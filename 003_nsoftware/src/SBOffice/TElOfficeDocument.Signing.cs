@@ -8,8 +8,8 @@ namespace SBOffice
 	/// XML or XPS package is opened as a TElOfficeOpenXMLDocument or TElOfficeOpenXPSDocument on the document's stream
 	/// when the signing side is first used (the encryption side reads the stream itself), and the signature operations go
 	/// to it; closing the document closes (flushes) it first. An OpenDocument package is opened the same way as a
-	/// TElOpenOfficeDocument, whose handlers are TElOpenOfficeSignatureHandler. The binary sub-document is not built:
-	/// binary documents have no signature handlers and are not signable.
+	/// TElOpenOfficeDocument, whose handlers are TElOpenOfficeSignatureHandler, and a binary (compound file) document as a
+	/// TElOfficeBinaryDocument, whose handlers are the binary signature handlers.
 	/// </summary>
 	public partial class TElOfficeDocument
 	{
@@ -17,6 +17,7 @@ namespace SBOffice
 		protected internal TElOfficeOpenXMLDocument FOpenXMLDocument;
 		protected internal TElOfficeOpenXPSDocument FOpenXPSDocument;
 		protected internal TElOpenOfficeDocument FOpenDocument;
+		protected internal TElOfficeBinaryDocument FBinaryDocument;
 
 		public void Open(Stream Stream)
 		{
@@ -45,7 +46,27 @@ namespace SBOffice
 			}
 		}
 
-		public TElOfficeBinaryDocument BinaryDocument { get { return null; } }
+		public TElOfficeBinaryDocument BinaryDocument
+		{
+			get
+			{
+				if (FBinaryDocument == null && FOpened && FDocumentFormat == TSBOfficeDocumentFormat.Binary)
+				{
+					TElOfficeBinaryDocument Document = new TElOfficeBinaryDocument();
+					try
+					{
+						Document.Open(FStream, false, FReadOnly);
+					}
+					catch
+					{
+						Document.Free();
+						throw;
+					}
+					FBinaryDocument = Document;
+				}
+				return FBinaryDocument;
+			}
+		}
 
 		public TElOfficeOpenXPSDocument OpenXPSDocument
 		{
@@ -97,11 +118,11 @@ namespace SBOffice
 			}
 		}
 
-		public bool Signable { get { return SignatureDocument != null ? SignatureDocument.Signable : OpenDocument != null && OpenDocument.Signable; } }
+		public bool Signable { get { return SignatureDocument != null ? SignatureDocument.Signable : OpenDocument != null ? OpenDocument.Signable : BinaryDocument != null && BinaryDocument.Signable; } }
 
-		public bool IsSigned { get { return SignatureDocument != null ? SignatureDocument.IsSigned : OpenDocument != null && OpenDocument.IsSigned; } }
+		public bool IsSigned { get { return SignatureDocument != null ? SignatureDocument.IsSigned : OpenDocument != null ? OpenDocument.IsSigned : BinaryDocument != null && BinaryDocument.IsSigned; } }
 
-		public int SignatureHandlerCount { get { return SignatureDocument != null ? SignatureDocument.SignatureHandlerCount : OpenDocument != null ? OpenDocument.SignatureHandlerCount : 0; } }
+		public int SignatureHandlerCount { get { return SignatureDocument != null ? SignatureDocument.SignatureHandlerCount : OpenDocument != null ? OpenDocument.SignatureHandlerCount : BinaryDocument != null ? BinaryDocument.SignatureHandlerCount : 0; } }
 
 		public TElOfficeCustomSignatureHandler this[int Index]
 		{
@@ -109,6 +130,8 @@ namespace SBOffice
 			{
 				if (SignatureDocument == null && OpenDocument != null)
 					return OpenDocument[Index];
+				if (SignatureDocument == null && BinaryDocument != null)
+					return BinaryDocument[Index];
 				if (SignatureDocument == null)
 					throw new EElOfficeDocumentError(733187, "Index out of bounds ({0})", Index);
 				return SignatureDocument[Index];
@@ -119,6 +142,8 @@ namespace SBOffice
 		{
 			if (Handler is SBOfficeSecurity.TElOpenOfficeSignatureHandler && OpenDocument != null)
 				return OpenDocument.AddSignature((SBOfficeSecurity.TElOpenOfficeSignatureHandler)Handler);
+			if (Handler is TElOfficeBinaryCustomSignatureHandler && BinaryDocument != null)
+				return BinaryDocument.AddSignature((TElOfficeBinaryCustomSignatureHandler)Handler, OwnHandler);
 			if (SignatureDocument == null || !(Handler is TElOfficeOpenXMLCustomSignatureHandler))
 				throw new EElOfficeDocumentError(733197, "Document signing is not supported");
 			return SignatureDocument.AddSignature((TElOfficeOpenXMLCustomSignatureHandler)Handler, OwnHandler);
@@ -131,6 +156,11 @@ namespace SBOffice
 				OpenDocument.RemoveSignature(Index);
 				return;
 			}
+			if (SignatureDocument == null && BinaryDocument != null)
+			{
+				BinaryDocument.RemoveSignature(Index);
+				return;
+			}
 			if (SignatureDocument == null)
 				throw new EElOfficeDocumentError(733187, "Index out of bounds ({0})", Index);
 			SignatureDocument.RemoveSignature(Index);
@@ -138,12 +168,17 @@ namespace SBOffice
 
 		public void CompleteAsyncSign(TElOfficeCustomSignatureHandler Handler, SBDC.TElDCAsyncState State)
 		{
+			if (Handler is TElOfficeBinaryCustomSignatureHandler && BinaryDocument != null)
+			{
+				BinaryDocument.CompleteAsyncSign((TElOfficeBinaryCustomSignatureHandler)Handler, State);
+				return;
+			}
 			if (SignatureDocument == null || !(Handler is TElOfficeOpenXMLCustomSignatureHandler))
 				throw new EElOfficeDocumentError(733197, "Document signing is not supported");
 			SignatureDocument.CompleteAsyncSign((TElOfficeOpenXMLCustomSignatureHandler)Handler, State);
 		}
 
-		/// <summary>Closes the Open XML / XPS / OpenDocument sub-document: its package writes the changes back into the stream.</summary>
+		/// <summary>Closes the Open XML / XPS / OpenDocument / binary sub-document: it writes the changes back into the stream.</summary>
 		protected internal void CloseSignatureDocuments()
 		{
 			TElOfficeOpenXMLPackage Document = FOpenXMLDocument != null ? (TElOfficeOpenXMLPackage)FOpenXMLDocument : FOpenXPSDocument;
@@ -153,6 +188,11 @@ namespace SBOffice
 			{
 				FOpenDocument.Close();
 				FOpenDocument = null;
+			}
+			if (FBinaryDocument != null)
+			{
+				FBinaryDocument.Free();
+				FBinaryDocument = null;
 			}
 			if (Document != null)
 			{

@@ -17,7 +17,7 @@ namespace SBOffice
 	/// </summary>
 	public partial class TElOfficeDocument : SBBaseClasses.TSBDisposableBase
 	{
-		static readonly System.Collections.ArrayList FEncryptionHandlerClasses = new System.Collections.ArrayList();
+		internal static readonly System.Collections.ArrayList FEncryptionHandlerClasses = new System.Collections.ArrayList();
 
 		protected internal Stream FStream;
 		protected internal bool FOwnStream;

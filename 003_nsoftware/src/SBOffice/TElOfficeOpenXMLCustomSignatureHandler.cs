@@ -133,7 +133,7 @@ namespace SBOffice
 
 	/// <summary>The unit's functions named by the Open XML package (absent from the first commit): the handler class
 	/// registry a loaded signature's handler is chosen from, and the trial tick counter.</summary>
-	public class __Global
+	public partial class __Global
 	{
 		static readonly List<TElOfficeCustomSecurityHandler.MetaClass> FSignatureHandlerClasses = new List<TElOfficeCustomSecurityHandler.MetaClass>();
 

@@ -5,10 +5,7 @@ namespace SBOffice
    using SBUtils;
    using System.IO;
    using SBOfficeCommon;
-   using SBLists;
    using SBBufferUtils;
-   using SBAction;
-   using SBOfficeStructures;
    using System.Collections;
    using SBConstants;
 
@@ -263,7 +260,7 @@ namespace SBOffice
    }
 
    /* TElOfficePowerPointPersistDirectoryEntry */
-   internal class TElOfficePowerPointPersistDirectoryEntry : TElOfficeBinaryObject
+   internal partial class TElOfficePowerPointPersistDirectoryEntry : TElOfficeBinaryObject
    {
       private uint FPersistId;
       private uint[] FPersistOffsets;
@@ -271,7 +268,7 @@ namespace SBOffice
       /* TElOfficePowerPointPersistDirectoryEntry.SetPersistOffsets */
       internal void SetPersistOffsets(uint[] Value)
       {
-         FPersistOffsets = SBBufferUtils.__Global.CloneArray(Value);
+         FPersistOffsets = Value == null ? null : (uint[])Value.Clone();
       }
 
       public TElOfficePowerPointPersistDirectoryEntry()
@@ -347,7 +344,7 @@ namespace SBOffice
    }
 
    /* TElOfficeWordFIB */
-   internal class TElOfficeWordFIB : TElOfficeBinaryObject
+   internal partial class TElOfficeWordFIB : TElOfficeBinaryObject
    {
       private TElOfficeWordFIBBase FFIBBase;
       private Byte[] FFIBRgW;
@@ -593,7 +590,7 @@ namespace SBOffice
    }
 
    /* TElOfficeWordFIBRgFcLcb */
-   internal class TElOfficeWordFIBRgFcLcb : TElOfficeBinaryObject
+   internal partial class TElOfficeWordFIBRgFcLcb : TElOfficeBinaryObject
    {
       private Byte[] FBlob;
 

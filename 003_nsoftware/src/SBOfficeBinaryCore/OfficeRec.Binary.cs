@@ -138,7 +138,7 @@ namespace SBOfficeBinaryCore
         }
   }
 
-    public class TElOfficePowerPointRecordHeader : TElOfficeBinaryObject
+    public partial class TElOfficePowerPointRecordHeader : TElOfficeBinaryObject
     {
         internal byte FRecordVersion;
         internal ushort FRecordInstance;

@@ -133,6 +133,11 @@ namespace SBOfficeBinaryCore
 				Buffer[Offset + i] = (byte)(Value >> (8 * i));
 		}
 
+		public static void Int32ToBuffer(ref byte[] Buffer, int Offset, int Value)
+		{
+			UInt32ToBuffer(ref Buffer, Offset, (uint)Value);
+		}
+
 		public static void Int64ToBuffer(ref byte[] Buffer, int Offset, long Value)
 		{
 			UInt32ToBuffer(ref Buffer, Offset, (uint)Value);

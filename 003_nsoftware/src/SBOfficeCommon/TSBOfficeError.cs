@@ -6,7 +6,10 @@ namespace SBOfficeCommon
 	/// </summary>
 	public enum TSBOfficeError : int
 	{
+		FailedToReadValue = 733954,
 		NoStream = 733956,
+		IndexOutOfBounds = 733187,
+		InvalidPersistDirectoryEntry = 733211,
 		InvalidDataSpacesFeatureIdentifier = 733958,
 		InvalidDataSpacesReaderVersion = 733959,
 	}

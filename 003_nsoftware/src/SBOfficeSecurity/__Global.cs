@@ -8,7 +8,7 @@ namespace SBOfficeSecurity
 	/// The unit's globals (absent from the first commit, written from the agile encryption handler and its key
 	/// encryptor): the [MS-OFFCRYPTO] agile block keys and the algorithm names of the XML encryption descriptor.
 	/// </summary>
-	public class __Global
+	public partial class __Global
 	{
 		public static readonly byte[] AGILE_ENCRYPTED_VERIFIER_HASH_INPUT_BLOCK_KEY = { 0xFE, 0xA7, 0xD2, 0x76, 0x3B, 0x4B, 0x9E, 0x79 };
 		public static readonly byte[] AGILE_ENCRYPTED_VERIFIER_HASH_VALUE_BLOCK_KEY = { 0xD7, 0xAA, 0x0F, 0x6D, 0x30, 0x61, 0x34, 0x4E };
@@ -73,6 +73,7 @@ namespace SBOfficeSecurity
 			// its relationships-part references use.
 			SBOffice.__Global.RegisterSignatureHandler(TElOfficeOpenXMLSignatureHandler.MetaClass.Instance);
 			SBOffice.__Global.RegisterSignatureHandler(TElOfficeOpenXPSSignatureHandler.MetaClass.Instance);
+			SBOffice.__Global.RegisterSignatureHandler(TElOfficeBinaryXMLSignatureHandler.MetaClass.Instance);
 			if (SBXMLTransform.__Global.FindTransform(TElOfficeOpenXMLRelationshipTransform.RelationshipTransformURI) == null)
 				SBXMLTransform.__Global.RegisterTransform(new TElOfficeOpenXMLRelationshipTransform());
 		}

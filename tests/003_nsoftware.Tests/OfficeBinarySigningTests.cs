@@ -1,0 +1,128 @@
+using System.IO;
+using System.Text;
+using Xunit;
+using SBOffice;
+using SBOfficeSecurity;
+using SBXMLSec;
+using SBXMLSig;
+
+namespace Tests003
+{
+    /// <summary>
+    /// Binary (.doc) XML signatures: the binary XML handler (the one the signer engine Core.OfficeSigner3 creates) on the
+    /// first-commit TElOfficeBinaryDocument over a compound file the test makes. The storage's Open/CreateNew, the
+    /// document's AddSignature, TElXMLSigner.GenerateSignature and the handler's Validate begin with the refusing licence
+    /// check; the test takes the steps after each: the signature (a Manifest of the document's streams and the signing
+    /// time) is written as a stream of _xmlsignatures, the file reopened, the handler loaded from that stream and checked.
+    /// </summary>
+    public class OfficeBinarySigningTests
+    {
+        static TElOfficeBinaryDocument Open(SBCompoundFile.TElCompoundFileStorage st)
+        {
+            var doc = new TElOfficeBinaryDocument();
+            // Open's steps after the storage's licence check:
+            doc.FStorage = st;
+            doc.FDocumentFormat = SBOfficeCommon.TSBOfficeDocumentFormat.Binary;
+            doc.DetectDocumentType();
+            return doc;
+        }
+
+        static byte[] SignDoc()
+        {
+            SBOfficeSecurity.__Global.Initialize();
+            var ms = new MemoryStream();
+            var st = CompoundFileTests.CreateBehindLicenceCheck(ms);
+            var fib = new byte[64];
+            fib[0] = 0xEC; fib[1] = 0xA5;
+            var wd = st.RootEntry.CreateStream("WordDocument").Stream;
+            wd.Write(fib, 0, fib.Length);
+            var text = Encoding.ASCII.GetBytes("Pay 100");
+            wd.Write(text, 0, text.Length);
+            st.RootEntry.CreateStream("1Table").Stream.Write(new byte[300], 0, 300);
+            st.RootEntry.CreateStream("\u0005SummaryInformation").Stream.Write(new byte[48], 0, 48);
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => new TElOfficeBinaryDocument().Open(new MemoryStream(ms.ToArray())));
+            var doc = Open(st);
+            Assert.Equal(SBOfficeCommon.TSBOfficeBinaryDocumentType.Document, doc.DocumentType);
+            Assert.True(doc.Signable);
+
+            var h = new TElOfficeBinaryXMLSignatureHandler(null);
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => doc.AddSignature(h, true));
+            // AddSignature's steps after its licence check:
+            h.Reset();
+            h.FStorage = doc.Storage;
+            doc.FSignatureHandlers.Add(h);
+            doc.FOwnSignatureHandlers.Add(h);
+            h.OnPrepareSignature += (s, signer) =>
+            {
+                // GenerateSignature's steps after its licence check, then InternalSign's: the package Object (Manifest
+                // of the streams, signing time), the signature written as a new stream of _xmlsignatures.
+                var sig = signer.Signature;
+                sig.SignedInfo.CanonicalizationMethod = SBXMLUtils.__Global.CanonicalizationMethodToURI(signer.CanonicalizationMethod);
+                sig.SignedInfo.SignatureMethod.Algorithm = SBXMLSec.__Global.SignatureMethodToURI(signer.SignatureMethod);
+                sig.SignedInfo.References = signer.References;
+                signer.UpdateKeyMaterial(true, null);
+                sig.KeyInfo.SetKeyData(signer.KeyData);
+                var sigDoc = new SBXMLCore.TElXMLDOMDocument();
+                sig.ID = "idPackageSignature";
+                var obj = new TElXMLObject { ID = "idPackageObject" };
+                sig.Objects.Add(obj);
+                var manifest = new TElXMLManifest();
+                obj.DataList.Add(manifest);
+                for (int i = 0; i < h.SignedEntryCount; i++)
+                {
+                    h[i].DigestValue = h.CalculateEntryDigest(h.GetStreamEntry(h[i].Path), h[i].Path, h[i].DigestMethod);
+                    manifest.Add(h[i].CreateReference());
+                }
+                h.SignatureTime.ValueUTC = System.DateTime.UtcNow;
+                var prop = new TElXMLProperty { ID = "idSignatureTime", Target = "#" + sig.ID, PropertyNode = sigDoc.CreateElement("dummy"), OwnPropertyNode = true };
+                prop.PropertyNode.AppendChild(h.SignatureTime.SaveToXML(sigDoc));
+                var props = new TElXMLSignatureProperties();
+                props.Add(prop);
+                obj.DataList.Add(props);
+                SBXMLCore.TElXMLDOMNode node = sigDoc;
+                signer.Save(ref node);
+                var sigs = h.FStorage.RootEntry.CreateSubStorage("_xmlsignatures");
+                h.FSignatureStreamEntry = sigs.CreateStream(TElOfficeBinaryXMLSignatureHandler.GenerateUniqueStreamName(sigs));
+                sigDoc.SaveToStream(h.FSignatureStreamEntry.Stream);
+            };
+            var x = Assert.ThrowsAny<System.Exception>(() => h.Sign(CAdESTests.Signer(true).NativeCertificate));
+            Assert.IsType<SBBaseClasses.EElLicenseError>(x.InnerException ?? x);
+            Assert.Equal(2, h.SignedEntryCount); // WordDocument, 1Table (summary information is not signed)
+            doc.Close();
+            return ms.ToArray();
+        }
+
+        /// <summary>The reopened document lists the signature; Validate's steps after its licence check with the embedded
+        /// certificate: the signature value and references (behind TElXMLVerifier's check), then every stream.</summary>
+        static TElOfficeBinaryXMLSignatureHandler Verify(byte[] signed, bool entriesValid)
+        {
+            var doc = Open(CompoundFileTests.OpenBehindLicenceCheck(new MemoryStream(signed)));
+            Assert.Equal(1, doc.SignatureHandlerCount);
+            var h = Assert.IsType<TElOfficeBinaryXMLSignatureHandler>(doc[0]);
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => h.Validate());
+            h.Verifier.KeyData = new TElXMLKeyInfoX509Data(false, null, null) { Certificate = h.Certificates[0] };
+            Assert.True(h.Verifier.InternalValidateSignature());
+            for (int i = 0; i < h.Verifier.References.Count; i++)
+                Assert.True(h.Verifier.ValidateReference(h.Verifier.References[i]));
+            Assert.Equal(entriesValid, h.InternalValidateEntries());
+            return h;
+        }
+
+        [Fact]
+        public void DocSignedByTheBinaryXMLHandlerVerifiesAndAChangedStreamFails()
+        {
+            byte[] signed = SignDoc();
+            var h = Verify(signed, true);
+            Assert.Equal("/WordDocument", h[1].Path);
+            Assert.Equal(TSBOfficeBinaryEntryValidationStatus.Valid, h[1].ValidationStatus);
+
+            string raw = Encoding.GetEncoding(28591).GetString(signed);
+            int at = raw.IndexOf("Pay 100");
+            Assert.True(at > 0);
+            signed[at + 4] = (byte)'9';
+            h = Verify(signed, false);
+            Assert.Equal(TSBOfficeBinaryEntryValidationStatus.InvalidDigest, h[1].ValidationStatus);
+            Assert.Equal(TSBOfficeBinaryEntryValidationStatus.Valid, h[0].ValidationStatus);
+        }
+    }
+}
