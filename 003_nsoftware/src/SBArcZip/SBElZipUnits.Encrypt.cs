@@ -5,13 +5,9 @@ using SBUtils;
 using SBStrUtils;
 using SBConstants;
 using SBZipUtils;
-using SBBlowfish;
 using SBRandom;
-using SBMD5;
-using SBSHA1;
 using SBSHA2;
 using SBZlib;
-using SBZipTypes;
 
 namespace SBArcZip
 {

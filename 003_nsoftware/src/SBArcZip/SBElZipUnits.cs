@@ -6,15 +6,9 @@ using SBStrUtils;
 using SBConstants;
 using SBCRC;
 
-using SBBlowfish;
 using SBRandom;
-using SBMD5;
-using SBSHA1;
 using SBSHA2;
 using SBZlib;
-using SBZlibCommon;
-using SBZipTypes;
-using SBMIC;
 using SBASN1Tree;
 
 namespace SBArcZip
@@ -253,8 +247,8 @@ namespace SBArcZip
 
             base.InitializeProcessing();
             // Traditional encryption is refused outright when the provider manager is
-            // FIPS-compliant.
-            if (FCryptoProviderManager != null && (FCryptoProviderManager is SBCryptoProvManager.TElFIPSCompliantCryptoProviderManager))
+            // FIPS-compliant (checked by name: that manager rests on the Win32 provider, out of the build).
+            if (FCryptoProviderManager != null && FCryptoProviderManager.GetType().Name == "TElFIPSCompliantCryptoProviderManager")
                 throw new SBZipUtils.EElZipError(124956, "Old-style encryption is not available in FIPS mode");
             // The key state is reset and seeded from the password for every entry, so each entry
             // starts from the same password-only state.

@@ -19,6 +19,8 @@ namespace SBArcZip
         protected internal DateTime FFileDateModified;
         protected internal DateTime FFileDateAccessed;
         protected internal uint FCompressionMethod;
+        protected internal uint FWinZipAesVersion;
+        protected internal byte FWinZipAesStrength;
         protected internal uint FCRC32;
         protected internal uint FGeneralBitFlag;
         protected internal uint FVersionToExtract = 20;
@@ -204,12 +206,26 @@ namespace SBArcZip
             }
         }
 
+        /// <summary>A WinZip AES entry (method 99) takes its real method, version and key strength from the 0x9901 field.</summary>
+        void LoadWinZipAes(SBZipEntities.TElZipEntityExtensions Extensions)
+        {
+            TElZipEntityWinZipAESExtension Aes = Extensions.WinZipAesInfo;
+            FWinZipAesVersion = FCompressionMethod == 99 && Aes != null ? Aes.Version : 0;
+            if (FWinZipAesVersion != 0)
+            {
+                FWinZipAesStrength = Aes.KeyStrength;
+                FCompressionMethod = Aes.ActualCompressionMethod;
+            }
+        }
+
         /// <summary>Takes the fields of a local header; the data starts where the header ended (DataOffset).</summary>
         public void LoadFromLocalFileHeader(TElZipLocalFileHeader Header)
         {
             if (!FCentralHeaderLoaded)
                 LoadCommon(Header.VersionToExtract, Header.GeneralBitFlag, Header.CompressionMethod, Header.LastModFileTime,
                     Header.LastModFileDate, Header.CRC32, Header.CompressedSize, Header.OriginalSize);
+            if (!FCentralHeaderLoaded)
+                LoadWinZipAes(Header.Extensions);
             FDataOffset = Header.FDataOffset;
             FLocalHeaderLoaded = true;
         }
@@ -219,6 +235,7 @@ namespace SBArcZip
             FVersionMadeBy = Header.VersionMadeBy;
             LoadCommon(Header.VersionToExtract, Header.GeneralBitFlag, Header.CompressionMethod, Header.LastModFileTime,
                 Header.LastModFileDate, Header.CRC32, Header.CompressedSize, Header.OriginalSize);
+            LoadWinZipAes(Header.Extensions);
             FExternalFileAttributes = Header.ExternalFileAttributes;
             FAttributes.RawAttributes = (byte)(Header.ExternalFileAttributes & 0xFF);
             FLocalHeaderOffset = Header.LocalHeaderOffset;
@@ -236,8 +253,8 @@ namespace SBArcZip
         public uint GeneralBitFlag { get { return FGeneralBitFlag; } }
         public bool Encrypted { get { return (FGeneralBitFlag & 1) != 0; } }
         public bool StrongEncryption { get { return (FGeneralBitFlag & 0x40) != 0; } }
-        public bool WinZipEncryption { get { return FCompressionMethod == 99; } }
-        public int WinZipEncryptionVersion { get { return WinZipEncryption ? 2 : 0; } }
+        public bool WinZipEncryption { get { return FWinZipAesVersion != 0; } }
+        public int WinZipEncryptionVersion { get { return (int)FWinZipAesVersion; } }
         public bool Signed { get { return FSignatures.Count > 0; } }
         public int SignatureCount { get { return FSignatures.Count; } }
         public TElZipStrongEncryptionSignatureInfo[] Signatures
@@ -255,8 +272,8 @@ namespace SBArcZip
         {
             return FSignatures[Index] as TElZipStrongEncryptionSignatureInfo;
         }
-        /// <summary>The AES key size of a WinZip-encrypted entry: its AES extra field is not read, so 0.</summary>
-        public uint WinZipAesKeySize { get { return 0; } }
+        /// <summary>The AES key size in bits of a WinZip-encrypted entry (strength 1, 2, 3: 128, 192, 256).</summary>
+        public uint WinZipAesKeySize { get { return WinZipEncryption ? 64u + 64u * FWinZipAesStrength : 0; } }
         /// <summary>The strong-encryption header is not read (strong encryption is not supported), so never loaded.</summary>
         public bool StrongEncryptionInfoLoaded { get { return false; } }
         public TElZipStrongEncryptionInfo StrongEncryptionInfo { get { return FStrongEncryptionInfo; } }

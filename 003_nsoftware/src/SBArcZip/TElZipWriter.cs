@@ -12,8 +12,9 @@ namespace SBArcZip
     /// Entries are added to the directory tree (from a disk file, a stream or a buffer, read only when the archive is
     /// written, after OnCompressionStart has had its say) and written by Compress: per entry a local header, the data
     /// (deflated through SBZlib as raw deflate, method 8, or stored, method 0) and a central header, then the
-    /// end-of-central-directory record. Entries of an opened archive are kept and copied as they are. Encryption raises
-    /// "not supported" (the encrypting units' key handling is absent), as do archives past the 4 GiB / 65535-entry limits.
+    /// end-of-central-directory record. Entries of an opened archive are kept and copied as they are. Encrypt gives
+    /// traditional PKWARE encryption (TElZipOldStyleEncryptingUnit) or, with WinZipEncryption, WinZip AES (AE-2, method 99
+    /// with the 0x9901 field); strong encryption raises "not supported", as do archives past the 4 GiB / 65535-entry limits.
     /// </summary>
     public class TElZipWriter : TElBaseArchive
     {
@@ -231,8 +232,8 @@ namespace SBArcZip
         {
             if (!FOpened)
                 throw new EElZipError(124952, "Archive not opened");
-            if (FEncrypt)
-                throw new EElZipFatalError(124932, "Archive encryption is not supported");
+            if (FEncrypt && FStrongEncryption)
+                throw new EElZipFatalError(124932, "Strong encryption is not supported");
             SBLists.ArrayList Central = new SBLists.ArrayList();
             long Start = Output.CanSeek ? Output.Position : 0;
             PositionedWriter W = new PositionedWriter(Output);
@@ -347,6 +348,46 @@ namespace SBArcZip
             return M.ToArray();
         }
 
+        /// <summary>The packed data encrypted: WinZip AES gives salt, verifier, data and MAC; traditional gives the 12-byte header and data.</summary>
+        byte[] EncryptData(TElZipArchiveDirectoryEntry E, byte[] Packed)
+        {
+            if (FWinZipEncryption)
+            {
+                uint Bits = FWinZipAesKeySize == 0 ? 256 : FWinZipAesKeySize;
+                if (Bits != 128 && Bits != 192 && Bits != 256)
+                    throw new EElZipFatalError(124944, "Invalid encryption algorithm");
+                E.FWinZipAesVersion = 2;
+                E.FWinZipAesStrength = (byte)(Bits / 64 - 1);
+                byte[] Salt = new byte[Bits / 16], Data = (byte[])Packed.Clone();
+                SBRandom.__Global.SBRndGenerate(Salt, 0, Salt.Length);
+                TElZipWinZipAesCipher Cipher = new TElZipWinZipAesCipher(FPassword, Salt);
+                Cipher.Process(Data, 0, Data.Length, true);
+                return SBBufferUtils.__Global.SBConcatArrays(Salt, Cipher.Verifier, Data, Cipher.Mac());
+            }
+            MemoryStream M = new MemoryStream();
+            using (TElZipOldStyleEncryptingUnit Unit = new TElZipOldStyleEncryptingUnit())
+            {
+                Unit.Password = FPassword;
+                Unit.ProcessingEntry = E;
+                Unit.OutputStream = M;
+                Unit.InitializeProcessing();
+                int Size = Packed.Length;
+                Unit.ProcessBlock(Packed, 0, ref Size);
+                Unit.FinalizeProcessing();
+            }
+            return M.ToArray();
+        }
+
+        void AddWinZipAesField(TElZipEntityExtensions Extensions, TElZipArchiveDirectoryEntry E)
+        {
+            if (!E.WinZipEncryption)
+                return;
+            Extensions.AddExtension(0x9901);
+            Extensions.WinZipAesInfo.Version = E.FWinZipAesVersion;
+            Extensions.WinZipAesInfo.KeyStrength = E.FWinZipAesStrength;
+            Extensions.WinZipAesInfo.ActualCompressionMethod = E.FCompressionMethod;
+        }
+
         void WriteEntry(TElZipArchiveDirectoryEntry E, PositionedWriter W, SBLists.ArrayList Central, ref long Overall, long OverallTotal)
         {
             byte[] Packed;
@@ -401,23 +442,29 @@ namespace SBArcZip
                     Packed = Data;
                     E.FCompressionMethod = 0;
                 }
+                E.FGeneralBitFlag = FEncrypt ? 1u : 0u;
+                E.FWinZipAesVersion = 0;
+                if (FEncrypt)
+                    Packed = EncryptData(E, Packed);
             }
             if ((ulong)Packed.Length > 0xFFFFFFFFUL || E.FileSize > 0xFFFFFFFFUL || W.Position > 0xFFFFFFFFL)
                 throw new EElZipFatalError(124932, "Zip64 archives are not supported");
             E.CompressedSize = (ulong)Packed.Length;
             bool Utf8;
             byte[] Name = NameBytes(E, out Utf8);
-            uint Flags = Utf8 ? 0x800u : 0u;
-            uint Version = E.IsDirectory || E.FCompressionMethod == 0 ? 10u : 20u;
+            uint Flags = (Utf8 ? 0x800u : 0u) | (E.IsDirectory ? 0 : E.FGeneralBitFlag & 1);
+            uint Version = E.WinZipEncryption ? 51u : E.IsDirectory || E.FCompressionMethod == 0 && Flags % 2 == 0 ? 10u : 20u;
+            uint Method = E.WinZipEncryption ? 99u : E.FCompressionMethod, Crc = E.WinZipEncryptionVersion > 1 ? 0 : E.FCRC32;
             long HeaderOffset = W.Position;
             using (TElZipLocalFileHeader L = new TElZipLocalFileHeader())
             {
                 L.VersionToExtract = Version;
                 L.GeneralBitFlag = Flags;
-                L.CompressionMethod = E.FCompressionMethod;
+                L.CompressionMethod = Method;
                 L.LastModFileTime = E.Attributes.RawLastModTime;
                 L.LastModFileDate = E.Attributes.RawLastModDate;
-                L.CRC32 = E.FCRC32;
+                L.CRC32 = Crc;
+                AddWinZipAesField(L.Extensions, E);
                 L.CompressedSize = (uint)Packed.Length;
                 L.OriginalSize = (uint)E.FileSize;
                 L.FileName = Name;
@@ -429,10 +476,11 @@ namespace SBArcZip
             C.VersionMadeBy = E.FVersionMadeBy;
             C.VersionToExtract = Version;
             C.GeneralBitFlag = Flags;
-            C.CompressionMethod = E.FCompressionMethod;
+            C.CompressionMethod = Method;
             C.LastModFileTime = E.Attributes.RawLastModTime;
             C.LastModFileDate = E.Attributes.RawLastModDate;
-            C.CRC32 = E.FCRC32;
+            C.CRC32 = Crc;
+            AddWinZipAesField(C.Extensions, E);
             C.CompressedSize = (uint)Packed.Length;
             C.OriginalSize = (uint)E.FileSize;
             C.ExternalFileAttributes = (E.FileAttributesCompatibility == 3 ? E.UnixAttributes.RawAttributes & 0xFFFF0000u : 0u)

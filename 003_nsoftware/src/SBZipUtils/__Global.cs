@@ -4,7 +4,7 @@ namespace SBZipUtils
 {
     /// <summary>
     /// The SBZipUtils unit's functions (absent from the first commit, written from their callers): little-endian field
-    /// access for the zip records, the OEM name charset, the PKWARE hash ids, buffer reversal.
+    /// access for the zip records, the OEM name charset, the PKWARE hash ids, buffer reversal, the traditional cipher.
     /// </summary>
     public class __Global
     {
@@ -71,6 +71,53 @@ namespace SBZipUtils
                 case 0x800E: return SBConstants.__Global.SB_ALGORITHM_DGST_SHA512;
                 default: return SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
             }
+        }
+            /// <summary>Traditional PKWARE encryption (APPNOTE 6.1): the three keys start from fixed values and are updated with each plain byte.</summary>
+        public static void ZipInitializeEncryption(ref TSBZIPEncryptionContext Ctx)
+        {
+            Ctx.K0 = 0x12345678;
+            Ctx.K1 = 0x23456789;
+            Ctx.K2 = 0x34567890;
+        }
+
+        static void ZipUpdateKey(ref TSBZIPEncryptionContext Ctx, byte B)
+        {
+            Ctx.K0 = ~SBCRC.__Global.CRC32(new byte[] { B }, 0, 1, ~Ctx.K0);
+            Ctx.K1 = (Ctx.K1 + (Ctx.K0 & 0xff)) * 134775813 + 1;
+            Ctx.K2 = ~SBCRC.__Global.CRC32(new byte[] { (byte)(Ctx.K1 >> 24) }, 0, 1, ~Ctx.K2);
+        }
+
+        public static void ZipUpdateKeys(ref TSBZIPEncryptionContext Ctx, byte[] Buffer, int Index, int Size)
+        {
+            for (int i = Index; i < Index + Size; i++)
+                ZipUpdateKey(ref Ctx, Buffer[i]);
+        }
+
+        static void ZipCrypt(ref TSBZIPEncryptionContext Ctx, byte[] InBuffer, int InIndex, int Size, byte[] OutBuffer, int OutIndex, bool Decrypt)
+        {
+            for (int i = 0; i < Size; i++)
+            {
+                uint T = Ctx.K2 | 2;
+                byte B = InBuffer[InIndex + i], C = (byte)(B ^ (byte)((T * (T ^ 1)) >> 8));
+                OutBuffer[OutIndex + i] = C;
+                ZipUpdateKey(ref Ctx, Decrypt ? C : B);
+            }
+        }
+
+        public static void ZipEncrypt(ref TSBZIPEncryptionContext Ctx, byte[] InBuffer, int InIndex, int Size, ref byte[] OutBuffer, int OutIndex)
+        {
+            ZipCrypt(ref Ctx, InBuffer, InIndex, Size, OutBuffer, OutIndex, false);
+        }
+
+        public static void ZipDecrypt(ref TSBZIPEncryptionContext Ctx, byte[] InBuffer, int InIndex, int Size, byte[] OutBuffer, int OutIndex)
+        {
+            ZipCrypt(ref Ctx, InBuffer, InIndex, Size, OutBuffer, OutIndex, true);
+        }
+
+        /// <summary>The IV size of a strong-encryption cipher id (APPNOTE 7.2.3.2): 16 for the AES ids, 8 for the others.</summary>
+        public static int ZipCipherIVSize(int Algorithm)
+        {
+            return Algorithm >= 0x660E && Algorithm <= 0x6610 ? 16 : 8;
         }
     }
 }
