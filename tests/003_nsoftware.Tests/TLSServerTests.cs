@@ -107,6 +107,12 @@ public class TLSServerTests
         Assert.Equal("TLS_ECDHE_RSA_WITH_AES_128_GCM_SHA256", new TLSConnectionInfo(client.GetHandshakeInfo()).Ciphersuite);
         client.Disconnect();
 
+        // A client limited to the RSA key exchange gets it (the server decrypts with the certificate's key).
+        client.GetSessionSettings().SetCipherSuites("TLS_RSA_WITH_AES_128_GCM_SHA256");
+        client.Connect("localhost", server.GetBoundPort());
+        Assert.Equal("localhost TLS 1.2 TLS_RSA_WITH_AES_128_GCM_SHA256", established);
+        client.Disconnect();
+
         // Error path: a client that accepts only ECDSA suites finds none the server (an RSA certificate) can use.
         client = Client();
         client.GetSessionSettings().SetCipherSuites("TLS_ECDHE_ECDSA_WITH_AES_128_GCM_SHA256");

@@ -375,6 +375,9 @@ namespace SBSSLServer
 				bool Tls13 = TlsUtilities.IsTlsV13(m_context);
 				TlsCertificate Tc = Crypto.CreateCertificate(CertData);
 				Certificate Chain = Tls13 ? new Certificate(TlsUtilities.EmptyBytes, new[] { new CertificateEntry(Tc, null) }) : new Certificate(new[] { Tc });
+				// RSA key exchange (TLS_RSA_WITH_*): the server decrypts the client's premaster secret with the same key.
+				if (TlsUtilities.GetKeyExchangeAlgorithm(m_context.SecurityParameters.CipherSuite) == KeyExchangeAlgorithm.RSA)
+					return new BcDefaultTlsCredentialedDecryptor((BcTlsCrypto)Crypto, Chain, Key);
 				short Signature = Key is ECPrivateKeyParameters ? SignatureAlgorithm.ecdsa : SignatureAlgorithm.rsa;
 				foreach (SignatureAndHashAlgorithm Alg in m_context.SecurityParameters.ClientSigAlgs ?? new List<SignatureAndHashAlgorithm>())
 				{
