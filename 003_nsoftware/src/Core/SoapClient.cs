@@ -1274,6 +1274,8 @@ namespace Core
                     SBHTTPSCommon.TElHTTPMultipartWriterPart rootPart = new SBHTTPSCommon.TElHTTPMultipartWriterPart();
                     parts.Insert(0, rootPart);
                     rootPart.ContentID = startContentId;
+                    // The envelope part's content type is set first (read before, it was empty or the previous multipart/related).
+                    self.ApplyContentType();
                     rootPart.ContentType = FClient.RequestParameters.ContentType;
                     rootPart.ContentTransferEncoding = "8bit";
                     rootPart.Stream = request;

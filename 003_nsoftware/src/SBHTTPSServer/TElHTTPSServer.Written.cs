@@ -384,7 +384,7 @@ namespace SBHTTPSServer
 				FSSLServer.SendData(Data, 0, Data.Length);
 		}
 
-		/// <summary>multipart/form-data parts: the multipart reader is a declaration, so this raises "not supported".</summary>
+		/// <summary>multipart/form-data parts, split by the multipart reader (its lookups by name and positions raise "not supported").</summary>
 		public TElHTTPMultipartReaderList ParseMultipartFormData(string ContentType, Stream Stream, bool LoadContent)
 		{
 			TElHTTPMultipartReaderList Result = new TElHTTPMultipartReaderList();
