@@ -115,4 +115,31 @@ public class HTTPClientTests
             listener.Stop();
         }
     }
+
+    // "local" cookie caching: a Set-Cookie of the first answer goes out on the next request; cookies for another path or
+    // another domain do not.
+    [Fact]
+    public void CookiesThroughEngine()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            string url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/app/";
+            var engine = new HttpRequestClient(null, null);
+            engine.SetConfig("CookieCaching", "local");
+            var peer = Peer(listener, "HTTP/1.1 200 OK\r\nSet-Cookie: sid=abc; Path=/\r\nSet-Cookie: adm=1; Path=/admin\r\n" +
+                "Set-Cookie: far=2; Domain=example.com\r\nContent-Length: 0\r\n\r\n");
+            Exchange(engine, url + "login");
+            Assert.DoesNotContain("Cookie:", peer.Result);
+            peer = Peer(listener, "HTTP/1.1 200 OK\r\nContent-Length: 0\r\n\r\n");
+            Exchange(engine, url + "page");
+            Assert.Contains("\r\nCookie: sid=abc\r\n", peer.Result);
+            Assert.Contains("sid\tabc", engine.GetConfig("Cookies"));
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
 }

@@ -99,7 +99,11 @@ namespace SBHTTPSClient
 			Values.Clear();
 			TElHTTPUtils.GetHeadersByName(FResponseHeaders, "Set-Cookie", Values);
 			for (int i = 0; i < Values.Count; i++)
+			{
+				if (FCookieManager != null)
+					FCookieManager.SetCookie(FURL, Values[i]);
 				RaiseCookieReceived(Values[i]);
+			}
 			// A 401/407's challenges are the ones AuthModifyBefore answers on the next request.
 			if (Code == 401 || Code == 407)
 			{
