@@ -5,7 +5,9 @@
 // checked by password or public key, then offered to AuthPassword/AuthPublicKey), SessionEstablished/SessionClosed, and for
 // each file-system request the Before* event (Action fraAuto: the server does it; fraCustom: the OpenFile/ReadFile/
 // WriteFile/CloseFile/FindFirst/FindNext/FindClose/CreateDirectory/Remove/RenameFile/RequestAttributes/SetAttributes
-// event does it through the connection buffers and ClientFileEntry; fraAbort: refused), then the After* event.
+// event does it through the connection buffers and ClientFileEntry; fraAbort: refused), then the After* event; an "exec"
+// channel raises BeforeOpenCommand (Action 0-2 go on, 3 ignore and 4 reject refuse it), then OpenCommand, whose handler
+// answers through the connection buffer kept under the command, then CloseCommand.
 using System;
 using System.Collections.Generic;
 using SBSftpServer;
@@ -283,6 +285,16 @@ namespace Core
 				Accept = Subsystem == "sftp";
 			};
 			Srv.OnOpenSubsystem = (o, Conn, Subsystem) => OpenSftp(S, Conn);
+			Srv.OnBeforeOpenCommand = (object o, SBSSHCommon.TElSSHTunnelConnection Conn, ref string Command, ref bool Accept) =>
+			{
+				string[] CommandBox = { Command };
+				int[] Action = { 0 };
+				if (EventSink != null)
+					EventSink.FireBeforeOpenCommand(Id, CommandBox, Action);
+				Command = CommandBox[0];
+				Accept = Action[0] < 3;
+			};
+			Srv.OnOpenCommand = (o, Conn, Command) => RunCommand(Id, Conn, Command);
 		}
 
 		void OpenSftp(TElSimpleSSHServerSessionThread S, SBSSHCommon.TElSSHTunnelConnection Conn)
@@ -319,6 +331,22 @@ namespace Core
 			if (List == null)
 				S.Data = List = new List<TElSFTPServer>();
 			List.Add(F);
+		}
+
+		/// <summary>
+		/// An "exec" channel: OpenCommand's handler answers by storing the output with SetClientBuffer under the connection and
+		/// the command; it is sent, and the channel closes with exit status 0 once it is out.
+		/// </summary>
+		void RunCommand(long Id, SBSSHCommon.TElSSHTunnelConnection Conn, string Command)
+		{
+			if (EventSink != null)
+				EventSink.FireOpenCommand(Id, Command);
+			Conn.SendData(GetConnBuffer(Id, Command));
+			ConnectionBuffers.RemoveEntries(Id, Command ?? "");
+			Conn.ExitStatus = 0;
+			Conn.Close(true);
+			if (EventSink != null)
+				EventSink.FireCloseCommand(Id, Command);
 		}
 
 		void Before(long Id, int Op, string Path, string NewPath, ref int Action)

@@ -1,7 +1,8 @@
 // Written from its callers (issue 21): the "subsystem" channel request (RFC 4254 6.5) the SFTP server runs on, with the
 // first-commit OnBeforeOpenSubsystem/OnOpenSubsystem events of TElSSHServer, the channel's receive window kept open
 // with WINDOW_ADJUST (RFC 4254 5.2) as the subsystem consumes what it is given, and the subsystem channel closed when the
-// peer's EOF ends its input (RFC 4254 5.3).
+// peer's EOF ends its input (RFC 4254 5.3); also the first-commit OnBeforeOpenCommand event, which the "exec" request
+// (TElSSHServer.Transport.cs) offers the command to before it is answered.
 using System;
 using SBSSHCommon;
 
@@ -11,6 +12,7 @@ namespace SBSSHServer
 	{
 		public TSSHBeforeOpenSubsystemEvent OnBeforeOpenSubsystem { get { return FOnBeforeOpenSubsystem; } set { FOnBeforeOpenSubsystem = value; } }
 		public TSSHOpenSubsystemEvent OnOpenSubsystem { get { return FOnOpenSubsystem; } set { FOnOpenSubsystem = value; } }
+		public TSSHBeforeOpenCommandEvent OnBeforeOpenCommand { get { return FOnBeforeOpenCommand; } set { FOnBeforeOpenCommand = value; } }
 
 		/// <summary>The host key's algorithm name offered in KEXINIT (the session's connection information reads it).</summary>
 		public string HostKeyAlgorithm { get { return FHostKeyAlgorithm != null ? SBUtils.__Global.StringOfBytes(FHostKeyAlgorithm) : ""; } }

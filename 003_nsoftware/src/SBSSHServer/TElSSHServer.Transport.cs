@@ -388,10 +388,13 @@ namespace SBSSHServer
 			bool WantReply = SBSSHUtils.__Global.ReadBoolean(P, Index, P.Length);
 			if (Request == "subsystem") { SSH2ParseSubsystemRequest(Conn, P, Index, WantReply); return; }
 			bool Accepted = Request == "exec" && FOnOpenCommand != null;
+			string Command = Accepted ? SBSSHUtils.__Global.ReadString(P, Index + 1, P.Length) : null;
+			if (Accepted && FOnBeforeOpenCommand != null)
+				FOnBeforeOpenCommand(this, Conn, ref Command, ref Accepted);
 			if (WantReply)
 				SSH2SendMessage(new byte[] { (byte)(Accepted ? 99 : 100) }, U32(Conn.RemoteChannel));
 			if (Accepted)
-				FOnOpenCommand(this, Conn, SBSSHUtils.__Global.ReadString(P, Index + 1, P.Length));
+				FOnOpenCommand(this, Conn, Command);
 		}
 
 		void SSH2ParseChannelClose(byte[] P)
