@@ -27,10 +27,9 @@ namespace Tests003
             return doc;
         }
 
-        static byte[] SignDoc()
+        static TElOfficeBinaryDocument NewDoc(MemoryStream ms)
         {
             SBOfficeSecurity.__Global.Initialize();
-            var ms = new MemoryStream();
             var st = CompoundFileTests.CreateBehindLicenceCheck(ms);
             var fib = new byte[64];
             fib[0] = 0xEC; fib[1] = 0xA5;
@@ -40,10 +39,20 @@ namespace Tests003
             wd.Write(text, 0, text.Length);
             st.RootEntry.CreateStream("1Table").Stream.Write(new byte[300], 0, 300);
             st.RootEntry.CreateStream("\u0005SummaryInformation").Stream.Write(new byte[48], 0, 48);
+            var pool = st.RootEntry.CreateSubStorage("ObjectPool"); // a sub-storage with two streams: both signed
+            pool.CreateStream("a").Stream.Write(new byte[5], 0, 5);
+            pool.CreateStream("b").Stream.Write(new byte[7], 0, 7);
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => new TElOfficeBinaryDocument().Open(new MemoryStream(ms.ToArray())));
             var doc = Open(st);
             Assert.Equal(SBOfficeCommon.TSBOfficeBinaryDocumentType.Document, doc.DocumentType);
             Assert.True(doc.Signable);
+            return doc;
+        }
+
+        static byte[] SignDoc()
+        {
+            var ms = new MemoryStream();
+            var doc = NewDoc(ms);
 
             var h = new TElOfficeBinaryXMLSignatureHandler(null);
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => doc.AddSignature(h, true));
@@ -87,7 +96,7 @@ namespace Tests003
             };
             var x = Assert.ThrowsAny<System.Exception>(() => h.Sign(CAdESTests.Signer(true).NativeCertificate));
             Assert.IsType<SBBaseClasses.EElLicenseError>(x.InnerException ?? x);
-            Assert.Equal(2, h.SignedEntryCount); // WordDocument, 1Table (summary information is not signed)
+            Assert.Equal(4, h.SignedEntryCount); // 1Table, ObjectPool/a, ObjectPool/b, WordDocument (summary information is not signed)
             doc.Close();
             return ms.ToArray();
         }
@@ -113,16 +122,51 @@ namespace Tests003
         {
             byte[] signed = SignDoc();
             var h = Verify(signed, true);
-            Assert.Equal("/WordDocument", h[1].Path);
-            Assert.Equal(TSBOfficeBinaryEntryValidationStatus.Valid, h[1].ValidationStatus);
+            Assert.Equal("/ObjectPool/b", h[2].Path);
+            Assert.Equal("/WordDocument", h[3].Path);
+            Assert.Equal(TSBOfficeBinaryEntryValidationStatus.Valid, h[2].ValidationStatus);
 
-            string raw = Encoding.GetEncoding(28591).GetString(signed);
-            int at = raw.IndexOf("Pay 100");
+            h = Verify(Tamper(signed), false);
+            Assert.Equal(TSBOfficeBinaryEntryValidationStatus.InvalidDigest, h[3].ValidationStatus);
+            Assert.Equal(TSBOfficeBinaryEntryValidationStatus.Valid, h[0].ValidationStatus);
+        }
+
+        static byte[] Tamper(byte[] signed)
+        {
+            int at = Encoding.GetEncoding(28591).GetString(signed).IndexOf("Pay 100");
             Assert.True(at > 0);
             signed[at + 4] = (byte)'9';
-            h = Verify(signed, false);
-            Assert.Equal(TSBOfficeBinaryEntryValidationStatus.InvalidDigest, h[1].ValidationStatus);
-            Assert.Equal(TSBOfficeBinaryEntryValidationStatus.Valid, h[0].ValidationStatus);
+            return signed;
+        }
+
+        /// <summary>Validate's steps after its licence check: the reopened document's _signatures record read back into a
+        /// CryptoAPI handler, its signature checked with the embedded certificate.</summary>
+        static TSBOfficeBinarySignatureValidationStatus CheckCryptoAPI(byte[] signed)
+        {
+            var h = Assert.IsType<TElOfficeBinaryCryptoAPISignatureHandler>(Open(CompoundFileTests.OpenBehindLicenceCheck(new MemoryStream(signed)))[0]);
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => h.Validate());
+            return h.InternalValidate(h.Certificate);
+        }
+
+        [Fact]
+        public void DocSignedByTheCryptoAPIHandlerVerifiesAndAChangedStreamFails()
+        {
+            var ms = new MemoryStream();
+            var doc = NewDoc(ms);
+            var h = new TElOfficeBinaryCryptoAPISignatureHandler();
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => doc.AddSignature(h, true));
+            // AddSignature's steps after its licence check; Close writes the _signatures stream.
+            h.Reset();
+            h.FStorage = doc.Storage;
+            h.FIntermediateCertificatesStorage = doc.FIntermediateCertificatesStorage;
+            doc.FUpdateSignatureStream = true;
+            doc.FSignatureHandlers.Add(h);
+            doc.FOwnSignatureHandlers.Add(h);
+            h.Sign(CAdESTests.Signer(true).NativeCertificate);
+            doc.Close();
+            byte[] signed = ms.ToArray();
+            Assert.Equal(TSBOfficeBinarySignatureValidationStatus.Valid, CheckCryptoAPI(signed));
+            Assert.Equal(TSBOfficeBinarySignatureValidationStatus.InvalidSignature, CheckCryptoAPI(Tamper(signed)));
         }
     }
 }

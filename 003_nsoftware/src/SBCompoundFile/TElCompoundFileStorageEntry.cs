@@ -102,8 +102,10 @@ namespace SBCompoundFile
 
 		public TElCompoundFileCustomEntry GetNextEntry(TElCompoundFileCustomEntry Entry)
 		{
-			int Index = FChildren.IndexOf(Entry);
-			return (Index >= 0 && Index + 1 < FChildren.Count) ? FChildren[Index + 1] : null;
+			// The next sibling in the entry's own storage: callers walk a sub-storage through the root entry.
+			List<TElCompoundFileCustomEntry> Siblings = Entry.FParentStorageEntry != null ? Entry.FParentStorageEntry.FChildren : FChildren;
+			int Index = Siblings.IndexOf(Entry);
+			return (Index >= 0 && Index + 1 < Siblings.Count) ? Siblings[Index + 1] : null;
 		}
 
 		TSBCompoundFileDirectoryEntry NewDirEntry(string Name, byte ObjectType)

@@ -113,15 +113,25 @@ namespace SBOffice
 		}
 	}
 
-	/// <summary>Declaration of the CryptoAPI signature's certificate info (absent from the first commit; the CryptoAPI
-	/// handler that makes and reads it is not built).</summary>
+	/// <summary>One signature of the CryptoAPI _signatures stream (absent from the first commit, written from the CryptoAPI
+	/// handler that makes and reads it): [MS-OSHARED] 2.3.2.1 CertificateInfo. Times are FILETIME values; the signature
+	/// and serial number are held in PKCS#1 / X.509 (big-endian) order and stored little-endian as CryptoAPI keeps them.</summary>
 	public class TElOfficeCertificateInfo
 	{
+		public long ExpireTime;
+		public long SignTime;
+		public int AlgIDHash;
+		public byte[] EncodedCertificate;
+		public byte[] Signature;
+		public byte[] SerialNumber;
+		public byte[] IssuerBlob;
+		public string SignerName = "";
+		public string IssuerName = "";
 	}
 
-	/// <summary>Declaration of the CryptoAPI _signatures stream record (absent from the first commit; named by
-	/// TElOfficeBinaryDocument): reading or writing it raises "unsupported", so the document lists a _signatures stream as
-	/// one invalid signature.</summary>
+	/// <summary>The CryptoAPI _signatures stream record (absent from the first commit; named by TElOfficeBinaryDocument):
+	/// [MS-OSHARED] 2.3.2.2, the certificate infos ended by a zero size, then the intermediate certificates as a serialized
+	/// CryptoAPI store ("CERT" file type, one certificate element (0x20) each, a zero end marker).</summary>
 	public class TElOfficeCryptoAPIDigitalSignature : TElOfficeBinaryObject
 	{
 		public class TCertificate { public byte[] CertificateData; }
@@ -141,9 +151,120 @@ namespace SBOffice
 
 		public void AddCertificateInfo(TElOfficeCertificateInfo Info) { FCertificateInfos.Add(Info); }
 
-		public override void LoadFromStream(Stream Stream) { throw new EElOfficeError(733202, "Unsupported signature handler: CryptoAPI"); }
+		byte[] ReadBytes(Stream Stream, int Count)
+		{
+			byte[] Buf = new byte[Count];
+			int Done = 0, Read = 0;
+			while (Done < Count && (Read = Stream.Read(Buf, Done, Count - Done)) > 0)
+				Done += Read;
+			if (Count < 0 || Done != Count)
+				throw new EElOfficeReadError(733954, "Failed to read value");
+			return Buf;
+		}
 
-		public override void SaveToStream(Stream Stream) { throw new EElOfficeError(733202, "Unsupported signature handler: CryptoAPI"); }
+		static byte[] Reversed(byte[] Data)
+		{
+			byte[] Result = (byte[])(Data ?? new byte[0]).Clone();
+			Array.Reverse(Result);
+			return Result;
+		}
+
+		long ReadTime(Stream Stream)
+		{
+			long High = ReadUInt32(Stream);
+			return (High << 32) | ReadUInt32(Stream);
+		}
+
+		string ReadName(Stream Stream, int Length)
+		{
+			return System.Text.Encoding.Unicode.GetString(ReadBytes(Stream, Length * 2)).TrimEnd('\0');
+		}
+
+		public override void LoadFromStream(Stream Stream)
+		{
+			int Size;
+			while ((Size = ReadInt32(Stream)) != 0)
+			{
+				MemoryStream S = new MemoryStream(ReadBytes(Stream, Size));
+				TElOfficeCertificateInfo Info = new TElOfficeCertificateInfo();
+				int SignerLength = ReadInt32(S), IssuerLength = ReadInt32(S);
+				Info.ExpireTime = ReadTime(S);
+				Info.SignTime = ReadTime(S);
+				Info.AlgIDHash = ReadInt32(S);
+				int SignatureSize = ReadInt32(S), CertificateSize = ReadInt32(S);
+				ReadInt32(S); // Version
+				int SerialSize = ReadInt32(S), IssuerBlobSize = ReadInt32(S);
+				ReadInt32(S); // Reserved
+				Info.SignerName = ReadName(S, SignerLength);
+				Info.IssuerName = ReadName(S, IssuerLength);
+				Info.Signature = Reversed(ReadBytes(S, SignatureSize));
+				Info.EncodedCertificate = ReadBytes(S, CertificateSize);
+				Info.SerialNumber = Reversed(ReadBytes(S, SerialSize));
+				Info.IssuerBlob = ReadBytes(S, IssuerBlobSize);
+				FCertificateInfos.Add(Info);
+			}
+			if (Stream.Position >= Stream.Length)
+				return;
+			if (ReadInt32(Stream) != 0 || ReadUInt32(Stream) != 0x54524543)
+				throw new EElOfficeReadError(733954, "Invalid intermediate certificates store");
+			int Id;
+			while ((Id = ReadInt32(Stream)) != 0)
+			{
+				ReadInt32(Stream); // encoding type
+				byte[] Data = ReadBytes(Stream, ReadInt32(Stream));
+				if (Id == 0x20)
+					IntermediateCertificatesStore.AddCertificate(Data);
+			}
+		}
+
+		void WriteTime(Stream Stream, long Value)
+		{
+			GetBytes32(Stream, (uint)(Value >> 32));
+			GetBytes32(Stream, (uint)Value);
+		}
+
+		void WriteData(Stream Stream, byte[] Data)
+		{
+			if (Data != null)
+				Stream.Write(Data, 0, Data.Length);
+		}
+
+		public override void SaveToStream(Stream Stream)
+		{
+			foreach (TElOfficeCertificateInfo Info in FCertificateInfos)
+			{
+				byte[] Signer = System.Text.Encoding.Unicode.GetBytes(Info.SignerName + "\0"), Issuer = System.Text.Encoding.Unicode.GetBytes(Info.IssuerName + "\0");
+				byte[] Signature = Reversed(Info.Signature), Serial = Reversed(Info.SerialNumber);
+				byte[] Certificate = Info.EncodedCertificate ?? new byte[0], IssuerBlob = Info.IssuerBlob ?? new byte[0];
+				MemoryStream S = new MemoryStream();
+				WriteInt32(S, Signer.Length / 2);
+				WriteInt32(S, Issuer.Length / 2);
+				WriteTime(S, Info.ExpireTime);
+				WriteTime(S, Info.SignTime);
+				WriteInt32(S, Info.AlgIDHash);
+				WriteInt32(S, Signature.Length);
+				WriteInt32(S, Certificate.Length);
+				WriteInt32(S, 0); // Version
+				WriteInt32(S, Serial.Length);
+				WriteInt32(S, IssuerBlob.Length);
+				WriteInt32(S, 0); // Reserved
+				foreach (byte[] Data in new[] { Signer, Issuer, Signature, Certificate, Serial, IssuerBlob, new byte[8] })
+					WriteData(S, Data);
+				WriteInt32(Stream, (int)S.Length);
+				S.WriteTo(Stream);
+			}
+			WriteInt32(Stream, 0);
+			WriteInt32(Stream, 0);
+			GetBytes32(Stream, 0x54524543);
+			foreach (TCertificate Cert in IntermediateCertificatesStore)
+			{
+				WriteInt32(Stream, 0x20);
+				WriteInt32(Stream, 1);
+				WriteInt32(Stream, Cert.CertificateData != null ? Cert.CertificateData.Length : 0);
+				WriteData(Stream, Cert.CertificateData);
+			}
+			WriteData(Stream, new byte[12]);
+		}
 	}
 
 	/// <summary>The unit's functions named by TElOfficeBinaryDocument (absent from the first commit).</summary>

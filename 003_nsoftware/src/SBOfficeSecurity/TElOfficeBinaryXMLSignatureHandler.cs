@@ -242,7 +242,7 @@ namespace SBOfficeSecurity
                 I++;
             }
             
-            while ((I < Path.Length - 1) && (StorageEntry != null))
+            while ((I < Path.Length) && (StorageEntry != null))
             {
                 J = I;
                 while ((I < Path.Length - 1) && (Path[I] != '/') && (Path[I] != '\\'))
@@ -260,6 +260,7 @@ namespace SBOfficeSecurity
                 else
                 {
                     result = StorageEntry.GetStream(Path.Substring(J));
+                    break;
                 }
                 
             }

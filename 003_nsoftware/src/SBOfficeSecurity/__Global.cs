@@ -74,6 +74,7 @@ namespace SBOfficeSecurity
 			SBOffice.__Global.RegisterSignatureHandler(TElOfficeOpenXMLSignatureHandler.MetaClass.Instance);
 			SBOffice.__Global.RegisterSignatureHandler(TElOfficeOpenXPSSignatureHandler.MetaClass.Instance);
 			SBOffice.__Global.RegisterSignatureHandler(TElOfficeBinaryXMLSignatureHandler.MetaClass.Instance);
+			SBOffice.__Global.RegisterSignatureHandler(TElOfficeBinaryCryptoAPISignatureHandler.MetaClass.Instance);
 			if (SBXMLTransform.__Global.FindTransform(TElOfficeOpenXMLRelationshipTransform.RelationshipTransformURI) == null)
 				SBXMLTransform.__Global.RegisterTransform(new TElOfficeOpenXMLRelationshipTransform());
 		}
