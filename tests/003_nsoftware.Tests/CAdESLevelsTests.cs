@@ -15,7 +15,7 @@ namespace Tests003
     /// offline (a test CA trusted, its CRL known) and embeds what the validator used; the verifier engine reads the level back.</summary>
     public class CAdESLevelsTests
     {
-        static byte[] Sign(int level, bool revoked)
+        internal static byte[] Sign(int level, bool revoked, int upgradeTo = 0)
         {
             var gen = new RsaKeyPairGenerator();
             gen.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new SecureRandom(), 1024));
@@ -54,6 +54,12 @@ namespace Tests003
             signer.SetRevocationCheckOption((int)nsoftware.SecureBlackbox.CAdESSignerRevocationChecks.crcAllCRL);
             signer.SetAllowIncompleteChain(true); // offline: the known CRL only
             signer.Sign();
+            if (upgradeTo > 0) // the signature read back and upgraded
+            {
+                signer.SetRawCertificate(signer.GetSigningData());
+                signer.InputBytes = null;
+                signer.Upgrade("0", upgradeTo);
+            }
             return signer.GetSigningData();
         }
 

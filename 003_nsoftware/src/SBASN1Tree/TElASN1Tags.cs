@@ -232,6 +232,7 @@ namespace SBASN1Tree
 					if (p < 0)
 						return null;
 					Pos = p;
+					c.UndefSize = true;
 				}
 				tag = c;
 			}

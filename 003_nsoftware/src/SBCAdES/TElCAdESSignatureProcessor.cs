@@ -7,8 +7,8 @@
 // first-commit TElCMSSignature.AddCompleteValidationData (C/X: complete references, XL and C with values: also the values,
 // baseline LT: the values only), X adding a CAdES-C or certificates-and-CRLs timestamp (TElCMSSignature.AddValidationTimestamp);
 // a chain that does not validate raises 9283 unless IgnoreChainValidationErrors. Archive timestamps (A, extended A, baseline
-// LTA, Archive*) raise "unsupported" (NoArchive). The remote (DC) asynchronous forms (BES/EPES, baseline/extended B) go over
-// the first-commit TElCMSSignature.InitiateAsyncSign.
+// LTA, Archive*) are added after the values they cover by the first-commit TElCMSSignature.AddValidationTimestamp. The remote
+// (DC) asynchronous forms (BES/EPES, baseline/extended B) go over the first-commit TElCMSSignature.InitiateAsyncSign.
 using System;
 using SBCMS;
 using SBX509;
@@ -164,7 +164,11 @@ namespace SBCAdES
 			UpgradeToXLType2(TSPClient, ValidationTSPClient);
 		}
 
-		public void CreateA(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NoArchive(); }
+		public void CreateA(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
+		{
+			CreateXLType1(Certificate, Chain, ContentType, TSPClient, ValidationTSPClient);
+			ArchiveExtended(ValidationTSPClient);
+		}
 
 		public void CreateExtendedXType1(TElX509Certificate Certificate, TElCustomCertStorage Chain, byte[] ContentType, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
 		{
@@ -196,8 +200,17 @@ namespace SBCAdES
 			UpgradeToBaselineLT(TSPClient);
 		}
 
-		public void CreateBaselineLTA(TElX509Certificate Certificate, TElCustomCertStorage Chain, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NoArchive(); }
-		public void CreateExtendedA(TElX509Certificate Certificate, TElCustomCertStorage Chain, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NoArchive(); }
+		public void CreateBaselineLTA(TElX509Certificate Certificate, TElCustomCertStorage Chain, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
+		{
+			CreateBaselineB(Certificate, Chain, null);
+			UpgradeToBaselineLTA(TSPClient, ValidationTSPClient);
+		}
+
+		public void CreateExtendedA(TElX509Certificate Certificate, TElCustomCertStorage Chain, SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
+		{
+			CreateExtendedBES(Certificate, Chain, null);
+			UpgradeToExtendedA(TSPClient, ValidationTSPClient);
+		}
 
 		// Upgrades: TSPClient timestamps the signature when it has no signature timestamp yet (the callers pass null when it
 		// has), ValidationTSPClient makes the CAdES-X timestamp.
@@ -208,18 +221,23 @@ namespace SBCAdES
 		public void UpgradeToXLType2(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { UpgradeToX(TSPClient, true, ValidationTSPClient, TSBCMSTimestampType.cvtCertsAndCRLs); }
 		public void UpgradeToBaselineLT(SBTSPClient.TElCustomTSPClient TSPClient) { AddValidationData(TSPClient, false, true); }
 
-		public void UpgradeToBaselineLTA(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NoArchive(); }
-		public void UpgradeToExtendedA(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient) { NoArchive(); }
-		public void UpgradeToA(SBTSPClient.TElCustomTSPClient TSPClient) { NoArchive(); }
-		public void ArchiveBaseline(SBTSPClient.TElCustomTSPClient TSPClient) { NoArchive(); }
-		public void ArchiveExtended(SBTSPClient.TElCustomTSPClient TSPClient) { NoArchive(); }
-
-		/// <summary>Archive timestamps (CAdES-A, baseline LTA): the first-commit archive v2/v3 imprint
-		/// (TElCMSSignature.CalculateValidationTimestampImprint) is not reproduced from the saved signature, so they are refused.</summary>
-		static void NoArchive()
+		// Archive timestamps (the first-commit TElCMSSignature.AddValidationTimestamp): baseline LTA adds an archive-time-stamp-v3,
+		// CAdES-A an archive-time-stamp-v2 (v3 with UseArchivalTimestampV3), after the values they cover.
+		public void UpgradeToBaselineLTA(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
 		{
-			throw new EElCMSError(9291, "CAdES archive timestamps (A, baseline LTA) are not supported");
+			UpgradeToBaselineLT(TSPClient);
+			ArchiveBaseline(ValidationTSPClient);
 		}
+
+		public void UpgradeToExtendedA(SBTSPClient.TElCustomTSPClient TSPClient, SBTSPClient.TElCustomTSPClient ValidationTSPClient)
+		{
+			UpgradeToXLType1(TSPClient, ValidationTSPClient);
+			ArchiveExtended(ValidationTSPClient);
+		}
+
+		public void UpgradeToA(SBTSPClient.TElCustomTSPClient TSPClient) { UpgradeToExtendedA(TSPClient, TSPClient); }
+		public void ArchiveBaseline(SBTSPClient.TElCustomTSPClient TSPClient) { AddValidationTimestamp(TSPClient, TSBCMSTimestampType.cvtArchive3); }
+		public void ArchiveExtended(SBTSPClient.TElCustomTSPClient TSPClient) { AddValidationTimestamp(TSPClient, UseArchivalTimestampV3 ? TSBCMSTimestampType.cvtArchive3 : TSBCMSTimestampType.cvtArchive2); }
 
 		void UpgradeToX(SBTSPClient.TElCustomTSPClient TSPClient, bool Values, SBTSPClient.TElCustomTSPClient ValidationTSPClient, TSBCMSTimestampType Type)
 		{
