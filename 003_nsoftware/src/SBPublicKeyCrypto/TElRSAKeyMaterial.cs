@@ -131,6 +131,10 @@ namespace SBPublicKeyCrypto
 		public override void LoadSecret(byte[] Buffer, int Index, int Size)
 		{
 			byte[] Content = Unwrap(Buffer, Index, Size);
+			// PKCS#8 is tried first, as TElECKeyMaterial does: an rsaEncryption PrivateKeyInfo gives its inner RSAPrivateKey.
+			SBPKCS8.TElPKCS8PrivateKey Pkcs8 = new SBPKCS8.TElPKCS8PrivateKey();
+			if (Pkcs8.LoadFromBuffer(Content, 0, Content.Length, FPassphrase) == 0 && SBConstants.__Global.GetPKAlgorithmByOID(Pkcs8.KeyAlgorithm) == SBConstants.ConstantGroups.SB_CERT_ALGORITHM_ID_RSAENCRYPTION)
+				Content = Pkcs8.KeyMaterial;
 			FCryptoKey.ImportSecret(Content, 0, Content.Length, null);
 		}
 
