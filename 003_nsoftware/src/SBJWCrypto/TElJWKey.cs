@@ -1,7 +1,8 @@
 // Written from its callers (issue 21): the JSON web key of the SBJWCrypto unit is absent from the first commit. Only the members
 // TElJWCryptoBase, TElJWSignature and the engines (Core.JwsHashFunction, Core.PublicKeyCryptoFunction, Core.CryptoEngine,
 // Core.CryptoKey2) name. A key is held as key material: loaded from material (a copy) or assigned (the caller's, not freed
-// here), or read from its RFC 7517 JSON form (RSA "n"/"e"[/"d"/"p"/"q"] and "oct" "k"; EC and AKP web keys raise).
+// here), or read from its RFC 7517 JSON form (RSA "n"/"e"[/"d"/"p"/"q"], EC "crv" P-256/P-384/P-521 "x"/"y"[/"d"] and "oct" "k";
+// AKP web keys raise).
 using System;
 using SBJSON;
 
@@ -192,8 +193,30 @@ namespace SBJWCrypto
 				if (IncludePrivate && Rsa.SecretKey)
 					Result.SetStringValue("d", __Global.Base64UrlEncodeBytes(Rsa.PrivateExponent));
 			}
+			else if (Material is SBPublicKeyCrypto.TElECKeyMaterial)
+			{
+				// RFC 7518 6.2.1: the coordinates and "d" are as long as the field; "crv" only for the NIST curves.
+				SBPublicKeyCrypto.TElECKeyMaterial Ec = (SBPublicKeyCrypto.TElECKeyMaterial)Material;
+				int I = Array.FindIndex(ECCurves, Oid => SBBufferUtils.__Global.CompareContent(Oid, Ec.CurveOID)), Len = (Ec.FieldBits + 7) / 8;
+				if (I >= 0)
+					Result.SetStringValue("crv", ECCurveNames[I]);
+				Result.SetStringValue("x", __Global.Base64UrlEncodeBytes(PadLeft(Ec.QX, Len)));
+				Result.SetStringValue("y", __Global.Base64UrlEncodeBytes(PadLeft(Ec.QY, Len)));
+				if (IncludePrivate && Ec.SecretKey)
+					Result.SetStringValue("d", __Global.Base64UrlEncodeBytes(PadLeft(Ec.D, Len)));
+			}
 			else if (IncludePrivate && FKeyType == TSBJWKeyType.jwkOctetSequence)
 				Result.SetStringValue("k", __Global.Base64UrlEncodeBytes(KeyValue));
+			return Result;
+		}
+
+		static readonly string[] ECCurveNames = new string[] { "P-256", "P-384", "P-521" };
+		static readonly byte[][] ECCurves = new byte[][] { SBConstants.__Global.SB_OID_EC_SECP256R1, SBConstants.__Global.SB_OID_EC_SECP384R1, SBConstants.__Global.SB_OID_EC_SECP521R1 };
+
+		static byte[] PadLeft(byte[] Value, int Len)
+		{
+			byte[] Result = new byte[Math.Max(Len, Value.Length)];
+			Buffer.BlockCopy(Value, 0, Result, Result.Length - Value.Length, Value.Length);
 			return Result;
 		}
 
@@ -210,7 +233,7 @@ namespace SBJWCrypto
 			}
 		}
 
-		/// <summary>An RSA key (n, e; with d, p and q a private key) or an "oct" key (k); a use or type other than the one asked for raises.</summary>
+		/// <summary>An RSA key (n, e; with d, p and q a private key), an EC key (crv, x, y; with d a private key) or an "oct" key (k); a use or type other than the one asked for raises.</summary>
 		public void LoadFromJSON(TElJsonObject JSON, TSBJWKeyUse KeyUse, TSBJWKeyType KeyType)
 		{
 			string Kty = __Global.GetJSONValueIfExists(JSON, "kty", "");
@@ -248,6 +271,23 @@ namespace SBJWCrypto
 				Clear();
 				FKey = Rsa;
 				FKeyType = TSBJWKeyType.jwkRSA;
+				FKeyUse = NewUse;
+			}
+			else if (NewType == TSBJWKeyType.jwkEllipticCurve)
+			{
+				string Crv = __Global.GetJSONValueIfExists(JSON, "crv", "");
+				int I = Array.IndexOf(ECCurveNames, Crv);
+				if (I < 0)
+					throw new EElJWCryptoError("Unsupported curve \"" + Crv + "\"");
+				SBPublicKeyCrypto.TElECKeyMaterial Ec = new SBPublicKeyCrypto.TElECKeyMaterial(CPM, null);
+				Ec.CurveOID = ECCurves[I];
+				Ec.QX = __Global.GetJSONByteArrayUrl(JSON, "x", true);
+				Ec.QY = __Global.GetJSONByteArrayUrl(JSON, "y", true);
+				if (JSON.ValueExists("d"))
+					Ec.D = __Global.GetJSONByteArrayUrl(JSON, "d", true);
+				Clear();
+				FKey = Ec;
+				FKeyType = TSBJWKeyType.jwkEllipticCurve;
 				FKeyUse = NewUse;
 			}
 			else
