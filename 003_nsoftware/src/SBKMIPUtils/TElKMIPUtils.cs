@@ -25,6 +25,8 @@ namespace SBKMIPUtils
 		{
 			if (Encoder is SBKMIPMessageXMLEncoding.TElKMIPXMLEncoder)
 				return SBKMIPMessageXMLEncoding.TElKMIPXMLEncoder.GetContentType();
+			if (Encoder is SBKMIPMessageJSONEncoding.TElKMIPJSONEncoder)
+				return SBKMIPMessageJSONEncoding.TElKMIPJSONEncoder.GetContentType();
 			if (Encoder is TElKMIPTTLVEncoder)
 				return TElKMIPTTLVEncoder.GetContentType();
 			throw new EElKMIPError("Operation is not supported");
