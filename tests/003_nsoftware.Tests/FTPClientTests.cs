@@ -13,7 +13,8 @@ using Xunit;
 
 // The FTPClient engine Core.SecureFtpClient (the component creates it) with its native client TElSimpleFTPSClient, against
 // a small FTP peer on 127.0.0.1 (passive mode): login, LIST, STOR, RETR and folder/file commands in plain FTP, the same over
-// explicit FTPS (AUTH TLS, PROT P: .NET SslStream on the peer's side); and a refused login (530).
+// explicit FTPS (AUTH TLS, PROT P: .NET SslStream on the peer's side); LIST and RETR in active mode (PORT: the peer connects
+// to the client's listening data socket); and a refused login (530).
 // The component's methods begin with the refusing licence check, so the test drives the engine behind it.
 public class FTPClientTests
 {
@@ -29,6 +30,7 @@ public class FTPClientTests
                 var r = new StreamReader(s, Encoding.ASCII);
                 var w = new StreamWriter(s, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
                 TcpListener pasv = null;
+                IPEndPoint port = null;
                 bool prot = false;
                 string cwd = "/", from = null;
                 w.WriteLine("220 test ready");
@@ -63,10 +65,15 @@ public class FTPClientTests
                             int p = ((IPEndPoint)pasv.LocalEndpoint).Port;
                             w.WriteLine("227 Entering Passive Mode (127,0,0,1," + (p >> 8) + "," + (p & 255) + ")");
                             break;
+                        case "PORT":
+                            var n = arg.Split(',');
+                            port = new IPEndPoint(IPAddress.Parse(string.Join(".", n, 0, 4)), int.Parse(n[4]) * 256 + int.Parse(n[5]));
+                            w.WriteLine("200 PORT ok");
+                            break;
                         case "LIST":
                         case "RETR":
                         case "STOR":
-                            using (var d = pasv.AcceptTcpClient())
+                            using (var d = port != null ? new TcpClient(port.Address.ToString(), port.Port) : pasv.AcceptTcpClient())
                             {
                                 w.WriteLine("150 opening data connection");
                                 Stream ds = prot ? Tls(d.GetStream(), cert) : d.GetStream();
@@ -83,7 +90,7 @@ public class FTPClientTests
                                 }
                                 ds.Close();
                             }
-                            pasv.Stop();
+                            pasv?.Stop();
                             w.WriteLine("226 transfer complete");
                             break;
                         case "QUIT": w.WriteLine("221 bye"); return;
@@ -195,6 +202,27 @@ public class FTPClientTests
             Assert.Equal("secret data", Encoding.ASCII.GetString(engine.DownloadBytes("a.txt")));
             engine.UploadBytes(Encoding.ASCII.GetBytes("up"), "b.txt");
             Assert.Equal("up", Encoding.ASCII.GetString(files["b.txt"]));
+            engine.Disconnect();
+            Assert.True(peer.Wait(10000));
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
+
+    [Fact]
+    public void ActiveModeListAndDownload()
+    {
+        var files = new Dictionary<string, byte[]> { { "a.txt", Encoding.ASCII.GetBytes("active data") } };
+        var (engine, entries, received, peer, listener) = Start(files, true);
+        try
+        {
+            engine.SetPassiveMode(false);
+            engine.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            Assert.Equal("docs\r\na.txt", engine.ListDir(true, true));
+            Assert.Equal("active data", Encoding.ASCII.GetString(engine.DownloadBytes("a.txt")));
+            Assert.Contains("200 PORT ok", received);
             engine.Disconnect();
             Assert.True(peer.Wait(10000));
         }
