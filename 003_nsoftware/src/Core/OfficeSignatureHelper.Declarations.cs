@@ -1,8 +1,8 @@
 namespace Core
 {
 	/// <summary>
-	/// Minimal declaration of Core/OfficeSignatureHelper.cs (not built: it needs the office signature layer and the
-	/// sub-document classes), holding the three members Core.OfficeDocumentBase names and the validity converters the Office signer/verifier engines call. The format code follows the
+	/// Minimal declaration of Core/OfficeSignatureHelper.cs (not built: its converters name another version's status
+	/// values, and it needs SBOffice's *DocumentTypeToString and the signature line's settings), holding the three members Core.OfficeDocumentBase names and the validity converters the Office signer/verifier engines call. The format code follows the
 	/// first-commit mapping; the document type and signature-line settings raise "unsupported".
 	/// </summary>
 	internal static class OfficeSignatureHelper

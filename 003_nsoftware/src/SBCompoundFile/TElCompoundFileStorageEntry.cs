@@ -24,9 +24,9 @@ namespace SBCompoundFile
 		protected internal void AddChild(TElCompoundFileCustomEntry Entry)
 		{
 			int Index = 0;
-			while (Index < FChildren.Count && __Global.CompareEntryNames(FChildren[Index].FName, Entry.FName) < 0)
+			while (Index < FChildren.Count && __Global.CompareDirectoryEntryNames(FChildren[Index].FName, Entry.FName) < 0)
 				Index++;
-			if (Index < FChildren.Count && __Global.CompareEntryNames(FChildren[Index].FName, Entry.FName) == 0)
+			if (Index < FChildren.Count && __Global.CompareDirectoryEntryNames(FChildren[Index].FName, Entry.FName) == 0)
 				throw new EElCompoundFileStructureError(734515, "Directory entry already exists ({0})", Entry.FName);
 			FChildren.Insert(Index, Entry);
 			Entry.FParentStorageEntry = this;
@@ -70,7 +70,7 @@ namespace SBCompoundFile
 		TElCompoundFileCustomEntry Find(string Name)
 		{
 			foreach (TElCompoundFileCustomEntry Entry in FChildren)
-				if (__Global.CompareEntryNames(Entry.FName, Name) == 0)
+				if (__Global.CompareDirectoryEntryNames(Entry.FName, Name) == 0)
 					return Entry;
 			return null;
 		}

@@ -32,11 +32,6 @@ namespace SBCompoundFile
 			return Name.IndexOfAny(new char[] { '/', '\\', ':', '!' }) < 0;
 		}
 
-		public static int CompareDirectoryEntryNames(string A, string B)
-		{
-			return CompareEntryNames(A, B);
-		}
-
 		/// <summary>Copies the streams and sub-storages under Source, at any depth, into Dest.</summary>
 		public static void CopyStorage(TElCompoundFileStorageEntry Source, TElCompoundFileStorageEntry Dest)
 		{
@@ -55,7 +50,7 @@ namespace SBCompoundFile
 		}
 
 		/// <summary>Directory order: a shorter name first, then the upper-cased names by code unit.</summary>
-		public static int CompareEntryNames(string A, string B)
+		public static int CompareDirectoryEntryNames(string A, string B)
 		{
 			if (A.Length != B.Length)
 				return A.Length < B.Length ? -1 : 1;

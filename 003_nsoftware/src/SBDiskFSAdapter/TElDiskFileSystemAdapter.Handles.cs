@@ -9,16 +9,10 @@ namespace SBDiskFSAdapter
     {
         public int FileOpen(string Path, uint Mode, TSBFileShareMode ShareMode, ref object Handle)
         {
-            try
-            {
-                Handle = (Mode & 2) != 0 ? new FileStream(Path, FileMode.OpenOrCreate, FileAccess.ReadWrite, Share(ShareMode))
-                    : new FileStream(Path, FileMode.Open, FileAccess.Read, Share(ShareMode));
-                return 0;
-            }
-            catch (FileNotFoundException) { return ErrorFileNotFound; }
-            catch (DirectoryNotFoundException) { return ErrorFileNotFound; }
-            catch (IOException) { return ErrorAccess; }
-            catch (System.UnauthorizedAccessException) { return ErrorAccess; }
+            Stream S = null;
+            int R = GetFileStream(Path, (Mode & 2) != 0 ? 3u : 1u, ShareMode, ref S);
+            Handle = S;
+            return R;
         }
 
         public int FileRead(object Handle, byte[] Buffer, int Offset, int Count, ref int ErrorCode)

@@ -152,24 +152,35 @@ namespace SBHTTPSServer
 				return true;
 			if (RequestInfo.Method == TSBHTTPMethod.hmOptions && Server.AllowOptionsResponseWithoutAuth)
 				return true;
+			string User;
+			bool Allow = CheckCredentials(Server, ConnectionId, Server.Users, Server.AuthBasic, Server.AuthDigest, Server.AuthRealm, Server.AuthDigestExpire, Server.FOnAuthAttempt, RequestInfo, out User);
+			if (Allow)
+				FUsername = User;
+			return Allow;
+		}
+
+		/// <summary>The Basic or Digest credentials of a request checked against Users; OnAuthAttempt (with Server as the
+		/// sender) decides last. Also the WebDAV server's connection thread's check.</summary>
+		internal static bool CheckCredentials(object Server, long ConnectionId, TElHTTPSUsers Users, bool AuthBasic, bool AuthDigest, string Realm, int DigestExpire,
+			TSBSimpleHTTPSServerAuthAttemptEvent OnAuthAttempt, TElHTTPServerRequestParams RequestInfo, out string User)
+		{
 			string Auth = RequestInfo.GetHeader("Authorization");
-			string User, Password = "";
-			bool Allow, Digest = Server.AuthDigest && Auth.StartsWith("Digest ", StringComparison.OrdinalIgnoreCase);
+			string Password = "";
+			bool Allow, Digest = AuthDigest && Auth.StartsWith("Digest ", StringComparison.OrdinalIgnoreCase);
+			User = null;
 			if (Digest)
-				Allow = TElDigestAuth.Check(Server.Users, Server.AuthRealm, Server.AuthDigestExpire, RequestInfo, Auth, out User);
+				Allow = TElDigestAuth.Check(Users, Realm, DigestExpire, RequestInfo, Auth, out User);
 			else
 			{
-				if (!Server.AuthBasic || !Auth.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+				if (!AuthBasic || !Auth.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
 					return false;
 				if (!DecodeBasicCredentials(Auth, out User, out Password))
 					return false;
-				int Index = Server.Users.IndexOfUser(User);
-				Allow = Index >= 0 && Server.Users[Index].IsValidPassword(Password);
+				int Index = Users.IndexOfUser(User);
+				Allow = Index >= 0 && Users[Index].IsValidPassword(Password);
 			}
-			if (Server.FOnAuthAttempt != null)
-				Server.FOnAuthAttempt(Server, ConnectionId, RequestInfo.MethodStr, RequestInfo.URL, Digest ? "Digest" : "Basic", User, Password, ref Allow);
-			if (Allow)
-				FUsername = User;
+			if (OnAuthAttempt != null)
+				OnAuthAttempt(Server, ConnectionId, RequestInfo.MethodStr, RequestInfo.URL, Digest ? "Digest" : "Basic", User, Password, ref Allow);
 			return Allow;
 		}
 

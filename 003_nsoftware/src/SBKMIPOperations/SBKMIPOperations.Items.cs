@@ -619,12 +619,6 @@ namespace SBKMIPOperations
 				FQueryFunctions.Clear();
 		}
 
-		public int AddQueryFunction(int QueryFunction)
-		{
-			FQueryFunctions.Add(QueryFunction);
-			return FQueryFunctions.Count - 1;
-		}
-
 		protected internal override void SavePayload(TElKMIPNode APayload)
 		{
 			foreach (int F in FQueryFunctions)

@@ -220,27 +220,21 @@ namespace SBOffice
 		{
 			TElOfficeOpenXMLCustomEncryptionHandler Handler = (TElOfficeOpenXMLCustomEncryptionHandler)FEncryptionHandler;
 			TElCompoundFileStorageEntry DataSpaces = CompoundFile.RootEntry.CreateSubStorage("\x0006DataSpaces");
-			TElOfficeDataSpacesWriter Writer = new TElOfficeDataSpacesWriter();
-			try
-			{
-				WriteEncrypted(CompoundFile, DataSpaces, Writer, Handler);
-			}
-			finally
-			{
-				Writer.Free();
-			}
-		}
-
-		void WriteEncrypted(TElCompoundFileStorage CompoundFile, TElCompoundFileStorageEntry DataSpaces, TElOfficeDataSpacesWriter Writer, TElOfficeOpenXMLCustomEncryptionHandler Handler)
-		{
 			Stream S = DataSpaces.CreateStream("Version").Stream;
-			Writer.WriteVersion(S);
+			new TElOfficeDataSpaceVersionInfo().SaveToStream(S);
 			S.Close();
+			TElOfficeDataSpaceMapEntry MapEntry = new TElOfficeDataSpaceMapEntry();
+			MapEntry.DataSpaceName = "StrongEncryptionDataSpace";
+			MapEntry.Add(new TElOfficeDataSpaceReferenceComponent { ReferenceComponent = "EncryptedPackage" });
+			TElOfficeDataSpaceMap Map = new TElOfficeDataSpaceMap();
+			Map.Add(MapEntry);
 			S = DataSpaces.CreateStream("DataSpaceMap").Stream;
-			Writer.WriteMap(S, "EncryptedPackage", "StrongEncryptionDataSpace");
+			Map.SaveToStream(S);
 			S.Close();
+			TElOfficeDataSpaceDefinition Definition = new TElOfficeDataSpaceDefinition();
+			Definition.Add("StrongEncryptionTransform");
 			S = DataSpaces.CreateSubStorage("DataSpaceInfo").CreateStream("StrongEncryptionDataSpace").Stream;
-			Writer.WriteDefinition(S, "StrongEncryptionTransform");
+			Definition.SaveToStream(S);
 			S.Close();
 			S = DataSpaces.CreateSubStorage("TransformInfo").CreateSubStorage("StrongEncryptionTransform").CreateStream("\x0006Primary").Stream;
 			TElOfficeTransformInfoHeader Header = new TElOfficeTransformInfoHeader();
@@ -274,7 +268,7 @@ namespace SBOffice
 			S = CompoundFile.RootEntry.CreateStream("EncryptionInfo").Stream;
 			try
 			{
-				Writer.WriteVersion(S, Handler.GetEncryptionVersionInfo());
+				new TElOfficeEncryptionInfo { EncryptionVersionInfo = Handler.GetEncryptionVersionInfo() }.SaveToStream(S);
 				Handler.SaveToStream(S);
 			}
 			finally
@@ -302,7 +296,7 @@ namespace SBOffice
 			get { return FOpened && FEncrypted; }
 		}
 
-		/// <summary>Only Open XML packages can be encrypted here (the binary, XPS and OpenDocument units are not built).</summary>
+		/// <summary>Only Open XML packages can be encrypted here (no binary encryption handler is built; XPS and OpenDocument encryption are not built).</summary>
 		public bool Encryptable
 		{
 			get { return FOpened && FDocumentFormat == TSBOfficeDocumentFormat.OpenXML && FCompoundFile == null; }
@@ -323,45 +317,6 @@ namespace SBOffice
 					throw new EElOfficeDocumentError(733203, "Cannot change encryption handler");
 				FEncryptionHandler = value;
 			}
-		}
-	}
-
-	/// <summary>The \x0006DataSpaces records of [MS-OFFCRYPTO] 2.1.5-2.1.7 (version, map, definition) EncryptTo writes.</summary>
-	internal class TElOfficeDataSpacesWriter : TElOfficeBinaryObject
-	{
-		public override void LoadFromStream(Stream Stream) { throw new NotSupportedException(); }
-
-		public override void SaveToStream(Stream Stream) { throw new NotSupportedException(); }
-
-		public void WriteVersion(Stream S)
-		{
-			WriteUnicodeString(S, "Microsoft.Container.DataSpaces");
-			TSBOfficeVersion V = new TSBOfficeVersion();
-			V.Major = 1;
-			V.Minor = 0;
-			WriteVersion(S, V);
-			WriteVersion(S, V);
-			WriteVersion(S, V);
-		}
-
-		public void WriteMap(Stream S, string ReferenceComponent, string DataSpaceName)
-		{
-			MemoryStream Entry = new MemoryStream();
-			GetBytes32(Entry, 1);
-			GetBytes32(Entry, 0);
-			WriteUnicodeString(Entry, ReferenceComponent);
-			WriteUnicodeString(Entry, DataSpaceName);
-			GetBytes32(S, 8);
-			GetBytes32(S, 1);
-			GetBytes32(S, (uint)Entry.Length + 4);
-			Entry.WriteTo(S);
-		}
-
-		public void WriteDefinition(Stream S, string TransformName)
-		{
-			GetBytes32(S, 8);
-			GetBytes32(S, 1);
-			WriteUnicodeString(S, TransformName);
 		}
 	}
 

@@ -38,8 +38,6 @@ namespace SBOffice
 
 		public TElOfficePackagePart SignaturePart { get { return FSignaturePart; } }
 
-		public TElOfficeOpenXMLSignatureView SignatureView { get { return FSignatureView; } }
-
 		public override void Reset()
 		{
 			FSignaturePart = null;

@@ -6,7 +6,7 @@ namespace SBOfficeSecurity
 {
 	/// <summary>
 	/// Minimal declarations of the binary RC4, RC4 CryptoAPI and OpenDocument encryption handlers (their first-commit
-	/// files are not built: the binary/OpenDocument handler bases and RC4 in the built-in provider are absent). Only the
+	/// files are not built: the OpenDocument handler base and RC4 in the built-in provider are absent). Only the
 	/// members Core.EncryptionEngine and Core.OfficeDecryptor name: settings are held, the password check raises.
 	/// TElOfficeDocument never creates them, so these branches of the engines are not reached.
 	/// </summary>

@@ -96,8 +96,7 @@ namespace SBPDFSecurity
 				all = TElPDFPasswordSecurityHandler.Concat(all, g.FData, new byte[0]);
 			if (!FEncryptMetadata && FSubFilter == "adbe.pkcs7.s5")
 				all = TElPDFPasswordSecurityHandler.Concat(all, new byte[] { 0xFF, 0xFF, 0xFF, 0xFF }, new byte[0]);
-			using (System.Security.Cryptography.HashAlgorithm h = aes256 ? (System.Security.Cryptography.HashAlgorithm)System.Security.Cryptography.SHA256.Create() : System.Security.Cryptography.SHA1.Create())
-				c.FKey = TElPDFPasswordSecurityHandler.Sub(h.ComputeHash(all), 0, FStreamEncryptionKeyBits / 8);
+			c.FKey = TElPDFPasswordSecurityHandler.Sub(SBHashFunction.TElHashFunction.Hash(aes256 ? SBConstants.__Global.SB_ALGORITHM_DGST_SHA256 : SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, all, 0, all.Length), 0, FStreamEncryptionKeyBits / 8);
 			c.FStreamEncryptionAlgorithm = FStreamEncryptionAlgorithm;
 			c.FStringEncryptionAlgorithm = FStringEncryptionAlgorithm;
 			c.FStreamEncryptionKeyBits = FStreamEncryptionKeyBits;

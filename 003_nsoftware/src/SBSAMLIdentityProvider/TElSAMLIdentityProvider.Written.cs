@@ -166,7 +166,7 @@ namespace SBSAMLIdentityProvider
 					(Binding as TElSAMLRedirectBinding).RelayState = FCurrentSession.RelayState;
 				}
 				else
-					throw new EElSAMLIDPError(749575, "Binding not supported: " + TElSAMLBinding.BindingToStr(BindingType));
+					throw new EElSAMLIDPError(SBXMLSAMLCommon.__Global.SB_SAML_ERROR_BINDING_UNSUPPORTED, "Binding not supported: " + TElSAMLBinding.BindingToStr(BindingType));
 				Binding.OnXMLPrepared += FOnBindingXMLPrepared;
 				if (FOnBeforeBindingUse != null)
 					FOnBeforeBindingUse(this, Binding, TSBSAMLBindingMode.sbmOutgoingResponse);
@@ -281,7 +281,7 @@ namespace SBSAMLIdentityProvider
 					FOnAuthnContextAttemptFailed(this, ClassRef, CanRetry, ref TryAgain);
 				if (TryAgain && CanRetry)
 					return SendLoginForm();
-				ReportError(749576, "Authentication failed", true, false);
+				ReportError(SBXMLSAMLCommon.__Global.SB_SAML_ERROR_AUTH_ERROR, "Authentication failed", true, false);
 				return CreateResponse("urn:oasis:names:tc:SAML:2.0:status:Responder", "urn:oasis:names:tc:SAML:2.0:status:AuthnFailed");
 			}
 			string Format = FCurrentSession.NameIDPolicyFormat;

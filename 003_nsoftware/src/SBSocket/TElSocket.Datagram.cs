@@ -9,7 +9,7 @@ namespace SBSocket
 {
 	public partial class TElSocket
 	{
-		/// <summary>Creates the UDP socket (TCP unless SocketType is 1: Bind()). Outgoing (a client): bound to OutgoingLocalBinding (any address/port when
+		/// <summary>Creates the socket: UDP when SocketType is 1, else TCP (the listening Bind()). Outgoing (a client): bound to OutgoingLocalBinding (any address/port when
 		/// unset), of the family Address resolves to. Otherwise (a server): bound to ListenBinding's address and port, or
 		/// to the first free port of its port range when Port is 0 and a range is set. 0 on success.</summary>
 		public int Bind(bool Outgoing)

@@ -259,7 +259,7 @@ namespace SBWebDAVServer
 		}
 
 		/// <summary>The owner's documents, its events (this thread as their sender, so the host finds the connection) and
-		/// the Basic authentication check go to the core.</summary>
+		/// the Basic or Digest authentication check go to the core.</summary>
 		protected internal override void Setup()
 		{
 			base.Setup();
@@ -345,22 +345,8 @@ namespace SBWebDAVServer
 
 		protected internal bool Authorize(TElSimpleWebDAVServer S, SBHTTPSServer.TElHTTPServerRequestParams Params)
 		{
-			string Auth = Params.GetHeader("Authorization");
-			string User, Password = "";
-			bool Allow, Digest = S.AuthDigest && Auth.StartsWith("Digest ", StringComparison.OrdinalIgnoreCase);
-			if (Digest)
-				Allow = SBHTTPSServer.TElDigestAuth.Check(S.Users, S.AuthRealm, S.AuthDigestExpire, Params, Auth, out User);
-			else
-			{
-				if (!S.AuthBasic || !Auth.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
-					return false;
-				if (!SBHTTPSServer.TElSimpleHTTPSServerThread.DecodeBasicCredentials(Auth, out User, out Password))
-					return false;
-				int Index = S.Users.IndexOfUser(User);
-				Allow = Index >= 0 && S.Users[Index].IsValidPassword(Password);
-			}
-			if (S.FOnAuthAttempt != null)
-				S.FOnAuthAttempt(S, ConnectionId, Params.MethodStr, Params.URL, Digest ? "Digest" : "Basic", User, Password, ref Allow);
+			string User;
+			bool Allow = SBHTTPSServer.TElSimpleHTTPSServerThread.CheckCredentials(S, ConnectionId, S.Users, S.AuthBasic, S.AuthDigest, S.AuthRealm, S.AuthDigestExpire, S.FOnAuthAttempt, Params, out User);
 			if (Allow)
 				FUsername = User;
 			return Allow;

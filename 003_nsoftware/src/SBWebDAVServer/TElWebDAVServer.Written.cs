@@ -118,13 +118,13 @@ namespace SBWebDAVServer
 
 		public MemoryStream RequestData { get { return FData; } }
 
-		/// <summary>The dead properties' store (kept as "{namespace}name").</summary>
 		public TElWebDAVCustomLockList LockList
 		{
 			get { return FLockList; }
 			set { FLockList = value; }
 		}
 
+		/// <summary>The dead properties' store (kept as "{namespace}name").</summary>
 		public TElWebDAVCustomResourceStorage ResourceStorage
 		{
 			get { return FResourceStorage; }

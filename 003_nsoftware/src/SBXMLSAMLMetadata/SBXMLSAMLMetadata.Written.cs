@@ -71,12 +71,6 @@ namespace SBXMLSAMLMetadata
 		{
 			get { return FEntities; }
 		}
-
-		public string Name
-		{
-			get { return FName; }
-			set { FName = value; }
-		}
 	}
 
 	/// <summary>md:AffiliationDescriptor: the owner's ID and the member entity IDs.</summary>

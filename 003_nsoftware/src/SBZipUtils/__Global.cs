@@ -72,7 +72,8 @@ namespace SBZipUtils
                 default: return SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
             }
         }
-            /// <summary>Traditional PKWARE encryption (APPNOTE 6.1): the three keys start from fixed values and are updated with each plain byte.</summary>
+
+        /// <summary>Traditional PKWARE encryption (APPNOTE 6.1): the three keys start from fixed values and are updated with each plain byte.</summary>
         public static void ZipInitializeEncryption(ref TSBZIPEncryptionContext Ctx)
         {
             Ctx.K0 = 0x12345678;
