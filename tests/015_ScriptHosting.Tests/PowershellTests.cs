@@ -76,15 +76,3 @@ public class PowershellTests
         Assert.Throws<LicenseException>(() => new Powershell("any key"));
     }
 }
-
-public class JavascriptTests
-{
-    [Fact]
-    public void EvalNeedsTheEngineFile()
-    {
-        Javascript component = new Javascript();
-        JavaScriptEngineHost host = (JavaScriptEngineHost)typeof(Javascript).GetField("obj", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(component);
-        wL e = Assert.Throws<wL>(() => host.Eval("1 + 1"));
-        Assert.Equal("Could not find engine file NSILP_JavaScript.v8.dll.", e.w());
-    }
-}
