@@ -1,6 +1,9 @@
 // Stand-in for NSILP_JavaScript.v8.dll, the outside V8 engine library that 015's JavaScriptEngineHost loads with
 // Assembly.LoadFile from beside 015_ScriptHosting.dll: the same IJavaScriptEngine over the Jint interpreter.
 using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Jint;
 using Jint.Native;
 using Jint.Runtime;
@@ -11,13 +14,33 @@ namespace NSILP_JavaScript.v8
 {
     public sealed class JavaScriptEngine : IJavaScriptEngine
     {
-        private readonly InterruptConstraint interrupt = new InterruptConstraint();
-        private Engine engine;
+        // Neither a field nor the constructor names a Jint type (Mono loads field types with the class), so the static
+        // constructor can first have Jint and its packages found beside this file: Assembly.LoadFile leaves them to
+        // the program's folder.
+        private volatile bool interruptRequested;
+        private IDisposable engine;
         private IJavaScriptEngineSink sink;
+
+        static JavaScriptEngine()
+        {
+            string folder = Path.GetDirectoryName(typeof(JavaScriptEngine).Assembly.Location);
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
+            {
+                string path = Path.Combine(folder, new AssemblyName(args.Name).Name + ".dll");
+                return File.Exists(path) ? Assembly.LoadFrom(path) : null;
+            };
+        }
 
         public JavaScriptEngine()
         {
-            engine = new Engine(options => options.Constraint(interrupt));
+            engine = CreateInterpreter();
+        }
+
+        // Compiled apart from the constructor, once the static constructor has run.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private IDisposable CreateInterpreter()
+        {
+            return new Engine(options => options.Constraint(new InterruptConstraint(this)));
         }
 
         public void SetSink(IJavaScriptEngineSink sink)
@@ -87,7 +110,7 @@ namespace NSILP_JavaScript.v8
         /// <summary>Stops the script running now, from its next statement on; the next Eval runs as usual.</summary>
         public void Interrupt()
         {
-            interrupt.Requested = true;
+            interruptRequested = true;
         }
 
         public void GarbageCollect()
@@ -106,23 +129,28 @@ namespace NSILP_JavaScript.v8
         {
             if (engine == null)
                 throw new InvalidOperationException("The JavaScript engine is closed.");
-            return engine;
+            return (Engine)engine;
         }
 
         private sealed class InterruptConstraint : Constraint
         {
-            public volatile bool Requested;
+            private readonly JavaScriptEngine owner;
+
+            public InterruptConstraint(JavaScriptEngine owner)
+            {
+                this.owner = owner;
+            }
 
             public override void Check()
             {
-                if (Requested)
+                if (owner.interruptRequested)
                     throw new ExecutionCanceledException();
             }
 
             // Jint calls this as each script starts.
             public override void Reset()
             {
-                Requested = false;
+                owner.interruptRequested = false;
             }
         }
     }
