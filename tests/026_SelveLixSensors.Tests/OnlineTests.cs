@@ -1,57 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using SelveLix.Common;
-using SelveLix.Sensors.Fenvovan;
 using SelveLix.Sensors.Temperature;
+using SelveLixCloud;
 using Xunit;
 
 namespace SelveLix.Sensors.Tests
 {
-    [ServiceContract(Name = "IFenvovan_Query")]
-    public interface ICloudQuery
-    {
-        [OperationContract(Action = "http://tempuri.org/IFenvovan_Query/GetStatus", ReplyAction = "http://tempuri.org/IFenvovan_Query/GetStatusResponse")]
-        GetStatusResponse GetStatus(GetStatusRequest request);
-
-        [OperationContract(Action = "http://tempuri.org/IFenvovan_Query/GetReadingsSince", ReplyAction = "http://tempuri.org/IFenvovan_Query/GetReadingsSinceResponse")]
-        GetReadingsSinceResponse GetReadingsSince(GetReadingsSinceRequest request);
-    }
-
-    [ServiceContract(Name = "IFenvovan_Report")]
-    public interface ICloudReport
-    {
-        [OperationContract(Action = "http://tempuri.org/IFenvovan_Report/Submit", ReplyAction = "http://tempuri.org/IFenvovan_Report/SubmitResponse")]
-        SubmitResponse Submit(SubmitRequest request);
-    }
-
-    /// <summary>Stand-in for the cloud service: keeps what is submitted, alarms above 30 C.</summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-    public class CloudStandIn : ICloudQuery, ICloudReport
-    {
-        public readonly Dictionary<DateTime, DeviceStatus> Readings = new Dictionary<DateTime, DeviceStatus>();
-
-        public SubmitResponse Submit(SubmitRequest request)
-        {
-            decimal celcius = decimal.Parse(request.message.Parameters["celcius"], CultureInfo.InvariantCulture);
-            DeviceStatus status = new DeviceStatus { DateChecked = DateTime.Parse(request.message.Parameters["date"], null, DateTimeStyles.RoundtripKind), State = celcius > 30 ? "HighAlarm" : "Normal", Value = celcius.ToString(CultureInfo.InvariantCulture) };
-            Readings[status.DateChecked] = status;
-            return new SubmitResponse { SubmitResult = status };
-        }
-
-        public GetStatusResponse GetStatus(GetStatusRequest request)
-        {
-            return new GetStatusResponse { GetStatusResult = Readings.OrderBy(r => r.Key).Last().Value };
-        }
-
-        public GetReadingsSinceResponse GetReadingsSince(GetReadingsSinceRequest request)
-        {
-            return new GetReadingsSinceResponse { GetReadingsSinceResult = Readings };
-        }
-    }
-
     public class OnlineTests
     {
         public OnlineTests() { Env.Init(); }
@@ -59,15 +17,14 @@ namespace SelveLix.Sensors.Tests
         [Fact]
         public void OnlineHandlerSubmitsAndBridgeReadsTheCloudHistory()
         {
-            CloudStandIn cloud = new CloudStandIn();
-            ServiceHost host = new ServiceHost(cloud);
-            host.AddServiceEndpoint(typeof(ICloudQuery), new BasicHttpBinding(), "http://127.0.0.1:18734/query");
-            host.AddServiceEndpoint(typeof(ICloudReport), new BasicHttpBinding(), "http://127.0.0.1:18734/report");
-            host.Open();
+            ServiceHost host = new CloudService(new Dictionary<string, string> { { "ops@example.org", "secret" } }, 10, 30).Open(Program.BaseAddress);
             try
             {
                 ulong uid = Devices.GetUniqueID("TA1234").Value;
-                OnlineHandler handler = new OnlineHandler(uid, "KEY", new TemperatureSensor("COM3", "TA1234"));
+                string apiKey = Registration.RetrieveAPIKey("ops@example.org", "secret", uid);
+                Assert.True(Registration.IsRegistered("ops@example.org", "secret", uid));
+                Assert.False(Registration.IsRegistered("ops@example.org", "secret", Devices.GetUniqueID("TB5678").Value));
+                OnlineHandler handler = new OnlineHandler(uid, apiKey, new TemperatureSensor("COM3", "TA1234"));
                 TemperatureMonitor monitor = new TemperatureMonitor(handler);
                 List<string> notified = new List<string>();
                 monitor.Notify += (s, e) => notified.Add(((TemperatureNotificationEventArgs)e).Type);
@@ -77,9 +34,19 @@ namespace SelveLix.Sensors.Tests
                 monitor.Stop();
 
                 Assert.Equal(new[] { "HighAlarm" }, notified);
-                OnlineBridge bridge = new OnlineBridge { DeviceID = uid, APIKey = "KEY" };
+                OnlineBridge bridge = new OnlineBridge { DeviceID = uid, APIKey = apiKey };
                 Assert.Equal("HighAlarm", bridge.GetMostRecent().State);
                 Assert.Equal(new[] { 21.5m, 35m }, bridge.GetReadingsSince(1).OrderBy(r => r.Key).Select(r => r.Value));
+
+                // A key the cloud never issued: the reading is refused, logged, and raises no Read.
+                TemperatureMonitor stranger = new TemperatureMonitor(new OnlineHandler(uid, "NOT-ISSUED", new TemperatureSensor("COM3", "TA1234")));
+                int reads = 0;
+                stranger.Read += (s, e) => reads++;
+                stranger.Start();
+                stranger.Stop();
+                Assert.Equal(0, reads);
+                Assert.Contains("not registered under this API key", File.ReadAllText(Env.Dir + "error.log"));
+                Assert.Equal(2, bridge.GetReadingsSince(1).Count);
             }
             finally
             {
