@@ -1,10 +1,9 @@
 // Stand-in for the cloud service of SelveLix's online mode: the program a person starts to host CloudService on the
-// addresses of 027's SelveLix.exe.config, until Ctrl-C.
+// addresses of 027's SelveLix.exe.config.
 //     mono SelveLixCloud.exe [-low:CELSIUS] [-high:CELSIUS] EMAIL:PASSWORD [EMAIL:PASSWORD ...]
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.ServiceModel;
 using System.Threading;
 
 namespace SelveLixCloud
@@ -30,13 +29,11 @@ namespace SelveLixCloud
                 return 1;
             }
 
-            ServiceHost host = new CloudService(accounts, lowAlarm, highAlarm).Open(BaseAddress);
+            new CloudService(accounts, lowAlarm, highAlarm).Open(BaseAddress);
             Console.WriteLine("cloud stand-in on {0} (query, report, admin); alarms below {1:0.##} C and above {2:0.##} C; accounts: {3}",
                 BaseAddress, lowAlarm, highAlarm, string.Join(", ", accounts.Keys));
-            ManualResetEvent stop = new ManualResetEvent(false);
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-            stop.WaitOne();
-            host.Close();
+            // Runs until it is stopped (Ctrl-C or kill); nothing is kept on disk.
+            Thread.Sleep(Timeout.Infinite);
             return 0;
         }
     }
