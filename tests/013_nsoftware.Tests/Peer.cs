@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 
@@ -48,6 +49,21 @@ sealed class Peer : IDisposable {
 		int port = ((IPEndPoint) l.LocalEndpoint).Port;
 		l.Stop();
 		return port;
+	}
+
+	/// <summary>A self-signed "CN=localhost" certificate with its private key (made with BouncyCastle).</summary>
+	public static X509Certificate2 SelfSigned() {
+		var g = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+		g.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 2048));
+		var kp = g.GenerateKeyPair();
+		var cg = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+		var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=localhost");
+		cg.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.One); cg.SetIssuerDN(name); cg.SetSubjectDN(name);
+		cg.SetNotBefore(DateTime.UtcNow.AddDays(-1)); cg.SetNotAfter(DateTime.UtcNow.AddDays(1)); cg.SetPublicKey(kp.Public);
+		var store = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder().Build();
+		store.SetKeyEntry("k", new Org.BouncyCastle.Pkcs.AsymmetricKeyEntry(kp.Private), new[] { new Org.BouncyCastle.Pkcs.X509CertificateEntry(cg.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WITHRSA", kp.Private))) });
+		var ms = new MemoryStream(); store.Save(ms, "x".ToCharArray(), new Org.BouncyCastle.Security.SecureRandom());
+		return new X509Certificate2(ms.ToArray(), "x");
 	}
 
 	public void Dispose() { thread.Join(10000); listener.Stop(); }

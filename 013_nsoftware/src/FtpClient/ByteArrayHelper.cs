@@ -85,6 +85,10 @@ namespace FtpClient {
 			return substring(data, offset, count);
 		}
 
+		public static byte[] CopyRange(byte[] data, int offset, int count) {
+			return substring(data, offset, count);
+		}
+
 		public static void P(byte[] source, int sourceOffset, byte[] target, int targetOffset, int count) {
 			Array.Copy(source, sourceOffset, target, targetOffset, count);
 		}

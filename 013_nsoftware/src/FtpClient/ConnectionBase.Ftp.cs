@@ -14,6 +14,9 @@ namespace FtpClient {
 	internal abstract partial class ConnectionBase {
 		private Thread eventLoop;
 		private bool closedFromOutside;
+		private volatile bool lineWanted, readerIdle;
+		private volatile byte[] wantedLine;
+		private int recordLength, maxLineLength;
 		private int receiveBufferSize;
 
 		/// <summary>The server to connect to (the FTP session also reads ftp:// URLs).</summary>
@@ -60,29 +63,77 @@ namespace FtpClient {
 			if (!IsConnected()) OpenConnection();
 			if (GetSslStartMode() == 1) StartSslHandshake();
 			if (!ownEventThread) return;
+			StartEvents();
+		}
+
+		/// <summary>Starts the events of the (connected) connection on a thread of their own.</summary>
+		internal void StartEvents() {
+			closedFromOutside = false;
 			eventLoop = new Thread(RunEvents) { IsBackground = true };
 			eventLoop.Start();
 		}
 
+		/// <summary>
+		/// The next piece of what was received for OnDataReceived (null: none yet) and whether it
+		/// ended at the line end: a record of RecordLength bytes when one is set, else a line (or all
+		/// of it when no line end is set), else, past MaxLineLength, that many bytes.
+		/// </summary>
+		internal virtual byte[] TakeReceived(out bool lineEnd) {
+			lineEnd = false;
+			if (recordLength > 0) return socket.T() < recordLength ? null : TakeBytes(recordLength);
+			byte[] line = socket.TakeLine(eol);
+			if (line != null) {
+				lineEnd = eol.Length > 0;
+				return line;
+			}
+			return maxLineLength > 0 && eol.Length > 0 && socket.T() >= maxLineLength ? TakeBytes(maxLineLength) : null;
+		}
+
+		private byte[] TakeBytes(int count) {
+			byte[] data = socket.X(0, count);
+			socket.N(0, count);
+			return data;
+		}
+
+		/// <summary>An error met by the connection's events (its handler's error, by default).</summary>
+		internal virtual void OnEventsFailed(Exception error) { pE(error); }
+
 		private void RunEvents() {
 			try {
 				ReadSourceData(0, "");
+				// The events wait for data as long as it takes (a TLS stream's read waits in Fill).
+				if (socket.Stream != null) socket.Stream.ReadTimeout = -1;
 				while (IsConnected()) {
-					if (!holding) {
+					if (!holding && !lineWanted) {
+						readerIdle = true;
 						Thread.Sleep(10);
 						continue;
 					}
-					byte[] line = socket.TakeLine(eol);
-					if (line != null) {
-						OnDataReceived(line, eol.Length > 0);
-						continue;
+					readerIdle = false;
+					if (lineWanted) {
+						// GetLine (qj) waits for this line: it does not go to OnDataReceived.
+						byte[] wanted = socket.TakeLine(eol.Length > 0 ? eol : ISyncRootProvider.Crlf);
+						if (wanted != null) {
+							wantedLine = wanted;
+							lineWanted = false;
+							continue;
+						}
+					} else {
+						bool lineEnd;
+						byte[] line = TakeReceived(out lineEnd);
+						if (line != null) {
+							OnDataReceived(line, lineEnd);
+							continue;
+						}
 					}
-					if (!socket.Client.Client.Poll(20000, System.Net.Sockets.SelectMode.SelectRead)) continue;
+					// A TLS stream may hold decrypted data the socket no longer shows: it is read at
+					// once (its read waits for data).
+					if (!(socket.Stream is System.Net.Security.SslStream) && !socket.Client.Client.Poll(20000, System.Net.Sockets.SelectMode.SelectRead)) continue;
 					if (socket.Fill() == 0) break;
 				}
 				if (holding && socket.T() > 0) OnDataReceived(socket.X(0, socket.T()), false);
 			} catch (Exception ex) {
-				if (IsConnected()) pE(ex);
+				if (IsConnected() && !closedFromOutside) OnEventsFailed(ex);
 			} finally {
 				CloseConnection(false);
 				if (!closedFromOutside) OnFinished(0, "");

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 
 namespace FtpClient {
@@ -31,7 +32,7 @@ namespace FtpClient {
 		private int sslStartMode = 3;
 		private int securityOption;
 		private int timeout = 60;
-		private bool blocking;
+		private bool blocking, keepAlive;
 		protected internal bool replyPending;
 		private bool ownsLocalStream;
 		private string servicePrincipal = "";
@@ -155,6 +156,8 @@ namespace FtpClient {
 		public virtual void doEvents() { DoEvents(); }
 		public virtual void SetTimeout(int value) { timeout = value; }
 		public void SetBlocking(bool value) { blocking = value; }
+		public bool GetKeepAlive() { return keepAlive; }
+		public void SetKeepAlive(bool value) { keepAlive = value; }
 		public string GetServicePrincipal() { return servicePrincipal; }
 		public string getAttachedFile() { return attachedFile; }
 
@@ -206,7 +209,8 @@ namespace FtpClient {
 		public void OpenConnection() {
 			if (remoteHost.Length == 0) throw new EngineException2(10000, "No remote host given.");
 			int port = remotePort != 0 ? remotePort : defaultPort;
-			TcpClient client = localHost.Length > 0 ? new TcpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(localHost), 0)) : new TcpClient();
+			int localPort = GetLocalPort();
+			TcpClient client = localHost.Length > 0 || localPort != 0 ? new TcpClient(new System.Net.IPEndPoint(localHost.Length > 0 ? System.Net.IPAddress.Parse(localHost) : System.Net.IPAddress.Any, localPort)) : new TcpClient();
 			try {
 				IAsyncResult pending = client.BeginConnect(remoteHost, port, null, null);
 				if (!pending.AsyncWaitHandle.WaitOne(timeout == 0 ? -1 : timeout * 1000)) {
@@ -219,24 +223,45 @@ namespace FtpClient {
 				OnConnected(ex.ErrorCode, ex.Message);
 				throw new EngineException2(ex);
 			}
+			if (keepAlive) client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
 			socket.Attach(client, timeout);
 			OnConnectionStatus("Connected", 0, "", "");
 			OnConnected(0, "");
 		}
 
+		/// <summary>
+		/// TLS on the connection as its client: the server's certificate is kept (qP), accepted when
+		/// its chain is valid or it is the one to accept (SSLAcceptServerCert), and the
+		/// SSLServerAuthentication hook may change that; a certificate set (SSLCert) is offered.
+		/// </summary>
 		public void StartSslHandshake() {
-			SslStream ssl = new SslStream(socket.Stream, false);
+			SslStream ssl = new SslStream(socket.Stream, false, (sender, certificate, chain, errors) => {
+				X509Certificate2 cert = new X509Certificate2(certificate);
+				sslServerCert = new CertificateHandle(cert);
+				bool[] accept = { errors == SslPolicyErrors.None || (sslAcceptServerCert != null && sslAcceptServerCert.Value.Equals(certificate)) };
+				OnSSLServerAuthentication(cert.RawData, cert.Subject, cert.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
+				return accept[0];
+			});
 			try {
-				ssl.AuthenticateAsClient(remoteHost);
+				X509CertificateCollection clientCerts = sslCert == null ? null : new X509CertificateCollection(new X509Certificate[] { sslCert.Value });
+				ssl.AuthenticateAsClient(remoteHost, clientCerts, System.Security.Authentication.SslProtocols.Tls12, false);
 			} catch (Exception ex) {
 				throw new EngineException2(ex, 270, "SSL handshake failed: " + ex.Message);
 			}
 			socket.Stream = ssl;
+			FireSSLStatus("SSL handshake complete: " + ssl.SslProtocol + ", " + ssl.CipherAlgorithm + " " + ssl.CipherStrength + " bits.");
 		}
 
+		/// <summary>The server's certificate during the TLS handshake: accept[0] says whether it is taken.</summary>
+		public virtual void OnSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
+
 		public void CloseConnection(bool notify) {
-			bool wasConnected = socket.Client != null;
-			socket.Close();
+			bool wasConnected;
+			// One caller only (the user's or the connection's event thread) reports the close.
+			lock (socket) {
+				wasConnected = socket.Client != null;
+				socket.Close();
+			}
 			if (wasConnected) {
 				OnConnectionStatus("Disconnected", 0, "", "");
 				OnDisconnected(0, "");
@@ -275,7 +300,7 @@ namespace FtpClient {
 		/// Reads what the server sends (waiting up to the timeout) and hands each complete line to
 		/// OnDataLine without its line end.
 		/// </summary>
-		public void DoEvents() {
+		public virtual void DoEvents() {
 			byte[] line;
 			long deadline = DateFormatter2.sk() + (timeout == 0 ? int.MaxValue : timeout * 1000L);
 			while ((line = socket.TakeLine(eol)) == null) {

@@ -43,6 +43,10 @@ namespace FtpClient {
 			return Message;
 		}
 
+		public string GetMessage() {
+			return Message;
+		}
+
 		public static string S(Exception ex) {
 			return GetMessage(ex);
 		}

@@ -69,7 +69,9 @@ namespace FtpClient {
 		public void Gf(int seconds) { lingerTime = seconds; }
 		public long NL() { return maxTransferRate; }
 		public void GT(long bytesPerSecond) { maxTransferRate = bytesPerSecond; }
-		public void pO(bool value) { SetBlocking(value); }
+		/// <summary>TCP keep-alive packets on the connection (KeepAlive).</summary>
+		public void pO(bool value) { SetKeepAlive(value); }
+		public bool np() { return GetKeepAlive(); }
 		public void GN(bool value) { urgent = value; }
 		/// <summary>Sends bytes at once (urgent, as TCP out-of-band data, when GN(true) was set).</summary>
 		public void Gy(byte[] data) {

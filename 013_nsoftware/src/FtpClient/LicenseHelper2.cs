@@ -45,6 +45,14 @@ namespace FtpClient {
 			EnableFips(key);
 		}
 
+		public static void CheckFIPS(string key) {
+			EnableFips(key);
+		}
+
+		public static void ValidateLicense(int product, Type type, string key) {
+			CheckRuntime(product, type, key);
+		}
+
 		public static string GetLicenseKey(int product, Type type, ref int result) {
 			return GetLicense(product, type, ref result);
 		}

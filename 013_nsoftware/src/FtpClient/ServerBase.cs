@@ -85,6 +85,57 @@ namespace FtpClient {
 			return true;
 		}
 
+		// The settings each new connection starts with (Sslserver's Default* properties). The idle
+		// timeout and single-line mode are held: no connection reads them.
+		private byte[] defaultEol = ISyncRootProvider.EmptyBytes;
+		private int defaultIdleTimeout, defaultMaxLineLength;
+		private bool defaultSingleLineMode;
+		public byte[] GetDefaultEOL() { return defaultEol; }
+		public void SetDefaultEOL(byte[] value) { defaultEol = value ?? ISyncRootProvider.EmptyBytes; }
+		public int GetDefaultIdleTimeout() { return defaultIdleTimeout; }
+		public void SetDefaultIdleTimeout(int seconds) { defaultIdleTimeout = seconds; }
+		public int GetDefaultMaxLineLength() { return defaultMaxLineLength; }
+		public void SetDefaultMaxLineLength(int length) { defaultMaxLineLength = length; }
+		public bool GetDefaultSingleLineMode() { return defaultSingleLineMode; }
+		public void SetDefaultSingleLineMode(bool value) { defaultSingleLineMode = value; }
+		public int GetDefaultTimeout() { return g(); }
+		public void SetDefaultTimeout(int seconds) { q(seconds); }
+		public bool GetSSLAuthenticateClients() { return sU(); }
+		public void SetSSLAuthenticateClients(bool value) { pD(value); }
+		public IDictionary GetConnections() { return UU(); }
+		public string GetConfig(string configurationString) { return Config(configurationString); }
+		public void SetExtErr(EngineException2 error) { SetEventError(error); }
+		public void SetSyncObject(object value) { SetSyncRoot(value); }
+		public void StartListening() { SetActive(true); }
+		public void StopListening() { h(); }
+		public void Shutdown() { ((IShutdownable) this).T(); }
+
+		/// <summary>A new connection takes the server's defaults.</summary>
+		protected internal void ApplyDefaults(ConnectionBase connection) {
+			connection.SetEol(defaultEol);
+			connection.SetMaxLineLength(defaultMaxLineLength);
+			connection.XQ(defaultSingleLineMode);
+		}
+
+		// The component's calls on a connection, by id (ConnectionBase.Socket.cs does the work).
+		public void ChangeRecordLength(string connectionId, int length) { Connection(connectionId).GL(length); }
+		public void Disconnect(string connectionId) { Connection(connectionId).i(false, false); }
+		public void Interrupt(string connectionId) { Connection(connectionId).Interrupt(); }
+		public void PauseData(string connectionId) { Connection(connectionId).qZ(); }
+		public void ProcessData(string connectionId) { Connection(connectionId).Nm(); }
+		public void Send(string connectionId, byte[] data) { Connection(connectionId).bC(data); }
+		public void SendBytes(string connectionId, byte[] data) { Connection(connectionId).mO(data); }
+		public void SendText(string connectionId, string text) { Connection(connectionId).ml(text); }
+		public new void SendLine(string connectionId, string text) { Connection(connectionId).br(text); }
+		public void SendFile(string connectionId, string file) { Connection(connectionId).GG(file); }
+		public void SetUploadStream(string connectionId, MessageStream stream) { Connection(connectionId).Gm(stream); }
+
+		private ConnectionBase Connection(string connectionId) {
+			ConnectionBase connection = aF(connectionId);
+			if (connection == null) throw new EngineException2(10000, "No connection with the id " + connectionId + ".");
+			return connection;
+		}
+
 		internal sealed class ConnectionIds : List<string> {
 			public void M(string id) { Remove(id); }
 		}

@@ -35,6 +35,10 @@ namespace FtpClient {
 			return toBytes(text, charset);
 		}
 
+		public static byte[] StringToBytes(string text, string charset) {
+			return toBytes(text, charset);
+		}
+
 		public static byte[] toBytes(string text, string charset) {
 			return text == null ? null : Of(charset).GetBytes(text);
 		}

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Threading;
 
 using FtpClient;
+using StringConverter = FtpClient.StringConverter;
 using nsoftware.GardeLia;
 
 namespace nsoftware.GardeLia {
