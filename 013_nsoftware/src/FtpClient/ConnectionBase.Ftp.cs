@@ -101,8 +101,6 @@ namespace FtpClient {
 		private void RunEvents() {
 			try {
 				ReadSourceData(0, "");
-				// The events wait for data as long as it takes (a TLS stream's read waits in Fill).
-				if (socket.Stream != null) socket.Stream.ReadTimeout = -1;
 				while (IsConnected()) {
 					if (!holding && !lineWanted) {
 						readerIdle = true;
@@ -127,8 +125,9 @@ namespace FtpClient {
 						}
 					}
 					// A TLS stream may hold decrypted data the socket no longer shows: it is read at
-					// once (its read waits for data).
-					if (!(socket.Stream is System.Net.Security.SslStream) && !socket.Client.Client.Poll(20000, System.Net.Sockets.SelectMode.SelectRead)) continue;
+					// once, its read waiting for data as long as it takes.
+					if (socket.Stream is System.Net.Security.SslStream) socket.Stream.ReadTimeout = -1;
+					else if (!socket.Client.Client.Poll(20000, System.Net.Sockets.SelectMode.SelectRead)) continue;
 					if (socket.Fill() == 0) break;
 				}
 				if (holding && socket.T() > 0) OnDataReceived(socket.X(0, socket.T()), false);

@@ -252,6 +252,33 @@ namespace FtpClient {
 			FireSSLStatus("SSL handshake complete: " + ssl.SslProtocol + ", " + ssl.CipherAlgorithm + " " + ssl.CipherStrength + " bits.");
 		}
 
+		/// <summary>
+		/// TLS on an accepted connection as its server, with the certificate given (it needs its
+		/// private key); when askClient, a client certificate is asked for and judged by the
+		/// SSLClientAuthentication hook (accepted when its chain is valid, unless the hook says no).
+		/// </summary>
+		public void StartSslServerHandshake(CertificateHandle certificate, bool askClient) {
+			N(certificate, 0);
+			SslStream ssl = new SslStream(socket.Stream, false, (sender, certificate2, chain, errors) => {
+				if (!askClient) return true;
+				if (certificate2 == null) return false;
+				X509Certificate2 cert = new X509Certificate2(certificate2);
+				bool[] accept = { errors == SslPolicyErrors.None };
+				OnSSLClientAuthentication(cert.RawData, cert.Subject, cert.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
+				return accept[0];
+			});
+			try {
+				ssl.AuthenticateAsServer(certificate.Value, askClient, System.Security.Authentication.SslProtocols.Tls12, false);
+			} catch (Exception ex) {
+				throw new EngineException2(ex, 270, "SSL handshake failed: " + ex.Message);
+			}
+			socket.Stream = ssl;
+			FireSSLStatus("SSL handshake complete: " + ssl.SslProtocol + ", " + ssl.CipherAlgorithm + " " + ssl.CipherStrength + " bits.");
+		}
+
+		/// <summary>The client's certificate during a server's TLS handshake: accept[0] says whether it is taken.</summary>
+		public virtual void OnSSLClientAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
+
 		/// <summary>The server's certificate during the TLS handshake: accept[0] says whether it is taken.</summary>
 		public virtual void OnSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
 

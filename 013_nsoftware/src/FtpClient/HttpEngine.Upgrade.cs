@@ -85,6 +85,7 @@ namespace FtpClient {
 			SetRemotePort(getURLPort());
 			SetEol(ISyncRootProvider.f);
 			XT(true);
+			XI(getURLScheme() == "https");
 			i(true, false);
 			HeaderBuilder request = new HeaderBuilder();
 			request.vI("GET " + getURLPath() + " HTTP/" + getHTTPVersion()).vI("\r\n");

@@ -9,6 +9,8 @@ namespace FtpClient {
 		void FireLog(string connectionId, int logLevel, string message, string logType);
 		void FirePing(string connectionId, byte[] payload, bool response);
 		void FireReadyToSend(string connectionId);
+		void FireSSLClientAuthentication(string connectionId, byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept);
+		void FireSSLStatus(string connectionId, string message);
 		void FireWebSocketOpenRequest(string connectionId, string requestURI, string hostHeader, string originHeader, string[] subProtocols, string extensions, string requestHeaders, int[] statusCode, string[] responseHeaders);
 	}
 }

@@ -1,6 +1,6 @@
 namespace FtpClient {
-	// The Wsclient component's Fire methods the client WebSocketConnection calls.
-	internal interface IWsclientSettings {
+	// The Wsclient component's Fire methods the client WebSocketConnection calls (with its TLS events, wss).
+	internal interface IWsclientSettings : ISslEvents {
 		void FireConnected(int statusCode, string description);
 		void FireConnectionStatus(string connectionEvent, int statusCode, string description);
 		void FireDataIn(int dataFormat, byte[] text, bool EOM, bool EOL);

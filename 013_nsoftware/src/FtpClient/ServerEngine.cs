@@ -1,5 +1,4 @@
 using System;
-using System.Net.Security;
 using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
@@ -104,26 +103,13 @@ namespace FtpClient {
 			string[] store = { "" }, password = { "" }, subject = { "" };
 			if (server.events != null) server.events.FireSSLConnectionRequest(connectionId, "", "", storeType, store, password, subject);
 			CertificateHandle certificate = store[0].Length > 0 ? LoadCertificate(storeType[0], store[0], password[0], subject[0]) : server.GetSSLCert();
-			N(certificate, 0);
 			socket.Stream.ReadTimeout = GetTimeout() == 0 ? -1 : GetTimeout() * 1000;
-			SslStream ssl = new SslStream(socket.Stream, false, CheckClient);
-			try {
-				ssl.AuthenticateAsServer(certificate.Value, server.GetSSLAuthenticateClients(), System.Security.Authentication.SslProtocols.Tls12, false);
-			} catch (Exception ex) {
-				throw new EngineException2(ex, 270, "SSL handshake failed: " + ex.Message);
-			}
-			socket.Stream = ssl;
-			FireSSLStatus("SSL handshake complete: " + ssl.SslProtocol + ", " + ssl.CipherAlgorithm + " " + ssl.CipherStrength + " bits.");
+			StartSslServerHandshake(certificate, server.GetSSLAuthenticateClients());
 			server.OnConnected(connectionId);
 		}
 
-		private bool CheckClient(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) {
-			if (!server.GetSSLAuthenticateClients()) return true;
-			if (certificate == null) return false;
-			X509Certificate2 cert = new X509Certificate2(certificate);
-			bool[] accept = { errors == SslPolicyErrors.None };
-			if (server.events != null) server.events.FireSSLClientAuthentication(connectionId, cert.RawData, cert.Subject, cert.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
-			return accept[0];
+		public override void OnSSLClientAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
+			if (server.events != null) server.events.FireSSLClientAuthentication(connectionId, certEncoded, certSubject, certIssuer, status, accept);
 		}
 
 		/// <summary>The certificate SSLConnectionRequest names: one with its private key from a PFX file (store type 2).</summary>

@@ -112,6 +112,22 @@ namespace FtpClient {
 			return "";
 		}
 
+		/// <summary>A server in TLS mode (wss) takes TLS as the server first of the connection's events.</summary>
+		public override void ReadSourceData(int code, string description) {
+			if (server != null && server.ci() == 1) StartSslServerHandshake(server.GetSSLCert(), server.sU());
+		}
+
+		// The TLS events: the client's to Wsclient, the server side's to Wsserver under the connection id.
+		public override void OnSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
+			if (events != null) events.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
+		}
+		public override void OnSSLClientAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
+			server.RaiseSSLClientAuthentication(connectionId, certEncoded, certSubject, certIssuer, status, accept);
+		}
+		public override void FireSSLStatus(string message) {
+			if (events != null) events.FireSSLStatus(message);
+		}
+
 		/// <summary>The connection's events, passed to the server under the connection id.</summary>
 		private sealed class ServerSide : IWsclientSettings {
 			private WebSocketConnection connection;
@@ -128,6 +144,17 @@ namespace FtpClient {
 			public void FireReadyToSend() { connection.server.my(Id); }
 			public void FireRedirect(string location, bool[] accept) { }
 			public void FireSetCookie(string name, string value, string expires, string domain, string path, bool secure) { }
+			public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
+			public void FireSSLStatus(string message) { connection.server.RaiseSSLStatus(Id, message); }
+		}
+	}
+
+	sealed partial class WebSocketServer {
+		public void RaiseSSLClientAuthentication(string connectionId, byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
+			if (events != null) events.FireSSLClientAuthentication(connectionId, certEncoded, certSubject, certIssuer, status, accept);
+		}
+		public void RaiseSSLStatus(string connectionId, string message) {
+			if (events != null) events.FireSSLStatus(connectionId, message);
 		}
 	}
 }

@@ -435,7 +435,7 @@ namespace FtpClient {
     }
   }
 
-  sealed class WebSocketServer : ServerBase {
+  sealed partial class WebSocketServer : ServerBase {
     private int disconnectStatusCode = -1;
     private string disconnectStatusDescription = "";
     private int maxFrameSize = 131072;
