@@ -5,7 +5,7 @@ namespace PaymentGateway {
   /// A payment card of the gateway engines: number, expiry, CVV data and presence, card type, magnetic stripe
   /// data and entry data source. Setters and getters share a name and differ in their arguments.
   /// </summary>
-  internal class CardData : StringHelper {
+  internal partial class CardData : StringHelper {
     protected internal TextBuffer L = new TextBuffer();
     protected internal TextBuffer bph = new TextBuffer();
     protected internal int bpk = -1, bpl = -1;

@@ -1,7 +1,7 @@
 namespace PaymentGateway {
 
     internal sealed partial class CardFieldResolver : GatewayConnector {
-        private ErrorHandler errorHandler = null;
+        private ErrorListener errorHandler = null;
         private Account bankAccount = new Account();
         private EpCardRecord cardDetails = new EpCardRecord();
         private Customer billingContact = new Customer();
@@ -120,7 +120,7 @@ namespace PaymentGateway {
             try {cq(0);} catch (GatewayException) {}
             // The error handler is kept only when the owner is an ErrorHandler. With any other
             // owner it stays null, and FireError then does nothing.
-            if(owner is ErrorHandler) { errorHandler = (ErrorHandler)owner; }
+            if(owner is ErrorListener) { errorHandler = (ErrorListener)owner; }
             try {ResetState();} catch (GatewayException) {}
         }
 
@@ -128,13 +128,13 @@ namespace PaymentGateway {
         /// Messages are appended to the public DebugLog buffer, and the flags are ignored. Nothing
         /// clears DebugLog in ResetState, so it grows across resets.
         /// </summary>
-        public override void AppendDebugLog(string message, bool[] flags) {DebugLog.P(message);}
+        public override void AddFlags(string message, bool[] flags) {DebugLog.P(message);}
         /// <summary>
         /// With no error handler the error is dropped silently and no exception is raised.
         /// </summary>
         public override void FireError(int code, string message) { if (errorHandler != null) errorHandler.FireError(code,message); }        
 
-        public override void ProcessTransaction(string name, string value, string prefix, string suffix, string extra, bool flag) {
+        public override void Notify(string name, string value, string prefix, string suffix, string extra, bool flag) {
             // Every name/value pair goes to L, and a GatewayException from it is swallowed, so one
             // bad pair does not stop processing. The remaining arguments are not used.
             try {L(name, value);} catch (GatewayException) {}

@@ -3,7 +3,7 @@ namespace PaymentGateway {
   /// Level 2 purchase data (duty, freight, PO number, ship-from/to ZIP, tax amount, tax exemption) and special
   /// fields, written as a Level2Aggregate XML string the way Level3Transaction writes its aggregate.
   /// </summary>
-  internal sealed class CustomerProfile : ITimeoutSettings {
+  internal sealed partial class CustomerProfile : ITimeoutSettings {
     private readonly ComponentHost parent;
     private string dutyAmount = "", freightAmount = "", poNumber = "", shipFromZip = "", shipToZip = "", taxAmount = "";
     private int taxExempt;

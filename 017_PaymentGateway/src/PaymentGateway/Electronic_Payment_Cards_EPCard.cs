@@ -214,7 +214,7 @@ namespace PaymentGateway
 			{
 				number = "";
 			}
-			if (number == null || this.N(number) != 0)
+			if (number == null || this.N(number) == 0)
 			{
 				this.a("");
 				return 0;

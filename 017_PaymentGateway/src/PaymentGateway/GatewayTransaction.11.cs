@@ -88,7 +88,7 @@ namespace PaymentGateway {
           if (((StringHelper)this).N(LC()) > 0) {
             Encoder.E(request, "orderSource", "applepay");
           } else {
-            Encoder.E(request, "orderSource", FindRequestValue("orderSource"));
+            Encoder.E(request, "orderSource", base.FindRequestValue("orderSource"));
           }
           request.h("\r\n");
           request.h("<billToAddress>\r\n");
@@ -214,11 +214,11 @@ namespace PaymentGateway {
             fraudChecks = new TextBuffer();
 
             Encoder.E(fraudChecks, "threatMetrixSessionId", Su());
-            Encoder.E(fraudChecks, "customAttribute1", FindRequestValue("customAttribute1"));
-            Encoder.E(fraudChecks, "customAttribute2", FindRequestValue("customAttribute2"));
-            Encoder.E(fraudChecks, "customAttribute3", FindRequestValue("customAttribute3"));
-            Encoder.E(fraudChecks, "customAttribute4", FindRequestValue("customAttribute4"));
-            Encoder.E(fraudChecks, "customAttribute5", FindRequestValue("customAttribute5"));
+            Encoder.E(fraudChecks, "customAttribute1", base.FindRequestValue("customAttribute1"));
+            Encoder.E(fraudChecks, "customAttribute2", base.FindRequestValue("customAttribute2"));
+            Encoder.E(fraudChecks, "customAttribute3", base.FindRequestValue("customAttribute3"));
+            Encoder.E(fraudChecks, "customAttribute4", base.FindRequestValue("customAttribute4"));
+            Encoder.E(fraudChecks, "customAttribute5", base.FindRequestValue("customAttribute5"));
 
             Encoder.l(request, "advancedFraudChecks", fraudChecks.K(), false, "", "", false);
           }
@@ -513,7 +513,7 @@ namespace PaymentGateway {
       TextBuffer current = new TextBuffer();
       int index = 0;
 
-      for (index = 0; index < T(); index++) {
+      for (index = 0; index < base.T(); index++) {
         FormDataPart part = q(index);
         current.P(part.J());
         parameters.o(current.K());
@@ -551,7 +551,7 @@ namespace PaymentGateway {
         throw new GatewayException(593, "MITCountry is required when using the MIT Gateway.");
       if (((StringHelper)this).N(IB()) == 0)
         throw new GatewayException(593, "MITTPOperation is required when using the MIT Gateway.");
-      if (((StringHelper)this).N(GetCurrencyCode()) == 0)
+      if (((StringHelper)this).N(base.GetCurrencyCode()) == 0)
         throw new GatewayException(593, "CurrencyCode is required when using the MIT Gateway.");
       if (((StringHelper)this).N(LB()) == 0)
         throw new GatewayException(593, "MerchantCode is required when using the MIT Gateway.");
@@ -644,8 +644,8 @@ namespace PaymentGateway {
         body.h("</creditcard>");
         Encoder.E(body, GetFieldName(36), GetFieldValue(36));
         Encoder.E(body, GetFieldName(37), GetFieldValue(37));
-        Encoder.E(body, "usrtransacction", FindRequestValue("usrtransacction"));
-        Encoder.E(body, "version", FindRequestValue("version"));
+        Encoder.E(body, "usrtransacction", base.FindRequestValue("usrtransacction"));
+        Encoder.E(body, "version", base.FindRequestValue("version"));
         Encoder.E(body, GetFieldName(41), GetFieldValue(41));
       }
 

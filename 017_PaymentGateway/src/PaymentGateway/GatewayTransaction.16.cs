@@ -46,7 +46,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
       TextBuffer MessageDetail = new TextBuffer();
       for (int i = 0; i < vD(); i++)
       {
-        XmlElement x = (XmlElement) vL().L(i);
+        HttpHeader x = (HttpHeader) vL().L(i);
         if(x.i("Location")) MessageDetail.P(x.T()); 
       }
       

@@ -431,7 +431,7 @@ namespace PaymentGateway
 					// The transaction ID is replaced only when a non-empty value is written.
 					// Reading this setting, or writing an empty value, looks up whatever
 					// transaction ID is already stored.
-					if (!request.K() && N(request.h()) > 0) {
+					if (!request.K() && ((StringHelper)this).N(request.h()) > 0) {
 						T(request.h());
 					}
 					ExecuteTransaction();
@@ -516,7 +516,7 @@ namespace PaymentGateway
 				}
 				// A zero-length value stores "" instead of "false", so the caller can tell "unset"
 				// apart from an explicit false.
-				if (N(request.h()) == 0) {
+				if (((StringHelper)this).N(request.h()) == 0) {
 					XY("");
 				} else {
 					XY(request.N() ? "true" : "false");
@@ -1015,7 +1015,7 @@ namespace PaymentGateway
 					IsInquiry = true;
 					// As with the BlueSnap lookup, a non-empty written value replaces the stored
 					// transaction ID before the inquiry. Otherwise the current one is used.
-					if (!request.K() && N(request.h()) > 0) {
+					if (!request.K() && ((StringHelper)this).N(request.h()) > 0) {
 						T(request.h());
 					}
 					ExecuteTransaction();
@@ -1091,7 +1091,7 @@ namespace PaymentGateway
 					// Unlike the inquiry settings, a transaction ID is mandatory here. Reading the
 					// setting, or writing an empty value, throws error 593 inside the try, and
 					// flag024 is still reset by the finally block.
-					if (!request.K() && N(request.h()) > 0) {
+					if (!request.K() && ((StringHelper)this).N(request.h()) > 0) {
 						T(request.h());
 					} else {
 						throw new GatewayException(593, "The PayTraceAddPurchaseCardData configuration setting requires that you specify a TransactionID value.");
@@ -1453,7 +1453,7 @@ namespace PaymentGateway
 				// The previous TransactionID has to be passed as the value itself. A zero-length
 				// value is rejected before retry slot 3 is touched, so a failed call leaves that
 				// slot unchanged.
-				if (N(request.h()) == 0) {
+				if (((StringHelper)this).N(request.h()) == 0) {
 					throw new GatewayException(593, "SagePayRepeat requires a previous TransactionID value to be specified.");
 				}
 				// The repeat runs with retry slot 3 set to "REPEAT". The finally block then always

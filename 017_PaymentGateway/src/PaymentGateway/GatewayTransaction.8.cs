@@ -537,9 +537,9 @@ namespace PaymentGateway
 				Encoder.B(AE, GetFieldName(2), GetFieldValue(2), true);
 				Encoder.B(AE, GetFieldName(3), GetFieldValue(3), true);
 				Encoder.B(AE, GetFieldName(42), GetFieldValue(42), true);
-				Encoder.B(AE, "ewayOption1", FindRequestValue("ewayOption1"), true);
-				Encoder.B(AE, "ewayOption2", FindRequestValue("ewayOption2"), true);
-				Encoder.B(AE, "ewayOption3", FindRequestValue("ewayOption3"), true);
+				Encoder.B(AE, "ewayOption1", base.FindRequestValue("ewayOption1"), true);
+				Encoder.B(AE, "ewayOption2", base.FindRequestValue("ewayOption2"), true);
+				Encoder.B(AE, "ewayOption3", base.FindRequestValue("ewayOption3"), true);
 				Encoder.B(AE, GetFieldName(1), GetFieldValue(1), true);
 				Encoder.B(AE, GetFieldName(40), GetFieldValue(40), true);
 			}
@@ -554,9 +554,9 @@ namespace PaymentGateway
 					AE.h("</ewayAuthTrxnNumber>");
 					Encoder.E(AE, GetFieldName(2), GetFieldValue(2));
 					Encoder.E(AE, GetFieldName(3), GetFieldValue(3));
-					Encoder.B(AE, "ewayOption1", FindRequestValue("ewayOption1"), true);
-					Encoder.B(AE, "ewayOption2", FindRequestValue("ewayOption2"), true);
-					Encoder.B(AE, "ewayOption3", FindRequestValue("ewayOption3"), true);
+					Encoder.B(AE, "ewayOption1", base.FindRequestValue("ewayOption1"), true);
+					Encoder.B(AE, "ewayOption2", base.FindRequestValue("ewayOption2"), true);
+					Encoder.B(AE, "ewayOption3", base.FindRequestValue("ewayOption3"), true);
 				}
 				else if (TransactionType() == 5)
 				{
@@ -565,9 +565,9 @@ namespace PaymentGateway
 					AE.h(T());
 					AE.h("</ewayAuthTrxnNumber>");
 					Encoder.B(AE, GetFieldName(36), GetFieldValue(36), true);
-					Encoder.B(AE, "ewayOption1", FindRequestValue("ewayOption1"), true);
-					Encoder.B(AE, "ewayOption2", FindRequestValue("ewayOption2"), true);
-					Encoder.B(AE, "ewayOption3", FindRequestValue("ewayOption3"), true);
+					Encoder.B(AE, "ewayOption1", base.FindRequestValue("ewayOption1"), true);
+					Encoder.B(AE, "ewayOption2", base.FindRequestValue("ewayOption2"), true);
+					Encoder.B(AE, "ewayOption3", base.FindRequestValue("ewayOption3"), true);
 				}
 				else
 				{
@@ -585,9 +585,9 @@ namespace PaymentGateway
 					Encoder.B(AE, GetFieldName(2), GetFieldValue(2), true);
 					Encoder.B(AE, GetFieldName(3), GetFieldValue(3), true);
 					Encoder.B(AE, GetFieldName(38), GetFieldValue(38), true);
-					Encoder.B(AE, "ewayOption1", FindRequestValue("ewayOption1"), true);
-					Encoder.B(AE, "ewayOption2", FindRequestValue("ewayOption2"), true);
-					Encoder.B(AE, "ewayOption3", FindRequestValue("ewayOption3"), true);
+					Encoder.B(AE, "ewayOption1", base.FindRequestValue("ewayOption1"), true);
+					Encoder.B(AE, "ewayOption2", base.FindRequestValue("ewayOption2"), true);
+					Encoder.B(AE, "ewayOption3", base.FindRequestValue("ewayOption3"), true);
 					Encoder.E(AE, GetFieldName(5), GetFieldValue(5));
 				}
 			}
@@ -786,7 +786,7 @@ namespace PaymentGateway
 			{
 				AE.h("<TransactionModificationRequest xmlns=\"http://schemas.firstatlanticcommerce.com/gateway/data\">");
 				Encoder.E(AE, "ModificationType", GetFieldValue(35));
-				Encoder.E(AE, "AcquirerId", FindRequestValue("AcquirerId"));
+				Encoder.E(AE, "AcquirerId", base.FindRequestValue("AcquirerId"));
 				Encoder.E(AE, GetFieldName(1), GetFieldValue(1));
 				Encoder.E(AE, GetFieldName(0), GetFieldValue(0));
 				Encoder.E(AE, GetFieldName(40), GetFieldValue(40));
@@ -798,7 +798,7 @@ namespace PaymentGateway
 			{
 				AE.h("<AuthorizeRequest xmlns=\"http://schemas.firstatlanticcommerce.com/gateway/data\">");
 				AE.h("<TransactionDetails>");
-				Encoder.E(AE, "AcquirerId", FindRequestValue("AcquirerId"));
+				Encoder.E(AE, "AcquirerId", base.FindRequestValue("AcquirerId"));
 				Encoder.E(AE, GetFieldName(0), GetFieldValue(0));
 				Encoder.E(AE, GetFieldName(40), GetFieldValue(40));
 				// TransactionCode is built from flag bits. Type 7 alone gives 2. Type 0 adds 8,
@@ -822,7 +822,7 @@ namespace PaymentGateway
 				((TextBuffer)AJ).a();
 				AJ.h(GetFieldValue(1));
 				AJ.h(GetFieldValue(0));
-				AJ.h(FindRequestValue("AcquirerId"));
+				AJ.h(base.FindRequestValue("AcquirerId"));
 				AJ.h(GetFieldValue(40));
 				AJ.h(AM.K());
 				AJ.h(GetFieldValue(37));

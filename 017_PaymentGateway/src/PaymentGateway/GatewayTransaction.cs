@@ -66,9 +66,9 @@ namespace PaymentGateway {
 		private int counter018;
 		protected internal bool IsCardPresent;
 		/// <summary>
-		/// Set only in the constructor; it stays null unless the activator is a GatewayEventSink.
+		/// Set only in the constructor; it stays null unless the activator is a ErrorListener.
 		/// </summary>
-		private GatewayEventSink eventSink = null;
+		private ErrorListener eventSink = null;
 		/// <summary>
 		/// These object fields start as fresh instances, so the getters return a usable object even
 		/// before any setter runs.
@@ -231,9 +231,9 @@ namespace PaymentGateway {
 			// Any GatewayException from cq(0) is swallowed, so construction continues even if that
 			// step fails.
 			try { this.cq(0); } catch (GatewayException e0) { }
-			// Errors reach the host only when the activator is a GatewayEventSink. With any other
+			// Errors reach the host only when the activator is a ErrorListener. With any other
 			// activator, eventSink stays null and FireError does nothing.
-			if (oObjectCtlActivator is GatewayEventSink) eventSink = (GatewayEventSink) oObjectCtlActivator;  // Save the transaction control.
+			if (oObjectCtlActivator is ErrorListener) eventSink = (ErrorListener) oObjectCtlActivator;  // Save the transaction control.
 
 			 {
 				// A failing reset is ignored, so a new instance may start with whatever state the

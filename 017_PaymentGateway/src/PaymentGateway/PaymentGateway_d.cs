@@ -574,7 +574,7 @@ namespace PaymentGateway {
 
 		internal sealed class CardReaderGateway : GatewayTransaction
 	{
-		private ErrorListener2 listener = null;
+		private ErrorListener listener = null;
 
 		public CardReaderGateway(object owner, object context)
 		: base(owner, context)
@@ -587,9 +587,9 @@ namespace PaymentGateway {
 			{
 			}
 
-			if (owner is ErrorListener2)
+			if (owner is ErrorListener)
 			{
-				listener = (ErrorListener2)owner;
+				listener = (ErrorListener)owner;
 			}
 
 			try

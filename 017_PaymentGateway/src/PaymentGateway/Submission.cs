@@ -4,7 +4,7 @@ namespace PaymentGateway
 	/// <summary>
 	/// Submission record. The payload can be set from text or from raw bytes.
 	/// </summary>
-	internal sealed class Submission : ICloneable
+	internal sealed partial class Submission : ICloneable
 	{
 		protected internal bool isQueued;
 

@@ -1,7 +1,7 @@
 using System;
 namespace PaymentGateway
 {
-    internal sealed class TokenResolver : TextBuffer
+    internal sealed partial class TokenResolver : TextBuffer
     {
         public int BuildKeyBlock()
         {

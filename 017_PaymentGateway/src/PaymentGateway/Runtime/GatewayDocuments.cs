@@ -106,7 +106,7 @@ namespace PaymentGateway {
   }
 
   /// <summary>A child element of the XML reader: F() name, o() text.</summary>
-  internal sealed class ResultNode {
+  internal sealed partial class ResultNode {
     private readonly string name, text;
     public ResultNode(string name, string text) { this.name = name; this.text = text; }
     public string F() { return name; }
@@ -125,7 +125,7 @@ namespace PaymentGateway {
   /// A parsed JSON document read by paths: "/json" is the top value, "/json/a/b" steps into members by name,
   /// "[n]" takes the n-th member or array item whatever its name, "a[n]" the n-th member named a.
   /// </summary>
-  internal sealed class JsonNavigator {
+  internal sealed partial class JsonNavigator {
     private sealed class Node {
       public string Name = "json", Text = "", Raw = "";
       public bool Container;
@@ -249,9 +249,10 @@ namespace PaymentGateway {
 
   /// <summary>Builds a JSON object: F() opens it, d(name, value, type) adds a member, d() closes it, P() gives the text.
   /// Type 2 writes the value as a string; 0, 3 and 4 write it as it is (an object, array, number or boolean).</summary>
-  internal sealed class JsonWriter {
+  internal sealed partial class JsonWriter {
     private readonly StringBuilder text = new StringBuilder();
     private readonly Stack<bool> first = new Stack<bool>();
+    private bool afterName;
 
     public JsonWriter(object owner, object syncRoot) {}
 
@@ -265,11 +266,13 @@ namespace PaymentGateway {
     public void q() { text.Clear(); first.Clear(); }
 
     private void Separator() {
+      // The value after a member name (m) takes no separator.
+      if (afterName) { afterName = false; return; }
       if (first.Count == 0) return;
       if (first.Peek()) { first.Pop(); first.Push(false); } else text.Append(',');
     }
 
-    private static string Quote(string value) {
+    internal static string Quote(string value) {
       StringBuilder b = new StringBuilder("\"");
       foreach (char c in value ?? "") {
         switch (c) {
@@ -286,7 +289,7 @@ namespace PaymentGateway {
   }
 
   /// <summary>Splits a text on any of the separator characters: B() tells whether a token is left, q() takes the next.</summary>
-  internal sealed class QueryScanner {
+  internal sealed partial class QueryScanner {
     private string[] tokens = new string[0];
     private bool skipEmpty = true;
     private int index;

@@ -14,7 +14,7 @@ namespace PaymentGateway {
   /// interrupt, and a raw TCP connection (TLS when cq(1)) that sends a request and reads the reply until the
   /// peer closes it.
   /// </summary>
-  internal class GatewayRequestState : ITimeoutSettings {
+  internal partial class GatewayRequestState : ITimeoutSettings {
     /// <summary>TLS settings of the raw connection: afx 2 asks for TLS 1.2, afz 1 starts TLS on connect.</summary>
     protected internal int afx, afz;
     private int sslMode;
@@ -93,7 +93,7 @@ namespace PaymentGateway {
 
   /// <summary>HTTP client of the engines: URL, method, content type, body, credentials and headers of one request,
   /// and the status line, headers and body of its reply.</summary>
-  internal class ApiRequest : GatewayRequestState {
+  internal partial class ApiRequest : GatewayRequestState {
     private string url = "", contentType = "", user = "", password = "", otherHeaders = "", authorization = "", method = "",
       accept = "", userAgent = "", referer = "", statusLine = "", responseHeaders = "";
     private byte[] postData = new byte[0];
@@ -190,14 +190,16 @@ namespace PaymentGateway {
   }
 
   /// <summary>Form fields of a gateway request: S adds one, C() posts them URL-encoded; text helpers of the engines.</summary>
-  internal class GatewayBase : ApiRequest {
-    private readonly List<FormDataPart> fields = new List<FormDataPart>();
+  internal partial class GatewayBase : ApiRequest {
+    private readonly FormFieldList fields = new FormFieldList();
 
     public GatewayBase(object owner, object syncRoot) : base(owner, syncRoot) {}
 
     public void S(string name, string value) { fields.Add(new FormDataPart(name, value ?? "")); }
     public int T() { return fields.Count; }
     public FormDataPart q(int index) { return fields[index]; }
+    /// <summary>The form fields.</summary>
+    public FormFieldList q() { return fields; }
     /// <summary>Keeps the first count form fields (P(0) clears them).</summary>
     public new void P(int count) { if (count < fields.Count) fields.RemoveRange(count, fields.Count - count); }
     public new void P(byte[] data) { base.P(data); }
@@ -212,6 +214,10 @@ namespace PaymentGateway {
     }
 
     public virtual void ResetState() { P(0); K(2); }
+    /// <summary>Receives a line of the connection's log (the engines keep it as their result text).</summary>
+    public virtual void AddFlags(string line, bool[] endOfLine) {}
+    /// <summary>Receives one name/value of a reply (the engines store it with its name).</summary>
+    public virtual void Notify(string name, string value, string charset, string type, string extra, bool replace) {}
     /// <summary>Config goes to the engine's settings (ProcessSetting).</summary>
     public override string m(string configuration) { return ProcessSetting(new FieldRequest(configuration)); }
 
@@ -221,5 +227,10 @@ namespace PaymentGateway {
     public int G(string a, string b, int count) { return string.CompareOrdinal(a ?? "", 0, b ?? "", 0, count); }
     /// <summary>The status code of an HTTP status line ("HTTP/1.1 404 Not Found" gives "404").</summary>
     public string SA(string statusLine) { string[] parts = (statusLine ?? "").Split(' '); return parts.Length > 1 ? parts[1] : ""; }
+  }
+
+  /// <summary>The form fields of a request: P(index) removes one.</summary>
+  internal sealed class FormFieldList : List<FormDataPart> {
+    public void P(int index) { RemoveAt(index); }
   }
 }

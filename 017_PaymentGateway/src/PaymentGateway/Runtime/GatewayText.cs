@@ -47,9 +47,9 @@ namespace PaymentGateway {
 
   internal partial class StringList {
     public int o(string value) { Add(value ?? ""); return 0; }
-    public string G(int index) { return index >= 0 && index < Count ? Convert.ToString(this[index]) : ""; }
+    public string G(int index) { return index >= 0 && index < base.Count ? Convert.ToString(this[index]) : ""; }
     public void C() { Clear(); }
-    public int C(string value) { for (int i = 0; i < Count; i++) if (G(i) == value) return i; return -1; }
+    public int C(string value) { for (int i = 0; i < base.Count; i++) if (G(i) == value) return i; return -1; }
     public int K(int count) { return Resize(count); }
     /// <summary>The length of item index.</summary>
     public int d(int index) { return G(index).Length; }
@@ -116,7 +116,7 @@ namespace PaymentGateway {
   }
 
   /// <summary>The current local date and time in parts.</summary>
-  internal sealed class CurrentDateParts {
+  internal sealed partial class CurrentDateParts {
     private readonly DateTime time;
     private CurrentDateParts(DateTime time) { this.time = time; }
     public static CurrentDateParts X() { return new CurrentDateParts(DateTime.Now); }
@@ -149,7 +149,7 @@ namespace PaymentGateway {
   }
 
   /// <summary>One part of a multipart form: its name, disposition, content type and headers.</summary>
-  internal class FormContentBase : ICloneable {
+  internal partial class FormContentBase : ICloneable {
     private string name = "", disposition = "", contentType = "";
     protected internal System.Collections.Hashtable all = new System.Collections.Hashtable();
     public void P(string value) { name = value ?? ""; }

@@ -3,7 +3,7 @@ using System.Text;
 
 namespace PaymentGateway {
   /// <summary>Byte buffer the file builder writes its records into (text as ISO-8859-1, one byte a character).</summary>
-  internal class OutputWriter {
+  internal partial class OutputWriter {
     private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
     // Code page 037 (EBCDIC, US); a character it cannot encode becomes 0.
     private static readonly Encoding Ebcdic = Encoding.GetEncoding(37, new EncoderReplacementFallback("\0"), DecoderFallback.ReplacementFallback);

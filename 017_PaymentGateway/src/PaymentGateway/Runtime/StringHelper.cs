@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace PaymentGateway {
   /// <summary>Base of the engines: charset, sync root, config keys and the pending handler error.</summary>
-  internal class StringHelper : IDisposable {
+  internal partial class StringHelper : IDisposable {
     private object syncRoot;
     /// <summary>The component that owns the engine.</summary>
     public object W;

@@ -17,7 +17,7 @@ namespace PaymentGateway {
     public void F(int start, int end) { P(K().Substring(start, end - start)); }
     public void Keep(int start, int end) { F(start, end); }
     /// <summary>Keeps the characters from start on.</summary>
-    public void SubstringFrom(int start) { P(K().Substring(start)); }
+    public string SubstringFrom(int start) { P(K().Substring(start)); return K(); }
     public void DeleteLeading(int count) { Text.Remove(0, count); }
     public int Set(string value) { return P(value); }
     public string GetText() { return K(); }
@@ -55,8 +55,8 @@ namespace PaymentGateway {
   /// <summary>A list of the engines' values (item indexes, field texts).</summary>
   internal partial class StringList : System.Collections.Generic.List<object> {
     public int L(object item) { Add(item); return 0; }
-    public int L() { return Count; }
-    public int Size() { return Count; }
+    public int L() { return base.Count; }
+    public int Size() { return base.Count; }
     public int J(int index) { return System.Convert.ToInt32(this[index]); }
     public int Append(string value) { Add(value); return 0; }
     public string GetAt(int index) { return System.Convert.ToString(this[index]); }
@@ -66,8 +66,8 @@ namespace PaymentGateway {
     public void RemoveAll() { Clear(); }
     /// <summary>Cuts the list to count slots or pads it with empty ones.</summary>
     public int Resize(int count) {
-      if (count < Count) RemoveRange(count, Count - count);
-      while (Count < count) Add("");
+      if (count < base.Count) RemoveRange(count, base.Count - count);
+      while (base.Count < count) Add("");
       return 0;
     }
   }
@@ -78,7 +78,7 @@ namespace PaymentGateway {
   }
 
   /// <summary>One Config() request: "Name" reads a field, "Name=value" writes it; "Name[i]" names item i.</summary>
-  internal sealed class FieldRequest {
+  internal sealed partial class FieldRequest {
     private readonly string name, value, configuration;
     private readonly bool isGet;
     private readonly int index = -1;

@@ -40,9 +40,11 @@ namespace PaymentGateway {
 
     private XmlElement Find(string path) {
       if (document == null) throw new GatewayException(102, "No XML document has been parsed.");
-      XmlNode node = document;
+      // A path that does not start with "/" is read from the current element; ".." steps up to the parent.
+      XmlNode node = path.Length == 0 || path.StartsWith("/") || current == null ? (XmlNode)document : current;
       foreach (string step in path.Split('/')) {
         if (step.Length == 0) continue;
+        if (step == "..") { node = node.ParentNode is XmlElement ? node.ParentNode : node; continue; }
         string name = step;
         int position = 1, open = step.IndexOf('[');
         if (open >= 0 && step.EndsWith("]")) {

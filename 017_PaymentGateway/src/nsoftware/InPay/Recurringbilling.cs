@@ -16,7 +16,7 @@ namespace nsoftware.InPay {
   /// </summary>
   [DefaultEvent("OnSSLStatus")]
   [LicenseProvider(typeof(RecurringbillingExtraValues))]
-  public class Recurringbilling : System.ComponentModel.Component, ErrorHandler, IComponentSettings {
+  public class Recurringbilling : System.ComponentModel.Component, ErrorListener, IComponentSettings {
     /// <summary>
     /// Any failure while looking up the context yields null, so the constructor falls through to
     /// plain license validation instead of throwing.

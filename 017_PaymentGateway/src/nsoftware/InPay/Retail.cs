@@ -8,7 +8,7 @@ namespace nsoftware.InPay {
 	// CLASS DECLARATION
 	[DefaultEvent("OnSSLStatus")]
 	[LicenseProvider(typeof(RetailExtraValues))]
-	public class Retail : System.ComponentModel.Component, PaymentGateway.ErrorListener2, PaymentGateway.IComponentSettings {
+	public class Retail : System.ComponentModel.Component, PaymentGateway.ErrorListener, PaymentGateway.IComponentSettings {
 
 		/// <summary>
 		/// Every failure is mapped to null, which the constructor treats as a non-web context. A

@@ -1,0 +1,124 @@
+using System;
+using System.ComponentModel;
+using PaymentGateway;
+
+namespace nsoftware.InPay {
+  /// <summary>The SEC code of an eCheck payment (the index of the engine's SEC code list; WEB first).</summary>
+  public enum RecurringbillingECheckPaymentTypes { ptWEB = 0 }
+
+  /// <summary>A payment card (the engine's card record).</summary>
+  public class CCCard {
+    private readonly CardData obj;
+    public CCCard() : this(new EpCardRecord()) {}
+    internal CCCard(CardData obj) { this.obj = obj; }
+    internal CardData Unwrap() { return obj; }
+    public string Number { get { return obj.X(); } set { obj.a(value); } }
+    public int ExpMonth { get { return obj.i(); } set { obj.X(value); } }
+    public int ExpYear { get { return obj.R(); } set { obj.i(value); } }
+    public string CVVData { get { return obj.W(); } set { obj.v(value); } }
+    public int CVVPresence { get { return obj.u(); } set { obj.R(value); } }
+    public int CardType { get { return obj.m(); } set { obj.h(value); } }
+    public string MagneticStripe { get { return obj.S(); } set { obj.B(value); } }
+    /// <summary>0 track 1 read, 1 track 2 read, 4 keyed in, 5 and 6 contactless.</summary>
+    public int EntryDataSource { get { return obj.d(); } set { obj.q(value); } }
+  }
+
+  /// <summary>The payment schedule of a subscription (the record the engine sends as the schedule fields).</summary>
+  public class EPPaymentSchedule {
+    private readonly LedgerEntry obj;
+    public EPPaymentSchedule() : this(new LedgerEntry()) {}
+    internal EPPaymentSchedule(LedgerEntry obj) { this.obj = obj; }
+    internal LedgerEntry Unwrap() { return obj; }
+    public string Frequency { get { return obj.GetCategory(); } set { obj.SetCategory(value); } }
+    public string FrequencyUnit { get { return obj.GetMemo(); } set { obj.SetMemo(value); } }
+    public string RecurringAmount { get { return obj.GetReference(); } set { obj.SetReference(value); } }
+    public int TotalPayments { get { return obj.GetAmount(); } set { obj.SetAmount(value); } }
+    public string StartDate { get { return obj.GetNote(); } set { obj.SetNote(value); } }
+    public string EndDate { get { return obj.GetPayee(); } set { obj.SetPayee(value); } }
+    public string TrialAmount { get { return obj.GetTag(); } set { obj.SetTag(value); } }
+    public int TrialPayments { get { return obj.GetSequence(); } set { obj.SetSequence(value); } }
+  }
+
+  /// <summary>The gateway's reply (the engine's response slots, in the order of the response fields).</summary>
+  public class EPRecurringResponse {
+    private readonly ContactDetails obj;
+    internal EPRecurringResponse(ContactDetails obj) { this.obj = obj; }
+    public bool Approved { get { return obj.GetIsComplete(); } }
+    public string Code { get { return obj.GetCompanyName(); } }
+    public string Text { get { return obj.GetPhoneNumber(); } }
+    public string ApprovalCode { get { return obj.GetFirstName(); } }
+    public string TransactionId { get { return obj.GetFaxNumber(); } }
+    public string CVVResult { get { return obj.GetStreet(); } }
+    public string AVSResult { get { return obj.GetLastName(); } }
+    public string InvoiceNumber { get { return obj.GetPostalCode(); } }
+    public string ProcessorCode { get { return obj.GetCountryCode(); } }
+    public string ErrorCode { get { return obj.GetCityName(); } }
+    public string ErrorText { get { return obj.GetStateCode(); } }
+    public string SubscriptionId { get { return obj.GetEmailAddress(); } }
+    public string Data { get { return obj.GetStreet2(); } }
+  }
+
+  /// <summary>Where the goods are shipped (the engine's shipping record).</summary>
+  public class EPShipInfo {
+    private readonly Subscription obj;
+    public EPShipInfo() : this(new Subscription()) {}
+    internal EPShipInfo(Subscription obj) { this.obj = obj; }
+    internal Subscription Unwrap() { return obj; }
+    public string FirstName { get { return obj.GetPlanCode(); } set { obj.SetPlanCode(value); } }
+    public string LastName { get { return obj.GetBillingCycle(); } set { obj.SetBillingCycle(value); } }
+    public string Address { get { return obj.GetStartDate(); } set { obj.SetStartDate(value); } }
+    public string Address2 { get { return obj.GetEndDate(); } set { obj.SetEndDate(value); } }
+    public string City { get { return obj.GetRenewalMode(); } set { obj.SetRenewalMode(value); } }
+    public string State { get { return obj.GetSeatLabel(); } set { obj.SetSeatLabel(value); } }
+    public string Zip { get { return obj.GetTrialCode(); } set { obj.SetTrialCode(value); } }
+    public string Country { get { return obj.GetDiscountCode(); } set { obj.SetDiscountCode(value); } }
+    public string Email { get { return obj.GetCurrency(); } set { obj.SetCurrency(value); } }
+    public string Phone { get { return obj.GetNotes(); } set { obj.SetNotes(value); } }
+  }
+
+  /// <summary>A subscription as the gateway reports it (GetSubscriptionStatus; the engine's result slots).</summary>
+  public class EPSubscriptionDetails {
+    private readonly Dimensions obj;
+    internal EPSubscriptionDetails(Dimensions obj) { this.obj = obj; }
+    public string Status { get { return obj.GetTotalText(); } }
+    public string SubscriptionId { get { return obj.GetTaxText(); } }
+    public string RecurringAmount { get { return obj.GetSurchargeText(); } }
+    public string FrequencyUnit { get { return obj.GetHeightText(); } }
+    public string Frequency { get { return obj.GetWeightText(); } }
+    public int TotalPayments { get { return obj.GetWeight(); } }
+    public string StartDate { get { return obj.GetDiscountText(); } }
+    public string EndDate { get { return obj.GetWidthText(); } }
+    public string CardNumber { get { return obj.GetLengthText(); } }
+    public int CardExpMonth { get { return obj.GetLength(); } }
+    public int CardExpYear { get { return obj.GetWidth(); } }
+    public string Name { get { return obj.GetFinalText(); } }
+    public int PaymentsRemaining { get { return obj.GetHeight(); } }
+  }
+
+  /// <summary>Licence of Recurringbilling: a saved runtime key, else the development key (which the helper refuses).</summary>
+  internal sealed class RecurringbillingExtraValues : LicenseProvider {
+    public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) {
+      if (context == null) return null;
+      if (context.UsageMode == LicenseUsageMode.Runtime) {
+        string saved = null;
+        try { saved = context.GetSavedLicenseKey(type, null); } catch (System.Security.SecurityException) {}
+        if (saved != null) {
+          ((Recurringbilling)instance).RuntimeLicense = saved;
+          return new ByteLicense(System.Text.Encoding.Default.GetBytes(saved + "\0"));
+        }
+      }
+      string key = null;
+      int result = 0;
+      try { key = LicenseHelper.K(27, type, ref result); } catch (Exception) {}
+      if (key != null) context.SetSavedLicenseKey(type, key);
+      return new ByteLicense(null);
+    }
+  }
+
+  [System.Runtime.InteropServices.ComVisible(false)]
+  public class AboutRecurringbillingTypeEditor : TypeEditorBase {
+    public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
+      return h(27, context, provider, value);
+    }
+  }
+}
