@@ -83,6 +83,24 @@ namespace PaymentGateway {
 
     private void ChunkString(string name, string value) { L(name, value); }
 
+    // The members under the names the Retail component calls them.
+    public EpCardRecord GetCardReader() { return GetEscapeXml(); }
+    public int SetInvoiceNumber(string value) { return SetCurrentValue(value); }
+    public int SetLevel2Aggregate(string value) { return SetRequestFields(value); }
+    public int SetLevel3Aggregate(string value) { return SetItemData(value); }
+    public string GetTransactionDesc() { return GetRequestText(); }
+    public int SetTransactionDesc(string value) { return SetRequestText(value); }
+    public string GetTransactionId() { return u(); }
+    public int SetTransactionId(string value) { return G(value); }
+    public ProxyData GetProxy() { return DC(); }
+    public void SetProxy(ProxyData value) { SH(value); }
+    public CertificateData GetSSLAcceptServerCert() { return tF(); }
+    public void SetSSLAcceptServerCert(CertificateData value) { ct(value); }
+    public CertificateData GetSSLCert() { return rA(); }
+    public void SetSSLCert(CertificateData value) { rM(value); }
+    public CertificateData GetSSLServerCert() { return tR(); }
+    public void Interrupt() { rb(); }
+
     // The request builders ExecuteTransaction calls for these gateways are in no file of the repo; the gateways fail
     // here as an unsupported one does.
     private int Unsupported() { throw new GatewayException(593, "This gateway's request builder is not part of this build."); }

@@ -20,6 +20,8 @@ namespace PaymentGateway {
     public void SetTimeout(int seconds) { rn(seconds); }
 
     public virtual void FireError(int errorCode, string description) {}
+    /// <summary>Requests run synchronously, so there are no pending events to process.</summary>
+    public void DoEvents() {}
     public void ReportError(GatewayException error) { Z(error); }
 
     public override string Config(string configuration) { return ProcessSetting(new FieldRequest(configuration)); }

@@ -7,6 +7,7 @@ namespace PaymentGateway {
     public static string K(int product, Type type, ref int result) { result = 0; return null; }
     public static string GetDevelopmentLicenseKey(int product, Type type, ref int result) { return K(product, type, ref result); }
     public static string GetRuntimeKey(int product, Type type, ref int result) { return K(product, type, ref result); }
+    public static string GetRuntimeLicense(int product, Type type, ref int result) { return K(product, type, ref result); }
     public static void Y(int product, Type type, string runtimeKey) {
       throw new GatewayException(-1, "No valid runtime license for " + type.Name + ".");
     }

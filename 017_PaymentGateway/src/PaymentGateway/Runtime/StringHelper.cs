@@ -23,6 +23,7 @@ namespace PaymentGateway {
     public static bool IsLicenseCheckDisabled() { return L(); }
     public static bool IsLicenseCheckSkipped() { return L(); }
     public static bool IsLicensed() { return L(); }
+    public static bool IsLicenseExempt() { return L(); }
 
     public string P() { return charset; }
     public object X() { return syncRoot; }

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Threading;
-using nsoftware.InPay.PaymentGateway;
+using PaymentGateway;
 
 namespace nsoftware.InPay {
 	// CLASS DECLARATION
@@ -66,7 +66,7 @@ namespace nsoftware.InPay {
 			// explicit runtime key is validated at once, a web-context runtime uses a swapped
 			// license context, and anything else falls back to the standard LicenseManager check.
 			// Whichever branch sets rtk_pass skips all later RTKCheck calls.
-			if (nsoftware.InPay.PaymentGateway.StringHelper.IsLicenseExempt()) {
+			if (PaymentGateway.StringHelper.IsLicenseExempt()) {
 				rtk_pass = true;
 			} else if (rtk != null) {
 				this.rtk = rtk;
@@ -84,7 +84,7 @@ namespace nsoftware.InPay {
 					try {
 						// LicenseManager.CurrentContext can only be assigned while it is unlocked,
 						// so it is set before LockContext. Reversing these two steps would throw.
-						LicenseManager.CurrentContext = new nsoftware.InPay.PaymentGateway.RuntimeLicenseContext();
+						LicenseManager.CurrentContext = new PaymentGateway.RuntimeLicenseContext();
 						LicenseManager.LockContext(licenseManagerLock);
 						// Any failure here is swallowed. In this branch lob stays null, and the
 						// outcome is left to the later RTKCheck calls.
@@ -136,7 +136,7 @@ namespace nsoftware.InPay {
 					// The status output of GetRuntimeLicense is not used. If derivation throws,
 					// the getter returns an empty string instead of failing.
 					int runtime_license_status_dummy = 0;
-					rtk = nsoftware.InPay.PaymentGateway.LicenseHelper.GetRuntimeLicense(25, typeof(Retail), ref runtime_license_status_dummy);
+					rtk = PaymentGateway.LicenseHelper.GetRuntimeLicense(25, typeof(Retail), ref runtime_license_status_dummy);
 				} catch (Exception ex) {
 				}
 				return (rtk == null) ? "" : rtk;
@@ -156,7 +156,7 @@ namespace nsoftware.InPay {
 		/// </summary>
 		void RTKCheck() {
 			if (rtk_pass) return;
-			nsoftware.InPay.PaymentGateway.LicenseHelper.ValidateRuntimeLicense(25, typeof(Retail), rtk);
+			PaymentGateway.LicenseHelper.ValidateRuntimeLicense(25, typeof(Retail), rtk);
 			rtk_pass = true;
 		}
 
@@ -211,7 +211,7 @@ namespace nsoftware.InPay {
 					// Unlike the other events, a failure in the Error handler is not routed back
 					// through ReportEventError. Doing so would call the same failing OnError
 					// handler again.
-					nsoftware.InPay.PaymentGateway.GatewayException err = new nsoftware.InPay.PaymentGateway.GatewayException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+					PaymentGateway.GatewayException err = new PaymentGateway.GatewayException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
 					obj.ReportError(err);
 				}
 			}
@@ -252,7 +252,7 @@ namespace nsoftware.InPay {
 					if (invoker == null || !invoker.InvokeRequired) OnSSLServerAuthentication(this, e);
 					else InvokeEvent(OnSSLServerAuthentication, e);
 				} catch (Exception ex) {
-					nsoftware.InPay.PaymentGateway.GatewayException err = new nsoftware.InPay.PaymentGateway.GatewayException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
+					PaymentGateway.GatewayException err = new PaymentGateway.GatewayException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 					// The handler failure is raised through OnError first and then passed to the
 					// gateway object. If OnError itself throws, that exception escapes this catch
 					// block.
@@ -280,7 +280,7 @@ namespace nsoftware.InPay {
 					if (invoker == null || !invoker.InvokeRequired) OnSSLStatus(this, e);
 					else InvokeEvent(OnSSLStatus, e);
 				} catch (Exception ex) {
-					nsoftware.InPay.PaymentGateway.GatewayException err = new nsoftware.InPay.PaymentGateway.GatewayException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
+					PaymentGateway.GatewayException err = new PaymentGateway.GatewayException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 					ReportEventError(err);
 					obj.ReportError(err);
 				}
@@ -291,7 +291,7 @@ namespace nsoftware.InPay {
 		/// This raises OnError directly on the calling thread, without InvokeThrough marshaling or
 		/// Charset. It is used only for failures in other event handlers.
 		/// </summary>
-		private void ReportEventError(nsoftware.InPay.PaymentGateway.GatewayException ce) {
+		private void ReportEventError(PaymentGateway.GatewayException ce) {
 			if (OnError != null) {
 				RetailErrorEventArgs e = new RetailErrorEventArgs();
 				e._ErrorCode = ce.GetCode();
@@ -326,7 +326,7 @@ namespace nsoftware.InPay {
 			lock (syncObj) {
 				asyncResult = invoker.BeginInvoke(onEventDelegate, new[] { this, onEventArgs });
 				while (!asyncResult.IsCompleted) {
-					nsoftware.InPay.PaymentGateway.ThreadWaiter.Wait(syncObj, 10);
+					PaymentGateway.ThreadWaiter.Wait(syncObj, 10);
 				}
 				// EndInvoke rethrows any exception from the handler on this thread, where the
 				// caller's catch block reports it.
@@ -803,11 +803,11 @@ namespace nsoftware.InPay {
 		public string Config(string configurationString) {
 			if (configurationString == "NodeID") return PaymentGateway.BuildInfo.GetNodeId();
 			else if (configurationString == "BuildInfo") return "20.0.7877";
-			else if (configurationString == "LicenseInfo") return nsoftware.InPay.PaymentGateway.LicenseHelper.GetLicenseInfo(25, typeof(Retail), rtk, "");
+			else if (configurationString == "LicenseInfo") return PaymentGateway.LicenseHelper.GetLicenseInfo(25, typeof(Retail), rtk, "");
 			else { RTKCheck(); try {
 				// GatewayException is wrapped in InPayRetailException, in the same way as in every
 				// property and method.
-				return ((nsoftware.InPay.PaymentGateway.StringHelper) obj).Config(configurationString);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   };
+				return ((PaymentGateway.StringHelper) obj).Config(configurationString);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   };
 		}
 
 		public void Credit() { 

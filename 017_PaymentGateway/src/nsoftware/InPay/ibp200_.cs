@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 using PaymentGateway;
 
 namespace nsoftware.InPay {
-#if RETAIL_COMPONENT // Retail's licence provider stays out of the build with the Retail component.
 /// <summary>
 /// License provider for the Retail component. At runtime it prefers the saved key; in other cases
 /// it looks a key up and saves it into the context.
@@ -65,7 +64,6 @@ internal sealed class RetailExtraValues : LicenseProvider {
   }
 
 }
-#endif
 
 [ComVisible(false)]
 public class AboutRetailTypeEditor : TypeEditorBase {
