@@ -66,7 +66,7 @@ namespace PaymentGateway {
 		private int counter018;
 		protected internal bool IsCardPresent;
 		/// <summary>
-		/// Set only in the constructor; it stays null unless the activator is a ErrorListener.
+		/// Set only in the constructor; it stays null unless the activator is an ErrorListener.
 		/// </summary>
 		private ErrorListener eventSink = null;
 		/// <summary>
@@ -231,7 +231,7 @@ namespace PaymentGateway {
 			// Any GatewayException from cq(0) is swallowed, so construction continues even if that
 			// step fails.
 			try { this.cq(0); } catch (GatewayException e0) { }
-			// Errors reach the host only when the activator is a ErrorListener. With any other
+			// Errors reach the host only when the activator is an ErrorListener. With any other
 			// activator, eventSink stays null and FireError does nothing.
 			if (oObjectCtlActivator is ErrorListener) eventSink = (ErrorListener) oObjectCtlActivator;  // Save the transaction control.
 

@@ -100,7 +100,7 @@ namespace PaymentGateway
         /// </summary>
         public string GetBeforeMatch()
         {
-            return StringUtil.y(text, previousEnd, matchStart);
+            return ByteTransform.y(text, previousEnd, matchStart);
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace PaymentGateway
         /// </summary>
         public string GetRemainder()
         {
-            return StringUtil.aK(text, matchEnd);
+            return ByteTransform.aK(text, matchEnd);
         }
 
         /// <summary>

@@ -35,6 +35,7 @@ namespace nsoftware.core {
   /// <summary>Licence helper written to refuse: no key is derived and no runtime key passes.</summary>
   internal static class ibp50ml {
     public static string a(int product, Type type, ref int result) { result = 0; return null; }
+    public static string a(int product, Type type, ref int result, ref string serial, bool flag) { result = 0; return null; }
     public static void a(int product, Type type, string runtimeKey) {
       throw new ibp50gv(-1, "No valid runtime license for " + type.Name + ".");
     }

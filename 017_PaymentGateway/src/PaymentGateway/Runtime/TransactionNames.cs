@@ -120,29 +120,34 @@ namespace PaymentGateway {
     public static byte[] ToText(string value) { return ao(value); }
     /// <summary>Mode 9: character references and entities replaced by the characters.</summary>
     public static string Transform(int mode, string value) { return a(mode, value); }
-    /// <summary>Mode 8: lower-case hex of the bytes (as the digest modes of J).</summary>
-    public static byte[] L(int mode, byte[] data) { return J(mode, data); }
+    /// <summary>Mode 8: the bytes a hex text (given as its bytes) encodes.</summary>
+    public static byte[] L(int mode, byte[] data) {
+      if (mode != 8) throw new GatewayException(-1, "Unsupported byte transform " + mode + ".");
+      string hex = @as(data);
+      byte[] result = new byte[hex.Length / 2];
+      for (int i = 0; i < result.Length; i++) result[i] = byte.Parse(hex.Substring(2 * i, 2), NumberStyles.HexNumber);
+      return result;
+    }
     /// <summary>Mode 3: base64 text of a Latin-1 text.</summary>
     public static string m(int mode, string value) {
       if (mode == 3) return Convert.ToBase64String(ao(value));
       throw new GatewayException(-1, "Unsupported text transform " + mode + ".");
     }
-    /// <summary>Bytes of a hex text.</summary>
-    public static byte[] aP(string hex) {
-      hex = hex ?? "";
-      byte[] data = new byte[hex.Length / 2];
-      for (int i = 0; i < data.Length; i++) data[i] = byte.Parse(hex.Substring(2 * i, 2), NumberStyles.HexNumber);
-      return data;
-    }
-    /// <summary>Two hex digits of a byte.</summary>
+    /// <summary>The bytes of a text, one byte a character.</summary>
+    public static byte[] aP(string value) { return ao(value); }
+    /// <summary>The text from start on.</summary>
+    public static string aK(string value, int start) { return value.Substring(start); }
+    /// <summary>A copy of the bytes.</summary>
+    public static byte[] C(byte[] data) { return data == null ? new byte[0] : (byte[])data.Clone(); }
+    /// <summary>The hex digits of a number.</summary>
     public static string aN(int value) { return value.ToString("x"); }
     /// <summary>Ordinal comparison (the sort order of request parameters).</summary>
     public static int aQ(string a, string b) { return string.CompareOrdinal(a, b); }
   }
 
-  /// <summary>Keyed digests of the engines: m(algorithm, data, key) with "hmacsha1" or "hmacsha256".</summary>
+  /// <summary>Keyed digests of the engines: m(algorithm, key, data) with "hmacsha1" or "hmacsha256".</summary>
   internal static class CryptoUtil {
-    public static byte[] m(string algorithm, byte[] data, byte[] key) {
+    public static byte[] m(string algorithm, byte[] key, byte[] data) {
       HMAC hmac;
       switch ((algorithm ?? "").ToLowerInvariant()) {
         case "hmacsha1": hmac = new HMACSHA1(key); break;
@@ -151,7 +156,7 @@ namespace PaymentGateway {
       }
       using (hmac) return hmac.ComputeHash(data);
     }
-    public static byte[] m(string algorithm, OutputWriter data, OutputWriter key) { return m(algorithm, data.R(), key.R()); }
+    public static byte[] m(string algorithm, OutputWriter key, OutputWriter data) { return m(algorithm, key.R(), data.R()); }
     /// <summary>count random bytes.</summary>
     public static byte[] y(int count) { byte[] b = new byte[count]; using (RandomNumberGenerator r = RandomNumberGenerator.Create()) r.GetBytes(b); return b; }
   }
@@ -500,5 +505,19 @@ namespace PaymentGateway {
       int yy, mm;
       if (rest.Length >= 4 && int.TryParse(rest.Substring(0, 2), out yy) && int.TryParse(rest.Substring(2, 2), out mm) && mm >= 1 && mm <= 12) { X(mm); i(yy); }
     }
+  }
+}
+
+namespace PaymentGateway {
+  /// <summary>The shared empty byte array of the records.</summary>
+  internal static class Buffers {
+    public static readonly byte[] Empty = new byte[0];
+  }
+
+  /// <summary>A text the regular-expression replacer appends to: fs appends, h() gives the text.</summary>
+  internal sealed class TextSink {
+    private readonly StringBuilder text = new StringBuilder();
+    public void fs(string value) { text.Append(value); }
+    public string h() { return text.ToString(); }
   }
 }
