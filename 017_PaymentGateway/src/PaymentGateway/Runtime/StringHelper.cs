@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace PaymentGateway {
   /// <summary>Base of the engines: charset, sync root, config keys and the pending handler error.</summary>
-  internal class StringHelper : IDisposable {
+  internal partial class StringHelper : IDisposable {
     private object syncRoot;
     /// <summary>The component that owns the engine.</summary>
     public object W;
@@ -23,6 +23,7 @@ namespace PaymentGateway {
     public static bool IsLicenseCheckDisabled() { return L(); }
     public static bool IsLicenseCheckSkipped() { return L(); }
     public static bool IsLicensed() { return L(); }
+    public static bool IsLicenseExempt() { return L(); }
 
     public string P() { return charset; }
     public object X() { return syncRoot; }
