@@ -83,6 +83,7 @@ namespace XmlEncryption {
       return Base64Codec.HexDecode(Encoding.ASCII.GetString(text));
     }
     public static byte[] nL(string text) { return Encoding.ASCII.GetBytes(text); }
+    public static byte[] Copy(byte[] value, int offset, int length) { return p(value, offset, length); }
     public static byte[] CopyRange(byte[] value, int offset, int length) { return p(value, offset, length); }
     public static byte[] SubArray(byte[] value, int offset, int length) { return p(value, offset, length); }
     public static byte[] Slice(byte[] value, int offset, int length) { return p(value, offset, length); }

@@ -268,7 +268,7 @@ namespace XmlEncryption {
     }
 
     /// <summary>AES key wrap and unwrap (RFC 3394).</summary>
-    private static byte[] AesKeyWrap(byte[] kek, byte[] data, bool wrap) {
+    internal static byte[] AesKeyWrap(byte[] kek, byte[] data, bool wrap) {
       int n = data.Length / 8 - (wrap ? 0 : 1);
       byte[] a = wrap ? new byte[] { 0xA6, 0xA6, 0xA6, 0xA6, 0xA6, 0xA6, 0xA6, 0xA6 } : Slice(data, 0, 8);
       byte[][] r = new byte[n][];
