@@ -7,7 +7,7 @@ using System.Collections.Generic;
 #endif
 #pragma warning disable 0219, 0414
 namespace XmlEncryption {
-  internal sealed class RsaProcessor : CharsetProvider {
+  internal sealed partial class RsaProcessor : CharsetProvider {
     private CipherEngine2 engine;
     private int hashAlgorithm;
     private long totalBytes;

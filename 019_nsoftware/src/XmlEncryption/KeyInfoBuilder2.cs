@@ -7,15 +7,15 @@ namespace XmlEncryption
     sealed class KeyInfoBuilder2 : PipeBase
     {
         public bool CertificateParsed;
-        public global::ByteBuffer KeyInfoId = new global::ByteBuffer(); // Id
-        public global::ByteBuffer KeyName = new global::ByteBuffer(); // KeyName
-        public global::ByteBuffer KeyValue = new global::ByteBuffer(); // KeyValue
-        public global::ByteBuffer X509Data = new global::ByteBuffer(); // X509Data
-        public global::ByteBuffer RetrievalMethodType = new global::ByteBuffer(); // RetrievalMethod Type
-        public global::ByteBuffer RetrievalUri = new global::ByteBuffer(); // RetrievalMethod URI
-        public global::ByteBuffer TransformAlgorithms = new global::ByteBuffer(); // Transform (list of)
-        public global::ByteBuffer CachedOutput = new global::ByteBuffer(); // previously written block
-        public global::ByteBuffer ExtraXml = new global::ByteBuffer(); // unsupported elements
+        public ByteBuffer KeyInfoId = new ByteBuffer(); // Id
+        public ByteBuffer KeyName = new ByteBuffer(); // KeyName
+        public ByteBuffer KeyValue = new ByteBuffer(); // KeyValue
+        public ByteBuffer X509Data = new ByteBuffer(); // X509Data
+        public ByteBuffer RetrievalMethodType = new ByteBuffer(); // RetrievalMethod Type
+        public ByteBuffer RetrievalUri = new ByteBuffer(); // RetrievalMethod URI
+        public ByteBuffer TransformAlgorithms = new ByteBuffer(); // Transform (list of)
+        public ByteBuffer CachedOutput = new ByteBuffer(); // previously written block
+        public ByteBuffer ExtraXml = new ByteBuffer(); // unsupported elements
         public StringList Certificates = new StringList(); // X509Certificates (list of)
         public KeyInfoBuilder2()
         {
@@ -78,7 +78,7 @@ namespace XmlEncryption
                 xmlParser.kC(c("{0}{1}", xPath, "/KeyInfo/RetrievalMethod/Transforms"));
                 count = xmlParser.Ah();
             }
-            global::ByteBuffer tPath = new global::ByteBuffer();
+            ByteBuffer tPath = new ByteBuffer();
             tPath.l(c("{0}{1}", xPath, "/KeyInfo/RetrievalMethod/Transforms"));
             int len = tPath.l();
             for (int i = 0; i < count; i++){
@@ -87,7 +87,7 @@ namespace XmlEncryption
                 xmlParser.kC(tPath.c());
                 string alg = xmlParser.e("Algorithm");
 
-                global::ByteBuffer tname = new global::ByteBuffer();
+                ByteBuffer tname = new ByteBuffer();
                 G(alg, tname);
 
                 if (TransformAlgorithms.l() > 0) {
@@ -100,7 +100,7 @@ namespace XmlEncryption
             {
                 if (X509Data.l() > 0 || KeyValue.l() > 0)
                 {
-                    global::ByteBuffer encodeCert = new global::ByteBuffer();
+                    ByteBuffer encodeCert = new ByteBuffer();
                     if (X509Data.l() > 0)
                     {
                         encodeCert.S(X509Data.c());
@@ -140,7 +140,7 @@ namespace XmlEncryption
         }
 
         // writes the XML representation of this KeyInfo
-        public void WriteKeyInfo(global::ByteBuffer data, bool clear)
+        public void WriteKeyInfo(ByteBuffer data, bool clear)
         {
             if (CachedOutput.l() > 0)
             {
@@ -151,9 +151,9 @@ namespace XmlEncryption
             }
             else
             {
-                global::ByteBuffer start = new global::ByteBuffer();
-                global::ByteBuffer mid = new global::ByteBuffer();
-                global::ByteBuffer end = new global::ByteBuffer();
+                ByteBuffer start = new ByteBuffer();
+                ByteBuffer mid = new ByteBuffer();
+                ByteBuffer end = new ByteBuffer();
                 
                 if (KeyInfoId.l() > 0){
                     mid.S(c("<KeyInfo xmlns=\"{0}\" Id=\"{1}\">", "http://www.w3.org/2000/09/xmldsig#", KeyInfoId.c()));
@@ -194,7 +194,7 @@ namespace XmlEncryption
                         {
                             mid.S("<Transforms>");
                             for (int i = 0; i < tResults.k(); i++){
-                                global::ByteBuffer tAlg = new global::ByteBuffer();
+                                ByteBuffer tAlg = new ByteBuffer();
                                 G(tResults.k(i), tAlg);
                                 mid.S(cL("<Transform Algorithm=\"{0}\"></Transform>",tAlg.c()));
                             }

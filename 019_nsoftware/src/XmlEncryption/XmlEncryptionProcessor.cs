@@ -194,12 +194,12 @@ namespace XmlEncryption
             }
         }
 
-        private void TransformData(string data, string format, string outType, string outFileLoc, global::ByteBuffer outVal)
+        private void TransformData(string data, string format, string outType, string outFileLoc, ByteBuffer outVal)
         {
             WriteEncryptedItem(data, format, outType, outFileLoc, outVal);
         }
 
-        public void WriteEncryptedItem(string inData, string format, string outType, string outFileLoc, global::ByteBuffer outVal)
+        public void WriteEncryptedItem(string inData, string format, string outType, string outFileLoc, ByteBuffer outVal)
         {
             bool pathIsXml = ((CharsetProvider)this).e(inData) < 256 && this.k(inData, "<", 0) < 0;
             TransformPipe2 writer = new TransformPipe2();
@@ -237,7 +237,7 @@ namespace XmlEncryption
         {
         }
 
-        private void ParseTransformOptions(global::ByteBuffer out1, global::ByteBuffer out2, global::ByteBuffer out3)
+        private void ParseTransformOptions(ByteBuffer out1, ByteBuffer out2, ByteBuffer out3)
         {
             StringList tList = new StringList();
             out1.G();
@@ -271,9 +271,9 @@ namespace XmlEncryption
         {
             if (e.S("Transform") && !e.b())
             {
-                global::ByteBuffer tType = new global::ByteBuffer();
-                global::ByteBuffer tAlgorithm = new global::ByteBuffer();
-                global::ByteBuffer tOptions = new global::ByteBuffer();
+                ByteBuffer tType = new ByteBuffer();
+                ByteBuffer tAlgorithm = new ByteBuffer();
+                ByteBuffer tOptions = new ByteBuffer();
                 ParseTransformOptions(tType, tAlgorithm, tOptions);
                 if (tType.l() == 0) throw new EngineException(602, "Transform type must not be empty");
                 c(tType.c(), tType);

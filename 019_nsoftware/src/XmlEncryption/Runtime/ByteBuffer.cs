@@ -23,6 +23,14 @@ namespace XmlEncryption {
       data = grown;
     }
     public void S(string value) { byte[] b = Bytes(value); m(b, b.Length); }
+    public void r(char value) { S(value.ToString()); }
+    public void f(int value) { S(value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
+    public string GetText() { return c(); }
+    public void SetText(string value) { l(value); }
+    public bool AG(string value) { return c().IndexOf(value, StringComparison.Ordinal) >= 0; }
+    /// <summary>Cuts the text to its first <paramref name="length"/> characters.</summary>
+    public void AO(int length) { l(c().Substring(0, length)); }
+    public static int H(string first, string second) { return string.CompareOrdinal(first, second); }
     public void Aw(ByteBuffer other) { data = other.f(); }
     public bool AA(string value) { return c() == (value ?? ""); }
     public int AA() { int n; return int.TryParse(c().Trim(), out n) ? n : -1; }

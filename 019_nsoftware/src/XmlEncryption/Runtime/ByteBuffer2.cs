@@ -11,6 +11,8 @@ namespace XmlEncryption {
     }
 
     public int c() { return count; }
+    public int GetLength() { return count; }
+    public byte[] GetBytes() { return Y(); }
     public byte[] Y() { byte[] r = new byte[count]; Array.Copy(data, r, count); return r; }
     /// <summary>Sets the length, zero-filling new bytes.</summary>
     public void Y(int size) { Ensure(size); if (size > count) Array.Clear(data, count, size - count); count = size; }

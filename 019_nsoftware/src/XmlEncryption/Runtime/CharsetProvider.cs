@@ -14,6 +14,8 @@ namespace XmlEncryption {
     public CharsetProvider(object syncRoot) { this.syncRoot = syncRoot; }
 
     public string GetCharset() { return charset; }
+    /// <summary>The length of a text (0 for null).</summary>
+    public int e(string text) { return text == null ? 0 : text.Length; }
     public object GetSyncRoot() { return syncRoot; }
     public void SetSyncRoot(object value) { syncRoot = value; }
     public void SetProductName(string value) { productName = value; }

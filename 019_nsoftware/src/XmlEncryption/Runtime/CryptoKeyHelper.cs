@@ -20,17 +20,35 @@ namespace XmlEncryption {
 
   /// <summary>A certificate or key reference: store type, store (path, blob or key text), password and subject (written from its callers).</summary>
   internal sealed class CertificateHandle {
-    public readonly int StoreType;
-    public readonly string Store;
-    public readonly string Password;
-    public readonly string Subject;
+    public int StoreType;
+    public string Store;
+    public string Password;
+    public string Subject;
 
+    public CertificateHandle() : this(0, "", "", "") {}
     public CertificateHandle(int storeType, string store, string password, string subject) {
       StoreType = storeType; Store = store; Password = password; Subject = subject;
     }
 
-    /// <summary>The certificate in the store (a file path, or a base64 blob).</summary>
+    /// <summary>Store type 17: the store is XML key data (an X509Data element or a key value such as RSAKeyValue).</summary>
+    public const int XmlBlob = 17;
+    public void o(byte[] store) { Store = System.Text.Encoding.UTF8.GetString(store); }
+    public void Y(int storeType) { StoreType = storeType; }
+    public void m(string subject) { Subject = subject; }
+
+    /// <summary>The XML key data of the certificate: an X509Data element with the certificate (no private key).</summary>
+    public byte[] a(bool includePrivate) {
+      if (StoreType == XmlBlob) return System.Text.Encoding.UTF8.GetBytes(Store);
+      return System.Text.Encoding.UTF8.GetBytes("<X509Data><X509Certificate>" + Convert.ToBase64String(Open().RawData) + "</X509Certificate></X509Data>");
+    }
+
+    /// <summary>The certificate in the store (a file path, a base64 blob, or the X509Certificate of XML key data).</summary>
     public X509Certificate2 Open() {
+      if (StoreType == XmlBlob) {
+        System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(Store, "<(?:\\w+:)?X509Certificate>([^<]*)<");
+        if (!match.Success) throw new CryptographicException("The key data holds no certificate.");
+        return new X509Certificate2(Convert.FromBase64String(match.Groups[1].Value.Trim()));
+      }
       if (File.Exists(Store)) return new X509Certificate2(Store, Password, X509KeyStorageFlags.Exportable);
       return new X509Certificate2(Convert.FromBase64String(Store), Password, X509KeyStorageFlags.Exportable);
     }
@@ -88,12 +106,22 @@ namespace XmlEncryption {
   internal static class CryptoKeyHelper {
     private static readonly byte[] RsaAlgorithmId = { 0x30, 0x0D, 0x06, 0x09, 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x01, 0x05, 0x00 };
 
-    /// <summary>The RSA parameters of a certificate.</summary>
-    public static object d(CertificateHandle certificate, bool includePrivate) {
+    /// <summary>
+    /// The RSA parameters of a certificate: with its private key, or only the public ones when
+    /// <paramref name="publicOnly"/> (the signer's side). XML key data may hold an RSAKeyValue instead.
+    /// </summary>
+    public static object d(CertificateHandle certificate, bool publicOnly) {
+      if (certificate.StoreType == CertificateHandle.XmlBlob && certificate.Store.IndexOf("X509Certificate", StringComparison.Ordinal) < 0) {
+        using (var provider = new RSACryptoServiceProvider()) {
+          provider.PersistKeyInCsp = false;
+          provider.FromXmlString(System.Text.RegularExpressions.Regex.Replace(certificate.Store, "(</?)\\w+:", "$1"));
+          return provider.ExportParameters(false);
+        }
+      }
       X509Certificate2 cert = certificate.Open();
-      RSA key = includePrivate ? cert.GetRSAPrivateKey() : cert.GetRSAPublicKey();
+      RSA key = publicOnly ? cert.GetRSAPublicKey() : cert.GetRSAPrivateKey();
       if (key == null) throw new CryptographicException("The certificate has no RSA key.");
-      return key.ExportParameters(includePrivate);
+      return key.ExportParameters(!publicOnly);
     }
 
     /// <summary>The RSA parameters of a key given as text (XML or PEM).</summary>

@@ -83,6 +83,15 @@ namespace XmlEncryption {
       return Base64Codec.HexDecode(Encoding.ASCII.GetString(text));
     }
     public static byte[] nL(string text) { return Encoding.ASCII.GetBytes(text); }
+    public static byte[] nw(string text) { return Encoding.UTF8.GetBytes(text ?? ""); }
+    public static byte[] ToUtf8Bytes(string text) { return nw(text); }
+    public static string nf(byte[] data) { return Encoding.UTF8.GetString(data); }
+    public static string ToText(byte[] data) { return nf(data); }
+    /// <summary>Base64 of the data as bytes, with or without line breaks.</summary>
+    public static byte[] S(byte[] data, bool lineBreaks) { return Encoding.ASCII.GetBytes(Convert.ToBase64String(data, lineBreaks ? Base64FormattingOptions.InsertLineBreaks : Base64FormattingOptions.None)); }
+    public static byte[] Base64Encode(byte[] data, bool lineBreaks) { return S(data, lineBreaks); }
+    /// <summary>The bytes of base64 text (whitespace ignored).</summary>
+    public static byte[] Q(string text) { return Convert.FromBase64String(System.Text.RegularExpressions.Regex.Replace(text ?? "", "\\s", "")); }
     public static byte[] Copy(byte[] value, int offset, int length) { return p(value, offset, length); }
     public static byte[] CopyRange(byte[] value, int offset, int length) { return p(value, offset, length); }
     public static byte[] SubArray(byte[] value, int offset, int length) { return p(value, offset, length); }

@@ -9,7 +9,7 @@ using System.IO;
 
 
 using ipw = nsoftware.IPWorksEncrypt;
-using ipc = nsoftware.IPWorksEncrypt.XmlEncryption;
+using ipc = global::XmlEncryption;
 using nsoftware.IPWorksEncrypt;
 
 namespace nsoftware.IPWorksEncrypt {
@@ -85,7 +85,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
     else lob = LicenseManager.Validate(typeof(XMLSig), this);
   }
 
-  [Editor(typeof(nsoftware.IPWorksEncrypt.AboutXMLSigTypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
+  [Editor(typeof(nsoftware.IPWorksEncrypt.AboutXmlsigTypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
   [Description("Information about the component. Click to visit the product web page.")]
   [ParenthesizePropertyName(true)]
   [DefaultValue("IPWorks Encrypt 2024 - www.nsoftware.example")]
@@ -322,14 +322,14 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
   public XMLSigCanonicalizationMethods CanonicalizationMethod {
     get {
       try {
-        return (XMLSigCanonicalizationMethods)(obj.GetCanonicalizationMethod());
+        return (XMLSigCanonicalizationMethods)(obj.GetCanonicalizationIndex());
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
       }
     } set {
       try {
-        obj.SetCanonicalizationMethod((int)value);
+        obj.SetCanonicalization((int)value);
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
@@ -347,7 +347,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
   public Certificate Certificate {
     get {
       try {
-        ipc.CertificateHandle retVal_c = obj.GetCertificate();
+        ipc.CertificateHandle retVal_c = obj.GetOutput();
         // Each read wraps the engine handle in a new Certificate. A null handle gives null.
         return (retVal_c == null ? null : new Certificate(retVal_c));
       }
@@ -358,7 +358,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
       try {
         // A null value clears the certificate. Otherwise the underlying handle is passed to the
         // engine.
-        obj.SetCertificate((value == null) ? null : value.Unwrap());
+        obj.SetSignerCertificate((value == null) ? null : value.Unwrap());
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
@@ -379,7 +379,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
   public byte[] HMACKeyB {
     get {
       try {
-        return (byte[])obj.GetHMACKey();
+        return (byte[])obj.GetHmacKey();
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
@@ -388,7 +388,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
       try {
         // The key is cloned, so a later change to the caller's array does not alter the stored
         // key.
-        obj.SetHMACKey((value == null) ? null : (byte[])value.Clone());
+        obj.SetHmacKey((value == null) ? null : (byte[])value.Clone());
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
@@ -408,7 +408,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
       try {
         // The key bytes are decoded with the current charset. Reading the key back after changing
         // the charset can give different text.
-        return ipc.StringCodec.Decode((byte[])obj.GetHMACKey(), ((ipc.CharsetProvider)obj).GetCharset());
+        return ipc.StringCodec.Decode((byte[])obj.GetHmacKey(), ((ipc.CharsetProvider)obj).GetCharset());
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
@@ -416,7 +416,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
     } set {
       try {
         // The key is encoded with the charset in effect at the time of the set.
-        obj.SetHMACKey(ipc.StringCodec.Encode((String)value, ((ipc.CharsetProvider)obj).GetCharset()));
+        obj.SetHmacKey(ipc.StringCodec.Encode((String)value, ((ipc.CharsetProvider)obj).GetCharset()));
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
@@ -427,7 +427,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
     try {
       // Only the given range is stored. For example, offset 2 and length 4 on a 10-byte array keep
       // bytes 2 through 5.
-      obj.SetHMACKey(ipc.ByteArrayHelper.Slice(value, offset, length));
+      obj.SetHmacKey(ipc.ByteArrayHelper.Slice(value, offset, length));
     }
     catch (ipc.EngineException e) {
       throw new IPWorksEncryptException(e, "XMLSig");
@@ -587,14 +587,14 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
   public string SignatureXPath {
     get {
       try {
-        return obj.GetSignatureXPath();
+        return obj.GetPreserveWhitespace();
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
       }
     } set {
       try {
-        obj.SetSignatureXPath(value);
+        obj.SetXPath(value);
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
@@ -612,7 +612,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
   public Certificate SignerCert {
     get {
       try {
-        ipc.CertificateHandle retVal_c = obj.GetSignerCert();
+        ipc.CertificateHandle retVal_c = obj.GetCertificates();
         return (retVal_c == null ? null : new Certificate(retVal_c));
       }
       catch (ipc.EngineException e) {
@@ -620,7 +620,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
       }
     } set {
       try {
-        obj.SetSignerCert((value == null) ? null : value.Unwrap());
+        obj.SetCertificates((value == null) ? null : value.Unwrap());
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
@@ -642,14 +642,14 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
   public string SigningAlgorithm {
     get {
       try {
-        return obj.GetSigningAlgorithm();
+        return obj.GetSignatureMethod();
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
       }
     } set {
       try {
-        obj.SetSigningAlgorithm(value);
+        obj.SetSignatureMethod(value);
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
@@ -670,7 +670,7 @@ public string Config(string configurationString) {
   // and contains '=' after its first character. The string is then also forwarded to the engine
   // below.
   if (configurationString != null && configurationString.Trim().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) {
-    ipc.LicenseHelper.ApplyFipsSetting(rtk);
+    ipc.LicenseHelper.ApplyFipsMode(rtk);
   }
   RTKCheck();
   try {
@@ -741,7 +741,7 @@ public void Sign() {
 public void VerifySignature() {
   RTKCheck();
   try {
-    obj.VerifySignature();
+    obj.Verify();
   }
   catch (ipc.EngineException e) {
     throw new IPWorksEncryptException(e, "XMLSig");
