@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Design;
-using nsoftware.Sys.Internal.Public;
 
 namespace XmlEncryption
 {

@@ -7,17 +7,17 @@ namespace XmlEncryption
     sealed class EncryptedDataBuilder2 : PipeBase, ICloneable
     {
         public bool IsEncryptedKey;
-        public global::ByteBuffer Id = new global::ByteBuffer();  // Id
-        public global::ByteBuffer DigestAlgorithm = new global::ByteBuffer();  // digest method
-        public global::ByteBuffer EncryptionAlgorithm = new global::ByteBuffer();  // algorithm
-        public global::ByteBuffer TypeUri = new global::ByteBuffer();  // type
+        public ByteBuffer Id = new ByteBuffer();  // Id
+        public ByteBuffer DigestAlgorithm = new ByteBuffer();  // digest method
+        public ByteBuffer EncryptionAlgorithm = new ByteBuffer();  // algorithm
+        public ByteBuffer TypeUri = new ByteBuffer();  // type
         public KeyInfoBuilder2 KeyInfo = new KeyInfoBuilder2();// KeyInfo
-        public global::ByteBuffer CipherValue = new global::ByteBuffer();  // cipher value
-        public global::ByteBuffer MimeType = new global::ByteBuffer();  // mime type
-        public global::ByteBuffer MgfAlgorithm = new global::ByteBuffer();  // mgf algorithm
-        public global::ByteBuffer OaepParams = new global::ByteBuffer();// oaepp params
+        public ByteBuffer CipherValue = new ByteBuffer();  // cipher value
+        public ByteBuffer MimeType = new ByteBuffer();  // mime type
+        public ByteBuffer MgfAlgorithm = new ByteBuffer();  // mgf algorithm
+        public ByteBuffer OaepParams = new ByteBuffer();// oaepp params
         public StringList ReferenceUris = new StringList();  // list of data reference ids
-        public global::ByteBuffer CarriedKeyName = new global::ByteBuffer();  // unsupported part
+        public ByteBuffer CarriedKeyName = new ByteBuffer();  // unsupported part
 
         public EncryptedDataBuilder2()
         {
@@ -45,7 +45,7 @@ namespace XmlEncryption
 
         public void ParseElement(string xmlData, bool isEncryptedKey)
         {
-            global::ByteBuffer path = new global::ByteBuffer();
+            ByteBuffer path = new ByteBuffer();
             IsEncryptedKey = isEncryptedKey;
 
             // get tags /EncryptedData@Id, /EncryptedData@Type, /EncryptedData@MimeType 
@@ -87,7 +87,7 @@ namespace XmlEncryption
                 // from DataReferences
                 int numRefs = xmlParser.Ah();
                 for (int i = 0; i < numRefs; i++){
-                    global::ByteBuffer id = new global::ByteBuffer();
+                    ByteBuffer id = new ByteBuffer();
                     v(xmlParser, co("/EncryptedKey/ReferenceList/[{0}]", i + 1), "URI", id);
                     if (id.l() > 0){
                         if(id.AP(0) == '#'){
@@ -99,10 +99,10 @@ namespace XmlEncryption
             }
         }
 
-        public void WriteStartTag(global::ByteBuffer data)
+        public void WriteStartTag(ByteBuffer data)
         {
             // leaves out the CipherValue content; the caller writes it.
-            global::ByteBuffer name = new global::ByteBuffer();
+            ByteBuffer name = new ByteBuffer();
             if (IsEncryptedKey){
                 name.l("EncryptedKey");
             }
@@ -110,12 +110,12 @@ namespace XmlEncryption
                 name.l("EncryptedData");
             }
 
-            global::ByteBuffer idTag = new global::ByteBuffer();
+            ByteBuffer idTag = new ByteBuffer();
             if(Id.l() > 0){
                 idTag.l(cL("Id=\"{0}\" ",Id.c()));
             }
 
-            global::ByteBuffer typeTag = new global::ByteBuffer();
+            ByteBuffer typeTag = new ByteBuffer();
             if (TypeUri.l() > 0){
                 typeTag.l(cL("Type=\"{0}\"" ,TypeUri.c()));
             }
@@ -134,7 +134,7 @@ namespace XmlEncryption
 
             if (EncryptionAlgorithm.l() > 0){
                 if(IsEncryptedKey){
-                    global::ByteBuffer method = new global::ByteBuffer();
+                    ByteBuffer method = new ByteBuffer();
                     method.l(EncryptionAlgorithm.c());
                     if(PipeBase.p(method.c(), "http://www.w3.org/2001/04/xmlenc#rsa-oaep-mgf1p")){
                         if (PipeBase.p(DigestAlgorithm.c(), "http://www.w3.org/2001/04/xmldsig-more#sha384") || PipeBase.p(DigestAlgorithm.c(), "http://www.w3.org/2001/04/xmlenc#sha512")){
@@ -153,7 +153,7 @@ namespace XmlEncryption
                     }
 
                     if (MgfAlgorithm.l() > 0 && !PipeBase.p(MgfAlgorithm.c(), "http://www.w3.org/2009/xmlenc11#mgf1sha1")){
-                        global::ByteBuffer mgfEl = new global::ByteBuffer();
+                        ByteBuffer mgfEl = new ByteBuffer();
                         mgfEl.l(c("<xenc11:MGF xmlns:xenc11=\"{0}\" Algorithm=\"{1}\"/>", "http://www.w3.org/2009/xmlenc11#", MgfAlgorithm.c()));
                         data.S(mgfEl.c());
                     }
@@ -169,15 +169,15 @@ namespace XmlEncryption
                 }
             }
 
-            global::ByteBuffer str = new global::ByteBuffer();
+            ByteBuffer str = new ByteBuffer();
             KeyInfo.WriteKeyInfo(str, true);
             data.S(str.c());
             data.S("<CipherData><CipherValue>");
         }
 
-        public void WriteEndTag(global::ByteBuffer data)
+        public void WriteEndTag(ByteBuffer data)
         {
-	        global::ByteBuffer name = new global::ByteBuffer();
+	        ByteBuffer name = new ByteBuffer();
             if (IsEncryptedKey){
                 name.l("EncryptedKey");
             }
@@ -198,7 +198,7 @@ namespace XmlEncryption
             data.S(cL("</{0}>",name.c()));
         }
 
-        public void WriteElement(global::ByteBuffer data)
+        public void WriteElement(ByteBuffer data)
         {
             // still missing the CipherValue element when first returned.
             WriteStartTag(data);

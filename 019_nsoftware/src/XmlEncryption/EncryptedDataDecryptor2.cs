@@ -17,7 +17,7 @@ namespace XmlEncryption
 	    private bool inEncryptedData;
 	    private bool inCipherValue;
         private DataDecryptor dataDecryptor = new DataDecryptor();
-	    private global::ByteBuffer decryptedXml = new global::ByteBuffer();
+	    private ByteBuffer decryptedXml = new ByteBuffer();
 
 	    public EncryptedDataDecryptor2():base(null, new object())
         {
@@ -100,14 +100,14 @@ namespace XmlEncryption
 
         private void StartDecryption()
         {
-		    global::ByteBuffer keyId = new global::ByteBuffer();
+		    ByteBuffer keyId = new ByteBuffer();
             keyId.l(((wwp)this).e("Id"));
 		    EncryptedDataBuilder2 encryptedDataObject = FindEncryptedData(keyId.c());
 		    EncryptedDataBuilder2 sessKeyObj = this.FindEncryptedKey(encryptedDataObject.Id.c());
 
 		    String encryptAlgorithm;
             encryptAlgorithm = ((PipeBase)this).a(encryptedDataObject.EncryptionAlgorithm.c());
-            global::ByteBuffer sessKeyManagerDM = new global::ByteBuffer();
+            ByteBuffer sessKeyManagerDM = new ByteBuffer();
 		    if (sessKeyObj != null)
 		    {
                 Y(sessKeyObj.DigestAlgorithm.c(), sessKeyManagerDM);
@@ -151,7 +151,7 @@ namespace XmlEncryption
 
                 rsaKe.o(useOAEP);
                 if(useOAEP){
-                    global::ByteBuffer mgfAlg = new global::ByteBuffer();
+                    ByteBuffer mgfAlg = new ByteBuffer();
                     o(sessKeyObj.MgfAlgorithm.c(), mgfAlg);
                     if (mgfAlg.l() == 0){
                         o("", mgfAlg);
@@ -160,8 +160,8 @@ namespace XmlEncryption
 
                     // include the OAEP parameters
                     if (sessKeyObj.OaepParams.l() > 0){
-                        global::ByteBuffer temp = new global::ByteBuffer();
-                        global::ByteBuffer dValue = new global::ByteBuffer();
+                        ByteBuffer temp = new ByteBuffer();
+                        ByteBuffer dValue = new ByteBuffer();
                         temp.S(sessKeyObj.OaepParams.c());
                         temp.Ac();
                         Base64Codec.U(temp.f(), temp.l(), dValue);

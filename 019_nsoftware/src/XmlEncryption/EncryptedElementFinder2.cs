@@ -10,8 +10,8 @@ namespace XmlEncryption
 	    private bool insideEncryptedKey;
 	    private StringList encryptedDataElements = new StringList();
 	    private StringList encryptedKeyElements = new StringList();
-	    private global::ByteBuffer currentData = new global::ByteBuffer();
-	    private global::ByteBuffer currentKey = new global::ByteBuffer();
+	    private ByteBuffer currentData = new ByteBuffer();
+	    private ByteBuffer currentKey = new ByteBuffer();
 
         public EncryptedElementFinder2():base(null, new object())
         {

@@ -1,6 +1,5 @@
 using System;
 using nsoftware.IPWorksEncrypt;
-using nsoftware.Sys.Internal.Public;
 
 namespace XmlEncryption {
   /// <summary>

@@ -10,7 +10,7 @@ namespace XmlEncryption
 	{
 		internal int flags = 0;
 		internal int state = 100;
-		internal global::ByteBuffer buffer = new global::ByteBuffer();
+		internal ByteBuffer buffer = new ByteBuffer();
 		public GzipHeaderParser()
 		{
 			this.SetBytesNeeded(3);

@@ -45,7 +45,7 @@ namespace XmlEncryption
 
     class AesAlgorithmInfo : PipeBase
     {
-        protected internal global::ByteBuffer Algorithm = new global::ByteBuffer(); // encryption algorithm
+        protected internal ByteBuffer Algorithm = new ByteBuffer(); // encryption algorithm
 
         public AesAlgorithmInfo(object initManager, object initEncryptManager) : base(initManager, initEncryptManager) {}    
 

@@ -1,4 +1,3 @@
-using ipworksencrypt_secureblackbox.System;  
 
 namespace XmlEncryption {
 	/// <summary>

@@ -12,7 +12,7 @@ namespace XmlEncryption
     {
     	private int bytesNeeded;
     	private int consumed;
-    	private global::ByteBuffer buffer = new global::ByteBuffer();
+    	private ByteBuffer buffer = new ByteBuffer();
     	public StreamStateMachine()
         {
             Reset();

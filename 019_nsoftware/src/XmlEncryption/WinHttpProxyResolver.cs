@@ -111,7 +111,7 @@ namespace XmlEncryption
     	/// Returns an empty string when no proxy is found, when the session cannot be opened, or
     	/// when the asynchronous call cannot start.
     	/// </summary>
-    	public static string ResolveProxyForUrl(string url, global::ByteBuffer log)
+    	public static string ResolveProxyForUrl(string url, ByteBuffer log)
     	{
     		IEProxyConfig ieConfig = new IEProxyConfig();
     		string autoConfigUrl = "";

@@ -103,6 +103,7 @@ namespace XmlEncryption {
   /// <summary>Error raised by the key objects.</summary>
   internal class ArchiveException : EngineException {
     public ArchiveException(int code, string message) : base(code, message) {}
+    public ArchiveException(Exception inner, int code, string message) : base(inner, code, message) {}
   }
 
   /// <summary>Wraps an engine object in its component-side wrapper (the key and header lists' enumerators).</summary>

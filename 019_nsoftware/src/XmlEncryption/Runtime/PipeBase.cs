@@ -6,10 +6,13 @@ using System.Xml;
 
 namespace XmlEncryption {
   /// <summary>
-  /// Base of the transform pipes and the signature helpers that are no processors (written from its callers):
+  /// Base of the transform pipes, the signature helpers and the XML processors (written from its callers):
   /// the log and format helpers under the names these files call, and the reads of a parsed element tree.
   /// </summary>
   internal class PipeBase : AlgorithmNameMapper {
+    public PipeBase() {}
+    public PipeBase(object owner, object context) : base(context ?? new object()) {}
+
     public virtual void ResetPipe() {}
     public override void Reset() { ResetPipe(); }
     public void yR() { ResetPipe(); }

@@ -23,6 +23,7 @@ namespace XmlEncryption {
     void hy(bool value);
     /// <summary>The engine's log level.</summary>
     int Lh();
+    int GetLogLevel();
     void Log(int level, string text);
     void Progress(long bytes, int start, int end, int percent, int operation);
   }
@@ -34,6 +35,7 @@ namespace XmlEncryption {
     public bool LO() { return events.GetDebugOutput(); }
     public void hy(bool value) { events.SetDebugOutput(value); }
     public int Lh() { return events.GetLogLevel(); }
+    public int GetLogLevel() { return Lh(); }
     /// <summary>Level 1 lines always go to the engine; detailed lines only while debug output is on.</summary>
     public void Log(int level, string text) { if (level <= 1 || LO()) events.ReportStatus(text, level); }
     public void Progress(long bytes, int start, int end, int percent, int operation) { events.ReportProgressRange(bytes, start, end, percent, operation, new bool[1]); }
@@ -295,7 +297,7 @@ namespace XmlEncryption {
   /// 4 whitespace, 5 processing instruction or XML declaration, 6 CDATA section. The attributes of a start tag are in
   /// <c>w</c>. Output goes to the next stage of a pipe, else to the output stream, OutputFile or OutputXML.
   /// </summary>
-  internal class XmlProcessorBase : AlgorithmNameMapper, IFileSettings {
+  internal class XmlProcessorBase : PipeBase, IFileSettings {
     protected internal ByteBuffer lmi = new ByteBuffer(), lmj = new ByteBuffer();
     protected internal ArrayList w = new ArrayList();
     protected internal StreamAdapter inputStream;
@@ -308,7 +310,7 @@ namespace XmlEncryption {
     private bool overwrite, keepInput, copyInput, outputOpen;
     private FileStream outputFileStream;
 
-    public XmlProcessorBase(object owner, object context) : base(context ?? new object()) {}
+    public XmlProcessorBase(object owner, object context) : base(owner, context) {}
 
     /// <summary>The input stream (the name the processors use).</summary>
     protected internal StreamAdapter lmp { get { return inputStream; } }

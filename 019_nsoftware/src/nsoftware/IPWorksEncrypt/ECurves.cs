@@ -1,4 +1,3 @@
-using nsoftware.IPWorksEncryptInternal;
 namespace nsoftware.IPWorksEncrypt{
 	/// <summary> The kind of elliptic curve used in the key.</summary>
 	public enum ECurves

@@ -1,4 +1,3 @@
-using nsoftware.IPWorksEncryptInternal;
 namespace nsoftware.IPWorksEncrypt{
 	/// <summary> The key derivation function to use to derive the symmetric key from the shared secret.</summary>
 	public enum EccKeyDerivationFunctions

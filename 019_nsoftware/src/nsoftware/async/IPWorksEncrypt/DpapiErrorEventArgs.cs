@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using ipc220B;
 #pragma warning disable 1591
 
 namespace nsoftware.@async.IPWorksEncrypt {
