@@ -15,6 +15,7 @@ namespace XmlEncryption {
     public byte[] f() { return (byte[])data.Clone(); }
     public void e(byte[] value) { data = value == null ? new byte[0] : (byte[])value.Clone(); }
     public void G() { data = new byte[0]; }
+    public void Clear() { G(); }
     public void Q(byte[] value, int count) { data = new byte[count]; Array.Copy(value, data, count); }
     public void m(byte[] value, int count) {
       byte[] grown = new byte[data.Length + count];

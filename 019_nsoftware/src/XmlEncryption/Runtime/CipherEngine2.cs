@@ -125,7 +125,7 @@ namespace XmlEncryption {
 
     // ---- symmetric ciphers ----
 
-    private static SymmetricAlgorithm Create(string name) {
+    internal static SymmetricAlgorithm Create(string name) {
       switch (name.ToLowerInvariant()) {
         case "aes": return Aes.Create();
         case "3des": return TripleDES.Create();

@@ -121,3 +121,12 @@ namespace XmlEncryption {
     }
   }
 }
+
+namespace XmlEncryption {
+  /// <summary>Symmetric cipher helpers of the counter-mode cipher (written from its callers).</summary>
+  internal static class CryptoHelper {
+    /// <summary>The framework's cipher of a name ("aes", "3des", "des", "rc2", "rijndael").</summary>
+    public static System.Security.Cryptography.SymmetricAlgorithm c(string name) { return CipherEngine2.Create(name); }
+    public static void k(System.Security.Cryptography.SymmetricAlgorithm cipher, System.Security.Cryptography.CipherMode mode) { cipher.Mode = mode; }
+  }
+}
