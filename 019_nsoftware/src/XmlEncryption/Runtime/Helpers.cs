@@ -130,3 +130,13 @@ namespace XmlEncryption {
     public static void k(System.Security.Cryptography.SymmetricAlgorithm cipher, System.Security.Cryptography.CipherMode mode) { cipher.Mode = mode; }
   }
 }
+
+namespace XmlEncryption {
+  /// <summary>Base of the checksums (written from its callers: Adler32 adds all it has).</summary>
+  internal abstract class ChecksumBase {}
+}
+
+namespace ipc200E {
+  /// <summary>Base of the message event interfaces (written from its callers, which add all their members).</summary>
+  internal interface IMessageEvents {}
+}

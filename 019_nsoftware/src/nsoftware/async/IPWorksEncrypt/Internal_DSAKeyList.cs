@@ -132,12 +132,12 @@ namespace nsoftware.@async.IPWorksEncrypt
 			if (o is DSAKey)
 				return o;
 			else
-				return new DSAKey((DsaKey)o);
+				return new DSAKey((NativeDsaKey)o);
 		}
 
 		private static object Unwrap(object o)
 		{
-			if (o is DsaKey)
+			if (o is NativeDsaKey)
 				return o;
 			else
 				return ((DSAKey)o).Unwrap();

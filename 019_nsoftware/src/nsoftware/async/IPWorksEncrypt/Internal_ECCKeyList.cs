@@ -132,12 +132,12 @@ namespace nsoftware.@async.IPWorksEncrypt
 			if (o is ECCKey)
 				return o;
 			else
-				return new ECCKey((EcKey)o);
+				return new ECCKey((KeyContainer2)o);
 		}
 
 		private static object Unwrap(object o)
 		{
-			if (o is EcKey)
+			if (o is KeyContainer2)
 				return o;
 			else
 				return ((ECCKey)o).Unwrap();
