@@ -81,6 +81,7 @@ namespace XmlEncryption {
     public static string Decode(byte[] data, string charset) { return BytesToString(data, charset); }
     public static byte[] Encode(string text, string charset) { return StringToBytes(text, charset); }
     public static string k(byte[] data, string charset) { return BytesToString(data, charset); }
+    public static string s(byte[] data, string charset) { return BytesToString(data, charset); }
     public static string ConvertBytesToString(byte[] data, string charset) { return BytesToString(data, charset); }
     public static byte[] ConvertStringToBytes(string text, string charset) { return StringToBytes(text, charset); }
     public static byte[] S(string text, string charset) { return StringToBytes(text, charset); }

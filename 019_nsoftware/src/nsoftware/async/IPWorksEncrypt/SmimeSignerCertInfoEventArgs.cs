@@ -1,7 +1,7 @@
 using System;
 
 namespace nsoftware.async.IPWorksEncrypt {
-	using TextCodec = ipc220B.jUb;
+	using TextCodec = XmlEncryption.StringCodec;
 
 	/// <summary>
     ///   Event arguments supplied in OnSignerCertInfo events of Smime related classes.
