@@ -390,21 +390,22 @@ namespace XmlEncryption {
       if (!keepInput && pipe == null) pendingInput.Length = 0;
     }
 
-    /// <summary>Parses the whole input: a stream with data left, else InputFile, else the copy file, else InputXML.</summary>
+    /// <summary>
+    /// Parses the whole input: the copy file once it holds the streamed input, else the stream (copied to the copy
+    /// file when one is set, so that the next pass reads it again), else InputFile, else InputXML.
+    /// </summary>
     public void FlushPending() {
-      string text = null;
-      if (inputStream != null && (!inputStream.CanSeek || inputStream.Position < inputStream.Length)) {
-        using (StreamReader reader = new StreamReader(new NonClosingStream(inputStream), Encoding.UTF8, true)) text = reader.ReadToEnd();
-        if (xmlFilePath.Length > 0) File.WriteAllText(xmlFilePath, text);
-      }
-      if (text == null) {
-        try {
-          if (inputFile.Length > 0) text = File.ReadAllText(inputFile);
-          else if (xmlFilePath.Length > 0 && File.Exists(xmlFilePath) && new FileInfo(xmlFilePath).Length > 0) text = File.ReadAllText(xmlFilePath);
-          else text = inputXml;
+      string text;
+      try {
+        if (xmlFilePath.Length > 0 && File.Exists(xmlFilePath) && new FileInfo(xmlFilePath).Length > 0) text = File.ReadAllText(xmlFilePath);
+        else if (inputStream != null) {
+          using (StreamReader reader = new StreamReader(new NonClosingStream(inputStream), Encoding.UTF8, true)) text = reader.ReadToEnd();
+          if (xmlFilePath.Length > 0) File.WriteAllText(xmlFilePath, text);
         }
-        catch (IOException ex) { throw new EngineException(ex, 303, "Could not parse XML file: " + ex.Message); }
+        else if (inputFile.Length > 0) text = File.ReadAllText(inputFile);
+        else text = inputXml;
       }
+      catch (IOException ex) { throw new EngineException(ex, 303, "Could not parse XML file: " + ex.Message); }
       v(text);
       a();
     }
