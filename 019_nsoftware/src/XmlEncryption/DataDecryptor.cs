@@ -14,7 +14,7 @@ namespace XmlEncryption
 	    private int state;
         private ByteBuffer2 pending = new ByteBuffer2();
 	    private ByteBuffer2 iv = new ByteBuffer2();		// iv
-	    private ByteBuffer decryptedLog = new ByteBuffer();
+	    private global::ByteBuffer decryptedLog = new global::ByteBuffer();
 	    private ByteBuffer collected = new ByteBuffer();
 
         public DataDecryptor():base(null, new object())

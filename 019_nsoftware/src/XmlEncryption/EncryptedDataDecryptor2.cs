@@ -17,7 +17,7 @@ namespace XmlEncryption
 	    private bool inEncryptedData;
 	    private bool inCipherValue;
         private DataDecryptor dataDecryptor = new DataDecryptor();
-	    private ByteBuffer decryptedXml = new ByteBuffer();
+	    private global::ByteBuffer decryptedXml = new global::ByteBuffer();
 
 	    public EncryptedDataDecryptor2():base(null, new object())
         {
@@ -100,14 +100,14 @@ namespace XmlEncryption
 
         private void StartDecryption()
         {
-		    ByteBuffer keyId = new ByteBuffer();
+		    global::ByteBuffer keyId = new global::ByteBuffer();
             keyId.l(((wwp)this).e("Id"));
 		    EncryptedDataBuilder2 encryptedDataObject = FindEncryptedData(keyId.c());
 		    EncryptedDataBuilder2 sessKeyObj = this.FindEncryptedKey(encryptedDataObject.Id.c());
 
 		    String encryptAlgorithm;
             encryptAlgorithm = ((PipeBase)this).a(encryptedDataObject.EncryptionAlgorithm.c());
-            ByteBuffer sessKeyManagerDM = new ByteBuffer();
+            global::ByteBuffer sessKeyManagerDM = new global::ByteBuffer();
 		    if (sessKeyObj != null)
 		    {
                 Y(sessKeyObj.DigestAlgorithm.c(), sessKeyManagerDM);
@@ -151,7 +151,7 @@ namespace XmlEncryption
 
                 rsaKe.o(useOAEP);
                 if(useOAEP){
-                    ByteBuffer mgfAlg = new ByteBuffer();
+                    global::ByteBuffer mgfAlg = new global::ByteBuffer();
                     o(sessKeyObj.MgfAlgorithm.c(), mgfAlg);
                     if (mgfAlg.l() == 0){
                         o("", mgfAlg);
@@ -160,8 +160,8 @@ namespace XmlEncryption
 
                     // include the OAEP parameters
                     if (sessKeyObj.OaepParams.l() > 0){
-                        ByteBuffer temp = new ByteBuffer();
-                        ByteBuffer dValue = new ByteBuffer();
+                        global::ByteBuffer temp = new global::ByteBuffer();
+                        global::ByteBuffer dValue = new global::ByteBuffer();
                         temp.S(sessKeyObj.OaepParams.c());
                         temp.Ac();
                         Base64Codec.U(temp.f(), temp.l(), dValue);

@@ -10,8 +10,8 @@ namespace XmlEncryption
 	    private bool insideEncryptedKey;
 	    private StringList encryptedDataElements = new StringList();
 	    private StringList encryptedKeyElements = new StringList();
-	    private ByteBuffer currentData = new ByteBuffer();
-	    private ByteBuffer currentKey = new ByteBuffer();
+	    private global::ByteBuffer currentData = new global::ByteBuffer();
+	    private global::ByteBuffer currentKey = new global::ByteBuffer();
 
         public EncryptedElementFinder2():base(null, new object())
         {

@@ -1,5 +1,6 @@
 using System;
 using nsoftware.IPWorksEncrypt;
+using nsoftware.Sys.Internal.Public;
 
 namespace XmlEncryption {
   /// <summary>

@@ -400,7 +400,7 @@ namespace XmlEncryption {
     if (IsEmpty(N)) throw new EngineException(803, "The ClientId property must be set before calling this method.");
     if (IsEmpty(B)) throw new EngineException(802, "The ServerAuthURL property must be set before calling this method.");
 
-    ByteBuffer request = new ByteBuffer();
+    global::ByteBuffer request = new global::ByteBuffer();
     request.S("client_id=");
     request.Av(N);
     if (!IsEmpty(K)) {
@@ -423,7 +423,7 @@ namespace XmlEncryption {
     if (IsEmpty(this.w)) throw new EngineException(810, "The ServerTokenURL property must be set before calling this method.");
     if (IsEmpty(this.A)) throw new EngineException(809, "No AuthorizationCode specified. Call GetAuthorizationURL first to populate AuthorizationCode automatically.");
 
-    ByteBuffer request = new ByteBuffer();
+    global::ByteBuffer request = new global::ByteBuffer();
     request.S("code=");
     request.Av(this.A);
     request.S("&client_id=");
@@ -455,7 +455,7 @@ namespace XmlEncryption {
     }
     if (IsEmpty(this.w)) throw new EngineException(810, "The ServerTokenURL property must be set before calling this method.");
 
-    ByteBuffer request = new ByteBuffer();
+    global::ByteBuffer request = new global::ByteBuffer();
     if (kfz == 4) {
       if (kgw == 1) {
         request.S("scope=");
@@ -845,7 +845,7 @@ namespace XmlEncryption {
   }
 
   private void RequestPasswordToken() {
-    ByteBuffer request = new ByteBuffer();
+    global::ByteBuffer request = new global::ByteBuffer();
     if (M.Length > 0) {
       request.S("client_id=");
       request.Av(N);
@@ -881,7 +881,7 @@ namespace XmlEncryption {
   }
 
   private void RequestClientCredentialsToken() {
-    ByteBuffer request = new ByteBuffer();
+    global::ByteBuffer request = new global::ByteBuffer();
     if (!HasFormVar("grant_type")) {
       request.S("grant_type=client_credentials");
     }
@@ -1117,7 +1117,7 @@ namespace XmlEncryption {
   public string BuildAuthorizationUrl() {
     if (IsEmpty(N)) throw new EngineException(803, "The ClientId property must be set before calling this method.");
 
-    ByteBuffer url = new ByteBuffer();
+    global::ByteBuffer url = new global::ByteBuffer();
     if (kgp == 4) { // adminConsent
       url.l("https://login.microsoftonline.com/common/adminconsent?");
       this.AddRequestParam("client_id", N);

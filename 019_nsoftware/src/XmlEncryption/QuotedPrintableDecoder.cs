@@ -1,3 +1,4 @@
+using ipworksencrypt_secureblackbox.System;  
 
 namespace XmlEncryption {
 	/// <summary>

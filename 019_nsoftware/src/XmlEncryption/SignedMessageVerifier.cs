@@ -873,7 +873,7 @@ internal sealed class SignedMessageVerifier : ContentSink
 			CertificateHandle candidate = (CertificateHandle) candidates[certIndex];
 			if (log != null && log.GetCount() >= 2 && log.IsComplete())
 			{
-				ByteBuffer message = new ByteBuffer();
+				global::ByteBuffer message = new global::ByteBuffer();
 				message.Format("SignerCert issuer: %s, serialNumber: %s\r\n", new object[] { CryptoKeyHelper.NormalizeName(candidate.GetIssuer()), candidate.GetSerialNumber() });
 				message.AppendFormat("SignerInfo issuer: %s, serialNumber: %s", new object[] { CryptoKeyHelper.NormalizeName(issuer), serial });
 				Log(log, 2, "VERIFY", message.GetText());
