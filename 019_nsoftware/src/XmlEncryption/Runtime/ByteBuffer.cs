@@ -15,6 +15,7 @@ namespace XmlEncryption {
     public byte[] f() { return (byte[])data.Clone(); }
     public void e(byte[] value) { data = value == null ? new byte[0] : (byte[])value.Clone(); }
     public void G() { data = new byte[0]; }
+    public void Clear() { G(); }
     public void Q(byte[] value, int count) { data = new byte[count]; Array.Copy(value, data, count); }
     public void m(byte[] value, int count) {
       byte[] grown = new byte[data.Length + count];
@@ -23,6 +24,14 @@ namespace XmlEncryption {
       data = grown;
     }
     public void S(string value) { byte[] b = Bytes(value); m(b, b.Length); }
+    public void r(char value) { S(value.ToString()); }
+    public void f(int value) { S(value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
+    public string GetText() { return c(); }
+    public void SetText(string value) { l(value); }
+    public bool AG(string value) { return c().IndexOf(value, StringComparison.Ordinal) >= 0; }
+    /// <summary>Cuts the text to its first <paramref name="length"/> characters.</summary>
+    public void AO(int length) { l(c().Substring(0, length)); }
+    public static int H(string first, string second) { return string.CompareOrdinal(first, second); }
     public void Aw(ByteBuffer other) { data = other.f(); }
     public bool AA(string value) { return c() == (value ?? ""); }
     public int AA() { int n; return int.TryParse(c().Trim(), out n) ? n : -1; }

@@ -83,6 +83,16 @@ namespace XmlEncryption {
       return Base64Codec.HexDecode(Encoding.ASCII.GetString(text));
     }
     public static byte[] nL(string text) { return Encoding.ASCII.GetBytes(text); }
+    public static byte[] nw(string text) { return Encoding.UTF8.GetBytes(text ?? ""); }
+    public static byte[] ToUtf8Bytes(string text) { return nw(text); }
+    public static string nf(byte[] data) { return Encoding.UTF8.GetString(data); }
+    public static string ToText(byte[] data) { return nf(data); }
+    /// <summary>Base64 of the data as bytes, with or without line breaks.</summary>
+    public static byte[] S(byte[] data, bool lineBreaks) { return Encoding.ASCII.GetBytes(Convert.ToBase64String(data, lineBreaks ? Base64FormattingOptions.InsertLineBreaks : Base64FormattingOptions.None)); }
+    public static byte[] Base64Encode(byte[] data, bool lineBreaks) { return S(data, lineBreaks); }
+    /// <summary>The bytes of base64 text (whitespace ignored).</summary>
+    public static byte[] Q(string text) { return Convert.FromBase64String(System.Text.RegularExpressions.Regex.Replace(text ?? "", "\\s", "")); }
+    public static byte[] Copy(byte[] value, int offset, int length) { return p(value, offset, length); }
     public static byte[] CopyRange(byte[] value, int offset, int length) { return p(value, offset, length); }
     public static byte[] SubArray(byte[] value, int offset, int length) { return p(value, offset, length); }
     public static byte[] Slice(byte[] value, int offset, int length) { return p(value, offset, length); }
@@ -110,4 +120,23 @@ namespace XmlEncryption {
       }
     }
   }
+}
+
+namespace XmlEncryption {
+  /// <summary>Symmetric cipher helpers of the counter-mode cipher (written from its callers).</summary>
+  internal static class CryptoHelper {
+    /// <summary>The framework's cipher of a name ("aes", "3des", "des", "rc2", "rijndael").</summary>
+    public static System.Security.Cryptography.SymmetricAlgorithm c(string name) { return CipherEngine2.Create(name); }
+    public static void k(System.Security.Cryptography.SymmetricAlgorithm cipher, System.Security.Cryptography.CipherMode mode) { cipher.Mode = mode; }
+  }
+}
+
+namespace XmlEncryption {
+  /// <summary>Base of the checksums (written from its callers: Adler32 adds all it has).</summary>
+  internal abstract class ChecksumBase {}
+}
+
+namespace ipc200E {
+  /// <summary>Base of the message event interfaces (written from its callers, which add all their members).</summary>
+  internal interface IMessageEvents {}
 }

@@ -81,6 +81,7 @@ namespace XmlEncryption {
     public static string Decode(byte[] data, string charset) { return BytesToString(data, charset); }
     public static byte[] Encode(string text, string charset) { return StringToBytes(text, charset); }
     public static string k(byte[] data, string charset) { return BytesToString(data, charset); }
+    public static string s(byte[] data, string charset) { return BytesToString(data, charset); }
     public static string ConvertBytesToString(byte[] data, string charset) { return BytesToString(data, charset); }
     public static byte[] ConvertStringToBytes(string text, string charset) { return StringToBytes(text, charset); }
     public static byte[] S(string text, string charset) { return StringToBytes(text, charset); }
@@ -103,6 +104,7 @@ namespace XmlEncryption {
   /// <summary>Error raised by the key objects.</summary>
   internal class ArchiveException : EngineException {
     public ArchiveException(int code, string message) : base(code, message) {}
+    public ArchiveException(Exception inner, int code, string message) : base(inner, code, message) {}
   }
 
   /// <summary>Wraps an engine object in its component-side wrapper (the key and header lists' enumerators).</summary>
