@@ -2,7 +2,7 @@ using Secure.Auth.Suite.Mobile.ViewModel;
 
 // Absent from the first commit: the pages the view models navigate to whose code and markup are missing (their XAML
 // is not in the repo either), written from their callers: each shows its view model (BindingContext); and the
-// InitializeComponent of the pages whose markup is not built.
+// InitializeComponent of the settings page, whose markup is not in the repo.
 namespace Secure.Auth.Suite.Mobile.Views
 {
     public partial class AccountHome
@@ -29,14 +29,6 @@ namespace Secure.Auth.Suite.Mobile.Views
         public ActivateProcess(ActivateProcessViewModel activateProcessVM) => BindingContext = activateProcessVM;
     }
 
-    // The markup of these pages is not built (see the project file; Settings.xaml is not in the repo): nothing to load.
+    // Settings.xaml is not in the repo: nothing to load. The other pages' InitializeComponent is generated from their markup.
     public partial class Settings { private void InitializeComponent() { } }
-
-    public partial class Home : ContentPage { private void InitializeComponent() { } }
-
-    public partial class AccountHome { private void InitializeComponent() { } }
-
-    public partial class ScanCode { private void InitializeComponent() { } }
-
-    public partial class AccountSelection { private void InitializeComponent() { } }
 }
