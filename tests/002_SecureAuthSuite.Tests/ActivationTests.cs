@@ -4,6 +4,8 @@ using Secure.Auth.Suite.Common.Models.Data;
 using Secure.Auth.Suite.Mobile.Models;
 using Secure.Auth.Suite.Mobile.Resx;
 using Secure.Auth.Suite.Mobile.ViewModel;
+using DnsServer;
+using IrpServer;
 using Xunit;
 using Account = Secure.Auth.Suite.Mobile.Models.Account;
 
@@ -29,8 +31,8 @@ namespace SecureAuthSuite.Tests
         public void Registers_the_device_and_stores_the_certificate_the_server_provisions()
         {
             AppHost.FreshApp();
-            using var dns = new DnsStandIn();
-            using var irp = new IrpServerStandIn();
+            using var dns = new DnsStandIn(AppHost.DnsPort);
+            using var irp = new IrpServerStandIn(AppHost.AnyPort);
             dns.AddSrv("_irp._tcp.corp.test", "127.0.0.1", irp.Port);
             var activate = OpenActivation(new SecureAuthViewModel());
 
@@ -48,8 +50,8 @@ namespace SecureAuthSuite.Tests
         public void Certificate_request_of_an_approved_device_stops_at_the_licence_check()
         {
             AppHost.FreshApp();
-            using var dns = new DnsStandIn();
-            using var irp = new IrpServerStandIn { NodeStatusOnRegister = NodeStatus.APPROVED };
+            using var dns = new DnsStandIn(AppHost.DnsPort);
+            using var irp = new IrpServerStandIn(AppHost.AnyPort) { NodeStatusOnRegister = NodeStatus.APPROVED };
             dns.AddSrv("_irp._tcp.corp.test", "127.0.0.1", irp.Port);
             var activate = OpenActivation(new SecureAuthViewModel());
             // The app logs the failure of the request; the licence error is 003's TElCertificateRequest.Generate refusing.

@@ -1,8 +1,7 @@
-using System.Reflection;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Maui.Devices;
-using Microsoft.Maui.Dispatching;
-using Secure.Auth.Suite.Common.Models.Data;
+using System.Net;
+using MauiPlatform;
+using Secure.Auth.Suite.Mobile;
+using Secure.Auth.Suite.Mobile.Platforms.Services;
 using Secure.Auth.Suite.Mobile.Services;
 using Secure.Auth.Suite.Mobile.Utils;
 using Xunit;
@@ -13,14 +12,16 @@ namespace SecureAuthSuite.Tests
     public class AppCollection { }
 
     /// <summary>
-    /// The app's service locator with the platform services of a device, as MauiProgram wires them: the app's own
-    /// certificate validation, and small stand-ins below for the Android ones that are not built. The app's database goes
-    /// to a temporary folder.
+    /// The app as its host starts it: the platform (stubs/MauiPlatform), then MauiProgram, which registers the device
+    /// services (stubs/SecureAuthDevice). The device's DNS server is the DNS stand-in on 127.0.0.1; the app's database and
+    /// device folder go to a temporary folder.
     /// </summary>
     internal static class AppHost
     {
         private static bool _started;
-        public static readonly Reminders Notifications = new();
+        public static readonly IPEndPoint DnsPort = new(IPAddress.Loopback, 53), AnyPort = new(IPAddress.Loopback, 0);
+
+        public static NotificationService Notifications => (NotificationService)ServiceHelper.GetService<INotificationService>();
 
         public static void Start()
         {
@@ -29,14 +30,9 @@ namespace SecureAuthSuite.Tests
             string data = Path.Combine(Path.GetTempPath(), "sas-tests-" + Environment.ProcessId);
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
-            typeof(DeviceInfo).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, new object[] { new TestDevice() });
-            DispatcherProvider.SetCurrent(new InlineDispatcher());
-            var services = new ServiceCollection()
-                .AddSingleton<IDNSService, DeviceDns>()
-                .AddSingleton<IDeviceInformation, TestDevice>()
-                .AddSingleton<INotificationService>(Notifications)
-                .AddSingleton<ICertValidation, Secure.Auth.Suite.Mobile.Platforms.Services.CertValidation>();
-            ServiceHelper.Initialize(services.BuildServiceProvider());
+            Environment.SetEnvironmentVariable("SECUREAUTH_DNS_SERVERS", "127.0.0.1");
+            PlatformHost.Init();
+            MauiProgram.CreateMauiApp();
         }
 
         /// <summary>An empty app database and a new application (its main page: Home in a navigation stack).</summary>
@@ -56,46 +52,5 @@ namespace SecureAuthSuite.Tests
             while (!condition() && DateTime.UtcNow < until) Thread.Sleep(50);
             return condition();
         }
-    }
-
-    internal sealed class TestDevice : IDeviceInformation, IDeviceInfo
-    {
-        public string GetVendorDeviceId() => "dev-0001";
-        public string GetStorageSize() => "64";
-        public string GetProcessorDetails() => "arm64";
-        public bool GetSecureStorageSupport() => true;
-        public string GetSerialNumber() => "SN1";
-        public string GetMACAddress() => "02:00:00:00:00:01";
-        public string GetModelName() => "Pixel 7 Pro";
-        public string GetAndroidDeviceId() => "a1";
-        public string Model => "Pixel 7 Pro";
-        public string Manufacturer => "Google";
-        public string Name => "Alice's phone";
-        public string VersionString => "14";
-        public Version Version => new(14, 0);
-        public DevicePlatform Platform => DevicePlatform.Android;
-        public DeviceIdiom Idiom => DeviceIdiom.Phone;
-        public DeviceType DeviceType => DeviceType.Physical;
-    }
-
-    /// <summary>The renewal reminders the platform would schedule.</summary>
-    internal sealed class Reminders : INotificationService
-    {
-        public readonly List<Certificate> Scheduled = new();
-        public void ScheduleNotification(Certificate cert) { lock (Scheduled) Scheduled.Add(cert); }
-        public void CheckNotificationsForExistingCerts(List<Certificate> certs) { }
-        public void RemoveNotificationForDevice(int deviceId) { }
-        public void RemoveNotificationForCertificate(int certificateId) { }
-        public void ReadPendingNotifications() { }
-    }
-
-    /// <summary>A main-thread dispatcher that runs the work at once (no UI thread here).</summary>
-    internal sealed class InlineDispatcher : IDispatcherProvider, IDispatcher
-    {
-        public IDispatcher GetForCurrentThread() => this;
-        public bool IsDispatchRequired => false;
-        public bool Dispatch(Action action) { action(); return true; }
-        public bool DispatchDelayed(TimeSpan delay, Action action) => false;
-        public IDispatcherTimer CreateTimer() => throw new NotSupportedException();
     }
 }

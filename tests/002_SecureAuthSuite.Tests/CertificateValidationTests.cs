@@ -6,6 +6,8 @@ using System.Security.Cryptography.X509Certificates;
 using Secure.Auth.Suite.Common.Models.Data;
 using Secure.Auth.Suite.Mobile.Models;
 using Secure.Auth.Suite.Mobile.ViewModel;
+using DnsServer;
+using IrpServer;
 using Xunit;
 using Account = Secure.Auth.Suite.Mobile.Models.Account;
 
@@ -52,8 +54,8 @@ namespace SecureAuthSuite.Tests
             }, null);
 
             // The account signed in and synced (its profiles give the renewal threshold), as before activation.
-            using var dns = new DnsStandIn();
-            using var irp = new IrpServerStandIn();
+            using var dns = new DnsStandIn(AppHost.DnsPort);
+            using var irp = new IrpServerStandIn(AppHost.AnyPort);
             dns.AddSrv("_irp._tcp.corp.test", "127.0.0.1", irp.Port);
             var vm = new SecureAuthViewModel { SelectedAccount = new Account { UserId = IrpServerStandIn.UserId, Domain = "corp.test", Token = IrpServerStandIn.Password } };
             Assert.True(vm.VerifyIrpConnection());

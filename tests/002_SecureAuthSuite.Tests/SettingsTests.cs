@@ -5,6 +5,8 @@ using Secure.Auth.Suite.Mobile.Models;
 using Secure.Auth.Suite.Mobile.Resx;
 using Secure.Auth.Suite.Mobile.ViewModel;
 using Secure.Auth.Suite.Mobile.Views;
+using DnsServer;
+using IrpServer;
 using Xunit;
 
 namespace SecureAuthSuite.Tests
@@ -22,8 +24,8 @@ namespace SecureAuthSuite.Tests
         public void Sync_fetches_the_account_configuration_again()
         {
             AppHost.FreshApp();
-            using var dns = new DnsStandIn();
-            using var irp = new IrpServerStandIn();
+            using var dns = new DnsStandIn(AppHost.DnsPort);
+            using var irp = new IrpServerStandIn(AppHost.AnyPort);
             dns.AddSrv("_irp._tcp.corp.test", "127.0.0.1", irp.Port);
             var vm = new SecureAuthViewModel { SelectedAccount = new Account { UserId = IrpServerStandIn.UserId, Domain = "corp.test", Token = IrpServerStandIn.Password } };
             var settings = OpenSettings(vm);
@@ -45,7 +47,7 @@ namespace SecureAuthSuite.Tests
             closed.Start();
             int port = ((IPEndPoint)closed.LocalEndpoint).Port;
             closed.Stop();
-            using var dns = new DnsStandIn();
+            using var dns = new DnsStandIn(AppHost.DnsPort);
             dns.AddSrv("_irp._tcp.corp.test", "127.0.0.1", port);
             var vm = new SecureAuthViewModel { SelectedAccount = new Account { UserId = IrpServerStandIn.UserId, Domain = "corp.test" } };
             var settings = OpenSettings(vm);

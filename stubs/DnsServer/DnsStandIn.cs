@@ -1,20 +1,22 @@
+// Stands in for the DNS server of the device's network: a UDP responder (the app asks port 53) that answers SRV questions
+// for the names it holds, and an empty answer for any other.
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 
-namespace SecureAuthSuite.Tests
+namespace DnsServer
 {
-    /// <summary>
-    /// Stands in for the DNS server the device uses: a UDP responder on 127.0.0.1:53 (the port the app asks) that
-    /// answers SRV questions for the names it holds, and an empty answer for any other.
-    /// </summary>
-    internal sealed class DnsStandIn : IDisposable
+    public sealed class DnsStandIn : IDisposable
     {
-        private readonly UdpClient _udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 53));
+        private readonly UdpClient _udp;
         private readonly Dictionary<string, (string Target, int Port)> _srv = new(StringComparer.OrdinalIgnoreCase);
         public int Queries;
 
-        public DnsStandIn() => Task.Run(Serve);
+        public DnsStandIn(IPEndPoint endPoint)
+        {
+            _udp = new UdpClient(endPoint);
+            Task.Run(Serve);
+        }
 
         public void AddSrv(string name, string target, int port) => _srv[name] = (target, port);
 

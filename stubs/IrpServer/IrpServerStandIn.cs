@@ -1,3 +1,6 @@
+// Stands in for the IRP activation/registration server that 002 signs in to and registers the device with (absent here):
+// one user, one RSA device profile, the nodes the device registers (given the status NodeStatusOnRegister) and a CA that
+// issues the device certificate of a provisioned node. The app finds it by DNS SRV (_irp._tcp.<domain>).
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -7,16 +10,11 @@ using IRP.Common;
 using IRP.Common.Enumerator;
 using IRP.Message;
 
-namespace SecureAuthSuite.Tests
+namespace IrpServer
 {
-    /// <summary>
-    /// Stands in for the IRP activation/registration server (absent here): one user, one RSA device profile, nodes the
-    /// device registers (given the status NodeStatusOnRegister) and a CA that issues the device certificate of a
-    /// provisioned node and signs certificate requests. Listens on 127.0.0.1 at Port (the app finds it by DNS SRV).
-    /// </summary>
-    internal sealed class IrpServerStandIn : IDisposable
+    public sealed class IrpServerStandIn : IDisposable
     {
-        private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly TcpListener _listener;
         private readonly Dictionary<string, Node> _nodes = new();
         private readonly Dictionary<string, byte[]> _certificates = new();
         private readonly X509Certificate2 _ca;
@@ -25,8 +23,9 @@ namespace SecureAuthSuite.Tests
 
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
-        public IrpServerStandIn()
+        public IrpServerStandIn(IPEndPoint endPoint)
         {
+            _listener = new TcpListener(endPoint);
             using RSA key = RSA.Create(2048);
             var req = new CertificateRequest("CN=Corp Test CA", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             req.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
