@@ -55,7 +55,7 @@ namespace Secure.Auth.Suite.Mobile.Extensions
         public static Task PopToPage<T>(this INavigation navigation) where T : Page
         {
             var stack = navigation.NavigationStack.ToList();
-            int index = stack.FindLastIndex(0, Math.Max(stack.Count - 1, 0), p => p is T);
+            int index = stack.GetRange(0, Math.Max(stack.Count - 1, 0)).FindLastIndex(p => p is T);
             if (index >= 0)
             {
                 for (int i = stack.Count - 2; i > index; i--)
