@@ -49,6 +49,12 @@ namespace ibe160C {
             G();
         }
 
+        /// <summary>Resets the engine as ca() does; the AS4 engines extend it with their own state.</summary>
+        protected internal virtual void Eh() {
+            base.ca();
+            G();
+        }
+
         /// <summary>Clears the state of the last request.</summary>
         public void G() {
             responseHeaders = "";

@@ -38,8 +38,8 @@ namespace ibe160C {
         /// <summary>A stream to write the content to (appended to what is held).</summary>
         public Cl T() {
             if (written == null) {
-                written = new KA();
                 byte[] held = Content();
+                written = new KA();
                 written.Q(held, 0, held.Length);
                 content = null;
                 path = "";
@@ -50,8 +50,8 @@ namespace ibe160C {
         /// <summary>A stream that reads the content.</summary>
         public Cl d() { return new Kf(Content()); }
 
-        /// <summary>Empties the buffer.</summary>
-        public void m() { written = null; content = um.X; path = ""; }
+        /// <summary>Empties the buffer (a stream open for writing stays open, emptied).</summary>
+        public void m() { content = um.X; path = ""; if (written != null) written.b.SetLength(0); }
 
         /// <summary>Replaces the content.</summary>
         public void S(byte[] data) { written = null; content = data ?? um.X; path = ""; }

@@ -100,22 +100,63 @@ namespace ibe160C {
 
         /// <summary>Exclusive canonical form of the element at the path (or "@Id=value"); "" when there is none.</summary>
         public static string x(string xml, string target, string algorithm, string prefixes) {
-            System.Xml.XmlDocument document = Load(xml);
+            return X(xml, target, algorithm, prefixes, true, false);
+        }
+
+        /// <summary>As x(), keeping the whitespace between elements or not, and with or without comments.</summary>
+        public static string X(string xml, string target, string algorithm, string prefixes, bool keepWhitespace, bool withComments) {
+            System.Xml.XmlDocument document = new System.Xml.XmlDocument();
+            document.PreserveWhitespace = keepWhitespace;
+            document.LoadXml(xml);
             System.Xml.XmlElement element = Select(document, target);
             if (element == null) return "";
             System.Xml.XmlDocument single = new System.Xml.XmlDocument();
-            single.PreserveWhitespace = true;
+            single.PreserveWhitespace = keepWhitespace;
             single.AppendChild(single.ImportNode(element, true));
             for (System.Xml.XmlNode ancestor = element.ParentNode; ancestor != null && ancestor.Attributes != null; ancestor = ancestor.ParentNode) {
                 foreach (System.Xml.XmlAttribute a in ancestor.Attributes) {
                     if ((a.Prefix == "xmlns" || a.Name == "xmlns") && single.DocumentElement.GetAttributeNode(a.Name) == null) single.DocumentElement.SetAttribute(a.Name, a.Value);
                 }
             }
-            System.Security.Cryptography.Xml.XmlDsigExcC14NTransform c14n = new System.Security.Cryptography.Xml.XmlDsigExcC14NTransform(prefixes ?? "");
+            System.Security.Cryptography.Xml.XmlDsigExcC14NTransform c14n = new System.Security.Cryptography.Xml.XmlDsigExcC14NTransform(withComments, prefixes ?? "");
             c14n.LoadInput(single);
             using (System.IO.Stream output = (System.IO.Stream)c14n.GetOutput(typeof(System.IO.Stream))) {
                 return new System.IO.StreamReader(output, System.Text.Encoding.UTF8).ReadToEnd();
             }
+        }
+
+        /// <summary>Whether two XML texts hold the same elements (by namespace and local name), attributes and
+        /// text, whitespace between elements and namespace prefixes aside.</summary>
+        public static bool F(string first, string second) {
+            try {
+                System.Xml.XmlDocument a = new System.Xml.XmlDocument(), b = new System.Xml.XmlDocument();
+                a.LoadXml(first);
+                b.LoadXml(second);
+                return Same(a.DocumentElement, b.DocumentElement);
+            } catch (System.Xml.XmlException) {
+                return false;
+            }
+        }
+
+        private static bool Same(System.Xml.XmlNode a, System.Xml.XmlNode b) {
+            if (a.NodeType != b.NodeType || a.LocalName != b.LocalName || a.NamespaceURI != b.NamespaceURI) return false;
+            if (a.NodeType != System.Xml.XmlNodeType.Element) return a.Value == b.Value;
+            System.Collections.Generic.List<System.Xml.XmlNode> childrenA = Children(a), childrenB = Children(b);
+            if (Attributes(a) != Attributes(b) || childrenA.Count != childrenB.Count) return false;
+            for (int i = 0; i < childrenA.Count; i++) if (!Same(childrenA[i], childrenB[i])) return false;
+            return true;
+        }
+
+        private static string Attributes(System.Xml.XmlNode node) {
+            System.Collections.Generic.SortedSet<string> found = new System.Collections.Generic.SortedSet<string>(System.StringComparer.Ordinal);
+            foreach (System.Xml.XmlAttribute a in node.Attributes) if (a.Prefix != "xmlns" && a.Name != "xmlns") found.Add("{" + a.NamespaceURI + "}" + a.LocalName + "=" + a.Value);
+            return string.Join("\n", found);
+        }
+
+        private static System.Collections.Generic.List<System.Xml.XmlNode> Children(System.Xml.XmlNode node) {
+            System.Collections.Generic.List<System.Xml.XmlNode> found = new System.Collections.Generic.List<System.Xml.XmlNode>();
+            foreach (System.Xml.XmlNode child in node.ChildNodes) if (child.NodeType == System.Xml.XmlNodeType.Element || (child.NodeType == System.Xml.XmlNodeType.Text && child.Value.Trim().Length > 0)) found.Add(child);
+            return found;
         }
 
         /// <summary>The XML without its declaration (path "/" the whole document).</summary>

@@ -180,13 +180,13 @@ namespace ibe160C {
 					body = output.d();
 				}
 				if (!this.PostsToFile()) {
-					this.j(body);
+					this.A(body);
 				}
 				else {
-					Iul.b(((Cb)(this)).n("POST"), this.includeHeaders, body, this.jj(), this.postToFile);
+					Iul.b(Pb.DS(((Cb)(this)).n("POST")), this.includeHeaders, body, this.jj(), this.postToFile);
 				}
 				// Done before the send result is read, so it only reflects what was built.
-				if (base.k == 1) {
+				if (base.receiptReplyMode == 1) {
 					this.Ah(builder.pL());
 				}
 				if (!this.PostsToFile()) {

@@ -31,7 +31,7 @@ internal abstract class IfS : Cb, Ifn, Ifr
     private string ebPrefix = "eb3";
     
     //Base Fields
-    protected internal int k = 0;
+    protected internal int receiptReplyMode = 0;
     protected internal int cse = 0;
     protected internal string W = "";
     protected internal string csf = "";
@@ -423,11 +423,11 @@ internal abstract class IfS : Cb, Ifn, Ifr
     }
     public int ea()
     {
-        return this.k;
+        return this.receiptReplyMode;
     }
     public void IY(int value)
     {
-        k = value;
+        receiptReplyMode = value;
     }
   /**
    * <summary>Gets the AS4From party.</summary>
@@ -923,131 +923,131 @@ internal abstract class IfS : Cb, Ifn, Ifr
     {
         if (setting.w("BufferRequest"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + cta;
             }
             cta = setting.x();
         } else if (setting.w("UseStatusCodeOnly"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + ctb;
             }
             ctb = setting.x();
         } else if (setting.w("WarnOnReceiptFailure"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + ctc;
             }
             ctc = setting.x();
         } else if (setting.w("TempPath"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + Nf;
             }
             Nf = setting.j();
         } else if (setting.w("LogOptions"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return ex();
             }
             this.Ib(setting.j().ToLower());
         } else if (setting.w("PullMessageId"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return CB();
             }
         } else if (setting.w("CompressXmlPayloads"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + CN();
             }
             this.fb(setting.x());
         } else if (setting.w("DetectDuplicates"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + detectDuplicates;
             }
             detectDuplicates = setting.x();
         } else if (setting.w("CloseStreamAfterProcessing"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + closeStreamAfterProcessing;
             }
             closeStreamAfterProcessing = setting.x();
         } else if (setting.w("IdRight"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + idRight;
             }
             idRight = setting.j();
         } else if (setting.w("LogLevel"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + logLevel;
             }
             this.fI(setting.m());
         } else if (setting.w("RequireEncryption"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + requireEncryption;
             }
             this.fA(setting.x());
         } else if (setting.w("RequireSignature"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + requireSignature;
             }
             this.ff(setting.x());
         } else if (setting.w("UseNonce"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + useNonce;
             }
             this.fu(setting.x());
         } else if (setting.w("FilenameProperty"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + filenameProperty;
             }
             filenameProperty = setting.U();
         } else if (setting.w("MessageType"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + messageType;
             }
         } else if (setting.w("AttachXMLFiles"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + sg();
             }
             this.Av(setting.x());
         } else if (setting.w("AllowWarnings"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + sv();
             }
             this.Al(setting.x());
         } else if (setting.w("FromIdCount"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + er().A();
             }
@@ -1055,7 +1055,7 @@ internal abstract class IfS : Cb, Ifn, Ifr
         } else if (setting.w("FromId"))
         {
             int index = setting.v();
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + er().T(index);
             }
@@ -1063,14 +1063,14 @@ internal abstract class IfS : Cb, Ifn, Ifr
         } else if (setting.w("FromIdType"))
         {
             int index = setting.v();
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + er().i(index);
             }
             er().F(index, setting.j());
         } else if (setting.w("ToIdCount"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + eu().A();
             }
@@ -1078,7 +1078,7 @@ internal abstract class IfS : Cb, Ifn, Ifr
         } else if (setting.w("ToId"))
         {
             int index = setting.v();
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + eu().T(index);
             }
@@ -1086,91 +1086,91 @@ internal abstract class IfS : Cb, Ifn, Ifr
         } else if (setting.w("ToIdType"))
         {
             int index = setting.v();
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + eu().i(index);
             }
             eu().F(index, setting.j());
         } else if (setting.w("agreementRefPMode"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + sw();
             }
             this.Id(setting.j());
         } else if (setting.w("agreementRefType"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + sF();
             }
             this.Iz(setting.j());
         } else if (setting.w("RSAHashAlgorithm") || setting.w("OAEPRSAHashAlgorithm"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + eL();
             }
             this.Il(setting.j());
         } else if (setting.w("MGF1HashAlgorithm") || setting.w("OAEPMGF1HashAlgorithm"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + eM();
             }
             this.IE(setting.j());
         } else if (setting.w("OAEPParams"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + eB();
             }
             this.Iu(setting.j());
         } else if (setting.w("SigningSecurityTokenFormat"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + T();
             }
             this.S(setting.m());
         } else if (setting.w("EncryptionSecurityTokenFormat"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + Z();
             }
             d(setting.m());
         } else if (setting.w("BuildInclusiveNamespaces"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + H();
             }
             r(setting.x());
         } else if (setting.w("TransformReceipt"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + K();
             }
             this.K(setting.x());
         } else if (setting.w("EBPrefix"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + CC();
             }
             this.Ar(setting.j());
         } else if (setting.w("SOAPPrefix"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + Cw();
             }
             this.AS(setting.j());
         } else if (setting.w("normalizeIssuerSubject"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + o();
             }
@@ -1181,7 +1181,7 @@ internal abstract class IfS : Cb, Ifn, Ifr
             IvE part = (IvE) csp.T(index);
             if (part != null)
             {
-                if (!setting.r())
+                if (setting.r())
                 {
                     return part.m();
                 }
@@ -1189,35 +1189,35 @@ internal abstract class IfS : Cb, Ifn, Ifr
             }
         } else if (setting.w("ForceSigningCert"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + sa();
             }
             this.AE(setting.x());
         } else if (setting.w("ReferenceHashAlgorithm"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + sr();
             }
             this.Au(setting.j());
         } else if (setting.w("KeyEncryptionAlgorithm"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + su();
             }
             this.AJ(setting.j());
         } else if (setting.w("QuoteFilename"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + q();
             }
             x(setting.x());
         } else if (setting.w("WsseHeaderPayloadNodesCount"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + r();
             }
@@ -1225,63 +1225,63 @@ internal abstract class IfS : Cb, Ifn, Ifr
         } else if (setting.w("WsseHeaderPayloadNode"))
         {
             int index = setting.v();
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + P(index);
             }
             y(index, setting.j());
         } else if (setting.w("PullRefToMessageId"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + e();
             }
             A(setting.j());
         } else if (setting.w("PullConversationId"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + C();
             }
             this.v(setting.j());
         } else if (setting.w("PullAgreementRef"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + w();
             }
             this.l(setting.j());
         } else if (setting.w("PullService"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + F();
             }
             C(setting.j());
         } else if (setting.w("PullServiceType"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + y();
             }
             this.n(setting.j());
         } else if (setting.w("PullAction"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + v();
             }
             w(setting.j());
         } else if (setting.w("ContentTransferEncoding"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + x();
             }
             b(setting.m());
         } else if (setting.w("SignerCACert"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "";
             }
@@ -1296,7 +1296,7 @@ internal abstract class IfS : Cb, Ifn, Ifr
             }
         } else if (setting.w("VerifySignerCertChain"))
         {
-            if (!setting.r())
+            if (setting.r())
             {
                 return "" + verifySignerCertChain;
             }
@@ -1449,7 +1449,7 @@ internal abstract class IfS : Cb, Ifn, Ifr
                 }
             }
         }
-        if (hasUserMessage && k != 2 && (this.J == null || this.J.H()))
+        if (hasUserMessage && receiptReplyMode != 2 && (this.J == null || this.J.H()))
         {
             string originalMessage = ctj.pL();
             ut securityPath = new ut();
@@ -1545,7 +1545,7 @@ internal abstract class IfS : Cb, Ifn, Ifr
         this.J.F();
         csq.F();
         ctj.pt();
-        k = 0;
+        receiptReplyMode = 0;
         compressionMode = 0;
         contentEncryptionAlgorithm = "AES128GCM";
         keyEncryptionAlgorithm = "http://www.w3.org/2001/04/xmlenc#rsa-oaep-mgf1p";
@@ -1764,10 +1764,10 @@ internal abstract class IfS : Cb, Ifn, Ifr
                 csr = false;
             }
             bool invalid = true;
-            if (k == 2)
+            if (receiptReplyMode == 2)
             {
                 invalid = false;
-            } else if (k == 1)
+            } else if (receiptReplyMode == 1)
             {
                 invalid = ctj.pL().Length > 0 && !ibe160C.Pb.fq(ctj.pL(), "200 OK");
             }
@@ -3102,7 +3102,7 @@ internal abstract class IfS : Cb, Ifn, Ifr
             return "";
         }
         OE file = new OE(directory.ww(), fileName);
-        if (!file.wb())
+        if (!file.v())
         {
             return "";
         }
@@ -3117,7 +3117,7 @@ internal abstract class IfS : Cb, Ifn, Ifr
                 int read = input.ca(chunk);
                 if (read <= 0)
                     break;
-                buffer.o(chunk, read);
+                buffer.g(chunk, read);
             }
             return buffer.x();
         } catch (System.IO.FileNotFoundException )
@@ -3162,7 +3162,7 @@ internal abstract class IfS : Cb, Ifn, Ifr
             return;
         }
         OE file = new OE(directory.ww(), fileName);
-        if (!file.wb())
+        if (!file.v())
         {
             return;
         }

@@ -2,7 +2,7 @@ namespace ibe160C {
 	/// <summary>
 	/// A named header value with an optional group, shown by ToString as {[group]name=value}.
 	/// </summary>
-	internal sealed class IvC : uK {
+	internal class IvC : uK {
 		internal static byte[] kx;
 		
 		private string name = "";

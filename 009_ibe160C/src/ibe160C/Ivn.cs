@@ -2,7 +2,7 @@ namespace ibe160C {
 	/// <summary>
 	/// A value and its type. H() is true only when both are empty according to Pb.Dp.
 	/// </summary>
-	internal sealed class Ivn : uK {
+	internal class Ivn : uK {
 		private string value = "";
 		
 		private string type = "";

@@ -3,7 +3,7 @@ namespace ibe160C {
 	/// One ebMS error entry. Category defaults to "Communication", origin to "ebms" and severity to
 	/// 0.
 	/// </summary>
-	internal sealed class Ivu : uK {
+	internal class Ivu : uK {
 		private string errorCode = "";
 		
 		private string description = "";

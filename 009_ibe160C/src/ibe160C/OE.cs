@@ -80,6 +80,14 @@ namespace ibe160C {
             return names.ToArray();
         }
 
+        /// <summary>The files of the folder.</summary>
+        public OE[] wQ() {
+            string[] files = System.IO.Directory.Exists(path) ? System.IO.Directory.GetFiles(path) : new string[0];
+            OE[] entries = new OE[files.Length];
+            for (int i = 0; i < files.Length; i++) entries[i] = new OE(files[i]);
+            return entries;
+        }
+
         public override string ToString() { return path; }
     }
 }

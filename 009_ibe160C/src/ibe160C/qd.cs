@@ -9,6 +9,7 @@ namespace ibe160C {
         private bool tagOpen;
         private string charset = "utf-8";
         private string indent = "";
+        private byte[] document = um.X;
 
         public qd(object owner, object context) {
         }
@@ -74,6 +75,29 @@ namespace ibe160C {
             xml.Append(raw);
         }
 
+        /// <summary>Writes text into the open element.</summary>
+        public void G(string text) {
+            CloseTag();
+            xml.Append(System.Security.SecurityElement.Escape(text ?? ""));
+        }
+
+        /// <summary>Writes an element holding the text.</summary>
+        public void M(string name, string ns, string text) {
+            T(name, ns);
+            G(text);
+            C();
+        }
+
+        /// <summary>Closes the elements still open.</summary>
+        public void P() {
+            while (open.Count > 0) C();
+        }
+
+        /// <summary>The document last ended with H().</summary>
+        public byte[] F() {
+            return document;
+        }
+
         /// <summary>Ends the open element.</summary>
         public void C() {
             string name = open.Pop();
@@ -85,7 +109,8 @@ namespace ibe160C {
         /// <summary>Ends the document: closes open elements and writes it out.</summary>
         public void H() {
             while (open.Count > 0) C();
-            if (output != null) output.cz(Kb.b(xml.ToString(), charset));
+            document = Kb.b(xml.ToString(), charset);
+            if (output != null) output.cz(document);
             xml.Length = 0;
         }
     }

@@ -1,4 +1,4 @@
-using InEDICore;
+using ibe160C;
 using System;
 using System.Windows.Forms;
 using System.Drawing.Design;
@@ -11,10 +11,10 @@ namespace nsoftware.InEDI {
 /// Hidden from COM; this editor only serves the design-time property grid.
 /// </summary>
 [ComVisible(false)]
-public class AboutAs4clientTypeEditor : AboutTypeEditorBase {
+public class AboutAs4clientTypeEditor : ibe160C.I {
   public override Object EditValue(ITypeDescriptorContext context, IServiceProvider provider, Object value) {
     // Shows the About dialog for component 86, the same number the licence lookup uses.
-    return EditAbout(86, context, provider, value);}
+    return be(86, context, provider, value);}
 }
 #endregion
 }

@@ -343,7 +343,7 @@ public class As4clientSSLServerAuthenticationEventArgs : EventArgs {
 	/// </summary>
 	public string CertEncoded {
 		// Decodes the bytes again on every access, so cache the string if it is read many times.
-		get { return Core.Encodings.BytesToString(CertEncodedB, Charset); }
+		get { return ibe160C.Kb.U(CertEncodedB, Charset); }
 	}
 
 	/// <summary>
@@ -473,7 +473,7 @@ public class As4clientTransferEventArgs : EventArgs {
 	public string Text {
 		// Decodes TextB with Charset each time it is read; what a null TextB gives depends on
 		// Core.Encodings.BytesToString.
-		get { return Core.Encodings.BytesToString(TextB, Charset); }
+		get { return ibe160C.Kb.U(TextB, Charset); }
 	}
 }
 

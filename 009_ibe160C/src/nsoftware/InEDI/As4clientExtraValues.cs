@@ -1,4 +1,4 @@
-using InEDICore;
+using ibe160C;
 using System;
 using System.Text;
 using System.ComponentModel;
@@ -14,14 +14,14 @@ internal sealed class As4clientExtraValues : LicenseProvider {
   /// </summary>
   public override System.ComponentModel.License GetLicense(System.ComponentModel.LicenseContext context, System.Type type, Object instance, bool allowExceptions) {
     if (context == null) return null;
-    ComponentLicense license = null;
+    Y license = null;
     string key;
     if (context.UsageMode == LicenseUsageMode.Runtime) {
       key = null;
       try { key = context.GetSavedLicenseKey(type, null); } catch (SecurityException) {}
       if (key != null) {
         // The key is passed with a trailing NUL, as bytes in the system default encoding.
-        license = new ComponentLicense(Encoding.Default.GetBytes(key + "\0"));
+        license = new Y(Encoding.Default.GetBytes(key + "\0"));
         As4client client = instance as As4client;
         if (client != null) client.RuntimeLicense = key;
       }
@@ -30,9 +30,9 @@ internal sealed class As4clientExtraValues : LicenseProvider {
     int status = 0;
     key = null;
     // Any lookup failure leaves the key null, and an empty-keyed licence is still returned.
-    try { key = LicenseKeys.GetKey(86, type, ref status); } catch (Exception) {}
+    try { key = n.E(86, type, ref status); } catch (Exception) {}
     if (key != null) context.SetSavedLicenseKey(type, key);
-    return new ComponentLicense(null);
+    return new Y(null);
   }
 
 }

@@ -63,25 +63,25 @@ public class EBDataEnumerator: System.Collections.Generic.IEnumerator<EBData>,Sy
 /// </summary>
 [TypeConverter(typeof(ExpandableObjectConverter))]
 public class EBError : ICloneable, IDisposable, EdiCore.IDescriptive {
-	private EdiCore.EBErrorImpl obj = null;
+	private ibe160C.Ivu obj = null;
 
 	public EBError() {
-		obj = new EdiCore.EBErrorImpl();
+		obj = new ibe160C.Ivu();
 	}
 
 	public EBError(string code, int severity) {
-		obj = new EdiCore.EBErrorImpl(code, severity);
+		obj = new ibe160C.Ivu(code, severity);
 	}
 
 	public EBError(string code, int severity, string detail, string shortDescription) {
-		obj = new EdiCore.EBErrorImpl(code, severity, detail, shortDescription);
+		obj = new ibe160C.Ivu(code, severity, detail, shortDescription);
 	}
 
-	internal EBError(EdiCore.EBErrorImpl obj) {
+	internal EBError(ibe160C.Ivu obj) {
 		this.obj = obj;
 	}
 
-	internal EdiCore.EBErrorImpl Unwrap() {
+	internal ibe160C.Ivu Unwrap() {
 		return obj;
 	}
 
@@ -90,12 +90,12 @@ public class EBError : ICloneable, IDisposable, EdiCore.IDescriptive {
   public string Category {
 	get {
 		try {
-			return obj.GetCategory();
+			return obj.w();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
 	set {
 		try {
-			obj.SetCategory(value);
+			obj.b(value);
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -105,12 +105,12 @@ public class EBError : ICloneable, IDisposable, EdiCore.IDescriptive {
   public string Code {
 	get {
 		try {
-			return obj.GetCode();
+			return obj.S();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
 	set {
 		try {
-			obj.SetCode(value);
+			obj.A(value);
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -120,12 +120,12 @@ public class EBError : ICloneable, IDisposable, EdiCore.IDescriptive {
   public string Description {
 	get {
 		try {
-			return obj.GetDescription();
+			return obj.i();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
 	set {
 		try {
-			obj.SetDescription(value);
+			obj.v(value);
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -135,12 +135,12 @@ public class EBError : ICloneable, IDisposable, EdiCore.IDescriptive {
   public string Detail {
 	get {
 		try {
-			return obj.GetDetail();
+			return obj.l();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
 	set {
 		try {
-			obj.SetDetail(value);
+			obj.l(value);
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -150,12 +150,12 @@ public class EBError : ICloneable, IDisposable, EdiCore.IDescriptive {
   public string Origin {
 	get {
 		try {
-			return obj.GetOrigin();
+			return obj.q();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
 	set {
 		try {
-			obj.SetOrigin(value);
+			obj.C(value);
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -165,12 +165,12 @@ public class EBError : ICloneable, IDisposable, EdiCore.IDescriptive {
   public string RefMessageId {
 	get {
 		try {
-			return obj.GetRefMessageId();
+			return obj.d();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
 	set {
 		try {
-			obj.SetRefMessageId(value);
+			obj.n(value);
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -182,12 +182,12 @@ public class EBError : ICloneable, IDisposable, EdiCore.IDescriptive {
 		try {
 			// The engine stores severity as an int, and it is cast to the enum without a range
 			// check.
-			return (EBSeverityTypes) obj.GetSeverity();
+			return (EBSeverityTypes) obj.b();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
 	set {
 		try {
-			obj.SetSeverity((int) value);
+			obj.w((int) value);
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -197,12 +197,12 @@ public class EBError : ICloneable, IDisposable, EdiCore.IDescriptive {
   public string ShortDescription {
 	get {
 		try {
-			return obj.GetShortDescription();
+			return obj.j();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
 	set {
 		try {
-			obj.SetShortDescription(value);
+			obj.q(value);
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -221,7 +221,7 @@ public class EBError : ICloneable, IDisposable, EdiCore.IDescriptive {
 	/// Clone copies the engine object, so the copy does not share state with this instance.
 	/// </summary>
 	public object Clone() {
-		return new EBError((EdiCore.EBErrorImpl) obj.Clone());
+		return new EBError((ibe160C.Ivu) obj.Clone());
 	}
 
 	[EditorBrowsable(EditorBrowsableState.Never)]
@@ -243,7 +243,7 @@ public class EBError : ICloneable, IDisposable, EdiCore.IDescriptive {
 	}
 }
 /// <summary>
-/// This is a typed view over an engine list that holds EdiCore.EBErrorImpl objects. Values are
+/// This is a typed view over an engine list that holds ibe160C.Ivu objects. Values are
 /// unwrapped on the way in and wrapped in a new EBError on the way out, so two reads of the same
 /// index return different wrapper instances over the same engine object.
 /// </summary>
@@ -350,7 +350,7 @@ public sealed class EBErrorList : ICloneable, System.Collections.Generic.IList<E
   /// </summary>
   private static object Wrap(object o) {
 		if (o is EBError) return o;
-    else return new EBError((EdiCore.EBErrorImpl) o);
+    else return new EBError((ibe160C.Ivu) o);
   }
 
   /// <summary>
@@ -358,7 +358,7 @@ public sealed class EBErrorList : ICloneable, System.Collections.Generic.IList<E
   /// object throws InvalidCastException.
   /// </summary>
   private static object Unwrap(object o) {
-		if (o is EdiCore.EBErrorImpl) return o;
+		if (o is ibe160C.Ivu) return o;
 		else return ((EBError) o).Unwrap();
   }
 
@@ -501,25 +501,25 @@ public class EBErrorEnumerator: System.Collections.Generic.IEnumerator<EBError>,
 /// </summary>
 [TypeConverter(typeof(ExpandableObjectConverter))]
 public class EBProperty : ICloneable, IDisposable, EdiCore.IDescriptive {
-	private EdiCore.EBPropertyImpl obj = null;
+	private ibe160C.IvC obj = null;
 
 	public EBProperty() {
-		obj = new EdiCore.EBPropertyImpl();
+		obj = new ibe160C.IvC();
 	}
 
 	public EBProperty(string name, string value) {
-		obj = new EdiCore.EBPropertyImpl(name, value);
+		obj = new ibe160C.IvC(name, value);
 	}
 
 	public EBProperty(string name, string value, string propertyType) {
-		obj = new EdiCore.EBPropertyImpl(name, value, propertyType);
+		obj = new ibe160C.IvC(name, value, propertyType);
 	}
 
-	internal EBProperty(EdiCore.EBPropertyImpl obj) {
+	internal EBProperty(ibe160C.IvC obj) {
 		this.obj = obj;
 	}
 
-	internal EdiCore.EBPropertyImpl Unwrap() {
+	internal ibe160C.IvC Unwrap() {
 		return obj;
 	}
 
@@ -528,12 +528,12 @@ public class EBProperty : ICloneable, IDisposable, EdiCore.IDescriptive {
   public string Name {
 	get {
 		try {
-			return obj.GetName();
+			return obj.U();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
 	set {
 		try {
-			obj.SetName(value);
+			obj.x(value);
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -543,12 +543,12 @@ public class EBProperty : ICloneable, IDisposable, EdiCore.IDescriptive {
   public string PropertyType {
 	get {
 		try {
-			return obj.GetPropertyType();
+			return obj.K();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
 	set {
 		try {
-			obj.SetPropertyType(value);
+			obj.d(value);
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -558,12 +558,12 @@ public class EBProperty : ICloneable, IDisposable, EdiCore.IDescriptive {
   public string Value {
 	get {
 		try {
-			return obj.GetValue();
+			return obj.H();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
 	set {
 		try {
-			obj.SetValue(value);
+			obj.m(value);
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -582,7 +582,7 @@ public class EBProperty : ICloneable, IDisposable, EdiCore.IDescriptive {
 	/// Clone copies the engine object, so the copy does not share state with this instance.
 	/// </summary>
 	public object Clone() {
-		return new EBProperty((EdiCore.EBPropertyImpl) obj.Clone());
+		return new EBProperty((ibe160C.IvC) obj.Clone());
 	}
 
 	[EditorBrowsable(EditorBrowsableState.Never)]
@@ -602,7 +602,7 @@ public class EBProperty : ICloneable, IDisposable, EdiCore.IDescriptive {
 	}
 }
 /// <summary>
-/// This is a typed view over an engine list that holds EdiCore.EBPropertyImpl objects. Values are
+/// This is a typed view over an engine list that holds ibe160C.IvC objects. Values are
 /// unwrapped on the way in and wrapped in a new EBProperty on the way out, so two reads of the same
 /// index return different wrapper instances over the same engine object.
 /// </summary>
@@ -706,7 +706,7 @@ public sealed class EBPropertyList : ICloneable, System.Collections.Generic.ILis
   /// </summary>
   private static object Wrap(object o) {
 		if (o is EBProperty) return o;
-    else return new EBProperty((EdiCore.EBPropertyImpl) o);
+    else return new EBProperty((ibe160C.IvC) o);
   }
 
   /// <summary>
@@ -714,7 +714,7 @@ public sealed class EBPropertyList : ICloneable, System.Collections.Generic.ILis
   /// object throws InvalidCastException.
   /// </summary>
   private static object Unwrap(object o) {
-		if (o is EdiCore.EBPropertyImpl) return o;
+		if (o is ibe160C.IvC) return o;
 		else return ((EBProperty) o).Unwrap();
   }
 
@@ -853,21 +853,21 @@ public class EBPropertyEnumerator: System.Collections.Generic.IEnumerator<EBProp
 /// </summary>
 [TypeConverter(typeof(ExpandableObjectConverter))]
 public class EBReceipt : ICloneable, IDisposable, EdiCore.IDescriptive {
-	private EdiCore.EBReceiptImpl obj = null;
+	private ibe160C.Ivn obj = null;
 
 	public EBReceipt() {
-		obj = new EdiCore.EBReceiptImpl();
+		obj = new ibe160C.Ivn();
 	}
 
 	public EBReceipt(string refToMessageId, string content) {
-		obj = new EdiCore.EBReceiptImpl(refToMessageId, content);
+		obj = new ibe160C.Ivn(refToMessageId, content);
 	}
 
-	internal EBReceipt(EdiCore.EBReceiptImpl obj) {
+	internal EBReceipt(ibe160C.Ivn obj) {
 		this.obj = obj;
 	}
 
-	internal EdiCore.EBReceiptImpl Unwrap() {
+	internal ibe160C.Ivn Unwrap() {
 		return obj;
 	}
 
@@ -876,7 +876,7 @@ public class EBReceipt : ICloneable, IDisposable, EdiCore.IDescriptive {
   public string Content {
 	get {
 		try {
-			return obj.GetContent();
+			return obj.K();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -886,7 +886,7 @@ public class EBReceipt : ICloneable, IDisposable, EdiCore.IDescriptive {
   public string RefToMessageId {
 	get {
 		try {
-			return obj.GetRefToMessageId();
+			return obj.m();
 		} catch(EdiCore.CoreException e) { throw new InEDIException(e); }
 	}
   }
@@ -905,7 +905,7 @@ public class EBReceipt : ICloneable, IDisposable, EdiCore.IDescriptive {
 	/// Clone copies the engine object, so the copy does not share state with this instance.
 	/// </summary>
 	public object Clone() {
-		return new EBReceipt((EdiCore.EBReceiptImpl) obj.Clone());
+		return new EBReceipt((ibe160C.Ivn) obj.Clone());
 	}
 
 	[EditorBrowsable(EditorBrowsableState.Never)]
@@ -925,7 +925,7 @@ public class EBReceipt : ICloneable, IDisposable, EdiCore.IDescriptive {
 	}
 }
 /// <summary>
-/// This is a typed view over an engine list that holds EdiCore.EBReceiptImpl objects. Values are
+/// This is a typed view over an engine list that holds ibe160C.Ivn objects. Values are
 /// unwrapped on the way in and wrapped in a new EBReceipt on the way out, so two reads of the same
 /// index return different wrapper instances over the same engine object.
 /// </summary>
@@ -1029,7 +1029,7 @@ public sealed class EBReceiptList : ICloneable, System.Collections.Generic.IList
   /// </summary>
   private static object Wrap(object o) {
 		if (o is EBReceipt) return o;
-    else return new EBReceipt((EdiCore.EBReceiptImpl) o);
+    else return new EBReceipt((ibe160C.Ivn) o);
   }
 
   /// <summary>
@@ -1037,7 +1037,7 @@ public sealed class EBReceiptList : ICloneable, System.Collections.Generic.IList
   /// object throws InvalidCastException.
   /// </summary>
   private static object Unwrap(object o) {
-		if (o is EdiCore.EBReceiptImpl) return o;
+		if (o is ibe160C.Ivn) return o;
 		else return ((EBReceipt) o).Unwrap();
   }
 
@@ -1173,6 +1173,8 @@ public class EBReceiptEnumerator: System.Collections.Generic.IEnumerator<EBRecei
 
 
 #region CertExtension
+// CertExtension stays out: nothing creates it (no certificate here lists extensions), and its text form needs the absent CertUtil.
+#if CERT_EXTENSION_TEXT
 /// <summary>
 /// This is a read-only view of a certificate extension. Engine failures are rethrown as
 /// InEDIException.
@@ -1273,6 +1275,7 @@ public class CertExtension : ICloneable, IDisposable, EdiCore.IDescriptive {
 			return false;
 	}
 }
+#endif
 #endregion
 
 }
