@@ -19,6 +19,7 @@ public class LicenceTests
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Rnifsender("YOUR_RUNTIME_LICENSE"));
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Oftpclient("YOUR_RUNTIME_LICENSE"));
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.As4client("YOUR_RUNTIME_LICENSE"));
+        Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Sftp("YOUR_RUNTIME_LICENSE"));
     }
 
     [Fact]

@@ -1,0 +1,236 @@
+namespace ibe160C {
+    // SFTP engine over the SSH.NET SFTP client: upload (from LocalFile or a stream, from StartByte
+    // or appending), download (to LocalFile or a stream), listing, file and folder commands, and
+    // file attributes. RemoteFile is taken under RemotePath unless it starts with "/". Direction
+    // in the transfer events: 0 upload, 1 download.
+    internal class rv : rf {
+        private string localFile = "";
+        private string remoteFile = "";
+        private string remotePath = "";
+        private bool overwrite;
+        private long startByte;
+        private Cl uploadStream, downloadStream;
+        private rP fileAttributes;
+        private CI dirList = new CI();
+        private CI queue = new CI();
+        private bool busy;
+        private rx events;
+
+        public rv(object owner, object context) : base(owner, context) {
+            events = owner as rx;
+        }
+
+        protected override Renci.SshNet.BaseClient MakeClient(Renci.SshNet.ConnectionInfo connection) {
+            return new Renci.SshNet.SftpClient(connection);
+        }
+
+        private Renci.SshNet.SftpClient Sftp() {
+            if (!of()) throw new PA(1110, "Not logged on.");
+            return (Renci.SshNet.SftpClient)ssh;
+        }
+
+        public override void k(int statusCode, string description) {
+            if (events != null) events.FireConnected(statusCode, description);
+        }
+
+        public override void V(int statusCode, string description) {
+            if (events != null) events.FireDisconnected(statusCode, description);
+        }
+
+        public string o() { return localFile; }
+        public new void v(string value) { localFile = value ?? ""; }
+        public string d() { return remoteFile; }
+        public new void w(string value) { remoteFile = value ?? ""; }
+        public bool i() { return overwrite; }
+        public void m(bool value) { overwrite = value; }
+        public long b() { return startByte; }
+        public void d(long value) { startByte = value; }
+        public bool j() { return !busy; }
+        public CI q() { return dirList; }
+        public void fp(Cl stream) { downloadStream = stream; }
+        public void fB(Cl stream) { uploadStream = stream; }
+
+        /// <summary>The remote folder: the server's working folder once logged on.</summary>
+        public string y() { return of() ? Sftp().WorkingDirectory : remotePath; }
+
+        public void fx(string value) {
+            remotePath = value ?? "";
+            if (of() && remotePath.Length > 0) Run(() => Sftp().ChangeDirectory(remotePath), "");
+        }
+
+        private string Remote(string name) {
+            if (name.StartsWith("/") || remotePath.Length == 0) return name;
+            return remotePath.TrimEnd('/') + "/" + name;
+        }
+
+        private void Run(System.Action action, string file) {
+            try {
+                action();
+            } catch (PA) {
+                throw;
+            } catch (Renci.SshNet.Common.SftpPathNotFoundException ex) {
+                throw new PA(ex, 1120, "No such file: " + file);
+            } catch (Renci.SshNet.Common.SftpPermissionDeniedException ex) {
+                throw new PA(ex, 1121, "Permission denied: " + file);
+            } catch (System.Exception ex) {
+                throw new PA(ex, 1122, "SFTP error: " + ex.Message);
+            }
+        }
+
+        /// <summary>Queues a local/remote pair for the next Upload or Download.</summary>
+        public void S(string local, string remote) { queue.Add(new string[] { local ?? "", remote ?? "" }); }
+        public void kw() { queue.Clear(); }
+
+        private System.Collections.Generic.List<string[]> Transfers() {
+            System.Collections.Generic.List<string[]> pairs = new System.Collections.Generic.List<string[]>();
+            foreach (string[] pair in queue) pairs.Add(pair);
+            if (pairs.Count == 0) pairs.Add(new string[] { localFile, remoteFile });
+            queue.Clear();
+            return pairs;
+        }
+
+        public void kj() { foreach (string[] pair in Transfers()) Upload(pair[0], pair[1], false); }
+        public void kF() { foreach (string[] pair in Transfers()) Upload(pair[0], pair[1], true); }
+        public new void kk() { foreach (string[] pair in Transfers()) Download(pair[0], pair[1]); }
+
+        private void Upload(string local, string remote, bool append) {
+            Renci.SshNet.SftpClient sftp = Sftp();
+            if (Pb.Dp(remote)) throw new PA(1111, "RemoteFile is required.");
+            System.IO.Stream source = uploadStream != null ? (System.IO.Stream)uploadStream : null;
+            if (source == null && Pb.Dp(local)) throw new PA(1112, "LocalFile or an upload stream is required.");
+            busy = true;
+            try {
+                Run(() => {
+                    if (source == null) source = System.IO.File.OpenRead(local);
+                    if (startByte > 0 && source.CanSeek) source.Seek(startByte, System.IO.SeekOrigin.Begin);
+                    System.IO.FileMode mode = append ? System.IO.FileMode.Append : startByte > 0 ? System.IO.FileMode.OpenOrCreate : System.IO.FileMode.Create;
+                    using (System.IO.Stream target = sftp.Open(Remote(remote), mode, System.IO.FileAccess.Write)) {
+                        if (!append && startByte > 0) target.Seek(startByte, System.IO.SeekOrigin.Begin);
+                        Copy(0, local, remote, source, target, source.CanSeek ? source.Length : -1);
+                    }
+                }, remote);
+            } finally {
+                if (source != null && uploadStream == null) source.Dispose();
+                busy = false;
+            }
+        }
+
+        private void Download(string local, string remote) {
+            Renci.SshNet.SftpClient sftp = Sftp();
+            if (Pb.Dp(remote)) throw new PA(1111, "RemoteFile is required.");
+            if (downloadStream == null && Pb.Dp(local)) throw new PA(1112, "LocalFile or a download stream is required.");
+            if (downloadStream == null && startByte == 0 && !overwrite && System.IO.File.Exists(local)) throw new PA(1113, "Local file already exists: " + local);
+            busy = true;
+            System.IO.Stream target = downloadStream;
+            try {
+                Run(() => {
+                    using (Renci.SshNet.Sftp.SftpFileStream source = sftp.Open(Remote(remote), System.IO.FileMode.Open, System.IO.FileAccess.Read)) {
+                        if (startByte > 0) source.Seek(startByte, System.IO.SeekOrigin.Begin);
+                        if (target == null) target = new System.IO.FileStream(local, startByte > 0 ? System.IO.FileMode.Append : System.IO.FileMode.Create, System.IO.FileAccess.Write);
+                        Copy(1, local, remote, source, target, source.Length);
+                    }
+                }, remote);
+            } finally {
+                if (target != null && downloadStream == null) target.Dispose();
+                busy = false;
+            }
+        }
+
+        private void Copy(int direction, string local, string remote, System.IO.Stream source, System.IO.Stream target, long length) {
+            if (events != null) events.FireStartTransfer(direction, local, remote);
+            byte[] buffer = new byte[32768];
+            long done = 0;
+            int read;
+            while ((read = source.Read(buffer, 0, buffer.Length)) > 0) {
+                target.Write(buffer, 0, read);
+                done += read;
+                bool[] cancel = { false };
+                if (events != null) events.FireTransfer(direction, local, remote, done, length > 0 ? (int)(done * 100 / length) : 0, Pb.o(buffer, 0, read), cancel);
+                if (cancel[0]) throw new PA(1114, "Transfer canceled.");
+            }
+            target.Flush();
+            if (events != null) events.FireEndTransfer(direction, local, remote);
+        }
+
+        /// <summary>Lists RemotePath (RemoteFile, when set, is a file mask with * and ?).</summary>
+        public void kq() {
+            Renci.SshNet.SftpClient sftp = Sftp();
+            dirList.Clear();
+            string folder = remotePath.Length > 0 ? remotePath : sftp.WorkingDirectory;
+            string mask = Pb.Dp(remoteFile) ? "*" : remoteFile;
+            System.Text.RegularExpressions.Regex match = new System.Text.RegularExpressions.Regex("^" + System.Text.RegularExpressions.Regex.Escape(mask).Replace("\\*", ".*").Replace("\\?", ".") + "$");
+            Run(() => {
+                foreach (Renci.SshNet.Sftp.ISftpFile entry in sftp.ListDirectory(folder)) {
+                    if (entry.Name == "." || entry.Name == ".." || !match.IsMatch(entry.Name)) continue;
+                    rP attributes = new rP(entry.Attributes);
+                    string line = attributes.Line(entry.Name);
+                    dirList.Add(line);
+                    if (events != null) events.FireDirList(line, entry.Name, entry.IsDirectory, entry.Length, entry.LastWriteTime.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
+                }
+            }, folder);
+        }
+
+        public void fS(string file) { Renci.SshNet.SftpClient sftp = Sftp(); Run(() => sftp.DeleteFile(Remote(file)), file); }
+        public void fi(string folder) { Renci.SshNet.SftpClient sftp = Sftp(); Run(() => sftp.CreateDirectory(Remote(folder)), folder); }
+        public void fK(string folder) { Renci.SshNet.SftpClient sftp = Sftp(); Run(() => sftp.DeleteDirectory(Remote(folder)), folder); }
+
+        /// <summary>Renames RemoteFile to the new name.</summary>
+        public void fl(string newName) {
+            Renci.SshNet.SftpClient sftp = Sftp();
+            Run(() => sftp.RenameFile(Remote(remoteFile), Remote(newName)), remoteFile);
+            remoteFile = newName;
+        }
+
+        /// <summary>Whether RemoteFile is there.</summary>
+        public bool ko() {
+            Renci.SshNet.SftpClient sftp = Sftp();
+            bool exists = false;
+            Run(() => exists = sftp.Exists(Remote(remoteFile)), remoteFile);
+            return exists;
+        }
+
+        /// <summary>The attributes of RemoteFile (those set with fw, until they are applied).</summary>
+        public rP kd() {
+            if (fileAttributes != null || !of() || Pb.Dp(remoteFile)) return fileAttributes;
+            rP attributes = null;
+            Run(() => attributes = new rP(Sftp().GetAttributes(Remote(remoteFile))), remoteFile);
+            return attributes;
+        }
+
+        public void fw(rP value) { fileAttributes = value; }
+
+        /// <summary>Applies the attributes set with fw to RemoteFile.</summary>
+        public void ks() {
+            Renci.SshNet.SftpClient sftp = Sftp();
+            if (fileAttributes == null) throw new PA(1115, "No file attributes are set.");
+            Run(() => {
+                Renci.SshNet.Sftp.SftpFileAttributes attributes = sftp.GetAttributes(Remote(remoteFile));
+                fileAttributes.ApplyTo(attributes);
+                sftp.SetAttributes(Remote(remoteFile), attributes);
+            }, remoteFile);
+            fileAttributes = null;
+        }
+
+        // Raw SSH packets belong to SSH.NET, which gives no access to them.
+        public string Dg(byte[] packet) { throw RawPackets(); }
+        public byte[] DU(string packet) { throw RawPackets(); }
+        public string S(byte[] payload, string field) { throw RawPackets(); }
+        public byte[] x(byte[] payload, string field) { throw RawPackets(); }
+        public byte[] F(byte[] payload, string fieldType, string fieldValue) { throw RawPackets(); }
+
+        private static PA RawPackets() {
+            return new PA(1116, "SSH packets are handled by the SSH library and cannot be read or built here.");
+        }
+
+        public override void ca() {
+            base.ca();
+            localFile = remoteFile = remotePath = "";
+            overwrite = false;
+            startByte = 0;
+            uploadStream = downloadStream = null;
+            fileAttributes = null;
+            dirList.Clear();
+            queue.Clear();
+        }
+    }
+}
