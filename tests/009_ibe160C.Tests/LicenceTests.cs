@@ -20,6 +20,7 @@ public class LicenceTests
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Oftpclient("YOUR_RUNTIME_LICENSE"));
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.As4client("YOUR_RUNTIME_LICENSE"));
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Sftp("YOUR_RUNTIME_LICENSE"));
+        Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Profilemgr("YOUR_RUNTIME_LICENSE"));
     }
 
     [Fact]

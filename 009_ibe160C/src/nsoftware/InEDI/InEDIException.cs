@@ -16,6 +16,10 @@ namespace nsoftware.InEDI {
       code = e.U();
     }
 
+    internal InEDIException(Exception cause, int code, string message) : base(message, cause) {
+      this.code = code;
+    }
+
     internal InEDIException(EngineInternal.EngineException e) : base(e.Message, e) {
       code = e.GetCode();
     }

@@ -59,17 +59,17 @@ namespace nsoftware.InEDI {
 		obj.SetURL("");
 	} catch (InEDIException ex) {}
 
-	if (CoreComponent.IsLicenseFree()) {
+	if (ibe160C.um.T()) {
 		rtk_pass = true;
 	} else if (rtk != null) {
 		this.rtk = rtk;
-		Security.Unlock(99, typeof(Profilemgr), rtk);
+		ibe160C.n.s(99, typeof(Profilemgr), rtk);
 		rtk_pass = true;
 	} else if (GetHttpContext() != null && LicenseManager.CurrentContext.UsageMode == LicenseUsageMode.Runtime) {
 		lock(typeof(LicenseManager)) {
 			LicenseContext old_context = LicenseManager.CurrentContext;
 			try {
-				LicenseManager.CurrentContext = new HttpLicenseContext();
+				LicenseManager.CurrentContext = new ibe160C.f();
 				LicenseManager.LockContext(licenseManagerLock);
 				LicenseManager.Validate(typeof(Profilemgr), this);
 			} catch (Exception) {
@@ -101,7 +101,7 @@ namespace nsoftware.InEDI {
 		get {  if ( !(rtk == null || rtk.Length <= 0) ) return rtk;
 		try {
 			int status = 0;
-			rtk = Security.check(99, typeof(Profilemgr), ref status);
+			rtk = ibe160C.n.E(99, typeof(Profilemgr), ref status);
 		} catch (Exception ex) {  }
 		return rtk == null ? "" : rtk; }
 		set {
@@ -133,14 +133,14 @@ namespace nsoftware.InEDI {
 	public void FireError(int errorCode, string description) {
 		if (OnError != null) {
 			ProfilemgrErrorEventArgs e = new ProfilemgrErrorEventArgs();
-			e.Charset = ((CoreComponent)obj).GetRuntimeCharset();
+			e.Charset = ((ibe160C.um)obj).S();
 			e._ErrorCode = errorCode; e._Description = description;
 			try {
 				if (invoker != null && invoker.InvokeRequired) {
 					lock(syncObj) {
 					System.IAsyncResult asyncResult = invoker.BeginInvoke(OnError, new object[] { this, e });
 					while (!asyncResult.IsCompleted)
-						ThreadUtil.Wait(syncObj, 10);
+						ibe160C.wx.J(syncObj, 10);
 					invoker.EndInvoke(asyncResult);
 					}
 				}
@@ -162,14 +162,14 @@ namespace nsoftware.InEDI {
 	public void FirePartner(string partnerIdentifier, string partnerURL) {
 		if (OnPartner != null) {
 			ProfilemgrPartnerEventArgs e = new ProfilemgrPartnerEventArgs();
-			e.Charset = ((CoreComponent)obj).GetRuntimeCharset();
+			e.Charset = ((ibe160C.um)obj).S();
 			e._partnerIdentifier = partnerIdentifier; e._partnerURL = partnerURL;
 			try {
 				if (invoker != null && invoker.InvokeRequired) {
 					lock(syncObj) {
 					System.IAsyncResult asyncResult = invoker.BeginInvoke(OnPartner, new object[] { this, e });
 					while (!asyncResult.IsCompleted)
-						ThreadUtil.Wait(syncObj, 10);
+						ibe160C.wx.J(syncObj, 10);
 					invoker.EndInvoke(asyncResult);
 					}
 				}
@@ -178,7 +178,7 @@ namespace nsoftware.InEDI {
 				InEDIException ex = new InEDIException(ex2, -1, "External application error: " + ex2.Message);
 				if (OnError != null) {
 					ProfilemgrErrorEventArgs e1 = new ProfilemgrErrorEventArgs();
-					e1._ErrorCode = ex.ErrorCode;
+					e1._ErrorCode = ex.Code;
 					e1._Description = ex.Message;
 					OnError(this, e1);
 				}
@@ -197,14 +197,14 @@ namespace nsoftware.InEDI {
 	public void FirePartnerDirectory(string name, string[] directory) {
 		if (OnPartnerDirectory != null) {
 			ProfilemgrPartnerDirectoryEventArgs e = new ProfilemgrPartnerDirectoryEventArgs();
-			e.Charset = ((CoreComponent)obj).GetRuntimeCharset();
+			e.Charset = ((ibe160C.um)obj).S();
 			e._Name = name; e._Directory = directory[0];
 			try {
 				if (invoker != null && invoker.InvokeRequired) {
 					lock(syncObj) {
 					System.IAsyncResult asyncResult = invoker.BeginInvoke(OnPartnerDirectory, new object[] { this, e });
 					while (!asyncResult.IsCompleted)
-						ThreadUtil.Wait(syncObj, 10);
+						ibe160C.wx.J(syncObj, 10);
 					invoker.EndInvoke(asyncResult);
 					}
 				}
@@ -213,7 +213,7 @@ namespace nsoftware.InEDI {
 				InEDIException ex = new InEDIException(ex2, -1, "External application error: " + ex2.Message);
 				if (OnError != null) {
 					ProfilemgrErrorEventArgs e1 = new ProfilemgrErrorEventArgs();
-					e1._ErrorCode = ex.ErrorCode;
+					e1._ErrorCode = ex.Code;
 					e1._Description = ex.Message;
 					OnError(this, e1);
 				}
@@ -233,14 +233,14 @@ namespace nsoftware.InEDI {
 	public void FireProperty(string propName, string propValue) {
 		if (OnProperty != null) {
 			ProfilemgrPropertyEventArgs e = new ProfilemgrPropertyEventArgs();
-			e.Charset = ((CoreComponent)obj).GetRuntimeCharset();
+			e.Charset = ((ibe160C.um)obj).S();
 			e._propName = propName; e._propValue = propValue;
 			try {
 				if (invoker != null && invoker.InvokeRequired) {
 					lock(syncObj) {
 					System.IAsyncResult asyncResult = invoker.BeginInvoke(OnProperty, new object[] { this, e });
 					while (!asyncResult.IsCompleted)
-						ThreadUtil.Wait(syncObj, 10);
+						ibe160C.wx.J(syncObj, 10);
 					invoker.EndInvoke(asyncResult);
 					}
 				}
@@ -249,7 +249,7 @@ namespace nsoftware.InEDI {
 				InEDIException ex = new InEDIException(ex2, -1, "External application error: " + ex2.Message);
 				if (OnError != null) {
 					ProfilemgrErrorEventArgs e1 = new ProfilemgrErrorEventArgs();
-					e1._ErrorCode = ex.ErrorCode;
+					e1._ErrorCode = ex.Code;
 					e1._Description = ex.Message;
 					OnError(this, e1);
 				}
@@ -283,7 +283,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true), Category("ProfileMgr"), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), Description("Certificate used for encryption or decryption."), Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 	public Certificate EncryptionCert {
 		get {
-			try { CertificateData a = obj.GetEncryptionCert(); return a == null ? null : new Certificate(a); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
+			try { ibe160C.nq a = obj.GetEncryptionCert(); return a == null ? null : new Certificate(a); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
 		}
 		set {
 			try { obj.SetEncryptionCert(value == null ? null : value.Unwrap()); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
@@ -296,7 +296,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true), Category("ProfileMgr"), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), Description("Certificate used for signing or signature validation."), Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 	public Certificate SigningCert {
 		get {
-			try { CertificateData a = obj.GetSigningCert(); return a == null ? null : new Certificate(a); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
+			try { ibe160C.nq a = obj.GetSigningCert(); return a == null ? null : new Certificate(a); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
 		}
 		set {
 			try { obj.SetSigningCert(value == null ? null : value.Unwrap()); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
@@ -309,7 +309,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true), Category("ProfileMgr"), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), Description("Certificate used for secure communication over SSL."), Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 	public Certificate SSLCert {
 		get {
-			try { CertificateData a = obj.GetSSLCert(); return a == null ? null : new Certificate(a); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
+			try { ibe160C.nq a = obj.GetSSLCert(); return a == null ? null : new Certificate(a); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
 		}
 		set {
 			try { obj.SetSSLCert(value == null ? null : value.Unwrap()); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
@@ -516,44 +516,44 @@ namespace nsoftware.InEDI {
 	}
 
 	public string Config(string configurationString) {
-		if (!rtk_pass) { Security.Unlock(99, typeof(Profilemgr), rtk); rtk_pass = true; }
-		if (configurationString == "NodeID") { return InEDIJavaImpl.GetMachineNodeID(); }
-		try { return ((CoreComponent)this.obj).Config(configurationString); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
+		if (!rtk_pass) { ibe160C.n.s(99, typeof(Profilemgr), rtk); rtk_pass = true; }
+		if (configurationString == "NodeID") { return ibe160C.J.m(); }
+		try { return ((ibe160C.um)this.obj).F(configurationString); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
 	}
 	public void DeleteProfile(string partnerOrganization) {
-		if (!rtk_pass) { Security.Unlock(99, typeof(Profilemgr), rtk); rtk_pass = true; }
+		if (!rtk_pass) { ibe160C.n.s(99, typeof(Profilemgr), rtk); rtk_pass = true; }
 		try { this.obj.DeleteProfile(partnerOrganization); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
 	}
 	public string GetProperty(string propName) {
-		if (!rtk_pass) { Security.Unlock(99, typeof(Profilemgr), rtk); rtk_pass = true; }
+		if (!rtk_pass) { ibe160C.n.s(99, typeof(Profilemgr), rtk); rtk_pass = true; }
 		try { return this.obj.GetProperty(propName); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
 	}
 	public string GetTPInfo(string partnerOrganization) {
-		if (!rtk_pass) { Security.Unlock(99, typeof(Profilemgr), rtk); rtk_pass = true; }
+		if (!rtk_pass) { ibe160C.n.s(99, typeof(Profilemgr), rtk); rtk_pass = true; }
 		try { return this.obj.GetTPInfo(partnerOrganization); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
 	}
 	public void ListPartners() {
-		if (!rtk_pass) { Security.Unlock(99, typeof(Profilemgr), rtk); rtk_pass = true; }
+		if (!rtk_pass) { ibe160C.n.s(99, typeof(Profilemgr), rtk); rtk_pass = true; }
 		try { this.obj.ListPartners(); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
 	}
 	public void ListProperties() {
-		if (!rtk_pass) { Security.Unlock(99, typeof(Profilemgr), rtk); rtk_pass = true; }
+		if (!rtk_pass) { ibe160C.n.s(99, typeof(Profilemgr), rtk); rtk_pass = true; }
 		try { this.obj.ListProperties(); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
 	}
 	public void LoadProfile(string partnerOrganization) {
-		if (!rtk_pass) { Security.Unlock(99, typeof(Profilemgr), rtk); rtk_pass = true; }
+		if (!rtk_pass) { ibe160C.n.s(99, typeof(Profilemgr), rtk); rtk_pass = true; }
 		try { this.obj.LoadProfile(partnerOrganization); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
 	}
 	public void Reset() {
-		if (!rtk_pass) { Security.Unlock(99, typeof(Profilemgr), rtk); rtk_pass = true; }
+		if (!rtk_pass) { ibe160C.n.s(99, typeof(Profilemgr), rtk); rtk_pass = true; }
 		try { this.obj.Reset(); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
 	}
 	public void SaveProfile(string partnerOrganization) {
-		if (!rtk_pass) { Security.Unlock(99, typeof(Profilemgr), rtk); rtk_pass = true; }
+		if (!rtk_pass) { ibe160C.n.s(99, typeof(Profilemgr), rtk); rtk_pass = true; }
 		try { this.obj.SaveProfile(partnerOrganization); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
 	}
 	public void SetProperty(string propName, string propValue) {
-		if (!rtk_pass) { Security.Unlock(99, typeof(Profilemgr), rtk); rtk_pass = true; }
+		if (!rtk_pass) { ibe160C.n.s(99, typeof(Profilemgr), rtk); rtk_pass = true; }
 		try { this.obj.SetProperty(propName, propValue); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
 	}
 }}

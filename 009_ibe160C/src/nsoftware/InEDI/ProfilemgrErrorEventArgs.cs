@@ -1,5 +1,4 @@
 using System;
-using Global;
 
 namespace nsoftware.InEDI{
   /// <summary>
