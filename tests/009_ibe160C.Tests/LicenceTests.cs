@@ -21,6 +21,7 @@ public class LicenceTests
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.As4client("YOUR_RUNTIME_LICENSE"));
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Sftp("YOUR_RUNTIME_LICENSE"));
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Profilemgr("YOUR_RUNTIME_LICENSE"));
+        Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Oftpserver("YOUR_RUNTIME_LICENSE"));
     }
 
     [Fact]

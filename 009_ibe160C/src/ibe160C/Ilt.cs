@@ -82,13 +82,13 @@ namespace ibe160C
 		private int certIndex = 0;
 		private CA fileDateTime = null;
 		private string sendingFileDateTime = "";
-		private IlS outgoingStartFile = new IlS();
-		private IlS incomingStartFile = new IlS();
-		private Ild localSession = new Ild();
-		private Ild remoteSession = new Ild();
-		private IEb outgoingReceipt = new IEb();
-		private IEb incomingReceipt = new IEb();
-		private Ilz endSession = new Ilz();
+		private OftpStartFile outgoingStartFile = new OftpStartFile();
+		private OftpStartFile incomingStartFile = new OftpStartFile();
+		private OftpStartSession localSession = new OftpStartSession();
+		private OftpStartSession remoteSession = new OftpStartSession();
+		private OftpEndResponse outgoingReceipt = new OftpEndResponse();
+		private OftpEndResponse incomingReceipt = new OftpEndResponse();
+		private OftpEndSession endSession = new OftpEndSession();
 		private string partnerSsid = "";
 		private string partnerPassword = "";
 		private string answerReasonCode = "";
@@ -118,9 +118,9 @@ namespace ibe160C
 			uploadStream = stream;
 		}
 
-		public IlS A() { return incomingStartFile; }
-		public Ild w() { return localSession; }
-		public Ild m() { return remoteSession; }
+		public OftpStartFile A() { return incomingStartFile; }
+		public OftpStartSession w() { return localSession; }
+		public OftpStartSession m() { return remoteSession; }
 		public int d() { return certIndex; }
 		public void x(int index) { certIndex = index; }
 
@@ -364,17 +364,17 @@ namespace ibe160C
 			SendCommand(82);
 		}
 
-		public bool tm() { return localSession.j(); }
-		public void KU(bool value) { localSession.T(value); }
+		public bool tm() { return localSession.HasAuthentication(); }
+		public void KU(bool value) { localSession.SetAuthentication(value); }
 
-		public string tf() { return localSession.F(); }
-		public void Kc(string value) { localSession.m(value); }
+		public string tf() { return localSession.GetPassword(); }
+		public void Kc(string value) { localSession.SetPassword(value); }
 
 		public string td() { return destination; }
 		public void KQ(string value) { destination = value; }
 
-		public string tO() { return localSession.K(); }
-		public void KD(string value) { localSession.K(value); }
+		public string tO() { return localSession.GetSsidCode(); }
+		public void KD(string value) { localSession.SetSsidCode(value); }
 
 		public bool tH() { return signedReceipt; }
 		public void KR(bool value) { signedReceipt = value; }
@@ -391,8 +391,8 @@ namespace ibe160C
 		public string ts() { return partnerSsid; }
 		public void KI(string value) { partnerSsid = value; }
 
-		public int te() { return localSession.U(); }
-		public void Ka(int value) { localSession.C(value); }
+		public int te() { return localSession.GetCredit(); }
+		public void Ka(int value) { localSession.SetCredit(value); }
 
 		public bool tp() { return vl() != 3; }
 
@@ -400,7 +400,7 @@ namespace ibe160C
 		public void KE(int value)
 		{
 			protocolVersion = value;
-			localSession.G(value);
+			localSession.SetLevel(value);
 		}
 
 		public string ti()
@@ -430,8 +430,8 @@ namespace ibe160C
 
 		public void Kp(bool value)
 		{
-			outgoingReceipt.U(value);
-			incomingReceipt.U(value);
+			outgoingReceipt.SetIncludeCreator(value);
+			incomingReceipt.SetIncludeCreator(value);
 		}
 
 		public string tr() { return localFiles.Length > 0 ? localFiles[0] : ""; }
@@ -439,8 +439,8 @@ namespace ibe160C
 		public string tL() { return localFileNameFormat; }
 		public void Kz(string value) { localFileNameFormat = value; }
 
-		public int tc() { return outgoingReceipt.r(); }
-		public string tq() { return outgoingReceipt.b(); }
+		public int tc() { return outgoingReceipt.GetReasonCode(); }
+		public string tq() { return outgoingReceipt.GetReasonText(); }
 
 		private void CheckSecurityParams(int mode)
 		{
@@ -518,15 +518,15 @@ namespace ibe160C
 
 		public void s(string virtualFile, string dateTime, string destination, string originator, string creator, int reasonCode, string reasonText, string fileHash, string signature)
 		{
-			outgoingReceipt.T(virtualFile);
-			outgoingReceipt.w(dateTime, protocolVersion);
-			outgoingReceipt.P(destination);
-			outgoingReceipt.j(originator);
-			outgoingReceipt.d(creator);
-			outgoingReceipt.m(reasonCode);
-			outgoingReceipt.i(reasonText);
-			outgoingReceipt.S(fileHash);
-			outgoingReceipt.y(signature);
+			outgoingReceipt.SetVirtualFileName(virtualFile);
+			outgoingReceipt.SetDateTime(dateTime, protocolVersion);
+			outgoingReceipt.SetDestination(destination);
+			outgoingReceipt.SetOriginator(originator);
+			outgoingReceipt.SetCreator(creator);
+			outgoingReceipt.SetReasonCode(reasonCode);
+			outgoingReceipt.SetReasonText(reasonText);
+			outgoingReceipt.SetFileHash(fileHash);
+			outgoingReceipt.SetSignature(signature);
 			receiptAcknowledged = false;
 			FK(4);
 			while (!receiptAcknowledged) fp();
@@ -582,9 +582,9 @@ namespace ibe160C
 			{
 				if (field.r())
 				{
-					return localSession.v();
+					return localSession.GetRestart();
 				}
-				localSession.F(field.U());
+				localSession.SetRestart(field.U());
 			}
 			else if (field.w("RestartPosition"))
 			{
@@ -678,9 +678,9 @@ namespace ibe160C
 			{
 				if (field.r())
 				{
-					return "" + localSession.m();
+					return "" + localSession.GetSendReceive();
 				}
-				localSession.H(field.m());
+				localSession.SetSendReceive(field.m());
 			}
 			else if (field.w("SendingFileDateTime"))
 			{
@@ -691,7 +691,7 @@ namespace ibe160C
 			{
 				if (field.w("ReceivedFileDateTime") && field.r())
 				{
-					return incomingStartFile.r() + incomingStartFile.G();
+					return incomingStartFile.GetVirtualFileDate() + incomingStartFile.GetVirtualFileTime();
 				}
 				return base.cs(field);
 			}
@@ -755,7 +755,7 @@ namespace ibe160C
 							{
 								fp();
 							}
-							if (outgoingReceipt.r() != 0)
+							if (outgoingReceipt.GetReasonCode() != 0)
 							{
 								SendCommand(78);
 							}
@@ -765,8 +765,8 @@ namespace ibe160C
 							}
 							if (parentClass != null && parentClass.w())
 							{
-								v(outgoingReceipt.m(), outgoingReceipt.K(parentClass.m()), outgoingReceipt.S(), outgoingReceipt.U(), outgoingReceipt.T(),
-									outgoingReceipt.r(), outgoingReceipt.b(), new string[] { outgoingReceipt.j() }, outgoingReceipt.C(), 1);
+								v(outgoingReceipt.GetVirtualFileName(), outgoingReceipt.GetFormattedDateTime(parentClass.m()), outgoingReceipt.GetDestination(), outgoingReceipt.GetOriginator(), outgoingReceipt.GetCreator(),
+									outgoingReceipt.GetReasonCode(), outgoingReceipt.GetReasonText(), new string[] { outgoingReceipt.GetFileHashString() }, outgoingReceipt.GetSignatureString(), 1);
 							}
 							break;
 						case 6:
@@ -919,11 +919,11 @@ namespace ibe160C
 						}
 						encryptor.o();
 						byte[] encrypted = encryptor.jE();
-						Ilr response = new Ilr(true);
-						response.S("A");
-						response.m(encrypted.Length >> 8 & 255);
-						response.m(encrypted.Length & 255);
-						response.y(encrypted);
+						OftpPacket response = new OftpPacket(true);
+						response.WriteString("A");
+						response.Write(encrypted.Length >> 8 & 255);
+						response.Write(encrypted.Length & 255);
+						response.Write(encrypted);
 						WritePacket(response);
 						challengeNonce = challenge;
 						break;
@@ -937,7 +937,7 @@ namespace ibe160C
 					{
 						if (sendReceipt)
 						{
-							outgoingReceipt.b(incomingStartFile);
+							outgoingReceipt.CopyFrom(incomingStartFile);
 							FK(4);
 						}
 						endFileReceived = false;
@@ -1050,67 +1050,67 @@ namespace ibe160C
 
 		private void BuildStartFile()
 		{
-			outgoingStartFile.v();
-			outgoingStartFile.x(virtualFileName);
-			outgoingStartFile.d(fileDateTime, protocolVersion);
-			outgoingStartFile.e(destination);
-			outgoingStartFile.C(originator);
-			outgoingStartFile.y((UseFileSecurity() || UseCompression()) ? 0 : recordFormat);
-			outgoingStartFile.v(IEl.x(recordFormat, UseCompression() || UseFileSecurity(), maxRecordSize));
-			if (sendingFileDateTime.Length > 0) outgoingStartFile.m(sendingFileDateTime, protocolVersion);
+			outgoingStartFile.Reset();
+			outgoingStartFile.SetVirtualFileName(virtualFileName);
+			outgoingStartFile.SetDateTime(fileDateTime, protocolVersion);
+			outgoingStartFile.SetDestination(destination);
+			outgoingStartFile.SetOriginator(originator);
+			outgoingStartFile.SetFileFormat((UseFileSecurity() || UseCompression()) ? 0 : recordFormat);
+			outgoingStartFile.SetMaxRecordSize(IEl.x(recordFormat, UseCompression() || UseFileSecurity(), maxRecordSize));
+			if (sendingFileDateTime.Length > 0) outgoingStartFile.SetDateTime(sendingFileDateTime, protocolVersion);
 
 			if (protocolVersion != 3)
 			{
-				outgoingStartFile.r(GetUploadSizeInKB() + 1);
-				outgoingStartFile.o(restartPosition);
+				outgoingStartFile.SetFileSize(GetUploadSizeInKB() + 1);
+				outgoingStartFile.SetRestartPosition(restartPosition);
 			}
 			else
 			{
-				outgoingStartFile.r(GetUploadSizeInKB() + 1);
-				outgoingStartFile.q(GetUploadSizeInKB() + 1);
-				outgoingStartFile.o(restartPosition);
-				outgoingStartFile.K(securityLevel);
+				outgoingStartFile.SetFileSize(GetUploadSizeInKB() + 1);
+				outgoingStartFile.SetOriginalFileSize(GetUploadSizeInKB() + 1);
+				outgoingStartFile.SetRestartPosition(restartPosition);
+				outgoingStartFile.SetSecurityLevel(securityLevel);
 				if (UseFileSecurity() || UseSignedReceipt())
 				{
 					switch (encryptionAlgorithm)
 					{
 						case 0:
-							if (receiptHashAlgorithm == 0) outgoingStartFile.H(1);
-							else if (receiptHashAlgorithm == 1) outgoingStartFile.H(3);
-							else if (receiptHashAlgorithm == 2) outgoingStartFile.H(5);
+							if (receiptHashAlgorithm == 0) outgoingStartFile.SetCipherSuite(1);
+							else if (receiptHashAlgorithm == 1) outgoingStartFile.SetCipherSuite(3);
+							else if (receiptHashAlgorithm == 2) outgoingStartFile.SetCipherSuite(5);
 							else throw new PA(682, "Invalid receipt hash algorithm.");
 							break;
 						case 1:
-							if (receiptHashAlgorithm == 0) outgoingStartFile.H(2);
-							else if (receiptHashAlgorithm == 1) outgoingStartFile.H(4);
-							else if (receiptHashAlgorithm == 2) outgoingStartFile.H(6);
+							if (receiptHashAlgorithm == 0) outgoingStartFile.SetCipherSuite(2);
+							else if (receiptHashAlgorithm == 1) outgoingStartFile.SetCipherSuite(4);
+							else if (receiptHashAlgorithm == 2) outgoingStartFile.SetCipherSuite(6);
 							else throw new PA(682, "Invalid receipt hash algorithm.");
 							break;
 					}
 				}
 				else
 				{
-					outgoingStartFile.H(0);
+					outgoingStartFile.SetCipherSuite(0);
 				}
-				outgoingStartFile.T(UseCompression() ? 1 : 0);
+				outgoingStartFile.SetCompression(UseCompression() ? 1 : 0);
 				if (UseFileSecurity() || UseCompression())
 				{
-					outgoingStartFile.Z(1);
+					outgoingStartFile.SetEnvelopingFormat(1);
 				}
 				else
 				{
-					outgoingStartFile.Z(0);
+					outgoingStartFile.SetEnvelopingFormat(0);
 				}
-				outgoingStartFile.F(UseSignedReceipt() ? "Y" : "N");
-				outgoingStartFile.w(fileDescription);
+				outgoingStartFile.SetSignedEerpRequest(UseSignedReceipt() ? "Y" : "N");
+				outgoingStartFile.SetDescription(fileDescription);
 			}
 		}
 
-		private void WritePacket(Ilr packet)
+		private void WritePacket(OftpPacket packet)
 		{
-			packet.x();
-			n(packet.Q, 1);
-			UpdatePacketState(1, packet.Q);
+			packet.UpdateLength();
+			n(packet.GetBytes(), 1);
+			UpdatePacketState(1, packet.GetBytes());
 		}
 
 		private Cl PrepareOutgoingStream(Cl inputStream)
@@ -1218,7 +1218,7 @@ namespace ibe160C
 			{
 				inputStream.EV();
 				OE resultFile = new OE(currentFile);
-				wx.a(currentFile, Path.Combine(resultFile.w(), fileName + ".processed"));
+				wx.W(resultFile, new OE(Path.Combine(resultFile.w(), fileName + ".processed")));
 				encodedFile = resultFile.wv();
 				inputStream = null;
 			}
@@ -1234,7 +1234,7 @@ namespace ibe160C
 			sendDigest.x();
 			bytesSent = 0L;
 			string dateTime = ti();
-			b(1, new string[] { localFile }, virtualFileName, dateTime, outgoingStartFile.x(), outgoingStartFile.j());
+			b(1, new string[] { localFile }, virtualFileName, dateTime, outgoingStartFile.GetDestination(), outgoingStartFile.GetOriginator());
 			Cl input = uploadStream;
 			try
 			{
@@ -1251,7 +1251,7 @@ namespace ibe160C
 
 					if (UseSignedReceipt() && !IsRelayedFile())
 					{
-						outgoingStartFile.DU();
+						outgoingStartFile.InitHash();
 					}
 
 					processedFile = "";
@@ -1264,15 +1264,15 @@ namespace ibe160C
 					byte[] record = (recordSize > 0) ? new byte[recordSize] : new byte[4096];
 					CE recordReader = new CE(input);
 					input = recordReader;
-					Ilr dataBuild = new Ilr(true);
-					dataBuild.S("D");
+					OftpPacket dataBuild = new OftpPacket(true);
+					dataBuild.WriteString("D");
 					while (true)
 					{
 						readCount = input.ca(record);
 						if (readCount < 0)
 							break;
 						int byteNumber = 0;
-						int maxPayloadSize = localSession.G();
+						int maxPayloadSize = localSession.GetBufferSize();
 						bytesSent += readCount;
 						while (byteNumber < readCount)
 						{
@@ -1282,7 +1282,7 @@ namespace ibe160C
 								return;
 							}
 							int packetLen = Math.Min(63, readCount - byteNumber);
-							packetLen = Math.Min(packetLen, maxPayloadSize - (dataBuild.r() + 1));
+							packetLen = Math.Min(packetLen, maxPayloadSize - (dataBuild.PayloadLength() + 1));
 							bool endOfRecord = recordSize != 0 && byteNumber + packetLen >= readCount;
 							if (endOfRecord)
 							{
@@ -1292,33 +1292,33 @@ namespace ibe160C
 							{
 								endOfRecord = byteNumber + packetLen >= readCount && !recordReader.T();
 							}
-							dataBuild.w(EncodeSubrecordHeader(endOfRecord, false, packetLen));
+							dataBuild.Write(EncodeSubrecordHeader(endOfRecord, false, packetLen));
 
 							if (UseSignedReceipt() && !IsRelayedFile())
 							{
-								outgoingStartFile.es(Pb.o(record, byteNumber, packetLen));
+								outgoingStartFile.UpdateHash(Pb.o(record, byteNumber, packetLen));
 							}
 
-							dataBuild.e(record, byteNumber, packetLen);
+							dataBuild.Write(record, byteNumber, packetLen);
 							byteNumber += packetLen;
 
-							if (dataBuild.r() >= maxPayloadSize)
+							if (dataBuild.PayloadLength() >= maxPayloadSize)
 							{
 								lock (adf)
 								{
 									WritePacket(dataBuild);
 								}
 								int remaining = readCount - byteNumber;
-								Q(1, sentFile, virtualFileName, dateTime, outgoingStartFile.x(), outgoingStartFile.j(), bytesSent - remaining, um.X);
-								dataBuild = new Ilr(true);
-								dataBuild.S("D");
+								Q(1, sentFile, virtualFileName, dateTime, outgoingStartFile.GetDestination(), outgoingStartFile.GetOriginator(), bytesSent - remaining, um.X);
+								dataBuild = new OftpPacket(true);
+								dataBuild.WriteString("D");
 							}
 						}
 					}
-					if (dataBuild.r() > 1)
+					if (dataBuild.PayloadLength() > 1)
 					{
 						WritePacket(dataBuild);
-						Q(1, sentFile, virtualFileName, dateTime, outgoingStartFile.x(), outgoingStartFile.j(), bytesSent, um.X);
+						Q(1, sentFile, virtualFileName, dateTime, outgoingStartFile.GetDestination(), outgoingStartFile.GetOriginator(), bytesSent, um.X);
 					}
 				}
 				catch (Exception exc)
@@ -1343,11 +1343,11 @@ namespace ibe160C
 				}
 				if (UseSignedReceipt() && !IsRelayedFile())
 				{
-					outgoingStartFile.Dk();
+					outgoingStartFile.FinishHash();
 				}
 			}
 
-			x(1, localFile, virtualFileName, dateTime, outgoingStartFile.x(), outgoingStartFile.j(), 0, "", bytesSent, outgoingStartFile.w(), new bool[] { true });
+			x(1, localFile, virtualFileName, dateTime, outgoingStartFile.GetDestination(), outgoingStartFile.GetOriginator(), 0, "", bytesSent, outgoingStartFile.GetFileHashString(), new bool[] { true });
 			SendCommand(84);
 		}
 
@@ -1362,12 +1362,12 @@ namespace ibe160C
 
 		private void SendEndSession(int reasonCode, string reasonText)
 		{
-			Ilr packet = new Ilr(true);
-			endSession.v(reasonCode);
-			endSession.o(reasonText);
-			endSession.m(packet, protocolVersion);
+			OftpPacket packet = new OftpPacket(true);
+			endSession.SetReasonCode(reasonCode);
+			endSession.SetReasonText(reasonText);
+			endSession.Write(packet, protocolVersion);
 			WritePacket(packet);
-			endSession.j();
+			endSession.Reset();
 		}
 
 		private void SendCommand(int command)
@@ -1376,95 +1376,95 @@ namespace ibe160C
 			{
 				throw new PA(688, "NERPs are unsupported in protocol version 1.2 and 1.3.");
 			}
-			Ilr packet = new Ilr(true);
+			OftpPacket packet = new OftpPacket(true);
 			try
 			{
 				switch (command)
 				{
 					case 22:
-						packet.S("IODETTE FTP READY ");
-						packet.y(um.K);
-						packet.x();
+						packet.WriteString("IODETTE FTP READY ");
+						packet.Write(um.K);
+						packet.UpdateLength();
 						break;
 					case 88:
-						localSession.o(packet);
+						localSession.Write(packet);
 						break;
 					case 72:
-						outgoingStartFile.v(packet, protocolVersion);
+						outgoingStartFile.Write(packet, protocolVersion);
 						break;
 					case 82:
-						packet.S("R");
+						packet.WriteString("R");
 						break;
 					case 67:
-						packet.S("C");
-						packet.o("", 2, "Reserved");
+						packet.WriteString("C");
+						packet.WriteField("", 2, "Reserved");
 						break;
 					case 50:
 						if (protocolVersion == 3)
 						{
-							packet.S("2");
-							packet.U(0L, 17, "");
+							packet.WriteString("2");
+							packet.WriteNumber(0L, 17, "");
 						}
 						else
 						{
-							packet.S("2");
-							packet.U(0L, 9, "");
+							packet.WriteString("2");
+							packet.WriteNumber(0L, 9, "");
 						}
 						break;
 					case 51:
-						packet.S("3");
-						packet.S(answerReasonCode);
-						packet.S(retryIndicator ? "Y" : "N");
+						packet.WriteString("3");
+						packet.WriteString(answerReasonCode);
+						packet.WriteString(retryIndicator ? "Y" : "N");
 						if (protocolVersion == 3)
 						{
-							packet.U(answerReasonText.Length, 3, "Answer Reason Length");
-							packet.S(answerReasonText);
+							packet.WriteNumber(answerReasonText.Length, 3, "Answer Reason Length");
+							packet.WriteString(answerReasonText);
 						}
 						break;
 					case 53:
-						packet.S("5");
-						packet.U(99L, 2, "");
+						packet.WriteString("5");
+						packet.WriteNumber(99L, 2, "");
 						break;
 					case 52:
-						packet.S("4");
-						packet.S(sendReceipt ? "Y" : "N");
+						packet.WriteString("4");
+						packet.WriteString(sendReceipt ? "Y" : "N");
 						if (!sendReceipt) state = 2;
 						break;
 					case 84:
 						if (protocolVersion == 3)
 						{
-							packet.S("T");
-							packet.U(recordCount, 17, "");
-							packet.U(bytesSent, 17, "Total Sent");
+							packet.WriteString("T");
+							packet.WriteNumber(recordCount, 17, "");
+							packet.WriteNumber(bytesSent, 17, "Total Sent");
 						}
 						else
 						{
-							packet.S("T");
-							packet.U(recordCount, 9, "");
-							packet.U(bytesSent, 12, "Total Sent");
+							packet.WriteString("T");
+							packet.WriteNumber(recordCount, 9, "");
+							packet.WriteNumber(bytesSent, 12, "Total Sent");
 						}
 						break;
 					case 80:
-						packet.S("P");
+						packet.WriteString("P");
 						break;
 					case 70:
-						endSession.m(packet, protocolVersion);
-						endSession.j();
+						endSession.Write(packet, protocolVersion);
+						endSession.Reset();
 						break;
 					case 69:
 						{
 							nq receiptCert = UseSignedReceipt() ? K(4) : null;
-							outgoingReceipt.T(packet, protocolVersion, receiptCert, adf, IsRelayedFile());
+							outgoingReceipt.WriteEerp(packet, protocolVersion, receiptCert, adf, IsRelayedFile());
 							break;
 						}
 					case 78:
 						{
 							nq receiptCert = UseSignedReceipt() ? K(4) : null;
-							outgoingReceipt.b(packet, protocolVersion, receiptCert, adf, IsRelayedFile());
+							outgoingReceipt.WriteNerp(packet, protocolVersion, receiptCert, adf, IsRelayedFile());
 							break;
 						}
 					case 74:
-						packet.S("J");
+						packet.WriteString("J");
 						break;
 				}
 				WritePacket(packet);
@@ -1483,26 +1483,26 @@ namespace ibe160C
 
 		private void ProcessStartSession()
 		{
-			remoteSession.F(packetBuffer, 4);
-			KE(remoteSession.y());
-			partnerSsid = remoteSession.K();
-			partnerPassword = remoteSession.F();
-			localSession.P(remoteSession.G());
-			localSession.F(remoteSession.v());
-			if (remoteSession.U() > 999)
+			remoteSession.Parse(packetBuffer, 4);
+			KE(remoteSession.GetLevel());
+			partnerSsid = remoteSession.GetSsidCode();
+			partnerPassword = remoteSession.GetPassword();
+			localSession.SetBufferSize(remoteSession.GetBufferSize());
+			localSession.SetRestart(remoteSession.GetRestart());
+			if (remoteSession.GetCredit() > 999)
 			{
 				throw new PA(671, "OFTP protocol error.");
 			}
-			Ka(remoteSession.U());
+			Ka(remoteSession.GetCredit());
 			if (protocolVersion == 3)
 			{
-				KU(remoteSession.j());
+				KU(remoteSession.HasAuthentication());
 			}
 		}
 
 		private void ProcessAuthChallenge()
 		{
-			int length = Ilr.e(packetBuffer[5], packetBuffer[6]);
+			int length = OftpPacket.ToInt16(packetBuffer[5], packetBuffer[6]);
 			byte[] challenge = Pb.o(packetBuffer, 7, 7 + length);
 			tO decryptor = new tO(new IEI(this), new object());
 			try
@@ -1518,9 +1518,9 @@ namespace ibe160C
 				FireError(671, "Authentication failed: " + PA.G(exc));
 				throw new PA(671, "Authentication failed: " + PA.G(exc));
 			}
-			Ilr response = new Ilr(true);
-			response.S("S");
-			response.y(decryptor.jE());
+			OftpPacket response = new OftpPacket(true);
+			response.WriteString("S");
+			response.Write(decryptor.jE());
 			WritePacket(response);
 		}
 
@@ -1528,37 +1528,37 @@ namespace ibe160C
 		{
 			fileIncoming = true;
 			endFileReceived = false;
-			incomingStartFile.m(packetBuffer, 4, protocolVersion);
-			originator = incomingStartFile.j();
-			destination = incomingStartFile.x();
-			recordFormat = incomingStartFile.n();
+			incomingStartFile.Parse(packetBuffer, 4, protocolVersion);
+			originator = incomingStartFile.GetOriginator();
+			destination = incomingStartFile.GetDestination();
+			recordFormat = incomingStartFile.GetFileFormat();
 			if (recordFormat == 2 || recordFormat == 3)
 			{
 				recordCount = 0;
 			}
-			maxRecordSize = incomingStartFile.i();
+			maxRecordSize = incomingStartFile.GetMaxRecordSize();
 			if (protocolVersion == 3)
 			{
-				restartPosition = incomingStartFile.Dv();
-				securityLevel = incomingStartFile.DD();
-				compress = incomingStartFile.Dr() == 1;
-				signedReceipt = Pb.fq(incomingStartFile.y(), "Y");
-				fileDescription = incomingStartFile.m();
+				restartPosition = incomingStartFile.GetRestartPosition();
+				securityLevel = incomingStartFile.GetSecurityLevel();
+				compress = incomingStartFile.GetCompression() == 1;
+				signedReceipt = Pb.fq(incomingStartFile.GetSignedEerpRequest(), "Y");
+				fileDescription = incomingStartFile.GetDescription();
 			}
 			else
 			{
-				restartPosition = incomingStartFile.Dv();
+				restartPosition = incomingStartFile.GetRestartPosition();
 			}
-			localFiles[0] = (downloadDirectory.Length <= 0) ? "" : GetDownloadPath(incomingStartFile.ee(localFileNameFormat));
+			localFiles[0] = (downloadDirectory.Length <= 0) ? "" : GetDownloadPath(String.IsNullOrEmpty(localFileNameFormat) ? incomingStartFile.GetSafeVirtualFileName() : incomingStartFile.ReplaceMacros(localFileNameFormat));
 
 			bool[] accept = new bool[] { true };
 			bool[] overwriteFile = new bool[] { overwrite };
 			int[] reasonCode = new int[1];
 			string[] reasonText = new string[] { "" };
-			c(incomingStartFile.e(), incomingStartFile.ex(parentClass.m()), incomingStartFile.x(), incomingStartFile.j(), accept, localFiles, overwriteFile, reasonCode, reasonText);
+			c(incomingStartFile.GetVirtualFileName(), incomingStartFile.FormatDate(parentClass.m()), incomingStartFile.GetDestination(), incomingStartFile.GetOriginator(), accept, localFiles, overwriteFile, reasonCode, reasonText);
 			if (UseSignedReceipt() && !IsRelayedFile())
 			{
-				incomingStartFile.DU();
+				incomingStartFile.InitHash();
 			}
 			overwrite = overwriteFile[0];
 			answerReasonCode = "";
@@ -1583,7 +1583,7 @@ namespace ibe160C
 			}
 			else
 			{
-				b(0, localFiles, incomingStartFile.e(), incomingStartFile.ex(parentClass.m()), incomingStartFile.x(), incomingStartFile.j());
+				b(0, localFiles, incomingStartFile.GetVirtualFileName(), incomingStartFile.FormatDate(parentClass.m()), incomingStartFile.GetDestination(), incomingStartFile.GetOriginator());
 				creditCounter = 0;
 				SendCommand(50);
 			}
@@ -1638,17 +1638,17 @@ namespace ibe160C
 
 		private void ProcessEndToEndResponse()
 		{
-			incomingReceipt.w(packetBuffer, 4, protocolVersion);
-			KQ(incomingReceipt.S());
-			Kt(incomingReceipt.U());
-			string[] fileHash = new string[] { incomingReceipt.j() };
-			v(incomingReceipt.m(), incomingReceipt.K(parentClass.m()), incomingReceipt.S(), incomingReceipt.U(), incomingReceipt.T(),
-				incomingReceipt.r(), incomingReceipt.b(), fileHash, incomingReceipt.C(), 0);
+			incomingReceipt.ParseEerp(packetBuffer, 4, protocolVersion);
+			KQ(incomingReceipt.GetDestination());
+			Kt(incomingReceipt.GetOriginator());
+			string[] fileHash = new string[] { incomingReceipt.GetFileHashString() };
+			v(incomingReceipt.GetVirtualFileName(), incomingReceipt.GetFormattedDateTime(parentClass.m()), incomingReceipt.GetDestination(), incomingReceipt.GetOriginator(), incomingReceipt.GetCreator(),
+				incomingReceipt.GetReasonCode(), incomingReceipt.GetReasonText(), fileHash, incomingReceipt.GetSignatureString(), 0);
 			byte[] expectedHash = Pb.j(fileHash[0]);
-			byte[] signature = incomingReceipt.K();
+			byte[] signature = incomingReceipt.GetSignature();
 			if (expectedHash.Length > 0 && !IsRelayedFile())
 			{
-				if (!Pf.G(expectedHash, incomingReceipt.d()))
+				if (!Pf.G(expectedHash, incomingReceipt.GetFileHash()))
 				{
 					FireError(682, "Invalid hash.");
 				}
@@ -1670,17 +1670,17 @@ namespace ibe160C
 
 		private void ProcessNegativeEndResponse()
 		{
-			incomingReceipt.m(packetBuffer, 4, protocolVersion);
-			KQ(incomingReceipt.S());
-			Kt(incomingReceipt.U());
-			string[] fileHash = new string[] { incomingReceipt.j() };
-			v(incomingReceipt.m(), incomingReceipt.K(parentClass.m()), incomingReceipt.S(), incomingReceipt.U(), incomingReceipt.T(),
-				incomingReceipt.r(), incomingReceipt.b(), fileHash, incomingReceipt.C(), 0);
+			incomingReceipt.ParseNerp(packetBuffer, 4, protocolVersion);
+			KQ(incomingReceipt.GetDestination());
+			Kt(incomingReceipt.GetOriginator());
+			string[] fileHash = new string[] { incomingReceipt.GetFileHashString() };
+			v(incomingReceipt.GetVirtualFileName(), incomingReceipt.GetFormattedDateTime(parentClass.m()), incomingReceipt.GetDestination(), incomingReceipt.GetOriginator(), incomingReceipt.GetCreator(),
+				incomingReceipt.GetReasonCode(), incomingReceipt.GetReasonText(), fileHash, incomingReceipt.GetSignatureString(), 0);
 			byte[] expectedHash = Pb.j(fileHash[0]);
-			byte[] signature = incomingReceipt.K();
+			byte[] signature = incomingReceipt.GetSignature();
 			if (expectedHash.Length > 0 && !IsRelayedFile())
 			{
-				if (!Pf.G(expectedHash, incomingReceipt.d()))
+				if (!Pf.G(expectedHash, incomingReceipt.GetFileHash()))
 				{
 					FireError(682, "Invalid hash.");
 				}
@@ -1700,7 +1700,7 @@ namespace ibe160C
 			}
 			if (!IsRelayedFile())
 			{
-				string message = IEl.Qf(incomingReceipt.r());
+				string message = IEl.Qf(incomingReceipt.GetReasonCode());
 				FireError(671, message);
 			}
 		}
@@ -1832,7 +1832,7 @@ namespace ibe160C
 				pos++;
 				if (UseSignedReceipt() && !IsRelayedFile())
 				{
-					incomingStartFile.es(Pb.o(packetBuffer, pos, length));
+					incomingStartFile.UpdateHash(Pb.o(packetBuffer, pos, length));
 				}
 				WriteReceivedData(packetBuffer, pos, length);
 				pos += length;
@@ -1843,15 +1843,15 @@ namespace ibe160C
 			}
 			if (IsBatchedProgress())
 			{
-				Q(0, localFiles[0], incomingStartFile.e(), incomingStartFile.ex(parentClass.m()), incomingStartFile.x(), incomingStartFile.j(), bytesReceived, um.X);
+				Q(0, localFiles[0], incomingStartFile.GetVirtualFileName(), incomingStartFile.FormatDate(parentClass.m()), incomingStartFile.GetDestination(), incomingStartFile.GetOriginator(), bytesReceived, um.X);
 			}
 			if (creditCounter >= te())
 			{
 				try
 				{
-					Ilr credit = new Ilr(true);
-					credit.S("C");
-					credit.o("", 2, "Reserved");
+					OftpPacket credit = new OftpPacket(true);
+					credit.WriteString("C");
+					credit.WriteField("", 2, "Reserved");
 					WritePacket(credit);
 					creditCounter = 0;
 				}
@@ -1866,7 +1866,7 @@ namespace ibe160C
 		{
 			if (UseSignedReceipt() && !IsRelayedFile())
 			{
-				incomingStartFile.Dk();
+				incomingStartFile.FinishHash();
 			}
 			try
 			{
@@ -1887,12 +1887,12 @@ namespace ibe160C
 			}
 			sendReceipt = true;
 			bool[] receipt = new bool[] { sendReceipt };
-			x(0, localFiles[0], incomingStartFile.e(), incomingStartFile.ex(parentClass.m()), incomingStartFile.x(), incomingStartFile.j(),
-				outgoingReceipt.r(), outgoingReceipt.b(), bytesReceived, incomingStartFile.w(), receipt);
+			x(0, localFiles[0], incomingStartFile.GetVirtualFileName(), incomingStartFile.FormatDate(parentClass.m()), incomingStartFile.GetDestination(), incomingStartFile.GetOriginator(),
+				outgoingReceipt.GetReasonCode(), outgoingReceipt.GetReasonText(), bytesReceived, incomingStartFile.GetFileHashString(), receipt);
 			sendReceipt = receipt[0];
-			if (incomingStartFile.Dj() && incomingStartFile.x().Equals(localSession.K()))
+			if (incomingStartFile.IsKnownFileName() && incomingStartFile.GetDestination().Equals(localSession.GetSsidCode()))
 			{
-				d(localFiles[0], incomingStartFile.Dx());
+				d(localFiles[0], incomingStartFile.GetKnownFileNameIndex());
 			}
 			endFileReceived = true;
 			inTransfer = false;
@@ -1926,8 +1926,8 @@ namespace ibe160C
 					}
 					catch (Exception exc)
 					{
-						outgoingReceipt.m(33);
-						outgoingReceipt.i(IEl.Qf(33));
+						outgoingReceipt.SetReasonCode(33);
+						outgoingReceipt.SetReasonText(IEl.Qf(33));
 						FireError(671, 33 + ":" + IEl.Qf(33) + " (" + PA.G(exc) + ")");
 						failed = true;
 					}
@@ -1959,8 +1959,8 @@ namespace ibe160C
 					}
 					catch (Exception exc)
 					{
-						outgoingReceipt.m(32);
-						outgoingReceipt.i(IEl.Qf(32));
+						outgoingReceipt.SetReasonCode(32);
+						outgoingReceipt.SetReasonText(IEl.Qf(32));
 						FireError(671, 32 + ":" + IEl.Qf(32) + " (" + PA.G(exc) + ")");
 						failed = true;
 					}
@@ -2015,8 +2015,8 @@ namespace ibe160C
 					}
 					catch (Exception exc)
 					{
-						outgoingReceipt.m(31);
-						outgoingReceipt.i(IEl.Qf(31));
+						outgoingReceipt.SetReasonCode(31);
+						outgoingReceipt.SetReasonText(IEl.Qf(31));
 						FireError(671, 31 + ":" + IEl.Qf(31) + " (" + PA.G(exc) + ")");
 						failed = true;
 					}
@@ -2057,7 +2057,7 @@ namespace ibe160C
 					else
 					{
 						if (overwrite) new OE(targetFile).P();
-						if (!wx.a(sourceFile, targetFile))
+						if (!wx.W(new OE(sourceFile), new OE(targetFile)))
 						{
 							FireError(679, "Error processing file: Failed to move the result file from '" + sourceFile + "' to '" + targetFile + "'.");
 							throw new PA(679, "Error processing file: Failed to move the result file from '" + sourceFile + "' to '" + targetFile + "'.");
@@ -2096,7 +2096,7 @@ namespace ibe160C
 				string currentFile = (tempReceiveFile.Length > 0) ? tempReceiveFile : localFiles[0];
 				if (!IsBatchedProgress())
 				{
-					Q(0, currentFile, incomingStartFile.e(), incomingStartFile.ex(parentClass.m()), incomingStartFile.x(), incomingStartFile.j(), bytesReceived, Pb.o(data, offset, length));
+					Q(0, currentFile, incomingStartFile.GetVirtualFileName(), incomingStartFile.FormatDate(parentClass.m()), incomingStartFile.GetDestination(), incomingStartFile.GetOriginator(), bytesReceived, Pb.o(data, offset, length));
 				}
 				if (outputFile != null)
 				{
@@ -2126,7 +2126,7 @@ namespace ibe160C
 						else
 						{
 							readState = 1;
-							int packetLength = Pb.C(headerBuffer, 1, 3);
+							int packetLength = (int)Pb.m(headerBuffer, 1, 3);
 							packetBuffer = new byte[packetLength];
 							Ov.t(headerBuffer, 0, packetBuffer, 0, headerBuffer.Length);
 							Ba(packetLength - headerPos);

@@ -25,6 +25,13 @@ namespace ibe160C {
             return new OE(file);
         }
 
+        /// <summary>Creates a new empty file prefix*.suffix in the system's temporary folder.</summary>
+        public static OE o(string prefix, string suffix) {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), prefix + System.Guid.NewGuid().ToString("N") + "." + suffix);
+            System.IO.File.WriteAllBytes(file, um.X);
+            return new OE(file);
+        }
+
         /// <summary>The path as given.</summary>
         public string ww() { return path; }
 

@@ -555,7 +555,7 @@ namespace ibe160C
                 envelopingFormat = int.Parse(Pb.U(bytes, pos + 160, 1));
                 signedEerpRequest = Pb.U(bytes, pos + 161, 1);
                 int s = int.Parse(Pb.U(bytes, pos + 162, 3));
-                description = (s > 0 ? Pb.z(bytes, pos + 165, s) : "");
+                description = (s > 0 ? Pb.F(bytes, pos + 165, s) : "");
             }
         }
 

@@ -165,6 +165,16 @@ namespace ibe160C {
             return DG(Dj(hex));
         }
     
+        /// <summary>Text of length bytes from offset, one character a byte.</summary>
+        public static string U(byte[] data, int offset, int length) { return Latin1.GetString(data, offset, length); }
+
+        /// <summary>Big-endian number of length bytes from offset.</summary>
+        public static long m(byte[] data, int offset, int length) {
+            long value = 0;
+            for (int i = 0; i < length; i++) value = (value << 8) | data[offset + i];
+            return value;
+        }
+
         /// <summary>length bytes of data from offset as UTF-8 text.</summary>
         public static string F(byte[] data, int offset, int length) { return System.Text.Encoding.UTF8.GetString(data, offset, length); }
     }

@@ -4,6 +4,9 @@ namespace ibe160C {
         /// <summary>An empty byte array.</summary>
         public static readonly byte[] X = new byte[0];
 
+        /// <summary>The carriage return that ends OFTP commands.</summary>
+        public static readonly byte[] K = new byte[] { 13 };
+
         /// <summary>A line end.</summary>
         public static readonly byte[] acy = new byte[] { 13, 10 };
 

@@ -33,10 +33,20 @@ namespace ibe160C {
             return System.Threading.Thread.CurrentThread;
         }
 
-        /// <summary>Moves a file (replacing the target).</summary>
-        public static void W(OE source, OE target) {
-            if (System.IO.File.Exists(target.ww())) System.IO.File.Delete(target.ww());
-            System.IO.File.Move(source.ww(), target.ww());
+        /// <summary>Moves a file (replacing the target); whether it was moved.</summary>
+        public static bool W(OE source, OE target) {
+            try {
+                if (System.IO.File.Exists(target.ww())) System.IO.File.Delete(target.ww());
+                System.IO.File.Move(source.ww(), target.ww());
+                return true;
+            } catch (System.Exception ex) when (ex is System.IO.IOException || ex is System.UnauthorizedAccessException) {
+                return false;
+            }
+        }
+
+        /// <summary>Wakes the threads waiting (J) on the object.</summary>
+        public static void i(object locked) {
+            lock (locked) System.Threading.Monitor.PulseAll(locked);
         }
     
         /// <summary>A text reader over the stream in the named character set.</summary>

@@ -210,7 +210,7 @@ namespace nsoftware.InEDIInt {
       if (sink != null) sink.FireStartTransfer(Sent, local, name, date, serverSFIDCode, clientSFIDCode);
       long kilobytes = (data.Length + 1023) / 1024;
       Send("H" + Field(name, 26) + Field("", 3) + date.Substring(0, 8) + date.Substring(8, 10) + Field("", 8) + Field(serverSFIDCode, 25) + Field(clientSFIDCode, 25)
-        + format + Number(maxRecordSize, 5) + Number(kilobytes, 13) + Number(kilobytes, 13) + Number(0, 17) + "00" + "00" + "0" + "0" + "N", new byte[] { 0, 0 });
+        + format + Number(maxRecordSize, 5) + Number(kilobytes, 13) + Number(kilobytes, 13) + Number(0, 17) + "00" + "00" + "0" + "0" + "N" + Number(0, 3));
       byte[] answer = Read();
       if (answer[0] == '3') {
         int reason = int.Parse(Text(answer, 1, 2));

@@ -1,0 +1,9 @@
+namespace ibe160C {
+  // Connection events a TCP server engine (nz) raises on the component that owns it.
+  internal interface IJb {
+    void FireConnectionRequest(string address, int port, bool[] accept);
+    void FireConnected(string connectionId, int statusCode, string description);
+    void FireDisconnected(string connectionId, int statusCode, string description);
+    void FireError(string connectionId, int errorCode, string description);
+  }
+}

@@ -1,0 +1,17 @@
+namespace ibe160C {
+    // Forms of an OFTP command for the PITrail event: with the SSID password masked, and without
+    // the 4-byte stream transmission header.
+    internal static class IlK {
+        /// <summary>An SSID command (after its header) with its 8-byte password masked.</summary>
+        public static byte[] HU(byte[] packet) {
+            byte[] masked = Pb.G(packet);
+            for (int i = 4 + 27; i < 4 + 35 && i < masked.Length; i++) masked[i] = (byte)'*';
+            return masked;
+        }
+
+        /// <summary>The command without its stream transmission header.</summary>
+        public static byte[] Hg(byte[] packet) {
+            return packet.Length <= 4 ? um.X : Pb.o(packet, 4, packet.Length - 4);
+        }
+    }
+}

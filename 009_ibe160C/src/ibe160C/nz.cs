@@ -1,0 +1,107 @@
+namespace ibe160C {
+    // TCP server engine: listens on LocalHost:LocalPort (backlog ConnectionBacklog), and as DoEvents
+    // runs accepts the connections waiting (ConnectionRequest may refuse them) and processes what
+    // has arrived on each. The engines over it make the connection objects (Connect).
+    internal abstract class nz : Jd {
+        private System.Net.Sockets.TcpListener listener;
+        private int backlog = 5;
+        private int nextId;
+        private readonly IJb events;
+        protected readonly System.Collections.Generic.Dictionary<string, nP> connections = new System.Collections.Generic.Dictionary<string, nP>();
+
+        protected nz(object owner, object context) : base(owner, context) {
+            events = owner as IJb;
+        }
+
+        public new int w() { return backlog; }
+        public void U(int value) { backlog = value; }
+        public bool n() { return listener != null; }
+
+        /// <summary>The port listened on (the one the system gave for port 0).</summary>
+        public new int EE() {
+            return listener == null ? base.EE() : ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        /// <summary>The open connections by id.</summary>
+        public System.Collections.IDictionary q() { return connections; }
+
+        protected nP Connection(string id) {
+            nP connection;
+            if (id == null || !connections.TryGetValue(id, out connection)) throw new PA(1130, "No such connection: " + id);
+            return connection;
+        }
+
+        /// <summary>Starts (true) or stops (false) listening.</summary>
+        public virtual void Ec(bool value) {
+            if (value == (listener != null)) return;
+            if (!value) {
+                listener.Stop();
+                listener = null;
+                return;
+            }
+            try {
+                listener = new System.Net.Sockets.TcpListener(Ec().Length > 0 ? System.Net.IPAddress.Parse(Ec()) : System.Net.IPAddress.Any, base.EE());
+                listener.Start(backlog);
+            } catch (System.Exception ex) {
+                listener = null;
+                throw new PA(ex, 1108, "Cannot listen on port " + base.EE() + ": " + ex.Message);
+            }
+        }
+
+        /// <summary>The connection object for an accepted socket.</summary>
+        protected abstract nP Connect(System.Net.Sockets.Socket socket, string id);
+
+        /// <summary>Accepts the connections waiting and processes what has arrived on each.</summary>
+        public new void fl() {
+            lock (adf()) {
+                while (listener != null && listener.Pending()) Accept(listener.AcceptSocket());
+                foreach (nP connection in new System.Collections.Generic.List<nP>(connections.Values)) {
+                    try {
+                        connection.ReadWaiting(0);
+                    } catch (PA ex) {
+                        ConnectionError(connection.amd, ex.U(), ex.w());
+                    }
+                }
+            }
+        }
+
+        private void Accept(System.Net.Sockets.Socket socket) {
+            System.Net.IPEndPoint remote = (System.Net.IPEndPoint)socket.RemoteEndPoint;
+            bool[] accept = { true };
+            if (events != null) events.FireConnectionRequest(remote.Address.ToString(), remote.Port, accept);
+            if (!accept[0]) {
+                socket.Close();
+                return;
+            }
+            string id = (++nextId).ToString();
+            nP connection = Connect(socket, id);
+            connection.amd = id;
+            connections[id] = connection;
+            if (events != null) events.FireConnected(id, 0, "Connected.");
+            try {
+                connection.Eg();
+            } catch (PA ex) {
+                ConnectionError(id, ex.U(), ex.w());
+            }
+        }
+
+        internal void ConnectionError(string id, int code, string description) {
+            if (events != null) events.FireError(id, code, description);
+        }
+
+        internal void Closed(string id) {
+            connections.Remove(id);
+        }
+
+        internal void Disconnected(string id, int code, string description) {
+            if (events != null) events.FireDisconnected(id, code, description);
+        }
+
+        public override void ca() {
+            Ec(false);
+            foreach (nP connection in new System.Collections.Generic.List<nP>(connections.Values)) connection.ov();
+            backlog = 5;
+            base.ca();
+        }
+    }
+}
