@@ -14,7 +14,9 @@ namespace ibe160C {
         private string trustedCertsData = "http://www.odette.org/TSL/TSL_OFTP2.XML";
         private bool friendlyLogFormat = true, deleteOnError = true, failOnUntrustedCert = true, fireEndResponseOnSend = true;
         private bool disconnectAfterEndSession = true, allowRouting = true, simplifyTransferEvent, sendCDAfterEFPA, maskSensitive = true;
-        private int certificateType, recipientCertificateType;
+        private int certificateType, recipientCertificateType, followRedirects;
+        private int exchangeCertStoreType = 8;
+        private string exchangeCertSubject = "*";
         private readonly System.Collections.Generic.Dictionary<int, nq> certificates = new System.Collections.Generic.Dictionary<int, nq>();
         private CI trustedCerts = new CI();
         /// <summary>Whether a stream a connection sends from is closed once sent.</summary>
@@ -53,15 +55,12 @@ namespace ibe160C {
 
         /// <summary>Checks a certificate against TrustedCerts (none: any passes); an untrusted one fails (690) or is reported.</summary>
         public void U(nq cert) {
-            if (trustedCerts.j() == 0 || cert == null) return;
-            Kx check = new Kx();
-            CI authorities = new CI();
-            foreach (nq trusted in trustedCerts) authorities.Add(trusted);
-            check.K(authorities);
-            if (check.U(cert) == 0) return;
-            string message = "The certificate " + cert.pT() + " is not trusted.";
-            if (failOnUntrustedCert) throw new PA(690, message);
-            FireError(690, message);
+            try {
+                IEv.U(cert, trustedCerts);
+            } catch (PA ex) {
+                if (failOnUntrustedCert) throw new PA(690, ex.w());
+                FireError(690, ex.w());
+            }
         }
 
         public int y() { return recipientCertificateType; }
@@ -112,37 +111,20 @@ namespace ibe160C {
             Oftp(connectionId).tz();
         }
 
-        /// <summary>Sends the certificate (a file, or a blob of one or more certificates) as the certificate exchange file of the type.</summary>
+        /// <summary>Sends the certificate in the store (of ExchangeCertStoreType, the one matching ExchangeCertSubject) as the certificate exchange file of the type.</summary>
         public void x(string connectionId, string clientSFIDCode, string certificateStore, int certificateExchangeType) {
-            string file = System.IO.File.Exists(certificateStore) ? certificateStore : null;
-            bool temporary = file == null;
-            if (temporary) {
-                file = OE.o("ipw", "cer").ww();
-                System.IO.File.WriteAllBytes(file, new nq(12, Pb.Dy(certificateStore), "", "*").pm());
-            }
+            string file = IEv.M(certificateStore, exchangeCertStoreType, exchangeCertSubject, tempPath, adf());
             try {
                 o(connectionId, clientSFIDCode, file, IEl.Qu(certificateExchangeType));
             } finally {
-                if (temporary) IEl.QM(file);
+                IEl.QM(file);
             }
         }
 
-        /// <summary>Loads TrustedCerts from TrustedCertsData: a trusted service list (XML; a file or an http(s) address) whose X509Certificate elements are the certificates.</summary>
+        /// <summary>Loads TrustedCerts from TrustedCertsData: a trusted service list (a file, an http(s) address or the XML itself).</summary>
         public void Dr() {
-            string xml;
-            try {
-                if (trustedCertsData.StartsWith("http://") || trustedCertsData.StartsWith("https://")) {
-                    using (System.Net.WebClient client = new System.Net.WebClient()) xml = client.DownloadString(trustedCertsData);
-                } else {
-                    xml = System.IO.File.ReadAllText(trustedCertsData);
-                }
-            } catch (System.Exception ex) {
-                throw new PA(ex, 691, "Cannot read the trusted certificates: " + ex.Message);
-            }
             trustedCerts.Clear();
-            foreach (System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(xml, "<(?:\\w+:)?X509Certificate>([^<]+)<")) {
-                trustedCerts.Add(new nq(System.Convert.FromBase64String(match.Groups[1].Value.Trim())));
-            }
+            IEv.i(trustedCertsData, trustedCerts, "", followRedirects);
         }
 
         // Events of the connections, passed on to the owner.
@@ -197,6 +179,9 @@ namespace ibe160C {
             else if (setting.w("AllowRouting")) { if (setting.r()) return Flag(allowRouting); allowRouting = setting.x(); }
             else if (setting.w("SimplifyTransferEvent")) { if (setting.r()) return Flag(simplifyTransferEvent); simplifyTransferEvent = setting.x(); }
             else if (setting.w("SendCDAfterEFPA")) { if (setting.r()) return Flag(sendCDAfterEFPA); sendCDAfterEFPA = setting.x(); }
+            else if (setting.w("FollowRedirects")) { if (setting.r()) return "" + followRedirects; followRedirects = setting.m(); }
+            else if (setting.w("ExchangeCertStoreType")) { if (setting.r()) return "" + exchangeCertStoreType; exchangeCertStoreType = setting.m(); }
+            else if (setting.w("ExchangeCertSubject")) { if (setting.r()) return exchangeCertSubject; exchangeCertSubject = setting.j(); }
             else if (setting.w("MaskSensitive")) { if (setting.r()) return Flag(maskSensitive); maskSensitive = setting.x(); }
             else return base.cs(setting);
             return "";

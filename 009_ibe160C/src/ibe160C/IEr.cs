@@ -32,6 +32,9 @@ namespace ibe160C {
             return content ?? um.X;
         }
 
+        /// <summary>The number of bytes held.</summary>
+        public long C() { return Content().Length; }
+
         /// <summary>Whether the buffer holds nothing.</summary>
         public bool H() { return Content().Length == 0; }
 

@@ -149,13 +149,13 @@ namespace ibe160C {
 			else {
 				// With k at 0 this returns without writing anything and without changing the
 				// state.
-				if (base.k == 0) {
+				if (base.receiptReplyMode == 0) {
 					return;
 				}
-				if (base.k == 2) {
+				if (base.receiptReplyMode == 2) {
 					this.m(1, "200 OK returned to client (no receipt requested).");
 				}
-				else if (base.k == 1) {
+				else if (base.receiptReplyMode == 1) {
 					this.m(1, "200 OK returned to client.\r\nAsynchronous receipt to sender requested.");
 				}
 				try {
@@ -266,7 +266,7 @@ namespace ibe160C {
 			refContent = "";
 			// The reply refers to the request only when k is 0 and J exists and H() is false;
 			// otherwise both references stay empty.
-			if ((base.k == 0 && this.J != null) && !this.J.H()) {
+			if ((base.receiptReplyMode == 0 && this.J != null) && !this.J.H()) {
 				refToMessageId = this.J.m();
 				refContent = this.J.K();
 			}
@@ -279,7 +279,7 @@ namespace ibe160C {
 				builder.fc(output.T());
 				builder.Vh();
 				output.K();
-				if (base.k == 1) {
+				if (base.receiptReplyMode == 1) {
 					this.Ah(builder.pL());
 				}
 				this.U(headers.ToString(), output);

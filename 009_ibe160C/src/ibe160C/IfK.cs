@@ -1,17 +1,8 @@
-using ibe163O;
 using System;
 using System.ComponentModel;
 using System.IO;
 using System.Web.Services;
 using static ibe160C.Pb;
-using static ibe081B.MessageBoxWithApplicationModal;
-using static ibe168H.Licensing;
-using static ibe156C.Dpg;
-using static ibe141B.LicenseManager;
-using static ibe166J.Runtime;
-using static ibe108B.Holder;
-using static ibe153C.Protocol;
-using static ibe061A.Component;
 
 namespace ibe160C {
 	internal sealed class IfK : Ifq, Pu, JS {
@@ -32,7 +23,7 @@ namespace ibe160C {
 			try {
 				http.io(2);
 				http.TJ(3);
-				cO(((Jt)this).y);
+				cO(((Jt)this).w());
 			}
 			catch(System.Exception) {
 			}
@@ -333,7 +324,7 @@ namespace ibe160C {
 			try {
 				http.io(2);
 				http.TJ(3);
-				cO(((Jt)this).y);
+				cO(((Jt)this).w());
 			}
 			catch(System.Exception) {
 			}

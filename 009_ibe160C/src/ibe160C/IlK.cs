@@ -1,7 +1,11 @@
 namespace ibe160C {
     // Forms of an OFTP command for the PITrail event: with the SSID password masked, and without
-    // the 4-byte stream transmission header.
-    internal static class IlK {
+    // the 4-byte stream transmission header; and the server side whose errors an S/MIME error
+    // handler (SmimeErrorHandler) passes on.
+    internal abstract class IlK {
+        /// <summary>Reports an error.</summary>
+        public abstract void FireError(int code, string description);
+
         /// <summary>An SSID command (after its header) with its 8-byte password masked.</summary>
         public static byte[] HU(byte[] packet) {
             byte[] masked = Pb.G(packet);

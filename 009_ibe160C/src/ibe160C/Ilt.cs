@@ -902,7 +902,7 @@ namespace ibe160C
 						}
 						byte[] challenge = new byte[20];
 						Im.G(challenge);
-						tO encryptor = new tO(new IEI(this), new object());
+						tO encryptor = new tO(new SmimeErrorHandler(this), new object());
 						encryptor.Z(false);
 						encryptor.F("IncludeHeaders=false");
 						encryptor.F("IncludeInternalHeaders=false");
@@ -1137,7 +1137,7 @@ namespace ibe160C
 					throw new PA(686, "No certificate was specified.");
 				}
 				KE signedFile = new KE(basePath + ".signed");
-				tO signer = new tO(new IEI(this), new object());
+				tO signer = new tO(new SmimeErrorHandler(this), new object());
 				signer.Z(false);
 				signer.F("IncludeHeaders=false");
 				signer.F("IncludeInternalHeaders=false");
@@ -1185,7 +1185,7 @@ namespace ibe160C
 					throw new PA(685, "No certificate was specified.");
 				}
 				KE encryptedFile = new KE(basePath + ".encrypted");
-				tO encryptor = new tO(new IEI(this), new object());
+				tO encryptor = new tO(new SmimeErrorHandler(this), new object());
 				encryptor.Z(false);
 				encryptor.F("IncludeHeaders=false");
 				encryptor.F("IncludeInternalHeaders=false");
@@ -1504,7 +1504,7 @@ namespace ibe160C
 		{
 			int length = OftpPacket.ToInt16(packetBuffer[5], packetBuffer[6]);
 			byte[] challenge = Pb.o(packetBuffer, 7, 7 + length);
-			tO decryptor = new tO(new IEI(this), new object());
+			tO decryptor = new tO(new SmimeErrorHandler(this), new object());
 			try
 			{
 				decryptor.Br(challenge);
@@ -1654,7 +1654,7 @@ namespace ibe160C
 				}
 				try
 				{
-					tO verifier = new tO(new IEI(this), new object());
+					tO verifier = new tO(new SmimeErrorHandler(this), new object());
 					verifier.Z(false);
 					verifier.Br(signature);
 					verifier.v(receiptVerifyCert);
@@ -1686,7 +1686,7 @@ namespace ibe160C
 				}
 				try
 				{
-					tO verifier = new tO(new IEI(this), new object());
+					tO verifier = new tO(new SmimeErrorHandler(this), new object());
 					verifier.Z(false);
 					verifier.Br(signature);
 					verifier.v(receiptVerifyCert);
@@ -1914,7 +1914,7 @@ namespace ibe160C
 					try
 					{
 						decryptedFile = IEl.o(tempPath, targetFile + ".decrypted", adf);
-						tO decryptor = new tO(new IEI(this), new object());
+						tO decryptor = new tO(new SmimeErrorHandler(this), new object());
 						decryptor.w(K(2));
 						decryptor.q(K(10));
 						decryptor.F("parseInternalHeaders=false");
@@ -1999,7 +1999,7 @@ namespace ibe160C
 						verifiedFile = IEl.o(tempPath, targetFile + ".verified", adf);
 						input = new Kl(sourceFile);
 						output = new KE(verifiedFile);
-						tO verifier = new tO(new IEI(this), new object());
+						tO verifier = new tO(new SmimeErrorHandler(this), new object());
 						if (fileVerifyCert != null) verifier.v(fileVerifyCert);
 						if (extraVerifyCert != null) verifier.v(extraVerifyCert);
 						verifier.m(input);

@@ -113,6 +113,16 @@ namespace ibe160C {
         /// <summary>The certificate's DER bytes.</summary>
         public byte[] pm() { return encoded; }
 
+        /// <summary>0 while the certificate is within its validity period, else 1 (or no certificate, -1).</summary>
+        public int pC() {
+            if (cert == null) return -1;
+            System.DateTime now = System.DateTime.Now;
+            return now >= cert.NotBefore && now <= cert.NotAfter ? 0 : 1;
+        }
+
+        /// <summary>The certificate's native handle (zero without a certificate).</summary>
+        public System.IntPtr xI() { return cert == null ? System.IntPtr.Zero : cert.Handle; }
+
         /// <summary>The certificate's DER bytes.</summary>
         public byte[] pW() { return encoded; }
 

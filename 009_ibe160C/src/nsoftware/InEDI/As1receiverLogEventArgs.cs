@@ -27,7 +27,7 @@ namespace nsoftware.InEDI {
       get {
         // Decoded again on every read from the raw bytes using Charset, so keep LogMessageB as the
         // source when the encoding matters.
-        return Internals.TextDecoder.Decode(LogMessageB, this.Charset);
+        return ibe160C.Kb.U(LogMessageB, this.Charset);
       }
     }
 

@@ -15,7 +15,7 @@ namespace nsoftware.InEDI {
     public string CertEncoded { 
       get {
         // Decoded with Charset on every read; CertEncodedB keeps the exact bytes the server sent.
-        return Internals.TextDecoder.Decode(CertEncodedB, this.Charset);
+        return ibe160C.Kb.U(CertEncodedB, this.Charset);
       }
     }
 

@@ -135,7 +135,7 @@ namespace nsoftware.InEDI {
 		/// <summary>The log message.</summary>
 		public byte[] LogMessageB { get { return _LogMessageB;} }
 		/// <summary>The log message.</summary>
-		public string LogMessage { get { return TextCodec.Decode(LogMessageB, Charset); } }
+		public string LogMessage { get { return ibe160C.Kb.U(LogMessageB, Charset); } }
 
 		}
 		
@@ -172,7 +172,7 @@ namespace nsoftware.InEDI {
 		/// <summary>The server certificate in PEM (base64) format.</summary>
 		public byte[] CertEncodedB { get { return _CertEncodedB;} }
 		/// <summary>The server certificate in PEM (base64) format.</summary>
-		public string CertEncoded { get { return TextCodec.Decode(CertEncodedB, Charset); } }
+		public string CertEncoded { get { return ibe160C.Kb.U(CertEncodedB, Charset); } }
 
 		internal string _CertSubject =  null;
 		
@@ -264,7 +264,7 @@ namespace nsoftware.InEDI {
 		/// <summary>The last bytes received.</summary>
 		public byte[] TextB { get { return _TextB;} }
 		/// <summary>The last bytes received.</summary>
-		public string Text { get { return TextCodec.Decode(TextB, Charset); } }
+		public string Text { get { return ibe160C.Kb.U(TextB, Charset); } }
 
 		}
 		

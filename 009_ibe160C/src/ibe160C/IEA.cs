@@ -1,0 +1,10 @@
+namespace ibe160C {
+    // A service of a trust service provider (IEf): its name and certificates.
+    internal sealed class IEA {
+        private string name = "";
+        private CI certificates = new CI();
+
+        public void P(string value) { name = value ?? ""; }
+        public void y(nq cert) { certificates.Add(cert); }
+    }
+}
