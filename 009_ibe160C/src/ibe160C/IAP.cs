@@ -17,11 +17,11 @@ namespace ibe160C
 		}
 		// whether a block cipher mode
 		protected internal bool x () { 
-			return (IAu.H(O.x (), "AES128") || IAu.H(O.x (), "AES192") || IAu.H(O.x (), "AES256") || K());
+			return (IAu.equalsUp(O.x (), "AES128") || IAu.equalsUp(O.x (), "AES192") || IAu.equalsUp(O.x (), "AES256") || K());
 		}
 		// whether block cipher mode is GCM
 		protected internal bool K () { 
-			return (IAu.H(O.x (), "AES128GCM") || IAu.H(O.x (), "AES192GCM") || IAu.H(O.x (), "AES256GCM"));
+			return (IAu.equalsUp(O.x (), "AES128GCM") || IAu.equalsUp(O.x (), "AES192GCM") || IAu.equalsUp(O.x (), "AES256GCM"));
 		}
 	}
 

@@ -9,6 +9,7 @@ namespace ibe160C {
     internal class Jd : Jt {
         protected object owner;
         private bool keepAlive = false;
+        private bool useIPv6;
         private string localHost = "";
         private int localPort = 0;
         private string remoteHost = "";
@@ -27,6 +28,9 @@ namespace ibe160C {
             this.owner = owner;
         }
 
+        /// <summary>UseIPv6 setting (kept and reported; connections resolve the host as the system does).</summary>
+        public void Tx(bool value) { useIPv6 = value; }
+        public bool vo() { return useIPv6; }
         public bool ob() { return keepAlive; }
         public void BF(bool value) { keepAlive = value; }
         public string Ec() { return localHost; }
@@ -220,7 +224,7 @@ namespace ibe160C {
         }
 
         /// <summary>Setting the engines pass on to the clients they own; nothing in the built code reads it.</summary>
-        public virtual void a(bool value) {
+        public override void a(bool value) {
         }
 
         public virtual void k(int code, string description) {

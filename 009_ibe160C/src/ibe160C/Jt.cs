@@ -53,6 +53,10 @@ namespace ibe160C {
             FireError(ex is PA ? ((PA)ex).U() : 0, PA.G(ex));
         }
     
+        /// <summary>Setting the engines pass on to the clients they own.</summary>
+        public virtual void a(bool value) {
+        }
+
         /// <summary>Ends the engine's work (close: finish pending output first); nothing is pending here.</summary>
         public virtual void W(bool close) {
         }

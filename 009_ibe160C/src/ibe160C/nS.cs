@@ -6,7 +6,7 @@ namespace ibe160C {
     internal sealed class nS : Jd {
         private Pu events;
         private string account = "", user = "", password = "", localFile = "", remoteFile = "", remotePath = "", startByte = "", lastReply = "";
-        private bool overwrite, passive = true, maskSensitive = true, useIPv6, busy;
+        private bool overwrite, passive = true, maskSensitive = true, busy;
         private int transferMode, sslStartMode = 3;
         private Cl downloadStream, uploadStream;
         private CI dirList = new CI();
@@ -40,8 +40,6 @@ namespace ibe160C {
         public int vl() { return sslStartMode; }
         public void TQ(bool value) { maskSensitive = value; }
         public bool vY() { return maskSensitive; }
-        public void Tx(bool value) { useIPv6 = value; }
-        public bool vo() { return useIPv6; }
         public new string H() { return lastReply; }
         public bool xJ() { return !busy; }
         public CI xS() { return dirList; }

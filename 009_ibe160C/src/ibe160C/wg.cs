@@ -30,6 +30,8 @@ namespace ibe160C {
         public void S(int value) { messageNumber = value; }
         public int Ug() { return messageNumber; }
         public string Uk() { return headers; }
+        /// <summary>The header fields of the message retrieved.</summary>
+        public CI UN() { CI fields = new CI(); wz.F(fields, headers); return fields; }
         public byte[] UV() { return body; }
         public string Ui() { return text; }
         public int Uq() { return messageSize; }
