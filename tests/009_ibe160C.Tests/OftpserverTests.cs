@@ -19,6 +19,8 @@ public class OftpserverTests {
         public void FireConnected(string connectionId, int statusCode, string description) { }
         public void FireDisconnected(string connectionId, int statusCode, string description) { }
         public void FireError(string connectionId, int errorCode, string description) { Log += "error " + errorCode + " " + description + ";"; }
+        public void FireSSLClientAuthentication(string connectionId, byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
+        public void FireSSLStatus(string connectionId, string message) { }
         public void FireAcceptConnection(string connectionId, string clientSSIDCode, string clientPassword, int clientVersion, int[] serverVersion, bool[] accept, int[] errorCode, string[] errorDescription) {
             Log += "logon " + clientSSIDCode + ";";
             if (Refuse || clientPassword != "SECRETA") { accept[0] = false; errorCode[0] = 4; }

@@ -80,7 +80,7 @@ namespace ibe160C {
             base.Ec(value);
         }
 
-        protected override nP Connect(System.Net.Sockets.Socket socket, string id) {
+        protected internal override Jd B(System.Net.Sockets.Socket socket, string connectionId) {
             Ilt connection = new Ilt(this, socket, adf(), Ec());
             connection.KD(serverSSIDCode);
             connection.Kc(serverPassword);

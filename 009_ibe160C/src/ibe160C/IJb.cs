@@ -5,5 +5,7 @@ namespace ibe160C {
     void FireConnected(string connectionId, int statusCode, string description);
     void FireDisconnected(string connectionId, int statusCode, string description);
     void FireError(string connectionId, int errorCode, string description);
+    void FireSSLClientAuthentication(string connectionId, byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept);
+    void FireSSLStatus(string connectionId, string message);
   }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Net.Sockets;
 using System.Collections;
-using nsoftware.System.Collections;
 using nsoftware.InEDI;
 
 namespace ibe160C

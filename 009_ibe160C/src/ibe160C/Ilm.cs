@@ -1,6 +1,5 @@
 using System;
 using System.Net.Sockets;
-using nsoftware.System.Collections;
 using nsoftware.InEDI;
 
 namespace ibe160C

@@ -13,6 +13,8 @@ namespace ibe160C {
         private long lastData = System.Environment.TickCount;
         /// <summary>The connection's id.</summary>
         protected internal string amd = "";
+        /// <summary>The connection's id.</summary>
+        public string b() { return amd; }
         /// <summary>The error of the current operation.</summary>
         protected internal PA adc;
 

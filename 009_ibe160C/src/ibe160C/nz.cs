@@ -6,11 +6,12 @@ namespace ibe160C {
         private System.Net.Sockets.TcpListener listener;
         private int backlog = 5;
         private int nextId;
-        private readonly IJb events;
+        /// <summary>The owner's connection events.</summary>
+        protected internal readonly IJb ate;
         protected readonly System.Collections.Generic.Dictionary<string, nP> connections = new System.Collections.Generic.Dictionary<string, nP>();
 
         protected nz(object owner, object context) : base(owner, context) {
-            events = owner as IJb;
+            ate = owner as IJb;
         }
 
         public new int w() { return backlog; }
@@ -24,6 +25,12 @@ namespace ibe160C {
 
         /// <summary>The open connections by id.</summary>
         public System.Collections.IDictionary q() { return connections; }
+
+        /// <summary>The connection with the id; null when there is none.</summary>
+        public nP q(string id) {
+            nP connection;
+            return id != null && connections.TryGetValue(id, out connection) ? connection : null;
+        }
 
         protected nP Connection(string id) {
             nP connection;
@@ -49,7 +56,22 @@ namespace ibe160C {
         }
 
         /// <summary>The connection object for an accepted socket.</summary>
-        protected abstract nP Connect(System.Net.Sockets.Socket socket, string id);
+        protected internal abstract Jd B(System.Net.Sockets.Socket socket, string connectionId);
+
+        /// <summary>A client asks to connect; accept[0] false refuses it.</summary>
+        protected internal virtual void R(string address, int port, bool[] accept) {
+            if (ate != null) ate.FireConnectionRequest(address, port, accept);
+        }
+
+        /// <summary>A client connected.</summary>
+        protected internal virtual void t(string connectionId, int statusCode, string description) {
+            if (ate != null) ate.FireConnected(connectionId, statusCode, description);
+        }
+
+        /// <summary>A client disconnected.</summary>
+        protected internal virtual void L(string connectionId, int statusCode, string description) {
+            if (ate != null) ate.FireDisconnected(connectionId, statusCode, description);
+        }
 
         /// <summary>Accepts the connections waiting and processes what has arrived on each.</summary>
         public new void fl() {
@@ -68,16 +90,16 @@ namespace ibe160C {
         private void Accept(System.Net.Sockets.Socket socket) {
             System.Net.IPEndPoint remote = (System.Net.IPEndPoint)socket.RemoteEndPoint;
             bool[] accept = { true };
-            if (events != null) events.FireConnectionRequest(remote.Address.ToString(), remote.Port, accept);
+            R(remote.Address.ToString(), remote.Port, accept);
             if (!accept[0]) {
                 socket.Close();
                 return;
             }
             string id = (++nextId).ToString();
-            nP connection = Connect(socket, id);
+            nP connection = (nP)B(socket, id);
             connection.amd = id;
             connections[id] = connection;
-            if (events != null) events.FireConnected(id, 0, "Connected.");
+            t(id, 0, "Connected.");
             try {
                 connection.Eg();
             } catch (PA ex) {
@@ -86,7 +108,7 @@ namespace ibe160C {
         }
 
         internal void ConnectionError(string id, int code, string description) {
-            if (events != null) events.FireError(id, code, description);
+            if (ate != null) ate.FireError(id, code, description);
         }
 
         internal void Closed(string id) {
@@ -94,7 +116,7 @@ namespace ibe160C {
         }
 
         internal void Disconnected(string id, int code, string description) {
-            if (events != null) events.FireDisconnected(id, code, description);
+            L(id, code, description);
         }
 
         public override void ca() {

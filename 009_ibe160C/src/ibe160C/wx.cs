@@ -7,7 +7,7 @@ namespace ibe160C {
         }
     
         /// <summary>Keys of the table.</summary>
-        public static System.Collections.IEnumerator A(System.Collections.Hashtable table) {
+        public static System.Collections.IEnumerator A(System.Collections.IDictionary table) {
             return new System.Collections.ArrayList(table.Keys).GetEnumerator();
         }
 
@@ -17,7 +17,7 @@ namespace ibe160C {
         }
 
         /// <summary>Value stored under the key; null when none.</summary>
-        public static object M(System.Collections.Hashtable table, string key) {
+        public static object M(System.Collections.IDictionary table, object key) {
             return table[key];
         }
 
