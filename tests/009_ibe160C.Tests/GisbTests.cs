@@ -27,9 +27,9 @@ public class GisbTests : IDisposable {
 
     private static PgpKeyRingGenerator Keys(string user) {
         var rsa = new RsaKeyPairGenerator();
-        rsa.Init(new RsaKeyGenerationParameters(BigInteger.ValueOf(65537), new SecureRandom(), 1024, 12));
+        rsa.Init(new RsaKeyGenerationParameters(BigInteger.ValueOf(65537), new Org.BouncyCastle.Security.SecureRandom(), 1024, 12));
         var pair = new PgpKeyPair(PublicKeyAlgorithmTag.RsaGeneral, rsa.GenerateKeyPair(), DateTime.UtcNow);
-        return new PgpKeyRingGenerator(PgpSignature.PositiveCertification, pair, user, SymmetricKeyAlgorithmTag.Aes128, "pw".ToCharArray(), true, null, null, new SecureRandom());
+        return new PgpKeyRingGenerator(PgpSignature.PositiveCertification, pair, user, SymmetricKeyAlgorithmTag.Aes128, "pw".ToCharArray(), true, null, null, new Org.BouncyCastle.Security.SecureRandom());
     }
 
     private string Home(PgpKeyRingGenerator own, PgpKeyRingGenerator other) {

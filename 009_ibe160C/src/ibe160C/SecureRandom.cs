@@ -1,4 +1,3 @@
-using nsoftware.Sys.Internal.Public;
 
 namespace ibe160C {
     internal sealed class SecureRandom {

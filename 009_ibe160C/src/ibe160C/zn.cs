@@ -106,7 +106,7 @@ namespace ibe160C {
       MemoryStream inner = new MemoryStream();
       WriteMessage(inner, signer);
       byte[] body = inner.ToArray();
-      PgpEncryptedDataGenerator generator = new PgpEncryptedDataGenerator(CipherTag(), true, new SecureRandom());
+      PgpEncryptedDataGenerator generator = new PgpEncryptedDataGenerator(CipherTag(), true, new Org.BouncyCastle.Security.SecureRandom());
       foreach (zv key in recipientKeys) generator.AddMethod(key.EncryptionKey());
       MemoryStream target = new MemoryStream();
       using (Stream encrypted = generator.Open(target, body.Length)) encrypted.Write(body, 0, body.Length);
