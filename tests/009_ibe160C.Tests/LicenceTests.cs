@@ -18,6 +18,10 @@ public class LicenceTests
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Gisbreceiver("YOUR_RUNTIME_LICENSE"));
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Rnifsender("YOUR_RUNTIME_LICENSE"));
         Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Oftpclient("YOUR_RUNTIME_LICENSE"));
+        Assert.Throws<LicenseException>(() => new nsoftware.InEDI.As4client("YOUR_RUNTIME_LICENSE"));
+        Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Sftp("YOUR_RUNTIME_LICENSE"));
+        Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Profilemgr("YOUR_RUNTIME_LICENSE"));
+        Assert.Throws<LicenseException>(() => new nsoftware.InEDI.Oftpserver("YOUR_RUNTIME_LICENSE"));
     }
 
     [Fact]

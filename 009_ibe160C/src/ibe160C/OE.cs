@@ -25,6 +25,13 @@ namespace ibe160C {
             return new OE(file);
         }
 
+        /// <summary>Creates a new empty file prefix*.suffix in the system's temporary folder.</summary>
+        public static OE o(string prefix, string suffix) {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), prefix + System.Guid.NewGuid().ToString("N") + "." + suffix);
+            System.IO.File.WriteAllBytes(file, um.X);
+            return new OE(file);
+        }
+
         /// <summary>The path as given.</summary>
         public string ww() { return path; }
 
@@ -78,6 +85,14 @@ namespace ibe160C {
             System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
             foreach (string entry in System.IO.Directory.GetFileSystemEntries(path)) names.Add(System.IO.Path.GetFileName(entry));
             return names.ToArray();
+        }
+
+        /// <summary>The files of the folder.</summary>
+        public OE[] wQ() {
+            string[] files = System.IO.Directory.Exists(path) ? System.IO.Directory.GetFiles(path) : new string[0];
+            OE[] entries = new OE[files.Length];
+            for (int i = 0; i < files.Length; i++) entries[i] = new OE(files[i]);
+            return entries;
         }
 
         public override string ToString() { return path; }
