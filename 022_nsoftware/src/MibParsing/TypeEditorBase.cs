@@ -9,5 +9,6 @@ namespace MibParsing
     {
         internal object c(int product, ITypeDescriptorContext context, IServiceProvider provider, object value) { return value; }
         internal object EditAboutValue(int product, ITypeDescriptorContext context, IServiceProvider provider, object value) { return c(product, context, provider, value); }
+        internal object EditValue(int product, ITypeDescriptorContext context, IServiceProvider provider, object value) { return c(product, context, provider, value); }
     }
 }
