@@ -23,7 +23,7 @@ internal class DelegatingEncoding : System.Text.Encoding {
 		if (this.emitPreamble) {
 			return this.inner.GetPreamble();
 		}
-		return ObjectBase.EmptyBytes;
+		return AeadCipher.CommonBase.EmptyBytes;
 	}
 
 	public override int GetByteCount(char[] a, int b, int c) {

@@ -1,4 +1,5 @@
 using Configuration;
+using Transport.Streams;
 using System.Text.RegularExpressions;
 
 namespace NamedPipes {
@@ -81,17 +82,17 @@ internal class MatchCursor {
 	}
 
 	public void AppendReplacement(TextBuilder a, string b) {
-		a.AppendText(current.Result(b));
+		a.Append(current.Result(b));
 	}
 
 	public string GetReplacement(string a) {
 		TextBuilder b = new TextBuilder();
 		this.AppendReplacement(b, a);
-		return b.ToText();
+		return b.GetText();
 	}
 
 	public string GetTrailingText() {
-		return StringHelper.SliceFrom(this.input, this.matchEnd);
+		return StringHelper._1Q(this.input, this.matchEnd);
 	}
 
 	/// <summary>
@@ -101,18 +102,18 @@ internal class MatchCursor {
 	public void ReplaceInto(TextBuilder a, string b) {
 		this.Reset();
 		do {
-			a.AppendText(GetSegmentBeforeMatch());
+			a.Append(GetSegmentBeforeMatch());
 			this.AppendReplacement(a, b);
 		}
 		while (this.MoveNext());
-		a.AppendText(GetTrailingText());
+		a.Append(GetTrailingText());
 		this.Reset();
 	}
 
 	public string ReplaceAll(string a) {
 		TextBuilder b = new TextBuilder();
 		this.ReplaceInto(b, a);
-		return b.ToText();
+		return b.GetText();
 	}
 }
 }
