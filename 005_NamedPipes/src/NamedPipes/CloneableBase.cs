@@ -4,7 +4,7 @@ namespace NamedPipes {
 /// <summary>
 /// Base for objects that can be cloned.
 /// </summary>
-internal abstract class CloneableBase : AeadCipher.CommonBase, ICloneable {
+internal abstract class CloneableBase : ObjectBase, ICloneable {
 	/// <summary>
 	/// Returns a clone of this object.
 	/// </summary>

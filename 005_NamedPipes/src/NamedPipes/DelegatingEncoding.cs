@@ -23,7 +23,7 @@ internal class DelegatingEncoding : System.Text.Encoding {
 		if (this.emitPreamble) {
 			return this.inner.GetPreamble();
 		}
-		return AeadCipher.CommonBase.EmptyBytes;
+		return ObjectBase.EmptyBytes;
 	}
 
 	public override int GetByteCount(char[] a, int b, int c) {

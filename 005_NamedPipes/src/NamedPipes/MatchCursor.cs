@@ -1,5 +1,4 @@
 using Configuration;
-using Transport.Streams;
 using System.Text.RegularExpressions;
 
 namespace NamedPipes {
@@ -82,17 +81,17 @@ internal class MatchCursor {
 	}
 
 	public void AppendReplacement(TextBuilder a, string b) {
-		a.Append(current.Result(b));
+		a.AppendText(current.Result(b));
 	}
 
 	public string GetReplacement(string a) {
 		TextBuilder b = new TextBuilder();
 		this.AppendReplacement(b, a);
-		return b.GetText();
+		return b.ToText();
 	}
 
 	public string GetTrailingText() {
-		return StringHelper._1Q(this.input, this.matchEnd);
+		return StringHelper.SliceFrom(this.input, this.matchEnd);
 	}
 
 	/// <summary>
@@ -102,18 +101,18 @@ internal class MatchCursor {
 	public void ReplaceInto(TextBuilder a, string b) {
 		this.Reset();
 		do {
-			a.Append(GetSegmentBeforeMatch());
+			a.AppendText(GetSegmentBeforeMatch());
 			this.AppendReplacement(a, b);
 		}
 		while (this.MoveNext());
-		a.Append(GetTrailingText());
+		a.AppendText(GetTrailingText());
 		this.Reset();
 	}
 
 	public string ReplaceAll(string a) {
 		TextBuilder b = new TextBuilder();
 		this.ReplaceInto(b, a);
-		return b.GetText();
+		return b.ToText();
 	}
 }
 }
