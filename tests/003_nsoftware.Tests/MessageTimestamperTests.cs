@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Tsp;
 using Org.BouncyCastle.Utilities.Encoders;
@@ -47,6 +48,23 @@ namespace Tests003
 
             var engine = new Core.MessageTimestamperComponent(this, new object()) { TimestampServer = "virtual://tsa", InputData = new byte[] { 1, 2, 3 } };
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => engine.Timestamp());
+        }
+
+        [Fact]
+        public void ComponentRefusesWithoutKeyAndAnswersItsEngineThroughItsEvent()
+        {
+            using (var component = new nsoftware.SecureBlackbox.MessageTimestamper())
+            {
+                component.OnTimestampRequest += (s, e) => e.TimestampResponse = Hex.ToHexString(TspClientTests.Answer(new TimeStampRequest(Hex.Decode(e.TimestampRequest))));
+                Assert.Throws<LicenseException>(() => component.Timestamp());
+
+                var engine = new Core.MessageTimestamperComponent(component, new object());
+                engine.TspClient.Configure("virtual://tsa", "SHA256", "", 0);
+                byte[] digest = TspClientTests.Sha256("message"), token = null;
+                int sr = 0, fi = 0;
+                Assert.Equal(0, engine.TspClient.Timestamp(digest, ref sr, ref fi, ref token));
+                Assert.Equal(digest, new TimeStampToken(new CmsSignedData(token)).TimeStampInfo.GetMessageImprintDigest());
+            }
         }
 
         [Fact]

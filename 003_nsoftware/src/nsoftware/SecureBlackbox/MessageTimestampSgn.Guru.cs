@@ -5,6 +5,7 @@ using System.ComponentModel.Design;
 using System.Resources;
 using nsoftware.SecureBlackbox;
 using Core;
+using App.Events;
 
 namespace nsoftware.SecureBlackbox
 {
@@ -103,7 +104,7 @@ namespace nsoftware.SecureBlackbox
     // rtk_pass stays false and the check is deferred to the first method call.
     if (rtk != null) {
 			this.rtk = rtk;
-			// The number 273 must be the same in every CheckRuntimeKey and ObtainRuntimeKey call
+			// The number 273 must be the same in every CheckRuntimeKey and RetrieveKey call
 			// in this class.
 			RuntimeKeyStore.CheckRuntimeKey(273, typeof(MessageTimestamper), rtk);
 			rtk_pass = true;
@@ -178,7 +179,7 @@ namespace nsoftware.SecureBlackbox
 				{
 				  // kpf is required only as a ref argument, and its returned value is ignored.
 				  int kpf = 0;
-				  rtk = RuntimeKeyStore.ObtainRuntimeKey(273, typeof(MessageTimestamper), ref kpf);
+				  rtk = RuntimeKeyStore.RetrieveKey(273, typeof(MessageTimestamper), ref kpf);
 				}
 				catch (Exception) {}
         if (!String.IsNullOrEmpty(rtk))
@@ -586,6 +587,9 @@ namespace nsoftware.SecureBlackbox
 				}
 			}
     }
+
+    // ITimestampEvents names ExternalSign; this component has no such event and its engine never raises it.
+    void ITimestampEvents.FireExternalSign(string operationId, string hashAlgorithm, string pars, string data, string[] signedData) { }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireNotification(string eventID, string eventParam)
