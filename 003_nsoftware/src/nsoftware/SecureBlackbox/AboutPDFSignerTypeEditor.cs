@@ -3,8 +3,6 @@ using Core;
 using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Drawing.Text;
-using System.Windows.Forms;
-using System.Windows.Forms.Design;
 
 using nsoftware.SecureBlackbox;
 

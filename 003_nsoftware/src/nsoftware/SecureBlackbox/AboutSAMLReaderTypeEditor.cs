@@ -1,5 +1,3 @@
-using System.Windows.Forms;
-using System.Windows.Forms.Design;
 using Core;
 namespace nsoftware.SecureBlackbox {
 	[System.Runtime.InteropServices.ComVisible(false)]

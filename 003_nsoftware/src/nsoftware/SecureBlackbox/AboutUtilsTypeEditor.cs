@@ -1,8 +1,6 @@
 using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
-using System.Windows.Forms.Design;
 using nsoftware.SecureBlackbox;
 using Core;
 
