@@ -1,4 +1,3 @@
-using nsoftware.Async;
 
 namespace nsoftware.SecureBlackbox {
   /// <summary>

@@ -4,7 +4,6 @@ using System.Collections;
 
 namespace nsoftware.SecureBlackbox
 {
-    using Core = velsaNo; //end imports
     public class QualifiedInfoEnumerator : IEnumerator<QualifiedInfo>, IDisposable
     {
         /// <summary>
@@ -12,9 +11,9 @@ namespace nsoftware.SecureBlackbox
         /// </summary>
         protected object WrapHelper(object o) { return o == null ? null : Wrap(o); }
         
-        private Core.aa Wrap;
+        private Core.ObjectTransformEvent Wrap;
         private IEnumerator m_Enumerator = null;
-        internal QualifiedInfoEnumerator(IEnumerator enumerator, Core.aa wrap) { m_Enumerator = enumerator; Wrap = wrap; }
+        internal QualifiedInfoEnumerator(IEnumerator enumerator, Core.ObjectTransformEvent wrap) { m_Enumerator = enumerator; Wrap = wrap; }
 
         public QualifiedInfo Current { get { return (QualifiedInfo)WrapHelper(m_Enumerator.Current); } }
         object IEnumerator.Current { get { return WrapHelper(m_Enumerator.Current); } }

@@ -17,5 +17,10 @@ namespace nsoftware.SecureBlackbox
 		{
 			return this.obj;
 		}
+
+		public object Clone()
+		{
+			return new SAMLArtifact((ArtifactState)this.obj.CloneObject());
+		}
 	}
 }

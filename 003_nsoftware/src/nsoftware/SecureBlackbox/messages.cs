@@ -1,6 +1,5 @@
 using System.Collections;
 
-using velsaNo = nsoftware.SecureBlackbox.SecureStorage;
 using nsoftware.SecureBlackbox;
 
 namespace nsoftware.SecureBlackbox {
@@ -12,8 +11,8 @@ namespace nsoftware.SecureBlackbox {
   /// </summary>
   public class SAMLIDPEntryEnumerator: System.Collections.Generic.IEnumerator<SAMLIDPEntry> {
     System.Collections.IEnumerator m_Enumerator = null;
-    private nsoftware.SecureBlackbox.SecureStorage.aa Wrap;
-    internal SAMLIDPEntryEnumerator(System.Collections.IEnumerator enumerator, nsoftware.SecureBlackbox.SecureStorage.aa wrap) { m_Enumerator = enumerator; Wrap = wrap; }
+    private Core.ObjectTransformEvent Wrap;
+    internal SAMLIDPEntryEnumerator(System.Collections.IEnumerator enumerator, Core.ObjectTransformEvent wrap) { m_Enumerator = enumerator; Wrap = wrap; }
     /// <summary>
     /// A null element is returned as null without calling Wrap, so the delegate never has to handle
     /// null input.
@@ -42,8 +41,8 @@ namespace nsoftware.SecureBlackbox {
   /// </summary>
   public class SAMLAssertionStatementEnumerator: System.Collections.Generic.IEnumerator<SAMLAssertionStatement> {
     System.Collections.IEnumerator m_Enumerator = null;
-    private nsoftware.SecureBlackbox.SecureStorage.aa Wrap;
-    internal SAMLAssertionStatementEnumerator(System.Collections.IEnumerator enumerator, nsoftware.SecureBlackbox.SecureStorage.aa wrap) { m_Enumerator = enumerator; Wrap = wrap; }
+    private Core.ObjectTransformEvent Wrap;
+    internal SAMLAssertionStatementEnumerator(System.Collections.IEnumerator enumerator, Core.ObjectTransformEvent wrap) { m_Enumerator = enumerator; Wrap = wrap; }
     protected object WrapHelper(object o){ return o == null ? null : Wrap(o); }
     public SAMLAssertionStatement Current {
       get { return (SAMLAssertionStatement) WrapHelper(m_Enumerator.Current); }
@@ -59,8 +58,8 @@ namespace nsoftware.SecureBlackbox {
   /// </summary>
   public class SAMLSubjectConfirmationEnumerator: System.Collections.Generic.IEnumerator<SAMLSubjectConfirmation> {
     System.Collections.IEnumerator m_Enumerator = null;
-    private nsoftware.SecureBlackbox.SecureStorage.aa Wrap;
-    internal SAMLSubjectConfirmationEnumerator(System.Collections.IEnumerator enumerator, nsoftware.SecureBlackbox.SecureStorage.aa wrap) { m_Enumerator = enumerator; Wrap = wrap; }
+    private Core.ObjectTransformEvent Wrap;
+    internal SAMLSubjectConfirmationEnumerator(System.Collections.IEnumerator enumerator, Core.ObjectTransformEvent wrap) { m_Enumerator = enumerator; Wrap = wrap; }
     protected object WrapHelper(object o){ return o == null ? null : Wrap(o); }
     public SAMLSubjectConfirmation Current {
       get { return (SAMLSubjectConfirmation) WrapHelper(m_Enumerator.Current); }
@@ -76,8 +75,8 @@ namespace nsoftware.SecureBlackbox {
   /// </summary>
   public class SSHConnectionInfoEnumerator: System.Collections.Generic.IEnumerator<SSHConnectionInfo> {
     System.Collections.IEnumerator m_Enumerator = null;
-    private nsoftware.SecureBlackbox.SecureStorage.aa Wrap;
-    internal SSHConnectionInfoEnumerator(System.Collections.IEnumerator enumerator, nsoftware.SecureBlackbox.SecureStorage.aa wrap) { m_Enumerator = enumerator; Wrap = wrap; }
+    private Core.ObjectTransformEvent Wrap;
+    internal SSHConnectionInfoEnumerator(System.Collections.IEnumerator enumerator, Core.ObjectTransformEvent wrap) { m_Enumerator = enumerator; Wrap = wrap; }
     protected object WrapHelper(object o){ return o == null ? null : Wrap(o); }
     public SSHConnectionInfo Current {
       get { return (SSHConnectionInfo) WrapHelper(m_Enumerator.Current); }
@@ -93,8 +92,8 @@ namespace nsoftware.SecureBlackbox {
   /// </summary>
   public class SOAPSignatureEnumerator: System.Collections.Generic.IEnumerator<SOAPSignature> {
     System.Collections.IEnumerator m_Enumerator = null;
-    private nsoftware.SecureBlackbox.SecureStorage.aa Wrap;
-    internal SOAPSignatureEnumerator(System.Collections.IEnumerator enumerator, nsoftware.SecureBlackbox.SecureStorage.aa wrap) { m_Enumerator = enumerator; Wrap = wrap; }
+    private Core.ObjectTransformEvent Wrap;
+    internal SOAPSignatureEnumerator(System.Collections.IEnumerator enumerator, Core.ObjectTransformEvent wrap) { m_Enumerator = enumerator; Wrap = wrap; }
     protected object WrapHelper(object o){ return o == null ? null : Wrap(o); }
     public SOAPSignature Current {
       get { return (SOAPSignature) WrapHelper(m_Enumerator.Current); }
@@ -110,8 +109,8 @@ namespace nsoftware.SecureBlackbox {
   /// </summary>
   public class MultipartMessagePartEnumerator: System.Collections.Generic.IEnumerator<MultipartMessagePart> {
     System.Collections.IEnumerator m_Enumerator = null;
-    private nsoftware.SecureBlackbox.SecureStorage.aa Wrap;
-    internal MultipartMessagePartEnumerator(System.Collections.IEnumerator enumerator, nsoftware.SecureBlackbox.SecureStorage.aa wrap) { m_Enumerator = enumerator; Wrap = wrap; }
+    private Core.ObjectTransformEvent Wrap;
+    internal MultipartMessagePartEnumerator(System.Collections.IEnumerator enumerator, Core.ObjectTransformEvent wrap) { m_Enumerator = enumerator; Wrap = wrap; }
     protected object WrapHelper(object o){ return o == null ? null : Wrap(o); }
     public MultipartMessagePart Current {
       get { return (MultipartMessagePart) WrapHelper(m_Enumerator.Current); }
@@ -127,8 +126,8 @@ namespace nsoftware.SecureBlackbox {
   /// </summary>
   public class XAdESSignatureEnumerator: System.Collections.Generic.IEnumerator<XAdESSignature> {
     System.Collections.IEnumerator m_Enumerator = null;
-    private nsoftware.SecureBlackbox.SecureStorage.aa Wrap;
-    internal XAdESSignatureEnumerator(System.Collections.IEnumerator enumerator, nsoftware.SecureBlackbox.SecureStorage.aa wrap) { m_Enumerator = enumerator; Wrap = wrap; }
+    private Core.ObjectTransformEvent Wrap;
+    internal XAdESSignatureEnumerator(System.Collections.IEnumerator enumerator, Core.ObjectTransformEvent wrap) { m_Enumerator = enumerator; Wrap = wrap; }
     protected object WrapHelper(object o){ return o == null ? null : Wrap(o); }
     public XAdESSignature Current {
       get { return (XAdESSignature) WrapHelper(m_Enumerator.Current); }
@@ -144,8 +143,8 @@ namespace nsoftware.SecureBlackbox {
   /// </summary>
   public class XMLSignatureEnumerator: System.Collections.Generic.IEnumerator<XMLSignature> {
     System.Collections.IEnumerator m_Enumerator = null;
-    private nsoftware.SecureBlackbox.SecureStorage.aa Wrap;
-    internal XMLSignatureEnumerator(System.Collections.IEnumerator enumerator, nsoftware.SecureBlackbox.SecureStorage.aa wrap) { m_Enumerator = enumerator; Wrap = wrap; }
+    private Core.ObjectTransformEvent Wrap;
+    internal XMLSignatureEnumerator(System.Collections.IEnumerator enumerator, Core.ObjectTransformEvent wrap) { m_Enumerator = enumerator; Wrap = wrap; }
     protected object WrapHelper(object o){ return o == null ? null : Wrap(o); }
     public XMLSignature Current {
       get { return (XMLSignature) WrapHelper(m_Enumerator.Current); }
