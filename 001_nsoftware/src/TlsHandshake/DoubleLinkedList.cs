@@ -2,6 +2,7 @@ using Common;
 
 namespace TlsHandshake
 {
+	using ObjectList = Common.ObjectList;
 	internal class DoubleLinkedList
 	{
 		internal class Node

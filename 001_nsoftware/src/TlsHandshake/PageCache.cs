@@ -12,7 +12,7 @@ namespace TlsHandshake
 		  lock (entries)
 		  {
 				// A missing file records 0.
-				long ce = new LocalFile(e).Exists() ? new LocalFile(e).GetLastModified() : 0;
+				long ce = new LocalFile(e).Exists() ? new LocalFile(e).LastModified() : 0;
 
 				CacheEntry dn = Find(e);
 				if (dn == null)
@@ -36,7 +36,7 @@ namespace TlsHandshake
 				{
 					// Entries stored while the file was missing (Version 0) are returned without
 					// checking the file.
-					if (by.Version == 0 || by.Version == new LocalFile(e).GetLastModified())
+					if (by.Version == 0 || by.Version == new LocalFile(e).LastModified())
 					{
 						return by.Pages;
 					}
