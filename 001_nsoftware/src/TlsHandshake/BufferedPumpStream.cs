@@ -23,9 +23,9 @@ internal class BufferedPumpStream : Common.StreamAdapter {
   /// Peeks at the first queued byte without removing it.
   /// </summary>
   public override int ReadByte() {
-    if (chunks._JjJ() <= 0)
+    if (chunks.Count <= 0)
       return -1;
-    byte[] first = (byte[]) chunks._g5C(0);
+    byte[] first = (byte[]) chunks[0];
     return first[0];
   }
 
@@ -58,14 +58,14 @@ internal class BufferedPumpStream : Common.StreamAdapter {
   private void Pump() {
     while (!closed) {
       lock (syncRoot) {
-        if (chunks._JjJ() > 0) {
-          byte[] buf = (byte[]) chunks._g5C(0);
-          chunks._Xdh(0);
+        if (chunks.Count > 0) {
+          byte[] buf = (byte[]) chunks[0];
+          chunks.RemoveAt(0);
           queuedBytes -= buf.Length;
           byte[] header = StringUtil.EncodeLabel(StringUtil._Rbh(buf.Length) + "\r\n");
           socket.SendTrackedAsync(header, 0, header.Length, 1);
           socket.SendTrackedAsync(buf, 0, buf.Length, 2);
-          socket.SendTrackedAsync(LicenseChecker._lAe, 0, 2, 1);
+          socket.SendTrackedAsync(LicenseChecker.Default, 0, 2, 1);
         } else {
           NetworkHelpers.DelayAsync(syncRoot, 20);
         }

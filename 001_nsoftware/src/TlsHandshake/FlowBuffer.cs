@@ -45,19 +45,19 @@ internal class FlowBuffer : StreamAdapter {
 
         lock (_syncRoot) {
             while (!_closed && total < count) {
-                if (_chunks._JjJ() > 0) {
-                    byte[] chunk = (byte[]) _chunks._g5C(0);
+                if (_chunks.Count > 0) {
+                    byte[] chunk = (byte[]) _chunks[0];
                     int remaining = count - total;
                     if (chunk.Length <= remaining) {
-                        _chunks._Xdh(0);
-                        Clock._kII(chunk, 0, buffer, offset, chunk.Length);
+                        _chunks.RemoveAt(0);
+                        System.Array.Copy(chunk, 0, buffer, offset, chunk.Length);
                         total += chunk.Length;
                         offset += chunk.Length;
                     } else {
-                        Clock._kII(chunk, 0, buffer, offset, remaining);
+                        System.Array.Copy(chunk, 0, buffer, offset, remaining);
                         total += remaining;
                         offset += remaining;
-                        _chunks._Vig(StringUtil._z0j(chunk, remaining, chunk.Length - remaining), 0);
+                        _chunks.SetAt(StringUtil._z0j(chunk, remaining, chunk.Length - remaining), 0);
                     }
 
                 } else {

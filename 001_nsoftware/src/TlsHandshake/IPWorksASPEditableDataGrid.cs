@@ -58,7 +58,7 @@ namespace TlsHandshake {
 			}
 
 			bool fileIsThere;
-			fileIsThere = new LocalFile(fileName)._d2h();
+			fileIsThere = new LocalFile(fileName).Exists();
 			
 			// Existence is checked before creation so an existing file is refused unless overwrite
 			// is allowed.
@@ -232,7 +232,7 @@ namespace TlsHandshake {
 				_fileIndex++;
 			}
 
-			fileIsThere = new LocalFile(fileName)._d2h();
+			fileIsThere = new LocalFile(fileName).Exists();
 			
 			// Only a name without a '?' run gets here with an index of 0, so only such a name
 			// fails when missing. A numbered file that cannot be opened ends the series in the

@@ -1,4 +1,5 @@
 using Common;
+using TokenReader = Asn1Support.StringTokenizer;
 
 namespace TlsHandshake {
 	
@@ -57,8 +58,8 @@ namespace TlsHandshake {
 			Keys = new ObjectList();
 			Values = new ObjectList();
 			TokenReader q = new TokenReader(_pairText, ",", false);
-			while (q._bJj()) {
-				string e = q._iu();
+			while (q.HasMoreTokens()) {
+				string e = q.NextToken();
 				// Only the first "=" splits, so "a=b=c" gives key "a" and value "b=c".
 				int i = e.IndexOf("=",
 					System.StringComparison.Ordinal);

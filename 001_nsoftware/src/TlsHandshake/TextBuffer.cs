@@ -5,5 +5,8 @@ namespace TlsHandshake {
 		public TextBuffer() { }
 		public void _IxH(byte[] data) { AppendBytes(data); }
 		public string _3aF() { return GetText(); }
+		// The setter and the clear the record classes (ObjectSummary, StorageObject) store their fields with.
+		public void _kFd(string text) { SetText(text); }
+		public void _KXf() { Clear(); }
 	}
 }
