@@ -1,7 +1,6 @@
 #pragma warning disable 1591
 
 using System;
-using nsoftware.Async;
 using nsoftware.IPWorks;
 using TlsHandshake;
 

@@ -1,8 +1,8 @@
 #pragma warning disable 1591
 
-using nsoftware.Async;
 using nsoftware.IPWorks;
 using TlsHandshake;
+using StringList = CertificateTools.StringList;
 
 namespace TlsHandshake {
 	/// <summary>
@@ -23,23 +23,23 @@ namespace TlsHandshake {
 		/// first.
 		/// </summary>
 		public void Add(string name, string value) {
-			names._QGg(name);
-			values._QGg(value);
+			names.Add(name);
+			values.Add(value);
 		}
 
 		public string GetValue(string name) {
-			for (int i = 0; i < names._4F(); i++) {
-				if (StringUtil._f4b(name, names._XwH(i)))
-					return values._XwH(i);
+			for (int i = 0; i < names.Count(); i++) {
+				if (StringUtil._f4b(name, names.Get(i)))
+					return values.Get(i);
 			}
 			// An absent property reads as an empty string, not null.
 			return "";
 		}
 
 		public void SetValue(string name, string value) {
-			for (int i = 0; i < names._4F(); i++) {
-				if (StringUtil._f4b(name, names._XwH(i))) {
-					values._8bJ(i, value);
+			for (int i = 0; i < names.Count(); i++) {
+				if (StringUtil._f4b(name, names.Get(i))) {
+					values.Set(i, value);
 					return;
 				}
 			}
@@ -87,7 +87,7 @@ namespace TlsHandshake {
 		}
 
 		public int Count() {
-			return names._4F();
+			return names.Count();
 		}
 
 		public int GetCurrentIndex() {
@@ -102,11 +102,11 @@ namespace TlsHandshake {
 		}
 
 		public string CurrentName() {
-			return names._XwH(currentIndex);
+			return names.Get(currentIndex);
 		}
 
         public string CurrentValue() {
-            return values._XwH(currentIndex);
+            return values.Get(currentIndex);
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace TlsHandshake {
 		/// </summary>
 		public void UpdateRtt(int sample, int ackDelay) {
 			if (_firstSampleTime == 0L) {
-				_firstSampleTime = Clock.GetTimestamp();
+				_firstSampleTime = Clock.GetTicks();
 			}
 			_latestRtt = sample;
 			if (sample < _minRtt) {
