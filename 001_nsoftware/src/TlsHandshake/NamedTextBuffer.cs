@@ -21,8 +21,8 @@ namespace TlsHandshake {
     public NamedTextBuffer(string name, string text, string label) {
       this.name = name;
       // The encoding is set before the text is stored, so the text is kept as UTF-8 bytes.
-      buffer._5BH("UTF-8");
-      buffer._3xD(text);
+      buffer.WithEncoding("UTF-8");
+      buffer.SetText(text);
       this.label = label;
     }
 
@@ -30,8 +30,8 @@ namespace TlsHandshake {
     public NamedTextBuffer(string name, byte[] bytes, int length) {
       // This constructor never assigns label, so it stays null rather than empty.
       this.name = name;
-      buffer._5BH("UTF-8");
-      buffer._GMC(bytes, length);
+      buffer.WithEncoding("UTF-8");
+      buffer.SetContentBytes(bytes, length);
     }
 
     //GetName
@@ -40,16 +40,16 @@ namespace TlsHandshake {
     }
 
     public string GetText() {
-      return buffer._Mdc();
+      return buffer.ToStringWithEncoding();
     }
 
     public byte[] GetBytes(int offset, int count) {
       // Passes an end position rather than a count; offset 4 and count 3 give end 7.
-      return buffer._qId(offset, offset + count);
+      return buffer.GetRange(offset, offset + count);
     }
 
     public int GetLength() {
-      return buffer._rlg();
+      return buffer.GetLength();
     }
 
     public string GetLabel() {
@@ -62,11 +62,11 @@ namespace TlsHandshake {
     }
 
     public void SetText(string text) {
-      buffer._3xD(text);
+      buffer.SetText(text);
     }
 
     public void SetBytes(byte[] bytes) {
-      buffer._EWB(bytes);
+      buffer.SetAllContent(bytes);
     }
 
     public void SetLabel(string label) {

@@ -1,5 +1,4 @@
 using System;
-using IPWorksSysInt;
 using Common;
 using System.Runtime.InteropServices;
 namespace TlsHandshake
