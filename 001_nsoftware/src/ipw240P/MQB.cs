@@ -1,5 +1,4 @@
 using System;
-using ipworks;
 
 namespace ipw240P {
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Security;
-using ipworks;
 
 namespace ipw240P {
     /// <summary>

@@ -1,4 +1,3 @@
-using ipworks;
 namespace ipw240P {
 internal sealed class MWL {
   private int firstValue = 0;

@@ -1,3 +1,4 @@
+using euQ = AeadCipher.CloneableBase;
 using System;
 using ipw240P;
 

@@ -1,3 +1,4 @@
+using euQ = AeadCipher.CloneableBase;
 namespace ipw240P
 {
 	/// <summary>

@@ -1,7 +1,6 @@
 using nsoftware.async;
 
 namespace ipw240P {
-using static MIt;
 
 internal sealed class ThreadDescriptor {
 	internal ThreadDescriptor(int descriptor) {

@@ -2,7 +2,6 @@ using System;
 using nsoftware.async;
 
 namespace ipw240P {
-using static MIt;
 
 internal sealed class VParam {
 	private string sequence;

@@ -1,3 +1,4 @@
+using euQ = AeadCipher.CloneableBase;
 using System;
 namespace ipw240P 
 {

@@ -1,3 +1,4 @@
+using dxN = AeadCipher.CloneableBase;
 namespace ipw240P {
 	internal sealed class XmlTextValue : dxN {
 		private string text = "";

@@ -3,7 +3,6 @@ namespace ipw240P {
 using System;
 using System.Text;
 
-using ipworks24nsoftware;
 
 #pragma warning disable 1591
 #pragma warning disable 0169

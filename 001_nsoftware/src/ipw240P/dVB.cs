@@ -1,3 +1,4 @@
+using dxN = AeadCipher.CloneableBase;
 using System;
 
 namespace ipw240P {

@@ -1,4 +1,4 @@
-using ipw0391;
+using euQ = AeadCipher.CloneableBase;
 using ipw240P;
 using System;
 

@@ -1,3 +1,4 @@
+using KeyValue = AeadCipher.CloneableBase;
     using System;
 
     namespace ipw240T

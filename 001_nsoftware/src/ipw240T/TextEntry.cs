@@ -1,3 +1,4 @@
+using IEU = AeadCipher.CloneableBase;
 using System;
 
 namespace ipw240T {

@@ -1,3 +1,4 @@
+using Nk = AeadCipher.CloneableBase;
 using ipw240x;
 
 namespace ipw240x {
