@@ -1,3 +1,4 @@
+using Core;
 using System;
 using System.ComponentModel;
 
@@ -22,7 +23,7 @@ namespace CadesSigning
         /// <summary>
         /// ValidationResult is serialized as SignatureValidity.
         /// </summary>
-        void FireSignatureValidated(int SigIndex, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [ElementName("SignatureValidity")] int ValidationResult);
+        void FireSignatureValidated(int SigIndex, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [Label("SignatureValidity")] int ValidationResult);
 
         /// <summary>
         /// Same choices as for a signature, applied to a timestamp.
@@ -32,12 +33,12 @@ namespace CadesSigning
         /// <summary>
         /// The two results serialize as SignatureValidity and ChainValidity.
         /// </summary>
-        void FireTimestampValidated(int Index, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, string Time, [ElementName("SignatureValidity")] int ValidationResult, [ElementName("ChainValidity")] int ChainValidationResult, int ChainValidationDetails);
+        void FireTimestampValidated(int Index, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, string Time, [Label("SignatureValidity")] int ValidationResult, [Label("ChainValidity")] int ChainValidationResult, int ChainValidationDetails);
 
         /// <summary>
         /// ValidationResult is serialized as ChainValidity.
         /// </summary>
-        void FireChainValidated(int SigIndex, string SubjectRDN, [ElementName("ChainValidity")] int ValidationResult, int ValidationDetails);
+        void FireChainValidated(int SigIndex, string SubjectRDN, [Label("ChainValidity")] int ValidationResult, int ValidationDetails);
 
         void FireChainElementNeeded(int ElementKind, string Cert, string CACert);
 

@@ -1,3 +1,4 @@
+using Core;
 namespace Collections {
 	/// <summary>
 	/// Validation events plus a load hook.

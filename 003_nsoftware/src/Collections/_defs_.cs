@@ -1,3 +1,4 @@
+using Core;
 namespace Collections {
     public interface ISignatureEvents {
         void FireError(int ErrorCode, string Description);
@@ -426,7 +427,7 @@ namespace Collections {
     /// C# names. Renaming the C# parameters leaves those names unchanged, but editing the attribute
     /// strings changes them.
     /// </summary>
-    public delegate void SignatureValidatedHandler(object Sender, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, string Time, [ElementName("SignatureValidity")] int ValidationResult, [ElementName("ChainValidity")] int ChainValidationResult, int ChainValidationDetails);
+    public delegate void SignatureValidatedHandler(object Sender, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, string Time, [Label("SignatureValidity")] int ValidationResult, [Label("ChainValidity")] int ChainValidationResult, int ChainValidationDetails);
     
     public delegate void FileExtractionHandler(object Sender, string Filename, string Timestamp, ref bool Skip);
     
@@ -615,7 +616,7 @@ namespace Collections {
         /// ValidationResult carries the external name XMLSignatureValidity through ElementName, so
         /// renaming the C# parameter does not rename that name.
         /// </summary>
-        void FireSignatureValidated(int SigIndex, string EntityLabel, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [ElementName("XMLSignatureValidity")] int ValidationResult, bool[] Cancel);
+        void FireSignatureValidated(int SigIndex, string EntityLabel, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [Label("XMLSignatureValidity")] int ValidationResult, bool[] Cancel);
         void FireNotification(string EventID, string EventParam);
     }
     

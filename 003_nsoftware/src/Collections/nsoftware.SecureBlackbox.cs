@@ -1,3 +1,4 @@
+using Core;
 namespace Collections {
   using System;
   using System.IO;
@@ -208,14 +209,14 @@ namespace Collections {
     /// signature. CertFound tells whether the signer's certificate was located.
     /// </summary>
     void FireSignatureFound(int SigIndex, string EntityLabel, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, bool CertFound, bool[] ValidateSig, bool[] ValidateChain);
-    void FireSignatureValidated(int SigIndex, string EntityLabel, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [ElementNameAttribute("SignatureValidity")] int ValidationResult, bool[] Cancel);
+    void FireSignatureValidated(int SigIndex, string EntityLabel, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [Label("SignatureValidity")] int ValidationResult, bool[] Cancel);
     void FireTimestampFound(int Index, string EntityLabel, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, bool CertFound, bool[] ValidateSignature, bool[] ValidateChain);
     /// <summary>
     /// The signature result and the chain result are reported separately. A timestamp can be well
     /// formed and still fail the chain check.
     /// </summary>
-    void FireTimestampValidated(int Index, string EntityLabel, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, string Time, [ElementNameAttribute("SignatureValidity")] int ValidationResult, [ElementNameAttribute("ChainValidity")] int ChainValidationResult, int ChainValidationDetails, bool[] Cancel);
-    void FireChainValidated(int SigIndex, string EntityLabel, string SubjectRDN, [ElementNameAttribute("ChainValidity")] int ValidationResult, int ValidationDetails, bool[] Cancel);
+    void FireTimestampValidated(int Index, string EntityLabel, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, string Time, [Label("SignatureValidity")] int ValidationResult, [Label("ChainValidity")] int ChainValidationResult, int ChainValidationDetails, bool[] Cancel);
+    void FireChainValidated(int SigIndex, string EntityLabel, string SubjectRDN, [Label("ChainValidity")] int ValidationResult, int ValidationDetails, bool[] Cancel);
     void FireChainElementNeeded(int ElementKind, string Cert, string CACert);
     /// <summary>
     /// Action lets the host decide how a chain element found at Location is handled.
@@ -236,7 +237,7 @@ namespace Collections {
     void FireNotification(string EventID, string EventParam);
   }
   public delegate void ChainElementDownloadHandler(object Sender, string Cert, string CACert, string Location);
-  public delegate void SignatureValidatedHandler2(object Sender, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [ElementNameAttribute("SignatureValidity")] int ValidationResult);
+  public delegate void SignatureValidatedHandler2(object Sender, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [Label("SignatureValidity")] int ValidationResult);
   public interface IStatusEvents3 {
     void FireError(int ErrorCode, string Description);
 

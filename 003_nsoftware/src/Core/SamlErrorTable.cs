@@ -1,6 +1,4 @@
 namespace Core {
-    using SBSAMLBindings;
-    using SBSAMLClientUtils;
     using SBSAMLServiceProvider;
     using SBUtils;
 

@@ -1,3 +1,4 @@
+using Core;
 using System;
 using System.ComponentModel;
 
@@ -139,7 +140,7 @@ namespace App.Events {
 		void FireExternalSign(long ConnectionID, string OperationId, string HashAlgorithm, string Pars, string Data, string[] SignedData);
 	}
 
-	public delegate void SignatureValidationHandler(object Sender, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [ResultLabel("SignatureValidity")] int ValidationResult);
+	public delegate void SignatureValidationHandler(object Sender, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [Label("SignatureValidity")] int ValidationResult);
 
 	public interface IDecryptionEvents2 {
 		void FireError(int ErrorCode, string Description);

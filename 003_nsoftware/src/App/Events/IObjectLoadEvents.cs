@@ -1,3 +1,4 @@
+using Core;
 namespace App.Events
 {
     /// <summary>

@@ -1,3 +1,4 @@
+using Core;
 namespace App.Events
 {
     /// <summary>
@@ -25,7 +26,7 @@ namespace App.Events
         /// <summary>
         /// The label marks ValidationResult as the XML signature result.
         /// </summary>
-        void FireSignatureValidated(int SigIndex, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [ResultLabel("XMLSignatureValidity")]
+        void FireSignatureValidated(int SigIndex, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [Label("XMLSignatureValidity")]
          int ValidationResult);
         void FireNotification(string EventID, string EventParam);
     }

@@ -1,3 +1,4 @@
+using Core;
 namespace App.Events
 {
     public class OfficeErrorCodes
@@ -26,7 +27,7 @@ namespace App.Events
         public const int SB_SA_ID_OFFICE_QUICK_SIGNER = 4359;
     }
 
-    [SchemaName("OfficeDocumentFormat")]
+    [ClassName("OfficeDocumentFormat")]
     public class OfficeDocumentFormat
     {
         public const int Unknown = 0;
@@ -40,7 +41,7 @@ namespace App.Events
     /// These values are numbered in a different order from OfficeDocumentFormat, so the two cannot
     /// be cast into each other; for example OpenXps is 3 there and 4 here.
     /// </summary>
-    [SchemaName("OfficeSignatureType")]
+    [ClassName("OfficeSignatureType")]
     public class OfficeSignatureType
     {
         public const int None = 0;
@@ -51,7 +52,7 @@ namespace App.Events
         public const int Pdf = 5;
     }
 
-    [SchemaName("OfficeEncryptionType")]
+    [ClassName("OfficeEncryptionType")]
     public class OfficeEncryptionType
     {
         public const int None = 0;

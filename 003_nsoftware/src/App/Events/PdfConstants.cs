@@ -1,3 +1,4 @@
+using Core;
 namespace App.Events
 {
     public class PdfErrorCodes
@@ -29,7 +30,7 @@ namespace App.Events
     /// <summary>
     /// SchemaName gives the external name under which this set of values is exposed.
     /// </summary>
-    [SchemaName("PDFSignatureLevel")]
+    [ClassName("PDFSignatureLevel")]
     public class PdfSignatureLevel
     {
         public const int Unknown = 0;
@@ -39,7 +40,7 @@ namespace App.Events
         public const int Lt = 4;
     }
 
-    [SchemaName("PDFSignatureAllowedChange")]
+    [ClassName("PDFSignatureAllowedChange")]
     public class PdfSignatureAllowedChange
     {
         public const int None = 0;
@@ -48,7 +49,7 @@ namespace App.Events
         public const int AnyChange = 3;
     }
 
-    [SchemaName("PDFWidgetImageType")]
+    [ClassName("PDFWidgetImageType")]
     public class PdfWidgetImageType
     {
         public const int None = 0;
@@ -56,7 +57,7 @@ namespace App.Events
         public const int Caption = 2;
     }
 
-    [SchemaName("PDFWidgetBackgroundStyle")]
+    [ClassName("PDFWidgetBackgroundStyle")]
     public class PdfWidgetBackgroundStyle
     {
         public const int None = 0;
@@ -64,7 +65,7 @@ namespace App.Events
         public const int Opaque = 2;
     }
 
-    [SchemaName("PDFWidgetPositionAnchor")]
+    [ClassName("PDFWidgetPositionAnchor")]
     public class PdfWidgetPositionAnchor
     {
         public const int TopLeft = 0;
@@ -75,7 +76,7 @@ namespace App.Events
         public const int Custom = 5;
     }
 
-    [SchemaName("PDFSignatureSizeEstimationStrategy")]
+    [ClassName("PDFSignatureSizeEstimationStrategy")]
     public class PdfSignatureSizeEstimationStrategy
     {
         public const int Fixed = 0;
@@ -84,7 +85,7 @@ namespace App.Events
         public const int Automatic = 3;
     }
 
-    [SchemaName("PDFEncryptionType")]
+    [ClassName("PDFEncryptionType")]
     public class PdfEncryptionType
     {
         public const int None = 0;
@@ -92,7 +93,7 @@ namespace App.Events
         public const int Aes = 2;
     }
 
-    [SchemaName("PDFTextObjectEncoding")]
+    [ClassName("PDFTextObjectEncoding")]
     public class PdfTextObjectEncoding
     {
         public const int Default = 0;
@@ -103,7 +104,7 @@ namespace App.Events
     /// <summary>
     /// Bit flags to be combined with OR; for example Print plus Copy is 1 | 4 = 5.
     /// </summary>
-    [SchemaName("PDFEncryptionPermissions")]
+    [ClassName("PDFEncryptionPermissions")]
     public class PdfEncryptionPermissions
     {
         public const int Print = 1;
@@ -119,7 +120,7 @@ namespace App.Events
     /// <summary>
     /// Bit flags; None (0) means no elements are drawn, and Border plus Icon is 1 | 8 = 9.
     /// </summary>
-    [SchemaName("PDFWidgetRenderOptions")]
+    [ClassName("PDFWidgetRenderOptions")]
     public class PdfWidgetRenderOptions
     {
         public const int None = 0;

@@ -1,3 +1,4 @@
+using Core;
 using System;
 
 namespace App.Events
@@ -1135,7 +1136,7 @@ namespace App.Events
 		/**
 		 * Fires when a timestamp certificate is validated.
 		 */
-		void FireTimestampValidated(string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, string Time, [ResultLabel("SignatureValidity")] int ValidationResult, [ResultLabel("ChainValidity")] int ChainValidationResult, int ChainValidationDetails);
+		void FireTimestampValidated(string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, string Time, [Label("SignatureValidity")] int ValidationResult, [Label("ChainValidity")] int ChainValidationResult, int ChainValidationDetails);
 
 		/**
 		 * This event notifies the application of new notifications from server.
@@ -1740,7 +1741,7 @@ namespace App.Events
 		/**
 		 * Indicates the type of the signature. Please see the @link PGPSignatureTypes enumeration @endlink for more details.
 		 */
-		[ResultLabel("PGPSignatureType")] int SignatureType
+		[Label("PGPSignatureType")] int SignatureType
 	);
 
 
@@ -2130,7 +2131,7 @@ namespace App.Events
 		/**
 		 * Fires when a signer certificate is validated.
 		 */
-		void FireSignatureValidated(int SigIndex, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [ResultLabel("SignatureValidity")] int ValidationResult);
+		void FireSignatureValidated(int SigIndex, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [Label("SignatureValidity")] int ValidationResult);
 
 		/**
 		 * Fires when a descriptor of the timestamp has been found in the signature.
@@ -2140,12 +2141,12 @@ namespace App.Events
 		/**
 		 * Fires when a timestamp certificate has been validated.
 		 */
-		void FireTimestampValidated(int Index, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, string Time, [ResultLabel("SignatureValidity")] int ValidationResult, [ResultLabel("ChainValidity")] int ChainValidationResult, int ChainValidationDetails);
+		void FireTimestampValidated(int Index, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, string Time, [Label("SignatureValidity")] int ValidationResult, [Label("ChainValidity")] int ChainValidationResult, int ChainValidationDetails);
 
 		/**
 		 * Fires when certificate chain validation is complete for the validated signature.
 		 */
-		void FireChainValidated(int SigIndex, string SubjectRDN, [ResultLabel("ChainValidity")] int ValidationResult, int ValidationDetails);
+		void FireChainValidated(int SigIndex, string SubjectRDN, [Label("ChainValidity")] int ValidationResult, int ValidationDetails);
 
 		/**
 		 * This event notifies an application of a request for a certificate needed to build or validate a certificate chain.

@@ -1,3 +1,4 @@
+using Core;
 namespace App.OfficeEncryption {
 /// <summary>
 /// Adds external signing and timestamping to the container events.

@@ -1,3 +1,4 @@
+using Core;
 namespace App.OfficeEncryption {
 /// <summary>
 /// Adds object-level checks to signature validation.

@@ -1,3 +1,4 @@
+using Core;
 namespace App.OfficeEncryption {
 /// <summary>
 /// Adds a load step, which can be cancelled through Cancel[0], to the signature validation events.

@@ -1,9 +1,9 @@
 namespace App.OfficeEncryption
 {
     /// <summary>
-    /// Handlers that catch SamlException also catch this error, since it derives from it.
+    /// Handlers that catch Core.SecureBlackboxErrorBase also catch this error, since it derives from it.
     /// </summary>
-    public class RuntimeError : SamlException
+    public class RuntimeError : Core.SecureBlackboxErrorBase
     {
         /// <summary>
         /// Every constructor passes its arguments unchanged to the base.

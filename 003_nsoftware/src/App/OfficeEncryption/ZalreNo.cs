@@ -1,3 +1,4 @@
+using Core;
 namespace App.OfficeEncryption
 {
     using System;
@@ -162,7 +163,7 @@ namespace App.OfficeEncryption
     /// ValidationResult carries the option name SignatureValidity, so its integer values map onto
     /// that option set.
     /// </summary>
-    public delegate void CertificateValidationEventHandler(object Sender, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [OptionName("SignatureValidity")] int ValidationResult);
+    public delegate void CertificateValidationEventHandler(object Sender, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, [Label("SignatureValidity")] int ValidationResult);
     /// <summary>
     /// Setting Cancel to true stops the running operation; Total and Current are byte or item
     /// counts, so Current divided by Total gives the fraction done.
@@ -549,7 +550,7 @@ namespace App.OfficeEncryption
     /// <summary>
     /// SignatureType values follow the PGPSignatureType option set named by the attribute.
     /// </summary>
-    public delegate void SignatureTypeEventHandler(object Sender, string KeyIDs, [OptionName("PGPSignatureType")] int SignatureType);
+    public delegate void SignatureTypeEventHandler(object Sender, string KeyIDs, [Label("PGPSignatureType")] int SignatureType);
     public delegate void CertificateSelectEventHandler(object Sender, string Cert, string Location);
     public delegate void CertificateChainLocationEventHandler(object Sender, string Cert, string CACert, string Location);
     
