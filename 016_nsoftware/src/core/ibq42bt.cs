@@ -34,5 +34,9 @@ namespace nsoftware.core {
 		internal static int g(ibq42d text) {
 			return int.Parse(ibq42d.a(text));
 		}
+
+		internal static ibq42d g(byte[] data) {
+			return c(data);
+		}
 	}
 }

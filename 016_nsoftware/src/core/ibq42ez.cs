@@ -32,3 +32,11 @@ namespace nsoftware.core {
 		}
 	}
 }
+
+namespace nsoftware.core {
+	// The exception the HTTP protocol errors derive from (HttpProtocolException).
+	internal class ibq42cf : ibq42ez {
+		public ibq42cf(int code, ibq42d message) : base(code, message) {
+		}
+	}
+}

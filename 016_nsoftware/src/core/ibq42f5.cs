@@ -21,3 +21,9 @@ namespace nsoftware.core {
 	internal interface ibq42ef : ibq42da {
 	}
 }
+
+namespace nsoftware.core {
+	// The credit memo engine's event sink (CreditMemoQuery keeps an owner of this type).
+	internal interface ibq42ce : ibq42da {
+	}
+}
