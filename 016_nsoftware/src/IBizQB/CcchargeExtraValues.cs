@@ -32,7 +32,7 @@ namespace nsoftware.IBizQB {
           if (s2 != null)
             context.SetSavedLicenseKey(type, s2);
         }
-        return new ibq42z((ibq42i) null);
+        return new ibq42z((byte[]) null);
       }
       // Only a null context returns null.
       return license;

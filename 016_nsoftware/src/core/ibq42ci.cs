@@ -729,7 +729,7 @@ namespace nsoftware.core
 			}
 			else
 			{
-				ibq42m buffer = new ibq42m();
+				j2cs.ibq42m buffer = new j2cs.ibq42m();
 				int quotemode = 0;
 
 				for (int i = 0; i < value.b(); i++)

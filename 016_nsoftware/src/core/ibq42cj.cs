@@ -1,6 +1,6 @@
 // Absent runtime classes, written from their callers: the handler the XML reader (ibq42c4) calls as it
 // walks a document (ibq42cj), the byte buffer a search result record is gathered in (ibq42ap) and
-// the list the results are kept in (j2cs.ibq42v).
+// the list the results are kept in (j2cs.ibq42v; StringList keeps its entries in one too).
 using System.Collections.Generic;
 using nsoftware.core.j2cs;
 
@@ -51,11 +51,31 @@ namespace nsoftware.core.j2cs {
 
 		/// <summary>Position of an item (texts compare by value), or -1.</summary>
 		public int b(object item) {
-			return items.FindIndex(x => Equals(x, item) || x is ibq42d && item is ibq42d && ibq42d.a((ibq42d) x) == ibq42d.a((ibq42d) item));
+			return c(item, 0);
+		}
+
+		/// <summary>Position of an item at or after a start, or -1.</summary>
+		public int c(object item, int start) {
+			return items.FindIndex(start, x => Equals(x, item) || x is ibq42d && item is ibq42d && ibq42d.a((ibq42d) x) == ibq42d.a((ibq42d) item));
 		}
 
 		public void f(object item) {
 			items.Add(item);
+		}
+
+		/// <summary>Replaces the item at an index.</summary>
+		public void a(object item, int index) {
+			items[index] = item;
+		}
+
+		/// <summary>Sets the count: drops the items past it, or adds empty (null) ones.</summary>
+		public void c(int count) {
+			if (count < items.Count) {
+				items.RemoveRange(count, items.Count - count);
+			}
+			while (items.Count < count) {
+				items.Add(null);
+			}
 		}
 	}
 }

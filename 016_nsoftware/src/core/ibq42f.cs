@@ -99,7 +99,7 @@ namespace nsoftware.core
 		internal override ibq42d du()
 		{
 			// make sure that required input fields are not empty before building XML
-			ibq42m vStrBuilder = new ibq42m();
+			j2cs.ibq42m vStrBuilder = new j2cs.ibq42m();
 			//include leading register tags and header fields
 			vStrBuilder.a(ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a("<"), ac()), ibq42d.a(">"))));
 			

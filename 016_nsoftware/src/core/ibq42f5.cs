@@ -27,3 +27,15 @@ namespace nsoftware.core {
 	internal interface ibq42ce : ibq42da {
 	}
 }
+
+namespace nsoftware.core {
+	// The Bill engine's event sink (ibq42m keeps an owner of this type).
+	internal interface ibq42et : ibq42da {
+	}
+}
+
+namespace nsoftware.core {
+	// The Estimate engine's event sink (ibq42ed keeps an owner of this type).
+	internal interface ibq42cn : ibq42da {
+	}
+}
