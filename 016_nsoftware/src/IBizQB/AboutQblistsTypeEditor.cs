@@ -19,17 +19,17 @@ namespace nsoftware.IBizQB {
            }
             
            try {
-              result = core.ComponentCore.tryCall(93, null, ref rc, ref result, false);
+              result = core.ibq42ba.a(93, null, ref rc, ref result, false);
            }
            catch (Exception) {}
            // Exceptions are ignored, so a nonzero rc is the only failure signal; the dialog then
            // shows the error text for that code.
            if (rc != 0) { 
-              result = core.ComponentCore.getLastError(rc);
+              result = core.ibq42ba.a(rc);
            }
 
 
-           core.AboutDialog wnd = new core.AboutDialog(result);
+           core.ibq42f9 wnd = new core.ibq42f9(result);
            wnd.ShowDialog();
             
            return "";

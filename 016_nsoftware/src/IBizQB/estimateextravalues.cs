@@ -9,23 +9,23 @@ namespace nsoftware.IBizQB {
 internal class EstimateExtraValues : LicenseProvider {
 public override License GetLicense(LicenseContext context, System.Type type, object instance, bool allowExceptions) {
 int runcode = 0;
-core.LicenseRuntime licres = null;
+core.ibq42z licres = null;
 if (context != null) {
 if (context.UsageMode == LicenseUsageMode.Runtime) {
 			string licval = context.GetSavedLicenseKey(type, null);
 			// The registry is consulted at run time only when no saved key exists and there is no
 			// entry assembly.
 			if (licval == null && System.Reflection.Assembly.GetEntryAssembly() == null) {
-				licval = core.LicenseManager.GetRegistryKey(62, type, ref runcode);
+				licval = core.ibq42ba.a(62, type, ref runcode);
 			}
 // The key is passed with a trailing null character before being converted to bytes and decoded.
-if (licval != null) licres = new core.LicenseRuntime(core.LicenseCodec.Decode(core.j2cs.StringBytes.GetBytes(licval + '\0')));
-core.LicenseManager.Validate(62, type, licres);
+if (licval != null) licres = new core.ibq42z(core.ibq42bt.c(core.j2cs.ibq42d.a(licval + '\0')));
+core.ibq42ba.a(62, type, licres);
 if (licres != null) return licres;
 }
 if (licres == null) {
 string reg = null;
-try { reg =  core.LicenseManager.GetRegistryKey(62, type, ref runcode);
+try { reg =  core.ibq42ba.a(62, type, ref runcode);
 } catch (System.Exception) { }
 // At design time the registry key is saved into the context, so run time can read it back through
 // GetSavedLicenseKey.
@@ -36,7 +36,7 @@ else {
 return null;
 }
 // Any non-null context that returns no decoded licence falls through to a licence built from null.
-return new core.LicenseRuntime(null);
+return new core.ibq42z(null);
 }
 }
 
@@ -54,14 +54,14 @@ return new core.LicenseRuntime(null);
 			}
 
 			try {
-				errormessage = core.LicenseManager.GetRegistryKey(62, null, ref rtcode, ref errormessage, false);
+				errormessage = core.ibq42ba.a(62, null, ref rtcode, ref errormessage, false);
 			}
 			catch (System.Exception) {
 			}
 			// A non-zero code replaces whatever message the lookup returned.
-			if (rtcode != 0) errormessage = core.LicenseManager.GetErrorDescription(rtcode);
+			if (rtcode != 0) errormessage = core.ibq42ba.a(rtcode);
 
-			core.AboutDialog sd = new core.AboutDialog(errormessage);
+			core.ibq42f9 sd = new core.ibq42f9(errormessage);
 			sd.ShowDialog();
 			return "";
 		}

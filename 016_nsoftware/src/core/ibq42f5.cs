@@ -39,3 +39,9 @@ namespace nsoftware.core {
 	internal interface ibq42cn : ibq42da {
 	}
 }
+
+namespace nsoftware.core {
+	// The vendor credit engine's event sink (ibq42o keeps an owner of this type).
+	internal interface ibq42cw : ibq42da {
+	}
+}

@@ -25,27 +25,27 @@ namespace nsoftware.core
         override protected internal void d0()
         {
             base.d0();
-            this.k = new nsoftware.core.ibq42do[17];
-            this.l = 17;
+            ((ibq42a7) this).k = new nsoftware.core.ibq42do[17];
+            ((ibq42a7) this).l = 17;
             this.aco = new nsoftware.core.ibq42gl(this, 0, nsoftware.core.j2cs.ibq42d.a("Amount"), nsoftware.core.j2cs.ibq42d.a("CreditAmount"), 2, 2, 0);
             this.acf = new nsoftware.core.ibq42cv(this, nsoftware.core.j2cs.ibq42d.a("LinkedTxnList"), nsoftware.core.j2cs.ibq42d.a("LinkedTxn"), 2, 2, 0);
-            this.k[0] = this.ach;
-            this.k[1] = this.acj;
-            this.k[2] = this.ack;
-            this.k[3] = this.acl;
-            this.k[4] = this.aci;
-            this.k[5] = this.a;
-            this.k[6] = this.b;
-            this.k[7] = this.acm;
-            this.k[8] = this.aco;
-            this.k[9] = this.acp;
-            this.k[10] = this.acn;
-            this.k[12] = this.ace;
-            this.k[11] = this.acq;
-            this.k[13] = this.acf;
-            this.k[14] = ((nsoftware.core.ibq42b)this).b;
-            this.k[15] = ((nsoftware.core.ibq42b)this).c;
-            this.k[16] = this.abr;
+            ((ibq42a7) this).k[0] = this.ach;
+            ((ibq42a7) this).k[1] = this.acj;
+            ((ibq42a7) this).k[2] = this.ack;
+            ((ibq42a7) this).k[3] = this.acl;
+            ((ibq42a7) this).k[4] = this.aci;
+            ((ibq42a7) this).k[5] = this.a;
+            ((ibq42a7) this).k[6] = this.b;
+            ((ibq42a7) this).k[7] = this.acm;
+            ((ibq42a7) this).k[8] = this.aco;
+            ((ibq42a7) this).k[9] = this.acp;
+            ((ibq42a7) this).k[10] = this.acn;
+            ((ibq42a7) this).k[12] = this.ace;
+            ((ibq42a7) this).k[11] = this.acq;
+            ((ibq42a7) this).k[13] = this.acf;
+            ((ibq42a7) this).k[14] = ((nsoftware.core.ibq42b)this).b;
+            ((ibq42a7) this).k[15] = ((nsoftware.core.ibq42b)this).c;
+            ((ibq42a7) this).k[16] = this.abr;
         }
         public ibq42o(object A_0, object A_1) : 
                 base(A_1)

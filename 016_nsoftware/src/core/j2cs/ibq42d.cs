@@ -87,14 +87,6 @@ namespace nsoftware.core.j2cs {
 			return value.IndexOf(part, from, System.StringComparison.Ordinal);
 		}
 
-		public int b(char part) {
-			return value.IndexOf(part);
-		}
-
-		public int b(char part, int from) {
-			return value.IndexOf(part, from);
-		}
-
 		public override string ToString() {
 			return value;
 		}
