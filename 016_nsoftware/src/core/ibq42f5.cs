@@ -21,3 +21,27 @@ namespace nsoftware.core {
 	internal interface ibq42ef : ibq42da {
 	}
 }
+
+namespace nsoftware.core {
+	// The credit memo engine's event sink (CreditMemoQuery keeps an owner of this type).
+	internal interface ibq42ce : ibq42da {
+	}
+}
+
+namespace nsoftware.core {
+	// The Bill engine's event sink (ibq42m keeps an owner of this type).
+	internal interface ibq42et : ibq42da {
+	}
+}
+
+namespace nsoftware.core {
+	// The Estimate engine's event sink (ibq42ed keeps an owner of this type).
+	internal interface ibq42cn : ibq42da {
+	}
+}
+
+namespace nsoftware.core {
+	// The vendor credit engine's event sink (ibq42o keeps an owner of this type).
+	internal interface ibq42cw : ibq42da {
+	}
+}
