@@ -696,7 +696,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
   /// </summary>
   public void Dispose() {
 		if (obj != null && obj is System.IDisposable) {
-			((System.IDisposable) obj).Dispose();
+			((System.IDisposable)(object) obj).Dispose();
 	  }
 		obj = null;
 	}

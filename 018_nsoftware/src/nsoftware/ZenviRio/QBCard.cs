@@ -226,7 +226,7 @@ public class QBCard :ICloneable, IDisposable, App.Transactions.IDescriptiveProps
   /// </summary>
   public void Dispose() {
 		if (obj != null && obj is System.IDisposable) {
-			((System.IDisposable) obj).Dispose();
+			((System.IDisposable)(object) obj).Dispose();
 	  }
 		obj = null;
 	}
