@@ -149,16 +149,16 @@ internal sealed class CustomerRecord : ListQueryBase {
     AdditionalNotes = new AdditionalNotesList(this, "", "AdditionalNotes", "AdditionalNotesRet", "AdditionalNotesRet", 1, 1, 2);
 
     // Labels are numbered from 1, so for example "Closed" is 5 and "NotAwarded" is 6.
-    JobStatus.L("None", 1);
-    JobStatus.L("Pending", 2);
-    JobStatus.L("Awarded", 3);
-    JobStatus.L("InProgress", 4);
-    JobStatus.L("Closed", 5);
-    JobStatus.L("NotAwarded", 6);
-    PreferredDeliveryMethod.L("None", 1);
-    PreferredDeliveryMethod.L("Email", 2);
-    PreferredDeliveryMethod.L("Fax", 3);
-    PreferredDeliveryMethod.L("Mail", 4);
+    JobStatus.SetValueName("None", 1);
+    JobStatus.SetValueName("Pending", 2);
+    JobStatus.SetValueName("Awarded", 3);
+    JobStatus.SetValueName("InProgress", 4);
+    JobStatus.SetValueName("Closed", 5);
+    JobStatus.SetValueName("NotAwarded", 6);
+    PreferredDeliveryMethod.SetValueName("None", 1);
+    PreferredDeliveryMethod.SetValueName("Email", 2);
+    PreferredDeliveryMethod.SetValueName("Fax", 3);
+    PreferredDeliveryMethod.SetValueName("Mail", 4);
     // Each field is gated behind the request version named here, for example CurrencyRef needs 8.0
     // and ContactsRet needs 13.0.
     PriceLevelRef.SetRequiredVersion("4.0");
@@ -300,10 +300,10 @@ internal sealed class CustomerRecord : ListQueryBase {
 
   public CustomerRecord(object aa, object ab)
     : base(ab) {
-    // Events is set only when the first argument is a CustomerSession; any other object leaves the
+    // Events is set only when the first argument is an IDataReceiver; any other object leaves the
     // base value untouched.
-    if (aa is CustomerSession)
-      base.Events = (CustomerSession) aa;
+    if (aa is IDataReceiver)
+      base.Events = (IDataReceiver) aa;
     // ResetState must run before the flag is cleared, because it marks PreferredDeliveryMethod
     // pending and the flag has to agree with that.
     ResetState();
@@ -334,14 +334,14 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public string GetListId() {
-    return ListId.f();
+    return ListId.GetText();
   }
 
 
 
 
   public string GetName() {
-    return CustomerName.f();
+    return CustomerName.GetText();
   }
 
 
@@ -355,49 +355,49 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public string AddOpenXml() {
-    return ParentRef.n();
+    return ParentRef.GetFullName();
   }
 
 
 
 
   public string GetRequestXml2() {
-    return ParentRef.t();
+    return ParentRef.GetListId();
   }
 
 
 
 
   public string GetQbxmlVersion() {
-    return CompanyName.f();
+    return CompanyName.GetText();
   }
 
 
 
 
   public string GetClassListId() {
-    return ClassRef.t();
+    return ClassRef.GetListId();
   }
 
 
 
 
   public string GetMessageSetId() {
-    return ClassRef.n();
+    return ClassRef.GetFullName();
   }
 
 
 
 
   public void ProcessResponse(string aa) {
-    CustomerName.Q(aa);
+    CustomerName.AssignValue(aa);
   }
 
 
 
 
   public void SetIsActive(bool aa) {
-    IsActive.U(aa);
+    IsActive.SetFlag(aa);
   }
 
 
@@ -418,7 +418,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetCompanyName(string aa) {
-    CompanyName.Q(aa);
+    CompanyName.AssignValue(aa);
   }
 
 
@@ -446,7 +446,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public string IsDebugTrace() {
-    return AltContactName.f();
+    return AltContactName.GetText();
   }
 
 
@@ -460,91 +460,91 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void FindFieldIndex(string aa) {
-    AltContactName.Q(aa);
+    AltContactName.AssignValue(aa);
   }
 
 
 
 
   public string HasAuthenticationTicket() {
-    return BillingAddress.hK();
+    return BillingAddress.GetAddressXml();
   }
 
 
 
 
   public string IsEnforceMaxLength() {
-    return ShippingAddress.hK();
+    return ShippingAddress.GetAddressXml();
   }
 
 
 
 
   public string SendQuery() {
-    return Phone.f();
+    return Phone.GetText();
   }
 
 
 
 
   public string ThrowHttpUnavailable() {
-    return AltPhone.f();
+    return AltPhone.GetText();
   }
 
 
 
 
   public string GetFax() {
-    return Fax.f();
+    return Fax.GetText();
   }
 
 
 
 
   public string GetEmail() {
-    return Email.f();
+    return Email.GetText();
   }
 
 
 
 
   public string GetCc() {
-    return Cc.f();
+    return Cc.GetText();
   }
 
 
 
 
   public string GetSalesTaxCodeFullName() {
-    return SalesTaxCodeRef.n();
+    return SalesTaxCodeRef.GetFullName();
   }
 
 
 
 
   public string GetSalesTaxCodeListId() {
-    return SalesTaxCodeRef.t();
+    return SalesTaxCodeRef.GetListId();
   }
 
 
 
 
   public string GetItemSalesTaxFullName() {
-    return ItemSalesTaxRef.n();
+    return ItemSalesTaxRef.GetFullName();
   }
 
 
 
 
   public string GetItemSalesTaxListId() {
-    return ItemSalesTaxRef.t();
+    return ItemSalesTaxRef.GetListId();
   }
 
 
 
 
   public string GetResaleNumber() {
-    return ResaleNumber.f();
+    return ResaleNumber.GetText();
   }
 
 
@@ -565,56 +565,56 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public string GetAccountNumber() {
-    return AccountNumber.f();
+    return AccountNumber.GetText();
   }
 
 
 
 
   public string GetCustomerTypeFullName() {
-    return CustomerTypeRef.n();
+    return CustomerTypeRef.GetFullName();
   }
 
 
 
 
   public string GetCustomerTypeListId() {
-    return CustomerTypeRef.t();
+    return CustomerTypeRef.GetListId();
   }
 
 
 
 
   public string GetTermsFullName() {
-    return TermsRef.n();
+    return TermsRef.GetFullName();
   }
 
 
 
 
   public string GetTermsListId() {
-    return TermsRef.t();
+    return TermsRef.GetListId();
   }
 
 
 
 
   public string GetSalesRepFullName() {
-    return SalesRepRef.n();
+    return SalesRepRef.GetFullName();
   }
 
 
 
 
   public string GetSalesRepListId() {
-    return SalesRepRef.t();
+    return SalesRepRef.GetListId();
   }
 
 
 
 
   public string GetNotes() {
-    return Notes.f();
+    return Notes.GetText();
   }
 
 
@@ -705,49 +705,49 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetBillingAddress(string aa) {
-    BillingAddress.rv(aa);
+    BillingAddress.SetAddress(aa);
   }
 
 
 
 
   public void SetShippingAddress(string aa) {
-    ShippingAddress.rv(aa);
+    ShippingAddress.SetAddress(aa);
   }
 
 
 
 
   public void SetCc(string aa) {
-    Phone.Q(aa);
+    Phone.AssignValue(aa);
   }
 
 
 
 
   public void SetAltPhone(string aa) {
-    AltPhone.Q(aa);
+    AltPhone.AssignValue(aa);
   }
 
 
 
 
   public void SetSalesTaxCodeListId(string aa) {
-    Fax.Q(aa);
+    Fax.AssignValue(aa);
   }
 
 
 
 
   public void SetItemSalesTaxFullName(string aa) {
-    Email.Q(aa);
+    Email.AssignValue(aa);
   }
 
 
 
 
   public void SetItemSalesTaxListId(string aa) {
-    Cc.Q(aa);
+    Cc.AssignValue(aa);
   }
 
 
@@ -782,21 +782,21 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetResaleNumber(string aa) {
-    ResaleNumber.Q(aa);
+    ResaleNumber.AssignValue(aa);
   }
 
 
 
 
   public void SetCreditLimit(string aa) {
-    CreditLimit.G(aa);
+    CreditLimit.ParseAmount(aa);
   }
 
 
 
 
   public void SetAccountNumber(string aa) {
-    AccountNumber.Q(aa);
+    AccountNumber.AssignValue(aa);
   }
 
 
@@ -845,7 +845,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetNotes(string aa) {
-    Notes.Q(aa);
+    Notes.AssignValue(aa);
   }
 
 
@@ -875,7 +875,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
     AddressBlock ac = (AddressBlock) ShipToAddresses.GetLines().i(aa);
 
-    ac.ra(ab);
+    ac.ApplyXml(ab);
   }
 
 
@@ -1014,9 +1014,9 @@ internal sealed class CustomerRecord : ListQueryBase {
     int ab;
     if (aa.G("PrintAs")) {
       if (aa.Q())
-        return PrintAs.f();
+        return PrintAs.GetText();
       else {
-        PrintAs.Q(aa.F());
+        PrintAs.AssignValue(aa.F());
         return "";
       }
     } else if (aa.G("PreferredDeliveryMethod")) {

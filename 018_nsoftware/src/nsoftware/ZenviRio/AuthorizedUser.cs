@@ -123,7 +123,7 @@ namespace nsoftware.ZenviRio {
 		/// </summary>
 		public void Dispose() {
 			if (obj != null && obj is IDisposable) {
-				((IDisposable) obj).Dispose();
+				((IDisposable)(object) obj).Dispose();
 			}
 			obj = null;
 		}
@@ -137,7 +137,7 @@ namespace nsoftware.ZenviRio {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public string[] GetDescriptiveProps() {
 			if (obj is IDescriptiveProps) {
-				return ((IDescriptiveProps) obj).GetDescriptiveProps();
+				return ((IDescriptiveProps)(object) obj).GetDescriptiveProps();
 			}
 			return new string[0];
 		}
@@ -145,7 +145,7 @@ namespace nsoftware.ZenviRio {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
 			if (obj is IDescriptiveProps) {
-				return ((IDescriptiveProps) obj).GetShouldSerialize();
+				return ((IDescriptiveProps)(object) obj).GetShouldSerialize();
 			}
 			return false;
 		}
