@@ -69,6 +69,7 @@ namespace Asn1Support {
 			try { using (new FileStream(path, FileMode.CreateNew)) { } return true; }
 			catch (IOException) { return false; }
 		}
+		public long GetModifiedTime() { return LastModified(); }
 		public long LastModified() {
 			if (!File.Exists(path)) return 0;
 			return (long)(File.GetLastWriteTimeUtc(path) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;

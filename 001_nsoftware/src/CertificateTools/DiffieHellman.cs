@@ -9,6 +9,8 @@ namespace CertificateTools {
   /// </summary>
   internal class DiffieHellman {
     protected internal int KeySizeBits;
+    /// <summary>The ML-KEM subclasses take it for ML-KEM-1024 (TLS groups 514 and SecP384r1MLKEM1024).</summary>
+    protected internal const int DefaultKeySize = 1024;
     protected internal int RequestedSize;
     private BigIntValue modulus, generator, privateValue, publicValue, peerPublicValue, sharedSecret;
 

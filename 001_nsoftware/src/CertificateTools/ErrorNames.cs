@@ -66,5 +66,30 @@ namespace CertificateTools
         {
             return StringUtil.Base64Encode(token, false);
         }
+
+        /// <summary>
+        /// The name of a PA-DATA type (ProtocolError.ToString names its code so); the same table as the
+        /// Kerberos credential cache's GetPaDataTypeName.
+        /// </summary>
+        public static string GetName(int type)
+        {
+            switch (type)
+            {
+                case 1: return "PA-TGS-REQ";
+                case 2: return "PA-ENC-TIMESTAMP";
+                case 3: return "PA-PW-SALT";
+                case 11: return "PA-ETYPE-INFO";
+                case 16: return "PA-PK-AS-REQ";
+                case 17: return "PA-PK-AS-REP";
+                case 19: return "PA-ETYPE-INFO2";
+                case 128: return "PA-PAC-REQUEST";
+                case 133: return "PA-FX-COOKIE";
+                case 136: return "PA-FAST";
+                case 137: return "PA-FX-ERROR";
+                case 147: return "PA-PKINIT-KX";
+                case 152: return "PA-REDHAT-IDP-OAUTH2";
+                default: return "Unknown(" + type.ToString() + ")";
+            }
+        }
     }
 }

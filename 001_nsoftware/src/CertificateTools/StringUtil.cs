@@ -122,6 +122,7 @@ namespace CertificateTools {
 		public static bool IsNullOrEmpty(string s) { return s == null || s.Length == 0; }
 		// The S3 engine's names: trim given characters, a log timestamp, a URL query value, a text's SHA-1.
 		public static string TrimChars(string s, char[] chars) { return s == null ? "" : s.Trim(chars); }
+		public static string Trim(string s, char[] chars) { return TrimChars(s, chars); }
 		public static string _laj() { return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture); }
 		public static string _rmB(string s) { return Uri.EscapeDataString(s ?? ""); }
 		public static byte[] ComputeHash(string s) { return ComputeHash(7, GetBytes(s)); }
@@ -134,6 +135,7 @@ namespace CertificateTools {
 		public static bool AreEqual(string a, string b) { return a == null ? b == null : a.Equals(b); }
 		public static bool EqualsIgnoreCase(string a, string b) { return a == null ? b == null : string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
 		public static bool _8pC(string a, string b) { return EqualsIgnoreCase(a, b); }
+		public static bool Matches(string a, string b) { return EqualsIgnoreCase(a, b); }
 		public static bool NameEquals(string a, string b) { return EqualsIgnoreCase(a, b); }
 		// Java-style ranges: begin index and end index (exclusive).
 		public static string Substring(string s, int begin, int end) { return s.Substring(begin, end - begin); }

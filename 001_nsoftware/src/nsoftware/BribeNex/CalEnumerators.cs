@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace nsoftware.BribeNex {
 // The typed enumerators the calendar record lists hand out (CalCustomPropList, CalFreeBusyList, CalLockList,
-// CalRecurrenceList), written from those callers in the form of CalCalendarInfoEnumerator: each item of the
+// CalRecurrenceList, CalReportFilterList), written from those callers in the form of CalCalendarInfoEnumerator: each item of the
 // storage list is wrapped as the list's record type.
 public class CalRecordEnumerator<T> : IEnumerator<T>, System.Collections.IEnumerator, IDisposable {
   private System.Collections.IEnumerator __enumerator;
@@ -42,5 +42,18 @@ public class CalLockEnumerator : CalRecordEnumerator<CalLock> {
 }
 public class CalRecurrenceEnumerator : CalRecordEnumerator<CalRecurrence> {
   internal CalRecurrenceEnumerator(System.Collections.IEnumerator enumerator, CertificateTools.ObjectTransform wrap) : base(enumerator, wrap) { }
+}
+public class CalReportFilterEnumerator : CalRecordEnumerator<CalReportFilter> {
+  internal CalReportFilterEnumerator(System.Collections.IEnumerator enumerator, CertificateTools.ObjectTransform wrap) : base(enumerator, wrap) { }
+}
+}
+
+namespace nsoftware.IPWorks {
+// The same for the sync lists CalTimezoneList and AtomChannelList.
+public class CalTimezoneEnumerator : nsoftware.BribeNex.CalRecordEnumerator<CalTimezone> {
+  internal CalTimezoneEnumerator(System.Collections.IEnumerator enumerator, CertificateTools.ObjectTransform wrap) : base(enumerator, wrap) { }
+}
+public class AtomChannelEnumerator : nsoftware.BribeNex.CalRecordEnumerator<AtomChannel> {
+  internal AtomChannelEnumerator(System.Collections.IEnumerator enumerator, CertificateTools.ObjectTransform wrap) : base(enumerator, wrap) { }
 }
 }

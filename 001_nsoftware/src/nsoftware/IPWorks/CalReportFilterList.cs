@@ -3,6 +3,7 @@ using Asn1Support;
 using System.Collections;
 using System.Collections.Generic;
 using CertificateTools;
+using nsoftware.BribeNex;
 using System.Runtime.CompilerServices;
 namespace nsoftware.IPWorks{
   /// <summary>
