@@ -1,5 +1,4 @@
 using System;
-using norviNor;
 
 namespace nsoftware.IPWorks {
   /// <summary>

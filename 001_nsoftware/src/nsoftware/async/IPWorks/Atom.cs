@@ -1,6 +1,4 @@
 using nsoftware.IPWorks;
-using IPWorks.KeyChecks;
-using FtpLogging;
 using KerberosClient;
 
 namespace nsoftware.async.IPWorks {
