@@ -1,4 +1,4 @@
-using FtpLogging;
+using CertificateTools;
 using System;
 using System.Net.Security;
 using System.Net.Sockets;
