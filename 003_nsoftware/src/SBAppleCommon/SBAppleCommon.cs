@@ -3,20 +3,16 @@ namespace SBAppleCommon
 	using System;
 	using System.Runtime.InteropServices;
 
-	using SBArrayUtils;
 	using SBStrUtils;
 	using SBCustomCertStorage;
 	using SBPKCS8;
 	using SBUtils;
 	using SBPEM;
-	using SBKeyMaterialReader;
-	using SBPublicKeyCryptoBase;
 	using SBRDN;
 	using SBX509;
 	using SBConstants;
 	using SBTypes;
 	using SBRandom;
-	using SBTrustAndOSTrustAPI;
 	
 	/// <summary>
 	/// Values mirror the Core Foundation string encoding constants and are passed to native code

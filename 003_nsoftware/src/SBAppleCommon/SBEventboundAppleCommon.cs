@@ -1,8 +1,6 @@
 using System;
 using SBAppleCommon;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 namespace SBAppleCommon {

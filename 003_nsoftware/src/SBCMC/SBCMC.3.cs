@@ -3,19 +3,10 @@ namespace SBCMC
 	using System;
 	using SBASN1Tree;
 	using SBUtils;
-	using SBPKIClientConverter;
 	using SBPKCS10;
-	using SBX509FilterSpecifics;
 	using SBASN1;
-	using SBBitConverter;
-	using SBPEMParser;
-	using SBCRMF;
 	using SBCustomCertStorage;
 	using SBCMS;
-	using SBPublicKeyCertStorage;
-	using SBCertStorage;
-	using SBPublicKeyCertMgr;
-	using SBPublicKeyCert;
 	
 	/// <summary>
 	/// Selects whether full PKI data is written as raw bytes or as Base64 text.

@@ -1,27 +1,18 @@
 using System;
-using SBDebug;
 using SBASN1;
 using SBUtils;
 using SBASN1Tree;
 using SBTypes;
-using SBSimpleNetUtils;
 using SBX509;
 using SBX509Ext;
 using SBCRL;
-using SBLDAPUtils;
 using SBWinCrypt;
 using SBStrUtils;
 using SBStringList;
-using SBLDAPProto;
 using SBRDN;
-using SBLDAPClient;
 using SBAttrCert;
 using SBBufferUtils;
-using SBHTTPSUtils;
 using SBCryptoProv;
-using SBHTTP;
-using SBHTTPEx;
-using SBHTTPClient;
 using SBPKICommon;
 using SBConstants;
 

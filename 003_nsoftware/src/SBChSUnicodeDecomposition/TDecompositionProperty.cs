@@ -1,8 +1,6 @@
 namespace SBChSUnicodeDecomposition
 {
 	using System;
-	using SBChSUnicodeDecomposition_4;
-	using SBChSUnicodeDecomposition_3;
 	using SBUtils;
 
 	/// <summary>

@@ -4,8 +4,6 @@ using SBASN1;
 using SBConstants;
 using SBCryptoProv;
 using SBCustomCertStorage;
-using SBHTTPConnection;
-using SBKMIP;
 using SBKMIPCommon;
 using SBStrUtils;
 using SBUtils;

@@ -1,13 +1,6 @@
 using SBASN1Tree;
 using SBLDAPSKeyserverClient;
-using SBLDAPSKeyserverCore;
-using SBLDAPSUtils;
-using SBSimpleLDAPS;
-using SBTCPLDAPSSvrCore;
-using SBTCPLDAPSSvrTransport;
 using SBUtils;
-using SBUtils_10;
-using SBValueList;
 
 namespace SBLDAPSKeyserverClient
 {

@@ -1,5 +1,4 @@
 using System.Security;
-using SBDateTime;
 using SBLogger;
 using SBUtils;
 

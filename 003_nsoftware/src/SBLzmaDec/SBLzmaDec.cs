@@ -1,4 +1,3 @@
-using BrileRix;
 using SBLzmaDec;
 
 namespace SBLzmaDec

@@ -1,5 +1,4 @@
 using SBMIMEStream;
-using SBRndGen;
 using SBUtils;
 
 namespace SBMIMEStream

@@ -1,4 +1,3 @@
-using SBPKCS11Defs;
 
 namespace SBPKCS11Base
 {

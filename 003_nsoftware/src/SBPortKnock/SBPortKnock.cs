@@ -1,13 +1,9 @@
 using System;
 using SBTypes;
-using SBIP;
 using SBUtils;
 using SBConstants;
 using SBStrUtils;
-using SBTCPClient;
-using SBUDPClient;
 using SBBaseClasses;
-using SBIPInterceptor;
 
 namespace SBPortKnock
 {

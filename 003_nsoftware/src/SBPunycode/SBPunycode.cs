@@ -1,8 +1,6 @@
 using System;
 
 using SBConstants;
-using SBPublicTypes;
-using SBSiteExtender;
 
 namespace SBPunycode {
 /* Errors */

@@ -1,6 +1,5 @@
 using SBRDN;
 using SBX509;
-using SBSATHelpers;
 using SBCustomCertStorage;
 using SBTrustedList;
 using SBTrustedListCore;

@@ -3,14 +3,10 @@ using SBBaseClasses;
 using SBCryptoProv;
 using SBCustomCrypto;
 using SBPublicKeyCrypto;
-using SBSRV;
 using SBUniversalKeyStorage;
 using SBUtils;
 using static SBConstants.Unit;
 using static SBCryptoProv.Unit;
-using static SBCustomCrypto.Unit;
-using static SBPublicKeyCrypto.Unit;
-using static SBSRV.Unit;
 using static SBUniversalKeyStorage.Unit;
 using static SBUtils.Unit;
 namespace SBUniversalKeyStorage

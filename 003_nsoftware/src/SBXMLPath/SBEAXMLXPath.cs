@@ -1,7 +1,5 @@
 using SBXMLPath;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 

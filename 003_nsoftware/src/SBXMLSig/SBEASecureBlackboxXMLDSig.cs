@@ -1,7 +1,5 @@
 using SBXMLSig;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 

@@ -1,7 +1,5 @@
 using SBXMLTransform;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 
