@@ -2,8 +2,6 @@ using System;
 using SBAppleCertStorage;
 using SBAppleCommon;
 
-using SBArrayTypes;
-using SBControlsTypes;
 using SBConstants;
 using SBUtils;
 

@@ -2,9 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.ComponentModel;
 
-using SecureBlackbox;
-using SecureBlackbox.Base;
-using SecureBlackbox.Licensing;
 
 namespace SBAppleCertStorage
 {

@@ -1,20 +1,15 @@
 using SBUtils;
 using SBConstants;
-using SBSecureBlackbox;
 using SBCryptoProvManager;
 using SBCryptoProv;
-using SBHTTPCommon;
 using SBCustomCertStorage;
 using SBX509;
 using SBASN1Tree;
 using SBRandom;
 using SBRSA;
 using SBDSA;
-using SBECC;
 using SBEdDSA;
-using SBDH;
 using SBMD;
-using SBWin32;
 using SBASN1;
 using SBTSPCommon;
 

@@ -1,12 +1,9 @@
 using System;
 using SBBaseClasses;
-using SBClient;
 using SBConstants;
 using SBCryptoProv;
 using SBUtils;
 using SBSharedResource;
-using SBSharedMethods;
-using SBStringUtils;
 using SBTypes;
 using SBX509;
 using SBKMIPClient;

@@ -1,25 +1,13 @@
 using System;
 using SBConstants;
-using SBSelectiveXML;
 using SBUtils;
-using SBClientUtils;
-using SBException;
-using SBConvert;
 using SBBufferUtils;
-using SBAbstractSSHTransport;
 using SBStrUtils;
 using SBX509;
 using SBDateUtils;
-using SBPGPCommon;
-using SBUserApproval;
 using SBPublicKeyCrypto;
-using SBPublicKeyAlgs;
-using SBProgress;
-using SBAlgorithm;
 using SBKMIPConstants;
-using SBKMIPClasses;
 using SBCryptoProv;
-using SBDSAUtils;
 using SBCryptoProvKMIP;
 namespace SBCryptoProvKMIP
 

@@ -3,8 +3,6 @@ using SBConstants;
 using SBASN1Tree;
 using SBStrUtils;
 using SBASN1;
-using SBSIPKeyUtil;
-using SBASN1Parser;
 using SBX509;
 
 namespace SBDumper

@@ -2,9 +2,7 @@ using SBUtils;
 using SBConstants;
 
 
-using SBBlobUtils;
 using SBASN1;
-using SBAlgorithmicMath;
 
 namespace SBECCommon
 {

@@ -2,13 +2,9 @@ using SBUtils;
 
 using SBECCommon;
 using SBASN1;
-using SBAlgorithmicMath;
-using SBECFieldMath;
 using SBECMath;
 using SBHashFunction;
-using SBRNG;
 using SBASN1Tree;
-using SBBlobUtils;
 
 namespace SBECDSA
 {

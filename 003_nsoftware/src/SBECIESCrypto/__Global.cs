@@ -1,6 +1,5 @@
 using SBUtils;
 using SBCryptoProv;
-using SBBlockCipher;
 using SBHashFunction;
 using SBConstants;
 

@@ -1,4 +1,3 @@
-using SBAlgorithmicMath;
 using SBMath;
 using SBUtils;
 

@@ -1,16 +1,11 @@
-using SBHTTPTSPCommon;
 using SBUtils;
 using SBBaseClasses;
-using SBSimpleSocket;
-using SBURIUtils;
 using SBStrUtils;
 using SBConstants;
-using SBBase64;
 using SBTypes;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
-using SBUniTypes;
 namespace SBHTTPTSPClient
 {
 	/// <summary>

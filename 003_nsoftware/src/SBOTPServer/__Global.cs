@@ -1,10 +1,6 @@
 using SBCustomCertStorage;
-using SBKDF;
-using SBKeyedHash;
 using SBOTPServer;
-using SBSimpleOTPServer;
 using SBUtils;
-using SBUtils_10;
 using SBX509;
 
 namespace SBOTPServer

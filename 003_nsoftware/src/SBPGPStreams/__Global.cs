@@ -1,6 +1,5 @@
 using SBConstants;
 using SBPGPKeys;
-using SBPGPPackets;
 using SBPGPUtils;
 
 namespace SBPGPStreams

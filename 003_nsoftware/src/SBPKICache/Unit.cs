@@ -1,6 +1,4 @@
 using SBX509;
-using SBPGP;
-using SBPGPComponents;
 using SBSRP;
 using SBTypes;
 using SBUtils;
@@ -10,11 +8,9 @@ using SBCustomCertStorage;
 using SBPKCS12;
 using SBPKCS7;
 using SBPKCS8;
-using SBLDAPUtils;
 using SBStrUtils;
 using SBASN1;
 using SBASN1Tree;
-using TypInfo;
 
 namespace SBPKICache
 {

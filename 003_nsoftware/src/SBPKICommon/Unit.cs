@@ -1,6 +1,4 @@
 using SBX509;
-using SBPGP;
-using SBPGPComponents;
 using SBSRP;
 using SBTypes;
 using SBUtils;

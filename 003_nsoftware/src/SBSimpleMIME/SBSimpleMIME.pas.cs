@@ -5,49 +5,23 @@ using System.Security.Cryptography;
 using SBCustomCertStorage;
 using SBConstants;
 using SBUtils;
-using SBArrayBuilder;
 using SBMIME;
 using SBX509;
 using SBPKCS7;
-using SBConverter;
 using SBMessages;
-using SBSPKINames;
 using SBCRL;
-using SBCRLCommon;
-using SBCertValidation;
-using SBUtilityTypes;
-using SBHTTPConnector;
 using SBOCSPCommon;
 using SBOCSPClient;
 using SBTrustedList;
-using SBTrustedListValidator;
 using SBPDF;
-using SBMemoryCertStorage;
-using SBTimestamp;
-using SBTimestampValidator;
-using SBPolicy;
 using SBCMS;
 using SBCAdES;
-using SBAdESValidator;
 using SBXMLSig;
-using SBXAdES;
-using SBXAdESValidator;
-using SBStringUtils;
 using SBVCard;
-using SBSearch;
-using SBCodec;
-using SBDataCoding;
 using SBSocket;
-using SBPOP3;
-using SBSMTP;
-using SBProviderProxies;
 using SBPublicKeyCrypto;
 using SBPKCS10;
 using System.Net.Sockets;
-using SBSockets;
-using SBKeyStorage;
-using SBSimpleDNSClient;
-using SBDNSCommon;
 #if MSCRYPTO_ENCRYPTION
 using System.Security.Cryptography.X509Certificates;
 #endif
@@ -66,7 +40,6 @@ using SBZlib;
 #if SBS_USEREGEX
 #endif
 using SBStringList;
-using SBDateTime;
 #if INTLBLACKBOX
 using SBLDAPStorage;
 #endif

@@ -9,11 +9,9 @@ using SBUtils;
 using SBX509;
 using static SBConstants.Unit;
 using static SBCryptoProv.Unit;
-using static SBCustomCrypto.Unit;
 using static SBUniversalCertStorage.Unit;
 using static SBUniversalKeyStorage.Unit;
 using static SBUtils.Unit;
-using static SBX509.Unit;
 namespace SBUniversalCertStorage
 {
 	/// <summary>

@@ -10,7 +10,6 @@ using SBASN1Tree;
 using SBCustomCertStorage;
 using SBMIME;
 using SBXMLDefs;
-using System.Net.Http.Headers;
 
 namespace SBWebDAVServer
 {
