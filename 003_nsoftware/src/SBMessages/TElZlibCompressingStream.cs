@@ -24,7 +24,7 @@ namespace SBMessages
     internal class TElZlibCompressingStream : Stream, IDisposable
     {
         System.IO.Stream FSourceStream;
-        TElASN1DataSource FDataSource;
+        ASN1DataSource FDataSource;
         SBZlib.TZlibContext FZLibCtx;
         Int64 FRead;
         Int64 FWritten;
@@ -95,7 +95,7 @@ namespace SBMessages
             InitializeCompressionEx(ref FZLibCtx, CompressionLevel, -13);
         }
 
-        public TElZlibCompressingStream(TElASN1DataSource Source, Int32 CompressionLevel = 6)
+        public TElZlibCompressingStream(ASN1DataSource Source, Int32 CompressionLevel = 6)
             : base()
         {
             FDataSource = Source;

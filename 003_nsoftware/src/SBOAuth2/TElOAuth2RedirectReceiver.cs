@@ -229,12 +229,12 @@ namespace SBOAuth2 {
 			SBUtils.__Global.ReleaseString(ref s);
 
 			
-			int l = SBUtils.__Global.LengthOf(p), m = l;
+			int l = SBUtils.__Global.Length(p), m = l;
 			while (m != 0) {
 				int n = 0;
 				// This sends the remaining m bytes starting at offset length - m. For example, if
 				// 300 of 500 bytes are sent, the next call starts at 300 with 200 left.
-				int rc = FSocket.Send(p, SBUtils.__Global.LengthOf(p) - m, m, SocketTimeout, ref n);
+				int rc = FSocket.Send(p, SBUtils.__Global.Length(p) - m, m, SocketTimeout, ref n);
 
 				if (rc != WSE_SUCCESS)
 					throw new EElOAuth2RedirectReceiverError(EOAUTH2_REDIRECTRECEIVER_SOCKET_OPERATION_ERROR, rc,
@@ -414,8 +414,8 @@ namespace SBOAuth2 {
 				int n = 0;
 				// Each read fits only the free space after the tail, so the buffer never
 				// overflows.
-				SBUtils.__Global.SetLength(ref b, SBUtils.__Global.LengthOf(FBuffer) - FBufferTail);
-				int rc = FSocket.Receive(ref b, SBUtils.__Global.LengthOf(b), this.SocketTimeout, ref n);
+				SBUtils.__Global.SetLength(ref b, SBUtils.__Global.Length(FBuffer) - FBufferTail);
+				int rc = FSocket.Receive(ref b, SBUtils.__Global.Length(b), this.SocketTimeout, ref n);
 
 				if ((rc == WSE_SUCCESS) && (n != 0))
 					SBBufferUtils.__Global.SBMove(b, 0, FBuffer, FBufferTail, n);
@@ -433,19 +433,19 @@ namespace SBOAuth2 {
 
 				FBufferTail += n;
 				// From here n holds the buffer length, not the byte count just received.
-				n = SBUtils.__Global.LengthOf(FBuffer);
+				n = SBUtils.__Global.Length(FBuffer);
 
 				for (; ; ) {
 					
-					int l = SBStrUtils.__Global.SBPos("\r\n", FBuffer, FBufferHead);
+					int l = SBStrUtils.__Global.SBPos(SBUtils.__Global.BytesOfString("\r\n"), FBuffer, FBufferHead);
 
 					if (l < 0) {
 						// There is no CRLF, the head is at 0 and the buffer is full, so no
 						// compaction can free space: one header line may be at most the buffer
 						// length.
-						if ((FBufferHead == 0) && (FBufferTail >= SBUtils.__Global.LengthOf(FBuffer)))
+						if ((FBufferHead == 0) && (FBufferTail >= SBUtils.__Global.Length(FBuffer)))
 							throw new EElOAuth2RedirectReceiverError(EOAUTH2_REDIRECTRECEIVER_INCOMPLETE_RESPONSE_HEADER,
-								"Too long HTTP header line received. Maximum allowed length is {0} bytes", SBUtils.__Global.LengthOf(FBuffer));
+								"Too long HTTP header line received. Maximum allowed length is {0} bytes", SBUtils.__Global.Length(FBuffer));
 
 						// Once the head passes three quarters of the buffer, or the tail reaches
 						// the end, the unparsed bytes move to the front and the rest is zeroed.
