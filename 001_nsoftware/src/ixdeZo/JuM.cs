@@ -1,3 +1,4 @@
+using dos = AeadCipher.CloneableBase;
 namespace ixdezo 
 {
 	internal sealed class JuM : dos

@@ -1,3 +1,4 @@
+using RMF = CertificateTools.NativeException;
 namespace melnoLor {
   internal sealed class CodedError : RMF {
     /// <summary>

@@ -1,3 +1,4 @@
+using RoY = AeadCipher.CloneableBase;
 using System;
 
 using nsoftware.async;

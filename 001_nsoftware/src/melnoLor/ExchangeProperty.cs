@@ -1,3 +1,4 @@
+using RoY = AeadCipher.CloneableBase;
 namespace melnoLor {
   using System;
 

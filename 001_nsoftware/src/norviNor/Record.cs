@@ -1,3 +1,4 @@
+using VPc = AeadCipher.CloneableBase;
 namespace norviNor {
 using System;
 

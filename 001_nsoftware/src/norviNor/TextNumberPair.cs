@@ -1,3 +1,4 @@
+using VPc = AeadCipher.CloneableBase;
 namespace norviNor
 {
 	internal sealed class TextNumberPair : VPc

@@ -1,3 +1,4 @@
+using VPc = AeadCipher.CloneableBase;
 using System;
 namespace norviNor{
 internal sealed class TransferEntry:VPc{

@@ -1,3 +1,4 @@
+using VOw = CertificateTools.NativeException;
 namespace norviNor {
   /// <summary>
   /// Contract over byte ranges; positions and lengths index into the data passed with them.

@@ -1,3 +1,4 @@
+using Xal = CertificateTools.NativeException;
 using System.Threading.Tasks;
 using System.Net.Sockets;
 

@@ -1,3 +1,5 @@
+using Vhw = CertificateTools.TextBuffer;
+using VPc = AeadCipher.CloneableBase;
 using System;
 
 namespace norviNor {
@@ -75,14 +77,14 @@ namespace norviNor {
       public override string ToString() {
         Vhw builder = new Vhw();
         if (Prefix.Length > 0) {
-          builder.DJ(Prefix + ":");
+          builder.Append(Prefix + ":");
         }
         // Single quotes are chosen whenever RawValue holds a double quote, so the quote character
         // never closes the value early. A value holding both quote kinds still gets single quotes
         // around it.
         char q = RawValue.IndexOf("\"", System.StringComparison.Ordinal) >= 0 ? '\'' : '"';
-        builder.DJ(Name + "=" + q + RawValue + q);
-        return builder.w();
+        builder.Append(Name + "=" + q + RawValue + q);
+        return builder.ToString();
       }
 
       public override object Clone() {

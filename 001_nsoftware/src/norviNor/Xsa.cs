@@ -1,3 +1,4 @@
+using Xfa = AeadCipher.CloneableBase;
 namespace norviNor {
 internal sealed class Xsa : Xfa {
 public Xsa() {

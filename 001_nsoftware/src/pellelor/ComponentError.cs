@@ -1,3 +1,4 @@
+using Hoe = CertificateTools.NativeException;
 using pellelor;
 
 namespace pellelor

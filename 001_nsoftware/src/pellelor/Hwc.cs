@@ -1,3 +1,5 @@
+using Hop = AeadCipher.CloneableBase;
+using HoU = TlsHandshake.ByteBuffer;
 using pellelor;
 
 namespace pellelor {
@@ -11,21 +13,21 @@ namespace pellelor {
         private HoU data = new HoU();
         public Hwc(string name, string value, string attributes) {
             this.name = name;
-            data.G("UTF-8");
-            data.Y(value);
+            data.WithEncoding("UTF-8");
+            data.SetText(value);
             this.attributes = attributes;
         }
         public string lm() {
             return name;
         }
         public string lg() {
-            return data.L();
+            return data.ToStringWithEncoding();
         }
         public byte[] Ve(int offset, int length) {
-            return data.k(offset, offset + length);
+            return data.GetRange(offset, offset + length);
         }
         public int lF() {
-            return data.n();
+            return data.GetLength();
         }
         public string ll() {
             return attributes;
@@ -34,7 +36,7 @@ namespace pellelor {
             this.name = name;
         }
         public void M(string value) {
-            data.Y(value);
+            data.SetText(value);
         }
         public void E(string attributes) {
             this.attributes = attributes;

@@ -1,3 +1,4 @@
+using Hop = AeadCipher.CloneableBase;
 using System;
 using nsoftware.async;
 namespace pellelor {

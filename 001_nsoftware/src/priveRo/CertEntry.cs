@@ -1,3 +1,4 @@
+using CloneableEntry = AeadCipher.CloneableBase;
 namespace priveRo
 {
     sealed class CertEntry : CloneableEntry

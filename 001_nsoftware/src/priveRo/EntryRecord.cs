@@ -1,3 +1,4 @@
+using jRU = AeadCipher.CloneableBase;
 namespace priveRo
 {
 	internal sealed class EntryRecord : jRU

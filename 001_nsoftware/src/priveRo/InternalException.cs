@@ -1,3 +1,4 @@
+using jRH = CertificateTools.NativeException;
 using nsoftware.IPWorks;
 
 

@@ -1,3 +1,5 @@
+using jRU = AeadCipher.CloneableBase;
+using jRc = TlsHandshake.ByteBuffer;
 namespace priveRo {
 	internal sealed class MultipartPart : jRU {
 		private string name;
@@ -15,8 +17,8 @@ namespace priveRo {
 		public MultipartPart(string name, string content, string extra) {
 			this.name = name;
 			// UTF-8 is set before the text is stored.
-			this.content.s("UTF-8");
-			this.content.R(content);
+			this.content.WithEncoding("UTF-8");
+			this.content.SetText(content);
 			this.extra = extra;
 		}
 
@@ -25,17 +27,17 @@ namespace priveRo {
 		}
 
 		public string GetContent() {
-			return content.l();
+			return content.ToStringWithEncoding();
 		}
 
 		public byte[] GetBytes(int offset, int count) {
 			// The second argument is an end position, not a count, so the range is offset to
 			// offset + count.
-			return content.Y(offset, offset + count);
+			return content.GetRange(offset, offset + count);
 		}
 
 		public int GetLength() {
-			return content.X();
+			return content.GetLength();
 		}
 
 		public string GetExtra() {
@@ -47,7 +49,7 @@ namespace priveRo {
 		}
 
 		public void SetContent(string value) {
-			content.R(value);
+			content.SetText(value);
 		}
 
 		public void SetExtra(string value) {

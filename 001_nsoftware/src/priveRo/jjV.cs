@@ -1,3 +1,4 @@
+using jRU = AeadCipher.CloneableBase;
 using System;
 
 namespace priveRo

@@ -1,3 +1,4 @@
+using Cpd = AeadCipher.CloneableBase;
 namespace zalveZo {
       internal sealed class PrincipalElements : Cpd {
           private string value = "";

@@ -1,3 +1,5 @@
+using KKp = AeadCipher.CloneableBase;
+using KQS = TlsHandshake.ByteBuffer;
 namespace zalveZo
 {
 	internal sealed class Jhl : KKp
@@ -19,8 +21,8 @@ namespace zalveZo
 		{
 			this.name = name;
 			// The encoding is set before the value, so the text is stored as UTF-8.
-			content.H("UTF-8");
-			content.K(value);
+			content.WithEncoding("UTF-8");
+			content.SetText(value);
 			this.type = type;
 		}
 
@@ -31,18 +33,18 @@ namespace zalveZo
 
 		public string Nk()
 		{
-			return content.B();
+			return content.ToStringWithEncoding();
 		}
 
 		public byte[] T(int offset, int count)
 		{
 			// The second argument is offset + count, an end position rather than the count itself.
-			return content.u(offset, offset + count);
+			return content.GetRange(offset, offset + count);
 		}
 
 		public int NS()
 		{
-			return content.V();
+			return content.GetLength();
 		}
 
 		public string Nq()
@@ -57,7 +59,7 @@ namespace zalveZo
 
 		public void p(string value)
 		{
-			content.K(value);
+			content.SetText(value);
 		}
 
 		public void u(string value)

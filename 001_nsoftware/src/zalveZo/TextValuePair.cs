@@ -1,3 +1,4 @@
+using Cpd = AeadCipher.CloneableBase;
 #pragma warning disable CS0219
 
 namespace zalveZo {

@@ -1,3 +1,4 @@
+using KKp = AeadCipher.CloneableBase;
 namespace zalveZo {
 	/// <summary>
 	/// Holds a name together with a port number.
