@@ -34,7 +34,7 @@ namespace nsoftware.DraviNix{
     /// <summary>
     /// Wraps an internal engine error; used the way Mibbrowser uses DraviNixMibbrowserException.
     /// </summary>
-    internal DraviNixSnmpagentException(ralvanex.Lfg e) : base(e) {
+    internal DraviNixSnmpagentException(Records.EngineException e) : base(e) {
     }
 
   }
