@@ -110,6 +110,15 @@ namespace Archiving {
 
     /// <summary>Moves the position by delta bytes.</summary>
     public void Bg(long delta) { V.Seek(delta, SeekOrigin.Current); }
+
+    /// <summary>Reads one byte; -1 at the end.</summary>
+    public int Bg() { return V.ReadByte(); }
+
+    public void BE(int value) { V.WriteByte((byte) value); }
+
+    public void BE(byte[] data) { V.Write(data, 0, data.Length); }
+
+    public Task k(byte[] buffer, int offset, int count) { return V.WriteAsync(buffer, offset, count); }
   }
 
   /// <summary>A file opened for reading.</summary>
@@ -126,12 +135,6 @@ namespace Archiving {
   /// <summary>A new file written from the start.</summary>
   internal class ArchiveWriteStream : StreamWrapper {
     public ArchiveWriteStream(ArchiveFile file) : base(new FileStream(file.EJ(), FileMode.Create, FileAccess.Write, FileShare.Read)) {}
-
-    public void BE(int value) { V.WriteByte((byte) value); }
-
-    public void BE(byte[] data) { V.Write(data, 0, data.Length); }
-
-    public Task k(byte[] buffer, int offset, int count) { return V.WriteAsync(buffer, offset, count); }
   }
 
   /// <summary>

@@ -5,7 +5,7 @@ namespace Compression.Bzip2{
     /// Running Adler-32 checksum, where Sum1 starts at 1 and Sum2 at 0, and both are kept below
     /// 65521, the largest prime under 2^16.
     /// </summary>
-    internal sealed class Adler32Checksum : SSD{
+    internal sealed class Adler32Checksum : nsoftware.core.IChecksum{
 		internal int Sum1;
 		internal int Sum2;
 		internal int Modulus = 65521;

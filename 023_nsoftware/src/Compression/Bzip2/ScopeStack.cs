@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SSU = Archiving.NativeXmlNamespace;
 
 namespace Compression.Bzip2{
     /// <summary>
@@ -101,7 +102,7 @@ namespace Compression.Bzip2{
                     for (int k = 0; k < stack.Count; k++)
                     {
                         SSU ns = (SSU)stack[k];
-                        if (p.Equals(ns.J()))
+                        if (p.Equals(ns.GetPrefix()))
                             return ns;
                     }
                 }

@@ -23,6 +23,8 @@ internal interface ipz60ai {
 }
 
 internal interface ipz60bl {
+  void a();
+  void a(ipz60c value);
   void a(bool value);
   void a(byte[] buffer, int offset, int count);
   void a(int value);

@@ -17,14 +17,14 @@ internal class KeyDerivation {
     }
 
     private byte[] Hmac(byte[] key, byte[] data) {
-        return new ipz82b2(key).ComputeHash(data);
+        return new HMACSHA1(key).ComputeHash(data);
     }
 
     private byte[] DeriveBlock(byte[] password, byte[] salt, int blockIndex) {
         // Only the low byte of the block index is written, so the big-endian counter is correct
         // for indexes up to 255.
         byte[] block = new byte[salt.Length + 4];
-            nsoftware.core.j2cs.ipz82a.a(salt, 0, block, 0, salt.Length);
+            nsoftware.core.j2cs.ipz60g.a(salt, 0, block, 0, salt.Length);
             block[salt.Length + 3] = (byte) blockIndex;
         byte[] round = block;
         byte[] result = new byte[20];
@@ -52,7 +52,7 @@ internal class KeyDerivation {
             byte[] block = DeriveBlock(ny, b, i + 1);
             int count = hashLength;
             if (i + 1 == blockCount) count = lastBlockLength;
-            nsoftware.core.j2cs.ipz82a.a(block, 0, key, 20 * i, count);
+            nsoftware.core.j2cs.ipz60g.a(block, 0, key, 20 * i, count);
         }
         return key;
     }

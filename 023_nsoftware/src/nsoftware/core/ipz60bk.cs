@@ -22,10 +22,10 @@ internal class ipz60bk {
   }
 
   public void a(byte value) {
-    key0 = nsoftware.core.ipz60a.a(key0, value);
+    key0 = Archiving.Crc32Hasher.Update(key0, value);
     key1 += key0 & 255;
     key1 = key1 * 134775813 + 1;
-    key2 = nsoftware.core.ipz60a.a(key2, (byte) (key1 >> 24));
+    key2 = Archiving.Crc32Hasher.Update(key2, (byte) (key1 >> 24));
   }
   
   public void b(byte[] data) {
