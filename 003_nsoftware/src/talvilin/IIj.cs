@@ -2,7 +2,6 @@ namespace talvilin
 {
 #region Imports
 
-using System.Windows.Forms;
 
 using talvilin;
 

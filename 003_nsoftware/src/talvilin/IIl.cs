@@ -2,8 +2,6 @@ namespace talvilin
 {
 #region Imports
 
-using System.Windows.Forms;
-using System.Drawing.Design;
 
 using talvilin;
 

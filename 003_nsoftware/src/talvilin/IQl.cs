@@ -1,6 +1,5 @@
 namespace talvilin
 {
-using System.Windows.Forms;
 
 using talvilin;
 
