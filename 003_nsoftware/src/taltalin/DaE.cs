@@ -4,7 +4,7 @@ namespace taltalin
 {
 
 	/// <summary>
-	/// Maps the WebDAV depth to 0, 1 or 2. Unknown values map to 0, the same as wddNone.
+	/// Maps the WebDAV depth to 0, 1 or 2. Unknown values map to 0, the same as wddZero.
 	/// </summary>
 	public class DaE
 	{
@@ -14,7 +14,7 @@ namespace taltalin
 			int result;
 			switch ((int) depth)
 			{
-				case (int) TSBWebDAVDepth.wddNone:
+				case (int) TSBWebDAVDepth.wddZero:
 					result = 0;
 					break;
 				

@@ -1,9 +1,7 @@
 using System;
 using System.Security.Permissions;
-using System.Windows.Forms;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using sbclasses25;
 
 
 namespace velsaNo
