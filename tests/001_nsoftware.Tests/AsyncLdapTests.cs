@@ -44,7 +44,7 @@ public class AsyncLdapTests {
 	static byte[] Result(int tag, int code) { return Tlv(tag, new byte[] { 10, 1, (byte)code }, Str(""), Str("")); }
 
 	// Reads LDAP messages (short-form lengths) and answers bind, search and unbind; the bind password must be "pw".
-	static Task Peer(out int port) {
+	internal static Task Peer(out int port) {
 		TcpListener l = new TcpListener(IPAddress.Loopback, 0); l.Start();
 		port = ((IPEndPoint)l.LocalEndpoint).Port;
 		return Task.Run(() => {

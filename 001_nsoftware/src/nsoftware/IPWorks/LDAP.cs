@@ -78,7 +78,7 @@ namespace nsoftware.IPWorks {
 				obj.SetTimeLimit(0);
 				obj.SetHost("");
 				obj.SetControlsSpec("");
-				obj.SetSslProvider(0);
+				obj.SetSslProviderIndex(0);
 				obj.SetSslStartMode(3);
 				obj.SetTimeout(60);
 				
@@ -251,7 +251,7 @@ namespace nsoftware.IPWorks {
 					// native client, which decides how the running operation continues.
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the ComputerList event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireComputerList
@@ -283,7 +283,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireConnected
@@ -316,7 +316,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireConnectionStatus
@@ -348,7 +348,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireDisconnected
@@ -383,7 +383,7 @@ namespace nsoftware.IPWorks {
 					// the same handler keeps throwing. They go straight to the native client
 					// instead.
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireError
@@ -419,7 +419,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the ExtendedResponse event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireExtendedResponse
@@ -452,7 +452,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the GroupList event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireGroupList
@@ -485,7 +485,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the PITrail event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FirePITrail
@@ -519,7 +519,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the Result event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireResult
@@ -553,7 +553,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the SearchComplete event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireSearchComplete
@@ -590,7 +590,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the SearchPage event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 								// This copy-back sits outside the try/catch, so a value the
 								// handler set before throwing still takes effect. With no handler
@@ -626,7 +626,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the SearchResult event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireSearchResult
@@ -658,7 +658,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the SearchResultReference event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireSearchResultReference
@@ -695,7 +695,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 								// This is copied back even when the handler threw. With no handler
 								// subscribed, the native verdict stands unchanged.
@@ -729,7 +729,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireSSLStatus
@@ -764,7 +764,7 @@ namespace nsoftware.IPWorks {
 				{
 					CertificateTools.NativeException ce = new CertificateTools.NativeException (ex, -1, "An unhandled error occurred in the UserList event handler: " + ex.Message);
 					ReportEventError(ce);
-					obj.HandleEventException(ce);
+					obj.SetEventError(ce);
 				}
 			}
 		} // FireUserList
@@ -1423,7 +1423,7 @@ namespace nsoftware.IPWorks {
 		public LDAPSSLProviders SSLProvider { 
 			get {
 				try {
-					return (LDAPSSLProviders) obj.GetSslProvider();
+					return (LDAPSSLProviders) obj.GetSslProviderIndex();
 				}
 				catch (CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "LDAP");
@@ -1431,7 +1431,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.SetSslProvider((int)value);
+					obj.SetSslProviderIndex((int)value);
 				}
 				catch (CertificateTools.NativeException e) {
 					throw new IPWorksException(e, "LDAP");
@@ -1554,7 +1554,7 @@ namespace nsoftware.IPWorks {
 			RTKCheck();
 			try {
 				// Bind goes through the native Connect call, while Connect below uses
-				// EstablishConnection. Keep that mapping when renaming either side.
+				// SetConnected(true). Keep that mapping when renaming either side.
 				obj.Connect();
 			}
 			catch (CertificateTools.NativeException e) {
@@ -1621,10 +1621,10 @@ namespace nsoftware.IPWorks {
 				CertificateTools.LicenseHelper.EnableFips(rtk);
 			}
 			// Any setting not answered above goes through the runtime key check before it reaches
-			// ConfigureSetting.
+			// Config.
 			RTKCheck();
 			try {
-				return obj.ConfigureSetting(configurationString);
+				return obj.Config(configurationString);
 			}
 			catch (CertificateTools.NativeException e) {
 				throw new IPWorksException(e, "LDAP");
@@ -1638,7 +1638,7 @@ namespace nsoftware.IPWorks {
 		public void Connect() {
 			RTKCheck();
 			try {
-				obj.EstablishConnection();
+				obj.SetConnected(true);
 			}
 			catch (CertificateTools.NativeException e) {
 				throw new IPWorksException(e, "LDAP");
@@ -1690,7 +1690,7 @@ namespace nsoftware.IPWorks {
 		public void Interrupt() {
 			RTKCheck();
 			try {
-				obj.InterruptOperation();
+				obj.Interrupt();
 			}
 			catch (CertificateTools.NativeException e) {
 				throw new IPWorksException(e, "LDAP");
@@ -1794,7 +1794,7 @@ namespace nsoftware.IPWorks {
 		public void PauseData() {
 			RTKCheck();
 			try {
-				obj.PauseReceiving();
+				obj.SetInputEnabled(false);
 			}
 			catch (CertificateTools.NativeException e) {
 				throw new IPWorksException(e, "LDAP");
@@ -1807,7 +1807,7 @@ namespace nsoftware.IPWorks {
 		public void ProcessData() {
 			RTKCheck();
 			try {
-				obj.ResumeReceiving();
+				obj.SetInputEnabled(true);
 			}
 			catch (CertificateTools.NativeException e) {
 				throw new IPWorksException(e, "LDAP");

@@ -28,6 +28,11 @@ namespace nsoftware.IPWorks
   public enum GRPCFollowRedirects {frNever = 0, frAlways = 1, frSameScheme = 2};
   public enum GRPCSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
   public enum LDAPAttributeModOps {amoAdd = 0, amoDelete = 1, amoReplace = 2};
+  public enum LDAPAuthMechanisms {lamSimple = 0, lamDigestMD5 = 1, lamNegotiate = 2, lamKerberos = 6, lamSASLExternal = 7};
+  public enum LDAPSSLProviders {sslpAutomatic = 0, sslpPlatform = 1, sslpInternal = 2};
+  public enum LDAPSSLStartModes {sslAutomatic = 0, sslImplicit = 1, sslExplicit = 2, sslNone = 3};
+  public enum LDAPSearchDerefAliases {sdaNever = 0, sdaInSearching = 1, sdaFindingBaseObject = 2, sdaAlways = 3};
+  public enum LDAPSearchScopes {ssBaseObject = 0, ssSingleLevel = 1, ssWholeSubtree = 2};
   public enum HTMLMailerAuthMechanisms {amUserPassword = 0, amCRAMMD5 = 1, amNTLM = 2, amAPOP = 3, amSASLPlain = 4, amSASLDigestMD5 = 5, amKerberos = 6, amXOAUTH2 = 7};
   public enum HTMLMailerImportances {miUnspecified = 0, miHigh = 1, miNormal = 2, miLow = 3};
   public enum HTMLMailerPriorities {epUnspecified = 0, epNormal = 1, epUrgent = 2, epNonUrgent = 3};
