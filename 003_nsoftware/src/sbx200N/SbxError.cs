@@ -1,4 +1,3 @@
-using SBCrypto;
 using SBConstants;
 using SBUtils;
 using SBBaseClasses;

@@ -1,5 +1,4 @@
 #pragma warning disable
-using SBASiCSignatures;
 namespace sbx200m
 {
     /// <summary>

@@ -35,7 +35,7 @@ namespace sbx200m
 			WYB self = this;
 			cancel = self.Terminated;
 		}
-		protected override void Execute()
+		protected internal override void Execute()
 		{
 			succeeded = false;
 			errorMessage = "";
@@ -45,47 +45,47 @@ namespace sbx200m
 				// operation not listed does nothing but still counts as succeeded.
 				if (!useStreams)
 				{
-					if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkopEncrypt)
+					if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoEncrypt)
 						crypto.InternalEncrypt();
 					else
-						if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkopDecrypt)
+						if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoDecrypt)
 						crypto.InternalDecrypt();
 					else
-							if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkopSign)
+							if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoSign)
 						crypto.InternalSign();
 					else
-								if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkopSignDetached)
+								if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoSignDetached)
 						crypto.InternalSignDetached();
 					else
-									if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkopVerify)
+									if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoVerify)
 						verificationResult = crypto.InternalVerify();
 					else
-										if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkopVerifyDetached)
+										if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoVerifyDetached)
 						verificationResult = crypto.InternalVerifyDetached();
 				}
 				else
-					if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkopEncrypt)
+					if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoEncrypt)
 					crypto.InternalEncrypt(inputStream, outputStream, inputCount);
 				else
-						if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkopDecrypt)
+						if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoDecrypt)
 					crypto.InternalDecrypt(inputStream, outputStream, inputCount);
 				else
-							if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkopSign)
+							if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoSign)
 					crypto.InternalSign(inputStream, outputStream, inputCount);
 				else
-								if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkopSignDetached)
+								if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoSignDetached)
 					crypto.InternalSignDetached(inputStream, outputStream, inputCount);
 				else
-									if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkopVerify)
+									if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoVerify)
 					verificationResult = crypto.InternalVerify(inputStream, outputStream, inputCount);
 				else
-										if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkopVerifyDetached)
+										if (operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoVerifyDetached)
 					verificationResult = crypto.InternalVerifyDetached(inputStream, signatureStream, inputCount, signatureCount);
 				succeeded = true;
 			}
 			catch (Exception ex)
 			{
-				if (SBBaseClasses.__Global.DefaultExceptionHandler(ex))
+				if (SBBaseClasses.__Global.DefaultExceptionHandler(ex, ""))
 					throw;
 				errorMessage = ex.Message;
 			}
@@ -163,7 +163,7 @@ namespace sbx200m
 		public sealed class ld : SBThreading.TElThread.MetaClass
 		{
 			internal static readonly WYB.ld Instance = new WYB.ld();
-			public override Type get_ActualType()
+			public override Type ActualType()
 			{
 				return typeof(WYB);
 			}

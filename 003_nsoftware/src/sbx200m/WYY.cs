@@ -31,7 +31,7 @@ namespace sbx200m
 			WYY self = this;
 			cancel = self.Terminated;
 		}
-		protected override void Execute()
+		protected internal override void Execute()
 		{
 			succeeded = false;
 			try
@@ -48,7 +48,7 @@ namespace sbx200m
 			{
 				// Exceptions the default handler claims are rethrown; the rest are kept as the
 				// error message, with succeeded left false.
-				if (SBBaseClasses.__Global.DefaultExceptionHandler(ex))
+				if (SBBaseClasses.__Global.DefaultExceptionHandler(ex, ""))
 					throw;
 				errorMessage = ex.Message;
 			}
@@ -100,7 +100,7 @@ namespace sbx200m
 		public sealed class lI : SBThreading.TElThread.MetaClass
 		{
 			internal static readonly WYY.lI Instance = new WYY.lI();
-			public override Type get_ActualType()
+			public override Type ActualType()
 			{
 				return typeof(WYY);
 			}

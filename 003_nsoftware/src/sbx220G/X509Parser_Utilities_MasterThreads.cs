@@ -27,7 +27,7 @@ namespace sbx220G
 			KeyGenerationThread thread = this;
 			cancel = thread.Terminated;
 		}
-		protected override void Execute()
+		protected internal override void Execute()
 		{
 			succeeded = false;
 			try
@@ -83,7 +83,7 @@ namespace sbx220G
       public ThreadMetaClass()
       {
       }
-      public override Type get_ActualType() => typeof(KeyGenerationThread);
+      public override Type ActualType() => typeof(KeyGenerationThread);
       static ThreadMetaClass() => Instance = new ThreadMetaClass();
       public override object @new(bool createSuspended) => new KeyGenerationThread(createSuspended);
     }
@@ -110,7 +110,7 @@ namespace sbx220G
       PublicKeyOperationThread thread = this;
       cancel = thread.Terminated;
     }
-    protected override void Execute()
+    protected internal override void Execute()
     {
       succeeded = false;
       errorMessage = "";
@@ -120,30 +120,30 @@ namespace sbx220G
         // inputStream. Only detached verification reads signatureStream and signatureCount.
         if (!useStreams)
         {
-          if (operation == TSBPublicKeyOperation.SBPUBKEY_ENCRYPT)
+          if (operation == TSBPublicKeyOperation.pkoEncrypt)
             crypto.InternalEncrypt();
-          else if (operation == TSBPublicKeyOperation.SBPUBKEY_DECRYPT)
+          else if (operation == TSBPublicKeyOperation.pkoDecrypt)
             crypto.InternalDecrypt();
-          else if (operation == TSBPublicKeyOperation.SBPUBKEY_SIGN)
+          else if (operation == TSBPublicKeyOperation.pkoSign)
             crypto.InternalSign();
-          else if (operation == TSBPublicKeyOperation.SBPUBKEY_SIGN_DETACHED)
+          else if (operation == TSBPublicKeyOperation.pkoSignDetached)
             crypto.InternalSignDetached();
-          else if (operation == TSBPublicKeyOperation.SBPUBKEY_VERIFY)
+          else if (operation == TSBPublicKeyOperation.pkoVerify)
             verificationResult = crypto.InternalVerify();
-          else if (operation == TSBPublicKeyOperation.SBPUBKEY_VERIFY_DETACHED)
+          else if (operation == TSBPublicKeyOperation.pkoVerifyDetached)
             verificationResult = crypto.InternalVerifyDetached();
         }
-        else if (operation == TSBPublicKeyOperation.SBPUBKEY_ENCRYPT)
+        else if (operation == TSBPublicKeyOperation.pkoEncrypt)
           crypto.InternalEncrypt(inputStream, outputStream, count);
-        else if (operation == TSBPublicKeyOperation.SBPUBKEY_DECRYPT)
+        else if (operation == TSBPublicKeyOperation.pkoDecrypt)
           crypto.InternalDecrypt(inputStream, outputStream, count);
-        else if (operation == TSBPublicKeyOperation.SBPUBKEY_SIGN)
+        else if (operation == TSBPublicKeyOperation.pkoSign)
           crypto.InternalSign(inputStream, outputStream, count);
-        else if (operation == TSBPublicKeyOperation.SBPUBKEY_SIGN_DETACHED)
+        else if (operation == TSBPublicKeyOperation.pkoSignDetached)
           crypto.InternalSignDetached(inputStream, outputStream, count);
-        else if (operation == TSBPublicKeyOperation.SBPUBKEY_VERIFY)
+        else if (operation == TSBPublicKeyOperation.pkoVerify)
           verificationResult = crypto.InternalVerify(inputStream, outputStream, count);
-        else if (operation == TSBPublicKeyOperation.SBPUBKEY_VERIFY_DETACHED)
+        else if (operation == TSBPublicKeyOperation.pkoVerifyDetached)
           verificationResult = crypto.InternalVerifyDetached(inputStream, signatureStream, count, signatureCount);
         // An operation value outside the six handled ones does nothing, yet it still counts as
         // success.
@@ -202,7 +202,7 @@ namespace sbx220G
       public ThreadMetaClass()
       {
       }
-      public override Type get_ActualType() => typeof(PublicKeyOperationThread);
+      public override Type ActualType() => typeof(PublicKeyOperationThread);
       static ThreadMetaClass() => Instance = new ThreadMetaClass();
       public override object @new(bool createSuspended) => new PublicKeyOperationThread(createSuspended);
     }

@@ -136,8 +136,8 @@ namespace sbx220a
 			algId.Base = basePoint;
 			algId.X = FDomainParams.X;
 			algId.Y = FDomainParams.Y;
-			algId.a_ = FDomainParams.A;
-			algId.b_ = FDomainParams.B;
+			algId.A = FDomainParams.A;
+			algId.B = FDomainParams.B;
 			algId.N = FDomainParams.N;
 			algId.H = FDomainParams.H;
 			algId.Seed = FDomainParams.Seed;
@@ -202,8 +202,8 @@ namespace sbx220a
 				}
 				FDomainParams.N = algId.N;
 				FDomainParams.H = algId.H;
-				FDomainParams.A = algId.a_;
-				FDomainParams.B = algId.b_;
+				FDomainParams.A = algId.A;
+				FDomainParams.B = algId.B;
 				// The base point is decoded after the field and coefficients are set, because
 				// decoding depends on them.
 				SetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_BP, algId.Base);
@@ -1424,7 +1424,7 @@ namespace sbx220a
 			{
 			}
 
-			public override System.Type get_ActualType() => typeof(BuiltInECDSAKey);
+			public override System.Type ActualType() => typeof(BuiltInECDSAKey);
 
 			static KeyMetaClass() => Instance = new BuiltInECDSAKey.KeyMetaClass();
 

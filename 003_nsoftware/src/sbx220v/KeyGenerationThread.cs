@@ -25,7 +25,7 @@ namespace sbx220v
 			cancel = thread.Terminated;
 		}
 
-		protected override void Execute()
+		protected internal override void Execute()
 		{
 			Succeeded = false;
 			try
@@ -114,7 +114,7 @@ namespace sbx220v
 				Instance = new KeyGenerationThread.KeyGenerationThreadClass();
 			}
 
-			public override Type get_ActualType()
+			public override Type ActualType()
 			{
 				return typeof(KeyGenerationThread);
 			}

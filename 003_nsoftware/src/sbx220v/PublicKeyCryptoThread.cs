@@ -38,7 +38,7 @@ namespace sbx220v
 			cancel = thread.Terminated;
 		}
 
-		protected override void Execute()
+		protected internal override void Execute()
 		{
 			Succeeded = false;
 			// Cleared before each run so an earlier failure's message does not survive a success.
@@ -48,53 +48,53 @@ namespace sbx220v
 				// Without streams the crypto object works on its own buffered input.
 				if (!UseStreams)
 				{
-					if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.opEncrypt)
+					if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoEncrypt)
 					{
 						Crypto.InternalEncrypt();
 					}
-					else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.opDecrypt)
+					else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoDecrypt)
 					{
 						Crypto.InternalDecrypt();
 					}
-					else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.opSign)
+					else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoSign)
 					{
 						Crypto.InternalSign();
 					}
-					else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.opSignDet)
+					else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoSignDetached)
 					{
 						Crypto.InternalSignDetached();
 					}
-					else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.opVerify)
+					else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoVerify)
 					{
 						VerificationResult = Crypto.InternalVerify();
 					}
-					else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.opVerifyDet)
+					else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoVerifyDetached)
 					{
 						VerificationResult = Crypto.InternalVerifyDetached();
 					}
 				}
-				else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.opEncrypt)
+				else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoEncrypt)
 				{
 					Crypto.InternalEncrypt(InputStream, OutputStream, Count);
 				}
-				else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.opDecrypt)
+				else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoDecrypt)
 				{
 					Crypto.InternalDecrypt(InputStream, OutputStream, Count);
 				}
-				else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.opSign)
+				else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoSign)
 				{
 					Crypto.InternalSign(InputStream, OutputStream, Count);
 				}
-				else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.opSignDet)
+				else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoSignDetached)
 				{
 					Crypto.InternalSignDetached(InputStream, OutputStream, Count);
 				}
-				else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.opVerify)
+				else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoVerify)
 				{
 					// Non-detached verify writes the recovered content to OutputStream.
 					VerificationResult = Crypto.InternalVerify(InputStream, OutputStream, Count);
 				}
-				else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.opVerifyDet)
+				else if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoVerifyDetached)
 				{
 					// Detached verify reads the signature from SignatureStream and takes no output
 					// stream.
@@ -214,7 +214,7 @@ namespace sbx220v
 				Instance = new PublicKeyCryptoThread.PublicKeyCryptoThreadClass();
 			}
 
-			public override Type get_ActualType()
+			public override Type ActualType()
 			{
 				return typeof(PublicKeyCryptoThread);
 			}

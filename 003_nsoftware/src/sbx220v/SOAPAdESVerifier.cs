@@ -1,9 +1,4 @@
 using nsoftware.SecureBlackbox;
-using sbx220z;
-using ZE;
-using ZI;
-using ZL;
-using ZV;
 
 namespace sbx220v
 {

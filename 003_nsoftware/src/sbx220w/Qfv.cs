@@ -1,10 +1,7 @@
 using System.Security;
 using System.Runtime;
 using System.Runtime.ConstrainedExecution;
-using System.Windows.Forms;
 
-using sbw;
-using zp;
 
 using sbx220w;
 

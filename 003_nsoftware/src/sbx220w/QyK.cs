@@ -1,7 +1,4 @@
 using SBTypes;
-using SBArrayList;
-using SBHashtable;
-using sbx220c;
 
 namespace sbx220w {
   /// <summary>

@@ -9,7 +9,7 @@ namespace sbx220w
   public class QyO:IEnumerator
   {
     private IEnumerator iter;
-    private QyQ macro;
+    private Core.ObjectTransformEvent macro;
 
     /// <summary>
     /// Null elements bypass macro and come back as null, so macro never sees a null argument.
@@ -28,7 +28,7 @@ namespace sbx220w
       return _this.Q(iter.Current);
     }
 
-    public QyO(IEnumerator tuIterCtor, QyQ tuMacroCtor)
+    public QyO(IEnumerator tuIterCtor, Core.ObjectTransformEvent tuMacroCtor)
     {
       iter = tuIterCtor;
       macro = tuMacroCtor;

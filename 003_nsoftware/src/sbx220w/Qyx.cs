@@ -3,7 +3,7 @@ using SBUtils;
 namespace sbx220w
 {
   /// <summary>
-  /// Process-wide settings singleton stored in QQQ.L.
+  /// Process-wide settings singleton stored in StaticInstanceHolder.Instance.
   /// </summary>
   public class Qyx
   {
@@ -23,17 +23,17 @@ namespace sbx220w
     /// </summary>
     public static Qyx n()
     {
-      if (QQQ.L == null)
+      if (StaticInstanceHolder.Instance == null)
         {
           SBUtils.__Global.AcquireGlobalLock();
           try
           {
-            if (QQQ.L == null)
+            if (StaticInstanceHolder.Instance == null)
             {
-              QQQ.L = new Qyx();
+              StaticInstanceHolder.Instance = new Qyx();
               // Registered while the lock is still held, so the instance is registered exactly
               // once.
-              SBUtils.__Global.RegisterGlobalObject(QQQ.L);
+              SBUtils.__Global.RegisterGlobalObject(StaticInstanceHolder.Instance);
             }
           }          
           finally
@@ -41,7 +41,7 @@ namespace sbx220w
             SBUtils.__Global.ReleaseGlobalLock();
           }
         }
-      return QQQ.L;
+      return StaticInstanceHolder.Instance;
     }
     
     [System.Runtime.CompilerServices.SpecialName]

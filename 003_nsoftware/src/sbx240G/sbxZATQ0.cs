@@ -1,7 +1,6 @@
 using System.Drawing.Design;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using System.Windows.Forms;
 
 
 using sbx240G;

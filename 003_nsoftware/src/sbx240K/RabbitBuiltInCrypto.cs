@@ -32,7 +32,7 @@ namespace sbx240K
 				valueLength = 0;
 			}
 			if (valueLength != 16)
-				throw new SBCryptoProvBuiltInSym.EElSymmetricCryptoError(88070, "Invalid key material");
+				throw new SBSymmetricCrypto.EElSymmetricCryptoError(88070, "Invalid key material");
 			byte[] iv = key.IV;
 			int ivLength;
 			if (iv != null)
@@ -42,7 +42,7 @@ namespace sbx240K
 				ivLength = 0;
 			}
 			if (ivLength != 0 && ivLength != 16)
-				throw new SBCryptoProvBuiltInSym.EElSymmetricCryptoError(88070, "Invalid key material");
+				throw new SBSymmetricCrypto.EElSymmetricCryptoError(88070, "Invalid key material");
 			// Keying must come before IV setup, because the IV step modifies the keyed state. With
 			// no IV, the keyed state is used as it stands.
 			SBRabbit.__Global.Rabbit_Init(ref context, key.Value);
@@ -115,7 +115,7 @@ namespace sbx240K
 				FKeySize = 16;
 			}
 			else
-				throw new SBCryptoProvBuiltInSym.EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", new object[]{ algorithm });
+				throw new SBSymmetricCrypto.EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", algorithm);
 		}
 		
 		/// <summary>
@@ -126,13 +126,13 @@ namespace sbx240K
 			if (SBBufferUtils.__Global.CompareContent(oid,  SBConstants.__Global.SB_OID_RABBIT))
 			{
 				if (mode != SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode.cmDefault && mode != SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode.cmCBC)
-					throw new SBCryptoProvBuiltInSym.EElSymmetricCryptoError(88076, "Invalid cipher mode of operation");
+					throw new SBSymmetricCrypto.EElSymmetricCryptoError(88076, "Invalid cipher mode of operation");
 				FOID = oid;
 				FBlockSize = 16;
 				FKeySize = 16;
 			}
 			else
-				throw new SBCryptoProvBuiltInSym.EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", new object[]{ SBStrUtils.__Global.OIDToStr(oid)});
+				throw new SBSymmetricCrypto.EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", SBStrUtils.__Global.OIDToStr(oid));
 		}
 		
 		/// <summary>
@@ -143,13 +143,13 @@ namespace sbx240K
 		{
 			context = default(SBRabbit.Rabbit_Context);
 			context.Rabbit = default(SBRabbit.Rabbit_Instance);
-			context.Rabbit.X = new uint[8];
-			context.Rabbit.C = new uint[8];
-			context.Rabbit.K = new uint[8];
+			context.Rabbit.WorkingState = new uint[8];
+			context.Rabbit.CounterState = new uint[8];
+			context.Rabbit.KeyState = new uint[8];
 			context.Rabbit_Master = default(SBRabbit.Rabbit_Instance);
-			context.Rabbit_Master.X = new uint[8];
-			context.Rabbit_Master.C = new uint[8];
-			context.Rabbit_Master.K = new uint[8];
+			context.Rabbit_Master.WorkingState = new uint[8];
+			context.Rabbit_Master.CounterState = new uint[8];
+			context.Rabbit_Master.KeyState = new uint[8];
 		}
 		
 		public override SBCryptoProvBuiltInSym.TElBuiltInSymmetricCrypto.MetaClass GetMetaClass()
@@ -169,7 +169,7 @@ namespace sbx240K
 				return RabbitBuiltInCrypto.Meta.Instance;
 			}
 			
-			public override System.Type get_ActualType()
+			public override System.Type ActualType()
 			{
 				return typeof(RabbitBuiltInCrypto);
 			}

@@ -1,6 +1,7 @@
 using System;
 using SBCryptoProv;
 using SBCryptoProvBuiltInSym;
+using SBSymmetricCrypto;
 
 namespace sbx240k
 {
@@ -131,13 +132,13 @@ namespace sbx240k
 		{
 			this.FContext = new SBRabbit.Rabbit_Context();
 			this.FContext.Rabbit = new SBRabbit.Rabbit_Instance();
-			this.FContext.Rabbit.X = new uint[8];
-			this.FContext.Rabbit.C = new uint[8];
-			this.FContext.Rabbit.K = new uint[8];
+			this.FContext.Rabbit.WorkingState = new uint[8];
+			this.FContext.Rabbit.CounterState = new uint[8];
+			this.FContext.Rabbit.KeyState = new uint[8];
 			this.FContext.Rabbit_Master = new SBRabbit.Rabbit_Instance();
-			this.FContext.Rabbit_Master.X = new uint[8];
-			this.FContext.Rabbit_Master.C = new uint[8];
-			this.FContext.Rabbit_Master.K = new uint[8];
+			this.FContext.Rabbit_Master.WorkingState = new uint[8];
+			this.FContext.Rabbit_Master.CounterState = new uint[8];
+			this.FContext.Rabbit_Master.KeyState = new uint[8];
 		}
 		public override MetaClass GetMetaClass() => RabbitMetaClass.Instance;
 		public sealed class RabbitMetaClass : TElBuiltInSymmetricCrypto.MetaClass
@@ -147,7 +148,7 @@ namespace sbx240k
 			{
 			}
 			public static RabbitMetaClass GetInstance() => Instance;
-			public override Type get_ActualType() => typeof(RabbitSymmetricCrypto);
+			public override Type ActualType() => typeof(RabbitSymmetricCrypto);
 			static RabbitMetaClass() => Instance = new RabbitMetaClass();
 			protected internal override bool IsAlgorithmSupported(int algorithm)
 			{

@@ -32,7 +32,7 @@ namespace sbx240K
 				ivLength = 0;
 			}
 			if (ivLength != 0 && ivLength != 8)
-				throw new SBCryptoProvBuiltInSym.EElSymmetricCryptoError(88070, "Invalid key material");
+				throw new SBSymmetricCrypto.EElSymmetricCryptoError(88070, "Invalid key material");
 			byte[] value = key.Value;
 			int valueLength;
 			if (value != null)
@@ -42,7 +42,7 @@ namespace sbx240K
 				valueLength = 0;
 			}
 			if (valueLength != 24)
-				throw new SBCryptoProvBuiltInSym.EElSymmetricCryptoError(88070, "Invalid key material");
+				throw new SBSymmetricCrypto.EElSymmetricCryptoError(88070, "Invalid key material");
 			base.SetKeyMaterial(key);
 		}
 		
@@ -106,7 +106,7 @@ namespace sbx240K
 				FKeySize = 24;
 			}
 			else
-				throw new SBCryptoProvBuiltInSym.EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", new object[]{ algorithm });
+				throw new SBSymmetricCrypto.EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", algorithm);
 		}
 		
 		/// <summary>
@@ -118,13 +118,13 @@ namespace sbx240K
 			if (SBBufferUtils.__Global.CompareContent(oid,  SBConstants.__Global.SB_OID_DES_EDE3_CBC))
 			{
 				if (mode != SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode.cmDefault && mode != SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode.cmCBC)
-					throw new SBCryptoProvBuiltInSym.EElSymmetricCryptoError(88076, "Invalid cipher mode of operation");
+					throw new SBSymmetricCrypto.EElSymmetricCryptoError(88076, "Invalid cipher mode of operation");
 				FOID = oid;
 				FBlockSize = 8;
 				FKeySize = 24;
 			}
 			else
-				throw new SBCryptoProvBuiltInSym.EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", new object[]{ SBStrUtils.__Global.OIDToStr(oid)});
+				throw new SBSymmetricCrypto.EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", SBStrUtils.__Global.OIDToStr(oid));
 		}
 		
 		/// <summary>
@@ -151,7 +151,7 @@ namespace sbx240K
 				return TripleDesBuiltInCrypto.Meta.Instance;
 			}
 			
-			public override System.Type get_ActualType()
+			public override System.Type ActualType()
 			{
 				return typeof(TripleDesBuiltInCrypto);
 			}

@@ -125,7 +125,7 @@ namespace sbx240k
 			public ValidatedCertificateMetaClass()
 			{
 			}
-			public override Type get_ActualType() => typeof(ValidatedCertificate);
+			public override Type ActualType() => typeof(ValidatedCertificate);
 			static ValidatedCertificateMetaClass() => Instance = new ValidatedCertificateMetaClass();
 		}
 	}

@@ -6,7 +6,7 @@ namespace sbx240k {
 /// Library error type that forwards its codes unchanged to ESecureBlackboxError so failures surface
 /// in the common form.
 /// </summary>
-internal class AuxError : nsoftware.SBBaseClasses.ESecureBlackboxError {
+internal class AuxError : SBBaseClasses.ESecureBlackboxError {
 public AuxError(int code, String message)
 : base(code, message) {
 }

@@ -1,10 +1,5 @@
-using sbb196H;
 
-using sbb17;
-using sbb87;
-using sbx136;
 
-using ecd20;
 
 namespace sbx240J {
     /// <summary>

@@ -1,0 +1,12 @@
+// Written from its callers (absent from the repo): the obfuscated runtime's attribute that gives a marker class or a
+// parameter the name of the value set it stands for. Its callers pass only that name; the runtime that reads it is
+// absent, so the attribute only keeps it.
+namespace sbx200m
+{
+	internal sealed class lCAttribute : System.Attribute
+	{
+		public lCAttribute(string name) { Name = name; }
+
+		public string Name { get; }
+	}
+}
