@@ -127,7 +127,7 @@ namespace sbx200N
             algId.FieldType = domainParameters.FieldType;
             
             if (algId.FieldType == 24577)
-                algId.c_ = domainParameters.P;
+                algId.P = domainParameters.P;
             else if (algId.FieldType == 24578)
             {
                 algId.M = domainParameters.M;
@@ -149,7 +149,7 @@ namespace sbx200N
             algId.A = domainParameters.A;
             algId.B = domainParameters.B;
             algId.N = domainParameters.N;
-            algId.d_ = domainParameters.H;
+            algId.H = domainParameters.H;
             algId.Seed = domainParameters.Seed;
             
             // implicitCurve takes priority over specifiedCurve. If neither is set, the curve is
@@ -205,7 +205,7 @@ namespace sbx200N
                 domainParameters.FieldType = algId.FieldType;
                 
                 if (algId.FieldType == 24577)
-                    domainParameters.P = algId.c_;
+                    domainParameters.P = algId.P;
                 else if (algId.FieldType == 24578)
                 {
                     domainParameters.M = algId.M;
@@ -218,7 +218,7 @@ namespace sbx200N
                     throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
                 
                 domainParameters.N = algId.N;
-                domainParameters.H = algId.d_;
+                domainParameters.H = algId.H;
                 domainParameters.A = algId.A;
                 domainParameters.B = algId.B;
                 // SetKeyProp decodes the base point using the field and coefficients just
@@ -445,7 +445,7 @@ namespace sbx200N
                 else
                 {
                     SBUtils.__Global.SetLength(ref point, count);
-                    SBUtils.__Global.SBMove(buffer, startIndex, point, 0, count);
+                    SBBufferUtils.__Global.SBMove(buffer, startIndex, point, 0, count);
                     SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, point);
                 }
                 
@@ -522,7 +522,7 @@ namespace sbx200N
             }
             else
             {
-                keyData = SBUtils.__Global.CloneArray(buffer, startIndex, count);
+                keyData = SBBufferUtils.__Global.CloneArray(buffer, startIndex, count);
             }
             
             TElASN1ConstrainedTag keyTag = TElASN1ConstrainedTag.CreateInstance();
@@ -556,7 +556,7 @@ namespace sbx200N
                     throw new EElCryptoKeyError(88070, "Invalid secret key");
                 }
                 
-                keyData = SBUtils.__Global.CloneArray(((TElASN1SimpleTag) (seqTag.GetField(1))).Content);
+                keyData = SBBufferUtils.__Global.CloneArray(((TElASN1SimpleTag) (seqTag.GetField(1))).Content);
                 SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D, keyData);
                 // The flag is set directly, so it stays true even when the OCTET STRING is empty,
                 // unlike the rule used by SetKeyProp(EC_D).
@@ -583,7 +583,7 @@ namespace sbx200N
                             // Leading zeros are trimmed to drop the unused-bits byte of the BIT
                             // STRING before the point is decoded. The same trim would also remove
                             // any other leading zero bytes.
-                            publicPoint = SBUtils.__Global.TrimLeadingZeros(((TElASN1SimpleTag) (seqTag.GetField(0))).Content);
+                            publicPoint = SBBufferUtils.__Global.TrimLeadingZeros(((TElASN1SimpleTag) (seqTag.GetField(0))).Content);
                             SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, publicPoint);
                             publicKeySet = true;
                             break;
@@ -672,7 +672,7 @@ namespace sbx200N
                     }
                     
                     size = SBUtils.__Global.Length(point);
-                    SBUtils.__Global.SBMove(point, 0, buffer, startIndex, size);
+                    SBBufferUtils.__Global.SBMove(point, 0, buffer, startIndex, size);
                 }
                 
             }
@@ -705,7 +705,7 @@ namespace sbx200N
             // The leading zero is the BIT STRING unused-bits count. ImportSecret strips it again
             // when it trims leading zeros.
             publicBits[0] = 0;
-            SBUtils.__Global.SBMove(encoded, 0, publicBits, 1, SBUtils.__Global.Length(encoded));
+            SBBufferUtils.__Global.SBMove(encoded, 0, publicBits, 1, SBUtils.__Global.Length(encoded));
             TElASN1ConstrainedTag root = TElASN1ConstrainedTag.CreateInstance();
             TElASN1ConstrainedTag seq;
             int index;
@@ -723,7 +723,7 @@ namespace sbx200N
                 SBASN1Tree.__Global.ASN1WriteInteger(((TElASN1SimpleTag) (seq.GetField(0))), 1);
                 seq.AddField(false);
                 seq.GetField(1).TagId = 4;
-                ((TElASN1SimpleTag) (seq.GetField(1))).Content = SBUtils.__Global.CloneArray(secret);
+                ((TElASN1SimpleTag) (seq.GetField(1))).Content = SBBufferUtils.__Global.CloneArray(secret);
                 if ((FCryptoProvider is TElBuiltInCryptoProvider) && (SBUtils.__Global.Length(domainParameters.CurveOID) > 0) && ((((TElBuiltInCryptoProvider) (FCryptoProvider)).Options as TElBuiltInCryptoProviderOptions).SaveECPrivateKeyParameters))
                 {
                     seq.AddField(true);
@@ -796,7 +796,7 @@ namespace sbx200N
                     // nothing is thrown, so a null buffer acts as a size query.
                     SBUtils.__Global.SetLength(ref encoded, size);
                     if (root.GetField(0).SaveToBuffer(ref encoded, ref size))
-                        SBUtils.__Global.SBMove(encoded, 0, buffer, startIndex, size);
+                        SBBufferUtils.__Global.SBMove(encoded, 0, buffer, startIndex, size);
                     else if (buffer != null)
                     {
                         throw new EElBuiltInCryptoProviderError(88080, "Buffer too small");
@@ -826,14 +826,14 @@ namespace sbx200N
             result.publicKeySet = publicKeySet;
             result.secretKeySet = secretKeySet;
             if (SBUtils.__Global.Length(domainParameters.CurveOID) > 0)
-                result.domainParameters.CurveOID = SBUtils.__Global.CloneArray(domainParameters.CurveOID);
+                result.domainParameters.CurveOID = SBBufferUtils.__Global.CloneArray(domainParameters.CurveOID);
             
             if ((domainParameters.Curve == 25088) && (SBUtils.__Global.Length(domainParameters.CurveOID) == 0))
             {
                 result.domainParameters.Field = domainParameters.Field;
                 result.domainParameters.FieldType = domainParameters.FieldType;
                 if (domainParameters.FieldType == 24577)
-                    result.domainParameters.P = SBUtils.__Global.CloneArray(domainParameters.P);
+                    result.domainParameters.P = SBBufferUtils.__Global.CloneArray(domainParameters.P);
                 else
                 {
                     result.domainParameters.M = domainParameters.M;
@@ -843,26 +843,26 @@ namespace sbx200N
                     result.domainParameters.K4 = domainParameters.K4;
                 }
                 
-                result.domainParameters.A = SBUtils.__Global.CloneArray(domainParameters.A);
-                result.domainParameters.B = SBUtils.__Global.CloneArray(domainParameters.B);
-                result.domainParameters.N = SBUtils.__Global.CloneArray(domainParameters.N);
-                result.domainParameters.X = SBUtils.__Global.CloneArray(domainParameters.X);
-                result.domainParameters.Y = SBUtils.__Global.CloneArray(domainParameters.Y);
+                result.domainParameters.A = SBBufferUtils.__Global.CloneArray(domainParameters.A);
+                result.domainParameters.B = SBBufferUtils.__Global.CloneArray(domainParameters.B);
+                result.domainParameters.N = SBBufferUtils.__Global.CloneArray(domainParameters.N);
+                result.domainParameters.X = SBBufferUtils.__Global.CloneArray(domainParameters.X);
+                result.domainParameters.Y = SBBufferUtils.__Global.CloneArray(domainParameters.Y);
                 result.domainParameters.H = domainParameters.H;
-                result.domainParameters.Seed = SBUtils.__Global.CloneArray(domainParameters.Seed);
+                result.domainParameters.Seed = SBBufferUtils.__Global.CloneArray(domainParameters.Seed);
             }
             
-            result.qx = SBUtils.__Global.CloneArray(qx);
-            result.qy = SBUtils.__Global.CloneArray(qy);
-            result.qBuffer = SBUtils.__Global.CloneArray(qBuffer);
-            result.secretValue = SBUtils.__Global.CloneArray(secretValue);
+            result.qx = SBBufferUtils.__Global.CloneArray(qx);
+            result.qy = SBBufferUtils.__Global.CloneArray(qy);
+            result.qBuffer = SBBufferUtils.__Global.CloneArray(qBuffer);
+            result.secretValue = SBBufferUtils.__Global.CloneArray(secretValue);
             result.strictValidation = strictValidation;
             result.hashAlgorithm = hashAlgorithm;
             result.implicitCurve = implicitCurve;
             result.specifiedCurve = specifiedCurve;
             result.rawPointFormat = rawPointFormat;
             if (rawPointFormat)
-                result.qBuffer = SBUtils.__Global.CloneArray(qBuffer);
+                result.qBuffer = SBBufferUtils.__Global.CloneArray(qBuffer);
             
             // The cached validity is copied along with the key material. That is consistent
             // because the clone has the same contents.
@@ -904,12 +904,12 @@ namespace sbx200N
             byte[] source = defaultValue;
             // Every branch that does not match or has nothing to report returns a copy of
             // defaultValue, or an empty array when no default is given.
-            byte[] result = ((SBUtils.__Global.Length(source) > (0)) ? SBUtils.__Global.CloneArray(defaultValue) : SBUtils.__Global.EmptyArray());
-            if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE))
-                result = SBUtils.__Global.CloneArray(domainParameters.CurveOID);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT))
+            byte[] result = ((SBUtils.__Global.Length(source) > (0)) ? SBBufferUtils.__Global.CloneArray(defaultValue) : SBUtils.__Global.EmptyArray());
+            if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE))
+                result = SBBufferUtils.__Global.CloneArray(domainParameters.CurveOID);
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT))
                 result = SBCryptoProvUtils.__Global.GetBufferFromInteger(domainParameters.Curve);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD))
             {
                 // Only the custom field value has an OID. For any other field id this property
                 // returns the default.
@@ -917,13 +917,13 @@ namespace sbx200N
                     result = SBConstants.__Global.SB_OID_FLD_CUSTOM;
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_INT))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_INT))
                 result = SBCryptoProvUtils.__Global.GetBufferFromInteger(domainParameters.Field);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_BITS))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_BITS))
                 result = SBCryptoProvUtils.__Global.GetBufferFromInteger(domainParameters.FieldBits);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_SUBGROUP_BITS))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_SUBGROUP_BITS))
                 result = SBCryptoProvUtils.__Global.GetBufferFromInteger(domainParameters.SubgroupBits);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_TYPE))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_TYPE))
             {
                 if (domainParameters.FieldType == 24577)
                     result = SBConstants.__Global.SB_OID_FLD_TYPE_FP;
@@ -931,57 +931,57 @@ namespace sbx200N
                     result = SBConstants.__Global.SB_OID_FLD_TYPE_F2M;
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_TYPE_INT))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_TYPE_INT))
                 result = SBCryptoProvUtils.__Global.GetBufferFromInteger(domainParameters.FieldType);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_H))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_H))
                 result = SBCryptoProvUtils.__Global.GetBufferFromInteger(domainParameters.H);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K1))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K1))
                 result = SBCryptoProvUtils.__Global.GetBufferFromInteger(domainParameters.K1);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K2))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K2))
                 result = SBCryptoProvUtils.__Global.GetBufferFromInteger(domainParameters.K2);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K3))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K3))
                 result = SBCryptoProvUtils.__Global.GetBufferFromInteger(domainParameters.K3);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K4))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K4))
                 result = SBCryptoProvUtils.__Global.GetBufferFromInteger(domainParameters.K4);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_M))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_M))
                 result = SBCryptoProvUtils.__Global.GetBufferFromInteger(domainParameters.M);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_P))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_P))
             {
                 if (SBUtils.__Global.Length(domainParameters.P) > (0))
-                    result = SBUtils.__Global.CloneArray(domainParameters.P);
+                    result = SBBufferUtils.__Global.CloneArray(domainParameters.P);
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_A))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_A))
             {
                 if (SBUtils.__Global.Length(domainParameters.A) > (0))
-                    result = SBUtils.__Global.CloneArray(domainParameters.A);
+                    result = SBBufferUtils.__Global.CloneArray(domainParameters.A);
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_B))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_B))
             {
                 if (SBUtils.__Global.Length(domainParameters.B) > (0))
-                    result = SBUtils.__Global.CloneArray(domainParameters.B);
+                    result = SBBufferUtils.__Global.CloneArray(domainParameters.B);
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_N))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_N))
             {
                 if (SBUtils.__Global.Length(domainParameters.N) > (0))
-                    result = SBUtils.__Global.CloneArray(domainParameters.N);
+                    result = SBBufferUtils.__Global.CloneArray(domainParameters.N);
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_X))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_X))
             {
                 if (SBUtils.__Global.Length(domainParameters.X) > (0))
-                    result = SBUtils.__Global.CloneArray(domainParameters.X);
+                    result = SBBufferUtils.__Global.CloneArray(domainParameters.X);
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_Y))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_Y))
             {
                 if (SBUtils.__Global.Length(domainParameters.Y) > (0))
-                    result = SBUtils.__Global.CloneArray(domainParameters.Y);
+                    result = SBBufferUtils.__Global.CloneArray(domainParameters.Y);
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_BP))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_BP))
             {
                 if ((SBUtils.__Global.Length(domainParameters.X) > (0)) && SBUtils.__Global.Length(domainParameters.Y) > (0))
                 {
@@ -997,19 +997,19 @@ namespace sbx200N
                 
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_QX))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_QX))
             {
                 if (publicKeySet && (SBUtils.__Global.Length(qx) > (0)))
-                    result = SBUtils.__Global.CloneArray(qx);
+                    result = SBBufferUtils.__Global.CloneArray(qx);
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_QY))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_QY))
             {
                 if (publicKeySet && (SBUtils.__Global.Length(qy) > (0)))
-                    result = SBUtils.__Global.CloneArray(qy);
+                    result = SBBufferUtils.__Global.CloneArray(qy);
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_Q))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_Q))
             {
                 if (publicKeySet)
                 {
@@ -1021,7 +1021,7 @@ namespace sbx200N
                         if (SBUtils.__Global.Length(qBuffer) > (0))
                         {
                             SBUtils.__Global.SetLength(ref result, SBUtils.__Global.Length(qBuffer));
-                            SBUtils.__Global.SBMove(qBuffer, 0, result, 0, SBUtils.__Global.Length(qBuffer));
+                            SBBufferUtils.__Global.SBMove(qBuffer, 0, result, 0, SBUtils.__Global.Length(qBuffer));
                             return result;
                         }
                         
@@ -1039,35 +1039,35 @@ namespace sbx200N
                         // The fresh encoding is cached in qBuffer, so later reads of Q return the
                         // same bytes even if compressPoints or hybridPoints change afterward.
                         SBUtils.__Global.SetLength(ref qBuffer, size);
-                        SBUtils.__Global.SBMove(result, 0, qBuffer, 0, size);
+                        SBBufferUtils.__Global.SBMove(result, 0, qBuffer, 0, size);
                     }
                     else
                     {
                         // When the coordinates are missing, only a raw-format key can still return
                         // Q, and it does so from the stored raw bytes.
                         if (rawPointFormat && (SBUtils.__Global.Length(qBuffer) > (0)))
-                            result = SBUtils.__Global.CloneArray(qBuffer);
+                            result = SBBufferUtils.__Global.CloneArray(qBuffer);
                     }
                     
                 }
                 
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_SEED))
-                result = SBUtils.__Global.CloneArray(domainParameters.Seed);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_D))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_SEED))
+                result = SBBufferUtils.__Global.CloneArray(domainParameters.Seed);
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_D))
             {
                 if (secretKeySet && (SBUtils.__Global.Length(secretValue) > (0)))
-                    result = SBUtils.__Global.CloneArray(secretValue);
+                    result = SBBufferUtils.__Global.CloneArray(secretValue);
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_COMPRESS_POINTS))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_COMPRESS_POINTS))
                 result = SBCryptoProvUtils.__Global.GetBufferFromBool(compressPoints);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_HYBRID_POINTS))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_HYBRID_POINTS))
                 result = SBCryptoProvUtils.__Global.GetBufferFromBool(hybridPoints);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_RAW_POINT_FORMAT))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_RAW_POINT_FORMAT))
                 result = SBCryptoProvUtils.__Global.GetBufferFromBool(rawPointFormat);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_HASH_ALGORITHM))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_HASH_ALGORITHM))
                 result = SBConstants.__Global.GetOIDByHashAlgorithm(hashAlgorithm);
             else
                 result = base.GetKeyProp(propId, defaultValue);
@@ -1083,63 +1083,63 @@ namespace sbx200N
             // key material must be checked again by the next GetIsValid.
             validityChecked = false;
             cachedValidity = false;
-            if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE))
+            if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE))
                 domainParameters.CurveOID = value;
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT))
                 domainParameters.Curve = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(value, 0);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD))
             {
-                if (SBUtils.__Global.CompareContent(value, SBConstants.__Global.SB_OID_FLD_CUSTOM))
+                if (SBBufferUtils.__Global.CompareContent(value, SBConstants.__Global.SB_OID_FLD_CUSTOM))
                     domainParameters.Field = 24832;
                 else
                     throw new EElBuiltInCryptoProviderError(88069, "Unknown elliptic curve field");
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_INT))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_INT))
                 domainParameters.Field = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(value, 0);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_TYPE))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_TYPE))
             {
-                if (SBUtils.__Global.CompareContent(value, SBConstants.__Global.SB_OID_FLD_TYPE_FP))
+                if (SBBufferUtils.__Global.CompareContent(value, SBConstants.__Global.SB_OID_FLD_TYPE_FP))
                     domainParameters.FieldType = 24577;
-                else if (SBUtils.__Global.CompareContent(value, SBConstants.__Global.SB_OID_FLD_TYPE_F2M))
+                else if (SBBufferUtils.__Global.CompareContent(value, SBConstants.__Global.SB_OID_FLD_TYPE_F2M))
                     domainParameters.FieldType = 24578;
                 else
                     throw new EElBuiltInCryptoProviderError(88069, "Unknown elliptic curve field");
             }
             
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_TYPE_INT))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_TYPE_INT))
                 domainParameters.FieldType = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(value, 0);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_P))
-                domainParameters.P = SBUtils.__Global.CloneArray(value);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_M))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_P))
+                domainParameters.P = SBBufferUtils.__Global.CloneArray(value);
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_M))
                 domainParameters.M = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(value, 0);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K1))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K1))
                 domainParameters.K1 = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(value, 0);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K2))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K2))
                 domainParameters.K2 = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(value, 0);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K3))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K3))
                 domainParameters.K3 = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(value, 0);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K4))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_K4))
                 domainParameters.K4 = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(value, 0);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_A))
-                domainParameters.A = SBUtils.__Global.CloneArray(value);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_B))
-                domainParameters.B = SBUtils.__Global.CloneArray(value);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_N))
-                domainParameters.N = SBUtils.__Global.CloneArray(value);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_H))
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_A))
+                domainParameters.A = SBBufferUtils.__Global.CloneArray(value);
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_B))
+                domainParameters.B = SBBufferUtils.__Global.CloneArray(value);
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_N))
+                domainParameters.N = SBBufferUtils.__Global.CloneArray(value);
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_H))
                 domainParameters.H = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(value, 0);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_X))
-                domainParameters.X = SBUtils.__Global.CloneArray(value);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_Y))
-                domainParameters.Y = SBUtils.__Global.CloneArray(value);
-            else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_SEED))
-                domainParameters.Seed = SBUtils.__Global.CloneArray(value);
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_X))
+                domainParameters.X = SBBufferUtils.__Global.CloneArray(value);
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_Y))
+                domainParameters.Y = SBBufferUtils.__Global.CloneArray(value);
+            else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_SEED))
+                domainParameters.Seed = SBBufferUtils.__Global.CloneArray(value);
             else
             {
                 int xSize = 0;
                 int ySize = 0;
-                if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_BP))
+                if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_BP))
                 {
                     // The base point goes through the same two-pass BufferToPoint decoding. It
                     // needs the domain parameters that are already set, so set the field and curve
@@ -1156,22 +1156,22 @@ namespace sbx200N
                     domainParameters.X = pointX;
                     domainParameters.Y = pointY;
                 }
-                else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_QX))
+                else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_QX))
                 {
-                    qx = SBUtils.__Global.CloneArray(value);
+                    qx = SBBufferUtils.__Global.CloneArray(value);
                     BuiltInECCryptoKey key = this;
                     // The public key only counts as set once both coordinates are non-empty.
                     // Setting QX alone leaves publicKeySet false until QY arrives, in either
                     // order.
                     key.publicKeySet = (((SBUtils.__Global.Length(qx) > 0) && SBUtils.__Global.Length(qy) > 0));
                 }
-                else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_QY))
+                else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_QY))
                 {
-                    qy = SBUtils.__Global.CloneArray(value);
+                    qy = SBBufferUtils.__Global.CloneArray(value);
                     BuiltInECCryptoKey key = this;
                     key.publicKeySet = (((SBUtils.__Global.Length(qx) > 0) && SBUtils.__Global.Length(qy) > 0));
                 }
-                else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_Q))
+                else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_Q))
                 {
                     xSize = 0;
                     ySize = 0;
@@ -1185,7 +1185,7 @@ namespace sbx200N
                     // such keys.
                     if (rawPointFormat)
                     {
-                        qBuffer = SBUtils.__Global.CloneArray(value);
+                        qBuffer = SBBufferUtils.__Global.CloneArray(value);
                         publicKeySet = true;
                         return ;
                     }
@@ -1213,7 +1213,7 @@ namespace sbx200N
                     // exactly these bytes rather than re-encoding the point from qx/qy with the
                     // current flags.
                     SBUtils.__Global.SetLength(ref qBuffer, SBUtils.__Global.Length(value));
-                    SBUtils.__Global.SBMove(value, 0, qBuffer, 0, SBUtils.__Global.Length(value));
+                    SBBufferUtils.__Global.SBMove(value, 0, qBuffer, 0, SBUtils.__Global.Length(value));
                     if (firstByte == 2 || firstByte == 3)
                         compressPoints = true;
                     else if (firstByte == 6 || firstByte == 7)
@@ -1228,20 +1228,20 @@ namespace sbx200N
                     }
                     
                 }
-                else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_D))
+                else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_D))
                 {
-                    secretValue = SBUtils.__Global.CloneArray(value);
+                    secretValue = SBBufferUtils.__Global.CloneArray(value);
                     BuiltInECCryptoKey key = this;
                     // Assigning an empty D clears secretKeySet instead of raising an error.
                     key.secretKeySet = (SBUtils.__Global.Length(secretValue) > 0);
                 }
-                else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_COMPRESS_POINTS))
+                else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_COMPRESS_POINTS))
                     compressPoints = SBCryptoProvUtils.__Global.GetBoolFromBuffer(value, false);
-                else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_HYBRID_POINTS))
+                else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_HYBRID_POINTS))
                     hybridPoints = SBCryptoProvUtils.__Global.GetBoolFromBuffer(value, false);
-                else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_RAW_POINT_FORMAT))
+                else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_RAW_POINT_FORMAT))
                     rawPointFormat = SBCryptoProvUtils.__Global.GetBoolFromBuffer(value, false);
-                else if (SBUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_HASH_ALGORITHM))
+                else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_HASH_ALGORITHM))
                     hashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(value);
                 else
                     base.SetKeyProp(propId, value);
@@ -1269,58 +1269,58 @@ namespace sbx200N
                 if (self.Algorithm != key.Algorithm)
                     return result;
                 
-                result = SBUtils.__Global.CompareContent(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT), key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT));
+                result = SBBufferUtils.__Global.CompareContent(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT), key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT));
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_P);
                 if (result && (SBUtils.__Global.Length(domainParameters.P) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(domainParameters.P, 0, other, 0, SBUtils.__Global.Length(domainParameters.P));
+                    result = SBBufferUtils.__Global.CompareMem(domainParameters.P, 0, other, 0, SBUtils.__Global.Length(domainParameters.P));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_A);
                 if (result && (SBUtils.__Global.Length(domainParameters.A) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(domainParameters.A, 0, other, 0, SBUtils.__Global.Length(domainParameters.A));
+                    result = SBBufferUtils.__Global.CompareMem(domainParameters.A, 0, other, 0, SBUtils.__Global.Length(domainParameters.A));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_B);
                 if (result && (SBUtils.__Global.Length(domainParameters.B) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(domainParameters.B, 0, other, 0, SBUtils.__Global.Length(domainParameters.B));
+                    result = SBBufferUtils.__Global.CompareMem(domainParameters.B, 0, other, 0, SBUtils.__Global.Length(domainParameters.B));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_N);
                 if (result && (SBUtils.__Global.Length(domainParameters.N) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(domainParameters.N, 0, other, 0, SBUtils.__Global.Length(domainParameters.N));
+                    result = SBBufferUtils.__Global.CompareMem(domainParameters.N, 0, other, 0, SBUtils.__Global.Length(domainParameters.N));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_X);
                 if (result && (SBUtils.__Global.Length(domainParameters.X) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(domainParameters.X, 0, other, 0, SBUtils.__Global.Length(domainParameters.X));
+                    result = SBBufferUtils.__Global.CompareMem(domainParameters.X, 0, other, 0, SBUtils.__Global.Length(domainParameters.X));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Y);
                 if (result && (SBUtils.__Global.Length(domainParameters.Y) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(domainParameters.Y, 0, other, 0, SBUtils.__Global.Length(domainParameters.Y));
+                    result = SBBufferUtils.__Global.CompareMem(domainParameters.Y, 0, other, 0, SBUtils.__Global.Length(domainParameters.Y));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D);
                 if (result && (SBUtils.__Global.Length(secretValue) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(secretValue, 0, other, 0, SBUtils.__Global.Length(secretValue));
+                    result = SBBufferUtils.__Global.CompareMem(secretValue, 0, other, 0, SBUtils.__Global.Length(secretValue));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX);
                 if (result && (SBUtils.__Global.Length(qx) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(qx, 0, other, 0, SBUtils.__Global.Length(qx));
+                    result = SBBufferUtils.__Global.CompareMem(qx, 0, other, 0, SBUtils.__Global.Length(qx));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QY);
                 if (result && (SBUtils.__Global.Length(qy) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(qy, 0, other, 0, SBUtils.__Global.Length(qy));
+                    result = SBBufferUtils.__Global.CompareMem(qy, 0, other, 0, SBUtils.__Global.Length(qy));
                 else
                     result = false;
                 
@@ -1328,7 +1328,7 @@ namespace sbx200N
                 {
                     other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q);
                     if (result && (SBUtils.__Global.Length(qBuffer) == SBUtils.__Global.Length(other)))
-                        result = SBUtils.__Global.CompareMem(qBuffer, 0, other, 0, SBUtils.__Global.Length(qBuffer));
+                        result = SBBufferUtils.__Global.CompareMem(qBuffer, 0, other, 0, SBUtils.__Global.Length(qBuffer));
                     else
                         result = false;
                     
@@ -1358,52 +1358,52 @@ namespace sbx200N
                 if (self.Algorithm != key.Algorithm)
                     return result;
                 
-                result = SBUtils.__Global.CompareContent(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT), key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT));
+                result = SBBufferUtils.__Global.CompareContent(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT), key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT));
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_P);
                 if (result && (SBUtils.__Global.Length(domainParameters.P) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(domainParameters.P, 0, other, 0, SBUtils.__Global.Length(domainParameters.P));
+                    result = SBBufferUtils.__Global.CompareMem(domainParameters.P, 0, other, 0, SBUtils.__Global.Length(domainParameters.P));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_A);
                 if (result && (SBUtils.__Global.Length(domainParameters.A) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(domainParameters.A, 0, other, 0, SBUtils.__Global.Length(domainParameters.A));
+                    result = SBBufferUtils.__Global.CompareMem(domainParameters.A, 0, other, 0, SBUtils.__Global.Length(domainParameters.A));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_B);
                 if (result && (SBUtils.__Global.Length(domainParameters.B) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(domainParameters.B, 0, other, 0, SBUtils.__Global.Length(domainParameters.B));
+                    result = SBBufferUtils.__Global.CompareMem(domainParameters.B, 0, other, 0, SBUtils.__Global.Length(domainParameters.B));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_N);
                 if (result && (SBUtils.__Global.Length(domainParameters.N) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(domainParameters.N, 0, other, 0, SBUtils.__Global.Length(domainParameters.N));
+                    result = SBBufferUtils.__Global.CompareMem(domainParameters.N, 0, other, 0, SBUtils.__Global.Length(domainParameters.N));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_X);
                 if (result && (SBUtils.__Global.Length(domainParameters.X) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(domainParameters.X, 0, other, 0, SBUtils.__Global.Length(domainParameters.X));
+                    result = SBBufferUtils.__Global.CompareMem(domainParameters.X, 0, other, 0, SBUtils.__Global.Length(domainParameters.X));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Y);
                 if (result && (SBUtils.__Global.Length(domainParameters.Y) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(domainParameters.Y, 0, other, 0, SBUtils.__Global.Length(domainParameters.Y));
+                    result = SBBufferUtils.__Global.CompareMem(domainParameters.Y, 0, other, 0, SBUtils.__Global.Length(domainParameters.Y));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX);
                 if (result && (SBUtils.__Global.Length(qx) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(qx, 0, other, 0, SBUtils.__Global.Length(qx));
+                    result = SBBufferUtils.__Global.CompareMem(qx, 0, other, 0, SBUtils.__Global.Length(qx));
                 else
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QY);
                 if (result && (SBUtils.__Global.Length(qy) == SBUtils.__Global.Length(other)))
-                    result = SBUtils.__Global.CompareMem(qy, 0, other, 0, SBUtils.__Global.Length(qy));
+                    result = SBBufferUtils.__Global.CompareMem(qy, 0, other, 0, SBUtils.__Global.Length(qy));
                 else
                     result = false;
                 
@@ -1426,7 +1426,7 @@ namespace sbx200N
             {
             }
             
-            public override Type get_ActualType() => typeof(BuiltInECCryptoKey);
+            public override Type ActualType() => typeof(BuiltInECCryptoKey);
             
             static ECKeyMetaClass() => Instance = new BuiltInECCryptoKey.ECKeyMetaClass();
             

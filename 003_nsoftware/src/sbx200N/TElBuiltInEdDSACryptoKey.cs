@@ -81,13 +81,13 @@ internal sealed class TElBuiltInEdDSACryptoKey : SBCryptoProvBuiltIn.TElBuiltInC
         {
           SBUtils.__Global.SetLength(ref derivedPublic, 32);
           SBEdDSA.__Global.Ed25519_DerivePublicFromPrivateKey(FSecretKey, derivedPublic);
-          result = SBUtils.__Global.CompareMem(FPublicKey, derivedPublic);
+          result = SBBufferUtils.__Global.CompareMem(FPublicKey, derivedPublic);
         }
         else if (LengthOf(FPublicKey) == 57)
         {
           SBUtils.__Global.SetLength(ref derivedPublic, 57);
           SBEdDSA.__Global.Ed448_DerivePublicFromPrivateKey(FSecretKey, derivedPublic);
-          result = SBUtils.__Global.CompareMem(FPublicKey, derivedPublic);
+          result = SBBufferUtils.__Global.CompareMem(FPublicKey, derivedPublic);
         }
         else
           result = false;
@@ -171,14 +171,14 @@ internal sealed class TElBuiltInEdDSACryptoKey : SBCryptoProvBuiltIn.TElBuiltInC
   {
     FValidityChecked = false;
     FIsValid = false;
-    FPublicKey = SBUtils.__Global.CloneArray(buffer, startIndex, count);
+    FPublicKey = SBBufferUtils.__Global.CloneArray(buffer, startIndex, count);
   }
   
   public override void ImportSecret(byte[] buffer, int startIndex, int count, SBCryptoProv.TElCPParameters parameters = null)
   {
     FValidityChecked = false;
     FIsValid = false;
-    FSecretKey = SBUtils.__Global.CloneArray(buffer, startIndex, count);
+    FSecretKey = SBBufferUtils.__Global.CloneArray(buffer, startIndex, count);
   }
   
   public override void ExportPublic(ref byte[] buffer, int startIndex, ref int size, SBCryptoProv.TElCPParameters parameters = null)
@@ -194,7 +194,7 @@ internal sealed class TElBuiltInEdDSACryptoKey : SBCryptoProvBuiltIn.TElBuiltInC
       if (size < LengthOf(FPublicKey))
         throw new SBCryptoProv.EElCryptoKeyError(88080, "Buffer too small");
       size = LengthOf(FPublicKey);
-      SBUtils.__Global.SBMove(FPublicKey, 0, buffer, startIndex, size);
+      SBBufferUtils.__Global.SBMove(FPublicKey, 0, buffer, startIndex, size);
     }
   }
   
@@ -207,7 +207,7 @@ internal sealed class TElBuiltInEdDSACryptoKey : SBCryptoProvBuiltIn.TElBuiltInC
       if (size < LengthOf(FSecretKey))
         throw new SBCryptoProv.EElCryptoKeyError(88080, "Buffer too small");
       size = LengthOf(FSecretKey);
-      SBUtils.__Global.SBMove(FSecretKey, 0, buffer, startIndex, size);
+      SBBufferUtils.__Global.SBMove(FSecretKey, 0, buffer, startIndex, size);
     }
   }
   
@@ -216,8 +216,8 @@ internal sealed class TElBuiltInEdDSACryptoKey : SBCryptoProvBuiltIn.TElBuiltInC
     TElBuiltInEdDSACryptoKey copy = new TElBuiltInEdDSACryptoKey(FCryptoProvider);
     copy.FStrictValidation = FStrictValidation;
     // The arrays are copied so the clone and the original never share key material.
-    copy.FPublicKey = SBUtils.__Global.CloneArray(FPublicKey);
-    copy.FSecretKey = SBUtils.__Global.CloneArray(FSecretKey);
+    copy.FPublicKey = SBBufferUtils.__Global.CloneArray(FPublicKey);
+    copy.FSecretKey = SBBufferUtils.__Global.CloneArray(FSecretKey);
     // The cached validity carries over because the copied parts are identical.
     copy.FValidityChecked = FValidityChecked;
     copy.FIsValid = FIsValid;
@@ -253,20 +253,20 @@ internal sealed class TElBuiltInEdDSACryptoKey : SBCryptoProvBuiltIn.TElBuiltInC
     // A non-empty default is copied and returned for the two key parts when that part is empty; an
     // unknown property goes to the base class instead.
     if (LengthOf(defaultValue) > 0)
-      result = SBUtils.__Global.CloneArray(defaultValue);
+      result = SBBufferUtils.__Global.CloneArray(defaultValue);
     else
       result = SBUtils.__Global.EmptyArray();
-    if (SBUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_STRICT_VALIDATION))
+    if (SBBufferUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_STRICT_VALIDATION))
       result = SBCryptoProvUtils.__Global.GetBufferFromBool(FStrictValidation);
-    else if (SBUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY))
+    else if (SBBufferUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY))
     {
       if (LengthOf(FPublicKey) > 0)
-        result = SBUtils.__Global.CloneArray(FPublicKey);
+        result = SBBufferUtils.__Global.CloneArray(FPublicKey);
     }
-    else if (SBUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY))
+    else if (SBBufferUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY))
     {
       if (LengthOf(FSecretKey) > 0)
-        result = SBUtils.__Global.CloneArray(FSecretKey);
+        result = SBBufferUtils.__Global.CloneArray(FSecretKey);
     }
     else
       result = base.GetKeyProp(propID, defaultValue);
@@ -280,12 +280,12 @@ internal sealed class TElBuiltInEdDSACryptoKey : SBCryptoProvBuiltIn.TElBuiltInC
     // validity.
     FValidityChecked = false;
     FIsValid = false;
-    if (SBUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_STRICT_VALIDATION))
+    if (SBBufferUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_STRICT_VALIDATION))
       FStrictValidation = SBCryptoProvUtils.__Global.GetBoolFromBuffer(value, false);
-    else if (SBUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY))
-      FPublicKey = SBUtils.__Global.CloneArray(value);
-    else if (SBUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY))
-      FSecretKey = SBUtils.__Global.CloneArray(value);
+    else if (SBBufferUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY))
+      FPublicKey = SBBufferUtils.__Global.CloneArray(value);
+    else if (SBBufferUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY))
+      FSecretKey = SBBufferUtils.__Global.CloneArray(value);
     else
       base.SetKeyProp(propID, value);
   }
@@ -307,14 +307,14 @@ internal sealed class TElBuiltInEdDSACryptoKey : SBCryptoProvBuiltIn.TElBuiltInC
       otherValue = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY, null);
       // Two keys without a public part count as equal on that part, since both lengths are zero.
       if (LengthOf(FPublicKey) == LengthOf(otherValue))
-        result = SBUtils.__Global.CompareMem(FPublicKey, 0, otherValue, 0, LengthOf(FPublicKey));
+        result = SBBufferUtils.__Global.CompareMem(FPublicKey, 0, otherValue, 0, LengthOf(FPublicKey));
       else
         result = false;
       // The secret parts are compared as well even though publicOnly is passed in, so two
       // public-only keys match and a secret-only key never matches a public-only one.
       otherValue = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY, null);
       if (result && LengthOf(FSecretKey) == LengthOf(otherValue))
-        result = SBUtils.__Global.CompareMem(FSecretKey, 0, otherValue, 0, LengthOf(FSecretKey));
+        result = SBBufferUtils.__Global.CompareMem(FSecretKey, 0, otherValue, 0, LengthOf(FSecretKey));
       else
         result = false;
     }
@@ -339,7 +339,7 @@ internal sealed class TElBuiltInEdDSACryptoKey : SBCryptoProvBuiltIn.TElBuiltInC
       // counterpart.
       otherValue = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY, null);
       if (LengthOf(FPublicKey) == LengthOf(otherValue))
-        result = SBUtils.__Global.CompareMem(FPublicKey, 0, otherValue, 0, LengthOf(FPublicKey));
+        result = SBBufferUtils.__Global.CompareMem(FPublicKey, 0, otherValue, 0, LengthOf(FPublicKey));
       else
         result = false;
     }
@@ -363,7 +363,7 @@ internal sealed class TElBuiltInEdDSACryptoKey : SBCryptoProvBuiltIn.TElBuiltInC
     {
     }
     
-    public override Type get_ActualType()
+    public override Type ActualType()
     {
       return typeof (TElBuiltInEdDSACryptoKey);
     }

@@ -69,7 +69,7 @@ namespace sbx200m
 					SBUtils.__Global.SetLength(ref newpublic, 32);
 					SBEdDSA.__Global.Ed25519_DerivePublicFromPrivateKey(FPrivateKey, newpublic);
 
-					result = SBUtils.__Global.CompareMem(FPublicKey, newpublic);
+					result = SBBufferUtils.__Global.CompareMem(FPublicKey, newpublic);
 				}
 				else
 				{
@@ -78,7 +78,7 @@ namespace sbx200m
 						SBUtils.__Global.SetLength(ref newpublic, 57);
 						SBEdDSA.__Global.Ed448_DerivePublicFromPrivateKey(FPrivateKey, newpublic);
 
-						result = SBUtils.__Global.CompareMem(FPublicKey, newpublic);
+						result = SBBufferUtils.__Global.CompareMem(FPublicKey, newpublic);
 					}
 					else
 					{
@@ -183,12 +183,12 @@ namespace sbx200m
 		{
 			// Input length is not checked here; a wrong length shows up later through GetIsPublic
 			// and GetIsValid.
-			FPublicKey = SBUtils.__Global.CloneArray(Buffer, Offset, Size);
+			FPublicKey = SBBufferUtils.__Global.CloneArray(Buffer, Offset, Size);
 		}
 
 		public override void ImportSecret(byte[] Buffer, int Offset, int Size, TElCPParameters Params = null)
 		{
-			FPrivateKey = SBUtils.__Global.CloneArray(Buffer, Offset, Size);
+			FPrivateKey = SBBufferUtils.__Global.CloneArray(Buffer, Offset, Size);
 		}
 
 		public override void ExportPublic(ref byte[] Buffer, int Offset, ref int Size, TElCPParameters Params = null)
@@ -208,7 +208,7 @@ namespace sbx200m
 				}
 
 				Size = (FPublicKey != null ? FPublicKey.Length : 0);
-				SBUtils.__Global.SBMove(FPublicKey, 0, Buffer, Offset, Size);
+				SBBufferUtils.__Global.SBMove(FPublicKey, 0, Buffer, Offset, Size);
 			}
 		}
 
@@ -228,7 +228,7 @@ namespace sbx200m
 				}
 
 				Size = (FPrivateKey != null ? FPrivateKey.Length : 0);
-				SBUtils.__Global.SBMove(FPrivateKey, 0, Buffer, Offset, Size);
+				SBBufferUtils.__Global.SBMove(FPrivateKey, 0, Buffer, Offset, Size);
 			}
 		}
 
@@ -236,8 +236,8 @@ namespace sbx200m
 		{
 			TElEd25519BuiltInKey Result = new TElEd25519BuiltInKey(FCryptoProvider);
 			Result.FStrictValidation = FStrictValidation;
-			Result.FPublicKey = SBUtils.__Global.CloneArray(FPublicKey);
-			Result.FPrivateKey = SBUtils.__Global.CloneArray(FPrivateKey);
+			Result.FPublicKey = SBBufferUtils.__Global.CloneArray(FPublicKey);
+			Result.FPrivateKey = SBBufferUtils.__Global.CloneArray(FPrivateKey);
 			return Result;
 		}
 
@@ -271,33 +271,33 @@ namespace sbx200m
 			// properties the default is kept when the matching key is empty.
 			if ((defBuffer != null ? defBuffer.Length : 0) > 0)
 			{
-				result = SBUtils.__Global.CloneArray(Default);
+				result = SBBufferUtils.__Global.CloneArray(Default);
 			}
 			else
 			{
 				result = SBUtils.__Global.EmptyArray();
 			}
 
-			if (SBUtils.__Global.CompareContent(OID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_STRICT_VALIDATION))
+			if (SBBufferUtils.__Global.CompareContent(OID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_STRICT_VALIDATION))
 			{
 				result = SBCryptoProvUtils.__Global.GetBufferFromBool(FStrictValidation);
 			}
 			else
 			{
-				if (SBUtils.__Global.CompareContent(OID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY))
+				if (SBBufferUtils.__Global.CompareContent(OID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY))
 				{
 					if ((FPublicKey != null ? FPublicKey.Length : 0) > 0)
 					{
-						result = SBUtils.__Global.CloneArray(FPublicKey);
+						result = SBBufferUtils.__Global.CloneArray(FPublicKey);
 					}
 				}
 				else
 				{
-					if (SBUtils.__Global.CompareContent(OID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY))
+					if (SBBufferUtils.__Global.CompareContent(OID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY))
 					{
 						if ((FPrivateKey != null ? FPrivateKey.Length : 0) > 0)
 						{
-							result = SBUtils.__Global.CloneArray(FPrivateKey);
+							result = SBBufferUtils.__Global.CloneArray(FPrivateKey);
 						}
 					}
 					else
@@ -312,21 +312,21 @@ namespace sbx200m
 
 		public override void SetKeyProp(byte[] OID, byte[] Buffer)
 		{
-			if (SBUtils.__Global.CompareContent(OID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_STRICT_VALIDATION))
+			if (SBBufferUtils.__Global.CompareContent(OID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_STRICT_VALIDATION))
 			{
 				FStrictValidation = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Buffer, false);
 			}
 			else
 			{
-				if (SBUtils.__Global.CompareContent(OID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY))
+				if (SBBufferUtils.__Global.CompareContent(OID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY))
 				{
-					FPublicKey = SBUtils.__Global.CloneArray(Buffer);
+					FPublicKey = SBBufferUtils.__Global.CloneArray(Buffer);
 				}
 				else
 				{
-					if (SBUtils.__Global.CompareContent(OID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY))
+					if (SBBufferUtils.__Global.CompareContent(OID, SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY))
 					{
-						FPrivateKey = SBUtils.__Global.CloneArray(Buffer);
+						FPrivateKey = SBBufferUtils.__Global.CloneArray(Buffer);
 					}
 					else
 					{
@@ -360,9 +360,9 @@ namespace sbx200m
 				local_local_key_prop = Key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY);
 				// The length check comes first so CompareMem never reads past the end of the
 				// shorter buffer.
-				result = ((FPublicKey != null ? FPublicKey.Length : 0) == (local_local_key_prop != null ? local_local_key_prop.Length : 0)) && SBUtils.__Global.CompareMem(FPublicKey, 0, local_local_key_prop, 0, (FPublicKey != null ? FPublicKey.Length : 0));
+				result = ((FPublicKey != null ? FPublicKey.Length : 0) == (local_local_key_prop != null ? local_local_key_prop.Length : 0)) && SBBufferUtils.__Global.CompareMem(FPublicKey, 0, local_local_key_prop, 0, (FPublicKey != null ? FPublicKey.Length : 0));
 				local_local_key_prop = Key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY);
-				result = result && ((FPrivateKey != null ? FPrivateKey.Length : 0) == (local_local_key_prop != null ? local_local_key_prop.Length : 0)) && SBUtils.__Global.CompareMem(FPrivateKey, 0, local_local_key_prop, 0, (FPrivateKey != null ? FPrivateKey.Length : 0));
+				result = result && ((FPrivateKey != null ? FPrivateKey.Length : 0) == (local_local_key_prop != null ? local_local_key_prop.Length : 0)) && SBBufferUtils.__Global.CompareMem(FPrivateKey, 0, local_local_key_prop, 0, (FPrivateKey != null ? FPrivateKey.Length : 0));
 			}
 			finally
 			{
@@ -389,7 +389,7 @@ namespace sbx200m
 			try
 			{
 				local_local_key_prop = Key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY);
-				result = ((FPublicKey != null ? FPublicKey.Length : 0) == (local_local_key_prop != null ? local_local_key_prop.Length : 0)) && SBUtils.__Global.CompareMem(FPublicKey, 0, local_local_key_prop, 0, (FPublicKey != null ? FPublicKey.Length : 0));
+				result = ((FPublicKey != null ? FPublicKey.Length : 0) == (local_local_key_prop != null ? local_local_key_prop.Length : 0)) && SBBufferUtils.__Global.CompareMem(FPublicKey, 0, local_local_key_prop, 0, (FPublicKey != null ? FPublicKey.Length : 0));
 			}
 			finally
 			{
@@ -408,7 +408,7 @@ namespace sbx200m
 		{
 			static internal readonly ClassRef Instance;
 
-			public override System.Type get_ActualType()
+			public override System.Type ActualType()
 			{
 				return typeof(TElEd25519BuiltInKey);
 			}

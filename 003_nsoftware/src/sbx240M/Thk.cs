@@ -36,30 +36,30 @@ namespace sbx240M
         {
           throw new SBCryptoProvBuiltIn.EElBuiltInCryptoKeyContainerFileError(88138, "Unsupported S2K algorithm");
         }
-        if (root.Count != 1 || !root.GetField(0).CheckType(SBASN1.SB_ASN1_SEQUENCE, true))
+        if (root.Count != 1 || !root.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
         {
           throw new SBCryptoProvBuiltIn.EElBuiltInCryptoKeyContainerFileError(88138, "Unsupported S2K algorithm");
         }
         SBASN1Tree.TElASN1ConstrainedTag sequence = SBASN1Tree.TElASN1CustomTag.op_Implicit(root.GetField(0));
         int index = 0;
-        if (index >= sequence.Count || !sequence.GetField(index).CheckType(SBASN1.SB_ASN1_OCTETSTRING, false))
+        if (index >= sequence.Count || !sequence.GetField(index).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false))
         {
           throw new SBCryptoProvBuiltIn.EElBuiltInCryptoKeyContainerFileError(88138, "Unsupported S2K algorithm");
         }
         d = SBASN1Tree.TElASN1CustomTag.op_Implicit(sequence.GetField(index)).Content;
         ++index;
-        if (index >= sequence.Count || !sequence.GetField(index).CheckType(SBASN1.SB_ASN1_INTEGER, false))
+        if (index >= sequence.Count || !sequence.GetField(index).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false))
         {
           throw new SBCryptoProvBuiltIn.EElBuiltInCryptoKeyContainerFileError(88138, "Unsupported S2K algorithm");
         }
         Q = SBASN1Tree.__Global.ASN1ReadInteger(SBASN1Tree.TElASN1CustomTag.op_Implicit(sequence.GetField(index)));
         ++index;
-        if (index < sequence.Count && sequence.GetField(index).CheckType(SBASN1.SB_ASN1_INTEGER, false))
+        if (index < sequence.Count && sequence.GetField(index).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false))
         {
           gjq = SBASN1Tree.__Global.ASN1ReadInteger(SBASN1Tree.TElASN1CustomTag.op_Implicit(sequence.GetField(index)));
           ++index;
         }
-        if (index < sequence.Count && sequence.GetField(index).CheckType(SBASN1.SB_ASN1_SEQUENCE, true))
+        if (index < sequence.Count && sequence.GetField(index).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
         {
           if (SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(sequence.GetField(index), ref oid, ref parameters, false) != 0)
           {
@@ -102,15 +102,15 @@ namespace sbx240M
       byte[] buffer = null;
       try
       {
-        root.TagId = SBASN1.SB_ASN1_SEQUENCE;
+        root.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
         field = SBASN1Tree.TElASN1CustomTag.op_Implicit(root.GetField(root.AddField(false)));
-        field.TagId = SBASN1.SB_ASN1_OCTETSTRING;
+        field.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
         field.Content = d;
         field = SBASN1Tree.TElASN1CustomTag.op_Implicit(root.GetField(root.AddField(false)));
-        field.TagId = SBASN1.SB_ASN1_INTEGER;
+        field.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
         SBASN1Tree.__Global.ASN1WriteInteger(field, Q);
         algorithm = SBASN1Tree.TElASN1CustomTag.op_Implicit(root.GetField(root.AddField(true)));
-        algorithm.TagId = SBASN1.SB_ASN1_SEQUENCE;
+        algorithm.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
         oid = SBConstants.__Global.GetOIDByAlgorithm(gjr);
         SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(algorithm, oid, SBUtils.__Global.EmptyArray(), 0, true);
         size = 0;

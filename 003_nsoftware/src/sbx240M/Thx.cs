@@ -32,8 +32,8 @@ namespace sbx240M
     {
       Thx self = this;
       self.G();
-      if (tag.TagId != SBASN1.SB_ASN1_SEQUENCE || tag.Count != 2 || !tag.GetField(0).CheckType(SBASN1.SB_ASN1_OCTETSTRING,
-           false) || !tag.GetField(1).CheckType(SBASN1.SB_ASN1_OCTETSTRING, false))
+      if (tag.TagId != SBASN1.__Global.SB_ASN1_SEQUENCE || tag.Count != 2 || !tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING,
+           false) || !tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false))
       {
         throw new SBCryptoProvBuiltIn.EElBuiltInCryptoKeyContainerFileError(88125, "Unsupported container format");
       }
@@ -44,12 +44,12 @@ namespace sbx240M
     public void k(SBASN1Tree.TElASN1ConstrainedTag tag)
     {
       tag.Clear();
-      tag.TagId = SBASN1.SB_ASN1_SEQUENCE;
+      tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
       SBASN1Tree.TElASN1SimpleTag field = SBASN1Tree.TElASN1CustomTag.op_Implicit(tag.GetField(tag.AddField(false)));
-      field.TagId = SBASN1.SB_ASN1_OCTETSTRING;
+      field.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
       field.Content = this.x;
       field = SBASN1Tree.TElASN1CustomTag.op_Implicit(tag.GetField(tag.AddField(false)));
-      field.TagId = SBASN1.SB_ASN1_OCTETSTRING;
+      field.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
       field.Content = this.N;
     }
 
