@@ -203,9 +203,6 @@ namespace FtpClient {
 		public override void ReadSourceData(int code, string description) {
 			if (events != null) events.FireReadyToSend();
 		}
-		internal override void OnEventsFailed(Exception error) {
-			EngineException2 ex = error as EngineException2 ?? new EngineException2(error);
-			OnError(ex.getCode(), ex.getMessage());
-		}
+		internal override void OnEventsFailed(Exception error) { HandleError(error as EngineException2 ?? new EngineException2(error)); }
 	}
 }

@@ -130,10 +130,7 @@ namespace FtpClient {
 			if (server.events != null) server.events.FireDataIn(connectionId, data, eol);
 		}
 		public override void OnError(int errorCode, string description) { server.Qc(connectionId, errorCode, description); }
-		internal override void OnEventsFailed(Exception error) {
-			EngineException2 ex = error as EngineException2 ?? new EngineException2(error);
-			OnError(ex.getCode(), ex.getMessage());
-		}
+		internal override void OnEventsFailed(Exception error) { HandleError(error as EngineException2 ?? new EngineException2(error)); }
 		public override void FireSSLStatus(string message) {
 			if (server.events != null) server.events.FireSSLStatus(connectionId, message);
 		}

@@ -63,9 +63,6 @@ namespace FtpClient {
 			if (localStream != null) WriteLocalFile(data, ISyncRootProvider.EmptyBytes);
 			else if (events != null) events.FireDataIn(data, eol);
 		}
-		internal override void OnEventsFailed(Exception error) {
-			EngineException2 ex = error as EngineException2 ?? new EngineException2(error);
-			OnError(ex.getCode(), ex.getMessage());
-		}
+		internal override void OnEventsFailed(Exception error) { HandleError(error as EngineException2 ?? new EngineException2(error)); }
 	}
 }
