@@ -275,12 +275,10 @@ namespace PaymentGateway {
     public string LO() { return GetCardNumber(); }
     public string Lq() { return GetCustomerPhone(); }
     public string TE() { return GetHandler038(); }
-    public int TT() { return AuthNetCustomerType(); }
     public int Tk() { return GetCounter005(); }
     public int TA(string value) { return SetHandler047(value); }
     public int XY(string value) { return SetHandler045(value); }
     public int Xs(string value) { return SetHandler032(value); }
-    public int qT(int value) { return SetMetrobankVoidType(value); }
     public int qj(bool value) { return SetFlag018(value); }
     public int sI(string value) { return SetCardNumber(value); }
     public int sV(string value) { return SetOutputBuffer(value); }

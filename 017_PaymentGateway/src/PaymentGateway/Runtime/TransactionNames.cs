@@ -156,7 +156,6 @@ namespace PaymentGateway {
       }
       using (hmac) return hmac.ComputeHash(data);
     }
-    public static byte[] m(string algorithm, OutputWriter key, OutputWriter data) { return m(algorithm, key.R(), data.R()); }
     /// <summary>count random bytes.</summary>
     public static byte[] y(int count) { byte[] b = new byte[count]; using (RandomNumberGenerator r = RandomNumberGenerator.Create()) r.GetBytes(b); return b; }
   }
@@ -316,7 +315,6 @@ namespace PaymentGateway {
   }
 
   internal sealed partial class CustomerProfile {
-    private readonly LineItemList loadedFields = new LineItemList();
     /// <summary>Reads a Level2Aggregate (as ToXml writes it); an empty text clears the data.</summary>
     public int Load(string xml) {
       Clear();
