@@ -46,21 +46,21 @@ namespace PaymentGateway {
     public new string HH() { return GetHandler089(); }
 
     // The same values under the names of the readable request builders.
-    public string GetCardholderPresentCode() { return Lr(); }
-    public string GetIssueNumber() { return LL(); }
-    public string GetStartMonth() { return LT(); }
-    public string GetStartYear() { return LS(); }
+    public string GetCardholderPresentCode() { return GetPendingValue(); }
+    public string GetIssueNumber() { return GetHandler013(); }
+    public string GetStartMonth() { return GetHandler014(); }
+    public string GetStartYear() { return GetHandler015(); }
     public string GetMerchantCode() { return GetHandler090(); }
     public string GetClientCode() { return GetHandler088(); }
     public string GetLocationCode() { return GetHandler089(); }
-    public string GetOtherHeaders() { return LP(); }
-    public string GetCustomerProfileId() { return Lg(); }
-    public string GetPaymentProfileId() { return Lj(); }
-    public string GetShippingAddressId() { return LF(); }
-    public string GetSolutionId() { return TS(); }
-    public string GetPaymentToken() { return F(); }
-    public string GetDeviceType() { return qg(); }
-    public string GetTerminalCapability() { return qF(); }
+    public string GetOtherHeaders() { return GetHandler019(); }
+    public string GetCustomerProfileId() { return GetHandler030(); }
+    public string GetPaymentProfileId() { return GetHandler029(); }
+    public string GetShippingAddressId() { return GetHandler031(); }
+    public string GetSolutionId() { return GetHandler034(); }
+    public string GetPaymentToken() { return GetHandler010(); }
+    public string GetDeviceType() { return GetShipToAddress(); }
+    public string GetTerminalCapability() { return GetShipToCity(); }
     public string GetIntegratorId() { return GetHandler091(); }
     public string GetRequestToken() { return GetHandler042(); }
     public string GetSubscriptionId() { return GetHandler043(); }
@@ -90,8 +90,8 @@ namespace PaymentGateway {
     public int SetLevel3Aggregate(string value) { return SetItemData(value); }
     public string GetTransactionDesc() { return GetRequestText(); }
     public int SetTransactionDesc(string value) { return SetRequestText(value); }
-    public string GetTransactionId() { return u(); }
-    public int SetTransactionId(string value) { return G(value); }
+    public string GetTransactionId() { return GetHandler008(); }
+    public int SetTransactionId(string value) { return SetHandler008(value); }
     public ProxyData GetProxy() { return DC(); }
     public void SetProxy(ProxyData value) { SH(value); }
     public CertificateData GetSSLAcceptServerCert() { return tF(); }

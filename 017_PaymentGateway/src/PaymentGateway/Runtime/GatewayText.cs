@@ -82,7 +82,7 @@ namespace PaymentGateway {
     /// <summary>Replaces XML character references and entities in the text by the characters.</summary>
     public void u(TextBuffer text) { text.P(HttpUtility.HtmlDecode(text.K())); }
     /// <summary>Decodes URL encoding in the text.</summary>
-    public void F(TextBuffer text) { text.P(HttpUtility.UrlDecode(text.K())); }
+    public void F(TextBuffer text) { text.h(); }
   }
 
   internal static partial class ByteTransform {
@@ -117,7 +117,7 @@ namespace PaymentGateway {
 
   /// <summary>The current local date and time in parts.</summary>
   internal sealed partial class CurrentDateParts {
-    private readonly DateTime time;
+    private DateTime time;
     private CurrentDateParts(DateTime time) { this.time = time; }
     public static CurrentDateParts X() { return new CurrentDateParts(DateTime.Now); }
     public int P() { return time.Year; }
@@ -127,7 +127,7 @@ namespace PaymentGateway {
     public int o() { return time.Minute; }
     public int d() { return time.Second; }
     /// <summary>yyyyMMddHHmmss, or the given format.</summary>
-    public string X(string format) { return time.ToString(string.IsNullOrEmpty(format) ? "yyyyMMddHHmmss" : format); }
+    public string X(string format) { return time.ToString(string.IsNullOrEmpty(format) ? "yyyyMMddHHmmss" : format, System.Globalization.CultureInfo.InvariantCulture); }
   }
 
   internal static class CardTypeResolver {

@@ -54,8 +54,8 @@ namespace PaymentGateway {
   }
 
   internal partial class StringList {
-    public new int Count() { return base.Count; }
-    public int GetCount() { return base.Count; }
+    public new int Count() { return Size(); }
+    public int GetCount() { return Size(); }
     public string Get(int index) { return G(index); }
     public string GetItem(int index) { return G(index); }
     public string GetName(int index) { return G(index); }
@@ -66,8 +66,8 @@ namespace PaymentGateway {
   }
 
   internal partial class LineItemList {
-    public int GetCount() { return Count; }
-    public object GetItem(int index) { return this[index]; }
+    public int GetCount() { return Size(); }
+    public object GetItem(int index) { return GetAt(index); }
   }
 
   internal partial class ValueEncoder {
@@ -204,12 +204,10 @@ namespace PaymentGateway {
   }
 
   internal sealed partial class CurrentDateParts {
-    private DateTime now = DateTime.Now;
     public CurrentDateParts() : this(DateTime.Now) {}
     /// <summary>Takes the current time again.</summary>
-    public void a() { now = DateTime.Now; }
-    /// <summary>The time taken by a(), as yyyyMMddHHmmss or in the format given.</summary>
-    public string a(string format) { return now.ToString(string.IsNullOrEmpty(format) ? "yyyyMMddHHmmss" : format, CultureInfo.InvariantCulture); }
+    public void a() { time = DateTime.Now; }
+    public string a(string format) { return X(format); }
   }
 
   internal sealed partial class FieldRequest {
@@ -324,18 +322,18 @@ namespace PaymentGateway {
       reader.SetXPath("/");
       foreach (ResultNode n in reader.z()) {
         switch (n.F()) {
-          case "DutyAmount": dutyAmount = n.o(); break;
-          case "FreightAmount": freightAmount = n.o(); break;
-          case "PONumber": poNumber = n.o(); break;
-          case "ShipFromZip": shipFromZip = n.o(); break;
-          case "ShipToZip": shipToZip = n.o(); break;
-          case "TaxAmount": taxAmount = n.o(); break;
-          case "TaxExempt": taxExempt = string.Equals(n.o(), "True", StringComparison.OrdinalIgnoreCase) ? 1 : string.Equals(n.o(), "False", StringComparison.OrdinalIgnoreCase) ? 2 : 0; break;
+          case "DutyAmount": SetDutyAmount(n.o()); break;
+          case "FreightAmount": SetFreightAmount(n.o()); break;
+          case "PONumber": SetPONumber(n.o()); break;
+          case "ShipFromZip": SetShipFromZip(n.o()); break;
+          case "ShipToZip": SetShipToZip(n.o()); break;
+          case "TaxAmount": SetTaxAmount(n.o()); break;
+          case "TaxExempt": SetTaxExempt(string.Equals(n.o(), "True", StringComparison.OrdinalIgnoreCase) ? 1 : string.Equals(n.o(), "False", StringComparison.OrdinalIgnoreCase) ? 2 : 0); break;
         }
       }
       if (reader.HasXPath("/Level2Aggregate/SpecialFields")) {
         reader.SetXPath("/Level2Aggregate/SpecialFields");
-        foreach (ResultNode n in reader.z()) specialFields.Add(new CodedValue(n.F().TrimStart('_'), n.o()));
+        foreach (ResultNode n in reader.z()) SetSpecialField(n.F().TrimStart('_'), n.o());
       }
       return 0;
     }
@@ -344,14 +342,14 @@ namespace PaymentGateway {
     public void eW() { Clear(); }
     // The Level 2 values in the order of the engine's Level 2 field slots (0 PO number, 1 tax, 2 tax exemption,
     // 3 ship-from ZIP, 4 ship-to ZIP, 5 duty, 6 freight).
-    public string q() { return poNumber; }
-    public string ee() { return taxAmount; }
-    public string F() { return shipFromZip; }
-    public string ec() { return shipToZip; }
-    public string y() { return dutyAmount; }
-    public new string W() { return freightAmount; }
-    public new int N() { return taxExempt; }
-    public int GetTaxStatus() { return taxExempt; }
+    public string q() { return GetPONumber(); }
+    public string ee() { return GetTaxAmount(); }
+    public string F() { return GetShipFromZip(); }
+    public string ec() { return GetShipToZip(); }
+    public string y() { return GetDutyAmount(); }
+    public new string W() { return GetFreightAmount(); }
+    public new int N() { return GetTaxExempt(); }
+    public int GetTaxStatus() { return GetTaxExempt(); }
     public int es() { return specialFields.Count; }
     public new int Count() { return specialFields.Count; }
     public string a(int index) { return ((CodedValue)specialFields[index]).GetCode(); }
