@@ -1,7 +1,6 @@
 namespace ibe160C {
     // Certificate helpers of the security code.
     internal static class CJ {
-        /// <summary>The DER certificate in a binary security token (Base64 text or DER).</summary>
         /// <summary>Whether two distinguished names are the same (case and the blanks around separators aside).</summary>
         public static bool J(string a, string b) {
             return string.Equals(Name(a), Name(b), System.StringComparison.OrdinalIgnoreCase);
@@ -11,6 +10,7 @@ namespace ibe160C {
             return System.Text.RegularExpressions.Regex.Replace(dn ?? "", "\\s*([,=+])\\s*", "$1").Trim();
         }
 
+        /// <summary>The DER certificate in a binary security token (Base64 text or DER).</summary>
         public static byte[] bg(byte[] token) {
             string text = Pb.Dj(token).Trim();
             if (token.Length > 0 && token[0] == 0x30) return token;

@@ -147,7 +147,7 @@ namespace ibe160C {
 				this.m(2, "Request was already acknowledged, no Ack will be sent.");
 			}
 			else {
-				// With k at 0 this returns without writing anything and without changing the
+				// With receiptReplyMode at 0 this returns without writing anything and without changing the
 				// state.
 				if (base.receiptReplyMode == 0) {
 					return;
@@ -264,7 +264,7 @@ namespace ibe160C {
 			}
 			refToMessageId = "";
 			refContent = "";
-			// The reply refers to the request only when k is 0 and J exists and H() is false;
+			// The reply refers to the request only when receiptReplyMode is 0 and J exists and H() is false;
 			// otherwise both references stay empty.
 			if ((base.receiptReplyMode == 0 && this.J != null) && !this.J.H()) {
 				refToMessageId = this.J.m();

@@ -223,10 +223,6 @@ namespace ibe160C {
             ov();
         }
 
-        /// <summary>Setting the engines pass on to the clients they own; nothing in the built code reads it.</summary>
-        public override void a(bool value) {
-        }
-
         public virtual void k(int code, string description) {
         }
 
