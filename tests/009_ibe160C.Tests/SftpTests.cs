@@ -22,8 +22,6 @@ public class SftpTests {
 
     // The component's part in the test: it accepts the server's host key, as an application does in OnSSHServerAuthentication.
     private sealed class Owner : rg {
-        public void FireSSHCustomAuth(string[] packet) { }
-        public void FireSSHKeyboardInteractive(string name, string instructions, string prompt, string[] response, bool echoResponse) { }
         public void FireSSHServerAuthentication(byte[] hostKey, string fingerprint, string keyAlgorithm, string certSubject, string certIssuer, string status, bool[] accept) { accept[0] = true; }
         public void FireSSHStatus(string message) { }
     }

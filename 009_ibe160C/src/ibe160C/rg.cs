@@ -1,8 +1,6 @@
 namespace ibe160C {
   // Events of the SSH layer an SSH engine (rf) raises on the component that owns it.
   internal interface rg {
-    void FireSSHCustomAuth(string[] packet);
-    void FireSSHKeyboardInteractive(string name, string instructions, string prompt, string[] response, bool echoResponse);
     void FireSSHServerAuthentication(byte[] hostKey, string fingerprint, string keyAlgorithm, string certSubject, string certIssuer, string status, bool[] accept);
     void FireSSHStatus(string message);
   }
