@@ -1,7 +1,7 @@
 namespace ibe160C {
     // TCP server engine: listens on LocalHost:LocalPort (backlog ConnectionBacklog), and as DoEvents
     // runs accepts the connections waiting (ConnectionRequest may refuse them) and processes what
-    // has arrived on each. The engines over it make the connection objects (Connect).
+    // has arrived on each. The engines over it make the connection objects (B).
     internal abstract class nz : Jd {
         private System.Net.Sockets.TcpListener listener;
         private int backlog = 5;

@@ -8,7 +8,7 @@ public class As4clientConnectedEventArgs : EventArgs {
 	
 	/// <summary>
 	/// Charset is used only by the string views of byte payloads; null here defers the choice to
-	/// Core.Encodings.
+	/// Kb.U.
 	/// </summary>
 	internal string Charset = null;
 	/// <summary>
@@ -472,7 +472,7 @@ public class As4clientTransferEventArgs : EventArgs {
 	/// </summary>
 	public string Text {
 		// Decodes TextB with Charset each time it is read; what a null TextB gives depends on
-		// Core.Encodings.BytesToString.
+		// Kb.U.
 		get { return ibe160C.Kb.U(TextB, Charset); }
 	}
 }

@@ -162,7 +162,7 @@ namespace nsoftware.InEDI {
 	{
 		
 				/// <summary>
-				/// Charset starts null and is the encoding name passed to TextCodec.Decode by the
+				/// Charset starts null and is the encoding name passed to Kb.U by the
 				/// string accessors of this type.
 				/// </summary>
 				internal string Charset = null;
