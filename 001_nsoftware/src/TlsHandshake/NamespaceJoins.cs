@@ -10,6 +10,3 @@ global using Firewall = nsoftware.IPWorks.Firewall;
 // the async engine root. TlsHandshake/2Eg.cs, which declares it among the async TLS interfaces, stays out.
 global using HandshakeBase = TlsHandshake.LicenseChecker;
 global using ConnectionSettings3 = CertificateTools.SessionCache;
-// The engine error the TLS, DTLS and protocol sessions of the async layer throw and catch under another name:
-// the async engines' coded exception.
-global using HandshakeException = TlsHandshake.MailException;
