@@ -66,14 +66,14 @@ namespace CertificateTools
             // Rates must be multiples of 8: 168, 136 and 72 give 21, 17 and 9 lanes.
             int lanes = bytes >> 3;
             for (int i = 0; i < lanes; i++)
-                state[i] ^= ByteOrderCodec.ReadUInt64LE(buffer, i << 3);
+                state[i] ^= TlsHandshake.LittleEndianConverter.ReadUInt64(buffer, i << 3);
         }
 
         private void ExtractStateToBuffer(int bytes)
         {
             int lanes = bytes >> 3;
             for (int i = 0; i < lanes; i++)
-                ByteOrderCodec.WriteUInt64LE(state[i], buffer, i << 3);
+                TlsHandshake.LittleEndianConverter.WriteUInt64(state[i], buffer, i << 3);
         }
 
         // Keccak-f1600 permutation (24 rounds)

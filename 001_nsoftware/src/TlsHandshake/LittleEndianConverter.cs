@@ -2,8 +2,8 @@ using System;
 using System.Buffers.Binary;
 
 namespace TlsHandshake {
-	// Absent helper of KeccakSponge, written from its calls: 64-bit lanes read from and written to a byte
-	// array in little-endian order.
+	// Absent helper of the two Keccak sponges (TlsHandshake's and CertificateTools'), written from their calls:
+	// 64-bit lanes read from and written to a byte array in little-endian order.
 	internal static class LittleEndianConverter {
 		public static ulong ReadUInt64(byte[] buffer, int offset) {
 			return BinaryPrimitives.ReadUInt64LittleEndian(new ReadOnlySpan<byte>(buffer, offset, 8));
