@@ -1,3 +1,4 @@
+using ggB = CertificateTools.ObjectTransform;
 using System.Collections;
 
 namespace ipw160V {

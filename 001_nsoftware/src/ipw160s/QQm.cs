@@ -1,3 +1,4 @@
+using QQy = CertificateTools.ObjectTransform;
 using System.Collections;
 
 namespace ipw160s {

@@ -1,3 +1,4 @@
+using MMq = CertificateTools.ObjectTransform;
 using System;
 using System.Collections;
 
