@@ -1,3 +1,4 @@
+using OptionSetAttribute = Core.ClassNameAttribute;
 namespace velsaNo {
   /// <summary>
   /// Each class here is an empty marker: it has no members, and only the OptionSetAttribute name
