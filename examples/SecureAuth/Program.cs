@@ -50,8 +50,10 @@ class Program
         foreach (ProductModel product in sas.SelectedAccount.SupportedProducts)
             Console.WriteLine($"  {product.Name}: {product.Status}");
 
-        // The device product's card opens activation; its button starts the registration.
-        sas.LoadProductCommand.Execute(sas.SelectedAccount.SupportedProducts.Single(p => p.Type == Product.STRONG_DEVICE_AUTHENTICATION));
+        // The IRP stand-in holds no feature licence, so the app shows the device product unavailable (its card opens only
+        // its details): the example opens its activation behind that check. The page's button starts the registration.
+        sas.SelectedProduct = sas.SelectedAccount.SupportedProducts.Single(p => p.Type == Product.STRONG_DEVICE_AUTHENTICATION);
+        sas.OnNavigation(UIState.ACTIVATE_PROCESS);
         if (!WaitFor(() => navigation.NavigationStack.LastOrDefault() is ActivateProcess)) return Fail("no activation page");
         var activate = (ActivateProcessViewModel)navigation.NavigationStack.Last().BindingContext;
         Print(activate, nameof(activate.ProcessState), () => "activation: " + activate.ProcessState);

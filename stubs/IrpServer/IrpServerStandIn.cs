@@ -1,6 +1,7 @@
 // Stands in for the IRP activation/registration server that 002 signs in to and registers the device with (absent here):
-// one user, one RSA device profile, the nodes the device registers (given the status NodeStatusOnRegister) and a CA that
-// issues the device certificate of a provisioned node. The app finds it by DNS SRV (_irp._tcp.<domain>).
+// one user, one RSA device profile, no feature licence (every capability is answered INVALID), the nodes the device
+// registers (given the status NodeStatusOnRegister) and a CA that issues the device certificate of a provisioned node.
+// The app finds it by DNS SRV (_irp._tcp.<domain>).
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -109,11 +110,14 @@ namespace IrpServer
             return new Envelope { Operation = req.Operation, Status = ResponseStatus.REQUEST_FAILURE, Error = "Unsupported." };
         }
 
-        /// <summary>An unsigned JWT carrying the licence information of the capability asked for.</summary>
+        /// <summary>
+        /// An unsigned JWT carrying the licence information of the capability asked for. This stand-in holds no licence for
+        /// any entity: every feature is INVALID, expiring now (the app shows the product unavailable).
+        /// </summary>
         private static string LicenceToken(string feature)
         {
             static string B64(string s) => Convert.ToBase64String(Encoding.UTF8.GetBytes(s)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-            string info = $"{{\\\"Feature\\\":\\\"{feature}\\\",\\\"ExpiresOn\\\":\\\"{DateTime.UtcNow.AddYears(1):o}\\\",\\\"Status\\\":\\\"VALID\\\"}}";
+            string info = $"{{\\\"Feature\\\":\\\"{feature}\\\",\\\"ExpiresOn\\\":\\\"{DateTime.UtcNow:o}\\\",\\\"Status\\\":\\\"INVALID\\\"}}";
             return B64("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + B64($"{{\"LICENSE_INFORMATION\":\"{info}\"}}") + ".";
         }
 

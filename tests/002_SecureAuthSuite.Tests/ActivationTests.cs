@@ -14,14 +14,17 @@ namespace SecureAuthSuite.Tests
     [Collection("app")]
     public class ActivationTests
     {
-        /// <summary>Signs the account in (server found by DNS SRV), syncs it, and opens the activation screen of the device product.</summary>
+        /// <summary>
+        /// Signs the account in (server found by DNS SRV), syncs it, and opens the activation screen of the device product,
+        /// behind the feature licence check: the server holds no licence, so the app shows the product unavailable.
+        /// </summary>
         private static ActivateProcessViewModel OpenActivation(SecureAuthViewModel vm)
         {
             vm.SelectedAccount = new Account { UserId = IrpServerStandIn.UserId, Domain = "corp.test", Token = IrpServerStandIn.Password };
             Assert.True(vm.VerifyIrpConnection());
             vm.SyncEntity("corp.test");
             vm.SelectedProduct = vm.SelectedAccount.SupportedProducts.Single(p => p.Type == Product.STRONG_DEVICE_AUTHENTICATION);
-            Assert.Equal(DeviceStatus.INACTIVE, vm.SelectedProduct.Status);
+            Assert.Equal(DeviceStatus.UNAVAILABLE, vm.SelectedProduct.Status);
             vm.OnNavigation(UIState.ACTIVATE_PROCESS);
             var page = Application.Current!.MainPage!.Navigation.NavigationStack.Last();
             return Assert.IsType<ActivateProcessViewModel>(page.BindingContext);
