@@ -14,7 +14,7 @@ namespace SelveLixCloud
 
         public static int Main(string[] args)
         {
-            // The service's own default limits, 50 F and 90 F.
+            // The monitor's default limits (SelveLix.Common's MonitorConfiguration), 50 F and 90 F.
             double lowAlarm = (50 - 32) / 1.8, highAlarm = (90 - 32) / 1.8;
             Dictionary<string, string> accounts = new Dictionary<string, string>();
             foreach (string arg in args)
