@@ -1,4 +1,4 @@
-// Stands in for the device's own storage that the Android platform services write to (the installed
+// Stands in for the device's own storage that the Android platform services write to (its keychain, installed
 // certificates, Wi-Fi and enrolment profiles): a folder of this machine, under the user's local application data.
 namespace Secure.Auth.Suite.Mobile.Platforms.Services
 {
