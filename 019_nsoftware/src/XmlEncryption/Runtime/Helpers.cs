@@ -135,8 +135,3 @@ namespace XmlEncryption {
   /// <summary>Base of the checksums (written from its callers: Adler32 adds all it has).</summary>
   internal abstract class ChecksumBase {}
 }
-
-namespace ipc200E {
-  /// <summary>Base of the message event interfaces (written from its callers, which add all their members).</summary>
-  internal interface IMessageEvents {}
-}
