@@ -11,6 +11,7 @@ using System.IO;
 using ipw = nsoftware.IPWorksEncrypt;
 using ipc = global::XmlEncryption;
 using nsoftware.IPWorksEncrypt;
+using nsoftware.@async.IPWorksEncrypt;
 
 namespace nsoftware.IPWorksEncrypt {
 [DefaultEvent("OnStatus")]

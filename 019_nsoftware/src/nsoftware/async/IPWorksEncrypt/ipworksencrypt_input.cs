@@ -7,6 +7,7 @@ namespace nsoftware.@async.IPWorksEncrypt {
   using System.ComponentModel.Design;
 
 
+#if XMLENCRYPT_COMPONENT // XMLEncryptExtraValues: the licence provider of XMLEncrypt, a component absent here
       /// <summary>
       /// License provider for the XMLEncrypt component.
       /// </summary>
@@ -63,6 +64,7 @@ namespace nsoftware.@async.IPWorksEncrypt {
           return new XmlEncryption.LicenseFile(null);
         }
       }
+#endif
 
 
 

@@ -1044,7 +1044,7 @@ namespace nsoftware.@async.IPWorksEncrypt {
   }
 
   #endregion
-#if XMLSIG_PIPELINE // XMLSigReference needs SignatureReference and the XML-signature pipeline, absent here
+#if XMLSIG_PIPELINE // XMLSigReference wraps the other generation's SignatureReference, which is left out
   #region XMLSigReference
   [TypeConverter(typeof(ExpandableObjectConverter))]
   public class XMLSigReference : System.ICloneable, System.IDisposable, XmlEncryption.IDescriptiveProps {
