@@ -70,9 +70,9 @@ namespace XmlEncryption {
 
     public void Encrypt() {
       // Empty salts are replaced with 16 random bytes; salts given by the caller must be 16 bytes.
-      if (globalSalt.Length == 0) globalSalt = EncryptionHeader.Random(16);
+      if (globalSalt.Length == 0) globalSalt = CipherEngine2.dQ(16);
       if (globalSalt.Length != 16) throw new EngineException(105, "An invalid global salt was specified.");
-      if (salt.Length == 0) salt = EncryptionHeader.Random(16);
+      if (salt.Length == 0) salt = CipherEngine2.dQ(16);
       if (salt.Length != 16) throw new EngineException(105, "An invalid salt was specified.");
       if (password.Length == 0) throw new EngineException(116, "No password specified.");
       Log(1, "Encrypting data.");
@@ -93,13 +93,13 @@ namespace XmlEncryption {
           int length = read % EncryptionHeader.BlockSize == 0 ? read : read + EncryptionHeader.BlockSize - read % EncryptionHeader.BlockSize;
           byte[] block = new byte[length];
           Array.Copy(buffer, block, read);
-          if (length > read) { Array.Copy(EncryptionHeader.Random(length - read), 0, block, read, length - read); Log(3, "Padding Appended."); }
+          if (length > read) { Array.Copy(CipherEngine2.dQ(length - read), 0, block, read, length - read); Log(3, "Padding Appended."); }
           header.Transform(block, processed);
           outputStream.sy(block);
           OnDataProcessed(block, read);
           processed += read;
         }
-        if (version > 0) { outputStream.sy(EncryptionHeader.Random(EncryptionHeader.BlockSize - padding)); Log(3, "Extra data Appended."); }
+        if (version > 0) { outputStream.sy(CipherEngine2.dQ(EncryptionHeader.BlockSize - padding)); Log(3, "Extra data Appended."); }
         Log(1, "Finished encrypting data.");
       }
       catch (EngineException) { throw; }
@@ -256,7 +256,7 @@ namespace XmlEncryption {
     private byte[] fileKey;
 
     public static EncryptionHeader Create(int version, int buildNumber, byte[] globalSalt, byte[] salt, int padding, string password) {
-      EncryptionHeader header = new EncryptionHeader { Version = version, BuildNumber = buildNumber, GlobalSalt = globalSalt, Salt = salt, Padding = padding, IterationCount = Iterations, fileKey = Random(32) };
+      EncryptionHeader header = new EncryptionHeader { Version = version, BuildNumber = buildNumber, GlobalSalt = globalSalt, Salt = salt, Padding = padding, IterationCount = Iterations, fileKey = CipherEngine2.dQ(32) };
       header.WrapKey(password);
       return header;
     }
@@ -315,7 +315,6 @@ namespace XmlEncryption {
       return ((Org.BouncyCastle.Crypto.Parameters.KeyParameter)generator.GenerateDerivedMacParameters(256)).GetKey();
     }
 
-    public static byte[] Random(int count) { byte[] r = new byte[count]; using (RandomNumberGenerator rng = RandomNumberGenerator.Create()) rng.GetBytes(r); return r; }
     private static int ReadInt(byte[] data, int offset) { return data[offset] << 24 | data[offset + 1] << 16 | data[offset + 2] << 8 | data[offset + 3]; }
     private static void WriteInt(byte[] data, int offset, int value) { for (int i = 0; i < 4; i++) data[offset + i] = (byte)(value >> (24 - 8 * i)); }
   }
