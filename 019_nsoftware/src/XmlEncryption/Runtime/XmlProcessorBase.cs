@@ -84,12 +84,12 @@ namespace XmlEncryption {
     public CryptoException(int code, string message) : base(code, message) {}
   }
 
-  /// <summary>Text and byte conversions of the XML processors.</summary>
+  /// <summary>Text and byte conversions of the XML processors (those of ByteArrayHelper under the names they call).</summary>
   internal static class EncodingHelper {
-    public static byte[] nw(string text) { return Encoding.UTF8.GetBytes(text ?? ""); }
-    public static string nf(byte[] data) { return Encoding.UTF8.GetString(data); }
+    public static byte[] nw(string text) { return ByteArrayHelper.nw(text); }
+    public static string nf(byte[] data) { return ByteArrayHelper.nf(data); }
     /// <summary>Base64 text of the data, as bytes.</summary>
-    public static byte[] r(byte[] data) { return Encoding.ASCII.GetBytes(Convert.ToBase64String(data)); }
+    public static byte[] r(byte[] data) { return ByteArrayHelper.S(data, false); }
     public static string Al(string text, int start) { return text.Substring(start); }
   }
 
