@@ -265,15 +265,13 @@ namespace XmlEncryption {
     public void MapDigestUri(string uri, ByteBuffer name) { name.l(Map(DigestUris, uri, true)); }
     public void UnmapDigestName(string name, ByteBuffer uri) { uri.l(Map(DigestUris, name, false)); }
 
-    /// <summary>The name of an XMLSigCanonicalizationMethods value.</summary>
+    /// <summary>The name of an XMLSigCanonicalizationMethods value (the rows of CanonicalizationUris are in its order).</summary>
     public void FormatCanonicalizationName(int value, ByteBuffer name) {
-      string[] names = { "C14N", "C14N_COMMENTS", "C14N11", "C14N11_COMMENTS", "EXC_C14N", "EXC_C14N_COMMENTS" };
-      if (value < 0 || value >= names.Length) throw new EngineException(602, "Invalid canonicalization method.");
-      name.l(names[value]);
+      if (value < 0 || value >= CanonicalizationUris.GetLength(0)) throw new EngineException(602, "Invalid canonicalization method.");
+      name.l(CanonicalizationUris[value, 0]);
     }
     public int GetCanonicalizationId(string name) {
-      string[] names = { "C14N", "C14N_COMMENTS", "C14N11", "C14N11_COMMENTS", "EXC_C14N", "EXC_C14N_COMMENTS" };
-      for (int i = 0; i < names.Length; i++) if (IsMatch(names[i], name)) return i;
+      for (int i = 0; i < CanonicalizationUris.GetLength(0); i++) if (IsMatch(CanonicalizationUris[i, 0], name)) return i;
       return 0;
     }
 
