@@ -84,12 +84,12 @@ namespace XmlEncryption {
     public CryptoException(int code, string message) : base(code, message) {}
   }
 
-  /// <summary>Text and byte conversions of the XML processors.</summary>
+  /// <summary>Text and byte conversions of the XML processors (those of ByteArrayHelper under the names they call).</summary>
   internal static class EncodingHelper {
-    public static byte[] nw(string text) { return Encoding.UTF8.GetBytes(text ?? ""); }
-    public static string nf(byte[] data) { return Encoding.UTF8.GetString(data); }
+    public static byte[] nw(string text) { return ByteArrayHelper.nw(text); }
+    public static string nf(byte[] data) { return ByteArrayHelper.nf(data); }
     /// <summary>Base64 text of the data, as bytes.</summary>
-    public static byte[] r(byte[] data) { return Encoding.ASCII.GetBytes(Convert.ToBase64String(data)); }
+    public static byte[] r(byte[] data) { return ByteArrayHelper.S(data, false); }
     public static string Al(string text, int start) { return text.Substring(start); }
   }
 
@@ -265,15 +265,13 @@ namespace XmlEncryption {
     public void MapDigestUri(string uri, ByteBuffer name) { name.l(Map(DigestUris, uri, true)); }
     public void UnmapDigestName(string name, ByteBuffer uri) { uri.l(Map(DigestUris, name, false)); }
 
-    /// <summary>The name of an XMLSigCanonicalizationMethods value.</summary>
+    /// <summary>The name of an XMLSigCanonicalizationMethods value (the rows of CanonicalizationUris are in its order).</summary>
     public void FormatCanonicalizationName(int value, ByteBuffer name) {
-      string[] names = { "C14N", "C14N_COMMENTS", "C14N11", "C14N11_COMMENTS", "EXC_C14N", "EXC_C14N_COMMENTS" };
-      if (value < 0 || value >= names.Length) throw new EngineException(602, "Invalid canonicalization method.");
-      name.l(names[value]);
+      if (value < 0 || value >= CanonicalizationUris.GetLength(0)) throw new EngineException(602, "Invalid canonicalization method.");
+      name.l(CanonicalizationUris[value, 0]);
     }
     public int GetCanonicalizationId(string name) {
-      string[] names = { "C14N", "C14N_COMMENTS", "C14N11", "C14N11_COMMENTS", "EXC_C14N", "EXC_C14N_COMMENTS" };
-      for (int i = 0; i < names.Length; i++) if (IsMatch(names[i], name)) return i;
+      for (int i = 0; i < CanonicalizationUris.GetLength(0); i++) if (IsMatch(CanonicalizationUris[i, 0], name)) return i;
       return 0;
     }
 
