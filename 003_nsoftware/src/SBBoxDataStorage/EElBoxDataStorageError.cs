@@ -1,6 +1,5 @@
 using System;
 using SBDataStorage;
-using SBDataStorageServer;
 using SBSharedResource;
 
 namespace SBBoxDataStorage

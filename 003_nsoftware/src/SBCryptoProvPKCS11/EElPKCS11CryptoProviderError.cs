@@ -1,5 +1,4 @@
 using System;
-using SBPKCS11Common;
 using SBConstants;
 using SBCryptoProv;
 

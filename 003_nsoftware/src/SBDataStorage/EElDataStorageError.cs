@@ -2,7 +2,6 @@ using System;
 
 using SBBaseClasses;
 using SBStrUtils;
-using SBDataStorageUtils;
 
 namespace SBDataStorage
 {

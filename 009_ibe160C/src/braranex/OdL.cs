@@ -1,4 +1,3 @@
-using InEDI;
 using braranex;
 
 namespace braranex

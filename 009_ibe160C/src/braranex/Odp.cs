@@ -1,5 +1,4 @@
 using System.Collections;
-using InEDI;
 using braranex;
 
 namespace braranex

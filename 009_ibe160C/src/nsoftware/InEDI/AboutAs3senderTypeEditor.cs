@@ -7,10 +7,10 @@ namespace nsoftware.InEDI {
 	/// on to the base ShowAbout call.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(false)]
-	public class AboutAs3senderTypeEditor : Core.AboutEditorBase {
+	public class AboutAs3senderTypeEditor : ibe160C.I {
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)  {
 			// The same product number is used for the design key lookup in As3senderExtraValues.
-			return base.ShowAbout(93, context, provider, value);
+			return be(93, context, provider, value);
 		} //EditValue
 		
 	}

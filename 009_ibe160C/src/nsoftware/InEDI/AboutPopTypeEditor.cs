@@ -5,7 +5,7 @@ using System.Drawing.Design;
 
 namespace nsoftware.InEDI {
   [System.Runtime.InteropServices.ComVisible(false)]
-  public class AboutPopTypeEditor : Global.EDIPLib.AboutTypeEditorBase {
+  public class AboutPopTypeEditor : ibe160C.I {
     /// <summary>
     /// Hands the about box to the shared base editor, passing the fixed product code 24.
     /// </summary>
