@@ -6,7 +6,6 @@ using SBDataStorage;
 using SBStringList;
 using SBCustomCertStorage;
 using SBStrUtils;
-using SBBase64;
 using SBX509;
 using SBSharedResource;
 using SBMessages;
@@ -16,7 +15,7 @@ namespace SBBackBlazeDataStorage
     /// <summary>
     /// Empty type deriving from __Global; it adds no members of its own.
     /// </summary>
-    public class Unit : __Global
+    public class Unit : SBUtils.__Global
     { }
 
 

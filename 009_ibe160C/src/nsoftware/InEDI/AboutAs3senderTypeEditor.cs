@@ -3,8 +3,8 @@ using System.ComponentModel;
 using System.Windows.Forms;
 namespace nsoftware.InEDI {
 	/// <summary>
-	/// Editor that opens the about box for As3sender in the designer; the value passed in is handed
-	/// on to the base ShowAbout call.
+	/// Editor of As3sender's About property in the designer; the value passed in is handed on to
+	/// the base editor's be call with product number 93, which returns it unchanged.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(false)]
 	public class AboutAs3senderTypeEditor : ibe160C.I {
