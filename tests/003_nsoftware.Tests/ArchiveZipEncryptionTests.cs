@@ -37,7 +37,11 @@ namespace Tests003
                     zr.FWorkStream = new MemoryStream(zip);
                     zr.InternalOpen();
                     r.LoadFilesFromArchive(zr.Directory);
-                    if (password == "wrong")
+                    // Traditional encryption (2) checks the password against one header byte, so about one wrong
+                    // password in 256 passes and fails later while inflating; AES (3) always rejects it.
+                    if (password == "wrong" && type == 2)
+                        Assert.ThrowsAny<Exception>(() => r.Extract2("s.txt", dir + "w", true));
+                    else if (password == "wrong")
                         Assert.Contains("Invalid password", Assert.ThrowsAny<Exception>(() => r.Extract2("s.txt", dir + "w", true)).Message);
                     else
                         r.Extract2("s.txt", dir, true);
