@@ -1,6 +1,5 @@
 using System;
 using nsoftware;
-// using nsoftware.core.i0c20;
 using nsoftware.core.j2cs;
 
 namespace nsoftware.core {
