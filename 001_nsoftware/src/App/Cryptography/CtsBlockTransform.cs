@@ -50,7 +50,7 @@ namespace App.Cryptography {
 				count--;
 				// The register shifts left by one byte each step; the new last byte is fed back
 				// in, and register holds the pre-step copy for the shift.
-				_gfD[_v6b - 1] = _gfD[0];
+				_gfD[_v6b - 1] = output[outputOffset - 1];
 				Array.Copy(register, 1, _gfD, 0, _v6b - 1);
 			}
 			Array.Copy(_gfD, 0, _LIB, 0, _v6b);
