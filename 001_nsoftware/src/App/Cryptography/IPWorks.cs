@@ -1022,7 +1022,7 @@ namespace App.Cryptography
             for (i = position; i < validLength && data[i] != 0; i++)
             {
             }
-            if (i > validLength)
+            if (i >= validLength)
             {
                 string message = "Could not find null terminator for string.";
                 throw new AtomException(0, message);
@@ -1129,6 +1129,7 @@ namespace App.Cryptography
         internal NetworkPacketBuffer(int capacity)
             : this(new byte[capacity])
         {
+            validLength = 0;
         }
 
         // Override this method to use a different helper for converting bytes to numerals and vice versa.
