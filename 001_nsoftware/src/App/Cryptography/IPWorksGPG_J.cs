@@ -105,7 +105,7 @@ internal class NetworkInfoClient : DialerBase {
   }
 
   public Boolean IsRoutingEnabled() {
-    return GetGlobalInfo()._wXd;
+    return GetGlobalInfo()._58E;
   }
 
   public Boolean IsIpRoutingEnabled() {
