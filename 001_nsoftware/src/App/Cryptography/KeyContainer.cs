@@ -220,7 +220,7 @@ namespace App.Cryptography {
             if (!HasRsaKey()) {
                 throw new AtomException(288, "Cannot export RSA key.");
             }
-            return GetKeyEntry().ExportRsaPublic();
+            return GetKeyEntry().ExportRsaPrivate();
         }
         public RSAParameters ExportRsaParameters() {
             if (!HasRsaKey()) {
@@ -232,7 +232,7 @@ namespace App.Cryptography {
             if (!HasDsaKey()) {
                 throw new AtomException(288, "Cannot export DSA key.");
             }
-            return GetKeyEntry().ExportDsaPublic();
+            return GetKeyEntry().ExportDsaPrivate();
         }
         public DSAParameters ExportDsaParameters() {
             if (!HasDsaKey()) {
@@ -244,13 +244,13 @@ namespace App.Cryptography {
             if (!HasEcdsaKey()) {
                 throw new AtomException(288, "Cannot export ECDSA key.");
             }
-            return GetKeyEntry().ExportEcdsaPublic();
+            return GetKeyEntry().ExportEcdsaPrivate();
         }
         public EccParameters ExportEcdsaPublicKey() {
             if (!HasEcdsaKey()) {
                 throw new AtomException(288, "Cannot export ECDSA key.");
             }
-            return GetKeyEntry().ExportEcdsaPrivate();
+            return GetKeyEntry().ExportEcdsaPublic();
         }
         public EccParameters ExportEdDsaPrivateKey() {
             if (!HasEdDsaKey()) {
