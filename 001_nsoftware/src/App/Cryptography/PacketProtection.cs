@@ -13,7 +13,7 @@ public long LargestPacketNumber=(-1L);
 private PacketProtection(){
 }
 public byte[] GetHeaderMask(byte[] sample){ 
-if(Constants.FipsMode) {
+if(Constants.FipsMode && _cipher.GetId()==0x1303) {
  throw new AtomException("ChaCha is not supported in FIPS compliance mode.");
 }
  if(_cipher.GetId()==0x1303) {
