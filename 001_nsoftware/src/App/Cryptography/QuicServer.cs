@@ -98,9 +98,9 @@ namespace App.Cryptography
  OnDataIn(connectionId,data);
  }
  public void FireDisconnected(string connectionId,int statusCode,string description){
+ lock(_syncLock){
  if(_connections.ContainsKey(connectionId)){
  OnDisconnected(connectionId,statusCode,description);
- lock(_connections){
  _connections.Remove(connectionId);
  }
  }
