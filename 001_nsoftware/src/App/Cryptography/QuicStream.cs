@@ -59,7 +59,7 @@ public int Write(byte[] buffer,int offset,int count,bool fin){
 }
 public byte[] ReceiveFrame(StreamFrame frame){
  _used=true;
- _finReceived=frame.IsFin();
+ _finReceived=_finReceived||frame.IsFin();
  long offset=frame.HasOffset()?frame.Offset:0L;
  switch(_receiveBuffer.Insert(offset,frame.Data)){
  case - 1:
