@@ -7,6 +7,7 @@ namespace App.Cryptography
 {
 internal class QuicStreamManager {
 private long _nextStreamIndex;
+private long[] _nextStreamIndexes = new long[4];
 private QuicConnection _connection;
 private long _localMaxBidiStreams;
 private long _localMaxUniStreams;
@@ -109,13 +110,15 @@ private int CountStreams(int streamType){
  return count;
 }
 private long NextStreamId(bool bidirectional,bool clientInitiated){
- long streamId=_nextStreamIndex<<2 & long.MaxValue;
+ int streamType=(clientInitiated?0:1)+(bidirectional?0:2);
+ long streamId=_nextStreamIndexes[streamType]<<2 & long.MaxValue;
  if(!clientInitiated) {
  streamId++;
 }
  if(!bidirectional) {
  streamId+=2;
 }
+ _nextStreamIndexes[streamType]++;
  _nextStreamIndex++;
  return streamId;
 }
