@@ -56,13 +56,12 @@ namespace App.Cryptography
             _fourth.SetValue(inst);
         }
         /// <summary>
-        /// MemberwiseClone copies only the four field references, so the clone and the original
-        /// share the same StringHolder objects, and a Set call on either one goes to that shared
-        /// holder.
+        /// The clone gets its own StringHolder objects holding the same values, so a Set call
+        /// on either one does not change the other.
         /// </summary>
         public object Clone()
         {
-            return MemberwiseClone();
+            return new StringQuad(GetFirstValue(), GetSecondValue(), GetThirdValue(), GetFourthValue());
         }
     }
 }
