@@ -418,7 +418,10 @@ namespace App.Cryptography
 				lock(syncRoot) {
 					ThreadPool.QueueUserWorkItem(sendCallback, request);
 					
-					while(!request.IsCompleted) DoEvents();
+					while(!request.IsCompleted) {
+						DoEvents();
+						Monitor.Wait(syncRoot, 10);
+					}
 					
 					StopTimer();
 				}
@@ -445,7 +448,7 @@ namespace App.Cryptography
 					// IPv6 replies are read as a 36-byte header followed by data whose size is
 					// taken from the sent data length.
 					replyData = new IntPtr(replyPointer + 36);
-					replyDataSize = data.Length;
+					replyDataSize = length;
 					replySize = 36 + replyDataSize;
 					sender = new IPAddress(reply.Address.AddressBytes);
 				}
