@@ -41,8 +41,8 @@ namespace Asn1Support {
 
             // We need to return at least one
             int i = ReadSourceByte();
-			// End of data on the first byte returns -1. Zero is returned only when count is 0.
-			if (i==-1) return -1;
+			// End of data on the first byte returns 0, as Stream callers expect.
+			if (i==-1) return 0;
             buffer[offset] = (byte)(i);
             int res=1;
 
