@@ -14,7 +14,7 @@ namespace Asn1Support {
             else {
 				// Items are removed from the highest index downwards, so lower indexes stay valid
 				// during the loop.
-				for (int i = index + count - 1; i >= 0 && i < list.Count; i--) {
+				for (int i = index + count - 1; i >= index && i < list.Count; i--) {
 					list.RemoveAt(i);
 				}
             }
