@@ -91,7 +91,7 @@ namespace CertificateTools
       {
         if (!AckQueued)
         {
-          if (AckAlarmTime == 0 || AckAlarmTime < now) return null;
+          if (AckAlarmTime == 0 || AckAlarmTime > now) return null;
         }
 
         if (!AckQueued && AckAlarmTime != 0) manager.LogReceive("Sending ACK because the ACK timer expired");
