@@ -26,7 +26,7 @@ namespace CertificateTools
 			}
 			cipher = new AesCipher();
 			cipher._lHb(key);
-			cipher.Mode = CipherMode.CBC;
+			cipher.Mode = CipherMode.ECB;
 			cipher.Padding = PaddingMode.None;
 			Reset();
 			subkey1 = new byte[16];
