@@ -326,14 +326,15 @@ namespace CertificateTools
       sb._dmE((byte)(((values[0] * 40) + values[1]) & 0xFF));
       for (int i = 2; i < values.Length; i++) {
         long aValue = values[i];
-        while (aValue > 128) {
-          long mask = 128L;
-          for (; (mask * 128) < aValue; mask *= 128) {
-          }
+        long mask = 1L;
+        for (; mask <= (aValue / 128); mask *= 128) {
+        }
 
+        while (mask > 1) {
           long b = aValue / mask;
           sb._dmE((byte)(b | 128));
           aValue -= (b * mask);
+          mask /= 128;
         }
 
         sb._dmE((byte)(aValue & 0xFF));
