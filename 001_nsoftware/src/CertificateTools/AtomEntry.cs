@@ -7,7 +7,7 @@ namespace CertificateTools {
   /// fourth type code, 3, written as "application/xml".
   /// </summary>
   internal class AtomEntry : CloneableBase {
-    public const string AtomNamespace = "http://www.w3.org/2005/Atom/";
+    public const string AtomNamespace = "http://www.w3.org/2005/Atom";
     protected internal const int TextType = 0;
     protected internal const int HtmlType = 1;
     protected internal const int XhtmlType = 2;
@@ -548,7 +548,7 @@ namespace CertificateTools {
         for (int j = 0; j < child.Attributes.Count; j++) {
           NativeXmlAttribute attribute = (NativeXmlAttribute)child.Attributes[j];
           string qualifiedName = attribute.GetPrefix().Length > 0 ? attribute.GetPrefix() + ":" + attribute.GetName() : attribute.GetName();
-          buffer.Append(" " + qualifiedName + "=\"" + attribute.GetValue() + "\"");
+          buffer.Append(" " + qualifiedName + "=\"" + EscapeXml(attribute.GetValue(), true) + "\"");
         }
         if (child.GetChildCount() == 0 && child.GetText().Length == 0) {
           buffer.Append("/>");
