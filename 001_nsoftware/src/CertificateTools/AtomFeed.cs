@@ -503,7 +503,7 @@ namespace CertificateTools {
             for (int j = 0; j < child.Attributes.Count; j++) {
               NativeXmlAttribute attribute = (NativeXmlAttribute)child.Attributes[j];
               string qualifiedName = attribute.GetPrefix().Length > 0 ? attribute.GetPrefix() + ":" + attribute.GetName() : attribute.GetName();
-              buffer.Append(" " + qualifiedName + "=\"" + attribute.GetValue() + "\"");
+              buffer.Append(" " + qualifiedName + "=\"" + EscapeXml(attribute.GetValue(), true) + "\"");
             }
             // An element with no children and no text is self-closed. An element with children has
             // its own text left out.
