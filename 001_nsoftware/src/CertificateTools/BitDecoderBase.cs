@@ -95,8 +95,8 @@ internal abstract class BitDecoderBase {
 	}
 
 	internal int ReadInputByte() {
-		if (!IsInputExhausted()) {
-			// Returns 0 to 255, or -1 once the input and Bits are both exhausted.
+		if (InputPos < InputEnd) {
+			// Returns 0 to 255, or -1 once the input window is exhausted.
 			return Input[InputPos++] & 255;
 		}
 		return -1;
