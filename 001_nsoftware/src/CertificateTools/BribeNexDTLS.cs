@@ -281,6 +281,7 @@ namespace CertificateTools {
 					while (_acceptWorkers.Count > 0) {
 						_aEi();
 					}
+					_stopping = false;
 					// Every tracked connection is closed, then the table is emptied in one step.
 					System.Collections.IEnumerator keys = ThreadWaiter._eqD(Connections);
 					while (keys.MoveNext()) {
