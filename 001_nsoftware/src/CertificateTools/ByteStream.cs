@@ -23,13 +23,14 @@ internal class ByteStream : Asn1Support.ByteStream {
 
 	public override void WriteRange(byte[] data, int offset, int length) {
 		// Growing copies the old contents, so bytes before the write position survive.
-		if (length + ReadPos > Data.Length) {
+		int end = Data.Length;
+		if (length + end > Data.Length) {
 			byte[] previous = new byte[Data.Length];
 			ArrayUtil._V1e(Data, 0, previous, 0, Data.Length);
-			Data = new byte[length + ReadPos];
+			Data = new byte[length + end];
 			ArrayUtil._V1e(previous, 0, Data, 0, previous.Length);
 		}
-		ArrayUtil._V1e(data, offset, Data, ReadPos, length);
+		ArrayUtil._V1e(data, offset, Data, end, length);
 	}
 
 	public override int ReadByte() {
