@@ -589,6 +589,7 @@ internal class CardDavClient : DavClient {
     ParseVcard(vcardText);
   }
   public void LoadContact(string vcard) {
+    ClearContact();
     vcardText = vcard;
     ParseVcard(vcard);
   }
