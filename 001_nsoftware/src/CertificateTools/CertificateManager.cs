@@ -1612,6 +1612,7 @@ namespace CertificateTools
 					ps = 0;
 
 					containerName = ReadNullTerminated(bypc);
+					ps2 = bypc.Length-1;
 					CryptoKeyContainer woo2 = new CryptoKeyContainer();
 					try {
 						woo2.AcquireContextCore(csp, containerName, 0);
