@@ -552,6 +552,7 @@ namespace CertificateTools
             // Throws 232 for an index outside the item range.
             CheckItemIndex(pIndex);
             items.RemoveAt(pIndex);
+            modified = true;
         }
 
         /// <summary>
