@@ -282,6 +282,7 @@ internal class RssItem : FeedElement
 	public override object Clone()
   {
 		RssItem copy = new RssItem();
+		copy.Clear();
 		for (int i = 0; i < Size(); i++)
     {
 			// Cloneable children are copied. Others are added by reference and shared with the
@@ -653,7 +654,13 @@ internal class FeedElement : ObjectList
 
 	public override object Clone()
   {
-		return base.Clone();
+		FeedElement copy = new FeedElement(name, text);
+		copy.AddRange(this);
+		for (int i = 0; i < attributes.Count; i++)
+    {
+			copy.attributes.Add(((NativeXmlAttribute) attributes[i]).Clone());
+		}
+		return copy;
 	}
 }
 
