@@ -697,8 +697,14 @@ namespace CertificateTools {
 					{
 						// For this encoding, the variables go on the URL and the request uses the
 						// same method as Get. "?" is added even when the list is empty.
-						this.SetUrl(this.GetUrl() + "?" + this.BuildQueryString());
-						base.ExecuteMethod(1);
+						string baseUrl = this.GetUrl();
+						this.SetUrl(baseUrl + "?" + this.BuildQueryString());
+						try {
+							base.ExecuteMethod(1);
+						}
+						finally {
+							this.SetUrl(baseUrl);
+						}
 						return;
 					}
 				}
