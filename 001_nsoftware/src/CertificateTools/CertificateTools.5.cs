@@ -478,7 +478,7 @@ namespace CertificateTools
                         channel.SendData(sendBuffer, 0, encrypted, 1, chunk);
                         if (writeType == 2)
                         {
-                            byte[] plain = new byte[count];
+                            byte[] plain = new byte[chunk];
                             Array.Copy(data, offset, plain, 0, chunk);
                             channel.SendBuffer(plain);
                         }
