@@ -229,12 +229,12 @@ namespace CertificateTools
 					state[15] = ChaCha20Cipher.ReadUInt32(nonce, 8);
 					return;
 				}
-				// 8-byte nonce: 64-bit counter across words 12 and 13, with the high half in word
+				// 8-byte nonce: 64-bit counter across words 12 and 13, with the low half in word
 				// 12.
 				if (nonce.Length == 8)
 				{
-					state[12] = (uint)((ulong)counter >> 32);
-					state[13] = (uint)counter;
+					state[12] = (uint)counter;
+					state[13] = (uint)((ulong)counter >> 32);
 					state[14] = ChaCha20Cipher.ReadUInt32(nonce, 0);
 					state[15] = ChaCha20Cipher.ReadUInt32(nonce, 4);
 					return;
