@@ -179,6 +179,7 @@ namespace CertificateTools {
             try {
                 int[] status = new int[1];
                 System.Collections.Generic.List<Certificate2> roots = GetTrustedRoots();
+                if (roots != null) roots = new System.Collections.Generic.List<Certificate2>(roots);
                 System.Collections.Generic.List<Certificate2> chain = BuildChainFrom(cert, roots);
                 result = EvaluateChain(chain, status, message, null);
                 while ((status[0] == UntrustedRootFlag || status[0] == IncompleteChainFlag) && roots != null && roots.Count > 0 && chain.Count > 1 && roots.Contains(Asn1Support.ArrayHelpers.LastElementOrDefault(chain))) {
@@ -277,7 +278,7 @@ namespace CertificateTools {
                     if (!StringUtil._1ni(presentItems, required[i])) {
                         status[0] |= UsageInvalidFlag;
                         if (itemFlags != null) {
-                            itemFlags[i] |= NotCaItemFlag;
+                            itemFlags[0] |= NotCaItemFlag;
                         }
                     }
                 }
@@ -509,7 +510,7 @@ namespace CertificateTools {
                 Certificate2 issuer = (i + 1 < chain.Count ? chain[i + 1] : null);
                 if (cert.GetCrlUrls().Count == 0) {
                     if (required) {throw new NativeException(280, "CRL check failed: CRL is not supported by the certificate.");}
-                    return;
+                    continue;
                 }
 
                 try {
