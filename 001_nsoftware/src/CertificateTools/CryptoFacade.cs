@@ -1364,7 +1364,7 @@ public static byte[] ComputeBlake2(string algorithm, byte[] key, int outputSize,
 CryptoFacade facade = new CryptoFacade();
 try {
 // Builds a fresh instance, so these one-shot calls never disturb another object's state.
-facade.StartBlake2WithSize("blake2s", key, outputSize);
+facade.StartBlake2WithSize(algorithm, key, outputSize);
 facade.AppendBlake2Data(data, true);
 return facade.FinishBlake2();
 }
