@@ -1260,6 +1260,11 @@ namespace CertificateTools
 				return;
 			}
 
+			if (EncryptionPassword._jEh() == 0)
+			{
+				throw new NativeException(ErrorMissingValue, "EncryptionPassword must be set unless both EncryptionKey and EncryptionIV are specified.");
+			}
+
 			if (ByteConstants._2Jc && EncryptionPasswordKdf == 0)
 			{
 				throw new NativeException(ErrorUnsupportedAlgorithm, "The specified EncryptionPasswordKDF is not FIPS compliant.");
@@ -1648,7 +1653,14 @@ namespace CertificateTools
 				{
 					try
 					{
-						remaining -= source.ReadRange(fragment._SWi(), length - remaining, remaining);
+						int read = source.ReadRange(fragment._SWi(), length - remaining, remaining);
+
+						if (read <= 0)
+						{
+							throw new IOException("Unexpected end of data.");
+						}
+
+						remaining -= read;
 					}
 					catch (IOException ex)
 					{	
