@@ -1613,7 +1613,7 @@ namespace CertificateTools
             _ldapmsg_vals._fji(extendedName, ContextTag0);
             if (extendedValue != null && extendedValue.Length != 0)
             {
-              _ldapmsg_vals._fji(extendedValue, ContextTag0);
+              _ldapmsg_vals._fji(extendedValue, ContextTag1);
             }
             break;
           }
@@ -2380,6 +2380,10 @@ namespace CertificateTools
       {
         _myok._Svi((byte[])(_vals[_j]));
         _myok._CoA(2);
+        if (_j > 0)
+        {
+          _toid.AppendChar(' ');
+        }
         _toid.AppendString(StringUtil._TDH(((byte[])(_oids[_j]))));
         _toid.AppendChar(' ');
         byte[] _a = _myok._AXh();
@@ -3126,7 +3130,17 @@ namespace CertificateTools
       string _tmpus = _XGe(_tmpEnc, receiveSequence, _noRemoveZeroByte);
       // receiveSequence advances once per frame, in the order the frames arrive.
       receiveSequence = receiveSequence + 1;
-      return StringUtil._96E(_tmpus);
+      byte[] _tmpOut = StringUtil._96E(_tmpus);
+      // Any further whole frames already buffered are unwrapped and appended in order.
+      byte[] _next = UnwrapIncoming(ByteConstants._yQc);
+      if (_next != null)
+      {
+        byte[] _joined = new byte[_tmpOut.Length + _next.Length];
+        Array.Copy(_tmpOut, 0, _joined, 0, _tmpOut.Length);
+        Array.Copy(_next, 0, _joined, _tmpOut.Length, _next.Length);
+        _tmpOut = _joined;
+      }
+      return _tmpOut;
     }
 
     public override void OnConnected(int _connStatus, string _description)
