@@ -153,6 +153,15 @@ namespace CertificateTools {
 		
 		public Asn1Support.ObjectList CurrentRecords() 
 		{
+			if (recordSource == SourceAll) {
+				Asn1Support.ObjectList all = new Asn1Support.ObjectList();
+				for (int i = 0; i < records.Length; i++) {
+					for (int k = 0; k < records[i].Count; k++) {
+						all.Add(records[i][k]);
+					}
+				}
+				return all;
+			}
 			return records[recordSource];
 		}
 		
@@ -655,7 +664,7 @@ namespace CertificateTools {
 				int cdQ = j.GetChildElementCount();
 				PathNode a = GetJsonNode(j, "/json/Answer");
 				PathNode additional = GetJsonNode(j, "/json/Additional");
-				PathNode authority = GetJsonNode(j, "/json/authority");
+				PathNode authority = GetJsonNode(j, "/json/Authority");
 				
 				txt = "\t\tquestions = " + q.GetChildCount().ToString();
 				txt += ", answers = " + a.GetChildCount().ToString();
@@ -1277,7 +1286,7 @@ namespace CertificateTools {
 			qD.AppendBytes(data);
 			int z = StringUtil.ReadInt(qD.ToArray(), 0, 2);
 			
-			if (qD.Length() >= z) {
+			if (qD.Length() >= z + 2) {
 				resolver.ProcessResponse(qD.SubArray(2), host, port);
 				qD.Remove(0, z + 2);
 				
