@@ -689,7 +689,7 @@ namespace CertificateTools
                 throw new NativeException(202, "Datagram is too large");
             }
 
-            DtlsRecord record = new DtlsRecord(ContentApplicationData, writeEpoch, writeSequence, data);
+            DtlsRecord record = new DtlsRecord(ContentApplicationData, writeEpoch, writeSequence++, data);
             SendRecord(record, false);
         }
         
@@ -1615,6 +1615,12 @@ namespace CertificateTools
             HelloMessage chp = new HelloMessage(true);
             chp.Parse(buffer);
 
+            if ((chp.Cookie == null) || !StringUtil.ArraysEqual(chp.Cookie, serverCookie))
+            {
+                SendAlert(2, 40);
+                throw new NativeException(ErrHandshakeFailure, "Invalid cookie in ClientHello");
+            }
+
             pendingSession.ClientVersion = (short)chp.Version;
             pendingSession.Version = pendingSession.ClientVersion;
             pendingSession.ClientRandom = chp.Random;
@@ -1761,6 +1767,11 @@ namespace CertificateTools
             LogHexDump("ServerRandom", pendingSession.ServerRandom);
 
             int cip = (shp.CipherSuites.Length == 0) ? -1 : shp.CipherSuites[0];
+            if (Array.IndexOf(offeredCipherSuites, cip) < 0)
+            {
+                SendAlert(2, 47);
+                throw new NativeException(ErrHandshakeFailure, "Server selected a cipher suite that was not offered");
+            }
             byte com = shp.CompressionMethod;
 
             pendingSession.SessionId = StringUtil.Copy(shp.SessionId);
@@ -2084,9 +2095,9 @@ namespace CertificateTools
                 {
                     decrypted = pendingSession.RsaDecrypt(encrypted);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    throw new NativeException(ex);
+                    decrypted = CryptoFacade.GetRandomBytes(48);
                 }
 
                 if ((decrypted[0] != (byte)(pendingSession.ClientVersion >> 8)) || (decrypted[1] != (byte)(pendingSession.ClientVersion & 0xFF)))
@@ -2437,7 +2448,7 @@ namespace CertificateTools
             chp.SessionId = pendingSession.SessionId;
             chp.Cookie = cookie;
             chp.CipherSuites = offeredCipherSuites;
-            if (TlsConnection.IsIpAddress(serverName))
+            if (!StringUtil.IsNullOrEmpty(serverName) && !TlsConnection.IsIpAddress(serverName))
             {
                 chp.AddExtension(0, serverName);
             }
