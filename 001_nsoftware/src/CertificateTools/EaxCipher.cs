@@ -160,6 +160,7 @@ namespace CertificateTools
             public override void Reinitialize(byte[] iv, byte[] aad, byte[] tag, int tagLengthBits)
             {
 
+                state.tag = tag;
                 GcmEngine.Initialize(state, false, keyBytes, iv, aad, tagLengthBits);
             }
             
@@ -199,12 +200,14 @@ namespace CertificateTools
                 GcmEngine.ProcessBytes(state, rgbResult, computedTag);
 
                 // Every byte must match, or nothing is returned.
+                int diff = 0;
                 for (int i = 0; i < state.TagSize; i++)
                 {
-                    if (computedTag[i] != state.tag[i])
-                    {
-                        throw new NativeException(2001, description);
-                    }
+                    diff |= computedTag[i] ^ state.tag[i];
+                }
+                if (diff != 0)
+                {
+                    throw new NativeException(2001, description);
                 }
 
                 return rgbResult;
