@@ -617,7 +617,7 @@ namespace CertificateTools  {
    {
     FieldElement original = new FieldElement();
     FieldElement._GAA(ref original, scalar);
-    for (int multiple = 2; multiple < domain._gdb; multiple++)
+    for (int multiple = 2; multiple <= domain._gdb; multiple++)
     {
      FieldElement._1lI(scalar, original, scalar);
     }
@@ -649,7 +649,7 @@ namespace CertificateTools  {
    }
    else
    {
-    points[0] = resultXBytes;
+    points[0] = PointArithmetic._Cah(resultX, fieldLength);
    }
    // y is rendered directly at the field length.
    points[1] = PointArithmetic._Cah(resultY, fieldLength);
@@ -806,7 +806,7 @@ namespace CertificateTools  {
     // Only whole blocks are encrypted here and the rest waits in pendingData. Example: 16-byte
     // blocks with 8 bytes pending and 40 new bytes give 48 bytes, or 3 blocks. With 40 new bytes
     // and none pending, 32 are encrypted and 8 are held.
-    outputLength = ephemeralPublicKey.Length + count / blockSize * blockSize;
+    outputLength = ephemeralPublicKey.Length + (count + pendingLength) / blockSize * blockSize;
    }
    else
    {
