@@ -519,11 +519,11 @@ namespace CertificateTools
 								char quote = predicate[end];
 								if (quote == '"' || quote == '\'')
 								{
-									while (predicate[index] == quote)
+									while (index <= end && predicate[index] == quote)
 									{
 										index++;
 									}
-									while (predicate[end] == quote)
+									while (end >= index && predicate[end] == quote)
 									{
 										end--;
 									}
@@ -656,6 +656,7 @@ namespace CertificateTools
 			if (parent != null)
 			{
 				parent._childCount++;
+				parent.InvalidateCache();
 				if (_parent._lastChild == this)
 				{
 					_parent._lastChild = node;
@@ -717,7 +718,10 @@ namespace CertificateTools
 		public void RemoveByPath(string path)
 		{
 			ElementNode node = SelectNode(path);
-			RemoveChild(node);
+			if (node != null)
+			{
+				RemoveChild(node);
+			}
 		}
 
 		/// <summary>
@@ -817,6 +821,7 @@ namespace CertificateTools
 		public void InsertChildAt(ElementNode node, int index)
 		{
 			ElementNode after = GetChildAt(index);
+			node._parent = this;
 			InsertAfterNode(after, node);
 		}
 
