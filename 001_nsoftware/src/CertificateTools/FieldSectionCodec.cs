@@ -302,7 +302,7 @@ namespace CertificateTools
 			}
 
 			// Section Acknowledgement
-			if (!referencesDynamic && requiredInsertCount > 0)
+			if (referencesDynamic && requiredInsertCount > 0)
 			{
 				WriteInteger(decoderStream, 0x80, streamId, 7);
 				connection.Log(3, "[Decoder Instruction]: Section Acknowledgement", "Info");
