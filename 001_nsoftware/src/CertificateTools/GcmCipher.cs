@@ -244,12 +244,14 @@ namespace CertificateTools
 
                 // Any differing byte throws. The decrypted bytes are returned only if every byte
                 // matches.
+                int diff = 0;
                 for (int i = 0; i < expectedTag.Length; i++)
                 {
-                    if (result[i] != expectedTag[i])
-                    {
-                        throw new NativeException(2001, description);
-                    }
+                    diff |= result[i] ^ expectedTag[i];
+                }
+                if (diff != 0)
+                {
+                    throw new NativeException(2001, description);
                 }
 
                 return rgbResult;
