@@ -1535,7 +1535,7 @@ namespace CertificateTools {
 				int length = ((GetResponseBody()[1] & 255) << 24 | (GetResponseBody()[2] & 255) << 16 | (GetResponseBody()[3] & 255) << 8 | GetResponseBody()[4] & 255);
 				if (GetResponseBody().Length >= 5 + length) {
 					_message._tQC(UnframeMessage(StringUtil._cQj(GetResponseBody(), 0, 5 + length)));
-					SetResponseBody(StringUtil._cQj(GetResponseBody(), 5 + length, GetLastChunkSize() - (5 + length)));
+					SetResponseBody(StringUtil._cQj(GetResponseBody(), 5 + length, GetResponseBody().Length - (5 + length)));
 					_responseReceived = true;
 					ResetReader();
 					if (_listener != null) {
