@@ -199,7 +199,7 @@ namespace CertificateTools
 			entries.Add(new HeaderField("vary", "accept-encoding"));
 			entries.Add(new HeaderField("vary", "origin"));
 			entries.Add(new HeaderField("x-content-type-options", "nosniff"));
-			entries.Add(new HeaderField("x-xss-protection", "1; mode-block"));
+			entries.Add(new HeaderField("x-xss-protection", "1; mode=block"));
 			entries.Add(new HeaderField(":status", "100"));
 			entries.Add(new HeaderField(":status", "204"));
 			entries.Add(new HeaderField(":status", "206"));
