@@ -184,6 +184,12 @@ internal class HelloMessage {
           // Only the mode byte is kept, as decimal text.
           Extensions.AddString(hbMode.ToString() ?? "");
           break;
+        case 65281:
+          // Only the value behind the one-byte inner length is kept, as hex text, which is the form
+          // ToBytes expects.
+          byte[] riData = serverHello.ReadBytes(exLength);
+          Extensions.AddString(StringUtil.ToHex(StringUtil.SubArray(riData, 1, riData.Length - 1)));
+          break;
         case 19:
         case 20:
           Extensions.AddString(DecodeCertificateType(serverHello.ReadBytes(exLength)));
