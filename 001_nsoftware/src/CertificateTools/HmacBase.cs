@@ -223,7 +223,11 @@ namespace CertificateTools
 
 		public string HashName {
 			get { return GetHashName(); }
-			set { SetHashName(value); }
+			set {
+				SetBlockSizeFor(value);
+				SetHashName(value);
+				SetKey(KeyValue);
+			}
 		}
 
 		protected override void Dispose(bool disposing)
