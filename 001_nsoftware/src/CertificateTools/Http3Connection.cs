@@ -221,6 +221,7 @@ internal class Http3Connection : QuicConnection
         {
             client.LogVerbose("Sending Body", "Info");
             int count = 0;
+            bool finSent = false;
             byte[] buffer = null;
             buffer = new byte[5242880];
             while ((count = body.ReadRange(buffer, 0, buffer.Length)) > 0)
@@ -235,7 +236,15 @@ internal class Http3Connection : QuicConnection
                 dataFrame.SetData((count == buffer.Length ? buffer : StringUtil.CopyRange(buffer, 0, count)));
                 // -1 means no stream-type byte. A read shorter than the buffer is taken as the
                 // last chunk and ends the stream.
-                SendFrame(streamId, dataFrame, -1, (count < buffer.Length));
+                finSent = (count < buffer.Length);
+                SendFrame(streamId, dataFrame, -1, finSent);
+            }
+            if (!finSent)
+            {
+                // Nothing sent so far ended the stream, so an empty DATA frame ends it.
+                DataFrame lastFrame = new DataFrame();
+                lastFrame.SetData(new byte[0]);
+                SendFrame(streamId, lastFrame, -1, true);
             }
         }
         catch (Exception ex)
@@ -470,6 +479,7 @@ internal class Http3Connection : QuicConnection
 
     private void ReadContentLength(ObjectList headers)
     {
+        contentLength = -1L;
         for (int i = 0; i < headers.Count; i += 2)
         {
             if (StringUtil.EqualsIgnoreCase((string)headers[i], "content-length"))
