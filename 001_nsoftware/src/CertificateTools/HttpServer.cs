@@ -35,6 +35,7 @@ namespace CertificateTools {
           {
               SetLocalHost(localHost);
           }
+          SetLocalPort(port);
           SetAcceptEnabled(true);
           SetListening(true);
           SetInputEnabled(true);
