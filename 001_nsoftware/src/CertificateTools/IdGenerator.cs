@@ -25,7 +25,7 @@ namespace CertificateTools
       public static string EnsureDomain(string sMsNexusLogin, string sFrom)
       {
          // First trim off any non-email address elements
-         if (sFrom.IndexOf("<", StringComparison.Ordinal) > 0)
+         if (sFrom.IndexOf("<", StringComparison.Ordinal) >= 0)
          {
             int i_TrimStart = sFrom.IndexOf("<", StringComparison.Ordinal) + 1;
             if (i_TrimStart > 0)
