@@ -2397,6 +2397,7 @@ namespace CertificateTools
 				if (current == 0x25 && i + 2 < bytes.Length)
 				{
 					result._dmE((byte)(StringUtil._doJ(TextEncoder._Y3E(bytes, i + 1, 2)) & 0xff));
+					i += 2;
 				}
 				else
 				{
@@ -3854,6 +3855,7 @@ namespace CertificateTools
 						break;
 
 					case ActionListSubscribed:
+						mailboxes.Clear();
 						RunCommand("LSUB \"\"", EncodeMailboxName(mailbox));
 						break;
 
