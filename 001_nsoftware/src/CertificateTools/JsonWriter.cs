@@ -169,6 +169,7 @@ internal class JsonWriter : CloneableBase
         break;
     }
     //  close paths until we no longer have more on openSegments
+    bool continueArray = false;
     while(openSegments.Count > matched ) {
       JsonPathSegment segment = (JsonPathSegment)openSegments[openSegments.Count - 1];
       if(openSegments.Count - matched > 1) {
@@ -176,6 +177,8 @@ internal class JsonWriter : CloneableBase
           WriteArrayEnd();
         else if(segment.IsObject())
           WriteObjectEnd();
+      } else {
+        continueArray = segment.IsArray();
       }
       openSegments.RemoveAt(openSegments.Count - 1);
     }
@@ -188,7 +191,8 @@ internal class JsonWriter : CloneableBase
       if(segment.IsArray()) {
         //  need an array
 
-        WriteArrayStart();
+        if(opened > 0 || !continueArray)
+          WriteArrayStart();
       } else {
         // The first new segment writes into the object already open. Each later one first opens a
         // nested object.
