@@ -95,6 +95,8 @@ namespace CertificateTools
 				if (parts.Length == 2) {
 					string hashPart = parts[0].Trim().ToLower(System.Globalization.CultureInfo.InvariantCulture);
 					string keyPart = parts[1].Trim().ToLower(System.Globalization.CultureInfo.InvariantCulture);
+					hashMatched = false;
+					keyMatched = false;
 					if (!hashMatched) {
 						if (hashPart.Equals("none") && hashPart.Equals(hash)) {
 							hashMatched = true;
@@ -129,7 +131,7 @@ namespace CertificateTools
 							keyMatched = true;
 						}
 					}
-					// Each flag stays set once reached, and the loop stops when both are set.
+					// Both flags come from the same entry, and the loop stops when both are set.
 					if (hashMatched & keyMatched) {
 						break;
 					}
