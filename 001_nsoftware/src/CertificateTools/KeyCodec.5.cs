@@ -420,7 +420,7 @@ namespace CertificateTools {
         // PEM resolves to another format and recurses. With a private key it uses PKCS1 for RSA or
         // DSA and PKCS8 for anything else. Without one it prefers X509 when a certificate object
         // is present.
-        return includePrivateKey ? KeyCodec.ExportCertificate(bundle, (bundle._6TE().IsRsa() || bundle._6TE().IsDsa()) ? "PKCS1" : "PKCS8", true, password, config, pkcs12Param1, pkcs12Param2) : 
+        return includePrivateKey ? KeyCodec.ExportCertificate(bundle, (bundle._6TE() != null && (bundle._6TE().IsRsa() || bundle._6TE().IsDsa())) ? "PKCS1" : "PKCS8", true, password, config, pkcs12Param1, pkcs12Param2) : 
           ((bundle._JYA() != null) ? KeyCodec.ExportCertificate(bundle, "X509", false, password, config, pkcs12Param1, pkcs12Param2) : ((bundle._6TE() != null) ? KeyCodec.ExportCertificate(bundle, (bundle._6TE().IsRsa() || bundle._6TE().IsDsa()) ? "PKCS1" : "PKCS8", false, password, config, pkcs12Param1, pkcs12Param2) : throw new NativeException(292,  "Unsupported export format: " + format)));
       }else if (StringUtil._8pC(format, "PKCS1")) {
         if (bundle._6TE() == null) {
