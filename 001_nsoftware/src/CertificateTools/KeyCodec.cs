@@ -368,6 +368,7 @@ namespace CertificateTools {
                     // EdDSA algorithm identifiers carry no parameters. hashName keeps its default
                     // for these keys.
                     certificate.SignatureAlgorithm.Parameters.SetPresent(false);
+                    certificate.TbsCertificate.Signature.Parameters.SetPresent(false);
                 }
                 signature = SignatureService.SignDataWithOptions(issuer, certificate.TbsCertificate.Encode(), hashName, false, true, 1);
             }
@@ -380,6 +381,7 @@ namespace CertificateTools {
                 }
                 else if (key.IsEdDsa()) {
                     certificate.SignatureAlgorithm.Parameters.SetPresent(false);
+                    certificate.TbsCertificate.Signature.Parameters.SetPresent(false);
                 }
                 signature = SignatureService.SignDataWithKey(key, certificate.TbsCertificate.Encode(), hashName, false, true, 1);
             }
