@@ -32,17 +32,26 @@ namespace CertificateTools {
 			}
 			List<string> realmLines = GetSection(lines, "realms");
 			RealmConfig realm = null;
+			int nested = 0;
 			for (int r=0; r<realmLines.Count; r++) {
 				string s = realmLines[r];
 				// "}" has no '=' and SplitEntry would throw on it, so block ends are handled
 				// before splitting.
 				if (s.Equals("}")) {
-					realm = null;
+					if (nested > 0) {
+						nested--;
+					} else {
+						realm = null;
+					}
 					continue;
 				}
 				string[] realmEntry = SplitEntry(s);
 				// A "NAME = {" line opens a realm. Following keys apply to that realm until "}".
 				if (StringUtil.EqualsIgnoreCase(realmEntry[1], "{")) {
+					if (realm != null) {
+						nested++;
+						continue;
+					}
 					realm = new RealmConfig();
 					realm.Name = realmEntry[0];
 					Realms.Add(realm);
