@@ -177,7 +177,7 @@ namespace CertificateTools
 
         public static void Shake256Digest(byte[] output, int outputOffset, int outputLength, byte[] input, int inputOffset, int inputLength)
         {
-            KeccakSponge.Shake128(output, outputOffset, outputLength, input, inputOffset, inputLength);
+            KeccakSponge.Shake256(output, outputOffset, outputLength, input, inputOffset, inputLength);
         }
 
         public static void Shake256Expand(byte[] output, int outputOffset, int outputLength, byte[] input, int inputOffset, int inputLength)
