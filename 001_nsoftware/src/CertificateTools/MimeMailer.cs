@@ -141,6 +141,8 @@ internal class MimeMailer : SmtpMailer {
     }
     mimeEngine.SetMode(StateBusy);
     Asn1Support.ObjectList attachs = mimeEngine.GetParts();
+    // Parts after part 0 from an earlier build are dropped before this build appends its own.
+    while (attachs.Count > 1) attachs.RemoveAt(attachs.Count - 1);
     for (int i = 0; i < GetAttachmentCount(); i++) {
       MimeAttachment fi = (MimeAttachment)attachments[i];
 
