@@ -348,7 +348,8 @@ namespace CertificateTools
                             {
                                 message._I4B(partIndex, ((BinaryPayload)(images[i])).GetData());
                                 // Ensure that image has a type.
-                                message._DWE(partIndex, "image/bmp");
+                                string imageType = GetImage(i).GetDomain();
+                                message._DWE(partIndex, StringUtil._jEb(imageType) ? "image/bmp" : imageType);
                             }
                             else
                             {
