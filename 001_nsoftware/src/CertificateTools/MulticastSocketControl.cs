@@ -54,7 +54,7 @@ namespace CertificateTools
 				{
 					try
 					{
-						_iKh.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.MulticastLoopback, value);
+						_iKh.SetSocketOption(_T9F ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback, value);
 					}
 					catch (Exception ex)
 					{
