@@ -1081,7 +1081,14 @@ namespace CertificateTools{
         form.Append("=");
         form.AppendEncoded(this.formVarValues.Get(i));
       }
-      PostTokenRequest(serverTokenUrl, form.GetText(), true);
+      try {
+        PostTokenRequest(serverTokenUrl, form.GetText(), true);
+      } finally {
+        if (grantType != GrantJwt && authMethod == GrantCodeOnly) {
+          SetUsername("");
+          SetPassword("");
+        }
+      }
       // Only a first token triggers discovery. DiscoverOffice365Service then calls
       // RequestToken(true) for the found resource, which ends the chain because refresh requests
       // never discover.
@@ -1676,14 +1683,15 @@ namespace CertificateTools{
       pkceVerifier = pkceVerifier.Replace("+", "-");
       pkceVerifier = pkceVerifier.Replace("/", "_");
       // Method 1 sends the verifier itself as the challenge; method 2 sends its SHA-256 hash,
-      // base64 encoded. Any other value yields an empty challenge, which AddQueryParameter leaves
-      // out.
+      // base64url encoded without padding. Any other value yields an empty challenge, which
+      // AddQueryParameter leaves out.
       if (pkceMethod == 1) {
         return pkceVerifier;
       } else if (pkceMethod == 2) {
         string challenge = "";
         try {
           challenge = StringUtil.ToBase64(CryptoFacade.ComputeHash("SHA256", StringUtil.ToBytes(pkceVerifier)));
+          challenge = StringUtil.Split(challenge, "=")[GrantDefault].Replace("+", "-").Replace("/", "_");
         } catch (System.Exception) {}
         // A hashing failure gives an empty challenge, so the URL goes out without code_challenge.
         return challenge;
