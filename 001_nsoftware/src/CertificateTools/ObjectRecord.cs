@@ -96,11 +96,22 @@ namespace CertificateTools {
     }
 
     /// <summary>
-    /// Shallow copy: the TextBuffers are shared with the original.
+    /// Copy with its own TextBuffers holding the same text as the original.
     /// </summary>
     public object Clone() {
       // Make a shallow copy of the current Object
-      return this.MemberwiseClone();
+      ObjectRecord copy = (ObjectRecord)this.MemberwiseClone();
+      copy.etag = new  TextBuffer ();
+      copy.etag.Set(this.etag.GetString());
+      copy.name = new  TextBuffer ();
+      copy.name.Set(this.name.GetString());
+      copy.path = new  TextBuffer ();
+      copy.path.Set(this.path.GetString());
+      copy.owner = new  TextBuffer ();
+      copy.owner.Set(this.owner.GetString());
+      copy.contentType = new  TextBuffer ();
+      copy.contentType.Set(this.contentType.GetString());
+      return copy;
     }
   }
 }
