@@ -22,7 +22,7 @@ namespace CertificateTools {
       
       public void SetSigningCertificate(Certificate2 certificate)
       {
-          if (certificate.HasPrivateKey() && certificate.GetPemText().Length <= 0)
+          if (!certificate.HasPrivateKey() && certificate.GetPemText().Length <= 0)
           {
             throw new NativeException(223, "Signing Certificate must have a private key ");
           }
