@@ -98,7 +98,7 @@ namespace CertificateTools {
 			node.Next = next;
 			next.Previous = node;
 			this.first = node;
-			return false;
+			return true;
 		}
 
 		/// <summary>
@@ -165,8 +165,8 @@ namespace CertificateTools {
 					}
 					else {
 						// n.n - n.xx
-						removed.Add(current.Start);
 						removed.Add(low);
+						removed.Add(current.End);
 						// The pair is not advanced because its high end may also cover the next
 						// range.
 						current.End = low - 1;
