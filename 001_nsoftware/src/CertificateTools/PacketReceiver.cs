@@ -158,7 +158,8 @@ if (!active)
 
 		public override void FireError(int code, string description)
 		{
-			_statusSink.ReportStatus(code, description);
+			if (_statusSink != null)
+				_statusSink.ReportStatus(code, description);
 		}
 
 		public override void FireReadyToSend()
