@@ -315,6 +315,10 @@ namespace CertificateTools
           }
         }
         result = lastChild;
+        if (result == null)
+        {
+          return null;
+        }
         lastPosition = result.parent.childCount - offset;
         for (; result != null; result = result.previous)
         {
@@ -323,6 +327,10 @@ namespace CertificateTools
             break;
           }
           offset--;
+        }
+        if (result == null)
+        {
+          return null;
         }
         result.position = lastPosition;
       }
@@ -375,6 +383,10 @@ namespace CertificateTools
                 break;
               }
             }
+            if (result == null)
+            {
+              return null;
+            }
             result.position = ParseNumber(predicate);
           }
           else if (predicate.StartsWith("last()", StringComparison.Ordinal))
@@ -406,6 +418,10 @@ namespace CertificateTools
                 }
                 offset--;
               }
+            }
+            if (result == null)
+            {
+              return null;
             }
             result.position = lastPosition;
           }
@@ -519,7 +535,7 @@ namespace CertificateTools
 
     public bool InsertRelative(PathNode node, int where)
     {
-      node.parent = this;
+      node.parent = where < 2 ? parent : this;
       switch (where)
       {
         case 0:
@@ -563,6 +579,10 @@ namespace CertificateTools
       if (following == null)
       {
         lastChild = node;
+      }
+      else
+      {
+        following.previous = node;
       }
     }
 
