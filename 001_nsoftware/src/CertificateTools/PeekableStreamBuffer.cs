@@ -23,7 +23,7 @@ internal class PeekableStreamBuffer : ByteSourceStream {
 	/// </summary>
 	public void DiscardRead() {
 		if (position >= 0 && buffer._a7F() > 0) {
-			buffer._Vnh(0, position);
+			buffer._Vnh(0, position + 1);
 			position = -1;
 		}
 	}
