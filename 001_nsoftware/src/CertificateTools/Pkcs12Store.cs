@@ -143,6 +143,9 @@ namespace CertificateTools{
 					match = record;
 				}
 			}
+			if (match == null){
+				return "";
+			}
 			return GetAlias(match.Certificate);
 		}
 		private byte[] DecryptWithPasswordFallback(byte[] data, AlgorithmIdentifier2 algorithm) {
@@ -307,7 +310,7 @@ namespace CertificateTools{
 				throw new NativeException(289, "Unable to parse private key");
 			}
 			try{
-				byte[] keyInfo = BuildPrivateKeyInfo(entry.EncryptedKeyInfo.Encode());
+				byte[] keyInfo = entry.EncryptedKeyInfo != null ? BuildPrivateKeyInfo(entry.EncryptedKeyInfo.Encode()) : BuildPrivateKeyInfoFromDecrypted(((PrivateKeyInfoAsn)entry.PrivateKeyBag).Encode());
 				// keyAlgorithmOid is set as a side effect of BuildPrivateKeyInfo above, so this
 				// check has to come after that call.
 				if (keyAlgorithmOid.Equals("1.2.840.113549.1.1.1") || keyAlgorithmOid.Equals("1.2.840.10040.4.1") || keyAlgorithmOid.Equals("1.2.840.10045.2.1") || keyAlgorithmOid.Equals("1.3.101.112") || keyAlgorithmOid.Equals("1.3.101.113")){
@@ -324,6 +327,9 @@ namespace CertificateTools{
 			if (encryptedKey != null){
 				decrypted = DecryptEncryptedContent(encryptedKey);
 			}
+			return BuildPrivateKeyInfoFromDecrypted(decrypted);
+		}
+		private byte[] BuildPrivateKeyInfoFromDecrypted(byte[] decrypted) {
 			PrivateKeyInfoAsn source = new PrivateKeyInfoAsn();
 			source.Decode(decrypted);
 			// The key is re-encoded as fresh PKCS#8 with version 0. For RSA only the algorithm OID
@@ -403,7 +409,7 @@ namespace CertificateTools{
 		public override int GetKeyAlgorithmType() {
 			if (keyBags.Count > 0){
 				EncryptedPrivateKeyInfo encryptedKey = ((KeyBagEntry)keyBags[0]).EncryptedKeyInfo;
-				byte[] decrypted = DecryptEncryptedContent(encryptedKey.Encode());
+				byte[] decrypted = encryptedKey != null ? DecryptEncryptedContent(encryptedKey.Encode()) : ((PrivateKeyInfoAsn)((KeyBagEntry)keyBags[0]).PrivateKeyBag).Encode();
 				PrivateKeyInfoAsn keyInfo = new PrivateKeyInfoAsn();
 				keyInfo.Decode(decrypted);
 				keyAlgorithmOid = keyInfo.PrivateKeyAlgorithm.Algorithm.Oid;
@@ -439,6 +445,7 @@ namespace CertificateTools{
 				}
 				else if (entry.PrivateKeyBag != null){
 					keyInfo = entry.PrivateKeyBag;
+					decrypted = ((PrivateKeyInfoAsn)entry.PrivateKeyBag).Encode();
 				}
 				if (keyInfo == null){
 					keyInfo = new PrivateKeyInfoAsn();
