@@ -418,9 +418,10 @@ namespace CertificateTools
 
 		private void UpdateAuthorizationHeader()
 		{
-			if (this.username.Length == 0 || this.password.Length == 0)
+			if (this.username.Length == 0 && this.password.Length == 0)
 			{
 				this.AuthorizationHeader = "";
+				return;
 			}
 			switch (this.scheme)
 			{
