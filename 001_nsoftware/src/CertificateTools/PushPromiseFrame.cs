@@ -41,7 +41,7 @@ internal class PushPromiseFrame : Http3Frame
     {
         PacketBuffer buffer = new PacketBuffer();
         buffer.WriteVarInt(pushId);
-        buffer.WriteBytesWithLength(encodedFieldSection);
+        buffer.WriteBytes(encodedFieldSection);
         SetEncodedPayload(buffer.ToArray());
     }
 
