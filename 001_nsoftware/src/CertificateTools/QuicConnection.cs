@@ -113,8 +113,8 @@ namespace CertificateTools
         {
             if (!value) { throw new NativeException(202, "Cannot disable SSL for QUIC"); }
         }
-        public Certificate2 GetLocalCertificate() { return tls.GetPeerCertificate(); }
-        public Certificate2 GetRemoteCertificate() { return tls.GetExpectedCertificate(); }
+        public Certificate2 GetLocalCertificate() { return tls.GetExpectedCertificate(); }
+        public Certificate2 GetRemoteCertificate() { return tls.GetPeerCertificate(); }
         public void SetLocalCertificate(Certificate2 value) { tls.SetExpectedCertificate(value); }
         public Certificate2 GetClientCertificate() { return tls.GetLocalCertificate(); }
         public void SetClientCertificate(Certificate2 value) { tls.SetLocalCertificate(value); }
@@ -126,12 +126,12 @@ namespace CertificateTools
         public void SetMaxCloseDelay(int value) { maxCloseDelay = value; }
         public int GetMaxIdleTimeout()
         {
-            return localParameters.MaxAckDelay;
+            return localParameters.MaxIdleTimeout;
         }
 
         public void SetMaxIdleTimeout(int value)
         {
-            localParameters.MaxAckDelay = value;
+            localParameters.MaxIdleTimeout = value;
         }
 
         public int GetMaxAckDelay()
@@ -1020,7 +1020,7 @@ namespace CertificateTools
                                 if (streams.IsStreamClosed(streamFrame.StreamId))
                                 {
                                     LogVerbose("Recv STREAM frame for an old stream: " + streamFrame.StreamId + ", ignore it");
-                                    return;
+                                    break;
                                 }
                                 LogVerbose("Open stream: " + streamFrame.StreamId);
                                 stream = streams.CreateStream(streamFrame.StreamId);
@@ -1982,8 +1982,11 @@ namespace CertificateTools
                         {
                             StreamFrame streamFrame = (StreamFrame)frame;
                             QuicStream stream = streams.GetStream(streamFrame.StreamId);
-                            stream.OnFrameLost(streamFrame);
-                            ScheduleStream(stream);
+                            if (stream != null)
+                            {
+                                stream.OnFrameLost(streamFrame);
+                                ScheduleStream(stream);
+                            }
                         }
                         else
                         {
