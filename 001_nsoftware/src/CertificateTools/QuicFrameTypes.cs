@@ -184,6 +184,12 @@ namespace CertificateTools
         AckRanges[i * 2]     = packetNumCursor;
         AckRanges[i * 2 + 1] = largestPN;
       }
+      if (WireType == AckEcnFrameType)
+      {
+        data.ReadVarInt();
+        data.ReadVarInt();
+        data.ReadVarInt();
+      }
     }
 
     public override void WritePayload(PacketBuffer data)
@@ -410,7 +416,7 @@ namespace CertificateTools
       StreamId = data.ReadVarInt();
       Offset = HasOffset() ? data.ReadVarInt() : 0;
       length = HasLength() ? (int)data.ReadVarInt() : -1;
-      if (length > 0)
+      if (length >= 0)
         Data = data.ReadBytes(length);
       else 
         Data = data.ReadRemaining();
@@ -724,7 +730,7 @@ namespace CertificateTools
     }
     public override void WritePayload(PacketBuffer data)
     {
-      if (TriggeringFrameType == 0)
+      if (WireType == ApplicationConnectionCloseFrameType)
       {
         data.WriteUInt8(ApplicationConnectionCloseFrameType);
         data.WriteVarInt(ErrorCode);
