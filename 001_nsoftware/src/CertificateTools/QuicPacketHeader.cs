@@ -188,7 +188,7 @@ namespace CertificateTools {
 		}
 		protected internal void WriteWithPadding(PacketBuffer buffer, int headerStart, PacketKeys keys) {
 			byte[] plainText = SerializeFrames();
-			int payloadLen = plainText.Length + GetEncodedPacketNumberLength() + 16; // Payload Length + PktNumLen + Auth Tag Length
+			int payloadLen = plainText.Length + GetPacketNumberLength(PacketNumber, keys) + 16; // Payload Length + PktNumLen + Auth Tag Length
 			// The length field must be written before the payload, because the AAD and the header
 			// protection cover every header byte up to the packet number.
 			buffer.WriteVarInt(payloadLen);
@@ -1052,8 +1052,8 @@ namespace CertificateTools {
 				state = CongestionAvoidance;
 				bytesAcked += packet.PacketSize;
 				if (bytesAcked >= congestionWindow) {
+					bytesAcked -= congestionWindow;
 					congestionWindow += maxDatagramSize;
-					bytesAcked -= maxDatagramSize;
 				}
 			}
 			LogCongestion("On packet acked");
