@@ -114,7 +114,7 @@ namespace CertificateTools {
 		/// </summary>
 		public byte[] ReceiveFrame(StreamFrame e) {
 			written = true;
-			finReceived = e.IsFinished();
+			finReceived = finReceived || e.IsFinished();
 			long o = (e.HasOffset() ? e.Offset : 0);
 			switch (receiveBuffer.WriteAt(o, e.Data)) {
 				case (-1): {
@@ -190,7 +190,7 @@ namespace CertificateTools {
 				ThreadWaiter._oFI(this.inFlightFrames, o.Offset, o);
 			}
 			// FIN goes only on the frame that empties the send buffer after a write asked for it.
-			if (o != null && this.finRequested && sendBuffer.GetLength() == 0) {
+			if (o != null && this.finRequested && sendBuffer.GetLength() == 0 && o.Offset + o.Data.Length == this.sendOffset) {
 				o.SetFinished(true);
 			}
 			return o;
