@@ -144,6 +144,7 @@ namespace CertificateTools {
                 // Flag value 1 is the more-fragments bit.
                 this.ipv4Header.flags = buffer._a7F() > MaxFragmentSize ? (byte)1 : (byte)0; //if there is more data add M flag
                 this.ipv4Header.fragmentOffset = currentOffset;
+                this.ipv4Header.TotalLength = 20 + length;
                 currentOffset += length / 8;
             }
             byte[] data = buffer._fRH(0, length);			// Take the data we are using for this packet from the beginning of the buffer
