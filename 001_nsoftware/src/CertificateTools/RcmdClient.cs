@@ -233,7 +233,14 @@ namespace CertificateTools {
                 this.stderrPort = 0;
                 // Clearing pendingListener makes OnStderrAccept ignore a late accept on the old
                 // listener.
+                BoundSocket oldListener = this.pendingListener as BoundSocket;
                 this.pendingListener = null;
+                if (oldListener != null) {
+                    try {
+                        oldListener._tlF();
+                    } catch (Exception) {
+                    }
+                }
             }
         }
 
@@ -444,6 +451,7 @@ namespace CertificateTools {
                 // connection.
                 listener._tlF();
             } catch (IOException) {
+            } catch (ObjectDisposedException) {
             }
         }
     }
