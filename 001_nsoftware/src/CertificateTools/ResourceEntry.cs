@@ -160,10 +160,13 @@ internal class ResourceEntry : AtomEntry
           string name = node.GetName();
           string value = node.GetPathName();
           if(!StringUtil.IsEmpty(name) && name[0] == '@') {
-            if(name.Equals(EditLinkAnnotation)) {
+            if(name.Equals(EtagAnnotation)) {
+              if(!ODataServiceClient.IsNullOrEmpty(value) && ODataServiceClient.IsNullOrEmpty(_etag))
+                _etag = value;
+            } else if(name.Equals(EditLinkAnnotation)) {
               _editLink = value;
-              // FindSiblingValue searches forward only, so an ETag annotation is found only when
-              // it comes at or after the edit-link annotation.
+              // FindSiblingValue searches forward only. An ETag annotation before the edit-link
+              // annotation is read by its own branch above.
               string etag = FindSiblingValue(node, EtagAnnotation);
               if(!ODataServiceClient.IsNullOrEmpty(etag) && ODataServiceClient.IsNullOrEmpty(_etag))
                 _etag = etag;
@@ -452,9 +455,9 @@ internal class ResourceEntry : AtomEntry
   public byte[] SerializeToJson()
   {
     JsonWriter writer = new JsonWriter();
-    ReadPropertiesFromDom(); //  make sure the properties are loaded
+    GetEntryProperties(); //  make sure the properties are loaded
     ObjectList values = new ObjectList();
-    for(int index = 0; index < _properties.Count; index++) {
+    for(int index = 0; _properties != null && index < _properties.Count; index++) {
       EntryProperty property = (EntryProperty)_properties[index];
       JsonPropertyValue value = new JsonPropertyValue(property.GetName(), property.GetValue(), property.GetTypeCode());
       values.Add(value);
