@@ -527,7 +527,8 @@ namespace CertificateTools
 
 	    /// <summary>
 	    /// Generates a new key with GenerateKey if none is set, so exporting from an empty instance
-	    /// creates a key. D is added when includePrivateParameters is true.
+	    /// creates a key. D, P, Q, DP, DQ and InverseQ are added when includePrivateParameters is
+	    /// true.
 	    /// </summary>
 	    public override RSAParameters ExportParameters(bool includePrivateParameters)
 	    {
@@ -538,13 +539,15 @@ namespace CertificateTools
 
 	        parameters.Modulus = _modulus._gBg();
 	        parameters.Exponent = BigNumberConverter._jJc(_exponent);
-	        parameters.P = BigNumberConverter._jJc(_p);
-	        parameters.Q = BigNumberConverter._jJc(_q);
-	        parameters.DP = BigNumberConverter._jJc(_dp);
-	        parameters.DQ = BigNumberConverter._jJc(_dq);
-	        parameters.InverseQ = BigNumberConverter._jJc(_inverseQ);
 	        if (includePrivateParameters)
+	        {
+	            parameters.P = BigNumberConverter._jJc(_p);
+	            parameters.Q = BigNumberConverter._jJc(_q);
+	            parameters.DP = BigNumberConverter._jJc(_dp);
+	            parameters.DQ = BigNumberConverter._jJc(_dq);
+	            parameters.InverseQ = BigNumberConverter._jJc(_inverseQ);
 	            parameters.D = BigNumberConverter._jJc(_d);
+	        }
 	        return parameters;
 	    }
 
@@ -584,10 +587,14 @@ namespace CertificateTools
 	        _modulus = modulus;
 	        _exponent = exponent;
 	        _d = d;
+	        _p = null;
+	        _q = null;
+	        _dp = null;
+	        _dq = null;
+	        _inverseQ = null;
 
-	        // P, Q, DP, DQ and InverseQ are assigned only when supplied or derivable, and are
-	        // never cleared here. A field that is left out keeps the value the instance held
-	        // before.
+	        // P, Q, DP, DQ and InverseQ are cleared first, then assigned only when supplied or
+	        // derivable. A field that is left out stays null.
 	        if (parameters.P != null && parameters.P.Length != 0)
 	            _p = new BigIntValue(1, parameters.P);
 	        if (parameters.Q != null && parameters.Q.Length != 0)
