@@ -60,7 +60,9 @@ internal abstract class SchemaElement : CloneableBase {
 	}
 
 	protected internal string StripNamespacePrefix (string fullName) {
-		if (!ODataServiceClient.IsNullOrEmpty(fullName) && fullName.StartsWith(parentNamespace,StringComparison.Ordinal)) {
+		if (!ODataServiceClient.IsNullOrEmpty(fullName) && !ODataServiceClient.IsNullOrEmpty(parentNamespace)
+			&& fullName.Length > parentNamespace.Length && fullName[parentNamespace.Length] == '.'
+			&& fullName.StartsWith(parentNamespace,StringComparison.Ordinal)) {
 			// Drops the namespace and one separator character. For example, namespace "Ns" turns
 			// "Ns.Order" into "Order".
 			fullName = StringUtil.Substring(fullName, parentNamespace.Length + 1);
