@@ -32,8 +32,8 @@ namespace CertificateTools {
 			this.SendTime = sendTime;
 			this.PacketSize = packet.GetParsedLength();
 
-			this.IsAckEliciting = packet.HasPayloadFrames();
-			this.IsInFlight = packet.HasAckElicitingFrame();
+			this.IsAckEliciting = packet.HasAckElicitingFrame();
+			this.IsInFlight = packet.HasPayloadFrames();
 		}
 
 		/// <summary>
