@@ -82,20 +82,22 @@ internal class SettingsFrame2 : Http3Frame
     protected internal override void DecodePayload()
     {
         PacketBuffer buffer = new PacketBuffer(payload);
-        long identifier = buffer.ReadVarInt();
-        if (identifier == 6L)
+        while (buffer.GetRemaining() > 0)
         {
-            maxFieldSectionSize = buffer.ReadVarInt();
-            return;
-        }
-        if (identifier == 1L)
-        {
-            qpackMaxTableCapacity = buffer.ReadVarInt();
-            return;
-        }
-        if (identifier == 7L)
-        {
-            qpackMaxBlockedStreams = buffer.ReadVarInt();
+            long identifier = buffer.ReadVarInt();
+            long value = buffer.ReadVarInt();
+            if (identifier == 6L)
+            {
+                maxFieldSectionSize = value;
+            }
+            else if (identifier == 1L)
+            {
+                qpackMaxTableCapacity = value;
+            }
+            else if (identifier == 7L)
+            {
+                qpackMaxBlockedStreams = value;
+            }
         }
     }
 
