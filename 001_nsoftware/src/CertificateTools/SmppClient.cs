@@ -1206,12 +1206,13 @@ internal partial class SmppClient : TcpClientControl{
 			byte value = septets[i];
 			if(value == 0x1b){
 				i++;
-				value = septets[i];
+				if(i >= septets.Length) break;
+				value = (byte)(septets[i] & 0x7f);
 				int extended =
 				gsmExtendedTable[value];
 				builder.Append((char)extended);
 			}else{
-				int ch =gsmCharTable[value];
+				int ch =gsmCharTable[value & 0x7f];
 				builder.Append((char)(ch));
 			}
 		}
@@ -1394,7 +1395,7 @@ internal partial class SmppClient : TcpClientControl{
 		}else{
 			int partSize= maxLength - headerLength;
 			int partCount = (int)
-			( (encoded.Length + 0.0 + partSize/ 2.0) / partSize );
+			( (encoded.Length + partSize - 1.0) / partSize );
 			if(partCount > 0xff ){
 				throw new NativeException(ErrorTooLong, "Message part count cannot be longer than 0x0FF.");
 			}
@@ -1615,7 +1616,7 @@ internal partial class SmppClient : TcpClientControl{
 			StringUtil.PutInt(body.Length, body, 0, 4);
 			StringUtil.PutInt(command, body, 4, 4);
 			StringUtil.PutInt(sequenceNumber++, body, 12, 4);
-			return StringUtil.BytesToString(StringUtil.Encode(8, pdu.ToArray()) );
+			return StringUtil.BytesToString(StringUtil.Encode(8, body) );
 		}else if(!synchronousSend){
 			int sequence = sequenceNumber;
 			SendPduWithSequence(command, 0, pdu);
@@ -1965,6 +1966,17 @@ internal partial class SmppClient : TcpClientControl{
 				}else{
 					inMessage = DecodeGsm7Bit(shortMessage, 6, shortMessage.Length - 6, 0, isCompressed);
 				}
+			}else if(shortMessage != null && shortMessage.Length > 0 && shortMessage[0] < shortMessage.Length){
+				int udhLength = shortMessage[0] + 1;
+				if(is8Bit){
+					inMessage = StringUtil.DecodeLatin1(shortMessage, udhLength, shortMessage.Length - udhLength);
+				}else if(isUcs2){
+					inMessage = StringUtil.DecodeBytes(shortMessage, udhLength, shortMessage.Length - udhLength, "UTF-16BE");
+				}else{
+					inMessage = DecodeGsm7Bit(shortMessage, udhLength, shortMessage.Length - udhLength, 0, isCompressed);
+				}
+			}else{
+				inMessage = "";
 			}
 		}else if(is8Bit){
 			inMessage = StringUtil.DecodeLatin1(shortMessage, 0, shortMessage.Length);
