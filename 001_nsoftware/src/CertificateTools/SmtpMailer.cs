@@ -369,12 +369,13 @@ namespace CertificateTools {
 			}
 			string baseName = StringUtil.Substring(path, 0, path.LastIndexOf(".", StringComparison.Ordinal));
 			int attempt = 0;
+			bool renamed;
 			// The rename to .queued is retried with "_0", "_1" and so on appended, e.g. "q/x.tmp"
 			// tries "q/x.queued", then "q/x_0.queued", for at most 10000 fallback names.
-			while (!file.RenameTo(new ExpiryInfo(baseName + ".queued")) && attempt < 10000) {
+			while (!(renamed = file.RenameTo(new ExpiryInfo(baseName + ".queued"))) && attempt < 10000) {
 				baseName = StringUtil.Substring(path, 0, path.LastIndexOf(".", StringComparison.Ordinal)) + "_" + (attempt++).ToString();
 			}
-			return file.GetPath();
+			return renamed ? new ExpiryInfo(baseName + ".queued").GetPath() : file.GetPath();
 		}
 
 		public void ResetSession() {
@@ -801,6 +802,7 @@ namespace CertificateTools {
 			subject = "";
 			otherHeaders = "";
 			messageText = "";
+			messageBytes = ByteConstants.Empty;
 			uploadFile = "";
 			dispositionNotification = "";
 			returnReceipt = "";
