@@ -73,7 +73,7 @@ namespace CertificateTools {
 
         public override void FireDataIn (byte[] data, bool endOfLine) {
             if (pendingSkip > 0) {
-                if (data[0] == 20 && data[1] == 0 && data[2] == 0 && data[3] == 12) {
+                if (data.Length >= 4 && data[0] == 20 && data[1] == 0 && data[2] == 0 && data[3] == 12) {
                     pendingSkip = 0;
                     return;
                 }
