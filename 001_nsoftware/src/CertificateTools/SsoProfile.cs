@@ -756,11 +756,21 @@ namespace CertificateTools {
         }
 
         /// <summary>
-        /// MemberwiseClone is shallow, so the clone shares the same TextBuffer instances as the
-        /// original.
+        /// Each slot of the clone gets its own TextBuffer holding a copy of the original's value.
         /// </summary>
         public object Clone() {
-            return base.MemberwiseClone();
+            ValueHolder copy = (ValueHolder)base.MemberwiseClone();
+            copy.firstValue = new TextBuffer();
+            copy.firstValue._aQj(GetFirstValue());
+            copy.secondValue = new TextBuffer();
+            copy.secondValue._aQj(GetSecondValue());
+            copy.thirdValue = new TextBuffer();
+            copy.thirdValue._aQj(GetThirdValue());
+            copy.fourthValue = new TextBuffer();
+            copy.fourthValue._aQj(GetFourthValue());
+            copy.fifthValue = new TextBuffer();
+            copy.fifthValue._aQj(GetFifthValue());
+            return copy;
         }
     }
 
@@ -929,21 +939,19 @@ namespace CertificateTools {
         }
 
         public override void Close() {
-            // Errors from Flush are discarded so that the target is always closed.
+            // The target is always closed, even when Flush fails.
             try {
                 Flush();
-            } catch (Exception) { }
-            target.Close();
+            } finally {
+                target.Close();
+            }
         }
 
         public void AppendRaw(byte[] data) {
         }
 
         public void AppendEncoded(byte[] data) {
-            // Write errors on the target are discarded here and never reach the caller.
-            try {
-                target.WriteRange(data, 0, data.Length);
-            } catch (Exception) { }
+            target.WriteRange(data, 0, data.Length);
         }
 
         public void SetError(int code, string message) {
