@@ -2373,6 +2373,10 @@ namespace CertificateTools {
           proxyState = DigestBody;
           Handler.SetSingleLineMode(false);
           Handler.SetLineTerminator(ByteConstants.Empty);
+          if (contentLength == 0) {
+            proxyState = DigestSendAuth;
+            goto case DigestSendAuth;
+          }
         }
         string name = HeaderParser.GetHeaderName(line);
         string value = HeaderParser.GetHeaderValue(line);
