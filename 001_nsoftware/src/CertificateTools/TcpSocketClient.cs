@@ -117,11 +117,13 @@ namespace CertificateTools
 					// Async DNS
 					try{
 						m_Control.ResetSession4();
+						m_Control.LastThreadException = null;
 						new System.Threading.Thread(new System.Threading.ThreadStart(RemoteResolverThread)).Start();
 
-						// Blocks under m_lock until the resolver thread fills m_RemoteAddress. The
-						// resolver pulses m_lock when done.
-						while (m_RemoteAddress == null){
+						// Blocks under m_lock until the resolver thread fills m_RemoteAddress or
+						// records its exception in LastThreadException. The resolver pulses m_lock
+						// when done.
+						while (m_RemoteAddress == null && m_Control.LastThreadException == null){
 						   m_Control.WaitRemaining();
 						}
 					}
@@ -1238,6 +1240,8 @@ namespace CertificateTools
 					try {
 						if (m_NonBlockingSend) {
 							m_bCanWrite = m_Socket.Poll(100, System.Net.Sockets.SelectMode.SelectWrite);
+							if (!m_bCanWrite)
+								ThreadWaiter.Wait(m_lock, 10);
 						}
 						else {
 							m_bCanWrite = m_Socket.Poll(1000, System.Net.Sockets.SelectMode.SelectWrite);
