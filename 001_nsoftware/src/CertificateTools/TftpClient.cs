@@ -331,11 +331,25 @@ namespace CertificateTools
 
             if (_Att != Zero) 
 			{ 
-				SetLocalPort(0); 
-				SetServerPort(port); 
-				SetActive(true); 
+				try
+				{
+					SetLocalPort(0); 
+					SetServerPort(port); 
+					SetActive(true); 
+				}
+				catch
+				{
+					lock(syncRoot)
+					{
+						operation = Zero;
+					}
+					throw;
+				}
 			} 
 			Asn1Support.ByteStream _strm = null, _CFStream = null;
+			int _requestedBlockSize = Zero;
+			NativeException _closeError = null;
+			bool _completed = false;
 			try 
 			{
 				switch (_Att) 
@@ -367,6 +381,12 @@ namespace CertificateTools
 						// The first DATA packet expected is block 1.
 						blockNumber = OperationGet; 
 						SendRequest(OpcodeReadRequest);
+						// A server that ignores options answers with plain data in 512-byte blocks.
+						if (lastOpcode == OpcodeData && GetBlockSize() != DefaultBlockSize)
+						{
+							_requestedBlockSize = GetBlockSize();
+							blockSize = DefaultBlockSize;
+						}
 						// When the server acknowledged the options, ACK block 0 to accept them and
 						// wait for DATA block 1.
 						if (lastOpcode == OpcodeOptionAck) 
@@ -487,6 +507,11 @@ namespace CertificateTools
 						{ 
 							// Without an option ack, the server must answer ACK (opcode 4, equal
 							// to HeaderLength) for block 0.
+							if (GetBlockSize() != DefaultBlockSize)
+							{
+								_requestedBlockSize = GetBlockSize();
+								blockSize = DefaultBlockSize;
+							}
 							if (lastOpcode != HeaderLength || (receiveBuffer[2] * 256 + receiveBuffer[3]) != 0) 
 							{ 
 								throw new NativeException(ErrorInvalidResponse, "Invalid server response."); 
@@ -560,6 +585,7 @@ namespace CertificateTools
 						} 
 						break; 
 				} 
+				_completed = true;
 			}
 			finally
 			{ 
@@ -576,7 +602,7 @@ namespace CertificateTools
 						catch (System.IO.IOException _Exc)
 						{
 							string msg = "Cannot write to local file: "+NativeException.GetMessage(_Exc);
-							throw new NativeException(ErrorWriteLocalFile, msg);    
+							_closeError = new NativeException(ErrorWriteLocalFile, msg);    
 						}
 					}
 				}
@@ -602,6 +628,14 @@ namespace CertificateTools
 					operation = Zero; 
 					ProcessEvents(); 
 				} 
+				if (_requestedBlockSize != Zero)
+				{
+					blockSize = _requestedBlockSize;
+				}
+				if (_completed && _closeError != null)
+				{
+					throw _closeError;
+				}
 			} 
 		}
 
@@ -812,6 +846,11 @@ namespace CertificateTools
 			}
 
 			// copy data out
+			// Once the awaited reply is in, later packets are left until the next send.
+			if (ackReceived)
+			{
+				return;
+			}
 			receiveLength = _Adata.Length;
 			Asn1Support.ArrayUtil.Copy(_Adata, Zero, receiveBuffer, Zero, receiveLength);
 			lastOpcode = (int) StringUtil.ReadInt(receiveBuffer, Zero, 2);
