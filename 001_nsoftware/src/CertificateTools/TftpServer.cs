@@ -240,7 +240,14 @@ namespace CertificateTools
 								return;
 							}
 
-							TftpTransferContext context = new TftpTransferContext(connectionId, host, port, System.IO.Path.Combine(rootDirectory, fileName), null, null, fileName, mode, true, blockSize, rollover, timeout);
+							string localPath = ResolveLocalPath(fileName);
+							if (localPath == null)
+							{
+								SendError(host, port, ErrorAccessViolation, GetErrorText(ErrorAccessViolation));
+								return;
+							}
+
+							TftpTransferContext context = new TftpTransferContext(connectionId, host, port, localPath, null, null, fileName, mode, true, blockSize, rollover, timeout);
 							ThreadWaiter.Put(connections, connectionId, context);
 							RaiseConnected(connectionId, 0, "OK");
 							LogInfo(connectionId, "[CONNECTED] OK");
@@ -373,7 +380,14 @@ namespace CertificateTools
 								return;
 							}
 
-							TftpTransferContext context = new TftpTransferContext(connectionId, host, port, System.IO.Path.Combine(rootDirectory, fileName), null, null, fileName, mode, false, blockSize, rollover, timeout);
+							string localPath = ResolveLocalPath(fileName);
+							if (localPath == null)
+							{
+								SendError(host, port, ErrorAccessViolation, GetErrorText(ErrorAccessViolation));
+								return;
+							}
+
+							TftpTransferContext context = new TftpTransferContext(connectionId, host, port, localPath, null, null, fileName, mode, false, blockSize, rollover, timeout);
 							ThreadWaiter.Put(connections, connectionId, context);
 							RaiseConnected(connectionId, 0, "OK");
 							LogInfo(connectionId, "[CONNECTED] OK");
@@ -537,6 +551,19 @@ namespace CertificateTools
 		{
 			string endpoint = host + ":" + port.ToString();
 			return ((endpoint.GetHashCode() & 0xffffffffL).ToString() ?? "");
+		}
+
+		/// <summary>
+		/// Resolves a requested file name to a full path inside the root directory, or null if it lies outside.
+		/// </summary>
+		private string ResolveLocalPath(string fileName)
+		{
+			string root = System.IO.Path.GetFullPath(string.IsNullOrEmpty(rootDirectory) ? "." : rootDirectory);
+			string path = System.IO.Path.GetFullPath(System.IO.Path.Combine(root, fileName));
+			string prefix = root.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()) ? root : root + System.IO.Path.DirectorySeparatorChar;
+			if (!path.StartsWith(prefix, StringComparison.Ordinal))
+				return null;
+			return path;
 		}
 
 		private void EndConnection(string connectionId, int code, string description)
