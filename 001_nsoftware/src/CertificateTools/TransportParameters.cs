@@ -187,6 +187,12 @@ internal class TransportParameters {
 							OtherVersions[i] = versionReader.ReadUInt32();
 						}
 						break;
+					case (int)InitialSourceConnectionIdParam:
+						InitialSourceConnectionId = ReadParameterValue(reader);
+						break;
+					case (int)RetrySourceConnectionIdParam:
+						RetrySourceConnectionId = ReadParameterValue(reader);
+						break;
 					// Unknown ids, including the reserved ones, are skipped by their length.
 					default:
 						ReadParameterValue(reader);
