@@ -279,7 +279,7 @@ namespace CertificateTools {
 		/// nhResult holds 8 bytes per stream.
 		/// </summary>
 		private void PolyHash(byte[] nhResult) {
-			ModularNumber marker = new ModularNumber(268435455uL);
+			ModularNumber marker = new ModularNumber(0xFFFFFFFFul);
 			for (int i = 0; i < _streamCount; i++) {
 				ModularNumber word = new ModularNumber(nhResult, i*8);                                                  // Word aligned GF(2^64-59) element
 				// Words that match this test are fed as two steps, a marker taken from ModulusP64
