@@ -51,7 +51,7 @@ internal partial class WinHttpNative {
 	private static extern bool WinHttpGetIEProxyConfigForCurrentUser(ref IeProxyConfig config);
 
 	[DllImport("Winhttp.dll", EntryPoint = "WinHttpOpen", SetLastError = true)]
-	private static extern IntPtr WinHttpOpen(string userAgent, uint accessType, [MarshalAs(UnmanagedType.LPWStr)] string proxyName, [MarshalAs(UnmanagedType.LPWStr)] string proxyBypass, uint flags);
+	private static extern IntPtr WinHttpOpen([MarshalAs(UnmanagedType.LPWStr)] string userAgent, uint accessType, [MarshalAs(UnmanagedType.LPWStr)] string proxyName, [MarshalAs(UnmanagedType.LPWStr)] string proxyBypass, uint flags);
 
 	[DllImport("winhttp.dll", EntryPoint = "WinHttpGetProxyForUrl", CharSet = System.Runtime.InteropServices.CharSet.Unicode, SetLastError = true)]
 	private static extern bool WinHttpGetProxyForUrl(IntPtr session, [MarshalAs(UnmanagedType.LPWStr)] string url, ref AutoProxyOptions options, out ProxyInfo proxyInfo);
@@ -69,7 +69,7 @@ internal partial class WinHttpNative {
 	/// The answer arrives later through the status callback and is read with WinHttpGetProxyResult.
 	/// </summary>
 	[DllImport("winhttp.dll", EntryPoint = "WinHttpGetProxyForUrlEx", SetLastError = true)]
-	private static extern bool WinHttpGetProxyForUrlEx(IntPtr resolver, [MarshalAs(UnmanagedType.LPWStr)] string url, ref AutoProxyOptions options, IntPtr context);
+	private static extern uint WinHttpGetProxyForUrlEx(IntPtr resolver, [MarshalAs(UnmanagedType.LPWStr)] string url, ref AutoProxyOptions options, IntPtr context);
 
 	[DllImport("winhttp.dll", EntryPoint = "WinHttpGetProxyResult", SetLastError = true)]
 	private static extern uint WinHttpGetProxyResult(IntPtr resolver, out ProxyResult result);
@@ -118,7 +118,7 @@ internal partial class WinHttpNative {
 		public uint AutoDetectFlags;
 		[MarshalAs(UnmanagedType.LPWStr)]
 		public string AutoConfigUrl;
-		public uint Reserved1;
+		public IntPtr Reserved1;
 		public uint Reserved2;
 		public bool AutoLogonIfChallenged;
 	} // AutoProxyOptions
