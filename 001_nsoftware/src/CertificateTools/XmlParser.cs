@@ -1130,10 +1130,10 @@ namespace CertificateTools {
 		public bool GetAllowLeadingDigit() { return allowLeadingDigit; }
 		
 		public void SetAllowLeadingDigit(bool value) {
-			if (value) EnsureOwnCharTable();
+			EnsureOwnCharTable();
 
 			for (int i = '0'; i < '9' + 1; i++)
-				charTable[i] |= CharNameStart;
+				charTable[i] = value ? (byte)(charTable[i] | CharNameStart) : (byte)(charTable[i] & ~CharNameStart);
 				
 			allowLeadingDigit = value;
 		}
@@ -2103,7 +2103,8 @@ namespace CertificateTools {
 					namespaceUri = "http://www.w3.org/XML/1998/namespace";
 				localName = StringUtil.SubstringFrom(qualifiedName, sl + 1);
 			}
-			namespaceUri = ResolveAttributePrefix(prefix);
+			if (!prefix.Equals("xml"))
+				namespaceUri = ResolveAttributePrefix(prefix);
 			return new NameData(prefix, localName, namespaceUri, qualifiedName);
 		}
 		/// <summary>
