@@ -285,7 +285,7 @@ namespace CertificateTools
         {
           store.EcdsaKey._FdD = CurveRegistry._dnb(publicReader._lSi());
           store.EcdsaKey._8EI(publicReader._6VB());
-          store.EcdsaKey._tnF = privateReader._6VB();
+          store.EcdsaKey._tnF = CurveParameters._TeF(privateReader._6VB(), store.EcdsaKey._hlD());
         }
         catch (Exception) { throw new NativeException(280, PasswordErrorMessage); }
       }
