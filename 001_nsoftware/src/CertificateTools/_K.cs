@@ -270,7 +270,7 @@ namespace CertificateTools {
         /// </summary>
         /// <param name="e">Value to set the exceptions to.</param>
         public void SetExceptions(string e) {
-            _exceptions = e;
+            _exceptions = e != null ? e : "";
         }
 
         /// <summary>
@@ -278,7 +278,7 @@ namespace CertificateTools {
         /// </summary>
         /// <param name="e">Value to set the fallback host to.</param>
         public void SetFallbackHost(string e) {
-            _fallbackHost = e;
+            _fallbackHost = e != null ? e : "";
         }
 
         private void UpdateAuthorization() {
