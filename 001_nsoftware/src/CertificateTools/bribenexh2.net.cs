@@ -24,7 +24,7 @@ internal class Http2Connection {
     return remoteHeaderTable;
   }
   public int GetWindowSize() {
-    return client.GetLogLevel();
+    return ConnectionWindowLimit;
   }
   public int GetHeaderTableSize() {
     return headerTableSize;
@@ -573,7 +573,7 @@ internal class DecompressStream : Asn1Support.ByteStream {
     pendingOffset = 0;
     while (compressor != null) {
       byte[] buffer = new byte[0x40000]; // 256KB
-      int read = source.ReadRange(buffer, 0, buffer.Length);
+      int read = source == null ? 0 : source.ReadRange(buffer, 0, buffer.Length);
       if (read > 0) {
         compressor.Write(buffer, 0, read);
         compressor.Flush();
@@ -586,7 +586,7 @@ internal class DecompressStream : Asn1Support.ByteStream {
           break; /* break the while */
         }
       } else {
-        if (source.AvailableBytes() == 0) {
+        if (source == null || source.AvailableBytes() == 0) {
           /* if reached the end of input stream */
           compressor.Flush();
           compressor.Close();
@@ -705,7 +705,7 @@ internal class ChunkedWriteStream : Asn1Support.ByteStream {
   private void SendChunks() {
     // Socket writes happen while syncRoot is held, so WriteRange and Close wait for a send in
     // progress.
-    while (!closed) {
+    while (true) {
       lock (syncRoot) {
         if (chunks._ZFH() > 0) {
           byte[] chunk = (byte[])chunks._yyC(0);
@@ -716,6 +716,9 @@ internal class ChunkedWriteStream : Asn1Support.ByteStream {
           socket._RsD(chunk, 0, chunk.Length, 2);
           socket._RsD(ByteConstants._Aff, 0, 2, 1);
           continue;
+        }
+        if (closed) {
+          break;
         }
         ThreadWaiter._4me(syncRoot, 20);
       }
@@ -789,8 +792,8 @@ internal class BufferedReadStream : Asn1Support.ByteStream {
           socket._qnJ();
         }
       }
+      bufferedBytes -= total;
     }
-    bufferedBytes -= total;
     return total;
   }
   public override void Close() {
