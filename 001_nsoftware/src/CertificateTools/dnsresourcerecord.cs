@@ -108,6 +108,9 @@ namespace CertificateTools {
 		public DnsResourceRecord(System.Collections.ArrayList list, int length, string recordName, int classValue, int typeValue) {
 			values = list;
 			name = recordName;
+			textName = recordName;
+			textType = typeValue;
+			textClass = classValue;
 			recordClass = classValue;
 			recordType = typeValue;
 			dataLength = length;
@@ -199,6 +202,7 @@ namespace CertificateTools {
 			string[] names = recordTypes[ GetRecordType() ].FieldNames;
 			for( int i = 0; i < names.Length; i++ ) {
 				if( StringUtil._8pC( fieldName, names[i] ) ) {
+					SetFieldIndex(i);
 					return ParseField(i);
 				}
 			}
@@ -428,10 +432,11 @@ namespace CertificateTools {
 						fieldBuffer._j6j( StringUtil._txA( prefixLength.ToString() ?? "") );	// PREFIX_LEN		8 bit		0-128
 						if( index != 0 ) {
 							pos++;
+							int suffixLength = (128 - prefixLength + 7) / 8;
 							fieldBuffer._3vf();
-							fieldBuffer._j6j( StringUtil._txA( StringUtil._5Jc( data, pos, 16 - prefixLength ) ?? "") );	// ADDRESS_SUFFIX
+							fieldBuffer._j6j( StringUtil._txA( StringUtil._5Jc( data, pos, suffixLength ) ?? "") );	// ADDRESS_SUFFIX
 							if( index != 1 ) {
-								ReadName( data, 16, fieldBuffer );					// PREFIX_NAME	<domain-name>
+								ReadName( data, pos + suffixLength, fieldBuffer );					// PREFIX_NAME	<domain-name>
 							}
 						}
 					}
@@ -608,7 +613,10 @@ namespace CertificateTools {
 		}
 
 		public override Object Clone() {
-			return(Object) this.MemberwiseClone();
+			DnsResourceRecord copy = (DnsResourceRecord)this.MemberwiseClone();
+			copy.fieldBuffer = new ByteBuffer2();
+			copy.values = (System.Collections.ArrayList)values.Clone();
+			return(Object) copy;
 		}
 	}
 	#pragma warning restore 1591
