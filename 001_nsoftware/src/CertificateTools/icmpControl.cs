@@ -562,7 +562,10 @@ namespace CertificateTools
 
             // check for errors
             if (IcmpData.Error != null)
+            {
+                NetworkNative.FreeLocalMemory(ref IcmpData.ReplyBuffer);
                 throw IcmpData.Error;
+            }
 
             // The reply buffer is walked as a sequence of reply records. The step starts at the
             // IPv4 record size and is updated per record below.
@@ -584,7 +587,7 @@ namespace CertificateTools
                     // For IPv6, reply data follows a 36-byte block, so the next record starts 36 +
                     // dataLen bytes further on.
                     dataEcho = new IntPtr(ptrInt64 + 36);  // IcmpEchoReply structure + Padding.(36 bytes)
-                    dataLen = e.Length; // should always equal.
+                    dataLen = s; // should always equal.
                     addition = 36 + dataLen;
                     rAddress = new IPAddress(replyStructIp6.Address.Address);
                 }
@@ -619,6 +622,7 @@ namespace CertificateTools
                     // the request timed out
                     case IpRequestTimedOut:
                         // A timed-out status stops processing of all remaining replies.
+                        NetworkNative.FreeLocalMemory(ref IcmpData.ReplyBuffer);
                         return;
                 }
 
