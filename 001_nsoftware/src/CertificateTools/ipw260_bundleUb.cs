@@ -315,6 +315,9 @@ internal class TraceRouter : RawIcmpSocket {
 						entry.SetDescription(text);
 						RaiseError(UnreachableErrorCode, text);
 					}
+					else if (hopStatus[currentHop] == 0) {
+						finishedCount++;
+					}
 					RecordHop(currentHop, entry.GetName(), entry.GetCode());
 				}
 				finally {
@@ -353,7 +356,11 @@ internal class TraceRouter : RawIcmpSocket {
 	private void OnResolved(IAsyncResult e)
 	{
 		int num = (int)e.AsyncState;
-		if (resolveResults[num] == e) {
+		bool current;
+		lock (_lxD) {
+			current = e.CompletedSynchronously || resolveResults[num] == e;
+		}
+		if (current) {
 			DescribedEntry entry = (DescribedEntry)hops._NQj(num);
 			try {
 				IPHostEntry hostEntry = Dns.EndResolve(e);
@@ -366,7 +373,9 @@ internal class TraceRouter : RawIcmpSocket {
 		}
 		// The count rises even for a stale result, so a lookup left from an earlier hop or trace
 		// cannot stall the final wait.
-		finishedCount++;
+		lock (_lxD) {
+			finishedCount++;
+		}
 	}
 
 	public override void RaiseDataIn(int e, int o, byte[] @as, bool by, string ce, long dn)
