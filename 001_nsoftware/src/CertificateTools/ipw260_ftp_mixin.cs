@@ -165,7 +165,7 @@ namespace CertificateTools {
             localStream = new FileWriteStream(GetLocalFile());
           }
           catch (IOException) {
-            SetError(new NativeException(ErrorFileAccess, "Cannot write to file \"" + GetLocalFile() + "\"."));
+            throw new NativeException(ErrorFileAccess, "Cannot write to file \"" + GetLocalFile() + "\".");
           }
           // The terminator is cleared before acknowledging the C line, so the file bytes that
           // follow arrive as raw chunks instead of being split at newlines.
@@ -253,6 +253,11 @@ namespace CertificateTools {
       if (bytesRemaining == -1) {
         base.OnDataReceived(data, endOfLine);
         return;
+      }
+      if (data.Length > bytesRemaining) {
+        byte[] part = new byte[Math.Max(bytesRemaining, 0)];
+        Array.Copy(data, part, part.Length);
+        data = part;
       }
       try {
         localStream.WriteBytes(data);
