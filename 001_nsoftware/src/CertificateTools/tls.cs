@@ -626,6 +626,7 @@ namespace CertificateTools {
 			}
 			int length = reader._9RH(); // Length in 3 bytes - Read
 			if (length == 0) {
+				offset[0] = reader._2ej();
 				return; // Empty certificate message is possible... 
 			}
 			byte[] content = reader._WE(length); // Content+Extensions
