@@ -195,14 +195,14 @@ namespace Common
 	internal static class ListExtensions
 	{
 		/// <summary>
-		/// For a List&lt;T&gt; this uses RemoveRange. Any other list is emptied from the highest
+		/// For a List&lt;T&gt; this uses RemoveRange. Any other list loses the span from its highest
 		/// index down, so lower indices do not shift during the loop. If the span runs past Count,
 		/// the loop condition fails at once and nothing is removed.
 		/// </summary>
 		public static void RemoveSpan<T>(this System.Collections.Generic.IList<T> collection, int index, int count)
 		{
 			if(collection is System.Collections.Generic.List<T>) (collection as System.Collections.Generic.List<T>).RemoveRange(index, count);
-			else for(int i = index + count-1; i >= 0 && i < collection.Count; i--) collection.RemoveAt(i);
+			else for(int i = index + count-1; i >= index && i < collection.Count; i--) collection.RemoveAt(i);
 		}
 		public static void RemoveListRange<T>(System.Collections.Generic.List<T> collection, int index, int count)
 		{
