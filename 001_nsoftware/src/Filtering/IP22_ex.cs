@@ -345,8 +345,8 @@ namespace Filtering
 			int value = ReadSourceByte();
 			if (value == -1)
 			{
-				// End of source is reported as -1, not the 0 that Stream.Read normally uses.
-				return -1;
+				// End of source is reported as 0, as Stream.Read normally uses.
+				return 0;
 			}
 			buffer[offset] = (byte)value;
 			int read = 1;
