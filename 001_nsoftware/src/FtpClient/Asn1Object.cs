@@ -273,7 +273,7 @@ namespace FtpClient
 		{
 			if (this.IsIndefinite)
 			{
-				return offset + 1 < data.Length && (data[offset] & 65535) == 0 && (data[offset + 1] & 65535) == 0;
+				return offset + 1 < data.Length && !((data[offset] & 65535) == 0 && (data[offset + 1] & 65535) == 0);
 			}
 			// In definite form there are more elements while offset is before start plus header
 			// plus content. Example: start 5, header 2 and length 10 give true below 17.
