@@ -406,7 +406,7 @@ namespace FtpClient {
 
     public byte[] SerializeProperties() {
       EntrySerializer serializer = new EntrySerializer();
-      BuildProperties();
+      GetProperties();
       CredentialTypes.ObjectList serialized = new CredentialTypes.ObjectList();
       for (int i = 0; i < properties.Count; i++) {
         ODataProperty property = (ODataProperty)properties[i];
