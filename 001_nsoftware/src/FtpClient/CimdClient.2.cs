@@ -580,6 +580,7 @@ namespace FtpClient
             byte[] body = packet.ReadBytes();
             if (sessionMode == 1)
             {
+                shortMessage = "";
                 // The segment header is taken only when the body has at least 6 bytes and starts
                 // with 5, 0, 3. The text then starts after those 6 bytes.
                 if (body != null && body.Length >= 6 && body[0] == 5 && body[1] == 0 && body[2] == 3)
