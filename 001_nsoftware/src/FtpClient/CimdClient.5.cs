@@ -239,8 +239,8 @@ namespace FtpClient
         {
           if (header[offset] == (byte) 0)
           {
-            // Sends 1 when this part number equals the total, 0 otherwise.
-            message.WriteNumericField(FieldMoreMessages, (int) header[offset + 3] == (int) header[offset + 4] ? 1 : 0);
+            // Sends 0 when this part number equals the total, 1 otherwise.
+            message.WriteNumericField(FieldMoreMessages, (int) header[offset + 3] == (int) header[offset + 4] ? 0 : 1);
             break;
           }
         }
