@@ -104,8 +104,8 @@ namespace FtpClient
                 StringUtil._qte(Remaining, ret, 4, 4);
                 StringUtil._qte(_BfE++, ret, 12, 4);
 
-                // This reads the packet bytes again through _uyA.
-                return StringUtil._dQC(StringUtil._DOB(8, _KeF._uyA()));
+                // This encodes the packet bytes with the header words written above.
+                return StringUtil._dQC(StringUtil._DOB(8, ret));
             }
 
             //we are supposedly connected to the server
