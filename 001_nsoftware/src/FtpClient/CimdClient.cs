@@ -987,8 +987,8 @@ namespace FtpClient
 				}
 				else
 				{
-					int mapped = GsmToSmppCharMap[b] & 0xFF;
-					builder.Append((char)(mapped & 0xFF));
+					int mapped = GsmToSmppCharMap[b];
+					builder.Append((char)mapped);
 				}
 			}
 			return (builder.ToString());
