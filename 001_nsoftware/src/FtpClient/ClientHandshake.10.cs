@@ -222,9 +222,15 @@ namespace FtpClient {
 						}
 						switch (scheme)
 						{
-							case 0x0201: hashAlgorithm = "SHA1"; break;
-							case 0x0401: hashAlgorithm = "SHA256"; break;
-							case 0x0601: hashAlgorithm = "SHA512"; break;
+							case 0x0201:
+							case 0x0202: hashAlgorithm = "SHA1"; break;
+							case 0x0302: hashAlgorithm = "SHA224"; break;
+							case 0x0401:
+							case 0x0402: hashAlgorithm = "SHA256"; break;
+							case 0x0501:
+							case 0x0502: hashAlgorithm = "SHA384"; break;
+							case 0x0601:
+							case 0x0602: hashAlgorithm = "SHA512"; break;
 							case 0x0804:
 							case 0x0809: hashAlgorithm = "SHA256"; useSha2 = true; break;
 							case 0x0805:
