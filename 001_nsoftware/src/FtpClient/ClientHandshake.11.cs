@@ -233,10 +233,10 @@ namespace FtpClient {
                _DRD._P4c = null;
                _DRD._vS();
                byte[] buffered = _zei._yYg();
-               // The current message's bytes sit at the end of the buffer; subtracting them (plus
-               // the 4-byte header and one more byte) leaves the length of the first client hello
-               // that is to be hashed.
-               int helloLength = buffered.Length - (Input._FiG() - 4 - 1);
+               // The current message's bytes, its 4-byte header included, sit at the end of the
+               // buffer; subtracting them leaves the length of the first client hello that is to
+               // be hashed.
+               int helloLength = buffered.Length - Input._FiG();
                byte[] helloHash = _DRD._zmE(_zei._dDH(0, helloLength));
                // The transcript is rebuilt as a synthetic message of type 254 holding the hash of
                // the first client hello, followed by the retry message bytes kept from the old
