@@ -174,6 +174,7 @@ namespace FtpClient {
             if (!CertificateHelper.CompleteChain(chainList, pool)) {
               LogMessage(WarningLevel, "Could not get certificate chain for our certificate");
             }
+            chain = chainList.ToArray();
           }
         }
         catch (OAuthException ) {
@@ -246,6 +247,7 @@ LocalCertificate          };
             if (!CertificateHelper.CompleteChain(chainList, pool)) {
               LogMessage(WarningLevel, "Could not get certificate chain for our certificate");
             }
+            chain = chainList.ToArray();
           }
         }
         catch (OAuthException ) {
