@@ -102,7 +102,7 @@ internal partial class ClientHandshake : ISocketClient {
 	// The message goes into the transcript before it is sent, so every hash computed afterwards
 	// includes it.
 	AppendTranscript(message);
-	HandshakeLog.WriteBytes(message.GetBuffer());
+	HandshakeLog.WriteBytes(message.ToArray());
 	await (SendRecord(22, Session.Version, message));
 	}
 
