@@ -250,7 +250,7 @@ namespace FtpClient {
                 byte[] mac = _QHC(_6tH._4JI, decrypted, offset, payloadEnd - offset, sequenceNumber, contentType);
                 if (_6tH._4JI._oXh._hxF() == false && _6tH._Z0A()) {
                     // verify padding bytes
-                    for (int i = decryptedLength - 2; i > decryptedLength - 1 - paddingLength; i--) {
+                    for (int i = decryptedLength - 2; i >= decryptedLength - 1 - paddingLength; i--) {
                         if (decrypted[i] != (byte)paddingLength) {
                             await _8nC(2, _kJH);
                             throw new OAuthException(_e8, "Invalid padding found in encrypted packet");
