@@ -19,7 +19,7 @@ namespace FtpClient {
         }
       }
 
-      await ReadBytesAsync(outputBuffer, 0, outputBuffer.Length);
+      outputBuffer = null;
     }
 
     /// <summary>
