@@ -187,9 +187,9 @@ namespace FtpClient {
                 }
                 
                 records._vfc();
-                // A message needs more than the 4-byte header to be considered; anything shorter
+                // A message needs at least the 4-byte header to be considered; anything shorter
                 // stays pending.
-                while (records._i9e() > 4)
+                while (records._i9e() >= 4)
                 {
                     // The body length is the three bytes that follow the type byte.
                     Int32 messageLength = StringUtil._ykb(records._dDH(records._Fqg() + 1, 3), 0, 3);
