@@ -43,7 +43,9 @@ namespace FtpClient {
                 _session.KeyExchange = group;
             }
             _handshakeState = 4;
-            _handshakeResult = _session.PeerCertificate.GetPublicKeyValue();
+            if (_session.PeerCertificate != null) {
+                _handshakeResult = _session.PeerCertificate.GetPublicKeyValue();
+            }
         }
 
         private async System.Threading.Tasks.Task HandleLegacyCertificateAsync(ByteBuffer2 reader) {
@@ -90,7 +92,9 @@ namespace FtpClient {
             if (!_isClient) {
                 _handshakeState = 4;
             }
-            _handshakeResult = _session.PeerCertificate.GetPublicKeyValue();
+            if (_session.PeerCertificate != null) {
+                _handshakeResult = _session.PeerCertificate.GetPublicKeyValue();
+            }
         }
 
         private async System.Threading.Tasks.Task HandleCertificateVerifyAsync(ByteBuffer2 reader) {
