@@ -58,7 +58,7 @@ internal partial class ClientHandshake : ISocketClient
 			{
 				hash = TlsConstants._DQ;
 			}
-			else if (negotiatedVersion == 0x0302)
+			else if (negotiatedVersion <= 0x0302)
 			{
 				hash = TlsConstants._IAB;
 			}
@@ -150,6 +150,11 @@ internal partial class ClientHandshake : ISocketClient
 				int riLen = rib._J4F();
 				if (riLen == 0)
 				{
+					if (connectionState == StateConnected)
+					{
+						await SendAlertAsync(2, 40);
+						throw new OAuthException(ErrorCodeHandshake, "Invalid EXT_RENEGOTIATION_INFO");
+					}
 					serverKeyShare = Defaults.Standard;
 					clientKeyShare = Defaults.Standard;
 				}
@@ -190,6 +195,11 @@ internal partial class ClientHandshake : ISocketClient
 			// renegotiation_info extension, and the loop still goes on to collect names.
 			if (cipherIds[index] == 0x00FF)
 			{
+				if (connectionState == StateConnected)
+				{
+					await SendAlertAsync(2, 40);
+					throw new OAuthException(ErrorCodeHandshake, "Invalid renegotiation signalling value");
+				}
 				allowUnsafeLegacy = true;
 				clientKeyShare = Defaults.Standard;
 				serverKeyShare = Defaults.Standard;
