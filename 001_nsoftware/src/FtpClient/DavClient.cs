@@ -319,7 +319,7 @@ class DavClient : HttpConnection
       }
       if(properties[index] == null)
       {
-        properties.SetAt(new DavResource(), index);
+        properties.SetAt(new ResourceProperty(), index);
       }
     }
     internal void ClearProperties()
@@ -588,8 +588,8 @@ class DavClient : HttpConnection
 
     /// <summary>
     /// Reuses an existing property with the same name, otherwise an empty slot with an empty value,
-    /// otherwise appends a new DAV: property with operation 0. The loop assigns ix from
-    /// FindEmptyPropertyIndex on each pass, so it checks at most the first empty slot repeatedly.
+    /// otherwise appends a new DAV: property with operation 0. The loop checks each slot in order
+    /// and takes the first one whose name and value are both empty.
     /// </summary>
     public async Task SetPropertyAsync(string name, string value)
     {
@@ -598,9 +598,7 @@ class DavClient : HttpConnection
       {
         for (int ix = 0; ix < properties.Count; ix++)
         {
-          ix = FindEmptyPropertyIndex();
-          if (ix == -1) break;
-          if (GetProperty(ix).GetValue().Equals(""))
+          if (StringUtil.EqualsIgnoreCase("",GetProperty(ix).GetName()) && GetProperty(ix).GetValue().Equals(""))
           {
             id = ix;
             break;
@@ -626,9 +624,7 @@ class DavClient : HttpConnection
       {
         for (int ix = 0; ix < properties.Count; ix++)
         {
-          ix = FindEmptyPropertyIndex();
-          if (ix == -1) break;
-          if (GetProperty(ix).GetValue().Equals(""))
+          if (StringUtil.EqualsIgnoreCase("",GetProperty(ix).GetName()) && GetProperty(ix).GetValue().Equals(""))
           {
             id = ix;
             break;
