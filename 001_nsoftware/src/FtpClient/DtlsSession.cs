@@ -92,7 +92,7 @@ namespace FtpClient
     private Byte[] clientVerifyData = Defaults.EmptyBytes;
     private String negotiatedAlpn = "";
     private Boolean isClientSide = true;
-    public Boolean IsServer() { return isClientSide; }
+    public Boolean IsServer() { return !isClientSide; }
     private ObjectList receivedRecords = new ObjectList();
     private Int32[] offeredCipherSuites = new Int32[0];
     private Hashtable negotiatedInfo = new Hashtable(5);
@@ -320,11 +320,20 @@ namespace FtpClient
             }
             await ProcessCertificateAsync(new ByteBuffer2(g.Body));
           }
+          if (authenticateClients && !pendingParams.ReadState.Suite.IsAnonymous() && (pendingParams.PeerCertificate == null))
+          {
+            await SendAlertAsync(2, 40);
+            throw new OAuthException(ErrorPeerVerification, "Client did not send any certificates and SSLAuthenticateClients is true");
+          }
           ProcessClientKeyExchange(new ByteBuffer2(g.Body));
 
           // receive CertificateVerify, if the client sent a certificate
           e = await ReceiveRecordAsync();
           if ((e.ContentType != ContentHandshake) && (e.ContentType != ContentChangeCipherSpec))
+          {
+            throw new OAuthException(ErrorPeerVerification, "Invalid record is received");
+          }
+          if ((e.ContentType == ContentChangeCipherSpec) && (pendingParams.PeerCertificate != null))
           {
             throw new OAuthException(ErrorPeerVerification, "Invalid record is received");
           }
@@ -1199,6 +1208,10 @@ namespace FtpClient
       pendingParams = CreateParams();
       HelloMessage f = new HelloMessage(true);
       f.Parse(e);
+      if ((f.Cookie == null) || !StringUtil.BytesEqual(f.Cookie, helloCookie))
+      {
+        throw new OAuthException(ErrorHandshakeFailure, "Invalid cookie in ClientHello");
+      }
       pendingParams.ClientVersion = (short)f.Version;
       pendingParams.Version = pendingParams.ClientVersion;
       pendingParams.ClientRandom = f.Random;
