@@ -908,8 +908,8 @@ namespace FtpClient {
 
                 if (nonce.Length == 8) { //8-byte nonce with a 64-bit counter
 
-                    state[12] = (uint)(counter >> 32);
-                    state[13] = (uint)counter;
+                    state[12] = (uint)counter;
+                    state[13] = (uint)(counter >> 32);
                     state[14] = ReadUInt32LE(nonce, 0);
                     state[15] = ReadUInt32LE(nonce, 4);
                 }
