@@ -33,7 +33,12 @@ namespace FtpClient
 				// 0 it is never passed on.
 				if (this.body.Length() >= this.contentLength && this.contentLength > 0)
 				{
-					await this.server.HandleRequestAsync(this.ConnectionId, "/", this.body.GetString());
+					string requestBody = this.body.GetString();
+					this.body.Clear();
+					this.readingBody = false;
+					this.contentLength = 0;
+					await this.SetLineModeAsync(true);
+					await this.server.HandleRequestAsync(this.ConnectionId, "/", requestBody);
 				}
 				return;
 			}
