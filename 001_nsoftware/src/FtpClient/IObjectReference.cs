@@ -46,8 +46,9 @@ namespace FtpClient{
                     {
                         string elem = "\"" + sensitiveElems[i] + "\":";
                         int start = text.IndexOf(elem, StringComparison.Ordinal);
-                        if (start >= 0)
+                        while (start >= 0)
                         {
+                            int next = start + elem.Length;
                             // The quoted value begins at the first quote after the colon. A value
                             // with no quotes, such as null or a number, is left as it is.
                             int maskStart = text.IndexOf("\"", start + elem.Length, StringComparison.Ordinal);
@@ -59,8 +60,10 @@ namespace FtpClient{
                                     // For example, with "accessToken":"abc" only abc is replaced
                                     // and the surrounding quotes are kept.
                                     text = StringUtil._q0h(text, 0, maskStart) + _dvg + StringUtil._tvh(text, maskEnd);
+                                    next = maskStart + _dvg.Length;
                                 }
                             }
+                            start = text.IndexOf(elem, next, StringComparison.Ordinal);
                         }
                     }
                     // XML format
