@@ -82,7 +82,7 @@ namespace FtpClient
                     string name = string.Empty;
                     string value = lines[i];
 
-                    if (!char.IsWhiteSpace(lines[i][0]))
+                    if (lines[i].Length > 0 && !char.IsWhiteSpace(lines[i][0]))
                     {
                         int colon = lines[i].IndexOf(":", StringComparison.Ordinal);
                         // A colon at position 0 is treated as a name-only line, and only when
