@@ -98,7 +98,7 @@ namespace FtpClient {
     }
 
     public override int GetHashCode() {
-      return base.GetHashCode();
+      return BareJid == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(BareJid);
     }
   }
 }
