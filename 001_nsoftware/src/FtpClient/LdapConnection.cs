@@ -677,6 +677,10 @@ namespace FtpClient {
                     throw ex;
                 }
                 while (tlsState == TlsStateStarting) { // wait until the TLS handshake has finished
+                    if (pendingError != null) {
+                        tlsState = TlsStateNone;
+                        RaisePendingError();
+                    }
                     if (! IsConnected()) {
                         throw new OAuthException(ErrorProtocol, "Explicit SSL Failed. Protocol Error.");
                     }
