@@ -250,6 +250,10 @@ namespace FtpClient {
 						}
 						mailHost = bestHost;
 						this.errorText = "OK";
+						if (id == this.pendingRequestId) {
+							this.pendingRequestId = 0;
+							ArrayUtil.PulseAll(this.SyncRoot);
+						}
 					}
 				}
 			}
