@@ -38,6 +38,7 @@ namespace FtpClient {
 				string challenge = "";
 				try {
 					challenge = StringUtil.ToBase64(CryptoUtil.ComputeHash("SHA256", StringUtil.ToUtf8Bytes(codeVerifier2)));
+					challenge = StringUtil.Split(challenge, "=")[0].Replace("+", "-").Replace("/", "_");
 				}
 				catch (Exception) {
 					// A hashing failure yields an empty challenge instead of an exception, so
@@ -200,7 +201,9 @@ namespace FtpClient {
 				}
 				// string.Replace swaps every occurrence of the value text in the message, not only
 				// the one that follows the key.
-				@message = @message.Replace(StringUtil.Slice(@message, start, end), RedactedMask);
+				if (end > start) {
+					@message = @message.Replace(StringUtil.Slice(@message, start, end), RedactedMask);
+				}
 			}
 			return @message;
 		}
