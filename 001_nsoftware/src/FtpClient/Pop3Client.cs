@@ -440,6 +440,7 @@ namespace FtpClient
         {
             lastHeaderName = subject = sender = date = cc = replyTo = to = "";
             headers.Clear();
+            lastHeaderIndex = -1;
             messageData = new ByteCollector();
         }
         // Receive the server's data until the state machine is idle again.
@@ -758,9 +759,9 @@ namespace FtpClient
         {
             if (e.Length == 0)
             {
-                // A continuation line is joined to the last stored header; the check uses <= so
-                // continuations still reach the last header once the list is full at maxHeaders.
-                if (maxHeaders == -1 || headers.Count <= maxHeaders)
+                // A continuation line is joined to the last stored header, only when the header it
+                // continues was stored.
+                if (lastHeaderIndex > -1)
                 {
                     HeaderEntry lastHeader = (HeaderEntry)ListUtil.Last(headers);
                     @as = @as.Trim();
@@ -782,6 +783,10 @@ namespace FtpClient
                 {
                     headers.Add(new HeaderEntry(e, o));
                     lastHeaderIndex = headers.Count - 1;
+                }
+                else
+                {
+                    lastHeaderIndex = -1;
                 }
             }
             // The raw value is kept so the next continuation line can tell whether the previous
