@@ -672,13 +672,12 @@ namespace FtpClient {
 			InitialPacket initial = (InitialPacket) packet;
 			_connectionIds.SetPeerConnectionId(initial.GetSourceConnectionId());
 		} else if (packet is RetryPacket) {
-			_packetNumbering = new PacketNumbering(this);
 			RetryPacket retry = (RetryPacket) packet;
-			_connectionIds.SetPeerConnectionId(retry.GetSourceConnectionId());
 			if (_state != StateConnecting) {
 				ReportError(ErrorDuplicateRetry, "Ignore duplicated RETRY packet.");
 				return;
 			}
+			_connectionIds.SetPeerConnectionId(retry.GetSourceConnectionId());
 
 			byte[] pseudoPacket = retry.GetPseudoPacket();
 			byte[] integrityTag = retry.GetIntegrityTag();
@@ -689,6 +688,7 @@ namespace FtpClient {
 				return;
 			}
 
+			_packetNumbering = new PacketNumbering(this);
 			_token = retry.GetToken();
 			_state = StateRetried;
 			await SendHandshakeFlightAsync(null);
@@ -818,7 +818,7 @@ namespace FtpClient {
 					if (stream == null) {
 						if (_streamManager.IsClosedStream(streamFrame.StreamId)) {
 							LogVerbose("Recv STREAM frame for an old stream: " + streamFrame.StreamId + ", ignore it");
-							return;
+							break;
 						}
 
 						LogVerbose("Open stream: " + streamFrame.StreamId);
@@ -857,7 +857,10 @@ namespace FtpClient {
 
 				case 17: { // MAX_STREAM_DATA
 					MaxStreamDataFrame maxStreamDataFrame = (MaxStreamDataFrame) frame;
-					_streamManager.GetStream(maxStreamDataFrame.StreamId).GetFlowController().SetMaxData(maxStreamDataFrame.MaxStreamData);
+					QuicStream stream = _streamManager.GetStream(maxStreamDataFrame.StreamId);
+					if (stream != null) {
+						stream.GetFlowController().SetMaxData(maxStreamDataFrame.MaxStreamData);
+					}
 					break;
 				}
 
@@ -1642,8 +1645,10 @@ namespace FtpClient {
 					if (frame is StreamFrame) {
 						StreamFrame streamFrame = (StreamFrame) frame;
 						QuicStream stream = _streamManager.GetStream(streamFrame.StreamId);
-						stream.OnFrameLost(streamFrame);
-						ScheduleStream(stream);
+						if (stream != null) {
+							stream.OnFrameLost(streamFrame);
+							ScheduleStream(stream);
+						}
 					} else {
 						_pendingFrames.Add(frame);
 					}
