@@ -83,8 +83,9 @@ namespace FtpClient {
                         } else if (text2.Equals("secretAccessKey")) {
                             @object.SetSecretKey(node.GetValue());
                         } else if (text2.Equals("sessionToken")) {
-                            // The session token is appended, not replaced. A value already held in
-                            // sessionToken stays in front of the new one.
+                            // The session token is replaced, not appended. A value already held in
+                            // sessionToken is dropped before the new one is stored.
+                            @object.sessionToken = new FtpClient.BodyBuilder();
                             @object.sessionToken.Append(node.GetValue());
                         } else if (text2.Equals("expiration")) {
                             // The expiration value is stored exactly as parsed, with no conversion
