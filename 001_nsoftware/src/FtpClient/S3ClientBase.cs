@@ -800,6 +800,10 @@ namespace FtpClient
 					{
 						start += 3;
 					}
+					else
+					{
+						start = 0;
+					}
 					result.Assign(this.AllowRedirects ? "https://" : "http://");
 				}
 				result.Append(this.endpointTemplate.SubstringFrom(start));
