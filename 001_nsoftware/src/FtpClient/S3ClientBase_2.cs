@@ -132,6 +132,7 @@ namespace FtpClient
         }
         catch (Exception)
         {
+          throw;
         }
       }
       if (previousWriter != null)
@@ -171,6 +172,7 @@ namespace FtpClient
         }
         catch (Exception)
         {
+          throw;
         }
       }
     }
