@@ -599,7 +599,8 @@ namespace ipw240P {
 			}
 
 			// try and get the attribute's uri
-			uri = vb(prefix);
+			if (!prefix.Equals("xml"))
+				uri = vb(prefix);
 			return new dFu(prefix, localName, uri, name);
 		}
 
