@@ -53,7 +53,7 @@ namespace TlsHandshake
                      }
                      first = StringUtil._05G(Prefix, colon + 1);
                   }
-                  awaiter = loader.ResolveAttributeNamespaceAsync(prefix).ConfigureAwait(false).GetAwaiter();
+                  awaiter = loader.ResolveAttributeNamespaceAsync(prefix.Equals("xml") ? "" : prefix).ConfigureAwait(false).GetAwaiter();
                   if (!awaiter.IsCompleted)
                   {
                      int suspended = 0;
@@ -72,7 +72,7 @@ namespace TlsHandshake
                   currentState = running;
                   State = running;
                }
-               namespaceUri = awaiter.GetResult();
+               namespaceUri = prefix.Equals("xml") ? "http://www.w3.org/XML/1998/namespace" : awaiter.GetResult();
                result = new QualifiedName(prefix, first, namespaceUri, Prefix);
             }
             catch (Exception exception)
