@@ -256,7 +256,7 @@ namespace App.Cryptography {
             if (!HasEdDsaKey()) {
                 throw new AtomException(288, "Cannot export EdDSA key.");
             }
-            return GetKeyEntry().ExportEddsaPublic();
+            return GetKeyEntry().ExportEddsaPrivate();
         }
         public EccParameters ExportEdDsaKey() {
             if (!HasEdDsaKey()) {
