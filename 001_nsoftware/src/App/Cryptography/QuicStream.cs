@@ -115,7 +115,7 @@ public StreamFrame NextFrame(int maxLength){
  _flowControl.Consume(frame.Data.Length);
  HeaderLookup.Put(_inFlight,(frame.Offset),frame);
 }
- if(frame!=null&&_finQueued&&_sendBuffer.GetLength()==0) {
+ if(frame!=null&&_finQueued&&_sendBuffer.GetLength()==0&&frame.Offset+frame.Data.Length==_sendOffset) {
  frame.SetFin(true);
 }
  return frame;
