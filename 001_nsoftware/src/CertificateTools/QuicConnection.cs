@@ -841,14 +841,13 @@ namespace CertificateTools
             }
             else if (packet is RetryPacket)
             {
-                lossDetector = new LossDetector(this);
                 RetryPacket retryPacket = (RetryPacket)packet;
-                connectionIds.UpdateRemoteConnectionId(retryPacket.GetSourceConnectionId());
                 if (state != StateInitial)
                 {
                     CloseWithError(ErrorRetryDuplicate, "Ignore duplicated RETRY packet.");
                     return;
                 }
+                connectionIds.UpdateRemoteConnectionId(retryPacket.GetSourceConnectionId());
 
                 // The Retry Integrity Tag is verified over the Retry pseudo-packet.
                 byte[] header = retryPacket.GetHeaderBytes();
@@ -860,6 +859,7 @@ namespace CertificateTools
                     ReportApplicationError("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
                     return;
                 }
+                lossDetector = new LossDetector(this);
                 token = retryPacket.GetRetryToken();
                 state = StateRetry;
                 AdvanceHandshake(null);
