@@ -464,7 +464,7 @@ namespace KerberosClient
       for (end = Position; end < DataLength && Data[end] != 0; end++)
       {
       }
-      if (end > DataLength)
+      if (end >= DataLength)
       {
         string message = "Could not find null terminator for string.";
         throw new MailException(0, message);
@@ -569,6 +569,7 @@ namespace KerberosClient
     internal AlternatePacketBuffer(int capacity)
       : this(new byte[capacity])
     {
+      DataLength = 0;
     }
 
     /// <summary>
