@@ -562,7 +562,7 @@ namespace TlsHandshake {
         /// then encrypted, so the mask is 5 bytes long.
         /// </summary>
         public byte[] ComputeHeaderMask(byte[] sample) {
-            if (ByteArrays._J7) {
+            if (ByteArrays._J7 && cipherSuite._Hrb() == ChaCha20Poly1305) {
                 throw new HandshakeException("ChaCha is not supported in FIPS compliance mode.");
             }
 
