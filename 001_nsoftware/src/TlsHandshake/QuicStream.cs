@@ -83,7 +83,7 @@ namespace TlsHandshake
         public async Task<byte[]> ReadFrameAsync(StreamFrame frame)
         {
             written = true;
-            finalFrame = frame.IsFinished();
+            finalFrame = finalFrame || frame.IsFinished();
             long offset = 0;
             if (frame.HasOffset())
             {
@@ -176,7 +176,7 @@ namespace TlsHandshake
                 NetworkHelpers.SyncSet(inFlightFrames, frame.Offset, frame);
             }
             // FIN is set only on the frame that drains the send buffer.
-            if (finPending && sendBuffer.GetLength() == 0 && frame != null)
+            if (finPending && sendBuffer.GetLength() == 0 && frame != null && frame.Offset + frame.Data.Length == sendOffset)
             {
                 frame.SetFinished(true);
             }
