@@ -5,7 +5,7 @@ namespace TlsHandshake
 {
     internal class StreamManager
     {
-        private long nextStreamIndex;
+        private long[] nextStreamIndex = new long[4];
         private QuicConnection connection;
         private long bidiLimitLocal;
         private long uniLimitLocal;
@@ -171,13 +171,13 @@ namespace TlsHandshake
         }
 
         /// <summary>
-        /// Each call uses a fresh index whatever the type. For example, index 3 as a
+        /// Each stream type has its own index. For example, index 3 as a
         /// server-initiated unidirectional stream gives (3 &lt;&lt; 2) + 1 + 2 = 15.
         /// </summary>
         private long NextStreamId(bool bidirectional, bool clientInitiated)
         {
             // The mask clears the sign bit in case the shift overflows, so ids stay non-negative.
-            long streamId = (nextStreamIndex << 2) & long.MaxValue;
+            long streamId = (nextStreamIndex[(clientInitiated ? 0 : 1) + (bidirectional ? 0 : 2)] << 2) & long.MaxValue;
             if (!clientInitiated)
             {
                 streamId += 1L;
@@ -186,7 +186,7 @@ namespace TlsHandshake
             {
                 streamId += 2L;
             }
-            nextStreamIndex += 1L;
+            nextStreamIndex[streamId & 3] += 1L;
             return streamId;
         }
     }
