@@ -4,7 +4,7 @@ namespace CertificateTools {
 	/// per direction.
 	/// </summary>
 	internal class StreamManager {
-		long nextStreamIndex = 0;
+		long[] nextStreamIndex = new long[4];
 
 		QuicConnection connection;
 
@@ -146,14 +146,14 @@ namespace CertificateTools {
 		/// the shifted value non-negative.
 		/// </summary>
 		long NextStreamId(bool e, bool o) {
-			long @as = (this.nextStreamIndex << 2) & long.MaxValue;
+			long @as = (this.nextStreamIndex[(o ? 0 : 1) + (e ? 0 : 2)] << 2) & long.MaxValue;
 			if (!o) {
 				@as++;
 			}
 			if (!e) {
 				@as += 2;
 			}
-			this.nextStreamIndex++;
+			this.nextStreamIndex[@as & 3]++;
 			return @as;
 		}
 	}
