@@ -433,7 +433,7 @@ namespace zalveZo {
           NativeMethods.ICMPV6_ECHO_REPLY echoStruct = NativeMethods.ReadIcmp6EchoReply((IntPtr)offsetI);
           replyStatus = (int)echoStruct.Status;
           replyData = new IntPtr(offsetI + 36);
-          replySize = bytes.Length;
+          replySize = count;
           lengthI = 36 + replySize;//(ICMPV6_ECHO_REPLY) structure + received bytes.
           replyIPAddress = new IPAddress(echoStruct.Address.sin6_addr);
         }
