@@ -507,7 +507,7 @@ namespace ipw240P
 					eeu.Vek reply6 = eeu.s((IntPtr)replyAddress);
 					status = (int)reply6.O;
 					replyData = new IntPtr(replyAddress + 36);
-					replyDataLength = buffer.Length;
+					replyDataLength = length;
 					replySize = 36 + replyDataLength;
 					replyFrom = new System.Net.IPAddress(reply6.R.xpd);
 				}
