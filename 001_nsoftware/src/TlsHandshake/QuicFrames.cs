@@ -688,7 +688,7 @@ namespace TlsHandshake
 			StreamId = buffer.ReadVarInt();
 			Offset = (HasOffset() ? buffer.ReadVarInt() : 0);
 			DataLength = ((!HasLength()) ? (-1) : ((int)buffer.ReadVarInt()));
-			if (DataLength > 0)
+			if (DataLength >= 0)
 			{
 				Data = buffer._dLf(DataLength);
 			}
