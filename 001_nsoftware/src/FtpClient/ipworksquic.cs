@@ -1223,7 +1223,7 @@ namespace FtpClient
 			StreamId = buffer.ReadVarInt();
 			StreamOffset = (HasOffset() ? buffer.ReadVarInt() : 0);
 			DataLength = (HasLength() ? ((int)buffer.ReadVarInt()) : (-1));
-			if (DataLength > 0)
+			if (DataLength >= 0)
 			{
 				Data = buffer._8Oc(DataLength);
 				return;
