@@ -866,6 +866,12 @@ namespace FtpClient
 				AckRanges[i * 2] = smallest;
 				AckRanges[i * 2 + 1] = largest;
 			}
+			if (FrameType == AckEcnFrameType)
+			{
+				buffer.ReadVarInt();
+				buffer.ReadVarInt();
+				buffer.ReadVarInt();
+			}
 		}
 
 		public override void Encode(QuicBuffer buffer)
