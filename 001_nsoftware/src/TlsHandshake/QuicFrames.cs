@@ -364,6 +364,12 @@ namespace TlsHandshake
 				AckRanges[i * 2] = smallest;
 				AckRanges[i * 2 + 1] = largest;
 			}
+			if (FrameType == AckEcnType)
+			{
+				buffer.ReadVarInt();
+				buffer.ReadVarInt();
+				buffer.ReadVarInt();
+			}
 		}
 
 				public override void Write(VarIntBuffer buffer)
