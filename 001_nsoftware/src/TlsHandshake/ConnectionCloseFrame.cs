@@ -61,9 +61,7 @@ namespace TlsHandshake {
 		}
 
 		public override void Write(VarIntBuffer buf) {
-			// A zero FrameType2 is always written as type 29 with no frame-type field, whatever
-			// FrameType holds.
-			if (FrameType2 == 0) {
+			if (FrameType == 29) {
 				buf._1Ed(29);
 				buf.WriteVarInt(ErrorCode);
 				buf.WriteBytesWithLength(Reason);
