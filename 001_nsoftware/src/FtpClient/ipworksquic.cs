@@ -1744,7 +1744,7 @@ namespace FtpClient
 
 		public override void Encode(QuicBuffer buffer)
 		{
-			if (FrameType2 == 0)
+			if (FrameType == 29)
 			{
 				buffer._Std(29);
 				buffer.WriteVarInt(ErrorCode);
