@@ -68,8 +68,8 @@ namespace TlsHandshake {
 				// needs 12000 acked bytes to reach 13200.
 				_bytesAcked = _bytesAcked + packet.Size;
 				if (_bytesAcked >= _congestionWindow) {
+					_bytesAcked = _bytesAcked - _congestionWindow;
 					_congestionWindow = _congestionWindow + _maxDatagramSize;
-					_bytesAcked = _bytesAcked - _maxDatagramSize;
 				}
 			}
 			await LogStateAsync("On packet acked").ConfigureAwait(false);
