@@ -177,14 +177,12 @@ namespace TlsHandshake {
 				_state = CongestionAvoidanceState;
 				// Implementations that do not wish to maintain fractions of the congestion window MAY instead maintain a packet-based ack counter
 				_ackedBytes += acknowledgedPacket._JU;
-				// Grows about one datagram per window of acknowledged bytes; with a 12000-byte
-				// window, 12000 acknowledged bytes add 1200 and leave 10800 in the counter.
+				// Grows one datagram per window of acknowledged bytes; with a 12000-byte window,
+				// 12000 acknowledged bytes add 1200 and leave 0 in the counter.
 				if (_ackedBytes >= _congestionWindow)
 				{
+					_ackedBytes -= _congestionWindow;
 					_congestionWindow += _maxDatagramSize;
-					// Subtracting one datagram rather than the whole window lets the counter stay
-					// large, so later acknowledgments can trigger growth again quickly.
-					_ackedBytes -= _maxDatagramSize;
 				}
 			}
 
