@@ -238,7 +238,7 @@ namespace TlsHandshake {
 			byte[] payload = SerializeFrames();
 			// The length field value is the frames plus the packet number bytes plus the 16-byte
 			// tag; for example, 100 + 1 + 16 = 117.
-			int pktLen = payload.Length + GetPacketNumberSize() + 16;
+			int pktLen = payload.Length + GetPacketNumberLength(PacketNumber, protector) + 16;
 			buf.WriteVarInt(pktLen);
 			try {
 				WriteProtectedPayload(buf, pos, payload, protector);
