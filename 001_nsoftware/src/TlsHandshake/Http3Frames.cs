@@ -578,7 +578,7 @@ namespace TlsHandshake {
         headers.Add(value);
       }
 
-      if (!usesDynamicTable && requiredInsertCount > 0) {
+      if (usesDynamicTable && requiredInsertCount > 0) {
         WriteInteger(decoderStream, 0x80, streamId, 7);
         await connection.LogAsync(3, "[Decoder Instruction]: Section Acknowledgement", "Info").ConfigureAwait(false);
       }
