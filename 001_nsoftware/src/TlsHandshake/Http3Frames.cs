@@ -285,7 +285,7 @@ namespace TlsHandshake {
     protected internal override void SerializePayload() {
       VarIntBuffer buffer = new VarIntBuffer();
       buffer.WriteVarInt(pushId);
-      buffer.WriteBytesWithLength(encodedFieldSection);
+      buffer._IhC(encodedFieldSection);
       StorePayload(buffer.ToArray());
     }
 
