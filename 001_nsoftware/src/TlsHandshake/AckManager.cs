@@ -88,7 +88,7 @@ namespace TlsHandshake {
 				result = null;
 			} else {
 				long now = Common.Clock.Now();
-				if (!waitForTimer || AckImmediate || AckAlarm != 0 && AckAlarm >= now) {
+				if (!waitForTimer || AckImmediate || AckAlarm != 0 && AckAlarm <= now) {
 					if (waitForTimer && !AckImmediate && AckAlarm != 0) {
 						await scheduler.LogAsync("Sending ACK because the ACK timer expired").ConfigureAwait(false);
 					}
