@@ -250,6 +250,7 @@ namespace TlsHandshake {
       try {
         await connection.LogInfoAsync("Sending Body", "Info").ConfigureAwait(false);
         int count;
+        bool finSent = false;
         // 5 MiB (5,242,880 bytes) per read, and so at most that much per DATA frame.
         byte[] buffer = new byte[1024 * 1024 * 5];
         while (0 < (count = await body.ReadAsyncRange(buffer, 0, buffer.Length).ConfigureAwait(false))) {
@@ -263,7 +264,14 @@ namespace TlsHandshake {
           // flags -1 omits the stream-type prefix. A read shorter than the buffer ends the stream:
           // a 12 MB body goes out as 5 MiB, 5 MiB and about 1.6 MiB frames, and only the last one
           // sets FIN.
-          await SendFrameAsync(streamId, frame, -1, count < buffer.Length).ConfigureAwait(false);
+          finSent = count < buffer.Length;
+          await SendFrameAsync(streamId, frame, -1, finSent).ConfigureAwait(false);
+        }
+        if (!finSent) {
+          // Nothing sent so far ended the stream, so an empty DATA frame ends it.
+          DataFrame lastFrame = new DataFrame();
+          lastFrame.SetData(new byte[0]);
+          await SendFrameAsync(streamId, lastFrame, -1, true).ConfigureAwait(false);
         }
       } catch (Exception ex) {
         // Any failure, including one from the body stream, comes out as code 151. The finally
@@ -443,6 +451,7 @@ namespace TlsHandshake {
     }
     // get the content-length if the content-length header field is received from the peer.
     private void ReadContentLength(ObjectList headers) {
+      contentLength = -1;
       for (int i = 0; i < headers.Count; i += 2) {
         if (StringUtil.EqualsIgnoreCase((string)headers[i], "content-length")) {
           // If the header repeats, the last value wins.
