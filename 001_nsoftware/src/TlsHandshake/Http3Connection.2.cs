@@ -199,6 +199,7 @@ namespace TlsHandshake
 				{
 					client._sKD("Sending Body", "Info");
 					int count;
+					bool finSent = false;
 					// The buffer holds 5 MiB (5 * 1024 * 1024 = 5242880 bytes). Each read is sent
 					// as one DATA frame.
 					byte[] buffer = new byte[5242880];
@@ -213,7 +214,15 @@ namespace TlsHandshake
 						// holds exactly count bytes.
 						frame._TCG(count == buffer.Length ? buffer : ByteArrayUtil._1gA(buffer, 0, count));
 						// A read shorter than the buffer sets end-of-stream on that frame.
-						await SendFrameAsync(streamId, frame, -1, count < buffer.Length);
+						finSent = count < buffer.Length;
+						await SendFrameAsync(streamId, frame, -1, finSent);
+					}
+					if (!finSent)
+					{
+						// Nothing sent so far ended the stream, so an empty DATA frame ends it.
+						_HfE lastFrame = new _HfE();
+						lastFrame._TCG(new byte[0]);
+						await SendFrameAsync(streamId, lastFrame, -1, true);
 					}
 				}
 				catch (System.Exception ex)
@@ -421,6 +430,7 @@ namespace TlsHandshake
 		}
 		private void ReadContentLength(ObjectList headers)
 		{
+			contentLength = -1L;
 			for (int index = 0; index < headers.Count; index += 2)
 			{
 				if (ByteArrayUtil._CkG((string)headers[index], "content-length"))
