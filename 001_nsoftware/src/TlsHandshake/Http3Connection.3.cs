@@ -198,6 +198,7 @@ namespace TlsHandshake
 				{
 					client._sKD("Sending Body", "Info");
 					int count;
+					bool finSent = false;
 					// The buffer holds 5 MiB (5 * 1024 * 1024 = 5242880 bytes), and each read
 					// becomes one DATA frame.
 					byte[] buffer = new byte[5242880];
@@ -212,7 +213,15 @@ namespace TlsHandshake
 						// frame carries exactly count bytes.
 						frame._TCG(count == buffer.Length ? buffer : ByteArrayUtil._1gA(buffer, 0, count));
 						// A read shorter than the buffer is sent with end-of-stream set.
-						await SendFrameAsync(streamId, frame, -1, count < buffer.Length);
+						finSent = count < buffer.Length;
+						await SendFrameAsync(streamId, frame, -1, finSent);
+					}
+					if (!finSent)
+					{
+						// Nothing sent so far ended the stream, so an empty DATA frame ends it.
+						_HfE lastFrame = new _HfE();
+						lastFrame._TCG(new byte[0]);
+						await SendFrameAsync(streamId, lastFrame, -1, true);
 					}
 				}
 				catch (System.Exception ex)
@@ -423,6 +432,7 @@ namespace TlsHandshake
 		}
 		private void ReadContentLength(ObjectList headers)
 		{
+			contentLength = -1L;
 			for (int index = 0; index < headers.Count; index += 2)
 			{
 				if (ByteArrayUtil._CkG((string)headers[index], "content-length"))
