@@ -144,8 +144,11 @@ namespace TlsHandshake
 					if (frame is StreamFrame streamFrame)
 					{
 						QuicStream stream = requestTracker.GetStream(streamFrame.StreamId);
-						stream.RequeueFrame(streamFrame);
-						TrackRequest(stream);
+						if (stream != null)
+						{
+							stream.RequeueFrame(streamFrame);
+							TrackRequest(stream);
+						}
 					}
 					else
 					{
