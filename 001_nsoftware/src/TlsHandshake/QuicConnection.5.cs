@@ -28,16 +28,13 @@ internal partial class QuicConnection : AsyncDataChannel {
 			InitialPacket initial = (InitialPacket)packet;
 			bufferPool.SetPeerConnectionId(initial.GetSourceConnectionId());
 		} else if (packet is RetryPacket) {
-			// The loss detector and peer id are replaced before the state check below, so they
-			// change even when the Retry is then rejected.
-			packetNumbers = new LossDetector2(this);
 			RetryPacket retry = (RetryPacket)packet;
-			bufferPool.SetPeerConnectionId(retry.GetSourceConnectionId());
 			// A Retry is accepted only in state 1; any later one closes the connection.
 			if (connectionState != 1) {
 				await CloseWithErrorAsync(ErrorStreamLimit, "Ignore duplicated RETRY packet.").ConfigureAwait(false);
 				return;
 			}
+			bufferPool.SetPeerConnectionId(retry.GetSourceConnectionId());
 			byte[] originalId = retry.GetOriginalDestinationId();
 			byte[] integrityTag = retry.GetIntegrityTag();
 			byte[] initialId = bufferPool.GetInitialConnectionId();
@@ -48,6 +45,7 @@ internal partial class QuicConnection : AsyncDataChannel {
 				LogMessage("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
 				return;
 			}
+			packetNumbers = new LossDetector2(this);
 			// The Retry token is kept and the state moves to 2 before ProcessDatagramAsync runs. A
 			// Retry carries no frames, so the method returns here.
 			emptyBuffer = retry.GetToken();
