@@ -170,7 +170,7 @@ internal partial class QuicConnection : AsyncDataChannel {
 				if (stream == null) {
 					if (requestTracker.IsClosedStream(streamFrame.StreamId)) {
 						await SendHandshakeDoneAsync("Recv STREAM frame for an old stream: " + streamFrame.StreamId.ToString() + ", ignore it").ConfigureAwait(false);
-						return;
+						break;
 					}
 					await SendHandshakeDoneAsync("Open stream: " + streamFrame.StreamId.ToString()).ConfigureAwait(false);
 					stream = requestTracker.CreateStream(streamFrame.StreamId);
