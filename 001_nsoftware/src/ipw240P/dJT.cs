@@ -891,13 +891,11 @@ namespace ipw240P
 						var stream = this.streams.J(streamFrame.f);
 						if (stream == null)
 						{
-							// A frame for a stream that was already closed is discarded. This
-							// return also skips the remaining frames and the ACK bookkeeping for
-							// the whole packet.
+							// A frame for a stream that was already closed is discarded.
 							if (this.streams.V(streamFrame.f))
 							{
 								this.o("Recv STREAM frame for an old stream: " + streamFrame.f.ToString() + ", ignore it");
-								return;
+								break;
 							}
 							this.o("Open stream: " + streamFrame.f.ToString());
 							stream = this.streams.b(streamFrame.f);
