@@ -714,11 +714,10 @@ namespace ipw240p
 
             Jsy tmpStream = this.streams.k(tmpFrame.zqn);
             if (tmpStream == null) {
-              // A frame for a stream that was already closed is ignored. The return skips the
-              // remaining frames and the ACK bookkeeping for this packet.
+              // A frame for a stream that was already closed is ignored.
               if (this.streams.w(tmpFrame.zqn)) {
                 this.eh("Recv STREAM frame for an old stream: " + tmpFrame.zqn + ", ignore it");
-                return;
+                break;
               } else {
                 this.eh("Open stream: " + tmpFrame.zqn);
                 tmpStream = this.streams.c(tmpFrame.zqn);
