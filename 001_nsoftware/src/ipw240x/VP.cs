@@ -526,11 +526,10 @@ namespace ipw240x
             VC streamFrame = (VC)frame;
             Cl stream = brd.YG(streamFrame.J);
             if (stream == null) {
-              // Frames for a stream that was already closed are not reopened. Note that this
-              // returns, which skips the remaining frames and the ACK bookkeeping for this packet.
+              // Frames for a stream that was already closed are not reopened.
               if (brd.YE(streamFrame.J)) {
                 L("Recv STREAM frame for an old stream: " + streamFrame.J + ", ignore it");
-                return;
+                break;
               }
               L("Open stream: " + streamFrame.J);
               stream = brd.YW(streamFrame.J);
