@@ -701,11 +701,7 @@ namespace ipw240P
 			}
 			else if (packet is dMu)
 			{
-				// A Retry resets the sent-packet tracker, because the Initial packets sent before
-				// it are answered by the Retry and must not be counted as lost.
-				this.sentPackets = new ddJ(this);
 				var retryPacket = (dMu) (packet);
-				this.connectionIds.s(((dMM) (retryPacket)).pB());
 				// Only the first Retry during connect is honored. Any later one is reported and
 				// dropped.
 				if (this.state != 1)
@@ -713,6 +709,7 @@ namespace ipw240P
 					this.P(1002, "Ignore duplicated RETRY packet.");
 					return;
 				}
+				this.connectionIds.s(((dMM) (retryPacket)).pB());
 				byte[] retryData = retryPacket.pB();
 				byte[] integrityTag = retryPacket.pE();
 				var originalConnectionId = this.connectionIds.c();
@@ -724,6 +721,9 @@ namespace ipw240P
 					this.AbortConnection("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
 					return;
 				}
+				// A Retry resets the sent-packet tracker, because the Initial packets sent before
+				// it are answered by the Retry and must not be counted as lost.
+				this.sentPackets = new ddJ(this);
 				// The token is attached to every later Initial, and state 2 makes u(null) resend
 				// the ClientHello.
 				this.retryToken = retryPacket.pp();
