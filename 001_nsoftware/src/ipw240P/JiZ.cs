@@ -525,12 +525,7 @@ namespace ipw240p
         Jsx initialPacket = (Jsx)packet;
         this.connectionIds.c(initialPacket.r());
       } else if (packet is JsM) {
-        // A Retry starts a new loss detector. Packet numbers and unacked packets from before the
-        // Retry are dropped, so the Initial sent again starts fresh.
-        this.lossDetector = new Jne(this);
-
         JsM retryPacket = (JsM)packet;
-        this.connectionIds.c(retryPacket.r());
 
         // Only the first Retry, received while still in state 1, is accepted. State 2 marks that a
         // Retry was handled.
@@ -538,6 +533,7 @@ namespace ipw240p
           this.I(1002, "Ignore duplicated RETRY packet.");
           return;
         }
+        this.connectionIds.c(retryPacket.r());
 
         byte[] tmpRETRYPseudoPacket = retryPacket.p();
         byte[] tmpRETRYIntegrityTag = retryPacket.M();
@@ -549,6 +545,10 @@ namespace ipw240p
           this.abort("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
           return;
         }
+
+        // A Retry starts a new loss detector. Packet numbers and unacked packets from before the
+        // Retry are dropped, so the Initial sent again starts fresh.
+        this.lossDetector = new Jne(this);
 
         // The token is carried in every later Initial packet, and the Initial flight is built and
         // queued again.
