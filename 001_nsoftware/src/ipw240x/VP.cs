@@ -401,13 +401,12 @@ namespace ipw240x
         // A Retry restarts loss recovery with a fresh state, and the original connection ID is
         // checked against the integrity tag. Only one Retry is accepted, and only while the state
         // is 1.
-        bre = new Va(this);
         wy retry = (wy)packet;
-        brc.r(retry.y());
         if (!(this.M == 1)) {
           S(1002, "Ignore duplicated RETRY packet.");
           return;
         }
+        brc.r(retry.y());
         byte[] retryData = retry.O();
         byte[] integrityTag = retry.w();
         byte[] originalId = brc.m();
@@ -416,6 +415,7 @@ namespace ipw240x
           AbortConnection("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
           return;
         }
+        bre = new Va(this);
         // The retry token is stored so that the rebuilt Initial packet carries it. State 2 makes
         // B(null) queue a new ClientHello.
         brs = retry.g();
