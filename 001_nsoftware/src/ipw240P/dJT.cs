@@ -1874,8 +1874,11 @@ namespace ipw240P
 						{
 							var streamFrame = (ddy) (frame);
 							var stream = this.streams.J(streamFrame.f);
-							stream.m(streamFrame);
-							this.QueueStream(stream);
+							if (stream != null)
+							{
+								stream.m(streamFrame);
+								this.QueueStream(stream);
+							}
 						}
 						else
 						{
