@@ -1653,8 +1653,10 @@ namespace ipw240p
               Jny streamFrame = (Jny)frame;
 
               Jsy tmpStream = this.streams.k(streamFrame.zqn);
-              tmpStream.O(streamFrame);
-              this.scheduleStream(tmpStream);
+              if (tmpStream != null) {
+                tmpStream.O(streamFrame);
+                this.scheduleStream(tmpStream);
+              }
             } else {
               this.pendingFrames.Add(frame);
             }
