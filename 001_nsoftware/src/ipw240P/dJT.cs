@@ -943,9 +943,10 @@ namespace ipw240P
 					{
 						var maxStreamData = (ddk) (frame);
 						var stream = this.streams.J(maxStreamData.X);
-						// No null check is made here. A MAX_STREAM_DATA for an unknown stream id
-						// throws.
-						stream.V().s(maxStreamData.c);
+						if (stream != null)
+						{
+							stream.V().s(maxStreamData.c);
+						}
 						break;
 					}
 					case 18:
