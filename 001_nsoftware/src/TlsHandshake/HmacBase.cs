@@ -185,7 +185,7 @@ namespace TlsHandshake {
          * @see #SetHashName
          * */
         public string HashName {
-            set { SetHashName(value); }
+            set { SetBlockSizeFor(value); SetHashName(value); SetKey(KeyValue); }
             get { return GetHashName(); }
         }
 
