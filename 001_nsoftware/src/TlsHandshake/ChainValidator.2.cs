@@ -210,8 +210,9 @@ namespace TlsHandshake
           // keyAlgorithm are compared as given, so callers must pass them already in lower case.
           string hashName = pair[0].Trim().ToLower(System.Globalization.CultureInfo.InvariantCulture);
           string keyName = pair[1].Trim().ToLower(System.Globalization.CultureInfo.InvariantCulture);
-          // Hash and key are matched independently across entries, so "sha256-dsa,md5-rsa" accepts
-          // sha256 with rsa even though no single entry names that pair.
+          // Hash and key must both match within the same entry.
+          hashMatched = false;
+          keyMatched = false;
           if (!hashMatched)
           {
             if (hashName.Equals("none") && hashName.Equals(hashAlgorithm))
