@@ -87,6 +87,8 @@ internal partial class CertificateHelper {
 			if (pair.Length == 2) {
 				string hashName = pair[0].Trim().ToLower(System.Globalization.CultureInfo.InvariantCulture);
 				string algorithmName = pair[1].Trim().ToLower(System.Globalization.CultureInfo.InvariantCulture);
+				hashOk = false;
+				algorithmOk = false;
 				if (!hashOk) {
 					if (hashName.Equals("none") && hashName.Equals(hash))
 						hashOk = true;
@@ -117,9 +119,7 @@ internal partial class CertificateHelper {
 					else if (algorithmName.Equals("all"))
 						algorithmOk = true;
 				}
-				// The hash and the algorithm are tracked separately, so they may be satisfied by
-				// different items. For "sha1-rsa,sha256-dsa", a sha256 RSA certificate passes,
-				// with its hash taken from the second item and its algorithm from the first.
+				// The hash and the algorithm must both match within the same item.
 				if (hashOk && algorithmOk)
 					break;
 			}
