@@ -818,6 +818,8 @@ namespace App.Cryptography {
 				if (parts.Length == 2) {
 					string hashName = parts[0].Trim().ToLower(CultureInfo.InvariantCulture);
 					string signatureName = parts[1].Trim().ToLower(CultureInfo.InvariantCulture);
+					hashAllowed = false;
+					signatureAllowed = false;
 					if (!hashAllowed) {
 						if (hashName.Equals("none") && hashName.Equals(hash)) {
 							hashAllowed = true;
