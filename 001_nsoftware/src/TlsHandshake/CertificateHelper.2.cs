@@ -422,6 +422,7 @@ namespace TlsHandshake
 		        else if (issuer.GetKeyAlgorithm() == 4)
 		        {
 			        certificate.DigestAlgorithm.Parameters.SetPresent(false);
+			        certificate.Signer.SignatureAlgorithm.Parameters.SetPresent(false);
 		        }
 		        // The issuer signs the encoding of the to-be-signed part, so every field of Signer
 		        // must be final before this call.
@@ -440,6 +441,7 @@ namespace TlsHandshake
 		        else if (key.IsEdDsa())
 		        {
 			        certificate.DigestAlgorithm.Parameters.SetPresent(false);
+			        certificate.Signer.SignatureAlgorithm.Parameters.SetPresent(false);
 		        }
 		        signature = MessageSigner.SignDataWithKey(key, certificate.Signer.Encode(), hashName, false, true, 1);
 	        }
