@@ -601,7 +601,7 @@ namespace TlsHandshake {
 		}
 
 		public static void Shake256Xor(byte[] output, int outputOffset, int outputLength, byte[] input, int inputOffset, int inputLength) {
-			KeccakSponge.Shake128(output, outputOffset, outputLength, input, inputOffset, inputLength);
+			KeccakSponge.Shake256(output, outputOffset, outputLength, input, inputOffset, inputLength);
 		}
 
 		public static void Shake256Hash(byte[] output, int outputOffset, int outputLength, byte[] input, int inputOffset, int inputLength) {
