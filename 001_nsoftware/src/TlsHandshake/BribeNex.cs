@@ -293,7 +293,7 @@ internal class UmacTransform {
   }
 
   private void PolyUpdate(byte[] data) {
-    UInt128Value marker = new UInt128Value(268435455uL);
+    UInt128Value marker = new UInt128Value(0xFFFFFFFFul);
     for (int i = 0; i < _streams; i = i + 1) {
       UInt128Value word = new UInt128Value(data, i * 8);
       // A word that matches the marker is fed as two steps: p64 - 1 first, then the word minus 59.
