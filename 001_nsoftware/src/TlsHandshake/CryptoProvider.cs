@@ -1890,9 +1890,8 @@ namespace TlsHandshake
       CryptoProvider r = new CryptoProvider();
       try
       {
-        // Always uses BLAKE2s whatever algorithm is passed, with outputBits setting the digest
-        // length.
-        r.SetBlake2Key("blake2s", key, outputBits);
+        // outputBits sets the digest length.
+        r.SetBlake2Key(algorithm, key, outputBits);
         r.AppendBlake2Data(data, true);
         return r.FinalizeBlake2();
       }
