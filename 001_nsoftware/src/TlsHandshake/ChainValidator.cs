@@ -227,6 +227,7 @@ namespace TlsHandshake {
             try {
                 int[] status = new int[1];
                 List<Certificate2> candidates = GetCrlPathCertificates();
+                if (candidates != null) candidates = new List<Certificate2>(candidates);
                 List<Certificate2> chain = BuildChain(certificate, candidates);
 
                 result = await EvaluateChainPolicyAsync(chain, status, messages, null).ConfigureAwait(false);
@@ -344,7 +345,7 @@ namespace TlsHandshake {
                         status[0] |= FlagTrustedRoot;
 
                         if (certStatus != null) {
-                            certStatus[i] |= RevocationFlagIgnore;
+                            certStatus[0] |= RevocationFlagIgnore;
                         }
                     }
                 }
@@ -609,7 +610,7 @@ namespace TlsHandshake {
                         throw new MailException(280, "CRL check failed: CRL is not supported by the certificate.");
                     }
 
-                    return;
+                    continue;
                 }
 
                 try {
