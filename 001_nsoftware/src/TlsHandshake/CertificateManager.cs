@@ -1301,6 +1301,7 @@ namespace TlsHandshake
 				_Fce();
 				enumFlags = 0u;
 				containerName = ReadNullTerminated(buffer);
+				length = buffer.Length - 1;
 				CryptoKeyContainer container = new CryptoKeyContainer();
 				try {
 					container.AcquireContextCore(cryptoProvider, containerName, 0u);
