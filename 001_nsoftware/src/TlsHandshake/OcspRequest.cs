@@ -17,7 +17,7 @@ namespace TlsHandshake
 		public const string NonceOid = "1.3.6.1.5.5.7.48.1.2";
 		private Certificate2 _signingCertificate;
 
-		public void SetSigningCertificate(Certificate2 certificate) { if (certificate.HasPrivateKey() && certificate.GetPemData().Length <= 0) throw new MailException(223, "Signing Certificate must have a private key "); _signingCertificate = certificate; }//signing certificate
+		public void SetSigningCertificate(Certificate2 certificate) { if (!certificate.HasPrivateKey() && certificate.GetPemData().Length <= 0) throw new MailException(223, "Signing Certificate must have a private key "); _signingCertificate = certificate; }//signing certificate
 
 		public Certificate2 GetSigningCertificate() { return _signingCertificate; }
 
