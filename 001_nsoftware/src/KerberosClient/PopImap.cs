@@ -184,7 +184,7 @@ namespace KerberosClient {
 
 		private Certificate _signingCert;
 		public void SetSigningCertificate(Certificate cert) {
-			if (cert.HasPrivateKey() && (cert.GetPemCertificate().Length <= 0))
+			if (!cert.HasPrivateKey() && (cert.GetPemCertificate().Length <= 0))
 				throw new MailException(223, "Signing Certificate must have a private key ");
 			_signingCert = cert; 
 		}
