@@ -720,6 +720,7 @@ namespace TlsHandshake {
 
 			
 			public override void SetNonce(byte[] nonce, byte[] associatedData, byte[] tag, int cbit) {
+				this.state.tag = tag;
 				GcmCore.InitializeState(this.state, false, key, nonce, associatedData, cbit);
 			}
 
@@ -755,10 +756,12 @@ namespace TlsHandshake {
 				// Decryption runs before this check, but rgbOut is returned only when every
 				// computed tag byte matches. Any mismatch throws code 2001, the same as a length
 				// mismatch.
+				int diff = 0;
 				for(int i = 0; i < state.tagSize; i++) {
-					if(tag[i] != state.tag[i]) {
-						throw new MailException(2001, msg);
-					}
+					diff |= tag[i] ^ state.tag[i];
+				}
+				if(diff != 0) {
+					throw new MailException(2001, msg);
 				}
 
 				return rgbOut;
