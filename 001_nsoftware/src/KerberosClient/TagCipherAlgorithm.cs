@@ -132,8 +132,7 @@ internal class TagCipherAlgorithm : AuthenticatedCipherBase
         }
         public override void SetParameters(byte[] nonce, byte[] associatedData, byte[] tag, int tagSizeBits)
         {
-            // The new tag argument is not stored here; the previous state.tag stays the expected
-            // tag unless SetTag is called.
+            state.tag = tag;
             TagCipherCore.Initialize(state, false, key, nonce, associatedData, tagSizeBits);
         }
         protected override void ResetBlock()
@@ -167,12 +166,14 @@ internal class TagCipherAlgorithm : AuthenticatedCipherBase
             TagCipherCore.Finish(state, output, computedTag);
 
             // Plaintext is returned only when every byte of the tag matches.
+            int diff = 0;
             for (int i = 0; i < state.tagSize; i++)
             {
-                if (computedTag[i] != state.tag[i])
-                {
-                    throw new MailException(2001, errorMessage);
-                }
+                diff |= computedTag[i] ^ state.tag[i];
+            }
+            if (diff != 0)
+            {
+                throw new MailException(2001, errorMessage);
             }
             return output;
         }
