@@ -195,13 +195,14 @@ internal class GcmAlgorithm : AuthenticatedCipherBase
 
             byte[] computedTag = new byte[tag.Length];
             GcmEngine.ComputeTag(state, computedTag);
-            // Comparison stops at the first differing byte.
+            int diff = 0;
             for (int i = 0; i < tag.Length; i++)
             {
-                if (computedTag[i] != tag[i])
-                {
-                    throw new MailException(2001, errorMessage);
-                }
+                diff |= computedTag[i] ^ tag[i];
+            }
+            if (diff != 0)
+            {
+                throw new MailException(2001, errorMessage);
             }
             return result;
         }
