@@ -1313,6 +1313,9 @@ namespace FtpClient
 	  return;
 	}
 
+      if (EncryptionPassword.Length () == 0)
+	throw new OAuthException (ErrorMissingValue, "EncryptionPassword must be set unless both EncryptionKey and EncryptionIV are specified.");
+
       // KDF 0 is rejected in FIPS mode before any derivation takes place.
       if (Defaults.FipsMode && EncryptionPasswordKdf == 0)
 	throw new OAuthException (ErrorCrypto, "The specified EncryptionPasswordKDF is not FIPS compliant.");
@@ -1740,6 +1743,9 @@ namespace FtpClient
 	      try
 		{
 		  int read = await stream.ReadAsync (chunk.GetBuffer (), size - remaining, remaining);
+
+		  if (read <= 0)
+		    throw new IOException ("Unexpected end of data.");
 
 		  remaining -= read;
 		}
