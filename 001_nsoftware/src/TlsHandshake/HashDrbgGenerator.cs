@@ -63,6 +63,13 @@ namespace TlsHandshake {
 
         public override void GetNonZeroBytes(byte[] data) {
             GetBytes(data);
+            byte[] one = new byte[1];
+            for (int i = 0; i < data.Length; i++) {
+                while (data[i] == 0) {
+                    GetBytes(one);
+                    data[i] = one[0];
+                }
+            }
         }
 
         public override void GetBytes(byte[] data) {
