@@ -658,6 +658,10 @@ namespace ipw240p {
         return;
       }
 
+      if (encryptionPassword.dL() == 0) {
+        throw new dqJ(604, "EncryptionPassword must be set unless both EncryptionKey and EncryptionIV are specified.");
+      }
+
       if (dof.X && encryptionPasswordKdf == 0) // FIPS140-2 compliance
       {
         throw new dqJ(601, "The specified EncryptionPasswordKDF is not FIPS compliant.");
@@ -892,7 +896,9 @@ namespace ipw240p {
         int remaining = count;
         while (remaining > 0) {
           try {
-            remaining -= stream.LG(readBuffer.w(), count - remaining, remaining);
+            int read = stream.LG(readBuffer.w(), count - remaining, remaining);
+            if (read <= 0) throw new IOException("Unexpected end of data.");
+            remaining -= read;
           }
           catch (IOException exc) {
             readBuffer.s();
