@@ -254,6 +254,10 @@ namespace FtpClient
 						record.SetMessage(message);
 						OnError(UnreachableErrorCode, message);
 					}
+					else if (_hopStates[_currentHop] == StateIdle)
+					{
+						_resolvedCount++;
+					}
 					BeginHop(_currentHop, record.GetHost(), record.GetElapsed());
 					_currentHop++;
 				}
