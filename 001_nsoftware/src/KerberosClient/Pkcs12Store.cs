@@ -226,7 +226,10 @@ namespace KerberosClient
 				}
 			}
 
-			// If nothing matches, desiredCertInfo is null here and this line throws.
+			if (desiredCertInfo == null)
+			{
+				return "";
+			}
 			return CertificateStoreBase.GetIssuerSerialRaw(desiredCertInfo.Certificate);
 		}
 
@@ -455,9 +458,7 @@ namespace KerberosClient
 
 			try
 			{
-				// Pkcs8Key is used directly, so an entry that holds only KeyInfo makes this throw,
-				// and it is reported as a parse error.
-				byte[] outerPrivateKeyInfoBytesi = BuildPrivateKeyInfo(keyInfoi.Pkcs8Key.Encode());
+				byte[] outerPrivateKeyInfoBytesi = keyInfoi.Pkcs8Key != null ? BuildPrivateKeyInfo(keyInfoi.Pkcs8Key.Encode()) : BuildPrivateKeyInfoFromPlain(keyInfoi.KeyInfo.Encode());
 				// keyAlgorithmOid is set as a side effect of BuildPrivateKeyInfo; any algorithm
 				// outside this list gives "".
 				if (keyAlgorithmOid.Equals("1.2.840.113549.1.1.1") == true || keyAlgorithmOid.Equals("1.2.840.10040.4.1") == true ||
@@ -481,7 +482,11 @@ namespace KerberosClient
 			{
 				privateKeyInfoPlainBytesi = DecryptPrivateKeyInfo(privateKeyInfoStreami);
 			}
+			return BuildPrivateKeyInfoFromPlain(privateKeyInfoPlainBytesi);
+		}
 
+		private byte[] BuildPrivateKeyInfoFromPlain(byte[] privateKeyInfoPlainBytesi)
+		{
 			PrivateKeyInfoAsn privateKeyInfoi = new PrivateKeyInfoAsn();
 			privateKeyInfoi.Decode(privateKeyInfoPlainBytesi);
 				
@@ -594,7 +599,7 @@ namespace KerberosClient
 				KeyEntry firstKeyInfo = (KeyEntry)keyEntries[0];
 				PlainKeyBag outerPrivateKeyInfo = firstKeyInfo.Pkcs8Key;
 
-				byte[] innerPrivateKeyInfoBytes = DecryptPrivateKeyInfo(outerPrivateKeyInfo.Encode());
+				byte[] innerPrivateKeyInfoBytes = outerPrivateKeyInfo != null ? DecryptPrivateKeyInfo(outerPrivateKeyInfo.Encode()) : firstKeyInfo.KeyInfo.Encode();
 
 				PrivateKeyInfoAsn privateKeyInfo = new PrivateKeyInfoAsn();
 				privateKeyInfo.Decode(innerPrivateKeyInfoBytes);
@@ -640,6 +645,7 @@ namespace KerberosClient
 				else if (desiredKeyInfo.KeyInfo != null)
 				{
 					privateKeyInfo = desiredKeyInfo.KeyInfo;
+					innerPrivateKeyInfoBytes = desiredKeyInfo.KeyInfo.Encode();
 				}
 
                 // A KeyInfo entry is used as is; otherwise the decrypted bytes are decoded.
