@@ -241,6 +241,10 @@ namespace TlsHandshake
         }
       }
 
+      if (v0_certFound == null)
+      {
+        return "";
+      }
       return ManagedStore._blc(v0_certFound._xiH);
     }
 
@@ -489,7 +493,7 @@ namespace TlsHandshake
       {
         // BuildPrivateKeyInfo sets _keyAlgorithmOid, so it must run before the algorithm check
         // below.
-        byte[] v0_enc = this.BuildPrivateKeyInfo(v0_ppkd.PrivateKey._PTH());
+        byte[] v0_enc = v0_ppkd.PrivateKey != null ? this.BuildPrivateKeyInfo(v0_ppkd.PrivateKey._PTH()) : this.BuildPrivateKeyInfoFromPlain(v0_ppkd.EncryptedKey._PTH());
 
         // The result is unencrypted PKCS #8, hence the "PRIVATE KEY" label. An unlisted algorithm
         // yields "" rather than an error.
@@ -522,7 +526,11 @@ namespace TlsHandshake
       {
         v0_pki = this.DecryptPrivateKeyInfo(v0_ppk);
       }
+      return this.BuildPrivateKeyInfoFromPlain(v0_pki);
+    }
 
+    private byte[] BuildPrivateKeyInfoFromPlain(byte[] v0_pki)
+    {
       PrivateKeyInfoDocument v0_pk = new PrivateKeyInfoDocument();
       v0_pk._ndg(v0_pki);
 
@@ -633,7 +641,7 @@ namespace TlsHandshake
       if (this._privateKeys.Count > 0)
       {
         Pkcs8KeyBag v0_ppk = ((KeyEntry)this._privateKeys[0]).PrivateKey;
-        byte[] v0_pki = this.DecryptPrivateKeyInfo(v0_ppk._PTH());
+        byte[] v0_pki = v0_ppk != null ? this.DecryptPrivateKeyInfo(v0_ppk._PTH()) : ((KeyEntry)this._privateKeys[0]).EncryptedKey._PTH();
         PrivateKeyInfoDocument v0_pk = new PrivateKeyInfoDocument();
         v0_pk._ndg(v0_pki);
 
@@ -681,6 +689,7 @@ namespace TlsHandshake
         else if (v0_ppkd.EncryptedKey != null)
         {
           v0_pk = v0_ppkd.EncryptedKey;
+          v0_pki = v0_ppkd.EncryptedKey._PTH();
         }
 
         if (v0_pk == null)
