@@ -610,15 +610,15 @@ namespace TlsHandshake
 			RSAParameters parameters = new RSAParameters
 			{
 				Modulus = _modulus._eYA(),
-				Exponent = ByteUtils._XXD(_publicExponent),
-				P = ByteUtils._XXD(_p),
-				Q = ByteUtils._XXD(_q),
-				DP = ByteUtils._XXD(_dp),
-				DQ = ByteUtils._XXD(_dq),
-				InverseQ = ByteUtils._XXD(_inverseQ)
+				Exponent = ByteUtils._XXD(_publicExponent)
 			};
 			if (includePrivateParameters)
 			{
+				parameters.P = ByteUtils._XXD(_p);
+				parameters.Q = ByteUtils._XXD(_q);
+				parameters.DP = ByteUtils._XXD(_dp);
+				parameters.DQ = ByteUtils._XXD(_dq);
+				parameters.InverseQ = ByteUtils._XXD(_inverseQ);
 				parameters.D = ByteUtils._XXD(_privateExponent);
 			}
 			return parameters;
@@ -666,6 +666,11 @@ namespace TlsHandshake
 			_modulus = modulus;
 			_publicExponent = exponent;
 			_privateExponent = d;
+			_p = null;
+			_q = null;
+			_dp = null;
+			_dq = null;
+			_inverseQ = null;
 			if (parameters.P != null && parameters.P.Length != 0)
 			{
 				_p = new BigNumber(1, parameters.P);
