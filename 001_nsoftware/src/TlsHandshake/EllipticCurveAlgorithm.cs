@@ -538,7 +538,7 @@ namespace TlsHandshake {
         if (curve._xvF > 1) {
           FieldElement original = new FieldElement();
           FieldElement._el(ref original, scalar);
-          for (int i = 2; i < curve._xvF; i++) {
+          for (int i = 2; i <= curve._xvF; i++) {
             FieldElement._d7I(scalar, original, scalar);
           }
         }
@@ -563,7 +563,7 @@ namespace TlsHandshake {
         Array.Copy(s, s.Length - z, o[0], 0, z);
       }
       else {
-        o[0] = s;
+        o[0] = ScalarLadder._fYc(x, z);
       }
       o[1] = ScalarLadder._fYc(y, z);
       return o;
@@ -693,7 +693,7 @@ namespace TlsHandshake {
       int maxWrittenBytes;
 
       if (hasKeyHeader) {
-        maxWrittenBytes = _keyHeader.Length + (size / keyLth) * keyLth;
+        maxWrittenBytes = _keyHeader.Length + ((size + prependLength) / keyLth) * keyLth;
       }
       else {
         maxWrittenBytes = (size + prependLength) / keyLth * keyLth;
