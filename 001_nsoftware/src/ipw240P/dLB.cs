@@ -560,7 +560,7 @@ namespace ipw240P {
 			if (useCofactor && curve.urd > 1) {
 				MJe original = new MJe();
 				MJe.z(ref original, scalar);
-				for (int index = 2; index < curve.urd; index++) {
+				for (int index = 2; index <= curve.urd; index++) {
 					MJe.s(scalar, original, scalar);
 				}
 			}
@@ -587,7 +587,7 @@ namespace ipw240P {
 				Array.Copy(xResult, xResult.Length-fieldLength, result[0], 0, fieldLength);
 			}
 			else {
-				result[0] = xResult;
+				result[0] = dzd.t(resultX, fieldLength);
 			}
 			result[1] = dzd.t(resultY, fieldLength);
 			return result;
