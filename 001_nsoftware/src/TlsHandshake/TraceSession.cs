@@ -405,7 +405,7 @@ namespace TlsHandshake
 						await RaiseErrorAsync(TimeoutErrorCode, message, GetCancellationToken());
 						// A timed-out hop has an empty name, so no lookup is started for it. It is
 						// counted finished here instead.
-						finishedHops++;
+						Interlocked.Increment(ref finishedHops);
 					}
 					else if (hopStatus[currentHop] == StatusUnreachable)
 					{
@@ -413,6 +413,10 @@ namespace TlsHandshake
 						record.SetRevision(UnreachableErrorCode);
 						record.SetNotes(message);
 						await RaiseErrorAsync(UnreachableErrorCode, message, GetCancellationToken());
+					}
+					else if (hopStatus[currentHop] == StatusIdle)
+					{
+						Interlocked.Increment(ref finishedHops);
 					}
 					await ProbeHopAsync(currentHop, record.GetName(), record.GetCount());
 					currentHop++;
@@ -457,7 +461,7 @@ namespace TlsHandshake
 				// Hop numbers are reported 1-based.
 				await RaiseHopResolvedAsync(hopIndex + 1, 0, record.GetTitle(), GetCancellationToken());
 			}
-			finishedHops++;
+			Interlocked.Increment(ref finishedHops);
 		}
 		internal async Task ProbeHopAsync(int hopNumber, string address, int roundTrip)
 		{
