@@ -1199,6 +1199,10 @@ namespace TlsHandshake
       }
       else
       {
+        if (this.EncryptionPassword.Length() == 0)
+        {
+          throw new MailException(ErrorNullArgument, "EncryptionPassword must be set unless both EncryptionKey and EncryptionIV are specified.");
+        }
         if (LicenseChecker.FipsMode)
         {
           if (this.EncryptionPasswordKdf == KdfPbkdf2)
@@ -1582,6 +1586,11 @@ namespace TlsHandshake
         try
         {
           int read = await stream.ReadAsyncRange(chunk.GetBuffer(), size - remaining, remaining).ConfigureAwait(false);
+
+          if (read <= 0)
+          {
+            throw new IOException("Unexpected end of data.");
+          }
 
           remaining = remaining - read;
         }
