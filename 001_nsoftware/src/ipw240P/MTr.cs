@@ -1091,7 +1091,9 @@ namespace ipw240P
 				{
 					try
 					{
-						left -= stream.Br(data.k(), size - left, left);
+						int read = stream.Br(data.k(), size - left, left);
+						if (read <= 0) throw new System.IO.IOException("Unexpected end of data.");
+						left -= read;
 					}
 					catch (System.IO.IOException e)
 					{
