@@ -1128,6 +1128,7 @@ namespace ipw240T {
 						// The read can return fewer bytes than asked, so the loop continues at the
 						// offset already filled until the whole fragment is read.
 						int read = await encryptor.b(input.x(), length - remaining, remaining);
+						if (read <= 0) throw new System.IO.IOException("Unexpected end of data.");
 						remaining = toRead - read;
 					} catch (System.IO.IOException ex) {
 						input.S();
