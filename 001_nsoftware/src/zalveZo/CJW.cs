@@ -1249,6 +1249,7 @@ internal abstract class CJW : uX {
 					// The read offset is iRL - remaining, so short reads fill the buffer
 					// contiguously until the whole fragment is read.
 					int count = await IS.qq(dU.X(), iRL - remaining, remaining);
+					if (count <= 0) throw new IOException("Unexpected end of data.");
 					remaining = remaining - count;
 				}
 				catch (IOException ex)
