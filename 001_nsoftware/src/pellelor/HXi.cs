@@ -231,6 +231,8 @@ namespace pellelor {
                             entry.cZ(17303);
                             entry.Ni(message);
                             pF(17303, message);
+                        } else if (hopStates[currentHop] == 0) {
+                            completedCount++;
                         }
                         J(currentHop, entry.J(), entry.E());
                     }
