@@ -244,6 +244,8 @@ namespace ipw240P {
                             hop.l(17303);
                             hop.b(message);
                             FireError(17303, message);
+                        } else if (hopStatus[currentHop] == 0) {
+                            resolvedCount++;
                         }	// if
                         q(currentHop, hop.g(), hop.Y());
                     }	// lock
