@@ -288,6 +288,10 @@ namespace ipw240x
                             hop.r(message);
                             Q(17303, message);
                         }
+                        else if (this.hopStates[currentHop] == 0)
+                        {
+                            finishedCount++;
+                        }
                         w(currentHop, hop.c(), hop.N());
                     }
                 }
