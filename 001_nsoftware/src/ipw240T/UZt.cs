@@ -234,6 +234,8 @@ internal sealed class UZt : UZv {
 						hop.N(17303);
 						hop.x(message);
 						this.et(17303, message);
+					} else if (this.hopStatus[this.currentHop] == 0) {
+						this.resolvedCount++;
 					}
 					this.i(this.currentHop, hop.b(), hop.F());
 				}
