@@ -267,6 +267,10 @@ namespace zalveZo
 							hop.e(hopDescription);
 							tI(17303, hopDescription);
 						}
+						else if (hopStatus[currentHop] == 0)
+						{
+							completedHops++;
+						}
 						// A timed-out hop still fires its event with an empty address and a time
 						// of -1.
 						p(currentHop, hop.l(), hop.y());
