@@ -299,6 +299,10 @@ namespace ipw240p
 							item.v(emsg);
 							WX(17303, emsg);
 						}
+						else if (m_iThreadStatus[m_iCurrentHop] == 0) 
+						{
+							m_iTimerCounter += 1;
+						}
 
 						M(m_iCurrentHop, item.s(), item.B());
 					}
