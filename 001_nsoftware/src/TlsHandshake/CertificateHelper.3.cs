@@ -49,6 +49,7 @@ for(int i=0;i<entries.Length;i++){
 string[]pair=StringUtil.Split(entries[i],"-",true,true);
 if(pair.Length==2){string hashName=pair[0].Trim().ToLower(System.Globalization.CultureInfo.InvariantCulture);
 string signatureName=pair[1].Trim().ToLower(System.Globalization.CultureInfo.InvariantCulture);
+hashOk=false;signatureOk=false;
 if(!hashOk){if(hashName.Equals("none")&&hashName.Equals(hash))hashOk=true;
 else if(hashName.Equals("md5")&&hashName.Equals(hash))hashOk=true;
 else if(hashName.Equals("sha1")&&hashName.Equals(hash))hashOk=true;
@@ -62,8 +63,7 @@ else if(signatureName.Equals("rsa")&&signatureName.Equals(signature))signatureOk
 else if(signatureName.Equals("dsa")&&signatureName.Equals(signature))signatureOk=true;
 else if(signatureName.Equals("ecdsa")&&signatureName.Equals(signature))signatureOk=true;
 else if(signatureName.Equals("all"))signatureOk=true;}
-// The hash and the signature are tracked separately, so they may be satisfied by different
-// entries. With "sha1-dsa,sha256-rsa", a sha256/dsa certificate passes. Entries that do not split
+// The hash and the signature must both match within the same entry. Entries that do not split
 // into exactly two parts are ignored, and "all" on either side accepts any value.
 if(hashOk&signatureOk)break;
 }
