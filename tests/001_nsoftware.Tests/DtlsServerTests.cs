@@ -76,6 +76,35 @@ public class DtlsServerTests {
     } finally { client.Disconnect(); server.ShutdownProtocol(); }
   }
 
+  // A PFX whose key sits in a plain (unencrypted) key bag, as a PKCS#12 saved without a password has it.
+  [Fact]
+  public void ServerWithPlainKeyBagPfxExchangesDatagrams() {
+    RsaKeyPairGenerator g = new RsaKeyPairGenerator(); g.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
+    AsymmetricCipherKeyPair kp = g.GenerateKeyPair();
+    X509V3CertificateGenerator cg = new X509V3CertificateGenerator();
+    X509Name name = new X509Name("CN=localhost");
+    cg.SetSerialNumber(BigInteger.One); cg.SetIssuerDN(name); cg.SetSubjectDN(name); cg.SetPublicKey(kp.Public);
+    cg.SetNotBefore(DateTime.UtcNow.AddDays(-1)); cg.SetNotAfter(DateTime.UtcNow.AddDays(1));
+    Org.BouncyCastle.Pkcs.Pkcs12Store store = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder().Build();
+    store.SetKeyEntry("k", new Org.BouncyCastle.Pkcs.AsymmetricKeyEntry(kp.Private),
+      new[] { new Org.BouncyCastle.Pkcs.X509CertificateEntry(cg.Generate(new Asn1SignatureFactory("SHA256WITHRSA", kp.Private))) });
+    MemoryStream pfx = new MemoryStream(); store.Save(pfx, null, new SecureRandom());
+
+    Ev ev = new Ev();
+    SocketConnection server = new SocketConnection(ev, new object());
+    server.SetLocalHost("127.0.0.1");
+    server.SetServerCertificate(new Certificate2(3, pfx.ToArray(), "", "*"));
+    server.EnableProtocol();
+    SingleConnectionServer client = new SingleConnectionServer(ev, new object());
+    try {
+      client.SetRemoteHost("127.0.0.1"); client.SetRemotePort(server.GetLocalPort()); client.SetTimeout(10);
+      client.Connect();
+      client.SendBytes(Encoding.ASCII.GetBytes("ping"));
+      for (int i = 0; i < 100 && !ev.Received.Contains("s:ping"); i++) Thread.Sleep(50);
+      Assert.True(ev.Received == "s:ping", ev.Received + "\n" + ev.Log);
+    } finally { client.Disconnect(); server.ShutdownProtocol(); }
+  }
+
   [Fact]
   public void ServerReportsGarbageFromUnknownPeer() {
     Ev ev = new Ev();
