@@ -6,7 +6,7 @@ using Xunit;
 
 // The asynchronous CertMgr component's engine (AsyncCertificateManager, created in the component's constructor
 // behind the licence check): a self-signed certificate created into a PFX blob store and listed back from it;
-// a malformed certificate request.
+// an Ed25519 self-signed certificate; a malformed certificate request.
 public class AsyncCertMgrTests {
 	class Sink : CertificateEventSink {
 		public readonly List<string> Listed = new List<string>();
@@ -28,6 +28,19 @@ public class AsyncCertMgrTests {
 		Assert.True(m.GetStoreContent().Length > 100);
 		await m.ListPkcs11SlotsAsync();
 		Assert.Equal(new[] { "CN=a9 test True" }, sink.Listed);
+	}
+
+	// RFC 5280 4.1.1.2: the outer signatureAlgorithm equals the TBS signature field; RFC 8410 leaves EdDSA
+	// parameters absent in both.
+	[Fact]
+	public async Task CreatesEd25519CertificateWithMatchingSignatureAlgorithms() {
+		AsyncCertificateManager m = new AsyncCertificateManager(new Sink(), new EventCallRunner(new AsyncReentrantLock()));
+		m.SetStoreType(3); m.SetPassword("pw");
+		await m.ConfigAsync("CertPublicKeyAlgorithm=Ed25519");
+		await m.CreateCertificateAsync("CN=ed test", 7);
+		Org.BouncyCastle.Asn1.X509.X509CertificateStructure c =
+			new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(m.GetCertificate().GetCertificateBytes()).CertificateStructure;
+		Assert.Equal(c.SignatureAlgorithm.GetEncoded(), c.TbsCertificate.Signature.GetEncoded());
 	}
 
 	[Fact]
