@@ -619,10 +619,21 @@ namespace CertificateTools
                         OnCertificate(new FrameBuffer(h.Body));
                     }
 
+                    if (requireClientCertificate && !pendingSession.ReadState.Cipher.IsAnonymous() && (pendingSession.PeerCertificate == null))
+                    {
+                        SendAlert(2, 40);
+                        throw new NativeException(ErrInvalidState, "Client did not send any certificates and SSLAuthenticateClients is true");
+                    }
+
                     OnClientKeyExchange(new FrameBuffer(h.Body));
 
                     r = ReadRecord();
                     if ((r.ContentType != ContentHandshake) && (r.ContentType != ContentChangeCipherSpec))
+                    {
+                        throw new NativeException(ErrInvalidState, "Invalid record is received");
+                    }
+
+                    if ((r.ContentType == ContentChangeCipherSpec) && (pendingSession.PeerCertificate != null))
                     {
                         throw new NativeException(ErrInvalidState, "Invalid record is received");
                     }
