@@ -1356,7 +1356,7 @@ namespace CertificateTools
                 if (!currentSession.ReadState.Cipher.IsStream())
                 {
                     if (currentSession.ChecksPadding()) {
-                        for (int i = (totalLen - 2); i > (totalLen - 1 - pad); i--) {
+                        for (int i = (totalLen - 2); i >= (totalLen - 1 - pad); i--) {
                             if (plaintext[i] != (byte) pad) {
                                 throw new NativeException(286, "Invalid padding found in encrypted packet");
                             }
