@@ -981,7 +981,7 @@ namespace FtpClient
         {
           if (currentParams.ChecksPadding())
           {
-            for (Int32 r = u - 2; r > u - 1 - w; r--)
+            for (Int32 r = u - 2; r >= u - 1 - w; r--)
             {
               if (j[r] != (Byte)w)
               {
