@@ -146,7 +146,7 @@ namespace TlsHandshake
 				byte[] mac = ComputeMac(securityParameters.ReadCipher, decrypted, offset, dataEnd - offset, sequence, contentType);
 				if (!securityParameters.ReadCipher.Cipher.IsStream() && securityParameters.ChecksPaddingBytes())
 				{
-					for (int index = decryptedLength - 2; index > decryptedLength - 1 - padding; index--)
+					for (int index = decryptedLength - 2; index >= decryptedLength - 1 - padding; index--)
 					{
 						if (decrypted[index] != (byte)padding)
 						{
