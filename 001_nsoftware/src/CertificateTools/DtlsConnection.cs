@@ -2033,15 +2033,23 @@ namespace CertificateTools
                         }
                     }
 
-                    if (ske.SignatureAlgorithm == 513)
+                    if (ske.SignatureAlgorithm == 513 || ske.SignatureAlgorithm == 514)
                     {
                         m = "SHA1";
                     }
-                    else if (ske.SignatureAlgorithm == 1025)
+                    else if (ske.SignatureAlgorithm == 770)
+                    {
+                        m = "SHA224";
+                    }
+                    else if (ske.SignatureAlgorithm == 1025 || ske.SignatureAlgorithm == 1026)
                     {
                         m = "SHA256";
                     }
-                    else if (ske.SignatureAlgorithm == 1537)
+                    else if (ske.SignatureAlgorithm == 1281 || ske.SignatureAlgorithm == 1282)
+                    {
+                        m = "SHA384";
+                    }
+                    else if (ske.SignatureAlgorithm == 1537 || ske.SignatureAlgorithm == 1538)
                     {
                         m = "SHA512";
                     }
