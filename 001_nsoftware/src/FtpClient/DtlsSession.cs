@@ -1563,15 +1563,23 @@ namespace FtpClient
                 f = "SHA256";
                 if (pendingParams.PrfHash == 2) { f = "SHA384"; }
               }
-              if (i.SignatureAlgorithm == 513)
+              if (i.SignatureAlgorithm == 513 || i.SignatureAlgorithm == 514)
               {
                 f = "SHA1";
               }
-              else if (i.SignatureAlgorithm == 1025)
+              else if (i.SignatureAlgorithm == 770)
+              {
+                f = "SHA224";
+              }
+              else if (i.SignatureAlgorithm == 1025 || i.SignatureAlgorithm == 1026)
               {
                 f = "SHA256";
               }
-              else if (i.SignatureAlgorithm == 1537)
+              else if (i.SignatureAlgorithm == 1281 || i.SignatureAlgorithm == 1282)
+              {
+                f = "SHA384";
+              }
+              else if (i.SignatureAlgorithm == 1537 || i.SignatureAlgorithm == 1538)
               {
                 f = "SHA512";
               }
