@@ -175,11 +175,15 @@ namespace TlsHandshake {
                             hashName = "SHA384";
                         }
                     }
-                    if (signatureAlgorithm == 513) {
+                    if (signatureAlgorithm == 513 || signatureAlgorithm == 514) {
                         hashName = "SHA1";
-                    } else if (signatureAlgorithm == 1025) {
+                    } else if (signatureAlgorithm == 770) {
+                        hashName = "SHA224";
+                    } else if (signatureAlgorithm == 1025 || signatureAlgorithm == 1026) {
                         hashName = "SHA256";
-                    } else if (signatureAlgorithm == 1537) {
+                    } else if (signatureAlgorithm == 1281 || signatureAlgorithm == 1282) {
+                        hashName = "SHA384";
+                    } else if (signatureAlgorithm == 1537 || signatureAlgorithm == 1538) {
                         hashName = "SHA512";
                     } else if (signatureAlgorithm == 2052 || signatureAlgorithm == 2057) {
                         hashName = "SHA256";
