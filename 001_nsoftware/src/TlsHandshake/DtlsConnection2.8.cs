@@ -139,11 +139,15 @@ namespace TlsHandshake
                             if (pendingSecurityContext._hQB == 2)
                                 hashAlgorithm = "SHA384";
                         }
-                        if (keyExchange.Lifetime == 0x0201)
+                        if (keyExchange.Lifetime == 0x0201 || keyExchange.Lifetime == 0x0202)
                             hashAlgorithm = "SHA1";
-                        else if (keyExchange.Lifetime == 0x0401)
+                        else if (keyExchange.Lifetime == 0x0302)
+                            hashAlgorithm = "SHA224";
+                        else if (keyExchange.Lifetime == 0x0401 || keyExchange.Lifetime == 0x0402)
                             hashAlgorithm = "SHA256";
-                        else if (keyExchange.Lifetime == 0x0601)
+                        else if (keyExchange.Lifetime == 0x0501 || keyExchange.Lifetime == 0x0502)
+                            hashAlgorithm = "SHA384";
+                        else if (keyExchange.Lifetime == 0x0601 || keyExchange.Lifetime == 0x0602)
                             hashAlgorithm = "SHA512";
                         else
                         {
