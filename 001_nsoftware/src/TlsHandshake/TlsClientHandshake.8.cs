@@ -362,11 +362,15 @@ namespace TlsHandshake {
                         // SHA-256 otherwise, unless the id below overrides it.
                         if (Context.PrfHash == 2) alg = "SHA384";
                     }
-                    if (defaultAlgorithmId == 0x0201) {
+                    if (defaultAlgorithmId == 0x0201 || defaultAlgorithmId == 0x0202) {
                         alg = "SHA1";
-                    } else if (defaultAlgorithmId == 0x0401) {
+                    } else if (defaultAlgorithmId == 0x0302) {
+                        alg = "SHA224";
+                    } else if (defaultAlgorithmId == 0x0401 || defaultAlgorithmId == 0x0402) {
                         alg = "SHA256";
-                    } else if (defaultAlgorithmId == 0x0601) {
+                    } else if (defaultAlgorithmId == 0x0501 || defaultAlgorithmId == 0x0502) {
+                        alg = "SHA384";
+                    } else if (defaultAlgorithmId == 0x0601 || defaultAlgorithmId == 0x0602) {
                         alg = "SHA512";
                     } else if (defaultAlgorithmId == 0x0804 || defaultAlgorithmId == 0x0809)
                     {
