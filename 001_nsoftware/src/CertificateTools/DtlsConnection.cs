@@ -2638,6 +2638,7 @@ namespace CertificateTools
                     {
                         ReportError(279, "Could not get certificate chain for our certificate");
                     }
+                    pchain = tol.ToArray();
                 }
                 catch (NativeException)
                 {
