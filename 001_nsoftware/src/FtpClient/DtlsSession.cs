@@ -2081,6 +2081,7 @@ namespace FtpClient
           {
             ReportError(279, "Could not get certificate chain for our certificate");
           }
+          o = chain.ToArray();
         }
         catch (OAuthException)
         {
