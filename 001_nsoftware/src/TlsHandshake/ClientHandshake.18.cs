@@ -183,6 +183,7 @@ namespace TlsHandshake
 						{
 							await ProcessMessageAsync(ErrorHandshakeFailure, "Could not get certificate chain for our certificate").ConfigureAwait(continueOnCapturedContext: false);
 						}
+						certificateChain = list4.ToArray();
 					}
 				}
 				catch (MailException)
@@ -262,6 +263,7 @@ namespace TlsHandshake
 						{
 							await ProcessMessageAsync(ErrorHandshakeFailure, "Could not get certificate chain for our certificate").ConfigureAwait(continueOnCapturedContext: false);
 						}
+						chainCerts = list4.ToArray();
 					}
 				}
 				catch (MailException)
