@@ -240,6 +240,7 @@ namespace TlsHandshake
 					{
 						await ReportErrorAsync(279, "Could not get certificate chain for our certificate").ConfigureAwait(false);
 					}
+					chain = chainList.ToArray();
 				}
 				catch (MailException)
 				{
