@@ -1323,6 +1323,11 @@ namespace FtpClient
       pendingParams.ServerRandom = f.Random;
       LogBytes("ServerRandom", pendingParams.ServerRandom);
       Int32 o = (f.CipherSuites.Length > 0) ? f.CipherSuites[0] : -1;
+      if (Array.IndexOf(offeredCipherSuites, o) < 0)
+      {
+        await SendAlertAsync(2, 47);
+        throw new OAuthException(ErrorHandshakeFailure, "Server selected a cipher suite that was not offered");
+      }
       Byte g = f.CompressionMethod;
       pendingParams.SessionId = StringUtil.CopyBytes(f.SessionId);
 
@@ -1635,9 +1640,9 @@ namespace FtpClient
             {
               g = pendingParams.RsaDecrypt(i);
             }
-            catch (System.Exception h)
+            catch (System.Exception)
             {
-              throw new OAuthException(h);
+              g = BlockPadding.RandomBytes(48);
             }
             if (((g[0] != ((Byte)(pendingParams.ClientVersion >> 8))) ||
                 (g[1] != ((Byte)(pendingParams.ClientVersion & 0xFF)))))
