@@ -281,7 +281,15 @@ namespace TlsHandshake
                 encryptedLength = reader.ReadInt16();
             }
             byte[] encrypted = reader.ReadBytes(encryptedLength);
-            byte[] secret = pendingCipher.DecryptPreMasterSecret(encrypted);
+            byte[] secret;
+            try
+            {
+                secret = pendingCipher.DecryptPreMasterSecret(encrypted);
+            }
+            catch (Exception)
+            {
+                secret = HmacFactory.RandomBytes(CertFlagsMask48);
+            }
             // Both bytes come from pendingCipher.ProtocolVersion, so 0x0303 gives major 3 and
             // minor 3. These must match the first two bytes of the decrypted secret.
             short major = (byte)(pendingCipher.ProtocolVersion >> 8);
