@@ -137,9 +137,9 @@ namespace TlsHandshake {
 			}
 			buffer.Write(data);
 			buffer.Reset();
-			// The loop needs more than four bytes, so a lone zero-length message (exactly its
-			// 4-byte header) stays pending until more data arrives.
-			while (buffer.Remaining() > 4) {
+			// The loop needs at least the 4-byte header, so a zero-length message is dispatched
+			// too.
+			while (buffer.Remaining() >= 4) {
 				// This peeks at the 24-bit body length after the type byte without advancing the
 				// position, so the full message can be read in one piece below.
 				int messageLength = ByteArrayUtil.ToInt32(buffer.Slice(buffer.Position() + 1, 3), 0, 3);
