@@ -27,7 +27,7 @@ namespace TlsHandshake {
 
          // Each message has a 4-byte header: a type byte, then a 3-byte body length at offset 1. A
          // length of 100 needs 104 bytes remaining before the message is cut.
-         while (buffer.GetRemaining() > 4) {
+         while (buffer.GetRemaining() >= 4) {
             int length = StringUtil.ReadInt(buffer.PeekBytes(buffer.GetPosition() + 1, 3), 0, 3);
             // A partial message stops the loop, and its bytes are kept in leftoverInput for the
             // next call.
