@@ -34,7 +34,7 @@ namespace TlsHandshake
             reader.ReadUInt16();
             handshakeState.ClientVersion = (short) clientHello.LegacyVersion;
             short protocolVersion = await SelectVersionAsync(clientHello, true).ConfigureAwait(false);
-            // 771 is 0x0303 and 770 is 0x0302. For either negotiated version, the matching
+            // 771 is 0x0303 and 770 is 0x0302. For 771, or for 770 and below, the matching
             // sentinel overwrites the last bytes of ServerRandom. This must happen after the new
             // handshake state exists and before the random is sent.
             if (HasAeadFlag())
@@ -44,7 +44,7 @@ namespace TlsHandshake
                 {
                     sentinel = TlsConstants.DowngradeTls12;
                 }
-                else if (protocolVersion == 770)
+                else if (protocolVersion <= 770)
                 {
                     sentinel = TlsConstants.DowngradeTls11;
                 }
@@ -172,8 +172,13 @@ namespace TlsHandshake
                         // other length is fatal.
                         switch (infoLength) {
                             // An empty value marks an initial handshake, so the stored verify data
-                            // is reset to empty.
+                            // is reset to empty. On an established connection it is fatal.
                             case 0:
+                                if (connectionState == ConnectedState)
+                                {
+                                    await ScheduleAsync(2, 40).ConfigureAwait(false);
+                                    throw new MailException(ErrorInternal, "Invalid EXT_RENEGOTIATION_INFO");
+                                }
                                 clientWriteIv = serverWriteIv = LicenseChecker.Empty;
                                 handshakeFinished = true;
                                 break;
@@ -211,6 +216,11 @@ namespace TlsHandshake
                 // an empty renegotiation_info extension.
                 if (cipherSuites[i] == 0xFF)
                 {
+                    if (connectionState == ConnectedState)
+                    {
+                        await ScheduleAsync(2, 40).ConfigureAwait(false);
+                        throw new MailException(ErrorInternal, "Invalid renegotiation signalling value");
+                    }
                     handshakeFinished = true;
                     serverWriteIv = clientWriteIv = LicenseChecker.Empty;
                 }
