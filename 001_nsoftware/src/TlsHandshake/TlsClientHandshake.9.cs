@@ -212,11 +212,11 @@ namespace TlsHandshake {
                     Context._ZtB();
 
                     byte[] transcript = _1F._FYD();
-                    // The handshake header is 4 bytes and the retry message was already appended,
-                    // so this prefix ends before the current message; only that prefix is replaced
+                    // The retry message, its 4-byte header included, was already appended, so
+                    // this prefix ends before the current message; only that prefix is replaced
                     // by the synthetic message_hash entry, and the current message is copied back
                     // after it.
-                    int prefixLength = transcript.Length-(reader._qME()-4-1);
+                    int prefixLength = transcript.Length-reader._qME();
                     byte[] messageHash = Context._5Ab(_1F._flc(0,prefixLength));
 
                     _1F._ZEc();
