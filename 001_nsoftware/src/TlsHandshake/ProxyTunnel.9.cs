@@ -60,6 +60,12 @@ namespace TlsHandshake {
             this.pendingState = 3;
             this.Transport2.SetAutoAdjust(false);
             this.Transport2.SetDelimiter(LicenseChecker.Empty);
+            if (this.readCount == 0)
+            {
+              this.pendingState = 4;
+              await this.HandleDigestAuthAsync(LicenseChecker.Empty, true).ConfigureAwait(false);
+              return;
+            }
           }
           string name = CertificateTools.HeaderParser.GetHeaderName(line);
           string value = CertificateTools.HeaderParser.GetHeaderValue(line);
