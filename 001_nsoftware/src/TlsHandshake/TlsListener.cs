@@ -324,6 +324,7 @@ namespace TlsHandshake {
                 while (pendingConnections.Count > 0) {
                   await StartAsync().ConfigureAwait(false);
                 }
+                stopping = false;
 
                 // Sessions may be removed while this runs, so the lookup tolerates missing ids.
                 IEnumerator keys = NetworkHelpers.GetKeysEnumerator(sessions);
