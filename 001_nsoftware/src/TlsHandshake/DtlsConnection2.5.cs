@@ -173,7 +173,7 @@ namespace TlsHandshake {
 				if (payload.Length > 16384) {
 					throw new MailException(202, "Datagram is too large");
 				}
-				TlsRecord record = new TlsRecord(ContentTypeApplicationData, epoch, sequenceNumber, payload);
+				TlsRecord record = new TlsRecord(ContentTypeApplicationData, epoch, sequenceNumber++, payload);
 				await SendRecordAsync(record, false).ConfigureAwait(continueOnCapturedContext: false);
 			}
 		}
