@@ -97,9 +97,9 @@ namespace TlsHandshake
         public override async Task SendPayloadAsync(byte[] buf, bool output)
         {
 			// Only the first payload after connecting is checked. While a skip is pending, a
-			// buffer starting 20, 0, 0, 12 is dropped rather than forwarded, and buf must then
-			// hold at least four bytes.
-			if (this._handshakeSkip > 0 && buf[0] == 20 && buf[1] == 0 && buf[2] == 0 && buf[3] == 12)
+			// buffer starting 20, 0, 0, 12 is dropped rather than forwarded; a shorter one is
+			// forwarded.
+			if (this._handshakeSkip > 0 && buf.Length >= 4 && buf[0] == 20 && buf[1] == 0 && buf[2] == 0 && buf[3] == 12)
 			{
 				this._handshakeSkip = 0;
 				return;
