@@ -106,6 +106,25 @@ public class DtlsServerTests {
   }
 
   [Fact]
+  public void ServerAcceptsClientAfterBeingSwitchedOffAndOn() {
+    Ev ev = new Ev();
+    SocketConnection server = StartServer(ev);
+    server.ShutdownProtocol(); // DTLSServer.Shutdown
+    server.EnableProtocol(); // DTLSServer.StartListening
+    bool done = false;
+    Thread pump = new Thread(() => { while (!done) server.DoEvents(); }) { IsBackground = true }; // DTLSServer.DoEvents
+    pump.Start();
+    SingleConnectionServer client = new SingleConnectionServer(ev, new object());
+    try {
+      client.SetRemoteHost("127.0.0.1"); client.SetRemotePort(server.GetLocalPort()); client.SetTimeout(10);
+      client.Connect();
+      client.SendBytes(Encoding.ASCII.GetBytes("again"));
+      for (int i = 0; i < 100 && !ev.Received.Contains("s:again"); i++) Thread.Sleep(50);
+      Assert.True(ev.Received == "s:again", ev.Received + "\n" + ev.Log);
+    } finally { done = true; pump.Join(); client.Disconnect(); server.ShutdownProtocol(); }
+  }
+
+  [Fact]
   public void ServerReportsGarbageFromUnknownPeer() {
     Ev ev = new Ev();
     SocketConnection server = StartServer(ev);
