@@ -170,6 +170,23 @@ public class NetworkComponentTests {
   }
 
   [Fact]
+  public void TcpClientConnectsThroughDigestProxyWhoseChallengeHasNoBody() {
+    int blank = 0;
+    LoopbackPeer proxy = new LoopbackPeer("", line => line.Length > 0 ? "" : ++blank == 1
+      ? "HTTP/1.1 407 Proxy Authentication Required\r\nProxy-Authenticate: Digest realm=\"t\", nonce=\"n1\"\r\nContent-Length: 0\r\n\r\n"
+      : "HTTP/1.1 200 Connection established\r\n\r\n");
+    TcpSocketSession e = Engine<TcpSocketSession>(Component<TCPClient>((c, s) => new TcpSocketSession(c, s)));
+    e.SetRetryCount(10); // TCPClient.Timeout
+    e.Config("FirewallType=8"); e.Config("FirewallHost=127.0.0.1"); e.Config("FirewallPort=" + proxy.Port);
+    e.Config("FirewallUser=u"); e.Config("FirewallPassword=p");
+    try {
+      e.ConnectTo("127.0.0.1", 7); // TCPClient.ConnectTo
+      Assert.True(e.IsConnected());
+      lock (proxy.Log) Assert.Contains("Proxy-Authorization: Digest username=\"u\"", proxy.Log.ToString());
+    } finally { e.Disconnect(); }
+  }
+
+  [Fact]
   public void TraceRouteReachesLoopbackInOneHop() {
     TraceRoute trace = Component<TraceRoute>((c, s) => new TraceRouter(c, s));
     TraceRouter e = Engine<TraceRouter>(trace);
