@@ -57,7 +57,7 @@ namespace TlsHandshake
 				{
 					try
 					{
-						this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.MulticastLoopback, value);
+						this.socket.SetSocketOption(this.useIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback, value);
 					}
 					catch (Exception ex)
 					{
