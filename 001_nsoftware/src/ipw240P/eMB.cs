@@ -40,7 +40,7 @@ namespace ipw240P {
       lock (xtx) {
         loopback = newVal;
         if (xmi != null) { 
-          try { xmi.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.MulticastLoopback, newVal); }
+          try { xmi.SetSocketOption(xlu ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback, newVal); }
           catch (Exception e) { 
             string m = "Could not set Loopback: " + euS.R(e);
             throw new euS(700, m);
