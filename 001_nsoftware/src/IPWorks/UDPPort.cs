@@ -41,7 +41,7 @@ namespace ipworks {
 				m_loopback = loopback;
 				if (m_privateSocket != null) {
 					try {
-						m_privateSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.MulticastLoopback, loopback);
+						m_privateSocket.SetSocketOption(m_useIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback, loopback);
 					} catch (Exception e) {
 						string message = "Could not set Loopback: " + IPPortException.MessageString(e);
 						throw new IPPortException(700, message);
