@@ -112,7 +112,7 @@ namespace nsoftware.core
         {
             if (this.socket != null)
             {
-                this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.MulticastLoopback, value);
+                this.socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastLoopback, value);
             }
             this.multicastLoopback = value;
         }
