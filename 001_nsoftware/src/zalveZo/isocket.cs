@@ -418,6 +418,7 @@ namespace zalveZo {
       }
 
       if (sd.parameters.sendException != null) {
+        NativeMethods.FreeRxBuffer(ref sd.parameters.rxBuffer);
         throw sd.parameters.sendException;
       }
 
@@ -455,6 +456,7 @@ namespace zalveZo {
             break;
           case IP_REQ_TIMED_OUT:
             //Timeout.
+            NativeMethods.FreeRxBuffer(ref sd.parameters.rxBuffer);
             return; //Stop waiting. Don't report in the data.
           case IP_TTL_EXPIRED_TRANSIT:
           case IP_TTL_EXPIRED_REASSEM:
