@@ -190,7 +190,7 @@ namespace TlsHandshake
 		[DllImport("Winhttp.dll",
 			EntryPoint = "WinHttpOpen",
 			SetLastError = true)]
-		static extern IntPtr Open(string userAgent, uint accessType, [MarshalAs(UnmanagedType.LPWStr)]string proxy, [MarshalAs(UnmanagedType.LPWStr)]string proxyBypass, uint flags);
+		static extern IntPtr Open([MarshalAs(UnmanagedType.LPWStr)]string userAgent, uint accessType, [MarshalAs(UnmanagedType.LPWStr)]string proxy, [MarshalAs(UnmanagedType.LPWStr)]string proxyBypass, uint flags);
 
 		[DllImport("winhttp.dll",
 			EntryPoint = "WinHttpGetProxyForUrl",
@@ -212,7 +212,7 @@ namespace TlsHandshake
 		[DllImport("winhttp.dll",
 			EntryPoint = "WinHttpGetProxyForUrlEx",
 			SetLastError = true)]
-		static extern bool GetProxyForUrlEx(IntPtr hResolver, [MarshalAs(UnmanagedType.LPWStr)]string pcwszUrl,
+		static extern uint GetProxyForUrlEx(IntPtr hResolver, [MarshalAs(UnmanagedType.LPWStr)]string pcwszUrl,
 			ref AutoProxyOptions pAutoProxyOptions, IntPtr pContext);
 		[DllImport("winhttp.dll",
 			EntryPoint = "WinHttpGetProxyResult",
@@ -259,7 +259,7 @@ namespace TlsHandshake
 			public uint AutoDetectFlags;
 			[MarshalAs(UnmanagedType.LPWStr)]
 			public string AutoConfigUrl;
-			public uint Reserved;
+			public IntPtr Reserved;
 			public uint ReservedFlags;
 			public bool AutoLogonIfChallenged;
 		}
