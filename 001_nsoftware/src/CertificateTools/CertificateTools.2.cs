@@ -1404,6 +1404,7 @@ namespace CertificateTools
         public override object Clone()
         {
             RssChannel cln = new RssChannel();
+            cln.Clear();
             for (int n = 0; n < _ZFH(); n++)
             {
                 if (_NQj(n) is System.ICloneable)
