@@ -355,7 +355,7 @@ lock(sendLock) {
       }
       transport.k(sendBuffer, 0, encrypted, 1, chunk);
       if (mode == 2) {
-        byte[] sent = new byte[count];
+        byte[] sent = new byte[chunk];
         Array.Copy(buffer, offset, sent, 0, chunk);
         transport.YW(sent);
       }
