@@ -535,7 +535,7 @@ namespace TlsHandshake
 
             if (mode == WriteModeCopy)
             {
-              byte[] customBuffer = new byte[count];
+              byte[] customBuffer = new byte[chunk];
               Array.Copy(data, offset, customBuffer, 0, chunk);
               this._stream.SendPending(customBuffer);
             }
