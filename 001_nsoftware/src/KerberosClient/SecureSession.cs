@@ -455,7 +455,7 @@ namespace KerberosClient
 
 						if (mode == ModeCopy)
 						{
-							var plain = new Byte[count];
+							var plain = new Byte[chunk];
 							Array.Copy(data, offset, plain, 0, chunk);
                             _transfer.WriteData(plain);
 						}
