@@ -52,11 +52,11 @@ internal class BufferedPumpStream : Common.StreamAdapter {
   }
 
   /// <summary>
-  /// Runs until Close; blocks still queued then are not sent. Dequeueing under syncRoot keeps write
-  /// order.
+  /// Runs until Close, after the blocks still queued then are sent. Dequeueing under syncRoot keeps
+  /// write order.
   /// </summary>
   private void Pump() {
-    while (!closed) {
+    while (true) {
       lock (syncRoot) {
         if (chunks.Count > 0) {
           byte[] buf = (byte[]) chunks[0];
@@ -66,6 +66,8 @@ internal class BufferedPumpStream : Common.StreamAdapter {
           socket.SendTrackedAsync(header, 0, header.Length, 1);
           socket.SendTrackedAsync(buf, 0, buf.Length, 2);
           socket.SendTrackedAsync(LicenseChecker.Default, 0, 2, 1);
+        } else if (closed) {
+          break;
         } else {
           NetworkHelpers.DelayAsync(syncRoot, 20);
         }
