@@ -58,7 +58,7 @@ namespace TlsHandshake
 		
 		private void SendLoop()
 		{
-			while (!_closed)
+			while (true)
 			{
 				lock (_sync)
 				{
@@ -76,6 +76,9 @@ namespace TlsHandshake
 						_writer._v4B(ByteArrays._yGE, 0, 2, 1);
 						continue;
 					}
+					
+					if (_closed)
+						break;
 					
 					DictionaryHelper._PcG(_sync, 20);
 				}
