@@ -67,9 +67,9 @@ internal class FlowBuffer : StreamAdapter {
 
             }
 
+            _bufferedLength -= total;
         }
 
-        _bufferedLength -= total;
         return total;
     }
 
