@@ -84,9 +84,10 @@ namespace TlsHandshake
 						_accessor.FlushAsync();
 					}
 				}
+				
+				_buffered -= total;
 			}
 			
-			_buffered -= total;
 			return total;
 		}
 		
