@@ -1616,8 +1616,11 @@ internal class CardDavClient : ComponentBase
     int index;
     string retVal;
 
-    index = baseUrl.IndexOf("://", StringComparison.Ordinal);
-    index = baseUrl.IndexOf("/", index < 0 ? 0 : index + 3, StringComparison.Ordinal);
+    int schemeIndex = baseUrl.IndexOf("://", StringComparison.Ordinal);
+    index = baseUrl.IndexOf("/", schemeIndex < 0 ? 0 : schemeIndex + 3, StringComparison.Ordinal);
+    if (index < 0 && schemeIndex >= 0 && baseUrl.Length > schemeIndex + 3) {
+      index = baseUrl.Length;
+    }
     if (index < 0) {
       throw new MailException(202, "Invalid URL: " + baseUrl);
     }
