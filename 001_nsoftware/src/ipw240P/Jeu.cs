@@ -1139,8 +1139,9 @@ namespace ipw240p {
             if (!(ac.StartsWith("/", System.StringComparison.Ordinal))) return ac; else return this.ToAbsoluteUrl(ab, ac);
         }
         private string ToAbsoluteUrl(string ab, string ac) {
-            int ag = ab.IndexOf("://", System.StringComparison.Ordinal);
-            ag = ab.IndexOf("/", ag < 0 ? 0 : ag + 3, System.StringComparison.Ordinal);
+            int af = ab.IndexOf("://", System.StringComparison.Ordinal);
+            int ag = ab.IndexOf("/", af < 0 ? 0 : af + 3, System.StringComparison.Ordinal);
+            if (ag < 0 && af >= 0 && ab.Length > af + 3) ag = ab.Length;
             if (ag < 0) throw new dqJ(202, "Invalid URL: " + ab);
             string aj = dqp.s(ab, 0, ag);
             ac = dqp.A(ac);
