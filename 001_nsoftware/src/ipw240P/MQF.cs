@@ -1434,8 +1434,9 @@ namespace ipw240P {
         }
 
         private string CombineUrl(string baseUrl, string path) {
-            int index = baseUrl.IndexOf("://", StringComparison.Ordinal);
-            index = baseUrl.IndexOf("/", index < 0 ? 0 : index + 3, StringComparison.Ordinal);
+            int schemeIndex = baseUrl.IndexOf("://", StringComparison.Ordinal);
+            int index = baseUrl.IndexOf("/", schemeIndex < 0 ? 0 : schemeIndex + 3, StringComparison.Ordinal);
+            if (index < 0 && schemeIndex >= 0 && baseUrl.Length > schemeIndex + 3) index = baseUrl.Length;
             if (index < 0) throw new euS(202, "Invalid URL: " + baseUrl);
             string root = euT.Sy(baseUrl, 0, index);
             path = euT.CJ(path);
