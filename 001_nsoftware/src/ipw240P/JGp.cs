@@ -1100,8 +1100,9 @@ namespace ipw240p {
             }
         }
         private static string ResolveUrl(string baseUrl, string path) {
-            int position = baseUrl.IndexOf("://", System.StringComparison.Ordinal);
-            position = baseUrl.IndexOf("/", position < 0 ? 0 : position + 3, System.StringComparison.Ordinal);
+            int schemePosition = baseUrl.IndexOf("://", System.StringComparison.Ordinal);
+            int position = baseUrl.IndexOf("/", schemePosition < 0 ? 0 : schemePosition + 3, System.StringComparison.Ordinal);
+            if (position < 0 && schemePosition >= 0 && baseUrl.Length > schemePosition + 3) position = baseUrl.Length;
             if (position < 0) throw new dqJ(202, "Invalid URL: " + baseUrl);
             string root = dqp.s(baseUrl, 0, position);
             path = dqp.A(path);
