@@ -1274,8 +1274,9 @@ namespace ipw240P {
 		}
 
 		private static string CombineUrl(string url, string path) {
-			int index = url.IndexOf("://", System.StringComparison.Ordinal);
-			index = url.IndexOf("/", ( index < 0 ? 0 : index + 3 ), System.StringComparison.Ordinal);
+			int schemeIndex = url.IndexOf("://", System.StringComparison.Ordinal);
+			int index = url.IndexOf("/", ( schemeIndex < 0 ? 0 : schemeIndex + 3 ), System.StringComparison.Ordinal);
+			if (index < 0 && schemeIndex >= 0 && url.Length > schemeIndex + 3) index = url.Length;
 			if (index < 0) throw new euS(202, "Invalid URL: " + url);
 			string root = euT.Sy(url, 0, index);
 			path = euT.CJ(path);
