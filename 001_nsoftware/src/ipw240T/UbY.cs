@@ -1894,8 +1894,10 @@ namespace ipw240T
 
 		private static string MakeAbsolute(string url,string path)
 		{
-			int position=url.IndexOf("://",StringComparison.Ordinal);
-			position=url.IndexOf("/",position<0?0:position+3,StringComparison.Ordinal);
+			int schemePosition=url.IndexOf("://",StringComparison.Ordinal);
+			int position=url.IndexOf("/",schemePosition<0?0:schemePosition+3,StringComparison.Ordinal);
+			if(position<0&&schemePosition>=0&&url.Length>schemePosition+3)
+				position=url.Length;
 			if(position<0)
 				throw new XUZ(202,"Invalid URL: "+url);
 			string root=XUq.z(url,0,position);
