@@ -1554,8 +1554,10 @@ namespace ipw240T {
          private string CombineUrl(
              string baseUrl,
              string path) {
-            int index = baseUrl.IndexOf("://");
-            index = baseUrl.IndexOf("/", index < 0 ? 0 : index + 3);
+            int schemeIndex = baseUrl.IndexOf("://");
+            int index = baseUrl.IndexOf("/", schemeIndex < 0 ? 0 : schemeIndex + 3);
+            if (index < 0 && schemeIndex >= 0 && baseUrl.Length > schemeIndex + 3)
+               index = baseUrl.Length;
             if (index < 0)
                throw new XUZ(202, "Invalid URL: " + baseUrl);
             string host = XUq.z(baseUrl, 0, index);
