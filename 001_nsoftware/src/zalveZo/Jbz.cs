@@ -1712,8 +1712,10 @@ namespace zalveZo
 
     private string CombineUrl(string p0, string p1)
     {
-      int startIndex = p0.IndexOf("://", System.StringComparison.Ordinal);
-      startIndex = p0.IndexOf("/", startIndex < 0 ? 0 : startIndex + 3, System.StringComparison.Ordinal);
+      int schemeIndex = p0.IndexOf("://", System.StringComparison.Ordinal);
+      int startIndex = p0.IndexOf("/", schemeIndex < 0 ? 0 : schemeIndex + 3, System.StringComparison.Ordinal);
+      if (startIndex < 0 && schemeIndex >= 0 && p0.Length > schemeIndex + 3)
+	startIndex = p0.Length;
       if (startIndex < 0)
 	throw new KQQ(202, "Invalid URL: " + p0);
       string s = nsoftware.IPWorksInternal.System.KQJ.s(p0, 0, startIndex);
