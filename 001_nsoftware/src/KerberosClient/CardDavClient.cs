@@ -472,6 +472,7 @@ internal class CardDavClient : ComponentBase
   }
 
   public void ParseVcard(string data) {
+    ResetContact();
     vcardData = data;
     ProcessVcard(data);
   }
