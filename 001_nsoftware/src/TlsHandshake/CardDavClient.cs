@@ -466,6 +466,7 @@ namespace TlsHandshake {
     public async Task ImportVCardAsync(string text) {
       // ParseVCardAsync caches cardData, not its argument. This assignment has to come first, or
       // the imported text would not become the raw card.
+      ResetMembers();
       cardData = text;
       await ParseVCardAsync(text).ConfigureAwait(false);
     }
