@@ -605,12 +605,7 @@ const int ValueFirst = 1;
       {
         for (int by = 0; by < properties.Count; by++) 
         {
-          by = FindEmptyPropertySlot();
-          if (by == -1) 
-          {
-            break;
-          }
-          else if (GetProperty2(by).GetCulture().Equals("")) 
+          if (StringUtil._8pC("", GetProperty2(by).GetLocalName()) && GetProperty2(by).GetCulture().Equals("")) 
           {
             @as = by;
             break;
