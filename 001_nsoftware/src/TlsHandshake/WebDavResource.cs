@@ -651,12 +651,7 @@ public async Task SetPropertyAsync(string e,
 int @as = FindPropertyIndex(e);
 if (@as == -1) {
 for (int by = 0; by < properties.Count; by++) {
-by = FindEmptyPropertyIndex();
-if (by == -1)
-{
-break;
-}
-if (GetPropertyAt(by).GetReference().Equals(""))
+if (StringUtil._f4b("", GetPropertyAt(by).GetLocalName()) && GetPropertyAt(by).GetReference().Equals(""))
 {
 @as = by;
 break;
@@ -1135,12 +1130,7 @@ public void SetProperty(string e, string o) {
 int @as = FindPropertyIndex(e);
 if (@as == -1) {
 for (int by = 0; by < properties.Count; by++) {
-by = FindEmptyPropertyIndex();
-if (by == -1)
-{
-break;
-}
-if (GetPropertyAt(by).GetReference().Equals(""))
+if (StringUtil._f4b("", GetPropertyAt(by).GetLocalName()) && GetPropertyAt(by).GetReference().Equals(""))
 {
 @as = by;
 break;
