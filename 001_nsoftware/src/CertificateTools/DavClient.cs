@@ -367,7 +367,7 @@ const int ValueFirst = 1;
       }
       if (properties[e] == null) 
       {
-        properties._jNC(new LockInfo(), e);
+        properties._jNC(new DavProperty(), e);
       }
     }
 
