@@ -400,7 +400,7 @@ throw new MailException(202,
 }
 if (properties[e] == null)
 {
-properties._Vig(new LockInfo(), e);
+properties._Vig(new DavProperty(), e);
 }
 }
 
