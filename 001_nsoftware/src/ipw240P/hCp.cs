@@ -91,7 +91,7 @@ namespace ipw240p
         hCn attribute = ((hCn)(ogt[i]));
         try
         {
-          result.So(attribute.l()).So("=\"").So(attribute.k()).So("\"");
+          result.So(" ").So(attribute.l()).So("=\"").So(attribute.k()).So("\"");
         }
         catch (hua ex)
         {
