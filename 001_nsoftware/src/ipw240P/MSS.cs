@@ -82,7 +82,7 @@ sealed class MSS : MIy
       MIu att = (MIu)xbw[k];
       try
       {
-        buff.aj(att.V()).aj("=\"").aj(att.q()).aj("\"");
+        buff.aj(" ").aj(att.V()).aj("=\"").aj(att.q()).aj("\"");
       }
       catch (euS est)
       {
