@@ -205,8 +205,16 @@ namespace TlsHandshake {
 					case RawMode:
 						// The query string goes on the URL instead of the body. With no variables
 						// the URL ends in a bare "?".
-						NavigateTo( GetCurrentUrl() + "?" + GetQueryString() );
-						await base.RespondToChallengeAsync( 1 ).ConfigureAwait( false );
+						string baseUrl = GetCurrentUrl();
+						NavigateTo( baseUrl + "?" + GetQueryString() );
+						try
+						{
+							await base.RespondToChallengeAsync( 1 ).ConfigureAwait( false );
+						}
+						finally
+						{
+							NavigateTo( baseUrl );
+						}
 						break;
 					// An unknown mode sends nothing, but the action slot is still cleared in
 					// finally.
