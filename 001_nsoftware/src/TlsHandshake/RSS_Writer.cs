@@ -372,6 +372,7 @@ namespace TlsHandshake {
         public override object Clone3()
         {
             RssChannel rSS_Channel = new RssChannel();
+            rSS_Channel.Clear();
             // Children that implement ICloneable are copied through Clone. Other children are
             // passed to Add as the same instance.
             for (int i = 0; i < GetCount(); i++) {
@@ -678,6 +679,7 @@ namespace TlsHandshake {
         public override object Clone3()
         {
             RssItem item = new RssItem();
+            item.Clear();
             for (int i = 0; i < GetCount(); i++) {
                 if (GetItem(i) is ICloneable) {
                     item.Add(((FeedElement)GetItem(i)).Clone());
