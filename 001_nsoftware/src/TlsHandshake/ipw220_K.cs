@@ -363,6 +363,7 @@ namespace TlsHandshake {
 		public override object Clone2 ()
 		{
 			RssChannel copy = new RssChannel();
+			copy.Clear();
 			// Cloneable children are deep-copied; others are shared with the copy.
 			for ( int i = 0; i < _1ld (); i++ ) {
 				if (_r (i) is ICloneable)
@@ -636,6 +637,7 @@ namespace TlsHandshake {
 		public override object Clone2 ()
 		{
 			RssItem copy = new RssItem();
+			copy.Clear();
 			for ( int i = 0; i < _1ld (); i++ ) {
 				if (_r (i) is ICloneable)
 					copy.Add (((FeedElement)_r (i)).Clone ());
