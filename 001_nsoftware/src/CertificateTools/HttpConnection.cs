@@ -24,7 +24,12 @@ namespace CertificateTools
                 bodyBuffer.Append(data);
                 if (bodyBuffer.Length() >= contentLength && contentLength > 0)
                 {
-                    mk_HTTPServer.Send(connectionId, "/", bodyBuffer.GetText());
+                    string requestBody = bodyBuffer.GetText();
+                    bodyBuffer.Clear();
+                    readingBody = false;
+                    contentLength = 0;
+                    SetIsSingleLineMode(true);
+                    mk_HTTPServer.Send(connectionId, "/", requestBody);
                 }
             }
             else
