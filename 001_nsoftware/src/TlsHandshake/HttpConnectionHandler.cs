@@ -22,7 +22,12 @@ namespace TlsHandshake {
 			if (readingBody) {
 				bodyBuffer.Append(data);
 				if (bodyBuffer.Length() >= contentLength && contentLength > 0) {
-					await server.OpenTunnelAsync(ConnectionId, "/", bodyBuffer.ReadAll()).ConfigureAwait(false);
+					string requestBody = bodyBuffer.ReadAll();
+					bodyBuffer.Reset();
+					readingBody = false;
+					contentLength = 0;
+					await ToggleAsync(true).ConfigureAwait(false);
+					await server.OpenTunnelAsync(ConnectionId, "/", requestBody).ConfigureAwait(false);
 				}
 			} else {
 				headerBuffer.Append(data);
