@@ -15,7 +15,12 @@ namespace KerberosClient {
 			if (_readingBody) {
 				_body.Append(data);
 				if (_body.Length() >= _contentLength && _contentLength > 0) {
-					_server.Forward(ConnectionId, "/", _body.GetString());
+					string requestBody = _body.GetString();
+					_body.Clear();
+					_readingBody = false;
+					_contentLength = 0;
+					SetLineMode (true);
+					_server.Forward(ConnectionId, "/", requestBody);
 				}
 				return;
 			}
