@@ -24,6 +24,7 @@ namespace TlsHandshake {
 				// If hashing throws, the exception is dropped and the challenge returned is an
 				// empty string.
 				try { hash = StringUtil._smI(CryptoProvider.ComputeHash("SHA256", StringUtil._1wG(CodeVerifier)));
+					hash = StringUtil._Ptj(hash, "=")[0].Replace("+", "-").Replace("/", "_");
 				}
 				catch (Exception e) {
 				}
