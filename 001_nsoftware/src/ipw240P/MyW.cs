@@ -1242,6 +1242,7 @@ namespace ipw240P {
         try {
           byte[] bytes = MJo.g("SHA256", euT.JL(pkceVerifier));
           text = euT.Y(bytes);
+          text = euT.Cm(text, "=")[0].Replace("+", "-").Replace("/", "_");
         } catch (Exception) {
         }
         return text;
