@@ -384,7 +384,7 @@ namespace CertificateTools {
         }
         else {
           ElementNode child = new ElementNode();
-          child.SetNameData("", part, "http://www.w3.org/2005/Atom/");
+          child.SetNameData("", part, "http://www.w3.org/2005/Atom");
           node.AppendChild(child);
           node = node.FindChild(part);
         }
