@@ -655,8 +655,8 @@ namespace CertificateTools {
         public override void OnLog(int level, string message, string source) {
             if (_Gge()) {
                 // Matching is ordinal and case-sensitive, which is why both spellings of the two
-                // credential names are listed. Only the first occurrence of each key in a message
-                // is masked.
+                // credential names are listed. Every occurrence of each key in a message is
+                // masked.
                 string[] keys = { "clientSecret", "accessToken", "refreshToken", "secretAccessKey", "sessionToken", "SecretAccessKey", "SessionToken" };
                 for (int i = 0; i < keys.Length; i++) {
                     // JSON form: the span from the first quote after the marker up to the next
@@ -664,26 +664,32 @@ namespace CertificateTools {
                     if (message.Contains("\"" + keys[i] + "\":")) {
                         string marker = "\"" + keys[i] + "\":";
                         int markerPos = message.IndexOf(marker, StringComparison.Ordinal);
-                        if (markerPos >= 0) {
+                        while (markerPos >= 0) {
+                            int next = markerPos + marker.Length;
                             int valueStart = message.IndexOf("\"", markerPos + marker.Length, StringComparison.Ordinal);
                             if (valueStart >= 0) {
                                 int valueEnd = message.IndexOf("\"", valueStart + 1, StringComparison.Ordinal);
                                 if (valueEnd >= 0) {
                                     message = StringUtil._kUA(message, 0, valueStart) + _mfF + StringUtil._Oob(message, valueEnd);
+                                    next = valueStart + _mfF.Length;
                                 }
                             }
+                            markerPos = message.IndexOf(marker, next, StringComparison.Ordinal);
                         }
                     } else if (message.Contains("<" + keys[i] + ">")) {
                         // XML form: the text between the opening and closing tags is replaced.
                         // Without a closing tag the message is left as it is.
                         string tag = "<" + keys[i] + ">";
                         int tagPos = message.IndexOf(tag, StringComparison.Ordinal);
-                        if (tagPos >= 0) {
+                        while (tagPos >= 0) {
                             int contentStart = tagPos + tag.Length;
+                            int next = contentStart;
                             int closePos = message.IndexOf("</" + keys[i] + ">", contentStart + 1, StringComparison.Ordinal);
                             if (closePos >= 0) {
                                 message = StringUtil._kUA(message, 0, contentStart) + _mfF + StringUtil._Oob(message, closePos);
+                                next = contentStart + _mfF.Length;
                             }
+                            tagPos = message.IndexOf(tag, next, StringComparison.Ordinal);
                         }
                     }
                 }
