@@ -72,16 +72,19 @@ namespace FtpClient{
                         string elem = "<" + sensitiveElems[i] + ">";
                         int start = text.IndexOf(elem, StringComparison.Ordinal );
 
-                        if (start >= 0)
+                        while (start >= 0)
                         {
                             int maskStart = start + elem.Length;
+                            int next = maskStart;
                             // The closing-tag search starts one character past the value, so an
                             // empty element is not masked.
                             int maskEnd = text.IndexOf("</" + sensitiveElems[i] + ">", maskStart + 1, StringComparison.Ordinal);
                             if (maskEnd >= 0)
                             {
                                 text = StringUtil._q0h(text, 0, maskStart) + _dvg + StringUtil._tvh(text, maskEnd);
+                                next = maskStart + _dvg.Length;
                             }
+                            start = text.IndexOf(elem, next, StringComparison.Ordinal);
                         }
                     }
                 }
