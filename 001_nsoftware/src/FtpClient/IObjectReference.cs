@@ -155,9 +155,19 @@ namespace FtpClient{
         }
 
         public object Clone() {
-            // MemberwiseClone copies the field references, so a clone shares the same holders, and
-            // a setter call on one changes the other.
-            return MemberwiseClone();
+            // Each holder of the clone is a new one holding a copy of the original's value.
+            ClientSettings copy = (ClientSettings)MemberwiseClone();
+            copy.accessKey = new BodyBuilder();
+            copy.accessKey._ucc(GetAccessKey());
+            copy.secretKey = new BodyBuilder();
+            copy.secretKey._ucc(GetSecretKey());
+            copy.sessionToken = new BodyBuilder();
+            copy.sessionToken._ucc(GetSessionToken());
+            copy.region = new BodyBuilder();
+            copy.region._ucc(GetRegion());
+            copy.endpoint = new BodyBuilder();
+            copy.endpoint._ucc(GetEndpoint());
+            return copy;
         }
     }
 }
