@@ -135,7 +135,11 @@ namespace FtpClient {
             string name = child.GetName();
             string value = child.GetValue();
             if (!StringUtil.IsBlank(name) && name[0] == '@') {
-              if (name.Equals(ODataEditLink)) {
+              if (name.Equals(ODataETag)) {
+                if (!NullableString.IsEmpty(value) && NullableString.IsEmpty(etag)) {
+                  etag = value;
+                }
+              } else if (name.Equals(ODataEditLink)) {
                 editLink = value;
                 string linkETag = FindSiblingValue(child, ODataETag);
                 // An ETag already held, whether set or found earlier, wins over one found here.
