@@ -152,6 +152,7 @@ namespace ipw240P {
 				}
 			}
 
+			bool continueArray = false;
 			while (openParts.Count > depth) {
 				JsonPathPart last = (JsonPathPart)openParts[openParts.Count - 1];
 				// The deepest open part is a value name and has no container to close.
@@ -160,6 +161,8 @@ namespace ipw240P {
 						EndArray();
 					} else if (last.IsObject())
 						EndObject();
+				} else {
+					continueArray = last.IsArray();
 				}
 				openParts.RemoveAt(openParts.Count - 1);
 			}
@@ -169,7 +172,8 @@ namespace ipw240P {
 				JsonPathPart part = new JsonPathPart(parts[depth], parts.Length > 1);
 
 				if (part.IsArray()) {
-					this.StartArray();
+					if (added > 0 || !continueArray)
+						this.StartArray();
 				} else {
 					// The first new part continues the current object; deeper ones open a nested
 					// object first.
