@@ -155,6 +155,7 @@ namespace ipw240P
 			int opened;
 
 			// close old tags 
+			bool continueArray = false;
 			while (openPath.Count > common) {
 				JsonPathElement element = (JsonPathElement)openPath[openPath.Count - 1];
 				// Only elements above the shared prefix are closed here. The deepest open element
@@ -164,7 +165,7 @@ namespace ipw240P
 					if (element.IsArray()) { this.EndArray(); }
 					else if (element.IsObject())
 						EndObject();
-				}
+				} else { continueArray = element.IsArray(); }
 				openPath.RemoveAt(openPath.Count - 1);
 			}
 			opened = 0;
@@ -174,7 +175,7 @@ namespace ipw240P
 				// which is neither array nor object, so it is written only as a name inside the
 				// root object.
 				JsonPathElement element = new JsonPathElement(parts[common], (parts.Length > 1));
-				if (element.IsArray()) { this.StartArray(); }
+				if (element.IsArray()) { if (opened > 0 || !continueArray) this.StartArray(); }
 				else { if (opened > 0) this.StartObject(); this.WriteName(element.GetName()); }
 				opened++;
 				openPath.Add((object)element);
