@@ -920,6 +920,7 @@ namespace ipw240p {
          }
 
          int opened;
+         bool continueArray = false;
          while (path.Count > level) {
             Jil last = (Jil) path[path.Count - 1];
             // Closes containers for every level being left except the innermost. That last segment
@@ -929,6 +930,8 @@ namespace ipw240p {
                if (last.p()) {
                   v();
                } else if (last.l()) this.l();
+            } else {
+               continueArray = last.p();
             }
 
             path.RemoveAt(path.Count - 1);
@@ -941,7 +944,7 @@ namespace ipw240p {
             // key.
             Jil segment = new Jil(parts[level], (parts.Length > 1));
             if (segment.p()) {
-               H();
+               if (opened > 0 || !continueArray) H();
             } else {
                // Every object segment after the first one opened in this call starts a new object
                // before its key. The first segment continues the object that is already open.
