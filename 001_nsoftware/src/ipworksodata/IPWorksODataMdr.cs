@@ -1029,6 +1029,7 @@ namespace ipworksodata {
 				}
 			}
 
+			bool continueArray = false;
 			while (open.Count > n) {
 				JsonSegment segment = (JsonSegment)open[open.Count - 1];
 				// Only segments deeper than the one being replaced opened a container of their
@@ -1041,6 +1042,9 @@ namespace ipworksodata {
 					else if (segment.isObject())
 						this.closeObject();
 				}
+				else {
+					continueArray = segment.isArray();
+				}
 
 				open.removeAt(open.Count - 1);
 			}
@@ -1051,7 +1055,8 @@ namespace ipworksodata {
 				// is a plain value key.
 				JsonSegment segment = new JsonSegment(parts[n], (parts.Length > 1));
 				if (segment.isArray()) {
-					this.openArray();
+					if (added > 0 || !continueArray)
+						this.openArray();
 				}
 				else {
 					// After the first new segment, each further key needs a new object to live in,
