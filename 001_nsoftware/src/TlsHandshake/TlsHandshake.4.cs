@@ -172,6 +172,7 @@ namespace TlsHandshake {
 			for (depth = 0; depth < parts.Length && depth < openSegments.Count && ODataConnection.EqualsIgnoreCase(parts[depth], ((PathSegment) openSegments[depth]).GetName13()); depth++) {
 				;
 			}
+			bool continueArray = false;
 			while (openSegments.Count > depth) {
 				last = (PathSegment) openSegments[openSegments.Count - 1];
 				// Only segments more than one level below the shared prefix close their object.
@@ -183,6 +184,8 @@ namespace TlsHandshake {
 					} else if (last.IsObject()) {
 						this.EndObject();
 					}
+				} else {
+					continueArray = last.IsArray();
 				}
 				openSegments.RemoveAt(openSegments.Count - 1);
 			}
@@ -193,7 +196,9 @@ namespace TlsHandshake {
 				// popped.
 				segment = new PathSegment(parts[depth], parts.Length > 1);
 				if (segment.IsArray()) {
-					this.StartArray();
+					if (written > 0 || !continueArray) {
+						this.StartArray();
+					}
 				} else {
 					// The first new segment goes into the container that is already open (the root
 					// or the shared parent). Each further segment first opens an object to hold
