@@ -1478,7 +1478,9 @@ namespace ipw240p {
       }
 
       protected internal string l(string qualifiedName) {
-         if (!JiC.dJ(qualifiedName) && qualifiedName.StartsWith(schemaNamespace, System.StringComparison.Ordinal)) {
+         if (!JiC.dJ(qualifiedName) && !JiC.dJ(schemaNamespace)
+            && qualifiedName.Length > schemaNamespace.Length && qualifiedName[schemaNamespace.Length] == '.'
+            && qualifiedName.StartsWith(schemaNamespace, System.StringComparison.Ordinal)) {
             // Strips the namespace and the dot that follows it. For example, "NS.Order" with
             // namespace "NS" becomes "Order".
             qualifiedName = dqp.qL(qualifiedName, schemaNamespace.Length + 1);
