@@ -135,7 +135,9 @@ namespace ipw240p
             // The prefix match is ordinal, so it is case-sensitive and culture-independent; the
             // extra 1 in Length + 1 skips the separator after the namespace, e.g. namespace "NS"
             // and "NS.Product" give an offset of 3, leaving "Product".
-            if (Zy.qw(e)==false && e.StartsWith(schemaNamespace, StringComparison.Ordinal))
+            if (Zy.qw(e)==false && Zy.qw(schemaNamespace)==false
+                && e.Length > schemaNamespace.Length && e[schemaNamespace.Length] == '.'
+                && e.StartsWith(schemaNamespace, StringComparison.Ordinal))
             {
                 e = huu.qG(e, schemaNamespace.Length + 1);
             }
