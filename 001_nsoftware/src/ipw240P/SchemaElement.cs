@@ -46,7 +46,9 @@ namespace ipw240P {
 
 		protected internal string StripNamespace (string fullName) {
 			// Skips the namespace plus one separator character, e.g. "NS.Type" becomes "Type".
-			if (!Myg.XH(fullName) && fullName.StartsWith(schemaNamespace, System.StringComparison.Ordinal)) {
+			if (!Myg.XH(fullName) && !Myg.XH(schemaNamespace)
+				&& fullName.Length > schemaNamespace.Length && fullName[schemaNamespace.Length] == '.'
+				&& fullName.StartsWith(schemaNamespace, System.StringComparison.Ordinal)) {
 				fullName = euT.JC(fullName, schemaNamespace.Length + 1);
 			}
 			return fullName;
