@@ -827,7 +827,9 @@ namespace TlsHandshake {
 			// Names that are empty, or that don't start with the schema name (compared ignoring
 			// case), are returned unchanged. The length passed counts the schema name plus one
 			// character.
-			if (!ODataConnection.IsEmptyString(name) && name.StartsWith(_schemaName, StringComparison.OrdinalIgnoreCase)) {
+			if (!ODataConnection.IsEmptyString(name) && !ODataConnection.IsEmptyString(_schemaName)
+				&& name.Length > _schemaName.Length && name[_schemaName.Length] == '.'
+				&& name.StartsWith(_schemaName, StringComparison.OrdinalIgnoreCase)) {
 				name = StringUtil._05G(name, _schemaName.Length + 1);
 			}
 			return name;
