@@ -1605,11 +1605,12 @@ namespace ipworksodata {
 
 		/// <summary>
 		/// Removes "fullName." from the front of a qualified name. Example: with fullName "NS",
-		/// "NS.Order" becomes "Order". Only the prefix is checked, so "NSX.Order" loses its first
-		/// three characters as well.
+		/// "NS.Order" becomes "Order". A name such as "NSX.Order" is left as it is.
 		/// </summary>
 		protected internal string extractTypeMetadata(string value) {
-			if (!ODataUtils.isNullOrEmpty(value) && value.StartsWith(this.fullName, StringComparison.Ordinal)) {
+			if (!ODataUtils.isNullOrEmpty(value) && !ODataUtils.isNullOrEmpty(this.fullName)
+				&& value.Length > this.fullName.Length && value[this.fullName.Length] == '.'
+				&& value.StartsWith(this.fullName, StringComparison.Ordinal)) {
 				value = TextUtils.substringFrom(value, this.fullName.Length + 1);
 			}
 
