@@ -587,7 +587,9 @@ namespace ipw240P
 			summary = value;
 		}
 		protected internal string StripNamespace(string value) {
-			if (!zz.JL(value) && value.StartsWith(ns, StringComparison.Ordinal)) {
+			if (!zz.JL(value) && !zz.JL(ns)
+				&& value.Length > ns.Length && value[ns.Length] == '.'
+				&& value.StartsWith(ns, StringComparison.Ordinal)) {
 				// One extra character after the namespace is removed along with it, which is the
 				// separator. For example, with namespace "NS", "NS.Orders" becomes "Orders".
 				value = dxa.sa(value, ns.Length + 1);
