@@ -353,12 +353,10 @@ namespace ipw240P
         }
 
         public void Xb(bool value) {
-            if (value) {
-                this.fR();
-            }
-            // Digits gain the name-start bit, so names may begin with a digit.
+            this.fR();
+            // Digits gain or lose the name-start bit, so names may or may not begin with a digit.
             for (int num = 0x30; num < 0x3a; ++num) {
-                this.A[num] = (byte) (this.A[num] | 2);
+                this.A[num] = value ? (byte) (this.A[num] | 2) : (byte) (this.A[num] & ~2);
             }
             this.lwh = value;
         }
