@@ -1059,13 +1059,11 @@ internal partial class DocumentLoader : LicenseChecker {
   }
 
   public void SetAllowDigits(bool value) {
-    if (value) {
-      EnsureCharTable();
-    }
+    EnsureCharTable();
 
     int i = 48; //0
     for (; (i < 58); i++) {
-      charTable[i] |= NameStartFlag;
+      charTable[i] = value ? (byte)(charTable[i] | NameStartFlag) : (byte)(charTable[i] & ~NameStartFlag);
     }
 
     allowDigits = value;
