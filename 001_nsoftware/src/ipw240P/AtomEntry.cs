@@ -248,7 +248,7 @@ internal class AtomEntry : euQ {
 				}
 				else {
 					MIB child = new MIB();
-					child.c("", part, "http://www.w3.org/2005/Atom/");
+					child.c("", part, "http://www.w3.org/2005/Atom");
 					element.u(child);
 					element = element.QX(part);
 				}
@@ -337,7 +337,7 @@ internal class AtomEntry : euQ {
 	/// <param name="entryXml">the new XML</param>
 	public virtual void SetXml(string entryXml) {
 		MIy reader = new MIy(this, new object());
-		reader.Hp("http://www.w3.org/2005/Atom/");
+		reader.Hp("http://www.w3.org/2005/Atom");
 		reader.V(entryXml, true, false);
 		if (index > -1) {
 			this.parent.q(reader.xbx, index);
