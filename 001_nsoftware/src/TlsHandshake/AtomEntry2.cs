@@ -13,7 +13,7 @@ namespace TlsHandshake
 	internal class AtomEntry2 : CancellableBase
 	{
 		//namespace declarations
-		public const string AtomNamespaceUri = "http://www.w3.org/2005/Atom/";
+		public const string AtomNamespaceUri = "http://www.w3.org/2005/Atom";
 
 		/// <summary>
 		/// -1 means the entry has no position in a container. LoadXml reinserts into container only
