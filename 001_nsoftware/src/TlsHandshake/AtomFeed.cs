@@ -601,7 +601,7 @@ namespace TlsHandshake
 				{
 					//create the element node
 					XmlNode child = new XmlNode();
-					child.SetIdentity("", part, "http://www.w3.org/2005/Atom/");
+					child.SetIdentity("", part, "http://www.w3.org/2005/Atom");
 					node.AppendChild(child);
 
 					//get node name and set node to the node
