@@ -485,7 +485,7 @@ namespace KerberosClient
                     XmlErrorElement child = new XmlErrorElement();
                     // New plain children get this namespace string. Indexed children made in
                     // FindOrCreateChild get an empty namespace.
-                    child.Initialize("", part, "http://www.w3.org/2005/Atom/");
+                    child.Initialize("", part, "http://www.w3.org/2005/Atom");
                     element.AddChild(child);
                     // The child is looked up again by name after it is added. If an earlier
                     // sibling has the same name, this returns that sibling and not the new child.
