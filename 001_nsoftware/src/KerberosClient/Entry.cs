@@ -13,7 +13,7 @@ using IPWorks.KeyChecks;
         /// The trailing slash is part of this string, and it is used unchanged as the namespace of
         /// created children and as the parser's default namespace.
         /// </summary>
-        public const string AtomNamespace = "http://www.w3.org/2005/Atom/";
+        public const string AtomNamespace = "http://www.w3.org/2005/Atom";
         protected internal const int TextType = 0; // text
         protected internal const int HtmlType = 1; // html
         protected internal const int XhtmlType = 2; // xhtml
