@@ -375,7 +375,7 @@ internal class AtomEntry : euQ {
 			for (int j = 0; j < child.xbe.Count; j++) {
 				MIu attribute = (MIu)child.xbe[j];
 				string name = attribute.k().Length > 0 ? attribute.k() + ":" + attribute.V() : attribute.V();
-				output.i(" " + name + "=\"" + attribute.q() + "\"");
+				output.i(" " + name + "=\"" + EscapeXml(attribute.q(), true) + "\"");
 			}
 			if (child.V() == 0 && child.k().Length == 0) {
 				output.i("/>");
