@@ -767,7 +767,7 @@ namespace TlsHandshake
 						{
 							AttributeEntry2 attribute = (AttributeEntry2)child.attributes[j];
 							string qualifiedName = attribute.GetPrefix().Length > 0 ? attribute.GetPrefix() + ":" + attribute.GetLocalName() : attribute.GetLocalName();
-							buffer.AppendText(" " + qualifiedName + "=\"" + attribute.GetValue() + "\"");
+							buffer.AppendText(" " + qualifiedName + "=\"" + EscapeXml(attribute.GetValue(), true) + "\"");
 						}
 						if (child.GetChildCount() == 0 && child.GetContent().Length == 0)
 						{
