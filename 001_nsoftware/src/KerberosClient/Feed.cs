@@ -624,8 +624,7 @@ namespace KerberosClient
                         for (int j = 0; j < child.Attributes.Count; j++) {
                             HtmlAttribute attribute = (HtmlAttribute) child.Attributes[j];
                             string attributeName = attribute.GetPrefix().Length > 0 ? attribute.GetPrefix() + ":" + attribute.GetName() : attribute.GetName();
-                            // Attribute values are written exactly as stored, with no escaping.
-                            output.AppendText((" " + attributeName + "=\"" + attribute.GetValue() + "\""));
+                            output.AppendText((" " + attributeName + "=\"" + EscapeText(attribute.GetValue(), true) + "\""));
                         }
                         // An element with no children and no text is written in self-closing form.
                         if (child.GetChildCount() == 0 && child.GetText().Length == 0) {
