@@ -683,7 +683,7 @@ using IPWorks.KeyChecks;
 
         /// <summary>
         /// The same layout as the feed writer, without the entry filter. Attribute values are
-        /// written as stored, an element with children loses its text, and empty elements are
+        /// escaped, an element with children loses its text, and empty elements are
         /// self-closed.
         /// </summary>
         private void WriteElements(XmlErrorElement parent, ByteBuffer output, string indent) {
@@ -693,7 +693,7 @@ using IPWorks.KeyChecks;
                 for (int j = 0; j < child.Attributes.Count; j++) {
                     HtmlAttribute attribute = (HtmlAttribute) child.Attributes[j];
                     string attributeName = attribute.GetPrefix().Length > 0 ? attribute.GetPrefix() + ":" + attribute.GetName() : attribute.GetName();
-                    output.AppendText((" " + attributeName + "=\"" + attribute.GetValue() + "\""));
+                    output.AppendText((" " + attributeName + "=\"" + EscapeText(attribute.GetValue(), true) + "\""));
                 }
                 if (child.GetChildCount() == 0 && child.GetText().Length == 0) {
                     output.AppendText("/>");
