@@ -424,7 +424,7 @@ namespace TlsHandshake {
             JsonPayloadWriter writer = new JsonPayloadWriter();
             // The payload takes each property's path, value and type code in the current list
             // order.
-            this.EnsureJsonProperties();
+            this.GetProperties();
             Common.ObjectList entries = new Common.ObjectList();
             for (int i = 0; i < this._properties.Count; i++) {
                 ScalarProperty property = (ScalarProperty)this._properties[i];
