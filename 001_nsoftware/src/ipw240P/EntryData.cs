@@ -409,8 +409,8 @@ namespace ipw240P {
 		public byte[] ToJson () {
 			JsonBuilder builder = new JsonBuilder();
 
-			// Fills properties from the JSON tree when needed, so this is meant for JSON entries.
-			GetJsonProperties();
+			// Fills properties from the JSON tree or the XML when needed.
+			GetProperties();
 
 			eaa fields = new eaa();
 			for (int i = 0; i < properties.Count; i++) {
