@@ -558,7 +558,7 @@ namespace ipworksodata {
 
 		public byte[] toJson() {
 			ODataJsonWriter writer = new ODataJsonWriter();
-			this.getJsonProperties();
+			this.getProperties();
 			ObjectList values = new ObjectList();
 			for (int n = 0; n < this.properties.Count; n++) {
 				PropertyValue property = (PropertyValue)this.properties[n];
