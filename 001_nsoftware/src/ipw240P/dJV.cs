@@ -388,11 +388,11 @@ namespace ipw240P {
     }
 
     /// <summary>
-    /// w() fills the properties before they are read.
+    /// q() fills the properties before they are read.
     /// </summary>
     public byte[] b() {
       dJu serializer = new dJu();
-      this.w();
+      this.q();
       dSJ values = new dSJ();
       for (int index = 0; index < properties.Count; index++) {
         dJH property = (dJH)properties[index];
