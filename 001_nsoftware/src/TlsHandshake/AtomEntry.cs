@@ -149,12 +149,16 @@ namespace TlsHandshake {
                         String name = node.GetName7();
                         String value = node.GetRawName();
                         if (!StringUtil.IsEmpty(name) && name[0] == '@') {
-                            if (name.Equals(AtomEntry.EditLinkAnnotation)) {
+                            if (name.Equals(AtomEntry.EtagAnnotation)) {
+                                if (!ODataConnection.IsEmptyString(value) && ODataConnection.IsEmptyString(this._etag)) {
+                                    this._etag = value;
+                                }
+                            } else if (name.Equals(AtomEntry.EditLinkAnnotation)) {
                                 this._editLink = value;
                                 // The etag is looked up only among the siblings that follow the
-                                // link annotation, so an etag placed before "@odata.editLink" is
-                                // not found. The first non-empty etag wins, and a later one never
-                                // overwrites it.
+                                // link annotation; one placed before "@odata.editLink" is read by
+                                // its own branch above. The first non-empty etag wins, and a later
+                                // one never overwrites it.
                                 String linkEtag = this.FindSiblingValue(node, AtomEntry.EtagAnnotation);
                                 if (!ODataConnection.IsEmptyString(linkEtag) && ODataConnection.IsEmptyString(this._etag)) {
                                     this._etag = linkEtag;
