@@ -133,7 +133,11 @@ namespace ipw240P {
 						string name = node.V();
 						string value = node.LW();
 						if (!euT.JD(name) && name[0] == '@') {
-							if (name.Equals(EditLinkAnnotation)) {
+							if (name.Equals(EtagAnnotation)) {
+								if (!Myg.XH(value) && Myg.XH(etag)) {
+									etag = value;
+								}
+							} else if (name.Equals(EditLinkAnnotation)) {
 								editLink = value;
 								string tag = FindSiblingValue(node, EtagAnnotation);
 								// The first non-empty ETag wins, so a media ETag never replaces an
