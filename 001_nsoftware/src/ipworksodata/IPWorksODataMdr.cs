@@ -260,7 +260,12 @@ namespace ipworksodata {
 						string name = node.getName();
 						string value = node.getValue();
 						if (!TextUtils.isNullOrEmpty(name) && name[0] == '@') {
-							if (name.Equals(ODATA_EDIT_LINK)) {
+							if (name.Equals(ODATA_ETAG)) {
+								if (!ODataUtils.isNullOrEmpty(value) && ODataUtils.isNullOrEmpty(this.etag)) {
+									this.etag = value;
+								}
+							}
+							else if (name.Equals(ODATA_EDIT_LINK)) {
 								this.editLink = value;
 								string tag = this.findSiblingValue(node, ODATA_ETAG);
 								// The etag found with the edit link wins over the media etag only
