@@ -125,10 +125,14 @@ namespace ipw240P {
             string key = child.l();
             string value = child.u();
             if (!dxa.RR(key) && key[0] == '@') {
-              if (key.Equals(ODataEditLinkKey)) {
+              if (key.Equals(ODataEtagKey)) {
+                if (!zz.JL(value) && zz.JL(etag)) {
+                  etag = value;
+                }
+              } else if (key.Equals(ODataEditLinkKey)) {
                 editLink = value;
-                // FindSiblingValue searches forward from the link node only, so an etag must come
-                // after its link to be found.
+                // FindSiblingValue searches forward from the link node only; an etag before its
+                // link is read by its own branch above.
                 string linkEtag = FindSiblingValue(child, ODataEtagKey);
                 // The first etag found wins; a later media etag never replaces an edit-link etag.
                 if (!zz.JL(linkEtag) && zz.JL(etag)) {
