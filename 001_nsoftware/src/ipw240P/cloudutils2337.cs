@@ -39,31 +39,34 @@ namespace ipw240p {
 			if(this.getLogDB()){
 				string[] keys = new string[] {"clientSecret", "accessToken", "refreshToken", "secretAccessKey", "sessionToken", "SecretAccessKey", "SessionToken"};
 				for(int i = 0; i<keys.Length; i++){
-					// Only the first occurrence of each key is masked; later repeats of the same
-					// key stay visible.
+					// Every occurrence of each key is masked.
 					if(logString.Contains("\"" + keys[i] + "\":")){
 						string keyStart = "\"" + keys[i] + "\":";
 						int start = logString.IndexOf(keyStart, StringComparison.Ordinal);
-						if(start < 0) continue;
-						// The value is taken as the next quoted string after the key, so a
-						// non-string JSON value is not masked and a later string may be masked
-						// instead.
-						int foundStart = logString.IndexOf("\"", start + keyStart.Length, StringComparison.Ordinal);
-						if(foundStart < 0) continue;
-						int foundEnd = logString.IndexOf("\"", foundStart + 1, StringComparison.Ordinal);
-						if(foundEnd < 0) continue;
-						logString = logString.Substring(0, foundStart) + "******" + logString.Substring(foundEnd);
+						while(start >= 0){
+							// The value is taken as the next quoted string after the key, so a
+							// non-string JSON value is not masked and a later string may be masked
+							// instead.
+							int foundStart = logString.IndexOf("\"", start + keyStart.Length, StringComparison.Ordinal);
+							if(foundStart < 0) break;
+							int foundEnd = logString.IndexOf("\"", foundStart + 1, StringComparison.Ordinal);
+							if(foundEnd < 0) break;
+							logString = logString.Substring(0, foundStart) + "******" + logString.Substring(foundEnd);
+							start = logString.IndexOf(keyStart, foundStart + 6, StringComparison.Ordinal);
+						}
 					}
 					else if(logString.Contains("<" + keys[i] + ">")){
 						string keyStart = "<" + keys[i] + ">";
 						int start = logString.IndexOf(keyStart, StringComparison.Ordinal);
-						if(start < 0) continue;
-						int foundStart = start + keyStart.Length;
-						// The search for the closing tag starts one past the value, so an empty
-						// element is masked only if another closing tag follows.
-						int foundEnd = logString.IndexOf("</" + keys[i] + ">", foundStart + 1, StringComparison.Ordinal);
-						if(foundEnd < 0) continue;
-						logString = logString.Substring(0, foundStart) + "******" + logString.Substring(foundEnd);
+						while(start >= 0){
+							int foundStart = start + keyStart.Length;
+							// The search for the closing tag starts one past the value, so an empty
+							// element is masked only if another closing tag follows.
+							int foundEnd = logString.IndexOf("</" + keys[i] + ">", foundStart + 1, StringComparison.Ordinal);
+							if(foundEnd < 0) break;
+							logString = logString.Substring(0, foundStart) + "******" + logString.Substring(foundEnd);
+							start = logString.IndexOf(keyStart, foundStart + 6, StringComparison.Ordinal);
+						}
 					}
 				}
 			}
