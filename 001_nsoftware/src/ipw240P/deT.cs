@@ -33,27 +33,31 @@ namespace ipw240P {
             if (pk()) {
                 string[] names = { "clientSecret", "accessToken", "refreshToken", "secretAccessKey", "sessionToken", "SecretAccessKey", "SessionToken" };
                 for (int i = 0; i < names.Length; i++) {
-                    // Only the first occurrence of each JSON field is masked, from its opening
+                    // Every occurrence of each JSON field is masked, from its opening
                     // quote to its closing quote.
                     if (message.Contains("\"" + names[i] + "\":")) {
                         string start = "\"" + names[i] + "\":";
                         int pos1 = message.IndexOf(start, StringComparison.Ordinal);
-                        if (pos1 < 0) continue;
-                        int pos2 = message.IndexOf("\"", pos1 + start.Length, StringComparison.Ordinal);
-                        if (pos2 < 0) continue;
-                        int pos3 = message.IndexOf("\"", pos2 + 1, StringComparison.Ordinal);
-                        if (pos3 < 0) continue;
-                        message = dxa.t(message, 0, pos2) + "******" + dxa.sa(message, pos3);
+                        while (pos1 >= 0) {
+                            int pos2 = message.IndexOf("\"", pos1 + start.Length, StringComparison.Ordinal);
+                            if (pos2 < 0) break;
+                            int pos3 = message.IndexOf("\"", pos2 + 1, StringComparison.Ordinal);
+                            if (pos3 < 0) break;
+                            message = dxa.t(message, 0, pos2) + "******" + dxa.sa(message, pos3);
+                            pos1 = message.IndexOf(start, pos2 + 6, StringComparison.Ordinal);
+                        }
                     } else if (message.Contains("<" + names[i] + ">")) {
                         string st = "<" + names[i] + ">";
                         int st1 = message.IndexOf(st, StringComparison.Ordinal);
-                        if (st1 < 0) continue;
-                        int st2 = st1 + st.Length;
-                        int st3 = message.IndexOf("</" + names[i] + ">", st2 + 1, StringComparison.Ordinal);
-                        if (st3 < 0) continue;
-                        // The XML form masks the text between the first matching open and close
-                        // tags.
-                        message = dxa.t(message, 0, st2) + "******" + dxa.sa(message, st3);
+                        while (st1 >= 0) {
+                            int st2 = st1 + st.Length;
+                            int st3 = message.IndexOf("</" + names[i] + ">", st2 + 1, StringComparison.Ordinal);
+                            if (st3 < 0) break;
+                            // The XML form masks the text between each open tag and the close tag
+                            // that follows it.
+                            message = dxa.t(message, 0, st2) + "******" + dxa.sa(message, st3);
+                            st1 = message.IndexOf(st, st2 + 6, StringComparison.Ordinal);
+                        }
                     }
                 }
             }
