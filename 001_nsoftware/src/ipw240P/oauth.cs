@@ -515,38 +515,42 @@ namespace ipw240P
 				for(int index = 0; index < secretNames.Length; index++)
 				{
 					// JSON form: the text between the first quote after "name": and the next quote
-					// is replaced. Only the first occurrence of each name is masked, and values
+					// is replaced. Every occurrence of each name is masked, and values
 					// that are not quoted are left as is.
 					if(message.Contains("\"" + secretNames[index] + "\":"))
 					{
 						string key = "\"" + secretNames[index] + "\":";
 						int keyStart = message.IndexOf(key, System.StringComparison.Ordinal);
 
-						if(keyStart < 0) continue;
+						while(keyStart >= 0) {
 
-						int valueStart = message.IndexOf("\"", keyStart + key.Length, System.StringComparison.Ordinal);
-						if(valueStart < 0) continue;
+							int valueStart = message.IndexOf("\"", keyStart + key.Length, System.StringComparison.Ordinal);
+							if(valueStart < 0) break;
 
-						int valueEnd = message.IndexOf("\"", valueStart + 1, System.StringComparison.Ordinal);
-						if(valueEnd < 0) continue; // no ending quotation mark
+							int valueEnd = message.IndexOf("\"", valueStart + 1, System.StringComparison.Ordinal);
+							if(valueEnd < 0) break; // no ending quotation mark
 
-						message = euT.Sy(message, 0, valueStart) + "******" + euT.JC(message, valueEnd);
+							message = euT.Sy(message, 0, valueStart) + "******" + euT.JC(message, valueEnd);
+							keyStart = message.IndexOf(key, valueStart + 6, StringComparison.Ordinal);
+						}
 
 					}
 					else if(message.Contains("<" + secretNames[index] + ">"))
 					{
 						string openTag = "<" + secretNames[index] + ">";
 						int openStart = message.IndexOf(openTag, System.StringComparison.Ordinal);
-						if(openStart < 0) continue;
+						while(openStart >= 0) {
 
-						int valueStart = openStart + openTag.Length;
-						// The search for the closing tag starts one character past the value
-						// start. An empty element therefore finds no close at that point and is
-						// left unmasked, or can be matched against a later close tag.
-						int closeStart = message.IndexOf("</" + secretNames[index] + ">", valueStart + 1, System.StringComparison.Ordinal);
-						if(closeStart < 0) continue;
+							int valueStart = openStart + openTag.Length;
+							// The search for the closing tag starts one character past the value
+							// start. An empty element therefore finds no close at that point and is
+							// left unmasked, or can be matched against a later close tag.
+							int closeStart = message.IndexOf("</" + secretNames[index] + ">", valueStart + 1, System.StringComparison.Ordinal);
+							if(closeStart < 0) break;
 
-						message = euT.Sy(message, 0, valueStart) + "******" + euT.JC(message, closeStart);
+							message = euT.Sy(message, 0, valueStart) + "******" + euT.JC(message, closeStart);
+							openStart = message.IndexOf(openTag, valueStart + 6, StringComparison.Ordinal);
+						}
 
 					}
 				}
