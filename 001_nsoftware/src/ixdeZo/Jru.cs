@@ -42,26 +42,30 @@ namespace ixdezo {
 					if (message.Contains("\"" + keys[index] + "\":")) {
 						string jsonKey = "\"" + keys[index] + "\":";
 						int keyPos = message.IndexOf(jsonKey, StringComparison.Ordinal);
-						if (keyPos < 0) continue;
-						// Masks only the first quoted JSON value for each key; a value that is not
-						// quoted, such as a number, is masked up to the next quote found later.
-						int valueStart = message.IndexOf("\"", keyPos + jsonKey.Length, StringComparison.Ordinal);
-						if (valueStart < 0) continue;
-						int valueEnd = message.IndexOf("\"", valueStart + 1, StringComparison.Ordinal);
-						if (valueEnd < 0) continue;
-						message = dqp.s(message, 0, valueStart) + "******" + dqp.qL(message, valueEnd);
+						while (keyPos >= 0) {
+							// Masks every quoted JSON value for each key; a value that is not
+							// quoted, such as a number, is masked up to the next quote found later.
+							int valueStart = message.IndexOf("\"", keyPos + jsonKey.Length, StringComparison.Ordinal);
+							if (valueStart < 0) break;
+							int valueEnd = message.IndexOf("\"", valueStart + 1, StringComparison.Ordinal);
+							if (valueEnd < 0) break;
+							message = dqp.s(message, 0, valueStart) + "******" + dqp.qL(message, valueEnd);
+							keyPos = message.IndexOf(jsonKey, valueStart + 6, StringComparison.Ordinal);
+						}
 					}
 					else if (message.Contains("<" + keys[index] + ">")) {
 						string openTag = "<" + keys[index] + ">";
 						int tagPos = message.IndexOf(openTag, StringComparison.Ordinal);
-						if (tagPos < 0) continue;
-						int valueStart = tagPos + openTag.Length;
-						// Masks only the first XML element for each key. The search starts one
-						// character past the open tag, so an empty element finds a later close
-						// tag.
-						int valueEnd = message.IndexOf("</" + keys[index] + ">", valueStart+1, StringComparison.Ordinal);
-						if (valueEnd < 0) continue;
-						message = dqp.s(message, 0, valueStart) + "******" + dqp.qL(message, valueEnd);
+						while (tagPos >= 0) {
+							int valueStart = tagPos + openTag.Length;
+							// Masks every XML element for each key. The search starts one
+							// character past the open tag, so an empty element finds a later close
+							// tag.
+							int valueEnd = message.IndexOf("</" + keys[index] + ">", valueStart+1, StringComparison.Ordinal);
+							if (valueEnd < 0) break;
+							message = dqp.s(message, 0, valueStart) + "******" + dqp.qL(message, valueEnd);
+							tagPos = message.IndexOf(openTag, valueStart + 6, StringComparison.Ordinal);
+						}
 					}
 				}
 			}
