@@ -62,8 +62,9 @@ namespace TlsHandshake
 					{
 						string findStr = "\"" + vals[i] + "\":";
 						int loc = text.IndexOf(findStr, StringComparison.Ordinal);
-						if (loc >= 0)
+						while (loc >= 0)
 						{
+							int next = loc + findStr.Length;
 							// Skips past the colon to the opening quote of the string value. A
 							// non-string value has no quote here and is not masked.
 							int beg = text.IndexOf("\"", loc + findStr.Length, StringComparison.Ordinal);
@@ -73,24 +74,29 @@ namespace TlsHandshake
 								if (end >= 0)
 								{
 									text = StringUtil.Substring(text, 0, beg) + "******" + StringUtil.SubstringFrom(text, end);
+									next = beg + 6;
 								}
 							}
+							loc = text.IndexOf(findStr, next, StringComparison.Ordinal);
 						}
 					}
 					else if (text.Contains("<" + vals[i] + ">"))
 					{
 						string tag = "<" + vals[i] + ">";
 						int loc = text.IndexOf(tag, StringComparison.Ordinal);
-						if (loc >= 0)
+						while (loc >= 0)
 						{
 							// The masked span runs from the end of the opening tag to the start of
 							// the matching closing tag.
 							int beg = loc + tag.Length;
+							int next = beg;
 							int end = text.IndexOf("</" + vals[i] + ">", beg + 1, StringComparison.Ordinal);
 							if (end >= 0)
 							{
 								text = StringUtil.Substring(text, 0, beg) + "******" + StringUtil.SubstringFrom(text, end);
+								next = beg + 6;
 							}
+							loc = text.IndexOf(tag, next, StringComparison.Ordinal);
 						}
 					}
 				}
