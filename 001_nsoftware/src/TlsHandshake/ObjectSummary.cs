@@ -100,12 +100,23 @@ namespace TlsHandshake
 		}
 
 		/// <summary>
-		/// This is a shallow copy. The clone shares its TextBuffer fields with this instance, while
-		/// sequence and size are copied by value.
+		/// The clone gets its own TextBuffer fields holding the same text, while sequence and size
+		/// are copied by value.
 		/// </summary>
 		public object Clone()
 		{
-			return this.MemberwiseClone();
+			ObjectSummary copy = (ObjectSummary)this.MemberwiseClone();
+			copy._title = new TextBuffer();
+			copy._title._kFd(GetTitle());
+			copy._key = new TextBuffer();
+			copy._key._kFd(GetKey());
+			copy._prefix = new TextBuffer();
+			copy._prefix._kFd(GetPrefix());
+			copy._owner = new TextBuffer();
+			copy._owner._kFd(GetOwner());
+			copy._region = new TextBuffer();
+			copy._region._kFd(GetRegion());
+			return copy;
 		}
 	}
 }
