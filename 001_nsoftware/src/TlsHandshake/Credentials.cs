@@ -81,7 +81,18 @@ namespace TlsHandshake
 		
 		public object Clone()
 		{
-			return MemberwiseClone();
+			Credentials copy = (Credentials)MemberwiseClone();
+			copy._accessKeyId = new TextBuffer();
+			copy._accessKeyId.SetValue(GetAccessKeyId());
+			copy._secretAccessKey = new TextBuffer();
+			copy._secretAccessKey.SetValue(GetSecretAccessKey());
+			copy._sessionToken = new TextBuffer();
+			copy._sessionToken.SetValue(GetSessionToken());
+			copy._refreshToken = new TextBuffer();
+			copy._refreshToken.SetValue(GetRefreshToken());
+			copy._clientSecret = new TextBuffer();
+			copy._clientSecret.SetValue(GetClientSecret());
+			return copy;
 		}
 	}
 }
