@@ -633,7 +633,18 @@ namespace ipw240P
 
 		public object Clone()
 		{
-			return this.MemberwiseClone();
+			MTB copy = (MTB)this.MemberwiseClone();
+			copy.action = new euH();
+			copy.action.aE(b());
+			copy.targetDetails = new euH();
+			copy.targetDetails.aE(J());
+			copy.argument = new euH();
+			copy.argument.aE(w());
+			copy.basePath = new euH();
+			copy.basePath.aE(V());
+			copy.provider = new euH();
+			copy.provider.aE(X());
+			return copy;
 		}
 	}
 
