@@ -301,7 +301,7 @@ namespace TlsHandshake
 			{
 				key._jCe._buI = CurveNames._CdF(publicReader._KNC());
 				key._jCe._vuB(publicReader._ylc());
-				key._jCe._4ei = privateReader._ylc();
+				key._jCe._4ei = AlgorithmParameters._GCD(privateReader._ylc(), key._jCe._r4A());
 			}
 			catch (System.Exception)
 			{
