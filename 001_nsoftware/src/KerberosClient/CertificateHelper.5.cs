@@ -459,7 +459,7 @@ namespace KerberosClient
 				{
 					e.EcData.Curve = EcCurveHelper.FromName(kp.ReadString());
 					e.EcData.SetPublicPoint(kp.ReadPrefixedBytes());
-					e.EcData.D = d.ReadPrefixedBytes();
+					e.EcData.D = EcParams.PadToLength(d.ReadPrefixedBytes(), e.EcData.GetFieldLength());
 				}
 				catch (Exception)
 				{
