@@ -919,7 +919,7 @@ namespace ipw240P {
     /// </summary>
     public void s(){
       if (position >= 0 && this.buffer.m() > 0){
-        this.buffer.g(0, position);
+        this.buffer.g(0, position + 1);
         position = -1;
       }
     }
