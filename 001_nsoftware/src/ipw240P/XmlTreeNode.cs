@@ -248,13 +248,13 @@ namespace ipw240P {
 							end = predicate.Length - 1;
 							char quote = predicate[end];
 							if (quote == '"' || quote == '\'') {
-								while (predicate[index] == quote) {
+								while (index <= end && predicate[index] == quote) {
 									index++;
 								}
 							}
 							quote = predicate[end];
 							if (quote == '"' || quote == '\'') {
-								while (predicate[end] == quote) {
+								while (end >= index && predicate[end] == quote) {
 									end--;
 								}
 							}
@@ -373,6 +373,7 @@ namespace ipw240P {
 				node.nextSibling.previousSibling = node;
 			if (parent != null) {
 				parent.childCount++;
+				parent.ChildCache = null;
 				if ((object)parent.lastChild == (object)this)
 					parent.lastChild = node;
 			}
@@ -396,6 +397,9 @@ namespace ipw240P {
 				node.nextSibling = following;
 				if (following == null) {
 					lastChild = node;
+				}
+				else {
+					following.previousSibling = node;
 				}
 				this.ChildCache = null;
 			}
@@ -468,6 +472,7 @@ namespace ipw240P {
 
 		public void InsertChildAfterIndex(XmlTreeNode node, int index) {
 			XmlTreeNode previous = this.GetChildAt(index);
+			node.parent = this;
 			this.InsertChildAfter(previous, node);
 		}
 
