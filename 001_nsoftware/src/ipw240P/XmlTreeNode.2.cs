@@ -265,7 +265,7 @@ namespace ipw240P
                             char quote = predicate[end];
                             if (quote == '"' || quote == '\'')
                             {
-                                while (predicate[start] == quote)
+                                while (start <= end && predicate[start] == quote)
                                 {
                                     start++;
                                 }
@@ -273,7 +273,7 @@ namespace ipw240P
                             quote = predicate[end];
                             if (quote == '"' || quote == '\'')
                             {
-                                while (predicate[end] == quote)
+                                while (end >= start && predicate[end] == quote)
                                 {
                                     end--;
                                 }
@@ -428,6 +428,9 @@ namespace ipw240P
                 if (following == null) {
                     lastChild = node;
                 }
+                else {
+                    following.previous = node;
+                }
                 ChildList = null;
             }
         }
@@ -447,7 +450,8 @@ namespace ipw240P
         }
         public void RemoveNode(String path) {
             XmlTreeNode node = SelectNode(path);
-            this.RemoveChild(node);
+            if (node != null)
+                this.RemoveChild(node);
         }
         public void RemoveChild(XmlTreeNode node) {
             if (!((object)node.parent == (object)this))
@@ -488,6 +492,7 @@ namespace ipw240P
         }
         public void InsertChildAt(XmlTreeNode node, int index) {
             XmlTreeNode after = this.GetChildAt(index);
+            node.parent = this;
             this.InsertChildAfter(after, node);
         }
         public void RemoveAllChildren() {
