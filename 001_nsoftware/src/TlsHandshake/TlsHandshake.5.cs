@@ -381,13 +381,13 @@ namespace TlsHandshake {
                             // predicate; an opening quote of the other kind stays in the value.
                             char quote = predicate[end];
                             if (quote == '"' || quote == '\'') {
-                                while (predicate[position] == quote) {
+                                while (position <= end && predicate[position] == quote) {
                                     position++;
                                 }
                             }
                             quote = predicate[end];
                             if (quote == '"' || quote == '\'') {
-                                while (predicate[end] == quote) {
+                                while (end >= position && predicate[end] == quote) {
                                     end--;
                                 }
                             }
@@ -508,6 +508,7 @@ namespace TlsHandshake {
             if (node.nextSibling != null)node.nextSibling.previousSibling = node;
             if (parent != null) {
                 parent.childCount++;
+                parent.InvalidateCache();
                 if (parent.lastChild == this)parent.lastChild = node;
             }
             InvalidateCache();
@@ -532,6 +533,7 @@ namespace TlsHandshake {
             node.previousSibling = anchor;
             node.nextSibling = following;
             if (following == null)lastChild = node;
+            else following.previousSibling = node;
             InvalidateCache();
         }
         private void InsertFirst(XmlNode node) {
@@ -551,7 +553,7 @@ namespace TlsHandshake {
         }
         public void RemoveByPath(string pathText) {
             XmlNode node = SelectNode(pathText);
-            RemoveChild(node);
+            if (node != null)RemoveChild(node);
         }
         public void RemoveChild(XmlNode node) {
             // A node that is not a child of this one is ignored and the count stays the same.
@@ -606,6 +608,7 @@ namespace TlsHandshake {
         }
         public void InsertChildAt(XmlNode node, int index) {
             XmlNode anchor = GetChildAt(index);
+            node.parent = this;
             InsertAfterNode(anchor, node);
         }
         public void InsertChild(XmlNode node, int index) {
