@@ -443,9 +443,12 @@ namespace TlsHandshake
                         return null;
                     }
                 }
-                // There must be at least one child and the offset must be below childCount, or
-                // pChild becomes null here or in the loop below.
+                // With no children, or an offset not below childCount, there is no match.
                 pChild = lastChild;
+                if (pChild == null)
+                {
+                    return null;
+                }
                 int lIdx = pChild.parent.childCount - lIndex;
 
                 while (pChild != null)
@@ -456,6 +459,10 @@ namespace TlsHandshake
                     }
                     lIndex--;
                     pChild = pChild.prevSibling;
+                }
+                if (pChild == null)
+                {
+                    return null;
                 }
                 pChild.index = lIdx;
             }
@@ -492,8 +499,7 @@ namespace TlsHandshake
                 {
                     // Here indexes are 0-based and count only children that match the name, so
                     // "a[1]" is the second child named "a". The bound check uses the total child
-                    // count, so there must be enough matching children for the walk to stop on
-                    // one.
+                    // count; with too few matching children there is no match.
                     if (IsNumber(szRest))
                     {
                         lValue = ParseNumber(szRest);
@@ -515,6 +521,10 @@ namespace TlsHandshake
                             }
 
                             pChild = pChild.nextSibling;
+                        }
+                        if (pChild == null)
+                        {
+                            return null;
                         }
                         // The index is recorded 0-based, unlike in SelectByIndex.
                         pChild.index = ParseNumber(szRest);
@@ -550,6 +560,10 @@ namespace TlsHandshake
                                 lIndex--;
                             }
                             pChild = pChild.prevSibling;
+                        }
+                        if (pChild == null)
+                        {
+                            return null;
                         }
                         pChild.index = lIdx;
                     }
@@ -677,7 +691,7 @@ namespace TlsHandshake
         }
         public bool InsertRelative(PathNode pChild, int lWhere)
         {
-            pChild.parent = this;
+            pChild.parent = lWhere < 2 ? parent : this;
 
             switch (lWhere)
             {
@@ -727,6 +741,10 @@ namespace TlsHandshake
             if (pNext == null)
             {
                 lastChild = pInsert;
+            }
+            else
+            {
+                pNext.prevSibling = pInsert;
             }
         }
         private void InsertFirst(PathNode pChild)
