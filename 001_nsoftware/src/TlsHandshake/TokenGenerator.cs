@@ -43,10 +43,9 @@ namespace TlsHandshake
 		static public string AppendDomain(string address, string source)
 		{
 		    // parse out any thing inside the brackets if they exist
-            if (source.IndexOf("<", System.StringComparison.OrdinalIgnoreCase) > 0)
+            if (source.IndexOf("<", System.StringComparison.OrdinalIgnoreCase) >= 0)
 		    {
-                // Only a "<" after the first character is unwrapped, so a source starting with "<"
-                // stays as is. Without ">", everything after "<" is kept.
+                // Without ">", everything after "<" is kept.
                 int start = source.IndexOf("<", System.StringComparison.OrdinalIgnoreCase) + 1;
 		        if (start > 0)
 		        {
