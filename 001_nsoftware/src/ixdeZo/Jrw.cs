@@ -53,12 +53,12 @@ namespace ixdezo {
 		}
 		
 		public override void KG() {
-			// Errors while flushing are ignored so the wrapped stream is still closed.
+			// The wrapped stream is closed even when flushing fails.
 			try {
 				Pm();
-			} catch (Exception) {
+			} finally {
+				output.KG();
 			}
-			output.KG();
 		}
 		
 		public void em(byte[] data){
@@ -66,13 +66,7 @@ namespace ixdezo {
         }
 
 		public void eS(byte[] data){
-            try {
-				// Write errors in the codec's output are swallowed, so data lost here is not
-				// reported.
-				output.fX(data, 0, data.Length);
-			} catch (Exception) {
-				 
-			}
+			output.fX(data, 0, data.Length);
         }
 
 		public void mW(int code, string message) {
