@@ -848,14 +848,13 @@ namespace ipw240P
 		{
 			try
 			{
-				// Errors from the final flush are swallowed so that target is still closed.
+				// target is closed even when the final flush fails.
 				SO();
 			}
-			catch (System.Exception)
+			finally
 			{
+				target.WL();
 			}
-
-			target.WL();
 		}
 
 		public void xW(byte[] data)
@@ -864,14 +863,7 @@ namespace ipw240P
 
 		public void xS(byte[] data)
 		{
-			// Write failures to target are ignored here.
-			try
-			{
-				target.pM(data, 0, data.Length);
-			}
-			catch (System.Exception)
-			{
-			}
+			target.pM(data, 0, data.Length);
 		}
 
 		public void DC(int level, string message)
