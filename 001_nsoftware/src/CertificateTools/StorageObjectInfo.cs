@@ -154,12 +154,28 @@ namespace CertificateTools {
     }
 
     /// <summary>
-    /// Shallow copy: the clone shares every TextBuffer with the original, so text set on one shows
-    /// in the other.
+    /// Copy with its own TextBuffers holding the same text as the original.
     /// </summary>
     public virtual object Clone() {
       // Make a shallow copy of the current Object
-      return this.MemberwiseClone();
+      StorageObjectInfo copy = (StorageObjectInfo)this.MemberwiseClone();
+      copy.title = new  TextBuffer ();
+      copy.title.Set(this.title.GetString());
+      copy.container = new  TextBuffer ();
+      copy.container.Set(this.container.GetString());
+      copy.objectKey = new  TextBuffer ();
+      copy.objectKey.Set(this.objectKey.GetString());
+      copy.checksum = new  TextBuffer ();
+      copy.checksum.Set(this.checksum.GetString());
+      copy.location = new  TextBuffer ();
+      copy.location.Set(this.location.GetString());
+      copy.prefix = new  TextBuffer ();
+      copy.prefix.Set(this.prefix.GetString());
+      copy.versionId = new  TextBuffer ();
+      copy.versionId.Set(this.versionId.GetString());
+      copy.label = new  TextBuffer ();
+      copy.label.Set(this.label.GetString());
+      return copy;
     }
   }
 }
