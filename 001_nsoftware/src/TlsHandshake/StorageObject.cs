@@ -164,12 +164,28 @@ namespace TlsHandshake
 		}
 
 		/// <summary>
-		/// MemberwiseClone copies references, so the clone and the original share the same
-		/// TextBuffer instances.
+		/// The clone gets its own TextBuffer instances holding the same text.
 		/// </summary>
 		public virtual Object Clone()
 		{
-			return this.MemberwiseClone();
+			StorageObject copy = (StorageObject)this.MemberwiseClone();
+			copy._contentType = new TextBuffer();
+			copy._contentType._kFd(this._contentType._3aF());
+			copy._key = new TextBuffer();
+			copy._key._kFd(this._key._3aF());
+			copy._bucketName = new TextBuffer();
+			copy._bucketName._kFd(this._bucketName._3aF());
+			copy._eTag = new TextBuffer();
+			copy._eTag._kFd(this._eTag._3aF());
+			copy._storageClass = new TextBuffer();
+			copy._storageClass._kFd(this._storageClass._3aF());
+			copy._ownerId = new TextBuffer();
+			copy._ownerId._kFd(this._ownerId._3aF());
+			copy._versionId = new TextBuffer();
+			copy._versionId._kFd(this._versionId._3aF());
+			copy._checksum = new TextBuffer();
+			copy._checksum._kFd(this._checksum._3aF());
+			return copy;
 		}
 	}
 }
