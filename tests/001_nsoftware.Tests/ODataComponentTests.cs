@@ -25,4 +25,18 @@ public class ODataComponentTests {
 		ODataServiceClient engine = WebWiring.Wire(out OData odata, (c, sync) => new ODataServiceClient(c, sync));
 		Assert.Equal(901, Assert.Throws<NativeException>(() => engine.QueryEntries()).GetCode());
 	}
+
+	[Fact]
+	public void CreateEntryPostsNewEntryAsJson() {
+		using (var peer = new WebTestPeer((path, req) => WebTestPeer.Response("201 Created", "application/json", "{\"Name\":\"Ann\"}"))) {
+			ODataServiceClient engine = WebWiring.Wire(out OData odata, (c, sync) => new ODataServiceClient(c, sync));
+			engine.SetConfiguredVersion(2);
+			engine.SetServiceRootUri(peer.Url + "/svc");
+			engine.SetResourcePath("People");
+			engine.CreateEntry();
+			Assert.StartsWith("POST /svc/People", peer.LastRequest);
+			Assert.Contains("Content-Type: application/json", peer.LastRequest);
+			Assert.EndsWith("\r\n\r\n{}", peer.LastRequest);
+		}
+	}
 }
