@@ -17,4 +17,18 @@ public class JsonComponentTests {
 		engine.SetInputData("{\"a\":1,}");
 		Assert.Equal(204, Assert.Throws<NativeException>(() => engine.Parse()).GetCode());
 	}
+
+	[Fact]
+	public void InsertBeforeThenRemoveKeepsTheInsertedValue() {
+		JsonEngine engine = WebWiring.Wire(out JSON json, (c, sync) => new JsonEngine(c, sync));
+		engine.SetInputData("{\"a\":[1,2,3]}");
+		engine.Parse();
+		engine.SetXPath("/json/a/[2]");
+		engine.InsertValue("9", 3, 0);
+		engine.SetXPath("/json/a/[3]");
+		Assert.Equal("2", engine.GetXText());
+		engine.Remove();
+		engine.SetXPath("/json/a");
+		Assert.Equal("[1,9,3]", engine.GetXSubTree());
+	}
 }
