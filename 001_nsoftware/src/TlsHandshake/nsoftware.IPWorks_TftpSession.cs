@@ -434,12 +434,26 @@ namespace TlsHandshake
             }
             // The request goes to the configured remote port. The server's first reply then
             // switches the remote port to the one it chose.
-            SetLocalPort(0);
-            SetRemotePort(remotePort);
-            await SetActiveAsync(true).ConfigureAwait(false);
+            try
+            {
+                SetLocalPort(0);
+                SetRemotePort(remotePort);
+                await SetActiveAsync(true).ConfigureAwait(false);
+            }
+            catch
+            {
+                lock (_pMe)
+                {
+                    activeAction = ActionIdle;
+                }
+                throw;
+            }
 
             Common.StreamAdapter download = null;
             Common.StreamAdapter upload = null;
+            int requestedBlockSize = 0;
+            MailException closeError = null;
+            bool completed = false;
             try
             {
                 switch (action)
@@ -468,6 +482,12 @@ namespace TlsHandshake
                         serverPort = 0;
                         blockNumber = 1;
                         await SendRequestAsync(OpReadRequest).ConfigureAwait(false);
+                        // A server that ignores options answers with plain data in 512-byte blocks.
+                        if (lastOpcode == OpData && GetBlockSize() != DefaultBlockSize)
+                        {
+                            requestedBlockSize = GetBlockSize();
+                            blockSize = DefaultBlockSize;
+                        }
                         // After an option acknowledgement, block 0 is acknowledged. SendAckAsync
                         // then advances blockNumber to 1, so the wait is for the first data block.
                         if (lastOpcode == OpOptionAck)
@@ -563,6 +583,11 @@ namespace TlsHandshake
                             // Without an option acknowledgement, the server must acknowledge block
                             // 0 before data is sent. Bytes 2 and 3 hold the block number, high
                             // byte first.
+                            if (GetBlockSize() != DefaultBlockSize)
+                            {
+                                requestedBlockSize = GetBlockSize();
+                                blockSize = DefaultBlockSize;
+                            }
                             if (lastOpcode != OpAck || receiveBuffer[2] * 256 + receiveBuffer[3] != 0)
                             {
                                 throw new MailException(ErrorInvalidResponse, "Invalid server response.");
@@ -623,6 +648,7 @@ namespace TlsHandshake
                         await NotifyEndTransferAsync(0).ConfigureAwait(false);
                         break;
                 }
+                completed = true;
             }
             finally
             {
@@ -639,7 +665,7 @@ namespace TlsHandshake
                         catch (IOException ex)
                         {
                             string text = "Cannot write to local file: " + MailException.GetMessage(ex);
-                            throw new MailException(ErrorWriteLocalFile, text);
+                            closeError = new MailException(ErrorWriteLocalFile, text);
                         }
                     }
                 }
@@ -663,6 +689,14 @@ namespace TlsHandshake
                 {
                     activeAction = ActionIdle;
                     _Fce();
+                }
+                if (requestedBlockSize != 0)
+                {
+                    blockSize = requestedBlockSize;
+                }
+                if (completed && closeError != null)
+                {
+                    throw closeError;
                 }
             }
         }
@@ -832,6 +866,11 @@ namespace TlsHandshake
                 catch (MailException)
                 {
                 }
+            }
+            // Once the awaited reply is in, later packets are left until the next send.
+            if (received)
+            {
+                return;
             }
             receiveLength = data.Length;
             Array.Copy(data, 0, receiveBuffer, 0, receiveLength);
