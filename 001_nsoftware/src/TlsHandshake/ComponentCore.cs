@@ -248,7 +248,7 @@ namespace TlsHandshake {
 							}
 							catch(IOException)
 							{
-								OnError(new MailException(304, "Cannot write to file \"" + GetRemotePath() + "\"."));
+								throw new MailException(304, "Cannot write to file \"" + GetRemotePath() + "\".");
 							}
 
 							// Send Null
@@ -368,6 +368,13 @@ namespace TlsHandshake {
 			 {
 					await BaseSendPayloadAsync(text, eol).ConfigureAwait(false);
 					return;
+			 }
+
+			 if(text.Length > bytesRemaining)
+			 {
+				 byte[] part = new byte[Math.Max(bytesRemaining, 0)];
+				 Array.Copy(text, part, part.Length);
+				 text = part;
 			 }
 
 			 try
