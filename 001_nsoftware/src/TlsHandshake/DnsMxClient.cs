@@ -303,6 +303,10 @@ namespace TlsHandshake {
                     }
                     this.resultHost = bestHost;
                     this.statusText = "OK";
+                    if (requestId == this.pendingRequestId) {
+                        this.pendingRequestId = 0;
+                        NetworkHelpers.ResetHandle(this.SyncRoot);
+                    }
                 }
             }
         }
