@@ -65,4 +65,24 @@ public class RcpTests {
     Assert.Equal(RcpClient.ErrorProtocol, Assert.Throws<NativeException>(() => e.ReceiveFile()).Code());
     Assert.StartsWith("0\0ann\0bob\0rcp -f 'nofile'\0", peer.Text);
   }
+
+  [Fact]
+  public void ReceiveFileKeepsOnlyTheAnnouncedBytes() {
+    Peer peer = new Peer((s, got) => {
+      s.WriteByte(0);                                            // rsh: command accepted
+      got.WriteByte((byte)s.ReadByte());                         // rcp: ready
+      byte[] c = Encoding.ASCII.GetBytes("C0644 5 f.txt\n");
+      s.Write(c, 0, c.Length);
+      got.WriteByte((byte)s.ReadByte());                         // header acknowledged
+      byte[] data = Encoding.ASCII.GetBytes("hello\0");          // the data and its closing null in one write
+      s.Write(data, 0, data.Length);
+      got.WriteByte((byte)s.ReadByte());                         // data acknowledged
+    });
+    string file = Path.Combine(Path.GetTempPath(), "rcp_r5_" + Guid.NewGuid().ToString("N"));
+    try {
+      Engine(peer, file, "f.txt").ReceiveFile();
+      Assert.Equal("0\0ann\0bob\0rcp -f 'f.txt'\0\0\0\0", peer.Text);
+      Assert.Equal("hello", File.ReadAllText(file));
+    } finally { File.Delete(file); }
+  }
 }
