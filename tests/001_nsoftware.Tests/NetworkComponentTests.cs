@@ -126,6 +126,34 @@ public class NetworkComponentTests {
   }
 
   [Fact]
+  public void TftpClientFallsBackTo512ByteBlocksWhenTheServerIgnoresBlockSize() {
+    using (UdpClient server = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) {
+      TftpClient e = Engine<TftpClient>(Component<TFTPClient>((c, s) => new TftpClient(c, s)));
+      e.ConnectTo("127.0.0.1"); e.SetPort(((IPEndPoint)server.Client.LocalEndPoint).Port); e.SetTimeoutSeconds(2);
+      e.SetBlockSize(1024);
+      // A server without option support (RFC 1350) answers the read request with plain 512-byte blocks.
+      new Thread(() => {
+        try {
+          IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
+          server.Receive(ref from);
+          using (UdpClient transfer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) {
+            byte[] first = new byte[516]; first[1] = 3; first[3] = 1;
+            for (int i = 4; i < first.Length; i++) first[i] = (byte)'a';
+            transfer.Send(first, first.Length, from);
+            transfer.Receive(ref from);
+            transfer.Send(new byte[] { 0, 3, 0, 2, (byte)'z' }, 5, from);
+            transfer.Receive(ref from);
+          }
+        } catch (Exception) { }
+      }) { IsBackground = true }.Start();
+      System.IO.MemoryStream file = new System.IO.MemoryStream();
+      e.SetRemoteFileName("b.txt"); e.SetOutputStream(Asn1Support.ByteStream.FromStream(file));
+      e.Download();
+      Assert.Equal(new string('a', 512) + "z", Encoding.ASCII.GetString(file.ToArray()));
+    }
+  }
+
+  [Fact]
   public void TftpServerServesFileAndRefusesMissingOne() {
     string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "c3tftp" + Guid.NewGuid().ToString("N"));
     System.IO.Directory.CreateDirectory(dir);
