@@ -50,4 +50,21 @@ public class S3Tests {
       Assert.Contains("NoSuchKey", Assert.Throws<NativeException>(() => s3.DownloadObject("missing.txt")).Message);
     }
   }
+
+  [Fact]
+  public void AppendingAFileToASmallObjectReportsAFailedUpload() {
+    string file = System.IO.Path.GetTempFileName();
+    System.IO.File.WriteAllText(file, " more");
+    try {
+      using (WebTestPeer peer = new WebTestPeer((path, req) => {
+        if (req.StartsWith("HEAD /bkt/note.txt")) return "HTTP/1.1 200 OK\r\nETag: \"abc\"\r\nContent-Length: 5\r\n\r\n";
+        if (req.StartsWith("GET /bkt/note.txt")) return WebTestPeer.Response("200 OK", "text/plain", "hello");
+        return WebTestPeer.Response("403 Forbidden", "application/xml", Error("AccessDenied"));
+      })) {
+        ServiceListHandler s3 = Wire(peer);
+        s3.SetBucketName("bkt"); s3.SetLocalFile(file);
+        Assert.Contains("AccessDenied", Assert.Throws<NativeException>(() => s3.UploadObject("note.txt")).Message);
+      }
+    } finally { System.IO.File.Delete(file); }
+  }
 }
