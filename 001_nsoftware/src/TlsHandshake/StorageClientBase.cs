@@ -585,13 +585,17 @@ namespace TlsHandshake
       {
         var start = 0;
         // Only when _Kpd is set is the scheme of the configured URL replaced with one chosen from
-        // _aoG. If "://" is missing, start stays -1 and is passed to _Dzd as is.
+        // _aoG. If "://" is missing, the whole URL follows the chosen scheme.
         if (_Kpd)
         {
           start = _Sq._j3c("://");
           if (start >= 0)
           {
             start += 3;
+          }
+          else
+          {
+            start = 0;
           }
           endpoint._9OB(_aoG ? "https://" : "http://");
         }
