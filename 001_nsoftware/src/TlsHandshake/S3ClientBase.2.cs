@@ -193,11 +193,14 @@ namespace TlsHandshake {
                 for (int i = 0; i < pairs.GetCount(); i++) {
                     name.SetText(pairs.Get(i));
                     int separator = name.IndexOfChar('=');
-                    // A pair with no '=' or with nothing after it keeps its full text as the name
-                    // and gets an empty value. For example, "uploads" gives the name "uploads" and
-                    // an empty value.
+                    // A pair with no '=' or with nothing after it gets an empty value, and its name
+                    // ends before the '='. For example, "uploads" gives the name "uploads" and an
+                    // empty value.
                     if (separator < 0 || separator >= name.GetLength() - 1) {
                         value.Clear();
+                        if (separator > 0) {
+                            name.KeepRange(0, separator);
+                        }
                     } else {
                         // A pair starting with '=' has an empty name and is dropped.
                         if (separator <= 0) {
