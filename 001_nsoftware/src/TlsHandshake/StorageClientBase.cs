@@ -1038,6 +1038,10 @@ namespace TlsHandshake
           if (separator < 0 || separator >= name._CPd() - 1)
           {
             value._GId();
+            if (separator > 0)
+            {
+              name._M2F(0, separator);
+            }
           }
           else
           {
