@@ -127,6 +127,7 @@ namespace TlsHandshake
                         }
                         catch (Exception)
                         {
+                            throw;
                         }
                         byteSource = null;
                     }
@@ -181,6 +182,7 @@ namespace TlsHandshake
                         }
                         catch (Exception)
                         {
+                            throw;
                         }
                         chunkBuffer = null;
                     }
