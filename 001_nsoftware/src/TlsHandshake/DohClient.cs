@@ -87,7 +87,7 @@ namespace TlsHandshake
 							string url = (queryClient.GetServerUrl() + "?name=" + queryClient.GetQueryName2() 
 							              + "&ct=application/dns-json" 
 							              + "&do=false" 
-							              + "&cd=1" 
+							              + "&cd=false" 
 							              + "&type=" + queryClient.GetQueryType());
 							NavigateTo(url);
 							await DiscardBytesAsync(1).ConfigureAwait(false);
