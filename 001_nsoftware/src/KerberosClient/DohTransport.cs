@@ -41,7 +41,7 @@ SetAccept("application/dns-message");
 SetRequestMethod(1);
 }
 else if (_resolver.GetDohMode() == 2) {
- string url = _resolver.GetServerUrl() + "?name=" + _resolver.GetQueryName() + "&ct=application/dns-json&do=false&cd=1&type=" + _resolver.GetQueryType().ToString();
+ string url = _resolver.GetServerUrl() + "?name=" + _resolver.GetQueryName() + "&ct=application/dns-json&do=false&cd=false&type=" + _resolver.GetQueryType().ToString();
 SetUrl(url);
 SetRequestMethod(1);
 }
