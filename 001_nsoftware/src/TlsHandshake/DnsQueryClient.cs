@@ -517,6 +517,18 @@ namespace TlsHandshake
 
         public Common.ObjectList CurrentSection()
         {
+            if (recordSource == SourceThird)
+            {
+                Common.ObjectList all = new Common.ObjectList();
+                for (int i = 0; i < sections.Length; i++)
+                {
+                    for (int k = 0; k < sections[i].Count; k++)
+                    {
+                        all.Add(sections[i][k]);
+                    }
+                }
+                return all;
+            }
             return sections[recordSource];
         }
 
@@ -871,7 +883,7 @@ namespace TlsHandshake
                 int questionArray = json.GetArrayCount();
                 PathNode answers = GetJsonNode(json, "/json/Answer");
                 PathNode additional = GetJsonNode(json, "/json/Additional");
-                PathNode authority = GetJsonNode(json, "/json/authority");
+                PathNode authority = GetJsonNode(json, "/json/Authority");
 
                 line = "\t\tquestions = " + questions.CountChildren().ToString();
                 line = line + ", answers = " + answers.CountChildren().ToString();
