@@ -167,6 +167,15 @@ namespace FtpClient {
 		}
 
 		public ObjectList GetCurrentRecords() {
+			if (recordSource == 3) {
+				ObjectList all = new ObjectList();
+				for (int i = 0; i < records.Length; i++) {
+					for (int k = 0; k < records[i].Count; k++) {
+						all.Add(records[i][k]);
+					}
+				}
+				return all;
+			}
 			return records[recordSource];
 		}
 
@@ -623,7 +632,7 @@ namespace FtpClient {
 				int questionChildren = json.GetXChildCount();
 				JsonNode answers = GetJsonNode(json, "/json/Answer");
 				JsonNode additional = GetJsonNode(json, "/json/Additional");
-				JsonNode authority = GetJsonNode(json, "/json/authority");
+				JsonNode authority = GetJsonNode(json, "/json/Authority");
 				text = "\t\tquestions = " + questions.GetCount() + ", answers = " + answers.GetCount() + ", authority records = " + authority.GetCount() + ", additional = " + additional.GetCount();
 				string questionName = "";
 				if (questionChildren == 0) {
