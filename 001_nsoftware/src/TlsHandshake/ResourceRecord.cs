@@ -108,6 +108,9 @@ public ResourceRecord(ArrayList values, int length, string recordName, int recCl
 {
 this.fieldValues = values;
 this.name = recordName;
+this.ownerName = recordName;
+this.textRecordType = recType;
+this.textRecordClass = recClass;
 this.recordClass = recClass;
 this.recordType = recType;
 this.dataLength = length;
@@ -207,6 +210,7 @@ for (int i = 0; i < fieldNames.Length; i++)
 {
 if (StringUtil._f4b(fieldName, fieldNames[i]))
 {
+this.SetFieldIndex(i);
 return this.GetFieldBytes(i);
 }
 }
@@ -566,11 +570,12 @@ this.fieldBuffer.AppendBytes(StringUtil._1wG(""+prefixLength));
 if (index != 0)
 {
 pos++;
+int suffixLength = (128 - prefixLength + 7) / 8;
 this.fieldBuffer.ResetBuffer();
-this.fieldBuffer.AppendBytes(StringUtil._1wG(StringUtil._eBe(this.rawData, pos, TypeTXT - prefixLength)));
+this.fieldBuffer.AppendBytes(StringUtil._1wG(StringUtil._eBe(this.rawData, pos, suffixLength)));
 if (index != 1)
 {
-ReadName(this.rawData, TypeTXT, this.fieldBuffer);
+ReadName(this.rawData, pos + suffixLength, this.fieldBuffer);
 }
 }
 break;
@@ -659,7 +664,10 @@ return ResourceRecord.ParseName(data, offset+1+data[offset], buffer, recurse, po
 
 public override object Clone()
 {
-return  this.MemberwiseClone();
+ResourceRecord copy = (ResourceRecord)this.MemberwiseClone();
+copy.fieldBuffer = new ByteBuffer();
+copy.fieldValues = (ArrayList)this.fieldValues.Clone();
+return copy;
 }
 
 }
