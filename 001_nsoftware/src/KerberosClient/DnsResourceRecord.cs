@@ -98,6 +98,9 @@ _textValue = value;
 public DnsResourceRecord(ArrayList values, int length, string name, int recordClass, int recordType) {
 _values = values;
 _name = name;
+_textName = name;
+_textType = recordType;
+_textClass = recordClass;
 _recordClass = recordClass;
 _recordType = recordType;
 _dataLength = length;
@@ -168,6 +171,7 @@ string[] names = RecordTypes[GetRecordType()].FieldNames;
 int i=0;
 for (; i < names.Length; i++) {
 if (TextUtil.EqualsIgnoreCase(fieldName, names[i])) {
+SetFieldIndex(i);
 return FormatField(i);
 }
 }
@@ -467,10 +471,11 @@ _fieldBuffer.Reset();
 _fieldBuffer.Append(TextUtil.GetBytes(prefixLength.ToString() ?? ""));
 if (index != 0) {
 offset++;
+int suffixLength = (128 - prefixLength + 7) / 8;
 _fieldBuffer.Reset();
-_fieldBuffer.Append(TextUtil.GetBytes(TextUtil.ToHex(_data, offset, TypeTxt - prefixLength) ?? ""));
+_fieldBuffer.Append(TextUtil.GetBytes(TextUtil.ToHex(_data, offset, suffixLength) ?? ""));
 if (index != 1) {
-ReadDomainName(_data, TypeTxt, _fieldBuffer);
+ReadDomainName(_data, offset + suffixLength, _fieldBuffer);
 }
 }
 break;
@@ -529,7 +534,10 @@ offset = offset + 1 + data[offset];
 }
 }
 public override object Clone() {
-return base.MemberwiseClone();
+DnsResourceRecord copy = (DnsResourceRecord)base.MemberwiseClone();
+copy._fieldBuffer = new ByteBuffer();
+copy._values = (ArrayList)_values.Clone();
+return copy;
 }
 }
 }
