@@ -295,6 +295,10 @@ namespace KerberosClient {
 				}
 				resultHost = bestHost;
 				statusMessage = "OK";
+				if (responseId == pendingRequestId) {
+					pendingRequestId = 0;
+					PlatformHelper.PulseAll(syncRoot);
+				}
 				return;
 			}
 			ReadName(data, offset, domainName);
