@@ -285,11 +285,25 @@ namespace FtpClient
 				_ulH();
 				_currentAction = action;
 			}
-			_sBE(0);
-			_7mD(_remotePort);
-			await _FGB(true);
+			try
+			{
+				_sBE(0);
+				_7mD(_remotePort);
+				await _FGB(true);
+			}
+			catch
+			{
+				lock (_tFf)
+				{
+					_currentAction = ActionNone;
+				}
+				throw;
+			}
 			FtpLogging.ByteStream localTarget = null;
 			FtpLogging.ByteStream localSource = null;
+			int requestedBlockSize = 0;
+			OAuthException closeError = null;
+			bool completed = false;
 			try
 			{
 				switch (action)
@@ -318,6 +332,12 @@ namespace FtpClient
 						_serverPort = 0;
 						_blockNumber = 1;
 						await SendRequestAsync(OpcodeReadRequest);
+						// A server that ignores options answers with plain data in 512-byte blocks.
+						if (_lastOpcode == OpcodeData && GetBlockSize() != DefaultBlockSize)
+						{
+							requestedBlockSize = GetBlockSize();
+							_blockSize = DefaultBlockSize;
+						}
 						// An option ack stands in for the first data block, so it is acked as
 						// block 0 and the reply to that ack is expected to be data block 1.
 						if (_lastOpcode == OpcodeOptionAck)
@@ -413,6 +433,13 @@ namespace FtpClient
 						_serverPort = 0;
 						_blockNumber = 0;
 						await SendRequestAsync(OpcodeWriteRequest);
+						// Without an option ack the server ignored the options, so blocks of 512
+						// bytes are sent.
+						if (_lastOpcode != OpcodeOptionAck && GetBlockSize() != DefaultBlockSize)
+						{
+							requestedBlockSize = GetBlockSize();
+							_blockSize = DefaultBlockSize;
+						}
 						// A write request must be answered by an option ack or by an ack for block
 						// 0; any other reply aborts the upload.
 						if (_lastOpcode != OpcodeOptionAck && ((_lastOpcode != OpcodeAck) || ((_receiveBuffer[2] * 256 + _receiveBuffer[3]) != 0)))
@@ -478,6 +505,7 @@ namespace FtpClient
 						}
 						break;
 				}
+				completed = true;
 			}
 			finally
 			{
@@ -493,7 +521,7 @@ namespace FtpClient
 						catch (IOException e)
 						{
 							String s = "Cannot write to local file: " + OAuthException._1TE(e);
-							throw new OAuthException(ErrorWriteLocalFile, s);
+							closeError = new OAuthException(ErrorWriteLocalFile, s);
 						}
 					}
 				}
@@ -515,6 +543,14 @@ namespace FtpClient
 				{
 					_currentAction = ActionNone;
 					_Wbi();
+				}
+				if (requestedBlockSize != 0)
+				{
+					_blockSize = requestedBlockSize;
+				}
+				if (completed && closeError != null)
+				{
+					throw closeError;
 				}
 			}
 		}
@@ -678,6 +714,11 @@ namespace FtpClient
 				}
 				catch (OAuthException)
 				{}
+			}
+			// Once the awaited reply is in, later packets are left until the next send.
+			if (_packetAccepted)
+			{
+				return;
 			}
 			_receivedLength = packet.Length;
 			System.Array.Copy(packet, 0, _receiveBuffer, 0, _receivedLength);
