@@ -268,6 +268,10 @@ namespace ipw240P {
 						}
 						this.mailServer = bestHost;
 						lastStatus = "OK";
+						if (requestId == pendingRequestId) {
+							pendingRequestId = 0;
+							euI.aj(this.xtx);
+						}
 					}
 				}
 			}
