@@ -323,6 +323,10 @@ namespace ipw240T  {
 			
 			result = mailExchange;
 			resultDescription = "OK";
+			if (requestId == pendingRequestId) {
+				pendingRequestId = 0;
+				XXa.OI(wgj);
+			}
 			}
 		}
 
