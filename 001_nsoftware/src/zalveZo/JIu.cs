@@ -356,6 +356,11 @@ namespace zalveZo
                 
                 mailServer = bestServer;
                 status = "OK";
+                if (id == pendingId)
+                {
+                    pendingId = 0;
+                    KQd.s(base.v);
+                }
             }
         }
 
