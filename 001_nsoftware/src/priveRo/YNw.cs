@@ -359,6 +359,10 @@ namespace priveRo {
 
 					preferredMailServer = bestHost;
 					statusText = "OK";
+					if (id == actionState) {
+						actionState = 0;
+						jRX.M(uov);
+					}
 				}
 			}
 		}
