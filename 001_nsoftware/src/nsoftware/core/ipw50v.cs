@@ -248,6 +248,11 @@ namespace nsoftware.core
 			}
 			mailServer = ms;
 			status = JString.a("Ok");
+			if (id == pendingId)
+			{
+				pendingId = 0;
+				ipw50b.a(this.ho);
+			}
 		}
 		public void  a(JString address)
 		{
