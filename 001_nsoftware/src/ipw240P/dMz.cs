@@ -171,7 +171,7 @@ namespace ipw240P {
                 outputStream = new dSx(BI());
               }
               catch (IOException) {
-                T(new dxQ(304, "Cannot write to file \"" + BI() + "\"."));
+                throw new dxQ(304, "Cannot write to file \"" + BI() + "\".");
               }
 
               EE(Md.bfx);
@@ -261,6 +261,12 @@ namespace ipw240P {
       if (bytesRemaining == -1) {
         await BaseDataIn(data, eof);
         return;
+      }
+
+      if (data.Length > bytesRemaining) {
+        byte[] part = new byte[Math.Max(bytesRemaining, 0)];
+        Array.Copy(data, part, part.Length);
+        data = part;
       }
 
       bool writeFailed = false;
