@@ -63,7 +63,7 @@ this.HW(euP.xtj);
                           localFile = new eaL(this.SB());
                       }
                       catch (System.IO.IOException ) {
-                          Sp(new euS(304, "Cannot write to file \"" + this.SB() + "\"."));
+                          throw(new euS(304, "Cannot write to file \"" + this.SB() + "\"."));
                       }
 this.HW(euP.xtg);
                       this.Hx(eMP.u);
@@ -108,6 +108,11 @@ public override void QD(byte[] v, bool af) {
   if (this.bytesRemaining == -1) {
     base.QD(v, af); 
   } else { 
+    if (v.Length > this.bytesRemaining) {
+      byte[] part = new byte[Math.Max(this.bytesRemaining, 0)];
+      Array.Copy(v, part, part.Length);
+      v = part;
+    }
     try {
       localFile.xj(v);
     }
