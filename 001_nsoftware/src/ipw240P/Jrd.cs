@@ -173,9 +173,7 @@ private void doAction(int actionCode) {
     localFileStream = new dCC(Pu());
     }
     catch(System.IO.IOException) {
-    // PJ records the error without throwing here, and the finally block rethrows whatever abgo
-    // holds.
-    PJ(new dqJ(304, "Cannot write to file \"" + Pu() + "\"."));
+    throw new dqJ(304, "Cannot write to file \"" + Pu() + "\".");
     }
 
     vn(dof.l);
@@ -259,6 +257,11 @@ public override void Wh(byte[] dataBuffer, bool recv) {
   }
   else {
   // we're handling an incoming file
+  if(dataBuffer.Length > bytesRemaining) {
+    byte[] part = new byte[Math.Max(bytesRemaining, 0)];
+    Array.Copy(dataBuffer, part, part.Length);
+    dataBuffer = part;
+  }
   try {
     localFileStream.bN(dataBuffer);
   }
