@@ -200,7 +200,7 @@ namespace ipw240p
               }
               catch (System.IO.IOException)
               {
-                ReportRemoteError(new SftpException(304, "Cannot write to file \"" + GetLocalFileName() + "\"."));
+                throw new SftpException(304, "Cannot write to file \"" + GetLocalFileName() + "\".");
               }
               SetState(DoStates.doWrite);
               await SendResponseAsync(sAck);
@@ -286,6 +286,13 @@ namespace ipw240p
       {
         await base.ReadAsync(pData, pMore);
         return;
+      }
+
+      if (pData.Length > mCPL)
+      {
+        byte[] part = new byte[Math.Max(mCPL, 0)];
+        Array.Copy(pData, part, part.Length);
+        pData = part;
       }
 
       try
