@@ -56,6 +56,12 @@ namespace zalveZo
 				return;
 			}
 
+			if (data.Length > bytesRemaining) {
+				byte[] part = new byte[Math.Max(bytesRemaining, 0)];
+				Array.Copy(data, part, part.Length);
+				data = part;
+			}
+
 			try {
 				localFile.NO(data);
 			} catch(System.IO.IOException) {
@@ -243,7 +249,7 @@ namespace zalveZo
 						try {
 							localFile = new KdS(Lz());
 						} catch(System.IO.IOException) {
-							hI(new KQQ(304, "Cannot write to file \"" + Lz() + "\"."));
+							throw new KQQ(304, "Cannot write to file \"" + Lz() + "\".");
 						}
 
 						aa(KKz.j);
