@@ -241,14 +241,24 @@ namespace ipw240P
 				currentAction = action;
 			}
 
-			tY(0);
-			tm(remotePort);
-			await f(true);
+			try {
+				tY(0);
+				tm(remotePort);
+				await f(true);
+			} catch {
+				lock (bgm) {
+					currentAction = 0;
+				}
+				throw;
+			}
 
 			dSy outStream = null;
 			dSy inStream = null;
 			byte[] data = null;
 			int length;
+			int requestedBlockSize = 0;
+			dxQ closeError = null;
+			bool completed = false;
 			
 			try {
 				switch (action) {
@@ -273,6 +283,11 @@ namespace ipw240P
 					// sent.
 					blockNumber = 1;
 					await e(1);
+					// A server that ignores options answers with plain data in 512-byte blocks.
+					if (opcode == 3 && SS() != 512) {
+						requestedBlockSize = SS();
+						blockSize = 512;
+					}
 					if (opcode == 6) {
 						blockNumber = 0;
 						await V(true);
@@ -347,6 +362,12 @@ namespace ipw240P
 					transferPort = 0;
 					blockNumber = 0;		
 					await e(2);
+					// Without an option acknowledgement the server ignored the options, so
+					// 512-byte blocks are sent.
+					if (opcode != 6 && SS() != 512) {
+						requestedBlockSize = SS();
+						blockSize = 512;
+					}
 					// An upload may start after an option acknowledgement, or after an ACK for
 					// block 0. Any other reply is rejected.
 					if (opcode != 6 && (opcode != 4 || receiveBuffer[2] * 256 + receiveBuffer[3] != 0)) {
@@ -413,6 +434,7 @@ namespace ipw240P
 					}
 					break;
 				}
+				completed = true;
 			} finally {
 				// The local file streams are always closed. Caller-supplied streams are only
 				// closed when CloseStreamAfterTransfer is true.
@@ -421,7 +443,7 @@ namespace ipw240P
 						outStream.yD();
 					} catch (System.IO.IOException ex) {
 						string afErrorMessage = "Cannot write to local file: " + dxQ.g(ex);
-						throw new dxQ(128, afErrorMessage);
+						closeError = new dxQ(128, afErrorMessage);
 					}
 				}
 
@@ -440,6 +462,12 @@ namespace ipw240P
 				lock (bgm) {
 					currentAction = 0;
 					l();
+				}
+				if (requestedBlockSize != 0) {
+					blockSize = requestedBlockSize;
+				}
+				if (completed && closeError != null) {
+					throw closeError;
 				}
 			}
 		}
@@ -572,6 +600,10 @@ namespace ipw240P
 					tm(transferPort);
 				} catch (dxQ) {
 				}
+			}
+			// Once the awaited reply is in, later packets are left until the next send.
+			if (packetReceived) {
+				return;
 			}
 			receiveLength = packet.Length;
 			System.Array.Copy(packet, 0, receiveBuffer, 0, receiveLength);
