@@ -1472,11 +1472,25 @@ namespace ipw240P
 
 			if (type != 0) 
 			{
-				LK(0);
-				this.La(mRemotePort);
-				vv(true);				
+				try
+				{
+					LK(0);
+					this.La(mRemotePort);
+					vv(true);				
+				}
+				catch
+				{
+					lock (xtx)
+					{
+						mActionNum = 0;
+					}
+					throw;
+				}
 			}
 			eax tempL = null, tempR = null;
+			int requestedBlockSize = 0;
+			euS closeError = null;
+			bool completed = false;
 			try 
 			{ 
 				byte[] lFileBuffer;
@@ -1514,6 +1528,12 @@ namespace ipw240P
 						// for block 1.
 						mBlockNum = 1;
 						SendRequest(1);
+						// A server that ignores options answers with plain data in 512-byte blocks.
+						if (this.mOpcode == 3 && GetBlockSize() != 512)
+						{
+							requestedBlockSize = GetBlockSize();
+							perfTransferredBytes = 512;
+						}
 
 						if (this.mOpcode == 6) 
 						{
@@ -1627,6 +1647,13 @@ namespace ipw240P
 						mServerPort = 0;
 						mBlockNum = 0;
 						SendRequest(2);
+						// Without an option ACK the server ignored the options, so 512-byte blocks
+						// are sent.
+						if (this.mOpcode != 6 && GetBlockSize() != 512)
+						{
+							requestedBlockSize = GetBlockSize();
+							perfTransferredBytes = 512;
+						}
 
 						// An upload may start after an option ACK (opcode 6) or after an ACK of
 						// block 0.
@@ -1708,6 +1735,7 @@ namespace ipw240P
 						}
 						break;
 				} //switch
+				completed = true;
 			} //try
 			finally 
 			{
@@ -1723,7 +1751,7 @@ namespace ipw240P
 					catch (System.IO.IOException e) {
 						string temp = "Cannot write to local file: "
 							+ euS.R(e);
-						throw new euS(128, temp);
+						closeError = new euS(128, temp);
 					}
 				}
 				if ((mUploadStream == null || this.mCloseLocalFile) && tempR != null) 
@@ -1744,6 +1772,14 @@ namespace ipw240P
 				{
 					mActionNum = 0;
 					base.gf();
+				}
+				if (requestedBlockSize != 0)
+				{
+					perfTransferredBytes = requestedBlockSize;
+				}
+				if (completed && closeError != null)
+				{
+					throw closeError;
 				}
 			}//finally
 		}
@@ -1939,6 +1975,9 @@ namespace ipw240P
 
 			}       
 
+			// Once the awaited reply is in, later packets are left until the next send.
+			if (mAckReceived)
+				return;
 			mReceivedSize = data.Length;
 			eaJ.F(data, 0, mReceiveBuffer, 0, mReceivedSize);
 			mOpcode = euT.d(mReceiveBuffer, 0, 2);
