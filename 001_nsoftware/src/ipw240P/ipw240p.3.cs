@@ -707,13 +707,27 @@ namespace ipw240p
 
 				if (operation != 0)
 				{
-					pp(0);
-					pj(remotePort);
-					dP(true);
+					try
+					{
+						pp(0);
+						pj(remotePort);
+						dP(true);
+					}
+					catch
+					{
+						lock (abgr)
+						{
+							action = 0;
+						}
+						throw;
+					}
 				}
 
 				dCh target = null;
 				dCh source = null;
+				int requestedBlockSize = 0;
+				dqJ closeError = null;
+				bool completed = false;
 
 				try
 				{
@@ -749,6 +763,13 @@ namespace ipw240p
 							blockNumber = 1;
 
 							k((byte)1);
+							// A server that ignores options answers with plain data in 512-byte
+							// blocks.
+							if (opcode == 3 && PU() != 512)
+							{
+								requestedBlockSize = PU();
+								blockSize = 512;
+							}
 							if (opcode == 6)
 							{
 								blockNumber = 0;
@@ -864,6 +885,14 @@ namespace ipw240p
 
 							k((byte)2);
 
+							// Without an OACK the server ignored the options, so 512-byte blocks
+							// are sent.
+							if (opcode != 6 && PU() != 512)
+							{
+								requestedBlockSize = PU();
+								blockSize = 512;
+							}
+
 							// expect ACK with block# 0
 							if (opcode != 6 && (opcode != 4 ||
 								(recvBuffer[2]*256 + recvBuffer[3]) != 0))
@@ -941,7 +970,7 @@ namespace ipw240p
 							break;
 						}
 					}
-
+					completed = true;
 				}
 				finally
 				{
@@ -956,7 +985,7 @@ namespace ipw240p
 						catch (IOException ex)
 						{
 							String message = "Cannot write to local file: " + dqJ.l(ex);
-							throw new dqJ(128, message);
+							closeError = new dqJ(128, message);
 						}
 					}
 
@@ -979,6 +1008,14 @@ namespace ipw240p
 					{
 						action = 0;
 						base.B();
+					}
+					if (requestedBlockSize != 0)
+					{
+						blockSize = requestedBlockSize;
+					}
+					if (completed && closeError != null)
+					{
+						throw closeError;
 					}
 				}
 			}
@@ -1160,6 +1197,11 @@ namespace ipw240p
 				}
 			}
 
+			// Once the awaited reply is in, later packets are left until the next send.
+			if (responseReceived)
+			{
+				return;
+			}
 			recvLength = packet.Length;
 			dqG.p(packet, 0, recvBuffer, 0, recvLength);
 			opcode = dqp.A(recvBuffer, 0, 2);
