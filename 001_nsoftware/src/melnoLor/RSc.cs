@@ -223,12 +223,23 @@ namespace melnoLor {
 					currentAction = action;
 				}
 				if (action != 0) {
-					qA(0);
-					this.qx(remotePort);
-					IV(true);
+					try {
+						qA(0);
+						this.qx(remotePort);
+						IV(true);
+					}
+					catch {
+						lock (wtk) {
+							currentAction = 0;
+						}
+						throw;
+					}
 				}
 				melnoLor.RiR output = null;
 				melnoLor.RiR input = null;
+				int requestedBlockSize = 0;
+				melnoLor.RMF closeError = null;
+				bool completed = false;
 				try {
 					byte[] chunk;
 					long totalSize;
@@ -251,6 +262,11 @@ namespace melnoLor {
 						this.serverPort = 0;
 						blockNumber = 1;
 						this.Yq(1);
+						// A server that ignores options answers with plain data in 512-byte blocks.
+						if (lastOpcode == 3 && G() != 512) {
+							requestedBlockSize = G();
+							blockSize = 512;
+						}
 						// An OACK reply carries no data, so it is acknowledged with block 0 to
 						// make the server send block 1.
 						if (lastOpcode == 6) {
@@ -328,6 +344,12 @@ namespace melnoLor {
 						this.serverPort = 0;
 						blockNumber = 0;
 						this.Yq(2);
+						// Without an OACK the server ignored the options, so 512-byte blocks are
+						// sent.
+						if (lastOpcode != 6 && G() != 512) {
+							requestedBlockSize = G();
+							blockSize = 512;
+						}
 						// A write request is accepted through an OACK or through ACK of block 0.
 						if (lastOpcode != 6 && (lastOpcode != 4 || receiveBuffer[2] * 256 + receiveBuffer[3] != 0)) {
 							throw new melnoLor.RMF(125, "Invalid server response.");
@@ -380,6 +402,7 @@ namespace melnoLor {
 						}
 						break;
 					}
+					completed = true;
 				}
 				finally {
 					// Streams supplied by the caller are closed only when CloseStreamAfterTransfer
@@ -390,7 +413,7 @@ namespace melnoLor {
 						}
 						catch (System.IO.IOException ex) {
 							string message = "Cannot write to local file: " + melnoLor.RMF.L(ex);
-							throw new melnoLor.RMF(128, message);
+							closeError = new melnoLor.RMF(128, message);
 						}
 					}
 					if ((uploadStream == null || closeStreamAfterTransfer) && input != null) {
@@ -406,6 +429,12 @@ namespace melnoLor {
 						// after an error.
 						currentAction = 0;
 						((melnoLor.RoB) this).q();
+					}
+					if (requestedBlockSize != 0) {
+						blockSize = requestedBlockSize;
+					}
+					if (completed && closeError != null) {
+						throw closeError;
 					}
 				}
 			}
@@ -530,6 +559,8 @@ namespace melnoLor {
 					catch (melnoLor.RMF) {
 					}
 				}
+				// Once the awaited reply is in, later packets are left until the next send.
+				if (replyReceived) return;
 				receiveLength = data.Length;
 				melnoLor.RMa.U(data, 0, receiveBuffer, 0, receiveLength);
 				lastOpcode = melnoLor.Roz.k(receiveBuffer, 0, 2);
