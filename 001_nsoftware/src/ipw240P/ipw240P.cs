@@ -70,6 +70,9 @@ namespace ipw240P {
     public MBH(ArrayList fieldValues, int length, string recordDomain, int recordClass, int recordType) {
       values = fieldValues;
       domain = recordDomain;
+      textDomain = recordDomain;
+      textType = recordType;
+      textClass = recordClass;
       dataClass = recordClass;
       dataType = recordType;
       dataLength = length;
@@ -118,6 +121,7 @@ namespace ipw240P {
       String[] names = recordTypes[WD()].U;
       for (int index = 0; index < names.Length; index++) {
         if (euT.JJ(fieldName, names[index])) {
+          this.g(index);
           return this.P(index);
         }
       }
@@ -355,11 +359,12 @@ namespace ipw240P {
                 break;
               }
               pos++;
-              output.g(); output.u (euT.JL(euT.Sk (recordData, pos, 16 - prefixLength)));
+              int suffixLength = (128 - prefixLength + 7) / 8;
+              output.g(); output.u (euT.JL(euT.Sk (recordData, pos, suffixLength)));
               if (index == 1) {
                 break;
               }
-              ReadName(recordData, 16, output);
+              ReadName(recordData, pos + suffixLength, output);
               break;
             default: string message = "Unknown record type (can't parse fields).";
               throw new euS(223, message);
@@ -416,7 +421,10 @@ namespace ipw240P {
     }
 
     public override System.Object Clone() {
-      return this.MemberwiseClone();
+      MBH copy = (MBH)this.MemberwiseClone();
+      copy.output = new euL();
+      copy.values = (ArrayList)values.Clone();
+      return copy;
     }
   }
   internal sealed class MBB : MyQ {
