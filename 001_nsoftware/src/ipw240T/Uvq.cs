@@ -95,6 +95,9 @@ namespace ipw240T {
 			this.parsedTtl = ttlSeconds;
 			this.parsedType = type;
 			this.dataLength = dataLength;
+			this.textName = name;
+			this.textType = type;
+			this.textTtl = ttlSeconds;
 		}
 
 		// access fields
@@ -161,6 +164,7 @@ namespace ipw240T {
 			string[] fields = Uvq.typeInfo[l()].p;
 			for (int i = 0; i < fields.Length; i++) {
 				if (XUq.Am(fieldName, fields[i])) {
+					N(i);
 					return m(i);
 				}
 			}
@@ -429,10 +433,11 @@ namespace ipw240T {
 							this.fieldBuffer.Oc(XUq.bA(prefixLen.ToString() ?? ""));
 							if (index == 0) break;
 							rdPos += 1;
+							int suffixLen = (128 - prefixLen + 7) / 8;
 							this.fieldBuffer.o();
-							this.fieldBuffer.Oc(XUq.bA(XUq.CC(this.messageBuf, rdPos, 16 - prefixLen) ?? ""));
+							this.fieldBuffer.Oc(XUq.bA(XUq.CC(this.messageBuf, rdPos, suffixLen) ?? ""));
 							if (index == 1) break;
-							Uvq.readDomainName((byte[]) this.messageBuf, 16, this.fieldBuffer);
+							Uvq.readDomainName((byte[]) this.messageBuf, rdPos + suffixLen, this.fieldBuffer);
 							break;
 						default:
 							string excMsg = "Unknown record type (can't parse fields).";
@@ -498,7 +503,10 @@ namespace ipw240T {
 			}
 		}
 		public override Object Clone() {
-			return this.MemberwiseClone();
+			Uvq copy = (Uvq)this.MemberwiseClone();
+			copy.fieldBuffer = new XXX();
+			copy.values = (System.Collections.ArrayList)values.Clone();
+			return copy;
 		}
 	}
 }
