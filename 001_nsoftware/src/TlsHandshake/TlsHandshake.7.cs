@@ -685,17 +685,18 @@ namespace TlsHandshake
 
 		public override void WriteBytes(byte[] buffer, int offset, int length)
 		{
-			// The buffer grows to exactly Position + length, and all existing bytes are carried
-			// over.
-			if (length + this.Position > Buffer.Length)
+			// The new bytes are appended after the existing ones, and all existing bytes are
+			// carried over.
+			int end = Buffer.Length;
+			if (length + end > Buffer.Length)
 			{
 				byte[] bytes = new byte[Buffer.Length];
 				Array.Copy(Buffer, 0, bytes, 0, Buffer.Length);
-				Buffer = new byte[length + Position];
+				Buffer = new byte[length + end];
 				Array.Copy(bytes, 0, Buffer, 0, bytes.Length);
 			}
 
-			Array.Copy(buffer, offset, Buffer, Position, length);
+			Array.Copy(buffer, offset, Buffer, end, length);
 		}
 
 		public override int ReadByte()
