@@ -434,17 +434,17 @@ namespace ipw240P {
     }
 
     /// <summary>
-    /// Grows R to hold the new bytes at Q, copying the old contents over. Bytes at or beyond Q are
-    /// overwritten.
+    /// Grows R to hold the new bytes after its end, copying the old contents over.
     /// </summary>
     public override void pM(byte[] data, int offset, int count){
-      if (count + this.Q > R.Length){
+      int end = R.Length;
+      if (count + end > R.Length){
         byte[] old = new byte[R.Length];
         eaJ.F(R, 0, old, 0, R.Length);
-        R = new byte[count + this.Q];
+        R = new byte[count + end];
         eaJ.F(old, 0, R, 0, old.Length);
       }
-      eaJ.F(data, offset, R, this.Q, count);
+      eaJ.F(data, offset, R, end, count);
     }
 
     /// <summary>
