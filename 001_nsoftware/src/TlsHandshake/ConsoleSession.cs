@@ -224,7 +224,14 @@ internal class ConsoleSession : TransferSession {
       // Clearing pendingListener makes any accept still in flight discard its socket.
       currentCommand = "";
       stderrPort = 0;
+      Common.AsyncListener oldListener = pendingListener as Common.AsyncListener;
       pendingListener = null;
+      if (oldListener != null) {
+        try {
+          oldListener._gzA();
+        } catch (Exception) {
+        }
+      }
     }	// ConsoleSession.InterruptInternalAsync
 
 
@@ -505,6 +512,7 @@ internal class ConsoleSession : TransferSession {
         // connection.
         u._gzA();
       } catch (System.IO.IOException) {
+      } catch (ObjectDisposedException) {
       }
     }	// ConsoleSession.OnAccept
 
