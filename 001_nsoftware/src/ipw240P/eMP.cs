@@ -153,7 +153,13 @@ internal class eMP : Moo {
 			}
 			xnk = "";
 			stderrPort = 0;
+			eFd oldListener = stderrListener as eFd;
 			stderrListener = null;
+			if (oldListener != null) {
+				try {
+					oldListener.h();
+				} catch (Exception) {}
+			}
 		}
 	}
 
@@ -307,7 +313,8 @@ internal class eMP : Moo {
 				}
 			}
 			listener.h();
-		} catch (System.IO.IOException) {}
+		} catch (System.IO.IOException) {
+		} catch (ObjectDisposedException) {}
 	}
 	private sealed class StderrConnection : Moy {
 		internal eMP owner;
