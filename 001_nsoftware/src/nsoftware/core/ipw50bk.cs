@@ -589,7 +589,14 @@ namespace nsoftware.core {
                 }
             }
             stderrPort = 0;
+            nsoftware.core.j2cs.ipw50a oldListener = pendingListener as nsoftware.core.j2cs.ipw50a;
             pendingListener = null;
+            if (oldListener != null) {
+                try {
+                    oldListener.a();
+                } catch (Exception) {
+                }
+            }
             stderrConnection = null;
         }
         protected internal nsoftware.core.j2cs.ipw50v i = nsoftware.core.j2cs.ipw50v.a("");
@@ -761,6 +768,8 @@ namespace nsoftware.core {
                 listener.a();
             }
             catch (System.IO.IOException) {
+            }
+            catch (ObjectDisposedException) {
             }
         }
         private class StderrConnection : ipw50ao {
