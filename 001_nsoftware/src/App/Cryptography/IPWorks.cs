@@ -507,13 +507,12 @@ namespace App.Cryptography
 
         /// <summary>
         /// While handshakeSkip is nonzero, exactly one incoming chunk that starts with the bytes
-        /// 20, 0, 0, 12 is swallowed and not relayed. Any other first chunk clears the flag and is
-        /// delivered as usual. The check reads data[0] to data[3], so a chunk shorter than four
-        /// bytes throws while the flag is set.
+        /// 20, 0, 0, 12 is swallowed and not relayed. Any other first chunk, a shorter one too, clears the flag
+        /// and is delivered as usual.
         /// </summary>
         public override void OnDataReceived(byte[] data, bool endOfMessage)
         {
-            if (handshakeSkip > 0 && data[0] == 20 && data[1] == 0 && data[2] == 0 && data[3] == 12)
+            if (handshakeSkip > 0 && data.Length >= 4 && data[0] == 20 && data[1] == 0 && data[2] == 0 && data[3] == 12)
             {
                 handshakeSkip = 0;
                 return;
