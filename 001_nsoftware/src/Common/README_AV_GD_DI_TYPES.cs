@@ -749,7 +749,7 @@ namespace Common
 		public override long Length { get { return GetSourceLength(); } }
 		public override long Position { get { throw new System.NotImplementedException(); } set { throw new System.NotImplementedException(); } }
 		/// <summary>
-		/// An empty request returns 0. If the source ends on the very first byte, this returns -1.
+		/// An empty request returns 0. If the source ends on the very first byte, this returns 0.
 		/// Once at least one byte has been stored, reaching the end of the source or an IOException
 		/// ends the loop and returns the count so far. An IOException on the first byte still
 		/// reaches the caller.
@@ -762,7 +762,7 @@ namespace Common
 			if(count == 0) return 0;
 
 			int n = ReadSourceByte();
-			if(n == -1) return -1;
+			if(n == -1) return 0;
 			buf[offset] = (byte)n;
 
 			int i = 1;
