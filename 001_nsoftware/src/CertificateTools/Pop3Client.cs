@@ -402,6 +402,7 @@ namespace CertificateTools {
     {
       this.lastHeaderName = this.subject = this.from = this.date = this.cc = this.replyTo = this.to = "";
       this.headers.Clear();
+      this.lastHeaderIndex = -1;
       this.messageBuffer = new ByteBuffer2();
     }
 
@@ -1516,8 +1517,8 @@ namespace CertificateTools {
 
       if (field.Length == 0) {
         // A limit of -1 means unlimited. New headers are added only while Count < maxHeaders.
-        // Continuation lines are still appended while Count <= maxHeaders.
-        if (this.maxHeaders == -1 || this.headers.Count <= this.maxHeaders) {
+        // Continuation lines are appended only when the header they continue was stored.
+        if (this.lastHeaderIndex > -1) {
           Header2 temp13 = (Header2)ArrayHelpers.LastItemOrNull(this.headers);
           line = line.Trim();
 
@@ -1536,6 +1537,9 @@ namespace CertificateTools {
         if (this.maxHeaders == -1 || this.headers.Count < this.maxHeaders) {
           this.headers.Add(new Header2(field, value));
           this.lastHeaderIndex = this.headers.Count - 1;
+        }
+        else {
+          this.lastHeaderIndex = -1;
         }
       }
 
