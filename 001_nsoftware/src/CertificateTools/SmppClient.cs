@@ -2144,7 +2144,7 @@ internal partial class SmppClient : TcpClientControl{
 			i += udh[i+1]+1,i++){
 				if(udh[i] == 0){
 					packet.AddInt(ParamMoreMessagesToSend,
-					(udh[i+3] == udh[i+4])?1:0);
+					(udh[i+3] == udh[i+4])?0:1);
 					break;
 				}
 			}
