@@ -421,6 +421,7 @@ namespace TlsHandshake {
 			subject = "";
 			bodyText = "";
 			bodyString = "";
+			bodyBytes = LicenseChecker.Empty;
 			LocalPath = "";
 			dispositionNotifyTo = "";
 			returnReceiptTo = "";
