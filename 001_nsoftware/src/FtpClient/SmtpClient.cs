@@ -484,13 +484,14 @@ namespace FtpClient
       }
       string name = StringUtil._q0h(fileName, 0, fileName.LastIndexOf(".", StringComparison.Ordinal));
       int counter = 0;
+      bool renamed;
       // When the ".queued" name is taken, "_0", "_1" and so on are tried on the base name, up to
       // 10000 attempts.
-      while (!file._3Sg(new ByteBufferStream(name + ".queued")) && counter < 10000)
+      while (!(renamed = file._3Sg(new ByteBufferStream(name + ".queued"))) && counter < 10000)
       {
         name = StringUtil._q0h(fileName, 0, fileName.LastIndexOf(".", StringComparison.Ordinal)) + "_" + (counter++).ToString();
       }
-      return file._rtB();
+      return renamed ? new ByteBufferStream(name + ".queued")._rtB() : file._rtB();
     }
 
     public async Task ClearTransactionAsync()
@@ -1045,6 +1046,7 @@ namespace FtpClient
       subject = "";
       otherHeaders = "";
       messageText = "";
+      messageBytes = Defaults._fJg;
       _fch = "";
       dispositionNotificationTo = "";
       returnReceiptTo = "";
