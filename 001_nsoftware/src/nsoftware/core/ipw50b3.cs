@@ -331,6 +331,7 @@ internal class ipw50b3 : ipw50bk {
   private void ResetFields() {
     // User and password are cleared too, so a reset also turns off login.
     mailFrom = sendTo = cc = bcc = replyTo = date = subject = otherHeaders = messageText = base.i = user = password = nsoftware.core.j2cs.ipw50v.a("");
+    messageBytes = null;
   }
 
 
