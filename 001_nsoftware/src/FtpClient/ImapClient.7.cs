@@ -337,6 +337,7 @@ namespace FtpClient {
                         await SendCommandAsync("LIST \"\"", EncodeMailboxName(Mailbox));
                         break;
                     case 16: // ListSubscribedFolders
+                        Folders.Clear();
                         await SendCommandAsync("LSUB \"\"", EncodeMailboxName(Mailbox));
                         break;
                     case 17: // SubscribeFolder
