@@ -2555,6 +2555,7 @@ namespace ipw240P {
 							ExecuteCommand("LIST \"\"", EncodeMailboxName(mailbox));
 							break;
 						case 16:
+							mailboxes.Clear();
 							ExecuteCommand("LSUB \"\"", EncodeMailboxName(mailbox));
 							break;
 						case 17:
