@@ -320,6 +320,7 @@ namespace TlsHandshake {
 						await _wcC("LIST \"\"", _wng(_MiE));
 						break;
 					case 16:
+						_RAA.Clear();
 						await _wcC("LSUB \"\"", _wng(_MiE));
 						break;
 					case 17:
