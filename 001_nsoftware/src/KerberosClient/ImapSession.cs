@@ -2922,6 +2922,7 @@ namespace KerberosClient {
 						Command("LIST \"\"", EncodeMailbox(_mailbox));
 						break;
 					case ActionListSubscribed:
+						_mailboxes.Clear();
 						Command("LSUB \"\"", EncodeMailbox(_mailbox));
 						break;
 					case ActionSubscribe:
