@@ -459,6 +459,8 @@ namespace TlsHandshake
                 await RenameMailboxAsync("LIST \"\"", DecodeMessageText(currentFolder)).ConfigureAwait(false);
                 break;
                 case 16://LSUB *
+                mailboxes.Clear();
+
                 await RenameMailboxAsync("LSUB \"\"", DecodeMessageText(currentFolder)).ConfigureAwait(false);
                 break;
                 case 17://SUBSCRIBE
