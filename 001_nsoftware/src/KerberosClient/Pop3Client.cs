@@ -1109,10 +1109,9 @@ namespace KerberosClient {
 
 		public virtual void AddHeader(string hname, string hvalue, string hfvalue) {
 			if (hname.Length == 0) {
-				// Continuation lines use <= so that the last header kept under the MaxHeaders
-				// limit can still be extended. New headers need a count below the limit. -1 means
-				// no limit.
-				if ((m_nMaxHeaders == -1) || (m_hedHeaders.Count <= m_nMaxHeaders)) {
+				// Continuation lines extend the last header only when it was kept. New headers
+				// need a count below the MaxHeaders limit. -1 means no limit.
+				if (m_nSelectedHeaderQ > -1) {
 					TextParameter h = (TextParameter)ArrayOps.Last(m_hedHeaders);
 					hfvalue = hfvalue.Trim();
 					// Two adjacent encoded words are joined without the folding whitespace, so the
@@ -1127,6 +1126,7 @@ namespace KerberosClient {
 				m_hedHeaders.Add((object)new TextParameter(hname, hvalue));
 				m_nSelectedHeaderQ = m_hedHeaders.Count-1;
 			}
+			else m_nSelectedHeaderQ = -1;
 			
 			m_strHeaderValue = hfvalue;
 			if (m_eventsHandlers!=null)
