@@ -198,7 +198,7 @@ internal partial class Pop3Session : TransferSession, IMailSession {
 
   internal async Task SendHeadersAsync(string headerName, string headerValue, string foldedValue) {
    Directive last;
-   if ((headerName.Length == 0) && ((recipientIndex == -1) || (messages.Count <= recipientIndex))) {
+   if ((headerName.Length == 0) && (currentRecipientIndex > -1)) {
     last = (Directive)Common.ArrayHelper.GetLastObject(messages);
     foldedValue = foldedValue.Trim();
     // When the previous fragment ended an encoded word and this one starts another, they are
@@ -210,10 +210,13 @@ internal partial class Pop3Session : TransferSession, IMailSession {
      last.AppendValue(headerValue);
     }
    }
-   else if ((recipientIndex == -1) || (messages.Count < recipientIndex)) {
+   else if ((headerName.Length > 0) && ((recipientIndex == -1) || (messages.Count < recipientIndex))) {
     // currentRecipientIndex points at this header for later continuation lines.
     messages.Add((object)(new Directive(headerName, headerValue)));
     currentRecipientIndex = messages.Count - 1;
+   }
+   else if (headerName.Length > 0) {
+    currentRecipientIndex = -1;
    }
    // Kept for the encoded-word check on the next continuation line.
    extraText = foldedValue;
