@@ -1606,10 +1606,10 @@ namespace ipw240P {
     // Fires the Header event.
     public void b(string name, string value, string rawValue)
     {
-      // A nameless line is appended to the last header, but only while the header count has not
-      // gone past MaxHeaders. When the previous raw value ended with "?=" and this one starts with
+      // A nameless line is appended to the last header, but only when that header was kept under
+      // MaxHeaders. When the previous raw value ended with "?=" and this one starts with
       // "=?", the decoded text is joined directly, as one split encoded word.
-      if (name.Length == 0 && (maxHeaders == -1 || !(headers.Count > maxHeaders)))
+      if (name.Length == 0 && lastHeaderIndex > -1)
       {
         // This expects at least one header to exist already. A continuation line that comes before
         // any named header has nothing to attach to.
@@ -1625,10 +1625,14 @@ namespace ipw240P {
           last.V(value);
         }
       }
-      else if (maxHeaders == -1 || headers.Count < maxHeaders)
+      else if (name.Length > 0 && (maxHeaders == -1 || headers.Count < maxHeaders))
         {
           headers.Add(new MBS(name, value));
           lastHeaderIndex = headers.Count - 1;
+        }
+      else if (name.Length > 0)
+        {
+          lastHeaderIndex = -1;
         }
 
       lastHeaderRawValue = rawValue;
