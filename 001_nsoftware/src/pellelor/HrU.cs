@@ -1102,9 +1102,9 @@ namespace pellelor
 
     public void R(string pName, string pValue, string pUnDecodedValue)
     {
-      // Continuation lines are joined to the last header while the count is within MaxHeaders.
+      // Continuation lines are joined to the last header when it was kept under MaxHeaders.
       // Adjacent encoded words ("?=" then "=?") are joined with no space between them.
-      if (pName.Length == 0 && (maxHeaders == -1 || !(this.headers.Count > maxHeaders))) {
+      if (pName.Length == 0 && lastHeaderIndex > -1) {
           rdj prev = (rdj)headers.E(); //Multi-line headers.
           pUnDecodedValue = pUnDecodedValue.Trim();
           if (autoDecodeHeaders && lastUndecodedValue.EndsWith("?=", StringComparison.Ordinal) && pUnDecodedValue.StartsWith("=?", StringComparison.Ordinal)) {
@@ -1112,9 +1112,11 @@ namespace pellelor
         } else {
           prev.Y(pValue);
         }
-      } else if (maxHeaders == -1 || headers.Count < maxHeaders) {
+      } else if (pName.Length > 0 && (maxHeaders == -1 || headers.Count < maxHeaders)) {
           headers.Nr(new rdj(pName, pValue));
           lastHeaderIndex = headers.Count - 1;
+        } else if (pName.Length > 0) {
+          lastHeaderIndex = -1;
         }
 
       lastUndecodedValue = pUnDecodedValue;
