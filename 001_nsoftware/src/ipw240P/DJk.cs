@@ -1261,10 +1261,10 @@ namespace ipw240P
 
         public void jW(string name, string value, string rawValue)
         {
-            // A continuation is appended only while the header count is within maxHeaders; -1
+            // A continuation is appended only to a header that was kept under maxHeaders; -1
             // means no limit. With maxHeaders 3 and 3 headers stored, new headers are dropped but
             // continuations of the third still append.
-            if (name.Length == 0 && (maxHeaders == -1 || !(headers.Count > maxHeaders)))
+            if (name.Length == 0 && lastHeaderIndex > -1)
             {
                 SH header = (SH)dSH.X(headers);
                 rawValue = rawValue.Trim();
@@ -1281,10 +1281,14 @@ namespace ipw240P
                 }
             }
             else
-                if (maxHeaders == -1 || headers.Count < maxHeaders)
+                if (name.Length > 0 && (maxHeaders == -1 || headers.Count < maxHeaders))
             {
                 headers.Add(new SH(name, value));
                 lastHeaderIndex = headers.Count - 1;
+            }
+            else if (name.Length > 0)
+            {
+                lastHeaderIndex = -1;
             }
             lastHeaderRawValue = rawValue;
             if (owner != null)
