@@ -968,19 +968,21 @@ namespace ipw240p {
 
     public void TK( string ab,  string ac,  string ag ) {
       // An empty name means a folded continuation line. It is joined to the last header, but only
-      // while that header is within the MaxHeaders limit (-1 means no limit). Adjacent encoded
+      // when that header was kept under the MaxHeaders limit (-1 means no limit). Adjacent encoded
       // words, where the previous raw value ends in "?=" and this one starts with "=?", are joined
       // with no separator; otherwise the text is appended through v.
-      if (ab.Length == 0 && (maxHeaders == -1 || !(headers.Count > maxHeaders)))  {
+      if (ab.Length == 0 && lastHeaderIndex > -1)  {
         aq last = (aq)hyw.H(headers);
         ag = ag.Trim();
         if (autoDecodeHeaders && lastHeaderRawValue.EndsWith("?=", StringComparison.Ordinal) && ag.StartsWith("=?", StringComparison.Ordinal))
           last.p(last.A() + ac);
         else
           last.v(ac);
-      } else if (maxHeaders == -1 || headers.Count < maxHeaders)  {
+      } else if (ab.Length > 0 && (maxHeaders == -1 || headers.Count < maxHeaders))  {
         headers.Add(new aq(ab, ac));
         lastHeaderIndex = headers.Count - 1;
+      } else if (ab.Length > 0)  {
+        lastHeaderIndex = -1;
       }
       lastHeaderRawValue = ag;
       if (owner != null)  {
