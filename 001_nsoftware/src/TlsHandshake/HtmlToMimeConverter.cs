@@ -389,7 +389,8 @@ namespace TlsHandshake
                             if (imageData != null && (imageData.Length != 0))
                             {
                                 message.SetPartBodyBytes(partIndex, ((BinaryValue)images[imageIndex]).GetBytes());
-                                message.SetPartContentType(partIndex, "image/bmp");
+                                string imageType = GetImage(imageIndex).GetContent();
+                                message.SetPartContentType(partIndex, StringUtil._Hch(imageType) ? "image/bmp" : imageType);
                             }
                             else
                             {
