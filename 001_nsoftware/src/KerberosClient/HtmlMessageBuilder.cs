@@ -251,7 +251,8 @@ internal class HtmlMessageBuilder:MailComponentBase,IMailSettings{
 						// resolved path or a MailException is thrown.
 						if(data!=null&&data.Length!=0){
 							mail._4Id(partIndex,((BinaryParameter)images[i]).GetData());
-							mail._JHA(partIndex,"image/bmp");
+							string imageType=GetImage(i).GetValue();
+							mail._JHA(partIndex,TextUtil.IsEmpty(imageType)?"image/bmp":imageType);
 						}
 						else{
 							CheckFileExists(fileName);
