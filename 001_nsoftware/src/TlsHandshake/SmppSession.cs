@@ -872,8 +872,8 @@ namespace TlsHandshake {
                     builder.Append((char)extChar);
                     continue;
                 }
-                baseChar = GsmCharCodes[(int)code & 127] & 255;
-                builder.Append((char)(baseChar & 255));
+                baseChar = GsmCharCodes[(int)code & 127];
+                builder.Append((char)baseChar);
                 continue;
             }
             return builder.ToString();
