@@ -47,6 +47,17 @@ internal partial class SmppSession : ProxyTunnel {
                 else
                     destNameText = SmppSession.DecodeGsm7(shortMessage, 6, shortMessage.Length - 6, 0, isPacked);
             }
+            else if (shortMessage != null && shortMessage.Length > 0 && shortMessage[0] < shortMessage.Length) {
+                int headerLength = shortMessage[0] + 1;
+                if (is8Bit)
+                    destNameText = StringUtil.Decode8Bit(shortMessage, headerLength, shortMessage.Length - headerLength);
+                else if (isUcs2)
+                    destNameText = StringUtil.DecodeCharset(shortMessage, headerLength, shortMessage.Length - headerLength, "UTF-16BE");
+                else
+                    destNameText = SmppSession.DecodeGsm7(shortMessage, headerLength, shortMessage.Length - headerLength, 0, isPacked);
+            }
+            else
+                destNameText = "";
         }
         else {
             if (is8Bit) {
@@ -309,7 +320,7 @@ internal partial class SmppSession : ProxyTunnel {
 
 			for (int i = 1; i < header.Length; i += (header[i + 1] + 1), i++) {
 				if (header[i] == 0 && header[i + 1] >= 3 && i + 4 < header.Length) {
-					frame.AddInt(TlvTagFortyFour, ((header[i + 3] == header[i + 4]) ? 1 : 0));
+					frame.AddInt(TlvTagFortyFour, ((header[i + 3] == header[i + 4]) ? 0 : 1));
 					break;
 				}
 			}
