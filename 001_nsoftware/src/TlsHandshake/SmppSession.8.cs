@@ -120,7 +120,7 @@ namespace TlsHandshake
 				StringUtil._OFd(pdu.Length, pdu, 0, 4);
 				StringUtil._OFd(commandId, pdu, 4, 4);
 				StringUtil._OFd(ReferenceCounter++, pdu, 12, 4);
-				return StringUtil._FXI(StringUtil._k8I(8, responseTlvs._9RC()));
+				return StringUtil._FXI(StringUtil._k8I(8, pdu));
 			}
 			if(!isAutoReconnect){
 				// Captured before the send, so the returned value is the sequence number used on
