@@ -79,7 +79,7 @@ namespace ipw240T {
 			}
 		}
 		public override int GetHashCode() {
-			return base.GetHashCode();
+			return BareJid == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(BareJid);
 		}
 	}
 }
