@@ -284,7 +284,7 @@ namespace TlsHandshake
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return BareJid == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(BareJid);
 		}
 	}
 
