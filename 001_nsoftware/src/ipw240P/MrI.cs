@@ -1285,13 +1285,12 @@ namespace ipw240P
                     {
                         LPrintAttribute("extendedReq", messageId - 1, debugString);
                         op.WT(119);
-                        // requestName is [0] (128). Per LDAP the requestValue should be [1]; here
-                        // both use tag 128 as written, and the value is left out when null or
-                        // empty.
+                        // requestName is [0] (128) and requestValue is [1] (129); the value is
+                        // left out when null or empty.
                         op.b(extendedName, 128);
                         if (extendedValue != null && extendedValue.Length != 0)
                         {
-                            op.b(extendedValue, 128);
+                            op.b(extendedValue, 129);
                         }
                         break;
                     }
@@ -1957,11 +1956,15 @@ namespace ipw240P
             {
                 encoder.R((byte[])values[i]);
                 encoder.nm(2);
+                if (i > 0)
+                {
+                    result.aj(' ');
+                }
                 result.aj(euT.JG((byte[])oids[i]));
                 result.aj(' ');
                 byte[] encoded = encoder.J();
-                // An empty value is written as "-" so the output keeps the OID/value pairing. No
-                // separator is added between pairs.
+                // An empty value is written as "-" so the output keeps the OID/value pairing. Pairs
+                // are separated by a space.
                 string text = encoded.Length != 0 ? euT.JG(encoded) : "-";
                 result.aj(text);
             }
