@@ -225,7 +225,7 @@ namespace TlsHandshake
           request._izh(_lKI, ControlValueTag);
           if (_JmC != null && _JmC.Length != 0)
           {
-            request._izh(_JmC, ControlValueTag);
+            request._izh(_JmC, CriticalityTag);
           }
           break;
       }
