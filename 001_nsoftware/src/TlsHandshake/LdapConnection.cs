@@ -280,6 +280,10 @@ namespace TlsHandshake
 			{
 				codec._qSA((byte[]) values[i]);
 				codec._C1D(2);
+				if (i > 0)
+				{
+					builder.AppendChar(' ');
+				}
 				builder.AppendString(StringUtil._PQG((byte[]) names[i]));
 				builder.AppendChar(' ');
 				byte[] encoded = codec._aPC();
@@ -638,8 +642,8 @@ namespace TlsHandshake
 		private byte[] UnsealMessage(byte[] data)
 		{
 			// Incoming data may hold a partial frame or several frames. Bytes are added to this
-			// buffer, and null is returned until one whole frame is present. Any bytes past that
-			// frame stay buffered for the next call.
+			// buffer, and null is returned until one whole frame is present. Further whole frames
+			// are unwrapped in the same call; a partial frame stays buffered for the next call.
 			receiveBuffer.AppendBytes(data);
 			if (receiveBuffer.GetLength() < 4) {
 				return null; // too small
@@ -658,7 +662,17 @@ namespace TlsHandshake
 			// The receive counter moves on once per unwrapped frame. It must stay in step with the
 			// peer, or the next unwrap uses the wrong sequence.
 			receiveSequence++;
-			return StringUtil._djj(unsealed);
+			byte[] result = StringUtil._djj(unsealed);
+			// Any further whole frames already buffered are unwrapped and appended in order.
+			byte[] next = UnsealMessage(LicenseChecker.Empty);
+			if (next != null)
+			{
+				byte[] joined = new byte[result.Length + next.Length];
+				Array.Copy(result, 0, joined, 0, result.Length);
+				Array.Copy(next, 0, joined, result.Length, next.Length);
+				result = joined;
+			}
+			return result;
 		}
 
 		public override Task SendReplyAsync(int computerId, string computerName)
