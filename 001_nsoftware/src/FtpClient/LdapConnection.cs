@@ -1730,6 +1730,9 @@ namespace FtpClient {
             for (int i = 0; i < oids.Count; i++) {
                 writer.SetDecoded((byte[])values[i]);
                 writer.Transcode(2);
+                if (i > 0) {
+                    output.AppendChar(' ');
+                }
                 output.Append(StringUtil.GetString((byte[])oids[i]));
                 output.AppendChar(' ');
                 byte[] encoded = writer.GetEncoded();
