@@ -836,17 +836,26 @@ public List<string> IntermediateRealms = new List<string>();
 			// ----------------------------------
 			List<string> realmLines = GetSection( lines, "realms");
 			RealmConfig realm = null;
+			int nested = 0;
 			for (int i = 0; i < realmLines.Count ; i++) {
 				string line = realmLines [i];
 				if ( line.Equals("}")) {
-					realm = null;
+					if (nested > 0) {
+						nested--;
+					}
+					else {
+						realm = null;
+					}
 				}
 				else {
 					string[] pair = SplitKeyValue( line);
 					// A value of "{" opens a realm block and a bare "}" closes it. A setting
 					// outside any block leaves realm null and throws a NullReferenceException.
 					// Unknown keys are ignored.
-					if ( StringUtil.EqualsIgnoreCase(pair[1], "{")) {
+					if ( StringUtil.EqualsIgnoreCase(pair[1], "{") && realm != null) {
+						nested++;
+					}
+					else if ( StringUtil.EqualsIgnoreCase(pair[1], "{")) {
 						realm = new RealmConfig ();
 						realm.Name = pair[0];
 						Realms.Add ( realm);
