@@ -535,17 +535,26 @@ namespace KerberosClient {
       }
       List<string> realmLines = GetSection(lines, "realms");
       RealmConfig realm = null;
+      int nested = 0;
       for (int i = 0; i < realmLines.Count; i++) {
         string line = realmLines[i];
-        // A lone "}" closes the current realm block. Keys after it are attached to the next block
-        // that opens.
+        // A lone "}" closes the innermost open block; closing the realm block itself ends the
+        // realm. Keys after it are attached to the next block that opens.
         if (line.Equals("}")) {
-          realm = null;
+          if (nested > 0) {
+            nested--;
+          } else {
+            realm = null;
+          }
           continue;
         }
         string[] parts = SplitKeyValue(line);
         // A line such as "EXAMPLE = {" opens a realm block named by its key.
         if (TextUtil._Ifb(parts[1], "{")) {
+          if (realm != null) {
+            nested++;
+            continue;
+          }
           realm = new RealmConfig();
           realm.Name = parts[0];
           Realms.Add(realm);
