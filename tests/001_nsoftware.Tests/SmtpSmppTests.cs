@@ -42,6 +42,22 @@ public class SmtpSmppTests {
   }
 
   [Fact]
+  public void SmtpResetHeadersDropsPreviousBody() {
+    LoopbackPeer first = SmtpPeer.Start(), second = SmtpPeer.Start();
+    SmtpMailer e = Smtp(first);
+    e.SetMessageText("first body");
+    e.SendMessage();
+    e.ResetSession();                                      // SMTP.ResetHeaders
+    e.SetServerPort(second.Port);
+    e.SetFrom("ann@example.com"); e.SetTo("carl@example.com"); e.SetSubject("second");
+    e.SendMessage();
+    Assert.Contains("first body", first.Log.ToString());
+    string log = second.Log.ToString();
+    Assert.Contains("Subject: second\n", log);
+    Assert.DoesNotContain("first body", log);
+  }
+
+  [Fact]
   public void SmppBindsAndSubmitsMessage() {
     SmppPeer peer = new SmppPeer();
     SmppClient e = Smpp(peer);
@@ -62,4 +78,5 @@ public class SmtpSmppTests {
     e.Connect("user", "secret");
     Assert.Contains("submit operation failed", Assert.Throws<NativeException>(() => e.BuildMessageText("x")).Message);
   }
+
 }
