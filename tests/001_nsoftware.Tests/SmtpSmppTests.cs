@@ -79,4 +79,19 @@ public class SmtpSmppTests {
     Assert.Contains("submit operation failed", Assert.Throws<NativeException>(() => e.BuildMessageText("x")).Message);
   }
 
+  [Fact]
+  public void SmppSplitKeepsTheWholeText() {
+    SMPP c = LoopbackPeer.Component<SMPP>();               // only builds the parts: no connection
+    SmppClient e = new SmppClient(c, new object());
+    LoopbackPeer.SetField(c, "obj", e);
+    string text = new string('a', 134) + new string('b', 16);
+    string[] parts = e.Config("DoSplitLargeMessages=" + text).Split(';');   // SMPP.Config
+    Assert.Equal(2, parts.Length);
+    Assert.Equal(new string('b', 16), Encoding.ASCII.GetString(Hex(parts[1].Split(',')[1])));
+  }
+  static byte[] Hex(string s) {
+    byte[] b = new byte[s.Length / 2];
+    for (int i = 0; i < b.Length; i++) b[i] = System.Convert.ToByte(s.Substring(2 * i, 2), 16);
+    return b;
+  }
 }
