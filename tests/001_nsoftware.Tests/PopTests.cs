@@ -37,4 +37,19 @@ public class PopTests {
     Pop3Client e = Engine(peer, LoopbackPeer.Component<POP>());
     Assert.Contains("bad password", Assert.Throws<NativeException>(() => e.Login()).Message);
   }
+
+  [Fact]
+  public void FoldedHeaderPastMaxHeadersIsNotJoinedToAKeptOne() {
+    LoopbackPeer peer = new LoopbackPeer("+OK ready\r\n", l =>
+      l.StartsWith("STAT") ? "+OK 1 60\r\n" :
+      l.StartsWith("RETR") ? "+OK\r\nSubject: hi\r\nTo: ann@example.com,\r\n bob@example.com\r\n\r\nbody\r\n.\r\n" : "+OK\r\n");
+    Pop3Client e = Engine(peer, LoopbackPeer.Component<POP>());
+    e.Config("MaxHeaders=1");                              // POP.Config
+    e.Login();
+    e.SetMessageIndex(1);
+    e.RetrieveMessage();
+    Assert.Equal("body\r\n", e.GetMessageText());
+    Assert.Equal("Subject: hi\r\n", e.GetHeaderText());
+    e.Logout();
+  }
 }
