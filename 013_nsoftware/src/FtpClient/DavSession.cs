@@ -254,13 +254,12 @@ namespace FtpClient
 
 		internal void EnsurePropertyAt(int index)
 		{
-			// A slot found to be null is filled with a DavResource2 even though the list holds
-			// properties, so a later cast to DavProperty2 may fail.
+			// A slot found to be null is filled with an empty DavProperty2.
 			if (index < 0 || !(index < properties.Count)) {
 				throw new EngineException(202, "Invalid DAVPropertyIndex.");
 			}
 			if (properties[index] == null) {
-				properties.K(new DavResource2(), (int)index);
+				properties.K(new DavProperty2(), (int)index);
 			}
 			return ;
 		}
