@@ -247,7 +247,7 @@ internal sealed class DeflateCompressor : DeflateStreamBase {
     private void FillWindow() {
         // When the next fill would reach the 65535 byte buffer, everything older than 32768 bytes
         // behind goz is dropped, keeping the full window for matches.
-        if (base.x + Q - a >= 65535) {
+        if (base.x + Q - a >= 65535 && goz > 32768) {
             int shift = goz - 32768;
             System.Array.Copy(base.m, shift, base.m, 0, base.x - shift);
             SlideHashes(shift);
@@ -276,6 +276,7 @@ internal sealed class DeflateCompressor : DeflateStreamBase {
                 return S(buffer, offset, count);
             }
         }
+        if ((J == 1 || J == 3) && a < Q) return Read(buffer, offset, count);
         if (J == 1 || J == 3) {
             CompressBlock(false);
             if (goz != base.x) {
@@ -311,6 +312,7 @@ internal sealed class DeflateCompressor : DeflateStreamBase {
                 return S(buffer, offset, count);
             }
         }
+        if ((J == 1 || J == 3) && a < Q) return await ReadAsync(buffer, offset, count);
         if (J == 1 || J == 3) {
             CompressBlock(false);
             if (goz != base.x) {
