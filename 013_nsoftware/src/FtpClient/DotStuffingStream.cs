@@ -51,14 +51,14 @@ namespace FtpClient
 					// Writes the extra dot without advancing start. The next pass then copies the
 					// original dot with sendDot false, so ".a" becomes "..a".
 					if (sendDot) {
-						b[tcount++] = (byte) '.';
+						b[idx + tcount++] = (byte) '.';
 						sendDot = false;
 						continue;
 					}
 				}
 				// Only '\n' opens a new line.
 				sendDot = (buffer[start] == '\n');
-				b[tcount++] = buffer[start++];
+				b[idx + tcount++] = buffer[start++];
 			}
 			// Bytes not yet copied stay held for the next call.
 			this.len = j - start;
@@ -88,13 +88,13 @@ namespace FtpClient
 			while ((tcount < count) && (start < j)) {
 				if (buffer[start] == '.') {
 					if (sendDot) {
-						b[tcount++] = (byte)'.';
+						b[idx + tcount++] = (byte)'.';
 						sendDot = false;
 						continue;
 					}
 				}
 				sendDot = (buffer[start] == '\n');
-				b[tcount++] = buffer[start++];
+				b[idx + tcount++] = buffer[start++];
 			}
 			this.len = j - start;
 			return tcount;
