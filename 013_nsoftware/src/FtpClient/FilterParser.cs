@@ -104,7 +104,7 @@ namespace FtpClient
             if (dnFlag)
             {
                 attribType = ByteSlicer.Substring(key, 0, len);
-                attribDN = ByteSlicer.SubstringFrom(key, len + 4);
+                attribDN = key.Length > len + 4 ? ByteSlicer.SubstringFrom(key, len + 4) : "";
             }
             else
             {
