@@ -152,12 +152,14 @@ namespace FtpClient {
     {
       if (count < 0)
         throw new EngineException(202, "Invalid FileVarCount.");
-      // Only grows the list; a smaller count leaves existing entries in place, so the reset above
-      // does not shrink the file list.
+      // Grows the list with new entries; a smaller count drops the entries past it, so the reset
+      // above empties the file list.
       if (count > this.fileVars.Count) {
         for (int i = this.fileVars.Count; i < count; i++)
           this.fileVars.Add((Object) new FileVariable());
       }
+      else
+        this.fileVars.r(count);
     } // SetFileVarCount
 
     public override async Task SetOptionAsync(String value)
