@@ -468,8 +468,8 @@ namespace FtpClient
 		      }
 		      else {
 		        //check if this is the last line of a multiline response
-		        if (buffer[0] != a[0] || buffer[1] != a[1]
-		            || buffer[2] != a[2] || (a[3] != 0 && buffer[3] != a[3])
+		        if (a.Length < 3 || buffer[0] != a[0] || buffer[1] != a[1]
+		            || buffer[2] != a[2] || (a.Length > 3 && a[3] != 0 && buffer[3] != a[3])
 		            ) {
 		          // Lines inside a multiline reply that do not close it are gathered into
 		          // pendingReply with CRLF restored.
