@@ -227,8 +227,8 @@ namespace FtpClient {
 			}
 			this.sL(ag);
 			this.sB(af);
-			if (!ByteSlicer.qm(this.DecodeText(ah))) this.SetHost(this.DecodeText(ah));
-			if (!ByteSlicer.qm(this.DecodeText(aj))) this.SetUserName(this.DecodeText(aj));
+			if (!ByteSlicer.qm(this.DecodeText(ah))) this.SetUserName(this.DecodeText(ah));
+			if (!ByteSlicer.qm(this.DecodeText(aj))) this.SetPassword(this.DecodeText(aj));
 			base.SetUrl(this.DecodeText(ak));
 			this.jR(al);
 			CommandSender.g(this.MoveToDirectoryAsync(this.DecodeText(am)));
@@ -491,7 +491,7 @@ namespace FtpClient {
 			if (ag > 0) {
 				string ak = ByteSlicer.cO(ac, ag + 1);
 				try {
-					af = (int)ByteSlicer.cK(ak);
+					af = (int)ByteSlicer.cK(ak.PadRight(3, '0').Substring(0, 3));
 				} catch (System.Exception) {
 				}
 				ac = ByteSlicer.g(ac, 0, ag);
