@@ -143,9 +143,8 @@ namespace FtpClient {
         }
         string headerValue = ByteArrayHelper.RetrieveRight(outContents, ch);
         headerValue = headerValue.Trim();
-        // An empty name, as in ": x", appends the value to the previous header, so the collection
-        // must already hold at least one entry.
-        if (headerName.Length == 0) {
+        // An empty name, as in ": x", appends the value to the previous header when there is one.
+        if (headerName.Length == 0 && collection.Count > 0) {
           ((TokenBuilder) CollectionHelper.Last(collection)).AppendToken(headerValue);
         }
         else {
