@@ -228,7 +228,7 @@ namespace FtpClient {
 								ctv = ctv + dataLength;
 								// Raw input counts go into ctv and output counts into ctw, so they
 								// differ when a decoder is active.
-								ctw = ctw + Buffer.Length;
+								ctw = ctw + bufferIndex;
 								if (cwp >= 3) {
 									VV(ByteSlicer.cX(Buffer, bufferIndex), "ResponseBody");
 								}
