@@ -332,7 +332,7 @@ namespace FtpClient {
 							ctv += ReplyCount;
 							ctw += ReplyCount;
 							if (ctu == 1) {
-								if (cvv > 0L) ReplyCount = Math.Min(ReplyCount, (int)(cvv - ctv));
+								if (cvv > 0L) ReplyCount = Math.Max(0, Math.Min(ReplyCount, (int)Math.Max(0L, cvv - (ctv - ReplyCount))));
 								if (ReplyCount > 0) cwa.K(ReplyBuffer, 0, ReplyCount);
 								W(1, ctv, ByteSlicer.q(ReplyBuffer, 0, ReplyCount));
 							} else if (ctu == 2) {
