@@ -346,7 +346,7 @@ namespace FtpClient {
         Y1.Append(",digest-uri=\"" + uri + "\"");
       }
       Y1.Append(",response=").AppendBytes(response);
-      Y1.Append(",charset=" + charset);
+      if (charset.Length > 0) Y1.Append(",charset=" + charset);
       // apply the configured encoding
       if (base.Algorithm != -1) {
         // The whole response string is encoded when Algorithm is set, matching how the challenge
