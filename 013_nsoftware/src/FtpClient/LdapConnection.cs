@@ -1224,7 +1224,7 @@ namespace FtpClient
 					request.EncodeBytes(_ExtendedOid, 128);
 					if (_ExtendedValue != null && _ExtendedValue.Length != 0)
 					{
-						request.EncodeBytes(_ExtendedValue, 128);
+						request.EncodeBytes(_ExtendedValue, 129);
 					}
 					break;
 			}
@@ -1857,6 +1857,10 @@ namespace FtpClient
 			{
 				codec.F((byte[])values[i]);
 				codec.HF(2);
+				if (i > 0)
+				{
+					builder.sG(' ');
+				}
 				builder.sG(ByteSlicer.cL((byte[])oids[i]));
 				builder.sG(' ');
 				byte[] encoded = codec.K();
