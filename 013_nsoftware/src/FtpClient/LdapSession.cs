@@ -147,7 +147,6 @@ namespace FtpClient
 		{
 			mNewRDN = aa;
 			mModifyRDNSuffix = "";
-			mModifyRDNDeleteOld = true;
 
 			RunAction(5); // modifyRDNRequest
 		}
@@ -346,7 +345,7 @@ namespace FtpClient
 					// base becomes "OU=X,DC=d".
 					mBaseDN = ByteArrayHelper.SJ((string)attrs[i], ((string)attrs[i]).IndexOf(",", System.StringComparison.Ordinal) + 1);
 
-					mSearchFilter = "(&(objectclass=group)(distinguishedName=" + attrs[i] + "))";
+					mSearchFilter = "(&(objectclass=group)(distinguishedName=" + EscapeFilterValue((string)attrs[i]) + "))";
 
 					RunAction(3); // searchRequest
 
@@ -1132,8 +1131,8 @@ namespace FtpClient
 					msgObj.HT(EncodeString(mBaseDN));
 
 					msgObj.Hr(mSearchScope);
-					msgObj.Hr(mSearchSizeLimit);
-					msgObj.Ho(mDerefPolicy);
+					msgObj.Hr(mDerefPolicy);
+					msgObj.Ho(mSearchSizeLimit);
 					msgObj.Ho(mSearchTimeLimit);
 					// When all attributes are wanted, the typesOnly flag is false. The attribute
 					// list below then names the requested ones; an empty list asks for all.
@@ -1272,7 +1271,7 @@ namespace FtpClient
 
 					if (mExtendedRequestValue != null && mExtendedRequestValue.Length != 0)
 					{
-						msgObj.d(mExtendedRequestValue, 128);
+						msgObj.d(mExtendedRequestValue, 129);
 					}
 
 					break;
@@ -1626,7 +1625,7 @@ namespace FtpClient
 			bool isPrefix = true;
 			bool isQuoted = false;
 
-			// Returns the type, '=' and value up to the first unquoted comma. For
+			// Returns the type, '=' and value up to the first unquoted, unescaped comma. For
 			// "CN=a\"b,c\",OU=x" it gives "CN=a\"b,c\"".
 			for (int len = 0; len < aa.Length; len++)
 			{
@@ -1654,7 +1653,12 @@ namespace FtpClient
 					}
 					else
 					{
-						if (ch == (char)'"')
+						if (ch == (char)'\\' && len + 1 < aa.Length)
+						{
+							retName += ch;
+							retName += aa[++len];
+						}
+						else if (ch == (char)'"')
 						{
 							isQuoted = true;
 							retName += ch;
@@ -1940,6 +1944,8 @@ namespace FtpClient
 				tlv.B((byte[]) ab[i]);
 				tlv.BB(2);
 
+				if (i > 0)
+					sb.vI(' ');
 				sb.vI(ByteArrayHelper.Pb((byte[]) aa[i])).vI(' ');
 				byte[] encoded = tlv.o();
 				// An empty value prints as "-".
@@ -2245,11 +2251,11 @@ namespace FtpClient
 					int messageId = message.o(0);
 
 					// With IgnoreUnidentifiedPackets set, a message for another id, or one
-					// arriving after the pending request is done, stops processing of the whole
-					// buffer. It is not skipped individually.
+					// arriving after the pending request is done, is skipped individually and
+					// processing continues with the next message in the buffer.
 					if (mIgnoreUnidentifiedPackets && ((ITimeoutControl)this).y != null && (((ITimeoutControl)this).y.j() != messageId || ((ITimeoutControl)this).y.o()))
 					{
-						return;
+						continue;
 					}
 
 					FilterEncoder protocolOp = message.T(1);
