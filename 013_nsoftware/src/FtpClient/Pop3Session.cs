@@ -1172,7 +1172,7 @@ namespace FtpClient
 		{
 			// Continuation text is still appended while the count is at most maxHeaders. A new
 			// header is added only while the count is below it, and -1 means no limit.
-			if (field.Length == 0 && (this.maxHeaders == -1 || !(this.headers.Count > maxHeaders)))
+			if (field.Length == 0 && this.headers.Count > 0 && (this.maxHeaders == -1 || !(this.headers.Count > maxHeaders)))
 			{
 				// this is an extended header
 				FilterRule o = (FilterRule) ListHelper.j(this.headers);
