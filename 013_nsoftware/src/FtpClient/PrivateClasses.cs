@@ -402,13 +402,11 @@ namespace FtpClient
     								if (limiter != null)
     								{
     									Byte[] bytesToWrite = await limiter.q(buffer, 0, bytes);
-    									// The limiter's output replaces the read buffer. Later
-    									// reads then fill an array of that output's length, and
-    									// the sent length is the output length, not the count
-    									// read.
-    									buffer = bytesToWrite;
+    									// The limiter's output is sent, and the read buffer is
+    									// kept for later reads. The sent length is the output
+    									// length, not the count read.
 
-    									await S(buffer, 0, buffer.Length, 3);
+    									await S(bytesToWrite, 0, bytesToWrite.Length, 3);
     								}
     								else
     								{
@@ -601,8 +599,9 @@ namespace FtpClient
     	{
     		Tokenizer tokens = new Tokenizer(line, " ;");
     		
-    		// Tokens beyond the known columns are ignored. Fields are never reset, so columns
-    		// missing from a line keep values from earlier lines.
+    		// Tokens beyond the known columns are ignored. Fields other than the file time are
+    		// never reset, so columns missing from a line keep values from earlier lines.
+    		fileTime = "";
     		for (int i = 0;(i < columns.Length) && (tokens.F());i++)
     		{
     			String value = tokens.g();
@@ -615,8 +614,7 @@ namespace FtpClient
     			else if (ByteSlicer.cP(column, "filetime"))
     			{
     				// Several filetime columns are joined with single spaces. For example, date
-    				// then time gives "date time". Because the field is not cleared between lines,
-    				// repeated calls keep appending.
+    				// then time gives "date time". The field is cleared at the start of each line.
     				if (fileTime.Length > 0)
     				{
     					fileTime = fileTime + " ";
