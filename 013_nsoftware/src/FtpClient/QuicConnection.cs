@@ -882,10 +882,9 @@ namespace FtpClient
 								if (streams.HW(streamFrame.D))
 								{
 									LogVerbose("Recv STREAM frame for an old stream: " + streamFrame.D + ", ignore it");
-									// This returns from the whole method instead of breaking, so
-									// the remaining frames and the acknowledgement recording for
-									// this packet are skipped.
-									return;
+									// Only this frame is skipped. The remaining frames are still
+									// handled and the packet is recorded for acknowledgement.
+									break;
 								}
 								LogVerbose("Open stream: " + streamFrame.D);
 								stream = streams.HE(streamFrame.D);
@@ -1785,8 +1784,8 @@ namespace FtpClient
 		/// <summary>
 		/// Initial and Handshake packets are resent whole under a new number in their own space.
 		/// For application packets, stream frames go back to their stream to be rebuilt, and the
-		/// other frames are queued again. streams.Hk must still find the stream here, because a
-		/// null result is not handled.
+		/// other frames are queued again. Stream frames whose stream has already been removed are
+		/// dropped.
 		/// </summary>
 		public void RetransmitLostPackets(ObjectList lost) {
 			flowControl.r(lost);
@@ -1811,8 +1810,10 @@ namespace FtpClient
 						if (frame is Cp) {
 							Cp streamFrame = (Cp)frame;
 							KZ stream = streams.Hk(streamFrame.D);
-							stream.C(streamFrame);
-							ScheduleStream(stream);
+							if (stream != null) {
+								stream.C(streamFrame);
+								ScheduleStream(stream);
+							}
 						}
 						else {
 							pendingFrames.Add(frame);
