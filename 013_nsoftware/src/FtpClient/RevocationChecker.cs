@@ -24,6 +24,8 @@ namespace FtpClient
 
                 String hash = parts[0].Trim().ToLower(CultureInfo.InvariantCulture);
                 String key = parts[1].Trim().ToLower(CultureInfo.InvariantCulture);
+                hashAllowed = false;
+                keyAllowed = false;
 
                 if (!hashAllowed)
                 {
