@@ -556,6 +556,11 @@ namespace FtpClient {
       {
         num3 = SSLSockFilter.InitalizeSecurityContext(credentials.q(), remoteHost, num, ref num1, ref num2, ref securityContext, numArray, 18, ref secBuffer);
       }
+      if (num3 < 0)
+      {
+        handshaking = false;
+        throw new EngineException(276, string.Format("Error during handshake: {0}", NSSystem.FormatMessage(num3)));
+      }
       // The token is sent only when the call asks to continue and actually returned bytes. The
       // context buffer is freed whether or not sending throws.
       if (num3 == 590610 && secBuffer.cbBuffer != 0 &&
@@ -695,6 +700,7 @@ namespace FtpClient {
         handshaking = false;
         NotifyHandshakeResult(new EngineException(276, str4));
         AbortConnection();
+        return false;
       }
       // Decrypted bytes stay in front. SaveExtra then sets bufferedLength to cover whatever input
       // the context didn't consume.
@@ -778,9 +784,9 @@ namespace FtpClient {
                   ReportError(new EngineException(280, "OCSP/CRL check failed"));
                 }
               }
-              // The extra trusted CA certificates are tried only when verification has failed so
-              // far. They can turn a failure into success but never the reverse.
-              bool flag10 = (num7 == 0 ? false : !ByteSlicer.qm(trustedCaCertificates));
+              // The extra trusted CA certificates are tried only when verification has failed on an
+              // untrusted root or an incomplete chain. They can turn a failure into success but never the reverse.
+              bool flag10 = (((uint)num7 == 2148204809u || (uint)num7 == 2148204810u) && !ByteSlicer.qm(trustedCaCertificates));
               if (flag10)
               {
                 string[] strArrays = RevocationChecker.ml(str9);
@@ -794,7 +800,8 @@ namespace FtpClient {
                 string[] strArrays5 = new string[1];
                 uint num11 = RevocationChecker.a(rb2, hbv, trustedCaCertificates, sessionOptions.x, "", 0, "", "",
                     strArrays4, strArrays5, 0, true);
-                bool flag11 = num11 == 0;
+                bool flag11 = num11 == 0 && (flag || (chainPolicyFlags & 2147483648L) != (long)0 || ByteSlicer.qm(remoteHost) ||
+                    HostnameMatcher.V(rb2.XH(), remoteHost) || HostnameMatcher.T(rb2.Xy(), remoteHost));
                 if (flag11)
                 {
                   events.FireSSLStatus("Verified certificate chain with trusted CA certificates successfully");
