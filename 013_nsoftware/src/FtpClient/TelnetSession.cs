@@ -213,7 +213,7 @@ namespace FtpClient {
         // this chunk, IAC bytes included, is delivered as data unparsed.
         if (paused) {
           // Parsing is paused, pass on what we have and quit
-          buffer.i(data, i, data.Length - i);
+          buffer.i(data, i, data.Length);
           Flush();
           return;
         }
@@ -308,9 +308,10 @@ namespace FtpClient {
       } // for loop
         
       // Whatever plain data is left at the end of the chunk is delivered now rather than held for
-      // the next call. Bytes gathered in a subnegotiation that is still open are flushed as data
-      // too, because the buffer is shared.
-      Flush();
+      // the next call. Bytes gathered in a subnegotiation that is still open stay in the buffer
+      // until the subnegotiation completes.
+      if (cpos != 3 && cpos != 4)
+        Flush();
     }
 
     // *** Event firing methods ***
