@@ -845,6 +845,8 @@ namespace FtpClient
                                 this.HashName = "SHA1";
                             else if (this.HashCode == 1025)
                                 this.HashName = "SHA256";
+                            else if (this.HashCode == 1281)
+                                this.HashName = "SHA384";
                             else if (this.HashCode == 1537)
                                 this.HashName = "SHA512";
                             else if (this.HashCode == 2052 || this.HashCode == 2057)
