@@ -741,7 +741,7 @@ namespace FtpClient
 					int paddingMismatch = 0;
 					if (!Owner.bke.frl.y.cm() && Owner.bke.F())
 					{
-						for (paddingIndex = decryptedLength - 2; paddingIndex > decryptedLength - 1 - paddingLength; paddingIndex--)
+						for (paddingIndex = decryptedLength - 2; paddingIndex >= decryptedLength - 1 - paddingLength; paddingIndex--)
 						{
 							// The XOR results are ORed into one value, so every padding byte is
 							// compared even after a mismatch is found. Only a value of 0 after the
