@@ -404,7 +404,7 @@ namespace FtpClient {
 
     public async Task<byte[]> SignAsync(byte[] data) {
       CertificateHandle2 cert = this.Certificate;
-      // The hash name follows hashAlgorithm, with 0 giving MD5SHA1. Under TLS 1.3 the negotiated
+      // The hash name follows hashAlgorithm, with 0 giving MD5SHA1 for RSA and SHA1 for ECDSA. Under TLS 1.3 the negotiated
       // SignatureAlgorithm decides instead.
       if (cert.XS() == 1) {
           string hashName = "MD5SHA1";
@@ -448,7 +448,7 @@ namespace FtpClient {
           return signed;
       }
       else if (cert.XS() == 3) {
-        String ecHashName = "MD5SHA1";
+        String ecHashName = "SHA1";
         if (hashAlgorithm == 1) ecHashName = "SHA256";
         if (hashAlgorithm == 2) ecHashName = "SHA384";
         if (IsTls13()) {
