@@ -253,8 +253,12 @@ namespace FtpClient {
 				} else {
 					tmpB = tmpBU[tmpIdx++];
 					payloadLength = 0;
-					// A zero length byte leaves the length at 0, so the payload is read up to the
-					// next 255 terminator.
+					// A zero length byte after 255 is the close frame, which has no payload.
+					if (tmpB == 0) {
+						opcode = 8; // Close
+						state = 6; // Done
+						return tmpIdx;
+					}
 					if (tmpB != 0) {
 						int tmpI = tmpIdx;
 						do {
@@ -265,15 +269,18 @@ namespace FtpClient {
 							if (payloadLength > int.MaxValue) {
 								throw new EngineException(4003, "Invalid data packet.");
 							}
+							if (!IsBitSet(tmpB, 7)) {
+								break;
+							}
 							if (tmpI < tmpBU.Length) {
 								tmpB = tmpBU[tmpI++];
 							} else {
 								// When the length bytes run past the buffer, the old index is
 								// returned so the whole length is read again once more data
 								// arrives.
-								return tmpIdx;
+								return tmpIdx - 1;
 							}
-						} while (IsBitSet(tmpB, 7));
+						} while (true);
 						tmpIdx = tmpI;
 					}
 					state = 4; // Payload
@@ -304,7 +311,7 @@ namespace FtpClient {
 						}
 					}
 					payload = tmpF.T();
-					payloadLength = tmpF.o();
+					payloadLength = (state == 6 ? tmpF.o() : 0);
 				}
 			}
 			return tmpIdx;
