@@ -448,7 +448,7 @@ namespace FtpClient
 			}
 			byte[] payload = HashFactory.Jm(4);
 			lastPong = ILicenseGate.D;
-			await SendPacketAsync(new WebSocketFrame2(13, 9, false, payload, 0, 4, -1));
+			await SendPacketAsync(new WebSocketFrame2(13, 9, true, payload, 0, 4, -1));
 			// This waits until a pong echoes the random 4-byte payload. lastPong is cleared first,
 			// so an earlier pong cannot satisfy the check.
 			while (!ByteBuffer.A(lastPong, payload))
