@@ -184,9 +184,7 @@ namespace FtpClient {
     }
 
     public async System.Threading.Tasks.Task<string> ReadValueAsync(string name) {
-      // The managed engine is never consulted here, so after a JSON response this always yields an
-      // empty string.
-      return UseNative ? Native.ReadValue(name) : "";
+      return UseNative ? Native.ReadValue(name) : managed.ReadValue(name);
     }
 
     public async System.Threading.Tasks.Task<bool> HasValueAsync(string name) {
