@@ -1334,6 +1334,7 @@ internal class XmlTextParser : ClientBase {
               valueBuilder.Append(entityText);
               state = 7;
               if (ch != ';') {
+                tokenStart = entityEnd;
                 position--;
               } else {
                 tokenStart = position;
@@ -1440,7 +1441,7 @@ internal class XmlTextParser : ClientBase {
           // Without this option, anything except '>' after "--" is an error.
           if (htmlComments) {
             if (ch == '-') {
-              state = 19;
+              state = 31;
               continue;
             }
             if (char.IsWhiteSpace(ch)) {
@@ -1703,7 +1704,7 @@ internal class XmlTextParser : ClientBase {
                   }
                   state = 8;
                 } else {
-                  state = 5;
+                  state = 3;
                 }
               }
               goto nextChar;
@@ -1791,6 +1792,11 @@ internal class XmlTextParser : ClientBase {
           while (true) {
             bool isClose = ch == '>';
             if (ch == '&') {
+              if (!valueHasEntities) {
+                valueHasEntities = true;
+                valueBuilder.SetLength(0);
+              }
+              tokenEnd = position - 1;
               state = 15;
               entityStart = position;
               goto nextChar;
