@@ -6,9 +6,9 @@ namespace FtpClient {
 /// produces its key stream.
 /// </summary>
 internal sealed class ZipCryptoKeys {
-    private uint key0 = 0;
-    private uint key1 = 0;
-    private uint key2 = 0;
+    private uint key0 = 0x12345678;
+    private uint key1 = 0x23456789;
+    private uint key2 = 0x34567890;
 
     public ZipCryptoKeys() {
     }
