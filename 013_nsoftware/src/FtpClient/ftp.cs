@@ -193,7 +193,7 @@ namespace FtpClient {
                     // A last piece not ending in CRLF is an incomplete line; it is held back and
                     // joined to the first piece of the next block.
                     if (ag == af.Length - 1 && !ab.EndsWith("\r\n", StringComparison.Ordinal)) {
-                        pendingLine = af[ag];
+                        pendingLine = (ag == 0 && pendingLine != null) ? pendingLine + af[ag] : af[ag];
                     } else {
                         if (ag == 0 && pendingLine != null) {
                             af[ag] = pendingLine + af[ag];
@@ -254,11 +254,10 @@ namespace FtpClient {
                                         break;
                                     }
                                     if (filter != null) {
-                                        // With a filter the buffer is replaced by the filter's
-                                        // output, so the send uses the returned length rather than
-                                        // the read count.
-                                        al = filter.q(al, 0, am);
-                                        u(al, 0, al.Length, 3);
+                                        // With a filter the send uses the filter's output and its
+                                        // returned length rather than the read count.
+                                        byte[] ap = filter.q(al, 0, am);
+                                        u(ap, 0, ap.Length, 3);
                                     } else {
                                         u(al, 0, am, 3);
                                     }
