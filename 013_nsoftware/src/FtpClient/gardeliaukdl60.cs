@@ -155,12 +155,15 @@ internal sealed partial class HttpPostClient : HttpEngine
 		if (count < 0) {
 			throw new EngineException2(202, "Invalid FileVarCount.");
 		}
-		// This only grows the list; smaller counts, including 0 from the clear case, leave
-		// existing entries in place.
+		// Larger counts grow the list with empty entries; smaller counts, including 0 from the
+		// clear case, trim it.
 		if (count > this.fileVars.Count) {
 			for (int i = this.fileVars.Count; i < count; i++) {
 				this.fileVars.Add(new FileVar());
 			}
+		}
+		else {
+			this.fileVars.P(count);
 		}
 	}
 
@@ -779,7 +782,7 @@ internal sealed partial class WebSocketConnection : HttpEngine
 		}
 		byte[] payload = RandomBytes.j(4);
 		this.pongPayload = ISyncRootProvider.o;
-		SendFrame(new WebSocketFrame(13, 9, false, payload, 0, 4, -1));
+		SendFrame(new WebSocketFrame(13, 9, true, payload, 0, 4, -1));
 
 		// This blocks until a pong with the same four random bytes arrives; pongPayload is cleared
 		// first so an earlier pong cannot match.
