@@ -1247,14 +1247,14 @@ namespace nsoftware.GardeLia
         {
             get {
                 try {
-                    return (LdapSearchDerefAliases) this.obj.GetSizeLimit();
+                    return (LdapSearchDerefAliases) this.obj.GetDerefPolicy();
                 } catch (EngineException2 e) {
                     throw new GardeLiaLdapException(e);
                 }
             }
             set {
                 try {
-                    this.obj.SetSizeLimit((int) value);
+                    this.obj.SetDerefPolicy((int) value);
                 } catch (EngineException2 e) {
                     throw new GardeLiaLdapException(e);
                 }
@@ -1320,14 +1320,14 @@ namespace nsoftware.GardeLia
         {
             get {
                 try {
-                    return this.obj.GetDerefPolicy();
+                    return this.obj.GetSizeLimit();
                 } catch (EngineException2 e) {
                     throw new GardeLiaLdapException(e);
                 }
             }
             set {
                 try {
-                    this.obj.SetDerefPolicy(value);
+                    this.obj.SetSizeLimit(value);
                 } catch (EngineException2 e) {
                     throw new GardeLiaLdapException(e);
                 }
