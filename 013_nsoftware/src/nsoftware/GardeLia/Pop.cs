@@ -634,16 +634,21 @@ namespace nsoftware.GardeLia {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				// Post queues the handler on the target context and returns at once; this thread
 				// then polls until the handler has run, so every Fire method still behaves as a
 				// blocking call and can read back values the handler changed.
 				invoker.Post(delegate {
 					try {
 						onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
+					} catch (System.Reflection.TargetInvocationException tie) {
+						handlerError = tie.InnerException != null ? tie.InnerException : tie;
+					} catch (Exception ex) {
+						handlerError = ex;
 					} finally {
 						// Set in finally so the polling loop below ends even when the handler
-						// throws; that exception surfaces on the context's thread, not in the
-						// caller's catch block.
+						// throws; that exception is kept and rethrown on the calling thread,
+						// where the caller's catch block reports it.
 						finished = true;
 					}
 				}, null);
@@ -651,6 +656,8 @@ namespace nsoftware.GardeLia {
 				// outstanding per component at a time.
 				while (!finished)
 					ThreadWaiter2.DoEvents(syncObj, 10);
+				if (handlerError != null)
+					throw handlerError;
 			}
 		}
 
