@@ -1156,9 +1156,13 @@ private System.ComponentModel.License lob;
  				// instance. ThreadWaiter2.by is passed this same object on every wait.
  				lock(syncObj) {
             			bool finished = false;
+            			Exception handlerError = null;
             			invoker.Post(delegate(Object obj) {
                 			try {
 	                    			onEventDelegate.DynamicInvoke(new Object[] { this, onEventArgs });
+                			} catch (Exception ex) {
+                    				// Kept here and raised again on the firing thread below.
+                    				handlerError = ex.InnerException ?? ex;
                 			} finally {
                     				// Set in finally so the wait loop below ends even when the
                     				// handler throws.
@@ -1172,6 +1176,7 @@ private System.ComponentModel.License lob;
             			{
              				ThreadWaiter2.by(syncObj, 10);
             			}				
+            			if (handlerError != null) throw handlerError;
 				}
             }
         #endregion
