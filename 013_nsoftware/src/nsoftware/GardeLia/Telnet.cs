@@ -640,6 +640,7 @@ namespace nsoftware.GardeLia{
 			lock(syncObj)
 			{
 				bool finished = false;
+				Exception error = null;
 				this.invoker.Post(obj =>
 				{
 					try
@@ -648,13 +649,17 @@ namespace nsoftware.GardeLia{
 						// has run. The lock on syncObj is held for the whole wait, so only one
 						// marshalled event is in flight per component at a time. finished is set
 						// in a finally block so the wait ends even when the handler throws. Such
-						// an exception is raised on the target context, not here, so the caller's
-						// catch never sees it.
+						// an exception is captured and rethrown here, so the caller's catch sees it.
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
+					}
+					catch (Exception e)
+					{
+						error = (e is System.Reflection.TargetInvocationException && e.InnerException != null) ? e.InnerException : e;
 					}
 					finally { finished = true; }
 				}, null);
 				while (!finished) FtpClient.ThreadWaiter2.by(syncObj, 10);
+				if (error != null) throw error;
 			}
 		}
 
