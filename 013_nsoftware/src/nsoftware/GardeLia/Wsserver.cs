@@ -1051,7 +1051,7 @@ namespace nsoftware.GardeLia
 	public void StartListening() {
     	RTKCheck();
 		try {
-			obj.IsBindExclusive();
+			obj.SetActive(true);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
