@@ -1519,18 +1519,18 @@ namespace nsoftware.async.GardeLia {
 		/// Pattern shared by the async methods below. The license is checked, the method's guard is
 		/// awaited with the token, and the token is handed to the engine for the duration of the
 		/// call. In finally the engine token is reset to None so a stale token cannot cancel later
-		/// calls, and the guard is released. If WaitAsync itself is cancelled, finally still
-		/// releases a guard that was never acquired.
+		/// calls, and the guard is released if it was acquired.
 		/// </summary>
 		public async System.Threading.Tasks.Task AddCookie(string cookieName, string cookieValue, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await AddCookieGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await AddCookieGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.V(cookieName, cookieValue);
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) AddCookieGuard.Release();
+				if (!disposed && acquired) AddCookieGuard.Release();
 			}
 		}
 
