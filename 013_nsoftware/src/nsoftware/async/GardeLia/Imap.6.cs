@@ -14,11 +14,13 @@ namespace nsoftware.@async.GardeLia {
 		/// </summary>
 		public async Task ResetAsync(CancellationToken cancellationToken = default(CancellationToken)) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				// Once the component is disposed, the guard is neither awaited here nor released
 				// in finally, so the call goes straight to obj.
 				if (!disposed) {
 				await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				acquired = true;
 				}
 				// The token is handed to obj only after the guard is held, so it cannot replace
 				// the token of a same-kind call that is still running.
@@ -35,7 +37,7 @@ namespace nsoftware.@async.GardeLia {
 				// The token is cleared even on failure, so a later call never inherits a token
 				// that was already cancelled.
 				obj.c(CancellationToken.None);
-				if (!disposed) ResetGuard.Release();
+				if (acquired && !disposed) ResetGuard.Release();
 			}
 		}
 		public async Task ResetMessageFlagsAsync(CancellationToken cancellationToken = default(CancellationToken)) {
