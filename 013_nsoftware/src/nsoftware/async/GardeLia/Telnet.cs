@@ -1233,6 +1233,7 @@ namespace nsoftware.@async.GardeLia {
           LicenseHelper.EnableFips(rtk);
         }
         RTKCheck();
+        bool acquired = false;
         try
         {
           // Each public async method has its own one-slot semaphore, so overlapping calls to the
@@ -1240,7 +1241,10 @@ namespace nsoftware.@async.GardeLia {
           // guard is skipped, because waiting on a disposed SemaphoreSlim throws
           // ObjectDisposedException.
           if (!disposed)
+          {
             await ConfigGuard.WaitAsync(cancellationToken);
+            acquired = true;
+          }
           // The token is stored on the shared session rather than passed per call. It is cleared
           // in finally so a later call does not inherit a token that is already cancelled.
           obj.SetCancellationToken(cancellationToken);
@@ -1253,12 +1257,12 @@ namespace nsoftware.@async.GardeLia {
         }
         finally
         {
-          // Runs even when WaitAsync was cancelled. In that case the semaphore was never acquired,
-          // yet Release is still called.
+          // Runs even when WaitAsync was cancelled. Release is called only if the semaphore was
+          // acquired.
           obj.SetCancellationToken(CancellationToken.None);
           // The disposed check must match the one before WaitAsync, because releasing a disposed
           // SemaphoreSlim throws.
-          if (!disposed) ConfigGuard.Release();
+          if (!disposed && acquired) ConfigGuard.Release();
         }
       }
       return retVal;
@@ -1285,10 +1289,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task Connect(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await ConnectGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         // A failure other than cancellation surfaces as the component's exception type. A
         // cancellation is rethrown unwrapped by CheckCancelException.
@@ -1302,7 +1310,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) ConnectGuard.Release();
+        if (!disposed && acquired) ConnectGuard.Release();
       }
     }
     #endregion
@@ -1329,10 +1337,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task ConnectTo(string host, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await ConnectToGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.SendStringAsync(host);
       }
@@ -1344,7 +1356,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) ConnectToGuard.Release();
+        if (!disposed && acquired) ConnectToGuard.Release();
       }
     }
     #endregion
@@ -1363,10 +1375,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task Disconnect(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await DisconnectGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.Disconnect();
       }
@@ -1378,7 +1394,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) DisconnectGuard.Release();
+        if (!disposed && acquired) DisconnectGuard.Release();
       }
     }
     #endregion
@@ -1397,10 +1413,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task DoEvents(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await DoEventsGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.DoEvents();
       }
@@ -1412,7 +1432,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) DoEventsGuard.Release();
+        if (!disposed && acquired) DoEventsGuard.Release();
       }
     }
     #endregion
@@ -1431,10 +1451,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task PauseData(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await PauseDataGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.PauseData();
       }
@@ -1446,7 +1470,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) PauseDataGuard.Release();
+        if (!disposed && acquired) PauseDataGuard.Release();
       }
     }
     #endregion
@@ -1468,10 +1492,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task ProcessData(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await ProcessDataGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.ProcessData();
       }
@@ -1483,7 +1511,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) ProcessDataGuard.Release();
+        if (!disposed && acquired) ProcessDataGuard.Release();
       }
     }
     #endregion
@@ -1503,10 +1531,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task Reset(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await ResetGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.InitializeAsync();
       }
@@ -1518,7 +1550,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) ResetGuard.Release();
+        if (!disposed && acquired) ResetGuard.Release();
       }
     }
     #endregion
@@ -1540,10 +1572,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task Send(byte[] text, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await SendGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.Send(text);
       }
@@ -1555,7 +1591,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) SendGuard.Release();
+        if (!disposed && acquired) SendGuard.Release();
       }
     }
     #endregion
@@ -1573,10 +1609,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task SendBytes(byte[] data, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await SendBytesGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.SendBytes(data);
       }
@@ -1588,7 +1628,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) SendBytesGuard.Release();
+        if (!disposed && acquired) SendBytesGuard.Release();
       }
     }
     #endregion
@@ -1642,10 +1682,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task SendCommand(int command, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await SendCommandGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.SendPlainCommandAsync(command);
       }
@@ -1657,7 +1701,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) SendCommandGuard.Release();
+        if (!disposed && acquired) SendCommandGuard.Release();
       }
     }
     #endregion
@@ -1673,10 +1717,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task SendDontOption(int dontOption, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await SendDontOptionGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.SendDontAsync(dontOption);
       }
@@ -1688,7 +1736,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) SendDontOptionGuard.Release();
+        if (!disposed && acquired) SendDontOptionGuard.Release();
       }
     }
     #endregion
@@ -1704,10 +1752,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task SendDoOption(int doOption, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await SendDoOptionGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.SendDoAsync(doOption);
       }
@@ -1719,7 +1771,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) SendDoOptionGuard.Release();
+        if (!disposed && acquired) SendDoOptionGuard.Release();
       }
     }
     #endregion
@@ -1738,10 +1790,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task SendDoSubOption(byte[] doSubOption, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await SendDoSubOptionGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.WriteEscapedAllAsync(doSubOption);
       }
@@ -1753,7 +1809,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) SendDoSubOptionGuard.Release();
+        if (!disposed && acquired) SendDoSubOptionGuard.Release();
       }
     }
     #endregion
@@ -1771,10 +1827,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task SendText(string text, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await SendTextGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.SendText(text);
       }
@@ -1786,7 +1846,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) SendTextGuard.Release();
+        if (!disposed && acquired) SendTextGuard.Release();
       }
     }
     #endregion
@@ -1808,10 +1868,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task SendUrgentBytes(byte[] urgentBytes, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await SendUrgentBytesGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.WriteBufferAsync(urgentBytes);
       }
@@ -1823,7 +1887,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) SendUrgentBytesGuard.Release();
+        if (!disposed && acquired) SendUrgentBytesGuard.Release();
       }
     }
     #endregion
@@ -1872,10 +1936,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task SendUrgentText(string urgentText, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await SendUrgentTextGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.SendTextAsync(urgentText);
       }
@@ -1887,7 +1955,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) SendUrgentTextGuard.Release();
+        if (!disposed && acquired) SendUrgentTextGuard.Release();
       }
     }
     #endregion
@@ -1907,10 +1975,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task SendWillOption(int willOption, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await SendWillOptionGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.SendWillAsync(willOption);
       }
@@ -1922,7 +1994,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) SendWillOptionGuard.Release();
+        if (!disposed && acquired) SendWillOptionGuard.Release();
       }
     }
     #endregion
@@ -1938,10 +2010,14 @@ namespace nsoftware.@async.GardeLia {
     public async Task SendWontOption(int wontOption, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
+        {
           await SendWontOptionGuard.WaitAsync(cancellationToken);
+          acquired = true;
+        }
         obj.SetCancellationToken(cancellationToken);
         await obj.SendWontAsync(wontOption);
       }
@@ -1953,7 +2029,7 @@ namespace nsoftware.@async.GardeLia {
       finally
       {
         obj.SetCancellationToken(CancellationToken.None);
-        if (!disposed) SendWontOptionGuard.Release();
+        if (!disposed && acquired) SendWontOptionGuard.Release();
       }
     }
     #endregion
