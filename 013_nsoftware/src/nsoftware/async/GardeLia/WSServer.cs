@@ -1055,9 +1055,12 @@ namespace nsoftware.async.GardeLia {
             // the token to the engine for the duration of the call, and resets it to None in
             // finally.
             RTKCheck();
+            bool acquired = false;
             try {
-				if (!this.disposed)
+				if (!this.disposed) {
                     await ChangeLineModeGuard.WaitAsync(cancellationToken);
+                    acquired = true;
+                }
 
                 // The token is held by the engine rather than passed per call, which is why it
                 // must be reset afterwards. Otherwise a later call without a token would still
@@ -1074,7 +1077,7 @@ namespace nsoftware.async.GardeLia {
 
 				// The guard is skipped once disposed, because the semaphore has already been
 				// disposed by then.
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     ChangeLineModeGuard.Release();
 			}
 		}
