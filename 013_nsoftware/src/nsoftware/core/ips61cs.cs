@@ -254,9 +254,9 @@ namespace nsoftware.core {
 			
 			if(((IntPtr)this.acz) != IntPtr.Zero)
 			{
-				// 1001 chars hold the 2000-byte size passed as the limit, plus room for a
+				// 2001 chars hold the 2000-character size passed as the limit, plus room for a
 				// terminator.
-				char[] nameBuffer=new char[1001];
+				char[] nameBuffer=new char[2001];
 				fixed(char* namePtr=&nameBuffer[0])
 				{
 					if(ips61ab.CertNameToStr((*(this.acz)).a, ref (*(*(this.acz)).d).g, 536870915u, namePtr, 2000) != 0)
@@ -841,7 +841,13 @@ namespace nsoftware.core {
 			lock(base.t)
 			{
 				this.CheckConnectionIndex(connectionId, true);
-				this.aci[connectionId].k(data);
+				byte[] range = data;
+				if((data != null)&&((offset != 0)||(length != data.Length)))
+				{
+					range = new byte[(int)(length)];
+					System.Array.Copy((Array)(data), offset, (Array)(range), 0, length);
+				}
+				this.aci[connectionId].k(range);
 			}
 		}
 		
