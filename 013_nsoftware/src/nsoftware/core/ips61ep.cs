@@ -603,11 +603,11 @@ internal class ips61ep : ips61r {
      }
    }
   private int EsmClassValue() {
-    int result = this.esmClass & ips61ep.messageModes[this.messageModeIndex] & (this.messageTypeBits << 4) & (this.networkFeatureBits << 6);
+    int result = this.esmClass | ips61ep.messageModes[this.messageModeIndex] | (this.messageTypeBits << 4) | (this.networkFeatureBits << 6);
     return result;
    }
   private int RegisteredDeliveryValue() {
-    int result = this.registeredDelivery & (this.smeAcknowledgement << 2) & ((this.intermediateNotification ? 0 : 1) << 4);
+    int result = this.registeredDelivery | (this.smeAcknowledgement << 2) | ((this.intermediateNotification ? 1 : 0) << 4);
     return result;
    }
   private ips61n DescribeStatus(int status) {
