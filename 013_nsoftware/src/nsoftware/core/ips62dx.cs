@@ -215,11 +215,11 @@ internal class ips62dx : ips62fg, ips62at, ips62cp, ips62ft {
         adv = (ips62dq*) (context == null ? null : (void*) ips62eu.CertDuplicateCertificateContext((IntPtr) context));
 
         if(adv != null) {
-            // The buffer holds 1001 chars and 2000 bytes are passed as its size, so the converted
-            // name fits inside the fixed buffer.
+            // The buffer holds 1001 chars and its length in chars is passed as its size, so the
+            // converted name fits inside the fixed buffer.
             char[] nameBuffer = new char[1001];
             fixed (char* namePointer = &nameBuffer[0]) { 
-                if (ips62eu.CertNameToStr(adv->a, ref adv->d->g, 0x20000003u, namePointer, 2000) != 0) {
+                if (ips62eu.CertNameToStr(adv->a, ref adv->d->g, 0x20000003u, namePointer, nameBuffer.Length) != 0) {
                     adr = new string(namePointer);
                 }
             }
@@ -704,9 +704,13 @@ internal class ips62dx : ips62fg, ips62at, ips62cp, ips62ft {
 
         lock(eq) {
             CheckIndex(index, true);
-            // Only data is forwarded; offset and count are not used, so the whole array goes to
-            // the connection.
-            ada[index].k(data);
+            // Only the part of data selected by offset and count goes to the connection.
+            byte[] slice = data;
+            if (data != null && (offset != 0 || count != data.Length)) {
+                slice = new byte[count];
+                Array.Copy(data, offset, slice, 0, count);
+            }
+            ada[index].k(slice);
         }
     }
 
