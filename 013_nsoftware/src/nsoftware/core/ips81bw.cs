@@ -209,7 +209,7 @@ internal class ips81bw:ips81d {
             throw new ips81de(202,"Invalid DAVPropertyIndex.");
         }
         if(this.properties.d(index)==null){
-            this.properties.a(new ips81hj(),index);
+            this.properties.a(new ips81b1(),index);
         }
     }
 
@@ -551,8 +551,8 @@ internal class ips81bw:ips81d {
         }finally{
             this.bd("");
         }
-        // Unlike MKCOL and DELETE, only 207 counts as success here and any other status is raised.
-        if(!a9(cr()).Equals("207")){
+        // As with MKCOL and DELETE, a 207 multistatus means part of the operation failed and is raised.
+        if(a9(cr()).Equals("207")){
             throw new ips81de(471,"Server error: " + cr());
         }
     }
