@@ -114,7 +114,7 @@ namespace nsoftware.core
 				// Characters above 127 become numeric references, so 'é' (233) is written as
 				// "&#233;".
 				if (ch > 127) {						// 127 is highest ASCII character
-					builder.a("&#" + (int)ch + ";");		// &#number; will represent the character
+					builder.a("&#" + (char.IsHighSurrogate(ch) && i + 1 < text.d() && char.IsLowSurrogate(text.b(i + 1)) ? char.ConvertToUtf32(ch, text.b(++i)) : (int)ch) + ";");		// &#number; will represent the character
 				} else if (ch < 32) {				// special characters in range 0-31 not valid in XML
 					if (ch == '\t' || ch == '\n' || ch == '\r') {
 						builder.a(ch);						// these 3 are allowed
