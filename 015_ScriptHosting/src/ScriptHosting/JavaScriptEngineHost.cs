@@ -250,14 +250,14 @@ namespace ScriptHosting
 				return;
 			try
 			{
-				// mcejs is not cleared here, so later calls reuse the closed engine object instead
-				// of loading a new one.
+				// mcejs is cleared afterwards, so later calls load a new engine object.
 				mcejs.Close();
 			}
 			catch (Exception ex)
 			{
 				mCB.FireError(1501, ex.Message);
 			}
+			mcejs = null;
 		}
 
 		/// <summary>
