@@ -168,8 +168,8 @@ namespace nsoftware.Sys.Internal.Private {
          }
          else  {
             IntPtr pointer;
-            pointer = NativeHelper.Alloc(data.Length);
-            Marshal.Copy(data, 0, pointer, data.Length);
+            pointer = NativeHelper.Alloc(length);
+            Marshal.Copy(data, offset, pointer, length);
             result = pointer;
          }
          return result;
