@@ -956,7 +956,7 @@ namespace nsoftware.core
 			byte [] decoded = new byte[(int)(checked((uint)size))];
 			// The PKCS#10 request is decoded into a 2048-byte buffer; a larger decoded form makes
 			// the call fail and raises ibq42b.
-			bool ok = ibq42c0.CryptDecodeObject(65537, 4, der, decoded.Length, 0, decoded, ref size);
+			bool ok = ibq42c0.CryptDecodeObject(65537, 4, der, der.Length, 0, decoded, ref size);
 
 			if (!ok)
 			{
@@ -1043,6 +1043,8 @@ namespace nsoftware.core
 						// empty algorithm and length 0.
 						a(j2cs.ibq42d.a(container), 0, j2cs.ibq42d.a(""), 0);
 					}
+
+					size = buffer.Length;
 				}
 			}
 			finally
@@ -1339,6 +1341,9 @@ namespace nsoftware.core
 				// a(byte[], long).
 				while ((context = (ibq42b2 *)(void *)(IntPtr)ibq42c0.CertFindCertificateInStore(store, 65537, 0, 0, IntPtr.Zero, (IntPtr)(void *)previous)) != null)
 				{
+					// The find call has already released the previous context.
+					previous = null;
+
 					// An error set by a listener during enumeration is rethrown here, before any
 					// more certificates are read.
 					if (vy != null)
@@ -1346,13 +1351,13 @@ namespace nsoftware.core
 						throw vy;
 					}
 
-					// 1001 chars leaves room for the 2000-byte limit given to CertNameToStr plus a
-					// terminator; the string is cut at the first NUL.
+					// The buffer's own length is the limit given to CertNameToStr, terminator
+					// included; the string is cut at the first NUL.
 					char [] nameBuffer = new char[1001];
 
 					fixed (char * name = &nameBuffer[0])
 					{
-						if (ibq42c0.CertNameToStr(context->a, ref context->d->g, 0x20000003, name, 2000) != 0)
+						if (ibq42c0.CertNameToStr(context->a, ref context->d->g, 0x20000003, name, nameBuffer.Length) != 0)
 						{
 							subject = new string(name);
 						}
@@ -1362,7 +1367,7 @@ namespace nsoftware.core
 
 					fixed (char * name = &nameBuffer[0])
 					{
-						if (ibq42c0.CertNameToStr(context->a, ref context->d->d, 0x20000003, name, 2000) != 0)
+						if (ibq42c0.CertNameToStr(context->a, ref context->d->d, 0x20000003, name, nameBuffer.Length) != 0)
 						{
 							issuer = new string(name);
 						}
@@ -1384,8 +1389,14 @@ namespace nsoftware.core
 					// previous selection is restored right after.
 					ibq42b2 * selected = wi;
 					wi = context;
-					a(encoded, j2cs.ibq42d.a(subject), j2cs.ibq42d.a(issuer), j2cs.ibq42d.a(serial), keySize > 0);
-					wi = selected;
+					try
+					{
+						a(encoded, j2cs.ibq42d.a(subject), j2cs.ibq42d.a(issuer), j2cs.ibq42d.a(serial), keySize > 0);
+					}
+					finally
+					{
+						wi = selected;
+					}
 					// The enumerated context is passed back as the previous one on the next call,
 					// and the find call releases it, so only the context still held at loop exit
 					// is freed in the finally block.
