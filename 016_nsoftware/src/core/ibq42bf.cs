@@ -43,9 +43,9 @@ namespace nsoftware.core {
 			if (!value.c("")) {
 				float parsed;
 				try {
-					// float.Parse follows the current culture, so the decimal separator depends on
-					// the machine.
-					parsed = float.Parse(nsoftware.core.j2cs.ibq42d.a(value));
+					// float.Parse uses the invariant culture, so the decimal separator is the same
+					// on every machine.
+					parsed = float.Parse(nsoftware.core.j2cs.ibq42d.a(value), System.Globalization.CultureInfo.InvariantCulture);
 				}
 				catch (System.FormatException ) {
 					throw new ibq42cx(108, nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a("Inter" +
@@ -57,7 +57,7 @@ namespace nsoftware.core {
 
 		internal override nsoftware.core.j2cs.ibq42d dr() {
 			nsoftware.core.j2cs.ibq42d result = nsoftware.core.j2cs.ibq42d.a(string.Concat((object)""
-				, (object)atj));
+				, (object)atj.ToString(System.Globalization.CultureInfo.InvariantCulture)));
 			return result;
 		}
 
@@ -90,7 +90,7 @@ namespace nsoftware.core {
 			nsoftware.core.j2cs.ibq42d openTag = nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(
 				nsoftware.core.j2cs.ibq42d.a("<"), ac()), nsoftware.core.j2cs.ibq42d.a(">"));
 			nsoftware.core.j2cs.ibq42d withValue = nsoftware.core.j2cs.ibq42d.a(string.Concat(
-				(object)nsoftware.core.j2cs.ibq42d.a(openTag), (object)atj, (object)"</"));
+				(object)nsoftware.core.j2cs.ibq42d.a(openTag), (object)atj.ToString(System.Globalization.CultureInfo.InvariantCulture), (object)"</"));
 			nsoftware.core.j2cs.ibq42d result = nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(withValue, ac()),
 				nsoftware.core.j2cs.ibq42d.a(">"));
 			return result;
