@@ -980,7 +980,7 @@ namespace nsoftware.core {
 			// walk it with a plain address.
 			IntPtr buffer = Marshal.AllocHGlobal(length);
 			Marshal.Copy(blob, 0, buffer, length);
-			int address = (int)buffer;
+			long address = (long)buffer;
 			ibq42gj result = default(ibq42gj);
 			result.a = (ibq42dl)Marshal.PtrToStructure(new IntPtr(address), typeof(ibq42dl));
 			address += Marshal.SizeOf((object)result.a);
@@ -1009,7 +1009,7 @@ namespace nsoftware.core {
 		/// Allocates target anew and copies length bytes from address. address is advanced past
 		/// them, so successive calls read consecutive fields.
 		/// </summary>
-		private static void a(ref int address, ref byte[] target, int length) {
+		private static void a(ref long address, ref byte[] target, int length) {
 			target = new byte[length];
 			Marshal.Copy(new IntPtr(address), target, 0, length);
 			address += length;
