@@ -91,7 +91,9 @@ namespace nsoftware.core {
             
             mod.i(whole);
             int beginOfElement = mod.h(open_tag.b());
-            int endOfElement=mod.b(close_tag.b())+close_tag.f();
+            int endOfElement=mod.b(close_tag.b());
+            if(endOfElement != -1)
+                endOfElement+=close_tag.f();
             if(beginOfElement == -1 || endOfElement == -1)
                 buf.i(whole);
             else {
