@@ -84,8 +84,11 @@ internal class ibq42ee : ibq42fa
 
   public override void cu(j2cs.ibq42d version)
   {
-    // Any version string without "4." is refused, so versions such as "3.0" raise code 752.
-    if ( version.f("4.") == -1 )
+    // Versions below 4.0, such as "3.0" or "CA3.0", are refused with code 752.
+    j2cs.ibq42d number = version;
+    if ( version.g("CA") || version.g("OZ") || version.g("AU") || version.g("UK") )
+      number = j2cs.ibq42d.a(version.a(2));
+    if ( number.f("1.") == 0 || number.f("2.") == 0 || number.f("3.") == 0 )
       throw new ibq42cx(752, j2cs.ibq42d.a("The PriceLevel component requires that QBXMLVersion be 4.0 or higher."));
 
     base.cu(version);
