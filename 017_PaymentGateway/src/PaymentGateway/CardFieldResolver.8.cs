@@ -246,6 +246,11 @@ namespace PaymentGateway {
                     this.Encoder.E(request, "subscriptionId", this.GetFieldValue(60));
                     request.h("</cancelSubscription>\r\n");
                 }
+                else
+                {
+                    throw new GatewayException(593, "Method not supported for '" +
+                        "Subscription" + "' LitleTransactionType.");
+                }
             }
             else
             {
@@ -623,10 +628,10 @@ namespace PaymentGateway {
 
                     expDate.P(base.GetProperty("/interface_driver/trans_catalog/transaction/outputs/expdate_decrypt"));
                     // The decrypted expiry is read as four characters in month-then-year order:
-                    // taking from index 3 gives the year, and cutting to the first two gives the
+                    // taking from index 2 gives the year, and cutting to the first two gives the
                     // month. Field 30 must be set before the buffer is truncated, because F(0, 2)
                     // throws away the year part.
-                    OnFieldValue(30, expDate.Ve(3));
+                    OnFieldValue(30, expDate.Ve(2));
                     expDate.F(0, 2);
                     OnFieldValue(29, expDate.K());
                 }
