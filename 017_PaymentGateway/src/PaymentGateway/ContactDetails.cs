@@ -11,7 +11,27 @@ namespace PaymentGateway
 
 		public object Clone()
 		{
-			return this.MemberwiseClone();
+			ContactDetails copy = (ContactDetails)this.MemberwiseClone();
+			copy.firstName = CopyBuffer(this.firstName);
+			copy.lastName = CopyBuffer(this.lastName);
+			copy.companyName = CopyBuffer(this.companyName);
+			copy.street = CopyBuffer(this.street);
+			copy.street2 = CopyBuffer(this.street2);
+			copy.cityName = CopyBuffer(this.cityName);
+			copy.stateCode = CopyBuffer(this.stateCode);
+			copy.postalCode = CopyBuffer(this.postalCode);
+			copy.countryCode = CopyBuffer(this.countryCode);
+			copy.phoneNumber = CopyBuffer(this.phoneNumber);
+			copy.faxNumber = CopyBuffer(this.faxNumber);
+			copy.emailAddress = CopyBuffer(this.emailAddress);
+			return copy;
+		}
+
+		private static TextBuffer CopyBuffer(TextBuffer source)
+		{
+			TextBuffer copy = new TextBuffer();
+			copy.P(source.K());
+			return copy;
 		}
 
 		protected internal TextBuffer firstName = new TextBuffer();
