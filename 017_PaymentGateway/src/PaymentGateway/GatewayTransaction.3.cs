@@ -613,10 +613,14 @@ namespace PaymentGateway
 					return "";
 				}
 			} else if (request.P("GlobalPayrollCreateToken")) {
-				// flag011 is set to true and never reset in this method, so it is still true after
-				// this ExecuteTransaction returns or throws.
-				flag011 = true;
-				ExecuteTransaction();
+				// flag011 is true only while this ExecuteTransaction runs. The finally block
+				// resets it whether the call returns or throws.
+				try {
+					flag011 = true;
+					ExecuteTransaction();
+				} finally {
+					flag011 = false;
+				}
 				return "";
 			} else if (request.P("GlobalPayrollToken")) {
 				if (request.K()) {
@@ -873,9 +877,9 @@ namespace PaymentGateway
 				}
 				return "";
 			} else if (request.P("MonerisParseNVPResponse")) {
-				// Only the base IDs 25 and 52 are accepted here, not 1025 or 1052. After
-				// MonerisNVPAPI has been enabled, this setting throws error 593.
-				if (!(base.GetGatewayId() == 25 || base.GetGatewayId() == 52)) {
+				// The base IDs 25 and 52 and their NVP variants 1025 and 1052 are accepted here,
+				// so this setting works whether or not MonerisNVPAPI has been enabled.
+				if (!(base.GetGatewayId() == 25 || base.GetGatewayId() == 52 || base.GetGatewayId() == 1025 || base.GetGatewayId() == 1052)) {
 					throw new GatewayException(593, "MonerisParseNVPResponse is only available for Moneris and MonerisUSA gateways.");
 				}
 				ParseResponse2(request.h());
@@ -1067,13 +1071,12 @@ namespace PaymentGateway
 				if (request.K()) {
 					return Hq() ? "True" : "False";
 				}
-				// This branch changes the gateway ID regardless of whether the value is true or
-				// false. Example: 58 becomes 1058. A second write then sees 1058, which matches
-				// neither ID, and throws.
-				if (base.GetGatewayId() == 58) {
-					SetGatewayId(1058);
-				} else if (base.GetGatewayId() == 47) {
-					SetGatewayId(1047);
+				// The Freedom variant of each gateway is a separate ID offset by 1000. Example: 58
+				// becomes 1058 when enabled, and 1058 goes back to 58 when disabled.
+				if (base.GetGatewayId() == 58 || base.GetGatewayId() == 1058) {
+					SetGatewayId(request.N() ? 1058 : 58);
+				} else if (base.GetGatewayId() == 47 || base.GetGatewayId() == 1047) {
+					SetGatewayId(request.N() ? 1047 : 47);
 				} else {
 					throw new GatewayException(593, "PayPointAPI is only available for PayPoint and SECPay gateways.");
 				}
