@@ -90,7 +90,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
       if (ResultCode.o() == 4) {
         AVSZip.P("Fail");
         AVSStreet.P("Fail");
-        if (ResultCode.Vd(0) == '0' || ResultCode.Vd(1) == '1') AVSZip.P("NotAvailable");
+        if (ResultCode.Vd(1) == '0' || ResultCode.Vd(1) == '1') AVSZip.P("NotAvailable");
         if (ResultCode.Vd(1) == '2' || ResultCode.Vd(1) == '8') AVSZip.P("Pass");
         if (ResultCode.Vd(2) == '0' || ResultCode.Vd(2) == '1') AVSStreet.P("NotAvailable");
         if (ResultCode.Vd(2) == '2' || ResultCode.Vd(2) == '8') AVSStreet.P("Pass");
