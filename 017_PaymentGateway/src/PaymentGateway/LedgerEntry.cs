@@ -12,7 +12,21 @@ namespace PaymentGateway
 
 		public object Clone()
 		{
-			return this.MemberwiseClone();
+			LedgerEntry copy = (LedgerEntry)this.MemberwiseClone();
+			copy.payee = new TextBuffer();
+			copy.payee.P(this.payee.K());
+			copy.memo = new TextBuffer();
+			copy.memo.P(this.memo.K());
+			copy.category = new TextBuffer();
+			copy.category.P(this.category.K());
+			copy.tag = new TextBuffer();
+			copy.tag.P(this.tag.K());
+			copy.reference = new TextBuffer();
+			copy.reference.P(this.reference.K());
+			copy.note = new TextBuffer();
+			copy.note.P(this.note.K());
+			copy.writer = new ValueEncoder();
+			return copy;
 		}
 
 		private TextBuffer payee = new TextBuffer();
