@@ -402,6 +402,7 @@ namespace PaymentGateway {
 			
 			ReadElem = new IntParser();
 			TempBuf = new TextBuffer();
+			specialFields.Clear();
 			specialFieldNames.RemoveAll();
 			specialFieldValues.RemoveAll();
 			
@@ -496,6 +497,7 @@ namespace PaymentGateway {
 					if (OrigValue.StartsWith("_")) OrigValue.DeleteLeading(1);
 					specialFieldNames.Append(OrigValue.GetText());
 					specialFieldValues.Append(xml.GetElementText());
+					specialFields.Append(new CodedValue(OrigValue.GetText(), xml.GetElementText()));
 					index++;
 				}
 			}
