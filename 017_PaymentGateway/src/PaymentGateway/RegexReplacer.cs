@@ -133,6 +133,7 @@ namespace PaymentGateway
             // Reset positions the cursor on the first match, so the do-while body runs once before
             // MoveNext is first called.
             Reset();
+            if (hasAnyMatch)
             do
             {
                 // Copy string from end of last match to start of this one...
