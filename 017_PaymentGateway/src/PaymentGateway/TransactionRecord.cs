@@ -128,11 +128,25 @@ namespace PaymentGateway
 		}
 
 		/// <summary>
-		/// This is a shallow copy, so a clone's buffers are the same objects as the original's.
+		/// Each buffer is copied into a new buffer, so a clone does not share buffers with the original.
 		/// </summary>
 		public object Clone()
 		{
-			return this.MemberwiseClone();
+			TransactionRecord copy = (TransactionRecord)this.MemberwiseClone();
+			copy.authCode = CopyOf(authCode);
+			copy.memo = CopyOf(memo);
+			copy.orderId = CopyOf(orderId);
+			copy.invoiceNumber = CopyOf(invoiceNumber);
+			copy.note = CopyOf(note);
+			copy.reference = CopyOf(reference);
+			return copy;
+		}
+
+		private static TextBuffer CopyOf(TextBuffer source)
+		{
+			TextBuffer copy = new TextBuffer();
+			copy.P(source.K());
+			return copy;
 		}
 	}
 }
