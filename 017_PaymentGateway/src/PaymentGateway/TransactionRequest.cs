@@ -600,9 +600,9 @@ namespace PaymentGateway {
                     digits.h(text.Ve(point + 1));
                     digits.E(",", "");
 
-                    // A result shorter than two digits means the fraction was cut short, so it is
-                    // rejected rather than guessed at.
-                    if (digits.o() < 2) {
+                    // A fraction that is not exactly two digits is rejected rather than guessed
+                    // at.
+                    if (digits.o() < 2 || text.o() - point - 1 != 2) {
                         throw new GatewayException(2202, "Amounts must be specified with two decimal places.");
                     }
 
@@ -620,11 +620,11 @@ namespace PaymentGateway {
             text.a();
 
             // A zero total leaves ITEMAMT empty, so no "0.00" item total is ever sent. Totals
-            // under 100 cents produce fewer than three digits, so the split below has no leading
-            // "0" before the point.
+            // under 100 cents are padded with leading zeros to three digits, so the split below
+            // always has a digit before the point.
             if (total > 0) {
-                text.y(total);
-                itemAmount.y(total);
+                text.P(total.ToString().PadLeft(3, '0'));
+                itemAmount.P(text.K());
                 // Puts the point two digits from the right: 2425 becomes "24" + "." + "25".
                 itemAmount.F(0, text.o() - 2);
                 itemAmount.h(".");
