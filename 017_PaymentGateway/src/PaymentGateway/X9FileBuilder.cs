@@ -372,10 +372,10 @@ namespace PaymentGateway {
 			usingTempFile = false;
 			// An empty name, or a name without any path separator, is replaced by a temp file path
 			// with overwrite forced on. The temp file is deleted again after the upload.
-			if (fileName.u() == 0 || fileName.i("\\") || fileName.i("/")) {
+			if (fileName.u() == 0 || (!fileName.i("\\") && !fileName.i("/"))) {
 				overwrite = true;
 				usingTempFile = true;
-				FileHandle tempFile = FileHandle.CreateTempFile(fileName.K());
+				FileHandle tempFile = FileHandle.CreateTempFile("");
 				fileName.a(tempFile.GetFullName());
 			}
 			return 0;
@@ -545,7 +545,7 @@ namespace PaymentGateway {
 			AppendText(record, check.Ai(), 20, ' ', 2);
 			AppendText(record, check.E(), 10, '0', 2);
 			AppendText(record, check.AC(), 15, ' ', 1);
-			record.G(GetTypeIndicator());
+			AppendText(record, GetTypeIndicator(), 1, ' ', 1);
 			record.J(' ');
 			record.J('3');
 			record.J(' ');
