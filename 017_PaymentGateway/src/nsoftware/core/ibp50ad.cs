@@ -195,7 +195,7 @@ namespace nsoftware.core {
     }
 
     /// <summary>
-    /// Null and empty values are skipped. Values are appended without escaping.
+    /// Null and empty values are skipped. Values are escaped for XML before they are appended.
     /// </summary>
     private static void AppendElement(nsoftware.core.j2cs.ibp50n builder, String name, String value){
       if (value == null || value.Length == 0)
@@ -203,7 +203,7 @@ namespace nsoftware.core {
       builder.a("<");
       builder.a(name);
       builder.a(">");
-      builder.a(value);
+      builder.a(System.Security.SecurityElement.Escape(value));
       builder.a("</");
       builder.a(name);
       builder.a(">");
