@@ -401,6 +401,7 @@ internal class ibp50j1 : ibp50g6 {
       // The order is fixed. Control records read the counters and totals built up by the records
       // before them, so headers, details and images must be written first.
       BeginTrace ();
+      try {
       OpenFile();
       BuildFileHeaderRecord();
       BuildCashLetterHeaderRecord();
@@ -457,7 +458,9 @@ internal class ibp50j1 : ibp50g6 {
       BuildCashLetterControlRecord ();
       BuildFileControlRecord ();
       // endfile
-      CloseFile();
+      } finally {
+        CloseFile();
+      }
 
     return result;
   }
@@ -965,9 +968,9 @@ internal class ibp50j1 : ibp50g6 {
       ibp50ip bundle = (ibp50ip) bundles.b(i);
 
       if (includeAddenda) {
-	recordCount += 2 * bundle.ahc.a ();
+	recordCount += ab() == 20 ? 0 : 2 * bundle.ahc.a ();
       } else
-	recordCount += bundle.ahc.a ();
+	recordCount += ab() == 20 ? 0 : bundle.ahc.a ();
       itemCount += bundle.ahc.a ();
     } // end for bundles
 
@@ -997,8 +1000,10 @@ internal class ibp50j1 : ibp50g6 {
       n ("OpenFile.");
 
     // An empty path opens nothing and selects memory mode.
-    if (bm(aa()) == 0)
+    if (bm(aa()) == 0) {
+      outputData.b ();
       return 0;
+    }
 
     file = new ibp50j2cs.ibp50f (aa ());
 
