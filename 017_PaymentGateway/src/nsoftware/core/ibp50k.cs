@@ -338,9 +338,8 @@ namespace nsoftware.core
 				{
 					continue;
 				}
-				// pos == g.a() is allowed here. Whether g.b accepts that index depends on how
-				// ibp50n2 indexes its items.
-				if (pos <= g.a())
+				// Field numbers are zero-based, so pos must be below g.a().
+				if (pos < g.a())
 				{
 					a(length, g.b(pos));
 				}
