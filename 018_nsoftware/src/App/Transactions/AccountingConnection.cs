@@ -793,6 +793,11 @@ namespace App.Transactions
 			    isInQuote = false;
 			    break;
 			case '"':
+			    // A quote ends a value only at the end of the string or before a space, the same
+			    // rule SetConnectionString applies; any other quote is part of the value.
+			    if (isInQuote && i < ConnectionStringEncoded.Length - 1
+				&& (char)ConnectionStringEncoded[i + 1] != ' ')
+				break;
 			    if (isInQuote) {
 				String tmp = TextUtility.P(
 						  ConnectionStringEncoded,
