@@ -1274,6 +1274,7 @@ namespace App.Transactions
                 }
                 catch (Exception ex)
                 {
+                    publicKeyDataTextBox.Modified = false;
                     MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
