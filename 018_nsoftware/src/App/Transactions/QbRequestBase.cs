@@ -798,6 +798,10 @@ namespace App.Transactions {
 			} else {
 				dataExt.SendMod();
 			}
+			if (this.CustomFieldNames == null) {
+				this.CustomFieldNames = new NativeList();
+				this.CustomFieldValues = new NativeList();
+			}
 			int num = this.CustomFieldNames.IndexOf(aa);
 			if (num == -1) {
 				this.CustomFieldNames.Add(aa);
