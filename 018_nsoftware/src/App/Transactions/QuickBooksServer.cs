@@ -355,7 +355,7 @@ namespace App.Transactions {
           CloseClient(connectionId, false);
           return;
         }
-        if(client.GetUseSecureChannel() && state.Revision==0 && ! IsReadOnlyRequest(connectionId, payload)) {
+        if(client.GetUseSecureChannel() && (state.Revision==0 || state.Revision==-1) && ! IsReadOnlyRequest(connectionId, payload)) {
 
           response = "HTTP/1.0 403 Forbidden\r\n";
 
@@ -374,8 +374,11 @@ namespace App.Transactions {
         userName = client.GetUserName();
       }
       else {
+        string savedAllowedClients = this.GetAllowedClients();
         SetAllowedClients("localhost");
-        if(!o(((RemoteEndpoint)(base.U()[connectionId])).Ti())) {
+        bool localAllowed = o(((RemoteEndpoint)(base.U()[connectionId])).Ti());
+        SetAllowedClients(savedAllowedClients);
+        if(!localAllowed) {
 
           response = "HTTP/1.0 403 Forbidden\r\n";
 
