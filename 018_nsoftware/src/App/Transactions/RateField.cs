@@ -26,9 +26,9 @@ namespace App.Transactions {
 				this.rate = "";
 			} else {
 				try {
-					// float.Parse uses the current culture, so "1.5" can be rejected where the
-					// decimal separator is ','.
-					float parsed = float.Parse(newValue);
+					// float.Parse uses the invariant culture, so "1.5" is accepted whatever the
+					// current decimal separator is.
+					float parsed = float.Parse(newValue, System.Globalization.CultureInfo.InvariantCulture);
 				} catch (FormatException) {
 					throw new QbStatus(108, "Internal Error: Failure to parse float " + newValue);
 				}
