@@ -900,7 +900,7 @@ namespace App.Transactions {
 					// otherwise the modify tags. Output that already starts with either tag is
 					// left as it is.
 					if (((v.StartsWith(l.OpenTag()) == false) 
-								&& (v.StartsWith(l.CloseModTag()) == false))) {
+								&& (v.StartsWith(l.OpenModTag()) == false))) {
 						v = (((this.CurrentOperation == 0) ? l.OpenTag() : l.OpenModTag()) 
 									+ (v + ((this.CurrentOperation == 0) ? l.CloseTag() : l.CloseModTag())));
 					}
