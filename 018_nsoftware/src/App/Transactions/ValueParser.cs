@@ -72,8 +72,8 @@ namespace App.Transactions {
 				}
 			}
 			// Caps the length for input like "Dr." where the padding supplied the separator.
-			if (length > 0 && length > text.Length) {
-				length = text.Length;
+			if (length > 0 && start + length > text.Length) {
+				length = text.Length - start;
 			}
 			return length;
 		}
