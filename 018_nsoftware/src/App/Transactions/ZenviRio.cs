@@ -128,7 +128,7 @@ namespace App.Transactions {
 		private void AppendElement(System.Text.StringBuilder build, string element, string attribute, string attName, bool required, bool allowBlank) {
 			// For an empty or null value: optional elements are left out, required ones throw 828
 			// unless blanks are allowed, in which case an empty element is written. Values are
-			// added without XML escaping.
+			// XML-escaped before they are added.
 			if (!(attribute != null && attribute.Length > 0)) {
 				if (!(required)) return;
 				if (!(allowBlank)) throw new QbStatus(828, "Property " + attName + " in QWCFileInfo is required.");
@@ -137,7 +137,7 @@ namespace App.Transactions {
 			build.Append("<");
 			build.Append(element);
 			build.Append(">");
-			build.Append(attribute);
+			build.Append(System.Security.SecurityElement.Escape(attribute));
 			build.Append("</");
 			build.Append(element);
 			build.Append(">\r\n");
