@@ -417,8 +417,8 @@ internal override string BuildXml()
 }
 public override void AddLine(string xml)
 {
-// Each call replaces the whole list, so only the last LinkToTxnID passed to AddLine is kept.
-Lines = new NativeList(); 
+// Each call appends one LinkToTxnID to the list.
+if (Lines == null) Lines = new NativeList(); 
 TextField field = new TextField((object)GetOwner(),"","LinkToTxnID","LinkToTxnID",this.GetReturnMode(),this.GetDefaultMode(),base.Subscriptions()); 
 string openTag = "<" + field.GetTagName() + ">"; 
 string closeTag = "</" + field.GetTagName() + ">"; 
