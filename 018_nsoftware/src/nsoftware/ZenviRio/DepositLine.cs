@@ -557,7 +557,7 @@ namespace nsoftware.ZenviRio {
 			App.Transactions.NativeList tmp = new App.Transactions.NativeList();
 			for (int i = 0; i < this.Count; i++)
 			{
-				tmp.Add(this[i].Clone());
+				tmp.Add(((DepositLine)this[i].Clone()).Unwrap());
 			}
 			return new DepositLineList(tmp, readOnly);
 		}
