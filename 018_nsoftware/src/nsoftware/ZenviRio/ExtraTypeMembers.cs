@@ -388,7 +388,7 @@ public sealed class AdjustmentList : ICloneable, IList<Adjustment>, System.Colle
   public Object Clone() {
     App.Transactions.NativeList l = new App.Transactions.NativeList();
     for (int i = 0; i < Count; i ++) {
-      l.Add(this[i].Clone());
+      l.Add(((Adjustment)this[i].Clone()).Unwrap());
     }
     return new AdjustmentList(l, this.readOnly);
   }
