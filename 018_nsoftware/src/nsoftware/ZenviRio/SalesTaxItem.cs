@@ -39,7 +39,7 @@ public class SalesTaxItem : System.ICloneable, System.IDisposable, App.Transacti
       // Native failures surface as ZenviRioException, the only exception type this class lets escape
       // from its properties.
       try {
-        return obj.GetItemSalesTaxName();
+        return obj.GetItemSalesTax();
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
