@@ -242,11 +242,12 @@ namespace telrira160V
 
       public int K()
       {
-         return m.K();
+         return m == null ? 0 : m.K();
       }
 
       public void S(int count)
       {
+         if (m == null) m = new Dl();
          int missing = count - K();
          // Shrinking truncates to count; growing appends new items built the same way as in oR,
          // without text.
@@ -264,9 +265,8 @@ namespace telrira160V
 
       public ppx G(int index)
       {
-         // index equal to K() passes this check and reaches m.u, which is out of range for the
-         // list.
-         if (index < 0 || index > K())
+         // An index equal to K() or beyond is out of range for the list and yields null.
+         if (index < 0 || index >= K())
             return null;
          return (ppx)(m.u(index));
       }
