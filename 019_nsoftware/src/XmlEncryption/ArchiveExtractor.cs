@@ -451,10 +451,15 @@ namespace XmlEncryption
             ArchiveFile z = new ArchiveFile(i);
             ArchiveFile aa = new ArchiveFile(y);
             try {
+                String ab = z.GetCanonicalPath();
+                String ac = aa.GetCanonicalPath();
                 if (IsCaseInsensitive()) {
-                    return aa.GetCanonicalPath().ToLower(CultureInfo.InvariantCulture).StartsWith(z.GetCanonicalPath().ToLower(CultureInfo.InvariantCulture), StringComparison.Ordinal);
+                    ab = ab.ToLower(CultureInfo.InvariantCulture);
+                    ac = ac.ToLower(CultureInfo.InvariantCulture);
                 }
-                return aa.GetCanonicalPath().StartsWith(z.GetCanonicalPath(), StringComparison.Ordinal);
+                if (ac.Equals(ab)) return true;
+                if (!ab.EndsWith("/", StringComparison.Ordinal) && !ab.EndsWith("\\", StringComparison.Ordinal)) ab += ArchiverBase.DirectorySeparatorChar;
+                return ac.StartsWith(ab, StringComparison.Ordinal);
             } catch (IOException v) {
                 return false;
             }
@@ -559,10 +564,12 @@ namespace XmlEncryption
                     return;
                 }
             }
-            if (z.Contains(af)) {
+            bool ag = z.Contains(af);
+            if (ag && !(ad && ae)) {
                 return;
             }
-            if (!ad || y.Length > 0) {
+            if (!ag) z.Add(af);
+            if (!ag && (!ad || y.Length > 0)) {
                 this.AddEntry();
                 if (ad && !EndsWithSeparator(y)) {
                     y = y + "/";
