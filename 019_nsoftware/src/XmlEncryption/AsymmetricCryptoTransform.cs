@@ -1265,6 +1265,9 @@ namespace XmlEncryption {
           data.EN(262144);
           byte[] buf = data.xg();
           int len = 0;
+          // Encrypted bytes not yet base64-encoded, kept so each encoded piece is a whole number
+          // of three-byte groups.
+          byte[] pending = new byte[0];
 
           do {
             len = await inputStream.Vu(buf);
@@ -1272,6 +1275,15 @@ namespace XmlEncryption {
               byte[] outmessage;
               if (encrypt) {
                 outmessage = cipher.n(buf, 0, len);
+                if (useBase64) {
+                  outmessage = ConcatBytes(pending, outmessage);
+                  int whole = outmessage.Length - outmessage.Length % 3;
+                  pending = new byte[outmessage.Length - whole];
+                  Buffer.BlockCopy(outmessage, whole, pending, 0, pending.Length);
+                  byte[] chunk = new byte[whole];
+                  Buffer.BlockCopy(outmessage, 0, chunk, 0, whole);
+                  outmessage = chunk;
+                }
                 await WriteOutputAsync(outmessage, useBase64, outputStream);
               } else {
                 // For base64 decryption each 262144-byte chunk is decoded separately, and len is
@@ -1294,6 +1306,9 @@ namespace XmlEncryption {
           byte[] final;
           if (encrypt) {
             final = cipher.I();
+            if (useBase64) {
+              final = ConcatBytes(pending, final);
+            }
           } else {
             final = cipher.l();
           }
@@ -1323,6 +1338,13 @@ namespace XmlEncryption {
       } else {
         await output.BR(data, 0, data.Length);
       }
+    }
+
+    private static byte[] ConcatBytes(byte[] a, byte[] b) {
+      byte[] result = new byte[a.Length + b.Length];
+      Buffer.BlockCopy(a, 0, result, 0, a.Length);
+      Buffer.BlockCopy(b, 0, result, a.Length, b.Length);
+      return result;
     }
 
     private async System.Threading.Tasks.Task ExecuteEncryptStreamAsync() {
