@@ -363,7 +363,7 @@ namespace XmlEncryption {
                 target[offset++] = (byte) value;
             }
 
-            return read;
+            return (read == 0 && count > 0) ? -1 : read;
         }
 
         public override int ReadByte() {
