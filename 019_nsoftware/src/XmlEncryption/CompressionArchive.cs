@@ -63,7 +63,7 @@ namespace XmlEncryption
 
         public long IsAborted()
         {
-            if (headerRead)
+            if (headerRead && reader != null)
             {
                 // Once a header has been read, the size comes from the reader; otherwise it falls
                 // back to the target file's size, or -1 if that file does not exist.
@@ -350,7 +350,7 @@ namespace XmlEncryption
                 throw new ArchiveException(150, ie.Message);
             } finally {
                 try {
-                    if (output != null) {
+                    if (output != null && (OutputStream == null || CloseStreamAfterCompress)) {
                         output.VF();
                     }
                     if (source != null) {
@@ -885,6 +885,8 @@ namespace XmlEncryption
 
                 State = 2;
 
+                long originalLength = new ArchiveFile(ArchivePath).o() ? new ArchiveFile(ArchivePath).b() : -1;
+
                 // The second argument opens the archive in append mode so existing members are
                 // kept.
                 outs = ArchivePath.Equals("") ? null : new ArchiveOutputStream(ArchivePath, true);
@@ -917,8 +919,9 @@ namespace XmlEncryption
                 outs.VF();
 
                 if(Aborted && DeleteOnAbort) {
-                    // We didn't write the compressed file successfully, so delete it since it might be corrupt.
-                    new ArchiveFile(ArchivePath).I();
+                    // We didn't write the new member successfully, so remove it since it might be corrupt.
+                    if (originalLength < 0) new ArchiveFile(ArchivePath).I();
+                    else using (System.IO.FileStream fs = new System.IO.FileStream(ArchivePath, System.IO.FileMode.Open)) fs.SetLength(originalLength);
                     Aborted = false;
                 }
 
