@@ -296,6 +296,7 @@ internal class CryptoCipher : CharsetProvider {
 
 	public void SetAdditionalAuthDataBytes(byte[] value)
 	{
+		additionalAuthDataHex.G();
 		additionalAuthData.e(value);
 	}
 
@@ -914,6 +915,7 @@ internal class CryptoCipher : CharsetProvider {
 			}
 			if (isAead & encrypt) {
 				authTag.G();
+				authTagHex.G();
 				byte[] tag = new byte[tagBytes];
 				ArrayHelper.H(processed, processed.Length - tagBytes, tag, 0, tagBytes);
 				if (algorithm == 11 && IsTextEncoded()) {
