@@ -474,7 +474,7 @@ namespace XmlEncryption {
                 int questionKind = message.k();
                 JsonNode answers = GetJsonNode(message, "/json/Answer");
                 JsonNode additional = GetJsonNode(message, "/json/Additional");
-                JsonNode authority = GetJsonNode(message, "/json/authority");
+                JsonNode authority = GetJsonNode(message, "/json/Authority");
                 line = "\t\tquestions = " + questions.kS().ToString();
                 line += ", answers = " + answers.kS().ToString();
                 line += ", authority records = " + authority.kS().ToString();
@@ -930,6 +930,7 @@ namespace XmlEncryption {
         private DnsQueryClient client;
         private int remainingLength;
         private int lengthBytesRead;
+        private ByteBuffer pendingData = new ByteBuffer();
         public TcpDnsChannel(object lockObject, DnsQueryClient owner): base(null, lockObject) {
                                           client = owner;
                                           remainingLength = 0;
@@ -939,6 +940,7 @@ namespace XmlEncryption {
         public void SendFramed(byte[] data) {
             remainingLength = 0;
             this.lengthBytesRead = 0;
+            pendingData.b();
             ByteBuffer framed = new ByteBuffer();
             framed.T((byte)(data.Length >> 8 & 255));
             framed.T((byte)(data.Length & 255));
@@ -970,9 +972,12 @@ namespace XmlEncryption {
                     data = payload;
                 }
 
-                client.ProcessResponse(data, BW(), BZ());
+                pendingData.J(data);
                 remainingLength -= data.Length;
                 if (!(remainingLength > 0)) {
+                    byte[] message = pendingData.p();
+                    pendingData.b();
+                    client.ProcessResponse(message, BW(), BZ());
                     try {
                         v(false, false);
                     } catch (EngineException) {
@@ -1156,7 +1161,7 @@ namespace XmlEncryption {
                 Ke("application/dns-message");
                 this.Ax(1);
             } else if (client.DohMethod() == 2) {
-                var url = client.DohUrl() + "?name=" + client.GetQueryName() + "&ct=application/dns-json&do=false&cd=1&type=" + client.GetQueryType().ToString();
+                var url = client.DohUrl() + "?name=" + client.GetQueryName() + "&ct=application/dns-json&do=false&cd=1&type=" + (client.GetQueryType() == 100 ? 12 : client.GetQueryType()).ToString();
                 Az(url);
                 this.Ax(1);
             }
