@@ -216,8 +216,25 @@ internal class ElGamalKeyParameters : KeyContainerBase
    
    public override object Clone()
    {
-      // The clone is shallow: both copies share the same byte buffers.
-      return MemberwiseClone();
+      // The clone receives its own copies of the byte buffers.
+      ElGamalKeyParameters copy = (ElGamalKeyParameters)MemberwiseClone();
+      copy.prime = CopyBuffer(prime);
+      copy.generator = CopyBuffer(generator);
+      copy.publicValue = CopyBuffer(publicValue);
+      copy.privateValue = CopyBuffer(privateValue);
+      copy.publicText = CopyBuffer(publicText);
+      copy.privateText = CopyBuffer(privateText);
+      return copy;
+   }
+   
+   private static ByteBuffer3 CopyBuffer(ByteBuffer3 src)
+   {
+      ByteBuffer3 copy = new ByteBuffer3();
+      if(src.GetLength() > 0)
+      {
+         copy.SetBytes(StringUtils.ExtractBytes(src.GetBytes(), 0, src.GetLength()));
+      }
+      return copy;
    }
    
    private byte[] ConvertForReading(ByteBuffer3 iBuf)
