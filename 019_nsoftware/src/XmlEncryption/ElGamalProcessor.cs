@@ -275,6 +275,7 @@ internal sealed class ElGamalProcessor : Constants
             // Each value is written at the key size in bytes, so a 1024-bit key gives two 128-byte
             // blocks; this is the equal-halves layout DecryptAsync splits.
             size = this.GetEngineKeySize() / 8;
+            encoded = new ByteBuffer3();
             for(int M = 0; M < 2; ++M)
             {
                buffer.Reset();
@@ -290,18 +291,24 @@ internal sealed class ElGamalProcessor : Constants
                {
                   buffer.Remove(-padding);
                }
-               // With PEM encoding each block is Base64-encoded on its own and the two encodings
-               // are written one after the other.
+               // With PEM encoding both blocks are collected and Base64-encoded together as one
+               // string after the loop.
                if(this.pemEncoded)
                {
-                  encoded = new ByteBuffer3();
-                  encoded.Assign(buffer.GetBytes(), buffer.GetLength());
-                  buffer.Reset();
-                  BufferCipher.Base64Encode(encoded.GetBytes(), encoded.GetLength(), buffer);
-                  encoded = null;
+                  encoded.Append(buffer.GetBytes(), buffer.GetLength());
                }
+               else
+               {
+                  this.outputStream.Write(buffer.GetBytes());
+               }
+            }
+            if(this.pemEncoded)
+            {
+               buffer.Reset();
+               BufferCipher.Base64Encode(encoded.GetBytes(), encoded.GetLength(), buffer);
                this.outputStream.Write(buffer.GetBytes());
             }
+            encoded = null;
          }
          catch(System.IO.IOException ioEx)
          {
