@@ -183,10 +183,13 @@ namespace XmlEncryption {
 			}
 		}
 		private void GenerateSymmetricKey(string algorithm, ByteBuffer2 key){
-			// Sizes are in bits and then turned into bytes. 3DES and AES128 give 16 bytes, DES
-			// gives 8, AES192 gives 24, and any other name gives 32.
+			// Sizes are in bits and then turned into bytes. AES128 gives 16 bytes, DES
+			// gives 8, 3DES and AES192 give 24, and any other name gives 32.
 			int size = 0;
-			if (SignatureUtilities.MatchesValue(algorithm, "3DES") || SignatureUtilities.MatchesValue(algorithm, "AES128")) {
+			if (SignatureUtilities.MatchesValue(algorithm, "3DES")) {
+				size = 192;
+			}
+			else if (SignatureUtilities.MatchesValue(algorithm, "AES128")) {
 				size = 128;
 			}
 			else if (SignatureUtilities.MatchesValue(algorithm, "DES")) {
