@@ -456,7 +456,11 @@ namespace XmlEncryption {
                     try {
                         outputStream = new ArchiveOutputStream(outputFile);
                     } catch (FileNotFoundException ex) {
+                        CloseStreams();
                         throw new ArchiveException(306, "An I/O exception occurred: " + ArchiveException.k(ex));
+                    } catch (Exception) {
+                        CloseStreams();
+                        throw;
                     }
                 }
                 else {
