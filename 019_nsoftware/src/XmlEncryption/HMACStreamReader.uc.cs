@@ -211,7 +211,7 @@ namespace XmlEncryption
 				{
 					algorithmName = "HMACRIPEMD160";
 				}
-				else if (StringUtils.si("SHA", parts[0]) && parts.Length == 2)
+				else if (StringUtils.si("SHA", parts[0]) && parts.Length >= 2)
 				{
 					lengthIndex = 2;
 					if (StringUtils.si("224", parts[1]))
