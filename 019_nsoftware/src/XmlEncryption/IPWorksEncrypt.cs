@@ -61,7 +61,7 @@ namespace XmlEncryption {
     public override void OnReceive(byte[] data, bool strDecoded) {
       // A four-byte header 20, 0, 0, 12 arriving while the skip counter is set is dropped once,
       // not forwarded; any other data clears the counter and passes through.
-      if (this.finishedSkip > 0 && data[0] == 20 && data[1] == 0 && data[2] == 0 && data[3] == 12) {
+      if (this.finishedSkip > 0 && data.Length >= 4 && data[0] == 20 && data[1] == 0 && data[2] == 0 && data[3] == 12) {
         this.finishedSkip = 0;
         return;
       }
@@ -179,12 +179,6 @@ namespace XmlEncryption {
       }
 
       try {     
-        // Waits until every tracked connection is in F, the set of connections already closed
-        // cleanly, before forcing the rest closed.
-        while (this.F.Count < ThreadWaiter.Q((IDictionary)this.juq)) {
-          this.OK();
-        }
-
         // Close each connection
         Hashtable keyClone = (Hashtable)this.juq.Clone();
         System.Collections.IEnumerator ie = ThreadWaiter.G(keyClone);
@@ -198,6 +192,11 @@ namespace XmlEncryption {
             ((ChannelBase)o).v(false, false);
           }
         } // while
+        // Waits until every tracked connection is in F, the set of connections already closed
+        // cleanly, or has left the table.
+        while (this.F.Count < ThreadWaiter.Q((IDictionary)this.juq)) {
+          this.OK();
+        }
         // Wait for pruning
         while (ThreadWaiter.Q((IDictionary)this.juq) > 0) {
           this.OK();
