@@ -1169,12 +1169,8 @@ namespace XmlEncryption {
     }
 
     public void CopyNamespaces(StringList target) {
-      int position = 0;
-      while (position < namespaces.k()) {
-        if (!(target.I(namespaces.k(position)) == -1)) {
-        }
-        else target.U(namespaces.k(position));
-        position++;
+      for (int position = 0; position < namespaces.k(); position++) {
+        target.U(namespaces.k(position));
       }
     }
 
