@@ -658,7 +658,7 @@ namespace XmlEncryption {
                 if (c.GetCurrentScope() == null) {
                     if (c.GetPosition() >= this.steps.Count)
                         return true;
-                } else {
+                } else if (c.GetPosition() < this.steps.Count) {
                     LocationStep eop = (LocationStep)this.steps[c.GetPosition()];
                     if (c.Matches(r, eop)) {
                         // Matching the last step accepts the element. Otherwise a new state waits
