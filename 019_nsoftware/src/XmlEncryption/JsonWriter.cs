@@ -367,9 +367,8 @@ namespace XmlEncryption {
         }
 
         public async System.Threading.Tasks.Task WriteStringValueAsync(String value) {
-            // Type 6 maps to the default case, so the string is written raw without quotes or
-            // escaping.
-            await WriteTokenAsync(value, 6);
+            // Type 2 maps to the string kind, so the value is quoted and escaped.
+            await WriteTokenAsync(value, 2);
         }
 
         public async System.Threading.Tasks.Task FinishAsync() {
