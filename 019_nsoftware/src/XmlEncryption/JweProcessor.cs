@@ -313,6 +313,7 @@ internal sealed class JweProcessor : Constants {
         try {
           outputStream = new ArchiveOutputStream(outputPath.xw());
         } catch (System.IO.FileNotFoundException ex) {
+          CloseStreams();
           throw new ArchiveException(306, "An I/O exception has occurred: " + ArchiveException.k(ex));
         }
       } else {
