@@ -1511,6 +1511,7 @@ namespace XmlEncryption
 			{
 				if(this.mainTabs.SelectedTab == this.pemFileTab) OpenButton_Click(this.openPemButton, null);
 				else if(this.mainTabs.SelectedTab == this.ppkFileTab) OpenButton_Click(this.openPpkButton, null);
+				else if(this.mainTabs.SelectedTab == this.pfxFileTab) OpenButton_Click(this.openPfxButton, null);
 				else if(this.mainTabs.SelectedTab == this.publicKeyTab) OpenButton_Click(this.openPublicKeyButton, null);
 				else if(this.mainTabs.SelectedTab == this.sshPublicKeyTab) OpenButton_Click(this.openSshKeyButton, null);
 				else if(this.mainTabs.SelectedTab == this.keyFileTab) OpenButton_Click(this.openKeyFileButton, null);
@@ -2343,7 +2344,7 @@ namespace XmlEncryption
 			// previous file.
 			ppkPasswordTextBox.ResetText();
 			ppkKeyDataTextBox.ResetText();
-			this.keyFileTab.Tag = null;
+			this.ppkFileTab.Tag = null;
 			UpdateSelection();
 		}
 
@@ -2351,7 +2352,7 @@ namespace XmlEncryption
 		{
 			this.pemPasswordTextBox.ResetText();
 			pemKeyDataTextBox.ResetText();
-			this.keyFileTab.Tag = null;
+			this.pemFileTab.Tag = null;
 			UpdateSelection();
 		}
 
@@ -2359,7 +2360,7 @@ namespace XmlEncryption
 		{
 			pfxPasswordTextBox.ResetText();
 			this.pfxCertList.Items.Clear(); //clear cert list when path changed..
-			this.keyFileTab.Tag = null;
+			this.pfxFileTab.Tag = null;
 			UpdateSelection();
 		}
 
