@@ -30,6 +30,8 @@ internal sealed class LzwDecoder {
         // block mode, 16 bit codes
         int i;
         // Create code table and initialize
+        int[] hashCodes = new int[hashsize];
+        int[] codeValues = new int[hashsize];
         for (i = 0; i < hashsize; i++) hashCodes[i] = -1;
         int bits = initBits;
         int maxcode_p1 = (1 << bits);
