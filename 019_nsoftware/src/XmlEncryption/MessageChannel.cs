@@ -99,10 +99,17 @@ namespace XmlEncryption {
 
             buffer.J(packet);
 
-            int size = ByteArrayHelper.G(buffer.p(), 0, 4);
+            while (buffer.l() >= 4) {
+                byte[] data = buffer.p();
+                int size = ByteArrayHelper.G(data, 0, 4);
 
-            if (buffer.l() >= size) {
-                session.BM(buffer.f(4), host, port);
+                if (buffer.l() < size + 4) {
+                    break;
+                }
+
+                byte[] frame = new byte[size];
+                Array.Copy(data, 4, frame, 0, size);
+                session.BM(frame, host, port);
                 buffer.Y(0, size + 4);
             }
         }
