@@ -505,6 +505,7 @@ namespace XmlEncryption {
             data = (value != null) ? value : EmptyData.Y;
 
             if (textContent.Length != 0) {
+                textContent = "";
                 SetFieldName("");
                 ParseDisposition("");
                 SetFileNameInternal("");
