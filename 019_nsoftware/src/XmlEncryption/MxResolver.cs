@@ -359,6 +359,7 @@ namespace XmlEncryption {
 
                 string bestHost = "";
                 int bestPreference = 65535;
+                bool found = false;
 
                 for (int answer = 0; answer < answerCount; answer++) {
                     DnsProtocolLog recordName =
@@ -385,6 +386,7 @@ namespace XmlEncryption {
                         }
 
                         int preference = ByteArrayHelper.G(response, offset, 2);
+                        found = true;
                         recordName =
                             new DnsProtocolLog();
                         ReadName(response, offset + 2, recordName);
@@ -401,7 +403,13 @@ namespace XmlEncryption {
                 }
 
                 mxHost = bestHost;
-                lastError = "OK";
+
+                if (found) {
+                    lastError = "OK";
+                } else {
+                    lastError = "No mail servers were found.";
+                    OnMxRecord(id, name.d(), "", 0, 0, 100, lastError, extended);
+                }
             }
         }
 
