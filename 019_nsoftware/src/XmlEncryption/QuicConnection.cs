@@ -360,13 +360,12 @@ namespace XmlEncryption {
   			InitialPacket initial = (InitialPacket)packet;
   			connectionIds.k(initial.W());
   		} else if (packet is RetryPacket) {
-  			recovery = new RecoveryState(this);
   			RetryPacket retry = (RetryPacket)packet;
-  			connectionIds.k(retry.W());
   			if (state != 1) {
   				ReportError(1002, "Ignore duplicated RETRY packet.");
   				return;
   			}
+  			connectionIds.k(retry.W());
   			byte[] retryData = retry.S();
   			byte[] tag = retry.d();
   			byte[] originalId = connectionIds.U();
@@ -375,6 +374,7 @@ namespace XmlEncryption {
   				LogFailure("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
   				return;
   			}
+  			recovery = new RecoveryState(this);
   			token = retry.k();
   			state = 2;
   			AdvanceHandshake(null);
@@ -487,7 +487,7 @@ namespace XmlEncryption {
   				if (stream == null) {
   					if (streams.v(streamFrame.H)) {
   						LogVerbose("Recv STREAM frame for an old stream: " + streamFrame.H + ", ignore it");
-  						return;
+  						break;
   					} else {
   						LogVerbose("Open stream: " + streamFrame.H);
   						stream = streams.k(streamFrame.H);
