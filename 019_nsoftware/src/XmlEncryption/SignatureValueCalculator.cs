@@ -127,11 +127,12 @@ internal sealed class SignatureValueCalculator : PipeBase
       hmac.SetEncodeOutput(false);
       hmac.SetAlgorithm(11);
       hmac.SetInputData(data);
-      // With an empty HMAC key none is set, leaving the hash engine's own key.
-      if (hmacKey.GetLength() > 0)
+      // An empty HMAC key is rejected; the signature must be keyed.
+      if (hmacKey.GetLength() == 0)
       {
-        hmac.SetKey(hmacKey.GetBytes());
+        throw new EngineException(602, @"HMAC key is not set.");
       }
+      hmac.SetKey(hmacKey.GetBytes());
 
       hmac.ComputeHash();
       signatureValue.SetText(ByteArrayHelper.ToText(ByteArrayHelper.Base64Encode(hmac.GetHashValue(), false)));
