@@ -654,9 +654,9 @@ internal sealed class SignedMessageVerifier : ContentSink
 			string issuer = CryptoKeyHelper.FormatName(signer.IssuerAndSerial.Issuer.Rdns);
 			byte[] keyId = signer.SubjectKeyId.Value;
 			EngineException[] error = new EngineException[1];
-			Log(logger, 1, "VERIFY", "Attempting to find a matching certificate in SignerCerts. SignerCerts count: " + signerCerts.Count);
+			Log(logger, 1, "VERIFY", "Attempting to find a matching certificate in SignerCerts. SignerCerts count: " + ((signerCerts == null) ? 0 : signerCerts.Count));
 			CertificateHandle certificate = FindCertificate(issuer, serial, keyId, signerCerts, true, logger, error);
-			if (certificate == null && signerCerts.Count == 0)
+			if (certificate == null && ((signerCerts == null) || (signerCerts.Count == 0)))
 			{
 				Log(logger, 1, "VERIFY", "Attempting to find a matching certificate in signature (" + CryptoKeyHelper.NormalizeName(issuer) + ")");
 				certificate = FindCertificate(issuer, serial, keyId, messageCerts, false, logger, error);
