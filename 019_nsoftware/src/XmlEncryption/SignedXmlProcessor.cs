@@ -511,6 +511,10 @@ namespace XmlEncryption {
 				{
 					sha1hmac.p(this.hmacKey.m());
 				}
+				else
+				{
+					throw new ArchiveException(604, "Failed to verify signature: no HMAC key specified.");
+				}
 				sha1hmac.m();
 				t.v(StringUtils.nK(StringUtils.H(sha1hmac.d(), false)));
 				if (!t.Q(context.N.xw())) {
