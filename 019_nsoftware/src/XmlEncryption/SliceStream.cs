@@ -32,8 +32,8 @@ count=(int)(this.EndPosition-Position);
 if(count==0) return -1;}
 File.Seek(Position);
 int read=File.Read(buffer,offset,count);
-// Position advances by the requested count, not by read, so a short read skips the unread bytes.
-if(read>0)Position+=count;
+// Position advances by the bytes actually read, so a short read leaves the rest for the next call.
+if(read>0)Position+=read;
 return read;}
 override public async Task<int> ReadAsync(byte[] buffer,int offset,int count,System.Threading.CancellationToken cancelToken){
 if(count>this.EndPosition-Position) {
@@ -41,7 +41,7 @@ count=(int)(this.EndPosition-Position);
 if(count==0) return -1;}
 File.Seek(Position);
 int read=await File.ReadAsync(buffer,offset,count);
-if(read>0)Position+=count;
+if(read>0)Position+=read;
 return read;}
 public override long Seek(long count) {
 // Negative counts are ignored; returns the bytes actually skipped, capped at the slice end.
