@@ -427,8 +427,8 @@ namespace XmlEncryption {
       } finally {
         cspHandle.Release();
         
-        //remove certificate from memory when done.
-        if (phSignerCert != IntPtr.Zero) {
+        //remove certificate from memory when done, unless the settings hold it.
+        if (phSignerCert != IntPtr.Zero && phSignerCert != settings.fss.kd()) {
           WinSSL.CertFreeCertificateContext(phSignerCert);
         }
       }
