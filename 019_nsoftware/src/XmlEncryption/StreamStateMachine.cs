@@ -38,7 +38,9 @@ namespace XmlEncryption
     	public int Process(byte[] data, int offset, int count)
     	{
     		int position = offset;
-    		this.buffer.m(data, count);
+    		byte[] input = new byte[count];
+    		System.Array.Copy(data, offset, input, 0, count);
+    		this.buffer.m(input, count);
     		while (this.bytesNeeded > 0 && count > 0)
     		{
     			int available = this.buffer.l() - this.consumed;
