@@ -887,6 +887,8 @@ internal class SymmetricCipher : Constants {
         bool y = this.IsAesGcm();
         bool z = this.GetAeadAlgorithmName().Length > 0;
         if (z) algorithmName = this.GetAeadAlgorithmName();
+        else if (algorithmName == "aes-gcm") algorithmName = "aes";
+        else if (algorithmName == "chacha20-poly1305") algorithmName = "chacha20";
 
         int aa = MapCipherMode(this.cipherMode);
         if (aa < 0) throw new ArchiveException(101, "Invalid CipherMode.");
