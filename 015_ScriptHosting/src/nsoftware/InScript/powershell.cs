@@ -16,8 +16,8 @@ namespace nsoftware.InScript {
         public delegate void OnFunctionHandler(Object sender, PowershellFunctionEventArgs e);
 
         /// <summary>
-        /// Stays null if the engine constructor throws ComponentException, because the constructor
-        /// swallows it. MyDispose checks for that.
+        /// Stays null if the engine constructor throws ComponentException, which the constructor
+        /// rethrows after joining the container. MyDispose checks for that.
         /// </summary>
         private ScriptHosting.PowerShellEngine obj;
         /// <summary>
@@ -55,7 +55,8 @@ namespace nsoftware.InScript {
             try {
                 syncObj = new Object();
                 obj = new ScriptHosting.PowerShellEngine(this, syncObj);
-            } catch (ComponentException) {
+            } catch (ComponentException e) {
+                throw new InScriptPowershellException(e);
             }
 
             if (ScriptHosting.ComponentBase.A()) {
