@@ -46,6 +46,17 @@ public class JavascriptTests
     }
 
     [Fact]
+    public void CloseEngineThenEvalLoadsANewEngine()
+    {
+        string error = null;
+        component.OnError += (s, e) => error = e.Description;
+        Host.AddVariable("x", "1");
+        Host.CloseEngine();
+        Assert.Equal("undefined", Host.Eval("typeof x"));
+        Assert.Null(error);
+    }
+
+    [Fact]
     public void EngineFileMustExist()
     {
         wL e = Assert.Throws<wL>(() => Host.SetEngineFileName("missing/NSILP_JavaScript.v8.dll"));
