@@ -360,36 +360,36 @@ namespace nsoftware.core
 				}
 				else if (required.c("2.1"))
 				{
-					res = (current.f("1.") < 0) && (current.f("2.0") < 0);
+					res = (!current.g("1.")) && (!current.g("2.0"));
 				}
 				else if (required.c("3.0"))
 				{
-					res = (current.f("1.") < 0) && (current.f("2.") < 0);
+					res = (!current.g("1.")) && (!current.g("2."));
 				}
 				else if (required.c("4.0"))
 				{
 					res = (
-						(current.f("1.") < 0) && (current.f("2.") < 0) 
-						&& (current.f("3.") < 0));
+						(!current.g("1.")) && (!current.g("2.")) 
+						&& (!current.g("3.")));
 				}
 				else if (required.c("4.1"))
 				{
 					res = (
-						(current.f("1.") < 0) && (current.f("2.") < 0) 
-						&& (current.f("3.") < 0) && (current.f("4.0") < 0));
+						(!current.g("1.")) && (!current.g("2.")) 
+						&& (!current.g("3.")) && (!current.g("4.0")));
 				}
 				else if (required.c("5.0"))
 				{
 					res = (
-						(current.f("1.") < 0) && (current.f("2.") < 0) 
-						&& (current.f("3.") < 0) && (current.f("4.") < 0));
+						(!current.g("1.")) && (!current.g("2.")) 
+						&& (!current.g("3.")) && (!current.g("4.")));
 				}
 				else if (required.c("6.0"))
 				{
 					res = (
-						(current.f("1.") < 0) && (current.f("2.") < 0) 
-						&& (current.f("3.") < 0) && (current.f("4.") < 0) 
-						&& (current.f("5.") < 0));
+						(!current.g("1.")) && (!current.g("2.")) 
+						&& (!current.g("3.")) && (!current.g("4.")) 
+						&& (!current.g("5.")));
 				}
 				else
 				{
