@@ -25,5 +25,13 @@ namespace IBizQB.Tests {
 			get.cv(add.h());
 			Assert.Equal("Wholesale", ibq42d.a(get.d()));
 		}
+
+		[Fact]
+		public void TakesALaterRequestVersion() {
+			CustomerTests.Sink sink = new CustomerTests.Sink();
+			ibq42ee level = new ibq42ee(sink, sink);
+			level.cu(ibq42d.a("5.0"));
+			Assert.Equal("5.0", ibq42d.a(level.bz()));
+		}
 	}
 }
