@@ -32,5 +32,25 @@ namespace IBizQB.Tests {
 			Assert.Equal(1, get.ax());
 			Assert.Equal(1000, get.m());
 		}
+
+		[Fact]
+		public void UpdatesUnderALaterRequestVersion() {
+			string company = CustomerTests.Company();
+			ibq42gw customer = CustomerTests.Engine(company);
+			customer.ae(ibq42d.a("Edsger Dijkstra"));
+			customer.dn();
+
+			CustomerTests.Sink sink = new CustomerTests.Sink();
+			ibq42ai order = new ibq42ai(sink, sink);
+			order.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
+			order.cu(ibq42d.a("12.0"));
+			order.j(ibq42d.a("Edsger Dijkstra"));
+			order.n(1);
+			order.t(0, ibq42d.a("Widget"));
+			order.dn();
+			order.r(ibq42d.a("Rush"));
+			order.@do();
+			Assert.Equal("2", ibq42d.a(((ibq42a5)order).e.a()));
+		}
 	}
 }
