@@ -61,6 +61,20 @@ namespace IBizQB.Tests {
 		}
 
 		[Fact]
+		public void ReadsTheTaxPercentageUnderACommaCulture() {
+			System.Globalization.CultureInfo saved = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try {
+				SalesreceiptImpl receipt = Engine(new Sink(), CustomerTests.Company());
+				receipt.SetQBResponseAggregate(U("<SalesReceiptRet><TxnID>1-1</TxnID><SalesTaxPercentage>7.5</SalesTaxPercentage></SalesReceiptRet>"));
+				Assert.Equal(7.5f, receipt.aep.atj);
+			}
+			finally {
+				System.Threading.Thread.CurrentThread.CurrentCulture = saved;
+			}
+		}
+
+		[Fact]
 		public void PartCardInfoIsRefusedOnAdd() {
 			SalesreceiptImpl add = Engine(new Sink(), CustomerTests.Company());
 			add.SetCustomerName(U("Grace Hopper"));
