@@ -21,7 +21,7 @@ namespace nsoftware.core {
 		/// </summary>
 		internal override int ci() {
 			try {
-				string text = atj.ToString();
+				string text = atj.ToString(System.Globalization.CultureInfo.InvariantCulture);
 				if (text.IndexOf(".") == -1) {
 					text += ".";
 				}
@@ -54,7 +54,7 @@ namespace nsoftware.core {
 
 		internal override nsoftware.core.j2cs.ibq42d dr() {
 			nsoftware.core.j2cs.ibq42d text = nsoftware.core.j2cs.ibq42d.a(string.Concat((object)""
-				, (object)atj));
+				, (object)atj.ToString(System.Globalization.CultureInfo.InvariantCulture)));
 			// Pads to two decimals: 7 gives "7.00" and 12.5 gives "12.50".
 			if (text.f(".") == -1) {
 				text = nsoftware.core.j2cs.ibq42d.a(text, nsoftware.core.j2cs.ibq42d.a(".00"));
