@@ -97,6 +97,19 @@ namespace PaymentGateway.Tests {
         Assert.Equal(8, Assert.Throws<GatewayException>(() => b.BuildFile()).T());
       } finally { File.Delete(path); }
     }
+
+    [Fact]
+    public void CreditRecordKeepsItsLengthWithEmptyTypeIndicator() {
+      var b = Builder();
+      b.m("ASCIIOutput=true");
+      b.SetTypeIndicator("");
+      b.GetBundles().Add(Check("500", "1", 4));
+      b.GetBundles().Add(Check("700", "2", 4));
+      b.m("CheckIsCredit[0]=true");
+      b.BuildFile();
+      var credit = Records(b.GetImageData()).Select(r => Latin1.GetString(r)).Single(t => t.StartsWith("61"));
+      Assert.Equal(80, credit.Length);
+    }
   }
 }
 
