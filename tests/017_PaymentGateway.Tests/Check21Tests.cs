@@ -167,5 +167,23 @@ namespace PaymentGateway.Tests {
         Assert.Equal(8, Assert.Throws<GatewayException>(() => b.SaveFile()).T());
       }
     }
+
+    [Fact]
+    public void UploadKeepsAFullLocalPath() {
+      string path = Path.Combine(Path.GetTempPath(), "x937-" + Guid.NewGuid().ToString("N") + ".dat");
+      try {
+        using (var ftp = new StandInFtp()) {
+          var b = Check21Tests.Builder();
+          var options = b.GetFileOptions();
+          options.FindStatusCode("127.0.0.1"); options.SetPollInterval(ftp.Port);
+          options.FindMessage("clerk"); options.FindAlias("secret"); options.FindPath("x937.dat");
+          b.SetFileName(path);
+          b.GetBundles().Add(Check21Tests.Check("700", "1", 8));
+          b.SaveFile();
+          Assert.Equal(12, Check21Tests.Records(ftp.Files["x937.dat"]).Count);
+          Assert.Equal(12, Check21Tests.Records(File.ReadAllBytes(path)).Count);
+        }
+      } finally { File.Delete(path); }
+    }
   }
 }
