@@ -292,6 +292,7 @@ namespace PaymentGateway {
 			if (debugTrace)
 				LogStatus("do_BuildFile.");
 			PrepareBuild();
+			try {
 			OpenFile();
 			BuildFileHeaderRecord();
 			BuildCashLetterHeaderRecord();
@@ -363,7 +364,9 @@ namespace PaymentGateway {
 			}
 			BuildCashLetterControlRecord();
 			BuildFileControlRecord();
-			CloseFile();
+			} finally {
+				CloseFile();
+			}
 			return 0;
 		}
 		private int PrepareTempFile() {
@@ -778,13 +781,13 @@ namespace PaymentGateway {
 					// addenda are included. Each credit counts one record.
 					if (!check.As()) {
 						if (includeAddenda)
-							totalRecords += 2;
+							totalRecords += GetCollectionType() == 20 ? 0 : 2;
 						else
-							totalRecords++;
+							totalRecords += GetCollectionType() == 20 ? 0 : 1;
 						itemCount++;
 					}
 					else {
-						totalRecords++;
+						totalRecords += GetCollectionType() == 20 ? 0 : 1;
 					}
 				}
 			}
@@ -810,8 +813,10 @@ namespace PaymentGateway {
 		private int OpenFile() {
 			if (debugTrace)
 				LogStatus("OpenFile.");
-			if (((StringHelper)this).N(GetFileName()) == 0)
+			if (((StringHelper)this).N(GetFileName()) == 0) {
+				outputData.J();
 				return 0;
+			}
 			FileHandle file = new FileHandle(GetFileName());
 			if (!overwrite && file.Exists())
 				throw new GatewayException(8, "File \"" + GetFileName() + "\" exists and Overwrite is set to false.");
