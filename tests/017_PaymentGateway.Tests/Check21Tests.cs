@@ -99,6 +99,15 @@ namespace PaymentGateway.Tests {
     }
 
     [Fact]
+    public void SecondBuildInMemoryHoldsOneFile() {
+      var b = Builder();
+      b.GetBundles().Add(Check("700", "1", 8));
+      b.BuildFile();
+      b.BuildFile();
+      Assert.Equal(12, Records(b.GetImageData()).Count);
+    }
+
+    [Fact]
     public void CreditRecordKeepsItsLengthWithEmptyTypeIndicator() {
       var b = Builder();
       b.m("ASCIIOutput=true");
