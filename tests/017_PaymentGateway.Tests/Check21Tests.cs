@@ -108,6 +108,18 @@ namespace PaymentGateway.Tests {
     }
 
     [Fact]
+    public void NoDetailFileCountsOnlyWrittenRecords() {
+      var b = Builder();
+      b.m("ASCIIOutput=true");
+      b.SetCollectionType(20);
+      b.GetBundles().Add(Check("700", "1", 8));
+      b.BuildFile();
+      var text = Records(b.GetImageData()).Select(r => Latin1.GetString(r)).ToList();
+      Assert.Equal(6, text.Count);
+      Assert.Equal("00000006", text[5].Substring(8, 8));
+    }
+
+    [Fact]
     public void CreditRecordKeepsItsLengthWithEmptyTypeIndicator() {
       var b = Builder();
       b.m("ASCIIOutput=true");
