@@ -477,12 +477,12 @@ internal class ibp50j1 : ibp50g6 {
 
     // In these cases the output path is replaced by a temp file name, so am has a real file to
     // upload. Overwrite is forced on so OpenFile does not reject the temp file.
-    if (outputPath.d () == 0 || outputPath.c ("\\") || outputPath.c ("/")) {
+    if (outputPath.d () == 0 || (!outputPath.c ("\\") && !outputPath.c ("/"))) {
       overwrite = true; // overwrite temp file always
       usingTempFile = true;
 
       tempName = null; // set to no tmp file
-      ibp50j2cs.ibp50f tempFile = ibp50j2cs.ibp50f.a (outputPath.a ());
+      ibp50j2cs.ibp50f tempFile = ibp50j2cs.ibp50f.a ("");
 
       tempName = tempFile.e ();
       outputPath.a (tempName);
