@@ -13,7 +13,27 @@ namespace PaymentGateway
 
 		public object Clone()
 		{
-			return this.MemberwiseClone();
+			Shipment copy = (Shipment)this.MemberwiseClone();
+			copy.carrier = CopyBuffer(this.carrier);
+			copy.trackingNumber = CopyBuffer(this.trackingNumber);
+			copy.serviceCode = CopyBuffer(this.serviceCode);
+			copy.origin = CopyBuffer(this.origin);
+			copy.destination = CopyBuffer(this.destination);
+			copy.notes = CopyBuffer(this.notes);
+			copy.label = CopyBuffer(this.label);
+			copy.reference = CopyBuffer(this.reference);
+			copy.memo = CopyBuffer(this.memo);
+			copy.status = CopyBuffer(this.status);
+			copy.comment = CopyBuffer(this.comment);
+			copy.sender = CopyBuffer(this.sender);
+			return copy;
+		}
+
+		private static TextBuffer CopyBuffer(TextBuffer source)
+		{
+			TextBuffer copy = new TextBuffer();
+			copy.P(source.K());
+			return copy;
 		}
 
 		private TextBuffer carrier = new TextBuffer();
