@@ -4,11 +4,23 @@ using System;
 
 internal class DeviceConfiguration : ICloneable {
   /// <summary>
-  /// MemberwiseClone copies only the references, so a clone shares the five TextBuffer objects with
-  /// the original, and a Reset on either clears the buffers of both.
+  /// Each of the five TextBuffer objects is copied into a new buffer, so a clone shares none with
+  /// the original.
   /// </summary>
   public object Clone() {
-    return MemberwiseClone();
+    DeviceConfiguration copy = (DeviceConfiguration)MemberwiseClone();
+    copy.statusBuffer = CopyBuffer(statusBuffer);
+    copy.messageBuffer = CopyBuffer(messageBuffer);
+    copy.aliasBuffer = CopyBuffer(aliasBuffer);
+    copy.pathBuffer = CopyBuffer(pathBuffer);
+    copy.labelBuffer = CopyBuffer(labelBuffer);
+    return copy;
+  }
+
+  private static TextBuffer CopyBuffer(TextBuffer source) {
+    TextBuffer copy = new TextBuffer();
+    copy.P(source.K());
+    return copy;
   }
 
 private TextBuffer statusBuffer = new TextBuffer();
