@@ -95,6 +95,21 @@ namespace PaymentGateway.Tests {
     }
 
     [Fact]
+    public void ItemTotalUnderTenCentsIsSent() {
+      using (var gw = new StandInGateway()) {
+        var req = Engines.Of<CreditCardRequest>(new nsoftware.InPay.Directpayment());
+        req.SetTimeout(10); req.SetUrl(gw.Url); req.SetUser("merchant"); req.SetPassword("secret");
+        var card = new CreditCard();
+        card.SetCardNumber("4111111111111111"); card.SetExpirationMonth(3); card.SetExpirationYear(2030);
+        req.SetCreditCard(card);
+        req.SetAmount("0.05"); req.SetInvoiceNumber("43");
+        req.GetItems().Add(new TransactionRecord("Pin", "P1", "0.05", 1));
+        req.Sale();
+        Assert.Equal("0.05", gw.LastRequest["ITEMAMT"]);
+      }
+    }
+
+    [Fact]
     public void SaleWithoutAmountIsRefusedBeforeSending() {
       var ex = Assert.Throws<GatewayException>(() => Sale("http://127.0.0.1:9/", ""));
       Assert.Equal(2203, ex.T());
