@@ -110,6 +110,15 @@ namespace PaymentGateway.Tests {
     }
 
     [Fact]
+    public void ClonedPaymentItemLeavesTheOriginal() {
+      var item = new nsoftware.InPay.PayPalPaymentItem { Name = "Pen", Amount = "1.50" };
+      var copy = (nsoftware.InPay.PayPalPaymentItem)item.Clone();
+      copy.Name = "Ink"; copy.Amount = "2.00";
+      Assert.Equal("Pen", item.Name);
+      Assert.Equal("1.50", item.Amount);
+    }
+
+    [Fact]
     public void SaleWithoutAmountIsRefusedBeforeSending() {
       var ex = Assert.Throws<GatewayException>(() => Sale("http://127.0.0.1:9/", ""));
       Assert.Equal(2203, ex.T());
