@@ -23,6 +23,16 @@ namespace PaymentGateway.Tests {
     }
 
     [Fact]
+    public void Level3KeepsLoadedSpecialFields() {
+      var level3 = new Level3();
+      var core = Engines.Of<Level3Transaction>(level3);
+      string xml = "<Level3Aggregate><LineItem><Name>Widget</Name><Quantity>1</Quantity><Taxable>False</Taxable></LineItem>"
+        + "<SpecialFields><_PO>77</_PO></SpecialFields></Level3Aggregate>";
+      core.LoadFromXml(xml);
+      Assert.Equal(xml, core.ToXml());
+    }
+
+    [Fact]
     public void Level3RefusesBadItemIndexAndTooManyItems() {
       var level3 = new Level3();
       var core = Engines.Of<Level3Transaction>(level3);
