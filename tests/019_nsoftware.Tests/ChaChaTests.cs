@@ -59,3 +59,39 @@ public class ChaChaComponentTests {
     }
   }
 }
+
+// ChaCha engine settings: the AdditionalAuthData and AuthTag settings read back as hex.
+public class ChaChaAeadSettingsTests {
+  private static byte[] Hex(string s) { byte[] r = new byte[s.Length / 2]; for (int i = 0; i < r.Length; i++) r[i] = Convert.ToByte(s.Substring(2 * i, 2), 16); return r; }
+
+  [Fact]
+  public void NewAdditionalDataReplacesOneReadBeforeAsSetting() {
+    // RFC 8439 section 2.8.2, as in ChaChaComponentTests; another AAD is set and read back first.
+    var engine = new ChaChaEngine(null, new object());
+    byte[] key = new byte[32];
+    for (int i = 0; i < 32; i++) key[i] = (byte)(0x80 + i);
+    engine.SetKey(key);
+    engine.SetIV(Hex("070000004041424344454647"));
+    engine.SetUseAEAD(true);
+    engine.SetAdditionalAuthData(Hex("0102"));
+    Assert.Equal("0102", engine.Config("AdditionalAuthData"));
+    engine.SetAdditionalAuthData(Hex("50515253C0C1C2C3C4C5C6C7"));
+    engine.SetInputMessage(Encoding.ASCII.GetBytes("Ladies and Gentlemen of the class of '99: If I could offer you only one tip for the future, sunscreen would be it."));
+    engine.Encrypt();
+    Assert.Equal("1AE10B594F09E26A7E902ECBD0600691", BitConverter.ToString(engine.GetAuthTag()).Replace("-", ""));
+  }
+
+  [Fact]
+  public void AuthTagSettingFollowsEachEncryption() {
+    var engine = new ChaChaEngine(null, new object());
+    engine.SetKey(new byte[32]);
+    engine.SetIV(new byte[12]);
+    engine.SetUseAEAD(true);
+    engine.SetInputMessage(Encoding.ASCII.GetBytes("first"));
+    engine.Encrypt();
+    Assert.Equal(BitConverter.ToString(engine.GetAuthTag()).Replace("-", ""), engine.Config("AuthTag"), true);
+    engine.SetInputMessage(Encoding.ASCII.GetBytes("second"));
+    engine.Encrypt();
+    Assert.Equal(BitConverter.ToString(engine.GetAuthTag()).Replace("-", ""), engine.Config("AuthTag"), true);
+  }
+}
