@@ -268,7 +268,11 @@ internal sealed class EncryptedDataGenerator : DecryptionListenerBase
   private void GenerateSymmetricKey(string algorithm, ByteBuffer2 key)
   {
     int size = 0;
-    if ((PipeBase.NameEquals(algorithm, "3DES")) || (PipeBase.NameEquals(algorithm, "AES128")))
+    if (PipeBase.NameEquals(algorithm, "3DES"))
+    {
+      size = 192;
+    }
+    else if (PipeBase.NameEquals(algorithm, "AES128"))
     {
       size = 128;
     }
