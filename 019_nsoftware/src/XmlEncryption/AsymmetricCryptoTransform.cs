@@ -958,7 +958,11 @@ namespace XmlEncryption {
           try {
             outputStream = new ArchiveOutputStream(outputFile.xw());
           } catch (System.IO.FileNotFoundException e) {
+            CloseStreams();
             throw new ArchiveException(306, "An I/O exception has occurred: " + ArchiveException.k(e));
+          } catch (System.Exception) {
+            CloseStreams();
+            throw;
           }
         } else {
           // With neither an output stream nor a file, results go to memory and are copied out in
