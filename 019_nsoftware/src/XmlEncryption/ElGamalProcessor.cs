@@ -429,7 +429,12 @@ internal sealed class ElGamalProcessor : Constants
                this.outputStream = new ArchiveOutputStream(this.outputFile.GetText());
             }
             catch(System.IO.FileNotFoundException fnf) {
+               this.CloseStreams();
                throw new ArchiveException(306, "An I/O exception has occurred: " + ArchiveException.convertExceptionMessage(fnf));
+            }
+            catch(System.Exception) {
+               this.CloseStreams();
+               throw;
             }
          }
          else {
