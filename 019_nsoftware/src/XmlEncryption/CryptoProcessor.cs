@@ -750,7 +750,13 @@ namespace XmlEncryption {
                     }
                     catch (System.IO.FileNotFoundException ioe)
                     {
+                        CloseStreams();
                         throw new ArchiveException(306, "An I/O exception has occurred: " + ArchiveException.k(ioe));
+                    }
+                    catch (System.Exception)
+                    {
+                        CloseStreams();
+                        throw;
                     }
                 }
                 else
