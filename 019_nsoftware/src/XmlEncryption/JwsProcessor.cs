@@ -275,7 +275,11 @@ internal sealed class JwsProcessor : Constants{
 				try {
 					outputStream = new ArchiveOutputStream(outputPath.xw());
 				} catch (System.IO.FileNotFoundException ae) {
+					CleanupStreams();
 					throw new ArchiveException(306, "An I/O exception has occurred: " + ArchiveException.k(ae));
+				} catch (System.Exception) {
+					CleanupStreams();
+					throw;
 				}
 			} else {
 				outputStream = new MemoryOutputStream();
