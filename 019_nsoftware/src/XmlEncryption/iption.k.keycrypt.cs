@@ -434,7 +434,13 @@ namespace XmlEncryption
 					}
 					catch (System.IO.FileNotFoundException ex)
 					{
+						CloseStreams();
 						throw new ArchiveException(306, "An I/O exception has occurred: " + ArchiveException.k(ex));
+					}
+					catch (System.Exception)
+					{
+						CloseStreams();
+						throw;
 					}
 				}
 				else
