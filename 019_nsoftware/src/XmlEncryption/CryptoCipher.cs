@@ -594,7 +594,11 @@ internal class CryptoCipher : CharsetProvider {
 				try {
 					outputStream = new FileWriteStream(outputFileName.c());
 				} catch (FileNotFoundException ex) {
+					CloseStreams();
 					throw new EngineException(306, "An I/O exception has occurred: " + EngineException.c(ex));
+				} catch (Exception) {
+					CloseStreams();
+					throw;
 				}
 			} else {
 				outputStream = new MemoryWriteStream();
