@@ -192,7 +192,7 @@ namespace XmlEncryption {
       if (outputStream == null) {
         outputMessage = new byte[0];
         try { outputStream = outputFile.Length > 0 ? (StreamAdapter)new FileWriteStream(outputFile) : new MemoryWriteStream(); }
-        catch (IOException ex) { throw new EngineException(ex, 306, "An I/O exception occurred: " + ex.Message); }
+        catch (IOException ex) { CloseStreams(ownsInput, false); throw new EngineException(ex, 306, "An I/O exception occurred: " + ex.Message); }
       }
     }
 
