@@ -95,3 +95,33 @@ public class ChaChaAeadSettingsTests {
     Assert.Equal(BitConverter.ToString(engine.GetAuthTag()).Replace("-", ""), engine.Config("AuthTag"), true);
   }
 }
+
+// ChaCha engine with files: an output file that cannot be created leaves no input file open for the next run.
+public class ChaChaFileTests {
+  [Fact]
+  public void NextRunReadsTheNewInputFileAfterAnOutputFailure() {
+    string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "chacha019_" + Guid.NewGuid().ToString("N"));
+    System.IO.Directory.CreateDirectory(dir);
+    try {
+      string first = System.IO.Path.Combine(dir, "first.txt"), second = System.IO.Path.Combine(dir, "second.txt");
+      System.IO.File.WriteAllText(first, "first input");
+      System.IO.File.WriteAllText(second, "second input");
+      var engine = new ChaChaEngine(null, new object());
+      engine.SetKey(new byte[32]);
+      engine.SetIV(new byte[12]);
+      engine.SetInputFile(first);
+      engine.SetOutputFile(System.IO.Path.Combine(dir, "missing", "out.bin"));
+      Assert.ThrowsAny<Exception>(() => engine.Encrypt());
+
+      engine.SetInputFile(second);
+      engine.SetOutputFile("");
+      engine.Encrypt();
+      engine.SetInputFile("");
+      engine.SetInputMessage(engine.GetOutputMessage());
+      engine.Decrypt();
+      Assert.Equal("second input", Encoding.ASCII.GetString(engine.GetOutputMessage()));
+    } finally {
+      System.IO.Directory.Delete(dir, true);
+    }
+  }
+}
