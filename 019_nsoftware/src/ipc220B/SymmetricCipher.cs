@@ -306,6 +306,7 @@ internal class SymmetricCipher: jAQ {
   }
 
   public void SetAdditionalAuthData(byte[] value) {
+    mAdditionalAuthDataStr.a();
     mAdditionalAuthData.p(value);
   }
 
@@ -603,7 +604,11 @@ internal class SymmetricCipher: jAQ {
         try {
           mOutputStream = new QEX(mOutputFile.Q());
         } catch (System.IO.FileNotFoundException e) {
+          CloseFiles();
           throw new jAv(306, "An I/O exception has occurred: " + jAv.d(e));
+        } catch (Exception) {
+          CloseFiles();
+          throw;
         }
       } else {
         mOutputStream = new QEA();
@@ -978,6 +983,7 @@ internal class SymmetricCipher: jAQ {
       // to the output when IncludeAuthTag is set.
       if (isAEAD && encrypt) {
         mAuthTag.a();
+        mAuthTagStr.a();
         byte[] authTag = ((jmX) mCryptoTransform).wb();
         if (mIncludeAuthTag) {
           mOutputBuffer.U(authTag);
