@@ -514,7 +514,9 @@ namespace ipc220B {
         /// </summary>
         public int Process(byte[] data, int offset, int count) {
             int position = offset;
-            buffer.p(data, count);
+            byte[] input = new byte[count];
+            System.Array.Copy(data, offset, input, 0, count);
+            buffer.p(input, count);
             while (pending > 0 && count > 0) {
                 int available = buffer.L() - consumed;
                 if (pending <= available) {
