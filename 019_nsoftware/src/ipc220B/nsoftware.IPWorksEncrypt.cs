@@ -16,6 +16,8 @@ namespace ipc220B {
             output.iA(144);
             // An empty dictionary is marked by -1 in every slot; 69019 is the table size used for
             // both probing and wraparound.
+            int[] HashKeys = new int[69019];
+            int[] HashCodes = new int[69019];
             for (int i = 0; i < 69019; i++) {
                 HashKeys[i] = -1;
             }
