@@ -475,6 +475,7 @@ namespace XmlEncryption {
       // Switching from text to binary data clears the attachment fields and the type, so the
       // deduction below runs on the new bytes.
       if (TextContent.Length != 0) {
+        TextContent = "";
         SetName("");
         SetDisposition("");
         AssignFileName("");
