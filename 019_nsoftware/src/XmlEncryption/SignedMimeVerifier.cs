@@ -1033,9 +1033,9 @@ namespace XmlEncryption
         CertificateRef vz;
 
         // Look in the certificates bundled in the SignerCertificates parameter
-        SignedMimeVerifier.Log(this.logger, 1, "VERIFY", "Attempting to find a matching certificate in SignerCerts. SignerCerts count: " + this.signerCerts.Count);
+        SignedMimeVerifier.Log(this.logger, 1, "VERIFY", "Attempting to find a matching certificate in SignerCerts. SignerCerts count: " + ((this.signerCerts == null) ? 0 : this.signerCerts.Count));
         vz = FindCertificate(szIssuer, szSerialNum, decodedSignerInfoKeyId, this.signerCerts, true, this.logger,y);
-        if ((vz == null) && (this.signerCerts.Count == 0))
+        if ((vz == null) && ((this.signerCerts == null) || (this.signerCerts.Count == 0)))
         {
           SignedMimeVerifier.Log(this.logger, 1, "VERIFY", "Attempting to find a matching certificate in signature (" + KeyFormatter.PS(szIssuer) + ")");
           vz = FindCertificate(szIssuer, szSerialNum, decodedSignerInfoKeyId, this.embeddedCerts, false, this.logger, y);
