@@ -885,11 +885,11 @@ namespace lorrezo{
         byte[] signerSubjectKeyId = signInfo.subjectKeyIdentifier.value;
         EIPWorksEncryptError[] dataEx = new EIPWorksEncryptError[1];
 
-        debugLog(fDebugger, "VERIFY", 1, "Attempting to find a matching certificate in SignerCerts. SignerCerts count: " + fSignerCerts.Count.ToString());
+        debugLog(fDebugger, "VERIFY", 1, "Attempting to find a matching certificate in SignerCerts. SignerCerts count: " + ((fSignerCerts == null) ? 0 : fSignerCerts.Count).ToString());
         PKCertificate signer = matchCertificate(signerIssuerX500Principal, signerSerialNumber, signerSubjectKeyId, fSignerCerts, true, fDebugger, dataEx);
 			  // Embedded certificates are searched only when SignerCerts is empty. A non-empty
 			  // SignerCerts with no match never falls back to them.
-			  if (signer == null && fSignerCerts.Count == 0) {
+			  if (signer == null && (fSignerCerts == null || fSignerCerts.Count == 0)) {
 				  // look in certificates
           debugLog(fDebugger, "VERIFY", 1, "Attempting to find a matching certificate in signature (" +
             CertificateUtil.RFC1779Encode(signerIssuerX500Principal) + ")");
