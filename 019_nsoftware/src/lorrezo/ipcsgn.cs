@@ -933,6 +933,8 @@ namespace lorrezo {
 				hmac.V(data);
 				if (this.hmacKey.B() > 0) {
 					hmac.J(this.hmacKey.e());
+				} else {
+					throw new oeJ(604, "Failed to verify signature: no HMAC key specified.");
 				}
 
 				hmac.I();
