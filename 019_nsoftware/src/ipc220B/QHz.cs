@@ -515,6 +515,8 @@ namespace ipc220B
                 hmac.Q(data);
                 if (rawSignatureKey.U() > 0)
                     hmac.B(rawSignatureKey.p());
+                else
+                    throw new jAv(604, "Failed to verify signature: no HMAC key specified.");
 
                 hmac.e();
 
