@@ -49,6 +49,8 @@ namespace ipc220B {
                 // An empty HMAC key is never passed on.
                 if (hmacKey.U() > 0) {
                     hmac.B(hmacKey.p());
+                } else {
+                    throw new jAv(602, "HMAC key is not set.");
                 }
                 hmac.e();
                 signatureValue.W(jAU.ou(jAU.Q(hmac.p(), false)));
