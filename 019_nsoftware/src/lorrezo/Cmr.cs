@@ -142,6 +142,10 @@ namespace lorrezo
 				{
 					hmac.J(hmacKey.e());
 				}
+				else
+				{
+					throw new oeJ(602, "HMAC key is not set.");
+				}
 				hmac.I();
 				signatureValue.I(oeu.al(oeu.a(hmac.Q(), false)));
 			}
