@@ -127,6 +127,10 @@ namespace XmlEncryption
 				{
 					hmac.p(hmacKey.m());
 				}
+				else
+				{
+					throw new ArchiveException(602, "HMAC key is not set.");
+				}
 				hmac.m();
 				signatureValue.v(StringUtils.nK(StringUtils.H(hmac.d(), false)));
 			}
