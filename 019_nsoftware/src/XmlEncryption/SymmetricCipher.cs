@@ -765,6 +765,7 @@ internal class SymmetricCipher : Constants {
                 try {
                     outputStream = new ArchiveOutputStream(this.outputFileName.xw());
                 } catch (FileNotFoundException e) {
+                    CloseStreams();
                     throw new ArchiveException(306, "An I/O exception has occurred: " + ArchiveException.k(e));
                 }
             } else {
