@@ -208,6 +208,7 @@ internal sealed class JwsProcessor2 : CharsetProvider {
 		    	try {
 					outputStream = new FileWriteStream(outputFile.GetString());
 		    	} catch (FileNotFoundException e) {
+		      		CloseStreams();
 		      		throw new EngineException(306, "An I/O exception has occurred: " + EngineException.GetMessage(e));
 		    	}
 			} else {
