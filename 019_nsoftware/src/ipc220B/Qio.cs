@@ -426,6 +426,7 @@ namespace ipc220B
 					}
 					catch (System.IO.FileNotFoundException ex)
 					{
+						CloseStreams();
 						throw new jAv(306, "An I/O exception has occurred: " + jAv.d(ex));
 					}
 				}
