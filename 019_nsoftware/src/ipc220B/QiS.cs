@@ -811,6 +811,7 @@ namespace ipc220B {
 						return;
 					}
 					catch (FileNotFoundException exception) {
+						CloseStreams();
 						throw new jAv(306, "An I/O exception has occurred: " + jAv.d(exception));
 					}
 				}
