@@ -44,4 +44,15 @@ public class XmlSigComponentTests {
       Assert.Equal(606, Assert.Throws<EngineException>(() => engine.Verify()).Code);
     }
   }
+
+  [Fact]
+  public void HmacSigningWithoutAKeyIsRefused() {
+    using (var sig = new XMLSig()) {
+      var engine = (SignatureEngine)typeof(XMLSig).GetField("obj", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sig);
+      sig.InputXML = "<order id=\"7\"><item>Widget</item></order>";
+      sig.SigningAlgorithm = "HMAC-SHA1";
+      // With no HMACKey the value would be an HMAC under an empty key, which anyone can compute.
+      Assert.Throws<EngineException>(() => engine.Sign());
+    }
+  }
 }
