@@ -5,8 +5,7 @@ namespace ipc220B {
     /// </summary>
     internal sealed class LzwCodec {
         /// <summary>
-        /// The hash tables are static and shared, so two compressions running at the same time
-        /// corrupt each other's dictionaries.
+        /// Each call builds its own hash tables, so compressions running at the same time stay apart.
         /// </summary>
         public static async System.Threading.Tasks.Task CompressAsync(jUN input, jUN output, jjW progress, long total) {
             // The first two bytes are the magic number; the third announces block mode (128) with
