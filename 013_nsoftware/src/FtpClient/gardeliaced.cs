@@ -977,7 +977,7 @@ namespace FtpClient {
 		// A line with no name is a folded continuation and joins the previous header; with
 		// maxHeaders set, continuations still join while Count is at most maxHeaders, but new
 		// headers stop at Count == maxHeaders.
-		if (name.Length == 0 && (maxHeaders == -1 || !(headers.Count > maxHeaders))) {
+		if (name.Length == 0 && headers.Count > 0 && (maxHeaders == -1 || !(headers.Count > maxHeaders))) {
 			// Assumes a named header came first; a continuation as the very first line has no
 			// previous header to join.
 			TokenBuilder last = (TokenBuilder) CollectionHelper.Last(headers);
