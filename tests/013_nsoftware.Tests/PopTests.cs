@@ -33,6 +33,20 @@ public class PopTests {
 		}
 	}
 
+	// With MaxHeaders=0 no header is kept, so a folded line has no header to join.
+	[Fact]
+	public void A_folded_header_with_MaxHeaders_0_still_retrieves_the_message() {
+		using (Peer peer = new Peer((p, r, s) => Dialogue(p, r, s, "+OK\r\n", "+OK\r\n", "+OK 1 60\r\n",
+			"+OK\r\nSubject: Hi\r\n there\r\n\r\nline one\r\n.\r\n", "+OK bye\r\n"))) {
+			Pop3Session2 engine = EngineOf(peer, "p");
+			engine.Config("MaxHeaders=0");
+			engine.Connect();
+			engine.Retrieve();
+			Assert.Equal("line one\r\n", engine.GetMessageText());
+			engine.Disconnect();
+		}
+	}
+
 	[Fact]
 	public void A_rejected_password_is_a_protocol_error() {
 		using (Peer peer = new Peer((p, r, s) => Dialogue(p, r, s, "+OK\r\n", "-ERR bad login\r\n"))) {
