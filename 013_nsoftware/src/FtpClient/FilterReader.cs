@@ -60,7 +60,7 @@ internal sealed class FilterReader {
     bool dnAttributes = index >= 0;
     if (dnAttributes) {
       type = StringUtil.Dx(attribute, 0, index);
-      rule = StringUtil.SJ(attribute, index+4);
+      rule = attribute.Length > index+4 ? StringUtil.SJ(attribute, index+4) : "";
     } else {
       index = attribute.IndexOf(":", StringComparison.Ordinal);
       if (index > -1) {
