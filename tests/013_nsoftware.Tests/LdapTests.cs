@@ -24,12 +24,18 @@ public class LdapTests {
 	static byte[] Message(int id, byte[] op) => Tlv(0x30, Tlv(2, new[] { (byte) id }), op);
 	static byte[] Result(int op, int code) => Tlv(op, Tlv(10, new[] { (byte) code }), Str(""), Str(""));
 
-	// Reads one LDAP message and returns its operation tag.
-	static int ReadRequest(Peer p, Stream s) {
+	// Reads one LDAP message and returns its content.
+	static byte[] ReadBody(Stream s) {
 		int tag = s.ReadByte(), length = s.ReadByte();
 		if (length > 0x80) for (int n = length - 0x80, k = length = 0; k < n; k++) length = length << 8 | s.ReadByte();
 		byte[] body = new byte[length];
 		for (int done = 0; done < length; ) done += s.Read(body, done, length - done);
+		return body;
+	}
+
+	// Reads one LDAP message and returns its operation tag.
+	static int ReadRequest(Peer p, Stream s) {
+		byte[] body = ReadBody(s);
 		int op = body[body[1] + 2];
 		p.Seen.Append(op).Append(' ');
 		return op;
@@ -52,6 +58,32 @@ public class LdapTests {
 			peer.Dispose();
 			Assert.Equal("96 99 ", peer.Seen.ToString());
 		}
+	}
+
+	// Binds, then answers one search with an entry and returns the search request as sent.
+	static string Search(System.Action<LdapSession> setup) {
+		byte[] request = null;
+		using (Peer peer = new Peer((p, r, s) => {
+			ReadRequest(p, s);
+			Peer.Write(s, Message(1, Result(0x61, 0)));
+			request = ReadBody(s);
+			Peer.Write(s, Message(2, Tlv(0x64, Str("cn=ann,dc=test"), Tlv(0x30, Tlv(0x30, Str("mail"), Tlv(0x31, Str("ann@example.test")))))));
+			Peer.Write(s, Message(2, Result(0x65, 0)));
+		})) {
+			LdapSession engine = EngineOf(peer);
+			engine.BindRequest();
+			setup(engine);
+			Assert.Equal("ann@example.test", engine.GetAttributeValue("mail"));
+			peer.Dispose();
+			return System.BitConverter.ToString(request);
+		}
+	}
+
+	// SearchRequest: scope, derefAliases (ENUMERATED), sizeLimit (INTEGER), timeLimit.
+	[Fact]
+	public void A_search_sends_the_deref_policy_before_the_size_limit() {
+		string sent = Search(engine => { engine.SetSizeLimit(5); engine.SetDerefPolicy(3); engine.SetSearchFilter("cn=ann"); });
+		Assert.Contains("-0A-01-03-02-01-05-02-01-00-", sent);
 	}
 
 	[Fact]
