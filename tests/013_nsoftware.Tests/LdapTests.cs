@@ -87,6 +87,12 @@ public class LdapTests {
 	}
 
 	[Fact]
+	public void An_extensible_match_with_only_the_dn_flag_is_sent() {
+		string sent = Search(engine => engine.SetSearchFilter("(cn:dn:=ann)"));
+		Assert.Contains("-82-02-63-6E-83-03-61-6E-6E-84-01-", sent);
+	}
+
+	[Fact]
 	public void A_refused_bind_gives_the_server_result_code() {
 		using (Peer peer = new Peer((p, r, s) => { ReadRequest(p, s); Peer.Write(s, Message(1, Result(0x61, 49))); })) {
 			LdapSession engine = EngineOf(peer);
