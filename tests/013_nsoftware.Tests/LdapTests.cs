@@ -92,6 +92,26 @@ public class LdapTests {
 		Assert.Contains("-82-02-63-6E-83-03-61-6E-6E-84-01-", sent);
 	}
 
+	// ModifyDNRequest: entry, newrdn, deleteoldrdn as the DeleteOldRDN setting has it.
+	[Fact]
+	public void A_rename_keeps_the_old_rdn_when_asked() {
+		byte[] request = null;
+		using (Peer peer = new Peer((p, r, s) => {
+			ReadRequest(p, s);
+			Peer.Write(s, Message(1, Result(0x61, 0)));
+			request = ReadBody(s);
+			Peer.Write(s, Message(2, Result(0x6D, 0)));
+		})) {
+			LdapSession engine = EngineOf(peer);
+			engine.BindRequest();
+			engine.SetDeleteOldRdn(false);
+			engine.ModifyRdn("cn=bob");
+			Assert.Equal(0, engine.GetResultCode());
+			peer.Dispose();
+			Assert.EndsWith("-63-6E-3D-62-6F-62-01-01-00", System.BitConverter.ToString(request));
+		}
+	}
+
 	[Fact]
 	public void A_refused_bind_gives_the_server_result_code() {
 		using (Peer peer = new Peer((p, r, s) => { ReadRequest(p, s); Peer.Write(s, Message(1, Result(0x61, 49))); })) {
