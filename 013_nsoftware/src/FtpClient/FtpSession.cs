@@ -918,7 +918,7 @@ namespace FtpClient {
                         }
                     }
                 } else {
-                    if (code[0] != base.a[0] || code[1] != base.a[1] || code[2] != base.a[2] || (base.a[3] != (char)0 && code[3] != base.a[3])) {
+                    if (base.a.Length < 3 || code[0] != base.a[0] || code[1] != base.a[1] || code[2] != base.a[2] || (base.a.Length > 3 && base.a[3] != (char)0 && code[3] != base.a[3])) {
                         multilineResponse = multilineResponse + base.a + "\r\n";
                         continue;
                     }
@@ -1039,7 +1039,7 @@ namespace FtpClient {
             if (dot > 0) {
                 string fraction = ByteArrayHelper.SJ(time, dot + 1);
                 try {
-                    milliseconds = (int)ByteArrayHelper.PM(fraction);
+                    milliseconds = (int)ByteArrayHelper.PM(fraction.PadRight(3, '0').Substring(0, 3));
                 }
                 catch (System.Exception) {
                 }
@@ -1927,7 +1927,7 @@ namespace FtpClient {
                         int dot = time.IndexOf(".", System.StringComparison.Ordinal);
                         int fraction = 0;
                         if (dot > 0) {
-                            fraction = int.Parse(ByteArrayHelper.SJ(time, dot + 1));
+                            fraction = int.Parse(ByteArrayHelper.SJ(time, dot + 1).PadRight(3, '0').Substring(0, 3));
                             time = ByteArrayHelper.Dx(time, 0, dot);
                         }
                         // pDateTime is valid
