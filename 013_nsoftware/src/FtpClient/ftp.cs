@@ -381,6 +381,7 @@ namespace FtpClient {
         }
         public void ParseFileInfo(string c) {
             ElementReader e = new ElementReader(c, " ;");
+            fileTime = "";
             // Values are matched to field names by position; extra values or extra names are
             // ignored.
             for (int f = 0; f < fieldNames.Length && e.X(); f++) {
