@@ -70,6 +70,21 @@ public class FtpTests {
 		File.Delete(local);
 	}
 
+	// With DirEntryFormat each listing line gives its own time, not the times of earlier lines.
+	[Fact]
+	public void A_dir_entry_format_gives_each_line_its_own_time() {
+		using (Peer peer = new Peer((p, r, s) => Serve(p, r, s, new Dictionary<string, string>()))) {
+			Ftp ftp = new Ftp();
+			var times = new List<string>();
+			ftp.OnDirList += (o, e) => times.Add(e.FileTime);
+			FtpSession engine = EngineOf(ftp, peer);
+			engine.Config("DirEntryFormat=perms links owner group filesize filetime filetime filetime filename");
+			engine.ListDetails();
+			engine.Disconnect();
+			Assert.Equal(new[] { "Jan 01 10:00", "Jan 01 10:00" }, times);
+		}
+	}
+
 	[Fact]
 	public void A_missing_remote_file_is_a_protocol_error() {
 		using (Peer peer = new Peer((p, r, s) => Serve(p, r, s, new Dictionary<string, string>()))) {
