@@ -169,9 +169,9 @@ namespace FtpClient {
 					break;
 				}
 			}
-			// Plain data left at the end of the read is delivered now (as are the bytes of a
-			// subnegotiation still open: the buffer is shared).
-			Flush();
+			// Plain data left at the end of the read is delivered now; the bytes of a
+			// subnegotiation still open stay in the buffer until it completes.
+			if (state != 3 && state != 4) Flush();
 		}
 
 		private void Flush() {
