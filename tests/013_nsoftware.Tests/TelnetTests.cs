@@ -40,6 +40,32 @@ public class TelnetTests {
 		Assert.Equal("login ok", data.ToString());
 	}
 
+	// A subnegotiation that arrives in two reads is one suboption, not data.
+	[Fact]
+	public void A_subnegotiation_split_across_reads_is_one_suboption() {
+		Telnet telnet = new Telnet();
+		ProtocolEngine engine = EngineOf(telnet);
+		List<string> seen = new List<string>();
+		StringBuilder data = new StringBuilder();
+		ManualResetEventSlim done = new ManualResetEventSlim();
+		telnet.OnSubOption += (s, e) => seen.Add("SB " + string.Join(",", e.SubOptionB));
+		telnet.OnDataIn += (s, e) => { data.Append(e.Text); if (data.ToString().EndsWith("ok")) done.Set(); };
+		using (Peer peer = new Peer((p, r, s) => {
+			Peer.Write(s, new byte[] { 255, 250, 24, 1 });
+			Thread.Sleep(500);
+			Peer.Write(s, new byte[] { 255, 240 });
+			Peer.Send(s, "ok");
+			s.Read(new byte[1], 0, 1);
+		})) {
+			engine.GP(peer.Port);
+			engine.r("127.0.0.1");
+			Assert.True(done.Wait(5000));
+			engine.nl();
+		}
+		Assert.Equal(new[] { "SB 24,1" }, seen);
+		Assert.Equal("ok", data.ToString());
+	}
+
 	[Fact]
 	public void A_broken_subnegotiation_is_reported_as_error_4001() {
 		Telnet telnet = new Telnet();
