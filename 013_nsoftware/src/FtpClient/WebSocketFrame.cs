@@ -242,6 +242,13 @@ namespace FtpClient {
         if (encodedData.Length - offset < 1) return offset;
         value = encodedData[offset++];
         payloadLength = 0;
+        // 0xFF 0x00 is the close frame, which has no payload.
+        if (value == 0)
+        {
+          opcode = OPCODE_CLOSE;
+          status = STATE_COMPLETE;
+          return offset;
+        }
         if (value != 0)
         {
           int i = offset;
@@ -252,15 +259,19 @@ namespace FtpClient {
             {
               throw new ProtocolException(4003, "Invalid data packet.");
             }
+            if (!getBit(value, 7))
+            {
+              break;
+            }
             if (i < encodedData.Length)
             {
               value = encodedData[i++];
             }
             else
             {
-              return offset;
+              return offset - 1;
             }
-          } while (getBit(value, 7));
+          } while (true);
           offset = i;
         }
         status = STATE_PAYLOAD;
@@ -288,7 +299,7 @@ namespace FtpClient {
             offset++;
           }
           payload = thePayload.V();
-          payloadLength = thePayload.T();
+          payloadLength = status == STATE_COMPLETE ? thePayload.T() : 0;
         }
       }
       return offset;
