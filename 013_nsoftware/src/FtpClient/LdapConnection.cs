@@ -212,7 +212,6 @@ namespace FtpClient
 		{
 			_NewRDN = newRdn;
 			_NewSuperior = "";
-			_DeleteOldRDN = true;
 			await ExecuteOperationAsync(5);
 		}
 
@@ -1567,7 +1566,12 @@ namespace FtpClient
 					}
 					else
 					{
-						if (c == '"')
+						if (c == '\\' && i + 1 < smallString.Length)
+						{
+							tag += c.ToString();
+							tag += smallString[++i].ToString();
+						}
+						else if (c == '"')
 						{
 							quotePreceded = true;
 							tag += c.ToString();
@@ -2219,11 +2223,11 @@ namespace FtpClient
 						int messageId = message.ReadIntegerAt(0);
 
 						// With IgnoreUnidentifiedPackets set, a message that does not match the
-						// pending ID, or arrives after that request completed, stops processing of
-						// the current receive pass.
+						// pending ID, or arrives after that request completed, is skipped and
+						// processing goes on with the next message of the receive pass.
 						if (_IgnoreUnidentified && aoy != null && (aoy.S() != messageId || aoy.e()))
 						{
-							return;
+							continue;
 						}
 
 						BerCodec response = message.ReadSubstreamAt(1);
