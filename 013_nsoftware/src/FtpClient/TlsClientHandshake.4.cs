@@ -40,6 +40,8 @@ internal sealed partial class TlsClientHandshake : IEncryptionStream {
 				Name = "SHA1";
 			} else if (Index == 1025) {
 				Name = "SHA256";
+			} else if (Index == 1281) {
+				Name = "SHA384";
 			} else if (Index == 1537) {
 				Name = "SHA512";
 			} else if (Index == 2052 || Index == 2057) {
