@@ -46,6 +46,18 @@ public class WebuploadTests {
 		File.Delete(file);
 	}
 
+	// Reset (the engine's Abort) clears the form, files included.
+	[Fact]
+	public void Reset_drops_the_files_added_before() {
+		Webupload upload = new Webupload();
+		HttpPostClient engine = EngineOf(upload);
+		engine.AddFormVar("title", "notes");
+		engine.AddFileVar("doc", "a.txt");
+		engine.Abort();
+		Assert.Equal(0, engine.FormVarCount());
+		Assert.Equal(0, engine.FileVarCount());
+	}
+
 	[Fact]
 	public void An_absent_file_fails_and_leaves_the_engine_free_for_the_next_action() {
 		HttpPostClient engine = EngineOf(new Webupload());
