@@ -120,4 +120,13 @@ public class LdapTests {
 			Assert.Equal(49, engine.GetResultCode());
 		}
 	}
+
+	[Fact]
+	public void SearchSizeLimit_and_SearchDerefAliases_go_to_their_own_settings() {
+		Ldap ldap = new Ldap { SearchSizeLimit = 5, SearchDerefAliases = LdapSearchDerefAliases.sdaAlways };
+		LdapSession engine = (LdapSession) typeof(Ldap).GetField("obj", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ldap);
+		Assert.Equal(5, engine.GetSizeLimit());
+		Assert.Equal(3, engine.GetDerefPolicy());
+		Assert.Equal(5, ldap.SearchSizeLimit);
+	}
 }
