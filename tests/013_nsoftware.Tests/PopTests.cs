@@ -54,4 +54,24 @@ public class PopTests {
 			Assert.Equal(171, ex.getCode());
 		}
 	}
+
+	// Runs each posted handler on a thread of its own and keeps what escapes it.
+	sealed class OtherThread : System.Threading.SynchronizationContext {
+		public System.Exception Escaped;
+		public override void Post(System.Threading.SendOrPostCallback d, object state) {
+			new System.Threading.Thread(() => { try { d(state); } catch (System.Exception e) { Escaped = e; } }).Start();
+		}
+	}
+
+	[Fact]
+	public void A_handler_error_through_InvokeThrough_reaches_the_Error_event() {
+		OtherThread context = new OtherThread();
+		Pop pop = new Pop { InvokeThrough = context };
+		string error = null;
+		pop.OnHeader += (s, e) => { throw new System.InvalidOperationException("no header"); };
+		pop.OnError += (s, e) => error = e.Description;
+		pop.FireHeader("Subject", "Hi");
+		Assert.Null(context.Escaped);
+		Assert.Contains("no header", error);
+	}
 }
