@@ -45,4 +45,10 @@ public class HtmlmailerTests {
 		EngineException2 e = Assert.Throws<EngineException2>(() => EngineOf(Peer.ClosedPort(), "<img src=\"" + missing + "\">").SendMessage());
 		Assert.Equal(303, e.getCode());
 	}
+
+	[Fact]
+	public void A_cloned_recipient_list_finds_its_own_recipient() {
+		MessageRecipientList copy = (MessageRecipientList) new Htmlmailer { SendTo = "bob@example.test" }.MessageRecipients.Clone();
+		Assert.Equal(0, copy.IndexOf(copy[0]));
+	}
 }
