@@ -125,7 +125,7 @@ namespace nsoftware.GardeLia{
 		public void AddRange(ArticleInfoList coll) {
 			// Adds clones, so the two lists never share items. On a read-only target, the first
 			// Add throws.
-			for(int i = 0;i < coll.Count;i++)
+			for(int i = 0, n = coll.Count;i < n;i++)
 				Add((ArticleInfo) coll[i].Clone());
 		}
 
