@@ -570,11 +570,13 @@ using FtpClient;
 			bool finished = false;
 
 			//this only posts - blocks simultaneous events
+			System.Exception handlerError = null;
 			invoker.Post(obj => {
 				try 
 				{
 					onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs}); 
 				}
+				catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 				finally 
 				{
 					// finished is set in finally, so a handler that throws still releases the
@@ -591,6 +593,7 @@ using FtpClient;
 				// loop never ends.
 				ThreadWaiter2.Wait(syncObj, 10);
 			}
+			if (handlerError != null) throw handlerError;
 		}
 	}
 
