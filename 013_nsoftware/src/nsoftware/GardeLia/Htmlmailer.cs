@@ -497,17 +497,19 @@ namespace nsoftware.GardeLia {
 		void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				invoker.Post(delegate(Object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(new Object[] { this, onEventArgs });
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						// Set in finally so the waiting loop ends even when the handler throws.
-						// The exception itself stays on the context's thread and never reaches the
+						// The exception itself is kept and rethrown below, so it reaches the
 						// catch blocks in the Fire methods.
 						finished = true;
 					}
 				}, null);
 				while (!finished) FtpClient.ThreadWaiter2.Wait(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		
