@@ -652,16 +652,19 @@ namespace nsoftware.GardeLia {
 				// below is what makes the event synchronous for the engine, which matters for
 				// events whose handler writes back into the args, such as Redirect and
 				// SSLServerAuthentication.
+				System.Exception handlerError = null;
 				invoker.Post(delegate (object obj) {
 					// DynamicInvoke wraps a handler exception in a TargetInvocationException on
-					// the context's thread, so it does not reach the catch block of the Fire
+					// the context's thread; it is kept and rethrown below to the catch block of the Fire
 					// method that called InvokeEvent.
 					try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs }); }
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally { finished = true; }
 				}, null);
 
 				while (!finished)
 					FtpClient.ThreadWaiter2.Wait(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
