@@ -698,11 +698,13 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
       lock (syncObj) {
         bool finished = false;
 #pragma warning disable CA2012
+        System.Exception handlerError = null;
         invoker.Post((obj) =>
           {
             try {
               onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
             }
+            catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
             finally {
               // Written on the invoker thread and read by the polling loop. Any change to how
               // finished is shared must keep this write visible to the waiting thread.
@@ -716,6 +718,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         while (!finished) {
           _ip.ThreadWaiter2.by(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 
