@@ -824,10 +824,11 @@ namespace nsoftware.GardeLia
                 bool finished = false;
                 // The anonymous delegate's own obj parameter hides the session field inside the
                 // callback. The state passed to it is null and is not used.
+                System.Exception handlerError = null;
                 invoker.Post (delegate(object obj) {
                     try {
                         onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
-                    } finally {
+                    } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
                         finished = true;
                     }
                 }, null);
@@ -839,6 +840,7 @@ namespace nsoftware.GardeLia
                 {
                     ThreadWaiter2.Wait(syncObj, 10);
                 }
+                if (handlerError != null) throw handlerError;
             }
         }
 
