@@ -527,10 +527,12 @@ RTKCheck();		}
 				// Post returns at once, so completion is tracked by the flag. The flag is set in
 				// finally, so the wait below ends even when the handler throws on the target
 				// thread.
+				System.Exception handlerError = null;
 				invoker.Post(delegate(object state) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally {	
 						finished = true;
 					}
@@ -540,6 +542,7 @@ RTKCheck();		}
 				while(!finished) {
 					FtpClient.ThreadWaiter2.Wait(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}	
 		}
 
