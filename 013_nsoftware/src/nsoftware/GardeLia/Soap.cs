@@ -568,15 +568,17 @@ return "GardeLia 2022 [Build 8648]";
 			lock (syncObj) {
 				bool finished = false;
 				// The posted callback sets finished in a finally block, so the wait below ends
-				// even when the handler throws. The exception itself stays on the target context
-				// and is not rethrown here.
-				invoker.Post(obj => { try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs }); } finally { finished = true; } }, null);
+				// even when the handler throws. The exception itself is kept and
+				// rethrown here.
+				System.Exception handlerError = null;
+				invoker.Post(obj => { try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs }); } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; } }, null);
 				// Polls in 10-unit steps while holding syncObj, so the calling thread blocks until
 				// the posted handler has run. If the target context never processes the post, this
 				// loop never exits.
 				while (!finished) {
 					ThreadWaiter2.by(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
