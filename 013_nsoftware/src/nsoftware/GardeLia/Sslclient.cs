@@ -448,10 +448,11 @@ namespace nsoftware.GardeLia {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				invoker.Post((obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						// This is set in finally, so the waiting loop ends even when the handler
 						// throws.
 						finished = true;
@@ -460,6 +461,7 @@ namespace nsoftware.GardeLia {
 				while (!finished) {
 					ThreadWaiter2.by(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
