@@ -542,16 +542,19 @@ namespace nsoftware.GardeLia
 		    bool finished = false;
 		    // The flag is set in a finally block, so the waiting thread is released even when the
 		    // handler throws. DynamicInvoke wraps that exception in a TargetInvocationException,
-		    // which is raised on the context thread, not here.
+		    // which is kept and rethrown here.
+		    System.Exception handlerError = null;
 		    invoker.Post(delegate(object obj) {
 		      try {
 		        onEventDelegate.DynamicInvoke(this, onEventArgs);
 		      }
+		      catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 		      finally { 
 		        finished = true;
 		      }
 		    }, null);
 		    while (!finished) { FtpClient.ThreadWaiter2.Wait(syncObj, 10); }
+		    if (handlerError != null) throw handlerError;
 		  }
 		}
 
