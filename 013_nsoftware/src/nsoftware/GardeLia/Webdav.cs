@@ -2311,13 +2311,14 @@ e._TextB = text;
 				bool finished = false;
 				// Post is asynchronous, so this call returns at once. The loop below is what turns
 				// it into a synchronous call.
+				System.Exception handlerError = null;
 				invoker.Post((obj) => {
 					try	{
 						// DynamicInvoke wraps any exception thrown by the handler in a
-						// TargetInvocationException. That exception is raised on the invoker's
-						// thread, not in the Fire method's catch block.
+						// TargetInvocationException. That exception is kept and rethrown
+						// below, into the Fire method's catch block.
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						finished = true;
 					}
 				},null);
@@ -2330,6 +2331,7 @@ e._TextB = text;
 				{
 					FtpClient.ThreadWaiter2.by(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
