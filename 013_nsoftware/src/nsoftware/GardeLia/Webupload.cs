@@ -645,13 +645,15 @@ namespace nsoftware.GardeLia {
       // fired.
       lock(syncObj) {
         bool finished = false;
+        System.Exception handlerError = null;
         invoker.Post(delegate(object obj) {
           try {
             onEventDelegate.DynamicInvoke(this, onEventArgs);
           }
+          catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
           finally {
             // Set in finally so the wait loop ends even when the handler throws. Such an exception
-            // is raised on the context's thread, not caught by the Fire method.
+            // is kept and rethrown below, so the Fire method catches it.
             finished = true;
           }
         }, null);
@@ -662,6 +664,7 @@ namespace nsoftware.GardeLia {
         while (!finished) {
           ThreadWaiter2.by(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
     #endregion
