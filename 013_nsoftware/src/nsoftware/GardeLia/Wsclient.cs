@@ -612,8 +612,8 @@ public class Wsclient : System.ComponentModel.Component, IWsclientSettings, ICom
 	/// <summary>
 	/// Runs a handler on the InvokeThrough context and blocks the calling thread until it returns.
 	/// Post queues the callback, then the loop polls the flag in 10 ms steps, so the event thread
-	/// never continues before the handler finishes. An exception thrown by the handler is raised on
-	/// the target context and does not come back to this thread.
+	/// never continues before the handler finishes. An exception thrown by the handler is kept and
+	/// rethrown on this thread.
 	/// </summary>
 	private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 		// Holding syncObj means only one marshalled event is in flight at a time. syncObj is the
@@ -621,10 +621,11 @@ public class Wsclient : System.ComponentModel.Component, IWsclientSettings, ICom
 		// that locks on it waits while a handler runs.
 		lock (this.syncObj) {
 			bool finished = false;
+			System.Exception handlerError = null;
 			this.invoker.Post(new SendOrPostCallback(obj => {
 				try {
 					onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
-				} finally {
+				} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 					// Set in finally so the wait loop below ends even when the handler throws.
 					// Without it the calling thread would wait forever.
 					finished = true;
@@ -633,6 +634,7 @@ public class Wsclient : System.ComponentModel.Component, IWsclientSettings, ICom
 
 			while(!finished)
 				ThreadWaiter2.Wait(syncObj, 10);
+			if (handlerError != null) throw handlerError;
 		}
 	}
 
