@@ -658,12 +658,14 @@ namespace nsoftware.GardeLia
 	  // until it has run.
 	  lock(syncObj) {
 		  // Set in a finally block, so the wait loop ends even when the handler throws. The
-		  // exception itself is lost to this thread, because Post runs the callback elsewhere.
+		  // exception itself is kept and rethrown on this thread after the wait.
 		  bool finished = false;
+		  System.Exception handlerError = null;
 		  invoker.Post(new SendOrPostCallback(delegate(object obj) {
 			  try {
 					onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs});
 				}
+				catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 				finally {
 					finished = true;
 				}
@@ -673,6 +675,7 @@ namespace nsoftware.GardeLia
 		  while (!finished) {
 			  ThreadWaiter2.by(syncObj, 10);
 		  }
+		  if (handlerError != null) throw handlerError;
 	  }
 	}
 
