@@ -620,12 +620,13 @@ namespace nsoftware.async.GardeLia {
 				bool finished = false;
 				// Post queues the callback on the target context and returns at once. The flag
 				// below is how completion is observed.
+				System.Exception handlerError = null;
 				invoker.Post(new SendOrPostCallback((object obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						// Set in finally so the wait loop also ends when the handler throws. That
-						// exception is raised on the target context, not here.
+						// exception is kept and rethrown here.
 						finished = true;
 					}
 				}), null);
@@ -634,6 +635,7 @@ namespace nsoftware.async.GardeLia {
 				while (!finished) {
 					FtpClient.ThreadWaiter.a(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
