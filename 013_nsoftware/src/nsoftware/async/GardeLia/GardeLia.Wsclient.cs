@@ -751,19 +751,21 @@ namespace nsoftware.async.GardeLia {
 		/// <summary>
 		/// Blocks the calling engine thread until the posted handler finishes, polling every 10 ms
 		/// while holding syncObj. finished is set in finally so the wait ends even when the handler
-		/// throws. That exception is raised on the context's thread, not here.
+		/// throws. That exception is kept and rethrown here.
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock(syncObj){
 				bool finished = false;
+				System.Exception handlerError = null;
 				invoker.Post(delegate(object obj) {
 					try { 
 						onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						finished = true;
 					}
 				}, null);
 				while(!finished) { FtpClient.ThreadWaiter.a(syncObj, 10); }
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
