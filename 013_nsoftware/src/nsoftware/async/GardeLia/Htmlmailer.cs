@@ -334,17 +334,19 @@ namespace nsoftware.@async.GardeLia {
         private void InvokeEvent(System.Delegate onEventDelegate, Object onEventArgs) {
             lock (syncObj) {
                 bool finished = false;
+                System.Exception handlerError = null;
                 invoker.Post(obj =>
                 {
                     try {
                         onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-                    } finally {
+                    } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
                         finished = true;
                     }
                 }, null);
                 while (!finished) {
                     FtpClient.ThreadWaiter.a(syncObj, 10);
                 }
+                if (handlerError != null) throw handlerError;
             }
         }
 
