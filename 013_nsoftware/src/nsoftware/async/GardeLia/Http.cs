@@ -790,12 +790,13 @@ namespace nsoftware.async.GardeLia {
 			// behind this one.
 			lock(syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				invoker.Post(delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						// Set in finally so a throwing handler still ends the wait. The exception
-						// itself surfaces on the target context, not here.
+						// itself is kept and rethrown here.
 						finished = true;
 					}
 				}, null);
@@ -806,6 +807,7 @@ namespace nsoftware.async.GardeLia {
 				{
 	 				ThreadWaiter.a(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
