@@ -1031,13 +1031,14 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
   private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
     lock (syncObj) {
       bool finished = false;
-      // Post is asynchronous, so an exception thrown by the handler is raised on the context
-      // thread. It does not reach the catch block in the calling Fire method. The finally block
+      // Post is asynchronous, so an exception thrown by the handler is kept and rethrown on this
+      // thread, into the catch block of the calling Fire method. The finally block
       // still sets finished, so the waiting loop exits even when the handler throws.
+      System.Exception handlerError = null;
       this.invoker.Post(delegate(object sendObj) {
         try {
           onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
-        } finally {
+        } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
           finished = true;
         }
       }, null);
@@ -1047,6 +1048,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       while (!finished) {
         ThreadWaiter.a(syncObj, 10);
       }
+      if (handlerError != null) throw handlerError;
     }
   }
   #region Property AcceptData
