@@ -1169,10 +1169,11 @@ using FtpClient;
 				// Post is asynchronous. The delegate runs later on the target context, so
 				// completion is signalled through the captured flag below rather than by Post
 				// returning.
+				System.Exception handlerError = null;
 				invoker.Post((object arg) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						// Set in finally so the wait loop ends even when the handler throws.
 						finished = true;
 					}
@@ -1183,6 +1184,7 @@ using FtpClient;
 				while (!finished) {
 					ThreadWaiter.a(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		
