@@ -1085,10 +1085,11 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 			bool finished = false;
 			// Post is asynchronous. The finished flag is this method's only signal that the
 			// handler ran.
+			System.Exception handlerError = null;
 			invoker.Post(delegate (object obj) {
 				try {
 					onEventDelegate.DynamicInvoke(this, onEventArgs);
-				} finally {
+				} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 					finished = true;
 				}
 			} , null );
@@ -1097,6 +1098,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 			while (!finished) {
 				ThreadWaiter.a(syncObj, 10);
 			}
+			if (handlerError != null) throw handlerError;
 		}
 	}
 
