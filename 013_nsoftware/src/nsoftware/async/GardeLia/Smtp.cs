@@ -487,9 +487,10 @@ namespace nsoftware.@async.GardeLia {
                   {
                     bool finished = false;
                     // The lambda sets finished in a finally block, so the wait below ends even
-                    // when the handler throws. A handler exception stays on the invoker's thread
-                    // and never reaches the catch block in the Fire method.
-                    invoker.Post((obj) => { try { onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs}); } finally { finished = true; } }, null);
+                    // when the handler throws. A handler exception is kept and rethrown
+                    // to the catch block in the Fire method.
+                    System.Exception handlerError = null;
+                    invoker.Post((obj) => { try { onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs}); } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; } }, null);
                     // This blocks the engine thread while holding syncObj, checking every 10 ms
                     // until the posted handler has run. That makes every event synchronous with
                     // the invoker's thread. If this were called on that thread itself, the posted
@@ -497,6 +498,7 @@ namespace nsoftware.@async.GardeLia {
                     // with SynchronizationContext.Current.
                     while (!finished)
                       FtpClient.ThreadWaiter.a(syncObj, 10);
+                    if (handlerError != null) throw handlerError;
                   }
                 }
         [DefaultValue(null)]
