@@ -2817,12 +2817,13 @@ namespace nsoftware.@async.GardeLia {
         bool finished = false;
         // The state argument is null, because the delegate captures the handler and args directly.
         // DynamicInvoke wraps handler exceptions in TargetInvocationException.
+        System.Exception handlerError = null;
         invoker.Post(delegate {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-          } finally {
+          } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
             // Set in finally so the waiting loop ends even when the handler throws. An exception
-            // thrown inside the posted delegate stays on the context thread and is not seen by the
+            // thrown inside the posted delegate is kept and rethrown below, to the
             // catch in the Fire method.
             finished = true;
           }
@@ -2833,6 +2834,7 @@ namespace nsoftware.@async.GardeLia {
         while (!finished) {
           FtpClient.ThreadWaiter.Wait(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       } // lock
     }
 
