@@ -669,7 +669,7 @@ namespace nsoftware.async.GardeLia {
 		/// Makes a marshaled event synchronous. The handler is posted to the target context, and
 		/// this thread polls every 10 ms until it has run. Changes the handler makes to the args
 		/// are therefore visible when the Fire* method continues. An exception thrown by the
-		/// handler is raised inside the posted delegate on the target context. It does not reach
+		/// handler is kept by the posted delegate and rethrown here, so it reaches
 		/// the Fire* method's catch; finally still ends the wait.
 		/// </summary>
 		private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
@@ -677,11 +677,13 @@ namespace nsoftware.async.GardeLia {
 			{
 				bool finished = false;
 
+				System.Exception handlerError = null;
 				this.invoker.Post(delegate(object obj) {
 					try
 					{
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally
 					{
 						finished = true;
@@ -692,6 +694,7 @@ namespace nsoftware.async.GardeLia {
 				{
 					FtpClient.ThreadWaiter.a(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
