@@ -597,21 +597,24 @@ namespace nsoftware.@async.GardeLia {
 			lock(syncObj)
 			{
 				bool finished = false;
+				System.Exception handlerError = null;
 				invoker.Post(delegate(object obj) 
 				{
 					try
 					{
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally
 					{
 						// Set in finally so the waiting loop exits even when the handler throws.
-						// Such an exception is raised on the invoker's thread, not rethrown to the
+						// Such an exception is kept and rethrown to the
 						// caller of InvokeEvent.
 						finished = true;
 					}
 				} , null);
 				while (!finished) ThreadWaiter.WaitOneNative(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}	
 		}
 	
