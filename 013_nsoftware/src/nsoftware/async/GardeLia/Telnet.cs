@@ -732,13 +732,14 @@ namespace nsoftware.@async.GardeLia {
       lock(syncObj) {
       bool finished = false;
 
+      System.Exception handlerError = null;
       invoker.Post(delegate(object obj) {
         try {
           onEventDelegate.DynamicInvoke(new Object[]{this, onEventArgs});
           
-        } finally {
+        } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
           // Set in finally so the waiting loop also ends when the handler throws. That exception
-          // stays on the context's thread and is not seen by the caller of InvokeEvent.
+          // is kept and rethrown to the caller of InvokeEvent.
           finished = true;
         }
       }, null);
@@ -749,6 +750,7 @@ namespace nsoftware.@async.GardeLia {
       while (!finished) { 
         ThreadWaiter.Wait(syncObj, 10); 
       }
+      if (handlerError != null) throw handlerError;
 
       }
     }
