@@ -799,13 +799,15 @@ namespace nsoftware.async.GardeLia {
             // has completed on the context.
             lock(syncObj) {
                 bool finished = false;
-                // An exception thrown by the handler is raised on the context's thread. It does
-                // not reach the catch in the calling Fire method, but finished is still set so the
+                // An exception thrown by the handler is kept and rethrown after the wait, so it
+                // reaches the catch in the calling Fire method; finished is still set so the
                 // wait loop ends.
+                System.Exception handlerError = null;
                 invoker.Post(delegate(object state) {
                     try {
                         onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
                     }
+                    catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
                     finally {
                         finished = true;
                     }
@@ -814,6 +816,7 @@ namespace nsoftware.async.GardeLia {
                 while (!finished) {
                     ThreadWaiter.a(syncObj, 10);
                 }
+                if (handlerError != null) throw handlerError;
             }
         }
 
