@@ -1362,12 +1362,13 @@ namespace nsoftware.@async.GardeLia{
 				bool finished = false;
 				// The parameter named obj shadows the session field inside this delegate and is
 				// unused.
+				System.Exception handlerError = null;
 				invoker.Post(delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						// Set in finally so the wait below ends even when the handler throws; that
-						// exception surfaces on the target context, not here.
+						// exception is kept and rethrown here.
 						finished = true;
 					}
 				}, null);
@@ -1376,6 +1377,7 @@ namespace nsoftware.@async.GardeLia{
 				while (!finished) {
 					FtpClient.ThreadWaiter.a(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
