@@ -819,14 +819,16 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 			{
 				bool finished = false;
 
-				// An exception thrown by the handler surfaces on the target context, not here. The
+				// An exception thrown by the handler is kept and rethrown here. The
 				// finally still sets finished, so the wait loop below always ends.
+				System.Exception handlerError = null;
 				invoker.Post(delegate(object obj) 
 					{ 
 						try
 						{
 							onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 						}
+						catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 						finally
 						{
 							finished = true;
@@ -839,6 +841,7 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 				{
 					ThreadWaiter.a(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
