@@ -1200,11 +1200,12 @@ namespace nsoftware.async.GardeLia {
 		public async Task Abort(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				// After Dispose the guards are disposed, so they are neither awaited nor released.
 				// Calls then proceed without mutual exclusion.
 				if (!disposed)
-					await AbortGuard.WaitAsync(cancellationToken);
+					{ await AbortGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.LoginAsync();
@@ -1217,7 +1218,7 @@ namespace nsoftware.async.GardeLia {
 				// Resetting the token here, not after the await, also covers the path where the
 				// awaited call throws.
 				obj.c(CancellationToken.None);
-				if (!disposed) AbortGuard.Release();
+				if (!disposed && acquired) AbortGuard.Release();
 			}
 		}
 		
@@ -1228,9 +1229,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Append(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await AppendGuard.WaitAsync(cancellationToken);
+					{ await AppendGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.QuitAsync();
@@ -1239,7 +1241,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) AppendGuard.Release();
+				if (!disposed && acquired) AppendGuard.Release();
 			}
 		}
 		
@@ -1250,9 +1252,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task ChangeRemotePath(string remotePath, CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await ChangeRemotePathGuard.WaitAsync(cancellationToken);
+					{ await ChangeRemotePathGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.ChangeDirectoryAsync(remotePath);
@@ -1261,7 +1264,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) ChangeRemotePathGuard.Release();
+				if (!disposed && acquired) ChangeRemotePathGuard.Release();
 			}
 		}
 		
@@ -1272,9 +1275,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task ChangeTransferMode(int transferMode, CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await ChangeTransferModeGuard.WaitAsync(cancellationToken);
+					{ await ChangeTransferModeGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.WaitForReplyAsync(transferMode);
@@ -1283,7 +1287,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) ChangeTransferModeGuard.Release();
+				if (!disposed && acquired) ChangeTransferModeGuard.Release();
 			}
 		}
 		
@@ -1298,9 +1302,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task<bool> CheckFileExists(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await CheckFileExistsGuard.WaitAsync(cancellationToken);
+					{ await CheckFileExistsGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				bool result = await obj.CheckConnectionAsync();
@@ -1310,7 +1315,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) CheckFileExistsGuard.Release();
+				if (!disposed && acquired) CheckFileExistsGuard.Release();
 			}
 		}
 
@@ -1344,9 +1349,10 @@ namespace nsoftware.async.GardeLia {
 			// The key check sits after the local answers, so those four queries work even when the
 			// check would throw.
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await ConfigGuard.WaitAsync(cancellationToken);
+					{ await ConfigGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				string result = await obj.k(configurationString);
@@ -1356,7 +1362,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) ConfigGuard.Release();
+				if (!disposed && acquired) ConfigGuard.Release();
 			}
 		}
 		
@@ -1367,9 +1373,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Connect(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await ConnectGuard.WaitAsync(cancellationToken);
+					{ await ConnectGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.LogoutAsync();
@@ -1378,7 +1385,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) ConnectGuard.Release();
+				if (!disposed && acquired) ConnectGuard.Release();
 			}
 		}
 		
@@ -1389,9 +1396,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task DeleteFile(string fileName, CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await DeleteFileGuard.WaitAsync(cancellationToken);
+					{ await DeleteFileGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.MakeDirectoryAsync(fileName);
@@ -1400,7 +1408,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) DeleteFileGuard.Release();
+				if (!disposed && acquired) DeleteFileGuard.Release();
 			}
 		}
 		
@@ -1411,9 +1419,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Disconnect(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await DisconnectGuard.WaitAsync(cancellationToken);
+					{ await DisconnectGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.xf();
@@ -1422,7 +1431,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) DisconnectGuard.Release();
+				if (!disposed && acquired) DisconnectGuard.Release();
 			}
 		}
 		
@@ -1433,9 +1442,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task DoEvents(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await DoEventsGuard.WaitAsync(cancellationToken);
+					{ await DoEventsGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.t();
@@ -1444,7 +1454,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) DoEventsGuard.Release();
+				if (!disposed && acquired) DoEventsGuard.Release();
 			}
 		}
 		
@@ -1455,9 +1465,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Download(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await DownloadGuard.WaitAsync(cancellationToken);
+					{ await DownloadGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.ListFilesAsync();
@@ -1466,7 +1477,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) DownloadGuard.Release();
+				if (!disposed && acquired) DownloadGuard.Release();
 			}
 		}
 		
@@ -1477,9 +1488,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Interrupt(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await InterruptGuard.WaitAsync(cancellationToken);
+					{ await InterruptGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.DisconnectAsync();
@@ -1488,7 +1500,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) InterruptGuard.Release();
+				if (!disposed && acquired) InterruptGuard.Release();
 			}
 		}
 		
@@ -1499,9 +1511,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task ListDirectory(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await ListDirectoryGuard.WaitAsync(cancellationToken);
+					{ await ListDirectoryGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.UploadAsync();
@@ -1510,7 +1523,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) ListDirectoryGuard.Release();
+				if (!disposed && acquired) ListDirectoryGuard.Release();
 			}
 		}
 		
@@ -1521,9 +1534,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task ListDirectoryLong(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await ListDirectoryLongGuard.WaitAsync(cancellationToken);
+					{ await ListDirectoryLongGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.DownloadAsync();
@@ -1532,7 +1546,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) ListDirectoryLongGuard.Release();
+				if (!disposed && acquired) ListDirectoryLongGuard.Release();
 			}
 		}
 		
@@ -1543,9 +1557,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Logoff(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await LogoffGuard.WaitAsync(cancellationToken);
+					{ await LogoffGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.AbortAsync();
@@ -1554,7 +1569,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) LogoffGuard.Release();
+				if (!disposed && acquired) LogoffGuard.Release();
 			}
 		}
 		
@@ -1565,9 +1580,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Logon(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await LogonGuard.WaitAsync(cancellationToken);
+					{ await LogonGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.ResumeTransferAsync();
@@ -1576,7 +1592,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) LogonGuard.Release();
+				if (!disposed && acquired) LogonGuard.Release();
 			}
 		}
 		
@@ -1587,9 +1603,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task MakeDirectory(string newDir, CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await MakeDirectoryGuard.WaitAsync(cancellationToken);
+					{ await MakeDirectoryGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.RenameFileAsync(newDir);
@@ -1598,7 +1615,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) MakeDirectoryGuard.Release();
+				if (!disposed && acquired) MakeDirectoryGuard.Release();
 			}
 		}
 		
@@ -1609,9 +1626,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task<long> QueryFileSize(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await QueryFileSizeGuard.WaitAsync(cancellationToken);
+					{ await QueryFileSizeGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				long result = await obj.GetFileSizeAsync();
@@ -1621,7 +1639,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) QueryFileSizeGuard.Release();
+				if (!disposed && acquired) QueryFileSizeGuard.Release();
 			}
 		}
 		
@@ -1632,9 +1650,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task<string> QueryFileTime(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await QueryFileTimeGuard.WaitAsync(cancellationToken);
+					{ await QueryFileTimeGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				string result = await obj.DownloadTextAsync();
@@ -1644,7 +1663,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) QueryFileTimeGuard.Release();
+				if (!disposed && acquired) QueryFileTimeGuard.Release();
 			}
 		}
 		
@@ -1655,9 +1674,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task<string> QueryRemotePath(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await QueryRemotePathGuard.WaitAsync(cancellationToken);
+					{ await QueryRemotePathGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				string result = await obj.ReadResponseAsync();
@@ -1667,7 +1687,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) QueryRemotePathGuard.Release();
+				if (!disposed && acquired) QueryRemotePathGuard.Release();
 			}
 		}
 		
@@ -1678,9 +1698,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task RemoveDirectory(string dirName, CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await RemoveDirectoryGuard.WaitAsync(cancellationToken);
+					{ await RemoveDirectoryGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.DeleteFileAsync(dirName);
@@ -1689,7 +1710,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) RemoveDirectoryGuard.Release();
+				if (!disposed && acquired) RemoveDirectoryGuard.Release();
 			}
 		}
 		
@@ -1700,9 +1721,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task RenameFile(string newName, CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await RenameFileGuard.WaitAsync(cancellationToken);
+					{ await RenameFileGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.RemoveDirectoryAsync(newName);
@@ -1711,7 +1733,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) RenameFileGuard.Release();
+				if (!disposed && acquired) RenameFileGuard.Release();
 			}
 		}
 		
@@ -1722,9 +1744,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Reset(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await ResetGuard.WaitAsync(cancellationToken);
+					{ await ResetGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.OnConnectedAsync();
@@ -1733,7 +1756,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) ResetGuard.Release();
+				if (!disposed && acquired) ResetGuard.Release();
 			}
 		}
 		
@@ -1744,9 +1767,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task SendCommand(string command, CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await SendCommandGuard.WaitAsync(cancellationToken);
+					{ await SendCommandGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.SetTransferTypeAsync(command);
@@ -1755,7 +1779,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) SendCommandGuard.Release();
+				if (!disposed && acquired) SendCommandGuard.Release();
 			}
 		}
 		
@@ -1770,9 +1794,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task SetDownloadStream(System.IO.Stream downloadStream, CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await SetDownloadStreamGuard.WaitAsync(cancellationToken);
+					{ await SetDownloadStreamGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.DownloadStreamAsync((FtpClient.StreamAdapter)downloadStream);
@@ -1781,7 +1806,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) SetDownloadStreamGuard.Release();
+				if (!disposed && acquired) SetDownloadStreamGuard.Release();
 			}
 		}
 		
@@ -1795,9 +1820,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task SetUploadStream(System.IO.Stream uploadStream, CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await SetUploadStreamGuard.WaitAsync(cancellationToken);
+					{ await SetUploadStreamGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.UploadStreamAsync((FtpClient.StreamAdapter)uploadStream);
@@ -1806,7 +1832,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) SetUploadStreamGuard.Release();
+				if (!disposed && acquired) SetUploadStreamGuard.Release();
 			}
 		}
 		
@@ -1817,9 +1843,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task StoreUnique(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await StoreUniqueGuard.WaitAsync(cancellationToken);
+					{ await StoreUniqueGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.NoopAsync();
@@ -1828,7 +1855,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) StoreUniqueGuard.Release();
+				if (!disposed && acquired) StoreUniqueGuard.Release();
 			}
 		}
 		
@@ -1839,9 +1866,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Upload(CancellationToken cancellationToken) {
 			RTKCheck();
 		
+			bool acquired = false;
 			try {
 				if (!disposed)
-					await UploadGuard.WaitAsync(cancellationToken);
+					{ await UploadGuard.WaitAsync(cancellationToken); acquired = true; }
 			
 				obj.c(cancellationToken);
 				await obj.GetFeaturesAsync();
@@ -1850,7 +1878,7 @@ namespace nsoftware.async.GardeLia {
 				throw new GardeLiaFtpException(ex1);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) UploadGuard.Release();
+				if (!disposed && acquired) UploadGuard.Release();
 			}
 		}
 	#endregion
