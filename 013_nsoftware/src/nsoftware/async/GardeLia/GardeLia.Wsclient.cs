@@ -1544,13 +1544,14 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task ChangeLineMode(bool lineMode, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await ChangeLineModeGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ChangeLineModeGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.StartListening(lineMode);
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) ChangeLineModeGuard.Release();
+				if (!disposed && acquired) ChangeLineModeGuard.Release();
 			}
 		}
 
@@ -1583,13 +1584,14 @@ namespace nsoftware.async.GardeLia {
 }
 			RTKCheck();
 			string ret;
+			bool acquired = false;
 			try{
-				if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				ret = await obj.k(configurationString);
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) ConfigGuard.Release();
+				if (!disposed && acquired) ConfigGuard.Release();
 			}
 			// Returned only if the engine call completed. Any failure has already thrown in the
 			// catch.
@@ -1603,15 +1605,16 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task Connect(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await ConnectGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ConnectGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				// Connect and ConnectTo use separate guards, so one of each can be in flight at
 				// the same time.
 				await obj.ProcessIncoming();
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) ConnectGuard.Release();
+				if (!disposed && acquired) ConnectGuard.Release();
 			}
 		}
 
@@ -1623,13 +1626,14 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task ConnectTo(string URL, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await ConnectToGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ConnectToGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.ConnectToUrl(URL);
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) ConnectToGuard.Release();
+				if (!disposed && acquired) ConnectToGuard.Release();
 			}
 		}
 
@@ -1641,13 +1645,14 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task Disconnect(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await DisconnectGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await DisconnectGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.Reconnect();
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) DisconnectGuard.Release();
+				if (!disposed && acquired) DisconnectGuard.Release();
 			}
 		}
 
@@ -1659,13 +1664,14 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task DoEvents(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await DoEventsGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await DoEventsGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.t();
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) DoEventsGuard.Release();
+				if (!disposed && acquired) DoEventsGuard.Release();
 			}
 		}
 
@@ -1677,14 +1683,15 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task Interrupt(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
 				// Interrupt has its own guard, so it can run while another method holds its guard.
-				if (!disposed) await InterruptGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await InterruptGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.xk();
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) InterruptGuard.Release();
+				if (!disposed && acquired) InterruptGuard.Release();
 			}
 		}
 
@@ -1696,13 +1703,14 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task Ping(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await PingGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await PingGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.SendPing();
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) PingGuard.Release();
+				if (!disposed && acquired) PingGuard.Release();
 			}
 		}
 
@@ -1714,13 +1722,14 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task Reset(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.ResetAsync();
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) ResetGuard.Release();
+				if (!disposed && acquired) ResetGuard.Release();
 			}
 		}
 
@@ -1732,13 +1741,14 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task ResetHeaders(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await ResetHeadersGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ResetHeadersGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.A();
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) ResetHeadersGuard.Release();
+				if (!disposed && acquired) ResetHeadersGuard.Release();
 			}
 		}
 
@@ -1754,13 +1764,14 @@ namespace nsoftware.async.GardeLia {
 		/// </summary>
 		public async System.Threading.Tasks.Task Send(byte[] data, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await SendGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await SendGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.ja(data);
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) SendGuard.Release();
+				if (!disposed && acquired) SendGuard.Release();
 			}
 		}
 
@@ -1772,13 +1783,14 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task SendBytes(byte[] data, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await SendBytesGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await SendBytesGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.SendBinary(data);
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) SendBytesGuard.Release();
+				if (!disposed && acquired) SendBytesGuard.Release();
 			}
 		}
 
@@ -1805,13 +1817,14 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task SendFile(string fileName, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await SendFileGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await SendFileGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.jm(fileName);
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) SendFileGuard.Release();
+				if (!disposed && acquired) SendFileGuard.Release();
 			}
 		}
 
@@ -1823,13 +1836,14 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task SendText(string text, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await SendTextGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await SendTextGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				await obj.SendText(text);
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) SendTextGuard.Release();
+				if (!disposed && acquired) SendTextGuard.Release();
 			}
 		}
 
@@ -1841,15 +1855,16 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task SetReceiveStream(System.IO.Stream receiveStream, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await SetReceiveStreamGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await SetReceiveStreamGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				// The stream is cast to the engine's adapter type. Any other Stream throws
 				// InvalidCastException, which is not wrapped. Null passes the cast.
 				await obj.SetHeaders((FtpClient.StreamAdapter) receiveStream);
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) SetReceiveStreamGuard.Release();
+				if (!disposed && acquired) SetReceiveStreamGuard.Release();
 			}
 		}
 
@@ -1861,15 +1876,16 @@ namespace nsoftware.async.GardeLia {
 		}
 		public async System.Threading.Tasks.Task SetSendStream(System.IO.Stream sendStream, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try{
-				if (!disposed) await SetSendStreamGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await SetSendStreamGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.c(cancellationToken);
 				// Same cast rule as SetReceiveStream: the stream must be the engine's adapter type
 				// or null.
 				await obj.ju((FtpClient.StreamAdapter) sendStream);
 			} catch (FtpClient.EngineException e) { CheckCancelException(e); throw new GardeLiaWsclientException(e); } finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!disposed) SetSendStreamGuard.Release();
+				if (!disposed && acquired) SetSendStreamGuard.Release();
 			}
 		}
 
