@@ -1150,8 +1150,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task AddAttachment(string fileName, System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await AddAttachmentGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await AddAttachmentGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 await this.obj.AddAttachmentAsync(fileName);
@@ -1160,7 +1161,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) AddAttachmentGuard.Release();
+                if (!this.disposed && acquired) AddAttachmentGuard.Release();
             }
         }
 
@@ -1176,8 +1177,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task CalcMessageText(System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await CalcMessageTextGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await CalcMessageTextGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 await this.obj.CloseChannelAsync();
@@ -1186,7 +1188,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) CalcMessageTextGuard.Release();
+                if (!this.disposed && acquired) CalcMessageTextGuard.Release();
             }
         }
 
@@ -1219,8 +1221,9 @@ namespace nsoftware.@async.GardeLia {
 #pragma warning restore
             }
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await ConfigGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await ConfigGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 return await this.obj.ProcessSettingAsync(configurationString);
@@ -1229,7 +1232,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) ConfigGuard.Release();
+                if (!this.disposed && acquired) ConfigGuard.Release();
             }
         }
 
@@ -1245,8 +1248,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task Connect(System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await ConnectGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await ConnectGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 await this.obj.BeginSessionAsync();
@@ -1255,7 +1259,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) ConnectGuard.Release();
+                if (!this.disposed && acquired) ConnectGuard.Release();
             }
         }
 
@@ -1271,8 +1275,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task Disconnect(System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await DisconnectGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await DisconnectGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 await this.obj.EndSessionAsync();
@@ -1281,7 +1286,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) DisconnectGuard.Release();
+                if (!this.disposed && acquired) DisconnectGuard.Release();
             }
         }
 
@@ -1297,8 +1302,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task DoEvents(System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await DoEventsGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await DoEventsGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 await this.obj.t();
@@ -1307,7 +1313,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) DoEventsGuard.Release();
+                if (!this.disposed && acquired) DoEventsGuard.Release();
             }
         }
 
@@ -1323,8 +1329,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task Interrupt(System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await InterruptGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await InterruptGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 await this.obj.SendPartialAsync();
@@ -1333,7 +1340,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) InterruptGuard.Release();
+                if (!this.disposed && acquired) InterruptGuard.Release();
             }
         }
 
@@ -1349,8 +1356,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task ProcessQueue(string queueDir, System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await ProcessQueueGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await ProcessQueueGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 await this.obj.SendQueueDirectoryAsync(queueDir);
@@ -1359,7 +1367,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) ProcessQueueGuard.Release();
+                if (!this.disposed && acquired) ProcessQueueGuard.Release();
             }
         }
 
@@ -1377,8 +1385,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task<string> Queue(string queueDir, System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await QueueGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await QueueGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 return await this.obj.QueueMessageFileAsync(queueDir);
@@ -1387,7 +1396,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) QueueGuard.Release();
+                if (!this.disposed && acquired) QueueGuard.Release();
             }
         }
 
@@ -1403,8 +1412,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task Reset(System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await ResetGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await ResetGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 await this.obj.ResetAsync();
@@ -1413,7 +1423,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) ResetGuard.Release();
+                if (!this.disposed && acquired) ResetGuard.Release();
             }
         }
 
@@ -1429,8 +1439,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task ResetHeaders(System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await ResetHeadersGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await ResetHeadersGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 await ((FtpClient.SmtpMailer2)this.obj).PrepareSessionAsync();
@@ -1439,7 +1450,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) ResetHeadersGuard.Release();
+                if (!this.disposed && acquired) ResetHeadersGuard.Release();
             }
         }
 
@@ -1455,8 +1466,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task Send(System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await SendGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await SendGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 await this.obj.OpenChannelAsync();
@@ -1465,7 +1477,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) SendGuard.Release();
+                if (!this.disposed && acquired) SendGuard.Release();
             }
         }
 
@@ -1481,8 +1493,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task SendCommand(string command, System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await SendCommandGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await SendCommandGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 await ((FtpClient.SmtpMailer2)this.obj).SendTextAsync(command);
@@ -1491,7 +1504,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) SendCommandGuard.Release();
+                if (!this.disposed && acquired) SendCommandGuard.Release();
             }
         }
 
@@ -1507,8 +1520,9 @@ namespace nsoftware.@async.GardeLia {
         // </summary>
         public async System.Threading.Tasks.Task SetMessageHTMLStream(System.IO.Stream messageStream, System.Threading.CancellationToken cancellationToken) {
             RTKCheck();
+            bool acquired = false;
             try {
-                if (!this.disposed) await SetMessageHTMLStreamGuard.WaitAsync(cancellationToken);
+                if (!this.disposed) { await SetMessageHTMLStreamGuard.WaitAsync(cancellationToken); acquired = true; }
                 this.obj.c(cancellationToken);
 
                 await this.obj.SetSourceStreamAsync((FtpClient.StreamAdapter)messageStream);
@@ -1517,7 +1531,7 @@ namespace nsoftware.@async.GardeLia {
                 throw new GardeLiaHtmlmailerException(ex);
             } finally {
                 this.obj.c(System.Threading.CancellationToken.None);
-                if (!this.disposed) SetMessageHTMLStreamGuard.Release();
+                if (!this.disposed && acquired) SetMessageHTMLStreamGuard.Release();
             }
         }
         /// <summary>
