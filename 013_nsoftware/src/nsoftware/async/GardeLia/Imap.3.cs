@@ -31,6 +31,7 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				// A disposed component returns at once, without taking the guard or contacting the
@@ -39,6 +40,7 @@ namespace nsoftware.@async.GardeLia {
 				// Most mailbox operations share CheckMailboxGuard, so only one of them runs
 				// against the engine at a time on this instance.
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.gs();
@@ -58,7 +60,7 @@ namespace nsoftware.@async.GardeLia {
 				this.obj.c(System.Threading.CancellationToken.None);
 				// Release only happens when not disposed, which matches the early return that
 				// skipped the wait. A guard that was never entered is never released.
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* GetMailboxACL */
 
@@ -79,12 +81,14 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				// The cancellation token only limits the wait for the guard here. Once the guard
 				// is held, the token is handed to the engine for the call itself.
 				await this.AddMessageFlagsGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.hb();
@@ -97,7 +101,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.AddMessageFlagsGuard.Release();
+				if (!this.disposed && acquired) this.AddMessageFlagsGuard.Release();
 			}
 		} /* Interrupt */
 
@@ -115,10 +119,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.list();
@@ -131,7 +137,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* ListMailboxes */
 
@@ -147,10 +153,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.ji();
@@ -163,7 +171,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* ListSubscribedMailboxes */
 
@@ -179,12 +187,14 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				// After disposal this returns an empty string rather than throwing, so an empty
 				// result can mean either no conversion or a disposed component.
 				if (this.disposed) return "";
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				// The value is returned from inside try, so the finally block still resets the
@@ -199,7 +209,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* LocalizeDate */
 
@@ -215,10 +225,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.mx();
@@ -231,7 +243,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* MoveToMailbox */
 
@@ -247,10 +259,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.mz();
@@ -263,7 +277,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* Noop */
 
@@ -279,10 +293,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.nf(newName);
@@ -295,7 +311,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* RenameMailbox */
 
@@ -311,10 +327,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.ng();
@@ -327,7 +345,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* Reset */
 
@@ -343,12 +361,14 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				// Flag changes share AddMessageFlagsGuard with AddMessageFlags, UnsetMessageFlags
 				// and Interrupt, not with the mailbox guard.
 				await this.AddMessageFlagsGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.nr();
@@ -361,7 +381,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.AddMessageFlagsGuard.Release();
+				if (!this.disposed && acquired) this.AddMessageFlagsGuard.Release();
 			}
 		} /* ResetMessageFlags */
 
@@ -378,10 +398,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.lc(searchCriteria);
@@ -394,7 +416,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* SearchMailbox */
 
@@ -410,10 +432,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.oy();
@@ -426,7 +450,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* SelectMailbox */
 
@@ -443,10 +467,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				// This is the string overload of c, which sends the command. It is not the token
@@ -462,7 +488,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* SendCommand */
 
@@ -478,10 +504,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.ta(user, rights);
@@ -494,7 +522,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* SetMailboxACL */
 
@@ -514,10 +542,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.AppendToMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				obj.c(cancellationToken);
 				await this.obj.u7(messageStream);
@@ -527,7 +557,7 @@ namespace nsoftware.@async.GardeLia {
 			}
 			finally {
 				this.obj.c(CancellationToken.None);
-				if (!this.disposed) this.AppendToMailboxGuard.Release();
+				if (!this.disposed && acquired) this.AppendToMailboxGuard.Release();
 			}
 		} /* SetMessageStream */
 
@@ -543,12 +573,14 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				// IDLE start and stop both use CheckMailboxGuard. StopIdle can only proceed once
 				// StartIdle's engine call has returned and released the guard.
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.mv();
@@ -561,7 +593,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* StartIdle */
 
@@ -577,10 +609,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.jl();
@@ -593,7 +627,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* StopIdle */
 
@@ -609,10 +643,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.tl();
@@ -625,7 +661,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* SubscribeMailbox */
 
@@ -641,10 +677,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.AddMessageFlagsGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.tt();
@@ -657,7 +695,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.AddMessageFlagsGuard.Release();
+				if (!this.disposed && acquired) this.AddMessageFlagsGuard.Release();
 			}
 		} /* UnsetMessageFlags */
 
@@ -673,10 +711,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				if (this.disposed) return;
 				await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				acquired = true;
 
 				this.obj.c(cancellationToken);
 				await this.obj.tu();
@@ -689,7 +729,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* UnsubscribeMailbox */
 
@@ -700,11 +740,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				// When disposed, the wait is skipped but the engine call still runs. Release is
 				// then skipped too, so the guard count stays balanced.
-				if (!this.disposed) await this.AddMessageFlagsGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.AddMessageFlagsGuard.WaitAsync(cancellationToken); acquired = true; }
 
 				this.obj.c(cancellationToken);
 				await this.obj.j(flags);
@@ -717,7 +758,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.AddMessageFlagsGuard.Release();
+				if (!this.disposed && acquired) this.AddMessageFlagsGuard.Release();
 			}
 		} /* AddMessageFlags */
 
@@ -728,11 +769,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				// Appending holds AppendToMailboxGuard for the whole engine call, so a concurrent
 				// SetMessageStream waits until the append ends.
-				if (!this.disposed) await this.AppendToMailboxGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.AppendToMailboxGuard.WaitAsync(cancellationToken); acquired = true; }
 
 				this.obj.c(cancellationToken);
 				await this.obj.g();
@@ -745,7 +787,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.AppendToMailboxGuard.Release();
+				if (!this.disposed && acquired) this.AppendToMailboxGuard.Release();
 			}
 		} /* AppendToMailbox */
 
@@ -756,9 +798,10 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
-				if (!this.disposed) await this.CheckMailboxGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.CheckMailboxGuard.WaitAsync(cancellationToken); acquired = true; }
 
 				this.obj.c(cancellationToken);
 				await this.obj.q();
@@ -771,7 +814,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CheckMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CheckMailboxGuard.Release();
 			}
 		} /* CheckMailbox */
 
@@ -782,11 +825,12 @@ namespace nsoftware.@async.GardeLia {
 		{
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				// CloseMailbox has its own guard and does not share CheckMailboxGuard, so it can
 				// run alongside a selection, search or idle call.
-				if (!this.disposed) await this.CloseMailboxGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.CloseMailboxGuard.WaitAsync(cancellationToken); acquired = true; }
 
 				this.obj.c(cancellationToken);
 				await this.obj.M();
@@ -799,7 +843,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.CloseMailboxGuard.Release();
+				if (!this.disposed && acquired) this.CloseMailboxGuard.Release();
 			}
 		} /* CloseMailbox */
 
@@ -824,12 +868,13 @@ namespace nsoftware.@async.GardeLia {
 			if ((configurationString != null) && (configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase)) && (configurationString.IndexOf('=') > 0)) LicenseHelper.t(runtimeKey);
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				// Unlike the methods above, a disposed component does not return early here. It
 				// skips the wait and still calls the engine, and the finally block then skips
 				// Release because disposed is set.
-				if (!this.disposed) await this.ConfigGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.ConfigGuard.WaitAsync(cancellationToken); acquired = true; }
 
 				this.obj.c(cancellationToken);
 				return await this.obj.k(configurationString);
@@ -843,7 +888,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.ConfigGuard.Release();
+				if (!this.disposed && acquired) this.ConfigGuard.Release();
 			}
 		}
 
@@ -853,11 +898,12 @@ namespace nsoftware.@async.GardeLia {
 		public async Task Connect(CancellationToken cancellationToken){
 			RTKCheck();
 
+			bool acquired = false;
 			try
 			{
 				// Connect uses its own ConnectGuard. Other operations do not wait on it, so they
 				// may start while a connection is still being set up.
-				if (!this.disposed) await this.ConnectGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.ConnectGuard.WaitAsync(cancellationToken); acquired = true; }
 
 				obj.c(cancellationToken);
 				await this.obj.xl();
@@ -871,7 +917,7 @@ namespace nsoftware.@async.GardeLia {
 			finally
 			{
 				this.obj.c(CancellationToken.None);
-				if (!this.disposed) this.ConnectGuard.Release();
+				if (!this.disposed && acquired) this.ConnectGuard.Release();
 			}
 		}
 	} // Imap
