@@ -20,13 +20,14 @@ namespace nsoftware.@async.GardeLia  {
       // Runs before the guard and outside the try, so anything it throws skips both the guard and
       // the finally block.
       RTKCheck();
+      bool acquired = false;
       try
       {
         // Each operation kind has its own guard, so two copies never run together, but a copy and,
         // say, a create can overlap. After disposal the guard is skipped entirely and the call
         // goes straight to the engine. Waiting on the guard can end early with an
         // OperationCanceledException when the token fires.
-        if (!disposed) await CopyToMailboxGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await CopyToMailboxGuard.WaitAsync(cancellationToken); acquired = true; }
         
         {
           try {
@@ -48,7 +49,7 @@ namespace nsoftware.@async.GardeLia  {
         // CancellationToken.None instead of this call's token once the call ends. This reset comes
         // before the Release on the next line, so the next caller's obj.c call always follows it.
         obj.c(System.Threading.CancellationToken.None);
-        if (!disposed) CopyToMailboxGuard.Release();
+        if (!disposed && acquired) CopyToMailboxGuard.Release();
       }
 
     }
@@ -59,9 +60,10 @@ namespace nsoftware.@async.GardeLia  {
     public async Task CreateMailboxAsync(System.Threading.CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
-        if (!disposed) await CreateMailboxGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await CreateMailboxGuard.WaitAsync(cancellationToken); acquired = true; }
         
         {
           try {
@@ -76,7 +78,7 @@ namespace nsoftware.@async.GardeLia  {
       finally
       {
         obj.c(System.Threading.CancellationToken.None);
-        if (!disposed) CreateMailboxGuard.Release();
+        if (!disposed && acquired) CreateMailboxGuard.Release();
       }
 
     }
@@ -86,9 +88,10 @@ namespace nsoftware.@async.GardeLia  {
     public async Task DeleteFromMailboxAsync(System.Threading.CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
-        if (!disposed) await DeleteFromMailboxGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await DeleteFromMailboxGuard.WaitAsync(cancellationToken); acquired = true; }
         
         {
           try {
@@ -103,7 +106,7 @@ namespace nsoftware.@async.GardeLia  {
       finally
       {
         obj.c(System.Threading.CancellationToken.None);
-        if (!disposed) DeleteFromMailboxGuard.Release();
+        if (!disposed && acquired) DeleteFromMailboxGuard.Release();
       }
 
     }
@@ -113,9 +116,10 @@ namespace nsoftware.@async.GardeLia  {
     public async Task DoEventsAsync(System.Threading.CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
-        if (!disposed) await DoEventsGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await DoEventsGuard.WaitAsync(cancellationToken); acquired = true; }
         
         {
           try {
@@ -130,7 +134,7 @@ namespace nsoftware.@async.GardeLia  {
       finally
       {
         obj.c(System.Threading.CancellationToken.None);
-        if (!disposed) DoEventsGuard.Release();
+        if (!disposed && acquired) DoEventsGuard.Release();
       }
 
     }
@@ -140,9 +144,10 @@ namespace nsoftware.@async.GardeLia  {
     public async Task ExpungeMailboxAsync(System.Threading.CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
-        if (!disposed) await ExpungeMailboxGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ExpungeMailboxGuard.WaitAsync(cancellationToken); acquired = true; }
         
         {
           try {
@@ -157,7 +162,7 @@ namespace nsoftware.@async.GardeLia  {
       finally
       {
         obj.c(System.Threading.CancellationToken.None);
-        if (!disposed) ExpungeMailboxGuard.Release();
+        if (!disposed && acquired) ExpungeMailboxGuard.Release();
       }
 
     }
@@ -170,9 +175,10 @@ namespace nsoftware.@async.GardeLia  {
     public async Task DeleteMailboxAsync(System.Threading.CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
-        if (!disposed) await DeleteMailboxGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await DeleteMailboxGuard.WaitAsync(cancellationToken); acquired = true; }
         
         {
           try {
@@ -187,7 +193,7 @@ namespace nsoftware.@async.GardeLia  {
       finally
       {
         obj.c(System.Threading.CancellationToken.None);
-        if (!disposed) DeleteMailboxGuard.Release();
+        if (!disposed && acquired) DeleteMailboxGuard.Release();
       }
 
     }
@@ -198,9 +204,10 @@ namespace nsoftware.@async.GardeLia  {
     public async Task DeleteMailboxACLAsync(string user, System.Threading.CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
-        if (!disposed) await DeleteMailboxACLGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await DeleteMailboxACLGuard.WaitAsync(cancellationToken); acquired = true; }
         
         {
           try {
@@ -217,7 +224,7 @@ namespace nsoftware.@async.GardeLia  {
       finally
       {
         obj.c(System.Threading.CancellationToken.None);
-        if (!disposed) DeleteMailboxACLGuard.Release();
+        if (!disposed && acquired) DeleteMailboxACLGuard.Release();
       }
 
     }
@@ -228,11 +235,12 @@ namespace nsoftware.@async.GardeLia  {
     public async Task DisconnectAsync(System.Threading.CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         // DisconnectGuard serializes only disconnects. A disconnect can still start while a fetch
         // or copy holds its own guard.
-        if (!disposed) await DisconnectGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await DisconnectGuard.WaitAsync(cancellationToken); acquired = true; }
         
         {
           try {
@@ -247,7 +255,7 @@ namespace nsoftware.@async.GardeLia  {
       finally
       {
         obj.c(System.Threading.CancellationToken.None);
-        if (!disposed) DisconnectGuard.Release();
+        if (!disposed && acquired) DisconnectGuard.Release();
       }
 
     }
@@ -258,9 +266,10 @@ namespace nsoftware.@async.GardeLia  {
     public async Task ExamineMailboxAsync(System.Threading.CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
-        if (!disposed) await ExamineMailboxGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ExamineMailboxGuard.WaitAsync(cancellationToken); acquired = true; }
         
         {
           try {
@@ -275,7 +284,7 @@ namespace nsoftware.@async.GardeLia  {
       finally
       {
         obj.c(System.Threading.CancellationToken.None);
-        if (!disposed) ExamineMailboxGuard.Release();
+        if (!disposed && acquired) ExamineMailboxGuard.Release();
       }
 
     }
@@ -288,10 +297,11 @@ namespace nsoftware.@async.GardeLia  {
     public async Task FetchMessageHeadersAsync(System.Threading.CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         // Header and info fetches use separate guards, so one of each can be in flight at once.
-        if (!disposed) await FetchMessageHeadersGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await FetchMessageHeadersGuard.WaitAsync(cancellationToken); acquired = true; }
         
         {
           try {
@@ -306,7 +316,7 @@ namespace nsoftware.@async.GardeLia  {
       finally
       {
         obj.c(System.Threading.CancellationToken.None);
-        if (!disposed) FetchMessageHeadersGuard.Release();
+        if (!disposed && acquired) FetchMessageHeadersGuard.Release();
       }
 
     }
@@ -319,9 +329,10 @@ namespace nsoftware.@async.GardeLia  {
     public async Task FetchMessageInfoAsync(System.Threading.CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
-        if (!disposed) await FetchMessageInfoGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await FetchMessageInfoGuard.WaitAsync(cancellationToken); acquired = true; }
         
         {
           try {
@@ -336,7 +347,7 @@ namespace nsoftware.@async.GardeLia  {
       finally
       {
         obj.c(System.Threading.CancellationToken.None);
-        if (!disposed) FetchMessageInfoGuard.Release();
+        if (!disposed && acquired) FetchMessageInfoGuard.Release();
       }
 
     }
