@@ -42,9 +42,11 @@ namespace nsoftware.@async.GardeLia {
 		}
 		public async Task ResetMessageFlagsAsync(CancellationToken cancellationToken = default(CancellationToken)) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (!disposed) {
 				await ResetMessageFlagsGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				acquired = true;
 				}
 				obj.c(cancellationToken);
 				await obj.Pg().ConfigureAwait(false);
@@ -53,16 +55,18 @@ namespace nsoftware.@async.GardeLia {
 				throw new GardeLiaImapException(ex);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) ResetMessageFlagsGuard.Release();
+				if (!disposed && acquired) ResetMessageFlagsGuard.Release();
 			}
 		}
 		public async Task SearchMailboxAsync(string searchCriteria, CancellationToken cancellationToken = default(CancellationToken)) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (!disposed) {
 				// The criteria string goes to obj unchanged. Empty or null values are not checked
 				// here.
 				await SearchMailboxGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				acquired = true;
 				}
 				obj.c(cancellationToken);
 				await obj.V(searchCriteria).ConfigureAwait(false);
@@ -71,14 +75,16 @@ namespace nsoftware.@async.GardeLia {
 				throw new GardeLiaImapException(ex);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) SearchMailboxGuard.Release();
+				if (!disposed && acquired) SearchMailboxGuard.Release();
 			}
 		}
 		public async Task SelectMailboxAsync(CancellationToken cancellationToken = default(CancellationToken)) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (!disposed) {
 				await SelectMailboxGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				acquired = true;
 				}
 				obj.c(cancellationToken);
 				await obj.PD().ConfigureAwait(false);
@@ -87,14 +93,16 @@ namespace nsoftware.@async.GardeLia {
 				throw new GardeLiaImapException(ex);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) SelectMailboxGuard.Release();
+				if (!disposed && acquired) SelectMailboxGuard.Release();
 			}
 		}
 		public async Task SendCommandAsync(string command, CancellationToken cancellationToken = default(CancellationToken)) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (!disposed) {
 				await SendCommandGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				acquired = true;
 				}
 				obj.c(cancellationToken);
 				// The raw command goes to obj unchanged, with no checks on its content here.
@@ -104,14 +112,16 @@ namespace nsoftware.@async.GardeLia {
 				throw new GardeLiaImapException(ex);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) SendCommandGuard.Release();
+				if (!disposed && acquired) SendCommandGuard.Release();
 			}
 		}
 		public async Task SetMailboxACLAsync(string user, string rights, CancellationToken cancellationToken = default(CancellationToken)) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (!disposed) {
 				await SetMailboxACLGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				acquired = true;
 				}
 				obj.c(cancellationToken);
 				await obj.xH(user, rights).ConfigureAwait(false);
@@ -120,14 +130,16 @@ namespace nsoftware.@async.GardeLia {
 				throw new GardeLiaImapException(ex);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) SetMailboxACLGuard.Release();
+				if (!disposed && acquired) SetMailboxACLGuard.Release();
 			}
 		}
 		public async Task SetMessageStreamAsync(System.IO.Stream messageStream, CancellationToken cancellationToken = default(CancellationToken)) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (!disposed) {
 				await SetMessageStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				acquired = true;
 				}
 				obj.c(cancellationToken);
 				// The explicit cast to StreamAdapter runs only after the guard is taken. If the
@@ -138,14 +150,16 @@ namespace nsoftware.@async.GardeLia {
 				throw new GardeLiaImapException(ex);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) SetMessageStreamGuard.Release();
+				if (!disposed && acquired) SetMessageStreamGuard.Release();
 			}
 		}
 		public async Task StartIdleAsync(CancellationToken cancellationToken = default(CancellationToken)) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (!disposed) {
 				await StartIdleGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				acquired = true;
 				}
 				obj.c(cancellationToken);
 				// Start and stop idle use separate guards, so a StopIdleAsync call does not wait
@@ -156,14 +170,16 @@ namespace nsoftware.@async.GardeLia {
 				throw new GardeLiaImapException(ex);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) StartIdleGuard.Release();
+				if (!disposed && acquired) StartIdleGuard.Release();
 			}
 		}
 		public async Task StopIdleAsync(CancellationToken cancellationToken = default(CancellationToken)) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (!disposed) {
 				await StopIdleGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				acquired = true;
 				}
 				obj.c(cancellationToken);
 				await obj.A().ConfigureAwait(false);
@@ -172,14 +188,16 @@ namespace nsoftware.@async.GardeLia {
 				throw new GardeLiaImapException(ex);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) StopIdleGuard.Release();
+				if (!disposed && acquired) StopIdleGuard.Release();
 			}
 		}
 		public async Task SubscribeMailboxAsync(CancellationToken cancellationToken = default(CancellationToken)) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (!disposed) {
 				await SubscribeMailboxGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				acquired = true;
 				}
 				obj.c(cancellationToken);
 				await obj.Pq().ConfigureAwait(false);
@@ -188,14 +206,16 @@ namespace nsoftware.@async.GardeLia {
 				throw new GardeLiaImapException(ex);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) SubscribeMailboxGuard.Release();
+				if (!disposed && acquired) SubscribeMailboxGuard.Release();
 			}
 		}
 		public async Task UnsetMessageFlagsAsync(CancellationToken cancellationToken = default(CancellationToken)) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (!disposed) {
 				await UnsetMessageFlagsGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				acquired = true;
 				}
 				obj.c(cancellationToken);
 				await obj.PM().ConfigureAwait(false);
@@ -204,7 +224,7 @@ namespace nsoftware.@async.GardeLia {
 				throw new GardeLiaImapException(ex);
 			} finally {
 				obj.c(CancellationToken.None);
-				if (!disposed) UnsetMessageFlagsGuard.Release();
+				if (!disposed && acquired) UnsetMessageFlagsGuard.Release();
 			}
 		}
 	#pragma warning restore CS1591
