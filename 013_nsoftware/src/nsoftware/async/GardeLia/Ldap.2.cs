@@ -1885,10 +1885,11 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
   /// </summary>
   public async Task Abandon(int messageId, CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
         // The guard is skipped once the component is disposed, because the semaphores have been
         // disposed by then.
-        if (!disposed) await AbandonGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await AbandonGuard.WaitAsync(cancellationToken); acquired = true; }
         // Hands the caller's token to the engine for the duration of this call.
         obj.c(cancellationToken);
         await obj.AbandonAsync(messageId);
@@ -1901,7 +1902,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
         obj.c(CancellationToken.None);
 		    // Release is skipped after disposal, matching the skipped wait. A disposed
 		    // SemaphoreSlim would throw here.
-		    if(!disposed) AbandonGuard.Release();
+		    if(!disposed && acquired) AbandonGuard.Release();
     }
   }
   public Task Add() {
@@ -1910,8 +1911,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task Add(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await AddGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await AddGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.StartAsync();
     } catch(FtpClient.EngineException e) {
@@ -1919,7 +1921,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) AddGuard.Release();
+		    if(!disposed && acquired) AddGuard.Release();
     }
   }
   public Task<string> Attr(string attrType) {
@@ -1928,8 +1930,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task<string> Attr(string attrType, CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await AttrGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await AttrGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         string value = await obj.GetAttributeAsync(attrType);
         return value;
@@ -1938,7 +1941,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) AttrGuard.Release();
+		    if(!disposed && acquired) AttrGuard.Release();
     }
   }
   public Task Bind() {
@@ -1947,8 +1950,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task Bind(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await BindGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await BindGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.DisconnectAsync();
     } catch(FtpClient.EngineException e) {
@@ -1956,7 +1960,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) BindGuard.Release();
+		    if(!disposed && acquired) BindGuard.Release();
     }
   }
   public Task ChangePassword(string user, string oldPassword, string newPassword) {
@@ -1965,8 +1969,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task ChangePassword(string user, string oldPassword, string newPassword, CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await ChangePasswordGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ChangePasswordGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.ResetPasswordAsync(user, oldPassword, newPassword);
     } catch(FtpClient.EngineException e) {
@@ -1974,7 +1979,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) ChangePasswordGuard.Release();
+		    if(!disposed && acquired) ChangePasswordGuard.Release();
     }
   }
   public Task Compare() {
@@ -1983,8 +1988,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task Compare(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await CompareGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await CompareGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.RefreshAsync();
     } catch(FtpClient.EngineException e) {
@@ -1992,7 +1998,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) CompareGuard.Release();
+		    if(!disposed && acquired) CompareGuard.Release();
     }
   }
   public Task<string> Config(string configurationString) {
@@ -2018,8 +2024,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
     // Runs only for keys that were not answered above, so reading NodeID, BuildInfo, MajorVersion
     // or LicenseInfo needs no validated runtime key.
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         string value = await obj.GetOrSetPropertyAsync(configurationString);
         return value;
@@ -2028,7 +2035,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) ConfigGuard.Release();
+		    if(!disposed && acquired) ConfigGuard.Release();
     }
   }
   public Task Connect() {
@@ -2037,8 +2044,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task Connect(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await ConnectGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ConnectGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.xl();
     } catch(FtpClient.EngineException e) {
@@ -2046,7 +2054,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) ConnectGuard.Release();
+		    if(!disposed && acquired) ConnectGuard.Release();
     }
   }
   public Task Delete() {
@@ -2055,8 +2063,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task Delete(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await DeleteGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await DeleteGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.ReadRootDseAsync();
     } catch(FtpClient.EngineException e) {
@@ -2064,7 +2073,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) DeleteGuard.Release();
+		    if(!disposed && acquired) DeleteGuard.Release();
     }
   }
   public Task DoEvents() {
@@ -2073,8 +2082,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task DoEvents(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await DoEventsGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await DoEventsGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.t();
     } catch(FtpClient.EngineException e) {
@@ -2082,7 +2092,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) DoEventsGuard.Release();
+		    if(!disposed && acquired) DoEventsGuard.Release();
     }
   }
   public Task ExtendedRequest(string requestName, byte[] requestValue) {
@@ -2091,8 +2101,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task ExtendedRequest(string requestName, byte[] requestValue, CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await ExtendedRequestGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ExtendedRequestGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.ExtendedRequestAsync(requestName, requestValue);
     } catch(FtpClient.EngineException e) {
@@ -2100,7 +2111,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) ExtendedRequestGuard.Release();
+		    if(!disposed && acquired) ExtendedRequestGuard.Release();
     }
   }
   public Task Interrupt() {
@@ -2109,8 +2120,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task Interrupt(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await InterruptGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await InterruptGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.xk();
     } catch(FtpClient.EngineException e) {
@@ -2118,7 +2130,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) InterruptGuard.Release();
+		    if(!disposed && acquired) InterruptGuard.Release();
     }
   }
   public Task ListComputers() {
@@ -2127,8 +2139,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task ListComputers(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await ListComputersGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ListComputersGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.EnsureConnectedAsync();
     } catch(FtpClient.EngineException e) {
@@ -2136,7 +2149,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) ListComputersGuard.Release();
+		    if(!disposed && acquired) ListComputersGuard.Release();
     }
   }
   public Task ListGroupMembers(string group) {
@@ -2145,8 +2158,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task ListGroupMembers(string group, CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await ListGroupMembersGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ListGroupMembersGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.SearchByDnAsync(group);
     } catch(FtpClient.EngineException e) {
@@ -2154,7 +2168,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) ListGroupMembersGuard.Release();
+		    if(!disposed && acquired) ListGroupMembersGuard.Release();
     }
   }
   public Task ListGroups() {
@@ -2163,8 +2177,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task ListGroups(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await ListGroupsGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ListGroupsGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.LoginAsync();
     } catch(FtpClient.EngineException e) {
@@ -2172,7 +2187,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) ListGroupsGuard.Release();
+		    if(!disposed && acquired) ListGroupsGuard.Release();
     }
   }
   public Task ListUserGroups(string user) {
@@ -2181,8 +2196,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task ListUserGroups(string user, CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await ListUserGroupsGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ListUserGroupsGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.SearchAsync(user);
     } catch(FtpClient.EngineException e) {
@@ -2190,7 +2206,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) ListUserGroupsGuard.Release();
+		    if(!disposed && acquired) ListUserGroupsGuard.Release();
     }
   }
   public Task Modify() {
@@ -2199,8 +2215,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task Modify(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await ModifyGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ModifyGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.UnbindAsync();
     } catch(FtpClient.EngineException e) {
@@ -2208,7 +2225,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) ModifyGuard.Release();
+		    if(!disposed && acquired) ModifyGuard.Release();
     }
   }
   public Task ModifyRDN(string newRDN) {
@@ -2217,8 +2234,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task ModifyRDN(string newRDN, CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await ModifyRDNGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ModifyRDNGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.SearchByNameAsync(newRDN);
     } catch(FtpClient.EngineException e) {
@@ -2226,7 +2244,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) ModifyRDNGuard.Release();
+		    if(!disposed && acquired) ModifyRDNGuard.Release();
     }
   }
   public Task MoveToDN(string newSuperior) {
@@ -2235,8 +2253,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task MoveToDN(string newSuperior, CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await MoveToDNGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await MoveToDNGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.SearchDnAsync(newSuperior);
     } catch(FtpClient.EngineException e) {
@@ -2244,7 +2263,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) MoveToDNGuard.Release();
+		    if(!disposed && acquired) MoveToDNGuard.Release();
     }
   }
   public Task PauseData() {
@@ -2253,8 +2272,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task PauseData(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await PauseDataGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await PauseDataGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.mE();
     } catch(FtpClient.EngineException e) {
@@ -2262,7 +2282,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) PauseDataGuard.Release();
+		    if(!disposed && acquired) PauseDataGuard.Release();
     }
   }
   public Task ProcessData() {
@@ -2271,8 +2291,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task ProcessData(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await ProcessDataGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ProcessDataGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.mH();
     } catch(FtpClient.EngineException e) {
@@ -2280,7 +2301,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) ProcessDataGuard.Release();
+		    if(!disposed && acquired) ProcessDataGuard.Release();
     }
   }
   public Task Reset() {
@@ -2289,8 +2310,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task Reset(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.ResetAsync();
     } catch(FtpClient.EngineException e) {
@@ -2298,7 +2320,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) ResetGuard.Release();
+		    if(!disposed && acquired) ResetGuard.Release();
     }
   }
   public Task Search(string searchFilter) {
@@ -2307,8 +2329,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task Search(string searchFilter, CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await SearchGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await SearchGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.SearchFilterAsync(searchFilter);
     } catch(FtpClient.EngineException e) {
@@ -2316,7 +2339,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) SearchGuard.Release();
+		    if(!disposed && acquired) SearchGuard.Release();
     }
   }
   public Task Unbind() {
@@ -2325,8 +2348,9 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
 
   public async Task Unbind(CancellationToken cancellationToken) {
     RTKCheck();
+    bool acquired = false;
     try {
-        if (!disposed) await UnbindGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await UnbindGuard.WaitAsync(cancellationToken); acquired = true; }
         obj.c(cancellationToken);
         await obj.SearchOneAsync();
     } catch(FtpClient.EngineException e) {
@@ -2334,7 +2358,7 @@ public class Ldap : Component, FtpClient.ILdapSearchEvents, FtpClient.ISslEvents
       throw new GardeLiaLdapException(e);
     } finally {
         obj.c(CancellationToken.None);
-		    if(!disposed) UnbindGuard.Release();
+		    if(!disposed && acquired) UnbindGuard.Release();
     }
   }
 #endregion
