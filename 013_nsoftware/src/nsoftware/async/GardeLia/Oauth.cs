@@ -2078,13 +2078,14 @@ using FtpClient;
 		/// </summary>
 		public async Task AddCookie(string cookieName, string cookieValue, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				// Each method has its own guard. Two calls of the same method run one after
 				// another, but calls of different methods are not serialized against each other.
 				// After Dispose the wait is skipped. A cancelled wait throws
 				// OperationCanceledException, which is not an EngineException and so passes out
 				// unwrapped.
-				if (!this.disposed) await this.AddCookieGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.AddCookieGuard.WaitAsync(cancellationToken); acquired = true; }
 				
 				// The token applies to the inner object only while this call runs.
 				obj.c(cancellationToken);
@@ -2099,7 +2100,7 @@ using FtpClient;
 				// Reset in finally so work after this call does not run under this call's token.
 				obj.c(System.Threading.CancellationToken.None);
 				// Skipped after Dispose, since the guards have been disposed by then.
-				if (!this.disposed) this.AddCookieGuard.Release();
+				if (!this.disposed && acquired) this.AddCookieGuard.Release();
 			}
 		}
 		#endregion
@@ -2111,8 +2112,9 @@ using FtpClient;
 		
 		public async Task AddParam(string paramName, string paramValue, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!this.disposed) await this.AddParamGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.AddParamGuard.WaitAsync(cancellationToken); acquired = true; }
 				
 				obj.c(cancellationToken);
 				await obj.SetCacheEntry(paramName, paramValue);
@@ -2124,7 +2126,7 @@ using FtpClient;
 			}
 			finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.AddParamGuard.Release();
+				if (!this.disposed && acquired) this.AddParamGuard.Release();
 			}
 		}
 		#endregion
@@ -2160,8 +2162,9 @@ using FtpClient;
 			}
 			// Placed after the local keys so those answer even when the license check would throw.
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!this.disposed) await this.ConfigGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.ConfigGuard.WaitAsync(cancellationToken); acquired = true; }
 				
 				obj.c(cancellationToken);
 				retval = await obj.k(configurationString);
@@ -2173,7 +2176,7 @@ using FtpClient;
 			}
 			finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.ConfigGuard.Release();
+				if (!this.disposed && acquired) this.ConfigGuard.Release();
 			}
 			return retval;
 		}
@@ -2191,8 +2194,9 @@ using FtpClient;
 		/// </summary>
 		public async Task DoEvents(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!this.disposed) await this.DoEventsGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.DoEventsGuard.WaitAsync(cancellationToken); acquired = true; }
 				
 				obj.c(cancellationToken);
 				await obj.t();
@@ -2204,7 +2208,7 @@ using FtpClient;
 			}
 			finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.DoEventsGuard.Release();
+				if (!this.disposed && acquired) this.DoEventsGuard.Release();
 			}
 		}
 		#endregion
@@ -2222,8 +2226,9 @@ using FtpClient;
 		public async Task<string> GetAuthorization(System.Threading.CancellationToken cancellationToken) {
 			string retval;
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!this.disposed) await this.GetAuthorizationGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.GetAuthorizationGuard.WaitAsync(cancellationToken); acquired = true; }
 				
 				obj.c(cancellationToken);
 				// The string returned by the inner call is passed back unchanged as the result.
@@ -2236,7 +2241,7 @@ using FtpClient;
 			}
 			finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.GetAuthorizationGuard.Release();
+				if (!this.disposed && acquired) this.GetAuthorizationGuard.Release();
 			}
 			return retval;
 		}
@@ -2252,8 +2257,9 @@ using FtpClient;
 		public async Task<string> GetAuthorizationURL(System.Threading.CancellationToken cancellationToken) {
 			string retval;
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!this.disposed) await this.GetAuthorizationURLGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.GetAuthorizationURLGuard.WaitAsync(cancellationToken); acquired = true; }
 				
 				obj.c(cancellationToken);
 				retval = await obj.BuildAuthorizationUrl();
@@ -2265,7 +2271,7 @@ using FtpClient;
 			}
 			finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.GetAuthorizationURLGuard.Release();
+				if (!this.disposed && acquired) this.GetAuthorizationURLGuard.Release();
 			}
 			return retval;
 		}
@@ -2279,8 +2285,9 @@ using FtpClient;
 		public async Task<string> GetParam(string paramName, System.Threading.CancellationToken cancellationToken) {
 			string retval;
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!this.disposed) await this.GetParamGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.GetParamGuard.WaitAsync(cancellationToken); acquired = true; }
 				
 				obj.c(cancellationToken);
 				// The lookup reads the same parameter store that AddParam writes and that Params
@@ -2294,7 +2301,7 @@ using FtpClient;
 			}
 			finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.GetParamGuard.Release();
+				if (!this.disposed && acquired) this.GetParamGuard.Release();
 			}
 			return retval;
 		}
@@ -2307,8 +2314,9 @@ using FtpClient;
 		
 		public async Task Interrupt(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!this.disposed) await this.InterruptGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.InterruptGuard.WaitAsync(cancellationToken); acquired = true; }
 				
 				obj.c(cancellationToken);
 				await obj.CancelAsync();
@@ -2320,7 +2328,7 @@ using FtpClient;
 			}
 			finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.InterruptGuard.Release();
+				if (!this.disposed && acquired) this.InterruptGuard.Release();
 			}
 		}
 		#endregion
@@ -2332,8 +2340,9 @@ using FtpClient;
 		
 		public async Task Reset(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!this.disposed) await this.ResetGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.ResetGuard.WaitAsync(cancellationToken); acquired = true; }
 				
 				obj.c(cancellationToken);
 				await obj.ResetAsync();
@@ -2345,7 +2354,7 @@ using FtpClient;
 			}
 			finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.ResetGuard.Release();
+				if (!this.disposed && acquired) this.ResetGuard.Release();
 			}
 		}
 		#endregion
@@ -2362,8 +2371,9 @@ using FtpClient;
 		/// </summary>
 		public async Task StartWebServer(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!this.disposed) await this.StartWebServerGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.StartWebServerGuard.WaitAsync(cancellationToken); acquired = true; }
 				
 				obj.c(cancellationToken);
 				await obj.StartWebServer();
@@ -2375,7 +2385,7 @@ using FtpClient;
 			}
 			finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.StartWebServerGuard.Release();
+				if (!this.disposed && acquired) this.StartWebServerGuard.Release();
 			}
 		}
 		#endregion
@@ -2392,8 +2402,9 @@ using FtpClient;
 		/// </summary>
 		public async Task StopWebServer(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!this.disposed) await this.StopWebServerGuard.WaitAsync(cancellationToken);
+				if (!this.disposed) { await this.StopWebServerGuard.WaitAsync(cancellationToken); acquired = true; }
 				
 				obj.c(cancellationToken);
 				await obj.StopWebServer();
@@ -2405,7 +2416,7 @@ using FtpClient;
 			}
 			finally {
 				obj.c(System.Threading.CancellationToken.None);
-				if (!this.disposed) this.StopWebServerGuard.Release();
+				if (!this.disposed && acquired) this.StopWebServerGuard.Release();
 			}
 		}
 		#endregion
