@@ -1135,11 +1135,12 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 		/// </summary>
 		public async Task AddCookie(string cookieName,string cookieValue, CancellationToken cancellationToken) {
 				RTKCheck();
+				bool acquired = false;
 				try {
 					// After Dispose the guard is skipped entirely, because waiting on a disposed
 					// SemaphoreSlim throws ObjectDisposedException.
 					if ( ! disposed)
-						await AddCookieGuard.WaitAsync(cancellationToken);
+						{ await AddCookieGuard.WaitAsync(cancellationToken); acquired = true; }
 					obj.c(cancellationToken);
 					await obj.V(cookieName,cookieValue);
 				}
@@ -1154,7 +1155,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 				
 					// The disposed check here matches the one taken on entry. Dispose can happen
 					// while the call is running, and then Release is skipped too.
-					if ( ! disposed)
+					if ( ! disposed && acquired)
 						AddCookieGuard.Release();
 				}
 	}
@@ -1168,9 +1169,10 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 
 		public async Task<string> Attr(string attrName,CancellationToken cancellationToken) {
 				RTKCheck();
+				bool acquired = false;
 				try {
 					if ( ! disposed)
-						await AttrGuard.WaitAsync(cancellationToken);
+						{ await AttrGuard.WaitAsync(cancellationToken); acquired = true; }
 					obj.c(cancellationToken);
 					return await obj.ReadValueAsync(attrName);
 				}
@@ -1180,7 +1182,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 				} finally {
 					obj.c(CancellationToken.None);
 				
-					if ( ! disposed)
+					if ( ! disposed && acquired)
 						AttrGuard.Release();
 				}
 	}
@@ -1214,9 +1216,10 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 					FtpClient.LicenseHelper.t(rtk);
 				}
 				RTKCheck();
+				bool acquired = false;
 				try {
 					if ( ! disposed)
-						await ConfigGuard.WaitAsync(cancellationToken);
+						{ await ConfigGuard.WaitAsync(cancellationToken); acquired = true; }
 					obj.c(cancellationToken);
 					return await obj.k(configurationString);
 				}
@@ -1226,7 +1229,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 				} finally {
 					obj.c(CancellationToken.None);
 				
-					if ( ! disposed)
+					if ( ! disposed && acquired)
 						ConfigGuard.Release();
 				}
 	}
@@ -1240,9 +1243,10 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 
 		public async Task Delete(string URL,CancellationToken cancellationToken) {
 				RTKCheck();
+				bool acquired = false;
 				try {
 					if ( ! disposed)
-						await DeleteGuard.WaitAsync(cancellationToken);
+						{ await DeleteGuard.WaitAsync(cancellationToken); acquired = true; }
 					obj.c(cancellationToken);
 					await obj.bH(URL);
 				}
@@ -1252,7 +1256,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 				} finally {
 					obj.c(CancellationToken.None);
 				
-					if ( ! disposed)
+					if ( ! disposed && acquired)
 						DeleteGuard.Release();
 				}
 	}
@@ -1270,9 +1274,10 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 
 		public async Task DoEvents(CancellationToken cancellationToken) {
 				RTKCheck();
+				bool acquired = false;
 				try {
 					if ( ! disposed)
-						await DoEventsGuard.WaitAsync(cancellationToken);
+						{ await DoEventsGuard.WaitAsync(cancellationToken); acquired = true; }
 					obj.c(cancellationToken);
 					await obj.t();
 				}
@@ -1282,7 +1287,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 				} finally {
 					obj.c(CancellationToken.None);
 				
-					if ( ! disposed)
+					if ( ! disposed && acquired)
 						DoEventsGuard.Release();
 				}
 	}
@@ -1296,9 +1301,10 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 
 		public async Task Get(string URL,CancellationToken cancellationToken) {
 				RTKCheck();
+				bool acquired = false;
 				try {
 					if ( ! disposed)
-						await GetGuard.WaitAsync(cancellationToken);
+						{ await GetGuard.WaitAsync(cancellationToken); acquired = true; }
 					obj.c(cancellationToken);
 					await obj.SendHeader(URL);
 				}
@@ -1308,7 +1314,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 				} finally {
 					obj.c(CancellationToken.None);
 				
-					if ( ! disposed)
+					if ( ! disposed && acquired)
 						GetGuard.Release();
 				}
 	}
@@ -1322,9 +1328,10 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 
 		public async Task<bool> HasXPath(string XPath,CancellationToken cancellationToken) {
 				RTKCheck();
+				bool acquired = false;
 				try {
 					if ( ! disposed)
-						await HasXPathGuard.WaitAsync(cancellationToken);
+						{ await HasXPathGuard.WaitAsync(cancellationToken); acquired = true; }
 					obj.c(cancellationToken);
 					return await obj.HasValueAsync(XPath);
 				}
@@ -1334,7 +1341,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 				} finally {
 					obj.c(CancellationToken.None);
 				
-					if ( ! disposed)
+					if ( ! disposed && acquired)
 						HasXPathGuard.Release();
 				}
 	}
@@ -1352,9 +1359,10 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 
 		public async Task Interrupt(CancellationToken cancellationToken) {
 				RTKCheck();
+				bool acquired = false;
 				try {
 					if ( ! disposed)
-						await InterruptGuard.WaitAsync(cancellationToken);
+						{ await InterruptGuard.WaitAsync(cancellationToken); acquired = true; }
 					obj.c(cancellationToken);
 					await obj.xk();
 				}
@@ -1364,7 +1372,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 				} finally {
 					obj.c(CancellationToken.None);
 				
-					if ( ! disposed)
+					if ( ! disposed && acquired)
 						InterruptGuard.Release();
 				}
 	}
@@ -1378,9 +1386,10 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 
 		public async Task Post(string URL,CancellationToken cancellationToken) {
 				RTKCheck();
+				bool acquired = false;
 				try {
 					if ( ! disposed)
-						await PostGuard.WaitAsync(cancellationToken);
+						{ await PostGuard.WaitAsync(cancellationToken); acquired = true; }
 					obj.c(cancellationToken);
 					await obj.SendBody(URL);
 				}
@@ -1390,7 +1399,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 				} finally {
 					obj.c(CancellationToken.None);
 				
-					if ( ! disposed)
+					if ( ! disposed && acquired)
 						PostGuard.Release();
 				}
 	}
@@ -1404,9 +1413,10 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 
 		public async Task Put(string URL,CancellationToken cancellationToken) {
 				RTKCheck();
+				bool acquired = false;
 				try {
 					if ( ! disposed)
-						await PutGuard.WaitAsync(cancellationToken);
+						{ await PutGuard.WaitAsync(cancellationToken); acquired = true; }
 					obj.c(cancellationToken);
 					await obj.SendFooter(URL);
 				}
@@ -1416,7 +1426,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 				} finally {
 					obj.c(CancellationToken.None);
 				
-					if ( ! disposed)
+					if ( ! disposed && acquired)
 						PutGuard.Release();
 				}
 	}
@@ -1434,9 +1444,10 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 		/// </summary>
 		public async Task Reset(CancellationToken cancellationToken) {
 				RTKCheck();
+				bool acquired = false;
 				try {
 					if ( ! disposed)
-						await ResetGuard.WaitAsync(cancellationToken);
+						{ await ResetGuard.WaitAsync(cancellationToken); acquired = true; }
 					obj.c(cancellationToken);
 					await obj.ResetAsync();
 				}
@@ -1446,7 +1457,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 				} finally {
 					obj.c(CancellationToken.None);
 				
-					if ( ! disposed)
+					if ( ! disposed && acquired)
 						ResetGuard.Release();
 				}
 	}
@@ -1464,9 +1475,10 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 		/// </summary>
 		public async Task<bool> TryXPath(string xpath,CancellationToken cancellationToken) {
 				RTKCheck();
+				bool acquired = false;
 				try {
 					if ( ! disposed)
-						await TryXPathGuard.WaitAsync(cancellationToken);
+						{ await TryXPathGuard.WaitAsync(cancellationToken); acquired = true; }
 					obj.c(cancellationToken);
 					return await obj.HasHeaderAsync(xpath);
 				}
@@ -1476,7 +1488,7 @@ public class Rest : System.ComponentModel.Component, FtpClient.IXmlEvents, FtpCl
 				} finally {
 					obj.c(CancellationToken.None);
 				
-					if ( ! disposed)
+					if ( ! disposed && acquired)
 						TryXPathGuard.Release();
 				}
 	}
