@@ -1085,12 +1085,14 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task ChangeRecordLength(string connectionId, int recordLength, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				// Each method has its own semaphore with count 1. Concurrent calls to the same
 				// method are serialized, but different methods can overlap. After disposal the
 				// guard is skipped on both acquire and release, so the counts stay balanced.
 				if (disposed == false)
 					await ChangeRecordLengthGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				// Hands the token to the engine for the duration of this one call. The finally
 				// block resets it to None so a later call does not inherit a cancelled token.
 				obj.StartCancel(cancellationToken);
@@ -1108,7 +1110,7 @@ namespace nsoftware.@async.GardeLia {
 				// it. On a count-1 semaphore that throws SemaphoreFullException if no other caller
 				// holds it.
 				if (disposed == false)
-					ChangeRecordLengthGuard.Release();
+					if (acquired) ChangeRecordLengthGuard.Release();
 			}
 		}
 
@@ -1136,9 +1138,11 @@ namespace nsoftware.@async.GardeLia {
 				LicenseHelper.CheckFipsLicense(rtk);
 			}
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await ConfigGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task<string> __task = obj.Config(configurationString);
 				string __ret = await __task;
@@ -1151,7 +1155,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					ConfigGuard.Release();
+					if (acquired) ConfigGuard.Release();
 			}
 		}
 
@@ -1166,9 +1170,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task Disconnect(string  connectionId, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await DisconnectGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.Disconnect(connectionId);
 				await __task;
@@ -1180,7 +1186,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					DisconnectGuard.Release();
+					if (acquired) DisconnectGuard.Release();
 			}
 		}
 
@@ -1195,9 +1201,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task DoEvents(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await DoEventsGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.DoEvents();
 				await __task;
@@ -1209,7 +1217,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					DoEventsGuard.Release();
+					if (acquired) DoEventsGuard.Release();
 			}
 		}
 
@@ -1221,9 +1229,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task Interrupt(string connectionId, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await InterruptGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.Interrupt(connectionId);
 				await __task;
@@ -1235,7 +1245,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					InterruptGuard.Release();
+					if (acquired) InterruptGuard.Release();
 			}
 		}
 
@@ -1250,9 +1260,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task PauseData(string connectionId, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await PauseDataGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.PauseData((object)(connectionId));
 				await __task;
@@ -1264,7 +1276,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					PauseDataGuard.Release();
+					if (acquired) PauseDataGuard.Release();
 			}
 		}
 
@@ -1279,9 +1291,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task ProcessData(string connectionId, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await ProcessDataGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.ProcessData(connectionId);
 				await __task;
@@ -1293,7 +1307,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					ProcessDataGuard.Release();
+					if (acquired) ProcessDataGuard.Release();
 			}
 		}
 
@@ -1305,9 +1319,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task Reset(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await ResetGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.Reset();
 				await __task;
@@ -1319,7 +1335,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					ResetGuard.Release();
+					if (acquired) ResetGuard.Release();
 			}
 		}
 
@@ -1334,9 +1350,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task Send(string connectionId, byte[] text, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await SendGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.Send((object)(connectionId), text);
 				await __task;
@@ -1348,7 +1366,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					SendGuard.Release();
+					if (acquired) SendGuard.Release();
 			}
 		}
 
@@ -1363,9 +1381,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task SendBytes(string connectionId, byte[] data, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await SendBytesGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.SendBytes((object)(connectionId), data);
 				await __task;
@@ -1377,7 +1397,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					SendBytesGuard.Release();
+					if (acquired) SendBytesGuard.Release();
 			}
 		}
 
@@ -1415,9 +1435,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task SendFile(string connectionId, string fileName, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await SendFileGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.SendFile(connectionId, fileName);
 				await __task;
@@ -1429,7 +1451,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					SendFileGuard.Release();
+					if (acquired) SendFileGuard.Release();
 			}
 		}
 
@@ -1444,9 +1466,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task SendLine(string connectionId, string text, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await SendLineGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.SendLine((object)(connectionId), text);
 				await __task;
@@ -1458,7 +1482,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					SendLineGuard.Release();
+					if (acquired) SendLineGuard.Release();
 			}
 		}
 
@@ -1473,9 +1497,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task SendText(string connectionId, string text, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await SendTextGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.SendText(connectionId, text);
 				await __task;
@@ -1487,7 +1513,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					SendTextGuard.Release();
+					if (acquired) SendTextGuard.Release();
 			}
 		}
 
@@ -1502,9 +1528,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task SetUploadStream(string connectionId, System.IO.Stream stream, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await SetUploadStreamGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				// The stream is cast to StreamAdapter. Any stream that is not one throws
 				// InvalidCastException here, which the EngineException catch does not wrap.
@@ -1518,7 +1546,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					SetUploadStreamGuard.Release();
+					if (acquired) SetUploadStreamGuard.Release();
 			}
 		}
 
@@ -1533,9 +1561,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task Shutdown(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await ShutdownGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.Shutdown();
 				await __task;
@@ -1547,7 +1577,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					ShutdownGuard.Release();
+					if (acquired) ShutdownGuard.Release();
 			}
 		}
 
@@ -1562,9 +1592,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task StartListening(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await StartListeningGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.StartListening();
 				await __task;
@@ -1576,7 +1608,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					StartListeningGuard.Release();
+					if (acquired) StartListeningGuard.Release();
 			}
 		}
 
@@ -1588,9 +1620,11 @@ namespace nsoftware.@async.GardeLia {
 
 		public async System.Threading.Tasks.Task StopListening(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				if (disposed == false)
 					await StopListeningGuard.WaitAsync(cancellationToken);
+					acquired = true;
 				obj.StartCancel(cancellationToken);
 				System.Threading.Tasks.Task __task = obj.StopListening();
 				await __task;
@@ -1602,7 +1636,7 @@ namespace nsoftware.@async.GardeLia {
 			finally {
 				obj.StartCancel(System.Threading.CancellationToken.None);
 				if (disposed == false)
-					StopListeningGuard.Release();
+					if (acquired) StopListeningGuard.Release();
 			}
 		}
 
