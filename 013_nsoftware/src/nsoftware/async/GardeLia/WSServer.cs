@@ -1111,9 +1111,10 @@ namespace nsoftware.async.GardeLia {
 				LicenseHelper.t(rtk);
 
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await ConfigGuard.WaitAsync(cancellationToken);
+                    { await ConfigGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
                 // Returning from inside try still runs the finally, so the token is reset and the
@@ -1128,7 +1129,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     ConfigGuard.Release();
 			}
 		}
@@ -1145,9 +1146,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Disconnect(string connectionId, CancellationToken cancellationToken)
 		{
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await DisconnectGuard.WaitAsync(cancellationToken);
+                    { await DisconnectGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
 
@@ -1160,7 +1162,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     DisconnectGuard.Release();
 			}
 		}
@@ -1177,9 +1179,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task DoEvents(CancellationToken cancellationToken)
 		{
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await DoEventsGuard.WaitAsync(cancellationToken);
+                    { await DoEventsGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
                 await obj.t();
@@ -1191,7 +1194,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     DoEventsGuard.Release();
 			}
 		}
@@ -1208,9 +1211,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Interrupt(string connectionId, CancellationToken cancellationToken)
 		{
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await InterruptGuard.WaitAsync(cancellationToken);
+                    { await InterruptGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
 
@@ -1223,7 +1227,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     InterruptGuard.Release();
 			}
 		}
@@ -1240,9 +1244,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Ping(string connectionId, CancellationToken cancellationToken)
 		{
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await PingGuard.WaitAsync(cancellationToken);
+                    { await PingGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
 
@@ -1255,7 +1260,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     PingGuard.Release();
 			}
 		}
@@ -1272,9 +1277,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Send(string connectionId, byte[] data, CancellationToken cancellationToken)
 		{
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await SendGuard.WaitAsync(cancellationToken);
+                    { await SendGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
                 await obj.K((object)connectionId, data);
@@ -1286,7 +1292,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     SendGuard.Release();
 			}
 		}
@@ -1303,9 +1309,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task SendBytes(string connectionId, byte[] data, CancellationToken cancellationToken)
 		{
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await SendBytesGuard.WaitAsync(cancellationToken);
+                    { await SendBytesGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
                 await obj.i((object)connectionId, data);
@@ -1317,7 +1324,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     SendBytesGuard.Release();
 			}
 		}
@@ -1357,9 +1364,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task SendFile(string connectionId, string fileName, CancellationToken cancellationToken)
 		{
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await SendFileGuard.WaitAsync(cancellationToken);
+                    { await SendFileGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
                 await obj.SendMessageAsync(connectionId, fileName);
@@ -1371,7 +1379,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     SendFileGuard.Release();
 			}
 		}
@@ -1388,9 +1396,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task SendText(string connectionId, string text, CancellationToken cancellationToken)
 		{
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await SendTextGuard.WaitAsync(cancellationToken);
+                    { await SendTextGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
                 await obj.SendAsync(connectionId, text);
@@ -1402,7 +1411,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     SendTextGuard.Release();
 			}
 		}
@@ -1419,9 +1428,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task SetUploadStream(string connectionId, Stream stream, CancellationToken cancellationToken)
 		{
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await SetUploadStreamGuard.WaitAsync(cancellationToken);
+                    { await SetUploadStreamGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
                 // The cast converts the Stream through StreamAdapter's conversion before it is
@@ -1435,7 +1445,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     SetUploadStreamGuard.Release();
 			}
 		}
@@ -1452,9 +1462,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task Shutdown(CancellationToken cancellationToken)
 		{
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await ShutdownGuard.WaitAsync(cancellationToken);
+                    { await ShutdownGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
                 // Shutdown is reached through the IServerTimeouts view of the engine, the same
@@ -1468,7 +1479,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     ShutdownGuard.Release();
 			}
 		}
@@ -1485,9 +1496,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task StartListening(CancellationToken cancellationToken)
 		{
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await StartListeningGuard.WaitAsync(cancellationToken);
+                    { await StartListeningGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
                 await obj.Y();
@@ -1499,7 +1511,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     StartListeningGuard.Release();
 			}
 		}
@@ -1516,9 +1528,10 @@ namespace nsoftware.async.GardeLia {
 		public async Task StopListening(CancellationToken cancellationToken)
 		{
             RTKCheck();
+            bool acquired = false;
             try {
 				if (!this.disposed)
-                    await StopListeningGuard.WaitAsync(cancellationToken);
+                    { await StopListeningGuard.WaitAsync(cancellationToken); acquired = true; }
 
                 obj.c(cancellationToken);
                 await obj.P();
@@ -1530,7 +1543,7 @@ namespace nsoftware.async.GardeLia {
             finally {
                 obj.c(CancellationToken.None);
 
-				if (!this.disposed)
+				if (!this.disposed && acquired)
                     StopListeningGuard.Release();
 			}
 		}
