@@ -282,12 +282,13 @@ namespace nsoftware.@async.GardeLia{
 		/// </summary>
 		public async Task AddCookie(string cookieName, string cookieValue, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
 				// If the wait is cancelled, the OperationCanceledException leaves before the inner
 				// try, so the finally never releases a semaphore that was not taken. After
 				// disposal the wait is skipped and the call goes straight to the session.
-				if (!disposed) await AddCookieGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await AddCookieGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					// The token is attached to the session for this call only, so the engine can
 					// observe cancellation while it runs.
@@ -305,7 +306,7 @@ namespace nsoftware.@async.GardeLia{
 					obj.c(CancellationToken.None);
 					// Release is skipped once disposed, because the semaphore may already be
 					// disposed; a call in flight during Dispose does not release.
-					if (!disposed) AddCookieGuard.Release();
+					if (!disposed && acquired) AddCookieGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -319,9 +320,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task AddNamespace(string prefix, string namespaceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await AddNamespaceGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await AddNamespaceGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.AddHeaderAsync(prefix,namespaceURI).ConfigureAwait(false);
@@ -330,7 +332,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) AddNamespaceGuard.Release();
+					if (!disposed && acquired) AddNamespaceGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -348,6 +350,7 @@ namespace nsoftware.@async.GardeLia{
 		/// </summary>
 		public async Task<string> Config(string configurationString, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				if (configurationString == "NodeID")
 				{
@@ -379,7 +382,7 @@ namespace nsoftware.@async.GardeLia{
 				// The result is assigned inside the try and returned after the finally, so the
 				// guard is released before the caller sees the value.
 				string s;
-				if (!disposed) await ConfigGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					s = await obj.k(configurationString).ConfigureAwait(false);
@@ -388,7 +391,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) ConfigGuard.Release();
+					if (!disposed && acquired) ConfigGuard.Release();
 				}
 				return s;
 			}
@@ -403,9 +406,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task CopyResource(string sourceResourceURI, string destinationResourceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await CopyResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await CopyResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.CopyAsync(sourceResourceURI,destinationResourceURI).ConfigureAwait(false);
@@ -414,7 +418,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) CopyResourceGuard.Release();
+					if (!disposed && acquired) CopyResourceGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -428,9 +432,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task DeleteResource(string resourceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await DeleteResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await DeleteResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.DeleteAsync(resourceURI).ConfigureAwait(false);
@@ -439,7 +444,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) DeleteResourceGuard.Release();
+					if (!disposed && acquired) DeleteResourceGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -453,9 +458,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task DoEvents(CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await DoEventsGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await DoEventsGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.t().ConfigureAwait(false);
@@ -464,7 +470,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) DoEventsGuard.Release();
+					if (!disposed && acquired) DoEventsGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -478,9 +484,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task FindProperties(string resourceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await FindPropertiesGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await FindPropertiesGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.PropFindAsync(resourceURI).ConfigureAwait(false);
@@ -489,7 +496,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) FindPropertiesGuard.Release();
+					if (!disposed && acquired) FindPropertiesGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -503,9 +510,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task FindPropertyNames(string resourceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await FindPropertyNamesGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await FindPropertyNamesGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.PropNameAsync(resourceURI).ConfigureAwait(false);
@@ -514,7 +522,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) FindPropertyNamesGuard.Release();
+					if (!disposed && acquired) FindPropertyNamesGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -532,10 +540,11 @@ namespace nsoftware.@async.GardeLia{
 		/// </summary>
 		public async Task<string> GetProperty(string propertyName, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
 				string s;
-				if (!disposed) await GetPropertyGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await GetPropertyGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					s = await obj.GetPropertyValueAsync(propertyName).ConfigureAwait(false);
@@ -544,7 +553,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) GetPropertyGuard.Release();
+					if (!disposed && acquired) GetPropertyGuard.Release();
 				}
 				return s;
 			}
@@ -559,9 +568,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task GetResource(string resourceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await GetResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await GetResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.GetAsync(resourceURI).ConfigureAwait(false);
@@ -570,7 +580,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) GetResourceGuard.Release();
+					if (!disposed && acquired) GetResourceGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -588,9 +598,10 @@ namespace nsoftware.@async.GardeLia{
 		/// </summary>
 		public async Task Interrupt(CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await InterruptGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await InterruptGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.xk().ConfigureAwait(false);
@@ -599,7 +610,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) InterruptGuard.Release();
+					if (!disposed && acquired) InterruptGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -613,9 +624,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task ListDirectory(string resourceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await ListDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await ListDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.AllPropAsync(resourceURI).ConfigureAwait(false);
@@ -624,7 +636,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) ListDirectoryGuard.Release();
+					if (!disposed && acquired) ListDirectoryGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -638,9 +650,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task LockResource(string resourceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await LockResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await LockResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.LockAsync(resourceURI).ConfigureAwait(false);
@@ -649,7 +662,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) LockResourceGuard.Release();
+					if (!disposed && acquired) LockResourceGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -663,9 +676,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task MakeDirectory(string resourceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await MakeDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await MakeDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.MakeCollectionAsync(resourceURI).ConfigureAwait(false);
@@ -674,7 +688,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) MakeDirectoryGuard.Release();
+					if (!disposed && acquired) MakeDirectoryGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -688,9 +702,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task MoveResource(string sourceResourceURI, string destinationResourceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await MoveResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await MoveResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.MoveAsync(sourceResourceURI,destinationResourceURI).ConfigureAwait(false);
@@ -699,7 +714,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) MoveResourceGuard.Release();
+					if (!disposed && acquired) MoveResourceGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -713,9 +728,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task PatchProperties(string resourceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await PatchPropertiesGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await PatchPropertiesGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.PropPatchAsync(resourceURI).ConfigureAwait(false);
@@ -724,7 +740,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) PatchPropertiesGuard.Release();
+					if (!disposed && acquired) PatchPropertiesGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -738,9 +754,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task PostToResource(string resourceURI, byte[] postData, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await PostToResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await PostToResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.PutAsync(resourceURI,postData).ConfigureAwait(false);
@@ -749,7 +766,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) PostToResourceGuard.Release();
+					if (!disposed && acquired) PostToResourceGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -763,9 +780,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task PutResource(string resourceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await PutResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await PutResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.GetResourceAsync(resourceURI).ConfigureAwait(false);
@@ -774,7 +792,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) PutResourceGuard.Release();
+					if (!disposed && acquired) PutResourceGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -788,9 +806,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task Reset(CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.ResetAsync().ConfigureAwait(false);
@@ -799,7 +818,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) ResetGuard.Release();
+					if (!disposed && acquired) ResetGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -813,9 +832,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task SetDownloadStream(System.IO.Stream downloadStream, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await SetDownloadStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await SetDownloadStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.SendRequestAsync((FtpClient.StreamAdapter)downloadStream).ConfigureAwait(false);
@@ -824,7 +844,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) SetDownloadStreamGuard.Release();
+					if (!disposed && acquired) SetDownloadStreamGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -838,9 +858,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task SetProperty(string propertyName, string propertyValue, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await SetPropertyGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await SetPropertyGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.SetPropertyAsync(propertyName,propertyValue).ConfigureAwait(false);
@@ -849,7 +870,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) SetPropertyGuard.Release();
+					if (!disposed && acquired) SetPropertyGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -863,9 +884,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task SetUploadStream(System.IO.Stream uploadStream, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await SetUploadStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await SetUploadStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.SendAndResetAsync((FtpClient.StreamAdapter)uploadStream).ConfigureAwait(false);
@@ -874,7 +896,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) SetUploadStreamGuard.Release();
+					if (!disposed && acquired) SetUploadStreamGuard.Release();
 				}
 			}
 			catch (Exception ex) {
@@ -888,9 +910,10 @@ namespace nsoftware.@async.GardeLia{
 
 		public async Task UnLockResource(string resourceURI, CancellationToken cancellationToken)
 		{
+			bool acquired = false;
 			try {
 				RTKCheck();
-				if (!disposed) await UnLockResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await UnLockResourceGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
 				try { 
 					obj.c(cancellationToken);
 					await obj.UnlockAsync(resourceURI).ConfigureAwait(false);
@@ -899,7 +922,7 @@ namespace nsoftware.@async.GardeLia{
 						throw new GardeLiaWebdavException(ex);
 				} finally { 
 					obj.c(CancellationToken.None);
-					if (!disposed) UnLockResourceGuard.Release();
+					if (!disposed && acquired) UnLockResourceGuard.Release();
 				}
 			}
 			catch (Exception ex) {
