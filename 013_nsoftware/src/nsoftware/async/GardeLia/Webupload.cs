@@ -1316,11 +1316,12 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 			RTKCheck();
 		
 		
+				bool acquired = false;
 				try {
 			
 					// The guard is skipped once the component is disposed. In that state calls are
 					// not serialized.
-					if (!disposed) await AddCookieGuard.WaitAsync(cancellationToken); // wait on this method until the previous call is finished
+					if (!disposed) { await AddCookieGuard.WaitAsync(cancellationToken); acquired = true; } // wait on this method until the previous call is finished
 					// The session receives the token only for the duration of this call. The
 					// finally resets it so later calls do not see an old token.
 					obj.c(cancellationToken);
@@ -1341,7 +1342,7 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 				finally
 				{
 					obj.c(CancellationToken.None);
-					if (!disposed) AddCookieGuard.Release();
+					if (!disposed && acquired) AddCookieGuard.Release();
 				}
 		}
 
@@ -1360,9 +1361,10 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 			RTKCheck();
 		
 		
+				bool acquired = false;
 				try {
 			
-					if (!disposed) await AddFileVarGuard.WaitAsync(cancellationToken); // wait on this method until the previous call is finished
+					if (!disposed) { await AddFileVarGuard.WaitAsync(cancellationToken); acquired = true; } // wait on this method until the previous call is finished
 					obj.c(cancellationToken);
 					await obj.AddFileVarAsync(fileVar, fileName);
 
@@ -1379,7 +1381,7 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 				finally
 				{
 					obj.c(CancellationToken.None);
-					if (!disposed) AddFileVarGuard.Release();
+					if (!disposed && acquired) AddFileVarGuard.Release();
 				}
 		}
 
@@ -1398,9 +1400,10 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 			RTKCheck();
 		
 		
+				bool acquired = false;
 				try {
 			
-					if (!disposed) await AddFormVarGuard.WaitAsync(cancellationToken); // wait on this method until the previous call is finished
+					if (!disposed) { await AddFormVarGuard.WaitAsync(cancellationToken); acquired = true; } // wait on this method until the previous call is finished
 					obj.c(cancellationToken);
 					await obj.AddFormVarAsync(varName, varValue);
 
@@ -1417,7 +1420,7 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 				finally
 				{
 					obj.c(CancellationToken.None);
-					if (!disposed) AddFormVarGuard.Release();
+					if (!disposed && acquired) AddFormVarGuard.Release();
 				}
 		}
 
@@ -1469,9 +1472,10 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 				}
 				RTKCheck();
 		
+				bool acquired = false;
 				try {
 			
-					if (!disposed) await ConfigGuard.WaitAsync(cancellationToken); // wait on this method until the previous call is finished
+					if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); acquired = true; } // wait on this method until the previous call is finished
 					obj.c(cancellationToken);
 					// The engine's reply is returned as it stands and may be a value or an
 					// acknowledgement, depending on the configuration string.
@@ -1490,7 +1494,7 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 				finally
 				{
 					obj.c(CancellationToken.None);
-					if (!disposed) ConfigGuard.Release();
+					if (!disposed && acquired) ConfigGuard.Release();
 				}
 		}
 
@@ -1509,9 +1513,10 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 			RTKCheck();
 		
 		
+				bool acquired = false;
 				try {
 			
-					if (!disposed) await DoEventsGuard.WaitAsync(cancellationToken); // wait on this method until the previous call is finished
+					if (!disposed) { await DoEventsGuard.WaitAsync(cancellationToken); acquired = true; } // wait on this method until the previous call is finished
 					obj.c(cancellationToken);
 					await obj.t();
 
@@ -1528,7 +1533,7 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 				finally
 				{
 					obj.c(CancellationToken.None);
-					if (!disposed) DoEventsGuard.Release();
+					if (!disposed && acquired) DoEventsGuard.Release();
 				}
 		}
 
@@ -1547,9 +1552,10 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 			RTKCheck();
 		
 		
+				bool acquired = false;
 				try {
 			
-					if (!disposed) await InterruptGuard.WaitAsync(cancellationToken); // wait on this method until the previous call is finished
+					if (!disposed) { await InterruptGuard.WaitAsync(cancellationToken); acquired = true; } // wait on this method until the previous call is finished
 					obj.c(cancellationToken);
 					// Guarded by its own semaphore, so it can run while an Upload call holds
 					// UploadGuard.
@@ -1568,7 +1574,7 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 				finally
 				{
 					obj.c(CancellationToken.None);
-					if (!disposed) InterruptGuard.Release();
+					if (!disposed && acquired) InterruptGuard.Release();
 				}
 		}
 
@@ -1587,9 +1593,10 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 			RTKCheck();
 		
 		
+				bool acquired = false;
 				try {
 			
-					if (!disposed) await ResetGuard.WaitAsync(cancellationToken); // wait on this method until the previous call is finished
+					if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); acquired = true; } // wait on this method until the previous call is finished
 					obj.c(cancellationToken);
 					// Reset takes only ResetGuard, so it is not held back by an upload in progress
 					// on another guard.
@@ -1608,7 +1615,7 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 				finally
 				{
 					obj.c(CancellationToken.None);
-					if (!disposed) ResetGuard.Release();
+					if (!disposed && acquired) ResetGuard.Release();
 				}
 		}
 
@@ -1627,9 +1634,10 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 			RTKCheck();
 		
 		
+				bool acquired = false;
 				try {
 			
-					if (!disposed) await UploadGuard.WaitAsync(cancellationToken); // wait on this method until the previous call is finished
+					if (!disposed) { await UploadGuard.WaitAsync(cancellationToken); acquired = true; } // wait on this method until the previous call is finished
 					obj.c(cancellationToken);
 					// Sends the prepared FileVars and FormVars to URL. Progress and responses
 					// arrive through the events above while this is awaited.
@@ -1648,7 +1656,7 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 				finally
 				{
 					obj.c(CancellationToken.None);
-					if (!disposed) UploadGuard.Release();
+					if (!disposed && acquired) UploadGuard.Release();
 				}
 		}
 
@@ -1667,9 +1675,10 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 			RTKCheck();
 		
 		
+				bool acquired = false;
 				try {
 			
-					if (!disposed) await UploadToGuard.WaitAsync(cancellationToken); // wait on this method until the previous call is finished
+					if (!disposed) { await UploadToGuard.WaitAsync(cancellationToken); acquired = true; } // wait on this method until the previous call is finished
 					obj.c(cancellationToken);
 					// Uses its own guard, separate from Upload, so an UploadTo and an Upload can
 					// overlap.
@@ -1688,7 +1697,7 @@ public class Webupload : System.ComponentModel.Component, FtpClient.IUploadEvent
 				finally
 				{
 					obj.c(CancellationToken.None);
-					if (!disposed) UploadToGuard.Release();
+					if (!disposed && acquired) UploadToGuard.Release();
 				}
 		}
 
