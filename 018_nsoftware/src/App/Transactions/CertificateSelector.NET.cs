@@ -1331,6 +1331,7 @@ namespace App.Transactions
                 }
                 catch (Exception ex)
                 {
+                    sshKeyDataTextBox.Modified = false;
                     MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
