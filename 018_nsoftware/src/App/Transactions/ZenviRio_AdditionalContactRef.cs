@@ -161,9 +161,8 @@ public void Resize(int count)
 }
 public AdditionalContactRef GetAt(int index)
 {
-	// The check allows index == Count(), so that index reaches ItemAt one past the last line; only
-	// negative or larger indexes return null.
-	if (index < 0 || index > Count()) return null;
+	// A negative index or one at or past Count() returns null.
+	if (index < 0 || index >= Count()) return null;
 	return (AdditionalContactRef)Lines.ItemAt(index);
 }
 /**
@@ -286,7 +285,7 @@ public void Resize(int count)
 }
 public ContactsRet GetAt(int index)
 {
-	if (index < 0 || index > Count()) return null;
+	if (index < 0 || index >= Count()) return null;
 	return (ContactsRet)Lines.ItemAt(index);
 }
 public string GetText(int index)
