@@ -121,6 +121,29 @@ namespace ZenviRio.Tests {
 		}
 
 		[Fact]
+		public void WritesAQwcFileWhoseUrlHasSeveralParameters() {
+			QbwcSoapHandler engine = new QbwcSoapHandler(new ConnectorSink(), new object());
+			QwcFileInfo info = engine.GetQwcInfo();
+			info.SetAppName("Shop Sync");
+			info.SetAppUrl("https://shop.example/qbwc?store=1&mode=full");
+			info.SetAppDescription("Orders & stock");
+			info.SetAppSupportUrl("https://shop.example/help");
+			info.SetOwnerId("{57F3B9B1-86F1-4fcc-B1EE-566DE1813D20}");
+			info.SetFileId("{90A44FB5-33D9-4815-AC85-BC87A7E7D1EB}");
+			info.SetUser("clerk");
+			string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "shop-" + Guid.NewGuid().ToString("N") + ".qwc");
+			try {
+				engine.WriteQwcFile(file);
+				XDocument qwc = XDocument.Load(file);
+				Assert.Equal("https://shop.example/qbwc?store=1&mode=full", qwc.Root.Element("AppURL").Value);
+				Assert.Equal("Orders & stock", qwc.Root.Element("AppDescription").Value);
+			}
+			finally {
+				System.IO.File.Delete(file);
+			}
+		}
+
+		[Fact]
 		public void UnknownOperationIsRejected() {
 			QbwcSoapHandler engine = new QbwcSoapHandler(new ConnectorSink(), new object());
 			engine.SetRequestXml(string.Format(Soap, "<updateEverything xmlns=\"http://developer.intuit.com/\"/>"));
