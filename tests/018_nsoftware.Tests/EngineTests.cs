@@ -49,6 +49,17 @@ namespace ZenviRio.Tests {
 		}
 
 		[Fact]
+		public void AcceptsASingleQuotedValueHoldingADoubleQuote() {
+			string company = "quotes-" + Guid.NewGuid().ToString("N") + ".qbw";
+			Vendor vendor = new Vendor(new Sink(), new object());
+			// Single quotes around a value that holds a double quote, as the connection string's own error message advises.
+			vendor.SetConnectionString("CompanyFile=\"" + company + "\" ApplicationName='The \"Best\" Tools'");
+			vendor.ImportAcctSync("Delta Metals");
+			vendor.SendAdd();
+			Assert.NotEqual("", vendor.AddOpenXml());
+		}
+
+		[Fact]
 		public void DuplicateNameIsRejected() {
 			string company = "dup-" + Guid.NewGuid().ToString("N") + ".qbw";
 			Vendor first = NewVendor(new Sink(), company);
