@@ -53,6 +53,21 @@ namespace ZenviRio.Tests {
 		}
 
 		[Fact]
+		public void AddsAnEmployeeNamedSurnameCommaTitle() {
+			string company = "employees-" + Guid.NewGuid().ToString("N") + ".qbw";
+			App.Transactions.Employee employee = new App.Transactions.Employee(new Sink(), new object());
+			employee.SetConnectionString(string.Format(Connection, company));
+			// Surname, comma, space, then only a title: not split into parts, kept as the whole name.
+			employee.IsQbxmlVersionAtLeast("Lee, Dr");
+			employee.SendAdd();
+
+			App.Transactions.Employee reader = new App.Transactions.Employee(new Sink(), new object());
+			reader.SetConnectionString(string.Format(Connection, company));
+			reader.BuildGetByName("Lee, Dr");
+			Assert.Equal("Lee, Dr", reader.GetRootElementName());
+		}
+
+		[Fact]
 		public void UnknownEmployeeTypeIsRejected() {
 			App.Transactions.Employee employee = new App.Transactions.Employee(new Sink(), new object());
 			// Only 0-4 name employee types; the engine raises 104 before anything is sent.
