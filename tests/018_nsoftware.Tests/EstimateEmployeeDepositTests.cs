@@ -33,6 +33,20 @@ namespace ZenviRio.Tests {
 		}
 
 		[Fact]
+		public void TakesADotRateWhereTheCultureUsesACommaDecimal() {
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			try {
+				System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+				App.Transactions.Estimate estimate = new App.Transactions.Estimate(new Sink(), new object());
+				new EstimateItemList(estimate.GetLineItems(), false).Add(new EstimateItem { ItemName = "Consulting", MarkupRatePercent = "12.5" });
+				Assert.Equal("12.5", new EstimateItemList(estimate.GetLineItems(), false)[0].MarkupRatePercent);
+			}
+			finally {
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+
+		[Fact]
 		public void AddsAnEmployeeAndGetsItByName() {
 			string company = "employees-" + Guid.NewGuid().ToString("N") + ".qbw";
 			// The engine the Employee component creates, set as its EmployeeName, EmployeeType, HiredDate and PayPeriod do.
