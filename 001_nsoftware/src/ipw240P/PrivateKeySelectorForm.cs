@@ -1772,6 +1772,7 @@ namespace ipw240P {
                     }
                 }
                 catch (System.Exception eX) {
+                    textBoxPublicKeyData.Modified = false;
                     System.Windows.Forms.MessageBox.Show(this, eX.Message, "Error Parsing Public Key Data",
                       System.Windows.Forms.MessageBoxButtons.OK,
                       System.Windows.Forms.MessageBoxIcon.Error);
@@ -1814,6 +1815,7 @@ namespace ipw240P {
                     }
                 }
                 catch (System.Exception eX) {
+                    textbox_ssh_public_key_.Modified = false;
                     System.Windows.Forms.MessageBox.Show(this, eX.Message, "Error Parsing SSH Public Key Data",
                       System.Windows.Forms.MessageBoxButtons.OK,
                       System.Windows.Forms.MessageBoxIcon.Error);
