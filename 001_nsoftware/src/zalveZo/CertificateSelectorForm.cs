@@ -1637,6 +1637,7 @@ namespace zalveZo {
             LoadPublicKey(new Certificate(EncodingHelper.GetBytes(data)));
           }
         } catch (Exception ex) {
+          tbPublicKeyData.Modified = false;
           MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
       }
@@ -1674,6 +1675,7 @@ namespace zalveZo {
             LoadSshPublicKey(new Certificate(10, EncodingHelper.GetBytes(data), "", "*"));
           }
         } catch (Exception ex) {
+          tbSshPublicKeyData.Modified = false;
           MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
       }
