@@ -1144,6 +1144,7 @@ namespace ibe160C
       }
       catch (Exception ex)
       {
+        this.RawPublicKeyTextBox.Modified = false;
         MessageBox.Show((IWin32Window) this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
       }
     }
@@ -1192,6 +1193,7 @@ namespace ibe160C
       }
       catch (Exception ex)
       {
+        this.SSHPublicKeyData.Modified = false;
         MessageBox.Show((IWin32Window) this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
       }
     }
