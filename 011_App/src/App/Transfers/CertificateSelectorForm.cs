@@ -1469,6 +1469,7 @@ namespace App.Transfers {
                         LoadPublicKeyCert(new CertificateEntry(ByteSegmentHelper.au(txt)));
                     }
                 } catch (System.Exception ex) {
+                    this.PublicKeyDataText.Modified = false;
                     MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
@@ -1507,6 +1508,7 @@ namespace App.Transfers {
                         LoadSSHPubKey(new CertificateEntry(10, ByteSegmentHelper.au(txt), "", "*"));
                     }
                 } catch (System.Exception ex) {
+                    this.SshKeyDataText.Modified = false;
                     MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
