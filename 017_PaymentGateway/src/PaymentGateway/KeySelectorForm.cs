@@ -1533,6 +1533,7 @@ ShowPublicKey(new CertificateData(ByteTransform.ao(text)));
 }
 }
 catch (Exception ex) {
+PublicKeyDataText.Modified = false;
 MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 }
 }
@@ -1575,6 +1576,7 @@ ShowSshPublicKey(new CertificateData(10, ByteTransform.ao(text), "", "*"));
 }
 }
 catch (Exception ex) {
+SshKeyDataText.Modified = false;
 MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 }
 }
