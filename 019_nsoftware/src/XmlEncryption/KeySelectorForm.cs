@@ -1931,6 +1931,7 @@ namespace XmlEncryption {
 						LoadPublicKey(new CertificateHandle(ByteArrayHelper.nL(public_key_data)));
 					}
 				} catch (Exception ex) {
+					PublicKeyDataBox.Modified = false;
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error); 
 				}
 			}
@@ -1970,6 +1971,7 @@ namespace XmlEncryption {
 						LoadSshPublicKey(new CertificateHandle(SshPublicKeyBlobType, ByteArrayHelper.nL(public_key_data), "", "*"));
 					}
 				} catch (Exception ex) {
+					SshKeyDataBox.Modified = false;
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error); 
 				}
 			}
