@@ -2019,6 +2019,7 @@ namespace XmlEncryption
 				}
 				catch(Exception ex)
 				{
+					publicKeyDataTextBox.Modified = false;
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
@@ -2068,6 +2069,7 @@ namespace XmlEncryption
 				}
 				catch(Exception ex)
 				{
+					sshKeyDataTextBox.Modified = false;
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
