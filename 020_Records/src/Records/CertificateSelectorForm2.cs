@@ -2124,6 +2124,7 @@ namespace Records {
 				}
 				catch (System.Exception ex)
 				{
+					PublicKeyDataText.Modified = false;
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data",
 						MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
@@ -2178,6 +2179,7 @@ namespace Records {
 				}
 				catch (System.Exception ex)
 				{
+					SshKeyDataText.Modified = false;
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data",
 						MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
