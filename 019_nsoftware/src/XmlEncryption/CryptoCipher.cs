@@ -634,6 +634,8 @@ internal class CryptoCipher : CharsetProvider {
 		bool isGcm = IsAesGcm();
 		bool isAead = GetAeadAlgorithmName().Length > 0;
 		if (isAead) algorithmName = GetAeadAlgorithmName();
+		else if (algorithmName == "aes-gcm") algorithmName = "aes";
+		else if (algorithmName == "chacha20-poly1305") algorithmName = "chacha20";
 		int cipherModeValue = MapCipherMode(cipherMode);
 		if (cipherModeValue < 0) throw new EngineException(101, "Invalid CipherMode.");
 		int paddingValue = MapPaddingMode(this.paddingMode);
