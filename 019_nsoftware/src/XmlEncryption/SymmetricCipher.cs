@@ -358,6 +358,7 @@ internal class SymmetricCipher : Constants {
     }
 
     public void SetAdditionalAuthDataBytes(byte[] e) {
+        additionalAuthDataText.xF();
         additionalAuthDataBytes.o(e);
     }
 
@@ -1212,6 +1213,7 @@ internal class SymmetricCipher : Constants {
 
             if (an & e) {
                 authTag.xF();
+                authTagText.xF();
                 byte[] ac = new byte[aj];
                 Array.Copy((Array)ao, ao.Length - aj, (Array)ac, 0, aj);
                 if (algorithm == AlgChaCha20 && this.IsHexEncoded()) {
