@@ -518,6 +518,13 @@ namespace nsoftware.core
 							q = false;
 							break;
 						case '\"':
+							// A quote ends a value only at the end of the string or before a space, the same
+							// rule the setter applies; any other quote is part of the value.
+							if (q && i < buf.Length - 1 && (char) buf[i + 1] != ' ')
+							{
+								break;
+							}
+
 							if (q)
 							{
 								values.b(new ibq42d(buf, j, i - j));
