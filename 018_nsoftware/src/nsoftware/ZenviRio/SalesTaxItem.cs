@@ -59,7 +59,7 @@ public class SalesTaxItem : System.ICloneable, System.IDisposable, App.Transacti
   public string ItemName {
     get {
       try {
-        return obj.GetItemSalesTax();
+        return obj.GetItemSalesTaxName();
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
