@@ -84,7 +84,7 @@ public sealed class SalesOrderItemList : System.ICloneable, System.Collections.G
   /// <summary>
   /// This is a deep copy that keeps the read-only flag. A null element makes this[i].Clone() throw.
   /// </summary>
-  public object Clone() { NativeList clist = new NativeList(); for(int i = 0; i < Count; i++) { clist.Add(this[i].Clone()); } return new SalesOrderItemList(clist, readOnly); }
+  public object Clone() { NativeList clist = new NativeList(); for(int i = 0; i < Count; i++) { clist.Add(UnwrapHelper(this[i].Clone())); } return new SalesOrderItemList(clist, readOnly); }
 
 }
 }
