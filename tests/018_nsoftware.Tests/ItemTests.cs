@@ -37,6 +37,31 @@ namespace ZenviRio.Tests {
 			Assert.Equal("Cost of Goods Sold", purchase.COGSAccountName);
 		}
 
+		[Fact]
+		public void ReadsBackTheTaxItemsOfASalesTaxGroup() {
+			string company = "items-" + Guid.NewGuid().ToString("N") + ".qbw";
+			ItemEngine tax = new ItemEngine(new Sink(), new object());
+			tax.SetConnectionString(string.Format(Connection, company));
+			tax.SetItemType((int) ItemItemTypes.itSalesTax);
+			tax.SetItemName("State Tax");
+			tax.SendAdd();
+			// The engine the Item component creates; the tax item goes through its SalesTaxItems list.
+			ItemEngine item = new ItemEngine(new Sink(), new object());
+			item.SetConnectionString(string.Format(Connection, company));
+			item.SetItemType((int) ItemItemTypes.itSalesTaxGroup);
+			item.SetItemName("County Taxes");
+			new SalesTaxItemList(item.GetSalesTaxItems(), false).Add(new SalesTaxItem { ItemName = "State Tax" });
+			item.SendAdd();
+
+			ItemEngine reader = new ItemEngine(new Sink(), new object());
+			reader.SetConnectionString(string.Format(Connection, company));
+			reader.SetItemType((int) ItemItemTypes.itSalesTaxGroup);
+			reader.BuildGetByName("County Taxes");
+			SalesTaxItem line = new SalesTaxItemList(reader.GetSalesTaxItems(), false)[0];
+			Assert.Equal(tax.GetRefId(), line.ItemId);
+			Assert.Equal("State Tax", line.ItemName);
+		}
+
 		private static string StripHeader(string request) {
 			return request.Substring(request.IndexOf("<ItemInventoryAddRq>"));
 		}
