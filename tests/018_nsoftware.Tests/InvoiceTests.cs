@@ -71,6 +71,18 @@ namespace ZenviRio.Tests {
 		}
 
 		[Fact]
+		public void ACloneOfTheLineItemsFindsAndRemovesItsOwnLines() {
+			// The Invoice component's LineItems list over the engine's lines, as its property builds it.
+			nsoftware.ZenviRio.InvoiceItemList items = new nsoftware.ZenviRio.InvoiceItemList(NewInvoice("invoices-clone.qbw").GetLineItems(), false);
+			items.Add(new nsoftware.ZenviRio.InvoiceItem());
+			nsoftware.ZenviRio.InvoiceItemList copy = (nsoftware.ZenviRio.InvoiceItemList) items.Clone();
+			Assert.Equal(0, copy.IndexOf(copy[0]));
+			Assert.True(copy.Remove(copy[0]));
+			Assert.Equal(0, copy.Count);
+			Assert.Equal(1, items.Count);
+		}
+
+		[Fact]
 		public void UnknownCustomerIsRejected() {
 			Invoice invoice = NewInvoice("invoices-" + Guid.NewGuid().ToString("N") + ".qbw");
 			invoice.SetCustomerFullName("80000099-1111111111");
