@@ -224,7 +224,7 @@ public sealed class CalCalendarInfoList : ICloneable, System.Collections.Generic
   public object Clone() {
     Asn1Support.ObjectList newList = new Asn1Support.ObjectList();
     for (int i = 0; i < this.Count; i++) {
-      newList.Add(((CalCalendarInfo)this[i]).Clone());
+      newList.Add(UnwrapHelper(((CalCalendarInfo)this[i]).Clone()));
     }
     return new CalCalendarInfoList(newList, readOnly);
   }
@@ -558,7 +558,7 @@ public sealed class CalCustomPropList : ICloneable, System.Collections.Generic.I
   public object Clone() {
     Asn1Support.ObjectList newList = new Asn1Support.ObjectList();
     for (int i = 0; i < this.Count; i++) {
-      newList.Add(((CalCustomProp)this[i]).Clone());
+      newList.Add(UnwrapHelper(((CalCustomProp)this[i]).Clone()));
     }
     return new CalCustomPropList(newList, readOnly);
   }
@@ -805,7 +805,7 @@ public sealed class CalFreeBusyList : ICloneable, System.Collections.Generic.ILi
   public object Clone() {
     Asn1Support.ObjectList newList = new Asn1Support.ObjectList();
     for (int i = 0; i < this.Count; i++) {
-      newList.Add(((CalFreeBusy)this[i]).Clone());
+      newList.Add(UnwrapHelper(((CalFreeBusy)this[i]).Clone()));
     }
     return new CalFreeBusyList(newList, readOnly);
   }
