@@ -344,7 +344,7 @@ namespace nsoftware.BribeNex {
 		public object Clone() {
 			ObjectList copyList = new ObjectList(); 
 			for (int i = 0; i < this.Count; i++)  {
-				copyList.Add(this[i].Clone()); 
+				copyList.Add(UnwrapHelper(this[i].Clone())); 
 			}
 			return new HeaderList(copyList, this.readOnly);
 		}
