@@ -250,7 +250,7 @@ namespace nsoftware.IPWorks {
 			// makes the Clone call throw.
 			ObjectList c = new ObjectList();
 			for (int i = 0; i < Count; i++) {
-				c.Add(this[i].Clone());
+				c.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return new TraceHopList(c, this.readOnly);
 		}
@@ -1221,7 +1221,7 @@ namespace nsoftware.IPWorks {
 			// Clone call throw.
 			ObjectList c = new ObjectList();
 			for (int i = 0; i < Count; i++) {
-				c.Add(this[i].Clone());
+				c.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return new XMLAttributeList(c, readOnly);
 
