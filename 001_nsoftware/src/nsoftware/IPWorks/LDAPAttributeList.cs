@@ -184,7 +184,7 @@ public sealed class LDAPAttributeList :
       // The copy holds cloned wrappers and inherits readOnly.
       Asn1Support.ObjectList list = new Asn1Support.ObjectList();
       for (int i = 0; i < Count; i++)
-          list.Add(((LDAPAttribute)this[i]).Clone());
+          list.Add(UnwrapHelper(((LDAPAttribute)this[i]).Clone()));
 
       return new LDAPAttributeList(list, readOnly);
   }
