@@ -733,7 +733,7 @@ namespace nsoftware.IPWorks {
             // this throw NullReferenceException.
             ObjectList temp = new ObjectList();
             for (int i = 0; i < Count; i++) {
-                temp.Add(this[i].Clone());
+                temp.Add(UnwrapHelper(this[i].Clone()));
             }
             return new MIMEPartList(temp, this.readOnly);
         }
