@@ -295,7 +295,7 @@ namespace nsoftware.IPWorks {
 			// to the copy.
 			Asn1Support.ObjectList c = new Asn1Support.ObjectList();
 			for (int i = 0; i < Count; i++) {
-				c.Add(this[i].Clone());
+				c.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return new MailboxList(c, this.readOnly);
 		}
