@@ -470,7 +470,7 @@ namespace nsoftware.IPWorks {
             // this throw NullReferenceException.
             ObjectList temp = new ObjectList();
             for (int i = 0; i < Count; i++) {
-                temp.Add(this[i].Clone());
+                temp.Add(UnwrapHelper(this[i].Clone()));
             }
             return new MessageRecipientList(temp, this.readOnly);
         }
