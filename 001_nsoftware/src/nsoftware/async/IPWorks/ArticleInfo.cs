@@ -268,7 +268,7 @@ namespace nsoftware.async.IPWorks {
 			// that form. It keeps this list's read-only flag.
 			FtpLogging.ObjectList newList = new FtpLogging.ObjectList();
 			for (int i = 0; i < this.Count; ++i) {
-				newList.Add(this[i].Clone());
+				newList.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return new ArticleInfoList(newList, this.readOnly);
 		}
