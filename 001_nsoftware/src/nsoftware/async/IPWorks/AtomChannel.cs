@@ -999,7 +999,7 @@ namespace nsoftware.@async.IPWorks {
             // as an AtomFeed.
             ObjectList l = new ObjectList();
             for (int i = 0; i < this.Count; ++i)
-                l.Add(((AtomChannel)this[i]).Clone());
+                l.Add(UnwrapHelper(((AtomChannel)this[i]).Clone()));
             return new AtomChannelList(l, this.readOnly); 
         }
     }
