@@ -599,7 +599,7 @@ namespace nsoftware.@async.IPWorks {
             // backing list holds wrappers.
             ObjectList l = new ObjectList();
             for (int i = 0; i < this.Count; ++i) 
-                l.Add(((CalAlarm)this[i]).Clone());
+                l.Add(UnwrapHelper(((CalAlarm)this[i]).Clone()));
             return new CalAlarmList(l, this.readOnly); 
         }
     }
