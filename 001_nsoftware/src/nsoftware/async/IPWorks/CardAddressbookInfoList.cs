@@ -279,7 +279,7 @@ namespace nsoftware.async.IPWorks {
         // Every element must be non-null here, since Clone is called on it. The copy holds
         // wrappers in a new ObjectList, and Wrap and Unwrap accept both forms, so it behaves like
         // the source. The read-only flag carries over.
-        tmp.Add(this[i].Clone());
+        tmp.Add(UnwrapHelper(this[i].Clone()));
       }
       return new CardAddressbookInfoList(tmp, readOnly);
     }
@@ -741,7 +741,7 @@ namespace nsoftware.async.IPWorks {
       ObjectList tmp = new ObjectList();
       for (int i = 0; i < Count; i++) {
         // Elements must be non-null. The copy holds wrappers and keeps the read-only flag.
-        tmp.Add(this[i].Clone());
+        tmp.Add(UnwrapHelper(this[i].Clone()));
       }
       return new CardCustomPropList(tmp, readOnly);
     }
@@ -1192,7 +1192,7 @@ namespace nsoftware.async.IPWorks {
       ObjectList tmp = new ObjectList();
       for (int i = 0; i < Count; i++) {
         // Elements must be non-null. The copy holds wrappers and keeps the read-only flag.
-        tmp.Add(this[i].Clone());
+        tmp.Add(UnwrapHelper(this[i].Clone()));
       }
       return new CardReportFilterList(tmp, readOnly);
     }
