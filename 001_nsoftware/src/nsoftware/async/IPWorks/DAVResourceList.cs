@@ -266,7 +266,7 @@ namespace nsoftware.@async.IPWorks{
       public object Clone() {
          Common.ObjectList copy = new Common.ObjectList();
          for (int i=0; i<this.Count; i++) {
-             copy.Add(((DAVResource)this[i]).Clone());
+             copy.Add(UnwrapHelper(((DAVResource)this[i]).Clone()));
          }
          return new DAVResourceList(copy, this.readOnly);
       }
