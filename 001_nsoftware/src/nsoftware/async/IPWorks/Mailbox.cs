@@ -313,7 +313,7 @@ namespace nsoftware.@async.IPWorks {
     public object Clone() {
       Common.ObjectList newList = new Common.ObjectList();
       for (int i = 0; i < this.Count; i++) {
-          newList.Add(this[i].Clone());
+          newList.Add(UnwrapHelper(this[i].Clone()));
       }
       return new MailboxList(newList, this.readOnly);
     }
