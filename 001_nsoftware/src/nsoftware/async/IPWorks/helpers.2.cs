@@ -225,7 +225,7 @@ namespace nsoftware.@async.IPWorks {
         public object Clone() {
             ObjectList clone = new ObjectList();
             for (int i = 0; i < Count; ++i)
-                clone.Add(this[i].Clone());
+                clone.Add(UnwrapHelper(this[i].Clone()));
             return new FileAttachmentList(clone, readOnly);
         }
     }
