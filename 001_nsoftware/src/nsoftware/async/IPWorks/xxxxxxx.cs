@@ -500,7 +500,7 @@ namespace nsoftware.@async.IPWorks{
       // whatever type m_List has. A null entry makes this loop throw NullReferenceException,
       // because this[i] returns null for it.
       for (int i = 0; i < Count; i++)
-        list.Add(this[i].Clone());
+        list.Add(UnwrapHelper(this[i].Clone()));
       return new CalReportFilterList(list, readOnly);
     }
   }
@@ -1050,7 +1050,7 @@ namespace nsoftware.@async.IPWorks{
       var list = new Common.ObjectList();
       // Keeps the read-only flag. A null entry throws NullReferenceException here.
       for (int i = 0; i < Count; i++)
-        list.Add(this[i].Clone());
+        list.Add(UnwrapHelper(this[i].Clone()));
       return new CalTimezoneList(list, readOnly);
     }
   }
