@@ -218,7 +218,7 @@ public sealed class CalCalendarInfoList : ICloneable, System.Collections.Generic
   }
   /// <summary>
   /// Each item is cloned, so edits to the copy leave this list untouched, and the copy keeps this
-  /// list's read-only flag. The new list holds wrapper objects, which Wrap returns as they are. A
+  /// list's read-only flag. The new list holds the unwrapped clones, as this list holds its items. A
   /// null entry makes this throw NullReferenceException.
   /// </summary>
   public object Clone() {

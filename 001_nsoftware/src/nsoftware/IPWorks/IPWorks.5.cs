@@ -245,8 +245,8 @@ namespace nsoftware.IPWorks {
 		}
 		/// <summary>Returns a copy of this collection.</summary>
 		public object Clone() {
-			// Copies into a new ObjectList that keeps the read-only flag. The copy holds whatever
-			// each item's Clone returns, which Wrap and Unwrap accept in either form. A null entry
+			// Copies into a new ObjectList that keeps the read-only flag. The copy holds each item's
+			// clone unwrapped, as this list holds its items. A null entry
 			// makes the Clone call throw.
 			ObjectList c = new ObjectList();
 			for (int i = 0; i < Count; i++) {

@@ -181,7 +181,7 @@ public sealed class LDAPAttributeList :
 	}
 
   public object Clone() {
-      // The copy holds cloned wrappers and inherits readOnly.
+      // The copy holds the unwrapped clones and inherits readOnly.
       Asn1Support.ObjectList list = new Asn1Support.ObjectList();
       for (int i = 0; i < Count; i++)
           list.Add(UnwrapHelper(((LDAPAttribute)this[i]).Clone()));

@@ -570,8 +570,8 @@ namespace nsoftware.IPWorks{
 		}
 
 		/// <summary>
-		/// The new ObjectList stores wrappers, not Association objects, and Wrap and Unwrap pass
-		/// those through. The copy keeps the read-only flag and shares no items with this list.
+		/// The new ObjectList stores the unwrapped Association objects, as this list does.
+		/// The copy keeps the read-only flag and shares no items with this list.
 		/// </summary>
 		public object Clone() {
 			ObjectList ncoll = new ObjectList();

@@ -303,7 +303,7 @@ namespace nsoftware.IPWorks{
 		}
 
 		/// <summary>
-		/// The copy holds cloned wrappers, which Wrap and Unwrap accept as they are, and it keeps
+		/// The copy holds the unwrapped clones, as this list holds its items, and it keeps
 		/// the read-only flag.
 		/// </summary>
 		public object Clone() {

@@ -446,8 +446,7 @@ namespace nsoftware.IPWorks {
 			return new CertificateTools.WrappingEnumerator(this.m_List.GetEnumerator(), new CertificateTools.ObjectTransform(Wrap));
 		}
 		/// <summary>
-		/// The copy holds the new ODataEntryLink wrappers that Clone returns, not bare entries;
-		/// Wrap and Unwrap pass such objects through unchanged.
+		/// The copy holds the bare entries of the new ODataEntryLink clones, as this list does.
 		/// </summary>
 		public object Clone() {
 			Asn1Support.ObjectList temp = new Asn1Support.ObjectList();

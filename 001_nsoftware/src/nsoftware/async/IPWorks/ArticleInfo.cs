@@ -264,8 +264,8 @@ namespace nsoftware.async.IPWorks {
 		///  Creates a deep copy of this list.
 		/// </summary>
 		public object Clone() {
-			// The copy stores cloned ArticleInfo objects, not handles, and Wrap and Unwrap accept
-			// that form. It keeps this list's read-only flag.
+			// The copy stores the handles of the cloned ArticleInfo objects, as this list does.
+			// It keeps this list's read-only flag.
 			FtpLogging.ObjectList newList = new FtpLogging.ObjectList();
 			for (int i = 0; i < this.Count; ++i) {
 				newList.Add(UnwrapHelper(this[i].Clone()));

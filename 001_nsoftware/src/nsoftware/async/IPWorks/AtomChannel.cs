@@ -995,8 +995,8 @@ namespace nsoftware.@async.IPWorks {
         // ICloneable
         public object Clone() {
             // The copy keeps the read-only flag, so cloning a read-only list gives a read-only
-            // list. Each element is copied through AtomChannel.Clone and stored as a wrapper, not
-            // as an AtomFeed.
+            // list. Each element is copied through AtomChannel.Clone and stored unwrapped, as an
+            // AtomFeed.
             ObjectList l = new ObjectList();
             for (int i = 0; i < this.Count; ++i)
                 l.Add(UnwrapHelper(((AtomChannel)this[i]).Clone()));

@@ -596,7 +596,7 @@ namespace nsoftware.@async.IPWorks {
         // ICloneable
         public object Clone() { 
             // Keeps the read-only flag and copies each element through CalAlarm.Clone. The new
-            // backing list holds wrappers.
+            // backing list holds the unwrapped clones.
             ObjectList l = new ObjectList();
             for (int i = 0; i < this.Count; ++i) 
                 l.Add(UnwrapHelper(((CalAlarm)this[i]).Clone()));

@@ -277,7 +277,7 @@ namespace nsoftware.async.IPWorks {
       ObjectList tmp = new ObjectList();
       for (int i = 0; i < Count; i++) {
         // Every element must be non-null here, since Clone is called on it. The copy holds
-        // wrappers in a new ObjectList, and Wrap and Unwrap accept both forms, so it behaves like
+        // the unwrapped clones in a new ObjectList, so it behaves like
         // the source. The read-only flag carries over.
         tmp.Add(UnwrapHelper(this[i].Clone()));
       }
@@ -740,7 +740,7 @@ namespace nsoftware.async.IPWorks {
     public object Clone() {
       ObjectList tmp = new ObjectList();
       for (int i = 0; i < Count; i++) {
-        // Elements must be non-null. The copy holds wrappers and keeps the read-only flag.
+        // Elements must be non-null. The copy holds the unwrapped clones and keeps the read-only flag.
         tmp.Add(UnwrapHelper(this[i].Clone()));
       }
       return new CardCustomPropList(tmp, readOnly);
@@ -1191,7 +1191,7 @@ namespace nsoftware.async.IPWorks {
     public object Clone() {
       ObjectList tmp = new ObjectList();
       for (int i = 0; i < Count; i++) {
-        // Elements must be non-null. The copy holds wrappers and keeps the read-only flag.
+        // Elements must be non-null. The copy holds the unwrapped clones and keeps the read-only flag.
         tmp.Add(UnwrapHelper(this[i].Clone()));
       }
       return new CardReportFilterList(tmp, readOnly);

@@ -287,7 +287,7 @@ namespace nsoftware.@async.IPWorks {
 
         /// <summary>
         /// Copies item by item into a new list and keeps the read-only flag. The new list holds
-        /// whatever Clone returns; Wrap passes S3Metadata through and Unwrap accepts records.
+        /// each clone unwrapped, as this list holds its items.
         /// </summary>
         public object Clone() {
             Common.ObjectList new_list = new Common.ObjectList();

@@ -491,8 +491,8 @@ namespace nsoftware.@async.IPWorks {
         #region ICloneable Members
 
         /// <summary>
-        /// this[i].Clone() returns an S3Object, so the new list holds S3Object wrappers rather than
-        /// bare records. Wrap passes them through on read. The read-only flag is kept.
+        /// this[i].Clone() returns an S3Object, which is unwrapped, so the new list holds bare
+        /// records as this list does. The read-only flag is kept.
         /// </summary>
         public object Clone() {
             Common.ObjectList new_list = new Common.ObjectList();

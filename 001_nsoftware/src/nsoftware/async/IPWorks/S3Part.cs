@@ -421,8 +421,8 @@ namespace nsoftware.@async.IPWorks {
         #region ICloneable Members
 
         /// <summary>
-        /// this[i].Clone() returns an S3Part, so the new list stores wrappers, which Wrap passes
-        /// through. The read-only flag is kept.
+        /// this[i].Clone() returns an S3Part, which is unwrapped, so the new list stores bare
+        /// records as this list does. The read-only flag is kept.
         /// </summary>
         public object Clone() {
             Common.ObjectList new_list = new Common.ObjectList();

@@ -361,7 +361,7 @@ public sealed class XMLAttributeList: IList<XMLAttribute>, IList, ICloneable {
 
 	#region Clone Implementation
 	public object Clone() {
-	// The copy keeps the read-only flag and holds cloned wrappers, detached from the engine list.
+	// The copy keeps the read-only flag and holds the unwrapped clones, detached from the engine list.
 	Common.ObjectList o = new Common.ObjectList();
 	for (int i=0; i<Count; i++) {
 	o.Add(UnwrapHelper(this[i].Clone())); }

@@ -332,7 +332,7 @@ public sealed class XMLCommentList: IList<XMLComment>, IList, ICloneable {
 
 	#region Clone Implementation
 	public object Clone() {
-	// The copy keeps the read-only flag and holds cloned wrappers, detached from this list's
+	// The copy keeps the read-only flag and holds the unwrapped clones, detached from this list's
 	// engine list.
 	Common.ObjectList o = new Common.ObjectList();
 	for (int i=0; i<Count; i++) {
