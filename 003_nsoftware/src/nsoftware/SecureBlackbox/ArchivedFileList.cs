@@ -229,7 +229,7 @@ namespace nsoftware.SecureBlackbox {
         public object Clone() {
             Core.ObjectList a = new Core.ObjectList();
             for (int i = 0; i < this.Count; i++) {
-                a.Add(this[i].Clone());
+                a.Add(UnwrapHelper(this[i].Clone()));
             }
             return new ArchivedFileList((IList)a, this.readOnly);
         }
