@@ -222,7 +222,7 @@ namespace nsoftware.SecureBlackbox
 			for (int i=0; i<Count; ++i) {
 				// Goes through the typed indexer, so a null item throws here when Clone is called
 				// on it.
-				NC_tmp1.Add((CryptoKey)this[i].Clone());
+				NC_tmp1.Add(UnwrapHelper((CryptoKey)this[i].Clone()));
 			}
 			// Built over an ObjectList, so GetUnderlyingObject on the copy returns null.
 			return new CryptoKeyList((System.Collections.IList)NC_tmp1, readOnly);
