@@ -194,7 +194,7 @@ namespace nsoftware.SecureBlackbox
             ObjectList e = new ObjectList();
             for (int i = 0; i < Count; i++)
             {
-                e.Add(this[i].Clone());
+                e.Add(UnwrapHelper(this[i].Clone()));
             }
             return new POP3MessageInfoList(e, readOnly);
         }
