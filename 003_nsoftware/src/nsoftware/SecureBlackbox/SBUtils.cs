@@ -359,7 +359,7 @@ namespace nsoftware.SecureBlackbox
             {
                 // A null entry makes the indexer return null, and the Clone call on it then
                 // throws.
-                result.Add(this[i].Clone());
+                result.Add(UnwrapHelper(this[i].Clone()));
             }
 
             return new XMLReferenceList((IList)result, readOnly);
