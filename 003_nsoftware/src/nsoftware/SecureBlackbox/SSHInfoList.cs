@@ -199,7 +199,7 @@ namespace nsoftware.SecureBlackbox {
 
             for (int i = 0; i < this.Count; i++)
             {
-                list.Add(this[i].Clone());
+                list.Add(UnwrapHelper(this[i].Clone()));
             }
 
             return new SSHInfoList(list, readOnly);
