@@ -286,7 +286,7 @@ namespace nsoftware.SecureBlackbox
 			ObjectList vc = new ObjectList();
 			for (int i = 0; i < Count; i++)
 			{
-				vc.Add(this[i].Clone());
+				vc.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return (new XAdESSignatureList((IList)vc, readOnly));
 		}
