@@ -221,7 +221,7 @@ namespace nsoftware.SecureBlackbox
         {
             Core.ObjectList arr = new Core.ObjectList();
             for (int i = 0; i < this.Count; i++)
-                arr.Add(this[i].Clone());
+                arr.Add(UnwrapHelper(this[i].Clone()));
             return new XMLSignatureList(arr, readOnly);
         }
 
