@@ -107,8 +107,8 @@ public sealed class CalCalendarInfoList : ICloneable, System.Collections.Generic
     }
   }
   /// <summary>
-  /// Storage may hold wrapper objects as well as raw calendar property objects, because Clone fills
-  /// its new list with wrappers, so wrappers pass through unchanged. Any other type fails the cast
+  /// Storage may hold wrapper objects as well as raw calendar property objects; wrappers pass
+  /// through unchanged. Any other type fails the cast
   /// with InvalidCastException. Each read of a raw item builds a new wrapper, so two reads of the
   /// same index return different objects.
   /// </summary>

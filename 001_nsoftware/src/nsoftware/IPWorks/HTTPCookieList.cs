@@ -96,8 +96,7 @@ public sealed class HTTPCookieList :
   }
 
   /// <summary>
-  /// A stored item may already be an HTTPCookie, because Clone fills its new list with wrappers
-  /// rather than inner cookies.
+  /// A stored item that is already an HTTPCookie passes through unchanged.
   /// </summary>
   static private object Wrap(object o) {
       if (o is HTTPCookie) return o;

@@ -98,8 +98,7 @@ public sealed class JSONElementList :
   }
 
   /// <summary>
-  /// Returns an existing JSONElement as it is, because lists built by Clone store wrappers, not
-  /// PathNode objects.
+  /// Returns an existing JSONElement as it is.
   /// </summary>
   static private object Wrap(object o) {
       if (o is JSONElement) return o;

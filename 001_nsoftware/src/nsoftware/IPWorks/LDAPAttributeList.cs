@@ -97,8 +97,7 @@ public sealed class LDAPAttributeList :
   }
 
   /// <summary>
-  /// An item that is already an LDAPAttribute comes from a list made by Clone, which stores
-  /// wrappers.
+  /// An item that is already an LDAPAttribute passes through unchanged.
   /// </summary>
   static private object Wrap(object o) {
       if (o is LDAPAttribute) return o;

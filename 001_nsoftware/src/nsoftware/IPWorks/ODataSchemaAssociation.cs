@@ -466,7 +466,7 @@ namespace nsoftware.IPWorks{
 		/// <summary>
 		/// Each read makes a new wrapper around the stored Association, so two reads of the same
 		/// index return different wrapper objects that share one inner object. Values that are
-		/// already wrapped, as in the ObjectList built by Clone, pass through unchanged.
+		/// already wrapped pass through unchanged.
 		/// </summary>
 		private static object Wrap(object o) {
 			if (o is ODataSchemaAssociation) {

@@ -226,8 +226,7 @@ public sealed class MailAttachmentList : System.Collections.IList, ICloneable
    // Wraps an object into the corresponding wrapper object.
    static private object Wrap(object o)
    { // Start Wrap
-      // Values that are already wrappers are returned as they are. This covers lists built by
-      // Clone, which store wrapper objects rather than records.
+      // Values that are already wrappers are returned as they are.
       if (o is MailAttachment)
          return o;
       else
@@ -343,7 +342,7 @@ public sealed class MailAttachmentList : System.Collections.IList, ICloneable
    // Make a deep copy of the current instance.
    public object Clone() 
    { // Start Clone
-      // The clone is backed by a plain ObjectList holding cloned wrappers, not by a record list,
+      // The clone is backed by a plain ObjectList holding the unwrapped clones, not by a record list,
       // so GetUnderlyingObject on the clone returns null.
       Core.ObjectList list = new Core.ObjectList();
       for (int n = 0; n < this.Count; n++)
@@ -617,7 +616,7 @@ public sealed class MailAddressList : System.Collections.IList, ICloneable
    // Make a deep copy of the current instance.
    public object Clone() 
    { // Start Clone
-      // The clone is backed by an ObjectList of cloned wrappers, so GetUnderlyingObject on the
+      // The clone is backed by an ObjectList of the unwrapped clones, so GetUnderlyingObject on the
       // clone returns null.
       Core.ObjectList list = new Core.ObjectList();
       for (int n = 0; n < this.Count; n++)

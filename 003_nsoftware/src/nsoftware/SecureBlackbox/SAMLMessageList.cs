@@ -127,8 +127,8 @@ namespace nsoftware.SecureBlackbox
         
 
         /// <summary>
-        /// Items already wrapped pass through because lists built by Clone hold wrappers, not core
-        /// objects. Each other read builds a new wrapper, so two reads of one index give distinct
+        /// Items already wrapped pass through. Each other read builds a new wrapper, so two reads of
+        /// one index give distinct
         /// wrapper objects over the same core item.
         /// </summary>
         static System.Object Wrap(System.Object o)
@@ -525,7 +525,7 @@ namespace nsoftware.SecureBlackbox
         /// </summary>
         public object Clone()
         {
-            // The copy holds cloned wrappers and keeps the read-only flag.
+            // The copy holds the unwrapped clones and keeps the read-only flag.
             Core.ObjectList list = new Core.ObjectList();
             for (Int32 i = 0; i < Count; ++i)
                 list.Add(UnwrapHelper(this[i].Clone()));
@@ -777,7 +777,7 @@ namespace nsoftware.SecureBlackbox
         /// </summary>
         public object Clone()
         {
-            // The copy holds cloned wrappers and keeps the read-only flag.
+            // The copy holds the unwrapped clones and keeps the read-only flag.
             Core.ObjectList list = new Core.ObjectList();
             for (Int32 i = 0; i < Count; ++i)
                 list.Add(UnwrapHelper(this[i].Clone()));
@@ -1029,7 +1029,7 @@ namespace nsoftware.SecureBlackbox
         /// </summary>
         public object Clone()
         {
-            // The copy holds cloned wrappers and keeps the read-only flag.
+            // The copy holds the unwrapped clones and keeps the read-only flag.
             Core.ObjectList list = new Core.ObjectList();
             for (Int32 i = 0; i < Count; ++i)
                 list.Add(UnwrapHelper(this[i].Clone()));

@@ -124,8 +124,7 @@ namespace nsoftware.SecureBlackbox {
         }
 
         /// <summary>
-        /// Items already wrapped pass through, so lists built by Clone, which store SSHInfo
-        /// objects, read back unchanged.
+        /// Items already wrapped pass through unchanged.
         /// </summary>
         private static object Wrap(object o) {
             if (o is SSHInfo) return o;

@@ -91,8 +91,7 @@ public sealed class StringNameValuePairList : ICloneable, IList  {
     }
     static object Wrap(object o)
     {
-      // Items that are already wrappers are passed through, so a list built by Clone from wrapper
-      // objects reads correctly.
+      // Items that are already wrappers are passed through.
       if (o is StringNameValuePair)
         return o;
       return new StringNameValuePair((NameValuePairCore)o);

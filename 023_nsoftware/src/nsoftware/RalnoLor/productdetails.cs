@@ -201,7 +201,7 @@ namespace nsoftware.RalnoLor {
 	
 		// wrapping support
 		private static object Wrap(object o) {
-			// A slot may already hold a wrapper, as the lists built by Clone do. Returning it as
+			// A slot may already hold a wrapper. Returning it as
 			// is keeps the same instance on each read and avoids wrapping twice.
 			if(o is XMLAttribute) return o;
 			else return new XMLAttribute((Archiving.XmlAttributeNode)o);
@@ -286,7 +286,7 @@ namespace nsoftware.RalnoLor {
 
 		/// <summary>
 		/// Deep copy: each item is cloned, and the new list keeps this list's read-only flag. Its
-		/// inner list holds wrapper objects, which Wrap returns unchanged.
+		/// inner list holds the unwrapped clones, as this list does.
 		/// </summary>
 		public object Clone() {
 			Archiving.ItemList l = new Archiving.ItemList();

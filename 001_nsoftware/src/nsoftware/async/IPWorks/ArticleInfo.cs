@@ -12,8 +12,7 @@ namespace nsoftware.async.IPWorks {
 		/// <summary>
 		/// The backing list holds native handles. ArticleInfo wrappers are built on each read and
 		/// stripped on each write, so a wrapper returned by this list shares state with the stored
-		/// entry. A list made by Clone holds ArticleInfo objects instead, which is why Wrap and
-		/// Unwrap accept both forms.
+		/// entry. Wrap and Unwrap accept both forms.
 		/// </summary>
 		System.Collections.IList m_List;
 		/// <summary>

@@ -677,8 +677,7 @@ namespace nsoftware.@async.IPWorks {
     /// </summary>
     public sealed class AtomChannelList : System.ICloneable, System.Collections.Generic.IList<AtomChannel>, System.Collections.IList {
         /// <summary>
-        /// Holds unwrapped items: AtomFeed objects, or AtomChannel wrappers in a list built by
-        /// Clone.
+        /// Holds unwrapped items: AtomFeed objects.
         /// </summary>
         private System.Collections.IList m_List;
         /// <summary>
@@ -866,7 +865,7 @@ namespace nsoftware.@async.IPWorks {
         //private
         private static object Wrap(object o) {
             // The reverse of Unwrap. An element that is already an AtomChannel comes back
-            // unchanged, so a list built by Clone returns its stored wrappers. A stored AtomFeed
+            // unchanged. A stored AtomFeed
             // gets a fresh wrapper on every read, so two reads of one index give different wrapper
             // references over the same inner object.
             if (o is AtomChannel)
@@ -874,8 +873,7 @@ namespace nsoftware.@async.IPWorks {
             return new AtomChannel((AtomFeed)o);
         }
         /// <summary>
-        /// Accepts both the inner AtomFeed and the wrapper because the backing list can hold
-        /// either. Clone fills a new ObjectList with AtomChannel wrappers, while Add, Insert and
+        /// Accepts both the inner AtomFeed and the wrapper. Add, Insert, Clone and
         /// the setters store unwrapped AtomFeed objects. Any other element type fails the cast with
         /// InvalidCastException.
         /// </summary>

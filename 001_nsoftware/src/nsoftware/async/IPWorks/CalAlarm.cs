@@ -480,8 +480,8 @@ namespace nsoftware.@async.IPWorks {
             return new CalAlarm((CalendarAlarm)o);
         }
         /// <summary>
-        /// Accepts both CalendarAlarm and CalAlarm because the backing list can hold either. Clone
-        /// stores CalAlarm wrappers, while Add, Insert and the setters store CalendarAlarm objects.
+        /// Accepts both CalendarAlarm and CalAlarm. Clone,
+        /// Add, Insert and the setters store CalendarAlarm objects.
         /// Any other type fails the cast.
         /// </summary>
         private static object Unwrap(object o) {

@@ -130,8 +130,7 @@ namespace nsoftware.async.IPWorks {
       }
       // Wrap builds a new CardAddressbookInfo on every call. Reading the same index twice gives
       // two distinct objects over one shared DavPropertySet, and changes made through either one
-      // show in the list. Objects that are already wrappers pass through unchanged, because Clone
-      // stores wrappers rather than internal objects.
+      // show in the list. Objects that are already wrappers pass through unchanged.
       return new CardAddressbookInfo((DavPropertySet) o);
     }
 
@@ -603,8 +602,8 @@ namespace nsoftware.async.IPWorks {
       if (o is CardCustomProp) {
         return o;
       }
-      // A new wrapper on each call, sharing the StringTriple with the list. Wrappers stored by
-      // Clone pass through.
+      // A new wrapper on each call, sharing the StringTriple with the list. Wrappers pass
+      // through.
       return new CardCustomProp((StringTriple) o);
     }
 

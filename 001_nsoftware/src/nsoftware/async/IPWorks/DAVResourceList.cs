@@ -123,8 +123,8 @@ namespace nsoftware.@async.IPWorks{
       }
 
       /// <summary>
-      /// Items that are already DAVResource pass through, since a list built by Clone holds
-      /// wrappers rather than LockInfo objects. Anything else must be LockInfo, or the cast throws
+      /// Items that are already DAVResource pass through. Anything else must be LockInfo, or the
+      /// cast throws
       /// InvalidCastException.
       /// </summary>
       private static object Wrap(object o){

@@ -122,7 +122,7 @@ namespace nsoftware.@async.IPWorks{
       }
 
       /// <summary>
-      /// DirEntry objects pass through because lists made by Clone store wrappers. Any other type
+      /// DirEntry objects pass through. Any other type
       /// than ResourceInfo makes the cast throw InvalidCastException.
       /// </summary>
       private static object Wrap(object o){
