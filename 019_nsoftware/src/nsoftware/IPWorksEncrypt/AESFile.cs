@@ -501,6 +501,7 @@ namespace nsoftware.IPWorksEncrypt {
 			lock(m_iSyncObject)
 			{
 				bool finished = false;
+				System.Exception handlerError = null;
 				// Post is asynchronous, so the finally block is the only signal that the handler
 				// has run. Setting the flag there releases the wait even when the handler throws.
 				invoker.Post((obj) =>
@@ -509,6 +510,7 @@ namespace nsoftware.IPWorksEncrypt {
 					{
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally
 					{
 						finished = true;
@@ -519,6 +521,7 @@ namespace nsoftware.IPWorksEncrypt {
 				// Handler exceptions and their effect on the event arguments therefore reach the
 				// engine as though the handler ran inline.
 				while(!finished) { XmlEncryption.ThreadWaiter.Wait(m_iSyncObject, 10); }
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
