@@ -277,23 +277,25 @@ namespace nsoftware.IPWorksEncrypt {
 
 		/// <summary>
 		/// Holds syncObj while polling every 10 ms until the posted handler finishes. finished is
-		/// set in finally, so a throwing handler still ends the wait. Its exception is raised on
-		/// the target context, not returned here. The target context must keep processing posts, or
+		/// set in finally, so a throwing handler still ends the wait. Its exception is kept and
+		/// rethrown here. The target context must keep processing posts, or
 		/// this loop never ends.
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(delegate {
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
-					} finally {
+					} catch (Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						finished = true;
 					}
 				}, null);
 				while (!finished) {
 					XmlEncryption.ThreadWaiter.a(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
