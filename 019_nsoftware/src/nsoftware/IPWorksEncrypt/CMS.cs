@@ -1031,16 +1031,18 @@ obj.set_UsePSSValue(false);
 		{ 
 			lock (syncObj) {
 				bool finished = false; 
+				Exception handlerError = null;
 				invoker.Post(delegate (Object obj) { 
 					try { 
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs }); 
-					} finally { 
+					} catch (Exception ex) { handlerError = ex.InnerException ?? ex; } finally { 
 						finished = true; 
 					} 
 				}, null); 
 				while (!finished) { 
 					ThreadWaiter.Wait(syncObj, 10); 
 				} 
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
