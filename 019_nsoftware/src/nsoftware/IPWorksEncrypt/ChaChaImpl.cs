@@ -315,15 +315,18 @@ namespace nsoftware.IPWorksEncrypt {
 		private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post((object obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
 					}
+					catch (Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally { finished = true; }
 				}, null);
 				while (!finished) {
 					XmlEncryption.ThreadWaiter.Wait(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		SynchronizationContext invoker;
