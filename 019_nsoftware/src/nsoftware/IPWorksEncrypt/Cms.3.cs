@@ -366,12 +366,14 @@ namespace nsoftware.IPWorksEncrypt {
         private void InvokeEvent(Delegate OnEventDelegate, Object OnEventArgs) {
 	        lock (syncObj) {
 	            bool finished = false;
+	            Exception handlerError = null;
 	            // finished is set in a finally block so the wait below ends even when the handler
-	            // throws. Such an exception is raised where the posted callback runs, not in the
-	            // calling Fire method's catch block.
-	            invoker.Post(new SendOrPostCallback(obj => { try { OnEventDelegate.DynamicInvoke(this, OnEventArgs); } finally { finished = true; } }), null);
+	            // throws. Such an exception is kept and rethrown here, so the calling Fire method's
+	            // catch block sees it.
+	            invoker.Post(new SendOrPostCallback(obj => { try { OnEventDelegate.DynamicInvoke(this, OnEventArgs); } catch (Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; } }), null);
 	            while (!finished)
 	                jAb.W(syncObj, 10);
+	            if (handlerError != null) throw handlerError;
 	        }
 		}
         
