@@ -281,11 +281,13 @@ namespace nsoftware.IPWorksEncrypt {
 			lock (syncObj) {
 				object[]  invokeArgs = {this, onEventArgs};
 				bool finished = false;
+				System.Exception handlerError = null;
 				// The callback sets finished in a finally block, so the wait loop below ends even
-				// when the handler throws. That exception is raised on the invoker's context and
-				// never reaches the thread that fired the event.
+				// when the handler throws. That exception is kept and rethrown on the thread that
+				// fired the event.
 				this.invoker.Post(delegate (object obj) {
 					try { onEventDelegate.DynamicInvoke((object[])obj); }
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally { finished = true; }
 				}, invokeArgs);
 				// The flag is polled rather than signalled, so a handler that never returns keeps
@@ -293,6 +295,7 @@ namespace nsoftware.IPWorksEncrypt {
 				while (!finished) {
 					XmlEncryption.ThreadWaiter.Wait(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		// <summary>
