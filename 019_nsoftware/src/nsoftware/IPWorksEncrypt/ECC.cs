@@ -286,16 +286,18 @@ namespace nsoftware.IPWorksEncrypt {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(delegate {
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
-					} finally {
+					} catch (Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						finished = true;
 					}
 				}, null);
 				while (!finished) {
 					XmlEncryption.ThreadWaiter.a(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
