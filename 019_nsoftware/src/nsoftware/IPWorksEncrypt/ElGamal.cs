@@ -186,7 +186,7 @@ namespace nsoftware.IPWorksEncrypt {
           if (invoker != null & invoker != SynchronizationContext.Current) { InvokeEvent(OnError, e); } else OnError(this, e);
         } catch (Exception ex) {
           // A handler exception goes back to the engine instead of reaching the caller of
-          // FireError. Exceptions thrown on the InvokeThrough thread are not caught here.
+          // FireError, also when it was thrown on the InvokeThrough thread.
           XmlEncryption.EngineException error = new XmlEncryption.EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
           obj.ReportError(error);
         }
@@ -224,18 +224,21 @@ namespace nsoftware.IPWorksEncrypt {
       // would never finish, which is why FireError skips this when the contexts match.
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
 
         invoker.Post((obj) =>
         {
           try {
             onEventDelegate.DynamicInvoke(this, onEventArgs);
           }
+          catch (Exception ex) { handlerError = ex.InnerException ?? ex; }
           finally {
             finished = true;
           }
         }, null);
 
         while (!finished) XmlEncryption.ThreadWaiter.Wait(syncObj, 10);
+        if (handlerError != null) throw handlerError;
       }
     }
     #endregion
