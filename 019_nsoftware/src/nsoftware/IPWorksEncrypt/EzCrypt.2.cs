@@ -510,22 +510,24 @@ namespace nsoftware.IPWorksEncrypt {
 		/// <summary>
 		/// Post is asynchronous, so the caller polls every 10 ms until the posted delegate has run.
 		/// This makes event delivery synchronous from the engine's side. The finally block ensures
-		/// the wait ends even if the handler throws. That exception is raised on the context's
-		/// thread, not the caller's.
+		/// the wait ends even if the handler throws. That exception is kept and rethrown on the
+		/// caller's thread.
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock(syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(delegate (object state) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
-					} finally {
+					} catch (Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						finished = true;
 					}
 				}, null);
 				while (!finished) {
 					ThreadWaiter.Wait(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
