@@ -261,10 +261,11 @@ namespace nsoftware.IPWorksEncrypt {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock(syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post( delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
-					} finally { finished = true; }
+					} catch (Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; }
 				}, null);
 
 				// If the target context never runs the posted delegate, this loop never exits, so
@@ -272,6 +273,7 @@ namespace nsoftware.IPWorksEncrypt {
 				while (!finished){
 					XmlEncryption.ThreadWaiter.Delay(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
