@@ -279,10 +279,11 @@ namespace nsoftware.IPWorksEncrypt {
     private void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
         lock(syncObj) {
             bool retVal = false;
+            Exception handlerError = null;
             SendOrPostCallback eventCallback = delegate {
                 try {
                     onEventDelegate.DynamicInvoke(new Object[] {this, onEventArgs});
-                } finally {
+                } catch (Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
                     retVal = true;
                 }
             };
@@ -293,6 +294,7 @@ namespace nsoftware.IPWorksEncrypt {
             // one interval after the callback sets retVal.
             while(!retVal)
                 ThreadWaiter.Wait(syncObj, 10);
+            if (handlerError != null) throw handlerError;
         }       
     }
 
