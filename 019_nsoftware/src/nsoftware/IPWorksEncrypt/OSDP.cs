@@ -399,12 +399,17 @@ public class OSDP : System.ComponentModel.Component, XmlEncryption.IStreamEvents
     lock (syncObj)
     {
       bool finished = false;
+      Exception handlerError = null;
 
       invoker.Post(delegate(object obj)
       {
         try
         {
           onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+        }
+        catch (Exception ex)
+        {
+          handlerError = ex.InnerException ?? ex;
         }
         finally
         {
@@ -417,6 +422,7 @@ public class OSDP : System.ComponentModel.Component, XmlEncryption.IStreamEvents
       // that the posted delegate sets.
       while (!finished)
         ThreadWaiter.AsyncWait(syncObj, 10);
+      if (handlerError != null) throw handlerError;
     }
   }
 
