@@ -286,13 +286,16 @@ namespace nsoftware.IPWorksEncrypt {
     {
       lock (syncObj) {
         System.Boolean finished = false;
+        Exception handlerError = null;
 
         invoker.Post(delegate(object obj) {
           try {
             onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
+          } catch (Exception ex) {
+            handlerError = ex.InnerException ?? ex;
           } finally {
             // finished is set in finally, so the wait ends even when the handler throws. That
-            // exception surfaces on the context's thread, not in the caller's catch block.
+            // exception is kept and rethrown on this thread, where the caller's catch block sees it.
             finished = true;
           }
         }, null);
@@ -304,6 +307,7 @@ namespace nsoftware.IPWorksEncrypt {
           // context never runs the posted delegate, this loop does not return.
           XmlEncryption.ThreadWaiter.Wait(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
   
     }
