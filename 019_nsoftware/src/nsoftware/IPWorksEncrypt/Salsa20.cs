@@ -156,18 +156,21 @@ public System.Threading.SynchronizationContext InvokeThrough{
 }
 /// <summary>
 /// Posts the handler call to InvokeThrough and blocks the firing thread until it has run. A handler
-/// exception is raised on the target context, so the Fire methods' catch blocks never see it.
+/// exception is kept and rethrown here, so the Fire methods' catch blocks see it.
 /// </summary>
 private void InvokeEvent(Delegate onEventDelegate, object onEventArgs)
 {
 	lock (syncObj)
 	{
 		bool finished = false;
+		Exception handlerError = null;
 		invoker.Post(
 			delegate(object obj)
 			{
 				try {
 					onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+				} catch (Exception ex) {
+					handlerError = ex.InnerException ?? ex;
 				} finally {
 					// This is set in finally, so a throwing handler still ends the wait loop
 					// below.
@@ -179,6 +182,7 @@ private void InvokeEvent(Delegate onEventDelegate, object onEventArgs)
 		// The loop polls in steps of 10 until the posted delegate has finished. syncObj stays
 		// locked for the whole time, so only one marshalled event is in flight at once.
 		while (!finished) { ThreadWaiter.a(syncObj, 10); }
+		if (handlerError != null) throw handlerError;
 	}
 }
 
