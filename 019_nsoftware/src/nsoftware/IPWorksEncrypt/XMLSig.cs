@@ -284,10 +284,12 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
     // for the whole wait.
     lock (syncObj) {
       bool finished = false;
+      Exception handlerError = null;
       invoker.Post((obj) => {
         try {
           onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
         }
+        catch (Exception ex) { handlerError = ex.InnerException ?? ex; }
         finally {
           // This is set in finally so the wait loop below also ends when the handler throws.
           // Without it the calling thread would spin forever.
@@ -298,6 +300,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
       while (!finished) {
         ipc.ThreadWaiter.Wait(syncObj, 10);
       }
+      if (handlerError != null) throw handlerError;
     }
   }
 #pragma warning restore 1591
