@@ -194,12 +194,14 @@ namespace ipc220B {
         }
 
         /// <summary>
-        /// Key length in bytes comes from the algorithm name. 3DES and AES128 give 128/8 = 16, DES
-        /// gives 8, AES192 gives 24, and any other name gives 32.
+        /// Key length in bytes comes from the algorithm name. AES128 gives 128/8 = 16, DES
+        /// gives 8, 3DES and AES192 give 24, and any other name gives 32.
         /// </summary>
         private void GenerateRandomKey(string algorithm, jEY key) {
             int size = 0;
-            if (QUz.V(algorithm, "3DES") || QUz.V(algorithm, "AES128")) {
+            if (QUz.V(algorithm, "3DES")) {
+                size = 192;
+            } else if (QUz.V(algorithm, "AES128")) {
                 size = 128;
             } else if (QUz.V(algorithm, "DES")) {
                 size = 64;
