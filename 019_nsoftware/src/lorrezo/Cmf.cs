@@ -227,7 +227,9 @@ namespace lorrezo
 		private void GenerateSymmetricKey(string algorithm, oeS key)
 		{
 			int keySize = 0;
-			if (Cmo.GM(algorithm, "3DES") || Cmo.GM(algorithm, "AES128"))
+			if (Cmo.GM(algorithm, "3DES"))
+				keySize = 192;
+			else if (Cmo.GM(algorithm, "AES128"))
 				keySize = 128;
 			else if (Cmo.GM(algorithm, "DES"))
 				keySize = 64;
