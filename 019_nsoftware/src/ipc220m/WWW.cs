@@ -500,13 +500,15 @@ namespace ipc220m {
       }
       
       //avoid cyclic loopage - don't recursively index these files
-      if (fileList.Contains(fullCanonPath)) {
+      bool seen = fileList.Contains(fullCanonPath);
+      if (seen && !(isDir && recursive)) {
         return;
       }
+      if (!seen) fileList.Add(fullCanonPath);
       
       // A directory given with an empty relative path is not added as an entry itself. Only its
       // contents are added, and only when recursing.
-      if (!isDir || relPath.Length > 0) {
+      if (!seen && (!isDir || relPath.Length > 0)) {
         MM();
       
         // Directory entries always get a trailing "/" so XX recognises them later.
