@@ -524,7 +524,12 @@ namespace XmlEncryption {
             outputStream = new FileWriteStream(outputFile.c());
           }
           catch (System.IO.FileNotFoundException ex) {
+            CloseStreams();
             throw new EngineException(306, "An I/O exception has occurred: " + EngineException.c((System.Exception)ex));
+          }
+          catch (System.Exception) {
+            CloseStreams();
+            throw;
           }
         }
         else {
