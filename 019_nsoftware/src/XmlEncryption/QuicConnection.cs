@@ -1109,8 +1109,10 @@ namespace XmlEncryption {
   					if (frame is StreamFrame) {
   						StreamFrame streamFrame = (StreamFrame)frame;
   						QuicStream stream = streams.m(streamFrame.H);
-  						stream.b(streamFrame);
-  						QueueStreamForSend(stream);
+  						if (stream != null) {
+  							stream.b(streamFrame);
+  							QueueStreamForSend(stream);
+  						}
   					} else {
   						pendingFrames.Add(frame);
   					}
