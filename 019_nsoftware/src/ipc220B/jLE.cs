@@ -888,7 +888,7 @@ internal partial class jLE : jSW {
               y += read;
               if (l == 1) {
                 if (lbi > 0L) {
-                  read = System.Math.Min(read, (int) (lbi - kzu));
+                  read = System.Math.Max(0, System.Math.Min(read, (int) System.Math.Max(0L, lbi - (kzu - read))));
                 }
                 if (read > 0) {
                   lbm.O(buffer, 0, read);
