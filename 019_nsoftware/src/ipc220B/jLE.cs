@@ -1703,7 +1703,7 @@ internal partial class jLE : jSW {
                 }
               }
               kzu += counted;
-              y += data.Length;
+              y += length;
               if (lca >= 3) {
                 H(jAU.Qp(data, length), "ResponseBody");
               }
