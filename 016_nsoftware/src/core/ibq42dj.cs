@@ -61,7 +61,7 @@ namespace nsoftware.core
 			}
 		}
  		public override void cu(ibq42d version){
- 			if(version.f("1.")!=-1){
+ 			if(version.f("1.")==0){
  				throw new ibq42cx(999, ibq42d.a("The AdjustInventory component requires that QBXMLVersion be 2.0 or higher."));
  			}
  			base.cu(version);
