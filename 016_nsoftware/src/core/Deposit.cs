@@ -190,7 +190,7 @@ namespace nsoftware.core {
             }
         }
         public override void cu(ibq42d A_0) {
-            if (A_0.f("1.") != -1) {
+            if (A_0.f("1.") == 0) {
                 throw new ibq42cx(0x3e7,ibq42d.a("The Deposit component requires that QBXMLVersion be 2.0 or higher."));
             }
             base.cu(A_0);
