@@ -299,8 +299,10 @@ internal class ibq42v : ibq42b {
         }
         else {
             nsoftware.core.j2cs.ibq42d endTag = nsoftware.core.j2cs.ibq42d.a("</AppliedToTxnRet>");
-            int end = xml.d(nsoftware.core.j2cs.ibq42d.a(endTag)) + endTag.b();
-            if (end == endTag.b()) {
+            int end = xml.d(nsoftware.core.j2cs.ibq42d.a(endTag));
+            if (end != -1)
+                end += endTag.b();
+            if (end == -1) {
                 throw new ibq42cx(901, nsoftware.core.j2cs.ibq42d.a("Malformed XML : AppliedToTxnRet"), xml);
             }
             base.k[AppliedToTransactionsIndex].dq(nsoftware.core.j2cs.ibq42d.a(xml.a(start, end)));
