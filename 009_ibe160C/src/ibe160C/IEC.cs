@@ -152,7 +152,7 @@ namespace ibe160C {
 				for (int i = 0; i < text.Length; i++) {
                     char ch = text[i];
                     if (ch > 127) {
-						builder.hg("&#" + (int)ch + ";");
+						builder.hg("&#" + (char.IsHighSurrogate(ch) && i + 1 < text.Length && char.IsLowSurrogate(text[i + 1]) ? char.ConvertToUtf32(ch, text[++i]) : (int)ch) + ";");
 					} else if (ch == '\t' || ch == '\n' || ch == '\r') {
 						builder.hg(ch);
     				} else {
