@@ -150,7 +150,7 @@ namespace calvoTro {
         // Characters above 127 are written as numeric references, so "é" becomes "&#233;" and the
         // output stays ASCII.
         if (ch > 127) {
-          buffer.Cq("&#" + (int)ch + ";");
+          buffer.Cq("&#" + (char.IsHighSurrogate(ch) && i + 1 < text.Length && char.IsLowSurrogate(text[i + 1]) ? char.ConvertToUtf32(ch, text[++i]) : (int)ch) + ";");
         } else if (ch < ' ' && (ch == '\t' || ch == '\n' || ch == '\r')) {
           buffer.Cq(ch);
         } else {
