@@ -447,6 +447,7 @@ namespace ibe160C {
                     }
                     catch (FileNotFoundException outputError) {
                         notFound = outputError;
+                        CloseStreams();
                         throw new PA(306, "An I/O exception has occurred: " + PA.G(notFound));
                     }
                 } else {
