@@ -344,8 +344,9 @@ namespace ibe160C {
                 }
             finally {
                 provider.Release();
-                // The certificate context is freed whether or not verification succeeded.
-                if (sigCertCallback != IntPtr.Zero) {
+                // The certificate context is freed whether or not verification succeeded, unless
+                // the parser's signer certificate holds it.
+                if (sigCertCallback != IntPtr.Zero && sigCertCallback != myParser.brs.xI()) {
                     WinSSL.CertFreeCertificateContext(sigCertCallback);
                     }
                 }
