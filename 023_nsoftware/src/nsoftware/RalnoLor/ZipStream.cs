@@ -282,6 +282,7 @@ namespace nsoftware.RalnoLor {
 		private void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				// Posts the handler to the InvokeThrough context, then blocks while polling every
 				// 10 ms until it has run. This makes the event synchronous for the engine thread.
 				// syncObj stays locked for the whole wait, so only one marshalled event is in
@@ -289,12 +290,15 @@ namespace nsoftware.RalnoLor {
 				this.invoker.Post((obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(new Object[] { this, onEventArgs });
+					} catch (Exception ex) {
+						handlerError = ex.InnerException ?? ex;
 					} finally {
 						finished = true;
 					}
 				},
 				null);
 				while (!finished) MonitorHelper.Wait(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
