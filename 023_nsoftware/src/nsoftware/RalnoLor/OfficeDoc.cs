@@ -782,10 +782,12 @@ namespace nsoftware.RalnoLor {
     private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
       lock(syncObj) { 
         bool finished = false;
+        System.Exception handlerError = null;
         invoker.Post(delegate(object obj){
          try {
           onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
          }
+         catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
          finally {
            finished = true;
          }
@@ -793,6 +795,7 @@ namespace nsoftware.RalnoLor {
         while (!finished) {
           MVK.d(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 
