@@ -1572,16 +1572,18 @@ namespace ipz220c
             
 			try
 			{
+				String baseText = baseFile.y();
+				String fileText = file.y();
 				if (d())
 				{
-					// The check is a plain string prefix test on the resolved paths. It ignores
-					// case when d() is true.
-					return file.y().ToLower(System.Globalization.CultureInfo.InvariantCulture).StartsWith(baseFile.y().ToLower(System.Globalization.CultureInfo.InvariantCulture), System.StringComparison.Ordinal);
+					// The check is a prefix test on the resolved paths, up to a separator after the
+					// base. It ignores case when d() is true.
+					baseText = baseText.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+					fileText = fileText.ToLower(System.Globalization.CultureInfo.InvariantCulture);
 				}
-				else
-				{
-					return file.y().StartsWith(baseFile.y(), System.StringComparison.Ordinal);
-				}
+				if (fileText.Equals(baseText)) return true;
+				if (!baseText.EndsWith("/", System.StringComparison.Ordinal) && !baseText.EndsWith("\\", System.StringComparison.Ordinal)) baseText += System.IO.Path.DirectorySeparatorChar;
+				return fileText.StartsWith(baseText, System.StringComparison.Ordinal);
 			}
 			catch (System.IO.IOException)
 			{
