@@ -1674,12 +1674,15 @@ namespace ipz220c
 				    return;
 			}
 			
-			// known holds the full paths already added, so the same file is never added twice.
-			if (!known.Contains((object) fullPath))
+			// known holds the full paths already added, so the same file is never added twice. A
+			// directory already in known is still walked when recurse is set.
+			bool seen = known.Contains((object) fullPath);
+			if (!seen) known.Add(fullPath);
+			if (!seen || (isDirectory & recurse))
 			{
 				// A directory with an empty name is not added as an entry, but its children are
 				// still walked when recurse is set.
-				if (!isDirectory || name.Length > 0)
+				if (!seen && (!isDirectory || name.Length > 0))
 				{
 					YT();
 					
