@@ -58,7 +58,7 @@ namespace Archiving
   }
 
   public long GetUncompressedSize()  {
-   if (entryResolved) return reader.s();
+   if (entryResolved && reader != null) return reader.s();
    else {
     ArchivePath path = new ArchivePath(GetInputFileName());
     if (path.p()) return path.b();
@@ -325,7 +325,7 @@ namespace Archiving
       throw new ArchiveException2(150,ex.Message);
     } finally {
       try {
-        if (output != null)
+        if (output != null && (emu == null || ems))
           output.EH();
         if (input != null)
           input.EH();
@@ -602,6 +602,7 @@ namespace Archiving
       }
 
       Y = 2;
+      long originalLength = (new ArchivePath(end)).p() ? (new ArchivePath(end)).b() : -1L;
       output = end.Equals("")?null:new FileWriteStream(end,true);
       writer = new CompressionWriter(output, emq, ena ? this : null);
 
@@ -628,7 +629,9 @@ namespace Archiving
       output.EH();
 
       if (emr && D) {
-        (new ArchivePath(end)).q();
+        // Only the appended member is removed; the members already in the archive are kept.
+        if (originalLength < 0) (new ArchivePath(end)).q();
+        else using (FileStream fs = new FileStream(end, FileMode.Open)) fs.SetLength(originalLength);
         emr = false;
       }
 
