@@ -420,7 +420,7 @@ namespace nsoftware.core {
         }
       } finally {
         try {
-          flag = output == null;
+          flag = output == null || (di != null && !dh);
           if (!flag) {
             output.a0();
           }
@@ -815,6 +815,7 @@ namespace nsoftware.core {
               dk = input.ay();
             }
             dd = 2;
+            long originalLength = System.IO.File.Exists(base.u) ? new System.IO.FileInfo(base.u).Length : -1L;
             nsoftware.core.j2cs.ipz80e archiveStream;
             if (!base.u.Equals("")) {
               archiveStream = new nsoftware.core.j2cs.ipz80e(base.u, true);
@@ -859,7 +860,9 @@ namespace nsoftware.core {
             }
             flag = keepFile;
             if (!flag) {
-              new nsoftware.core.j2cs.ipz80n(base.u).c();
+              // Only the appended member is removed; the members already in the archive are kept.
+              if (originalLength < 0) new nsoftware.core.j2cs.ipz80n(base.u).c();
+              else using (System.IO.FileStream fs = new System.IO.FileStream(base.u, System.IO.FileMode.Open)) fs.SetLength(originalLength);
               df = false;
             }
             dd = 1;
