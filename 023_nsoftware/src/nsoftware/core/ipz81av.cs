@@ -476,7 +476,7 @@ namespace nsoftware.core
 			{
 				try
 				{
-					if (fileOutputStream != null)
+					if (fileOutputStream != null && (base.h == null || gp))
 					{
 						fileOutputStream.br();
 					}
@@ -902,6 +902,7 @@ namespace nsoftware.core
 					t = fileInputStream.ao();
 				}
 				gm = 2;
+				long originalLength = File.Exists(u) ? new FileInfo(u).Length : -1L;
 				fileOutputStream = (u != null && !u.Equals("")) ? new ipz81f(u, true) : null;
 				compressorOutputStream = new ipz81c1(fileOutputStream, gn, gr ? this : null);
 				if (fileInputStream == null)
@@ -936,7 +937,9 @@ namespace nsoftware.core
 				fileOutputStream.br();
 				if (go && base.e)
 				{
-					new ipz81b(u).i();
+					// Only the appended member is removed; the members already in the archive are kept.
+					if (originalLength < 0) new ipz81b(u).i();
+					else using (FileStream fs = new FileStream(u, FileMode.Open)) fs.SetLength(originalLength);
 					go = false;
 				}
 				gm = 1;
