@@ -154,6 +154,7 @@ namespace ipz220c {
           }
           axm = size;
           Y = 2;
+          long originalLength = append && File.Exists(this.O) ? new FileInfo(this.O).Length : -1L;
           if (output == null) {
             output = this.O.Equals("") ? null : new Ce(this.O, append);
           }
@@ -180,9 +181,10 @@ namespace ipz220c {
             if (output != null) output.Iq();
           }
           // A cancelled compression deletes the partial archive file only when the second flag is
-          // set, then clears the cancel state.
+          // set, then clears the cancel state. After an append only the appended data is removed.
           if (awx && awy) {
-            new mH(this.O).k();
+            if (originalLength < 0) new mH(this.O).k();
+            else using (FileStream fs = new FileStream(this.O, FileMode.Open)) fs.SetLength(originalLength);
             awx = false;
           }
           bb(0);
