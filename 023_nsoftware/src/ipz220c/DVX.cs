@@ -251,6 +251,7 @@ internal sealed class DVX : DVi, DOQ {
       // Used as the 100% mark for progress percentages.
       _OrigFileSize = input.Yp();
       RestoreState = 2;
+      long originalLength = append && File.Exists(_ArchiveFile) ? new FileInfo(_ArchiveFile).Length : -1L;
   
       if (outputstream == null) {
         // With no archive file and no output stream, the compressor is handed null.
@@ -283,8 +284,10 @@ internal sealed class DVX : DVi, DOQ {
           outputstream.Yb();
       }
       // Deleting a partial archive relies on _ArchiveFile, so a stream-only target is not removed.
+      // After an append only the appended data is removed.
       if (Canceled && _DeleteOnAbort) {
-        new DGO(_ArchiveFile).B();
+        if (originalLength < 0) new DGO(_ArchiveFile).B();
+        else using (FileStream fs = new FileStream(_ArchiveFile, FileMode.Open)) fs.SetLength(originalLength);
         Canceled = false;
       }
       FireEndFile(0);
