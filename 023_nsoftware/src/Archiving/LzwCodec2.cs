@@ -24,8 +24,9 @@ namespace Archiving
         private const int FIRST = 257;
 
         /// <summary>
-        /// Shared by every call: CodeTable holds the packed (byte, prefix code) key of each slot
-        /// and RootTable the code assigned to that key, with -1 in CodeTable marking an empty slot.
+        /// CodeTable holds the packed (byte, prefix code) key of each slot and RootTable the code
+        /// assigned to that key, with -1 in CodeTable marking an empty slot. CompressAsync uses its
+        /// own copies, so concurrent calls do not share them.
         /// </summary>
         private static int[] CodeTable = new int[TABLE_SIZE];
         private static int[] RootTable = new int[TABLE_SIZE];
@@ -43,6 +44,8 @@ namespace Archiving
 
             // Every slot must read as empty before compressing starts, because a leftover key from
             // an earlier call would match and emit a code this stream never defined.
+            int[] CodeTable = new int[TABLE_SIZE];
+            int[] RootTable = new int[TABLE_SIZE];
             var table_index = 0;
             for (; table_index < TABLE_SIZE; table_index++)
             {
