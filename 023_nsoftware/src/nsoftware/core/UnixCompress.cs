@@ -14,6 +14,8 @@ namespace nsoftware.core {
             
             // -1 marks a free slot. Keys are never negative because the byte sits in bits 16-23
             // and the prefix below 65536, so -1 never matches a real key.
+            int[] hashKeys = new int[69019];
+            int[] hashCodes = new int[69019];
             for (int index = 0; index < 69019; index++) hashKeys[index] = -1;
 
             // Codes start at 9 bits. Codes 0-255 stand for literal bytes and 256 is left unused,
