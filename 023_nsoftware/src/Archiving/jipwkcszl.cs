@@ -679,6 +679,8 @@ namespace Archiving
       output.EI(0x9d);
       output.EI(0x90);
 
+      int[] hashKeys = new int[69019];
+      int[] hashCodes = new int[69019];
       for (int i = 0; i < 69019; i++) hashKeys[i] = -1;
 
       int ssize = 9;
