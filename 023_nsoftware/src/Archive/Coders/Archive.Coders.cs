@@ -62,9 +62,9 @@ namespace Archive.Coders {
         }
         int read = source.ReadBlock(data, offset, count);
         if (read > 0) {
-          // Advances by the requested count, not by read, so a short read from the source still
-          // moves position as if every byte had arrived.
-          position += count;
+          // Advances by the bytes actually read, so a short read leaves the rest for the next
+          // call.
+          position += read;
         }
         return read;
       }
