@@ -67,7 +67,7 @@ namespace ipz220c
             int read = this.Y.x(buffer,offset,count);
 
             if (read > 0)
-                this.Q += count;
+                this.Q += read;
             return read;
         }
 
