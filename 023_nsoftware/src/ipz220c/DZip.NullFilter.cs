@@ -32,7 +32,9 @@ namespace ipz220c {
 		/// </summary>
 		public int x(byte[] src, int offset, int n) {
 			int origOffset = offset;
-			buffer.Q(src, n);
+			byte[] input = new byte[n];
+			System.Array.Copy(src, offset, input, 0, n);
+			buffer.Q(input, n);
 			while (bytesNeeded > 0 && n > 0) {
 				int available = buffer.n() - position;
 				if (bytesNeeded <= available) {
