@@ -1408,7 +1408,7 @@ namespace Archive.Coders {
                 state = ModeAttrValue;
                 // After ';' the value continues past the terminator. Any other terminator is
                 // rescanned as part of the unquoted value.
-                if (ch != ';') position--;
+                if (ch != ';') { tokenStart = entityEnd; position--; }
                 else tokenStart = position;
               }
               break;
@@ -1464,10 +1464,10 @@ namespace Archive.Coders {
               break;
             case ModeCommentEnd:
               // With htmlComments, "--" followed by whitespace also closes the comment, and a
-              // third '-' restarts the comment scan. Otherwise "--" must be followed directly by
-              // '>'.
+              // third '-' keeps the scan at the closing dashes. Otherwise "--" must be followed
+              // directly by '>'.
               if (htmlComments) {
-                if (ch == '-') { state = ModeCommentStart; break; }
+                if (ch == '-') { state = ModeCommentEnd; break; }
                 if (Char.IsWhiteSpace(ch)) {
                   if (textBuffer[position - 3] == '-' && textBuffer[position - 2] == '-') {
                     rawEnd = position;
@@ -1614,7 +1614,7 @@ namespace Archive.Coders {
                       else EmitStartElement(false);
                       state = ModeAfterTag;
                     } else
-                      state = ModeAfterAttrName;
+                      state = ModeInTag;
                   }
                   break;
                 }
@@ -1679,6 +1679,11 @@ namespace Archive.Coders {
             case ModeAttrValue: {
                 bool endm = ch == '>';
                 if (ch == '&') {
+                  if (!valueHasEntities) {
+                    valueHasEntities = true;
+                    valueBuilder._BW(0);
+                  }
+                  tokenEnd = position - 1;
                   state = ModeValueEntity;
                   entityStart = position;
                   break;
