@@ -676,17 +676,23 @@ namespace nsoftware.core
 				}
 			}
 			// Files already in the list, compared by full name, are skipped so that repeated
-			// patterns add no duplicates.
-			if (existing.b(fullName))
+			// patterns add no duplicates. A folder already in the list is still searched when
+			// recursing.
+			bool seen = existing.b(fullName);
+			if (seen && !(isDirectory && recurse))
 			{
 				return;
 			}
-			// Growing the count by one first makes index da-1 the new slot for the setters below.
-			this.c(this.da + 1);
-			this.c(this.da - 1, entryName);
-			this.d(this.da - 1, path);
-			int num = this.a(file, isDirectory);
-			this.dd.a(this.da - 1, new ipz71b3(num));
+			if (!seen)
+			{
+				existing.c(fullName);
+				// Growing the count by one first makes index da-1 the new slot for the setters below.
+				this.c(this.da + 1);
+				this.c(this.da - 1, entryName);
+				this.d(this.da - 1, path);
+				int num = this.a(file, isDirectory);
+				this.dd.a(this.da - 1, new ipz71b3(num));
+			}
 			if (isDirectory)
 			{
 				if (recurse)
