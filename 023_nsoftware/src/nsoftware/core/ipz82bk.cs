@@ -321,11 +321,14 @@ if (!kt.Equals("")) {
 String archivePath = new nsoftware.core.j2cs.ipz82f(kt).e();
 if (fullPath.Equals(archivePath)) return;
 }
-if (known.Contains(fullPath)) {
+bool seen = known.Contains(fullPath);
+if (!seen) known.Add(fullPath);
+// A folder already in known is still walked when recursing.
+if (seen && !(isDirectory && recurse)) {
 } else {
 // A directory gets its own entry only when it has a non-empty entry name; the top folder of a
 // wildcard search has none.
-if (!isDirectory || entryName.Length > 0) {
+if (!seen && (!isDirectory || entryName.Length > 0)) {
 bb();
 ((ipz82bg)kv.b(kv.a() - 1)).h(entryName);
 ((ipz82bg)kv.b(kv.a() - 1)).d(fileName);
