@@ -612,7 +612,7 @@ namespace nsoftware.RalnoLor
          {
             // The clone is added as a TARFile wrapper, not as a raw engine. Unwrap accepts either
             // form later on.
-            retVal.Add(UnwrapHelper(this[i].Clone()));
+            retVal.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
          }
          return new TARFileList(retVal, this.readOnly);
       }
@@ -1319,7 +1319,7 @@ namespace nsoftware.RalnoLor
          int i;
          for (i = 0; i < this.Count; i++)
          {
-            retVal.Add(UnwrapHelper(this[i].Clone()));
+            retVal.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
          }
          return new ZIPFileList(retVal, this.readOnly);
       }
