@@ -311,7 +311,7 @@ public bool GetShouldSerialize() {
     public object Clone() {
       ItemList c = new ItemList();
       for (int k = 0; k < Count; k++) {
-        c.Add(UnwrapHelper(this[k].Clone()));
+        c.Add(this[k] == null ? null : UnwrapHelper(this[k].Clone()));
       }
       return new XMLNamespaceList(c, readOnly);
     }
