@@ -998,7 +998,7 @@ namespace nsoftware.RalnoLor {
     public object Clone() {
       Archiving.ItemList new_ret_val = new Archiving.ItemList();
       for (int i = 0; i < this.Count; i++) {
-        new_ret_val.Add(UnwrapHelper(this[i].Clone()));
+        new_ret_val.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new JARFileList(new_ret_val, this.readOnly);
     }
