@@ -291,7 +291,7 @@ namespace nsoftware.RalnoLor {
 		public object Clone() {
 			Archiving.ItemList l = new Archiving.ItemList();
 			for (int i = 0; i < Count; i++) {
-				l.Add(UnwrapHelper(this[i].Clone()));
+				l.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new XMLAttributeList(l, readOnly);
 		}
@@ -581,7 +581,7 @@ namespace nsoftware.RalnoLor {
 		public object Clone() {
 			Archiving.ItemList l = new Archiving.ItemList();
 			for (int i = 0; i < Count; i++) {
-				l.Add(UnwrapHelper(this[i].Clone()));
+				l.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new XMLElementList(l, readOnly);
 		}
@@ -1083,7 +1083,7 @@ namespace nsoftware.RalnoLor {
 		public object Clone() {
 			Archiving.ItemList l = new Archiving.ItemList();
 			for (int i = 0; i < Count; i++) {
-				l.Add(UnwrapHelper(this[i].Clone()));
+				l.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new SevenZipFileList(l, readOnly);
 		}
