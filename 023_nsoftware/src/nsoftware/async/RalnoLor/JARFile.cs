@@ -519,8 +519,8 @@ public sealed class JARFileList : System.ICloneable, System.Collections.Generic.
     // read-only list clones as read-only.
     Archiving.ObjectList coll = new Archiving.ObjectList();
     for (int i = 0; i < Count; i++) {
-      // Each element is cloned through its wrapper; a null element makes this throw.
-      coll.Add(UnwrapHelper(this[i].Clone()));
+      // Each element is cloned through its wrapper; a null element stays null.
+      coll.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new JARFileList(coll, readOnly);
   }
@@ -848,7 +848,7 @@ public sealed class ContentTypeList : System.ICloneable, System.Collections.Gene
     Archiving.ObjectList coll = new Archiving.ObjectList();
     for (int i = 0; i < Count; i++) {
       // Copies each entry, and keeps the read-only flag on the new list.
-      coll.Add(UnwrapHelper(this[i].Clone()));
+      coll.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new ContentTypeList(coll, readOnly);
   }
@@ -1179,7 +1179,7 @@ public sealed class XMLNamespaceList : System.ICloneable, System.Collections.Gen
     Archiving.ObjectList coll = new Archiving.ObjectList();
     for (int i = 0; i < Count; i++) {
       // The clone keeps the read-only flag and holds copied entries.
-      coll.Add(UnwrapHelper(this[i].Clone()));
+      coll.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new XMLNamespaceList(coll, readOnly);
   }
