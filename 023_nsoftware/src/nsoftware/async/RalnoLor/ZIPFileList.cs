@@ -249,7 +249,7 @@ namespace nsoftware.@async.RalnoLor  {
             Archiving.ObjectList newcoll = new Archiving.ObjectList();
             for (int i = 0; i < this.Count; i++)
             {
-                newcoll.Add(UnwrapHelper(this[i].Clone()));
+                newcoll.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
             return new ZIPFileList(newcoll, readOnly);
         }
