@@ -620,13 +620,14 @@ public class Pipeexec : System.ComponentModel.Component, iip220n.Pr
   private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
     lock (syncObj) {
       bool finished = false;
+      System.Exception handlerError = null;
       // Post is asynchronous, so completion is signalled through the captured flag. The flag is
       // set in a finally block so that an exception in the handler still releases the wait loop
-      // below.
+      // below; that exception is kept and rethrown here.
       invoker.Post((object obj) => { 
         try { 
           onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs } ); 
-        } finally { 
+        } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally { 
           finished = true;
         } 
       }, null);
@@ -635,6 +636,7 @@ public class Pipeexec : System.ComponentModel.Component, iip220n.Pr
       // component, this loop never exits.
       while (!finished)
         iip220n.OV.g(syncObj, 10);
+      if (handlerError != null) throw handlerError;
     }
   }
   #endregion
