@@ -323,14 +323,15 @@ public class Pipeclient : System.ComponentModel.Component, iip220n.OZ {
   private void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
     lock (syncObj) {
       bool finished = false;
+      Exception handlerError = null;
       // finished is set in a finally block, so the wait ends even when the handler throws. That
-      // exception is raised on the context's thread and does not reach the try/catch in the Fire
-      // method.
-      invoker.Post(new SendOrPostCallback((obj) => {try { onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});} finally {finished = true;}}), null);
+      // exception is kept and rethrown here, so it reaches the try/catch in the Fire method.
+      invoker.Post(new SendOrPostCallback((obj) => {try { onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});} catch (Exception ex) { handlerError = ex.InnerException ?? ex; } finally {finished = true;}}), null);
       // Polls in 10-unit waits on syncObj instead of blocking indefinitely. The loop ends only
       // after the posted callback has completed.
       while (!finished)
         OV.g(syncObj, 10);
+      if (handlerError != null) throw handlerError;
     }
   }
   private SynchronizationContext invoker;
