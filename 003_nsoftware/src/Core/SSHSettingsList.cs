@@ -203,7 +203,7 @@ namespace nsoftware.SecureBlackbox{
       Core.ObjectList newList = new Core.ObjectList();
 	    for (int i=0;i<this.Count;i++)
 	    {
-	      newList.Add(UnwrapHelper(this[i].Clone()));
+	      newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 	    }
       return new SSHSettingsList(newList, this.readOnly);
     }
