@@ -228,7 +228,7 @@ namespace nsoftware.SecureBlackbox
 			// flag is kept.
 			ObjectList inner = new ObjectList();
 			for (int i = 0; i < Count; i++)
-				inner.Add(UnwrapHelper(this[i].Clone()));
+				inner.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			return new AuthenticodeSignatureList(inner, readOnly);
 		}
 	}
@@ -475,7 +475,7 @@ namespace nsoftware.SecureBlackbox
 			// Clones every item into a plain ObjectList. The result has no typed underlying
 			// collection.
 			for (int i = 0; i < Count; i++)
-				inner.Add(UnwrapHelper(this[i].Clone()));
+				inner.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			return new QualifiedInfoList(inner, readOnly);
 		}
 	}
@@ -729,7 +729,7 @@ namespace nsoftware.SecureBlackbox
 			ObjectList inner = new ObjectList();
 			// This is a deep copy into a plain ObjectList, and the read-only flag is kept.
 			for (int i = 0; i < Count; i++)
-				inner.Add(UnwrapHelper(this[i].Clone()));
+				inner.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			return new TLSConnectionInfoList(inner, readOnly);
 		}
 	}
