@@ -229,7 +229,7 @@ namespace nsoftware.SecureBlackbox {
         public object Clone() {
             Core.ObjectList a = new Core.ObjectList();
             for (int i = 0; i < this.Count; i++) {
-                a.Add(UnwrapHelper(this[i].Clone()));
+                a.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
             return new ArchivedFileList((IList)a, this.readOnly);
         }
