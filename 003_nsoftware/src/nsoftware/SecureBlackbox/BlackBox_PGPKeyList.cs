@@ -162,7 +162,7 @@ public sealed class PGPKeyList : ICloneable, IList
         Core.ObjectList cloned = new Core.ObjectList();
         for (int i = 0; i < Count; i++)
         {
-            cloned.Add(UnwrapHelper(this[i].Clone()));
+            cloned.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
         }
         return new PGPKeyList(cloned, readOnly);
     }
