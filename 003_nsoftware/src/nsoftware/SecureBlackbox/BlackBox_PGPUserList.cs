@@ -147,7 +147,7 @@ public sealed class PGPUserList : ICloneable, IList
         Core.ObjectList cloned = new Core.ObjectList();
         for (int i = 0; i < Count; i++)
         {
-            cloned.Add(UnwrapHelper(this[i].Clone()));
+            cloned.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
         }
         return new PGPUserList(cloned, readOnly);
     }
