@@ -1201,7 +1201,7 @@ namespace nsoftware.SecureBlackbox {
 		public object Clone() {
 			Core.ObjectList coll = new Core.ObjectList();
 			for(int i = 0; i < this.Count; i++) {
-				coll.Add(UnwrapHelper(this[i].Clone()));
+				coll.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new CAdESSignatureList((IList)coll, this.readOnly);
 		}
