@@ -251,7 +251,7 @@ namespace nsoftware.SecureBlackbox
 			ObjectList list = new ObjectList();
 			for (int i = 0; i < Count; i++)
 			{
-				list.Add(UnwrapHelper(this[i].Clone()));
+				list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new CRLEntryInfoList((IList)list, readOnly);
 		}
