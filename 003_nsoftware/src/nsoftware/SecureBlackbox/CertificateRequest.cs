@@ -397,7 +397,7 @@ namespace nsoftware.SecureBlackbox {
       // Its items are deep copies and it keeps the read-only flag.
       sbx220w.QyG clone = new sbx220w.QyG();
       for (int i = 0; i < Count; ++i) {
-        clone.Add(UnwrapHelper(this[i].Clone()));
+        clone.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new CertificateRequestList((IList)clone, readOnly);
     }
