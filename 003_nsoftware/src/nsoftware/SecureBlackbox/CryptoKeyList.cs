@@ -220,9 +220,8 @@ namespace nsoftware.SecureBlackbox
 			// never reach this list.
 			ObjectList NC_tmp1 = new ObjectList();
 			for (int i=0; i<Count; ++i) {
-				// Goes through the typed indexer, so a null item throws here when Clone is called
-				// on it.
-				NC_tmp1.Add(UnwrapHelper((CryptoKey)this[i].Clone()));
+				// Goes through the typed indexer; a null item is kept as null.
+				NC_tmp1.Add(this[i] == null ? null : UnwrapHelper((CryptoKey)this[i].Clone()));
 			}
 			// Built over an ObjectList, so GetUnderlyingObject on the copy returns null.
 			return new CryptoKeyList((System.Collections.IList)NC_tmp1, readOnly);
