@@ -140,7 +140,7 @@ public sealed class FTPListEntryList: ICloneable, IList
     // Count is read on every pass, and the clone list is not a store, so the copy is detached from
     // the original store.
     for(int i=0; i<Count; i++) {
-      list.Add(UnwrapHelper(this[i].Clone()));
+      list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new FTPListEntryList(list, readOnly);
   }
