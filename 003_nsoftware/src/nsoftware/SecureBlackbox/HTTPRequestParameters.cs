@@ -134,7 +134,7 @@ public sealed class HTTPRequestParametersList: ICloneable, IList
     // The clone is backed by an ObjectList, not a HTTPRequestParametersStore, and copies the
     // read-only flag.
     for(int i=0; i<Count; i++) {
-      list.Add(UnwrapHelper(this[i].Clone()));
+      list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new HTTPRequestParametersList(list, readOnly);
   }
