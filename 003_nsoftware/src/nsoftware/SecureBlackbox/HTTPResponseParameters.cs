@@ -133,7 +133,7 @@ public sealed class HTTPResponseParametersList: ICloneable, IList
     // The cloned list is a plain ObjectList rather than a HTTPResponseParametersStore and keeps
     // the read-only flag.
     for(int i=0; i<Count; i++) {
-      list.Add(UnwrapHelper(this[i].Clone()));
+      list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new HTTPResponseParametersList(list, readOnly);
   }
