@@ -133,7 +133,7 @@ public sealed class IMAPMailboxInfoList: ICloneable, IList
     // The clone uses a plain ObjectList, not an IMAPMailboxInfoStore, and copies the read-only
     // flag.
     for(int i=0; i<Count; i++) {
-      list.Add(UnwrapHelper(this[i].Clone()));
+      list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new IMAPMailboxInfoList(list, readOnly);
   }
