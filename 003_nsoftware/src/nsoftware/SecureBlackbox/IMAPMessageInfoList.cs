@@ -232,7 +232,7 @@ public sealed class IMAPMessageInfoList : ICloneable, IList {
 		ObjectList tempList = new ObjectList();
 
 		for (int i = 0; i < 	this.Count; i++)
-			tempList.Add(UnwrapHelper((IMAPMessageInfo)this[i].Clone()));
+			tempList.Add(this[i] == null ? null : UnwrapHelper((IMAPMessageInfo)this[i].Clone()));
 
 		return new IMAPMessageInfoList((IList) tempList, this.readOnly);
 	}
