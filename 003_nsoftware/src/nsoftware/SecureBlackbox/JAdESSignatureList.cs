@@ -180,7 +180,7 @@ public sealed class JAdESSignatureList : ICloneable, IList {
 	public object Clone() {
 		ObjectList newList = new ObjectList();
 		for (int i = 0; i < Count; i++) {
-			newList.Add(UnwrapHelper(this[i].Clone()));
+			newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 		}
 		return new JAdESSignatureList((IList) newList, readOnly);
 	}
