@@ -134,7 +134,7 @@ public sealed class JWSettingsList: ICloneable, IList
     // The result is backed by a plain ObjectList rather than a JWSettingsStore, and keeps this
     // list's read-only flag.
     for(int i=0; i<Count; i++) {
-      list.Add(UnwrapHelper(this[i].Clone()));
+      list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new JWSettingsList(list, readOnly);
   }
