@@ -339,7 +339,7 @@ namespace nsoftware.SecureBlackbox
 		ObjectList list = new ObjectList();
 		for (int i = 0; i < Count; i++)
 		{
-			list.Add(UnwrapHelper(((KMIPObject)this[i]).Clone()));
+			list.Add(this[i] == null ? null : UnwrapHelper(((KMIPObject)this[i]).Clone()));
 		}
 
 		return new KMIPObjectList(list, readOnly);
