@@ -205,7 +205,7 @@ namespace nsoftware.SecureBlackbox
 		{
 			sbb::ObjectList newList = new sbb::ObjectList();
    			for(int i = 0; i < this.Count; i++) 
-      			newList.Add(UnwrapHelper(this[i].Clone()));
+      			newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
    			return new MailSecuritySettingsList(newList, readOnly);
 		}
 	}
