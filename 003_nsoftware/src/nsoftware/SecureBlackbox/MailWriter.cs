@@ -346,7 +346,7 @@ public sealed class MailAttachmentList : System.Collections.IList, ICloneable
       // so GetUnderlyingObject on the clone returns null.
       Core.ObjectList list = new Core.ObjectList();
       for (int n = 0; n < this.Count; n++)
-         list.Add(UnwrapHelper(this[n].Clone()));
+         list.Add(this[n] == null ? null : UnwrapHelper(this[n].Clone()));
       // The read-only flag carries over to the copy.
       return new MailAttachmentList((System.Collections.IList)list, readOnly);
    } // Clone
@@ -620,7 +620,7 @@ public sealed class MailAddressList : System.Collections.IList, ICloneable
       // clone returns null.
       Core.ObjectList list = new Core.ObjectList();
       for (int n = 0; n < this.Count; n++)
-         list.Add(UnwrapHelper(this[n].Clone()));
+         list.Add(this[n] == null ? null : UnwrapHelper(this[n].Clone()));
       return new MailAddressList((System.Collections.IList)list, readOnly);
    } // Clone
    
