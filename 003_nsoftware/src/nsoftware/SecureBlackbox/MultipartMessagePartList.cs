@@ -233,7 +233,7 @@ namespace nsoftware.SecureBlackbox
         public object Clone() {
             ObjectList clone = new ObjectList();
             for (int i = 0; i < this.Count; i++) {
-                clone.Add(UnwrapHelper(this[i].Clone()));
+                clone.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
             return new MultipartMessagePartList(clone, this.readOnly);
         }
