@@ -271,7 +271,7 @@ namespace nsoftware.SecureBlackbox {
       // making a deep copy by cloning every item individually
       Core.ObjectList newList = new Core.ObjectList();
       for(int i = 0; i < this.Count; i++)
-        newList.Add(UnwrapHelper(this[i].Clone()));
+        newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 
       return new OfficeSignatureList((System.Collections.IList)newList, readOnly);
     }
@@ -580,7 +580,7 @@ namespace nsoftware.SecureBlackbox {
       // making a deep copy by cloning every item individually
       Core.ObjectList newList = new Core.ObjectList();
       for(int i = 0; i < this.Count; i++)
-        newList.Add(UnwrapHelper(this[i].Clone()));
+        newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 
       return new OfficeSignedPartList((System.Collections.IList)newList, readOnly);
     }
