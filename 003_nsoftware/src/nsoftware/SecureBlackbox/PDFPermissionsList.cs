@@ -195,7 +195,7 @@ namespace nsoftware.SecureBlackbox {
 			Df newList = new Df();
 		
 			for ( int i = 0; i < Count; i++ ) {
-				newList.Add(  UnwrapHelper(this[ i ].Clone()) );
+				newList.Add(  this[ i ] == null ? null : UnwrapHelper(this[ i ].Clone()) );
 			}
 		
 			return new PDFPermissionsList((System.Collections.IList)newList, readOnly);
