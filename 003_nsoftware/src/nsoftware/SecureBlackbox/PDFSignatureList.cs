@@ -123,7 +123,7 @@ namespace nsoftware.SecureBlackbox
 			// wraps a plain ObjectList, so it has no underlying SignatureCollection2 and keeps the
 			// read-only flag.
 			Core.ObjectList res = new Core.ObjectList();
-			for (int i=0; i<this.Count; i++) res.Add(UnwrapHelper(this[i].Clone()));
+			for (int i=0; i<this.Count; i++) res.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			return new PDFSignatureList(res, readOnly);
 		}
 	}
