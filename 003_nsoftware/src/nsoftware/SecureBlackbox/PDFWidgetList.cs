@@ -233,7 +233,7 @@ namespace nsoftware.SecureBlackbox
 			// typed collection behind it.
 			ObjectList o = new ObjectList();
 			for(int i = 0; i < Count; i++)
-				o.Add(UnwrapHelper(this[i].Clone()));
+				o.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			return new PDFWidgetList((IList)o, readOnly);
 		}
 
