@@ -290,7 +290,7 @@ namespace nsoftware.SecureBlackbox {
 			// The clone is backed by a plain object list rather than a native signature list, so
 			// GetUnderlyingObject returns null for it.
 			Core.ObjectList s = new Core.ObjectList();
-			for(int i = 0; i < Count; i++) s.Add(UnwrapHelper(this[i].Clone()));
+			for(int i = 0; i < Count; i++) s.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			return new PGPSignatureList((System.Collections.IList) s, readOnly);
 		}
 	}
