@@ -194,7 +194,7 @@ namespace nsoftware.SecureBlackbox
             ObjectList e = new ObjectList();
             for (int i = 0; i < Count; i++)
             {
-                e.Add(UnwrapHelper(this[i].Clone()));
+                e.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
             return new POP3MessageInfoList(e, readOnly);
         }
