@@ -175,7 +175,7 @@ namespace nsoftware.SecureBlackbox {
       for (int i = 0; i < this.Count; i++) {
         // Deep copy into a plain ObjectList; the clone has no ServerInfoListCore behind it but
         // keeps the read-only flag.
-        clone.Add(UnwrapHelper(this[i].Clone()));
+        clone.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new POP3ServerInfoList(clone, this.readOnly);
     }
