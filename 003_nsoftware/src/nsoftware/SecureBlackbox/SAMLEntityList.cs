@@ -281,7 +281,7 @@ namespace nsoftware.SecureBlackbox
             ObjectList entities = new ObjectList();
             for(int i = 0; i < this.Count; i++)
             {
-                entities.Add(UnwrapHelper(this[i].Clone()));
+                entities.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
 
             return (SAMLEntityList)new SAMLEntityList((IList)entities, readOnly);
