@@ -278,7 +278,7 @@ namespace nsoftware.SecureBlackbox
             // read-only flag.
             Core.ObjectList list = new Core.ObjectList();
             for (Int32 i = 0; i < Count; ++i)
-                list.Add(UnwrapHelper(this[i].Clone()));
+                list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             return new SAMLMessageList(list, readOnly);
         }
 
@@ -528,7 +528,7 @@ namespace nsoftware.SecureBlackbox
             // The copy holds the unwrapped clones and keeps the read-only flag.
             Core.ObjectList list = new Core.ObjectList();
             for (Int32 i = 0; i < Count; ++i)
-                list.Add(UnwrapHelper(this[i].Clone()));
+                list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             return new SAMLNameIDMappingRequestList(list, readOnly);
         }
 
@@ -780,7 +780,7 @@ namespace nsoftware.SecureBlackbox
             // The copy holds the unwrapped clones and keeps the read-only flag.
             Core.ObjectList list = new Core.ObjectList();
             for (Int32 i = 0; i < Count; ++i)
-                list.Add(UnwrapHelper(this[i].Clone()));
+                list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             return new SAMLAssertionList(list, readOnly);
         }
 
@@ -1032,7 +1032,7 @@ namespace nsoftware.SecureBlackbox
             // The copy holds the unwrapped clones and keeps the read-only flag.
             Core.ObjectList list = new Core.ObjectList();
             for (Int32 i = 0; i < Count; ++i)
-                list.Add(UnwrapHelper(this[i].Clone()));
+                list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             return new SAMLResponseList(list, readOnly);
         }
 
