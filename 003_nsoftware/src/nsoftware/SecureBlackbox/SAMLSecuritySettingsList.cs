@@ -203,7 +203,7 @@ namespace nsoftware.SecureBlackbox
         public Object Clone()
         {
             ObjectList c = new ObjectList();
-            for (int i = 0; i < this.Count; i++) { c.Add(UnwrapHelper(this[i].Clone())); }
+            for (int i = 0; i < this.Count; i++) { c.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone())); }
             return new SAMLSecuritySettingsList(c, readOnly);
         }
 
