@@ -195,7 +195,7 @@ namespace nsoftware.SecureBlackbox {
     public object Clone() {
       ObjectList newColl = new ObjectList();
       for(int i = 0; i < this.Count; ++i){
-        newColl.Add(UnwrapHelper(this[i].Clone()));
+        newColl.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new SAMLServiceInfoList(newColl, readOnly);
     }
