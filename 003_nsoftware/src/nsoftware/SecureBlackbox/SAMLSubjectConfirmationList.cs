@@ -224,7 +224,7 @@ namespace nsoftware.SecureBlackbox
     {
       Core.ObjectList list = new Core.ObjectList();
       for (int k = 0; k < Count; k++)
-        list.Add(UnwrapHelper(this[k].Clone()));
+        list.Add(this[k] == null ? null : UnwrapHelper(this[k].Clone()));
       return new SAMLSubjectConfirmationList(list, readOnly);
     }
   };
