@@ -229,7 +229,7 @@ namespace nsoftware.SecureBlackbox {
 		public object Clone() {
 			sbx220w.QyG newList = new sbx220w.QyG();
 			for (int i = 0; i < this.Count; i++) {
-				newList.Add(UnwrapHelper(this[i].Clone()));
+				newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new SSHClientEntryList(newList, readOnly);
 		}
@@ -521,7 +521,7 @@ namespace nsoftware.SecureBlackbox {
 		public object Clone() {
 			sbx220w.QyG newList = new sbx220w.QyG();
 			for (int i = 0; i < this.Count; i++) {
-				newList.Add(UnwrapHelper(this[i].Clone()));
+				newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new XMLNamespaceList(newList, readOnly);
 		}
