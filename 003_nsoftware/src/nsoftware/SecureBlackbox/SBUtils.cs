@@ -357,9 +357,8 @@ namespace nsoftware.SecureBlackbox
             var result = new Core.ObjectList();
             for (int i = 0; i < this.Count; i++)
             {
-                // A null entry makes the indexer return null, and the Clone call on it then
-                // throws.
-                result.Add(UnwrapHelper(this[i].Clone()));
+                // A null entry makes the indexer return null, and it is kept as null.
+                result.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
 
             return new XMLReferenceList((IList)result, readOnly);
