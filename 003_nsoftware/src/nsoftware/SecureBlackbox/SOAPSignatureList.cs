@@ -171,7 +171,7 @@ namespace nsoftware.SecureBlackbox {
         /// </summary>
         public object Clone() {
           ObjectList ls = new ObjectList();
-          for (int i = 0; i < this.Count; ++i) ls.Add(UnwrapHelper(this[i].Clone()));
+          for (int i = 0; i < this.Count; ++i) ls.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
           return new SOAPSignatureList(ls, this.readOnly);
         }
     }
