@@ -198,7 +198,7 @@ namespace nsoftware.SecureBlackbox {
 
             for (int i = 0; i < this.Count; i++)
             {
-                list.Add(UnwrapHelper(this[i].Clone()));
+                list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
 
             return new SSHInfoList(list, readOnly);
