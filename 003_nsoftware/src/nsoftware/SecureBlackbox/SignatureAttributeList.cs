@@ -239,7 +239,7 @@ namespace nsoftware.SecureBlackbox
 			Core.ObjectList clone = new Core.ObjectList();
 			for (int i = 0; i < this.Count; i++)
 			{
-				clone.Add(UnwrapHelper(this[i].Clone()));
+				clone.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new SignatureAttributeList((IList)clone, this.readOnly);
 
