@@ -188,7 +188,7 @@ public sealed class StringNameValuePairList : ICloneable, IList  {
     {
         ObjectList newList = new ObjectList();
         int i;
-        for (i=0; i<Count; i++) { newList.Add(UnwrapHelper(this[i].Clone())); }
+        for (i=0; i<Count; i++) { newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone())); }
         return new StringNameValuePairList(newList, readOnly);
     }
 }
