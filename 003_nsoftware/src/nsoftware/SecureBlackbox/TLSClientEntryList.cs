@@ -42,7 +42,7 @@ namespace nsoftware.SecureBlackbox {
       // null. The read-only flag is kept.
       sbx220w.QyG clone = new sbx220w.QyG();
       for (int i = 0; i < Count; ++i) {
-        clone.Add(UnwrapHelper(this[i].Clone()));
+        clone.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new TLSClientEntryList((IList)clone, readOnly);
     }
