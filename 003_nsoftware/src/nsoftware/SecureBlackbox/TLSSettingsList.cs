@@ -237,7 +237,7 @@ namespace nsoftware.SecureBlackbox
     {
       Core.ObjectList list = new Core.ObjectList();
       for (int index = 0; index < this.Count; ++index)
-        list.Add(UnwrapHelper(this[index].Clone()));
+        list.Add(this[index] == null ? null : UnwrapHelper(this[index].Clone()));
       return (object) new TLSSettingsList((IList) list, this.readOnly);
     }
   }
