@@ -161,7 +161,7 @@ System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
 public object Clone() {
       Core.ObjectList newList = new Core.ObjectList();
       for (Int32 i = 0; i < this.Count; i++) {
-        newList.Add(UnwrapHelper(this[i].Clone()));
+        newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new TimestampInfoList((IList)newList, readOnly);
     }
