@@ -204,7 +204,7 @@ namespace nsoftware.SecureBlackbox {
         public object Clone() {
             ObjectList l = new ObjectList();
             for (int i = 0; i < Count; i++) {
-                l.Add(UnwrapHelper(((UserAccount)(this[i])).Clone()));
+                l.Add(this[i] == null ? null : UnwrapHelper(((UserAccount)(this[i])).Clone()));
             }
 
             return new UserAccountList((IList)l, readOnly);
