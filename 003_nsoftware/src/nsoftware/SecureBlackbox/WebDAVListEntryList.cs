@@ -196,7 +196,7 @@ namespace nsoftware.SecureBlackbox {
     public Object Clone() {
       ObjectList items = new ObjectList();
       for (int i = 0; i < this.Count; i++) {
-        items.Add(UnwrapHelper(this[i].Clone()));
+        items.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new WebDAVListEntryList((IList)items, readOnly);
     }
