@@ -286,7 +286,7 @@ namespace nsoftware.SecureBlackbox
 			ObjectList vc = new ObjectList();
 			for (int i = 0; i < Count; i++)
 			{
-				vc.Add(UnwrapHelper(this[i].Clone()));
+				vc.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return (new XAdESSignatureList((IList)vc, readOnly));
 		}
