@@ -257,7 +257,7 @@ namespace nsoftware.SecureBlackbox
             Core.ObjectList list = new Core.ObjectList();
             for (int i = 0; i < this.Count; i++)
             {
-                list.Add(UnwrapHelper(this[i].Clone()));
+                list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
             return new XMLKeyInfoItemList(list, this.readOnly);
         }
