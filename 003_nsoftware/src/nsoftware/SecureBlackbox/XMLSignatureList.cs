@@ -221,7 +221,7 @@ namespace nsoftware.SecureBlackbox
         {
             Core.ObjectList arr = new Core.ObjectList();
             for (int i = 0; i < this.Count; i++)
-                arr.Add(UnwrapHelper(this[i].Clone()));
+                arr.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             return new XMLSignatureList(arr, readOnly);
         }
 
