@@ -187,7 +187,7 @@ namespace nsoftware.SecureBlackbox {
     public object Clone() {
       ArrayList list = new ArrayList();
       for (int i = 0; i < Count; i++)
-        list.Add(UnwrapHelper(this[i].Clone()));
+        list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       return new MailMessageList(list, readOnly);
     }
   }
