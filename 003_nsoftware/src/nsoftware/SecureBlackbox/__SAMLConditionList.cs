@@ -290,7 +290,7 @@ namespace nsoftware.SecureBlackbox
 			// Deep copy: each element is cloned, and the result keeps this list's read-only flag
 			// but is backed by a Core.ObjectList.
 			for (int i = 0; i < Count; i++)
-				cloneList.Add(UnwrapHelper(this[i].Clone()));
+				cloneList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 
 			return new SAMLConditionList(cloneList, readOnly);
 		}
