@@ -438,7 +438,7 @@ public sealed class EBErrorList : ICloneable, System.Collections.Generic.IList<E
   public object Clone() {
     EdiCore.ObjectList list = new EdiCore.ObjectList();
     for(int i = 0; i < this.Count; i++) {
-      list.Add(UnwrapHelper(this[i].Clone()));
+      list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new EBErrorList(list, readOnly);
   }
@@ -791,7 +791,7 @@ public sealed class EBPropertyList : ICloneable, System.Collections.Generic.ILis
   public object Clone() {
     EdiCore.ObjectList list = new EdiCore.ObjectList();
     for(int i = 0; i < this.Count; i++) {
-      list.Add(UnwrapHelper(this[i].Clone()));
+      list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new EBPropertyList(list, readOnly);
   }
@@ -1114,7 +1114,7 @@ public sealed class EBReceiptList : ICloneable, System.Collections.Generic.IList
   public object Clone() {
     EdiCore.ObjectList list = new EdiCore.ObjectList();
     for(int i = 0; i < this.Count; i++) {
-      list.Add(UnwrapHelper(this[i].Clone()));
+      list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new EBReceiptList(list, readOnly);
   }
