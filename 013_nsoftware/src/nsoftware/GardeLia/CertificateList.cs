@@ -243,7 +243,7 @@ namespace nsoftware.GardeLia
       core.j2cs.ips81q ret_ = new core.j2cs.ips81q();
       for (int i = 0;i < Count;i++)
       {
-        ret_.Add(UnwrapHelper(this[i].Clone()));
+        ret_.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       Object retobj_ = new CertificateList(ret_, this.readOnly);
       return retobj_;
