@@ -195,7 +195,7 @@ namespace nsoftware.GardeLia {
 			System.Collections.IList list = new nsoftware.core.j2cs.ips81q();
 			int i;
 			for (i = 0; i < this.Count; i++) 
-				list.Add(UnwrapHelper((DirEntry)this[i].Clone()));
+				list.Add(this[i] == null ? null : UnwrapHelper((DirEntry)this[i].Clone()));
 			object r = new DirEntryList(list, readOnly);
 			return r;
 		}
