@@ -180,7 +180,7 @@ namespace nsoftware.GardeLia{
 			IList list = new nsoftware.core.j2cs.JArrayList();
 			for (int i = 0; i < Count; i++)
 			{
-				list.Add(UnwrapHelper(((JSONElement)(this[i])).Clone()));
+				list.Add(this[i] == null ? null : UnwrapHelper(((JSONElement)(this[i])).Clone()));
 			}
 			return new JSONElementList(list, this.readOnly);
 		}
