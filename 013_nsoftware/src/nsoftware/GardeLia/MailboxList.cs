@@ -194,7 +194,7 @@ namespace nsoftware.GardeLia {
 			System.Collections.IList list = new nsoftware.core.j2cs.ips81q();
 			int i;
 			for (i = 0; i < this.Count; i++) 
-				list.Add(UnwrapHelper((Mailbox)this[i].Clone()));
+				list.Add(this[i] == null ? null : UnwrapHelper((Mailbox)this[i].Clone()));
 			object r = new MailboxList(list, readOnly);
 			return r;
 		}
