@@ -180,7 +180,7 @@ namespace nsoftware.GardeLia{
 			IList list = new nsoftware.core.j2cs.ips81q();
 			for (int i = 0; i < Count; i++)
 			{
-				list.Add(UnwrapHelper(((MessageInfo)(this[i])).Clone()));
+				list.Add(this[i] == null ? null : UnwrapHelper(((MessageInfo)(this[i])).Clone()));
 			}
 			return new MessageInfoList(list, this.readOnly);
 		}
