@@ -180,7 +180,7 @@ namespace nsoftware.GardeLia{
 			IList list = new nsoftware.core.j2cs.ips81q();
 			for (int i = 0; i < Count; i++)
 			{
-				list.Add(UnwrapHelper(((MessagePart)(this[i])).Clone()));
+				list.Add(this[i] == null ? null : UnwrapHelper(((MessagePart)(this[i])).Clone()));
 			}
 			return new MessagePartList(list, this.readOnly);
 		}
