@@ -194,7 +194,7 @@ namespace nsoftware.GardeLia {
 			System.Collections.IList list = new nsoftware.core.j2cs.ips81q();
 			int i;
 			for (i = 0; i < this.Count; i++) 
-				list.Add(UnwrapHelper((MessageRecipient)this[i].Clone()));
+				list.Add(this[i] == null ? null : UnwrapHelper((MessageRecipient)this[i].Clone()));
 			object r = new MessageRecipientList(list, readOnly);
 			return r;
 		}
