@@ -146,7 +146,7 @@ namespace nsoftware.GardeLia {
       // Clone is deep, copying every element, and the copy keeps the same read-only flag.
       nsoftware.core.j2cs.ips81q coll = new nsoftware.core.j2cs.ips81q();
       for (int i = 0; i < this.Count; i++) {
-        coll.Add(UnwrapHelper(this[i].Clone()));
+        coll.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new XMLElementList(coll, readOnly);
     }
