@@ -162,7 +162,7 @@ public sealed class XMLNamespaceList : ICloneable, IList {
 		nsoftware.core.j2cs.ips81q copy = new nsoftware.core.j2cs.ips81q();
 		int i;
 		for (i = 0; i < this.Count; i++) {
-			copy.Add(UnwrapHelper(this[i].Clone()));
+			copy.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 		}
 		return new XMLNamespaceList(copy, this.readOnly);
 	}
