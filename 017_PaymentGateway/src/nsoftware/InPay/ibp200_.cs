@@ -882,7 +882,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     public object Clone() {
       LineItemList list = new LineItemList();
       for (int i = 0; i < Count; i++) {
-        list.Add(UnwrapHelper(this[i].Clone()));
+        list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new CheckDetailList(list, readOnly);
     }
@@ -1297,7 +1297,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     public object Clone() {
       LineItemList list = new LineItemList();
       for (int i = 0; i < Count; i++) {
-        list.Add(UnwrapHelper(this[i].Clone()));
+        list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new FTPSettingsList(list, readOnly);
     }
