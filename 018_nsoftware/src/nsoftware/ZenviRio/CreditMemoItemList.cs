@@ -155,7 +155,7 @@ public sealed class CreditMemoItemList : System.ICloneable, System.Collections.G
 		public object Clone() {
 			App.Transactions.NativeList newList = new App.Transactions.NativeList();
 			for (int i = 0; i < Count; i++) {
-				newList.Add(UnwrapHelper(this[i].Clone()));
+				newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new CreditMemoItemList(newList, readOnly);
 		}
