@@ -387,7 +387,7 @@ namespace nsoftware.ZenviRio {
 			App.Transactions.NativeList tmp = new App.Transactions.NativeList();
 			for (int i = 0; i < this.Count; i++)
 			{
-				tmp.Add(UnwrapHelper(this[i].Clone()));
+				tmp.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new EmployeeTimeOffList(tmp, readOnly);
 		}
