@@ -574,7 +574,7 @@ namespace nsoftware.ZenviRio{
 			// read-only.
 			App.Transactions.NativeList newList = new App.Transactions.NativeList();
 			for (int i = 0; i < Count; i++) {
-				newList.Add( UnwrapHelper(this[i].Clone()) );
+				newList.Add( this[i] == null ? null : UnwrapHelper(this[i].Clone()) );
 			}
 			return new EstimateItemList(newList, readOnly);
 		}
