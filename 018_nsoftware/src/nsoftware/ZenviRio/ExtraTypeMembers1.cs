@@ -494,7 +494,7 @@ public sealed class ExpenseLineList : ICloneable, IList<ExpenseLine>, System.Col
   public Object Clone() {
     App.Transactions.NativeList l = new App.Transactions.NativeList();
     for (int i = 0; i < Count; i ++) {
-      l.Add(UnwrapHelper(this[i].Clone()));
+      l.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new ExpenseLineList(l, this.readOnly);
   }
