@@ -241,7 +241,7 @@ public sealed class InvoiceItemList : System.ICloneable, System.Collections.ILis
     App.Transactions.NativeList copy = new App.Transactions.NativeList();
     for (int i = 0; i < Count; i++) 
       {
-        copy.Add(UnwrapHelper(this[i].Clone()));
+        copy.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
     return new InvoiceItemList(copy, readOnly);
   } // Clone
