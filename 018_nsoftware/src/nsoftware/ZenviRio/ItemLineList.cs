@@ -227,7 +227,7 @@ public sealed class ItemLineList : System.ICloneable, System.Collections.IList, 
     App.Transactions.NativeList copy = new App.Transactions.NativeList();
     for (int i = 0; i < Count; i++) 
       {
-        copy.Add(UnwrapHelper(this[i].Clone()));
+        copy.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
     return new ItemLineList(copy, readOnly);
   } // Clone
