@@ -225,7 +225,7 @@ public sealed class ItemPurchaseInfoList : System.ICloneable, System.Collections
     App.Transactions.NativeList copy = new App.Transactions.NativeList();
     for (int i = 0; i < Count; i++) 
       {
-        copy.Add(UnwrapHelper(this[i].Clone()));
+        copy.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
     return new ItemPurchaseInfoList(copy, readOnly);
   } // Clone
