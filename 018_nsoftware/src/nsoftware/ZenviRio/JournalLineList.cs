@@ -180,7 +180,7 @@ using Microsoft.VisualBasic;
 		public object Clone() {
 			App.Transactions.NativeList newlist = new App.Transactions.NativeList();
 			for (int i = 0; i < this.Count; i++) {
-				newlist.Add(UnwrapHelper(this[i].Clone()));
+				newlist.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 
 			return new JournalLineList(newlist, this.readOnly);
