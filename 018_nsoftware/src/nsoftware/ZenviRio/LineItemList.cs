@@ -212,7 +212,7 @@ namespace nsoftware.ZenviRio {
       // this list. The copy keeps the read-only setting.
       App.Transactions.NativeList newList = new App.Transactions.NativeList();
       for (int i = 0; i < this.Count; i++) {
-        newList.Add(UnwrapHelper(this[i].Clone()));
+        newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new LineItemList(newList, readOnly);
     }
