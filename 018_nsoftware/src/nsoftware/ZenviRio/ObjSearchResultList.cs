@@ -206,7 +206,7 @@ namespace nsoftware.ZenviRio {
       // reach the original.
       App.Transactions.NativeList newList = new App.Transactions.NativeList();
       for (int i = 0; i < this.Count; i++) {
-        newList.Add(UnwrapHelper(this[i].Clone()));
+        newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new ObjSearchResultList(newList, readOnly);
     }
