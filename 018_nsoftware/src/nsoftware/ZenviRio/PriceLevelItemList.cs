@@ -200,7 +200,7 @@ namespace nsoftware.ZenviRio {
 		public object Clone() {
 			NativeList newList = new NativeList();
 			for (int i=0; i<Count; i++) {
-				newList.Add(UnwrapHelper(this[i].Clone()));
+				newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new PriceLevelItemList(newList, readOnly);
 		}
