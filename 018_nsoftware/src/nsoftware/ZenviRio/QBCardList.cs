@@ -147,7 +147,7 @@ public sealed class QBCardList : System.ICloneable, System.Collections.Generic.I
 		public object Clone() {
 			App.Transactions.NativeList newList = new App.Transactions.NativeList();
 			for (int i = 0; i < Count; i++) {
-				newList.Add(UnwrapHelper(this[i].Clone()));
+				newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new QBCardList(newList, readOnly);
 		}
