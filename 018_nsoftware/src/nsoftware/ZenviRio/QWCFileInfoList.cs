@@ -93,9 +93,9 @@ public sealed class QWCFileInfoList : System.ICloneable, System.Collections.Gene
 
   /// <summary>
   /// This is a deep copy: each element is cloned into a new list, and the read-only flag carries
-  /// over. A null element makes this[i].Clone() throw.
+  /// over. A null element stays null.
   /// </summary>
-  public object Clone() { NativeList clist = new NativeList(); for(int i = 0; i < Count; i++) { clist.Add(UnwrapHelper(this[i].Clone())); } return new QWCFileInfoList(clist, readOnly); }
+  public object Clone() { NativeList clist = new NativeList(); for(int i = 0; i < Count; i++) { clist.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone())); } return new QWCFileInfoList(clist, readOnly); }
 
 }
 }
