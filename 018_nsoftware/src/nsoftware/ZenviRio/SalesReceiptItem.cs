@@ -921,7 +921,7 @@ namespace nsoftware.ZenviRio {
 			// native lines, and it keeps the read-only flag of the source.
 			App.Transactions.NativeList cloneList = new App.Transactions.NativeList();
 			for (int it = 0; it < this.Count; it++) {
-				cloneList.Add(UnwrapHelper(this[it].Clone()));
+				cloneList.Add(this[it] == null ? null : UnwrapHelper(this[it].Clone()));
 			}
 			return new SalesReceiptItemList(cloneList, readOnly);
 		}
