@@ -183,7 +183,7 @@ using System.Collections.Generic;
 		public object Clone() {
 			App.Transactions.NativeList newlist = new App.Transactions.NativeList();
 			for (int i = 0; i < this.Count; i++) {
-				newlist.Add(UnwrapHelper(this[i].Clone()));
+				newlist.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 
 			return new SalesTaxItemList(newlist, this.readOnly);
