@@ -203,7 +203,7 @@ namespace nsoftware.ZenviRio {
       // read-only flag.
       App.Transactions.NativeList newList = new App.Transactions.NativeList();
       for (int i = 0; i < this.Count; i++) {
-        newList.Add(UnwrapHelper(this[i].Clone()));
+        newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new SearchCriteriaList(newList, readOnly);
     }
