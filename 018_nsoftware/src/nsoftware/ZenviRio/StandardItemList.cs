@@ -251,7 +251,7 @@ namespace nsoftware.ZenviRio{
             NativeList newList = new NativeList();
             for (int i = 0; i < this.Count; i++)
             {
-                newList.Add(UnwrapHelper(this[i].Clone()));
+                newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
             return new StandardItemList(newList, readOnly);
         }
