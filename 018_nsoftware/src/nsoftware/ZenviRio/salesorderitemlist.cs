@@ -82,9 +82,9 @@ public sealed class SalesOrderItemList : System.ICloneable, System.Collections.G
   System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return new WrappingEnumerator(m_List.GetEnumerator(), new WrapDelegate(Wrap)); }
 
   /// <summary>
-  /// This is a deep copy that keeps the read-only flag. A null element makes this[i].Clone() throw.
+  /// This is a deep copy that keeps the read-only flag. A null element stays null.
   /// </summary>
-  public object Clone() { NativeList clist = new NativeList(); for(int i = 0; i < Count; i++) { clist.Add(UnwrapHelper(this[i].Clone())); } return new SalesOrderItemList(clist, readOnly); }
+  public object Clone() { NativeList clist = new NativeList(); for(int i = 0; i < Count; i++) { clist.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone())); } return new SalesOrderItemList(clist, readOnly); }
 
 }
 }
