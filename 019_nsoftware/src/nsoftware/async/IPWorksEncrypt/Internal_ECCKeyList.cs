@@ -249,7 +249,7 @@ namespace nsoftware.@async.IPWorksEncrypt
 			EntryList l = new EntryList();
 			for (int i = 0; i < Count; i++)
 			{
-				l.Add(UnwrapHelper(this[i].Clone()));
+				l.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new ECCKeyList(l, readOnly);
 		}
