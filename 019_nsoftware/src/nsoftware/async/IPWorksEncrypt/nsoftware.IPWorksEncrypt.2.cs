@@ -698,7 +698,7 @@ namespace nsoftware.@async.IPWorksEncrypt {
       for (int i = 0; i < Count; i++) {
         // Items are cloned one by one into a fresh EntryList. The read-only flag is carried over,
         // so a clone of a read-only list is read-only too.
-        newList.Add(UnwrapHelper(this[i].Clone()));
+        newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
 
       return new RSAKeyList(newList, readOnly);
@@ -1014,7 +1014,7 @@ namespace nsoftware.@async.IPWorksEncrypt {
       XmlEncryption.EntryList newList = new XmlEncryption.EntryList();
 
       for (int i = 0; i < Count; i++) {
-        newList.Add(UnwrapHelper(this[i].Clone()));
+        newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
 
       return new XMLEncryptedDataDetailList(newList, readOnly);
