@@ -543,7 +543,7 @@ public sealed class ElGamalKeyList : ICloneable, IList<ElGamalKey>, ICollection<
   public object Clone() {
     XmlEncryption.EntryList obj = new XmlEncryption.EntryList();
     for (int i = 0; i < Count; i++) {
-      obj.Add(UnwrapHelper(this[i].Clone()));
+      obj.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new ElGamalKeyList(obj, readOnly);
   }
@@ -926,7 +926,7 @@ public sealed class HeaderParamList : ICloneable, IList<HeaderParam>, ICollectio
   public object Clone() {
     XmlEncryption.EntryList obj = new XmlEncryption.EntryList();
     for (int i = 0; i < Count; i++) {
-      obj.Add(UnwrapHelper(this[i].Clone()));
+      obj.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new HeaderParamList(obj, readOnly);
   }
