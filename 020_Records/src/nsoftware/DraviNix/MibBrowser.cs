@@ -565,17 +565,21 @@ namespace nsoftware.DraviNix
             lock (syncObj)
             {
                 bool finished = false;
+                Exception handlerError = null;
                 invoker.Post(delegate
                 {
                     try
                     {
                         onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
                     }
+                    catch (Exception ex)
+                    {
+                        handlerError = ex.InnerException ?? ex;
+                    }
                     finally
                     {
                         // Set in finally so the waiting thread is released even when the handler
-                        // throws. That exception then surfaces on the target context's thread, not
-                        // here.
+                        // throws. That exception is kept and rethrown here, on the calling thread.
                         finished = true;
                     }
                 }, null);
@@ -586,6 +590,8 @@ namespace nsoftware.DraviNix
                     // captured local and is not volatile.
                     ThreadWaiter.B(syncObj, 10);
                 }
+                if (handlerError != null)
+                    throw handlerError;
             }
         }
 
