@@ -899,24 +899,28 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     // serialized with the session's own use of that lock.
     lock (syncObj) {
       bool finished = false;
+      Exception handlerError = null;
       // The posted delegate runs on the target context, while this thread keeps the lock and
       // polls. The event thread therefore does not return until the handler has finished, which
       // lets the Fire methods read back changed arguments afterwards.
       invoker.Post(delegate {
         try {
           onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
+        } catch (Exception ex) {
+          handlerError = ex.InnerException ?? ex;
         } finally {
           finished = true;
         }
       }, null);
       // The flag is set in a finally block, so a handler that throws still ends the wait.
-      // DynamicInvoke wraps that exception, and it surfaces on the context's thread rather than
-      // here.
+      // DynamicInvoke wraps that exception; it is kept and rethrown here, on the calling thread.
       while (!finished) {
         // The wait repeats in 10-unit slices on syncObj, so the poll loop can wake and see the
         // flag again. If the context never runs the posted delegate, this loop does not end.
         ThreadWaiter.B(syncObj, 10);
       }
+      if (handlerError != null)
+        throw handlerError;
     }
   }
 
