@@ -171,7 +171,7 @@ namespace nsoftware.IPWorksSSNMP {
 			// Deep copy into a new NodeList; the copy keeps the read-only flag.
 			MibParsing.NodeList list = new MibParsing.NodeList();
 			for (int i = 0; i < Count; i++)
-				list.Add(this[i].Clone());
+				list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			return new SNMPObjectList(list, readOnly);
 		}
 	}
