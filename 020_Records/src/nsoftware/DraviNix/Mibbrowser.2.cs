@@ -337,11 +337,15 @@ namespace nsoftware.DraviNix {
     private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        System.Exception handlerError = null;
         invoker.Post(
           new global::System.Threading.SendOrPostCallback(
             delegate(object obj) {
               try {
                 onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
+              }
+              catch (System.Exception ex) {
+                handlerError = ex.InnerException ?? ex;
               }
               finally {
                 finished = true;
@@ -349,6 +353,7 @@ namespace nsoftware.DraviNix {
             }
         ), null);
         while (!finished) LfT.y(syncObj, 10);
+        if (handlerError != null) throw handlerError;
       }
     }
     [global::System.ComponentModel.Description("Gets or sets an object that can be used to synchronize access to this component."),
