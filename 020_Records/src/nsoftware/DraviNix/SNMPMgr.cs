@@ -704,14 +704,17 @@ private void ReportEventError(EngineException ce) {
     // thread checks the flag at least every 10 ms rather than relying on a signal.
     lock (syncObj) {
       bool finished = false;
+      Exception handlerError = null;
       // Post is asynchronous. Without the loop below, this method would return before the handler
       // ran, and the caller would read stale out-values.
       invoker.Post(new System.Threading.SendOrPostCallback(
         delegate(object obj) {
-          // The handler runs on the context's thread. An exception it throws surfaces there, not
-          // in the calling Fire method's try block.
+          // The handler runs on the context's thread. An exception it throws is kept and rethrown
+          // below, so it reaches the calling Fire method's try block.
           try {
             onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs}); 
+          } catch (Exception ex) {
+            handlerError = ex.InnerException ?? ex;
           } finally {
             // The flag is set in finally so that the waiting loop ends even when the handler
             // throws. Otherwise the engine thread would spin forever.
@@ -723,6 +726,7 @@ private void ReportEventError(EngineException ce) {
       while (!finished) {
         ThreadWaiter.B(syncObj, 10);
       }
+      if (handlerError != null) throw handlerError;
     }
   }
 
