@@ -953,17 +953,20 @@ return null;
     /// <summary>
     /// Posts the handler to the target context and then polls until it finishes, which makes the
     /// asynchronous Post act like a blocking Send. The finally block sets finished even if the
-    /// handler throws, so the loop always ends. The exception inside the posted callback does not
-    /// reach this thread.
+    /// handler throws, so the loop always ends. The exception inside the posted callback is kept
+    /// and rethrown on this thread.
     /// </summary>
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       // Holding syncObj serializes the events that are marshalled. ThreadWaiter.B is given the
       // same lock, presumably so it can release it while waiting.
       lock (this.syncObj) {
     	bool finished = false;
+    	Exception handlerError = null;
                 			this.invoker.Post(new System.Threading.SendOrPostCallback((object obj)=> {
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
+					} catch (Exception ex) {
+						handlerError = ex.InnerException ?? ex;
 					} finally {
 						finished = true;
 					}
@@ -973,6 +976,7 @@ return null;
 		while (!finished) {
 			ThreadWaiter.B(syncObj, 10);
 		}
+		if (handlerError != null) throw handlerError;
       }
     }
     
