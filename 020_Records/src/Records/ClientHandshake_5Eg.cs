@@ -428,6 +428,7 @@ namespace Records
 					}
 					if (hashType == 513) hashName = "SHA1";
 					else if (hashType == 1025) hashName = "SHA256";
+					else if (hashType == 1281) hashName = "SHA384";
 					else if (hashType == 1537) hashName = "SHA512";
 					else if (hashType == 2052 || hashType == 2057)
 					{
