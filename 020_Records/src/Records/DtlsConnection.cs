@@ -1351,6 +1351,7 @@ namespace Records
                         }
                         if (message.c == 513) hashAlgorithm = "SHA1";
                         else if (message.c == 1025) hashAlgorithm = "SHA256";
+                        else if (message.c == 1281) hashAlgorithm = "SHA384";
                         else if (message.c == 1537) hashAlgorithm = "SHA512";
                         else
                         {
@@ -1436,6 +1437,7 @@ namespace Records
                         }
                         if (message.c == 513) hashAlgorithm = "SHA1";
                         else if (message.c == 1025) hashAlgorithm = "SHA256";
+                        else if (message.c == 1281) hashAlgorithm = "SHA384";
                         else if (message.c == 1537) hashAlgorithm = "SHA512";
                         else
                         {
