@@ -1553,6 +1553,10 @@ namespace Records {
 				{
 					btnOpenFile_Click(this.PpkOpenButton, null);
 				}
+				else if (MainTabControl.SelectedTab == PfxFileTab)
+				{
+					btnOpenFile_Click(this.PfxOpenButton, null);
+				}
 				else if (MainTabControl.SelectedTab == PublicKeyTab)
 				{
 					btnOpenFile_Click(this.PublicKeyOpenButton, null);
