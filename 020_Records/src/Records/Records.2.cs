@@ -61,9 +61,9 @@ using System;
 
     public override void ReceiveBytes( byte [] data, bool flag) { 
       // While a header is pending, a payload starting 20,0,0,12 is dropped once instead of
-      // forwarded; any other payload clears the pending state and is passed on. The check reads
-      // data[0..3], so a payload shorter than four bytes with a pending header would throw.
-      if ((this.pendingHeader > 0) && (data[0] == 20) && (data[1] == 0) && (data[2] == 0) && (data[3] == 12)) { this.pendingHeader = 0; return; }
+      // forwarded; any other payload clears the pending state and is passed on. A payload
+      // shorter than four bytes is passed on as well.
+      if ((this.pendingHeader > 0) && (data.Length >= 4) && (data[0] == 20) && (data[1] == 0) && (data[2] == 0) && (data[3] == 12)) { this.pendingHeader = 0; return; }
       
       this.pendingHeader = 0;
       server.WriteData( ConnectionId, data, flag);
@@ -212,8 +212,6 @@ using System;
       }
 
       try {
-        while (this.ClosedConnections.Count < this.Connections.Count) this.Uw();
-
         // Iterates a clone because closing a connection removes it from Connections during the
         // loop; each entry is re-read under ffg since it may already be gone.
         System.Collections.Hashtable snapshot = (System.Collections.Hashtable)this.Connections.Clone();
@@ -232,6 +230,8 @@ using System;
             ((ConnectionBase2) connection).B(false, false);
           }
         }
+
+        while (this.ClosedConnections.Count < this.Connections.Count) this.Uw();
 
         // Pumps events until every connection has released itself, then forgets the clean-close
         // ids.
