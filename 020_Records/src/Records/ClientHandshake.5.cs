@@ -341,7 +341,7 @@ namespace Records {
 
 				if (!ActiveSecurityContext.v.W.Kc() && ActiveSecurityContext.T())
 				{
-					for (int i = decryptedLength - 2; i > decryptedLength - 1 - padding; i--)
+					for (int i = decryptedLength - 2; i >= decryptedLength - 1 - padding; i--)
 					{
 						if (decrypted[i] != (byte)padding)
 						{
