@@ -921,7 +921,7 @@ namespace Records
                 {
                     if (currentState.E())
                     {
-                        for (int i = decryptedLength - 2; i > decryptedLength - 1 - padding; i--)
+                        for (int i = decryptedLength - 2; i >= decryptedLength - 1 - padding; i--)
                         {
                             if (decrypted[i] != (byte)padding)
                             {
