@@ -16,12 +16,13 @@ namespace nsoftware.@async.BribeNex {
 		/// <summary> Begin a async call to write a request message. </summary>
 		public async Task  BeginWriteMessage(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				// Only one BeginWriteMessage call may reach the inner object at a time. A second
 				// caller waits here asynchronously, so it holds no thread while the first write
 				// starts. If the component has been disposed, the wait is skipped and the call
 				// goes straight on.
-				if (!disposed) await BeginWriteMessageGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await BeginWriteMessageGuard.WaitAsync(cancellationToken); acquired = true; }
 				// The token is stored on the shared inner object rather than passed to the call.
 				// It must be set after the guard is entered, so that a waiting caller cannot
 				// replace the token of the call that is running.
@@ -40,7 +41,7 @@ namespace nsoftware.@async.BribeNex {
 				obj.setCancellationToken(CancellationToken.None);
 				// The token is cleared before the guard is released. This keeps the next waiting
 				// caller from setting its token and then having it wiped by this finally block.
-				if (!disposed) BeginWriteMessageGuard.Release();
+				if (!disposed && acquired) BeginWriteMessageGuard.Release();
 			}
 		}
 
@@ -150,10 +151,11 @@ namespace nsoftware.@async.BribeNex {
 		/// <summary> Waits for a previously started Read Message Operation to complete. </summary>
 		public async Task  EndReadMessage(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				// Ending a read has its own guard, separate from the write guards. A read end and
 				// a write end can therefore run at the same time, but two read ends cannot.
-				if (!disposed) await EndReadMessageGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await EndReadMessageGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.setCancellationToken(cancellationToken);
 				// This waits on a read message operation started earlier. The token applies only
 				// to this wait.
@@ -166,7 +168,7 @@ namespace nsoftware.@async.BribeNex {
 				// The guard is released only when it was waited on above. The same disposed test
 				// is used on both sides, so each wait is paired with one release while the
 				// component is alive.
-				if (!disposed) EndReadMessageGuard.Release();
+				if (!disposed && acquired) EndReadMessageGuard.Release();
 			}
 		}
 
@@ -199,10 +201,11 @@ namespace nsoftware.@async.BribeNex {
 		/// <summary> Waits for a previously started Write Message Operation to complete. </summary>
 		public async Task  EndWriteMessage(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
 				// Ending a write has a guard separate from BeginWriteMessage. A begin and an end
 				// can overlap, but two ends cannot.
-				if (!disposed) await EndWriteMessageGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await EndWriteMessageGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.setCancellationToken(cancellationToken);
 				await obj.endWriteMessage();
 			} catch (norviNor.Xal ex) {
@@ -212,7 +215,7 @@ namespace nsoftware.@async.BribeNex {
 				obj.setCancellationToken(CancellationToken.None);
 				// The guard is released after the token is cleared, for the same reason as in
 				// BeginWriteMessage.
-				if (!disposed) EndWriteMessageGuard.Release();
+				if (!disposed && acquired) EndWriteMessageGuard.Release();
 			}
 		}
 
