@@ -15,11 +15,12 @@ namespace nsoftware.@async.IPWorks {
 			// finally block is never reached.
 			RTKCheck();
 
+			bool acquired = false;
 			try {
 				// The guard is taken only while the component is not disposed, and the finally
 				// block tests the same flag before releasing, so a disposed component neither
 				// waits on nor releases the guard.
-				if (!disposed) await ReadInt32Guard.WaitAsync(cancellationToken);
+				if (!disposed) { await ReadInt32Guard.WaitAsync(cancellationToken); acquired = true; }
 				// The caller's token is handed to the inner object before the read, so this call's
 				// cancellation applies to the inner operation.
 				obj.WaitAsync(cancellationToken);
@@ -40,7 +41,7 @@ namespace nsoftware.@async.IPWorks {
 				obj.WaitAsync(CancellationToken.None);
 				// Releasing here lets the next waiting ReadInt32Async call run. Each operation
 				// type has its own guard, so different operations do not block one another.
-				if (!disposed) ReadInt32Guard.Release(); }
+				if (!disposed && acquired) ReadInt32Guard.Release(); }
 		}
 		/// <summary>
 		/// Reads.
@@ -48,8 +49,9 @@ namespace nsoftware.@async.IPWorks {
 		public async System.Threading.Tasks.Task<long> ReadInt64Async(CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool acquired = false;
 			try {
-				if (!disposed) await ReadInt64Guard.WaitAsync(cancellationToken);
+				if (!disposed) { await ReadInt64Guard.WaitAsync(cancellationToken); acquired = true; }
 				obj.WaitAsync(cancellationToken);
 				return await obj.ReadInt64Async();
 			}
@@ -59,7 +61,7 @@ namespace nsoftware.@async.IPWorks {
 			}
 			finally {
 				obj.WaitAsync(CancellationToken.None);
-				if (!disposed) ReadInt64Guard.Release(); }
+				if (!disposed && acquired) ReadInt64Guard.Release(); }
 		}
 		/// <summary>
 		/// Reads.
@@ -67,8 +69,9 @@ namespace nsoftware.@async.IPWorks {
 		public async System.Threading.Tasks.Task<int> ReadSint32Async(CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool acquired = false;
 			try {
-				if (!disposed) await ReadSint32Guard.WaitAsync(cancellationToken);
+				if (!disposed) { await ReadSint32Guard.WaitAsync(cancellationToken); acquired = true; }
 				obj.WaitAsync(cancellationToken);
 				return await obj.ReadSint32Async();
 			}
@@ -78,7 +81,7 @@ namespace nsoftware.@async.IPWorks {
 			}
 			finally {
 				obj.WaitAsync(CancellationToken.None);
-				if (!disposed) ReadSint32Guard.Release(); }
+				if (!disposed && acquired) ReadSint32Guard.Release(); }
 		}
 		/// <summary>
 		/// Reads.
@@ -86,8 +89,9 @@ namespace nsoftware.@async.IPWorks {
 		public async System.Threading.Tasks.Task<long> ReadSint64Async(CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool acquired = false;
 			try {
-				if (!disposed) await ReadSint64Guard.WaitAsync(cancellationToken);
+				if (!disposed) { await ReadSint64Guard.WaitAsync(cancellationToken); acquired = true; }
 				obj.WaitAsync(cancellationToken);
 				return await obj.ReadSint64Async();
 			}
@@ -97,7 +101,7 @@ namespace nsoftware.@async.IPWorks {
 			}
 			finally {
 				obj.WaitAsync(CancellationToken.None);
-				if (!disposed) ReadSint64Guard.Release(); }
+				if (!disposed && acquired) ReadSint64Guard.Release(); }
 		}
 		/// <summary>
 		/// Skips the current value of the field being read.
@@ -105,10 +109,11 @@ namespace nsoftware.@async.IPWorks {
 		public async System.Threading.Tasks.Task ReadSkipAsync(CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool acquired = false;
 			try {
 				// Skipping uses its own guard, so a skip can run while a typed read is in
 				// progress.
-				if (!disposed) await ReadSkipGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ReadSkipGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.WaitAsync(cancellationToken);
 				await obj.ReadSkipAsync();
 			}
@@ -118,7 +123,7 @@ namespace nsoftware.@async.IPWorks {
 			}
 			finally {
 				obj.WaitAsync(CancellationToken.None);
-				if (!disposed) ReadSkipGuard.Release(); }
+				if (!disposed && acquired) ReadSkipGuard.Release(); }
 		}
 		/// <summary>
 		/// Reads.
@@ -126,8 +131,9 @@ namespace nsoftware.@async.IPWorks {
 		public async System.Threading.Tasks.Task<string> ReadStringAsync(CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool acquired = false;
 			try {
-				if (!disposed) await ReadStringGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ReadStringGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.WaitAsync(cancellationToken);
 				return await obj.ReadStringAsync();
 			}
@@ -137,7 +143,7 @@ namespace nsoftware.@async.IPWorks {
 			}
 			finally {
 				obj.WaitAsync(CancellationToken.None);
-				if (!disposed) ReadStringGuard.Release(); }
+				if (!disposed && acquired) ReadStringGuard.Release(); }
 		}
 		/// <summary>
 		/// Resets internal state of the object, allowing it to be reused.
@@ -145,10 +151,11 @@ namespace nsoftware.@async.IPWorks {
 		public async System.Threading.Tasks.Task ResetAsync(CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool acquired = false;
 			try {
 				// Reset uses its own guard, so it is not serialized with reads or writes already
 				// running.
-				if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.WaitAsync(cancellationToken);
 				await obj.ResetAsync();
 			}
@@ -158,7 +165,7 @@ namespace nsoftware.@async.IPWorks {
 			}
 			finally {
 				obj.WaitAsync(CancellationToken.None);
-				if (!disposed) ResetGuard.Release(); }
+				if (!disposed && acquired) ResetGuard.Release(); }
 		}
 		/// <summary>
 		/// Determines whether the given XPath references a field in the message.
@@ -167,8 +174,9 @@ namespace nsoftware.@async.IPWorks {
 		public async System.Threading.Tasks.Task<bool> TryXPathAsync(string xpath, CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool acquired = false;
 			try {
-				if (!disposed) await TryXPathGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await TryXPathGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.WaitAsync(cancellationToken);
 				// The given xpath goes to the inner object unchanged; no check for null or empty
 				// is made here.
@@ -180,7 +188,7 @@ namespace nsoftware.@async.IPWorks {
 			}
 			finally {
 				obj.WaitAsync(CancellationToken.None);
-				if (!disposed) TryXPathGuard.Release(); }
+				if (!disposed && acquired) TryXPathGuard.Release(); }
 		}
 		/// <summary>
 		/// Writes.
@@ -189,8 +197,9 @@ namespace nsoftware.@async.IPWorks {
 		public async System.Threading.Tasks.Task WriteBoolAsync(bool value, CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool acquired = false;
 			try {
-				if (!disposed) await WriteBoolGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await WriteBoolGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.WaitAsync(cancellationToken);
 				await obj.WriteBoolAsync(value);
 			}
@@ -200,7 +209,7 @@ namespace nsoftware.@async.IPWorks {
 			}
 			finally {
 				obj.WaitAsync(CancellationToken.None);
-				if (!disposed) WriteBoolGuard.Release(); }
+				if (!disposed && acquired) WriteBoolGuard.Release(); }
 		}
 		/// <summary>
 		/// Writes.
@@ -209,8 +218,9 @@ namespace nsoftware.@async.IPWorks {
 		public async System.Threading.Tasks.Task WriteBytesAsync(byte[] value, CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool acquired = false;
 			try {
-				if (!disposed) await WriteBytesGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await WriteBytesGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.WaitAsync(cancellationToken);
 				// The array goes to the inner object as given; it is not checked for null here.
 				await obj.WriteBytesAsync(value);
@@ -221,7 +231,7 @@ namespace nsoftware.@async.IPWorks {
 			}
 			finally {
 				obj.WaitAsync(CancellationToken.None);
-				if (!disposed) WriteBytesGuard.Release(); }
+				if (!disposed && acquired) WriteBytesGuard.Release(); }
 		}
 		/// <summary>
 		/// Writes.
@@ -230,8 +240,9 @@ namespace nsoftware.@async.IPWorks {
 		public async System.Threading.Tasks.Task WriteStringAsync(string value, CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool acquired = false;
 			try {
-				if (!disposed) await WriteStringGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await WriteStringGuard.WaitAsync(cancellationToken); acquired = true; }
 				obj.WaitAsync(cancellationToken);
 				// The string goes to the inner object as given; null is not rejected here.
 				await obj.WriteStringAsync(value);
@@ -242,7 +253,7 @@ namespace nsoftware.@async.IPWorks {
 			}
 			finally {
 				obj.WaitAsync(CancellationToken.None);
-				if (!disposed) WriteStringGuard.Release(); }
+				if (!disposed && acquired) WriteStringGuard.Release(); }
 		}
 	}
 }
