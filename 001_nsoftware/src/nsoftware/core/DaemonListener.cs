@@ -239,7 +239,12 @@ namespace nsoftware.core {
         if (connections[connectionId] == null) {
           throw new ipw50ax(127);
         }
-        connections[connectionId].b(data);
+        byte[] range = data;
+        if (data != null && (offset != 0 || length != data.Length)) {
+          range = new byte[length];
+          Array.Copy(data, offset, range, 0, length);
+        }
+        connections[connectionId].b(range);
       }
     }
 
