@@ -301,7 +301,7 @@ internal class hqZ : aV
       }
 
       if (properties[index] == null) {
-        properties.D(new ui(), index);
+        properties.D(new ul(), index);
       }
     }
 
