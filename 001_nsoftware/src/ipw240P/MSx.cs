@@ -259,7 +259,7 @@ namespace ipw240P
         throw new euS(202, "Invalid DAVPropertyIndex.");
       // An empty slot is filled in before it is returned, so callers never receive null.
       if (_davproperties[davPropertyIndex] == null)
-        _davproperties.l(new MBd(), davPropertyIndex);
+        _davproperties.l(new MBJ(), davPropertyIndex);
     }
 
     /////<summary></summary>
