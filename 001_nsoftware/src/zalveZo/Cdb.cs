@@ -234,7 +234,7 @@ namespace zalveZo {
         throw new CpJ(202, "Invalid DAVPropertyIndex.");
       }
       if(properties[index] == null) 
-        properties.fr(new OK(), index);
+        properties.fr(new OJ(), index);
 
     }
 
