@@ -444,11 +444,12 @@ namespace nsoftware.BribeNex {
         /// <summary>
         /// Posts the handler to the captured context and blocks, polling every 10 ms under syncObj,
         /// until it has run. The finally sets finished even when the handler throws, so the wait
-        /// still ends. Handler exceptions surface on the context's thread, not here.
+        /// still ends. Handler exceptions are kept and rethrown here.
         /// </summary>
         private void InvokeEvent(Delegate onEventDelegate, object onEventArgs)
         {
          bool finished;
+         System.Exception handlerError = null;
          lock (syncObj)
          {
           finished = false;
@@ -456,9 +457,11 @@ namespace nsoftware.BribeNex {
            {
             try
             { onEventDelegate.DynamicInvoke(this, onEventArgs); }
+            catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
             finally { finished = true; }
            }, null);
           while (!finished) CertificateTools.ThreadWaiter.Wait(syncObj, 10);
+          if (handlerError != null) throw handlerError;
          }
         }//InvokeEvent
 		#endregion
