@@ -504,11 +504,12 @@ namespace nsoftware.BribeNex {
 		/// <summary>
 		/// Posts the handler to invoker and blocks the firing thread until it has run, polling the
 		/// captured flag every 10 ms while syncObj is held. The flag is set in finally so the wait
-		/// also ends when the handler throws. That exception is raised on the context's side and
-		/// never reaches the catch in the Fire method.
+		/// also ends when the handler throws. That exception is kept and rethrown here, so
+		/// it reaches the catch in the Fire method.
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			bool finished;
+			System.Exception handlerError = null;
 			lock (syncObj) {
 				finished = false;
 
@@ -517,7 +518,7 @@ namespace nsoftware.BribeNex {
 				this.invoker.Post(delegate {
 						try{
 							onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
-						}finally {
+						} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 							finished = true;
 						}
 					}, null);
@@ -525,6 +526,7 @@ namespace nsoftware.BribeNex {
 				while(!finished) {
 					ThreadWaiter.Wait(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
