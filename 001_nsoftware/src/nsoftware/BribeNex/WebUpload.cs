@@ -808,6 +808,7 @@ public class WebUpload : System.ComponentModel.Component, IUploadEventListener, 
   void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
 
     bool finished;
+    System.Exception handlerError = null;
 
     lock (syncObj) {
       finished = false;
@@ -817,6 +818,7 @@ public class WebUpload : System.ComponentModel.Component, IUploadEventListener, 
         {
           onEventDelegate.DynamicInvoke(this, onEventArgs);
         }
+        catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
         finally {
           finished = true;
         }       
@@ -826,6 +828,7 @@ public class WebUpload : System.ComponentModel.Component, IUploadEventListener, 
       while (!finished) {
         ThreadWaiter.Wait(syncObj, 10);
       }
+      if (handlerError != null) throw handlerError;
     }
   }
 
