@@ -629,11 +629,13 @@ namespace nsoftware.IPWorks {
 			// time.
 			lock (syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				// The lambda parameter shadows the obj field. The posted state is null and unused.
 				invoker.Post(obj => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs } );
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally {
 						// Set in finally so the wait below ends even when the handler throws.
 						finished = true;
@@ -643,6 +645,7 @@ namespace nsoftware.IPWorks {
 				while (!finished) {
 					CertificateTools.ThreadWaiter.Wait(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
