@@ -438,19 +438,21 @@ private void ReportEventError(NativeException ce)
   /// <summary>
   /// Posts the handler to the invoker's context and polls every 10 ms under syncObj until it has
   /// run. finished is set in finally, so a throwing handler still ends the wait. Its exception
-  /// stays on the context's thread and never reaches the caller's catch.
+  /// is kept and rethrown here, so it reaches the caller's catch.
   /// </summary>
   private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
     lock (syncObj) {
         bool finished = false;
+        System.Exception handlerError = null;
         invoker.Post(delegate(object obj) {
            try {
              onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
-           } finally {
+           } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
              finished = true;
            }
         }, null);
         while (!finished) ThreadWaiter.Wait(syncObj, 10);
+        if (handlerError != null) throw handlerError;
     }
   }
 
