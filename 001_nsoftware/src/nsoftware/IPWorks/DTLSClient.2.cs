@@ -541,17 +541,19 @@ public class DTLSClient : System.ComponentModel.Component, IUdpEventListener {
     /// </summary>
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) { 
   bool finished; 
+  System.Exception handlerError = null;
 
       lock (syncObj) {
   object thisObject = (this);
   finished = false; 
-        // Post is asynchronous, so an exception from the handler surfaces on the target context.
-        // It does not reach the Fire method's catch block.
+        // Post is asynchronous, so an exception from the handler is kept and rethrown after the
+        // wait, where it reaches the Fire method's catch block.
         invoker.Post(focused =>
         { 
           try { 
             onEventDelegate.DynamicInvoke(new object[] {thisObject, onEventArgs}); 
           } 
+          catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
           finally { 
             // Setting the flag in finally keeps the wait loop below from spinning forever when the
             // handler throws.
@@ -565,6 +567,7 @@ public class DTLSClient : System.ComponentModel.Component, IUdpEventListener {
         while(!finished) {
           ThreadWaiter.Wait(syncObj, 10); 
         } 
+        if (handlerError != null) throw handlerError;
       }
   }
 
