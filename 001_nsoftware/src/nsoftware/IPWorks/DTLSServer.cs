@@ -527,6 +527,7 @@ public class DTLSServer : Component, ITcpServerEvents {
   /// </summary>
   private void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
     Boolean finished;
+    System.Exception handlerError = null;
     // The lock on syncObj is held for the whole wait.
     lock (this.syncObj) {
       finished = false;
@@ -537,6 +538,7 @@ public class DTLSServer : Component, ITcpServerEvents {
           try {
             onEventDelegate.DynamicInvoke(this, onEventArgs);
           }
+          catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
           finally {
             // Set in finally so a handler that throws still ends the wait loop.
             finished = true;
@@ -547,6 +549,7 @@ public class DTLSServer : Component, ITcpServerEvents {
       while (!finished) {
         ThreadWaiter.Wait(this.syncObj, 10);
       }
+      if (handlerError != null) throw handlerError;
     }
   }
 
