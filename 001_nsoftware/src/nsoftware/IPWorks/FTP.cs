@@ -496,12 +496,14 @@ public class FTPTransferEventArgs : EventArgs {
     /// </summary>
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       bool finished;
+      System.Exception handlerError = null;
       lock (syncObj) {
         finished = false;
         invoker.Post((object obj) => {
                                            try {
                                              onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
                                            }
+                                           catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
                                            finally {
                                              finished = true;
                                            }},
@@ -509,6 +511,7 @@ public class FTPTransferEventArgs : EventArgs {
         while (!finished) {
           ThreadWaiter.WaitForIdle(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }        
     }
     
