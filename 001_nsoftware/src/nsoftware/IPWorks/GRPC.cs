@@ -656,14 +656,15 @@ public class GRPC : System.ComponentModel.Component, IMessageEventListener, ISsl
     // constructor.
     lock(syncObj) {
 	    bool finished = false;
+	    System.Exception handlerError = null;
 	    // The handler runs on the invoker's context. finished is set in finally so the wait below
-	    // ends even when the handler throws. That exception is raised on the invoker's context,
-	    // wrapped by DynamicInvoke in TargetInvocationException, and does not come back to this
-	    // thread.
+	    // ends even when the handler throws. That exception is kept and rethrown on this
+	    // thread after the wait.
 	    invoker.Post(delegate(object obj) { 
 	    	try {
 		    	onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
 		    }
+		    catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 		    finally {
 		    	finished = true;
 		    }
@@ -671,6 +672,7 @@ public class GRPC : System.ComponentModel.Component, IMessageEventListener, ISsl
 	    null);
 	    
 	    while (!finished) ThreadWaiter.Wait(syncObj, 10);
+	    if (handlerError != null) throw handlerError;
 	}
     }
     
