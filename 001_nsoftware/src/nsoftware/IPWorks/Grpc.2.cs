@@ -1635,10 +1635,11 @@ namespace nsoftware.IPWorks {
 		void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock(syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				invoker.Post((object obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						finished = true;
 					}
 				}, null);
@@ -1646,6 +1647,7 @@ namespace nsoftware.IPWorks {
 				while(!finished) {
 					IPWorksInternal.Internal.IPWEvents.ProcessMessages(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		#endregion
