@@ -648,17 +648,18 @@ public class HTTP : System.ComponentModel.Component, CertificateTools.IWebEventL
 	/// finished. The handler is queued with Post, and the loop below then polls every 10 ms under
 	/// syncObj. Because of this wait, values the handler writes into the event args, such as
 	/// Accept, can be read back once this method returns. An exception thrown by the handler
-	/// surfaces on the context's thread, not in this method, so the catch blocks in the Fire
-	/// methods only see exceptions from direct calls.
+	/// is kept and rethrown in this method, so the catch blocks in the Fire methods see it too.
 	/// </summary>
 	private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
 		lock(syncObj) {
 			bool finished = false;
+			System.Exception handlerError = null;
 			invoker.Post(delegate(object obj) {
 				try
 				{
 					onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
 				}
+				catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 				finally
 				{
 					// Set in finally so the waiting loop ends even when the handler throws;
@@ -671,6 +672,7 @@ public class HTTP : System.ComponentModel.Component, CertificateTools.IWebEventL
 			while (!finished) {
 				CertificateTools.ThreadWaiter.Wait(syncObj, 10);
 			}
+			if (handlerError != null) throw handlerError;
 		}
 	}
 
