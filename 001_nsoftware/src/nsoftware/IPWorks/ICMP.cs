@@ -392,17 +392,19 @@ e._Description = description;
 	private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
 		lock (syncObj) { 
 			bool finished = false;
+			System.Exception handlerError = null;
 			invoker.Post (
 				delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						finished = true;
 					}
 				},
 				null
 			);
 			while (!finished) ThreadWaiter.Wait(syncObj, 10);
+			if (handlerError != null) throw handlerError;
 		}
 	}
 
