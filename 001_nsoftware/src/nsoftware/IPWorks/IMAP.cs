@@ -658,18 +658,21 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			bool finished;
+			System.Exception handlerError = null;
 			lock (syncObj) {
 				finished = false;
 				// The flag is set in a finally block so the waiting thread is released even when
-				// the handler throws. An exception raised inside the posted callback surfaces on
-				// the context's thread, not in the caller's catch.
+				// the handler throws. An exception raised inside the posted callback is kept
+				// and rethrown here, in the caller's catch.
 				invoker.Post((object obj) => {
 					try { onEventDelegate.DynamicInvoke(new[] { this, onEventArgs }); }
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally { finished = true; }
 				}, null);
 				// Polls in 10 ms steps rather than waiting once, because the posted callback sets
 				// a plain local flag and sends no signal.
 				while (!finished) { CertificateTools.ThreadWaiter.Wait(syncObj, 10); }
+				if (handlerError != null) throw handlerError;
 				}
 			}
 
