@@ -321,15 +321,16 @@ namespace nsoftware.IPWorks
 			lock(syncObj) {
 				// This flag is captured by the lambda and written from the invoker's thread.
 				bool finished = false;
+				System.Exception handlerError = null;
 				// The handler runs on the invoker's context while this thread holds syncObj and
 				// waits, so only one marshalled event is in flight at a time.
 				invoker.Post(obj => {
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						// finished is set in finally, so the wait below ends even when the handler
-						// throws on the other context. That exception stays on the invoker's side
-						// and never reaches this caller.
+						// throws on the other context. That exception is kept and rethrown to
+						// this caller.
 						finished = true;
 					}
 				}, null);
@@ -338,6 +339,7 @@ namespace nsoftware.IPWorks
 				while (finished == false) {
 					ThreadWaiter.Wait(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
