@@ -433,21 +433,24 @@ public IPMonitor(IContainer container, string rtk) {
 
   /// <summary>
   /// Makes a posted call synchronous by polling syncObj in 10 ms waits until the delegate finishes.
-  /// finished is set in a finally, so the wait also ends when the handler throws. DynamicInvoke
-  /// wraps that exception in TargetInvocationException on the invoker's thread, not here.
+  /// finished is set in a finally, so the wait also ends when the handler throws. That exception
+  /// is kept and rethrown here.
   /// </summary>
   private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
     bool finished;
+    System.Exception handlerError = null;
     lock (syncObj) {
       finished = false;
       invoker.Post(delegate (object obj) {
         try { onEventDelegate.DynamicInvoke(this, onEventArgs); }
+        catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
         finally { finished = true; }
       }, null);
 
       while (!finished) {
         CertificateTools.ThreadWaiter.Wait(syncObj, 10);
       }
+      if (handlerError != null) throw handlerError;
     }
   }
   
