@@ -847,18 +847,20 @@ namespace nsoftware.IPWorks {
 		private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				invoker.Post(delegate (object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						// Set in finally so the wait loop ends even when the handler throws. That
-						// exception is raised on the invoker's thread and is not rethrown here.
+						// exception is kept and rethrown here.
 						finished = true;
 					}
 				}, null);
 				while (!finished) {
 					ThreadWaiter.Wait(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		private SynchronizationContext invoker;
