@@ -912,12 +912,13 @@ namespace nsoftware.IPWorks {
             // wait cannot overlap.
             lock (syncObj) {  // invokes are serialized for events that wait.
                 bool finished = false;
+                System.Exception handlerError = null;
                 // Post is asynchronous; the loop below blocks until the handler finishes so
                 // changes made to the event arguments are seen afterwards.
                 invoker.Post((Object obj) => {
                     try {
                         onEventDelegate.DynamicInvoke(new Object[] { this, onEventArgs });
-                    } finally {
+                    } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
                         finished = true;
                     }
 
@@ -928,6 +929,7 @@ namespace nsoftware.IPWorks {
                     // runs and the wait never ends.
                     Tools.Sleep(syncObj, 10);
                 }
+                if (handlerError != null) throw handlerError;
             }
         }
         #pragma warning restore
