@@ -352,6 +352,7 @@ namespace nsoftware.IPWorks {
 			// reach the target context one at a time and in order.
 			lock (syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				// Post is asynchronous, so the callback only sets a flag; the loop below turns it
 				// into a blocking call. The wrapper passes null as the state, so the lambda's
 				// parameter, which shadows the field name obj, is never used.
@@ -361,10 +362,11 @@ namespace nsoftware.IPWorks {
 						{
 							onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 						}
+						catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 						finally
 						{
 							// Set in finally so the waiting loop ends even when the handler
-							// throws. That exception then surfaces on the target context, not in
+							// throws. That exception is kept and rethrown, so it reaches
 							// the catch block of the Fire method that called here.
 							finished = true;
 						}
@@ -376,6 +378,7 @@ namespace nsoftware.IPWorks {
 				{
 					norviNor.VOl.g(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
