@@ -412,12 +412,13 @@ namespace nsoftware.IPWorks {
 			// time per component.
 			lock (syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				// Post is asynchronous, so the loop below turns it into a synchronous call.
 				// Handlers can then change the event args before the firing method returns.
 				invoker.Post(new System.Threading.SendOrPostCallback((object state) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						finished = true;
 					}
 				}), null);
@@ -428,6 +429,7 @@ namespace nsoftware.IPWorks {
 				while (!finished) {
 					VOl.g(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
