@@ -489,12 +489,13 @@ public class JSON : System.ComponentModel.Component, CertificateTools.IXmlConten
 	/// </summary>
 	private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 		bool finished;
+		System.Exception handlerError = null;
 		lock (this.syncObj) {
 			finished = false;
 			this.invoker.Post(delegate(object state) {
 				try {
 					onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-				} finally {
+				} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 					finished = true;
 				}
 			}, null);
@@ -503,6 +504,7 @@ public class JSON : System.ComponentModel.Component, CertificateTools.IXmlConten
 			while (!finished) {
 				CertificateTools.ThreadWaiter.Wait(this.syncObj, 10);
 			}
+			if (handlerError != null) throw handlerError;
 		}
 	}
 
