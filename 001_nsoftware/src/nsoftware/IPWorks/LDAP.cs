@@ -795,12 +795,14 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			bool finished;
+			System.Exception handlerError = null;
 			lock (syncObj) {
 				finished = false;
 				invoker.Post(delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally {
 						// Set in finally so the wait loop ends even when the handler throws.
 						finished = true;
@@ -809,6 +811,7 @@ namespace nsoftware.IPWorks {
 				while (!finished) {
 					CertificateTools.ThreadWaiter.Wait(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		
