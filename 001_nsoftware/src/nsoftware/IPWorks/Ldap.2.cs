@@ -631,17 +631,19 @@ private bool rtk_pass = false;
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        System.Exception handlerError = null;
         invoker.Post(new System.Threading.SendOrPostCallback(
             (object obj) => {
                 try {
                     onEventDelegate.DynamicInvoke(this, onEventArgs);
-                } finally {
+                } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
                     finished = true;
                 }
             }), null);
         while (!finished) {
             SyncHelper.Wait(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 
