@@ -569,14 +569,16 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			bool finished = false;
+			System.Exception handlerError = null;
 			lock (this.syncObj) {
 				invoker.Post((obj) => {
 					// The finally sets finished even when the handler throws, so the waiting
-					// thread is always released. An exception from DynamicInvoke is raised on the
-					// context's thread, not returned to the caller of InvokeEvent.
+					// thread is always released. An exception from DynamicInvoke is kept and
+					// rethrown to the caller of InvokeEvent.
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally {
 						finished = true;
 					}
@@ -585,6 +587,7 @@ namespace nsoftware.IPWorks {
 				while (!finished) {
 					ThreadWaiter.Wait(this.syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		#endregion
