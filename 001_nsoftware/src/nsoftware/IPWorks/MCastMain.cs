@@ -357,19 +357,21 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
 			bool finished;
+			System.Exception handlerError = null;
 			lock (syncObj) {
 				finished = false;
 				invoker.Post(delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						// Set in finally so the wait ends even when the handler throws. That
-						// exception surfaces on the invoker's context, not to the caller here.
+						// exception is kept and rethrown to the caller here.
 						finished = true;
 					}
 				}, (Object)null);
 				while (!finished)
 					CertificateTools.ThreadWaiter.Wait(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
