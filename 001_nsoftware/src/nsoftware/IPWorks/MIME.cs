@@ -400,6 +400,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			bool finished;
+			System.Exception handlerError = null;
 			// Holding syncObj for the whole wait serializes marshalled events from this instance.
 			lock (syncObj) {
 				finished = false;
@@ -407,10 +408,10 @@ namespace nsoftware.IPWorks {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally {
 						// Set in finally, so a handler that throws still ends the wait. The
-						// exception itself surfaces on the invoker's context, wrapped by
-						// DynamicInvoke in a TargetInvocationException, not here.
+						// exception itself is kept and rethrown here.
 						finished = true;
 					}
 				}, null);
@@ -419,6 +420,7 @@ namespace nsoftware.IPWorks {
 				while (!finished) {
 					CertificateTools.ThreadWaiter._4me(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
