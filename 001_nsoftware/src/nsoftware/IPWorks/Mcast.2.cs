@@ -226,17 +226,19 @@ namespace nsoftware.IPWorks {
 		/// Posts the handler to the synchronization context and blocks the raising thread until it
 		/// has run. This keeps event order and lets handlers mutate the args before the caller
 		/// continues. The finally sets the flag even if the handler throws, so the wait always
-		/// ends. That exception is not seen here.
+		/// ends. That exception is rethrown here.
 		/// </summary>
 		private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 
 				invoker.Post(delegate(object obj) {
 
 					try {
 						onEventDelegate.DynamicInvoke(new object[2] { this, onEventArgs });
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally {
 						finished = true;
 					}
@@ -247,6 +249,7 @@ namespace nsoftware.IPWorks {
 				while (!finished) {
 					VOl.g(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
