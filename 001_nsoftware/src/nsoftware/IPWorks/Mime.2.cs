@@ -287,11 +287,12 @@ public class Mime :  Component , norviNor.VlT   {
 	private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 		lock (syncObj) {
 			bool finished = false;
+			System.Exception handlerError = null;
 
 			invoker.Post(delegate(object obj) {
 				try {
 					onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-				} finally {
+				} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 					// The finally sets finished even when the handler throws, so the wait loop
 					// always exits.
 					finished = true;
@@ -301,6 +302,7 @@ public class Mime :  Component , norviNor.VlT   {
 			while (!finished) {
 				norviNor.VOl.g(syncObj, 10);
 			}
+			if (handlerError != null) throw handlerError;
 		}
 	}
 	#endregion
