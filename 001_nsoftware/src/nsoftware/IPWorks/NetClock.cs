@@ -266,13 +266,14 @@ namespace nsoftware.IPWorks {
 
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			bool finished;
+			System.Exception handlerError = null;
 			// Posts the handler to the invoker and blocks, polling every 10 ms, until it has run.
 			lock (syncObj) {
 				finished = false;
 				invoker.Post(new SendOrPostCallback((object state) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						// Set in finally so a throwing handler still ends the wait.
 						finished = true;
 					}
@@ -280,6 +281,7 @@ namespace nsoftware.IPWorks {
 				while (!finished) {
 					ThreadWaiter.Wait(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
