@@ -334,16 +334,17 @@ namespace nsoftware.IPWorks{
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock(syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				// The finally block sets finished even when the handler throws, so the wait loop
-				// below still ends. DynamicInvoke wraps such an exception in
-				// TargetInvocationException, and it surfaces on the context's thread, not on this
-				// one.
-				invoker.Post( (objectState) => { try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs}); } finally { finished = true; } }, null);
+				// below still ends. Such an exception is kept and
+				// rethrown on this thread.
+				invoker.Post( (objectState) => { try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs}); } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; } }, null);
 				// The calling thread blocks here, polling every 10 ms, until the posted handler
 				// has run.
 				while (!finished) {
 					CertificateTools.ThreadWaiter.Wait(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		#endregion
