@@ -275,10 +275,11 @@ namespace nsoftware.IPWorks {
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        System.Exception handlerError = null;
         invoker.Post((object obj) => {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-          } finally {
+          } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
             finished = true;
           }
         }, null);
@@ -288,6 +289,7 @@ namespace nsoftware.IPWorks {
         {
           VOl.g(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
     #endregion
