@@ -671,20 +671,22 @@ namespace nsoftware.IPWorks
             // finished is a local captured by the posted delegate. That is how the waiting loop
             // sees completion.
             bool finished;
+            System.Exception handlerError = null;
             lock (syncObj)
             {
                 finished = false;                
                 invoker.Post( delegate(object obj) 
                     { 
                         // finished is set in finally, so a handler that throws still releases the
-                        // waiting thread. That exception is raised on the invoker's thread,
-                        // wrapped by DynamicInvoke, and never reaches the catch in the Fire
-                        // method.
+                        // waiting thread. That exception is kept and rethrown, so it
+                        // reaches the catch in the Fire method.
                         try { onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs}); }
+                        catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
                         finally { finished = true; } 
                     }, null); 
 
                 while (!finished) CertificateTools.ThreadWaiter.Wait(syncObj, 10);
+                if (handlerError != null) throw handlerError;
             }
         }
     
