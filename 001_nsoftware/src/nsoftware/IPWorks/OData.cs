@@ -872,11 +872,12 @@ public class OData : Component, IODataEventListener, ISslEventListener {
 		{
 			// Captured by the posted delegate and polled by the loop below.
 			bool finished = false;
+			System.Exception handlerError = null;
 			
 			// The flag is set in finally, so a handler that throws still releases the wait below.
-			// Such an exception is raised on the context's thread from inside DynamicInvoke, not
-			// in this method or in the Fire method's catch.
-			invoker.Post(delegate(object obj) { try { onEventDelegate.DynamicInvoke(this, onEventArgs); } finally { finished = true; } }, null);
+			// Such an exception is kept and rethrown in this method, so it reaches the Fire
+			// method's catch.
+			invoker.Post(delegate(object obj) { try { onEventDelegate.DynamicInvoke(this, onEventArgs); } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; } }, null);
 			// Polls in 10 ms steps while holding syncObj, with no overall limit. The call only
 			// returns once the context has actually run the posted delegate, so the context must
 			// be processing its queue.
@@ -884,6 +885,7 @@ public class OData : Component, IODataEventListener, ISslEventListener {
 			{
 				ThreadWaiter.Wait(syncObj, 10);
 			}
+			if (handlerError != null) throw handlerError;
 		}
 	}
 
