@@ -544,11 +544,13 @@ namespace nsoftware.IPWorks {
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
         lock(syncObj) {
             bool finished = false;
+            System.Exception handlerError = null;
             invoker.Post(new SendOrPostCallback(
             delegate(object _) {
               try {
                 onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
               }
+              catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
               finally {
                 finished = true;
               }
@@ -557,6 +559,7 @@ namespace nsoftware.IPWorks {
             while(!finished) {
               ipworksOdataGC.MonoWorkaround.PumpEvents(syncObj, 10);
             }
+            if (handlerError != null) throw handlerError;
         }
     }
 
