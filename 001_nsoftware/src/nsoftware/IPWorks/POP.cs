@@ -2043,12 +2043,14 @@ namespace nsoftware.IPWorks {
     /// </summary>
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       bool finished;
+      System.Exception handlerError = null;
       lock (syncObj) {
         finished = false;
         invoker.Post(new SendOrPostCallback(state => {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
           }
+          catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
           finally {
             // The finally sets the flag even when the handler throws. Without it the wait loop
             // below would never end.
@@ -2058,6 +2060,7 @@ namespace nsoftware.IPWorks {
         while (!finished) {
           ThreadWaiter.Wait(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 
