@@ -239,6 +239,7 @@ public class Ping : System.ComponentModel.Component , IResponseEvents {
 	private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 		lock (syncObj) {
 			bool finished = false;
+			System.Exception handlerError = null;
 			// params passed to callback
 			object[] eventParameters = {this, onEventArgs};
 
@@ -247,6 +248,7 @@ public class Ping : System.ComponentModel.Component , IResponseEvents {
 				try {
 					onEventDelegate.DynamicInvoke(eventParameters);
 				}
+				catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 				finally {
 					finished = true;
 				}
@@ -254,6 +256,7 @@ public class Ping : System.ComponentModel.Component , IResponseEvents {
 
 			while (!finished)
 				ThreadWaiter.Wait(syncObj, 10);
+			if (handlerError != null) throw handlerError;
 		}
 		}
 	[Description("Gets or sets an object that can be used to synchronize access to this component.")]
