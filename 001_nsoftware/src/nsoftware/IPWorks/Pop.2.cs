@@ -517,6 +517,7 @@ namespace nsoftware.IPWorks {
             lock(syncObj)
             {
                 bool finished = false;
+                System.Exception handlerError = null;
 
                 /* Invoke the client-code and block current thread until the invokation is complete. */
                 invoker.Post((obj) =>
@@ -524,10 +525,11 @@ namespace nsoftware.IPWorks {
                         try
                         {
                             // The handler runs with this component as sender. Its exceptions
-                            // surface here, wrapped by DynamicInvoke, and reach the catch block in
+                            // are kept and rethrown after the wait, and reach the catch block in
                             // the Fire method that called InvokeEvent.
                             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs as EventArgs});
                         }
+                        catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
                         finally
                         {
                             finished = true;
@@ -543,6 +545,7 @@ namespace nsoftware.IPWorks {
                     // 10 milliseconds.
                     IpwCore.EventPump.Pump(syncObj, 10);
                 }
+                if (handlerError != null) throw handlerError;
             }
         }
 
