@@ -451,23 +451,26 @@ public SynchronizationContext InvokeThrough {
 
 /// <summary>
 /// Posts the handler to the invoker and blocks, holding syncObj, until it has run, polling in 10 ms
-/// steps. finished is set in finally, so a throwing handler still ends the wait. This method never
-/// sees that exception.
+/// steps. finished is set in finally, so a throwing handler still ends the wait. That exception is
+/// kept and rethrown here.
 /// </summary>
 private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
   bool finished;
+  System.Exception handlerError = null;
   lock (syncObj) {
     finished = false;
     invoker.Post(delegate (Object obj) {
       try {
         onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs } );
       }
+      catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
       finally {
         finished = true;
       }
     }, null);
     while (!finished)
       CertificateTools.ThreadWaiter.Wait(syncObj, 10);
+    if (handlerError != null) throw handlerError;
   }
 }
 
