@@ -1077,17 +1077,18 @@ namespace nsoftware.IPWorks {
 		/// <summary>
 		/// Posts the handler to invoker and blocks until it has run, so in/out fields such as Value
 		/// and Accept are final before the Fire method copies them back. finished is set in a
-		/// finally block, so the wait also ends when the handler throws. That exception is raised
-		/// on the invoker's context and is not rethrown here.
+		/// finally block, so the wait also ends when the handler throws. That exception is kept
+		/// and rethrown here.
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			bool finished;
+			System.Exception handlerError = null;
 			lock(this.syncObj) {
 				finished = false;
 				this.invoker.Post((object obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						finished = true;
 					}
 				}, null);
@@ -1095,6 +1096,7 @@ namespace nsoftware.IPWorks {
 				// the posted callback's finally block has run.
 				while (!finished)
 					CertificateTools.ThreadWaiter.Wait(this.syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		/// <summary>
