@@ -1045,14 +1045,16 @@ namespace nsoftware.IPWorks {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock(this.syncObj) {
                 bool finished = false;
+                System.Exception handlerError = null;
 				// Post is asynchronous, so the flag below is the only signal that the handler has
-				// run. An exception from the handler is raised on the context's thread and is not
-				// rethrown to this caller.
+				// run. An exception from the handler is kept and rethrown to
+				// this caller.
 				invoker.Post((object obj)=>{
 						try 
 						{
 							onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
 						}
+						catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 						finally
 						{
 							// This is set in finally so that a handler which throws still releases
@@ -1065,6 +1067,7 @@ namespace nsoftware.IPWorks {
 				// why the Fire methods call directly when already on that context.
 				while (!finished)
 					norviNor.VOl.g(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		
