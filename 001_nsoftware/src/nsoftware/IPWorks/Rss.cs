@@ -669,6 +669,7 @@ public class Rss : System.ComponentModel.Component, Val, VaV
 		lock (syncObj)
 		{
 			bool finished = false;
+			System.Exception handlerError = null;
 			// Post queues the handler and returns at once. The flag set in the finally block is
 			// what tells the waiting loop that the handler has ended, whether it returned or
 			// threw.
@@ -678,6 +679,7 @@ public class Rss : System.ComponentModel.Component, Val, VaV
 					{
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally
 					{
 					// Set in finally so that a throwing handler still releases the waiting thread.
@@ -687,6 +689,7 @@ public class Rss : System.ComponentModel.Component, Val, VaV
 				}
 				), null);
 			while (!finished) VOl.g(syncObj, 10);
+			if (handlerError != null) throw handlerError;
 		}
 	}
 	
