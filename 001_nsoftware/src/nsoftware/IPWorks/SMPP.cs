@@ -518,15 +518,17 @@ public class SMPP:Component, ISmsEventListener, ISslEventListener {
   /// <summary>
   /// Posts the handler to the captured context and blocks the firing thread until it has run,
   /// polling every 10 ms while holding syncObj. The flag is set in a finally block, so the wait
-  /// also ends when the handler throws. An exception raised on the posted callback surfaces in the
-  /// target context, not in the catch block of the Fire method that called this.
+  /// also ends when the handler throws. An exception raised on the posted callback is kept and
+  /// rethrown, so it reaches the catch block of the Fire method that called this.
   /// </summary>
   private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
     bool finished;
+    System.Exception handlerError = null;
     lock (syncObj) {
       finished = false;
-      invoker.Post((object obj) => { try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs }); } finally { finished = true; } }, null);
+      invoker.Post((object obj) => { try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs }); } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; } }, null);
       while (!finished) ThreadWaiter.Wait(syncObj, 10);
+      if (handlerError != null) throw handlerError;
     }
   }
 
