@@ -582,13 +582,13 @@ public class SMTP : Component, IFtpEvents, ISslEventListener  {
     object tempSyncObj = syncObj;
     lock (tempSyncObj) {
       bool finished = false;
+      System.Exception handlerError = null;
       invoker.Post((object obj) => {
         try {
           onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
-        } finally {
+        } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
           // Set in finally so a throwing handler still ends the wait. The handler's exception is
-          // raised on invoker's context, not on this thread, so the catch in the Fire* method does
-          // not see it.
+          // kept and rethrown on this thread, so the catch in the Fire* method sees it.
           finished = true;
         }  
       }, null);
@@ -597,6 +597,7 @@ public class SMTP : Component, IFtpEvents, ISslEventListener  {
       while (!finished) {
         ThreadWaiter.Wait(tempSyncObj, 10);
       }
+      if (handlerError != null) throw handlerError;
     }
   }
 
