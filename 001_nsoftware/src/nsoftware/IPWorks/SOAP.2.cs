@@ -663,16 +663,19 @@ private void ReportEventError(NativeException ce) {
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 		  bool finished;
+		  System.Exception handlerError = null;
 			lock(syncObj) {
 			  finished = false;
-  			// The handler runs on the invoker's thread. An exception it throws is raised there,
-  			// wrapped by DynamicInvoke, and is not seen by the Fire method's catch.
+  			// The handler runs on the invoker's thread. An exception it throws is kept and
+  			// rethrown after the wait, so the Fire method's catch sees it.
   			this.invoker.Post((obj) => { 
   			  try {onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });} 
+  			  catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
   			  finally {finished = true;} }, null);
   		  // Waits in steps of 10 through ThreadWaiter until the posted callback has finished. If
   		  // the invoker never runs the callback, this loop does not end.
   		  while (!finished){ThreadWaiter._4me(syncObj, 10);}
+  		  if (handlerError != null) throw handlerError;
 		  }
 		}
 		    /// <summary>
