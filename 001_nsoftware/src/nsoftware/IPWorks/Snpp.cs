@@ -379,11 +379,12 @@ ReportEventError(ce);obj.uM(ce);
 			// flight at a time.
 			lock(syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				// finished is set in finally, so a throwing handler still releases the wait loop.
 				invoker.Post(new SendOrPostCallback((object obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						finished = true;
 					}
 				}), null);
@@ -393,6 +394,7 @@ ReportEventError(ce);obj.uM(ce);
 				while(!finished) {
 					norviNor.VOl.g(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
