@@ -443,11 +443,13 @@ public delegate void OnSSLStatusHandler(Object sender, SysLogSSLStatusEventArgs 
 
   private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
     bool finished;
+    System.Exception handlerError = null;
     lock (syncObj) {
       finished = false;
       invoker.Post(new System.Threading.SendOrPostCallback((obj) => {
-      { try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs }); } finally { finished = true; } }; }), null);
+      { try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs }); } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; } }; }), null);
       while (!finished) CertificateTools.ThreadWaiter.Wait(syncObj, 10);
+      if (handlerError != null) throw handlerError;
     }
   }
 
