@@ -691,12 +691,14 @@ namespace nsoftware.IPWorks {
       lock (this.syncObj)
       {
         var finished = false;
+        System.Exception handlerError = null;
         this.invoker.Post(delegate(object state)
         {
           try
           {
             onEventDelegate.DynamicInvoke(this, onEventArgs);
           }
+          catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
           finally
           {
             finished = true;
@@ -704,6 +706,7 @@ namespace nsoftware.IPWorks {
        }, null);
         while (!finished)
           ThreadWaiter.Wait(this.syncObj, 10);
+        if (handlerError != null) throw handlerError;
       }
     }
 
