@@ -589,15 +589,17 @@ public string RuntimeLicense {
         private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
             lock (syncObj) {
                 bool finished = false;
+                System.Exception handlerError = null;
                 // Post is asynchronous, so completion is signalled through the finished flag
                 // rather than by the return of Post.
                 invoker.Post( (_) => {
                     try {
                          onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
                     }
+                    catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
                     finally {
                         // Set in a finally block so the waiting loop ends even when the handler
-                        // throws. The exception itself is raised on the context's thread, not on
+                        // throws. The exception itself is kept and rethrown on
                         // the thread waiting here.
                         finished = true;
                     }
@@ -608,6 +610,7 @@ public string RuntimeLicense {
                     // Waits on syncObj in 10 ms slices and rechecks the flag after each slice.
                     norviNor.VOl.g(syncObj, 10); 
                 }
+                if (handlerError != null) throw handlerError;
             }
         }
 
