@@ -661,17 +661,19 @@ namespace nsoftware.IPWorks {
 		/// <summary>
 		/// Posts the handler to invoker and polls every 10 ms, holding syncObj, until the handler
 		/// has run. finished is set in finally, so a throwing handler does not leave the loop
-		/// spinning. The handler's exception is raised on invoker's thread, not here.
+		/// spinning. The handler's exception is kept and rethrown here.
 		/// </summary>
 		private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
 			lock(syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				invoker.Post(new System.Threading.SendOrPostCallback((state) => { 
-					try { onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs}); } finally { finished = true; }
+					try { onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs}); } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; }
 				}), null);
 
 				while (!finished)
 					CertificateTools.ThreadWaiter.Wait(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
