@@ -38,10 +38,11 @@ namespace nsoftware.IPWorks {
 			// syncObj as well.
 			lock (syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				invoker.Post(delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { component, onEventArgs });
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						// Set in finally so the wait loop ends even if the handler throws.
 						finished = true;
 					}
@@ -50,6 +51,7 @@ namespace nsoftware.IPWorks {
 				// loop never ends.
 				while (!finished)
 					norviNor.VOl.g(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 	#pragma warning disable 1591
