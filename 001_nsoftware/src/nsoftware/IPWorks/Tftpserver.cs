@@ -469,16 +469,17 @@ public class Tftpserver : System.ComponentModel.Component,nsoftware.norviNor.VaO
   /// <summary>
   /// Blocks the calling thread while holding syncObj until the posted handler has run, so event
   /// order and argument lifetime match a direct call. If the handler throws, finished is still set
-  /// by the finally block, and the exception surfaces on the target context, not here.
+  /// by the finally block, and the exception is kept and rethrown here.
   /// </summary>
   private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
     lock(syncObj) {
       bool finished = false;
+      System.Exception handlerError = null;
       // The lambda parameter shadows the obj field. The state argument is unused.
       invoker.Post(delegate(object obj) {
         try {
           onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
-        } finally {
+        } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
           finished = true;
         }
       }, null);
@@ -487,6 +488,7 @@ public class Tftpserver : System.ComponentModel.Component,nsoftware.norviNor.VaO
       while(!finished) {
         norviNor.VOl.g(syncObj, 10);
       }
+      if (handlerError != null) throw handlerError;
     }
   }
 
