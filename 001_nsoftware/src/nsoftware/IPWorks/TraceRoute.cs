@@ -328,6 +328,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
 			bool finished;
+			System.Exception handlerError = null;
 
 			lock (syncObj) {
 				finished = false;
@@ -336,9 +337,10 @@ namespace nsoftware.IPWorks {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally {
 						// Set in finally so the wait loop ends even when the handler throws. The
-						// exception itself surfaces on the invoker's thread.
+						// exception itself is kept and rethrown after the wait.
 						finished = true;
 					}
 					;
@@ -347,6 +349,7 @@ namespace nsoftware.IPWorks {
 				while (!finished) {
 					ThreadWaiter.Sleep(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		/// <summary>
