@@ -845,6 +845,7 @@ namespace nsoftware.IPWorks
 		void InvokeEvent(Delegate onEventDelegate, object onEventArgs)
 		{			
 			bool finished;
+			System.Exception handlerError = null;
 			
 			lock((syncObj))
 			{	
@@ -858,10 +859,11 @@ namespace nsoftware.IPWorks
 					{
 						// DynamicInvoke takes the arguments in the delegate's parameter order,
 						// sender first. A handler exception comes out of it wrapped in
-						// TargetInvocationException on the invoker's thread, not in the Fire
+						// TargetInvocationException; it is kept and rethrown to the Fire
 						// method's catch block.
 						onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally
 					{
 						finished = true;
@@ -873,6 +875,7 @@ namespace nsoftware.IPWorks
 				{
 					ThreadWaiter.Wait(syncObj, 10);
 				}	
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
