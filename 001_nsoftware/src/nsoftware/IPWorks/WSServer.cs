@@ -571,14 +571,15 @@ public class WSServer: Component, IWebSocketEvents, ISslEvents {
 	/// </summary>
 	private void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
 		bool finished;
+		System.Exception handlerError = null;
 		lock(syncObj) {
 			finished = false;
-			// Post is asynchronous. An exception raised inside this delegate surfaces on the
-			// context's thread, not in the Fire method's try block.
+			// Post is asynchronous. An exception raised inside this delegate is kept and
+			// rethrown after the wait, in the Fire method's try block.
 			invoker.Post((obj) => { // (o) is equivalent to delegate(Object o)
 				try {
 					onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-				} finally {
+				} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 					// Set in finally so the waiting loop ends even when the handler throws.
 					finished = true;
 				}
@@ -588,6 +589,7 @@ public class WSServer: Component, IWebSocketEvents, ISslEvents {
 			while (!finished) {
 				ThreadWaiter.Pause(syncObj, 10);
 			}
+			if (handlerError != null) throw handlerError;
 		}
 	}
 	#endregion
