@@ -948,6 +948,7 @@ namespace nsoftware.IPWorks {
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       // Captured by the posted delegate. The handler's thread writes it and this thread polls it.
       bool finished;
+      System.Exception handlerError = null;
       lock (syncObj) {
         finished = false;
         // Inside the anonymous method the parameter named obj hides the field obj. The body only
@@ -955,10 +956,10 @@ namespace nsoftware.IPWorks {
         invoker.Post(delegate(object obj) {
           try {
             // DynamicInvoke wraps any exception the handler throws in TargetInvocationException.
-            // That exception surfaces where invoker runs the callback, not in the calling Fire
+            // That exception is kept and rethrown after the wait, into the calling Fire
             // method's catch block.
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-          } finally {
+          } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
             // Set in finally so the polling loop below ends even when the handler throws.
             // Otherwise the calling thread would wait forever.
             finished = true;
@@ -969,6 +970,7 @@ namespace nsoftware.IPWorks {
         while (!finished) {
           ThreadWaiter.Wait(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
     #region Properties
