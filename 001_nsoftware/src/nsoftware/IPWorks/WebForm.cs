@@ -717,11 +717,12 @@ namespace nsoftware.IPWorks {
 
     /// <summary>
     /// Posts the handler to invoker and blocks the calling thread under syncObj, waiting in 10 ms
-    /// steps until the handler completes. A handler exception is raised on the invoker's thread and
-    /// is not rethrown here, so the Fire method's catch never sees it.
+    /// steps until the handler completes. A handler exception is kept and rethrown here, so the
+    /// Fire method's catch sees it.
     /// </summary>
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       bool finished;
+      System.Exception handlerError = null;
       lock (syncObj) {
         finished = false;
         // The lambda parameter obj shadows the field. The delegate and args reach the handler
@@ -729,7 +730,7 @@ namespace nsoftware.IPWorks {
         invoker.Post((obj) => {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
-          } finally {
+          } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
             // Set in finally, so the wait loop ends even when the handler throws.
             finished = true;
           }
@@ -737,6 +738,7 @@ namespace nsoftware.IPWorks {
         while (!finished) {
           CertificateTools.ThreadWaiter.Wait(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 
