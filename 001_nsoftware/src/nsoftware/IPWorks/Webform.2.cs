@@ -919,13 +919,15 @@ obj.uC("");
 	private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
 		lock (this.syncObj) {
 			bool finished = false;
+			System.Exception handlerError = null;
 			this.invoker.Post(
 				new System.Threading.SendOrPostCallback(delegate(object obj) {
 					try {
 						// DynamicInvoke wraps a handler exception in TargetInvocationException on
-						// the posting context. It is not rethrown to this thread.
+						// the posting context. It is kept and rethrown to this thread.
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally {
 						finished = true;
 					}
@@ -938,6 +940,7 @@ obj.uC("");
 			while (!finished) {
 				norviNor.VOl.g(this.syncObj, 10);
 			}
+			if (handlerError != null) throw handlerError;
 		}
 	}
 
