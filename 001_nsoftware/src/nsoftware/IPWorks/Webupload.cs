@@ -658,10 +658,12 @@ namespace nsoftware.IPWorks {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (this.syncObj) {
 				bool finished = false;
-				// Post runs the handler on the target context, so an exception it throws does not
-				// reach the try/catch in the Fire method that called here.
-				invoker.Post(delegate { try { onEventDelegate.DynamicInvoke(this, onEventArgs); } finally { finished = true; } }, null);
+				System.Exception handlerError = null;
+				// Post runs the handler on the target context, so an exception it throws is kept and
+				// rethrown to the try/catch in the Fire method that called here.
+				invoker.Post(delegate { try { onEventDelegate.DynamicInvoke(this, onEventArgs); } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; } }, null);
 				while (!finished) VOl.g(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		
