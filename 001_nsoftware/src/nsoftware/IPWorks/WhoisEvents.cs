@@ -137,10 +137,12 @@ namespace nsoftware.IPWorks {
     private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
       lock(syncObj) {
         bool finished = false;
+        System.Exception handlerError = null;
         invoker.Post(delegate { 
-          try { onEventDelegate.DynamicInvoke(this, onEventArgs); } finally { finished = true; } 
+          try { onEventDelegate.DynamicInvoke(this, onEventArgs); } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; } 
         }, null);
         while (!finished) VOl.g(syncObj, 10);
+        if (handlerError != null) throw handlerError;
       }
     }
 
