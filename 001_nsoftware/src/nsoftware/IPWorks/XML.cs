@@ -594,22 +594,24 @@ namespace nsoftware.IPWorks {
     /// <summary>
     /// Turns the asynchronous Post into a blocking call: the caller polls in 10 ms slices until the
     /// posted callback has run. finished is set in finally, so the wait also ends if the handler
-    /// throws. That exception is raised on the target context, wrapped by DynamicInvoke in a
-    /// TargetInvocationException, and does not reach the Fire method's catch.
+    /// throws. That exception is kept and rethrown here, so it reaches the Fire
+    /// method's catch.
     /// </summary>
     private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        System.Exception handlerError = null;
         invoker.Post(delegate(object obj) {
           try {
             onEventDelegate.DynamicInvoke(this, onEventArgs);
-          } finally {
+          } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
             finished = true;
           }
         }, null);
         while (!finished) {
           CertificateTools.ThreadWaiter.Wait(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 
