@@ -789,18 +789,19 @@ namespace nsoftware.IPWorks {
 		/// <summary>
 		/// Posts the handler to invoker and blocks until it has run. The lock on syncObj lets only
 		/// one marshalled event per instance be in flight. finished is set in finally, so a
-		/// throwing handler still ends the wait. That exception is raised on the context's thread,
-		/// wrapped by DynamicInvoke in TargetInvocationException, so the Fire method's catch never
-		/// sees it.
+		/// throwing handler still ends the wait. That exception is kept and rethrown here, so
+		/// the Fire method's catch sees it.
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				invoker.Post(new System.Threading.SendOrPostCallback((obj) => {
 				
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally {
 						finished = true;
 					}
@@ -809,6 +810,7 @@ namespace nsoftware.IPWorks {
 					while (!finished) {
 						CertificateTools.ThreadWaiter.Wait(syncObj, 10);
 					}
+					if (handlerError != null) throw handlerError;
 				}
 		}
 	
