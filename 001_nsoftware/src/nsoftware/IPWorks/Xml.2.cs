@@ -229,11 +229,13 @@ namespace nsoftware.IPWorks {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs){
 			lock (syncObj) {
 				bool finished = false;
+				System.Exception handlerError = null;
 				// finished is set in finally, so the wait below ends even when the handler throws.
-				// That exception is raised on the target context, not in the Fire method's catch.
-				invoker.Post(new System.Threading.SendOrPostCallback((object state) => { try { onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs}); } finally { finished = true; } }), null);
+				// That exception is kept and rethrown here, into the Fire method's catch.
+				invoker.Post(new System.Threading.SendOrPostCallback((object state) => { try { onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs}); } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; } }), null);
 				// Polls in 10-unit steps on syncObj until the posted callback completes.
 				while (!finished) { norviNor.VOl.g(syncObj, 10); }
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
