@@ -585,15 +585,17 @@ namespace nsoftware.IPWorks {
             // Holding syncObj serializes marshalled events, so only one is in flight at a time.
             lock(syncObj) {
                 bool finished = false;
+                System.Exception handlerError = null;
                 invoker.Post(
                             (obj) => {
                                 try {
                                     onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
                                 }
+                                catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
                                 finally {
                                     // Set in finally so the wait loop ends even if the handler
-                                    // throws; that exception surfaces on the invoker's thread and
-                                    // is not rethrown here.
+                                    // throws; that exception is kept and
+                                    // rethrown here.
                                     finished = true;
                                 }
                             },
@@ -605,6 +607,7 @@ namespace nsoftware.IPWorks {
                 while (!finished) {
                     VOl.g(syncObj, 10); // Yield for 10ms while we wait
                 }
+                if (handlerError != null) throw handlerError;
             }
         }
 
