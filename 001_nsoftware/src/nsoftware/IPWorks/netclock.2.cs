@@ -209,16 +209,18 @@ namespace nsoftware.IPWorks {
 			lock(syncObj)
 			{
 				bool finished = false;
+				System.Exception handlerError = null;
 				invoker.Post(delegate {
 					try {
 						onEventDelegate.DynamicInvoke(new object[]{ this, onEventArgs });
-					} finally {
+					} catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally {
 						finished = true;
 					}
 				}, null);
 				while (!finished) {
 					norviNor.VOl.g(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 
