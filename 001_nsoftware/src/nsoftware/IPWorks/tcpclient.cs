@@ -434,6 +434,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs){
 			bool finished;
+			System.Exception handlerError = null;
 
 			lock (syncObj) {
 				finished = false;
@@ -444,6 +445,7 @@ namespace nsoftware.IPWorks {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs});
 					}
+					catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; }
 					finally {
 						// Set in finally so the wait below ends even when the handler throws.
 						// Without it the calling thread would keep polling.
@@ -455,6 +457,7 @@ namespace nsoftware.IPWorks {
 				while (!finished) {
 					CertificateTools.ThreadWaiter.Wait(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		#endregion
