@@ -289,21 +289,23 @@ private void ReportEventError(Xal e) {
 
     /// <summary>
     /// Posts the handler to the InvokeThrough context and waits for it, giving a synchronous event
-    /// call over the asynchronous Post. An exception from the handler is raised on the context's
-    /// thread, not on this one.
+    /// call over the asynchronous Post. An exception from the handler is kept and rethrown
+    /// on this thread.
     /// </summary>
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       // The whole post-and-wait sequence holds syncObj, so at most one routed event is in flight
       // at a time from this component.
       lock (syncObj) {
         bool finished = false;
+        System.Exception handlerError = null;
         // The handler runs later on the context's own thread, so the flag is set in a finally
         // block; without it, a handler that throws would leave the wait below spinning forever.
-        invoker.Post((object obj) => { try { onEventDelegate.DynamicInvoke(this, onEventArgs); } finally { finished = true; } }, null);
+        invoker.Post((object obj) => { try { onEventDelegate.DynamicInvoke(this, onEventArgs); } catch (System.Exception ex) { handlerError = ex.InnerException ?? ex; } finally { finished = true; } }, null);
         // The caller blocks here until the posted handler has finished, so an event routed through
         // InvokeThrough still completes before the Fire method returns. Any changes the handler
         // made to the event args can then be read back.
         while (!finished) { XQ.x(syncObj, 10); }
+        if (handlerError != null) throw handlerError;
       }
     }
 
