@@ -167,11 +167,14 @@ namespace norviNor
 			if (count < 0) {
                 throw new VOw(202, "Invalid FileVarCount.");
 			}
-			// The collection is only grown; a smaller count leaves existing entries in place.
+			// The collection is grown with new entries; a smaller count drops the entries past it.
 			if (count > fileVars.Count) {
 				for (int i = fileVars.Count; i < count; i++) {
 					fileVars.Add(new XyO());
 				}
+			}
+			else {
+				fileVars.c(count);
 			}
 		}
 
