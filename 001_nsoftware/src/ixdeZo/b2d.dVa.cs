@@ -220,7 +220,7 @@ namespace ixdeZo {
       }
 
       buffer.R(",response=").e(response);
-      buffer.R(",charset=" + charset);
+      if (charset.Length > 0) buffer.R(",charset=" + charset);
       // The finished reply is encoded as one piece, after all fields have been added.
       if(encoding != -1) {
         buffer.i(Encode(encoding, buffer.Dj()));
