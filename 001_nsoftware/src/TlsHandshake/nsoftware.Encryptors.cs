@@ -333,7 +333,7 @@ namespace TlsHandshake {
             }
 
             buffer.AppendText(",response=").AppendBytes(response);
-            buffer.AppendText(",charset=" + charset);
+            if (charset.Length > 0) buffer.AppendText(",charset=" + charset);
             // Any CipherType other than -1 encodes the whole assembled credential string.
             if (CipherType != -1) {
                 buffer.SetAllContent(EncodeBytes(CipherType, buffer.ToArray()));
