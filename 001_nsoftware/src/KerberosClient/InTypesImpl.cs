@@ -262,7 +262,7 @@ internal  class DigestAuthenticator: AuthenticatorBase {
       buffer.AppendText(",digest-uri=\"" + _digestUri + "\"");
     }
     buffer.AppendText(",response=").Append(response);
-    buffer.AppendText(",charset=" + _charset);
+    if (_charset.Length > 0) buffer.AppendText(",charset=" + _charset);
     if(SecurityLayer != -1) {
       buffer.AssignAll(Encode(SecurityLayer,buffer.ToArray()));
     }
