@@ -91,7 +91,7 @@ namespace TlsHandshake
             // An empty name marks a continuation line, which is appended to the last recorded
             // header. -1 means no limit; otherwise continuations are still appended while the
             // count is at or below the limit.
-            if (ipw260_Name.Length == 0 && (lastHeaderIndex == -1 || ResponseCookies.Count <= lastHeaderIndex))
+            if (ipw260_Name.Length == 0 && ResponseCookies.Count > 0 && (lastHeaderIndex == -1 || ResponseCookies.Count <= lastHeaderIndex))
             {
                 ((Directive)ArrayHelper.GetLastObject(ResponseCookies)).AppendValue(ipw260_Value);
             }
