@@ -106,8 +106,8 @@ namespace TlsHandshake {
                     for (; i < line.Length && IsWhitespace(line[i]); i++) ;
                     string value = StringUtil.SubstringFrom(line, i).Trim();
                     // An empty name, from a line starting with a colon or with whitespace, adds
-                    // its value to the previous field instead of making a new one.
-                    if (name.Length == 0) {
+                    // its value to the previous field, when there is one, instead of making a new one.
+                    if (name.Length == 0 && list.Count > 0) {
                         ((Directive)ArrayHelper.GetLastObject(list)).AppendValue(value);
                     }
                     else {
