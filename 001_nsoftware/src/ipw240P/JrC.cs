@@ -135,8 +135,8 @@ internal sealed class JrC {
       value = dqp.qL(val, idx);
       value = value.Trim();
 
-      // An empty name attaches the value to the header that was added last.
-      if(name.Length == 0) {
+      // An empty name attaches the value to the header that was added last, when there is one.
+      if(name.Length == 0 && list.Count > 0) {
         ((JMd) dqf.k(list)).I(value); // append continuation line to last appended header
         continue;
       }
