@@ -374,7 +374,7 @@ namespace nsoftware.IPWorks {
       public object Clone() {
         norsaRix.EY clone = new norsaRix.EY();
         for (int i=0; i<this.Count; i++) {
-          clone.Add(UnwrapHelper((this[i]).Clone()));
+          clone.Add(this[i] == null ? null : UnwrapHelper((this[i]).Clone()));
         }
         return new CommentList(clone, readOnly);
       }
