@@ -219,12 +219,12 @@ public sealed class CalCalendarInfoList : ICloneable, System.Collections.Generic
   /// <summary>
   /// Each item is cloned, so edits to the copy leave this list untouched, and the copy keeps this
   /// list's read-only flag. The new list holds the unwrapped clones, as this list holds its items. A
-  /// null entry makes this throw NullReferenceException.
+  /// null entry stays null.
   /// </summary>
   public object Clone() {
     Asn1Support.ObjectList newList = new Asn1Support.ObjectList();
     for (int i = 0; i < this.Count; i++) {
-      newList.Add(UnwrapHelper(((CalCalendarInfo)this[i]).Clone()));
+      newList.Add(this[i] == null ? null : UnwrapHelper(((CalCalendarInfo)this[i]).Clone()));
     }
     return new CalCalendarInfoList(newList, readOnly);
   }
@@ -558,7 +558,7 @@ public sealed class CalCustomPropList : ICloneable, System.Collections.Generic.I
   public object Clone() {
     Asn1Support.ObjectList newList = new Asn1Support.ObjectList();
     for (int i = 0; i < this.Count; i++) {
-      newList.Add(UnwrapHelper(((CalCustomProp)this[i]).Clone()));
+      newList.Add(this[i] == null ? null : UnwrapHelper(((CalCustomProp)this[i]).Clone()));
     }
     return new CalCustomPropList(newList, readOnly);
   }
@@ -805,7 +805,7 @@ public sealed class CalFreeBusyList : ICloneable, System.Collections.Generic.ILi
   public object Clone() {
     Asn1Support.ObjectList newList = new Asn1Support.ObjectList();
     for (int i = 0; i < this.Count; i++) {
-      newList.Add(UnwrapHelper(((CalFreeBusy)this[i]).Clone()));
+      newList.Add(this[i] == null ? null : UnwrapHelper(((CalFreeBusy)this[i]).Clone()));
     }
     return new CalFreeBusyList(newList, readOnly);
   }
