@@ -306,7 +306,7 @@ namespace nsoftware.BribeNex {
 		/// </summary>
 		public object Clone() {
 			ObjectList newlist = new ObjectList();
-			for (int i = 0; i < this.Count; i++) { newlist.Add(UnwrapHelper(this[i].Clone())); }
+			for (int i = 0; i < this.Count; i++) { newlist.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone())); }
 			return new CalRecurrenceList(newlist, this.readOnly);
 		}
 	}
