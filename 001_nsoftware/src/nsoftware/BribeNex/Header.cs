@@ -344,7 +344,7 @@ namespace nsoftware.BribeNex {
 		public object Clone() {
 			ObjectList copyList = new ObjectList(); 
 			for (int i = 0; i < this.Count; i++)  {
-				copyList.Add(UnwrapHelper(this[i].Clone())); 
+				copyList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone())); 
 			}
 			return new HeaderList(copyList, this.readOnly);
 		}
