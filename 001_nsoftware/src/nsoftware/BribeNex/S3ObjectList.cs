@@ -268,7 +268,7 @@ namespace nsoftware.BribeNex {
 		public object Clone() {
 			ObjectList _c = new ObjectList();
 			for (int i = 0; i < Count; i++)
-				_c.Add(UnwrapHelper(this[i].Clone()));
+				_c.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			return new S3ObjectList(_c, readOnly);
 		}
 	}
