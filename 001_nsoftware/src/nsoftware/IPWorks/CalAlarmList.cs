@@ -266,7 +266,7 @@ namespace nsoftware.IPWorks{
 		public object Clone() {
 			Asn1Support.ObjectList newList = new Asn1Support.ObjectList();
 			for (int i = 0; i < this.Count; i++)
-				newList.Add(UnwrapHelper(this[i].Clone()));
+				newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			return new CalAlarmList(newList, readOnly);
 		}
 
