@@ -231,7 +231,7 @@ namespace nsoftware.IPWorks{
       ObjectList list = new ObjectList();
       for (int i = 0; i < this.Count; i++)
       {
-        list.Add(UnwrapHelper(this[i].Clone()));
+        list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new CalTimezoneList(list, this.readOnly);
     }
