@@ -326,7 +326,7 @@ namespace nsoftware.IPWorks {
 		public Object Clone() {
 			ObjectList ret_val = new ObjectList();
 			for(int i = 0 ; i < Count ; i++ ) {
-				ret_val.Add(UnwrapHelper(this[i].Clone()));
+				ret_val.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new CardReportFilterList(ret_val, readOnly);
 		}
