@@ -350,7 +350,7 @@ return new WrappingEnumerator(m_List.GetEnumerator(), Wrap);
          ObjectList obj = new ObjectList();
          for (int i = 0; i < this.Count; ++i)
          {
-            obj.Add(UnwrapHelper(this[i].Clone()));
+            obj.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
          }
          return new DirEntryList(obj, readOnly);
       }
