@@ -253,7 +253,7 @@ namespace nsoftware.IPWorks {
     public object Clone() {
       Asn1Support.ObjectList copyList = new Asn1Support.ObjectList();
       for(int i = 0; i < Count; i++)
-        copyList.Add(UnwrapHelper(this[i].Clone()));
+        copyList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       return new FileAttachmentList(copyList, this.readOnly);
     }
   }
