@@ -185,7 +185,7 @@ public sealed class HTTPCookieList :
       // The copy keeps the readOnly flag, so a copy of a read-only list is read-only too.
       Asn1Support.ObjectList list = new Asn1Support.ObjectList();
       for (int i = 0; i < Count; i++)
-          list.Add(UnwrapHelper(((HTTPCookie)this[i]).Clone()));
+          list.Add(this[i] == null ? null : UnwrapHelper(((HTTPCookie)this[i]).Clone()));
 
       return new HTTPCookieList(list, readOnly);
   }
