@@ -247,10 +247,10 @@ namespace nsoftware.IPWorks {
 		public object Clone() {
 			// Copies into a new ObjectList that keeps the read-only flag. The copy holds each item's
 			// clone unwrapped, as this list holds its items. A null entry
-			// makes the Clone call throw.
+			// stays null.
 			ObjectList c = new ObjectList();
 			for (int i = 0; i < Count; i++) {
-				c.Add(UnwrapHelper(this[i].Clone()));
+				c.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new TraceHopList(c, this.readOnly);
 		}
@@ -1217,11 +1217,11 @@ namespace nsoftware.IPWorks {
 
 		}
 		public object Clone() {
-			// Copies into a new ObjectList that keeps the read-only flag; a null entry makes the
-			// Clone call throw.
+			// Copies into a new ObjectList that keeps the read-only flag; a null entry stays
+			// null.
 			ObjectList c = new ObjectList();
 			for (int i = 0; i < Count; i++) {
-				c.Add(UnwrapHelper(this[i].Clone()));
+				c.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new XMLAttributeList(c, readOnly);
 
