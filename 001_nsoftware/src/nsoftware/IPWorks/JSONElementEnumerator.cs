@@ -181,7 +181,7 @@ public sealed class JSONElementList :
       // Builds a new list of cloned elements with the same readOnly flag.
       Asn1Support.ObjectList list = new Asn1Support.ObjectList();
       for (int i = 0; i < Count; i++)
-          list.Add(UnwrapHelper(((JSONElement)this[i]).Clone()));
+          list.Add(this[i] == null ? null : UnwrapHelper(((JSONElement)this[i]).Clone()));
 
       return new JSONElementList(list, readOnly);
   }
