@@ -183,7 +183,7 @@ public sealed class LDAPAttributeList :
       // The copy holds the unwrapped clones and inherits readOnly.
       Asn1Support.ObjectList list = new Asn1Support.ObjectList();
       for (int i = 0; i < Count; i++)
-          list.Add(UnwrapHelper(((LDAPAttribute)this[i]).Clone()));
+          list.Add(this[i] == null ? null : UnwrapHelper(((LDAPAttribute)this[i]).Clone()));
 
       return new LDAPAttributeList(list, readOnly);
   }
