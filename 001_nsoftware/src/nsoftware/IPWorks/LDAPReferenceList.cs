@@ -301,7 +301,7 @@ namespace nsoftware.IPWorks {
 			// cloning a read-only list gives a read-only list.
 			Asn1Support.ObjectList c = new Asn1Support.ObjectList();
 			for (int i = 0; i < Count; i++) {
-				c.Add(UnwrapHelper(this[i].Clone()));
+				c.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new LDAPReferenceList(c, this.readOnly);
 		}
