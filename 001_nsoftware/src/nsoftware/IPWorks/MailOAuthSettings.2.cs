@@ -270,13 +270,13 @@ namespace nsoftware.IPWorks {
     }
 
     /// <summary>
-    /// Deep copy into a new ObjectList that keeps the read-only flag. A null element would make
-    /// this[i].Clone() throw.
+    /// Deep copy into a new ObjectList that keeps the read-only flag. A null element stays
+    /// null.
     /// </summary>
     public object Clone() {
       ObjectList c = new ObjectList();
       for (int i = 0; i < this.Count; ++i) {
-        c.Add(UnwrapHelper(this[i].Clone()));
+        c.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new MailOAuthSettingsList(c, readOnly);
     }
