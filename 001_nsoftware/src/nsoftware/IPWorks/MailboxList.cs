@@ -295,7 +295,7 @@ namespace nsoftware.IPWorks {
 			// to the copy.
 			Asn1Support.ObjectList c = new Asn1Support.ObjectList();
 			for (int i = 0; i < Count; i++) {
-				c.Add(UnwrapHelper(this[i].Clone()));
+				c.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new MailboxList(c, this.readOnly);
 		}
