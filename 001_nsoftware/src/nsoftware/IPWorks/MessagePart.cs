@@ -439,7 +439,7 @@ namespace nsoftware.IPWorks {
     public object Clone() {
       ObjectList c = new ObjectList();
       for (int i = 0; i < this.Count; ++i) {
-        c.Add(UnwrapHelper(this[i].Clone()));
+        c.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new MessagePartList(c, readOnly);
     }
