@@ -466,11 +466,11 @@ namespace nsoftware.IPWorks {
         /// <summary> Returns a copy of this collection.</summary>
         public object Clone()
         {
-            // Every entry is cloned, and the copy keeps the read-only flag. A null entry makes
-            // this throw NullReferenceException.
+            // Every entry is cloned, and the copy keeps the read-only flag. A null entry stays
+            // null.
             ObjectList temp = new ObjectList();
             for (int i = 0; i < Count; i++) {
-                temp.Add(UnwrapHelper(this[i].Clone()));
+                temp.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
             return new MessageRecipientList(temp, this.readOnly);
         }
