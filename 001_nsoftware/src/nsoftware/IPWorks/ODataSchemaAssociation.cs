@@ -576,7 +576,7 @@ namespace nsoftware.IPWorks{
 		public object Clone() {
 			ObjectList ncoll = new ObjectList();
 			for(int i = 0; i < this.Count; i++) {
-				ncoll.Add(UnwrapHelper(((ODataSchemaAssociation)(this[i])).Clone()));
+				ncoll.Add(this[i] == null ? null : UnwrapHelper(((ODataSchemaAssociation)(this[i])).Clone()));
 			}
 			return new ODataSchemaAssociationList(ncoll, this.readOnly);
 		}
