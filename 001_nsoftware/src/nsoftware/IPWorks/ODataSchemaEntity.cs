@@ -309,7 +309,7 @@ namespace nsoftware.IPWorks{
 		public object Clone() {
 			ObjectList ncoll = new ObjectList();
 			for(int i = 0; i < this.Count; i++) {
-				ncoll.Add(UnwrapHelper(((ODataSchemaEntity)(this[i])).Clone()));
+				ncoll.Add(this[i] == null ? null : UnwrapHelper(((ODataSchemaEntity)(this[i])).Clone()));
 			}
 			return new ODataSchemaEntityList(ncoll, this.readOnly);
 		}
