@@ -360,7 +360,7 @@ namespace nsoftware.IPWorks
             Asn1Support.ObjectList props = new Asn1Support.ObjectList();
             for (int i = 0; i < this.Count; i ++) 
             {
-                props.Add(UnwrapHelper(this[i].Clone()));
+                props.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
 			return new ProxyList(props, this.readOnly);
         }
