@@ -833,7 +833,7 @@ namespace nsoftware.IPWorks
 			// read-only too.
 			Asn1Support.ObjectList list = new Asn1Support.ObjectList();			
 			for(int i = 0; i < this.get_Count(); i++) {
-				list.Add(UnwrapHelper(this.get_Item(i).Clone()));
+				list.Add(this.get_Item(i) == null ? null : UnwrapHelper(this.get_Item(i).Clone()));
 			}
 			return new RSSItemList(list, this.readOnly);
 		}
