@@ -365,7 +365,7 @@ namespace nsoftware.IPWorks {
         public object Clone() {
             ObjectList l = new ObjectList();
             for (int i = 0; i < this.Count; i++) {
-                l.Add(UnwrapHelper(this[i].Clone()));
+                l.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
             return new S3QueryParamList(l, this.readOnly);
         }
