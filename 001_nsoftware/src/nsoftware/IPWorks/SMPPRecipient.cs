@@ -377,7 +377,7 @@ namespace nsoftware.IPWorks {
         public object Clone() {
             ObjectList l = new ObjectList();
             for (int i = 0; i < this.Count; i++) {
-                l.Add(UnwrapHelper(this[i].Clone()));
+                l.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
             return new SMPPRecipientList(l, this.readOnly);
         }
