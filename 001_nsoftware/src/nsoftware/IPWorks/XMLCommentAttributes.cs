@@ -344,7 +344,7 @@ public XMLComment this[int index] {
 			for (int i = 0; i < Count; i++) {
 				// Every item is cloned into a fresh ObjectList, so the copy shares no native
 				// objects with this list; the read-only flag carries over.
-				l.Add(UnwrapHelper(this[i].Clone()));
+				l.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new XMLCommentList(l, readOnly);
 		}
