@@ -341,7 +341,7 @@ public XMLDeclaration this[int index] {
 			for (int i = 0; i < Count; i++) {
 				// Each item is cloned into a new ObjectList; the resulting list shares nothing
 				// with this one and keeps the read-only setting.
-				l.Add(UnwrapHelper(this[i].Clone()));
+				l.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new XMLDeclarationList(l, readOnly);
 		}
