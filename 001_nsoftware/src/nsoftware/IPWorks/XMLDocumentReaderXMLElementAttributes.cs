@@ -342,7 +342,7 @@ public XMLElement this[int index] {
 			for (int i = 0; i < Count; i++) {
 				// Builds a separate ObjectList of cloned elements; the copy shares no nodes with
 				// this list and inherits the read-only flag.
-				l.Add(UnwrapHelper(this[i].Clone()));
+				l.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new XMLElementList(l, readOnly);
 		}
