@@ -261,7 +261,7 @@ namespace nsoftware.IPWorks {
 	  public object Clone() {
       ObjectList newList = new ObjectList();
       for(int i = 0; i < this.Count; i++) {
-        newList.Add(UnwrapHelper(this[i].Clone()));
+        newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new XMPPBuddyList(newList, readOnly);
     }
