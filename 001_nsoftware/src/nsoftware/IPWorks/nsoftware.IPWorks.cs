@@ -178,7 +178,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public object Clone() {
 			Asn1Support.ObjectList temp = new Asn1Support.ObjectList();
-			foreach(OAuthParam o in this) temp.Add(UnwrapHelper(o.Clone()));
+			foreach(OAuthParam o in this) temp.Add(o == null ? null : UnwrapHelper(o.Clone()));
 			return new OAuthParamList(temp, this.readOnly);
 		}
 	} // OAuthParamList
@@ -450,7 +450,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public object Clone() {
 			Asn1Support.ObjectList temp = new Asn1Support.ObjectList();
-			foreach(ODataEntryLink o in this) temp.Add(UnwrapHelper(o.Clone()));
+			foreach(ODataEntryLink o in this) temp.Add(o == null ? null : UnwrapHelper(o.Clone()));
 			return new ODataEntryLinkList(temp, this.readOnly);
 		}
 	} // ODataEntryLinkList
@@ -790,7 +790,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public object Clone() {
 			Asn1Support.ObjectList temp = new Asn1Support.ObjectList();
-			foreach(ODataEntryProperty o in this) temp.Add(UnwrapHelper(o.Clone()));
+			foreach(ODataEntryProperty o in this) temp.Add(o == null ? null : UnwrapHelper(o.Clone()));
 			return new ODataEntryPropertyList(temp, this.readOnly);
 		}
 	} // ODataEntryPropertyList
