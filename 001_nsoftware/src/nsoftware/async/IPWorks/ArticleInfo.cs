@@ -267,7 +267,7 @@ namespace nsoftware.async.IPWorks {
 			// It keeps this list's read-only flag.
 			FtpLogging.ObjectList newList = new FtpLogging.ObjectList();
 			for (int i = 0; i < this.Count; ++i) {
-				newList.Add(UnwrapHelper(this[i].Clone()));
+				newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new ArticleInfoList(newList, this.readOnly);
 		}
