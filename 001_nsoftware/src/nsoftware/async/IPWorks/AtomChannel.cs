@@ -997,7 +997,7 @@ namespace nsoftware.@async.IPWorks {
             // AtomFeed.
             ObjectList l = new ObjectList();
             for (int i = 0; i < this.Count; ++i)
-                l.Add(UnwrapHelper(((AtomChannel)this[i]).Clone()));
+                l.Add(this[i] == null ? null : UnwrapHelper(((AtomChannel)this[i]).Clone()));
             return new AtomChannelList(l, this.readOnly); 
         }
     }
