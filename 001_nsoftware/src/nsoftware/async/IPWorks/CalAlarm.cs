@@ -599,7 +599,7 @@ namespace nsoftware.@async.IPWorks {
             // backing list holds the unwrapped clones.
             ObjectList l = new ObjectList();
             for (int i = 0; i < this.Count; ++i) 
-                l.Add(UnwrapHelper(((CalAlarm)this[i]).Clone()));
+                l.Add(this[i] == null ? null : UnwrapHelper(((CalAlarm)this[i]).Clone()));
             return new CalAlarmList(l, this.readOnly); 
         }
     }
