@@ -161,7 +161,7 @@ namespace nsoftware.@async.IPWorks {
     public object Clone() {
       Common.ObjectList nl = new Common.ObjectList();
       for (int i = 0; i < this.Count; i++)
-        nl.Add(UnwrapHelper(this[i].Clone()));
+        nl.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       return new CalCustomPropList(nl, readOnly);
     }
   }
