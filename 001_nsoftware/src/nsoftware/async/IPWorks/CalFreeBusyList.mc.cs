@@ -334,7 +334,7 @@ public sealed class CalFreeBusyList : ICloneable, IList<CalFreeBusy>, IList {
     ObjectList tmp = new ObjectList();
     for (int i = 0; i < Count; ++i) {
       // Reads through the typed indexer, so each entry is wrapped before it is cloned.
-      tmp.Add(UnwrapHelper(this[i].Clone()));
+      tmp.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new CalFreeBusyList(tmp, readOnly);
   }
