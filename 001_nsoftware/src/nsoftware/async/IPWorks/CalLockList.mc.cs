@@ -329,7 +329,7 @@ public sealed class CalLockList : ICloneable, IList<CalLock>, IList {
     ObjectList tmp = new ObjectList();
     for (int i = 0; i < Count; ++i) {
       // Reads through the typed indexer, so each binding is wrapped before Clone copies it.
-      tmp.Add(UnwrapHelper(this[i].Clone()));
+      tmp.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new CalLockList(tmp, readOnly);
   }
