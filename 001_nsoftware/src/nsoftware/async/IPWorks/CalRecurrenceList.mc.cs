@@ -331,7 +331,7 @@ public sealed class CalRecurrenceList : ICloneable, IList<CalRecurrence>, IList 
     ObjectList tmp = new ObjectList();
     for (int i = 0; i < Count; ++i) {
       // Reads through the typed indexer, so each entry is wrapped before Clone copies it.
-      tmp.Add(UnwrapHelper(this[i].Clone()));
+      tmp.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new CalRecurrenceList(tmp, readOnly);
   }
