@@ -275,10 +275,10 @@ namespace nsoftware.async.IPWorks {
     public object Clone() {
       ObjectList tmp = new ObjectList();
       for (int i = 0; i < Count; i++) {
-        // Every element must be non-null here, since Clone is called on it. The copy holds
+        // A null element stays null; the others are cloned. The copy holds
         // the unwrapped clones in a new ObjectList, so it behaves like
         // the source. The read-only flag carries over.
-        tmp.Add(UnwrapHelper(this[i].Clone()));
+        tmp.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new CardAddressbookInfoList(tmp, readOnly);
     }
@@ -739,8 +739,8 @@ namespace nsoftware.async.IPWorks {
     public object Clone() {
       ObjectList tmp = new ObjectList();
       for (int i = 0; i < Count; i++) {
-        // Elements must be non-null. The copy holds the unwrapped clones and keeps the read-only flag.
-        tmp.Add(UnwrapHelper(this[i].Clone()));
+        // A null element stays null. The copy holds the unwrapped clones and keeps the read-only flag.
+        tmp.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new CardCustomPropList(tmp, readOnly);
     }
@@ -1190,8 +1190,8 @@ namespace nsoftware.async.IPWorks {
     public object Clone() {
       ObjectList tmp = new ObjectList();
       for (int i = 0; i < Count; i++) {
-        // Elements must be non-null. The copy holds the unwrapped clones and keeps the read-only flag.
-        tmp.Add(UnwrapHelper(this[i].Clone()));
+        // A null element stays null. The copy holds the unwrapped clones and keeps the read-only flag.
+        tmp.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new CardReportFilterList(tmp, readOnly);
     }
