@@ -266,7 +266,7 @@ namespace nsoftware.@async.IPWorks{
       public object Clone() {
          Common.ObjectList copy = new Common.ObjectList();
          for (int i=0; i<this.Count; i++) {
-             copy.Add(UnwrapHelper(((DAVResource)this[i]).Clone()));
+             copy.Add(this[i] == null ? null : UnwrapHelper(((DAVResource)this[i]).Clone()));
          }
          return new DAVResourceList(copy, this.readOnly);
       }
