@@ -263,7 +263,7 @@ namespace nsoftware.@async.IPWorks{
       public object Clone() {
          Common.ObjectList copy = new Common.ObjectList();
          for (int i=0; i<this.Count; i++) {
-             copy.Add(UnwrapHelper(((DNSRecord)this[i]).Clone()));
+             copy.Add(this[i] == null ? null : UnwrapHelper(((DNSRecord)this[i]).Clone()));
          }
          return new DNSRecordList(copy, this.readOnly);
       }
