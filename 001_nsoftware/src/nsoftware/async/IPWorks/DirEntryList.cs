@@ -266,7 +266,7 @@ namespace nsoftware.@async.IPWorks{
       public object Clone() {
          Common.ObjectList copy = new Common.ObjectList();
          for (int i=0; i<this.Count; i++) {
-             copy.Add(UnwrapHelper(((DirEntry)this[i]).Clone()));
+             copy.Add(this[i] == null ? null : UnwrapHelper(((DirEntry)this[i]).Clone()));
          }
          return new DirEntryList(copy, this.readOnly);
       }
