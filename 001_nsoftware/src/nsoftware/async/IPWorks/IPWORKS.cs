@@ -108,7 +108,7 @@ namespace nsoftware.@async.IPWorks {
 		/// A deep copy: each element is cloned into a new ObjectList, and the copy keeps this
 		/// list's read-only setting.
 		/// </summary>
-		public Object Clone() { ObjectList encl = new ObjectList(); for (int i = 0; i < this.Count; i++) { encl.Add(UnwrapHelper(this[i].Clone())); } return new GroupInfoList(encl, readOnly); }
+		public Object Clone() { ObjectList encl = new ObjectList(); for (int i = 0; i < this.Count; i++) { encl.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone())); } return new GroupInfoList(encl, readOnly); }
 	}
 	#pragma warning restore 1591, 0108, 0114
 
@@ -254,7 +254,7 @@ namespace nsoftware.@async.IPWorks {
 		/// <summary>
 		/// A deep copy that keeps the read-only setting.
 		/// </summary>
-		public Object Clone() { ObjectList encl = new ObjectList(); for (int i = 0; i < this.Count; i++) { encl.Add(UnwrapHelper(this[i].Clone())); } return new HeaderList(encl, readOnly); }
+		public Object Clone() { ObjectList encl = new ObjectList(); for (int i = 0; i < this.Count; i++) { encl.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone())); } return new HeaderList(encl, readOnly); }
 	}
 	#pragma warning restore 1591, 0108, 0114
 
@@ -432,7 +432,7 @@ namespace nsoftware.@async.IPWorks {
 		/// <summary>
 		/// A deep copy that keeps the read-only setting.
 		/// </summary>
-		public Object Clone() { ObjectList encl = new ObjectList(); for (int i = 0; i < this.Count; i++) { encl.Add(UnwrapHelper(this[i].Clone())); } return new HTMLImageList(encl, readOnly); }
+		public Object Clone() { ObjectList encl = new ObjectList(); for (int i = 0; i < this.Count; i++) { encl.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone())); } return new HTMLImageList(encl, readOnly); }
 	}
 	#pragma warning restore 1591, 0108, 0114
 
