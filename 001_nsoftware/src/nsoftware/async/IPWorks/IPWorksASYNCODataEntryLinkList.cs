@@ -321,7 +321,7 @@ public sealed class ODataEntryLinkList : ICloneable, IList<ODataEntryLink>, ILis
   public object Clone() {
     ObjectList coll = new ObjectList();
     for (int i = 0; i < Count; i++) {
-      coll.Add(UnwrapHelper(this[i].Clone()));
+      coll.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new ODataEntryLinkList(coll, this.readOnly);
   }
