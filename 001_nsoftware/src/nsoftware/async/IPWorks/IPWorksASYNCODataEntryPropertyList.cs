@@ -328,7 +328,7 @@ public sealed class ODataEntryPropertyList : ICloneable, IList<ODataEntryPropert
   public object Clone() {
     ObjectList coll = new ObjectList();
     for (int i = 0; i < Count; i++) {
-      coll.Add(UnwrapHelper(this[i].Clone()));
+      coll.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     }
     return new ODataEntryPropertyList(coll, this.readOnly);
   }
