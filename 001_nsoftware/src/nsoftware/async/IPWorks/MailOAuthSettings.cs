@@ -440,13 +440,13 @@ namespace nsoftware.@async.IPWorks {
   #region ICloneable Members
 
     /// <summary>
-    /// Entries are cloned one by one, so a null entry makes this throw. The read-only flag carries
+    /// Entries are cloned one by one; a null entry stays null. The read-only flag carries
     /// over.
     /// </summary>
     public object Clone() {
       Common.ObjectList newList = new Common.ObjectList();
       for (int i = 0; i < this.Count; i++) {
-          newList.Add(UnwrapHelper(this[i].Clone()));
+          newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new MailOAuthSettingsList(newList, this.readOnly);
     }
