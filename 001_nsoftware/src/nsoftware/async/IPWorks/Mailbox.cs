@@ -308,12 +308,12 @@ namespace nsoftware.@async.IPWorks {
   #region ICloneable Members
 
     /// <summary>
-    /// Every entry must be non-null because each is cloned. The copy keeps the read-only flag.
+    /// Every entry is cloned; a null entry stays null. The copy keeps the read-only flag.
     /// </summary>
     public object Clone() {
       Common.ObjectList newList = new Common.ObjectList();
       for (int i = 0; i < this.Count; i++) {
-          newList.Add(UnwrapHelper(this[i].Clone()));
+          newList.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new MailboxList(newList, this.readOnly);
     }
