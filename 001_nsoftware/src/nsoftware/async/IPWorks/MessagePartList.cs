@@ -216,7 +216,7 @@ namespace nsoftware.async.IPWorks {
         public object Clone() {
           ObjectList b = new ObjectList();
           for (int i = 0; i < this.Count; i++)
-            b.Add(UnwrapHelper(this[i].Clone()));
+            b.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
           return new MessagePartList(b, this.readOnly);
         }
     }
