@@ -221,7 +221,7 @@ namespace nsoftware.async.IPWorks {
         public object Clone() {
           ObjectList b = new ObjectList();
           for (int i = 0; i < this.Count; i++)
-            b.Add(UnwrapHelper(this[i].Clone()));
+            b.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
           return new MessageRecipientList(b, this.readOnly);
         }
     }
