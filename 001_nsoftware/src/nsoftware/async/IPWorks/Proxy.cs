@@ -504,7 +504,7 @@ namespace nsoftware.@async.IPWorks {
 			for(int i = 0; i < Count; i++) {
 				// Each element is copied through Proxy.Clone, and the new list keeps this list's
 				// read-only flag.
-				list.Add(UnwrapHelper(this[i].Clone()));
+				list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new ProxyList(list, this.readOnly);
 		}
