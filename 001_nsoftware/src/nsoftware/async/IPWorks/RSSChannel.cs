@@ -947,7 +947,7 @@ namespace nsoftware.@async.IPWorks{
 			for(int i = 0; i < Count; i++) {
 				// Each element is copied through RSSChannel.Clone, and the new list keeps this
 				// list's read-only flag.
-				list.Add(UnwrapHelper(this[i].Clone()));
+				list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new RSSChannelList(list, this.readOnly);
 		}
