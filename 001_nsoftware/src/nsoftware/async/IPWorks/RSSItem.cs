@@ -710,7 +710,7 @@ namespace nsoftware.@async.IPWorks {
 			// copy is as writable or read-only as this list.
 			Common.ObjectList clonedObjects = new Common.ObjectList();
 			for(int i = 0; i < this.Count; i++)
-				clonedObjects.Add(UnwrapHelper(this[i].Clone()));
+				clonedObjects.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			return new RSSItemList(clonedObjects, readOnly);
 		}
 
