@@ -333,7 +333,7 @@ namespace nsoftware.@async.IPWorks {
 			// Clones each item into a new backing list and keeps the read-only flag.
 			Common.ObjectList clonedObjects = new Common.ObjectList();
 			for(int i = 0; i < this.Count; i++)
-				clonedObjects.Add(UnwrapHelper(this[i].Clone()));
+				clonedObjects.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			return new S3BucketList(clonedObjects, readOnly);
 		}
 
