@@ -427,7 +427,7 @@ namespace nsoftware.@async.IPWorks {
         public object Clone() {
             Common.ObjectList new_list = new Common.ObjectList();
             for (int i = 0; i < this.Count; i++) {
-                new_list.Add(UnwrapHelper(this[i].Clone()));
+                new_list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
             return new S3PartList(new_list, this.readOnly);
         }
