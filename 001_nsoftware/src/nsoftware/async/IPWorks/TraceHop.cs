@@ -330,7 +330,7 @@ public sealed class TraceHopList : ICloneable, IList<TraceHop>, System.Collectio
     // flag is kept. The copy is not backed by this list's storage.
     Common.ObjectList nl = new Common.ObjectList();
     for (int i = 0; i < Count; i++)
-      nl.Add(UnwrapHelper(this[i].Clone()));
+      nl.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
     return new TraceHopList(nl, readOnly);
   }
 
