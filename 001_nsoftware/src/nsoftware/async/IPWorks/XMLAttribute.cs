@@ -364,7 +364,7 @@ public sealed class XMLAttributeList: IList<XMLAttribute>, IList, ICloneable {
 	// The copy keeps the read-only flag and holds the unwrapped clones, detached from the engine list.
 	Common.ObjectList o = new Common.ObjectList();
 	for (int i=0; i<Count; i++) {
-	o.Add(UnwrapHelper(this[i].Clone())); }
+	o.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone())); }
 	return new XMLAttributeList(o, readOnly);
 	}
 	#endregion
