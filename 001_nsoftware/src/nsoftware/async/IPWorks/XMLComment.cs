@@ -336,7 +336,7 @@ public sealed class XMLCommentList: IList<XMLComment>, IList, ICloneable {
 	// engine list.
 	Common.ObjectList o = new Common.ObjectList();
 	for (int i=0; i<Count; i++) {
-	o.Add(UnwrapHelper(this[i].Clone())); }
+	o.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone())); }
 	return new XMLCommentList(o, readOnly);
 	}
 	#endregion
