@@ -242,7 +242,7 @@ namespace nsoftware.async.IPWorks{
     public object Clone() {
       ObjectList copy = new ObjectList();
       for(int i = 0; i < this.Count; ++i)
-        copy.Add(UnwrapHelper(this[i].Clone()));
+        copy.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       return new XMLNamespaceList(copy, readOnly);
     }
 
