@@ -309,7 +309,7 @@ IEnumerator IEnumerable.GetEnumerator()
         {
             Common.ObjectList clone = new Common.ObjectList();
             for (int i = 0; i < this.Count; i++) {
-                clone.Add(UnwrapHelper(this[i].Clone()));
+                clone.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             }
             return new XMPPBuddyList(clone, readOnly);
         }
