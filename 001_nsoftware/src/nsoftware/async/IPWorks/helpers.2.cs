@@ -219,13 +219,13 @@ namespace nsoftware.@async.IPWorks {
         }
 
         /// <summary>
-        /// The clone keeps the read-only flag and clones every element. A null element makes this
-        /// throw NullReferenceException.
+        /// The clone keeps the read-only flag and clones every element. A null element stays
+        /// null.
         /// </summary>
         public object Clone() {
             ObjectList clone = new ObjectList();
             for (int i = 0; i < Count; ++i)
-                clone.Add(UnwrapHelper(this[i].Clone()));
+                clone.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
             return new FileAttachmentList(clone, readOnly);
         }
     }
