@@ -497,10 +497,9 @@ namespace nsoftware.@async.IPWorks{
     public object Clone() {
       var list = new Common.ObjectList();
       // The copy keeps the same read-only flag and is always backed by a Common.ObjectList,
-      // whatever type m_List has. A null entry makes this loop throw NullReferenceException,
-      // because this[i] returns null for it.
+      // whatever type m_List has. A null entry stays null.
       for (int i = 0; i < Count; i++)
-        list.Add(UnwrapHelper(this[i].Clone()));
+        list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       return new CalReportFilterList(list, readOnly);
     }
   }
@@ -1048,9 +1047,9 @@ namespace nsoftware.@async.IPWorks{
 
     public object Clone() {
       var list = new Common.ObjectList();
-      // Keeps the read-only flag. A null entry throws NullReferenceException here.
+      // Keeps the read-only flag. A null entry stays null.
       for (int i = 0; i < Count; i++)
-        list.Add(UnwrapHelper(this[i].Clone()));
+        list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       return new CalTimezoneList(list, readOnly);
     }
   }
