@@ -15,8 +15,8 @@ namespace zalveZo {
 
         /// <summary>
         /// Writes the three header bytes and then the LZW codes, and reports each chunk to progress
-        /// before it is written. The hash tables are static, so two compressions running at once
-        /// would corrupt each other.
+        /// before it is written. Each call has its own hash tables, so two compressions running at
+        /// once do not corrupt each other.
         /// </summary>
         public static async Task CompressAsync(COS input, COS output, Cth progress, long total) {
             // The first two bytes are the ".Z" magic number; the decoder checks them as the single
@@ -26,7 +26,9 @@ namespace zalveZo {
             // Flags byte 144 sets block mode (128) and a maximum of 16 bits (16), matching what
             // the decoder accepts.
             output.St(144);
-            // Clears every slot because the tables outlive each call.
+            int[] hashKeys = new int[HashSize];
+            int[] hashCodes = new int[HashSize];
+            // Marks every slot empty.
             for (int i = 0; i < HashSize; i++) hashKeys[i] = -1;
             int bits = 9;
             int maxCode = 1 << bits;
