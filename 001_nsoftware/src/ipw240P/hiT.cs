@@ -3,9 +3,6 @@ using System.Threading.Tasks;
 
 namespace ipw240p {
   internal sealed class hiT {
-    /// <summary>
-    /// The probe tables are static, so every call clears and rebuilds the same storage.
-    /// </summary>
     private static int[] hashKeys = new int[0x10d9b];
     private static int[] hashCodes = new int[0x10d9b];
 
@@ -15,6 +12,8 @@ namespace ipw240p {
       outputStream.Cm(0x1f);
       outputStream.Cm(0x9d);
       outputStream.Cm(0x90);
+      int[] hashKeys = new int[0x10d9b];
+      int[] hashCodes = new int[0x10d9b];
       for (int i = 0; i < 0x10d9b; i++) {
         hashKeys[i] = -1;
       }
