@@ -2,8 +2,8 @@ using System;
 
 namespace ipw240P {
 /// <summary>
-/// Encoder and decoder for the Unix compress (.Z) LZW format. The hash tables are static, so
-/// concurrent compressions share and corrupt them.
+/// Encoder and decoder for the Unix compress (.Z) LZW format. Each compression has its own hash
+/// tables, so concurrent compressions do not corrupt each other.
 /// </summary>
 internal sealed class dPN
 {
@@ -23,10 +23,12 @@ internal sealed class dPN
 		output.yC(31);
 		output.yC(157);
 		output.yC(144);
-		// Every slot is reset on each call because the tables persist between calls.
+		int[] hashEntries = new int[69019];
+		int[] hashCodes = new int[69019];
+		// Every slot starts empty.
 		for (int i = 0; i < 69019; i++)
 		{
-			dPN.hashEntries[i] = -1;
+			hashEntries[i] = -1;
 		}
 		int bits = 9;
 		int maxCode = 1 << bits;
@@ -74,7 +76,7 @@ internal sealed class dPN
 				int index = (int)(current << 8 ^ prefix);
 				// The key packs the byte above the 16-bit prefix, so it is unique for each pair.
 				int key = (int)(current << 16 | prefix);
-				int entry = dPN.hashEntries[index];
+				int entry = hashEntries[index];
 				if (entry != -1 && entry != key)
 				{
 					// Secondary probing walks backwards by a fixed step, wrapping at the table
@@ -87,7 +89,7 @@ internal sealed class dPN
 						{
 							index += 69019;
 						}
-						entry = dPN.hashEntries[index];
+						entry = hashEntries[index];
 						if (entry == key)
 						{
 							break;
@@ -124,15 +126,15 @@ internal sealed class dPN
 					// usable.
 					if (!tableFull)
 					{
-						dPN.hashEntries[index] = key;
-						dPN.hashCodes[index] = nextCode++;
+						hashEntries[index] = key;
+						hashCodes[index] = nextCode++;
 					}
 					prefix = (int)current;
 				}
 				else
 				{
 					// A known pair extends the string, so its code becomes the new prefix.
-					prefix = dPN.hashCodes[index];
+					prefix = hashCodes[index];
 				}
 			}
 		}
