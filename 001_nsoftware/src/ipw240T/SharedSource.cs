@@ -231,7 +231,7 @@ namespace ipw240T
 			int num = this.F.o(buffer, offset, count);
 			if (num > 0)
 			{
-				this.N += count;
+				this.N += num;
 			}
 			return num;
 		}
@@ -251,7 +251,7 @@ namespace ipw240T
 			int read = num;
 			if (read > 0)
 			{
-				N += count;
+				N += read;
 			}
 			return read;
 		}
