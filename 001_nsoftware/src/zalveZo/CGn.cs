@@ -655,10 +655,12 @@ namespace zalveZo
 					return;
 			}
 
-			if (fileList.Contains(fnext))
+			bool listed = fileList.Contains(fnext);
+			if (listed && !(isDir && recursive))
 				return; // skip files that are already listed
+			if (!listed) fileList.Add(fnext);
 
-			if (!isDir || root.Length > 0)
+			if (!listed && (!isDir || root.Length > 0))
 			{
 				addFileListItem();
 				// Directory entries get a trailing "/" in their archive name, which is how addFile
