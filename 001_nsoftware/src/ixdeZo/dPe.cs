@@ -417,7 +417,8 @@ internal abstract class dPe : dPu {
   
   /// <summary>
   /// Prefix test on the resolved forms of both paths, lower-cased first when F() is true. For
-  /// example, "C:\Out\" against "c:\out\a.txt" passes only in that case-insensitive mode. An
+  /// example, "C:\Out\" against "c:\out\a.txt" passes only in that case-insensitive mode. The
+  /// prefix must end at a separator, so "C:\out" does not accept "C:\outside\a.txt". An
   /// IOException while resolving counts as outside.
   /// </summary>
   public static bool R(string prePath, string fullPath) {
@@ -425,11 +426,15 @@ internal abstract class dPe : dPu {
     dxL inFull = new dxL(fullPath);
 
     try {
+      string pre = inPre.LW();
+      string full = inFull.LW();
       if (F()) {
-        return inFull.LW().ToLower(System.Globalization.CultureInfo.InvariantCulture).StartsWith(inPre.LW().ToLower(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal);
-      }	else {
-        return inFull.LW().StartsWith(inPre.LW(), StringComparison.Ordinal);
+        pre = pre.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+        full = full.ToLower(System.Globalization.CultureInfo.InvariantCulture);
       }
+      if (full.Equals(pre)) return true;
+      if (!pre.EndsWith("/", StringComparison.Ordinal) && !pre.EndsWith("\\", StringComparison.Ordinal)) pre += dPu.mty;
+      return full.StartsWith(pre, StringComparison.Ordinal);
     } catch (System.IO.IOException ) {
       return false;
     }
@@ -524,6 +529,7 @@ internal abstract class dPe : dPu {
       if (fileResolved.Equals(folder)) return;
     }
     if (!known.Contains(fileResolved)) {
+      known.Add(fileResolved);
       if (!isDir || entryName.Length > 0) {
         EZ();
         if (isDir && !fD(entryName)) {
