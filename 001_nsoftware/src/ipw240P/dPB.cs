@@ -63,7 +63,7 @@ namespace ipw240P {
     }
 
     public long QE() {
-      if (headerRead) {
+      if (headerRead && reader != null) {
         return reader.k();
       }
       else {
@@ -313,7 +313,7 @@ namespace ipw240P {
       }
       finally {
         try {
-          if (output != null) {
+          if (output != null && (mtr == null || C)) {
             output.yD();
           }
           if (input != null) {
@@ -815,6 +815,8 @@ namespace ipw240P {
 
         base.Q = 2;
 
+        long originalLength = new dxL(mud).n() ? new dxL(mud).o() : -1;
+
         output = mud.Equals("") ? null : new dSx(mud, true);
         writer = new dkI(output, mtm, W ? this : null);
         if (input == null) {
@@ -843,7 +845,9 @@ namespace ipw240P {
         output.yD();
 
         if (mtn && mto) {
-          new dxL(mud).c();
+          // Only the new member is removed; the members the archive held before are kept.
+          if (originalLength < 0) new dxL(mud).c();
+          else using (System.IO.FileStream fs = new System.IO.FileStream(mud, System.IO.FileMode.Open)) fs.SetLength(originalLength);
           mtn = false;
         }
 
