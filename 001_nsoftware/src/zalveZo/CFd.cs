@@ -84,7 +84,7 @@ internal sealed class CFd : CFX, Ctu {
 	}
 
 	public long tm() {
-		if (headerRead) {
+		if (headerRead && reader != null) {
 			return reader.g();
 		} else {
 			Cpp file = new Cpp(this.tE());
@@ -342,7 +342,7 @@ internal sealed class CFd : CFX, Ctu {
 			throw new CpJ(150, ex.Message);
 		} finally {
 			try {
-				if (output != null)
+				if (output != null && (((CFX)this).x == null || S))
 					output.St();
 				if (input != null)
 					input.St();
@@ -874,6 +874,7 @@ internal sealed class CFd : CFX, Ctu {
 			}
 
 			v = 2;
+			long originalLength = new Cpp(liu).e() ? new Cpp(liu).ch() : -1L;
 			output = liu.Equals("") ? null : (COS)new COg(liu, true);
 			writer = new Ctl(output, f, lir ? this : null);
 
@@ -906,7 +907,9 @@ internal sealed class CFd : CFX, Ctu {
 			writer.St();
 			output.St();
 			if (lih && lii) {
-				new Cpp(liu).Z();
+				// Only the new member is removed; the members the archive held before are kept.
+				if (originalLength < 0) new Cpp(liu).Z();
+				else using (System.IO.FileStream fs = new System.IO.FileStream(liu, System.IO.FileMode.Open)) fs.SetLength(originalLength);
 				lih = false;
 			}
 
