@@ -639,6 +639,7 @@ namespace TlsHandshake
 			Content = ((content != null) ? content : EmptyArrays.Bytes);
 			if (SourcePath.Length != 0)
 			{
+				SourcePath = "";
 				SetName("");
 				SetDisposition("");
 				SetFileName("");
