@@ -371,6 +371,7 @@ namespace ipw240P {
 		public void en(byte[] v) {
 			vwv = v != null ? v : euW.b;
 			if (this.H.Length != 0) {
+				this.H = "";
 				Wf("");
 				i("");
 				w("");
