@@ -138,23 +138,25 @@ namespace ipw240T
 			//
 			buffer.Oc(data);
 			
-			// Wait until the whole length prefix has arrived.
-			if (buffer.N() < 4)
+			// Wait until the whole length prefix has arrived; every complete message is delivered.
+			while (buffer.N() >= 4)
 			{
-				return;
-			}
+				int messageLength = XUq.y(buffer.C(), 0, 4);
+				if (messageLength < 0)
+				{
+					// The framing from this endpoint cannot be followed; drop what was collected.
+					receiveBuffers.Remove(key);
+					return;
+				}
 
-			int messageLength = XUq.y(buffer.C(), 0, 4);
-			if (messageLength < 0)
-			{
-				// The framing from this endpoint cannot be followed; drop what was collected.
-				receiveBuffers.Remove(key);
-				return;
-			}
+				if (buffer.N() - 4 < messageLength)
+				{
+					break;
+				}
 
-			if (buffer.N() - 4 >= messageLength)
-			{
-				owner.kG(buffer.Oa(4), host, port);
+				byte[] message = new byte[messageLength];
+				Array.Copy(buffer.C(), 4, message, 0, messageLength);
+				owner.kG(message, host, port);
 				//remove the prefix 4 and the message.
 				buffer.d(0, messageLength + 4);
 			}
