@@ -1260,10 +1260,17 @@ namespace KerberosClient
         buffer = (ByteBuffer)PlatformHelper.DictionaryGet(connections, key);
       }
       buffer.Append(data);
-      int length = TextUtil._0Cg(buffer.ToArray(), 0, 4);
-      if (buffer.GetLength() >= length)
+      while (buffer.GetLength() >= 4)
       {
-        cache.OnDataReceived(buffer.CopyFrom(4), host, port);
+        byte[] bytes = buffer.ToArray();
+        int length = TextUtil._0Cg(bytes, 0, 4);
+        if (buffer.GetLength() < length + 4)
+        {
+          break;
+        }
+        byte[] frame = new byte[length];
+        Array.Copy(bytes, 4, frame, 0, length);
+        cache.OnDataReceived(frame, host, port);
         buffer.RemoveRange(0, length + 4);
       }
     }
