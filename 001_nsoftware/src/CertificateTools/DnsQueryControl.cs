@@ -57,7 +57,7 @@ namespace CertificateTools {
 				ExecuteRequest( 1 );
 			}
 			else if( resolver.GetDohMethod() == DohMethodJson ) {
-				string url = resolver.GetDohUrl() + "?name=" + resolver.GetQueryName() + "&ct=application/dns-json&do=false&cd=false&type=" + resolver.GetQueryType().ToString();
+				string url = resolver.GetDohUrl() + "?name=" + resolver.GetQueryName() + "&ct=application/dns-json&do=false&cd=false&type=" + (resolver.GetQueryType() == 100 ? 12 : resolver.GetQueryType()).ToString();
 				SetUrl(url);
 				ExecuteRequest( 1 );
 			}
