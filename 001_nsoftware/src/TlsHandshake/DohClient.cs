@@ -88,7 +88,7 @@ namespace TlsHandshake
 							              + "&ct=application/dns-json" 
 							              + "&do=false" 
 							              + "&cd=false" 
-							              + "&type=" + queryClient.GetQueryType());
+							              + "&type=" + (queryClient.GetQueryType() == 100 ? 12 : queryClient.GetQueryType()));
 							NavigateTo(url);
 							await DiscardBytesAsync(1).ConfigureAwait(false);
 						}
