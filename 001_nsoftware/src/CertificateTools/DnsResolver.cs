@@ -1121,6 +1121,7 @@ namespace CertificateTools {
 		private DnsResolver resolver;
 		private int expectedLength = 0;
 		private int lengthBytesRead = 0;
+		private ByteBuffer2 pendingData = new ByteBuffer2();
 		
 		public DnsTcpTransport(object syncObject, DnsResolver owner) : base(null, syncObject)
 		{
@@ -1133,6 +1134,7 @@ namespace CertificateTools {
 		{
 			expectedLength = 0;
 			lengthBytesRead = 0;
+			pendingData.Clear();
 
 			ByteBuffer2 framed = new ByteBuffer2();
 			framed.Append((byte)((e.Length >> 8) & 0xFF));
@@ -1149,7 +1151,7 @@ namespace CertificateTools {
 		public override void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
 
 
-		/// <summary>Reads the two-byte length prefix of a TCP response and passes the following bytes on for parsing.</summary>
+		/// <summary>Reads the two-byte length prefix of a TCP response and collects the following bytes; the whole response is passed on for parsing.</summary>
 		public override void FireDataIn(byte[] data, bool eom) 
 		{
 			int i = 0;
@@ -1171,11 +1173,14 @@ namespace CertificateTools {
 					data = t;
 				}
 				
-				resolver.ProcessResponse(data, GetRemoteHost(), GetRemotePort());
+				pendingData.AppendBytes(data);
 				expectedLength -= data.Length;
 				
 				if (expectedLength <= 0) 
 				{//At this point, we can close connection.
+					byte[] message = pendingData.ToArray();
+					pendingData.Clear();
+					resolver.ProcessResponse(message, GetRemoteHost(), GetRemotePort());
 					try {
 						ConnectInternal(false, false);
 					} catch (NativeException) {}
