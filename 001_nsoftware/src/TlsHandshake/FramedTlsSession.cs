@@ -19,11 +19,13 @@ namespace TlsHandshake {
     DnsQueryClient _client;
     int _frameRemaining;
     int _headerBytesRead;
+    ByteBuffer _pending = new ByteBuffer();
 
     public async Task SendFramedAsync(byte[] payload) {
       // Reset per message so the reply's header is read from scratch.
       _frameRemaining = 0;
       _headerBytesRead = 0;
+      _pending.Clear();
       ByteBuffer buffer = new ByteBuffer();
       // Prefix is big-endian, high byte first: a 300-byte payload gets 0x01 0x2C.
       buffer.AppendByte((byte)((int)payload.Length >> 8 & 0xFF));
@@ -68,11 +70,14 @@ namespace TlsHandshake {
           Buffer.BlockCopy(data, offset, body, 0, body.Length);
           data = body;
         }
-        await _client.OnDatagramReceivedAsync(data, GetRemoteHost(), GetRemotePort(), GetCancellationToken()).ConfigureAwait(false);
+        _pending.AppendBytes(data);
         _frameRemaining -= data.Length;
-        // The connection is shut down once the whole body has arrived; a MailException from that
-        // is ignored.
+        // The whole body is handed to the client once it has arrived, and the connection is shut
+        // down; a MailException from that is ignored.
         if (_frameRemaining <= 0) {
+          byte[] message = _pending.ToArray();
+          _pending.Clear();
+          await _client.OnDatagramReceivedAsync(message, GetRemoteHost(), GetRemotePort(), GetCancellationToken()).ConfigureAwait(false);
           try {
             await ConnectInternalAsync(false, false).ConfigureAwait(false);
           } catch (MailException) {
