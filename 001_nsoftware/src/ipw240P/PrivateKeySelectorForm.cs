@@ -1260,6 +1260,8 @@ namespace ipw240P {
                     buttonOpen_Click(buttonPEMOpen, null);
                 else if (tabControl1.SelectedTab == tabPagePPK)
                     buttonOpen_Click(buttonPPKOpen, null);
+                else if (tabControl1.SelectedTab == tabPagePFXFile)
+                    buttonOpen_Click(buttonPFXOpen, null);
                 else if (tabControl1.SelectedTab == tabPagePublicKey)
                     buttonOpen_Click(buttonPublicKeyOpen, null);
                 else if (tabControl1.SelectedTab == tabPageSSH)
