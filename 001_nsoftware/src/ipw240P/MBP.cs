@@ -827,7 +827,7 @@ continue;
 }
 }
 else {
-if (!(code[0] == this.f[0] && code[1] == this.f[1] && code[2] == this.f[2]) || (this.f[3] != 0 && !(code[3] == this.f[3]))) {
+if (this.f.Length < 3 || !(code[0] == this.f[0] && code[1] == this.f[1] && code[2] == this.f[2]) || (this.f.Length > 3 && this.f[3] != 0 && !(code[3] == this.f[3]))) {
 multilineText = multilineText + this.f + "\r\n";
 continue;
 }
