@@ -895,7 +895,7 @@ directory, file and transfer type) from an ftp:// or ftps:// URL.
           continue;
         }
       } else {
-        if (!(replyCode[0] == yvf[0] && replyCode[1] == yvf[1] && replyCode[2] == yvf[2]) || yvf[3] != 0 && replyCode[3] != yvf[3]) {
+        if (yvf.Length < 3 || !(replyCode[0] == yvf[0] && replyCode[1] == yvf[1] && replyCode[2] == yvf[2]) || yvf.Length > 3 && yvf[3] != 0 && replyCode[3] != yvf[3]) {
           responseLines = responseLines + yvf + "\r\n";
           continue;
         }
