@@ -1500,7 +1500,7 @@ namespace KerberosClient
                         }
                     }
                 }
-                else if (code[0] != LastReply[0] || code[1] != LastReply[1] || code[2] != LastReply[2] || (LastReply[3] != 0 && code[3] != LastReply[3]))
+                else if (LastReply.Length < 3 || code[0] != LastReply[0] || code[1] != LastReply[1] || code[2] != LastReply[2] || (LastReply.Length > 3 && LastReply[3] != 0 && code[3] != LastReply[3]))
                 {
                     // Each body line keeps its line terminator. The MLST handling below depends on
                     // that when it strips the trailing terminator.
