@@ -898,11 +898,11 @@ namespace pellelor {
                     }
                 }
                 else {
-                    if ((!((((replyCode[0] == base.B[0]) 
+                    if (((base.B.Length < 3) || (!((((replyCode[0] == base.B[0]) 
                                 && (replyCode[1] == base.B[1])) 
                                 && (replyCode[2] == base.B[2])) 
-                                && ((base.B[3] == '\0') 
-                                || (replyCode[3] == base.B[3]))))) {
+                                && ((base.B.Length <= 3) || (base.B[3] == '\0') 
+                                || (replyCode[3] == base.B[3])))))) {
                         this.multilineReply = (this.multilineReply + (base.B + "\r\n"));
                         continue;
                     }
