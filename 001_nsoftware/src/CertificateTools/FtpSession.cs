@@ -1372,7 +1372,7 @@ internal class FtpSession : AuthConfig {
           multilineText = "";
           continue;
         }
-      } else if (multiLine[0] != _waJ[0] || multiLine[1] != _waJ[1] || multiLine[2] != _waJ[2] || (_waJ[3] != '\0' && multiLine[3] != _waJ[3])) {
+      } else if (_waJ.Length < 3 || multiLine[0] != _waJ[0] || multiLine[1] != _waJ[1] || multiLine[2] != _waJ[2] || (_waJ.Length > 3 && _waJ[3] != '\0' && multiLine[3] != _waJ[3])) {
         // the multiline terminator may use the same code with a -
         // <220-FTP Version 1.0
         // 220 FTP Ready
