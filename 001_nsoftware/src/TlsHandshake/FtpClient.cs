@@ -79,7 +79,7 @@ namespace TlsHandshake
 									continue;
 								}
 							}
-							else if (_ycB[0] != o.replyLine[0] || _ycB[1] != o.replyLine[1] || _ycB[2] != o.replyLine[2] || (o.replyLine.Length > 3 && o.replyLine[3] != '\0' && _ycB[3] != o.replyLine[3]))
+							else if (o.replyLine.Length < 3 || _ycB[0] != o.replyLine[0] || _ycB[1] != o.replyLine[1] || _ycB[2] != o.replyLine[2] || (o.replyLine.Length > 3 && o.replyLine[3] != '\0' && _ycB[3] != o.replyLine[3]))
 							{
 								o.replyText = o.replyText + o.replyLine + "\r\n";
 								continue;
