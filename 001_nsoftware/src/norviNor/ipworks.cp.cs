@@ -179,7 +179,7 @@ namespace norviNor {
             private void FillWindow() {
                 // Before the window would pass 65535 bytes, data is shifted so that only the 32768
                 // bytes behind d stay as history.
-                if (J+V-M >= 65535) {
+                if (J+V-M >= 65535 && d > 32768) {
                     int shift = d - 32768;
                     VOj.j(a, shift, a, 0, J-shift);
                     SlideHashes(shift);
@@ -206,6 +206,7 @@ namespace norviNor {
                 };
                 // States 1 and 3 drain all remaining input; only state 1 passes true to l.v and
                 // calls m.x, and it then moves to state 2.
+                if ((B==1 || B==3) && M<V) return Bn(buffer,offset,count);
                 if (B==1 || B==3) {
                     DeflateLazy(false);
                     if (d!=J) {
