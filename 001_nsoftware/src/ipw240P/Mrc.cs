@@ -83,7 +83,7 @@ namespace ipw240P {
             Type = euT.Sy(id, 0, dnpos);
             // Adding 4 skips ":dn:" as a whole. For "cn:dn:1.2" that gives type "cn" and option
             // "1.2".
-            Option = euT.JC(id, (dnpos + 4));
+            Option = id.Length > dnpos + 4 ? euT.JC(id, (dnpos + 4)) : "";
         }
         else {
             dnpos = id.IndexOf(":", StringComparison.Ordinal);
