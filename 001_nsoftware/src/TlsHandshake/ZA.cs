@@ -203,7 +203,7 @@ namespace TlsHandshake {
 			bool dnAttributes = index >= 0;
 			if (dnAttributes) {
 				attribute = StringUtil.Substring(attributeSpec, 0, index);
-				matchingRule = StringUtil.SubstringFrom(attributeSpec, index + 4);
+				matchingRule = attributeSpec.Length > index + 4 ? StringUtil.SubstringFrom(attributeSpec, index + 4) : "";
 			} else {
 				index = attributeSpec.IndexOf(":", StringComparison.Ordinal);
 				if (index > -1) {
