@@ -97,7 +97,7 @@ namespace KerberosClient {
 			bool flag = index >= 0;
 			if (flag) {
 				name = TextUtil._2QC(attribute, 0, index);
-				text = TextUtil._0aD(attribute, index + 4);
+				text = attribute.Length > index + 4 ? TextUtil._0aD(attribute, index + 4) : "";
 			} else {
 				index = attribute.IndexOf(":", StringComparison.OrdinalIgnoreCase);
 				if (index > -1) {
