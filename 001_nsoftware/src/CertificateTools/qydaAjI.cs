@@ -96,7 +96,7 @@ namespace CertificateTools
             {
                 type = StringUtil.Substring(attribute, 0, index);
                 // Skips the four characters ":dn:".
-                rule = StringUtil.SubstringFrom(attribute, index + 4);
+                rule = attribute.Length > index + 4 ? StringUtil.SubstringFrom(attribute, index + 4) : "";
             }
             else
             {
