@@ -335,12 +335,12 @@ namespace CertificateTools {
         // so the next pass emits the same dot again. Example: input ".a\n.b" reads out as
         // "..a\n..b".
         if (buffer[position] == 46 && atLineStart) {
-          target[written++] = 46;
+          target[offset + written++] = 46;
           atLineStart = false;
         }
         else {
           atLineStart = (buffer[position] == 10);
-          target[written++] = buffer[position++];
+          target[offset + written++] = buffer[position++];
         }
       }
       available = limit - position;
