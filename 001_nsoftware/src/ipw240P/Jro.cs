@@ -47,7 +47,7 @@ internal sealed class Jro : dCh {
     // only honor if at beginning of line
     if(atLineStart) {
       // emit an extra dot
-      d[written++] = (byte)'.';
+      d[offset + written++] = (byte)'.';
       atLineStart = false;
       continue;
     }
@@ -55,7 +55,7 @@ internal sealed class Jro : dCh {
     // Only '\n' marks a new line. The first byte of the stream counts as a line start because
     // atLineStart begins as true.
     atLineStart = buffer[position] == (byte)'\n';
-    d[written++] = buffer[position++];
+    d[offset + written++] = buffer[position++];
   }
   available = limit - position;
   return written;
