@@ -38,14 +38,14 @@ int chunk_end = this.chuknindex + this.chuknlength;
 while (i < f && this.chuknindex < chunk_end) {
   if (this.chuknbuffer[this.chuknindex] == 0x2e) {
     if (this.chunkfilter) {
-      b[i++] = 0x2e;
+      b[c + i++] = 0x2e;
       this.chunkfilter = false;
       continue;
     }
   }
 
   this.chunkfilter = (this.chuknbuffer[this.chuknindex] == 0x0A);
-  b[i++] = this.chuknbuffer[this.chuknindex++];
+  b[c + i++] = this.chuknbuffer[this.chuknindex++];
 }
 
 this.chuknlength = chunk_end - this.chuknindex;
