@@ -50,13 +50,13 @@ namespace ipw240p {
         // original stays buffered for the next call.
         if (buffer[position] == 46) {
           if (atLineStart) {
-            target[written++] = 46;
+            target[offset + written++] = 46;
             atLineStart = false;
             continue;
           }
         }
         atLineStart = buffer[position] == 10;
-        target[written++] = buffer[position++];
+        target[offset + written++] = buffer[position++];
       }
       // Bytes not copied because the request was full stay buffered for the next read.
       count = end - position;
@@ -80,13 +80,13 @@ namespace ipw240p {
       while (written < length && position < end) {
         if (buffer[position] == 46) {
           if (atLineStart) {
-            target[written++] = 46;
+            target[offset + written++] = 46;
             atLineStart = false;
             continue;
           }
         }
         atLineStart = buffer[position] == 10;
-        target[written++] = buffer[position++];
+        target[offset + written++] = buffer[position++];
       }
       count = end - position;
       return written;
@@ -126,13 +126,13 @@ namespace ipw240p {
       while (written < length && position < end) {
         if (this.buffer[position] == 46) {
           if (this.atLineStart) {
-            target[written++] = 46;
+            target[offset + written++] = 46;
             this.atLineStart = false;
             continue;
           }
         }
         this.atLineStart = this.buffer[position] == 10;
-        target[written++] = this.buffer[position++];
+        target[offset + written++] = this.buffer[position++];
       }
       count = end - position;
       return written;
@@ -155,13 +155,13 @@ namespace ipw240p {
       while (written < length && position < end) {
         if (this.buffer[position] == 46) {
           if (this.atLineStart) {
-            target[written++] = 46;
+            target[offset + written++] = 46;
             this.atLineStart = false;
             continue;
           }
         }
         this.atLineStart = this.buffer[position] == 10;
-        target[written++] = this.buffer[position++];
+        target[offset + written++] = this.buffer[position++];
       }
       count = end - position;
       return written;
