@@ -44,7 +44,7 @@ namespace ixdeZo {
       while (i < n && position < m){
         if (buffer[position] == '.') {
           if (lineStart) { //if this is the first character in the line or after a \n, add one more '.'
-            bg[i++] = (byte) '.';
+            bg[j + i++] = (byte) '.';
             lineStart = false;
             // The position does not advance here, so the next pass copies the original period.
             // Because lineStart is now false, that period is not doubled a second time.
@@ -53,7 +53,7 @@ namespace ixdeZo {
         }
         // Only a line feed starts a new line. A carriage return alone does not.
         lineStart = (buffer[position] == '\n');
-        bg[i++] = buffer[position++];
+        bg[j + i++] = buffer[position++];
       }
       // Bytes left over when the output fills up stay in the buffer for the next call.
       count = m - position;
@@ -76,13 +76,13 @@ namespace ixdeZo {
       while (i < n && position < m){
         if (buffer[position] == '.') {
           if (lineStart) { //if this is the first character in the line or after a \n, add one more '.'
-            bg[i++] = (byte) '.';
+            bg[j + i++] = (byte) '.';
             lineStart = false;
             continue;
           }
         }
         lineStart = (buffer[position] == '\n');
-        bg[i++] = buffer[position++];
+        bg[j + i++] = buffer[position++];
       }
       count = m - position;
       return i;
