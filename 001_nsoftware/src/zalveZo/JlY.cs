@@ -37,13 +37,13 @@ namespace zalveZo
 				// advancing position, and then the original dot is copied.
 				if (buffer[position] == '.') {
 					if (atLineStart) {
-						data[written++] = 46;
+						data[offset + written++] = 46;
 						atLineStart = false;
 						continue;
 					}
 				}
 				atLineStart = buffer[position] == '\n';
-				data[written++] = buffer[position++];
+				data[offset + written++] = buffer[position++];
 			}
 
 			count = end - position;
