@@ -230,7 +230,7 @@ namespace FtpClient
       if (dot > 0) {
         string fraction = StringUtil._tvh(value, dot+1);
         try {
-          milliseconds = (int)StringUtil._ze(fraction);
+          milliseconds = (int)StringUtil._ze(fraction.PadRight(3, '0').Substring(0, 3));
         } catch (Exception) {}
         value = StringUtil._q0h(value, 0, dot);
       }
