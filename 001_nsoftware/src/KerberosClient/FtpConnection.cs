@@ -1690,7 +1690,7 @@ namespace KerberosClient
                 string fraction = TextUtil.SubstringFrom(stamp, dot + 1);
                 try
                 {
-                    milliseconds = (int)TextUtil.ParseNumber(fraction);
+                    milliseconds = (int)TextUtil.ParseNumber(fraction.PadRight(3, '0').Substring(0, 3));
                 }
                 catch (Exception)
                 {
