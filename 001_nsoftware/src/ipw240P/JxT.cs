@@ -1023,7 +1023,7 @@ directory, file and transfer type) from an ftp:// or ftps:// URL.
     if (dot > 0) {
       string fraction = dqp.qL(value, dot + 1);
       try {
-        milliseconds = (int) dqp.qA(fraction);
+        milliseconds = (int) dqp.qA(fraction.PadRight(3, '0').Substring(0, 3));
       } catch (Exception) {
       }
       value = dqp.s(value, 0, dot);
