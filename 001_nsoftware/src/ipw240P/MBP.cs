@@ -945,7 +945,7 @@ System.DateTime time;
 if (dot > 0) {
 string fraction = euT.JC(value, dot + 1);
 try {
-milliseconds = (int)euT.Jw(fraction);
+milliseconds = (int)euT.Jw(fraction.PadRight(3, '0').Substring(0, 3));
 }
 catch(System.Exception) {
 }
