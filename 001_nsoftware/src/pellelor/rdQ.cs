@@ -1026,7 +1026,7 @@ namespace pellelor {
             if ((dot > 0)) {
                 string fraction = pellelor.Hoc.MK(value, (dot + 1));
                 try {
-                    milliseconds = ((int)(pellelor.Hoc.Mc(fraction)));
+                    milliseconds = ((int)(pellelor.Hoc.Mc(fraction.PadRight(3, '0').Substring(0, 3))));
                 }
                 catch (System.Exception) {
                 }
