@@ -438,11 +438,9 @@ namespace FtpClient {
 										// If contentLength greater than 0, only read up to content length bytes
 
 										if (contentLength > 0) {
-											// bytesReceived already includes this chunk, so this
-											// clamp assumes it started at zero. For example, with
-											// contentLength 5000, bytesReceived 6000 and nRead
-											// 4096, the result is negative and nothing is stored.
-											nRead = Math.Min(nRead, (int) (contentLength - this.bytesReceived));
+											// bytesReceived already includes this chunk, so the
+											// room left is measured from the count before it.
+											nRead = Math.Max(0, Math.Min(nRead, (int) Math.Max(0L, contentLength - (this.bytesReceived - nRead))));
 										}
 
 										if (nRead > 0) {
