@@ -443,7 +443,7 @@ internal partial class HttpConnection : TransferSession {
 							{
 								if (bytesPending > 0L)
 								{
-									count = Math.Min(count, (int)(bytesPending - bytesRemaining));
+									count = Math.Max(0, Math.Min(count, (int)Math.Max(0L, bytesPending - (bytesRemaining - count))));
 								}
 								if (count > 0)
 								{
