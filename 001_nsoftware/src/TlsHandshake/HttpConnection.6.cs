@@ -242,9 +242,7 @@ namespace TlsHandshake
 										}
 									}
 									bytesRemaining = bytesRemaining + consumed;
-									// This adds Buffer.Length, which may differ from Offset or the
-									// clamped count.
-									totalBytesRead = totalBytesRead + Buffer.Length; // regardless of protocol, count what has been given
+									totalBytesRead = totalBytesRead + Offset; // regardless of protocol, count what has been given
 									if (logThreshold >= 3 && Offset > 0)
 									{
 										await LogDebugAsync(StringUtil._5iG(Buffer, Offset), ResponseBodySection).ConfigureAwait(false);
