@@ -386,7 +386,7 @@ namespace ipw240T {
       // carrying the same bytes arrives or the connection drops.
       byte[] payload = ILw.kF(4);
       lastPong = XUD.o;
-      SendFrame(new Uob(13, 9, false, payload, 0, 4, -1));
+      SendFrame(new Uob(13, 9, true, payload, 0, 4, -1));
 
       while (true) {
         if (XXX.E(lastPong, payload)) return;
