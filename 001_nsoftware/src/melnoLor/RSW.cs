@@ -284,9 +284,10 @@ namespace melnoLor {
 					break;
 				}
 			}
-			// Plain data is flushed at the end of every chunk. Partial subnegotiation bytes are
-			// flushed too and are delivered as data.
-			FlushData();
+			// Plain data is flushed at the end of every chunk. Partial subnegotiation bytes stay in
+			// the buffer until the subnegotiation completes.
+			if (state != 3 && state != 4)
+				FlushData();
 		}
 		
 		public void Ig(int command) {
