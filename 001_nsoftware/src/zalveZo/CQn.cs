@@ -301,9 +301,10 @@ namespace zalveZo {
           }
         }
       }
-      // Delivers any plain data left at the end of the read. This also runs while state is 3, so
-      // partial subnegotiation bytes would be delivered as data.
-      this.FlushData();
+      // Delivers any plain data left at the end of the read. Bytes of a subnegotiation that is
+      // still open stay in the buffer until it completes.
+      if (this.state != 3 && this.state != 4)
+        this.FlushData();
     }
 
     public void Dh(int command) {
