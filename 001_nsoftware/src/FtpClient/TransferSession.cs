@@ -208,7 +208,7 @@ internal class TransferSession : TcpListenerBase
           // partialLine and prefixed to the first line of the next block.
           if (i == lines.Length - 1 && !text.EndsWith (Eol, StringComparison.Ordinal))
           {
-            partialLine = lines [i];
+            partialLine = (i == 0 && partialLine != null) ? partialLine + lines [i] : lines [i];
           }
           else
           {
