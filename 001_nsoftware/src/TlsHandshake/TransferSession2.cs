@@ -347,7 +347,7 @@ namespace TlsHandshake
 					// fragment in pendingLine. That fragment is prepended to the first line of the
 					// next chunk, so a line split across chunks is listed once.
 					if ((i == lines.Length - 1) && (!astr.EndsWith("\r\n", StringComparison.Ordinal)))
-						pendingLine = lines[i];
+						pendingLine = ((i == 0) && (pendingLine != null)) ? pendingLine + lines[i] : lines[i];
 					else
 					{
 						if ((i == 0) && (pendingLine != null))
