@@ -54,6 +54,7 @@ internal sealed class rdF {
   public void setValue(String val)
   {
   	HcV st = new HcV(val, " ;");
+  	xTime = "";
   	// Values pair with names by position; extra values or extra names are ignored.
   	for (int j = 0; (j < argNames.Length) && (st.M()); j++) {
       String tok = st.E();
@@ -61,8 +62,8 @@ internal sealed class rdF {
       if (Hoc.Mc(key, "filename")) {
         xFilename = tok;
       } else if (Hoc.Mc(key, "filetime")) {
-        // Each filetime value is appended with a single space between parts, so repeated calls to
-        // setValue accumulate pieces rather than replace the earlier time.
+        // Each filetime value is appended with a single space between parts; the time is cleared
+        // at the start of each call.
         if (xTime.Length > 0) xTime = xTime + " ";
         xTime = xTime + tok;
       } else if (Hoc.Mc(key, "filesize")) {
