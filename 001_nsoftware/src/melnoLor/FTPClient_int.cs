@@ -224,7 +224,7 @@ namespace melnoLor {
           // split across reads is reported once and whole.
           if(i == lines.Length - 1 && !Val.EndsWith("\r\n", StringComparison.Ordinal)) {
             // last line has no CRLF, save it;
-            _lineBuffer = lines[i];
+            _lineBuffer = (i == 0 && _lineBuffer != null) ? _lineBuffer + lines[i] : lines[i];
           }
           else {
             if(i == 0 && _lineBuffer != null) {
@@ -452,6 +452,7 @@ namespace melnoLor {
 
     public void parseValues(string valueString) {
       RMp values = new RMp(valueString, " ;");
+      _modified = "";
       // Values beyond the number of header fields, or fields without a value, are ignored; unknown
       // field names are skipped.
       for(int i = 0; i < _fields.Length && values.HasMoreTokens(); i++) {
