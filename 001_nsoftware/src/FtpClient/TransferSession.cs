@@ -310,12 +310,12 @@ internal class TransferSession : TcpListenerBase
                   break;
                 if (codec != null)
                 {
-                  // The buffer is replaced by the compressed output, so its length is sent rather
-                  // than count.
-                  buffer = codec.Compress(buffer, 0, count);
+                  // The compressed output is sent with its own length rather than count; the read
+                  // buffer is kept for later reads.
+                  byte [] compressed = codec.Compress(buffer, 0, count);
                   
                   await
-                  SendAsync (buffer, 0, buffer.Length, 3);
+                  SendAsync (compressed, 0, compressed.Length, 3);
                   
                 }
                 else
