@@ -301,11 +301,10 @@ namespace melnoLor {
                     break;
                   }
                   if(_asciiToBinary != null) {
-                    // The encoded buffer replaces buf, so the next Read fills the array Encode
-                    // returned; _transferredByteCount still counts the r raw bytes read, not the
-                    // bytes sent.
-                    buf = _asciiToBinary.Encode(buf, 0, r);
-                    Send(buf, 0, buf.Length, 3);
+                    // The encoded output is sent and buf is kept for the next Read;
+                    // _transferredByteCount still counts the r raw bytes read, not the bytes sent.
+                    byte[] encoded = _asciiToBinary.Encode(buf, 0, r);
+                    Send(encoded, 0, encoded.Length, 3);
                   }
                   else {
                     Send(buf, 0, r, 3);
