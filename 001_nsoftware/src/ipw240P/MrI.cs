@@ -225,7 +225,6 @@ namespace ipw240P
         {
             newRdn = rdn;
             newSuperior = "";
-            deleteOldRdn = true;
             doAction(ActionModifyRDN);
         }
 
@@ -2272,11 +2271,11 @@ namespace ipw240P
                     MFI bytemp;
                     int nTmpAction = by.WB(0);
                     // With ignoreUnidentifiedPackets set, a message whose id is not the one
-                    // awaited, or that arrives after the wait is done, stops processing of the
-                    // whole buffer.
+                    // awaited, or that arrives after the wait is done, is skipped and processing
+                    // goes on with the next message in the buffer.
                     if (ignoreUnidentifiedPackets && uxw != null && (uxw.c() != nTmpAction || uxw.V()))
                     {
-                        return;
+                        continue;
                     }
 
                     bytemp = by.Wy(1);
