@@ -258,7 +258,6 @@ namespace FtpClient {
         public async System.Threading.Tasks.Task RenameAsync(string rdn) {
             newRdn = rdn;
             newSuperior = "";
-            deleteOldRdn = true;
             await SendOperationAsync(OpModifyRdn);
         }
 
@@ -2024,12 +2023,11 @@ namespace FtpClient {
                         AsnNode message = receiveBuffer.ReadMessage();
                         int messageId = message.GetInteger(0);
                         // With IgnoreUnidentifiedPackets set, a message whose ID differs from the
-                        // pending request, or one that arrives after that request is done, ends
-                        // processing of this batch. Any later messages already buffered are not
-                        // parsed in this call.
+                        // pending request, or one that arrives after that request is done, is
+                        // skipped and processing goes on with the next buffered message.
                         if (ignoreUnidentifiedPackets && pendingRequest != null) {
                             if (pendingRequest.GetMessageId() != messageId || pendingRequest.IsDone()) {
-                                return;
+                                continue;
                             }
                         }
                         AsnNode response = message.GetNode(1);
