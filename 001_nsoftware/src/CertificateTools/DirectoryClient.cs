@@ -422,10 +422,9 @@ namespace CertificateTools
 
     public void ModifyRdn(string _newRDN)
     {
-      // A plain rename clears any new superior and drops the old RDN value.
+      // A plain rename clears any new superior; the DeleteOldRDN setting is kept.
       newRdn = _newRDN;
       newSuperior = "";
-      deleteOldRdn = true;
       StartOperation(5);
     }
 
@@ -2750,13 +2749,13 @@ namespace CertificateTools
           DerWriter _robuf = receiveBuffer._2NF();
           int _id = _robuf._1Mf(0);
           // With IgnoreUnidentifiedPackets set, a message whose id differs from the pending
-          // request, or that arrives after the request was answered, ends this pass over the
-          // buffered data.
+          // request, or that arrives after the request was answered, is skipped and the pass goes
+          // on with the next buffered message.
           if (ignoreUnidentifiedPackets == true && _kNB != null)
           {
             if (_kNB.GetIndex() != _id || _kNB.IsFlagged() == true)
             {
-              return;
+              continue;
             }
           }
           DerWriter _vbuf;
