@@ -128,11 +128,11 @@ namespace CertificateTools {
               else state = StateComment;
               break;
             case StateCommentEnd:
-              // With htmlComments, "--" followed by whitespace also closes the comment, and a
-              // third '-' restarts the comment scan. Otherwise "--" must be followed directly by
+              // With htmlComments, "--" followed by whitespace also closes the comment, and more
+              // dashes keep it waiting for the close. Otherwise "--" must be followed directly by
               // '>'.
               if (htmlComments) {
-                if (ch == '-') { state = StateCommentStart; break; }
+                if (ch == '-') { state = StateCommentEnd; break; }
                 if (System.Char.IsWhiteSpace(ch)) {
                   if (inputBuffer[cursor - 3] == '-' && inputBuffer[cursor - 2] == '-') {
                     markupOffset = cursor;
