@@ -73,7 +73,7 @@ namespace CertificateTools {
                 state = StateUnquotedValue;
                 // After ';' the value continues past the terminator. Any other terminator is
                 // rescanned as part of the unquoted value.
-                if (ch != ';') cursor--;
+                if (ch != ';') { nameStart = entityEnd; cursor--; }
                 else nameStart = cursor;
               }
               break;
@@ -280,7 +280,7 @@ namespace CertificateTools {
                       else StartElement(false);
                       state = StateAfterMarkup;
                     } else
-                      state = StateAfterAttributeName;
+                      state = StateInTag;
                   }
                   break;
                 }
@@ -345,6 +345,11 @@ namespace CertificateTools {
             case StateUnquotedValue: {
                 bool endm = ch == '>';
                 if (ch == '&') {
+                  if (!valueHasEntities) {
+                    valueHasEntities = true;
+                    valueBuffer.SetLength(0);
+                  }
+                  nameEnd = cursor - 1;
                   state = StateUnquotedEntity;
                   entityStart = cursor;
                   break;
