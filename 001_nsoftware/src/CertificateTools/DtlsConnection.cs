@@ -1921,6 +1921,10 @@ namespace CertificateTools
                 {
                     m = "SHA256";
                 }
+                else if (ske.SignatureAlgorithm == 1281)
+                {
+                    m = "SHA384";
+                }
                 else if (ske.SignatureAlgorithm == 1537)
                 {
                     m = "SHA512";
