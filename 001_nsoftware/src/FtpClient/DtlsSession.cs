@@ -1459,6 +1459,10 @@ namespace FtpClient
             {
               f = "SHA256";
             }
+            else if (i.SignatureAlgorithm == 1281) // RSA + SHA384
+            {
+              f = "SHA384";
+            }
             else if (i.SignatureAlgorithm == 1537) // RSA + SHA512
             {
               f = "SHA512";
