@@ -37,6 +37,10 @@ namespace TlsHandshake {
               {
                 hashAlgorithm = "SHA256";
               }
+              else if (signatureScheme == 1281)
+              {
+                hashAlgorithm = "SHA384";
+              }
               else if (signatureScheme == 1537)
               {
                 hashAlgorithm = "SHA512";
