@@ -123,7 +123,7 @@ namespace TlsHandshake
         {
           // Checks each padding byte before the length byte equals the padding value. With a
           // length of 20 and padding of 3, bytes 18, 17 and 16 are compared.
-          for (int i = decryptedLength - 2; i > decryptedLength - 1 - padding; i--)
+          for (int i = decryptedLength - 2; i >= decryptedLength - 1 - padding; i--)
             bad |= decrypted[i] ^ (byte)padding;
         }
 
