@@ -508,7 +508,7 @@ namespace TlsHandshake
 					{
 						// Each padding byte must equal the padding length. The check only runs
 						// when _MNA() holds.
-						for (int i = total - 2; i > total - 1 - padding; i--)
+						for (int i = total - 2; i >= total - 1 - padding; i--)
 							paddingDiff |= decrypted[i] ^ padding;
 					}
 
