@@ -391,6 +391,10 @@ if (appProtos == null) {
 else {
   retVal = SSLSockFilter.InitalizeSecurityContext(credentials.w(), serverName, RequestFlags, ref contextAttributes, ref expiry, ref context, appProtos, 18, ref token);
 }
+if (retVal < 0) {
+  handshaking = false;
+  throw new sMu(276, String.Format("Error during handshake: {0}", NSSystem.FormatMessage(retVal)));
+}
 // A token is sent only when the provider asks to continue and returns a non-empty buffer. That
 // buffer is always freed, even if sending throws.
 if ((retVal == SecIContinueNeeded) && (token.cbBuffer != 0) && (SSLSockFilter.GetPVBuffer(token) != IntPtr.Zero)) {
@@ -493,6 +497,7 @@ else
     handshaking = false;
     CompleteHandshake(new sMu(276,message));
     CloseConnection();
+    return false;
   }
   // Bytes the provider has consumed are dropped back to decryptedLength, and SaveExtra then moves
   // any unconsumed bytes, such as the start of the next record, to that point.
@@ -558,9 +563,9 @@ else
              ReportError(new sMu(280,"OCSP/CRL check failed"));
           }
        }
-       // Trusted CA certificates are tried only as a fallback after a failure. Chain element 0 is
-       // the peer and the rest are sent as intermediates.
-       if (verifyResult!=0 && !saE.bT(trustedCAs)) { 
+       // Trusted CA certificates are tried only as a fallback after an untrusted root or an
+       // incomplete chain. Chain element 0 is the peer and the rest are sent as intermediates.
+       if (((uint)verifyResult == 2148204809u || (uint)verifyResult == 2148204810u) && !saE.bT(trustedCAs)) { 
           List<yF> chain = yd.Rs(chainText);
           string intermediates = "";
           for (int index = 1;index<chain.Count;index++)
