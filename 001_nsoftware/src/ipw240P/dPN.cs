@@ -8,13 +8,6 @@ namespace ipw240P {
 internal sealed class dPN
 {
 	/// <summary>
-	/// 69019 slots hold the (byte, prefix) keys of the encoder dictionary; -1 marks an empty slot.
-	/// </summary>
-	private static int[] hashEntries = new int[69019];
-
-	private static int[] hashCodes = new int[69019];
-
-	/// <summary>
 	/// Compresses input to output. Writes the three header bytes 31, 157 and 144: the magic pair,
 	/// then block mode with a 16-bit maximum code width.
 	/// </summary>

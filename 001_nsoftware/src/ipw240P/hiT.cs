@@ -3,9 +3,6 @@ using System.Threading.Tasks;
 
 namespace ipw240p {
   internal sealed class hiT {
-    private static int[] hashKeys = new int[0x10d9b];
-    private static int[] hashCodes = new int[0x10d9b];
-
     public static async Task l(hap inputStream, hap outputStream, hsx pm, long pmInterval) {
       // Magic bytes 0x1f 0x9d, then a header of 0x90: block-mode flag 0x80 with a 16-bit code
       // limit.

@@ -146,8 +146,6 @@ namespace zalveZo {
                 bitCount -= 8;
             }
         }
-        private static int[] hashKeys = new int[HashSize];
-        private static int[] hashCodes = new int[HashSize];
         /// <summary>
         /// Splits the low 32 bits into 4 bytes, least significant byte first.
         /// </summary>

@@ -11,10 +11,6 @@ internal sealed class LzwDecoder {
     private const int firstcode_p1 = 257;
     private const int maxbits = 16;
 
-    private static int[] hashCodes = new int[hashsize];
-
-    private static int[] codeValues = new int[hashsize];
-
     /// <summary>
     /// This method reads from the passed in stream, compresses it using LZW, then writes it to the passed in output stream and reports progress to the listener
     /// </summary>

@@ -251,9 +251,6 @@ namespace ipc220B {
             }
         }
 
-        private static int[] HashKeys = new int[69019];
-        private static int[] HashCodes = new int[69019];
-
         /// <summary>
         /// Writes the low 32 bits little-endian, matching the least-significant-bit-first packing
         /// of the code stream.

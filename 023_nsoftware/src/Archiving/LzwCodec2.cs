@@ -23,14 +23,6 @@ namespace Archiving
         private const int CLEAR = 256;
         private const int FIRST = 257;
 
-        /// <summary>
-        /// CodeTable holds the packed (byte, prefix code) key of each slot and RootTable the code
-        /// assigned to that key, with -1 in CodeTable marking an empty slot. CompressAsync uses its
-        /// own copies, so concurrent calls do not share them.
-        /// </summary>
-        private static int[] CodeTable = new int[TABLE_SIZE];
-        private static int[] RootTable = new int[TABLE_SIZE];
-
         public static async Task CompressAsync(StreamWrapper inputStream, StreamWrapper outputStream, IProgressListener evt, long total)
         {
             long CodeValue = 0, InChar, HashValue;

@@ -672,8 +672,6 @@ namespace Archiving
  /// LZW compression and decompression in the Unix compress format.
  /// </summary>
  internal sealed class LzwCodec {
-  private static int[] hashKeys = new int[69019];
-  private static int[] hashCodes = new int[69019];
   public static void CompressLzw(ArchiveStream2 input, ArchiveStream2 output, IArchiveEvents events, long total) {
       output.EI(0x1f);
       output.EI(0x9d);

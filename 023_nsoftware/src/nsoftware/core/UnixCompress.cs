@@ -2,9 +2,6 @@ using nsoftware.core.j2cs;
 
 namespace nsoftware.core {
     internal class UnixCompress {
-        private static int[] hashKeys = new int[69019];
-        private static int[] hashCodes = new int[69019];
-
         public static void Compress(nsoftware.core.j2cs.ipz82g input, nsoftware.core.j2cs.ipz82g output, ipz82a0 progress, long total) {
             // Header bytes: 31 and 157 form the magic value 8093 that Decompress checks, and 144
             // is 128 | 16, meaning block mode with at most 16-bit codes.
