@@ -352,7 +352,7 @@ private void AddFileToArchive(int index, ByteStream output)
     entry.Label = file.GetPrefix();
     byte [] linkHeader = BuildHeader(entry);
     if (output != null) output.Vq(linkHeader);
-    if (StreamingEnabled) ReportProgress(linkHeader, linkHeader.Length, ArchivePath, BytesDone);
+    if (!ggc && !E && StreamingEnabled) ReportProgress(linkHeader, linkHeader.Length, ArchivePath, BytesDone);
   }
   else
   {
@@ -454,7 +454,7 @@ private async System.Threading.Tasks.Task AddFileToArchiveAsync(int index, ByteS
     entry.Label = file.GetPrefix();
     byte [] linkHeader = BuildHeader(entry);
     if (output != null) output.Vq(linkHeader);
-    if (StreamingEnabled) ReportProgress(linkHeader, linkHeader.Length, ArchivePath, BytesDone);
+    if (!ggc && !E && StreamingEnabled) ReportProgress(linkHeader, linkHeader.Length, ArchivePath, BytesDone);
     return;
   }
   bool[] skip = new bool[] { ValidateInput(path, index) };
@@ -615,6 +615,10 @@ public async System.Threading.Tasks.Task DeleteEntriesAsync(string pattern)
   {
     ThrowError(error);
   }
+  finally
+  {
+    if (State != 1) State = 0;
+  }
 }
 
 // This method performs an actual append.
@@ -639,7 +643,7 @@ public async System.Threading.Tasks.Task AppendFileAsync(string file, string nam
     ArchiveFile source = new ArchiveFile(file);
     entry.Checksum = source.r();
     if (entry.Checksum < 0) entry.Checksum = 0;
-    if (IsDirectoryPath(file)) entry.Offset = 0;
+    if (IsDirectoryPath(file)) { entry.Offset = 0; entry.IsDirectory = true; }
     else entry.Offset = source.b();
     if (!new ArchiveFile(file).o())
     {
@@ -647,11 +651,19 @@ public async System.Threading.Tasks.Task AppendFileAsync(string file, string nam
     }
     byte [] header = BuildHeader(entry);
     long position = R.W();
-    while (position-- >= 0)
+    if (k != null && k.Count > 0)
     {
-      // Move the file pointer back to the last data byte before the tar EOF record
-      R.W(position);
-      if (R.o() != 0) break;
+      ArchiveEntry last = (ArchiveEntry) k[k.Count - 1];
+      position = last.UncompressedSize + last.Offset - 1;
+    }
+    else
+    {
+      while (position-- >= 0)
+      {
+        // Move the file pointer back to the last data byte before the tar EOF record
+        R.W(position);
+        if (R.o() != 0) break;
+      }
     }
     position = (position / 512 + 1) * 512;
     R.c(position);
