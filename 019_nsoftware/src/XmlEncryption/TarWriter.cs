@@ -67,7 +67,10 @@ namespace XmlEncryption
 				}
 				else
 				{
+					int readPosition = _tarInput.position;
+					_tarInput.position = _tarInput.buffer.Length;
 					_tarInput.Write(tarFile, offset, bytesNum);
+					_tarInput.position = readPosition;
 				}
 			}
 			catch (System.IO.IOException ex)
