@@ -61,7 +61,7 @@ throw new ArchiveException(278,"Could not agree on tls version. Only tls 1.3 is 
 byte[] VersionBytes=null;
 // For 771 or 770 a marker is copied into the final bytes of the server random, overwriting them.
 if(Version==771) VersionBytes=EmptyMarker.yK;
-else if(Version==770) VersionBytes=EmptyMarker.yU;
+else if(Version==770||Version==769) VersionBytes=EmptyMarker.yU;
 if(VersionBytes!=null)
 Array.Copy(VersionBytes,0,this.n.u,this.n.u.Length-VersionBytes.Length,VersionBytes.Length);
 
