@@ -46,6 +46,7 @@ namespace XmlEncryption
         private static bool s_callbackDone = false;
         private static string s_proxyResult = "";
         private delegate void ProxyStatusCallback(IntPtr requestHandle, IntPtr context, uint status, IntPtr blob, uint blobLength);
+        private static readonly ProxyStatusCallback s_statusCallback = new ProxyStatusCallback(Callback);
 
         [DllImport("winhttp", SetLastError = true)]
         static extern uint WinHttpGetProxyResult(IntPtr hResolver, out ProxyResult result);
@@ -141,7 +142,7 @@ namespace XmlEncryption
     				options.AutoConfigUrl = autoConfigUrl;
     				options.AutoDetectFlags = 0u;
     				options.AutoLogonIfChallenge = false;
-    				options.Reserved = 0u;
+    				options.Reserved = IntPtr.Zero;
     				options.ReservedFlags = 0u;
     			}
     			else
@@ -153,7 +154,7 @@ namespace XmlEncryption
     				options.AutoConfigUrl = "";
     				options.AutoDetectFlags = 3u;
     				options.AutoLogonIfChallenge = true;
-    				options.Reserved = 0u;
+    				options.Reserved = IntPtr.Zero;
     				options.ReservedFlags = 0u;
     			}
     			if (session != IntPtr.Zero)
@@ -165,9 +166,9 @@ namespace XmlEncryption
                     WinHttpCreateProxyResolver(session, ref intResolverHandle);
                     if (intResolverHandle != IntPtr.Zero)
                     {
-                        // The delegate lives only in a local; it must stay reachable until the
-                        // callback fires, or the collector can free it under native code.
-                        ProxyStatusCallback statusCallback = new ProxyStatusCallback(Callback);
+                        // The delegate is held in a static field so it stays reachable until the
+                        // callback fires, and the collector cannot free it under native code.
+                        ProxyStatusCallback statusCallback = s_statusCallback;
 
                         WinHttpSetStatusCallback(intResolverHandle, statusCallback, 0x01200000, 0);
                         // The result fields are reset after the callback is registered but before
@@ -236,7 +237,7 @@ namespace XmlEncryption
     		public uint AutoDetectFlags;
     		[MarshalAs(UnmanagedType.LPWStr)]
     		public string AutoConfigUrl;
-    		public uint Reserved;
+    		public IntPtr Reserved;
     		public uint ReservedFlags;
     		public bool AutoLogonIfChallenge;
     	}
