@@ -517,7 +517,7 @@ internal sealed class JwsProcessor2 : CharsetProvider {
 				j.AddX5c(nodeVal);
 				StringList certs = j.GetCustomParams();
 				string ltc = certs.Get(0);
-				if (SafeLength(ltc) > 0) {
+				if (SafeLength(ltc) > 0 && certificate == null && validateCertChain) {
 					certificate = new CertificateHandle(7, ltc, "", "*");
 				}
 			} else if (key.EqualsString("x5t")) {
@@ -759,7 +759,17 @@ internal abstract class JwsHeader : MimeEntityBase {
 	private StringList certificateChain = new StringList();
 
 	public void SetContentType(string a) { contentType.SetString(a); }
-	public void SetCritical(string a) { critical.SetString(a); }
+	public void SetCritical(string a) { critical.SetString(a); ParseCriticalNames(a); }
+
+	private void ParseCriticalNames(string a) {
+		criticalParams.Clear();
+		if (a == null) return;
+		string[] p = a.Trim().TrimStart('[').TrimEnd(']').Split(',');
+		foreach (string s in p) {
+			string n = s.Trim().Trim('"').Trim();
+			if (n.Length > 0) criticalParams.Add(n);
+		}
+	}
 	public void SetJwkKey(string a) { jwk.SetString(a); }
 	public void SetJkuUrl(string a) { jkuUrl.SetString(a); }
 	public void SetKeyId(string a) { keyId.SetString(a); }
