@@ -375,7 +375,7 @@ namespace XmlEncryption {
 
       // Marks the host input as consumed before the final call, so a later Flush does not read the
       // host again.
-      host.iM(true);
+      host.iM(false);
       BufferInput("", true);
       await ParseTextAsync("", 0, true);
     }
@@ -398,7 +398,7 @@ namespace XmlEncryption {
         ParseText(chunk, r(chunk), false);
       }
 
-      host.iM(true);
+      host.iM(false);
       BufferInput("", true);
       ParseText("", 0, true);
     }
@@ -633,6 +633,7 @@ namespace XmlEncryption {
           // neither, it is always kept.
           if (bufferOutput)
             outputText.k(text);
+          if (listener != null) listener.M(level, text);
           return;
         }
 
