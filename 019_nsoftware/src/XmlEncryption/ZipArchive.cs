@@ -895,12 +895,14 @@ namespace XmlEncryption{
 		                          long localOffset = entries[index].Ex();
 	                        long compressedSize = entries[index].f();
 
-		                        long dataStart = localOffset + entrySize - compressedSize;
+		                        this.ArchiveStreamHandle.W(localOffset + 26);
+		                        long dataStart = localOffset + 30 + ReadUInt16() + ReadUInt16();
 
 		                          await entryWriter.Rt(entry);
 
 		this.ArchiveStreamHandle.W(dataStart);
 		await this.CopyStreamAsync(this.ArchiveStreamHandle, output, compressedSize, writer);
+		this.ArchiveStreamHandle.W(localOffset + entrySize);
 
 	        await entryWriter.c();
 		} else {
@@ -914,8 +916,12 @@ namespace XmlEncryption{
 		newOffsets[index] = totalSize;
 		totalSize += entry.f();
 		totalSize += 30 + EncodeString(entries[index].m()).Length + entries[index].Em().Length + (entries[index].k() ? 20 : 0);
-		totalSize += entry.Ex();
 		totalSize += entry.EI();
+		} else {
+			output.VF();
+			tempFile.I();
+
+			return;
 		}
 		}
 	}
@@ -1001,6 +1007,7 @@ namespace XmlEncryption{
 	output.Vq(entries[index].Em());
 
 	ArchiveStreamHandle.e(extraLength);
+	ArchiveStreamHandle.e(commentLength);
 	output.Vq(commentBytes);
 
 	centralDirSize += 46 + nameBytes.Length + commentBytes.Length + entries[index].Em().Length + zip64Size;
