@@ -908,7 +908,7 @@ namespace XmlEncryption
                             ((ZipFileWriter)Reader).SetDeferredFlush(true);
                         }
 
-                        if ((entries.Count + entries.Count) > 0xFFFE) ((ZipFileWriter)Reader).SetDeferredFlush(true);
+                        if ((Reader.entryCount + entries.Count) > 0xFFFE) ((ZipFileWriter)Reader).SetDeferredFlush(true);
 
                         State = 2;
                         for (int index = 0; index < entries.Count; index++)
