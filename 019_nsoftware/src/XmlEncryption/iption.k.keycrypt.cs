@@ -510,6 +510,18 @@ namespace XmlEncryption
 				try
 				{
 					stream = OpenStream(protect);
+					if (!protect && encodeOutput)
+					{
+						// Encoded input is collected and decoded whole before it reaches the
+						// native stream, as in plain mode.
+						while ((read = await inputStream.Vu(buffer)) > 0)
+						{
+							collected.Y(buffer, read);
+						}
+						BufferCipher.k(collected.xg(), 0, collected.xu(), encoded);
+						UpdateStream(protect, encoded.xg(), encoded.xu(), true, stream);
+					}
+					else
 					do
 					{
 						read = await inputStream.Vu(buffer);
@@ -650,7 +662,7 @@ namespace XmlEncryption
 				finally
 				{
 					// The descriptor handle is freed whether the stream opened or not.
-					if (descriptor != IntPtr.Zero) NSSystem.FreeHLocal(ref descriptor);
+					if (descriptor != IntPtr.Zero) NCryptCloseProtectionDescriptor(descriptor);
 				}
 			}
 			else
