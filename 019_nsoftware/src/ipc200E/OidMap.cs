@@ -84,7 +84,7 @@ namespace ipc200E
             new OidMap("DES", "1.3.14.3.2.7"),
             new OidMap("3DES", "1.2.840.113549.3.7"),
             new OidMap("DESCBC", "1.3.14.3.2.7"),
-            new OidMap("3DESCBC", "1.3.14.3.2.7"),
+            new OidMap("3DESCBC", "1.2.840.113549.3.7"),
             new OidMap("DES_EDE3_CBC", "1.2.840.113549.3.7"),
             new OidMap("AES", "2.16.840.1.101.3.4.1.2"),
             new OidMap("AESCBC128", "2.16.840.1.101.3.4.1.2"),
