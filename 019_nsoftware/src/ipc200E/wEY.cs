@@ -103,9 +103,9 @@ namespace ipc200E
             value  = value.ToUpper();
             encryptionAlgorithm = Ld.X(value);
 
-            if (encryptionAlgorithm.Equals("RC2CBC40") || encryptionAlgorithm.Equals("1.2.840.113549.3.2")) keySize = 40;
-            else if (encryptionAlgorithm.Equals("RC2CBC64") || encryptionAlgorithm.Equals("1.2.840.113549.3.2")) keySize = 64;
-            else if (encryptionAlgorithm.Equals("RC2CBC128") || encryptionAlgorithm.Equals("1.2.840.113549.3.2")) keySize = 128;
+            if (encryptionAlgorithm.Equals("RC2CBC40")) keySize = 40;
+            else if (encryptionAlgorithm.Equals("RC2CBC64")) keySize = 64;
+            else if (encryptionAlgorithm.Equals("RC2CBC128")) keySize = 128;
             else if (encryptionAlgorithm.Equals("AESCBC128") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.2")) keySize = 128;
             else if (encryptionAlgorithm.Equals("AESCBC192") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.22")) keySize = 192;
             else if (encryptionAlgorithm.Equals("AESCBC256") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.42")) keySize = 256;
