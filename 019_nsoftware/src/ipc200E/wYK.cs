@@ -670,6 +670,10 @@ internal sealed class wYK:Lg, wYm, wYd{
       if (!UsesCryptoApi()){
         try{
           if (ownsInputStream){
+            if (signatureStream != null){
+              signatureStream.wm();
+              signatureStream=null;
+            }
             inputStream.wm();
             inputStream=null;
           }
