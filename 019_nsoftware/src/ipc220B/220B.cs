@@ -159,7 +159,11 @@ namespace ipc220B {
 				} else {
 					ephemeralKey.p(this.c());
 				}
-				E(sessionData, false, this.V(), privateKey, ephemeralKey, fingerprint, kdfParams);
+				// Field 2 holds a 1-byte length followed by the wrapped key; the length is skipped.
+				jEW wrappedKey = new jEW();
+				wrappedKey.O(this.V(), this.r());
+				wrappedKey.QF(1);
+				E(sessionData, false, wrappedKey.H(), privateKey, ephemeralKey, fingerprint, kdfParams);
 			} else {
 				throw new jAv(508, "Unsupported asymmetric algorithm, should not happen!");
 			}
@@ -297,7 +301,9 @@ namespace ipc220B {
 				this.p(this.encryptedField2);
 			} else if (this.publicKeyAlgorithm == 18) {
 				this.p(this.encryptedField1);
-				this.r(this.encryptedField2, this.O(1));
+				int wrappedLength = this.O(1);
+				this.encryptedField2.G((char) wrappedLength);
+				this.r(this.encryptedField2, wrappedLength);
 			}
 		}
 
@@ -709,9 +715,9 @@ namespace ipc220B {
 				this.H((byte) 16);
 			} else if (key is jbD) {
 				jbD ecKey = (jbD) key;
-				// For these EC kinds the point is stored raw and the curve field m is not set
-				// here.
+				// For these EC kinds the point is stored raw.
 				if (ecKey.c() || ecKey.W()) {
+					this.a(ecKey.kqs);
 					byte[] point = QDT.QQ(ecKey.kqr);
 					this.j(point, point.Length);
 					this.H(ecKey.W() ? (byte) 18 : (byte) 22);
