@@ -73,9 +73,14 @@ namespace ipc220B
         ///</summary>
         public override Object Clone()
         {
-            // MemberwiseClone copies the field references, so the clone shares the same store and
-            // password holders with this instance.
-            return MemberwiseClone();
+            // MemberwiseClone copies the field references, so the clone gets its own store and
+            // password holders here.
+            CertStoreSpec clone = (CertStoreSpec)MemberwiseClone();
+            clone.store = new jEW();
+            clone.store.W(store.Q());
+            clone.storePassword = new jEW();
+            clone.storePassword.W(storePassword.Q());
+            return clone;
         }
 
         /// <summary>Method used to test equality with another CertStoreSpec.</summary>
