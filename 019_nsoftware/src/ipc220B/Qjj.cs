@@ -523,7 +523,7 @@ namespace ipc220B
 
       byte[] result;
       int available = x(S, -mei);
-      if (available >= limit)
+      if (limit > 0 && available >= limit)
       {
         if (meh != null)
         {
@@ -687,11 +687,17 @@ namespace ipc220B
 
           // When redirection has just ended, bytes already received into mex are moved back into
           // the ring so they are still delivered as normal data.
+          byte[] source = meg;
+          int sourceOffset = S;
           if (y)
           {
             if (mex != null)
             {
-              Array.Copy(mex, 0, meg, S, count);
+              int first = Math.Min(count, meg.Length - S);
+              Array.Copy(mex, 0, meg, S, first);
+              Array.Copy(mex, first, meg, 0, count - first);
+              source = mex;
+              sourceOffset = 0;
             }
             else
             {
@@ -706,7 +712,7 @@ namespace ipc220B
 
           if (mew == null)
           {
-            meb.d(1, meg, S, count);
+            meb.d(1, source, sourceOffset, count);
           }
 
           S = x(S, count);
