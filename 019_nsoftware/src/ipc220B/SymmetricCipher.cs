@@ -287,7 +287,8 @@ internal class SymmetricCipher: jAQ {
   }
 
   public string GetAuthTagAsString() {
-    if (mAuthTagStr.N() <= 0 && mAuthTag.N() > 0) {
+    mAuthTagStr.a();
+    if (mAuthTag.N() > 0) {
       Qvj.p(mAuthTag.H(), mAuthTag.N(), mAuthTagStr);
     }
     return mAuthTagStr.Q();
