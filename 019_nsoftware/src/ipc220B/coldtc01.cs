@@ -957,18 +957,15 @@ internal sealed class QQU : QEE {
     Fk(data, 0, data.Length);
   }
   public override void Fk(byte[] data, int offset, int count) {
-    // The array grows to exactly count + P bytes; the bytes before P are copied over so the unread
-    // part is kept.
-    if (count + P > m.Length) {
-      byte[] copy = new byte[m.Length];
-      Qko.W(m, 0, copy, 0, m.Length);
-      m = new byte[count + P];
-      Qko.W(copy, 0, m, 0, copy.Length);
-    }
+    // The array grows by count bytes; all current bytes are copied over so the unread part is
+    // kept.
+    int end = m.Length;
+    byte[] copy = new byte[end + count];
+    Qko.W(m, 0, copy, 0, end);
+    m = copy;
 
-    // New data overwrites from the read position P, so bytes not yet read at P and beyond are
-    // replaced.
-    Qko.W(data, offset, m, P, count);
+    // New data is added after the last stored byte, so bytes not yet read are kept.
+    Qko.W(data, offset, m, end, count);
 
   }
 
@@ -1235,6 +1232,7 @@ internal sealed class QQv : QQT, QTU {
 
         catch (System.Exception) {}
 
+        zipInput = null;
         G(ex);
       }
 
