@@ -391,7 +391,7 @@ fileEncryptionAlgorithm = password.Equals("") ? fileEncryptionAlgorithm : encryp
 // computed up front or the modified-time byte is used instead.
 if (fileEncryptionAlgorithm == 0) {
 if (!useFileModifiedByte) {
-entry.H(ComputeCrc(filePath, stream));
+entry.H(stream == null && !readFromFile ? 0L : ComputeCrc(filePath, stream));
 } else {
 entry.W(true);
 }
@@ -519,7 +519,7 @@ entry.Y(salt);
 fileEncryptionAlgorithm = password.Equals("") ? fileEncryptionAlgorithm : encryptionAlgorithm;
 if (fileEncryptionAlgorithm == 0) {
 if (!useFileModifiedByte) {
-entry.H(await ComputeCrcAsync(filePath, stream));
+entry.H(stream == null && !readFromFile ? 0L : await ComputeCrcAsync(filePath, stream));
 } else {
 entry.W(true);
 }
