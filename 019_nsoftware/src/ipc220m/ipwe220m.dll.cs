@@ -1092,7 +1092,7 @@ namespace ipc220m {
                 WJA att = new WJA(x);
                 file.P = att.P();
                 if(file.P < 0L) file.P = 0L;
-                if(XF(x)) file.f = 0L; else file.f = att.o();
+                if(XF(x)) { file.f = 0L; file.gsl = true; } else file.f = att.o();
 
                 if(!(new WJA(x)).S()) throw new WIQ(111, "File not found: " + x);
 
