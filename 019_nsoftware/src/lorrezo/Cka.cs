@@ -152,7 +152,16 @@ internal abstract class Cka : oeV, ozm {
   public void kf(int value) {
     lock(this.Y) {
       // The buffer only grows, to value+1 to keep the spare slot.
-      if (value >= lna.Length) lna = new byte[value+1];
+      if (value >= lna.Length) {
+        int count = Q(lnb, -S);
+        int scan = Q(M, -S);
+        byte[] grown = new byte[value+1];
+        e(grown, count);
+        lna = grown;
+        S = 0;
+        M = scan;
+        lnb = count;
+      }
       bufferLimit = value;
       if (lmz)  xw();
     }
