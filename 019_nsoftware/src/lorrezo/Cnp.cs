@@ -651,8 +651,9 @@ namespace lorrezo
                 }
                 created.s();
                 CBa.om(sig.s(), "dd-MMM-yyyy HH:mm:ss", created);
-                c(issuerId);
-                monitor.i(issuerId.F(), issuerUser.F(), issuerId.F(), CBa.jC(sig.a()), issuerInfo.F(), CBa.jf(sig.h()), created.F(), sig.K(), sig.N());
+                var ownId = new owz();
+                c(ownId);
+                monitor.i(ownId.F(), issuerUser.F(), issuerId.F(), CBa.jC(sig.a()), issuerInfo.F(), CBa.jf(sig.h()), created.F(), sig.K(), sig.N());
             }
             Cwo subkeys = key.oe();
             for (int index = 0; index < subkeys.Count; index++)
@@ -747,7 +748,7 @@ namespace lorrezo
             var pass = new owz();
             rN(pass);
             jX().e(jX(), pass.F(), seconds);
-            if (!ju())
+            if (ju())
             {
                 jM().e(jX(), pass.F(), seconds);
             }
