@@ -1067,10 +1067,10 @@ namespace lorrezo{
         }
 
         Object rsaPublicParameters = null;
-        // The key type is inferred from the algorithm the certificate itself was signed with. An
-        // ECDSA name means the public key is read as an EC point on the curve named in the key
+        // The key type is taken from the algorithm in the certificate's subject public key info. An
+        // EC public key OID means the public key is read as an EC point on the curve named in the key
         // parameters; otherwise it is read as an RSA modulus and exponent.
-        if (CertificateUtil.algorithmName(signerCert.signatureAlgorithm.algorithm.value).Contains("ECDSA")) {
+        if (signerCert.tbsCertificate.subjectPublicKeyInfo.algorithm.algorithm.value.Equals("1.2.840.10045.2.1")) {
           ECKeyParams crv = new ECKeyParams();
           crv.setCurveOid(((ObjectIdentifier)signerCert.tbsCertificate.subjectPublicKeyInfo.algorithm.parameters).value);
           crv.setPublicPoint(publicKey.value);
