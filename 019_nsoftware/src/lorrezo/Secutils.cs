@@ -623,6 +623,7 @@ namespace lorrezo {
 			i.s();
 			a.s();
 			u.s();
+			m.s();
 			A.W();
 			J = false;
 
