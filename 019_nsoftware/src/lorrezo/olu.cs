@@ -51,7 +51,10 @@ namespace lorrezo
                         M.h(connectionId, R.F());
                     }
                     else
+                    {
+                        R.s();
                         return;
+                    }
                 }
 
                 R.s();
