@@ -210,10 +210,8 @@ namespace nsoftware.IPWorksEncrypt {
 			RTKCheck();
 			try
 			{
-			  // The cast succeeds only for streams that already are StreamAdapter instances. Any
-			  // other Stream throws InvalidCastException, which is not wrapped as
-			  // IPWorksEncryptException.
-			  m_AESFile.SetOutputStream((XmlEncryption.StreamAdapter) outputStream);
+			  // Any Stream is wrapped in a StreamAdapter before it is handed to the engine; null stays null.
+			  m_AESFile.SetOutputStream(outputStream == null ? null : new XmlEncryption.StreamAdapter(outputStream));
 			} catch (XmlEncryption.EngineException  e) {	
 				throw new IPWorksEncryptException(e, "AESFile");
 			}
@@ -226,8 +224,8 @@ namespace nsoftware.IPWorksEncrypt {
 			RTKCheck();
 			try
 			{
-			  // As with the output stream, only StreamAdapter instances pass this cast.
-			  m_AESFile.SetInputStream((XmlEncryption.StreamAdapter) inputStream);
+			  // As with the output stream, the given Stream is wrapped in a StreamAdapter.
+			  m_AESFile.SetInputStream(inputStream == null ? null : new XmlEncryption.StreamAdapter(inputStream));
 			} catch (XmlEncryption.EngineException  e) {	
 				throw new IPWorksEncryptException(e, "AESFile");
 			}
