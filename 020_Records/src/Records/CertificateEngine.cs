@@ -1568,6 +1568,7 @@ namespace Records
         {
           base.F();
           enumFlags = 0u;
+          size = buffer.Length - 1;
           containerName = ReadNullTerminated(buffer);
           QD container = new QD();
           try
