@@ -2307,6 +2307,8 @@ namespace Records {
 					{
 						PkcsCertificatesList.SelectedIndices.Clear();
 						PkcsCertificatesList.SelectedIndices.Add(ix);
+						SecurityKeyTab.Tag = ((CertificateEntry2)li.Tag).GetCertificate();
+						AdjustButtons();
 						seenCert = true;
 						break;
 					}
