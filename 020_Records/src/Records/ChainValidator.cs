@@ -249,7 +249,7 @@ namespace Records
                     {
                         flags[0] |= 16;
                         if (elementFlags != null)
-                            elementFlags[index] |= 8;
+                            elementFlags[0] |= 8;
                     }
                 }
 
@@ -330,7 +330,7 @@ namespace Records
             }
             else if ((flags[0] & 1048576) == 0)
             {
-                if (flags[0] != 0)
+                if ((flags[0] & ~(1024 | 16)) != 0)
                 {
                     result = ChainResultCodes.daf;
                     messages[0] = "A certification chain processed correctly but terminated in a root certificate not trusted by the trust provider.";
@@ -586,7 +586,7 @@ namespace Records
                     if (throwOnMissing)
                         throw new TlsException(280, "CRL check failed: CRL is not supported by the certificate.");
 
-                    return;
+                    continue;
                 }
 
                 try
