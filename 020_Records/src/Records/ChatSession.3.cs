@@ -31,7 +31,7 @@ namespace Records {
 				// Clear the field only if it still holds this attempt's source, so a newer attempt
 				// started meanwhile keeps its own.
 				Interlocked.CompareExchange(ref ConnectCompletion, null, attemptCompletion);
-				attemptCompletion.SetResult(1);
+				attemptCompletion.TrySetResult(1);
 				await IsConnectedCore();
 				if (IsConnected() && aoh > 0) W(aoh);
 			}
