@@ -1325,7 +1325,7 @@ namespace Records
 		
 		public CipherSuite Clone()
 		{
-			return new CipherSuite(name, id, this.keyExchange, hashId, cipherName, keySize * 8, this.exportLevel, priority);
+			return new CipherSuite(name, id, this.keyExchange, hashId, cipherName, keySize * 8, this.exportLevel, priority, this.protocolVersion);
 		}
 		
 		private static CipherSuite FindByName(System.String suiteName)
