@@ -470,7 +470,7 @@ namespace Records
 
         async Task FinishedVerifier(ByteBuffer transcript, int handshakeCounter)
         {
-            if (HasPendingCompletion) CompleteHandshake();
+            if (HasPendingCompletion) await CompleteHandshake();
 
             if (RecordVersion != 8)
             {
