@@ -481,6 +481,7 @@ namespace Records
                 if (biq.F())
                 {
                     string sigName = "sha1";
+                    hashName = "SHA1";
 
                     // SHA-256 and SHA-384 are chosen only on the RSA path, when KW() is true; the
                     // other path stays on sha1.
