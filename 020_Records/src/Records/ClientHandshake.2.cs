@@ -234,9 +234,10 @@ namespace Records {
       if (HasCipherFlagA()) versions.Add((object)768);
       versionsExtension.B(versions);
       hello.dbn.B(versionsExtension);
-      // Groups and key shares are built only while both lists are empty, so a second hello reuses
-      // the shares already made.
+      // Groups and key shares are built while either list is empty; the group list is built
+      // afresh, so a second hello lists each group once.
       if (clientCipherSuites.Count == 0 || serverCipherSuites.Count == 0) {
+        serverCipherSuites.Clear();
         string[] groupNames = Records.TextHelper.Q(cipherSuiteNames, ",", true, false);
         for (int i = 0; i < groupNames.Length; i++) {
           string groupName = groupNames[i];
