@@ -106,7 +106,7 @@ namespace Records {
 
         private async Task FlushOutputAsync()
         {
-            if (this.bkm != null)
+            if (this.bkl != null)
             {
                 await this.bkl.yx();
             }
