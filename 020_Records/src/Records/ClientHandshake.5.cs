@@ -319,7 +319,7 @@ namespace Records {
 					padding = decrypted[decryptedLength - 1] & 255;
 					// This rejects a count that could not fit in the record, which would otherwise
 					// make the data length negative.
-					if (padding >= decryptedLength)
+					if (padding > decryptedLength - ActiveSecurityContext.v.W.U() - 1 - (ActiveSecurityContext.p() ? ActiveSecurityContext.v.W.F() : 0))
 					{
 						await SendAlert(2, 20);
 						throw new TlsException(286, "Invalid padding found in encrypted packet");
