@@ -511,9 +511,9 @@ namespace Records {
             this.lockObject = null;
             this.buffer.Rewind();
           }
-          // Needs more than the 4-byte header left in the buffer. With exactly 4 bytes left, they
+          // Needs at least the 4-byte header left in the buffer. With fewer bytes left, they
           // are carried over.
-          while (state == 0 || this.buffer.Remaining() > 4) {
+          while (state == 0 || this.buffer.Remaining() >= 4) {
             TaskAwaiter taskAwaiter;
             if (state == 0) {
               taskAwaiter = this.awaiter;
