@@ -154,7 +154,7 @@ namespace Records {
 						ByteBuffer renegotiationReader = new ByteBuffer(bytes);
 						int renegotiationLength = renegotiationReader.V();
 
-						if (renegotiationLength == 0)
+						if (renegotiationLength == 0 && this.connectionState != 10)
 						{
 							this.serverFinishedVerify = (this.clientFinishedVerify = EmptyArrays.ContentLength);
 							this.earlyDataAccepted = true;
@@ -201,6 +201,11 @@ namespace Records {
 					// same effect as an empty renegotiation extension.
 					if (cipherSuites[index] == 255)
 					{
+						if (this.connectionState == 10)
+						{
+							await this.ReadRecordAsync(2, 40);
+							throw new TlsException(286, "Invalid EXT_RENEGOTIATION_INFO");
+						}
 						this.earlyDataAccepted = true;
 						this.serverFinishedVerify = (this.clientFinishedVerify = EmptyArrays.ContentLength);
 					}
