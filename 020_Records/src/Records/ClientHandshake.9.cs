@@ -79,7 +79,7 @@ namespace Records
 						{
 							return AwaitStep(Owner.SendTls13CertificateAsync(), 2);
 						}
-						return AwaitStep(Owner.SendTls13VerifyAsync(), 3);
+						return AwaitStep(Owner.SendTls13FinishedAsync(), 4);
 					case 2:
 						CompleteStep();
 						return AwaitStep(Owner.SendTls13VerifyAsync(), 3);
