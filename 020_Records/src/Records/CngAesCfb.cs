@@ -54,11 +54,18 @@ namespace Records
           }
 
           // The last argument is passed as 1 only when data is not a whole number of blocks, and
-          // the result buffer is rounded up to a block multiple, so output can be longer than
-          // data.
+          // the result buffer is rounded up to a block multiple, then cut back to the data
+          // length.
           if ((status = CngNative.Encrypt(keyHandle, data, data.Length, IntPtr.Zero, ivCopy, ivCopy != null ? ivCopy.Length : 0, result, result.Length, out written, remainder > 0 ? 1 : 0)) != 0)
           {
             throw new Exception("Failed to encrypt.");
+          }
+
+          if (data.Length < result.Length)
+          {
+            byte[] trimmed = new byte[data.Length];
+            Array.Copy(result, trimmed, trimmed.Length);
+            result = trimmed;
           }
         }
         else
