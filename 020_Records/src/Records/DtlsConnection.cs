@@ -306,6 +306,12 @@ namespace Records
                 handshakeMessages.B();
                 record = ExpectRecord(22, new int[] { 1 });
                 fragment.Y(record.M);
+                HelloMessage cookieHello = new HelloMessage(true);
+                cookieHello.r(new ByteBuffer(fragment.M));
+                if (cookieHello.f == null || !SnmpConvert.Y(cookie, cookieHello.f))
+                {
+                    throw new SnmpException(403, "Invalid cookie in ClientHello");
+                }
                 OnClientHello(new ByteBuffer(fragment.M));
                 ObjectList2 flight = new ObjectList2();
                 AddHandshakeMessage(2, BuildServerHello(pendingState), flight);
