@@ -186,13 +186,14 @@ namespace Records
 				// being read.
 				connected = true;
 				// Feed the queued data.
-				for (int i = 0; i < pendingPackets.Count && recordLayer.Lq(); i++)
+				int i = 0;
+				for (; i < pendingPackets.Count && recordLayer.Lq(); i++)
 				{
 					await recordLayer.nu(pendingPackets[i]);
 				}
-				// The whole queue is emptied here, including items skipped because Lq() turned
-				// false and ended the loop early.
-				pendingPackets.Clear();
+				// Only the items already sent are removed; items skipped because Lq() turned
+				// false and ended the loop early stay queued.
+				pendingPackets.RemoveRange(0, i);
 			}
 			else
 			{
