@@ -408,8 +408,9 @@ namespace Records
                     // constraint in parentheses is skipped using a depth count, and an enum list
                     // in braces is then read.
                     int baseType = next;
-                    if ((code = lexer.ScanToken(token)) == 82)
+                    if ((code = lexer.NextToken(token)) == 82)
                     {
+                        lexer.ScanToken(token);
                         depth = 1;
                         while (depth != 0)
                         {
@@ -420,11 +421,16 @@ namespace Records
                             if (code == 83)
                                 depth--;
                         }
-                        code = lexer.ScanToken(token);
+                        code = lexer.NextToken(token);
                     }
                     if (code == 80)
                     {
+                        lexer.ScanToken(token);
                         code = ReadEnumList(lexer, enumText);
+                    }
+                    else
+                    {
+                        code = 0;
                     }
                     string hint = "";
                     if (displayHint != null && displayHint.Length > 0)
@@ -581,7 +587,7 @@ namespace Records
         private void RemoveFromIndex(MibNode2 node)
         {
             object entry = ArrayUtils.M(NodesByName, node.Name);
-            if (entry is MibNode2)
+            if (entry == node)
             {
                 NodesByName.Remove(node.Name);
                 return;
@@ -1618,12 +1624,15 @@ namespace Records
         }
         /// <summary>
         /// Enabling the cache keeps an existing cache. Disabling it drops the cache, and with no
-        /// cache every module check treats the module as not loaded.
+        /// cache every module check treats the module as not loaded. Disabling it also turns
+        /// auto-loading off.
         /// </summary>
         private void SetCacheMibs(bool enabled)
         {
             if (enabled && LoadedModules != null)
                 return;
+            if (!enabled)
+                AutoLoad = false;
             LoadedModules = enabled ? new ObjectList2() : null;
         }
         private bool IsCachingMibs()
@@ -2119,7 +2128,7 @@ namespace Records
                         case 57:
                             throw new SnmpException(1001, FormatError("Unexpected token \"" + token.C() + "\"", lexer));
                         case 59:
-                            name.Jk(token);
+                            name = new OidBuilder().Jk(token.C());
                             break;
                         case 80:
                             int braceDepth = 1;
@@ -2127,6 +2136,8 @@ namespace Records
                             {
                                 OidBuilder skipped = new OidBuilder();
                                 int inner = lexer.ScanToken(skipped);
+                                if (inner == -1)
+                                    throw new SnmpException(1002, FormatError("Unexpected EOF", lexer));
                                 if (inner == 80)
                                     braceDepth++;
                                 else if (inner == 81)
@@ -2248,6 +2259,8 @@ namespace Records
                             while (parenDepth > 0)
                             {
                                 int inner = lexer.ScanToken(buffer);
+                                if (inner == -1)
+                                    throw new SnmpException(1002, FormatError("Unexpected EOF", lexer));
                                 if (inner == 82)
                                     parenDepth++;
                                 else if (inner == 83)
@@ -2316,6 +2329,8 @@ namespace Records
                 if (parent != null)
                 {
                     node.SetHidden(false);
+                    RemoveFromIndex(node);
+                    AddToIndex(node);
                     MergeNode(parent, node, lexer);
                     // Both lists are removed at the same index and i is stepped back, so the two
                     // parallel lists stay aligned and the next entry is not skipped.
@@ -2325,9 +2340,9 @@ namespace Records
                 }
                 else
                 {
-                    // A node that is still unresolved stays pending, but its name is dropped from
-                    // the index so lookups by name do not return a node that is hidden.
-                    NodesByName.Remove(node.Name);
+                    // A node that is still unresolved stays pending, but it is dropped from the
+                    // index so lookups by name do not return a node that is hidden.
+                    RemoveFromIndex(node);
                 }
             }
             // The count is taken before the check below. A fresh tree holds only "iso" under the
