@@ -329,7 +329,7 @@ namespace Records
 			// Any byte not set below stays 0, the same value as 'A', so this table cannot flag a
 			// byte as invalid by itself.
 			sbyte[] byteTable = new sbyte[256];
-			byteTable[33] = 62;
+			byteTable[43] = 62;
 			byteTable[44] = 63;
 			byteTable[48] = 52;
 			byteTable[49] = 53;
