@@ -161,6 +161,7 @@ namespace Records
                 }
             }
 
+            for (int index = 0; index < certificates.Count; index++) ordered.Add(certificates[index]);
             certificates.Clear();
             for (int index = 0; index < ordered.Count; index++) certificates.Add(ordered[index]);
         }
