@@ -38,7 +38,7 @@ namespace Records {
     public long RequestId;
     public long LastAcceptedRequestId;
     internal bool IgnoreDuplicateResponse = false;
-    internal byte[] LocalEngineId;
+    internal byte[] LocalEngineId = EmptyArrays.a;
     internal byte[] PeerEngineId;
     internal long PeerEngineTime;
     internal int TimeWindow;
@@ -1426,7 +1426,7 @@ namespace Records {
 
       // Origin, version and id checks apply only to replies to a request this agent is waiting on.
       // Traps and informs (164, 167), or packets that arrive when nothing is pending, skip them.
-      if (!(this.InterruptPending && this.IncomingMessage.PduType != 164 && this.IncomingMessage.PduType != 167)) {
+      if (this.InterruptPending && this.IncomingMessage.PduType != 164 && this.IncomingMessage.PduType != 167) {
         // The source must match the configured remote address, ignoring IPv6 zone suffixes and
         // leading zeros in octets, unless CheckMessageOrigin is off. The port must match unless
         // IgnorePortMismatch is on.
@@ -1882,7 +1882,10 @@ namespace Records {
     }
 
     public override void SetTransportInfo(CertificateData value) {
-      tcpConnection.SetSecondaryOptions(value);
+      if (tcpEnabled)
+        tcpConnection.SetSecondaryOptions(value);
+      else
+        base.SetTransportInfo(value);
     }
 
     public override bool GetTransportBound() {
