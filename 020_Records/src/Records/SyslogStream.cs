@@ -41,6 +41,7 @@ public string ReadLine()
 {
 ConnectionSettings line = new ConnectionSettings();
 int current;
+int count = 0;
 while ((current = stream.ReadByte()) != -1) {
 if (current == 13) {
 int next = stream.ReadByte();
@@ -56,9 +57,13 @@ if (current == 10) {
 break;
 }
 line.l((byte)current);
+count++;
 }
-// The terminator bytes are never added, so an empty line and end of stream both produce the
-// conversion of an empty buffer.
+// The terminator bytes are never added. End of stream with nothing read returns null, so it can be
+// told apart from an empty line.
+if ((current == -1) && (count == 0)) {
+return null;
+}
 return TextHelper.Uy(line.i());
 }
 public void SeekTo(long position)
