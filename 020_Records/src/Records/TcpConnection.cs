@@ -722,12 +722,13 @@ namespace Records {
 
         bdq = runner.Socket;
 
-        // An unconnected socket is bound and connected on a pool thread while bfg is held. An
+        // An unconnected socket is bound and connected on a pool thread once bfg is free. An
         // already connected socket skips straight to the post-connect setup.
         if (runner.Socket.Connected == false) {
           u = true;
 
           await bfg.WaitAsync(((EmptyArrays)bdp).H);
+          bfg.Release();
 
           Task connectTask = Task.Run(runner.RunAsync);
         } else {
@@ -1044,7 +1045,13 @@ namespace Records {
                   return;
                 }
 
-                throw error;
+                try {
+                  await Wt();
+                } catch {
+                }
+
+                await F(error);
+                return;
               }
             } finally {
               bfg.Release();
