@@ -889,7 +889,7 @@ namespace Records {
         }
 
         public void SetTarget(string newFirewallProxyURL) {
-            this.target = newFirewallProxyURL;
+            this.target = (newFirewallProxyURL != null) ? newFirewallProxyURL : "";
         }
 
         private void UpdateAuthorization() {
