@@ -11,10 +11,10 @@ namespace nsoftware.DraviNix
     
     
     /// <summary>
-    /// Setting Charset re-decodes the stored packet bytes into Packet, so the string view follows
+    /// Setting Charset changes how the stored packet bytes are decoded into Packet, so the string view follows
     /// the new encoding.
     /// </summary>
-    public string Charset{ get { return _Charset; } set { _Charset = value; if ( _PacketB != null ) Packet = Records.EngineIdCodec.h( _PacketB, value);}}
+    public string Charset{ get { return _Charset; } set { _Charset = value; }}
     /// <summary>
     /// ISO-8859-1 maps each byte to one character, so until Charset is changed, decoding and
     /// re-encoding Packet preserves the bytes.
