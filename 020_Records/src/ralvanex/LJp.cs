@@ -780,7 +780,7 @@ namespace ralvanex
                 int userIndex = I(this.s, LfC.LX(user));
                 if (userIndex > -1)
                 {
-                    giu[userIndex].L(this.s, 0, LfC.LX(authPassword), privProtocol, LfC.LX(privPassword));
+                    giu[userIndex].L(this.s, authProtocol, LfC.LX(authPassword), privProtocol, LfC.LX(privPassword));
                 }
                 else
                 {
