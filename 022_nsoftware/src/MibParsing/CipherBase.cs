@@ -503,7 +503,7 @@ namespace MibParsing {
                 Sha256Key32 = EmptyBytes;
                 KeyMaterial = EngineIdBuilder.J(aMsgEngineId);
             }
-            if (!EngineIdBuilder.b(Salt, aUserText)) {
+            if (aUserText != null && (!EngineIdBuilder.b(Salt, aUserText))) {
                 Salt = EngineIdBuilder.J(aUserText);
                 Md5Derived = EmptyBytes;
                 Sha1Derived = EmptyBytes;
