@@ -591,7 +591,7 @@ namespace MibParsing
         private void RemoveFromTable(MibObject pd)
         {
             object tEntry = DictionaryHelper.f(NodeTable, pd.Name);
-            if (tEntry is MibObject)
+            if (tEntry == pd)
             {
                 NodeTable.Remove(pd.Name);
             }
@@ -1051,6 +1051,8 @@ namespace MibParsing
                         {
                             switch (tok)
                             {
+                                case -1:
+                                    throw new SnmpException(1002, FormatError("Unexpected EOF", pd));
                                 case 84:
                                     resBuf.Append(',');
                                     break;
@@ -2178,7 +2180,7 @@ namespace MibParsing
                         case 57: // END
                             throw new SnmpException(1001, FormatError("Unexpected token \"" + tokBuf.ToText() + "\"", pd));
                         case 59: // label
-                            localBuf.Append(tokBuf);
+                            localBuf = new TextBuffer().Append(tokBuf.ToText());
                             break;
                         case 80:// "{"
                             {
@@ -2187,6 +2189,8 @@ namespace MibParsing
                                 {
                                     TextBuffer buf2 = new TextBuffer();
                                     int t = pd.ScanToken(buf2);
+                                    if (t == -1)
+                                        throw new SnmpException(1002, FormatError("Unexpected EOF", pd));
                                     if (t == 80)
                                         nDepth++;
                                     else if (t == 81)
@@ -2303,6 +2307,8 @@ namespace MibParsing
                                 while (nDepth > 0)
                                 {
                                     int t = pd.ScanToken(enumBuf);
+                                    if (t == -1)
+                                        throw new SnmpException(1002, FormatError("Unexpected EOF", pd));
                                     if (t == 82)
                                         nDepth++;
                                     else if (t == 83)
@@ -2389,7 +2395,7 @@ namespace MibParsing
                 }
                 else
                 {
-                    NodeTable.Remove(newChild.Name);
+                    RemoveFromTable(newChild);
                 }
             }
 
