@@ -644,14 +644,17 @@ namespace nsoftware.core
 		private void UnregisterNode(ipn80aq node)
 		{
 			System.Object entry = ipn80bg.a(hs, node.hm);
-			if (entry is ipn80aq)
+			if (entry == (System.Object) node)
 			{
 				hs.Remove(node.hm);
 			}
 			else if (entry is nsoftware.core.j2cs.ipn80b)
 			{
 				nsoftware.core.j2cs.ipn80b nodes = (nsoftware.core.j2cs.ipn80b) entry;
-				nodes.b(nodes.IndexOf(node));
+				int index = nodes.IndexOf(node);
+				if (index == - 1)
+					return ;
+				nodes.b(index);
 				// An empty list is removed, so a lookup never finds an empty list for a label.
 				if (nodes.a() == 0)
 				{
@@ -2211,7 +2214,7 @@ namespace nsoftware.core
 							throw new ipn80f(1001, FormatError("Unexpected token \"" + token.a() + "\"", A_0));
 						
 						case TokLabel:
-							label.a(token);
+							label = new nsoftware.core.j2cs.ipn80d().a(token.a());
 							break;
 
 						case TokOpenBrace:
@@ -2458,7 +2461,7 @@ namespace nsoftware.core
 				{
 					// A node that is still unresolved is dropped from the label table but stays in
 					// ht, so GetUndefinedSymbols can report it.
-					hs.Remove(node.hm);
+					UnregisterNode(node);
 				}
 			}
 			
