@@ -288,6 +288,7 @@ namespace nsoftware.core
                                             length)));
                                     builder.b(extra, 0, c(extra));
                                     o = builder.c();
+                                    length = o.Length;
                                 } 
 
                             }
