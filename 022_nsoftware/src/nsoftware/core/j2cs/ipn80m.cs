@@ -33,6 +33,8 @@ namespace nsoftware.core.j2cs
             }
 
             var output = new byte[2048];
+            System.Runtime.InteropServices.GCHandle outputHandle = System.Runtime.InteropServices.GCHandle.Alloc(output,
+                    System.Runtime.InteropServices.GCHandleType.Pinned);
             socket.IOControl(1207959574, new byte[0],
                     output);
             // The output is copied to unmanaged memory so the embedded pointers can be read with
@@ -70,6 +72,7 @@ namespace nsoftware.core.j2cs
                 addresses.Add(address);
             } 
 
+            outputHandle.Free();
             System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
             return addresses;
         }
