@@ -853,10 +853,7 @@ namespace Archive.Coders {
 
 	public void RaiseEntityReference(string name, string text)
 	{
-		if (listener != null)
-		{
-			RaiseEntityReference(name,text);
-		}
+		// IPackageEventListener has no entity reference event, so there is nothing to forward.
 	}
 
 	public void RaiseStartElement(string namespaceUri, string element, string qualifiedName, bool isEmpty)
@@ -1106,10 +1103,10 @@ namespace Archive.Coders {
 		}
 		if (!PathUtils.IsNullOrEmpty(target))
 		{
-			// Internal targets are made absolute against the rels file's base directory. Example:
-			// "/word/" + "styles.xml" gives "/word/styles.xml". External targets are kept
-			// verbatim.
-			target = (external ? "" : baseDirectory) + target;
+			// Relative internal targets are made absolute against the rels file's base directory. Example:
+			// "/word/" + "styles.xml" gives "/word/styles.xml". External targets and targets starting
+			// with "/" are kept verbatim.
+			target = (external || target.StartsWith("/", System.StringComparison.Ordinal) ? "" : baseDirectory) + target;
 		}
 	}
 
