@@ -398,7 +398,7 @@ namespace Archive.Coders {
 
 		private int level = 9;
 
-		public DeflateCoder(bool compress) : base(262658L) {
+		public DeflateCoder(bool compress) : base(262408L) {
 			this.compress = compress;
 		}
 
@@ -448,7 +448,7 @@ namespace Archive.Coders {
 		private const int BufferSize = 4096;
 		private bool compress = true;
 
-		public Bzip2Coder(bool compress) : base(262408L) {
+		public Bzip2Coder(bool compress) : base(262658L) {
 			this.compress = compress;
 		}
 
