@@ -109,7 +109,7 @@ namespace Archive.Coders {
 
 			for (int i = 0; i < node.Attributes.Count; i++) {
 				XmlAttribute attribute = (XmlAttribute)node.Attributes[i];
-				writer.WriteAttributeString(attribute.Name, attribute.Value);
+				writer.WriteAttributeString(attribute.Prefix, attribute.LocalName, attribute.NamespaceURI, attribute.Value);
 			}
 
 			DomNode child;
