@@ -441,7 +441,7 @@ internal class PathBuilder
 
     public string Substring(int start, int end)
     {
-        return builder.ToString(start, end);
+        return builder.ToString(start, end - start);
     }
 
     public int IndexOf2(string pattern)
@@ -868,10 +868,10 @@ internal class PushbackStream: ByteStream
 
     public int PushBytes(byte[] buf, int offset, int len)
     {
-        //Copy the buffer to the front of the array.
-        System.Array.Copy(pushbackBuffer, bufferStart, pushbackBuffer, 0, bufferedCount);
+        //Move the buffered bytes up and put the new bytes at the front of the array.
+        System.Array.Copy(pushbackBuffer, bufferStart, pushbackBuffer, len, bufferedCount);
         bufferStart = 0;
-        System.Array.Copy(buf, offset, pushbackBuffer, bufferedCount, len);
+        System.Array.Copy(buf, offset, pushbackBuffer, 0, len);
         bufferedCount += len;
         return len;
     }
@@ -972,7 +972,7 @@ internal class ByteSourceStream: System.IO.Stream
 		// IOException on any later byte just ends the read with the bytes already copied.
 		int byteVal = ReadRaw();
 		if (byteVal == -1)
-		    return -1;
+		    return 0;
 		buffer[offset] = (byte)byteVal;
 		int cnt = 1;
 		try
