@@ -109,7 +109,7 @@ sealed class LzmaDecoder : StreamWrapper{
         if (available == 0) {
           return false;
         }
-        await this.source.ReadAsync(this.buffer, 0, this.buffer.Length);
+        available = await this.source.ReadAsync(this.buffer, 0, available);
         this.position = 0;
         this.limit = this.position + available;
       }
@@ -178,7 +178,7 @@ sealed class LzmaDecoder : StreamWrapper{
         if (available == 0) {
           return false;
         }
-        this.source.Read(this.buffer, 0, this.buffer.Length);
+        available = this.source.Read(this.buffer, 0, available);
         this.position = 0;
         this.limit = this.position + available;
       }
