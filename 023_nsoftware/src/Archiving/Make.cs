@@ -396,6 +396,7 @@ namespace Archiving {
         }
         emr = false;
       } catch (System.IO.IOException ex) {
+        ((ComponentBase)this).Y = 0;
         v(ex);
       }
     }
@@ -721,9 +722,9 @@ namespace Archiving {
     }
 
     private void  ExtractEntries(bool sethook, string newprefix) {
+      if (((ComponentBase)this).d()) h(125, "Component is busy.");
       try {
         emr = false;
-        if (((ComponentBase)this).d()) h(125, "Component is busy.");
         if (! (((ComponentBase)this).Y == 1)) {
           ReloadDirectory();
         }
