@@ -249,7 +249,7 @@ namespace Archiving
                 try
                 {
                     // Cuts off any leftover bytes from the earlier, longer archive content.
-                    output.SetLength((int)existing.q());
+                    output.SetLength(existing.q());
                 }
                 catch (IOException e)
                 {
