@@ -120,6 +120,9 @@ namespace Archiving
 				try {
 					inDataStream = new EntryStream(fileName);
 				} catch (IOException) {
+					try {
+						if (bar == null && outDataStream != null) outDataStream.BN();
+					} catch (IOException) {}
 					throw new ArchiveException(111, "File " + fileName + " not found.");
 				}
 			}
@@ -182,6 +185,9 @@ namespace Archiving
 					outDataStream = new ArchiveWriteStream(fileName);
 				}
 			} catch (IOException xc) {
+				try {
+					if (inDataStream != null) inDataStream.BN();
+				} catch (IOException) {}
 				throw new ArchiveException(xc);
 			}
 
