@@ -108,16 +108,15 @@ namespace Archiving {
     }
 
     public override void Write(byte[] data, int offset, int count) {
-      // Incoming bytes are placed starting at ReadPosition, and Data grows to exactly count +
-      // ReadPosition when too short. With ReadPosition 10, Data length 12 and count 5, Data
-      // becomes 15 bytes.
-      if (count + ReadPosition > Data.Length) {
-        byte[] newdata = new byte[Data.Length];
+      // Incoming bytes are appended after the existing data, and Data grows to exactly
+      // Data.Length + count. With ReadPosition 10, Data length 12 and count 5, Data
+      // becomes 17 bytes.
+      {
+        byte[] newdata = new byte[Data.Length + count];
         Array.Copy(Data, 0, newdata, 0, Data.Length);
-        Data = new byte[count + ReadPosition];
-        Array.Copy(newdata, 0, Data, 0, newdata.Length);
+        Array.Copy(data, offset, newdata, Data.Length, count);
+        Data = newdata;
       }
-      Array.Copy(data, offset, Data, ReadPosition, count);
     }
 
     public override int ReadByte() {
