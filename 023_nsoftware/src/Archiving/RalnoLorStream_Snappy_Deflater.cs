@@ -236,7 +236,7 @@ namespace Archiving
 		public async Task WriteAsync(byte[] buffer, int offset, int writeLength)
 		{
 			pending.M(buffer, offset, writeLength);
-			if (pending.q() >= 64*1024)
+			while (pending.q() >= 64*1024)
 			{
 				await CompressChunkAsync();
 			}
@@ -268,6 +268,7 @@ namespace Archiving
 			else
 			{
 				snladef.u();
+				snladef = new ChunkEncoder(sink, com, inputarray.Length);
 			}
 
 			snladef.t();
