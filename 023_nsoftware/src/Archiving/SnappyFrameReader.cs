@@ -206,7 +206,7 @@ namespace Archiving
 
 				pending.s(uncmpdata);
 			}
-			else if (chunkType >= 0x80 && chunkType <= 0xfd)
+			else if (chunkType >= 0x80 && chunkType <= 0xfe)
 			{
 				// Skip. Reserved-skippable.
 				inner.Bg(size);
@@ -306,7 +306,7 @@ namespace Archiving
 
 				pending.s(uncmpdata);
 			}
-			else if (chunkType >= 0x80 && chunkType <= 0xfd)
+			else if (chunkType >= 0x80 && chunkType <= 0xfe)
 			{
 				// Skip. Reserved-skippable.
 				inner.Bg(size);
