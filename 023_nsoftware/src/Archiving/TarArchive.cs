@@ -380,7 +380,7 @@ namespace Archiving {
 				if (output != null) {
 					output.E(buffer, 0, read);
 				}
-				padding = 512 - ((padding + read) % 512);
+				padding = 512 - ((512 - padding + read) % 512);
 				if(padding==512) padding=0;
 				this.NN(0);
 			}
@@ -476,7 +476,7 @@ namespace Archiving {
 				if (output != null) {
 					await output.k(buffer, 0, read);
 				}
-				padding = 512 - ((padding + read) % 512);
+				padding = 512 - ((512 - padding + read) % 512);
 				if (padding == 512) padding = 0;
 				await Nw(0);
 			}
@@ -572,11 +572,16 @@ namespace Archiving {
 				if (!new ArchiveFile(filePath).mk()) throw new ArchiveException(111, "File not found: " + filePath);
 				byte[] headerBytes = BuildHeader(header);
                 long position = archiveStream.X();
-                while (position-- >= 0) {
+                while (--position >= 0) {
                     archiveStream.f(position);
                     if (archiveStream.v() != 0x0) break;
                 }
-                position = (position / 0x200 + 1) * 0x200;
+                position = (position + 0x200) / 0x200 * 0x200;
+                if (entries != null && entries.Count > 0) {
+                    TarHeader last = (TarHeader)entries[entries.Count - 1];
+                    long dataEnd = (last.bom + last.y + 0x1FF) / 0x200 * 0x200;
+                    if (position < dataEnd) position = dataEnd;
+                }
                 archiveStream.X(position);
 				archiveStream.f(position);
 				archiveStream.i(headerBytes);
