@@ -911,6 +911,7 @@ namespace Archiving{
               add = true;
             }
             else {
+              add = false;
               string name = entry.K();
               string[] names = new string[] {name};
               // The event may change the name (names[0]) or allow an overwrite
@@ -979,9 +980,9 @@ namespace Archiving{
           if ((new ArchiveFile(bbe).mF() + bbd) > 4200000000L) {
             ((AppendArchiveWriter) ArchiveReader).SetAsync(true);
           }
-          // Twice the current entry count above 65534 also switches to zip64. The classic entry
-          // count field is 16 bits wide.
-          if (ayg.Count + ayg.Count > 65534) {
+          // The existing entry count plus the appended count above 65534 also switches to zip64.
+          // The classic entry count field is 16 bits wide.
+          if (existing.GetEntries().Count + appendCount > 65534) {
             ((AppendArchiveWriter) ArchiveReader).SetAsync(true);
           }
           bak = 2;
