@@ -1185,11 +1185,13 @@ namespace Archiving
 
 					long headerOffset = Entries[i].yI();
 					long compressedSize = Entries[i].t();
-					long dataOffset = headerOffset + length - compressedSize;
+					ArchiveStream.f(headerOffset + 26L);
+					long dataOffset = headerOffset + 30L + ReadUInt16() + ReadUInt16();
 
 					await writer.JS(entry);
 					ArchiveStream.f(dataOffset);
 					await CopyBytesAsync(ArchiveStream, bufferStream, compressedSize, entrySource);
+					ArchiveStream.f(headerOffset + length);
 					await writer.M();
 				}
 				else
