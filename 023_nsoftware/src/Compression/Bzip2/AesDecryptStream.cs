@@ -69,7 +69,6 @@ namespace Compression.Bzip2{
 		    if (available >= i) return i;
 		    if (AtEnd) {
 		        if (available > 0) {
-		          BufferPos += available;
 		          return available;
 		        }
 		        else return -1;
