@@ -33,7 +33,7 @@ namespace Compression.Bzip2{
             Attributes = attributes;
             Namespaces = namespaces;
             Position = type;
-            Depth = line;
+            LineNumber = line;
         }
         public string GetFullName()
         {
