@@ -186,6 +186,10 @@ namespace ipz220c {
         ecd = 3;
         bool[] skip = new bool[1];
         this.B(0, skip);
+        if (skip[0]) {
+          //Event indicated to skip file.
+          return;
+        }
         ecu = input.Yp();
         DVZ.m(input, output, ecn, ecu);
         this.L(0);
