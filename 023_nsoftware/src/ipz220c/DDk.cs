@@ -188,7 +188,7 @@ namespace ipz220c {
 			try {
 				if (partName.Length > 0) {
 					// For "word/document.xml" this reads "word/_rels/document.xml.rels"; a name
-					// with no '/' gives an empty directory and file name.
+					// with no '/' gives an empty directory.
 					string uri = GetDirectory(partName);
 					string file = GetFileName(partName);
 					this.relationships = ReadRelationships(uri + "/_rels/" + file + ".rels");
@@ -590,8 +590,7 @@ namespace ipz220c {
 
 		private string GetDirectory(string uri) {
 			int i = uri.LastIndexOf('/');
-			// A slash at index 0 counts as no directory, so "/x" gives "" for both directory and
-			// file name.
+			// A slash at index 0 counts as no directory, so "/x" gives "" as directory.
 			if (i > 0) {
 				return uri.Substring(0, i);
 			} else return "";
@@ -599,9 +598,9 @@ namespace ipz220c {
 
 		private string GetFileName(string uri) {
 			int i = uri.LastIndexOf('/');
-			if (i > 0) {
+			if (i >= 0) {
 				return uri.Substring(i + 1);
-			} else return "";
+			} else return uri;
 		}
 
 		public void FirePassword(int formatID, string[] password) {
