@@ -414,10 +414,10 @@ namespace ipz220c {
           if (output != null) {
             output.Iq(buffer, 0, read);
           }
-          // Padding is recomputed from the previous chunk's padding, not from the running total;
+          // Padding is derived from the running total, since 512 - padding is the total modulo 512;
           // it reaches 512 when the data ends exactly on a boundary, and that case is reset to 0
           // below.
-          padding = 512 - (padding + read) % 512;
+          padding = 512 - ((512 - padding) + read) % 512;
           this.V(0); //Fire progress
         }
         source.Yb();
