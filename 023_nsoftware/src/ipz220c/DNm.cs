@@ -348,7 +348,7 @@ namespace ipz220c
         }
         byte[] inBlock = new byte[blockSize];
         byte[] outBlock = new byte[blockSize];
-        int read = input.Read(inBlock,0,blockSize);
+        int read = ReadBlock(input,inBlock,blockSize);
         // Full 16-byte blocks go through TransformBlock. Only a trailing partial block reaches
         // TransformFinalBlock.
         while (read == blockSize)
@@ -363,7 +363,7 @@ namespace ipz220c
             throw new Zy(e);
           }
           output.Write(outBlock,0,produced);
-          read = input.Read(inBlock,0,blockSize);
+          read = ReadBlock(input,inBlock,blockSize);
         }
         if (read > 0)
         {
@@ -382,6 +382,17 @@ namespace ipz220c
       {
         throw new Zy(e);
       }
+    }
+    private static int ReadBlock(DbO input, byte[] block, int size)
+    {
+      int total = 0;
+      while (total < size)
+      {
+        int n = input.Read(block,total,size - total);
+        if (n <= 0) break;
+        total += n;
+      }
+      return total;
     }
     public override bool Ma()
     {
