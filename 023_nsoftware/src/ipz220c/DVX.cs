@@ -134,6 +134,7 @@ internal sealed class DVX : DVi, DOQ {
     while (hasMoreEntries()) {
       prepareArchive();
       DecompressNext();
+      if (archive == null) break;
     }
     try {
       // Close failures at the end of a full decompress are ignored, since all data has already
@@ -155,6 +156,7 @@ internal sealed class DVX : DVi, DOQ {
     else {
       RestoreState = 1;
       if (archive != null) archive.Yb();
+      archive = null;
     }
   }
 
