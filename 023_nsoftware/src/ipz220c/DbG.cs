@@ -1116,9 +1116,9 @@ namespace ipz220c
                         long headerOffset = elr[i].gk();
                         long compressedSize = elr[i].e();
                     
-                        // The compressed data is taken to be the last bytes of the entry's span,
-                        // so header and extra lengths do not need to be parsed again.
-                        long dataStart = headerOffset + length - compressedSize;
+                        // The compressed data follows the local header, its name and extra field.
+                        this.X.H(headerOffset + 26);
+                        long dataStart = headerOffset + 30 + this.x() + this.x();
 
                         // Write the local header
                         writer.MX(entry);
@@ -1126,6 +1126,7 @@ namespace ipz220c
                         // Copy the file data.
                         this.X.H(dataStart);
                         this.CopyBytes(this.X, output, compressedSize, progress);
+                        this.X.H(headerOffset + length);
 
                         writer.Q();
                     }
@@ -1147,6 +1148,12 @@ namespace ipz220c
  
                         dataSize += entry.gk();
                         dataSize += entry.gO();
+                    }
+                    else
+                    {
+                        output.Yb();
+                        tempFile.B();
+                        return;
                     }
                 }
             }
@@ -1246,6 +1253,7 @@ namespace ipz220c
                
                 output.YD(this.elr[i].gw());
                 this.X.e(oldExtraLength);
+                this.X.e(oldCommentLength);
                 output.YD(comment);
                 cdSize += 46 + name.Length + comment.Length + this.elr[i].gw().Length + zip64Length;
             }
