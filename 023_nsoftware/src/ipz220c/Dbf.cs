@@ -314,6 +314,9 @@ sealed class Dbf : DOV, DOQ {
 		emf = currentEntry.d();
 
 	    if (currentEntry.A() || !patching) {
+	        if (patching) {
+	            e.jv(); // restore position.
+	        }
 	        s(0x08074b50); // data descriptor signature.
 	        s((int) currentEntry.n()); // write the CRC check.
 	    	if (zip64) {
