@@ -1053,7 +1053,7 @@ namespace ipz220c
 
 			if (appendOutput != null) {
 				try {					
-					tempFile.MD((int)appendOutput.s());
+					tempFile.MD(appendOutput.s());
 				}
 				catch (System.IO.IOException ex) {
 					throw new Zy(ex); 
