@@ -170,7 +170,7 @@ internal class ipz60e: nsoftware.core.ipz60bp {
       throw new nsoftware.core.ipz60ar(nsoftware.core.j2cs.ipz60c.a("current entry is null"));
     }
     if (current.f() == 0) {
-      if (ds.Length > 0) {
+      if (ds.Length > 0 && current.o()) {
         for (int index = offset; index < offset + count; index++) {
           byte encrypted = (byte) (buffer[index] ^ dt.a());
           dt.a(buffer[index]);
@@ -181,7 +181,7 @@ internal class ipz60e: nsoftware.core.ipz60bp {
     } else {
       base.a(buffer, offset, count);
     }
-    if (ds.Length == 0) {
+    if (ds.Length == 0 || !current.o()) {
       crc.a(buffer, offset, count);
     }
     h += count;
