@@ -126,6 +126,7 @@ internal class ipz60p
 			try
 			{
 				((nsoftware.core.j2cs.ipz60m)reader).d();
+				reader = null;
 			}
 			catch (System.IO.IOException ex)
 			{
@@ -320,6 +321,10 @@ internal class ipz60p
 			bo = 0;
 			bp = (int)new nsoftware.core.j2cs.ipz60b(nsoftware.core.j2cs.ipz60c.a(bq)).i();
 			OpenReader();
+			if (null == reader)
+			{
+				ThrowPendingError();
+			}
 			// The header must be parsed before extraction because it sets fileName, dataFile and
 			// entrySize.
 			f();
@@ -347,7 +352,7 @@ internal class ipz60p
 		}
 		catch (System.IO.IOException ex)
 		{
-			// On an IO error the reader is closed but not cleared. Close errors are swallowed so
+			// On an IO error the reader is closed and cleared. Close errors are swallowed so
 			// the original error is the one reported.
 			try
 			{
@@ -360,6 +365,7 @@ internal class ipz60p
 			{
 			}
 
+			reader = null;
 			a(ex);
 		}
 		finally
