@@ -679,6 +679,11 @@ namespace nsoftware.core
       }
       catch (IOException ex)
       {
+        if (cp != 1)
+        {
+          cp = 0;
+        }
+
         a(ex);
       }
 
