@@ -377,6 +377,7 @@ namespace nsoftware.core
           {
           }
 
+          reader = null;
           a(ex);
         }
       }
