@@ -523,6 +523,8 @@ namespace nsoftware.core
 			}
 			else
 			{
+				this.aa();
+				long[] sizes = new long[this.da];
 				int num = 0;
 				while (num < this.da)
 				{
@@ -531,19 +533,20 @@ namespace nsoftware.core
 					{
 						this.db.a(num, this.t((ipz71i)this.dc.c(num)));
 					}
+					sizes[num] = this.h(num);
 					bool flag = this.j(num);
 					this.de[num] = !flag;
 					if (!flag)
 					{
 						// Only files that are not excluded count toward the total size.
-						this.cv += this.h(num);
+						this.cv += sizes[num];
 					}
 					num++;
 				}
 				// Fresh arrays mark the list as prepared; h() then reads sizes from cz instead of
 				// the disk.
 				this.cy = new long[this.da];
-				this.cz = new long[this.da];
+				this.cz = sizes;
 				result = true;
 			}
 			return result;
@@ -891,8 +894,8 @@ namespace nsoftware.core
 				if (!patternFile.c(ipz71i.a(pattern)))
 				{
 					// A folder pattern matches files in that folder, or with recursion in its
-					// subfolders when the name has wildcards.
-					if (this.c(this.p(pattern), this.p(name)) || this.dh && this.d(this.p(name), this.p(pattern)) && this.n(name))
+					// subfolders when the pattern's file part has wildcards.
+					if (this.c(this.p(pattern), this.p(name)) || this.dh && this.d(this.p(name), this.p(pattern)) && this.n(patternFile))
 					{
 						ipz71i nameFile = this.t(name);
 						if (nameFile.c() > 0 && this.e(nameFile, patternFile))
