@@ -648,6 +648,13 @@ internal class ipz72be : ipz72bx, ipz72v
 		{
 			base.a(ioException);
 		}
+		finally
+		{
+			if (cm != 1)
+			{
+				cm = 0;
+			}
+		}
 	}
 
 	public override void y()
