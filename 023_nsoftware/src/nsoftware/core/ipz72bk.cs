@@ -292,6 +292,7 @@ internal class ipz72bk : ipz72ap, ipz72v
 			ct = 0;
 			cu = unchecked((int) new nsoftware.core.j2cs.ipz72p(nsoftware.core.j2cs.ipz72i.a(cv)).i());
 			OpenReader();
+			ThrowPendingException();
 			f();
 			cm = 3;
 			m(fileIndex);
