@@ -32,7 +32,7 @@ namespace nsoftware.core {
 
     public int b() {
       int remaining = length - bitPosition / 8;
-      return remaining * 8 + bitPosition % 8;
+      return remaining * 8 - bitPosition % 8;
     }
 
     public int a(int codeBits) {
