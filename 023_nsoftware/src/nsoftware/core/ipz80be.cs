@@ -604,15 +604,27 @@ namespace nsoftware.core
                     if (header.d < 0L)
                         header.d = 0L;
                     if (p(filePath))
+                    {
                         header.c = 0L;
+                        header.i = true;
+                    }
                     else
                         header.c = file.i();
                     if (!new j2cs.ipz80n(filePath).e())
                         throw new ipz80b6(111, "File not found: " + filePath);
                     byte[] rec = CreateHeader(header);
-                    // The header goes at the current end of data, so any trailing zero blocks of
-                    // the archive stay before it.
+                    // The header goes just after the last entry's padded data, so any trailing zero
+                    // blocks of the archive are overwritten rather than left before it.
                     long length = fs.e();
+                    if (ft != null)
+                    {
+                        length = 0L;
+                        if (ft.a() > 0)
+                        {
+                            ipz80al last = (ipz80al)ft.b(ft.a() - 1);
+                            length = last.b + (last.c + 511L) / 512L * 512L;
+                        }
+                    }
                     fs.b(length);
                     fs.a(rec);
                     if (((ipz80aq)this).r)
@@ -739,7 +751,7 @@ namespace nsoftware.core
 
                     // A caller-supplied stream is closed only when the close-stream setting asks
                     // for it; a gzip output closes itself according to the flag set above.
-                    if (!(compressed || di == null || dh) && output != null)
+                    if (!compressed && (di == null || dh) && output != null)
                     {
                         output.a0();
                     }
@@ -753,7 +765,7 @@ namespace nsoftware.core
             {
                 try
                 {
-                    if (!(compressed || di == null || dh) && output != null)
+                    if (!compressed && (di == null || dh) && output != null)
                     {
                         output.a0();
                     }
