@@ -363,8 +363,10 @@ namespace nsoftware.core {
             } else {
               flag = prefix == null;
               if (!flag) {
-                ipz80c.a((IDictionary)dictionary, prefix + (char)current, "" + (nextCode));
-                nextCode++;
+                if (nextCode < (1 << maxBits)) {
+                  ipz80c.a((IDictionary)dictionary, prefix + (char)current, "" + (nextCode));
+                  nextCode++;
+                }
                 flag = prefix == null || ipz80c.a((IDictionary)dictionary, prefix) == null;
                 if (!flag) {
                   code = int.Parse((string)ipz80c.a((IDictionary)dictionary, prefix));
@@ -405,7 +407,7 @@ namespace nsoftware.core {
           }
           flushed = 0;
           while (bitCount > 0 && flushed < 4) {
-            flag = bitBuffer > 0L;
+            flag = bitCount > 0;
             if (!flag) {
               break;
             }
