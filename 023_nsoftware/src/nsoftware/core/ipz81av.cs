@@ -409,8 +409,11 @@ namespace nsoftware.core
 					{
 						if (prefix != null)
 						{
-							ipz81bs.a(dictionary, prefix + (char)character, "" + nextcode);
-							++nextcode;
+							if (nextcode < (1 << max_code_bits))
+							{
+								ipz81bs.a(dictionary, prefix + (char)character, "" + nextcode);
+								++nextcode;
+							}
 							if (prefix != null && ipz81bs.a(dictionary, prefix) != null)
 							{
 								b = long.Parse((string)ipz81bs.a(dictionary, prefix));
@@ -458,7 +461,7 @@ namespace nsoftware.core
 				}
 				for (int i = 0; bits_in > 0 && i < 4; i++)
 				{
-					if (from <= 0L)
+					if (bits_in <= 0)
 					{
 						break;
 					}
