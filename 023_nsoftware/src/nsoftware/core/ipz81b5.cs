@@ -473,7 +473,7 @@ internal class TarArchive : ipz81v, ipz81an, ipz81bw {
 
       if (gr) a(headerBytes, headerBytes.Length, ((ipz81a7) this).u, ((ipz81a7) this).s);
 
-      if (t(sourcePath)) return;
+      if (t(sourcePath)) { ReleaseReader(); gm = 0; a7(); return; }
 
       nsoftware.core.j2cs.ipz81g input = new nsoftware.core.j2cs.ipz81g(sourcePath);
       byte[] buffer = new byte[ipz81a7.j];
