@@ -324,7 +324,7 @@ namespace nsoftware.core {
                 }
                 int attributes=((ipz81cl) gt.b(index)).o();
                 ipz81cn entry=a(((ipz81cl) gt.b(index)).f(), ((ipz81cl) gt.b(index)).j(), attributes, ((ipz81cl) gt.b(index)).s(), ((ipz81cl) gt.b(index)).e(), j2cs.ipz81k.b(((ipz81cl) gt.b(index)).l()), writer, ((ipz81cl) gt.b(index)).p(), ((ipz81cl) gt.b(index)).d(), ((ipz81cl) gt.c(index)).q(), ((ipz81cl) gt.c(index)).k());
-                ((ipz81cl) gt.c(index)).b(entry.k());
+                if (entry != null) ((ipz81cl) gt.c(index)).b(entry.k());
                 // Sizes are copied back and f(index) is called only when the entry was fully
                 // written, not aborted.
                 if (!(go)) {
