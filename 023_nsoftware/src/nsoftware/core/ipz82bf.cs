@@ -95,6 +95,7 @@ base.d = false;
 while (g()) {
 e();
 f();
+if (reader == null) break;
 }
 try {
  if (reader != null) {
@@ -115,6 +116,7 @@ this.km = 0;
 } else {
 this.km = 1;
 if (reader != null) reader.b2();
+reader = null;
 }
 }
 protected internal override void bg() {
