@@ -631,6 +631,7 @@ namespace nsoftware.core
 
 
 				int padding = 0;
+				long written = 0;
 				
 
 				while ((read = source.a0(buffer, 0, ipz82b4.j)) != -1 && !base.d)
@@ -649,7 +650,8 @@ namespace nsoftware.core
 						// Tracks the padding needed after the data written so far to reach the
 						// next 512-byte boundary; a result of 512 means the data already ended on
 						// a boundary.
-						padding = 512 - (padding + read) % 512;
+						written += read;
+						padding = (int) (512 - written % 512);
 						output.b5(buffer, 0, read);
 					}
 
@@ -912,8 +914,13 @@ namespace nsoftware.core
 				
 				
 				if (y(fileName))
-				
+				{
+					oe.a(new byte [extraNullBytes]);
+					f();
+					km = 0;
+					bd();
 					return ;
+				}
 				
 
 
@@ -1051,7 +1058,7 @@ namespace nsoftware.core
 
 
 
-				if (extraNullBytes > 0)
+				if (extraNullBytes > 0 && output != null)
 				
 				{
 					byte[] nulls = new byte [extraNullBytes] ;
