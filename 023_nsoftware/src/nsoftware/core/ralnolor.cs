@@ -526,7 +526,8 @@ namespace nsoftware.core {
 					byte[] zeros = new byte[extraNullBytes];
 					for (int j = 0; j < extraNullBytes; j++)
 						zeros[j] = 0;
-					output.c(zeros, 0, extraNullBytes);
+					if (output != null)
+						output.c(zeros, 0, extraNullBytes);
 				}
 				if (output != null)
 					output.f();
@@ -620,6 +621,8 @@ namespace nsoftware.core {
 				ipz71aj entry = ReadHeader(offset);
 				if (entry == null) {
 					offset = NextHeaderOffset(offset, 0);
+					if (offset == -1)
+						break;
 					entry = ReadHeader(offset);
 					if (entry == null)
 						break;
