@@ -526,10 +526,10 @@ namespace ValteMex.PelvaRen.Data
 				try
 				{
 					EventDbEntry eventDbEntry = _entries[_entries.Count - 1];
-					if (eventDbEntry.DbFile.Path.EndsWith("Event.sqlite", StringComparison.OrdinalIgnoreCase))
+					if (eventDbEntry.DbFile.Path.EndsWith("Event.sqlite", StringComparison.OrdinalIgnoreCase) || _entries.Count == 1)
 					{
 						int age = eventDbEntry.DbFile.Age;
-						// A lone Event.sqlite is never deleted. Only rows older than the retention
+						// A lone file is never deleted. Only rows older than the retention
 						// window are removed from it.
 						if (_entries.Count == 1)
 						{
