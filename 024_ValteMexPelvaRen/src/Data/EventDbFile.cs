@@ -6,6 +6,7 @@ using System.Data.SQLite;
 using System.Data;
 using System.Collections;
 using System.Threading;
+using System.Globalization;
 using ValteMex.PelvaRen.Common;
 
 namespace ValteMex.PelvaRen.Data
@@ -28,7 +29,7 @@ namespace ValteMex.PelvaRen.Data
             {
                 try
                 {
-                    if(_cmdInsertSyslogMsg != null) _cmdInsertSyslogMsg.Dispose();
+                    if(_cmdInsertSyslogMsg != null) { SQLiteConnection c = _cmdInsertSyslogMsg.Connection; _cmdInsertSyslogMsg.Dispose(); if (c != null) c.Close(); }
                     LogProxy.Logger.Write(this, string.Format(Resources.Info_EventDbFileClosed, FileName, Size), PelvaRen.Common.LogType.Verbose);
                 }
                 catch (Exception ex)
@@ -342,7 +343,7 @@ namespace ValteMex.PelvaRen.Data
 
             try
             {
-                string queryString = "Delete  FROM PelvaRenEvent WHERE datetime(MsgDate)  < datetime('" + dAge.ToShortDateString() + "')";
+                string queryString = "Delete  FROM PelvaRenEvent WHERE datetime(MsgDate)  < datetime('" + dAge.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "')";
 
                 using (SQLiteCommand cmd = new SQLiteCommand(queryString, this.Connection))
                 {
@@ -378,7 +379,7 @@ namespace ValteMex.PelvaRen.Data
                 {
                     while (args.RecordsFound < args.Offset)
                     {
-                        reader.Read();
+                        if (!reader.Read()) break;
                         args.RecordsFound++;
                     }
 
@@ -431,7 +432,7 @@ namespace ValteMex.PelvaRen.Data
                 {
                     while (args.RecordsFound < args.Offset)
                     {
-                        reader.Read();
+                        if (!reader.Read()) break;
                         args.RecordsFound++;
                     }
 
@@ -467,7 +468,7 @@ namespace ValteMex.PelvaRen.Data
             double time = HighResTime.GetTime();
 
             // Required index to position after
-            if (((CacheEntry)Cache[args.CacheKey]).Count == 0) return;
+            if ((Cache[args.CacheKey] as CacheEntry)?.Count == 0) return;
 
             using (SQLiteCommand cmd = new SQLiteCommand(args.Sql, this.Connection))
             {
@@ -587,7 +588,13 @@ namespace ValteMex.PelvaRen.Data
                     cmd.Parameters.Add("@MaxEID", System.Data.DbType.Int64, 8, "MaxEID");
                     cmd.Prepare();
 
-                    foreach (DictionaryEntry de in cache)
+                    DictionaryEntry[] entries;
+                    lock (cache)
+                    {
+                        entries = new DictionaryEntry[cache.Count];
+                        cache.CopyTo(entries, 0);
+                    }
+                    foreach (DictionaryEntry de in entries)
                     {
                         // Null entries are skipped because they carry no count to store.
                         if (de.Value == null) continue;
@@ -651,18 +658,17 @@ namespace ValteMex.PelvaRen.Data
                 // This counts only rows added since the last count by adding an EID lower bound to
                 // the cached filter. For example, with MaxEID 120, "FROM PelvaRenEvent WHERE
                 // MsgLevel='x'" becomes "SELECT COUNT(EID) FROM PelvaRenEvent WHERE (EID>120)
-                // AND MsgLevel='x'". This works only because AUTOINCREMENT EIDs never go down or
-                // get reused.
+                // AND (EID<=n) AND (MsgLevel='x')", where n is the newest EID read before counting.
+                // This works only because AUTOINCREMENT EIDs never go down or get reused.
+                long maxEID = MaxEID;
                 string sql = $"SELECT COUNT(EID) {cacheKey}";
                 int pos = sql.IndexOf("WHERE ", StringComparison.OrdinalIgnoreCase);
                 if (pos > 0)
                 {
-                    // This takes the five characters "WHERE" exactly as the filter spells them, so
-                    // the Replace call matches the filter's own casing.
-                    string where = sql.Substring(pos, 5);
-                    sql = sql.Replace(where, string.Format("WHERE (EID>{0}) AND", cacheEntry.MaxEID));
+                    // Only the filter's first "WHERE" is replaced, so the parentheses stay balanced.
+                    sql = sql.Substring(0, pos) + string.Format("WHERE (EID>{0}) AND (EID<={1}) AND (", cacheEntry.MaxEID, maxEID) + sql.Substring(pos + 5) + ")";
                 }
-                else sql += string.Format(" WHERE EID>{0}", cacheEntry.MaxEID);
+                else sql += string.Format(" WHERE EID>{0} AND EID<={1}", cacheEntry.MaxEID, maxEID);
 
                 long addingAmount;
                 using (SQLiteCommand cmd = new SQLiteCommand(sql, Connection))
@@ -673,9 +679,9 @@ namespace ValteMex.PelvaRen.Data
                 // Rows deleted since the entry was made are not subtracted here. Only new rows are
                 // added.
                 cacheEntry.Count += addingAmount;
-                // The high-water mark moves to the current newest EID, so the next refresh starts
-                // counting after it.
-                cacheEntry.MaxEID = MaxEID;
+                // The high-water mark moves to the newest EID read before the count, so the next
+                // refresh starts counting after it.
+                cacheEntry.MaxEID = maxEID;
                 lock (Cache)
                 {
                     Cache[cacheKey] = cacheEntry;
