@@ -109,7 +109,12 @@ namespace ValteMex.PelvaRen.Data
           Invoke(new ThreadStart(DoDispose), null);
           return;
         }
+
+        DoDispose();
+        return;
       }
+
+      base.Dispose(false);
     }
 
     private void DoDispose()
@@ -168,7 +173,10 @@ namespace ValteMex.PelvaRen.Data
       {
         // The fields are cleared in finally even when teardown throws, so WriteEvent and the timer
         // handlers see a null timer and return early.
-        _instance = null;
+        if (_instance == this)
+        {
+          _instance = null;
+        }
         _writeCacheTimer = null;
         _maintenanceTimer = null;
         _maintenanceImmediateTimer = null;
