@@ -394,6 +394,11 @@ namespace ValteMex.PelvaRen.Data
     internal void Query(IDictionary<String, Object> queryObj)
     {
       QueryProcessor.PreparQueryObject(this, queryObj);
+      // A query object that failed preparation is already completed and signalled.
+      if (!queryObj.ContainsKey("WaitHandle"))
+      {
+        return;
+      }
 
       lock (_queue)
       {

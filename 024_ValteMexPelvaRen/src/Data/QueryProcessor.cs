@@ -697,6 +697,12 @@ namespace ValteMex.PelvaRen.Data
             catch (Exception ex)
             {
                 LogProxy.Logger.Write(sender, ex, LogType.Error);
+                queryObj["Status"] = "Failed";
+                if (!queryObj.ContainsKey("Errrors"))
+                    queryObj["Errrors"] = new List<Exception>();
+                ((List<Exception>)queryObj["Errrors"]).Add(ex);
+                if (!queryObj.ContainsKey("QueryTime"))
+                    queryObj["QueryTime"] = HighResTime.GetTime();
                 PostProcessQueryObject(sender, queryObj);
                 SignalQueryObj(sender, queryObj);
             }
