@@ -121,7 +121,14 @@ namespace SelveLix.Console
 		/// </summary>
 		private void FillDBInformation()
 		{
-			string dbPath = Path.Combine(txt_LocalLogFolder.Text, "ta.sdf");
+			string dbPath = null;
+			try
+			{
+				dbPath = Path.Combine(txt_LocalLogFolder.Text, "ta.sdf");
+			}
+			catch (ArgumentException)
+			{
+			}
 
 			if (File.Exists(dbPath))
 			{
