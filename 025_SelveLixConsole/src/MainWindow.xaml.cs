@@ -90,11 +90,15 @@ namespace SelveLix.Console
 		private void btn_TestServer_Click(object sender, RoutedEventArgs e)
 		{
 			// Field values are read here on the UI thread because the worker thread cannot touch
-			// WPF controls. Text that does not parse throws from the click handler before any
-			// dialog opens.
-			double low = double.Parse(this.txt_LocalLowAlarm.Text);
-			double high = double.Parse(this.txt_LocalHighAlarm.Text);
-			int port = int.Parse(this.txt_LocalSMTPPort.Text);
+			// WPF controls. Text that does not parse shows an error before any send is
+			// attempted.
+			double low, high;
+			int port;
+			if (!double.TryParse(this.txt_LocalLowAlarm.Text, out low) || !double.TryParse(this.txt_LocalHighAlarm.Text, out high) || !int.TryParse(this.txt_LocalSMTPPort.Text, out port))
+			{
+				DisplayApplicationModal("Error", "Check your alarm and SMTP port settings.", string.Empty, true, true);
+				return;
+			}
 			bool isSecure = this.check_EnableSSL.IsChecked.Value;
 			string emailfrom = this.txt_LocalEmailFrom.Text;
 			string emailto = this.txt_LocalEmailTo.Text;
@@ -298,7 +302,17 @@ namespace SelveLix.Console
 
 			using (var client = new WebClient())
 			{
-				var responseBytes = client.UploadValues(url, nvc);
+				byte[] responseBytes;
+				try
+				{
+					responseBytes = client.UploadValues(url, nvc);
+				}
+				catch (WebException ex)
+				{
+					ExceptionHandler.Write(ex.ToString());
+					DisplayApplicationModal("Error", "Device could not be associated with Sensor Cloud.  See error.log for more details", ex.ToString(), true, true);
+					return;
+				}
 				var responseString = System.Text.Encoding.ASCII.GetString(responseBytes);
 				// The reply is read as ASCII and the code is taken from the first <response>
 				// element, ignoring case. Only "100" is treated as success.
