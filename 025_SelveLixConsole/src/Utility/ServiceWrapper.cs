@@ -30,6 +30,7 @@ namespace SelveLix.Console.Utility
                 bool? isRunning = null;
                 try
                 {
+                    _sc.Refresh();
                     isRunning = (_sc.Status == ServiceControllerStatus.Running) ? true : false;
                 }
                 catch { }
@@ -46,6 +47,7 @@ namespace SelveLix.Console.Utility
 
             // Only Stopped and Running are flipped; any pending or paused state leaves the service
             // alone and returns at once.
+            this._sc.Refresh();
             switch (this._sc.Status)
             {
                 case ServiceControllerStatus.Stopped:
