@@ -7,8 +7,16 @@ namespace SelveLix.Console.Validation
 	{
 		protected override bool IsInRange(object value)
 		{
-			// Both bounds are inclusive; null converts to 0, and text that is not a number throws.
-			int test = Convert.ToInt32(value);
+			// Both bounds are inclusive; null converts to 0, and text that is not a number is out of range.
+			int test;
+			try
+			{
+				test = Convert.ToInt32(value);
+			}
+			catch (FormatException)
+			{
+				return false;
+			}
 			return MinimumRange <= test && test <= MaximumRange;
 		}
 	}
