@@ -98,7 +98,7 @@ namespace SelveLix.Console
 
         public event NewVersionEventHandler NewVersionAvailable;
 
-        private const string URL = "http://updates.example/usb/downloads/versioning.xml";
+        private const string URL = "https://updates.example/usb/downloads/versioning.xml";
 
         private string _appVersion;
     }
