@@ -29,7 +29,7 @@ namespace SelveLix.Sensors.Temperature
             {
                 bool alarmIsOn = value;
                 // Switching off resets both times to DateTime.MinValue, so MinutesElapsed reads 0.
-                if (_alarmOn == true && alarmIsOn == false)
+                if (alarmIsOn == false)
                 {
                     _originalAlarmTime = DateTime.MinValue;
                     _currentAlarmTime = DateTime.MinValue;
@@ -47,7 +47,7 @@ namespace SelveLix.Sensors.Temperature
                         }
                     }
 
-                    // Every assignment other than on-to-off moves the current time to now. Elapsed
+                    // Every assignment of true moves the current time to now. Elapsed
                     // time therefore grows only when On is set again.
                     _currentAlarmTime = now;
                 }
