@@ -80,7 +80,7 @@ namespace SelveLix.Sensors.Temperature
             if (temperatures.Count() <= MaxCount)
             {
                 return temperatures
-                .ToDictionary(k => new DateTime(k.Key.Year, k.Key.Month, k.Key.Day, k.Key.Hour, k.Key.Minute == 60 ? 0 : k.Key.Minute, 0),
+                .ToDictionary(k => new DateTime(k.Key.Year, k.Key.Month, k.Key.Day, k.Key.Hour, 0, 0).AddMinutes(k.Key.Minute),
                               v => v.AverageTemperature);
             }
             return null;
