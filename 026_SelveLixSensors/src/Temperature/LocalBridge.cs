@@ -17,7 +17,9 @@ namespace SelveLix.Sensors.Temperature
 
         public TemperatureStatus GetMostRecent()
         {
-            // Needs at least one reading first, since Global.Data is null until then.
+            // Global.Data is null until the first reading arrives.
+            if (Global.Data == null)
+                return new TemperatureStatus();
             return new TemperatureStatus()
             {
                 Port = Global.Data.Reading.Port,
