@@ -33,17 +33,19 @@ namespace SelveLix.Sensors.Temperature
             try
             {
                 // A fresh runspace per reading, so no script state carries between runs.
-                Runspace runspace = RunspaceFactory.CreateRunspace();
-                runspace.Open();
+                using (Runspace runspace = RunspaceFactory.CreateRunspace())
+                {
+                    runspace.Open();
 
-                // in order for the script to use the data.
-                runspace.SessionStateProxy.SetVariable("Alert", scriptData);
+                    // in order for the script to use the data.
+                    runspace.SessionStateProxy.SetVariable("Alert", scriptData);
 
-                Pipeline pipeline = runspace.CreatePipeline();
-                pipeline.Commands.AddScript(scriptText);
-                pipeline.Invoke();
-                
-                runspace.Close();
+                    Pipeline pipeline = runspace.CreatePipeline();
+                    pipeline.Commands.AddScript(scriptText);
+                    pipeline.Invoke();
+                    
+                    runspace.Close();
+                }
             }
             catch(Exception e)
             {
