@@ -88,9 +88,9 @@ namespace BRINELIN.CosyTrack.MiniCertCheck
         private void CertVal_OnNotification(object sender, CertificateValidatorNotificationEventArgs e)
         {
             lstVerlauf.Items.Add(e.EventID + ", " + e.EventParam);
-            // Validate blocks the UI thread, so this pumps pending messages and lets the progress
-            // log repaint during a long chain or revocation check.
-            Application.DoEvents();
+            // Validate blocks the UI thread, so this repaints the progress log during a long
+            // chain or revocation check.
+            lstVerlauf.Refresh();
         }
 
         private void btnAddTrusted_Click(object sender, EventArgs e)
