@@ -753,13 +753,12 @@ namespace nsoftware.IPWorksEncrypt {
 		}
 
 		/// <summary>
-		/// Only EngineException is rewrapped. Anything else from the cast or the engine propagates
-		/// unchanged.
+		/// Only EngineException is rewrapped. Anything else from the engine propagates unchanged.
 		/// </summary>
 		public void SetInputStream(System.IO.Stream inputStream) {
 			RTKCheck();
 			try {
-				obj.AK((XmlEncryption.StreamAdapter)inputStream);
+				obj.AK(inputStream == null ? null : new XmlEncryption.StreamAdapter(inputStream));
 			}
 			catch	(XmlEncryption.EngineException isc2) {	
 				throw new IPWorksEncryptException(isc2, "DSA");
