@@ -796,9 +796,8 @@ namespace nsoftware.IPWorksEncrypt {
     public void SetInputStream(System.IO.Stream inputStream) {
 		RTKCheck();
       try {
-        // An explicit cast is applied to the Stream; it compiles only through a conversion defined
-        // on StreamAdapter, and any failure outside EngineException is not wrapped.
-        obj.SetInputStream((StreamAdapter)inputStream);
+        // The Stream is wrapped in a StreamAdapter; any failure outside EngineException is not wrapped.
+        obj.SetInputStream(inputStream == null ? null : new StreamAdapter(inputStream));
       } catch (EngineException ex) {
         throw new IPWorksEncryptException(ex, "JWE");
       }
@@ -811,7 +810,7 @@ namespace nsoftware.IPWorksEncrypt {
     public void SetOutputStream(System.IO.Stream outputStream) {
 		RTKCheck();
       try {
-        obj.SetOutputStream((StreamAdapter)outputStream);
+        obj.SetOutputStream(outputStream == null ? null : new StreamAdapter(outputStream));
       } catch (EngineException ex) {
         throw new IPWorksEncryptException(ex, "JWE");
       }
