@@ -656,7 +656,7 @@ namespace nsoftware.IPWorksEncrypt {
     public void SetInputStream(System.IO.Stream inputStream) {
       RTKCheck();
       // The stream is handed to the engine as a StreamAdapter.
-      try { obj.SetInputStream((StreamAdapter)inputStream); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); }
+      try { obj.SetInputStream(inputStream == null ? null : new StreamAdapter(inputStream)); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); }
     }
 
     /// <summary>
@@ -668,7 +668,7 @@ namespace nsoftware.IPWorksEncrypt {
     /// </remarks>
     public void SetOutputStream(System.IO.Stream outputStream) {
       RTKCheck();
-      try { obj.SetOutputStream((StreamAdapter)outputStream); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); }
+      try { obj.SetOutputStream(outputStream == null ? null : new StreamAdapter(outputStream)); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); }
     }
 
     /// <summary>
