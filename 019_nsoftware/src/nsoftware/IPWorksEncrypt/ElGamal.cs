@@ -641,7 +641,7 @@ namespace nsoftware.IPWorksEncrypt {
     public void SetInputStream(Stream inputStream) {
       RTKCheck();
       try {
-        obj.SetInputStream((XmlEncryption.StreamAdapter)(inputStream));
+        obj.SetInputStream(inputStream == null ? null : new XmlEncryption.StreamAdapter(inputStream));
       }
       catch(XmlEncryption.EngineException e) {
         throw new IPWorksEncryptException(e, "ElGamal");
