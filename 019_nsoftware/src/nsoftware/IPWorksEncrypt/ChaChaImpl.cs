@@ -1011,7 +1011,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public void SetInputStream(Stream inputStream) {
       RTKCheck();
 			try {
-				this.obj.SetInputStream((XmlEncryption.StreamAdapter)inputStream);
+				this.obj.SetInputStream(inputStream == null ? null : new XmlEncryption.StreamAdapter(inputStream));
 			}
 			catch(XmlEncryption.EngineException e) {
 				throw new IPWorksEncryptException(e, "ChaCha");
@@ -1029,7 +1029,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public void SetOutputStream(Stream outputStream) {
       RTKCheck();
 			try {
-				this.obj.SetOutputStream((XmlEncryption.StreamAdapter)outputStream);
+				this.obj.SetOutputStream(outputStream == null ? null : new XmlEncryption.StreamAdapter(outputStream));
 			}
 			catch(XmlEncryption.EngineException e) {
 				throw new IPWorksEncryptException(e, "ChaCha");
