@@ -734,7 +734,7 @@ public void SetInputStream(Stream inputStream) {
 	RTKCheck();
 	try	
 	{
-		obj.SetInputStream((StreamAdapter) inputStream);
+		obj.SetInputStream(inputStream == null ? null : new StreamAdapter(inputStream));
 	}
 	catch(EngineException ex)
 	{
@@ -749,7 +749,7 @@ public void SetOutputStream(Stream outputStream) {
 	RTKCheck();
 	try	
 	{
-		obj.SetOutputStream((StreamAdapter) outputStream);
+		obj.SetOutputStream(outputStream == null ? null : new StreamAdapter(outputStream));
 	}
 	catch(EngineException ex)
 	{
