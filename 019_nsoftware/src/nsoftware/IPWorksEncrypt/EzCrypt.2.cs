@@ -1323,9 +1323,8 @@ namespace nsoftware.IPWorksEncrypt {
 			RTKCheck();
 			try {
 
-				// The engine accepts only StreamAdapter. An exception from this cast is not an
-				// EngineException, so it reaches the caller unwrapped.
-				obj.SetInputStream( (StreamAdapter) inputStream );
+				// The engine accepts only StreamAdapter, so the Stream is wrapped in one.
+				obj.SetInputStream( inputStream == null ? null : new StreamAdapter(inputStream) );
 
 			}
 			catch(EngineException e) {
@@ -1340,7 +1339,7 @@ namespace nsoftware.IPWorksEncrypt {
 			RTKCheck();
 			try {
 
-				obj.SetOutputStream( (StreamAdapter) outputStream );
+				obj.SetOutputStream( outputStream == null ? null : new StreamAdapter(outputStream) );
 
 			}
 			catch(EngineException e) {
