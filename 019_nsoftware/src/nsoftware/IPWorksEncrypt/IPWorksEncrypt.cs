@@ -768,16 +768,14 @@ namespace nsoftware.IPWorksEncrypt {
 		public void SetInputStream(System.IO.Stream inputStream) {
 		RTKCheck();
 		try {
-			 // The stream is cast to the engine's adapter type. A stream that does not convert to
-			 // it throws InvalidCastException here, and that exception is not wrapped in
-			 // IPWorksEncryptException.
-			 obj.CBSetInputStream((XmlEncryption.StreamAdapter)inputStream); }
+			 // The stream is wrapped in the engine's adapter type.
+			 obj.CBSetInputStream(inputStream == null ? null : new XmlEncryption.StreamAdapter(inputStream)); }
 		catch(XmlEncryption.EngineException e) { throw new IPWorksEncryptException(e, "CAST"); }
 		}
 		public void SetOutputStream(System.IO.Stream outputStream) {
 		RTKCheck();
 		try {
-			 obj.CBSetOutputStream((XmlEncryption.StreamAdapter)outputStream); }
+			 obj.CBSetOutputStream(outputStream == null ? null : new XmlEncryption.StreamAdapter(outputStream)); }
 		catch(XmlEncryption.EngineException e) { throw new IPWorksEncryptException(e, "CAST"); }
 		}
 
