@@ -977,7 +977,7 @@ public class OSDP : System.ComponentModel.Component, XmlEncryption.IStreamEvents
 
     try
     {
-      this.obj.SetInputStream((StreamAdapter)inputStream);
+      this.obj.SetInputStream(inputStream == null ? null : new StreamAdapter(inputStream));
     }
     catch (EngineException ex)
     {
@@ -992,7 +992,7 @@ public class OSDP : System.ComponentModel.Component, XmlEncryption.IStreamEvents
 
     try
     {
-      this.obj.SetOutputStream((StreamAdapter)outputStream);
+      this.obj.SetOutputStream(outputStream == null ? null : new StreamAdapter(outputStream));
     }
     catch (EngineException ex)
     {
