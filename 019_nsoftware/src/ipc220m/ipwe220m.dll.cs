@@ -390,7 +390,7 @@ namespace ipc220m {
                 if(os != null) {
                     os.xV(data2);
                 }
-                if(gol) {
+                if(!useGzip && !useBzip2 && gol) {
                     v(data2, data2.Length, goo, gom);
                 }
             }else{
@@ -507,7 +507,7 @@ namespace ipc220m {
                 if(os != null) {
                     os.xV(data2);
                 }
-                if(gol) {
+                if(!useGzip && !useBzip2 && gol) {
                     v(data2, data2.Length, goo, gom);
                 }
             }else{
