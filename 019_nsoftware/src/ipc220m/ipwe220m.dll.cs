@@ -671,6 +671,8 @@ namespace ipc220m {
                 await Mq();
             } catch(IOException ioe) {
                 t(ioe);
+            } finally {
+                if(base.E != 1) base.E = 0;
             }
         }
 
