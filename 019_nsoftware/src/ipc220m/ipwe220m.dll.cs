@@ -1101,8 +1101,13 @@ namespace ipc220m {
                 byte[] DataHeader = BuildHeader(file);
 
                 long headerPos = gsn.S();
-                // Walks back from the end to the last nonzero byte, skipping the old
-                // end-of-archive zeros. The post-decrement leaves headerPos on that byte.
+                // The last data byte of the last stored entry is taken from its header, so data
+                // blocks of zeros are kept. Without entries, walks back from the end to the last
+                // nonzero byte, skipping the old end-of-archive zeros.
+                if(gso != null && gso.Count > 0) {
+                    WWB last = (WWB)gso[gso.Count - 1];
+                    headerPos = last.v + last.f - 1;
+                } else
                 while(headerPos-- >= 0) {
                     gsn.o(headerPos);
                     if(gsn.K() != 0) break;
