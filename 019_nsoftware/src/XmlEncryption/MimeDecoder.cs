@@ -48,15 +48,13 @@ internal sealed class SmimeMessageEncoder: BaseEncoder {
     {
         param = param.ToUpper(CultureInfo.InvariantCulture);
         encryptionAlgorithm = StringUtils.NormalizeAlgorithmName(param);
-        // The RC2 OID appears in three branches, so a bare RC2 OID always matches here and gives
-        // 40. Only the name forms can reach 64 or 128.
-        if (encryptionAlgorithm.Equals("RC2CBC40") || encryptionAlgorithm.Equals("1.2.840.113549.3.2")) {
+        if (encryptionAlgorithm.Equals("RC2CBC40")) {
             keyLength = 40;
         }
-        else if (encryptionAlgorithm.Equals("RC2CBC64") || encryptionAlgorithm.Equals("1.2.840.113549.3.2")) {
+        else if (encryptionAlgorithm.Equals("RC2CBC64")) {
             keyLength = 64;
         }
-        else if (encryptionAlgorithm.Equals("RC2CBC128") || encryptionAlgorithm.Equals("1.2.840.113549.3.2")) {
+        else if (encryptionAlgorithm.Equals("RC2CBC128")) {
             keyLength = 128;
         }
         else if (encryptionAlgorithm.Equals("AESCBC128") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.2")) {
