@@ -179,7 +179,16 @@ namespace ipc220B
       lock(l)
       {
         if (value >= meg.Length)
-          meg = new byte[value + 1];
+        {
+          int count = x(S, -mei);
+          int scan = x(j, -mei);
+          byte[] grown = new byte[value + 1];
+          d(grown, count);
+          meg = grown;
+          mei = 0;
+          j = scan;
+          S = count;
+        }
         maxLineLength = value;
         if (t)
         {
