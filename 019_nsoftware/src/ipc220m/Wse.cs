@@ -48,8 +48,7 @@ namespace ipc220m
                     if (this.l.io("GET "))
                     {
                         // Forwards only when the buffer holds more than five characters and a
-                        // space follows the path; otherwise it returns without clearing the
-                        // buffer.
+                        // space follows the path; otherwise it clears the buffer and returns.
                         if (this.l.F() > 5 && this.l.W(" ", 5) >= 0)
                         {
                             // Keeps the text from index 4, just past "GET ", up to the first
@@ -58,7 +57,10 @@ namespace ipc220m
                             t.H(connectionId, this.l.Y());
                         }
                         else
+                        {
+                            this.l.S();
                             return;
+                        }
                     }
                     this.l.S();
                 }
