@@ -17,7 +17,7 @@ namespace XmlEncryption
 						waitingHTTPChunk.d(4, waitingHTTPChunk.Ah(" "));
 						server.SendMessage(jou, waitingHTTPChunk.c(), "");
 					}
-					else {return;}
+					else {waitingHTTPChunk.G(); return;}
 				}
 				if (waitingHTTPChunk.AN("Content-Length:")) {
 					waitingHTTPChunk.Aj(16);
