@@ -523,6 +523,9 @@ namespace ipc220m {
       }
       
       if (isDir & recursive) {
+        // A directory is walked once; a link back to a parent finds it marked and stops.
+        if (fileList.Contains(AppendSeparator(fullCanonPath))) return;
+        fileList.Add(AppendSeparator(fullCanonPath));
         WJA dir = toAdd.X();
         
         //obtain objs in dir
