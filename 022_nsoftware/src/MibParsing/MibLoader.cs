@@ -2173,7 +2173,7 @@ namespace MibParsing
                             }
                             if (tok != 59)
                                 continue;
-                            mibNameBuf.Append(localBuf);
+                            mibNameBuf = new TextBuffer().Append(localBuf.ToText());
                             break;
                         case -2:
                             throw new SnmpException(1003, FormatError("Error in mib \"" + tokBuf.ToText() + "\"", pd));
