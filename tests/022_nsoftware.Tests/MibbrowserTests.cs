@@ -76,4 +76,44 @@ END
         var ex = Assert.ThrowsAny<Exception>(() => engine.SelectNode("noSuchNode"));
         Assert.Equal(1003, ((MibParsing.SnmpException)ex).D());
     }
+    static string WriteText(string text)
+    {
+        string path = Path.Combine(Path.GetTempPath(), "TEST-MIB-" + Guid.NewGuid().ToString("N") + ".mib");
+        File.WriteAllText(path, text);
+        return path;
+    }
+
+    [Fact]
+    public void MibEndingInsideIndexListIsAnError()
+    {
+        string path = WriteText(Mib.Substring(0, Mib.IndexOf("testCount OBJECT-TYPE")) +
+            "testEntry OBJECT-TYPE\n    SYNTAX      TestEntry\n    MAX-ACCESS  not-accessible\n    STATUS      current\n    DESCRIPTION \"\"\n    INDEX { testName\n");
+        var engine = EngineOf(new Mibbrowser());
+        var load = System.Threading.Tasks.Task.Run(() => engine.LoadMib(path));
+        Assert.True(System.Threading.Tasks.Task.WhenAny(load, System.Threading.Tasks.Task.Delay(10000)).Result == load, "load did not end");
+        Assert.Equal(1002, ((MibParsing.SnmpException)load.Exception.InnerException).D());
+    }
+
+    [Fact]
+    public void SecondModuleInOneFileKeepsItsName()
+    {
+        string path = WriteText(Mib + "\nSECOND-MIB DEFINITIONS ::= BEGIN\nsecondRoot OBJECT IDENTIFIER ::= { enterprises 99998 }\nEND\n");
+        var browser = new Mibbrowser();
+        var nodes = new List<string>();
+        browser.OnMibNode += (s, e) => nodes.Add(e.NodeLabel + " " + e.NodeModuleName);
+        var engine = EngineOf(browser);
+        engine.LoadMib(path);
+        engine.SelectNode("enterprises");
+        engine.ReportNodes();
+        Assert.Contains("secondRoot SECOND-MIB", nodes);
+    }
+
+    [Fact]
+    public void UnplacedNodeKeepsSameNamedNodeOfLaterMib()
+    {
+        var engine = EngineOf(new Mibbrowser());
+        engine.LoadMib(WriteText("OTHER-MIB DEFINITIONS ::= BEGIN\ntestRoot OBJECT IDENTIFIER ::= { unknownParent 7 }\nEND\n"));
+        engine.LoadMib(MibPath);
+        engine.SelectNode("testRoot");
+    }
 }
