@@ -2207,7 +2207,7 @@ namespace nsoftware.core
 							}
 							if (tok != TokLabel)
 								continue;
-							typeLabel.a(label);
+							typeLabel = new nsoftware.core.j2cs.ipn80d().a(label.a());
 							break;
 						
 						case TokEnd: 
