@@ -312,6 +312,7 @@ namespace nsoftware.core
                                             length)));
                                     builder.b(extra, 0, c(extra));
                                     p = builder.c();
+                                    length = p.Length;
                                 } 
 
                             }
