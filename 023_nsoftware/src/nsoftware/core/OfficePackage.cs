@@ -413,15 +413,14 @@ internal class OfficePackage : ipz82dc, ipz82bs, ipz82ax {
         else return "";
     }
     /// <summary>
-    /// Returns "" when there is no slash past index 0, so a name with no directory yields ".rels"
-    /// as its relationship file.
+    /// Returns the part after the last slash, or the whole name when it has no slash.
     /// </summary>
     private String GetFileName(String path) { 
         int slash = path.LastIndexOf('/');
-        if (slash > 0) {
+        if (slash >= 0) {
             return ipz82be.a(path, slash + 1, path.Length);
         }
-        else return "";
+        else return path;
     }
     public  void b(int code, String[] values) { 
     }
