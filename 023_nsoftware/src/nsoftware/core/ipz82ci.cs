@@ -688,6 +688,11 @@ namespace nsoftware.core
 			{
 				a(exception);
 			}
+			finally
+			{
+				if (km != 1)
+					km = 0;
+			}
 		}
 
 		public void o(string pattern)
