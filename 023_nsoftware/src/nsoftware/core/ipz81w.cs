@@ -497,6 +497,9 @@ namespace nsoftware.core {
             catch (IOException ex) {
                 base.a((Exception) ex);
             }
+            finally {
+                if (gm!=1) gm=0;
+            }
         }
 
         public void k( string pattern ) {
