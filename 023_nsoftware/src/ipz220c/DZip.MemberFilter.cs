@@ -874,6 +874,11 @@ namespace ipz220c
 			{
 				H(ioe);
 			}
+			finally
+			{
+				if (ecd != 1)
+					ecd = 0;
+			}
 		}
 
 		public void oR(String spn)
