@@ -471,6 +471,11 @@ namespace ipz220c{
 			{
 				this.H(IOe);
 			}
+			finally
+			{
+				if (ecd != 1)
+					ecd = 0;
+			}
 		}
 
 		// Updates the archived files matching the pattern.
