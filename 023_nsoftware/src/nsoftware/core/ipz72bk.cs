@@ -325,6 +325,7 @@ internal class ipz72bk : ipz72ap, ipz72v
 			{
 			}
 			
+			gzipReader = null;
 			a(ioException);
 		}
 		finally
