@@ -43,7 +43,7 @@ namespace nsoftware.core
 		public int bitsAvailable()
 		{
 			int bytesRead = byteCount - bitPosition / 8;
-			return bytesRead * 8 + bitPosition % 8;
+			return bytesRead * 8 - bitPosition % 8;
 		}
 
 		public int readCode(int codeSize)
