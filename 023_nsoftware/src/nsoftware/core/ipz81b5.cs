@@ -462,7 +462,7 @@ internal class TarArchive : ipz81v, ipz81an, ipz81bw {
       header.d = source.j();
       if (header.d < 0) header.d = 0;
 
-      if (t(sourcePath)) header.c = 0; else header.c = source.b();
+      if (t(sourcePath)) { header.c = 0; header.i = true; } else header.c = source.b();
 
       if (!new nsoftware.core.j2cs.ipz81b(sourcePath).h()) throw new ipz81x(111, "File not found: " + sourcePath);
 
