@@ -467,7 +467,15 @@ internal class TarArchive : ipz81v, ipz81an, ipz81bw {
       if (!new nsoftware.core.j2cs.ipz81b(sourcePath).h()) throw new ipz81x(111, "File not found: " + sourcePath);
 
       byte[] headerBytes = BuildHeader(header);
+      // The header goes just after the last entry's padded data, over any trailing zero blocks.
       long originalLength = tarReader.f();
+      if (headers != null) {
+        originalLength = 0L;
+        if (headers.a() > 0) {
+          ipz81ao last = (ipz81ao) headers.b(headers.a() - 1);
+          originalLength = last.b + (last.c + 511L) / 512L * 512L;
+        }
+      }
       tarReader.a(originalLength);
       tarReader.a(headerBytes);
 
