@@ -452,8 +452,12 @@ namespace nsoftware.core {
 				ef.a(header);
 				if (((ipz71ao)this).m)
 					a(header, header.Length, cw, cu);
-				if (g(sourceFile))
+				if (g(sourceFile)) {
+					m();
+					cp = 0;
+					o();
 					return;
+				}
 				j2cs.ipz71n reader = new j2cs.ipz71n(j2cs.ipz71i.a(sourceFile));
 				byte[] buffer = new byte[cq];
 				int read = 0;
