@@ -447,7 +447,16 @@ namespace nsoftware.core {
 				if (!new j2cs.ipz71p(j2cs.ipz71i.a(sourceFile)).e())
 					throw new ipz71bx(111, j2cs.ipz71i.a(j2cs.ipz71i.a("File not found: "), sourceFile));
 				byte[] header = BuildHeader(entry);
+				// The header goes just after the last entry's padded data, over any trailing zero
+				// blocks.
 				long start = ef.e();
+				if (eg != null) {
+					start = 0;
+					if (eg.a() > 0) {
+						ipz71aj last = (ipz71aj)eg.c(eg.a() - 1);
+						start = last.b + (last.c + 511) / 512 * 512;
+					}
+				}
 				ef.b(start);
 				ef.a(header);
 				if (((ipz71ao)this).m)
