@@ -621,6 +621,7 @@ namespace ipz220c {
 
         if (this.Sr(file)) {
           header.u = 0;
+          header.eeg = true;
         }
         else {
           header.u = source.V();
