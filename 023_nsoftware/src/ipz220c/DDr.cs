@@ -650,6 +650,10 @@ namespace ipz220c {
         I.o(headerBytes);
         if (ecs) N(headerBytes, headerBytes.Length, ecv, ect);
         if (this.Sr(file)) {
+          I.o(new byte[extraNullBytes]);
+          this.k();
+          ecd = 0;
+          Yh();
           return; // it was a folder, we already reserved and wrote the header
         }
         DGX input = new DGX(file);
