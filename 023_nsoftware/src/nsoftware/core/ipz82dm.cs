@@ -876,7 +876,10 @@ namespace nsoftware.core
 				if (header.d < 0)
 					header.d = 0;
 				if (y(fileName))
+				{
 					header.c = 0;
+					header.i = true;
+				}
 				else
 					header.c = source.c();
 				if (!new ipz82f(fileName).i())
