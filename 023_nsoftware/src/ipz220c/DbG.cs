@@ -1133,7 +1133,7 @@ namespace ipz220c
                     else
                     {
                         entry = progress.i(((DVS)sources[i]).r(), ((DVS)sources[i]).y(), ((DVS)sources[i]).n(), ((DVS)sources[i]).B(), ((DVS)sources[i]).cn(), DGD.MZ(((DVS)sources.B(i)).V()), (DbL)writer, ((DVS)sources[i]).P(), ((DVS)sources[i]).f(), ((DVS)sources[i]).s(), ((DVS)sources[i]).i(), ((DVS)sources[i]).x(), ((DVS)sources[i]).cx());
-                        ((DVS)progress.Ya()[i]).V(entry.n());
+                        if (entry != null) ((DVS)progress.Ya()[i]).V(entry.n());
                     }
                     // Other end may have cancelled.
                     if (!progress.A())
