@@ -38,11 +38,12 @@ namespace Archive.Coders {
       if (position == end) {
         return -1;
       }
-      // position only advances in this branch, so with seeking deferred repeated calls never reach
-      // end and rely on the source advancing by itself.
+      // position advances on every call, so with seeking deferred repeated calls still reach end
+      // while the source advances by itself.
       if (!deferSeek) {
-        source.SeekTo(position++);
+        source.SeekTo(position);
       }
+      position++;
       return source.ReadSingle() & 0xFF;
     }
 
@@ -52,8 +53,8 @@ namespace Archive.Coders {
       if (count > end - position) {
         count = (int)(end - position);
         if (count == 0) {
-          // Signals end of window with -1 rather than the 0 expected from System.IO.Stream.Read.
-          return -1;
+          // Signals end of window with 0, as expected from System.IO.Stream.Read.
+          return 0;
         }
       }
       try {
