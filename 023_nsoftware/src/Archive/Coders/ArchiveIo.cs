@@ -752,11 +752,11 @@ namespace Archive.Coders {
                 } else if (3L == info.MethodId) {
                     coder = new FilterCoder(encode, info);
                 } else if (262658L == info.MethodId) {
-                    coder = new DeflateCoder(encode);
+                    coder = new Bzip2Coder(encode);
                 } else if (info.MethodId == 0L) {
                     coder = new CopyCoder();
                 } else if (262408L == info.MethodId) {
-                    coder = new Bzip2Coder(encode);
+                    coder = new DeflateCoder(encode);
                 } else if (116459265L == info.MethodId) {
                     coder = new AesCoder(encode);
                 } else {
