@@ -478,6 +478,7 @@ namespace Archive.Coders
 				_2bA = false;
 			}
 			catch (System.IO.IOException error) {
+				_ZlA = 0;
 				_CE(error);
 			}
 			return;
