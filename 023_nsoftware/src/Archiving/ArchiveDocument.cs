@@ -507,6 +507,7 @@ internal sealed class ArchiveDocument : ArchiveCore, IByteSink
 			bam = false;
 		}
 		catch (IOException e) {
+			bak = 0;
 			X(e);
 		}
 	}
