@@ -1073,6 +1073,7 @@ namespace Archiving{
         bam = false;
       }
       catch (IOException ex) {
+        bak = 0;
         X(ex);
       }
     }
@@ -1124,6 +1125,7 @@ namespace Archiving{
         bam = false;
       }
       catch (IOException ex) {
+        bak = 0;
         X(ex);
       }
     }
