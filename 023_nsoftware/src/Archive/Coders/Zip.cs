@@ -823,11 +823,11 @@ namespace Archive.Coders
 		}
 		void Extract(bool matching, string pattern)
 		{
+			if (_pPA()) {
+				_cJ(125, "Component is busy.");
+			}
 			try {
 				_2bA = false;
-				if (_pPA()) {
-					_cJ(125, "Component is busy.");
-				}
 				if (_ZlA != 1) {
 					ReadDirectory();
 				}
