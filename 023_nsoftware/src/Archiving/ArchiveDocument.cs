@@ -906,10 +906,10 @@ internal sealed class ArchiveDocument : ArchiveCore, IByteSink
 	
 	private async Task UpdateAsync(bool capture, string overridepath) 
 	{
+      if (((IStateGuard) this).M()) M(125, "Component is busy.");
       try {
       	bam = false;
 
-      	if (((IStateGuard) this).M()) M(125, "Component is busy.");
 		if (bak != 1) {
 			await ReloadAsync();
       	}
