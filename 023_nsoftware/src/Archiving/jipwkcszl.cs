@@ -314,6 +314,9 @@ namespace Archiving
         input = new EntryInputStream(inputFileName);
       }
       catch (IOException)  {
+        try {
+          if (emu == null && output != null) output.EH();
+        } catch (IOException) { }
         throw new ArchiveException2(111,"File " + inputFileName + " not found.");
       }
     }
