@@ -550,6 +550,9 @@ namespace Archiving
       output = new FileWriteStream(BaseDirectory + inputFileName);
     }
     catch (IOException) {
+      try {
+        if (mustClose && input != null) input.EH();
+      } catch (IOException) { }
       throw new ArchiveException2(119,"Archive file " + end + " was not found.");
     }
 
