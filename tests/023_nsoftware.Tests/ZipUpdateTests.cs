@@ -56,6 +56,27 @@ public class ZipUpdateTests : IDisposable
         }
     }
 
+    [Fact]
+    public void AppendRefusesAFolderNameThatIsAlreadyThere()
+    {
+        string path = Path.Combine(dir, "append.zip");
+        var zip = new ZipEngine(null, new object());
+        zip.SetFileName(path);
+        zip.AddEntry();
+        ((Archiving.IEntry)zip.GetEntries()[0]).X("docs/");
+        zip.Save();
+
+        var again = new ZipEngine(null, new object());
+        again.SetFileName(path);
+        again.AddEntry();
+        ((Archiving.IEntry)again.GetEntries()[0]).X("docs/");
+        var error = Assert.Throws<Archiving.ArchiveException>(() => again.AppendAsync().GetAwaiter().GetResult());
+        Assert.Equal(133, error.mD());
+
+        using (var archive = ZipFile.OpenRead(path))
+            Assert.Equal(new[] { "docs/" }, archive.Entries.Select(e => e.FullName));
+    }
+
     private static byte[] Read(ZipArchiveEntry entry)
     {
         using (var s = entry.Open())
