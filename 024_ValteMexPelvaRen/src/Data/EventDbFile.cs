@@ -238,7 +238,8 @@ namespace ValteMex.PelvaRen.Data
                 // current newest EID. Later calls only add rows beyond that EID.
                 if (cacheEntry == null)
                 {
-                    using (SQLiteCommand cmd = new SQLiteCommand($"SELECT COUNT(EID) {cacheKey}"))
+                    long maxEID = MaxEID;
+                    using (SQLiteCommand cmd = new SQLiteCommand($"SELECT COUNT(EID) FROM (SELECT EID {cacheKey}) WHERE EID<={maxEID}"))
                     {
                         cmd.Connection = this.Connection;
                         object obj = cmd.ExecuteScalar();
@@ -247,7 +248,7 @@ namespace ValteMex.PelvaRen.Data
 
                     lock (Cache)
                     {
-                        Cache[cacheKey] = new CacheEntry { Count = count, MaxEID = MaxEID };
+                        Cache[cacheKey] = new CacheEntry { Count = count, MaxEID = maxEID };
                     }
                 }
                 else
