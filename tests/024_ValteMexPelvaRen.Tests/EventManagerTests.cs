@@ -81,6 +81,30 @@ namespace ValteMexPelvaRen.Tests
         }
 
         [Fact]
+        public void PageBeyondMatchesCountsOnlyMatches()
+        {
+            var result = Manager.Query(new Dictionary<string, object>
+            {
+                { QueryKey.Sql, "SELECT * FROM PelvaRenEvent WHERE MsgHostname='host2'" }, { QueryKey.QueryType, EventDbQueryType.GetEvents },
+                { QueryKey.RecordOffset, 5 }, { QueryKey.RecordsToReturn, 10 },
+            });
+            Assert.Equal(Definitions.StatusSuccess, result[QueryKey.Status]);
+            Assert.Equal(1L, result[QueryKey.RecordsFound]);
+        }
+
+        [Fact]
+        public void NonSelectQueryFailsAndKeepsProcessorsFree()
+        {
+            for (int i = 0; i < 6; i++)   // more than the five query processors
+            {
+                var bad = GetEvents("PRAGMA user_version");
+                Assert.Equal(Definitions.StatusFailed, bad[QueryKey.Status]);
+                Assert.IsType<ArgumentException>(Assert.Single((List<Exception>)bad[QueryKey.Errors]));
+            }
+            Assert.Equal(Definitions.StatusSuccess, GetEvents("SELECT * FROM PelvaRenEvent")[QueryKey.Status]);
+        }
+
+        [Fact]
         public void QueryOnMissingTableFailsWithSqliteError()
         {
             var result = GetEvents("SELECT * FROM NoSuchTable");
