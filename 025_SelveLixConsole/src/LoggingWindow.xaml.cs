@@ -83,7 +83,15 @@ namespace SelveLix.Console
 
 		private void rebuild_Click(object sender, RoutedEventArgs e)
 		{
-			string dbPath = Path.Combine(txt_LocalLogFolder.Text, "ta.sdf");
+			string dbPath;
+			try
+			{
+				dbPath = Path.Combine(txt_LocalLogFolder.Text, "ta.sdf");
+			}
+			catch (ArgumentException)
+			{
+				return;
+			}
 			// A missing file is built without asking; an existing one needs a Yes, since
 			// rebuilding erases all readings.
 			bool rebuild = !File.Exists(dbPath);
