@@ -32,6 +32,13 @@ public class ValidationTests
     }
 
     [Fact]
+    public void IntegerRangeRefusesTextThatIsNotANumber()
+    {
+        var rule = new IntegerRangeValidationRule { MinimumRange = 1, MaximumRange = 65535, ErrorMessage = "port" };
+        Assert.Equal("port", Check(rule, "25a").ErrorContent);
+    }
+
+    [Fact]
     public void EmailAndRegexRules()
     {
         var email = new EmailValidationRule { AllowMultipleAddresses = true };
