@@ -58,6 +58,17 @@ namespace SelveLix.Sensors.Tests
         }
 
         [Fact]
+        public void FiveMinuteGroupingPutsTheLastMinutesInTheNextHour()
+        {
+            DateTime start = new DateTime(2026, 1, 1, 8, 56, 0);
+            List<Log> logs = Enumerable.Range(0, 3).Select(i => new Log { ReadingDate = start.AddMinutes(i), Temperature = 20m }).ToList();
+
+            Dictionary<DateTime, decimal> points = new LocalAdapter { MaxCount = 2, Units = "C" }.Adapt(logs);
+
+            Assert.Equal(new[] { new DateTime(2026, 1, 1, 9, 0, 0) }, points.Keys);
+        }
+
+        [Fact]
         public void ScriptRunsWithTheReadingAsAlert()
         {
             string script = Env.Dir + "alert.ps1";
