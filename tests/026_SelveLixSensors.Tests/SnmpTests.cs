@@ -40,6 +40,13 @@ namespace SelveLix.Sensors.Tests
         }
 
         [Fact]
+        public void StatusBeforeTheFirstReadingIsEmpty()
+        {
+            Global.Data = null;
+            Assert.Null(new LocalBridge().GetMostRecent().State);
+        }
+
+        [Fact]
         public void SnmpAlertEndsAtTheAgentsLicenceCheck()
         {
             SnmpNotifier notifier = new SnmpNotifier("127.0.0.1", 16200, "public");
