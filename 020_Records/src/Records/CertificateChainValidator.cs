@@ -252,7 +252,7 @@ namespace Records
                     if (!ByteArrayHelper.Contains(fields, expectedFields[index]))
                     {
                         flags[0] |= 16;
-                        if (certificateFlags != null) certificateFlags[index] |= 8;
+                        if (certificateFlags != null) certificateFlags[0] |= 8;
                     }
                 }
             }
