@@ -337,7 +337,7 @@ namespace Records
             {
                 // Already has a value set
             }
-            else if (flags[0] != 0)
+            else if ((flags[0] & ~(1024 | 16)) != 0)
             {
                 status = ChainStatusCodes.Untrusted;
                 messages[0] = "A certification chain processed correctly but terminated in a root certificate not trusted by the trust provider.";
