@@ -574,7 +574,7 @@ namespace Records
                 {
                     if (required)
                         throw new EngineException(280, "CRL check failed: CRL is not supported by the certificate.");
-                    return;
+                    continue;
                 }
 
                 try
