@@ -14,11 +14,11 @@ namespace Records {
         /// separately afterwards.
         /// </summary>
         protected override void OnConnected(int statusCode) {
-            // The atomic swap lets only the first caller get the source, so SetResult never runs
-            // twice on the same one, which would throw.
+            // The atomic swap lets only the first caller get the source; the timeout may still
+            // complete the same one, so it is completed with TrySetResult.
             System.Threading.Tasks.TaskCompletionSource<int> ctcs = System.Threading.Interlocked.Exchange(ref ConnectCompletion, null);
             if (ctcs != null) {
-                ctcs.SetResult(0);
+                ctcs.TrySetResult(0);
             }
 
             // Only positive codes count as errors; zero or a negative code completes the connect
