@@ -154,7 +154,7 @@ namespace Records {
 					{
 						await SendChangeCipherSpec("ChangeCipherSpec");
 					}
-					CompleteHandshake();
+					await CompleteHandshake();
 					break;
 				case 23:
 					await SendApplicationData(packet, length);
