@@ -57,9 +57,11 @@ namespace Records
 			}
 			// After this, CertificateVerify expects RecordVersion 4.
 			RecordVersion = 4;
-			// Describe is called on PeerCertificate without a null check, so this line needs a
-			// certificate to be present when it runs.
-			PeerCertificateInfo = PendingSecurityContext.PeerCertificate.Describe();
+			// Describe is called only when a certificate is present.
+			if (PendingSecurityContext.PeerCertificate != null)
+			{
+				PeerCertificateInfo = PendingSecurityContext.PeerCertificate.Describe();
+			}
 		}
 
 		/// <summary>
