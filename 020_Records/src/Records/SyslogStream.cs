@@ -289,14 +289,19 @@ int blockSize = 16;
 if (encrypt) {
 int remainder = (data.Length % blockSize);
 if (remainder > 0) {
-// Output is rounded up to a whole block, so 20 bytes of input give a 32-byte buffer. The last
-// argument asks for padding only when the length is not already aligned.
+// Output is rounded up to a whole block, so 20 bytes of input give a 32-byte buffer, then cut back
+// to 20. The last argument asks for padding only when the length is not already aligned.
 output = new byte[data.Length + blockSize - remainder];
 } else {
 output = new byte[data.Length];
 }
 if ((status = CngNative.l(keyHandle, data, data.Length, System.IntPtr.Zero, ivCopy, ((ivCopy != null) ? ivCopy.Length : 0), output, output.Length, out written, ((remainder > 0) ? 1 : 0))) != 0) {
 throw new Exception("Failed to encrypt.");
+}
+if (data.Length < output.Length) {
+byte[] trimmed = new byte[data.Length];
+System.Array.Copy(output, trimmed, trimmed.Length);
+output = trimmed;
 }
 } else {
 int remainder = (data.Length % blockSize);
