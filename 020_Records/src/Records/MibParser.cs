@@ -2123,7 +2123,7 @@ namespace Records
                             {
                                 continue;
                             }
-                            typeName.Jk(name);
+                            typeName = new OidBuilder().Jk(name.C());
                             break;
                         case 57:
                             throw new SnmpException(1001, FormatError("Unexpected token \"" + token.C() + "\"", lexer));
