@@ -37,7 +37,7 @@ internal class SnmpSession : SslServer {
 	public Int64 RequestId;
 	public Int64 LastRequestId;
 
-	internal byte[] LocalEngineId;
+	internal byte[] LocalEngineId = ComponentSettings.f;
 
 	internal byte[] RemoteEngineId;
 	internal Int64 RemoteEngineTime;
