@@ -11,9 +11,9 @@ namespace nsoftware.DraviNix
     
     
     /// <summary>
-    /// Changing Charset re-decodes the packet bytes into Packet.
+    /// Changing Charset changes how the packet bytes are decoded into Packet.
     /// </summary>
-    public string Charset{ get { return _Charset; } set { _Charset = value; if ( _PacketB != null ) Packet = Records.EngineIdCodec.h( _PacketB, value);}}
+    public string Charset{ get { return _Charset; } set { _Charset = value; }}
     /// <summary>
     /// The ISO-8859-1 default gives a one-to-one mapping between bytes and characters, so raw
     /// packet bytes survive decoding.
