@@ -11,9 +11,9 @@ namespace nsoftware.DraviNix
     
     
     /// <summary>
-    /// Changing Charset re-decodes the engine id bytes into EngineId.
+    /// Changing Charset changes how the engine id bytes are decoded into EngineId.
     /// </summary>
-    public string Charset{ get { return _Charset; } set { _Charset = value; if ( _EngineIdB != null ) EngineId = Records.EngineIdCodec.h( _EngineIdB, value);}}
+    public string Charset{ get { return _Charset; } set { _Charset = value; }}
     private string _Charset = "iso-8859-1";
     
     internal int _PasswordType;
