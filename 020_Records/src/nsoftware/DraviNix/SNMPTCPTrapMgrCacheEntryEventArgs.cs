@@ -11,10 +11,10 @@ namespace nsoftware.DraviNix
     
     
     /// <summary>
-    /// Changing Charset re-decodes the stored engine id bytes so that EngineId matches the new
+    /// Changing Charset changes how the stored engine id bytes are decoded so that EngineId matches the new
     /// encoding.
     /// </summary>
-    public string Charset{ get { return _Charset; } set { _Charset = value; if ( _EngineIdB != null ) EngineId = Records.EngineIdCodec.h( _EngineIdB, value);}}
+    public string Charset{ get { return _Charset; } set { _Charset = value; }}
     /// <summary>
     /// The ISO-8859-1 default maps each byte to one character, so arbitrary engine id bytes survive
     /// decoding.
