@@ -258,6 +258,7 @@ namespace FtpClient
       if (this.bkf.IsTls12())
       {
         string signatureAlgorithm = "sha1";
+        hashName = "SHA1";
         // For TLS 1.2 the hash follows hashAlgorithm only when cX() is true. Otherwise SHA1 is
         // used.
         if (useMd5Sha1 && this.bkf.hashAlgorithm == 1)
@@ -306,6 +307,7 @@ namespace FtpClient
         if (this.bkf.IsTls12())
         {
           string signatureAlgorithm = "sha1";
+          hashName = "SHA1";
           if (useMd5Sha1 && this.bkf.hashAlgorithm == 1)
           {
             signatureAlgorithm = "sha256";
