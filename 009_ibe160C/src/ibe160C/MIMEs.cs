@@ -58,7 +58,7 @@ namespace ibe160C {
             new AlgorithmOID("DES", "1.3.14.3.2.7"),
             new AlgorithmOID("3DES", "1.2.840.113549.3.7"), 
             new AlgorithmOID("DESCBC", "1.3.14.3.2.7"),
-            new AlgorithmOID("3DESCBC", "1.3.14.3.2.7"),
+            new AlgorithmOID("3DESCBC", "1.2.840.113549.3.7"),
             new AlgorithmOID("DES_EDE3_CBC", "1.2.840.113549.3.7"),
             new AlgorithmOID("AES", "2.16.840.1.101.3.4.1.2"),
             new AlgorithmOID("AESCBC128", "2.16.840.1.101.3.4.1.2"), 
