@@ -111,13 +111,13 @@ namespace ibe160C
 		public void T(String bca) {
 			bca = bca.ToUpper();
 			encryptionAlgorithm = Pb.e(bca);
-			if (encryptionAlgorithm.Equals("RC2CBC40") || encryptionAlgorithm.Equals("1.2.840.113549.3.2")) {
+			if (encryptionAlgorithm.Equals("RC2CBC40")) {
 				keyLength = 40;
 			}
-			else if (encryptionAlgorithm.Equals("RC2CBC64") || encryptionAlgorithm.Equals("1.2.840.113549.3.2")) {
+			else if (encryptionAlgorithm.Equals("RC2CBC64")) {
 				keyLength = 64;
 			}
-			else if (encryptionAlgorithm.Equals("RC2CBC128") || encryptionAlgorithm.Equals("1.2.840.113549.3.2")) {
+			else if (encryptionAlgorithm.Equals("RC2CBC128")) {
 				keyLength = 128;
 			}
 			else if (encryptionAlgorithm.Equals("AESCBC128") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.2")) {
