@@ -711,11 +711,11 @@ namespace Archiving
         private String GetFileName(String path)
         {
             int slashIndex = path.LastIndexOf('/');
-            if (slashIndex > 0)
+            if (slashIndex >= 0)
             {
                 return ArchiveHelpers.G(path, slashIndex + 1, path.Length);
             }
-            return "";
+            return path;
         }
 
         public void FirePassword(int  index, String[] password)
