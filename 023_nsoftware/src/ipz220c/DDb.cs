@@ -29,10 +29,10 @@ namespace ipz220c {
 				}
 			}
 
-			// Internal targets are prefixed with the source's directory, e.g. "/word/" +
-			// "styles.xml"; external ones keep the target as written.
+			// Relative internal targets are prefixed with the source's directory, e.g. "/word/" +
+			// "styles.xml"; external ones and ones starting with "/" keep the target as written.
 			if (!ZG.tI(relURI)) {
-				relURI = (isExternal ? "" : path) + relURI;
+				relURI = (isExternal || relURI.StartsWith("/", StringComparison.Ordinal) ? "" : path) + relURI;
 			}
 		}
 
