@@ -26,9 +26,9 @@ internal class Relationship {
                 }
                 else {
                         if (attribute.hm.Equals("Target")) {
-                            // The raw Target is appended straight to the base directory, so
-                            // absolute targets or "../" segments are not resolved.
-                            target = baseDirectory + attribute.hp;
+                            // A relative Target is appended straight to the base directory, so
+                            // "../" segments are not resolved; a Target starting with "/" is kept.
+                            target = (attribute.hp.StartsWith("/") ? "" : baseDirectory) + attribute.hp;
                         }
                 }
             }
