@@ -67,7 +67,7 @@ namespace Archiving
 
                 byte[] indata = new byte[this.BlockSize];
                 byte[] outdata = new byte[this.BlockSize];
-                int readIn = inputStream.Read(indata, 0, this.BlockSize);
+                int readIn = ReadBlock(inputStream, indata, this.BlockSize);
                 while (readIn == this.BlockSize)
                 {
                     int written = 0;
@@ -80,7 +80,7 @@ namespace Archiving
                         throw new ArchiveException(ex);
                     }
                     outputStream.Write(outdata, 0, written);
-                    readIn = inputStream.Read(indata, 0, this.BlockSize);
+                    readIn = ReadBlock(inputStream, indata, this.BlockSize);
                 }
 
                 // Last data
@@ -129,7 +129,7 @@ namespace Archiving
 
                 byte[] indata = new byte[this.BlockSize];
                 byte[] outdata = new byte[this.BlockSize];
-                int readIn = await inputStream.ReadAsync(indata, 0, this.BlockSize);
+                int readIn = await ReadBlockAsync(inputStream, indata, this.BlockSize);
                 while (readIn == this.BlockSize)
                 {
                     int written = 0;
@@ -142,7 +142,7 @@ namespace Archiving
                         throw new ArchiveException(ex);
                     }
                     await outputStream.WriteBytesAsync(outdata, 0, written);
-                    readIn = await inputStream.ReadAsync(indata, 0, this.BlockSize);
+                    readIn = await ReadBlockAsync(inputStream, indata, this.BlockSize);
                 }
 
                 // Last data
@@ -169,6 +169,30 @@ namespace Archiving
             {
                 throw new ArchiveException((Exception)ex);
             }
+        }
+
+        private static int ReadBlock(IInputStream2 input, byte[] block, int size)
+        {
+            int total = 0;
+            while (total < size)
+            {
+                int n = input.Read(block, total, size - total);
+                if (n <= 0) break;
+                total += n;
+            }
+            return total;
+        }
+
+        private static async System.Threading.Tasks.Task<int> ReadBlockAsync(IInputStream2 input, byte[] block, int size)
+        {
+            int total = 0;
+            while (total < size)
+            {
+                int n = await input.ReadAsync(block, total, size - total);
+                if (n <= 0) break;
+                total += n;
+            }
+            return total;
         }
 
         public override bool HasHeader()
