@@ -879,7 +879,7 @@ namespace Archive.Coders {
 
 				byte[] inBlock = new byte[blockSize];
 				byte[] outBlock = new byte[blockSize];
-				int read = input.Read(inBlock, 0, blockSize);
+				int read = ReadBlock(input, inBlock, blockSize);
 
 				for (; read == blockSize;) {
 					int transformed = 0;
@@ -892,7 +892,7 @@ namespace Archive.Coders {
 
 					output.Write(outBlock, 0, transformed);
 
-					read = input.Read(inBlock, 0, blockSize);
+					read = ReadBlock(input, inBlock, blockSize);
 				}
 
 				if (read > 0) {
@@ -907,6 +907,16 @@ namespace Archive.Coders {
 			} catch (CoderException ex) {
 				throw new ArchiveException(ex);
 			}
+		}
+
+		private static int ReadBlock(IOutputStream input, byte[] block, int size) {
+			int total = 0;
+			while (total < size) {
+				int n = input.Read(block, total, size - total);
+				if (n <= 0) break;
+				total += n;
+			}
+			return total;
 		}
 
 		public override bool SupportsReadAhead() {
