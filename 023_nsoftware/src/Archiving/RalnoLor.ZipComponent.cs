@@ -195,6 +195,7 @@ namespace Archiving
 				bak = 3;
 				bool[] reset = new bool[1];
 				q(0, reset);
+				if (reset[0]) return;
 				bbd = inDataStream.BU();
 				await LzwCodec2.DecompressAsync(inDataStream, outDataStream, bax, bbd);
 				FI(0);
