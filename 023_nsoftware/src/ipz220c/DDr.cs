@@ -633,17 +633,22 @@ namespace ipz220c {
 
 
         // Scans backwards for the last non-zero byte, then rounds up to the next 512 boundary and
-        // truncates there. This drops the end-of-archive zero blocks before the new header is
-        // written.
+        // truncates there, but not before the end of the last entry's padded data. This drops the
+        // end-of-archive zero blocks before the new header is written.
         long end = I.A();
-        while (end-- >= 0) {
+        while (--end >= 0) {
           I.H(end);
           byte value = I.u();
           if (value != 0) {
             break;
           }
         }
-        end = (end / 512 + 1) * 512;
+        end = (end + 512) / 512 * 512;
+        if (eei != null && eei.Count > 0) {
+          DDy last = (DDy)eei[eei.Count - 1];
+          long dataEnd = (last.Q + last.u + 511) / 512 * 512;
+          if (end < dataEnd) end = dataEnd;
+        }
         I.m(end);
 
         I.H(end);
