@@ -891,7 +891,7 @@ namespace nsoftware.core
 				long position = oe.f();
 				// Scans backward from the end of the file for the last non-zero byte, so new data
 				// goes over the trailing null blocks rather than after them.
-				while (position-- >= 0L)
+				while (--position >= 0L)
 				
 				{
 					oe.a(position);
@@ -900,9 +900,17 @@ namespace nsoftware.core
 						break;
 				}
 				
-				// Rounds up to the block after that byte. Example: last data byte at 1100 gives
-				// 1536. The file is then cut to that length.
-				position = (position / 512 + 1) * 512;
+				// Rounds up to the block after that byte, but not before the end of the last entry's
+				// padded data. Example: last data byte at 1100 gives 1536. The file is then cut to that
+				// length.
+				position = (position + 512) / 512 * 512;
+				if (of != null && of.a() > 0)
+				{
+					ipz82c9 last = (ipz82c9) of.c(of.a() - 1);
+					long dataEnd = (last.b + last.c + 511) / 512 * 512;
+					if (position < dataEnd)
+						position = dataEnd;
+				}
 				oe.b(position);
 
 
