@@ -496,6 +496,10 @@ namespace lorrezo
          
          if (currentEntry.W() || !hasDescriptor)
          {
+            if (hasDescriptor)
+            {
+               gpn.Hx();
+            }
             base.K(134695760);
             base.K((int) currentEntry.V());
             
@@ -557,6 +561,10 @@ namespace lorrezo
          
          if (currentEntry.W() || !hasDescriptor)
          {
+            if (hasDescriptor)
+            {
+               gpn.Hx();
+            }
             ((oCl)this).K(134695760);
             ((oCl)this).K((int)currentEntry.V());
             if (zip64)
