@@ -1158,6 +1158,10 @@ namespace XmlEncryption
             {
                 ThrowError(ex);
             }
+            finally
+            {
+                if (State != 1) State = 0;
+            }
         }
 
         public async System.Threading.Tasks.Task UpdateAsync(string pattern)
