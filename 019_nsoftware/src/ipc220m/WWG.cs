@@ -836,6 +836,8 @@ await Mq();
 gnx = false;
 } catch (IOException ex) {
 t(ex);
+} finally {
+if (base.E != 1) base.E = 0;
 }
 }
 
