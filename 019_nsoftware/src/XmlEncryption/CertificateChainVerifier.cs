@@ -496,7 +496,7 @@ namespace XmlEncryption {
         urls = cert.nr();
         if (urls.Count == 0) {
           if (throwOnMissing) throw new ArchiveException(280, "CRL check failed: CRL is not supported by the certificate.");
-          break;
+          continue;
         }
 
         try
