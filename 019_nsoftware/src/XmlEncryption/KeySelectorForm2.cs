@@ -2181,6 +2181,8 @@ namespace XmlEncryption
 					{
 						this.securityKeyCertList.SelectedIndices.Clear();
 						this.securityKeyCertList.SelectedIndices.Add(itemIndex);
+						this.securityKeyTab.Tag = ((CertificateRecord) item.Tag).p();
+						UpdateSelection();
 						certFound = true;
 						break;
 					}
