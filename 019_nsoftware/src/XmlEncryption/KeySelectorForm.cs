@@ -2075,6 +2075,8 @@ namespace XmlEncryption {
 					if (li.SubItems[3].Text == SSHpk.wN()) {
 						SecurityKeyCertList.SelectedIndices.Clear();
 						SecurityKeyCertList.SelectedIndices.Add(i);
+						SecurityKeyTab.Tag = ((CertListItem) li.Tag).Y();
+						this.UpdateSelection();
 						foundCert = true;
 						break;
 					}
