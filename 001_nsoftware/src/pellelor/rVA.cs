@@ -1235,10 +1235,12 @@ namespace pellelor
           CopyItemSettings(item, newEntry);
           long headerOffset = B[index].wx();
           long compressedSize = B[index].x();
-          long dataOffset = headerOffset + entrySize - compressedSize;
+          t.mQ(headerOffset + 26);
+          long dataOffset = headerOffset + 30 + VV() + VV();
           await writer.mV(newEntry);
           t.mQ(dataOffset);
           await CopyBytes(t, output, compressedSize, progress);
+          t.mQ(headerOffset + entrySize);
           await writer.R();
         }
         else
