@@ -1258,6 +1258,12 @@ namespace pellelor
           writtenBytes += newEntry.wx();
           writtenBytes += newEntry.nw();
         }
+        else
+        {
+          output.wy();
+          tempFile.L();
+          return;
+        }
       }
       
       int centralSize = 0;
