@@ -1247,7 +1247,7 @@ namespace pellelor
         {
           pellelor.rtj item = (pellelor.rtj)items[index];
           newEntry = await progress.M(item.s(), item.ll(), item.n(), item.f(), item.lU(), pellelor.rmB.a(((pellelor.rtj)items.q(index)).P()), (pellelor.rQi)writer, item.lj(), item.la(), item.I(), item.W(), item.a(), item.lc());
-          ((pellelor.rtj)progress.py()[index]).W(newEntry.C());
+          if (newEntry != null) ((pellelor.rtj)progress.py()[index]).W(newEntry.C());
         }
         if (!progress.M())
         {
