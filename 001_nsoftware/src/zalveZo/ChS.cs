@@ -893,12 +893,13 @@ namespace zalveZo {
                     saveOld(info, updated);
                     long localStart = entries[i].LG();
                     long compressedSize = entries[i].w();
-                    // The data start is derived as the end of the entry's slot minus its
-                    // compressed size, which assumes no trailing data descriptor.
-                    long dataStart = localStart + entrySize - compressedSize;
+                    // The data starts after the local header, its name and extra field.
+                    archive.Uh(localStart + 26);
+                    long dataStart = localStart + 30 + readint() + readint();
                     await writer.UL(updated);
                     archive.Uh(dataStart);
                     await readWriteTrans(archive, output, compressedSize, progress);
+                    archive.Uh(localStart + entrySize);
                     await writer.X();
                 } else {
                     CFQ item = (CFQ) items[i];
