@@ -919,6 +919,10 @@ namespace zalveZo {
                              + entries[i].LK().Length + (entries[i].R() ? 20 : 0);
                     dataSize += updated.LG();
                     dataSize += updated.LP();
+                } else {
+                    output.St();
+                    tempFile.Z();
+                    return;
                 }
             }
             int centralSize = 0;
