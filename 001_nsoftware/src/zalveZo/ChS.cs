@@ -906,7 +906,7 @@ namespace zalveZo {
                     updated = await progress.q(item.M(), item.R(), item.u(), item.p(), item.vl(),
                         Cpt.F(((CFQ) items.X(i)).n()), writer, item.o(), item.vQ(),
                         item.Q(), item.s(), item.F(), item.vp());
-                    ((CFQ) progress.fU()[i]).R(updated.M());
+                    if (updated != null) ((CFQ) progress.fU()[i]).R(updated.M());
                 }
                 if (!progress.R()) {
                     entries[i] = updated;
