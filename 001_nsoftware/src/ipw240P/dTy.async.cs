@@ -358,10 +358,12 @@ namespace ipw240P
 					CopyEntryInfo(info, entry);
 					long headerOffset = nng[i].Ql();
 					long compressedSize = nng[i].s();
-					long dataOffset = headerOffset + size - compressedSize;
+					Q.CH(headerOffset + 26);
+					long dataOffset = headerOffset + 30 + m() + m();
 					await writer.Cv(entry);
 					Q.CH(dataOffset);
 					await CopyAsync(Q, output, compressedSize, progress);
+					Q.CH(headerOffset + size);
 					await writer.q();
 				}
 				else {
