@@ -378,6 +378,11 @@ namespace ipw240P
 					dataSize += entry.Ql();
 					dataSize += entry.QY();
 				}
+				else {
+					output.yD();
+					tempFile.c();
+					return;
+				}
 			}
 			int directorySize = 0;
 			for (int i = 0; i < nng.Length ; i++) {
