@@ -368,7 +368,7 @@ namespace ipw240P
 				}
 				else {
 					entry = await progress.L(((dPH)entries[i]).s(), ((dPH)entries[i]).e(), ((dPH)entries[i]).g(), ((dPH)entries[i]).i(), ((dPH)entries[i]).tb(), dxI.i(((dPH)entries.V(i)).m()), writer, ((dPH)entries[i]).tt(), ((dPH)entries[i]).ti(), ((dPH)entries[i]).Y(), ((dPH)entries[i]).R(), ((dPH)entries[i]).h(), ((dPH)entries[i]).ts());
-					((dPH)progress.Ev()[i]).t(entry.l());
+					if (entry != null) ((dPH)progress.Ev()[i]).t(entry.l());
 				}
 				if ( ((dPu) progress).R() == false) {
 					nng[i] = entry;
