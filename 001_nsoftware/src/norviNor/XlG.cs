@@ -1139,12 +1139,13 @@ namespace norviNor
                     this.CopyEntryInfo(source, entry);
                     long headerOffset = this.lbt[j].Xs();
                     long compressedSize = this.lbt[j].b();
-                    // The data sits at the end of the entry's span, so its offset is the span end
-                    // minus the compressed size. A trailing data descriptor breaks this.
-                    long dataOffset = headerOffset + count - compressedSize;
+                    // The data follows the local header, its name and extra field.
+                    this.y.A(headerOffset + 26);
+                    long dataOffset = headerOffset + 30 + this.A() + this.A();
                     await writer.Ip(entry);
                     this.y.A(dataOffset);
                     await this.CopyBytes(this.y, xout, compressedSize, tProgress);
+                    this.y.A(headerOffset + count);
                     await writer.c();
                 }
                 else
