@@ -1165,6 +1165,12 @@ namespace norviNor
                     newCdoff += entry.Xs();
                     newCdoff += entry.XT();
                 }
+                else
+                {
+                    xout.MH();
+                    uri.Ha();
+                    return;
+                }
             }
             int cdSize = 0;
             for (int i = 0; i < this.lbt.Length; i++)
