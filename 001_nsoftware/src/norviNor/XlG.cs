@@ -1151,7 +1151,7 @@ namespace norviNor
                 else
                 {
                     entry = await tProgress.O(((Xfa)files[j]).nB(), ((Xfa)files[j]).nH(), ((Xfa)files[j]).na(), ((Xfa)files[j]).nf(), ((Xfa)files[j]).nK(), Xac.F(((Xfa)files.s(j)).nM()), (Xle)writer, ((Xfa)files[j]).nJ(), ((Xfa)files[j]).np(), ((Xfa)files[j]).nV(), ((Xfa)files[j]).nW(), ((Xfa)files[j]).nr(), ((Xfa)files[j]).nS());
-                    ((Xfa)tProgress.WH()[j]).s(entry.Q());
+                    if (entry != null) ((Xfa)tProgress.WH()[j]).s(entry.Q());
                 }
                 // newCdoff is advanced by the written size: data, a 30-byte header with name and
                 // extra, and 20 bytes for the local Zip64 extra. The offset and descriptor length
