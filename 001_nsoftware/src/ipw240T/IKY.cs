@@ -1022,10 +1022,12 @@ namespace ipw240T {
 					CopyAttributes(element, newEntry);
 					long headerOffset = c[i].eb();
 					long compressedSize = c[i].l();
-					long dataOffset = headerOffset + fileSize - compressedSize;
+					I.V(headerOffset + 26);
+					long dataOffset = headerOffset + 30 + g() + g();
 					await entryWriter.cG(newEntry);
 					I.V(dataOffset);
 					await ZfCopyAsync(I, tIoHTmp, compressedSize, pElements);
+					I.V(headerOffset + fileSize);
 					await entryWriter.C();
 				} else {
 					IPI item = (IPI)elements[i];
