@@ -1044,6 +1044,10 @@ namespace ipw240T {
 					szBytes += 30 + EncodeString(c[i].p()).Length + c[i].eH().Length + (c[i].w() ? 20 : 0);
 					szBytes += newEntry.eb();
 					szBytes += newEntry.eD();
+				} else {
+					tIoHTmp.se();
+					tmpArchive.m();
+					return;
 				}
 			}
 
