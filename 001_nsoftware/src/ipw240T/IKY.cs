@@ -1034,7 +1034,7 @@ namespace ipw240T {
 					newEntry = await pElements.h(item.r(), item.p(), item.b(), item.m(), item.ky(),
 						IEc.F(((IPI)elements.V(i)).T()), (IKH)entryWriter, item.z(), item.kV(), item.V(),
 						item.q(), item.F(), item.km());
-					((IPI)pElements.vc()[i]).E(newEntry.m());
+					if (newEntry != null) ((IPI)pElements.vc()[i]).E(newEntry.m());
 				}
 
 				if (!((Icq)pElements).V()) {
