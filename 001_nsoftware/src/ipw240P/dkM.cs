@@ -640,7 +640,7 @@ namespace ipw240P
 
                 // A value of 512 here means the data already ends on a block boundary, and it is
                 // reset to 0 below.
-                padding = 512 - (padding + read) % 512;
+                padding = 512 - ((512 - padding + read) % 512);
 
                 ((Nr)this).V(0);
 
@@ -813,7 +813,7 @@ namespace ipw240P
                 }
 
 
-                padding = 512 - (padding + read) % 512;
+                padding = 512 - ((512 - padding + read) % 512);
 
                 await this.jr(0);
             }
