@@ -441,7 +441,7 @@ namespace ipw240p
           source = new hao(path);
         // padding holds the bytes still needed to reach a 512 boundary after the data copied so
         // far. Example: 700 bytes in one read gives 512 - 700 % 512 = 324.
-        for (padding = 0; (count = source.i(buffer, 0, hiu.R)) != -1 && !pmy; padding = 512 - (padding + count) % 512)
+        for (padding = 0; (count = source.i(buffer, 0, hiu.R)) != -1 && !pmy; padding = 512 - ((512 - padding + count) % 512))
         {
           pnm += count;
           if (!pnl) {
@@ -561,7 +561,7 @@ namespace ipw240p
       count = 0;
       if (source == null)
         source = new hao(path);
-      for (padding = 0; (count = await source.l(buffer, 0, hiu.R)) != -1 && !pmy; padding = 512 - (padding + count) % 512){
+      for (padding = 0; (count = await source.l(buffer, 0, hiu.R)) != -1 && !pmy; padding = 512 - ((512 - padding + count) % 512)){
         pnm += count;
         if (!pnl) {
           H((byte[])null, 0, base.F, pnm);
