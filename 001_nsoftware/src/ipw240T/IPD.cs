@@ -415,8 +415,8 @@ namespace ipw240T {
 					}
 					// Keeps the distance to the next 512-byte boundary from the bytes written so
 					// far. Example: chunks of 700 and 300 give 512-188=324, then
-					// 512-(324+300)%512=400, and 1000+400 = 1536, a multiple of 512.
-					padding = 512 - (padding + count) % 512;
+					// 512-(188+300)%512=24, and 1000+24 = 1024, a multiple of 512.
+					padding = 512 - ((512 - padding + count) % 512);
 					V(0);
 				}
 				input.se();
@@ -546,7 +546,7 @@ namespace ipw240T {
 					{
 						await output.sZ(buffer, 0, count);
 					}
-					padding = 512 - (padding + count) % 512;
+					padding = 512 - ((512 - padding + count) % 512);
 					await tO(0);
 				}
 				input.se();
