@@ -272,7 +272,7 @@ namespace norviNor {
             currentEntry = null;
         }
         public void h() {
-                bool hasDescriptor = r.Io("descriptor");
+                bool hasDescriptor = !currentEntry.k() && r.Io("descriptor");
                 long compressedSize = currentEntry.b();
                 a = currentEntry.j();
                 // When a data descriptor is used, or no patch point was marked, the values are
@@ -317,7 +317,7 @@ namespace norviNor {
             }
 
         public async Task R() {
-            bool hasDescriptor = r.Io("descriptor");
+            bool hasDescriptor = !currentEntry.k() && r.Io("descriptor");
             long compressedSize = currentEntry.b();
             a = currentEntry.j();
             if (currentEntry.k() || !hasDescriptor) {
