@@ -413,7 +413,7 @@ namespace ipw240T {
         public void y() {
             // A return of false means the stream could not go back to the "descriptor" mark. In
             // that case the crc and sizes are appended as a data descriptor.
-            bool usedataDesc=lwv.cn("descriptor");
+            bool usedataDesc=!currentEntry.x()&&lwv.cn("descriptor");
             long archLength=currentEntry.l();
             n=currentEntry.r();
             // An entry for which x() is true always gets a trailing descriptor, even when the
@@ -473,7 +473,7 @@ namespace ipw240T {
         //' Asynchronously writes the crc and sizes of the current entry, either as a data descriptor
         //' or into its local header.
         public async System.Threading.Tasks.Task p() {
-            bool usedataDesc=lwv.cn("descriptor");
+            bool usedataDesc=!currentEntry.x()&&lwv.cn("descriptor");
             long archLength=currentEntry.l();
             n=currentEntry.r();
             if(currentEntry.x()||!usedataDesc) {
