@@ -874,6 +874,9 @@ namespace pellelor {
 		  catch (System.IO.IOException e) { // catching file exceptions
 		    this.Y(e);
 		  }
+		  finally {
+		    if (this.lom != 1) this.lom = 0;
+		  }
 		}
 		/// <summary>
 		/// Deletes an archive entry.
