@@ -923,6 +923,10 @@ namespace ipw240P {
          } catch (IOException ex) {
             e(ex);
          }
+         finally {
+            if (((dPu)this).Q != 1)
+               ((dPu)this).Q = 0;
+         }
       }
 
       /// <summary>
