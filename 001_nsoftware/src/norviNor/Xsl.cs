@@ -861,6 +861,10 @@ namespace norviNor {
             {
                 this.A(ex);
             }
+            finally {
+                if (((Xff)this).r != 1)
+                    ((Xff)this).r = 0;
+            }
         }
         /// <summary>
         /// Updates entries that match the pattern. This requires an earlier scan. The file list is
