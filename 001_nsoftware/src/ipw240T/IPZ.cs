@@ -1142,6 +1142,10 @@ namespace ipw240T {
 			{
 				HandleException(ex);
 			}
+			finally
+			{
+				if (state != 1) state = 0;
+			}
 		}
 
 		public async Task UpdateAsync(string filter)
