@@ -1106,6 +1106,11 @@ namespace zalveZo {
       catch (IOException e){
         this.X(e);
       }
+      finally {
+        if (base.v != 1) {
+          base.v = 0;
+        }
+      }
     }
 
     public async Task sk(string pattern)
