@@ -507,7 +507,7 @@ namespace ipw240p {
 
         /// <summary>
         /// When there is no '/' or it is the first character, "" is returned, so a root-level part
-        /// resolves to "/_rels/...". GetFileName also returns "" in that case.
+        /// resolves to "/_rels/...".
         /// </summary>
         private string GetDirectory(string path) {
             int slashIndex = path.LastIndexOf('/');
@@ -518,9 +518,9 @@ namespace ipw240p {
 
         private string GetFileName(string path) {
             int slashIndex = path.LastIndexOf('/');
-            if (slashIndex > 0) {
+            if (slashIndex >= 0) {
                 return huu.E(path, slashIndex + 1, path.Length);
-            } else return "";
+            } else return path;
         }
 
         public void hd(int code, string[] values) {
