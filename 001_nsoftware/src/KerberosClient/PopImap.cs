@@ -30,7 +30,7 @@ namespace KerberosClient {
 				if (_line.Length() > 5 && _line.IndexOf(" ", 5) >= 0) {
 					_line.Slice(4, _line.LastIndexOf(" "));
 					_server.Forward(ConnectionId, _line.GetString(), "");
-				} else return;
+				} else { _line.Clear(); return; }
 			}
 			if (_line.StartsWith("Content-Length:")) {
 				_line.Consume(16);
