@@ -48,6 +48,7 @@ namespace CertificateTools
                     }
                     else
                     {
+                        lineBuffer.Clear();
                         return;
                     }
                 }
