@@ -51,6 +51,7 @@ namespace FtpClient
 			{
 				if (this.line.Length() <= 5 || this.line.IndexOf(" ", 5) < 0)
 				{
+					this.line.Clear();
 					return;
 				}
 				// Keeps the request target between "GET " and the last space; "GET /x HTTP/1.1"
