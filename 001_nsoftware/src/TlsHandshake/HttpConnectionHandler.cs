@@ -15,8 +15,7 @@ namespace TlsHandshake {
 		}
 
 		/// <summary>
-		/// Header chunks are matched whole and the buffer is cleared after each one. A partial GET
-		/// line is kept so the next chunk completes it.
+		/// Header chunks are matched whole and the buffer is cleared after each one.
 		/// </summary>
 		public async Task ProcessDataAsync(byte[] data, bool isRequest) {
 			if (readingBody) {
@@ -37,6 +36,7 @@ namespace TlsHandshake {
 							headerBuffer.Extract(4, headerBuffer.Find(" "));
 							await server.OpenTunnelAsync(ConnectionId, headerBuffer.ReadAll(), "").ConfigureAwait(false);
 						} else {
+							headerBuffer.Reset();
 							return;
 						}
 					}
