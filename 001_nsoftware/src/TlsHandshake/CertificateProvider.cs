@@ -1270,6 +1270,7 @@ while (_OGB._Bkc.Invoke(provider._6K(), 2u, buffer, ref length, enumFlags)) {
  _qDC();
  enumFlags = 0u;
  container = ReadCString(buffer);
+ length = buffer.Length - 1;
  _CHF keyProvider = new _CHF();
  try {
 keyProvider._VrF(cryptoProvider, container, 0u);
