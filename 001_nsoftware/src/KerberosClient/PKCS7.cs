@@ -163,6 +163,9 @@ namespace KerberosClient {
                 sorted.Add(current);
             }
             // finish by recopying to the given list
+            for (int i = 0; i < chain.Count; i++) {
+                sorted.Add(chain[i]);
+            }
             chain.Clear();
             for (int i = 0; i < sorted.Count; i++) {
                 chain.Add(sorted[i]);
