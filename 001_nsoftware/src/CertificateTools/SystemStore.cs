@@ -111,6 +111,9 @@ namespace CertificateTools {
         current = next;
         sorted.Add(current);
       }
+      for (int i = 0; i < chain.Count; i++) {
+        sorted.Add(chain[i]);
+      }
       chain.Clear();
       for (int i = 0; i < sorted.Count; i++) {
         chain.Add(sorted[i]);
