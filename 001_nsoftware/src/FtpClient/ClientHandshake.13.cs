@@ -277,6 +277,7 @@ internal partial class ClientHandshake : ISocketClient {
       if (_DRD._seb())
       {
         string hashName = "sha1";
+        hashAlgorithm = "SHA1";
         if (isRsa && _DRD._oZi == 1)
         {
           hashName = "sha256";
