@@ -262,6 +262,7 @@ internal partial class TlsClientHandshake : IAsyncStream {
 				// here.
 				if (Context.UsesSignatureAlgorithms()) {
 					string hashName = "sha1";
+					digestName = "SHA1";
 					if (isRsa && Context.HashAlgorithm == 1) {
 						hashName = "sha256";
 						digestName = "SHA256";
