@@ -143,6 +143,7 @@ namespace TlsHandshake {
 			string hashName = isRsa ? "MD5SHA1" : "SHA1";
 			if (Context.UsesSignatureAlgorithms()) {
 				string hash = "sha1";
+				hashName = "SHA1";
 				if (isRsa && Context.SignatureHashIndex == 1) {
 					hash = "sha256";
 					hashName = "SHA256";
