@@ -102,6 +102,7 @@ namespace TlsHandshake {
         // SHA-256 and SHA-384 for RSA only; everything else signs with SHA-1.
         if (handshakeState.IsTls12()) {
           string algorithm = "sha1";
+          hashName = "SHA1";
           if (isRsa && handshakeState.hashAlgorithm == 1) {
             algorithm = "sha256";
             hashName = "SHA256";
