@@ -1920,6 +1920,7 @@ namespace ipw240P {
                     if (item.SubItems[3].Text == value.Thumbprint) {
                         listViewPKCS11Store.SelectedIndices.Clear();
                         listViewPKCS11Store.SelectedIndices.Add(i);
+                        my_list_view_Click(listViewPKCS11Store, null);
                         isCorrectCert = true;
                         break;
                     }
