@@ -1760,6 +1760,7 @@ namespace zalveZo {
           if (item.SubItems[3].Text == cert.Thumbprint) {
             lvSecurityKeyCerts.SelectedIndices.Clear();
             lvSecurityKeyCerts.SelectedIndices.Add(index);
+            lvCerts_Click(lvSecurityKeyCerts, null);
             certFound = true;
             break;
           }
