@@ -43,6 +43,26 @@ public class AsyncCertMgrTests {
 		Assert.Equal(c.SignatureAlgorithm.GetEncoded(), c.TbsCertificate.Signature.GetEncoded());
 	}
 
+	// A PKCS#7 bundle of two unrelated certificates lists both; the chain sort keeps what is outside the chain.
+	[Fact]
+	public async Task Pkcs7BlobListsCertificatesOutsideTheChain() {
+		Org.BouncyCastle.Asn1.Asn1EncodableVector certs = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
+		foreach (string subject in new[] { "CN=p7 one", "CN=p7 two" }) {
+			AsyncCertificateManager c = new AsyncCertificateManager(new Sink(), new EventCallRunner(new AsyncReentrantLock()));
+			c.SetStoreType(3); c.SetPassword("pw");
+			await c.CreateCertificateAsync(subject, 7);
+			certs.Add(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(c.GetCertificate().GetCertificateBytes()));
+		}
+		Org.BouncyCastle.Asn1.Cms.SignedData signed = new Org.BouncyCastle.Asn1.Cms.SignedData(new Org.BouncyCastle.Asn1.DerSet(),
+			new Org.BouncyCastle.Asn1.Cms.ContentInfo(Org.BouncyCastle.Asn1.Cms.CmsObjectIdentifiers.Data, null), new Org.BouncyCastle.Asn1.DerSet(certs), null, new Org.BouncyCastle.Asn1.DerSet());
+		Sink sink = new Sink();
+		AsyncCertificateManager m = new AsyncCertificateManager(sink, new EventCallRunner(new AsyncReentrantLock()));
+		m.SetStoreType(12);
+		m.SetStoreContent(new Org.BouncyCastle.Asn1.Cms.ContentInfo(Org.BouncyCastle.Asn1.Cms.CmsObjectIdentifiers.SignedData, signed).GetEncoded());
+		await m.ListPkcs11SlotsAsync();
+		Assert.Equal(2, sink.Listed.Count);
+	}
+
 	[Fact]
 	public async Task MalformedRequestFails() {
 		AsyncCertificateManager m = new AsyncCertificateManager(new Sink(), null);
