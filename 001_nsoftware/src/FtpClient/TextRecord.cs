@@ -65,11 +65,16 @@ internal class TextRecord : AddressBase {
 	}
 
 	/// <summary>
-	/// MemberwiseClone copies only references, so the clone shares the same ByteCollector, and
-	/// setting text or bytes on either record changes both.
+	/// MemberwiseClone copies only references, so the clone is given its own ByteCollector holding
+	/// a copy of the content, and setting text or bytes on either record leaves the other alone.
 	/// </summary>
 	public override object Clone() {
-		return this.MemberwiseClone();
+		TextRecord copy = (TextRecord)this.MemberwiseClone();
+		int length = _content.GetLength();
+		copy._content = new ByteCollector();
+		copy._content.SetEncoding("UTF-8");
+		copy._content.LoadBytes(_content.GetRange(0, length), length);
+		return copy;
 	}
 }
 }
