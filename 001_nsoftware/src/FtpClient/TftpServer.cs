@@ -39,6 +39,7 @@ namespace FtpClient {
 		private int defaultBlockSize = 512;
 		private ByteBuffer2 inBuffer = new ByteBuffer2();
 		private ByteBuffer2 outBuffer = new ByteBuffer2();
+		private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
 		private string rootDirectory = "";		// Directory that uploaded files are saved to and downloaded files are read from
 
 		public TftpServer(object owner, object context)
@@ -93,10 +94,13 @@ namespace FtpClient {
 		}
 
 		public override async Task ReceiveAsync(byte[] data, string remoteHost, int remotePort) {
+			await sendLock.WaitAsync();
 			try {
 				await HandlePacketAsync(data, remoteHost, remotePort);
 			} catch (Exception ex) {
 				ReportException(ex);
+			} finally {
+				sendLock.Release();
 			}
 		}
 
@@ -258,7 +262,9 @@ namespace FtpClient {
 		private void StartSenderThread() {
 			lock (syncRoot) {
 				if (senderThread == null) {
-					Task.Run(RunSenderAsync);
+					senderThread = new Thread(() => RunSenderAsync().GetAwaiter().GetResult());
+					senderThread.IsBackground = true;
+					senderThread.Start();
 					LogInfo("", "start sender thread.");
 				}
 			}
@@ -267,7 +273,14 @@ namespace FtpClient {
 		private async Task RunTimeoutLoopAsync() {
 			try {
 				while (IsActive()) {
-					IEnumerator keys = ArrayUtil.GetKeyEnumerator(connections);
+					ArrayList keyList;
+					await sendLock.WaitAsync();
+					try {
+						keyList = new ArrayList(connections.Keys);
+					} finally {
+						sendLock.Release();
+					}
+					IEnumerator keys = keyList.GetEnumerator();
 					while (keys.MoveNext()) {
 						Packet connection = null;
 						try {
@@ -276,7 +289,12 @@ namespace FtpClient {
 						}
 						if (connection == null || connection.Timestamp <= 0L || Clock.Now() < connection.Timestamp)
 							continue;
-						await SendDataBlockAsync(connection, true);
+						await sendLock.WaitAsync();
+						try {
+							await SendDataBlockAsync(connection, true);
+						} finally {
+							sendLock.Release();
+						}
 					}
 					try {
 						Thread.Sleep(500);
@@ -387,6 +405,14 @@ namespace FtpClient {
 								if (name.ToLower(CultureInfo.InvariantCulture).Equals("blksize")) {
 									try {
 										blockSize = int.Parse(value);
+										if (blockSize < 8) {
+											blockSize = defaultBlockSize;
+											continue;
+										}
+										if (blockSize > 65464) {
+											blockSize = 65464;
+											value = "65464";
+										}
 										options.Add(name);
 										options.Add(value);
 									} catch (Exception _) {
@@ -411,6 +437,7 @@ namespace FtpClient {
 							}
 						} catch (Exception ex) {
 							RaiseError(124, "Failed to read options：" + OAuthException.GetMessage(ex));
+							break;
 						}
 
 					key = GetConnectionKey(remoteHost, remotePort);
@@ -490,6 +517,14 @@ namespace FtpClient {
 							if (name.ToLower(CultureInfo.InvariantCulture).Equals("blksize")) {
 								try {
 									writeBlockSize = int.Parse(value);
+									if (writeBlockSize < 8) {
+										writeBlockSize = defaultBlockSize;
+										continue;
+									}
+									if (writeBlockSize > 65464) {
+										writeBlockSize = 65464;
+										value = "65464";
+									}
 									writeOptions.Add(name);
 									writeOptions.Add(value);
 								} catch (Exception _) {
@@ -508,6 +543,7 @@ namespace FtpClient {
 							}
 						} catch (Exception ex) {
 							RaiseError(124, "Failed to read options：" + OAuthException.GetMessage(ex));
+							break;
 						}
 
 					key = GetConnectionKey(remoteHost, remotePort);
