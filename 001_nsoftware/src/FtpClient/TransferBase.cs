@@ -1100,6 +1100,8 @@ namespace FtpClient
 
       ByteStream input = null;
 
+      MemoryBuffer memoryOutput = null;
+
       if (encrypt)
 	{
 	  try
@@ -1167,7 +1169,8 @@ namespace FtpClient
 	    }
 	  else
 	    {
-	      output = new MemoryBuffer ();
+	      memoryOutput = new MemoryBuffer ();
+	      output = memoryOutput;
 	    }
 
 	  if (IsCompressed ())
@@ -1226,9 +1229,9 @@ namespace FtpClient
 		{
 		  // Memory output is copied back into data before it is closed, because closing may
 		  // release the buffer.
-		  if (output is MemoryBuffer && !encrypt && GetLength (GetSourceFileName ()) == 0)
+		  if (memoryOutput != null && !encrypt && GetLength (GetSourceFileName ()) == 0)
 		    {
-		      data.SetBytes (((MemoryBuffer)output).ToArray ());
+		      data.SetBytes (memoryOutput.ToArray ());
 
 		    }
 
