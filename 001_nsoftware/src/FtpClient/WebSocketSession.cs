@@ -520,6 +520,7 @@ namespace FtpClient
       byte[] pingPayload = BlockPadding.RandomBytes(4);
       lastPong = Defaults.EmptyBytes;
       await SendPacketAsync(new WebSocketFrame(WebSocketVersion, OpPing, true, pingPayload, 0, 4, -1));
+      ResetTimer();
 
       // This waits until the pong echoes this exact payload, and fails if the connection drops
       // first.
@@ -530,6 +531,7 @@ namespace FtpClient
           throw new OAuthException(1117, "The connection is disconnected.");
         }
         await DoEventsAsync();
+        CheckTimeout();
       }
     }
 
