@@ -80,7 +80,7 @@ else {
 
 private async Task RegisterAsync(string password){
   string request;
-  request = "<iq from='"+GetTag()+"' type='set' id='"+NextIqId()+"'><query xmlns='jabber:iq:register'><username>"+_userJid.User+"</username><password>"+password+"</password></query></iq>";
+  request = "<iq from='"+GetTag()+"' type='set' id='"+NextIqId()+"'><query xmlns='jabber:iq:register'><username>"+_userJid.User+"</username><password>"+System.Security.SecurityElement.Escape(password)+"</password></query></iq>";
   await SendBindAsync(request);
 }
 
