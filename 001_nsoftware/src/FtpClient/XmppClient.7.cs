@@ -186,7 +186,7 @@ namespace FtpClient {
 				else if (StringUtil.EqualsIgnoreCase(elementName, "iq")) {
 					await HandleIqAsync();
 				}
-				else if (StringUtil.EqualsIgnoreCase(elementName, "stream:error") && !shouldHandle) {
+				else if (StringUtil.EqualsIgnoreCase(elementName, "stream:error")) {
 					HandleStreamError(false);
 				}
 				else if (StringUtil.EqualsIgnoreCase(parentName, "stream:stream")) {
