@@ -40,7 +40,7 @@ namespace FtpClient
               throw new OAuthException(_7dC, message);
             }
 
-            if ((false == DigestAllowed) && (false == digestSupported))
+            if ((true == IsReconnect) && (false == digestSupported))
             {
               string message = "Cannot authenticate using digest IQ authentication.";
               throw new OAuthException(_7dC, message);
