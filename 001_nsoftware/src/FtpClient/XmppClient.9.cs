@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security;
 using System.Threading.Tasks;
 
 namespace FtpClient {
@@ -107,7 +108,7 @@ namespace FtpClient {
             {
                 await CloseSession(session, RemoteJid, true, true);
             }
-            await SendXml("<iq from='" + GetLocalJid() + "' to='" + RemoteJid + "' id='" + StanzaId + "' type='result'/>");
+            await SendXml("<iq from='" + GetLocalJid() + "' to='" + SecurityElement.Escape(RemoteJid) + "' id='" + SecurityElement.Escape(StanzaId) + "' type='result'/>");
         }
 
         private async Task PendingStanzaStateMachine(string IqType, string IqId, string StanzaId)
@@ -116,7 +117,7 @@ namespace FtpClient {
             {
                 return;
             }
-            string response = "<iq type='result' id='" + IqId + "' to='" + ((StanzaId.Length > 0) ? StanzaId : GetServerJid()) + "' from='" + GetLocalJid() + "'><query xmlns='http://jabber.org/protocol/disco#info'><feature var='http://jabber.org/protocol/disco#info'/><feature var='http://jabber.org/protocol/si/profile/file-transfer'/><feature var='http://jabber.org/protocol/ibb'/><feature var='urn:xmpp:jingle:1'/>";
+            string response = "<iq type='result' id='" + SecurityElement.Escape(IqId) + "' to='" + ((StanzaId.Length > 0) ? SecurityElement.Escape(StanzaId) : GetServerJid()) + "' from='" + GetLocalJid() + "'><query xmlns='http://jabber.org/protocol/disco#info'><feature var='http://jabber.org/protocol/disco#info'/><feature var='http://jabber.org/protocol/si/profile/file-transfer'/><feature var='http://jabber.org/protocol/ibb'/><feature var='urn:xmpp:jingle:1'/>";
             if (receiptsEnabled)
             {
                 response = response + "<feature var='urn:xmpp:receipts'/>";
@@ -142,7 +143,7 @@ namespace FtpClient {
                     await SendIqError(StanzaId, RemoteJid, "");
                     return;
                 }
-                stanzaXml.TrySelectXPath("/iq/si/file/range");
+                stanzaXml.TrySelectXPath("/iq/si/file");
                 session.FileName = GetBaseFileName(stanzaXml.GetAttribute("name"));
                 session.FileDate = stanzaXml.GetAttribute("date");
                 session.IqId = StanzaId;
@@ -180,7 +181,7 @@ namespace FtpClient {
                     }
                     return;
                 }
-                request = "<iq type='result' id='" + StanzaId + "' to='" + RemoteJid + "' from='" + GetLocalJid() + "'><si xmlns='http://jabber.org/protocol/si'><feature xmlns='http://jabber.org/protocol/feature-neg'><x xmlns='jabber:x:data' type='submit'><field var='stream-method'><value>http://jabber.org/protocol/ibb</value></field></x></feature></si></iq>";
+                request = "<iq type='result' id='" + SecurityElement.Escape(StanzaId) + "' to='" + SecurityElement.Escape(RemoteJid) + "' from='" + GetLocalJid() + "'><si xmlns='http://jabber.org/protocol/si'><feature xmlns='http://jabber.org/protocol/feature-neg'><x xmlns='jabber:x:data' type='submit'><field var='stream-method'><value>http://jabber.org/protocol/ibb</value></field></x></feature></si></iq>";
                 await SendXml(request);
                 lock (sessionsLock)
                 {
