@@ -285,12 +285,12 @@ namespace FtpClient
 			this.credential = credential;
 			if (loggedIn) return;
 
-			// A closed link is reset with CloseAsync before logon, with connectState set first so
-			// the close runs in that state.
+			// A closed link is opened with ConnectAsync before logon, with connectState set first so
+			// the connect runs in that state.
 			if (!IsConnected())
 			{
 				connectState = 1;
-				await CloseAsync(true);
+				await ConnectAsync();
 			}
 
 			// Only session modes 0 and 1 log on; any other mode skips logon yet still marks the
