@@ -153,6 +153,7 @@ namespace ipworks
 							catch (Exception e)
 							{
 								tI(124, "Failed to read options：" + KQQ.Q(e));
+								break;
 							}
 						}
 
@@ -239,6 +240,7 @@ namespace ipworks
                             {
                             }
 
+                            SetIdleDeadline(client1);
                             if (options1.Count > 0)
                             {
                                 SendOACK(client1, remoteHost, remotePort, options1);
@@ -295,6 +297,7 @@ namespace ipworks
 							catch (Exception e)
 							{
 								tI(124, "Failed to read options：" + KQQ.Q(e));
+								break;
 							}
 						}
 						string key2 = GetKey(remoteHost, remotePort);
@@ -351,6 +354,7 @@ namespace ipworks
                                 client2.b = client2.NO();
                             }
 
+                            SetIdleDeadline(client2);
                             if (options2.Count > 0)
                             {
                                 SendOACK(client2, remoteHost, remotePort, options2);
@@ -380,7 +384,7 @@ namespace ipworks
 
 						try
 						{
-							if (block != client3.L + 1 && client3.L != 65535)
+							if (block != (client3.L == 65535 ? client3.vpc : client3.L + 1))
 							{
 								tI(124, "[" + key3 + "] Ignore duplicate block <" + block + "> on the connection");
 								SendACK(remoteHost, remotePort, block);
@@ -392,6 +396,7 @@ namespace ipworks
 
 							SendACK(remoteHost, remotePort, block);
 							IncreaseBlock(client3);
+							SetIdleDeadline(client3);
 
 							FireTransfer(key3, 0, (block - 1) * client3.PE() + data3.Length, -1, data3);
 
@@ -683,6 +688,11 @@ namespace ipworks
 			}
 		}
 
+		private void SetIdleDeadline(JOX client)
+		{
+			client.vpf = KQE.o() + (client.e <= 0 ? (this.maxAttempts + 1) * this.timeout : client.e) * 1000;
+		}
+
 		private String ReadString(JSv buf)
 		{
 			int length = 0;
@@ -752,6 +762,12 @@ namespace ipworks
 								// do nothing
 							}
 
+							if (client != null && client.vpe <= 0 && client.vpf > 0 && KQE.o() >= client.vpf)
+							{
+								CloseWithError(client.NW(), client.Nr(), 0, "Timeout.");
+								DisconnectClient(client.m, 124, "Timeout.");
+								continue;
+							}
 							if (client == null || client.vpe <= 0)
 								continue;
 							if (KQE.o() >= client.vpe)
