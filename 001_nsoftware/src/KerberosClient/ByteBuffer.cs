@@ -78,7 +78,7 @@ return AssignAll(data);
 }
 public ByteBuffer SetOrAppendRange(byte[] data, int offset, int count) {
 if(_length!=0)
-return AppendRange(data, offset, count);
+return AppendRange(data, offset, offset + count);
 return AssignRange(data, offset, count);
 }
 public ByteBuffer AppendBuffer(ByteBuffer other) {
@@ -172,8 +172,8 @@ if(_buffer.Length<required) {
 // Grows by an extra quarter of the requirement. Needing 100 bytes gives 125.
 int size=required + (required/4);
 if(_doubleGrowth) {
-// Doubling starts from the current array length, so a zero-length array never grows in this loop.
-size=_buffer.Length;
+// Doubling starts from the current array length, or from 1 when the array is empty.
+size=Math.Max(_buffer.Length, 1);
 for(; size<required; size*=2) {
 }
 }
