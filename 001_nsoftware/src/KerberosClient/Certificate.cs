@@ -457,6 +457,7 @@ namespace KerberosClient {
 					catch (Exception) {
 					}
 				}
+				_archive = null;
 				throw new MailException(288, "Cannot export certificate.");
 			}
 			return _archive;
@@ -1254,8 +1255,8 @@ namespace KerberosClient {
 						}
 						if (rsaKey != null) {
 							buffer.WriteString("ssh-rsa");
-							buffer.WriteBytesPrefixed(rsaKey.GetPublicModulus().ToByteArray());
 							buffer.WriteBytesPrefixed(rsaKey.GetExponent().ToByteArray());
+							buffer.WriteBytesPrefixed(rsaKey.GetPublicModulus().ToByteArray());
 						}
 					}
 					else {
