@@ -1485,6 +1485,7 @@ namespace KerberosClient
                 {
                     CheckPendingError();
                     enumFlags = 0;
+                    pcbData = pbData.Length - 1;
                     name = ReadNullTerminatedString(pbData);
                     CryptEnumerator hostKeys = new CryptEnumerator();
                     try
