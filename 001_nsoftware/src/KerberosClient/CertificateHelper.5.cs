@@ -398,6 +398,7 @@ namespace KerberosClient
 			}
             if (TextUtil.SameText(keyAlgo, SshRsaName))
             {
+                e.Clear();
                 e.KeyType = 1;
                 try
                 {
@@ -406,9 +407,10 @@ namespace KerberosClient
                     e.RsaParams.D = d.ReadPrefixedBytes();
                     e.RsaParams.P = d.ReadPrefixedBytes();
                     e.RsaParams.Q = d.ReadPrefixedBytes();
-                    // The CRT exponents DP and DQ are not read from the blob here and stay at
-                    // whatever Clear left.
+                    // The CRT exponents DP and DQ are not in the blob, so they are computed
+                    // afterwards.
                     e.RsaParams.InverseQ = d.ReadPrefixedBytes();
+                    ComputeCrtParameters(e);
                 }
                 catch (Exception)
                 {
