@@ -48,6 +48,7 @@ namespace KerberosClient
 				// Decode and validate the cipher options.
 
 				String format = dataReader.ReadString().ToLower(CultureInfo.InvariantCulture);
+				cipherKey = new byte[format.StartsWith("aes128", StringComparison.Ordinal) ? 16 : format.StartsWith("aes192", StringComparison.Ordinal) ? 24 : 32];
 				// The cipher field holds "none" or "bcrypt"; the cipher algorithm name ends up in
 				// format, read just above it.
 				String cipher = dataReader.ReadString();
