@@ -477,12 +477,13 @@ namespace KerberosClient {
         }
         public static System.Collections.Generic.List<
             Certificate> GetWindowsIntermediateCas( bool e ) { // getAll
-            // The list is cached under a fixed key regardless of getAll, so the first call decides
-            // for every later call whether LocalMachine entries are present. An empty list is
+            // The list is cached under a key that depends on getAll, so each getAll value keeps
+            // its own list of whether LocalMachine entries are present. An empty list is
             // cached too.
+            string @as = e ? "WINDOWS_INTERMEDIATE_CAS_ALL" : "WINDOWS_INTERMEDIATE_CAS";
             System.Collections.Generic.List<
                 Certificate> o = SharedStateInstance._Cnc(
-                "WINDOWS_INTERMEDIATE_CAS");
+                @as);
             if (o != null) {
                 return o;
             }
@@ -501,16 +502,17 @@ namespace KerberosClient {
                 }
             }
             SharedStateInstance._BME(
-                "WINDOWS_INTERMEDIATE_CAS",
+                @as,
                 o);
             return o;
         }
         public static System.Collections.Generic.List<
             Certificate> GetWindowsTrustedRootCas( bool e ) { // getAll
-            // Same caching rule as the intermediate list: getAll only matters on the first call.
+            // Same caching rule as the intermediate list: each getAll value has its own entry.
+            string @as = e ? "WINDOWS_TRUSTED_ROOT_CAS_ALL" : "WINDOWS_TRUSTED_ROOT_CAS";
             System.Collections.Generic.List<
                 Certificate> o = SharedStateInstance._Cnc(
-                "WINDOWS_TRUSTED_ROOT_CAS");
+                @as);
             if (o != null) {
                 return o;
             }
@@ -528,7 +530,7 @@ namespace KerberosClient {
                 }
             }
             SharedStateInstance._BME(
-                "WINDOWS_TRUSTED_ROOT_CAS",
+                @as,
                 o);
             return o;
         }
