@@ -107,18 +107,20 @@ internal partial class CredentialCache3 : CredentialCacheBase {
                 }
             }
         }
-        realmKdcAddresses = new string[config.Realms.Count][];
+        realmKdcAddresses = new string[intermediateTgsRealms._ogA() + config.Realms.Count][];
         for (int i = 0; i < config.Realms.Count; i++) {
             RealmConfig realmConfig = (RealmConfig)config.Realms[i];
-            // Only realms other than the default are registered as referral targets, and they keep
-            // their position in config.Realms. A realm with neither KDCs nor a lookup result is
+            // Only realms other than the default are registered as referral targets, in the order
+            // of config.Realms. A realm with neither KDCs nor a lookup result is
             // skipped.
             if (!realmConfig.Name.Equals(config.DefaultRealm)) {
                 string[] hostaddr = null;
                 if (realmConfig.KdcServers.Count > 0)
                     hostaddr = StringHelper._bLf(realmConfig.KdcServers[0], ":");
-                else if (config.DnsLookupKdc && realmConfig.AdminServer.Length > 0)
-                    hostaddr = LookupKdcSrv(realmConfig.AdminServer, realmConfig.Name, _1DH());
+                else if (config.DnsLookupKdc && realmConfig.AdminServer.Length > 0) {
+                    string[] srvEntries = LookupKdcSrv(realmConfig.AdminServer, realmConfig.Name, _1DH());
+                    hostaddr = srvEntries == null ? null : StringHelper._bLf(srvEntries[0], ":");
+                }
                 else
                     continue;
                 if (hostaddr == null)
@@ -128,7 +130,7 @@ internal partial class CredentialCache3 : CredentialCacheBase {
                 // A KDC entry without ":port" falls back to port 88.
                 intermediateTgsPorts._Urh(hostaddr.Length == 2 ? hostaddr[1] : "88");
 
-                realmKdcAddresses[i] = realmConfig.KdcServers.ToArray();
+                realmKdcAddresses[intermediateTgsRealms._ogA() - 1] = realmConfig.KdcServers.ToArray();
             }
         }
         // The fallback KDC host is set once, from the first configured KDC of the default realm.
