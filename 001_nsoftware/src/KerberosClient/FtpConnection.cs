@@ -2543,6 +2543,8 @@ namespace KerberosClient
             catch (FormatException ex)
             {
                 string message = "Invalid StartByte: " + MailException.GetMessage(ex);
+                EndAction();
+                currentAction = 0;
                 throw new MailException(202, message);
             }
 
