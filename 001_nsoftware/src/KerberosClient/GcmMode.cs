@@ -253,8 +253,8 @@ internal class GcmMode
             }
 
             // This comparison takes the same time whatever the bytes are. A tag of a different
-            // length than the result never matches.
-            if (!System.Security.Cryptography.CryptographicOperations.FixedTimeEquals(expectedTag, mac.GetResult()))
+            // length than tagBits / 8 bytes never matches.
+            if (!System.Security.Cryptography.CryptographicOperations.FixedTimeEquals(expectedTag, mac.GetResult().AsSpan(0, tagBits / 8)))
             {
                 throw new MailException(2001, "Failed to decrypt: invalid cipher/tag.");
             }
@@ -262,6 +262,7 @@ internal class GcmMode
         // Going back to the initial state makes the next Process call derive a fresh key and
         // absorb the extra data again.
         state = StateInitial;	// initialize complete
+        dataLength = 0;
 
         return result;
     }
