@@ -311,7 +311,12 @@ namespace KerberosClient {
       var length = scratch.GetLength();
       // ReplaceFrom swaps a pattern for a replacement at an offset. The pattern here is the single
       // byte at offset, so the replacement is the length varint followed by that same byte. This
-      // works only when the body is not empty.
+      // works only when the body is not empty. An empty body has no byte to match, so the varint
+      // is appended instead.
+      if (offset == messageData.GetLength ()) {
+        messageData.AppendBuffer (scratch);
+        return;
+      }
       byte[] original = messageData.CopyRange (offset, offset + 1);
       var replacement = new byte[length + 1];
       IPWorks.KeyChecks.ArrayHelper.Copy (scratch.ToArray (), 0, replacement, 0, length);
@@ -1227,6 +1232,7 @@ namespace KerberosClient {
         scratch.AppendByte ((byte) (length & 255));
         scratch.AppendBuffer (messageData);
         SendData (scratch.GetBuffer (), 0, scratch.GetLength ());
+        messageData.Reset();
         return;
       }
       // A nested message's length is only known once its body is written. The varint is spliced in
@@ -1268,8 +1274,8 @@ namespace KerberosClient {
         CheckWriteState (StateField, "WriteBool");
         WriteTag (messageData, TypeVarint);
         AppendVarint (messageData, number);
+        SetWriteState (StateReady);
       }
-      SetWriteState (StateReady);
     }
     // PecVal_bytes
     public void WriteBytes(byte[] value)
@@ -1505,7 +1511,7 @@ namespace KerberosClient {
 
     public override void HandleMessageFrame(int streamId, long length, int flags, byte[] payload) {
       base.HandleMessageFrame(streamId, length, flags, payload);
-      if (GetReceivedData ().Length > 5)
+      if (GetReceivedData ().Length >= 5)
       {
         var compressed = GetReceivedData ()[0] != 0;
         // The gRPC frame prefix is one compressed-flag byte followed by a four-byte big-endian
