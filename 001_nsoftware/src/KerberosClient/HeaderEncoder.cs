@@ -234,7 +234,7 @@ namespace KerberosClient
           start = add;
           tmp.AssignAll(EnvironmentInfo.SpaceBytes);
         }
-        catch(System.Exception) { }
+        catch(System.Exception) { break; }
       }
     }
 
@@ -372,17 +372,18 @@ namespace KerberosClient
       len = 0;
       while(true)
       { // look for "ESC$[@B]"
-        // Each escape-delimited run is decoded again with the _dYC charset. Any text outside such
-        // runs is dropped, except the tail after the last run.
+        // Each escape-delimited run is decoded again with the _dYC charset. Text before and between
+        // such runs is kept as is, and so is the tail after the last run.
         sta = res.IndexOf("\x1B$@", len, StringComparison.Ordinal);
         if(sta==-1)
           sta = res.IndexOf("\x1B$B", len, StringComparison.Ordinal);
         if(sta==-1) break;
-        len = res.IndexOf("\x1B(B", sta, StringComparison.Ordinal);
-        if(len==-1)
-          len = res.IndexOf("\x1B(J", sta, StringComparison.Ordinal);
-        if(len==-1) break;
-        len += 3;
+        int end = res.IndexOf("\x1B(B", sta, StringComparison.Ordinal);
+        if(end==-1)
+          end = res.IndexOf("\x1B(J", sta, StringComparison.Ordinal);
+        if(end==-1) break;
+        us += _2QC(res, len, sta);
+        len = end + 3;
         try { us += _tfd(_1bH(_2QC(res, sta, len)), _dYC); }
         catch(System.Exception) { /* if this fails, it fails */ }
       }
@@ -447,9 +448,9 @@ namespace KerberosClient
         d.Append(dot).Append(dot);
         s = 1;
       }
-      // This loop tests for > 0, not >= 0. That works only because a match at 0 means a leading
-      // LF, which has no dot before it.
-      while((len = a.IndexOfFrom(crlfdot, s))>0)
+      // This loop tests for >= 0, so a match at 0 (data starting with LF and a dot) is stuffed
+      // too.
+      while((len = a.IndexOfFrom(crlfdot, s))>=0)
       {
         d.Append(a.CopyRange(s, len)).Append(crlfdot).Append(dot);
         s = len+2;
