@@ -365,7 +365,7 @@ namespace KerberosClient
                     table._4ni(name, value);
                     table._ycd(context._E1G()._YUE());
                 }
-                else if ((first & HeadersFrame.LiteralNoIndexFlag) == HeadersFrame.LiteralNoIndexFlag)
+                else if ((first & ~HeadersFrame.LiteralPrefixMask) == HeadersFrame.LiteralNoIndexFlag)
                 {
                     if (first != HeadersFrame.LiteralNoIndexFlag)
                     {
