@@ -1973,7 +1973,7 @@ namespace KerberosClient {
 					_msgGmailLabels = DecodeMailbox(NilToEmptyString(value));
 				}
 				else if (TextUtil.EqualsIgnoreCase(key, "RFC822.HEADER")) {
-					ProcessHeaders(NilToEmptyString(value));
+					ProcessHeaders(NilToEmptyString(value).Trim());
 				}
 			}
 			if (_subAction != SubFetchHeaderStructure) {
