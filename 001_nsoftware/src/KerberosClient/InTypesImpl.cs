@@ -261,6 +261,9 @@ internal  class DigestAuthenticator: AuthenticatorBase {
     if(_digestUri.Length > 0) {
       buffer.AppendText(",digest-uri=\"" + _digestUri + "\"");
     }
+    if(authorizationId != null && authorizationId.Length > 0 && TextUtil._Ifb(_algorithm,"md5-sess")) {
+      buffer.AppendText(",authzid=\"" + authorizationId + "\"");
+    }
     buffer.AppendText(",response=").Append(response);
     if (_charset.Length > 0) buffer.AppendText(",charset=" + _charset);
     if(SecurityLayer != -1) {
