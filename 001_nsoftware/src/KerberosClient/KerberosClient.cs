@@ -458,6 +458,7 @@ namespace KerberosClient
       for (int i = o.GetCount() - 1; i >= 0; i--)
       {
         int a = o.GetAt(i);
+        for (int j = i + 1; j < o.GetCount(); j++) if (o.GetAt(j) > o.GetAt(i)) a++;
         StoreEntry oa = EntryAt(a);
         entries.RemoveAt(a);
         entries.InsertAt(oa, 0);
