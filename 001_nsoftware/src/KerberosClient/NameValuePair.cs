@@ -179,15 +179,25 @@ namespace KerberosClient {
 				for ( int j = i + 1; j < list.Count; j++ ) {
 					string x = ((NameValuePair)list[i]).GetName();
 					string y = ((NameValuePair)list[j]).GetName();
-					// Parts are ordered by the ordinal order of their full names before their
-					// values are concatenated.
-					if ( String.Compare( x, y, System.StringComparison.Ordinal ) > 0 ) {
+					// Parts are ordered by their numeric index, then by the ordinal order of
+					// their full names, before their values are concatenated.
+					int px = PartIndex( x );
+					int py = PartIndex( y );
+					if ( px > py || ( px == py && String.Compare( x, y, System.StringComparison.Ordinal ) > 0 ) ) {
 						Object temp = list[i];
 						list.SetAt( list[j], i );
 						list.SetAt( temp, j );
 					}
 				}
 			}
+		}
+
+		private static int PartIndex( string s )
+		{
+			int n = 0;
+			for ( int k = s.IndexOf( '*' ) + 1; k > 0 && k < s.Length && s[k] >= '0' && s[k] <= '9'; k++ )
+				n = n * 10 + (s[k] - '0');
+			return n;
 		}
 
 		private static string DecodeValue( IPWorks.KeyChecks.ObjectList parts )
