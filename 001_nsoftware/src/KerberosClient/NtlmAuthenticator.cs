@@ -1692,7 +1692,7 @@ namespace KerberosClient
 				item.Enter();
 				while (!item.IsEnd())
 				{
-					sb.Append(indent).Append("\t\tName: ").Append(TextUtil.BytesToString(item.GetContent())).Append("\r\n");
+					sb.Append(indent).Append("\t\tName: ").Append(TextUtil.BytesToString(item.ReadNode().GetContent())).Append("\r\n");
 				}
 
 				// Authenticator
