@@ -149,9 +149,9 @@ namespace KerberosClient {
                 current = next;
                 sorted.InsertAt(current, 0); // add it to the beginning of the chain
             }
-            // Second pass, walking downward from the top ancestor. Certificates are appended in
+            // Second pass, walking downward from the first certificate. Certificates are appended in
             // issue order.
-            current = (CertificateEntry)sorted[0];
+            current = (CertificateEntry)sorted[sorted.Count - 1];
             // The downward walk uses the same chain list, so certificates already placed in the
             // upward pass are not found again.
             while (true) {
