@@ -145,7 +145,7 @@ namespace KerberosClient {
         // are ignored.
         int closeQuote = LastIndexOf((byte)'"');
         int openQuote = LastIndexOfFrom((byte)'"', closeQuote - 1);
-        while (data[openQuote - 1] == '\\') // Account for escaped inner quotes
+        while (openQuote != 0 && data[openQuote - 1] == '\\') // Account for escaped inner quotes
           openQuote = LastIndexOfFrom((byte)'"', openQuote - 1);
         byte[] result = Slice(openQuote + 1, closeQuote);
         return result;
