@@ -381,7 +381,7 @@ namespace KerberosClient
                                         matched = pattern.Equals(text);
                                         break;
                                     }
-                                    if (!TextUtil._2QC(text, 0, starIndex).Equals(TextUtil._2QC(pattern, 0, starIndex)))
+                                    if (text.Length < starIndex || !TextUtil._2QC(text, 0, starIndex).Equals(TextUtil._2QC(pattern, 0, starIndex)))
                                     {
                                         break;
                                     }
@@ -411,11 +411,12 @@ namespace KerberosClient
             if (password.Length == 0 || userName.Length == 0)
             {
                 AuthorizationHeader = "";
+                return;
             }
             switch (authScheme)
             {
                 case ModeBasic:
-                    AuthorizationHeader = "Basic " + TextUtil._POc(1, password + ":" + userName);
+                    AuthorizationHeader = "Basic " + TextUtil._POc(1, userName + ":" + password);
                     break;
                 default:
                     return;
