@@ -697,7 +697,9 @@ namespace KerberosClient {
         // up by id.
         if (code != 0 &&
             Connections.ContainsKey(connectionId)) {
-          Connections.Remove(connectionId);
+          lock (_KMD) {
+            Connections.Remove(connectionId);
+          }
         }
       }
     }
