@@ -264,7 +264,7 @@ return TextUtil.AsciiToString(TextUtil.ToPem(new PrivateKeyInfoAsn {
 }.Encode(),"PRIVATE KEY"));
 }
 if (key is DSA) {
-DSAParameters dsaParams = ((DSACryptoServiceProvider)key).ExportParameters(true);
+DSAParameters dsaParams = ((DSA)key).ExportParameters(true);
 DsaParametersAsn domain = new DsaParametersAsn();
 domain.P.Contents = new AsnInteger(1,dsaParams.P).ToByteArray();
 domain.Q.Contents = new AsnInteger(1,dsaParams.Q).ToByteArray();
@@ -309,7 +309,16 @@ cert = candidate;
 }
 }
 if (cert != null) {
-return ((ICspAsymmetricAlgorithm)GetPublicKeyAlgorithm(cert)).CspKeyContainerInfo.KeyContainerName;
+AsymmetricAlgorithm key = GetPrivateKeyAlgorithm(cert);
+if (key is ICspAsymmetricAlgorithm) {
+return ((ICspAsymmetricAlgorithm)key).CspKeyContainerInfo.KeyContainerName;
+}
+if (key is RSACng) {
+return ((RSACng)key).Key.KeyName;
+}
+if (key is DSACng) {
+return ((DSACng)key).Key.KeyName;
+}
 }
 return "";
 }
@@ -657,7 +666,7 @@ if (privateKey == null && publicKey == null) {
 return null;
 }
 RSAParameters rsaParams = default(RSAParameters);
-if (GetPublicKeyPem(_subject,_encodedKey).Length > 0) {
+if (publicKey != null && GetPublicKeyPem(_subject,_encodedKey).Length > 0) {
 rsaParams.Modulus = ToBytes(publicKey.GetModulus());
 rsaParams.Exponent = ToBytes(publicKey.GetExponent());
 }
@@ -678,9 +687,9 @@ rsaParams.InverseQ = ToBytes(fullKey.GetInverseQ());
 CertificateSigner signer = new CertificateSigner();
 signer.ImportParameters(rsaParams);
 byte[] signature = signer.Sign(CertificateSigner.Hash(hashAlgorithm,cert.TbsCertificate.Encode()),hashAlgorithm);
-// A zero byte is prepended for the BIT STRING unused-bits count when the signature's first byte is
-// non-zero. For example, 256 signature bytes become 257.
-if (signature != null && signature.Length != 0 && signature[0] != 0) {
+// A zero byte is prepended for the BIT STRING unused-bits count. For example, 256 signature bytes
+// become 257.
+if (signature != null && signature.Length != 0) {
 byte[] padded = new byte[signature.Length + 1];
 Array.Copy(signature,0,padded,1,signature.Length);
 cert.SignatureValue.Contents = padded;
@@ -706,7 +715,8 @@ RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(new CspParameters((i
 	KeyNumber=keyNumber
 });
 X509Certificate2 cert = new X509Certificate2(TextUtil.FromPem(certificate,"CERTIFICATE"));
-if (!TextUtil.IsNullOrEmpty(keyName) && !TextUtil.BytesEqual((GetPublicKeyAlgorithm(cert) as RSACryptoServiceProvider).ExportCspBlob(false),rsa.ExportCspBlob(false))) {
+RSA certKey = GetPublicKeyAlgorithm(cert) as RSA;
+if (!TextUtil.IsNullOrEmpty(keyName) && (certKey == null || !TextUtil.BytesEqual(certKey.ExportParameters(false).Modulus,rsa.ExportParameters(false).Modulus) || !TextUtil.BytesEqual(certKey.ExportParameters(false).Exponent,rsa.ExportParameters(false).Exponent))) {
 string mismatch = "The public key doesn't match!";
 throw new MailException(282,mismatch);
 }
