@@ -12,6 +12,7 @@ internal class XtsTransform : ICryptoTransform
     private uint[] tweakKeys;
     private byte[] tweak;
     private long sector;
+    private int sectorBlock;
     private bool encrypting;
     protected byte[] block;
     private bool disposed;
@@ -108,6 +109,7 @@ internal class XtsTransform : ICryptoTransform
     public void SetSector(long sectorNumber)
     {
         sector = sectorNumber;
+        sectorBlock = 0;
         // A fresh zeroed block so the sector number is the only content before encryption.
         tweak = new byte[BlockSize];
         UpdateTweak();
@@ -201,11 +203,13 @@ internal class XtsTransform : ICryptoTransform
 
             // At each sector boundary the sector number advances and the tweak is rebuilt; e.g. a
             // 512-byte sector spans 32 blocks.
-            if (blockIndex % (SectorSize / BlockSize) == 0 && blockIndex != 0)
+            if (sectorBlock >= SectorSize / BlockSize)
             {
                 sector++;
+                sectorBlock = 0;
                 UpdateTweak(); //Gets the new tweak
             }
+            sectorBlock++;
 
             for (int i = 0; i < BlockSize; i++)
             {
@@ -226,10 +230,11 @@ internal class XtsTransform : ICryptoTransform
         }
         // Advances the sector when the loop ended exactly on a boundary, so the next call starts
         // with the next sector's tweak.
-        if (blockIndex % (SectorSize / BlockSize) == 0 && blockIndex != 0) //For edge cases that haven't generated a new tweak in the loop
+        if (sectorBlock >= SectorSize / BlockSize) //For edge cases that haven't generated a new tweak in the loop
         {
             sector++;            
             UpdateTweak();
+            sectorBlock = 0;
         }
         // blend result of remainder, and we're done
         if (remainder > 0)
