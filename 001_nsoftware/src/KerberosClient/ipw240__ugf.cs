@@ -138,8 +138,8 @@ public static bool VerifySignedCertificate(CertificateAsn cert,Certificate issue
 /// <summary>
 /// Any failure, including an unsupported hash OID, yields false instead of an exception.
 /// </summary>
-public static bool VerifySignature(Certificate issuer,byte[] signature,byte[] data,PacketSegment algorithm){ try {string hashName="SHA1";if(issuer.GetKeyAlgorithmId()==1){hashName=GetRsaHashName(algorithm._wZf);if(algorithm._wZf.Equals("1.2.840.113549.1.1.10")){CertificateSigner signer=new CertificateSigner();signer._BWB((System.Security.Cryptography.RSAParameters)ExportRsaKey(issuer));byte[] hash=CertificateSigner._iMH(hashName,data);PssParameters pssParams=(PssParameters)algorithm._7u;return signer._kFB(signature,hash,hashName,true,pssParams._nob._wZf,pssParams._aJA,true);}
-}
+public static bool VerifySignature(Certificate issuer,byte[] signature,byte[] data,PacketSegment algorithm){ try {string hashName="SHA1";if(issuer.GetKeyAlgorithmId()==1){if(algorithm._wZf.Equals("1.2.840.113549.1.1.10")){CertificateSigner signer=new CertificateSigner();signer._BWB((System.Security.Cryptography.RSAParameters)ExportRsaKey(issuer));byte[] hash=CertificateSigner._iMH(hashName,data);PssParameters pssParams=(PssParameters)algorithm._7u;return signer._kFB(signature,hash,hashName,true,pssParams._nob._wZf,pssParams._aJA,true);}
+hashName=GetRsaHashName(algorithm._wZf);}
 else if(issuer.GetKeyAlgorithmId()==3)
 {hashName=GetEcdsaHashName(algorithm._wZf);}
 return RsaOperations._kqA(issuer,signature,data,hashName);}
