@@ -150,6 +150,7 @@ namespace TlsHandshake {
                         await this.TransferStreamAsync(this.SourceStream, 2, 1, false, this.connection);
                     }
                     catch (Exception){
+                        throw;
                     }
                 }
                 await this.CloseAsync(0, this.GetCancellationToken()).ConfigureAwait(false);
