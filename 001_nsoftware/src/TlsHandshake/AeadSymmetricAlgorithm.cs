@@ -117,6 +117,9 @@ namespace TlsHandshake {
 					if ((size == bitLength)) {
 						return true;
 					}
+					if ((sizes.SkipSize == 0)) {
+						break;
+					}
 				}
 			}
 			return false;
