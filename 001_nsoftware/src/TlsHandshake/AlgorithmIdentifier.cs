@@ -41,14 +41,16 @@ namespace TlsHandshake
 
             // determine whether parameters follow the algorithm
 
-            if (!parametersChecked) CheckParameters((Algorithm.HeaderLength + Algorithm.ContentLength), e, o);
+            bool firstCheck = !parametersChecked;
+            if (firstCheck) CheckParameters((Algorithm.HeaderLength + Algorithm.ContentLength), e, o);
 
             // now pick the right class for the parameters
             if (Parameters.IsPresent())
             {
                 // The parameter class is chosen by algorithm. Any other identifier keeps the
                 // generic element.
-                if (Algorithm.ObjectId.Equals("1.2.840.113549.1.1.10")) // RSA-SSA-PSS
+                if (!firstCheck) { } // class was chosen on an earlier call; keep its decode state
+                else if (Algorithm.ObjectId.Equals("1.2.840.113549.1.1.10")) // RSA-SSA-PSS
                 { 
                     Parameters = new SignedData();
                 }
