@@ -329,7 +329,11 @@ namespace TlsHandshake
 
             // are there [1] attributes?
             if (UnprotectedAttributes.IsPresent())
+            {
                 o = UnprotectedAttributes.Decode(e, o);
+                if (!UnprotectedAttributes.IsDecoded)
+                    return o;
+            }
 
             // deserialize the signature
             o = Signature.Decode(e, o);
@@ -345,7 +349,11 @@ namespace TlsHandshake
 
                 // are there [2] attributes?
                 if (TrailingAttributes.IsPresent())
+                {
                     o = TrailingAttributes.Decode(e, o);
+                    if (!TrailingAttributes.IsDecoded)
+                        return o;
+                }
             }
 
             o = FinishDecode(e, o);
