@@ -465,7 +465,7 @@ namespace TlsHandshake {
             if (signingTime > 0) {
                 // A signingTime greater than zero is read as seconds since the Unix epoch. Zero or
                 // a negative value means the current UTC time is used.
-                global::System.DateTime epoch = new global::System.DateTime(1970, 1, 1, 0, 0, 0, 0);
+                global::System.DateTime epoch = new global::System.DateTime(1970, 1, 1, 0, 0, 0, 0, global::System.DateTimeKind.Utc);
                 epoch = epoch.AddSeconds(signingTime);
                 now = epoch.ToUniversalTime();
             } else {
@@ -774,7 +774,7 @@ namespace TlsHandshake {
             false, false, false, false, false, false, false, false, false, false, false, false, false, true, true, false, 
             true, true, true, true, true, true, true, true, true, true, false, false, false, false, false, false, false, 
             true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, 
-            true, true, true, true, true, true, true, false, false, false, false, true, false, true, true, true, true, 
+            true, true, true, true, true, true, true, true, false, false, false, false, true, false, true, true, 
             true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, 
             true, true, true, true, true, true, false, false, false, true, false
         };
