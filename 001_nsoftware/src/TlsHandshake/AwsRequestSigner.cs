@@ -550,7 +550,15 @@ namespace TlsHandshake
             // exactly as given, so letter case matters.
             string expected = StringUtil.ToHex(CryptoProvider.ComputeHmac("HMACSHA256", signingKey, StringUtil.EncodeLabel(toSign)));
 
-            return signature.Equals(expected);
+            return ConstantTimeEquals(signature, expected);
+        }
+
+        private static bool ConstantTimeEquals(string given, string expected)
+        {
+            int diff = given.Length ^ expected.Length;
+            for (int i = 0; i < expected.Length; i++)
+                diff |= (i < given.Length ? given[i] : 0) ^ expected[i];
+            return diff == 0;
         }
 
         /// <summary>
