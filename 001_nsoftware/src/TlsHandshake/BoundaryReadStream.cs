@@ -46,9 +46,9 @@ namespace TlsHandshake {
 			while(true){
 				start = ByteBuffer.IndexOfInRange(this.buffer, this.boundary, start, this.bufferLen);
 				// With atLeastTwoBoundaries set, a match counts only if the next byte is '-', CR,
-				// LF, space or tab. A match whose end reaches the end of the array is accepted
+				// LF, space or tab. A match whose end reaches the end of the filled data is accepted
 				// without this check.
-				if(!this.atLeastTwoBoundaries || start == -1 || this.buffer.Length <= start + this.boundary.Length){
+				if(!this.atLeastTwoBoundaries || start == -1 || this.bufferLen <= start + this.boundary.Length){
 					break; //end of search
 				}
 				byte nextCharacter = this.buffer[start + this.boundary.Length];
@@ -253,7 +253,7 @@ namespace TlsHandshake {
 				}
 
 				// Need to extend buffer
-				if(this.curIndex + len + this.boundary.Length > this.bufferLen) {
+				if(len + this.boundary.Length > this.WIN_SIZE) {
 					ExtendWildBufferTo(len + this.boundary.Length);
 					UpdateSearchPastBoundary();
 					return ReadInto(b, off, len);
@@ -305,7 +305,7 @@ namespace TlsHandshake {
 				}
 
 				// Need to extend buffer - async version
-				if(this.curIndex + len + this.boundary.Length > this.bufferLen) {
+				if(len + this.boundary.Length > this.WIN_SIZE) {
 					await ExtendWildBufferToAsync(len + this.boundary.Length).ConfigureAwait(false);
 					UpdateSearchPastBoundary();
 					return await ReadAsyncCore(b, off, len, ct).ConfigureAwait(false);
