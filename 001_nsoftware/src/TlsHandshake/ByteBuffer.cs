@@ -100,7 +100,7 @@ namespace TlsHandshake {
     public ByteBuffer SetOrAppendRange(byte[] data, int offset, int count)
     {
       if (length != 0)
-        return AppendRange(data, offset, count);
+        return AppendRange(data, offset, offset + count);
       return SetContent(data, offset, count);
     }
     public ByteBuffer AppendBuffer(ByteBuffer other)
@@ -218,7 +218,7 @@ namespace TlsHandshake {
         int newSize = needed + (needed/4);
         if (growByDoubling)
         {
-          newSize = buffer.Length;
+          newSize = buffer.Length > 0 ? buffer.Length : needed;
           while (newSize < needed)
             newSize *= 2;
         }
@@ -260,7 +260,7 @@ namespace TlsHandshake {
 
     public static int FindIndex(byte[] data, byte[] pattern, int start)
     {
-      return IndexOfInRange(data, pattern, start, data.Length - pattern.Length);
+      return IndexOfInRange(data, pattern, start, data.Length);
     }
     /// <summary>
     /// end is exclusive, so a match must lie wholly inside [start, end). An empty pattern gives -1.
