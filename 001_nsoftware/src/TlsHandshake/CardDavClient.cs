@@ -1320,12 +1320,12 @@ namespace TlsHandshake {
       WriteCloseTag(body, davPrefix, "resourcetype");
       if (!StringUtil._Hch(displayName))
       {
-        WriteElement(body, davPrefix, "displayname", displayName);
+        WriteElement(body, davPrefix, "displayname", EscapeXml(displayName));
       }
       if (!StringUtil._Hch(description))
       {
         string language = "xml:lang=\"" + (contentLanguage.Length == 0 ? "en" : contentLanguage) + "\"";
-        WriteElementWithAttributes(body, cardPrefix, "addressbook-description", description, language);
+        WriteElementWithAttributes(body, cardPrefix, "addressbook-description", EscapeXml(description), language);
       }
 
       body._YzG("</" + davPrefix + "prop>" + "\r\n" + "</" + davPrefix + "set>" + "\r\n" + "</" + davPrefix + "mkcol>" + "\r\n");
@@ -1356,7 +1356,7 @@ namespace TlsHandshake {
       if (query.GetDescription().Length > 0)
       {
         WriteOpenTagWithAttributes(body, cardPrefix, "prop-filter", "name=\"UID\"");
-        WriteElement(body, cardPrefix, "text-match", query.GetDescription());
+        WriteElement(body, cardPrefix, "text-match", EscapeXml(query.GetDescription()));
         WriteCloseTag(body, cardPrefix, "prop-filter");
       }
 
@@ -1370,7 +1370,7 @@ namespace TlsHandshake {
           string match = (string)query.Values[i];
           if (match.Length > 0) {
             WriteOpenTagWithAttributes(body, cardPrefix, "prop-filter", name);
-            WriteElement(body, cardPrefix, "text-match", match);
+            WriteElement(body, cardPrefix, "text-match", EscapeXml(match));
             WriteCloseTag(body, cardPrefix, "prop-filter");
           }
           else {
