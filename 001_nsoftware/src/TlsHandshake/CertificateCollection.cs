@@ -103,7 +103,7 @@ if(entry.Key!=null){
 subjects.Add(null);
 }
 if(entry.ShroudedKey!=null){
-subjects.Add(entry.ShroudedKey._8Fb._s6I);
+subjects.Add(entry.ShroudedKey._8Fb!=null?entry.ShroudedKey._8Fb._s6I:null);
 }
 if(entry.EncryptedBag!=null){
 subjects.Add(entry.EncryptedBag._XVj._s6I);
@@ -116,7 +116,7 @@ throw new MailException(271,"No certificate in the store matches the given subje
 }
 }
 public byte[] GetCurrentArchiveBytes(){
-if(GetCurrentEntry().Archive!=null){
+if(HasArchiveEntry()){
 return GetCurrentEntry().Archive.Data;
 }
 // Returns an empty array rather than null when the current entry is not an archive.
@@ -381,6 +381,11 @@ paired._oc(j);
 // Paired entries are moved to the front, so the default current entry is one that holds a key.
 for(int k=paired._4F()-1;k>=0;k--){
 int index=paired._WEA(k);
+for(int m=k+1;m<paired._4F();m++){
+if(paired._WEA(m)>paired._WEA(k)){
+index++;
+}
+}
 StoreEntry entry=GetEntry(index);
 entries.RemoveAt(index);
 entries._S0(entry,0);
