@@ -56,19 +56,25 @@ internal partial class CertificateHelper
     }
 
     /// <summary>
-    /// 1.2.840.113549.1.9.14 is the PKCS#9 extension request attribute. The names are stored as the
-    /// attribute's single value.
+    /// 1.2.840.113549.1.9.14 is the PKCS#9 extension request attribute. The names are stored as a
+    /// subject alternative name extension in the attribute's single value.
     /// </summary>
     public static AttributeEntry3 CreateExtensionRequest(string subjectAltNames)
     {
         GeneralNames names = ParseSubjectAltNames(subjectAltNames);
+        Extension extension = new Extension();
+        extension.ExtensionId.Oid = "2.5.29.17";
+        extension.ExtensionValue.Value = names.ToDer();
+        extension.Critical.IsPresent = false;
+        ExtensionList extensions = new ExtensionList();
+        extensions.AddItem(extension);
         return new AttributeEntry3
         {
             Type = {
                 Oid = "1.2.840.113549.1.9.14"
             },
             Values = {
-                Value = names.ToDer()
+                Value = extensions.ToDer()
             }
         };
     }
@@ -305,15 +311,29 @@ internal partial class CertificateHelper
                     {
                         break;
                     }
-                    // Each entry is read as child 0 holding the OID and child 1 holding the value.
-                    // The critical flag is always left absent, so ToExtensionList reports these as
+                    // Each entry is read as child 0 holding the OID, an optional critical flag,
+                    // and the value last. Without the flag, ToExtensionList reports the entry as
                     // non-critical.
                     string oid = entry.GetString(0);
                     Asn1Node value = entry.GetChild(1);
+                    Asn1Node critical = null;
+                    try
+                    {
+                        Asn1Node last = entry.GetChild(2);
+                        critical = value;
+                        value = last;
+                    }
+                    catch (Exception)
+                    {
+                    }
                     Extension extension = new Extension();
                     extension.ExtensionId.Oid = oid;
                     extension.ExtensionValue.Value = value.Content;
-                    extension.Critical.IsPresent = false;
+                    extension.Critical.IsPresent = critical != null;
+                    if (critical != null)
+                    {
+                        extension.Critical.Value = critical.Content;
+                    }
                     extensions.AddItem(extension);
                     ++position;
                 }
