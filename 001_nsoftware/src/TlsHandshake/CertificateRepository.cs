@@ -375,7 +375,7 @@ namespace TlsHandshake
 			System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = FindByName(name);
 			if (certificate != null)
 			{
-				return ((ICspAsymmetricAlgorithm)GetPublicKeyAlgorithm(certificate)).CspKeyContainerInfo.KeyContainerName;
+				return ((ICspAsymmetricAlgorithm)GetPrivateKeyAlgorithm(certificate)).CspKeyContainerInfo.KeyContainerName;
 			}
 			return "";
 		}
@@ -816,7 +816,7 @@ namespace TlsHandshake
 			CryptoProvider provider = new CryptoProvider();
 			provider.SetRsaParameters(rsaParameters);
 			byte[] signature = provider.RsaSignHash(CryptoProvider.ComputeHash(hashAlgorithm, certificate.Signer.Encode()), hashAlgorithm);
-			if (signature != null && signature.Length != 0 && signature[0] != 0)
+			if (signature != null && signature.Length != 0)
 			{
 				// A BIT STRING starts with a count of unused bits, and the prepended 0 marks every
 				// signature bit as used.
@@ -846,9 +846,10 @@ namespace TlsHandshake
 			System.Security.Cryptography.RSACryptoServiceProvider provider = new System.Security.Cryptography.RSACryptoServiceProvider(new System.Security.Cryptography.CspParameters((int)providerType, providerName, containerName) { KeyNumber = keyNumber });
 			System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(StringUtil.PemDecode(certificateData, "CERTIFICATE"));
 			// When a container name is given, the certificate's public key and the container's
-			// must match as CSP blobs, otherwise 282 is thrown.
+			// must match, otherwise 282 is thrown.
 			if ((!StringUtil.IsEmpty(containerName) &&
-				 (!StringUtil.BytesEqual((GetPublicKeyAlgorithm(certificate) as System.Security.Cryptography.RSACryptoServiceProvider).ExportCspBlob(false), provider.ExportCspBlob(false)))))
+				 (!StringUtil.BytesEqual((GetPublicKeyAlgorithm(certificate) as System.Security.Cryptography.RSA).ExportParameters(false).Modulus, provider.ExportParameters(false).Modulus) ||
+				  !StringUtil.BytesEqual((GetPublicKeyAlgorithm(certificate) as System.Security.Cryptography.RSA).ExportParameters(false).Exponent, provider.ExportParameters(false).Exponent))))
 			{
 				throw new MailException(282, "The public key doesn't match!");
 			}
