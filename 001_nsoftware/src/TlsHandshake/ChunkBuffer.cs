@@ -46,9 +46,6 @@ namespace TlsHandshake
 				chunks.Remove(consumed);
 			}
 			length -= buffer.GetLength();
-			if (buffer.GetBuffer().Length == count) {
-				return buffer.GetBuffer();
-			}
 			return buffer.ToArray();
 		}
 
