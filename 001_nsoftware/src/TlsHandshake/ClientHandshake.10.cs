@@ -24,6 +24,11 @@ namespace TlsHandshake
 			{
 				throw new MailException(ErrorUnrecognizedSsl, "Client did not send any certificates and SSLAuthenticateClients is true");
 			}
+			if (handshakeState.PeerCertificate == null)
+			{
+				connectionState = 4;
+				return;
+			}
 			await VerifyPeerCertificateAsync(handshakeState.PeerCertificate, certificateMessage.CertificateList).ConfigureAwait(continueOnCapturedContext: false);
 			// For key-exchange kinds 13 and 14, the local key pair comes from the EC key in the
 			// peer certificate. PeerCertificate is therefore used here before any null check of
@@ -83,6 +88,14 @@ namespace TlsHandshake
 			if (handshakeState.PeerCertificate == null && !strictChecking && serverMode)
 			{
 				throw new MailException(ErrorUnrecognizedSsl, "Client did not send any certificates and SSLAuthenticateClients is true");
+			}
+			if (handshakeState.PeerCertificate == null)
+			{
+				if (!strictChecking)
+				{
+					connectionState = 4;
+				}
+				return;
 			}
 			await VerifyPeerCertificateAsync(handshakeState.PeerCertificate, certificates).ConfigureAwait(continueOnCapturedContext: false);
 			if (handshakeState.CipherSuite.KeyExchange.GetKind() == 13 || handshakeState.CipherSuite.KeyExchange.GetKind() == 14)
