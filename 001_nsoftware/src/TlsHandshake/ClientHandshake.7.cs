@@ -38,7 +38,6 @@ namespace TlsHandshake {
                     if (read == 0)
                         await FinishHandshakeAsync().ConfigureAwait(false);
                 }
-                await ReadApplicationDataAsync(pendingPlaintext, 0, pendingPlaintext.Length).ConfigureAwait(false);
             }
         }
         private async System.Threading.Tasks.Task SendApplicationDataAsync(byte[] payload, int offset, int messageType, int totalLength) {
