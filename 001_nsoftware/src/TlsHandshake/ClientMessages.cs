@@ -243,13 +243,13 @@ namespace TlsHandshake
 				remaining = remaining - 1 - paddingLength;
 			}
 			// Frames too short for the id are rejected before any field is read.
-			if (remaining < 4 || remaining - 4 < paddingLength)
+			if (remaining < 4)
 			{
 				throw new FormatException("Padding length exceeds the frame payload length.");
 			}
 			frameId = reader._OJd();
 			fragment = reader._dLf(remaining - 4);
-			decoded = await HeadersFrame2.DecodeHeadersAsync( fragment, 0, ( fragment.Length - paddingLength), options).ConfigureAwait(false);
+			decoded = await HeadersFrame2.DecodeHeadersAsync( fragment, 0, fragment.Length, options).ConfigureAwait(false);
 		}
 	}
 
