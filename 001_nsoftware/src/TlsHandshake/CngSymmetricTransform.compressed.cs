@@ -109,6 +109,8 @@ offset+=4;
 prime2Length=(int)StringUtil.ReadInt(blob,offset,4);
 offset+=4;
 }// if
+else
+offset+=8;
 
 // Field order after the header: exponent, modulus, P, Q, then DP, DQ, InverseQ and D. For a
 // 2048-bit key the modulus and D are 256 bytes and each prime-sized field is 128 bytes.
