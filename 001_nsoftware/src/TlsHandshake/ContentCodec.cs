@@ -87,7 +87,7 @@ internal class ContentCodec {
       if (pos + 7 > buf.Length)
         return false;
       int flg = buf[pos++];
-      if ((flg & 0xd0) != 0)
+      if ((flg & 0xe0) != 0)
         throw new MailException(102, "The GZIP header is invalid.");
       pos += 4;
       pos++;
