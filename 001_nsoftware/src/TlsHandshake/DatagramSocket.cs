@@ -345,7 +345,7 @@ namespace TlsHandshake {
          // Out-of-range values are stored as 255, for example -1 or 300. A value of 0 is stored
          // but never sent to the socket, so the system default stays.
          timeToLive = ((value >= 0 && value <= 255) ? value : 255);
-         if((active == true) && (value != 0)) {
+         if((socket != null) && (value != 0)) {
             try {
                socket.SetSocketOption(socket.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? System.Net.Sockets.SocketOptionLevel.IPv6 : System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.IpTimeToLive, value);
             } catch(System.Exception ex) {
@@ -574,7 +574,7 @@ namespace TlsHandshake {
                // A loopback remote binds to the matching loopback address. Otherwise the local
                // host name is used, and SetLocalHost resolves it through DNS.
                if(localAddress == null && localHost.Length == 0) {
-                  if(remoteHost.Equals("127.0.0.1") == true || remoteHost.Equals("localhost") == true) {
+                  if(useIPv6 == false && (remoteHost.Equals("127.0.0.1") == true || remoteHost.Equals("localhost") == true)) {
                      SetLocalHost("127.0.0.1");
                   } else if(useIPv6 == true && (remoteHost.Equals("::1") == true || remoteHost.Equals("0:0:0:0:0:0:0:1") == true)) {
                      SetLocalHost("::1");
@@ -1083,8 +1083,8 @@ namespace TlsHandshake {
          return receiving == true;
       }
       /// <summary>
-      /// Retries until a receive is posted or the socket goes away. Each failure is raised through
-      /// RaiseErrorAsync first. A false return from the async call means Completed will not fire,
+      /// Posts one receive while the socket exists. A failure is raised through RaiseErrorAsync and
+      /// ends the attempt. A false return from the async call means Completed will not fire,
       /// so the handler is called directly.
       /// </summary>
       internal void BeginReceive() {
@@ -1121,6 +1121,7 @@ namespace TlsHandshake {
                , error.GetErrorMessage()
                , GetCancellationToken()
                ));
+               return;
             }
          }
       }
