@@ -742,9 +742,9 @@ namespace TlsHandshake
 		/// </summary>
 		public string FormatUtc(string format)
 		{
-			// Goes by value.Kind only, ignoring timeZone; ToUniversalTime treats an Unspecified
-			// value as local.
-			return FormatDate(value.ToUniversalTime(), format);
+			// Converts through ToUtc, so an explicit zone is honoured; without one, an Unspecified
+			// value is treated as local.
+			return FormatDate(DateTime.SpecifyKind(ToUtc().value, DateTimeKind.Utc), format);
 		}
 
 		/// <summary>
