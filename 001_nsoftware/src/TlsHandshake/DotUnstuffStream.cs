@@ -59,14 +59,14 @@ namespace TlsHandshake {
 				if (_buffer[_position] == Period && _atLineStart) {  // a period at the beginning of a line is doubled
 					// The extra period is written without advancing _position, so the next pass
 					// copies the buffered period itself.
-					destination[written++] = Period;
+					destination[offset + written++] = Period;
 					_atLineStart = false;  // to make sure this doesn't apply to the second period
 				} else if (_buffer[_position] == LineFeed) {  // linefeed
 					_atLineStart = true;
-					destination[written++] = _buffer[_position++];
+					destination[offset + written++] = _buffer[_position++];
 				} else {  //regular char
 					_atLineStart = false;
-					destination[written++] = _buffer[_position++];
+					destination[offset + written++] = _buffer[_position++];
 				}
 			}
 			// Doubling can leave input unconsumed. For example, ".a\n" with count 3 yields "..a"
@@ -99,14 +99,14 @@ namespace TlsHandshake {
 			int end = _position + _available;
 			while (written < count && _position < end) {  // if I still have room in the destination buffer and bytes in my staging array
 				if (_buffer[_position] == Period && _atLineStart) {  // a period at the beginning of a line is doubled
-					destination[written++] = Period;
+					destination[offset + written++] = Period;
 					_atLineStart = false;  // to make sure this doesn't apply to the second period
 				} else if (_buffer[_position] == LineFeed) {  // linefeed
 					_atLineStart = true;
-					destination[written++] = _buffer[_position++];
+					destination[offset + written++] = _buffer[_position++];
 				} else {  //regular char
 					_atLineStart = false;
-					destination[written++] = _buffer[_position++];
+					destination[offset + written++] = _buffer[_position++];
 				}
 			}
 			_available = end - _position;
