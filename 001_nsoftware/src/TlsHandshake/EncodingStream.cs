@@ -157,9 +157,9 @@ namespace TlsHandshake
 
 		public async Task WriteBytesAsync(byte[] buf, CancellationToken token)
 		{
-			// Copies at _position, not at _length. The caller must keep buf within the 327680-byte
+			// Copies at _length, after any bytes already buffered. The caller must keep buf within the 327680-byte
 			// buffer.
-			Array.Copy(buf, 0, _buffer, _position, buf.Length);
+			Array.Copy(buf, 0, _buffer, _length, buf.Length);
 			_length += buf.Length;
 		}
 
