@@ -102,6 +102,7 @@ namespace TlsHandshake
       }
       catch (FormatException ex)
       {
+        activeActionCount = 0;
         throw new MailException(ReplyCommandSuperfluous, "Invalid StartByte: " + MailException.GetMessage(ex));
       }
       keepAliveTimer.SetStartByte(startByte);
