@@ -144,7 +144,6 @@ namespace TlsHandshake
 							_length = _buffer.Length;
 							
 							_compressed._05d();
-							_gzip = new GZipStream(ContentStream._q3B(_compressed), CompressionMode.Compress);
 							
 							break;
 						}
@@ -152,6 +151,9 @@ namespace TlsHandshake
 					else
 					{
 						_gzip.Close();
+						_buffer = _compressed._VYC();
+						_position = 0;
+						_length = _buffer.Length;
 						_finished = true;
 						break;
 					}
@@ -181,7 +183,6 @@ namespace TlsHandshake
 							_length = _buffer.Length;
 							
 							_compressed._05d();
-							_gzip = new GZipStream(ContentStream._q3B(_compressed), CompressionMode.Compress);
 							
 							break;
 						}
@@ -189,6 +190,9 @@ namespace TlsHandshake
 					else
 					{
 						_gzip.Close();
+						_buffer = _compressed._VYC();
+						_position = 0;
+						_length = _buffer.Length;
 						_finished = true;
 						break;
 					}
