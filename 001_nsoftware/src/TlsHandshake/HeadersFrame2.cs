@@ -339,7 +339,7 @@ namespace TlsHandshake
           table.Add(name,value);
           table.SetMaxSize(channel.GetSession().GetHeaderTableSize());
         }
-        else if ((first & 0x10) == 0x10) {
+        else if ((first & 0xF0) == 0x10) {
           if (first==0x10) {
             reader.TakeByte();
             name = DecodeString(reader, end);
