@@ -28,7 +28,7 @@ namespace TlsHandshake {
          * @return a {@code HashAlgorithm} representing the requested algoritm.
          * */
         public static HashAlgorithm CreateDefault() {
-            return Create("HMAC");
+            return Create("HMACSHA1");
         }
 
         /**
