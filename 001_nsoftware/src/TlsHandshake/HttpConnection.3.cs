@@ -189,6 +189,12 @@ namespace TlsHandshake
           proxyPassword = value;
           ProcessAuthChallenge(proxyPassword);
         }
+        else if (authSchemeId == 5
+            && lowerValue.IndexOf("negotiate", StringComparison.Ordinal) > -1)
+        {
+          proxyPassword = value;
+          ProcessAuthChallenge(proxyPassword);
+        }
       }
       else if (useCookies && name.StartsWith("content-encoding", StringComparison.Ordinal))
       {
