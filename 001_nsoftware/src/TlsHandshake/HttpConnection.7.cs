@@ -12,7 +12,7 @@ namespace TlsHandshake
 
             if(responseHeaders != null)
             {
-                responseHeaders.Write(ipw260_Data, 0, ipw260_Data.Length);
+                responseHeaders.Write(ipw260_Data, 0, ipw260_Length);
             }
 
             // The byte count is updated before the base processing runs.
