@@ -33,7 +33,7 @@ namespace TlsHandshake {
 				if (isRequest) {
 					if (headerBuffer.StartsWith("GET ")) {
 						if (headerBuffer.Length() > 5 && headerBuffer.IndexOf(" ", 5) >= 0) {
-							headerBuffer.Extract(4, headerBuffer.Find(" "));
+							headerBuffer.Extract(4, headerBuffer.IndexOf(" ", 5));
 							await server.OpenTunnelAsync(ConnectionId, headerBuffer.ReadAll(), "").ConfigureAwait(false);
 						} else {
 							headerBuffer.Reset();
