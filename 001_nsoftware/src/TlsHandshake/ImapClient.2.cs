@@ -685,6 +685,10 @@ namespace TlsHandshake
       {
         items = StringUtil._Cad(items, 0, items.Length - 1);
       }
+      else
+      {
+        items = "(" + items;
+      }
       items += " UID)";
       return items;
     }
