@@ -127,8 +127,8 @@ internal partial class ImapClient : TransferSession, IMailSession
 		TransferFile = fileName;
 		MessageSet = messageSet;
 		SearchCriteria = criteria;
-		// Under a gmail profile, any non-empty raw query makes this call throw.
-		if (clientId.Contains("gmail") && gmailRawQuery.Length > 0) {
+		// Under a gmail profile, a non-empty raw query together with non-empty criteria makes this call throw.
+		if (clientId.Contains("gmail") && gmailRawQuery.Length > 0 && !string.IsNullOrEmpty(criteria)) {
 			throw new MailException(ErrorConflictingCriteria, "Extended search criteria (X-GM-RAW) and criteria cannot be used at the same time.");
 		}
 	}
@@ -139,7 +139,7 @@ internal partial class ImapClient : TransferSession, IMailSession
 		TransferFile = fileName;
 		MessageSet = messageSet;
 		SearchCriteria = criteria;
-		if (clientId.Contains("gmail") && gmailRawQuery.Length > 0) {
+		if (clientId.Contains("gmail") && gmailRawQuery.Length > 0 && !string.IsNullOrEmpty(criteria)) {
 			throw new MailException(ErrorConflictingCriteria, "Extended search criteria (X-GM-RAW) and criteria cannot be used at the same time.");
 		}
 		if (IsInvalidCriteria(criteria)) {
