@@ -46,7 +46,7 @@ namespace TlsHandshake {
 			if (this._EWA._R1g() > 0) {
 				// The byte counter goes down by each chunk's size, and the read is finished only
 				// when it reaches exactly zero.
-				this._EWA._KEF(this._EWA._R1g() - data.Length);
+				this._EWA._KEF(Math.Max(0, this._EWA._R1g() - data.Length));
 				if (this._EWA._R1g() == 0) {
 					await this._y4c(false);
 				}
