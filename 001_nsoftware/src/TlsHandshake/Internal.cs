@@ -290,7 +290,7 @@ namespace TlsHandshake {
         /// A and B but the same text and rank compare equal. A null or non-NamedTag argument gives
         /// false, and a null _text throws.
         /// </summary>
-        public override bool Equals9(object other) {
+        public override bool Equals(object other) {
             if (other is NamedTag) {
                 NamedTag tag = (NamedTag)other;
                 return _text.Equals(tag.GetText()) && _rank == tag.GetRank();
