@@ -41,7 +41,6 @@ namespace TlsHandshake {
 		}
 
 		async Task DisconnectAsync() {
-			_LwB();
 			// Errors from _nye are swallowed so that _LwB still runs after it and the disconnect
 			// completes.
 			try {
