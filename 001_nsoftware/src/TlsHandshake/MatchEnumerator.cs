@@ -51,7 +51,7 @@ namespace TlsHandshake {
 
     public bool IsMatchValid()
     {
-      return hasMatch;
+      return current != null;
     }
     public bool IsGroupEmpty(int group)
     {
