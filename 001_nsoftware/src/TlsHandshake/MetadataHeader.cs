@@ -56,7 +56,12 @@ namespace TlsHandshake
 
 		public virtual Object Clone()
 		{
-			return this.MemberwiseClone();
+			MetadataHeader copy = (MetadataHeader)this.MemberwiseClone();
+			copy._name = new TextBuffer();
+			copy._name._kFd(this._name._3aF());
+			copy._value = new TextBuffer();
+			copy._value._kFd(this._value._3aF());
+			return copy;
 		}
 	}
 }
