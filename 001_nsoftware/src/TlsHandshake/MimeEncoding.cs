@@ -266,6 +266,9 @@ namespace TlsHandshake {
               end = text.Length;
             else
               end -= 2;
+            // A very small line limit leaves no room for a character; the loop stops as on an error.
+            if (end <= pos)
+              break;
             byte[] encoded = Base64Encode(StringUtil.EncodeInCharset(SubstringRange(text, pos,
               end), segmentCharset), false);
             chunk.AppendRange(prefix, 0, prefix.Length);
@@ -281,6 +284,7 @@ namespace TlsHandshake {
           }
           catch(Exception)
           {
+            break;
           }
         }
       }
