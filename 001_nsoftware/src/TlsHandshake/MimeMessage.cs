@@ -1099,7 +1099,7 @@ namespace TlsHandshake {
         header.SetValue(TextEncoding.DecodeHeaderValue(header.GetValue()));
       }
       // The root reports part index -1.
-      int partIndex = _parts.Count - 1;
+      int partIndex = _parts.Count;
       if (part == _root)
         partIndex = -1;
       for (i = 0; i < headers.Count; i++) {
