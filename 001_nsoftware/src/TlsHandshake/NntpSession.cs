@@ -581,6 +581,7 @@ namespace TlsHandshake {
 								HeaderFormat.SetCharset("ISO-2022-JP");
 							}
 							await SendCommandAsync("BODY " + _articleId);
+							_atLineStart = true;
 							await ReceiveListAsync(StateBodyStart);
 							break;
 						case ActionPost:
