@@ -130,11 +130,11 @@ ClearResults();
 currentAction = action;
 SetRemotePort(port);
 SetRemoteHost(server);
-await OpenAsync();
 ByteBuffer request = new ByteBuffer();
 Exception error = null;
 int i = 0;
 try {
+await OpenAsync();
 if (Protocol == ProtocolNtp) {
 // 27 (0x1B) sets leap indicator 0, version 3 and mode 3 (client). The rest of the 48-byte request
 // is zero.
