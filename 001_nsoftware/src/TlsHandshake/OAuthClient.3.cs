@@ -199,7 +199,7 @@ namespace TlsHandshake {
             parts[1] += "=";
           }
           try {
-            redirectUri = StringUtil.GetString(StringUtil.FromBase64(parts[1]));
+            redirectUri = StringUtil.GetString(StringUtil.FromBase64(parts[1].Replace('-', '+').Replace('_', '/')));
           } catch (Exception) {
             continue;
           }
