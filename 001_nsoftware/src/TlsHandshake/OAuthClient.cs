@@ -401,7 +401,7 @@ namespace TlsHandshake {
 
 				// Replace swaps every copy of the value in the text, not just the one after the
 				// name.
-				text = text.Replace(StringUtil._Cad(text, valueStart, valueEnd), _kHg);
+				if (valueEnd > valueStart) text = text.Replace(StringUtil._Cad(text, valueStart, valueEnd), _kHg);
 			}
 
 			return text;
