@@ -283,20 +283,22 @@ namespace TlsHandshake {
 			if (declaredLength == -1) {
 				while ( ! parser.IsEndOfContents())
 				{
+					byte [] chunk;
 					try 
 					{
 						// idx marks the start of each chunk. A failed read returns that start, so
 						// the chunk is read again on the next call, while chunks already written
 						// are not repeated.
 						idx = parser.Position();
-						byte [] chunk = parser.ReadValue();
-						BytesWritten += chunk.Length;
-						Common.SyncExtensions.WaitSync(Consumer.WriteBuffer(chunk, 0, chunk.Length, GetCancellationToken()));
+						chunk = parser.ReadValue();
+						if (chunk == null) return idx;
 					}
 					catch (System.Exception)
 					{
 						return idx;
 					}
+					Common.SyncExtensions.WaitSync(Consumer.WriteBuffer(chunk, 0, chunk.Length, GetCancellationToken()));
+					BytesWritten += chunk.Length;
 				}
 
 				IsDecoded = true;
@@ -306,20 +308,22 @@ namespace TlsHandshake {
 			
 			while ( bytesConsumed < declaredLength)
 			{
+				byte [] chunk;
 				try 
 				{
 					idx = parser.Position();
-					byte [] chunk = parser.ReadValue();
+					chunk = parser.ReadValue();
+					if (chunk == null) return idx;
 					// The declared length covers whole encoded chunks, so header bytes count too.
 					// A 100-byte chunk with a 2-byte header adds 102.
 					bytesConsumed += (parser.Position() - idx); // the advancement of the reader over the byte array 
-					BytesWritten += chunk.Length;
-					Common.SyncExtensions.WaitSync(Consumer.WriteBuffer(chunk, 0, chunk.Length, GetCancellationToken()));
 				}
 				catch (System.Exception)
 				{
 					return idx;
 				}
+				Common.SyncExtensions.WaitSync(Consumer.WriteBuffer(chunk, 0, chunk.Length, GetCancellationToken()));
+				BytesWritten += chunk.Length;
 			}
 			
 			IsDecoded = true;
