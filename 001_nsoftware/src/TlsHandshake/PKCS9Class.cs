@@ -1462,7 +1462,6 @@ internal class GeneralName : AsnElement {
   /// <param name="output">the node to hold the data</param>
   public override void Encode(Asn1Node output) {
 				Asn1Node node = new Asn1Node();
-    node.Wrap(Tag);
     // The context number sits in the low four bits of the tag. For example, 0x87 gives 7, an IP
     // address.
     NameType = Tag & 0x000F;
@@ -1504,6 +1503,7 @@ internal class GeneralName : AsnElement {
 
 				}
 
+				node.Wrap(Tag);
 				output.Append(node.ToBytes());
 			}
 
@@ -1553,6 +1553,10 @@ internal class GeneralName : AsnElement {
 					}
 				case (0x07): {
 						element = new SubjectKeyIdentifier();
+						break;
+					}
+				default: {
+						element = new AsnElement();
 						break;
 					}
 			}
