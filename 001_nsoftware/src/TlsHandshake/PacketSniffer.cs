@@ -308,7 +308,7 @@ namespace TlsHandshake
                             long seconds = recordReader.ReadNumber(4);
                             long microseconds = recordReader.ReadNumber(4);
                             timestamp = seconds * 1000000 + microseconds;
-                            recordReader.Seek(12);
+                            recordReader.Seek(8);
                             packetLength = recordReader.ReadInt32();
                             offset += IpV6AddressLength;
                             remaining -= IpV6AddressLength;
@@ -360,7 +360,7 @@ namespace TlsHandshake
                 await RaiseErrorAsync(ErrorInvalidPacket, "Invalid IP packet: " + description + ".", GetCancellationToken());
                 return;
             }
-            packetData = StringUtil.SubArray(frame, offset + 14, length);
+            packetData = StringUtil.SubArray(frame, offset + 14, length - 14);
             await ParseIpPacketAsync(time, GetCancellationToken());
             packetData = LicenseChecker.Empty;
         }
@@ -712,8 +712,9 @@ namespace TlsHandshake
                                     }
                                 case CustomBlockTypeSeven:
                                 case CustomBlockTypeEight:
+                                default:
                                     {
-                                        break;
+                                        goto case DecryptionSecretsBlockType;
                                     }
                                 case LineFeedByte:
                                     {
@@ -727,6 +728,8 @@ namespace TlsHandshake
                                             e.Offset += 8;
                                             e.Source.Seek(offset + 4);
                                             e.Depth = e.Height - 12 - (8 + (e.Source.ReadInt32() + 3) / 4 * 4);
+                                            offset += 8;
+                                            remaining -= 8;
                                         }
                                         int rest = e.Height - 12 - e.Depth - e.Offset;
                                         if (remaining > rest)
