@@ -607,7 +607,10 @@ namespace TlsHandshake
             }
 
             int retval = _logout(_session);
-            CheckResult(retval, "C_Logout");
+            if (retval != 0x101)
+            {
+                CheckResult(retval, "C_Logout");
+            }
             retval = _closeSession(_session);
             CheckResult(retval, "C_CloseSession");
             _session = IntPtr.Zero;
@@ -654,8 +657,11 @@ namespace TlsHandshake
                             Marshal.Copy(output[2].ValuePtr, kcritem, 0, output[2].Length);
                             byte[] pritem = new byte[output[3].Length];
                             Marshal.Copy(output[3].ValuePtr, pritem, 0, output[3].Length);
-                            byte[] kaitem = new byte[output[4].Length];
-                            Marshal.Copy(output[4].ValuePtr, kaitem, 0, kaitem.Length);
+                            byte[] kaitem = new byte[Math.Max(output[4].Length, 0)];
+                            if (kaitem.Length > 0)
+                            {
+                                Marshal.Copy(output[4].ValuePtr, kaitem, 0, kaitem.Length);
+                            }
                             // Secret keys are only reported and are not added to _keys, hence
                             // index -1.
                             NotifyKeyInfo(kcritem, StringUtil.BytesToString(pritem), kaitem, KeyKindSecret, kch, -1);
