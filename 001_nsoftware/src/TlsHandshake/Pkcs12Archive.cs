@@ -40,6 +40,13 @@ if(document._tkG._2qF._REf is BerOctetStream){
 AsnParser parser=new AsnParser((document._tkG._2qF._REf as BerOctetStream)._aeh);
 collector._BGE(parser);
 }
+Certificates.Clear();
+CertificateNames.Clear();
+CertificateIds.Clear();
+PrivateKeys.Clear();
+PrivateKeyNames.Clear();
+PrivateKeyIds.Clear();
+Key=null;
 for(int i=0;i<collector._g3h.Count;i++){
 DigestState2 item=(DigestState2)collector._g3h[i];
 if(item._k8E!=null){
