@@ -984,14 +984,19 @@ namespace FtpClient
         }
         if (hasStream)
         {
-          // Errors while copying from the input stream are ignored, so the message still ends with
-          // the terminating ".".
+          // Errors while copying from the input stream end the send without the terminating ".",
+          // and a live connection is closed so the partial message is not delivered.
           try
           {
             await _9Qf(_ydd, 2, 1, false, queueStream);
           }
           catch (Exception)
           {
+            if (queueStream == null)
+            {
+              await ForceDisconnectAsync();
+            }
+            throw;
           }
         }
         OnEndTransfer(0);
