@@ -657,7 +657,7 @@ namespace FtpClient
 					return;
 				}
 				long deadline = FtpLogging.Clock._6eB() + _timeoutSeconds * 1000;
-				while (!_packetAccepted && retriesLeft > 0)
+				while (!_packetAccepted && retriesLeft >= 0)
 				{
 					_Wbi();
 					await _nnB(_timeoutSeconds * 1000 + 1);
@@ -665,8 +665,11 @@ namespace FtpClient
 					// wait resumes without resending or using a retry.
 					if (FtpLogging.Clock._6eB() >= deadline)
 					{
-						await _A5e(_sendBuffer, 0, _sendLength);
-						deadline = FtpLogging.Clock._6eB() + _timeoutSeconds * 1000;
+						if (retriesLeft > 0)
+						{
+							await _A5e(_sendBuffer, 0, _sendLength);
+							deadline = FtpLogging.Clock._6eB() + _timeoutSeconds * 1000;
+						}
 						retriesLeft--;
 					}
 				}
