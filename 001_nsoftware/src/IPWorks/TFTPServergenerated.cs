@@ -123,6 +123,16 @@ namespace ipworks
 									try
 									{
 										blockSize1 = int.Parse(val);
+										if (blockSize1 < 8)
+										{
+											blockSize1 = this.blockSize;
+											continue;
+										}
+										if (blockSize1 > 65464)
+										{
+											blockSize1 = 65464;
+											val = "65464";
+										}
 										options1.Add(name);
 										options1.Add(val);
 									}
@@ -273,6 +283,16 @@ namespace ipworks
 									try
 									{
 										blockSize2 = int.Parse(val);
+										if (blockSize2 < 8)
+										{
+											blockSize2 = this.blockSize;
+											continue;
+										}
+										if (blockSize2 > 65464)
+										{
+											blockSize2 = 65464;
+											val = "65464";
+										}
 										options2.Add(name);
 										options2.Add(val);
 									}
