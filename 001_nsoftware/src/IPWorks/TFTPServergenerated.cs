@@ -768,7 +768,7 @@ namespace ipworks
 				{
 					lock (((KKz)this).v)
 					{
-						IEnumerator it = KQd.g(clientHashTable);
+						IEnumerator it = new ArrayList(clientHashTable.Keys).GetEnumerator();
 						while (it.MoveNext())
 						{
 							object key = (it.Current);
