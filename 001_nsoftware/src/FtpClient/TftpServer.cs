@@ -610,7 +610,7 @@ namespace FtpClient {
 
 					Packet connection = (Packet)ArrayUtil.Get(connections, key);
 					try {
-						if (blockNumber != connection.Offset + 1 && connection.Offset != 65535) {
+						if (blockNumber != (connection.Offset == 65535 ? connection.Revision : connection.Offset + 1)) {
 							RaiseError(124, "[" + key + "] Ignore duplicate block <" + blockNumber.ToString() + "> on the connection");
 							// retransmit the [ACK].
 							await SendAckAsync(remoteHost, remotePort, blockNumber);
