@@ -206,6 +206,10 @@ namespace FtpClient {
 			}
 		}
 
+		private void SetIdleDeadline(Packet connection) {
+			connection.Sequence = Clock.Now() + (connection.GroupId <= 0 ? (GetMaxRetries() + 1) * GetTimeoutSeconds() : connection.GroupId) * 1000;
+		}
+
 		private void NextBlock(Packet connection) {
 			connection.Offset++;
 			if (connection.Offset > 65535)
@@ -286,6 +290,16 @@ namespace FtpClient {
 						try {
 							connection = (Packet)ArrayUtil.Get(connections, keys.Current);
 						} catch (Exception _) {
+						}
+						if (connection != null && connection.Timestamp <= 0L && connection.Sequence > 0L && Clock.Now() >= connection.Sequence) {
+							await sendLock.WaitAsync();
+							try {
+								await SendErrorAsync(connection.GetOrigin(), connection.GetPriority(), 0, "Timeout.");
+								CloseConnection(connection.Label, 124, "Timeout.");
+							} finally {
+								sendLock.Release();
+							}
+							continue;
 						}
 						if (connection == null || connection.Timestamp <= 0L || Clock.Now() < connection.Timestamp)
 							continue;
@@ -496,6 +510,7 @@ namespace FtpClient {
 						readConnection.Checksum = readConnection.PrimaryHop.GetLength();
 					} catch (Exception _) {
 					}
+					SetIdleDeadline(readConnection);
 					if (options.Count > 0) {
 						await SendOackAsync(readConnection, remoteHost, remotePort, options);
 						break;
@@ -589,6 +604,7 @@ namespace FtpClient {
 						writeConnection.SecondaryHop = writeConnection.GetSource();
 					}
 
+					SetIdleDeadline(writeConnection);
 					if (writeOptions.Count > 0) {
 						await SendOackAsync(writeConnection, remoteHost, remotePort, writeOptions);
 						break;
@@ -619,6 +635,7 @@ namespace FtpClient {
 							connection.SecondaryHop.Write(blockData);
 							await SendAckAsync(remoteHost, remotePort, blockNumber);
 							NextBlock(connection);
+							SetIdleDeadline(connection);
 							RaiseTransfer(key, 0, (blockNumber - 1) * connection.GetBufferSize() + blockData.Length, -1, blockData);
 							if (blockData.Length < connection.GetBufferSize()) {
 								CloseConnection(key, 0, "OK");
