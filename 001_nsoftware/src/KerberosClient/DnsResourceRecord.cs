@@ -192,7 +192,7 @@ else {
 return buffer.ToArray();
 case 33:
 
-if (index == 0) {
+if (index == 3) {
 buffer.AppendText((string)_values[index]);
 }
 else {
@@ -395,7 +395,7 @@ if (index != 1) {
 _fieldBuffer.Reset();
 mask = 128;
 int port = 0;
-for (; offset < _data.Length; offset++) {
+for (; offset < _dataOffset + _dataLength; offset++) {
 for (int bit = 0; bit < 8; bit++) {
 if ((_data[offset] & mask >> bit) != 0) {
 if (_fieldBuffer.GetLength() > 0) {
@@ -440,7 +440,7 @@ offset = ReadLabels(_data, offset, _fieldBuffer, false);
 if (index != 3) {
 offset = ReadLabels(_data, offset, _fieldBuffer, false);
 if (index != 4) {
-offset = ReadLabels(_data, offset, _fieldBuffer, false);
+offset = ReadDomainName(_data, offset, _fieldBuffer);
 }
 }
 }
