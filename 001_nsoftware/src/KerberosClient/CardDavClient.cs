@@ -513,14 +513,14 @@ internal class CardDavClient : ComponentBase
       property = new PropertyRequest(CardDavNamespace, "addressbook-home-set");
       properties.Add(property);
 
-      FindProperties(CombineUrl(url, principal));
+      FindProperties(principal.IndexOf("://", StringComparison.Ordinal) >= 0 ? principal : CombineUrl(url, principal));
       parser.Reset();
 
       parser.SetBuildDom(true);
       parser.Parse(TextUtil.BytesToString(GetResponseBody()));
 
       string homeSet = reader.ReadValue(parser, "/multistatus/response/propstat/prop/addressbook-home-set/href");
-      addressbookHomeSet = CombineUrl(url, homeSet);
+      addressbookHomeSet = homeSet.IndexOf("://", StringComparison.Ordinal) >= 0 ? homeSet : CombineUrl(url, homeSet);
 
       properties.Clear();
       int count;
@@ -1495,12 +1495,12 @@ internal class CardDavClient : ComponentBase
     WriteCloseElement(writer, davPrefix, "resourcetype");
 
     if (!TextUtil.IsNullOrEmpty(displayName)) {
-      WriteElement(writer, davPrefix, "displayname", displayName);
+      WriteElement(writer, davPrefix, "displayname", EscapeXml(displayName));
     }
     if (!TextUtil.IsNullOrEmpty(description)) {
       // xml:lang is "en" when no language has been set. Initialize sets it to empty.
       string buffer =  "xml:lang=\"" + (language.Length == 0 ? "en" : language) + "\"";
-      WriteValueElement(writer, cardPrefix, "addressbook-description", description, buffer);
+      WriteValueElement(writer, cardPrefix, "addressbook-description", EscapeXml(description), buffer);
     }
     // End XML
     writer.Write("</" + davPrefix + "prop>\r\n</" + davPrefix + "set>\r\n</" + davPrefix + "mkcol>\r\n");
