@@ -650,13 +650,13 @@ namespace KerberosClient
 
         /// <summary>
         /// Only the element's own type attribute changes how its text is written. Without a type
-        /// attribute the text is written unchanged.
+        /// attribute the text is written escaped.
         /// </summary>
         private void WriteContent(XmlErrorElement element, ByteBuffer output)
 	    {
 		    if (FindAttribute(element.Attributes, "type") == null)
 		    {
-			    output.AppendText(element.GetText());
+			    output.AppendText(EscapeText(element.GetText(), false));
 			    return;
 		    }
 		    string typeName = FindAttribute(element.Attributes, "type").GetValue();
@@ -696,8 +696,7 @@ namespace KerberosClient
 
         /// <summary>
         /// Escapes &lt;, &gt; and &amp;. Double quotes are escaped only when escapeQuotes is true,
-        /// and every caller here passes false, because the result goes into element text and not
-        /// into an attribute.
+        /// which is passed for attribute values and not for element text.
         /// </summary>
         private static string EscapeText(string text, bool escapeQuotes)
         {
