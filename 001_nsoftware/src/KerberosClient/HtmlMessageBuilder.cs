@@ -561,7 +561,7 @@ internal class HtmlMessageBuilder:MailComponentBase,IMailSettings{
 		}
 		plainText._bdD(0);
 		htmlText._bdD(0);
-		parsingHtml=false;
+		preformatted=false;
 		inStyle=false;
 		baseUrl="";
 		excludedTag="";
