@@ -50,9 +50,9 @@ namespace KerberosClient
 
     public void RemoveRange(int index, int count)
     {
-      if (index + count > Data.Length)
+      if (index + count > DataLength)
         throw new MailException("");
-      byte[] remaining = new byte[Data.Length - count];
+      byte[] remaining = new byte[DataLength - count];
       if (index > 0)
         ArrayHelper.Copy(Data, 0, remaining, 0, index);
       ArrayHelper.Copy(Data, index + count, remaining, index, remaining.Length - index);
@@ -414,7 +414,10 @@ namespace KerberosClient
           WriteBytes(bytes);
           return;
         }
+        int savedPosition = Position;
+        Position = DataLength;
         EnsureCapacity(bytes.Length);
+        Position = savedPosition;
         ArrayHelper.Copy(Data, index, Data, index + bytes.Length, DataLength - index);
         ArrayHelper.Copy(bytes, 0, Data, index, bytes.Length);
         DataLength += bytes.Length;
