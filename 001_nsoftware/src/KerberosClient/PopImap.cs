@@ -499,12 +499,14 @@ namespace KerberosClient {
 				Certificate creq	= new Certificate(req);
 				Certificate cresp	= new Certificate(resp);
 
-				if (CertificateHelper.CompareNames(creq.GetSubject(), cresp.GetSubject()))
+				if (TextUtil.BytesEqual(req, resp))
 					return;
 
 				if (!creq.GetEnhancedKeyUsage().Contains("1.3.6.1.5.5.7.3.9"))
 					throw new MailException(280, "Untrusted certificate is used to sign the response");
 				if (!CertificateHelper.CompareNames(creq.GetIssuer(), cresp.GetSubject()))
+					throw new MailException(280, "Untrusted certificate is used to sign the response");
+				if (!creq.MatchesCertificate(cresp))
 					throw new MailException(280, "Untrusted certificate is used to sign the response");
 
 			}
