@@ -213,6 +213,7 @@ namespace KerberosClient
 			// The 64 KB receive buffer is recreated on every handshake, so bytes buffered by an
 			// earlier connection are dropped.
 			_receiveBuffer = new byte[0x10000];
+			_bufferedLength = 0;
 			_remoteClosed = false;
 			_decryptActive = _encryptActive = false;
 			_sessionInfo = "";
