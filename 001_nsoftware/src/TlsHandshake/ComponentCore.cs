@@ -309,8 +309,14 @@ namespace TlsHandshake {
 			// LastError is read before the disconnect, so the error that is rethrown is the one
 			// raised during the transfer.
 			MailException lastError = LastError;
-			await ConnectInternalAsync(false,false).ConfigureAwait(false);
-			currentAction = ActionNone;
+			try
+			{
+				await ConnectInternalAsync(false,false).ConfigureAwait(false);
+			}
+			finally
+			{
+				currentAction = ActionNone;
+			}
 			OnStarting();
 			if(lastError != null)
 			{
