@@ -23,11 +23,11 @@ public class AsyncIPMonitorTests {
 		0x45, 0, 0, 32, 0x12, 0x34, 0x40, 0, 64, 17, 0xAB, 0xCD, 127, 0, 0, 1, 127, 0, 0, 1,
 		0x13, 0x88, 0x17, 0x70, 0, 12, 0, 0, (byte)'p', (byte)'i', (byte)'n', (byte)'g' };
 
-	static async Task Read(byte[] header, Sink sink) {
+	static async Task Read(byte[] header, Sink sink, int cut = 0) {
 		string path = Path.GetTempFileName();
 		using (BinaryWriter w = new BinaryWriter(File.Create(path))) {
 			w.Write(header);
-			w.Write(2); w.Write(500); w.Write(Frame.Length); w.Write(Frame.Length);
+			w.Write(2); w.Write(500); w.Write(Frame.Length); w.Write(Frame.Length + cut);
 			w.Write(Frame);
 		}
 		try { await new PacketSniffer(sink, new object()).ReadPcapFileAsync(path); } finally { File.Delete(path); }
@@ -37,6 +37,13 @@ public class AsyncIPMonitorTests {
 	public async Task CapturedUdpPacketRaisesIPPacket() {
 		Sink sink = new Sink();
 		await Read(PcapHeader, sink);
+		Assert.Equal("127.0.0.1:5000 127.0.0.1:6000 v4 proto 17 ttl 64 id 4660 ts 2000500 12", sink.Packet);
+	}
+
+	[Fact]
+	public async Task RecordCutToSnapLengthStillRaisesIPPacket() {
+		Sink sink = new Sink();
+		await Read(PcapHeader, sink, 100);
 		Assert.Equal("127.0.0.1:5000 127.0.0.1:6000 v4 proto 17 ttl 64 id 4660 ts 2000500 12", sink.Packet);
 	}
 
