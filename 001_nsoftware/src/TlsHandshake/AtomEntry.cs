@@ -343,6 +343,8 @@ namespace TlsHandshake {
             base.LoadXml(xml);
             this._properties = null;
             this._links = null;
+            this._etag = null;
+            this._editLink = null;
         }
 
         /// <summary>
@@ -594,6 +596,10 @@ namespace TlsHandshake {
             // is closed and Zip is opened.
             for (common = 0; common < segments.Length && common < openPath.Count && ODataConnection.EqualsIgnoreCase(segments[common], (String)openPath[common]); common++) {
                 ;
+            }
+            // A path whose segments are all open still gets its own element for the last segment.
+            if (common == segments.Length && common > 0) {
+                common--;
             }
             while (openPath.Count > common) {
                 await writer.WriteEndElementAsync().ConfigureAwait(false);
