@@ -796,10 +796,10 @@ namespace TlsHandshake
 
 		private void WriteContent(XmlNode node, ByteBuffer buffer)
 		{
-			// Without a type attribute the text is written as stored.
+			// Without a type attribute the text is written as escaped plain text.
 			if (FindAttribute(node.attributes, "type") == null)
 			{
-				buffer.AppendText(node.GetContent());
+				buffer.AppendText(EscapeXml(node.GetContent(), false));
 				return;
 			}
 
