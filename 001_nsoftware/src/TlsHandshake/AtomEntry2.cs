@@ -915,7 +915,7 @@ namespace TlsHandshake
 		//HTML ESCAPE
 		private static string EscapeXml(string text, bool escapeQuotes)
 		{
-			// Callers pass escapeQuotes false, so quotes pass through: "<a & b>" becomes "&lt;a
+			// With escapeQuotes false, quotes pass through: "<a & b>" becomes "&lt;a
 			// &amp; b&gt;".
 			TextBuilder builder = new TextBuilder();
 			for (int i = 0; i < text.Length; i++)
