@@ -875,15 +875,15 @@ namespace TlsHandshake
 
 
 		/// <summary>
-		/// Text and html content is escaped, xhtml is wrapped unless it already opens with a div,
-		/// and application/xml or an absent type is written unchanged. An unrecognized value such
-		/// as "text/plain" parses as text and is escaped.
+		/// Text and html content and text without a type are escaped, xhtml is wrapped unless it
+		/// already opens with a div, and application/xml is written unchanged. An unrecognized value
+		/// such as "text/plain" parses as text and is escaped.
 		/// </summary>
 		private void WriteContent(XmlNode node, ByteBuffer buffer)
 		{
 			if (FindAttribute(node.attributes, "type") == null)
 			{
-				buffer.AppendText(node.GetContent());
+				buffer.AppendText(EscapeXml(node.GetContent(), false));
 				return;
 			}
 
