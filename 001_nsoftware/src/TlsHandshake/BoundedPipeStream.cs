@@ -34,7 +34,7 @@ namespace TlsHandshake
 				_chunks.Add(ByteArrayUtil._1gA(buffer, offset, count));
 				_buffered += count;
 				
-				while (_buffered > MaxBuffered)
+				while (!_closed && _buffered > MaxBuffered)
 					DictionaryHelper._PcG(_sync, 20);
 			}
 		}
@@ -56,7 +56,7 @@ namespace TlsHandshake
 			
 			lock (_sync)
 			{
-				while (!_closed && total < count)
+				while (total < count && (!_closed || _chunks._1ld() > 0))
 				{
 					if (_chunks._1ld() > 0)
 					{
