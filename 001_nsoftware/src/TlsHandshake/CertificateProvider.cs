@@ -1687,6 +1687,9 @@ return;
  return;
 }
  }
+ if (value == null || value.Length == 0) {
+return;
+ }
  customExtensions.Add(new X509Extension(oid, value, false));
  }
 
