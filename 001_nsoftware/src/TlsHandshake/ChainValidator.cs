@@ -365,7 +365,7 @@ namespace TlsHandshake {
                     int trustStatus = 0;
                     int trustInfo = 0;
                     CertificateHelper._xOI(chain[chain.Count - 1].GetHandle(), ref trustStatus, ref trustInfo);
-                    status[0] = trustStatus;
+                    status[0] = (status[0] & ~FlagOcspCheck) | trustStatus;
                 } else if (!LicenseChecker._Q0H() && CertificateHelper.IsCfAvailable()) {
                     byte[][] rawChain = new byte[chain.Count][];
 
@@ -374,7 +374,7 @@ namespace TlsHandshake {
                     }
 
                     int trustResult = CertificateHelper.EvaluateClientTrust(rawChain);
-                    status[0] = (trustResult == 1 || trustResult == 4) ? 0 : trustResult;
+                    status[0] = (status[0] & ~FlagOcspCheck) | ((trustResult == 1 || trustResult == 4) ? 0 : trustResult);
                 }
             }
 
