@@ -78,7 +78,11 @@ namespace TlsHandshake
 					}
 					
 					if (_closed)
+					{
+						var end = ByteArrayUtil._1Of("0\r\n\r\n");
+						_writer._v4B(end, 0, end.Length, 1);
 						break;
+					}
 					
 					DictionaryHelper._PcG(_sync, 20);
 				}
