@@ -144,24 +144,22 @@ namespace TlsHandshake
 				}
 				long sequence = securityParameters.ReadCipher.NextSequenceNumber();
 				byte[] mac = ComputeMac(securityParameters.ReadCipher, decrypted, offset, dataEnd - offset, sequence, contentType);
+				int mismatch = 0;
 				if (!securityParameters.ReadCipher.Cipher.IsStream() && securityParameters.ChecksPaddingBytes())
 				{
 					for (int index = decryptedLength - 2; index >= decryptedLength - 1 - padding; index--)
 					{
-						if (decrypted[index] != (byte)padding)
-						{
-							await ScheduleAsync(2, ClosingState).ConfigureAwait(false);
-							throw new MailException(ErrorInternal, "Invalid padding found in encrypted packet");
-						}
+						mismatch |= decrypted[index] ^ (byte)padding;
 					}
 				}
 				for (int index = 0; index < macSize; index++)
 				{
-					if (decrypted[dataEnd + index] != mac[index])
-					{
-						await ScheduleAsync(2, ClosingState).ConfigureAwait(false);
-						throw new MailException(ErrorInternal, "Invalid MAC found in encrypted packet");
-					}
+					mismatch |= decrypted[dataEnd + index] ^ mac[index];
+				}
+				if (mismatch != 0)
+				{
+					await ScheduleAsync(2, ClosingState).ConfigureAwait(false);
+					throw new MailException(ErrorInternal, "Invalid MAC found in encrypted packet");
 				}
 				output.WriteLength(dataEnd - offset);
 				output.WriteRange(decrypted, offset, dataEnd - offset);
