@@ -123,6 +123,7 @@ namespace TlsHandshake {
                 // is on.
                 if (reseedCounter > 281474976710656 || predictionResistance == true) {
                     Reseed(additionalInput);
+                    additionalInput = null;
                 }
 
                 byte[] prefix = new byte[1];
