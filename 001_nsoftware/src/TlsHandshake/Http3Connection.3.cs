@@ -516,10 +516,11 @@ namespace TlsHandshake
 						else
 						{
 							NotifyStatus(202, "Unknown Server Initiated Unidirectional Stream: " + streamId.ToString() + ", ignore the data: " + ByteArrayUtil._WXA(data));
+							DictionaryHelper._BB(streamBuffers, streamId, new _sSb());
 							return;
 						}
-						// This skips the type byte. An unknown type returns earlier, so no buffer
-						// is created and every later chunk is inspected the same way.
+						// This skips the type byte. An unknown type returns earlier after recording
+						// a buffer, so later chunks are treated as data of an unknown stream.
 						offset++;
 						length--;
 					}
