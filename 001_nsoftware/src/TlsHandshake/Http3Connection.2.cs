@@ -515,10 +515,11 @@ namespace TlsHandshake
 						else
 						{
 							NotifyStatus(202, "Unknown Server Initiated Unidirectional Stream: " + streamId.ToString() + ", ignore the data: " + ByteArrayUtil._WXA(data));
+							DictionaryHelper._BB(streamBuffers, streamId, new _sSb());
 							return;
 						}
-						// This skips the type byte. An unknown type has already returned, so no
-						// buffer exists and later chunks are checked again.
+						// This skips the type byte. An unknown type has already returned after
+						// recording a buffer, so later chunks are treated as data of an unknown stream.
 						offset++;
 						length--;
 					}
