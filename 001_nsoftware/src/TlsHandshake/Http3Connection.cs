@@ -517,6 +517,7 @@ namespace TlsHandshake {
             } else {
               // Ignore other stream types from the peer.
               await connection.SendHeaderAsync(UnknownStreamCode, "Unknown Server Initiated Unidirectional Stream: " + streamId + ", ignore the data: " + StringUtil.ToHex(data), GetCancellationToken()).ConfigureAwait(false);
+              NetworkHelpers.SyncSet(partialFrames, streamId, new VarIntBuffer());
               return;
             }
             // Consume the stream type byte
