@@ -714,7 +714,7 @@ namespace TlsHandshake
                     parent.InsertAfter(this, pChild); ;
                     break;
                 case 2:
-                    InsertFirst(pChild);
+                    InsertAfter(null, pChild);
                     break;
                 case 3:
                     InsertAfter(lastChild, pChild);
