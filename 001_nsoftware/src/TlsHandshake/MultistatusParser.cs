@@ -148,7 +148,7 @@ namespace TlsHandshake {
                 AttributeEntry2 attr = (AttributeEntry2)Attributes[i];
 
                 try {
-                    r.AppendString(" ").AppendString(attr.GetLocalName()).AppendString("=\"").AppendString(attr.GetValue()).AppendString("\"");
+                    r.AppendString(" ").AppendString(string.IsNullOrEmpty(attr.GetPrefix()) ? "" : attr.GetPrefix() + ":").AppendString(attr.GetLocalName()).AppendString("=\"").AppendString(attr.GetValue()).AppendString("\"");
                 } catch (MailException ex) {
                     await FireErrorAsync(ex).ConfigureAwait(false);
                 }
@@ -175,7 +175,7 @@ namespace TlsHandshake {
                 AttributeEntry2 attr = (AttributeEntry2)Attributes[i];
 
                 try {
-                    r.AppendString(" ").AppendString(attr.GetLocalName()).AppendString("=\"").AppendString(attr.GetValue()).AppendString("\"");
+                    r.AppendString(" ").AppendString(string.IsNullOrEmpty(attr.GetPrefix()) ? "" : attr.GetPrefix() + ":").AppendString(attr.GetLocalName()).AppendString("=\"").AppendString(attr.GetValue()).AppendString("\"");
                 } catch (MailException ex) {
                     // Blocks on the async error handler, since this path cannot await.
                     Common.SyncExtensions.WaitSync(FireErrorAsync(ex));
