@@ -172,7 +172,7 @@ namespace TlsHandshake
 			try {
 				AlgorithmIdentifier algorithm = new AlgorithmIdentifier();
 				// This must stay in step with the "SHA1" passed to the signer below.
-				algorithm.Algorithm.Id = "1.3.14.3.2.26";
+				algorithm.Algorithm.Id = "1.2.840.113549.1.1.5";
 				byte[] signature = MessageSigner.SignDataWithOptions(certificate, data, "SHA1", false, true, 1);
 				writer.BeginSequence();
 				writer.WriteRaw(algorithm.ToDer());
@@ -183,6 +183,7 @@ namespace TlsHandshake
 				writer.BeginSequence();
 				writer.WriteRaw(certificate.GetRawCertificate());
 				writer.EndSequence();
+				writer.EndTagged();
 				writer.EndSequence();
 			} catch (MailException ex) {
 				throw ex;
