@@ -706,11 +706,11 @@ namespace CertificateTools
       }
 
       /// <summary>
-      /// Ignores _timeZone. ToUniversalTime treats an Unspecified value as local.
+      /// Goes through ToUtc, so an explicit zone is honoured; with none, Unspecified counts as local.
       /// </summary>
       public string FormatUtc(string s_Fmt)
       {
-         return FormatDate(this._value.ToUniversalTime(), s_Fmt);
+         return FormatDate(DateTime.SpecifyKind(ToUtc()._value, DateTimeKind.Utc), s_Fmt);
       }
 
       /// <summary>
