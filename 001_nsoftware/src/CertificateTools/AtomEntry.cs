@@ -572,7 +572,7 @@ namespace CertificateTools {
     /// </summary>
     private void WriteContent(ElementNode node, ByteBuffer2 buffer) {
       if (FindAttribute(node.Attributes, "type") == null) {
-        buffer.Append(node.GetText());
+        buffer.Append(EscapeXml(node.GetText(), false));
         return;
       }
       string type = FindAttribute(node.Attributes, "type").GetValue();
