@@ -526,12 +526,12 @@ namespace CertificateTools {
       }
     }
     /// <summary>
-    /// Without a type attribute, the text is written as is. "text" and "html" are escaped, so html
+    /// Without a type attribute, and for "text" and "html", the text is escaped, so html
     /// markup is emitted as escaped characters.
     /// </summary>
     private void WriteContent(ElementNode node, ByteBuffer2 buffer) {
       if (FindAttribute(node.Attributes, "type") == null) {
-        buffer.Append(node.GetText());
+        buffer.Append(EscapeXml(node.GetText(), false));
         return;
       }
       string type = FindAttribute(node.Attributes, "type").GetValue();
