@@ -1485,12 +1485,12 @@ internal class CardDavClient : DavClient {
     // The display name and description are sent only when non-empty. resourcetype always declares
     // both collection and addressbook.
     if (!StringUtil.IsNullOrEmpty(displayName)) {
-      WriteElement(buffer, davPrefix, "displayname", displayName);
+      WriteElement(buffer, davPrefix, "displayname", EscapeXml(displayName));
     }
     if (!StringUtil.IsNullOrEmpty(description)) {
       // The description is tagged with descriptionLanguage, or "en" when that is empty.
       string languageAttribute = "xml:lang=\"" + (descriptionLanguage.Length == 0 ? "en" : descriptionLanguage) + "\"";
-      WriteElementAttr(buffer, cardDavPrefix, "addressbook-description", description, languageAttribute);
+      WriteElementAttr(buffer, cardDavPrefix, "addressbook-description", EscapeXml(description), languageAttribute);
     }
     buffer.Append("</" + davPrefix + "prop>\r\n</" + davPrefix + "set>\r\n</" + davPrefix + "mkcol>\r\n");
     return buffer.GetText();
