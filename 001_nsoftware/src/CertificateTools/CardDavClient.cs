@@ -619,12 +619,12 @@ internal class CardDavClient : DavClient {
       properties.Clear();
       DavProperty property = new DavProperty(CardDavNamespaceUri, "addressbook-home-set");
       properties.Add(property);
-      PropFindAll(CombineUrl(url, principal));
+      PropFindAll(principal.IndexOf("://", StringComparison.Ordinal) >= 0 ? principal : CombineUrl(url, principal));
       parser.Clear();
       parser.SetBuildDom(true);
       parser.Write(StringUtil.BytesToString(GetResponseBody()));
       string homeSet = evaluator.SelectValue(parser, "/multistatus/response/propstat/prop/addressbook-home-set/href");
-      addressbookHomeSet = CombineUrl(url, homeSet);
+      addressbookHomeSet = homeSet.IndexOf("://", StringComparison.Ordinal) >= 0 ? homeSet : CombineUrl(url, homeSet);
       properties.Clear();
       int count;
       for (int j = 0; j < savedProperties.Count; j++) {
