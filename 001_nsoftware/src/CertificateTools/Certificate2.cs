@@ -439,6 +439,7 @@ namespace CertificateTools {
           } catch (System.Exception) {
           }
         }
+        bundle = null;
         throw new NativeException(288, "Cannot export certificate.");
       } else {
         return bundle;
