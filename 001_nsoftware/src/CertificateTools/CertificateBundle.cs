@@ -80,7 +80,7 @@ namespace CertificateTools {
     }
 
     public byte[] GetArchiveData() {
-      if (CurrentEntry().Archive != null) return CurrentEntry().Archive.EncodedData;
+      if (CurrentEntry() != null && CurrentEntry().Archive != null) return CurrentEntry().Archive.EncodedData;
       else return BufferDefaults.Empty;
     }
 
