@@ -274,8 +274,10 @@ namespace CertificateTools {
         }
       }
       for (int i = linked.Count - 1; i >= 0; i--) {
-        BundleEntry entry = EntryAt(linked[i]);
-        entries.RemoveAt(linked[i]);
+        int index = linked[i];
+        for (int j = i + 1; j < linked.Count; j++) if (linked[j] > linked[i]) index++;
+        BundleEntry entry = EntryAt(index);
+        entries.RemoveAt(index);
         entries.Insert(0, entry);
       }
       return linked.Count > 0;
