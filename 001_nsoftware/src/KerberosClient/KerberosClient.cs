@@ -126,11 +126,11 @@ namespace KerberosClient
       if (selectedIndex < 0) throw new MailException(271, "No certificate in the store matches the given subject.");
     }
     /// <summary>
-    /// Requires a non-empty store. On an empty one, CurrentEntry returns null and this throws.
+    /// On an empty store, CurrentEntry returns null and this gives the empty array.
     /// </summary>
     public byte[] GetArchiveData()
     {
-      if (CurrentEntry().Archive != null) return CurrentEntry().Archive.EncodedData;
+      if (CurrentEntry() != null && CurrentEntry().Archive != null) return CurrentEntry().Archive.EncodedData;
       else return PlatformInfo.EmptyBytes;
     }
 
