@@ -393,9 +393,11 @@ namespace CertificateTools {
         public string ResolveName(string subject) {
             X509Certificate2 cert = ResolveCert(subject);
             if (cert != null) {
-                // The key must be RSA or DSA and backed by a CSP; otherwise the cast or the
-                // property access throws.
-                return ((ICspAsymmetricAlgorithm)GetAsymmetricPublicKey(cert)).CspKeyContainerInfo.KeyContainerName;
+                // Only a private key backed by a CSP has a container; any other key gives "".
+                AsymmetricAlgorithm key = GetAsymmetricPrivateKey(cert);
+                if (key is ICspAsymmetricAlgorithm) {
+                    return ((ICspAsymmetricAlgorithm)key).CspKeyContainerInfo.KeyContainerName;
+                }
             }
 
             return "";
