@@ -888,7 +888,7 @@ namespace CertificateTools {
             aRSA.ImportRsaParameters(dotNetPrivateKey);
 
             byte[] crtData = aRSA.SignRsa(CryptoFacade.ComputeHash(hashAlgorithm, mCert.TbsCertificate.GetEncoded()), hashAlgorithm);
-            if (crtData != null && crtData.Length > 0 && crtData[0] != 0) {
+            if (crtData != null && crtData.Length > 0) {
                 byte[] leadingZeroSignInfo = new byte[crtData.Length + 1];
                 ArrayUtil.Copy(crtData, 0, leadingZeroSignInfo, 1, crtData.Length);
                 mCert.SignatureValue.Data = leadingZeroSignInfo;
