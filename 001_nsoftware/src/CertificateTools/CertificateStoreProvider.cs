@@ -921,8 +921,10 @@ namespace CertificateTools {
             X509Certificate2 cert = new X509Certificate2(StringUtil.FromPem(certificateBlob, "CERTIFICATE"));
             // With an empty container name, the key check is skipped. Otherwise, the certificate's
             // public key must equal the container's key, or error 282 is thrown.
-            if (!StringUtil.IsEmpty(containerName) &&
-                !StringUtil.CompareBytes((GetAsymmetricPublicKey(cert) as RSACryptoServiceProvider).ExportCspBlob(false), rsa.ExportCspBlob(false))) {
+            RSA certKey = GetAsymmetricPublicKey(cert) as RSA;
+            if (!StringUtil.IsEmpty(containerName) && (certKey == null ||
+                !StringUtil.CompareBytes(certKey.ExportParameters(false).Modulus, rsa.ExportParameters(false).Modulus) ||
+                !StringUtil.CompareBytes(certKey.ExportParameters(false).Exponent, rsa.ExportParameters(false).Exponent))) {
                 throw new NativeException(282, "The public key doesn't match!");
             }
 
