@@ -223,6 +223,7 @@ namespace CertificateTools
         {
             channel = value;
             receiveBuffer = new byte[65536];
+            bufferCount = 0;
             sessionEnded = false;
             secured = encryptWrites = false;
             statusText = "";
