@@ -224,7 +224,7 @@ namespace CertificateTools
 				}
 				// A mismatch throws error 2001. The output has already been decrypted in place by
 				// then.
-				if (!StringUtil._zOC(tag, this._mac.GetTag()))
+				if (!StringUtil._zOC(tag, StringUtil.CopyRange(this._mac.GetTag(), 0, this._tagBits / 8)))
 				{
 					throw new NativeException(2001, "Failed to decrypt: invalid cipher/tag.");
 				}
