@@ -232,6 +232,7 @@ namespace CertificateTools
 			// Going back to Initial means the next Process starts again from the same key, nonce
 			// and counter.
 			this._state = StateInitial;
+			this._dataLength = 0L;
 			return output;
 		}
 
