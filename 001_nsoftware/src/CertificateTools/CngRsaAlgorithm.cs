@@ -90,7 +90,8 @@ namespace CertificateTools
             int modulusSize = (int)StringUtil.ReadLittleEndian(keyBlob, headerIndex, 4);
             headerIndex += 4;
 
-            // Both sizes stay 0 for a public blob, so the reads below take no prime fields.
+            // A public blob's two size fields are skipped and both sizes stay 0, so the reads below
+            // take no prime fields.
             int primeSize = 0, subprimeSize = 0;
             if (header == BCryptNative.RsaFullPrivateBlob || header == BCryptNative.RsaPrivateBlob)
             {
@@ -100,6 +101,7 @@ namespace CertificateTools
                 subprimeSize = (int)StringUtil.ReadLittleEndian(keyBlob, headerIndex, 4);
                 headerIndex += 4;
             }
+            else headerIndex += 8;
 
             // obtain the key components
             parameters.Exponent = new byte[exponentSize];
