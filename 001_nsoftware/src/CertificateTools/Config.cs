@@ -173,8 +173,8 @@ namespace CertificateTools
                         if (baseName.Equals(GetBaseName(partName)))
                         { parts.Add(remaining[i]); remaining.RemoveAt(i); count--; i--; }
                     }
-                    // Parts are ordered by ordinal comparison of their full names, so they join by
-                    // the text of their *N suffixes.
+                    // Parts are ordered by the number of their *N suffixes, then by ordinal
+                    // comparison of their full names.
                     SortByName(parts);
                     output.Add(new NameValuePair(baseName, DecodeExtendedValue(parts)));
                 }
@@ -198,7 +198,8 @@ namespace CertificateTools
                 {
                     string first = ((NameValuePair)parts[i]).GetPairName();
                     string second = ((NameValuePair)parts[j]).GetPairName();
-                    if (string.Compare(first, second, StringComparison.Ordinal) > 0)
+                    int firstIndex = PartIndex(first), secondIndex = PartIndex(second);
+                    if (firstIndex > secondIndex || (firstIndex == secondIndex && string.Compare(first, second, StringComparison.Ordinal) > 0))
                     {
                         object temp = parts[i];
                         parts.SetAt(parts[j], i);
@@ -206,6 +207,14 @@ namespace CertificateTools
                     }
                 }
             }
+        }
+
+        private static int PartIndex(string name)
+        {
+            int index = 0;
+            for (int k = name.IndexOf('*') + 1; k > 0 && k < name.Length && name[k] >= '0' && name[k] <= '9'; k++)
+                index = index * 10 + (name[k] - '0');
+            return index;
         }
 
         /// <summary>
