@@ -240,13 +240,14 @@ namespace CertificateTools
         try
         {
           // The public blob gives e then n, and the private blob gives d, P, Q, InverseQ. DP and
-          // DQ are not read here.
+          // DQ are not in the blob, so they are computed afterwards.
           store.RsaKey.Exponent = publicReader._6VB();
           store.RsaKey.Modulus = publicReader._6VB();
           store.RsaKey.D = privateReader._6VB();
           store.RsaKey.P = privateReader._6VB();
           store.RsaKey.Q = privateReader._6VB();
           store.RsaKey.InverseQ = privateReader._6VB();
+          FillCrtParameters(store);
         }
         catch (Exception) { throw new NativeException(280, PasswordErrorMessage); }
       }
