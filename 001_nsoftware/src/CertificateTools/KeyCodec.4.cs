@@ -1046,8 +1046,8 @@ namespace CertificateTools
         }
 
         /// <summary>
-        /// If the KDF name is not "bcrypt", key and iv are left untouched. The 48 derived bytes
-        /// fill a 32-byte key followed by a 16-byte IV.
+        /// If the KDF name is not "bcrypt", key and iv are left untouched. The derived bytes fill
+        /// the key followed by the IV, 48 for a 32-byte key and a 16-byte IV.
         /// </summary>
         static public void DeriveBcryptPbkdf(string password, string kdfName, byte[] salt, int rounds, byte[] key, byte[] iv)
         {
@@ -1063,10 +1063,10 @@ namespace CertificateTools
                 {
                     throw (new NativeException(271, "OpenSSH formatted keys are not supported with platform crypto API."));
                 }
-                byte[] output = new byte[48];
+                byte[] output = new byte[key.Length + iv.Length];
                 byte[] result = new byte[32];
                 byte[] temp = new byte[32];
-                int remaining = 48;
+                int remaining = output.Length;
                 // Worked numbers for the 48 requested bytes: stride = (48 + 31) / 32 = 2 blocks of
                 // output, and amount = (48 + 1) / 2 = 24 bytes taken from each 32-byte block.
                 int stride = (remaining + 32 - 1) / 32;
@@ -1126,9 +1126,9 @@ namespace CertificateTools
                     count++;
                 }
 
-                // The first 32 bytes become the AES key and the rest becomes the IV.
+                // The first key.Length bytes become the AES key and the rest becomes the IV.
                 Array.Copy(output, 0, key, 0, key.Length);
-                Array.Copy(output, 32, iv, 0, iv.Length);
+                Array.Copy(output, key.Length, iv, 0, iv.Length);
             }
 
         }
