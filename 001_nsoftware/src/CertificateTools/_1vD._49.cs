@@ -789,6 +789,7 @@ namespace CertificateTools
 
         if (!StringUtil._8pC(reader._WqC(), OpenSshKeyMagic)) throw new NativeException("Error decoding MAGIC.");
         string cipherName = reader._lSi().ToLower(System.Globalization.CultureInfo.InvariantCulture);
+        aesKey = new byte[cipherName.StartsWith("aes128", StringComparison.Ordinal) ? 16 : cipherName.StartsWith("aes192", StringComparison.Ordinal) ? 24 : 32];
         string kdfName = reader._lSi();
         // With KDF none, the options field is an empty string and is consumed as such. Otherwise
         // it holds a length word, the salt and the round count.
