@@ -468,6 +468,10 @@ private bool IsValidTagSize (int length)
             {
                 return true;
             }
+            if (keySizes.SkipSize == 0)
+            {
+                break;
+            }
         }
     }
     return false;
