@@ -718,6 +718,8 @@ internal class ChunkedWriteStream : Asn1Support.ByteStream {
           continue;
         }
         if (closed) {
+          byte[] end = StringUtil._eXH("0\r\n\r\n");
+          socket._RsD(end, 0, end.Length, 1);
           break;
         }
         ThreadWaiter._4me(syncRoot, 20);
