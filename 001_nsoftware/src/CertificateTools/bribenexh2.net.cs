@@ -752,8 +752,8 @@ internal class BufferedReadStream : Asn1Support.ByteStream {
       bufferedBytes += length;
       ThreadWaiter._G0c(syncRoot);
       // The writer stays here while more than 8 MB (8388608 bytes) is buffered, until reads bring
-      // the count down.
-      while (bufferedBytes > MaxBufferedBytes) {
+      // the count down or the stream is closed.
+      while (!closed && bufferedBytes > MaxBufferedBytes) {
         ThreadWaiter._4me(syncRoot, 20);
       }
     }
