@@ -772,7 +772,7 @@ internal class BufferedReadStream : Asn1Support.ByteStream {
     }
 
     lock (syncRoot) {
-      while (!closed && total < length) {
+      while (total < length && (!closed || chunks._ZFH() > 0)) {
         if (chunks._ZFH() > 0) {
           //check for a chunk
           byte[] chunk = (byte[])chunks._yyC(0);
