@@ -23,4 +23,21 @@ public class CardDavComponentTests {
 			Assert.Throws<NativeException>(() => engine.QueryAddressbook(peer.Url + "/other/"));
 		}
 	}
+
+	// RFC 4918 8.3: an href may be a full URL; discovery requests it as given.
+	[Fact]
+	public void DiscoverAddressbooksFollowsFullUrlHrefs() {
+		string url = null;
+		using (var peer = new WebTestPeer((path, req) => WebTestPeer.Response("207 Multi-Status", "text/xml",
+				"<?xml version=\"1.0\"?><D:multistatus xmlns:D=\"DAV:\" xmlns:C=\"urn:ietf:params:xml:ns:carddav\"><D:response><D:href>" + path + "</D:href><D:propstat><D:prop>"
+				+ (path == "/" ? "<D:current-user-principal><D:href>" + url + "/p/</D:href></D:current-user-principal>"
+					: path == "/p/" ? "<C:addressbook-home-set><D:href>" + url + "/h/</D:href></C:addressbook-home-set>"
+					: path == "/h/" ? "<D:resourcetype><D:collection/><C:addressbook/></D:resourcetype>" : "")
+				+ "</D:prop><D:status>HTTP/1.1 200 OK</D:status></D:propstat></D:response></D:multistatus>"))) {
+			url = peer.Url;
+			CardDavClient engine = WebWiring.Wire(out CardDAV cardDav, (c, sync) => new CardDavClient(c, sync));
+			engine.DiscoverAddressbooks(url + "/");
+			Assert.Equal(url + "/h/", ((DavPropertyList)Assert.Single(engine.GetAddressbooks())).GetValue("href"));
+		}
+	}
 }
