@@ -148,6 +148,7 @@ namespace CertificateTools
 			// Reseeds once the counter passes 2^48, or on every request when prediction resistant.
 			if (_reseedCounter > 281474976710656L || _predictionResistant) {
 				Reseed(todUnix);
+				todUnix = null;
 			}
 
 			byte[] temp = new byte[1];
