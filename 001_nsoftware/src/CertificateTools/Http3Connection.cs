@@ -570,9 +570,10 @@ internal class Http3Connection : QuicConnection
                     {
                         if (streamType != 3)
                         {
-                            // Returns before any buffer is created, so data on that stream is
-                            // never parsed.
+                            // Records a buffer before returning, so later chunks on that stream
+                            // are ignored as data of an unknown stream.
                             RaiseError(202, "Unknown Server Initiated Unidirectional Stream: " + streamId.ToString() + ", ignore the data: " + StringUtil.ToHex(data));
+                            ThreadWaiter.SetItem(streamBuffers, streamId, new PacketBuffer());
                             return;
                         }
                         Log(3, "Peer Decoder Stream opened(id=" + streamId.ToString() + ")", "Info");
