@@ -191,7 +191,7 @@ namespace CertificateTools
 			{
 				int closingQuote = FindLast(Quote);
 				int openingQuote = FindLastFrom(Quote, closingQuote - 1);
-				while (data[openingQuote-1]==Backslash) //lets skip escaped quotes
+				while (openingQuote != 0 && data[openingQuote-1]==Backslash) //lets skip escaped quotes
                     openingQuote= FindLastFrom(Quote, openingQuote-1);
 				return Slice(openingQuote + 1, closingQuote);
 			}
