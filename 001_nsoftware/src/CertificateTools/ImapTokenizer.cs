@@ -88,6 +88,7 @@ namespace CertificateTools
             {
                current = data[position++];
             }
+            start = position - 1;
             byte[] value;
             if (current == OpenBrace)
             {
