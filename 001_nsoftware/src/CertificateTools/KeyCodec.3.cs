@@ -172,12 +172,13 @@ namespace CertificateTools {
 						// The loop has no count. It ends when GetChild throws past the last
 						// extension, so any child error also ends the list quietly.
 						try { extension = reader.GetChild(index); } catch (System.Exception) { break; }
-						string oid = extension.GetOidString(0); DerWriter value = extension.GetChild(1);
+						string oid = extension.GetOidString(0); DerWriter value = extension.GetChild(1); DerWriter critical = null;
+						// With three children, child 1 is the optional critical flag and child 2 the value.
+						try { value = extension.GetChild(2); critical = extension.GetChild(1); } catch (System.Exception) { }
 						ExtensionEntry entry = new ExtensionEntry();
 						entry.ExtensionId.Oid = oid; entry.ExtensionValue.Data = value.Content;
-						// Criticality is not taken from the request, and every entry is added with
-						// Critical marked absent.
-						entry.Critical.IsPresent = false; result.Add(entry); index++;
+						// Critical is marked present only when the request carries the flag.
+						entry.Critical.IsPresent = false; if (critical != null) entry.Critical.Data = critical.Content; result.Add(entry); index++;
 					}
 				}
 			}
