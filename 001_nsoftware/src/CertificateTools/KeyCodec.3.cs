@@ -399,10 +399,10 @@ namespace CertificateTools {
 					+ "    Signature Algorithm: {5}\n" + FormatHexBlock(request.Signature.Data, "         ", ":", false, BlockSize, "\n");
 				// The placeholders are filled by plain string replacement after the template is
 				// fully built.
-				output[0] = text.Replace("{0}", certificate.GetPublicKeyHash()).Replace("{1}", StringUtil.ToHexString(request.RequestInfo.Version.IntValue))
+				output[0] = text.Replace("{0}", "" + request.RequestInfo.Version.IntValue).Replace("{1}", StringUtil.ToHexString(request.RequestInfo.Version.IntValue))
 						.Replace("{2}", certificate.GetIdentifier()).Replace("{3}", certificate.GetKeyAlgorithmOid()
 								+ " (" + request.RequestInfo.SubjectPublicKey.AlgorithmInfo.Algorithm.Oid + ")")
-						.Replace("{4}", certificate.GetVersion().ToString() ?? "").Replace("{5}", certificate.GetSignatureHashName()
+						.Replace("{4}", "" + GetKeySizeInBits(request.RequestInfo.SubjectPublicKey)).Replace("{5}", certificate.GetSignatureHashName()
 								   + " (" + request.SignatureAlgorithm.Algorithm.Oid + ")");
 			}
 			return certificate;
