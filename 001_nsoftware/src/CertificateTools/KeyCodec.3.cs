@@ -34,7 +34,10 @@ namespace CertificateTools {
 
 		public static AttributeEntry CreateExtensionRequestAttribute(string altNames) {
 			GeneralNames names = ParseSubjectAltNames(altNames);
-			return new AttributeEntry { AttributeType = { Oid = "1.2.840.113549.1.9.14" }, AttributeValues = { Data = names.Encode() } };
+			// The names go in one subject alternative name extension of an extension list.
+			ExtensionEntry extension = new ExtensionEntry(); extension.ExtensionId.Oid = "2.5.29.17"; extension.ExtensionValue.Data = names.Encode();
+			ExtensionBuilder extensions = new ExtensionBuilder(); extensions.Add(extension);
+			return new AttributeEntry { AttributeType = { Oid = "1.2.840.113549.1.9.14" }, AttributeValues = { Data = extensions.Encode() } };
 		}
 
 		/// <summary>
