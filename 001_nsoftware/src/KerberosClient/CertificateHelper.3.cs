@@ -57,16 +57,24 @@ namespace KerberosClient {
 
 		public static CsrRequestAttribute CreateExtensionRequestAttribute(string e) {
 			AsnSequence names;
+			ExtensionItem item;
+			SignatureAlgorithmAsn extensions;
 
 			names = ParseSubjectAltNames(e);
-			// Builds the PKCS#9 extension-request attribute with the encoded alternative-name
-			// sequence as its single value.
+			item = new ExtensionItem();
+			item.ExtensionId.Oid = "2.5.29.17";
+			item.ExtensionValue.Value = names.Encode();
+			item.Critical.IsPresent = false;
+			extensions = new SignatureAlgorithmAsn();
+			extensions.AddItem(item);
+			// Builds the PKCS#9 extension-request attribute with an extension list holding one
+			// subject alternative name extension as its single value.
 			return new CsrRequestAttribute {
 				AttributeType = {
 					Oid = "1.2.840.113549.1.9.14"
 				},
 				AttributeValues = {
-					Value = names.Encode()
+					Value = extensions.Encode()
 				}
 			};
 		}
