@@ -496,7 +496,6 @@ namespace CertificateTools {
             try {
                 var digestAlg = "SHA1";
                 if (gf.GetKeyAlgorithm() == 1) {
-                    digestAlg = GetHashNameFromOid(asb.AlgorithmId);
                     if (asb.AlgorithmId.Equals("1.2.840.113549.1.1.10")) {
                         var crypto = new CryptoFacade();
                         crypto.ImportRsaParameters((RSAParameters)ExportRsaKeyObject(gf));
@@ -505,6 +504,7 @@ namespace CertificateTools {
                         var pssParameters = (RsaPssParameters)asb.ParametersObject;
                         return crypto.VerifyRsaCore(signature, hash, digestAlg, true, pssParameters.HashAlgorithm.AlgorithmId, pssParameters.SaltLength, true);
                     }
+                    digestAlg = GetHashNameFromOid(asb.AlgorithmId);
                 }
                 else if (gf.GetKeyAlgorithm() == 3) {
                     digestAlg = GetEcdsaHashNameFromOid(asb.AlgorithmId);
