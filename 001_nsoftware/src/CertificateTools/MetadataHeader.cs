@@ -43,12 +43,15 @@ namespace CertificateTools {
     }
 
     /// <summary>
-    /// MemberwiseClone copies field references, so the clone shares its TextBuffers with the
-    /// original and a Set on either changes both.
+    /// The clone gets TextBuffers of its own, so a Set on either leaves the other unchanged.
     /// </summary>
     public virtual object Clone() {
-      // Make a shallow copy of the current Object
-      return this.MemberwiseClone();
+      MetadataHeader copy = (MetadataHeader)this.MemberwiseClone();
+      copy.name = new TextBuffer();
+      copy.name.Set(this.name.GetString());
+      copy.value = new TextBuffer();
+      copy.value.Set(this.value.GetString());
+      return copy;
     }
   }
 }
