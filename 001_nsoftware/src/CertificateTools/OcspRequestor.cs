@@ -194,7 +194,7 @@ namespace CertificateTools {
       {
           try {
             AlgorithmIdentifier algorithm = new AlgorithmIdentifier();
-            algorithm.Algorithm.Value = "1.3.14.3.2.26";
+            algorithm.Algorithm.Value = "1.2.840.113549.1.1.5";
             byte[] signature = SignatureService.SignDataWithOptions(certificate, data, "SHA1", false, true, 1);
             writer.BeginSequence();
             writer.WriteRaw(algorithm.ToDer());
