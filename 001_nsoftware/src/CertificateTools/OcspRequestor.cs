@@ -203,6 +203,7 @@ namespace CertificateTools {
             writer.BeginSequence();
             writer.WriteRaw(certificate.GetCertificateBytes());
             writer.EndSequence();
+            writer.EndTagged();
             writer.EndSequence();
           }
           catch (NativeException nativeError) {
