@@ -375,7 +375,7 @@ namespace CertificateTools {
         try {
           Certificate2 responder = new Certificate2(responderBytes);
           Certificate2 issuer = new Certificate2(issuerBytes);
-          if (KeyCodec.DistinguishedNameContains(responder.GetIdentifier(), issuer.GetIdentifier()))
+          if (StringUtil.BytesEqual(responderBytes, issuerBytes))
           {
               return;
           }
@@ -384,6 +384,10 @@ namespace CertificateTools {
               throw new NativeException(280, "Untrusted certificate is used to sign the response");
           }
           if (!KeyCodec.DistinguishedNameContains(responder.GetDistinguishedName(), issuer.GetIdentifier()))
+          {
+              throw new NativeException(280, "Untrusted certificate is used to sign the response");
+          }
+          if (!responder.MatchesCertificate(issuer))
           {
               throw new NativeException(280, "Untrusted certificate is used to sign the response");
           }
