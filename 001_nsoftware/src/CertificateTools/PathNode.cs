@@ -553,7 +553,7 @@ namespace CertificateTools
           parent.InsertAfter(this, node);
           break;
         case 2:
-          InsertFirst(node);
+          InsertAfter(null, node);
           break;
         case 3:
           InsertAfter(lastChild, node);
