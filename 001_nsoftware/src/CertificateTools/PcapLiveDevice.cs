@@ -249,7 +249,7 @@ namespace CertificateTools {
             long seconds = recordHeader._HDJ(4);
             long microseconds = recordHeader._HDJ(4);
             packetTimestamp = seconds * 1000000L + microseconds; // microsecond unit
-            recordHeader._Wnj(12);
+            recordHeader._Wnj(8);
             packetLength = (int) recordHeader._HnH();
             offset += PcapRecordHeaderLength;
             remaining -= PcapRecordHeaderLength;
