@@ -588,6 +588,8 @@ namespace CertificateTools {
                     state._RDd += 8;
                     state._ayF._Wnj(offset + 4);
                     state._60b = state._M7f - 12 - (8 + ((state._ayF._HnH() + 3) / 4) * 4);
+                    offset += 8;
+                    remaining -= 8;
                   }
                   int dsbRemaining = state._M7f - 12 - state._60b - state._RDd;
                   if (remaining > dsbRemaining) {
