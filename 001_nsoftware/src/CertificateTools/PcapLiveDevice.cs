@@ -477,7 +477,7 @@ namespace CertificateTools {
               throw new NativeException(ErrInvalidPcapNg, "First block must be SHB.");
             }
             int blockType = state._sZc;
-            if (blockType <= 10 || blockType == ExtendedBlockType516){
+            if (blockType != PcapNgByteOrderMagic){
               switch (blockType) {
                 case 1: // IDB.
                   if (state._M7f < 20) {
@@ -605,6 +605,7 @@ namespace CertificateTools {
 
                 case 9:
                 case 0x204:
+                default:
                   int customRemaining = state._M7f - 12 - state._RDd;
                   if (remaining > customRemaining) {
                     offset += customRemaining;
