@@ -455,10 +455,11 @@ namespace CertificateTools {
 			if (!_loggedIn) {
 				throw new NativeException (202, "Please login first");
 			}
-			// Logout comes before closing the session. If either call fails, CheckResult throws
-			// and the state below is not reset.
+			// Logout comes before closing the session. A logout without a user logged in
+			// (0x101) is ignored; any other failure throws and the state below is not reset.
 			int e = _logout.Invoke (_session);
-			CheckResult (e, "C_Logout");
+			if (e != 0x101)
+				CheckResult (e, "C_Logout");
 			e = _closeSession.Invoke (_session);
 			CheckResult (e, "C_CloseSession");
 			_session = IntPtr.Zero;
