@@ -503,8 +503,9 @@ namespace CertificateTools {
 							Marshal.Copy (tmpl [2].ValuePointer, keyId, 0, tmpl [2].ValueLength);
 							byte[] label = new byte[tmpl [3].ValueLength];
 							Marshal.Copy (tmpl [3].ValuePointer, label, 0, tmpl [3].ValueLength);
-							byte[] value = new byte[tmpl [4].ValueLength];
-							Marshal.Copy (tmpl [4].ValuePointer, value, 0, value.Length);
+							byte[] value = new byte[Math.Max (tmpl [4].ValueLength, 0)];
+							if (value.Length > 0)
+								Marshal.Copy (tmpl [4].ValuePointer, value, 0, value.Length);
 							// Secret keys go to the sink with index -1 because they are not added
 							// to _keys.
 							OnKeyFound (keyId, StringUtil.GetString (label), value, KeyClassSecret, keyType, -1);
