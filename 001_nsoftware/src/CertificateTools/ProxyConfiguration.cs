@@ -390,7 +390,7 @@ namespace CertificateTools
 										break;
 									}
 
-									if (!StringUtil._kUA(remainingHost,0,starIndex).Equals(StringUtil._kUA(remainingPattern,0,starIndex)))
+									if (remainingHost.Length < starIndex || !StringUtil._kUA(remainingHost,0,starIndex).Equals(StringUtil._kUA(remainingPattern,0,starIndex)))
 									{
 										break;
 									}
