@@ -738,8 +738,9 @@ namespace CertificateTools {
 			byte[] body = GetMessageBytes();
 			long fileLength = GetUploadFileLength();
 			long total = fileLength + body.Length;
-			// The attached stream is used only when no upload file is set, and stream errors are
-			// ignored so the message still ends cleanly.
+			// The attached stream is used only when no upload file is set. A stream error ends the
+			// send without the terminating ".", and a live connection is closed so the partial
+			// message is not delivered.
 			bool hasStream = fileLength == 0L && uploadStream != null && uploadStream.baseStream != null && uploadStream.baseStream.CanRead;
 			if (total != 0L | hasStream) {
 				Transfers[0].TotalLength = total;
@@ -754,6 +755,10 @@ namespace CertificateTools {
 					try {
 						SendStreamData(uploadStream, 2, 1, false, queueStream);
 					} catch (Exception) {
+						if (queueStream == null) {
+							ForceDisconnect();
+						}
+						throw;
 					}
 				}
 				OnEndTransfer(0);
