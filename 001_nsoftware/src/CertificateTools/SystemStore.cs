@@ -84,7 +84,7 @@ namespace CertificateTools {
 
     /// <summary>
     /// Orders the list from the end entity up: issuers of the first certificate go in front, then
-    /// the certificates each one issued are appended. Names compare exactly.
+    /// the certificates issued below the first one are appended. Names compare exactly.
     /// </summary>
     private void SortChain(ObjectList chain) {
       if (chain.Count <= 1) {
@@ -102,7 +102,7 @@ namespace CertificateTools {
         current = next;
         sorted.Insert(0, current);
       }
-      current = (CertificateRecord)sorted[0];
+      current = (CertificateRecord)sorted[sorted.Count - 1];
       while (true) {
         CertificateRecord next = TakeRelated(current, chain, false);
         if (next == null) {
