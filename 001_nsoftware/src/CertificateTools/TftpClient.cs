@@ -779,9 +779,9 @@ namespace CertificateTools
 				} 
 
 				// Resends each time timeoutSeconds pass. With 3 retries and 5 seconds the packet
-				// goes out 4 times, and the timeout comes about 15 seconds after the first send.
+				// goes out 4 times, and the timeout comes about 20 seconds after the first send.
 				long _t1 = Asn1Support.ArrayUtil.CurrentTimeMillis() + timeoutSeconds*1000; 
-				while (!ackReceived && _tries > 0) 
+				while (!ackReceived && _tries >= 0) 
 				{ 
 					ProcessEvents(); 
 					lock(syncRoot) 
@@ -790,8 +790,11 @@ namespace CertificateTools
 					} 
 					if (Asn1Support.ArrayUtil.CurrentTimeMillis() >= _t1) 
 					{ 
-						SendPacket(sendBuffer, 0, sendLength); 
-						_t1 = Asn1Support.ArrayUtil.CurrentTimeMillis() + timeoutSeconds*1000; 
+						if (_tries > 0) 
+						{ 
+							SendPacket(sendBuffer, 0, sendLength); 
+							_t1 = Asn1Support.ArrayUtil.CurrentTimeMillis() + timeoutSeconds*1000; 
+						} 
 						--_tries; 
 					} 
 				} 
