@@ -249,8 +249,8 @@ namespace CertificateTools
 
 		public void SetRetryCount(int _val)
 		{
-			// Negative values become 0. With 0, SendAndWait does not wait and reports a timeout
-			// unless the reply is already in.
+			// Negative values become 0. With 0, SendAndWait sends once and waits one timeout for
+			// the reply.
 			retryCount = (_val > 0) ? _val:0;
 		}
 
