@@ -188,6 +188,16 @@ namespace CertificateTools
 										try
 										{
 											blockSize = int.Parse(optionValue);
+											if (blockSize < 8)
+											{
+												blockSize = defaultBlockSize;
+												continue;
+											}
+											if (blockSize > 65464)
+											{
+												blockSize = 65464;
+												optionValue = "65464";
+											}
 											options.Add(optionName);
 											options.Add(optionValue);
 											continue;
@@ -334,6 +344,16 @@ namespace CertificateTools
 										try
 										{
 											blockSize = int.Parse(optionValue);
+											if (blockSize < 8)
+											{
+												blockSize = defaultBlockSize;
+												continue;
+											}
+											if (blockSize > 65464)
+											{
+												blockSize = 65464;
+												optionValue = "65464";
+											}
 											options.Add(optionName);
 											options.Add(optionValue);
 											continue;
