@@ -230,6 +230,7 @@ namespace CertificateTools
 								catch (Exception ex)
 								{
 									RaiseError(124, "Failed to read options：" + NativeException.GetMessage(ex));
+									break;
 								}
 							}
 
@@ -380,6 +381,7 @@ namespace CertificateTools
 								catch (Exception ex)
 								{
 									RaiseError(124, "Failed to read options：" + NativeException.GetMessage(ex));
+									break;
 								}
 							}
 
