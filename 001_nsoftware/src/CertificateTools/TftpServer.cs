@@ -468,7 +468,7 @@ namespace CertificateTools
 
 							try
 							{
-								if ((blockNumber != (context.errorNumber + 1)) && (context.errorNumber != 0xffff))
+								if (blockNumber != (context.errorNumber == 0xffff ? context.retries : context.errorNumber + 1))
 								{
 									RaiseError(124, "[" + connectionId + "] Ignore duplicate block <" + blockNumber.ToString() + "> on the connection");
 									SendAck(host, port, blockNumber);
