@@ -829,7 +829,7 @@ namespace CertificateTools
 				{
 					lock (syncRoot)
 					{
-						for (System.Collections.IEnumerator keys = ThreadWaiter.GetKeyEnumerator(connections); keys.MoveNext();)
+						for (System.Collections.IEnumerator keys = new System.Collections.ArrayList(connections.Keys).GetEnumerator(); keys.MoveNext();)
 						{
 							Object key = keys.Current;
 
