@@ -13,6 +13,7 @@ namespace CertificateTools
         private uint[] tweakKeys;
         private byte[] _Tag;
         private long sectorNumber;
+        private int sectorBlock;
         private bool encrypting;
         protected byte[] workBlock;
         private bool disposed;
@@ -104,6 +105,7 @@ namespace CertificateTools
         public void SetSectorNumber(long differentiator)
         {
             sectorNumber = differentiator;
+            sectorBlock = 0;
             _Tag = new byte[BlockSize];
 
             ComputeTweak();
@@ -183,13 +185,15 @@ namespace CertificateTools
                 Array.Copy(inputBuffer, inputOffset, workBlock, 0, BlockSize);
                 inputOffset += BlockSize;
 
-                // Counting from the start of this call, every sectorSize bytes the sector number
-                // advances and the tweak is recomputed. The first block keeps the current tweak.
-                if (i % (sectorSize / BlockSize) == 0 && i != 0)
+                // Counting across calls, every sectorSize bytes the sector number advances and the
+                // tweak is recomputed. The first block of a sector keeps the current tweak.
+                if (sectorBlock >= sectorSize / BlockSize)
                 {
                     sectorNumber++;
+                    sectorBlock = 0;
                     ComputeTweak();
                 }
+                sectorBlock++;
                 // XOR with the tweak, run the block cipher, then XOR with the tweak again.
                 for (int j = 0; j < BlockSize; j++) workBlock[j] ^= _Tag[j];
                 CryptBlock();
@@ -204,10 +208,11 @@ namespace CertificateTools
 
             // Repeated after the loop, so a held-back block that starts a new sector gets that
             // sector's tweak.
-            if (i % (sectorSize / BlockSize) == 0 && i != 0)
+            if (sectorBlock >= sectorSize / BlockSize)
             {
                 sectorNumber++;
                 ComputeTweak();
+                sectorBlock = 0;
             }
             if (last_bytes > 0)
             {
