@@ -220,7 +220,7 @@ namespace CertificateTools {
 						listBuffer._dmE((byte)values[index]);
 					return listBuffer._abG();
 				case (TypeSrv):
-					if( index == 0 )
+					if( index == 3 )
 						listBuffer._SKB((string)values[index]);
 					else
 						listBuffer._Ebg((int)values[index]);
