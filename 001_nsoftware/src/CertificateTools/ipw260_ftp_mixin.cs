@@ -218,8 +218,12 @@ namespace CertificateTools {
           // The pending error is read before disconnecting and rethrown only after currentAction
           // returns to 0, so the client is idle again even when the call throws.
           NativeException error = pendingError;
-          Disconnect(false, false);
-          currentAction = 0;
+          try {
+            Disconnect(false, false);
+          }
+          finally {
+            currentAction = 0;
+          }
           EndAction();
           if (error != null) {
             throw error;
