@@ -390,10 +390,11 @@ internal class WebSocketClient : HttpClient2 {
         }
         // A random payload lets the matching pong be told apart from earlier ones, which is also
         // why lastPong is cleared first. The wait ends only on a matching pong, or with an
-        // exception when the connection drops.
+        // exception when the connection drops or the timeout passes.
         byte[] payload = CryptoFacade.GetRandomBytes(4);
         lastPong = ByteConstants.Empty;
         SendFrame(new WebSocketFrame(13, 9, true, payload, 0, 4, -1));
+        StartTimer();
         while (true) {
             if (ByteBuffer2.AreEqual(lastPong, payload)) {
                 break;
@@ -402,6 +403,7 @@ internal class WebSocketClient : HttpClient2 {
                 throw new NativeException(NotConnectedError, "The connection is disconnected.");
             }
             Poll();
+            CheckTimeout();
         }
     }
     public override void Reset() {
