@@ -22,7 +22,7 @@ public class WsTests {
   static void WriteFrame(Stream s, int opcode, byte[] p) {
     s.WriteByte((byte)(0x80 | opcode)); s.WriteByte((byte)p.Length); s.Write(p, 0, p.Length);
   }
-  static int EchoPeer() {
+  static int EchoPeer(bool pong = true) {
     TcpListener l = new TcpListener(IPAddress.Loopback, 0); l.Start();
     new Thread(() => {
       try {
@@ -35,7 +35,7 @@ public class WsTests {
           byte[] r = Encoding.ASCII.GetBytes("HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: " + accept + "\r\n\r\n");
           s.Write(r, 0, r.Length);
           int op;
-          while (true) { byte[] p = ReadFrame(s, out op); WriteFrame(s, op, p); if (op == 8) break; }
+          while (true) { byte[] p = ReadFrame(s, out op); if (op != 9 || pong) WriteFrame(s, op, p); if (op == 8) break; }
         }
       } catch (IOException) { } finally { l.Stop(); }
     }) { IsBackground = true }.Start();
@@ -69,6 +69,18 @@ public class WsTests {
     for (int i = 0; i < 100 && ev.Text == ""; i++) ws.DoEvents();
     ws.Disconnect();
     Assert.Equal("hello", ev.Text);
+  }
+
+  [Fact]
+  public void WebSocketClientPingWithoutPongTimesOut() {
+    WebSocketClient ws = new WebSocketClient(new Listener(), new object());
+    ws.SetTimeout(1);
+    ws.ConnectTo("ws://127.0.0.1:" + EchoPeer(false) + "/chat");
+    Exception error = null;
+    Thread t = new Thread(() => { try { ws.PingAndWait(); } catch (Exception e) { error = e; } }) { IsBackground = true };
+    t.Start();
+    Assert.True(t.Join(5000));
+    Assert.IsType<NativeException>(error);
   }
 
   [Fact]
