@@ -396,7 +396,7 @@ internal class AtomEntry : euQ {
 
 	private void WriteText(MIB element, euL output) {
 		if (FindAttribute(element.xbe, "type") == null) {
-			output.i(element.k());
+			output.i(EscapeXml(element.k(), false));
 		}
 		else {
 			string type = FindAttribute(element.xbe, "type").q();
