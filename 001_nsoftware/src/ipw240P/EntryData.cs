@@ -331,6 +331,8 @@ namespace ipw240P {
 			base.WN(value);
 			properties = null;
 			links = null;
+			etag = null;
+			editLink = null;
 		}
 
 		// ODataEntity xml
