@@ -590,6 +590,7 @@ namespace ipw240P {
 				}
 			}
 
+			if (depth == parts.Length && depth > 0) depth--;
 			while (openElements.Count > depth) {
 				writer.n();
 				openElements.RemoveAt(openElements.Count - 1);
