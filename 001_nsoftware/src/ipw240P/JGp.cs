@@ -302,14 +302,14 @@ namespace ipw240p {
                 properties.Add(property);
                 // The principal href is resolved against the scheme and host of url, so an
                 // absolute path from the server keeps the original server.
-                this.DL(ResolveUrl(url, principal));
+                this.DL(principal.IndexOf("://", System.StringComparison.Ordinal) >= 0 ? principal : ResolveUrl(url, principal));
                 // The parser is reset and its option set again before each new response, so
                 // results from the previous step do not remain.
                 parser.Ck();
                 parser.Mc(true);
                 parser.en(dqp.Cr(this.bz()));
                 string homeSet = reader.M(parser, "/multistatus/response/propstat/prop/addressbook-home-set/href");
-                this.addressbookHomeSet = ResolveUrl(url, homeSet);
+                this.addressbookHomeSet = homeSet.IndexOf("://", System.StringComparison.Ordinal) >= 0 ? homeSet : ResolveUrl(url, homeSet);
                 properties.Clear();
                 int responseCount;
                 for (int index = 0; index < savedProperties.Count; index++) properties.Add(savedProperties[index]);
