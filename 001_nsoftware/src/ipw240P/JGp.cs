@@ -757,7 +757,7 @@ namespace ipw240p {
             A(request, cardDavPrefix, "filter");
             if (this.filter.x().Length > 0) {
                 D(request, cardDavPrefix, "prop-filter", "name=\"UID\"");
-                A(request, cardDavPrefix, "text-match", this.filter.x());
+                A(request, cardDavPrefix, "text-match", EscapeXml(this.filter.x()));
                 Q(request, cardDavPrefix, "prop-filter");
             }
             if (this.filter.A().Length > 0) {
@@ -769,7 +769,7 @@ namespace ipw240p {
                     String match = (string)this.filter.p[index];
                     if (match.Length > 0) {
                         D(request, cardDavPrefix, "prop-filter", nameAttribute);
-                        A(request, cardDavPrefix, "text-match", match);
+                        A(request, cardDavPrefix, "text-match", EscapeXml(match));
                         Q(request, cardDavPrefix, "prop-filter");
                     } else {
                         M(request, cardDavPrefix, "prop-filter", "", nameAttribute);
@@ -1028,10 +1028,10 @@ namespace ipw240p {
             A(request, davPrefix, "collection", null);
             A(request, cardDavPrefix, "addressbook", null);
             Q(request, davPrefix, "resourcetype");
-            if (!dqp.KH(displayName)) A(request, davPrefix, "displayname", displayName);
+            if (!dqp.KH(displayName)) A(request, davPrefix, "displayname", EscapeXml(displayName));
             if (!dqp.KH(description)) {
                 string langAttribute = "xml:lang=\"" + (language.Length == 0 ? "en" : this.language) + "\"";
-                M(request, cardDavPrefix, "addressbook-description", description, langAttribute);
+                M(request, cardDavPrefix, "addressbook-description", EscapeXml(description), langAttribute);
             }
             request.l("</" + davPrefix + "prop>\r\n</" + davPrefix + "set>\r\n</" + davPrefix + "mkcol>\r\n");
             return request.dX();
