@@ -605,10 +605,10 @@ namespace ipw240p {
             ag.l("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
             ag.l("\r\n<" + at + "mkcalendar" + base.s() + ">\r\n");
             ag.l("<" + aj + "set>\r\n<" + aj + "prop>\r\n");
-            if (!(dqp.KH(ab))) M(ag, aj, "displayname", ab);
+            if (!(dqp.KH(ab))) M(ag, aj, "displayname", XmlEscape(ab));
             if (!(dqp.KH(ac))) {
                 string bc = "xml:lang=\"" + ((descriptionLanguage.Length == 0 ? "en" : descriptionLanguage) + "\"");
-                x(ag, at, "calendar-description", ac, bc);
+                x(ag, at, "calendar-description", XmlEscape(ac), bc);
             }
             if (timezone.Ym()) {
                 ag.l("<" + (at + "calendar-timezone><![CDATA["));
@@ -690,7 +690,7 @@ namespace ipw240p {
             }
             if (reportFilter.v().Length > 0) {
                 A(ab, ag, "prop-filter", "name=\"UID\"");
-                M(ab, ag, "text-match", reportFilter.v());
+                M(ab, ag, "text-match", XmlEscape(reportFilter.v()));
                 k(ab, ag, "prop-filter");
             }
             if (reportFilter.O().Length > 0) {
@@ -702,7 +702,7 @@ namespace ipw240p {
                     string cc = (string)(reportFilter.yft[cb]);
                     if (cc.Length > 0) {
                         A(ab, ag, "prop-filter", bj);
-                        M(ab, ag, "text-match", cc);
+                        M(ab, ag, "text-match", XmlEscape(cc));
                         k(ab, ag, "prop-filter");
                     } else {
                         x(ab, ag, "prop-filter", "", bj);
