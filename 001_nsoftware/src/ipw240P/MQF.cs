@@ -759,11 +759,11 @@ namespace ipw240P {
             oH.aj("\r\n<" + szCalDAVNS + "mkcalendar" + base.i() + ">\r\n");
             oH.aj("<" + szDavNS + "set>\r\n<" + szDavNS + "prop>\r\n");
 
-            if (!euT.JD(strCalName)) V(oH, szDavNS, "displayname", strCalName);
+            if (!euT.JD(strCalName)) V(oH, szDavNS, "displayname", XmlEscape(strCalName));
 
             if (!euT.JD(strCalDesc)) {
                 string propAttrs = "xml:lang=\"" + (this.preferredLanguage.Length == 0 ? "en" : this.preferredLanguage) + "\"";
-                q(oH, szCalDAVNS, "calendar-description", strCalDesc, propAttrs);
+                q(oH, szCalDAVNS, "calendar-description", XmlEscape(strCalDesc), propAttrs);
             }
 
             if (this.timeZones.TO()) {
@@ -864,7 +864,7 @@ namespace ipw240P {
 
             if (this.reportFilter.q().Length > 0) {
                 J(ol, szCalDAVNS, "prop-filter", "name=\"UID\"");
-                V(ol, szCalDAVNS, "text-match", this.reportFilter.q());
+                V(ol, szCalDAVNS, "text-match", XmlEscape(this.reportFilter.q()));
                 q(ol, szCalDAVNS, "prop-filter");
             }
 
@@ -877,7 +877,7 @@ namespace ipw240P {
 
                     if (lDesc.Length > 0) {
                         J(ol, szCalDAVNS, "prop-filter", tag);
-                        V(ol, szCalDAVNS, "text-match", lDesc);
+                        V(ol, szCalDAVNS, "text-match", XmlEscape(lDesc));
                         q(ol, szCalDAVNS, "prop-filter");
                     }
                     else {
