@@ -1064,6 +1064,7 @@ namespace ipw240p {
             scratch.g((byte)((length) & 0xFF));
             scratch.r(messageData);
             v(scratch.B(),0,scratch.t());
+            messageData.l();
          }
          else {
             // Insert the length before the content of the nested message.
