@@ -1572,9 +1572,10 @@ namespace ipw240P
 				tempBuffer.F((byte)(length & 0xFF));
 				tempBuffer.e(messageData);
 
-				// The frame is built in tempBuffer so that messageData still holds the bare
-				// message after sending.
+				// The frame is built in tempBuffer, and messageData is cleared after sending so
+				// the next message starts empty.
 				l(tempBuffer.V(), 0, tempBuffer.m());
+				messageData.g();
 			}
 			else
 			{
