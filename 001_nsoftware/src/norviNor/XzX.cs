@@ -1166,6 +1166,7 @@ namespace norviNor {
         scratchBuffer.DD((byte)(length & 0xff));
         scratchBuffer.s(messageBuffer);
         N(scratchBuffer.yr(), 0, scratchBuffer.Sz());
+        messageBuffer.So();
       } else {
         InsertLengthPrefix(start, messageBuffer.Sz() - start);
         SetWriteState(0);
