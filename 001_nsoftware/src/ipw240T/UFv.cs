@@ -895,6 +895,7 @@ scratch.Oj((byte)((length >> 8) & 255));
 scratch.Oj((byte)(length & 255));
 scratch.Oe(message);
 V(scratch.x(), 0, scratch.N());
+message.o();
 }else {
 // Closing a nested level inserts its length before its body, where To left the start offset.
 InsertLength(start, message.N()-start);
