@@ -1014,6 +1014,7 @@ namespace priveRo {
                 this.scratch.o((byte)(length & 255));
                 this.scratch.i(messageData);
                 s(this.scratch.q(), 0, this.scratch.X());
+                messageData.v();
             } else {
                 InsertLength(start, messageData.X() - start);
                 this.SetWriteState(0);
