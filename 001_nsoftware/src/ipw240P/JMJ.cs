@@ -1114,8 +1114,8 @@ namespace ipw240p {
             CheckWriteState(1,"WriteBool");
             WriteTag(messageData,(int)0);
             WriteVarint(messageData,encoded);
+            SetWriteState(0);
          }
-         SetWriteState(0);
       }
       public void x(byte[] value) {
          CheckWriteState(1,"WriteBytes");
