@@ -1208,8 +1208,8 @@ namespace norviNor {
         CheckWriteState(1, (String)"WriteBool");
         WriteTag(messageBuffer, 0);
         WriteVarint(messageBuffer, encoded);
+        SetWriteState(0);
       }
-      SetWriteState(0);
     }
 
     public void BR(byte[] value) {
