@@ -928,7 +928,8 @@ this.WriteVarint(message, (long) flag);
 CheckWriteState(1, "WriteBool");
 WriteTag(message, 0);
 this.WriteVarint(message, (long) flag);
-}this.SetWriteState(0);
+this.SetWriteState(0);
+}
 }
 public void U(byte[] data){
 CheckWriteState(1, "WriteBytes");
