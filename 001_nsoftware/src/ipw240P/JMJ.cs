@@ -1300,7 +1300,7 @@ namespace ipw240p {
       public override void JC(int kind,long total,int count,byte[] data) {
          base.JC(kind,total,count,data);
          // Not support 'Trailer Only' Response
-         if (bz().Length > 5) {
+         if (bz().Length >= 5) {
             bool compressed = bz()[0] != 0;
             // Reads the same 5-byte prefix that uZ writes: a flag byte, then a big-endian length.
             int length = (int)((int)(bz()[1] & 0xFF) << 24 | (int)(bz()[2] & 0xFF) << 16 | (bz()[3] & 0xFF) << 8 | (bz()[4] & 0xFF));
