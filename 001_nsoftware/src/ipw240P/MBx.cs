@@ -1967,7 +1967,7 @@ namespace ipw240P
 			// The following 4 bytes means the length of message content
 			base.NB(code, offset, count, data);
 
-			if (JZ().Length > 5)
+			if (JZ().Length >= 5)
 			{
 				// Follow the standard:
 				// https://github.com/grpc/grpc/blob/master/doc/PROTOCOL-HTTP2.md#responses
