@@ -1421,7 +1421,7 @@ namespace norviNor {
     /// </summary>
     public override void VL(int code, long offset, int count, byte[] data) {
       base.VL(code, offset, count, data);
-      if (TF().Length > 5) {
+      if (TF().Length >= 5) {
         var compressed = TF()[0] != 0;
         var length = ((TF()[1] & 0xff) << 24 | ((TF()[2] & 0xff) << 16) | ((TF()[3] & 0xff) << 8) | (TF()[4] & 0xff));
         if (length < 0 || TF().Length - 5 < length)
