@@ -1099,7 +1099,7 @@ public override void IR(int stream, long position, int length, byte[] data){
 base.IR(stream,position,length,data);
 // A frame is taken only once the buffered data holds the 5-byte prefix plus the whole body. Any
 // bytes left after the body are kept for the next call.
-if (Ec().Length > 5) {
+if (Ec().Length >= 5) {
 bool compressed=Ec()[0]!=0;
 int messageLength=((Ec()[1]& 255) << 24) | ((Ec()[2]& 255) << 16) | ((Ec()[3]& 255) << 8) | (Ec()[4]& 255);
 if(messageLength>=0 && !((long)Ec().Length<5L+messageLength))
