@@ -1250,12 +1250,12 @@ namespace priveRo {
         }
         /// <summary>
         /// Takes one received gRPC frame: a flag byte, a 4-byte big-endian length, then the body.
-        /// The frame is handled only when more than 5 bytes are present and the full body has
+        /// The frame is handled only when at least 5 bytes are present and the full body has
         /// arrived. Otherwise the data is left untouched.
         /// </summary>
         public override void xS(int id, long position, int count, byte[] buffer) {
             base.xS(id, position, count, buffer);
-            if (ts().Length > 5) {
+            if (ts().Length >= 5) {
                 bool compressed = ts()[0] != 0;
                 int length = (ts()[1] & 255) << 24 | (ts()[2] & 255) << 16 | (ts()[3] & 255) << 8 | ts()[4] & 255;
                 if (length >= 0 && !(ts().Length - 5 < length)) {
