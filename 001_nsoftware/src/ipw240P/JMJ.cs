@@ -693,6 +693,10 @@ namespace ipw240p {
          scratch.l();
          WriteVarint(scratch,(long)length);
          int lengthSize = scratch.t();
+         if (start == messageData.t()) {
+            messageData.r(scratch);
+            return;
+         }
          // Replace the first content byte by the length bytes followed by that byte.
          byte[] first = messageData.v(start,start+1);
          byte[] replacement = new byte[lengthSize+1];
