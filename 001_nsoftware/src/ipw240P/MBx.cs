@@ -432,6 +432,11 @@ namespace ipw240P
 			tempBuffer.g();
 			WriteVarint(tempBuffer, length);
 			int size = tempBuffer.m();
+			if (start == messageData.m())
+			{
+				messageData.e(tempBuffer);
+				return;
+			}
 			byte[] first = messageData.P(start, start + 1);
 			byte[] replacement = new byte[size + 1];
 			eaJ.F(tempBuffer.Y(), 0, replacement, 0, size);
