@@ -304,12 +304,16 @@ namespace norviNor {
     /// <summary>
     /// The nested body is already in the buffer, so the varint length is spliced in at start by
     /// replacing its first byte with prefix plus that byte. An empty body at the end of the buffer
-    /// has no first byte to replace.
+    /// has no first byte to replace, so the prefix is appended instead.
     /// </summary>
     private void InsertLengthPrefix(int start, int length) {
       scratchBuffer.So();
       WriteVarint(scratchBuffer, length);
       var prefixLength = scratchBuffer.Sz();
+      if (start == messageBuffer.Sz()) {
+        messageBuffer.s(scratchBuffer);
+        return;
+      }
       var firstByte = messageBuffer.l(start, start + 1);
       var replacement = new byte[prefixLength + 1];
       VOj.j(scratchBuffer.SC(), 0, replacement, 0, prefixLength);
