@@ -267,13 +267,17 @@ dest.Oj(1);
 }
 /// <summary>
 /// Places a varint length in front of the byte at start, then swaps that one byte for [varint
-/// bytes, original byte]. The effect is to insert the length before the nested body. This requires
-/// at least one body byte at start.
+/// bytes, original byte]. The effect is to insert the length before the nested body. An empty body
+/// has no byte at start, so the length is appended instead.
 /// </summary>
 private void InsertLength(int start, int length){
 scratch.o();
 this.WriteVarint(scratch, (long)length);
 int size=scratch.N();
+if (start==message.N()) {
+message.Oe(scratch);
+return;
+}
 byte[] first=message.F(start,start+1);
 byte[] replaced=new byte[size+1];
 XXY.w(scratch.C(), 0, replaced, 0, size);
