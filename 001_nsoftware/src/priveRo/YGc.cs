@@ -270,13 +270,17 @@ namespace priveRo {
         /// <summary>
         /// Adds a varint length prefix in front of a nested body that has already been written,
         /// starting at offset start. The byte at start is replaced by the prefix followed by that
-        /// same byte. This relies on at least one body byte existing at start. For example, a
+        /// same byte. An empty body has no byte at start, so the prefix is appended. For example, a
         /// 3-byte body gets prefix 03 and grows to 4 bytes.
         /// </summary>
         private void InsertLength(int start, int length) {
             this.scratch.v();
             this.WriteVarint(this.scratch, (long)length);
             int prefixLength = this.scratch.X();
+            if (start == messageData.X()) {
+                messageData.i(this.scratch);
+                return;
+            }
             byte[] first = messageData.Y(start, start + 1);
             byte[] replacement = new byte[prefixLength + 1];
             jRf.k(this.scratch.D(), 0, replacement, 0, prefixLength);
