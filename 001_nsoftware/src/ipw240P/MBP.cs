@@ -1490,6 +1490,8 @@ startOffset = long.Parse(startByteText);
 }
 catch(System.FormatException ex) {
 string message = "Invalid StartByte: " + euS.R(ex);
+TN();
+currentAction = 0;
 throw new euS((int)(202), message);
 }
 dataChannel.k((long)(startOffset));
