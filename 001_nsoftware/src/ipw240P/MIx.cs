@@ -1221,7 +1221,7 @@ namespace ipw240P {
 		}
 
 		public void Lp(string newPassword){
-			string request = "<iq from=\'" + V() + "\' type=\'set\' id=\'" + NextIqId() + "\'><query xmlns=\'jabber:iq:register\'><username>" + jid.W + "</username><password>" + newPassword + "</password></query></iq>";
+			string request = "<iq from=\'" + V() + "\' type=\'set\' id=\'" + NextIqId() + "\'><query xmlns=\'jabber:iq:register\'><username>" + jid.W + "</username><password>" + System.Security.SecurityElement.Escape(newPassword) + "</password></query></iq>";
 			SendIq(request);
 		}
 
