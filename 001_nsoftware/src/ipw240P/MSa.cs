@@ -1888,8 +1888,8 @@ namespace ipw240P
 		/// <summary>
 		/// Sends the current packet, then waits until Bv sets mAckReceived. Every
 		/// mWaitRetryInterval seconds with no answer, the same packet is resent, up to
-		/// mTotalWaitRetries times, and then error 201 is thrown. With the defaults (3 retries, 5
-		/// seconds), it gives up after about 15 seconds.
+		/// mTotalWaitRetries times, and one interval after the last send error 201 is thrown. With
+		/// the defaults (3 retries, 5 seconds), it gives up after about 20 seconds.
 		/// </summary>
 		internal void SendPacket(bool waitForAck)
         {
@@ -1913,7 +1913,7 @@ namespace ipw240P
                 if (!waitForAck)
                     return;
                 long stopTime = eaJ.n() + mWaitRetryInterval * 1000;
-                while (!mAckReceived && tries > 0)
+                while (!mAckReceived && tries >= 0)
                 {
                     // Runs before each wait so that queued work is not held up while blocking.
                     base.gf();
@@ -1923,8 +1923,11 @@ namespace ipw240P
                     }
                     if (eaJ.n() >= stopTime)
                     {
-                        DT(mSendBuffer, 0, mPacketNum);
-                        stopTime = eaJ.n() + mWaitRetryInterval * 1000;
+                        if (tries > 0)
+                        {
+                            DT(mSendBuffer, 0, mPacketNum);
+                            stopTime = eaJ.n() + mWaitRetryInterval * 1000;
+                        }
                         tries--;
                     }
                 }
