@@ -566,12 +566,14 @@ namespace ipw240P
 				// The timer restarts after each resend. With 3 retransmits and a 5-second timeout,
 				// the wait lasts about 20 seconds before "Timeout." is raised.
 				long deadline = dxS.V() + retransmitTimeout * 1000;
-				while (!packetReceived && retries > 0) {
+				while (!packetReceived && retries >= 0) {
 					l();
 					await jr(retransmitTimeout * 1000 + 1);
 					if (dxS.V() >= deadline) {
-						await E(sendBuffer, 0, sendLength);
-						deadline = dxS.V() + retransmitTimeout * 1000;
+						if (retries > 0) {
+							await E(sendBuffer, 0, sendLength);
+							deadline = dxS.V() + retransmitTimeout * 1000;
+						}
 						retries--;
 					}
 				}
