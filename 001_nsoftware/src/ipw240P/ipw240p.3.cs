@@ -1140,10 +1140,10 @@ namespace ipw240p
 
 				// Each wait slice lasts the timeout in seconds; when the deadline passes the same
 				// packet is resent and the deadline restarted. With timeout 5 and maxRetries 3 the
-				// call gives up after roughly 15 seconds and throws "Timeout.".
+				// call gives up after roughly 20 seconds and throws "Timeout.".
 				long deadline = dqG.M() + timeout*1000;
 
-				while (!responseReceived && retries > 0)
+				while (!responseReceived && retries >= 0)
 				{
 					base.B();
 
@@ -1153,8 +1153,11 @@ namespace ipw240p
 					}
 					if (dqG.M() >= deadline)
 					{
-						mY(sendBuffer, 0, sendLength);
-						deadline = dqG.M() + timeout*1000;
+						if (retries > 0)
+						{
+							mY(sendBuffer, 0, sendLength);
+							deadline = dqG.M() + timeout*1000;
+						}
 						retries--;
 					}
 				}
