@@ -98,6 +98,14 @@ using System.IO;
 								if(optionName.ToLower(System.Globalization.CultureInfo.InvariantCulture).Equals("blksize")) {
 									try {
 										blockSize = int.Parse(optionValue);
+										if(blockSize < 8) {
+											blockSize = defaultBlockSize;
+											continue;
+										}
+										if(blockSize > 65464) {
+											blockSize = 65464;
+											optionValue = "65464";
+										}
 										options.Add((object)optionName);
 										options.Add((object)optionValue);
 									} catch(System.Exception) {}
@@ -188,6 +196,14 @@ using System.IO;
 								if(optionName.ToLower(System.Globalization.CultureInfo.InvariantCulture).Equals("blksize")) {
 									try {
 										writeBlockSize = int.Parse(optionValue);
+										if(writeBlockSize < 8) {
+											writeBlockSize = defaultBlockSize;
+											continue;
+										}
+										if(writeBlockSize > 65464) {
+											writeBlockSize = 65464;
+											optionValue = "65464";
+										}
 										writeOptions.Add((object)optionName);
 										writeOptions.Add((object)optionValue);
 									} catch(System.Exception) {}
