@@ -124,6 +124,7 @@ using System.IO;
 								}
 							} catch(System.Exception ex) {
 								FireError(124, "Failed to read options：" + euS.R(ex));
+								break;
 							}
 						}
 						string connectionId = GetConnectionId(host, port);
@@ -218,6 +219,7 @@ using System.IO;
 								}
 							} catch(System.Exception ex) {
 								FireError(124, "Failed to read options：" + euS.R(ex));
+								break;
 							}
 						}
 						string writeConnectionId = GetConnectionId(host, port);
