@@ -273,7 +273,7 @@ using System.IO;
 							LogPacket(dataConnectionId, false, "[DATA]<" + dataBlock + ">", data);
 							MSP dataConnection = (MSP)euI.q(connections, dataConnectionId);
 							try {
-								if(!(dataBlock == dataConnection.wxs + 1) && !(dataConnection.wxs == 65535)) {
+								if(dataBlock != (dataConnection.wxs == 65535 ? dataConnection.W : dataConnection.wxs + 1)) {
 									FireError(124, "[" + dataConnectionId + "] Ignore duplicate block <" + dataBlock + "> on the connection");
 									SendAck(host, port, dataBlock);
 									break;
