@@ -138,6 +138,16 @@ private async Task ProcessPacket(byte[] dgramPacket, string srcIP, int srcPort)
                     try
                     {
                         blockSize = int.Parse(valueStr);
+                        if (blockSize < 8)
+                        {
+                            blockSize = defaultBlockSize;
+                            continue;
+                        }
+                        if (blockSize > 65464)
+                        {
+                            blockSize = 65464;
+                            valueStr = "65464";
+                        }
                         vList.Add(name);
                         vList.Add(valueStr);
                     }
@@ -281,6 +291,16 @@ private async Task ProcessPacket(byte[] dgramPacket, string srcIP, int srcPort)
                     try
                     {
                         blockSize = int.Parse(valueStr);
+                        if (blockSize < 8)
+                        {
+                            blockSize = defaultBlockSize;
+                            continue;
+                        }
+                        if (blockSize > 65464)
+                        {
+                            blockSize = 65464;
+                            valueStr = "65464";
+                        }
                         vList.Add(name);
                         vList.Add(valueStr);
                     }
