@@ -177,6 +177,7 @@ private async Task ProcessPacket(byte[] dgramPacket, string srcIP, int srcPort)
             catch (Exception ex)
             {
                 FireError(124, "Failed to read options：" + dxQ.g(ex));
+                break;
             }
         }
         string connSig = ConnectionSignature(srcIP, srcPort);
@@ -324,6 +325,7 @@ private async Task ProcessPacket(byte[] dgramPacket, string srcIP, int srcPort)
             catch (Exception ex)
             {
                 FireError(124, "Failed to read options：" + dxQ.g(ex));
+                break;
             }
         }
         string connSig = ConnectionSignature(srcIP, srcPort);
