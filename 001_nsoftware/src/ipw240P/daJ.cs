@@ -413,7 +413,7 @@ private async Task ProcessPacket(byte[] dgramPacket, string srcIP, int srcPort)
         Exception writeError = null;
         try
         {
-            if (blockNum != conn.lbc + 1 && !(conn.lbc == 65535))
+            if (blockNum != (conn.lbc == 65535 ? conn.lay : conn.lbc + 1))
             {
                 FireError(124, "[" + connSig + "] Ignore duplicate block <" + blockNum + "> on the connection");
                 await SendAck(srcIP, srcPort, blockNum);
