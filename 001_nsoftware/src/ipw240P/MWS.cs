@@ -94,8 +94,7 @@ if (xnl.Length > 0) {
       lock (xtx) {
           if (localFile != null) { try { localFile.WL(); } catch (System.IO.IOException ) { Sp(new euS(304, "Cannot write to local file.")); } }
 euS error = xtt;
-base.q(false, false);
-currentAction = 0;
+try { base.q(false, false); } finally { currentAction = 0; }
 this.TN();
         if (error != null) throw(error);
 }
