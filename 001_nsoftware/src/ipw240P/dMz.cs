@@ -228,9 +228,8 @@ namespace ipw240P {
       // has been marked idle.
       dxQ error = bgi;
 
-      await b(false, false);
       // This is cleared before any rethrow, so a failed action still leaves the component usable.
-      currentAction = 0;
+      try { await b(false, false); } finally { currentAction = 0; }
       ((Nr)this).J();
 
       if (error != null) { throw error; }
