@@ -749,7 +749,7 @@ namespace ipw240P
         /// <returns>Return this date as a string, in UTC.</returns>
         public string FormatUtc(string format)
         {
-            return FormatDate(this.date.ToUniversalTime(), format);
+            return FormatDate(System.DateTime.SpecifyKind(ToUtc().date, System.DateTimeKind.Utc), format);
         }
 
         /// <summary>
