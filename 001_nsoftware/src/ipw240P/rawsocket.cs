@@ -286,7 +286,7 @@ namespace ipw240P
 					long time_usecs = headerReader.hR(4); // 4 octets
 					packetTime = time_secs * 1000000 + time_usecs; // UTC time,unit:us
 
-					headerReader.J(12);
+					headerReader.J(8);
 					packetLength = headerReader.z();
 					offset += 16;
 					remaining -= 16;
