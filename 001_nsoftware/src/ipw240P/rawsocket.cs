@@ -337,7 +337,7 @@ namespace ipw240P
 			}
 			else
 			{
-				packet = euT.V(data, offset + 14, length);
+				packet = euT.V(data, offset + 14, length - 14);
 				RaiseIPPacket(time);
 				packet = euP.xtg;
 			}
