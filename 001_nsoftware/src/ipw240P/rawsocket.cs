@@ -527,6 +527,8 @@ namespace ipw240P
 							state.Buffer.J(offset + 4);
 							int secretsLength = ((state.Buffer.z() + 3) / 4) * 4;
 							state.OptionsLength = state.BlockLength - 12 - (8 + secretsLength);
+							offset += 8;
+							remaining -= 8;
 						}
 						int secretsRemaining = state.BlockLength - 12 - state.OptionsLength - state.BytesConsumed;
 						if (remaining > secretsRemaining)
