@@ -1772,7 +1772,7 @@ namespace ipw240P {
 					gmailLabels = DecodeMailboxName(NilToEmpty(value));
 				}
 				else if (euT.JJ(name, "RFC822.HEADER")) {
-					ParseHeaders(NilToEmpty(value));
+					ParseHeaders(NilToEmpty(value).Trim());
 				}
 			}
 			if (!(fetchMode == 56)) {
