@@ -2253,6 +2253,9 @@ namespace ipw240P {
 				if (items.EndsWith(")")) {
 					items = euT.Sy(items, 0, items.Length - 1);
 				}
+				else {
+					items = "(" + items;
+				}
 				items = items + " UID)";
 				return items;
 			}
