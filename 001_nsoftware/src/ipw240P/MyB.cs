@@ -91,9 +91,9 @@ namespace ipw240P
 				}
 				this.La(this.port);
 				this.rf(this.timeServer);
-				this.Sd();
 				euL request = new euL();
 				try {
+					this.Sd();
 					if (b == 1) {
 						request.F(27);
 					for (int index = 1; index < 48; index++)
