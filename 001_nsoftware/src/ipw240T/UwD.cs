@@ -82,10 +82,10 @@ namespace ipw240T  {
 			
 			sN(port);
 			aQ(timeServer);
-			z();
 			XXX request = new XXX();
 
 			try{
+				z();
 				if (W == 1)
 				{	// NTP client request: version 3, mode 3
 					request.Oj(0x1B);
