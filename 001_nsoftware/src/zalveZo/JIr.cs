@@ -124,11 +124,11 @@ namespace zalveZo
             JC(port);
 
             GY(host);
-            Cv();
             KQS request = new KQS();
             
             try
             {
+                Cv();
                 if (this.x == PROTOCOL_UDP)
                 {
                     request.w(0x1b);
