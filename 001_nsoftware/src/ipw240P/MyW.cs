@@ -1810,7 +1810,7 @@ namespace ipw240P {
           break;
         }
         if (i == text.Length - 1) i = text.Length;
-        text = text.Replace(euT.Sy(text, num2, i), "******");
+        if (i > num2) text = text.Replace(euT.Sy(text, num2, i), "******");
       }
       return text;
     }
