@@ -931,7 +931,7 @@ namespace ipw240P {
                 item = item.z();
                 item.c();
                 while (!item.P()) {
-                    output.aj(indent).aj("\t\tName: ").aj(euT.JH(item.Sy())).aj("\r\n");
+                    output.aj(indent).aj("\t\tName: ").aj(euT.JH(item.z().Sy())).aj("\r\n");
                 }
                 item = token.z();
                 item = item.z();
