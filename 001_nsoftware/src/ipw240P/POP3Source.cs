@@ -1933,7 +1933,7 @@ namespace ipw240P {
                   matched = pattern.Equals(rest);
                   break;
                 }
-                else if (euT.Sy(rest, 0, nextStar).Equals(euT.Sy(pattern, 0, nextStar))) {
+                else if (rest.Length >= nextStar && euT.Sy(rest, 0, nextStar).Equals(euT.Sy(pattern, 0, nextStar))) {
                   rest = euT.JC(rest, nextStar);
                   pattern = euT.JC(pattern, nextStar);
                 }
