@@ -582,6 +582,7 @@ namespace ipw240p
 								PrepareArticle();
 								if (bmr.O() == 1) bmr.SR("ISO-2022-JP");
 								await SendCommand("BODY " + jsu);
+								jtb = true;
 								await ReceiveResponse(2);
 								break;
 							}
