@@ -1035,6 +1035,7 @@ namespace pellelor
                                 ((HoX)this).e.E("ISO-2022-JP");
                             }
                             SendCommand("BODY " + currentArticle);
+                            atLineStart = true;
                             ReadResponseData(2);
                             break;
                         case 10:
