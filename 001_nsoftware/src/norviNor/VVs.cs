@@ -605,6 +605,7 @@ namespace norviNor
                 u.c("ISO-2022-JP");
               }
               this.SendCommand("BODY " + currentArticle);
+              lineStart = true;
               this.ReadResponse(2);
               break;
               case 10:
