@@ -500,6 +500,7 @@ namespace ixdeZo {
                 bgh.k("ISO-2022-JP");
               }
               await SendCommand("BODY " + U);
+              ifg = true;
               await ReceiveResponse(2);
               break;
             case 9:
