@@ -500,6 +500,7 @@ namespace zalveZo {
                                 bjj.c("ISO-2022-JP");
                             }
                             await SendCommand("BODY " + hhg);
+                            hhk = true;
                             await ReadResponse(2);
                             break;
                         case 9:
