@@ -567,6 +567,7 @@ internal sealed class RFJ : FzY
 						wtf.J("ISO-2022-JP");
 					}
 					this.SendCommand("BODY " + this.currentArticle);
+					this.lastLineComplete = true;
 					this.ReceiveList(2);
 					break;
 				case 10:
