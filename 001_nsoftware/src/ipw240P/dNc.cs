@@ -32,14 +32,16 @@ namespace ipw240P {
 				return offset;
 			}
 
-			if(!parametersChecked) {
+			bool first = !parametersChecked;
+			if(first) {
 				// Parameters are absent when a definite-length body is used up, or an
 				// end-of-contents marker (0, 0) comes next.
 				yf(U.C + U.dmg, data, offset);
 			}
 
 			if(this.Q.o()) {
-				if(U.Q.Equals("1.2.840.113549.1.1.10")) {
+				if(!first) { } // class was chosen on an earlier call; keep its decode state
+				else if(U.Q.Equals("1.2.840.113549.1.1.10")) {
 					this.Q = new doI();
 				}
 				else if(U.Q.Equals("1.2.840.10045.2.1")) {
