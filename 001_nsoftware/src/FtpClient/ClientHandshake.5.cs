@@ -248,22 +248,21 @@ namespace FtpClient {
                 // The MAC is computed before checking padding, so both checks run on the same
                 // data.
                 byte[] mac = _QHC(_6tH._4JI, decrypted, offset, payloadEnd - offset, sequenceNumber, contentType);
+                int mismatch = 0;
                 if (_6tH._4JI._oXh._hxF() == false && _6tH._Z0A()) {
                     // verify padding bytes
                     for (int i = decryptedLength - 2; i >= decryptedLength - 1 - paddingLength; i--) {
-                        if (decrypted[i] != (byte)paddingLength) {
-                            await _8nC(2, _kJH);
-                            throw new OAuthException(_e8, "Invalid padding found in encrypted packet");
-                        }
+                        mismatch |= decrypted[i] ^ (byte)paddingLength;
                     }
                 }
 
                 // verify hash/mac
                 for (int i = 0; i < macLength; i++) {
-                    if (decrypted[payloadEnd + i] != mac[i]) {
-                        await _8nC(2, _kJH);
-                        throw new OAuthException(_e8, "Invalid MAC found in encrypted packet");
-                    }
+                    mismatch |= decrypted[payloadEnd + i] ^ mac[i];
+                }
+                if (mismatch != 0) {
+                    await _8nC(2, _kJH);
+                    throw new OAuthException(_e8, "Invalid MAC found in encrypted packet");
                 }
 
                 // Return payload
