@@ -339,25 +339,23 @@ namespace Records {
 				long sequence = ActiveSecurityContext.v.A();
 				byte[] mac = ComputeMac(ActiveSecurityContext.v, decrypted, start, dataLength - start, sequence, contentType);
 
+				int mismatch = 0;
 				if (!ActiveSecurityContext.v.W.Kc() && ActiveSecurityContext.T())
 				{
 					for (int i = decryptedLength - 2; i >= decryptedLength - 1 - padding; i--)
 					{
-						if (decrypted[i] != (byte)padding)
-						{
-							await SendAlert(2, 20);
-							throw new TlsException(286, "Invalid padding found in encrypted packet");
-						}
+						mismatch |= decrypted[i] ^ (byte)padding;
 					}
 				}
 
 				for (int i = 0; i < macLength; i++)
 				{
-					if (decrypted[dataLength + i] != mac[i])
-					{
-						await SendAlert(2, 20);
-						throw new TlsException(286, "Invalid MAC found in encrypted packet");
-					}
+					mismatch |= decrypted[dataLength + i] ^ mac[i];
+				}
+				if (mismatch != 0)
+				{
+					await SendAlert(2, 20);
+					throw new TlsException(286, "Invalid MAC found in encrypted packet");
 				}
 
 				result.kM(dataLength - start);
