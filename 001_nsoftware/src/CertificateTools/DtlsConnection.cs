@@ -1353,23 +1353,23 @@ namespace CertificateTools
                 long seq = (((long)record.Epoch << 48) | record.SequenceNumber);
                 byte[] mac = ComputeRecordMac(currentSession.ReadState, plaintext, ada, (realLen - ada), seq, (byte)record.ContentType);
 
+                int mismatch = 0;
                 if (!currentSession.ReadState.Cipher.IsStream())
                 {
                     if (currentSession.ChecksPadding()) {
                         for (int i = (totalLen - 2); i >= (totalLen - 1 - pad); i--) {
-                            if (plaintext[i] != (byte) pad) {
-                                throw new NativeException(286, "Invalid padding found in encrypted packet");
-                            }
+                            mismatch |= plaintext[i] ^ (byte) pad;
                         }
                     }
                 }
 
                 for (int i = 0; i < toBeMAC; i++)
                 {
-                    if (plaintext[realLen + i] != mac[i])
-                    {
-                        throw new NativeException(286, "Invalid MAC found in encrypted packet");
-                    }
+                    mismatch |= plaintext[realLen + i] ^ mac[i];
+                }
+                if (mismatch != 0)
+                {
+                    throw new NativeException(286, "Invalid MAC found in encrypted packet");
                 }
 
                 encRecord.Fragment = StringUtil.Slice(plaintext, ada, (realLen - ada));
