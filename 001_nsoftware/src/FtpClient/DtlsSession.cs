@@ -977,25 +977,24 @@ namespace FtpClient
         Int64 q = ((Int64)(e.Epoch) << 48) | e.SequenceNumber;
         Byte[] s = ComputeMac(currentParams.ReadState, j, p, t - p, q,
                   (Byte)e.ContentType);
+        Int32 mismatch = 0;
         if (!currentParams.ReadState.Suite.IsStreamCipher())
         {
           if (currentParams.ChecksPadding())
           {
             for (Int32 r = u - 2; r >= u - 1 - w; r--)
             {
-              if (j[r] != (Byte)w)
-              {
-                throw new OAuthException(286, "Invalid padding found in encrypted packet");
-              }
+              mismatch |= j[r] ^ (Byte)w;
             }
           }
         }
         for (Int32 l = 0; l < v; l++)
         {
-          if (j[t + l] != s[l])
-          {
-            throw new OAuthException(286, "Invalid MAC found in encrypted packet");
-          }
+          mismatch |= j[t + l] ^ s[l];
+        }
+        if (mismatch != 0)
+        {
+          throw new OAuthException(286, "Invalid MAC found in encrypted packet");
         }
 
         // decrypted data without padding
