@@ -923,25 +923,24 @@ namespace Records
                 }
                 sequenceNumber = (long)record.o << 48 | record.gip;
                 mac = ComputeMac(currentState.q, decrypted, ivLength, contentLength - ivLength, sequenceNumber, (byte)record.H);
+                int mismatch = 0;
                 if (!currentState.q.O.Kc())
                 {
                     if (currentState.E())
                     {
                         for (int i = decryptedLength - 2; i >= decryptedLength - 1 - padding; i--)
                         {
-                            if (decrypted[i] != (byte)padding)
-                            {
-                                throw new SnmpException(286, "Invalid padding found in encrypted packet");
-                            }
+                            mismatch |= decrypted[i] ^ (byte)padding;
                         }
                     }
                 }
                 for (int i = 0; i < macLength; i++)
                 {
-                    if (decrypted[contentLength + i] != mac[i])
-                    {
-                        throw new SnmpException(286, "Invalid MAC found in encrypted packet");
-                    }
+                    mismatch |= decrypted[contentLength + i] ^ mac[i];
+                }
+                if (mismatch != 0)
+                {
+                    throw new SnmpException(286, "Invalid MAC found in encrypted packet");
                 }
                 result.M = SnmpConvert.V(decrypted, ivLength, contentLength - ivLength);
             }
