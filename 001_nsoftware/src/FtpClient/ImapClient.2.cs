@@ -1244,6 +1244,10 @@ namespace FtpClient
 			{
 				text = StringUtil.Slice(text, 0, checked(text.Length - 1));
 			}
+			else
+			{
+				text = "(" + text;
+			}
 			text += " UID)";
 			return text;
 		}
