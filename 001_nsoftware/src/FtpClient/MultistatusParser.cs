@@ -107,7 +107,7 @@ namespace FtpClient {
       for (int i=0;i<_mXg.Count;i+=1) {
         SecurityToken attribute = (SecurityToken)(_mXg[i]);
         try {
-          result._jvF(" ")._jvF(attribute._N4B())._jvF("=\"")._jvF(attribute._j5H())._jvF("\"");
+          result._jvF(" ")._jvF(String.IsNullOrEmpty(attribute._k0A()) ? "" : attribute._k0A() + ":")._jvF(attribute._N4B())._jvF("=\"")._jvF(attribute._j5H())._jvF("\"");
         }
         catch (OAuthException ex) {
           _g2A(ex);
