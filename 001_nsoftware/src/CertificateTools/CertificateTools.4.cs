@@ -100,7 +100,7 @@ namespace CertificateTools {
 			for (int i = 0; i < this.attributes.Count; i++) {
 				NativeXmlAttribute attribute = (NativeXmlAttribute)(this.attributes[i]);
 				try {
-					result.AppendString(" ").AppendString(attribute.GetName()).AppendString("=\"").AppendString(attribute.GetValue()).AppendString("\"");
+					result.AppendString(" ").AppendString(string.IsNullOrEmpty(attribute.GetPrefix()) ? "" : attribute.GetPrefix() + ":").AppendString(attribute.GetName()).AppendString("=\"").AppendString(attribute.GetValue()).AppendString("\"");
 				}
 				catch (NativeException ex) {
 					this.client.ReportWarning(ex);
