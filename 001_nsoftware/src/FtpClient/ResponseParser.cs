@@ -171,7 +171,7 @@ namespace FtpClient {
         int opening = LastIndexOf((byte)'"', closing - 1);
 
         // Skip escaped quotes.
-        for (; data[opening - 1] == '\\'; opening = LastIndexOf((byte)'"', opening - 1)) {
+        for (; opening != 0 && data[opening - 1] == '\\'; opening = LastIndexOf((byte)'"', opening - 1)) {
         }
         return Slice(opening + 1, closing);
       }
