@@ -501,6 +501,7 @@ namespace FtpClient
 					} catch (Exception) {
 					}
 				}
+				pfxBuilder = null;
 				throw new OAuthException(288, "Cannot export certificate.");
 			} else {
 				return pfxBuilder;
