@@ -534,6 +534,7 @@ namespace TlsHandshake
 					}
 					catch (Exception) { }
 				}
+				_collection = null;
 				throw new MailException(288, "Cannot export certificate.");
 			}
 			else
