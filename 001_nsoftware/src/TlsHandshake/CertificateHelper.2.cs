@@ -571,7 +571,6 @@ namespace TlsHandshake
 		        string hashName = "SHA1";
 		        if (certificate.GetKeyAlgorithm() == 1)
 		        {
-			        hashName = CertificateHelper.HashNameFromRsaOid(algorithm.AlgorithmOid);
 			        if (algorithm.AlgorithmOid.Equals("1.2.840.113549.1.1.10"))
 			        {
 				        CryptoProvider rsa = new CryptoProvider();
@@ -582,6 +581,7 @@ namespace TlsHandshake
 				        // generation algorithm and salt length taken from the PSS parameters.
 				        return rsa.RsaVerifyHashCore(signature, hash, hashName, true, pss.MaskGenAlgorithm.AlgorithmOid, pss.SaltLength, true);
 			        }
+			        hashName = CertificateHelper.HashNameFromRsaOid(algorithm.AlgorithmOid);
 		        }
 		        else if (certificate.GetKeyAlgorithm() == 3)
 		        {
