@@ -671,7 +671,7 @@ internal partial class CertificateHelper
             string text = "Certificate Request:\n    Data:\n        Version: {0} (0x{1})\n        Subject: {2}\n        Subject Public Key Info:\n            Public Key Algorithm: {3}\n                Public-Key: ({4} bit)\n" + FormatPublicKeyDetails(request.Info.SubjectPublicKeyInfo, "                ", AesBlockSize, "\n") + "        Attributes:\n" + FormatRequestedExtensions("        ", extensions) + FormatAttributes("        ", request.Info.Attributes) + "    Signature Algorithm: {5}\n" + FormatHexDump(request.Signature.Value, "         ", ":", false, AesBlockSize, "\n");
             // The placeholders are filled with Replace rather than string.Format, so braces in the
             // dumped text need no escaping.
-            details[0] = text.Replace("{0}", result.GetSubjectKeyText()).Replace("{1}", StringUtil.ToHexString(request.Info.Version.Value)).Replace("{2}", result.GetKeyName()).Replace("{3}", result.GetKeyAlgorithmName() + " (" + request.Info.SubjectPublicKeyInfo.Algorithm.AlgorithmId.Oid + ")").Replace("{4}", result.GetVersion().ToString() ?? "").Replace("{5}", result.GetSignatureAlgorithm() + " (" + request.SignatureAlgorithm.AlgorithmId.Oid + ")");
+            details[0] = text.Replace("{0}", "" + request.Info.Version.Value).Replace("{1}", StringUtil.ToHexString(request.Info.Version.Value)).Replace("{2}", result.GetKeyName()).Replace("{3}", result.GetKeyAlgorithmName() + " (" + request.Info.SubjectPublicKeyInfo.Algorithm.AlgorithmId.Oid + ")").Replace("{4}", "" + GetKeySize(request.Info.SubjectPublicKeyInfo)).Replace("{5}", result.GetSignatureAlgorithm() + " (" + request.SignatureAlgorithm.AlgorithmId.Oid + ")");
         }
         return result;
     }
