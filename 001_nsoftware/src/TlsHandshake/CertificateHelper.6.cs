@@ -245,7 +245,7 @@ namespace TlsHandshake
 			try
 			{
 				// The public blob holds e then n, and the private blob holds d, p, q and the
-				// inverse of q. DP and DQ are not set here. Read failures are reported as
+				// inverse of q. DP and DQ are computed afterwards. Read failures are reported as
 				// passphrase errors.
 				key._BQe.Exponent = publicReader._ylc();
 				key._BQe.Modulus = publicReader._ylc();
@@ -253,6 +253,7 @@ namespace TlsHandshake
 				key._BQe.P = privateReader._ylc();
 				key._BQe.Q = privateReader._ylc();
 				key._BQe.InverseQ = privateReader._ylc();
+				ComputeMissingCrtParameters(key);
 			}
 			catch (System.Exception)
 			{
