@@ -783,6 +783,7 @@ namespace TlsHandshake
 			if (!StringUtil._f4b(reader._kCH(), OpenSshKeyMagic)) throw new MailException("Error decoding MAGIC.");
 
 			string cipherName = reader._KNC().ToLower(System.Globalization.CultureInfo.InvariantCulture);
+			aesKey = new byte[cipherName.StartsWith("aes128", StringComparison.Ordinal) ? 16 : cipherName.StartsWith("aes192", StringComparison.Ordinal) ? 24 : 32];
 			string kdfName = reader._KNC();
 			// With kdf "none" the options field is a single empty string. Otherwise it is a length
 			// word followed by the salt and rounds.
