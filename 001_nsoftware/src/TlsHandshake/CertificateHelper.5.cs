@@ -948,7 +948,7 @@ namespace TlsHandshake {
           throw new MailException(271, "OpenSSH formatted keys are not supported with platform crypto API.");
         }
 
-        byte[] _DingHash = new byte[48];
+        byte[] _DingHash = new byte[key.Length + iv.Length];
         byte[] _TmpHash = new byte[32];
         byte[] _FileHash = new byte[32];
         int _CountHash = _DingHash.Length;
@@ -1006,7 +1006,7 @@ namespace TlsHandshake {
         }
 
         Array.Copy(_DingHash, 0, key, 0, key.Length);
-        Array.Copy(_DingHash, 32, iv, 0, iv.Length);
+        Array.Copy(_DingHash, key.Length, iv, 0, iv.Length);
       }
     }
 
