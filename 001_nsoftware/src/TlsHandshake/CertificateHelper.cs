@@ -425,7 +425,7 @@ return (System.Collections.Generic.List<Certificate2>)certificates;
 public static System.Collections.Generic.List<Certificate2> GetWindowsIntermediateCas(bool includeMachine)
 {
 {
-System.Collections.Generic.List<Certificate2> certificates = _cache.Get("WINDOWS_INTERMEDIATE_CAS");
+System.Collections.Generic.List<Certificate2> certificates = _cache.Get(includeMachine ? "WINDOWS_INTERMEDIATE_CAS_ALL" : "WINDOWS_INTERMEDIATE_CAS");
 if (certificates != null)
 return certificates;
 certificates = new System.Collections.Generic.List<Certificate2>();
@@ -435,14 +435,14 @@ certificates.AddRange(LoadCertificatesFromStore("CA",  System.Security.Cryptogra
 if (includeMachine)
 certificates.AddRange(LoadCertificatesFromStore("CA",  System.Security.Cryptography.X509Certificates.StoreLocation.LocalMachine));
 }
-_cache.Put("WINDOWS_INTERMEDIATE_CAS", certificates);
+_cache.Put(includeMachine ? "WINDOWS_INTERMEDIATE_CAS_ALL" : "WINDOWS_INTERMEDIATE_CAS", certificates);
 return certificates;
 }
 }
 public static System.Collections.Generic.List<Certificate2> GetWindowsTrustedRootCas(bool includeMachine)
 {
 {
-System.Collections.Generic.List<Certificate2> certificates = _cache.Get("WINDOWS_TRUSTED_ROOT_CAS");
+System.Collections.Generic.List<Certificate2> certificates = _cache.Get(includeMachine ? "WINDOWS_TRUSTED_ROOT_CAS_ALL" : "WINDOWS_TRUSTED_ROOT_CAS");
 if (certificates != null)
 return certificates;
 certificates = new System.Collections.Generic.List<Certificate2>();
@@ -452,7 +452,7 @@ certificates.AddRange(LoadCertificatesFromStore("Root",  System.Security.Cryptog
 if (includeMachine)
 certificates.AddRange(LoadCertificatesFromStore("Root", System.Security.Cryptography.X509Certificates.StoreLocation.LocalMachine));
 }
-_cache.Put("WINDOWS_TRUSTED_ROOT_CAS", certificates);
+_cache.Put(includeMachine ? "WINDOWS_TRUSTED_ROOT_CAS_ALL" : "WINDOWS_TRUSTED_ROOT_CAS", certificates);
 return certificates;
 }
 }
