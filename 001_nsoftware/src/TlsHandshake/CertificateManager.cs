@@ -1691,6 +1691,9 @@ namespace TlsHandshake
 					}
 				}
 			}
+			if (o == null || o.Length == 0) {
+				return;
+			}
 			customExtensions.Add(new NamedBlob(e, o, false));
 		}
 
