@@ -1946,8 +1946,8 @@ namespace KerberosClient
                 NamedBlob ext = (NamedBlob)customExtensions.ElementAt(i);
                 if (oid.Equals(ext.GetName()))
                 {
-                    // An empty or null value removes an existing entry. A missing OID is still
-                    // appended, even with null data.
+                    // An empty or null value removes an existing entry. A missing OID is not
+                    // appended then.
                     if (encodedExtension == null || encodedExtension.Length == 0)
                     {
                         customExtensions.RemoveIndex(i);
@@ -1956,6 +1956,10 @@ namespace KerberosClient
                     ((NamedBlob)customExtensions.Get(i)).SetData(encodedExtension);
                     return;
                 }
+            }
+            if (encodedExtension == null || encodedExtension.Length == 0)
+            {
+                return;
             }
             customExtensions.Add(new NamedBlob(oid, encodedExtension, false));
         }
