@@ -2137,6 +2137,9 @@ namespace CertificateTools
 				return;
 			}
 
+			if (value == null || value.Length == 0) {
+				return;
+			}
 			customExtensions.Add(new Envelope(oid, value, false));
 		}
 
