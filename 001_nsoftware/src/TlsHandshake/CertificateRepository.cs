@@ -375,7 +375,19 @@ namespace TlsHandshake
 			System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = FindByName(name);
 			if (certificate != null)
 			{
-				return ((ICspAsymmetricAlgorithm)GetPrivateKeyAlgorithm(certificate)).CspKeyContainerInfo.KeyContainerName;
+				AsymmetricAlgorithm key = GetPrivateKeyAlgorithm(certificate);
+				if (key is ICspAsymmetricAlgorithm)
+				{
+					return ((ICspAsymmetricAlgorithm)key).CspKeyContainerInfo.KeyContainerName;
+				}
+				if (key is RSACng)
+				{
+					return ((RSACng)key).Key.KeyName;
+				}
+				if (key is DSACng)
+				{
+					return ((DSACng)key).Key.KeyName;
+				}
 			}
 			return "";
 		}
