@@ -532,7 +532,7 @@ namespace TlsHandshake {
         result.AppendBytes(dot).AppendBytes(dot);
         pos = 1;
       }
-      while ((found = message.IndexOfFrom(newlineDot, pos)) > 0)
+      while ((found = message.IndexOfFrom(newlineDot, pos)) >= 0)
       {
         result.AppendBytes(message.GetRange(pos, found)).AppendBytes(newlineDot).AppendBytes(dot);
         // Skips the "\n." that has already been copied.
