@@ -296,12 +296,11 @@ namespace TlsHandshake {
 			SetRemotePort(port);
 			SetRemoteHost(serverHost);
 
-			await ReapplyRemoteHostAsync().ConfigureAwait(false);
-
 			request = new ByteBuffer();
 			error = null;
 
 			try {
+				await ReapplyRemoteHostAsync().ConfigureAwait(false);
 				if (protocol == ProtocolNtp) {
 
 					// 0x1B is leap indicator 0, version 3, mode 3 (client). The remaining 47 zero
