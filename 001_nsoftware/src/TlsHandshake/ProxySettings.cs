@@ -405,7 +405,7 @@ namespace TlsHandshake
 									matched = pattern.Equals(remaining);
 									break;
 								}
-								if (StringUtil.Substring(remaining, 0, nextStar).Equals(StringUtil.Substring(pattern, 0, nextStar)))
+								if (remaining.Length >= nextStar && StringUtil.Substring(remaining, 0, nextStar).Equals(StringUtil.Substring(pattern, 0, nextStar)))
 								{
 									remaining = StringUtil.Substring(remaining, nextStar);
 									pattern = StringUtil.Substring(pattern, nextStar);
