@@ -437,6 +437,7 @@ namespace TlsHandshake
 			if (userName.Length == 0 || password.Length == 0)
 			{
 				AuthorizationHeader = "";
+				return;
 			}
 			if (authScheme == 0)
 			{
