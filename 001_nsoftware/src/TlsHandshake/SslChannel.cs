@@ -248,6 +248,7 @@ namespace TlsHandshake
       // Each handshake starts with a fresh 64 KB buffer, so any bytes left from an earlier session
       // are dropped.
       this._buffer = new byte[65536];
+      this._bufferLength = 0;
 
       this._closeReceived = false;
 
