@@ -149,6 +149,14 @@ namespace TlsHandshake {
                                 if (optionName.ToLower(System.Globalization.CultureInfo.InvariantCulture).Equals("blksize")) {
                                     try {
                                         blockSize = int.Parse(optionValue);
+                                        if (blockSize < 8) {
+                                            blockSize = defaultBlockSize;
+                                            continue;
+                                        }
+                                        if (blockSize > 65464) {
+                                            blockSize = 65464;
+                                            optionValue = "65464";
+                                        }
                                         options.Add(optionName);
                                         options.Add(optionValue);
                                     } catch (Exception ex) {
@@ -266,6 +274,14 @@ namespace TlsHandshake {
                                 if (optionName.ToLower(System.Globalization.CultureInfo.InvariantCulture).Equals("blksize")) {
                                     try {
                                         blockSize = int.Parse(optionValue);
+                                        if (blockSize < 8) {
+                                            blockSize = defaultBlockSize;
+                                            continue;
+                                        }
+                                        if (blockSize > 65464) {
+                                            blockSize = 65464;
+                                            optionValue = "65464";
+                                        }
                                         options.Add(optionName);
                                         options.Add(optionValue);
                                     } catch (Exception ex) {
