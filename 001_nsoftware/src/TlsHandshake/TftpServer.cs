@@ -177,6 +177,7 @@ namespace TlsHandshake {
                                 }
                             } catch (Exception er) {
                                 await RaiseErrorAsync(124, "Failed to read options：" + MailException.GetMessage(er), _NRH()).ConfigureAwait(false);
+                                break;
                             }
                         }
 
@@ -298,6 +299,7 @@ namespace TlsHandshake {
                                 }
                             } catch (Exception er) {
                                 await RaiseErrorAsync(124, "Failed to read options：" + MailException.GetMessage(er), _NRH()).ConfigureAwait(false);
+                                break;
                             }
                         }
 
