@@ -370,7 +370,7 @@ namespace TlsHandshake {
                         await LogPacketAsync(connectionKey, false, "[DATA]<" + nextNumber + ">", packet).ConfigureAwait(false);
                         SessionRecord session = (SessionRecord) NetworkHelpers.SyncGet(connections, connectionKey);
                         try {
-                            if(nextNumber != session.Retries + 1 && session.Retries != 65535) {
+                            if(nextNumber != (session.Retries == 65535 ? session.Revision : session.Retries + 1)) {
                                 await RaiseErrorAsync(124, "[" + connectionKey + "] Ignore duplicate block <" + nextNumber +">" + " on the connection", _NRH()).ConfigureAwait(false);
                                 await SendAckAsync(remoteHost, remotePort, nextNumber).ConfigureAwait(false);
                                 break;
