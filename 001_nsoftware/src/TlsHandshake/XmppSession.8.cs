@@ -30,7 +30,7 @@ internal partial class XmppSession : TransferSession, IRemoteCommands {
           return;
         }
 
-        reader.MoveTo( "/iq/si/file/range");
+        reader.MoveTo( "/iq/si/file");
         fileSession.FileName = reader.GetAttribute( "name");
         fileSession.ModifiedDate = reader.GetAttribute( "date");
         fileSession.Description = iqId;
