@@ -210,20 +210,31 @@ namespace TlsHandshake {
 		}
 
 		/// <summary>
-		/// Ordinal order compares character by character, so "t*10" sorts before "t*2".
+		/// Parts are ordered by their numeric index first, so "t*2" sorts before "t*10"; equal
+		/// indexes fall back to ordinal order of the full names.
 		/// </summary>
 		private static void SortByName(ObjectList list) {
 			for (int i = 0; i < list.Count - 1; i++) {
 				for (int j = i + 1; j < list.Count; j++) {
 					string left = ((NameValuePair) list[i]).GetName();
 					string right = ((NameValuePair) list[j]).GetName();
-					if (string.Compare(left, right, StringComparison.Ordinal) > 0) {
+					int leftIndex = PartIndex(left);
+					int rightIndex = PartIndex(right);
+					if (leftIndex > rightIndex || (leftIndex == rightIndex && string.Compare(left, right, StringComparison.Ordinal) > 0)) {
 						object temp = list[i];
 						list.SetAt(list[j], i);
 						list.SetAt(temp, j);
 					}
 				}
 			}
+		}
+
+		private static int PartIndex(string text) {
+			int n = 0;
+			for (int k = text.IndexOf('*') + 1; k > 0 && k < text.Length && text[k] >= '0' && text[k] <= '9'; k++) {
+				n = n * 10 + (text[k] - '0');
+			}
+			return n;
 		}
 
 		/// <summary>
