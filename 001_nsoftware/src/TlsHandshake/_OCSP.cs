@@ -443,15 +443,17 @@ namespace TlsHandshake
 			{
 				Certificate c1 = new Certificate(responderBytes);
 				Certificate c2 = new Certificate(issuerBytes);
-				// A responder certificate that matches the issuer is accepted as is. Any other
-				// certificate must carry the OCSP signing extended key usage and pass a second
-				// match against the issuer.
-				if (ChainValidator._uoh(c1._off(), c2._off()))
+				// A responder certificate that is the issuer itself is accepted as is. Any other
+				// certificate must carry the OCSP signing extended key usage, name the issuer as
+				// its issuer and be signed by it.
+				if (ByteArrayUtil._P1h(responderBytes, issuerBytes))
 					return;
 
 				if (!c1._lCD().Contains("1.3.6.1.5.5.7.3.9"))
 					throw new HandshakeException(280, "Untrusted certificate is used to sign the response");
 				if (!ChainValidator._uoh(c1._Roc(), c2._off()))
+					throw new HandshakeException(280, "Untrusted certificate is used to sign the response");
+				if (!CertificateHelper.VerifyCertificateBytes(responderBytes, issuerBytes))
 					throw new HandshakeException(280, "Untrusted certificate is used to sign the response");
 			}
 			catch (Exception)
