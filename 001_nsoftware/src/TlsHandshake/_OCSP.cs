@@ -199,6 +199,7 @@ namespace TlsHandshake
 				node._MoA();
 				node._2BF(certificate._6Pc());
 				node._EgH();
+				node._3Ye();
 				node._EgH();
 			}
 			catch (HandshakeException e2)
