@@ -788,6 +788,7 @@ namespace TlsHandshake {
 		private uint[] tweakKeys;
 		private byte[] tweak;
 		private long sectorNumber;
+		private int sectorBlock;
 
 		private readonly uint[] encryptKeys = new uint[64];
 		private readonly uint[] decryptKeys = new uint[64];
@@ -868,6 +869,7 @@ namespace TlsHandshake {
 
 		public void SetSectorNumber(long sector) {
 			this.sectorNumber = sector;
+			this.sectorBlock = 0;
 
 			// A new tweak is built on every call, so the sector starts from its encrypted number
 			// and not from a tweak advanced by earlier blocks.
@@ -955,12 +957,14 @@ namespace TlsHandshake {
 
 				// Every SectorSize / BlockSize blocks (32 with the default 512), the sector number
 				// advances and the tweak is recomputed from it instead of multiplied. SectorSize
-				// must be at least 16, or this divisor is zero. offset restarts at 0 on every
-				// call, so boundaries are counted from the start of each call.
-				if((offset % (this.SectorSize / BlockSize)) == 0 && offset != 0) {
+				// must be at least 16, or this divisor is zero. sectorBlock carries over between
+				// calls, so boundaries are counted from the start of the sector.
+				if(this.sectorBlock >= this.SectorSize / BlockSize) {
 					++this.sectorNumber;
+					this.sectorBlock = 0;
 					this.ComputeTweak();
 				}
+				++this.sectorBlock;
 
 				for(int i = 0; i < BlockSize; i++) {
 					this.buffer[i] ^= this.tweak[i];
@@ -980,8 +984,9 @@ namespace TlsHandshake {
 
 			// A call ending on a whole number of sectors advances the tweak here, so the next call
 			// starts in the next sector.
-			if((offset % (this.SectorSize / BlockSize)) == 0 && offset != 0) {
+			if(this.sectorBlock >= this.SectorSize / BlockSize) {
 				++this.sectorNumber;
+				this.sectorBlock = 0;
 				this.ComputeTweak();
 			}
 
