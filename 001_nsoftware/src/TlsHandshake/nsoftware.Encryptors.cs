@@ -331,6 +331,9 @@ namespace TlsHandshake {
             if (digestUri.Length > 0) {
                 buffer.AppendText(",digest-uri=\"" + digestUri + "\"");
             }
+            if (authorizationId != null && authorizationId.Length > 0 && StringUtil.Matches(algorithm, "md5-sess")) {
+                buffer.AppendText(",authzid=\"" + authorizationId + "\"");
+            }
 
             buffer.AppendText(",response=").AppendBytes(response);
             if (charset.Length > 0) buffer.AppendText(",charset=" + charset);
