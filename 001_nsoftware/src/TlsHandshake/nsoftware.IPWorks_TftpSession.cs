@@ -794,7 +794,7 @@ namespace TlsHandshake
         /// <summary>
         /// Sends the packet once. When a reply is wanted, it waits in steps of waitSeconds and
         /// resends each time the deadline passes, up to retryCount resends. With retryCount 0
-        /// nothing is resent, and a reply that has not arrived yet gives a timeout.
+        /// nothing is resent, and the reply is still awaited for one wait period.
         /// </summary>
         internal async Task ReceivePacketAsync(bool waitForReply)
         {
@@ -813,14 +813,17 @@ namespace TlsHandshake
                     return;
                 }
                 long deadline = Clock._Ech() + waitSeconds * 1000;
-                while (!received && retriesLeft > 0)
+                while (!received && retriesLeft >= 0)
                 {
                     _Fce();
                     await DelayAsync(waitSeconds * 1000 + 1).ConfigureAwait(false);
                     if (Clock._Ech() >= deadline)
                     {
-                        await SendCoreAsync(sendBuffer, 0, sendLength).ConfigureAwait(false);
-                        deadline = Clock._Ech() + waitSeconds * 1000;
+                        if (retriesLeft > 0)
+                        {
+                            await SendCoreAsync(sendBuffer, 0, sendLength).ConfigureAwait(false);
+                            deadline = Clock._Ech() + waitSeconds * 1000;
+                        }
                         retriesLeft--;
                     }
                 }
