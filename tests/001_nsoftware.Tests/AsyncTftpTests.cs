@@ -36,6 +36,22 @@ public class AsyncTftpTests {
 		}
 	}
 
+	// RetryCount 0 sends no resend, but the reply is still awaited for one wait period.
+	[Fact]
+	public async Task NoRetriesStillWaitForTheReply() {
+		using (UdpClient server = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) {
+			byte[] data = { 0, 3, 0, 1, (byte)'h', (byte)'i' };
+			Task peer = Task.Run(async () => { await Task.Delay(300); await Serve(server, data, true); });
+			MemoryStream target = new MemoryStream();
+			TftpSession client = Client(((IPEndPoint)server.Client.LocalEndPoint).Port, target);
+			client.SetRetryCount(0);
+			client.SetWaitSeconds(2);
+			await client.GetFileAsync();
+			await peer;
+			Assert.Equal("hi", Encoding.ASCII.GetString(target.ToArray()));
+		}
+	}
+
 	[Fact]
 	public async Task ServerErrorIsReported() {
 		using (UdpClient server = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) {
