@@ -110,6 +110,14 @@ using nsoftware.ipworks240T.System;
 								if (option.ToLower(CultureInfo.InvariantCulture).Equals("blksize")) {
 									try {
 										blockSize = int.Parse(value);
+										if (blockSize < 8) {
+											blockSize = this.defaultBlockSize;
+											continue;
+										}
+										if (blockSize > 65464) {
+											blockSize = 65464;
+											value = "65464";
+										}
 										options.Add(option);
 										options.Add(value);
 									}
@@ -232,6 +240,14 @@ using nsoftware.ipworks240T.System;
 								if (option.ToLower(CultureInfo.InvariantCulture).Equals("blksize")) {
 									try {
 										blockSize = int.Parse(value);
+										if (blockSize < 8) {
+											blockSize = this.defaultBlockSize;
+											continue;
+										}
+										if (blockSize > 65464) {
+											blockSize = 65464;
+											value = "65464";
+										}
 										options.Add(option);
 										options.Add(value);
 									}
