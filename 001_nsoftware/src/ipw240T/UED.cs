@@ -147,6 +147,7 @@ using nsoftware.ipworks240T.System;
 							}
 							catch (Exception ex) {
 								this.et(124, "Failed to read options：" + XUZ.w(ex));
+								break;
 							}
 						}
 
@@ -271,6 +272,7 @@ using nsoftware.ipworks240T.System;
 							}
 							catch (Exception ex) {
 								this.et(124, "Failed to read options：" + XUZ.w(ex));
+								break;
 							}
 						}
 						
