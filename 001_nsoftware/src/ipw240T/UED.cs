@@ -341,7 +341,7 @@ using nsoftware.ipworks240T.System;
 						UEj conn = (UEj) XXa.J(this.connections, connId);
 
 						try {
-							if (block != (conn.Q + 1) && conn.Q != (0xFFFF)) {
+							if (block != (conn.Q == 0xFFFF ? conn.W : conn.Q + 1)) {
 								this.et(124, "[" + connId + "] Ignore duplicate block <" + block + "> on the connection");
 								this.SendAck(host, port, block);
 								break;
