@@ -144,6 +144,16 @@ namespace ipw240x {
                                     try
                                     {
                                         blockSize = int.Parse(optionValue);
+                                        if (blockSize < 8)
+                                        {
+                                            blockSize = defaultBlockSize;
+                                            continue;
+                                        }
+                                        if (blockSize > 65464)
+                                        {
+                                            blockSize = 65464;
+                                            optionValue = "65464";
+                                        }
                                         options.Add(optionName);
                                         options.Add(optionValue);
                                     }
@@ -283,6 +293,16 @@ namespace ipw240x {
                                     try
                                     {
                                         blockSize = int.Parse(optionValue);
+                                        if (blockSize < 8)
+                                        {
+                                            blockSize = defaultBlockSize;
+                                            continue;
+                                        }
+                                        if (blockSize > 65464)
+                                        {
+                                            blockSize = 65464;
+                                            optionValue = "65464";
+                                        }
                                         options.Add(optionName);
                                         options.Add(optionValue);
                                     }
