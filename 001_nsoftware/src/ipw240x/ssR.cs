@@ -186,6 +186,7 @@ namespace ipw240x {
                             catch (Exception ex)
                             {
                                 Q(124, "Failed to read options：" + sMu.e(ex));
+                                break;
                             }
                         }
                         connectionId = MakeConnectionId(address, port);
@@ -329,6 +330,7 @@ namespace ipw240x {
                             catch (Exception ex)
                             {
                                 Q(124, "Failed to read options：" + sMu.e(ex));
+                                break;
                             }
                         }
                         connectionId = MakeConnectionId(address, port);
