@@ -404,7 +404,7 @@ namespace ipw240x {
 
                         try
                         {
-                            if (block != session.C + 1 && session.C != 65535)
+                            if (block != (session.C == 65535 ? session.V : session.C + 1))
                             {
                                 Q(124, "[" + connectionId + "] Ignore duplicate block <" + block + "> on the connection");
 
