@@ -87,6 +87,14 @@ sealed class TFTPServer : dJJ {
               if (optionName.ToLower(CultureInfo.InvariantCulture).Equals("blksize")) {
                 try {
                   readBlockSize = int.Parse(optionValue);
+                  if (readBlockSize < 8) {
+                    readBlockSize = this.blockSize;
+                    continue;
+                  }
+                  if (readBlockSize > 65464) {
+                    readBlockSize = 65464;
+                    optionValue = "65464";
+                  }
                   readOptions.Add(optionName);
                   readOptions.Add(optionValue);
                 }
@@ -207,6 +215,14 @@ sealed class TFTPServer : dJJ {
               if (optionName.ToLower(CultureInfo.InvariantCulture).Equals("blksize")) {
                 try {
                   writeBlockSize = int.Parse(optionValue);
+                  if (writeBlockSize < 8) {
+                    writeBlockSize = this.blockSize;
+                    continue;
+                  }
+                  if (writeBlockSize > 65464) {
+                    writeBlockSize = 65464;
+                    optionValue = "65464";
+                  }
                   writeOptions.Add(optionName);
                   writeOptions.Add(optionValue);
                 }
