@@ -117,6 +117,7 @@ sealed class TFTPServer : dJJ {
               }
             } catch (Exception ex) {
               WX(124, "Failed to read options：" + dqJ.l(ex));
+              break;
             }
           }
 
@@ -240,6 +241,7 @@ sealed class TFTPServer : dJJ {
               }
             } catch (Exception ex) {
               WX(124, "Failed to read options：" + dqJ.l(ex));
+              break;
             }
           }
 
