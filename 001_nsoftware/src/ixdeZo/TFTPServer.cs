@@ -317,7 +317,7 @@ sealed class TFTPServer : dJJ {
           JyT con = (JyT)dqd.bz(connections, key1);
 
           try {
-            if (block1 != con.X + 1 && (con.X != 65535)) {
+            if (block1 != (con.X == 65535 ? con.aajn : con.X + 1)) {
               WX(124, "[" + key1 + "] Ignore duplicate block <" + block1 + "> on the connection");
               sendACKPacket(host, port, block1);
               break;
