@@ -178,6 +178,16 @@ namespace prideVel
                                 try
                                 {
                                     blkSize = int.Parse(value);
+                                    if (blkSize < 8)
+                                    {
+                                        blkSize = defaultBlockSize;
+                                        continue;
+                                    }
+                                    if (blkSize > 65464)
+                                    {
+                                        blkSize = 65464;
+                                        value = "65464";
+                                    }
                                     opts.Add(opt);
                                     opts.Add(value);
                                 }
@@ -339,6 +349,16 @@ namespace prideVel
                                 try
                                 {
                                     blkSize2 = int.Parse(value2);
+                                    if (blkSize2 < 8)
+                                    {
+                                        blkSize2 = defaultBlockSize;
+                                        continue;
+                                    }
+                                    if (blkSize2 > 65464)
+                                    {
+                                        blkSize2 = 65464;
+                                        value2 = "65464";
+                                    }
                                     opts2.Add(opt2);
                                     opts2.Add(value2);
                                 }
