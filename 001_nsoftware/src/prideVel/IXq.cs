@@ -217,6 +217,7 @@ namespace prideVel
                         catch (Exception ex)
                         {
                             t(124, "Failed to read options：" + IKZ.N(ex));
+                            break;
                         }
                     }
 
@@ -382,6 +383,7 @@ namespace prideVel
                         catch (Exception ex)
                         {
                             t(124, "Failed to read options：" + IKZ.N(ex));
+                            break;
                         }
                     }
 
