@@ -485,7 +485,7 @@ namespace prideVel
 
                     try
                     {
-                        if (blockNumber != conn.t + 1 && conn.t != 65535)
+                        if (blockNumber != (conn.t == 65535 ? conn.W : conn.t + 1))
                         {
                             t(124, "[" + connStr4 + "] Ignore duplicate block <" + blockNumber + "> on the connection");
                             await SendACK(remoteAddress, remotePort, blockNumber);
