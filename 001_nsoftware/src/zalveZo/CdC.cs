@@ -169,6 +169,14 @@ namespace zalveZo
 							if (field.ToLower(CultureInfo.InvariantCulture).Equals("blksize")) {
 								try {
 									blockSize = int.Parse(value);
+									if (blockSize < 8) {
+										blockSize = defaultBlockSize;
+										continue;
+									}
+									if (blockSize > 65464) {
+										blockSize = 65464;
+										value = "65464";
+									}
 									result.Add(field);
 									result.Add(value);
 								} catch (Exception) {
@@ -277,6 +285,14 @@ namespace zalveZo
 							if (field.ToLower(CultureInfo.InvariantCulture).Equals("blksize")) {
 								try {
 									blockSize12 = int.Parse(value);
+									if (blockSize12 < 8) {
+										blockSize12 = defaultBlockSize;
+										continue;
+									}
+									if (blockSize12 > 65464) {
+										blockSize12 = 65464;
+										value = "65464";
+									}
 									result12.Add(field);
 									result12.Add(value);
 								} catch (Exception) {
