@@ -196,6 +196,7 @@ namespace zalveZo
 							}
 						} catch (Exception ex) {
 							m(124, "Failed to read options：" + CpJ.s(ex));
+							break;
 						}
 					}
 
@@ -308,6 +309,7 @@ namespace zalveZo
 							}
 						} catch (Exception ex) {
 							m(124, "Failed to read options：" + CpJ.s(ex));
+							break;
 						}
 					}
 
