@@ -376,7 +376,7 @@ namespace zalveZo
 					CdX connection122 = (CdX)JK.s(connections, ID122);
 					try {
 						// ignore duplicate packet
-						if (blockNumber != connection122.u + 1 && connection122.u != 0xFFFF) {
+						if (blockNumber != (connection122.u == 0xFFFF ? connection122.B : connection122.u + 1)) {
 							m(124, "[" + ID122 + "] Ignore duplicate block <" + blockNumber + "> on the connection");
 							await SendAck(remoteHost, remotePort, blockNumber);
 							break;
