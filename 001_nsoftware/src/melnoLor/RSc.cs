@@ -522,14 +522,16 @@ namespace melnoLor {
 				// retransmitTimeout is in seconds. Each expiry resends the same packet, up to
 				// maxRetransmits times.
 				long deadline = melnoLor.RMa.q() + retransmitTimeout * 1000;
-				while (!replyReceived && retries > 0) {
+				while (!replyReceived && retries >= 0) {
 					((melnoLor.RoB) this).q();
 					lock (wtk) {
 						this.cB(retransmitTimeout * 1000 + 1);
 					}
 					if (!(melnoLor.RMa.q() < deadline)) {
-						sV(this.sendBuffer, 0, sendLength);
-						deadline = melnoLor.RMa.q() + retransmitTimeout * 1000;
+						if (retries > 0) {
+							sV(this.sendBuffer, 0, sendLength);
+							deadline = melnoLor.RMa.q() + retransmitTimeout * 1000;
+						}
 						retries--;
 					}
 				}
