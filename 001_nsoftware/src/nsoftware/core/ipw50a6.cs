@@ -438,7 +438,7 @@ namespace nsoftware.core
 					return;
 				}
 				long deadline = ipw50s.a() + retransmitTimeout * 1000;
-				while (!replyReceived && retriesLeft > 0)
+				while (!replyReceived && retriesLeft >= 0)
 				{
 					if (hp != null)
 					{
@@ -452,8 +452,11 @@ namespace nsoftware.core
 					}
 					if (ipw50s.a() >= deadline)
 					{
-						a(sendBuffer, 0, sendLength);
-						deadline = ipw50s.a() + retransmitTimeout * 1000;
+						if (retriesLeft > 0)
+						{
+							a(sendBuffer, 0, sendLength);
+							deadline = ipw50s.a() + retransmitTimeout * 1000;
+						}
 						retriesLeft--;
 					}
 				}
