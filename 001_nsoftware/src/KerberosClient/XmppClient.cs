@@ -1214,7 +1214,7 @@ namespace KerberosClient {
 			  SendRosterUpdate(buddy);
 		   }
 		   public void ChangePassword(string newPassword) {
-			  string request = "<iq from='" + GetFullJid() + "' type='set'" + " id='" + NextIqId() + "'>" + "<query xmlns='jabber:iq:register'>" + "<username>" + _jid.User + "</username>" + "<password>" + newPassword + "</password></query></iq>";
+			  string request = "<iq from='" + GetFullJid() + "' type='set'" + " id='" + NextIqId() + "'>" + "<query xmlns='jabber:iq:register'>" + "<username>" + _jid.User + "</username>" + "<password>" + System.Security.SecurityElement.Escape(newPassword) + "</password></query></iq>";
 			  SendIq(request);
 		   }
 		   public void ApplyPresence(int presence, string status) {
