@@ -1737,7 +1737,7 @@ namespace KerberosClient {
 			  } else if (IsTag("close")) {
 				 EndTransfer(transfer, from, true, true);
 			  }
-			  SendXml("<iq from='" + GetFullJid() + "' to='" + from + "' id='" + id + "' type='result'/>");
+			  SendXml("<iq from='" + GetFullJid() + "' to='" + System.Security.SecurityElement.Escape(from) + "' id='" + System.Security.SecurityElement.Escape(id) + "' type='result'/>");
 		   }
 		   private void EndTransfer(FileTransfer transfer, string to, bool success, bool throwOnError) {
 			  FinishTransfer(transfer, to, success, throwOnError, true);
