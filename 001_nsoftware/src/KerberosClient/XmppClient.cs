@@ -1832,7 +1832,7 @@ namespace KerberosClient {
 					}
 					return;
 				 }
-				 response = "<iq type='result' id='" + id + "' to='" + from + "' from='" + GetFullJid() + "'>" + "<si xmlns='http://jabber.org/protocol/si'>" + "<feature xmlns='http://jabber.org/protocol/feature-neg'>" + "<x xmlns='jabber:x:data' type='submit'>" + "<field var='stream-method'><value>http://jabber.org/protocol/ibb</value></field>" + "</x></feature>" + "</si></iq>";
+				 response = "<iq type='result' id='" + System.Security.SecurityElement.Escape(id) + "' to='" + System.Security.SecurityElement.Escape(from) + "' from='" + GetFullJid() + "'>" + "<si xmlns='http://jabber.org/protocol/si'>" + "<feature xmlns='http://jabber.org/protocol/feature-neg'>" + "<x xmlns='jabber:x:data' type='submit'>" + "<field var='stream-method'><value>http://jabber.org/protocol/ibb</value></field>" + "</x></feature>" + "</si></iq>";
 				 SendXml(response);
 				 lock (this.SyncRoot) {
 					_transfers.Add(transfer);
