@@ -1868,7 +1868,7 @@ namespace KerberosClient {
 		   }
 		   private void HandleDiscoInfo(string id, string type, string from) {
 			  if (TextUtil.EqualsIgnoreCase(type, "get")) {
-				 string response = "<iq type='result' id='" + id + "' to='" + (from.Length > 0 ? from : GetHost()) + "' from='" + GetFullJid() + "'>" + "<query xmlns='http://jabber.org/protocol/disco#info'>" + "<feature var='http://jabber.org/protocol/disco#info'/>" + "<feature var='http://jabber.org/protocol/si/profile/file-transfer'/>" + "<feature var='http://jabber.org/protocol/ibb'/>" + "<feature var='urn:xmpp:jingle:1'/>";
+				 string response = "<iq type='result' id='" + System.Security.SecurityElement.Escape(id) + "' to='" + (from.Length > 0 ? System.Security.SecurityElement.Escape(from) : GetHost()) + "' from='" + GetFullJid() + "'>" + "<query xmlns='http://jabber.org/protocol/disco#info'>" + "<feature var='http://jabber.org/protocol/disco#info'/>" + "<feature var='http://jabber.org/protocol/si/profile/file-transfer'/>" + "<feature var='http://jabber.org/protocol/ibb'/>" + "<feature var='urn:xmpp:jingle:1'/>";
 				 if (_deliveryReceipts) {
 					  response += "<feature var='urn:xmpp:receipts'/>";
 				 }
