@@ -253,6 +253,7 @@ namespace KerberosClient {
 			Asn1Detector entry;
 			string oid;
 			Asn1Detector value;
+			Asn1Detector critical;
 			ExtensionItem item;
 
 			extensions = new SignatureAlgorithmAsn();
@@ -271,17 +272,22 @@ namespace KerberosClient {
 							break;
 						}
 						oid = entry.GetOidString(0);
+						critical = null;
 						try {
 							value = entry.GetChild(2);
+							critical = entry.GetChild(1);
 						} catch (Exception exception) {
 							value = entry.GetChild(1);
 						}
 						item = new ExtensionItem();
 						item.ExtensionId.Oid = oid;
 						item.ExtensionValue.Value = value.Content;
-						// The criticality flag is not read from the request, so every extension is
-						// recorded as non-critical.
-						item.Critical.IsPresent = false;
+						// The criticality flag, when present, sits between the OID and the value;
+						// without it the extension is recorded as non-critical.
+						item.Critical.IsPresent = critical != null;
+						if (critical != null) {
+							item.Critical.Value = critical.Content;
+						}
 						extensions.AddItem(item);
 						position++;
 					}
