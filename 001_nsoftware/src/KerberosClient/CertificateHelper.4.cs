@@ -951,9 +951,9 @@ namespace KerberosClient {
     }
 
     /// <summary>
-    /// Derives 48 bytes with the bcrypt-pbkdf construction: the first 32 become the AES key and the
-    /// last 16 the IV. Other kdf names leave key and iv untouched. Refused in FIPS mode and with
-    /// platform crypto.
+    /// Derives key.Length + iv.Length bytes with the bcrypt-pbkdf construction: the first bytes become
+    /// the AES key and the rest the IV. Other kdf names leave key and iv untouched. Refused in FIPS
+    /// mode and with platform crypto.
     /// </summary>
     public static void DeriveBcryptKey(string passphrase, string kdf, byte[] salt, int rounds, byte[] key, byte[] iv)
     {
@@ -965,11 +965,11 @@ namespace KerberosClient {
         if (CertificateSigner.IsPlatformCrypto())
           throw new MailException(271, "OpenSSH formatted keys are not supported with platform crypto API.");
 
-        byte[] output = new byte[48];
+        byte[] output = new byte[key.Length + iv.Length];
         byte[] obuf = new byte[32];
         byte[] ubuf = new byte[32];
 
-        var total = 48;
+        var total = output.Length;
         // With 48 output bytes and 32-byte blocks this gives 2 blocks and a stride of 24. Output
         // bytes are interleaved, so byte i of block n goes to index i*2+(n-1).
         int numBlocks = (total + 32 - 1) / 32;
@@ -1009,7 +1009,7 @@ namespace KerberosClient {
           for (int i = 0; i < stride; i++)
           {
             int dest = i * numBlocks + (nkey - 1);
-            // Stops once the interleaved index leaves the 48-byte output, so the last block
+            // Stops once the interleaved index leaves the output, so the last block
             // contributes fewer bytes.
             if (dest >= output.Length)
             {
@@ -1022,7 +1022,7 @@ namespace KerberosClient {
         }
 
         Array.Copy(output, 0, key, 0, key.Length);
-        Array.Copy(output, 32, iv, 0, iv.Length);
+        Array.Copy(output, key.Length, iv, 0, iv.Length);
       }
     }
 
