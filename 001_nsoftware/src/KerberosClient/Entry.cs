@@ -716,7 +716,7 @@ using IPWorks.KeyChecks;
         {
             if (FindAttribute(element.Attributes, "type") == null)
             {
-                output.AppendText(element.GetText());
+                output.AppendText(EscapeText(element.GetText(), false));
                 return;
             }
             string typeName = FindAttribute(element.Attributes, "type").GetValue();
