@@ -223,6 +223,7 @@ namespace KerberosClient
           int add = start + mLen*3/4/2;
           // When add lands past the end, it is clamped to the end.
           if(add>text.Length) add = text.Length; else add -= 2;
+          if(add <= start) break;
           byte[] seq = _kdd(_zBB(_2QC(text, start, add), encodingMode), false);
           tmp.AppendRange(prefix, 0, prefix.Length);
           tmp.AppendRange(seq, 0, seq.Length);
