@@ -521,6 +521,13 @@ namespace KerberosClient
         OctetReader b = new OctetReader(((OctetValue)a.ContentInfo.Content.Value).Bytes);
         i.Read(b);
       }
+      Certificates.Clear();
+      CertificateIds.Clear();
+      CertificateNames.Clear();
+      PrivateKeys.Clear();
+      KeyIds.Clear();
+      KeyNames.Clear();
+      KeyContainer = null;
       for (int y = 0; y < i.Bags.Count; y++)
       {
         KeyBag2 s = i.Bags[y];
