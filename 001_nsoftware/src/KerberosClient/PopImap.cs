@@ -323,7 +323,7 @@ namespace KerberosClient {
 		private static void WriteSignature(Asn1Detector inp, byte[] tbs, Certificate sk) {
 			try { //This is raw signature over the request
 				AlgorithmId alg2 = new AlgorithmId();
-				alg2.Algorithm.Oid = "1.3.14.3.2.26";  // SHA1
+				alg2.Algorithm.Oid = "1.2.840.113549.1.1.5";  // sha1WithRSAEncryption
 				byte[] signature = RsaOperations.Sign(
 					sk,
 					tbs,
