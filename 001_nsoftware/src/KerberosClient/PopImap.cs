@@ -336,6 +336,7 @@ namespace KerberosClient {
 				inp.BeginExplicit(160);
 				inp.BeginSequence();
 				inp.WriteRaw(sk.GetRawCertBytes()); inp.EndSequence();
+				inp.EndExplicit();
 				inp.EndSequence();
 			}
 			catch (MailException ex) {
