@@ -387,11 +387,13 @@ namespace ipw240T {
       byte[] payload = ILw.kF(4);
       lastPong = XUD.o;
       SendFrame(new Uob(13, 9, true, payload, 0, 4, -1));
+      ((UYo)this).V();
 
       while (true) {
         if (XXX.E(lastPong, payload)) return;
         if (!Yc()) throw new XUZ(1117, "The connection is disconnected.");
         DR();
+        ((XUD)this).J();
       }
     }
 
