@@ -176,6 +176,7 @@ return this.properties;
 public void hh(Cb value) {
 this.transport = value;
 this.receiveBuffer = new byte[65536];
+this.receivedLength = 0;
 this.remoteClosed = false;
 this.decrypting = this.encrypting = false;
 this.negotiatedAlpn = "";
