@@ -218,6 +218,9 @@ namespace ixdeZo {
       if(digestUri.Length > 0) {
         buffer.R(",digest-uri=\"" + digestUri + "\"");
       }
+      if(authorizationId != null && authorizationId.Length > 0 && dxa.sF(algorithm, "md5-sess")) {
+        buffer.R(",authzid=\"" + authorizationId + "\"");
+      }
 
       buffer.R(",response=").e(response);
       if (charset.Length > 0) buffer.R(",charset=" + charset);
