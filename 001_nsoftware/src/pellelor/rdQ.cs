@@ -1613,6 +1613,8 @@ namespace pellelor {
             }
             catch (System.FormatException ex) {
                 string message = ("Invalid StartByte: " + pellelor.Hoe.R(ex));
+                this.mV();
+                this.currentAction = 0;
                 throw (new pellelor.Hoe(202, message));
             }
             this.dataChannel.I(startPosition);
