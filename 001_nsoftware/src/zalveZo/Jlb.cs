@@ -306,8 +306,11 @@ namespace zalveZo
 					// after currentAction is cleared. This way a failed transfer still leaves the
 					// object ready for the next one.
 					KQQ pendingError = wjw;
-					l(false, false);
-					currentAction = 0;
+					try {
+						l(false, false);
+					} finally {
+						currentAction = 0;
+					}
 					UO();
 
 					if (pendingError != null) {
