@@ -45,13 +45,13 @@ namespace nsoftware.core
             {
                 if (this.buffer[this.offset] == Dot && this.atLineStart)
                 {
-                    A_0[written++] = Dot;
+                    A_0[A_1 + written++] = Dot;
                     this.atLineStart = false;
                 }
                 else
                 {
                     this.atLineStart = (this.buffer[this.offset] == LineFeed);
-            A_0[written++] = this.buffer[this.offset++];
+            A_0[A_1 + written++] = this.buffer[this.offset++];
                 }
             }
             this.count = end - this.offset;
