@@ -226,7 +226,7 @@ namespace ipw240T {
             long seconds = recordReader.kJ(4);
             long microseconds = recordReader.kJ(4);
             packetTime = seconds * 1000000 + microseconds;
-            recordReader.T(12);
+            recordReader.T(8);
             packetLength = recordReader.z();
             offset += 16;
             remaining -= 16;
