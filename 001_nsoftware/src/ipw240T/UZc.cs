@@ -272,7 +272,7 @@ namespace ipw240T {
         return;
       }
 
-      packetData = XUq.C(frame, offset + 14, length);
+      packetData = XUq.C(frame, offset + 14, length - 14);
       ProcessPacket(time);
       packetData = XUD.o;
 
