@@ -687,6 +687,8 @@ namespace ipw240T {
 
                   state.vwx.T(offset+4);
                   state.C = state.V - 12 - (8 + ((state.vwx.z()+3) /4) * 4);
+                  offset += 8;
+                  remaining -= 8;
                 }
 
                 int skip = state.V - 12 - state.C - state.N;
