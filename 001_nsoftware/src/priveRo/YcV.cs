@@ -221,7 +221,7 @@ namespace priveRo {
             long seconds = pcapReader.Fv(4);
             long microseconds = pcapReader.Fv(4);
             packetTimestamp = seconds * 1000000 + microseconds;
-            pcapReader.G(12);
+            pcapReader.G(8);
             recordLength = pcapReader.xo();
             offset += 16;
             remaining -= 16;
