@@ -263,7 +263,7 @@ namespace priveRo {
         return;
       }
 
-      packetData = jRj.IZ(frame, offset + 14, length);
+      packetData = jRj.IZ(frame, offset + 14, length - 14);
       FirePacket(timestamp);
       packetData = jpZ.T;
     }
