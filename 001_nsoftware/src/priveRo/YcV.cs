@@ -499,11 +499,9 @@ namespace priveRo {
                   return;
                 }break;
               case 0x00000007:
-
-                break;
               case 0x00000008:
-
-                break;
+              default:
+                goto case 0x00000009;
             }
             break;
           case 4:
