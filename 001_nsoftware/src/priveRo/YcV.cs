@@ -471,6 +471,8 @@ namespace priveRo {
                   state.b += 8;
                   state.X.G(offset + 4);
                   state.rus = state.W - 12 - (8 + (state.X.xo() + 3) / 4 * 4);
+                  offset += 8;
+                  remaining -= 8;
                 }
                 int skip = state.W - 12 - state.rus - state.b;
                 if (remaining > skip) {
