@@ -131,13 +131,16 @@ namespace AeadCipher
 			for (int i = 0; i < this.LegalKeySizes.Length; i++)
 			{
 				KeySizes keySizes = this.LegalKeySizes[i];
-				// Loops until SkipSize is reached, so a range with SkipSize zero and MinSize below
-				// MaxSize would loop forever.
+				// Steps each range by SkipSize; a range with SkipSize zero holds only MinSize.
 				for (int j = keySizes.MinSize; j <= keySizes.MaxSize; j += keySizes.SkipSize)
 				{
 					if (j == size)
 					{
 						return true;
+					}
+					if (keySizes.SkipSize == 0)
+					{
+						break;
 					}
 				}
 			}
