@@ -109,11 +109,13 @@ namespace NamedPipes
         {
             for (int i = 0; i < ValidTagSizes.Length; i++) {
                 KeySizes sizes = ValidTagSizes[i];
-                // Steps each KeySizes range by SkipSize; a SkipSize of zero with MinSize below
-                // MaxSize would loop forever.
+                // Steps each KeySizes range by SkipSize; a range with SkipSize zero holds only MinSize.
                 for (int j = sizes.MinSize; j <= sizes.MaxSize; j += sizes.SkipSize) {
                     if (j == bits) {
                         return true;
+                    }
+                    if (sizes.SkipSize == 0) {
+                        break;
                     }
                 }
             }
