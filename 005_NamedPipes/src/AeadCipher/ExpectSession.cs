@@ -1296,7 +1296,7 @@ namespace AeadCipher
 
 		public string FormatUtc(string a)
 		{
-			return FormatDateString(value.ToUniversalTime(), a);
+			return FormatDateString(DateTime.SpecifyKind(ToUtc().value, DateTimeKind.Utc), a);
 		}
 		public Asn1Time ToUtc()
 		{
