@@ -238,8 +238,7 @@ namespace AeadCipher
 			e = ((e - 4 - p) * 3) / 4;
 			while (l < b.Length)
 			{
-				// An exception on one chunk is swallowed and the chunk is skipped. If it is thrown
-				// before l is advanced, the same chunk is tried again on the next pass.
+				// An exception on one chunk ends the encoding; the chunks written so far are kept.
 				try
 				{
 					int q = e - g;
@@ -286,6 +285,7 @@ namespace AeadCipher
 				}
 				catch (Exception)
 				{
+					break;
 				}
 			}
 		}
