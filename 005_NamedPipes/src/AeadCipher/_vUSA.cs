@@ -608,8 +608,9 @@ namespace AeadCipher
 				h = 1;
 			}
 			// The search starts at h, past the previous "\n.", so each match is handled once. The
-			// condition is "> 0" because a dot at offset 0 was already handled.
-			while ((i = a.IndexOfFrom(c, h)) > 0)
+			// condition is ">= 0", so a match at offset 0 (data starting with LF and a dot) is
+			// stuffed too.
+			while ((i = a.IndexOfFrom(c, h)) >= 0)
 			{
 				d.Append(a.Range(h, i)).Append(c).Append(b);
 				h = i + 2;
