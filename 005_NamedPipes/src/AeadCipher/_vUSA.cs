@@ -1412,7 +1412,7 @@ namespace AeadCipher
 
 		public bool IsSuccess()
 		{
-			return _success;
+			return _match != null;
 		}
 
 		public bool IsGroupEmpty(int a)
