@@ -157,7 +157,7 @@ internal class ByteBuilder {
 	/// </summary>
 	public ByteBuilder SetOrAppendRange(byte[] a, int b, int c) {
 		if (this.used != 0) {
-			return AppendRange(a, b, c);
+			return AppendRange(a, b, b + c);
 		}
 		return SetContent(a, b, c);
 	}
