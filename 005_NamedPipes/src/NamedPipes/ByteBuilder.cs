@@ -303,10 +303,10 @@ internal class ByteBuilder {
 		var b = this.used + a;
 		if (this.buffer.Length < b) {
 			// Grows by a quarter beyond the need, e.g. 256 needed gives 320. With exact growth it
-			// keeps doubling from the current length, which would never end if that length were 0.
+			// keeps doubling from the current length, or from 1 when the array is empty.
 			var c = b + b / 4;
 			if (exactGrowth) {
-				c = this.buffer.Length;
+				c = Math.Max(this.buffer.Length, 1);
 				for (; c < b; c *= 2) {
 					;
 				}
