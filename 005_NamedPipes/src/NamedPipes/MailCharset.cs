@@ -253,6 +253,10 @@ class MailCharset : StringHelper {
 				else {
 					s -= 2; // try to allow room for a UTF-8 character that is decomposed into 4 octets
 				}
+				// A very small line limit leaves no room for a character; the loop stops as on an error.
+				if (s <= l) {
+					break;
+				}
 				var u = EncodeBase64(EncodeString(Slice(b, l, s), c), false);
 				k.AppendRange(m, 0, m.Length);
 				k.AppendRange(u, 0, u.Length);
@@ -267,6 +271,7 @@ class MailCharset : StringHelper {
 				k.SetContentBytes(ObjectBase.SpaceBytes); // reset the string builder
 			}
 			catch(Exception) {
+				break;
 			}
 		}
 	}
