@@ -271,6 +271,12 @@ namespace AeadCipher
 						// the slice always ends before the input does.
 						s -= 2;
 					}
+					// A very small line limit leaves no room for a character; the loop stops as on
+					// an error.
+					if (s <= l)
+					{
+						break;
+					}
 					byte[] t = Base64Encode(EncodeCharset(SubstringRange(b, l, s), c), false);
 					k.Write(n, 0, n.Length);
 					k.Write(t, 0, t.Length);
