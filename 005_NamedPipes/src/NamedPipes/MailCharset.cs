@@ -452,6 +452,7 @@ class MailCharset : StringHelper {
 				d = b.IndexOf("\u001B(J", c, StringComparison.Ordinal);
 			}
 			if (d == -1) {
+				d = c; // an unclosed section and everything after it are copied unchanged
 				break;
 			}
 			// Include terminating escape sequence in section to convert
