@@ -556,9 +556,9 @@ class MailCharset : StringHelper {
 			b = 1;
 		}
 		int f;
-		// The search starts at b, and ">" 0 only differs from -1 at offset 0, which the first-byte
-		// check above has already handled.
-		while ((f = a.IndexOf(d, b)) > 0) {
+		// The search starts at b; ">=" 0 also stuffs a match at offset 0 (data starting with LF and
+		// a dot).
+		while ((f = a.IndexOf(d, b)) >= 0) {
 			e.Append(a.GetRange(b, f)).Append(d).Append(c);
 			b = f + 2;
 		}
