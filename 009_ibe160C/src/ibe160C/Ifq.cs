@@ -2654,7 +2654,7 @@ namespace ibe160C {
                             throw new PA(102, "The GZIP header is invalid.");
                         }
                         flags = data[position++];
-                        skip = (flags & 208) == 0;
+                        skip = (flags & 224) == 0;
                         if (!skip) {
                             throw new PA(102, "The GZIP header is invalid.");
                         }
