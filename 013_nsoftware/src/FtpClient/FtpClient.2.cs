@@ -746,6 +746,10 @@ namespace FtpClient {
 						L(lbb, 2, 1, false, queueStream);
 					}
 					catch(System.Exception) {
+						if (queueStream == null) {
+							ForceDisconnect();
+						}
+						throw;
 					}
 				}
 
