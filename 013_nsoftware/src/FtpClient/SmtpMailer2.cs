@@ -826,6 +826,11 @@ namespace FtpClient
 					}
 					catch (Exception)
 					{
+						if (queueStream == null)
+						{
+							await ForceDisconnectAsync();
+						}
+						throw;
 					}
 				}
 
