@@ -1599,6 +1599,7 @@ namespace FtpClient {
                 }
             } catch (System.FormatException e) {
                 string message = "Invalid StartByte: " + EngineException2.S(e);
+                this.currentAction = 0;
                 throw new EngineException2(202, message);
             }
             dataConnection.SetOffset(offset);
