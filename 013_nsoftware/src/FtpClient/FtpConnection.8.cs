@@ -99,6 +99,7 @@ namespace FtpClient {
       }
       catch (FormatException formatError) {
         string text = "Invalid StartByte: " + EngineException.Describe(formatError);
+        pendingCount = 0;
         throw new EngineException(202, text);
       }
       connectionHandler.SetStartByte(length);
