@@ -345,6 +345,9 @@ namespace FtpClient {
       if (uri.Length > 0) {
         Y1.Append(",digest-uri=\"" + uri + "\"");
       }
+      if (authzid != null && authzid.Length > 0 && ByteArrayHelper.EqualsIgnoreCase(algorithm, "md5-sess")) {
+        Y1.Append(",authzid=\"" + authzid + "\"");
+      }
       Y1.Append(",response=").AppendBytes(response);
       if (charset.Length > 0) Y1.Append(",charset=" + charset);
       // apply the configured encoding
