@@ -49,7 +49,7 @@ namespace FtpClient{
       for (int i = 0; i < base.c.Count; i++) {
         XmlAttribute2 attr = (XmlAttribute2) base.c[i];
         try {
-          attrs.sG(attr.GetName()).sG("=\"").sG(attr.GetRawValue()).sG("\"");
+          attrs.sG(" ").sG(string.IsNullOrEmpty(attr.GetPrefix()) ? "" : attr.GetPrefix() + ":").sG(attr.GetName()).sG("=\"").sG(attr.GetRawValue()).sG("\"");
         }
         catch (EngineException e) {
           v(e);
