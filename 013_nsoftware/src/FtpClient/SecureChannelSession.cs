@@ -253,6 +253,7 @@ namespace FtpClient {
     {
       transport = writer;
       receiveBuffer = new byte[65536];
+      bufferedLength = 0;
       remoteClosed = false;
       isSecure = (channelOpen = false);
       negotiatedProtocol = "";
