@@ -122,7 +122,7 @@ namespace FtpClient {
         int closing = LastIndexOf((byte)'\"');
         int opening = LastIndexOf((byte)'\"', closing - 1);
         // Skips quotes preceded by a backslash, since those are inside the string.
-        for (; data[opening - 1] == (byte)'\\'; opening = LastIndexOf((byte)'\"', opening - 1)) {
+        for (; opening != 0 && data[opening - 1] == (byte)'\\'; opening = LastIndexOf((byte)'\"', opening - 1)) {
         }
         return Slice(opening + 1, closing);
       } catch (Exception) {
