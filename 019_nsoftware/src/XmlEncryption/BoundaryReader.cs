@@ -104,7 +104,7 @@ namespace XmlEncryption {
             do {
                 index = ByteBuffer.c(buffer, boundary, index, bufferEnd);
 
-                if (requireLineEnd && index != -1 && buffer.Length > index + boundary.Length) {
+                if (requireLineEnd && index != -1 && bufferEnd > index + boundary.Length) {
                     byte next = buffer[index + boundary.Length];
 
                     if (next != '-' && next != '\r' && next != '\n' && next != ' ' &&
