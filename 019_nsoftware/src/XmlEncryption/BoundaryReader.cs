@@ -239,7 +239,7 @@ namespace XmlEncryption {
                 position = boundaryIndex;
 
                 return available;
-            } else if ((position + count + boundary.Length) > bufferEnd) {
+            } else if ((count + boundary.Length) > bufferSize) {
                 GrowBuffer(count + boundary.Length);
                 FindBoundary();
 
