@@ -242,7 +242,7 @@ namespace XmlEncryption {
           nativeStatus = 0;
           nativeInfo = 0;
           KeyFormatter.A(chain[chain.Count - 1].kd(), ref nativeStatus, ref nativeInfo);
-          status[0] = nativeStatus;
+          status[0] = (status[0] & ~0x00000020) | nativeStatus;
         }
 
         else if (KeyFormatter.H()) {
@@ -252,7 +252,7 @@ namespace XmlEncryption {
           }
 
           osStatus = KeyFormatter.PP(encoded);
-          status[0] = (osStatus == 1 || osStatus == 4) ? 0 : osStatus;
+          status[0] = (status[0] & ~0x00000020) | ((osStatus == 1 || osStatus == 4) ? 0 : osStatus);
         }
       }
 
