@@ -182,19 +182,29 @@ namespace XmlEncryption
         }
 
         private static void SortParts(AttributeList parts) {
-            // bubblesort on string compare
+            // bubblesort on part number, then on string compare
             for (int k = 0; k < parts.Count - 1; ++k) {
                 for (int l = k + 1; l < parts.Count; ++l) {
                     String s1 = ((ConfigEntry)parts[k]).GetName();
                     String s2 = ((ConfigEntry)parts[l]).GetName();
+                    int p1 = PartIndex(s1);
+                    int p2 = PartIndex(s2);
 
-                    if (String.Compare(s1, s2, System.StringComparison.Ordinal) > 0) {
+                    if (p1 > p2 || (p1 == p2 && String.Compare(s1, s2, System.StringComparison.Ordinal) > 0)) {
                         Object o = parts[k];
                         parts.k(parts[l], k);
                         parts.k(o, l);
                     }
                 }
             }
+        }
+
+        private static int PartIndex(String s)
+        {
+            int n = 0;
+            for (int k = s.IndexOf('*') + 1; k > 0 && k < s.Length && s[k] >= '0' && s[k] <= '9'; k++)
+                n = n * 10 + (s[k] - '0');
+            return n;
         }
 
         private static String DecodeParts(AttributeList parts)
