@@ -654,7 +654,9 @@ namespace XmlEncryption {
         }
         this.NotifyClosing((String) socketObject, errorCode, description);
         if (errorCode != 0 && this.juq.ContainsKey(socketObject)) {
-          this.juq.Remove(socketObject);
+          lock(this.g) {
+            this.juq.Remove(socketObject);
+          }
         }
       }
     }
