@@ -1528,6 +1528,9 @@ internal partial class jLE : jSW {
       } else if ((proxyScheme == 6 || proxyScheme == 4) && (challenge.IndexOf("ntlm", StringComparison.Ordinal) > - 1 || challenge.IndexOf("negotiate", StringComparison.Ordinal) > - 1)) {
         lat = value;
         this.kH(lat);
+      } else if (proxyScheme == 5 && challenge.IndexOf("negotiate", StringComparison.Ordinal) > - 1) {
+        lat = value;
+        this.kH(lat);
       }
     } else if (t && name.StartsWith("content-encoding", StringComparison.Ordinal)) {
       string encoding = value.ToLower(System.Globalization.CultureInfo.InvariantCulture);
