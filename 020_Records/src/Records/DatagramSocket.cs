@@ -1291,6 +1291,7 @@ internal class DatagramSocket : ClientBase  {
       } catch (Exception ex) {
         TlsException error = new TlsException(ex);
         OnError(error.GetCode(), error.GetText());
+        return;
       }
     }
   }  //StartReceive
