@@ -373,7 +373,7 @@ internal class DatagramSocket : ClientBase  {
   internal virtual void SetTimeToLive(int value) {
     timeToLive = (value < 0 || value > 255) ? 255 : value;
 
-    if (active && value != 0) {
+    if (socket != null && value != 0) {
       try {
         socket.SetSocketOption((socket.AddressFamily == AddressFamily.InterNetworkV6) ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.IpTimeToLive, value);
       } catch (Exception e) {
