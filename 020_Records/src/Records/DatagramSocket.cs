@@ -677,7 +677,7 @@ internal class DatagramSocket : ClientBase  {
 
         //' if no local host was given, choose one that matches the remote host 
         if (((localAddress == null) && (localHost.Length == 0))) {
-          if ((remoteHost.Equals("127.0.0.1") || remoteHost.Equals("localhost"))) {
+          if ((!useIPv6 && (remoteHost.Equals("127.0.0.1") || remoteHost.Equals("localhost")))) {
             SetLocalHost("127.0.0.1");
           } else if ((useIPv6 && (remoteHost.Equals("::1") || remoteHost.Equals("0:0:0:0:0:0:0:1")))) {
             SetLocalHost("::1");
