@@ -59,6 +59,21 @@ public class As2ReceiverTests {
     }
 
     [Fact]
+    public void GzipBodyWithACommentIsDecoded() {
+        var packed = new System.IO.MemoryStream();
+        using (var gz = new System.IO.Compression.GZipStream(packed, System.IO.Compression.CompressionMode.Compress))
+            gz.Write(Part, 0, Part.Length);
+        byte[] plain = packed.ToArray(), note = Encoding.ASCII.GetBytes("note\0");
+        byte[] body = new byte[plain.Length + note.Length];
+        Array.Copy(plain, body, 10);
+        body[3] |= 0x10; // FCOMMENT: a zero-ended comment follows the 10-byte header
+        Array.Copy(note, 0, body, 10, note.Length);
+        Array.Copy(plain, 10, body, 10 + note.Length, plain.Length - 10);
+        var message = new Ilx("Content-Type: application/edi-x12\r\nContent-Encoding: gzip\r\n", body);
+        Assert.Equal(Encoding.ASCII.GetString(Part), Encoding.ASCII.GetString(message.w()));
+    }
+
+    [Fact]
     public void MessageSignedByAnotherKeyIsRefused() {
         var error = Assert.ThrowsAny<PA>(() => Receive(SelfSigned("Mallory"), SelfSigned("PartnerA"), SelfSigned("PartnerB")));
         Assert.Equal(731, error.U());
