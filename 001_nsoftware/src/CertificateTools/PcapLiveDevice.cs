@@ -620,9 +620,6 @@ namespace CertificateTools {
               }
             }
             else{
-              if (blockType != PcapNgByteOrderMagic){
-                break;
-              }
               if (remaining < PcapRecordHeaderLength){
                 state._ayF._6ee(0, offset);
                 return;
