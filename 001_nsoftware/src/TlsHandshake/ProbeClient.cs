@@ -297,7 +297,7 @@ namespace TlsHandshake {
 						return;
 					}
 
-					elapsed = StringUtil.ReadInt(reply, 4);
+					elapsed = this.dataCharValue < 0 && reply.Length >= 8 ? StringUtil.ReadInt(reply, 4) : 0;
 					status = "OK";
 					break;
 				}
