@@ -50,7 +50,12 @@ namespace TlsHandshake
 
 				await (SendRequestAsync2(2, GetSessionId(), "Info", GetCancellationToken())).ConfigureAwait(false);
 
-				string request = "CONNECT " + remoteAddress + ":" + localPort + " " + httpVersion + "\r\n" + ((!(StringUtil.EqualsIgnoreCase(httpVersion, "HTTP/1.0"))) ? "Host: " + remoteAddress + ":" + localPort + "\r\n" : "") + "Proxy-Authorization: " + GetAuthScheme() + " " + authHeader + "\r\nProxy-Connection: Keep-Alive" + "\r\n" + BuildUserAgentHeader() + "\r\n";
+				string host = remoteAddress;
+				if (NetworkHelpers.IsIPv6String(remoteAddress))
+				{
+					host = "[" + host + "]";
+				}
+				string request = "CONNECT " + host + ":" + localPort + " " + httpVersion + "\r\n" + ((!(StringUtil.EqualsIgnoreCase(httpVersion, "HTTP/1.0"))) ? "Host: " + host + ":" + localPort + "\r\n" : "") + "Proxy-Authorization: " + GetAuthScheme() + " " + authHeader + "\r\nProxy-Connection: Keep-Alive" + "\r\n" + BuildUserAgentHeader() + "\r\n";
 
 				await (OnDataReceivedAsync(StringUtil.ToBytes(request))).ConfigureAwait(false);
 
