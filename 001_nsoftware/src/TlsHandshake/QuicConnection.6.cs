@@ -61,7 +61,7 @@ namespace TlsHandshake{
       retry.SetSourceConnectionId(bufferPool.GetSourceId());
       byte[] token = Codec.SerializeRecord(true, GetRemoteHostAddress(), bufferPool.GetOriginalDestinationId(), bufferPool.GetSourceId());
       retry.SetToken(token);
-      await ProcessDatagramAsync(null).ConfigureAwait(continueOnCapturedContext: false);
+      await SendPacketAsync(retry).ConfigureAwait(continueOnCapturedContext: false);
     }
 
     private async System.Threading.Tasks.Task RunLoopAsync() {
