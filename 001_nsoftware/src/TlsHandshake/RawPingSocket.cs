@@ -758,7 +758,10 @@ namespace TlsHandshake
 
             // An exception recorded by RunEcho is rethrown on the caller's side.
             if (state.LastException != null)
+            {
+                NativeMethods.FreeLocalMemory(ref state.Handle);
                 throw state.LastException;
+            }
 
             long replyPointer = (long)state.Handle;
             long replySize = NativeMethods.GetIcmpEchoReplySize();
@@ -816,6 +819,7 @@ namespace TlsHandshake
                     case IpRequestTimedOut:
                         // A timed-out status ends the whole loop, and no event is raised for this
                         // reply or any later one.
+                        NativeMethods.FreeLocalMemory(ref state.Handle);
                         return;
                     case IpTtlExpiredTransit:
                     case IpTtlExpiredReassembly:
