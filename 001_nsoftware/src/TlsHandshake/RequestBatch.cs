@@ -31,22 +31,27 @@ namespace TlsHandshake {
             // state.
             _state = StateIdle;
 
+            try {
             switch (val) {
                 case StatePending: {
+                        try {
                         for (int i = 0; i < _values.Count; ++i) {
                             await _server.ListenAsync(_connectionIds[i].ToString(), _values[i].ToString(), _extras[i].ToString()).ConfigureAwait(false);
                         }
-
+                        } finally {
                         _values.Clear();
                         _extras.Clear();
                         _connectionIds.Clear();
+                        }
                     } break;
 
                 case StateIdle: {
                     } break;
             }
+            } finally {
             // Runs after both idle and pending flushes.
             NetworkHelpers.ResetHandle(_handle);
+            }
         }
 
         internal bool IsIdle() {
