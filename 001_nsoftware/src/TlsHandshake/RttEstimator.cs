@@ -45,7 +45,7 @@ namespace TlsHandshake {
 			return _smoothedRtt;
 		}
 		public int GetRttVariance() {
-			if (_rttVariance == 0) {
+			if (_smoothedRtt == 0) {
 				return 166;
 			}
 			return _rttVariance;
