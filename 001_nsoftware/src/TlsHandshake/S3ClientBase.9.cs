@@ -113,7 +113,10 @@ namespace TlsHandshake {
 						AppendIndexedSuffix("/ListAllMyBucketsResult/Buckets", i, "/LocationConstraint");
 						TempBuffer.Set(GetText());
 						// Only the part before the first '-' is kept, so "b-c" returns "b".
-						TempBuffer.Slice(0, TempBuffer.IndexOf('-'));
+						int hyphen = TempBuffer.IndexOf('-');
+						if (hyphen >= 0) {
+							TempBuffer.Slice(0, hyphen);
+						}
 						return TempBuffer.GetString();
 					}
 				}
