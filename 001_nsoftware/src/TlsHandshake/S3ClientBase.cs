@@ -498,7 +498,7 @@ internal abstract partial class S3ClientBase<T0, T1, T2> : AsyncXPathNavigator w
     // "<scheme><project>.storage.supabase.co/storage/v1/s3", with the scheme taken from UseHttps
     // at the time of the call.
     if (supabaseProjectBuffer._0gC()>0) {
-      endpointTemplate._YzG(UseHttps ? "https://" : "http://");
+      endpointTemplate._kFd(UseHttps ? "https://" : "http://");
       endpointTemplate._YzG(supabaseProjectBuffer._3aF());
       endpointTemplate._YzG(".storage.supabase.co/storage/v1/s3");
     }
