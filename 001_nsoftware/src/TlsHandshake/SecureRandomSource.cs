@@ -42,6 +42,23 @@ namespace TlsHandshake
 			Array.Copy(by,0,buffer,offset,count);
 		}
 
+		private void Fill(byte[] buffer, int offset, int count)
+		{
+			if(buffer == null || count == 0)
+				return;
+
+			if(offset == 0 && count == buffer.Length) 
+			{
+				generator.GetBytes(buffer);
+				return;
+			}
+
+			count = System.Math.Min(count, buffer.Length - offset);
+			var by = new byte[count];
+			generator.GetBytes(by);
+			Array.Copy(by,0,buffer,offset,count);
+		}
+
 		public void SelectAlgorithm(string algorithm)
 		{
 			if(algorithm.ToLower(CultureInfo.InvariantCulture).Equals("hash_drbg"))
@@ -92,7 +109,7 @@ namespace TlsHandshake
 							hashDrbgInstance.SelectAlgorithm(HashDrbgAlgorithmName);
 					}
 				}
-				hashDrbgInstance.FillNonZero(buffer,offset,count);
+				hashDrbgInstance.Fill(buffer,offset,count);
 			}
 			else if (LicenseChecker.IsFipsMode)
 			{
@@ -104,7 +121,7 @@ namespace TlsHandshake
 							fipsInstance.SelectAlgorithm(RngAlgorithmName);
 					}
 				}
-				fipsInstance.FillNonZero(buffer,offset,count);
+				fipsInstance.Fill(buffer,offset,count);
 			}
 			else
 			{
@@ -116,7 +133,7 @@ namespace TlsHandshake
 							defaultInstance.SelectAlgorithm(RngAlgorithmName);
 					}
 				}
-				defaultInstance.FillNonZero(buffer,offset,count);
+				defaultInstance.Fill(buffer,offset,count);
 			}
 		}
 
