@@ -30,7 +30,7 @@ namespace TlsHandshake
 			for (int i = 0; i < septets.Length; i++)
 			{
 				byte current = septets[i];
-				int remaining = (bitBudget - bitsUsed);
+				int remaining = (bitBudget - bitsUsed - pendingBits);
 				if (current == 0x1B)
 				{
 					// An escape and its following value need 14 bits together, so the pair is
