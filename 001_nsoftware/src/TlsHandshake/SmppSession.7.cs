@@ -76,7 +76,7 @@ namespace TlsHandshake {
       responseTlvs.WriteInt8(sourceNpi);
       responseTlvs.WriteString(GetServerHost());
       responseTlvs.WriteInt8(destTon);
-      responseTlvs.WriteInt8(destTon);
+      responseTlvs.WriteInt8(destNpi);
       responseTlvs.WriteString(GetRecipient(0).GetAddress());
       responseTlvs.WriteInt8(BuildTypeByte());
       responseTlvs.WriteByte(BuildDataCodingByte());
