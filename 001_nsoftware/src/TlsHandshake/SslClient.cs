@@ -117,9 +117,16 @@ namespace TlsHandshake {
                 buffer.AppendBytes(data);
                 // The first two bytes give the payload length. A reply is complete once the buffer
                 // holds length + 2 bytes.
-                int length = StringUtil.DecodeInt(buffer.ToArray(), 0, 2);
-                if ((buffer.GetLength() >= (length + 2))) {
-                    await this.client.OnDatagramReceivedAsync(buffer.GetRangeFrom(2), address, port, this.GetCancellationToken()).ConfigureAwait(false);
+                while ((buffer.GetLength() >= 2)) {
+                    int length = StringUtil.DecodeInt(buffer.ToArray(), 0, 2);
+                    if ((buffer.GetLength() < (length + 2))) {
+                        break;
+                    }
+                    byte[] frame = new byte[(length + 2)];
+                    Array.Copy(buffer.ToArray(), 0, frame, 0, (length + 2));
+                    ByteBuffer reply = new ByteBuffer();
+                    reply.AppendBytes(frame);
+                    await this.client.OnDatagramReceivedAsync(reply.GetRangeFrom(2), address, port, this.GetCancellationToken()).ConfigureAwait(false);
                     buffer.RemoveRange(0, (length + 2));
                     // Errors here are ignored, so a reply that was already delivered still stands.
                     try {
