@@ -352,10 +352,10 @@ namespace TlsHandshake {
       DateTimeValue log = new DateTimeValue();
       //datestr
       String datestr = "";
-      // A Version of 1 selects the newer format with an ISO-style UTC timestamp. Any other value
-      // uses the older "MMM d HH:mm:ss" form.
+      // A Version of 1 selects the newer format with an ISO-style timestamp, in UTC or in local time
+      // with its zone offset. Any other value uses the older "MMM d HH:mm:ss" form.
       if (m_version == StateConnecting) {
-        datestr = "yyyy-MM-ddTHH:mm:ss.fffZ";
+        datestr = m_localTime ? "yyyy-MM-ddTHH:mm:ss.fff-XX:xx" : "yyyy-MM-ddTHH:mm:ss.fffZ";
       } else if ((m_localTime ? log : log.ToUtc()).GetDay() < 10) {
         datestr = "MMM  d HH:mm:ss";
       } else {
@@ -363,7 +363,7 @@ namespace TlsHandshake {
       }
       String tmstr = "";
       if (m_localTime) {
-        tmstr = log.Format(datestr);
+        tmstr = log.FormatWithZone(datestr);
       } else {
         tmstr = log.FormatUtc(datestr);
       }
@@ -421,8 +421,9 @@ namespace TlsHandshake {
         return true;
       }
       // "-" is the nil timestamp. The other formats take whole seconds or 2, 3, 6 or 9 fractional
-      // digits with a trailing Z, or a numeric zone offset.
-      string[] formats = new string[] {"yyyy-MM-ddTHH:mm:ssZ", "yyyy-MM-ddTHH:mm:ss.ffZ", "yyyy-MM-ddTHH:mm:ss.fffZ", "yyyy-MM-ddTHH:mm:ss.ffffffZ", "yyyy-MM-ddTHH:mm:ss.fffffffffZ", "yyyy-MM-ddTHH:mm:ss zzz"};
+      // digits with a trailing Z, or whole seconds or 2, 3 or 6 fractional digits with a numeric
+      // zone offset.
+      string[] formats = new string[] {"yyyy-MM-ddTHH:mm:ssZ", "yyyy-MM-ddTHH:mm:ss.ffZ", "yyyy-MM-ddTHH:mm:ss.fffZ", "yyyy-MM-ddTHH:mm:ss.ffffffZ", "yyyy-MM-ddTHH:mm:ss.fffffffffZ", "yyyy-MM-ddTHH:mm:sszzz", "yyyy-MM-ddTHH:mm:ss.ffzzz", "yyyy-MM-ddTHH:mm:ss.fffzzz", "yyyy-MM-ddTHH:mm:ss.ffffffzzz"};
       try {
         DateTimeValue.ParseWithFormats(timestamp, formats, false);
         return true;
