@@ -356,7 +356,7 @@ namespace TlsHandshake
 
 		public bool GetOutOfBandInline()
 		{
-			return IsReconnecting() && (int) ActiveSocket.GetSocketOption(System.Net.Sockets.SocketOptionLevel.Tcp, SocketOptionName.OutOfBandInline) != 0;
+			return IsReconnecting() && (int) ActiveSocket.GetSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, SocketOptionName.OutOfBandInline) != 0;
 		}
 
 		public void SetLingerEnabled(bool value)
