@@ -217,7 +217,7 @@ namespace TlsHandshake {
                 // Once accepting is set, the rest of the chunk is delivered as plain data with no
                 // IAC parsing, and the method returns.
                 if (accepting) {
-                    buffer.AppendRange(data, i, data.Length - i);
+                    buffer.AppendRange(data, i, data.Length);
                     await FlushPendingAsync().ConfigureAwait(false);
                     return;
                 }
@@ -304,8 +304,11 @@ namespace TlsHandshake {
                     break;
                 }
             }
-            // Whatever is still buffered when the chunk ends is delivered through OnDataInAsync.
-            await FlushPendingAsync().ConfigureAwait(false);
+            // Data still buffered when the chunk ends is delivered through OnDataInAsync; an
+            // unfinished sub-option block stays buffered for the next chunk.
+            if (parseState != StateSubOption && parseState != StateSubOptionIac) {
+                await FlushPendingAsync().ConfigureAwait(false);
+            }
         }
 
         public virtual async Task HandleCommandAsync(int code) {
