@@ -96,9 +96,13 @@ namespace TlsHandshake {
    	
    	// Clone, a copy method. 
    	public override object Clone() {
-   		// MemberwiseClone copies only references, so the clone shares this message's ByteBuffer. A
-   		// later SetText or SetBytes on either copy changes the content both of them see.
-   		return this.MemberwiseClone();
+   		// MemberwiseClone copies only references, so the clone is given its own ByteBuffer holding
+   		// a copy of this message's content.
+   		TextMessage copy = (TextMessage)this.MemberwiseClone();
+   		copy._buffer = new ByteBuffer();
+   		copy._buffer.WithEncoding("UTF-8");
+   		copy._buffer.SetAllContent(GetBytes(0, GetSize()));
+   		return copy;
    	}
    	
    }
