@@ -305,7 +305,7 @@ internal partial class TlsClientHandshake : IAsyncStream {
 			message.WriteBytes(serverParameters);
 
 			if (!Context.SecurityParameters.PrfParameters.IsAnonymous()) {
-				string digestName = "MD5SHA1";
+				string digestName = Context.SecurityParameters.PrfParameters.GetKeyExchange() == 11 ? "SHA1" : "MD5SHA1";
 				if (Context.UsesSignatureAlgorithms()) {
 					int hashId;
 					if (Context.HashAlgorithm == 1) {
