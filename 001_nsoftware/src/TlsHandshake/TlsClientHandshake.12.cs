@@ -46,7 +46,7 @@ namespace TlsHandshake {
 			// sent, so the hash covers this message on both sides.
 			UpdateHandshakeHash(message);
 			HandshakeMessages.Write(message.GetBuffer());
-			await SendAlertMessage(22, Context.Version, message);
+			await SendRecord(22, Context.Version, message);
 		}
 
 		private async Task SendHelloRetryRequest(CipherSuitePolicy context, int cipherSuite, int keyShareGroup) {
