@@ -260,7 +260,7 @@ namespace TlsHandshake
             await owner.SendCertificateAsync();
           }
           await owner.SendClientKeyExchangeAsync();
-          if (owner.ClientAuthRequired && !owner.Context.SecurityParameters.PrfParameters.IsAnonymous())
+          if (owner.ClientCertificate != null && !owner.Context.SecurityParameters.PrfParameters.IsAnonymous())
           {
             await owner.SendCertificateVerifyAsync();
           }
