@@ -582,7 +582,7 @@ namespace TlsHandshake
 
 			private static async Task RunAsync(TlsClientHandshake handshake)
 			{
-				if (handshake.eventSink != null)
+				if (handshake.handshakeListener != null)
 					await handshake.handshakeListener._F2e();
 			}
 		}
