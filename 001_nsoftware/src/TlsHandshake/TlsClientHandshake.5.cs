@@ -249,7 +249,7 @@ namespace TlsHandshake
 				try
 				{
 					// Runs only when both a listener and pending output exist. The count returned
-					// is not used, and pendingOutput is not changed here.
+					// trims pendingOutput to its unwritten rest, or clears it on a full write.
 					if (num == 0 || (obj.handshakeListener != null && obj.pendingOutput != null))
 					{
 						TaskAwaiter<int> awaiter;
@@ -270,7 +270,15 @@ namespace TlsHandshake
 							Awaiter = default(TaskAwaiter<int>);
 							num = (State = -1);
 						}
-						awaiter.GetResult();
+						int written = awaiter.GetResult();
+						if (written < obj.pendingOutput.Length)
+						{
+							obj.pendingOutput = ByteArrayUtil._1gA(obj.pendingOutput, written, obj.pendingOutput.Length - written);
+						}
+						else
+						{
+							obj.pendingOutput = null;
+						}
 					}
 				}
 				catch (Exception exception)
