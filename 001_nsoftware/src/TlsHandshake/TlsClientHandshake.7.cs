@@ -339,7 +339,7 @@ internal partial class TlsClientHandshake : IAsyncStream
 				}
 				else
 				{
-					flag = cipherCode == 770;
+					flag = cipherCode >= 768 && cipherCode <= 770;
 					if (flag)
 					{
 						sentinel = ChainStatusCodes.DowngradeTls11;
