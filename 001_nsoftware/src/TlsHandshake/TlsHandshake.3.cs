@@ -411,7 +411,7 @@ break;
 }
 }
 if (hi == -1)
-hi = s.Length - 1;
+hi = (s[lo - 1] == '"') ? s.Length - 1 : s.Length;
 return StringUtil._Cad(s, lo, hi);
 }
 private static string Hash(int ID, string s)
