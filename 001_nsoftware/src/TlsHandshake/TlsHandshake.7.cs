@@ -410,7 +410,7 @@ namespace TlsHandshake
 			Marshal.Copy(pkt_data, data, 0, e.Flags);
 			if (_packetHandler != null)
 			{
-				_packetHandler(data, 0, e.Sequence, ts);
+				_packetHandler(data, 0, e.Flags, ts);
 			}
 		}
 	}
