@@ -65,7 +65,7 @@ namespace TlsHandshake
             if (address.IndexOf("@", System.StringComparison.OrdinalIgnoreCase) < 0)
 			{
                 int at = source.IndexOf("@", System.StringComparison.OrdinalIgnoreCase);
-                if (at > 0)
+                if (at >= 0)
 				{
                     source = StringUtil.SubstringFrom(source, at);
 			    }
