@@ -350,7 +350,7 @@ namespace TlsHandshake
 				RecordItem record = null;
 				currentHop = 0;
 				// A maxHops of 0 means no user limit, capped at 255 hops.
-				while (currentHop < ((maxHops != 0) ? maxHops : MaxHopSlots - 1) && base.IsActive())
+				while (currentHop < ((maxHops != 0) ? Math.Min(maxHops, MaxHopSlots - 1) : MaxHopSlots - 1) && base.IsActive())
 				{
 					record = new RecordItem();
 					hops.Add(record);
@@ -413,6 +413,11 @@ namespace TlsHandshake
 						record.SetRevision(UnreachableErrorCode);
 						record.SetNotes(message);
 						await RaiseErrorAsync(UnreachableErrorCode, message, GetCancellationToken());
+					}
+					// Any other hop left without a name starts no lookup, so it is counted here too.
+					if (hopStatus[currentHop] != StatusTimedOut && record.GetName().Length == 0)
+					{
+						Interlocked.Increment(ref finishedHops);
 					}
 					else if (hopStatus[currentHop] == StatusIdle)
 					{
