@@ -826,6 +826,7 @@ namespace TlsHandshake
       }
       catch (Exception)
       {
+        throw;
       }
 
     }
