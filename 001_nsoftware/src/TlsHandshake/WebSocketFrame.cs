@@ -444,16 +444,18 @@ namespace TlsHandshake
 						_payloadLength = _payloadLength * 128 + ( value & 0x7f );  // shift by 7
 						if( _payloadLength > int.MaxValue )
 							throw new HandshakeException( MessageTooBigClose, "Invalid data packet." );
-						// If the length bytes run out, parsing returns the original startIndex so
-						// the whole length is read again on the next call.
+						if( !IsBitSet( value, 7 ) )
+							break;
+						// If the length bytes run out, parsing returns the index of the first
+						// length byte so the whole length is read again on the next call.
 						if( i < buffer.Length )
 							value = buffer[ i++ ];
 						else
-							return startIndex;
-					} while( IsBitSet( value, 7 ) );
+							return startIndex - 1;
+					} while( true );
 					startIndex = i;
 				}
-				_state = StatePayload;
+				_state = _payloadLength > 0 ? StatePayload : StateComplete;
 			}
 
 			// without a length the payload is delimited, must read until we find terminator
