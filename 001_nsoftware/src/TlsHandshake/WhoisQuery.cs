@@ -93,10 +93,8 @@ namespace TlsHandshake
 						int end = 0;
 						if(start != -1) {
 							try {
-								// The offset skips the length of "whois server:" even when
-								// "refer:" matched, so for the directory reply it advances past
-								// the shorter label too.
-								start = start + "whois server:".Length;
+								// The offset skips the length of whichever label matched.
+								start = start + (server.ToLower(System.Globalization.CultureInfo.InvariantCulture).Equals("whois.iana.org") ? "refer:" : "whois server:").Length;
 								// Running past the end of the line throws, and the catch leaves
 								// start where it stopped, so a label with nothing after it gives
 								// an empty registrar.
