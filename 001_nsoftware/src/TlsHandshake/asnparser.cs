@@ -148,6 +148,10 @@ internal class AsnParser : CancellableBase
                 }
                 if (!found)
                 {
+                    if (chunk.Length < 2)
+                    {
+                        throw new MailException(447, "CAsnParser: no more ASN.1 data to read.");
+                    }
                     // Advance one byte short of the chunk, so a pair split across two chunks is
                     // still found.
                     contentLength[0] += chunk.Length - 1;
