@@ -83,7 +83,7 @@ namespace TlsHandshake
 		}
 
 		private async Task CloseAsync() {
-			InterruptInternalAsync();
+			await InterruptInternalAsync().ConfigureAwait(false);
 			// A MailException from closing the connection is swallowed so that the final
 			// InterruptInternalAsync still runs.
 			try {
