@@ -121,10 +121,10 @@ if (entry.Key != null) {
 subjects.Add(null); // keeps the indices in step with the entries
 }
 if (entry.EncodedEntry != null) {
-subjects.Add(entry.EncodedEntry.Certificate);
+subjects.Add(entry.EncodedEntry.Certificate?.Subject);
 }
 if (entry.FileEntry != null) {
-subjects.Add(entry.FileEntry.Certificate);
+subjects.Add(entry.FileEntry.Certificate?.Subject);
 }
 }
 // now find match
