@@ -136,9 +136,13 @@ break;
 } while (true);
 }
 finally {
+try {
 if (sendAgain)
 await HandshakeAsync2().ConfigureAwait(false);
+}
+finally {
 redirectCount = 0;
+}
 OnStarting();
 contentType = "";
 proxyUser = "";
