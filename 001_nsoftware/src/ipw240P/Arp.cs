@@ -76,6 +76,8 @@ namespace ipw240P {
 
     private VVR packetHandler = null;
 
+    private Thread captureThread = null;
+
     public bool t() { return this.active; }
     public void q(bool value) { this.active = value; }
 
@@ -117,14 +119,16 @@ namespace ipw240P {
 
         IntPtr errorBuffer = IntPtr.Zero;
         captureHandle = PcapOpen(((eeg)devices.aB(deviceIndex)).Q, 0x00010000, 1, 1000, IntPtr.Zero, ref errorBuffer);
+        if(captureHandle == IntPtr.Zero) throw new euS(118, "Open device failed.");
 
-        Thread captureThread = new Thread(new ThreadStart(CaptureLoop));
+        captureThread = new Thread(new ThreadStart(CaptureLoop));
         captureThread.Start();
       }
 
       if(!enable && captureHandle != IntPtr.Zero)
       {
         PcapBreakLoop(captureHandle);
+        if(captureThread != null && captureThread != Thread.CurrentThread) captureThread.Join();
         PcapClose(captureHandle);
         captureHandle = IntPtr.Zero;
       }
@@ -147,6 +151,7 @@ namespace ipw240P {
     /// </summary>
     public string i() 
     { 
+      devices.Clear();
       ListDevices();
 
       string result = "";
@@ -815,7 +820,7 @@ namespace ipw240P {
           int used = headerParser.g(pendingData, 0, pendingData.Length);
           if (headerParser.k())
           {
-            inputBuffer.k(pendingData, used, pendingData.Length);
+            inputBuffer.k(pendingData, used, pendingData.Length - used);
             pendingData = null;
           } else{
             // The header is still incomplete. All of this input was used by the parser, so nothing
