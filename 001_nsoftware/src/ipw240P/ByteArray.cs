@@ -177,9 +177,9 @@ namespace ipw240p {
 		/// </summary>
 		///<param name="b">The array to write.</param>
 		///<param name="e">The byte offset to start from.</param>
-		///<param name="f">The section limit passed on to Set or Append.</param>
+		///<param name="f">The number of bytes to write.</param>
 		public ByteArray Write(byte[] b, int e, int f) {
-			return (this.length == 0) ? Set(b, e, f) : Append(b, e, f);	
+			return (this.length == 0) ? Set(b, e, f) : Append(b, e, e + f);	
 		}
 		
 		///<summary>
