@@ -446,6 +446,10 @@ namespace ipw240P
                                 digest.t(dxa.sa(gyh, gyh.IndexOf(" ", StringComparison.Ordinal) + 1));
                                 string digestResponse = digest.ja(user, password, authorizationIdentity);
                                 await SendCommand(digestResponse.Replace("\r\n", ""));
+                                if (gyh.StartsWith("+ ", StringComparison.Ordinal))
+                                {
+                                    await SendCommand("");
+                                }
                                 break;
                             case 6:
                                 string servicePrincipal = NN();
