@@ -335,7 +335,7 @@ namespace ipw240p {
                   type = annotatedType;
                   // The type annotation carries a leading '#', which is removed. For example,
                   // "#Edm.Decimal" becomes "Edm.Decimal".
-                  if (type.StartsWith("#", System.StringComparison.Ordinal)) type = dqp.qL(type, 1);
+                  if (type != null && type.StartsWith("#", System.StringComparison.Ordinal)) type = dqp.qL(type, 1);
                   annotatedName = null;
                   annotatedType = null;
                } else {
@@ -746,8 +746,8 @@ namespace ipw240p {
                Jis property = new Jis();
                property.D(path + child.k());
                property.M(AttributeValue(child, "type"));
-               property.x(JiC.l(AttributeValue(child, "null"), "true"));
                property.y(child.w());
+               property.x(JiC.l(AttributeValue(child, "null"), "true"));
                property.l(AttributeText(child));
                property.k(this.xPathPrefix + xPath + path + child.k());
                this.properties.Add(property);
