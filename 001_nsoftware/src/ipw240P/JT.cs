@@ -243,7 +243,7 @@ namespace ipw240p {
                   // A connect status result of 6 ends the wait: the loop treats it as meaning the
                   // handle no longer refers to a live connection. Until then, each poll reports
                   // the current state.
-                  disconnected = Ras.RasGetConnectStatus(brc, (IntPtr)status) == 6;
+                  disconnected = Ras.RasGetConnectStatus(brd, (IntPtr)status) == 6;
                   if (disconnected) {
                     M((int)RASCONNSTATE.Disconnected, 0, "Disconnected", "OK");
                   } else {
