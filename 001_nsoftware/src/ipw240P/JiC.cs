@@ -1042,11 +1042,11 @@ namespace ipw240p
 						return null;
 					}
 
-					// JSON positions are taken as zero-based here: "/json/value/[1]/" selects
-					// entries[1], while XML "entry[1]" selects entries[0].
-					if(isJSON && n >= 0 && n < O())
+					// JSON positions are one-based like XML: "/json/value/[1]/" selects
+					// entries[0], and XML "entry[1]" selects entries[0].
+					if(isJSON && n > 0 && !(n > O()))
 					{
-						return (JiV) entries[n];
+						return (JiV) entries[n-1];
 					}
 					else if(!isJSON && n > 0 && !(n > O()))
 					{
@@ -1260,6 +1260,7 @@ namespace ipw240p
 			if(IsEmpty(method)) method = "GET";
 			method = method.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
 			int reqType = RequestGet;
+			bool verbOverridden = false;
 			if(EqualsIgnoreCase(method, "GET"))
 			{
 				reqType = RequestGet;
@@ -1284,14 +1285,23 @@ namespace ipw240p
 			{
 				// MERGE goes out as a PUT-type request whose verb is overridden to MERGE.
 				oU(method);
+				verbOverridden = true;
 				reqType = RequestPut;
 			}
 			else
 			{
 				oU(method);
+				verbOverridden = true;
 			}
 
-			this.SendRequest(reqType, url, body);
+			try
+			{
+				this.SendRequest(reqType, url, body);
+			}
+			finally
+			{
+				if(verbOverridden) oU("");
+			}
 		}
 
 		public void Ts()
@@ -1311,10 +1321,13 @@ namespace ipw240p
 			// The entry is dropped locally only after the request returned without throwing; if
 			// the last entry was removed the cursor moves back one, and removing the only entry
 			// clears the list.
-			entries.RemoveAt(entryIndex);
-			if(!(entryIndex < entries.Count))
+			if(entryIndex < entries.Count)
 			{
-				eL(entries.Count - 1);
+				entries.RemoveAt(entryIndex);
+				if(!(entryIndex < entries.Count))
+				{
+					eL(entries.Count - 1);
+				}
 			}
 		}
 		
