@@ -140,7 +140,7 @@ namespace ipw240P {
 			}
 
 			// A leading "/json" (any case) is removed, e.g. "/json/a/b" becomes "/a/b".
-			if (path.ToLower(System.Globalization.CultureInfo.InvariantCulture).StartsWith("/json", System.StringComparison.Ordinal))
+			if (path.ToLower(System.Globalization.CultureInfo.InvariantCulture).StartsWith("/json", System.StringComparison.Ordinal) && (path.Length == 5 || path[5] == '/'))
 				path = euT.JC(path, 5);
 
 			string[] parts = euT.Cm(path, "/");
