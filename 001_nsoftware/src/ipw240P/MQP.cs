@@ -393,6 +393,7 @@ namespace ipw240P {
 		}
 
 		public void  SC(string data) {
+			this.ResetContact();
 			contactData = data;
 			ParseVCard(data);
 		}
@@ -1247,7 +1248,7 @@ namespace ipw240P {
 			// An empty or null value gives a self-closing element.
 			if (( ( value )  ==  ( null ) || (value).Length == 0)) {
 				builder.aj("/>\r\n");
-			} else builder.aj(">" + value + "</" + prefix + element + ">\r\n");
+			} else builder.aj(">" + EscapeXml(value) + "</" + prefix + element + ">\r\n");
 		}
 
 		internal static void  c(euH builder, string propertyName, string value) {
