@@ -254,6 +254,7 @@ using System.IO;
 								} else {
 									writeConnection.I = writeConnection.e();
 								}
+								RefreshWriteTimeout(writeConnection);
 								if(writeOptions.Count > 0) {
 									SendOptionAck(writeConnection, host, port, writeOptions);
 								} else {
@@ -281,6 +282,7 @@ using System.IO;
 								dataConnection.I.xj(blockData);
 								SendAck(host, port, dataBlock);
 								IncrementBlock(dataConnection);
+								RefreshWriteTimeout(dataConnection);
 								n(dataConnectionId, 0, (dataBlock - 1) * dataConnection.X() + blockData.Length, -1, blockData);
 								if(blockData.Length < dataConnection.X()) {
 									Disconnect(dataConnectionId, 0, "OK");
@@ -481,6 +483,11 @@ using System.IO;
 			if(connection.wxs > 0xFFFF) { 
 				connection.wxs = connection.W;
 			}
+		}
+
+		private void RefreshWriteTimeout(MSP connection) {
+			connection.wxq = eaJ.n() + ((connection.wxr > 0) ? connection.wxr * 1000 : (u() + 1) * this.Y() * 1000);
+			connection.n = connection.wxq;
 		}
 
 		private String ReadString(MHx packet) {
