@@ -83,7 +83,7 @@ namespace ipw240P {
 	}
 
 	public override int GetHashCode() {
-		return base.GetHashCode();
+		return (addr == null ? 0 : addr.GetHashCode()) * 31 + port;
 	}
 
 	public override object Clone() {
