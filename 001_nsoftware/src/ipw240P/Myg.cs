@@ -622,8 +622,8 @@ namespace ipw240P
 								// position not being moved by the MPM constructor.
 								while (jsonParser.xG(itemPath))
 								{
-									// The stored path uses entries.Count + 1 while FindEntry reads
-									// JSON indexes as zero-based. The two agree only through the
+									// The stored path uses entries.Count + 1 and FindEntry reads
+									// JSON indexes as one-based. The two agree only through the
 									// offsets in FindEntry and GetRelativeXPath, so keep them in
 									// step.
 									MPM entry = new MPM(jsonParser.vrg, itemIndex, jsonParser.OC(), "/json/value/[" + (entries.Count + 1) + "]/", metadataLevel, context, resourcePath);
@@ -923,9 +923,9 @@ namespace ipw240P
 					if (isJson) indexText = euT.Sy(xpath, start + 13, end); else indexText = euT.Sy(xpath, start + 6, end);
 					int position = 0;
 					try { position = int.Parse(indexText); } catch (Exception) { return null; }
-					if (isJson && position >= 0 && position < m())
+					if (isJson && position > 0 && position <= m())
 					{
-						return (MPM)entries[position];
+						return (MPM)entries[position - 1];
 					}
 					else if (!isJson && position > 0 && position <= m())
 					{
@@ -1138,15 +1138,20 @@ namespace ipw240P
 			method = method.ToUpper(CultureInfo.InvariantCulture);
 
 			int methodCode = MethodGet;
+			bool customSet = false;
 			if (k(method, "GET")) { methodCode = MethodGet; }
 			else if (k(method, "DELETE")) { methodCode = MethodDelete; }
 			else if (k(method, "HEAD")) { methodCode = MethodHead; }
 			else if (k(method, "POST")) { methodCode = MethodPost; }
 			else if (k(method, "PUT")) { methodCode = MethodPut; }
-			else if (k(method, "MERGE")) { It(method); methodCode = MethodPut; }
-			else { It(method); }
+			else if (k(method, "MERGE")) { It(method); customSet = true; methodCode = MethodPut; }
+			else { It(method); customSet = true; }
 
-			SendRequest(methodCode, url, body);
+			try { SendRequest(methodCode, url, body); }
+			finally
+			{
+				if (customSet) It("");
+			}
 		}
 
 		public void Yx()
@@ -1164,7 +1169,7 @@ namespace ipw240P
 			// The local entry is removed only after SendRequest returns without throwing. If the
 			// index falls past the end, the last entry is selected; an empty list gives -1, and
 			// d(-1) resets the entry state.
-			entries.RemoveAt(entryIndex);
+			if (entryIndex < entries.Count) entries.RemoveAt(entryIndex);
 			if (entryIndex >= entries.Count) d(entries.Count - 1);
 		}
 
