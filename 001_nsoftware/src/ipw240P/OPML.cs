@@ -47,8 +47,27 @@ namespace ipw240P
 			// separating comma.
 			needsComma = false;
 			buffer.i('"');
-			buffer.V(name);
+			WriteEscaped(name);
 			buffer.V("\":");
+		}
+		// Appends text with the characters that JSON strings require to be escaped.
+		private void WriteEscaped(string text) {
+			if (text == null) { buffer.V(text); return; }
+			foreach (char c in text) {
+				switch (c) {
+					case '"': buffer.V("\\\""); break;
+					case '\\': buffer.V("\\\\"); break;
+					case '\n': buffer.V("\\n"); break;
+					case '\r': buffer.V("\\r"); break;
+					case '\t': buffer.V("\\t"); break;
+					case '\b': buffer.V("\\b"); break;
+					case '\f': buffer.V("\\f"); break;
+					default:
+						if (c < ' ') buffer.V("\\u" + ((int)c).ToString("x4", CultureInfo.InvariantCulture));
+						else buffer.i(c);
+						break;
+				}
+			}
 		}
 		// Prints a String in the output JSON
 		public void WriteString(string value) {
@@ -59,7 +78,7 @@ namespace ipw240P
 		public void WriteValue(string value, bool quoted) {
 			if (needsComma) buffer.i(',');
 			if (quoted) buffer.i('"');
-			buffer.V(value);
+			if (quoted) WriteEscaped(value); else buffer.V(value);
 			if (quoted) buffer.i('"');
 			needsComma = true;
 		}
