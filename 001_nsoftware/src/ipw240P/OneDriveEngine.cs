@@ -980,8 +980,8 @@ namespace ipw240p
 
 		/// <summary>
 		/// Resets every option to its default. conflictBehavior becomes "fail", and the select list
-		/// is reset to name, size, parentReference and both timestamps, which getItemInfo and
-		/// listFolder send as $select.
+		/// is reset to name, size, parentReference, both timestamps and the file and folder facets,
+		/// which getItemInfo and listFolder send as $select.
 		/// </summary>
 		public override async Task JT()
 		{
@@ -1010,7 +1010,7 @@ namespace ipw240p
 			V = "";
 			eqd = "";
 			o = false;
-			eql = "name,size,parentReference,createdDateTime,lastModifiedDateTime";
+			eql = "name,size,parentReference,createdDateTime,lastModifiedDateTime,file,folder";
 			eqz.s();
 			era.s();
 
@@ -1130,8 +1130,8 @@ namespace ipw240p
 
 			ipw240p.rp item = new ipw240p.rp();
 			item.E(eqo.qC());
-			// Items default to folders. Only a "file" member marks an item as a file.
-			item.c(true);
+			// Items default to files. Only a "folder" member marks an item as a folder.
+			item.c(false);
 			for (; node != null; node = node.M())
 			{
 				string name = node.Q();
