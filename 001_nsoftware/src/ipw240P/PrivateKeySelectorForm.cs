@@ -193,6 +193,8 @@ namespace ipw240P {
             timerPKCS11Slots.Interval = 500;
             timerPKCS11Slots.Tick += new System.EventHandler(this.OnPKCSTimerTick);
             timerPKCS11Slots.Start();
+            this.VisibleChanged += (s, e) => timerPKCS11Slots.Enabled = this.Visible;
+            this.Disposed += (s, e) => timerPKCS11Slots.Dispose();
         }
 
         /// <summary>
@@ -1275,9 +1277,9 @@ namespace ipw240P {
                 }
             }
 
-            // Set unconditionally: if the implicit open above failed, its handler already showed
-            // the error, yet the dialog still closes with OK.
-            DialogResult = DialogResult.OK;
+            // If the implicit open above failed, its handler already showed the error and the
+            // dialog stays open.
+            DialogResult = qkey_ != null ? DialogResult.OK : DialogResult.None;
         }
 
         private void tabControl1_SelectedIndexChanged(object sender, EventArgs e) {
