@@ -69,14 +69,7 @@ namespace ipw240P
 
             // Compress the block data.  
             ByteArrayOutputStream wbuf = new ByteArrayOutputStream();
-            if (snappyCompFilter == null)
-            {
-                snappyCompFilter = new SnappyCompressFilter(wbuf, context, blockData.Length);
-            }
-            else
-            {
-                snappyCompFilter.Reset();
-            }
+            snappyCompFilter = new SnappyCompressFilter(wbuf, context, blockData.Length);
             snappyCompFilter.Start();
             await snappyCompFilter.WriteAsync(blockData, 0, blockData.Length);
 
