@@ -143,10 +143,11 @@ namespace ipw240p
 
     public async Task hS() {
       int count = tslList.Count;
+      HashSet<String> refreshed = new HashSet<String>();
       for (int i = 0; i < count; i++) {
         hih tip = tslList[i];
         String oid = tip.l();
-        if (oid.Length > 0 && tip.v()) {
+        if (oid.Length > 0 && tip.v() && refreshed.Add(oid)) {
           await RefreshTsl(i);
           // A refresh can add lists or replace entries, so the scan starts over. Because i is then
           // incremented, index 0 is not checked again.
