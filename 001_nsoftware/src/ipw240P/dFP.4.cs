@@ -191,7 +191,7 @@ namespace ipw240P {
     /// Adds a registration field.
     /// </summary>
     public async Task AddRegistrationFieldAsync(string name, string value) {
-      MM.g(mem, name, new dFS(name, mdy.U));
+      MM.g(mem, name, new dFS(name, value));
     }
 
 #endregion
