@@ -62,13 +62,13 @@ namespace ipw240P {
           request.CL("<username>" + m() + "</username>");
         } else if (QK("digest") & digest) {
           request.CL("<digest>" + IQ() + "</digest>");
-        } else if (QK("password") && !digest) {
+        } else if (QK("password") && (!digest || !hasDigest)) {
           request.CL("<password>" + o() + "</password>");
         } else if (Q.Wx().Length > 0) {
           name = Q.WW();
           request.CL("<" + name + ">" + Q.Wx() + "</" + name + ">");
           // When both flags are true, only the digest is sent; the plain password is sent only if
-          // digest is false.
+          // digest is false or the server offers no digest field.
           name = null;
         }
         Q.XW("..");
