@@ -56,7 +56,7 @@ namespace ipw240P {
             thread=string.Concat("<thread>", meq, "</thread>");
          }
          if( mer.Length>0 ) {
-            subject=string.Concat("<subject>", mer, "</subject>");
+            subject=string.Concat("<subject>", DQ(mer), "</subject>");
          }
          if( mes.Length>0 ) {
             body=string.Concat("<body>", DQ(mes), "</body>");
