@@ -256,7 +256,7 @@ namespace ipw240P
 						{
 							if (ch == '-')
 							{
-								lve = 19;
+								lve = 31;
 								continue;
 							}
 							// With HTMLComments set, whitespace after "--" is accepted and Wy runs
@@ -574,7 +574,7 @@ namespace ipw240P
 								}
 								else
 								{
-									lve = 5;
+									lve = 3;
 								}
 							}
 						}
@@ -676,6 +676,12 @@ namespace ipw240P
 						}
 						if (ch == '&')
 						{
+							if (!N)
+							{
+								N = true;
+								lwf.Y(0);
+							}
+							lwd = lvz - 1;
 							lve = 15;
 							W = lvz;
 							continue;
