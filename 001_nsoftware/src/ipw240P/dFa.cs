@@ -41,6 +41,8 @@ sealed class dFa {
 
     public void EN( dFe item ) {
         if ( current == null ) {
+            // With no pending scope, a null innermost slot is the placeholder of the scope now open.
+            bool fill = pending == 0 && contexts.Count > 0 && contexts[contexts.Count - 1] == null;
             if ( pending > 0 ) {
                 // Each pending scope except the innermost gets a null placeholder, so the number
                 // of slots still matches the open scopes when q pops them.
@@ -50,7 +52,8 @@ sealed class dFa {
                 pending = 0;
                 }
             current = new System.Collections.Generic.List<dFe>();
-            contexts.Add( current );
+            if ( fill ) contexts[contexts.Count - 1] = current;
+            else contexts.Add( current );
             }
         current.Add( item );
         }
