@@ -63,11 +63,13 @@ namespace ipw240P {
 				content.e(maskEncoded.LE());
 			}
 
-			// The [2] part is always written, even when left at its default.
-			kJ sourceEncoded = new kJ();
-			S.Na(sourceEncoded);
-			sourceEncoded.V(162);
-			content.e(sourceEncoded.LE());
+			// The [2] part is written only when its algorithm identifier is set.
+			if(!string.IsNullOrEmpty(S.U.Q)) {
+				kJ sourceEncoded = new kJ();
+				S.Na(sourceEncoded);
+				sourceEncoded.V(162);
+				content.e(sourceEncoded.LE());
+			}
 			content.V(dmd);
 			output.e(content.LE());
 		}
