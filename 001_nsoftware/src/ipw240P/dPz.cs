@@ -139,13 +139,12 @@ namespace ipw240P
 					}
 					literalLength -= available;
 					this.buffer = new byte[1048576];
-					available = this.source.yE();
-					available = Math.Min(available, this.buffer.Length);
-					if (available == 0)
+					available = await this.source.BB(this.buffer, 0, this.buffer.Length);
+					if (available <= 0)
 					{
+						endOfInput = true;
 						return false;
 					}
-					await this.source.BB(this.buffer, 0, this.buffer.Length);
 					this.position = 0;
 					end = position + available;
 				}
@@ -234,13 +233,12 @@ namespace ipw240P
 					}
 					literalLength -= available;
 					this.buffer = new byte[1048576];
-					available = this.source.yE();
-					available = Math.Min(available, this.buffer.Length);
-					if (available == 0)
+					available = this.source.a(this.buffer, 0, this.buffer.Length);
+					if (available <= 0)
 					{
+						endOfInput = true;
 						return false;
 					}
-					this.source.a(this.buffer, 0, this.buffer.Length);
 					this.position = 0;
 					end = position + available;
 				}
