@@ -403,6 +403,7 @@ namespace ipw240p
 
 		private string QueueRequest(string ip, int rt, bool sync)
 		{
+			dhl req;
 			lock(abgr)
 			{
 				// The check is for equality, so the cap only holds while the queue never grows
@@ -412,7 +413,7 @@ namespace ipw240p
 
 				// The request id is raised before the request is queued, so the first id is 1 and
 				// vI reports the id of the newest request.
-				dhl req = new dhl(ip, rt, ++mRequestCnt, sync);
+				req = new dhl(ip, rt, ++mRequestCnt, sync);
 
 				mQueue.Add(req);
 			  
@@ -422,18 +423,18 @@ namespace ipw240p
 						dnsThread(req); 
 					});
 				reqThread.Start();
-
-				if (sync)
-				{
-					while (!req.T)
-					{
-						YJ();
-					}
-					base.B();
-				}
-
-				return req.q;
 			}
+
+			if (sync)
+			{
+				while (!req.T)
+				{
+					YJ();
+				}
+				base.B();
+			}
+
+			return req.q;
 		}
 
 		/// <summary>Returns the textual form of an address without its zone index.</summary>
