@@ -42,15 +42,16 @@ namespace ipw240P {
 
 			if(this.contentLength == -1) {
 				while(!reader.Pb()) {
+					byte[] chunk;
 					try {
 						offset = reader.V();
-						byte[] chunk = reader.PO();
-						b += chunk.Length;
-						dSN.b(R.O(chunk, 0, chunk.Length));
+						chunk = reader.PO();
 					}
 					catch(System.Exception) {
 						return offset;
 					}
+					b += chunk.Length;
+					dSN.b(R.O(chunk, 0, chunk.Length));
 				}
 
 				m = true;
@@ -59,18 +60,19 @@ namespace ipw240P {
 			}
 			else {
 				while(bytesRead < this.contentLength) {
+					byte[] chunk;
 					try {
 						offset = reader.V();
-						byte[] chunk = reader.PO();
-						// Counts header and content bytes of each chunk against the declared
-						// length.
-						bytesRead += reader.V() - offset;
-						b += chunk.Length;
-						dSN.b(R.O(chunk, 0, chunk.Length));
+						chunk = reader.PO();
 					}
 					catch(System.Exception) {
 						return offset;
 					}
+					// Counts header and content bytes of each chunk against the declared
+					// length.
+					bytesRead += reader.V() - offset;
+					b += chunk.Length;
+					dSN.b(R.O(chunk, 0, chunk.Length));
 				}
 
 				m = true;
