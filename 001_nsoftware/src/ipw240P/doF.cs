@@ -67,6 +67,8 @@ namespace ipw240P {
 
 			if(R.o()) {
 				offset = R.f(data, offset);
+				if(!R.m)
+					return offset;
 			}
 
 			offset = mmt.f(data, offset);
@@ -81,6 +83,8 @@ namespace ipw240P {
 
 				if(mmu.o()) {
 					offset = mmu.f(data, offset);
+					if(!mmu.m)
+						return offset;
 				}
 			}
 
