@@ -221,7 +221,7 @@ namespace ipw240P {
 							// reported. Clearing the handle earlier would leave the port held.
 							do {
 								await MG();
-								disconnected = (6 == Ras.RasGetConnectStatus(bjo, (IntPtr)(StructBase)status));
+								disconnected = (6 == Ras.RasGetConnectStatus(bjp, (IntPtr)(StructBase)status));
 								if (disconnected)
 									Q(8193, 0, "Disconnected", "OK");
 								else {
@@ -231,7 +231,7 @@ namespace ipw240P {
 								}
 							}
 							while (!disconnected);
-							bjo = IntPtr.Zero;
+							bjp = IntPtr.Zero;
 							// Setting bjv stops the connect-wait loop of a dial that is still in
 							// progress.
 							bjv = true;
@@ -382,15 +382,15 @@ namespace ipw240P {
 					case 6:
 						RASENTRY existingEntry = new RASENTRY();
 						int entrySize = ((StructBase)existingEntry).dwSize;
-						// This probes whether the entry already exists. Result 623 (entry not
-						// found) and 603 (buffer too small) both count as "the entry can be
-						// written". Any other error aborts.
+						// This probes whether the entry already exists. Result 0 and 603 (buffer
+						// too small) mean the entry exists; 623 (entry not found) means it can be
+						// written. Any other error aborts.
 						result = Ras.RasGetEntryProperties(GetPhonebookPath(), L, (IntPtr)(StructBase)existingEntry, ref entrySize, 0, 0);
-						if (result == 0) {
+						if (result == 0 || result == 603) {
 							if (!U)
 								throw new dxQ(302, "Entry already exists.");
 						}
-						else if (result != 623 && result != 603)
+						else if (result != 623)
 							throw new dxQ(result, eJ.K(result));
 						// Explicit CreateEntryOptions win. Otherwise, GetEntryOptions derives the
 						// options from the current DNS/IP settings, the gateway setting and the
