@@ -98,6 +98,7 @@ internal sealed class eMr {
 			}
 			byte[] data = buffer.P(0, length);
 			buffer.g(0, data.Length);
+			ipv4Header.TotalLength = 20 + data.Length; // size of IP header and this packet's payload
 			return BuildIPv4Packet(ipv4Header, data);
 		}
 	}
@@ -139,8 +140,7 @@ internal sealed class eMr {
 		headerBytes[18] = header.Destination[2];
 		headerBytes[19] = header.Destination[3];
 
-		// The TotalLength set in the constructor covers the whole payload, so each IPv4 fragment
-		// carries that full value, not its own size.
+		// The TotalLength is set for each packet in g, so each IPv4 fragment carries its own size.
 		byte[] packet = new byte[headerBytes.Length + payload.Length];
 		System.Array.Copy(headerBytes, 0, packet, 0, headerBytes.Length);
 		System.Array.Copy(payload, 0, packet, headerBytes.Length, payload.Length);
