@@ -385,7 +385,10 @@ namespace ipw240p {
                   string error = huu.qG(H, 2);
                   error = error.Trim();
                   error = huu.AB(huu.c(error));
-                  await SendCommand("\r\n");
+                  try {
+                    await SendCommand("");
+                  } catch (hua) {
+                  }
                   throw new hua(171, "POP protocol error.  Invalid SASL XOAUTH2 credentials. " + error + ".");
                 }
                 break;
@@ -823,9 +826,9 @@ namespace ipw240p {
                 try {
                   aq header = (aq)headers[lastHeaderIndex];
                   if (huu.qm("TO", header.g()))  {
-                    hqk.l(recipients, header.A(), 0);
+                    hqk.l(recipients, value, 0);
                   } else if (huu.qm("CC", header.g()))  {
-                    hqk.l(recipients, header.A(), 1);
+                    hqk.l(recipients, value, 1);
                   }
                 } catch (hua ex) {
                   this.Y(ex);
