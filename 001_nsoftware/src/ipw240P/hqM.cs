@@ -259,8 +259,8 @@ namespace ipw240p {
           int end = 0;
           for (end = start; end < length && data[end] != 10 && data[end] != 13 && data[end] != 0; end++)
             ;
-          // An empty line (a terminator at start) is not delivered and also stops the loop,
-          // leaving that terminator and anything after it in the buffer.
+          // An empty line (a terminator at start) is not delivered; its terminator is skipped
+          // and parsing continues with the next byte.
           if (end < length && end - start > 0) {
             await owner.W(huu.c(data, start, end - start), pConnectionId, pLocalPort);
             
@@ -269,6 +269,8 @@ namespace ipw240p {
               end++;
             }
             
+            start = end + 1;
+          } else if (end < length) {
             start = end + 1;
           } else {
             break;
