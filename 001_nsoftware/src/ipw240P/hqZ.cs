@@ -508,18 +508,19 @@ internal class hqZ : aV
       int index;
       index = hm(name);
 
-      // Not found by name, so an existing slot is reused instead of adding a new one. Rl returns
-      // the first property whose name is empty, and the loop variable is replaced by that index.
+      // Not found by name, so an existing slot is reused instead of adding a new one. The first
+      // property at or after the loop index whose name is empty is found, and the loop variable is
+      // replaced by that index.
       if (index == -1) {
         // Loop through, looking for empty values.
         for (int slot = 0; slot < properties.Count; slot = slot + 1) {
-          slot = Rl();
+          slot = NextEmptyNameIndex(slot);
 
           // Return if no further properties
           if (slot == -1) break;
 
           // The slot is taken only if its value is also empty. Otherwise the loop advances from
-          // the found index and Rl is called again.
+          // the found index and the search is repeated.
           if (hC(slot).r().Equals("")) {
             index = slot;
             break;
@@ -536,6 +537,16 @@ internal class hqZ : aV
         hC(index).A(name);
         hC(index).v(value);
       }
+    }
+
+    private int NextEmptyNameIndex(int start)
+    {
+      for (int i = start; i < properties.Count; i++) {
+        if (huu.qm("", hC(i).p())) {
+          return i;
+        }
+      }
+      return -1;
     }
 
     public async System.Threading.Tasks.Task k(String prefix, String namespaceUri)
@@ -838,9 +849,12 @@ internal class hqZ : aV
         body = builder.y();
       }
 
-      await A(resourceUri, "PROPFIND", body);
-
-      nlu = false;
+      try {
+        await A(resourceUri, "PROPFIND", body);
+      }
+      finally {
+        nlu = false;
+      }
     }
 
     // Returns whether the resource exists on the server.
