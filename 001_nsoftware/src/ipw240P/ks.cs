@@ -45,6 +45,8 @@ namespace ipw240p
         private async Task ParseObject()
         {
             SkipString("{");
+            await SkipWhitespace();
+            if (inv[D] == '}') { SkipString("}"); return; }
             while (true)
             {
                 // Every member must start with a quoted key, followed by ':' and a value.
@@ -60,6 +62,8 @@ namespace ipw240p
         private async Task ParseArray()
         {
             SkipString("[");
+            await SkipWhitespace();
+            if (inv[D] == ']') { SkipString("]"); return; }
             while (true)
             {
                 await ParseValue();
@@ -99,6 +103,7 @@ namespace ipw240p
         private async Task SkipWhitespace()
         {
             r = D;
+            if (D == q) { await ReadMore(); }
             while (D < q)
             {
                 char m = inv[D];
@@ -179,13 +184,13 @@ namespace ipw240p
 
             if (D < q && inv[D] == '.')
             {
-                SkipString(".");
+                await Advance();
                 while (D < q && inv[D] >= '0' && inv[D] <= '9') await Advance();
             }
 
             if (D < q && (inv[D] == 'e' || inv[D] == 'E'))
             {
-                if (inv[D] == 'e') SkipString("e"); else if (inv[D] == 'E') SkipString("E");
+                await Advance();
                 if (D < q && (inv[D] == '-' || inv[D] == '+')) await Advance();
                 while (D < q && inv[D] >= '0' && inv[D] <= '9') await Advance();
             }
@@ -315,7 +320,7 @@ namespace ipw240p
                         break;
                     case 7:
                         // Only braces and brackets raise start and end events. Other skipped text
-                        // such as ':', ',', '.' or 'e' still goes to c and into the copy.
+                        // such as ':' or ',' still goes to c and into the copy.
                         if (m.Equals("{") || m.Equals("[")) iny.FireStartElement(m);
                         if (m.Equals("}") || m.Equals("]")) iny.FireEndElement(m);
                         break;
