@@ -64,7 +64,7 @@ namespace ipw240P
 
         public async Task K(long position, byte[] buffer, int offset, int count)
         {
-            await K(position, buffer, offset, count);
+            await I(position, buffer, offset, count);
         }
 
         /// <summary>
