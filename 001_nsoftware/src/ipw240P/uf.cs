@@ -154,6 +154,7 @@ namespace ipw240p {
           }
 
           ClearConnections();
+          fgh = false;
         }
       } else {
         if (!ab && X && fgy != null) await fgy.D().j();
