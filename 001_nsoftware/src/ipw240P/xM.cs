@@ -125,9 +125,8 @@ namespace ipw240P
             }
             if (exd != null)
             {
-                // The disconnect notice always passes code 0 and an empty description, whatever
-                // code and description this method received.
-                exd.n(LU(), Li(), 0, "");
+                // The disconnect notice passes on the code and description this method received.
+                exd.n(LU(), Li(), code, description);
             }
         }
 
