@@ -31,9 +31,9 @@ namespace ipw240T
 		public void SetFilter(string filter) { this.filter.r(filter); }
 
         /// <summary>
-        /// MemberwiseClone copies only the references, so the copy and the original share the same
-        /// four XUM instances, and a setter called on either one acts on that shared instance.
+        /// The copy gets its own four XUM instances holding the same values, so a setter called on
+        /// either one does not change the other.
         /// </summary>
-        public object Clone() { return this.MemberwiseClone(); }
+        public object Clone() { return new DataQuery(field.o(), table.o(), sortOrder.o(), filter.o()); }
     }
 }
