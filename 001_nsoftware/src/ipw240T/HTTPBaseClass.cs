@@ -717,6 +717,7 @@ namespace ipw240T {
 			bool closeInput = true;
 			IoY input = null;
 			IoY output = null;
+			Iob memOutput = null;
 
 			if (fileArgUsed) {
 				try {
@@ -750,7 +751,7 @@ namespace ipw240T {
 						throw new IKZ(306, "An I/O exception has occurred: " + IKZ.N(ex));
 					}
 				} else {
-					output = new Iob();
+					output = memOutput = new Iob();
 				}
 				if (ky()) output = new IIZ(output, compressionMethod - 1);
 			}
@@ -779,11 +780,13 @@ namespace ipw240T {
 						input = null;
 					}
 					if (output != null) {
-						if (output is Iob && !fileArgUsed && ((IL)this).m(l()) == 0) {
-							dataArg.b(((Iob)output).g());
-						}
+						// The decompressor holds its last block until it is closed, so the memory
+						// buffer is read only after output is closed.
 						output.se();
 						output = null;
+						if (memOutput != null && !fileArgUsed && ((IL)this).m(l()) == 0) {
+							dataArg.b(memOutput.g());
+						}
 					}
 				} catch (System.IO.IOException) {
 					throw new IKZ(304, "Error writing data.");
