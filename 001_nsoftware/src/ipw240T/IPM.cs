@@ -79,11 +79,15 @@ namespace ipw240T
 
 			// data
 			fs.sv(compressed);
+			buffer.V(0, tmp.Length);
 		}
 
 		public async System.Threading.Tasks.Task N()
 		{
-			await compress();
+			do
+			{
+				await compress();
+			} while (buffer.A() > 0);
 			fs.se();
 		}
 	}
