@@ -180,7 +180,7 @@ namespace ipw240T
 
 				decoded.x(frame_raw);
 			}
-			else if ((type >= 0x80) && (type <= 0xfd))
+			else if ((type >= 0x80) && (type <= 0xfe))
 			{
 				// skippable	
 				input.sB(frame_len);
@@ -258,7 +258,7 @@ namespace ipw240T
 
 				decoded.x(frame_raw);
 			}
-			else if ((type >= 0x80) && (type <= 0xfd))
+			else if ((type >= 0x80) && (type <= 0xfe))
 			{
 				// skippable
 				input.sB(frame_len);
