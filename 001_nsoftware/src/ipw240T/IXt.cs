@@ -21,7 +21,7 @@ namespace ipw240T {
     internal String F() {
       // A trailing delimiter yields no empty final piece, because the start position then equals
       // the length and an empty string is returned.
-      start = next + 1;
+      start = (next < 0) ? 0 : next + Math.Max(delim.Length, 1);
       if (start < s.Length) {
         next = s.IndexOf(delim, start, System.StringComparison.Ordinal);
         if (next == -1) next = s.Length;
@@ -31,7 +31,8 @@ namespace ipw240T {
     }
 
     internal String E() {
-      if (next + 1 < s.Length) return IKq.sJ(s, next + 1);
+      int from = (next < 0) ? 0 : next + Math.Max(delim.Length, 1);
+      if (from < s.Length) return IKq.sJ(s, from);
       return "";
     }
   }
