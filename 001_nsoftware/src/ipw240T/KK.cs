@@ -244,8 +244,8 @@ namespace ipw240T {
 			this.dqa = "";
 			this.B = false;
 			// These are the default properties requested when listing or fetching items. ParseItem
-			// reads exactly these.
-			this.dqj = "name,size,parentReference,createdDateTime,lastModifiedDateTime";
+			// reads these.
+			this.dqj = "name,size,parentReference,createdDateTime,lastModifiedDateTime,folder,file";
 			this.c.q();
 			this.dqz.q();
 
@@ -371,13 +371,12 @@ namespace ipw240T {
 
 			await this.dqn.d("id", parentId, true);
 			await this.dqn.S();
-			await this.dqn.S();
 
-			if ( IKq.CV(this.dpu) ) {
+			if ( !IKq.CV(this.dpu) ) {
 				await this.dqn.g("createdDateTime", this.dpu);
 			}
 
-			if ( IKq.CV(this.R) ) {
+			if ( !IKq.CV(this.R) ) {
 				await this.dqn.g("lastModifiedDateTime", this.R);
 			}
 
@@ -550,13 +549,12 @@ namespace ipw240T {
 
 			await this.dqn.d("id", parentId, true);
 			await this.dqn.S();
-			await this.dqn.S();
 
-			if ( IKq.CV(this.dpu) ) {
+			if ( !IKq.CV(this.dpu) ) {
 				await this.dqn.g("createdDateTime", this.dpu);
 			}
 
-			if ( IKq.CV(this.R) ) {
+			if ( !IKq.CV(this.R) ) {
 				await this.dqn.g("lastModifiedDateTime", this.R);
 			}
 
@@ -750,7 +748,7 @@ namespace ipw240T {
 			await this.dqn.g("name", name);
 			await this.dqn.g("conflictBehavior", O);
 
-			if (!IKq.CV(this.dpu) || IKq.CV(this.R)) {
+			if (!IKq.CV(this.dpu) || !IKq.CV(this.R)) {
 				await this.dqn.i("fileSystemInfo");
 				await this.dqn.p();
 				await this.dqn.g("createdDateTime", this.dpu);
