@@ -422,7 +422,7 @@ namespace TlsHandshake {
 			if (cpn <= expPn - pnHwin && cpn < ((long)1 << 62) - pnWin) {
 				return cpn + pnWin;
 			}
-			else if (cpn > expPn + pnHwin) {
+			else if (cpn > expPn + pnHwin && cpn >= pnWin) {
 				return cpn - pnWin;
 			}
 			else {
