@@ -336,16 +336,16 @@ namespace TlsHandshake {
         public void WriteImage(TextBuilder sb)
         {
             // Nothing is written unless title, url and link are all non-empty. A missing element
-            // reads as "", so the Length checks are safe. Values are appended as stored and
-            // nothing here escapes them.
+            // reads as "", so the Length checks are safe. Values are escaped like element text
+            // (EscapeText).
             if (GetImageTitle().Length == 0 || GetImageUrl().Length == 0 || GetImageLink().Length == 0) {
                 return;
             }
-            sb.AppendString("<image>\r\n<title>" + GetImageTitle() + "</title>\r\n");
-            sb.AppendString("<url>" + GetImageUrl() + "</url>\r\n");
-            sb.AppendString("<link>" + GetImageLink() + "</link>\r\n");
+            sb.AppendString("<image>\r\n<title>" + EscapeText(GetImageTitle()) + "</title>\r\n");
+            sb.AppendString("<url>" + EscapeText(GetImageUrl()) + "</url>\r\n");
+            sb.AppendString("<link>" + EscapeText(GetImageLink()) + "</link>\r\n");
             if (GetImageDescription().Length > 0) {
-                sb.AppendString("<description>" + GetImageDescription() + "</description>\r\n");
+                sb.AppendString("<description>" + EscapeText(GetImageDescription()) + "</description>\r\n");
             }
             if (GetImageHeight().Length > 0) {
                 sb.AppendString("<height>" + GetImageHeight() + "</height>\r\n");
@@ -363,10 +363,16 @@ namespace TlsHandshake {
             if (GetTextInputDescription().Length == 0 || GetTextInputLink().Length == 0 || GetTextInputName().Length == 0 || GetTextInputTitle().Length == 0) {
                 return;
             }
-            sb.AppendString("<textinput>\r\n<description>" + GetTextInputDescription() + "</description>\r\n");
-            sb.AppendString("<link>" + GetTextInputLink() + "</link>\r\n");
-            sb.AppendString("<name>" + GetTextInputName() + "</name>\r\n");
-            sb.AppendString("<title>" + GetTextInputTitle() + "</title>\r\n</textinput>\r\n");
+            sb.AppendString("<textinput>\r\n<description>" + EscapeText(GetTextInputDescription()) + "</description>\r\n");
+            sb.AppendString("<link>" + EscapeText(GetTextInputLink()) + "</link>\r\n");
+            sb.AppendString("<name>" + EscapeText(GetTextInputName()) + "</name>\r\n");
+            sb.AppendString("<title>" + EscapeText(GetTextInputTitle()) + "</title>\r\n</textinput>\r\n");
+        }
+
+        // Same rule as element text: FormatCompact (0) escapes, any other mode writes verbatim.
+        private string EscapeText(string value)
+        {
+            return FormatMode == 0 ? value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") : value;
         }
 
         public override object Clone3()
