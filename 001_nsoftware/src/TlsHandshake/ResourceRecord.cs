@@ -477,7 +477,7 @@ if (index != 1)
 this.fieldBuffer.ResetBuffer();
 byte mask = (byte) 128;
 int port = 0;
-while (pos < this.rawData.Length)
+while (pos < this.dataOffset + this.dataLength && pos < this.rawData.Length)
 {
 for (int bit = 0; bit < 8; bit++)
 {
