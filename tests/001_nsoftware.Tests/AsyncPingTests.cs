@@ -9,8 +9,10 @@ using Xunit;
 public class AsyncPingTests {
 	class Sink : IPingComponent {
 		public readonly TaskCompletionSource<string> Response = new TaskCompletionSource<string>();
+		public int ResponseTime = -1;
 		public Task FireError(int errorCode, string description, CancellationToken cancellationToken) { return Task.CompletedTask; }
 		public Task FireResponse(int requestId, string responseSource, string responseStatus, int responseTime, CancellationToken cancellationToken) {
+			ResponseTime = responseTime;
 			Response.TrySetResult(responseSource + " " + responseStatus);
 			return Task.CompletedTask;
 		}
@@ -23,6 +25,29 @@ public class AsyncPingTests {
 			await probe.RunProbeAsync("127.0.0.1");
 			Assert.Same(sink.Response.Task, await Task.WhenAny(sink.Response.Task, Task.Delay(5000)));
 			Assert.Equal("127.0.0.1 OK", await sink.Response.Task);
+		}
+	}
+
+	[Fact]
+	public async Task EchoWithMinimumPacketSizeIsAnswered() {
+		Sink sink = new Sink();
+		using (ProbeClient probe = new ProbeClient(sink, null)) {
+			probe.SetPacketSize(8);
+			await probe.RunProbeAsync("127.0.0.1");
+			Assert.Same(sink.Response.Task, await Task.WhenAny(sink.Response.Task, Task.Delay(5000)));
+			Assert.Equal("127.0.0.1 OK", await sink.Response.Task);
+		}
+	}
+
+	[Fact]
+	public async Task EchoWithDataCharValueReportsNoElapsedTime() {
+		Sink sink = new Sink();
+		using (ProbeClient probe = new ProbeClient(sink, null)) {
+			await probe.ConfigAsync("DataCharValue=65");
+			await probe.RunProbeAsync("127.0.0.1");
+			Assert.Same(sink.Response.Task, await Task.WhenAny(sink.Response.Task, Task.Delay(5000)));
+			Assert.Equal("127.0.0.1 OK", await sink.Response.Task);
+			Assert.Equal(0, sink.ResponseTime);
 		}
 	}
 
