@@ -810,7 +810,7 @@ namespace TlsHandshake
       byte[] data = SSLSockFilter.GetBuffer(secBuffer);
       if (this._stream != null)
       {
-        this._stream.ReadFromSocketAsync(data, 0, data.Length, WriteModeDefault, data.Length);
+        SyncExtensions.WaitSync(this._stream.ReadFromSocketAsync(data, 0, data.Length, WriteModeDefault, data.Length));
       }
     }
 
