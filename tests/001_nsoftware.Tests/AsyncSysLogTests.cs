@@ -12,9 +12,10 @@ using Xunit;
 public class AsyncSysLogTests {
 	class Sink : ISyslogEvents {
 		public readonly List<string> Got = new List<string>();
+		public readonly List<string> Stamps = new List<string>();
 		public readonly SemaphoreSlim Arrived = new SemaphoreSlim(0);
 		public Task FirePacketIn(int facilityCode, string facility, int severityCode, string severity, string timestamp, string hostname, string message, bool conforms, byte[] packet, string sourceAddress, int sourcePort, CancellationToken t) {
-			lock (Got) Got.Add(facilityCode + "/" + severityCode + " " + message + " " + conforms);
+			lock (Got) { Got.Add(facilityCode + "/" + severityCode + " " + message + " " + conforms); Stamps.Add(timestamp); }
 			Arrived.Release();
 			return Task.CompletedTask;
 		}
@@ -41,6 +42,25 @@ public class AsyncSysLogTests {
 			using (UdpClient raw = new UdpClient("127.0.0.1", r.GetLocalPort())) raw.Send(new byte[] { 120, 121 }, 2);
 			Assert.True(await sink.Arrived.WaitAsync(5000));
 			Assert.Equal(new[] { "1/5 disk ok True", "0/0  False" }, sink.Got);
+		} finally { await w.SetActiveAsync(false); await r.SetActiveAsync(false); }
+	}
+
+	// Version 1 with UseLocalTime: the timestamp carries the local offset as +hh:mm, not a Z, and a
+	// receiving engine still takes the packet (fractional seconds followed by an offset) as conforming.
+	[Fact]
+	public async Task LocalTimeVersion1StampCarriesOffsetAndConforms() {
+		Sink sink = new Sink();
+		SyslogClient r = new SyslogClient(sink, null);
+		r.SetLocalHost("127.0.0.1"); r.SetLocalPort(0);
+		await r.SetActiveAsync(true);
+		SyslogClient w = new SyslogClient(new Sink(), null);
+		try {
+			await w.ConfigAsync("Version=1"); await w.ConfigAsync("UseLocalTime=true");
+			w.SetLocalHost("127.0.0.1"); w.SetLocalPort(0); w.SetRemoteHost("127.0.0.1"); w.SetRemotePort(r.GetLocalPort());
+			await w.SendMessageAsync(1, 5, "disk ok");
+			Assert.True(await sink.Arrived.WaitAsync(5000));
+			Assert.EndsWith(" True", sink.Got[0]);
+			Assert.Matches(@"^\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d\.\d{3}[+-]\d\d:\d\d$", sink.Stamps[0]);
 		} finally { await w.SetActiveAsync(false); await r.SetActiveAsync(false); }
 	}
 
