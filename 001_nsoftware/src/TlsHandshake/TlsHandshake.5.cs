@@ -70,6 +70,7 @@ namespace TlsHandshake {
         internal ObjectList namespaces = null;
         internal ObjectList attributes = null;
         internal ObjectList childCache = null;
+        private bool childCacheElementsOnly = false;
         private System.Text.StringBuilder content = null;
         internal int nodeIndex = 0;
         internal int lineStart = 0;
@@ -221,8 +222,9 @@ namespace TlsHandshake {
         public ObjectList GetChildList(bool elementsOnly) {
             // The list is built on first use and reused until the child chain changes; every
             // insert and remove clears it.
-            if (childCache == null) {
+            if (childCache == null || childCacheElementsOnly != elementsOnly) {
                 childCache = new ObjectList(childCount);
+                childCacheElementsOnly = elementsOnly;
                 for (XmlNode child = firstChild; child != null; child = child.nextSibling) {
                     if (elementsOnly) {
                         if (child.IsElement()) {
@@ -553,7 +555,7 @@ namespace TlsHandshake {
         }
         public void RemoveByPath(string pathText) {
             XmlNode node = SelectNode(pathText);
-            if (node != null)RemoveChild(node);
+            if (node != null && node.parent != null)node.parent.RemoveChild(node);
         }
         public void RemoveChild(XmlNode node) {
             // A node that is not a child of this one is ignored and the count stays the same.
