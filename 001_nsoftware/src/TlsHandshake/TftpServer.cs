@@ -184,8 +184,13 @@ namespace TlsHandshake {
                         String connectionKey; // key derived from host and port
                         connectionKey = GetConnectionKey(remoteHost, remotePort);
                         if (connections.ContainsKey(connectionKey)) {
-                            await LogAsync(connectionKey, "Ignore [RRQ] packet because the connection already be connected.").ConfigureAwait(false);
-                            return;
+                            SessionRecord pending = (SessionRecord) NetworkHelpers.SyncGet(connections, connectionKey);
+                            if (pending == null || pending.Inbound == null || pending.Payload != null) {
+                                await LogAsync(connectionKey, "Ignore [RRQ] packet because the connection already be connected.").ConfigureAwait(false);
+                                return;
+                            }
+                            // the client repeated its request before any data was sent (its OACK was lost): start it over
+                            await CloseConnectionAsync(connectionKey, 0, "Request repeated.").ConfigureAwait(false);
                         }
                         await LogPacketAsync(connectionKey, false, "[RRQ]", packet).ConfigureAwait(false);
 
