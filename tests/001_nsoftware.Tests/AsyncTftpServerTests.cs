@@ -39,4 +39,31 @@ public class AsyncTftpServerTests {
 		byte[] error = await Request(Path.GetTempPath(), Path.GetRandomFileName());
 		Assert.Equal(new byte[] { 0, 5 }, new[] { error[0], error[1] });
 	}
+
+	[Fact]
+	public async Task RepeatedReadRequestWithOptionsGetsTheOptionAckAgain() {
+		string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+		Directory.CreateDirectory(root);
+		File.WriteAllText(Path.Combine(root, "f.txt"), "hi");
+		using (TftpServer server = new TftpServer(null, null))
+		using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) {
+			server.SetLocalPort(0);
+			server.SetRootDirectory(root);
+			await server.StartAsync2();
+			IPEndPoint to = new IPEndPoint(IPAddress.Loopback, server.GetLocalPort());
+			byte[] rrq = Encoding.ASCII.GetBytes("\0\u0001f.txt\0octet\0blksize\0512\0");
+			for (int attempt = 0; attempt < 2; attempt++) {
+				// The first option ack is taken as lost: the client sends its request again.
+				await client.SendAsync(rrq, rrq.Length, to);
+				Task<UdpReceiveResult> reply = client.ReceiveAsync();
+				Assert.Same(reply, await Task.WhenAny(reply, Task.Delay(5000)));
+				Assert.Equal(6, (await reply).Buffer[1]);
+			}
+			await client.SendAsync(new byte[] { 0, 4, 0, 0 }, 4, to);
+			Task<UdpReceiveResult> data = client.ReceiveAsync();
+			Assert.Same(data, await Task.WhenAny(data, Task.Delay(5000)));
+			Assert.Equal(new byte[] { 0, 3, 0, 1, (byte)'h', (byte)'i' }, (await data).Buffer);
+			await client.SendAsync(new byte[] { 0, 4, 0, 1 }, 4, to);
+		}
+	}
 }
