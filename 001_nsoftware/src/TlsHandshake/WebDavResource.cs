@@ -828,6 +828,7 @@ await base.RespondToChallengeAsync(2).ConfigureAwait(false);
 finally {
 SetVerb("");
 }
+lockToken = "";
 }
 
 /// <summary>
