@@ -689,11 +689,10 @@ namespace TlsHandshake {
 			name = node._Zob ();
 			XmlNode parent = node._nXG ();
 			// Children of image and textinput get a prefixed name so they match the channel's
-			// "image/..." and "textInput/..." paths. The image check ignores case; the textinput
-			// check is exact.
+			// "image/..." and "textInput/..." paths. Both checks ignore case.
 			if ( parent != null && parent._Zob ().ToLower(CultureInfo.InvariantCulture).Equals("image") )
 				name = "image/" + name;
-			else if ( parent != null && parent._Zob ().Equals ("textinput") )
+			else if ( parent != null && parent._Zob ().ToLower(CultureInfo.InvariantCulture).Equals ("textinput") )
 				name = "textInput/" + name;
 			attributes = node._lsA;
 			XmlNode source = node;
