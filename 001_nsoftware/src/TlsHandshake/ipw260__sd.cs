@@ -521,10 +521,12 @@ namespace TlsHandshake {
 
 				// A wrong tag throws the same code 2001 and message as a wrong tag length. The
 				// decrypted bytes are returned only after every tag byte matches.
+				int diff = 0;
 				for(int i = 0; i < tag.Length; i++) {
-					if(temp[i] != tag[i]) {
-						throw new MailException(2001, msg);
-					}
+					diff |= temp[i] ^ tag[i];
+				}
+				if(diff != 0) {
+					throw new MailException(2001, msg);
 				}
 
 				return rgbOut;
