@@ -689,8 +689,8 @@ namespace ipw240P {
 					EntryProperty property = new EntryProperty();
 					property.SetName(path + child.b());
 					property.SetTypeName(GetAttributeValue(child, "type"));
-					property.SetNull(Myg.k(GetAttributeValue(child, "null"), "true"));
 					property.SetValue(child.k());
+					property.SetNull(Myg.k(GetAttributeValue(child, "null"), "true"));
 					property.SetAttributes(GetAttributes(child));
 					property.SetXPath(pathPrefix + xpathBase + path + child.b());
 					properties.Add(property);
