@@ -535,6 +535,7 @@ namespace ipw240p {
       if (z == null && I(GetLocalFile()) == 0) throw new dqJ(508, "Must provide either a file or data to encrypt/decrypt.");
 
       dCh inStream, outStream;
+      dCJ memStream = null;
       bool disposeInStream = true;
       bool disposeOutStream = true;
       if (y) {
@@ -575,7 +576,7 @@ namespace ipw240p {
             throw new dqJ(306, "An I/O exception has occurred: " + dqJ.l(exc));
           }
         } else {
-          outStream = new dCJ();
+          outStream = memStream = new dCJ();
         }
         if (IsCompressed()) outStream = new Jrw(outStream, compressionMethod - 1);
       }
@@ -605,10 +606,10 @@ namespace ipw240p {
             inStream = null;
           }
           if (disposeOutStream && outStream != null) {
-            if (outStream is dCJ && !y && I(GetLocalFile()) == 0) {
-              z.w(((dCJ)outStream).A());
-            }
             outStream.KG();
+            if (memStream != null && !y && I(GetLocalFile()) == 0) {
+              z.w(memStream.A());
+            }
             outStream = null;
           }
         }
