@@ -815,6 +815,7 @@ namespace ipw240p {
                index = 1;
             // 1. go to 'FIELD BODY' to get the Read Messages, here new filter will apply
             position = ReadStart();
+            SetReadState(0);
             int found = 0;
             int matches = 0;
             // Step Filter
