@@ -337,27 +337,27 @@ namespace ipw240P
 			long bits = value; // unsigned
 			// Seven bits are written per byte, lowest group first, with 0x80 on every byte but the
 			// last. Example: 300 is written as AC 02.
-			if (value < 0x80L)
+			if ((ulong)value < 0x80UL)
 				buffer.F((byte)(bits));
-			else if (value < 0x4000L)
+			else if ((ulong)value < 0x4000UL)
 			{
 				buffer.F((byte)((bits & 0x7FL) | 0x80L));
 				buffer.F((byte)(bits >> 7));
 			}
-			else if (value < 0x200000L)
+			else if ((ulong)value < 0x200000UL)
 			{
 				buffer.F((byte)((bits & 0x7FL) | 0x80L));
 				buffer.F((byte)(((bits >> 7) & 0x7FL) | 0x80L));
 				buffer.F((byte)(bits >> 14));
 			}
-			else if (value < 268435456L)
+			else if ((ulong)value < 268435456UL)
 			{
 				buffer.F((byte)((bits & 0x7FL) | 0x80L));
 				buffer.F((byte)(((bits >> 7) & 0x7FL) | 0x80L));
 				buffer.F((byte)(((bits >> 14) & 0x7FL) | 0x80L));
 				buffer.F((byte)(bits >> 21));
 			}
-			else if (value < 34359738368L)
+			else if ((ulong)value < 34359738368UL)
 			{
 				buffer.F((byte)((bits & 0x7FL) | 0x80L));
 				buffer.F((byte)(((bits >> 7) & 0x7FL) | 0x80L));
@@ -365,7 +365,7 @@ namespace ipw240P
 				buffer.F((byte)(((bits >> 21) & 0x7FL) | 0x80L));
 				buffer.F((byte)(bits >> 28));
 			}
-			else if (value < 4398046511104L)
+			else if ((ulong)value < 4398046511104UL)
 			{
 				buffer.F((byte)((bits & 0x7FL) | 0x80L));
 				buffer.F((byte)(((bits >> 7) & 0x7FL) | 0x80L));
@@ -374,7 +374,7 @@ namespace ipw240P
 				buffer.F((byte)(((bits >> 28) & 0x7FL) | 0x80L));
 				buffer.F((byte)(bits >> 35));
 			}
-			else if (value < 562949953421312L)
+			else if ((ulong)value < 562949953421312UL)
 			{
 				buffer.F((byte)((bits & 0x7FL) | 0x80L));
 				buffer.F((byte)(((bits >> 7) & 0x7FL) | 0x80L));
@@ -384,7 +384,7 @@ namespace ipw240P
 				buffer.F((byte)(((bits >> 35) & 0x7FL) | 0x80L));
 				buffer.F((byte)(bits >> 42));
 			}
-			else if (value < 72057594037927936L)
+			else if ((ulong)value < 72057594037927936UL)
 			{
 				buffer.F((byte)((bits & 0x7FL) | 0x80L));
 				buffer.F((byte)(((bits >> 7) & 0x7FL) | 0x80L));
@@ -395,7 +395,7 @@ namespace ipw240P
 				buffer.F((byte)(((bits >> 42) & 0x7FL) | 0x80L));
 				buffer.F((byte)(bits >> 49));
 			}
-			else if (value < long.MinValue)
+			else if ((ulong)value < 0x8000000000000000UL)
 			{
 				buffer.F((byte)((bits & 0x7FL) | 0x80L));
 				buffer.F((byte)(((bits >> 7) & 0x7FL) | 0x80L));
