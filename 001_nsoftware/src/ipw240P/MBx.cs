@@ -770,6 +770,7 @@ namespace ipw240P
 				if (occurrence < 0)
 					occurrence = 1;
 				position = CurrentReadStart();
+				SetReadFlag(0);
 				int end = CurrentReadEnd();
 				int current = 0;
 				int found = 0; // The count of traveled fields
