@@ -458,6 +458,10 @@ namespace ipw240p
 
     }
     private void closeConnection(bool local, Jso closeFrame) {
+      if (!local && !this.H() && state == 5) {
+        return;
+      }
+
       try {
         // The sender thread is stopped first, so it cannot send anything after the close frame.
         stopSender();
