@@ -336,8 +336,7 @@ namespace ipw240P
 					while (k < length && tempBuffer[k] != 10 && tempBuffer[k] != 13 && tempBuffer[k] != 0) 
 						k++;
 
-					// Empty lines and text with no terminator yet are not delivered. A leading
-					// terminator stops the scan until more data arrives.
+					// Empty lines are skipped and text with no terminator yet is not delivered.
 					if (k < length && (k-i) > 0)
 					{
 						this.mControl.Bv(euT.V(tempBuffer,i,k-i), remoteHost,remotePort);
@@ -348,6 +347,10 @@ namespace ipw240P
 						if (tempBuffer[k] != 13 && k + 1 < length && tempBuffer[k + 1] == 10) 
 							k++;
 
+						i = k + 1;
+					}
+					else if (k < length)
+					{
 						i = k + 1;
 					}
 					else
