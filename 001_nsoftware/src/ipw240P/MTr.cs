@@ -470,7 +470,7 @@ namespace ipw240P
 				}
 				hasher.Y(euP.xtg, true);
 			}
-			catch(System.Exception){}
+			catch(System.Exception){ throw; }
 		}
 		protected internal bool OI()
 		{
