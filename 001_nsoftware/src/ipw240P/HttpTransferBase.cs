@@ -398,7 +398,7 @@ namespace ipw240p {
         }
         hasher.t(dof.l, true);
       }
-      catch (Exception) {}
+      catch (Exception) { throw; }
     }
 
     protected internal bool IsEncrypted() {
