@@ -373,7 +373,7 @@ namespace ipw240P
             string strTmpParent = dn;
             try
             {
-                Search("(&(objectClass=user)(distinguishedName=CN=" + userName + "," + dn + "))");
+                Search("(&(objectClass=user)(distinguishedName=CN=" + EscapeFilterValue(userName) + "," + dn + "))");
                 doAction(ActionSearch);
 
                 eaa groupDNs = new eaa();
@@ -424,6 +424,25 @@ namespace ipw240P
                 // dn is restored so the caller's base DN survives the temporary per-group bases.
                 dn = strTmpParent;
             }
+        }
+
+        private static string EscapeFilterValue(string value)
+        {
+            if (value == null) return "";
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            foreach (char ch in value)
+            {
+                switch (ch)
+                {
+                    case '\\': sb.Append("\\5c"); break;
+                    case '*': sb.Append("\\2a"); break;
+                    case '(': sb.Append("\\28"); break;
+                    case ')': sb.Append("\\29"); break;
+                    case '\0': sb.Append("\\00"); break;
+                    default: sb.Append(ch); break;
+                }
+            }
+            return sb.ToString();
         }
 
         public void ListUserGroups(string userName)
