@@ -910,7 +910,7 @@ namespace ipw240p {
 
          // A leading "/json" root, matched without regard to case, is dropped so the payload does
          // not gain an extra wrapping key. For example, "/json/a/b" becomes "/a/b".
-         if (name.ToLower(System.Globalization.CultureInfo.InvariantCulture).StartsWith("/json", System.StringComparison.Ordinal)) name = dqp.qL(name, 5);
+         if (name.ToLower(System.Globalization.CultureInfo.InvariantCulture).StartsWith("/json", System.StringComparison.Ordinal) && (name.Length == 5 || name[5] == '/')) name = dqp.qL(name, 5);
          string[] parts = dqp.qK(name, "/");
          int level = 0;
          for (; level < path.Count && level < parts.Length; level++) {
