@@ -161,7 +161,7 @@ namespace ipw240P
 			}
 			// A leading "/json" root marker, matched in any case, is removed before splitting. The
 			// path is then split on "/" and compared with the elements currently open.
-			if (path.ToLower(CultureInfo.InvariantCulture).StartsWith("/json", StringComparison.Ordinal)) path = dxa.sa(path, 5);
+			if (path.ToLower(CultureInfo.InvariantCulture).StartsWith("/json", StringComparison.Ordinal) && (path.Length == 5 || path[5] == '/')) path = dxa.sa(path, 5);
 			string[] parts = dxa.sQ(path, "/");
 			int common = 0;
 			for (; common < openPath.Count && common < parts.Length; common++) {
