@@ -503,6 +503,8 @@ namespace ipw240P
 					}
 					if (!(this.X()))
 					{
+						await this.StopSender();
+						await base.f(false);
 						throw new dxQ(201, "Connection timeout");
 					}
 					this.e("Connected to the remote server successfully");
@@ -2096,7 +2098,19 @@ namespace ipw240P
 		}
 		private async Task RunSender()
 		{
-			await this.SenderLoop();
+			try
+			{
+				await this.SenderLoop();
+			}
+			catch (Exception ex)
+			{
+				this.P(dxQ.X(ex), "Sender loop failed: " + dxQ.g(ex));
+			}
+			finally
+			{
+				this.senderThread = null;
+				this.senderRunning = false;
+			}
 		}
 #region EventMembers
 		#pragma warning disable 1998
