@@ -227,7 +227,7 @@ namespace ipw240P {
             continue;
           } else if (annotated != null && name.Equals(annotated)) {
             type = annotatedType;
-            if (type.StartsWith("#", StringComparison.Ordinal)) type = dxa.sa(type, 1);
+            if (type != null && type.StartsWith("#", StringComparison.Ordinal)) type = dxa.sa(type, 1);
             annotated = null;
             annotatedType = null;
           } else {
@@ -494,7 +494,6 @@ namespace ipw240P {
 
       await writer.g(atomPrefix + "content", AtomNamespace);
       await writer.e("type", AtomNamespace, "application/xml");
-      await writer.q();
       await writer.g(metadataPrefix + "properties", metadataNs);
       q();
       if (properties.Count > 0) {
