@@ -357,7 +357,11 @@ namespace ipw240P
 					}
 					int chunk = Math.Min(needed - available, pending);
 					byte[] bytes = new byte[chunk];
-					await source.BB(bytes, 0, bytes.Length);
+					chunk = await source.BB(bytes, 0, bytes.Length);
+					if (chunk <= 0)
+					{
+						return false;
+					}
 					System.Array.Copy(bytes, 0, this.tagBuffer, available, chunk);
 					available += chunk;
 				}
@@ -409,7 +413,11 @@ namespace ipw240P
 					}
 					int chunk = Math.Min(needed - available, pending);
 					byte[] bytes = new byte[chunk];
-					source.a(bytes, 0, bytes.Length);
+					chunk = source.a(bytes, 0, bytes.Length);
+					if (chunk <= 0)
+					{
+						return false;
+					}
 					System.Array.Copy(bytes, 0, this.tagBuffer, available, chunk);
 					available += chunk;
 				}
