@@ -20,6 +20,7 @@ internal sealed class daJ : Bu {
   private bool closeStreamAfterTransfer = true;
   private Thread senderThread = null;
   private bool ignoreClientTimeout = false;
+  private SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
   
   public daJ(object owner, object control)
       : base(owner, control) {
@@ -502,25 +503,41 @@ private async Task ProcessPacket(byte[] dgramPacket, string srcIP, int srcPort)
 
 private async Task SendError(string srcIP, int srcPort, int errCode, string msg)
 {
-    outBuffer.yG();
-    outBuffer.q(5);
-    outBuffer.q(errCode);
-    WriteString(outBuffer, msg);
-    I(srcIP);
-    tm(srcPort);
-    await jO(outBuffer.m());
-    LogPacket(ConnectionSignature(srcIP, srcPort), true, "[ERROR]", outBuffer.m());
+    await sendLock.WaitAsync();
+    try
+    {
+        outBuffer.yG();
+        outBuffer.q(5);
+        outBuffer.q(errCode);
+        WriteString(outBuffer, msg);
+        I(srcIP);
+        tm(srcPort);
+        await jO(outBuffer.m());
+        LogPacket(ConnectionSignature(srcIP, srcPort), true, "[ERROR]", outBuffer.m());
+    }
+    finally
+    {
+        sendLock.Release();
+    }
 }
 
 private async Task SendAck(string srcIP, int srcPort, int blkNum)
 {
-    outBuffer.yG();
-    outBuffer.q(4);
-    outBuffer.q(blkNum);
-    I(srcIP);
-    tm(srcPort);
-    await jO(outBuffer.m());
-    LogPacket(ConnectionSignature(srcIP, srcPort), true, "[ACK]<" + blkNum + ">", outBuffer.m());
+    await sendLock.WaitAsync();
+    try
+    {
+        outBuffer.yG();
+        outBuffer.q(4);
+        outBuffer.q(blkNum);
+        I(srcIP);
+        tm(srcPort);
+        await jO(outBuffer.m());
+        LogPacket(ConnectionSignature(srcIP, srcPort), true, "[ACK]<" + blkNum + ">", outBuffer.m());
+    }
+    finally
+    {
+        sendLock.Release();
+    }
 }
 
 private async Task SendNextData(duz conn, bool resend)
@@ -572,28 +589,44 @@ private async Task SendNextData(duz conn, bool resend)
 
 private async Task SendOack(duz conn, string srcIP, int srcPort, dSJ vList)
 {
-    outBuffer.yG();
-    outBuffer.q(6);
-    for (int i = 0; i < vList.Count; i++)
+    await sendLock.WaitAsync();
+    try
     {
-        WriteString(outBuffer, (string)vList[i]);
+        outBuffer.yG();
+        outBuffer.q(6);
+        for (int i = 0; i < vList.Count; i++)
+        {
+            WriteString(outBuffer, (string)vList[i]);
+        }
+        I(srcIP);
+        tm(srcPort);
+        await jO(outBuffer.m());
+        LogPacket(ConnectionSignature(srcIP, srcPort), true, "[OACK]", outBuffer.m());
     }
-    I(srcIP);
-    tm(srcPort);
-    await jO(outBuffer.m());
-    LogPacket(ConnectionSignature(srcIP, srcPort), true, "[OACK]", outBuffer.m());
+    finally
+    {
+        sendLock.Release();
+    }
 }
 
 private async Task SendData(string srcIP, int srcPort, int blkNum, byte[] data)
 {
-    outBuffer.yG();
-    outBuffer.q(3);
-    outBuffer.q(blkNum);
-    outBuffer.k(data);
-    I(srcIP);
-    tm(srcPort);
-    await jO(outBuffer.m());
-    LogPacket(ConnectionSignature(srcIP, srcPort), true, "[DATA]<" + blkNum + ">", outBuffer.m());
+    await sendLock.WaitAsync();
+    try
+    {
+        outBuffer.yG();
+        outBuffer.q(3);
+        outBuffer.q(blkNum);
+        outBuffer.k(data);
+        I(srcIP);
+        tm(srcPort);
+        await jO(outBuffer.m());
+        LogPacket(ConnectionSignature(srcIP, srcPort), true, "[DATA]<" + blkNum + ">", outBuffer.m());
+    }
+    finally
+    {
+        sendLock.Release();
+    }
 }
 
 private string ReadString(TB buf)
