@@ -906,14 +906,20 @@ namespace ipw240P
                     // exclusion pattern in mrv.
                     if (X(name, filter, false) && !X(name, mrv, false))
                     {
-                        ndf.Cx((int)entryLength);
+                        long toSkip = entryLength;
+                        while (toSkip > 0)
+                        {
+                            int step = (int)Math.Min(toSkip, (long)int.MaxValue);
+                            ndf.Cx(step);
+                            toSkip -= step;
+                        }
                         continue;
                     }
 
-                    int remaining = (int)entryLength;
+                    long remaining = entryLength;
                     while (remaining > 0 && !mtn)
                     {
-                        int count = remaining < 1024 ? remaining : 1024;
+                        int count = remaining < 1024 ? (int)remaining : 1024;
                         await ndf.J(buffer, 0, count);
 
                         await output.Bj(buffer, 0, count);
@@ -1009,7 +1015,7 @@ namespace ipw240P
                     // Scans backwards from the end for the last nonzero byte, skipping the zero
                     // blocks that end the archive. The new entry overwrites them.
                     long position = ndf.X();
-                    while (position-- >= 0)
+                    while (--position >= 0)
                     {
                         ndf.CH(position);
                         if (ndf.k() != 0) break;
@@ -1018,7 +1024,7 @@ namespace ipw240P
                     // Rounds up to the block after the last nonzero byte. For example, a last
                     // nonzero byte at 1535 gives 1536, and 2000 gives 2048. CG then cuts the file
                     // at that point.
-                    position = (position / 512 + 1) * 512;
+                    position = (position + 512) / 512 * 512;
 
                     ndf.CG(position);
                     ndf.CH(position);
