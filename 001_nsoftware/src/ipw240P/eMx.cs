@@ -96,7 +96,7 @@ namespace ipw240P {
         }
         
         internal void s(int value) {
-            maxHops = value < 0 ? 0 : value;
+            maxHops = value < 0 ? 0 : (value > 255 ? 255 : value);
         }
         
         internal int R() {
@@ -292,7 +292,10 @@ namespace ipw240P {
                     }
                     F(hopIndex + 1, 0, hop.X());
             }	// if
-            resolvedCount++;
+            lock (xtx) {
+                resolvedCount++;
+                euI.aj(xtx);
+            }
         }
         
         public override void jI(int icmpType, int code, byte[] data, bool flag, string address, long elapsed) {
