@@ -755,7 +755,7 @@ namespace ipw240P
 
 		public void xW(byte[] data)
 		{
-			eaJ.F(data, 0, buffer, position, data.Length);
+			eaJ.F(data, 0, buffer, length, data.Length);
 
 			length += data.Length;
 		}
