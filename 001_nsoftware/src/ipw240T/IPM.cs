@@ -51,14 +51,7 @@ namespace ipw240T
 			}
 
 			Iob output = new Iob();
-			if (b64 == null)
-			{
-				b64 = new IPo(output, level, tmp.Length);
-			}
-			else
-			{
-				b64.C();
-			}
+			b64 = new IPo(output, level, tmp.Length);
 			b64.d();
 			await b64.h(tmp, 0, tmp.Length);
 			byte[] compressed = output.g();
