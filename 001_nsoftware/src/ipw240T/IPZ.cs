@@ -527,7 +527,7 @@ namespace ipw240T {
 					if (fileEncryptionAlgorithm == 0)
 					{
 						if (!useFileModifiedByte)
-							entry.SetCrc(ComputeCrc(path, stream));
+							entry.SetCrc(stream != null || readFromDisk ? ComputeCrc(path, stream) : 0L);
 						else
 							entry.SetUseModifiedByte(true);
 					}
@@ -690,7 +690,7 @@ namespace ipw240T {
 				if (fileEncryptionAlgorithm == 0)
 				{
 					if (!useFileModifiedByte)
-						entry.SetCrc(await ComputeCrcAsync(path, stream));
+						entry.SetCrc(stream != null || readFromDisk ? await ComputeCrcAsync(path, stream) : 0L);
 					else
 						entry.SetUseModifiedByte(true);
 				}
@@ -1039,9 +1039,9 @@ namespace ipw240T {
 						{
 							((ZipAppender)reader).SetZip64(true);
 						}
-						// ZIP64 is used once twice the file count exceeds 65,534, that is from
-						// 32,768 listed files.
-						if (files.Count + files.Count > 65534)
+						// ZIP64 is used once the existing entries plus the new ones exceed
+						// 65,534.
+						if (reader.EntryCount + addCount > 65534)
 						{
 							((ZipAppender)reader).SetZip64(true);
 						}
