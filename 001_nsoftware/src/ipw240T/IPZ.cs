@@ -1197,6 +1197,10 @@ namespace ipw240T {
 			{
 				HandleException(ex);
 			}
+			finally
+			{
+				if (state != 1) state = 0;
+			}
 		}
 
 		public Compressor CreateCompressor()
