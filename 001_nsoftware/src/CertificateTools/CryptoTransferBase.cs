@@ -1080,6 +1080,7 @@ namespace CertificateTools
 
 			ByteStream input = null;
 			ByteStream output = null;
+			ResettableStream memoryOutput = null;
 			bool closeInput = true;
 			bool closeOutput = true;
 
@@ -1144,7 +1145,7 @@ namespace CertificateTools
 				}
 				else
 				{
-					output = new ResettableStream();
+					output = memoryOutput = new ResettableStream();
 				}
 
 				if (IsCompressionEnabled())
@@ -1192,13 +1193,13 @@ namespace CertificateTools
 
 					if (closeOutput && output != null)
 					{
-						if ((output is ResettableStream) && !encrypt && _wIA(GetLocalFileName()) == 0)
-						{
-							data._Osi(((ResettableStream)output).CopyBytes());
-						}
-
 						output.Close();
 						output = null;
+
+						if (memoryOutput != null && !encrypt && _wIA(GetLocalFileName()) == 0)
+						{
+							data._Osi(memoryOutput.CopyBytes());
+						}
 					}
 				}
 				catch (IOException)
