@@ -886,6 +886,7 @@ namespace CertificateTools
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 
