@@ -72,6 +72,7 @@ internal partial class PcapCapture {
 			}
 			IntPtr errorBuffer = IntPtr.Zero;
 			captureHandle = PcapOpen(((InterfaceEntry)devices._yyC(timeout)).Name, 0x10000, OpenFlagPromiscuous, 1000, IntPtr.Zero, ref errorBuffer);
+			if (captureHandle == IntPtr.Zero) throw new NativeException(GatewayMacError, "Open device failed.");
 			Thread loop = new Thread(RunCaptureLoop);
 			loop.IsBackground = true;
 			loop.Start();
