@@ -9,6 +9,7 @@ namespace CertificateTools {
 // list. WinPcap and the IP helper are Windows-only; PcapLiveDevice reaches this only with UseWinPcap on Windows.
 internal partial class PcapCapture {
 	private const int PcapIfLoopback = 1;
+	private Thread captureThread;
 
 	// pcap_if_t.
 	[StructLayout(LayoutKind.Sequential)]
@@ -73,12 +74,13 @@ internal partial class PcapCapture {
 			IntPtr errorBuffer = IntPtr.Zero;
 			captureHandle = PcapOpen(((InterfaceEntry)devices._yyC(timeout)).Name, 0x10000, OpenFlagPromiscuous, 1000, IntPtr.Zero, ref errorBuffer);
 			if (captureHandle == IntPtr.Zero) throw new NativeException(GatewayMacError, "Open device failed.");
-			Thread loop = new Thread(RunCaptureLoop);
+			Thread loop = captureThread = new Thread(RunCaptureLoop);
 			loop.IsBackground = true;
 			loop.Start();
 		}
 		if (!enable && captureHandle != IntPtr.Zero) {
 			PcapBreakLoop(captureHandle);
+			if (captureThread != null && captureThread != Thread.CurrentThread) captureThread.Join();
 			PcapClose(captureHandle);
 			captureHandle = IntPtr.Zero;
 		}
