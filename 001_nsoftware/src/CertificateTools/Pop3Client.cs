@@ -538,6 +538,9 @@ namespace CertificateTools {
                 // Line endings are removed from the response because ExecuteCommand terminates the
                 // line itself.
                 this.ExecuteCommand(temp7.Replace(lineEnding, ""));
+                if (this.lastReply.StartsWith("+ ", StringComparison.Ordinal)) {
+                  this.ExecuteCommand("");
+                }
                 break;
               case AuthGssApi:
                 string spnToUse = this.GetServicePrincipalName();
