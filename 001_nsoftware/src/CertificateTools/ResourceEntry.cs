@@ -730,8 +730,8 @@ internal class ResourceEntry : AtomEntry
 
   /// <summary>
   /// Leaf elements become properties, and elements with children are recursed into, e.g. Address
-  /// containing City gives Address/City. SetValue runs after SetIsNull and overrides it, so an
-  /// empty element counts as null even without m:null="true".
+  /// containing City gives Address/City. SetIsNull runs after SetValue, so only m:null="true" marks
+  /// a property null and an empty element stays an empty string.
   /// </summary>
   private void ReadPropertiesFromElement(ElementNode parent, string parentPath, string sourcePath)
   {
@@ -748,8 +748,8 @@ internal class ResourceEntry : AtomEntry
         EntryProperty property = new EntryProperty();
         property.SetName(parentPath + node.GetBaseUri());
         property.SetTypeName(GetAttribute(node, "type"));
-        property.SetIsNull(ODataServiceClient.EqualsIgnoreCase(GetAttribute(node, "null"), "true"));
         property.SetValue(node.GetText());
+        property.SetIsNull(ODataServiceClient.EqualsIgnoreCase(GetAttribute(node, "null"), "true"));
         property.SetRawValue(GetAttributesText(node));
         property.SetSourcePath(_sourcePathPrefix + sourcePath + parentPath + node.GetBaseUri());
         _properties.Add(property);
