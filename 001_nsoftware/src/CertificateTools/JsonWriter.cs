@@ -159,7 +159,7 @@ internal class JsonWriter : CloneableBase
     if(ODataServiceClient.IsNullOrEmpty(name)) {
       throw new NativeException(906, "Name cannot be empty.");
     }
-    if(name.ToLower(CultureInfo.InvariantCulture).StartsWith("/json", StringComparison.Ordinal)) {
+    if(name.ToLower(CultureInfo.InvariantCulture).StartsWith("/json", StringComparison.Ordinal) && (name.Length == 5 || name[5] == '/')) {
       name = StringUtil.SubstringFrom(name, 5);
     }
     string[] parts = StringUtil.Split(name, "/");
