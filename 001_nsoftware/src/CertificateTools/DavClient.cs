@@ -907,8 +907,12 @@ const int ValueFirst = 1;
         @as.AppendString("</" + by + PropFindElement + ">");
         o = @as.ToText();
       }
-      SendXmlRequest(e, "PROPFIND", o);
-      IsListingResources = false;
+      try {
+        SendXmlRequest(e, "PROPFIND", o);
+      }
+      finally {
+        IsListingResources = false;
+      }
     }
 
     /// <summary>
