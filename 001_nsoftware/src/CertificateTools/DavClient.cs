@@ -775,6 +775,7 @@ const int ValueFirst = 1;
       finally {
         SetRequestMethod("");
       }
+      lockToken = "";
     }
 
     public void MakeCollection(string e) {
