@@ -2271,8 +2271,12 @@ namespace CertificateTools {
         GetRemoteHost(), "");
       // GetNtlmLog reads the authenticator that BuildAuthToken has just created.
       Log(LogLevelVerbose, GetNtlmLog(), "Info");
-      string request = "CONNECT " + remoteHost + ":" + remotePort + " " + firewallHttpVersion + Crlf +
-        (!StringUtil.EqualsIgnoreCase(firewallHttpVersion, "HTTP/1.0") ? "Host: " + remoteHost + ":" + remotePort + Crlf : "") +
+      string host = remoteHost;
+      if (ThreadWaiter.IsIPv6Literal(remoteHost)) {
+        host = "[" + host + "]";
+      }
+      string request = "CONNECT " + host + ":" + remotePort + " " + firewallHttpVersion + Crlf +
+        (!StringUtil.EqualsIgnoreCase(firewallHttpVersion, "HTTP/1.0") ? "Host: " + host + ":" + remotePort + Crlf : "") +
         "Proxy-Authorization: " + GetAuthScheme() + " " + token + Crlf + "Proxy-Connection: Keep-Alive\r\n" + BuildUserAgentHeader() + Crlf;
       WriteRawData(StringUtil.StringToBytes(request));
       if (firewallData.Length != 0) WriteRawData(firewallData);
@@ -2556,9 +2560,13 @@ namespace CertificateTools {
         }
         string token = BuildAuthToken(GetAuthScheme(), Firewall.GetUser(), Firewall.GetPassword(),
           GetRemoteHost(), firewallBuffer.ReadText());
-        string request = "CONNECT " + GetRemoteHost() + ":" + GetRemotePort() + " " + firewallHttpVersion + Crlf +
+        string host = GetRemoteHost();
+        if (ThreadWaiter.IsIPv6Literal(host)) {
+          host = "[" + host + "]";
+        }
+        string request = "CONNECT " + host + ":" + GetRemotePort() + " " + firewallHttpVersion + Crlf +
 (!StringUtil.EqualsIgnoreCase(firewallHttpVersion, "HTTP/1.0")
-  ? "Host: " + GetRemoteHost() + ":" + GetRemotePort() + Crlf
+  ? "Host: " + host + ":" + GetRemotePort() + Crlf
   : "") +
 "Proxy-Authorization: " + GetAuthScheme() + " " + token + Crlf +
 "Proxy-Connection: Keep-Alive\r\n" + BuildUserAgentHeader() + Crlf;
