@@ -378,7 +378,7 @@ namespace CertificateTools {
                 if (GetRetryCount() != 0 && packetId != pingId) {  //ignore pings that did not originate from this component                          
                     return;
                 }
-                elapsed = data.Length >= 8 ? StringUtil._UeD(data, 4) : 0;
+                elapsed = dataCharValue < 0 && data.Length >= 8 ? StringUtil._UeD(data, 4) : 0;
                 opStatus = "OK";
                 break;
                 
