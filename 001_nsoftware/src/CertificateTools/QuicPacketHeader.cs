@@ -372,7 +372,7 @@ namespace CertificateTools {
 			// Moves up one window only while the result stays below 2^62.
 			if (candidate <= expected - hwin && candidate < (4611686018427387904L - win))
 				return candidate + win;
-			if (candidate > expected + hwin)
+			if (candidate > expected + hwin && candidate >= win)
 				return candidate - win;
 			return candidate;
 		}
