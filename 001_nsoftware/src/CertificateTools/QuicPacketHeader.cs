@@ -1203,7 +1203,7 @@ namespace CertificateTools {
 		}
 		public int GetRttVariation() {
 			// 166 is half of InitialRtt, truncated, and is used until a variation is measured.
-			if (rttVariation == 0)
+			if (smoothedRtt == 0)
 				return 166;
 			return rttVariation;
 		}
