@@ -1368,12 +1368,12 @@ namespace CertificateTools
             if(GetImageTitle().Length == 0 ||GetImageUrl().Length == 0||GetImageLink().Length == 0)
                 return;
 
-            pData.AppendString("<image>\r\n<title>" + GetImageTitle() + "</title>\r\n");
-            pData.AppendString("<url>" + GetImageUrl() + "</url>\r\n");
-            pData.AppendString("<link>" + GetImageLink() + "</link>\r\n");
+            pData.AppendString("<image>\r\n<title>" + EscapeText(GetImageTitle()) + "</title>\r\n");
+            pData.AppendString("<url>" + EscapeText(GetImageUrl()) + "</url>\r\n");
+            pData.AppendString("<link>" + EscapeText(GetImageLink()) + "</link>\r\n");
 
             if (GetImageDescription().Length > 0)
-                pData.AppendString("<description>" + GetImageDescription() + "</description>\r\n");
+                pData.AppendString("<description>" + EscapeText(GetImageDescription()) + "</description>\r\n");
             if (GetImageHeight().Length > 0)
                 pData.AppendString("<height>" + GetImageHeight() + "</height>\r\n");
             if (GetImageWidth().Length > 0)
@@ -1389,10 +1389,16 @@ namespace CertificateTools
             if (GetTextInputDescription().Length == 0 || GetTextInputLink().Length == 0 || GetTextInputName().Length == 0 || GetTextInputTitle().Length == 0)
                 return;
 
-            pData.AppendString("<textinput>\r\n<description>" + GetTextInputDescription() + "</description>\r\n");
-            pData.AppendString("<link>" + GetTextInputLink() + "</link>\r\n");
-            pData.AppendString("<name>" + GetTextInputName() + "</name>\r\n");
-            pData.AppendString("<title>" + GetTextInputTitle() + "</title>\r\n</textinput>\r\n");
+            pData.AppendString("<textinput>\r\n<description>" + EscapeText(GetTextInputDescription()) + "</description>\r\n");
+            pData.AppendString("<link>" + EscapeText(GetTextInputLink()) + "</link>\r\n");
+            pData.AppendString("<name>" + EscapeText(GetTextInputName()) + "</name>\r\n");
+            pData.AppendString("<title>" + EscapeText(GetTextInputTitle()) + "</title>\r\n</textinput>\r\n");
+        }
+
+        // Same rule as element text (FeedElement.WriteContent): escaped at level 0, raw at any other.
+        private string EscapeText(string value)
+        {
+            return IndentLevel == 0 ? value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") : value;
         }
         #endregion
 
