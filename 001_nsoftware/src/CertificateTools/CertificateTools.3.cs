@@ -339,14 +339,13 @@ internal class FeedElement : ObjectList
   {
 		name = node.GetName();
 		ElementNode parent = node.GetParent();
-		// Children of image and textinput get a path prefix. The image match ignores case, but
-		// textinput must be lowercase. Elements with these prefixes are never written by
-		// WriteStart, WriteContent or WriteEnd.
+		// Children of image and textinput get a path prefix; both matches ignore case. Elements
+		// with these prefixes are never written by WriteStart, WriteContent or WriteEnd.
 		if (parent != null && (parent.GetName().ToLower(System.Globalization.CultureInfo.InvariantCulture)).Equals("image"))
     {
 			name = "image/" + name;
 		}
-    else if (parent != null && (parent.GetName()).Equals("textinput"))
+    else if (parent != null && (parent.GetName().ToLower(System.Globalization.CultureInfo.InvariantCulture)).Equals("textinput"))
     {
 			name = "textInput/" + name;
 		}
