@@ -1262,7 +1262,7 @@ internal partial class SmppClient : TcpClientControl{
 		int pendingBits =0;
 		for(int i = 0; i < septets.Length; i++){
 			byte septet = septets[i];
-			int remainingBits = availableBits - usedBits;
+			int remainingBits = availableBits - usedBits - pendingBits;
 			if(septet == 0x1b){
 				if(remainingBits <14){
 					break;
