@@ -254,7 +254,7 @@ namespace CertificateTools
 				{
 					// With pass-through on, the rest of the chunk goes out raw and the decoder
 					// state is left as it was.
-					pendingData.AppendRange(_ADataArray, i, (_ADataArray.Length - i));
+					pendingData.AppendRange(_ADataArray, i, _ADataArray.Length);
 					FlushData();
 					return;
 				}
