@@ -369,7 +369,10 @@ namespace CertificateTools
 					
 				}
 			}
-			FlushData();
+			if(state != StateSubOption && state != StateSubOptionIac)
+			{
+				FlushData();
+			}
 		}
 
 		public virtual void OnCommand(int _ACmd)
