@@ -310,14 +310,14 @@ namespace CertificateTools {
 			string format = "";
 			// Date
 			if (version == 1) // RFC-5424
-				format = "yyyy-MM-ddTHH:mm:ss.fffZ";
+				format = useLocalTime ? "yyyy-MM-ddTHH:mm:ss.fff-XX:xx" : "yyyy-MM-ddTHH:mm:ss.fffZ";
 			else if ((useLocalTime ? now : now.ToUtc()).GetDay() < 10)
 				format = "MMM  d HH:mm:ss";
 			else
 				format = "MMM dd HH:mm:ss";
 			string timestamp = "";
 			if (useLocalTime)
-				timestamp = now.Format(format);
+				timestamp = now.FormatZoned(format);
 			else
 				timestamp = now.FormatUtc(format);
 			// Hostname
