@@ -48,7 +48,7 @@ namespace CertificateTools
             // the login is a bare login, so we need to find out if from is a bare login or an email address
             int i_FromAtSymbol = sFrom.IndexOf("@", StringComparison.Ordinal);
 
-            if (i_FromAtSymbol > 0)
+            if (i_FromAtSymbol >= 0)
             {
                sFrom = StringUtil.SubstringFrom(sFrom, i_FromAtSymbol);
             }
