@@ -237,8 +237,14 @@ namespace CertificateTools
 							string connectionId = MakeConnectionId(host, port);
 							if (connections.ContainsKey(connectionId))
 							{
-								LogInfo(connectionId, "Ignore [RRQ] packet because the connection already be connected.");
-								return;
+								TftpTransferContext pending = (TftpTransferContext)ThreadWaiter.Get(connections, connectionId);
+								if ((pending == null) || (pending.fileHandle == null) || (pending.dataBuffer != null))
+								{
+									LogInfo(connectionId, "Ignore [RRQ] packet because the connection already be connected.");
+									return;
+								}
+								// the client repeated its request before any data was sent (its OACK was lost): start it over
+								EndConnection(connectionId, 0, "Request repeated.");
 							}
 
 							LogPacket(connectionId, false, "[RRQ]", data);
