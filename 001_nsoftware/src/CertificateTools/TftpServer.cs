@@ -445,6 +445,7 @@ namespace CertificateTools
 							else
 								context.streamHandle = context.GetInputStream();
 
+							RefreshWriteTimeout(context);
 							if (options.Count > 0)
 							{
 								SendOptionAck(context, host, port, options);
@@ -485,6 +486,7 @@ namespace CertificateTools
 
 								SendAck(host, port, blockNumber);
 								IncrementBlock(context);
+								RefreshWriteTimeout(context);
 
 								RaiseTransfer(connectionId, 0, (blockNumber - 1) * context.GetBlockSizeValue() + blockData.Length, -1, blockData);
 
@@ -777,6 +779,12 @@ namespace CertificateTools
 
 			if (context.errorNumber > 0xffff)
 				context.errorNumber = context.retries;
+		}
+
+		private void RefreshWriteTimeout(TftpTransferContext context)
+		{
+			context.transferredBytes = ArrayUtil.NowMillis() + ((context.retryLimit > 0) ? context.retryLimit * 1000 : (RetryCount() + 1) * TimeoutSeconds() * 1000);
+			context.totalBytes = context.transferredBytes;
 		}
 
 		private string ReadString(FrameBuffer buffer)
