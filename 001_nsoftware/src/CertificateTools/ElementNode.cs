@@ -26,6 +26,8 @@ namespace CertificateTools
 
 		internal ObjectList ChildCache;
 
+		private bool ChildCacheElementsOnly;
+
 		private StringBuilder _text;
 
 		internal int StartIndex;
@@ -260,13 +262,14 @@ namespace CertificateTools
 
 		/// <summary>
 		/// The cache is filled on the first call and then returned as it is until InvalidateCache
-		/// clears it, whatever elementsOnly is on later calls.
+		/// clears it or a call asks for the other elementsOnly value.
 		/// </summary>
 		public ObjectList GetChildList(bool elementsOnly)
 		{
-			if (ChildCache == null)
+			if (ChildCache == null || ChildCacheElementsOnly != elementsOnly)
 			{
 				ChildCache = new ObjectList(_childCount);
+				ChildCacheElementsOnly = elementsOnly;
 				for (ElementNode item = _firstChild; item != null; item = item._next)
 				{
 					if (elementsOnly)
