@@ -248,7 +248,7 @@ internal class TraceRouter : RawIcmpSocket {
 			DescribedEntry entry = null;
 			currentHop = 0;
 			// A maxTtl of 0 means up to 255 hops.
-			while (currentHop < ((maxTtl != 0) ? maxTtl : 255) && base._weH()) {
+			while (currentHop < ((maxTtl != 0) ? Math.Min(maxTtl, 255) : 255) && base._weH()) {
 				entry = new DescribedEntry();
 				hops._a2(entry);
 				resolveResults[currentHop] = null;
