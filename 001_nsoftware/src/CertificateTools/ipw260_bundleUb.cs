@@ -318,6 +318,10 @@ internal class TraceRouter : RawIcmpSocket {
 					else if (hopStatus[currentHop] == 0) {
 						finishedCount++;
 					}
+					// A hop left without an address starts no lookup, so it is counted here too.
+					if (hopStatus[currentHop] != 4 && hopStatus[currentHop] != 0 && entry.GetName().Length == 0) {
+						finishedCount++;
+					}
 					RecordHop(currentHop, entry.GetName(), entry.GetCode());
 				}
 				finally {
