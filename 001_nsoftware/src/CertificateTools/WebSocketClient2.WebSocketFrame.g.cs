@@ -294,13 +294,16 @@ namespace CertificateTools {
 						if (_payloadLength > int.MaxValue) {
 							throw new NativeException(ErrorFrameTooLarge, "Frame too large.");
 						}
+						if (!IsBitSet(b, 7)) {
+							break;
+						}
 						if (pos < data.Length) {
 							b = data[pos++];
 						}
 						else {
 							return offset;
 						}
-					} while (IsBitSet(b, 7));
+					} while (true);
 					offset = pos;
 				}
 				_state = StatePayload;
