@@ -301,7 +301,7 @@ namespace CertificateTools {
 							b = data[pos++];
 						}
 						else {
-							return offset;
+							return offset - 1;
 						}
 					} while (true);
 					offset = pos;
