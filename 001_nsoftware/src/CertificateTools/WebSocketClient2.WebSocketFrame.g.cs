@@ -306,7 +306,7 @@ namespace CertificateTools {
 					} while (true);
 					offset = pos;
 				}
-				_state = StatePayload;
+				_state = _payloadLength > 0 ? StatePayload : StateComplete;
 			}
 			if (_state == StatePayload) {
 				if (_payloadLength> 0) {
