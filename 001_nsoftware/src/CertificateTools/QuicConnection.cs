@@ -645,6 +645,8 @@ namespace CertificateTools
                             {
                                 if (!IsConnected())
                                 {
+                                    StopSenderThread();
+                                    base.SetActive(false);
                                     throw new NativeException(201, "Connection timeout");
                                 }
                                 LogInfo("Connected to the remote server successfully");
