@@ -1264,7 +1264,7 @@ namespace CertificateTools
         /// </summary>
         private void StartSenderThread()
         {
-            senderThread = new System.Threading.Thread(SenderLoop);
+            senderThread = new System.Threading.Thread(RunSender);
             senderThread.IsBackground = backgroundThreads;
             senderThread.Name = "QUIC-Sender-Thread";
             senderThread.Start();
@@ -1279,6 +1279,22 @@ namespace CertificateTools
                 {
                     DoEvents();
                 }
+            }
+        }
+
+        private void RunSender()
+        {
+            try
+            {
+                SenderLoop();
+            }
+            catch (Exception ex)
+            {
+                RaiseError(NativeException.GetErrorCode(ex), "Sender loop failed: " + NativeException.GetErrorMessage(ex));
+            }
+            finally
+            {
+                senderThread = null;
             }
         }
 
