@@ -1303,9 +1303,9 @@ namespace CertificateTools
 						return null;
 					}
 
-					if (isJson && (index >= 0 && index < GetEntryCount()))
+					if (isJson && (index > 0 && index <= GetEntryCount()))
 					{
-                        return (ResourceEntry)entries[index];
+                        return (ResourceEntry)entries[index - 1];
 					}
 
 					if (!isJson && (index > 0 && index <= GetEntryCount()))
