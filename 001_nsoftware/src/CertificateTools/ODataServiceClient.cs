@@ -1545,6 +1545,7 @@ namespace CertificateTools
 			method = method.ToUpper(CultureInfo.InvariantCulture);
 
 			int methodCode = 1;
+			bool verbOverridden = false;
 
 			if (EqualsIgnoreCase(method, "GET"))
 			{
@@ -1569,14 +1570,26 @@ namespace CertificateTools
 			else if (EqualsIgnoreCase(method, "MERGE"))
 			{
 				SetRequestMethod(method);
+				verbOverridden = true;
 				methodCode = 5;
 			}
 			else
 			{
 				SetRequestMethod(method);
+				verbOverridden = true;
 			}
 
-			SendTextRequest(methodCode, url, body);
+			try
+			{
+				SendTextRequest(methodCode, url, body);
+			}
+			finally
+			{
+				if (verbOverridden)
+				{
+					SetRequestMethod("");
+				}
+			}
 		}
 		
 
