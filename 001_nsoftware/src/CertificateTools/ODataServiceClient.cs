@@ -1608,11 +1608,14 @@ namespace CertificateTools
 			
 			SendTextRequest(6, url, "");
 
-			entries.RemoveAt(entryIndex);
-
-			if (entryIndex >= entries.Count)
+			if (entryIndex < entries.Count)
 			{
-				SetCurrentEntryIndex(entries.Count - 1);
+				entries.RemoveAt(entryIndex);
+
+				if (entryIndex >= entries.Count)
+				{
+					SetCurrentEntryIndex(entries.Count - 1);
+				}
 			}
 		}
 		
