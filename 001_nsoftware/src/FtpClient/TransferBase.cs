@@ -1227,17 +1227,16 @@ namespace FtpClient
 
 	      if (closeOutput && output != null)
 		{
-		  // Memory output is copied back into data before it is closed, because closing may
-		  // release the buffer.
+		  output.Close ();
+
+		  output = null;
+
+		  // Memory output is copied after the decompressor wrote its last block on close.
 		  if (memoryOutput != null && !encrypt && GetLength (GetSourceFileName ()) == 0)
 		    {
 		      data.SetBytes (memoryOutput.ToArray ());
 
 		    }
-
-		  output.Close ();
-
-		  output = null;
 
 		}
 
