@@ -883,6 +883,10 @@ namespace FtpClient
                                         // The SASL response has to go out as one command line, so
                                         // any CRLFs inside it are removed.
                                         await SendLineAsync(digestResponse.Replace("\r\n", ""));
+                                        if (LastReply.StartsWith("+ ", StringComparison.Ordinal))
+                                        {
+                                            await SendLineAsync("");
+                                        }
                                         break;
                                     }
 
