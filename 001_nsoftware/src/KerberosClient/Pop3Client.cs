@@ -407,6 +407,9 @@ namespace KerberosClient {
 								digestMd5.ParseChallenge(TextUtil.SubstringFrom(LastReply, LastReply.IndexOf(" ", StringComparison.Ordinal) + 1));
 								string challengeResponse = digestMd5.BuildAuthorization(m_strUser, m_strPassword, m_strAuthorizationIdentity);
 								SendCommand(challengeResponse.Replace(Eol, ""));
+								if (LastReply.StartsWith("+ ", StringComparison.Ordinal)) {
+									SendCommand("");
+								}
 								break;
 							}
 							case 6: {
