@@ -216,29 +216,29 @@ namespace KerberosClient {
     // fill varint style bytes for a number
     private void AppendVarint (ByteBuffer buffer, long value) {
       long bits = value;
-      if (value < 128) {
+      if ((ulong) value < 128UL) {
         buffer.AppendByte ((byte) bits);
         return;
       }
-      if (value < 16384) {
+      if ((ulong) value < 16384UL) {
         buffer.AppendByte ((byte) (bits & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 7));
         return;
       }
-      if (value < 2097152) {
+      if ((ulong) value < 2097152UL) {
         buffer.AppendByte ((byte) (bits & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 7 & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 14));
         return;
       }
-      if (value < 268435456) {
+      if ((ulong) value < 268435456UL) {
         buffer.AppendByte ((byte) (bits & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 7 & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 14 & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 21));
         return;
       }
-      if (value < 34359738368) {
+      if ((ulong) value < 34359738368UL) {
         buffer.AppendByte ((byte) (bits & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 7 & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 14 & 127 | 128));
@@ -246,7 +246,7 @@ namespace KerberosClient {
         buffer.AppendByte ((byte) (bits >> 28));
         return;
       }
-      if (value < 4398046511104) {
+      if ((ulong) value < 4398046511104UL) {
         buffer.AppendByte ((byte) (bits & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 7 & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 14 & 127 | 128));
@@ -255,7 +255,7 @@ namespace KerberosClient {
         buffer.AppendByte ((byte) (bits >> 35));
         return;
       }
-      if (value < 562949953421312) {
+      if ((ulong) value < 562949953421312UL) {
         buffer.AppendByte ((byte) (bits & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 7 & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 14 & 127 | 128));
@@ -265,7 +265,7 @@ namespace KerberosClient {
         buffer.AppendByte ((byte) (bits >> 42));
         return;
       }
-      if (value < 72057594037927936) {
+      if ((ulong) value < 72057594037927936UL) {
         buffer.AppendByte ((byte) (bits & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 7 & 127 | 128));
         buffer.AppendByte ((byte) (bits >> 14 & 127 | 128));
