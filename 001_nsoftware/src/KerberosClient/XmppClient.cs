@@ -918,7 +918,7 @@ namespace KerberosClient {
 					request.Append("<username>" + GetUserName() + "</username>");
 				 } else if (IsTag("digest") & useDigest) {
 					request.Append("<digest>" + ComputeDigest() + "</digest>");
-				 } else if (IsTag("password") && !useDigest) {
+				 } else if (IsTag("password") && (!useDigest || !digestOffered)) {
 					request.Append("<password>" + GetPassword() + "</password>");
 				 } else if (_stanzaParser.GetText().Length > 0) {
 					string tag = _stanzaParser.GetTagName();
