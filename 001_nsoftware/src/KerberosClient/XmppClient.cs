@@ -1094,7 +1094,7 @@ namespace KerberosClient {
 					thread = "<thread>" + _thread + "</thread>";
 				 }
 				 if (_subject.Length > 0) {
-					subject = "<subject>" + _subject + "</subject>";
+					subject = "<subject>" + EscapeXml(_subject) + "</subject>";
 				 }
 				 if (_body.Length > 0) {
 					body = "<body>" + EscapeXml(_body) + "</body>";
