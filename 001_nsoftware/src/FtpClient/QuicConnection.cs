@@ -522,6 +522,8 @@ namespace FtpClient {
 				}
 
 				if (!IsConnected()) {
+					await StopSenderAsync();
+					await base.SetActiveAsync(false);
 					throw new OAuthException(201, "Connection timeout");
 				}
 
