@@ -1025,7 +1025,16 @@ namespace FtpClient {
 	}
 
 	private async System.Threading.Tasks.Task RunSenderAsync() {
-		await SenderLoopAsync();
+		try {
+			await SenderLoopAsync();
+		}
+		catch (Exception ex) {
+			ReportError(OAuthException.GetErrorCode(ex), "Sender loop failed: " + OAuthException.GetErrorMessage(ex));
+		}
+		finally {
+			_senderThread = null;
+			_senderRunning = false;
+		}
 	}
 
 	private async System.Threading.Tasks.Task StopSenderAsync() {
