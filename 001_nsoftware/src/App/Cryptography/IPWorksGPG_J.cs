@@ -371,17 +371,16 @@ internal class NetworkInfoClient : DialerBase {
       h = new DnsRequest(target, lookupType, ++requestCounter, synchronous);
       pendingRequests.Add(h);
       Task.Run(() => ResolveRequest(h));
-      // A synchronous call spins on IsDone while still holding _d1B; the results and
-      // CompleteRequest also take _d1B, so they rely on that lock being re-entrant or released
-      // inside _cP.
-      if (synchronous) { // synchronous
-        while (! h.IsDone) _cP();
-        _UVA();
-      }
-     // For an asynchronous call this is normally still null, since the worker has not finished;
-     // callers read the result later through the getters.
-     return h.Result;
     }
+    // A synchronous call spins on IsDone after releasing _d1B, since the results and
+    // CompleteRequest also take _d1B.
+    if (synchronous) { // synchronous
+      while (! h.IsDone) _cP();
+      _UVA();
+    }
+    // For an asynchronous call this is normally still null, since the worker has not finished;
+    // callers read the result later through the getters.
+    return h.Result;
   }
 
   private static string StripScopeId(IPAddress address) {
