@@ -81,7 +81,7 @@ namespace FtpClient
 		internal void SetMaxTtl(int value)
 		{
 			// Negative values are stored as 0, and the trace loop treats 0 as a limit of 255 hops.
-			_maxTtl = value < 0 ? 0 : value;
+			_maxTtl = value < 0 ? 0 : (value > 255 ? 255 : value);
 		}
 		
 		internal int GetTimeoutSeconds()
