@@ -245,7 +245,7 @@ namespace FtpClient
 						OnError(TimeoutErrorCode, message);
 						// Timed-out hops have no address to resolve, so they are counted here so
 						// the final wait for name lookups can finish.
-						_resolvedCount++;
+						System.Threading.Interlocked.Increment(ref _resolvedCount);
 					}
 					else if (_hopStates[_currentHop] == StateUnreachable)
 					{
@@ -256,7 +256,7 @@ namespace FtpClient
 					}
 					else if (_hopStates[_currentHop] == StateIdle)
 					{
-						_resolvedCount++;
+						System.Threading.Interlocked.Increment(ref _resolvedCount);
 					}
 					BeginHop(_currentHop, record.GetHost(), record.GetElapsed());
 					_currentHop++;
@@ -474,7 +474,7 @@ namespace FtpClient
 				
 				OnHopResolved(hopIndex + 1, 0, record.GetAddress());
 			}
-			_resolvedCount++;
+			System.Threading.Interlocked.Increment(ref _resolvedCount);
 		}
 
 		private long GetTimestamp()
