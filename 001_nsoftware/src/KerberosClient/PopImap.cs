@@ -115,12 +115,18 @@ namespace KerberosClient {
 			lock (_syncRoot) {
 				int state = _state;
 				_state = 0;
+				try {
 				if (state == StatePending) {
+					try {
 					for (int i = 0; i < _paths.Count; i++)
 						_host.OnRequest(_connectionIds[i].ToString(), _paths[i].ToString(), _bodies[i].ToString());
+					} finally {
 					_paths.Clear(); _bodies.Clear(); _connectionIds.Clear();
+					}
 				}
+				} finally {
 				PlatformHelper.PulseAll(_syncRoot);
+				}
 			}
 		}
 
