@@ -27,7 +27,7 @@ namespace FtpClient
             for (int i = 0; i < septets.Length; i++)
             {
                 byte value = septets[i];
-                int remaining = bitLimit - bitsUsed;
+                int remaining = bitLimit - bitsUsed - pending;
                 if (value == 27)
                 {
                     // An escape septet needs room for itself and the septet after it (14 bits), so
