@@ -171,7 +171,7 @@ namespace FtpClient
             if (endpointDomain._hkG(_BQi()))
             {
                _Qxi("/ListAllMyBucketsResult/Buckets", i, "/LocationConstraint");
-               _e4b._ucc(_BQi()); _e4b._nZc(0, _e4b._ZXG('-'));
+               _e4b._ucc(_BQi()); int hyphen = _e4b._ZXG('-'); if (hyphen >= 0) { _e4b._nZc(0, hyphen); }
                return _e4b._B2i();
             }
          }
