@@ -452,7 +452,10 @@ namespace FtpClient {
                                         "yyyy-MM-ddTHH:mm:ss.fffZ",
                                         "yyyy-MM-ddTHH:mm:ss.ffffffZ",
                                         "yyyy-MM-ddTHH:mm:ss.fffffffffZ",
-                                        "yyyy-MM-ddTHH:mm:ss zzz"};
+                                        "yyyy-MM-ddTHH:mm:sszzz",
+                                        "yyyy-MM-ddTHH:mm:ss.ffzzz",
+                                        "yyyy-MM-ddTHH:mm:ss.fffzzz",
+                                        "yyyy-MM-ddTHH:mm:ss.ffffffzzz"};
             try {
                 // A parse failure means the timestamp is invalid. The "-" nil value is accepted
                 // above.
