@@ -787,7 +787,7 @@ class DavClient : HttpConnection
     public async Task UnlockAsync(string url)
     {
       TextBuilder headers = CreateRequestBuilder();
-      // The stored token is sent but not cleared after UNLOCK, so it stays set for later requests.
+      // The stored token is sent, and cleared once UNLOCK succeeds.
       if(lockToken.Length>0) headers.Append("Lock-Token: <").Append(lockToken).Append(">\r\n");
       PrepareRequest();
       base.SetRequestUri(headers.Build());
@@ -801,6 +801,7 @@ class DavClient : HttpConnection
       {
         SetHttpMethod("");
       }
+      lockToken = "";
     }
 	
     public async Task MakeCollectionAsync(string url)
