@@ -456,8 +456,13 @@ namespace FtpClient {
 
 					key = GetConnectionKey(remoteHost, remotePort);
 					if (connections.ContainsKey(key)) {
-						LogInfo(key, "Ignore [RRQ] packet because the connection already be connected.");
-						break;
+						Packet pending = (Packet)ArrayUtil.Get(connections, key);
+						if (pending == null || pending.PrimaryHop == null || pending.Data != null) {
+							LogInfo(key, "Ignore [RRQ] packet because the connection already be connected.");
+							break;
+						}
+						// the client repeated its request before any data was sent (its OACK was lost): start it over
+						CloseConnection(key, 0, "Request repeated.");
 					}
 					LogPacket(key, false, "[RRQ]", packet);
 					bool[] accepted = new bool[] { true };
