@@ -170,8 +170,14 @@ namespace ipworks
 						string key1 = GetKey(remoteHost, remotePort);
 						if (clientHashTable.ContainsKey(key1))
 						{
-							Log(key1, "Ignore [RRQ] packet because the connection already be connected.");
-							return;
+							JOX pending = (JOX)KQd.H(clientHashTable, key1);
+							if (pending == null || pending.vph == null || pending.vpg != null)
+							{
+								Log(key1, "Ignore [RRQ] packet because the connection already be connected.");
+								return;
+							}
+							// the client repeated its request before any data was sent (its OACK was lost): start it over
+							DisconnectClient(key1, 0, "Request repeated.");
 						}
 						TfLogPacket(key1, false, "[RRQ]", data);
 
