@@ -454,6 +454,7 @@ namespace prideVel
                         connPut.jwj = connPut.b();
                     }
 
+                    RefreshWriteTimeout(connPut);
                     // if have options, send a oack packet with the options.
                     if (opts2.Count > 0)
                     {
@@ -495,6 +496,7 @@ namespace prideVel
                         conn.jwj.sv(bufferDataOfTransfer);
                         await SendACK(remoteAddress, remotePort, blockNumber);
                         IncrementBlockNumber(conn);
+                        RefreshWriteTimeout(conn);
 
                         o(connStr4, 0, (long)((blockNumber - 1) * conn.z() + bufferDataOfTransfer.Length), -1, bufferDataOfTransfer);
 
@@ -797,6 +799,12 @@ namespace prideVel
             {
                 conn.t = conn.W;
             }
+        }
+
+        private void RefreshWriteTimeout(IXg conn)
+        {
+            conn.jwg = IEw.x() + (conn.jwh > 0 ? conn.jwh * 1000 : (J() + 1) * V() * 1000);
+            conn.jwf = conn.jwg;
         }
 
         /// <summary>
