@@ -227,8 +227,14 @@ namespace prideVel
                     // check if the connection is already exist.
                     if (connections.ContainsKey(connStr))
                     {
-                        LogInfo(connStr, "Ignore [RRQ] packet because the connection already be connected.");
-                        return;
+                        IXg pending = (IXg)Ig.S(connections, connStr);
+                        if (pending == null || pending.jwi == null || pending.i != null)
+                        {
+                            LogInfo(connStr, "Ignore [RRQ] packet because the connection already be connected.");
+                            return;
+                        }
+                        // the client repeated its request before any data was sent (its OACK was lost): start it over
+                        CloseConnection(connStr, 0, "Request repeated.");
                     }
                     LogPITrail(connStr, false, "[RRQ]", datagramRequest);
 
