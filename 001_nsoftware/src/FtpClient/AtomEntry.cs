@@ -675,8 +675,8 @@ namespace FtpClient {
           ODataProperty property = new ODataProperty();
           property.SetName(path + child.GetLocalName());
           property.SetPropertyType(GetAttribute(child, "type"));
-          property.SetIsNull(NullableString.AreEqual(GetAttribute(child, "null"), "true"));
           property.SetValue(child.GetText());
+          property.SetIsNull(NullableString.AreEqual(GetAttribute(child, "null"), "true"));
           property.SetAttributes(GetAttributeString(child));
           // The full path records whether the property came from content/properties or from a
           // direct properties element.
