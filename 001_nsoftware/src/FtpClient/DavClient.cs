@@ -928,8 +928,7 @@ class DavClient : HttpConnection
     /// </summary>
     public async Task PropFindAllAsync(string url)
     {
-      // IsEnumerating stays true if the request throws, because it is not reset in a finally
-      // block.
+      // IsEnumerating is reset in a finally block, so it does not stay true if the request throws.
       IsEnumerating = true;
       resources.Clear();
       string body = "";
@@ -947,8 +946,14 @@ class DavClient : HttpConnection
         builder.Append("</" + prefix + "propfind>");
         body = builder.Build();
       }
-      await SendXmlRequestAsync(url,"PROPFIND",body);
-      IsEnumerating = false;
+      try
+      {
+        await SendXmlRequestAsync(url,"PROPFIND",body);
+      }
+      finally
+      {
+        IsEnumerating = false;
+      }
     }
     /// <summary>
     /// A 404 that the base raises as an exception becomes false. Any other failure is rethrown, and
