@@ -266,9 +266,14 @@ namespace TlsHandshake {
         }
 
         string token = this.GenerateNtlmToken(this.GetAuthScheme(), this.Proxy.GetUser(), this.Proxy.GetPassword(), this.GetRemoteHost(), this.receiveLog.ReadLine());
-        string request = "CONNECT " + this.GetRemoteHost() + ":" + this.GetRemotePort().ToString() + " " + this.httpVersion
+        string host = this.GetRemoteHost();
+        if (NetworkHelpers.IsIPv6String(host))
+        {
+          host = "[" + host + "]";
+        }
+        string request = "CONNECT " + host + ":" + this.GetRemotePort().ToString() + " " + this.httpVersion
           + "\r\n"
-          + (!StringUtil.EqualsIgnoreCase(this.httpVersion, "HTTP/1.0") ? "Host: " + this.GetRemoteHost() + ":" + this.GetRemotePort().ToString() + "\r\n" : "")
+          + (!StringUtil.EqualsIgnoreCase(this.httpVersion, "HTTP/1.0") ? "Host: " + host + ":" + this.GetRemotePort().ToString() + "\r\n" : "")
           + "Proxy-Authorization: " + this.GetAuthScheme() + " " + token + "\r\nProxy-Connection: Keep-Alive\r\n" + this.BuildUserAgentHeader()
           + "\r\n";
         await this.OnDataReceivedAsync(StringUtil.ToBytes(request)).ConfigureAwait(false);
