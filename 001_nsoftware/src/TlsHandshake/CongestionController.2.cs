@@ -511,7 +511,7 @@ namespace TlsHandshake {
 		public int GetRttVariation()
 		{
 			// Half of the initial RTT until a sample is taken.
-			return _rttVariation == 0 ? InitialRtt / 2 : _rttVariation;
+			return _smoothedRtt == 0 ? InitialRtt / 2 : _rttVariation;
 		}
 
 		/// <summary>
