@@ -327,14 +327,13 @@ namespace TlsHandshake {
 				GetImageLink ().Length == 0 )
 				return;
 
-			// These values are written as they are, without escaping, unlike text passed through
-			// WriteContent.
-			builder._ITH ( "<image>\r\n<title>" + GetImageTitle () + "</title>\r\n" );
-			builder._ITH ( "<url>" + GetImageUrl () + "</url>\r\n" );
-			builder._ITH ( "<link>" + GetImageLink () + "</link>\r\n" );
+			// These values are escaped like text passed through WriteContent (EscapeText).
+			builder._ITH ( "<image>\r\n<title>" + EscapeText ( GetImageTitle () ) + "</title>\r\n" );
+			builder._ITH ( "<url>" + EscapeText ( GetImageUrl () ) + "</url>\r\n" );
+			builder._ITH ( "<link>" + EscapeText ( GetImageLink () ) + "</link>\r\n" );
 
 			if ( GetImageDescription ().Length > 0 )
-				builder._ITH ( "<description>" + GetImageDescription () + "</description>\r\n" );
+				builder._ITH ( "<description>" + EscapeText ( GetImageDescription () ) + "</description>\r\n" );
 
 			if ( GetImageHeight ().Length > 0 )
 				builder._ITH ( "<height>" + GetImageHeight () + "</height>\r\n" );
@@ -354,10 +353,16 @@ namespace TlsHandshake {
 				GetTextInputTitle ().Length == 0 )
 				return;
 
-			builder._ITH ( "<textinput>\r\n<description>" + GetTextInputDescription () + "</description>\r\n" );
-			builder._ITH ( "<link>" + GetTextInputLink () + "</link>\r\n" );
-			builder._ITH ( "<name>" + GetTextInputName () + "</name>\r\n" );
-			builder._ITH ( "<title>" + GetTextInputTitle () + "</title>\r\n</textinput>\r\n" );
+			builder._ITH ( "<textinput>\r\n<description>" + EscapeText ( GetTextInputDescription () ) + "</description>\r\n" );
+			builder._ITH ( "<link>" + EscapeText ( GetTextInputLink () ) + "</link>\r\n" );
+			builder._ITH ( "<name>" + EscapeText ( GetTextInputName () ) + "</name>\r\n" );
+			builder._ITH ( "<title>" + EscapeText ( GetTextInputTitle () ) + "</title>\r\n</textinput>\r\n" );
+		}
+
+		// Same rule as element text: escaped mode (0) escapes, any other mode writes verbatim.
+		private string EscapeText (string value)
+		{
+			return outputMode == 0 ? value.Replace ( "&", "&amp;" ).Replace ( "<", "&lt;" ).Replace ( ">", "&gt;" ) : value;
 		}
 
 		public override object Clone2 ()
