@@ -1019,6 +1019,7 @@ namespace TlsHandshake
       }
 
       Common.StreamAdapter input, output;
+      Common.ResettableStream memoryOutput = null;
 
       bool closeInput = true, closeOutput = true;
       if (encrypt)
@@ -1082,7 +1083,7 @@ namespace TlsHandshake
         }
         else
         {
-          output = new Common.ResettableStream();
+          output = memoryOutput = new Common.ResettableStream();
         }
         if (this.IsCompressed())
         {
@@ -1133,12 +1134,14 @@ namespace TlsHandshake
           {
             if (closeOutput && output != null)
             {
-              if (output is Common.ResettableStream && !encrypt && this.LengthOf(GetLocalPath()) == 0)
-              {
-                data.SetBytes(((Common.ResettableStream)output).GetData());
-              }
+              // The decompressing writer holds its last block until it is closed, so the memory
+              // buffer is read only after output is closed.
               output.Close();
               output = null;
+              if (memoryOutput != null && !encrypt && this.LengthOf(GetLocalPath()) == 0)
+              {
+                data.SetBytes(memoryOutput.GetData());
+              }
             }
           }
           catch (System.IO.IOException)
