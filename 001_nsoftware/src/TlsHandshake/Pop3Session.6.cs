@@ -77,6 +77,9 @@ namespace TlsHandshake {
 								string credentials;
 								credentials = digest.BuildCredentials(host, password, userName);
 								await SendAuthAsync(credentials.Replace("\r\n", "")).ConfigureAwait(false);
+								if (ResponseText.StartsWith("+ ", StringComparison.Ordinal)) {
+									await SendAuthAsync("").ConfigureAwait(false);
+								}
 								break;
 							}
 							case 6: {
