@@ -120,7 +120,10 @@ namespace TlsHandshake {
 									string message = StringUtil.Substring(ResponseText, 2);
 									message = message.Trim();
 									message = StringUtil.GetString(StringUtil.FromBase64(message));
-									await SendAuthAsync("\r\n").ConfigureAwait(false);
+									try {
+										await SendAuthAsync("").ConfigureAwait(false);
+									} catch (MailException) {
+									}
 									throw new MailException(ResponseCode171, "POP protocol error.  Invalid SASL XOAUTH2 credentials. " + message + ".");
 								}
 								break;
