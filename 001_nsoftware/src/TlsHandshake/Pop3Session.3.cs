@@ -72,10 +72,10 @@ internal partial class Pop3Session : TransferSession, IMailSession {
      try {
       Directive last = (Directive)messages[currentRecipientIndex];
       if (StringUtil._f4b(ToHeaderName, last.GetName11())) {
-       AddressFormatter._j1c(recipients, last.GetValue(), 0);
+       AddressFormatter._j1c(recipients, footer, 0);
       }
       else if (StringUtil._f4b(CcHeaderName, last.GetName11())) {
-       AddressFormatter._j1c(recipients, last.GetValue(), 1);
+       AddressFormatter._j1c(recipients, footer, 1);
       }
      }
      catch (MailException ex) {
