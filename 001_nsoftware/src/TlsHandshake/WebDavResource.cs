@@ -967,9 +967,13 @@ for (int ce = 0; ce < queryNames._4F(); ce++) {
 @as.AppendString("</" + by + "propfind>");
 o = @as.ToText();
 }
+try {
 await SendXmlAsync(e, "PROPFIND",
                o).ConfigureAwait(false);
+}
+finally {
 IsLoading = false;
+}
 }
 
 /// <summary>
