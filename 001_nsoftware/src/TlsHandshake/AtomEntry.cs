@@ -707,8 +707,8 @@ namespace TlsHandshake {
                     ScalarProperty property = new ScalarProperty();
                     property.SetPrefix(path + child.GetLocalName());
                     property.SetEdmType(this.GetAttributeValue(child, "type"));
-                    property.SetNull(ODataConnection.EqualsIgnoreCase(this.GetAttributeValue(child, "null"), "true"));
                     property.SetValue(child.GetContent());
+                    property.SetNull(ODataConnection.EqualsIgnoreCase(this.GetAttributeValue(child, "null"), "true"));
                     // The name holds every attribute as text, for example type="Edm.Int32"
                     // null="true".
                     property.SetName(this.GetAttributesText(child));
