@@ -383,7 +383,7 @@ namespace ipworksodata {
 					// properties come before either of their values, the first annotation is lost.
 					if (annotatedName != null && name.Equals(annotatedName)) {
 						typeName = annotatedType;
-						if (typeName.StartsWith("#", StringComparison.Ordinal))
+						if (typeName != null && typeName.StartsWith("#", StringComparison.Ordinal))
 							typeName = TextUtils.substringFrom(typeName, 1);
 						annotatedName = null;
 						annotatedType = null;
