@@ -845,8 +845,8 @@ namespace ipworksodata {
 					PropertyValue property = new PropertyValue();
 					property.setName(path + node.getLocalName());
 					property.setType(this.getAttribute(node, "type"));
-					property.setNull(ODataUtils.compare(this.getAttribute(node, "null"), "true"));
 					property.setValue(node.getText());
+					property.setNull(ODataUtils.compare(this.getAttribute(node, "null"), "true"));
 					property.setAttributes(this.getAttributesToString(node));
 					property.setPath(this.pathPrefix + basePath + path + node.getLocalName());
 					this.properties.Add((object)property);
