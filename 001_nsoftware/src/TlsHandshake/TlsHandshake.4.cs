@@ -163,7 +163,7 @@ namespace TlsHandshake {
 				throw new MailException(906, "Name cannot be empty.");
 			}
 			// The prefix test ignores case, so "/JSON" and "/Json" take this branch as well.
-			if (path.ToLower(CultureInfo.InvariantCulture).StartsWith("/json", StringComparison.OrdinalIgnoreCase)) {
+			if (path.ToLower(CultureInfo.InvariantCulture).StartsWith("/json", StringComparison.OrdinalIgnoreCase) && (path.Length == 5 || path[5] == '/')) {
 				path = StringUtil._05G(path, 5);
 			}
 			parts = StringUtil._Ptj(path, "/");
