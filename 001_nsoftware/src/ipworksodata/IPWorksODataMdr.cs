@@ -1024,7 +1024,7 @@ namespace ipworksodata {
 
 			// A leading "/json" (in any case) is removed so that such paths map onto the root
 			// object.
-			if (path.ToLower(CultureInfo.InvariantCulture).StartsWith("/json", StringComparison.Ordinal))
+			if (path.ToLower(CultureInfo.InvariantCulture).StartsWith("/json", StringComparison.Ordinal) && (path.Length == 5 || path[5] == '/'))
 				path = TextUtils.substringFrom(path, 5);
 			string[] parts = TextUtils.split(path, "/");
 			int n = 0;
