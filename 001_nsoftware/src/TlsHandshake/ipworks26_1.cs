@@ -333,6 +333,8 @@ namespace TlsHandshake
       {
          if (currentList == null)
          {
+            // With no pending scope, a null innermost slot is the placeholder of the scope now open.
+            bool fill = pendingScopes == 0 && scopes.Count > 0 && scopes[scopes.Count - 1] == null;
             if (pendingScopes > 0)
             {
                // Pushed scopes that declared nothing get null placeholders, one fewer than pending
@@ -345,7 +347,8 @@ namespace TlsHandshake
                pendingScopes = 0;
             }
             currentList = new List<XmlNamespace>();
-            scopes.Add(currentList);
+            if (fill) scopes[scopes.Count - 1] = currentList;
+            else scopes.Add(currentList);
          }
          currentList.Add(ns);
       }
