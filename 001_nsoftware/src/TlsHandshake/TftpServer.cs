@@ -45,6 +45,7 @@ namespace TlsHandshake {
         private Hashtable connections = new Hashtable();
         private ByteBuffer2 inBuffer = new ByteBuffer2();
         private ByteBuffer2 outBuffer = new ByteBuffer2();
+        private SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
         private string rootDirectory = "";
         private bool closeStreamAfterTransfer = true;
 
@@ -804,60 +805,92 @@ namespace TlsHandshake {
 
         async private Task SendOackAsync(SessionRecord session, String remoteHost, int remotePort, Common.ObjectList options)
         {
-            outBuffer._GHB();
-            outBuffer._AeF(OpOack);
+            await sendLock.WaitAsync().ConfigureAwait(false);
+            try
+            {
+                outBuffer._GHB();
+                outBuffer._AeF(OpOack);
 
-            // options
-            for (int i = 0; i < options.Count; i++){
-                WriteNullTerminatedString(outBuffer, (string)options[i]);
+                // options
+                for (int i = 0; i < options.Count; i++){
+                    WriteNullTerminatedString(outBuffer, (string)options[i]);
+                }
+
+                SetRemoteHost(remoteHost);
+                SetRemotePort(remotePort);
+
+                await SendEncodedAsync(outBuffer._9RC()).ConfigureAwait(false);
+                await LogPacketAsync(GetConnectionKey(remoteHost, remotePort), true, "[OACK]", outBuffer._9RC()).ConfigureAwait(false);
             }
-
-            SetRemoteHost(remoteHost);
-            SetRemotePort(remotePort);
-
-            await SendEncodedAsync(outBuffer._9RC()).ConfigureAwait(false);
-            await LogPacketAsync(GetConnectionKey(remoteHost, remotePort), true, "[OACK]", outBuffer._9RC()).ConfigureAwait(false);
+            finally
+            {
+                sendLock.Release();
+            }
         }
 
         async private Task SendErrorPacketAsync(String remoteHost, int remotePort, int code, String message)
         {
-            outBuffer._GHB();
-            outBuffer._AeF(OpError);
-            outBuffer._AeF(code);
-            WriteNullTerminatedString(outBuffer, message);
+            await sendLock.WaitAsync().ConfigureAwait(false);
+            try
+            {
+                outBuffer._GHB();
+                outBuffer._AeF(OpError);
+                outBuffer._AeF(code);
+                WriteNullTerminatedString(outBuffer, message);
 
-            SetRemoteHost(remoteHost);
-            SetRemotePort(remotePort);
+                SetRemoteHost(remoteHost);
+                SetRemotePort(remotePort);
 
-            await SendEncodedAsync(outBuffer._9RC()).ConfigureAwait(false);
-            await LogPacketAsync(GetConnectionKey(remoteHost, remotePort), true, "[ERROR]", outBuffer._9RC()).ConfigureAwait(false);
+                await SendEncodedAsync(outBuffer._9RC()).ConfigureAwait(false);
+                await LogPacketAsync(GetConnectionKey(remoteHost, remotePort), true, "[ERROR]", outBuffer._9RC()).ConfigureAwait(false);
+            }
+            finally
+            {
+                sendLock.Release();
+            }
         }
 
         async private Task SendAckAsync(String remoteHost, int remotePort, int block)
         {
-            outBuffer._GHB();
-            outBuffer._AeF(OpAck);
-            outBuffer._AeF(block);
+            await sendLock.WaitAsync().ConfigureAwait(false);
+            try
+            {
+                outBuffer._GHB();
+                outBuffer._AeF(OpAck);
+                outBuffer._AeF(block);
 
-            SetRemoteHost(remoteHost);
-            SetRemotePort(remotePort);
+                SetRemoteHost(remoteHost);
+                SetRemotePort(remotePort);
 
-            await SendEncodedAsync(outBuffer._9RC()).ConfigureAwait(false);
-            await LogPacketAsync(GetConnectionKey(remoteHost, remotePort), true, "[ACK]<" + block + ">", outBuffer._9RC()).ConfigureAwait(false);
+                await SendEncodedAsync(outBuffer._9RC()).ConfigureAwait(false);
+                await LogPacketAsync(GetConnectionKey(remoteHost, remotePort), true, "[ACK]<" + block + ">", outBuffer._9RC()).ConfigureAwait(false);
+            }
+            finally
+            {
+                sendLock.Release();
+            }
         }
 
         async private Task SendDataPacketAsync(String remoteHost, int remotePort, int block, byte[] data)
         {
-            outBuffer._GHB();
-            outBuffer._AeF(OpData);
-            outBuffer._AeF(block);
-            outBuffer._IhC(data);
+            await sendLock.WaitAsync().ConfigureAwait(false);
+            try
+            {
+                outBuffer._GHB();
+                outBuffer._AeF(OpData);
+                outBuffer._AeF(block);
+                outBuffer._IhC(data);
 
-            SetRemoteHost(remoteHost);
-            SetRemotePort(remotePort);
+                SetRemoteHost(remoteHost);
+                SetRemotePort(remotePort);
 
-            await SendEncodedAsync(outBuffer._9RC()).ConfigureAwait(false);
-            await LogPacketAsync(GetConnectionKey(remoteHost, remotePort), true, "[DATA]<" + block + ">", outBuffer._9RC()).ConfigureAwait(false);
+                await SendEncodedAsync(outBuffer._9RC()).ConfigureAwait(false);
+                await LogPacketAsync(GetConnectionKey(remoteHost, remotePort), true, "[DATA]<" + block + ">", outBuffer._9RC()).ConfigureAwait(false);
+            }
+            finally
+            {
+                sendLock.Release();
+            }
         }
     }
 }
