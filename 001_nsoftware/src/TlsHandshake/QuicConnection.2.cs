@@ -132,7 +132,10 @@ namespace TlsHandshake {
                break;
 
             if (!IsClosed())
+            {
                await ReceiveLoopAsync();
+               await CallBaseFlagAsync(false).ConfigureAwait(false);
+            }
 
             if (!IsClosed())
                throw new MailException(201, "Connection timeout");
