@@ -65,69 +65,76 @@ namespace TlsHandshake{
     }
 
     private async System.Threading.Tasks.Task RunLoopAsync() {
-      while (connectionState != 0) {
-        FlushPendingFrames();
-        await ProcessTimersAsync().ConfigureAwait(continueOnCapturedContext: false);
-        await ProcessAckAsync().ConfigureAwait(continueOnCapturedContext: false);
+      try {
+        while (connectionState != 0) {
+          FlushPendingFrames();
+          await ProcessTimersAsync().ConfigureAwait(continueOnCapturedContext: false);
+          await ProcessAckAsync().ConfigureAwait(continueOnCapturedContext: false);
 
-        bool sent = false;
-        // Spaces are tried in order 0, 1, 2, and space 2 only after the handshake completes. A
-        // nonzero closeErrorCode forces a send in one space instead.
-        switch (closeErrorCode) {
-          case 0:
-            sent = await WaitForPacketAsync(0, false).ConfigureAwait(continueOnCapturedContext: false);
-            if (!sent) {
-              sent = await WaitForPacketAsync(1, false).ConfigureAwait(continueOnCapturedContext: false);
-            }
-            if (handshakeComplete) {
+          bool sent = false;
+          // Spaces are tried in order 0, 1, 2, and space 2 only after the handshake completes. A
+          // nonzero closeErrorCode forces a send in one space instead.
+          switch (closeErrorCode) {
+            case 0:
+              sent = await WaitForPacketAsync(0, false).ConfigureAwait(continueOnCapturedContext: false);
               if (!sent) {
-                sent = await WaitForPacketAsync(2, false).ConfigureAwait(continueOnCapturedContext: false);
+                sent = await WaitForPacketAsync(1, false).ConfigureAwait(continueOnCapturedContext: false);
               }
+              if (handshakeComplete) {
+                if (!sent) {
+                  sent = await WaitForPacketAsync(2, false).ConfigureAwait(continueOnCapturedContext: false);
+                }
+              }
+              else {
+                if (!sent) {
+                  sent = await WaitForHandshakeAsync().ConfigureAwait(continueOnCapturedContext: false);
+                }
+              }
+              break;
+            case 1:
+              sent = await WaitForPacketAsync(0, true).ConfigureAwait(continueOnCapturedContext: false);
+              break;
+            case 2:
+              sent = await WaitForPacketAsync(1, true).ConfigureAwait(continueOnCapturedContext: false);
+              break;
+            case 3:
+              sent = await WaitForPacketAsync(2, true).ConfigureAwait(continueOnCapturedContext: false);
+              break;
+          }
+          // Reset so a requested forced send happens on one pass only.
+          closeErrorCode = 0;
+
+          if (!sent && lastAckedPacket > 0 && lastReceivedPacket > 0 && keepAliveEnabled) {
+            // For example, 15000 + 100000 - 114500 = 500, which is inside the window, so a forced
+            // send in space 2 keeps the connection alive.
+            long remaining = lastAckedPacket + lastReceivedPacket - Common.Clock.GetTickCount();
+            if (remaining > 0 && remaining < 1000) {
+              sent = await WaitForPacketAsync(2, true).ConfigureAwait(continueOnCapturedContext: false);
+            }
+          }
+
+          if (!sent) {
+            int delay = GetAckDelayMs();
+            if (delay > 0) {
+              await NetworkHelpers.DelayAsync(delayHandle, delay).ConfigureAwait(continueOnCapturedContext: false);
             }
             else {
-              if (!sent) {
-                sent = await WaitForHandshakeAsync().ConfigureAwait(continueOnCapturedContext: false);
-              }
+              // With no delay, yielding still gives other work a turn between passes.
+              await System.Threading.Tasks.Task.Yield();
             }
-            break;
-          case 1:
-            sent = await WaitForPacketAsync(0, true).ConfigureAwait(continueOnCapturedContext: false);
-            break;
-          case 2:
-            sent = await WaitForPacketAsync(1, true).ConfigureAwait(continueOnCapturedContext: false);
-            break;
-          case 3:
-            sent = await WaitForPacketAsync(2, true).ConfigureAwait(continueOnCapturedContext: false);
-            break;
-        }
-        // Reset so a requested forced send happens on one pass only.
-        closeErrorCode = 0;
-
-        if (!sent && lastAckedPacket > 0 && lastReceivedPacket > 0 && keepAliveEnabled) {
-          // For example, 15000 + 100000 - 114500 = 500, which is inside the window, so a forced
-          // send in space 2 keeps the connection alive.
-          long remaining = lastAckedPacket + lastReceivedPacket - Common.Clock.GetTickCount();
-          if (remaining > 0 && remaining < 1000) {
-            sent = await WaitForPacketAsync(2, true).ConfigureAwait(continueOnCapturedContext: false);
           }
         }
 
-        if (!sent) {
-          int delay = GetAckDelayMs();
-          if (delay > 0) {
-            await NetworkHelpers.DelayAsync(delayHandle, delay).ConfigureAwait(continueOnCapturedContext: false);
-          }
-          else {
-            // With no delay, yielding still gives other work a turn between passes.
-            await System.Threading.Tasks.Task.Yield();
-          }
-        }
+        await SendPingAsync("Sender thread exited.").ConfigureAwait(continueOnCapturedContext: false);
       }
-
-      await SendPingAsync("Sender thread exited.").ConfigureAwait(continueOnCapturedContext: false);
-      // StopSenderThreadAsync waits on both of these fields.
-      receiveThread = null;
-      closing = false;
+      catch (Exception ex) {
+        await CloseWithErrorAsync(MailException.ErrorCodeOf(ex), "Sender loop failed: " + MailException.GetMessage(ex)).ConfigureAwait(continueOnCapturedContext: false);
+      }
+      finally {
+        // StopSenderThreadAsync waits on both of these fields.
+        receiveThread = null;
+        closing = false;
+      }
     }
 
     private async System.Threading.Tasks.Task FlushAsync(bool hasPending) {
