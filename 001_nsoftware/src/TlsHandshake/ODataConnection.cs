@@ -290,7 +290,7 @@ public async System.Threading.Tasks.Task SendRawRequestAsync(string method,strin
 /// Deleting index 2 of 3 selects index 1. Deleting the last remaining entry calls SelectEntry(-1),
 /// which clears the list and starts a new default entry.
 /// </summary>
-public async System.Threading.Tasks.Task DeleteEntryAsync() {if(!IsEmptyString(GetETag())&&!HasHeader("If-Match")) {base.SetCookieValue("If-Match:"+GetETag()+"\r\n"+base.GetCookieValue());}string url = _serviceRootUri;url = CombinePath(url,_resourcePath,GetEncodeResourcePath());url = AppendQuery(url,_queryOptions);await ExecuteRequestAsync(6,url,"").ConfigureAwait(false);_entries.RemoveAt(_entryIndex);if(_entryIndex>=_entries.Count) {SelectEntry(_entries.Count-1);}}
+public async System.Threading.Tasks.Task DeleteEntryAsync() {if(!IsEmptyString(GetETag())&&!HasHeader("If-Match")) {base.SetCookieValue("If-Match:"+GetETag()+"\r\n"+base.GetCookieValue());}string url = _serviceRootUri;url = CombinePath(url,_resourcePath,GetEncodeResourcePath());url = AppendQuery(url,_queryOptions);await ExecuteRequestAsync(6,url,"").ConfigureAwait(false);if(_entryIndex<_entries.Count) {_entries.RemoveAt(_entryIndex);}if(_entryIndex>=_entries.Count) {SelectEntry(_entries.Count-1);}}
 /// <summary>
 /// Case-insensitive substring search over the base header block and the caller's extra headers
 /// together. The name found anywhere in that text, including inside a value, counts as present.
