@@ -349,6 +349,7 @@ namespace TlsHandshake {
                         } else {
                             session.Outbound = session.GetPrimaryKey();
                         }
+                        RefreshWriteTimeout(session);
 
                         // send OACK if options were accepted, otherwise acknowledge the request
                         if (options.Count > 0)  await SendOackAsync(session, remoteHost, remotePort, options).ConfigureAwait(false);
@@ -387,6 +388,7 @@ namespace TlsHandshake {
                             await SendAckAsync(remoteHost, remotePort, nextNumber).ConfigureAwait(false);
 
                             IncrementBlock(session);
+                            RefreshWriteTimeout(session);
                             await NotifyTransferAsync(connectionKey, 0, ((nextNumber - 1) * session.GetBufferSize()) + data.Length, -1, data).ConfigureAwait(false);
                             if (data.Length < session.GetBufferSize()) {
                                 // the last block of data, just confirm the [ACK]
@@ -736,6 +738,14 @@ namespace TlsHandshake {
             }
         }
         #endregion
+
+        // A write session has nothing to resend: its deadline is the only check, so the sender loop
+        // times it out when the client stops sending data.
+        private void RefreshWriteTimeout(SessionRecord session)
+        {
+            session.EndTicks = Clock._Ech() + (session.Generation > 0 ? session.Generation * 1000 : (GetRetryCount() + 1) * GetTimeout4() * 1000);
+            session.StartTicks = session.EndTicks;
+        }
 
         async private Task SendNextBlockAsync(SessionRecord session, bool isResend)
         {
