@@ -760,8 +760,8 @@ namespace TlsHandshake {
 
         protected internal void InitializeFrom(DocumentLoader loader, XmlNode node, bool includeChildren)
         {
-            // Children of "image" (any case) become "image/name" and children of exactly
-            // "textinput" become "textInput/name". This lines them up with RssChannel's keys.
+            // Children of "image" and "textinput" (any case) become "image/name" and
+            // "textInput/name". This lines them up with RssChannel's keys.
             elementName = node.GetName5();
 
             XmlNode parent = node.GetParent();
@@ -769,7 +769,7 @@ namespace TlsHandshake {
                 if (parent.GetName5().ToLower(CultureInfo.InvariantCulture) == "image") {
                     elementName = "image/" + elementName;
                 }
-                else if (parent.GetName5() == "textinput") {
+                else if (parent.GetName5().ToLower(CultureInfo.InvariantCulture) == "textinput") {
                     elementName = "textInput/" + elementName;
                 }
             }
