@@ -646,6 +646,7 @@ namespace ipw240P
 		{
 			if(data == null && ((euP)this).k(Ox())==0) throw new euS(508, "Must provide either a file or data to encrypt/decrypt.");
 			eax fileStream, tempStream;
+			eaS memStream = null;
 			bool bl=true;
 			bool br=true;
 			if(encrypt)
@@ -703,7 +704,7 @@ namespace ipw240P
 				}
 				else
 				{
-					tempStream = new eaS();
+					tempStream = memStream = new eaS();
 				}
 				if(OK()) tempStream=new MTo(tempStream, compressionMethod-1);
 			}
@@ -742,11 +743,11 @@ namespace ipw240P
 					}
 					if(br && tempStream != null)
 					{
-						if(tempStream is eaS && !encrypt && ((euP)this).k(Ox())==0)
-						{
-							data.V(((eaS)tempStream).R());
-						}
 						tempStream.WL();
+						if(memStream != null && !encrypt && ((euP)this).k(Ox())==0)
+						{
+							data.V(memStream.R());
+						}
 						tempStream=null;
 					}
 				}
