@@ -176,7 +176,7 @@ namespace ipw240P
                 }
                 snappyBuffer.Append(uncompressed);
             }
-            else if (type >= (0x80) && type <= (0xFD))
+            else if (type >= (0x80) && type <= (0xFE))
             {
                 snappyInputStream.Skip(payloadLength);
             }
@@ -262,7 +262,7 @@ namespace ipw240P
                 }
                 snappyBuffer.Append(uncompressed);
             }
-            else if (type >= (0x80) && type <= (0xFD))
+            else if (type >= (0x80) && type <= (0xFE))
             {
                 snappyInputStream.Skip(payloadLength);
             }
