@@ -685,6 +685,10 @@ namespace ipw240P {
                   // The DIGEST-MD5 response has its CRLFs removed so that it goes out as a single
                   // command line.
                   SendCommand(digestResponse.Replace(euT.J("\u000D\u000A"), euT.J("")));
+                  if (f.StartsWith("+ ", System.StringComparison.Ordinal))
+                  {
+                    SendCommand("");
+                  }
                   break;
                 case 6:
                   string spn = xj();
