@@ -724,7 +724,13 @@ namespace ipw240P {
                     string error = euT.JC(f, 2);
                     error = error.Trim();
                     error = euT.JG(euT.P(error));
-                    SendCommand(euT.J("\u000D\u000A"));
+                    try
+                    {
+                      SendCommand("");
+                    }
+                    catch (euS)
+                    {
+                    }
                     throw new euS(171, "POP protocol error.  Invalid SASL XOAUTH2 credentials. " + error + ".");
                   }
                   break;
