@@ -1411,11 +1411,11 @@ namespace ipw240P {
                   MBS header = (MBS)headers[lastHeaderIndex];
                   if (euT.JJ(euT.J("TO"), header.V()))
                   {
-                    MSW.s(recipients, header.X(), 0);
+                    MSW.s(recipients, value, 0);
                   }
                   else if (euT.JJ(euT.J("CC"), header.V()))
                   {
-                    MSW.s(recipients, header.X(), 1);
+                    MSW.s(recipients, value, 1);
                   }
                 }
                 catch (euS ex)
