@@ -353,6 +353,9 @@ namespace ipw240p {
                 digest.U(huu.qG(H, H.IndexOf(" ", StringComparison.Ordinal) + 1));
                 string digestResponse = digest.Ti(user, password, authorizationIdentity);
                 await SendCommand(digestResponse.Replace("\r\n", ""));
+                if (H.StartsWith("+ ", StringComparison.Ordinal))  {
+                  await SendCommand("");
+                }
                 break;
               }
               case 6: {
