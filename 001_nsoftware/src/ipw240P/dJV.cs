@@ -650,8 +650,8 @@ namespace ipw240P {
           dJH property = new dJH();
           property.R(path + child.EE());
           property.F(GetAttribute(child, "type"));
-          property.b(zz.b(GetAttribute(child, "null"), "true"));
           property.l(child.EH());
+          property.b(zz.b(GetAttribute(child, "null"), "true"));
           property.s(this.GetAttributeText(child));
           property.c(basePath + xmlPath + path + child.EE());
           properties.Add(property);
