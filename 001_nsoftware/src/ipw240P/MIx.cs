@@ -873,7 +873,7 @@ namespace ipw240P {
 					query.aj("<username>" + g() + "</username>");
 				} else if (IsElement("digest") & useDigest) {
 					query.aj("<digest>" + ComputeDigest() + "</digest>");
-				} else if (IsElement("password") && !useDigest) {
+				} else if (IsElement("password") && (!useDigest || !hasDigest)) {
 					query.aj("<password>" + b() + "</password>");
 				} else if (stanza.Wc().Length > 0) {
 					string name = stanza.WR();
