@@ -1082,7 +1082,7 @@ namespace ipw240P {
 					thread = "<thread>" + messageThread + "</thread>";
 				}
 				if (messageSubject.Length > 0) {
-					subject = "<subject>" + messageSubject + "</subject>";
+					subject = "<subject>" + EscapeXml(messageSubject) + "</subject>";
 				}
 				// Plain text takes priority as the body. HTML-only messages get an empty <body/>
 				// so the stanza still has a body element.
