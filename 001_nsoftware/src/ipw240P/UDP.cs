@@ -1178,9 +1178,9 @@ namespace ipw240P
 		}
 		private string QueueRequest(string query, int kind, bool wait)
 		{
+			ResolveTask task = new ResolveTask();
 			lock(xtx)
 			{
-				ResolveTask task = new ResolveTask();
 				task.Owner = this;
 				if(requests.Count == maxRequests)
 				{
@@ -1189,16 +1189,16 @@ namespace ipw240P
 				task.Request = new eMu(query, kind, ++requestCount, wait);
 				requests.Add(task.Request);
 				new Thread(new ThreadStart(task.Run)).Start();
-				if(wait)
-				{
-					while(!task.Request.Done)
-					{
-						TQ();
-					}
-					gf();
-				}
-				return task.Request.Result;
 			}
+			if(wait)
+			{
+				while(!task.Request.Done)
+				{
+					TQ();
+				}
+				gf();
+			}
+			return task.Request.Result;
 		}
 		private static string StripScope(System.Net.IPAddress address)
 		{
