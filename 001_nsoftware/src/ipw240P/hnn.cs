@@ -703,14 +703,14 @@ namespace ipw240p
 
         // Scans backwards from the end for the last non-zero byte, so the trailing zero blocks of
         // the end marker get overwritten.
-        while (position-- >= 0) {
+        while (--position >= 0) {
           T.Sb(position);
           if (T.c() != 0)
             break;
         }
         // position now points to the last non-zero byte.
 
-        position = (position / 512 + 1) * 512; // will now overwrite the end-of-archive blocks
+        position = (position + 512) / 512 * 512; // will now overwrite the end-of-archive blocks
         T.Se(position);
         T.Sb(position);
 
