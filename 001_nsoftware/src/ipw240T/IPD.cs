@@ -672,14 +672,14 @@ namespace ipw240T {
 					// Scans backwards from the end past the trailing zero blocks to find the last
 					// non-zero byte. The new header then starts on the next 512 boundary after it,
 					// which overwrites the old end-of-archive nulls.
-					while (position-- >= 0) {
+					while (--position >= 0) {
 						this.o.V(position);
 						Int32 value = this.o.K();
 						if (value != 0) break;
 					}
 					// Rounds up to the block after the last data byte. Example: a last non-zero
-					// byte at 1500 gives (1500/512+1)*512 = 1536.
-					position = (position / 512 + 1) * 512;
+					// byte at 1500 gives (1500+512)/512*512 = 1536.
+					position = (position + 512) / 512 * 512;
 					// Truncates the file here before the new entry is written, so stale trailing
 					// bytes cannot stay behind it.
 					this.o.N(position);
