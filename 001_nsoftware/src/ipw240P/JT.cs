@@ -254,7 +254,7 @@ namespace ipw240p {
                 } while (!disconnected);
                 // Setting the cancel flag makes the polling loop of a running dial stop on its
                 // next pass.
-                brc = IntPtr.Zero;
+                brd = IntPtr.Zero;
                 bri = true;
               }
               break;
