@@ -503,15 +503,15 @@ namespace ipw240p {
             case 6: {
               RASENTRY existing = new RASENTRY();
               int entrySize = ((StructBase)existing).dwSize;
-              // This looks up an existing entry. Result 623 (entry not found) and 603 (buffer too
-              // small) both mean creation can go on. Any other failure is thrown.
+              // This looks up an existing entry. Result 0 and 603 (buffer too small) mean the entry
+              // exists; 623 (entry not found) means creation can go on. Any other failure is thrown.
               result = Ras.RasGetEntryProperties(PhonebookPath(), k, (IntPtr)existing, ref entrySize, IntPtr.Zero, IntPtr.Zero);
-              if (result == 0) {
+              if (result == 0 || result == 603) {
                 // An existing entry is overwritten only when AllowEntryOverride is set.
                 if (!brk) {
                   throw new hua(302, "Entry already exists.");
                 }
-              } else if (result != 623 && result != 603) {
+              } else if (result != 623) {
                 throw new hua(result, O(result));
               }
               R.dwfOptions = GetEntryOptions();
