@@ -487,7 +487,13 @@ namespace ipw240P
                                     string oauthError = dxa.sa(gyh, 2);
                                     oauthError = oauthError.Trim();
                                     oauthError = dxa.sD(dxa.h(oauthError));
-                                    await SendCommand("\r\n");
+                                    try
+                                    {
+                                        await SendCommand("");
+                                    }
+                                    catch (dxQ)
+                                    {
+                                    }
                                     throw new dxQ(171, "POP protocol error.  Invalid SASL XOAUTH2 credentials. " + oauthError + ".");
                                 }
                                 break;
