@@ -1084,12 +1084,12 @@ namespace ipw240P
                                     SH lastHeader = (SH)headers[lastHeaderIndex];
                                     if (dxa.sF("TO", lastHeader.BW()))
                                     {
-                                        daM.g(recipients, lastHeader.BS(), 0);
+                                        daM.g(recipients, value, 0);
                                     }
                                     else
                                         if (dxa.sF("CC", lastHeader.BW()))
                                     {
-                                        daM.g(recipients, lastHeader.BS(), 1);
+                                        daM.g(recipients, value, 1);
                                     }
                                 }
                                 catch (dxQ ex)
