@@ -458,8 +458,8 @@ namespace ipw240P
         for (int j = 0; j < this._davproperties.Count; j++)
         {
           //recycle
-          j = this.Sq();
-          if (j == -1) break;
+          while (j < this._davproperties.Count && !euT.JJ("", this.u(j).X())) j++;
+          if (j == this._davproperties.Count) break;
           if (this.u(j).n().Equals(""))
           {
             i = j;
