@@ -722,8 +722,8 @@ namespace ipw240P
     /////<summary></summary>
     public void JV(string remoteFile )
     {
-      // Streaming stays set only while the request runs; an exception leaves it true because it is
-      // not reset in a finally block.
+      // Streaming stays set only while the request runs; it is reset in a finally block, so an
+      // exception does not leave it true.
       streaming = true;
       this.SX().Clear();
       string prfreq = "";
@@ -743,8 +743,14 @@ namespace ipw240P
         pr.aj("</" + ns + "propfind>");
         prfreq = pr.Y();
       }
-      this.J(remoteFile, "PROPFIND", prfreq);
-      streaming = false;
+      try
+      {
+        this.J(remoteFile, "PROPFIND", prfreq);
+      }
+      finally
+      {
+        streaming = false;
+      }
     }
     ///<summary></summary>
     public bool JX(string remoteFile)
