@@ -600,6 +600,7 @@ namespace ipw240P
       {
         this.It("");
       }
+      this._lockIdValue = "";
     }
     ///<summary></summary>
     public void CP(string localFile)
