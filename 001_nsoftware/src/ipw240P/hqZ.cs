@@ -687,6 +687,7 @@ internal class hqZ : aV
       finally {
         Es("");
       }
+      lockToken = "";
     }
 
     // Makes a collection on the server.  Throws an error on failure.
