@@ -89,7 +89,7 @@ internal sealed class UZt : UZv {
 
 	internal void p(int value) {
 		// Negative values are clamped to 0, and 0 means the 255-hop limit.
-		this.maxHops = (value < 0 ? 0 : value);
+		this.maxHops = (value < 0 ? 0 : (value > 255 ? 255 : value));
 	}
 
 	internal int m() {
