@@ -280,7 +280,10 @@ internal sealed class UZt : UZv {
 			}
 			this.U(index + 1, 0, hop.g());
 		}
-		this.resolvedCount++;
+		lock (wgj) {
+			this.resolvedCount++;
+			XXa.OI(this.wgj);
+		}
 	}
 
 	public override void tM(int type, int code, byte[] data, bool flag, String source, long elapsed) {
