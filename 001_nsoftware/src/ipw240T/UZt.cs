@@ -237,6 +237,10 @@ internal sealed class UZt : UZv {
 					} else if (this.hopStatus[this.currentHop] == 0) {
 						this.resolvedCount++;
 					}
+					// A hop left without an address starts no lookup, so it is counted here too.
+					if (this.hopStatus[this.currentHop] != 4 && this.hopStatus[this.currentHop] != 0 && hop.b().Length == 0) {
+						this.resolvedCount++;
+					}
 					this.i(this.currentHop, hop.b(), hop.F());
 				}
 			}
