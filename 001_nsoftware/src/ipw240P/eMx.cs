@@ -247,6 +247,10 @@ namespace ipw240P {
                         } else if (hopStatus[currentHop] == 0) {
                             resolvedCount++;
                         }	// if
+                        // A hop left without an address starts no lookup, so it is counted here too.
+                        if (hopStatus[currentHop] != 4 && hopStatus[currentHop] != 0 && hop.g().Length == 0) {
+                            resolvedCount++;
+                        }
                         q(currentHop, hop.g(), hop.Y());
                     }	// lock
                 }	// for
