@@ -254,7 +254,7 @@ internal sealed class eMy : eMM {
 				if ((((MQM)this).b() != 0) && (id != identifier)) { // are packets sent by this class
 					return;
 				}
-				time = data.Length >= 8 ? euT.JI(data, 4) : 0; // useful if echo data contains a time sent.
+				time = dataCharValue < 0 && data.Length >= 8 ? euT.JI(data, 4) : 0; // useful if echo data contains a time sent.
 				status = "OK";
 				break;
 			case 1: // destination unreachable
