@@ -37,7 +37,7 @@ namespace ipw240P
 			if(id.IndexOf("@", System.StringComparison.Ordinal) < 0)
 			{
 				int at = address.IndexOf("@", System.StringComparison.Ordinal);
-				if(at > 0)
+				if(at >= 0)
 				{
 					address = euT.JC(address, at);
 				}
