@@ -29,11 +29,10 @@ namespace ipw240P {
 			name = child.Ey();
 			dFJ ch = child.EW();
 			// Children of image or textinput get a path prefix, which keeps them out of direct
-			// output so their parent writes them instead. Image is matched case-insensitively;
-			// textinput only in lower case.
+			// output so their parent writes them instead. Both are matched case-insensitively.
 			if(ch != null && ch.Ey().ToLower(CultureInfo.InvariantCulture).Equals("image")) {
 				name = "image/" + name;
-			} else if(ch != null && ch.Ey().Equals("textinput")) {
+			} else if(ch != null && ch.Ey().ToLower(CultureInfo.InvariantCulture).Equals("textinput")) {
 				name = "textInput/" + name;
 			}
 			R = child.lux;
