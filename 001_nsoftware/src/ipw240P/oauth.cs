@@ -31,14 +31,13 @@ namespace ipw240P
 		{
 			tag		=	node.A();
 			MIB	parent = node.P();
-			// The "image" parent is matched case-insensitively but "textinput" only exactly; the
-			// prefixed tags are later skipped by c, xD and b, so such nodes never appear in the
-			// output.
+			// The "image" and "textinput" parents are matched case-insensitively; the prefixed tags
+			// are later skipped by c, xD and b, so such nodes never appear in the output.
 			if ( (parent != null) && (parent.A().ToLower(System.Globalization.CultureInfo.InvariantCulture).Equals("image")) )
 			{
 				tag = "image/" + tag;
 			}
-			else if ( (parent != null) && (parent.A().Equals("textinput")) )
+			else if ( (parent != null) && (parent.A().ToLower(System.Globalization.CultureInfo.InvariantCulture).Equals("textinput")) )
 			{
 				tag = "textInput/" + tag;
 			}
