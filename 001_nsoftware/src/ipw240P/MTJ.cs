@@ -160,11 +160,11 @@ internal sealed class MTJ : MTM {
 	}
 	public void LD(eaT output) {
 		if(OD().Length != 0 && OC().Length != 0 && this.OQ().Length != 0) {
-			output.aj("<image>\r\n<title>" + this.OD() + "</title>\r\n");
-			output.aj("<url>" + this.OC() + "</url>\r\n");
-			output.aj("<link>" + this.OQ() + "</link>\r\n");
+			output.aj("<image>\r\n<title>" + EscapeText(this.OD()) + "</title>\r\n");
+			output.aj("<url>" + EscapeText(this.OC()) + "</url>\r\n");
+			output.aj("<link>" + EscapeText(this.OQ()) + "</link>\r\n");
 			if(Op().Length > 0)
-				output.aj("<description>" + this.Op() + "</description>\r\n");
+				output.aj("<description>" + EscapeText(this.Op()) + "</description>\r\n");
 			if(this.OE().Length > 0)
 				output.aj("<height>" + this.OE() + "</height>\r\n");
 			if(this.OT().Length > 0)
@@ -174,11 +174,15 @@ internal sealed class MTJ : MTM {
 	}
 	public void LU(eaT output) {
 		if(Or().Length != 0 && Oa().Length != 0 && Of().Length != 0 && OI().Length != 0) {
-			output.aj("<textinput>\r\n<description>" + this.Or() + "</description>\r\n");
-			output.aj("<link>" + this.Oa() + "</link>\r\n");
-			output.aj("<name>" + this.Of() + "</name>\r\n");
-			output.aj("<title>" + this.OI() + "</title>\r\n</textinput>\r\n");
+			output.aj("<textinput>\r\n<description>" + EscapeText(this.Or()) + "</description>\r\n");
+			output.aj("<link>" + EscapeText(this.Oa()) + "</link>\r\n");
+			output.aj("<name>" + EscapeText(this.Of()) + "</name>\r\n");
+			output.aj("<title>" + EscapeText(this.OI()) + "</title>\r\n</textinput>\r\n");
 		}
+	}
+	// Same rule as element text (MTM.xD): level 0 escapes, any other level writes verbatim.
+	private String EscapeText(String value) {
+		return wis == 0 ? value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") : value;
 	}
 	public override object Clone() {
 		MTJ copy = new MTJ();
