@@ -274,14 +274,14 @@ namespace ipw240P {
 
 		/// <summary>
 		/// The image block is written only when title, url and link are all non-empty; description,
-		/// height and width are optional. Values are concatenated without escaping.
+		/// height and width are optional. Values are escaped like element text (EscapeValue).
 		/// </summary>
 		public void sb(dSr sb) {
 			if(b().Length != 0 && s().Length != 0 && P().Length != 0) {
-				sb.CL("<image>\r\n<title>"+b()+"</title>\r\n");
-				sb.CL("<url>"+s()+"</url>\r\n");
-				sb.CL("<link>"+P()+"</link>\r\n");
-				if(o().Length > 0) sb.CL("<description>"+o()+"</description>\r\n");
+				sb.CL("<image>\r\n<title>"+EscapeValue(b())+"</title>\r\n");
+				sb.CL("<url>"+EscapeValue(s())+"</url>\r\n");
+				sb.CL("<link>"+EscapeValue(P())+"</link>\r\n");
+				if(o().Length > 0) sb.CL("<description>"+EscapeValue(o())+"</description>\r\n");
 				if(h().Length > 0) sb.CL("<height>"+h()+"</height>\r\n");
 				if(k().Length > 0) sb.CL("<width>"+k()+"</width>\r\n");
 				sb.CL("</image>\r\n");
@@ -290,13 +290,18 @@ namespace ipw240P {
 
 		public void sj(dSr sb) {
 			// The text input block needs all four fields non-empty, otherwise nothing is written.
-			// Values are not escaped.
+			// Values are escaped like element text (EscapeValue).
 			if(uT().Length != 0 && uy().Length != 0 && uc().Length != 0 && uo().Length != 0) {
-				sb.CL("<textinput>\r\n<description>"+uT()+"</description>\r\n");
-				sb.CL("<link>"+uy()+"</link>\r\n");
-				sb.CL("<name>"+uc()+"</name>\r\n");
-				sb.CL("<title>"+uo()+"</title>\r\n</textinput>\r\n");
+				sb.CL("<textinput>\r\n<description>"+EscapeValue(uT())+"</description>\r\n");
+				sb.CL("<link>"+EscapeValue(uy())+"</link>\r\n");
+				sb.CL("<name>"+EscapeValue(uc())+"</name>\r\n");
+				sb.CL("<title>"+EscapeValue(uo())+"</title>\r\n</textinput>\r\n");
 			}
+		}
+
+		// Same rule as element text (deB.pW): level 0 escapes, any other level writes verbatim.
+		private string EscapeValue(string value) {
+			return this.Q == 0 ? value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") : value;
 		}
 
 		// Creates a copy of an RSSChannel Object.
