@@ -879,10 +879,10 @@ namespace ipw240p {
 
 		public void WriteImage(dCp builder) {
 			if (!(GetImageTitle().Length != 0 && GetImageUrl().Length != 0) || GetImageLink().Length == 0) return;
-			builder.GN("<image>\r\n<title>" + GetImageTitle() + "</title>\r\n");
-			builder.GN("<url>" + GetImageUrl() + "</url>\r\n");
-			builder.GN("<link>" + GetImageLink() + "</link>\r\n");
-			if (GetImageDescription().Length > 0) builder.GN("<description>" + GetImageDescription() + "</description>\r\n");
+			builder.GN("<image>\r\n<title>" + EscapeText(GetImageTitle()) + "</title>\r\n");
+			builder.GN("<url>" + EscapeText(GetImageUrl()) + "</url>\r\n");
+			builder.GN("<link>" + EscapeText(GetImageLink()) + "</link>\r\n");
+			if (GetImageDescription().Length > 0) builder.GN("<description>" + EscapeText(GetImageDescription()) + "</description>\r\n");
 			if (GetImageHeight().Length > 0) builder.GN("<height>" + GetImageHeight() + "</height>\r\n");
 			if (GetImageWidth().Length > 0) builder.GN("<width>" + GetImageWidth() + "</width>\r\n");
 			builder.GN("</image>\r\n");
@@ -890,10 +890,15 @@ namespace ipw240p {
 
 		public void WriteTextInput(dCp builder) {
 			if (!(GetTextInputDescription().Length != 0 && GetTextInputLink().Length != 0 && GetTextInputName().Length != 0) || GetTextInputTitle().Length == 0) return;
-			builder.GN("<textinput>\r\n<description>" + GetTextInputDescription() + "</description>\r\n");
-			builder.GN("<link>" + GetTextInputLink() + "</link>\r\n");
-			builder.GN("<name>" + GetTextInputName() + "</name>\r\n");
-			builder.GN("<title>" + GetTextInputTitle() + "</title>\r\n</textinput>\r\n");
+			builder.GN("<textinput>\r\n<description>" + EscapeText(GetTextInputDescription()) + "</description>\r\n");
+			builder.GN("<link>" + EscapeText(GetTextInputLink()) + "</link>\r\n");
+			builder.GN("<name>" + EscapeText(GetTextInputName()) + "</name>\r\n");
+			builder.GN("<title>" + EscapeText(GetTextInputTitle()) + "</title>\r\n</textinput>\r\n");
+		}
+
+		// Same rule as element text (JrV.ef): level 0 escapes, any other level writes verbatim.
+		private string EscapeText(string value) {
+			return zti == 0 ? value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") : value;
 		}
 
 		public override Object Clone() {
