@@ -184,8 +184,14 @@ private async Task ProcessPacket(byte[] dgramPacket, string srcIP, int srcPort)
         string connSig = ConnectionSignature(srcIP, srcPort);
         if (connections.ContainsKey(connSig))
         {
-            LogInfo(connSig, "Ignore [RRQ] packet because the connection already be connected.");
-            return;
+            duz pending = (duz)MM.E(connections, connSig);
+            if (pending == null || pending.lbe == null || pending.lbd != null)
+            {
+                LogInfo(connSig, "Ignore [RRQ] packet because the connection already be connected.");
+                return;
+            }
+            // the client repeated its request before any data was sent (its OACK was lost): start it over
+            CloseConnection(connSig, 0, "Request repeated.");
         }
         LogPacket(connSig, false, "[RRQ]", dgramPacket);
         bool[] cancel = new bool[] { true };
