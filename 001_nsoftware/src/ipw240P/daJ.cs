@@ -393,6 +393,7 @@ private async Task ProcessPacket(byte[] dgramPacket, string srcIP, int srcPort)
             {
                 conn.v = conn.X();
             }
+            RefreshWriteTimeout(conn);
             if (vList.Count > 0)
             {
                 await SendOack(conn, srcIP, srcPort, vList);
@@ -429,6 +430,7 @@ private async Task ProcessPacket(byte[] dgramPacket, string srcIP, int srcPort)
             conn.v.yC(data);
             await SendAck(srcIP, srcPort, blockNum);
             IncrementBlock(conn);
+            RefreshWriteTimeout(conn);
             I(connSig, 0, (blockNum - 1) * conn.u() + data.Length, -1, data);
             if (data.Length < conn.u())
             {
@@ -736,6 +738,12 @@ private void IncrementBlock(duz conn)
     {
         conn.lbc = conn.lay;
     }
+}
+
+private void RefreshWriteTimeout(duz conn)
+{
+    conn.C = conn.lba > 0 ? (dxS.V() + conn.lba * 1000) : (dxS.V() + (P() + 1) * n() * 1000);
+    conn.laz = conn.C;
 }
 
 // Starts the sender loop that handles retransmissions.
