@@ -128,9 +128,12 @@ using System.IO;
 							}
 						}
 						string connectionId = GetConnectionId(host, port);
-						if(this.connections.ContainsKey(connectionId)) {
+						MSP pending = this.connections.ContainsKey(connectionId) ? (MSP)euI.q(connections, connectionId) : null;
+						if(this.connections.ContainsKey(connectionId) && (pending == null || pending.wxt == null || pending.C != null)) {
 							LogInfo(connectionId, "Ignore [RRQ] packet because the connection already be connected.");
 						} else {
+							// the client repeated its request before any data was sent (its OACK was lost): start it over
+							if(pending != null) Disconnect(connectionId, 0, "Request repeated.");
 							LogPacket(connectionId, false, "[RRQ]", data);
 							bool[] accepted = { true };
 							X(host, port, fileName, mode, 0, accepted);
