@@ -153,8 +153,13 @@ using nsoftware.ipworks240T.System;
 
 						string connId = this.GetConnectionId(host, port);
 						if (this.connections.ContainsKey(connId)) {
-							this.LogInfo(connId, "Ignore [RRQ] packet because the connection already be connected.");
-							return;
+							UEj pending = (UEj) XXa.J(this.connections, connId);
+							if (pending == null || pending.D == null || pending.vlo != null) {
+								this.LogInfo(connId, "Ignore [RRQ] packet because the connection already be connected.");
+								return;
+							}
+							// the client repeated its request before any data was sent (its OACK was lost): start it over
+							this.CloseConnection(connId, 0, "Request repeated.");
 						}
 						this.LogPacket(connId, false, "[RRQ]", data);
 						bool[] accept = { true };
