@@ -318,6 +318,7 @@ using nsoftware.ipworks240T.System;
 							else {
 								conn.E = conn.x();
 							}
+							this.RefreshWriteTimeout(conn);
 
 							if (options.Count > 0) {
 								this.SendOptionAck(conn, host, port, options);
@@ -357,6 +358,7 @@ using nsoftware.ipworks240T.System;
 							this.SendAck(host, port, block);
 						
 							this.IncrementBlock(conn);
+							this.RefreshWriteTimeout(conn);
 							this.Rt(connId, 0, (block-1) * conn.A() + blockData.Length,
 								-1, blockData);
 
@@ -632,6 +634,11 @@ using nsoftware.ipworks240T.System;
 			if (conn.Q > (0xFFFF)) {
 				conn.Q = conn.W;
 			}
+		}
+
+		private void RefreshWriteTimeout(UEj conn) {
+			conn.y = XXY.h() + ((conn.d > 0) ? conn.d * 1000 : (this.J() + 1) * this.V() * 1000);
+			conn.vln = conn.y;
 		}
 
 		private string ReadString(UvN packet) {
