@@ -356,6 +356,8 @@ namespace ipw240p
             }
 
             if (!this.H()) {
+              this.stopSender();
+              base.dP(false);
               throw new dqJ(201, "Connection timeout");
             }
 
