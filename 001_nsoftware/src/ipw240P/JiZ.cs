@@ -949,7 +949,7 @@ namespace ipw240p
     /// The thread's background flag follows the base class setting.
     /// </summary>
     private void startSender() {
-      this.senderThread = new System.Threading.Thread(senderLoop);
+      this.senderThread = new System.Threading.Thread(runSender);
       this.senderThread.IsBackground = base.q;
       this.senderThread.Name = "QUIC-Sender-Thread";
 
@@ -964,6 +964,15 @@ namespace ipw240p
         while (this.senderThread != null) {
           YJ();
         }
+      }
+    }
+    private void runSender() {
+      try {
+        this.senderLoop();
+      } catch (Exception ex) {
+        this.I(dqJ.D(ex), "Sender loop failed: " + dqJ.l(ex));
+      } finally {
+        this.senderThread = null;
       }
     }
     private void senderLoop() {
