@@ -768,6 +768,7 @@ internal abstract class CJW : uX {
 		bool flag2 = true;
 		COS input = null;
 		COS cos = null;
+		COA memOut = null;
 		if (mode) {
 			try
 			{
@@ -815,7 +816,7 @@ internal abstract class CJW : uX {
 				}
 			}
 			else {
-				cos = new COA();
+				cos = memOut = new COA();
 			}
 			if (LF()) cos = new CJr(cos, compressionMethod - 1);
 		}
@@ -851,13 +852,13 @@ internal abstract class CJW : uX {
 				if (flag2 && cos != null)
 				{
 					// When decrypting to memory with no LocalFile, the bytes are copied out of the
-					// buffer stream before it is closed.
-					if (cos is COA && !mode && ((JJ)this).o(J()) == 0)
-					{
-						oUl.s(((COA)cos).o());
-					}
+					// buffer stream after the decompressor has written its last block on close.
 					cos.St();
 					cos = null;
+					if (memOut != null && !mode && ((JJ)this).o(J()) == 0)
+					{
+						oUl.s(memOut.o());
+					}
 				}
 
 			}
