@@ -183,7 +183,7 @@ namespace pellelor {
 
                 buffer.D(content);
             }
-            else if (chunkType >= 0x80 && chunkType <= 0xfd) {
+            else if (chunkType >= 0x80 && chunkType <= 0xfe) {
                 input.Ki(chunkLength);
             }
             else if (chunkType >= 0x02 && chunkType <= 0x7f) {
@@ -266,7 +266,7 @@ namespace pellelor {
 
                 buffer.D(content);
             }
-            else if (chunkType >= 0x80 && chunkType <= 0xfd) {
+            else if (chunkType >= 0x80 && chunkType <= 0xfe) {
                 input.Ki(chunkLength);
             }
             else if (chunkType >= 0x02 && chunkType <= 0x7f) {
