@@ -210,7 +210,7 @@ namespace ixdezo
 
                 buffer.k(uncomp_data);
             }
-            else if ((chunk_type >= 0x80) && (chunk_type <= 0xfd))
+            else if ((chunk_type >= 0x80) && (chunk_type <= 0xfe))
             {
                 inner.CW(len);
             }
@@ -302,7 +302,7 @@ namespace ixdezo
 
                 buffer.k(uncomp_data);
             }
-            else if ((chunk_type >= 0x80) && (chunk_type <= 0xfd))
+            else if ((chunk_type >= 0x80) && (chunk_type <= 0xfe))
             {
                 inner.CW(len);
             }
