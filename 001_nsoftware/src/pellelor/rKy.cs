@@ -81,14 +81,17 @@ namespace pellelor {
             output.wN((int) ((crc >> 16) & 0xFF));
             output.wN((int) ((crc >> 24) & 0xFF));
             output.wN(compressed);
+            pending.k(0, chunk.Length);
         }
 
         /// <summary>
-        /// Flushes whatever is pending as a final chunk, even an empty one, before closing the
-        /// output.
+        /// Flushes whatever is pending in chunks of at most 65536 bytes, at least one even when
+        /// empty, before closing the output.
         /// </summary>
         public async Task n() {
-            await WriteChunkAsync();
+            do {
+                await WriteChunkAsync();
+            } while (pending.h() > 0);
             output.wy();
         }
     }
