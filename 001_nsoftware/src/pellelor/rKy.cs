@@ -57,14 +57,8 @@ namespace pellelor {
             }
 
             var sink = new rmZ();
-            // The compressor is built once and reset for later chunks, each writing into its own
-            // new sink.
-            if (compressor == null) {
-                compressor = new rKp(sink, options, chunk.Length);
-            }
-            else {
-                compressor.R();
-            }
+            // A compressor is built for each chunk, so it writes into this chunk's own sink.
+            compressor = new rKp(sink, options, chunk.Length);
             compressor.Y();
             await compressor.J(chunk, 0, chunk.Length);
             byte[] compressed = sink.M();
