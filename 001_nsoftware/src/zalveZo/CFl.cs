@@ -177,7 +177,7 @@ namespace zalveZo
 					}
 					else
 					{
-						if (chunkType >= 128 && chunkType <= 253)
+						if (chunkType >= 128 && chunkType <= 254)
 						{
 							source.Sf(chunkLength);
 						}
@@ -267,7 +267,7 @@ namespace zalveZo
                     }
                     else
                     {
-                        if (chunkType >= 128 && chunkType <= 253)
+                        if (chunkType >= 128 && chunkType <= 254)
                         {
                             source.Sf(chunkLength);
                         }
