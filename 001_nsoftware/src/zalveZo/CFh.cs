@@ -76,11 +76,15 @@ namespace zalveZo
 			output.St((int)((checksum >> 16) & 255));
 			output.St((int)((checksum >> 24) & 255));
 			output.St(body);
+			pending.fr(0, chunk.Length);
 		}
 
 		public async Task K()
 		{
-            await FlushChunkAsync();
+			do
+			{
+				await FlushChunkAsync();
+			} while (pending.V() > 0);
 			output.St();
 		}
     }
