@@ -54,14 +54,7 @@ namespace zalveZo
 				chunk = pending.X();
 			}
 			COA compressedStream = new COA();
-			if (compressor == null)
-			{
-				compressor = new CFu(compressedStream, settings, chunk.Length);
-			}
-			else
-			{
-				compressor.y();
-			}
+			compressor = new CFu(compressedStream, settings, chunk.Length);
 			compressor.R();
 			await compressor.e(chunk, 0, chunk.Length);
 			byte[] body = compressedStream.o();
