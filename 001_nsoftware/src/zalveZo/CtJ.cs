@@ -461,7 +461,7 @@ namespace zalveZo {
         if (encryption == 0) //its no AES
         {
           if (!useFileModifiedByte) {
-            entry.Q(ComputeCrc(path, input));
+            entry.Q(input != null || useFile ? ComputeCrc(path, input) : 0L);
           }
           else {
             entry.V(true);
@@ -628,7 +628,7 @@ namespace zalveZo {
         if (encryption == 0) //its no AES
         {
           if (!useFileModifiedByte) {
-            entry.Q(await ComputeCrcAsync(path, input));
+            entry.Q(input != null || useFile ? await ComputeCrcAsync(path, input) : 0L);
           }
           else {
             entry.V(true);
