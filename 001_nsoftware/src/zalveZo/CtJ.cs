@@ -985,7 +985,7 @@ namespace zalveZo {
             {
               ((ChI)ltc).Ud(true);
             }
-            if (lgu.Count + lgu.Count > 65534) {
+            if (ltc.x + count > 65534) {
               ((ChI)ltc).Ud(true);
             }
 
