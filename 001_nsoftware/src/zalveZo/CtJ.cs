@@ -1162,6 +1162,11 @@ namespace zalveZo {
       catch (IOException e){
         this.X(e);
       }
+      finally {
+        if (base.v != 1) {
+          base.v = 0;
+        }
+      }
     }
 
     /// <summary>
