@@ -919,6 +919,9 @@ namespace pellelor {
 			catch (System.IO.IOException e) { // catching file exceptions
 				this.Y(e);
 			}
+			finally {
+				if (this.lom != 1) this.lom = 0;
+			}
 		}
 		/// <summary>
 		/// Unknown compression method values fall back to the same compressor as method 0.
