@@ -380,7 +380,7 @@ namespace pellelor {
 					encryption = password.Equals("") ? encryption : encryptionAlgorithm;
 			        if (encryption == 0) {
 			            if (!this.useFileModifiedByte) {
-			                entry.L(ComputeChecksum(fileName, input));
+			                entry.L(input != null || fromFile ? ComputeChecksum(fileName, input) : 0L);
 			            } else {
 			                entry.f(true);
 			            }
@@ -517,7 +517,7 @@ namespace pellelor {
 					encryption = password.Equals("") ? encryption : encryptionAlgorithm;
 			        if (encryption == 0) {
 			            if (!this.useFileModifiedByte) {
-			                entry.L(await this.ComputeChecksumAsync(fileName, input));
+			                entry.L(input != null || fromFile ? await this.ComputeChecksumAsync(fileName, input) : 0L);
 			            } else {
 			                entry.f(true);
 			            }
