@@ -756,7 +756,7 @@ namespace ixdeZo {
       ebk = "";
       M = "";
       N = false;
-      E = "name,size,parentReference,createdDateTime,lastModifiedDateTime";
+      E = "name,size,parentReference,createdDateTime,lastModifiedDateTime,folder,file";
       ecb.Y();
       ecd.Y();
       // The base reset runs last, after this class has restored its own fields.
