@@ -380,6 +380,9 @@ namespace pellelor
                     string response = ssasl.wZ(user, password, authorizationIdentity);
                     //replace occurances of \r\n with nothing
                     SendCommand(response.Replace("\r\n", ""));
+                    if (base.B.StartsWith("+ ", StringComparison.Ordinal)) {
+                      SendCommand("");
+                    }
                     break;
                   }
                 case 6: {
