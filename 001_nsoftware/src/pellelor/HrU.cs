@@ -414,7 +414,10 @@ namespace pellelor
                       string resp = Hoc.MK(base.B, 2);
                       resp = resp.Trim();
                       resp = Hoc.MY(Hoc.D(resp));
-                      SendCommand("\r\n");
+                      try {
+                        SendCommand("");
+                      } catch (Hoe) {
+                      }
                       throw new Hoe(171, "POP protocol error.  Invalid SASL XOAUTH2 credentials. " + resp + ".");
                     }
                     break;
