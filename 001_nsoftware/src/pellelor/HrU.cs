@@ -948,9 +948,9 @@ namespace pellelor
                   try {
                     rdj head = (rdj)headers[lastHeaderIndex];
                     if (Hoc.Mc("TO", head.n())) {
-                      HtA.E(recipients, head.P(), 0);
+                      HtA.E(recipients, newValue, 0);
                     } else if (Hoc.Mc("CC", head.n())) {
-                      HtA.E(recipients, head.P(), 1);
+                      HtA.E(recipients, newValue, 1);
                     }
                   } catch (Hoe err) {
                     this.FN(err);
