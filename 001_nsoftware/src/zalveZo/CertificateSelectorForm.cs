@@ -166,6 +166,8 @@ namespace zalveZo {
       timerSecurityKey.Interval = 500;
       timerSecurityKey.Tick += new EventHandler(timerSecurityKey_Tick);
       timerSecurityKey.Start();
+      this.VisibleChanged += (s, e) => timerSecurityKey.Enabled = this.Visible;
+      this.Disposed += (s, e) => timerSecurityKey.Dispose();
     }
 
     /// <summary>
