@@ -1221,6 +1221,8 @@ namespace zalveZo {
       if (selectedCertificate == null) {
         if (tcStores.SelectedTab == tpPem) {
           bOpen_Click(bOpenPem, null);
+        } else if (tcStores.SelectedTab == tpPfx) {
+          bOpen_Click(bOpenPfx, null);
         } else if (tcStores.SelectedTab == tpPpk) {
           bOpen_Click(bOpenPpk, null);
         } else if (tcStores.SelectedTab == tpPublicKey) {
