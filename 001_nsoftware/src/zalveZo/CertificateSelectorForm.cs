@@ -1233,9 +1233,8 @@ namespace zalveZo {
           bOpen_Click(bOpenKeyFile, null);
         }
       }
-      // The result is OK even if the open above fails and shows an error; in that case
-      // selectedCertificate can remain null.
-      DialogResult = DialogResult.OK;
+      // If the open above failed, its handler already showed the error and the dialog stays open.
+      DialogResult = selectedCertificate != null ? DialogResult.OK : DialogResult.None;
     }
 
     private void tcStores_SelectedIndexChanged(object sender, EventArgs e) {
