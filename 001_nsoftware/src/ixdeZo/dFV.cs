@@ -315,14 +315,14 @@ namespace ixdeZo
             break;
             
             
-            // With lvl set, a "---" run restarts dash matching, and whitespace after "--" still
+            // With lvl set, a "---" run stays in dash matching, and whitespace after "--" still
             // reports the comment; the scan then stays in state 31.
             case 31:
             if (lvl)
             {
                 if (ch=='-')
                 {
-                  lve=19;
+                  lve=31;
                   break;
                 }
                 else if (Char.IsWhiteSpace(ch))
