@@ -707,7 +707,7 @@ namespace ixdeZo
                     }
                     else
                     {
-                        lve = 5;
+                        lve = 3;
                     }
                     break;
                }
