@@ -833,6 +833,11 @@ namespace ixdeZo
                 isTagEnd = ch=='>';
                 if(ch=='&')
                 {
+                    if(!(N)) {
+                      N = true;
+                      lwf.Y(0);
+                    }
+                    lwd = lvz - 1;
                     lve = 15;
                     W = lvz;
                     break;
