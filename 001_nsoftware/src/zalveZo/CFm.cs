@@ -142,12 +142,12 @@ namespace zalveZo
           length -= available;
 
           this.buffer = new byte[1048576];
-          available = Math.Min(this.source.Sv(), this.buffer.Length);
-          if (available == 0)
+          available = await this.source.qq(this.buffer, 0, this.buffer.Length);
+          if (available <= 0)
           {
+            this.endOfInput = true;
             return false;
           }
-          await this.source.qq(this.buffer, 0, this.buffer.Length);
           this.position = 0;
           this.bufferEnd = this.position + available;
         }
@@ -236,12 +236,12 @@ namespace zalveZo
           }
           length -= available;
           this.buffer = new byte[1048576];
-          available = Math.Min(this.source.Sv(), this.buffer.Length);
-          if (available == 0)
+          available = this.source.j(this.buffer, 0, this.buffer.Length);
+          if (available <= 0)
           {
+            this.endOfInput = true;
             return false;
           }
-          this.source.j(this.buffer, 0, this.buffer.Length);
           this.position = 0;
           this.bufferEnd = this.position + available;
         }
