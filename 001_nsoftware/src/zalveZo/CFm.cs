@@ -366,7 +366,10 @@ namespace zalveZo
           }
           int chunk = Math.Min(needed - remaining, available);
           byte[] part = new byte[chunk];
-          await this.source.qq(part, 0, part.Length);
+          chunk = await this.source.qq(part, 0, part.Length);
+          if (chunk <= 0) {
+            return false;
+          }
           Array.Copy((Array) part, 0, (Array) this.tagBuffer, remaining, chunk);
           remaining += chunk;
         }
@@ -420,7 +423,11 @@ namespace zalveZo
 
           int chunk = Math.Min(needed - remaining, available);
           byte[] part = new byte[chunk];
-          this.source.j(part, 0, part.Length);
+          chunk = this.source.j(part, 0, part.Length);
+          if (chunk <= 0)
+          {
+            return false;
+          }
           Array.Copy((Array) part, 0, (Array) this.tagBuffer, remaining, chunk);
           remaining += chunk;
         }
