@@ -473,9 +473,9 @@ namespace ipw240x {
 
     private string AddRequest(string cmd, int type, bool doDoEvents)
     {
+        LookupWorker worker = new LookupWorker();
         lock (aff)
         {
-            LookupWorker worker = new LookupWorker();
             worker.owner = this;
 
             // The check is for equality, not greater-than. It relies on maxRequests never being
@@ -487,23 +487,22 @@ namespace ipw240x {
             // Each lookup runs on its own background thread, so the queue limit checked above is
             // the only bound on how many threads are live at once.
             new Thread(new ThreadStart(worker.Run)).Start();
-
-            // In the blocking form, the lock on aff is held while this loop pumps with CF().
-            // ThreadProc also locks aff before it calls RequestFinished. The pump therefore has to
-            // let the worker finish, or cuz never becomes true.
-            if (doDoEvents)
-            {
-                while (!worker.request.cuz)
-                {
-                    CF();
-                }
-                r();
-            }
-            // When doDoEvents is false, this returns at once, and the result has not been filled
-            // in yet. The caller gets the result later through the RequestComplete event and the
-            // host properties.
-            return worker.request.s;
         }
+
+        // In the blocking form, the lock on aff is released before this loop pumps with CF(), so
+        // ThreadProc can lock aff to call RequestFinished.
+        if (doDoEvents)
+        {
+            while (!worker.request.cuz)
+            {
+                CF();
+            }
+            r();
+        }
+        // When doDoEvents is false, this returns at once, and the result has not been filled
+        // in yet. The caller gets the result later through the RequestComplete event and the
+        // host properties.
+        return worker.request.s;
     }
 
     private static string IPV6RemoveScopeID(IPAddress ip)
