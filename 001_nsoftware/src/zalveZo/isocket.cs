@@ -1062,8 +1062,8 @@ namespace zalveZo {
     }
 
     private string lookupHost(string hostname, int lookupInfo, bool synchronous) {
+      LookupRequest lr = new LookupRequest();
       lock (SyncRoot) {
-        LookupRequest lr = new LookupRequest();
         lr.owner = this;
         if (fRequests.Count == fMaxRequests) {
           throw new ComponentException(131, "Request queue is full.");
@@ -1073,15 +1073,15 @@ namespace zalveZo {
         fRequests.Add(lr.job);
 
         new Thread(lr.LookupHost).Start();
-
-        if (synchronous) {
-          while (!lr.job.Completed) {
-            DoEvents();
-          }
-          FlushReceived();
-        }
-        return lr.job.Result;
       }
+
+      if (synchronous) {
+        while (!lr.job.Completed) {
+          DoEvents();
+        }
+        FlushReceived();
+      }
+      return lr.job.Result;
     }
 
     private static string StripScope(System.Net.IPAddress ip) {
