@@ -254,7 +254,11 @@ namespace ipw240x
             }
             B(null);
             while (!D() && ipw240x.x.n() < deadline) this.CF();
-            if (!D()) throw new sMu(201, "Connection timeout");
+            if (!D()) {
+              StopSenderThread();
+              base.to(false);
+              throw new sMu(201, "Connection timeout");
+            }
             c("Connected to the remote server successfully");
             break;
           }
