@@ -708,10 +708,22 @@ namespace ipw240x
     public bool z() { return atz >= 3 && C; }
 
     private void StartSenderThread() {
-      t = new System.Threading.Thread(new System.Threading.ThreadStart(SenderLoop));
+      t = new System.Threading.Thread(new System.Threading.ThreadStart(RunSender));
       t.IsBackground = X;
       t.Name = "QUIC-Sender-Thread";
       t.Start();
+    }
+
+    private void RunSender() {
+      try {
+        SenderLoop();
+      }
+      catch (Exception ex) {
+        S(sMu.K(ex), "Sender loop failed: " + sMu.e(ex));
+      }
+      finally {
+        t = null;
+      }
     }
 
     private void StopSenderThread() {
