@@ -409,17 +409,16 @@ namespace zalveZo {
 
     /// <summary>
     /// If no property has this name, an entry with an empty name and an empty value is reused. If
-    /// none exists, a new DAV: property is appended. The inner loop assigns i from u(), so it stops
-    /// at the first empty-named slot.
+    /// none exists, a new DAV: property is appended. The inner loop moves i to the next
+    /// empty-named slot at or after it.
     /// </summary>
     public async Task e(string name, string value) {
       int index = Qp(name);
       if(index == -1) {
         for(int i = 0; i < properties.Count; i++) {
-          // u() returns the first empty-named index or -1. Break when -1, because y(-1) would
-          // throw.
-          i = u();
-          if(i == -1) break;
+          // i moves to the next empty-named index; break when there is none.
+          while(i < properties.Count && !CpX.sG("", y(i).B())) i++;
+          if(i == properties.Count) break;
           if(y(i).e().Equals("")) {
             index = i;
             break;
