@@ -650,7 +650,7 @@ namespace zalveZo {
     }
 
     public async Task QL(string collection) {
-      // Set only while the listing runs. It is not reset if n() throws.
+      // Set only while the listing runs. It is reset even if n() throws.
       v = true;
       resources.Clear();
       string body = "";
@@ -668,9 +668,12 @@ namespace zalveZo {
         body = sb.K();
       }
 
-      await n(collection, "PROPFIND", body);
-
-      v = false;
+      try {
+        await n(collection, "PROPFIND", body);
+      }
+      finally {
+        v = false;
+      }
     }
 
     public async Task<bool> Qv(string resource) {
