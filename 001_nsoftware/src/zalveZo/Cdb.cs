@@ -540,6 +540,7 @@ namespace zalveZo {
       } finally {
         pg("");
       }
+      lockToken = "";
     }
 
     public async Task QR(string resource) {
