@@ -69,6 +69,12 @@ namespace ixdeZo
 			// Each member is a quoted key, optional whitespace, ':', then a value, with ',' or '}'
 			// after it.
 			this.Skip("{");
+			await this.SkipWhitespace();
+			if (this.U[this.s] == '}')
+			{
+				this.Skip("}");
+				return;
+			}
 			while (true)
 			{
 				await this.ReadString();
