@@ -102,6 +102,12 @@ namespace ixdeZo
 		}
 		private async Task ParseArray() {
 			this.Skip("[");
+			await this.SkipWhitespace();
+			if (this.U[this.s] == ']')
+			{
+				this.Skip("]");
+				return;
+			}
 			while (true)
 			{
 				await this.ParseValue();
