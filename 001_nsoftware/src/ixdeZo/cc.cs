@@ -182,6 +182,10 @@ namespace ixdeZo
 			// Q marks where the current token starts, and FillBuffer keeps U from Q onward when it
 			// drops consumed text.
 			this.Q = this.s;
+			if (this.s == this.R)
+			{
+				await this.FillBuffer();
+			}
 			while (this.s < this.R)
 			{
 				char current = this.U[this.s];
