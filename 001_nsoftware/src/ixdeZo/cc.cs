@@ -290,24 +290,14 @@ namespace ixdeZo
 			}
 			if (this.s < this.R && this.U[this.s] == '.')
 			{
-				this.Skip(".");
+				await this.Advance();
 				while (this.s < this.R && this.U[this.s] >= '0' && this.U[this.s] <= '9')
 				{
 					await this.Advance();
 				}
 				if (this.s < this.R && (this.U[this.s] == 'e' || this.U[this.s] == 'E'))
 				{
-					if (this.U[this.s] == 'e')
-					{
-						this.Skip("e");
-					}
-					else
-					{
-						if (this.U[this.s] == 'E')
-						{
-							this.Skip("E");
-						}
-					}
+					await this.Advance();
 					if (this.s < this.R && (this.U[this.s] == '-' || this.U[this.s] == '+'))
 					{
 						await this.Advance();
