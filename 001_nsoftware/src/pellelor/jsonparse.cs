@@ -60,6 +60,12 @@ namespace pellelor
 		private async Task ParseObject()
 		{
 			Skip("{");
+			await SkipWS();
+			if (sbbuf[Index] == '}')
+			{
+				Skip("}");
+				return;
+			}
 			while (true)
 			{
 				// Keys go through ParseString, so they are reported as characters (type 3) just
