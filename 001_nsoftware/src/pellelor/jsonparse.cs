@@ -96,6 +96,12 @@ namespace pellelor
 		private async Task ParseArray()
 		{
 			Skip("[");
+			await SkipWS();
+			if (sbbuf[Index] == ']')
+			{
+				Skip("]");
+				return;
+			}
 			while (true)
 			{
 				await ParseValue();
