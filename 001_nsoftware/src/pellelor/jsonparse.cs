@@ -353,6 +353,8 @@ namespace pellelor
 			// Whitespace is reported only when at least one character was skipped. Start also
 			// holds the buffer position during any refill.
 			Start = Index;
+			if (Index == length)
+				await ReadAndAddToBuffer();
 			while (Index < length)
 			{
 				char c = sbbuf[Index];
