@@ -246,7 +246,7 @@ namespace pellelor
 
 			if (Index < length && sbbuf[Index] == '.')
 			{
-				Skip(".");
+				await ReadChar();
 
 				while (Index < length && sbbuf[Index] >= '0' && sbbuf[Index] <= '9')
 				{
@@ -256,10 +256,7 @@ namespace pellelor
 				// An exponent is recognised only after a fraction part.
 				if (Index < length && (sbbuf[Index] == 'e' || sbbuf[Index] == 'E'))
 				{
-					if (sbbuf[Index] == 'e')
-						Skip("e");
-					else if (sbbuf[Index] == 'E')
-						Skip("E");
+					await ReadChar();
 
 					if (Index < length && (sbbuf[Index] == '-' || sbbuf[Index] == '+'))
 					{
@@ -447,7 +444,7 @@ namespace pellelor
 						SJLevel.FireCharacters(value);
 						break;
 					// Every Skip raises type 7, but only brackets fire start and end element
-					// events. Colons, commas, dots and exponent letters reach only FireRaw.
+					// events. Colons and commas reach only FireRaw.
 					case 7:
 						if (value.Equals("{") || value.Equals("["))
 							SJLevel.FireStartElement(value);
