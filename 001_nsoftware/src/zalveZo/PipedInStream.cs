@@ -88,9 +88,9 @@ namespace zalveZo {
 		}
 
 		public void Pt(byte[] ret) {
-			// Pt writes after the unread bytes at position, so decoded output must fit in data's
-			// 327680 bytes.
-			KQE.s(ret, 0, data, position, ret.Length);
+			// Pt writes after the bytes already buffered, at count, so decoded output must fit in
+			// data's 327680 bytes.
+			KQE.s(ret, 0, data, count, ret.Length);
 			count += ret.Length;
 		}
 		public void Pd(byte[] ret) {
