@@ -333,7 +333,7 @@ namespace ipw240x
 				{
 					return;
 				}
-				tripTime = data.Length >= 8 ? saE.ah(data, 4) : 0;
+				tripTime = this.dataCharValue < 0 && data.Length >= 8 ? saE.ah(data, 4) : 0;
 				status = "OK";
 				break;
 			case 1:
