@@ -287,15 +287,15 @@ namespace zalveZo
 		public void WriteImage(COY packet)
 		{
 			// The image block is written only when title, url and link are all non-empty; its
-			// values are written without escaping.
+			// values are escaped like element text (EscapeText).
 			if (get_ImageTitle().Length == 0 ||
 				get_ImageUrl().Length == 0 ||
 				get_ImageLink().Length == 0) return;
-			packet.Uj("<image>\r\n<title>" + get_ImageTitle() + "</title>\r\n");
-			packet.Uj("<url>" + get_ImageUrl() + "</url>\r\n");
-			packet.Uj("<link>" + get_ImageLink() + "</link>\r\n");
+			packet.Uj("<image>\r\n<title>" + EscapeText(get_ImageTitle()) + "</title>\r\n");
+			packet.Uj("<url>" + EscapeText(get_ImageUrl()) + "</url>\r\n");
+			packet.Uj("<link>" + EscapeText(get_ImageLink()) + "</link>\r\n");
 			if (get_ImageDescription().Length > 0)
-				packet.Uj("<description>" + get_ImageDescription() + "</description>\r\n");
+				packet.Uj("<description>" + EscapeText(get_ImageDescription()) + "</description>\r\n");
 			if (get_ImageHeight().Length > 0)
 				packet.Uj("<height>" + get_ImageHeight() + "</height>\r\n");
 			if (get_ImageWidth().Length > 0)
@@ -310,11 +310,17 @@ namespace zalveZo
 				get_TextInputLink().Length == 0 ||
 				get_TextInputName().Length == 0 ||
 				get_TextInputTitle().Length == 0) return;
-			packet.Uj("<textinput>\r\n<description>" + get_TextInputDescription() +
+			packet.Uj("<textinput>\r\n<description>" + EscapeText(get_TextInputDescription()) +
 				"</description>\r\n");
-			packet.Uj("<link>" + get_TextInputLink() + "</link>\r\n");
-			packet.Uj("<name>" + get_TextInputName() + "</name>\r\n");
-			packet.Uj("<title>" + get_TextInputTitle() + "</title>\r\n</textinput>\r\n");
+			packet.Uj("<link>" + EscapeText(get_TextInputLink()) + "</link>\r\n");
+			packet.Uj("<name>" + EscapeText(get_TextInputName()) + "</name>\r\n");
+			packet.Uj("<title>" + EscapeText(get_TextInputTitle()) + "</title>\r\n</textinput>\r\n");
+		}
+
+		// Same rule as element text: valueFormat 0 escapes, any other value writes it raw.
+		private string EscapeText(string value)
+		{
+			return valueFormat == 0 ? value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") : value;
 		}
 
 		/// <summary>
