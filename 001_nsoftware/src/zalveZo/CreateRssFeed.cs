@@ -693,8 +693,7 @@ namespace zalveZo
 
 		/// <summary>
 		/// Child names under image and textinput get a path prefix ("image/", "textInput/") so that
-		/// they match the keys the channel getters use. The image check ignores case, but the
-		/// textinput check is exact.
+		/// they match the keys the channel getters use. Both checks ignore case.
 		/// </summary>
 		protected internal void Parse(CbK parent, CbC parentNode, bool include)
 		{
@@ -704,7 +703,7 @@ namespace zalveZo
 			{
 				name = "image/" + name;
 			}
-			else if (nextParent != null && nextParent.a().Equals("textinput"))
+			else if (nextParent != null && nextParent.a().ToLower(CultureInfo.InvariantCulture).Equals("textinput"))
 			{
 				name = "textInput/" + name;
 			}
