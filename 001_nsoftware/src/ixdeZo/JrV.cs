@@ -34,11 +34,11 @@ namespace ixdezo {
 		protected internal void c(Jaw document, Jay node, bool withChildren) {
 			elementName = node.l();
 			Jay parent = node.j(); // parent
-			// The "image" check ignores case, but the "textinput" check below is case-sensitive.
+			// The "image" and "textinput" checks both ignore case.
 			if (parent != null && parent.l().ToLower(System.Globalization.CultureInfo.InvariantCulture).Equals("image")) {
 				elementName = "image/" + elementName;
 			}
-			else if (parent != null && parent.l().Equals("textinput")) {
+			else if (parent != null && parent.l().ToLower(System.Globalization.CultureInfo.InvariantCulture).Equals("textinput")) {
 				elementName = "textInput/" + elementName;
 			}
 
