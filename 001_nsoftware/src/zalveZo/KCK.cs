@@ -198,7 +198,7 @@ namespace zalveZo
 				KCJ hop = null;
 				// A maxHops of zero means no limit set, so up to 255 hops are tried, which stays
 				// within the 256-entry hop arrays.
-				for (currentHop = 0; (currentHop < (((maxHops != 0)) ? (maxHops) : 255)) && this.NC(); currentHop++)
+				for (currentHop = 0; (currentHop < (((maxHops != 0)) ? (Math.Min(maxHops, 255)) : 255)) && this.NC(); currentHop++)
 				{
 					hop = new KCJ();
 					this.hops.M(hop);
