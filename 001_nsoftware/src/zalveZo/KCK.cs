@@ -271,6 +271,11 @@ namespace zalveZo
 						{
 							completedHops++;
 						}
+						// A hop left without an address starts no lookup, so it is counted here too.
+						if (hopStatus[currentHop] != 4 && hopStatus[currentHop] != 0 && hop.l().Length == 0)
+						{
+							completedHops++;
+						}
 						// A timed-out hop still fires its event with an empty address and a time
 						// of -1.
 						p(currentHop, hop.l(), hop.y());
