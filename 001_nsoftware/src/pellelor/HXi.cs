@@ -173,7 +173,7 @@ namespace pellelor {
                 completedCount = 0;
                 // A maxHops of 0 means "no limit" and is capped at 255, which keeps currentHop
                 // inside the 256-entry hopStates and pendingResolves arrays.
-                for (currentHop = 0; currentHop < (maxHops != 0 ? maxHops : 255) && lZ(); currentHop++) {
+                for (currentHop = 0; currentHop < (maxHops != 0 ? Math.Min(maxHops, 255) : 255) && lZ(); currentHop++) {
                     entry = new HlZ();
                     hops.Nr(entry);
                     pendingResolves[currentHop] = null;
