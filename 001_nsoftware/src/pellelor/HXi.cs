@@ -234,6 +234,10 @@ namespace pellelor {
                         } else if (hopStates[currentHop] == 0) {
                             completedCount++;
                         }
+                        // A hop left without an address starts no lookup, so it is counted here too.
+                        if (hopStates[currentHop] != 4 && hopStates[currentHop] != 0 && entry.J().Length == 0) {
+                            completedCount++;
+                        }
                         J(currentHop, entry.J(), entry.E());
                     }
                 }
