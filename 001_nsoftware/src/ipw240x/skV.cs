@@ -219,7 +219,7 @@ namespace ipw240x
                 hop = null;
                 // maxHops of 0 means the 255-hop ceiling; hop indices stay below 256, the size of
                 // hopStates and resolveResults, and fit in the single byte packet[0].
-                for (currentHop = 0; currentHop < ((maxHops != 0) ? maxHops : 255) && YC() ; currentHop++)
+                for (currentHop = 0; currentHop < ((maxHops != 0) ? Math.Min(maxHops, 255) : 255) && YC() ; currentHop++)
                 {
                     hop = new sko();
                     hopInfo.j(hop);
