@@ -292,6 +292,11 @@ namespace ipw240x
                         {
                             finishedCount++;
                         }
+                        // A hop left without an address starts no lookup, so it is counted here too.
+                        if (this.hopStates[currentHop] != 4 && this.hopStates[currentHop] != 0 && hop.c().Length == 0)
+                        {
+                            finishedCount++;
+                        }
                         w(currentHop, hop.c(), hop.N());
                     }
                 }
