@@ -338,7 +338,11 @@ namespace zalveZo
 				}
 				c(hopIndex + 1, 0, hop.i());
 			}
-			completedHops++;
+			lock (v)
+			{
+				completedHops++;
+				KQd.s(v);
+			}
 		}
 		public override void mr(int messageType, int code, byte[] data, bool flag, string remoteHost, long roundTripTime)
 		{
