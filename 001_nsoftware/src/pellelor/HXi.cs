@@ -284,7 +284,10 @@ namespace pellelor {
                 }
                 E(hop + 1, 0, entry.M());
             }
-            completedCount++;
+            lock (((HoX)this).J) {
+                completedCount++;
+                HoA.R(((HoX)this).J);
+            }
         }
 
         public override void d(int type, int code, byte[] packet, bool flag, string address, long reportedTime) {
