@@ -355,7 +355,11 @@ namespace ipw240x
                 }
                 q(hopIndex + 1, 0, hop.P());
             }
-            finishedCount++;
+            lock (aff)
+            {
+                finishedCount++;
+                sad.B(aff);
+            }
         }
 
         //OVERRIDDEN
