@@ -123,8 +123,13 @@ sealed class TFTPServer : dJJ {
 
           String readKey = getPIKey(host, port);
           if (connections.ContainsKey(readKey)) {
-            Log(readKey, "Ignore [RRQ] packet because the connection already be connected.");
-            return;
+            JyT pending = (JyT)dqd.bz(connections, readKey);
+            if (pending == null || pending.aajq == null || pending.J != null) {
+              Log(readKey, "Ignore [RRQ] packet because the connection already be connected.");
+              return;
+            }
+            // the client repeated its request before any data was sent (its OACK was lost): start it over
+            ManageComplete(readKey, 0, "Request repeated.");
           }
           notifyPITrail(readKey, false, "[RRQ]", bytes);
 
