@@ -296,6 +296,7 @@ sealed class TFTPServer : dJJ {
             else {
               writeConn.P = writeConn.bN();
             }
+            RefreshWriteTimeout(writeConn);
 
             if (writeOptions.Count > 0) {
               sendOACKPacket(writeConn, host, port, writeOptions);
@@ -332,6 +333,7 @@ sealed class TFTPServer : dJJ {
             sendACKPacket(host, port, block1);
 
             AddBlockNumber(con);
+            RefreshWriteTimeout(con);
 
             notifyTransfer(key1, 0, (long)((block1 - 1) * con.eT() + data1.Length), -1, data1);
 
@@ -560,6 +562,11 @@ sealed class TFTPServer : dJJ {
     if (data.X > 65535) {
       data.X = data.aajn;
     }
+  }
+
+  private void RefreshWriteTimeout(JyT data) {
+    data.q = dqG.M() + ((data.aajp > 0) ? data.aajp * 1000 : (long)((Timeout + 1) * ResendInterval * 1000));
+    data.s = data.q;
   }
 
   private String ReadString(Jxo buff) {
