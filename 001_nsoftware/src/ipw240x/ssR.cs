@@ -192,8 +192,14 @@ namespace ipw240x {
                         connectionId = MakeConnectionId(address, port);
                         if (connections.ContainsKey(connectionId))
                         {
-                            LogInfo(connectionId, "Ignore [RRQ] packet because the connection already be connected.");
-                            return;
+                            session = (ssP)sad.a(connections, connectionId);
+                            if (session == null || session.ckd == null || session.N != null)
+                            {
+                                LogInfo(connectionId, "Ignore [RRQ] packet because the connection already be connected.");
+                                return;
+                            }
+                            // the client repeated its request before any data was sent (its OACK was lost): start it over
+                            CloseConnection(connectionId, 0, "Request repeated.");
                         }
                         LogPacket(connectionId, false, "[RRQ]", packet);
 
