@@ -385,6 +385,7 @@ namespace ipw240x {
                         {
                             session.cke = session.y();
                         }
+                        RefreshWriteTimeout(session);
                         if (options.Count > 0)
                         {
                             SendOptionAck(session, address, port, options);
@@ -423,6 +424,7 @@ namespace ipw240x {
                             SendAck(address, port, block);
 
                             NextBlockNumber(session);
+                            RefreshWriteTimeout(session);
 
                             y(connectionId, 0, (long)(block - 1) * session.x() + data.Length, -1, data);
 
@@ -679,6 +681,11 @@ namespace ipw240x {
             if (session.C > 65535) {
                 session.C = session.V;
             }
+        }
+        private void RefreshWriteTimeout(ssP session) {
+
+            session.K = ipw240x.x.n() + ((session.E > 0) ? session.E * 1000 : (this.a() + 1) * this.x() * 1000);
+            session.J = session.K;
         }
         private string ReadString(TG packet) {
 
