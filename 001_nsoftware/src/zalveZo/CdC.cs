@@ -203,8 +203,13 @@ namespace zalveZo
 					// notify
 					String ID = GetConnectionId(remoteHost, remotePort);
 					if (connections.ContainsKey(ID)) {
-						LogInfo(ID, "Ignore [RRQ] packet because the connection already be connected.");
-						break;
+						CdX pending = (CdX)JK.s(connections, ID);
+						if (pending == null || pending.jsh == null || pending.jsg != null) {
+							LogInfo(ID, "Ignore [RRQ] packet because the connection already be connected.");
+							break;
+						}
+						// the client repeated its request before any data was sent (its OACK was lost): start it over
+						CloseConnection(ID, 0, "Request repeated.");
 					}
 					LogPacket(ID, false, "[RRQ]", packet);
 					bool[] accept = { true };
