@@ -359,6 +359,7 @@ namespace zalveZo
 					} else {
 						connection12.t = connection12.c();
 					}
+					RefreshWriteTimeout(connection12);
 
 					// return result
 					if (result12.Count > 0) {
@@ -392,6 +393,7 @@ namespace zalveZo
 						await SendAck(remoteHost, remotePort, blockNumber);
 						
 						AdvanceBlock(connection122);
+						RefreshWriteTimeout(connection122);
 						e(ID122, 0, (long)((blockNumber - 1) * connection122.Q() + blockData.Length), -1, blockData);
 						
 						// transfer is done
@@ -515,6 +517,11 @@ namespace zalveZo
 			if (c.u > 65535) {
 				c.u = c.B;
 			}
+		}
+
+		private void RefreshWriteTimeout(CdX c) {
+			c.e = CpF.e() + (c.jse > 0 ? c.jse * 1000 : (R() + 1) * o() * 1000);
+			c.jsd = c.e;
 		}
 
 		/**
