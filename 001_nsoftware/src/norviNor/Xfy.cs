@@ -213,9 +213,9 @@ namespace norviNor {
 			return;
 
 		}
-		// Types 0x80 to 0xfd are reserved skippable chunks; 0x02 to 0x7f are reserved unskippable
-		// and must fail. Type 0xfe gets neither branch and only its header is consumed.
-		if ((type >= 0x80 && type <= 0xfd))
+		// Types 0x80 to 0xfd are reserved skippable chunks and 0xfe is padding, all skipped; 0x02 to
+		// 0x7f are reserved unskippable and must fail.
+		if ((type >= 0x80 && type <= 0xfe))
 		{
 			stream.GB(size);
 			return;
@@ -312,7 +312,7 @@ namespace norviNor {
 			available.F(uncompressed);
 			return;
 		}
-		if ((type >= 0x80 && type <= 0xfd))
+		if ((type >= 0x80 && type <= 0xfe))
 		{
 			stream.GB(size);
 			return;
