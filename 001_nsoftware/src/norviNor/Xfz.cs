@@ -74,10 +74,14 @@ namespace norviNor {
 	  dest.Mz((int)(masked >> 24 & 0xff));
 
 	  dest.Mz(result);
+	  inputBuffer.WI(0, chunk.Length);
 	}
 	public async Task P()
 	{
-	  await WriteChunk();
+	  do
+	  {
+		await WriteChunk();
+	  } while (inputBuffer.F() > 0);
 	  dest.MH();
 	}
 
