@@ -45,14 +45,7 @@ namespace norviNor {
 
 	  XQO baos = new XQO();
 
-	  if (frameEncoder == null)
-	  {
-		frameEncoder = new Xsm(baos, encoder, chunk.Length);
-	  }
-	  else
-	  {
-		frameEncoder.P();
-	  }
+	  frameEncoder = new Xsm(baos, encoder, chunk.Length);
 
 	  frameEncoder.O();
 	  await frameEncoder.g(chunk, 0, chunk.Length);
