@@ -371,7 +371,7 @@ namespace norviNor {
                     // modified-byte option the CRC pass is skipped and a flag is set instead.
                     if (algorithm == 0) {
                         if (!useFileModifiedByte) {
-                            entry.b(ComputeCrc(filePath, stream));
+                            entry.b(stream != null || readFile ? ComputeCrc(filePath, stream) : 0L);
                         } else {
                             entry.O(true);
                         }
@@ -503,7 +503,7 @@ namespace norviNor {
                     algorithm = password.Equals("") ? algorithm : encryptionAlgorithm;
                     if (algorithm == 0) {
                         if (!useFileModifiedByte) {
-                            entry.b(await ComputeCrcAsync(filePath, stream));
+                            entry.b(stream != null || readFile ? await ComputeCrcAsync(filePath, stream) : 0L);
                         } else {
                             entry.O(true);
                         }
