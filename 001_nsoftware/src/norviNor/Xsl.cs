@@ -776,9 +776,9 @@ namespace norviNor {
                     // the 4,200,000,000 threshold.
                     if ((new norviNor.XQu(kjr).Hf() + kjq) > 4200000000)
                         ((Xlh)(y)).IJ(true);
-                    // Twice the file count above 65534 also turns on Zip64, since the plain
-                    // format's 16-bit entry count tops out at 65535.
-                    if ((khn.Count + khn.Count) > 65534)
+                    // The existing entries plus the added ones above 65534 also turn on Zip64,
+                    // since the plain format's 16-bit entry count tops out at 65535.
+                    if ((y.lbz + addCount) > 65534)
                         ((Xlh)(y)).IJ(true);
                     ((Xff)this).r = 2;
                     for (int i = 0; i < khn.Count; i++) {
