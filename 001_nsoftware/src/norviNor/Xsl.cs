@@ -902,6 +902,10 @@ namespace norviNor {
             {
                 this.A(ex);
             }
+            finally {
+                if (((Xff)this).r != 1)
+                    ((Xff)this).r = 0;
+            }
         }
         /// <summary>
         /// Maps the compression method setting to a compressor. Unknown values fall back to the
