@@ -438,7 +438,7 @@ namespace nsoftware.core {
            do {
             this.d6();
 
-            testProg = Ras.RasGetConnectStatus(this.hrasconn,RasConnStatus) == 6;
+            testProg = Ras.RasGetConnectStatus(this.connHandle,RasConnStatus) == 6;
 
             if (testProg) {
              this.a(8193, 0, "Disconnected", "OK");
@@ -448,7 +448,7 @@ namespace nsoftware.core {
              this.a((int) RasConnStatus.RasConnState, RasConnStatus.dwError, statMsg, descMsg);
             }
            } while (!(testProg));
-           this.hrasconn = IntPtr.Zero;
+           this.connHandle = IntPtr.Zero;
            this.userPressedCancel = true;
           }
          }
