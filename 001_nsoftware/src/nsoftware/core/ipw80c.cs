@@ -658,7 +658,7 @@ internal class ipw80c : ipw80bm, ipw80aa {
             request.a("<username>" + af() + "</username>");
          } else if(IsElement("digest") && useDigest) {
             request.a("<digest>" + ComputeDigest() + "</digest>");
-         } else if(IsElement("password") && (!useDigest)) {
+         } else if(IsElement("password") && (!useDigest || !hasDigest)) {
             request.a("<password>" + aq() + "</password>");
          } else if(packetDoc.p().Length > 0) {
             String name = packetDoc.y();
