@@ -804,7 +804,7 @@ internal class ipw80c : ipw80bm, ipw80aa {
          if(messageThread.Length > 0)
             thread = "<thread>" + messageThread + "</thread>";
          if(messageSubject.Length > 0)
-            subject = "<subject>" + messageSubject + "</subject>";
+            subject = "<subject>" + EscapeXml(messageSubject) + "</subject>";
          if(messageText.Length > 0)
             body = "<body>" + EscapeXml(messageText) + "</body>";
          else if(messageHtml.Length > 0)
