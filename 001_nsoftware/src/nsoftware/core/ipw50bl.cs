@@ -145,7 +145,7 @@ namespace nsoftware.core {
 				packet[index] = 42;
 			try
 			{
-				for (hopCount = 0; hopCount < maxHops; hopCount++)
+				for (hopCount = 0; hopCount < Math.Min(maxHops, nn - 1); hopCount++)
 				{
 					if (!s())
 					{
