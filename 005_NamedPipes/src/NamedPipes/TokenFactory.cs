@@ -43,7 +43,7 @@ namespace NamedPipes
       // already part of it.
       if (sMessageId.IndexOf("@", StringComparison.Ordinal) < 0) {
       	i = sFrom.IndexOf("@", StringComparison.Ordinal);
-      	if (i > 0) {
+      	if (i >= 0) {
       		sFrom = StringHelper._1Q(sFrom, i);
       	}
       	else {
