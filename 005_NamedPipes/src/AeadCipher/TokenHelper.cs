@@ -37,7 +37,7 @@ public static string MergeSignature(string a, string b) {
 	// An identifier already holding "@" is returned unchanged; the domain is appended only once.
 	if (a.IndexOf("@", StringComparison.Ordinal) < 0) { 
 		int e = b.IndexOf("@", StringComparison.Ordinal); 
-	if (e > 0) { 
+	if (e >= 0) { 
 	b = BufferHelper.SubstringFrom(b, e); 
 } 
  else { 
