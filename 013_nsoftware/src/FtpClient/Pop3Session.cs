@@ -371,6 +371,10 @@ namespace FtpClient
 								digest.L(ByteSlicer.cO(a, a.IndexOf(" ", StringComparison.Ordinal) + 1));
 								string digestResponse = digest.xJ(this.userName, this.password, this.authorizationIdentity);
 								await SendCommandAsync(digestResponse.Replace("\r\n", ""));
+								if (a.StartsWith("+ ", StringComparison.Ordinal))
+								{
+									await SendCommandAsync("");
+								}
 								break;
 							case 6:
 								string servicePrincipal = DH();
