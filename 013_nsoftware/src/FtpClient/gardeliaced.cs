@@ -341,6 +341,9 @@ namespace FtpClient {
 						digest.ProcessChallenge(ByteArrayHelper.SubstringFrom(base.lastReply, base.lastReply.IndexOf(" ", StringComparison.Ordinal) + 1));
 						digestResponse = digest.BuildCredential(user, this.password, authorizationIdentity);
 						SendCommand(digestResponse.Replace("\r\n", ""));
+						if (base.lastReply.StartsWith("+ ", StringComparison.Ordinal)) {
+							SendCommand("");
+						}
 						break;
 					case 6:
 						string spn = GetServicePrincipal();
