@@ -456,7 +456,7 @@ namespace Archiving{
           // that extra pass.
           if (encryption == 0) {
             if (!useFileModifiedByte) {
-              header.G(ComputeCrc(filePath, input));
+              header.G(input != null || readFromFile ? ComputeCrc(filePath, input) : 0L);
             }
             else {
               header.K(true);
@@ -613,7 +613,7 @@ namespace Archiving{
           encryption = (password.Equals("") ? encryption : encryptionMethod);
           if (encryption == 0) {
             if (!useFileModifiedByte) {
-              header.G(await ComputeCrcAsync(filePath, input));
+              header.G(input != null || readFromFile ? await ComputeCrcAsync(filePath, input) : 0L);
             }
             else {
               header.K(true);
