@@ -480,7 +480,7 @@ namespace ipz220c
 					// the source. The modified-byte option avoids that pass.
 					if (encryptionMethod == 0) {
 						if (!useFileModifiedByte) {
-							fi.s(ComputeCrc(sourcePath, istream)); // we use the passed in stream here if is set.
+							fi.s(istream != null || useSourceFile ? ComputeCrc(sourcePath, istream) : 0L); // we use the passed in stream here if is set.
 						}
 						else {
 							fi.V(true);
