@@ -369,7 +369,7 @@ namespace XmlEncryption
                     {
                         if (!useFileModifiedByte)
                         {
-                            entry.Q(ComputeCrc(path, input));
+                            entry.Q(input != null || readFromFile ? ComputeCrc(path, input) : 0L);
                         }
                         else
                         {
@@ -583,7 +583,7 @@ namespace XmlEncryption
                     {
                         if (!useFileModifiedByte)
                         {
-                            entry.Q(await ComputeCrcAsync(path, input));
+                            entry.Q(input != null || readFromFile ? await ComputeCrcAsync(path, input) : 0L);
                         }
                         else
                         {
