@@ -104,12 +104,11 @@ sealed class LzmaDecoder : StreamWrapper{
         }
         length -= available;
         this.buffer = new byte[1048576];
-        available = this.source.Available();
-        available = System.Math.Min(available, this.buffer.Length);
-        if (available == 0) {
+        available = await this.source.ReadAsync(this.buffer, 0, this.buffer.Length);
+        if (available <= 0) {
+          this.endOfInput = true;
           return false;
         }
-        available = await this.source.ReadAsync(this.buffer, 0, available);
         this.position = 0;
         this.limit = this.position + available;
       }
@@ -173,12 +172,11 @@ sealed class LzmaDecoder : StreamWrapper{
         }
         length -= available;
         this.buffer = new byte[1048576];
-        available = this.source.Available();
-        available = System.Math.Min(available, this.buffer.Length);
-        if (available == 0) {
+        available = this.source.Read(this.buffer, 0, this.buffer.Length);
+        if (available <= 0) {
+          this.endOfInput = true;
           return false;
         }
-        available = this.source.Read(this.buffer, 0, available);
         this.position = 0;
         this.limit = this.position + available;
       }
