@@ -658,14 +658,14 @@ public async System.Threading.Tasks.Task AppendFileAsync(string file, string nam
     }
     else
     {
-      while (position-- >= 0)
+      while (--position >= 0)
       {
         // Move the file pointer back to the last data byte before the tar EOF record
         R.W(position);
         if (R.o() != 0) break;
       }
     }
-    position = (position / 512 + 1) * 512;
+    position = (position + 512) / 512 * 512;
     R.c(position);
     R.W(position);
     R.H(header);
