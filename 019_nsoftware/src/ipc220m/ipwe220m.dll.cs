@@ -638,13 +638,18 @@ namespace ipc220m {
                     if(remove) {
                         // Removed entries are skipped in the source. Kept entries are copied
                         // unchanged into the temp file in 1024-byte pieces.
-                        gsn.S((int)entryLength);
+                        long toSkip = entryLength;
+                        while(toSkip > 0) {
+                            int step = (int)Math.Min(toSkip, (long)int.MaxValue);
+                            gsn.S(step);
+                            toSkip -= step;
+                        }
                         continue;
                     }
 
-                    int remaining = (int)entryLength;
+                    long remaining = entryLength;
                     while(remaining > 0 && !gnx) {
-                        int count = remaining < 1024 ? remaining : 1024;
+                        int count = remaining < 1024 ? (int)remaining : 1024;
                         await gsn.c(buffer, 0, count);
                         await tempStream.qM(buffer, 0, count);
                         remaining -= count;
