@@ -1113,14 +1113,14 @@ namespace ipc220m {
                     WWB last = (WWB)gso[gso.Count - 1];
                     headerPos = last.v + last.f - 1;
                 } else
-                while(headerPos-- >= 0) {
+                while(--headerPos >= 0) {
                     gsn.o(headerPos);
                     if(gsn.K() != 0) break;
                 }
 
                 // Rounds up to the block after the last nonzero byte. Example: last nonzero byte
                 // at 1535 gives 1536, so the new header replaces the old trailing zero blocks.
-                headerPos = ((headerPos / 512) + 1) * 512;
+                headerPos = (headerPos + 512) / 512 * 512;
                 gsn.P(headerPos);
                 gsn.o(headerPos);
                 gsn.v(DataHeader);
