@@ -469,7 +469,7 @@ namespace ipc220m {
                         os.f(bufin, 0, len2);
                     }
 
-                    bytes_written = 512 - ((bytes_written + len2) % 512);
+                    bytes_written = 512 - ((512 - bytes_written + len2) % 512);
                     ((l)this).j(0);
                 }
                 fs.ID();
@@ -576,7 +576,7 @@ namespace ipc220m {
                         await os.qM(bufin, 0, len2);
                     }
 
-                    bytes_written = 512 - ((bytes_written + len2) % 512);
+                    bytes_written = 512 - ((512 - bytes_written + len2) % 512);
                     await V(0);
                 }
                 fs.ID();
