@@ -570,7 +570,7 @@ public async System.Threading.Tasks.Task DeleteEntriesAsync(string pattern)
     int index;
     long blockLength;
     bool skip;
-    int remaining;
+    long remaining;
     for (index = 0; index < entries.Count; index++)
     {
       if (index == k.Count - 1) blockLength = R.W() - ((ArchiveEntry) k[index]).UncompressedSize + 512;
@@ -579,14 +579,20 @@ public async System.Threading.Tasks.Task DeleteEntriesAsync(string pattern)
       skip = (MatchesAnyPattern(entryName, pattern, false) && !MatchesAnyPattern(entryName, filePattern, false));
       if (skip)
       {
-        R.e((int) blockLength);
+        long toSkip = blockLength;
+        while (toSkip > 0)
+        {
+          int step = (int) Math.Min(toSkip, (long) int.MaxValue);
+          R.e(step);
+          toSkip -= step;
+        }
       }
       else
       {
-        remaining = (int) blockLength;
+        remaining = blockLength;
         while (remaining > 0 && !Aborted)
         {
-          int count = (remaining < 1024)? remaining: 1024;
+          int count = (remaining < 1024)? (int) remaining: 1024;
           await R.G(buffer, 0, count);
           await tempStream.BR(buffer, 0, count);
           remaining -= count;
