@@ -520,12 +520,17 @@ namespace Archiving {
 					else entrySize = ((TarHeader)entries[i + 1]).bom - ((TarHeader)entries[i]).bom;
 					String entryName = ((TarHandler)ayg[i]).K();
 					if (g(entryName, name, false) && !g(entryName, ayi, false)) {
-						archiveStream.d((int)entrySize);
+						long toSkip = entrySize;
+						while (toSkip > 0) {
+							int step = (int)Math.Min(toSkip, (long)int.MaxValue);
+							archiveStream.d(step);
+							toSkip -= step;
+						}
 						continue;
 					}
-					int remaining = (int)entrySize;
+					long remaining = entrySize;
 					while (remaining > 0) {
-						int chunk = remaining < 1024 ? remaining : 1024;
+						int chunk = remaining < 1024 ? (int)remaining : 1024;
 						await archiveStream.v(buffer, 0, chunk); await output.k(buffer, 0, chunk);
 						remaining -= chunk;
 						await Nw(0);
