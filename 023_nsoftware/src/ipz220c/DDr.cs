@@ -492,12 +492,17 @@ namespace ipz220c {
           // Names that also match base.I are kept even when they match the pattern.
           bool remove = this.x(name, pattern, false) && !this.x(name, base.I, false);
           if (remove) {
-            I.e((int)length);
+            long toSkip = length;
+            while (toSkip > 0) {
+              int step = (int)System.Math.Min(toSkip, (long)int.MaxValue);
+              I.e(step);
+              toSkip -= step;
+            }
           }
           else {
-            int remaining = (int)length;
+            long remaining = length;
             while (remaining > 0) {
-              int chunk = remaining < 1024 ? remaining : 1024;
+              int chunk = remaining < 1024 ? (int)remaining : 1024;
               I.x(buffer, 0, chunk);
               if (Y)
                 break;
