@@ -408,10 +408,14 @@ internal class TarArchive : ipz81v, ipz81an, ipz81bw {
 
         bool remove = a(entryName, filter, false) && !a(entryName, gv, false);
         if (remove) {
-          tarReader.a((int) entryLength);
+          for (long toSkip = entryLength; toSkip > 0;) {
+            int step = (int) Math.Min(toSkip, (long) int.MaxValue);
+            tarReader.a(step);
+            toSkip -= step;
+          }
         } else {
-          for (int remaining = (int) entryLength; remaining > 0 && !go;) {
-            int count = remaining < 1024 ? remaining : 1024;
+          for (long remaining = entryLength; remaining > 0 && !go;) {
+            int count = remaining < 1024 ? (int) remaining : 1024;
             tarReader.b(buffer, 0, count);
             tempOutput.bt(buffer, 0, count);
             remaining -= count;
