@@ -387,6 +387,7 @@ internal sealed class DavClient : HttpEngine {
       finally {
         SetHttpMethod("");
       }
+      lockToken = "";
 
  }
 
