@@ -276,10 +276,7 @@ internal sealed class DavClient : HttpEngine {
 
       if (index == -1) {
         for (int slot = 0; slot < this.davProperties.Count; slot++) {
-          slot = this.FindEmptyPropertyIndex();
-          if (slot == -1)
-            break;
-          if(GetDavProperty(slot).GetValue().Equals("")) // check for available slots
+          if(ByteArrayHelper.EqualsIgnoreCase("", GetDavProperty(slot).GetName()) && GetDavProperty(slot).GetValue().Equals("")) // check for available slots
           {
             index = slot;
             break;
