@@ -499,8 +499,12 @@ public void GetResource(string url) {
    request.Append("</" + prefix + "propfind>");
    body = request.GetString();
   }
-  this.SendPropRequest(url, "PROPFIND", body);
-  IsQuerying=false;
+  try {
+   this.SendPropRequest(url, "PROPFIND", body);
+  }
+  finally {
+   IsQuerying=false;
+  }
 
 
  }
