@@ -543,6 +543,7 @@ namespace FtpClient
 			finally { 
 				ta((String)"");
 			}
+			lockToken = "";
 			return ; 
 		}
 
