@@ -668,7 +668,7 @@ namespace FtpClient
 		{
 			this.IsListing = true;
 			// Earlier results are cleared before listing, so the resources list holds only this
-			// response. IsListing is not reset if the send throws.
+			// response. IsListing is reset even if the send throws.
 			this.resources.Clear();
 			System.String body = "";
 			// With no extra names, the body is empty. PROPFIND with no body is treated by the
@@ -684,8 +684,12 @@ namespace FtpClient
 				builder.sG("</" + prefix + "propfind>");
 				body = builder.q();
 			}
-			await this.SendXmlAsync((String)url, (String)"PROPFIND", (String)body);
-			this.IsListing = false;
+			try {
+				await this.SendXmlAsync((String)url, (String)"PROPFIND", (String)body);
+			}
+			finally {
+				this.IsListing = false;
+			}
 			return ; 
 		}
 
