@@ -512,6 +512,8 @@ namespace FtpClient
 						}
 						if (!IsConnected())
 						{
+							await StopSenderAsync();
+							await base.P(false);
 							throw new EngineException(201, "Connection timeout");
 						}
 						LogInfo("Connected to the remote server successfully");
