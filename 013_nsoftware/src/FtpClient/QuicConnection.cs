@@ -1095,7 +1095,23 @@ namespace FtpClient
 
 		private void StartSender() {
 			senderRunning = true;
-			Task.Run(() => RunSenderLoopAsync());
+			Task.Run(() => RunSenderAsync());
+		}
+
+		private async Task RunSenderAsync() {
+			try
+			{
+				await RunSenderLoopAsync();
+			}
+			catch (Exception ex)
+			{
+				CloseWithError(EngineException.K(ex), "Sender loop failed: " + EngineException.j(ex));
+			}
+			finally
+			{
+				senderTask = null;
+				senderRunning = false;
+			}
 		}
 
 		/// <summary>
