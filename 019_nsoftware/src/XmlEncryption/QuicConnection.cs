@@ -255,7 +255,7 @@ namespace XmlEncryption {
   				if (state == 8) {
   					break;
   				}
-  				if (!IsConnected()) throw new EngineException(201, "Connection timeout");
+  				if (!IsConnected()) { StopSenderThread(); G(false); throw new EngineException(201, "Connection timeout"); }
   				LogInfo("Connected to the remote server successfully");
   				break;
   			case 2: // AppSend/AppSendRange
