@@ -414,7 +414,13 @@ namespace FtpClient
 									string oauthError = ByteSlicer.cO(a, 2);
 									oauthError = oauthError.Trim();
 									oauthError = ByteSlicer.cL(ByteSlicer.X(oauthError));
-									await SendCommandAsync("\r\n");
+									try
+									{
+										await SendCommandAsync("");
+									}
+									catch (EngineException)
+									{
+									}
 									throw new EngineException(171, "POP protocol error.  Invalid SASL XOAUTH2 credentials. " + oauthError + ".");
 								}
 								break;
