@@ -373,9 +373,12 @@ namespace FtpClient {
 							string error = ByteArrayHelper.SubstringFrom(base.lastReply, 2);
 							error = error.Trim();
 							error = ByteArrayHelper.ToText(ByteArrayHelper.DecodeBase64(error));
-							// SendCommand throws on the server's final "-ERR", so the exception
-							// built below is reached only if that reply starts with "+".
-							SendCommand("\r\n"); 
+							// SendCommand throws on the server's final "-ERR"; that is expected, so
+							// the exception built below carries the decoded error.
+							try {
+								SendCommand("");
+							} catch (EngineException2) {
+							}
 							throw new EngineException2(171, "POP protocol error.  Invalid SASL XOAUTH2 credentials. " + error + ".");
 						}
 						break;
