@@ -47,6 +47,29 @@ public class PopTests {
 		}
 	}
 
+	// After the digest response the server sends its "+ rspauth=..." challenge, which must be
+	// answered with an empty line before any other command (RFC 5034); STAT there is refused.
+	[Fact]
+	public void A_DIGEST_MD5_login_answers_the_final_rspauth_challenge() {
+		string challenge = System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("realm=\"example.test\",nonce=\"OA6MG9tEQGm2hh\",qop=\"auth\",charset=utf-8,algorithm=md5-sess"));
+		string rspauth = System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("rspauth=ea40f60335c427b5527b84dbabcdfffd"));
+		using (Peer peer = new Peer((p, r, s) => {
+			Dialogue(p, r, s, "+ " + challenge + "\r\n", "+ " + rspauth + "\r\n");
+			if (p.ReadLine(r).Length != 0) { Peer.Send(s, "-ERR authentication exchange not finished\r\n"); return; }
+			Peer.Send(s, "+OK\r\n");
+			p.ReadLine(r); Peer.Send(s, "+OK 1 60\r\n");
+			p.ReadLine(r); Peer.Send(s, "+OK bye\r\n");
+		})) {
+			Pop3Session2 engine = EngineOf(peer, "p");
+			engine.SetAuthMechanism(5);
+			engine.Connect();
+			Assert.Equal(1, engine.GetMessageCount());
+			engine.Disconnect();
+			peer.Dispose();
+			Assert.Matches("^AUTH DIGEST-MD5\n[^\n]+\n\nSTAT\nQUIT\n$", peer.Seen.ToString());
+		}
+	}
+
 	[Fact]
 	public void A_rejected_password_is_a_protocol_error() {
 		using (Peer peer = new Peer((p, r, s) => Dialogue(p, r, s, "+OK\r\n", "-ERR bad login\r\n"))) {
