@@ -721,9 +721,9 @@ namespace CertificateTools
 		public void RemoveByPath(string path)
 		{
 			ElementNode node = SelectNode(path);
-			if (node != null)
+			if (node != null && node._parent != null)
 			{
-				RemoveChild(node);
+				node._parent.RemoveChild(node);
 			}
 		}
 
