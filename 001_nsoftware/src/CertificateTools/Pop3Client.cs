@@ -573,7 +573,10 @@ namespace CertificateTools {
                   string err = StringUtil.SubstringFrom(this.lastReply, 2);
                   err = err.Trim();
                   err = StringUtil.ToText(StringUtil.FromBase64(err));
-                  this.ExecuteCommand(lineEnding);
+                  try {
+                    this.ExecuteCommand("");
+                  } catch (NativeException) {
+                  }
                   throw (new NativeException(ProtocolError, "POP protocol error.  Invalid SASL XOAUTH2 credentials. " + err + "."));
                 }
                 break;
