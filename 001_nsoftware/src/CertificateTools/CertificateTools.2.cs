@@ -1398,7 +1398,7 @@ namespace CertificateTools
         // Same rule as element text (FeedElement.WriteContent): escaped at level 0, raw at any other.
         private string EscapeText(string value)
         {
-            return IndentLevel == 0 ? value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") : value;
+            return IndentLevel == 0 ? Escape(value, false) : value;
         }
         #endregion
 

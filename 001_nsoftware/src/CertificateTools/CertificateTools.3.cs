@@ -587,7 +587,7 @@ internal class FeedElement : ObjectList
 	/// Whitespace passes through unchanged, and a double quote is escaped only inside attributes.
 	/// The text a&lt;b&amp;"c" becomes a&amp;lt;b&amp;amp;"c".
 	/// </summary>
-	private static System.String Escape(System.String value, bool inAttribute)
+	protected static System.String Escape(System.String value, bool inAttribute)
   {
 		TextBuffer buffer = new TextBuffer();
 		for (int i = 0; i < value.Length; i++)
