@@ -372,7 +372,7 @@ namespace TlsHandshake {
         // Same rule as element text: FormatCompact (0) escapes, any other mode writes verbatim.
         private string EscapeText(string value)
         {
-            return FormatMode == 0 ? value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") : value;
+            return FormatMode == 0 ? EscapeXml(value, false) : value;
         }
 
         public override object Clone3()
@@ -1004,7 +1004,7 @@ namespace TlsHandshake {
         /// written. Apostrophes are never escaped. Example: a&lt;b &amp; "c" becomes a&amp;lt;b
         /// &amp;amp; &amp;quot;c&amp;quot; in an attribute.
         /// </summary>
-        private static string EscapeXml(string in_text, bool in_quotes)
+        protected static string EscapeXml(string in_text, bool in_quotes)
         {
             TextBuilder builder = new TextBuilder();
             for (int i = 0; i < in_text.Length; i++) {

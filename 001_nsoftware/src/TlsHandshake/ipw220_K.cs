@@ -362,7 +362,7 @@ namespace TlsHandshake {
 		// Same rule as element text: escaped mode (0) escapes, any other mode writes verbatim.
 		private string EscapeText (string value)
 		{
-			return outputMode == 0 ? value.Replace ( "&", "&amp;" ).Replace ( "<", "&lt;" ).Replace ( ">", "&gt;" ) : value;
+			return outputMode == 0 ? Escape ( value, false ) : value;
 		}
 
 		public override object Clone2 ()
@@ -911,7 +911,7 @@ namespace TlsHandshake {
 		/// Attribute values also escape double quotes so they cannot end the quoted value; element
 		/// text leaves quotes as they are. Apostrophes are never escaped.
 		/// </summary>
-		private static string Escape (string value, bool inAttribute)
+		protected static string Escape (string value, bool inAttribute)
 		{
 			CommandBuilder builder = new CommandBuilder();
 			for ( int i = 0; i < value.Length; i++ ) {

@@ -182,7 +182,7 @@ internal sealed class MTJ : MTM {
 	}
 	// Same rule as element text (MTM.xD): level 0 escapes, any other level writes verbatim.
 	private String EscapeText(String value) {
-		return wis == 0 ? value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") : value;
+		return wis == 0 ? Escape(value, false) : value;
 	}
 	public override object Clone() {
 		MTJ copy = new MTJ();

@@ -219,7 +219,7 @@ namespace ipw240P {
 		/// Escapes &lt;, &gt; and &amp;. Double quotes are escaped only inside attribute values,
 		/// since attributes are written in double quotes.
 		/// </summary>
-		private static string EscapeText(string value, bool attributeValue) {
+		protected static string EscapeText(string value, bool attributeValue) {
 			dSr sb = new dSr();
 			for (int i=0; i < value.Length; i++) {
 				char ch = value[i];

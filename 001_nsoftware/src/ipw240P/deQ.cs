@@ -301,7 +301,7 @@ namespace ipw240P {
 
 		// Same rule as element text (deB.pW): level 0 escapes, any other level writes verbatim.
 		private string EscapeValue(string value) {
-			return this.Q == 0 ? value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") : value;
+			return this.Q == 0 ? EscapeText(value, false) : value;
 		}
 
 		// Creates a copy of an RSSChannel Object.

@@ -298,7 +298,7 @@ namespace ipw240P
 		/// Escapes &lt;, &gt; and &amp;. The double quote is escaped only inside attributes, and
 		/// the single quote never is. Whitespace and all other characters pass through unchanged.
 		/// </summary>
-		private static string Escape(string value, bool inAttribute)
+		protected static string Escape(string value, bool inAttribute)
 		{
 			eaT	builder = new eaT();
 

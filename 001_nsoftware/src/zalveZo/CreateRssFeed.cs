@@ -320,7 +320,7 @@ namespace zalveZo
 		// Same rule as element text: valueFormat 0 escapes, any other value writes it raw.
 		private string EscapeText(string value)
 		{
-			return valueFormat == 0 ? value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") : value;
+			return valueFormat == 0 ? Escape(value, false) : value;
 		}
 
 		/// <summary>
@@ -974,7 +974,7 @@ namespace zalveZo
 		/// Quotes are escaped only in attribute values, because attributes are written between
 		/// double quotes.
 		/// </summary>
-		private static string Escape(string avalue, bool isAttribute)
+		protected static string Escape(string avalue, bool isAttribute)
 		{
 			var retval = new COY();
 			for (var i = 0; i < avalue.Length; i++)
