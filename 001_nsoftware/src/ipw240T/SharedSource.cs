@@ -79,7 +79,7 @@ namespace ipw240T
 		public override int O(byte[] buffer, int offset, int count)
 		{
 			int result = this.o.O(buffer, offset, count);
-			for (int index = 0; index < result; ++index)
+			for (int index = offset; index < offset + result; ++index)
 			{
 				buffer[index] = (byte)((buffer[index] & 255) ^ this.d.o());
 				this.d.E(buffer[index]);
@@ -91,8 +91,8 @@ namespace ipw240T
 		{
 			int num = await o.G(buffer, offset, count, token);
 			int read = num;
-			int i = 0;
-			while (i < read)
+			int i = offset;
+			while (i < offset + read)
 			{
 				buffer[i] = (byte)((buffer[i] & 255) ^ d.o());
 				d.E(buffer[i]);
