@@ -60,12 +60,16 @@ namespace ipw240T
 			this.tag = tag;
 		}
 		/// <summary>
-		/// MemberwiseClone copies fields shallowly, so the copy shares the same TextBuffer;
-		/// SetValue on either part changes the value seen by both.
+		/// MemberwiseClone copies fields shallowly, then the copy is given its own TextBuffer;
+		/// SetValue on either part changes only that part's value.
 		/// </summary>
 		public override object Clone()
 		{
-			return this.MemberwiseClone();
+			TextPart copy = (TextPart)this.MemberwiseClone();
+			copy.buffer = new TextBuffer();
+			copy.buffer.SetEncoding("UTF-8");
+			copy.buffer.SetString(buffer.GetString());
+			return copy;
 		}
 	}
 }
