@@ -219,6 +219,7 @@ using nsoftware.ipworks240T.System;
 
 							if (options.Count > 0) {
 								this.SendOptionAck(conn, host, port, options);
+								this.SetIdleDeadline(conn);
 							}
 							else {
 								this.SendNextBlock(conn, false);
@@ -318,7 +319,7 @@ using nsoftware.ipworks240T.System;
 							else {
 								conn.E = conn.x();
 							}
-							this.RefreshWriteTimeout(conn);
+							this.SetIdleDeadline(conn);
 
 							if (options.Count > 0) {
 								this.SendOptionAck(conn, host, port, options);
@@ -358,7 +359,7 @@ using nsoftware.ipworks240T.System;
 							this.SendAck(host, port, block);
 						
 							this.IncrementBlock(conn);
-							this.RefreshWriteTimeout(conn);
+							this.SetIdleDeadline(conn);
 							this.Rt(connId, 0, (block-1) * conn.A() + blockData.Length,
 								-1, blockData);
 
@@ -559,10 +560,10 @@ using nsoftware.ipworks240T.System;
 						this.IncrementBlock(conn);
 						this.SendDataPacket(host, port, conn.Q, conn.vlo);
 
-						conn.vln = XXY.h() + (this.V() * 1000);
+						conn.vln = XXY.h() + (((conn.d > 0) ? conn.d : this.V()) * 1000);
 
 						if (conn.d > 0) {
-							conn.y = XXY.h() + (conn.d * 1000);
+							conn.y = XXY.h() + ((this.J() + 1) * conn.d * 1000);
 						}
 						else {
 							conn.y = XXY.h() + ((this.J() + 1) * this.V() * 1000);
@@ -593,7 +594,7 @@ using nsoftware.ipworks240T.System;
 
 					this.SendDataPacket(host, port, conn.Q, conn.vlo);
 
-					conn.vln = XXY.h() + (this.V() * 1000);
+					conn.vln = XXY.h() + (((conn.d > 0) ? conn.d : this.V()) * 1000);
 				}
 			}
 		}
@@ -629,16 +630,17 @@ using nsoftware.ipworks240T.System;
 			}
 		}
 
+		private void SetIdleDeadline(UEj conn) {
+			int interval = (conn.d > 0) ? conn.d : this.V();
+			conn.y = XXY.h() + ((this.J() + 1) * interval * 1000);
+			conn.vln = conn.y;
+		}
+
 		private void IncrementBlock(UEj conn) {
 			conn.Q += 1;
 			if (conn.Q > (0xFFFF)) {
 				conn.Q = conn.W;
 			}
-		}
-
-		private void RefreshWriteTimeout(UEj conn) {
-			conn.y = XXY.h() + ((conn.d > 0) ? conn.d * 1000 : (this.J() + 1) * this.V() * 1000);
-			conn.vln = conn.y;
 		}
 
 		private string ReadString(UvN packet) {
