@@ -519,6 +519,7 @@ namespace ipw240T
             // Validation runs before anything is written, so a rejected token leaves the output
             // and the stack unchanged.
             CheckState(iState, tokenType);
+            if (tokenType == 7 && !text.Equals("true") && !text.Equals("false")) throw new XUZ(10232, "Bool values must be either 'true' or 'false'.");
             // The first token of a document opens the destination; this is the only place
             // streaming output begins.
             if (iState == 0) BeginOutput();
