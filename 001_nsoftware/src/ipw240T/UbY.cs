@@ -698,6 +698,7 @@ namespace ipw240T
 		/// </summary>
 		public void jP(string data)
 		{
+			ResetContact();
 			contactData=data;
 			this.ParseVCard(data);
 		}
