@@ -139,6 +139,7 @@ namespace ipw240x
                 // Flag value 1 is more-fragments, set while data remains past this slice.
                 ipv4Header.Flags = (byte)((buffer.B() > 1024) ? 1 : 0);
                 ipv4Header.FragmentOffset = fragmentOffset;
+                ipv4Header.TotalLength = (20 + i);
                 fragmentOffset += i / 8;
             }
             byte[] c1 = buffer.D(0, i);
