@@ -831,6 +831,7 @@ namespace ipw240x
 			bool bound;
 			int port;
 			Exception error;
+			bool failed = true;
 			
 			lock(aff)
 			{
@@ -908,6 +909,7 @@ namespace ipw240x
 				// OnConnected runs even when bind or connect failed. It sees the unconnected
 				// socket and reports cvt as the error.
 				cvl = cve.pH ? new byte[cvk.Length] : null;
+				failed = cvt != null;
 				this.OnConnected(cvf);
 			}
 			catch { }
@@ -915,7 +917,7 @@ namespace ipw240x
 			// A failed attempt resets the HappyEyeballs state, so the next connect re-evaluates
 			// the hosts and tries IPv6 again.
 			if(S() == 3) {
-				if(cvt == null) {
+				if(!failed) {
 					happyEyeballs.SetResolved(true);
 					happyEyeballs.SetIPv6(remoteAddress.AddressFamily == AddressFamily.InterNetworkV6);
 					cve.p(3, "HappyEyeballs: Connected to remote host with " + (happyEyeballs.IsIPv6() ? "IPv6" : "IPv4") + " successfully", "Info");
