@@ -190,10 +190,17 @@ namespace ipw240x
                 System.Threading.Monitor.Enter(lockObject = this.aff, ref lockTaken);
 
                 // The buffer must hold a whole chunk of lineLimit bytes plus the one empty slot.
-                // For example, a limit of 70000 needs 70001 bytes. The new array is allocated
-                // without copying the old contents.
+                // For example, a limit of 70000 needs 70001 bytes. The unread contents are copied
+                // to the start of the new array.
                 if (value >= this.cvk.Length) {
-                    this.cvk = new byte[value + 1];
+                    byte[] newBuf = new byte[value + 1];
+                    int count = this.D(this.cvo, -this.cvm);
+                    int scanned = this.D(this.cvn, -this.cvm);
+                    this.j(newBuf, count);
+                    this.cvk = newBuf;
+                    this.cvm = 0;
+                    this.cvn = scanned;
+                    this.cvo = count;
                 }
 
                 this.lineLimit = value;
@@ -607,7 +614,7 @@ namespace ipw240x
             if (this.j() > 0) {
                 strSize = System.Math.Min(this.j(), strSize);
             }
-            if (this.D(this.cvo, -this.cvm) >= strSize) {
+            if (strSize > 0 && this.D(this.cvo, -this.cvm) >= strSize) {
                 if (this.cvl != null) {
                     ret = this.cvl;
                     this.cve.aiq = strSize;
