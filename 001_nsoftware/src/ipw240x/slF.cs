@@ -325,7 +325,14 @@ namespace ipw240x
                 throw new sMu(289, "Unable to parse private key");
             try
             {
-                byte[] k = ExportPrivateKeyInfo((byte[])c.l.x());
+                byte[] k;
+                if (c.l != null)
+                    k = ExportPrivateKeyInfo((byte[])c.l.x());
+                else
+                {
+                    k = (byte[])saE.a(c.y.x());
+                    this.keyAlgorithm = c.y.r.l.D;
+                }
                 // Exported only for RSA, DSA, EC, Ed25519 and Ed448. Other algorithms return "".
                 if (keyAlgorithm.Equals("1.2.840.113549.1.1.1") || keyAlgorithm.Equals("1.2.840.10040.4.1") || keyAlgorithm.Equals("1.2.840.10045.2.1") || keyAlgorithm.Equals("1.3.101.112") || keyAlgorithm.Equals("1.3.101.113"))
                 {
@@ -469,7 +476,10 @@ namespace ipw240x
                 if (c.l != null)
                     k = (byte[])this.DecryptPrivateKeyInfo(c.l.x());
                 else if (c.y != null)
+                {
                     pki = c.y;
+                    k = (byte[])saE.a(pki.x());
+                }
                 if (pki == null)
                 {
                     pki = new sRd();
@@ -511,8 +521,7 @@ namespace ipw240x
                 else if (this.keyAlgorithm.Equals("1.2.840.10045.2.1"))
                 {
                     TN enc = new TN();
-                    // The EC and Edwards branches use k, which is set only for encrypted bags. An
-                    // unencrypted EC or Edwards key therefore reaches xV with null.
+                    // The EC and Edwards branches pass the encoded key info k to xV.
                     yd.xV(enc, 3, (byte[])k);
                     return ((Mz)yd.RC(enc, this.cij)).tJ();
                 }
