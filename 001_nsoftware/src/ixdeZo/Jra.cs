@@ -8,7 +8,7 @@ namespace ixdezo {
 	internal sealed class Jra : dCh, dod {
 		private dCh input = null;
 		/// <summary>
-		/// Space for five 64 KB chunks, to hold what the codec produces from one input chunk.
+		/// Starts with space for five 64 KB chunks; grows when the codec produces more from one input chunk.
 		/// </summary>
 		private Byte[] buffer = new byte[65536 * 5];
 		private ddl codec = null;
@@ -86,7 +86,9 @@ namespace ixdezo {
 		public void em(byte[] data) {
 			// The output is appended at the current end of data; Fill resets the positions before
 			// feeding the codec.
-			dqG.p(data, 0, buffer, position, data.Length);
+			if (length + data.Length > buffer.Length)
+				Array.Resize(ref buffer, Math.Max(buffer.Length * 2, length + data.Length));
+			dqG.p(data, 0, buffer, length, data.Length);
             length += data.Length;
 		}
 		
