@@ -32,9 +32,12 @@ namespace ixdezo {
 		public String x() { return value5.dX(); }
 		public void x(String value) { value5.c(value); }
 		/// <summary>
-		/// MemberwiseClone copies only the field references, so a clone shares its dor objects with
-		/// the original.
+		/// A clone gets its own dor objects holding the same values as the original.
 		/// </summary>
-		public Object Clone() { return MemberwiseClone(); }
+		public Object Clone() {
+			Jry copy = new Jry(l(), D(), y(), k());
+			copy.x(x());
+			return copy;
+		}
 	}
 }
