@@ -25,10 +25,12 @@ namespace ixdeZo {
     }
 
     private static byte[] Decode(int format, byte[] data) {
-      Codec.Px(format);
-      Codec.i(data);
-      Codec.PO(1);
-      return Codec.g();
+      lock(Codec) {
+        Codec.Px(format);
+        Codec.i(data);
+        Codec.PO(1);
+        return Codec.g();
+      }
     }
 
     private static string EncodeToText(int format, byte[] data, string textCharset) {
@@ -37,10 +39,12 @@ namespace ixdeZo {
     }
 
     private static byte[] Encode(int format, byte[] data) {
-      Codec.Px(format);
-      Codec.t(data);
-      Codec.PO(2);
-      return Codec.o();
+      lock(Codec) {
+        Codec.Px(format);
+        Codec.t(data);
+        Codec.PO(2);
+        return Codec.o();
+      }
     }
 
     private static byte[] ToHex(byte[] data) {
