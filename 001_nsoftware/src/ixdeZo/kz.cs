@@ -169,7 +169,13 @@ namespace ixdeZo {
 
     public async Task s(string query) {
       ebw.Clear();
-      BuildUrl(new string[] {string.Concat("/root/search(query='", query, "')")}, null);
+      dxr url = new dxr();
+      url.V(eat);
+      url.V("/");
+      url.SE("root");
+      url.V("/");
+      url.SE(string.Concat("search(query='", (query ?? "").Replace("'", "''"), "')"));
+      base.yE(url.ToString());
       await SendRequest(1);
       await Q.yC(EL());
       bool found;
