@@ -453,12 +453,17 @@ namespace ixdeZo {
       Ma();
 
       // Every action except connect, disconnect and reset logs in first when the client is not
-      // connected. O is set only after this step, so the login does not show as the busy action.
-      if (!NC() && action != 1 && action != 2 && action != 10) {
-        await ConnectToServer();
-      }
-
+      // connected. O is set before this step, so a second action is refused while the login runs.
       O = action;
+
+      if (!NC() && action != 1 && action != 2 && action != 10) {
+        try {
+          await ConnectToServer();
+        } catch {
+          O = 0;
+          throw;
+        }
+      }
 
       try {
         try {
