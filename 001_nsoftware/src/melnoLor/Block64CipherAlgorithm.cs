@@ -19,10 +19,9 @@ public Block64CipherAlgorithm ()
         64;
         FeedbackSizeValue =
         64;
-        // The default key size of 64 bits lies below the 112-bit minimum unless short keys are
-        // allowed.
+        // The default key size is 64 bits when short keys are allowed, otherwise 128 bits.
         KeySizeValue =
-        64;
+        CipherSettings.AllowShortKeys ? 64 : 128;
         ModeValue =
         CipherMode.CBC;
         PaddingValue =
