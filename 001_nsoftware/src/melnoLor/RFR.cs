@@ -54,7 +54,7 @@ internal sealed class RFR : RiR
 		} catch (System.IO.IOException ) {
 			// Failing to open a later numbered file marks the end of the set: reads then report
 			// end of data (-1, or zero available) instead of throwing.
-			if (this.fileIndex > 0) {
+			if (this.fileIndex > 1) {
 				this.stream = null;
 				this.multiFile = false;
 				this.fileIndex--;
