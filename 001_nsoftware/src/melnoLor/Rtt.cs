@@ -60,12 +60,12 @@ namespace melnoLor
             returnType.H(value);
         }
         /// <summary>
-        /// MemberwiseClone makes a shallow copy, so the clone refers to the same four Rop objects
-        /// as this instance rather than to new ones.
+        /// Makes a copy with its own four Rop objects holding the same values as this instance,
+        /// so the clone does not share them with this instance.
         /// </summary>
         public Object Clone()
         {
-            return this.MemberwiseClone();
+            return new Rtt(this.L(), this.a(), this.U(), this.X());
         }
     }
 }
