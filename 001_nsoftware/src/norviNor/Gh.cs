@@ -10,8 +10,8 @@ namespace norviNor {
 			this.u = null;
 			this.P = 0;
 			this.h = 0;
-			// The owner is set last, after the other fields have been reset to their empty values.
-			this.ffb = "";
+			// The owner is set last, after the other fields have been initialised.
+			this.ffb = connectionId;
 			this.u = owner;
 		}
 		public Object Clone() {
