@@ -119,6 +119,7 @@ namespace norviNor{
 				bT entry = r.t().c();
 				while (entry != null){
 					ku item = ParseItem(entry.c());
+					item.dup = entry.x();
 					k(item.dup, item.A, item.L, item.r, item.u);
 					entry = entry.O();
 				}
