@@ -58,7 +58,7 @@ namespace norviNor
       catch (IOException) {
         // When a numbered file after the first cannot be opened, the sequence ends. The stream
         // becomes null, and TI and TJ then report end of data, -1 and 0.
-        if (fileIndex > 0) {
+        if (fileIndex > 1) {
           this.stream = null;
           multiFile = false;
           fileIndex--;
