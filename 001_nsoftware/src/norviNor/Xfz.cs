@@ -84,7 +84,7 @@ namespace norviNor {
 	public async Task j(byte[] b, int off, int len)
 	{
 	   inputBuffer.Y(b, off, len);
-	   if (inputBuffer.F() >= MAX_UNCOMPRESSED_DATA_SIZE)
+	   while (inputBuffer.F() >= MAX_UNCOMPRESSED_DATA_SIZE)
 	   {
 		 await WriteChunk();
 	   }
