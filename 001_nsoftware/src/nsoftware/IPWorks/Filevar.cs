@@ -62,7 +62,7 @@ namespace nsoftware.IPWorks {
     public string FileName {
       get {
         try {
-          return obj.GetContentType();
+          return obj.GetSourceName();
         }
         catch(NativeException ex) {
           throw new IPWorksException(ex);
