@@ -45,7 +45,7 @@ namespace nsoftware.IPWorks {
 		public string Namespace { 
 			get { 
 				try {
-					return obj.GetValue();
+					return obj.GetNamespaceUri();
 				}
 				catch(NativeException e) { throw new IPWorksException(e); }
 			}
