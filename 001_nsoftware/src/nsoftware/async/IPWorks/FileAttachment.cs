@@ -113,7 +113,7 @@ namespace nsoftware.@async.IPWorks {
         /// </summary>
         public void SetData(byte[] data, int offset, int length) {
             try {
-                obj.AppendData(data, offset, length);
+                obj.SetContentRange(data, offset, length);
             } catch(MailException ex) {
                 throw new IPWorksException(ex);
             }
