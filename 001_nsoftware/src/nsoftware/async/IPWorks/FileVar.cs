@@ -138,6 +138,7 @@ namespace nsoftware.@async.IPWorks {
                 // offset and length choose the part of inputData that is passed on. Errors from
                 // that range check surface as IPWorksException only if they are raised as
                 // MailException.
+                obj.SetInputData(new byte[0]);
                 obj.AppendInputData(inputData, offset, length);
             } catch(MailException ex) {
                 throw new IPWorksException(ex);
