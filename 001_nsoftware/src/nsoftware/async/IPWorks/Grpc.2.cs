@@ -44,9 +44,9 @@ namespace nsoftware.async.IPWorks {
           throw new IPWorksGrpcException(ex);
         } // try ex
       } finally {
-        // The token is cleared on every exit path, so a later call does not run against this
-        // call's token.
-        obj.Marshal(CancellationToken.None);
+        // The token is cleared on exit by a call that held the guard or ran without it, so a later
+        // call does not run against this call's token.
+        if (guarded || disposed) obj.Marshal(CancellationToken.None);
         // The release also depends on the component not having been disposed meanwhile.
         if (guarded && !disposed) WriteDoubleGuard.Release();
       }
