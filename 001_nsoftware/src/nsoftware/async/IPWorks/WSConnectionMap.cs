@@ -66,8 +66,8 @@ public sealed class WSConnectionMap: IDictionary<Object, WSConnection>, ICloneab
 
 	/// <inheritdoc/>
 	public bool Remove(KeyValuePair<object, WSConnection> item) {
-	bool retVal = ContainsKey(item.Key);
-	map.Remove(item.Key);
+	bool retVal = ContainsKey(item.Key) && object.Equals(UnwrapHelper(map[item.Key]), UnwrapHelper(item.Value));
+	if (retVal) map.Remove(item.Key);
 	return retVal;
 	}
 
@@ -144,7 +144,7 @@ public sealed class WSConnectionMap: IDictionary<Object, WSConnection>, ICloneab
 	IEnumerator e = ((IEnumerable<object>)this.Keys).GetEnumerator();
 	while (e.MoveNext()) {
 	object o = e.Current;
-	map.Add(o, this[o].Clone());
+	map.Add(o, this[o] == null ? null : this[o].Clone());
 	}
 	return new WSConnectionMap(map);
 	}
