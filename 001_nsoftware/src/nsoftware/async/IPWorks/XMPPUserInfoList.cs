@@ -42,7 +42,7 @@ namespace nsoftware.@async.IPWorks {
             if (readOnly) {
                 throw new NotSupportedException("Operation prohibited: list is read-only.");
             }
-            bool r = m_List.Contains(value);
+            bool r = m_List.Contains(UnwrapHelper(value));
             m_List.Remove(UnwrapHelper(value));
             return r;
         }
