@@ -153,13 +153,13 @@ internal partial class BerElement
 
 	internal void WriteBoolean(bool value, int tag) {
 		identifier = tag;
-		// True goes through the signed encoder, so 255 is written as the two bytes 00 FF.
-		EncodeSigned(value ? 255 : 0);
+		// True goes through the signed encoder, so -1 is written as the single byte FF.
+		EncodeSigned(value ? -1 : 0);
 	}
 
 	internal void WriteBoolean(bool value) {
 		identifier = 1;
-		EncodeSigned(value ? 255 : 0);
+		EncodeSigned(value ? -1 : 0);
 	}
 
 	internal void WriteSignedValue(int value, int tag) {
@@ -228,6 +228,9 @@ internal partial class BerElement
 		contents = new byte[length];
 		ipw50s.a(data,position,contents,0,length);
 		data = contents;
+		dataLength = length;
+		position = 0;
+		offset = offsetIndex = 0;
 	}
 
 	internal void EndSet(int tag) {
@@ -236,7 +239,7 @@ internal partial class BerElement
 	}
 
 	internal void EndSet() {
-		identifier = 17;
+		identifier = 49;
 		WrapContents();
 	}
 
@@ -697,7 +700,7 @@ internal partial class BerElement
 	internal int PeekByte() {
 		int value;
 		if (position < dataLength) {
-			value = (int)data[position];
+			value = (int)(sbyte)data[position];
 		} else {
 			throw new ipw50ax(447);
 		}
