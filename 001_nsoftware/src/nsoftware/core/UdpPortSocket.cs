@@ -147,7 +147,7 @@ namespace nsoftware.core {
 					}
 					IPAddress ip = Dns.GetHostByName(localHost).AddressList[0];
 					var ep = new IPEndPoint(ip,localPort);
-					socket = new Socket(AddressFamily.Unspecified, SocketType.Dgram, ProtocolType.Udp);
+					socket = new Socket(ep.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
 					socket.Bind(ep);
 
 					if (reuseAddress) {
@@ -192,6 +192,9 @@ namespace nsoftware.core {
 				inputBuffer = new byte[inputBufferSize];
 				BeginReceive();
 			} catch (IOException e) {
+				CloseSocket();
+				throw new ipw50ax(e);
+			} catch (SocketException e) {
 				CloseSocket();
 				throw new ipw50ax(e);
 			}
@@ -279,7 +282,7 @@ namespace nsoftware.core {
 		internal void SetDontRoute(bool value) {
 			lock (ho) {
 				if (socket != null) {
-					socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.DontRoute, (object)value);
+					socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontRoute, value ? 1 : 0);
 				}
 
 				dontRoute = value;
@@ -288,7 +291,7 @@ namespace nsoftware.core {
 
 		internal bool GetDontRoute() {
 			if (socket != null) {
-				dontRoute = (bool)socket.GetSocketOption(SocketOptionLevel.IP, SocketOptionName.DontRoute);
+				dontRoute = (int)socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontRoute) != 0;
 			}
 			return dontRoute;
 		}
