@@ -668,7 +668,7 @@ namespace nsoftware.core
 			else if (operation == 5)
 			{
 				request.e(ipw50bm.a(dn));
-				request.b(ipw50bm.a(newRdn), 128);
+				request.e(ipw50bm.a(newRdn));
 				request.a(deleteOldRdn);
 				request.o(108);
 			}
@@ -734,7 +734,7 @@ namespace nsoftware.core
 						if (modOperation != -1)
 						{
 							change = new ipw50bv();
-							change.j(modOperation);
+							change.q(modOperation);
 							change.f(attribute.b());
 							change.q();
 							result.f(change.b());
@@ -1438,8 +1438,8 @@ namespace nsoftware.core
 					break;
 				case EqualsChar:
 				default:
-					// A '*' right after '=' is treated as the present filter.
-					matchType = ((data[position + 1] == WildcardChar) ? PresentTag : EqualityTag);
+					// A lone '*' right after '=' is treated as the present filter.
+					matchType = ((data[position + 1] == WildcardChar && data[position + 2] == CloseParen) ? PresentTag : EqualityTag);
 					break;
 				}
 				position++;
@@ -1456,7 +1456,13 @@ namespace nsoftware.core
 						{
 							matchType = SubstringsTag;
 							substrings = new ipw50bv();
-							substrings.b(value.c(), SubInitialTag);
+							byte[] initialPart = value.c();
+							// An empty initial part, as in "cn=*a", is left out rather than
+							// encoded as empty.
+							if (initialPart.Length > 0)
+							{
+								substrings.b(initialPart, SubInitialTag);
+							}
 						}
 						else if (matchType == SubstringsTag)
 						{
