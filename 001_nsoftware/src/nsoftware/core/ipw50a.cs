@@ -123,7 +123,7 @@ namespace nsoftware.core
 				LocateBoundary();
 				result = - 2;
 			}
-			else if (position == refillIndex)
+			else if (position >= refillIndex)
 			{
 				Refill();
 				LocateBoundary();
