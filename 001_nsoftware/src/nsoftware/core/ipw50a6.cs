@@ -152,8 +152,8 @@ namespace nsoftware.core
 		{
 			lock (ho)
 			{
-				// A start time of 0 together with a limit of 0 keeps the overall-limit check
-				// false. For example, 0 + 0 - now is always negative.
+				// A start time of 0 is stored when the limit is 0, and the overall-limit check
+				// is skipped in that case.
 				startTime = (((ipw50al)this).d == 0 ? 0 : ipw50s.a());
 				hp = null;
 			}
@@ -181,18 +181,18 @@ namespace nsoftware.core
 					n();
 					currentAction = action;
 				}
-				if (action != ajn)
-				{
-					// The socket is activated toward the well-known server port. The packet
-					// handler later moves it to the port that the server's first reply comes from.
-					x(0);
-					y(serverPort);
-					base.e(true);
-				}
 				ipw50n output = null;
 				ipw50n input = null;
 				try
 				{
+					if (action != ajn)
+					{
+						// The socket is activated toward the well-known server port. The packet
+						// handler later moves it to the port that the server's first reply comes from.
+						x(0);
+						y(serverPort);
+						base.e(true);
+					}
 					switch (action)
 					{
 						case 1:
@@ -223,7 +223,7 @@ namespace nsoftware.core
 							{
 								// Overall limit check. For example, with a limit of 60 s, the
 								// transfer fails with 201 once now reaches startTime + 60000 ms.
-								if (startTime + ((ipw50al)this).d * 1000 - ipw50s.a() <= 0L)
+								if (((ipw50al)this).d != 0 && startTime + ((ipw50al)this).d * 1000 - ipw50s.a() <= 0L)
 								{
 									throw new ipw50ax(201);
 								}
@@ -295,13 +295,13 @@ namespace nsoftware.core
 							sendBuffer[1] = OpData;
 							int readCount = -1;
 							blockNumber = 1;
-							// readCount starts at -1 so the loop runs at least once. End of file
-							// sends a DATA block of 0 bytes, and after that ACK the loop ends. For
-							// example, a file of exactly 1024 bytes sends blocks 1, 2 and an empty
-							// block 3.
-							while (readCount != 0)
+							// readCount starts at -1 so the loop runs at least once. A DATA block
+							// shorter than 512 bytes, including an empty one at end of file, ends the
+							// loop after its ACK. For example, a file of exactly 1024 bytes sends
+							// blocks 1, 2 and an empty block 3.
+							while (readCount < 0 || readCount == 512)
 							{
-								if (startTime + ((ipw50al)this).d * 1000 - ipw50s.a() <= 0L)
+								if (((ipw50al)this).d != 0 && startTime + ((ipw50al)this).d * 1000 - ipw50s.a() <= 0L)
 								{
 									throw new ipw50ax(201);
 								}
