@@ -88,6 +88,7 @@ internal class ipw50ab : ipw50b3 {
           ai(nsoftware.core.j2cs.ipw50v.a(tempFile.f()));
         }
         else {
+          base.d(j());
           base.b(d());
           ai(ipw50q.l);  // none
         }
