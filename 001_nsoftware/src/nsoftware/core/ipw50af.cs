@@ -213,6 +213,7 @@ namespace nsoftware.core
         {
             receiveMode = mode;
             bodyBytes = 0;
+            atLineStart = true;
             lineBuffer.c();
             c(true);
             object syncRoot;
