@@ -323,8 +323,10 @@ namespace nsoftware.core
 			{
 				try
 				{
+					byte[] source = bodyData[100];
 					this.DecodePart(100, false);
 					result = bodyData[100];
+					bodyData[100] = source;
 				}
 				catch (ipw50ax)
 				{
@@ -651,7 +653,7 @@ namespace nsoftware.core
 					// The extension lookup takes the text after the last dot. A name with no dot
 					// may throw or miss, and the octet-stream/base64 defaults set above then
 					// remain.
-					ipw50v extension = ipw50v.a(fileName.a(fileName.a('.')));
+					ipw50v extension = ipw50v.a(fileName.a(fileName.a('.') + 1));
 					
 					ipw50v[] types;
 					if ((types = (ipw50v[]) ipw50ak.extensionTypes[(Object) extension]) != null)
