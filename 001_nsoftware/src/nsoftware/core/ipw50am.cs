@@ -59,6 +59,7 @@ internal class ipw50am : ipw50bk
     else {
       int start;
       int end;
+      ipw50v target = server;
       {
         object  lockObj;
         System.Threading.Monitor.Enter(lockObj = ho);
@@ -77,14 +78,14 @@ internal class ipw50am : ipw50bk
 
       }
       try {
-        if (server.d() == 0) {
+        if (target.d() == 0) {
           am(rootServer);
           f(true);
           h(ipw50bm.c(ipw50v.a(ipw50v.a("domain "), domain)));
           h(ipw50q.r);
           // Reads lines until one names a server. If the connection ends first, the read throws
           // and leaves the loop with server still empty.
-          while (server.d() == 0) {
+          while (target.d() == 0) {
             bm();
             start = mu.e().IndexOf("whois server:");
             end = 0;
@@ -111,7 +112,7 @@ internal class ipw50am : ipw50bk
               }
               catch (Exception) {}
 
-              server = ipw50v.a(mu.a(start, end));
+              target = ipw50v.a(mu.a(start, end));
             }
           }
           {
@@ -130,7 +131,7 @@ internal class ipw50am : ipw50bk
         // Clears the old response before the second query.
         response.c(0);
 
-        am(server);
+        am(target);
         f(true);
         h(ipw50bm.c(domain));
         h(ipw50q.r);
@@ -170,7 +171,7 @@ internal class ipw50am : ipw50bk
 
         // An empty server after the referral step is reported as error 125, even if another error
         // is already in flight.
-        if (server.d() == 0) {
+        if (target.d() == 0) {
           throw new ipw50ax(125);
         }
       }
