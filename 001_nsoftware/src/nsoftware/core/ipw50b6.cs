@@ -35,7 +35,6 @@ namespace nsoftware.core
 						if (current == '"')
 						{
 							state = StateText;
-							tokenStart = position;
 						}
 						break;
 					case StateAngle:
