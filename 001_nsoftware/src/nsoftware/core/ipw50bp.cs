@@ -4,6 +4,7 @@ namespace nsoftware.core
     using System;
     using System.IO;
     using System.Net;
+    using System.Net.Sockets;
     using System.Runtime.CompilerServices;
     using System.Text;
     using System.Windows.Forms;
@@ -80,8 +81,8 @@ namespace nsoftware.core
                 }
                 int i = this.currentSlot;
                 // The scan starts at the slot taken last, so with no free slots elsewhere it
-                // reuses the same index. A slot is cleared only by the trim method, never when its
-                // lookup completes.
+                // reuses the same index. A slot is cleared by the trim method or when its lookup
+                // completes.
                 while (this.requestKinds[i] != 0)
                 {
                     i++;
@@ -106,14 +107,26 @@ namespace nsoftware.core
             // the kind is 0 and the result is dropped by the default case.
             int asyncState = (int) result.AsyncState;
             int kind = this.requestKinds[asyncState];
-            IPHostEntry entry = Dns.EndResolve(result);
+            IPHostEntry entry = null;
             ipw50ax error = null;
+            try
+            {
+                entry = Dns.EndResolve(result);
+            }
+            catch (SocketException exception0)
+            {
+                error = new ipw50ax(new IOException(exception0.Message, exception0));
+            }
             string aliases = "";
             string address = "";
             string hostName = "";
             switch (kind)
             {
                 case 1:
+                    if (entry == null)
+                    {
+                        break;
+                    }
                     try
                     {
                         hostName = entry.HostName;
@@ -128,6 +141,10 @@ namespace nsoftware.core
                     break;
 
                 case 2:
+                    if (entry == null)
+                    {
+                        break;
+                    }
                     try
                     {
                         hostName = entry.HostName;
@@ -163,14 +180,18 @@ namespace nsoftware.core
             {
                 // Host name and address are shared by all requests, so the last lookup to complete
                 // wins.
-                this.kl = hostName;
-                this.km = address;
-                // Aliases are replaced only by full lookups, so a single-address lookup leaves the
-                // previous alias list in place.
-                if (kind == 2)
+                if (entry != null)
                 {
-                    this.kn = aliases;
+                    this.kl = hostName;
+                    this.km = address;
+                    // Aliases are replaced only by full lookups, so a single-address lookup leaves the
+                    // previous alias list in place.
+                    if (kind == 2)
+                    {
+                        this.kn = aliases;
+                    }
                 }
+                this.requestKinds[asyncState] = 0;
                 if (this.pendingCount > 0)
                 {
                     this.pendingCount--;
