@@ -1139,7 +1139,7 @@ namespace nsoftware.core {
               if (subAction == ACTION_SEARCH_FETCH) {
                 parseFetchResponse();
               }
-              else {
+              else if (mu.g("* SEARCH")) {
                 searchResult = mu;
               }
               break;
@@ -1323,7 +1323,7 @@ namespace nsoftware.core {
               v();
               searchResult = ipw50v.a("");
               sendCommand(ipw50v.a(useUid ? "UID SEARCH" : "SEARCH"), searchCriteria);
-              // searchResult holds the last untagged line, for example "* SEARCH 4 9 12". The
+              // searchResult holds the last untagged SEARCH line, for example "* SEARCH 4 9 12". The
               // first two tokens are skipped. Each remaining number is then fetched with its own
               // FULL request, and an empty result sends no fetch.
               results = new ipw50bo(searchResult);
