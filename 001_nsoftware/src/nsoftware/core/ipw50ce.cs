@@ -411,7 +411,7 @@ internal class ipw50ce:ipw50al {
       readPos = scanPos = writePos = 0;
       // A supplied socket that is already connected is adopted and watched on a background thread
       // instead of being connected again.
-      socket = (object)initialSocket is ipw50b1 ? (ipw50b1)(object)initialSocket : new ipw50b1(initialSocket != null ? initialSocket : new Socket(AddressFamily.Unspecified, SocketType.Stream, ProtocolType.Tcp));
+      socket = (object)initialSocket is ipw50b1 ? (ipw50b1)(object)initialSocket : new ipw50b1(initialSocket != null ? initialSocket : new Socket(remoteAddress != null ? remoteAddress.AddressFamily : AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp));
       if (socket.b()) {
          connectWatcher = new ipw50p(socket, connectCallback);
          Thread t = new Thread(new ThreadStart(connectWatcher.a));
