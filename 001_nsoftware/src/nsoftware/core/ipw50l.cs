@@ -169,8 +169,12 @@ namespace nsoftware.core
 			DateTime date = new DateTime(1900, 1, 1, 0, 0, 0, 0, cal);
 			// E.g. 3600 seconds gives 1900-01-01 01:00:00.
 			date = date.AddMilliseconds(seconds * 1000L);
-			gmtTime = JString.a(date.ToString() + " GMT");
-			localTime = JString.a(date.ToLocalTime().ToString());
+			lock (this.ho)
+			{
+				gmtTime = JString.a(date.ToString() + " GMT");
+				localTime = JString.a(date.ToLocalTime().ToString());
+				ipw50b.a(this.ho);
+			}
 		}
 	}
 }
