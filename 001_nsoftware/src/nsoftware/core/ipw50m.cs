@@ -47,7 +47,7 @@ namespace nsoftware.core
                     // plus 60 asterisks.
                     long num = Environment.TickCount;
                     this.startTime = ipw50s.a();
-                    byte[] buf = new ipw50g().b(BitConverter.GetBytes(num)).a(new string('*', this.packetSize - 4)).a();
+                    byte[] buf = new ipw50g().b(BitConverter.GetBytes((int) num)).a(new string('*', this.packetSize - 4)).a();
                     this.pendingTag = num;
                     base.a(host);
                     this.d(true);
