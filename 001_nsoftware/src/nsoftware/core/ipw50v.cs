@@ -109,7 +109,10 @@ namespace nsoftware.core
 					}
 					// After a pointer, parsing resumes two bytes past the first pointer, not where
 					// the name ended.
-					next = offset + 2;
+					if (next == 0)
+					{
+						next = offset + 2;
+					}
 					offset = ((packet[offset] & 63) << 8) + packet[offset + 1];
 				}
 				else
