@@ -19,7 +19,7 @@ namespace pellelor
 
         public Hie(string fileName, long maxSize, bool allowOverwrite)
         {
-            maxFileSize = maxSize;
+            maxFileSize = maxSize > 0L && fileName.IndexOf("?", StringComparison.Ordinal) > 0 ? maxSize : 0L;
             filePattern = fileName;
             overwrite = allowOverwrite;
             // The first file is opened in the constructor, so a name clash with overwrite off or a
@@ -274,7 +274,7 @@ namespace pellelor
                 // Failing to open a later index marks the end of the sequence. The stream is set
                 // to null so reads return -1, and the index is stepped back so J() counts only the
                 // files that opened.
-                if (fileIndex > 0)
+                if (fileIndex > 1)
                 {
                     stream = null;
                     isSequence = false;
@@ -1476,6 +1476,7 @@ namespace pellelor
                         // The first body line resets the count. An empty first line is the
                         // separator itself and is dropped.
                         lineCount = 0L;
+                        atLineStart = true;
                         if (line.Length == 0)
                         {
                             break;
