@@ -54,7 +54,7 @@ namespace priveRo {
                     hex.H(messageData.D(), 0, messageData.X());
                     return hex.u();
                 }
-                hex.u(jRj.X(8, jRj.LK(config.b())));
+                messageData.t(jRj.X(8, jRj.LK(config.b())));
                 // Setting new message bytes makes the old read position invalid.
                 ResetRead();
             } else if (config.M("ContentType")) {
