@@ -726,7 +726,7 @@ namespace priveRo
 								{
 									// The path given to each entry uses the 1-based position
 									// entries.Count + 1. FindEntry later reads that number back as
-									// a 0-based index for JSON paths.
+									// a 1-based index for JSON paths.
 									YmX entry = new YmX(this.json.F, j, this.json.EE(), "/json/value/[" + (entries.Count + 1) + "]/", odataVersionNum, metadata, resourcePath);
 									entries.Add(entry);
 									RaiseEntry(entry);
@@ -1069,7 +1069,7 @@ namespace priveRo
 
         /// <summary>
         /// Maps an XPath to the entry it refers to. In Atom, "entry[n]" is 1-based. In JSON,
-        /// "/json/value/[n]" is read as 0-based. Returns null for an index out of range or one that
+        /// "/json/value/[n]" is also 1-based. Returns null for an index out of range or one that
         /// cannot be parsed.
         /// </summary>
         private YmX FindEntry(string _xPath)
@@ -1110,9 +1110,9 @@ namespace priveRo
                     {
                         return null;
                     }
-                    if (isEntryV4 && index >= 0 && index < H())
+                    if (isEntryV4 && index > 0 && index <= H())
                     {
-                        return (YmX)entries[index];
+                        return (YmX)entries[index - 1];
                     }
                     else if (!isEntryV4 && index > 0 && index <= H())
                     {
