@@ -48,9 +48,23 @@ namespace ralnolor
 		// Clone method, related to the interface.
 		public Object Clone()
 		{
-			// MemberwiseClone copies each field as it stands and makes no new RalnoLorString
-			// through Set, so the clone holds whatever values the five fields hold at this moment.
-			return this.MemberwiseClone();
+			// MemberwiseClone copies each field as it stands, then each RalnoLorString is replaced
+			// by a new one made through Set, so the clone holds the values the five fields hold at
+			// this moment and shares none of them.
+			IWZipEntry clone = (IWZipEntry)this.MemberwiseClone();
+			clone.fileName = CopyString(fileName);
+			clone.comment = CopyString(comment);
+			clone.extra = CopyString(extra);
+			clone.fileIDInt = CopyString(fileIDInt);
+			clone.fileIDExt = CopyString(fileIDExt);
+			return clone;
+		}
+
+		private static RalnoLorString CopyString(RalnoLorString source)
+		{
+			RalnoLorString copy = new RalnoLorString();
+			copy.Set(source.Get());
+			return copy;
 		}
 	}
 }
