@@ -349,6 +349,7 @@ namespace zalveZo
         {
           // Opening and closing the target here surfaces a locked or unwritable file before any
           // entry data is read.
+          this.p(read[0]);
           COg fs = new COg(read[0]);
           fs.St();
         }
