@@ -740,7 +740,7 @@ namespace nsoftware.IPWorks {
 			if (readOnly) {
 				throw new NotSupportedException("Operation prohibited: list is read-only.");
 			}
-			bool r = m_List.Contains(value);
+			bool r = m_List.Contains(this.UnwrapHelper(value));
 			m_List.Remove(this.UnwrapHelper(value));
 			return r;
 		}
