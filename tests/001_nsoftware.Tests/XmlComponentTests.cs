@@ -17,4 +17,15 @@ public class XmlComponentTests {
 		engine.SetInputData("<a><b></a>");
 		Assert.Equal(201, Assert.Throws<NativeException>(() => engine.Parse()).GetCode());
 	}
+
+	[Fact]
+	public void XmlAttributeRemoveReportsRemovedItem() {
+		XmlEngine engine = WebWiring.Wire(out XML xml, (c, sync) => new XmlEngine(c, sync));
+		engine.SetInputData("<a><b id=\"1\">x</b></a>");
+		engine.Parse();
+		engine.SetXPath("/a/b");
+		XMLAttributeList attrs = xml.XAttributes;
+		Assert.True(attrs.Remove(attrs[0]));
+		Assert.Equal(0, attrs.Count);
+	}
 }
