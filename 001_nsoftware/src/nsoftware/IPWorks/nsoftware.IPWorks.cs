@@ -8,8 +8,8 @@ namespace nsoftware.IPWorks {
 //OAuthParamList
 	public sealed class OAuthParamList : System.Collections.Generic.IList<OAuthParam>, System.Collections.IList, System.Collections.ICollection, ICloneable {
 		/// <summary>
-		/// Holds bare entries, or wrappers after Clone; every public member converts between the
-		/// two at its boundary.
+		/// Holds bare entries; every public member converts between them and wrappers at its
+		/// boundary.
 		/// </summary>
 		private IList m_List;
 		private readonly bool readOnly;
@@ -48,7 +48,7 @@ namespace nsoftware.IPWorks {
 
     public bool Remove(OAuthParam value) {
 			if (readOnly) throw new System.NotSupportedException("Operation prohibited: list is read-only.");
-			bool contains = this.m_List.Contains(value);
+			bool contains = this.m_List.Contains(this.UnwrapHelper(value));
 			this.m_List.Remove(this.UnwrapHelper(value));
 			return contains;
 		}
@@ -338,7 +338,7 @@ namespace nsoftware.IPWorks {
 
     public bool Remove(ODataEntryLink value) {
 			if (readOnly) throw new System.NotSupportedException("Operation prohibited: list is read-only.");
-			bool contains = this.m_List.Contains(value);
+			bool contains = this.m_List.Contains(this.UnwrapHelper(value));
 			this.m_List.Remove(this.UnwrapHelper(value));
 			return contains;
 		}
@@ -679,7 +679,7 @@ namespace nsoftware.IPWorks {
 
     public bool Remove(ODataEntryProperty value) {
 			if (readOnly) throw new System.NotSupportedException("Operation prohibited: list is read-only.");
-			bool contains = this.m_List.Contains(value);
+			bool contains = this.m_List.Contains(this.UnwrapHelper(value));
 			this.m_List.Remove(this.UnwrapHelper(value));
 			return contains;
 		}
