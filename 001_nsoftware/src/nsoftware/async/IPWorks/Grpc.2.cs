@@ -72,8 +72,8 @@ namespace nsoftware.async.IPWorks {
           throw new IPWorksGrpcException(ex);
         } // try ex
       } finally {
-        // The token is always cleared before the guard is released.
-        obj.Marshal(CancellationToken.None);
+        // The token is cleared before the guard is released.
+        if (guarded || disposed) obj.Marshal(CancellationToken.None);
         if (guarded && !disposed) WriteFieldNumberGuard.Release();
       }
     } // WriteFieldNumber
@@ -98,7 +98,7 @@ namespace nsoftware.async.IPWorks {
           throw new IPWorksGrpcException(ex);
         } // try ex
       } finally {
-        obj.Marshal(CancellationToken.None);
+        if (guarded || disposed) obj.Marshal(CancellationToken.None);
         if (guarded && !disposed) WriteFixed32Guard.Release();
       }
     } // WriteFixed32
@@ -123,7 +123,7 @@ namespace nsoftware.async.IPWorks {
           throw new IPWorksGrpcException(ex);
         } // try ex
       } finally {
-        obj.Marshal(CancellationToken.None);
+        if (guarded || disposed) obj.Marshal(CancellationToken.None);
         if (guarded && !disposed) WriteFixed64Guard.Release();
       }
     } // WriteFixed64
@@ -148,7 +148,7 @@ namespace nsoftware.async.IPWorks {
           throw new IPWorksGrpcException(ex);
         } // try ex
       } finally {
-        obj.Marshal(CancellationToken.None);
+        if (guarded || disposed) obj.Marshal(CancellationToken.None);
         if (guarded && !disposed) WriteFloatGuard.Release();
       }
     } // WriteFloat
@@ -173,7 +173,7 @@ namespace nsoftware.async.IPWorks {
           throw new IPWorksGrpcException(ex);
         } // try ex
       } finally {
-        obj.Marshal(CancellationToken.None);
+        if (guarded || disposed) obj.Marshal(CancellationToken.None);
         if (guarded && !disposed) WriteInt32Guard.Release();
       }
     } // WriteInt32
@@ -198,7 +198,7 @@ namespace nsoftware.async.IPWorks {
           throw new IPWorksGrpcException(ex);
         } // try ex
       } finally {
-        obj.Marshal(CancellationToken.None);
+        if (guarded || disposed) obj.Marshal(CancellationToken.None);
         if (guarded && !disposed) WriteInt64Guard.Release();
       }
     } // WriteInt64
@@ -223,7 +223,7 @@ namespace nsoftware.async.IPWorks {
           throw new IPWorksGrpcException(ex);
         } // try ex
       } finally {
-        obj.Marshal(CancellationToken.None);
+        if (guarded || disposed) obj.Marshal(CancellationToken.None);
         if (guarded && !disposed) WriteSint32Guard.Release();
       }
     } // WriteSint32
@@ -248,7 +248,7 @@ namespace nsoftware.async.IPWorks {
           throw new IPWorksGrpcException(ex);
         } // try ex
       } finally {
-        obj.Marshal(CancellationToken.None);
+        if (guarded || disposed) obj.Marshal(CancellationToken.None);
         if (guarded && !disposed) WriteSint64Guard.Release();
       }
     } // WriteSint64
@@ -273,7 +273,7 @@ namespace nsoftware.async.IPWorks {
           throw new IPWorksGrpcException(ex);
         } // try ex
       } finally {
-        obj.Marshal(CancellationToken.None);
+        if (guarded || disposed) obj.Marshal(CancellationToken.None);
         if (guarded && !disposed) WriteStringGuard.Release();
       }
     } // WriteString
