@@ -36,9 +36,10 @@ namespace nsoftware.@async.IPWorks {
 				throw new IPWorksGrpcException(e);
 			}
 			finally {
-				// The inner object gets CancellationToken.None on every exit path, so this call's
-				// token does not stay attached to later operations.
-				obj.WaitAsync(CancellationToken.None);
+				// The inner object gets CancellationToken.None on every exit path of a call that held
+				// the guard or ran without it, so this call's token does not stay attached to later
+				// operations.
+				if (acquired || disposed) obj.WaitAsync(CancellationToken.None);
 				// Releasing here lets the next waiting ReadInt32Async call run. Each operation
 				// type has its own guard, so different operations do not block one another.
 				if (!disposed && acquired) ReadInt32Guard.Release(); }
@@ -60,7 +61,7 @@ namespace nsoftware.@async.IPWorks {
 				throw new IPWorksGrpcException(e);
 			}
 			finally {
-				obj.WaitAsync(CancellationToken.None);
+				if (acquired || disposed) obj.WaitAsync(CancellationToken.None);
 				if (!disposed && acquired) ReadInt64Guard.Release(); }
 		}
 		/// <summary>
@@ -80,7 +81,7 @@ namespace nsoftware.@async.IPWorks {
 				throw new IPWorksGrpcException(e);
 			}
 			finally {
-				obj.WaitAsync(CancellationToken.None);
+				if (acquired || disposed) obj.WaitAsync(CancellationToken.None);
 				if (!disposed && acquired) ReadSint32Guard.Release(); }
 		}
 		/// <summary>
@@ -100,7 +101,7 @@ namespace nsoftware.@async.IPWorks {
 				throw new IPWorksGrpcException(e);
 			}
 			finally {
-				obj.WaitAsync(CancellationToken.None);
+				if (acquired || disposed) obj.WaitAsync(CancellationToken.None);
 				if (!disposed && acquired) ReadSint64Guard.Release(); }
 		}
 		/// <summary>
@@ -122,7 +123,7 @@ namespace nsoftware.@async.IPWorks {
 				throw new IPWorksGrpcException(e);
 			}
 			finally {
-				obj.WaitAsync(CancellationToken.None);
+				if (acquired || disposed) obj.WaitAsync(CancellationToken.None);
 				if (!disposed && acquired) ReadSkipGuard.Release(); }
 		}
 		/// <summary>
@@ -142,7 +143,7 @@ namespace nsoftware.@async.IPWorks {
 				throw new IPWorksGrpcException(e);
 			}
 			finally {
-				obj.WaitAsync(CancellationToken.None);
+				if (acquired || disposed) obj.WaitAsync(CancellationToken.None);
 				if (!disposed && acquired) ReadStringGuard.Release(); }
 		}
 		/// <summary>
@@ -164,7 +165,7 @@ namespace nsoftware.@async.IPWorks {
 				throw new IPWorksGrpcException(e);
 			}
 			finally {
-				obj.WaitAsync(CancellationToken.None);
+				if (acquired || disposed) obj.WaitAsync(CancellationToken.None);
 				if (!disposed && acquired) ResetGuard.Release(); }
 		}
 		/// <summary>
@@ -187,7 +188,7 @@ namespace nsoftware.@async.IPWorks {
 				throw new IPWorksGrpcException(e);
 			}
 			finally {
-				obj.WaitAsync(CancellationToken.None);
+				if (acquired || disposed) obj.WaitAsync(CancellationToken.None);
 				if (!disposed && acquired) TryXPathGuard.Release(); }
 		}
 		/// <summary>
@@ -208,7 +209,7 @@ namespace nsoftware.@async.IPWorks {
 				throw new IPWorksGrpcException(e);
 			}
 			finally {
-				obj.WaitAsync(CancellationToken.None);
+				if (acquired || disposed) obj.WaitAsync(CancellationToken.None);
 				if (!disposed && acquired) WriteBoolGuard.Release(); }
 		}
 		/// <summary>
@@ -230,7 +231,7 @@ namespace nsoftware.@async.IPWorks {
 				throw new IPWorksGrpcException(e);
 			}
 			finally {
-				obj.WaitAsync(CancellationToken.None);
+				if (acquired || disposed) obj.WaitAsync(CancellationToken.None);
 				if (!disposed && acquired) WriteBytesGuard.Release(); }
 		}
 		/// <summary>
@@ -252,7 +253,7 @@ namespace nsoftware.@async.IPWorks {
 				throw new IPWorksGrpcException(e);
 			}
 			finally {
-				obj.WaitAsync(CancellationToken.None);
+				if (acquired || disposed) obj.WaitAsync(CancellationToken.None);
 				if (!disposed && acquired) WriteStringGuard.Release(); }
 		}
 	}
