@@ -36,9 +36,10 @@ namespace nsoftware.@async.BribeNex {
 					CheckCancelException(ex);
 					throw new BribeNexGrpcException(ex);
 			} finally {
-				// The stored token is always cleared, on success or failure. Without this, a later
-				// call made with no token could still be cancelled by this call's token.
-				obj.setCancellationToken(CancellationToken.None);
+				// The stored token is cleared, on success or failure, unless the wait on the guard
+				// failed. Without this, a later call made with no token could still be cancelled by
+				// this call's token.
+				if (acquired || disposed) obj.setCancellationToken(CancellationToken.None);
 				// The token is cleared before the guard is released. This keeps the next waiting
 				// caller from setting its token and then having it wiped by this finally block.
 				if (!disposed && acquired) BeginWriteMessageGuard.Release();
@@ -164,7 +165,7 @@ namespace nsoftware.@async.BribeNex {
 					CheckCancelException(ex);
 					throw new BribeNexGrpcException(ex);
 			} finally {
-				obj.setCancellationToken(CancellationToken.None);
+				if (acquired || disposed) obj.setCancellationToken(CancellationToken.None);
 				// The guard is released only when it was waited on above. The same disposed test
 				// is used on both sides, so each wait is paired with one release while the
 				// component is alive.
@@ -212,7 +213,7 @@ namespace nsoftware.@async.BribeNex {
 					CheckCancelException(ex);
 					throw new BribeNexGrpcException(ex);
 			} finally {
-				obj.setCancellationToken(CancellationToken.None);
+				if (acquired || disposed) obj.setCancellationToken(CancellationToken.None);
 				// The guard is released after the token is cleared, for the same reason as in
 				// BeginWriteMessage.
 				if (!disposed && acquired) EndWriteMessageGuard.Release();
