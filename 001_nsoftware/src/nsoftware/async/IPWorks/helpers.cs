@@ -97,9 +97,8 @@ namespace nsoftware.@async.IPWorks {
 		}
 
 		/// <summary>
-		/// Already wrapped objects pass through. The map built by Clone stores DTLSConnection
-		/// wrappers, and this check keeps them from being wrapped again. Anything else must be a
-		/// DtlsConnection or the cast throws InvalidCastException.
+		/// Already wrapped objects pass through. Anything else must be a DtlsConnection or the cast
+		/// throws InvalidCastException.
 		/// </summary>
 		private static Object Wrap(Object o) {
 			if (o is DTLSConnection)
@@ -149,12 +148,12 @@ namespace nsoftware.@async.IPWorks {
 
         /// <summary>
         /// Each value is cloned, so a null value makes this throw NullReferenceException. The new
-        /// Hashtable holds wrappers, not raw connections.
+        /// Hashtable holds raw connections, as this map does.
         /// </summary>
         public object Clone() {
             Hashtable clone = new Hashtable();
             foreach (Object o in Keys)
-                clone.Add(o, this[o].Clone());
+                clone.Add(o, UnwrapHelper(this[o].Clone()));
             return new DTLSConnectionMap(clone);
         }
     }
