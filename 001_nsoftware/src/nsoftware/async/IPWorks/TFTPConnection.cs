@@ -368,7 +368,7 @@ namespace nsoftware.async.IPWorks {
       IEnumerator ie = Keys.GetEnumerator(); 
       while(ie.MoveNext()){
         Object key = ie.Current;
-        h.Add(key, this[key].Clone());
+        h.Add(key, UnwrapHelper(this[key].Clone()));
       }
       return new TFTPConnectionMap(h);
     }
