@@ -146,7 +146,7 @@ namespace nsoftware.async.IPWorks {
 		}
 
 		/// <summary>
-		/// Elements already stored as ArticleInfo, as in a cloned list, are returned as they are.
+		/// Elements already stored as ArticleInfo are returned as they are.
 		/// Anything else must be an ArticleInfoHandle, or the cast throws InvalidCastException.
 		/// </summary>
 		static object Wrap(object o) {
