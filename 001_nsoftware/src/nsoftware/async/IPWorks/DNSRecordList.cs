@@ -120,8 +120,7 @@ namespace nsoftware.@async.IPWorks{
       }
 
       /// <summary>
-      /// Wrappers pass through because a cloned list holds DNSRecord objects rather than
-      /// ResourceRecord. Other types fail the cast with InvalidCastException.
+      /// Wrappers pass through. Other types fail the cast with InvalidCastException.
       /// </summary>
       private static object Wrap(object o){
          if (o is DNSRecord) {
