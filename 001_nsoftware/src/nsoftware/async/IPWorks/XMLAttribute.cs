@@ -242,9 +242,8 @@ public sealed class XMLAttributeList: IList<XMLAttribute>, IList, ICloneable {
 
     private static object Wrap(object o) {
 	if (o is XMLAttribute) return o;
-	// Wrappers pass through unchanged because a cloned list stores XMLAttribute objects, not
-	// engine ones. Every read of an engine item builds a new wrapper, so two reads are not the
-	// same instance.
+	// Wrappers pass through unchanged. Every read of an engine item builds a new wrapper, so two
+	// reads are not the same instance.
 	return new XMLAttribute((TlsHandshake.AttributeEntry2)o);
     }
 
