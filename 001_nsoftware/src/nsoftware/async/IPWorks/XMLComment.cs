@@ -213,8 +213,7 @@ public sealed class XMLCommentList: IList<XMLComment>, IList, ICloneable {
 	#endregion
 
     private static object Wrap(object o) {
-	// Wrappers pass through because a cloned list stores XMLComment objects. Engine items get a
-	// new wrapper on every read.
+	// Wrappers pass through. Engine items get a new wrapper on every read.
 	if (o is XMLComment) return o;
 	return new XMLComment((TlsHandshake.TextItem)o);
     }
