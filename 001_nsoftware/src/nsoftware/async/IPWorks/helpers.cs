@@ -69,12 +69,9 @@ namespace nsoftware.@async.IPWorks {
 				array.SetValue(o, index++);
 		}
 
-		/// <summary>
-		/// Only the key is checked, as in Contains. item.Value plays no part.
-		/// </summary>
 		public bool Remove(KeyValuePair<object,DTLSConnection> item) {
-			bool existed = ContainsKey(item.Key);
-			map.Remove(item.Key);
+			bool existed = ContainsKey(item.Key) && object.Equals(UnwrapHelper(map[item.Key]), UnwrapHelper(item.Value));
+			if (existed) map.Remove(item.Key);
 			return existed;
 		}
 
@@ -147,13 +144,13 @@ namespace nsoftware.@async.IPWorks {
         }
 
         /// <summary>
-        /// Each value is cloned, so a null value makes this throw NullReferenceException. The new
-        /// Hashtable holds raw connections, as this map does.
+        /// Each value is cloned; a null value stays null. The new Hashtable holds raw connections,
+        /// as this map does.
         /// </summary>
         public object Clone() {
             Hashtable clone = new Hashtable();
             foreach (Object o in Keys)
-                clone.Add(o, UnwrapHelper(this[o].Clone()));
+                clone.Add(o, this[o] == null ? null : UnwrapHelper(this[o].Clone()));
             return new DTLSConnectionMap(clone);
         }
     }
