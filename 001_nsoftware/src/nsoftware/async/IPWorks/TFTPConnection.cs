@@ -288,7 +288,7 @@ namespace nsoftware.async.IPWorks {
     /// <summary>
     /// Removes the item with the specified key from the map.
     /// </summary>
-    public bool Remove(KeyValuePair<object,TFTPConnection> item) { bool contains = ContainsKey(item.Key); map.Remove(item.Key); return contains; }
+    public bool Remove(KeyValuePair<object,TFTPConnection> item) { bool contains = ContainsKey(item.Key) && object.Equals(UnwrapHelper(map[item.Key]), UnwrapHelper(item.Value)); if (contains) map.Remove(item.Key); return contains; }
 
     /// <summary>
     /// Returns a typesafe enumerator.
@@ -368,7 +368,7 @@ namespace nsoftware.async.IPWorks {
       IEnumerator ie = Keys.GetEnumerator(); 
       while(ie.MoveNext()){
         Object key = ie.Current;
-        h.Add(key, UnwrapHelper(this[key].Clone()));
+        h.Add(key, this[key] == null ? null : UnwrapHelper(this[key].Clone()));
       }
       return new TFTPConnectionMap(h);
     }
