@@ -67,8 +67,8 @@ public ICollection<Object> Keys
         
         public bool Remove(KeyValuePair <Object, XMPPUserInfo> item)
         {
-            bool r = ContainsKey(item.Key);
-            map.Remove(item.Key);
+            bool r = ContainsKey(item.Key) && object.Equals(UnwrapHelper(map[item.Key]), UnwrapHelper(item.Value));
+            if (r) map.Remove(item.Key);
             return r;
         }
 
@@ -173,7 +173,7 @@ public int Count
         {
             Hashtable clone = new Hashtable();
             foreach (Object key in this.Keys) {
-                clone.Add(key, ((XMPPUserInfo)this[key]).Clone());
+                clone.Add(key, this[key] == null ? null : ((XMPPUserInfo)this[key]).Clone());
             }
             return new XMPPUserInfoMap(clone);
         }
