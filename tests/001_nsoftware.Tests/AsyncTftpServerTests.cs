@@ -87,4 +87,13 @@ public class AsyncTftpServerTests {
 			Assert.Equal(new byte[] { 0, 5 }, new[] { (await error).Buffer[0], (await error).Buffer[1] });
 		}
 	}
+
+	[Fact]
+	public void ConnectionMapRemovesAPairOnlyWhenItsValueMatches() {
+		var map = new nsoftware.async.IPWorks.TFTPConnectionMap(new System.Collections.Hashtable { { 1, new TlsHandshake.SessionRecord() } });
+		var other = new nsoftware.async.IPWorks.TFTPConnection(new TlsHandshake.SessionRecord());
+		Assert.False(map.Remove(new System.Collections.Generic.KeyValuePair<object, nsoftware.async.IPWorks.TFTPConnection>(1, other)));
+		Assert.Equal(1, map.Count);
+		Assert.True(map.Remove(new System.Collections.Generic.KeyValuePair<object, nsoftware.async.IPWorks.TFTPConnection>(1, map[1])));
+	}
 }
