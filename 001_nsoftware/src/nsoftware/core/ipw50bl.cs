@@ -55,8 +55,20 @@ namespace nsoftware.core {
 				hopTimes[index] = 0;
 				hopAddresses[index] = "";
 				hopStatus[index] = 0;
+				resolveResults[index] = null;
 			}
 			hostNames.Clear();
+		}
+		private bool HasPendingLookups()
+		{
+			for (int index = 0; index < nn; index++)
+			{
+				if (resolveResults[index] != null)
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 		private bool IsValidHop(int hop)
 		{
@@ -183,7 +195,7 @@ namespace nsoftware.core {
 						{
 							// The hop is marked with status 4 and timed once hopTimeout seconds
 							// have passed since the send.
-							if (sendTime + (hopTimeout * 1000) > nsoftware.core.j2cs.ipw50s.a())
+							if (sendTime + (hopTimeout * 1000) < System.Environment.TickCount)
 							{
 								hopTimes[hopCount] = (int) (System.Environment.TickCount - sendTime);
 								hopStatus[hopCount] = 4;
@@ -204,9 +216,12 @@ namespace nsoftware.core {
 					{
 						// When names are resolved, the trace waits for every lookup to finish
 						// before the tracing flag is cleared.
-						while (hostNames.Count < hopCount && s())
+						lock (ho)
 						{
-							b(start);
+							while (HasPendingLookups())
+							{
+								b(start);
+							}
 						}
 					}
 				}
@@ -255,6 +270,11 @@ namespace nsoftware.core {
 					hostNames[index] = ("Address could not be resolved. " + error.Message);
 				}
 				a(index + 1, 0, (System.String) hostNames[index]);
+				lock (ho)
+				{
+					resolveResults[index] = null;
+					nsoftware.core.j2cs.ipw50b.a(ho);
+				}
 			}
 		}
 		public override void  a(int type, int code, byte[] data, bool complete, System.String address)
