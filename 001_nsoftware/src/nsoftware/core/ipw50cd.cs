@@ -103,7 +103,7 @@ namespace nsoftware.core
         {
             if (this.socket != null)
             {
-                this.multicastLoopback = (bool) this.socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.MulticastLoopback);
+                this.multicastLoopback = ((int) this.socket.GetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastLoopback)) != 0;
             }
             return this.multicastLoopback;
         }
@@ -307,7 +307,7 @@ namespace nsoftware.core
             {
                 if (this.socket != null)
                 {
-                    this.socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, value);
+                    this.socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, IPAddress.Parse(value).GetAddressBytes());
                 }
                 this.multicastInterface = value;
             }
@@ -319,7 +319,7 @@ namespace nsoftware.core
             {
                 if (this.socket != null)
                 {
-                    this.multicastInterface = (string) this.socket.GetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface);
+                    this.multicastInterface = new IPAddress(BitConverter.GetBytes((int) this.socket.GetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface))).ToString();
                 }
                 return this.multicastInterface;
             }
@@ -335,7 +335,7 @@ namespace nsoftware.core
             {
                 if (this.socket != null)
                 {
-                    this.socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, value);
+                    this.socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, IPAddress.Parse(value).GetAddressBytes());
                 }
                 this.outgoingInterface = value;
             }
@@ -347,7 +347,7 @@ namespace nsoftware.core
             {
                 if (this.socket != null)
                 {
-                    this.outgoingInterface = (string) this.socket.GetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface);
+                    this.outgoingInterface = new IPAddress(BitConverter.GetBytes((int) this.socket.GetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface))).ToString();
                 }
                 return this.outgoingInterface;
             }
@@ -407,7 +407,7 @@ namespace nsoftware.core
             {
                 if (this.socket != null)
                 {
-                    this.socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.DontRoute, value);
+                    this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontRoute, value);
                 }
                 this.dontRoute = value;
             }
@@ -417,7 +417,7 @@ namespace nsoftware.core
         {
             if (this.socket != null)
             {
-                this.dontRoute = (bool) this.socket.GetSocketOption(SocketOptionLevel.IP, SocketOptionName.DontRoute);
+                this.dontRoute = ((int) this.socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontRoute)) != 0;
             }
             return this.dontRoute;
         }
@@ -464,9 +464,9 @@ namespace nsoftware.core
                 {
                     try
                     {
-                        // The send buffer is set at the Udp option level, while the receive buffer
-                        // above uses the Socket level.
-                        this.socket.SetSocketOption(SocketOptionLevel.Udp, SocketOptionName.SendBuffer, value);
+                        // The send buffer is set at the Socket option level, like the receive buffer
+                        // above.
+                        this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendBuffer, value);
                     }
                     catch (SocketException exception)
                     {
