@@ -178,7 +178,7 @@ namespace nsoftware.core
                     // Binds to the first address the local host name resolves to. If no local host
                     // was given, the machine name is used.
                     IPEndPoint localEP = new IPEndPoint(Dns.GetHostByName(this.localHost).AddressList[0], this.localPort);
-                    this.socket = new Socket(AddressFamily.Unspecified, SocketType.Dgram, ProtocolType.Udp);
+                    this.socket = new Socket(localEP.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
                     if (this.reuseAddress)
                     {
                         this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
@@ -242,6 +242,11 @@ namespace nsoftware.core
             catch (IOException exception)
             {
                 // A failed open leaves no half-configured socket behind.
+                this.CloseSocket();
+                throw new ipw50ax(exception);
+            }
+            catch (SocketException exception)
+            {
                 this.CloseSocket();
                 throw new ipw50ax(exception);
             }
