@@ -567,7 +567,7 @@ internal class ipw80c : ipw80bm, ipw80aa {
       }}
 
    public void c(String name, String value) {
-      ipw80fd.a((IDictionary)registrationFields, (object)name, (object)new ipw80d(name, jid.axk));}
+      ipw80fd.a((IDictionary)registrationFields, (object)name, (object)new ipw80d(name, value));}
       
    public void al(String server) {
       Monitor.Enter(((ipw80ew)this).w);
@@ -802,7 +802,7 @@ internal class ipw80c : ipw80bm, ipw80aa {
          String subject = "";
          String body = "";
          if(messageThread.Length > 0)
-            thread = "<thread>" + messageThread + "</thread>";
+            thread = "<thread>" + EscapeXml(messageThread) + "</thread>";
          if(messageSubject.Length > 0)
             subject = "<subject>" + EscapeXml(messageSubject) + "</subject>";
          if(messageText.Length > 0)
