@@ -640,16 +640,16 @@ namespace nsoftware.core {
           RASENTRY rasenty = new RASENTRY();
           int rasentysize = rasenty.dwSize;
           dialReturn = Ras.RasGetEntryProperties(this.GetPhonebook(), this.name, rasenty, ref rasentysize, 0, 0);
-          // 0 means the entry already exists. Overwriting it is allowed only when
+          // 0 or 603 means the entry already exists. Overwriting it is allowed only when
           // AllowEntryOverride is set.
-          if (dialReturn == 0) {
+          if (dialReturn == 0 || dialReturn == 603) {
            if (!(this.allowEntryOverride)) {
             throw new ipw81o(302, "Entry already exists.");
            }
           }else {
-           // 623 and 603 both mean there is no entry to overwrite, so creation continues. Any
+           // 623 means there is no entry to overwrite, so creation continues. Any
            // other code aborts.
-           if (dialReturn != 623 && dialReturn != 603) {  // ERROR_CANNOT_FIND_PHONEBOOK_ENTRY
+           if (dialReturn != 623) {  // ERROR_CANNOT_FIND_PHONEBOOK_ENTRY
             throw new ipw81o(dialReturn, a( dialReturn ));
            }
           }
@@ -750,9 +750,8 @@ namespace nsoftware.core {
           if (dialReturn == 0) {
            for (int i = 0; i < dwNumber; i++) {
             // Record i sits at base + dwSize*i. For example, with a record size of 532, the third
-            // record (i=2) starts 1064 bytes in. The cast to int truncates pointers on 64-bit
-            // processes.
-            re.ptr = new IntPtr((int)rallbuf + re.dwSize * i);
+            // record (i=2) starts 1064 bytes in.
+            re.ptr = new IntPtr(rallbuf.ToInt64() + re.dwSize * i);
             this.h(re.szEntryName);
            }
           }else {
@@ -783,7 +782,7 @@ namespace nsoftware.core {
           }
           if (dialReturn == 0) {
            for (int i = 0; i < dwNumber; i++) {
-            rc.ptr = new IntPtr((int)rasconnbuf + rc.dwSize * i);
+            rc.ptr = new IntPtr(rasconnbuf.ToInt64() + rc.dwSize * i);
             // Writes dwSize into the record currently viewed before its fields are read.
             Marshal.WriteInt32(rc,0, rc.dwSize );
             Ras.RasGetConnectStatus( rc.hrasConn, RasConnStatus);
@@ -813,7 +812,7 @@ namespace nsoftware.core {
 
           if (dialReturn == 0) {
            for (int i = 0; i < dwNumber; i++) {
-            rasdevinfo.ptr = new IntPtr((int)rclbuf + rasdevinfo.dwSize * i);
+            rasdevinfo.ptr = new IntPtr(rclbuf.ToInt64() + rasdevinfo.dwSize * i);
             this.a(rasdevinfo.szDeviceName, rasdevinfo.szDeviceType);
            }
            rasdevinfo.ptr = IntPtr.Zero;
