@@ -202,6 +202,7 @@ namespace nsoftware.core
             this.remoteHost = source;
             this.responseTime = (int) (ipw50s.a() - this.startTime);
             this.pendingTag = 0L;
+            j2cs.ipw50b.a(this.ho);
         }
 
         public override void d()
