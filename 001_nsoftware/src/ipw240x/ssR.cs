@@ -272,6 +272,7 @@ namespace ipw240x {
                         if (options.Count > 0)
                         {
                             SendOptionAck(session, address, port, options);
+                            RefreshWriteTimeout(session);
                         }
                         else
                         {
@@ -609,9 +610,9 @@ namespace ipw240x {
                         NextBlockNumber(session);
                         SendData(address, port, session.C, session.N);
 
-                        session.J = ipw240x.x.n() + this.x() * 1000;
+                        session.J = ipw240x.x.n() + ((session.E > 0) ? session.E : this.x()) * 1000;
                         if (session.E > 0) {
-                            session.K = ipw240x.x.n() + session.E * 1000;
+                            session.K = ipw240x.x.n() + (this.a() + 1) * session.E * 1000;
                         } else {
                             session.K = ipw240x.x.n() + (this.a() + 1) * this.x() * 1000;
                         }
@@ -636,7 +637,7 @@ namespace ipw240x {
 
                     SendData(address, port, session.C, session.N);
 
-                    session.J = ipw240x.x.n() + this.x() * 1000;
+                    session.J = ipw240x.x.n() + ((session.E > 0) ? session.E : this.x()) * 1000;
                 }
             }
         }
@@ -684,7 +685,7 @@ namespace ipw240x {
         }
         private void RefreshWriteTimeout(ssP session) {
 
-            session.K = ipw240x.x.n() + ((session.E > 0) ? session.E * 1000 : (this.a() + 1) * this.x() * 1000);
+            session.K = ipw240x.x.n() + (this.a() + 1) * ((session.E > 0) ? session.E : this.x()) * 1000;
             session.J = session.K;
         }
         private string ReadString(TG packet) {
