@@ -154,9 +154,8 @@ private void CheckReadState(int state, string operation) {
 if (!(this.ReadState() == state)) throw new XUZ(1001, operation);
 }
 private void WriteTag(XXX dest, int type) {
-// The tag is (field << 3 | wire type), masked to one byte. Example: field 2, type 2 gives 0x12.
-// Field numbers of 32 or more lose their high bits in the mask.
-this.WriteVarint(dest, (long)((fieldNumber << 3 | type) & 255));
+// The tag is (field << 3 | wire type), written as a varint. Example: field 2, type 2 gives 0x12.
+this.WriteVarint(dest, ((long)fieldNumber << 3) | (long)type);
 }
 private static byte[] FloatBytes(float value) {
 return System.BitConverter.GetBytes(value);
