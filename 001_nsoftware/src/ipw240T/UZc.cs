@@ -146,6 +146,7 @@ namespace ipw240T {
       try {
         reader = new XXo((Stream)new XRU(filename));
         pcapBuffer = new XXX();
+        pcapState = 0;
 
         byte[] buffer = new byte[10000];
         int count = 0;
