@@ -320,7 +320,7 @@ internal sealed class UZt : UZv {
 			case 3:
 			case 11:
 				if (!A() && !this.N()) {
-					if (data.Length < 32) {
+					if (data.Length < (this.vzh ? 52 : 32)) {
 						return;
 					}
 					// These replies quote the probe, so the id is read further into the packet.
