@@ -802,7 +802,7 @@ namespace ipw240x
         if (timeout == 0L) {
           return 20;
         }
-        return Math.Min(20, (int)(ipw240x.x.n() - timeout));
+        return Math.Min(20, (int)(timeout - ipw240x.x.n()));
       }
     }
 
