@@ -370,8 +370,8 @@ namespace ipworksodata {
 
 					int at = name.IndexOf('@');
 					if (at > 0) {
-						annotatedName = TextUtils.substring(name, 0, at);
 						if (TextUtils.substringFrom(name, at).Equals("@odata.type")) {
+							annotatedName = TextUtils.substring(name, 0, at);
 							annotatedType = child.getValue();
 						}
 
@@ -394,10 +394,10 @@ namespace ipworksodata {
 						// gets no type.
 						switch (child.getType()) {
 						case 3:
-							typeName = "Int32";
+							typeName = "Edm.Int32";
 							break;
 						case 4:
-							typeName = "Boolean";
+							typeName = "Edm.Boolean";
 							break;
 						default:
 							typeName = null;
