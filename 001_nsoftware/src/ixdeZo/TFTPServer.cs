@@ -194,6 +194,7 @@ sealed class TFTPServer : dJJ {
             catch (Exception ) { }
 
             if (readOptions.Count > 0) {
+              RefreshWriteTimeout(readConn);
               sendOACKPacket(readConn, host, port, readOptions);
             }
             else {
