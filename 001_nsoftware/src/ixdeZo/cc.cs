@@ -295,17 +295,17 @@ namespace ixdeZo
 				{
 					await this.Advance();
 				}
-				if (this.s < this.R && (this.U[this.s] == 'e' || this.U[this.s] == 'E'))
+			}
+			if (this.s < this.R && (this.U[this.s] == 'e' || this.U[this.s] == 'E'))
+			{
+				await this.Advance();
+				if (this.s < this.R && (this.U[this.s] == '-' || this.U[this.s] == '+'))
 				{
 					await this.Advance();
-					if (this.s < this.R && (this.U[this.s] == '-' || this.U[this.s] == '+'))
-					{
-						await this.Advance();
-					}
-					while (this.s < this.R && this.U[this.s] >= '0' && this.U[this.s] <= '9')
-					{
-						await this.Advance();
-					}
+				}
+				while (this.s < this.R && this.U[this.s] >= '0' && this.U[this.s] <= '9')
+				{
+					await this.Advance();
 				}
 			}
 			if (this.Q != this.s)
