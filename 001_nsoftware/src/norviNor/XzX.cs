@@ -66,7 +66,7 @@ namespace norviNor {
           hex.N(messageBuffer.SC(), 0, messageBuffer.Sz());
           return hex.g();
         } else {
-          hex.DT(VOf.E(8, VOf.fP(option.F())));
+          messageBuffer.Y(VOf.E(8, VOf.fP(option.F())));
           ResetReader();
         }
       } else if (option.m("ContentType")) {
@@ -172,10 +172,10 @@ namespace norviNor {
     }
 
     /// <summary>
-    /// The tag is masked to 8 bits, so only field numbers up to 31 encode correctly; larger numbers
-    /// lose their high bits.
+    /// The tag is the field number shifted left by three with the wire type in the low bits,
+    /// written as a varint.
     /// </summary>
-    private void WriteTag(VOT buffer, int type) { WriteVarint(buffer, (fieldNumber << 3 | type) & 0xff); }
+    private void WriteTag(VOT buffer, int type) { WriteVarint(buffer, fieldNumber << 3 | type); }
 
     private static byte[] FloatToBytes(float value) {
       return System.BitConverter.GetBytes(value);
@@ -1419,7 +1419,7 @@ namespace norviNor {
     }
 
     /// <summary>
-    /// Handles one gRPC frame from the received data once more than the 5-byte prefix is present.
+    /// Handles one gRPC frame from the received data once the 5-byte prefix is present.
     /// Frames not yet complete are left for a later call, and bytes after the frame are put back
     /// for the next one.
     /// </summary>
