@@ -296,7 +296,7 @@ namespace zalveZo
 
 			try
 			{
-				if (lim)
+				if (checkforlocks)
 				{
 					System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
 					fs.Close();
