@@ -36,7 +36,7 @@ namespace zalveZo
 		public async Task s(byte[] buffer, int offset, int count)
 		{
             pending.c(buffer, offset, count);
-			if (pending.V() >= 65536)
+			while (pending.V() >= 65536)
 			{
 				await FlushChunkAsync();
 			}
