@@ -252,21 +252,21 @@ namespace pellelor
 				{
 					await ReadChar();
 				}
+			}
 
-				// An exponent is recognised only after a fraction part.
-				if (Index < length && (sbbuf[Index] == 'e' || sbbuf[Index] == 'E'))
+			// An exponent is recognised after the integer or the fraction part.
+			if (Index < length && (sbbuf[Index] == 'e' || sbbuf[Index] == 'E'))
+			{
+				await ReadChar();
+
+				if (Index < length && (sbbuf[Index] == '-' || sbbuf[Index] == '+'))
 				{
 					await ReadChar();
+				}
 
-					if (Index < length && (sbbuf[Index] == '-' || sbbuf[Index] == '+'))
-					{
-						await ReadChar();
-					}
-
-					while (Index < length && sbbuf[Index] >= '0' && sbbuf[Index] <= '9')
-					{
-						await ReadChar();
-					}
+				while (Index < length && sbbuf[Index] >= '0' && sbbuf[Index] <= '9')
+				{
+					await ReadChar();
 				}
 			}
 
@@ -410,7 +410,9 @@ namespace pellelor
             var bytes = new byte[4096];
             try
             {
-                await stream.Read(bytes, 0, bytes.Length);
+                int count = await stream.Read(bytes, 0, bytes.Length);
+                if (count > 0 && count < bytes.Length)
+                    Array.Resize(ref bytes, count);
                 sbbuf.Append(JNI.getString(bytes));
                 // Removal happens only after appending, so the unread tail stays contiguous with
                 // the new chunk.
