@@ -49,6 +49,8 @@ namespace prideVel
 
         private bool ignoreClientTimeout = false;
 
+        private readonly System.Threading.SemaphoreSlim processLock = new System.Threading.SemaphoreSlim(1, 1);
+
         public IXq(object caller, object control) : base(caller, control)
         {
             if (caller is IvL)
@@ -133,6 +135,7 @@ namespace prideVel
         /// <param name="remotePort">the remote port.</param>
         public override async Task e(byte[] datagramData, string remoteAddress, int remotePort)
         {
+            await processLock.WaitAsync();
             try
             {
                 await ProcessData(datagramData, remoteAddress, remotePort);
@@ -140,6 +143,10 @@ namespace prideVel
             catch (Exception ex)
             {
                 D(ex);
+            }
+            finally
+            {
+                processLock.Release();
             }
         }
 
@@ -882,10 +889,18 @@ namespace prideVel
                         {
                         }
 
-                        // if the retransmission timeout passed.
-                        if (conn != null && conn.jwf > 0L && IEw.x() >= conn.jwf)
+                        await processLock.WaitAsync();
+                        try
                         {
-                            await SendNextBlockOfData(conn, true);
+                            // if the retransmission timeout passed.
+                            if (conn != null && conn.jwf > 0L && IEw.x() >= conn.jwf)
+                            {
+                                await SendNextBlockOfData(conn, true);
+                            }
+                        }
+                        finally
+                        {
+                            processLock.Release();
                         }
                     }
 
