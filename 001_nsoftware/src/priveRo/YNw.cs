@@ -320,6 +320,10 @@ namespace priveRo {
 
 					string bestHost = "";
 					int bestPreference = 65535;
+					bool deferSignal = (id != 0 && id == actionState);
+					if (deferSignal) {
+						actionState = -1;
+					}
 
 					for (int i = 0; i < answerCount; i++) {
 						jbw exchange = new jbw();
@@ -359,7 +363,7 @@ namespace priveRo {
 
 					preferredMailServer = bestHost;
 					statusText = "OK";
-					if (id == actionState) {
+					if (deferSignal && actionState == -1) {
 						actionState = 0;
 						jRX.M(uov);
 					}
