@@ -547,10 +547,10 @@ namespace priveRo {
     }
 
     [DllImport("wpcap.dll")]
-    private static extern int pcap_findalldevs_ex(string p0, IntPtr p1, ref IntPtr p2, ref IntPtr p3);
+    private static extern int pcap_findalldevs_ex(string p0, IntPtr p1, ref IntPtr p2, byte[] p3);
 
     [DllImport("wpcap.dll", CharSet = CharSet.Ansi)]
-    private static extern IntPtr pcap_open(string p0, int p1, int p2, int p3, IntPtr p4, ref IntPtr p5);
+    private static extern IntPtr pcap_open(string p0, int p1, int p2, int p3, IntPtr p4, byte[] p5);
 
     [DllImport("wpcap.dll")]
     private static extern void pcap_close(IntPtr p0);
@@ -614,9 +614,9 @@ namespace priveRo {
 
     private void ListDevices() {
       IntPtr devices = IntPtr.Zero;
-      IntPtr error = IntPtr.Zero;
+      byte[] error = new byte[256];
 
-      int result = pcap_findalldevs_ex("rpcap://", IntPtr.Zero, ref devices, ref error);
+      int result = pcap_findalldevs_ex("rpcap://", IntPtr.Zero, ref devices, error);
 
       if (result != 0) {
         throw new jRH(118, "list devs failed.");
@@ -642,6 +642,7 @@ namespace priveRo {
     }
 
     private IntPtr pcapHandle = System.IntPtr.Zero;
+    private Thread captureThread = null;
     private jRA interfaces = new jRA();
     private int selectedInterface = 0;
     private Boolean useWinPcap = false;
@@ -653,13 +654,16 @@ namespace priveRo {
           if (interfaces.C() == 0) throw new jRH(118, "No network interface found.");
         }
 
-        IntPtr error = System.IntPtr.Zero;
-        pcapHandle = pcap_open(((YcQ) interfaces.Y(selectedInterface)).t, 65536, 1, 1000, System.IntPtr.Zero, ref error);
-        Thread thread = new Thread((ThreadStart) this.CaptureLoop);
-        thread.Start();
+        byte[] error = new byte[256];
+        pcapHandle = pcap_open(((YcQ) interfaces.Y(selectedInterface)).t, 65536, 1, 1000, System.IntPtr.Zero, error);
+        if (pcapHandle == System.IntPtr.Zero) throw new jRH(118, "Open device failed.");
+        captureThread = new Thread((ThreadStart) this.CaptureLoop);
+        captureThread.Start();
       }
       if (!enable && pcapHandle != System.IntPtr.Zero) {
         pcap_breakloop(pcapHandle);
+        if (captureThread != null && captureThread != Thread.CurrentThread) captureThread.Join();
+        captureThread = null;
         pcap_close(pcapHandle);
         pcapHandle = IntPtr.Zero;
       }
