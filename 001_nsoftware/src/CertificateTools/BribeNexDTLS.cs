@@ -228,7 +228,7 @@ namespace CertificateTools {
 			connection.SetRemoteAddress(address);
 			connection.SetRemotePort(port);
 			connection.SetLocalAddress(_jle());
-			connection.SetSendTimeout(_nTF());
+			connection.SetSendTimeout(GetLocalPort());
 
 			// A handshake timeout of 0 becomes 5.
 			connection.GetTransport().SetHandshakeTimeout((_ugA() == 0) ? 5 : _ugA());
