@@ -71,8 +71,8 @@ internal partial class PcapCapture {
 				_Hvg();
 				if (devices._ZFH() == 0) throw new NativeException(GatewayMacError, "No network interface found.");
 			}
-			IntPtr errorBuffer = IntPtr.Zero;
-			captureHandle = PcapOpen(((InterfaceEntry)devices._yyC(timeout)).Name, 0x10000, OpenFlagPromiscuous, 1000, IntPtr.Zero, ref errorBuffer);
+			byte[] errorBuffer = new byte[256];
+			captureHandle = PcapOpen(((InterfaceEntry)devices._yyC(timeout)).Name, 0x10000, OpenFlagPromiscuous, 1000, IntPtr.Zero, errorBuffer);
 			if (captureHandle == IntPtr.Zero) throw new NativeException(GatewayMacError, "Open device failed.");
 			Thread loop = captureThread = new Thread(RunCaptureLoop);
 			loop.IsBackground = true;
@@ -90,8 +90,8 @@ internal partial class PcapCapture {
 	// Lists the WinPcap devices; those an IP adapter (with its MAC) is known for come first.
 	private void _Hvg() {
 		IntPtr list = IntPtr.Zero;
-		IntPtr errorBuffer = IntPtr.Zero;
-		if (PcapFindAllDevsEx(RemotePrefix, IntPtr.Zero, ref list, ref errorBuffer) != 0)
+		byte[] errorBuffer = new byte[256];
+		if (PcapFindAllDevsEx(RemotePrefix, IntPtr.Zero, ref list, errorBuffer) != 0)
 			throw new NativeException(GatewayMacError, "list devs failed.");
 		devices.Clear();
 		try {

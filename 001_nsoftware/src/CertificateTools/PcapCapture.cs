@@ -21,10 +21,10 @@ internal partial class PcapCapture {
 	/// PcapFreeAllDevs.
 	/// </summary>
 	[DllImport("wpcap.dll", EntryPoint = "pcap_findalldevs_ex")]
-	private static extern int PcapFindAllDevsEx(string source, IntPtr auth, ref IntPtr devices, ref IntPtr errorBuffer);
+	private static extern int PcapFindAllDevsEx(string source, IntPtr auth, ref IntPtr devices, byte[] errorBuffer);
 
 	[DllImport("wpcap.dll", EntryPoint = "pcap_open")]
-	private static extern IntPtr PcapOpen(string source, int snapLength, int flags, int readTimeout, IntPtr auth, ref IntPtr errorBuffer);
+	private static extern IntPtr PcapOpen(string source, int snapLength, int flags, int readTimeout, IntPtr auth, byte[] errorBuffer);
 
 	[DllImport("wpcap.dll", EntryPoint = "pcap_close")]
 	private static extern void PcapClose(IntPtr handle);
