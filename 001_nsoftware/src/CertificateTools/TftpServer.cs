@@ -323,6 +323,7 @@ namespace CertificateTools
 							if (options.Count > 0)
 							{
 								SendOptionAck(context, host, port, options);
+								RefreshWriteTimeout(context);
 							}
 							else
 								SendNextBlock(context, false);
