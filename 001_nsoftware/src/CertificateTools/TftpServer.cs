@@ -705,12 +705,12 @@ namespace CertificateTools
 						IncrementBlock(context);
 						SendData(host, port, context.errorNumber, context.dataBuffer);
 
-						context.totalBytes = ArrayUtil.NowMillis() + TimeoutSeconds() * 1000;
+						context.totalBytes = ArrayUtil.NowMillis() + ((context.retryLimit > 0) ? context.retryLimit : TimeoutSeconds()) * 1000;
 
 						if (context.retryLimit <= 0)
 							context.transferredBytes = ArrayUtil.NowMillis() + (RetryCount() + 1) * TimeoutSeconds() * 1000;
 						else
-							context.transferredBytes = ArrayUtil.NowMillis() + context.retryLimit * 1000;
+							context.transferredBytes = ArrayUtil.NowMillis() + (RetryCount() + 1) * context.retryLimit * 1000;
 
 						context.pendingCount = 1;
 						context.counter += count;
@@ -735,7 +735,7 @@ namespace CertificateTools
 
 					LogInfo(context.localFileName, "resend the [DATA]<" + context.errorNumber.ToString() + "> packet (ACK is not received)...");
 					SendData(host, port, context.errorNumber, context.dataBuffer);
-					context.totalBytes = ArrayUtil.NowMillis() + TimeoutSeconds() * 1000;
+					context.totalBytes = ArrayUtil.NowMillis() + ((context.retryLimit > 0) ? context.retryLimit : TimeoutSeconds()) * 1000;
 				}
 			};
 		}
@@ -784,7 +784,7 @@ namespace CertificateTools
 
 		private void RefreshWriteTimeout(TftpTransferContext context)
 		{
-			context.transferredBytes = ArrayUtil.NowMillis() + ((context.retryLimit > 0) ? context.retryLimit * 1000 : (RetryCount() + 1) * TimeoutSeconds() * 1000);
+			context.transferredBytes = ArrayUtil.NowMillis() + (RetryCount() + 1) * ((context.retryLimit > 0) ? context.retryLimit : TimeoutSeconds()) * 1000;
 			context.totalBytes = context.transferredBytes;
 		}
 
