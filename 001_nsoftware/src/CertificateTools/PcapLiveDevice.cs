@@ -183,6 +183,7 @@ namespace CertificateTools {
       try {
         input = new RewindableStream(ByteStream.ToStream(new FileReadStream(fileName)));
         pcapData = new ByteBuffer2();
+        pcapState = 0;
         byte[] buffer = new byte[10000];
         int count = 0;
         int read = input.Read(buffer, 0, buffer.Length);
