@@ -404,7 +404,7 @@ internal class TraceRouter : RawIcmpSocket {
 		case 1:
 		case 3: {
 			if (!IsUsingIcmpDll() && !IsUsingIphlpDll()) {
-				if (@as.Length < 32) {
+				if (@as.Length < 32 + (_T9F ? FillLength : 0)) {
 					return;
 				}
 				// In an error reply the quoted probe payload starts at offset num3, so num3 - 1
