@@ -1373,8 +1373,8 @@ namespace CertificateTools
                 return 20; //No unacked packet, the minimum send interval is 20ms
             }
 
-            //The time interval between the earliest sent unacked packet and now
-            return Math.Min(20, (int)(ArrayUtil.CurrentTimeMillis() - earliestDeadline));
+            //The time left until the earliest ACK deadline
+            return Math.Min(20, (int)(earliestDeadline - ArrayUtil.CurrentTimeMillis()));
         }
 
         private bool TrySend(int space, bool force)
