@@ -280,13 +280,13 @@ internal class ResourceEntry : AtomEntry
           annotatedType = null;
         } else {
           // Unannotated properties take their type from the node kind. Every number node becomes
-          // Int32 and every boolean becomes Boolean. Anything else has no type.
+          // Edm.Int32 and every boolean becomes Edm.Boolean. Anything else has no type.
           switch(node.ReadValue()) {
           case NodeKindNumber:
-            typeName = "Int32";
+            typeName = "Edm.Int32";
             break;
           case NodeKindBoolean:
-            typeName = "Boolean";
+            typeName = "Edm.Boolean";
             break;
           default:
             typeName = null;
