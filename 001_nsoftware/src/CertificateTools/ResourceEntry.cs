@@ -267,9 +267,10 @@ internal class ResourceEntry : AtomEntry
           continue;
         }
         if(name.IndexOf('@') > 0) {
-          annotatedName = StringUtil.SubstringRange(name, 0, name.IndexOf('@'));
-          if(StringUtil.SubstringFrom(name, name.IndexOf('@')).Equals(TypeAnnotation))
+          if(StringUtil.SubstringFrom(name, name.IndexOf('@')).Equals(TypeAnnotation)) {
+            annotatedName = StringUtil.SubstringRange(name, 0, name.IndexOf('@'));
             annotatedType = node.GetPathName();
+          }
           node = node.GetNextSibling();
           continue;
         } else if(annotatedName != null && name.Equals(annotatedName)) {
