@@ -31,4 +31,30 @@ public class TftpServerTests {
       }
     }
   }
+
+  [Fact]
+  public void DownloadWhoseOptionAckIsNeverAcknowledgedTimesOut() {
+    string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    Directory.CreateDirectory(root);
+    File.WriteAllText(Path.Combine(root, "down.txt"), "hello");
+    TftpServer server = new TftpServer(null, new object());
+    using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) {
+      client.Client.ReceiveTimeout = 10000;
+      server.SetLocalHost("127.0.0.1"); server.SetLocalPort(0); server.SetRootDirectory(root);
+      server.SetTimeoutSeconds(1); server.SetRetryCount(0);
+      server.Start();
+      try {
+        byte[] rrq = Encoding.ASCII.GetBytes("\0\u0001down.txt\0octet\0blksize\0512\0");
+        IPEndPoint from = null;
+        client.Send(rrq, rrq.Length, new IPEndPoint(IPAddress.Loopback, server.GetLocalPort()));
+        Assert.Equal(6, client.Receive(ref from)[1]); // OACK
+        // No ACK 0 follows: once its timeout has passed the server ends the transfer with an ERROR packet.
+        byte[] error = client.Receive(ref from);
+        Assert.Equal(5, error[1]);
+      } finally {
+        server.Stop();
+        Directory.Delete(root, true);
+      }
+    }
+  }
 }
