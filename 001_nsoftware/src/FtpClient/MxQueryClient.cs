@@ -223,6 +223,10 @@ namespace FtpClient {
 
 						string bestHost = "";
 						int bestPreference = 0xFFFF;
+						bool deferSignal = (id != 0 && id == this.pendingRequestId);
+						if (deferSignal) {
+							this.pendingRequestId = -1;
+						}
 
 						for (i = 0; i < answerCount; i++)
 						{
@@ -250,7 +254,7 @@ namespace FtpClient {
 						}
 						mailHost = bestHost;
 						this.errorText = "OK";
-						if (id == this.pendingRequestId) {
+						if (deferSignal && this.pendingRequestId == -1) {
 							this.pendingRequestId = 0;
 							ArrayUtil.PulseAll(this.SyncRoot);
 						}
