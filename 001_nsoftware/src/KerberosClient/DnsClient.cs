@@ -267,6 +267,10 @@ namespace KerberosClient {
 				}
 				bestHost = "";
 				bestPreference = 65535;
+				bool deferSignal = (responseId != 0 && responseId == pendingRequestId);
+				if (deferSignal) {
+					pendingRequestId = -1;
+				}
 				for (int i = 0; i < answerCount; i++) {
 					TextBuffer hostName = new TextBuffer();
 					offset = ReadName(data, offset, hostName);
@@ -295,7 +299,7 @@ namespace KerberosClient {
 				}
 				resultHost = bestHost;
 				statusMessage = "OK";
-				if (responseId == pendingRequestId) {
+				if (deferSignal && pendingRequestId == -1) {
 					pendingRequestId = 0;
 					PlatformHelper.PulseAll(syncRoot);
 				}
