@@ -18,7 +18,7 @@ internal sealed class RFF : RiR
 	
 	public RFF(string path, long maxSize, bool overwriteExisting)
 	{
-		this.maxFileSize = maxSize;
+		this.maxFileSize = maxSize > 0L && path.IndexOf("?", System.StringComparison.Ordinal) > 0 ? maxSize : 0L;
 		this.fileName = path;
 		this.overwrite = overwriteExisting;
 		this.OpenNextFile(path);
