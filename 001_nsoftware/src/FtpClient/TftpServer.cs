@@ -180,7 +180,7 @@ namespace FtpClient {
 				} else {
 					LogInfo(connection.Label, "resend the [DATA]<" + connection.Offset.ToString() + "> packet (ACK is not received)...");
 					await SendDataAsync(remoteHost, remotePort, connection.Offset, connection.Data);
-					connection.Timestamp = Clock.Now() + GetTimeoutSeconds() * 1000;
+					connection.Timestamp = Clock.Now() + (connection.GroupId > 0 ? connection.GroupId : GetTimeoutSeconds()) * 1000;
 				}
 				return;
 			}
@@ -191,11 +191,11 @@ namespace FtpClient {
 					connection.Data = StringUtil.SubArray(connection.Data, 0, bytesRead);
 				NextBlock(connection);
 				await SendDataAsync(remoteHost, remotePort, connection.Offset, connection.Data);
-				connection.Timestamp = Clock.Now() + GetTimeoutSeconds() * 1000;
+				connection.Timestamp = Clock.Now() + (connection.GroupId > 0 ? connection.GroupId : GetTimeoutSeconds()) * 1000;
 				if (connection.GroupId <= 0)
 					connection.Sequence = Clock.Now() + (GetMaxRetries() + 1) * GetTimeoutSeconds() * 1000;
 				else
-					connection.Sequence = Clock.Now() + connection.GroupId * 1000;
+					connection.Sequence = Clock.Now() + (GetMaxRetries() + 1) * connection.GroupId * 1000;
 				connection.Retries = 1;
 				connection.Length += bytesRead;
 				RaiseTransfer(connection.Label, 1, connection.Length, connection.Checksum > 0 ? (100 * connection.Length) / connection.Checksum : -1, connection.Data);
@@ -207,7 +207,7 @@ namespace FtpClient {
 		}
 
 		private void SetIdleDeadline(Packet connection) {
-			connection.Sequence = Clock.Now() + (connection.GroupId <= 0 ? (GetMaxRetries() + 1) * GetTimeoutSeconds() : connection.GroupId) * 1000;
+			connection.Sequence = Clock.Now() + (GetMaxRetries() + 1) * (connection.GroupId <= 0 ? GetTimeoutSeconds() : connection.GroupId) * 1000;
 		}
 
 		private void NextBlock(Packet connection) {
