@@ -632,14 +632,14 @@ namespace ipworks
 
 						IncreaseBlock(client);
 						SendDATA(remoteHost, remotePort, client.L, client.vpg);
-						client.vpe = KQE.o() + this.timeout * 1000;
+						client.vpe = KQE.o() + (client.e > 0 ? client.e : this.timeout) * 1000;
 						if (client.e <= 0)
 						{
 							client.vpf = KQE.o() + (this.maxAttempts + 1) * this.timeout * 1000;
 						}
 						else
 						{
-							client.vpf = KQE.o() + client.e * 1000;
+							client.vpf = KQE.o() + (this.maxAttempts + 1) * client.e * 1000;
 						}
 
 						client.vpd = 1;
@@ -660,7 +660,7 @@ namespace ipworks
 					{
 						Log(client.m, "resend the [DATA]<" + client.L + "> packet (ACK is not received)...");
 						SendDATA(remoteHost, remotePort, client.L, client.vpg);
-						client.vpe = KQE.o() + this.timeout * 1000;
+						client.vpe = KQE.o() + (client.e > 0 ? client.e : this.timeout) * 1000;
 					}
 					else
 					{
@@ -716,7 +716,7 @@ namespace ipworks
 
 		private void SetIdleDeadline(JOX client)
 		{
-			client.vpf = KQE.o() + (client.e <= 0 ? (this.maxAttempts + 1) * this.timeout : client.e) * 1000;
+			client.vpf = KQE.o() + (this.maxAttempts + 1) * (client.e <= 0 ? this.timeout : client.e) * 1000;
 		}
 
 		private String ReadString(JSv buf)
