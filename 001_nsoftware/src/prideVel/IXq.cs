@@ -335,6 +335,7 @@ namespace prideVel
                     // if have options, send a oack packet with the options.
                     if (opts.Count > 0)
                     {
+                        RefreshWriteTimeout(connGet);
                         await SendOACKWithOptions(connGet, remoteAddress, remotePort, opts);
                     }
                     else
