@@ -731,7 +731,7 @@ namespace prideVel
                     await SendDatagramData(ip, port, conn.t, conn.i);
 
                     // retransmission timeout.
-                    conn.jwf = IEw.x() + V() * 1000;
+                    conn.jwf = IEw.x() + (conn.jwh > 0 ? conn.jwh : V()) * 1000;
                     // communication timeout.
                     if (!(conn.jwh > 0))
                     {
@@ -739,7 +739,7 @@ namespace prideVel
                     }
                     else
                     {
-                        conn.jwg = IEw.x() + conn.jwh * 1000;
+                        conn.jwg = IEw.x() + (J() + 1) * conn.jwh * 1000;
                     }
                     conn.B = 1;
                     conn.L += totalRead;
@@ -768,7 +768,7 @@ namespace prideVel
 
             LogInfo(conn.jwe, "resend the [DATA]<" + conn.t + "> packet (ACK is not received)...");
             await SendDatagramData(ip, port, conn.t, conn.i);
-            conn.jwf = IEw.x() + V() * 1000;
+            conn.jwf = IEw.x() + (conn.jwh > 0 ? conn.jwh : V()) * 1000;
         }
 
         /// <summary>
@@ -817,7 +817,7 @@ namespace prideVel
 
         private void RefreshWriteTimeout(IXg conn)
         {
-            conn.jwg = IEw.x() + (conn.jwh > 0 ? conn.jwh * 1000 : (J() + 1) * V() * 1000);
+            conn.jwg = IEw.x() + (J() + 1) * (conn.jwh > 0 ? conn.jwh : V()) * 1000;
             conn.jwf = conn.jwg;
         }
 
