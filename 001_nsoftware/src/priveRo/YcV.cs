@@ -149,6 +149,7 @@ namespace priveRo {
         stream = new jbo(new jbE(path));
 
         pcapBuffer = new jRc();
+        pcapState = 0;
         var buffer = new byte[10000];
         int count = 0;
 
