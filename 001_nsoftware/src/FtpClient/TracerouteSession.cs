@@ -342,7 +342,7 @@ namespace FtpClient
 				case 11:
 					if (!_d1G() && !_oge())
 					{
-						if (data.Length < 32)
+						if (data.Length < 32 + (_E6A ? PayloadSize : 0))
 							return;
 						// Error messages quote the original probe. The session id starts at this
 						// offset, and the hop index is in the byte just before it.
