@@ -1125,7 +1125,7 @@ namespace FtpClient {
 			return 20;
 		}
 
-		return System.Math.Min(20, (int) (Clock.CurrentTimeMillis() - ackTimer));
+		return System.Math.Min(20, (int) (ackTimer - Clock.CurrentTimeMillis()));
 	}
 
 	private async System.Threading.Tasks.Task<bool> SendProbeAsync(int space, bool force) {
