@@ -57,12 +57,16 @@ namespace priveRo {
 		}
 
 		/// <summary>
-		/// MemberwiseClone copies shallowly, so a clone shares the same content object, and
-		/// SetContent on either copy changes both; name and extra are replaced rather than mutated,
-		/// so they stay independent.
+		/// MemberwiseClone copies shallowly, then the clone is given its own content object, so
+		/// SetContent on either copy changes only that copy; name and extra are replaced rather than
+		/// mutated, so they stay independent.
 		/// </summary>
 		public override object Clone() {
-			return MemberwiseClone();
+			MultipartPart copy = (MultipartPart)MemberwiseClone();
+			copy.content = new jRc();
+			copy.content.WithEncoding("UTF-8");
+			copy.content.SetText(content.ToStringWithEncoding());
+			return copy;
 		}
 	}
 }
