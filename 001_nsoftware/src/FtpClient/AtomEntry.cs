@@ -257,14 +257,14 @@ namespace FtpClient {
             annotatedName = null;
             annotatedType = null;
           } else {
-            // Without a type annotation, node type 3 maps to Int32 and 4 to Boolean. Every other
+            // Without a type annotation, node type 3 maps to Edm.Int32 and 4 to Edm.Boolean. Every other
             // node type leaves the property untyped.
             switch (child.GetNodeType()) {
               case 3:
-                type = "Int32";
+                type = "Edm.Int32";
                 break;
               case 4:
-                type = "Boolean";
+                type = "Edm.Boolean";
                 break;
               default:
                 type = null;
