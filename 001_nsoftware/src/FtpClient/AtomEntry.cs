@@ -241,8 +241,8 @@ namespace FtpClient {
           }
           int at = name.IndexOf('@');
           if (at > 0) {
-            annotatedName = StringUtil.SubstringRange(name, 0, at);
             if (StringUtil.SubstringFrom(name, at).Equals(ODataType)) {
+              annotatedName = StringUtil.SubstringRange(name, 0, at);
               annotatedType = child.GetValue();
             }
             child = child.NextSibling();
