@@ -203,7 +203,7 @@ namespace TlsHandshake {
 				else {
 					// A boundary could straddle the end of the buffer here, so the buffer is
 					// refilled before any byte is returned.
-					if (this.curIndex == this.windowStart) { //we are at the start of a window in buffer boundary is more than one byte away
+					if (this.curIndex >= this.windowStart) { //we are at the start of a window in buffer boundary is more than one byte away
 						UpdateInputBuffer(); //update buffer
 						UpdateSearchPastBoundary(); //update boundary window search
 						return ReadByte(); //and read again
