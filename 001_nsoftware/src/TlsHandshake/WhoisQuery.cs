@@ -68,9 +68,10 @@ namespace TlsHandshake
 			state = StateBusy;
 			_MpA = domain;
 			
+			string target = registrar;
 			try {
 				// A registrar supplied in advance skips the directory step entirely.
-				if(registrar.Length == 0) {
+				if(target.Length == 0) {
 					_C4b(server);
 					await _nye(true, true);
 					
@@ -110,12 +111,12 @@ namespace TlsHandshake
 							} catch (Exception) {
 							}
 							
-							registrar = ByteArrayUtil._6db(_rGb, start, end);
+							target = ByteArrayUtil._6db(_rGb, start, end);
 						}
 						
 						// An empty registrar means this line had no referral label, so the next
 						// reply line is read.
-						if(registrar.Length > 0) {
+						if(target.Length > 0) {
 							break;
 						}
 					}
@@ -124,7 +125,7 @@ namespace TlsHandshake
 				}
 				
 				response._uFf(0);
-				_C4b(registrar);
+				_C4b(target);
 				await _R9e();
 				await _n9D(ByteArrayUtil._VQG(domain + "\r\n"));
 				
@@ -150,7 +151,7 @@ namespace TlsHandshake
 				_I3D();
 				// This runs after state is reset, so even when no referral was found the component
 				// is idle again before the exception leaves.
-				if(registrar.Length == 0) {
+				if(target.Length == 0) {
 					string message = "Can't find registrar server for domain. Please supply in the Server property.";
 					throw new HandshakeException(NoServerErrorCode, message);
 				}
