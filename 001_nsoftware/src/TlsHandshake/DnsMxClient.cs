@@ -273,6 +273,10 @@ namespace TlsHandshake {
                     }
                     string bestHost = "";
                     int bestPreference = 65535;
+                    bool deferSignal = (requestId != 0 && requestId == this.pendingRequestId);
+                    if (deferSignal) {
+                        this.pendingRequestId = -1;
+                    }
                     int answer = 0;
                     while (answer < answerCount) {
                         TextBuilder name = new TextBuilder();
@@ -303,7 +307,7 @@ namespace TlsHandshake {
                     }
                     this.resultHost = bestHost;
                     this.statusText = "OK";
-                    if (requestId == this.pendingRequestId) {
+                    if (deferSignal && this.pendingRequestId == -1) {
                         this.pendingRequestId = 0;
                         NetworkHelpers.ResetHandle(this.SyncRoot);
                     }
