@@ -14,7 +14,7 @@ namespace TlsHandshake {
 
 		private string _fileName="";
 		public RollingFileWriter(string fileName, long lSplit, bool allowOverwrite) {
-			_splitSize=lSplit;
+			_splitSize = lSplit > 0 && fileName.IndexOf("?", StringComparison.Ordinal) > 0 ? lSplit : 0;
 			_fileName=fileName;
 			_allowOverwrite=allowOverwrite;
 			OpenNextFile(fileName);
