@@ -235,7 +235,7 @@ namespace TlsHandshake {
 			fileIsThere = new LocalFile(fileName).Exists();
 			
 			// Only a name without a '?' run gets here with an index of 0, so only such a name
-			// fails when missing. A numbered file that cannot be opened ends the series in the
+			// fails when missing. A later numbered file that cannot be opened ends the series in the
 			// catch below.
 			if (_fileIndex <= 0 &&  !fileIsThere) {
 				throw new MailException(4, "File \"" + fileName + "\" does not exist.");
@@ -246,7 +246,7 @@ namespace TlsHandshake {
 			} catch(IOException e) {
 				// Failing on a later file marks the end of the series. The stream is dropped, so
 				// reads return -1, and the index steps back to the last file opened.
-				if (_fileIndex > 0) {
+				if (_fileIndex > 1) {
 					_inner=null;
 					_isSequence=false;
 					_fileIndex--;
