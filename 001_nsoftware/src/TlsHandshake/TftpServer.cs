@@ -253,7 +253,7 @@ namespace TlsHandshake {
 
 
                         // send OACK if options were accepted, otherwise the first block of data
-                        if (options.Count > 0)  await SendOackAsync(session, remoteHost, remotePort, options).ConfigureAwait(false);
+                        if (options.Count > 0) { RefreshWriteTimeout(session); await SendOackAsync(session, remoteHost, remotePort, options).ConfigureAwait(false); }
                         else await SendNextBlockAsync(session, false).ConfigureAwait(false);
 
                         session = null;
