@@ -743,7 +743,7 @@ namespace TlsHandshake {
         // times it out when the client stops sending data.
         private void RefreshWriteTimeout(SessionRecord session)
         {
-            session.EndTicks = Clock._Ech() + (session.Generation > 0 ? session.Generation * 1000 : (GetRetryCount() + 1) * GetTimeout4() * 1000);
+            session.EndTicks = Clock._Ech() + (GetRetryCount() + 1) * (session.Generation > 0 ? session.Generation : GetTimeout4()) * 1000;
             session.StartTicks = session.EndTicks;
         }
 
@@ -764,11 +764,11 @@ namespace TlsHandshake {
                     IncrementBlock(session);
                     await SendDataPacketAsync(remoteHost, remotePort, session.Retries, session.Payload).ConfigureAwait(false);
 
-                    session.StartTicks = Clock._Ech() + GetTimeout4() * 1000;
+                    session.StartTicks = Clock._Ech() + (session.Generation > 0 ? session.Generation : GetTimeout4()) * 1000;
                     if (session.Generation <= 0) {
                         session.EndTicks = Clock._Ech() + (GetRetryCount() + 1) * GetTimeout4() * 1000;
                     } else {
-                        session.EndTicks = Clock._Ech() + session.Generation * 1000;
+                        session.EndTicks = Clock._Ech() + (GetRetryCount() + 1) * session.Generation * 1000;
                     }
                     session.Offset = 1;
                     session.Priority += bytesRead;
@@ -788,7 +788,7 @@ namespace TlsHandshake {
                 } else {
                     await LogAsync(session.label, "resend the [DATA]<" + session.Retries + "> packet (ACK is not received)...").ConfigureAwait(false);
                     await SendDataPacketAsync(remoteHost, remotePort, session.Retries, session.Payload).ConfigureAwait(false);
-                    session.StartTicks = Clock._Ech() + GetTimeout4() * 1000;
+                    session.StartTicks = Clock._Ech() + (session.Generation > 0 ? session.Generation : GetTimeout4()) * 1000;
                 }
             }
         }
