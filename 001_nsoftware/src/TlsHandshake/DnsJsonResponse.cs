@@ -925,6 +925,7 @@ namespace TlsHandshake {
 	        bool where = p2 >= TokenString && p2 <= TokenRaw;
 	        int level = _scopes.GetState();
 	        CheckState(level, p2);
+	        if (p2 == TokenBool && !p1.Equals("true") && !p1.Equals("false")) throw new MailException(10232, "Bool values must be either 'true' or 'false'.");
 
 	        // The file or stream is opened, or OutputData cleared, only on the first token of a
 	        // document.
@@ -1027,6 +1028,7 @@ namespace TlsHandshake {
 			int level = _scopes.GetState();
 
 	        CheckState(level, p2); // checks
+	        if (p2 == TokenBool && !p1.Equals("true") && !p1.Equals("false")) throw new MailException(10232, "Bool values must be either 'true' or 'false'.");
 	        if(level == StateStart) this.PrepareOutput();
 	        if ((level == StateObject && p2 == TokenProperty && _scopes.GetCounter()>0) || (level == StateArray && (where || p2 == TokenStartObject || p2 == TokenStartArray) && _scopes.GetCounter() > 0)) await WriteOutputAsync(",").ConfigureAwait(false);
 
