@@ -220,6 +220,7 @@ namespace TlsHandshake
             {
                 stream = new ReadAheadStream(StreamAdapter.GetStream(new FileReadAdapter(fileName)));
                 pendingData = new ByteBuffer();
+                pcapState = StateGlobalHeader;
                 byte[] buffer = new byte[10000];
                 int count = 0;
                 count = stream.Read(buffer, 0, buffer.Length);
