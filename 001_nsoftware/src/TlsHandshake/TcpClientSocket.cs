@@ -947,6 +947,7 @@ namespace TlsHandshake
 				return;
 			}
 			IsDisconnecting = true;
+			bool failed = true;
 			try
 			{
 				if (!ActiveSocket.Connected)
@@ -1021,6 +1022,7 @@ namespace TlsHandshake
 					}
 				}
 				ExternalBuffer = Session.logEnabled ? new byte[ReceiveBuffer.Length] : null;
+				failed = PendingError != null;
 				await ConnectSequenceAsync(ActiveSocket).ConfigureAwait(continueOnCapturedContext: false);
 			}
 			catch
@@ -1032,7 +1034,7 @@ namespace TlsHandshake
 			{
 				return;
 			}
-			if (PendingError == null)
+			if (!failed)
 			{
 				await Session.SendRequestAsync2(3, "HappyEyeballs: Connected to remote host with " + ((remoteAddress.AddressFamily == AddressFamily.InterNetworkV6) ? "IPv6" : "IPv4") + " successfully", "Info", GetCancellationToken()).ConfigureAwait(continueOnCapturedContext: false);
 			}
