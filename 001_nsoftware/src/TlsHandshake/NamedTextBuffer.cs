@@ -74,7 +74,9 @@ namespace TlsHandshake {
     }
 
     public override object Clone() {
-      return MemberwiseClone();
+      NamedTextBuffer copy = (NamedTextBuffer)MemberwiseClone();
+      copy.buffer = new ByteBuffer().WithEncoding("UTF-8").SetAllContent(buffer.GetRange(0, buffer.GetLength()));
+      return copy;
     }
   }
 }
