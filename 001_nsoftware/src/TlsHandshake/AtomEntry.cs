@@ -273,10 +273,10 @@ namespace TlsHandshake {
                         // for that value.
                         switch (child.ReadScore()) {
                             case 3:
-                                edmType = "Int32";
+                                edmType = "Edm.Int32";
                                 break;
                             case 4:
-                                edmType = "Boolean";
+                                edmType = "Edm.Boolean";
                                 break;
                             default:
                                 edmType = null;
