@@ -253,8 +253,8 @@ namespace TlsHandshake {
                     }
                     int atPos = name.IndexOf('@');
                     if (atPos > 0) {
-                        annotatedName = StringUtil.Substring(name, 0, atPos);
                         if (StringUtil.SubstringFrom(name, atPos).Equals(AtomEntry.TypeAnnotation)) {
+                            annotatedName = StringUtil.Substring(name, 0, atPos);
                             annotatedType = child.GetRawName();
                         }
                         child = child.GetNextSibling();
