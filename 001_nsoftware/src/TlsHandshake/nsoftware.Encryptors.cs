@@ -108,10 +108,12 @@ namespace TlsHandshake {
         /// reading output.
         /// </summary>
         private static byte[] DecodeBytes(int format, byte[] data) {
-            Codec.SetFormat(format);
-            Codec.SetEncodedInput(data);
-            Codec.SetAction(1);
-            return Codec.GetDecodedOutput();
+            lock (Codec) {
+                Codec.SetFormat(format);
+                Codec.SetEncodedInput(data);
+                Codec.SetAction(1);
+                return Codec.GetDecodedOutput();
+            }
         }
 
         private static string EncodeBytesToText(int format, byte[] data, string encoding) {
@@ -120,10 +122,12 @@ namespace TlsHandshake {
         }
 
         private static byte[] EncodeBytes(int format, byte[] data) {
-            Codec.SetFormat(format);
-            Codec.SetDecodedInput(data);
-            Codec.SetAction(2);
-            return Codec.GetEncodedOutput();
+            lock (Codec) {
+                Codec.SetFormat(format);
+                Codec.SetDecodedInput(data);
+                Codec.SetAction(2);
+                return Codec.GetEncodedOutput();
+            }
         }
 
         private static byte[] ToHex(byte[] data) {
