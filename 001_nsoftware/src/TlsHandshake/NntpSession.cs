@@ -537,10 +537,15 @@ namespace TlsHandshake {
 				throw new HandshakeException(BusyError, "Busy performing current action.");
 			}
 			ResetConnectionState();
-			if (!IsConnected() && action != ActionConnect && action != ActionDisconnect && action != ActionReset) {
-				await ConnectAndLoginAsync();
-			}
 			_currentAction = action;
+			if (!IsConnected() && action != ActionConnect && action != ActionDisconnect && action != ActionReset) {
+				try {
+					await ConnectAndLoginAsync();
+				} catch {
+					_currentAction = ActionNone;
+					throw;
+				}
+			}
 			try {
 				try {
 					switch (action) {
