@@ -12,10 +12,11 @@ using Xunit;
 public class AsyncMxTests {
 	class Listener : IDnsResponseListener {
 		public readonly List<string> Got = new List<string>();
+		public int Delay;
 		public Task FireError(int errorCode, string description, CancellationToken token) { Got.Add("error " + errorCode); return Task.CompletedTask; }
 		public Task FireResponse(int requestId, string domain, string mailServer, int precedence, int timeToLive, int statusCode, string description, bool authoritative, CancellationToken token) {
 			Got.Add(domain + " " + mailServer + " " + precedence + " " + statusCode + " " + description);
-			return Task.CompletedTask;
+			return Task.Delay(Delay);
 		}
 	}
 
@@ -43,6 +44,13 @@ public class AsyncMxTests {
 		Listener l = new Listener();
 		DnsMxClient mx = await Lookup(l, "host.test", 0);
 		Assert.Equal(new[] { "host.test mail.host.test 10 0 OK" }, l.Got);
+		Assert.Equal("mail.host.test", mx.GetResultHost());
+	}
+
+	[Fact]
+	public async Task MailServerIsStoredBeforeTheLookupReturns() {
+		Listener l = new Listener { Delay = 500 };
+		DnsMxClient mx = await Lookup(l, "host.test", 0);
 		Assert.Equal("mail.host.test", mx.GetResultHost());
 	}
 
