@@ -241,6 +241,10 @@ namespace ipw240P {
 						}
 						string bestHost = "";
 						int bestPreference = 65535;
+						bool deferSignal = (requestId != 0 && requestId == pendingRequestId);
+						if (deferSignal) {
+							pendingRequestId = -1;
+						}
 						for (int answer = 0; answer < answerCount; answer++) {
 							eaT host = new eaT();
 							offset = this.ReadName(data, offset, host);
@@ -268,7 +272,7 @@ namespace ipw240P {
 						}
 						this.mailServer = bestHost;
 						lastStatus = "OK";
-						if (requestId == pendingRequestId) {
+						if (deferSignal && pendingRequestId == -1) {
 							pendingRequestId = 0;
 							euI.aj(this.xtx);
 						}
