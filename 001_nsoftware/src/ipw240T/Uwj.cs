@@ -290,6 +290,10 @@ namespace ipw240T  {
 
 				string mailExchange = "";
 				int minPreference = 0xFFFF;
+				bool deferSignal = (requestId != 0 && requestId == pendingRequestId);
+				if (deferSignal) {
+					pendingRequestId = -1;
+				}
 				for (int i = 0; i < answerCount; i++) {
 
 					XXq name = new XXq();
@@ -323,7 +327,7 @@ namespace ipw240T  {
 			
 			result = mailExchange;
 			resultDescription = "OK";
-			if (requestId == pendingRequestId) {
+			if (deferSignal && pendingRequestId == -1) {
 				pendingRequestId = 0;
 				XXa.OI(wgj);
 			}
