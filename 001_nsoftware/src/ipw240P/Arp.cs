@@ -117,8 +117,8 @@ namespace ipw240P {
           if(devices.F() == 0)  throw new euS(118, "No network interface found.");
         }
 
-        IntPtr errorBuffer = IntPtr.Zero;
-        captureHandle = PcapOpen(((eeg)devices.aB(deviceIndex)).Q, 0x00010000, 1, 1000, IntPtr.Zero, ref errorBuffer);
+        byte[] errorBuffer = new byte[256];
+        captureHandle = PcapOpen(((eeg)devices.aB(deviceIndex)).Q, 0x00010000, 1, 1000, IntPtr.Zero, errorBuffer);
         if(captureHandle == IntPtr.Zero) throw new euS(118, "Open device failed.");
 
         captureThread = new Thread(new ThreadStart(CaptureLoop));
@@ -243,8 +243,8 @@ namespace ipw240P {
     private void ListDevices()
     {
       IntPtr deviceList = IntPtr.Zero;
-      IntPtr errorBuffer = IntPtr.Zero;
-      if(PcapFindAllDevs("rpcap://", IntPtr.Zero, ref deviceList, ref errorBuffer) != 0)
+      byte[] errorBuffer = new byte[256];
+      if(PcapFindAllDevs("rpcap://", IntPtr.Zero, ref deviceList, errorBuffer) != 0)
       {
         throw new euS(118, "list devs failed.");
       }
@@ -305,9 +305,9 @@ namespace ipw240P {
     #endregion
     #region "dllimport - arp receive stuff"
     [DllImport("wpcap.dll", EntryPoint="pcap_findalldevs_ex")]
-    private static extern int PcapFindAllDevs(string source, IntPtr auth, ref IntPtr deviceList, ref IntPtr errorBuffer);
+    private static extern int PcapFindAllDevs(string source, IntPtr auth, ref IntPtr deviceList, byte[] errorBuffer);
     [DllImport("wpcap.dll", EntryPoint="pcap_open")]
-    private static extern IntPtr PcapOpen(string source, int snapLength, int flags, int readTimeout, IntPtr auth, ref IntPtr errorBuffer);
+    private static extern IntPtr PcapOpen(string source, int snapLength, int flags, int readTimeout, IntPtr auth, byte[] errorBuffer);
     [DllImport("wpcap.dll", EntryPoint="pcap_close")]
     private static extern void PcapClose(IntPtr handle);
     [DllImport("wpcap.dll", EntryPoint="pcap_freealldevs")]
