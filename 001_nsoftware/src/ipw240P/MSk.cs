@@ -179,6 +179,7 @@ using System.IO;
 									connection.G = (int)connection.wxt.WK();
 								} catch(System.Exception) {}
 								if(options.Count > 0) {
+									RefreshWriteTimeout(connection);
 									SendOptionAck(connection, host, port, options);
 								} else {
 									SendData(connection, false);
