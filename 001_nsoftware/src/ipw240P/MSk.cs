@@ -426,9 +426,9 @@ using System.IO;
 						if(count < connection.C.Length) connection.C = euT.V(connection.C, 0, count);
 						IncrementBlock(connection);
 						SendDataPacket(host, port, connection.wxs, connection.C);
-						connection.n = eaJ.n() + this.Y() * 1000;
+						connection.n = eaJ.n() + ((connection.wxr > 0) ? connection.wxr : this.Y()) * 1000;
 						if(connection.wxr > 0) {
-							connection.wxq = eaJ.n() + (connection.wxr * 1000);
+							connection.wxq = eaJ.n() + ((u() + 1) * connection.wxr * 1000);
 						} else {
 							connection.wxq = eaJ.n() + ((u() + 1) * this.Y() * 1000);
 						}
@@ -448,7 +448,7 @@ using System.IO;
 					}
 					LogInfo(connection.y, "resend the [DATA]<" + connection.wxs + "> packet (ACK is not received)...");
 					SendDataPacket(host, port, connection.wxs, connection.C);
-					connection.n = eaJ.n() + this.Y() * 1000;
+					connection.n = eaJ.n() + ((connection.wxr > 0) ? connection.wxr : this.Y()) * 1000;
 				}
 			}
 		}
@@ -490,7 +490,7 @@ using System.IO;
 		}
 
 		private void RefreshWriteTimeout(MSP connection) {
-			connection.wxq = eaJ.n() + ((connection.wxr > 0) ? connection.wxr * 1000 : (u() + 1) * this.Y() * 1000);
+			connection.wxq = eaJ.n() + (u() + 1) * ((connection.wxr > 0) ? connection.wxr : this.Y()) * 1000;
 			connection.n = connection.wxq;
 		}
 
