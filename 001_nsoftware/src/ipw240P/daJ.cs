@@ -271,6 +271,7 @@ private async Task ProcessPacket(byte[] dgramPacket, string srcIP, int srcPort)
             }
             if (vList.Count > 0)
             {
+                RefreshWriteTimeout(conn);
                 await SendOack(conn, srcIP, srcPort, vList);
             }
             else
