@@ -563,8 +563,8 @@ private async Task SendNextData(duz conn, bool resend)
             if (len < conn.lbd.Length) conn.lbd = dxa.s(conn.lbd, 0, len);
             IncrementBlock(conn);
             await SendData(remoteHost, remotePort, conn.lbc, conn.lbd);
-            conn.laz = dxS.V() + n() * 1000;
-            conn.C = conn.lba > 0 ? (dxS.V() + conn.lba * 1000) : (dxS.V() + (P() + 1) * n() * 1000);
+            conn.laz = dxS.V() + (conn.lba > 0 ? conn.lba : n()) * 1000;
+            conn.C = dxS.V() + (P() + 1) * (conn.lba > 0 ? conn.lba : n()) * 1000;
             conn.y = 1;
             conn.j += len;
             I(conn.m, 1, conn.j, conn.lbb > 0 ? 100 * conn.j / conn.lbb : -1, conn.lbd);
@@ -591,7 +591,7 @@ private async Task SendNextData(duz conn, bool resend)
         {
             LogInfo(conn.m, "resend the [DATA]<" + conn.lbc + "> packet (ACK is not received)...");
             await SendData(remoteHost, remotePort, conn.lbc, conn.lbd);
-            conn.laz = dxS.V() + n() * 1000;
+            conn.laz = dxS.V() + (conn.lba > 0 ? conn.lba : n()) * 1000;
         }
     }
 }
@@ -743,7 +743,7 @@ private void IncrementBlock(duz conn)
 
 private void RefreshWriteTimeout(duz conn)
 {
-    conn.C = conn.lba > 0 ? (dxS.V() + conn.lba * 1000) : (dxS.V() + (P() + 1) * n() * 1000);
+    conn.C = dxS.V() + (P() + 1) * (conn.lba > 0 ? conn.lba : n()) * 1000;
     conn.laz = conn.C;
 }
 
