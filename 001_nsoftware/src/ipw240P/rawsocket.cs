@@ -203,6 +203,7 @@ namespace ipw240P
 				reader = new ear(new eag(fileName));
 
 				this.pcapBuffer = new euL();
+				this.pcapStep = 0;
 
 				byte[] buffer = new byte[10000];
 				int count = 0;
