@@ -1219,8 +1219,8 @@ namespace ipw240P
 		}
 		private int GetSendDelay()
 		{
-			// There is no delay during the handshake. Afterwards the delay is the time since the
-			// last ACK, capped at 20 ms, and 20 ms when no ACK has been seen yet.
+			// There is no delay during the handshake. Afterwards the delay is the time until the
+			// earliest ACK alarm, capped at 20 ms, and 20 ms when no ACK alarm is set.
 			if (!(this.handshakeConfirmed))
 			{
 				return 0;
@@ -1230,7 +1230,7 @@ namespace ipw240P
 			{
 				return 20;
 			}
-			return Math.Min(20, (int) (dxS.V() - lastAckTime));
+			return Math.Min(20, (int) (lastAckTime - dxS.V()));
 		}
 		private async Task<bool> SendForSpace(int space, bool probe)
 		{
