@@ -1056,7 +1056,7 @@ namespace ipw240p
         return 20;
       }
 
-      return System.Math.Min(20, (int)(dqG.M() - ackTime));
+      return System.Math.Min(20, (int)(ackTime - dqG.M()));
     }
     private bool sendForSpace(int space, bool force) {
       bool sent = false;
