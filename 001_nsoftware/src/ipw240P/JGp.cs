@@ -275,6 +275,7 @@ namespace ipw240p {
             this.ParseVCard(this.vcardData);
         }
         public void pe(string data) {
+            this.ResetContact();
             this.vcardData = data; this.ParseVCard(data);
         }
         /// <summary>
