@@ -360,6 +360,7 @@ namespace ipw240P {
                     keyData = DecryptKeyInfo(key.Q.o());
                 } else if (key.wwi != null) {
                     keyInfo = key.wwi;
+                    keyData = euT.V(keyInfo.o());
                 }
                 if (keyInfo == null) {
                     keyInfo = new edy();
