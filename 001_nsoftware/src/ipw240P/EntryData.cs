@@ -261,13 +261,13 @@ namespace ipw240P {
 						annotatedType = null;
 					} else {
 						// Without an annotation the type is guessed from the JSON node kind;
-						// integers are labelled Int32.
+						// integers are labelled Edm.Int32.
 						switch (child.m()) {
 							case (int)Odata_PC_NodeType.ntInt64:
-								typeName = "Int32";
+								typeName = "Edm.Int32";
 								break;
 							case (int)Odata_PC_NodeType.ntBoolean:
-								typeName = "Boolean";
+								typeName = "Edm.Boolean";
 								break;
 							default:
 								typeName = null;
