@@ -244,8 +244,8 @@ namespace ipw240P {
 
 					int at = name.IndexOf('@');
 					if (at > 0) {
-						annotatedName = euT.Sy(name, 0, at);
 						if (euT.JC(name, at).Equals(TypeAnnotation)) {
+							annotatedName = euT.Sy(name, 0, at);
 							annotatedType = child.LW();
 						}
 
