@@ -341,10 +341,10 @@ namespace ipw240p {
                } else {
                   switch (child.x()) {
                      case 3:
-                        type = "Int32";
+                        type = "Edm.Int32";
                         break;
                      case 4:
-                        type = "Boolean";
+                        type = "Edm.Boolean";
                         break;
                      default:
                         type = null;
