@@ -322,8 +322,8 @@ namespace ipw240p {
 
                int at = name.IndexOf('@');
                if (at > 0) {
-                  annotatedName = dqp.s(name, 0, at);
                   if (dqp.qL(name, at).Equals("@odata.type")) {
+                     annotatedName = dqp.s(name, 0, at);
                      annotatedType = child.qs();
                   }
 
