@@ -231,14 +231,14 @@ namespace ipw240P {
             annotated = null;
             annotatedType = null;
           } else {
-            // With no type annotation, numbers are typed Int32 and booleans Boolean. Every other
+            // With no type annotation, numbers are typed Edm.Int32 and booleans Edm.Boolean. Every other
             // value is left untyped.
             switch (child.R()) {
             case JsonNumberNode:
-              type = "Int32";
+              type = "Edm.Int32";
               break;
             case JsonBooleanNode:
-              type = "Boolean";
+              type = "Edm.Boolean";
               break;
             default:
               type = null;
