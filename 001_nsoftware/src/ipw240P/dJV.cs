@@ -219,8 +219,8 @@ namespace ipw240P {
 
           int at = name.IndexOf('@');
           if (at > 0) {
-            annotated = dxa.t(name, 0, at);
             if (dxa.sa(name, at).Equals("@odata.type")) {
+              annotated = dxa.t(name, 0, at);
               annotatedType = child.u();
             }
 
