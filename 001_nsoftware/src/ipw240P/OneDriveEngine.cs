@@ -275,7 +275,13 @@ namespace ipw240p
 
 			// Single quotes are doubled so that the term stays inside the quoted query literal. A
 			// null query searches for the empty string.
-			setUrl(new string[] { "/root/search(query='" + (query ?? "").Replace("'", "''") + "')" }, null);
+			huZ url = new huZ();
+			url.c(epp);
+			url.c("/");
+			url.pW("root");
+			url.c("/");
+			url.pW("search(query='" + (query ?? "").Replace("'", "''") + "')");
+			base.Cf(url.ToString());
 			await send(1);
 			await eqo.s(CO());
 
