@@ -460,7 +460,13 @@ namespace ipw240T {
 
 			// Single quotes are doubled so the query stays inside the quoted search(...) literal.
 			// A null query searches for an empty string.
-			SetUrl(new string[] { "/root/search(query='" + (query ?? "").Replace("'", "''") + "')" }, null);
+			IER url = new IER();
+			url.F(N);
+			url.F("/");
+			url.ph("root");
+			url.F("/");
+			url.ph("search(query='" + (query ?? "").Replace("'", "''") + "')");
+			base.ss(url.ToString());
 
 			await SendRequest(1);
 
