@@ -530,11 +530,19 @@ namespace ipw240p
 
 			// Any action other than connect, disconnect or clear connects and logs on first if
 			// needed.
+			D = action;
 			if (!JS() && (action != 1) && (action != 2) && (action != 10))
 			{
-				await ConnectAndLogon();
+				try
+				{
+					await ConnectAndLogon();
+				}
+				catch
+				{
+					D = 0;
+					throw;
+				}
 			}
-			D = action;
 
 			try
 			{
