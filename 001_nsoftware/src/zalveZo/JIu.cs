@@ -327,6 +327,11 @@ namespace zalveZo
 
                 string bestServer = "";
                 int bestPreference = 65535;
+                bool deferSignal = (id != 0 && id == pendingId);
+                if (deferSignal)
+                {
+                    pendingId = -1;
+                }
  
                 for (int i = 0; i < answers; i++) 
                 {
@@ -356,7 +361,7 @@ namespace zalveZo
                 
                 mailServer = bestServer;
                 status = "OK";
-                if (id == pendingId)
+                if (deferSignal && pendingId == -1)
                 {
                     pendingId = 0;
                     KQd.s(base.v);
