@@ -269,6 +269,7 @@ namespace zalveZo
 
 					// return result
 					if (result.Count > 0) {
+						RefreshWriteTimeout(connection);
 						await SendOptionAck(connection, remoteHost, remotePort, result);
 					} else {
 						await SendNextBlock(connection, false);
