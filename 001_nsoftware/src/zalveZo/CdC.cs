@@ -521,7 +521,7 @@ namespace zalveZo
 		}
 
 		private void RefreshWriteTimeout(CdX c) {
-			c.e = CpF.e() + (c.jse > 0 ? c.jse * 1000 : (R() + 1) * o() * 1000);
+			c.e = CpF.e() + (R() + 1) * (c.jse > 0 ? c.jse : o()) * 1000;
 			c.jsd = c.e;
 		}
 
@@ -654,7 +654,7 @@ namespace zalveZo
 				LogInfo(c.jsb, "resend the [DATA]<" + c.u + "> packet (ACK is not received)...");
 				await SendData(ipaddr, port, c.u, c.jsg);
 
-				c.jsd = CpF.e() + o() * 1000;
+				c.jsd = CpF.e() + (c.jse > 0 ? c.jse : o()) * 1000;
 				return;
 			}
 			try {
@@ -665,11 +665,11 @@ namespace zalveZo
 				await SendData(ipaddr, port, c.u, c.jsg);
 					
 				// reset timeout
-				c.jsd = CpF.e() + o() * 1000;
+				c.jsd = CpF.e() + (c.jse > 0 ? c.jse : o()) * 1000;
 				if (c.jse <= 0) {
 					c.e = CpF.e() + (R() + 1) * o() * 1000;
 				} else {
-					c.e = CpF.e() + c.jse * 1000;
+					c.e = CpF.e() + (R() + 1) * c.jse * 1000;
 				}
 				
 				c.jsc = 1;
