@@ -20,6 +20,7 @@ namespace zalveZo
 		private string localDir = "";
 		private bool closeStreamAfterTransfer = true;
 		private Thread senderThread = null;
+		private readonly SemaphoreSlim processLock = new SemaphoreSlim(1, 1);
         private bool ignoreClientTimeout = false;
 
 
@@ -139,10 +140,13 @@ namespace zalveZo
 		 * Handles a received packet, passing any failure on as an error.
 		 */
 		public override async Task t(byte[] packet, string remoteHost, int remotePort) {
+			await processLock.WaitAsync();
 			try {
 				await HandlePacket(packet, remoteHost, remotePort);
 			} catch (Exception ex) {
 				x(ex);
+			} finally {
+				processLock.Release();
 			}
 		}
 		
@@ -765,8 +769,13 @@ namespace zalveZo
 						} catch (Exception) {
 						}
 						// timeout control
-						if (c != null && c.jsd > 0 && CpF.e() >= c.jsd) {
-							await SendNextBlock(c, true); 
+						await processLock.WaitAsync();
+						try {
+							if (c != null && c.jsd > 0 && CpF.e() >= c.jsd) {
+								await SendNextBlock(c, true); 
+							}
+						} finally {
+							processLock.Release();
 						}
 					}
 					
