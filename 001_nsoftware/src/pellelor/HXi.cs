@@ -316,7 +316,7 @@ namespace pellelor {
                 case 3:
                 case 11:
                     if (!(base.f() || base.q())) {
-                        if (packet.Length < 32) {
+                        if (packet.Length < (xqp ? 52 : 32)) {
                             return;
                         }
                         // The echoed probe id sits 29 bytes into the returned packet, or 49 when
