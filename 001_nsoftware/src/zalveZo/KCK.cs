@@ -382,7 +382,7 @@ namespace zalveZo
 				case 1:
 					if (!base.y() && !M())
 					{
-						if (data.Length < 32)
+						if (data.Length < (wco ? 52 : 32))
 							return;
 						// Error messages quote the original packet after its headers; with wco set
 						// the id lies 20 bytes further in, e.g. at offset 49 instead of 29.
