@@ -42,7 +42,11 @@ namespace pellelor {
             this.attributes = attributes;
         }
         public override object Clone() {
-            return MemberwiseClone();
+            Hwc copy = (Hwc)MemberwiseClone();
+            copy.data = new HoU();
+            copy.data.WithEncoding("UTF-8");
+            copy.data.SetText(data.ToStringWithEncoding());
+            return copy;
         }
     }
 }
