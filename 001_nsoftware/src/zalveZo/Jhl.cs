@@ -69,9 +69,11 @@ namespace zalveZo
 
 		public override object Clone()
 		{
-			// Shallow copy, so the clone shares this instance's content object, and calling p on
-			// either one changes both.
-			return this.MemberwiseClone();
+			Jhl copy = (Jhl)this.MemberwiseClone();
+			copy.content = new KQS();
+			copy.content.WithEncoding("UTF-8");
+			copy.content.SetText(content.ToStringWithEncoding());
+			return copy;
 		}
 
 	}
