@@ -31,9 +31,12 @@ internal sealed class CKl : Cpd {
 	public void R(string value) { valueBuffer.SetText(value); }
 	public void s(string value) { attribute = value; }
 	/// <summary>
-	/// MemberwiseClone is shallow, so the clone shares valueBuffer with this instance; calling R on
-	/// either one changes the value seen by both.
+	/// MemberwiseClone is shallow, then the clone gets its own copy of valueBuffer; calling R on
+	/// either one changes only that one's value.
 	/// </summary>
-	public override Object Clone() { return MemberwiseClone(); }
+	public override Object Clone() {
+		CKl copy = (CKl)MemberwiseClone(); copy.valueBuffer = new Cpb(); copy.valueBuffer.WithEncoding("UTF-8");
+		copy.valueBuffer.SetContentBytes(valueBuffer.GetRange(0, valueBuffer.GetLength()), valueBuffer.GetLength()); return copy;
+	}
 }
 }
