@@ -84,6 +84,7 @@ namespace pellelor {
 				jS epi = dsc.z().G();
 				while (epi != null) {
 					FV epj = ParseItem(epi.G());
+					epj.e = epi.q();
 					c(epj.e, epj.o, epj.t, epj.dxa, epj.w);
 					epi = epi.L();
 				}
