@@ -38,9 +38,9 @@ namespace pellelor {
 
         public async Task f(byte[] data, int offset, int count) {
             pending.h(data, offset, count);
-            // Data is held until 65536 bytes are pending, then one chunk is flushed; smaller
-            // writes produce no output yet.
-            if (pending.h() >= 65536) {
+            // Data is held until 65536 bytes are pending, then chunks are flushed while that many
+            // remain; smaller writes produce no output yet.
+            while (pending.h() >= 65536) {
                 await WriteChunkAsync();
             }
         }
