@@ -452,12 +452,17 @@ namespace zalveZo {
             }
             Ij();
             // Every command except connect (1), disconnect (2) and reset article (10) connects on
-            // demand first. This runs before hgu is set, so a failed connect leaves the engine
-            // free for the next call.
-            if (!kd() && command != 1 && command != 2 && command != 10) {
-                await EnsureConnected();
-            }
+            // demand first. hgu is set first and cleared again when the connect fails, so the
+            // engine is busy during the connect and free for the next call after a failure.
             hgu = command;
+            if (!kd() && command != 1 && command != 2 && command != 10) {
+                try {
+                    await EnsureConnected();
+                } catch {
+                    hgu = 0;
+                    throw;
+                }
+            }
             try {
                 try {
                     switch (command) {
