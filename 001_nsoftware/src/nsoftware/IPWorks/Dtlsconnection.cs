@@ -259,7 +259,7 @@ namespace nsoftware.IPWorks {
       System.Collections.IEnumerator e = Keys.GetEnumerator();
       while (e.MoveNext()) {
         object k = e.Current;
-        copy.Add(k, this[k].Clone());
+        copy.Add(k, UnwrapHelper(this[k].Clone()));
       }
       return new DTLSConnectionMap(copy);
     }
