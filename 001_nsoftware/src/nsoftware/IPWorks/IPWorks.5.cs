@@ -708,7 +708,7 @@ namespace nsoftware.IPWorks {
 			// dictionary this map wraps.
 			System.Collections.IDictionary c = new System.Collections.Hashtable();
 			foreach (object key in this.Keys) {
-				c.Add(key, this[key].Clone());
+				c.Add(key, UnwrapHelper(this[key].Clone()));
 			}
 			return new WSConnectionMap(c);
 		}
