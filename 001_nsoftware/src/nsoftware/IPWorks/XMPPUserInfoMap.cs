@@ -28,8 +28,7 @@ namespace nsoftware.IPWorks {
       return map.Contains(key);
     }
     public bool Contains(KeyValuePair<object, XMPPUserInfo> item) {
-      // Matches on the key alone. The value in the pair is ignored, and Remove of a pair does the
-      // same.
+      // Matches on the key alone. The value in the pair is ignored.
       return this.ContainsKey(item.Key);
     }
 
@@ -59,8 +58,8 @@ namespace nsoftware.IPWorks {
     }
 
     public bool Remove(KeyValuePair<object, XMPPUserInfo> item) {
-      Boolean contains = ContainsKey(item.Key);
-      map.Remove(item.Key);
+      Boolean contains = ContainsKey(item.Key) && object.Equals(UnwrapHelper(map[item.Key]), UnwrapHelper(item.Value));
+      if (contains) map.Remove(item.Key);
       return contains;
     }
 
