@@ -208,6 +208,11 @@ namespace nsoftware.core
 				ind = ReadName(packet, ind, queryName) + 4;
 			}
 			JString ms = JString.a("");
+			bool deferSignal = (id != 0 && id == pendingId);
+			if (deferSignal)
+			{
+				pendingId = - 1;
+			}
 			for (int ai = 0; ai < anc; ai++)
 			{
 				ipw50g abn = new ipw50g();
@@ -251,7 +256,7 @@ namespace nsoftware.core
 			}
 			mailServer = ms;
 			status = JString.a("Ok");
-			if (id == pendingId)
+			if (deferSignal && pendingId == - 1)
 			{
 				pendingId = 0;
 				ipw50b.a(this.ho);
