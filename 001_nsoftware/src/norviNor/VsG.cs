@@ -53,10 +53,11 @@ namespace norviNor
 					busyAction = 1;
 					this.B = domain;
 				}
+				string target = whoisServer;
 				try {
 					// The registrar server is looked up only when none is set; a server set before
 					// the query is used directly.
-					if (whoisServer.Length == 0) {
+					if (target.Length == 0) {
 						// Make connection to registrar server
 						this.Tz(this.initialServer);
 						lock (wkh) {
@@ -72,7 +73,7 @@ namespace norviNor
 
 						// Lines are read until one names a server; matching is case-insensitive
 						// because each line is lower-cased first.
-						while (whoisServer.Length == 0) {
+						while (target.Length == 0) {
 							this.TD();
 							int start = -1;
 							int keyLength = "whois server:".Length;
@@ -105,7 +106,7 @@ namespace norviNor
 								}
 								catch (Exception) {
 								}
-								whoisServer = VOf.i(this.M, start, end);
+								target = VOf.i(this.M, start, end);
 							}
 						}
 						lock (wkh) {
@@ -116,7 +117,7 @@ namespace norviNor
 					// reconnect to the proper server
 					response.w(0);
 
-                    this.Tz(whoisServer);
+                    this.Tz(target);
 					Tq();
 					this.yW(VOf.hz(domain + "\r\n"));
 					try {
@@ -145,7 +146,7 @@ namespace norviNor
 					}
 					// This check runs after cleanup, so a failed lookup still releases the busy
 					// flag before error 125 is thrown.
-					if (whoisServer.Length == 0) {
+					if (target.Length == 0) {
 						String message = "Can't find registrar server for domain. Please supply in the Server property.";
 						throw new VOw(125, message);
 					}
