@@ -34,10 +34,11 @@ namespace nsoftware.IPWorksInternal {
       f = 1;
       D = query;
       }
+      string target = U;
       try {
         // If a registrar server is already set, the referral step is skipped and the query goes to
         // that server directly.
-        if (U.Length == 0) {
+        if (target.Length == 0) {
           Mx(j);
           await b(true, true);
           // The IANA server takes the bare query and answers with a "refer:" line; other
@@ -50,7 +51,7 @@ namespace nsoftware.IPWorksInternal {
           }
           // Reads lines until one carries the referral label; the server name runs from after the
           // label and its blanks up to the next blank or tab.
-          while (U.Length == 0) {
+          while (target.Length == 0) {
             await Bf();
             int q = -1;
             string label = "whois server:";
@@ -81,13 +82,13 @@ namespace nsoftware.IPWorksInternal {
               }
               catch (Exception) {
               }
-              U = dxa.t(gyh, q, a);
+              target = dxa.t(gyh, q, a);
             }
           }
           await b(false, true);
         }
         lio.Y(0);
-        Mx(U);
+        Mx(target);
         await BK();
         await EC((dxa.so(query + "\r\n")));
         try {
@@ -113,7 +114,7 @@ namespace nsoftware.IPWorksInternal {
         ((Nr)this).J();
         // Runs even after a failure, so when no registrar was found this error replaces any
         // earlier exception.
-        if (U.Length == 0) {
+        if (target.Length == 0) {
           throw new dxQ(125, "Can't find registrar server for domain. Please supply in the Server property.");
         }
       }
