@@ -19,7 +19,7 @@ namespace norviNor
 
     public VVi(String name, long maxSize, bool overwriteFiles)
     {
-      maxFileSize = maxSize;
+      maxFileSize = maxSize > 0 && name.IndexOf("?", StringComparison.Ordinal) > 0 ? maxSize : 0;
       fileName = name;
       overwrite = overwriteFiles;
       this.OpenFile(name);
