@@ -29,9 +29,7 @@ namespace nsoftware.@async.RalsaZa {
     
     public bool Remove(PipeConnection value) {
       if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
-      // Checks for the value as passed, before unwrapping, while the removal uses the unwrapped
-      // native object.
-      bool result = m_List.Contains(value);
+      bool result = m_List.Contains(UnwrapHelper(value));
       m_List.Remove(UnwrapHelper(value));
       return result;
     }
