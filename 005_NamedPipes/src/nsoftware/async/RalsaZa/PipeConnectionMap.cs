@@ -44,8 +44,8 @@ namespace nsoftware.@async.RalsaZa {
     }
     
     public bool Remove(KeyValuePair<object, PipeConnection> item) {
-      bool result = ContainsKey(item.Key);
-      map.Remove(item.Key);
+      bool result = ContainsKey(item.Key) && object.Equals(UnwrapHelper(map[item.Key]), UnwrapHelper(item.Value));
+      if (result) map.Remove(item.Key);
       return result;
     }
     
