@@ -97,7 +97,7 @@ namespace nsoftware.@async.RalsaZa {
     /// </summary>
     public Object Clone() {
       Hashtable map = new Hashtable();
-      foreach (Object key in this.Keys) map.Add(key, this[key].Clone());
+      foreach (Object key in this.Keys) map.Add(key, this[key] == null ? null : this[key].Clone());
       return new PipeConnectionMap(map);
     }
   }
