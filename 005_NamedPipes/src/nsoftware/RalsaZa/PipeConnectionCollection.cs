@@ -65,9 +65,8 @@ namespace nsoftware.RalsaZa {
 
 		public bool Remove(KeyValuePair<object, PipeConnection> item)
 		{
-			// Removes by key alone, ignoring the value in the pair.
-			bool ret = ContainsKey(item.Key);
-			map.Remove(item.Key);
+			bool ret = ContainsKey(item.Key) && object.Equals(UnwrapHelper(map[item.Key]), UnwrapHelper(item.Value));
+			if (ret) map.Remove(item.Key);
 			return ret;
 		}
 		
