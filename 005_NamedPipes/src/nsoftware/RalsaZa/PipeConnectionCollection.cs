@@ -148,7 +148,7 @@ namespace nsoftware.RalsaZa {
 			while (e.MoveNext())
 			{
 				object key = e.Current;
-				t.Add(key, ((PipeConnection)(this[key])).Clone());
+				t.Add(key, this[key] == null ? null : ((PipeConnection)(this[key])).Clone());
 			}
 			return new PipeConnectionMap(t);
 		}
