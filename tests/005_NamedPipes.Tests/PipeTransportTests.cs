@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading;
@@ -64,5 +65,19 @@ public class PipeTransportTests {
     client.SetPipeName("nobody" + Guid.NewGuid().ToString("N"));
     ServiceException e = Assert.Throws<ServiceException>(() => client.ConnectPipe());
     Assert.Equal(414, e.GetErrorCode());
+  }
+
+  [Fact]
+  public void ConnectionMapRemovesAPairOnlyWhenItsValueMatches() {
+    PipeServer2 engine = new PipeServer2(new Server(), new object());
+    engine.SetLineLength(2048);
+    Hashtable table = new Hashtable();
+    table["a"] = new ServerConnection(engine, "a");
+    table["b"] = new ServerConnection(engine, "b");
+    nsoftware.RalsaZa.PipeConnectionMap map = new nsoftware.RalsaZa.PipeConnectionMap(table);
+    Assert.False(map.Remove(new KeyValuePair<object, nsoftware.RalsaZa.PipeConnection>("a", map["b"])));
+    Assert.True(map.ContainsKey("a"));
+    Assert.True(map.Remove(new KeyValuePair<object, nsoftware.RalsaZa.PipeConnection>("a", map["a"])));
+    Assert.False(map.ContainsKey("a"));
   }
 }
