@@ -626,8 +626,8 @@ namespace nsoftware.IPWorks {
 		}
 
 		public bool Remove(System.Collections.Generic.KeyValuePair<object, WSConnection> item) {
-			bool r = this.ContainsKey(item.Key);
-			map.Remove(item.Key);
+			bool r = this.ContainsKey(item.Key) && object.Equals(UnwrapHelper(map[item.Key]), UnwrapHelper(item.Value));
+			if (r) map.Remove(item.Key);
 			return r;
 		}
 
