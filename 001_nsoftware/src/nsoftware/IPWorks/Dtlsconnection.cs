@@ -170,8 +170,8 @@ namespace nsoftware.IPWorks {
     }
     
     public bool Remove(System.Collections.Generic.KeyValuePair<object, DTLSConnection> item) {
-      bool r = ContainsKey(item.Key);
-      map.Remove(item.Key);
+      bool r = ContainsKey(item.Key) && object.Equals(UnwrapHelper(map[item.Key]), UnwrapHelper(item.Value));
+      if (r) map.Remove(item.Key);
       return r;
     }
     
