@@ -136,7 +136,7 @@ namespace nsoftware.IPWorks {
       Hashtable clone = new Hashtable();
       // Keys are shared with this map while values are cloned. The copy is backed by a Hashtable,
       // so it is writable even if this map is read-only.
-      foreach(object key in this.Keys) clone.Add(key, this[key] == null ? null : ((XMPPUserInfo)this[key]).Clone());
+      foreach(object key in this.Keys) clone.Add(key, this[key] == null ? null : UnwrapHelper(((XMPPUserInfo)this[key]).Clone()));
       return new XMPPUserInfoMap(clone);
     }
 	}
