@@ -173,7 +173,7 @@ public int Count
         {
             Hashtable clone = new Hashtable();
             foreach (Object key in this.Keys) {
-                clone.Add(key, this[key] == null ? null : ((XMPPUserInfo)this[key]).Clone());
+                clone.Add(key, this[key] == null ? null : UnwrapHelper(((XMPPUserInfo)this[key]).Clone()));
             }
             return new XMPPUserInfoMap(clone);
         }
