@@ -91,8 +91,8 @@ public sealed class WSConnectionMap: IDictionary<Object, WSConnection>, ICloneab
 	}
 
     /// <summary>
-    /// Wrappers pass through unchanged, so the store may hold either form, and a cloned map holds
-    /// whatever Clone returned. Each read of an engine object builds a new wrapper.
+    /// Wrappers pass through unchanged, so the store may hold either form. Each read of an engine
+    /// object builds a new wrapper.
     /// </summary>
     private static object Wrap(object o) {
 	if (o is WSConnection) return o;
@@ -144,7 +144,7 @@ public sealed class WSConnectionMap: IDictionary<Object, WSConnection>, ICloneab
 	IEnumerator e = ((IEnumerable<object>)this.Keys).GetEnumerator();
 	while (e.MoveNext()) {
 	object o = e.Current;
-	map.Add(o, this[o] == null ? null : this[o].Clone());
+	map.Add(o, this[o] == null ? null : UnwrapHelper(this[o].Clone()));
 	}
 	return new WSConnectionMap(map);
 	}
