@@ -75,13 +75,14 @@ public class AsyncTftpServerTests {
 		using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) {
 			server.SetLocalPort(0);
 			server.SetRootDirectory(root);
+			server.SetRetryCount(0);
 			await server.StartAsync2();
 			byte[] wrq = Encoding.ASCII.GetBytes("\0\u0002up.bin\0octet\0timeout\01\0");
 			await client.SendAsync(wrq, wrq.Length, new IPEndPoint(IPAddress.Loopback, server.GetLocalPort()));
 			Task<UdpReceiveResult> oack = client.ReceiveAsync();
 			Assert.Same(oack, await Task.WhenAny(oack, Task.Delay(5000)));
 			Assert.Equal(6, (await oack).Buffer[1]);
-			// No data block follows: after its one-second timeout the server gives up the upload.
+			// No data block follows: with no retries, after its one-second timeout the server gives up the upload.
 			Task<UdpReceiveResult> error = client.ReceiveAsync();
 			Assert.Same(error, await Task.WhenAny(error, Task.Delay(5000)));
 			Assert.Equal(new byte[] { 0, 5 }, new[] { (await error).Buffer[0], (await error).Buffer[1] });
