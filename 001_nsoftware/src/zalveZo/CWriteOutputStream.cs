@@ -8,6 +8,16 @@ namespace zalveZo {
   internal sealed class CWriteOutputStream : COutputStreamZlib
   {
     private CRC32 crc32 = new CRC32();
+    private uint adlerA = 1, adlerB = 0;
+
+    private void UpdateAdler(byte[] data, int offset, int count)
+    {
+      for (int i = offset; i < offset + count; i++)
+      {
+        adlerA = (adlerA + data[i]) % 65521;
+        adlerB = (adlerB + adlerA) % 65521;
+      }
+    }
     
     public CWriteOutputStream(COutputStream inputStream) : base(inputStream)
     {
@@ -17,12 +27,14 @@ namespace zalveZo {
     {
       base.Write(data, offset, count);
       crc32.Update(data, offset, count);
+      UpdateAdler(data, offset, count);
     }
 
     public override async Task WriteAsync(byte[] data, int offset, int count, CancellationToken cancellationToken)
     {
       await base.WriteAsync(data, offset, count, cancellationToken);
       crc32.Update(data, offset, count);
+      UpdateAdler(data, offset, count);
     }
     
     protected internal override void WriteHeader()
@@ -34,9 +46,9 @@ namespace zalveZo {
     protected internal override void WriteTrailer()
     {
       // The trailer covers every byte that went through Write or WriteAsync.
-      var crc32Bytes = crc32.GetCRCBytes();
+      var adlerBytes = new byte[]{(byte)(adlerB >> 8), (byte)adlerB, (byte)(adlerA >> 8), (byte)adlerA};
       
-      outputStream.ProcessBytes(crc32Bytes, 0, crc32Bytes.Length);
+      outputStream.ProcessBytes(adlerBytes, 0, adlerBytes.Length);
     }
     
     static byte[] zlibHeader = new byte[]{(byte)0x78, (byte)0x9C};
