@@ -67,6 +67,7 @@ namespace zalveZo {
         body = "";
         html = "";
         otherElements = new COY();
+        kqz.pV("/message");
         childCount = kqz.CF().Count;
         // Child indexes in the path start at 1, so the loop runs from 1 to the child count
         // inclusive.
