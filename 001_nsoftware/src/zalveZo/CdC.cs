@@ -22,6 +22,7 @@ namespace zalveZo
 		private Thread senderThread = null;
 		private readonly SemaphoreSlim processLock = new SemaphoreSlim(1, 1);
         private bool ignoreClientTimeout = false;
+		private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
 
 
         public CdC(Object sender, Object args) : base(sender, args) {
@@ -466,6 +467,8 @@ namespace zalveZo
 		 * @param msg              Error message.
 		 */
 		private async Task SendError(string addr, int port, int errCode, string msg) {
+			await sendLock.WaitAsync();
+			try {
 			sendBuffer.SY();
 			sendBuffer.qP(5);
 			sendBuffer.qP(errCode);
@@ -474,6 +477,7 @@ namespace zalveZo
 			Ne(port);
 			await mN(sendBuffer.c());
 			LogPacket(GetConnectionId(addr, port), true, "[ERROR]", sendBuffer.c());
+			} finally { sendLock.Release(); }
 		}
 
 
@@ -486,6 +490,8 @@ namespace zalveZo
 		 * @param blockData        data
 		 */
 		private async Task SendData(string addr, int port, int blockNumber, byte[] blockData) {
+			await sendLock.WaitAsync();
+			try {
 			sendBuffer.SY();
 			sendBuffer.qP(3);
 			sendBuffer.qP(blockNumber);
@@ -494,6 +500,7 @@ namespace zalveZo
 			Ne(port);
 			await mN(sendBuffer.c());
 			LogPacket(GetConnectionId(addr, port), true, "[DATA]<" + blockNumber + ">", sendBuffer.c());
+			} finally { sendLock.Release(); }
 		}
 
 		/**
@@ -503,6 +510,8 @@ namespace zalveZo
 		 * @param port             The port of the client-side tftp on which the client is listening
 		 */
 		private async Task SendAck(String addr, int port, int blockNumber) {
+			await sendLock.WaitAsync();
+			try {
 			sendBuffer.SY();
 			sendBuffer.qP(4);
 			sendBuffer.qP(blockNumber);
@@ -510,6 +519,7 @@ namespace zalveZo
 			Ne(port);
 			await mN(sendBuffer.c());
 			LogPacket(GetConnectionId(addr, port), true, "[ACK]<" + blockNumber + ">", sendBuffer.c());
+			} finally { sendLock.Release(); }
 		}
 		#endregion
 		
@@ -692,6 +702,8 @@ namespace zalveZo
 		 * Send option acknowledgement packet.
 		 */
 		private async Task SendOptionAck(CdX c, String ipaddr, int port, Cpm option) {
+			await sendLock.WaitAsync();
+			try {
 			sendBuffer.SY();
 			sendBuffer.qP(0x06);
 			for (int i = 0; i < option.Count; i++) {
@@ -701,6 +713,7 @@ namespace zalveZo
 			Ne(port);
 			await mN(sendBuffer.c());
 			LogPacket(GetConnectionId(ipaddr, port), true, "[OACK]", sendBuffer.c());
+			} finally { sendLock.Release(); }
 		}
 
 		private string GetErrorText(int errCode) {
