@@ -900,11 +900,10 @@ namespace zalveZo {
 
           {  return null; }
 
-          // JSON paths use a zero-based position that maps straight to the list index. Atom paths
-          // use XPath's one-based index, so "entry[1]" reads entries[0] and position 0 is
-          // rejected.
-          if (isJson && (position >= 0) && (position < D())) {
-            return (zalveZo.JgF) entries[position];
+          // JSON paths and Atom paths both use XPath's one-based index, so "entry[1]" reads
+          // entries[0] and position 0 is rejected.
+          if (isJson && (position > 0) && (position <= D())) {
+            return (zalveZo.JgF) entries[position - 1];
           }
           else if (!isJson && (position > 0) && (position <= D())) {
             return (zalveZo.JgF) entries[position - 1];
@@ -1079,6 +1078,7 @@ namespace zalveZo {
         { method = "GET"; }
       method = method.ToUpper(CultureInfo.InvariantCulture);
       int methodCode = MethodGet;
+      bool methodOverride = false;
       if (M(method, "GET")) {
         methodCode = MethodGet;
       }
@@ -1097,13 +1097,21 @@ namespace zalveZo {
         // MERGE is sent as a PUT whose method name is overridden through tc. Unknown verbs keep
         // the GET code but also set the override.
         tc(method);
+        methodOverride = true;
         methodCode = MethodPut;
       }
       else {
         tc(method);
+        methodOverride = true;
       }
 
-      SendRequest(methodCode, url, body);
+      try {
+        SendRequest(methodCode, url, body);
+      }
+      finally {
+        if (methodOverride)
+          { tc(""); }
+      }
     }
 
     public void tK() {
@@ -1120,7 +1128,8 @@ namespace zalveZo {
       // The entry is removed locally only after the request returns without throwing. If that
       // leaves the index past the end, it moves to the new last entry. Count 0 gives -1, which
       // clears the list.
-      entries.RemoveAt(entryIndex);
+      if (entryIndex < entries.Count)
+        { entries.RemoveAt(entryIndex); }
       if (entryIndex >= entries.Count) {
         this.u(entries.Count - 1);
       }
