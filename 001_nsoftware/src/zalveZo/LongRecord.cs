@@ -37,8 +37,8 @@ namespace zalveZo {
 		}
 
 		public int Advance(int count) {
-			// Steps by whole 12-byte records, so a count of 2 adds 24.
-			this.W += count * 12;
+			// Steps by whole 16-byte records, so a count of 2 adds 32.
+			this.W += count * 16;
 			return this.W;
 		}
 	}
