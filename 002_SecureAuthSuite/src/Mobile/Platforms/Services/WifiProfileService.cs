@@ -93,7 +93,7 @@ namespace Secure.Auth.Suite.Mobile.Platforms.Services
                 // last one enumerated wins.
                 if (keyStore.IsKeyEntry(alias))
                 {
-                    var key = ((Java.Security.KeyStore.PrivateKeyEntry)keyStore.GetEntry(alias, null)).PrivateKey;
+                    var key = ((Java.Security.KeyStore.PrivateKeyEntry)keyStore.GetEntry(alias, new Java.Security.KeyStore.PasswordProtection("".ToCharArray()))).PrivateKey;
                     enterpriseConfig.SetClientKeyEntry(key, crt);
                 }
             }
