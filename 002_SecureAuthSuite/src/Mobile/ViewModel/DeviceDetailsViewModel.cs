@@ -403,7 +403,11 @@ namespace Secure.Auth.Suite.Mobile.ViewModel {
             try {
                 MainThread.InvokeOnMainThreadAsync(() => IsSyncing = true);
                 CurrentDevice?.DeviceRecord.ThrowIfNull(AppResources.UnableToFindDeive);
-                ProcessAndroidDeviceAction();
+                if (Microsoft.Maui.Devices.DeviceInfo.Platform == Microsoft.Maui.Devices.DevicePlatform.iOS) {
+                    ProcessiOSDeviceAction();
+                } else {
+                    ProcessAndroidDeviceAction();
+                }
                 MainThread.InvokeOnMainThreadAsync(() => IsSyncing = false);
             } catch (Exception ex) {
                 Log.Error(ex, $"Exception while activating device. " + ex.Message);
