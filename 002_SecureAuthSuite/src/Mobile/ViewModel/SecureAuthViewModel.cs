@@ -1468,8 +1468,9 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
         {
             IEnumerable<string> profileNames = profilesFromService?.Select(x => x.ProfileName);
 
-            // Matching is by profile name only, across all rows in the table.
-            List<Profile> unassignedProfiles = dbCtx.Profiles?.Where(x => !profileNames.Contains(x.ProfileName)).ToList();
+            // Matching is by profile name, within the rows of the selected account only.
+            int userId = SelectedAccount.Id;
+            List<Profile> unassignedProfiles = dbCtx.Profiles?.Where(x => x.UserId == userId && !profileNames.Contains(x.ProfileName)).ToList();
 
             if (unassignedProfiles != null && unassignedProfiles.Any())
             {
