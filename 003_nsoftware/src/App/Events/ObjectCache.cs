@@ -116,9 +116,9 @@ namespace App.Events
                 for (int i = 0; i < count; i++)
                 {
                     ObjectCacheEntry candidate = FAllocatedArrays[i] as ObjectCacheEntry;
-                    // Matching does not check IsFree, so a released but not yet reused entry still
-                    // answers for its old key.
-                    if (candidate.Key == key)
+                    // Matching skips free entries, so a released entry no longer answers for its
+                    // old key.
+                    if (!candidate.IsFree && candidate.Key == key)
                     {
                         entry = candidate;
                         break;
