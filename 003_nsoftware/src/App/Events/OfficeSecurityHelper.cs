@@ -252,7 +252,7 @@ namespace App.Events
                         for (int i = 0; i < handlerCount; i++)
                         {
                             // The handler is matched by reference, not by value.
-                            if (object.ReferenceEquals(Document.OpenXMLDocument[i], line.SignatureHandler))
+                            if (object.ReferenceEquals(((SBOffice.TElOfficeOpenXMLPackage)Document.OpenXMLDocument)[i], line.SignatureHandler))
                             {
                                 signatureIndex = i;
                                 break;
