@@ -994,12 +994,12 @@ namespace App.Events {
 
         public new static void RegisterClass(ComponentInfo info)
         {
-            ComponentBase.ClassFactory.Default.RegisterSelf();
+            ComponentBase.RegisterClass(info);
         }
 
         public new static void UnregisterClass(ComponentInfo info)
         {
-            ComponentBase.ClassFactory.Default.UnregisterSelf();
+            ComponentBase.UnregisterClass(info);
         }
 
         public class Pop3SessionFactory : ComponentBase.ClassFactory
