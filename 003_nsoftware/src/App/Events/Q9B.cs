@@ -89,9 +89,9 @@ public class ContainerList : ContainerBase, System.Collections.IList
 
 	public override void CheckItemType(ContainerNode a)
 	{
-		// Only ContainerList instances pass this check; any other ContainerNode, including null,
+		// Only ContainerItem instances pass this check; any other ContainerNode, including null,
 		// goes to KmipErrors._fKc before the base check runs.
-		if (a as ContainerList == null) {
+		if (a as ContainerItem == null) {
 			KmipErrors._fKc();
 		}
 		// The base check still runs after the type test, so both rules apply to every added item.
