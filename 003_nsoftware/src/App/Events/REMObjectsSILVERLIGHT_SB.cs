@@ -335,12 +335,16 @@ namespace App.Events
                     last++;
                     do
                     {
-                        // Store takes the first unused entry it finds. It does not look for an
-                        // entry that already has the same key, so a key can appear more than once.
-                        if((FAllocatedArrays[index] as CacheEntry).Unused)
+                        // Store reuses an active entry that already has the same key. Otherwise it
+                        // takes the first unused entry it finds.
+                        if(!(FAllocatedArrays[index] as CacheEntry).Unused && (FAllocatedArrays[index] as CacheEntry).Key == key)
                         {
                             entry = FAllocatedArrays[index] as CacheEntry;
                             break;
+                        }
+                        if((FAllocatedArrays[index] as CacheEntry).Unused && entry == null)
+                        {
+                            entry = FAllocatedArrays[index] as CacheEntry;
                         }
                         index++;
                     }
@@ -406,8 +410,8 @@ namespace App.Events
                     last++;
                     do
                     {
-                        // Find returns the first entry whose key matches.
-                        if((FAllocatedArrays[index] as CacheEntry).Key == key)
+                        // Find returns the first active entry whose key matches.
+                        if(!(FAllocatedArrays[index] as CacheEntry).Unused && (FAllocatedArrays[index] as CacheEntry).Key == key)
                         {
                             entry = FAllocatedArrays[index] as CacheEntry;
                             break;
