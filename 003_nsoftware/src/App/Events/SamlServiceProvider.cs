@@ -261,8 +261,8 @@ namespace App.Events
                         if (BindingHelper.FromIntRef(resultRef) == 1)
                         {
                             // The host puts the response bytes into the per-connection buffer
-                            // while FireResourceRead runs. The whole buffer is reported as the
-                            // byte count.
+                            // while FireResourceRead runs. The buffer length, capped at the
+                            // requested count, is reported as the byte count.
                             data = BufferStore.GetBuffer(connectionId, "");
                             ref int countRef = ref count;
                             byte[] dataCopy = data;
@@ -275,7 +275,7 @@ namespace App.Events
                             {
                                 dataLength = 0;
                             }
-                            countRef = dataLength;
+                            countRef = (int)SBUtils.__Global.Min(dataLength, count);
                             SBBufferUtils.__Global.SBMove(data, 0, buffer, 0, count);
                         }
                         else
