@@ -309,7 +309,7 @@ namespace App.Items
 					{
 						for (int i = 0; i < Document.OpenXMLDocument.SignatureHandlerCount; i++)
 						{
-							if (object.ReferenceEquals(Document.OpenXMLDocument[i], line.SignatureHandler))
+							if (object.ReferenceEquals(((SBOffice.TElOfficeOpenXMLPackage)Document.OpenXMLDocument)[i], line.SignatureHandler))
 							{
 								signatureIndex = i;
 								break;
