@@ -18,7 +18,9 @@ namespace App.Items
 
 		public override CryptoKeyBase Clone()
 		{
-			return new AttributeRecord();
+			AttributeRecord copy = new AttributeRecord();
+			copy.Assign(this);
+			return copy;
 		}
 
 		public override void Assign(CryptoKeyBase a)
@@ -125,7 +127,14 @@ namespace App.Items
 
 		private static bool ApplyValuePart(TElSAMLAttributeValue value, string part)
 		{
-			string[] pair = ApiHelper.StringSplit(part, '=', true);
+			string[] pair = null;
+			int equals = ApiHelper.StringIndexOf(part, "=");
+			if (equals >= ApiHelper.StringStartOffset())
+			{
+				pair = ApiHelper.SetLength(pair, 2);
+				pair[0] = ApiHelper.StringCopy(part, ApiHelper.StringStartOffset(), equals - ApiHelper.StringStartOffset());
+				pair[1] = ApiHelper.StringCopyFrom(part, equals + 1);
+			}
 			// Anything but exactly one key part and one value part rejects this half, which sends
 			// the line to the plain-string fallback.
 			if (pair == null || pair.Length != 2)
