@@ -16,7 +16,9 @@ namespace App.Items
 
 		public override CryptoKeyBase Clone()
 		{
-			return new ConditionRecord();
+			ConditionRecord result = new ConditionRecord();
+			result.Assign(this);
+			return result;
 		}
 
 		public override void Assign(CryptoKeyBase a)
