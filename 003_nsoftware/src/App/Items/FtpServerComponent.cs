@@ -538,9 +538,9 @@ namespace App.Items
 						{
 							length = 0;
 						}
-						// The byte count is the full length of the buffer the host supplied, and a
-						// null buffer gives 0. It is not compared with count.
-						read = length;
+						// The byte count is the length of the buffer the host supplied, capped at
+						// count, and a null buffer gives 0.
+						read = System.Math.Min(length, count);
 						SBBufferUtils.__Global.SBMove(data, 0, buffer, 0, read);
 						errorCode = ErrorHandler2.DecodeResult(result);
 					}
@@ -1498,7 +1498,9 @@ namespace App.Items
 			if (GetRemoteSigningOptions().SigningMode == 2)
 			{
 				FServer.RemoteSigningParams.CertificateIndex = 0;
+				FServer.OnRemoteSign -= tsbsimpleSslServerRemoteSignEventCallback;
 				FServer.OnRemoteSign += tsbsimpleSslServerRemoteSignEventCallback;
+				FServer.OnRemoteDecrypt -= tsbsimpleSslServerRemoteDecryptEventCallback;
 				FServer.OnRemoteDecrypt += tsbsimpleSslServerRemoteDecryptEventCallback;
 			}
 			try
