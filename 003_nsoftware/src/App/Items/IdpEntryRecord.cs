@@ -17,6 +17,7 @@ namespace App.Items
         public override CryptoKeyBase Clone()
         {
             CryptoKeyBase a = new IdpEntryRecord();
+            a.Assign(this);
             return a;
         }
 
