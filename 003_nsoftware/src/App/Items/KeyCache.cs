@@ -51,7 +51,8 @@ namespace App.Items
 		/// <summary>Creates or overwrites a variable</summary>
 		public void StoreKey(long key, CryptoKey value)
 		{
-			// The first expired slot is reused before any new entry is created.
+			// A live entry with the same stamp is overwritten; otherwise the first expired slot is
+			// reused before any new entry is created.
 			LockForWrite();
 			try
 			{
@@ -59,10 +60,14 @@ namespace App.Items
 				for (int i = 0; i < FAllocatedArrays.Count; i++)
 				{
 					KeyCacheEntry candidate = FAllocatedArrays[i] as KeyCacheEntry;
-					if (candidate.Expired)
+					if (!candidate.Expired && candidate.Stamp == key)
 					{
 						entry = candidate;
 						break;
+					}
+					if (candidate.Expired && entry == null)
+					{
+						entry = candidate;
 					}
 				}
 				if (entry != null)
@@ -125,8 +130,8 @@ namespace App.Items
 				for (int i = 0; i < FAllocatedArrays.Count; i++)
 				{
 					KeyCacheEntry entry = FAllocatedArrays[i] as KeyCacheEntry;
-					// Expired entries are not skipped, and the first matching stamp wins.
-					if (entry.Stamp == key)
+					// Expired entries are skipped, and the first matching stamp wins.
+					if (!entry.Expired && entry.Stamp == key)
 					{
 						// The caller gets the cache-owned key, which later invalidation or
 						// clearing frees.
