@@ -226,8 +226,10 @@ namespace App.Items {
                 // component out of view mode.
                 InViewMode = true;
             } catch (AbortException) {
+                if (FPDFDocument != null) { FinishVerification(); CloseDocument(false); }
                 throw;
             } catch (System.Exception ex) {
+                if (FPDFDocument != null) { FinishVerification(); CloseDocument(false); }
                 ErrorHandler2.HandleError(ex, "Operation failed");
             }
         }
