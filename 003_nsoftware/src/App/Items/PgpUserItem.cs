@@ -20,6 +20,7 @@ namespace App.Items
 		public override CryptoKeyBase Clone()
 		{
 			CryptoKeyBase a = new PgpUserItem();
+			((PgpUserItem)a).AssignUser(FUser);
 			return a;
 		}
 
