@@ -51,8 +51,8 @@ namespace App.Items
 		/// <summary>Creates or overwrites a variable</summary>
 		public void StoreValue(long key, CachedItem value)
 		{
-			// The first expired slot found is reused before any new entry is added, which keeps
-			// the list from growing.
+			// An entry already holding the key is overwritten; otherwise the first expired slot
+			// found is reused before any new entry is added, which keeps the list from growing.
 			LockForWrite();
 			try
 			{
@@ -60,11 +60,13 @@ namespace App.Items
 				for (int i = 0; i < FAllocatedArrays.Count; i++)
 				{
 					CacheEntry candidate = FAllocatedArrays[i] as CacheEntry;
-					if (candidate.Expired)
+					if (candidate.Key == key)
 					{
 						entry = candidate;
 						break;
 					}
+					if (candidate.Expired && entry == null)
+						entry = candidate;
 				}
 				if (entry != null)
 				{
@@ -80,6 +82,7 @@ namespace App.Items
 						{
 							object oldValue = entry.Value;
 							ApiHelper.FreeAndNil(ref oldValue);
+							entry.Value = null;
 						}
 						if (value != null)
 						{
@@ -115,12 +118,12 @@ namespace App.Items
 			LockForWrite();
 			try
 			{
-				// Expired entries are not skipped here, and the first entry whose key matches
+				// Expired entries are skipped here, and the first entry whose key matches
 				// wins.
 				for (int i = 0; i < FAllocatedArrays.Count; i++)
 				{
 					CacheEntry entry = FAllocatedArrays[i] as CacheEntry;
-					if (entry.Key == key)
+					if (!entry.Expired && entry.Key == key)
 					{
 						// The returned object is the one the cache owns, not a copy, so a later
 						// Invalidate or ClearAll frees it.
