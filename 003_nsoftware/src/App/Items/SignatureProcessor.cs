@@ -267,10 +267,10 @@ NewSignatureMain = (SignatureEntry)temp;
 bool[] _Validated;
 bool validatedFlag = false;
         // While SuppressValidationValue is set, as it is during trusted-list downloads, the
-        // listener is offered acceptance whatever the validity says.
+        // listener is offered the validity as computed for the server certificate.
         if ((SuppressValidationValue))
         {
-          validatedFlag = true;
+          validatedFlag = Validity == TSBCertificateValidity.cvOk;
 
         }
 
@@ -2290,16 +2290,16 @@ SignatureProcessor self = this;
       TElHTTPSClient Client = new TElHTTPSClient();
       try
       {
-        // While the lists download, the TLS validate callback offers acceptance of any server
-        // certificate. The flag is reset in finally so it cannot leak into document validation.
+        // While the lists download, the TLS validate callback checks the server certificate's
+        // validity. The flag is reset in finally so it cannot leak into document validation.
         SuppressValidationValue = true;
         Client.OnCertificateValidate += tsbCertificateValidateEventCallback;
         self.ApplyHTTPClientSettings(Client);
         SetupCookieCaching(Client);
 
-        // Automatic validation is off, so the acceptance decision comes from the callback attached
-        // above.
-        Client.AutoValidateCertificates = false;
+        // Automatic validation is on, so the callback attached above receives the computed
+        // validity and makes the acceptance decision.
+        Client.AutoValidateCertificates = true;
         try
         {
           // The current time is used here, not ValidationTime.
