@@ -900,13 +900,16 @@ namespace App.Items {
 			return result;
 		}
 		/// <summary>
-		/// Only "xml" or "data" (any case) are kept as given. Anything else becomes "XML".
+		/// Only "xml", "data" or "base64" (any case) are kept as given. Anything else becomes "XML".
 		/// </summary>
 		protected internal void SetDataType(string value) {
 			if (SBStrUtils.__Global.StringEquals(value, "xml", true)) {
 				DataType = value;
 			}
 			else if (SBStrUtils.__Global.StringEquals(value, "data", true)) {
+				DataType = value;
+			}
+			else if (SBStrUtils.__Global.StringEquals(value, "base64", true)) {
 				DataType = value;
 			}
 			else {
