@@ -346,6 +346,7 @@ namespace App.Items
 				// everything through the finally block.
 				if (ASaveToFileOrStream && !ApiHelper._IbB(_pLB) && _wVB != null)
 				{
+					ASaveToFileOrStream = false;
 					ApiHelper._fMA(1048578, "Either output filename or output stream should be specified, but not both");
 				}
 				if (ASaveToFileOrStream && !IsEditMode)
@@ -422,10 +423,18 @@ namespace App.Items
 				}
 				catch (AbortException)
 				{
+					object LObject = (object)FDocument;
+					ApiHelper._UAC(ref LObject);
+					FDocument = (SBOffice.TElOfficeDocument)LObject;
+					LControlBlock.FinalizeSave(false);
 					throw;
 				}
 				catch (System.Exception LException_)
 				{
+					object LObject = (object)FDocument;
+					ApiHelper._UAC(ref LObject);
+					FDocument = (SBOffice.TElOfficeDocument)LObject;
+					LControlBlock.FinalizeSave(false);
 					ErrorHandler2._ylb(LException_, "Failed to load the file");
 				}
 			}
