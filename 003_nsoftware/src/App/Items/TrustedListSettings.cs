@@ -166,7 +166,7 @@ namespace App.Items
 		/// Clears the loaded list context but keeps the custom list collection and the
 		/// default-lists flag.
 		/// </summary>
-		public void ResetState()
+		public override void ResetState()
 		{
 			CurrentIndex = 0;
 			IsTSLLoaded = false;
@@ -175,6 +175,7 @@ namespace App.Items
 			TrustServiceProvider = null;
 			FTSPService = null;
 			FTSPServiceHistoryInstance = null;
+			base.ResetState();
 		}
 		/// <summary>
 		/// All Get* info accessors go through here with a fixed property name; the result depends
