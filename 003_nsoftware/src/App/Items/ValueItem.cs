@@ -41,7 +41,9 @@ namespace App.Items
 
 		public override CryptoKeyBase Clone()
 		{
-			return new ValueItem();
+			ValueItem result = new ValueItem();
+			result.Assign(this);
+			return result;
 		}
 
 		public ValueItem()
