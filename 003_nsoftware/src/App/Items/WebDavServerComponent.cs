@@ -8,20 +8,24 @@ namespace App.Items {
 		protected internal ListEntryInfo FileEntry;
 		protected internal BufferStorage BufferStore;
 		protected internal FileEntryStorage FileEntryStore;
+		private object FHandlersServer;
 		
 		
 		/// <summary>
 		/// This clears the stored users, file entries and connection buffers, restores the CRLF
-		/// separator used to split host lists, and then subscribes the event handlers again.
+		/// separator used to split host lists, and subscribes the event handlers once per server object.
 		/// </summary>
 		internal void ResetState() {
 			UserStore.Clear();
 			FileEntryStore.ClearEntries();
 			BufferStore.ClearBuffers();
 			LineSeparator = "\r\n";
-			// The handlers are added with +=, so every call to this method adds another
-			// subscription on the same server object.
-			AttachEventHandlers();
+			// The handlers are added with +=, so they are attached only when the server object
+			// has not had them attached yet.
+			if (FHandlersServer != FDAVServer) {
+					AttachEventHandlers();
+					FHandlersServer = FDAVServer;
+				}
 		}
 		protected internal override SBSSLServer.TElSimpleSSLServer CreateServer() {
 			SBSSLServer.TElSimpleSSLServer Result = new SBWebDAVServer.TElSimpleWebDAVServer();
