@@ -996,10 +996,9 @@ namespace App.Items
 					ApiHelper.FreeAndNil(ref obj1);
 					Response = (OcspEntry)(obj1);
 				}
-				// The whole stream is read in one call from its current position, sized to Length.
-				// This assumes a seekable stream positioned at 0 that returns everything in a
-				// single Read.
-				buffer = ApiHelper.ResizeArray(buffer, (int)(source.Length));
+				// The rest of the stream is read from its current position, repeating Read until
+				// the remaining length is filled or the stream ends. This assumes a seekable stream.
+				buffer = ApiHelper.ResizeArray(buffer, (int)(source.Length - source.Position));
 				Stream input = source;
 				byte[] readBuffer = buffer;
 				int readOffset = 0;
@@ -1013,7 +1012,20 @@ namespace App.Items
 				{
 					readLength = 0;
 				}
-				input.Read(readBuffer, readOffset, readLength);
+				int readTotal = 0;
+				while (readTotal < readLength)
+				{
+					int readCount = input.Read(readBuffer, readOffset + readTotal, readLength - readTotal);
+					if (readCount <= 0)
+					{
+						break;
+					}
+					readTotal += readCount;
+				}
+				if (readTotal < readLength)
+				{
+					buffer = ApiHelper.ResizeArray(buffer, readTotal);
+				}
 				// try raw BER format first
 
 				try
@@ -1143,10 +1155,9 @@ namespace App.Items
 		}
 		
 		/// <summary>
-		/// This method writes the current entries to the file as XML through SaveEntriesToStream;
-		/// it does not read from the file.
+		/// This method writes the current entries to the file as XML through SaveEntriesToStream.
 		/// </summary>
-		public void LoadEntriesFromFile(string path)
+		public void SaveEntriesToFile(string path)
 		{
 			OCSPManager self = this;
 			try
