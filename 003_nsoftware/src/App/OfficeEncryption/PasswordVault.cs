@@ -245,6 +245,7 @@ namespace App.OfficeEncryption
             {
                 PromptForKey("");
                 DecryptEntries(((Asn1.TElASN1SimpleTag)root.GetField(1)).Content);
+                entriesDecrypted = true;
             }
         }
 
@@ -657,6 +658,7 @@ namespace App.OfficeEncryption
                 }
             }
             encrypted = EncryptBytes(value, encryptionKey);
+            entry.Key = encryptionKey;
             if (index == -1)
             {
                 entry.EncProp.Add(StrUtils.StrToUTF8(name), encrypted, 0);
