@@ -655,7 +655,9 @@ public class SamlStatement : CryptoKeyBase {
       authzStatement = Source as SBXMLSAMLCore.TElSAMLAuthzDecisionStatementElement;
       _resource = authzStatement.Resource;
       _decision = SessionIndexParser.DecisionEnumToInt(authzStatement.Decision);
-      _evidence = authzStatement.Evidence.TextValue;
+      if (authzStatement.Evidence != null) {
+        _evidence = authzStatement.Evidence.TextValue;
+      }
       _actions = "";
       lastIndex = authzStatement.ActionCount - 1;
       index = 0;
