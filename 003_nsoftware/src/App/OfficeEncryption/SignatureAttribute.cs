@@ -8,8 +8,7 @@ namespace App.OfficeEncryption {
         protected internal byte[] Data;
         protected internal int Kind;
         /// <summary>
-        /// Copies the name and a copy of the data. Kind is not copied, so it keeps this object's
-        /// own value.
+        /// Copies the name, a copy of the data and the kind.
         /// </summary>
         public override void CopyFrom(global::CryptoKeyBase a) {
             if (!((object)a is SignatureAttribute)) {
@@ -17,6 +16,7 @@ namespace App.OfficeEncryption {
             }
             Name = ((object)a as SignatureAttribute).Name;
             Data = global::ByteHelper._lu(((object)a as SignatureAttribute).Data);
+            Kind = ((object)a as SignatureAttribute).Kind;
         }
         public override global::CryptoKeyBase CreateItem() {
             global::CryptoKeyBase a = new SignatureAttribute();
