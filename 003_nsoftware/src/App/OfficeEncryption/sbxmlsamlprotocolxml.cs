@@ -709,17 +709,23 @@ namespace App.OfficeEncryption
 			}
 			NameIdState.AssignNative(Source.NameID, Handler);
 			NewIdValue = Source.NewID;
-			// When the element is absent, NewEncryptedIdValue keeps its current value rather than
-			// being cleared.
+			// When the element is absent, NewEncryptedIdValue is cleared.
 			if (Source.NewEncryptedID != null)
 			{
 				NewEncryptedIdValue = Source.NewEncryptedID.TextValue;
 			}
-			// When the element is absent, TerminateValue keeps its current value rather than being
-			// cleared.
+			else
+			{
+				NewEncryptedIdValue = "";
+			}
+			// When the element is absent, TerminateValue is cleared.
 			if (Source.Terminate != null)
 			{
 				TerminateValue = Source.Terminate.TextValue;
+			}
+			else
+			{
+				TerminateValue = "";
 			}
 		}
 
@@ -1634,6 +1640,8 @@ namespace App.OfficeEncryption
 			ArtifactState.CopyFrom((source as AuthnRequestState).ArtifactState);
 			NameIdState.CopyFrom((source as AuthnRequestState).NameIdState);
 			IndexValue = (source as AuthnRequestState).Index;
+			ModeValue = (source as AuthnRequestState).Mode;
+			LimitValue = (source as AuthnRequestState).Limit;
 		}
 
 		public string GetVersion()
