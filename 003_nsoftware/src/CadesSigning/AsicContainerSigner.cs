@@ -394,6 +394,7 @@ namespace CadesSigning
 			AsicContainerSigner Self = this;
 			
 			RemoteSigning = a;
+			AsyncSigning = false;
 			if (!IsEditing)
 				ErrorUtils._iGc(1048579, "The document is not opened");
 			
