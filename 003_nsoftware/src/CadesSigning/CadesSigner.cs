@@ -1335,7 +1335,7 @@ namespace CadesSigning
             }
             // Removes the comma added before the first number.
             if (Result.Length > 0)
-                Result = ErrorUtils.SubString(Result, ErrorUtils.FirstCharIndex(), Result.Length - 1);
+                Result = ErrorUtils.SubString(Result, ErrorUtils.FirstCharIndex() + 1, Result.Length - 1);
             // Returns the joined text.
             return Result;
         }
