@@ -767,25 +767,25 @@ namespace CadesSigning {
                         // SetExtensionValue applies a separate mapping in the opposite direction.
                         number = 0;
                         if (SecureBlackboxConstants.IsMaskSet(1, CurrentCertificate.NativeCertificate.Extensions.NetscapeCertType.CertType)) {
-                            number |= 0;
+                            number |= 1 << 0;
                         }
                         if (SecureBlackboxConstants.IsMaskSet(2, CurrentCertificate.NativeCertificate.Extensions.NetscapeCertType.CertType)) {
-                            number |= 1;
+                            number |= 1 << 1;
                         }
                         if (SecureBlackboxConstants.IsMaskSet(4, CurrentCertificate.NativeCertificate.Extensions.NetscapeCertType.CertType)) {
-                            number |= 2;
+                            number |= 1 << 2;
                         }
                         if (SecureBlackboxConstants.IsMaskSet(8, CurrentCertificate.NativeCertificate.Extensions.NetscapeCertType.CertType)) {
-                            number |= 3;
+                            number |= 1 << 3;
                         }
                         if (SecureBlackboxConstants.IsMaskSet(16, CurrentCertificate.NativeCertificate.Extensions.NetscapeCertType.CertType)) {
-                            number |= 4;
+                            number |= 1 << 4;
                         }
                         if (SecureBlackboxConstants.IsMaskSet(32, CurrentCertificate.NativeCertificate.Extensions.NetscapeCertType.CertType)) {
-                            number |= 5;
+                            number |= 1 << 5;
                         }
                         if (SecureBlackboxConstants.IsMaskSet(64, CurrentCertificate.NativeCertificate.Extensions.NetscapeCertType.CertType)) {
-                            number |= 6;
+                            number |= 1 << 6;
                         }
                         result = GetFactory()._P0A(number);
                     }
@@ -1860,25 +1860,25 @@ namespace CadesSigning {
                     try {
                         number = ErrorUtils._aSb(value);
                         certType = 0;
-                        if ((number & 0) != 0) {
+                        if ((number & (1 << 0)) != 0) {
                             certType |= 1;
                         }
-                        if ((number & 1) != 0) {
+                        if ((number & (1 << 1)) != 0) {
                             certType |= 2;
                         }
-                        if ((number & 2) != 0) {
+                        if ((number & (1 << 2)) != 0) {
                             certType |= 4;
                         }
-                        if ((number & 3) != 0) {
+                        if ((number & (1 << 3)) != 0) {
                             certType |= 8;
                         }
-                        if ((number & 4) != 0) {
+                        if ((number & (1 << 4)) != 0) {
                             certType |= 16;
                         }
-                        if ((number & 5) != 0) {
+                        if ((number & (1 << 5)) != 0) {
                             certType |= 32;
                         }
-                        if ((number & 6) != 0) {
+                        if ((number & (1 << 6)) != 0) {
                             certType |= 64;
                         }
                         CurrentCertificate.NativeCertificate.Extensions.NetscapeCertType.CertType = certType;
