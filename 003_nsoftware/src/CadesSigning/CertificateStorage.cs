@@ -1692,7 +1692,7 @@ namespace CadesSigning
             {
                 result = GetFactory().FromBoolean(KeyProtected);
             }
-            else if (ErrorUtils.SameName(name, "PKCS11Label"))
+            else if (ErrorUtils.SameName(key, "PKCS11Label"))
             {
                 // These per-certificate values need a valid index into the list. Out of range
                 // gives an empty string, not an error.
@@ -1705,7 +1705,7 @@ namespace CadesSigning
                     result = "";
                 }
             }
-            else if (ErrorUtils.SameName(name, "FriendlyName"))
+            else if (ErrorUtils.SameName(key, "FriendlyName"))
             {
                 if (index >= 0 && index < CertificateList.Count)
                 {
@@ -2304,7 +2304,7 @@ namespace CadesSigning
 
             StorageKind = scheme;
             // StorageLocation keeps the full URL, while StorageKind keeps the scheme. Close writes
-            // files to this value, which for a plain path is the path itself.
+            // files to the part of this value after the scheme, or to the plain path itself.
             StorageLocation = url;
             SyncCertificates();
         }
@@ -2395,8 +2395,8 @@ namespace CadesSigning
         [ActionAttribute("Close")]
         public void Close(bool save)
         {
-            // Close optionally writes file and JKS storages back to StorageLocation in their
-            // original format, then releases everything. Other storage types ignore save.
+            // Close optionally writes file and JKS storages back to the path in StorageLocation in
+            // their original format, then releases everything. Other storage types ignore save.
             if (!IsOpen)
             {
                 ErrorUtils.RaiseError(1048579, "The storage is not opened");
@@ -2404,6 +2404,13 @@ namespace CadesSigning
 
             if (save)
             {
+                string path = StorageLocation;
+                int separator = StringIndexOf(path, "://");
+                if (separator >= 0)
+                {
+                    path = StringSubstring(path, separator + 3);
+                }
+
                 if (StringCompareIgnoreCase(StorageType, "file") == 0)
                 {
                     switch (FileFormat)
@@ -2416,16 +2423,16 @@ namespace CadesSigning
                                 ErrorUtils.RaiseError(28311571, "Storage of this type can only contain one certificate");
                             }
 
-                            FStorage[0].SaveToFile(StorageLocation, "", 1);
+                            FStorage[0].SaveToFile(path, "", 1);
                             break;
                         case 2:
-                            SaveStorageToFile(FStorage, StorageLocation, 2, AskPassword("Write password for PEM file"));
+                            SaveStorageToFile(FStorage, path, 2, AskPassword("Write password for PEM file"));
                             break;
                         case 3:
-                            SaveStorageToFile(FStorage, StorageLocation, 3, AskPassword("Write password for PFX file"));
+                            SaveStorageToFile(FStorage, path, 3, AskPassword("Write password for PFX file"));
                             break;
                         case 4:
-                            SaveStorageToFile(FStorage, StorageLocation, 4, "");
+                            SaveStorageToFile(FStorage, path, 4, "");
                             break;
                         default:
                             ErrorUtils.RaiseError(28311561, "Unsupported certificate storage format");
@@ -2435,7 +2442,7 @@ namespace CadesSigning
                 else if (StringCompareIgnoreCase(StorageType, "java") == 0)
                 {
                     string password = AskPassword("Write password for JKS file");
-                    Stream stream = ErrorUtils.CreateWriteStream(StorageLocation);
+                    Stream stream = ErrorUtils.CreateWriteStream(path);
                     try
                     {
                         FStorage.SaveToStreamJKS(stream, password);
