@@ -576,9 +576,9 @@ namespace CadesSigning
 					signature._jyc = JAdESHelper.SaveJAdESObjectToString(context.Sig.SignedData);
 					signature._4B = context.Sig.CountersignatureCount > 0;
 					signature._nSA = context.Sig.SignedDataTimestampCount > 0 || context.Sig.SignatureTimestampCount > 0 || context.Sig.SigAndRefsTimestampCount > 0 || context.Sig.RefsOnlyTimestampCount > 0 || context.Sig.ArchiveTimestampCount > 0;
-					// A signature timestamp resets the level to 2. This overrides the LT or LTA
-					// level assigned above.
-					if (context.Sig.SignatureTimestampCount > 0)
+					// A signature timestamp raises the level to at least 2. An LT or LTA level
+					// assigned above is kept.
+					if (context.Sig.SignatureTimestampCount > 0 && signature._tqb < 2)
 					{
 						signature._tqb = 2;
 					}
@@ -800,9 +800,9 @@ namespace CadesSigning
 					}
 				}
 			}
-			// One failed signature whose chain result is non-zero clears the overall flag for the
+			// One failed signature or one non-zero chain result clears the overall flag for the
 			// whole load.
-			if (signature._tBB != 0 && signature._2uA != 0)
+			if (signature._tBB != 0 || signature._2uA != 0)
 			{
 				_rXc = false;
 			}
@@ -1359,6 +1359,8 @@ namespace CadesSigning
 			try
 			{
 				ValidatorRegistry.Attach(FCertificateValidator);
+				ApplyCertValidatorSettings(FCertificateValidator);
+				FCertificateValidator.LookupCRLByNameIfDPNotPresent = true;
 				int num = _AYB.Count - 1;
 				if (num >= 0)
 				{
