@@ -101,13 +101,13 @@ namespace CadesSigning
 
 				// A nonzero code is reported in hex padded to five digits. For example, a code of
 				// 4660 is shown as "Timestamping failed: 0x01234".
-				if (errorCode != 0)
+				if ((errorCode != 0) && !ignoreTimestampFailure)
 				{
 					ErrorUtils.RaiseErrorFmt(28311555, "Timestamping failed: 0x{0}", new Object[] { ErrorUtils.IntToHex(errorCode, 5) });
 				}
 
-				// IsChanged is set only after a zero error code, so a failed timestamp never marks
-				// the document for saving.
+				// IsChanged is set only after a zero or ignored error code, so a timestamp failure
+				// that raises never marks the document for saving.
 				IsChanged = true;
 			}
 			finally
