@@ -914,13 +914,23 @@ namespace CadesSigning
 
         }
 
+        private static byte[] AppendBytes(byte[] first, byte[] second)
+        {
+            int firstLength = (first != null) ? first.Length : 0;
+            int secondLength = (second != null) ? second.Length : 0;
+            byte[] result = new byte[firstLength + secondLength];
+            if (firstLength > 0) Array.Copy(first, 0, result, 0, firstLength);
+            if (secondLength > 0) Array.Copy(second, 0, result, firstLength, secondLength);
+            return result;
+        }
+
         protected internal void tsbKMIPEncryptCompletedEventCallback(object Sender, TElKMIPEncryptResponse Response)
         {
             KmipClient self = this;
             if (Response.ResultStatus == 0)
             {
                 CorrelationData = SBBufferUtils.__Global.CloneArray(Response.CorrelationValue);
-                OutputData = SBBufferUtils.__Global.CloneArray(Response.Data);
+                OutputData = AppendBytes(OutputData, Response.Data);
             }
             else
             {
@@ -935,7 +945,7 @@ namespace CadesSigning
             if (Response.ResultStatus == 0)
             {
                 CorrelationData = SBBufferUtils.__Global.CloneArray(Response.CorrelationValue);
-                OutputData = SBBufferUtils.__Global.CloneArray(Response.Data);
+                OutputData = AppendBytes(OutputData, Response.Data);
             }
             else
             {
