@@ -456,14 +456,22 @@ namespace CadesSigning {
 		try{
 			outputBytes=ErrorUtils.EmptyArray();
 			self.OpenDocument(editMode);
-			self.DecryptDocumentIfNeeded();
-			self.LoadDocumentInfo();
-			self.LoadSignatures();
-			if (BuildChain&&SignatureList.Count>0){
-				self.ValidateAllSignatures();
+			try{
+				self.DecryptDocumentIfNeeded();
+				self.LoadDocumentInfo();
+				self.LoadSignatures();
+				if (BuildChain&&SignatureList.Count>0){
+					self.ValidateAllSignatures();
+				}
+				self.FireDocumentLoaded();
+				readCompleted=true;
 			}
-			self.FireDocumentLoaded();
-			readCompleted=true;
+			finally{
+				if (!readCompleted&&FPDFDocument!=null){
+					self.ReleaseResources();
+					self.CloseDocument(false);
+				}
+			}
 		}
 		catch(BlackboxException){
 			throw;
