@@ -190,6 +190,11 @@ namespace CadesSigning
 				ErrorUtils._0RA(ref value);
 				FPublicKey = (SBPGPKeys.TElPGPCustomPublicKey)value;
 			}
+			else
+			{
+				FSecretKey = null;
+				FPublicKey = null;
+			}
 			object mainValue = FMainSecretKey;
 			ErrorUtils._0RA(ref mainValue);
 			FMainSecretKey = (SBPGPKeys.TElPGPSecretKey)mainValue;
