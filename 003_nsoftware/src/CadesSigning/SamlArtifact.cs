@@ -28,7 +28,7 @@ namespace CadesSigning
 			return result;
 		}
 
-		public void Reset()
+		public override void Reset()
 		{
 			// Type code 4 is the default for a new or reset artifact; the constructor and
 			// AssignNative both depend on this.
