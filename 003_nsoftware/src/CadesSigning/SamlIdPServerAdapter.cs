@@ -259,7 +259,7 @@ namespace CadesSigning {
               string tagNamespace, tagName;
               // A name without a '.' gets an empty namespace and is used whole as the tag name.
               if (sep >= 0) {
-                tagNamespace = SBStrUtils.__Global.StringSubstring(rawName, 0, sep - 1);
+                tagNamespace = SBStrUtils.__Global.StringSubstring(rawName, 0, sep);
                 tagName = SBStrUtils.__Global.StringSubstring(rawName, sep + 1);
               } else {
                 tagNamespace = "";
