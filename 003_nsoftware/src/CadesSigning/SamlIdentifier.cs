@@ -85,7 +85,7 @@ namespace CadesSigning
 
 		/// <summary>
 		/// Returns the named property from a key=value list, or an empty string when the list is
-		/// empty, the property is absent, or an entry before it is malformed.
+		/// empty or the property is absent.
 		/// </summary>
 		public string GetPropertyFromValue(string value, string propertyName)
 		{
@@ -93,6 +93,7 @@ namespace CadesSigning
 			string[] parts = default(string[]);
 			string[] pair = default(string[]);
 			int i = 0;
+			int separatorPos = 0;
 			result = CadesSigning.ErrorUtils.EmptyString();
 			// Only the six names that ParseIdFormat understands are accepted; any other name
 			// throws before the value is read.
@@ -109,12 +110,16 @@ namespace CadesSigning
 			{
 				for (i = 0; (i < parts.Length); i++)
 				{
-					pair = CadesSigning.ErrorUtils.SplitString(parts[i], '=', true);
-					// An entry with no '=' or with more than one ends the search with an empty
-					// result, even if the wanted key comes later.
-					if ((((pair != null ? ((Array)(pair)).Length : 0) != 2)))
+					// Entries are split as in ParseIdFormat: only the first '=' splits, and an
+					// entry with no '=' is taken as the Value.
+					separatorPos = CadesSigning.ErrorUtils.IndexOf(parts[i], new string('=', 1));
+					if ((separatorPos >= ErrorUtils.StringStartIndex()))
 					{
-						return result;
+						pair = new string[] { CadesSigning.ErrorUtils.Substring(parts[i], CadesSigning.ErrorUtils.StringStartIndex(), (separatorPos - CadesSigning.ErrorUtils.StringStartIndex())), CadesSigning.ErrorUtils.SubstringFrom(parts[i], separatorPos + 1) };
+					}
+					else
+					{
+						pair = new string[] { "Value", parts[i] };
 					}
 					if ((SBStrUtils.__Global.StringEqualsIgnoreCase(propertyName, pair[0])))
 					{
