@@ -592,6 +592,20 @@ namespace CadesSigning
 			}
 		}
 		
+		private void RestoreSigningChain()
+		{
+			if (FNativeSigningChain==null && FSignHandler is TElSAMLSignatureHandler)
+			{
+				(FSignHandler as TElSAMLSignatureHandler).CertStorage = null;
+				if (SigningChainHolder!=null && SigningChainList.Count>0)
+				{
+					FNativeSigningChain = new TElMemoryCertStorage((TSBComponentBase)null);
+					CertificateCopier.CopyCertificates(SigningChainList, FNativeSigningChain, true);
+					(FSignHandler as TElSAMLSignatureHandler).CertStorage = FNativeSigningChain;
+				}
+			}
+		}
+		
 		public string GetReference()
 		{
 			string Result;
@@ -1871,6 +1885,7 @@ namespace CadesSigning
 			B = null;
 			NI = this;
 			NI.EnsureDocumentCreated();
+			NI.RestoreSigningChain();
 			Doc = new TElXMLDOMDocument();
 			try
 			{
@@ -1961,6 +1976,7 @@ namespace CadesSigning
 			byte[] B;
 			NI = this;
 			NI.EnsureDocumentCreated();
+			NI.RestoreSigningChain();
 			Doc = new TElXMLDOMDocument();
 			try
 			{
