@@ -454,6 +454,7 @@ namespace CadesSigning
                     RequestKind = 4;
                     SBXMLSAMLProtocol.TElSAMLAttributeQueryElement J = (SBXMLSAMLProtocol.TElSAMLAttributeQueryElement)Elem;
                     _Self.LoadSubject(J.Subject, SubjectQueryIdentity, SubjectConfirmations);
+                    AttributeList.Clear();
                     for (int I = 0; I < J.AttributeCount; I++)
                     {
                         SamlAttributeData H = new SamlAttributeData();
@@ -475,9 +476,10 @@ namespace CadesSigning
                     SBXMLSAMLProtocol.TElSAMLAuthzDecisionQueryElement E = (SBXMLSAMLProtocol.TElSAMLAuthzDecisionQueryElement)Elem;
                     _Self.LoadSubject(E.Subject, SubjectQueryIdentity, SubjectConfirmations);
                     AuthzDecision.AssignNative(E);
-                    // Evidence must be present. LoadAssertions throws "Invalid input data" for
-                    // anything that is not an Evidence element, including null.
-                    _Self.LoadAssertions(E.Evidence);
+                    // Evidence is optional. When it is absent, AssertionCount stays 0 as reset by
+                    // the load.
+                    if (E.Evidence != null)
+                        _Self.LoadAssertions(E.Evidence);
                 }
                 else
                     if (Elem is SBXMLSAMLProtocol.TElSAMLAuthnRequestElement)
@@ -1276,6 +1278,8 @@ namespace CadesSigning
             bindingCode = 1;
             AssertionCountValue = 0;
             FAssertionsList = null;
+            SignatureValidity = 0;
+            _Self.SetSigningCertificate(null);
             binding = null;
             // Handlers, element and document from a previous load are freed first, so each load
             // starts with fresh validation state. The reader can be reused for one message after
@@ -1298,7 +1302,7 @@ namespace CadesSigning
                 if (EncryptionCertificate != null)
                     ((SBXMLSAMLCore.TElSAMLEncryptionHandler)FEncryptionHandler).Certificate = EncryptionCertificate.NativeCertificate;
                 // With SignatureValidation false, no signature handler exists and the element is
-                // parsed twice without checks. SignatureValidity then keeps its previous value.
+                // parsed twice without checks. SignatureValidity then stays 0, as reset above.
                 if (SignatureValidationEnabled)
                 {
                     FSignHandler = new SBXMLSAMLCore.TElSAMLSignatureHandler();
