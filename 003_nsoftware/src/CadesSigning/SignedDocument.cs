@@ -52,7 +52,7 @@ namespace CadesSigning
 			{
 				ErrorUtils._iGc(1048578, "Either output filename or output stream should be specified, but not both");
 			}
-			if (!SBStrUtils.__Global.StringIsEmpty(_G0A) && File.Exists(_G0A))
+			if (!SBStrUtils.__Global.StringIsEmpty(_G0A) && File.Exists(_G0A) && !SBStrUtils.__Global.StringEquals(_p6, _G0A))
 			{
 				ErrorUtils._iGc(16777222, "The output file with this name already exists");
 			}
@@ -851,9 +851,12 @@ namespace CadesSigning
 				}
 				finally
 				{
-					object obj = stream;
-					ErrorUtils._0RA(ref obj);
-					stream = (Stream)obj;
+					if (stream != _6bB)
+					{
+						object obj = stream;
+						ErrorUtils._0RA(ref obj);
+						stream = (Stream)obj;
+					}
 				}
 			}
 		}
@@ -1350,9 +1353,15 @@ namespace CadesSigning
 			self._stA = NeoSig;
 			NeoSig._S8A();
 			SBXMLAdESIntf.TElXAdESVerifier tElXAdESVerifier = (SBXMLAdESIntf.TElXAdESVerifier)XadesSig.XAdESProcessor;
-			self.SetupXAdESVerifier(tElXAdESVerifier);
+			if (tElXAdESVerifier != null)
+			{
+				self.SetupXAdESVerifier(tElXAdESVerifier);
+			}
 			self._g8B();
-			NeoSig._l7b = XAdESFormConverter._js(tElXAdESVerifier.XAdESForm);
+			if (tElXAdESVerifier != null)
+			{
+				NeoSig._l7b = XAdESFormConverter._js(tElXAdESVerifier.XAdESForm);
+			}
 			NeoSig._doc = AlgorithmMapper._iCb(XadesSig.HashAlgorithm);
 			self._6H(0, _4uc + ".BeforeValidateSignature.XMLVerifier", XadesSig.Verifier);
 			self._6H(0, _4uc + ".BeforeValidateSignature.XAdESVerifier", tElXAdESVerifier);
