@@ -115,11 +115,12 @@ namespace CadesSigning
             self.ResetState();
         }
         /// <summary>
-        /// Only the base state is reset here; the extension fields are left as they are.
+        /// Resets the base state and the extension fields.
         /// </summary>
         public override void ResetBase()
         {
             base.ResetBase();
+            ResetState();
         }
         public bool GetAuthLoginSupported()
         {
