@@ -439,7 +439,7 @@ namespace CadesSigning
                             TimestampEntries.RemoveAt(j);
                         j--;
                     }
-                    while (!(j == tmp + 1));
+                    while (!(j == tmp));
                 }
                 self.ExtractTimestamps(index, XAdESProcessor);
                 self.ExtractRuntimeXAdESInfo(XAdESProcessor, Item);
@@ -525,7 +525,8 @@ namespace CadesSigning
                             Lookup.Options = 3;
                             self.LoadKnownCertificates();
                             i = FNativeKnownCertificates.FindFirst(Lookup);
-                            Entry = NativeCertificateEntries[i];
+                            if (i >= 0)
+                                Entry = NativeCertificateEntries[i];
                         }
                         else if (x509data.SKICount > 0)
                         {
@@ -534,7 +535,8 @@ namespace CadesSigning
                             Lookup.Options = 3;
                             self.LoadKnownCertificates();
                             i = FNativeKnownCertificates.FindFirst(Lookup);
-                            Entry = NativeCertificateEntries[i];
+                            if (i >= 0)
+                                Entry = NativeCertificateEntries[i];
                         }
                     }
                     finally
