@@ -18,6 +18,7 @@ namespace Collections
 		public override CryptoKeyBase Clone()
 		{
 			CryptoKeyBase result = new SamlSubjectConfirmation();
+			result.CopyFrom(this);
 			return result;
 		}
 
@@ -92,10 +93,10 @@ namespace Collections
 			// An empty identifier writes no ID element at all.
 			if(!(Identifier.IsEmpty()))
 			{
-				// Because SPNameQualifier is tested both as set and as empty, this branch can
-				// never be taken and a name identifier element is always created.
+				// When both name qualifiers are set and nothing else, a base identifier element is
+				// created; otherwise a name identifier element is created.
 				if(( !CollectionHelper.IsEmpty(Identifier.NameQualifier) && !CollectionHelper.IsEmpty(Identifier.SPNameQualifier) && CollectionHelper.IsEmpty(Identifier.Format) && 
-				CollectionHelper.IsEmpty(Identifier.SPNameQualifier) && CollectionHelper.IsEmpty(Identifier.ProvidedId) && CollectionHelper.IsEmpty(Identifier.Value) ) && CollectionHelper.IsEmpty(Identifier.IdType))
+				CollectionHelper.IsEmpty(Identifier.ProvidedId) && CollectionHelper.IsEmpty(Identifier.Value) ) && CollectionHelper.IsEmpty(Identifier.IdType))
 				{
 					Dest.ID = new SBXMLSAMLCore.TElSAMLBaseIDElement();
 				}
