@@ -241,8 +241,9 @@ namespace Collections
             CollectionHelper.FreeAndNil(ref temp);
             self.NewCertificate = (CertificateHolder)temp;
 
-            // NewCertificate is freed above and not recreated here. A later SetCertificate or
-            // AssignCertificate would then find it null.
+            // NewCertificate is recreated empty so a later SetCertificate or AssignCertificate
+            // has a copy target.
+            self.NewCertificate = new CertificateHolder();
             self.Certificate = null;
             self.NewKeyMaterial = new CryptoKey();
             self.KeyMaterial = self.NewKeyMaterial;
