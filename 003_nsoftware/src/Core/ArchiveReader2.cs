@@ -626,7 +626,7 @@ else entryPath = "";
 cancelFlag = ValueUtilities.PackBool(Cancel);
 Listener.FireDecryptionPasswordNeeded(entryPath, cancelFlag);
 NewPassword = Password;
-Cancel = ( !(ValueUtilities.UnpackBool(cancelFlag)) );
+Cancel = ValueUtilities.UnpackBool(cancelFlag);
 }
 }
 /// <summary>
