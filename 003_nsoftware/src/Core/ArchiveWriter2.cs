@@ -799,7 +799,7 @@ namespace Core {
                 // The password given back to the writer is always ArchivePassword, whatever the
                 // listener does.
                 password = ArchivePassword;
-                cancel = !ValueUtilities.UnpackBool(flag);
+                cancel = ValueUtilities.UnpackBool(flag);
             }
         }
 
