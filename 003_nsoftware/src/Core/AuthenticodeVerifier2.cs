@@ -469,6 +469,9 @@ namespace Core
 							// When the file could not be opened there are no signatures to
 							// examine, so the validator is never attached. The manager is still
 							// closed and disposed by the finally blocks.
+							if(!OpenResult || (manager.SignatureCount == 0)) {
+								SignaturesValid = false;
+							}
 							if(!OpenResult) {
 								return;
 							}
@@ -507,20 +510,18 @@ namespace Core
 												StorageCopier.CopyCertificates((SBCustomCertStorage.TElCustomCertStorage)signature.Certificates, CertificatePool, false);
 												validateSignature = true;
 												validateChain = true;
-												// SigningCert was just disposed and set to null, so
-												// this flag is always false here. The handler may
+												// The flag tells whether the signature carries its
+												// signing certificate. The handler may
 												// clear either ref flag to skip signature or chain
 												// checks for this signature.
-												self.DoSignatureFound(signature.Signer, !(SigningCert == null), ref validateSignature, ref validateChain);
+												self.DoSignatureFound(signature.Signer, !(signature.SigningCertificate == null), ref validateSignature, ref validateChain);
 												// In delayed mode the manager does not check
 												// signatures on open, so the check happens here. The
-												// actual checksum is therefore only filled in for
-												// signatures the handler asked to validate;
-												// otherwise it stays 0.
+												// actual checksum is read from the manager afterwards.
 												if(DelayVerification && validateSignature) {
 													signature.Validate();
-													ActualChecksumValue = (int)manager.ActualChecksum;
 												}
+												ActualChecksumValue = (int)manager.ActualChecksum;
 												// A signature the handler declines to validate is
 												// counted as not valid, and its timestamp is then
 												// skipped as well.
@@ -604,9 +605,13 @@ namespace Core
 																SBX509.TSBCertificateValidity validity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
 																int reason = 0;
 																// The timestamp chain is checked at the timestamp's
-																// own signing time. Its outcome is not recorded and
-																// no chain event is raised for it.
+																// own signing time; its outcome is stored on TimestampInfo
+																// and a chain event is raised for it.
 																FValidator.Validate(signature.Timestamp.SigningCertificate, (SBCustomCertStorage.TElCustomCertStorage)signature.Certificates, false, signature.Timestamp.SigningTime, ref validity, ref reason);
+																TimestampInfo.ChainValidationResult = CryptoHelpers.ConvertCertificateValidity(validity);
+																TimestampInfo.ChainDetails = CryptoHelpers.PassThroughInt(reason);
+																StorageCopier.CopyCertificates((SBCustomCertStorage.TElCustomCertStorage)FValidator.UsedCertificates, UsedCertificates, false);
+																self.DoChainValidated(signature.Timestamp.SigningCertificate.SubjectRDN, TimestampInfo.ChainValidationResult, TimestampInfo.ChainDetails);
 															}
 														}
 													}
