@@ -371,8 +371,8 @@ namespace Core
 			// the host is asked for a client chain once per attached client, before the first
 			// certificate is returned. Setting the index to 0 afterwards keeps later calls in the
 			// same handshake from raising the event again. Without a CertificateNeededSink the
-			// index stays at -1, and certificates already in ClientChain are still returned from
-			// index 0 upward.
+			// index is moved from -1 to 0 without asking, and certificates already in ClientChain
+			// are still returned from index 0 upward.
 			if (this.ClientChainIndex < 0 && this.CertificateNeededSink != null)
 			{
 				string conn = TlsClientSettingsBase.ClientHelper.Instance2.GetHostName(Sender);
@@ -384,6 +384,10 @@ namespace Core
 					r = r + (Sender as TElCustomSimpleSSLClient).Extensions[i].SaveToDNString() + "\r\n";
 				}
 				this.CertificateNeededSink.Invoke(conn, r);
+				this.ClientChainIndex = 0;
+			}
+			if (this.ClientChainIndex < 0)
+			{
 				this.ClientChainIndex = 0;
 			}
 
