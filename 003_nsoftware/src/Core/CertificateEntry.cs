@@ -533,7 +533,7 @@ namespace Core
 			{
 				if (SourceKind == 2)
 				{
-					if (RequestHashAlgorithmValue != 0xFFFF)
+					if (RequestHashAlgorithmValue != 0xFFFF && RequestHashAlgorithmValue != 32767)
 						alg = RequestHashAlgorithmValue;
 					else
 						alg = SBConstants.__Global.GetHashAlgorithmBySigAlgorithm(FRequest.SignatureAlgorithm);
@@ -1396,12 +1396,13 @@ namespace Core
 
 		/// <summary>
 		/// SourceKind starts at 0 and the loader decides whether a certificate or a request was
-		/// read. ListSeparatorValue is left unset in this constructor and the other loading
+		/// read. ListSeparatorValue starts as "\r\n" in this constructor and the other loading
 		/// constructors.
 		/// </summary>
 		[MethodInfo("", true)]
 		public CertificateEntry(string StoragePath) : base()
 		{
+			ListSeparatorValue = "\r\n";
 			SourceKind = 0;
 			FCertificate = new TElX509CertificateEx(null);
 			FRequest = new TElCertificateRequest(null);
@@ -1419,6 +1420,7 @@ namespace Core
 		[MethodInfo("", true)]
 		public CertificateEntry(string StoragePath, string Password) : base()
 		{
+			ListSeparatorValue = "\r\n";
 			SourceKind = 0;
 			FCertificate = new TElX509CertificateEx(null);
 			FRequest = new TElCertificateRequest(null);
@@ -1436,6 +1438,7 @@ namespace Core
 		[MethodInfo("", true)]
 		public CertificateEntry(Stream Stream) : base()
 		{
+			ListSeparatorValue = "\r\n";
 			SourceKind = 0;
 			FCertificate = new TElX509CertificateEx(null);
 			FRequest = new TElCertificateRequest(null);
@@ -1453,6 +1456,7 @@ namespace Core
 		[MethodInfo("", true)]
 		public CertificateEntry(Stream Stream, string Password) : base()
 		{
+			ListSeparatorValue = "\r\n";
 			SourceKind = 0;
 			FCertificate = new TElX509CertificateEx(null);
 			FRequest = new TElCertificateRequest(null);
@@ -1470,6 +1474,7 @@ namespace Core
 		[MethodInfo("", true)]
 		public CertificateEntry(byte[] Data, int Offset, int Size) : base()
 		{
+			ListSeparatorValue = "\r\n";
 			SourceKind = 0;
 			FCertificate = new TElX509CertificateEx(null);
 			FRequest = new TElCertificateRequest(null);
@@ -1487,6 +1492,7 @@ namespace Core
 		[MethodInfo("", true)]
 		public CertificateEntry(byte[] Data, int Offset, int Size, string Password) : base()
 		{
+			ListSeparatorValue = "\r\n";
 			SourceKind = 0;
 			FCertificate = new TElX509CertificateEx(null);
 			FRequest = new TElCertificateRequest(null);
@@ -1508,6 +1514,7 @@ namespace Core
 		[MethodInfo("", true)]
 		public CertificateEntry(byte[] Data, int Offset, int Size, byte[] Data2, int Offset2, int Size2, string Password) : base()
 		{
+			ListSeparatorValue = "\r\n";
 			FCertificate = new TElX509CertificateEx(null);
 			FRequest = new TElCertificateRequest(null);
 			CurveNameValue = "";
@@ -1525,6 +1532,7 @@ namespace Core
 		[MethodInfo("", true)]
 		public CertificateEntry(string StoragePath1, string StoragePath2, string Password) : base()
 		{
+			ListSeparatorValue = "\r\n";
 			SourceKind = 0;
 			FCertificate = new TElX509CertificateEx(null);
 			FRequest = new TElCertificateRequest(null);
@@ -1543,6 +1551,7 @@ namespace Core
 		[MethodInfo("", true)]
 		public CertificateEntry(Stream Stream1, Stream Stream2, string Password) : base()
 		{
+			ListSeparatorValue = "\r\n";
 			SourceKind = 0;
 			FCertificate = new TElX509CertificateEx(null);
 			FRequest = new TElCertificateRequest(null);
