@@ -101,12 +101,17 @@ namespace Core {
 
 		public static void LoadCertificateOrRequestFromStream(CertificateEntry entry, Stream FStream, string FPwd) {
 			byte[] buffer = null;
-			// Only the first Read call is made, so at most 16384 bytes reach the loaders; longer
-			// input, or a stream that returns fewer bytes per call, is parsed from a truncated
-			// buffer.
-			buffer = ValueUtilities.ResizeBytes(buffer,16384);
+			// The stream is read in 16384-byte chunks until it is exhausted, so the loaders see
+			// the whole input.
+			using (MemoryStream collected = new MemoryStream()) {
+				byte[] chunk = new byte[16384];
+				int chunkRead;
+				while ((chunkRead = FStream.Read(chunk,0,chunk.Length))>0)
+					collected.Write(chunk,0,chunkRead);
+				buffer = collected.ToArray();
+			}
 			int bytesRead;
-			bytesRead = FStream.Read(buffer,0,16384);
+			bytesRead = buffer.Length;
 			entry.SetKind(0);
 			try {
 				CertificateLoader.LoadCertificate(((TElX509Certificate)entry.FCertificate), buffer, 0, bytesRead, FPwd);
