@@ -88,7 +88,7 @@ namespace Core
 					bool ignoreFailure = FSignatureProcessor.IgnoreTimestampFailure;
 					// The processor's IgnoreTimestampFailure is forced on only for this call and
 					// restored in the finally block. Failure is judged by the returned code at the
-					// check below, whatever the component's own setting is.
+					// check below, together with the component's own setting.
 					FSignatureProcessor.IgnoreTimestampFailure = true;
 					try
 					{
@@ -118,14 +118,14 @@ namespace Core
 				{
 					StreamUtils.ThrowWithMessage(ex, "Timestamping failed");
 				}
-				// A non-zero result is raised as an error with the code in hex, so a partly failed
-				// timestamp is never marked as a change.
-				if (result != 0)
+				// Unless IgnoreTimestampFailure is set, a non-zero result is raised as an error with
+				// the code in hex, so a partly failed timestamp is never marked as a change.
+				if (result != 0 && !IgnoreTimestampFailure)
 				{
 					ValueUtilities.ThrowFormattedWithCode((int)28311555, "Timestamping failed: 0x{0}", new Object[] { ValueUtilities.ToHexString(result, 5) });
 				}
-				// isDirty is set only after a successful timestamp. Timestamp and Upgrade pass it
-				// to EndOperation to decide whether the changed document is kept.
+				// isDirty is set only after a successful or ignored timestamp. Timestamp and Upgrade
+				// pass it to EndOperation to decide whether the changed document is kept.
 				isDirty = true;
 			}
 			finally
