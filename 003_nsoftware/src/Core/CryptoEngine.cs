@@ -343,7 +343,7 @@ namespace Core {
                   byte[] outBuf = null;
                   // CCM needs the total associated-data length before initialization, so this must
                   // be set before InitializeEncryption. Null associated data counts as length 0.
-                  if (FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM) {
+                  if (FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM) {
                         FSymmetricKeyCrypto.AssociatedDataSize = AssociatedData != null ? AssociatedData.Length : 0;
                   }
                   FSymmetricKeyCrypto.InitializeEncryption();
@@ -358,7 +358,7 @@ namespace Core {
                   // Clearing AssociatedData switches the engine to the payload phase. After this,
                   // every EncryptUpdate is treated as plaintext, so associated data cannot be
                   // added later.
-                  if ((FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM || FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmOCB) || FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM) {
+                  if ((FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM || FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmOCB) || FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM) {
                         FSymmetricKeyCrypto.AssociatedData = false;
                   }
                   // The byte count is computed once up front. Each pass reads at most 16384 bytes.
@@ -401,7 +401,7 @@ namespace Core {
                   byte[] outBuf = null;
                   // This must come before InitializeDecryption so CCM knows the associated-data
                   // length. A null value counts as 0.
-                  if (FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM) {
+                  if (FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM) {
                         FSymmetricKeyCrypto.AssociatedDataSize = AssociatedData != null ? AssociatedData.Length : 0;
                   }
                   FSymmetricKeyCrypto.InitializeDecryption();
@@ -412,7 +412,7 @@ namespace Core {
                   }
                   // From here on, DecryptUpdate treats its input as ciphertext rather than
                   // associated data.
-                  if ((FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM || FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM) || FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmOCB) {
+                  if ((FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM || FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM) || FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmOCB) {
                         FSymmetricKeyCrypto.AssociatedData = false;
                   }
                   remaining = input.Length - input.Position;
@@ -1165,7 +1165,7 @@ namespace Core {
                   PrepareEngines();
                   if (FSymmetricKeyCrypto != null) {
                         // CCM needs the associated-data size before initialization.
-                        if (FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM) {
+                        if (FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM) {
                               FSymmetricKeyCrypto.AssociatedDataSize = AssociatedData != null ? AssociatedData.Length : 0;
                         }
                         FSymmetricKeyCrypto.InitializeEncryption();
@@ -1177,7 +1177,7 @@ namespace Core {
                               FSymmetricKeyCrypto.EncryptUpdate(AssociatedData, 0, AssociatedData.Length, ref outBuf, 0, ref outLen);
                         }
                         // After this, every EncryptUpdate chunk is treated as plaintext.
-                        if ((FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM || FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmOCB) || FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM) {
+                        if ((FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM || FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmOCB) || FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM) {
                               FSymmetricKeyCrypto.AssociatedData = false;
                         }
                   }
@@ -1471,7 +1471,7 @@ namespace Core {
                   // Engines stay alive for DecryptUpdate and DecryptFinal.
                   PrepareEngines();
                   if (FSymmetricKeyCrypto != null) {
-                        if (FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM) {
+                        if (FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM) {
                               FSymmetricKeyCrypto.AssociatedDataSize = AssociatedData != null ? AssociatedData.Length : 0;
                         }
                         FSymmetricKeyCrypto.InitializeDecryption();
@@ -1481,7 +1481,7 @@ namespace Core {
                               outLen = 1;
                               FSymmetricKeyCrypto.DecryptUpdate(AssociatedData, 0, AssociatedData.Length, ref outBuf, 0, ref outLen);
                         }
-                        if ((FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM || FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM) || FMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmOCB) {
+                        if ((FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM || FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM) || FCurMode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmOCB) {
                               FSymmetricKeyCrypto.AssociatedData = false;
                         }
                   }
