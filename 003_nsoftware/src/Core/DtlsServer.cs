@@ -64,6 +64,10 @@ public class DtlsServer : ProviderSettings
             }
         }
 
+        if (localCertificates == null)
+        {
+            localCertificates = new CertificateList2();
+        }
         localCertificates.Clear();
         serverSettings.ResetDefaults();
         networkOptions.ResetDefaults();
