@@ -268,6 +268,10 @@ namespace Core
 				certificateNeededHandler(target, target2);
 				certificateIndex = 0;
 			}
+			if (certificateIndex < 0)
+			{
+				certificateIndex = 0;
+			}
 			if (self.ActiveCertStore != null && certificateIndex < self.ActiveCertStore.Count)
 			{
 				Certificate = self.ActiveCertStore[certificateIndex].NativeCertificate;
