@@ -23,8 +23,8 @@ namespace Core {
             return instance;
         }
         /// <summary>
-        /// Only an ExternalCryptoSettings is accepted as a source. The assignments below copy Name,
-        /// Location, CodePage and Level.
+        /// Only an ExternalCryptoSettings is accepted as a source. The assignments below copy every
+        /// field.
         /// </summary>
         public override void CopyFrom(CloneableItem source) {
             if (!(source is ExternalCryptoSettings)) {
@@ -34,6 +34,12 @@ namespace Core {
             Location = (source as ExternalCryptoSettings).Location;
             CodePage = (source as ExternalCryptoSettings).CodePage;
             Level = (source as ExternalCryptoSettings).Level;
+            Code = (source as ExternalCryptoSettings).Code;
+            Comment = (source as ExternalCryptoSettings).Comment;
+            Tag = (source as ExternalCryptoSettings).Tag;
+            Active = (source as ExternalCryptoSettings).Active;
+            Build = (source as ExternalCryptoSettings).Build;
+            Remarks = (source as ExternalCryptoSettings).Remarks;
         }
         /// <summary>
         /// The constructor calls this method, so these values are also the state of a new instance.
