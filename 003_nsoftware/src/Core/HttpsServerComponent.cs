@@ -124,10 +124,10 @@ namespace Core
 				ValueUtilities.ThrowWithCode(1048577, "Invalid scope definition");
 			}
 
-			// The whole definition is split again at the first space, and both halves must be
+			// The value after the '=' is split again at the first space, and both halves must be
 			// non-empty. The parts before and after that space are what is stored with the scope
 			// name.
-			SBStrUtils.__Global.StringSplitPV(definition, out spaceHead, out spaceTail, ' ');
+			SBStrUtils.__Global.StringSplitPV(scopeValue, out spaceHead, out spaceTail, ' ');
 			if (!ValueUtilities.IsNullOrEmptyString(spaceHead) ? ValueUtilities.IsNullOrEmptyString(spaceTail) : true)
 			{
 				ValueUtilities.ThrowWithCode(1048577, "Invalid scope definition");
