@@ -52,6 +52,7 @@ namespace Core {
       localThis.RecentCount = Source.RecentMessages;
       localThis.TotalCount = Source.TotalMessages;
       localThis.UidValidityValue = Source.UIDValidity;
+      localThis.UnseenCount = Source.UnseenMessages;
       
     }
     /// <summary>
