@@ -703,8 +703,8 @@ namespace Core
 				signature.SignedDataText = JAdESConversions.SaveJAdESObjectToString(context.Sig.SignedData);
 				signature.SignatureValidFlag = context.Sig.CountersignatureCount > 0;
 				signature.ChainValidFlag = (context.Sig.SignedDataTimestampCount > 0) | (context.Sig.SignatureTimestampCount > 0) | (context.Sig.SigAndRefsTimestampCount > 0) | (context.Sig.RefsOnlyTimestampCount > 0) | (context.Sig.ArchiveTimestampCount > 0);
-				// Any signature timestamp forces level 3, overriding LT or LTA set above.
-				if ((context.Sig.SignatureTimestampCount > 0))
+				// Any signature timestamp raises a lower level to 3; LT or LTA set above is kept.
+				if ((context.Sig.SignatureTimestampCount > 0) && (signature.LevelValue < 3))
 				{
 					signature.LevelValue = 3;
 				}
@@ -960,7 +960,7 @@ namespace Core
 			}
 			// Any signature or chain failure clears ClientAuthRequestedFlag, which
 			// ValidateAllSignatures sets at its start.
-			if (((signature.SignatureValidityState != 0) && !(signature.ChainValidityResult == 0)))
+			if (((signature.SignatureValidityState != 0) || !(signature.ChainValidityResult == 0)))
 			{
 				ClientAuthRequestedFlag = false;
 			}
