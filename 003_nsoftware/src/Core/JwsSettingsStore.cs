@@ -121,6 +121,9 @@ public void SetProtectedHeader(string a)
 		}
 		catch (System.Exception)
 		{
+			object c = FProtectedHeader;
+			ValueUtilities.DisposeAndNull(ref c);
+			FProtectedHeader = null;
 			ValueUtilities.ThrowWithCode(1048580, "Invalid JSON value");
 		}
 	}
@@ -167,6 +170,9 @@ public void SetUnprotectedHeader(string a)
 		}
 		catch (System.Exception)
 		{
+			object c = FUnprotectedHeader;
+			ValueUtilities.DisposeAndNull(ref c);
+			FUnprotectedHeader = null;
 			ValueUtilities.ThrowWithCode(1048580, "Invalid JSON value");
 		}
 	}
