@@ -537,11 +537,12 @@ namespace Core
 				{
 					// If registering the public key fails, the private key registered earlier is
 					// removed so it is not left on the server. The error is then raised.
+					string registerError = LastError2;
 					if (!ValueUtilities.IsNullOrEmptyString(privateKeyId))
 					{
 						Remove(privateKeyId);
 					}
-					ValueUtilities.ThrowWithCode(20971521, LastError2);
+					ValueUtilities.ThrowWithCode(20971521, registerError);
 				}
 			}
 			// The cross link and the activation are sent only when both halves exist. The
@@ -1868,6 +1869,7 @@ namespace Core
 				{
 					// If the certificate cannot be registered, the key objects registered for it
 					// are removed before the error is raised.
+					string registerError = LastError2;
 					if (!ValueUtilities.IsNullOrEmptyString(privateKeyId))
 					{
 						Remove(privateKeyId);
@@ -1876,7 +1878,7 @@ namespace Core
 					{
 						Remove(publicKeyId);
 					}
-					ValueUtilities.ThrowWithCode(20971521, LastError2);
+					ValueUtilities.ThrowWithCode(20971521, registerError);
 				}
 			}
 			finally
@@ -2377,9 +2379,9 @@ namespace Core
 				try
 				{
 					names = ValueUtilities.ResizeStrings(names, 1);
-					// The lookup uses the full name as given, including any ":index" suffix, while
-					// add and modify below use the name and index separately.
-					names[0] = attributeName;
+					// The lookup uses the name without any ":index" suffix, and add and modify
+					// below use the name and index separately.
+					names[0] = name;
 					PrepareClientRequest();
 					FClient.GetAttributes(objectId, names, null);
 					SendPendingRequest();
