@@ -48,7 +48,7 @@ namespace Core
 				result = 1;
 			}
 			else if (SBStrUtils.__Global.StringEquals(value, ValueUtilities.IntToString(2), true) || SBStrUtils.__Global.StringEquals(value, "ECDSA", true) ||
-			         SBStrUtils.__Global.StringStartsWith(value, "ecdsa-", true)) {
+			         (SBStrUtils.__Global.StringStartsWith(value, "ecdsa-", true) && !SBStrUtils.__Global.StringEquals(value, "ECDSA-SK", true))) {
 				result = 2;
 			}
 			else if (SBStrUtils.__Global.StringEquals(value, ValueUtilities.IntToString(3), true) || SBStrUtils.__Global.StringEquals(value, "EDDSA", true) ||
