@@ -90,14 +90,16 @@ namespace Core {
 						}
 					}
 				} else {
-					// A new slot reads cryptoKey.NativeKey directly, so a null key here is not
+					// A new slot copies the key only when one is given, so a null key here is
 					// handled the way the reuse path handles it.
 					entry = new KeyCacheEntry();
 					entry.Owner = this;
 					entry.Released = false;
 					entry.Key = key;
-					entry.CryptoKey = new CryptoKey2();
-					entry.CryptoKey.AssignKeyUnderDefaultProv(cryptoKey.NativeKey);
+					if (StreamUtils.IsNotNull(cryptoKey)) {
+						entry.CryptoKey = new CryptoKey2();
+						entry.CryptoKey.AssignKeyUnderDefaultProv(cryptoKey.NativeKey);
+					}
 					FAllocatedArrays.Add(entry);
 				}
 			} finally {
