@@ -516,6 +516,8 @@ catch (Exception ex)
 object keyring = FKeyring;
 ValueUtilities.DisposeAndNull(ref keyring);
 FKeyring = (TElPGPKeyring)keyring;
+FKeyring = new TElPGPKeyring((SBBaseClasses.Component)null);
+RebuildKeyList();
 StreamUtils.ThrowWithMessage(ex, "Failed to load the keyring");
 }
 }
@@ -532,6 +534,8 @@ catch (Exception ex)
 object keyring = FKeyring;
 ValueUtilities.DisposeAndNull(ref keyring);
 FKeyring = (TElPGPKeyring)keyring;
+FKeyring = new TElPGPKeyring((SBBaseClasses.Component)null);
+RebuildKeyList();
 StreamUtils.ThrowWithMessage(ex, "Failed to load the keyring");
 }
 }
