@@ -58,7 +58,8 @@ public class KmipObject : CloneableItem
        PriorityBacking = ((KmipObject)a).PriorityBacking;
        SummaryBacking = ((KmipObject)a).SummaryBacking;
        IsActiveBacking = ((KmipObject)a).IsActiveBacking;
-       // PayloadBacking is not copied here, so a copy keeps whatever payload it already had.
+       // PayloadBacking is cloned too, so a copy never shares the source's payload array.
+       PayloadBacking = ValueUtilities.CloneBytes(((KmipObject)a).PayloadBacking);
        IsLockedBacking = ((KmipObject)a).IsLockedBacking;
     }
     public override CloneableItem NewInstance()
