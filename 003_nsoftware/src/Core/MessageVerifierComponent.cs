@@ -103,6 +103,10 @@ namespace Core
             UserInputStream = null;
             UserOutputStream = null;
             UserDataStream = null;
+            InputBytes = ValueUtilities.EmptyBytes();
+            DataBuffer = ValueUtilities.EmptyBytes();
+            OutputBytes = ValueUtilities.EmptyBytes();
+            Validity = ValidityUnknown;
             HashAlgorithm = UnknownAlgorithm;
             HasTimestamp = false;
             InputIsDigest = false;
