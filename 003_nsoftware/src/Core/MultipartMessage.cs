@@ -141,11 +141,10 @@ namespace Core {
 						// memory and a 102401-byte part goes to a temp file. With an empty
 						// TempPath, every part stays in memory whatever its size.
 						if (ValueUtilities.IsNullOrEmptyString(TempPath) || part.BodyLen <= MaxInMemoryPartSize) {
-							// The same buffer is resized and refilled for each part, and Data2
-							// holds the buffer reference itself. Whether parts end up sharing one
-							// array depends on whether SetLength reallocates. The buffer is read
-							// from the source at the part's recorded offset, so the source must be
-							// seekable.
+							// A fresh buffer is allocated and filled for each part, and Data2
+							// holds that buffer. It is read from the source at the part's
+							// recorded offset, so the source must be seekable.
+							buffer = null;
 							SBUtils.__Global.SetLength(ref buffer, part.BodyLen);
 							SBStreams.__Global.SetStreamPosition(source, part.StreamPosBegin);
 							SBStreams.__Global.StreamRead(source, buffer);
