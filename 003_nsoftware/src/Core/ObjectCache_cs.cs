@@ -56,11 +56,15 @@ namespace Core {
 					if (index <= last) {
 						last ++;
 						do {
-							// Reuses the first released slot, whatever its old key was. A released
-							// entry stays findable under its old key until the slot is reused.
-							if ((FAllocatedArrays[index] as ObjectCacheEntry).Released) {
+							// Prefers the entry already holding this key; otherwise reuses the first
+							// released slot, whatever its old key was. A released entry stays
+							// findable under its old key until the slot is reused.
+							if ((FAllocatedArrays[index] as ObjectCacheEntry).Key == key) {
 								entry = FAllocatedArrays[index] as ObjectCacheEntry;
 								break;
+							}
+							if (entry == null && (FAllocatedArrays[index] as ObjectCacheEntry).Released) {
+								entry = FAllocatedArrays[index] as ObjectCacheEntry;
 							}
 							index++;
 						} while (index != last);
