@@ -325,8 +325,10 @@ namespace Core {
                         self.ValidateAllSignatures();
                     }
                 } catch (SecureBlackboxErrorBase) {
+                    self.ReleaseFailedOpen();
                     throw;
                 } catch (System.Exception ex) {
+                    self.ReleaseFailedOpen();
                     StreamUtils.ThrowWithMessage(ex, "Failed to load the file");
                 }
             } else {
@@ -339,6 +341,16 @@ namespace Core {
             // Incremented only on success, so each successful Begin must be paired with exactly
             // one End.
             OpenDepth++;
+        }
+        // Releases the document and working copy opened by a session start that did not complete.
+        private void ReleaseFailedOpen() {
+            object obj = FDocument;
+            ValueUtilities.DisposeAndNull(ref obj);
+            FDocument = (SBOffice.TElOfficeDocument)obj;
+            if (!EditMode) {
+                TempFileName = "";
+            }
+            FinalizeWorkingFiles(false);
         }
         // Finalizes the object or document if necessary
         protected internal void EndSession(bool save) {
@@ -823,7 +835,7 @@ namespace Core {
             }
             // The flag stays set only while every signature checked so far passed both signature
             // and chain checks.
-            if (signature.SignatureValidityState != 0 && signature.ChainValidityResult != 0) {
+            if (signature.SignatureValidityState != 0 || signature.ChainValidityResult != 0) {
                 ClientAuthRequestedFlag = false;
             }
         }
