@@ -303,15 +303,14 @@ namespace Core
 		}
 		
 		/// <summary>
-		/// Returns every office field to the values the constructor gives, except IsDocumentSigned.
-		/// The constructor sets it to true, but a reset leaves it false, so a reset object differs
-		/// from a new one.
+		/// Returns every office field to the values the constructor gives, so a reset object
+		/// matches a new one.
 		/// </summary>
 		public override void ResetState()
 		{
 			base.ResetState();
 			SignatureKind = 0;
-			IsDocumentSigned = false;
+			IsDocumentSigned = true;
 			IsSignatureOriginSigned = false;
 			IsCorePropertiesSigned = false;
 			ExpireDate = SBDateUtils.__Global.EmptyDateTime();
@@ -450,7 +449,7 @@ namespace Core
 		
 		/// <summary>
 		/// IsDocumentSigned starts as true, so a new signature covers document data unless the
-		/// caller turns it off. ResetState does not keep this default.
+		/// caller turns it off. ResetState restores this default.
 		/// </summary>
 		public OfficeSignatureCore()
 		{
