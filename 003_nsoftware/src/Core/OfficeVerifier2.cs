@@ -18,10 +18,9 @@ namespace Core
 		public OfficeVerifier2(object owner, object container) : base(owner, container)
 		{
 			if (owner is IDocumentLoadEvents) {
-				// The owner is checked against IDocumentLoadEvents but stored through an as-cast
-				// to ISignatureValidationEvents2, so Listener is null unless the owner implements
-				// both.
-				Listener = owner as ISignatureValidationEvents2;
+				// The owner is checked against IDocumentLoadEvents and stored as the listener
+				// through the same interface.
+				Listener = owner as IDocumentLoadEvents;
 			}
 			Label = "OfficeVerifier";
 			Closing = true;
