@@ -244,6 +244,8 @@ namespace Core {
                 tmpVar = FDecryptionCertStorage;
                 ValueUtilities.DisposeAndNull(ref tmpVar);
                 FDecryptionCertStorage = (SBCustomCertStorage.TElCustomCertStorage) tmpVar;
+                this.FinalizeDocument(false);
+                PdfOptionHelper.DeleteTemporaryFiles(FTempFiles);
                 ValueUtilities.ThrowWithCode(26214403, "The file is not encrypted");
             }
         }
