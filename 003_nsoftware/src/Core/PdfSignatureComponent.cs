@@ -815,7 +815,7 @@ namespace Core
 								// validationTime becomes the earliest time among the timestamps
 								// whose signature and TSA chain are both valid. For example, with
 								// timestamps at 10:00 and 09:30 it ends at 09:30.
-								if (timestampSignatureValid && tsaValidity == TSBCertificateValidity.cvOk && (SBDateUtils.__Global.IsEmptyDateTime(validationTime) || SBDateUtils.__Global.DateTimeAfter(validationTime, tspInfo.Time)))
+								if (timestampSignatureValid && validateTsaChain && tsaValidity == TSBCertificateValidity.cvOk && (SBDateUtils.__Global.IsEmptyDateTime(validationTime) || SBDateUtils.__Global.DateTimeAfter(validationTime, tspInfo.Time)))
 								{
 									validationTime = tspInfo.Time;
 								}
