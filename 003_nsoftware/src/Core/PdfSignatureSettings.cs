@@ -1029,6 +1029,7 @@ namespace Core {
                 FSignature.WidgetProps.OffsetYReal = (a as PdfSignatureSettings).FSignature.WidgetProps.OffsetYReal;
                 coverageEndsAt = (a as PdfSignatureSettings).coverageEndsAt;
                 titleText = (a as PdfSignatureSettings).titleText;
+                signatureType = (a as PdfSignatureSettings).signatureType;
                 padesLevel = (a as PdfSignatureSettings).padesLevel;
                 isTimestamp = (a as PdfSignatureSettings).isTimestamp;
                 ltvEnabled = (a as PdfSignatureSettings).ltvEnabled;
