@@ -206,12 +206,18 @@ namespace Core
 			try {
 				SigningData = ValueUtilities.EmptyBytes();
 				OpenDocument(a);
-				DecryptIfNeeded();
-				LoadPagesAndAttachments();
-				LoadSignatures();
-				RaiseDocumentLoaded();
-				if (Closing && (NewSignatures.Count > 0)) {
-					ValidateAllSignatures();
+				try {
+					DecryptIfNeeded();
+					LoadPagesAndAttachments();
+					LoadSignatures();
+					RaiseDocumentLoaded();
+					if (Closing && (NewSignatures.Count > 0)) {
+						ValidateAllSignatures();
+					}
+				} catch {
+					ClearNativeStorages();
+					CloseDocument(false);
+					throw;
 				}
 				autoDecrypt = true;
 			} catch (SecureBlackboxErrorBase) {
