@@ -62,6 +62,10 @@ namespace Core
 					FSignature = new SBPGPKeys.TElPGPSignature();
 					FSignature.Assign(ASignature);
 				}
+				else
+				{
+					FSignature = null;
+				}
 			}
 			else
 			{
