@@ -1641,10 +1641,12 @@ namespace Core
 			ClearPendingKeys();
 			bool imported = false;
 			// The JSON attempt reads the stream to its end. If it fails, the generic importer gets
-			// the stream at its end position and not at the original one.
+			// the bytes already read instead of the consumed stream.
+			byte[] streamData = null;
 			if (format == 4 && SBStrUtils.__Global.StringIsEmpty(password))
 			{
-				string json = SBStrUtils.__Global.UTF8ToStr(SBStreams.__Global.StreamReadAllFromCurrentPosition(stream));
+				streamData = SBStreams.__Global.StreamReadAllFromCurrentPosition(stream);
+				string json = SBStrUtils.__Global.UTF8ToStr(streamData);
 				imported = TryImportJwkSet(json);
 			}
 			if (!imported)
@@ -1652,7 +1654,14 @@ namespace Core
 				CryptoKeyManager2 manager = new CryptoKeyManager2(null, null);
 				try
 				{
-					manager.ImportKeyFromStream(stream, format, password, algorithm, parameters, keyType, keyId);
+					if (streamData != null)
+					{
+						manager.ImportKeyBytes(streamData, format, password, algorithm, parameters, keyType, keyId);
+					}
+					else
+					{
+						manager.ImportKeyFromStream(stream, format, password, algorithm, parameters, keyType, keyId);
+					}
 					AddKey(manager.KeyMaterial.NativeKey);
 					SyncKeys();
 				}
