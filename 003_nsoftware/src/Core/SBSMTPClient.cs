@@ -100,7 +100,9 @@ try{
 // unchanged, the same method is retried.
 for(;;) {methods.AllowedMethods = SBStrUtils.__Global.StringSplit((string)Authentications,',',true);
 method = FirstSupportedMethod(ref methods);
-FClient.Username = UserNameValue;
+if(ValueUtilities.IsNullOrEmptyString(method)) {
+ValueUtilities.ThrowWithCode((int)169990L, "No authentication methods supported by both the client and the server");
+}FClient.Username = UserNameValue;
 // All priorities, SASL mechanisms and the password are reset before each attempt. Only the chosen
 // method is enabled, and it alone receives a secret.
 FClient.Password = ValueUtilities.Empty();
@@ -632,6 +634,10 @@ self.RaiseIntercept((int)0L,"SMTPClient.BeforeConnect.Client",FClient);
 try{
 FClient.Open();
 }catch (System.Exception ex) {
+try{
+self.Disconnect(true);
+}catch (System.Exception ) {
+}
 StreamUtils.RethrowIfError(ex);
 }self.CopyTunnelResponse();
 OAuthState.Update(FClient);
