@@ -285,7 +285,7 @@ namespace Core {
 			}
 		}
 		/// <summary>
-		/// Only the first match by key and path is returned, even when its slot is marked free. The
+		/// Only the first match by key and path among slots not marked free is returned. The
 		/// result is the cache's own object, not a copy, so it can be disposed by a later FreeEntry
 		/// or ClearEntries.
 		/// </summary>
@@ -297,7 +297,7 @@ namespace Core {
 				CacheEntry2 entry = null;
 				int last = FAllocatedArrays.Count - 1;
 				for(int i = 0; i <= last; i++) {
-					if (((FAllocatedArrays[i] as CacheEntry2).Key == key) && SBStrUtils.__Global.StringEquals((FAllocatedArrays[i] as CacheEntry2).Path, path)) {
+					if (!(FAllocatedArrays[i] as CacheEntry2).IsFree && ((FAllocatedArrays[i] as CacheEntry2).Key == key) && SBStrUtils.__Global.StringEquals((FAllocatedArrays[i] as CacheEntry2).Path, path)) {
 						entry = FAllocatedArrays[i] as CacheEntry2;
 						break;
 					}
