@@ -833,10 +833,13 @@ namespace Core
 						lookup.SerialNumber = SBBufferUtils.__Global.CloneArray(x509Data.get_SerialNumbers(0));
 						lookup.Options = 3;
 						self.CopyKnownCertificates();
-						// FindFirst may return a negative index when no match is found, and the
-						// result is used without a check.
+						// FindFirst may return a negative index when no match is found; the entry
+						// is then left unset.
 						certIndex = FNativeKnownCertificates.FindFirst(lookup);
-						certEntry = KnownCertificateList[certIndex];
+						if (certIndex >= 0)
+						{
+							certEntry = KnownCertificateList[certIndex];
+						}
 					}
 					else if (x509Data.SKICount > 0)
 					{
