@@ -577,7 +577,7 @@ namespace Core {
               continue;
             }
             int separator = ValueUtilities.IndexOfOrdinal(entry, new String('=', 1));
-            rawKey = ValueUtilities.TrimOrEmpty(ValueUtilities.SubstringSafe(entry, ValueUtilities.Zero(), separator - ValueUtilities.One() - 1));
+            rawKey = ValueUtilities.TrimOrEmpty(ValueUtilities.SubstringSafe(entry, ValueUtilities.Zero(), separator - ValueUtilities.Zero()));
             key = ValueUtilities.ToLowerSafe(rawKey);
             value = ValueUtilities.SubstringFrom(entry, separator + 1);
             if (SBStrUtils.__Global.StringEquals(key, "type")) {
@@ -621,7 +621,7 @@ namespace Core {
               }
               separator = SBStrUtils.__Global.StringLastIndexOf(rawKey, '.');
               if (separator >= 0) {
-                tagNamespace = SBStrUtils.__Global.StringSubstring(rawKey, 0, separator - 1);
+                tagNamespace = SBStrUtils.__Global.StringSubstring(rawKey, 0, separator);
                 tagName = SBStrUtils.__Global.StringSubstring(rawKey, separator + 1);
               }
               else {
@@ -2859,6 +2859,7 @@ namespace Core {
         object obj = providerInfo;
         ValueUtilities.DisposeAndNull(ref obj);
         providerInfo = (TElSAMLServiceProviderInfo)obj;
+        throw;
       }
     }
 
@@ -3230,6 +3231,7 @@ namespace Core {
             obj = providerInfo;
             ValueUtilities.DisposeAndNull(ref obj);
             providerInfo = (TElSAMLServiceProviderInfo)obj;
+            throw;
           }
         }
       }
@@ -3644,7 +3646,7 @@ namespace Core {
     }
 
     public byte[] ReadResourceData(long connectionId, string resourceName) {
-      byte[] data = ResourceBuffers.GetArray(connectionId, "");
+      byte[] data = ResourceBuffers.GetArray(connectionId, resourceName);
       return data;
     }
 
