@@ -1603,7 +1603,7 @@ namespace Core
         {
             get
             {
-                return GetArtifact();
+                return GetAssertionReferences();
             }
         }
 
