@@ -457,6 +457,8 @@ namespace Core
         {
             SBSAMLServiceProvider.TElSAMLSPSession spSession = Session as SBSAMLServiceProvider.TElSAMLSPSession;
             SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread = Sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread;
+            if (EventSink == null)
+                return;
             // One handler serves both create and destroy; the SP session stage (start or finish)
             // tells them apart.
             if (spSession.Stage == SBSAMLServiceProvider.TSBSAMLSPStage.spsStart)
@@ -1510,11 +1512,11 @@ namespace Core
                 {
                     Handler.Certificate = null;
                 }
-                // The server certificate storage is attached only when a signing store with
+                // The signing certificate storage is attached only when a signing store with
                 // entries is configured. With none, the handler signs using its certificate alone.
                 if (self.SigningCertStoreProp != null && self.SigningCertStoreProp.Count > 0)
                 {
-                    Handler.CertStorage = FNativeServerCertificates;
+                    Handler.CertStorage = FNativeSigningCertificates;
                 }
                 else
                 {
@@ -2569,7 +2571,7 @@ namespace Core
                 resultLength = 0;
             }
             // The trailing delimiter is dropped; with an empty list this trims an empty string.
-            result = SBStrUtils.__Global.StringRemove(result, resultLength - 1);
+            result = SBStrUtils.__Global.StringRemove(result, resultLength - (last >= 0 ? ListDelimiterValue.Length : 1));
             return result;
         }
 
@@ -3702,7 +3704,7 @@ namespace Core
 
         public byte[] LoadSessionState(long connectionId, string name)
         {
-            byte[] state = SessionDataStore.GetArray(connectionId, "");
+            byte[] state = SessionDataStore.GetArray(connectionId, name);
             return state;
         }
 
