@@ -970,8 +970,8 @@ namespace Core
 		}
 
 		/// <summary>
-		/// SigningData is cleared on every entry. Only in-memory extraction fills it, and the
-		/// extraction stream is disposed afterwards.
+		/// SigningData is cleared on every entry. Only in-memory extraction fills it, and only the
+		/// in-memory extraction stream is disposed afterwards.
 		/// </summary>
 		protected internal void tsbZipExtractionFinishedEventCallback(object Sender, SBArcZip.TElZipArchiveDirectoryEntry Entry)
 		{
@@ -1010,9 +1010,12 @@ namespace Core
 			}
 			finally
 			{
-				object tempobj2 = tempobj;
-				ValueUtilities.DisposeAndNull(ref tempobj2);
-				tempobj = (System.IO.Stream)tempobj2;
+				if (ExtractToMemory)
+				{
+					object tempobj2 = tempobj;
+					ValueUtilities.DisposeAndNull(ref tempobj2);
+					tempobj = (System.IO.Stream)tempobj2;
+				}
 			}
 		}
 
@@ -1533,9 +1536,15 @@ namespace Core
 			ActiveNewSignature = NeoSig;
 			NeoSig.ResetChainState();
 			SBXMLAdESIntf.TElXAdESVerifier SelfVerifier = (SBXMLAdESIntf.TElXAdESVerifier)(object)XadesSig.XAdESProcessor;
-			Adapter.SetupXAdESVerifier(SelfVerifier);
+			if (SelfVerifier != null)
+			{
+				Adapter.SetupXAdESVerifier(SelfVerifier);
+			}
 			Adapter.CopyStoragesToNative();
-			NeoSig.SignatureLevelValue = XmlSignatureHelper.GetXAdESFormId(SelfVerifier.XAdESForm);
+			if (SelfVerifier != null)
+			{
+				NeoSig.SignatureLevelValue = XmlSignatureHelper.GetXAdESFormId(SelfVerifier.XAdESForm);
+			}
 			NeoSig.DigestAlgorithmName = CryptoHelpers.GetHashAlgorithmName(XadesSig.HashAlgorithm);
 			Adapter.RaiseIntercept(0, Label + ".BeforeValidateSignature.XMLVerifier", XadesSig.Verifier);
 			Adapter.RaiseIntercept(0, Label + ".BeforeValidateSignature.XAdESVerifier", SelfVerifier);
@@ -2246,8 +2255,8 @@ namespace Core
 					tempint__ = 4;
 				}
 				int VStatus = tempint__;
-				// Tsp.Info is dereferenced here even when the branch above found it null.
-				SigningCert = a.Owner.LookupSigningCertificate(Tsp.Info.GetSignerID());
+				// Tsp.Info is dereferenced here only when it is present.
+				SigningCert = Tsp.Info != null ? a.Owner.LookupSigningCertificate(Tsp.Info.GetSignerID()) : null;
 				SBX509.TSBCertificateValidity Validity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
 				int ReasonFlags = 0;
 				if (Cancel ? SigningCert != null : false)
