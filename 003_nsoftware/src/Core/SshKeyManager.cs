@@ -264,11 +264,12 @@ namespace Core
 			item = KeyMaterialStore;
 			ValueUtilities.DisposeAndNull(ref item);
 			KeyMaterialStore = (CryptoKey2)item;
-			// The certificate store is disposed here and not created again, so it is null after
-			// this call.
+			// The certificate store is disposed here and created again empty, so no certificate
+			// is current after this call.
 			item = CertificateStore;
 			ValueUtilities.DisposeAndNull(ref item);
 			CertificateStore = (CertificateEntry)item;
+			CertificateStore = new CertificateEntry();
 			Certificate = null;
 			KeyMaterialStore = new CryptoKey2();
 			KeyMaterial = KeyMaterialStore;
