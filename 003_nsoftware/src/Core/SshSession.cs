@@ -756,6 +756,7 @@ namespace Core
 			finally
 			{
 				session.ResetWorker();
+				inWorkingState = false;
 			}
 		}
 
@@ -1095,7 +1096,7 @@ namespace Core
 		/// </summary>
 		public void SetUseUtf8(bool value)
 		{
-			FClient.UseUTF8 = true;
+			FClient.UseUTF8 = value;
 		}
 
 		/// <summary>
