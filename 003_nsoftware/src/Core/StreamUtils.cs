@@ -52,7 +52,10 @@ namespace Core
             Stream stream;
             stream = new MemoryStream();
             // A null buffer gives an empty stream instead of failing on buffer.Length.
-            stream.Write(buffer, 0, buffer != null ? buffer.Length : 0);
+            if (buffer != null)
+            {
+                stream.Write(buffer, 0, buffer.Length);
+            }
             stream.Position = 0;
             return stream;
         }
@@ -83,9 +86,14 @@ namespace Core
             result = ValueUtilities.ResizeBytes(result, (int)stream.Length);
             if ((result != null ? result.Length : 0) > 0)
             {
-                // A single Read call is made and its return count is not checked, so a stream that
-                // returns fewer bytes than asked leaves the tail of the buffer unfilled.
-                stream.Read(result, 0, result != null ? result.Length : 0);
+                // Read is called repeatedly until the buffer is full or the stream returns no more
+                // data, since a single call may return fewer bytes than asked.
+                int total = 0;
+                int read;
+                while (total < result.Length && (read = stream.Read(result, total, result.Length - total)) > 0)
+                {
+                    total += read;
+                }
             }
 
             return result;
