@@ -54,6 +54,7 @@ public class TimestampVerifier : ProviderSettings{
 		this.OutputFilePathValue = "";
 		this.TempPathValue = "";
 		this.InputStreamSource = null;
+		this.DataStreamSource = null;
 		this.OutputStreamSink = null;
 		this.AccuracyValue = 0L;
 		this.SerialNumberValue = "";
