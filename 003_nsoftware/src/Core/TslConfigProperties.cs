@@ -343,7 +343,7 @@ namespace Core
                     result = JoinAdditionalServiceUris(ref query, HistoryInstance.ServiceInformationExtensions);
                 }
             }
-            else
+            else if (!IsElementPropertyName(query.PropertyName))
             {
                 // This raises an error instead of returning, so callers must only pass names they
                 // know. The error is skipped whenever a history instance is supplied.
@@ -358,6 +358,19 @@ namespace Core
         /// </summary>
         public TslConfigProperties()
         {
+        }
+
+        private static bool IsElementPropertyName(string name)
+        {
+            string[] names = { "TSLSchemeName", "TSLSchemeOperatorName", "TSLSchemeOperatorAddress", "TSLSchemeInformationURI", "TSLSchemeTypeCommunityRules", "TSLDistributionPoints", "TSLSchemeExtensions", "TSLTSPXML", "TSLTSPName", "TSLTSPTradeName", "TSLTSPInformationURI", "TSLTSPAddress", "TSLTSPInformationExtensions", "TSLTSPServiceXML", "TSLTSPServiceName", "TSLTSPSchemeServiceDefinitionURI", "TSLTSPServiceDefinitionURI", "TSLTSPServiceSupplyPoints", "TSLTSPServiceInformationExtensions" };
+            foreach (string known in names)
+            {
+                if (SBStrUtils.__Global.StringEquals(name, known, true))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
