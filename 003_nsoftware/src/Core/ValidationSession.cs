@@ -673,6 +673,8 @@ namespace Core
 							}
 						}
 					}
+					else
+						signerCert = EmbeddedCertificates.GetItem2(details.CertificateIndex).NativeCertificate;
 				}
 			}
 			
