@@ -151,7 +151,7 @@ namespace Core
         public static int[] ResizeInts(int[] a, int b) { Array.Resize(ref a, b); int[] c = a; return c; }
         public static string[] ResizeStrings(string[] a, int b) { Array.Resize(ref a, b); string[] c = a; return c; }
         public static byte[][] ResizeByteArrays(byte[][] a, int b) { Array.Resize(ref a, b); byte[][] c = a; return c; }
-        public static Stream OpenFileRead(string a) { Stream b; b = new FileStream(a, FileMode.Open); return b; }
+        public static Stream OpenFileRead(string a) { Stream b; b = new FileStream(a, FileMode.Open, FileAccess.Read); return b; }
         public static Stream CreateFileWrite(string a) { Stream b; b = new FileStream(a, FileMode.Create); return b; }
         public static bool FileExists(string a)
         { bool b = false; b = File.Exists(a); return b;}
