@@ -634,7 +634,7 @@ namespace Core {
                     } else {
                         length = 0;
                     }
-                    bytesRead = length;
+                    bytesRead = Math.Min(length, maxSize);
                     SBBufferUtils.__Global.SBMove(data, 0, buffer, 0, bytesRead);
                     errorCode = StreamUtils.ToNativeErrorCode(ValueUtilities.UnpackInt(packedError));
                 } finally {
