@@ -173,13 +173,11 @@ namespace Core
 		
 		#region Class-Specific Property Parameters
 		/// <summary>
-		/// Always returns null, even for keys the base class knows. The base result is computed but
-		/// discarded.
+		/// Returns the value the base class holds for the key.
 		/// </summary>
 		protected internal override string GetConfig(string Index)
 		{
-			base.GetConfig(Index);
-			string result = default;
+			string result = base.GetConfig(Index);
 			return result;
 		}
 		protected internal override void SetConfig(string Index, string value)
