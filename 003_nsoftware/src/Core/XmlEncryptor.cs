@@ -665,9 +665,9 @@ namespace Core {
 			object disposable = FXMLDocument;
 			ValueUtilities.DisposeAndNull(ref disposable);
 			this.FXMLDocument = (SBXMLCore.TElXMLDOMDocument)disposable;
-			// An input source is required unless the type code is 1 and no target is set; only
+			// An input source is required unless the type code is 2 and no target is set; only
 			// that combination skips both checks.
-			if(this.encryptedDataTypeCode != 1 || !ValueUtilities.IsNullOrEmptyString(this.targetElement)) {
+			if(this.encryptedDataTypeCode != 2 || !ValueUtilities.IsNullOrEmptyString(this.targetElement)) {
 				// An empty or null InputData counts as no input.
 				if(ValueUtilities.IsNullOrEmptyString(this.inputFileName) && this.inputStream == null && (this.inputData == null ? 0 : this.inputData.Length) == 0) {
 					ValueUtilities.ThrowWithCode(1048578, "Neither input filename nor an input stream have been provided");
@@ -793,6 +793,7 @@ namespace Core {
 			this.outputData = ValueUtilities.EmptyBytes();
 			kekSymmetricData = null;
 			kekX509Data = null;
+			short savedDataTypeCode = this.encryptedDataTypeCode;
 			this.FXMLDocument = new SBXMLCore.TElXMLDOMDocument();
 			keyData = new SBXMLSec.TElXMLKeyInfoSymmetricData(true);
 			encryptor = new SBXMLEnc.TElXMLEncryptor(null);
@@ -853,7 +854,7 @@ namespace Core {
 						}
 						this.formatter.SetParent(node, null);
 						// Forces type code 2 on both this component and the encryptor. The field
-						// keeps that value after the call returns.
+						// is restored to its previous value when the call returns.
 						this.encryptedDataTypeCode = 2;
 						encryptor.EncryptedDataType = 2;
 						encryptor.Encrypt(SBUtils.__Global.EmptyArray());
@@ -979,6 +980,7 @@ namespace Core {
 				SaveDocument();
 			}
 			finally {
+				this.encryptedDataTypeCode = savedDataTypeCode;
 				disposable = keyData;
 				ValueUtilities.DisposeAndNull(ref disposable);
 				keyData = (SBXMLSec.TElXMLKeyInfoSymmetricData)disposable;
