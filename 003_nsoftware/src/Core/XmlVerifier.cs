@@ -199,11 +199,16 @@ public class XmlVerifier : XmlSignatureProcessor {
 			bool success = false;
 			self.BeginOperation();
 			try {
-				// The label is mapped to a sequence name and looked up among NewSignatures. A
-				// negative result raises the invalid-label error.
-				sigIndex = NewSignatures.IndexOf(TspHelpers.ToSequenceName(sigLabel));
-				if (sigIndex < 0) {
-					TspHelpers.RaiseInvalidEntityLabel();
+				// An empty label selects all signatures (-1). Any other label is mapped to a
+				// sequence name and looked up among NewSignatures; no match raises the
+				// invalid-label error.
+				if (ValueUtilities.IsNullOrEmptyString(sigLabel)) {
+					sigIndex = -1;
+				} else {
+					sigIndex = NewSignatures.IndexOf(TspHelpers.ToSequenceName(sigLabel));
+					if (sigIndex < 0) {
+						TspHelpers.RaiseInvalidEntityLabel();
+					}
 				}
 				// An index with no matching verifier aborts with a load failure before anything is
 				// removed.
