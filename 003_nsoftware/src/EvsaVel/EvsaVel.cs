@@ -205,7 +205,7 @@ namespace EvsaVel
 					return result;
 				if (clientCertChain.Count > 0)
 				{
-					cert = serverCertChain[0];
+					cert = clientCertChain[0];
 					tmpCert = new SBX509.TElX509Certificate(null);
 					try
 					{
@@ -620,6 +620,12 @@ namespace EvsaVel
 				SBASN1Tree.TElASN1ConstrainedTag authTokenData = SBASN1Tree.TElASN1CustomTag.op_Implicit(tag.GetField(tag.AddField(true)));
 				authTokenData.TagId = 0x30;
 				SaveToTag(authTokenData);
+				int length = 0;
+				byte[] buf = null;
+				tag.SaveToBuffer(ref buf, 0, ref length);
+				SBUtils.__Global.SetLength(ref buf, length);
+				tag.SaveToBuffer(ref buf, 0, ref length);
+				Stream.Write(buf, 0, length);
 			}
 			finally
 			{
