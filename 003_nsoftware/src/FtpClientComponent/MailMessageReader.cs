@@ -40,14 +40,13 @@ public class MailMessageReader : MailSessionBase {
 	protected string Label;
 
 	/// <summary>
-	/// Clears results from the previous parse. ValidationTime is reset as well, so a value set
-	/// through SetValidationTime applies to one parse only.
+	/// Clears results from the previous parse. ValidationTime is reset when the parse ends, so a
+	/// value set through SetValidationTime applies to one parse only.
 	/// </summary>
 	protected void ResetState()
 	{	Model.M();
 		Verification.M();
 		ChainCertificates.Clear();
-		ValidationTime = ComHelper.M();
 		object signCert = SignCert;
 		ComHelper.J(ref signCert);
 		SignCert = (CertificateHolder)signCert;
@@ -169,7 +168,8 @@ public class MailMessageReader : MailSessionBase {
 				ProcessPart(message.MainPart);
 		}
 		finally
-		{	object temp = message;
+		{	ValidationTime = ComHelper.M();
+			object temp = message;
 			ComHelper.J(ref temp);
 			message = (SBMIME.TElMessage)temp;
 		}
