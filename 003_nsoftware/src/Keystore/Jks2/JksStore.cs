@@ -128,8 +128,8 @@ namespace Keystore.Jks2
 						result = i;
 						return result;
 					}
-					Res = 0;
-					i = LoadCertFromBuffer(HeaderBuf, offset, ref Res, ref Cert);
+					Cert.LoadFromBuffer(TypeName, 0, Res);
+					i = 0;
 					result = i;
 					return result;
 				}
