@@ -80,6 +80,7 @@ namespace MivaZo.SecureBlackbox.OfficeSignature
 			}
 
 			FInput = "";
+			FByteInput = null;
 			FInputStream = null;
 			FDocStream = null;
 			FTempPath = "";
