@@ -612,8 +612,8 @@ namespace Pdf
 						if (Sig.WidgetProps.BackgroundPosition == TSBPDFWidgetBackgroundPosition.pbpCenter)
 						{
 							// Centering uses half of the space the stretched image leaves free.
-							// Unlike the auto-stretch branch, the division by Background size
-							// below has no zero guard.
+							// As in the auto-stretch branch, a zero-sized image falls back
+							// to 1 below.
 							PSX = ((1 * SigPDX - Sig.WidgetProps.StretchX) / 2);
 							SSX = ((1 * SigPDY - Sig.WidgetProps.StretchY) / 2);
 						}
@@ -622,8 +622,16 @@ namespace Pdf
 							PSX = Sig.WidgetProps.BackgroundOffsetX;
 							SSX = Sig.WidgetProps.BackgroundOffsetY;
 						}
-						PXFactor = (Sig.WidgetProps.StretchX / Sig.WidgetProps.Background.Width);
-						PYFactor = (Sig.WidgetProps.StretchY / Sig.WidgetProps.Background.Height);
+						if (Sig.WidgetProps.Background.Width > 0 && Sig.WidgetProps.Background.Height > 0)
+						{
+							PXFactor = (Sig.WidgetProps.StretchX / Sig.WidgetProps.Background.Width);
+							PYFactor = (Sig.WidgetProps.StretchY / Sig.WidgetProps.Background.Height);
+						}
+						else
+						{
+							PXFactor = 1;
+							PYFactor = 1;
+						}
 					}
 				}
 				else
