@@ -442,12 +442,15 @@ namespace Pdf
                     // Walks up the Parent chain to find an inherited MediaBox. CropBox and Rotate
                     // are re-read at every level, so they come from the node where the walk stops,
                     // not necessarily from the page itself. The walk stops at the first MediaBox,
-                    // at a node whose Type is neither Page nor Pages, or at anything that is not a
-                    // dictionary or a resolvable reference.
+                    // at a node whose Type is neither Page nor Pages, at a node already visited,
+                    // or at anything that is not a dictionary or a resolvable reference.
+                    System.Collections.Generic.HashSet<TElPDFObject> walkedNodes = new System.Collections.Generic.HashSet<TElPDFObject>();
                     while (curr != null)
                     {
                         if (curr is TElPDFDictionary)
                         {
+                            if (!walkedNodes.Add(curr))
+                                break;
                             pgtype = GetNameObjectFromDictionary(curr as TElPDFDictionary, "Type", "", false);
                             media = GetArrayObjectFromDictionary(curr as TElPDFDictionary, "MediaBox", false);
                             crop = GetArrayObjectFromDictionary(curr as TElPDFDictionary, "CropBox", false);
