@@ -200,6 +200,7 @@ namespace Pdf {
                   }
                   else {
                     sigName=existingName;
+                    sig.FSignatureName=sigName;
                   }
                 }
                 else {
