@@ -53,6 +53,7 @@ namespace Pdf
                     o = SBPDFCore.__Global.UnwrapPDFObject(o);
                     if (o is SBPDFCore.TElPDFArray)
                     {
+                        int n = 0;
                         i = 0;
                         while (i < ((SBPDFCore.TElPDFArray)o).Count)
                         {
@@ -67,7 +68,8 @@ namespace Pdf
                                 // into it, so the result is parent-first, depth-first. Example:
                                 // root R with Kids [A, B], where A has Kids [C]. At j=0 the list
                                 // becomes [R, A, B]; at j=1 it becomes [R, A, C, B].
-                                result.Insert(j + i + 1, o1);
+                                result.Insert(j + n + 1, o1);
+                                n++;
                             }
 
                             i++;
