@@ -866,7 +866,7 @@ namespace Pdf
 				{
 					buf = Str;
 					pos = 0;
-					while (pos <= (buf != null ? buf.Length : 0) - 1 && context.EncodingCount < (context.EncodingDiff != null ? context.EncodingDiff.Length : 0))
+					while (pos <= (buf != null ? buf.Length : 0) - 1)
 					{
 						code = SBStrUtils.__Global.UTF16ToUCS(buf, ref pos);
 						if (code < 128)
