@@ -59,7 +59,7 @@ namespace Pdf
 			// A mask image or color-key ranges are allowed only on JPEG, JPEG 2000 or custom
 			// images. A mask image must itself be a mask or an inverted mask. A mask image with
 			// empty data does not trigger this check.
-			if ((maskImageHasData || ((FMaskColorComponents != null) && (FMaskColorComponents.Count > 0))) && (((FImageType != TSBPDFImageType.pitJPEG2000) && (FImageType != TSBPDFImageType.pitJPEG) && (FImageType != TSBPDFImageType.pitCustom)) || ((FMaskImage != null) && (FMaskImage.FImageType != TSBPDFImageType.pitMask) && (FMaskImage.FImageType != TSBPDFImageType.pitMaskInverted))))
+			if ((maskImageHasData || ((FMaskColorComponents != null) && (FMaskColorComponents.Count > 0))) && (((FImageType != TSBPDFImageType.pitJPEG2000) && (FImageType != TSBPDFImageType.pitJPEG) && (FImageType != TSBPDFImageType.pitCustom)) || (maskImageHasData && (FMaskImage.FImageType != TSBPDFImageType.pitMask) && (FMaskImage.FImageType != TSBPDFImageType.pitMaskInverted))))
 			{
 				throw new SBPDFCore.EElPDFError(720982, "Unsupported mask image type");
 			}
