@@ -124,7 +124,7 @@ namespace Pdf
 				a = SBPDFCore.__Global.GetStringObjectFromDictionary(A, "NM", false);
 				b = SBPDFCore.__Global.GetStringObjectFromDictionary(B, "NM", false);
 				if ((a == null) || (a.Length == 0))
-					retval = 1;
+					retval = ((b == null) || (b.Length == 0)) ? 0 : 1;
 				else if ((b == null) || (b.Length == 0))
 					retval = -1;
 				else
