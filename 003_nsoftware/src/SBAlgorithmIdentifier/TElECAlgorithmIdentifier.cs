@@ -84,6 +84,21 @@ namespace SBAlgorithmIdentifier
 	}
 	
 	/// <summary>
+	/// Prepends a zero byte when the top bit is set, so the INTEGER stays non-negative.
+	/// </summary>
+	private static byte[] ToUnsignedInteger(byte[] Value)
+	{
+		if ((Length(Value) > 0) && ((Value[0] & 0x80) != 0))
+		{
+			byte[] result = new byte[Value.Length + 1];
+			Array.Copy(Value, 0, result, 1, Value.Length);
+			return result;
+		}
+		
+		return Value;
+	}
+	
+	/// <summary>
 	/// Reads an AlgorithmIdentifier: field 0 is the algorithm OID and field 1 the parameters. Tag
 	/// bytes are ASN.1 universal tags: 6 OID, 48 SEQUENCE, 2 INTEGER, 4 OCTET STRING, 3 BIT STRING,
 	/// 5 NULL. An OID selects a named curve, a SEQUENCE a specified curve and NULL the implicit
@@ -352,7 +367,7 @@ namespace SBAlgorithmIdentifier
 					((TElASN1SimpleTag) fieldContainer.GetField(0)).Content = SB_OID_FLD_TYPE_FP;
 					fieldContainer.AddField(false);
 					((TElASN1CustomTag) fieldContainer.GetField(1)).TagId = 2;
-					((TElASN1SimpleTag) fieldContainer.GetField(1)).Content = FP;
+					((TElASN1SimpleTag) fieldContainer.GetField(1)).Content = ToUnsignedInteger(FP);
 				}
 				else if (FieldType == FieldTypeF2m)
 				{
@@ -422,7 +437,7 @@ namespace SBAlgorithmIdentifier
 				
 				temp.AddField(false);
 				((TElASN1CustomTag) temp.GetField(4)).TagId = 2;
-				((TElASN1SimpleTag) temp.GetField(4)).Content = FN;
+				((TElASN1SimpleTag) temp.GetField(4)).Content = ToUnsignedInteger(FN);
 				// H
 				if (H > 0)
 				{
