@@ -146,11 +146,11 @@ namespace SBArcTar
 				string HeaderStr = ExtHeader;
 				int HeaderStrLen;
 				if (ExtHeader != null)
-					HeaderStrLen = HeaderStr.Length;
+					HeaderStrLen = SBStrUtils.__Global.StrToUTF8(HeaderStr).Length;
 				else
 					HeaderStrLen = 0;
 				ExtHeaderLen = HeaderStrLen;
-				// The pax length prefix counts its own digits. A body under 98 characters gives a
+				// The pax length prefix counts its own digits. A body under 98 UTF-8 bytes gives a
 				// total of at most 99, so two digits are added; otherwise three. For example, the
 				// 14-character body " path=a/b.txt\n" becomes "16 path=a/b.txt\n", which is 16
 				// characters.
@@ -162,7 +162,7 @@ namespace SBArcTar
 				string RecordStr = PaxRecord;
 				int RecordLen;
 				if (PaxRecord != null)
-					RecordLen = RecordStr.Length;
+					RecordLen = SBStrUtils.__Global.StrToUTF8(RecordStr).Length;
 				else
 					RecordLen = 0;
 				WriteSize = RecordLen;
@@ -887,8 +887,7 @@ namespace SBArcTar
 	{
 		var result = default(bool);
 		TElTarArchiveDirectoryEntry ch = this;
-		ch.RemoveEntry(APath, true);
-		result = true;
+		result = ch.RemoveEntry(APath, true);
 		return result;
 	}
 
