@@ -278,8 +278,8 @@ namespace SBArcZip
                     Data[11] = (byte)(ProcessingEntry.CRC32 >> 24);
                 else
                 {
-                    Data[10] = (byte)(ProcessingEntry.CRC32 >> 24);
-                    Data[11] = (byte)((ProcessingEntry.CRC32 >> 16) & 0xff);
+                    Data[10] = (byte)((ProcessingEntry.CRC32 >> 16) & 0xff);
+                    Data[11] = (byte)(ProcessingEntry.CRC32 >> 24);
                 }
                 // The header passes through FCtx before any data. The cipher state advances with
                 // each byte, so changing this order would make the data decrypt wrongly.
