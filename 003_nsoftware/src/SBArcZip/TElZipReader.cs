@@ -673,6 +673,10 @@ namespace SBArcZip
 
             // Reading data from archive
             lBufferSize = FWorkStream.Read(FBuffer, 0, lBufferSize);
+            if (lBufferSize <= 0)
+            {
+                throw new EElZipFatalError(124934, "Unexpected end of archive");
+            }
 
             try
             {
@@ -1110,9 +1114,9 @@ namespace SBArcZip
             _Entry = Directory.EntryWithPath(_S);
             
             // A new entry is added when no entry has this path or the existing one already has a
-            // header, so duplicate names become separate entries. In FlatFoldersMode,
+            // central header, so duplicate names become separate entries. In FlatFoldersMode,
             // AddUnparsedEntry is used instead of AddNewEntry.
-            if (_Entry == null || _Entry.CentralHeaderLoaded || _Entry.LocalHeaderLoaded)
+            if (_Entry == null || _Entry.CentralHeaderLoaded)
             {
                 if (FFlatFoldersMode)
                 {
@@ -1255,7 +1259,7 @@ namespace SBArcZip
         // load file data
         protected internal void ZipFileData(object Sender, TElZipLocalFileHeader Header)
         {
-            FWorkStream.Seek((long)Header.CompressedSize, SeekOrigin.Begin);
+            FWorkStream.Seek((long)Header.CompressedSize, SeekOrigin.Current);
         }
 
         // called when all file headers loaded
@@ -2312,9 +2316,12 @@ namespace SBArcZip
 
                 Result = false;
             }
+            finally
+            {
+                FDiscardOutput = OldOuputDiscardOutput;
+                FCheckingArchive = false;
+            }
 
-            FDiscardOutput = OldOuputDiscardOutput;
-            FCheckingArchive = false;
             return Result;
         }
 
