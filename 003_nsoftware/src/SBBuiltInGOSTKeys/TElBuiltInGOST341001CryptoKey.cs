@@ -541,7 +541,7 @@ namespace SBBuiltInGOSTKeys {
         }
 
         /// <summary>
-        /// Compares the private value, both coordinates and all three param sets. An absent half
+        /// Compares the private value unless publicOnly is set, both coordinates and all three param sets. An absent half
         /// matches only an absent or empty half on the other key.
         /// </summary>
         public override bool Equals(SBCryptoProv.TElCustomCryptoKey key, bool publicOnly,
@@ -551,8 +551,11 @@ namespace SBBuiltInGOSTKeys {
                 if (Algorithm != key.Algorithm)
                     return false;
 
-                prop = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
-                bool result = SameContent(FD, prop);
+                bool result = true;
+                if (!publicOnly) {
+                    prop = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
+                    result = SameContent(FD, prop);
+                }
                 prop = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_QX, null);
                 result = result && SameContent(FQx, prop);
                 prop = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_QY, null);
