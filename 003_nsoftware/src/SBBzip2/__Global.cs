@@ -131,6 +131,8 @@ namespace SBBzip2
             int sz, rc;
 
             byte[] buf = null;
+            if (InSize == 0)
+                return;
             // allocate input buffer   
             inStr = new SBBzip2Utils.TSBByteArray((int)(InSize));
             // allocate output buffer   
