@@ -54,7 +54,7 @@ public class TElIdentificationAttribute : TElControlAttribute {
 		else {
 			Size = /* (Integer) */ (Temp != null ? Temp.Length : 0);
 			result = true;
-			SBBufferUtils.__Global.SBMove(/* (TBytes) */ Temp, 0, Buffer, 0, Size);
+			SBBufferUtils.__Global.SBMove(/* (TBytes) */ Temp, 0, Buffer, StartIndex, Size);
 		}
 		SBUtils.__Global.ReleaseArray(ref Temp);
 		return result;
@@ -148,7 +148,7 @@ public class TElIdentityProofAttribute : TElControlAttribute {
 			else {
 				Size = /* (Integer) */ (Temp != null ? Temp.Length : 0);
 				result = true;
-				SBBufferUtils.__Global.SBMove(/* (TBytes) */ Temp, 0, Buffer, 0, Size);
+				SBBufferUtils.__Global.SBMove(/* (TBytes) */ Temp, 0, Buffer, StartIndex, Size);
 			}
 		}
 		finally { SBUtils.__Global.ReleaseArray(ref Temp); }
@@ -243,7 +243,7 @@ public class TElDataReturnAttribute : TElControlAttribute {
 			else {
 				Size = /* (Integer) */ (Temp != null ? Temp.Length : 0);
 				result = true;
-				SBBufferUtils.__Global.SBMove(/* (TBytes) */ Temp, 0, Buffer, 0, Size);
+				SBBufferUtils.__Global.SBMove(/* (TBytes) */ Temp, 0, Buffer, StartIndex, Size);
 			}
 		}
 		finally { SBUtils.__Global.ReleaseArray(ref Temp); }
@@ -445,7 +445,7 @@ public class TElSenderNonceAttribute : TElControlAttribute {
 			else {
 				Size = /* (Integer) */ (Temp != null ? Temp.Length : 0);
 				result = true;
-				SBBufferUtils.__Global.SBMove(/* (TBytes) */ Temp, 0, Buffer, 0, Size);
+				SBBufferUtils.__Global.SBMove(/* (TBytes) */ Temp, 0, Buffer, StartIndex, Size);
 			}
 		}
 		finally { SBUtils.__Global.ReleaseArray(ref Temp); }
@@ -540,7 +540,7 @@ public class TElRecipientNonceAttribute : TElControlAttribute {
 			else {
 				Size = /* (Integer) */ (Temp != null ? Temp.Length : 0);
 				result = true;
-				SBBufferUtils.__Global.SBMove(/* (TBytes) */ Temp, 0, Buffer, 0, Size);
+				SBBufferUtils.__Global.SBMove(/* (TBytes) */ Temp, 0, Buffer, StartIndex, Size);
 			}
 		}
 		finally { SBUtils.__Global.ReleaseArray(ref Temp); }
