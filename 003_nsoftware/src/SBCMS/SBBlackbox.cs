@@ -113,7 +113,7 @@ public class TElSignedCMSMessage : SBCMS.TElCMSMessage
 		// kept as they were.
 		if (FNew || FMessage.SignedData.IsMultipart || FSerializeContentOnUpdate)
 		{
-			FMessage.SignedData.PreserveCachedContent = true;
+			FMessage.SignedData.PreserveCachedContent = !(FNew || FSerializeContentOnUpdate);
 			FMessage.SignedData.ClearContentParts();
 			// Detached messages get no content parts, so only the signatures are written.
 			if (!Detached)
