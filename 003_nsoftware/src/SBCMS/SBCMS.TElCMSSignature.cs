@@ -102,6 +102,7 @@ namespace SBCMS
 			FSignerAttributes.Clear();
 			FSignaturePolicyStore.Clear();
 			ClearTimestamps();
+			ClearContentTimestamps();
 			ClearValidationTimestamps();
 			ClearCountersignatures();
 			FValCertificates.Clear();
@@ -617,6 +618,8 @@ namespace SBCMS
 				{
 					if (Owner is TElCMSSignature)
 						Owner = (Owner as TElCMSSignature).FSubject;
+					else
+						Owner = null;
 					if (Owner == null)
 					{
 						break;
