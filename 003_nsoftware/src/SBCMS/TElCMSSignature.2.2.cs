@@ -387,7 +387,10 @@ public partial class TElCMSSignature
 				// the check time. A later revocation leaves both Revoked and the result false, so
 				// the caller goes on to look for other evidence.
 				Revoked = item.RevocationDate <= TimeToCheck;
-				TimeToCheck = Crl.ThisUpdate;
+				if (Revoked)
+				{
+					TimeToCheck = Crl.ThisUpdate;
+				}
 				object tmp = item;
 				SBUtils.__Global.FreeAndNil(ref tmp);
 			}
