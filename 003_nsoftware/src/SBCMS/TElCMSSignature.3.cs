@@ -579,7 +579,7 @@ namespace SBCMS {
     )
     {
         Cert = null;
-        int idx = FInternalCertStorage.FindFirst(Lookup);
+        int idx = FInternalCertStorage != null ? FInternalCertStorage.FindFirst(Lookup) : -1;
         if (idx >= 0)
         {
             Cert = FInternalCertStorage[idx];
