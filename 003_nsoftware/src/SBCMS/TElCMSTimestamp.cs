@@ -466,6 +466,10 @@ namespace SBCMS
 							{
 								dg = (dg as TElCMSSignature).FSubject;
 							}
+							else
+							{
+								dg = null;
+							}
 							if(dg == null)
 							{
 								break;
