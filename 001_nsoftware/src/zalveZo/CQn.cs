@@ -192,7 +192,7 @@ namespace zalveZo {
         // Once transparent is set, the rest of this read is passed on unparsed, including any 255
         // bytes, and parsing state is left as it was.
         if (this.transparent) {
-          this.buffer.c(data, i, data.Length - i);
+          this.buffer.c(data, i, data.Length);
           this.FlushData();
           break;
         }
