@@ -967,6 +967,7 @@ internal abstract class CJW : uX {
 		}
 		catch (CpJ) {
 			pW.J(zalveZo.JJ.biy);
+			return;
 		}
 		pW.J(codec.Q());
 	}
