@@ -121,13 +121,13 @@ namespace zalveZo
                 currentAction = mode;
             }
 
-            JC(port);
-
-            GY(host);
             KQS request = new KQS();
             
             try
             {
+                JC(port);
+
+                GY(host);
                 Cv();
                 if (this.x == PROTOCOL_UDP)
                 {
