@@ -594,7 +594,14 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
                 Device? deviceRecord = CurrentDevice.DeviceRecord;
                 deviceRecord.ThrowIfNull(AppResources.UnableToFindDeive);
 
-                StartActivationProcessAndroid(deviceRecord);
+                if (Microsoft.Maui.Devices.DeviceInfo.Platform == Microsoft.Maui.Devices.DevicePlatform.iOS)
+                {
+                    StartActivationProcessiOS(deviceRecord);
+                }
+                else
+                {
+                    StartActivationProcessAndroid(deviceRecord);
+                }
             }
             catch (Exception e)
             {
