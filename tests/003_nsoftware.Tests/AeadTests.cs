@@ -44,6 +44,23 @@ namespace Tests003
         }
 
         [Fact]
+        public void EngineGcmFromAlgorithmNameEncryptsIncrementally()
+        {
+            // The mode comes only from the name; the NIST test case 4 plaintext goes through EncryptUpdate in two parts.
+            byte[] p = Hex("d9313225f88406e5a55909c5aff5269a86a7a9531534f7da2e4c303d8a318a721c3c0c95956809532fcf0e2449a6b525b16aedf5aa0de657ba637b39");
+            var engine = SymmetricCryptoComponentTests.Engine(Hex("feffe9928665731c6d6a8f9467308308"), new byte[0]);
+            engine.SetAlgorithmName("AES128-GCM");
+            engine.SetSymmetricMode(0); // the default
+            engine.SetNonce(Hex("cafebabefacedbaddecaf888"));
+            engine.SetAssociatedData(Hex("feedfacedeadbeeffeedfacedeadbeefabaddad2"));
+            engine.EncryptInit();
+            var c = new System.IO.MemoryStream();
+            foreach (byte[] part in new[] { engine.EncryptUpdate(p.AsSpan(0, 25).ToArray()), engine.EncryptUpdate(p.AsSpan(25).ToArray()), engine.EncryptFinal() })
+                c.Write(part, 0, part.Length);
+            Assert.Equal(Hex("42831ec2217774244b7221b784d0d49ce3aa212f2c02a4e035c17e2329aca12e21d514b25466931c7d8f6a5aac84aa051ba30b396a0aac973d58e091" + "5bc94fbc3221a5db94fae95ae7121a47"), c.ToArray());
+        }
+
+        [Fact]
         public void EngineAesGcmRefusesTamperedTag()
         {
             var engine = Gcm("AES128", SymmetricCryptoComponentTests.Rnd(16), SymmetricCryptoComponentTests.Rnd(12), new byte[] { 1, 2, 3 });
