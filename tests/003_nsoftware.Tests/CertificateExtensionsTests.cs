@@ -63,6 +63,25 @@ namespace Tests003
         }
 
         [Fact]
+        public void CertificateLoadedFromBytesListsAltNamesOnSeparateLines()
+        {
+            var gen = new RsaKeyPairGenerator();
+            gen.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new SecureRandom(), 1024));
+            var key = gen.GenerateKeyPair();
+            var g = new X509V3CertificateGenerator();
+            g.SetSerialNumber(BigInteger.Two);
+            g.SetIssuerDN(new X509Name("CN=Alt names"));
+            g.SetSubjectDN(new X509Name("CN=Alt names"));
+            g.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            g.SetNotAfter(DateTime.UtcNow.AddDays(1));
+            g.SetPublicKey(key.Public);
+            g.AddExtension(X509Extensions.SubjectAlternativeName, false, new GeneralNames(new[] { new GeneralName(GeneralName.DnsName, "a.test"), new GeneralName(GeneralName.DnsName, "b.test") }));
+            byte[] der = g.Generate(new Asn1SignatureFactory("SHA256WithRSA", key.Private)).GetEncoded();
+            var entry = new Core.CertificateEntry(der, 0, der.Length);
+            Assert.Equal("a.test\r\nb.test", entry.GetSubjectAltNames());
+        }
+
+        [Fact]
         public void MalformedExtensionsRaise()
         {
             byte[] der = ExtensionsDer();
