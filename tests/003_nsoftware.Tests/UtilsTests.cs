@@ -63,6 +63,22 @@ namespace Tests003
         }
 
         [Fact]
+        public void EngineReadsBackPartsOfEqualLength()
+        {
+            var u = NewEngine();
+            u.AddPartFromBytes(Encoding.ASCII.GetBytes("hello"));
+            u.GetParts()[0].FieldName = "first";
+            u.AddPartFromBytes(Encoding.ASCII.GetBytes("world"));
+            u.GetParts()[1].FieldName = "second";
+            byte[] body = u.SaveMultipartToBytes(0);
+
+            var r = NewEngine();
+            r.LoadMultipartFromBytes("multipart/form-data; boundary=\"" + u.Boundary + "\"", body);
+            Assert.Equal("hello", Encoding.ASCII.GetString(r.GetPartBytes(0)));
+            Assert.Equal("world", Encoding.ASCII.GetString(r.GetPartBytes(1)));
+        }
+
+        [Fact]
         public void EngineRefusesBadInputAndComponentRefusesWithoutKey()
         {
             var u = NewEngine();
