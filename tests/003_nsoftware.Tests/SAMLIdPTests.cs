@@ -93,4 +93,16 @@ public class SAMLIdPTests
         Assert.Equal("CredentialsRejected", idp.GetSessionProperty(cookie.Substring(11), "Stage"));
         Assert.Throws<System.ComponentModel.LicenseException>(() => new SAMLIdPServer().Start());
     }
+
+    [Fact]
+    public void ContactPersonSettingSetsTheContactFieldsInTheMetadata()
+    {
+        var idp = MakeIdP();
+        idp.SetContactDetail("ContactPerson", "type=technical;company=Example;email=admin@example.com;ns.role=lead");
+        string xml = idp.GetMetadataText(true, 0);
+        Assert.Matches("contactType=\"technical\"", xml);
+        Assert.Matches("<[^>]*Company>Example</", xml);
+        Assert.Matches("<[^>]*EmailAddress>admin@example.com</", xml);
+        Assert.Matches("role[^>]*>lead</", xml);
+    }
 }
