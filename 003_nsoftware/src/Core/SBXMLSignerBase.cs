@@ -848,7 +848,10 @@ namespace Core
 						lookup.Options = 3;
 						self.CopyKnownCertificates();
 						certIndex = FNativeKnownCertificates.FindFirst(lookup);
-						certEntry = KnownCertificateList[certIndex];
+						if (certIndex >= 0)
+						{
+							certEntry = KnownCertificateList[certIndex];
+						}
 					}
 				}
 				finally
