@@ -125,4 +125,31 @@ public class SMTPClientTests
         }
         finally { listener.Stop(); }
     }
+
+    [Fact]
+    public void ConnectWorksAgainAfterAFailedConnect()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            // The first peer turns the session down in its greeting and hangs up.
+            var refusing = Task.Run(() =>
+            {
+                using (var c = listener.AcceptTcpClient())
+                    new StreamWriter(c.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true }.WriteLine("554 5.3.2 no service");
+            });
+            var engine = Engine();
+            Assert.ThrowsAny<Exception>(() => engine.Connect("127.0.0.1", port));
+            refusing.Wait();
+
+            var peer = Peer(listener, "250 2.1.5 ok");
+            engine.Connect("127.0.0.1", port);
+            engine.SendBytes(BuildMessage());
+            engine.Close();
+            Assert.Contains("RCPT TO:<bob@example.org>", peer.Result.Commands);
+        }
+        finally { listener.Stop(); }
+    }
 }
