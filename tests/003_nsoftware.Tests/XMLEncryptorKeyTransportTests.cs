@@ -61,5 +61,23 @@ namespace Tests003
 			var (otherKey, other) = Pkcs7MessageTests.MakeCert(0x62);
 			Assert.Equal(34128, Decrypt(encrypted, Entry(other, otherKey), out dec));
 		}
+
+		[Fact]
+		public void KeyOnlyEncryptionRunsTwiceOnOneEncryptor()
+		{
+			var (_, cert) = Pkcs7MessageTests.MakeCert(0x63);
+			Core.XmlEncryptor e = new Core.XmlEncryptor(null, null);
+			e.SetEncryptionCertificate(Entry(cert, null));
+			e.SetConfig("EncryptedKeyOnly", "true");
+			e.SetConfig("EncryptedKeyXMLElement", "#k1");
+			for (int i = 0; i < 2; i++)
+			{
+				e.SetInputData(Encoding.UTF8.GetBytes("<order xmlns=\"urn:shop\"><keys Id=\"k1\"></keys><item>book</item></order>"));
+				e.Encrypt();
+				string encrypted = new StreamReader(new MemoryStream(e.GetOutputData())).ReadToEnd();
+				Assert.Contains("EncryptedKey", encrypted);
+				Assert.Contains("<item>book</item>", encrypted);
+			}
+		}
 	}
 }
