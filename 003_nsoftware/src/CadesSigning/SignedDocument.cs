@@ -1608,7 +1608,7 @@ namespace CadesSigning
 			{
 				signatureValidity = 4;
 			}
-			SBX509.TElX509Certificate tElX509Certificate = state.Document.LookupSigningCertificate(Tsp.Info.GetSignerID());
+			SBX509.TElX509Certificate tElX509Certificate = Tsp.Info != null ? state.Document.LookupSigningCertificate(Tsp.Info.GetSignerID()) : null;
 			// The chain defaults to 3 when it is not checked. Reason 32 is set only when no signer
 			// certificate was found.
 			int chainValidity = 3;
