@@ -121,7 +121,7 @@ namespace CadesSigning
 			return Result;
 		}
 
-		public void Reset()
+		public override void Reset()
 		{
 			// Kind is not reset, so a reset record keeps its kind.
 			ProxyCountValue = 0;
