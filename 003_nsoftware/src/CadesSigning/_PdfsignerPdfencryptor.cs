@@ -27,7 +27,7 @@ namespace CadesSigning
 		/// <summary>
 		/// Restores the "no encryption" state; Processor is left untouched.
 		/// </summary>
-		public void Reset()
+		public override void Reset()
 		{
 			HandlerKind = 0;
 			EncryptMetadata = false;
