@@ -1121,7 +1121,7 @@ namespace CadesSigning {
             base.Initialize();
         }
 
-        public virtual void Reset() {
+        public override void Reset() {
             IndexValue = -1;
             DepthValue = -1;
             NameValue = "";
