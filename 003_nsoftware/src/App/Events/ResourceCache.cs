@@ -120,9 +120,9 @@ namespace App.Events
                 for (int i = 0; i < count; i++)
                 {
                     CacheEntry candidate = FAllocatedArrays[i] as CacheEntry;
-                    // Free entries keep their old Key, so a released key can still be found here
-                    // until its slot is reused.
-                    if (candidate.Key == key)
+                    // Matching skips free entries, so a released entry no longer answers for its
+                    // old key.
+                    if (!candidate.IsFree && candidate.Key == key)
                     {
                         entry = candidate;
                         break;
