@@ -42,8 +42,7 @@ namespace App.Events
         }
 
         /// <summary>
-        /// No duplicate-key check is made; adding a key twice leaves two entries with the first one
-        /// found by lookups.
+        /// Adding a key that is already held updates that entry, so a key has one entry.
         /// </summary>
         public void AddCallback(long key, ObjectCallbackList callbacks)
         {
@@ -55,11 +54,16 @@ namespace App.Events
                 for (int i = 0; i < count; i++)
                 {
                     ObjectCacheEntry candidate = FAllocatedArrays[i] as ObjectCacheEntry;
-                    // The first free entry is reused before a new one is allocated.
-                    if (candidate.IsFree)
+                    // An entry already holding the key is updated; otherwise the first free entry
+                    // is reused before a new one is allocated.
+                    if (!candidate.IsFree && candidate.Key == key)
                     {
                         entry = candidate;
                         break;
+                    }
+                    if (candidate.IsFree && entry == null)
+                    {
+                        entry = candidate;
                     }
                 }
                 if (entry != null)
