@@ -45,8 +45,7 @@ namespace App.Events
         }
 
         /// <summary>
-        /// A duplicate key is not detected: a second call adds or reuses another entry, and
-        /// GetCallbacks returns whichever comes first.
+        /// Adding a key that is already held updates that entry, so a key has one entry.
         /// </summary>
         public void AddCallback(long key, CallbackList callbacks)
         {
@@ -55,15 +54,20 @@ namespace App.Events
             {
                 CacheEntry entry = null;
                 int count = FAllocatedArrays.Count;
-                // Reuses the first free slot instead of growing the list, so the list length stays
-                // near the peak number of live keys.
+                // Updates the entry already holding the key, else reuses the first free slot
+                // instead of growing the list, so the list length stays near the peak number of
+                // live keys.
                 for (int i = 0; i < count; i++)
                 {
                     CacheEntry candidate = FAllocatedArrays[i] as CacheEntry;
-                    if (candidate.IsFree)
+                    if (!candidate.IsFree && candidate.Key == key)
                     {
                         entry = candidate;
                         break;
+                    }
+                    if (candidate.IsFree && entry == null)
+                    {
+                        entry = candidate;
                     }
                 }
                 if (entry != null)
