@@ -27,7 +27,9 @@ namespace App.Items
 
 		public override CryptoKeyBase Clone()
 		{
-			return new EndpointItem();
+			EndpointItem copy = new EndpointItem();
+			copy.Assign(this);
+			return copy;
 		}
 
 		public override void Assign(CryptoKeyBase a)
