@@ -693,15 +693,13 @@ namespace App.Items {
 							(FEventSink as IWebDavEvents).FireReadObject(GetConnectionId(Sender), Count, CodeRef);
 							
 							// The host is expected to fill the per-connection buffer through
-							// SetClientBuffer while FireReadObject runs. Whatever is there is
-							// copied into the server's buffer, and the number of bytes copied is
-							// reported as Read.
+							// SetClientBuffer while FireReadObject runs. Up to Count bytes of it
+							// are copied into the server's buffer, and the number of bytes copied
+							// is reported as Read.
 							Data = BufferStore.GetBuffer(GetConnectionId(Sender), @"");
 							
-							Read = Data != null ? Data.Length : 0;
+							Read = Math.Min(Data != null ? Data.Length : 0, Count);
 							
-							// No check is made against Count or Buffer.Length, so the host must
-							// supply at most Count bytes.
 							SBBufferUtils.__Global.SBMove(Data, 0, Buffer, 0, Read);
 							
 							ErrorCode = ErrorHandler2.FromUserErrorCode(ApiHelper.FromIntRef(CodeRef));
