@@ -498,7 +498,7 @@ bool[] _Validated;
 bool validatedFlag = false;
         if ((SuppressValidationValue))
         {
-          validatedFlag = true;
+          validatedFlag = Validity == TSBCertificateValidity.cvOk;
 
         }
 
