@@ -733,14 +733,15 @@ namespace Pdf
                             currRef = pageDict.GetItemByName("Resources");
                             // A page without its own Resources inherits them from the nearest
                             // ancestor in the Parent chain that has one. The walk stops at the
-                            // first non-dictionary parent.
+                            // first non-dictionary parent or at one already visited.
                             if (currRef == null)
                             {
                                 obj1 = ((pageDict.GetItemByName("Parent")));
+                                System.Collections.Generic.HashSet<SBPDFCore.TElPDFObject> walkedNodes = new System.Collections.Generic.HashSet<SBPDFCore.TElPDFObject>();
                                 while (obj1 != null)
                                 {
                                     obj1 = SBPDFCore.__Global.UnwrapPDFObject(obj1);
-                                    if (obj1 is SBPDFCore.TElPDFDictionary)
+                                    if (obj1 is SBPDFCore.TElPDFDictionary && walkedNodes.Add(obj1))
                                     {
                                         obj2 = ((obj1 as SBPDFCore.TElPDFDictionary).GetItemByName("Resources"));
                                         if (obj2 != null)
