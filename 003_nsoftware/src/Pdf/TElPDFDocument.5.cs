@@ -130,6 +130,7 @@ namespace Pdf
                     {
                         {
                             int stopVar__ = (int)(((SBPDFCore.TElPDFArray)fld).Count - 1);
+                            int n = 0;
                             i = 0;
                             if (i <= stopVar__)
                             {
@@ -139,17 +140,18 @@ namespace Pdf
                                     o = SBPDFCore.__Global.UnwrapPDFObject(o);
                                     if ((o is SBPDFCore.TElPDFDictionary) && (F.IndexOf(o) < 0))
                                     {
-                                        // When the slot after the current node plus i lies beyond
+                                        // When the slot after the current node plus n lies beyond
                                         // the end of tmpList, the kid is appended instead of
                                         // inserted, so Insert is never given an index past Count.
-                                        if ((i + 1) > (tmpList.Count - j))
+                                        if ((n + 1) > (tmpList.Count - j))
                                         {
                                             tmpList.Add(o);
                                         }
                                         else
                                         {
-                                            tmpList.Insert(i + 1 + j, o);
+                                            tmpList.Insert(n + 1 + j, o);
                                         }
+                                        n++;
                                     }
 
                                     i++;
