@@ -182,6 +182,10 @@ namespace SBCMS
 						{
 							subject = (subject as TElCMSSignature).FSubject;
 						}
+						else
+						{
+							subject = null;
+						}
 						if (subject == null)
 						{
 							break;
@@ -282,6 +286,10 @@ namespace SBCMS
 						if (subject is TElCMSSignature)
 						{
 							subject = (subject as TElCMSSignature).FSubject;
+						}
+						else
+						{
+							subject = null;
 						}
 						if (subject == null)
 						{
@@ -436,6 +444,10 @@ namespace SBCMS
 						if (subject is TElCMSSignature)
 						{
 							subject = (subject as TElCMSSignature).FSubject;
+						}
+						else
+						{
+							subject = null;
 						}
 						if (subject == null)
 						{
