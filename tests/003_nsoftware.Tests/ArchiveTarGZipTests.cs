@@ -57,5 +57,24 @@ namespace Tests003
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void LongNonAsciiNameGoesThroughPaxRecordIntact()
+        {
+            string name = "docs/" + new string('\u00fc', 120) + ".txt";
+            byte[] bin = { 1, 2, 3 };
+            var w = new Core.ArchiveWriter2(null, new object());
+            w.CreateNewArchive(5);
+            w.AddVirtual(name);
+            w.SetInputStream(new MemoryStream(bin));
+            byte[] tgz = w.SaveBytes();
+
+            var r = new Core.ArchiveReader2(null, new object());
+            r.CreateArchiveReader(5);
+            var tr = (SBArcTar.TElTarReader)r.FArchive;
+            tr.FWorkStream = new MemoryStream(tgz);
+            tr.InternalOpen();
+            Assert.NotNull(tr.Directory.EntryWithPath(name));
+        }
     }
 }
