@@ -701,6 +701,7 @@ namespace ipw240p {
         c.H();
       } catch (dqJ) {
         y.k(dof.l);
+        return;
       }
       y.k(c.s());
     }
