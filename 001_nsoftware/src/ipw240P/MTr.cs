@@ -854,6 +854,7 @@ namespace ipw240P
 			catch(euS)
 			{
 				output.aQ(euP.xtg);
+				return;
 			}
 			output.aQ(hash.u());
 		}
