@@ -882,9 +882,9 @@ namespace ipw240T {
 			try {
 				x.m();
 			} catch (IKZ) {
-				// If decoding fails, bytes is set to IL.bea, and the value from x.q() is set right
-				// after.
+				// If decoding fails, bytes is set to IL.bea.
 				bytes.g(IL.bea);
+				return;
 			}
 			bytes.g(x.q());
 		}
