@@ -1367,8 +1367,7 @@ namespace FtpClient
 
     /// <summary>
     /// Decodes the configured key or IV text through BerWriter in format 8, using KeyEncoding, with
-    /// strict checking off. The output is always taken from GetOutput after the attempt, even when
-    /// decoding throws.
+    /// strict checking off. When decoding throws, the output is left empty.
     /// </summary>
     protected internal void ImportPasswordKey (byte[] value, BodyBuilder output)
     {
@@ -1387,6 +1386,7 @@ namespace FtpClient
       catch (OAuthException)
 	{
 	  output.SetBytes (Defaults.EmptyBytes);
+	  return;
 	}
 
       output.SetBytes (decoder.GetOutput ());
