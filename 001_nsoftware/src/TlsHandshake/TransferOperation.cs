@@ -1259,6 +1259,7 @@ namespace TlsHandshake
       catch (MailException)
       {
         output.SetBytes(LicenseChecker.Empty);
+        return;
       }
       output.SetBytes(armor.GetOutput());
     }
