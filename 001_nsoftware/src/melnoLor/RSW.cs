@@ -192,7 +192,7 @@ namespace melnoLor {
 				// Once transparent mode is on, the rest of the chunk goes out as data without IAC
 				// parsing.
 				if (transparent) {
-					buffer.S(data, i, data.Length - i);
+					buffer.S(data, i, data.Length);
 					FlushData();
 					return;
 				}
