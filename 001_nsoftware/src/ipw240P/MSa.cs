@@ -1012,7 +1012,7 @@ namespace ipw240P
                 // parsing.
                 if (this.mDone)
                 {
-                    this.mBuf.V(data, i, data.Length - i);
+                    this.mBuf.V(data, i, data.Length);
                     this.UpdateData();
                     return;
                 }
