@@ -188,7 +188,7 @@ namespace ipw240p
 				// is no longer interpreted.
 				if (rawMode)
 				{
-					dataBuffer.l(data, index, data.Length - index);
+					dataBuffer.l(data, index, data.Length);
 					flushData();
 					return;
 				}
