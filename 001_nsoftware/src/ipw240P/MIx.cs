@@ -1674,6 +1674,7 @@ namespace ipw240P {
 				string body = "";
 				string html = "";
 				eaT other = new eaT();
+				stanza.GC("/message");
 				for (int count = stanza.Lj().Count,index = 1; !(index > count); index ++ ) {
 					stanza.GC("/message/[" + index.ToString() + "]");
 					string name = stanza.WR();
