@@ -1582,6 +1582,7 @@ namespace KerberosClient {
 				 string body = "";
 				 string html = "";
 				 TextBuffer other = new TextBuffer();
+				 _stanzaParser.SetXPath("/message");
 				 int count = _stanzaParser.GetChildren().Count;
 				 for (int i = 1; i <= count; i++) {
 					_stanzaParser.SetXPath("/message/[" + i + "]");
