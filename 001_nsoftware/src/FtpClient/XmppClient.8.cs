@@ -583,6 +583,7 @@ namespace FtpClient
               body = "";
               html = "";
               unknownElements = new FtpLogging.TextBuilder();
+              client._o2b._s2f("/message");
               childCount = client._o2b._nj().Count;
               childIndex = 1;
             }
