@@ -897,7 +897,7 @@ namespace Core
 				}
 			}
 
-			if ((sig.SignatureValidityState != 0) && (sig.ChainValidityResult != 0))
+			if ((sig.SignatureValidityState != 0) || (sig.ChainValidityResult != 0))
 			{
 				this.ClientAuthRequestedFlag = false;
 			}
@@ -909,7 +909,7 @@ namespace Core
 		/// </summary>
 		protected internal void ValidateAllSignatures()
 		{
-			// Starts as true; a signature whose signature state and chain result are both non-zero
+			// Starts as true; a signature whose signature state or chain result is non-zero
 			// clears it.
 			this.ClientAuthRequestedFlag = true;
 			this.FCertificateValidator = new SBCertValidator.TElX509CertificateValidator();
