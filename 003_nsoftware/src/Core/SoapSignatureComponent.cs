@@ -635,7 +635,7 @@ namespace Core
 							this.CopyKnownCertificates();
 							int Idx;
 							Idx = this.FNativeKnownCertificates.FindFirst(lu);
-							nc = this.KnownCertificateList[Idx];
+							if (Idx >= 0) nc = this.KnownCertificateList[Idx];
 						}
 						else if (DataX509.SKICount > 0)
 						{
@@ -645,7 +645,7 @@ namespace Core
 							this.CopyKnownCertificates();
 							int Idx;
 							Idx = this.FNativeKnownCertificates.FindFirst(lu);
-							nc = this.KnownCertificateList[Idx];
+							if (Idx >= 0) nc = this.KnownCertificateList[Idx];
 						}
 					}
 					finally
