@@ -1094,9 +1094,9 @@ namespace Core
 				}
 			}
 		}
-		// A valid signature whose chain result is nonzero clears ClientAuthRequestedFlag, which
+		// Any signature or chain failure clears ClientAuthRequestedFlag, which
 		// ValidateAllSignatures sets to true first.
-		if (sig.SignatureValidityState == 0 ? !(sig.ChainValidityResult == 0) : false)
+		if ((sig.SignatureValidityState != 0) || !(sig.ChainValidityResult == 0))
 		{
 			ClientAuthRequestedFlag = false;
 		}
