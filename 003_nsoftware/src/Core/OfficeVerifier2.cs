@@ -112,9 +112,14 @@ namespace Core
 					try {
 						// The index is looked up in NewSignatures but then used to remove handlers
 						// from FDocument.
-						index = NewSignatures.IndexOf(TspHelpers.ToSequenceName(signatureName));
-						if (index < 0) {
-							TspHelpers.RaiseInvalidEntityLabel();
+						// An empty label selects all signatures (-1).
+						if (ValueUtilities.IsNullOrEmptyString(signatureName)) {
+							index = -1;
+						} else {
+							index = NewSignatures.IndexOf(TspHelpers.ToSequenceName(signatureName));
+							if (index < 0) {
+								TspHelpers.RaiseInvalidEntityLabel();
+							}
 						}
 						if (index < -1 || index >= FDocument.SignatureHandlerCount)
 							ValueUtilities.ThrowError("Failed to load signature data");
