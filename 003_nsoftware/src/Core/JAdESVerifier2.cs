@@ -36,13 +36,16 @@ namespace Core
 				Load(true, true);
 				try
 				{
-					int index = NewSignatures.IndexOf(TspHelpers.ToSequenceName(sigLabel));
-					if (index < 0)
+					// An empty label selects all signatures (-1); any other label must match.
+					int index = -1;
+					if (!ValueUtilities.IsNullOrEmptyString(sigLabel))
 					{
-						TspHelpers.RaiseInvalidEntityLabel();
+						index = NewSignatures.IndexOf(TspHelpers.ToSequenceName(sigLabel));
+						if (index < 0)
+						{
+							TspHelpers.RaiseInvalidEntityLabel();
+						}
 					}
-					// Any index reaching here is already non-negative, since negatives were
-					// rejected above; this only adds an upper-bound check.
 					if (index < -1 || index >= NewSignatures.Count)
 					{
 						ValueUtilities.ThrowError("Index out of bounds");
