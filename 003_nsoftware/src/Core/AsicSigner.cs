@@ -841,6 +841,7 @@ namespace Core {
 		/// </summary>
 		protected internal void SignOpenedDocument (bool remote) {
 			RemoteSign = remote;
+			InitiateAsync = false;
 			if (IsEditing == false) {
 				ValueUtilities.ThrowWithCode (1048579, "The document is not opened");
 			}
