@@ -567,7 +567,7 @@ namespace Core
                         if (partLength == 0)
                             continue;
                         int separator = ValueUtilities.IndexOfOrdinal(parts[index], new string('=', 1));
-                        string key = ValueUtilities.TrimOrEmpty(ValueUtilities.SubstringSafe(parts[index], ValueUtilities.Zero(), separator - ValueUtilities.One() - 1));
+                        string key = ValueUtilities.TrimOrEmpty(ValueUtilities.SubstringSafe(parts[index], ValueUtilities.Zero(), separator - ValueUtilities.Zero()));
                         string lowerKey = ValueUtilities.ToLowerSafe(key);
                         string value = ValueUtilities.SubstringFrom(parts[index], separator + 1);
                         if (SBStrUtils.__Global.StringEquals(lowerKey, "name"))
@@ -681,7 +681,7 @@ namespace Core
                         if (partLength == 0)
                             continue;
                         int separator = ValueUtilities.IndexOfOrdinal(parts[index], new string('=', 1));
-                        string key = ValueUtilities.TrimOrEmpty(ValueUtilities.SubstringSafe(parts[index], ValueUtilities.Zero(), separator - ValueUtilities.One() - 1));
+                        string key = ValueUtilities.TrimOrEmpty(ValueUtilities.SubstringSafe(parts[index], ValueUtilities.Zero(), separator - ValueUtilities.Zero()));
                         string lowerKey = ValueUtilities.ToLowerSafe(key);
                         string value = ValueUtilities.SubstringFrom(parts[index], separator + 1);
                         if (SBStrUtils.__Global.StringEquals(lowerKey, "type"))
