@@ -477,6 +477,7 @@ namespace Core
                     MessageHeader.ContentTypeCodeValue = 4;
                     attributeQuery = Elem as SBXMLSAMLProtocol.TElSAMLAttributeQueryElement;
                     LoadSubject(attributeQuery.Subject, MessageHeader.SubjectNameIdCore, SubjectConfirmations);
+                    Attributes.Clear();
                     limit = attributeQuery.AttributeCount - 1;
                     index = 0;
                     if (index <= limit) {
