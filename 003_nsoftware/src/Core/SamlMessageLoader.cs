@@ -1198,6 +1198,8 @@ namespace Core
             bindingFlag = (short)1;
             AssertionCount = 0;
             FAssertionsList = null;
+            MessageHeader.ValidationResultValue = 0;
+            SetSigningCertificate(null);
             binding = null;
             System.IO.MemoryStream stream;
             SBXMLSAMLBind.TElSAMLArtifact artifact;
