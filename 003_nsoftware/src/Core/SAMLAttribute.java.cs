@@ -48,13 +48,23 @@ namespace Core
 			for (i = 0; i < count; i++) {
 				attrValue = Source[i];
 				// CRLF goes between entries and not after the last one. For example, two values
-				// give "ContentType=a;Value=x\r\nContentType=b;Value=y". A value that itself holds
-				// ';' or '=' will not read back the same way through ExportNative.
+				// give "ContentType=a;Value=x\r\nContentType=b;Value=y". A content type that itself
+				// holds ';' will not read back the same way through ExportNative.
 				ValuesText += "ContentType=" + attrValue.ContentType + ";Value=" + attrValue.Value + ((i < (Source.ValueCount - 1)) ? "\r\n" : "");
 			}
 
 		}
 
+
+		// Splits "key=value" at the first '=' only, so a value holding '=' (padded base64) stays whole.
+		private static string[] SplitAtFirstEquals(string S) {
+			int E = ValueUtilities.IndexOfOrdinal(S, "=");
+			if (E < ValueUtilities.Zero()) return null;
+			string[] P = ValueUtilities.ResizeStrings(null, 2);
+			P[0] = ValueUtilities.SubstringSafe(S, ValueUtilities.Zero(), E - ValueUtilities.Zero());
+			P[1] = ValueUtilities.SubstringFrom(S, E + 1);
+			return P;
+		}
 
 		/// <summary>
 		/// Reverses AssignNative: each line of Values adds one value to Dest. Values already in
@@ -83,7 +93,7 @@ namespace Core
 							SplitArr[1] = ValueUtilities.SubstringFrom(Lines[I], K + 1);
 						} else { parsed = false; }
 						if (parsed) { 
-							string[] Pair = ValueUtilities.SplitByChar(SplitArr[0], '=', true);
+							string[] Pair = SplitAtFirstEquals(SplitArr[0]);
 							if ((Pair != null ? Pair.Length : 0) == 2) {
 								// Keys are compared case-insensitively. Either order of the two
 								// pairs is accepted.
@@ -97,7 +107,7 @@ namespace Core
 							}
 							else { parsed = false; }
 							if (parsed) { 
-								Pair = ValueUtilities.SplitByChar(SplitArr[1], '=', true);
+								Pair = SplitAtFirstEquals(SplitArr[1]);
 								if ((Pair != null ? Pair.Length : 0) == 2) {
 									if (SBStrUtils.__Global.StringEquals("contenttype", SBStrUtils.__Global.StringToLower(Pair[0]))) {
 										Dest[J].ContentType = Pair[1];
