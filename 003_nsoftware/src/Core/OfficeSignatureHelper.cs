@@ -260,7 +260,7 @@ namespace Core
                         // The loop matches by reference identity, not by value, and stops at the
                         // first match.
                         for (int I = 0; I <= LastIndex; I++)
-                            if ((object)Document.OpenXMLDocument[I] == (object)SigLine.SignatureHandler)
+                            if ((object)((SBOffice.TElOfficeOpenXMLPackage)Document.OpenXMLDocument)[I] == (object)SigLine.SignatureHandler)
                             {
                                 Index = I;
                                 break;
