@@ -62,4 +62,17 @@ public class XMLVerifierEngineTests
 			Assert.Throws<System.ComponentModel.LicenseException>(() => c.Open());
 		}
 	}
+
+	[Fact]
+	public void SignatureThatFailsClearsAllSignaturesValid()
+	{
+		// A signature that fails to verify leaves the all-signatures-valid flag false.
+		string signed = XmlReferenceTests.SignWithFramework("<a><b>1</b></a>");
+		Sink sink;
+		Core.XmlVerifier engine;
+		Assert.False(OpenAndVerify(signed.Replace("<b>1</b>", "<b>2</b>"), out sink, out engine));
+		engine.Verify();
+		Assert.NotEqual(0, sink.ValidatedResult);
+		Assert.False(engine.GetClientAuthRequested());
+	}
 }
