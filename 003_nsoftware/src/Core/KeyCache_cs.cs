@@ -55,10 +55,14 @@ namespace Core {
 					if (index <= last) {
 						last ++;
 						do {
-							// Takes the first released slot regardless of its previous key.
-							if ((FAllocatedArrays[index] as KeyCacheEntry).Released) {
+							// Takes the entry already holding this handle; otherwise the first
+							// released slot regardless of its previous key.
+							if ((FAllocatedArrays[index] as KeyCacheEntry).Key == key) {
 								entry = FAllocatedArrays[index] as KeyCacheEntry;
 								break;
+							}
+							if (entry == null && (FAllocatedArrays[index] as KeyCacheEntry).Released) {
+								entry = FAllocatedArrays[index] as KeyCacheEntry;
 							}
 							index++;
 						} while (index != last);
