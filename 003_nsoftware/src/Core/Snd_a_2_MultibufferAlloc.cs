@@ -123,11 +123,11 @@ namespace Core
 			entry = (CacheEntry3) null;
 			result = (WebDavEntryData) null;
 
-			// Matching ignores IsFree, so a released entry still kept in the pool is found under
-			// its old key. With duplicate keys the lowest index wins.
+			// Matching skips free slots, so a released entry kept in the pool no longer answers
+			// for its old key. With duplicate keys the lowest index wins.
 			for (i = 0; i <= FAllocatedArrays.Count - 1; i++)
 			{
-				if ((FAllocatedArrays[i] as CacheEntry3).Key == key)
+				if (!(FAllocatedArrays[i] as CacheEntry3).IsFree && (FAllocatedArrays[i] as CacheEntry3).Key == key)
 				{
 					entry = FAllocatedArrays[i] as CacheEntry3;
 					break;
