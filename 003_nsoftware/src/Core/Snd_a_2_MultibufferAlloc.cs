@@ -51,15 +51,17 @@ namespace Core
 
 			entry = (CacheEntry3) null;
 
-			// The first free slot is reused whatever key it held. Existing entries with the same
-			// key are not checked, so the same key can be filed twice.
+			// A live entry with the same key is reused; otherwise the first free slot, whatever
+			// key it held.
 			for (i = 0; i <= FAllocatedArrays.Count - 1; i++)
 			{
-				if ((FAllocatedArrays[i] as CacheEntry3).IsFree)
+				if (!(FAllocatedArrays[i] as CacheEntry3).IsFree && (FAllocatedArrays[i] as CacheEntry3).Key == key)
 				{
 					entry = FAllocatedArrays[i] as CacheEntry3;
 					break;
 				}
+				if ((FAllocatedArrays[i] as CacheEntry3).IsFree && entry == (CacheEntry3) null)
+					entry = FAllocatedArrays[i] as CacheEntry3;
 			}
 			if (entry != (CacheEntry3) null)
 			{
