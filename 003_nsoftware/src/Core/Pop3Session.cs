@@ -689,6 +689,7 @@ namespace Core
                 POP3Client.FClient.Open();
             }
             catch(System.Exception ex) {
+                try { POP3Client.Disconnect(true); } catch(System.Exception) { }
                 StreamUtils.RethrowIfError(ex);
             }
 
