@@ -1235,19 +1235,19 @@ namespace Core
                             // own table.
                             flags = 0;
                             if (CommonHelpers.HasAllFlagsAlt(1, exts.NetscapeCertType.CertType))
-                                flags = flags | 0;
+                                flags = flags | 0x1;
                             if (CommonHelpers.HasAllFlagsAlt(2, exts.NetscapeCertType.CertType))
-                                flags = flags | 1;
+                                flags = flags | 0x2;
                             if (CommonHelpers.HasAllFlagsAlt(4, exts.NetscapeCertType.CertType))
-                                flags = flags | 2;
+                                flags = flags | 0x4;
                             if (CommonHelpers.HasAllFlagsAlt(8, exts.NetscapeCertType.CertType))
-                                flags = flags | 3;
+                                flags = flags | 0x8;
                             if (CommonHelpers.HasAllFlagsAlt(16, exts.NetscapeCertType.CertType))
-                                flags = flags | 4;
+                                flags = flags | 0x10;
                             if (CommonHelpers.HasAllFlagsAlt(32, exts.NetscapeCertType.CertType))
-                                flags = flags | 5;
+                                flags = flags | 0x20;
                             if (CommonHelpers.HasAllFlagsAlt(64, exts.NetscapeCertType.CertType))
-                                flags = flags | 6;
+                                flags = flags | 0x40;
                             result = GetConverter().FormatLong(flags);
                         }
                     }
