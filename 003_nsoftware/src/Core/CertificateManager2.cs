@@ -2879,19 +2879,19 @@ namespace Core
                         i = ValueUtilities.ParseInt(value);
                         // Builds the stored mask from the input value bit by bit using this table.
                         k = 0;
-                        if ((i & 0x0) != 0)
-                            k = k | 0x1;
                         if ((i & 0x1) != 0)
-                            k = k | 0x2;
+                            k = k | 0x1;
                         if ((i & 0x2) != 0)
-                            k = k | 0x4;
-                        if ((i & 0x3) != 0)
-                            k = k | 0x8;
+                            k = k | 0x2;
                         if ((i & 0x4) != 0)
+                            k = k | 0x4;
+                        if ((i & 0x8) != 0)
+                            k = k | 0x8;
+                        if ((i & 0x10) != 0)
                             k = k | 0x10;
-                        if ((i & 0x5) != 0)
+                        if ((i & 0x20) != 0)
                             k = k | 0x20;
-                        if ((i & 0x6) != 0)
+                        if ((i & 0x40) != 0)
                             k = k | 0x40;
                         exts.NetscapeCertType.CertType = k;
                     }
