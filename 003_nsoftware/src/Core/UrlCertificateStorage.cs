@@ -243,7 +243,7 @@ namespace Core
 		}
 
 		/// <summary>
-		/// The location is not read here. Close uses OpenedLocation as the target file.
+		/// The location is not read here. Close uses the path part of OpenedLocation as the target file.
 		/// OpenedFormat 3 makes Close(true) take the PFX branch, which asks for a password.
 		/// </summary>
 		internal void UseEmptyFileStorage(string location)
@@ -1303,7 +1303,7 @@ namespace Core
 
 		/// <summary>
 		/// A Java keystore is read into a memory storage. Close(true) with scheme "java" writes it
-		/// back as JKS to OpenedLocation.
+		/// back as JKS to the path part of OpenedLocation.
 		/// </summary>
 		internal void OpenJavaStorage(string fileName)
 		{
@@ -2624,6 +2624,10 @@ namespace Core
 				ValueUtilities.ThrowWithCode(1048579, "The storage is not opened");
 			if (DoSave)
 			{
+				string path = OpenedLocation;
+				int pos = ValueUtilities.IndexOfOrdinal(path, "://");
+				if (pos >= ValueUtilities.Zero())
+					path = ValueUtilities.TrimOrEmpty(ValueUtilities.SubstringFrom(path, pos + 3));
 				string password;
 				Stream stream;
 				object obj;
@@ -2634,11 +2638,11 @@ namespace Core
 						case 1:
 							if (FStorage.Count != 1)
 								ValueUtilities.ThrowWithCode(28311571, "Storage of this type can only contain one certificate");
-							FStorage[0].SaveToFile(OpenedLocation, "", 1);
+							FStorage[0].SaveToFile(path, "", 1);
 							break;
 						case 2:
 							password = RequestPassword("Write password for PEM file");
-							stream = ValueUtilities.CreateFileWrite(OpenedLocation);
+							stream = ValueUtilities.CreateFileWrite(path);
 							try {
 								FStorage.SaveToStreamPEM(stream, password);
 							}
@@ -2649,7 +2653,7 @@ namespace Core
 							break;
 						case 3:
 							password = RequestPassword("Write password for PFX file");
-							stream = ValueUtilities.CreateFileWrite(OpenedLocation);
+							stream = ValueUtilities.CreateFileWrite(path);
 							try {
 								FStorage.SaveToStreamPFX(stream, password);
 							}
@@ -2659,7 +2663,7 @@ namespace Core
 							}
 							break;
 						case 4:
-							stream = ValueUtilities.CreateFileWrite(OpenedLocation);
+							stream = ValueUtilities.CreateFileWrite(path);
 							try {
 								FStorage.SaveToStreamPKCS7(stream);
 							}
@@ -2676,7 +2680,7 @@ namespace Core
 				else if (SBStrUtils.__Global.StringCompareIgnoreCase(StorageType, "java") == 0)
 				{
 					password = RequestPassword("Write password for JKS file");
-					stream = ValueUtilities.CreateFileWrite(OpenedLocation);
+					stream = ValueUtilities.CreateFileWrite(path);
 					try {
 						FStorage.SaveToStreamJKS(stream, password);
 					}
