@@ -1083,7 +1083,7 @@ namespace Core
 				{
 					CounterNonce = ValueUtilities.BinaryToHex(nonce, 0, nonceLength);
 				}
-				ResultBuffer = SBBufferUtils.__Global.CloneArray(Response.Data);
+				ResultBuffer = SBBufferUtils.__Global.SBConcatArrays(ResultBuffer, Response.Data);
 			}
 			else
 			{
