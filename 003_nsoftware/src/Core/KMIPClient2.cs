@@ -1096,7 +1096,7 @@ namespace Core
 			if (Response.ResultStatus == 0)
 			{
 				CorrelationValue = SBBufferUtils.__Global.CloneArray(Response.CorrelationValue);
-				ResultBuffer = SBBufferUtils.__Global.CloneArray(Response.Data);
+				ResultBuffer = SBBufferUtils.__Global.SBConcatArrays(ResultBuffer, Response.Data);
 			}
 			else
 			{
