@@ -168,5 +168,43 @@ namespace Tests003
                 listener.Stop();
             }
         }
+
+        [Fact]
+        public void StreamedEncryptOutputsEveryPiece()
+        {
+            var server = KeyServer(new System.Collections.Generic.Dictionary<string, TElKMIPObject>());
+            var pieces = new System.Collections.Generic.List<int>();
+            // The server "encrypts" each piece by inverting its bytes.
+            server.OnEncrypt += (object s, long c, TElKMIPEncryptRequest r, ref int st) =>
+            {
+                pieces.Add(r.Data.Length);
+                var output = new byte[r.Data.Length];
+                for (int i = 0; i < output.Length; i++) output[i] = (byte)~r.Data[i];
+                server.Encrypt(0, r.UniqueIdentifier, output, null, new byte[] { 7 }, r.UniqueID);
+            };
+            var listener = Listen(server);
+            try
+            {
+                var component = new nsoftware.SecureBlackbox.KMIPClient();
+                component.OnTLSCertValidate += (s, e) => e.Accept = true;
+                var engine = new Core.KMIPClient2(component, new object());
+                engine.SetServerUrl("kmips://127.0.0.1:" + listener.BoundPort);
+                engine.SetUserName("user");
+                engine.SetPassword("secret");
+                engine.SetConfig("BlockSize", "16");
+                byte[] data = new byte[40];
+                new Random(5).NextBytes(data);
+                engine.SetInputBuffer(data);
+                engine.Encrypt("1", "AES", new byte[16], "CBC", "", 0);
+                Assert.Equal(new[] { 16, 16, 8 }, pieces);
+                var expected = new byte[data.Length];
+                for (int i = 0; i < data.Length; i++) expected[i] = (byte)~data[i];
+                Assert.Equal(expected, engine.GetOutputBuffer());
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
     }
 }
