@@ -413,7 +413,7 @@ namespace sbx240K {
                 bool[] flag = Qe.vq(cancel);
                 eventSink.FireDecryptionPasswordNeeded(entryPath, flag);
                 password = decryptionPassword;
-                cancel = !Qe.vj(flag);
+                cancel = Qe.vj(flag);
             }
         }
         protected void HandleZipPrivateKeyNeeded(object sender, object entry, SBLists.TElByteArrayList recipientIds, SBX509.TElX509Certificate certificate) {
