@@ -937,8 +937,8 @@ namespace sbx240K
         }
 
         /// <summary>
-        /// The answer is always the stored password. The handler sends back "proceed" only when the
-        /// event did not set the cancel flag.
+        /// The answer is always the stored password. The handler sends back the cancel flag as the
+        /// event set it.
         /// </summary>
         protected void HandleZipPasswordNeeded(object sender, object entry, ref string newPassword, ref bool proceed)
         {
@@ -952,7 +952,7 @@ namespace sbx240K
                 bool[] cancelFlag = Qe.vq(proceed);
                 events.FireDecryptionPasswordNeeded(path, cancelFlag);
                 newPassword = password;
-                proceed = !Qe.vj(cancelFlag);
+                proceed = Qe.vj(cancelFlag);
             }
         }
 
