@@ -1023,7 +1023,7 @@ namespace sbx240J {
     
     /// <summary>
     /// The owner is expected to set decryptionPassword during the event. That value is returned.
-    /// The cancel flag is inverted when read back, so the owner's array value means "continue".
+    /// The cancel flag is read back as the owner set it.
     /// </summary>
     protected void ZipPasswordNeeded(Object sender, Object entry, ref String password, ref Boolean cancel) {
       if (owner != null) {
@@ -1037,7 +1037,7 @@ namespace sbx240J {
         Boolean[] cancelFlag = ap.Ca(cancel);
         owner.FireDecryptionPasswordNeeded(path, cancelFlag);
         password = decryptionPassword;
-        cancel = !(ap.CL(cancelFlag));
+        cancel = ap.CL(cancelFlag);
       }
     }
     
