@@ -343,6 +343,7 @@ namespace sbx240K {
 				// this client.
 				clientCertificateIndex = 0;
 			}
+			if (clientCertificateIndex < 0) clientCertificateIndex = 0;
 			if (clientCertificateIndex < clientCertificates.Count) {
 				certificate = clientCertificates[clientCertificateIndex];
 				clientCertificateIndex++;
