@@ -349,6 +349,7 @@ namespace taltalin {
                 // are handed out from the first one.
                 FIssuerIndex = 0;
             }
+            if (FIssuerIndex < 0) FIssuerIndex = 0;
             // Hands out one stored certificate per request, in storage order. With three stored,
             // calls return entries 0, 1 and 2, then null from then on.
             if (FIssuerIndex < FJunkCertificates.Count) {
