@@ -434,12 +434,12 @@ namespace sbx220v
                                     // signer by clearing the flags.
                                     OnSignatureFound(signature.Signer, !(signature.SigningCertificate == null), ref validate, ref validateChain);
                                     // With delayed verification the manager has not validated yet,
-                                    // so it is done here; actualChecksum is only set on this path.
+                                    // so it is done here; actualChecksum is read afterwards.
                                     if (delayVerification && validate)
                                     {
                                         signature.Validate();
-                                        actualChecksum = (int)manager.ActualChecksum;
                                     }
+                                    actualChecksum = (int)manager.ActualChecksum;
                                     ddi info = new ddi();
                                     try
                                     {
