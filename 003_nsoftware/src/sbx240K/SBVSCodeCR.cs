@@ -726,8 +726,8 @@ namespace sbx240K
                                     if (delayVerification && validateSignature)
                                     {
                                         authSignature.Validate();
-                                        this.actualChecksum = (int)manager.ActualChecksum;
                                     }
+                                    this.actualChecksum = (int)manager.ActualChecksum;
 
                                     // A handler that skips signature validation counts as an
                                     // invalid result, so skipping any signature makes the overall
