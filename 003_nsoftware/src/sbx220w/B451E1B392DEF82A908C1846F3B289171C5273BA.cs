@@ -558,11 +558,11 @@ public class QQs : QyD {
                 OnSignatureFound(sig.Signer, !(sig.SigningCertificate == null), ref validateSignature, ref validateChain);
                 
                 // With delayed verification the manager defers the work, so it is run here, and
-                // the computed checksum is only captured on this path.
+                // the computed checksum is captured afterwards.
                 if ((delayVerification && validateSignature)) {
                   sig.Validate();
-                  actualChecksum = (int)(manager.ActualChecksum);
                 }
+                actualChecksum = (int)(manager.ActualChecksum);
                 
                 QQa 
                   info = new QQa();
