@@ -796,7 +796,7 @@ namespace sbx240G
 								// The earliest time among timestamps that are valid and whose TSA
 								// chain is also valid becomes the signature's validation time. For
 								// example, with valid times at 10:05 and 10:01, 10:01 is kept.
-								if ((timestampValid && tsaValidity == SBX509.TSBCertificateValidity.cvOk) && (SBDateUtils.__Global.IsEmptyDateTime(validationTime) || SBDateUtils.__Global.DateTimeAfter(validationTime, tspInfo.Time)))
+								if ((timestampValid && validateTsaChain && tsaValidity == SBX509.TSBCertificateValidity.cvOk) && (SBDateUtils.__Global.IsEmptyDateTime(validationTime) || SBDateUtils.__Global.DateTimeAfter(validationTime, tspInfo.Time)))
 								{
 									validationTime = tspInfo.Time;
 								}
