@@ -386,7 +386,7 @@ namespace sbx220x
 								}
 								// Only a timestamp that is valid and has an OK TSA chain may set
 								// the proven time, and the earliest such time wins.
-								if (timestampValid && tsaValidity == SBX509.TSBCertificateValidity.cvOk && (!SBDateUtils.__Global.IsEmptyDateTime(validationTime) ? SBDateUtils.__Global.DateTimeAfter(validationTime, tspInfo.Time) : true))
+								if (timestampValid && validateTsaChain && tsaValidity == SBX509.TSBCertificateValidity.cvOk && (!SBDateUtils.__Global.IsEmptyDateTime(validationTime) ? SBDateUtils.__Global.DateTimeAfter(validationTime, tspInfo.Time) : true))
 									validationTime = tspInfo.Time;
 								y(i, fbx.C(i).Tv(), fbx.C(i).TS(), fbx.C(i).Tj(), fbx.C(i).Tl(), fbx.C(i).J, fbx.C(i).d_, fbx.C(i).Th());
 								timestampIndex++;
