@@ -514,7 +514,7 @@ namespace taltalin {
                             }
                             if (tsaValidity == SBX509.TSBCertificateValidity.cvOk) bestTsaValidity = SBX509.TSBCertificateValidity.cvOk;
                         }
-                        if (timestampValid && tsaValidity == SBX509.TSBCertificateValidity.cvOk && (SBDateUtils.__Global.IsEmptyDateTime(validationTime) || SBDateUtils.__Global.DateTimeAfter(validationTime, tspInfo.Time)))
+                        if (timestampValid && validateTsa && tsaValidity == SBX509.TSBCertificateValidity.cvOk && (SBDateUtils.__Global.IsEmptyDateTime(validationTime) || SBDateUtils.__Global.DateTimeAfter(validationTime, tspInfo.Time)))
                             validationTime = tspInfo.Time;
 
                         cancelRef = pW.Wq(false);
