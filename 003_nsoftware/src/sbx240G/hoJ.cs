@@ -272,7 +272,7 @@ namespace sbx240G {
 					{
 						// Handlers are matched by reference, not by value, so only the very same
 						// instance counts as a match.
-						if (object.ReferenceEquals(a.OpenXMLDocument[i], sigline.SignatureHandler))
+						if (object.ReferenceEquals(((SBOffice.TElOfficeOpenXMLPackage)a.OpenXMLDocument)[i], sigline.SignatureHandler))
 						{
 							sigindex = i;
 							break;
