@@ -192,7 +192,7 @@ namespace sbx200d
                                     {
                                       // Handlers are matched by reference, so only the same
                                       // handler object gives a match.
-                                      if (object.ReferenceEquals(this.dkz.OpenXMLDocument[i], signatureLine.SignatureHandler))
+                                      if (object.ReferenceEquals(((TElOfficeOpenXMLPackage)this.dkz.OpenXMLDocument)[i], signatureLine.SignatureHandler))
                                       {
                                         signatureIndex = i;
                                         break;
