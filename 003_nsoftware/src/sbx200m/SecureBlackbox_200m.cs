@@ -154,7 +154,7 @@ namespace sbx200m
           int i = -1;
           if (line.SignatureHandler != null)
             for (int i0 = 0, stop_i0 = (dot.OpenXMLDocument.SignatureHandlerCount - 1); i0 <= stop_i0; i0++)
-              if (dot.OpenXMLDocument[i0] == line.SignatureHandler) { i = i0; break; }
+              if (((SBOffice.TElOfficeOpenXMLPackage)dot.OpenXMLDocument)[i0] == line.SignatureHandler) { i = i0; break; }
           result = MG().WZ((long)i);
         }
         else lj.MS("Unknown config property name: " + name);
