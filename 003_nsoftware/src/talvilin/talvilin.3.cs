@@ -678,7 +678,7 @@ namespace talvilin {
                              last++;
                              do {
                                  // Matched by reference, so only the same handler object counts.
-                                 if ((object) document.OpenXMLDocument[handlerIndex] == (object) line.SignatureHandler) {
+                                 if ((object) ((SBOffice.TElOfficeOpenXMLPackage) document.OpenXMLDocument)[handlerIndex] == (object) line.SignatureHandler) {
                                      signatureIndex = handlerIndex;
                                      break;
                                  }
