@@ -1477,7 +1477,7 @@ namespace sbx220v
                             last++;
                             do
                             {
-                                if ((object)document.OpenXMLDocument[i] == (object)signatureLine.SignatureHandler)
+                                if ((object)((SBOffice.TElOfficeOpenXMLPackage)document.OpenXMLDocument)[i] == (object)signatureLine.SignatureHandler)
                                 {
                                     signatureIndex = i;
                                     break;
