@@ -204,7 +204,7 @@ namespace sbx240K
 						LIdx = 0;
 						while (LIdx < AODoc.OpenXMLDocument.SignatureHandlerCount)
 						{
-							if (object.ReferenceEquals(AODoc.OpenXMLDocument[LIdx], LSignatureLine.SignatureHandler))
+							if (object.ReferenceEquals(((SBOffice.TElOfficeOpenXMLPackage)AODoc.OpenXMLDocument)[LIdx], LSignatureLine.SignatureHandler))
 							{
 								LIndex = LIdx;
 								break;
