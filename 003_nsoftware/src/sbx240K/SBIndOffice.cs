@@ -1159,7 +1159,7 @@ namespace sbx240k
                     if (oxmlSignatureLine.SignatureHandler != null)
                     for (int i1 = 0; i1 <= document.OpenXMLDocument.SignatureHandlerCount - 1; i1++)
                     {
-                        if (ReferenceEquals(document.OpenXMLDocument[i1], oxmlSignatureLine.SignatureHandler))
+                        if (ReferenceEquals(((SBOffice.TElOfficeOpenXMLPackage)document.OpenXMLDocument)[i1], oxmlSignatureLine.SignatureHandler))
                         {
                             signatureHandlerIndex = i1;
                             break;
