@@ -226,7 +226,7 @@ namespace sbx200N
                                     // handler list, so the index matches the list signatures are
                                     // read from.
                                     for (int i = 0, last = document.OpenXMLDocument.SignatureHandlerCount - 1; i <= last; i++)
-                                      if (document.OpenXMLDocument[i] == line.SignatureHandler)
+                                      if (((SBOffice.TElOfficeOpenXMLPackage)document.OpenXMLDocument)[i] == line.SignatureHandler)
                                       {
                                         signatureIndex = i;
                                         break;
