@@ -256,10 +256,10 @@ namespace sbx220w
                         owner.FireResourceRead(connectionId, count, resultRef);
                         if (zE.Gl(resultRef) == 1)
                         {
-                            // count is overwritten with the stored buffer's length, not limited by
+                            // count is overwritten with the stored buffer's length, limited by
                             // the requested count; a null buffer yields zero bytes.
                             byte[] clientData = clientBuffers.l(connectionId, "");
-                            count = (clientData != null) ? clientData.Length : 0;
+                            count = (int)SBUtils.__Global.Min((clientData != null) ? clientData.Length : 0, count);
                             SBBufferUtils.__Global.SBMove(clientData, 0, buffer, 0, count);
                         }
                         else
