@@ -309,9 +309,9 @@ namespace sbx220v
                         if (ZS.sl(resultRef) == 1)
                         {
                             byte[] data = this.clientBuffers.W(connectionId, "");
-                            // Data longer than the server buffer is not split here, so the host
-                            // must keep each answer within the count it was given.
-                            count = data == null ? 0 : data.Length;
+                            // Data longer than the count it was given is cut at that count; the
+                            // rest is dropped with the buffer.
+                            count = (int)SBUtils.__Global.Min(data == null ? 0 : data.Length, count);
                             SBBufferUtils.__Global.SBMove(data, 0, buffer, 0, count);
                         }
                         else
