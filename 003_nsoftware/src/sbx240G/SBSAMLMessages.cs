@@ -391,7 +391,7 @@ namespace sbx240G
 				// The core identifier is written as a BaseID element only when the identifier's T
 				// and X parts are non-empty and all of its other parts are empty; any other
 				// combination is written as a NameID element.
-				if ((!(!YF.f(fps.T()) && !YF.f(fps.X()) && YF.f(fps.d()) && YF.f(fps.X()) && YF.f(fps.h()) && YF.f(fps.o())) ? false : YF.f(fps.f())))
+				if ((!(!YF.f(fps.T()) && !YF.f(fps.X()) && YF.f(fps.d()) && YF.f(fps.h()) && YF.f(fps.o())) ? false : YF.f(fps.f())))
 				{
 					confirmation.ID = new SBXMLSAMLCore.TElSAMLBaseIDElement();
 				}
