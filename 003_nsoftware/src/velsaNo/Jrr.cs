@@ -79,7 +79,7 @@ namespace velsaNo
             {
                 // This picks a base identifier element over a full NameID element from a mix of
                 // nameID parts, some required to be set and others empty.
-                if (!aT.a(this.nameID.L()) && !aT.a(this.nameID.v()) && aT.a(this.nameID.X()) && aT.a(this.nameID.v()) && aT.a(this.nameID.h()) && aT.a(this.nameID.kf()) && aT.a(this.nameID.c()))
+                if (!aT.a(this.nameID.L()) && !aT.a(this.nameID.v()) && aT.a(this.nameID.X()) && aT.a(this.nameID.h()) && aT.a(this.nameID.kf()) && aT.a(this.nameID.c()))
                     confirmation.ID = new SBXMLSAMLCore.TElSAMLBaseIDElement();
                 else
                     confirmation.ID = new SBXMLSAMLCore.TElSAMLNameIDElement();
