@@ -122,7 +122,7 @@ namespace sbx240k
             {
                 // The element type is chosen from which nameId parts are empty: only a particular
                 // combination gets a base ID, and every other case gets a NameID element.
-                if (!fo.H(this.nameId.K()) && !fo.H(this.nameId.y()) && fo.H(this.nameId.J()) && fo.H(this.nameId.y()) && fo.H(this.nameId.P()) && fo.H(this.nameId.b()) && fo.H(this.nameId.O())) confirmation.ID = new TElSAMLBaseIDElement();
+                if (!fo.H(this.nameId.K()) && !fo.H(this.nameId.y()) && fo.H(this.nameId.J()) && fo.H(this.nameId.P()) && fo.H(this.nameId.b()) && fo.H(this.nameId.O())) confirmation.ID = new TElSAMLBaseIDElement();
                 else confirmation.ID = new TElSAMLNameIDElement();
                 // BA fills whichever element was just created.
                 this.nameId.BA(confirmation.ID, securityHandler);
