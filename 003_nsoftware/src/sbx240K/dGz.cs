@@ -63,7 +63,7 @@ namespace sbx240K {
             if (!self.D.I()) {
                 // Creates a BaseID element only when J() and c() are set and every other listed
                 // part is empty; otherwise it creates a NameID element.
-                if (!Qe.W(self.D.J()) && !Qe.W(self.D.c()) && Qe.W(self.D.N()) && Qe.W(self.D.c()) && Qe.W(self.D.W()) && Qe.W(self.D.UB()) && Qe.W(self.D.y())) confirmation.ID = new SBXMLSAMLCore.TElSAMLBaseIDElement(); else confirmation.ID = new SBXMLSAMLCore.TElSAMLNameIDElement();
+                if (!Qe.W(self.D.J()) && !Qe.W(self.D.c()) && Qe.W(self.D.N()) && Qe.W(self.D.W()) && Qe.W(self.D.UB()) && Qe.W(self.D.y())) confirmation.ID = new SBXMLSAMLCore.TElSAMLBaseIDElement(); else confirmation.ID = new SBXMLSAMLCore.TElSAMLNameIDElement();
                 self.D.J(confirmation.ID, handler);
             }
             // The data element is created only when at least one of the six fields is not empty.
