@@ -58,9 +58,6 @@ namespace sbx240K
 			message.d();
 			securityInfo.J();
 			usedCertificates.Clear();
-			// Resets the validation moment, so a moment set through Dl applies only until the next
-			// read.
-			validationMoment = Qe.X();
 			object released = signingCertificate;
 			Qe.G(ref released);
 			signingCertificate = (ddf) released;
@@ -218,6 +215,9 @@ namespace sbx240K
 			}
 			finally
 			{
+				// Resets the validation moment when the read ends, so a moment set through Dl
+				// applies to one read only.
+				validationMoment = Qe.X();
 				object released = mail;
 				Qe.G(ref released);
 				mail = (TElMessage) released;
