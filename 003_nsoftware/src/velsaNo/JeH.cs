@@ -421,7 +421,6 @@ namespace velsaNo {
 			message.kZ();
 			securityInfo.L();
 			usedCertificates.Clear();
-			validationMoment = aT.a();
 			Object obj = signingCertificate;
 			aT.j(ref obj);
 			signingCertificate = (JJP)obj;
@@ -537,6 +536,7 @@ namespace velsaNo {
 				else
 					ProcessPart(mail.MainPart);
 			} finally {
+				validationMoment = aT.a();
 				Object obj = mail;
 				aT.j(ref obj);
 				mail = (TElMessage)obj;
