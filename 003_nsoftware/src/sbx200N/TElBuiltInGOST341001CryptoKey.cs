@@ -626,11 +626,12 @@ namespace sbx200N
                 if (Algorithm == source.Algorithm)
                 {
                     flag = true;
-                    prop = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
-                    // The secret is compared even though publicOnly is passed; two keys with equal
-                    // public parts but different or missing secrets are reported unequal.
-                    flag = flag && ((FD == null) ? 0 : FD.Length) == ((prop == null) ? 0 : prop.Length);
-                    flag = flag && SBUtils.__Global.CompareMem(FD, 0, prop, 0, (FD == null) ? 0 : FD.Length);
+                    if (!publicOnly)
+                    {
+                        prop = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
+                        flag = flag && ((FD == null) ? 0 : FD.Length) == ((prop == null) ? 0 : prop.Length);
+                        flag = flag && SBUtils.__Global.CompareMem(FD, 0, prop, 0, (FD == null) ? 0 : FD.Length);
+                    }
                     prop = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_QX, null);
                     flag = flag && ((FQX == null) ? 0 : FQX.Length) == ((prop == null) ? 0 : prop.Length);
                     flag = flag && SBUtils.__Global.CompareMem(FQX, 0, prop, 0, (FQX == null) ? 0 : FQX.Length);
