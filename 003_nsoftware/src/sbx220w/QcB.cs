@@ -52,7 +52,7 @@ using SBXMLSAMLCore;
         // element or a base identifier element before A fills it in.
         if ((!(A.n())))
         {
-            if ((zE.l(A.d()) || zE.l(A.GG()) || (!(zE.l(A.Z()))) || (!(zE.l(A.GG()))) || (!(zE.l(A.GX()))) || (!(zE.l(A.Gl())))) || (!(zE.l(A.S())))) element.ID = new TElSAMLNameIDElement(); else element.ID = new TElSAMLBaseIDElement();
+            if ((zE.l(A.d()) || zE.l(A.GG()) || (!(zE.l(A.Z()))) || (!(zE.l(A.GX()))) || (!(zE.l(A.Gl())))) || (!(zE.l(A.S())))) element.ID = new TElSAMLNameIDElement(); else element.ID = new TElSAMLBaseIDElement();
             A.n(element.ID, handler);
         }
         // SubjectConfirmationData is created only if at least one of its six fields has text, so
