@@ -67,6 +67,7 @@ namespace SBCRL
 						if ((I < Seq.Count) && Seq.GetField(I).CheckType(161, true))
 						{
 							FAuthorityCertIssuer.LoadFromTag(SBASN1Tree.TElASN1CustomTag.op_Implicit(Seq.GetField(I)), true);
+							this.IssuerSet = true;
 							I++;
 						}
 						if ((I < Seq.Count) && Seq.GetField(I).CheckType(130, false))
