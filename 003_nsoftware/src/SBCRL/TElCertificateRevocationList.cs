@@ -156,6 +156,10 @@ protected internal int ParseCertList(SBASN1Tree.TElASN1ConstrainedTag Tag) {
 	// The revoked list is optional. Without it the next field is checked for extensions.
 	if ((Tag.GetField(i).IsConstrained) && (Tag.GetField(i).TagId == ASN1_TAG_SEQUENCE)) {
 		Result = Self.ParseRevokedCertificates((SBASN1Tree.TElASN1ConstrainedTag)Tag.GetField(i));
+		if (Result != CRL_SUCCESS) {
+			return Result;
+		}
+
 		i++;
 	}
 
@@ -230,6 +234,11 @@ protected internal int ParseRevokedCertificates(SBASN1Tree.TElASN1ConstrainedTag
 		// entries have none, so they are marked loaded.
 		if ((seq.Count == 3) && (!FUseDelayedLoad || FUseLegacyLoadMode)) {
 			Result = Item.Extensions.LoadFromTag((SBASN1Tree.TElASN1ConstrainedTag)seq.GetField(2));
+			if (Result != CRL_SUCCESS) {
+				object Obj = Item;
+				SBUtils.__Global.FreeAndNil(ref Obj);
+				return Result;
+			}
 		} else {
 			if (seq.Count == 2) {
 				Item.Extensions.FLoaded = true;
