@@ -99,9 +99,8 @@ namespace SBCRL
 				SBUtils.__Global.FreeAndNil(ref tempObject2);
 				FExtensions = (SBCRL.TElCRLEntryExtensions)tempObject2;
 			}
-			// Copies the source extensions only if the source has already built them, so an
-			// unbuilt source leaves this entry with none.
-			if (Source.FExtensions != null)
+			// Copies the source extensions, building them on the source first if needed.
+			if (Source.Extensions != null)
 			{
 				FExtensions = new TElCRLEntryExtensions();
 				FExtensions.Assign(Source.FExtensions);
