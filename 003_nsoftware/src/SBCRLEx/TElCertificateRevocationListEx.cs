@@ -405,8 +405,8 @@ namespace SBCRLEx
 				else
 				{
 					TagSize = 0;
-					SBUtils.__Global.SetLength(ref Buffer, 0);
-					seqTag.SaveToBuffer(ref Buffer, ref TagSize);
+					byte[] SizeBuf = null;
+					seqTag.SaveToBuffer(ref SizeBuf, ref TagSize);
 					if ((TagSize > Size) && (Size != -1))
 					{
 						Size = (int)(TagSize + 32);
