@@ -58,14 +58,15 @@ namespace SBCRLStorage
 
 		public override SBCRL.TElAbstractCRL GetCRL(int Index)
 		{
-			base.BeginRead();
+			// A write lock is needed because InternalGetCRL may load an object into FList.
+			base.BeginWrite();
 			try
 			{
 				return InternalGetCRL(Index);
 			}
 			finally
 			{
-				base.EndRead();
+				base.EndWrite();
 			}
 		}
 
