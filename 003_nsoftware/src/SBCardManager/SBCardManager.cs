@@ -162,6 +162,7 @@ namespace SBCardManager
 					}
 				}
 				bool NewCtxRequired = false;
+				bool CtxInUse = false;
 				if (SBSCWin.__Global.SCSuccess(SBSCWin.__Global.SCEstablishContext(ref CardCtx)))
 				{
 					if (SBSCWin.__Global.SCSuccess(SBSCWin.__Global.SCListReaders(CardCtx, ref ReadersList)))
@@ -191,14 +192,20 @@ namespace SBCardManager
 										{
 										}
 										else
+										{
+											SBSCWin.__Global.SCCardDisconnect(CardHandle);
 											continue;
+										}
 										// The CHUID becomes the card ID used to match cards across
 										// passes. A card whose CHUID cannot be read is skipped.
 										if (SBSCWin.__Global.SCSuccess(SBPIVKey.__Global.PivGetCHUID(CardHandle, ref BytesCardID)))
 										{
 										}
 										else
+										{
+											SBSCWin.__Global.SCCardDisconnect(CardHandle);
 											continue;
+										}
 										int Reader = 0;
 										TElCryptoCardReader CardReader = null;
 										while (true)
@@ -227,6 +234,7 @@ namespace SBCardManager
 											CardReader.FCardData = BytesData;
 											CardReader.FAID = BytesAID;
 											CardReader.FCardCtx = CardCtx;
+											CtxInUse = true;
 											CardReader.FCardHandle = CardHandle;
 											CardReader.FReaderName = ReaderName;
 											CardReader.FModulus = BytesModulus;
@@ -242,8 +250,8 @@ namespace SBCardManager
 										if (CardReader.FCardHandle != CardHandle)
 											SBSCWin.__Global.SCCardDisconnect(CardHandle);
 										// This is set when a reused entry holds a context from an
-										// earlier pass. In that case this pass's context is
-										// released after the scan.
+										// earlier pass. This pass's context is released after
+										// the scan unless a new entry keeps it.
 										if (CardReader.FCardCtx != CardCtx)
 											NewCtxRequired = true;
 									}
@@ -255,7 +263,7 @@ namespace SBCardManager
 					tmpObj = ReadersList;
 					SBUtils.__Global.FreeAndNil(ref tmpObj);
 					ReadersList = (SBStringList.TElStringList)tmpObj;
-					if (NewCtxRequired)
+					if (!CtxInUse)
 						SBSCWin.__Global.SCReleaseContext(CardCtx);
 				}
 				int I = 0;
