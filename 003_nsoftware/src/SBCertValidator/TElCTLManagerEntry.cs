@@ -127,7 +127,7 @@ namespace SBCertValidator
 					if ((res >= 200) && (res < 300))
 					{
 						HTTP.OutputStream.Position = 0;
-						if (SBStreams.__Global.StreamSize(HTTP.OutputStream) < 8192)
+						if ((SBStreams.__Global.StreamSize(HTTP.OutputStream) < 8192) && SBBufferUtils.__Global.CompareContent(SBHashFunction.TElHashFunction.Hash(FCtl.FHashAlgorithm, ms.ToArray(), 0, (int)ms.Length), Item.Hash))
 						{
 							Cert = new TElX509Certificate((TSBComponentBase)null);
 							try
