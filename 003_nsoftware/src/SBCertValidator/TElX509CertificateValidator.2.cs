@@ -859,7 +859,7 @@ protected internal bool CertificateIsBlocked(TElX509Certificate Certificate, Dat
 					// and polls every 1 ms until the callback sets a value other than -1.
 					FLastEvResult = -1;
 					FLastEvResultStr = "";
-					_AppleTrustStore.EvaluateTrust(k, ValidityMoment, false, AppleStorageEvResult);
+					if (_AppleTrustStore.EvaluateTrust(k, ValidityMoment, false, AppleStorageEvResult))
 					do
 					{
 						global::System.Threading.Thread.Sleep(1);
@@ -885,7 +885,7 @@ protected internal bool CertificateIsBlocked(TElX509Certificate Certificate, Dat
 				{
 					FLastEvResult = -1;
 					FLastEvResultStr = "";
-					_AppleCAStore.EvaluateTrust(k, ValidityMoment, false, AppleStorageEvResult);
+					if (_AppleCAStore.EvaluateTrust(k, ValidityMoment, false, AppleStorageEvResult))
 					do
 					{
 						global::System.Threading.Thread.Sleep(1);
