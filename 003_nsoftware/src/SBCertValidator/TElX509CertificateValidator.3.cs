@@ -638,10 +638,10 @@ public partial class TElX509CertificateValidator
 				if (IsAlive(OCSPSigner))
 				{
 					bool OCSPSignerNameMatches, OCSPSignerKeyIdMatches, signerIsInAuthCA;
-					// A signer issued by the CA's subject or by the CA's issuer counts as
+					// A signer issued by the CA's subject counts as
 					// authorised by name. Only when the names do not match are the key comparison
 					// and the key identifier check tried.
-					OCSPSignerNameMatches = CompareRDN(OCSPSigner.IssuerRDN, CACertificate.SubjectRDN) || CompareRDN(OCSPSigner.IssuerRDN, CACertificate.IssuerRDN);
+					OCSPSignerNameMatches = CompareRDN(OCSPSigner.IssuerRDN, CACertificate.SubjectRDN);
 					OCSPSignerKeyIdMatches = false;
 					signerIsInAuthCA = false;
 
