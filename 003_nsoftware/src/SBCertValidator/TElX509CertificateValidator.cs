@@ -486,7 +486,7 @@ namespace SBCertValidator
 				}
 			}
 
-			if (FUseSystemStorages)
+			if (FUseSystemStorages && !FIgnoreSystemTrust)
 			{
 				i = FindCertificateInStorage(Certificate, FNetStdStorageTrust);
 				if (i > -1)
@@ -825,9 +825,10 @@ namespace SBCertValidator
 						tempVar_f4.Reason == 0)
 						Res.Add(CertCache[i], true, true);
 					
-					// Under csvsNoCrossCertification the loop ends after the first cached match is
-					// examined, whether or not it was added.
-					if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsNoCrossCertification)
+					// Under csvsNoCrossCertification the loop ends after the first cached match that
+					// was added.
+					if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsNoCrossCertification &&
+						Res.Count > 0)
 						return;
 
 					i = CertCache.FindNext(Lookup);
