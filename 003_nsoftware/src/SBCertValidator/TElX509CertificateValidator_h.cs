@@ -338,10 +338,10 @@ namespace SBCertValidator
                                                                     AtLeastOneSucceeded = true;
 
                                                                 TriggerAfterOCSPResponseUse(Certificate, CACertificate, response);
-                                                                // An invalid verdict stops the search; otherwise the
-                                                                // source counts as working and the next responder is
-                                                                // still tried.
-                                                                if (Validity == TSBCertificateValidity.cvInvalid)
+                                                                // An invalid verdict or a valid response stops the
+                                                                // search; otherwise the source counts as working and
+                                                                // the next responder is still tried.
+                                                                if (Validity == TSBCertificateValidity.cvInvalid || valid)
                                                                     return;
                                                                 else
                                                                     allTriedSourcesWorking = true;
