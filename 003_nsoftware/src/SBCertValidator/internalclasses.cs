@@ -158,17 +158,17 @@ namespace SBCertValidator
         public bool LastRevocationCheckSuccessful( DateTime _When)
         {
             // Reads only the first entry and tests that its validity is valid, it was validated
-            // before _When, and its reason has the revocation-check flag set.
-            return ((int)CertValidationResults(0).Validity == bvtValid) && SBDateUtils.__Global.DateTimeCompare(CertValidationResults(0).LastValidatedTime, _When) < 0 && ((CertValidationResults(0).Reason & crReasonRevocationCheckFailed) != 0);
+            // before _When, and its reason does not have the revocation-check-failed flag set.
+            return ((int)CertValidationResults(0).Validity == bvtValid) && SBDateUtils.__Global.DateTimeCompare(CertValidationResults(0).LastValidatedTime, _When) < 0 && ((CertValidationResults(0).Reason & crReasonRevocationCheckFailed) == 0);
 
 
         }
 
         public bool LastChainValidationSuccessful()
         {
-            // True only when exactly one result is stored, it is valid, and its reason carries the
-            // untrusted-root or issuer-not-found flag.
-            return (CertValidationResultCount == 1) && ((int)CertValidationResults(0).Validity == bvtValid) && ((CertValidationResults(0).Reason & (crReasonUntrustedRoot | crReasonIssuerCertificateNotFound)) != 0);
+            // True only when exactly one result is stored, it is valid, and its reason carries
+            // neither the untrusted-root nor the issuer-not-found flag.
+            return (CertValidationResultCount == 1) && ((int)CertValidationResults(0).Validity == bvtValid) && ((CertValidationResults(0).Reason & (crReasonUntrustedRoot | crReasonIssuerCertificateNotFound)) == 0);
 
         }
 
