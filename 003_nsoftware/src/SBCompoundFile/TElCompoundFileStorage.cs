@@ -698,6 +698,10 @@ public partial class TElCompoundFileStorage : SBBaseClasses.TSBDisposableBase
 				while(true)
 				{
 					DIFATSectorsRead++;
+					if(DIFATSectorsRead > FHeader.DIFATSectorsCount || (Int64)DIFATSectorsRead * FSectorSize > SBStreams.__Global.StreamSize(FStream))
+					{
+						throw new EElCompoundFileStructureError(734501, "Invalid number of DIFAT sectors");
+					}
 					FStream.Position = FStreamOffset + FSectorSize * (Int64)(UInt64)(FDIFSectorLast + 1);
 					if(FStream.Read(TempBuffer, 0, FSectorSize) != FSectorSize)
 					{
