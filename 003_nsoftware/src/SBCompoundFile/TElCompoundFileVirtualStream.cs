@@ -389,7 +389,7 @@ namespace SBCompoundFile
 			else if (Origin == SeekOrigin.Current)
 				FPosition += Offset;
 			else
-				FPosition = FSize - Offset;
+				FPosition = FSize + Offset;
 			if (FPosition < 0)
 				FPosition = 0;
 			if (FPosition > FSize)
