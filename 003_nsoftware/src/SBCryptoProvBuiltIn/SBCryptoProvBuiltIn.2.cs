@@ -211,6 +211,8 @@ namespace SBCryptoProvBuiltIn
 			// AProtected is cleared first so it has a defined value on every path. It becomes true
 			// only when the attribute is found.
 			AProtected = false;
+			if (FContext == null)
+				return result;
 			VObject = (FContext as TElBuiltInCryptoKeyContainerObjectContext).FObject.GetInnermostElement();
 			if (VObject != null && VObject.IsUnprotected)
 			{
@@ -756,10 +758,10 @@ namespace SBCryptoProvBuiltIn
 			byte[] Buf = default;
 			try
 			{
-				// The buffer is sized from the whole stream size and then passed to the array
+				// The buffer is sized from the bytes remaining in the stream and then passed to the array
 				// overload. That overload carries the context and protection checks and the 88124
 				// errors.
-				SetLength(ref Buf, (int)StreamSize(Data));
+				SetLength(ref Buf, (int)(StreamSize(Data) - Data.Position));
 				StreamRead(Data, Buf, 0, Buf?.Length ?? 0);
 				PutData(Buf, 0, Buf?.Length ?? 0);
 			}
