@@ -1750,13 +1750,12 @@ namespace SBCryptoProvBuiltIn
 				throw new EElBuiltInCryptoKeyContainerFileError(88150, "Bad parameter");
 			}
 			s = SBStrUtils.__Global.UTF8ToStr(AParams[i]);
-			FContainerID = s;
 			adapter = FContainerFile.CurrentFSAdapter();
 			if (adapter == null)
 			{
 				throw new EElBuiltInCryptoProviderError(88140, "No file system adapter attached");
 			}
-			res = adapter.GetFileStream(FContainerID, 4u, SBCustomFSAdapter.TSBFileShareMode.ssmExclusive, ref stm);
+			res = adapter.GetFileStream(s, 4u, SBCustomFSAdapter.TSBFileShareMode.ssmExclusive, ref stm);
 			if (res != 0)
 			{
 				throw new EElBuiltInCryptoProviderError(88143, "Cannot access container file");
@@ -1770,6 +1769,7 @@ namespace SBCryptoProvBuiltIn
 				object obj = stm;
 				SBUtils.__Global.FreeAndNil(ref obj);
 			}
+			FContainerID = s;
 		}
 		
 		public override System.Byte[] GetContainerProp(System.Byte[] PropID, System.Byte[] Default = null)
