@@ -427,6 +427,7 @@ namespace SBCryptoProvBuiltInHash
 						0, (ulong)FHMACBlockSize);
 					break;
 				case SB_ALGORITHM_MAC_POLY1305:
+					FCtxNoHash = null;
 					break;
 				case SB_ALGORITHM_MAC_UMAC32:
 					// A new UMAC is built from the current key on every initialisation.
@@ -471,6 +472,7 @@ namespace SBCryptoProvBuiltInHash
 							TSBWhirlpool.InitializeWhirlpool(ref FCtxWhirlpool);
 							break;
 						case SB_ALGORITHM_DGST_NONE:
+							FCtxNoHash = null;
 							break;
 						default:
 							throw new EElHashFunctionUnsupportedError( SB_ERROR_CP_BUILTIN_UNSUPPORTED, "Unsupported algorithm ({0})", FAlgorithm);
@@ -570,14 +572,11 @@ namespace SBCryptoProvBuiltInHash
 							StartIndex, (ulong)Count);
 						break;
 					case SB_ALGORITHM_MAC_POLY1305:
-						// The tag is computed over this call's bytes alone and overwrites FDigest,
-						// so after several Update calls the result covers only the last call.
-						// FinalizeDigest leaves FDigest as it is.
-						TmpB = TSBBufferUtils.CloneArray( Buffer, StartIndex, Count);
-						Mac = TSBPoly1305.GeneratePoly1305(FKeyMaterial.Value, TmpB);
-								TSBUtils.SetLength(ref FDigest, 16);
-								for ( int i = 0; i <= 15; i++)
-							FDigest[i] = Mac[i];
+						// The bytes of every call are collected, and FinalizeDigest computes the
+						// tag over all of them.
+						int PolyLength = (FCtxNoHash != null ? FCtxNoHash.Length : 0);
+						TSBUtils.SetLength(ref FCtxNoHash, PolyLength + Count);
+						TSBBufferUtils.SBMove(Buffer, StartIndex, FCtxNoHash, PolyLength, Count);
 						break;
 					case SB_ALGORITHM_DGST_WHIRLPOOL:
 						TSBWhirlpool.HashWhirlpool(ref FCtxWhirlpool,
@@ -881,6 +880,8 @@ namespace SBCryptoProvBuiltInHash
 						FDigest = TSBBufferUtils.DigestToByteArray512(DigM512);
 						break;
 					case SB_ALGORITHM_MAC_POLY1305:
+						byte[] PolyMac = TSBPoly1305.GeneratePoly1305(FKeyMaterial.Value, FCtxNoHash != null ? FCtxNoHash : TSBUtils.EmptyArray());
+						FDigest = TSBBufferUtils.CloneArray(PolyMac, 0, 16);
 						break;
 					case SB_ALGORITHM_MAC_UMAC32:
 					case SB_ALGORITHM_MAC_UMAC64:
@@ -1149,6 +1150,9 @@ namespace SBCryptoProvBuiltInHash
 			Result.FAlgorithm = FAlgorithm;
 			Result.FUseHMAC = FUseHMAC;
 			Result.FHMACBlockSize = FHMACBlockSize;
+			Result.FShakeOutputLength = FShakeOutputLength;
+			Result.FCRC32 = FCRC32;
+			Result.FCtxNoHash = TSBBufferUtils.CloneArray(FCtxNoHash);
 
 			// Each context is reinitialised first so that its buffers exist before the field
 			// copies below. SHA-224 and SHA-256 share FCtxSHA256, and SHA-384 and SHA-512 share
