@@ -76,7 +76,7 @@ namespace SBCryptoProvBuiltInPKI
 				int Bits = (FKeyMaterial as TElBuiltInECCryptoKey).Bits;
 				// The smallest listed size that is not below the key size decides. For example, a
 				// 256-bit key falls through the 160 and 224 checks and takes 28932. Keys above 512
-				// bits get 32767.
+				// bits also take 28934.
 				if (Bits <= 160)
 					UsedHashFunction = 28929;
 				else if (Bits <= 224)
@@ -88,7 +88,7 @@ namespace SBCryptoProvBuiltInPKI
 				else if (Bits <= 512)
 					UsedHashFunction = 28934;
 				else
-					UsedHashFunction = 32767;
+					UsedHashFunction = 28934;
 			}
 			else
 				UsedHashFunction = SBConstants.__Global.GetHashAlgorithmBySigAlgorithm(SBConstants.__Global.GetSigAlgorithmByOID(FOID));
