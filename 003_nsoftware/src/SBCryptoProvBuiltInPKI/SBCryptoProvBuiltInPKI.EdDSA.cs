@@ -230,7 +230,7 @@ namespace SBCryptoProvBuiltInPKI
 					throw new EElCryptoKeyError(88070, "Invalid secret key");
 				}
 				FSecretKeyBlob = CloneArrayPtr(Buffer, StartIndex, Size);
-				FSecretKeyPlain = false;
+				FSecretKeyPlain = true;
 			}
 		}
 		
