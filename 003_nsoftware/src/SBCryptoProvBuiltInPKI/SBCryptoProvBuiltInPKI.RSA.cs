@@ -485,7 +485,7 @@ this.FAntiTimingParams = (TElRSAAntiTimingParams)o;
 		New.FPublicKeyBlob = SBBufferUtils.__Global.CloneArray(this.FPublicKeyBlob);
 		New.FM = SBBufferUtils.__Global.CloneArray(this.FM);
 		New.FE = SBBufferUtils.__Global.CloneArray(this.FE);
-		New.FD = SBBufferUtils.__Global.CloneArray(this.FD);
+		New.FD = SBUtils.__Global.EmptyArray();
 
 		New.FPassphrase = this.FPassphrase;
 		New.FPEMEncode = this.FPEMEncode;
@@ -632,8 +632,8 @@ this.FAntiTimingParams = (TElRSAAntiTimingParams)o;
 	}
 
 	/// <summary>
-	/// Keys are equal when the algorithm, MGF, key format, M, E and D all match. PublicOnly is not
-	/// consulted, so D is always compared. Two keys with empty D still compare equal on that part.
+	/// Keys are equal when the algorithm, MGF, key format, M, E and D all match. D is compared only
+	/// when PublicOnly is false. Two keys with empty D still compare equal on that part.
 	/// </summary>
 	public override Boolean Equals(TElCustomCryptoKey Source, Boolean PublicOnly, TElCPParameters Params = null)
 	{
@@ -656,8 +656,11 @@ this.FAntiTimingParams = (TElRSAAntiTimingParams)o;
 			TempM = Source.GetKeyProp((Byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_E);
 			Result = Result && (SBUtils.__Global.Length(this.FE) == SBUtils.__Global.Length(TempM)) && SBBufferUtils.__Global.CompareMem(this.FE, 0, TempM, 0, SBUtils.__Global.Length(this.FE));
 
-			TempM = Source.GetKeyProp((Byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D);
-			Result = Result && (SBUtils.__Global.Length(this.FD) == SBUtils.__Global.Length(TempM)) && SBBufferUtils.__Global.CompareMem(this.FD, 0, TempM, 0, SBUtils.__Global.Length(this.FD));
+			if (!PublicOnly)
+			{
+				TempM = Source.GetKeyProp((Byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D);
+				Result = Result && (SBUtils.__Global.Length(this.FD) == SBUtils.__Global.Length(TempM)) && SBBufferUtils.__Global.CompareMem(this.FD, 0, TempM, 0, SBUtils.__Global.Length(this.FD));
+			}
 		}
 		finally
 		{
