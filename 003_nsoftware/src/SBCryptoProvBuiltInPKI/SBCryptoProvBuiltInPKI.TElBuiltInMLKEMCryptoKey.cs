@@ -856,6 +856,8 @@ namespace SBCryptoProvBuiltInPKI
 		{
 			TElCustomCryptoKey Result;
 			Result = this.Clone(Params);
+			if ((Result as TElBuiltInMLKEMCryptoKey).FPublicKeyBlob == null || (Result as TElBuiltInMLKEMCryptoKey).FPublicKeyBlob.LongLength == 0)
+				(Result as TElBuiltInMLKEMCryptoKey).ComputeKey();
 			(Result as TElBuiltInMLKEMCryptoKey).ClearSecret();
 			return Result;
 		}
