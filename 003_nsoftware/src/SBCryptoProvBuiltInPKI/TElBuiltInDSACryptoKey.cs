@@ -379,7 +379,7 @@ internal partial class TElBuiltInDSACryptoKey : TElBuiltInCryptoKey
 	/// <summary>
 	/// Two formats. With SB_KEYPROP_STD_FORMAT the input is SEQUENCE { SEQUENCE { OID, SEQUENCE {
 	/// p, q, g } }, BIT STRING wrapping INTEGER y }. Otherwise it is a bare INTEGER y, and only
-	/// PublicValue is replaced. Neither path changes FPublicKey or FSecretKey.
+	/// PublicValue is replaced. The first path leaves the key public-only, and the second changes no flag.
 	/// </summary>
 	public override void ImportPublic(byte[] Buffer, int StartIndex, int Size, TElCPParameters Params = null)
 	{
@@ -435,6 +435,10 @@ internal partial class TElBuiltInDSACryptoKey : TElBuiltInCryptoKey
 					SubgroupOrder = NewQ;
 					Generator = NewG;
 					PublicValue = NewY;
+					PrivateValue = EmptyArray();
+					SBUtils.__Global.SetLength(ref FKeyBlob, 0);
+					FPublicKey = true;
+					FSecretKey = false;
 				}
 				else
 				{
@@ -679,8 +683,8 @@ internal partial class TElBuiltInDSACryptoKey : TElBuiltInCryptoKey
 		}
 	}
 	/// <summary>
-	/// The clone still holds FKeyBlob, because ClearSecret only clears PrivateValue and the secret
-	/// flag.
+	/// The clone holds no secret material, because ClearSecret clears PrivateValue, FKeyBlob and the
+	/// secret flag.
 	/// </summary>
 	public override TElCustomCryptoKey ClonePublic(TElCPParameters Params = null)
 	{
@@ -707,6 +711,7 @@ internal partial class TElBuiltInDSACryptoKey : TElBuiltInCryptoKey
 		unchecked
 		{
 			PrivateValue = EmptyArray();
+			SBUtils.__Global.SetLength(ref FKeyBlob, 0);
 			FSecretKey = false;
 			FKeyValidityIsCached = false;
 			FCachedKeyValidity = false;
@@ -869,17 +874,17 @@ internal partial class TElBuiltInDSACryptoKey : TElBuiltInCryptoKey
 			TempArr = Source.GetKeyProp(SB_KEYPROP_DSA_P);
 			if (Result)
 			{
-				Result = CompareMem(PrimeModulus, 0, TempArr, 1, (PrimeModulus != null ? PrimeModulus.Length : 0));
+				Result = CompareMem(PrimeModulus, 0, TempArr, 0, (PrimeModulus != null ? PrimeModulus.Length : 0));
 			}
 			TempArr = Source.GetKeyProp(SB_KEYPROP_DSA_Q);
 			if (Result)
 			{
-				Result = ((SubgroupOrder != null ? SubgroupOrder.Length : 0) == (TempArr != null ? TempArr.Length : 0)) && (CompareMem(SubgroupOrder, 0, TempArr, 1, (SubgroupOrder != null ? SubgroupOrder.Length : 0)));
+				Result = ((SubgroupOrder != null ? SubgroupOrder.Length : 0) == (TempArr != null ? TempArr.Length : 0)) && (CompareMem(SubgroupOrder, 0, TempArr, 0, (SubgroupOrder != null ? SubgroupOrder.Length : 0)));
 			}
 			TempArr = Source.GetKeyProp(SB_KEYPROP_DSA_G);
 			if (Result)
 			{
-				Result = ((Generator != null ? Generator.Length : 0) == (TempArr != null ? TempArr.Length : 0)) && (CompareMem(Generator, 0, TempArr, 1, (Generator != null ? Generator.Length : 0)));
+				Result = ((Generator != null ? Generator.Length : 0) == (TempArr != null ? TempArr.Length : 0)) && (CompareMem(Generator, 0, TempArr, 0, (Generator != null ? Generator.Length : 0)));
 			}
 			TempArr = Source.GetKeyProp(SB_KEYPROP_DSA_X);
 			if (Result)
@@ -916,17 +921,17 @@ internal partial class TElBuiltInDSACryptoKey : TElBuiltInCryptoKey
 			TempArr = Source.GetKeyProp(SB_KEYPROP_DSA_P);
 			if (Result)
 			{
-				Result = CompareMem(PrimeModulus, 0, TempArr, 1, (PrimeModulus != null ? PrimeModulus.Length : 0));
+				Result = CompareMem(PrimeModulus, 0, TempArr, 0, (PrimeModulus != null ? PrimeModulus.Length : 0));
 			}
 			TempArr = Source.GetKeyProp(SB_KEYPROP_DSA_Q);
 			if (Result)
 			{
-				Result = ((SubgroupOrder != null ? SubgroupOrder.Length : 0) == (TempArr != null ? TempArr.Length : 0)) && (CompareMem(SubgroupOrder, 0, TempArr, 1, (SubgroupOrder != null ? SubgroupOrder.Length : 0)));
+				Result = ((SubgroupOrder != null ? SubgroupOrder.Length : 0) == (TempArr != null ? TempArr.Length : 0)) && (CompareMem(SubgroupOrder, 0, TempArr, 0, (SubgroupOrder != null ? SubgroupOrder.Length : 0)));
 			}
 			TempArr = Source.GetKeyProp(SB_KEYPROP_DSA_G);
 			if (Result)
 			{
-				Result = ((Generator != null ? Generator.Length : 0) == (TempArr != null ? TempArr.Length : 0)) && (CompareMem(Generator, 0, TempArr, 1, (Generator != null ? Generator.Length : 0)));
+				Result = ((Generator != null ? Generator.Length : 0) == (TempArr != null ? TempArr.Length : 0)) && (CompareMem(Generator, 0, TempArr, 0, (Generator != null ? Generator.Length : 0)));
 			}
 			return Result;
 		}
