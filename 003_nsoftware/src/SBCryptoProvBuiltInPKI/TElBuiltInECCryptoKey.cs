@@ -508,7 +508,7 @@ namespace SBCryptoProvBuiltInPKI
 					// A leading SEQUENCE byte signals a SubjectPublicKeyInfo-like structure. If it
 					// does not match the expected shape, the bytes are treated as a bare encoded
 					// point instead.
-					if ((Size > 0) && (Buffer[0] == 48))
+					if ((Size > 0) && (Buffer[StartIndex] == 48))
 					{
 						KeyTag = new SBASN1Tree.TElASN1ConstrainedTag();
 						try
@@ -1408,6 +1408,7 @@ namespace SBCryptoProvBuiltInPKI
 			else if (SBBufferUtils.__Global.CompareContent(PropID, (byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_QX))
 			{
 				FQX = SBBufferUtils.__Global.CloneArray(Value);
+				SBUtils.__Global.SetLength(ref FQ, 0);
 				// The public-key flag follows the coordinates: it is set only once both X and Y
 				// are non-empty. Setting one coordinate alone leaves the key non-public.
 				FPublicKey = ((FQX != null ? (int) (FQX.Length) : 0) > 0) && ((FQY != null ? (int) (FQY.Length) : 0) > 0);
@@ -1415,6 +1416,7 @@ namespace SBCryptoProvBuiltInPKI
 			else if (SBBufferUtils.__Global.CompareContent(PropID, (byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_QY))
 			{
 				FQY = SBBufferUtils.__Global.CloneArray(Value);
+				SBUtils.__Global.SetLength(ref FQ, 0);
 				FPublicKey = ((FQX != null ? (int) (FQX.Length) : 0) > 0) && ((FQY != null ? (int) (FQY.Length) : 0) > 0);
 			}
 			else if (SBBufferUtils.__Global.CompareContent(PropID, (byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_Q))
@@ -1592,12 +1594,15 @@ namespace SBCryptoProvBuiltInPKI
 				                      == (TmpB != null ? (int) (TmpB.Length) : 0))
 				         && (SBBufferUtils.__Global.CompareMem(FDomainParameters.Y, 0,
 				                                               TmpB, 0, (FDomainParameters.Y != null ? (int) (FDomainParameters.Y.Length) : 0)));
-				// The private scalar is compared even when PublicOnly is set.
+				// The private scalar is compared only when PublicOnly is not set.
+				if (!PublicOnly)
+				{
 				TmpB = Source.GetKeyProp((byte[]) (SBCryptoProv.__Global.SB_KEYPROP_EC_D), null);
 				result = (result) && ((FD != null ? (int) (FD.Length) : 0)
 				                      == (TmpB != null ? (int) (TmpB.Length) : 0))
 				         && (SBBufferUtils.__Global.CompareMem(FD, 0,
 				                                               TmpB, 0, (FD != null ? (int) (FD.Length) : 0)));
+				}
 				TmpB = Source.GetKeyProp((byte[]) (SBCryptoProv.__Global.SB_KEYPROP_EC_QX), null);
 				result = (result) && ((FQX != null ? (int) (FQX.Length) : 0)
 				                      == (TmpB != null ? (int) (TmpB.Length) : 0))
