@@ -501,8 +501,8 @@ namespace SBCryptoProvBuiltInPKI
             {
 
                 PropValue = Source.GetKeyProp(SB_KEYPROP_ELGAMAL_P);
-                // For P only the bytes of this key are compared, with no length check on Source's
-                // value, unlike G, X and Y.
+                // For P the length of Source's value is checked before the bytes, as for G, X and Y.
+                Result = Result && (((Prime != null) ? (Prime.Length) : (0)) == ((PropValue != null) ? (PropValue.Length) : (0)));
                 Result = Result && CompareMem(Prime, 0, PropValue, 0, (Prime != null) ? (Prime.Length) : (0));
 
                 PropValue = Source.GetKeyProp(SB_KEYPROP_ELGAMAL_G);
@@ -510,8 +510,8 @@ namespace SBCryptoProvBuiltInPKI
                 Result = Result && CompareMem(Generator, 0, PropValue, 0, (Generator != null) ? (Generator.Length) : (0));
 
                 PropValue = Source.GetKeyProp(SB_KEYPROP_ELGAMAL_X);
-                Result = Result && (((PrivateValue != null) ? (PrivateValue.Length) : (0)) == ((PropValue != null) ? (PropValue.Length) : (0)));
-                Result = Result && CompareMem(PrivateValue, 0, PropValue, 0, (PrivateValue != null) ? (PrivateValue.Length) : (0));
+                Result = Result && (PublicOnly || (((PrivateValue != null) ? (PrivateValue.Length) : (0)) == ((PropValue != null) ? (PropValue.Length) : (0))));
+                Result = Result && (PublicOnly || CompareMem(PrivateValue, 0, PropValue, 0, (PrivateValue != null) ? (PrivateValue.Length) : (0)));
 
                 PropValue = Source.GetKeyProp(SB_KEYPROP_ELGAMAL_Y);
                 Result = Result && (((PublicValue != null) ? (PublicValue.Length) : (0)) == ((PropValue != null) ? (PropValue.Length) : (0)));
@@ -542,6 +542,7 @@ namespace SBCryptoProvBuiltInPKI
             {
 
                 PropValue = Source.GetKeyProp(SB_KEYPROP_ELGAMAL_P);
+                Result = Result && (((Prime != null) ? (Prime.Length) : (0)) == ((PropValue != null) ? (PropValue.Length) : (0)));
                 Result = Result && CompareMem(Prime, 0, PropValue, 0, (Prime != null) ? (Prime.Length) : (0));
 
                 PropValue = Source.GetKeyProp(SB_KEYPROP_ELGAMAL_G);
