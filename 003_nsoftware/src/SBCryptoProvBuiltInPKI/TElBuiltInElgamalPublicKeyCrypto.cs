@@ -11,8 +11,8 @@ namespace SBCryptoProvBuiltInPKI
 {
     /// <summary>
     /// Elgamal provider that collects input in FSpool and does all the big-number work in the Final
-    /// methods. Encrypt and verify need a public key, decrypt needs a secret one, and sign only
-    /// needs some key to be set.
+    /// methods. Encrypt and verify need a public key, and decrypt and sign need a secret
+    /// one.
     /// </summary>
     public class TElBuiltInElgamalPublicKeyCrypto : TElBuiltInPublicKeyCrypto
     {
@@ -164,6 +164,10 @@ namespace SBCryptoProvBuiltInPKI
         public override void SignInit(bool Detached)
         {
             if (FKeyMaterial == null)
+            {
+                throw new EElBuiltInCryptoProviderError(88070, "Bad key material");
+            }
+            if (!FKeyMaterial.IsSecret)
             {
                 throw new EElBuiltInCryptoProviderError(88070, "Bad key material");
             }
