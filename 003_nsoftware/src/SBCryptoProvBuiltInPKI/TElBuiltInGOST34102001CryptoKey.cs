@@ -269,7 +269,7 @@ internal class TElBuiltInGOST34102001CryptoKey : TElBuiltInCryptoKey
 	}
 
 	/// <summary>
-	/// Params are applied first, then the public part is cleared. With the standard-format flag,
+	/// The public part is cleared first, then Params are applied. With the standard-format flag,
 	/// Buffer must hold a DER SEQUENCE of three items: an AlgorithmIdentifier with the GOST R
 	/// 34.10-2001 OID, a SEQUENCE of exactly three OIDs (curve, digest and encryption parameter
 	/// sets), and an OCTET STRING holding the 64-byte point. Otherwise the Size bytes are taken as
@@ -278,6 +278,7 @@ internal class TElBuiltInGOST34102001CryptoKey : TElBuiltInCryptoKey
 	public override void ImportPublic(byte[] Buffer, int StartIndex, int Size, SBCryptoProv.TElCPParameters Params = null)
 	{
 		TElBuiltInGOST34102001CryptoKey o = this;
+		this.ClearPublic();
 		
 		byte[] CyrusBuf = null;
 		
@@ -293,7 +294,6 @@ internal class TElBuiltInGOST34102001CryptoKey : TElBuiltInCryptoKey
 				}
 			}
 			
-			this.ClearPublic();
 			if (SBCryptoProvUtils.__Global.GetBoolParameter(Params, SBCryptoProv.__Global.SB_KEYPROP_STD_FORMAT, false))
 			{
 				TElASN1ConstrainedTag ASN1Tag = new TElASN1ConstrainedTag();
@@ -323,9 +323,10 @@ internal class TElBuiltInGOST34102001CryptoKey : TElBuiltInCryptoKey
 								    || !TElASN1CustomTag.op_Implicit(Tag.GetField(1)).GetField(2).CheckType(6, false))
 									throw new SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError(88070, "Invalid key material");
 								// The curve OID goes through LoadParamset, so an unknown curve
-								// throws here. Note that FParamSet itself is not updated on this
-								// path.
+								// throws here. FParamSet is updated once the curve is
+								// accepted.
 								o.LoadParamset(TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(Tag.GetField(1)).GetField(0)).Content);
+								this.FParamSet = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(Tag.GetField(1)).GetField(0)).Content;
 								this.FDigestParamSet = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(Tag.GetField(1)).GetField(1)).Content;
 								this.FEncryptionParamSet = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(Tag.GetField(1)).GetField(2)).Content;
 								// The point goes through the Q setter, which enforces the 64-byte
@@ -424,6 +425,7 @@ internal class TElBuiltInGOST34102001CryptoKey : TElBuiltInCryptoKey
 								    || !TElASN1CustomTag.op_Implicit(Tag.GetField(1)).GetField(2).CheckType(6, false))
 									throw new SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError(88070, "Invalid key material");
 								o.LoadParamset(TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(Tag.GetField(1)).GetField(0)).Content);
+								this.FParamSet = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(Tag.GetField(1)).GetField(0)).Content;
 								this.FDigestParamSet = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(Tag.GetField(1)).GetField(1)).Content;
 								this.FEncryptionParamSet = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(Tag.GetField(1)).GetField(2)).Content;
 								this.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, TElASN1CustomTag.op_Implicit(Tag.GetField(2)).Content);
