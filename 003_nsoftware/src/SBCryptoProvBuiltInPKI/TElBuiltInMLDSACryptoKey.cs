@@ -435,6 +435,7 @@ namespace SBCryptoProvBuiltInPKI
 					SetKeyProp(AParams.get_OIDs(i), AParams[i]);
 				}
 			}
+			int ImpliedParamSet = _temp_this.GetMLDSAParamSet();
 			// Previous material and the cached validity are dropped after AParams are applied, so
 			// a property passed in AParams cannot leave stale key parts behind.
 			ReleaseArray(ref this.FPublicKeyBlob, true);
@@ -454,7 +455,7 @@ namespace SBCryptoProvBuiltInPKI
 			// accepts two bit values, and an explicit value also replaces the OID with the pure,
 			// non-prehash variant.
 			if (Bits == 0)
-				ParamSet = _temp_this.GetMLDSAParamSet();
+				ParamSet = ImpliedParamSet;
 			else
 				if (Bits == 10496 || Bits == 20480)
 			{
