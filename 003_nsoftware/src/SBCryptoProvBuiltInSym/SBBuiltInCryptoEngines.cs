@@ -5,7 +5,7 @@ using SBSymmetricCrypto;
 
 namespace SBCryptoProvBuiltInSym {
 /// <summary>
-/// Rabbit adapted to the 16-byte block interface: a 16-byte key, an optional 16-byte IV, and
+/// Rabbit adapted to the 16-byte block interface: a 16-byte key, an optional 8- or 16-byte IV, and
 /// identical encrypt and decrypt paths.
 /// </summary>
 internal class TElBuiltInRabbitSymmetricCrypto : TElBuiltInSymmetricCrypto
@@ -20,13 +20,16 @@ internal class TElBuiltInRabbitSymmetricCrypto : TElBuiltInSymmetricCrypto
 		{
 			throw new EElSymmetricCryptoError(88070, "Invalid key material");
 		}
-		// The IV is optional. It must be either absent, null or empty, or exactly 16 bytes. Any
+		// The IV is optional. It must be either absent, null or empty, or exactly 8 or 16 bytes. Any
 		// other length is rejected before the context is touched.
 		var ivLength = (Material.IV?.Length ?? 0);
 		var ivLengthValid = false;
 		switch (ivLength)
 		{
 			case 0:
+				ivLengthValid = true;
+				break;
+			case 8:
 				ivLengthValid = true;
 				break;
 			case 16:
