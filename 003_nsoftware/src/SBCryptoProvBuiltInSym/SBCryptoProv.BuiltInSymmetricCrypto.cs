@@ -478,12 +478,17 @@ internal class TElBuiltInTwofishSymmetricCrypto : SBCryptoProvBuiltInSym.TElBuil
 	}
 
 	/// <summary>
-	/// The OID overload always reports 16 and 16, whatever the OID. For the 192-bit and 256-bit
-	/// Twofish OIDs this disagrees with the constructor, which sets FKeySize to 24 or 32.
+	/// The OID overload always reports a 16-byte block. The key length matches the constructor:
+	/// 24 or 32 for the 192-bit and 256-bit Twofish OIDs, and 16 for any other OID.
 	/// </summary>
 	protected internal static void ReadDefaultLengths(TElBuiltInSymmetricCrypto.MetaClass _self, byte[] OID, ref int KeyLen, ref int BlockLen)
 	{
-		KeyLen = 16;
+		if (SBBufferUtils.__Global.CompareContent(OID, (byte[])SBConstants.__Global.SB_OID_TWOFISH192_MIVAZO))
+			KeyLen = 24;
+		else if (SBBufferUtils.__Global.CompareContent(OID, (byte[])SBConstants.__Global.SB_OID_TWOFISH256_MIVAZO))
+			KeyLen = 32;
+		else
+			KeyLen = 16;
 		BlockLen = 16;
 	}
 	public class MetaClass : TElBuiltInSymmetricCrypto.MetaClass
