@@ -16,9 +16,8 @@ namespace SBCryptoProvBuiltInSym
 	internal class TElBuiltInChaCha20SymmetricCrypto : TElBuiltInSymmetricCrypto
 	{
 		/// <summary>
-		/// Starting block counter handed to every ChaCha20 call. The block methods below read it
-		/// but do not advance it, so consecutive calls start from the same counter unless a caller
-		/// changes Counter.
+		/// Starting block counter handed to every ChaCha20 call. The block methods below advance it
+		/// after each call by the number of 64-byte blocks consumed, a partial block counting whole.
 		/// </summary>
 		protected internal uint FCounter;
 
@@ -59,6 +58,8 @@ namespace SBCryptoProvBuiltInSym
 				{
 					OutBuffer = SBChaCha20.__Global.ChaCha20Encrypt(FKeyMaterial.Value, FNonce, FCounter, Buffer, Size);
 				}
+
+				FCounter += (uint)((Size + 63) / 64);
 			}
 			finally
 			{
@@ -93,6 +94,8 @@ namespace SBCryptoProvBuiltInSym
 				{
 					OutBuffer = SBChaCha20.__Global.ChaCha20Decrypt(FKeyMaterial.Value, FNonce, FCounter, Buffer, Size);
 				}
+
+				FCounter += (uint)((Size + 63) / 64);
 			}
 			finally
 			{
