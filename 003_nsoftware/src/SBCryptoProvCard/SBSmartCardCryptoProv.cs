@@ -215,6 +215,9 @@ namespace SBCryptoProvCard {
 			if (SBUtils.__Global.IsAlive(FHashContext) && SBUtils.__Global.IsAlive(FHashContext.CryptoProvider)) {
 				FHashContext.CryptoProvider.ReleaseCryptoContext(ref FHashContext);
 			}
+			if (FMechanismParameterPin.IsAllocated) {
+				FMechanismParameterPin.Free();
+			}
 			base.Destroy();
 		}
 		
