@@ -402,14 +402,20 @@ namespace SBCryptoProvCard
 		{
 			CheckOpened();
 			// Lock and Unlock both require the container to be open, so an Unlock issued after
-			// Close throws and the writer lock stays held.
+			// Close throws, though the writer lock is still released.
 			FLock.WaitToWrite();
 		}
 
 		public override void Unlock()
 		{
-			CheckOpened();
-			FLock.Done();
+			try
+			{
+				CheckOpened();
+			}
+			finally
+			{
+				FLock.Done();
+			}
 		}
 
 		/// <summary>
