@@ -255,8 +255,14 @@ namespace SBCryptoProvKMIP
             SBUtils.__Global.SetLength(ref buf, (int)SBStreams.__Global.StreamSize(Data));
             try
             {
-                Data.Read(buf, 0, buf != null ? buf.Length : 0);
-                PutData(buf, 0, buf != null ? buf.Length : 0);
+                int len = buf != null ? buf.Length : 0;
+                int total = 0;
+                int n;
+                while (total < len && (n = Data.Read(buf, total, len - total)) > 0)
+                {
+                    total += n;
+                }
+                PutData(buf, 0, total);
             }
             finally
             {
