@@ -796,8 +796,11 @@ namespace SBCryptoProvKMIP
 		
 		public override TElCustomCryptoKey ClonePublic(TElCPParameters Params = null)
 		{
-			// Returns a full clone, including the private identifier and private fields.
-			TElCustomCryptoKey Result = Clone(Params);
+			// Returns a clone without the private identifier and private fields.
+			TElKMIPCryptoKey Result = (TElKMIPCryptoKey)Clone(Params);
+			Result.FUniqueIdentifier = "";
+			SBUtils.__Global.ReleaseArrays(ref Result.FValue, ref Result.FRSAPE, ref Result.FRSAP, ref Result.FRSAQ, ref Result.FRSAEP, ref Result.FRSAEQ, ref Result.FRSAC, ref Result.FDSAX);
+			SBUtils.__Global.ReleaseArray(ref Result.FECD);
 			return Result;
 		}
 		
@@ -996,8 +999,8 @@ namespace SBCryptoProvKMIP
 			}
 			else if (FAlgorithm == 29701 || FAlgorithm == 29702)
 			{
-				// For EC keys the result is reassigned, and only the curve and domain parameters
-				// are compared here. Matches also compares the public point.
+				// For EC keys the result is reassigned, and the curve, domain parameters, public
+				// point and private value are compared here.
 				Result = SBBufferUtils.__Global.CompareContent(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, null), Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, null));
 				LOther = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_P, null);
 				Result = Result && SameKeyMaterial(FDomainParameters.P, LOther);
@@ -1011,6 +1014,11 @@ namespace SBCryptoProvKMIP
 				Result = Result && SameKeyMaterial(FDomainParameters.X, LOther);
 				LOther = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Y, null);
 				Result = Result && SameKeyMaterial(FDomainParameters.Y, LOther);
+				LOther = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, null);
+				Result = Result && SameKeyMaterial(FECQ, LOther);
+				LOther = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
+				LOwn = GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
+				Result = Result && SameKeyMaterial(LOwn, LOther);
 			}
 			else
 				Result = false;
