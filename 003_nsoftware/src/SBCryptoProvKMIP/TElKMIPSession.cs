@@ -1419,6 +1419,7 @@ namespace SBCryptoProvKMIP
         LAttributes.HashAlgorithm = SBKMIPCommon.__Global.KMIPHashAlgorithm(HashAlgorithm);
         InitRequest();
         FClient.SignatureVerify(UniqueIdentifier, LAttributes, Data, SignatureData, null, false, false, null);
+        FVerifyResult = 3;
         SendRequest();
         Result = FVerifyResult;
       }
