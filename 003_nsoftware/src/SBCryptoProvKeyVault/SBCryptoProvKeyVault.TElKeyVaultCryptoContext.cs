@@ -247,7 +247,7 @@ namespace SBCryptoProvKeyVault
 			else
 			{
 				FHashAlgorithm = 0;
-				FKeyAlgorithm = 0;
+				FKeyAlgorithm = Key.Algorithm;
 				FKeyBits = 0;
 				FEncryptionAlgorithm = self.DetermineEncryptionAlgorithm(FKeyAlgorithm, Params);
 			}
