@@ -626,8 +626,13 @@ internal class
         byte[] /* of Byte */ B = null;
         B = null;
         SBUtils.__Global.SetLength(ref B, (int)Count);
-        Stream.Read(B, 0, (int)Count);
-        Result = AddObject(ObjectType,B, 0, (int)Count, Params);
+        int Done = 0;
+        int Got = 0;
+        while ((Done < (int)Count) && ((Got = Stream.Read(B, Done, (int)Count - Done)) > 0))
+        {
+            Done += Got;
+        }
+        Result = AddObject(ObjectType,B, 0, Done, Params);
         SBUtils.__Global.ReleaseArray(ref B);
         return Result;
     } // AddObject
