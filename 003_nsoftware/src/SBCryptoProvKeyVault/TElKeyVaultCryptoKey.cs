@@ -900,9 +900,8 @@ namespace SBCryptoProvKeyVault
 			}
 			else if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT))
 			{
-				// Only ensures the parameters exist; Result stays empty, so the value comes from
-				// the stored properties or Default.
 				SetECParameters();
+				Result = SBCryptoProvUtils.__Global.GetBufferFromInteger(FECParams.Curve);
 			}
 			else if (SBBufferUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_INT))
 			{
@@ -1101,8 +1100,8 @@ namespace SBCryptoProvKeyVault
 
 		internal int FindMatchingCurve(SBAlgorithmIdentifier.TElECAlgorithmIdentifier Alg)
 		{
-			// Only this one curve is tried for explicitly specified parameters.
-			var Curves = new int[]{25100};
+			// Only these four curves are tried for explicitly specified parameters.
+			var Curves = new int[]{25101, 25100, 25102, 25103};
 			var Params = new SBECCommon.TElECDomainParameters();
 			int Curve;
 			int i;
