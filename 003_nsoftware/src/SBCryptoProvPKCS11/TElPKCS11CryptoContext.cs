@@ -169,8 +169,16 @@ namespace SBCryptoProvPKCS11
 			((TElPKCS11CryptoProvider)FProvider).AcquireSession();
 			// The session must be acquired first. GetSession throws if the handle is not among the
 			// module's open sessions.
-			FSessionHandle = GetSession().Handle;
-			PrepareOperation();
+			try
+			{
+				FSessionHandle = GetSession().Handle;
+				PrepareOperation();
+			}
+			catch
+			{
+				((TElPKCS11CryptoProvider)FProvider).ReleaseSession();
+				throw;
+			}
 		}
 
 		protected internal void PrepareOperation()
@@ -356,6 +364,7 @@ namespace SBCryptoProvPKCS11
 			FOperation = Operation;
 			FProvider = Prov;
 			FSessionHandle = ((TElPKCS11CryptoProvider)Prov).FSessionHandle;
+			FMode = Mode;
 			FUseAlgorithmPrefix = true;
 			FActualKeyHandle = 0;
 			FReleaseKeyHandle = false;
