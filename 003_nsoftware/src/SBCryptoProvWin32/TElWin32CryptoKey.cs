@@ -2044,8 +2044,8 @@ namespace SBCryptoProvWin32
 			if (FCachedProv != IntPtr.Zero)
 			{
 				// The cached provider is counted through the CNG manager or through CryptoAPI,
-				// depending on whether the clone's live key is a CNG key.
-				if (TempClonedKey.IsCNGKey())
+				// depending on whether the source's cached key is a CNG key.
+				if (CachedIsCNGKey())
 				{
 					TempClonedKey.FCachedProv = FCachedProv;
 					__Global.CNGCryptoProviderHandleManager().CNGStorageProviderAddRef(FCachedProv);
@@ -2433,9 +2433,9 @@ namespace SBCryptoProvWin32
 			if (Algorithm != Source.Algorithm)
 				return result;
 			result = true;
-			// Comparing keys may require reading private values, so a secret key that cannot be
-			// exported raises an error instead of being compared.
-			if ((Source.IsSecret && !Source.IsExportable) || (IsSecret && !IsExportable))
+			// Comparing private values requires reading them, so unless only public parts are
+			// compared, a secret key that cannot be exported raises an error instead.
+			if (!PublicOnly && ((Source.IsSecret && !Source.IsExportable) || (IsSecret && !IsExportable)))
 				throw new EElWin32CryptoProviderError(ecSCPW32ExportFailed, "Failed to export secret key");
 			if (Algorithm == SB_ALGORITHM_ASYMMETRIC_RSA)
 			{
@@ -2451,11 +2451,11 @@ namespace SBCryptoProvWin32
 				result = result && ((TempE != null ? TempE.Length : 0) == (FRSAE != null ? FRSAE.Length : 0));
 				result = result && SBBufferUtils.__Global.CompareMem(FRSAE, 0, TempE, 0, FRSAE != null ? FRSAE.Length : 0);
 				byte[] TempD;
-				TempD = Source.GetKeyProp(SB_KEYPROP_RSA_D, null);
+				TempD = PublicOnly ? null : Source.GetKeyProp(SB_KEYPROP_RSA_D, null);
 				byte[] LocalD;
-				LocalD = GetKeyProp(SB_KEYPROP_RSA_D, null);
-				result = result && ((TempD != null ? TempD.Length : 0) == (LocalD != null ? LocalD.Length : 0));
-				result = result && SBBufferUtils.__Global.CompareMem(LocalD, 0, TempD, 0, LocalD != null ? LocalD.Length : 0);
+				LocalD = PublicOnly ? null : GetKeyProp(SB_KEYPROP_RSA_D, null);
+				result = result && (PublicOnly || ((TempD != null ? TempD.Length : 0) == (LocalD != null ? LocalD.Length : 0)));
+				result = result && (PublicOnly || SBBufferUtils.__Global.CompareMem(LocalD, 0, TempD, 0, LocalD != null ? LocalD.Length : 0));
 			}
 			else
 			if (Algorithm == SB_ALGORITHM_ASYMMETRIC_DSS)
@@ -2473,11 +2473,11 @@ namespace SBCryptoProvWin32
 				result = result && ((TempG != null ? TempG.Length : 0) == (FDSAG != null ? FDSAG.Length : 0));
 				result = result && SBBufferUtils.__Global.CompareMem(FDSAG, 0, TempG, 0, FDSAG != null ? FDSAG.Length : 0);
 				byte[] TempX;
-				TempX = Source.GetKeyProp(SB_KEYPROP_DSA_X, null);
+				TempX = PublicOnly ? null : Source.GetKeyProp(SB_KEYPROP_DSA_X, null);
 				byte[] LocalX;
-				LocalX = GetKeyProp(SB_KEYPROP_DSA_X, null);
-				result = result && ((TempX != null ? TempX.Length : 0) == (LocalX != null ? LocalX.Length : 0));
-				result = result && SBBufferUtils.__Global.CompareMem(LocalX, 0, TempX, 0, LocalX != null ? LocalX.Length : 0);
+				LocalX = PublicOnly ? null : GetKeyProp(SB_KEYPROP_DSA_X, null);
+				result = result && (PublicOnly || ((TempX != null ? TempX.Length : 0) == (LocalX != null ? LocalX.Length : 0)));
+				result = result && (PublicOnly || SBBufferUtils.__Global.CompareMem(LocalX, 0, TempX, 0, LocalX != null ? LocalX.Length : 0));
 				byte[] TempY;
 				TempY = Source.GetKeyProp(SB_KEYPROP_DSA_Y, null);
 				result = result && ((TempY != null ? TempY.Length : 0) == (FDSAY != null ? FDSAY.Length : 0));
@@ -2486,7 +2486,7 @@ namespace SBCryptoProvWin32
 			else
 			if (__Global.IsECAlgorithm(FAlgorithm))
 			{
-				result = GetKeyProp(SB_KEYPROP_EC_CURVE_INT, null) == Source.GetKeyProp(SB_KEYPROP_EC_CURVE_INT, null);
+				result = CompareContent(GetKeyProp(SB_KEYPROP_EC_CURVE_INT, null), Source.GetKeyProp(SB_KEYPROP_EC_CURVE_INT, null));
 				byte[] TempP;
 				TempP = Source.GetKeyProp(SB_KEYPROP_EC_P, null);
 				result = result && (FECDomainParameters.P != null ? FECDomainParameters.P.Length : 0) == (TempP != null ? TempP.Length : 0);
@@ -2512,9 +2512,9 @@ namespace SBCryptoProvWin32
 				result = result && (FECDomainParameters.Y != null ? FECDomainParameters.Y.Length : 0) == (TempY != null ? TempY.Length : 0);
 				result = result && SBBufferUtils.__Global.CompareMem(FECDomainParameters.Y, 0, TempY, 0, FECDomainParameters.Y != null ? FECDomainParameters.Y.Length : 0);
 				byte[] TempD;
-				TempD = Source.GetKeyProp(SB_KEYPROP_EC_D, null);
-				result = result && (FECD != null ? FECD.Length : 0) == (TempD != null ? TempD.Length : 0);
-				result = result && SBBufferUtils.__Global.CompareMem(FECD, 0, TempD, 0, FECD != null ? FECD.Length : 0);
+				TempD = PublicOnly ? null : Source.GetKeyProp(SB_KEYPROP_EC_D, null);
+				result = result && (PublicOnly || (FECD != null ? FECD.Length : 0) == (TempD != null ? TempD.Length : 0));
+				result = result && (PublicOnly || SBBufferUtils.__Global.CompareMem(FECD, 0, TempD, 0, FECD != null ? FECD.Length : 0));
 				byte[] TempQX;
 				TempQX = Source.GetKeyProp(SB_KEYPROP_EC_QX, null);
 				result = result && (FECQX != null ? FECQX.Length : 0) == (TempQX != null ? TempQX.Length : 0);
