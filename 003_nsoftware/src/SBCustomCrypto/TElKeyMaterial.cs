@@ -101,13 +101,18 @@ namespace SBCustomCrypto
 
 		protected internal string GetProviderName()
 		{
-			string Result = SBStrUtils.__Global.UTF8ToStr(FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_WIN32_PROVIDERNAME, SBUtils.__Global.EmptyArray()));
+			string Result;
+			if (FCryptoKey != null)
+				Result = SBStrUtils.__Global.UTF8ToStr(FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_WIN32_PROVIDERNAME, SBUtils.__Global.EmptyArray()));
+			else
+				Result = "";
 			return Result;
 		}
 
 		protected internal void SetProviderName(string Value)
 		{
-			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_WIN32_PROVIDERNAME, SBStrUtils.__Global.StrToUTF8(Value));
+			if (FCryptoKey != null)
+				FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_WIN32_PROVIDERNAME, SBStrUtils.__Global.StrToUTF8(Value));
 		}
 
 
