@@ -183,6 +183,7 @@ namespace SBDCCMS
 								// other certificate in the message goes into the chain. If no
 								// signing certificate is found, the chain stays empty.
 								cert = msg[0].FindSigningCertificate();
+								state.Sig = msg[0];
 
 								for (I = 0; I <= msg.Certificates.Count - 1; I++)
 								{
