@@ -194,8 +194,6 @@ namespace SBDCServer
             TElDCServerRequest Request = BeginProcess(InStream, InEncoding);
 			try
 			{
-				if (FOnParametersReceived != null && Request.Parameters.Count > 0)
-					FOnParametersReceived(this, Request.Parameters);
                 EndProcess(Request, OutStream, OutEncoding);
             }
 			finally
