@@ -300,8 +300,7 @@ namespace SBDataStorageUtils
 			}
 			else if (FSyncState == 5)
 			{
-				// State 6 has no branch, so once the postfix is read the result stays 0; if more
-				// input follows, the Write loop never advances.
+				// Once the postfix is read, any further input is consumed and dropped in state 6.
 				toSpool = (long)FPostfixSize;
 				if (FSyncSpool != null)
 				{
@@ -325,6 +324,10 @@ namespace SBDataStorageUtils
 					SBUtils.__Global.SetLength(ref FSyncSpool, 0);
 					FSyncState = 6;
 				}
+			}
+			else if (FSyncState == 6)
+			{
+				result = Size;
 			}
 			else if (FSyncState == 7)
 			{
