@@ -45,13 +45,20 @@ namespace SBDomainKeys
 			FKeyGranularity = Source.FKeyGranularity;
 			FNotes = Source.FNotes;
 			FTestMode = Source.FTestMode;
+			FExactMode = Source.FExactMode;
+			FServiceType = Source.FServiceType;
+			FVersion = Source.FVersion;
+			FAlgorithms = Source.FAlgorithms;
 			// The current key is released before the source key is copied in, so the record keeps
 			// a single key of its own.
 			object KeyObj = FPublicKey;
 			SBUtils.__Global.FreeAndNil(ref KeyObj);
 			FPublicKey = (TElDKPublicKey)KeyObj;
-			FPublicKey = Source.FPublicKey.Clone();
-			FPublicKey.Assign(Source.FPublicKey);
+			if (Source.FPublicKey != null)
+			{
+				FPublicKey = Source.FPublicKey.Clone();
+				FPublicKey.Assign(Source.FPublicKey);
+			}
 		}
 		
 		/// <summary>
@@ -142,7 +149,7 @@ namespace SBDomainKeys
 					Key = Lst[i];
 					EqPos = Key.IndexOf('=');
 					// Tag names are matched case-insensitively. A later duplicate of g, n or p
-					// overwrites the earlier one.
+					// overwrites the earlier one; so does s.
 					Name = Key.Substring(0, EqPos - 0).TrimEnd().ToLower();
 					Value = Key.Substring(EqPos + 1).TrimStart();
 					if (Name.Equals(new String('v', 1)))
@@ -153,6 +160,11 @@ namespace SBDomainKeys
 						}
 					}
 					else
+                        if (Name.Equals(new String('s', 1)))
+						{
+							FServiceType = Value;
+						}
+						else
                         if (Name.Equals(new String('g', 1)))
 						{
 							FKeyGranularity = Value;
