@@ -268,7 +268,7 @@ namespace SBDomainKeys
 				// field, joined by CRLF. This lets each field be matched as one entry below.
 				while (i < WorkHeader.Count)
 				{
-					while ((i < WorkHeader.Count - 1) && (!SBStrUtils.__Global.StringIsEmpty(WorkHeader[i])))
+					while ((i < WorkHeader.Count) && (!SBStrUtils.__Global.StringIsEmpty(WorkHeader[i])))
 					{
 						ch = WorkHeader[i][0];
 						if ((ch == '\t') || (ch == ' '))
@@ -301,13 +301,13 @@ namespace SBDomainKeys
 						if (string.Compare(S, 0, temp, 0, ((S != null) ? (S.Length) : (0)), SBConstants.__Global.BoolStringCompareOption[1]) == 0)
 						{
 							// Simple mode hashes the unfolded field as it stands. Relaxed mode
-							// lowercases the name and keeps the text after the colon plus one more
-							// character, with its start trimmed and RemoveWhiteSpaces applied.
+							// lowercases the name and keeps the text after the colon, with its
+							// start trimmed and RemoveWhiteSpaces applied.
 							if (FHCanonicalization == 0)
 								temp = temp + "\r\n";
 							else
 							{
-								temp = SBStrUtils.__Global.StringToLower(S) + __Global.RemoveWhiteSpaces(SBStrUtils.__Global.StringTrimStart(SBStrUtils.__Global.StringSubstring(temp, ((S != null) ? (S.Length) : (0)) + 1, (temp != null) ? (temp.Length) : (0)))) + "\r\n";
+								temp = SBStrUtils.__Global.StringToLower(S) + __Global.RemoveWhiteSpaces(SBStrUtils.__Global.StringTrimStart(SBStrUtils.__Global.StringSubstring(temp, ((S != null) ? (S.Length) : (0)), (temp != null) ? (temp.Length) : (0)))) + "\r\n";
 							}
 
 							AddHash(SBUtils.__Global.BytesOfString(temp), false);
