@@ -13,6 +13,7 @@ namespace SBDomainKeys {
 		internal bool FDisposed;
 		internal TElDKSignature[] FSignatures;
 		internal int FEmptyLines;
+		private int[] FSigEmptyLines;
 		internal short FState;
 		internal SBMIME.TElMessageHeader FParsedHeader;
 		internal SBStringList.TElStringList FHeaders;
@@ -60,8 +61,8 @@ namespace SBDomainKeys {
 	
 				StringBuilder l = new StringBuilder(__Global.ExtractParamValue(field, "h"));
 				// FDomain and FUserIdentity are overwritten by each field that has d=, so
-				// afterwards they hold the last such field's values. Verify uses them for every
-				// signature index.
+				// afterwards they hold the last such field's values. Verify reads the domain and
+				// identity of each signature itself.
 				FDomain = __Global.ExtractParamValue(field, "d");
 	
 				// A signature without d= is skipped without an error code.
@@ -164,6 +165,7 @@ namespace SBDomainKeys {
 				HashHeader(Header, FSignatures[i]);
 			}
 	
+			FSigEmptyLines = new int[(int)(FSignatures?.Length ?? 0)];
 			FState = 1; // body
 	
 			result = 0;
@@ -221,12 +223,12 @@ namespace SBDomainKeys {
             SBMath.__Global.LCreate(out limitRest);
             // Empty lines are only counted here. They are hashed later, when a non-empty line
             // follows, so trailing empty lines at the body end are never hashed. The counter is
-            // shared by all signature indexes.
+            // kept per signature index.
             if (SBStrUtils.__Global.StringIsEmpty(line))
-				FEmptyLines++;
+				FSigEmptyLines[SignatureIndex]++;
 			else
 			{
-				while (FEmptyLines > 0)
+				while (FSigEmptyLines[SignatureIndex] > 0)
 				{
 					// Each deferred empty line costs 2 bytes (CRLF) against the l= limit. It is
 					// hashed only if done+2 stays within the limit, and otherwise dropped.
@@ -244,7 +246,7 @@ namespace SBDomainKeys {
 					else
 						AddCrlfBodyHash(FSignatures[SignatureIndex], true);
 	
-					FEmptyLines--;
+					FSigEmptyLines[SignatureIndex]--;
 				}
 	
 				// Relaxed mode hashes the whitespace-reduced line and simple mode hashes the line
@@ -317,7 +319,7 @@ namespace SBDomainKeys {
 			StringBuilder l;
 			long oldpos;
 			SBStringList.TElStringList messageHeaders;
-			FState = 0; // reset
+			Reset();
 	
 			// The stream is read from its current position, and that position is restored in the
 			// finally block whatever the result.
@@ -344,8 +346,8 @@ namespace SBDomainKeys {
 	
 					do
 					{
-						// Lines are split on CRLF. A final fragment without a CRLF is never
-						// processed.
+						// Lines are split on CRLF. A final fragment without a CRLF is
+						// processed as a body line at the end of the stream.
 						pos = l.ToString().IndexOf(SBConstants.__Global.CRLF);
 						if (pos >= 0)
 						{
@@ -385,6 +387,17 @@ namespace SBDomainKeys {
 					} while (pos >= 0);
 				}
 	
+				if ((FState == 1) && (l.Length > 0))
+				{
+					str = l.ToString();
+					for (int i = 0; i <= (int)(FSignatures?.Length ?? 0) - 1; i++)
+					{
+						result = ProcessBodyLine(str, i);
+						if (result != 0)
+							return result;
+					}
+				}
+
 				// Returns 0 at end of stream even if no header end was seen.
 				result = 0;
 			}
@@ -413,10 +426,15 @@ namespace SBDomainKeys {
 	
 			result = FSignatures[SigIndex].Verify(DNSRec);
 	
+			string sigDomain = FSignatures[SigIndex].Domain;
+			string sigIdentity = __Global.ExtractParamValue(FSignatures[SigIndex].FSignatureField, "i");
+			if (SBStrUtils.__Global.StringIsEmpty(sigIdentity))
+				sigIdentity = "@" + sigDomain;
+
 			// 9 and 10 only replace a result of 1 from the signature check.
-			if ((result == 1) && DNSRec.ExactMode && !__Global.SameDomainOrSubdomain(FDomain, FUserIdentity, true))
+			if ((result == 1) && DNSRec.ExactMode && !__Global.SameDomainOrSubdomain(sigDomain, sigIdentity, true))
 				result = (short)9; // domain and i= don't match
-			if ((result == 1) && !__Global.MatchMail(DNSRec.KeyGranularity, FUserIdentity))
+			if ((result == 1) && !__Global.MatchMail(DNSRec.KeyGranularity, sigIdentity))
 				result = (short)10; // hashed local part doesn't match
 	
 			return result;
@@ -536,7 +554,7 @@ namespace SBDomainKeys {
 									// whitespace reduced and its leading space dropped.
 									temp2 = SBStrUtils.__Global.StringSubstring(temp2, (SBStrUtils.__Global.StringIsEmpty(temp) ? 0 : temp.Length) + 1);
 									temp2 = __Global.RemoveWhiteSpaces(temp2);
-									if (temp2[0] == ' ')
+									if ((temp2.Length > 0) && (temp2[0] == ' '))
 										temp2 = SBStrUtils.__Global.StringSubstring(temp2, 1);
 					
 									temp2 = SBStrUtils.__Global.StringTrim(SBStrUtils.__Global.StringToLower(temp)) + temp2 + "\r\n";
