@@ -293,11 +293,10 @@ namespace SBDomainKeys
 			Algorithm = ExtractParamValue(Field, new string('c', 1));
 			if (SBStrUtils.__Global.StringIsEmpty(Algorithm))
 			{
-				Result = SB_DK_VERIFIER_ERROR_INVALID_FORMAT;
-				return Result;
+				Algorithm = "simple/simple";
 			}
 			// c= is "header/body"; without a '/' the whole value is the header mode and body
-			// defaults to simple. The c= tag itself is required.
+			// defaults to simple. A missing c= tag defaults to simple/simple.
 			Pos = SBStrUtils.__Global.StringIndexOf(Algorithm, '/');
 			if (Pos >= 0)
 			{
