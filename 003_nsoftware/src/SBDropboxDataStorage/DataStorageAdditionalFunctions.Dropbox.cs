@@ -124,8 +124,16 @@ namespace SBDropboxDataStorage
       VOutputHandler = (Obj.FHandler != null ? Obj.FHandler : null);
       // Passing true for all three flags lets the file choose among its identifiers. If none is
       // usable, the call fails before any request is sent.
-      if (!((TElDropboxDataStorageFile)Obj).GetMostAppropriatePath(true, true, true, ref VIdentifier, ref VIdType))
-        throw new EElDropboxDataStorageError(129030, "Bad parameters");
+      if (Rev != null && Rev.Length > 0)
+      {
+        VIdentifier = Rev;
+        if (!SBStrUtils.__Global.StringStartsWith(VIdentifier, "rev:"))
+          VIdentifier = "rev:" + VIdentifier;
+        VIdType = TSBDropboxDataStorageIdentifierType.ditRevision;
+      }
+      else
+        if (!((TElDropboxDataStorageFile)Obj).GetMostAppropriatePath(true, true, true, ref VIdentifier, ref VIdType))
+          throw new EElDropboxDataStorageError(129030, "Bad parameters");
 
       VParameters = new TElDropboxDownloadParameters(VIdentifier, VIdType, null, true);
       try
