@@ -221,7 +221,7 @@ namespace SBDynStruct
 		else
 		{
 			byte[]  Buf;
-			if ((Value != null? Value.Length : 0) <= FMaxFieldLength)
+			if ((FAlignment != 1) && ((Value != null? Value.Length : 0) <= FMaxFieldLength))
 			{
 				Buf = SBBufferUtils.__Global.NewByteArray(FMaxFieldLength);
 			}
