@@ -766,6 +766,7 @@ namespace SBECIESCrypto
 				
 				SBUtils.__Global.SetLength(ref InBuf, 16384);
 				InitializeEncryption();
+				Count = FPubKey.Length + 16384;
 				
 				// Total + P stays equal to the starting byte count, since each read moves bytes
 				// from Total to P. A handler that cancels stops the work with an error.
