@@ -229,7 +229,6 @@ namespace SBEdMath
 					}
 				}
 			}
-			result = 0;
 			return (uint)(result);
 		}
 
@@ -342,7 +341,7 @@ namespace SBEdMath
 			carry = 0;
 			// Each step adds PrimeLow to the stored word plus the previous overflow, staying below
 			// 2^34.
-			for (i = 0; i <= (avail >> 2) - 1; i++)
+			for (i = 0; i <= ((avail + 3) >> 2) - 1; i++)
 			{
 				carry = carry >> 32;
 				temp = 0;
