@@ -197,9 +197,9 @@ namespace SBFileFormats
 		public void SaveToTag(SBASN1Tree.TElASN1ConstrainedTag a)
 		{
 			KeyDerivationInfo b = this;
-			// Parameters are rebuilt from the fields on each save, so changes to Salt,
+			// PBKDF2 parameters are rebuilt from the fields on each save, so changes to Salt,
 			// IterationCount or PrfAlgorithm take effect.
-			this.AlgorithmParams = b.WritePbkdf2Parameters();
+			if (SBBufferUtils.__Global.CompareContent(this.AlgorithmOid, SBConstants.__Global.SB_OID_PBKDF2)) this.AlgorithmParams = b.WritePbkdf2Parameters();
 			SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(a, this.AlgorithmOid, this.AlgorithmParams, 0, true);
 		}
 		
