@@ -10,10 +10,10 @@ public class __Global {
 	/// </summary>
 	static internal System.DateTime ParseDateTime(string value) { if (SBStrUtils.__Global.StringIsEmpty(value)) return SBDateUtils.__Global.EmptyDateTime(); else { try { return SBDateUtils.__Global.ISO8601TimeToDateTime(value); } catch (Exception _ex) { if (SBBaseClasses.__Global.DefaultExceptionHandler(_ex, "")) throw; return SBDateUtils.__Global.EmptyDateTime(); } }  }
 	/// <summary>
-	/// Only reader, writer and owner are recognised, ignoring case; any other text, including
-	/// organizer and commenter, yields defaultRole.
+	/// Reader, writer, owner, organizer and commenter are recognised, ignoring case; any other
+	/// text yields defaultRole.
 	/// </summary>
-	static internal TSBGoogleDriveUserRole StrToUserRole(string value, TSBGoogleDriveUserRole defaultRole) { if (SBStrUtils.__Global.StringEquals(value, "reader", true)) return TSBGoogleDriveUserRole.gdurReader; else if (SBStrUtils.__Global.StringEquals(value, "writer", true)) return TSBGoogleDriveUserRole.gdurWriter; else if (SBStrUtils.__Global.StringEquals(value, "owner", true)) return TSBGoogleDriveUserRole.gdurOwner; else return defaultRole; }
+	static internal TSBGoogleDriveUserRole StrToUserRole(string value, TSBGoogleDriveUserRole defaultRole) { if (SBStrUtils.__Global.StringEquals(value, "reader", true)) return TSBGoogleDriveUserRole.gdurReader; else if (SBStrUtils.__Global.StringEquals(value, "writer", true)) return TSBGoogleDriveUserRole.gdurWriter; else if (SBStrUtils.__Global.StringEquals(value, "owner", true)) return TSBGoogleDriveUserRole.gdurOwner; else if (SBStrUtils.__Global.StringEquals(value, "organizer", true)) return TSBGoogleDriveUserRole.gdurOrganizer; else if (SBStrUtils.__Global.StringEquals(value, "commenter", true)) return TSBGoogleDriveUserRole.gdurCommenter; else return defaultRole; }
 	/// <summary>
 	/// Roles outside the five listed cases leave the result null.
 	/// </summary>
