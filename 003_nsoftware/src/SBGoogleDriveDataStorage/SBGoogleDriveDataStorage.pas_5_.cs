@@ -82,7 +82,7 @@ namespace SBGoogleDriveDataStorage
 				throw ex;
 			}
 			FID = Data.GetStringValue("id", FID);
-			FName = Data.GetStringValue("name", FName);
+			FName = Data.GetStringValue("displayName", FName);
 			FPhotoLink = Data.GetStringValue("photoLink", FPhotoLink);
 			FEmailAddress = Data.GetStringValue("emailAddress", FEmailAddress);
 			FDomain = Data.GetStringValue("domain", FDomain);
