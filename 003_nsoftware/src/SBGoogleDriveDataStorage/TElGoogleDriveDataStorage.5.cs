@@ -246,7 +246,7 @@ namespace SBGoogleDriveDataStorage
 				if (CurrentPos != 0 && StartPos != CurrentPos)
 				{
 					if (Count != 0)
-						Count = Count + CurrentPos - StartPos;
+						Count = Count + StartPos - CurrentPos;
 					SBStreams.__Global.SetStreamPosition(Stream, CurrentPos);
 					StartPos = SBStreams.__Global.StreamPosition(Stream);
 				}
