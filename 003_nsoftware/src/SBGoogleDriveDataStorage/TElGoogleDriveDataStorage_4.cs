@@ -298,7 +298,7 @@ namespace SBGoogleDriveDataStorage
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _this.InternalObjectID, "Cloud", "SBGoogleDriveDataStorage", "TElGoogleDriveDataStorage", "PropertyDelete", "Key: " + Key);
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _this.InternalObjectID, "Cloud", "SBGoogleDriveDataStorage", "TElGoogleDriveDataStorage", "PropertyDelete", "Visibility: " + SBStrUtils.__Global.IntToStr((int)Visibility));
 			}
-			string url = "https://www.googleapis.com/upload/drive/v3/files/" + SBEncoding.__Global.URLEncode(FileID) + "?" + "uploadType" + "=" + "resumable";
+			string url = _this.FileComposeUrl(FileID, SBStrUtils.__Global.EmptyString, SBStrUtils.__Global.EmptyString);
 			SBJSON.TElJsonObject JSON = new SBJSON.TElJsonObject();
 			SBJSON.TElJsonObject Str = new SBJSON.TElJsonObject();
 			try {
@@ -433,7 +433,7 @@ namespace SBGoogleDriveDataStorage
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _this.InternalObjectID, "Cloud", "SBGoogleDriveDataStorage", "TElGoogleDriveDataStorage", "PropertySet", "Visibility: " + SBStrUtils.__Global.IntToStr((int)Visibility));
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _this.InternalObjectID, "Cloud", "SBGoogleDriveDataStorage", "TElGoogleDriveDataStorage", "PropertySet", "Value: " + Value);
 			}
-			string url = "https://www.googleapis.com/upload/drive/v3/files/" + SBEncoding.__Global.URLEncode(FileID) + "?" + "uploadType" + "=" + "resumable";
+			string url = _this.FileComposeUrl(FileID, SBStrUtils.__Global.EmptyString, (Visibility == TSBGoogleDrivePropertyVisibility.vtPrivate) ? "appProperties" : "properties");
 			SBJSON.TElJsonObject JSON = new SBJSON.TElJsonObject();
 			SBJSON.TElJsonObject Str = new SBJSON.TElJsonObject();
 			SBJSON.TElJsonObject Resp = default(SBJSON.TElJsonObject);
