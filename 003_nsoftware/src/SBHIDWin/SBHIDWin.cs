@@ -507,9 +507,9 @@ namespace SBHIDWin {
               Dev = (SBHID.TElHIDDeviceInfo) tmp;
           }
       } else {
-          if (List != null)
-            List.Add(Dev.Clone());
-          Dev = null;
+          tmp = Dev;
+          SBUtils.__Global.FreeAndNil(ref tmp);
+          Dev = (SBHID.TElHIDDeviceInfo) tmp;
       }
     }
   }
