@@ -183,8 +183,8 @@ public static bool AuthConverse(ref AUTH_SEQ pAS, byte[] BuffIn, out byte[] Buff
 		// These statuses need CompleteAuthToken before the token can be sent.
 		if (rval == SEC_I_COMPLETE_NEEDED || rval == SEC_I_COMPLETE_AND_CONTINUE)
 		{
-			rval = SBSSPI.SecurityFunctions.CompleteAuthToken(ref pAS.hCtxt, ref OutSB);
-			if (!(SBSSPI.__Global.SEC_SUCCESS(rval)))
+			int crval = SBSSPI.SecurityFunctions.CompleteAuthToken(ref pAS.hCtxt, ref OutSB);
+			if (!(SBSSPI.__Global.SEC_SUCCESS(crval)))
 			{
 				OutSB.Dispose();
 				return Result;
