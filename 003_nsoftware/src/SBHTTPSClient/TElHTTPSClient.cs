@@ -773,8 +773,8 @@ namespace SBHTTPSClient
                     SetRequestHeader("Authorization", "Basic " + EncodeUsername(FCurUsername, FCurPassword));
             }
             // Proxy Basic credentials are sent up front only for HTTPProxyAuthentication 1 with a
-            // non-empty user name.
-            if (!SBStrUtils.__Global.StringIsEmpty(FHTTPProxyUsername) && UseHTTPProxy && (FHTTPProxyAuthentication == 1))
+            // non-empty user name, and only on plain HTTP requests that the proxy itself reads.
+            if (!SBStrUtils.__Global.StringIsEmpty(FHTTPProxyUsername) && UseHTTPProxy && !FUseEncryption && (FHTTPProxyAuthentication == 1))
                 SetRequestHeader("Proxy-Authorization", "Basic " + EncodeUsername(FHTTPProxyUsername, FHTTPProxyPassword));
 
             if (!SBStrUtils.__Global.StringIsEmpty(FRequestParameters.Referer))
