@@ -94,7 +94,7 @@ namespace SBHTTPSServer
 				i = He.ParseHeader(TempBuf, 0, Size);
 				SBUtils.__Global.ReleaseArray(ref TempBuf);
 				if (i > 0) {
-					Result = i - Index;
+					Result = i;
 				}
 				else {
 					Result = 0;
