@@ -330,6 +330,7 @@ namespace SBHTTPSServer
             {
                 throw new EElHTTPSServerError(100358, "Unable to authorize the user: OnValidateBearerToken event handler is not assigned");
             }
+            FOnValidateBearerToken(this, FCurrentRequestParams, Token, ref Username, ref Scopes, ref Error, ref ErrorDesc, ref Accept);
             if (((!(SBDumper.__Global.Dumper() == null) && !(((SBDumper.__Global.Dumper()).Level == SBDumper.TSBDumperDetailLevel.ddlNone)))))
             {
                 (SBDumper.__Global.Dumper()).WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, (Self).InternalObjectID, "HTTPServer", "SBHTTPSServer", "TElHTTPSServer", "DoValidateBearerToken", "Username: " + Username);
