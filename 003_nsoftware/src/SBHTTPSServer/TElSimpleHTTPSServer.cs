@@ -456,6 +456,7 @@ namespace SBHTTPSServer {
 				if ((Filtered != null ? Filtered.Length : 0) > 0) {
 					Conn.FContentStream.SetLength(0);
 					Conn.FContentStream.Write(Filtered, 0, Filtered != null ? Filtered.Length : 0);
+					Conn.FContentStream.Position = 0;
 					Result = Conn.FContentStream;
 				}
 			} finally {
