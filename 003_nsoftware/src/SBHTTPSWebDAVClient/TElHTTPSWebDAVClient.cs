@@ -92,7 +92,7 @@ namespace SBHTTPSWebDAVClient
 				// The stream is rewound so that LoadFromStream parses the template from its first
 				// byte.
 				PropStream.Position = 0L;
-				if (Properties.Count > 0)
+				if (Properties != null && Properties.Count > 0)
 				{
 					NSMap = new TElWebDAVNamespacePrefixMap(true);
 					PropDocument = new TElXMLDOMDocument();
