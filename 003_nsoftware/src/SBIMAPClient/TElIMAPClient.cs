@@ -276,7 +276,7 @@ namespace SBIMAPClient
             }
             if (FSSLMode != Value)
             {
-                switch (FSSLMode)
+                switch (Value)
                 {
                     case TSBSSLMode.smExplicit:
                         if (Port == 993)
@@ -2218,6 +2218,7 @@ namespace SBIMAPClient
             if (ChangeSelected)
             {
                 FState = TSBIMAPState.imapSelected;
+                FMailBox = MailBox;
             }
             return State;
         }
