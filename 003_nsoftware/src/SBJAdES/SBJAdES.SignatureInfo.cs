@@ -432,9 +432,9 @@ namespace SBJAdES
 					do
 					{
 						name = ASignedData.Params[LcvT1];
-						// The pseudo header "(request-target)" becomes the lower-cased method, a
-						// space and the target.
-						if (name == "(request-target)")
+						// The pseudo header "(request-target)", or "(request target)" as written
+						// by earlier signatures, becomes the lower-cased method, a space and the target.
+						if (name == "(request-target)" || name == "(request target)")
 						{
 							string v1 = SBStrUtils.__Global.EmptyString, v2 = SBStrUtils.__Global.EmptyString;
 							RaiseHTTPRequestTargetNeeded(ref v1, ref v2);

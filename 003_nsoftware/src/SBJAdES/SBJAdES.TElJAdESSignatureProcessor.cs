@@ -105,7 +105,7 @@ namespace SBJAdES
 
 		internal void SetPayloadAsJSON(TElJsonObject Value)
 		{
-			FPayload = Utils.BytesOfString(Value.Write());
+			FPayload = StrUtils.StrToUTF8(Value.Write());
 		}
 
 		internal void SetPayloadAsString(String Value)
