@@ -122,14 +122,14 @@ namespace SBJAdES
 					return Result;
 				}
 				// The certificate that verified the signature must be the one the signature itself
-				// names. When they differ, bit 64 is added to Reasons and the method returns
-				// early, so the result callback is not raised and FLastValidity keeps its reset
-				// value.
+				// names. When they differ, Reasons is set to 64, FLastValidity is set to invalid
+				// and the method returns early, so the result callback is not raised.
 				if (GetSigningCertificate() != null && (SigningCertificate != GetSigningCertificate()) &&
 					!SigningCertificate.Equals(GetSigningCertificate()))
 				{
-					Reasons = Reasons | 64;
+					Reasons = 64;
 					Result = TSBJAdESValidity.jasvInvalid;
+					FLastValidity = Result;
 					return Result;
 				}
 
