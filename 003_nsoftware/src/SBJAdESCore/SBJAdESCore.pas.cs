@@ -874,9 +874,8 @@ namespace SBJAdESCore
 		// Problems with ProcessReply signature on other platforms
 		protected internal int ProcessReply(byte[] Reply, out int ServerResult, out int FailureInfo, out byte[] ReplyCMS, out string StatusString)
 		{
-			base.ProcessReply(Reply, out ServerResult, out FailureInfo, out ReplyCMS, out StatusString);
-
             int ProcessReply_result = default(int);
+			ProcessReply_result = base.ProcessReply(Reply, out ServerResult, out FailureInfo, out ReplyCMS, out StatusString);
 			return ProcessReply_result;
 		}
 
