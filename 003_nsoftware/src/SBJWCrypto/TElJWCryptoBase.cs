@@ -775,13 +775,13 @@ public class TElJWCryptoBase : TSBComponentBase
 					// The signing certificate comes first, followed by the chain entries in
 					// storage order.
 					B = Cert.CertificateBinary;
-					Array.Append(__Global.Base64UrlEncodeBytes(B));
+					Array.Append(Convert.ToBase64String(B));
 					if (Chain != null)
 					{
 						for (int stop = Chain.Count - 1, i = 0; i <= stop; i++)
 						{
 							B = Chain[i].CertificateBinary;
-							Array.Append(__Global.Base64UrlEncodeBytes(B));
+							Array.Append(Convert.ToBase64String(B));
 						}
 					}
 
