@@ -505,7 +505,7 @@ namespace SBJWCrypto {
                     Crypto.HashAlgorithm = HashAlgorithmSHA256;
                     break;
                 case TSBJWSignAlgorithm.jwsalES512K:
-                    Crypto.HashAlgorithm = HashAlgorithmSHA384;
+                    Crypto.HashAlgorithm = HashAlgorithmSHA512;
                     break;
                 case TSBJWSignAlgorithm.jwsalESKP:
                     Crypto.HashAlgorithm = HashAlgorithmSHA512;
