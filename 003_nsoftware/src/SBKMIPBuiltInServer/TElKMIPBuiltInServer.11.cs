@@ -200,7 +200,7 @@ namespace SBKMIPBuiltInServer
                             parametersAttribute = ((SBKMIPAttributes.TElKMIPAttribute)(objToFree));
                     } // try ... finally
                 }
-                else if (RequestOperation.CryptographicParameters != null)
+                else if (RequestOperation.CryptographicParameters == null)
                 {
                     OperationStatus = server.FailureResponse(RequestOperation.Operation, 7, "Cryptographic parameters not set", RequestOperation.UniqueID, null);
                     return;
