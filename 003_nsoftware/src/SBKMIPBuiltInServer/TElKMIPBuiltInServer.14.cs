@@ -565,8 +565,7 @@ namespace SBKMIPBuiltInServer
 		/// </summary>
 		public TElKMIPBuiltInServer(TSBComponentBase AOwner) : base()
 		{
-			// This default store name is what the empty-name check in InitServer sees unless it is
-			// changed first.
+			// This default store name is kept until InitServer stores a new one.
 			FStoreFileName = "kmip.tmp";
 			FDefaultFSAdapter = new TElDiskFileSystemAdapter();
 			FFileSystemAdapter = null;
@@ -641,9 +640,8 @@ namespace SBKMIPBuiltInServer
 				SBDumper.__Global.Dumper().WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "KMIPServer", "SBKMIPBuiltInServer", "TElKMIPBuiltInServer", "InitServer", "StoreFileName: " + StoreFileName);
 			}
 
-			// The check reads the current field, not the StoreFileName parameter; the field still
-			// holds the constructor's "kmip.tmp" or the name from an earlier call at this point.
-			if (SBStrUtils.__Global.StringIsEmpty(FStoreFileName))
+			// The check reads the StoreFileName parameter before it is stored in the field.
+			if (SBStrUtils.__Global.StringIsEmpty(StoreFileName))
 			{
 				throw new EElKMIPError("StoreFileName must not be empty");
 			}
