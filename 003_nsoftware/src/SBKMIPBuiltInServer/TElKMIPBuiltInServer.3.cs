@@ -642,8 +642,9 @@ namespace SBKMIPBuiltInServer
 				}
 				else if (AfterStatus != 0)
 				{
-					// The hook may fail a derivation that succeeded. The key already stored is not
+					// The hook may fail a derivation that succeeded. The key already stored is
 					// removed on this path.
+					self.FStorage.RemoveKey(KeyIndex);
 					OperationStatus = self.BaseFailureResponse(RequestOperation.Operation, AfterStatus, RequestOperation.UniqueID);
 
 				}
