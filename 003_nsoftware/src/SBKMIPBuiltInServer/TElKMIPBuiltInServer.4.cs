@@ -666,7 +666,7 @@ namespace SBKMIPBuiltInServer
                             NameIndex++;
                         } while (NameValue?.Length > 0);
                         AddObjectLink(0, OrigIndex, 262, UID);
-                        AddObjectLink(0, KeyIndex, 257, UID);
+                        AddObjectLink(KeyObjectKind, KeyIndex, 257, UID);
 
                         TemplateAttributes = GetAllObjectAttributes(0, TempCertIndex, null);
                         try
