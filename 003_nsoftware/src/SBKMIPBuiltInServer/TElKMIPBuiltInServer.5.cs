@@ -595,8 +595,8 @@ namespace SBKMIPBuiltInServer
 								FStorage[ObjectID].Clone(Certificate, true);
 
 								// A non-zero status from DoAfterGetObject sends a failure here,
-								// but execution still continues to the Fresh update and GetObject
-								// below with kmipObj still null.
+								// and the method returns after the switch without the Fresh update
+								// or GetObject below.
 								DoAfterGetObject(id, SBKMIPUtils.TElKMIPUtils.GetObjectType(ObjType), null, Certificate, ref OperationStatus);
 
 								if (OperationStatus == 0)
@@ -776,6 +776,9 @@ namespace SBKMIPBuiltInServer
 							RequestOperation.UniqueID, null);
 						return;
 				}
+
+				if (OperationStatus != 0)
+					return;
 
 				// set Fresh = false in all cases after retrieval
 				SetAttributeValue(ObjectType, ObjectID, "Fresh", 0, SetBooleanValue(false));
