@@ -206,9 +206,8 @@ namespace SBKMIPBuiltInServer {
 							return;
 						}
 					}
-					// The attribute name here has two spaces between "Compromise" and "Date", so
-					// it is stored under that exact key; any lookup must use the same spelling.
-					SetAttributeValue(FindStatus, Index, "Compromise  Date", 0, SetDateTimeValue(SBDateUtils.__Global.DateTimeNow()));
+					// The current time is stored under the standard Compromise Date attribute.
+					SetAttributeValue(FindStatus, Index, "Compromise Date", 0, SetDateTimeValue(SBDateUtils.__Global.DateTimeNow()));
 
 					// A compromised object in state 5 or 6 moves to 6, any other state to 4, so
 					// compromise is recorded even for objects the deactivation branch would
