@@ -326,7 +326,7 @@ namespace SBKMIPOperations
 				this.Clear();
 				// BaseLoadFromNode checks the shared batch item fields and returns the child index
 				// of the request payload, or -1 when no payload child was present.
-				RequestPayloadNode = this.BaseLoadFromNode(ANode);
+				RequestPayloadNode = this.BaseLoadFromNode(ANode, LiberalMode);
 				if (RequestPayloadNode > -1)
 				{
 					SBKMIPEncodingCommon.TElKMIPNode RequestPayload = ANode[RequestPayloadNode];
@@ -673,7 +673,7 @@ namespace SBKMIPOperations
 				// BaseLoadFromNode repeats the tag check; this outer check keeps Clear from wiping
 				// the item when the tag is wrong.
 				this.Clear();
-				this.BaseLoadFromNode(ANode);
+				this.BaseLoadFromNode(ANode, LiberalMode);
 			}
 			else
 			{
