@@ -272,7 +272,7 @@ namespace SBKMIPMessageXMLEncoding
 			}
 			// Rejects the message when no tag was resolved from the attribute name but the value
 			// needs one to be read from text.
-			if ((tmp2 == 0) && ((AParentNode[valueNodeIndex].IsMask) || (AParentNode[nameNodeIndex].TagType == 5)))
+			if ((tmp2 == 0) && ((AParentNode[valueNodeIndex].IsMask) || (AParentNode[valueNodeIndex].TagType == 5)))
             {
                 throw new EElKMIPError("Invalid XML Message");
             }
@@ -286,7 +286,7 @@ namespace SBKMIPMessageXMLEncoding
                     AParentNode[valueNodeIndex].ValueAsInteger = SBKMIPEncodingCommon.__Global.GetMaskValue(eName,
                         (AParentXMLNode.ChildNodes[eValueNode] as TElXMLDOMElement)["value"], " ");
                 }
-                else if (AParentNode[nameNodeIndex].TagType == 5)
+                else if (AParentNode[valueNodeIndex].TagType == 5)
                 {
                     AParentNode[valueNodeIndex].ValueAsInteger = SBKMIPEncodingCommon.__Global.GetEnumValue(eName,
                         (AParentXMLNode.ChildNodes[eValueNode] as TElXMLDOMElement)["value"],
