@@ -72,8 +72,7 @@ namespace SBKMIPMessages
 
 		/// <summary>
 		/// Copies every field from another TElKMIPObject; any other item type raises a logic error.
-		/// Data is cloned, so the two objects do not share the byte array. FIV is not among the
-		/// copied fields.
+		/// Data is cloned, so the two objects do not share the byte array. FIV is cloned as well.
 		/// </summary>
 		public override void Assign(TElKMIPTreeItem ASource)
 		{
@@ -94,6 +93,7 @@ namespace SBKMIPMessages
 			FHashingAlgorithm = (ASource as TElKMIPObject).FHashingAlgorithm;
 			FEnabledEncryption = (ASource as TElKMIPObject).FEnabledEncryption;
 			FEnabledDecryption = (ASource as TElKMIPObject).FEnabledDecryption;
+			FIV = SBUtils.Unit.CloneArray((ASource as TElKMIPObject).FIV);
 		}
 		
 		/// <summary>
