@@ -147,8 +147,8 @@ namespace SBKMIPOperations
 								FFoundCryptographicParameters = true;
 							}
 							// A new parameters object replaces the one left by Clear. If it fails
-							// to load, it is freed and the field becomes null, so a later IsSet
-							// call on this item would dereference null.
+							// to load, it is freed and replaced by an empty object, so a later
+							// IsSet call on this item reports it as not set.
 							FCryptographicParameters = new SBKMIPAttributes.TElKMIPCryptographicParameters();
 							try
 							{
@@ -159,7 +159,7 @@ namespace SBKMIPOperations
 								object TempObj;
 								TempObj = FCryptographicParameters;
 								SBUtils.__Global.FreeAndNil(ref TempObj);
-								FCryptographicParameters = (SBKMIPAttributes.TElKMIPCryptographicParameters) TempObj;
+								FCryptographicParameters = new SBKMIPAttributes.TElKMIPCryptographicParameters();
 								SBKMIPCommon.__Global.ParsingError(SBKMIPConstants.TSBKMIPError.keInvalidField, "Invalid Cryptographic Parameters", LiberalMode, ref FLoadResult, ref FLoadErrorMessage);
 							}
 						}
