@@ -403,7 +403,7 @@ namespace SBKMIPOperations
             if (SBBufferUtils.__Global.CompareContent((byte[])(ANode.TagName), (byte[])(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_BATCH_ITEM)))
             {
                 Clear();
-                BaseLoadFromNode(ANode, true);
+                BaseLoadFromNode(ANode, LiberalMode);
             }
             else
             {
