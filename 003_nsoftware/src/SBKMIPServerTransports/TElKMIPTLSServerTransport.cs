@@ -164,12 +164,18 @@ namespace SBKMIPServerTransports
 						{
 							if ((SBDumper.__Global.Dumper() != null) && (SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone))
 								SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "KMIPServer", nameof(SBKMIPServerTransports), "TKMIPHTTPServerTransportThread", "ProcessRequest", "Calling DoRequestReceived");
-							this.RaiseRequestReceived(ConnectionID, bArrayFull, respData);
+							var request = new byte[messageSize];
+							Array.Copy(bArrayFull, request, messageSize);
+							var rest = new byte[bArrayFull.Length - messageSize];
+							Array.Copy(bArrayFull, messageSize, rest, 0, rest.Length);
+							this.RaiseRequestReceived(ConnectionID, request, respData);
 
-							while (!respData.Completed)
-								;
+							while (this.FOnRequestReceived != null && !respData.Completed)
+								System.Threading.Thread.Sleep(1);
 							this.FServer.SendData((int) ConnectionID, SBStreams.__Global.StreamReadAll(respData.ResponseStream));
 							this.FClientBytesManager.ReleaseArray(ConnectionID);
+							if (rest.Length > 0)
+								DoDataFromClient(Sender, ConnectionID, rest);
 						}
 						finally
 						{
