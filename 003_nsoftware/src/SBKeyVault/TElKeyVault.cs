@@ -222,6 +222,7 @@ FreeAndNil(ref Input);
 				FHttpClient.KeepAlivePolicy = TSBHTTPKeepAlivePolicy.kapPreferKeepAlive;
 				FHttpClient.MaxRedirections = 3;
 				FHttpClient.HTTPVersion = TSBHTTPVersion.hvHTTP11;
+				UpdateTransportSecurity();
 			}
 		}
 
@@ -245,6 +246,9 @@ FreeAndNil(ref Input);
 
 		protected internal void UpdateTransportSecurity()
 		{
+			if (FHttpClient == null)
+				return;
+
 			if (StringEquals(FTransportSettings, "SSLMode=TLSTrustAll"))
 			{
 				FHttpClient.OnCertificateValidate -= DoCertValidate;
@@ -480,9 +484,10 @@ FreeAndNil(ref OAuth2Client);
 
 		public void Close()
 		{
-			// Nothing is done when no session is open; the child collections and URLs are only
-			// created by Open.
-			if (StringIsEmpty(FAccessToken))
+			// Nothing is done when no session is open and nothing is left from an earlier Open;
+			// the child collections and URLs are only created by Open.
+			if (StringIsEmpty(FAccessToken) && FCertificates == null && FKeys == null && FSecrets == null
+				&& StringIsEmpty(FAuthUrl) && StringIsEmpty(FBaseUrl))
 				return;
 
 			CleanupHttpClient();
@@ -499,6 +504,7 @@ FreeAndNil(ref OAuth2Client);
 			// FResource for the token request, and the collections take FBaseUrl only after
 			// sign-in succeeds.
 			CheckSessionNotEstablished();
+			Close();
 			CheckCredentials();
 
 			PrepareUrls();
