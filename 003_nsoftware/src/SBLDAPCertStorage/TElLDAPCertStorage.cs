@@ -114,8 +114,8 @@ namespace SBLDAPCertStorage
 		}
 		
 		/// <summary>
-		/// Loads at most once per instance. FLoaded is set in the finally block, so a failed bind
-		/// or search also counts as loaded and later calls do not retry.
+		/// Loads at most once per instance. FLoaded is set only after a successful load, so a
+		/// failed bind or search is retried on the next call.
 		/// </summary>
 		protected internal void LoadFromLDAP()
 		{
@@ -146,6 +146,11 @@ namespace SBLDAPCertStorage
 			FSharedResource.WaitToWrite();
 			try
 			{
+				while (FCertificateList.Count > 0)
+				{
+					temp = FCertificateList.Extract(FCertificateList[0]);
+					SBUtils.__Global.FreeAndNil(ref temp);
+				}
 				FLDAPSClient.Bind();
 				Response = FLDAPSClient.Search();
 				if ((Response != null) && (Response.Count > 0))
@@ -198,10 +203,10 @@ namespace SBLDAPCertStorage
 						}
 					}
 				}
+				FLoaded = true;
 			}
 			finally
 			{
-				FLoaded = true;
 				temp = Response;
 				SBUtils.__Global.FreeAndNil(ref temp);
 				Response = (SBLDAPSClient.TElLDAPResponse)temp;
