@@ -78,6 +78,10 @@ namespace SBLDAPSClient
 					}
 				}
 			}
+			if (T != "")
+			{
+				List.Add(T);
+			}
 		}
 		
 		/// <summary>
@@ -180,6 +184,7 @@ namespace SBLDAPSClient
 			if ((FCount > 0) && (FLastOperator != LogicalOperator))
 			{
 				FFilter = "(" + LogicalOperatorSymbol(LogicalOperator) + FFilter + ")";
+				FLastOperator = LogicalOperator;
 			}
 			
 			switch (Equality)
