@@ -345,8 +345,8 @@ namespace SBLists
 			var temp_sort_6 = new TElInternalObjectComparer();
 			try
 			{
-				temp_sort_6.Init(Comparer);
-				FList.Sort(Index, Count, temp_sort_6 as System.Collections.Generic.IComparer<System.Object>);
+				if (Comparer != null) temp_sort_6.Init(Comparer);
+				FList.Sort(Index, Count, Comparer != null ? temp_sort_6 as System.Collections.Generic.IComparer<System.Object> : null);
 			}
 			finally
 			{
