@@ -1822,7 +1822,7 @@ namespace SBMIME
             int PartsCount; TElMessageHeader Header; TElMessageHeaderField MainPartContentType, AttachedDataContentType;
             TElMessagePart Result = null;
             MainPart = this.MainPart;
-            if (MainPart.IsMultipart())
+            if ((MainPart != null) && MainPart.IsMultipart())
             {
                 _MainPart = MainPart as TElMultiPartList;
                 PartsCount = _MainPart.GetPartsCount();
@@ -1844,19 +1844,29 @@ namespace SBMIME
                 // becomes multipart before the attachment is added. The recursive call below then
                 // takes the multipart branch.
                 MultiPartMessagePart = new TElMultiPartList(this, null);
-                MultiPartMessagePart.AddPart(MainPart, false, -1);
+                if (MainPart != null)
+                {
+                    MultiPartMessagePart.AddPart(MainPart, false, -1);
+                }
                 fMainPart = MultiPartMessagePart;
-                // Headers are swapped so the message-level fields (From, Subject, Date and so on)
-                // stay on the top container and the moved part gets the container's fresh header.
-                // The two Content-Type fields are then swapped back, so each part keeps its own
-                // content type.
-                Header = MainPart.fHeader;
-                MainPart.fHeader = MultiPartMessagePart.fHeader;
-                MultiPartMessagePart.fHeader = Header;
-                MainPartContentType = MultiPartMessagePart.fHeader.GetField("Content-Type", 0);
-                AttachedDataContentType = MainPart.fHeader.GetField("Content-Type", 0);
-                MultiPartMessagePart.fHeader.SetField(AttachedDataContentType);
-                MainPart.fHeader.SetField(MainPartContentType);
+                if (MainPart != null)
+                {
+                    // Headers are swapped so the message-level fields (From, Subject, Date and so on)
+                    // stay on the top container and the moved part gets the container's fresh header.
+                    // The two Content-Type fields are then swapped back, so each part keeps its own
+                    // content type.
+                    Header = MainPart.fHeader;
+                    MainPart.fHeader = MultiPartMessagePart.fHeader;
+                    MultiPartMessagePart.fHeader = Header;
+                    MainPartContentType = MultiPartMessagePart.fHeader.GetField("Content-Type", 0);
+                    AttachedDataContentType = MainPart.fHeader.GetField("Content-Type", 0);
+                    MultiPartMessagePart.fHeader.SetField(AttachedDataContentType);
+                    MainPart.fHeader.SetField(MainPartContentType);
+                }
+                else
+                {
+                    InitDefaultFields();
+                }
                 Result = this.AttachData(ContentType, FileName, Stream, DataSize, bMakeCopy);
             }
 
