@@ -777,11 +777,11 @@ namespace SBMIME
 			int tmpObj1;
 			if (fAddresses.Count > 0)
 			{
-				tmpObj1 = 0;
-				i = fAddresses.Count - 1;
-				if (i >= tmpObj1)
+				tmpObj1 = fAddresses.Count - 1;
+				i = 0;
+				if (i <= tmpObj1)
 				{
-					tmpObj1--;
+					tmpObj1++;
 					do
 					{
 						{
@@ -792,17 +792,17 @@ namespace SBMIME
 								r.fAddresses.Add(a);
 							}
 						}
-						i--;
+						i++;
 					} while (!(i == tmpObj1));
 				}
 			}
 			if (fGroups.Count > 0)
 			{
-				tmpObj1 = 0;
-				i = fGroups.Count - 1;
-				if (i >= tmpObj1)
+				tmpObj1 = fGroups.Count - 1;
+				i = 0;
+				if (i <= tmpObj1)
 				{
-					tmpObj1--;
+					tmpObj1++;
 					do
 					{
 						{
@@ -813,7 +813,7 @@ namespace SBMIME
 								r.fGroups.Add(g);
 							}
 						}
-						i--;
+						i++;
 					} while (!(i == tmpObj1));
 				}
 			}
