@@ -292,9 +292,9 @@ namespace SBMIME
 							break;
 						}
 						Context.tmpStr = Context.tmpStr + new string(Context.Source[tokPos], 1);
-						// tokPos is never 0 here, because position 0 ends the loop above. This
-						// makes tokPos - 1 a valid index, and the word ends at the first "?=".
-						if (Context.Source[tokPos - 1] == '=' && wChar == '?')
+						// tokPos is never 0 here, because position 0 ends the loop above. The
+						// word ends at the first "?=".
+						if (Context.Source[tokPos] == '=' && wChar == '?')
 						{
 							return ;
 						}
@@ -330,8 +330,8 @@ namespace SBMIME
 								case ';':
 									if (hv)
 									{
-										tPar.Name = "";
 										tPar.Value = tPar.Value + wsTemp;
+										wsTemp = "";
 									}
 									hv = true;
 									break;
@@ -640,18 +640,22 @@ namespace SBMIME
 		protected internal void CombineParameters(string DefaultCharset, bool IgnoreEmbeddedCharset)
 		{
 			TElMessageHeaderField _this = this;
-			int p, ep, idx, idx2;
+			int p, ep, idx, idx2, added;
 			TElFieldParam param;
 			string tmps, n, tmpsExt, buf;
-			bool exists;
+			bool exists, shifted;
 			string priorCharset = "";
 			string[] divPar;
 			int recCharset = 0;
 			fValue = __Global.ConvertString(fValue, DefaultCharset, IgnoreEmbeddedCharset, ref recCharset);
 			p = 0;
-			while (p < fParams.Count)
+			// Combined parameters are appended at the end and already converted, so the loop
+			// stops before them.
+			added = 0;
+			while (p < fParams.Count - added)
 			{
 				param = (TElFieldParam)fParams[p];
+				shifted = false;
 				n = param.Name;
 				buf = "";
 				ep = SBStrUtils.__Global.StringIndexOf(n, '*');
@@ -691,6 +695,7 @@ namespace SBMIME
 							buf = SBEncoding.__Global.URLDecode(divPar[2], "-none", false);
 						}
 						fParams.RemoveAt(p);
+						shifted = true;
 						param.Dispose();
 					}
 					else
@@ -752,6 +757,10 @@ namespace SBMIME
 											//removing this part, it has been processed
 											
 											fParams.RemoveAt(idx2);
+											if (idx2 == p)
+											{
+												shifted = true;
+											}
 											param.Dispose();
 											exists = true;
 											break;
@@ -792,8 +801,12 @@ namespace SBMIME
 						recCharset = 0;
 						param.Value = __Global.ConvertString(buf, priorCharset, ref recCharset);
 						fParams.Add(param);
+						added++;
 					}
-					p++;
+					if (!shifted)
+					{
+						p++;
+					}
 				}
 			}//.while
 		}
