@@ -140,6 +140,7 @@ namespace SBMessages
 			try {
 				// A null InBuffer is treated as empty input.
 				inStream.Write(InBuffer, 0, (InBuffer != null) ? InBuffer.Length : 0);
+				inStream.Position = 0;
 				result = Timestamp(inStream, outStream);
 				if (result == 0) 
 				{
@@ -313,6 +314,7 @@ namespace SBMessages
 							while (initLen < initPos + InCount) 
 							{
 								i = InStream.Read(buffer, 0, (int)Math.Min((buffer != null) ? buffer.Length : 0, initPos + InCount - initLen));
+								if (i <= 0) break;
 								if (i > 0) 
 								{
 									hf.Update(buffer, 0, i);
@@ -446,6 +448,7 @@ namespace SBMessages
 						while (initLen < initPos + InCount) 
 						{
 							i = InStream.Read(buffer, 0, (int)Math.Min((buffer != null) ? buffer.Length : 0, initPos + InCount - initLen));
+							if (i <= 0) break;
 							if (i > 0) 
 							{
 								hf.Update(buffer, 0, i);
