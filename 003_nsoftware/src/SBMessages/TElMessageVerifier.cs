@@ -289,12 +289,12 @@ namespace SBMessages
 
 			// Countersignatures are examined only for top-level signers, only when
 			// VerifyCountersignatures is on, and only if the signer itself verified.
-			if (!FVerifyCountersignatures || Countersign)
+			if (Countersign)
 			{
 				return result;
 			}
 
-			if (result == 0)
+			if (result == 0 && FVerifyCountersignatures)
 			{
 				var attributes = new ArrayList();
 				try
@@ -618,6 +618,7 @@ namespace SBMessages
 							throw;
 						}
 						result = 8200;
+						return result;
 					}
 				}
 			}
