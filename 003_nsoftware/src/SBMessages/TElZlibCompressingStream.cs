@@ -249,11 +249,11 @@ namespace SBMessages
             		result = result + D;
             		A = A - D;
             		// Before finalizing, Length is spooled output plus one. Afterwards it is
-            		// exactly the number of bytes delivered.
+            		// exactly the bytes delivered plus those still spooled.
             		if (!FFinalized)
             			FTotalOut = FWritten + GetLength(FSpool) + 1;
             		else
-            			FTotalOut = FWritten;
+            			FTotalOut = FWritten + GetLength(FSpool);
             		if (FFinalized && GetLength(FSpool) == 0)
             			break;
             	}
