@@ -392,10 +392,10 @@ namespace SBOAuth2
 			SBJSON.TElJsonObject json = ParseJsonResponse(ResponseHeader, ResponseBody);
 			try {
 				SBJSON.TElJsonEntity entity;
-				// When a state is set, the JSON answer must carry an equal string state, and this
-				// is checked before the error member. A missing or non-string state is rejected
-				// the same way as a mismatch.
-				if (!SBStrUtils.__Global.StringIsEmpty(FState)) {
+				// When a state is set and the JSON answer carries a state, it must be an equal
+				// string, and this is checked before the error member. A non-string state is
+				// rejected the same way as a mismatch.
+				if (!SBStrUtils.__Global.StringIsEmpty(FState) && json.IndexOf("state") >= 0) {
 					index = json.IndexOf("state");
 					if (index < 0) {
 						throw new EElOAuth2Error(174082, "Invalid OAuth response format: {0}", "Invalid state parameter value");
