@@ -1355,6 +1355,7 @@ public class TElOfficeBinaryDocument : SBBaseClasses.TSBDisposableBase
 			Header.RecordLength = 32;
 			Header.SaveToStream(Dest);
 			eUserAtom.OffsetPersistDirectory = (uint)VStreamPosition;
+			eUserAtom.OffsetLastEdit = 0;
 			eUserAtom.SaveToStream(Dest, true);
 		}
 		finally
