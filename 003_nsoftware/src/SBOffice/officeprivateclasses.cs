@@ -194,6 +194,7 @@ namespace SBOffice
                SBUtils.__Global.SetLength(ref offsetsbackup, l + 1);
                SBBufferUtils.__Global.SBMove(offsetsbackup, 0, offsetsbackup, 1, (int)(l*4));
                offsetsbackup[0] = Offset;
+               E.PersistId = PersistId;
                E.PersistOffsets = offsetsbackup;
                return;
             }
