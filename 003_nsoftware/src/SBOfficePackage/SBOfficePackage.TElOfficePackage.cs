@@ -550,7 +550,7 @@ namespace SBOfficePackage
 					string uRI = tElOfficePackagePart2.URI;
 					int num3 = (uRI != null) ? uRI.Length : 0;
 					bool flag;
-					if (num2 == num3 && SBOfficeXMLCore.__Global.ComparePartURI(text2, uRI) == 0)
+					if (num2 == num3 && SBOfficeXMLCore.__Global.ComparePartURI(text, uRI) == 0)
 					{
 						flag = true;
 					}
