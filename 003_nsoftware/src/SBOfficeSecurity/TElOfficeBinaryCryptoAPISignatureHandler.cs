@@ -75,11 +75,14 @@ namespace SBOfficeSecurity
 		internal void SetCertificate(TElX509Certificate Value)
 		{
 			// Assigning the same instance is a no-op. Otherwise the old certificate is freed and a
-			// clone of Value is stored, so the caller keeps ownership of Value.
+			// clone of a non-null Value is stored, so the caller keeps ownership of Value.
 			if (FCertificate == Value)
 				return;
 			object OldCertificate = FCertificate;
 			SBUtils.__Global.FreeAndNil(ref OldCertificate);
+			FCertificate = null;
+			if (Value == null)
+				return;
 			FCertificate = new TElX509Certificate(null);
 			Value.Clone(FCertificate, true);
 		}
@@ -98,6 +101,7 @@ namespace SBOfficeSecurity
 		{
 			// Returns the state set by Sign. This is null if Sign threw or returned before
 			// creating a request.
+			FAsyncMode = false;
 			FAsyncPars = null;
 			TElDCAsyncState result = FAsyncState;
 			return result;
