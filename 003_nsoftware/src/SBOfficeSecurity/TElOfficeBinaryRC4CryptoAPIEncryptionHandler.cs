@@ -217,11 +217,11 @@ namespace SBOfficeSecurity
 				throw new SBOfficeCommon.EElOfficeSecurityError(
 					733463 /* SB_OFFICE_ERROR_CANT_MODIFY_ENCRYPTION_HANDLER */, "Cannot modify encryption handler properties (document already encrypted)");
 
-			if ((FKeyLength & 7) != 0)
+			if ((Value & 7) != 0)
 				throw new SBOfficeCommon.EElOfficeSecurityError(
 					733459 /* SB_OFFICE_ERROR_INVALID_KEYLEN */, "Invalid key length");
 
-			if ((FKeyLength < 40) || (FKeyLength > 128))
+			if ((Value < 40) || (Value > 128))
 				throw new SBOfficeCommon.EElOfficeSecurityError(
 					733459 /* SB_OFFICE_ERROR_INVALID_KEYLEN */, "Invalid key length");
 
