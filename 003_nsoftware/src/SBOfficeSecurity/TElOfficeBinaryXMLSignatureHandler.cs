@@ -644,10 +644,13 @@ namespace SBOfficeSecurity
             FSignatureDocument = new TElXMLDOMDocument();
             FSignatureDocument.LoadFromStream( Stream);
             FVerifier = new TElXMLVerifier(null);
-            // The verifier-side XAdES processor is created and owned here. Reset and GenerateXAdES
-            // release it.
-            FOwnXAdESProcessor = true;
-            FXAdESProcessor = new TElXAdESVerifier(null);
+            // Unless a pending async signature still needs its XAdES signer, the verifier-side
+            // XAdES processor is created and owned here. Reset and GenerateXAdES release it.
+            if (!(FAsyncMode && (FXAdESProcessor is TElXAdESSigner)))
+            {
+                _.SetXAdESProcessor(new TElXAdESVerifier(null));
+                FOwnXAdESProcessor = true;
+            }
             FVerifier.XAdESProcessor = FXAdESProcessor as TElXAdESVerifier;
             FVerifier.Load( FSignatureDocument.DocumentElement);
             FVerifier.CryptoProviderManager = _.CryptoProviderManager;
@@ -1727,6 +1730,7 @@ namespace SBOfficeSecurity
                 // The completed document is written back first and then parsed again, so the
                 // verifier and entries reflect the final signature.
                 _.UpdateSignature();
+                _.SetXAdESProcessor(null);
                 _.ReloadSignature();
             }
             finally
