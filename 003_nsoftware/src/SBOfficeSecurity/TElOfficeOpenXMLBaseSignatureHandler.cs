@@ -194,7 +194,7 @@ namespace SBOfficeSecurity
 		}
 		
 		/// <summary>
-		/// Async mode stays set after EndAsyncOperation; only Reset clears it.
+		/// Async mode is cleared again by EndAsyncOperation or Reset.
 		/// </summary>
 		protected internal void BeginAsyncOperation(TElDCParameters Pars, byte[] AdditionalData)
 		{
@@ -205,13 +205,13 @@ namespace SBOfficeSecurity
 		}
 		
 		/// <summary>
-		/// Clears only the parameters and leaves the async mode flag and the additional data as
-		/// they are.
+		/// Clears the parameters and the async mode flag and leaves the additional data as it is.
 		/// </summary>
 		protected internal TElDCAsyncState EndAsyncOperation()
 		{
 			TElDCAsyncState Result;
 			FAsyncPars = null;
+			FAsyncMode = false;
 			Result = FAsyncState;
 			return Result;
 		}
