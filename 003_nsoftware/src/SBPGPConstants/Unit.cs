@@ -224,7 +224,7 @@ namespace SBPGPConstants
 		/// keep the same length and order.
 		/// </summary>
 		public static readonly int[] AEADAlgorithms = {SB_PGP_ALGORITHM_AEAD_NONE, SB_PGP_ALGORITHM_AEAD_EAX, SB_PGP_ALGORITHM_AEAD_OCB, SB_PGP_ALGORITHM_AEAD_GCM};
-		public static readonly string[] AEADAlgorithmNames = {"None", "EAX", "OCS", "GCM"};
+		public static readonly string[] AEADAlgorithmNames = {"None", "EAX", "OCB", "GCM"};
 		public static readonly TByteArrayConst BEGIN_LINE = "BEGIN ";
 		public static readonly TByteArrayConst END_LINE = "END ";
 		/// <summary>
