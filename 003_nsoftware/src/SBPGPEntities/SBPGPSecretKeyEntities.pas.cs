@@ -160,7 +160,7 @@ namespace SBPGPEntities
         i++;
         if (FVersion == 5 || FVersion == 6)
         {
-          FInternalBuffer[i] = ((byte)(s2kSpecLength));
+          FInternalBuffer[i] = ((byte)(s2kSpecLength + 1));
           i++;
         }
         FInternalBuffer[i] = FSymmetricAlgorithm;
