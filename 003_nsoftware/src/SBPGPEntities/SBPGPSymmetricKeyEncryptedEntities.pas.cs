@@ -135,7 +135,7 @@ namespace SBPGPEntities
           
           FInternalBuffer[i] = FVersion;
           i++;
-          FInternalBuffer[i] = ((byte)(bodyLen));
+          FInternalBuffer[i] = ((byte)(bodyLen - 2));
           i++;
           FInternalBuffer[i] = ((byte)(FSymmetricAlgorithm));
           i++;
