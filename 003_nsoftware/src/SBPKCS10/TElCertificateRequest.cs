@@ -2409,6 +2409,7 @@ namespace SBPKCS10
 				{
 					a.TmpLst[0] = SBASN1.__Global.WriteOID(SBConstants.__Global.SB_OID_CERT_EXTENSIONS);
 				}
+				SBUtils.__Global.SetLength(ref a.SetLst, 1);
 				a.SetLst[0] = e.WriteExtensions();
 				a.TmpLst[1] = SBASN1.__Global.WriteSet(a.SetLst);
 				// This writes to the slot that WriteAttributes added at the end of Lst.
