@@ -1773,8 +1773,11 @@ namespace SBPKCS11CertStorage
                         SBPKCS11Base.TElPKCS11Object KeyObj = Ctx.Session.GetObjectBySubjectLabelOrID(SBPKCS11Base.TSBPKCS11ObjectType.otPrivateKey, Subject, ID, (this.PKCS11Options & 32) == 32, Ctx.FObjectLabel);
                         if (KeyObj != null)
                         {
-                            Ctx.Cert.KeyMaterial.KeyHandle = KeyObj.Handle;
-                            Ctx.Cert.KeyMaterial.SessionHandle = Ctx.Session.Handle;
+                            if ((Ctx.Cert != null) && (Ctx.Cert.KeyMaterial != null))
+                            {
+                                Ctx.Cert.KeyMaterial.KeyHandle = KeyObj.Handle;
+                                Ctx.Cert.KeyMaterial.SessionHandle = Ctx.Session.Handle;
+                            }
                             PrivKeySet = true;
                             Ctx.PrivKeyHandle = KeyObj.Handle;
                             try
@@ -1794,7 +1797,7 @@ namespace SBPKCS11CertStorage
                         if (KeyObj != null)
                         {
                             Ctx.PubKeyHandle = KeyObj.Handle;
-                            if (!PrivKeySet)
+                            if (!PrivKeySet && (Ctx.Cert != null) && (Ctx.Cert.KeyMaterial != null))
                             {
                                 Ctx.Cert.KeyMaterial.KeyHandle = KeyObj.Handle;
                                 Ctx.Cert.KeyMaterial.SessionHandle = Ctx.Session.Handle;
