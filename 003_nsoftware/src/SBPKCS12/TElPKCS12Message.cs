@@ -2265,6 +2265,7 @@ namespace SBPKCS12
 			SBRandom.__Global.SBRndSeed(TempSeed);
 			FDisposed = false;
 			FUseEmptyPasswordWorkaround = true;
+			FIterations = 1;
 			FCertEncryptionAlgorithm = 29189;
 			FCRLEncryptionAlgorithm = 29189;
 			FKeyEncryptionAlgorithm = 29187;
