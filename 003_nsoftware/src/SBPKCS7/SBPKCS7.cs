@@ -194,8 +194,8 @@ namespace SBPKCS7
 					// Offsets are relative to the window, so the absolute position is FOffset plus
 					// StartOffset.
 					FStream.Position = StartOffset + FOffset;
-					// The read is bounded by Count and the stream's end, not by FSize.
-					result = SBStreams.__Global.StreamReadAvailable(FStream, Buffer, StartIndex, Count);
+					// The read is bounded by Count, the bytes left in the window and the stream's end.
+					result = SBStreams.__Global.StreamReadAvailable(FStream, Buffer, StartIndex, (int)SBUtils.__Global.Min((long)Count, (long)(FSize - StartOffset)));
 				}
 				finally
 				{
