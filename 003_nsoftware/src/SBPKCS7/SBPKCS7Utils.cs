@@ -340,9 +340,9 @@ public class TElPKCS7TimestampedData : TSBDisposableBase
             }
 
             int actualSize = 0;
-            CT.SaveToBuffer(ref Result, 0, ref actualSize);
+            Tag.SaveToBuffer(ref Result, 0, ref actualSize);
             SetLength(ref Result, actualSize);
-            CT.SaveToBuffer(ref Result, 0, ref actualSize);
+            Tag.SaveToBuffer(ref Result, 0, ref actualSize);
             SetLength(ref Result, actualSize);
             return Result;
         }
