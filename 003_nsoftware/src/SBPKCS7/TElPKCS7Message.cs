@@ -982,6 +982,8 @@ namespace SBPKCS7
 			if ((Tag as TElASN1ConstrainedTag).GetField(3).IsConstrained
 				|| (Tag as TElASN1ConstrainedTag).GetField(3).TagId != SB_ASN1_OCTETSTRING)
 				return 7702;
+			FDigestedData.FContent = Content;
+			FDigestedData.FDigest = ((Tag as TElASN1ConstrainedTag).GetField(3) as TElASN1SimpleTag).Content;
 			return 0;		
 		}
 
