@@ -110,9 +110,8 @@ namespace SBPKCS7
 					FEncodedCertificates = SBUtils.__Global.EmptyArray();
 
 				parent.Clear();
-				// Only the CRL count decides whether the [1] block is built. OCSP responses held
-				// without any CRL are not encoded here.
-				if (FCRLStorage.Count > 0)
+				// The [1] block is built when either CRLs or OCSP responses are held.
+				if (FCRLStorage.Count > 0 || FOCSPStorage.Count > 0)
 				{
 					FOwner.SaveCRLs(FCRLStorage, FOCSPStorage, parent);
 					parent.TagId = SB_ASN1_A1;
