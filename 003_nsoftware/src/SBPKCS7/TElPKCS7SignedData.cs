@@ -302,7 +302,7 @@ public class TElPKCS7SignedData : SBBaseClasses.TSBDisposableBase, IElPKCS7Signe
 			// The same tag object is reused for the CRL list, so the certificate fields must be
 			// removed first.
 			tmpAtags.Clear();
-			if (FCRLStorage.Count > 0)
+			if (FCRLStorage.Count > 0 || FOCSPStorage.Count > 0)
 			{
 				FOwner.SaveCRLs(FCRLStorage, FOCSPStorage, tmpAtags);
 				// The CRL list is retagged as context-specific [1].
