@@ -191,7 +191,17 @@ namespace SBPKIAsync
         }
 
         internal void DSASign() {
-            SBRandom.Unit.SBRndGenerateLInt(ref FOwner.FDSAK, 18);
+            TLInt t;
+            SBMath.__Global.LCreate(out t);
+            try
+            {
+                SBRandom.Unit.SBRndGenerateLInt(ref t, FOwner.FDSAQ.Length * 4 + 8);
+                SBMath.__Global.LModEx(t, FOwner.FDSAQ, ref FOwner.FDSAK);
+            }
+            finally
+            {
+                SBMath.__Global.LDestroy(ref t);
+            }
             try
             {
                 // The base here is FElgG, not the owner's FDSAG, so the caller must load FElgG
