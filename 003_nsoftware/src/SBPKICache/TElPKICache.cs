@@ -305,9 +305,10 @@ namespace SBPKICache
         WriteBufferToFile("sbbpki.bak", BytesOfString(builder.ToString()), false);
         adapter = CurrentFSAdapter();
         // The delete result is not checked because sbbpki.lst may not exist yet. The move must
-        // still succeed.
+        // still succeed. An empty index leaves no sbbpki.bak, so no sbbpki.lst remains.
         adapter.FileDelete(FPath + new string((char)( adapter.PathSeparator ), 1) + "sbbpki.lst");
-        CheckFileSystemAdapterError(adapter.FileMove(FPath + new string((char)( adapter.PathSeparator ), 1) + "sbbpki.bak", FPath + new string((char)( adapter.PathSeparator ), 1) + "sbbpki.lst"), adapter, "sbbpki.bak");
+        if (builder.Length > 0)
+          CheckFileSystemAdapterError(adapter.FileMove(FPath + new string((char)( adapter.PathSeparator ), 1) + "sbbpki.bak", FPath + new string((char)( adapter.PathSeparator ), 1) + "sbbpki.lst"), adapter, "sbbpki.bak");
       }
       finally
       {
