@@ -31,9 +31,10 @@ namespace SBPKICache
 				SBUtils.__Global.AcquireGlobalLock();
 				try {
 				if (!SBUtils.__Global.IsAlive(G_PKICache)) {
-				G_PKICache = new TElPKICache();
-				SBUtils.__Global.RegisterGlobalObject(G_PKICache, 110, null);
-				G_PKICache.Init();
+				TElPKICache cache = new TElPKICache();
+				SBUtils.__Global.RegisterGlobalObject(cache, 110, null);
+				cache.Init();
+				G_PKICache = cache;
 				}
 				}
 				finally { SBUtils.__Global.ReleaseGlobalLock(); }
