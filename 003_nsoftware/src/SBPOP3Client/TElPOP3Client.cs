@@ -900,9 +900,8 @@ namespace SBPOP3Client
         }
 
         /// <summary>
-        /// Allowed only while the connection is closed. The switch reads the mode being replaced,
-        /// so it must run before FSSLMode is assigned. It swaps only the default ports 110 and 995
-        /// and keeps any other port.
+        /// Allowed only while the connection is closed. The switch reads the new mode. It swaps
+        /// only the default ports 110 and 995 and keeps any other port.
         /// </summary>
         protected internal void SetSSLMode(SBSSLCommon.TSBSSLMode Value)
         {
@@ -914,14 +913,14 @@ namespace SBPOP3Client
             }
             else if (FSSLMode != Value)
             {
-                switch (FSSLMode)
+                switch (Value)
                 {
                     case SBSSLCommon.TSBSSLMode.smNone:
+                    case SBSSLCommon.TSBSSLMode.smExplicit:
                         if (Port == 995)
                             Port = 110;
                         break;
                     case SBSSLCommon.TSBSSLMode.smImplicit:
-                    case SBSSLCommon.TSBSSLMode.smExplicit:
                         if (Port == 110)
                             Port = 995;
                         break;
@@ -1707,15 +1706,17 @@ namespace SBPOP3Client
                     FBufferFirst += 3;
                     break;
                 }
-                else if (FBuffer[FBufferFirst] == 46)
+                else if ((FBuffer[FBufferFirst] == 46) && (FBuffer[FBufferFirst + 1] != 46))
                 {
                     FBufferFirst++;
                     CRLF--;
                 }
 
+                // CopyBinary drops a remaining leading dot, so one byte less is written then.
+                int Written = (FBuffer[FBufferFirst] == 46) ? CRLF - 1 : CRLF;
                 // Count is the room left and shrinks with each line. A line that does not fit
                 // throws mid-transfer, with the rest of the response still unread.
-                if ((Count == 0) || (CRLF > Count) || (Offset + CRLF > ((Buffer != null) ? Buffer.Length : 0)))
+                if ((Count == 0) || (Written > Count) || (Offset + Written > ((Buffer != null) ? Buffer.Length : 0)))
                 {
                     EElPOP3Error __InternalEx = default(EElPOP3Error);
                     __InternalEx = new EElPOP3Error(108553, "Insufficient buffer space");
@@ -1723,9 +1724,9 @@ namespace SBPOP3Client
                 }
 
                 this.CopyBinary(Buffer, Offset, CRLF);
-                Offset += CRLF;
-                Count -= CRLF;
-                Size += CRLF;
+                Offset += Written;
+                Count -= Written;
+                Size += Written;
             }
 
             return Size;
@@ -2002,13 +2003,15 @@ namespace SBPOP3Client
                     FBufferFirst += 3;
                     break;
                 }
-                else if (FBuffer[FBufferFirst] == 46)
+                else if ((FBuffer[FBufferFirst] == 46) && (FBuffer[FBufferFirst + 1] != 46))
                 {
                     FBufferFirst++;
                     CRLF--;
                 }
 
-                if ((Count == 0) || (CRLF > Count) || (Offset + CRLF > ((Buffer != null) ? Buffer.Length : 0)))
+                // CopyBinary drops a remaining leading dot, so one byte less is written then.
+                int Written = (FBuffer[FBufferFirst] == 46) ? CRLF - 1 : CRLF;
+                if ((Count == 0) || (Written > Count) || (Offset + Written > ((Buffer != null) ? Buffer.Length : 0)))
                 {
                     EElPOP3Error __InternalEx = default(EElPOP3Error);
                     __InternalEx = new EElPOP3Error(108553, "Insufficient buffer space");
@@ -2016,9 +2019,9 @@ namespace SBPOP3Client
                 }
 
                 this.CopyBinary(Buffer, Offset, CRLF);
-                Offset += CRLF;
-                Count -= CRLF;
-                Size += CRLF;
+                Offset += Written;
+                Count -= Written;
+                Size += Written;
             }
 
             return Size;
