@@ -156,9 +156,8 @@ public class TElPortKnock : TSBControlBase
        AddTo.AddPort(Port, 0, After);
       else
       {
-       // With no target list there is nowhere to add the port, and the method returns false at
-       // this point.
-       return result;
+       // With no target list there is nowhere to add the port, so the entry is only checked.
+       continue;
       }
      }
     }
