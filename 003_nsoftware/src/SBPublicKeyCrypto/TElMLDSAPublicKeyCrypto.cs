@@ -443,11 +443,21 @@ namespace SBPublicKeyCrypto
         public override void LoadParameters(SBAlgorithmIdentifier.TElAlgorithmIdentifier AlgorithmIdentifier)
         {
 	{
-		// Only the OID is taken from the identifier. The pre-hash flag set by the constructor is
-		// not recalculated here.
+		// Only the OID is taken from the identifier. The pre-hash flag and hash algorithm are
+		// recalculated from it in the same way as in the constructor.
 		if (AlgorithmIdentifier is TElMLDSAAlgorithmIdentifier)
 		{
 			FOID = SBBufferUtils.__Global.CloneArray(((TElMLDSAAlgorithmIdentifier)AlgorithmIdentifier).AlgorithmOID);
+			if (SBBufferUtils.__Global.CompareContent(FOID, SBConstants.__Global.SB_OID_HASH_MLDSA_44_SHA512) || SBBufferUtils.__Global.CompareContent(FOID, SBConstants.__Global.SB_OID_HASH_MLDSA_65_SHA512) || SBBufferUtils.__Global.CompareContent(FOID, SBConstants.__Global.SB_OID_HASH_MLDSA_87_SHA512))
+			{
+				FHashMLDSA = true;
+				FHashAlg = 28934;
+			}
+			else
+			{
+				FHashMLDSA = false;
+				FHashAlg = 32767;
+			};
 		}
 		else
 		{
