@@ -729,7 +729,7 @@ namespace SBPublicKeyCrypto
 
 			VerifyInit(true, FInputSpool, 0, (FInputSpool != null) ? FInputSpool.Length : 0);
 			bool d;
-			d = false;
+			d = (!(FInputIsHash) && FInputEncoding == SBPublicKeyCrypto.TSBPublicKeyCryptoEncoding.pkeBase64);
 			SBUtils.__Global.SetLength(ref c, __Global.SB_PKC_BUFFER_SIZE);
 			TSBPublicKeyVerificationResult __local_result;
 			try
@@ -1193,10 +1193,15 @@ namespace SBPublicKeyCrypto
 				throw;
 			}
 
-			// Only the signature is decoded by InputEncoding. The data is copied raw into the
-			// reused spool, after VerifyInit has already been given the signature.
-			SBUtils.__Global.SetLength(ref FInputSpool, InSize);
-			SBBufferUtils.__Global.SBMove(InBuffer, InIndex, FInputSpool, 0, InSize);
+			// The data is put into the reused spool after VerifyInit has already been given the
+			// signature. A hash is copied raw; other data is decoded by InputEncoding.
+			if (!(FInputIsHash))
+				this.DecodeInput(InBuffer, InIndex, InSize);
+			else
+			{
+				SBUtils.__Global.SetLength(ref FInputSpool, InSize);
+				SBBufferUtils.__Global.SBMove(InBuffer, InIndex, FInputSpool, 0, InSize);
+			}
 			__local_result = this.InternalVerifyDetached();
 			return __local_result;
 		}
@@ -1625,6 +1630,7 @@ namespace SBPublicKeyCrypto
 					throw new SBPublicKeyCrypto.EElPublicKeyCryptoAsyncError("Async operation failed");
 			}
 
+			FBusy = false;
 		}
 
 		public void BeginDecrypt(byte[] InBuffer, int InIndex, int InSize)
@@ -1737,6 +1743,7 @@ namespace SBPublicKeyCrypto
 					throw new SBPublicKeyCrypto.EElPublicKeyCryptoAsyncError("Async operation failed");
 			}
 
+			FBusy = false;
 		}
 
 		public void BeginSign(byte[] InBuffer, int InIndex, int InSize)
@@ -1849,6 +1856,7 @@ namespace SBPublicKeyCrypto
 					throw new SBPublicKeyCrypto.EElPublicKeyCryptoAsyncError("Async operation failed");
 			}
 
+			FBusy = false;
 		}
 
 		public void BeginSignDetached(byte[] InBuffer, int InIndex, int InSize)
@@ -1961,6 +1969,7 @@ namespace SBPublicKeyCrypto
 					throw new SBPublicKeyCrypto.EElPublicKeyCryptoAsyncError("Async operation failed");
 			}
 
+			FBusy = false;
 		}
 
 		public void BeginVerify(byte[] InBuffer, int InIndex, int InSize)
@@ -2076,6 +2085,7 @@ namespace SBPublicKeyCrypto
 			}
 
 			__local_result = FVerificationResult;
+			FBusy = false;
 			return __local_result;
 		}
 
