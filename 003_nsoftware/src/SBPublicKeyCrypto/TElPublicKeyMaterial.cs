@@ -232,7 +232,7 @@ namespace SBPublicKeyCrypto
 
 		protected internal void SetCNGKeyHandle(nint Value)
 		{
-			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_WIN32_CNG_KEY_HANDLE, SBCryptoProvUtils.__Global.GetBufferFromInt64((uint)(int)Value));
+			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_WIN32_CNG_KEY_HANDLE, SBCryptoProvUtils.__Global.GetBufferFromInt64((long)Value));
 		}
 
 		protected internal nint GetCNGProvHandle()
@@ -254,7 +254,7 @@ namespace SBPublicKeyCrypto
 
 		protected internal void SetCNGProvHandle(nint Value)
 		{
-			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_WIN32_CNG_PROV_HANDLE, SBCryptoProvUtils.__Global.GetBufferFromInt64((uint)(int)Value));
+			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_WIN32_CNG_PROV_HANDLE, SBCryptoProvUtils.__Global.GetBufferFromInt64((long)Value));
 		}
 
 		protected internal override bool GetValid()
