@@ -265,8 +265,12 @@ internal class TElFortunaRandom : SBBaseClasses.TSBDisposableBase
 
 	protected internal void  UpdateKey(byte[] Seed, int Size)
 	{
+		byte[] keyInput = SBBufferUtils.__Global.NewByteArray(32 + Size);
+		SBBufferUtils.__Global.SBMove(FKey, 0, keyInput, 0, 32);
+		SBBufferUtils.__Global.SBMove(Seed, 0, keyInput, 32, Size);
 		SBUtils.__Global.ReleaseArray(ref FKey);
-		FKey = SBBufferUtils.__Global.DigestToByteArray256(SBSHA2.__Global.HashSHA256(Seed, 0, (uint)(Size)));
+		FKey = SBBufferUtils.__Global.DigestToByteArray256(SBSHA2.__Global.HashSHA256(keyInput, 0, (uint)(32 + Size)));
+		SBUtils.__Global.ReleaseArray(ref keyInput);
 		FLastUpdated = SBDateUtils.__Global.GetTickCount();
 		FUpdateCounter ++;
 	}
