@@ -125,7 +125,7 @@ namespace SBSAMLServiceProvider
 					FRelayState = t.GetChild(Doc.DocumentElement, "RelayState", "http://saml.sessions.example/v24/spsession", "");
 					FExpires = SBXMLUtils.__Global.XMLStringToDateTime(t.GetChild(Doc.DocumentElement, "Expires", "http://saml.sessions.example/v24/spsession", ""));
 					FUserData = t.GetChild(Doc.DocumentElement, "Data", "http://saml.sessions.example/v24/spsession", "");
-					ReqDoc = t.GetObjectChild(Doc.DocumentElement, "http://saml.sessions.example/v24/spsession", "Request");
+					ReqDoc = t.GetObjectChild(Doc.DocumentElement, "Request", "http://saml.sessions.example/v24/spsession");
 					if (ReqDoc != null) {
 						// Any failure to parse the stored request is reported as EElSAMLSPError
 						// with the same code as a bad root element.
