@@ -473,10 +473,15 @@ namespace SBSAMLServiceProvider {
                                     try {
                                         B.OnXMLPrepared += FOnBindingXMLPrepared;
                                         (B as SBXMLSAMLBind.TElSAMLRedirectBinding).URL = E.Location;
-                                        (B as SBXMLSAMLBind.TElSAMLRedirectBinding).RelayState = SBXMLSAMLCommon.__Global.ComposeEndpointURL(
-                                            FURL,
-                                            FCurrentRequest.URL
-                                        );
+                                        if (!string.IsNullOrEmpty(RS)) {
+                                            (B as SBXMLSAMLBind.TElSAMLRedirectBinding).RelayState = RS;
+                                        }
+                                        else if (FCurrentRequest != null) {
+                                            (B as SBXMLSAMLBind.TElSAMLRedirectBinding).RelayState = SBXMLSAMLCommon.__Global.ComposeEndpointURL(
+                                                FURL,
+                                                FCurrentRequest.URL
+                                            );
+                                        }
                                         if (FOnBeforeBindingUse != null) {
                                             FOnBeforeBindingUse(
                                                 this,
