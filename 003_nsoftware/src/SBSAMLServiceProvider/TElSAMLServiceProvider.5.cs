@@ -308,18 +308,18 @@ namespace SBSAMLServiceProvider
 			// Return before freeing when Key is the object already held; otherwise it would be
 			// freed and then cloned. Key must not be null, since the old key is freed before
 			// Key.Clone() runs.
-			if (FSigningKey == Key)
+			if (FIDPSigningKey == Key)
 			{
 				return;
 			}
-			if (FSigningKey != null)
+			if (FIDPSigningKey != null)
 			{
-				object a = FSigningKey;
+				object a = FIDPSigningKey;
 				SBUtils.__Global.FreeAndNil(ref a);
-				FSigningKey = (SBPublicKeyCrypto.TElPublicKeyMaterial)a;
+				FIDPSigningKey = (SBPublicKeyCrypto.TElPublicKeyMaterial)a;
 			}
 			// The field holds a clone, so the caller keeps ownership of Key.
-			FSigningKey = Key.Clone() as SBPublicKeyCrypto.TElPublicKeyMaterial;
+			FIDPSigningKey = Key.Clone() as SBPublicKeyCrypto.TElPublicKeyMaterial;
 		}
 
 		protected internal void SetIDPSigningCertificate(SBX509.TElX509Certificate Cert)
