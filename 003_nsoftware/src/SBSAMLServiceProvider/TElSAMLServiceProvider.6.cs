@@ -419,8 +419,8 @@ namespace SBSAMLServiceProvider
                 }
             }
             FCurrentSession = FindSession(sess,false) as TElSAMLSPSession;
-            // SessionID is updated only when an existing session was found. A session created
-            // below is used for this request, but its ID is not copied back into SessionID.
+            // SessionID is updated here when an existing session was found. A session created
+            // below has its ID copied back into SessionID as well.
             if (FCurrentSession != null) {
                 SessionID = FCurrentSession.Session;
             }
@@ -439,6 +439,7 @@ namespace SBSAMLServiceProvider
                     }
                     ChangeSessionStage(TSBSAMLSPStage.spsStart);
                     SaveSessionState(session);
+                    SessionID = session.Session;
                 }
                 SendLogoutRequest(ri,NameID,SessionIndex,RelayState);
                 FResponse.Position = 0;
@@ -576,9 +577,9 @@ namespace SBSAMLServiceProvider
             
             try {
                 SBUtils.__Global.SetLength(ref arr,1);
-                // The artifact resolution URL is passed as the only accepted destination for an
+                // The single logout service URL is passed as the only accepted destination for an
                 // incoming request.
-                arr[0] = SBXMLSAMLCommon.__Global.ComposeEndpointURL(FURL,FARS);
+                arr[0] = SBXMLSAMLCommon.__Global.ComposeEndpointURL(FURL,FSLS);
                 object newreq = null;
                 // An IDP-initiated logout request is handled first. If one was parsed, its result
                 // is returned and no logout response is looked for.
