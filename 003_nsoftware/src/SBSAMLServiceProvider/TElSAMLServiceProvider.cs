@@ -281,8 +281,11 @@ namespace SBSAMLServiceProvider
 							TempObj = MS;
 							SBUtils.__Global.FreeAndNil(ref TempObj);
 							MS = null;
-							R.Status.StatusCode.Value = "urn:oasis:names:tc:SAML:2.0:status:Responder";
-							R.Status.StatusCode.SubValue = "urn:oasis:names:tc:SAML:2.0:status:RequestUnsupported";
+							if (R != null)
+							{
+								R.Status.StatusCode.Value = "urn:oasis:names:tc:SAML:2.0:status:Responder";
+								R.Status.StatusCode.SubValue = "urn:oasis:names:tc:SAML:2.0:status:RequestUnsupported";
+							}
 							OK = false;
 						}
 					}
@@ -334,14 +337,14 @@ namespace SBSAMLServiceProvider
 			}
 			finally
 			{
-				if (R.Handler != null)
+				if (R != null && R.Handler != null)
 				{
 					TempObj = SigHandler;
 					SBUtils.__Global.FreeAndNil(ref TempObj);
 					SigHandler = null;
 				}
 				
-				if (R.Tag != null)
+				if (R != null && R.Tag != null)
 				{
 					TempObj = R.Tag;
 					SBUtils.__Global.FreeAndNil(ref TempObj);
