@@ -337,8 +337,9 @@ namespace SBSMIMECAdES {
 					Result = k.CheckSignEmbedded(State.RootHandler, State.HeaderCharset, State.BodyCharset, State.IgnoreHeaderNativeCharset, State.IgnoreBodyNativeCharset, State.bActivatePartHandlers, State.AOptions);
 				}
 				else if (k.IsApplicationPkcsDataSMimeType(State.fElMessagePart, "")) {
-					// For this smime-type, verification is tried first. If it throws and the
-					// default handler does not rethrow, the part is decrypted instead.
+					// For this smime-type, verification is tried first. If the signature cannot be
+					// opened, or it throws and the default handler does not rethrow, the part is
+					// decrypted instead.
 					try {
 						Result = k.CheckSignEmbedded(State.RootHandler, State.HeaderCharset, State.BodyCharset, State.IgnoreHeaderNativeCharset, State.IgnoreBodyNativeCharset, State.bActivatePartHandlers, State.AOptions);
 					}
@@ -346,6 +347,11 @@ namespace SBSMIMECAdES {
 						if (SBBaseClasses.__Global.DefaultExceptionHandler(E, k.InternalObjectID)) {
 							throw;
 						}
+						Result = DecryptMessage(ref State, State.fElMessagePart);
+					}
+					if (!k.fDecoderSigned && !k.fDecoderCrypted) {
+						__ObjectToFree = k.fDecoderDecodedPart;SBUtils.__Global.FreeAndNil(ref __ObjectToFree);k.fDecoderDecodedPart = (TElMessagePart) __ObjectToFree;
+						k.fIsError = false;
 						Result = DecryptMessage(ref State, State.fElMessagePart);
 					}
 				}
@@ -374,11 +380,12 @@ namespace SBSMIMECAdES {
 			finally {
 				// msgBody64 becomes the decoded part's stream when decryption succeeds, so it is
 				// handed over via DisposeStream instead of being freed.
-				if ((fDecodedPart == null) || (State.msgBody64 != fDecodedPart.Stream)) {
+				TElMessagePart OwnerPart = (fDecoderDecodedPart != null) ? fDecoderDecodedPart : fDecodedPart;
+				if ((OwnerPart == null) || (State.msgBody64 != OwnerPart.Stream)) {
 					__ObjectToFree = State.msgBody64;SBUtils.__Global.FreeAndNil(ref __ObjectToFree);State.msgBody64 = (TAnsiStringMIMEStream) __ObjectToFree;
 				}
 				else {
-					fDecodedPart.DisposeStream = true;
+					OwnerPart.DisposeStream = true;
 				}
 				__ObjectToFree = State.msgBody;SBUtils.__Global.FreeAndNil(ref __ObjectToFree);State.msgBody = (TAnsiStringMIMEStream) __ObjectToFree;
 				__ObjectToFree = State.smBase64Encoder;SBUtils.__Global.FreeAndNil(ref __ObjectToFree);State.smBase64Encoder = (TElBase64Stream) __ObjectToFree;
