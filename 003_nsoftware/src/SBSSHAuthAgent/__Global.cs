@@ -21,7 +21,7 @@ namespace SBSSHAuthAgent
 			
 			int I;
 			
-			if (((string) AInfo == null ? 0 : ((string) AInfo).Length) < 53 || ((string) AInfo == null ? 0 : ((string) AInfo).Length) > 54) return Result;
+			if (((string) AInfo == null ? 0 : ((string) AInfo).Length) < 52 || ((string) AInfo == null ? 0 : ((string) AInfo).Length) > 54) return Result;
 			V = AInfo.Substring(0, 10);
 			if (SBStrUtils.__Global.StringStartsWith(AInfo, "!<socket >", true) == false) return Result;
 			V = AInfo.Substring(10, 5);
@@ -32,8 +32,8 @@ namespace SBSSHAuthAgent
 			if (int.TryParse(V, out Port) == false) return Result;
 			if (AInfo[j] != ' ' || AInfo[j + 1] != 's' || AInfo[j + 2] != ' ') return Result; else
  j += 3;
-			// The rest must be exactly 35 characters: 4 groups of 8 hex digits plus 3 hyphens.
-			if (((string) AInfo == null ? 0 : ((string) AInfo).Length) - j + 0 != 35) return Result;
+			// The rest must be 35 characters, 4 groups of 8 hex digits plus 3 hyphens, optionally followed by a terminating null.
+			if (AInfo.Length - j != 35 && AInfo.Length - j != 36) return Result;
 			V = AInfo.Substring(j , 8);
 			// Hex parsing fills all 32 bits, so "FFFFFFFF" gives -1, and the cast to uint below
 			// restores 0xFFFFFFFF.
@@ -107,8 +107,9 @@ namespace SBSSHAuthAgent
 			try
 			{
 				Proc.Start();
-				// Output is read to the end before waiting, so a child that fills the pipe cannot
-				// block both processes.
+				Proc.BeginErrorReadLine();
+				// Error output is drained in the background and output is read to the end before
+				// waiting, so a child that fills a pipe cannot block both processes.
 				result = Proc.StandardOutput.ReadToEnd();
 				Proc.WaitForExit();
 			}
