@@ -91,8 +91,8 @@ namespace SBSSHClient {
 							// data to hash again.
 							rsa.InputIsHash = true;
 							// Plain keys follow the negotiated or preferred algorithm. Certificate
-							// keys always use SHA-1. Keep this choice in step with the name chosen
-							// further down, so the name matches the hash.
+							// keys use SHA-256 under RSA2048 and SHA-1 otherwise. Keep this choice in
+							// step with the name chosen further down, so the name matches the hash.
 							if (FKeyStorage[KeyIndex].KeyFormat != TSBSSHKeyFormat.kfX509)
 							{
 								if (FPublicKeyAlgorithm == PKAlgRSA2048)
@@ -111,6 +111,10 @@ namespace SBSSHClient {
 								{
 									rsa.HashAlgorithm = HashSHA1;
 								}
+							}
+							else if (IsNewX509Algorithm(FPublicKeyAlgorithm) && FPublicKeyAlgorithm == PKAlgRSA2048)
+							{
+								rsa.HashAlgorithm = HashSHA256;
 							}
 							else
 							{
