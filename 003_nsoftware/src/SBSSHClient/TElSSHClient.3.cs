@@ -448,7 +448,7 @@ public partial class TElSSHClient : TElSSHClass
             this.SSH1SendRequestPty();
         }
         else {
-            this.DoOpenConnection();
+            this.SSH1EstablishTunneling(0);
         }
     }
 
