@@ -620,7 +620,7 @@ namespace SBSSHClient
                   // after the boolean.
                   if (Pos < Size)
                   {
-                      Data = SBSSHUtils.__Global.ReadBuffer(Buffer, Pos, Size - Pos);
+                      Data = SBSSHUtils.__Global.ReadBuffer(Buffer, Pos, Size);
                   }
               }
             catch (System.Exception E)
