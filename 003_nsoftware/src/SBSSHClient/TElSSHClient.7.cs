@@ -36,13 +36,17 @@ namespace SBSSHClient
 			int I = 0;
 			byte[] AuthMethods = SBUtils.__Global.BytesOfString(AuthTypes);
 			// A password change is offered only once. The flag is set even when the user declines,
-			// so the next call goes on to the normal method choice.
+			// and then the normal method choice follows.
 			if ((FRequestPasswordChange && (!FPasswordChangeRequested)))
 			{
 				Pwd = "New password needed";
-				if (Client.DoPasswordChangeRequest(Pwd, ref NewPwd))					Client.SSH2SendUserauthRequestPassword(true, NewPwd);
+				if (Client.DoPasswordChangeRequest(Pwd, ref NewPwd))
+				{
+					Client.SSH2SendUserauthRequestPassword(true, NewPwd);
+					FPasswordChangeRequested = true;
+					return;
+				}
 				FPasswordChangeRequested = true;
-				return;
 			} // if; 
 			// This is the fixed order: GSSAPI key exchange, GSSAPI with MIC, keyboard-interactive
 			// (default order only), public key, password, hostbased, then keyboard-interactive
@@ -550,7 +554,7 @@ namespace SBSSHClient
 			SBUtils.__Global.ReleaseArray(ref TempBuf);
 			SBUtils.__Global.ReleaseArray(ref Token);
 			SBUtils.__Global.ReleaseArray(ref HexKey);
-			Client.SSH2SendOnTransportLayer(Offset + TempLen);
+			Client.SSH2SendOnTransportLayer(Offset + TempLen - 5);
 		}
 
 		/// <summary>
