@@ -50,7 +50,7 @@ namespace SBSSHClient
 				OctetsCounter = (MaxAvailValSize - EndZeroCounter + ZerosCount) - 0;
 				// bitsign is set for MSB octet. If appropriate operation is not StripLeading, append a heading 0x00 octet
 				// to meet the mpint (with sign bit depicter) value semantics
-				if ((OctetsCounter > 0) && (Value[EndZeroCounter] > 0x80) && (!StripLeading))
+				if ((OctetsCounter > 0) && (Value[EndZeroCounter] >= 0x80) && (!StripLeading))
 				{
 					++ZerosCount;
 					++OctetsCounter;
@@ -85,7 +85,7 @@ namespace SBSSHClient
 				// bitsign is set for MSB octet. If appropriate operation is not StripLeading, append a heading 0x00 octet
 				// to meet the mpint (with sign bit depicter) value semantics
 				// Extending buffer with one empty octet before copying the whole payload one position right
-				if ((Value != null ? ((System.Array)Value).Length : 0) > 0 && Value[EndZeroCounter] > 0x80 && !StripLeading)
+				if ((Value != null ? ((System.Array)Value).Length : 0) > 0 && Value[EndZeroCounter] >= 0x80 && !StripLeading)
 				{
 					MaxAvailValSize = (int)SBUtils.__Global.Min(Value != null ? ((System.Array)Value).Length : 0, ValLength);
 					SBUtils.__Global.SetLength(ref Value, ValLength + 1);
