@@ -796,7 +796,10 @@ namespace SBSSHForwarding
 											WriteErrCounter ++;
 										}
 										if (WriteErrCounter > 10)
+										{
+											SocketReadSize = 0;
 											break;
+										}
 									}
 									ActiveStep = true;
 								}
