@@ -763,7 +763,7 @@ public partial class TElSSHServer : TElSSHClass
 			if (!SBBufferUtils.__Global.CompareContent(ID, (byte[])( SBSSHConstants.__Global.SSH_DSS_ID)))
 				dnh(ref V);
 			ID = SBSSHUtils.__Global.ReadBuffer(Signature, (ID != null ? ID.Length : 0) + 4, SigLen);
-			Modulus = (Cert.KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).PublicModulus;
+			Modulus = (FPeerCert.KeyMaterial as SBPublicKeyCrypto.TElDSAKeyMaterial).P;
 			if ((ID != null ? ID.Length : 0) > (Modulus != null ? Modulus.Length : 0))
 				dnh(ref V);
 			DataToSign = ComputeSignatureHash(ref V,true);
