@@ -283,7 +283,7 @@ namespace SBSSHServer
 						try
 						{
 							SBUtils.__Global.SetLength(ref InnerPart, SBSSHConstants.__Global.SSH2MacDigestSizes[FSSH2Params.MacAlgorithmCS]);
-							SBBufferUtils.__Global.SBMove(this.FInBuffer, this.FInBufferIndex - SBSSHConstants.__Global.SSH2MacDigestSizes[FSSH2Params.MacAlgorithmCS], InnerPart, 0, SBSSHConstants.__Global.SSH2MacDigestSizes[FSSH2Params.MacAlgorithmSC]);
+							SBBufferUtils.__Global.SBMove(this.FInBuffer, this.FInBufferIndex - SBSSHConstants.__Global.SSH2MacDigestSizes[FSSH2Params.MacAlgorithmCS], InnerPart, 0, SBSSHConstants.__Global.SSH2MacDigestSizes[FSSH2Params.MacAlgorithmCS]);
 
 							if (!SSH2ValidateMAC(this.FInBufferHeader, 0, this.FInBufferHeader == null ? 0 : this.FInBufferHeader.Length, this.FInBuffer, 0,
 								this.FInBufferIndex - SBSSHConstants.__Global.SSH2MacDigestSizes[FSSH2Params.MacAlgorithmCS], InnerPart))
