@@ -174,10 +174,11 @@ namespace SBSSLCommon
 			{
 				throw new SBBaseClasses.EConvertError("Invalid object type");
 			}
+			Clear();
 			base.Assign(Source);
 			int j;
-			// Copied names are appended to any entries already present; the list is not cleared
-			// first.
+			// Entries already present are cleared first, so the list becomes a copy of the
+			// source names.
 			int stop = ((object) Source as TElServerNameSSLExtension).Count - 1;
 			int i = 0;
 			if (i <= stop)
