@@ -196,10 +196,10 @@ namespace SBSSLCommon
 								do {
 									if (FStatusType == TSBCertificateStatusType.cstOCSP || FStatusType == TSBCertificateStatusType.cstMultiOCSP) {
 										SBUtils.__Global.SetLength(ref V2, 3);
-										// Every item is tagged 2, whether the status type is
-										// cstOCSP or cstMultiOCSP. Bytes 1 and 2 of the item hold
+										// Items are tagged 1 for cstOCSP and 2 for cstMultiOCSP.
+										// Bytes 1 and 2 of the item hold
 										// its length, which is filled in after the body is known.
-										V2[0] = 2;
+										V2[0] = (byte)(FStatusType == TSBCertificateStatusType.cstOCSP ? 1 : 2);
 									} else
 										return result;
 									// build Responder ID list
