@@ -702,6 +702,8 @@ namespace SBSSLCommon
 			FResumedSession = false;
 			FPFSCipher = false;
 			FConnectionEstablished = false;
+			FClientAuthenticated = false;
+			FServerAuthenticated = false;
 			FSecureConnection = false;
 			FNamedECCurve = 0;
 			FClientAuthRequested = false;
