@@ -35,8 +35,8 @@ namespace SBSSLCommon
 		}
 
 		/// <summary>
-		/// Empty data when there is no ticket; otherwise a two-byte length, high byte first, then
-		/// the ticket. A 300-byte ticket gives 0x01 0x2C and 302 bytes in all.
+		/// Empty data when there is no ticket; otherwise the ticket itself, with no length prefix.
+		/// A 300-byte ticket gives 300 bytes in all.
 		/// </summary>
 		protected internal override Byte[] GetExtensionData()
 		{
@@ -44,10 +44,8 @@ namespace SBSSLCommon
 			int Len = FTicket == null ? 0 : FTicket.Length;
 			if (Len > 0)
 			{
-				SetLength( ref Result, 2 + Len);
-				Result[0] = ( Byte)(( Len >> 8) & 0xFF);
-				Result[1] = ( Byte)(Len & 0xFF);
-				SBMove(FTicket, 0, Result, 2, Len);
+				SetLength( ref Result, Len);
+				SBMove(FTicket, 0, Result, 0, Len);
 			}
 			else
 			{
