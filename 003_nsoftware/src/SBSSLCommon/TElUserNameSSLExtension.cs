@@ -26,9 +26,21 @@ namespace SBSSLCommon
 		/// </summary>
 		internal void FSetUserName( string User)
 		{
-			int Len = User == null ? 0 : User.Length;
-			User = string.Concat(new string((char)(short)Len, 1), User);
-			SetExtensionData( BytesOfString( User));
+			Byte[] Data = StrToUTF8( User);
+			int Len = Data == null ? 0 : Data.Length;
+			if (Len > 0xff)
+			{
+				Len = 0xff;
+			}
+
+			Byte[] Buf = new Byte[Len + 1];
+			Buf[0] = ( Byte)(Len);
+			if (Len > 0)
+			{
+				SBMove(Data, 0, Buf, 1, Len);
+			}
+
+			SetExtensionData( Buf);
 		}
 
 		/// <summary>
