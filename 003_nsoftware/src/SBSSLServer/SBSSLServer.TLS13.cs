@@ -504,7 +504,7 @@ namespace SBSSLServer
 				{
 					if (Len < 16)
 					{
-						return result;
+						return false;
 					}
 					dataLen = Len - 16;
 					nonce = server.TLS13PrepareAEADNonce(seqNum, iv);
@@ -531,7 +531,7 @@ namespace SBSSLServer
 						&& (Len < 8)) || ((FTLS1SecureParams.CipherSuite.EncryptAlgorithm != TSBEncryptAlgorithm.eaAES128CCM8) 
 						&& (Len < 16)))
 					{
-						return result;
+						return false;
 					}
 					nonce = server.TLS13PrepareAEADNonce(seqNum, iv);
 					if (FTLS1SecureParams.CipherSuite.EncryptAlgorithm != TSBEncryptAlgorithm.eaAES128CCM8)
