@@ -294,7 +294,7 @@ public partial class TElSSLServer : TElSSLClass
         RDNSize = 0;
         RDN.SaveToBuffer(ref RDNBuffer, ref RDNSize);
         if (RDNSize + 2 > BufferAvailable)
-          return;
+          break;
 
         SBUtils.__Global.SetLength(ref RDNBuffer, RDNSize);
         RDN.SaveToBuffer(ref RDNBuffer, ref RDNSize);
@@ -382,6 +382,7 @@ public partial class TElSSLServer : TElSSLClass
     int curExt;
     int i;
     bool result = false;
+    bool hostSeen = false;
     matches = false;
     for (int i1 = 0, _end_ = ServerName.Count - 1; i1 <= _end_; i1++)
     {
@@ -390,6 +391,8 @@ public partial class TElSSLServer : TElSSLClass
 
       if (String.IsNullOrEmpty(SBStrUtils.__Global.StringTrim(ServerName[i1].Name)))
         continue;
+
+      hostSeen = true;
 
       name = SBPunycode.__Global.ToASCII(SBStrUtils.__Global.StringTrim(ServerName[i1].Name));
       name1 = SBStrUtils.__Global.StringToLower(SBStrUtils.__Global.StringTrim(ServerName[i1].Name));
@@ -435,7 +438,8 @@ public partial class TElSSLServer : TElSSLClass
         break;
 
     }
-    result = true;
+    // Without a requested host name there is nothing to refuse, so any certificate matches.
+    result = matches || !hostSeen;
     return result;
   }
 
