@@ -686,6 +686,8 @@ namespace SBCryptoProvBuiltIn
 
 			result = Default;
 			AProtected = false;
+			if (FContext == null)
+				return result;
 			VObject = (FContext as TElBuiltInCryptoKeyContainerObjectContext).FObject.GetInnermostElement();
 			if (VObject != null && VObject.IsUnprotected)
 			{
