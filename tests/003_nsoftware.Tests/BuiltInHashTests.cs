@@ -40,5 +40,25 @@ namespace Tests003
             copy.Update(data, 130, 170);
             Assert.Equal(Bc(d, data), copy.Finish());
         }
+
+        [Fact]
+        public void Poly1305TagCoversAllUpdates()
+        {
+            byte[] key = new byte[32];
+            for (int i = 0; i < key.Length; i++) key[i] = (byte)(i * 11 + 3);
+            byte[] data = new byte[100];
+            for (int i = 0; i < data.Length; i++) data[i] = (byte)(i * 5);
+            var mac = new Org.BouncyCastle.Crypto.Macs.Poly1305();
+            mac.Init(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key));
+            mac.BlockUpdate(data, 0, data.Length);
+            byte[] expected = new byte[16];
+            mac.DoFinal(expected, 0);
+
+            var k = new TElBuiltInMACKey(null) { Value = key };
+            var h = new TElBuiltInHashFunction(29462, SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy.hcupAuto, null, k);
+            h.Update(data, 0, 40);
+            h.Update(data, 40, 60);
+            Assert.Equal(expected, h.Finish());
+        }
     }
 }
