@@ -44,6 +44,23 @@ namespace Tests003
         }
 
         [Fact]
+        public void LegacyLoadRefusesMalformedRevokedListBeforeExtensions()
+        {
+            var now = new DateTime(2025, 3, 1, 12, 0, 0, DateTimeKind.Utc);
+            var alg = new AlgorithmIdentifier(Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.Sha256WithRsaEncryption, Org.BouncyCastle.Asn1.DerNull.Instance);
+            // The one revoked entry has its serial but no revocation date.
+            var revoked = new Org.BouncyCastle.Asn1.DerSequence(new Org.BouncyCastle.Asn1.DerSequence(new Org.BouncyCastle.Asn1.DerInteger(0x1234)));
+            var crlNumber = new Org.BouncyCastle.Asn1.DerSequence(X509Extensions.CrlNumber, new Org.BouncyCastle.Asn1.DerOctetString(new Org.BouncyCastle.Asn1.DerInteger(5)));
+            var tbs = new Org.BouncyCastle.Asn1.DerSequence(new Org.BouncyCastle.Asn1.DerInteger(1), alg, new X509Name("CN=Test CA"),
+                new Time(now), new Time(now.AddDays(7)), revoked,
+                new Org.BouncyCastle.Asn1.DerTaggedObject(true, 0, new Org.BouncyCastle.Asn1.DerSequence(crlNumber)));
+            byte[] der = new Org.BouncyCastle.Asn1.DerSequence(tbs, alg, new Org.BouncyCastle.Asn1.DerBitString(new byte[] { 1, 2, 3, 4 })).GetEncoded();
+
+            var crl = new TElCertificateRevocationList { UseLegacyLoadMode = true };
+            Assert.Equal(8705, crl.LoadFromBuffer(der, 0, der.Length));
+        }
+
+        [Fact]
         public void MalformedCrlGivesInvalidFormat()
         {
             var crl = new TElCertificateRevocationList();
