@@ -661,6 +661,8 @@ namespace SBCryptoProvBuiltInPKI
 			// Cloning first and then clearing the secret of the copy leaves this key's secret
 			// material intact.
 			Result = this.Clone(Params);
+			if ((((byte[])((Result as TElBuiltInMLDSACryptoKey).FPublicKeyBlob)) != null ? ((byte[])((Result as TElBuiltInMLDSACryptoKey).FPublicKeyBlob)).Length : 0) == 0)
+				(Result as TElBuiltInMLDSACryptoKey).ComputeKey();
 			(Result as TElBuiltInMLDSACryptoKey).ClearSecret();
 			return Result;
 		}
