@@ -539,6 +539,7 @@ namespace SBCryptoProvBuiltInPKI
 					this.SetKeyProp(AParams.get_OIDs(I), AParams[I]);
 				}
 			}
+			int ImpliedParamSet = this.GetMLKEMParamSet();
 
 			//PublicKeyBlob
 			SBUtils.__Global.ReleaseArray(ref FPublicKeyBlob, true);
@@ -571,11 +572,11 @@ namespace SBCryptoProvBuiltInPKI
 
 			//если не задано - определяем из FAlgorithmOID или из PublicKeyBlob
 			int MLKEMParamSet;
-			// Bits of 0 reuses the level already implied by the OID. The blobs were just released,
-			// so only the OID can decide it here.
+			// Bits of 0 reuses the level implied by the OID or by the blobs held before they were
+			// released.
 			if (Bits == 0)
 			{
-				MLKEMParamSet = this.GetMLKEMParamSet();
+				MLKEMParamSet = ImpliedParamSet;
 			}
 			else
 			if (Bits == 512)
@@ -601,7 +602,7 @@ namespace SBCryptoProvBuiltInPKI
 			else
 				MLKEMParamSet = -1;
 
-			// Any other bit count, or 0 with no OID, is rejected.
+			// Any other bit count, or 0 with no OID or blob to imply a level, is rejected.
 			if (MLKEMParamSet < 0)
 				throw new EElBuiltInCryptoProviderError(88095, "Key generation failed");
 
