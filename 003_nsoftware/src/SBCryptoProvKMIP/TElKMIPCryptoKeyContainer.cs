@@ -1041,8 +1041,14 @@ namespace SBCryptoProvKMIP
 		/// </summary>
 		public override void Unlock()
 		{
-			CheckOpened();
-			FLock.Done();
+			try
+			{
+				CheckOpened();
+			}
+			finally
+			{
+				FLock.Done();
+			}
 		}
 
 		/// <summary>
