@@ -858,7 +858,7 @@ internal partial class TElBuiltInDSACryptoKey : TElBuiltInCryptoKey
 	/// <summary>
 	/// Compares the full key with Source. It returns false early on an algorithm mismatch, and
 	/// otherwise checks each field in turn, skipping the comparison once one field has failed.
-	/// PublicOnly is not consulted.
+	/// X is compared only when PublicOnly is false.
 	/// </summary>
 	public override bool Equals(TElCustomCryptoKey Source, bool PublicOnly, TElCPParameters Params = null)
 	{
@@ -887,7 +887,7 @@ internal partial class TElBuiltInDSACryptoKey : TElBuiltInCryptoKey
 				Result = ((Generator != null ? Generator.Length : 0) == (TempArr != null ? TempArr.Length : 0)) && (CompareMem(Generator, 0, TempArr, 0, (Generator != null ? Generator.Length : 0)));
 			}
 			TempArr = Source.GetKeyProp(SB_KEYPROP_DSA_X);
-			if (Result)
+			if (Result && !PublicOnly)
 			{
 				Result = ((PrivateValue != null ? PrivateValue.Length : 0) == (TempArr != null ? TempArr.Length : 0)) && (CompareMem(PrivateValue, 0, TempArr, 0, (PrivateValue != null ? PrivateValue.Length : 0)));
 			}
