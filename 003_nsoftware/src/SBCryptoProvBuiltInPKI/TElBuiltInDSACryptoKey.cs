@@ -874,7 +874,7 @@ internal partial class TElBuiltInDSACryptoKey : TElBuiltInCryptoKey
 			TempArr = Source.GetKeyProp(SB_KEYPROP_DSA_P);
 			if (Result)
 			{
-				Result = CompareMem(PrimeModulus, 0, TempArr, 0, (PrimeModulus != null ? PrimeModulus.Length : 0));
+				Result = ((PrimeModulus != null ? PrimeModulus.Length : 0) == (TempArr != null ? TempArr.Length : 0)) && (CompareMem(PrimeModulus, 0, TempArr, 0, (PrimeModulus != null ? PrimeModulus.Length : 0)));
 			}
 			TempArr = Source.GetKeyProp(SB_KEYPROP_DSA_Q);
 			if (Result)
@@ -921,7 +921,7 @@ internal partial class TElBuiltInDSACryptoKey : TElBuiltInCryptoKey
 			TempArr = Source.GetKeyProp(SB_KEYPROP_DSA_P);
 			if (Result)
 			{
-				Result = CompareMem(PrimeModulus, 0, TempArr, 0, (PrimeModulus != null ? PrimeModulus.Length : 0));
+				Result = ((PrimeModulus != null ? PrimeModulus.Length : 0) == (TempArr != null ? TempArr.Length : 0)) && (CompareMem(PrimeModulus, 0, TempArr, 0, (PrimeModulus != null ? PrimeModulus.Length : 0)));
 			}
 			TempArr = Source.GetKeyProp(SB_KEYPROP_DSA_Q);
 			if (Result)
