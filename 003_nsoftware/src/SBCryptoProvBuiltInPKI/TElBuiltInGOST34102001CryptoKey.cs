@@ -715,9 +715,9 @@ internal class TElBuiltInGOST34102001CryptoKey : TElBuiltInCryptoKey
 	}
 
 	/// <summary>
-	/// Keys of different algorithms are never equal. Otherwise D, QX and QY must match byte for
-	/// byte with equal lengths, and so must all three parameter-set OIDs. PublicOnly and Params are
-	/// not consulted.
+	/// Keys of different algorithms are never equal. Otherwise D (unless PublicOnly is set), QX and
+	/// QY must match byte for byte with equal lengths, and so must all three parameter-set OIDs.
+	/// Params is not consulted.
 	/// </summary>
 	public override bool Equals(SBCryptoProv.TElCustomCryptoKey Source, bool PublicOnly, SBCryptoProv.TElCPParameters Params = null)
 	{
@@ -734,12 +734,15 @@ internal class TElBuiltInGOST34102001CryptoKey : TElBuiltInCryptoKey
 			pbCompareBuf = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
 			// A length mismatch fails immediately without comparing contents. Two empty values
 			// count as equal by length.
-			if (Result && ((this.FD == null ? 0 : this.FD.Length) == (pbCompareBuf == null ? 0 : pbCompareBuf.Length)))
+			if (!PublicOnly)
 			{
-				Result = SBBufferUtils.__Global.CompareMem(this.FD, 0, pbCompareBuf, 0, this.FD == null ? 0 : this.FD.Length);
+				if (Result && ((this.FD == null ? 0 : this.FD.Length) == (pbCompareBuf == null ? 0 : pbCompareBuf.Length)))
+				{
+					Result = SBBufferUtils.__Global.CompareMem(this.FD, 0, pbCompareBuf, 0, this.FD == null ? 0 : this.FD.Length);
+				}
+				else
+					Result = false;
 			}
-			else
-				Result = false;
 			pbCompareBuf = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX, null);
 			if (Result && ((this.FQX == null ? 0 : this.FQX.Length) == (pbCompareBuf == null ? 0 : pbCompareBuf.Length)))
 			{
