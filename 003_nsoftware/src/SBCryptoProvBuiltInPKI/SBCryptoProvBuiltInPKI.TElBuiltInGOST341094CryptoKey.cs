@@ -559,8 +559,7 @@ namespace SBCryptoProvBuiltInPKI {
 		
 		/// <summary>
 		/// Keys of a different Algorithm are unequal before any property is read. Otherwise p, q,
-		/// a, x, y and all three paramsets must agree. PublicOnly does not change which values are
-		/// compared.
+		/// a, x, y and all three paramsets must agree. With PublicOnly set, x is not compared.
 		/// </summary>
 		public override bool Equals(TElCustomCryptoKey Source, bool PublicOnly, TElCPParameters Params  = null ) {
 			byte[] K = null;
@@ -579,7 +578,7 @@ namespace SBCryptoProvBuiltInPKI {
 				K = Source.GetKeyProp(SB_KEYPROP_GOST_R3410_1994_A);
 				Result = Result && ((LengthOf(Generator) == LengthOf(K)) && CompareMem(Generator, 0, K, 0, LengthOf(Generator)));
 				K = Source.GetKeyProp(SB_KEYPROP_GOST_R3410_1994_X);
-				Result = Result && ((LengthOf(SecretValue) == LengthOf(K)) && CompareMem(SecretValue, 0, K, 0, LengthOf(SecretValue)));
+				Result = Result && (PublicOnly || ((LengthOf(SecretValue) == LengthOf(K)) && CompareMem(SecretValue, 0, K, 0, LengthOf(SecretValue))));
 				K = Source.GetKeyProp(SB_KEYPROP_GOST_R3410_1994_Y);
 				Result = Result && ((LengthOf(PublicValue) == LengthOf(K)) && CompareMem(PublicValue, 0, K, 0, LengthOf(PublicValue)));
 				K = Source.GetKeyProp(SB_KEYPROP_GOST_R3410_PARAMSET);
