@@ -572,7 +572,7 @@ namespace SBCryptoProvBuiltInPKI {
 				}
 				Result = true;
 				K = Source.GetKeyProp(SB_KEYPROP_GOST_R3410_1994_P);
-				Result = Result && CompareMem(PrimeModulus, 0, K, 0, LengthOf(PrimeModulus));
+				Result = Result && ((LengthOf(PrimeModulus) == LengthOf(K)) && CompareMem(PrimeModulus, 0, K, 0, LengthOf(PrimeModulus)));
 				K = Source.GetKeyProp(SB_KEYPROP_GOST_R3410_1994_Q);
 				Result = Result && ((LengthOf(SubgroupOrder) == LengthOf(K)) && CompareMem(SubgroupOrder, 0, K, 0, LengthOf(SubgroupOrder)));
 				K = Source.GetKeyProp(SB_KEYPROP_GOST_R3410_1994_A);
@@ -608,7 +608,7 @@ namespace SBCryptoProvBuiltInPKI {
 				}
 				Result = true;
 				K = Source.GetKeyProp(SB_KEYPROP_GOST_R3410_1994_P);
-				Result = Result && CompareMem(PrimeModulus, 0, K, 0, LengthOf(PrimeModulus));
+				Result = Result && ((LengthOf(PrimeModulus) == LengthOf(K)) && CompareMem(PrimeModulus, 0, K, 0, LengthOf(PrimeModulus)));
 				K = Source.GetKeyProp(SB_KEYPROP_GOST_R3410_1994_Q);
 				Result = Result && ((LengthOf(SubgroupOrder) == LengthOf(K)) && CompareMem(SubgroupOrder, 0, K, 0, LengthOf(SubgroupOrder)));
 				K = Source.GetKeyProp(SB_KEYPROP_GOST_R3410_1994_A);
