@@ -105,6 +105,25 @@ namespace Tests003
         }
 
         [Fact]
+        public void RsaPublicCloneCarriesNoPrivateExponent()
+        {
+            using (var rsa = new RSACryptoServiceProvider(1024))
+            {
+                var p = rsa.ExportParameters(true);
+                var prov = new TElBuiltInCryptoProvider();
+                TElCustomCryptoKey key = prov.CreateKey(RsaAlgorithm, 0, null);
+                key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_M, p.Modulus);
+                key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_E, p.Exponent);
+                key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_D, p.D);
+                Assert.True(key.IsSecret);
+                TElCustomCryptoKey pub = key.ClonePublic(null);
+                Assert.False(pub.IsSecret);
+                Assert.NotEmpty(pub.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_M, null));
+                Assert.Empty(pub.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_D, null) ?? new byte[0]);
+            }
+        }
+
+        [Fact]
         public void EcKeyOnNamedCurveChecked()
         {
             var pair = P256Pair();
