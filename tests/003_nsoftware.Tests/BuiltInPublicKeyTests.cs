@@ -124,6 +124,24 @@ namespace Tests003
         }
 
         [Fact]
+        public void DsaKeyEqualsAndMatchesItsClone()
+        {
+            var pg = new Org.BouncyCastle.Crypto.Generators.DsaParametersGenerator();
+            pg.Init(1024, 20, new SecureRandom());
+            var kg = new Org.BouncyCastle.Crypto.Generators.DsaKeyPairGenerator();
+            kg.Init(new Org.BouncyCastle.Crypto.Parameters.DsaKeyGenerationParameters(new SecureRandom(), pg.GenerateParameters()));
+            var pub = (Org.BouncyCastle.Crypto.Parameters.DsaPublicKeyParameters)kg.GenerateKeyPair().Public;
+            var key = new SBCryptoProvBuiltInPKI.TElBuiltInDSACryptoKey(new TElBuiltInCryptoProvider());
+            key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_P, pub.Parameters.P.ToByteArrayUnsigned());
+            key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Q, pub.Parameters.Q.ToByteArrayUnsigned());
+            key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_G, pub.Parameters.G.ToByteArrayUnsigned());
+            key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Y, pub.Y.ToByteArrayUnsigned());
+            TElCustomCryptoKey copy = key.Clone(null);
+            Assert.True(key.Equals(copy, false, null));
+            Assert.True(key.Matches(copy, null));
+        }
+
+        [Fact]
         public void EcKeyOnNamedCurveChecked()
         {
             var pair = P256Pair();
