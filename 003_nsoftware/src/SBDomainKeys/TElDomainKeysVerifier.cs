@@ -552,7 +552,7 @@ namespace SBDomainKeys {
 								{
 									// Relaxed form: the name is lowercased and the value has its
 									// whitespace reduced and its leading space dropped.
-									temp2 = SBStrUtils.__Global.StringSubstring(temp2, (SBStrUtils.__Global.StringIsEmpty(temp) ? 0 : temp.Length) + 1);
+									temp2 = SBStrUtils.__Global.StringSubstring(temp2, (SBStrUtils.__Global.StringIsEmpty(temp) ? 0 : temp.Length));
 									temp2 = __Global.RemoveWhiteSpaces(temp2);
 									if ((temp2.Length > 0) && (temp2[0] == ' '))
 										temp2 = SBStrUtils.__Global.StringSubstring(temp2, 1);
@@ -605,7 +605,7 @@ namespace SBDomainKeys {
                 {
                     // relaxed
                     line = curHeader[i];
-                    line = SBStrUtils.__Global.StringSubstring(line, (fieldName == null ? 0 : fieldName.Length) + 1, (line == null ? 0 : line.Length));
+                    line = SBStrUtils.__Global.StringSubstring(line, (fieldName == null ? 0 : fieldName.Length), (line == null ? 0 : line.Length));
                     line = __Global.RemoveWhiteSpaces(line);
                     if (line[0] == ' ')
                         line = SBStrUtils.__Global.StringSubstring(line, 1, (line == null ? 0 : line.Length));
