@@ -173,4 +173,33 @@ public class HTTPSClientTests
             listener.Stop();
         }
     }
+
+    // An HTTPS request through an HTTP proxy with proxy Basic authentication: the proxy only sees the CONNECT (the tunnel
+    // takes the proxy credentials from GetWebTunnelSettings), so the request sent inside the tunnel to the origin must not
+    // carry them; a plain HTTP request, which the proxy reads itself, still does.
+    [Fact]
+    public void ProxyBasicCredentialsStayOutOfTheHttpsTunnel()
+    {
+        var client = new TElHTTPSClient();
+        client.UseHTTPProxy = true;
+        client.HTTPProxyHost = "127.0.0.1";
+        client.HTTPProxyPort = 3128;
+        client.HTTPProxyAuthentication = 1;
+        client.HTTPProxyUsername = "proxyuser";
+        client.HTTPProxyPassword = "proxypass";
+        Func<string> headers = () =>
+        {
+            var sb = new StringBuilder();
+            for (int i = 0; i < client.RequestHeaders.Count; i++)
+                sb.Append(client.RequestHeaders[i]).Append("\r\n");
+            return sb.ToString();
+        };
+
+        client.InitiateRequest(1, "http://127.0.0.1:8080/plain");
+        Assert.Contains("Proxy-Authorization: Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("proxyuser:proxypass")), headers());
+
+        client.InitiateRequest(1, "https://127.0.0.1:8443/secure");
+        Assert.StartsWith("GET /secure HTTP/1.1\r\n", headers());
+        Assert.DoesNotContain("Proxy-Authorization", headers());
+    }
 }
