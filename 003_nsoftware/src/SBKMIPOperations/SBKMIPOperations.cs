@@ -41,7 +41,7 @@ namespace SBKMIPOperations
                 // IsSet pass on a node that lacks them.
                 this.Clear();
 
-                this.BaseLoadFromNode(ANode);
+                this.BaseLoadFromNode(ANode, LiberalMode);
 
                 // With LiberalMode set, ParsingError presumably records the problem in FLoadResult
                 // rather than throwing, and the object keeps whatever was parsed.
@@ -197,7 +197,7 @@ namespace SBKMIPOperations
 
                 // BaseLoadFromNode returns the index of the response payload child, or -1 when
                 // there is none, which is normal for a failed reply.
-                int ResponsePayloadIndex = this.BaseLoadFromNode(ANode);
+                int ResponsePayloadIndex = this.BaseLoadFromNode(ANode, LiberalMode);
                 if (ResponsePayloadIndex > -1)
                 {
                     TElKMIPNode ResponsePayload = ANode[ResponsePayloadIndex];
