@@ -359,8 +359,8 @@ namespace SBLists
 			var temp_sort_7 = new TElInternalObjectComparer();
 			try
 			{
-				temp_sort_7.Init<T>(Comparer);
-				FList.Sort(Index, Count, temp_sort_7 as System.Collections.Generic.IComparer<System.Object>);
+				if (Comparer != null) temp_sort_7.Init<T>(Comparer);
+				FList.Sort(Index, Count, Comparer != null ? temp_sort_7 as System.Collections.Generic.IComparer<System.Object> : null);
 			}
 			finally
 			{
