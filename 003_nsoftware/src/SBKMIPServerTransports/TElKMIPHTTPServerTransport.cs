@@ -92,8 +92,9 @@ namespace SBKMIPServerTransports
 					if ((SBDumper.__Global.Dumper() != null) && !(SBDumper.__Global.Dumper().Level == SBDumper.TSBDumperDetailLevel.ddlNone))
 						SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "KMIPServer", "SBKMIPServerTransports", "TKMIPHTTPServerTransportThread", "ProcessRequest", "Calling DoRequestReceived");
 					DoRequestReceived(ConnectionId, Request.ContentType, FHTTPSServer.GetRequestBytes(ConnectionId), ResponseData);
-					while (!(ResponseData.Completed))
+					while ((FOnRequestReceived != null) && !(ResponseData.Completed))
 					{
+						System.Threading.Thread.Sleep(1);
 					}
 					// The whole response stream is copied into a byte array, so nothing refers to
 					// ResponseData after this line.
