@@ -193,6 +193,16 @@ public class LDAPRetrieverTests
             listener.Stop();
         }
     }
+
+    [Fact]
+    public void SearchFilterGroupsEachChangeOfOperator()
+    {
+        // (a=1) and-ed, then or (b=2), then and (c=3): the last condition is and-ed with the whole or-group.
+        var filter = new TElLDAPSSearchFilter(TSBLDAPSLogicalOperator.loAnd, "a", TSBLDAPSEquality.leEqual, "1");
+        filter.AddCondition(TSBLDAPSLogicalOperator.loOr, "b", TSBLDAPSEquality.leEqual, "2");
+        filter.AddCondition(TSBLDAPSLogicalOperator.loAnd, "c", TSBLDAPSEquality.leEqual, "3");
+        Assert.Equal("(&(|(&(a=1))(b=2))(c=3))", filter.ToString());
+    }
 }
 
 static class LdapTestBytes
