@@ -271,7 +271,7 @@ namespace SBMessages
             		if (!FFinalized)
             			FTotalOut = FWritten + GetLength(FSpool) + 1;
             		else
-            			FTotalOut = FWritten;
+            			FTotalOut = FWritten + GetLength(FSpool);
             		// The loop ends only when input is finalized and the spool is empty. Until
             		// then it keeps reading, so a single call can consume several input chunks.
             		if (FFinalized && GetLength(FSpool) == 0)
