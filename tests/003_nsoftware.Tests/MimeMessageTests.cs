@@ -54,6 +54,19 @@ namespace Tests003
         }
 
         [Fact]
+        public void ContinuedAndExtendedParametersAreAllCombined()
+        {
+            // RFC 2231: a continued parameter first, then an extended one; the header charset is utf-8 as MailReader passes it.
+            byte[] data = Encoding.ASCII.GetBytes("Content-Type: application/octet-stream; title*0*=us-ascii'en'Annual%20; title*1=\"report\"; name*=utf-8''caf%C3%A9.txt\r\n\r\n");
+            var header = new SBMIME.TElMessageHeader { CombineParameters = true };
+            string charset = "utf-8";
+            header.Parse(data, ref charset, false);
+            var field = header.GetField("Content-Type", 0);
+            Assert.Equal("Annual report", field.GetParamValue("title"));
+            Assert.Equal("caf\u00e9.txt", field.GetParamValue("name"));
+        }
+
+        [Fact]
         public void MalformedMultipartIsRejectedAndParseMessageRefusesWithoutLicence()
         {
             byte[] bad = Encoding.ASCII.GetBytes("From: a@example.org\r\nContent-Type: multipart/mixed; boundary=\"b1\"\r\n\r\nno boundary line here\r\n");
