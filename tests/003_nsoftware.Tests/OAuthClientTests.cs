@@ -113,6 +113,18 @@ namespace Tests003
         }
 
         [Fact]
+        public void TokenAnswerWithoutStateIsTakenWhenStateIsSet()
+        {
+            // A token endpoint's JSON answer carries no state member (RFC 6749 5.1), whatever State the client set.
+            int port = FreePort();
+            var client = NewClient(port, "s3cret");
+            client.State = "st-42";
+            Exchange(client, port, "HTTP/1.1 200 OK", "{\"access_token\":\"tok-9\",\"token_type\":\"Bearer\"}");
+            Assert.True(client.Complete);
+            Assert.Equal("tok-9", client.AccessToken);
+        }
+
+        [Fact]
         public void InvalidClientAnswerRaisesServerError()
         {
             int port = FreePort();
