@@ -119,7 +119,7 @@ namespace SBOfficeSecurity
         }
         /// <summary>
         /// Switches Sign into deferred mode. The additional data is cloned, so the caller may reuse
-        /// its buffer. FAsyncMode stays set until Reset.
+        /// its buffer. FAsyncMode stays set until Reset, unless the initiation fails.
         /// </summary>
         protected internal void BeginAsyncOperation(TElDCParameters  Pars, byte[] AdditionalData)
         {
@@ -136,6 +136,10 @@ namespace SBOfficeSecurity
         {
             TElDCAsyncState result = null;
             FAsyncPars = null;
+            // A failed initiation leaves no state. Async mode is then dropped, so a later Sign
+            // runs normally; after a successful one it stays for CompleteAsyncSign.
+            if (FAsyncState == null)
+                FAsyncMode = false;
             result = FAsyncState;
             return result;
         }
