@@ -92,6 +92,30 @@ public class POP3ClientTests
     }
 
     [Fact]
+    public void RetrieveIntoBufferUnstuffsDotLinesOnce()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var peer = Peer(listener, "+OK ready", cmd =>
+                cmd == "CAPA" ? "+OK\r\nUSER\r\n.\r\n" :
+                cmd == "USER anna" ? "+OK\r\n" :
+                cmd == "PASS secret" ? "+OK maildrop has 1 message\r\n" :
+                cmd == "RETR 1" ? "+OK\r\n" + Message.Replace("\r\n.", "\r\n..") + ".\r\n" :
+                cmd == "QUIT" ? "+OK bye\r\n" : "-ERR unexpected\r\n");
+            var engine = Connect(new Pop3Session(null, null), port, "anna", "secret");
+            var buffer = new byte[1024];
+            int size = engine.FClient.ReceiveMessage(1, buffer, 0, buffer.Length);
+            engine.CloseSession();
+            Assert.Equal(Message, Encoding.ASCII.GetString(buffer, 0, size));
+            Assert.Contains("RETR 1", peer.Result);
+        }
+        finally { listener.Stop(); }
+    }
+
+    [Fact]
     public void WrongPasswordAndLicenceRefusal()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
