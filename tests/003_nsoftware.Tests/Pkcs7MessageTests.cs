@@ -93,6 +93,22 @@ namespace Tests003
         }
 
         [Fact]
+        public void DigestedMessageGivesContentAndDigest()
+        {
+            byte[] digest = System.Security.Cryptography.SHA256.Create().ComputeHash(Text);
+            var inner = new Org.BouncyCastle.Asn1.Cms.ContentInfo(Org.BouncyCastle.Asn1.Cms.CmsObjectIdentifiers.Data, new Org.BouncyCastle.Asn1.DerOctetString(Text));
+            var digested = new Org.BouncyCastle.Asn1.DerSequence(new Org.BouncyCastle.Asn1.DerInteger(0),
+                new AlgorithmIdentifier(Org.BouncyCastle.Asn1.Nist.NistObjectIdentifiers.IdSha256), inner, new Org.BouncyCastle.Asn1.DerOctetString(digest));
+            byte[] der = new Org.BouncyCastle.Asn1.Cms.ContentInfo(Org.BouncyCastle.Asn1.Cms.CmsObjectIdentifiers.DigestedData, digested).GetEncoded();
+
+            var msg = new TElPKCS7Message();
+            Assert.Equal(0, msg.LoadFromBuffer(der));
+            Assert.Equal(TSBPKCS7ContentType.ctDigestedData, msg.ContentType);
+            Assert.Equal(Text, msg.DigestedData.Content);
+            Assert.Equal(digest, msg.DigestedData.Digest);
+        }
+
+        [Fact]
         public void TruncatedMessageIsRefused()
         {
             var (_, cert) = MakeCert(1);
