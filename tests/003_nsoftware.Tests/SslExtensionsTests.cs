@@ -74,6 +74,19 @@ public class SslExtensionsTests
     }
 
     [Fact]
+    public void StoredSessionTicketIsSentAsTheExtensionDataItself()
+    {
+        // A client resuming with a ticket sends it as the extension's whole body (RFC 5077 3.2): the extension length
+        // is the ticket's length, with no length field of its own.
+        var ticket = new byte[300];
+        for (int i = 0; i < ticket.Length; i++)
+            ticket[i] = (byte)(i * 7 + 1);
+        var ext = new TElSessionTicketSSLExtension { Ticket = ticket };
+        Assert.Equal(35, ext.ExtensionType);
+        Assert.Equal(ticket, ext.ExtensionData);
+    }
+
+    [Fact]
     public void SupportedVersionsRejectsAMalformedListAndReadsTheServerChoice()
     {
         var versions = new TElSupportedVersionsSSLExtension();
