@@ -70,12 +70,13 @@ namespace SBOCSPStorage
 
 		public override SBOCSPClient.TElOCSPResponse GetResponse(int Index)
 		{
-			BeginRead();
+			// A write lock is needed because InternalGetResponse may load an object into FList.
+			BeginWrite();
 			try
 			{
 				return InternalGetResponse(Index);
 			}
-			finally { EndRead(); }
+			finally { EndWrite(); }
 		}
 
 		public TElOCSPResponseCacheStorage() : base()
