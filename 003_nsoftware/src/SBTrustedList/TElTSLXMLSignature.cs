@@ -66,6 +66,7 @@ namespace SBTrustedList
 		{
 			TElDCAsyncState result;
 			FAsyncPars = null;
+			FAsyncMode = false;
 			result = FAsyncState;
 			return result;
 		}
