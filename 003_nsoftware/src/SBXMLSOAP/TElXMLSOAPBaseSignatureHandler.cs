@@ -406,8 +406,7 @@ namespace SBXMLSOAP
 		
 		/// <summary>
 		/// AdditionalData is cloned so later changes by the caller do not alter the data passed to
-		/// the signer. FAsyncMode stays set until Reset, which the successful Sign path reaches
-		/// through LoadFromXML.
+		/// the signer. FAsyncMode is cleared by EndAsyncOperation and by Reset.
 		/// </summary>
 		protected internal void BeginAsyncOperation(SBDCSec.TElDCParameters Pars, byte[] AdditionalData)
 		{
@@ -425,6 +424,7 @@ namespace SBXMLSOAP
 		{
 			SBDC.TElDCAsyncState Result;
 			FAsyncPars = null;
+			FAsyncMode = false;
 			Result = FAsyncState;
 			return Result;
 		}
