@@ -278,6 +278,7 @@ namespace SBIMAPClient
             {
                 switch (Value)
                 {
+                    case TSBSSLMode.smNone:
                     case TSBSSLMode.smExplicit:
                         if (Port == 993)
                         {
