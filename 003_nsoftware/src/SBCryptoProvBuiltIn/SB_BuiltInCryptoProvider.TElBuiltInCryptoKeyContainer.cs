@@ -1633,8 +1633,14 @@ namespace SBCryptoProvBuiltIn
 		public override void Unlock()
 		{
 			TElBuiltInCryptoKeyContainer __self = this;
-			__self.CheckOpened();
-			FLock.Done();
+			try
+			{
+				__self.CheckOpened();
+			}
+			finally
+			{
+				FLock.Done();
+			}
 		}
 		
 		public override void Update(SBCryptoProv.TElCPParameters AParams = null)
