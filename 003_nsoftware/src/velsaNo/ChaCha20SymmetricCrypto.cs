@@ -10,8 +10,8 @@ namespace velsaNo
 {
 
 /// <summary>
-/// ChaCha20 stream cipher. Every call restarts from FCounter with the current nonce, and FCounter
-/// is never advanced here.
+/// ChaCha20 stream cipher. Every call starts from FCounter with the current nonce, and FCounter is
+/// then advanced by the number of 64-byte blocks consumed, a partial block counting whole.
 /// </summary>
 internal sealed class ChaCha20SymmetricCrypto : TElBuiltInSymmetricCrypto
 {
@@ -60,6 +60,7 @@ internal sealed class ChaCha20SymmetricCrypto : TElBuiltInSymmetricCrypto
 			{
 				output = SBChaCha20.__Global.ChaCha20Encrypt(FKeyMaterial.Value, FNonce, FCounter, input, length);
 			}
+			FCounter += (uint)((length + 63) / 64);
 		}
 		finally
 		{
@@ -85,6 +86,7 @@ internal sealed class ChaCha20SymmetricCrypto : TElBuiltInSymmetricCrypto
 			{
 				output = SBChaCha20.__Global.ChaCha20Decrypt(FKeyMaterial.Value, FNonce, FCounter, input, length);
 			}
+			FCounter += (uint)((length + 63) / 64);
 		}
 		finally
 		{
