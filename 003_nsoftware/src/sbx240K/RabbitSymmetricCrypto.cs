@@ -13,7 +13,7 @@ namespace sbx240k
 	{
 		protected internal SBRabbit.Rabbit_Context FContext;
 		/// <summary>
-		/// The key must be 16 bytes, and the IV must be absent or 16 bytes. Both are checked before
+		/// The key must be 16 bytes, and the IV must be absent, 8 or 16 bytes. Both are checked before
 		/// Rabbit_Init changes any state.
 		/// </summary>
 		protected internal override void SetKeyMaterial(TElCustomCryptoKey key)
@@ -40,7 +40,7 @@ namespace sbx240k
 			{
 				ivLength = 0;
 			}
-			if (ivLength != 0 && ivLength != 16)
+			if (ivLength != 0 && ivLength != 8 && ivLength != 16)
 				throw new EElSymmetricCryptoError(88070, "Invalid key material");
 			// The key is loaded first and the IV applied after it. With no IV, the state set up by
 			// the key alone is used.
