@@ -19,7 +19,7 @@ namespace sbx240K
 		
 		/// <summary>
 		/// The key is checked before the IV, so the key-length error takes precedence. The key must
-		/// be exactly 16 bytes, and the IV must be absent or 16 bytes.
+		/// be exactly 16 bytes, and the IV must be absent, 8 or 16 bytes.
 		/// </summary>
 		protected internal override void SetKeyMaterial(SBCryptoProv.TElCustomCryptoKey key)
 		{
@@ -41,7 +41,7 @@ namespace sbx240K
 			{
 				ivLength = 0;
 			}
-			if (ivLength != 0 && ivLength != 16)
+			if (ivLength != 0 && ivLength != 8 && ivLength != 16)
 				throw new SBSymmetricCrypto.EElSymmetricCryptoError(88070, "Invalid key material");
 			// Keying must come before IV setup, because the IV step modifies the keyed state. With
 			// no IV, the keyed state is used as it stands.
