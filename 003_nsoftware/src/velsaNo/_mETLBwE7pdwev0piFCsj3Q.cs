@@ -472,9 +472,9 @@ namespace velsaNo
                     throw new EElSymmetricCryptoError(88070, "Invalid key material");
             }
             {
-                // An IV is optional: it must be 0 or 16 bytes, and a null IV counts as length 0.
+                // An IV is optional: it must be 0, 8 or 16 bytes, and a null IV counts as length 0.
                 byte[] iv = key.IV;
-                if ((iv != null ? ((Array)iv).Length : 0) != 0 && (iv != null ? ((Array)iv).Length : 0) != 16)
+                if ((iv != null ? ((Array)iv).Length : 0) != 0 && (iv != null ? ((Array)iv).Length : 0) != 8 && (iv != null ? ((Array)iv).Length : 0) != 16)
                     throw new EElSymmetricCryptoError(88070, "Invalid key material");
             }
 			// setup key material
