@@ -596,6 +596,8 @@ namespace talvilin
         public override SBCryptoProv.TElCustomCryptoKey ClonePublic(SBCryptoProv.TElCPParameters parameters = null)
         {
             SBCryptoProv.TElCustomCryptoKey result = Clone(parameters);
+            if (((result as TElBuiltInMLDSACryptoKey).FPublicKey?.Length ?? 0) == 0)
+                (result as TElBuiltInMLDSACryptoKey).CompleteKeyMaterial();
             (result as TElBuiltInMLDSACryptoKey).ClearSecret();
             return result;
         }
