@@ -526,6 +526,8 @@ namespace velsaNo {
             // The clone's secret key and seed are released, so the result holds only public
             // material and the OID.
             SBCryptoProv.TElCustomCryptoKey result = Clone(parameters);
+            if (SBUtils.__Global.Length((result as TElBuiltInMLDSACryptoKey).FPublicKey) == 0)
+                (result as TElBuiltInMLDSACryptoKey).CompleteKeyMaterial();
             (result as TElBuiltInMLDSACryptoKey).ClearSecret();
             return result;
         }
