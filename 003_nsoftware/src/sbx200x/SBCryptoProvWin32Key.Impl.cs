@@ -1987,7 +1987,7 @@ namespace sbx200x
 			}
 			if (FCachedProvHandle != IntPtr.Zero)
 			{
-				if (clone.IsCngProvHandle())
+				if (IsCngCachedHandle())
 				{
 					clone.FCachedProvHandle = FCachedProvHandle;
 					SBCryptoProvWin32.__Global.F().CNGStorageProviderAddRef(FCachedProvHandle);
