@@ -1579,9 +1579,8 @@ namespace taltalin
             if (FCachedProvHandle != 0)
             {
                 copy.FCachedProvHandle = FCachedProvHandle;
-                // This check looks at the copy, whose FProvHandle and FCNGKeyHandle were set just
-                // above, not at the copy's cached CNG handle.
-                if (copy.IsCNGKey())
+                // The source's cached CNG state decides which add-ref is used.
+                if (IsCachedCNGKey())
                     Win32Prov.G().CNGStorageProviderAddRef(FCachedProvHandle);
                 else
                     WinCrypt.CryptContextAddRef(FCachedProvHandle, 0, 0u);
