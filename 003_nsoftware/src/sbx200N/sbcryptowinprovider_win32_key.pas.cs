@@ -1817,9 +1817,8 @@ namespace sbx200N {
                 }
             }
             if ((System.IntPtr)cachedProvHandle != (nint)0) {
-                // Tested on the copy, whose cachedCngKeyHandle is not yet set at this point, so
-                // only the copy's main CNG state decides which add-ref is used.
-                if (copy.IsCNGProvHandle()) {
+                // The source's cached CNG state decides which add-ref is used.
+                if (IsCachedCNGHandle()) {
                     copy.cachedProvHandle = cachedProvHandle;
                     SBCryptoProvWin32.__Global.j().CNGStorageProviderAddRef(cachedProvHandle);
                 } else {
