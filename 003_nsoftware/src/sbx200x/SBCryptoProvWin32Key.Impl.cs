@@ -2377,7 +2377,7 @@ namespace sbx200x
 			}
 			else if (SBCryptoProvWin32.__Global.s(FAlgorithm))
 			{
-				result = GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT), (byte[])null) == key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT), (byte[])null);
+				result = SBUtils.__Global.CompareContent(GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT), (byte[])null), key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT), (byte[])null));
 				other = key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_EC_P), (byte[])null);
 				own = FDomainParams.P;
 				result = result && (own == null ? 0 : own.Length) == (other == null ? 0 : other.Length)
