@@ -2197,7 +2197,7 @@ namespace velsaNo
             {
                 // For EC keys the result is reset from the curve comparison, so the earlier true
                 // is overwritten.
-                result = this.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, (byte[])null) == key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, null);
+                result = SBBufferUtils.__Global.CompareContent(this.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, (byte[])null), key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, null));
                 other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_P, null);
                 result = result && SameBytes(domainParams.P, other);
                 other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_A, null);
