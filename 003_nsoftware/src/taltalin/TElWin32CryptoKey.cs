@@ -1933,9 +1933,9 @@ namespace taltalin
             }
             else if (Win32Prov.G(FAlgorithm))
             {
-                // The curve id is compared by reference, like the RSA properties above. Domain
-                // values and key points are compared byte by byte with SameBytes.
-                result = GetKeyProp((byte[])KeyProps.SB_KEYPROP_EC_CURVE_INT, (byte[])null) == source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_EC_CURVE_INT, null);
+                // The curve id is compared by content. Domain values and key points are compared
+                // byte by byte with SameBytes.
+                result = BufferUtils.CompareContent(GetKeyProp((byte[])KeyProps.SB_KEYPROP_EC_CURVE_INT, (byte[])null), source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_EC_CURVE_INT, null));
                 other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_EC_P, null);
                 result = result && SameBytes(FDomainParams.P, other);
                 other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_EC_A, null);
