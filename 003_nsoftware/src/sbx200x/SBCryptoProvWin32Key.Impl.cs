@@ -2325,10 +2325,11 @@ namespace sbx200x
 		}
 
 		/// <summary>
-		/// Different algorithms compare unequal. A secret key that cannot be exported throws, on
-		/// either side, because its private parts cannot be read. RSA compares properties and M, E
-		/// and D, and DSA compares P, Q, G, X and Y. Keys matched by s compare curve, domain
-		/// parameters, D and the Q coordinates. Any other algorithm compares unequal.
+		/// Different algorithms compare unequal. Unless publicOnly, a secret key that cannot be
+		/// exported throws, on either side, because its private parts cannot be read; publicOnly
+		/// skips those parts (D, X). RSA compares properties and M, E and D, and DSA compares P, Q,
+		/// G, X and Y. Keys matched by s compare curve, domain parameters, D and the Q coordinates.
+		/// Any other algorithm compares unequal.
 		/// </summary>
 		public override bool Equals(SBCryptoProv.TElCustomCryptoKey key, bool publicOnly, SBCryptoProv.TElCPParameters parameters = null)
 		{
@@ -2336,7 +2337,7 @@ namespace sbx200x
 			if (Algorithm != key.Algorithm)
 				return result;
 			result = true;
-			if ((key.IsSecret && !key.IsExportable) || (IsSecret && !IsExportable))
+			if (!publicOnly && ((key.IsSecret && !key.IsExportable) || (IsSecret && !IsExportable)))
 				throw new SBCryptoProvWin32.EElWin32CryptoProviderError(ErrorCantExportSecretKey, "Failed to export secret key");
 			byte[] other, own;
 			if (Algorithm == 29697)
@@ -2351,10 +2352,13 @@ namespace sbx200x
 				other = key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_RSA_E), (byte[])null);
 				result = result && (other == null ? 0 : other.Length) == (FRsaE == null ? 0 : FRsaE.Length)
 					&& SBUtils.__Global.CompareMem(FRsaE, 0, other, 0, FRsaE == null ? 0 : FRsaE.Length);
-				other = key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_RSA_D), (byte[])null);
-				own = GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_RSA_D), (byte[])null);
-				result = result && (other == null ? 0 : other.Length) == (own == null ? 0 : own.Length)
-					&& SBUtils.__Global.CompareMem(own, 0, other, 0, own == null ? 0 : own.Length);
+				if (!publicOnly)
+				{
+					other = key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_RSA_D), (byte[])null);
+					own = GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_RSA_D), (byte[])null);
+					result = result && (other == null ? 0 : other.Length) == (own == null ? 0 : own.Length)
+						&& SBUtils.__Global.CompareMem(own, 0, other, 0, own == null ? 0 : own.Length);
+				}
 			}
 			else if (Algorithm == 29698)
 			{
@@ -2367,10 +2371,13 @@ namespace sbx200x
 				other = key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_DSA_G), (byte[])null);
 				result = result && (other == null ? 0 : other.Length) == (FDsaG == null ? 0 : FDsaG.Length)
 					&& SBUtils.__Global.CompareMem(FDsaG, 0, other, 0, FDsaG == null ? 0 : FDsaG.Length);
-				other = key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_DSA_X), (byte[])null);
-				own = GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_DSA_X), (byte[])null);
-				result = result && (other == null ? 0 : other.Length) == (own == null ? 0 : own.Length)
-					&& SBUtils.__Global.CompareMem(own, 0, other, 0, own == null ? 0 : own.Length);
+				if (!publicOnly)
+				{
+					other = key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_DSA_X), (byte[])null);
+					own = GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_DSA_X), (byte[])null);
+					result = result && (other == null ? 0 : other.Length) == (own == null ? 0 : own.Length)
+						&& SBUtils.__Global.CompareMem(own, 0, other, 0, own == null ? 0 : own.Length);
+				}
 				other = key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_DSA_Y), (byte[])null);
 				result = result && (other == null ? 0 : other.Length) == (FDsaY == null ? 0 : FDsaY.Length)
 					&& SBUtils.__Global.CompareMem(FDsaY, 0, other, 0, FDsaY == null ? 0 : FDsaY.Length);
@@ -2402,9 +2409,12 @@ namespace sbx200x
 				own = FDomainParams.Y;
 				result = result && (own == null ? 0 : own.Length) == (other == null ? 0 : other.Length)
 					&& SBUtils.__Global.CompareMem(own, 0, other, 0, own == null ? 0 : own.Length);
-				other = key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_EC_D), (byte[])null);
-				result = result && (FEcD == null ? 0 : FEcD.Length) == (other == null ? 0 : other.Length)
-					&& SBUtils.__Global.CompareMem(FEcD, 0, other, 0, FEcD == null ? 0 : FEcD.Length);
+				if (!publicOnly)
+				{
+					other = key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_EC_D), (byte[])null);
+					result = result && (FEcD == null ? 0 : FEcD.Length) == (other == null ? 0 : other.Length)
+						&& SBUtils.__Global.CompareMem(FEcD, 0, other, 0, FEcD == null ? 0 : FEcD.Length);
+				}
 				other = key.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_EC_QX), (byte[])null);
 				result = result && (FEcQX == null ? 0 : FEcQX.Length) == (other == null ? 0 : other.Length)
 					&& SBUtils.__Global.CompareMem(FEcQX, 0, other, 0, FEcQX == null ? 0 : FEcQX.Length);
