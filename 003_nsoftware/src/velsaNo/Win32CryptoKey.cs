@@ -2161,9 +2161,9 @@ namespace velsaNo
             if (Algorithm != key.Algorithm)
                 return result;
             result = true;
-            // Comparing secret parts needs their bytes, so a secret that cannot be exported makes
-            // the comparison throw instead of return false.
-            if ((key.IsSecret && !key.IsExportable) || (IsSecret && !IsExportable))
+            // Comparing secret parts needs their bytes, so unless only public parts are compared,
+            // a secret that cannot be exported makes the comparison throw instead of return false.
+            if (!publicOnly && ((key.IsSecret && !key.IsExportable) || (IsSecret && !IsExportable)))
                 throw new SBCryptoProvWin32.EElWin32CryptoProviderError(88107, "Failed to export secret key");
             byte[] other, own;
             if (Algorithm == AlgorithmRSA)
@@ -2175,9 +2175,12 @@ namespace velsaNo
                 result = result && SameBytes(rsaModulus, other);
                 other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_E, null);
                 result = result && SameBytes(rsaPublicExponent, other);
-                other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, null);
-                own = this.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, (byte[])null);
-                result = result && SameBytes(own, other);
+                if (!publicOnly)
+                {
+                    other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, null);
+                    own = this.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, (byte[])null);
+                    result = result && SameBytes(own, other);
+                }
             }
             else if (Algorithm == AlgorithmDSA)
             {
@@ -2187,9 +2190,12 @@ namespace velsaNo
                 result = result && SameBytes(dsaQ, other);
                 other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_G, null);
                 result = result && SameBytes(dsaG, other);
-                other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_X, null);
-                own = this.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_X, (byte[])null);
-                result = result && SameBytes(own, other);
+                if (!publicOnly)
+                {
+                    other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_X, null);
+                    own = this.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_X, (byte[])null);
+                    result = result && SameBytes(own, other);
+                }
                 other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_Y, null);
                 result = result && SameBytes(dsaY, other);
             }
@@ -2210,8 +2216,11 @@ namespace velsaNo
                 result = result && SameBytes(domainParams.X, other);
                 other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_Y, null);
                 result = result && SameBytes(domainParams.Y, other);
-                other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
-                result = result && SameBytes(ecD, other);
+                if (!publicOnly)
+                {
+                    other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
+                    result = result && SameBytes(ecD, other);
+                }
                 other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_QX, null);
                 result = result && SameBytes(ecQX, other);
                 other = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_QY, null);
