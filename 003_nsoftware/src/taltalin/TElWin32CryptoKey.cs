@@ -1893,11 +1893,12 @@ namespace taltalin
         [System.Security.SecuritySafeCritical]
         public override bool Equals(SBCryptoProv.TElCustomCryptoKey source, bool publicOnly, SBCryptoProv.TElCPParameters parameters = null)
         {
-            // Keys of different algorithms are never equal. A secret key that cannot be exported
-            // throws instead of returning false, because its private part cannot be compared.
+            // Keys of different algorithms are never equal. Unless only public parts are compared,
+            // a secret key that cannot be exported throws instead of returning false, because its
+            // private part cannot be compared.
             if (Algorithm != source.Algorithm)
                 return false;
-            if ((source.IsSecret && !source.IsExportable) || (IsSecret && !IsExportable))
+            if (!publicOnly && ((source.IsSecret && !source.IsExportable) || (IsSecret && !IsExportable)))
                 throw new SBCryptoProvWin32.EElWin32CryptoProviderError(88107, "Failed to export secret key");
             bool result;
             byte[] other;
@@ -1912,9 +1913,12 @@ namespace taltalin
                 result = result && SameBytes(FRSAModulus, other);
                 other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_RSA_E, null);
                 result = result && SameBytes(FRSAPublicExponent, other);
-                other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_RSA_D, null);
-                own = GetKeyProp((byte[])KeyProps.SB_KEYPROP_RSA_D, (byte[])null);
-                result = result && SameBytes(own, other);
+                if (!publicOnly)
+                {
+                    other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_RSA_D, null);
+                    own = GetKeyProp((byte[])KeyProps.SB_KEYPROP_RSA_D, (byte[])null);
+                    result = result && SameBytes(own, other);
+                }
             }
             else if (Algorithm == DsaAlgorithm)
             {
@@ -1925,9 +1929,12 @@ namespace taltalin
                 result = result && SameBytes(FDSAQ, other);
                 other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_DSA_G, null);
                 result = result && SameBytes(FDSAG, other);
-                other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_DSA_X, null);
-                own = GetKeyProp((byte[])KeyProps.SB_KEYPROP_DSA_X, (byte[])null);
-                result = result && SameBytes(own, other);
+                if (!publicOnly)
+                {
+                    other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_DSA_X, null);
+                    own = GetKeyProp((byte[])KeyProps.SB_KEYPROP_DSA_X, (byte[])null);
+                    result = result && SameBytes(own, other);
+                }
                 other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_DSA_Y, null);
                 result = result && SameBytes(FDSAY, other);
             }
@@ -1948,8 +1955,11 @@ namespace taltalin
                 result = result && SameBytes(FDomainParams.X, other);
                 other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_EC_Y, null);
                 result = result && SameBytes(FDomainParams.Y, other);
-                other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_EC_D, null);
-                result = result && SameBytes(FECD, other);
+                if (!publicOnly)
+                {
+                    other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_EC_D, null);
+                    result = result && SameBytes(FECD, other);
+                }
                 other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_EC_QX, null);
                 result = result && SameBytes(FECQX, other);
                 other = source.GetKeyProp((byte[])KeyProps.SB_KEYPROP_EC_QY, null);
