@@ -2074,9 +2074,9 @@ namespace sbx200N {
         public override bool AsyncOperationFinished() => false;
         /// <summary>
         /// Compares algorithm-specific components one by one. Once one differs, every later check
-        /// is false. Throws when either key is secret but not exportable, because its private part
-        /// cannot be read to compare. publicOnly is not consulted, so private components are always
-        /// compared.
+        /// is false. Unless publicOnly, throws when either key is secret but not exportable, because
+        /// its private part cannot be read to compare. With publicOnly, private components are
+        /// neither read nor compared.
         /// </summary>
         [System.Security.SecuritySafeCritical]
         public override bool Equals(SBCryptoProv.TElCustomCryptoKey key, bool publicOnly, SBCryptoProv.TElCPParameters parameters = null) {
@@ -2084,7 +2084,7 @@ namespace sbx200N {
             // Different algorithms are unequal without touching either key's material.
             if (Algorithm != key.Algorithm) return same;
             same = true;
-            if (!(key.IsSecret && !key.IsExportable) ? IsSecret && !IsExportable : true) throw new SBCryptoProvWin32.EElWin32CryptoProviderError(88107, "Failed to export secret key");
+            if (!publicOnly && ((key.IsSecret && !key.IsExportable) || (IsSecret && !IsExportable))) throw new SBCryptoProvWin32.EElWin32CryptoProviderError(88107, "Failed to export secret key");
             byte[] otherProp, ownProp;
             if (Algorithm == 29697) {
                 // MGF and key-format properties must match before the modulus is compared.
@@ -2133,8 +2133,8 @@ namespace sbx200N {
                     exponentMatches = SBUtils.__Global.CompareMem(rsaPublicExponent, 0, otherProp, 0, ownLength);
                 } else exponentMatches = false;
                 same = exponentMatches;
-                otherProp = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, null);
-                ownProp = GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, (byte[])null);
+                otherProp = publicOnly ? null : key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, null);
+                ownProp = publicOnly ? null : GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, (byte[])null);
                 bool privateLengthMatches;
                 if (same) {
                     int otherLength;
@@ -2155,7 +2155,7 @@ namespace sbx200N {
                     }
                     privateMatches = SBUtils.__Global.CompareMem(ownProp, 0, otherProp, 0, ownLength);
                 } else privateMatches = false;
-                same = privateMatches;
+                if (!publicOnly) same = privateMatches;
             } else if (Algorithm == 29698) {
                 otherProp = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_P, null);
                 bool pLengthMatches;
@@ -2223,8 +2223,8 @@ namespace sbx200N {
                     gMatches = SBUtils.__Global.CompareMem(dsaG, 0, otherProp, 0, ownLength);
                 } else gMatches = false;
                 same = gMatches;
-                otherProp = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_X, null);
-                ownProp = GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_X, (byte[])null);
+                otherProp = publicOnly ? null : key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_X, null);
+                ownProp = publicOnly ? null : GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_X, (byte[])null);
                 bool xLengthMatches;
                 if (same) {
                     int otherLength;
@@ -2245,7 +2245,7 @@ namespace sbx200N {
                     }
                     xMatches = SBUtils.__Global.CompareMem(ownProp, 0, otherProp, 0, ownLength);
                 } else xMatches = false;
-                same = xMatches;
+                if (!publicOnly) same = xMatches;
                 otherProp = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_Y, null);
                 bool yLengthMatches;
                 if (same) {
@@ -2410,7 +2410,7 @@ namespace sbx200N {
                     yMatches = SBUtils.__Global.CompareMem(ownValue, 0, otherProp, 0, ownLength);
                 } else yMatches = false;
                 same = yMatches;
-                otherProp = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
+                otherProp = publicOnly ? null : key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
                 bool dLengthMatches;
                 if (same) {
                     int ownLength;
@@ -2431,7 +2431,7 @@ namespace sbx200N {
                     }
                     dMatches = SBUtils.__Global.CompareMem(ecD, 0, otherProp, 0, ownLength);
                 } else dMatches = false;
-                same = dMatches;
+                if (!publicOnly) same = dMatches;
                 otherProp = key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_QX, null);
                 bool qxLengthMatches;
                 if (same) {
