@@ -177,12 +177,14 @@ namespace sbx240M
     }
 
     /// <summary>
-    /// The parameters are always rebuilt from the PBKDF2 fields, whatever algorithm is held in M.
+    /// For PBKDF2 the parameters are rebuilt from the PBKDF2 fields; other algorithms keep their raw
+    /// parameters.
     /// </summary>
     public void q(SBASN1Tree.TElASN1ConstrainedTag tag)
     {
       Thk self = this;
-      self.u = self.G();
+      if (SBBufferUtils.__Global.CompareContent(self.M, SBConstants.__Global.SB_OID_PBKDF2))
+        self.u = self.G();
       SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(tag, self.M, self.u, 0, true);
     }
   }
