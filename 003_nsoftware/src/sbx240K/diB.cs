@@ -186,8 +186,8 @@ namespace sbx240K
 		
 		public void u(SBASN1Tree.TElASN1ConstrainedTag tag)
 		{
-			// v is rebuilt from the fields, so any edits made after loading are what gets saved.
-			v = b();
+			// For PBKDF2, v is rebuilt from the fields, so any edits made after loading are what gets saved.
+			if (SBBufferUtils.__Global.CompareContent(l, SBConstants.__Global.SB_OID_PBKDF2)) v = b();
 			SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(tag, l, v, 0, true);
 		}
 	}
