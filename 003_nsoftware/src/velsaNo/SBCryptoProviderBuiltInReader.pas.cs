@@ -1017,13 +1017,16 @@ namespace velsaNo
         }
 
         /// <summary>
-        /// algorithmParams is rebuilt from salt, iteration count and PRF on every write, replacing
-        /// whatever was read.
+        /// For PBKDF2, algorithmParams is rebuilt from salt, iteration count and PRF on every write,
+        /// replacing whatever was read. Other OIDs keep their raw parameters.
         /// </summary>
         public void Write(TElASN1ConstrainedTag tag)
         {
             KeyDerivationParameters result = this;
-            result.algorithmParams = result.WritePbkdf2Params();
+            if (SBBufferUtils.__Global.CompareContent(result.algorithmOid, SBConstants.__Global.SB_OID_PBKDF2))
+            {
+                result.algorithmParams = result.WritePbkdf2Params();
+            }
             SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(tag, result.algorithmOid, result.algorithmParams, 0, true);
         }
     }
