@@ -633,7 +633,7 @@ namespace SBSftp
 					// The previous call's cache has been consumed, so the new tail must replace it
 					// before the next block.
 					SetCacheForTextHandle(Handle, NewCache);
-					int RealOffs = ((int)(GetRealOffsetForTextHandle(Handle)));
+					long RealOffs = GetRealOffsetForTextHandle(Handle);
 					SendWrite(Handle, RealOffs, ConvertedBytes, 0, (ConvertedBytes != null) ? ConvertedBytes.Length : 0, ref Id);
 					SetRealOffsetForTextHandle(Handle, RealOffs + ((ConvertedBytes != null) ? ConvertedBytes.Length : 0));
 				}
