@@ -168,9 +168,9 @@ namespace SBSftpCommon
 			Exception error;
 			if (SBBufferUtils.__Global.CompareContent(this.FExtType, __Global.SSH_EXT_SUPPORTED))
 			{
-				// The five fixed 32-bit fields take 20 bytes, but this check asks for 24, so a
-				// record must hold at least four bytes more than the fixed header.
-				if (len < 24)
+				// The five fixed 32-bit fields take 20 bytes, so a record must hold at least
+				// the fixed header.
+				if (len < 20)
 				{
 					return result;
 				}
