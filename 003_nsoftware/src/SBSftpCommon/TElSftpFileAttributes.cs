@@ -1468,6 +1468,7 @@ namespace SBSftpCommon
 			else
             {
 				FFileType = 1; /* sftFILE */
+				FPermissions &= ~((uint)(0x4000));
 				FPermissions |= 0x8000;
             }
         }
@@ -1799,7 +1800,7 @@ namespace SBSftpCommon
 					SBUtils.__Global.ReleaseArray(ref TempArray);
 				}
 				// The text hint is a single byte and is sent only for version 6.
-				if (((Ver > 5)) && (Self.IsAttributeIncluded(-32768)))
+				if (((Ver > 5)) && (Self.IsAttributeIncluded(0x8000)))
                 {
 					Attrs |= 0x800;
 					Byte[] DestArray = ResultBuf;
@@ -2019,7 +2020,7 @@ namespace SBSftpCommon
 						if (Ver < 6)
 							throw (new SBSftpCommon.EElSFTPError("Invalid Packet"));
 						else
-							Self.IncludedAttributes |= -32768;
+							Self.IncludedAttributes |= 0x8000;
 					}
 					if ((Attrs & 0x1000) > 0)
 					{
@@ -2163,7 +2164,7 @@ namespace SBSftpCommon
 							Ptr += 4;
                         }
 					}
-					if (Self.IsAttributeIncluded(-32768))
+					if (Self.IsAttributeIncluded(0x8000))
                     {
 						Self.TextHint = SBSftpCommon.__Global.ByteToTextHint(Buffer[Ptr]);
 						Ptr += 1;
