@@ -414,12 +414,12 @@ namespace SBSimpleMIME
 		protected internal String FName;
 
 		/// <summary>
-		/// The previous stream is always closed, and freed only when this attachment owns it.
-		/// Assigning the stream that is already set closes it before keeping it.
+		/// The previous stream is closed and freed only when this attachment owns it.
+		/// Assigning the stream that is already set keeps it open.
 		/// </summary>
 		protected internal void SetContentStream(Stream Value)
 		{
-			if (FContentStream != null)
+			if ((FContentStream != null) && (FContentStream != Value) && FDisposeStream)
 			{
 				FContentStream.Close();
 				if (FDisposeStream)
