@@ -52,7 +52,7 @@ namespace SBSimpleFTPS
 					{
 						if (!Control)
 						{
-							FEODOccuredD = true;
+							FErrorOccuredD = true;
 						}
 						else
 						{
