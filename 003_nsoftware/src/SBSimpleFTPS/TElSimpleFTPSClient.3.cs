@@ -263,6 +263,7 @@ namespace SBSimpleFTPS
 			}
 
 			string expr = "";
+			String listDir = null;
 			TElBuiltinExpressionEvaluator eval = null;
 			string pattern = null;
 			Regex regex = null;
@@ -332,8 +333,10 @@ namespace SBSimpleFTPS
 									InternalParseFileListEntry(list[i], info);
 
 
-								info.Path = Path;
-								if (Path != new String(new char[] { '/' }))
+								if (listDir == null)
+									listDir = GetCurrentDir();
+								info.Path = listDir;
+								if (listDir != new String(new char[] { '/' }))
 								{
 									info.Path = info.Path + "/";
 								}
