@@ -738,7 +738,9 @@ public class TElSimpleOAuth2Client
 			throw new EElSimpleOAuth2ClientError(0x0A09, "Invalid or inappropriate grant type");
 		}
 		CheckHttpClient();
-		FHttpClient.UseOAuth2 = false;
+		if (FHttpClient != null) {
+			FHttpClient.UseOAuth2 = false;
+		}
 		// The client is kept in FOAuthClient between StartAuthorization and CompleteAuthorization,
 		// which needs it to finish the flow.
 		FOAuthClient = CreateOAuthClient();
