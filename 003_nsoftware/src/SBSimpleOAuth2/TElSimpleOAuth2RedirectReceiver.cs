@@ -50,6 +50,11 @@ namespace SBSimpleOAuth2
 		TElStringList FRequestHeader = new TElStringList();
 		TElStringList FResponsePage = new TElStringList();
 		TElSimpleSSLServer FServer = null;
+		/// <summary>
+		/// Guards the buffer, head and tail, which the TLS server thread and the caller's thread
+		/// both update.
+		/// </summary>
+		readonly object FBufferLock = new object();
 		TElMemoryCertStorage FServerCerts = null;
 		bool[] FServerCiphersuites = null;
 		int[] FServerCiphersuitePriorities = null;
@@ -271,11 +276,14 @@ namespace SBSimpleOAuth2
 
 		internal void ResetBuffer()
 		{
-			int ASize = FBuffer?.Length ?? 0;
-			if (ASize != 0)
-				ZeroBytes(FBuffer, 0, ASize);
-			FBufferHead = 0;
-			FBufferTail = 0;
+			lock (FBufferLock)
+			{
+				int ASize = FBuffer?.Length ?? 0;
+				if (ASize != 0)
+					ZeroBytes(FBuffer, 0, ASize);
+				FBufferHead = 0;
+				FBufferTail = 0;
+			}
 		}
 
 		/// <summary>
@@ -395,21 +403,24 @@ namespace SBSimpleOAuth2
 			if (!(Sender is TElSimpleSSLServerThread))
 				return;
 			int AID = (int)(Sender as TElSimpleSSLServerThread).ConnectionId;
-			if (FConnectionId < 0)
-				FConnectionId = AID;
-			else if (FConnectionId != AID)
-				return;
+			lock (FBufferLock)
+			{
+				if (FConnectionId < 0)
+					FConnectionId = AID;
+				else if (FConnectionId != AID)
+					return;
 
-			int ASize = Buffer?.Length ?? 0;
-			// Forces compaction only if the chunk won't fit after the tail. It throws if the chunk
-			// still doesn't fit, meaning a header larger than the buffer.
-			RewindBufferIfNeeded((FBuffer?.Length ?? 0) - FBufferTail < ASize);
-			if ((FBuffer?.Length ?? 0) - FBufferTail < ASize)
-				throw new EElOAuth2RedirectReceiverError(174087,
-					"Too long HTTP header line received. Maximum allowed length is {0} bytes", FBuffer?.Length ?? 0);
+				int ASize = Buffer?.Length ?? 0;
+				// Forces compaction only if the chunk won't fit after the tail. It throws if the chunk
+				// still doesn't fit, meaning a header larger than the buffer.
+				RewindBufferIfNeeded((FBuffer?.Length ?? 0) - FBufferTail < ASize);
+				if ((FBuffer?.Length ?? 0) - FBufferTail < ASize)
+					throw new EElOAuth2RedirectReceiverError(174087,
+						"Too long HTTP header line received. Maximum allowed length is {0} bytes", FBuffer?.Length ?? 0);
 
-			SBMove(Buffer, 0, FBuffer, FBufferTail, ASize);
-			FBufferTail += ASize;
+				SBMove(Buffer, 0, FBuffer, FBufferTail, ASize);
+				FBufferTail += ASize;
+			}
 		}
 
 		/// <summary>
@@ -536,7 +547,10 @@ namespace SBSimpleOAuth2
 				throw new EElOAuth2RedirectReceiverError(2574, FSSLErrorCode,
 					"Secure session failed due to SSL/TLS error {0}", FSSLErrorCode);
 
-			if (!ParseBuffer())
+			bool AParsed;
+			lock (FBufferLock)
+				AParsed = ParseBuffer();
+			if (!AParsed)
 				return result;
 
 			// The first complete request is answered with the catcher page and then thrown away.
