@@ -309,9 +309,11 @@ namespace SBSimpleSSH {
 				}
 			}
 			if (FErrorCode != 0) {
+				ReleaseTunnel(ref tunnel);
 				throw new EElSimpleSSHClientError(FErrorCode, "Connection failed due to error %d", FErrorCode);
 			}
 			if (FTunnelErrorCode != 0 && RaiseExceptionOnTunnelFailure) {
+				ReleaseTunnel(ref tunnel);
 				throw new EElSimpleSSHClientError(FTunnelErrorCode, "Failed to open SSH tunnel due to error %d", FTunnelErrorCode);
 			}
 			return tunnel;
@@ -411,7 +413,7 @@ namespace SBSimpleSSH {
 			SBSSHCommon.TElCustomSSHTunnel tunnel = null;
 			SBUtils.__Global.SetLength(ref dataBuf, 65536);
 			SBUtils.__Global.SetLength(ref extDataBuf, 65536);
-			bool timedOut, canReceive;
+			bool timedOut, canReceive, tunnelPrepared = false;
 			byte[] result = new byte[0];
 			// StdErrData is always replaced with a new array, even when RedirectStdErr routes
 			// stderr into the result.
@@ -433,10 +435,13 @@ namespace SBSimpleSSH {
 			}
 			else {
 				FSecondaryConnUsed = true;
-				tunnel = PrepareTunnel(Cmd);
 			}
 			try {
 				try {
+					if (FSecondaryConnUsed) {
+						tunnel = PrepareTunnel(Cmd);
+					}
+					tunnelPrepared = true;
 					idleCount = 0;
 					startTick = SBDateUtils.__Global.GetTickCount();
 					for (;;) {
@@ -564,7 +569,8 @@ namespace SBSimpleSSH {
 			catch (System.Exception E) {
 				// When the default handler swallows the exception, execution goes on and the
 				// output gathered so far is returned.
-				if (SBBaseClasses.__Global.DefaultExceptionHandler(E, InternalObjectID)) {
+				// A failed PrepareTunnel still raises, as it did before it moved inside the try.
+				if (!tunnelPrepared || SBBaseClasses.__Global.DefaultExceptionHandler(E, InternalObjectID)) {
 					throw;
 				}
 			}
