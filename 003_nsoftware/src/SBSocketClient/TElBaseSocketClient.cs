@@ -544,7 +544,7 @@ namespace SBSocketClient
 		
 		protected internal void SetSocketTimeout(int Value)
 		{
-			if ((FSocketTimeout != Value) && (FSocketTimeout >= 0))
+			if ((FSocketTimeout != Value) && (Value >= 0))
 			{
 				FSocketTimeout = Value;
 			}
@@ -741,16 +741,16 @@ namespace SBSocketClient
 			TElStringList webTunnelHeaders = new TElStringList();
 			try
 			{
-				FSocket.UseWebTunneling = GetWebTunnelSettings(out webTunnelAddress, out webTunnelPort, 
+				Socket.UseWebTunneling = GetWebTunnelSettings(out webTunnelAddress, out webTunnelPort, 
 					out webTunnelAuthentication, out webTunnelUserId, out webTunnelPassword, webTunnelHeaders);
-				if (FSocket.UseWebTunneling)
+				if (Socket.UseWebTunneling)
 				{
-					FSocket.WebTunnelAddress = webTunnelAddress;
-					FSocket.WebTunnelPort = webTunnelPort;
-					FSocket.WebTunnelAuthentication = webTunnelAuthentication;
-					FSocket.WebTunnelUserId = webTunnelUserId;
-					FSocket.WebTunnelPassword = webTunnelPassword;
-					FSocket.WebTunnelRequestHeaders.Assign(webTunnelHeaders);                
+					Socket.WebTunnelAddress = webTunnelAddress;
+					Socket.WebTunnelPort = webTunnelPort;
+					Socket.WebTunnelAuthentication = webTunnelAuthentication;
+					Socket.WebTunnelUserId = webTunnelUserId;
+					Socket.WebTunnelPassword = webTunnelPassword;
+					Socket.WebTunnelRequestHeaders.Assign(webTunnelHeaders);                
 				}
 			}
 			finally
