@@ -52,9 +52,9 @@ public class TElReadCachingStream : Stream, IDisposable, IElDisposalTarget
 	{
 		get
 		{
-			// This is the underlying stream's position, which runs ahead of the logical position
-			// by the unread cached bytes (FDataInCache - FNextDataInCache).
-			long result = FStream.Position;
+			// The underlying stream's position runs ahead of the logical position by the unread
+			// cached bytes (FDataInCache - FNextDataInCache), so those are subtracted.
+			long result = FStream.Position - (FDataInCache - FNextDataInCache);
 			return result;
 		}
 		set
@@ -232,9 +232,9 @@ public class TElReadCachingStream : Stream, IDisposable, IElDisposalTarget
 			}
 			else
 			{
-				// Targets outside the cache are sent on with the same relative offset. This
-				// ignores the unread bytes already taken from the underlying stream.
-				Result = FStream.Seek(Offset, Origin);
+				// Targets outside the cache are sent on with the relative offset reduced by the
+				// unread bytes already taken from the underlying stream.
+				Result = FStream.Seek(Offset - (FDataInCache - FNextDataInCache), Origin);
 				FNextDataInCache = 0;
 				FDataInCache = 0;
 			}
