@@ -51,8 +51,8 @@ public class TElWriteCachingStream : Stream, IDisposable, IElDisposalTarget
 	{
 		get
 		{
-			// Bytes still pending in the cache are not counted here.
-			long result = FStream.Position;
+			// Bytes still pending in the cache are counted here.
+			long result = FStream.Position + FDataInCache;
 			return result;
 		}
 		set
@@ -90,7 +90,10 @@ public class TElWriteCachingStream : Stream, IDisposable, IElDisposalTarget
 	protected internal void SetCacheSize(int Value)
 	{
 		// Pending bytes are written out before the buffer is resized, so none are dropped.
-		Flush();
+		if ( FStream != null )
+		{
+			Flush();
+		}
 
 		SBUtils.__Global.SetLength(ref FCache, Value);
 		FCacheSize = Value;
@@ -98,6 +101,10 @@ public class TElWriteCachingStream : Stream, IDisposable, IElDisposalTarget
 	}
 	protected internal void SetStream(System.IO.Stream Stream)
 	{
+		if ( FStream != null && FDataInCache > 0 )
+		{
+			FStream.Write(FCache, 0, FDataInCache);
+		}
 		FStream = Stream;
 		FDataInCache = 0;
 	}
