@@ -1248,7 +1248,7 @@ namespace SBSymmetricCrypto
 			int RequiredSize;
 			int NumFullSize;
 			byte[] Buf = null;
-			if (!(FMode == TSBSymmetricCryptoMode.cmCCM || FMode == TSBSymmetricCryptoMode.cmGCM || FMode == TSBSymmetricCryptoMode.cmOCB))
+			if (!(FMode == TSBSymmetricCryptoMode.cmCCM || FMode == TSBSymmetricCryptoMode.cmGCM || FMode == TSBSymmetricCryptoMode.cmOCB || FMode == TSBSymmetricCryptoMode.cmAEADChaCha20Poly1305))
 			{
 				throw new EElSymmetricCryptoError("Invalid cipher mode of operation");
 			}
@@ -1362,7 +1362,7 @@ namespace SBSymmetricCrypto
 				}
 				if (FOutputEncoding == TSBSymmetricCryptoEncoding.skeBase64)
 				{
-					RequiredSize = RequiredSize / 3 * 4;
+					RequiredSize = (RequiredSize + 2) / 3 * 4;
 				}
 			}
 			else
