@@ -67,9 +67,9 @@ namespace SBTrustedList
             FLocation = FParent.URL;
             if ( Pivot )
                 FTSLType = "EUlistofthelists-pivot";
-            else if ( FParent.TSL.SchemeInformation.TSLType == "http://uri.etsi.org/TrstSvc/TrustedList/TSLType/EUlistofthelists" )
+            else if ( FParent.TSL != null && FParent.TSL.SchemeInformation.TSLType == "http://uri.etsi.org/TrstSvc/TrustedList/TSLType/EUlistofthelists" )
                 FTSLType = "EUlistofthelists";
-            else if ( FParent.TSL.SchemeInformation.TSLType == "http://uri.etsi.org/TrstSvc/TrustedList/TSLType/EUgeneric" )
+            else if ( FParent.TSL != null && FParent.TSL.SchemeInformation.TSLType == "http://uri.etsi.org/TrstSvc/TrustedList/TSLType/EUgeneric" )
                 FTSLType = "EUgeneric";
             else
                 FTSLType = SBStrUtils.__Global.EmptyStr();
