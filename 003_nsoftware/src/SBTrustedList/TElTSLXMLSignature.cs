@@ -236,7 +236,11 @@ namespace SBTrustedList
 				RaiseBeforeSign(signer);
 				if (FAsyncMode)
 				{
+					// Enveloped, as SaveEnveloped below: nd is the parent, and the Signature element
+					// written into it is taken from the signer.
+					nd = FTSL.FXMLDocument.DocumentElement;
 					FAsyncState = signer.InitiateAsyncSign(FAsyncPars, ref nd, FAsyncData);
+					FSignatureElement = signer.Signature.XMLElement;
 				}
 				else
 				{
@@ -247,7 +251,11 @@ namespace SBTrustedList
 				// clears it in Reset and sets it again.
 				FCalculated = true;
 				
-				ReloadSignature();
+				// In async mode the reload is done by CompleteAsyncSign.
+				if (!FAsyncMode)
+				{
+					ReloadSignature();
+				}
 			}
 			finally
 			{
