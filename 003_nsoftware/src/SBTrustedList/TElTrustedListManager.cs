@@ -978,7 +978,7 @@ namespace SBTrustedList
 					// lists publishes for the same scheme territory. The list of lists is only
 					// looked up here, not downloaded.
 					TElTSLManagerItem ListOfLists = GetEULOTLItem();
-					if (ListOfLists != null)
+					if (ListOfLists != null && ListOfLists.State == TSBTSLManagerItemState.tmiValidated)
 					{
 						for (int i1 = 0; i1 <= ListOfLists.TSL.SchemeInformation.PointersToOtherTSL.Count - 1; i1++)
 						{
