@@ -69,6 +69,9 @@ namespace SBTrustedListCore
                 object __generatedFreeAndNilvalue = FX509Certificate;
                 SBUtils.__Global.FreeAndNil(ref __generatedFreeAndNilvalue);
                 FX509Certificate = (TElX509Certificate)__generatedFreeAndNilvalue;
+                SBUtils.__Global.ReleaseArray<byte>(ref FX509CertificateData);
+                FX509CertificateDataUpdated = false;
+                FInvalidX509CertificateData = false;
                 return;
             }
 
