@@ -266,6 +266,7 @@ namespace SBTrustedListCore
 			TElTSLExtensionList This = this;
 			int i;
 			bool ExtensionContainsPositiveQualifier;
+			bool ExtensionHasUnsupportedCriteria;
 			TElXMLDOMNode node;
 			bool HasQualificationsExtensions;
 			bool HasNotQualifiedQualifier;
@@ -304,6 +305,7 @@ namespace SBTrustedListCore
 						}
 						
 						ExtensionContainsPositiveQualifier = false;
+						ExtensionHasUnsupportedCriteria = false;
 						
 						node = This[i].XMLValue.FirstChild;
 						while (node != null)
@@ -313,13 +315,17 @@ namespace SBTrustedListCore
 							{
 								HasQualificationsExtensions = true;
 								
-								CheckQualificationElements(ACert, (System.Object)node as TElXMLDOMElement, ref HasPositiveQualifier, ref HasNotQualifiedQualifier, ref HasUnsupportedCriteria, ref ExtensionContainsPositiveQualifier);
+								CheckQualificationElements(ACert, (System.Object)node as TElXMLDOMElement, ref HasPositiveQualifier, ref HasNotQualifiedQualifier, ref ExtensionContainsPositiveQualifier, ref ExtensionHasUnsupportedCriteria);
 							}
 							
 							node = node.NextSibling;
 						}
 						
-						if (This[i].Critical && ExtensionContainsPositiveQualifier)
+						// A critical extension with criteria or qualifiers that cannot be
+						// processed disqualifies the certificate.
+						if (ExtensionHasUnsupportedCriteria)
+							HasUnsupportedCriteria = true;
+						if (This[i].Critical && ExtensionHasUnsupportedCriteria)
 						{
 							result = false;
 							return result;
