@@ -281,7 +281,13 @@ namespace SBWebDAVServer
 						result = 0;
 						if (__self.FOnWriteResource != null)
 						{
-							__self.FOnWriteResource(this, Buf, ref result);
+							byte[] Chunk = Buf;
+							if (BytesRead < Buf.Length)
+							{
+								Chunk = new byte[BytesRead];
+								Array.Copy(Buf, Chunk, BytesRead);
+							}
+							__self.FOnWriteResource(this, Chunk, ref result);
 						}
 						else
 						{
@@ -373,7 +379,7 @@ namespace SBWebDAVServer
 			{
 				// Read fills fld and may set the request's EvaluationResult. The text is parsed
 				// into a new calendar before fld is freed.
-				if (NeedResult && cdprop.Read(URL, Action, ref V, fld, Param))
+				if (cdprop.Read(URL, Action, ref V, fld, Param) && NeedResult)
 				{
 					result = new SBVCard.TElVCalendar();
 					(result as SBVCard.TElVCalendar).LoadFromString(fld.TextContent);
@@ -662,7 +668,7 @@ namespace SBWebDAVServer
 						l_PropList = new SBStringList.TElStringList();
 						try
 						{
-							__self.FOnListProperties(this, __self.FCurrentRequest.URL, l_PropList);
+							__self.FOnListProperties(this, URL, l_PropList);
 							for (i = 0; i <= l_PropList.Count - 1; i++)
 							{
 								// Each listed entry is split at ':' into namespace and name. The
