@@ -140,8 +140,8 @@ namespace SBWebDAVServer
 		}
 		
 		/// <summary>
-		/// Only FFSAdapter is stored here. A disk resource storage also receives the value as
-		/// given, so the storage and CurrentFSAdapter() agree only while Value is non-null. Any
+		/// Only FFSAdapter is stored here. A disk resource storage also receives CurrentFSAdapter(),
+		/// so the storage and CurrentFSAdapter() agree even when Value is null. Any
 		/// other storage type is left untouched.
 		/// </summary>
 		protected internal void SetFileSystemAdapter(SBCustomFSAdapter.TElCustomFileSystemAdapter Value)
@@ -149,7 +149,7 @@ namespace SBWebDAVServer
 			this.FFSAdapter = Value;
 			if (this.FResourceStorage is TElWebDAVDiskResourceStorage)
 			{
-				((TElWebDAVDiskResourceStorage) FResourceStorage).FSAdapter = Value;
+				((TElWebDAVDiskResourceStorage) FResourceStorage).FSAdapter = CurrentFSAdapter();
 			}
 		}
 		
@@ -162,7 +162,7 @@ namespace SBWebDAVServer
 			this.FMetaFSAdapter = Value;
 			if (this.FResourceStorage is TElWebDAVDiskResourceStorage)
 			{
-				((TElWebDAVDiskResourceStorage) FResourceStorage).MetaFSAdapter = Value;
+				((TElWebDAVDiskResourceStorage) FResourceStorage).MetaFSAdapter = CurrentMetaFSAdapter();
 			}
 		}
 
