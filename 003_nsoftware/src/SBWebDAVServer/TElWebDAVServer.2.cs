@@ -164,6 +164,10 @@ namespace SBWebDAVServer {
 						}
 						PropsNode = PropsNode.FirstChild;
 						while (PropsNode != null) {
+							if (!(PropsNode is SBXMLCore.TElXMLDOMElement)) {
+								PropsNode = PropsNode.NextSibling;
+								continue;
+							}
 							Prop = FTLSSelf.GetProperty(PropsNode.NamespaceURI, PropsNode.LocalName);
 							// Protected DAV properties and the three written above are skipped.
 							// Unknown names, where Prop is null, are still added. PropsToSet and
