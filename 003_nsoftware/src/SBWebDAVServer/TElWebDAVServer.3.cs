@@ -198,6 +198,9 @@ namespace SBWebDAVServer
                     }
                 }
 
+		    }
+			finally
+			{
                 if (FCurrentFile != null) {
                     // Action 2 hands completion to the upload-completed handler instead of closing
                     // the file through the adapter. Either way the file reference is dropped and
@@ -215,13 +218,9 @@ namespace SBWebDAVServer
                     FCurrentFile = null;
                     FPutAction = 1;
 				}
-		    }
-			finally
-			{
 			    if (FOnAfterUploadResource != null)
 			        FOnAfterUploadResource(this, FCurrentRequest.URL, ref n);
 				mc.DoStatusCode(n);
-			}
 
             if (ProcessPutReqL == 1 && FGlobalLockList != null && FCurrentLock != null)
             {
@@ -235,6 +234,7 @@ namespace SBWebDAVServer
                     FGlobalLockList.Done();
                 }
             }
+			}
 		}
 
 		protected internal void ProcessPropfindReq()
@@ -662,7 +662,7 @@ namespace SBWebDAVServer
 							FOnBeforeReadProperties(this, hrefs[iFile], ref pmt);
 							if (pmt == 3)
 							{
-								mc.DoStatusCode(503);
+								n = 503;
     						return;
 							}
 						}
@@ -819,6 +819,7 @@ namespace SBWebDAVServer
 				{
 					try
 					{
+						FData.Position = 0;
 						dom_doc.LoadFromStream(FData);
 					}
 					catch (Exception e)
