@@ -299,6 +299,11 @@ namespace SBWebDAVServer
 					if (ReqNode != null)
 					{
 						ReqNode = SBXMLUtils.__Global.FindChildElementByLocalName(ReqNode as SBXMLCore.TElXMLDOMElement, "prop");
+						if (ReqNode == null)
+						{
+							StatusCode = 400;
+							return;
+						}
 						ReqChildNode = ReqNode.FirstChild;
 						while (ReqChildNode != null)
 						{
