@@ -469,7 +469,13 @@ namespace SBWebDAVServer
 					errorCode = 0;
 					if (FOnWriteResource != null)
 					{
-						FOnWriteResource(this, Buffer, ref errorCode);
+						byte[] part = Buffer;
+						if (Buffer != null && toWrite != Buffer.Length)
+						{
+							part = new byte[toWrite];
+							Array.Copy(Buffer, 0, part, 0, toWrite);
+						}
+						FOnWriteResource(this, part, ref errorCode);
 					}
 					else
 					{
