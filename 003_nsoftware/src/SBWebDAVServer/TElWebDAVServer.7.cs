@@ -384,11 +384,16 @@ namespace SBWebDAVServer
 						try
 						{
 							// 87, 68, 72, 77 and 83 are the codes of 'W', 'D', 'H', 'M' and 'S'.
-							// 'T' is not listed, so an ISO-style "PT1H" reaches the else branch
-							// and returns false.
+							// 84 is the code of 'T', which starts the time part and carries no
+							// digits of its own.
 							if (J == 87)
 							{
 								Weeks = SBStrUtils.__Global.StrToInt(S1);
+							}
+							else if (J == 84)
+							{
+								if ((S1 == null ? 0 : S1.Length) > 0)
+									return Result;
 							}
 							else if (J == 68)
 							{
@@ -531,7 +536,7 @@ namespace SBWebDAVServer
 					{
 						PP = List[I] as TElWebDAVProperty;
 						// The element is added to the 200 prop before the read. A failed read
-						// leaves it there and also copies it into the 403 group.
+						// takes it out again and moves it into the 403 group.
 						S1 = Doc.CreateElementNS(PP.NS, AppendPrefix(PP.NS, PP.Name));
 						Q.AppendChild(S1);
 						// When the property is AsXML, Read writes its content straight into S1 and
@@ -539,6 +544,7 @@ namespace SBWebDAVServer
 						if (!PP.Read(URL, 1, ref V, S1, null))
 						{
 							Forbidden.Add(PP);
+							Q.RemoveChild(S1);
 						}
 						else if (!PP.AsXML)
 						{
