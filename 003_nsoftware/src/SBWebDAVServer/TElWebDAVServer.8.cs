@@ -21,6 +21,7 @@ namespace SBWebDAVServer
 			string[] originalValues = null;
 			string value = default(string);
 			int errorIdx = -1;
+			int readCount = 0;
 			int i;
 			int cnt = NewValues.Count;
 
@@ -44,6 +45,7 @@ namespace SBWebDAVServer
 						}
 
 						originalValues[i] = value;
+						readCount = i + 1;
 					}
 				}
 
@@ -109,11 +111,11 @@ namespace SBWebDAVServer
 				}
 				else
 				{
-					// Rollback writes the saved values back over every property. A slot past a
-					// failed read still holds null and is written as such. A rollback failure
+					// Rollback writes the saved values back over every property. It is skipped
+					// when a read failed, since nothing was changed then. A rollback failure
 					// moves errorIdx, so the 403/409 status goes to that property instead of the
 					// first failure.
-					if (Action == (int)(TSBWebDAVPropFindAction.pfaSet))
+					if (Action == (int)(TSBWebDAVPropFindAction.pfaSet) && readCount == List.Count)
 					{
 						for (i = 0; i <= List.Count-1; i++)
 						{
