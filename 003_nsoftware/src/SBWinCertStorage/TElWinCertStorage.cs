@@ -84,6 +84,10 @@ namespace SBWinCertStorage
 			if (FStorageType != Value)
 			{
 				FStorageType = Value;
+				if (FStorageType == TSBStorageType.stMemory)
+				{
+					ClearInfo();
+				}
 				// Changing the type reopens when store names are configured, or for memory
 				// storage, which needs no names.
 				if (FStores.Count > 0 || FStorageType == TSBStorageType.stMemory)
@@ -172,6 +176,20 @@ namespace SBWinCertStorage
 						if (StoreHandle != System.IntPtr.Zero)
 						{
 							AbsentStore = false;
+							for (J = 0; J <= FList.Count - 1; J++)
+							{
+								if (FList[J] != null)
+								{
+									(FList[J] as SBX509.TElX509Certificate).Free();
+								}
+								if (FCtxList[J] != null)
+								{
+									SBWinCrypt.__Global.CertFreeCertificateContext((IntPtr) FCtxList[J]);
+								}
+							}
+							FList.Clear();
+							FCtxList.Clear();
+							FStoreIndexes.Clear();
 							// CertEnumCertificatesInStore frees the context passed as its second
 							// argument on the next call. Each context is duplicated before it is
 							// stored in FCtxList so it stays valid after enumeration moves on.
@@ -1278,7 +1296,10 @@ namespace SBWinCertStorage
 				if (loc_err == 0)
 				{
 					int dw_err = Marshal.GetLastWin32Error();
-					SBWinCrypt.__Global.CertCloseStore(StoreHandle, 0u);
+					if (StorageType != TSBStorageType.stMemory)
+					{
+						SBWinCrypt.__Global.CertCloseStore(StoreHandle, 0u);
+					}
 					if (dw_err == -2146885627)
 					{
 						throw new SBCustomCertStorage.EElDuplicateCertError(-2146885627, "Certificate already exists");
