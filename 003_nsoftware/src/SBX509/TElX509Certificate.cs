@@ -745,7 +745,16 @@ namespace SBX509
 				result = 7425;
 				return result;
 			}
-			source = SBBufferUtils.__Global.CloneArray(Buffer);
+			source = null;
+			if (StartIndex != 0 || Count < ((Buffer == null) ? (0) : Buffer.Length))
+			{
+				SBUtils.__Global.SetLength(ref source, Count);
+				SBBufferUtils.__Global.SBMove(Buffer, StartIndex, source, 0, Count);
+			}
+			else
+			{
+				source = SBBufferUtils.__Global.CloneArray(Buffer);
+			}
 			beginPos = SBStrUtils.__Global.SBPos(SBX509Ext.__Global.PEM_CERTIFICATE_BEGIN_LINE, source, 0);
 			endPos = SBStrUtils.__Global.SBPos(SBX509Ext.__Global.PEM_CERTIFICATE_END_LINE, source, 0);
 			endLineLen = SBUtils.__Global.ConstLength(SBX509Ext.__Global.PEM_CERTIFICATE_END_LINE);
