@@ -195,7 +195,7 @@ namespace SBX509Ext
 					}
 					case TSBGeneralName.gnPermanentIdentifier:
 					{
-						R = PermanentIdentifier.Assigner == Other.PermanentIdentifier.Assigner && PermanentIdentifier.PermanentIdentifier == Other.PermanentIdentifier.PermanentIdentifier;
+						R = CompareContent(PermanentIdentifier.Assigner, Other.PermanentIdentifier.Assigner) && CompareContent(PermanentIdentifier.PermanentIdentifier, Other.PermanentIdentifier.PermanentIdentifier);
 						break;
 					}
 				}
