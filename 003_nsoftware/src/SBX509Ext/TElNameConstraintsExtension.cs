@@ -286,7 +286,7 @@ namespace SBX509Ext
 		{
 			bool result;
 			string newDNSNameTpl = "." + DNSNameTpl;
-			result = StringEquals(DNSNameTpl, DNSName) ? true : StringEndsWith(DNSName, newDNSNameTpl, true);
+			result = StringEquals(DNSNameTpl, DNSName, true) ? true : StringEndsWith(DNSName, newDNSNameTpl, true);
 			return result;
 		}
 
