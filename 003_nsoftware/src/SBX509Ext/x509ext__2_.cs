@@ -104,7 +104,7 @@ namespace SBX509Ext
 											SBUtils.__Global.SetLength(ref tmp, l3);
 											// The stored value is the whole encoded element, tag
 											// included.
-											FAttributes.get_Values(l1).Add(tmp);
+											FAttributes.get_Values(FAttributes.Count - 1).Add(tmp);
 											l2++;
 										} while (l2 <= tmp1);
 								}
