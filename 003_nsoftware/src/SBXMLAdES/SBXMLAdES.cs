@@ -183,8 +183,8 @@ namespace SBXMLAdES
         {
             if ((Index < 0) || (Index >= Count))
                 throw new EElXMLAdESError(724995, "Index out of bounds ({0}).", Index);
-            // The cache is padded with nulls up to Index. It is kept in step by index only: Insert
-            // and Delete change FCertifiedRoles but leave FCerts as it is.
+            // The cache is padded with nulls up to Index. It is kept in step by index: Insert
+            // and Delete shift FCerts along with FCertifiedRoles.
             if (Index >= FCerts.Count)
             {
                 while (Index >= FCerts.Count)
@@ -318,6 +318,8 @@ namespace SBXMLAdES
         public void Insert(int Index, TElXMLCertifiedRoleV2 ARole)
         {
             FCertifiedRoles.Insert(Index, ARole);
+            if (Index < FCerts.Count)
+                FCerts.Insert(Index, null);
         }
         
         /// <summary>
@@ -329,6 +331,12 @@ namespace SBXMLAdES
             {
                 (FCertifiedRoles[Index] as TElXMLCertifiedRoleV2).Free();
                 FCertifiedRoles.RemoveAt(Index);
+                if (Index < FCerts.Count)
+                {
+                    if (SBUtils.__Global.IsAlive(FCerts[Index]))
+                        (FCerts[Index] as TElX509Certificate).Free();
+                    FCerts.RemoveAt(Index);
+                }
             }
             else
                 throw new EElXMLAdESError(724995, "Index out of bounds ({0}).", Index);
