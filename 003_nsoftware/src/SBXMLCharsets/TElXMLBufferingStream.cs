@@ -115,6 +115,10 @@ namespace SBXMLCharsets
 	    if (fStream != null)
 	    {
 		Result = fStream.Length;
+		if (fWriteLen > 0 && fBufferOffset + fWriteLen > Result)
+		{
+		    Result = fBufferOffset + fWriteLen;
+		}
 	    }
 	    else
 	    {
@@ -314,6 +318,10 @@ namespace SBXMLCharsets
 		    // The inner stream is first aligned with the tracked position so relative offsets are
 		    // measured from it.
 		    fStream.Position = fPosition;
+		}
+		if (Origin == SeekOrigin.End)
+		{
+		    Flush();
 		}
 		Result = fStream.Seek(Offset, Origin);
 		fPosition = Result;
