@@ -221,9 +221,11 @@ public class TElXMLDOMEntityReference : TElXMLDOMNode
 											else
 											{
 												// Any other code is emitted as one UTF-16 unit. A
-												// value above 0xFFFF is truncated by the cast and
-												// does not become a surrogate pair.
-												S = new string((char) (short) CharCode, 1);
+												// value above 0xFFFF becomes a surrogate pair.
+												if ((CharCode > 0xFFFF) && (CharCode <= 0x10FFFF))
+													S = char.ConvertFromUtf32(CharCode);
+												else
+													S = new string((char) (short) CharCode, 1);
 											}
 										}
 									}
