@@ -296,7 +296,7 @@ namespace SBXMLPath
 						}
 						else if (sRest[0] == ':')
 						{
-							if (sRest == new string('*', 1))
+							if (sRest == ":*")
 							{
 							    ((TElStepNode)result).m_nNodeTestType = 1;
 							    ((TElStepNode)result).m_sNodeTestNamePrefix = sToken;
