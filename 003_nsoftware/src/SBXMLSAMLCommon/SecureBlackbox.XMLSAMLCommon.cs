@@ -45,9 +45,9 @@ namespace SBXMLSAMLCommon
 			child = SBXMLSAMLCore.__Global.SamlFindChildElement(Parent, Tag, ANamespace);
 			if (child != null)
 			{
-				// InnerXML is returned as is, so markup escaped by AddChild's TextContent comes
-				// back in escaped form.
-				result = child.InnerXML;
+				// TextContent is read, so markup escaped by AddChild's TextContent comes back
+				// in its original form.
+				result = child.TextContent;
 			}
 			else
 			{
