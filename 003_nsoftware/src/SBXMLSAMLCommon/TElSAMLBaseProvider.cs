@@ -96,7 +96,7 @@ namespace SBXMLSAMLCommon
 				SBUtils.__Global.FreeAndNil(ref OldKey);
 				FSigningKey = OldKey as TElPublicKeyMaterial;
 			}
-			FSigningKey = (Key.Clone() as TElPublicKeyMaterial);
+			FSigningKey = (Key != null) ? (Key.Clone() as TElPublicKeyMaterial) : null;
 		}
 
 		protected internal void SetSigningCertificate(TElX509Certificate Cert)
