@@ -200,6 +200,8 @@ namespace SBXMLSAMLCore
 			SBUtils.__Global.ReleaseString(ref FRecipient);
 			SBUtils.__Global.ReleaseString(ref FInResponseTo);
 			SBUtils.__Global.ReleaseString(ref FAddress);
+			FNotBefore = default(System.DateTime);
+			FNotOnOrAfter = default(System.DateTime);
 		}
 
 		protected internal SBXMLCore.TElXMLCustomElement GetArbitraryElement(int Index)
@@ -593,14 +595,13 @@ namespace SBXMLSAMLCore
 			Clear();
 			FXMLElement = Element;
 			{
-				// Only qualifiers carrying the SAML 2.0 assertion namespace are read here;
-				// unqualified attributes are not picked up.
-				SBXMLCore.TElXMLDOMNode Attr = Element.Attributes.GetNamedItemNS("urn:oasis:names:tc:SAML:2.0:assertion","NameQualifier");
+				// The qualifiers are read as unqualified attributes, as SaveToXML writes them.
+				SBXMLCore.TElXMLDOMNode Attr = Element.Attributes.GetNamedItem("NameQualifier");
 				if (Attr != null)
 					FNameQualifier = ((SBXMLCore.TElXMLDOMAttr)Attr).Value;
 			}
 			{
-				SBXMLCore.TElXMLDOMNode Attr = Element.Attributes.GetNamedItemNS("urn:oasis:names:tc:SAML:2.0:assertion","SPNameQualifier");
+				SBXMLCore.TElXMLDOMNode Attr = Element.Attributes.GetNamedItem("SPNameQualifier");
 				if (Attr != null)
 					FSPNameQualifier = ((SBXMLCore.TElXMLDOMAttr)Attr).Value;
 			}
