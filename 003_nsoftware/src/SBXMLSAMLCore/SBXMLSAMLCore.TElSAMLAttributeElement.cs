@@ -121,10 +121,12 @@ namespace SBXMLSAMLCore
 			Node = Element.Attributes.GetNamedItem("FriendlyName");
 			if (Node != null)
 				FFriendlyName = ((TElXMLDOMAttr)Node).Value;
-			// Every attribute outside the assertion namespace is deep-cloned, so the list holds
+			// Every other attribute outside the assertion namespace is deep-cloned, so the list holds
 			// its own copies and does not share nodes with the source element.
 			for (int i = 0; i <= Element.Attributes.Count - 1; i++)
-				if (Element.Attributes[i].NamespaceURI != "urn:oasis:names:tc:SAML:2.0:assertion")
+				if ((Element.Attributes[i].NamespaceURI != "urn:oasis:names:tc:SAML:2.0:assertion") &&
+					(Element.Attributes[i].NodeName != "Name") && (Element.Attributes[i].NodeName != "NameFormat") &&
+					(Element.Attributes[i].NodeName != "FriendlyName"))
 					FArbitraryAttributes.Add(Element.Attributes[i].CloneNode(true));
 			TElXMLNamespaceMap Map = new TElXMLNamespaceMap();
 			TElXMLNodeSet AttributeValues = null;
