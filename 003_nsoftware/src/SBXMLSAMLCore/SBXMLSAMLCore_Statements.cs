@@ -133,7 +133,7 @@ namespace SBXMLSAMLCore
 			TElSAMLActionElement A;
 			if (Element == null)
 				throw new EElSAMLError(725003, "No XML element available.");
-			if (Element.LocalName != "AuthzDecisionStatement")
+			if ((Element.LocalName != "AuthzDecisionStatement") && (Element.LocalName != "AuthorizationDecisionStatement"))
 				throw new EElSAMLError(725009, "Invalid XML element.");
 
 			// Clear runs before any attribute is checked. A missing attribute or an unknown

@@ -246,13 +246,13 @@ namespace SBXMLSAMLCore {
 			Node = Element.FirstChild;
 			while (Node != null) {
 				if (Node is TElXMLDOMElement) {
-					// The authentication statement is named differently in each dialect; the other
-					// two statement kinds share their name across 1.0 and 2.0.
+					// The authentication and authorization decision statements are named differently
+					// in each dialect; the attribute statement shares its name across 1.0 and 2.0.
 					if ((((Node.LocalName == "AuthnStatement") && (Node.NamespaceURI == "urn:oasis:names:tc:SAML:2.0:assertion")) || ((Node.LocalName == "AuthenticationStatement") && (Node.NamespaceURI == "urn:oasis:names:tc:SAML:1.0:assertion")))) {
 						newSt = new TElSAMLAuthnStatementElement();
 						newSt.LoadFromXML(Node as TElXMLDOMElement);
 						FStatements.Add(newSt);
-					} else if ((((Node.LocalName == "AuthzDecisionStatement") && ((Node.NamespaceURI == "urn:oasis:names:tc:SAML:2.0:assertion") || (Node.NamespaceURI == "urn:oasis:names:tc:SAML:1.0:assertion"))))) {
+					} else if ((((Node.LocalName == "AuthzDecisionStatement") && ((Node.NamespaceURI == "urn:oasis:names:tc:SAML:2.0:assertion") || (Node.NamespaceURI == "urn:oasis:names:tc:SAML:1.0:assertion"))) || ((Node.LocalName == "AuthorizationDecisionStatement") && (Node.NamespaceURI == "urn:oasis:names:tc:SAML:1.0:assertion")))) {
 						newSt = new TElSAMLAuthzDecisionStatementElement();
 						newSt.LoadFromXML(Node as TElXMLDOMElement);
 						FStatements.Add(newSt);
