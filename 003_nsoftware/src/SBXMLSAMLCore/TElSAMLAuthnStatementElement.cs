@@ -39,6 +39,7 @@ public class TElSAMLAuthnStatementElement : TElSAMLStatementAbstractType
 		SBUtils.__Global.FreeAndNil(ref LocalFSubjectLocality);
 		FSubjectLocality = LocalFSubjectLocality;
 		SBUtils.__Global.ReleaseString(ref FSessionIndex);
+		FSessionNotOnOrAfter = default(DateTime);
 	}
 
 	public TElSAMLAuthnStatementElement() : base()
