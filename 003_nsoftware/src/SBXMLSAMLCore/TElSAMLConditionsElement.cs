@@ -53,19 +53,21 @@ namespace SBXMLSAMLCore
         protected internal TElSAMLOneTimeUseElement GetOneTimeUse()
         {
             TElSAMLOneTimeUseElement __result;
-            // Returns the element only when it is the sole condition. With OneTimeUse and an
-            // AudienceRestriction both present, Count is 2 and the result is null.
-            if (FConditions.Count == 1 && FConditions[0] is TElSAMLOneTimeUseElement)
-                __result = FConditions[0] as TElSAMLOneTimeUseElement;
-            else
-                __result = null;
+            // Returns the first OneTimeUse element among the conditions, or null if there is none.
+            __result = null;
+            for (int i = 0; i < FConditions.Count; i++)
+                if (FConditions[i] is TElSAMLOneTimeUseElement)
+                {
+                    __result = FConditions[i] as TElSAMLOneTimeUseElement;
+                    break;
+                }
             return __result;
         }
 
         protected internal TElSAMLProxyRestrictionElement GetProxyRestriction()
         {
             TElSAMLProxyRestrictionElement __result;
-            // Same rule as GetOneTimeUse: null unless ProxyRestriction is the only condition.
+            // Null unless ProxyRestriction is the only condition.
             if (FConditions.Count == 1 && FConditions[0] is TElSAMLProxyRestrictionElement)
                 __result = FConditions[0] as TElSAMLProxyRestrictionElement;
             else
@@ -287,7 +289,7 @@ namespace SBXMLSAMLCore
         }
 
         /// <summary>
-        /// Null unless OneTimeUse is the only condition.
+        /// Null when no OneTimeUse condition is present.
         /// </summary>
         public TElSAMLOneTimeUseElement OneTimeUse
         {
