@@ -39,6 +39,12 @@ public class TElSAMLEntityDescriptorElement : TElSAMLMetadataRootElement {
 		SBUtils.__Global.FreeAndNil(ref tmp);
 		FSignature = (SBXMLSig.TElXMLSignature)tmp;
 		FSigned = false;
+		tmp = FAffiliationDescriptor;
+		SBUtils.__Global.FreeAndNil(ref tmp);
+		FAffiliationDescriptor = (TElSAMLAffiliationDescriptorElement)tmp;
+		tmp = FOrganization;
+		SBUtils.__Global.FreeAndNil(ref tmp);
+		FOrganization = (TElSAMLOrganizationElement)tmp;
 		// The lists stay allocated so a later load can refill them. Only Destroy frees the list
 		// objects.
 		SBXMLSAMLCore.__Global.FreeList( FExtensions);
