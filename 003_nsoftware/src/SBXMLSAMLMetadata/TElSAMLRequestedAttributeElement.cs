@@ -48,6 +48,7 @@ namespace SBXMLSAMLMetadata {
 			FUseIsRequired = false;
 			SBUtils.__Global.ReleaseString(ref FName);
 			SBUtils.__Global.ReleaseString(ref FNameFormat);
+			SBUtils.__Global.ReleaseString(ref FFriendlyName);
 		}
 		
 		public TElSAMLRequestedAttributeElement() : base()
@@ -96,6 +97,9 @@ namespace SBXMLSAMLMetadata {
 			Attr = Element.Attributes.GetNamedItem("NameFormat");
 			if (Attr != null)
 				FNameFormat = ((SBXMLCore.TElXMLDOMAttr)Attr).Value;
+			Attr = Element.Attributes.GetNamedItem("FriendlyName");
+			if (Attr != null)
+				FFriendlyName = ((SBXMLCore.TElXMLDOMAttr)Attr).Value;
 		}
 		
 		public override SBXMLCore.TElXMLDOMElement SaveToXML(SBXMLCore.TElXMLDOMDocument Document, SBXMLCore.TElXMLCustomFormatter Formatter)
@@ -111,6 +115,8 @@ namespace SBXMLSAMLMetadata {
 				Result.SetAttribute("Name", FName);
 			if (!String.IsNullOrEmpty(FNameFormat))
 				Result.SetAttribute("NameFormat", FNameFormat);
+			if (!String.IsNullOrEmpty(FFriendlyName))
+				Result.SetAttribute("FriendlyName", FFriendlyName);
 			//dbg
             // Check if dumper is enabled
             if (SBDumper.__Global.Dumper() != null && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone && (Result != null)) SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, String.Empty, "SAMLCommon", "SBXMLSAMLMetadata", "TElSAMLRequestedAttributeElement", "SaveToXML", "Result: " + Result.InnerXML);
