@@ -144,7 +144,18 @@ namespace SBXMLSAMLProtocol
     {
       TElXMLDOMElement actionElem, EvidenceElem, Result;
 
-      Result = base.SaveToXML(Document, Formatter);
+      // The base would sign before Resource, actions and evidence are added; signing is left to
+      // the DoAfterSave call below, once the element is complete.
+      bool SavingCopy = FSavingCopy;
+      FSavingCopy = true;
+      try
+      {
+        Result = base.SaveToXML(Document, Formatter);
+      }
+      finally
+      {
+        FSavingCopy = SavingCopy;
+      }
 
       // Resource is written as an attribute before any child is appended.
       Result.SetAttribute("Resource", FResource);
@@ -162,6 +173,8 @@ namespace SBXMLSAMLProtocol
         EvidenceElem = FEvidence.SaveToXML(Document, Formatter);
         Result.AppendChild(EvidenceElem);
       }
+
+      DoAfterSave(Document, Result);
 
       if (SBDumper.__Global.Dumper() != null && SBDumper.__Global.Dumper().Level != TSBDumperDetailLevel.ddlNone && Result != null)
         SBDumper.__Global.Dumper().WriteString(TSBDumperDetailLevel.ddlTrace, "", "SAMLCommon", "SBXMLSAMLProtocol", "TElSAMLAuthzDecisionQueryElement", "SaveToXML", "Result: " + Result.InnerXML);  //Dumper Trace
