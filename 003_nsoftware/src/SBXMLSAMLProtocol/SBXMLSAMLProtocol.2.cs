@@ -303,6 +303,10 @@ namespace SBXMLSAMLProtocol
 		{
 			SBUtils.__Global.ReleaseString(ref this.FID);
 
+			object tmpFNameID = FNameID;
+			SBUtils.__Global.FreeAndNil(ref tmpFNameID);
+			FNameID = (TElSAMLID)tmpFNameID;
+
 			object tmpFNewEncryptedID = FNewEncryptedID;
 			SBUtils.__Global.FreeAndNil(ref tmpFNewEncryptedID);
 			FNewEncryptedID = (TElSAMLEncryptedElement)tmpFNewEncryptedID;
