@@ -449,9 +449,9 @@ namespace SBXMLSAMLProtocol
 
 		internal void  Cleanup()
 		{
-			object __fID = FID;
-			SBUtils.__Global.FreeAndNil(ref __fID);
-			FID = (string)__fID;
+			object __fNameID = FNameID;
+			SBUtils.__Global.FreeAndNil(ref __fNameID);
+			FNameID = (TElSAMLID)__fNameID;
 		}
 
 		public TElSAMLNameIDMappingResponseElement()
