@@ -882,7 +882,7 @@ namespace SBXMLSOAP
 			try
 			{
 				KeyData.CertStorage = CertStorage;
-				KeyData.IncludeDataParams = 8;
+				KeyData.IncludeDataParams = IncludeDataParams;
 				KeyData.IncludeKeyValue = IncludeKeyValue;
 				if (CertStorage.Count > 0)
 				{
