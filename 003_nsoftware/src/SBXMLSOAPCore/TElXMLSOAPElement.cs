@@ -12,7 +12,7 @@ namespace SBXMLSOAPCore
         protected internal Int16 FVersion;
 
         public TElXMLSOAPElement(Int16 AVersion, String ANamespaceURI)
-            : this(AVersion, "", "")
+            : this(AVersion, ANamespaceURI, "")
         {
         }
 
