@@ -1425,7 +1425,7 @@ namespace SBXMLSec
 
     /// <summary>
     /// Counterpart of ArrayToHex: the decoded bytes must begin with a zero byte, which is removed.
-    /// Input without it is rejected as an invalid element.
+    /// Non-empty input without it is rejected as an invalid element; empty input gives empty data.
     /// </summary>
     internal static byte[] HexToArray(string S)
     {
@@ -1436,6 +1436,10 @@ namespace SBXMLSec
       SBUtils.__Global.SetLength(ref Result, i);
       SBUtils.__Global.StringToBinary(S, ref Result, ref i);
       SBUtils.__Global.SetLength(ref Result, i);
+      if (((Result != null) ? Result.Length : 0) == 0)
+      {
+        return Result;
+      }
       if (Result[0] == 0)
       {
         Result = SBStrUtils.__Global.SBCopy(Result, 1, ((Result != null) ? Result.Length : 0) - 1);
