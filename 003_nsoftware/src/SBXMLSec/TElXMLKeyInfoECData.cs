@@ -267,6 +267,12 @@ namespace SBXMLSec
                                     FECKeyMaterial.M = SBStrUtils.__Global.StrToIntDef(SBStrUtils.__Global.StringTrim(SBXMLUtils.__Global.GetStrictTextFromXMLElement(xCurve)), 0);
                                 }
 
+                                xCurve = SBXMLUtils.__Global.FindChildElement(xField, new string('K', 1), "http://www.w3.org/2001/04/xmldsig-more#", "ecdsa");
+                                if (xCurve != null)
+                                {
+                                    FECKeyMaterial.K1 = SBStrUtils.__Global.StrToIntDef(SBStrUtils.__Global.StringTrim(SBXMLUtils.__Global.GetStrictTextFromXMLElement(xCurve)), 0);
+                                }
+
                                 xCurve = SBXMLUtils.__Global.FindChildElement(xField, "K1", "http://www.w3.org/2001/04/xmldsig-more#", "ecdsa");
                                 if (xCurve != null)
                                 {
