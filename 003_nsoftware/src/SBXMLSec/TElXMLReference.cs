@@ -487,7 +487,10 @@ namespace SBXMLSec
 					// buffering it.
 					if (TransformChain.Count == 0)
 					{
-						HashFunc.UpdateStream(FURIStream, 0);
+						I = SBStreams.__Global.StreamSize(FURIStream) - SBStreams.__Global.StreamPosition(FURIStream);
+						if (FURIStreamCount > 0 && FURIStreamCount < I)
+							I = FURIStreamCount;
+						HashFunc.UpdateStream(FURIStream, I);
 						return ;
 					}
 					else
