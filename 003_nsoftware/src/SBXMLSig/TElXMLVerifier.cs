@@ -738,7 +738,10 @@ namespace SBXMLSig
 							throw;
 						}
 					}
-					Reference.DigestValue = originalDigest;
+					finally
+					{
+						Reference.DigestValue = originalDigest;
+					}
 				}
 				else
 				{
