@@ -61,8 +61,8 @@ namespace SBXMLSig
 		// refused call leaves the old signature untouched.
 		Clear();
 		// Async generation is refused for HMAC (method type other than 0) and for signature
-		// methods 0, 8, 9 and 12.
-		if (AsyncMode && ((FSignatureMethodType != 0) || (FSignatureMethod == 8) || (FSignatureMethod == 9) || (FSignatureMethod == 0) || (FSignatureMethod == 12)))
+		// methods 8 and 9.
+		if (AsyncMode && ((FSignatureMethodType != 0) || (FSignatureMethod == 8) || (FSignatureMethod == 9)))
 		{
 			throw new SBXMLDefs.EElXMLSecurityError(725783, "Async mode is not supported for this signature method type.");
 		}
