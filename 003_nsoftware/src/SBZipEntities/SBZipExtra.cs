@@ -243,14 +243,15 @@ namespace SBZipEntities {
 	}
 
         /// <summary>
-        /// Types are unique in this list. If the type is already present, its existing index is
-        /// returned and no new field is created, so loading a buffer that repeats a type feeds both
-        /// bodies to the same object.
+        /// Types other than signature fields (0x0015) are unique in this list. If such a type is
+        /// already present, its existing index is returned and no new field is created, so loading
+        /// a buffer that repeats that type feeds both bodies to the same object. Signature fields
+        /// always get a new entry.
         /// </summary>
         public int AddExtension(uint ExtensionType) {
 		int Result;
 		for (int i = 0; i < ExtensionCount; i++) {
-			if (this[i].ExtensionType == ExtensionType) {
+			if ((this[i].ExtensionType == ExtensionType) && (ExtensionType != 0x0015)) {
 				Result = i;
 				return Result;
 			}
