@@ -536,7 +536,7 @@ internal sealed class BuiltInECCryptoKey:TElBuiltInCryptoKey
                         }
                         point=SBBufferUtils.__Global.TrimLeadingZeros(AsSimple(keyTag.GetField(0)).Content);
                         SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, point);
-                        hasPublic=true;
+                        hasPublic=hasPublic||Len(point)>0;
                     }
                     else if(keyTag.GetField(index).CheckType(TagContext0, true)) {
                         TElASN1ConstrainedTag paramTag=AsConstrained(keyTag.GetField(index));
@@ -1006,10 +1006,12 @@ internal sealed class BuiltInECCryptoKey:TElBuiltInCryptoKey
         }
         else if(SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_QX)) {
             publicX=SBBufferUtils.__Global.CloneArray(value);
+            SBUtils.__Global.SetLength(ref publicPoint, 0);
             hasPublic=Len(publicX)>0&&Len(publicY)>0;
         }
         else if(SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_QY)) {
             publicY=SBBufferUtils.__Global.CloneArray(value);
+            SBUtils.__Global.SetLength(ref publicPoint, 0);
             hasPublic=Len(publicX)>0&&Len(publicY)>0;
         }
         else if(SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_Q)) {
@@ -1087,8 +1089,8 @@ internal sealed class BuiltInECCryptoKey:TElBuiltInCryptoKey
         return false;
     }
     /// <summary>
-    /// Compares algorithm, curve, parameters and both key halves; publicOnly is not consulted, so
-    /// the secrets must match as well. A raw-format key is also compared by its encoded point.
+    /// Compares algorithm, curve, parameters and both key halves; the secrets must match as well
+    /// unless publicOnly is set. A raw-format key is also compared by its encoded point.
     /// </summary>
     public override bool Equals(TElCustomCryptoKey key, bool publicOnly, TElCPParameters parameters=null) {
         byte[] other=null;
@@ -1112,7 +1114,7 @@ internal sealed class BuiltInECCryptoKey:TElBuiltInCryptoKey
             other=key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Y, null);
             result=result&&SameBuffer(domain.Y, other);
             other=key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
-            result=result&&SameBuffer(secretValue, other);
+            result=result&&(publicOnly||SameBuffer(secretValue, other));
             other=key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX, null);
             result=result&&SameBuffer(publicX, other);
             other=key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QY, null);
