@@ -761,6 +761,13 @@ namespace SecureBlackbox.Internal
 			}
 			catch (Exception ex)
 			{
+				try
+				{
+					CloseClient(true);
+				}
+				catch (Exception)
+				{
+				}
 				Helpers.HandleException(ex);
 			}
 			UpdateConnectionInfo();
