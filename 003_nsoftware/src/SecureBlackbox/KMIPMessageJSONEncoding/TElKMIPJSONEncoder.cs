@@ -90,11 +90,11 @@ namespace SecureBlackbox.KMIPMessageJSONEncoding
 
                     if (FValuesAsHex == true)
                     {
-                        ChildJsonObject.SetStringValue("value", "0x" + BufferUtils_Globals.BinaryToString(BufferUtils_Globals.GetByteArrayFromInt64BE(AMessageNode.ValueAsInteger)));
+                        ChildJsonObject.SetStringValue("value", "0x" + BufferUtils_Globals.BinaryToString(BufferUtils_Globals.GetByteArrayFromInt64BE(AMessageNode.ValueAsInt64)));
                     }
                     else if (AMessageNode.ValueAsInt64 >= 4503599627370496L)
                     {
-                        ChildJsonObject.SetStringValue("value", "0x" + BufferUtils_Globals.BinaryToString(BufferUtils_Globals.GetByteArrayFromInt64BE(AMessageNode.ValueAsInteger)));
+                        ChildJsonObject.SetStringValue("value", "0x" + BufferUtils_Globals.BinaryToString(BufferUtils_Globals.GetByteArrayFromInt64BE(AMessageNode.ValueAsInt64)));
                     }
                     else
                     {
@@ -299,7 +299,7 @@ namespace SecureBlackbox.KMIPMessageJSONEncoding
                     AttributeValueIndex = ValueIndex;
                 }
             }
-            if ((((AttributeNameValue != null) ? ((System.Array)AttributeNameValue).LongLength : 0) == 0) && ((!AParentNode[AttributeValueIndex].IsMask && (AParentNode[ValueIndex].TagType == KMIPCommon_Globals.SB_KMIP_TTS_ENUMERATION)) || (AParentNode[AttributeValueIndex].IsMask)))
+            if ((((AttributeNameValue != null) ? ((System.Array)AttributeNameValue).LongLength : 0) == 0) && ((!AParentNode[AttributeValueIndex].IsMask && (AParentNode[AttributeValueIndex].TagType == KMIPCommon_Globals.SB_KMIP_TTS_ENUMERATION)) || (AParentNode[AttributeValueIndex].IsMask)))
             {
                 throw new EElKMIPError("Invalid JSON Message");
             }
@@ -315,7 +315,7 @@ namespace SecureBlackbox.KMIPMessageJSONEncoding
                 {
                     AParentNode[AttributeValueIndex].ValueAsInteger = KMIPEncodingCommon_Globals.GetMaskValue(AttributeNameValue, Array.GetObject(AttributeValueJsonIndex).GetStringValue("value"), "|");
                 }
-                else if (AParentNode[ValueIndex].TagType == KMIPCommon_Globals.SB_KMIP_TTS_ENUMERATION)
+                else if (AParentNode[AttributeValueIndex].TagType == KMIPCommon_Globals.SB_KMIP_TTS_ENUMERATION)
                 {
                     AParentNode[AttributeValueIndex].ValueAsInteger = KMIPEncodingCommon_Globals.GetEnumValue(AttributeNameValue, Array.GetObject(AttributeValueJsonIndex).GetStringValue("value"), true, FEnumerationLiberalMode);
                 }
