@@ -332,9 +332,8 @@ public class TElMailWriter : TmpSBComponentBase
 			APart.SetContentDescription(AAttachment.GetContentDescription(), false);
 		if (SBBase.IsStringEmpty(AAttachment.GetContentType()))
 		{
-			// This writes "application" back into the caller's attachment object, not into the
-			// part.
-			AAttachment.SetContentType("application");
+			// The part gets the "application" type; the caller's attachment object is left as is.
+			APart.SetContentType("application", false);
 			if (SBBase.IsStringEmpty(AAttachment.GetContentSubtype()))
 				APart.SetContentSubtype("octet-stream", false);
 			else
