@@ -16,9 +16,9 @@ namespace csISO_8859_5
 		}
 
 		/// <summary>
-		/// Ten aliases are listed, including the generic name cyrillic and the numeric entry 28595.
+		/// Seven aliases are listed, including the generic name cyrillic and the numeric entry 28595.
 		/// </summary>
-		protected internal override string GetAliases() => "iso-8859-5,csISOLatin5,csISOLatinCyrillic,cyrillic,ISO_8859-5,ISO_8859-5:1988,iso-ir-144,l5,latin5,28595";
+		protected internal override string GetAliases() => "iso-8859-5,csISOLatinCyrillic,cyrillic,ISO_8859-5,ISO_8859-5:1988,iso-ir-144,28595";
 
 		public override string GetCategory() => "Cyrillic";
 
