@@ -471,8 +471,8 @@ namespace nsoftware.SecureBlackbox {
 				throw new System.InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 
 			asyncMethodName = "CreateNewAsync";
-			// The core call runs on a pool thread. SecureBlackboxException2 does not fault the
-			// task; its code and description are passed only through CreateNewCompleted.
+			// The core call runs on a pool thread. SecureBlackboxException2 faults the task only
+			// when no CreateNewCompleted handler is attached; otherwise it is passed through the event.
 			return Task.Factory.StartNew(() => {
 				Core.SecureBlackboxException2 ex = null;
 				try {
@@ -491,6 +491,8 @@ namespace nsoftware.SecureBlackbox {
 							e._Description = ex.GetDescription();
 						}
 						CreateNewCompleted(this, e);
+					} else if (ex != null) {
+						throw new SecureBlackboxCertificateManagerException(ex);
 					}
 				}
 			});
@@ -601,8 +603,8 @@ namespace nsoftware.SecureBlackbox {
 				throw new System.InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 
 			asyncMethodName = "GenerateAsync";
-			// Same pattern as CreateNewAsync: a core failure is reported only through
-			// GenerateCompleted, not through the task.
+			// Same pattern as CreateNewAsync: a core failure faults the task only when no
+			// GenerateCompleted handler is attached.
 			return Task.Factory.StartNew(() => {
 				Core.SecureBlackboxException2 ex = null;
 				try {
@@ -618,6 +620,8 @@ namespace nsoftware.SecureBlackbox {
 							e._Description = ex.GetDescription();
 						}
 						GenerateCompleted(this, e);
+					} else if (ex != null) {
+						throw new SecureBlackboxCertificateManagerException(ex);
 					}
 				}
 			});
@@ -673,8 +677,8 @@ namespace nsoftware.SecureBlackbox {
 				throw new System.InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 
 			asyncMethodName = "GenerateExternalAsync";
-			// Same pattern as CreateNewAsync: a core failure is reported only through
-			// GenerateExternalCompleted.
+			// Same pattern as CreateNewAsync: a core failure faults the task only when no
+			// GenerateExternalCompleted handler is attached.
 			return Task.Factory.StartNew(() => {
 				Core.SecureBlackboxException2 ex = null;
 				try {
@@ -690,6 +694,8 @@ namespace nsoftware.SecureBlackbox {
 							e._Description = ex.GetDescription();
 						}
 						GenerateExternalCompleted(this, e);
+					} else if (ex != null) {
+						throw new SecureBlackboxCertificateManagerException(ex);
 					}
 				}
 			});
@@ -875,8 +881,8 @@ namespace nsoftware.SecureBlackbox {
 				throw new System.InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 
 			asyncMethodName = "UpdateAsync";
-			// Same pattern as CreateNewAsync: a core failure is reported only through
-			// UpdateCompleted.
+			// Same pattern as CreateNewAsync: a core failure faults the task only when no
+			// UpdateCompleted handler is attached.
 			return Task.Factory.StartNew(() => {
 				Core.SecureBlackboxException2 ex = null;
 				try {
@@ -892,6 +898,8 @@ namespace nsoftware.SecureBlackbox {
 							e._Description = ex.GetDescription();
 						}
 						UpdateCompleted(this, e);
+					} else if (ex != null) {
+						throw new SecureBlackboxCertificateManagerException(ex);
 					}
 				}
 			});
@@ -920,8 +928,8 @@ namespace nsoftware.SecureBlackbox {
 			asyncMethodName = "ValidateAsync";
 			return Task.Factory.StartNew(() => {
 				Core.SecureBlackboxException2 ex = null;
-				// Starts at 0, so when Validate raises SecureBlackboxException2 the task still
-				// completes with 0. The error code reaches callers only through ValidateCompleted.
+				// Starts at 0; when Validate raises SecureBlackboxException2 the task completes with 0
+				// only if ValidateCompleted is attached, which then receives the error code.
 				int ret = 0;
 				try {
 					ret = this.obj.Validate();
@@ -936,6 +944,8 @@ namespace nsoftware.SecureBlackbox {
 							e._Description = ex.GetDescription();
 						}
 						ValidateCompleted(this, e);
+					} else if (ex != null) {
+						throw new SecureBlackboxCertificateManagerException(ex);
 					}
 				}
 				// Returned after the finally block has already cleared the name and fired the
