@@ -2918,7 +2918,7 @@ namespace nsoftware.SecureBlackbox
 
     public const string SB_XML_ENCRYPTION_ALGORITHM_RC4 = "RC4";
     public const string SB_XML_ENCRYPTION_ALGORITHM_DES = "DES";
-    public const string SB_XML_ENCRYPTION_ALGORITHM_3DES = "3DEST";
+    public const string SB_XML_ENCRYPTION_ALGORITHM_3DES = "3DES";
     public const string SB_XML_ENCRYPTION_ALGORITHM_AES128 = "AES128";
     public const string SB_XML_ENCRYPTION_ALGORITHM_AES192 = "AES192";
     public const string SB_XML_ENCRYPTION_ALGORITHM_AES256 = "AES256";
