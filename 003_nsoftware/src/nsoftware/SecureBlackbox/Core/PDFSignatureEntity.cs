@@ -112,11 +112,13 @@ public class PDFSignatureEntity : ManagedEntity {
 		if (!showOnAllPages && o.WidgetProps.PagesToPlaceOnCount > 0) {
 			// Every index from 0 up to the second to last is written only when its flag is set,
 			// each followed by a comma. For example, with 4 pages and flags set on 0 and 2, the
-			// text becomes "0,2," before the next line appends the final index.
+			// text becomes "0,2," before the next line appends the final index when its flag is
+			// set, or drops the trailing comma when it is not.
 			for (int index = 0; index <= o.WidgetProps.PagesToPlaceOnCount - 2; index++) {
 				if (o.WidgetProps[index]) pagesToPlaceOn = string.Concat(pagesToPlaceOn, Helpers.IntToString(index), ",");
 			}
-			pagesToPlaceOn += Helpers.IntToString(o.WidgetProps.PagesToPlaceOnCount - 1);
+			if (o.WidgetProps[o.WidgetProps.PagesToPlaceOnCount - 1]) pagesToPlaceOn += Helpers.IntToString(o.WidgetProps.PagesToPlaceOnCount - 1);
+			else if (pagesToPlaceOn.EndsWith(",")) pagesToPlaceOn = pagesToPlaceOn.Substring(0, pagesToPlaceOn.Length - 1);
 		}
 		fontName = "";
 		// Signature contents and level are taken only from a public-key handler. Any other handler
