@@ -863,6 +863,9 @@ namespace nsoftware.SecureBlackbox {
         }
         catch (Core.SecureBlackboxErrorBase e) {
           beOnAsyncError = e;
+          if (null == DecryptCompleted) {
+            throw new SecureBlackboxMessageDecryptorException(e);
+          }
         }
         finally {
 
