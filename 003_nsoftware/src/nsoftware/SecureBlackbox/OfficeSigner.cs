@@ -45,10 +45,10 @@ namespace nsoftware.SecureBlackbox {
 		}
 		private string asyncMethodName = "";
 		public OfficeSigner(IContainer container, string rtk) {
-			// A component added to a container is disposed by that container, so callers need not
-			// dispose it separately.
+			// A handle added to a container disposes this object when that container is disposed,
+			// so callers need not dispose it separately.
 			if (container != null) {
-				container.Add(this as IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			// The endpoint connection is made before the core object exists, and it happens even
 			// when the component is built with no container.
