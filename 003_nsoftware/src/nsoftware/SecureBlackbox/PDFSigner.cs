@@ -2347,9 +2347,11 @@ namespace nsoftware.SecureBlackbox {
 					obj.Sign();
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
-					// The same rule applies here: a signing failure does not fault the returned
-					// Task. Only SignCompleted carries the error code and description.
+					// With a SignCompleted subscriber, a signing failure does not fault the returned
+					// Task and SignCompleted carries the error code and description. Without one,
+					// the Task faults with the error.
 					ex_ = ex;
+					if (SignCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
 				finally {
 					asyncMethodName = "";
