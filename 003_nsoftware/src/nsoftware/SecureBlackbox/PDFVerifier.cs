@@ -1258,6 +1258,7 @@ this.obj.SetIsClosing(true);
 					VerifyCompleted(this, e);
 				}
 			}
+			if (__ex != null && VerifyCompleted == null) throw new SecureBlackboxPDFVerifierException((SecureBlackboxErrorBase)__ex);
 			});
 		}
 		#endregion
