@@ -594,11 +594,11 @@ namespace nsoftware.SecureBlackbox
 				}
 				catch (Core.SecureBlackboxErrorBase e)
 				{
-					// Library errors are caught here and not rethrown, so the returned task still
-					// completes successfully with a null result. Callers learn of a failure only
-					// through ErrorCode and Description in the completion event. Any other
-					// exception type escapes the lambda and faults the task.
+					// Library errors are recorded here for the completion event; without a
+					// completion handler they are rethrown, so the returned task faults. Any other
+					// exception type also escapes the lambda and faults the task.
 					exception = e; 
+					if (DecryptCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					// The pending marker is cleared in finally before the completion event fires.
 					// A handler may therefore start the next async call from inside the event
@@ -659,6 +659,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (DecryptFileCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (DecryptFileCompleted != null)
@@ -712,6 +713,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (DecryptStreamCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (DecryptStreamCompleted != null)
@@ -779,6 +781,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (EncryptCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (EncryptCompleted != null)
@@ -834,6 +837,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (EncryptFileCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (EncryptFileCompleted != null)
@@ -887,6 +891,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (EncryptStreamCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (EncryptStreamCompleted != null)
@@ -954,6 +959,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (SignCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (SignCompleted != null)
@@ -1009,6 +1015,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (SignFileCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (SignFileCompleted != null)
@@ -1062,6 +1069,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (SignStreamCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (SignStreamCompleted != null)
@@ -1116,6 +1124,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (VerifyCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (VerifyCompleted != null)
@@ -1171,6 +1180,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (VerifyDetachedCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (VerifyDetachedCompleted != null)
@@ -1224,6 +1234,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (VerifyDetachedFileCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (VerifyDetachedFileCompleted != null)
@@ -1277,6 +1288,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (VerifyDetachedStreamCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (VerifyDetachedStreamCompleted != null)
@@ -1330,6 +1342,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (VerifyFileCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (VerifyFileCompleted != null)
@@ -1383,6 +1396,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase e)
 				{
 					exception = e; 
+					if (VerifyStreamCompleted == null) throw new SecureBlackboxPublicKeyCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (VerifyStreamCompleted != null)
