@@ -372,6 +372,8 @@ namespace Core {
             SubjectNode.CopyFrom((CloneableItem)((source as AssertionCore).SubjectNode));
             IssuerNode.CopyFrom((CloneableItem)((source as AssertionCore).IssuerNode));
             ValidationResultValue = (source as AssertionCore).ValidationResult;
+            AssertionTypeValue = (source as AssertionCore).AssertionType;
+            ParentAssertionValue = (source as AssertionCore).ParentAssertion;
         }
         public string GetVersion()
         {
