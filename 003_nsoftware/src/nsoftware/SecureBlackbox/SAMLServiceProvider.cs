@@ -515,7 +515,7 @@ namespace nsoftware.SecureBlackbox {
 						string tagNamespace;
 						string tagName;
 						if (tagSplit >= 0) {
-							tagNamespace = SBStrUtils.__Global.StringSubstring(rawName, 0, tagSplit - 1);
+							tagNamespace = SBStrUtils.__Global.StringSubstring(rawName, 0, tagSplit);
 							tagName = SBStrUtils.__Global.StringSubstring(rawName, tagSplit + 1);
 						} else {
 							tagNamespace = "";
@@ -816,17 +816,19 @@ namespace nsoftware.SecureBlackbox {
 				FreeObject(ref memStream);
 			}
 
-			// The subject is expected to carry a NameID element. Its value and format go to both
-			// events.
-			SBXMLSAMLCore.TElSAMLNameIDElement nameId = assertion.Subject.ID as SBXMLSAMLCore.TElSAMLNameIDElement;
+			// The subject may carry a NameID element. Its value and format go to both events;
+			// without one, both are empty.
+			SBXMLSAMLCore.TElSAMLNameIDElement nameId = assertion.Subject != null ? assertion.Subject.ID as SBXMLSAMLCore.TElSAMLNameIDElement : null;
+			string nameIdValue = nameId != null ? nameId.Value : "";
+			string nameIdFormat = nameId != null ? nameId.Format : "";
 			int[] out1 = Rtl.IntRef(declarationFlags);
-			owner.FireAssertionReceived(connectionId, localSession, assertion.ID, issuer, assertionData, loginProcessed, redirect, authnContexts, nameId.Value, nameId.Format, authnStatements, attributes, authnInstants, sessionNoLongerValidInstants, relayState, out1);
+			owner.FireAssertionReceived(connectionId, localSession, assertion.ID, issuer, assertionData, loginProcessed, redirect, authnContexts, nameIdValue, nameIdFormat, authnStatements, attributes, authnInstants, sessionNoLongerValidInstants, relayState, out1);
 			declarationFlags = Rtl.IntVal(out1);
 
 			// Only declaration flag 3 suppresses the auth-completed event. Every other value,
 			// including one left unchanged, reports a completed sign-on.
 			if (declarationFlags != 3)
-				owner.FireUserAuthCompleted(connectionId, localSession, assertionData, authnContexts, nameId.Value, nameId.Format, authnStatements, authnInstants, sessionNoLongerValidInstants, relayState);
+				owner.FireUserAuthCompleted(connectionId, localSession, assertionData, authnContexts, nameIdValue, nameIdFormat, authnStatements, authnInstants, sessionNoLongerValidInstants, relayState);
 		}
 
 		protected void HandleAuthnRequestPrepared(object sender, SBXMLSAMLProtocol.TElSAMLAuthnRequestElement request,
@@ -1317,6 +1319,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 			}
 
+			endpoint = null;
 			// The preferred binding starts at 16. It is replaced only by an assertion consumer
 			// endpoint whose priority is not -1 and beats every earlier one. The first endpoint
 			// wins a tie because the comparison is strict.
@@ -1525,9 +1528,10 @@ namespace nsoftware.SecureBlackbox {
 			string result = "";
 			for (int i = 0; i < server.ProtectedResources.Count; i++)
 				result = result + server.ProtectedResources[i] + lineDelimiter;
-			// Entries are joined with the line delimiter. One trailing character is then removed;
+			// Entries are joined with the line delimiter. The trailing delimiter is then removed;
 			// an empty list stays empty.
-			return SBStrUtils.__Global.StringRemove(result, (result != null ? result.Length : 0) - 1);
+			if (string.IsNullOrEmpty(result)) return result;
+			return SBStrUtils.__Global.StringRemove(result, result.Length - (lineDelimiter != null ? lineDelimiter.Length : 0));
 		}
 
 		public void SetProtectedResources(string value) {
