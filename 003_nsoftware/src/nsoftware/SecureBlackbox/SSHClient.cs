@@ -1656,6 +1656,7 @@ namespace nsoftware.SecureBlackbox {
 						ConnectCompleted(this, _ea);
 					}
 				}
+				if (_ex != null && ConnectCompleted == null) throw new SecureBlackboxSSHClientException(_ex);
 			});
 		}
 
@@ -1706,6 +1707,7 @@ namespace nsoftware.SecureBlackbox {
 						ConnectAndExecCompleted(this, _ea);
 					}
 				}
+				if (_ex != null && ConnectAndExecCompleted == null) throw new SecureBlackboxSSHClientException(_ex);
 				return _retval;
 			});
 		}
