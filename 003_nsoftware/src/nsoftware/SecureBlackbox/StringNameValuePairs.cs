@@ -227,8 +227,7 @@ public class NameValuePairCore : CloneableItem{
   }
 
 /// <summary>
-/// Only name and value are copied; CategoryText and FormatCode of the target keep their previous
-/// values.
+/// Copies name, value, CategoryText and FormatCode from the source.
 /// </summary>
 public override void CopyFrom(CloneableItem source)
   {
@@ -238,6 +237,8 @@ public override void CopyFrom(CloneableItem source)
     NameValuePairCore other = source as NameValuePairCore;
     NameText = other.NameText;
     ValueText = other.ValueText;
+    CategoryText = other.CategoryText;
+    FormatCode = other.FormatCode;
   }
 
     public override CloneableItem NewInstance() //constructor that brings an empty object
