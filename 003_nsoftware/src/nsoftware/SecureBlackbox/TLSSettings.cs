@@ -760,7 +760,7 @@ namespace Core {
 
 		/// <summary>
 		/// Throws on a type mismatch before any field changes. The key bytes are cloned so the two
-		/// objects never share a buffer; ExtensionList and InsecureModeAllowed are not copied here.
+		/// objects never share a buffer.
 		/// </summary>
 		public override void CopyFrom(CloneableItem source) {
 			if (!(source is TlsSettingsData))
@@ -781,6 +781,8 @@ namespace Core {
 			TlsModeValue = ((TlsSettingsData) source).TlsModeValue;
 			AutoValidate = ((TlsSettingsData) source).AutoValidate;
 			RevocationCheckValue = ((TlsSettingsData) source).RevocationCheckValue;
+			ExtensionList = ((TlsSettingsData) source).ExtensionList;
+			InsecureModeAllowed = ((TlsSettingsData) source).InsecureModeAllowed;
 			AuxiliaryTextValue = ((TlsSettingsData) source).AuxiliaryTextValue;
 			HandshakeTimeoutValue = ((TlsSettingsData) source).HandshakeTimeoutValue;
 			ClientAuthType = ((TlsSettingsData) source).ClientAuthType;
