@@ -1595,6 +1595,7 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						VerifyCompleted(this, e);
 					}
 				}
+				if (_ex != null && VerifyCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
 			});
 		}
 		public void VerifyDetached() {
