@@ -989,8 +989,8 @@ namespace nsoftware.SecureBlackbox {
 			return System.Threading.Tasks.Task.Factory.StartNew(() =>
 			{
 				Core.SecureBlackboxException2 ex = null;
-				// Stays null when the core call throws. In that case the Task result is null and
-				// the error appears only in GetInnerXMLCompleted.
+				// Stays null when the core call throws. In that case the error appears in
+				// GetInnerXMLCompleted, or faults the Task when no handler is attached.
 				string result = null;
 				try {
 					result = this.obj.GetInnerXML(XPath);
@@ -1007,6 +1007,9 @@ namespace nsoftware.SecureBlackbox {
 						}
 						GetInnerXMLCompleted(this, args);
 					}
+				}
+				if (ex != null && GetInnerXMLCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
 				}
 				return result;
 			});
