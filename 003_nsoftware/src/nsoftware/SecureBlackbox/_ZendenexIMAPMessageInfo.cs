@@ -304,9 +304,8 @@ namespace Core {
         }
         if (fieldNames != null) {
           for (i = 0; i < fieldNames.Length; i++) {
-            // Entries lose their dashes but are not upper-cased, so a match needs upper-case
-            // entries such as "XMAILER".
-            candidate = SBStrUtils.__Global.StringReplace(fieldNames[i], new string('-', 1), "");
+            // Entries lose their dashes and are upper-cased, like the name they are compared to.
+            candidate = SBStrUtils.__Global.StringToUpper(SBStrUtils.__Global.StringReplace(fieldNames[i], new string('-', 1), ""));
             if (SBStrUtils.__Global.StringEquals(candidate, normalizedName)) {
               result = !ContainsHeader(normalizedName);
               return result;
