@@ -1101,6 +1101,7 @@ public class MessageVerifier : IDisposable, ISignatureEvents, ISupercoreEvents{
 		}
 		catch (SecureBlackboxErrorBase e) {
 			ex = e;
+			if (CheckSignatureTypeCompleted == null) throw new SecureBlackboxMessageVerifierException(e);
 			return 0;
 		}
 		finally {
@@ -1237,6 +1238,7 @@ public class MessageVerifier : IDisposable, ISignatureEvents, ISupercoreEvents{
 		}
 		catch (SecureBlackboxErrorBase e) {
 			ex = e;
+			if (VerifyCompleted == null) throw new SecureBlackboxMessageVerifierException(e);
 			return;
 		}
 		finally {
@@ -1301,6 +1303,7 @@ public class MessageVerifier : IDisposable, ISignatureEvents, ISupercoreEvents{
 		}
 		catch (SecureBlackboxErrorBase e) {
 			ex = e;
+			if (VerifyDetachedCompleted == null) throw new SecureBlackboxMessageVerifierException(e);
 			return;
 		}
 		finally {
