@@ -568,6 +568,7 @@ public class RequestParameterStore : CloneableItem {
 		// RangeCount to 1. The end value must then be written into that single range.
 		_dst.SetAcceptRangeStart((_Src as RequestParameterStore).AcceptRangeStart);
 		_dst.SetAcceptRangeEnd((_Src as RequestParameterStore).AcceptRangeEnd);
+		_dst.SetHttpVersionCode((_Src as RequestParameterStore).HttpVersionCode);
 	}
 	public string GetCookie() {
 		string result;
