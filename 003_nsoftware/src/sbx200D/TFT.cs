@@ -776,11 +776,11 @@ namespace sbx200d {
                                                         validator.InternalLogger.Reset();
                                                     }
                                                     // The time is replaced only when the TSA chain gave
-                                                    // cvOk and the current validationTime is after this
-                                                    // timestamp's time. With several good timestamps,
+                                                    // cvOk and the current validationTime is empty or after
+                                                    // this timestamp's time. With several good timestamps,
                                                     // the earliest one wins and becomes the signature's
                                                     // validation time at 710.
-                                                    if (tsaValidity == SBX509.TSBCertificateValidity.cvOk && SBUtils.__Global.DateTimeAfter(validationTime, timestamp.Info.Time)) validationTime = timestamp.Info.Time;
+                                                    if (tsaValidity == SBX509.TSBCertificateValidity.cvOk && (SBUtils.__Global.IsEmptyDateTime(validationTime) || SBUtils.__Global.DateTimeAfter(validationTime, timestamp.Info.Time))) validationTime = timestamp.Info.Time;
                                                     if (component != null) if (timestamp.Info != null) component.FireTimestampValidated(timestamp.Info.GetSignerIssuerRDN(), timestamp.Info.GetSignerSerialNumber(), timestamp.Info.GetSignerSubjectKeyIdentifier(), timestampInfo.Z(), timestampInfo.b, timestampInfo.Y, timestampInfo.xu()); else component.FireTimestampValidated("", ga.I(), ga.I(), timestampInfo.Z(), timestampInfo.b, timestampInfo.Y, timestampInfo.xu());
                                                 }
                                             }
