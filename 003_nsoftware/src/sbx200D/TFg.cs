@@ -98,7 +98,7 @@ namespace sbx200d
             if (length > 0)
             {
                 string input = result;
-                int start = ga.m();
+                int start = ga.m() + 1;
                 string current = result;
                 int currentLength; if ((object)result != null) currentLength = current.Length; else { currentLength = 0; }
                 result = ga.B(input, start, currentLength - 1);
