@@ -217,11 +217,11 @@ namespace sbx200d
 				part.SetContentID ( attachment.ik () , false ) ;
 			if ( ! sbx200d.ga.f ( attachment.n () ) )
 				part.SetContentDescription ( attachment.n () , false ) ;
-			// When no content type is given, "application" is stored back on the attachment
-			// itself, and the subtype falls back to "octet-stream".
+			// When no content type is given, "application" is set on the part, and the subtype
+			// falls back to "octet-stream".
 			if ( sbx200d.ga.f ( attachment.m () ) )
 			{
-				attachment.L ( "application" ) ;
+				part.SetContentType ( "application" , false ) ;
 				if ( sbx200d.ga.f ( attachment.u () ) )
 					part.SetContentSubtype ( "octet-stream" , false ) ;
 				else
