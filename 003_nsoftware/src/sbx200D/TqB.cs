@@ -261,7 +261,7 @@ namespace sbx200d
 			{
 				ga.I(1048578, "Either output filename or output stream should be specified, but not both");
 			}
-			if (((!SBStrUtils.__Global.StringIsEmpty(outputFile)) && System.IO.File.Exists(outputFile)))
+			if (((!SBStrUtils.__Global.StringIsEmpty(outputFile)) && System.IO.File.Exists(outputFile) && !SBStrUtils.__Global.StringEquals(inputFile, outputFile)))
 			{
 				ga.I(16777222, "The output file with this name already exists");
 			}
@@ -393,7 +393,7 @@ namespace sbx200d
 			{
 				ga.I(1048578, "Either output filename or output stream should be specified, but not both");
 			}
-			if (((!SBStrUtils.__Global.StringIsEmpty(outputFile)) && System.IO.File.Exists(outputFile)))
+			if (((!SBStrUtils.__Global.StringIsEmpty(outputFile)) && System.IO.File.Exists(outputFile) && !SBStrUtils.__Global.StringEquals(inputFile, outputFile)))
 			{
 				ga.I(16777222, "The output file with this name already exists");
 			}
