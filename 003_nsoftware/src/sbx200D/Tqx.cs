@@ -932,8 +932,9 @@ public partial class Tqx : LP {
                 messagePart = new SBHTTPSCommon.TElHTTPMultipartWriterPart();
                 parts.Insert(0, messagePart);
                 messagePart.ContentID = q;
-                // Read before SetRequestHeaders runs in this call, so it holds the content type
-                // left on the HTTP client from earlier.
+                // Read after SetRequestHeaders runs in this call, so it holds the content type
+                // for this message.
+                client.SetRequestHeaders();
                 messagePart.ContentType = cth.RequestParameters.ContentType;
                 messagePart.ContentTransferEncoding = "8bit";
                 messagePart.Stream = request;
