@@ -210,7 +210,7 @@ namespace sbx200D
 			int length = result != null ? result.Length : 0;
 
 			if (length > 0)
-				result = TP.d(result, TP.w(), length - 1);
+				result = TP.d(result, TP.w() + 1, length - 1);
 			
 			return result;
 		}
