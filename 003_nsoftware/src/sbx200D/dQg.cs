@@ -296,7 +296,7 @@ namespace sbx200D {
 								Release(keyData);
 							}
 						} else if (certStorage.Count == 1) (handler as TElXMLWSSSignatureHandler).Sign(certStorage[0], embedCertificate, TSBXMLWSSETokenType.X509v3, binarySecurityTokenID);
-						else (handler as TElXMLWSSSignatureHandler).Sign(certStorage, embedCertificate, TSBXMLWSSETokenType.X509v3, binarySecurityTokenID);
+						else (handler as TElXMLWSSSignatureHandler).Sign(certStorage, embedCertificate, TSBXMLWSSETokenType.PKCS7, binarySecurityTokenID);
 					} else (handler as TElXMLSOAPSignatureHandler).Sign(certStorage, includeKey, includeKeyValue, keyInfoDetails);
 				} catch (Exception ex) {
 					// rw.H is also applied to failures while signing. Whatever it does, the
