@@ -666,6 +666,7 @@ namespace sbx200D {
 						client.Open();
 					}
 					catch (System.Exception) {
+						working = false;
 						return;
 					}
 				}
