@@ -525,9 +525,9 @@ public class ASiCVerifier : fl
 	protected void HandleCertValidatorFinished(object sender, TElX509CertificateValidator certValidator, TElX509Certificate certificate, TSBCertificateValidity validity, int reason)
 	{
 		// Only the signing certificate's result is recorded, so chain results for intermediate
-		// certificates do not overwrite it. This assumes signingCert is set whenever this handler
-		// fires.
-		if (certificate.SameCertificate(signingCert.at_))
+		// certificates do not overwrite it. Nothing is recorded when no signer certificate was
+		// found.
+		if ((signingCert != null) && certificate.SameCertificate(signingCert.at_))
 		{
 			basicValidator.dn(basicValidator.cb() + certValidator.InternalLogger.Log.Text);
 			basicValidator.ds(ZX.A(validity));
