@@ -233,11 +233,11 @@ namespace sbx200N
                 part.SetContentID(attachment.MY(), false);
             if (!Di.N(attachment.Mw()))
                 part.SetContentDescription(attachment.Mw(), false);
-            // The fallback type is written only into the attachment; the part gets only its
-            // subtype here.
+            // The fallback type is written into the attachment and into the part.
             if (Di.N(attachment.MM()))
             {
                 attachment.I("application");
+                part.SetContentType("application", false);
                 if (Di.N(attachment.Mg()))
                     part.SetContentSubtype("octet-stream", false);
                 else
