@@ -166,7 +166,19 @@ namespace sbx200N
 		/// </summary>
 		internal void PrepareDSASignature()
 		{
-			global::SBRandom.__Global.SBRndGenerateLInt(token.g, 18);
+			TLInt nonceSource = default(TLInt);
+			global::SBMath.__Global.LCreate(out nonceSource);
+			try
+			{
+				// Draw 64 bits more than the subprime holds and reduce, so the nonce covers the
+				// whole range below token.H with negligible bias.
+				global::SBRandom.__Global.SBRndGenerateLInt(nonceSource, (token.H.Length << 2) + 8);
+				global::SBMath.__Global.LModEx(nonceSource, token.H, ref token.g);
+			}
+			finally
+			{
+				global::SBMath.__Global.LDestroy(ref nonceSource);
+			}
 			try
 			{
 				global::SBMath.__Global.LMModPower(generator, token.g, token.l, ref token.s, IsRunning, null, true);
