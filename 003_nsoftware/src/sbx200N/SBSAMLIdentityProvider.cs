@@ -78,8 +78,8 @@ namespace sbx200N
 				{
 					entry.F(false);
 					entry.j(id);
-					// Null data on a reused entry releases its old data object, but the reference
-					// stays on the entry; the local copy is only overwritten.
+					// Null data on a reused entry releases its old data object and clears the
+					// entry's reference to it.
 					if (data == null)
 					{
 						if (entry.P() != null)
@@ -88,6 +88,7 @@ namespace sbx200N
 							object obj = oldData;
 							Di.L(ref obj);
 							oldData = (mZ)obj;
+							entry.c(null);
 						}
 					}
 					else
