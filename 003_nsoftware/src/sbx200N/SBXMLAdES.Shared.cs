@@ -200,7 +200,7 @@ namespace sbx200N {
                 vResult = vResult + "," + Utils.IntToStr(mf_SigPolicyNoticeNumbers[i]);
             int vLength = (vResult != null) ? vResult.Length : 0;
             if (vLength > 0)
-                vResult = Utils.StrCopy(vResult, Utils.StringStartOffset(), vLength - 1);
+                vResult = Utils.StrCopy(vResult, Utils.StringStartOffset() + 1, vLength - 1);
             return vResult;
         }
 
