@@ -112,8 +112,9 @@ namespace sbx200N
 				SBXMLSAMLCore.TElSAMLAuthzDecisionStatementElement authzDecisionStatement = statement as SBXMLSAMLCore.TElSAMLAuthzDecisionStatementElement;
 				tthis.resource = authzDecisionStatement.Resource;
 				tthis.decision = vrf.sb(authzDecisionStatement.Decision);
-				// Evidence is read without a null check.
-				tthis.evidence = authzDecisionStatement.Evidence.TextValue;
+				// When no Evidence element is present, evidence stays empty from Reset.
+				if (authzDecisionStatement.Evidence != null)
+					tthis.evidence = authzDecisionStatement.Evidence.TextValue;
 				tthis.actions = "";
 				int upper = authzDecisionStatement.ActionCount - 1;
 				int t = 0;
