@@ -813,14 +813,14 @@ protected void ZipPasswordNeeded(object sender, object entry, ref string neededP
 			path = "";
 		}
 
-		// The flags array lets the owner change the skip value. The result is negated on the way
-		// back, so a true flag from the owner means "do not skip".
+		// The flags array lets the owner change the skip value; it is passed through as the
+		// event's cancel flag, as in ZipProgress.
 		bool[] flags = Di.xx(skip);
 		events.FireDecryptionPasswordNeeded(path, flags);
 		// The password always comes from decryptionPassword; the owner is expected to set it
 		// during the event.
 		neededPassword = decryptionPassword;
-		skip = !Di.xp(flags);
+		skip = Di.xp(flags);
 	}
 }
 
@@ -1838,7 +1838,7 @@ public void s(string path, string source, bool addNewFiles, bool removeMissingFi
 					continue;
 				}
 
-				vHJ entry = FindEntry(SBStrUtils.__Global.PathConcatenate(archivePath, entries[i].FullName));
+				vHJ entry = FindEntry(SBStrUtils.__Global.ZipPathConcatenate(archivePath, entries[i].FullName));
 				if (entry != null) {
 					if (entry.dpk) {
 						entry.q(SBStrUtils.__Global.PathConcatenate(sourceDir, entries[i].FullName));
