@@ -1014,6 +1014,7 @@ namespace sbx200N {
                 this.FSignatureInfoItem = null;
                 // Verification info is rebuilt from scratch on each call.
                 this.FSignatureInfo.Clear();
+                this.FV1ValidationStatusInfo.Clear();
                 for (int i = 0; i < this.FOfficeDocument.SignatureHandlerCount; i++)
                 {
                     SBOffice.TElOfficeCustomSignatureHandler SignatureHandler = this.FOfficeDocument[i];
@@ -1119,15 +1120,21 @@ namespace sbx200N {
 
                 if (this.FProcessedSignatureIndex == -1)
                 {
-                    for (int i = 0; i < this.FOfficeDocument.SignatureHandlerCount; i++)
+                    try
                     {
-                        // The index is set for each signature, so anything that reads it during
-                        // the loop sees the signature being verified. It is reset to -1
-                        // afterwards.
-                        this.FProcessedSignatureIndex = i;
-                        this.VerifyAssignedSignature(i, ref RemoveSignaturesInfo, ref RewriteOutput);
+                        for (int i = 0; i < this.FOfficeDocument.SignatureHandlerCount; i++)
+                        {
+                            // The index is set for each signature, so anything that reads it during
+                            // the loop sees the signature being verified. It is reset to -1
+                            // afterwards.
+                            this.FProcessedSignatureIndex = i;
+                            this.VerifyAssignedSignature(i, ref RemoveSignaturesInfo, ref RewriteOutput);
+                        }
                     }
-                    this.FProcessedSignatureIndex = -1;
+                    finally
+                    {
+                        this.FProcessedSignatureIndex = -1;
+                    }
                 }
                 else
                 {
