@@ -270,9 +270,18 @@ namespace sbx200N
 			string s = fc.x();
 			for (int i = 0; i < properties.Count; i++)
 			{
-				s += fc.I("<ns>{0}</ns><name>{1}</name><value>{2}</value><status>{3}</status>", new object[]{properties[i].NS, properties[i].Name, properties[i].Value, properties[i].Status}) + "\r\n";
+				s += fc.I("<ns>{0}</ns><name>{1}</name><value>{2}</value><status>{3}</status>", new object[]{properties[i].NS, properties[i].Name, EscapeLineBreaks(properties[i].Value), properties[i].Status}) + "\r\n";
 			}
 			return s;
+		}
+
+		// Values are the property's inner XML as read by the client, so markup and entities stay;
+		// only line breaks are written as character references, to keep one property per line.
+		private static string EscapeLineBreaks(string value)
+		{
+			if (value == null)
+				return value;
+			return value.Replace("\r", "&#13;").Replace("\n", "&#10;");
 		}
 
 		protected SBWebDAVCommon.TElWebDAVPropertyInfoList ParsePropertyList(string text)
