@@ -110,8 +110,7 @@ public class WebSocketClientCore : Pl
     public bool IsConnected() => worker != null && webSocket != null && webSocket.Active;
     
     protected override string td(string e) {
-        base.td(e);
-        string h = default(string);
+        string h = base.td(e);
         return h;
     }
 
