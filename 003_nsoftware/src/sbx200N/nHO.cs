@@ -372,9 +372,12 @@ namespace sbx200N
 				}
 				finally
 				{
-					object temp = stream;
-					fc.Q(ref temp);
-					stream = (System.IO.Stream)(temp);
+					if (stream != outputStream)
+					{
+						object temp = stream;
+						fc.Q(ref temp);
+						stream = (System.IO.Stream)(temp);
+					}
 				}
 			}
 		}
