@@ -720,9 +720,9 @@ namespace sbx200N {
                                             // The loop keeps the earliest timestamp time whose TSA
                                             // chain validated (validity 0). For example,
                                             // timestamps at 10:00 and 09:00 leave time at 09:00.
-                                            // The empty starting value is taken to compare as
-                                            // later than any real time.
-                                            if((((int)tsaValidity) == 0) && SBUtils.__Global.DateTimeAfter(time, timestamp.Info.Time)) {
+                                            // The empty starting value is replaced by the first
+                                            // such time.
+                                            if((((int)tsaValidity) == 0) && (SBUtils.__Global.IsEmptyDateTime(time) || SBUtils.__Global.DateTimeAfter(time, timestamp.Info.Time))) {
                                                 time = timestamp.Info.Time;
                                             }
                                             if(this.ebi != null) {
