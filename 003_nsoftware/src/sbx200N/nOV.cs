@@ -1037,8 +1037,8 @@ namespace sbx200N
 					rootPart = new SBHTTPSCommon.TElHTTPMultipartWriterPart();
 					parts.Insert(0, rootPart);
 					rootPart.ContentID = rootContentId;
-					// This reads the Content-Type set earlier on the same client, before
-					// SetRequestContentType runs for this call.
+					// This holds the Content-Type set earlier on the same client until
+					// SetRequestContentType runs for this call, and it is set again after that.
 					rootPart.ContentType = b.RequestParameters.ContentType;
 					rootPart.ContentTransferEncoding = "8bit";
 					rootPart.Stream = message;
@@ -1081,6 +1081,7 @@ namespace sbx200N
 					{
 						b.OutputStream = response;
 						SetRequestContentType();
+						rootPart.ContentType = b.RequestParameters.ContentType;
 						b(0, "SOAPClient.BeforeSendMessageWithAttachments.HTTPSClient", b);
 						b(0, "SOAPClient.BeforeSendMessageWithAttachments.HTTPMultipartWriterList", parts);
 						b.PostMultipart(url, SBHTTPSCommon.TSBHTTPMultipartMode.hmpRelated, rootContentId, relatedStartInfo, type, parts);
