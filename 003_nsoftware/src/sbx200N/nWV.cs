@@ -244,6 +244,7 @@ namespace sbx200N {
 				handler.Verifier.KeyData = hmacData;
 			}
 			
+			lV.O(handler.References, references, true);
 			SBXMLSOAP.TSBXMLSOAPSignatureValidationStatus status;
 			try {
 				this.b(0, "SOAPVerifier.BeforeValidateSignature.SOAPSignatureHandler", handler);
