@@ -172,7 +172,11 @@ namespace sbx200N {
                     if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != default(SBDumper.TSBDumperDetailLevel)) SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Base", "SBCryptoProvWin32", "TEhWiq11XnllyaIrp", "LoadPrivateKeyFromContext", "Releasing context (9)");
                     // Balances the reference taken by AcquireContext, whether the context is fresh
                     // or cached.
-                    if ((System.IntPtr)prov != (nint)0) SBWinCrypt.__Global.CryptReleaseContext(prov, 0u);
+                    if ((System.IntPtr)prov != (nint)0) {
+                        if ((System.IntPtr)cngKey != (nint)0) SBCryptoProvWin32.__Global.j().FreeCNGStorageProvider(prov); else SBWinCrypt.__Global.CryptReleaseContext(prov, 0u);
+                    }
+                    // A CNG key handed out from the cache still belongs to the cache.
+                    if ((System.IntPtr)cngKey != (nint)0 && cngKey != cachedCngKeyHandle) SBWinCrypt.__Global.NCryptFreeObject(cngKey);
                 }
             }
             return result;
