@@ -115,12 +115,12 @@ public class vBW : Dy {
 		dts = "";
         // This builds the page list only when the widget is not shown on every page and the source
         // has page flags. Pages 0 to count-2 are added when flagged, each followed by a comma. The
-        // last index is then added without checking its flag. Example: with 4 flags and pages 0
-        // and 2 set, dts becomes "0,2,3".
+        // last index is then added only when flagged; otherwise the trailing comma is removed.
+        // Example: with 4 flags and pages 0 and 2 set, dts becomes "0,2".
         if(!dtr && a.WidgetProps.PagesToPlaceOnCount > 0)
         {
-            // The loop bound is count-2, so when count is 1 the loop is skipped and only "0" is
-            // written.
+            // The loop bound is count-2, so when count is 1 the loop is skipped and "0" is
+            // written only when flagged.
             int last = a.WidgetProps.PagesToPlaceOnCount - 2, page = 0;
             if(page <= last)
             {
@@ -133,7 +133,10 @@ public class vBW : Dy {
                 }
                 while(page != last);
             }
-            dts += Di.xL(a.WidgetProps.PagesToPlaceOnCount - 1);
+            if(a.WidgetProps[a.WidgetProps.PagesToPlaceOnCount - 1])
+                dts += Di.xL(a.WidgetProps.PagesToPlaceOnCount - 1);
+            else
+                dts = dts.TrimEnd(',');
         }
 		R = "";
         // Q and H are filled only for public-key handlers. Any other handler clears Q and leaves H
