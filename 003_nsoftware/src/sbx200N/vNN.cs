@@ -98,7 +98,7 @@ namespace sbx200N {
                     }
                 }
                 self.O(0, "XMLVerifier.AfterLoadDocument.DataDocument", ecs);
-                if (edb) sP.Aq(ecr);
+                if (edb) sP.Aq(ecs);
             } catch (System.Exception ex) {
                 fQ.S(ex, "Failed to load data");
             }
