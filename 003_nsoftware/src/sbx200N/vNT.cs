@@ -443,7 +443,7 @@ public partial class vNT : fl
 							if(certStorage.Count == 1)
 								((SBXMLSOAPSecurity.TElXMLWSSSignatureHandler)(handler)).Sign(certStorage[0], embedCertificateMethod, SBXMLWSSCore.TSBXMLWSSETokenType.X509v3, securityTokenId);
 							else
-								((SBXMLSOAPSecurity.TElXMLWSSSignatureHandler)(handler)).Sign(certStorage, embedCertificateMethod, SBXMLWSSCore.TSBXMLWSSETokenType.X509v3, securityTokenId);
+								((SBXMLSOAPSecurity.TElXMLWSSSignatureHandler)(handler)).Sign(certStorage, embedCertificateMethod, SBXMLWSSCore.TSBXMLWSSETokenType.PKCS7, securityTokenId);
 					else
 						((SBXMLSOAPSecurity.TElXMLSOAPSignatureHandler)(handler)).Sign(certStorage, includeKey, includeKeyValue, keySelection);
 				}
