@@ -135,7 +135,7 @@ namespace sbx200N {
             for (int i = 0; i < count; i++)
                 result = result + "," + Di.xL(policyNoticeNumbers[i]);
             if (result.Length > 0)
-                result = Di.e(result, Di.g(), result.Length - 1);
+                result = Di.e(result, Di.g() + 1, result.Length - 1);
             return result;
         }
 
