@@ -174,7 +174,7 @@ public class vOT : vUO{
 		target.Version = this.assertion.Yv();
 		target.Signed = this.assertion.YY();
 
-		if (target.Signed) target.Handler = this.signatureHandler;
+		if (target.Signed && !(target is SBXMLSAMLCore.TElSAMLEncryptedAssertionElement)) target.Handler = this.signatureHandler;
 
 		// An assertion without an issuer is rejected; the subject, by contrast, is optional.
 		if (!this.assertionIssuer.q()) {
