@@ -764,8 +764,8 @@ namespace sbx200N
                     msgPart = new SBHTTPSCommon.TElHTTPMultipartWriterPart();
                     partList.Insert(0, msgPart);
                     msgPart.ContentID = messageID;
-                    // This reads the content type left over from the previous request, because
-                    // SetContentType runs only after the parts are built.
+                    // The SOAP part takes the content type computed for the current message.
+                    SetContentType();
                     msgPart.ContentType = cwz.RequestParameters.ContentType;
                     msgPart.ContentTransferEncoding = "8bit";
                     msgPart.Stream = msgInput;
