@@ -175,11 +175,11 @@ public class vUW : fl {
             }
         }
 
-        // The decision reads the field rather than the local copy, so when notifications are off
-        // this tests whatever samlAction last held, not "auto".
-        if (SBStrUtils.__Global.StringEqualsIgnoreCase(self.samlAction, "reject"))
+        // The decision reads the local copy taken under the lock, so when notifications are off
+        // this tests "auto".
+        if (SBStrUtils.__Global.StringEqualsIgnoreCase(action, "reject"))
             handle = null;
-        else if (SBStrUtils.__Global.StringEqualsIgnoreCase(self.samlAction, "override")) {
+        else if (SBStrUtils.__Global.StringEqualsIgnoreCase(action, "override")) {
             vUs resource = new vUs();
             // The override handle keeps the url so later read and close notifications can name the
             // resource. U starts false, meaning the host has not yet signalled end of data.
@@ -665,7 +665,7 @@ public class vUW : fl {
                         string tagNamespace, tagName;
 
                         if (!(separatorPos < 0)) {
-                            tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, separatorPos - 1);
+                            tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, separatorPos);
                             tagName = SBStrUtils.__Global.StringSubstring(key, separatorPos + 1);
                         } else {
                             tagNamespace = "";
@@ -1597,8 +1597,8 @@ public class vUW : fl {
 
         if (separatorPos >= 0) {
             string bindingName = SBStrUtils.__Global.StringSubstring(value, 0, separatorPos - 0);
-            // This substring starts at the '|' itself, so the location keeps the separator.
-            string rest = SBStrUtils.__Global.StringSubstring(value, separatorPos);
+            // This substring starts after the '|', so the location leaves out the separator.
+            string rest = SBStrUtils.__Global.StringSubstring(value, separatorPos + 1);
 
             try {
                 binding = vrf.b(bindingName);
