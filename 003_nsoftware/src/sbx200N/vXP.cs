@@ -741,7 +741,7 @@ namespace sbx200N
 
 		/// XAdES version of the signature.
 		[DX("XAdESVersionEnum")]
-		public int F 
+		public int F_ 
 			{
 			get 
 				{
