@@ -846,11 +846,11 @@ namespace sbx200N
 											timestampValid = false;
 										// A timestamp whose own check was skipped or failed never
 										// has its TSA chain checked or reported.
-										if (timestampValid && validateTsaChain)
+										if (timestampValid && validateTsaChain && timestampCertificate != null)
 										{
 											O(0, "PDFVerifier.BeforeValidateTSACertificate.Validator", (object) validator);
-											// This call dereferences timestampCertificate without
-											// a null check.
+											// This call dereferences timestampCertificate, which
+											// the condition above has checked for null.
 											validator.Validate((SBX509.TElX509Certificate) timestampCertificate.at_, timestamp.Certificates, false, timestamp.Info.Time, ref timestampValidity, ref timestampReason);
 											timestampInfo.bi_ = ZX.A(timestampValidity);
 											timestampInfo.Ur(ZX.N(timestampReason));
@@ -862,9 +862,9 @@ namespace sbx200N
 											// Keeps the earliest timestamp time whose TSA chain
 											// came out cvOk. It is compared against
 											// validationTime, which starts empty for each
-											// signature, so DateTimeAfter decides whether the
-											// first qualifying time is taken.
-											if (timestampValidity == SBX509.TSBCertificateValidity.cvOk && SBUtils.__Global.DateTimeAfter(validationTime, timestamp.Info.Time))
+											// signature, so the first qualifying time is always
+											// taken and DateTimeAfter decides for later ones.
+											if (timestampValidity == SBX509.TSBCertificateValidity.cvOk && (SBUtils.__Global.IsEmptyDateTime(validationTime) || SBUtils.__Global.DateTimeAfter(validationTime, timestamp.Info.Time)))
 												validationTime = timestamp.Info.Time;
 											if (component != null)
 											{
