@@ -322,7 +322,7 @@ namespace sbx200N
                     Di.w(26214404, "Unsupported encryption type");
                 }
             }
-            // This runs last and sets dul back to true, overriding the revision check above.
+            // This runs last and sets dul from the handler's own algorithm and revision.
             ReadHandlerSettings(dtu.EncryptionHandler);
         }
         
@@ -583,7 +583,14 @@ namespace sbx200N
             }
             dui = handler.EncryptMetadata;
             duj = handler.CustomName;
-            dul = true;
+            if (duh == 28679 && handler is SBPDFSecurity.TElPDFPasswordSecurityHandler)
+            {
+                dul = (handler as SBPDFSecurity.TElPDFPasswordSecurityHandler).RevisionNumber == 6;
+            }
+            else
+            {
+                dul = true;
+            }
         }
 
         public class UU : vBZ.Ui
