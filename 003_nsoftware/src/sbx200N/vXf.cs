@@ -812,9 +812,9 @@ namespace sbx200N {
 			object obj = document;
 			Di.L(ref obj);
 			document = (TElXMLDOMDocument)obj;
-			// Content mode with no node path skips the input checks. Otherwise an input file, a
+			// External-data mode with no node path skips the input checks. Otherwise an input file, a
 			// stream or non-empty bytes is required, and a file and a stream may not both be set.
-			if (!(encryptedDataType == 1 && Di.N(xmlNode))) {
+			if (!(encryptedDataType == 2 && Di.N(xmlNode))) {
 				if (Di.N(inputFile) && inputStream == null && (inputBytes == null || inputBytes.Length == 0)) {
 					Di.w(1048578, "Neither input filename nor an input stream have been provided");
 				}
@@ -937,6 +937,7 @@ namespace sbx200N {
 			// outputBytes is reset before the work starts, so a failed run never leaves the
 			// previous result readable.
 			outputBytes = Di.w();
+			short savedDataType = encryptedDataType;
 			TElXMLKeyInfoSymmetricData kekData = null;
 			TElXMLKeyInfoX509Data certData = null;
 			document = new TElXMLDOMDocument();
@@ -996,7 +997,7 @@ namespace sbx200N {
 					// In key-only mode, data encryption is run on an empty array only so that an
 					// EncryptedKey gets built. That key element alone is formatted and put under
 					// encryptedKeyXMLElement, and encryptedDataType is forced to 2 on this
-					// instance as well.
+					// instance until the call ends.
 					if (encryptedKeyOnly) {
 						if (!encryptKey) {
 							Di.w(1048578, "Encryption key has invalid length, or invalid encryption method is used");
@@ -1125,6 +1126,7 @@ namespace sbx200N {
 			// the finally block still releases every object built here, the document included.
 			self.SaveDocument();
 			} finally {
+			encryptedDataType = savedDataType;
 			if (keyData != null) {
 				object item = keyData;
 				Di.L(ref item);
