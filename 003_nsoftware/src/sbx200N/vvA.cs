@@ -491,8 +491,10 @@ namespace sbx200N {
 					}
 					catch (System.Exception )
 					{
-						// A failed open ends the worker quietly; the finally below still copies
-						// the proxy reply, and the outer finally clears worker.
+						// A failed open clears the working flag so a new connect is accepted;
+						// the finally below still copies the proxy reply, and the outer finally
+						// clears worker.
+						working = false;
 						return ;
 					}
 				}
