@@ -50,7 +50,7 @@ externalCrypto.H;dcParams.DocumentID=asyncDocumentId;}try{certStorage.Clear();if
 {case 1:{if(this.externalSigning)lj.H(1048578,"The operation is not supported for this signature type");SBOfficeSecurity.TElOfficeBinaryCryptoAPISignatureHandler cryptoApiHandler=
 new SBOfficeSecurity.TElOfficeBinaryCryptoAPISignatureHandler((SBBaseClasses.TSBComponentBase)null);dot.AddSignature((SBOffice.TElOfficeCustomSignatureHandler)
 cryptoApiHandler,true);cryptoApiHandler.SignTime=signTime;cryptoApiHandler.ExpireTime=expireTime;cryptoApiHandler.Certificate=signingCertificate.L;RD.a(chainStorage,cryptoApiHandler.IntermediateCertificatesStorage,false);self.E(0,"OfficeSigner.BeforeSign.OfficeDocument",
-dot);self.E(0,"OfficeSigner.BeforeSign.OfficeBinaryCryptoAPISignatureHandler",cryptoApiHandler);if(asyncMode)cryptoApiHandler.InitiateAsyncSign(dcParams,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));else
+dot);self.E(0,"OfficeSigner.BeforeSign.OfficeBinaryCryptoAPISignatureHandler",cryptoApiHandler);if(asyncMode)asyncState=cryptoApiHandler.InitiateAsyncSign(dcParams,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));else
  cryptoApiHandler.Sign();break;}default:{SBOfficeSecurity.TElOfficeBinaryXMLSignatureHandler binaryXmlHandler=new SBOfficeSecurity.TElOfficeBinaryXMLSignatureHandler((SBBaseClasses.TSBComponentBase)
 null);dot.AddSignature((SBOffice.TElOfficeCustomSignatureHandler)binaryXmlHandler,true);binaryXmlHandler.OnPrepareSignature+=new SBOfficeSecurity.TSBOfficeXMLPrepareSignatureEvent(
 HandlePrepareSignature);binaryXmlHandler.DigestMethod=SBXMLSec.__Global.HashAlgorithmToDigestMethod(Zk.Dh(hashAlgorithm));self.ApplySignatureInfo(binaryXmlHandler.SignatureInfoV1);binaryXmlHandler.OwnXAdESProcessor=true;binaryXmlHandler.XAdESProcessor=this.Dk();
@@ -58,8 +58,8 @@ HandlePrepareSignature);binaryXmlHandler.DigestMethod=SBXMLSec.__Global.HashAlgo
 // whole storage, meaning the signing certificate plus the copied chain, is passed so that the
 // chain is embedded. With no signing certificate and an empty chain, the count is 0 and the
 // storage overload is called.
-self.E(0,"OfficeSigner.BeforeSign.OfficeDocument",dot);self.E(0,"OfficeSigner.BeforeSign.OfficeBinaryXMLSignatureHandler",binaryXmlHandler);if(asyncMode)if(certStorage.Count==1)binaryXmlHandler.InitiateAsyncSign(
-dcParams,certStorage[0],true,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));else binaryXmlHandler.InitiateAsyncSign(dcParams,(SBCustomCertStorage.TElCustomCertStorage)certStorage,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));
+self.E(0,"OfficeSigner.BeforeSign.OfficeDocument",dot);self.E(0,"OfficeSigner.BeforeSign.OfficeBinaryXMLSignatureHandler",binaryXmlHandler);if(asyncMode)if(certStorage.Count==1)asyncState=binaryXmlHandler.InitiateAsyncSign(
+dcParams,certStorage[0],true,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));else asyncState=binaryXmlHandler.InitiateAsyncSign(dcParams,(SBCustomCertStorage.TElCustomCertStorage)certStorage,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));
 else if(certStorage.Count==1)binaryXmlHandler.Sign((SBX509.TElX509Certificate)signingCertificate.L);else binaryXmlHandler.Sign((SBCustomCertStorage.TElCustomCertStorage)certStorage);break;}}else if(dot.OpenXMLDocument!=
 null){if(signatureLineIndex>=0&&(signatureLineIndex>=dot.OpenXMLDocument.SignatureLineCount||dot.OpenXMLDocument[signatureLineIndex].SignatureHandler!=null))lj.H(1048578,"Signature line index is out of bounds");
 // Only a workbook with no signature yet is switched to manual calculation, and only if its mode is
@@ -76,14 +76,14 @@ if(signCoreProperties)openXmlHandler.AddCoreProperties();self.ApplySignatureInfo
 true;openXmlHandler.XAdESProcessor=this.Dk();self.E(0,"OfficeSigner.BeforeSign.OfficeDocument",dot);self.E(0,"OfficeSigner.BeforeSign.OfficeOpenXMLSignatureHandler",openXmlHandler);
 // Open XML embeds the certificate inside the signature, while XPS below uses a separate
 // certificate part. The two formats differ only here in how async signing is started.
-if(asyncMode)if(certStorage.Count==1)openXmlHandler.InitiateAsyncSign(dcParams,certStorage[0],SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));
-else openXmlHandler.InitiateAsyncSign(dcParams,(SBCustomCertStorage.TElCustomCertStorage)certStorage,SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature,SBStrUtils.__Global.StrToUTF8(
+if(asyncMode)if(certStorage.Count==1)asyncState=openXmlHandler.InitiateAsyncSign(dcParams,certStorage[0],SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));
+else asyncState=openXmlHandler.InitiateAsyncSign(dcParams,(SBCustomCertStorage.TElCustomCertStorage)certStorage,SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature,SBStrUtils.__Global.StrToUTF8(
 externalCrypto.z()));else if(certStorage.Count==1)openXmlHandler.Sign((SBX509.TElX509Certificate)signingCertificate.L);else openXmlHandler.Sign((SBCustomCertStorage.TElCustomCertStorage)certStorage);}else if(dot.OpenXPSDocument!=null)
 {SBOfficeSecurity.TElOfficeOpenXPSSignatureHandler xpsHandler=new SBOfficeSecurity.TElOfficeOpenXPSSignatureHandler((SBBaseClasses.TSBComponentBase)null);dot.AddSignature(
 (SBOffice.TElOfficeCustomSignatureHandler)xpsHandler,true);xpsHandler.OnPrepareSignature+=new SBOfficeSecurity.TSBOfficeXMLPrepareSignatureEvent(HandlePrepareSignature);xpsHandler.DigestMethod=SBXMLSec.__Global.HashAlgorithmToDigestMethod(
 Zk.Dh(hashAlgorithm));xpsHandler.AddDocument();if(signCoreProperties)xpsHandler.AddCoreProperties();if(signSignatureOrigin)xpsHandler.AddSignatureOrigin();xpsHandler.OwnXAdESProcessor=true;xpsHandler.XAdESProcessor=this.Dk();self.E(0,
-"OfficeSigner.BeforeSign.OfficeDocument",dot);self.E(0,"OfficeSigner.BeforeSign.OfficeOpenXPSSignatureHandler",xpsHandler);if(asyncMode)if(certStorage.Count==1)xpsHandler.InitiateAsyncSign(
-dcParams,certStorage[0],SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));else xpsHandler.InitiateAsyncSign(dcParams,(SBCustomCertStorage.TElCustomCertStorage)
+"OfficeSigner.BeforeSign.OfficeDocument",dot);self.E(0,"OfficeSigner.BeforeSign.OfficeOpenXPSSignatureHandler",xpsHandler);if(asyncMode)if(certStorage.Count==1)asyncState=xpsHandler.InitiateAsyncSign(
+dcParams,certStorage[0],SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));else asyncState=xpsHandler.InitiateAsyncSign(dcParams,(SBCustomCertStorage.TElCustomCertStorage)
 certStorage,SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));else if(certStorage.Count==1)xpsHandler.Sign((SBX509.TElX509Certificate)
 signingCertificate.L);else xpsHandler.Sign((SBCustomCertStorage.TElCustomCertStorage)certStorage);}else if(dot.OpenDocument!=null){SBOfficeSecurity.TElOpenOfficeSignatureHandler openOfficeHandler=new 
 SBOfficeSecurity.TElOpenOfficeSignatureHandler((SBBaseClasses.TSBComponentBase)null);dot.AddSignature((SBOffice.TElOfficeCustomSignatureHandler)openOfficeHandler,true);
@@ -92,8 +92,8 @@ SBOfficeSecurity.TElOpenOfficeSignatureHandler((SBBaseClasses.TSBComponentBase)n
 openOfficeHandler.OnPrepareSignature+=new SBOfficeSecurity.TSBOfficeXMLPrepareSignatureEvent(HandlePrepareSignature);openOfficeHandler.DigestMethod=SBXMLSec.__Global.HashAlgorithmToDigestMethod(Zk.Dh(hashAlgorithm));
 // As with Open XML, "#auto" leaves the generated signature id unchanged.
 openOfficeHandler.AddDocument();if(this.signatureId!="#auto")openOfficeHandler.SignatureId=this.signatureId;openOfficeHandler.OwnXAdESProcessor=true;openOfficeHandler.XAdESProcessor=this.Dk();self.E(0,"OfficeSigner.BeforeSign.OfficeDocument",
-dot);self.E(0,"OfficeSigner.BeforeSign.OpenOfficeSignatureHandler",openOfficeHandler);if(asyncMode)if(certStorage.Count==1)openOfficeHandler.InitiateAsyncSign(dcParams,certStorage[0],SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));
-else openOfficeHandler.InitiateAsyncSign(dcParams,(SBCustomCertStorage.TElCustomCertStorage)certStorage,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));else if(certStorage.Count==1)openOfficeHandler.Sign((SBX509.TElX509Certificate)
+dot);self.E(0,"OfficeSigner.BeforeSign.OpenOfficeSignatureHandler",openOfficeHandler);if(asyncMode)if(certStorage.Count==1)asyncState=openOfficeHandler.InitiateAsyncSign(dcParams,certStorage[0],SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));
+else asyncState=openOfficeHandler.InitiateAsyncSign(dcParams,(SBCustomCertStorage.TElCustomCertStorage)certStorage,SBStrUtils.__Global.StrToUTF8(externalCrypto.z()));else if(certStorage.Count==1)openOfficeHandler.Sign((SBX509.TElX509Certificate)
 signingCertificate.L);else openOfficeHandler.Sign((SBCustomCertStorage.TElCustomCertStorage)certStorage);}else lj.H(24117250,"Unsupported document format");self.E(0,"OfficeSigner.AfterSign.OfficeDocument",
 dot);success=true;}catch(System.Exception ex){el.c(ex,"Failed to sign data");}}finally{object obj=certStorage;lj.MY(ref obj);certStorage=(SBCustomCertStorage.TElMemoryCertStorage)
 obj;obj=dcParams;lj.MY(ref obj);dcParams=(SBDCSec.TElDCParameters)obj;obj=pskHandler;lj.MY(ref obj);pskHandler=(SBDCSec.TElDCClientPSKRequestSignatureHandler)obj;self.CloseDocument(success);this.DR();}return
