@@ -1073,10 +1073,10 @@ namespace sbx200m
 												else
 													timestampValid = false;
 												// The TSA chain is checked only for a timestamp that
-												// validated. This path dereferences
-												// timestampCertificate and timestamp.Info, so both
-												// must be set here.
-												if (timestampValid && validateTsaChain)
+												// validated and whose TSA certificate is known. This
+												// path dereferences timestampCertificate and
+												// timestamp.Info, so both must be set here.
+												if (timestampValid && validateTsaChain && timestampCertificate != null)
 												{
 													self.E(0, "PDFVerifier.BeforeValidateTSACertificate.Validator", validator);
 													validator.Validate((SBX509.TElX509Certificate)timestampCertificate.L, timestamp.Certificates, false, timestamp.Info.Time, ref tsaValidity, ref tsaReason);
@@ -1092,12 +1092,12 @@ namespace sbx200m
 													}
 													// validationMoment starts empty, so the first
 													// timestamp whose TSA chain is cvOk always sets it
-													// (this relies on an empty date counting as later
-													// than any real time), and each later one replaces
+													// (an empty date is replaced directly), and each
+													// later one replaces
 													// it only if it is earlier. Example: timestamps at
 													// 10:00 and 09:00, both cvOk, leave validationMoment
 													// at 09:00.
-													if (tsaValidity == SBX509.TSBCertificateValidity.cvOk && SBUtils.__Global.DateTimeAfter(validationMoment, timestamp.Info.Time))
+													if (tsaValidity == SBX509.TSBCertificateValidity.cvOk && (SBUtils.__Global.IsEmptyDateTime(validationMoment) || SBUtils.__Global.DateTimeAfter(validationMoment, timestamp.Info.Time)))
 														validationMoment = timestamp.Info.Time;
 													if (eventListener != null)
 														if (timestamp.Info != null)
