@@ -352,9 +352,10 @@ public override SBCryptoProv.TElCustomCryptoKey Clone(SBCryptoProv.TElCPParamete
 	result.FTrailerField = FTrailerField;
 	result.FPublicKey = FPublicKey;
 	result.FSecretKey = FSecretKey;
+	result.FKeyFormat = FKeyFormat;
+	result.FRawPublicKey = FRawPublicKey;
 	// The clone rebuilds its public blob in standard format, so a raw blob copied above is
-	// replaced. FKeyFormat and FRawPublicKey are not copied and stay at the constructor's
-	// defaults.
+	// replaced. FKeyFormat and FRawPublicKey are copied from this key.
 	result.UpdatePublicKeyBlob(false);
 	result.InitAntiTimingParams();
 	return result;
@@ -374,6 +375,8 @@ public override SBCryptoProv.TElCustomCryptoKey ClonePublic(SBCryptoProv.TElCPPa
 	result.FMGFAlgorithm = FMGFAlgorithm;
 	result.FTrailerField = FTrailerField;
 	result.FPublicKey = FPublicKey;
+	result.FKeyFormat = FKeyFormat;
+	result.FRawPublicKey = FRawPublicKey;
 	// The private exponent and secret blob are never copied, so the result is always public-only.
 	result.FSecretKey = false;
 	result.UpdatePublicKeyBlob(false);
@@ -519,9 +522,9 @@ public override bool Equals(SBCryptoProv.TElCustomCryptoKey source, bool publicO
 		value = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_E, null);
 		result = result && SameBytes(FPublicExponent, value);
 		value = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, null);
-		// The private exponents must match too, so two public-only keys compare equal, while a
-		// public key and the matching private key do not; publicOnly does not change this.
-		result = result && SameBytes(FPrivateExponent, value);
+		// Unless publicOnly is set, the private exponents must match too, so a public key and the
+		// matching private key compare equal only when publicOnly is true.
+		result = result && (publicOnly || SameBytes(FPrivateExponent, value));
 		return result;
 	}
 	finally
