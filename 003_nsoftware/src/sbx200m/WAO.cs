@@ -126,14 +126,18 @@ namespace sbx200m
             if (!n && a.WidgetProps.PagesToPlaceOnCount > 0)
             {
                 // Slots 0 to count-2 are added only if their flag is set. The last index, count-1,
-                // is always appended without a trailing comma. With 4 slots and flags on 0 and 2,
-                // h becomes slot 0, slot 2, then slot 3.
+                // is appended without a trailing comma only if its flag is set; otherwise the
+                // trailing comma is dropped. With 4 slots and flags on 0 and 2, h becomes slot 0,
+                // then slot 2.
                 int i = a.WidgetProps.PagesToPlaceOnCount - 2;
                 for (int j = 0; j <= i; ++j)
                     if (a.WidgetProps[j])
                         h += lj.DD(j) + ",";
 
-                h += lj.DD(a.WidgetProps.PagesToPlaceOnCount - 1);
+                if (a.WidgetProps[a.WidgetProps.PagesToPlaceOnCount - 1])
+                    h += lj.DD(a.WidgetProps.PagesToPlaceOnCount - 1);
+                else if (h.Length > 0)
+                    h = h.Substring(0, h.Length - 1);
             }
 
             // dro is cleared, and the font name is not read back from the signature.
