@@ -771,6 +771,7 @@ public class WMG : WXA
       }
       finally
       {
+        stream.Dispose();
         stream = null;
       }
     }
