@@ -122,11 +122,13 @@ namespace sbx200m
         }
         /// <summary>
         /// Used for both session create and session destroy. Only the established and closed stages
-        /// are forwarded; other stages are dropped. Unlike the other handlers, it does not check
+        /// are forwarded; other stages are dropped. Like the other handlers, it checks
         /// owner for null.
         /// </summary>
         protected void HandleSessionEvent(object sender, SBXMLSAMLCommon.TElSAMLSession session)
         {
+            if (owner == null)
+                return;
             SBSAMLServiceProvider.TElSAMLSPSession spSession = session as SBSAMLServiceProvider.TElSAMLSPSession;
             SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread = sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread;
             if (spSession.Stage == SPSecurityStage.ssSessionEstablished)
