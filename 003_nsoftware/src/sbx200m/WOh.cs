@@ -2500,9 +2500,9 @@ namespace sbx200m
                                 try
                                 {
                                     this.J(processor, false);
-                                    // For CAdES entries, the switch uses the configured level gx_
-                                    // and does not use toLevel. The XAdES branch uses toLevel.
-                                    switch (this.gx_)
+                                    // For CAdES entries, the switch uses the requested toLevel,
+                                    // as the XAdES branch does.
+                                    switch (toLevel)
                                     {
                                         case 3:
                                             processor.UpgradeToT(tspClient);
