@@ -575,7 +575,9 @@ namespace sbx200m
       if (self.Cw().N == 2)
        {
         Y.RemoteSigningParams.CertificateIndex = 0;
+        Y.OnRemoteSign -= new SBSSLServer.TSBSimpleSSLServerRemoteSignEvent(i);
         Y.OnRemoteSign += new SBSSLServer.TSBSimpleSSLServerRemoteSignEvent(i);
+        Y.OnRemoteDecrypt -= new SBSSLServer.TSBSimpleSSLServerRemoteDecryptEvent(F);
         Y.OnRemoteDecrypt += new SBSSLServer.TSBSimpleSSLServerRemoteDecryptEvent(F);
        }
             else if (self.Cw().N == 3 || self.Cw().N == 4) lj.H(1048577, "Unsupported external crypto mode");
