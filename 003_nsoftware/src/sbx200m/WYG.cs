@@ -109,10 +109,12 @@ namespace sbx200m
 		/// <summary>
 		/// Used for both session create and destroy; an initial-stage session reports an
 		/// established login, a finished one reports a close, and any other stage reports nothing.
-		/// This handler does not check owner for null.
+		/// Nothing is forwarded when owner is null.
 		/// </summary>
 		protected void HandleSession(object sender, SBXMLSAMLCommon.TElSAMLSession session)
 		{
+			if (owner == null)
+				return;
 			SBSAMLIdentityProvider.TElSAMLIDPSession idpSession = session as SBSAMLIdentityProvider.TElSAMLIDPSession;
 			SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread = sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread;
 			if (idpSession.Stage == SBXMLSAMLCommon.TSBSAMLSessionStage.ssfInitial)
