@@ -110,6 +110,18 @@ namespace sbx200x
 				kB.g(0x100002, "Either output filename or output stream should be specified, but not both");
 		}
 
+		private static byte[] AppendBytes(byte[] first, byte[] second)
+		{
+			int firstLength = first != null ? first.Length : 0;
+			int secondLength = second != null ? second.Length : 0;
+			byte[] combined = new byte[firstLength + secondLength];
+			if (firstLength > 0)
+				System.Array.Copy(first, 0, combined, 0, firstLength);
+			if (secondLength > 0)
+				System.Array.Copy(second, 0, combined, firstLength, secondLength);
+			return combined;
+		}
+
 		private void WriteResultData()
 		{
 			if (!kB.u(outputFile))
@@ -775,7 +787,7 @@ namespace sbx200x
 			if (response.ResultStatus == 0)
 			{
 				correlationValue = SBUtils.__Global.CloneArray(response.CorrelationValue);
-				resultData = SBUtils.__Global.CloneArray(response.Data);
+				resultData = AppendBytes(resultData, response.Data);
 			}
 			else
 				lastError = GetErrorText(response);
@@ -786,7 +798,7 @@ namespace sbx200x
 			if (response.ResultStatus == 0)
 			{
 				correlationValue = SBUtils.__Global.CloneArray(response.CorrelationValue);
-				resultData = SBUtils.__Global.CloneArray(response.Data);
+				resultData = AppendBytes(resultData, response.Data);
 			}
 			else
 				lastError = GetErrorText(response);
