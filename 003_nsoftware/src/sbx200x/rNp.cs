@@ -112,9 +112,12 @@ namespace sbx200x
       assertionInfo.gA(assertion.Version);
       assertionInfo.gy(assertion.ID);
       assertionInfo.go(kB.F(assertion.IssueInstant));
-      // Conditions are read here without a null check, although LoadConditions below allows null.
-      assertionInfo.gp(kB.F(assertion.Conditions.NotBefore));
-      assertionInfo.gh(kB.F(assertion.Conditions.NotOnOrAfter));
+      // Conditions are optional, so their times are read only when the element is present.
+      if (assertion.Conditions != null)
+      {
+        assertionInfo.gp(kB.F(assertion.Conditions.NotBefore));
+        assertionInfo.gh(kB.F(assertion.Conditions.NotOnOrAfter));
+      }
       assertionIssuer.V(assertion.Issuer, encryptionHandler);
       self.LoadSubject(assertion.Subject, assertionSubject, assertionSubjectConfirmations);
       self.LoadConditions(assertion.Conditions, assertionConditions);
@@ -305,6 +308,7 @@ namespace sbx200x
           messageContentType = 4;
           SBXMLSAMLProtocol.TElSAMLAttributeQueryElement attributeQuery = element as SBXMLSAMLProtocol.TElSAMLAttributeQueryElement;
           self.LoadSubject(attributeQuery.Subject, subject, subjectConfirmations);
+          queryAttributes.Clear();
           int last = (int)attributeQuery.AttributeCount - 1;
           for (int index = 0;index <= last;index++)
           {
@@ -331,7 +335,8 @@ namespace sbx200x
           authzDecisionQuery.A(authzQuery);
           // AuthzDecisionQuery carries evidence assertions, which become the indexed assertion
           // list.
-          self.LoadAssertionList(authzQuery.Evidence);
+          if (authzQuery.Evidence != null)
+            self.LoadAssertionList(authzQuery.Evidence);
         }
         else
         if (element is SBXMLSAMLProtocol.TElSAMLAuthnRequestElement)
@@ -340,10 +345,12 @@ namespace sbx200x
           SBXMLSAMLProtocol.TElSAMLAuthnRequestElement authnRequestElement = element as SBXMLSAMLProtocol.TElSAMLAuthnRequestElement;
           self.LoadSubject(authnRequestElement.Subject, subject, subjectConfirmations);
           self.LoadConditions(authnRequestElement.Conditions, authnRequestConditions);
-          // Without Scoping the IDP list is not touched, so it keeps whatever an earlier load left
-          // in it.
+          // Without Scoping the IDP list is cleared, so nothing from an earlier load remains in
+          // it.
           if (authnRequestElement.Scoping != null)
             self.LoadIDPList(authnRequestElement.Scoping.IDPList, idpList);
+          else
+            idpList.Clear();
           authnRequest.e(authnRequestElement);
         }
         else
