@@ -353,7 +353,7 @@ namespace sbx220G
 									validator.InternalLogger.Reset();
 								}
 							}
-							if (tsaValidity == SBX509.TSBCertificateValidity.cvOk && SBDateUtils.__Global.DateTimeAfter(validationTime, timestamp.Info.Time))
+							if (tsaValidity == SBX509.TSBCertificateValidity.cvOk && (SBDateUtils.__Global.IsEmptyDateTime(validationTime) || SBDateUtils.__Global.DateTimeAfter(validationTime, timestamp.Info.Time)))
 								validationTime = timestamp.Info.Time;
 							DoTimestampValidated(timestampIndex, timestamps.b(timestampIndex).BY(), timestamps.b(timestampIndex).BA(), timestamps.b(timestampIndex).Bm(), timestamps.b(timestampIndex).Bd(), timestamps.b(timestampIndex).i_, timestamps.b(timestampIndex).j_, timestamps.b(timestampIndex).BH());
 							cmsTimestampIndex++;
