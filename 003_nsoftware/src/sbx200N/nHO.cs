@@ -267,7 +267,7 @@ namespace sbx200N
 			if (this.owner != null)
 				this.owner.FireSignatureValidated(currentSignature.p(), currentSignature.fe(), currentSignature.ff(), validity);
 			// Chain, reason, log and qualified status are read only for signatures still at 0.
-			// This path uses signingCertificate without a null check.
+			// Steps that need signingCertificate are skipped when none was found.
 			if (validity == 0)
 			{
 				if (engine.FQ())
@@ -276,7 +276,7 @@ namespace sbx200N
 					((mT)(engine)).c();
 					engine.Q(validateChain, true);
 				}
-				else if (validateChain)
+				else if (validateChain && (signingCertificate != null))
 				{
 					((mT)(engine)).c();
 					if (x509Data != null)
@@ -287,7 +287,8 @@ namespace sbx200N
 				currentSignature.q = engine.wY();
 				currentSignature.ett = engine.wB();
 				currentSignature.l = engine.wd();
-				engine.R(signingCertificate.aq_);
+				if (signingCertificate != null)
+					engine.R(signingCertificate.aq_);
 				currentSignature.etu = engine.Fx().G();
 			}
 		}
