@@ -600,7 +600,10 @@ public class ASiCVerifier : fl
 					stream.Read(extractedData, 0, extractedData != null ? extractedData.Length : 0);
 				}
 			} finally {
-				Release(ref stream);
+				if (stream != outputStream)
+				{
+					Release(ref stream);
+				}
 			}
 		}
 	}
