@@ -225,6 +225,9 @@ namespace sbx200N
             byte[] algParams = null;
             try
             {
+                // ClearPublic calls Reset, which also drops the secret and restores the default
+                // parameter sets, so it runs before the supplied parameters are applied.
+                ClearPublic();
                 if (parameters != null)
                 {
                     int paramCount = parameters.Count;
@@ -233,10 +236,6 @@ namespace sbx200N
                         SetKeyProp(parameters.get_OIDs(i), parameters[i]);
                     }
                 }
-                // ClearPublic calls Reset, which also drops the secret and restores the default
-                // parameter sets, so importing a public key always discards any secret held before
-                // and overrides parameter values set just above.
-                ClearPublic();
                 if (SBCryptoProvUtils.__Global.GetBoolParameter(parameters, (byte[])SBCryptoProv.__Global.SB_KEYPROP_STD_FORMAT, false))
                 {
                     SBASN1Tree.TElASN1ConstrainedTag tElASN1ConstrainedTag = new SBASN1Tree.TElASN1ConstrainedTag();
