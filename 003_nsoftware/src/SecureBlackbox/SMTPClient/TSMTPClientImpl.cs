@@ -384,6 +384,13 @@ namespace SecureBlackbox.SMTPClient
 			}
 			catch (Exception e)
 			{
+				try
+				{
+					self.Clear();
+				}
+				catch (Exception)
+				{
+				}
 				RTL.HandleException(e);
 			}
 			// Connection details and server replies are captured before login, so they are filled
