@@ -270,7 +270,7 @@ namespace sbx200m
             {
                 lj.H(0x100002, "Either output filename or output stream should be specified, but not both");
             }
-            if (!SBStrUtils.__Global.StringIsEmpty(this.ekf) && File.Exists(this.ekf))
+            if (!SBStrUtils.__Global.StringIsEmpty(this.ekf) && File.Exists(this.ekf) && !SBStrUtils.__Global.StringEquals(this.eke, this.ekf))
             {
                 lj.H(0x1000006, "The output file with this name already exists");
             }
@@ -409,7 +409,7 @@ namespace sbx200m
             {
                 lj.H(0x100002, "Either output filename or output stream should be specified, but not both");
             }
-            if (!SBStrUtils.__Global.StringIsEmpty(this.ekf) && File.Exists(this.ekf))
+            if (!SBStrUtils.__Global.StringIsEmpty(this.ekf) && File.Exists(this.ekf) && !SBStrUtils.__Global.StringEquals(this.eke, this.ekf))
             {
                 lj.H(0x1000006, "The output file with this name already exists");
             }
