@@ -510,6 +510,7 @@ public class WMG : WXA
           }
           finally
           {
+            stream.Dispose();
             stream = null;
           }
         }
