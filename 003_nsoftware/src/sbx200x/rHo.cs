@@ -149,6 +149,8 @@ public class rHo : dk
 
 	protected void HandleSessionEvent(object sender, SBXMLSAMLCommon.TElSAMLSession session)
 	{
+		if (component == null)
+			return;
 		SBSAMLServiceProvider.TElSAMLSPSession spSession = session as SBSAMLServiceProvider.TElSAMLSPSession;
 		SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread = sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread;
 		// Both session create and destroy land here; only the established and closing stages raise
