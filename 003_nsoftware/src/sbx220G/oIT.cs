@@ -402,6 +402,8 @@ component.FireError(errorCode, "");
 /// </summary>
 protected void HandleSessionChanged(object sender, SBXMLSAMLCommon.TElSAMLSession session)
 {
+if (component == null)
+return;
 SBSAMLServiceProvider.TElSAMLSPSession spSession = session as SBSAMLServiceProvider.TElSAMLSPSession;
 SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread = sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread;
 if ((int) spSession.Stage == 0)
