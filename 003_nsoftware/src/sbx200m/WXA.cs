@@ -67,6 +67,7 @@ namespace sbx200m
             if (self.Dm().s() == 2)
             {
                 client.RemoteSigningParams.CertificateIndex = 0;
+                client.OnRemoteSign -= new SBSSLCommon.TSBSSLRemoteSignEvent(n);
                 client.OnRemoteSign += new SBSSLCommon.TSBSSLRemoteSignEvent(n);
             }
             else
@@ -88,6 +89,7 @@ namespace sbx200m
             if (self.Dm().s() == 2)
             {
                 client.RemoteSigningParams.CertificateIndex = 0;
+                client.OnRemoteSign -= new SBSSLCommon.TSBSSLRemoteSignEvent(n);
                 client.OnRemoteSign += new SBSSLCommon.TSBSSLRemoteSignEvent(n);
             }
             else
@@ -110,6 +112,7 @@ namespace sbx200m
             if (self.Dm().s() == 2)
             {
                 client.RemoteSigningParams.CertificateIndex = 0;
+                client.OnRemoteSign -= new SBSimpleFTPS.TSBFTPSRemoteSignEvent(N);
                 client.OnRemoteSign += new SBSimpleFTPS.TSBFTPSRemoteSignEvent(N);
             }
             else
