@@ -187,7 +187,16 @@ namespace sbx200x
 						if (SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlDisable)
 							SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, "Base", "SBCryptoProvWin32", "TEhWiq11XnllyaIrp", "LoadPrivateKeyFromContext", "Releasing context (9)");
 					if (prov != IntPtr.Zero)
-						SBWinCrypt.__Global.CryptReleaseContext(prov, 0);
+					{
+						if (cngKey != IntPtr.Zero)
+						{
+							if (cngKey != FCachedCngKeyHandle)
+								SBWinCrypt.__Global.NCryptFreeObject(cngKey);
+							SBCryptoProvWin32.__Global.F().FreeCNGStorageProvider(prov);
+						}
+						else
+							SBWinCrypt.__Global.CryptReleaseContext(prov, 0);
+					}
 				}
 			}
 			return result;
