@@ -43,6 +43,20 @@ namespace Tests003
         }
 
         [Fact]
+        public void Version6TextHintIsReadAndWritten()
+        {
+            // Version 6 block as a server sends it: flags SIZE | TEXT_HINT, type regular, 64-bit size, then the hint byte.
+            byte[] wire = { 0, 0, 0x08, 0x01, 1, 0, 0, 0, 0, 0, 0, 0x30, 0x39, 2 };
+            var b = new TElSftpFileAttributes();
+            Assert.Equal(wire.Length, b.LoadFromBuffer(wire, wire.Length, 6));
+            Assert.Equal(12345L, b.Size);
+            Assert.Equal(TSBSftpTextHint.thKnownBinary, b.TextHint);
+            Assert.False(b.IsAttributeIncluded(0x10000)); // no mime type was sent
+
+            Assert.Equal(wire, b.SaveToBuffer(6));
+        }
+
+        [Fact]
         public void TruncatedAttributesAreRefused()
         {
             var a = new TElSftpFileAttributes();
