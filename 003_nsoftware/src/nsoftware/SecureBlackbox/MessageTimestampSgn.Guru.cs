@@ -1253,6 +1253,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase caught)
 				{
 					error = caught;
+					if (TimestampCompleted == null) throw new SecureBlackboxMessageTimestamperException(caught);
 				}
 				finally
 				{
