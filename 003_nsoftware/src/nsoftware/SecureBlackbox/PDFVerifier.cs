@@ -985,7 +985,7 @@ this.obj.SetIsClosing(true);
 			asyncMethodName = "CloseAsync";
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 			SecureBlackboxErrorBase __ex = null;
-			try { this.obj.ExitViewMode(saveChanges);}catch (SecureBlackboxErrorBase e) { __ex = e; }
+			try { this.obj.ExitViewMode(saveChanges);}catch (SecureBlackboxErrorBase e) { __ex = e; if (CloseCompleted == null) throw new SecureBlackboxPDFVerifierException(e); }
 			finally {
 				// The busy marker is cleared in finally, before the completion event fires, so a
 				// completion handler can start the next call. It is also cleared when the core
@@ -1046,7 +1046,7 @@ this.obj.SetIsClosing(true);
 			byte[] retVal = null;
 			// The return inside try still runs the finally block, so the completion event fires
 			// before the task gets its bytes.
-			try { return retVal = this.obj.LoadAttachmentBytes((index));}catch (SecureBlackboxErrorBase e) { __ex = e; }
+			try { return retVal = this.obj.LoadAttachmentBytes((index));}catch (SecureBlackboxErrorBase e) { __ex = e; if (GetAttachedBytesCompleted == null) throw new SecureBlackboxPDFVerifierException(e); }
 			finally {
 				asyncMethodName = "";
 				if (GetAttachedBytesCompleted != null) {
@@ -1076,7 +1076,7 @@ this.obj.SetIsClosing(true);
 			// finally, and errors reported only through the completion event.
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 			SecureBlackboxErrorBase __ex = null;
-			try { this.obj.SaveAttachmentToFile((index), (path == null ? (System.String)null : (System.String)path));}catch (SecureBlackboxErrorBase e) { __ex = e; }
+			try { this.obj.SaveAttachmentToFile((index), (path == null ? (System.String)null : (System.String)path));}catch (SecureBlackboxErrorBase e) { __ex = e; if (GetAttachedFileCompleted == null) throw new SecureBlackboxPDFVerifierException(e); }
 			finally {
 				asyncMethodName = "";
 				if (GetAttachedFileCompleted != null) {
@@ -1101,7 +1101,7 @@ this.obj.SetIsClosing(true);
 			asyncMethodName = "GetAttachedStreamAsync";
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 			SecureBlackboxErrorBase __ex = null;
-			try { this.obj.SaveAttachmentToStream((index), (stream));}catch (SecureBlackboxErrorBase e) { __ex = e; }
+			try { this.obj.SaveAttachmentToStream((index), (stream));}catch (SecureBlackboxErrorBase e) { __ex = e; if (GetAttachedStreamCompleted == null) throw new SecureBlackboxPDFVerifierException(e); }
 			finally {
 				asyncMethodName = "";
 				if (GetAttachedStreamCompleted != null) {
@@ -1125,7 +1125,7 @@ this.obj.SetIsClosing(true);
 			asyncMethodName = "GetSignedVersionAsync";
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 			SecureBlackboxErrorBase __ex = null;
-			try { this.obj.GetSignedVersion2((sigLabel == null ? (System.String)null : (System.String)sigLabel));}catch (SecureBlackboxErrorBase e) { __ex = e; }
+			try { this.obj.GetSignedVersion2((sigLabel == null ? (System.String)null : (System.String)sigLabel));}catch (SecureBlackboxErrorBase e) { __ex = e; if (GetSignedVersionCompleted == null) throw new SecureBlackboxPDFVerifierException(e); }
 			finally {
 				asyncMethodName = "";
 				if (GetSignedVersionCompleted != null) {
@@ -1149,7 +1149,7 @@ this.obj.SetIsClosing(true);
 			asyncMethodName = "OpenAsync";
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 			SecureBlackboxErrorBase __ex = null;
-			try { this.obj.EnterViewMode(editMode);}catch (SecureBlackboxErrorBase e) { __ex = e; }
+			try { this.obj.EnterViewMode(editMode);}catch (SecureBlackboxErrorBase e) { __ex = e; if (OpenCompleted == null) throw new SecureBlackboxPDFVerifierException(e); }
 			finally {
 				asyncMethodName = "";
 				if (OpenCompleted != null) {
@@ -1178,7 +1178,7 @@ this.obj.SetIsClosing(true);
 			asyncMethodName = "RevalidateAsync";
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 			SecureBlackboxErrorBase __ex = null;
-			try { this.obj.RevalidateSignature((sigLabel == null ? (System.String)null : (System.String)sigLabel));}catch (SecureBlackboxErrorBase e) { __ex = e; }
+			try { this.obj.RevalidateSignature((sigLabel == null ? (System.String)null : (System.String)sigLabel));}catch (SecureBlackboxErrorBase e) { __ex = e; if (RevalidateCompleted == null) throw new SecureBlackboxPDFVerifierException(e); }
 			finally {
 				asyncMethodName = "";
 				if (RevalidateCompleted != null) {
@@ -1200,7 +1200,7 @@ this.obj.SetIsClosing(true);
 			asyncMethodName = "SelectInfoAsync";
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 			SecureBlackboxErrorBase __ex = null;
-			try { this.obj.RunSelectInfo((entityLabel == null ? (System.String)null : (System.String)entityLabel), (infoType), (clearSelection));}catch (SecureBlackboxErrorBase e) { __ex = e; }
+			try { this.obj.RunSelectInfo((entityLabel == null ? (System.String)null : (System.String)entityLabel), (infoType), (clearSelection));}catch (SecureBlackboxErrorBase e) { __ex = e; if (SelectInfoCompleted == null) throw new SecureBlackboxPDFVerifierException(e); }
 			finally {
 				asyncMethodName = "";
 				if (SelectInfoCompleted != null) {
@@ -1224,7 +1224,7 @@ this.obj.SetIsClosing(true);
 			asyncMethodName = "UnsignAsync";
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 			SecureBlackboxErrorBase __ex = null;
-			try { this.obj.RemoveSignature((sigLabel == null ? (System.String)null : (System.String)sigLabel), (unsignKind));}catch (SecureBlackboxErrorBase e) { __ex = e; }
+			try { this.obj.RemoveSignature((sigLabel == null ? (System.String)null : (System.String)sigLabel), (unsignKind));}catch (SecureBlackboxErrorBase e) { __ex = e; if (UnsignCompleted == null) throw new SecureBlackboxPDFVerifierException(e); }
 			finally {
 				asyncMethodName = "";
 				if (UnsignCompleted != null) {
