@@ -1771,6 +1771,7 @@ namespace nsoftware.SecureBlackbox {
 					// description copied into the Completed event args. Exceptions of other types
 					// still fault the task, and the finally block still runs for them.
 					ex_ = ex;
+					if (AddWidgetCustomDataCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 					return result;
 				}
 				finally {
@@ -1815,6 +1816,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (AddWidgetTextCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 					return result;
 				}
 				finally {
@@ -1854,6 +1856,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (AddWidgetTextExCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 					return result;
 				}
 				finally {
@@ -1895,6 +1898,7 @@ namespace nsoftware.SecureBlackbox {
 					// The task completes without faulting even when the operation fails. Check the
 					// error fields of AttachBytesCompleted to detect failure.
 					ex_ = ex;
+					if (AttachBytesCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1933,6 +1937,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (AttachFileCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1971,6 +1976,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (AttachStreamCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -2013,6 +2019,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (CloseCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -2100,6 +2107,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (GetAttachedBytesCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 					return result;
 				}
 				finally {
@@ -2139,6 +2147,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (GetAttachedFileCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -2177,6 +2186,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (GetAttachedStreamCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -2215,6 +2225,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (OpenCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -2268,6 +2279,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (RevalidateCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -2310,6 +2322,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (SelectInfoCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -2421,6 +2434,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (SignExternalCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -2459,6 +2473,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
 					ex_ = ex;
+					if (UpdateCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
 				finally {
 					asyncMethodName = "";
