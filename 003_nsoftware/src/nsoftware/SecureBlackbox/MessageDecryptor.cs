@@ -771,6 +771,9 @@ namespace nsoftware.SecureBlackbox {
         }
         catch (Core.SecureBlackboxErrorBase e) {
           beOnAsyncError = e;
+          if (null == CheckEncryptionTypeCompleted) {
+            throw new SecureBlackboxMessageDecryptorException(e);
+          }
         }
         finally {
 
