@@ -694,6 +694,7 @@ namespace nsoftware.SecureBlackbox {
 					retVal = obj.Decrypt(buffer);
 				} catch (Core.SecureBlackboxException2 e) {
 					ex = e;
+					if (DecryptCompleted == null) throw new SecureBlackboxSymmetricCryptoException(e);
 				} finally {
 					// The busy marker is cleared before the completion event fires. A handler can
 					// therefore start the next async operation from inside the event.
@@ -732,6 +733,7 @@ namespace nsoftware.SecureBlackbox {
 					obj.DecryptFile(sourceFile, destFile);
 				} catch (Core.SecureBlackboxException2 e) {
 					ex = e;
+					if (DecryptFileCompleted == null) throw new SecureBlackboxSymmetricCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (DecryptFileCompleted != null) {
@@ -792,6 +794,7 @@ namespace nsoftware.SecureBlackbox {
 					obj.DecryptStream(sourceStream, destStream);
 				} catch (Core.SecureBlackboxException2 e) {
 					ex = e;
+					if (DecryptStreamCompleted == null) throw new SecureBlackboxSymmetricCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (DecryptStreamCompleted != null) {
@@ -852,6 +855,7 @@ namespace nsoftware.SecureBlackbox {
 					retVal = obj.Encrypt(buffer);
 				} catch (Core.SecureBlackboxException2 e) {
 					ex = e;
+					if (EncryptCompleted == null) throw new SecureBlackboxSymmetricCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (EncryptCompleted != null) {
@@ -887,6 +891,7 @@ namespace nsoftware.SecureBlackbox {
 					obj.EncryptFile(sourceFile, destFile);
 				} catch (Core.SecureBlackboxException2 e) {
 					ex = e;
+					if (EncryptFileCompleted == null) throw new SecureBlackboxSymmetricCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (EncryptFileCompleted != null) {
@@ -947,6 +952,7 @@ namespace nsoftware.SecureBlackbox {
 					obj.EncryptStream(sourceStream, destStream);
 				} catch (Core.SecureBlackboxException2 e) {
 					ex = e;
+					if (EncryptStreamCompleted == null) throw new SecureBlackboxSymmetricCryptoException(e);
 				} finally {
 					asyncMethodName = "";
 					if (EncryptStreamCompleted != null) {
