@@ -547,11 +547,13 @@ public string DoAction(string actionID, string actionParams) {
 			Core.SecureBlackboxException2 ex = null;
 			byte[] result = null;
 			try {
-				// Core errors are caught and not rethrown, so the task still completes and its
-				// result is null. Other exception types fault the task.
+				// Core errors are caught and rethrown only when no HashCompleted handler is attached;
+				// with one, the task still completes and its result is null. Other exception types
+				// fault the task.
 				result = obj.ComputeHash(buffer);
 			} catch (Core.SecureBlackboxException2 ex2) {
 				ex = ex2;
+				if (HashCompleted == null) throw new SecureBlackboxHashFunctionException(ex2);
 			} finally {
 				// The flag is cleared before HashCompleted runs, so a handler may start the next
 				// background call.
@@ -606,6 +608,7 @@ public string DoAction(string actionID, string actionParams) {
 				result = obj.ComputeFileHash(sourceFile);
 			} catch (Core.SecureBlackboxException2 ex2) {
 				ex = ex2;
+				if (HashFileCompleted == null) throw new SecureBlackboxHashFunctionException(ex2);
 			} finally {
 				asyncMethodName = "";
 
@@ -660,6 +663,7 @@ public string DoAction(string actionID, string actionParams) {
 				result = obj.ComputeStreamHash();
 			} catch (Core.SecureBlackboxException2 ex2) {
 				ex = ex2;
+				if (HashStreamCompleted == null) throw new SecureBlackboxHashFunctionException(ex2);
 			} finally {
 				asyncMethodName = "";
 
@@ -730,6 +734,7 @@ public string DoAction(string actionID, string actionParams) {
 				obj.Update(buffer);
 			} catch (Core.SecureBlackboxException2 ex2) {
 				ex = ex2;
+				if (UpdateCompleted == null) throw new SecureBlackboxHashFunctionException(ex2);
 			} finally {
 				asyncMethodName = "";
 
@@ -778,6 +783,7 @@ public string DoAction(string actionID, string actionParams) {
 				obj.UpdateFile(sourceFile);
 			} catch (Core.SecureBlackboxException2 ex2) {
 				ex = ex2;
+				if (UpdateFileCompleted == null) throw new SecureBlackboxHashFunctionException(ex2);
 			} finally {
 				asyncMethodName = "";
 
@@ -826,6 +832,7 @@ public string DoAction(string actionID, string actionParams) {
 				obj.UpdateStream();
 			} catch (Core.SecureBlackboxException2 ex2) {
 				ex = ex2;
+				if (UpdateStreamCompleted == null) throw new SecureBlackboxHashFunctionException(ex2);
 			} finally {
 				asyncMethodName = "";
 
