@@ -655,6 +655,7 @@ namespace nsoftware.SecureBlackbox {
         // the failure reaches the caller only through the Completed event's error code and
         // description.
         exception__ = ex__;
+        if (CountersignCompleted == null) throw new SecureBlackboxMessageSignerException(ex__);
 
       }
       finally {
@@ -763,6 +764,7 @@ namespace nsoftware.SecureBlackbox {
       
       catch (Core.SecureBlackboxErrorBase ex__) {
         exception__ = ex__;
+        if (SignCompleted == null) throw new SecureBlackboxMessageSignerException(ex__);
 
       }
       finally {
@@ -857,6 +859,7 @@ namespace nsoftware.SecureBlackbox {
       
       catch (Core.SecureBlackboxErrorBase ex__) {
         exception__ = ex__;
+        if (TimestampCompleted == null) throw new SecureBlackboxMessageSignerException(ex__);
 
       }
       finally {
