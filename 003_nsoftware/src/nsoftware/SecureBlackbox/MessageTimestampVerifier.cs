@@ -744,6 +744,7 @@ namespace nsoftware.SecureBlackbox {
                     // exception leaves ex null but still passes through the finally block before
                     // reaching the task.
                     ex = e4;
+                    if (VerifyCompleted == null) throw new SecureBlackboxMessageTimestampVerifierException(e4);
                 }
                 finally {
                     // The busy marker is cleared before the completion event is raised, so a
@@ -801,6 +802,7 @@ namespace nsoftware.SecureBlackbox {
                 }
                 catch (Core.SecureBlackboxErrorBase e4) {
                     ex = e4;
+                    if (VerifyDetachedCompleted == null) throw new SecureBlackboxMessageTimestampVerifierException(e4);
                 }
                 finally {
                     // Cleared ahead of the event so the handler can begin a new async operation
