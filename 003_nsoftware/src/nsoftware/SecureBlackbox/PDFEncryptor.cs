@@ -930,6 +930,7 @@ namespace nsoftware.SecureBlackbox
 				catch (Core.SecureBlackboxErrorBase ex)
 				{
 					exCopy = ex;
+					if (EncryptCompleted == null) throw new SecureBlackboxPDFEncryptorException(ex);
 				}
 				finally
 				{
