@@ -75,7 +75,7 @@ namespace nsoftware.SecureBlackbox {
 		/// </summary>
 		public OfficeVerifier(System.ComponentModel.IContainer container, string rtk) {
 			if (container != null) {
-				container.Add(this as System.ComponentModel.IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			#if !Framework35
 			
