@@ -176,10 +176,10 @@ namespace nsoftware.SecureBlackbox {
     public OfficeQuickSigner(System.ComponentModel.IContainer container, string rtk)
       
     {
-      // Registering with the container lets the container dispose this component together with its
-      // other components.
+      // Registering a handle with the container lets the container dispose this object together
+      // with its other components.
       if (container != null)
-        container.Add(this as System.ComponentModel.IComponent);
+        container.Add(new ContainerHandle(this));
 
       // The connection is made before the core object is created, and it is made regardless of
       // which constructor overload is used.
