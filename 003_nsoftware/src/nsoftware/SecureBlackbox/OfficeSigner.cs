@@ -1629,6 +1629,7 @@ Core.SecureBlackboxErrorBase errorException = new Core.SecureBlackboxErrorBase(_
 				}
 				catch (Core.SecureBlackboxErrorBase _ex_) {
 					exception = _ex_;
+					if (CloseCompleted == null) throw new SecureBlackboxOfficeSignerException(_ex_);
 				}
 				finally {
 					// Clearing the busy marker in finally, before the completion event runs, frees
@@ -1740,6 +1741,7 @@ Core.SecureBlackboxErrorBase errorException = new Core.SecureBlackboxErrorBase(_
 				}
 				catch (Core.SecureBlackboxErrorBase _ex_) {
 					exception = _ex_;
+					if (OpenCompleted == null) throw new SecureBlackboxOfficeSignerException(_ex_);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1806,6 +1808,7 @@ Core.SecureBlackboxErrorBase errorException = new Core.SecureBlackboxErrorBase(_
 				}
 				catch (Core.SecureBlackboxErrorBase _ex_) {
 					exception = _ex_;
+					if (RevalidateCompleted == null) throw new SecureBlackboxOfficeSignerException(_ex_);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1861,6 +1864,7 @@ Core.SecureBlackboxErrorBase errorException = new Core.SecureBlackboxErrorBase(_
 				}
 				catch (Core.SecureBlackboxErrorBase _ex_) {
 					exception = _ex_;
+					if (SelectInfoCompleted == null) throw new SecureBlackboxOfficeSignerException(_ex_);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1912,6 +1916,7 @@ Core.SecureBlackboxErrorBase errorException = new Core.SecureBlackboxErrorBase(_
 				}
 				catch (Core.SecureBlackboxErrorBase _ex_) {
 					exception = _ex_;
+					if (SignCompleted == null) throw new SecureBlackboxOfficeSignerException(_ex_);
 				}
 				finally {
 					asyncMethodName = "";
@@ -2004,6 +2009,7 @@ Core.SecureBlackboxErrorBase errorException = new Core.SecureBlackboxErrorBase(_
 				}
 				catch (Core.SecureBlackboxErrorBase _ex_) {
 					exception = _ex_;
+					if (SignExternalCompleted == null) throw new SecureBlackboxOfficeSignerException(_ex_);
 				}
 				finally {
 					asyncMethodName = "";
@@ -2059,6 +2065,7 @@ Core.SecureBlackboxErrorBase errorException = new Core.SecureBlackboxErrorBase(_
 				}
 				catch (Core.SecureBlackboxErrorBase _ex_) {
 					exception = _ex_;
+					if (TimestampCompleted == null) throw new SecureBlackboxOfficeSignerException(_ex_);
 				}
 				finally {
 					asyncMethodName = "";
@@ -2114,6 +2121,7 @@ Core.SecureBlackboxErrorBase errorException = new Core.SecureBlackboxErrorBase(_
 				}
 				catch (Core.SecureBlackboxErrorBase _ex_) {
 					exception = _ex_;
+					if (UpgradeCompleted == null) throw new SecureBlackboxOfficeSignerException(_ex_);
 				}
 				finally {
 					asyncMethodName = "";
