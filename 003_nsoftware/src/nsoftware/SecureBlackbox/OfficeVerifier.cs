@@ -1604,6 +1604,7 @@ namespace nsoftware.SecureBlackbox {
 						obj.Close(saveChanges);
 					} catch (SecureBlackboxErrorBase _exL) {
 						_ex = _exL;
+						if (CloseCompleted == null) throw new SecureBlackboxOfficeVerifierException(_exL);
 					} finally {
 						asyncMethodName = "";
 						if (CloseCompleted != null) {
@@ -1682,6 +1683,7 @@ namespace nsoftware.SecureBlackbox {
 						obj.Open(editMode);
 					} catch (SecureBlackboxErrorBase _exL) {
 						_ex = _exL;
+						if (OpenCompleted == null) throw new SecureBlackboxOfficeVerifierException(_exL);
 					} finally {
 						asyncMethodName = "";
 						if (OpenCompleted != null) {
@@ -1744,6 +1746,7 @@ namespace nsoftware.SecureBlackbox {
 						obj.RevalidateSignature(sigLabel);
 					} catch (SecureBlackboxErrorBase _exL) {
 						_ex = _exL;
+						if (RevalidateCompleted == null) throw new SecureBlackboxOfficeVerifierException(_exL);
 					} finally {
 						asyncMethodName = "";
 						if (RevalidateCompleted != null) {
@@ -1791,6 +1794,7 @@ namespace nsoftware.SecureBlackbox {
 						obj.RunSelectInfo(entityLabel, infoType, clearSelection);
 					} catch (SecureBlackboxErrorBase _exL) {
 						_ex = _exL;
+						if (SelectInfoCompleted == null) throw new SecureBlackboxOfficeVerifierException(_exL);
 					} finally {
 						asyncMethodName = "";
 						if (SelectInfoCompleted != null) {
@@ -1838,6 +1842,7 @@ namespace nsoftware.SecureBlackbox {
 						obj.Unsign(sigLabel);
 					} catch (SecureBlackboxErrorBase _exL) {
 						_ex = _exL;
+						if (UnsignCompleted == null) throw new SecureBlackboxOfficeVerifierException(_exL);
 					} finally {
 						asyncMethodName = "";
 						if (UnsignCompleted != null) {
@@ -1885,6 +1890,7 @@ namespace nsoftware.SecureBlackbox {
 						obj.Verify();
 					} catch (SecureBlackboxErrorBase _exL) {
 						_ex = _exL;
+						if (VerifyCompleted == null) throw new SecureBlackboxOfficeVerifierException(_exL);
 					} finally {
 						asyncMethodName = "";
 						if (VerifyCompleted != null) {
