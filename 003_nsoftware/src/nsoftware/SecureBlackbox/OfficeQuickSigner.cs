@@ -1072,6 +1072,7 @@ namespace nsoftware.SecureBlackbox {
         }
         catch (Core.SecureBlackboxErrorBase ex) {
           exception = ex;
+          if (this.SignCompleted == null) throw new SecureBlackboxOfficeQuickSignerException(ex);
         } finally {
           // The busy flag is cleared before the completion event is raised, so a SignCompleted
           // handler may start the next asynchronous call.
@@ -1152,6 +1153,7 @@ namespace nsoftware.SecureBlackbox {
         }
         catch (Core.SecureBlackboxErrorBase ex) {
           exception = ex;
+          if (this.SignExternalCompleted == null) throw new SecureBlackboxOfficeQuickSignerException(ex);
         } finally {
           // The flag is cleared in finally, so a failed call does not leave the component
           // permanently busy.
