@@ -1034,6 +1034,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
         obj.CreateEmptyCrl();
       } catch (Core.SecureBlackboxErrorBase ex2) {
         ex = ex2;
+        if (CreateNewCompleted == null) throw new SecureBlackboxCRLManagerException(ex2);
       } finally {
         // The busy marker is cleared before the completion handler runs. A handler may therefore
         // start the next async call from inside CreateNewCompleted without being rejected.
@@ -1100,6 +1101,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
         obj.DownloadCrl(URL);
       } catch (Core.SecureBlackboxErrorBase ex2) {
         ex = ex2;
+        if (DownloadCompleted == null) throw new SecureBlackboxCRLManagerException(ex2);
       } finally {
         asyncMethodName = "";
         if (DownloadCompleted != null) {
@@ -1152,6 +1154,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
         result = obj.GetCrlBytes(format);
       } catch (Core.SecureBlackboxErrorBase ex2) {
         ex = ex2;
+        if (ExportBytesCompleted == null) throw new SecureBlackboxCRLManagerException(ex2);
       } finally {
         asyncMethodName = "";
         if (ExportBytesCompleted != null) {
@@ -1206,6 +1209,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
         obj.SaveCrlToFile(fileName, format);
       } catch (Core.SecureBlackboxErrorBase ex2) {
         ex = ex2;
+        if (ExportToFileCompleted == null) throw new SecureBlackboxCRLManagerException(ex2);
       } finally {
         asyncMethodName = "";
         if (ExportToFileCompleted != null) {
@@ -1257,6 +1261,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
         obj.SaveCrlToStream(stream, format);
       } catch (Core.SecureBlackboxErrorBase ex2) {
         ex = ex2;
+        if (ExportToStreamCompleted == null) throw new SecureBlackboxCRLManagerException(ex2);
       } finally {
         asyncMethodName = "";
         if (ExportToStreamCompleted != null) {
@@ -1306,6 +1311,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
         obj.SignCrl();
       } catch (Core.SecureBlackboxErrorBase ex2) {
         ex = ex2;
+        if (GenerateCompleted == null) throw new SecureBlackboxCRLManagerException(ex2);
       } finally {
         asyncMethodName = "";
         if (GenerateCompleted != null) {
@@ -1408,6 +1414,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
         result = obj.CheckCertificateRevoked();
       } catch (Core.SecureBlackboxErrorBase ex2) {
         ex = ex2;
+        if (GetStatusCompleted == null) throw new SecureBlackboxCRLManagerException(ex2);
       } finally {
         asyncMethodName = "";
         if (GetStatusCompleted != null) {
@@ -1458,6 +1465,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
         obj.LoadCrlFromBytes(bytes);
       } catch (Core.SecureBlackboxErrorBase ex2) {
         ex = ex2;
+        if (ImportBytesCompleted == null) throw new SecureBlackboxCRLManagerException(ex2);
       } finally {
         asyncMethodName = "";
         if (ImportBytesCompleted != null) {
@@ -1507,6 +1515,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
         obj.LoadCrlFromFile(path);
       } catch (Core.SecureBlackboxErrorBase ex2) {
         ex = ex2;
+        if (ImportFromFileCompleted == null) throw new SecureBlackboxCRLManagerException(ex2);
       } finally {
         asyncMethodName = "";
         if (ImportFromFileCompleted != null) {
@@ -1556,6 +1565,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
         obj.LoadCrlFromStream(stream);
       } catch (Core.SecureBlackboxErrorBase ex2) {
         ex = ex2;
+        if (ImportFromStreamCompleted == null) throw new SecureBlackboxCRLManagerException(ex2);
       } finally {
         asyncMethodName = "";
         if (ImportFromStreamCompleted != null) {
@@ -1652,6 +1662,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
         obj.SelectEntry(index);
       } catch (Core.SecureBlackboxErrorBase ex2) {
         ex = ex2;
+        if (SelectEntryCompleted == null) throw new SecureBlackboxCRLManagerException(ex2);
       } finally {
         asyncMethodName = "";
         if (SelectEntryCompleted != null) {
@@ -1736,6 +1747,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
         result = obj.ValidateCrl();
       } catch (Core.SecureBlackboxErrorBase ex2) {
         ex = ex2;
+        if (ValidateCompleted == null) throw new SecureBlackboxCRLManagerException(ex2);
       } finally {
         asyncMethodName = "";
         if (ValidateCompleted != null) {
