@@ -1213,6 +1213,7 @@ namespace nsoftware.SecureBlackbox
 					// Description of the completion event args. Any other exception type faults
 					// the task, but the finally block still clears the flag.
 					asyncEx = ex;
+					if (CreateNewCompleted == null) throw new SecureBlackboxOCSPManagerException(ex);
 				}
 				finally
 				{
@@ -1307,6 +1308,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase ex)
 				{
 					asyncEx = ex;
+					if (DownloadCompleted == null) throw new SecureBlackboxOCSPManagerException(ex);
 				}
 				finally
 				{
@@ -1436,6 +1438,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase ex)
 				{
 					asyncEx = ex;
+					if (GenerateCompleted == null) throw new SecureBlackboxOCSPManagerException(ex);
 				}
 				finally
 				{
@@ -1522,6 +1525,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase ex)
 				{
 					asyncEx = ex;
+					if (GetStatusCompleted == null) throw new SecureBlackboxOCSPManagerException(ex);
 				}
 				finally
 				{
@@ -1607,6 +1611,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase ex)
 				{
 					asyncEx = ex;
+					if (ImportFromFileCompleted == null) throw new SecureBlackboxOCSPManagerException(ex);
 				}
 				finally
 				{
@@ -1712,6 +1717,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase ex)
 				{
 					asyncEx = ex;
+					if (ValidateCompleted == null) throw new SecureBlackboxOCSPManagerException(ex);
 				}
 				finally
 				{
