@@ -810,6 +810,7 @@ namespace nsoftware.SecureBlackbox
                     // Storage errors are not thrown from the task. They reach the caller only
                     // through the completion event.
                     helperErr = ex;
+                    if (LoginCompleted == null) throw new SecureBlackboxCryptoKeyStorageException(ex);
                 }
                 finally
                 {
@@ -880,6 +881,7 @@ namespace nsoftware.SecureBlackbox
                 catch (SecureBlackboxErrorBase ex)
                 {
                     helperErr = ex;
+                    if (LogoutCompleted == null) throw new SecureBlackboxCryptoKeyStorageException(ex);
                 }
                 finally
                 {
@@ -945,6 +947,7 @@ namespace nsoftware.SecureBlackbox
                 catch (SecureBlackboxErrorBase ex)
                 {
                     helperErr = ex;
+                    if (OpenCompleted == null) throw new SecureBlackboxCryptoKeyStorageException(ex);
                 }
                 finally
                 {
@@ -1010,6 +1013,7 @@ namespace nsoftware.SecureBlackbox
                 catch (SecureBlackboxErrorBase ex)
                 {
                     helperErr = ex;
+                    if (RefreshCompleted == null) throw new SecureBlackboxCryptoKeyStorageException(ex);
                 }
                 finally
                 {
