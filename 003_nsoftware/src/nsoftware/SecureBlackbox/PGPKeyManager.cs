@@ -641,6 +641,7 @@ public class PGPKeyManager : IDisposable, Core.IKeyPassphraseEvents, Core.ISuper
 
 				} catch (Core.SecureBlackboxErrorBase eex) {
 					ex = eex; 
+					if (CreateKeyCompleted == null) throw new SecureBlackboxPGPKeyManagerException(eex);
 				} finally {
 					// The guard is cleared before the completion event is raised. A
 					// CreateKeyCompleted handler can therefore start another Async call without
@@ -704,6 +705,7 @@ public class PGPKeyManager : IDisposable, Core.IKeyPassphraseEvents, Core.ISuper
 
 				} catch (Core.SecureBlackboxErrorBase eex) {
 					ex = eex; 
+					if (CreateSubkeyCompleted == null) throw new SecureBlackboxPGPKeyManagerException(eex);
 				} finally {
 					asyncMethodName = "";
 					if (CreateSubkeyCompleted != null) {
@@ -765,6 +767,7 @@ public class PGPKeyManager : IDisposable, Core.IKeyPassphraseEvents, Core.ISuper
 
 				} catch (Core.SecureBlackboxErrorBase eex) {
 					ex = eex; 
+					if (CreateUserCompleted == null) throw new SecureBlackboxPGPKeyManagerException(eex);
 				} finally {
 					asyncMethodName = "";
 					if (CreateUserCompleted != null) {
@@ -905,6 +908,7 @@ public class PGPKeyManager : IDisposable, Core.IKeyPassphraseEvents, Core.ISuper
 
 				} catch (Core.SecureBlackboxErrorBase eex) {
 					ex = eex; 
+					if (GeneratePairCompleted == null) throw new SecureBlackboxPGPKeyManagerException(eex);
 				} finally {
 					asyncMethodName = "";
 					if (GeneratePairCompleted != null) {
