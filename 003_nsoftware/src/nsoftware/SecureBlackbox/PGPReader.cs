@@ -1337,6 +1337,7 @@ namespace nsoftware.SecureBlackbox {
         }
         catch (Core.SecureBlackboxErrorBase e) {
           exToFire = e;
+          if (DecryptAndVerifyCompleted == null) throw new SecureBlackboxPGPReaderException(e);
         }
         finally {
           asyncMethodName = "";
@@ -1435,6 +1436,7 @@ namespace nsoftware.SecureBlackbox {
         }
         catch (Core.SecureBlackboxErrorBase e) {
           exToFire = e;
+          if (VerifyDetachedCompleted == null) throw new SecureBlackboxPGPReaderException(e);
         }
         finally {
           asyncMethodName = "";
