@@ -67,11 +67,14 @@ namespace SBXMLSAMLCore
         protected internal TElSAMLProxyRestrictionElement GetProxyRestriction()
         {
             TElSAMLProxyRestrictionElement __result;
-            // Null unless ProxyRestriction is the only condition.
-            if (FConditions.Count == 1 && FConditions[0] is TElSAMLProxyRestrictionElement)
-                __result = FConditions[0] as TElSAMLProxyRestrictionElement;
-            else
-                __result = null;
+            // Returns the first ProxyRestriction element among the conditions, or null if there is none.
+            __result = null;
+            for (int i = 0; i < FConditions.Count; i++)
+                if (FConditions[i] is TElSAMLProxyRestrictionElement)
+                {
+                    __result = FConditions[i] as TElSAMLProxyRestrictionElement;
+                    break;
+                }
             return __result;
         }
 
