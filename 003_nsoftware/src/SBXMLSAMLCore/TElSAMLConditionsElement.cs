@@ -130,6 +130,9 @@ namespace SBXMLSAMLCore
             TElSAMLConditionsElement self;
             self = this;
             self.Cleanup();
+            // Cleanup keeps the dates for ClearConditions; a full Clear resets them too.
+            FNotBefore = default(System.DateTime);
+            FNotOnOrAfter = default(System.DateTime);
             base.Clear();
         }
 
@@ -149,15 +152,13 @@ namespace SBXMLSAMLCore
             if ((Element.LocalName != "Conditions"))
                 throw new EElSAMLError(725009, @"Invalid XML element.");
 
-            // Clear drops earlier conditions but keeps the dates, since Cleanup does not reset
-            // them.
+            // Clear drops earlier conditions and dates.
             Clear();
             FXMLElement = Element;
 
 
             node = Element.Attributes.GetNamedItem("NotBefore");
-            // Each date is set only when its attribute is present; a missing one keeps the value
-            // held before the reload.
+            // Each date is set only when its attribute is present; a missing one stays empty.
             if ((node != null))
                 FNotBefore = SBXMLUtils.__Global.XMLStringToDateTime((((TElXMLDOMAttr)node)).Value);
 
