@@ -536,6 +536,9 @@ namespace SBXMLSAMLProtocol
 		internal void  Cleanup()
 		{
 			SBUtils.__Global.ReleaseString(ref FID);
+			object __fNameID = FNameID;
+			SBUtils.__Global.FreeAndNil(ref __fNameID);
+			FNameID = (TElSAMLID)__fNameID;
 			object __fNameIDPolicy = FNameIDPolicy;
 			SBUtils.__Global.FreeAndNil(ref __fNameIDPolicy);
 			FNameIDPolicy = (TElSAMLNameIDPolicyElement)__fNameIDPolicy;
