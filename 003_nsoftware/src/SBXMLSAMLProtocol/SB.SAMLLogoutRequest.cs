@@ -44,6 +44,7 @@ namespace SBXMLSAMLProtocol
 				FNameID = (TElSAMLID)TempObj;
 			}
 			SBUtils.__Global.ReleaseString(ref FReason);
+			FNotOnOrAfter = SBDateUtils.__Global.EmptyDateTime();
 
 			FSessionIndexes.Clear();
 		}
@@ -85,8 +86,8 @@ namespace SBXMLSAMLProtocol
 		{
 			TElXMLDOMNode TempNode;
 
-			// Base attributes are read first. Reason and NotOnOrAfter keep their previous values
-			// when those attributes are absent.
+			// Base attributes are read first; the base load clears Reason and NotOnOrAfter, so
+			// they stay empty when those attributes are absent.
 			base.LoadFromXML(Element);
 
             TempNode = Element.Attributes.GetNamedItem("Reason");
