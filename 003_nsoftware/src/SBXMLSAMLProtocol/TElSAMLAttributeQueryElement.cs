@@ -121,7 +121,18 @@ public TElSAMLAttributeQueryElement() : base()
   {
     TElXMLDOMElement samlAttributeElem, Result;
 
-    Result = base.SaveToXML(Document, Formatter);
+    // The base would sign before the attributes are added; signing is left to the DoAfterSave
+    // call below, once the element is complete.
+    bool SavingCopy = FSavingCopy;
+    FSavingCopy = true;
+    try
+    {
+      Result = base.SaveToXML(Document, Formatter);
+    }
+    finally
+    {
+      FSavingCopy = SavingCopy;
+    }
 
     // Attributes are appended after everything the base wrote, so they follow Subject.
     for (int __index = 0; __index < FAttributes.Count; __index++)
@@ -129,6 +140,8 @@ public TElSAMLAttributeQueryElement() : base()
       samlAttributeElem = (FAttributes[__index] as TElSAMLAttributeElement).SaveToXML(Document, Formatter);
       Result.AppendChild(samlAttributeElem);
     }
+
+    DoAfterSave(Document, Result);
 
     if (SBDumper.__Global.Dumper() != null && SBDumper.__Global.Dumper().Level != TSBDumperDetailLevel.ddlNone && Result != null)
       SBDumper.__Global.Dumper().WriteString(TSBDumperDetailLevel.ddlTrace, "", "SAMLCommon", "SBXMLSAMLProtocol", "TElSAMLAttributeQueryElement", "SaveToXML", "Result: " + Result.InnerXML);  //Dumper Trace
