@@ -71,4 +71,18 @@ public class SAMLTests
         Assert.Throws<System.ComponentModel.LicenseException>(() => new SAMLWriter().CreateNew(6));
         Assert.Throws<System.ComponentModel.LicenseException>(() => new SAMLReader().Open(e.Message));
     }
+
+    [Fact]
+    public void OneTimeUseIsFoundBesideAnAudienceRestriction()
+    {
+        var doc = new SBXMLCore.TElXMLDOMDocument();
+        doc.LoadFromStream(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(
+            "<saml:Conditions xmlns:saml=\"urn:oasis:names:tc:SAML:2.0:assertion\" NotOnOrAfter=\"2026-01-01T10:05:00Z\">"
+            + "<saml:AudienceRestriction><saml:Audience>https://sp.example.org/metadata</saml:Audience></saml:AudienceRestriction>"
+            + "<saml:OneTimeUse/></saml:Conditions>")), "", true);
+        var conditions = new SBXMLSAMLCore.TElSAMLConditionsElement();
+        conditions.LoadFromXML((SBXMLCore.TElXMLDOMElement)doc.DocumentElement);
+        Assert.Equal(2, conditions.ConditionCount);
+        Assert.NotNull(conditions.OneTimeUse);
+    }
 }
