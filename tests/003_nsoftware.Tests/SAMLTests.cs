@@ -85,4 +85,29 @@ public class SAMLTests
         Assert.Equal(2, conditions.ConditionCount);
         Assert.NotNull(conditions.OneTimeUse);
     }
+
+    sealed class RecordingSignatureHandler : SBXMLSAMLCore.TElSAMLSignatureHandler
+    {
+        public int Calls;
+        public string SignedResource;
+        public override SBXMLCore.TElXMLDOMElement Protect(SBXMLCore.TElXMLDOMDocument Document, SBXMLCore.TElXMLDOMElement Node)
+        {
+            Calls++;
+            SignedResource = Node.GetAttribute("Resource");
+            return Node;
+        }
+    }
+
+    [Fact]
+    public void SignedAuthzDecisionQueryIsSignedOnceWhenComplete()
+    {
+        var handler = new RecordingSignatureHandler();
+        var query = new SBXMLSAMLProtocol.TElSAMLAuthzDecisionQueryElement();
+        query.Resource = "https://sp.example.org/resource";
+        query.Signed = true;
+        query.FHandler = handler;
+        query.SaveToXML(new SBXMLCore.TElXMLDOMDocument(), null);
+        Assert.Equal(1, handler.Calls);
+        Assert.Equal("https://sp.example.org/resource", handler.SignedResource);
+    }
 }
