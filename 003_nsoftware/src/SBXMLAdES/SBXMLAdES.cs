@@ -115,6 +115,24 @@ namespace SBXMLAdES
             return Result;
         }
         
+        public new void Insert(int Index, TElXMLEncapsulatedPKIData APKIData)
+        {
+            base.Insert(Index, APKIData);
+            if (Index < FCerts.Count)
+                FCerts.Insert(Index, null);
+        }
+        
+        public new void Delete(int Index)
+        {
+            base.Delete(Index);
+            if (Index < FCerts.Count)
+            {
+                if (SBUtils.__Global.IsAlive(FCerts[Index]))
+                    (FCerts[Index] as TElX509Certificate).Free();
+                FCerts.RemoveAt(Index);
+            }
+        }
+        
         /// <summary>
         /// base.Clear runs first. The IsAlive guard covers the call from Destroy, and any other
         /// call made after FCerts has been freed.
