@@ -126,6 +126,7 @@ namespace SBWebDAVServer {
 					PropsToSet = new SBLists.ArrayList();
 					PropValues = new SBStringList.TElStringList();
 					try {
+						FData.Position = 0;
 						Req.LoadFromStream(FData);
 					}
 					catch (Exception E) {
