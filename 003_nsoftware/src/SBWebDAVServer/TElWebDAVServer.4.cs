@@ -84,6 +84,7 @@ namespace SBWebDAVServer
 			{
 				try
 				{
+					FData.Position = 0;
 					doc.LoadFromStream(FData);
 				}
 				catch (Exception ex)
@@ -713,6 +714,7 @@ namespace SBWebDAVServer
 					{
 						try
 						{
+							FData.Position = 0;
 							doc.LoadFromStream(FData);
 							root = doc.DocumentElement;
 						}
