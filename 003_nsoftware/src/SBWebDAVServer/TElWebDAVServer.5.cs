@@ -97,6 +97,7 @@ namespace SBWebDAVServer
 					{
 						try
 						{
+							FData.Position = 0;
 							ReqDoc.LoadFromStream(FData);
 						}
 						catch (Exception E)
@@ -269,6 +270,7 @@ namespace SBWebDAVServer
 
 					try
 					{
+						FData.Position = 0;
 						ReqDoc.LoadFromStream(FData);
 					}
 					catch (Exception E)
