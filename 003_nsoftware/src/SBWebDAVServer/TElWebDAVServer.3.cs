@@ -852,6 +852,11 @@ namespace SBWebDAVServer
 	    if (setprops != null) 
 	    {
 		    setprops = SBXMLUtils.__Global.FindChildElementByLocalName(setprops as SBXMLCore.TElXMLDOMElement, "prop");
+		    if (setprops == null)
+		    {
+			    n = 400;
+			    return;
+		    }
 		    propel = setprops.FirstChild;
 		    while (propel != null)
 		    {
@@ -872,6 +877,11 @@ namespace SBWebDAVServer
 	    if (remprops != null)
 	    {
 		    remprops = SBXMLUtils.__Global.FindChildElementByLocalName(remprops as SBXMLCore.TElXMLDOMElement, "prop");
+		    if (remprops == null)
+		    {
+			    n = 400;
+			    return;
+		    }
 		    propel = remprops.FirstChild;
 		    while (propel != null) {
 				prop = mc.GetProperty(propel.NamespaceURI, propel.LocalName);
