@@ -860,6 +860,10 @@ namespace SBWebDAVServer
 		    propel = setprops.FirstChild;
 		    while (propel != null)
 		    {
+				if (!(propel is SBXMLCore.TElXMLDOMElement)) {
+					propel = propel.NextSibling;
+					continue;
+				}
 				prop = mc.GetProperty(propel.NamespaceURI, propel.LocalName);
 				if (prop != null)
 				{
@@ -884,6 +888,10 @@ namespace SBWebDAVServer
 		    }
 		    propel = remprops.FirstChild;
 		    while (propel != null) {
+				if (!(propel is SBXMLCore.TElXMLDOMElement)) {
+					propel = propel.NextSibling;
+					continue;
+				}
 				prop = mc.GetProperty(propel.NamespaceURI, propel.LocalName);
 				if (prop != null)
 		    	    props.Add(prop);
