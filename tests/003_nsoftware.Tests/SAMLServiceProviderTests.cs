@@ -126,5 +126,17 @@ namespace Tests003
             Assert.Contains("does not answer request", error);
             Assert.Throws<System.ComponentModel.LicenseException>(() => events.InitiateAuth(0, "", -1, "", "", ""));
         }
+
+        [Fact]
+        public void SessionWithQueryUrlAndRelayStateIsSavedAndLoadedUnchanged()
+        {
+            var saved = new SBSAMLServiceProvider.TElSAMLSPSession();
+            saved.URL = "https://sp.example.org/app?a=1&b=2";
+            saved.RelayState = "<state>&1";
+            var loaded = new SBSAMLServiceProvider.TElSAMLSPSession();
+            loaded.Load(saved.Save());
+            Assert.Equal("https://sp.example.org/app?a=1&b=2", loaded.URL);
+            Assert.Equal("<state>&1", loaded.RelayState);
+        }
     }
 }
