@@ -63,5 +63,18 @@ namespace Tests003
             var e = Assert.Throws<EElX509Error>(() => cert.LoadFromBuffer(new byte[] { 0x30, 0x03, 0x02, 0x01, 0x05 }));
             Assert.Equal(20493, e.FErrorCode);
         }
+
+        [Fact]
+        public void PemRangeOverloadLoadsTheCertificateInsideTheRange()
+        {
+            var from = new DateTime(2025, 3, 1, 12, 0, 0, DateTimeKind.Utc);
+            var key = NewKey();
+            string first = "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(MakeCert("CN=Test CA", "CN=First", key, key.Private, from)) + "\n-----END CERTIFICATE-----\n";
+            string second = "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(MakeCert("CN=Test CA", "CN=Second", key, key.Private, from)) + "\n-----END CERTIFICATE-----\n";
+            byte[] both = System.Text.Encoding.ASCII.GetBytes(first + second);
+            var cert = new TElX509Certificate();
+            Assert.Equal(0, cert.LoadFromBufferPEM(both, first.Length, second.Length, ""));
+            Assert.Equal("Second", cert.SubjectName.CommonName);
+        }
     }
 }
