@@ -1048,7 +1048,8 @@ namespace nsoftware.SecureBlackbox {
 			return System.Threading.Tasks.Task.Factory.StartNew(() =>
 			{
 				Core.SecureBlackboxException2 ex = null;
-				// Null on a core error. The failure is visible only through GetOuterXMLCompleted.
+				// Null on a core error. The failure is visible through GetOuterXMLCompleted, or faults
+				// the Task when no handler is attached.
 				string result = null;
 				try {
 					result = this.obj.GetOuterXML(XPath);
@@ -1065,6 +1066,9 @@ namespace nsoftware.SecureBlackbox {
 						}
 						GetOuterXMLCompleted(this, args);
 					}
+				}
+				if (ex != null && GetOuterXMLCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
 				}
 				return result;
 			});
@@ -1156,8 +1160,8 @@ namespace nsoftware.SecureBlackbox {
 			return System.Threading.Tasks.Task.Factory.StartNew(() =>
 			{
 				Core.SecureBlackboxException2 ex = null;
-				// Null on a core error. The failure is visible only through
-				// GetTextContentCompleted.
+				// Null on a core error. The failure is visible through GetTextContentCompleted, or
+				// faults the Task when no handler is attached.
 				string result = null;
 				try {
 					result = this.obj.GetTextContent(XPath);
@@ -1174,6 +1178,9 @@ namespace nsoftware.SecureBlackbox {
 						}
 						GetTextContentCompleted(this, args);
 					}
+				}
+				if (ex != null && GetTextContentCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
 				}
 				return result;
 			});
