@@ -1566,6 +1566,9 @@ namespace nsoftware.SecureBlackbox {
 						VerifyCompleted(this, args);
 					}
 				}
+				if (ex != null && VerifyCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
+				}
 			});
 		}
 		
@@ -1617,6 +1620,9 @@ namespace nsoftware.SecureBlackbox {
 						}
 						VerifyDetachedCompleted(this, args);
 					}
+				}
+				if (ex != null && VerifyDetachedCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
 				}
 			});
 		}
