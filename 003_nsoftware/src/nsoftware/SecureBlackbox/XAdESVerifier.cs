@@ -1620,6 +1620,7 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						VerifyDetachedCompleted(this, e);
 					}
 				}
+				if (_ex != null && VerifyDetachedCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
 			});
 		}
 
