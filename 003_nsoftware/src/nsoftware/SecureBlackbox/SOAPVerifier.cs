@@ -1581,6 +1581,7 @@ namespace nsoftware.SecureBlackbox {
 					GetInnerXMLCompleted(this, e);
 				}
 			}
+			if (exception != null && GetInnerXMLCompleted == null) throw new SecureBlackboxSOAPVerifierException(exception);
 			return returnValue;
 	});
 		}
@@ -1650,6 +1651,7 @@ namespace nsoftware.SecureBlackbox {
 					GetOuterXMLCompleted(this, e);
 				}
 			}
+			if (exception != null && GetOuterXMLCompleted == null) throw new SecureBlackboxSOAPVerifierException(exception);
 			return returnValue;
 	});
 		}
@@ -1790,6 +1792,7 @@ namespace nsoftware.SecureBlackbox {
 					GetTextContentCompleted(this, e);
 				}
 			}
+			if (exception != null && GetTextContentCompleted == null) throw new SecureBlackboxSOAPVerifierException(exception);
 			return returnValue;
 	});
 		}
