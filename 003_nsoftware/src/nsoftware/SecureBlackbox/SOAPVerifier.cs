@@ -2305,6 +2305,7 @@ namespace nsoftware.SecureBlackbox {
 					VerifyCompleted(this, e);
 				}
 			}
+			if (exception != null && VerifyCompleted == null) throw new SecureBlackboxSOAPVerifierException(exception);
 	});
 		}
 		
