@@ -142,6 +142,18 @@ public class IMAPClientTests
         finally { listener.Stop(); }
     }
 
+    // The message summary's core keeps an extra header that the field list names as headers are written ("X-Mailer"):
+    // both sides are compared without dashes and upper-cased.
+    [Fact]
+    public void MessageCoreKeepsRequestedHeaderNamedInMixedCase()
+    {
+        var core = new Core.IMAPMessageCore();
+        string[] fields = { "Reply-To", "X-Mailer" };
+        Assert.True(core.ShouldIncludeField("X-Mailer", fields));
+        Assert.True(core.ShouldIncludeField("x-mailer", fields));
+        Assert.False(core.ShouldIncludeField("X-Spam", fields));
+    }
+
     // SCRAM-SHA-256 (a mechanism CreateSASLClient names, written from it) against the exchange of RFC 7677 section 3.
     [Fact]
     public void ScramSha256FollowsRfc7677()
