@@ -47,4 +47,17 @@ public class TLSClientTests
         err = Assert.Throws<Core.SecureBlackboxErrorBase>(() => new Core.TlsClient(component, new object()).Connect("127.0.0.1", port));
         Assert.IsType<SBSocketClient.EElSocketClientError>(err.InnerException);
     }
+
+    // A clone of the component's TLS settings keeps the extensions and the insecure-mode flag (the DTLS default sets it),
+    // so the clone still accepts the mode the original does.
+    [Fact]
+    public void SettingsCloneKeepsExtensionsAndInsecureMode()
+    {
+        var data = new Core.TlsSettingsData { InsecureModeAllowedFlag = true };
+        var settings = new TLSSettings(data) { Extensions = "ServerNameIndication" };
+        var copy = (TLSSettings)settings.Clone();
+        Assert.Equal("ServerNameIndication", copy.Extensions);
+        copy.TLSMode = (SSLModes)4;
+        Assert.Equal((SSLModes)4, copy.TLSMode);
+    }
 }
