@@ -718,6 +718,7 @@ namespace sbx200N {
 			hmacData.Key.Key = SBUtils.__Global.CloneArray(hmacKey);
 			d.Verifier.KeyData = hmacData;
 		}
+		sP.x(d.References, references, true);
 		SBXMLSOAP.TSBXMLSOAPSignatureValidationStatus status;
 		try {
 			O(0, "SOAPVerifier.BeforeValidateSignature.SOAPSignatureHandler", d);
