@@ -703,13 +703,10 @@ namespace sbx200N {
                                                 this.H.bd_ = 4;
                                             }
                                         }
-                                        if(timestampValid && validateTsaChain) {
+                                        if(timestampValid && validateTsaChain && this.ebo != null) {
                                             this.b(0, "PDFVerifier.BeforeValidateTSACertificate.Validator", validator);
-                                            // When no TSA certificate was found for this
-                                            // timestamp, this.ebo is null at this point and
-                                            // dereferencing aq_ fails; such a timestamp reaches
-                                            // this line only with timestampValid and
-                                            // validateTsaChain both true.
+                                            // This call dereferences this.ebo, which the
+                                            // condition above has checked for null.
                                             validator.Validate((SBX509.TElX509Certificate)this.ebo.aq_, timestamp.Certificates, false, timestamp.Info.Time, ref tsaValidity, ref tsaReason);
                                             this.H.g = zO.e(tsaValidity);
                                             this.H.rk(zO.f(tsaReason));
