@@ -761,7 +761,7 @@ namespace sbx200d {
                                                 // The TSA chain is checked only for a timestamp that
                                                 // itself validated. It is checked at the timestamp's
                                                 // own time, not at validationMoment.
-                                                if (timestampValid && validateTsaChain) {
+                                                if (timestampValid && validateTsaChain && timestampCertificate != null) {
                                                     self.P(0, 
                                                         "PDFVerifier.BeforeValidateTSACertificate.Validator", 
                                                         validator);
