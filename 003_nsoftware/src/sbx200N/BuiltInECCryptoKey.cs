@@ -585,7 +585,7 @@ namespace sbx200N
                             // any other leading zero bytes.
                             publicPoint = SBBufferUtils.__Global.TrimLeadingZeros(((TElASN1SimpleTag) (seqTag.GetField(0))).Content);
                             SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, publicPoint);
-                            publicKeySet = true;
+                            publicKeySet = publicKeySet || SBUtils.__Global.Length(publicPoint) > 0;
                             break;
                         }
                     }
