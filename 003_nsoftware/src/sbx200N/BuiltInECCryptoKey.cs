@@ -1159,6 +1159,7 @@ namespace sbx200N
                 else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_QX))
                 {
                     qx = SBBufferUtils.__Global.CloneArray(value);
+                    SBUtils.__Global.SetLength(ref qBuffer, 0);
                     BuiltInECCryptoKey key = this;
                     // The public key only counts as set once both coordinates are non-empty.
                     // Setting QX alone leaves publicKeySet false until QY arrives, in either
@@ -1168,6 +1169,7 @@ namespace sbx200N
                 else if (SBBufferUtils.__Global.CompareContent(propId, SBCryptoProv.__Global.SB_KEYPROP_EC_QY))
                 {
                     qy = SBBufferUtils.__Global.CloneArray(value);
+                    SBUtils.__Global.SetLength(ref qBuffer, 0);
                     BuiltInECCryptoKey key = this;
                     key.publicKeySet = (((SBUtils.__Global.Length(qx) > 0) && SBUtils.__Global.Length(qy) > 0));
                 }
