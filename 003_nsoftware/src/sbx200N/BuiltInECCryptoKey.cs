@@ -1257,8 +1257,9 @@ namespace sbx200N
         public override bool AsyncOperationFinished() => false;
         
         /// <summary>
-        /// Compares curve id, each domain value, secret, coordinates and, in raw mode, the raw
-        /// point. A missing value on both sides counts as equal, because both lengths are zero.
+        /// Compares curve id, each domain value, secret (unless publicOnly is set), coordinates
+        /// and, in raw mode, the raw point. A missing value on both sides counts as equal, because
+        /// both lengths are zero.
         /// </summary>
         public override bool Equals(TElCustomCryptoKey key, bool publicOnly, TElCPParameters parameters = null)
         {
@@ -1309,9 +1310,9 @@ namespace sbx200N
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D);
-                if (result && (SBUtils.__Global.Length(secretValue) == SBUtils.__Global.Length(other)))
+                if (result && !publicOnly && (SBUtils.__Global.Length(secretValue) == SBUtils.__Global.Length(other)))
                     result = SBBufferUtils.__Global.CompareMem(secretValue, 0, other, 0, SBUtils.__Global.Length(secretValue));
-                else
+                else if (!publicOnly)
                     result = false;
                 
                 other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX);
