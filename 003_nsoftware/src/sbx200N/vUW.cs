@@ -374,10 +374,12 @@ public class vUW : fl {
 
     /// <summary>
     /// Shared by session create and destroy. Stage 0 is reported as established and stage 10 as
-    /// closed, and other stages raise nothing. It relies on the sender being a session thread and
-    /// on owner being set.
+    /// closed, and other stages raise nothing. It relies on the sender being a session thread;
+    /// nothing is raised when owner is null.
     /// </summary>
     protected void HandleSessionEvent(object sender, SBXMLSAMLCommon.TElSAMLSession session) {
+        if (owner == null)
+            return;
         SBSAMLServiceProvider.TElSAMLSPSession spSession = (object)session as SBSAMLServiceProvider.TElSAMLSPSession;
         SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread = sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread;
 
