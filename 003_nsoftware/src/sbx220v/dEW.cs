@@ -693,7 +693,7 @@ namespace sbx220v
                                             string tagName;
                                             if (dot >= 0)
                                             {
-                                                tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, dot - 1);
+                                                tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, dot);
                                                 tagName = SBStrUtils.__Global.StringSubstring(key, dot + 1);
                                             }
                                             else
