@@ -292,7 +292,7 @@ namespace sbx220w
 								string tagNamespace, tagName;
 								if (!(separatorPos < 0))
 								{
-									tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, separatorPos - 1);
+									tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, separatorPos);
 									tagName = SBStrUtils.__Global.StringSubstring(key, separatorPos + 1);
 								}
 								else
