@@ -286,10 +286,9 @@ namespace sbx220a {
                                 string
                                   tagName;
                                 if (!(separatorPos < 0)) {
-                                    // The namespace length is separatorPos - 1, so with "ns.tag"
-                                    // (separatorPos 2) it takes 1 character. Check the bounds
-                                    // convention of StringSubstring before changing this.
-                                    tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, separatorPos - 1);
+                                    // The namespace length is separatorPos, so with "ns.tag"
+                                    // (separatorPos 2) it takes "ns".
+                                    tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, separatorPos);
                                     tagName = SBStrUtils.__Global.StringSubstring(key, separatorPos + 1);
                                 }
                                 else {
