@@ -1112,8 +1112,8 @@ namespace sbx220v
         }
 
         /// <summary>
-        /// Joins the protected resources with the current separator, then removes the last
-        /// character of the result.
+        /// Joins the protected resources with the current separator, then removes the trailing
+        /// separator; an empty list stays empty.
         /// </summary>
         public string d()
         {
@@ -1129,7 +1129,9 @@ namespace sbx220v
                 length = 0;
             else
                 length = list.Length;
-            return SBStrUtils.__Global.StringRemove(result, length - 1);
+            if (length == 0)
+                return result;
+            return SBStrUtils.__Global.StringRemove(result, length - (eha != null ? eha.Length : 0));
         }
 
         /// <summary>
