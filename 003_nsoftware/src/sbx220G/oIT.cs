@@ -966,7 +966,9 @@ while (!(index==last));
 }
 
 int length = (result != null)?result.Length:0;
-return SBStrUtils.__Global.StringRemove(result, length - 1);
+if (length == 0)
+return result;
+return SBStrUtils.__Global.StringRemove(result, length - ((eam != null)?eam.Length:0));
 }
 /// <summary>
 /// When the separator is ";", commas are also accepted. The list is replaced as a whole, not
