@@ -986,8 +986,8 @@ namespace sbx220w
         }
 
         /// <summary>
-        /// Joins entries with the separator edj and removes the last character, which drops only
-        /// one character of a two-character separator such as "\r\n".
+        /// Joins entries with the separator edj and removes the trailing separator; an empty list
+        /// stays empty.
         /// </summary>
         public string J()
         {
@@ -998,7 +998,9 @@ namespace sbx220w
             string source = result;
             string lengthSource = result;
             int length = (result != null) ? lengthSource.Length : 0;
-            return SBStrUtils.__Global.StringRemove(source, length - 1);
+            if (length == 0)
+                return source;
+            return SBStrUtils.__Global.StringRemove(source, length - (edj != null ? edj.Length : 0));
         }
 
         public void U(string value)
