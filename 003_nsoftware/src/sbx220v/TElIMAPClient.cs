@@ -207,11 +207,10 @@ public class IMAPMessageInfo : ZH {
         if (index <= last) {
             last++;
             do {
-                // Only the hyphens are removed from the candidate, and the match is
-                // case-sensitive, so entries in fields must already be upper case. For example
-                // "X-Mailer" becomes "XMAILER", which matches "XMAILER" or "X-MAILER" but not
-                // "x-mailer".
-                string candidate = SBStrUtils.__Global.StringReplace(fields[index], "-", "");
+                // The hyphens are removed from the candidate and it is upper-cased, like the
+                // name it is compared to. For example "X-Mailer", "XMAILER" and "x-mailer" all
+                // become "XMAILER".
+                string candidate = SBStrUtils.__Global.StringToUpper(SBStrUtils.__Global.StringReplace(fields[index], "-", ""));
                 if (SBStrUtils.__Global.StringEquals(candidate, normalized)) {
                     // The first stored value for a name wins, and later duplicates of the same
                     // header are dropped. This is also why HeaderExists is called with the
