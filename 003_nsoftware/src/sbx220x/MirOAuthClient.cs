@@ -919,8 +919,8 @@ namespace sbx220x
 			}
 
 			/// <summary>
-			/// Names are compared without hyphens. The header name is uppercased, but wanted
-			/// entries only have hyphens removed, so they must already be uppercase to match. A
+			/// Names are compared without hyphens. The header name and the wanted entries are
+			/// both uppercased, so the case of an entry does not matter. A
 			/// single "*" accepts every header. An empty list accepts none. A header already stored
 			/// is rejected, so the first occurrence wins.
 			/// </summary>
@@ -933,7 +933,7 @@ namespace sbx220x
 					return !J(key);
 				for (int index = 0; index < wantedCount; index++)
 				{
-					string wanted = SBStrUtils.__Global.StringReplace(wantedHeaders[index], "-", "");
+					string wanted = SBStrUtils.__Global.StringToUpper(SBStrUtils.__Global.StringReplace(wantedHeaders[index], "-", ""));
 					if (SBStrUtils.__Global.StringEquals(wanted, key))
 						return !J(key);
 				}
