@@ -276,7 +276,7 @@ public class QTw : QTx
         // controls signing of the outer message.
         assertion.Signed = fgl.DC();
         
-        if (assertion.Signed)
+        if (assertion.Signed && !(assertion is SBXMLSAMLCore.TElSAMLEncryptedAssertionElement))
             assertion.Handler = P;
 
         // The assertion issuer is mandatory. An empty issuer aborts the build with an exception
