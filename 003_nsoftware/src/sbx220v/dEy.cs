@@ -205,7 +205,7 @@ namespace sbx220v
             }
             assertion.Version = assertionSettings.dJ();
             assertion.Signed = assertionSettings.dn();
-            if (assertion.Signed) 
+            if (assertion.Signed && !(assertion is SBXMLSAMLCore.TElSAMLEncryptedAssertionElement)) 
                 assertion.Handler = signatureHandler;			
             // An assertion must have an issuer. If assertionIssuer is empty this throws, and the
             // assertion is not added.
