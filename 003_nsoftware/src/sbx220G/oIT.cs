@@ -1979,7 +1979,7 @@ int separator = SBStrUtils.__Global.StringIndexOf(value, '|');
 if (separator >= 0)
 {
 string bindingName = SBStrUtils.__Global.StringSubstring(value, 0, separator);
-string rest = SBStrUtils.__Global.StringSubstring(value, separator);
+string rest = SBStrUtils.__Global.StringSubstring(value, separator + 1);
 try
 {
 binding = olV.I(bindingName);
