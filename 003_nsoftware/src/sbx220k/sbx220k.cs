@@ -514,10 +514,10 @@ namespace sbx220k
 			object temp = exs;
 			sbx220k.jV.p(ref temp);
 			exs = (SBXMLCore.TElXMLDOMDocument) temp;
-			// When the data type is content (1) and a target path is set, no input source is
-			// checked here; other modes need exactly one of file name, stream or non-empty byte
+			// When the data type is arbitrary data (2) and no target path is set, no input source
+			// is checked here; other modes need exactly one of file name, stream or non-empty byte
 			// buffer.
-			if (eye != 1 || !sbx220k.jV.V(x))
+			if (eye != 2 || !sbx220k.jV.V(x))
 			{
 				if (sbx220k.jV.V(ext) && exv == null && (exx == null || exx.Length == 0))
 					sbx220k.jV.n(1048578, "Neither input filename nor an input stream have been provided");
