@@ -608,6 +608,7 @@ namespace sbx220k
 			// The output buffer is reset first, so after a failed run it never holds bytes from an
 			// earlier run.
 			exy = sbx220k.jV.A();
+			short savedDataType = eye;
 			SBXMLSec.TElXMLKeyInfoSymmetricData keyEncryptionKeyData = null;
 			SBXMLSec.TElXMLKeyInfoX509Data certificateData = null;
 			// A fresh document is created even when no input is loaded, so arbitrary data can be
@@ -675,8 +676,7 @@ namespace sbx220k
                         if (targetNode == null)
                             sbx220k.jV.n(39845896, "XML element not found: " + eym);
                         eyl.q(targetNode, null);
-                        // The data type is forced to 2 here and stays that way on the component
-                        // after the call.
+                        // The data type is forced to 2 here until the call ends.
                         eye = 2;
 						encryptor.EncryptedDataType = 2;
 						encryptor.Encrypt(SBUtils.__Global.EmptyArray<System.Byte>());
@@ -787,6 +787,7 @@ namespace sbx220k
             }
             finally
             {
+                eye = savedDataType;
                 // Every helper object and the working document are released even on failure; the
                 // session key stays in its field.
                 temp = keyData;
