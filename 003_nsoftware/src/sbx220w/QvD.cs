@@ -116,7 +116,7 @@ namespace sbx220w
 			if (!StringUtils.StringIsEmpty(this.dxo) ? this.dxp != null : false) {
 				zE.R(1048578, "Either output filename or output stream should be specified, but not both");
 			}
-			if (!StringUtils.StringIsEmpty(this.dxo) ? File.Exists(this.dxo) : false) {
+			if (!StringUtils.StringIsEmpty(this.dxo) ? File.Exists(this.dxo) && !StringUtils.StringEquals(this.dxl, this.dxo) : false) {
 				zE.R(16777222, "The output file with this name already exists");
 			}
 			this.dxq = zE.g(this.dxq, 0);
