@@ -50,7 +50,7 @@ if (sbx220k.jV.V(flv) && w==null && (fly==null || fly.Length == 0)) sbx220k.jV.n
 if (!(SBStrUtils.__Global.StringIsEmpty(flv)) && w!=null) sbx220k.jV.n(1048578,"Either input filename or input stream should be specified, but not both");
 if (!(SBStrUtils.__Global.StringIsEmpty(flv)) && !(System.IO.File.Exists(flv))) sbx220k.jV.n(16777221,"The input file does not exist");
 if (!(SBStrUtils.__Global.StringIsEmpty(this.C)) && flw!=null) sbx220k.jV.n(1048578,"Either output filename or output stream should be specified, but not both");
-if (!(SBStrUtils.__Global.StringIsEmpty(this.C)) && System.IO.File.Exists(this.C)) sbx220k.jV.n(16777222,"The output file with this name already exists");
+if (!(SBStrUtils.__Global.StringIsEmpty(this.C)) && System.IO.File.Exists(this.C) && !(SBStrUtils.__Global.StringEquals(flv,this.C))) sbx220k.jV.n(16777222,"The output file with this name already exists");
 // The previous output bytes are cleared before a new load.
 flz = sbx220k.jV.M(flz,0);
 System.IO.Stream buffer = null;
