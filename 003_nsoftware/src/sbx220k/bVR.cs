@@ -310,8 +310,9 @@ namespace sbx220k
                 sbx220k.jV.n(16777221, "The input file does not exist");
             if (SBStrUtils.__Global.StringIsEmpty(this.C) ? false : flw != null)
                 sbx220k.jV.n(1048578, "Either output filename or output stream should be specified, but not both");
-            // An existing output file is rejected instead of overwritten.
-            if (SBStrUtils.__Global.StringIsEmpty(this.C) ? false : System.IO.File.Exists(this.C))
+            // An existing output file is rejected instead of overwritten, unless it is the input
+            // file, which is then updated in place.
+            if (SBStrUtils.__Global.StringIsEmpty(this.C) ? false : System.IO.File.Exists(this.C) && !SBStrUtils.__Global.StringEquals(flv, this.C))
                 sbx220k.jV.n(16777222, "The output file with this name already exists");
             // A certificate with a private key is needed only when signing locally with a type
             // other than 3.
