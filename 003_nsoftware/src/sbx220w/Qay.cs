@@ -194,7 +194,7 @@ namespace sbx220w
 				zE.R(16777221, "The input file does not exist");
 			if (!SBStrUtils.__Global.StringIsEmpty(dxo) && dxp != null)
 				zE.R(1048578, "Either output filename or output stream should be specified, but not both");
-			if (!SBStrUtils.__Global.StringIsEmpty(dxo) && System.IO.File.Exists(dxo))
+			if (!SBStrUtils.__Global.StringIsEmpty(dxo) && System.IO.File.Exists(dxo) && !SBStrUtils.__Global.StringEquals(dxl, dxo))
 				zE.R(16777222, "The output file with this name already exists");
 			if (!externalSign && !asyncMode && Dy().flj != 3)
 			{
