@@ -243,7 +243,7 @@ namespace sbx220k
 						else if (FCertificates.Count == 1)
 							(handler as SBXMLSOAPSecurity.TElXMLWSSSignatureHandler).Sign(FCertificates[0], FWSSEmbedCertificateMethod, SBXMLWSSCore.TSBXMLWSSETokenType.X509v3, signatureInfo.TokenOptions);
 						else
-							(handler as SBXMLSOAPSecurity.TElXMLWSSSignatureHandler).Sign((SBCustomCertStorage.TElCustomCertStorage)FCertificates, FWSSEmbedCertificateMethod, SBXMLWSSCore.TSBXMLWSSETokenType.X509v3, signatureInfo.TokenOptions);
+							(handler as SBXMLSOAPSecurity.TElXMLWSSSignatureHandler).Sign((SBCustomCertStorage.TElCustomCertStorage)FCertificates, FWSSEmbedCertificateMethod, SBXMLWSSCore.TSBXMLWSSETokenType.PKCS7, signatureInfo.TokenOptions);
 					}
 					else
 						(handler as SBXMLSOAPSecurity.TElXMLSOAPSignatureHandler).Sign((SBCustomCertStorage.TElCustomCertStorage)FCertificates, SignFile, SignStream, SignStreamBuffer);
