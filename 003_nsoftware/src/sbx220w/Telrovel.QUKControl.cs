@@ -130,7 +130,7 @@ namespace sbx220w
 							self.l(0, self.dxk + ".BeforeSign.OfficeBinaryCryptoAPISignatureHandler", cryptoApiHandler);
 							if (asynchronous)
 							{
-								cryptoApiHandler.InitiateAsyncSign(dcParams, SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
+								asyncState = cryptoApiHandler.InitiateAsyncSign(dcParams, SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
 							}
 							else
 							{
@@ -155,11 +155,11 @@ namespace sbx220w
 								// embedded.
 								if ((certStorage.Count == 1))
 								{
-									binaryXmlHandler.InitiateAsyncSign(dcParams, certStorage[0], true, SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
+									asyncState = binaryXmlHandler.InitiateAsyncSign(dcParams, certStorage[0], true, SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
 								}
 								else
 								{
-									binaryXmlHandler.InitiateAsyncSign(dcParams, certStorage, SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
+									asyncState = binaryXmlHandler.InitiateAsyncSign(dcParams, certStorage, SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
 								}
 							}
 							else if ((certStorage.Count == 1))
@@ -238,13 +238,13 @@ namespace sbx220w
 							{
 								// OpenXML embeds the certificate in the signature, while XPS below
 								// uses a separate certificate part.
-								openXmlHandler.InitiateAsyncSign(
+								asyncState = openXmlHandler.InitiateAsyncSign(
                                     dcParams, certStorage[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature,
                                     SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
 							}
 							else
 							{
-								openXmlHandler.InitiateAsyncSign(
+								asyncState = openXmlHandler.InitiateAsyncSign(
                                     dcParams, certStorage, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature,
                                     SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
 							}
@@ -281,13 +281,13 @@ namespace sbx220w
 						{
 							if ((certStorage.Count == 1))
 							{
-								openXpsHandler.InitiateAsyncSign(
+								asyncState = openXpsHandler.InitiateAsyncSign(
                                     dcParams, certStorage[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart,
                                     SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
 							}
 							else
 							{
-								openXpsHandler.InitiateAsyncSign(
+								asyncState = openXpsHandler.InitiateAsyncSign(
                                     dcParams, certStorage, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart,
                                     SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
 							}
@@ -320,11 +320,11 @@ namespace sbx220w
 						{
 							if ((certStorage.Count == 1))
 							{
-								openOfficeHandler.InitiateAsyncSign(dcParams, certStorage[0], SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
+								asyncState = openOfficeHandler.InitiateAsyncSign(dcParams, certStorage[0], SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
 							}
 							else
 							{
-								openOfficeHandler.InitiateAsyncSign(dcParams, certStorage, SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
+								asyncState = openOfficeHandler.InitiateAsyncSign(dcParams, certStorage, SBStrUtils.__Global.StrToUTF8(self.dzy.H()));
 							}
 						}
 						else if ((certStorage.Count == 1))
@@ -369,8 +369,8 @@ namespace sbx220w
 				self.i(succeeded);
 				((xr) self).i();
 			}
-			// asyncState is never assigned here, so the result is always null; callers that use it
-			// must handle null.
+			// asyncState holds the state from InitiateAsyncSign in async mode; it stays null
+			// otherwise.
 			return asyncState;
 		}
 
