@@ -416,6 +416,8 @@ namespace sbx220w
         /// </summary>
         protected void HandleSessionEvent(object sender, SBXMLSAMLCommon.TElSAMLSession session)
         {
+            if (owner == null)
+                return;
             SBSAMLServiceProvider.TElSAMLSPSession spSession = session as SBSAMLServiceProvider.TElSAMLSPSession;
             SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread = sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread;
             if (spSession.Stage == SBSAMLServiceProvider.TSBSAMLSPStage.ssStageStart)
