@@ -460,6 +460,8 @@ namespace sbx220v
         /// </summary>
         protected void HandleSessionChange(Object sender, TElSAMLSession session)
         {
+            if (this.component == null)
+                return;
             TElSAMLSPSession spSession = session as TElSAMLSPSession;
             TElSimpleSAMLServerSessionThread thread = sender as TElSimpleSAMLServerSessionThread;
             if (spSession.Stage == TSBSAMLSPStage.spsNew)
