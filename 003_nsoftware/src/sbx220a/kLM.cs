@@ -92,12 +92,12 @@ namespace sbx220a {
           object sender,
           SBXMLSAMLCommon.TElSAMLSession session
         ) {
+            if (owner == null) return;
             SBSAMLIdentityProvider.TElSAMLIDPSession idpSession = session as SBSAMLIdentityProvider.TElSAMLIDPSession;
             SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread =
               sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread;
             // Stage 0 is treated as session creation and stage 13 as session teardown, matching
-            // the two events wired to this handler. Other stages raise nothing. This handler reads
-            // owner without a null check, unlike the others.
+            // the two events wired to this handler. Other stages raise nothing.
             if ((int) idpSession.Stage == 0) owner.FireSessionEstablished(thread.ConnectionId, idpSession.Login);
             else if ((int) idpSession.Stage == 13) owner.FireSessionClosed(thread.ConnectionId);
         }
