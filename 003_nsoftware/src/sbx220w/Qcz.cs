@@ -210,10 +210,12 @@ namespace sbx220w
             assertionInfo.CQ(assertion.Version);
             assertionInfo.CK(assertion.ID);
             assertionInfo.Co(zE.M(assertion.IssueInstant));
-            // Conditions is read without a null check here, while LoadConditions itself accepts
-            // null.
-            assertionInfo.CL(zE.M(assertion.Conditions.NotBefore));
-            assertionInfo.Cm(zE.M(assertion.Conditions.NotOnOrAfter));
+            // Conditions are optional, so their times are read only when the element is present.
+            if (assertion.Conditions != null)
+            {
+                assertionInfo.CL(zE.M(assertion.Conditions.NotBefore));
+                assertionInfo.Cm(zE.M(assertion.Conditions.NotOnOrAfter));
+            }
             assertionIssuer.Q(((SBXMLSAMLCore.TElSAMLID)assertion.Issuer), encryptionHandler);
             LoadSubject(assertion.Subject, assertionSubject, assertionSubjectConfirmations);
             LoadConditions(assertion.Conditions, this.assertionConditions);
