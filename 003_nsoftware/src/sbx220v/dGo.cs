@@ -110,10 +110,12 @@ namespace sbx220v
       fiz.Wl((int)(f.Version));
       fiz.WP((string)(f.ID));
       fiz.WH(ZS.sD(f.IssueInstant));
-      // Conditions is dereferenced without a null check, so an assertion with no Conditions
-      // element fails here.
-      fiz.Wm(ZS.sD(f.Conditions.NotBefore));
-      fiz.Wq(ZS.sD(f.Conditions.NotOnOrAfter));
+      // Conditions are optional, so their times are read only when the element is present.
+      if (f.Conditions != null)
+      {
+        fiz.Wm(ZS.sD(f.Conditions.NotBefore));
+        fiz.Wq(ZS.sD(f.Conditions.NotOnOrAfter));
+      }
       fjd.y(f.Issuer, fhx);
       wa.m(f.Subject, this.W, fig);
       wa.j(f.Conditions, this.p);
