@@ -416,6 +416,7 @@ namespace sbx220w
                     messageKind = 4;
                     SBXMLSAMLProtocol.TElSAMLAttributeQueryElement query = (SBXMLSAMLProtocol.TElSAMLAttributeQueryElement)element;
                     LoadSubject(query.Subject, subject, subjectConfirmations);
+                    queryAttributes.Clear();
                     int last = query.AttributeCount - 1;
                     for (int index = 0; index <= last; index++)
                     {
