@@ -330,6 +330,7 @@ namespace sbx220v
           fia = (int)(4);
           TElSAMLAttributeQueryElement aq = (f as TElSAMLAttributeQueryElement);
           wa.m(aq.Subject, fij, fib);
+          fim.Clear();
           int h = aq.AttributeCount - 1;
           int k = 0;
           if (k <= h)
