@@ -441,8 +441,8 @@ namespace sbx220w
                     LoadSubject(query.Subject, subject, subjectConfirmations);
                     authzDecisionQuery.M(query);
                     // Evidence is the only source of assertions for a decision query, so Pw and H
-                    // work on it here just as on a Response.
-                    LoadAssertionList(query.Evidence);
+                    // work on it here just as on a Response. Evidence is optional.
+                    if (query.Evidence != null) LoadAssertionList(query.Evidence);
                 }
                 else if (element is SBXMLSAMLProtocol.TElSAMLAuthnRequestElement)
                 {
