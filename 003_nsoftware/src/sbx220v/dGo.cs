@@ -361,7 +361,8 @@ namespace sbx220v
           TElSAMLAuthzDecisionQueryElement aq = (f as TElSAMLAuthzDecisionQueryElement);
           wa.m(aq.Subject, fij, fib);
           fiv.W((TElSAMLAuthzDecisionQueryElement)aq);
-          wa.j((TElSAMLElement)(aq.Evidence));
+          if (aq.Evidence != null)
+            wa.j((TElSAMLElement)(aq.Evidence));
         }
         else
           if (f is TElSAMLAuthnRequestElement)
