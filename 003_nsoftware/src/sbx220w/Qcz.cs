@@ -450,9 +450,10 @@ namespace sbx220w
                     SBXMLSAMLProtocol.TElSAMLAuthnRequestElement authn = (SBXMLSAMLProtocol.TElSAMLAuthnRequestElement)element;
                     LoadSubject(authn.Subject, subject, subjectConfirmations);
                     LoadConditions(authn.Conditions, authnRequestConditions);
-                    // Scoping is optional. Without it the IDP entry list keeps whatever it held
-                    // before.
+                    // Scoping is optional. Without it the IDP entry list is cleared, so nothing from
+                    // an earlier load remains in it.
                     if (authn.Scoping != null) LoadIDPList(authn.Scoping.IDPList, idpEntries);
+                    else idpEntries.Clear();
                     authnRequest.f(authn);
                 }
                 else if (element is SBXMLSAMLProtocol.TElSAMLManageNameIDRequestElement)
