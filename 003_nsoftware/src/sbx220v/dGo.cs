@@ -373,6 +373,7 @@ namespace sbx220v
           wa.j(ar.Conditions, a);
 
           if (ar.Scoping != null) wa.g(ar.Scoping.IDPList, fje);
+          else fje.Clear();
 
           fiy.L(ar);
         }
