@@ -868,7 +868,9 @@ namespace sbx220a
 			if (tG().S == 2)
 			{
 				this.U.RemoteSigningParams.CertificateIndex = 0;
+				this.U.OnRemoteSign -= new SBSSLServer.TSBSimpleSSLServerRemoteSignEvent(f);
 				this.U.OnRemoteSign += new SBSSLServer.TSBSimpleSSLServerRemoteSignEvent(f);
+				this.U.OnRemoteDecrypt -= new SBSSLServer.TSBSimpleSSLServerRemoteDecryptEvent(h);
 				this.U.OnRemoteDecrypt += new SBSSLServer.TSBSimpleSSLServerRemoteDecryptEvent(h);
 			}
 			else if (tG().S == 3 || tG().S == 4)
