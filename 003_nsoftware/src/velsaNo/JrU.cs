@@ -566,9 +566,9 @@ namespace velsaNo {
                         string tagNamespace;
                         string tagName;
                         if (separator >= 0) {
-                            // StringSubstring is given the separator index minus one as its length
-                            // bound, so the namespace is everything before the dot.
-                            tagNamespace = SBStrUtils.__Global.StringSubstring(rawName, 0, separator - 1);
+                            // StringSubstring is given the separator index as its length, so the
+                            // namespace is everything before the dot.
+                            tagNamespace = SBStrUtils.__Global.StringSubstring(rawName, 0, separator);
                             tagName = SBStrUtils.__Global.StringSubstring(rawName, separator + 1);
                         } else {
                             tagNamespace = "";
