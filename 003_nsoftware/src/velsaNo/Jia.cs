@@ -554,7 +554,7 @@ namespace velsaNo
 						string tagNamespace, tagName;
 						if (separator >= 0)
 						{
-							tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, separator - 1);
+							tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, separator);
 							tagName = SBStrUtils.__Global.StringSubstring(key, separator + 1);
 						}
 						else
