@@ -684,7 +684,7 @@ namespace talvilin
 						string tagName;
 						if (position >= 0)
 						{
-							tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, position - 1);
+							tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, position);
 							tagName = SBStrUtils.__Global.StringSubstring(key, position + 1);
 						}
 						else
