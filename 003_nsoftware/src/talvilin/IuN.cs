@@ -770,7 +770,7 @@ namespace talvilin
                                 string tagNamespace, tagName;
                                 if (!(separator < 0))
                                 {
-                                    tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, separator - 1);
+                                    tagNamespace = SBStrUtils.__Global.StringSubstring(key, 0, separator);
                                     tagName = SBStrUtils.__Global.StringSubstring(key, separator + 1);
                                 }
                                 else
