@@ -886,15 +886,17 @@ namespace velsaNo
 					object obj = stream;
 					aT.j(ref obj);
 				}
-				// The subject is assumed to carry a NameID element. Its value and format are
-				// dereferenced without a check.
-				SBXMLSAMLCore.TElSAMLNameIDElement nameId = assertion.Subject.ID as SBXMLSAMLCore.TElSAMLNameIDElement;
+				// The subject may carry a NameID element. Without one, its value and format are
+				// passed as empty.
+				SBXMLSAMLCore.TElSAMLNameIDElement nameId = assertion.Subject != null ? assertion.Subject.ID as SBXMLSAMLCore.TElSAMLNameIDElement : null;
+				string nameIdValue = nameId != null ? nameId.Value : "";
+				string nameIdFormat = nameId != null ? nameId.Format : "";
 				int[] actionRef = aT.z(action);
-				sink.FireAssertionReceived(connectionId, sessionId, assertion.ID, issuer, assertionXml, isValid, isSigned, authnContexts, nameId.Value, nameId.Format, sessionIndexes, attributes, authnInstants, sessionExpirations, relayState, actionRef);
+				sink.FireAssertionReceived(connectionId, sessionId, assertion.ID, issuer, assertionXml, isValid, isSigned, authnContexts, nameIdValue, nameIdFormat, sessionIndexes, attributes, authnInstants, sessionExpirations, relayState, actionRef);
 				action = aT.qa(actionRef);
 				// Action 3 means the sink rejected the assertion. In every other case
 				// authentication is reported as completed.
-				if (action != 3) sink.FireUserAuthCompleted(connectionId, sessionId, assertionXml, authnContexts, nameId.Value, nameId.Format, sessionIndexes, authnInstants, sessionExpirations, relayState);
+				if (action != 3) sink.FireUserAuthCompleted(connectionId, sessionId, assertionXml, authnContexts, nameIdValue, nameIdFormat, sessionIndexes, authnInstants, sessionExpirations, relayState);
 			}
 		}
 
