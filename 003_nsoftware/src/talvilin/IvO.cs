@@ -1121,16 +1121,18 @@ namespace talvilin
 					object obj = stream;
 					Ol.f(ref obj);
 				}
-				SBXMLSAMLCore.TElSAMLNameIDElement nameID = assertion.Subject.ID as SBXMLSAMLCore.TElSAMLNameIDElement;
+				SBXMLSAMLCore.TElSAMLNameIDElement nameID = assertion.Subject != null ? assertion.Subject.ID as SBXMLSAMLCore.TElSAMLNameIDElement : null;
+				string nameIDValue = nameID != null ? nameID.Value : "";
+				string nameIDFormat = nameID != null ? nameID.Format : "";
 				int[] errorCodeRef = Ol.IN(errorCode);
 				// The host may change the error code, which then goes back to the server.
-				this.owner.FireAssertionReceived(connectionId, sessionId, assertion.ID, issuer, assertionXml, integrityValidated, authenticationValidated, authnContextClassRefs, nameID.Value, nameID.Format, sessionIndexes, attributes, authnInstants, sessionNotOnOrAfter, relayState, errorCodeRef);
+				this.owner.FireAssertionReceived(connectionId, sessionId, assertion.ID, issuer, assertionXml, integrityValidated, authenticationValidated, authnContextClassRefs, nameIDValue, nameIDFormat, sessionIndexes, attributes, authnInstants, sessionNotOnOrAfter, relayState, errorCodeRef);
 				errorCode = Ol.II(errorCodeRef);
 				// Error code 3 from the host stops the user-auth-completed event. Any other value
 				// lets it fire.
 				if (errorCode != 3)
 				{
-					this.owner.FireUserAuthCompleted(connectionId, sessionId, assertionXml, authnContextClassRefs, nameID.Value, nameID.Format, sessionIndexes, authnInstants, sessionNotOnOrAfter, relayState);
+					this.owner.FireUserAuthCompleted(connectionId, sessionId, assertionXml, authnContextClassRefs, nameIDValue, nameIDFormat, sessionIndexes, authnInstants, sessionNotOnOrAfter, relayState);
 				}
 			}
 		}
