@@ -1500,6 +1500,7 @@ namespace velsaNo
 					throw;
 				}
 			}
+			endpoint = null;
 			// 16 is the binding used when no SP assertion endpoint has a priority.
 			server.PreferredIDPToSPBinding = 16;
 			int bestPriority = -1;
