@@ -1859,6 +1859,7 @@ namespace talvilin
 					throw;
 				}
 			}
+			endpoint = null;
 			// Binding 16 is the preferred IdP-to-SP binding until an assertion-consumer endpoint
 			// with a higher priority replaces it.
 			this.server.PreferredIDPToSPBinding = 16;
