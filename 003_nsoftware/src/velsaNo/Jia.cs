@@ -1791,9 +1791,9 @@ namespace velsaNo
 			{
 				result = result + server.ProtectedResources[i] + euo;
 			}
-			// Removes the trailing separator character. With the default CRLF separator, this
-			// leaves the final CR in place.
-			return SBStrUtils.__Global.StringRemove(result, (result != null ? result.Length : 0) - 1);
+			// Removes the trailing separator; an empty list stays empty.
+			if (string.IsNullOrEmpty(result)) return result;
+			return SBStrUtils.__Global.StringRemove(result, result.Length - euo.Length);
 		}
 
 		public void h(string value)
