@@ -2208,9 +2208,12 @@ namespace talvilin
 			{
 				text = text + this.server.ProtectedResources[num] + this.ewi;
 			}
-			// The trailing separator is trimmed, but only its last character. With "\r\n" as
-			// separator this leaves one "\r" in place.
-			return SBStrUtils.__Global.StringRemove(text, text.Length - 1);
+			// The trailing separator is trimmed; an empty list stays empty.
+			if (string.IsNullOrEmpty(text))
+			{
+				return text;
+			}
+			return SBStrUtils.__Global.StringRemove(text, text.Length - this.ewi.Length);
 		}
 
 		public void Y(string value)
