@@ -924,7 +924,7 @@ public class Jel: aw{
     if (count == 0)
       return result;
     // Names are compared upper-cased with hyphens removed, so "X-Mailer" matches "XMAILER". The
-    // candidates' hyphens are removed as well, but their case is not changed.
+    // candidates are upper-cased with hyphens removed as well.
     string key = SBStrUtils.__Global.StringToUpper(SBStrUtils.__Global.StringReplace(name, "-", ""));
     // A single "*" accepts every field. In all cases a name already stored is rejected, so the
     // first value of a repeated header is the one kept.
@@ -937,7 +937,7 @@ public class Jel: aw{
     if (index <= last){
       last++;
       do {
-        string candidate = SBStrUtils.__Global.StringReplace(fields[index], "-", "");
+        string candidate = SBStrUtils.__Global.StringToUpper(SBStrUtils.__Global.StringReplace(fields[index], "-", ""));
         if (SBStrUtils.__Global.StringEquals(candidate, key)){
           result = !self.R(key);
           return result;
