@@ -368,12 +368,11 @@ public class Jef : za
 			part.SetContentID(attachment.FA(), false);
 		if (!aT.a(attachment.Fq()))
 			part.SetContentDescription(attachment.Fq(), false);
-		// When the type is missing, "application" is written back into the attachment object
-		// itself, and the subtype defaults to "octet-stream". This changes the caller's
-		// attachment.
+		// When the type is missing, the part gets "application", and the subtype defaults to
+		// "octet-stream". The caller's attachment is left as is.
 		if (aT.a(attachment.FK()))
 		{
-			attachment.kE("application");
+			part.SetContentType("application", false);
 			if (aT.a(attachment.P()))
 				part.SetContentSubtype("octet-stream", false);
 			else
