@@ -249,7 +249,17 @@ namespace velsaNo
 
 		internal void DSASign()
 		{
-			SBRandom.__Global.SBRndGenerateLInt(ref this.token.w, 18);
+			SBMath.TLInt nonceSource;
+			SBMath.__Global.LCreate(out nonceSource);
+			try
+			{
+				SBRandom.__Global.SBRndGenerateLInt(ref nonceSource, this.token.u.Length * 4 + 8);
+				SBMath.__Global.LModEx(nonceSource, this.token.u, ref this.token.w);
+			}
+			finally
+			{
+				SBMath.__Global.LDestroy(ref nonceSource);
+			}
 			try
 			{
 				SBMath.__Global.LMModPower(this.generator, this.token.w, this.token.gkf, ref this.token.R, new SBMath.TSBMathProgressFunc(this.OnMathProgress), null, true);
