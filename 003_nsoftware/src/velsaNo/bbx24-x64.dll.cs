@@ -2298,7 +2298,7 @@ namespace velsaNo{
 		        // without recursion directories are not taken into account
 		        if(recursive || !isDirectory)
 		        {
-		          Jsz entry=FindEntry(SBStrUtils.__Global.PathConcatenate(basePath,found[index].FullName));
+		          Jsz entry=FindEntry(SBStrUtils.__Global.ZipPathConcatenate(basePath,found[index].FullName));
 		          if(entry!=null)
 		          {
 		            if(entry.N)
