@@ -197,12 +197,14 @@ namespace velsaNo {
             byte[] algOid = null;
             byte[] algParams = null;
             try {
+                // ClearPublic resets the parameter sets, so it runs before the supplied parameters
+                // are applied.
+                ClearPublic();
                 if (parameters != null) {
                     int paramCount = parameters.Count;
                     for (int index = 0; index < paramCount; index++)
                         SetKeyProp(parameters.get_OIDs(index), parameters[index]);
                 }
-                ClearPublic();
                 if (CryptoProvUtils.GetBoolParameter(parameters, (byte[])CryptoProvConsts.SB_KEYPROP_STD_FORMAT, false)) {
                     TElASN1ConstrainedTag root = new TElASN1ConstrainedTag();
                     try {
