@@ -512,7 +512,8 @@ namespace velsaNo {
             FValidationResult = false;
         }
         /// <summary>
-        /// Compares the private scalar, both coordinates and all three parameter sets by content.
+        /// Compares the private scalar (unless publicOnly), both coordinates and all three
+        /// parameter sets by content.
         /// Two keys that lack the same values compare equal on those values, since empty and null
         /// both count as length 0.
         /// </summary>
@@ -523,8 +524,11 @@ namespace velsaNo {
                     return false;
                 // Each property taken from source is a copy, and the finally block releases only
                 // the last one.
-                prop = source.GetKeyProp((byte[])CryptoProvConsts.SB_KEYPROP_EC_D, null);
-                bool result = LengthOf(FD) == LengthOf(prop) && BufferUtils.CompareMem(FD, 0, prop, 0, LengthOf(FD));
+                bool result = true;
+                if (!publicOnly) {
+                    prop = source.GetKeyProp((byte[])CryptoProvConsts.SB_KEYPROP_EC_D, null);
+                    result = LengthOf(FD) == LengthOf(prop) && BufferUtils.CompareMem(FD, 0, prop, 0, LengthOf(FD));
+                }
                 prop = source.GetKeyProp((byte[])CryptoProvConsts.SB_KEYPROP_EC_QX, null);
                 result = result && LengthOf(FQX) == LengthOf(prop) && BufferUtils.CompareMem(FQX, 0, prop, 0, LengthOf(FQX));
                 prop = source.GetKeyProp((byte[])CryptoProvConsts.SB_KEYPROP_EC_QY, null);
