@@ -290,14 +290,16 @@ namespace taltalin
 
             try
             {
+                // ClearPublic resets the parameter sets, so it runs before the supplied parameters
+                // are applied.
+                ClearPublic();
+
                 if (parameters != null)
                 {
                     var endIndex = parameters.Count - 1;
                     for (var i = 0; i <= endIndex; ++i)
                         SetKeyProp(parameters.get_OIDs(i), parameters[i]);
                 }
-
-                ClearPublic();
 
                 // There are two input formats. With STD_FORMAT set, the input is an ASN.1
                 // structure. Otherwise the buffer is the raw 64-byte Q and goes through
