@@ -940,9 +940,9 @@ namespace taltalin
         }
 
         /// <summary>
-        /// Every part must match: D, QX, QY and all three parameter set OIDs. Two keys that both
-        /// lack D count as equal on that part, because empty lengths match. Keys of different
-        /// algorithms are never equal.
+        /// Every part must match: D (unless onlyPublic), QX, QY and all three parameter set OIDs.
+        /// Two keys that both lack D count as equal on that part, because empty lengths match.
+        /// Keys of different algorithms are never equal.
         /// </summary>
         public override bool Equals(SBCryptoProv.TElCustomCryptoKey key, bool onlyPublic, SBCryptoProv.TElCPParameters parameters = null)
         {
@@ -955,28 +955,31 @@ namespace taltalin
                     return result;
                 result = true;
 
-                v1 = (byte[])key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_D);
-                byte[] a = FD;
-                int a1;
-                if (a != null)
-                    a1 = ((Array)a).Length;
-                else
+                if (!onlyPublic)
                 {
-                    a1 = 0;
+                    v1 = (byte[])key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_D);
+                    byte[] a = FD;
+                    int a1;
+                    if (a != null)
+                        a1 = ((Array)a).Length;
+                    else
+                    {
+                        a1 = 0;
+                    }
+
+                    int b;
+                    if (v1 != null)
+                        b = ((Array)v1).Length;
+                    else
+                    {
+                        b = 0;
+                    }
+
+                    // The length test comes first, so CompareMem compares only equal-sized buffers.
+                    var v2 = a1 == b;
+
+                    result = result && (v2 && SBBufferUtils.__Global.CompareMem(FD, 0, v1, 0, a1));
                 }
-
-                int b;
-                if (v1 != null)
-                    b = ((Array)v1).Length;
-                else
-                {
-                    b = 0;
-                }
-
-                // The length test comes first, so CompareMem compares only equal-sized buffers.
-                var v2 = a1 == b;
-
-                result = result && (v2 && SBBufferUtils.__Global.CompareMem(FD, 0, v1, 0, a1));
 
                 v1 = (byte[])key.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_QX);
 
