@@ -100,12 +100,10 @@ namespace velsaNo {
     }
 
     /// <summary>
-    /// The base lookup runs for its side effects only. This class always returns the default
-    /// string, which is null.
+    /// The base lookup's result is returned as is.
     /// </summary>
     protected override string EQ(string name) {
-      base.EQ(name);
-      string result = default(string);
+      string result = base.EQ(name);
 
       return result;
     }
