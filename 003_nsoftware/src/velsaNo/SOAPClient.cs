@@ -954,8 +954,9 @@ namespace velsaNo
 					main = new TElHTTPMultipartWriterPart();
 					parts.Insert(0, main);
 					main.ContentID = contentId;
-					// The root part's content type is read before UpdateContentType runs for this
-					// call, so it holds the value left by earlier settings.
+					// The root part's content type is read after UpdateContentType runs for this
+					// call, so it holds the value for this message.
+					UpdateContentType();
 					main.ContentType = p.RequestParameters.ContentType;
 					main.ContentTransferEncoding = "8bit";
 					main.Stream = request;
