@@ -887,6 +887,7 @@ namespace talvilin{
 						SBHTTPSCommon.TElHTTPMultipartWriterPart soapPart=new SBHTTPSCommon.TElHTTPMultipartWriterPart();
 						parts.Insert(0,soapPart);
 						soapPart.ContentID=contentId;
+						_this.SetRequestContentType();
 						soapPart.ContentType=ekn.RequestParameters.ContentType;
 						soapPart.ContentTransferEncoding="8bit";
 						soapPart.Stream=message;
