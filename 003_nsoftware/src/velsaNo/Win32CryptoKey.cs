@@ -197,7 +197,17 @@ namespace velsaNo
                 {
                     WriteDebug("LoadPrivateKeyFromContext", "Releasing context (9)");
                     if (prov != IntPtr.Zero)
-                        SBWinCrypt.__Global.CryptReleaseContext(prov, 0u);
+                    {
+                        // A CNG key handed out from the cache still belongs to the cache.
+                        if (cngKey != IntPtr.Zero)
+                        {
+                            if (cngKey != cachedCngKeyHandle)
+                                SBWinCrypt.__Global.NCryptFreeObject(cngKey);
+                            SBCryptoProvWin32.__Global.L().FreeCNGStorageProvider(prov);
+                        }
+                        else
+                            SBWinCrypt.__Global.CryptReleaseContext(prov, 0u);
+                    }
                 }
             }
 
