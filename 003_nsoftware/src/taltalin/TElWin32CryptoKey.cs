@@ -228,10 +228,20 @@ namespace taltalin
                 {
                     DumpDebug("LoadPrivateKeyFromContext", "Releasing context (9)");
                     // prov came from GetKeyContext, which adds a reference even when it hands back
-                    // the cached handle. Releasing it here balances that reference and does not
-                    // close the cache.
+                    // the cached handle. Releasing it here, the CNG way for a CNG key, balances that
+                    // reference and does not close the cache. A CNG key that is not the cached one
+                    // is freed.
                     if (prov != 0)
-                        WinCrypt.CryptReleaseContext(prov, 0u);
+                    {
+                        if (cngKey != 0)
+                        {
+                            if (cngKey != FCachedCNGKeyHandle)
+                                WinCrypt.NCryptFreeObject(cngKey);
+                            Win32Prov.G().FreeCNGStorageProvider(prov);
+                        }
+                        else
+                            WinCrypt.CryptReleaseContext(prov, 0u);
+                    }
                 }
             }
             return result;
