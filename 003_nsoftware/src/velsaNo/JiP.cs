@@ -785,9 +785,9 @@ public class JiP : za
         TElXMLEncryptor encryptor;
         TElXMLFormatter keyFormatter;
         Release(ref document);
-        // Input checks are skipped only for content encryption with no node path. In every other
+        // Input checks are skipped only for external data with no node path. In every other
         // case exactly one of a file, a stream or non-empty bytes must be given.
-        if (encryptedDataType != DataTypeContent || !aT.a(xmlNode))
+        if (encryptedDataType != DataTypeExternal || !aT.a(xmlNode))
         {
             if (aT.a(inputFile) && inputStream == null && (inputBytes == null || inputBytes.Length == 0))
             {
