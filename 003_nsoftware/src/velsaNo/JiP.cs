@@ -933,6 +933,7 @@ public class JiP : za
         }
         // outputBytes is cleared up front, so a failed run never leaves an earlier result in it.
         outputBytes = aT.P();
+        short savedDataType = encryptedDataType;
         wrapKeyData = null;
         certificateData = null;
         document = new TElXMLDOMDocument();
@@ -1005,8 +1006,8 @@ public class JiP : za
                         aT.Ed(ErrorElementNotFound, "XML element not found: " + encryptedKeyXmlElement);
                     }
                     formatter.L(targetNode, null);
-                    // Key-only mode switches the component's own data type to external as well.
-                    // The setting stays changed after this call.
+                    // Key-only mode switches the component's own data type to external as well,
+                    // until this call ends.
                     encryptedDataType = DataTypeExternal;
                     encryptor.EncryptedDataType = DataTypeExternal;
                     // There is no payload here; only the key is processed, so an empty array is
@@ -1145,6 +1146,7 @@ public class JiP : za
         }
         finally
         {
+            encryptedDataType = savedDataType;
             Release(ref keyData);
             Release(ref wrapKeyData);
             Release(ref certificateData);
