@@ -748,10 +748,10 @@ public class XMLEncryptorCore
             this.document = (SBXMLCore.TElXMLDOMDocument)doc;
         }
 
-        // Input presence is checked only when something must be read: always for types 0 and 2,
-        // and for type 1 only when an XML node path is set. Type 1 with no node path skips the
+        // Input presence is checked only when something must be read: always for types 0 and 1,
+        // and for type 2 only when an XML node path is set. Type 2 with no node path skips the
         // input checks entirely.
-        if (this.encryptedDataType == 1 ? !Ol.h(this.xmlNode) : true)
+        if (this.encryptedDataType == 2 ? !Ol.h(this.xmlNode) : true)
         {
             bool noInput;
             if (Ol.h(this.inputFile) && this.inputStream == null)
