@@ -923,6 +923,7 @@ public class XMLEncryptorCore
         // Output bytes are cleared up front, so that after a failure or a file/stream save they
         // never hold the result of an earlier run.
         this.outputBytes = Ol.V();
+        short savedDataType = this.encryptedDataType;
 
         SBXMLSec.TElXMLKeyInfoSymmetricData kekData = null;
         SBXMLSec.TElXMLKeyInfoX509Data certificateData = null;
@@ -1023,7 +1024,7 @@ public class XMLEncryptorCore
 
                     this.formatter.i(targetNode, null);
                     // The type is forced to 2 both here and on the encryptor. This field keeps the
-                    // value after the call, until it is set again or reset.
+                    // value until the call ends.
                     this.encryptedDataType = 2;
                     encryptor.EncryptedDataType = 2;
                     // Prefixes and IDs have to be applied after Encrypt creates the EncryptedData
@@ -1211,6 +1212,7 @@ public class XMLEncryptorCore
         }
         finally
         {
+            this.encryptedDataType = savedDataType;
             {
                 object item = keyData;
                 Ol.f(ref item);
