@@ -757,7 +757,7 @@ namespace velsaNo
 								// byte of the BIT STRING before the point is decoded.
 								publicData = SBBufferUtils.__Global.TrimLeadingZeros(((TElASN1SimpleTag)seq.GetField(0)).Content);
 								SetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_EC_Q, publicData);
-								hasPublic = true;
+								hasPublic = hasPublic || (publicData != null ? publicData.Length : 0) > 0;
 							}
 							else if (seq.GetField(index).CheckType(160, true))
 							{
