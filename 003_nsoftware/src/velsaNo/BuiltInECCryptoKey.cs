@@ -1361,6 +1361,7 @@ SBStrUtils.__Global.UTF8ToStr((byte[]) SBCryptoProv.__Global.SB_KEYPROP_EC_BP));
 				else if (SBBufferUtils.__Global.CompareContent(propId, (byte[]) SBCryptoProv.__Global.SB_KEYPROP_EC_QX))
 				{
 					qX = SBBufferUtils.__Global.CloneArray(value);
+					SBUtils.__Global.SetLength(ref encodedQ, 0);
 					{
 						BuiltInECCryptoKey self;
 						
@@ -1375,6 +1376,7 @@ SBStrUtils.__Global.UTF8ToStr((byte[]) SBCryptoProv.__Global.SB_KEYPROP_EC_BP));
 				else if (SBBufferUtils.__Global.CompareContent(propId, (byte[]) SBCryptoProv.__Global.SB_KEYPROP_EC_QY))
 				{
 					qY = SBBufferUtils.__Global.CloneArray(value);
+					SBUtils.__Global.SetLength(ref encodedQ, 0);
 					{
 						BuiltInECCryptoKey self;
 						
