@@ -1481,8 +1481,8 @@ SBStrUtils.__Global.UTF8ToStr((byte[]) SBCryptoProv.__Global.SB_KEYPROP_EC_Q));
 		}
 
 		/// <summary>
-		/// Compares curve, parameters, D and the public coordinates. In raw point format the stored
-		/// encoding is compared as well, because qX and qY are empty there.
+		/// Compares curve, parameters, D (unless publicOnly) and the public coordinates. In raw point
+		/// format the stored encoding is compared as well, because qX and qY are empty there.
 		/// </summary>
 		public override bool Equals(SBCryptoProv.TElCustomCryptoKey source, bool publicOnly, TElCPParameters parameters = null)
 		{
@@ -1515,7 +1515,7 @@ SBStrUtils.__Global.UTF8ToStr((byte[]) SBCryptoProv.__Global.SB_KEYPROP_EC_Q));
 				other = source.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_EC_Y, null);
 				result = result && ((domainParams.Y != null ? domainParams.Y.Length : 0) == (other != null ? other.Length : 0)) && SBBufferUtils.__Global.CompareMem(domainParams.Y, 0, other, 0, (domainParams.Y != null ? domainParams.Y.Length : 0));
 				other = source.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
-				result = result && ((secretD != null ? secretD.Length : 0) == (other != null ? other.Length : 0)) && SBBufferUtils.__Global.CompareMem(secretD, 0, other, 0, (secretD != null ? secretD.Length : 0));
+				result = result && (publicOnly || ((secretD != null ? secretD.Length : 0) == (other != null ? other.Length : 0)) && SBBufferUtils.__Global.CompareMem(secretD, 0, other, 0, (secretD != null ? secretD.Length : 0)));
 				other = source.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_EC_QX, null);
 				result = result && ((qX != null ? qX.Length : 0) == (other != null ? other.Length : 0)) && SBBufferUtils.__Global.CompareMem(qX, 0, other, 0, (qX != null ? qX.Length : 0));
 				other = source.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_EC_QY, null);
