@@ -469,8 +469,9 @@ namespace velsaNo
                     }
                     catch (System.Exception)
                     {
-                        // If Open fails the loop is skipped. The outer finally still runs c(),
-                        // which clears fjs.
+                        // If Open fails the loop is skipped and the working state is cleared. The
+                        // outer finally still runs c(), which clears fjs.
+                        E = false;
                         return;
                     }
                 }
