@@ -456,9 +456,10 @@ namespace taltalin {
                 }
                 catch (System.Exception)
                 {
-                    // A failed open returns quietly with no connect event. The finally block below
-                    // still copies the web tunnel response, and the outer finally clears the
-                    // worker.
+                    // A failed open returns quietly with no connect event and clears the working
+                    // state. The finally block below still copies the web tunnel response, and the
+                    // outer finally clears the worker.
+                    this.fjb = false;
                     return;
                 }
                 finally
