@@ -130,12 +130,13 @@ namespace talvilin
                 IIf.O(client, fcc, fcb, fcd);
             }
             // E() == 2 switches on remote signing. Index 0 points the library at the first client
-            // certificate and hooks Q to produce the signature. Otherwise the index is -1 and the
-            // handler is removed. Removing a handler that was never added does nothing, so this
-            // branch can run more than once.
+            // certificate and hooks Q to produce the signature, removing it first so a repeated
+            // setup hooks it once. Otherwise the index is -1 and the handler is removed. Removing
+            // a handler that was never added does nothing, so either branch can run more than once.
             if (ua().E() == 2)
             {
                 client.RemoteSigningParams.CertificateIndex = 0;
+                client.OnRemoteSign -= new SBSSLCommon.TSBSSLRemoteSignEvent(this.Q);
                 client.OnRemoteSign += new SBSSLCommon.TSBSSLRemoteSignEvent(this.Q);
             }
             else
@@ -157,6 +158,7 @@ namespace talvilin
             if (ua().E() == 2)
             {
                 client.RemoteSigningParams.CertificateIndex = 0;
+                client.OnRemoteSign -= new SBSSLCommon.TSBSSLRemoteSignEvent(this.Q);
                 client.OnRemoteSign += new SBSSLCommon.TSBSSLRemoteSignEvent(this.Q);
             }
             else
@@ -178,6 +180,7 @@ namespace talvilin
             if (ua().E() == 2)
             {
                 client.RemoteSigningParams.CertificateIndex = 0;
+                client.OnRemoteSign -= new SBSimpleFTPS.TSBFTPSRemoteSignEvent(this.O);
                 client.OnRemoteSign += new SBSimpleFTPS.TSBFTPSRemoteSignEvent(this.O);
             }
             else
