@@ -778,7 +778,7 @@ namespace talvilin {
         // An IV, counter or nonce is only stored when the server returns one. This keeps a value
         // generated earlier in a chunked run from being cleared by a later chunk that omits it.
         if ((Response.IVCounterNonce != null ? Response.IVCounterNonce.Length : 0) > 0) ivCounterNonce = Ol.V(Response.IVCounterNonce, 0, Response.IVCounterNonce == null ?  0 : Response.IVCounterNonce.Length);
-        resultData = SBBufferUtils.__Global.CloneArray(Response.Data);
+        resultData = SBBufferUtils.__Global.SBConcatArrays(resultData, Response.Data);
       }
       
       else lastError = GetResultMessage(Response);
