@@ -787,7 +787,7 @@ namespace talvilin {
     protected void HandleDecryptCompleted(object Sender, SBKMIPOperations.TElKMIPDecryptResponse Response)  {
       if (Response.ResultStatus == 0)      {
         correlationValue = SBBufferUtils.__Global.CloneArray(Response.CorrelationValue);
-        resultData = SBBufferUtils.__Global.CloneArray(Response.Data);
+        resultData = SBBufferUtils.__Global.SBConcatArrays(resultData, Response.Data);
       }
       
       else lastError = GetResultMessage(Response);
