@@ -680,7 +680,7 @@ namespace sbx240K
 								string sbLocalStr;
 								if (!(sbLocalP < 0))
 								{
-									sbLocalNS = SBStrUtils.__Global.StringSubstring(sbLocalLh, 0, sbLocalP - 1);
+									sbLocalNS = SBStrUtils.__Global.StringSubstring(sbLocalLh, 0, sbLocalP);
 									sbLocalStr = SBStrUtils.__Global.StringSubstring(sbLocalLh, sbLocalP + 1);
 								}
 								else
