@@ -766,7 +766,7 @@ namespace sbx240K
                                 string gf;
                                 if (!(fo < 0))
                                 {
-                                    ge = SBStrUtils.__Global.StringSubstring(fq, 0, fo - 1);
+                                    ge = SBStrUtils.__Global.StringSubstring(fq, 0, fo);
                                     gf = SBStrUtils.__Global.StringSubstring(fq, fo + 1);
                                 }
                                 else
