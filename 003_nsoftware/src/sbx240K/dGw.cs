@@ -1242,12 +1242,14 @@ namespace sbx240K
                 }
 
                 int[] gn = Qe.vX(bg);
-                // Assumes the subject ID is a NameID element. The host may change bg; result code
-                // 3 suppresses the auth-completed event.
-                Y.FireAssertionReceived(by, ch, bb.ID, fo, gl, p, r, fg, ((SBXMLSAMLCore.TElSAMLNameIDElement) bb.Subject.ID).Value, ((SBXMLSAMLCore.TElSAMLNameIDElement) bb.Subject.ID).Format, cs, fq, dto, fb, be, gn);
+                // The subject may carry a NameID element; without one, its value and format are
+                // empty. The host may change bg; result code 3 suppresses the auth-completed event.
+                SBXMLSAMLCore.TElSAMLNameIDElement nameId = bb.Subject != null ? bb.Subject.ID as SBXMLSAMLCore.TElSAMLNameIDElement : null;
+                string nameIdValue = nameId != null ? nameId.Value : "", nameIdFormat = nameId != null ? nameId.Format : "";
+                Y.FireAssertionReceived(by, ch, bb.ID, fo, gl, p, r, fg, nameIdValue, nameIdFormat, cs, fq, dto, fb, be, gn);
                 bg = Qe.vt(gn);
                 if (bg != 3)
-                    Y.FireUserAuthCompleted(by, ch, gl, fg, ((SBXMLSAMLCore.TElSAMLNameIDElement) bb.Subject.ID).Value, ((SBXMLSAMLCore.TElSAMLNameIDElement) bb.Subject.ID).Format, cs, dto, fb, be);
+                    Y.FireUserAuthCompleted(by, ch, gl, fg, nameIdValue, nameIdFormat, cs, dto, fb, be);
             }
         }
         
