@@ -2022,6 +2022,7 @@ namespace sbx240K
                 while (r != p);
             }
 
+            ig = null;
             // Defaults before the SP loop. The preferred binding becomes the one of the
             // assertion-consumer endpoint with the highest priority that is not -1.
             o.PreferredIDPToSPBinding = 16;
