@@ -2491,9 +2491,8 @@ namespace sbx240K
         public void h(string j) => o.URL = j;
 
         /// <summary>
-        /// Joins the protected resources with etp and drops one trailing character. This removes
-        /// the separator completely only when it is one character long; with CRLF a trailing CR
-        /// remains. An empty list yields the result of StringRemove at index -1.
+        /// Joins the protected resources with etp and drops the trailing etp; an empty list stays
+        /// empty.
         /// </summary>
         public string Z()
         {
@@ -2517,7 +2516,9 @@ namespace sbx240K
 				bg = be.Length;
 			else
 				bg = 0;
-			return SBStrUtils.__Global.StringRemove(bb, bg - 1);
+			if (bg == 0)
+				return bb;
+			return SBStrUtils.__Global.StringRemove(bb, bg - etp.Length);
         }
 
         /// <summary>
