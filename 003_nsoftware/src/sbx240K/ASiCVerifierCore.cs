@@ -825,11 +825,14 @@ namespace sbx240k
 				}
 				finally
 				{
-					// The extraction stream is released here even when it is the user's output
-					// stream.
-					object RefObj = TempStream;
-					fo.v(ref RefObj);
-					TempStream = (System.IO.Stream)RefObj;
+					// The extraction stream is released here unless it is the user's output
+					// stream, which later entries still write to.
+					if (TempStream != ecg)
+					{
+						object RefObj = TempStream;
+						fo.v(ref RefObj);
+						TempStream = (System.IO.Stream)RefObj;
+					}
 				}
 		}
 
