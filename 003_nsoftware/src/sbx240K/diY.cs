@@ -826,10 +826,13 @@ namespace sbx240K
         finally
         {
           // The extraction stream is passed to Qe.G after every extraction made while gda is
-          // false.
-          object obj = stream;
-          Qe.G(ref obj);
-          stream = (System.IO.Stream)obj;
+          // false, unless it is the caller's output stream emn, which later entries still use.
+          if (stream != emn)
+          {
+            object obj = stream;
+            Qe.G(ref obj);
+            stream = (System.IO.Stream)obj;
+          }
         }
       }
     } //SBASiCXMLInternal_OnFileExtractionFinish
