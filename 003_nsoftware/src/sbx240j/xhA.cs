@@ -612,9 +612,12 @@ namespace sbx240j {
                         stream.Read(egj, 0, (egj != null) ? egj.Length : 0);
                     }
                 } finally {
-                    object obj = stream;
-                    Lf.W(ref obj);
-                    stream = (Stream)obj;
+                    // The caller's output stream egi is kept open for the next entry.
+                    if (stream != egi) {
+                        object obj = stream;
+                        Lf.W(ref obj);
+                        stream = (Stream)obj;
+                    }
                 }
             }
         }
