@@ -376,12 +376,11 @@ namespace sbx240k
 				part.SetContentID(attachment.uf(), false);
 			if (!fo.H(attachment.uu()))
 				part.SetContentDescription(attachment.uu(), false);
-			// With no content type, the type becomes application, and the subtype becomes
-			// octet-stream unless one is given. The setter K on the attachment is also called to
-			// store the type.
+			// With no content type, the part's type becomes application, and the subtype becomes
+			// octet-stream unless one is given. The attachment itself is left as is.
 			if (fo.H(attachment.H()))
 			{
-				attachment.K("application");
+				part.SetContentType("application", false);
 				if (fo.H(attachment.c()))
 					part.SetContentSubtype("octet-stream", false);
 				else
