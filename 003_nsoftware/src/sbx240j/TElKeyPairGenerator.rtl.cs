@@ -280,9 +280,21 @@ namespace sbx240J
 
         internal void PrecomputeDSASigning()
         {
-            // token.w gets a fresh random value for each precomputation. The result token.D is
+            // token.w gets a fresh random value below the subprime token.l for each
+            // precomputation: 64 bits more than token.l holds are drawn and reduced, so the nonce
+            // covers the whole range with negligible bias. The result token.D is
             // generator^w mod token.N.
-            SBRandom.__Global.SBRndGenerateLInt(ref token.w, 18);
+            SBMath.TLInt nonceSource;
+            SBMath.__Global.LCreate(out nonceSource);
+            try
+            {
+                SBRandom.__Global.SBRndGenerateLInt(ref nonceSource, token.l.Length * 4 + 8);
+                SBMath.__Global.LModEx(nonceSource, token.l, ref token.w);
+            }
+            finally
+            {
+                SBMath.__Global.LDestroy(ref nonceSource);
+            }
             try
             {
                 SBMath.__Global.LMModPower(this.generator, token.w, token.N, ref token.D, new TSBMathProgressFunc(ProgressCallback), null, true);
