@@ -150,11 +150,9 @@ namespace sbx240K
 						{
 							object oldValue = entry.Value;
 							Qe.G(ref oldValue);
+							entry.Value = null;
 						}
 
-						// If the check on value fails, the old value has already been passed to
-						// Qe.G but entry.Value still points to it, so the slot keeps that stale
-						// reference.
 						if (zs.dB(value))
 						{
 							// The cache stores its own ddf filled by Rm from the caller's value
