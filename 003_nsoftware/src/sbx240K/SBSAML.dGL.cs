@@ -133,9 +133,9 @@ namespace sbx240K
 						SBXMLSAMLCore.TElSAMLAuthzDecisionStatementElement tElSAMLAuthzDecisionStatementElement = f as SBXMLSAMLCore.TElSAMLAuthzDecisionStatementElement;
 						this.resource = tElSAMLAuthzDecisionStatementElement.Resource;
 						this.decision = dtu.jx(tElSAMLAuthzDecisionStatementElement.Decision);
-						// Evidence is read without a null check, so an authorization decision
-						// statement is expected to carry an Evidence element here.
-						this.evidence = tElSAMLAuthzDecisionStatementElement.Evidence.TextValue;
+						// When no Evidence element is present, evidence stays empty from J().
+						if (tElSAMLAuthzDecisionStatementElement.Evidence != null)
+							this.evidence = tElSAMLAuthzDecisionStatementElement.Evidence.TextValue;
 						this.actions = "";
 						for (int i = 0; i < tElSAMLAuthzDecisionStatementElement.ActionCount; i++)
 						{
