@@ -2033,10 +2033,9 @@ namespace sbx240J {
               case EntryTypeFile:
               case EntryTypeDirectory: {
                 if (recursive || (((Int32) entries[index].FileType) != EntryTypeDirectory)) {
-                  // This lookup is case-sensitive and joins with the platform separator. Archive
-                  // paths use forward slashes, so a nested path may fail to match and fall through
-                  // to addMissing.
-                  dgN file = FindFile(SBStrUtils.__Global.PathConcatenate(basePath, entries[index].FullName));
+                  // This lookup is case-sensitive and joins with archive slashes, as the names of
+                  // added entries below do.
+                  dgN file = FindFile(SBStrUtils.__Global.ZipPathConcatenate(basePath, entries[index].FullName));
                   if (file != null) {
                     if (file.V) {
                       file.Y(SBStrUtils.__Global.PathConcatenate(directory, entries[index].FullName));
