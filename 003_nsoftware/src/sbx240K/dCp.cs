@@ -1911,7 +1911,7 @@ namespace sbx240K
                         continue;
                     // Existing entries are found by exact, case-sensitive path, while removal
                     // below compares folders without regard to case.
-                    dCB item = FindFile(SBStrUtils.__Global.PathConcatenate(targetDir, entries[i].FullName));
+                    dCB item = FindFile(SBStrUtils.__Global.ZipPathConcatenate(targetDir, entries[i].FullName));
                     if (item != null)
                     {
                         if (item.o)
