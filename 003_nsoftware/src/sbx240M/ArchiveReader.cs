@@ -676,10 +676,10 @@ namespace sbx240M
 				bool[] EventResult = new bool[]{DoAbort};
 				FEvents.FireDecryptionPasswordNeeded(FileName, EventResult);
 				// The handler is expected to set the password through the component, so FPassword
-				// is read after the event fires. The event's true result means "continue", which
-				// is why it is inverted into DoAbort.
+				// is read after the event fires. The event's flag is its cancel flag and is passed
+				// through to DoAbort, as in RaiseOnZipProgress.
 				Password = FPassword;
-				DoAbort = !(EventResult[0]);
+				DoAbort = EventResult[0];
 			}
 		}
 		
