@@ -802,9 +802,8 @@ namespace sbx240K
                     TElHTTPMultipartWriterPart part = new TElHTTPMultipartWriterPart();
                     multipart.Insert(0, part);
                     part.ContentID = aWSAMessageID;
-                    // The root part takes the client's current request content type. That value is
-                    // set again by SetRequestContentType only after the part is built, so it can
-                    // still be left over from an earlier request.
+                    // The root part takes the client's current request content type until
+                    // SetRequestContentType runs for this call, and it is set again after that.
                     part.ContentType = eaq.RequestParameters.ContentType;
                     part.ContentTransferEncoding = "8bit";
                     part.Stream = messageStream;
@@ -839,6 +838,7 @@ namespace sbx240K
                     {
                         eaq.OutputStream = replyStream;
                         SetRequestContentType();
+                        part.ContentType = eaq.RequestParameters.ContentType;
                         J(0, "SOAPClient.BeforeSendMessageWithAttachments.HTTPSClient", eaq);
                         J(0, "SOAPClient.BeforeSendMessageWithAttachments.HTTPMultipartWriterList", multipart);
                         eaq.PostMultipart(aURL, TSBHTTPMultipartMode.hmpRelated, aWSAMessageID, relatedStartInfo, m_Type, multipart);
