@@ -811,8 +811,8 @@ namespace sbx240G
           TElHTTPMultipartWriterPart wa = new TElHTTPMultipartWriterPart();
           wml.Insert(0, wa);
           wa.ContentID = contentId;
-          // This part takes the content type left on the client by an earlier call, since
-          // SetRequestContentType runs later.
+          // This part holds the content type left on the client by an earlier call until
+          // SetRequestContentType runs for this call, and it is set again after that.
           wa.ContentType = this.F.RequestParameters.ContentType;
           wa.ContentTransferEncoding = "8bit";
           wa.Stream = memoryStream;
@@ -846,6 +846,7 @@ namespace sbx240G
           {
             this.F.OutputStream = responseStream;
             this.SetRequestContentType();
+            wa.ContentType = this.F.RequestParameters.ContentType;
             this.d(0, "SOAPClient.BeforeSendMessageWithAttachments.HTTPSClient", this.F);
             this.d(0, "SOAPClient.BeforeSendMessageWithAttachments.HTTPMultipartWriterList", wml);
             this.F.PostMultipart(url, TSBHTTPMultipartMode.hmpRelated, contentId, this.relatedStartInfo, contentType, wml);
