@@ -141,8 +141,10 @@ SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Int
 }
 // Whether the context came from the cache or was freshly acquired, the caller got its own
 // reference (AcquireKeyContext adds one on the cached path). That is why it is always released
-// here.
-if (prov != (nint)0) SBWinCrypt.__Global.CryptReleaseContext(prov, (uint)0);
+// here, with the CNG release for a CNG storage provider.
+if (prov != (nint)0) { if (cngKey != (nint)0) SBCryptoProvWin32.__Global.dE().FreeCNGStorageProvider(prov); else SBWinCrypt.__Global.CryptReleaseContext(prov, (uint)0); }
+// A CNG key handed out from the cache still belongs to the cache.
+if (cngKey != (nint)0 && cngKey != cachedCngKeyHandle) SBWinCrypt.__Global.NCryptFreeObject(cngKey);
 }
 }
 return result;
