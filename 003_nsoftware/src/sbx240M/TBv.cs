@@ -300,7 +300,7 @@ namespace sbx240M
 			 target.Version = assertionInfo.cc();
 			 target.Signed = assertionInfo.R();
 			 TBi signer;
-			 if (target.Signed)
+			 if (target.Signed && !(target is TElSAMLEncryptedAssertionElement))
 			 {
 				 signer = new TBi();
 				 SetupSignatureHandler(true, signer);
