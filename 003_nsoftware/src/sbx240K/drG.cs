@@ -252,7 +252,7 @@ namespace sbx240K
 		    duf signatureData;
 		    // Each signed assertion gets its own signature data object. It is kept in B so that it
 		    // lives as long as the document and can be released by u().
-		    if (assertion.Signed)
+		    if (assertion.Signed && !(assertion is TElSAMLEncryptedAssertionElement))
 		    {
 		        signatureData = new duf();
 		        X(true, signatureData);
