@@ -617,10 +617,10 @@ public class XMLEncryptorImpl : fp
 		fo.v(ref temp);
 		this.document = (SBXMLCore.TElXMLDOMDocument)temp;
 
-		// When encrypting element content with an XML node path set, no input source is required;
-		// every other mode needs a file, a stream or input bytes, and a file and a stream together
-		// are refused.
-		if (encryptedDataType != EncryptedDataContent || !fo.H(xmlNode))
+		// External-data mode with no XML node path needs no input source, as the load step below
+		// then skips loading; every other mode needs a file, a stream or input bytes, and a file
+		// and a stream together are refused.
+		if (encryptedDataType != EncryptedDataExternal || !fo.H(xmlNode))
 		{
 			int inputLength = inputBytes == null ? 0 : inputBytes.Length;
 			if (fo.H(inputFile) && inputStream == null && inputLength == 0)
