@@ -754,6 +754,7 @@ public class XMLEncryptorImpl : fp
 		}
 
 		outputBytes = fo.b();
+		short savedDataType = encryptedDataType;
 		SBXMLSec.TElXMLKeyInfoSymmetricData keyEncryptionKeyData = null;
 		SBXMLSec.TElXMLKeyInfoX509Data keyEncryptionCertificateData = null;
 		this.document = new SBXMLCore.TElXMLDOMDocument();
@@ -826,8 +827,8 @@ public class XMLEncryptorImpl : fp
 				SBXMLCore.TElXMLDOMNode node;
 				SBXMLCore.TElXMLDOMElement result;
 				// EncryptedKeyOnly encrypts an empty payload and inserts only the EncryptedKey
-				// element under encryptedKeyXMLElement; the data type is forced to external so the
-				// encryptor takes no document node.
+				// element under encryptedKeyXMLElement; the data type is forced to external until
+				// the call ends, so the encryptor takes no document node.
 				if (encryptedKeyOnly)
 				{
 					if (!encryptKey)
@@ -968,6 +969,7 @@ public class XMLEncryptorImpl : fp
 		}
 		finally
 		{
+			encryptedDataType = savedDataType;
 			// Key data, key encryption data, the encryptor and the document are released on every
 			// path, including failures; the document is therefore null again after each call.
 			temp = keyData;
