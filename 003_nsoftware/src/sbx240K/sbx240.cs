@@ -648,10 +648,10 @@ namespace sbx240K
 			object instance = C;
 			Qe.G(ref instance);
 			C = (SBXMLCore.TElXMLDOMDocument)instance;
-			// Input is only checked when the data type is not 1 or a target path K is set; with
-			// type 1 and no path the whole document is encrypted, so one of file, stream or byte
-			// array must be supplied (exactly one of file and stream).
-			if (foq == 1 ? !Qe.W(K) : true)
+			// Input is only checked when the data type is not 2 or a target path K is set; with
+			// type 2 (external) and no path the load step may skip loading. When checked, one of
+			// file, stream or byte array must be supplied (exactly one of file and stream).
+			if (foq == 2 ? !Qe.W(K) : true)
 			{
 				bool noInput;
 				if (!Qe.W(foh) ? false : foj == null)
