@@ -772,6 +772,7 @@ namespace sbx240K
 			// The output buffer is cleared before work starts so that a failed run never leaves
 			// the bytes of an earlier run readable through R().
 			fom = Qe.u();
+			short savedDataType = foq;
 			SBXMLSec.TElXMLKeyInfoSymmetricData keyEncryptionKeyData;
 			keyEncryptionKeyData = null;
 			SBXMLSec.TElXMLKeyInfoX509Data certificateData;
@@ -973,6 +974,7 @@ namespace sbx240K
 			}
 			finally
 			{
+				foq = savedDataType;
 				instance = keyData;
 				Qe.G(ref instance);
 				keyData = (SBXMLSec.TElXMLKeyInfoSymmetricData)instance;
