@@ -411,8 +411,9 @@ namespace sbx240k
 					}
 					catch (System.Exception)
 					{
-						// A failed open ends the worker without firing Connect. The finally block
-						// below still records the web tunnel response.
+						// A failed open ends the worker without firing Connect and clears working.
+						// The finally block below still records the web tunnel response.
+						working = false;
 						return;
 					}
 				}
@@ -1083,8 +1084,8 @@ namespace sbx240k
 				fo.m(34603010, "Component is in working state");
 			PrepareConnection(address, port);
 			m(0, "SSHClient.BeforeOpen.SSHClient", client);
-			// working is set before opening. In async mode the worker's own failed open does not
-			// clear it.
+			// working is set before opening. In async mode the worker's own failed open clears
+			// it.
 			working = true;
 			if (asyncMode)
 				StartWorker();
