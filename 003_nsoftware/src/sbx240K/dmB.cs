@@ -378,6 +378,7 @@ namespace sbx240K {
 					try {
 						this.Y.Open();
 					} catch (System.Exception) {
+						y = false;
 						return;
 					}
 				} finally {
