@@ -139,7 +139,7 @@ namespace sbx240M
 							
 							// ...and signing procedure itself
 							if (async) 
-								sigHandler.InitiateAsyncSign(dcParameters, SBStrUtils.__Global.StrToUTF8(FColl.GetDocumentPSK()));
+								resState = sigHandler.InitiateAsyncSign(dcParameters, SBStrUtils.__Global.StrToUTF8(FColl.GetDocumentPSK()));
 							else sigHandler.Sign();
 						}
 						else
@@ -163,11 +163,11 @@ namespace sbx240M
 							// ...and signing procedure itself
 							if (async) 
 								if (FSigningChain.Count == 1)
-									sigHandler.InitiateAsyncSign(
+									resState = sigHandler.InitiateAsyncSign(
 										dcParameters, FSigningChain[0], true, SBStrUtils.__Global.StrToUTF8(FColl.GetDocumentPSK())
 										);
 						   		else
-									sigHandler.InitiateAsyncSign(
+									resState = sigHandler.InitiateAsyncSign(
 										dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FSigningChain, SBStrUtils.__Global.StrToUTF8(FColl.GetDocumentPSK())
 									);
 							else if (FSigningChain.Count == 1)
@@ -225,11 +225,11 @@ namespace sbx240M
 							// ...and signing procedure itself
 							if (async) 
 								if (FSigningChain.Count == 1)
-									handler.InitiateAsyncSign(
+									resState = handler.InitiateAsyncSign(
 										dcParameters, FSigningChain[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(FColl.GetDocumentPSK())
 										);
 						   		else
-									handler.InitiateAsyncSign(
+									resState = handler.InitiateAsyncSign(
 										dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FSigningChain, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(FColl.GetDocumentPSK())
 									);
 							else if (FSigningChain.Count == 1) handler.Sign((SBX509.TElX509Certificate)FCertPar.GetCertificate());
@@ -265,11 +265,11 @@ namespace sbx240M
 							// ...and signing procedure itself
 							if (async) 
 								if (FSigningChain.Count == 1)
-									xpsSigHandler.InitiateAsyncSign(
+									resState = xpsSigHandler.InitiateAsyncSign(
 										dcParameters, FSigningChain[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(FColl.GetDocumentPSK())
 									);
 						   		else
-									xpsSigHandler.InitiateAsyncSign(
+									resState = xpsSigHandler.InitiateAsyncSign(
 										dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FSigningChain, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(FColl.GetDocumentPSK())
 									);
 							else if (FSigningChain.Count == 1) xpsSigHandler.Sign((SBX509.TElX509Certificate)FCertPar.GetCertificate());
@@ -298,11 +298,11 @@ namespace sbx240M
 							// ...and signing procedure itself
 							if (async) 
 								if (FSigningChain.Count == 1)
-									oOfficeSigHandler.InitiateAsyncSign(
+									resState = oOfficeSigHandler.InitiateAsyncSign(
 										dcParameters, FSigningChain[0], SBStrUtils.__Global.StrToUTF8(FColl.GetDocumentPSK())
 									);
 						   		else
-									oOfficeSigHandler.InitiateAsyncSign(
+									resState = oOfficeSigHandler.InitiateAsyncSign(
 										dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FSigningChain, SBStrUtils.__Global.StrToUTF8(FColl.GetDocumentPSK())
 									);
 							else if (FSigningChain.Count == 1)
