@@ -162,7 +162,7 @@ namespace sbx240K
 							dfY.q(eph, osh1.IntermediateCertificatesStorage, false);
 							signer.J(0, emi + ".BeforeSign.OfficeDocument", (object)(fyi));
 							signer.J(0, emi + ".BeforeSign.OfficeBinaryCryptoAPISignatureHandler", (object)(osh1));
-							if (Async) osh1.InitiateAsyncSign(prms, SBStrUtils.__Global.StrToUTF8(epk.JM()));
+							if (Async) result = osh1.InitiateAsyncSign(prms, SBStrUtils.__Global.StrToUTF8(epk.JM()));
 							else osh1.Sign();
 						}
 						else {
@@ -177,8 +177,8 @@ namespace sbx240K
 							signer.J(0, emi + ".BeforeSign.OfficeBinaryXMLSignatureHandler", (object)(osh2));
 							// With one certificate in the chain the single-certificate overload is
 							// used; with several, the whole list is passed.
-							if (Async) if (epj.Count == 1) osh2.InitiateAsyncSign(prms, epj[0], true, SBStrUtils.__Global.StrToUTF8(epk.JM()));
-								else osh2.InitiateAsyncSign(prms, epj, SBStrUtils.__Global.StrToUTF8(epk.JM()));
+							if (Async) if (epj.Count == 1) result = osh2.InitiateAsyncSign(prms, epj[0], true, SBStrUtils.__Global.StrToUTF8(epk.JM()));
+								else result = osh2.InitiateAsyncSign(prms, epj, SBStrUtils.__Global.StrToUTF8(epk.JM()));
 							else if (epj.Count == 1) osh2.Sign(epg.fL());
 							else osh2.Sign(epj);
 						}
@@ -210,8 +210,8 @@ namespace sbx240K
 							osh.XAdESProcessor = pD();
 							signer.J(0, emi + ".BeforeSign.OfficeDocument", (object)(fyi));
 							signer.J(0, emi + ".BeforeSign.OfficeOpenXMLSignatureHandler", (object)(osh));
-							if (Async) if (epj.Count == 1) osh.InitiateAsyncSign(prms, epj[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(epk.JM()));
-								else osh.InitiateAsyncSign(prms, epj, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(epk.JM()));
+							if (Async) if (epj.Count == 1) result = osh.InitiateAsyncSign(prms, epj[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(epk.JM()));
+								else result = osh.InitiateAsyncSign(prms, epj, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(epk.JM()));
 							else if (epj.Count == 1) osh.Sign(epg.fL());
 							else osh.Sign(epj);
 						}
@@ -229,8 +229,8 @@ namespace sbx240K
 							osh3.XAdESProcessor = pD();
 							signer.J(0, emi + ".BeforeSign.OfficeDocument", (object)(fyi));
 							signer.J(0, emi + ".BeforeSign.OfficeOpenXPSSignatureHandler", (object)(osh3));
-							if (Async) if (epj.Count == 1) osh3.InitiateAsyncSign(prms, epj[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(epk.JM()));
-								else osh3.InitiateAsyncSign(prms, epj, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(epk.JM()));
+							if (Async) if (epj.Count == 1) result = osh3.InitiateAsyncSign(prms, epj[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(epk.JM()));
+								else result = osh3.InitiateAsyncSign(prms, epj, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(epk.JM()));
 							else if (epj.Count == 1) osh3.Sign(epg.fL());
 							else osh3.Sign(epj);
 						}
@@ -245,8 +245,8 @@ namespace sbx240K
 							osh4.XAdESProcessor = pD();
 							signer.J(0, emi + ".BeforeSign.OfficeDocument", (object)(fyi));
 							signer.J(0, emi + ".BeforeSign.OpenOfficeSignatureHandler", (object)(osh4));
-							if (Async) if (epj.Count == 1) osh4.InitiateAsyncSign(prms, epj[0], SBStrUtils.__Global.StrToUTF8(epk.JM()));
-								else osh4.InitiateAsyncSign(prms, epj, SBStrUtils.__Global.StrToUTF8(epk.JM()));
+							if (Async) if (epj.Count == 1) result = osh4.InitiateAsyncSign(prms, epj[0], SBStrUtils.__Global.StrToUTF8(epk.JM()));
+								else result = osh4.InitiateAsyncSign(prms, epj, SBStrUtils.__Global.StrToUTF8(epk.JM()));
 							else if (epj.Count == 1) osh4.Sign(epg.fL());
 							else osh4.Sign(epj);
 						}
@@ -279,7 +279,8 @@ namespace sbx240K
 				signer.s(done);
 				((vn)signer).W();
 			}
-			// This always returns null. SignAsyncBegin then serializes the result.
+			// In async mode this is the state from InitiateAsyncSign, which SignAsyncBegin then
+			// serializes.
 			return result;
 		}
 		
