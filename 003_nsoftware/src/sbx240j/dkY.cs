@@ -928,7 +928,7 @@ ivLength=0;
 // Encrypt otherwise.
 if (ivLength>0)
 lastIV=ap.u(iv,0,ivLength);
-resultData=SBBufferUtils.__Global.CloneArray(response.Data);
+resultData=SBBufferUtils.__Global.SBConcatArrays(resultData,response.Data);
 }
 else
 lastError=GetResultMessage(response);
