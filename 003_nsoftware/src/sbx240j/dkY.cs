@@ -939,7 +939,7 @@ HandleDecryptCompleted(object sender,SBKMIPOperations.TElKMIPDecryptResponse res
 if (response.ResultStatus==0)
 {
 correlationValue=SBBufferUtils.__Global.CloneArray(response.CorrelationValue);
-resultData=SBBufferUtils.__Global.CloneArray(response.Data);
+resultData=SBBufferUtils.__Global.SBConcatArrays(resultData,response.Data);
 }
 else
 lastError=GetResultMessage(response);
