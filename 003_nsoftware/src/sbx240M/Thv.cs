@@ -722,7 +722,7 @@ namespace sbx240M {
 				if (ivLength > 0) {
 					self.lastIV = Jx.L(iv, 0, ivLength);
 				}
-				resultData = SBBufferUtils.__Global.CloneArray(response.Data);
+				resultData = SBBufferUtils.__Global.SBConcatArrays(resultData, response.Data);
 			} else this.lastError = self.GetResultMessage(response);
 		}
 		
