@@ -730,7 +730,7 @@ namespace sbx240M {
 			Thv self = this;
 			if (response.ResultStatus == 0) {
 				correlationValue = SBBufferUtils.__Global.CloneArray(response.CorrelationValue);
-				resultData = SBBufferUtils.__Global.CloneArray(response.Data);
+				resultData = SBBufferUtils.__Global.SBConcatArrays(resultData, response.Data);
 			} else this.lastError = self.GetResultMessage(response);
 		}
 		
