@@ -1203,13 +1203,16 @@ namespace Core
                     object disposable = stream;
                     ValueUtilities.DisposeAndNull(ref disposable);
                 }
+                // Without a NameID subject, the value and format are empty.
+                SBXMLSAMLCore.TElSAMLNameIDElement nameIdElement = Assertion.Subject != null ? Assertion.Subject.ID as SBXMLSAMLCore.TElSAMLNameIDElement : null;
+                string nameIdValue = nameIdElement != null ? nameIdElement.Value : "", nameIdFormat = nameIdElement != null ? nameIdElement.Format : "";
                 int[] actionRef = ValueUtilities.PackInt(Action);
-                EventSink.FireAssertionReceived(connectionId, sessionId, Assertion.ID, issuer, assertionXml, Encrypted, Signed, authnContexts, (Assertion.Subject.ID as SBXMLSAMLCore.TElSAMLNameIDElement).Value, (Assertion.Subject.ID as SBXMLSAMLCore.TElSAMLNameIDElement).Format, sessionIndexes, attributes, authnInstants, sessionNotOnOrAfter, RelayState, actionRef);
+                EventSink.FireAssertionReceived(connectionId, sessionId, Assertion.ID, issuer, assertionXml, Encrypted, Signed, authnContexts, nameIdValue, nameIdFormat, sessionIndexes, attributes, authnInstants, sessionNotOnOrAfter, RelayState, actionRef);
                 Action = ValueUtilities.UnpackInt(actionRef);
                 // Action 3 skips the user-auth-completed event.
                 if (Action != 3)
                 {
-                    EventSink.FireUserAuthCompleted(connectionId, sessionId, assertionXml, authnContexts, (Assertion.Subject.ID as SBXMLSAMLCore.TElSAMLNameIDElement).Value, (Assertion.Subject.ID as SBXMLSAMLCore.TElSAMLNameIDElement).Format, sessionIndexes, authnInstants, sessionNotOnOrAfter, RelayState);
+                    EventSink.FireUserAuthCompleted(connectionId, sessionId, assertionXml, authnContexts, nameIdValue, nameIdFormat, sessionIndexes, authnInstants, sessionNotOnOrAfter, RelayState);
                 }
             }
         }
