@@ -2015,6 +2015,7 @@ namespace Core
                     throw;
                 }
             }
+            endpoint = null;
             // 16 is the starting preferred IdP-to-SP binding flag. Only an assertion consumer
             // endpoint with a priority above -1 replaces it, and the highest such priority wins.
             FServer.PreferredIDPToSPBinding = 16;
