@@ -1319,8 +1319,7 @@ namespace App.Events
             FServer.URL = value;
         }
         /// <summary>
-        /// Joins the resources with ListDelimiter, then removes the last character. With the
-        /// default "\r\n" delimiter, only the final '\n' is removed and a trailing '\r' is left. An
+        /// Joins the resources with ListDelimiter, then removes the trailing delimiter. An
         /// empty list gives an empty string.
         /// </summary>
         public string GetProtectedResources()
@@ -1343,7 +1342,11 @@ namespace App.Events
             {
                 length = 0;
             }
-            result = SBStrUtils.__Global.StringRemove(source, length - 1);
+            if (length == 0)
+            {
+                return result;
+            }
+            result = SBStrUtils.__Global.StringRemove(source, length - (ListDelimiter != null ? ListDelimiter.Length : 0));
             return result;
         }
         public void SetProtectedResources(string value)
