@@ -492,12 +492,11 @@ namespace Core
 			{
 				Dest.SetContentDescription(Source.Owner, false);
 			}
-			// With no content type, "application" is written back into the source item, so the
-			// item itself is changed. The subtype then falls back to "octet-stream" when no name
-			// is given.
+			// With no content type, the part gets "application"; the source item is left as is.
+			// The subtype then falls back to "octet-stream" when no name is given.
 			if (ValueUtilities.IsNullOrEmptyString(Source.Path))
 			{
-				Source.SetPath("application");
+				Dest.SetContentType("application", false);
 				if (ValueUtilities.IsNullOrEmptyString(Source.Name))
 				{
 					Dest.SetContentSubtype("octet-stream", false);
