@@ -1724,9 +1724,9 @@ namespace Core {
                     if (!recursive && entries[i].FileType == SBCustomFSAdapter.TSBFileType.sftDirectory) {
                         continue;
                     }
-                    // Matching uses PathConcatenate and a case-sensitive lookup, so entries whose
-                    // stored path differs in separators or case count as missing.
-                    file = FindFileEntry(SBStrUtils.__Global.PathConcatenate(prefix, entries[i].FullName));
+                    // Matching uses archive slashes, as new entries are named, and a case-sensitive
+                    // lookup, so entries whose stored path differs in case count as missing.
+                    file = FindFileEntry(SBStrUtils.__Global.ZipPathConcatenate(prefix, entries[i].FullName));
                     if (file != null) {
                         if (file.IsReadOnly) {
                             file.DiskPath = SBStrUtils.__Global.PathConcatenate(directory, entries[i].FullName);
