@@ -259,7 +259,16 @@ namespace SBCryptoProvWin32
 					if (SBDumper.__Global.Dumper() != null && SBDumper.__Global.Dumper().Level != SBDumper.TSBDumperDetailLevel.ddlNone)
 						SBDumper.__Global.Dumper().WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Base", "SBCryptoProvWin32", "TEhWiq11XnllyaIrp", "LoadPrivateKeyFromContext", "Releasing context (9)");
 					if (Prov != 0)
-						CryptReleaseContext(Prov, 0);
+					{
+						if (CNGKeyHandle != 0)
+						{
+							if (CNGKeyHandle != FCachedCNGKeyHandle)
+								NCryptFreeObject(CNGKeyHandle);
+							__Global.CNGCryptoProviderHandleManager().FreeCNGStorageProvider(Prov);
+						}
+						else
+							CryptReleaseContext(Prov, 0);
+					}
 				}
 			}
 			return result;
