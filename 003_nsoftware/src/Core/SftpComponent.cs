@@ -3539,8 +3539,8 @@ public class SftpComponent : ProviderSettings
 					Result = Result + "AllocationSize=" + ValueUtilities.LongToString(c.AllocationSize) + ";";
 				}
 
-				// -32768 is the text-hint flag as a signed value; hints outside 0..3 are left out.
-				if (c.IsAttributeIncluded( -32768 ))
+				// 32768 (0x8000) is the text-hint flag; hints outside 0..3 are left out.
+				if (c.IsAttributeIncluded( 32768 ))
 				{
 					switch ((int) (c.TextHint))
 					{
@@ -3819,9 +3819,8 @@ public class SftpComponent : ProviderSettings
 							ValueUtilities.ThrowWithCode(1048580, "Invalid TextHint value");
 						}
 
-						// The text-hint flag is stored with its signed value, to match
-						// RequestAttributes.
-						f |=  -32768 ;
+						// The text-hint flag, 0x8000.
+						f |=  32768 ;
 					}
 					else if (SBStrUtils.__Global.StringEquals(c, "MimeType", true))
 					{
