@@ -237,7 +237,18 @@ namespace SBXMLSAMLProtocol
 		{
 			TElXMLDOMElement Result;
 			TElXMLDOMElement ANode;
-			Result = base.SaveToXML(Document, Formatter);
+			// The base would sign before SessionIndex and the context are added; signing is left to
+			// the DoAfterSave call below, once the element is complete.
+			bool SavingCopy = FSavingCopy;
+			FSavingCopy = true;
+			try
+			{
+				Result = base.SaveToXML(Document, Formatter);
+			}
+			finally
+			{
+				FSavingCopy = SavingCopy;
+			}
 			// The constructor sets SessionIndex to an empty string, so by default the attribute is
 			// left out.
 			if (FSessionIndex != "")
@@ -247,6 +258,7 @@ namespace SBXMLSAMLProtocol
 				ANode = FRequestedAuthnContext.SaveToXML(Document, Formatter);
 				Result.AppendChild(ANode);
 			}
+			DoAfterSave(Document, Result);
 			if ((SBDumper.__Global.Dumper() != null) && (SBDumper.__Global.Dumper().Level != TSBDumperDetailLevel.ddlNone) && (Result != null))
 				SBDumper.__Global.Dumper().WriteString(TSBDumperDetailLevel.ddlTrace, "", "SAMLCommon", "SBXMLSAMLProtocol", "TElSAMLAuthnQueryElement", "SaveToXML", "Result: " + Result.InnerXML);
 			return Result;
