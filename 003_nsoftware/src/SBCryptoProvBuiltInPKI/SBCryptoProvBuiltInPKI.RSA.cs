@@ -443,9 +443,8 @@ this.FAntiTimingParams = (TElRSAAntiTimingParams)o;
 	}
 
 	/// <summary>
-	/// Deep-copies the key material and the padding settings. FRawPublicKey and FKeyFormat are not
-	/// copied, so the clone keeps the defaults that Reset sets in its constructor. The public blob
-	/// is rebuilt in X.509 form rather than copied as is.
+	/// Deep-copies the key material and the padding settings, FRawPublicKey and FKeyFormat
+	/// included. The public blob is rebuilt in X.509 form rather than copied as is.
 	/// </summary>
 	public override TElCustomCryptoKey Clone(TElCPParameters Params = null)
 	{
@@ -467,6 +466,8 @@ this.FAntiTimingParams = (TElRSAAntiTimingParams)o;
 		New.FTrailerField = this.FTrailerField;
 		New.FPublicKey = this.FPublicKey;
 		New.FSecretKey = this.FSecretKey;
+		New.FKeyFormat = this.FKeyFormat;
+		New.FRawPublicKey = this.FRawPublicKey;
 		New.RecalculatePublicKeyBlob(false);
 		New.InitAntiTimingParams();
 		// The cached validity is copied after RecalculatePublicKeyBlob. This lets the clone skip
@@ -498,6 +499,8 @@ this.FAntiTimingParams = (TElRSAAntiTimingParams)o;
 		// The clone never reports itself as secret, whatever D holds, so GetIsValid returns true
 		// for it without any check.
 		New.FSecretKey = false;
+		New.FKeyFormat = this.FKeyFormat;
+		New.FRawPublicKey = this.FRawPublicKey;
 		New.RecalculatePublicKeyBlob(false);
 		New.InitAntiTimingParams();
 
