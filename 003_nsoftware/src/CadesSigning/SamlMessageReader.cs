@@ -258,8 +258,12 @@ namespace CadesSigning
             AssertionDetails.Version = Elem.Version;
             AssertionDetails.Id = Elem.ID;
             AssertionDetails.IssueInstant = ErrorUtils.DateTimeToString(Elem.IssueInstant);
-            AssertionDetails.NotBefore = ErrorUtils.DateTimeToString(Elem.Conditions.NotBefore);
-            AssertionDetails.NotOnOrAfter = ErrorUtils.DateTimeToString(Elem.Conditions.NotOnOrAfter);
+            // Conditions are optional, so their times are read only when the element is present.
+            if (Elem.Conditions != null)
+            {
+                AssertionDetails.NotBefore = ErrorUtils.DateTimeToString(Elem.Conditions.NotBefore);
+                AssertionDetails.NotOnOrAfter = ErrorUtils.DateTimeToString(Elem.Conditions.NotOnOrAfter);
+            }
             IssuerIdentity.AssignNative(Elem.Issuer, FEncryptionHandler);
             _Self.LoadSubject(Elem.Subject, SubjectNameIdentity, SubjectConfirmationsStore);
             _Self.LoadConditions(Elem.Conditions, Conditions);
