@@ -492,10 +492,12 @@ namespace CadesSigning
                     SBXMLSAMLProtocol.TElSAMLAuthnRequestElement E = (SBXMLSAMLProtocol.TElSAMLAuthnRequestElement)Elem;
                     _Self.LoadSubject(E.Subject, SubjectQueryIdentity, SubjectConfirmations);
                     _Self.LoadConditions(E.Conditions, ConditionsList);
-                    // IDP entries are loaded only when Scoping exists. Otherwise IdpEntries keeps
-                    // whatever it held before.
+                    // IDP entries are loaded only when Scoping exists. Otherwise IdpEntries is
+                    // cleared, so nothing from an earlier load remains in it.
                     if (E.Scoping != null)
                         _Self.LoadIDPList(E.Scoping.IDPList, IdpEntries);
+                    else
+                        IdpEntries.Clear();
                     AuthnRequest.AssignNative(E);
                 }
                 else
