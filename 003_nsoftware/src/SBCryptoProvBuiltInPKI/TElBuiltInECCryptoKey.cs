@@ -705,7 +705,7 @@ namespace SBCryptoProvBuiltInPKI
 							}
 							PKData = SBBufferUtils.__Global.TrimLeadingZeros(SBASN1Tree.TElASN1CustomTag.op_Implicit(TaggedKeyTag.GetField(0)).Content);
 							SetKeyProp((byte[]) (SBCryptoProv.__Global.SB_KEYPROP_EC_Q), PKData);
-							FPublicKey = true;
+							FPublicKey = FPublicKey || (PKData != null ? (int) (PKData.Length) : 0) > 0;
 						}
 						else if (TaggedKeyTag.GetField(I).CheckType(160, true))
 						{
