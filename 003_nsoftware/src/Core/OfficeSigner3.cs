@@ -36,7 +36,7 @@ namespace Core
 			}
 		}
 
-		protected internal Messaging.TElDCAsyncState InternalSign(bool ARemoteSign, bool AAsyncSign)
+		protected internal SBDC.TElDCAsyncState InternalSign(bool ARemoteSign, bool AAsyncSign)
 		{
 			SBOfficeSecurity.TElOfficeBinaryCryptoAPISignatureHandler cryptoApiHandler;
 			SBOfficeSecurity.TElOfficeBinaryXMLSignatureHandler binaryXmlHandler;
@@ -48,7 +48,7 @@ namespace Core
 			OfficeSignatureCore signature;
 			Messaging.TSBDCAsyncSignMethod asyncMethod;
 			bool succeeded;
-			Messaging.TElDCAsyncState asyncState = null;
+			SBDC.TElDCAsyncState asyncState = null;
 
 			SigningData = ValueUtilities.EmptyBytes();
 			signature = (OfficeSignatureCore)(object)NewSignature;
@@ -150,7 +150,7 @@ namespace Core
 							RaiseIntercept(0, Label + ".BeforeSign.OfficeBinaryCryptoAPISignatureHandler", cryptoApiHandler);
 							if (AAsyncSign)
 							{
-								cryptoApiHandler.InitiateAsyncSign(dcParameters, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
+								asyncState = cryptoApiHandler.InitiateAsyncSign(dcParameters, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 							else
 							{
@@ -174,11 +174,11 @@ namespace Core
 								// Otherwise the whole chain storage is passed.
 								if (FNativeSigningChain.Count == 1)
 								{
-									binaryXmlHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], true, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
+									asyncState = binaryXmlHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], true, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 								}
 								else
 								{
-									binaryXmlHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
+									asyncState = binaryXmlHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 								}
 							}
 							else if (FNativeSigningChain.Count == 1)
@@ -254,11 +254,11 @@ namespace Core
 							{
 								// OpenXML embeds the certificate inside the signature, while XPS
 								// below embeds it in a separate certificate part.
-								openXmlHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
+								asyncState = openXmlHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 							else
 							{
-								openXmlHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
+								asyncState = openXmlHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 						}
 						else if (FNativeSigningChain.Count == 1)
@@ -301,11 +301,11 @@ namespace Core
 						{
 							if (FNativeSigningChain.Count == 1)
 							{
-								xpsHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
+								asyncState = xpsHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 							else
 							{
-								xpsHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
+								asyncState = xpsHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 						}
 						else if (FNativeSigningChain.Count == 1)
@@ -336,11 +336,11 @@ namespace Core
 						{
 							if (FNativeSigningChain.Count == 1)
 							{
-								openOfficeHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
+								asyncState = openOfficeHandler.InitiateAsyncSign(dcParameters, FNativeSigningChain[0], SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 							else
 							{
-								openOfficeHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
+								asyncState = openOfficeHandler.InitiateAsyncSign(dcParameters, (SBCustomCertStorage.TElCustomCertStorage)FNativeSigningChain, SBStrUtils.__Global.StrToUTF8(AsyncDocumentState.Description));
 							}
 						}
 						else if (FNativeSigningChain.Count == 1)
@@ -605,7 +605,7 @@ namespace Core
 		[MethodInfoAttribute("SignAsyncBegin")]
 		public string SignAsyncBegin()
 		{
-			Messaging.TElDCAsyncState asyncState;
+			SBDC.TElDCAsyncState asyncState;
 			System.IO.MemoryStream stream;
 			string result = default;
 
@@ -647,7 +647,7 @@ namespace Core
 					// returned string outlives this call.
 					toFree = asyncState;
 					ValueUtilities.DisposeAndNull(ref toFree);
-					asyncState = (Messaging.TElDCAsyncState)toFree;
+					asyncState = (SBDC.TElDCAsyncState)toFree;
 				}
 			}
 			catch (SecureBlackboxErrorBase)
