@@ -981,6 +981,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (DeleteCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1035,6 +1036,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (GetCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1077,6 +1079,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (HeadCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1119,6 +1122,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (OptionsCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1161,6 +1165,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PostCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1203,6 +1208,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PostBytesCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1245,6 +1251,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PostFileCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1287,6 +1294,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PostJSONCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1329,6 +1337,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PostStreamCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1371,6 +1380,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PostWebFormCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1413,6 +1423,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PostXMLCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1455,6 +1466,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PutCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1497,6 +1509,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PutBytesCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1539,6 +1552,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PutFileCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1581,6 +1595,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PutJSONCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1623,6 +1638,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PutStreamCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1665,6 +1681,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (PutXMLCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
@@ -1715,6 +1732,7 @@ namespace nsoftware.SecureBlackbox {
             catch (Core.SecureBlackboxErrorBase _ex)
             {
                 ex = _ex;
+                if (TraceCompleted == null) throw new SecureBlackboxRESTClientException(_ex);
             }
             finally
             {
