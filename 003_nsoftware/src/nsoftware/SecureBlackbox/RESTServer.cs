@@ -1577,14 +1577,16 @@ namespace nsoftware.SecureBlackbox {
 			// after this point see the component as busy.
 			asyncMethodName = "CleanupAsync";
 			// The whole body runs on a thread-pool thread. Any exception from obj.OnStarted other
-			// than SecureBlackboxErrorBase faults the returned Task, but the finally block still
-			// clears the busy marker and raises CleanupCompleted first.
+			// than SecureBlackboxErrorBase faults the returned Task, and so does a
+			// SecureBlackboxErrorBase when no CleanupCompleted handler is attached, but the
+			// finally block still clears the busy marker and raises CleanupCompleted first.
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 				Core.SecureBlackboxErrorBase saved_ex = null;
 				try {
 					obj.OnStarted();
 				} catch (Core.SecureBlackboxErrorBase ex) {
 					saved_ex = ex;
+					if (CleanupCompleted == null) throw new SecureBlackboxRESTServerException(ex);
 				} finally {
 					// The busy marker is cleared before the completion event fires. A
 					// CleanupCompleted handler may therefore start the next async call, such as
@@ -1929,15 +1931,16 @@ namespace nsoftware.SecureBlackbox {
 				throw new System.InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			}
 			asyncMethodName = "StartAsync";
-			// The body runs on a thread-pool thread. A SecureBlackboxErrorBase from obj.Start is
-			// not rethrown; it reaches the host only through StartCompleted's error fields. Any
-			// other exception type faults the returned Task.
+			// The body runs on a thread-pool thread. A SecureBlackboxErrorBase from obj.Start
+			// reaches the host through StartCompleted's error fields, or faults the returned Task
+			// when no handler is attached. Any other exception type faults the returned Task.
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 				Core.SecureBlackboxErrorBase saved_ex = null;
 				try {
 					obj.Start();
 				} catch (Core.SecureBlackboxErrorBase ex) {
 					saved_ex = ex;
+					if (StartCompleted == null) throw new SecureBlackboxRESTServerException(ex);
 				} finally {
 					// The marker is cleared before StartCompleted is raised, so a handler can call
 					// StopAsync from inside it.
@@ -1979,14 +1982,16 @@ namespace nsoftware.SecureBlackbox {
 				throw new System.InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			}
 			asyncMethodName = "StopAsync";
-			// This mirrors StartAsync. A SecureBlackboxErrorBase from obj.Stop is reported only
-			// through StopCompleted, and the busy marker is cleared before the event fires.
+			// This mirrors StartAsync. A SecureBlackboxErrorBase from obj.Stop is reported
+			// through StopCompleted, or faults the Task when no handler is attached, and the busy
+			// marker is cleared before the event fires.
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 				Core.SecureBlackboxErrorBase saved_ex = null;
 				try {
 					obj.Stop();
 				} catch (Core.SecureBlackboxErrorBase ex) {
 					saved_ex = ex;
+					if (StopCompleted == null) throw new SecureBlackboxRESTServerException(ex);
 				} finally {
 					// Clearing here, ahead of the event, lets a StopCompleted handler restart the
 					// server asynchronously.
