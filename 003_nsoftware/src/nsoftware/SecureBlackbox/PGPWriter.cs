@@ -989,10 +989,11 @@ this.obj.ClearTextSign();
             }
 			catch (Core.SecureBlackboxErrorBase _ex)
 			{
-				// The error is captured rather than rethrown, so the returned task always
-				// completes without a fault. Callers learn of a failure only through ErrorCode and
-				// Description on the completion event args, and not by awaiting the task.
+				// The error is captured for the completion event args (ErrorCode and
+				// Description). With no ClearTextSignCompleted handler attached it is rethrown, so
+				// the returned task faults.
 				exception = _ex;
+				if (ClearTextSignCompleted == null) throw new SecureBlackboxPGPWriterException(_ex);
 				return;
             }
 
@@ -1087,6 +1088,7 @@ this.obj.Encrypt();
 			catch (Core.SecureBlackboxErrorBase _ex)
 			{
 				exception = _ex;
+				if (EncryptCompleted == null) throw new SecureBlackboxPGPWriterException(_ex);
 				return;
             }
 
@@ -1144,6 +1146,7 @@ this.obj.EncryptAndSign();
 			catch (Core.SecureBlackboxErrorBase _ex)
 			{
 				exception = _ex;
+				if (EncryptAndSignCompleted == null) throw new SecureBlackboxPGPWriterException(_ex);
 				return;
             }
 
@@ -1219,6 +1222,7 @@ this.obj.Sign( detached);
 			catch (Core.SecureBlackboxErrorBase _ex)
 			{
 				exception = _ex;
+				if (SignCompleted == null) throw new SecureBlackboxPGPWriterException(_ex);
 				return;
             }
 
