@@ -784,6 +784,7 @@ namespace nsoftware.SecureBlackbox
 			catch(SecureBlackboxErrorBase _param)
 			{
 				_ex = _param;
+				if (CreateNewCompleted == null) throw(new SecureBlackboxPasswordVaultException(_param));
 			}
 			finally
 			{
