@@ -2887,13 +2887,15 @@ namespace nsoftware.SecureBlackbox {
             return System.Threading.Tasks.Task.Factory.StartNew(() => {
                 SecureBlackboxErrorBase ex = null;
 
-                // Only SecureBlackboxErrorBase is caught and turned into event arguments. Any
+                // Only SecureBlackboxErrorBase is caught and turned into event arguments; with no
+                // AddIdPServiceCompleted handler it is rethrown and faults the returned Task. Any
                 // other exception escapes into the returned Task, after the finally block has run.
                 try {
                     obj.AddIdpService(service, bindingType, location, priority, index);
                     return;
                 } catch (SecureBlackboxErrorBase _ex) {
                     ex = _ex;
+                    if (AddIdPServiceCompleted == null) throw new SecureBlackboxSAMLIdPServerException(_ex);
                 }
                 finally {
                     // The guard is cleared before the completion event is raised, so a completion
@@ -2955,6 +2957,7 @@ namespace nsoftware.SecureBlackbox {
                     return;
                 } catch (SecureBlackboxErrorBase _ex) {
                     ex = _ex;
+                    if (AddSPCompleted == null) throw new SecureBlackboxSAMLIdPServerException(_ex);
                 }
                 finally {
                     asyncMethodName = "";
@@ -3010,6 +3013,7 @@ namespace nsoftware.SecureBlackbox {
                     return;
                 } catch (SecureBlackboxErrorBase _ex) {
                     ex = _ex;
+                    if (AddSPServiceCompleted == null) throw new SecureBlackboxSAMLIdPServerException(_ex);
                 }
                 finally {
                     asyncMethodName = "";
@@ -3066,6 +3070,7 @@ namespace nsoftware.SecureBlackbox {
                     return;
                 } catch (SecureBlackboxErrorBase _ex) {
                     ex = _ex;
+                    if (CleanupCompleted == null) throw new SecureBlackboxSAMLIdPServerException(_ex);
                 }
                 finally {
                     asyncMethodName = "";
@@ -3564,6 +3569,7 @@ namespace nsoftware.SecureBlackbox {
                     return;
                 } catch (SecureBlackboxErrorBase _ex) {
                     ex = _ex;
+                    if (StartCompleted == null) throw new SecureBlackboxSAMLIdPServerException(_ex);
                 }
                 finally {
                     asyncMethodName = "";
@@ -3619,6 +3625,7 @@ namespace nsoftware.SecureBlackbox {
                     return;
                 } catch (SecureBlackboxErrorBase _ex) {
                     ex = _ex;
+                    if (StopCompleted == null) throw new SecureBlackboxSAMLIdPServerException(_ex);
                 }
                 finally {
                     asyncMethodName = "";
