@@ -2978,7 +2978,7 @@ namespace nsoftware.SecureBlackbox
 
             this.asyncMethodName = "AddIdPServiceAsync";
             // The work runs on the default task scheduler. Its outcome is reported through
-            // AddIdPServiceCompleted, not through the Task's result.
+            // AddIdPServiceCompleted; with no handler attached, a host error faults the Task.
             return Task.Factory.StartNew(() =>
                 {
                     Core.SecureBlackboxException2 error = null;
@@ -2990,9 +2990,10 @@ namespace nsoftware.SecureBlackbox
                     catch (Core.SecureBlackboxException2 _ex)
                     {
                         // Only host exceptions are captured here and turned into error fields on
-                        // the completion event. Any other exception faults the Task, and the
-                        // finally block still runs.
+                        // the completion event, or rethrown when no handler is attached. Any other
+                        // exception faults the Task, and the finally block still runs.
                         error = _ex;
+                        if (AddIdPServiceCompleted == null) throw new SecureBlackboxSAMLSPServerException(_ex);
                     }
                     finally
                     {
@@ -3055,6 +3056,7 @@ namespace nsoftware.SecureBlackbox
                     catch (Core.SecureBlackboxException2 _ex)
                     {
                         error = _ex;
+                        if (AddSPServiceCompleted == null) throw new SecureBlackboxSAMLSPServerException(_ex);
                     }
                     finally
                     {
@@ -3113,6 +3115,7 @@ namespace nsoftware.SecureBlackbox
                     catch (Core.SecureBlackboxException2 _ex)
                     {
                         error = _ex;
+                        if (CleanupCompleted == null) throw new SecureBlackboxSAMLSPServerException(_ex);
                     }
                     finally
                     {
@@ -3641,6 +3644,7 @@ namespace nsoftware.SecureBlackbox
                     catch (Core.SecureBlackboxException2 _ex)
                     {
                         error = _ex;
+                        if (StartCompleted == null) throw new SecureBlackboxSAMLSPServerException(_ex);
                     }
                     finally
                     {
@@ -3679,7 +3683,7 @@ namespace nsoftware.SecureBlackbox
 
         /// <summary>
         /// Shares the single-flight guard with the other *Async methods. Errors are reported
-        /// through StopCompleted.
+        /// through StopCompleted, or fault the Task when no handler is attached.
         /// </summary>
         public System.Threading.Tasks.Task StopAsync()
         {
@@ -3703,6 +3707,7 @@ namespace nsoftware.SecureBlackbox
                     catch (Core.SecureBlackboxException2 _ex)
                     {
                         error = _ex;
+                        if (StopCompleted == null) throw new SecureBlackboxSAMLSPServerException(_ex);
                     }
                     finally
                     {
