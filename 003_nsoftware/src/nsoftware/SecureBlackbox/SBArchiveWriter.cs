@@ -1069,11 +1069,12 @@ namespace nsoftware.SecureBlackbox {
             SecureBlackboxErrorBase _ex = null;
             try {
               obj.Save(archiveName);
-              // Errors from the save are caught and passed to SaveCompleted rather than rethrown,
-              // so awaiting the task does not surface a SecureBlackboxErrorBase.
+              // Errors from the save are caught and passed to SaveCompleted; they are rethrown,
+              // faulting the task, only when no SaveCompleted handler is attached.
               return;
             } catch (SecureBlackboxErrorBase caught) {
                 _ex = caught;
+                if (SaveCompleted == null) throw new SecureBlackboxArchiveWriterException(caught);
               return;
             } finally {
             // Cleared before SaveCompleted runs, so a handler may start another async save from
@@ -1130,6 +1131,7 @@ namespace nsoftware.SecureBlackbox {
               result = obj.SaveBytes();
             } catch (SecureBlackboxErrorBase caught) {
                 _ex = caught;
+                if (SaveBytesCompleted == null) throw new SecureBlackboxArchiveWriterException(caught);
             } finally {
             asyncMethodName = "";
               if (SaveBytesCompleted != null) {
@@ -1141,8 +1143,8 @@ namespace nsoftware.SecureBlackbox {
                 SaveBytesCompleted(this, e);
               }
             }
-            // Returns null when the save failed, because the error was caught and reported only
-            // through SaveBytesCompleted, never rethrown into the task.
+            // Returns null when the save failed and a SaveBytesCompleted handler got the error;
+            // without a handler the error is rethrown into the task.
             return result;
           });
         }
@@ -1183,6 +1185,7 @@ namespace nsoftware.SecureBlackbox {
               return;
             } catch (SecureBlackboxErrorBase caught) {
                 _ex = caught;
+                if (SaveStreamCompleted == null) throw new SecureBlackboxArchiveWriterException(caught);
               return;
             } finally {
             asyncMethodName = "";
