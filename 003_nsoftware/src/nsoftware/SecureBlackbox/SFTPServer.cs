@@ -2172,14 +2172,16 @@ namespace nsoftware.SecureBlackbox {
 			// The guard string is set before the task starts. A second async call made right away
 			// is therefore rejected even if the first task has not begun.
 			asyncMethodName = "CleanupAsync";
-			// Only SecureBlackboxErrorBase is caught and reported through the event args. Any
-			// other exception faults the returned Task.
+			// Only SecureBlackboxErrorBase is caught and reported through the event args, or
+			// rethrown when no CleanupCompleted handler is attached. Any other exception faults
+			// the returned Task.
 			return System.Threading.Tasks.Task.Factory.StartNew(delegate {
 				Core.SecureBlackboxErrorBase ex = null;
 				try {
 					obj.NoOp();
 				} catch (Core.SecureBlackboxErrorBase ex_) {
 					ex = ex_;
+					if (CleanupCompleted == null) throw new SecureBlackboxSFTPServerException(ex_);
 				} finally {
 					// The guard is cleared before the completion event fires, so a
 					// CleanupCompleted handler can start another async call.
@@ -2399,6 +2401,7 @@ namespace nsoftware.SecureBlackbox {
 					obj.Start();
 				} catch (Core.SecureBlackboxErrorBase ex_) {
 					ex = ex_;
+					if (StartCompleted == null) throw new SecureBlackboxSFTPServerException(ex_);
 				} finally {
 					// The guard is cleared before StartCompleted fires, so a handler can call
 					// StopAsync directly.
@@ -2447,6 +2450,7 @@ namespace nsoftware.SecureBlackbox {
 					obj.Stop();
 				} catch (Core.SecureBlackboxErrorBase ex_) {
 					ex = ex_;
+					if (StopCompleted == null) throw new SecureBlackboxSFTPServerException(ex_);
 				} finally {
 					// The guard is cleared in finally, so a failed stop does not leave the
 					// instance blocked for later async calls.
