@@ -732,11 +732,12 @@ namespace nsoftware.SecureBlackbox
 				}
 				catch (SecureBlackboxErrorBase ex)
 				{
-					// SecureBlackboxErrorBase is not rethrown here. The task completes normally
-					// with a null result, and the failure is visible only through the error code
-					// and description in GetInnerXMLCompleted. Any other exception type escapes
-					// and faults the task.
+					// SecureBlackboxErrorBase is rethrown here only when no GetInnerXMLCompleted
+					// handler is attached. With one, the task completes normally with a null
+					// result, and the failure is visible through the error code and description
+					// in GetInnerXMLCompleted. Any other exception type escapes and faults the task.
 					ukce = ex;
+					if (GetInnerXMLCompleted == null) throw new SecureBlackboxSOAPQuickSignerException(ex);
 				}
 				finally
 				{
@@ -807,6 +808,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase ex)
 				{
 					ukce = ex;
+					if (GetOuterXMLCompleted == null) throw new SecureBlackboxSOAPQuickSignerException(ex);
 				}
 				finally
 				{
@@ -871,6 +873,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase ex)
 				{
 					ukce = ex;
+					if (GetTextContentCompleted == null) throw new SecureBlackboxSOAPQuickSignerException(ex);
 				}
 				finally
 				{
@@ -958,6 +961,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase ex)
 				{
 					ukce = ex;
+					if (SetInnerXMLCompleted == null) throw new SecureBlackboxSOAPQuickSignerException(ex);
 				}
 				finally
 				{
@@ -1022,6 +1026,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase ex)
 				{
 					ukce = ex;
+					if (SetTextContentCompleted == null) throw new SecureBlackboxSOAPQuickSignerException(ex);
 				}
 				finally
 				{
@@ -1086,6 +1091,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase ex)
 				{
 					ukce = ex;
+					if (SignCompleted == null) throw new SecureBlackboxSOAPQuickSignerException(ex);
 				}
 				finally
 				{
@@ -1195,6 +1201,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase ex)
 				{
 					ukce = ex;
+					if (SignExternalCompleted == null) throw new SecureBlackboxSOAPQuickSignerException(ex);
 				}
 				finally
 				{
