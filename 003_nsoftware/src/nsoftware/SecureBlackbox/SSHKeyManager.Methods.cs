@@ -47,12 +47,13 @@ public partial class SSHKeyManager : ISupercoreEvents {
 		if (!string.IsNullOrEmpty(asyncMethodName)) { throw new System.InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed."); }
 		asyncMethodName = "CreateNewAsync";
 		return System.Threading.Tasks.Task.Factory.StartNew( () =>  {
-			// The task never faults on a library error; the error travels to the completed event
-			// instead.
+			// A library error travels to the completed event; it faults the task only when no
+			// CreateNewCompleted handler is attached.
 			SecureBlackboxErrorBase ex = null;
 			try { this.obj.ResetForNewKey();
 			} catch (SecureBlackboxErrorBase ex0) {
 				ex = ex0;
+				if (CreateNewCompleted == null) throw new SecureBlackboxSSHKeyManagerException(ex0);
             }
 			finally {
 				// Cleared before the handler runs, so a handler may start the next async call from
@@ -156,11 +157,13 @@ public partial class SSHKeyManager : ISupercoreEvents {
 		asyncMethodName = "GenerateAsync";
 		return System.Threading.Tasks.Task.Factory.StartNew( () =>  {
 			SecureBlackboxErrorBase ex = null;
-			// Only SecureBlackboxErrorBase is caught; any other exception faults the returned
-			// task, though the finally block still clears the flag and raises the event.
+			// Only SecureBlackboxErrorBase is caught, and rethrown when no GenerateCompleted
+			// handler is attached; any other exception faults the returned task, though the
+			// finally block still clears the flag and raises the event.
 			try { this.obj.GenerateKey(keyAlgorithm, scheme, schemeParams, keyBits);
 			} catch (SecureBlackboxErrorBase ex0) {
 				ex = ex0;
+				if (GenerateCompleted == null) throw new SecureBlackboxSSHKeyManagerException(ex0);
             }
 			finally {
 				this.asyncMethodName = "";
