@@ -173,9 +173,9 @@ private void MyDispose()
 			// after this one is rejected even if the task has not started yet.
 			asyncMethodName = "ConnectAsync";
 
-			// A SecureBlackboxException2 raised by the work is caught here and never faults the
-			// returned Task; the caller sees the failure only through ConnectCompleted. Exceptions
-			// of any other type still fault the task.
+			// A SecureBlackboxException2 raised by the work is caught here and reported through
+			// ConnectCompleted; it faults the returned Task only when no handler is attached.
+			// Exceptions of any other type still fault the task.
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 				Core.SecureBlackboxException2 __ex = null;
 
@@ -184,6 +184,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (ConnectCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					// Cleared in finally, before the completion event is raised, so a
@@ -240,6 +241,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (CopyCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -279,8 +281,9 @@ private void MyDispose()
 			}
 			asyncMethodName = "CustomRequestAsync";
 
-			// If CustomRequest fails, the task still completes normally and its result is null;
-			// only CustomRequestCompleted carries the error.
+			// If CustomRequest fails while a CustomRequestCompleted handler is attached, the task
+			// completes normally with a null result and only the handler gets the error; without
+			// a handler the task faults.
 			return System.Threading.Tasks.Task.Factory.StartNew<string>(() => {
 				Core.SecureBlackboxException2 __ex = null;
 				string __retVal = null;
@@ -290,6 +293,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (CustomRequestCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					// Cleared before the completion event, as in ConnectAsync, so the handler may
@@ -342,6 +346,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (DeleteDirCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -389,6 +394,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (DeleteFileCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -428,8 +434,8 @@ private void MyDispose()
 			}
 			asyncMethodName = "DirExistsAsync";
 
-			// A failed check yields false, the same as "not found"; read DirExistsCompleted to
-			// tell the two apart.
+			// With a DirExistsCompleted handler attached, a failed check yields false, the same
+			// as "not found", and the handler tells the two apart; without one the task faults.
 			return System.Threading.Tasks.Task.Factory.StartNew<bool>(() => {
 				Core.SecureBlackboxException2 __ex = null;
 				bool __retVal = false;
@@ -439,6 +445,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (DirExistsCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -488,6 +495,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (DisconnectCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -549,6 +557,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (DownloadFileCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -599,6 +608,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (DownloadStreamCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -638,8 +648,8 @@ private void MyDispose()
 			}
 			asyncMethodName = "FileExistsAsync";
 
-			// A failed check returns false, the same as a missing file; only FileExistsCompleted
-			// shows the error.
+			// With a FileExistsCompleted handler attached, a failed check returns false, the same
+			// as a missing file, and only the handler shows the error; without one the task faults.
 			return System.Threading.Tasks.Task.Factory.StartNew<bool>(() => {
 				Core.SecureBlackboxException2 __ex = null;
 				bool __retVal = false;
@@ -649,6 +659,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (FileExistsCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -689,8 +700,9 @@ private void MyDispose()
 			}
 			asyncMethodName = "GetFileSizeAsync";
 
-			// A failed size query returns 0, which is also a valid size for an empty file; the
-			// completion event tells the two apart.
+			// With a handler attached, a failed size query returns 0, which is also a valid size
+			// for an empty file, and the completion event tells the two apart; without one the
+			// task faults.
 			return System.Threading.Tasks.Task.Factory.StartNew<long>(() => {
 				Core.SecureBlackboxException2 __ex = null;
 				long __retVal = 0;
@@ -700,6 +712,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (GetFileSizeCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -750,6 +763,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (ListDirCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -800,6 +814,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (ListDirRecursiveCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -851,6 +866,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (LockCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -899,6 +915,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (MakeDirCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -950,6 +967,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (MoveFileCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1000,6 +1018,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (RefreshLockCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1051,6 +1070,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (RenameCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1113,6 +1133,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (UnlockCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1160,6 +1181,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (UploadFileCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1210,6 +1232,7 @@ private void MyDispose()
 				}
 				catch (Core.SecureBlackboxException2 ex) {
 					__ex = ex;
+					if (UploadStreamCompleted == null) throw new SecureBlackboxWebDAVClientException(ex);
 				}
 				finally {
 					asyncMethodName = "";
