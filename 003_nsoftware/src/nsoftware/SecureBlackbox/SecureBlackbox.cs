@@ -1631,6 +1631,7 @@ public System.Threading.Tasks.Task CleanupAsync() {
     }
     catch (Core.SecureBlackboxErrorBase _ex) {
       ex = _ex;
+      if (CleanupCompleted == null) throw new SecureBlackboxHTTPServerException(_ex);
     }
     finally {
       // The name is cleared in finally, before the completed event is raised. A CleanupCompleted
@@ -1955,6 +1956,7 @@ public System.Threading.Tasks.Task StartAsync() {
     }
     catch (Core.SecureBlackboxErrorBase _ex) {
       ex = _ex;
+      if (StartCompleted == null) throw new SecureBlackboxHTTPServerException(_ex);
     }
     finally {
       // This has the same ordering as CleanupAsync: the busy marker is released before
@@ -2004,6 +2006,7 @@ public System.Threading.Tasks.Task StopAsync() {
     }
     catch (Core.SecureBlackboxErrorBase _ex) {
       ex = _ex;
+      if (StopCompleted == null) throw new SecureBlackboxHTTPServerException(_ex);
     }
     finally {
       // The marker is cleared before StopCompleted so a handler can restart the server
