@@ -965,15 +965,17 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 		// Set before the task is queued, so a second *Async call made before the task starts is
 		// already rejected.
 		asyncMethodName = "ConnectAsync";
-		// Only SecureBlackboxException2 is caught and reported through the completion event. Any
-		// other exception faults the returned Task instead, though the finally block still clears
-		// the busy flag and raises ConnectCompleted with no error code.
+		// Only SecureBlackboxException2 is caught and reported through the completion event, or
+		// rethrown when no ConnectCompleted handler is attached. Any other exception faults the
+		// returned Task instead, though the finally block still clears the busy flag and raises
+		// ConnectCompleted with no error code.
 		return Task.Factory.StartNew(() => {
 			Core.SecureBlackboxException2 e = null;
 			try {
 				obj.Connect(address, port);
 			} catch (Core.SecureBlackboxException2 ex) {
 				e = ex;
+				if (ConnectCompleted == null) throw new SecureBlackboxTLSClientException(ex);
 			} finally {
 				// Cleared before the completion event is raised, so a handler may start the next
 				// background operation at once.
@@ -1029,6 +1031,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 				obj.Disconnect();
 			} catch (Core.SecureBlackboxException2 ex) {
 				e = ex;
+				if (DisconnectCompleted == null) throw new SecureBlackboxTLSClientException(ex);
 			} finally {
 				asyncMethodName = "";
 				if (DisconnectCompleted != null) {
@@ -1093,6 +1096,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 				obj.ExportKeyMaterial(lbl, context, len);
 			} catch (Core.SecureBlackboxException2 ex) {
 				e = ex;
+				if (ExportKeyMaterialCompleted == null) throw new SecureBlackboxTLSClientException(ex);
 			} finally {
 				asyncMethodName = "";
 				if (ExportKeyMaterialCompleted != null) {
@@ -1144,6 +1148,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 				obj.Receive(size);
 			} catch (Core.SecureBlackboxException2 ex) {
 				e = ex;
+				if (ReceiveAllDataCompleted == null) throw new SecureBlackboxTLSClientException(ex);
 			} finally {
 				asyncMethodName = "";
 				if (ReceiveAllDataCompleted != null) {
@@ -1225,6 +1230,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 				obj.SendBytes(buffer);
 			} catch (Core.SecureBlackboxException2 ex) {
 				e = ex;
+				if (SendDataCompleted == null) throw new SecureBlackboxTLSClientException(ex);
 			} finally {
 				asyncMethodName = "";
 				if (SendDataCompleted != null) {
@@ -1289,6 +1295,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 				obj.SendStream(stream);
 			} catch (Core.SecureBlackboxException2 ex) {
 				e = ex;
+				if (SendStreamCompleted == null) throw new SecureBlackboxTLSClientException(ex);
 			} finally {
 				asyncMethodName = "";
 				if (SendStreamCompleted != null) {
@@ -1337,6 +1344,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 				obj.SendText(text);
 			} catch (Core.SecureBlackboxException2 ex) {
 				e = ex;
+				if (SendTextCompleted == null) throw new SecureBlackboxTLSClientException(ex);
 			} finally {
 				asyncMethodName = "";
 				if (SendTextCompleted != null) {
@@ -1386,6 +1394,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 				obj.StartTls();
 			} catch (Core.SecureBlackboxException2 ex) {
 				e = ex;
+				if (StartTLSCompleted == null) throw new SecureBlackboxTLSClientException(ex);
 			} finally {
 				asyncMethodName = "";
 				if (StartTLSCompleted != null) {
@@ -1434,6 +1443,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 				obj.StopTls(quiet);
 			} catch (Core.SecureBlackboxException2 ex) {
 				e = ex;
+				if (StopTLSCompleted == null) throw new SecureBlackboxTLSClientException(ex);
 			} finally {
 				asyncMethodName = "";
 				if (StopTLSCompleted != null) {
