@@ -1003,24 +1003,26 @@ namespace nsoftware.SecureBlackbox {
 			// its finally block, so it is reset even when the host throws.
 			asyncMethodName = "BroadcastDataAsync";
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
-				// Only Core errors are captured and reported through the completed event. Any
-				// other exception faults the returned Task, and the finally block still clears the
-				// busy flag and raises the event with no error code.
+				// Only Core errors are captured and reported through the completed event, or
+				// rethrown when no BroadcastDataCompleted handler is attached. Any other exception
+				// faults the returned Task, and the finally block still clears the busy flag and
+				// raises the event with no error code.
 				Core.SecureBlackboxErrorBase asyncException = null;
 				try {
 					this.obj.BroadcastData(connectionID, data);
 				}
 				catch (Core.SecureBlackboxErrorBase __ex) {
 					asyncException = __ex;
+					if (BroadcastDataCompleted == null) throw new SecureBlackboxTLSServerException(__ex);
 				}
 				finally {
 					// Cleared before the completed event is raised, so a handler may start the
 					// next async call from inside the event.
 					asyncMethodName = "";
-					// The completed event runs on the task's thread, not the caller's. The
-					// returned Task itself never faults for Core errors. Callers must read the
-					// error code from the event args, because awaiting the task alone shows
-					// success.
+					// The completed event runs on the task's thread, not the caller's. With a
+					// handler attached the returned Task does not fault for Core errors, so the
+					// handler must read the error code from the event args; without one the
+					// Task faults.
 					if (BroadcastDataCompleted != null) {
 						var evt = new TLSServerAsyncCompletedEventArgs();
 						if (asyncException != null) {
@@ -1068,6 +1070,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (Core.SecureBlackboxErrorBase __ex) {
 					asyncException = __ex;
+					if (BroadcastTextCompleted == null) throw new SecureBlackboxTLSServerException(__ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1120,6 +1123,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (Core.SecureBlackboxErrorBase __ex) {
 					asyncException = __ex;
+					if (CleanupCompleted == null) throw new SecureBlackboxTLSServerException(__ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1225,6 +1229,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (Core.SecureBlackboxErrorBase __ex) {
 					asyncException = __ex;
+					if (ExportKeyMaterialCompleted == null) throw new SecureBlackboxTLSServerException(__ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1324,6 +1329,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (Core.SecureBlackboxErrorBase __ex) {
 					asyncException = __ex;
+					if (SendDataCompleted == null) throw new SecureBlackboxTLSServerException(__ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1390,6 +1396,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (Core.SecureBlackboxErrorBase __ex) {
 					asyncException = __ex;
+					if (SendTextCompleted == null) throw new SecureBlackboxTLSServerException(__ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1440,6 +1447,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (Core.SecureBlackboxErrorBase __ex) {
 					asyncException = __ex;
+					if (StartCompleted == null) throw new SecureBlackboxTLSServerException(__ex);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1490,6 +1498,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (Core.SecureBlackboxErrorBase __ex) {
 					asyncException = __ex;
+					if (StopCompleted == null) throw new SecureBlackboxTLSServerException(__ex);
 				}
 				finally {
 					asyncMethodName = "";
