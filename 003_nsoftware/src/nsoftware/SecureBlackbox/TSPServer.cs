@@ -1303,6 +1303,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase ex) {
 					exception = ex;
+					if (CleanupCompleted == null) throw new SecureBlackboxTSPServerException(ex);
 				}
 				finally {
 					// asyncMethodName is cleared before CleanupCompleted runs, so the handler can
@@ -1558,6 +1559,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase ex) {
 					exception = ex;
+					if (StartCompleted == null) throw new SecureBlackboxTSPServerException(ex);
 				}
 				finally {
 					// asyncMethodName is cleared in finally before StartCompleted is raised. A
@@ -1612,6 +1614,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase ex) {
 					exception = ex;
+					if (StopCompleted == null) throw new SecureBlackboxTSPServerException(ex);
 				}
 				finally {
 					// asyncMethodName is cleared before StopCompleted runs, so the handler can
