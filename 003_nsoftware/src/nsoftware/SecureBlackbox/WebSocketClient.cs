@@ -1083,6 +1083,7 @@ public Task ConnectAsync(string address, string protocols) {
     }
     catch (SecureBlackboxErrorBase e) {
       _ex = e;
+      if (ConnectCompleted == null) throw new SecureBlackboxWebSocketClientException(e);
     }
     finally {
       asyncMethodName = "";
@@ -1122,6 +1123,7 @@ public Task DisconnectAsync() {
     }
     catch (SecureBlackboxErrorBase e) {
       _ex = e;
+      if (DisconnectCompleted == null) throw new SecureBlackboxWebSocketClientException(e);
     }
     finally {
       asyncMethodName = "";
@@ -1183,6 +1185,7 @@ public Task SendDataAsync(byte[] buffer) {
     }
     catch (SecureBlackboxErrorBase e) {
       _ex = e;
+      if (SendDataCompleted == null) throw new SecureBlackboxWebSocketClientException(e);
     }
     finally {
       asyncMethodName = "";
@@ -1233,6 +1236,7 @@ public Task SendTextAsync(string text) {
     }
     catch (SecureBlackboxErrorBase e) {
       _ex = e;
+      if (SendTextCompleted == null) throw new SecureBlackboxWebSocketClientException(e);
     }
     finally {
       asyncMethodName = "";
