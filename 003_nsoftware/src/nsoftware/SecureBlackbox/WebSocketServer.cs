@@ -1381,9 +1381,9 @@ namespace nsoftware.SecureBlackbox
             if (!string.IsNullOrEmpty(asyncMethodName))
                 throw new InvalidOperationException(string.Concat("The previous call to '", asyncMethodName, "' has not yet completed."));
             asyncMethodName = "CleanupAsync";
-            // The returned task does not fault on core errors. A SecureBlackboxErrorBase is caught
-            // and reported only through CleanupCompleted; exceptions of any other type propagate
-            // to the task.
+            // The returned task faults on core errors only when no CleanupCompleted handler is
+            // attached. A SecureBlackboxErrorBase is caught and reported through CleanupCompleted
+            // (or rethrown without a handler); exceptions of any other type propagate to the task.
             return System.Threading.Tasks.Task.Factory.StartNew(
                 delegate() {
                     Core.SecureBlackboxErrorBase ex = null;
@@ -1394,6 +1394,7 @@ namespace nsoftware.SecureBlackbox
                     catch (Core.SecureBlackboxErrorBase err)
                     {
                         ex = err;
+                        if (CleanupCompleted == null) throw new SecureBlackboxWebSocketServerException(err);
                     }                    
                     finally {
                         // The pending marker is cleared before the completion event fires, so a
@@ -1567,6 +1568,7 @@ namespace nsoftware.SecureBlackbox
                     catch (Core.SecureBlackboxErrorBase err)
                     {
                         ex = err;
+                        if (SendDataCompleted == null) throw new SecureBlackboxWebSocketServerException(err);
                     }                    
                     finally {
                         // The marker is cleared before SendDataCompleted so the handler may queue
@@ -1643,6 +1645,7 @@ namespace nsoftware.SecureBlackbox
                     catch (Core.SecureBlackboxErrorBase err)
                     {
                         ex = err;
+                        if (SendTextCompleted == null) throw new SecureBlackboxWebSocketServerException(err);
                     }                    
                     finally {
                         // The marker is cleared before SendTextCompleted so the handler may queue
@@ -1778,6 +1781,7 @@ namespace nsoftware.SecureBlackbox
                     catch (Core.SecureBlackboxErrorBase err)
                     {
                         ex = err;
+                        if (StartCompleted == null) throw new SecureBlackboxWebSocketServerException(err);
                     }                    
                     finally {
                         // The marker is cleared before StartCompleted so the handler can, for
@@ -1837,6 +1841,7 @@ namespace nsoftware.SecureBlackbox
                     catch (Core.SecureBlackboxErrorBase err)
                     {
                         ex = err;
+                        if (StopCompleted == null) throw new SecureBlackboxWebSocketServerException(err);
                     }                    
                     finally {
                         // The marker is cleared before StopCompleted so the handler can start
