@@ -1749,14 +1749,15 @@ namespace nsoftware.SecureBlackbox {
         throw new System.InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
       }
       asyncMethodName = "CloseAsync";
-      // Core errors are caught inside the task and never fault it. The returned Task always
-      // completes successfully, and failures show up only as ErrorCode and Description in the
-      // Completed event args.
+      // Core errors are caught inside the task. With a Completed handler attached the returned
+      // Task completes successfully, and failures show up only as ErrorCode and Description in
+      // the Completed event args; without one the Task faults.
       return Task.Factory.StartNew(() => {
         Core.SecureBlackboxErrorBase ex1 = null;
         try {
           obj.Close(saveChanges); return;
         }catch(Core.SecureBlackboxErrorBase e) {
+          if (CloseCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
           ex1 = e; return;
         }finally {
           // Cleared before the Completed event is raised, so a handler can start the next async
@@ -1829,8 +1830,9 @@ namespace nsoftware.SecureBlackbox {
     }
 
     /// <summary>
-    /// On a core error the task's result is null, not an exception. Check the GetInnerXMLCompleted
-    /// args to tell a failure from a real null result.
+    /// On a core error with a GetInnerXMLCompleted handler attached, the task's result is null, not
+    /// an exception; check the handler's args to tell a failure from a real null result. Without a
+    /// handler the task faults.
     /// </summary>
     public Task<string> GetInnerXMLAsync(string XPath) {
       if (!rtk_pass) { Core.RuntimeKeyStore.CheckRuntimeKey(782,typeof(XAdESSigner),rtk); rtk_pass = true; }
@@ -1845,6 +1847,7 @@ namespace nsoftware.SecureBlackbox {
           gIX = obj.GetInnerXML(XPath);
         }catch(Core.SecureBlackboxErrorBase e) {
           ex1 = e;
+          if (GetInnerXMLCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
         }finally {
           asyncMethodName = "";
           if (GetInnerXMLCompleted != null) {
@@ -1878,7 +1881,7 @@ namespace nsoftware.SecureBlackbox {
 
     /// <summary>
     /// Same contract as GetInnerXMLAsync. A failed call yields null, and the error is reported only
-    /// through GetOuterXMLCompleted.
+    /// through GetOuterXMLCompleted, when a handler is attached; without one the task faults.
     /// </summary>
     public Task<string> GetOuterXMLAsync(string XPath) {
       if (!rtk_pass) { Core.RuntimeKeyStore.CheckRuntimeKey(782,typeof(XAdESSigner),rtk); rtk_pass = true; }
@@ -1893,6 +1896,7 @@ namespace nsoftware.SecureBlackbox {
           gOX = obj.GetOuterXML(XPath);
         }catch(Core.SecureBlackboxErrorBase e) {
           ex1 = e;
+          if (GetOuterXMLCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
         }finally {
           asyncMethodName = "";
           if (GetOuterXMLCompleted != null) {
@@ -1925,7 +1929,7 @@ namespace nsoftware.SecureBlackbox {
 
     /// <summary>
     /// Same contract as GetInnerXMLAsync. A failed call yields null, and the error is reported only
-    /// through GetTextContentCompleted.
+    /// through GetTextContentCompleted, when a handler is attached; without one the task faults.
     /// </summary>
     public Task<string> GetTextContentAsync(string XPath) {
       if (!rtk_pass) { Core.RuntimeKeyStore.CheckRuntimeKey(782,typeof(XAdESSigner),rtk); rtk_pass = true; }
@@ -1940,6 +1944,7 @@ namespace nsoftware.SecureBlackbox {
           gTC = obj.GetTextContent(XPath);
         }catch(Core.SecureBlackboxErrorBase e) {
           ex1 = e;
+          if (GetTextContentCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
         }finally {
           asyncMethodName = "";
           if (GetTextContentCompleted != null) {
@@ -1984,6 +1989,7 @@ namespace nsoftware.SecureBlackbox {
         try {
           obj.Open(); return;
         }catch(Core.SecureBlackboxErrorBase e) {
+          if (OpenCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
           ex1 = e; return;
         }finally {
           asyncMethodName = "";
@@ -2026,7 +2032,8 @@ namespace nsoftware.SecureBlackbox {
     }
 
     /// <summary>
-    /// The task never faults on a core error. Watch RevalidateCompleted for the outcome.
+    /// The task faults on a core error only when no RevalidateCompleted handler is attached;
+    /// otherwise watch RevalidateCompleted for the outcome.
     /// </summary>
     public Task RevalidateAsync(string sigLabel, bool detached) {
       if (!rtk_pass) { Core.RuntimeKeyStore.CheckRuntimeKey(782,typeof(XAdESSigner),rtk); rtk_pass = true; }
@@ -2039,6 +2046,7 @@ namespace nsoftware.SecureBlackbox {
         try {
           obj.Revalidate(sigLabel, detached); return;
         }catch(Core.SecureBlackboxErrorBase e) {
+          if (RevalidateCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
           ex1 = e; return;
         }finally {
           asyncMethodName = "";
@@ -2079,6 +2087,7 @@ namespace nsoftware.SecureBlackbox {
         try {
           obj.RunSelectInfo(entityLabel, infoType, clearSelection); return;
         }catch(Core.SecureBlackboxErrorBase e) {
+          if (SelectInfoCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
           ex1 = e; return;
         }finally {
           asyncMethodName = "";
@@ -2119,6 +2128,7 @@ namespace nsoftware.SecureBlackbox {
         try {
           obj.SetInnerXML(XPath, value); return;
         }catch(Core.SecureBlackboxErrorBase e) {
+          if (SetInnerXMLCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
           ex1 = e; return;
         }finally {
           asyncMethodName = "";
@@ -2160,6 +2170,7 @@ namespace nsoftware.SecureBlackbox {
         try {
           obj.SetTextContent(XPath, value); return;
         }catch(Core.SecureBlackboxErrorBase e) {
+          if (SetTextContentCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
           ex1 = e; return;
         }finally {
           asyncMethodName = "";
@@ -2190,8 +2201,8 @@ namespace nsoftware.SecureBlackbox {
     }
 
     /// <summary>
-    /// The Task completes normally even if signing fails. The error is reported only through
-    /// SignCompleted.
+    /// With a SignCompleted handler attached, the Task completes normally even if signing fails
+    /// and the error is reported only through SignCompleted; without one the Task faults.
     /// </summary>
     public Task SignAsync() {
       if (!rtk_pass) { Core.RuntimeKeyStore.CheckRuntimeKey(782,typeof(XAdESSigner),rtk); rtk_pass = true; }
@@ -2204,6 +2215,7 @@ namespace nsoftware.SecureBlackbox {
         try {
           obj.Sign(); return;
         }catch(Core.SecureBlackboxErrorBase e) {
+          if (SignCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
           ex1 = e; return;
         }finally {
           asyncMethodName = "";
@@ -2275,6 +2287,7 @@ namespace nsoftware.SecureBlackbox {
         try {
           obj.SignExternal(); return;
         }catch(Core.SecureBlackboxErrorBase e) {
+          if (SignExternalCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
           ex1 = e; return;
         }finally {
           asyncMethodName = "";
@@ -2305,7 +2318,8 @@ namespace nsoftware.SecureBlackbox {
     }
 
     /// <summary>
-    /// The task never faults on a core error. Check TimestampCompleted for the result.
+    /// The task faults on a core error only when no TimestampCompleted handler is attached;
+    /// otherwise check TimestampCompleted for the result.
     /// </summary>
     public Task TimestampAsync(string sigLabel, int timestampType) {
       if (!rtk_pass) { Core.RuntimeKeyStore.CheckRuntimeKey(782,typeof(XAdESSigner),rtk); rtk_pass = true; }
@@ -2318,6 +2332,7 @@ namespace nsoftware.SecureBlackbox {
         try {
           obj.Timestamp(sigLabel, timestampType); return;
         }catch(Core.SecureBlackboxErrorBase e) {
+          if (TimestampCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
           ex1 = e; return;
         }finally {
           asyncMethodName = "";
@@ -2348,7 +2363,8 @@ namespace nsoftware.SecureBlackbox {
     }
 
     /// <summary>
-    /// The task never faults on a core error. Check UpgradeCompleted for the result.
+    /// The task faults on a core error only when no UpgradeCompleted handler is attached;
+    /// otherwise check UpgradeCompleted for the result.
     /// </summary>
     public Task UpgradeAsync(string sigLabel, int upgradeKind) {
       if (!rtk_pass) { Core.RuntimeKeyStore.CheckRuntimeKey(782,typeof(XAdESSigner),rtk); rtk_pass = true; }
@@ -2361,6 +2377,7 @@ namespace nsoftware.SecureBlackbox {
         try {
           obj.Upgrade4(sigLabel, upgradeKind); return;
         }catch(Core.SecureBlackboxErrorBase e) {
+          if (UpgradeCompleted == null) throw new SecureBlackboxXAdESSignerException(e);
           ex1 = e; return;
         }finally {
           asyncMethodName = "";
