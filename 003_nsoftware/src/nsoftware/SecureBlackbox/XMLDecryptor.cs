@@ -900,6 +900,7 @@ namespace nsoftware.SecureBlackbox
           return;
         } catch (SecureBlackboxException2 e) {
           exception = e;
+          if (DecryptCompleted == null) throw new SecureBlackboxXMLDecryptorException(e);
           return;
         } finally {
           // The flag is cleared before DecryptCompleted is raised, so a handler may start another
