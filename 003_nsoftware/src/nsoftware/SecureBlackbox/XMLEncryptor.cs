@@ -904,6 +904,7 @@ namespace nsoftware.SecureBlackbox {
           obj.Encrypt();
         } catch(SecureBlackboxErrorBase x) {
           _ex = x;
+          if (EncryptCompleted == null) throw(new SecureBlackboxXMLEncryptorException(x));
         } finally {
           // The busy marker is cleared in finally, before EncryptCompleted is raised. A completion
           // handler can therefore start another EncryptAsync. The marker is also cleared when
