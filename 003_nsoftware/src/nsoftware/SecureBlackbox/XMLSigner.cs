@@ -1042,9 +1042,9 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
       throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
     }
     asyncMethodName = "GetInnerXMLAsync";
-    // Core failures do not fault the Task. They are caught, reported through GetInnerXMLCompleted,
-    // and the Task result is null. Other exceptions escape into the Task, and the finally block
-    // still clears the name.
+    // Core failures fault the Task only when no GetInnerXMLCompleted handler is attached. With one
+    // they are caught, reported through GetInnerXMLCompleted, and the Task result is null. Other
+    // exceptions escape into the Task, and the finally block still clears the name.
     return Task.Factory.StartNew(() => {
       Core.SecureBlackboxException2 ex = null;
       string result = null;
@@ -1053,6 +1053,7 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
       }
       catch (Core.SecureBlackboxException2 e) {
         ex = e;
+        if (GetInnerXMLCompleted == null) throw new SecureBlackboxXMLSignerException(e);
       }
       finally {
         // The name is cleared before the Completed event runs, so a handler can start the next
@@ -1096,8 +1097,8 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
       throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
     }
     asyncMethodName = "GetOuterXMLAsync";
-    // Same pattern as GetInnerXMLAsync: one call at a time, a null result on a core failure, and
-    // details only in GetOuterXMLCompleted.
+    // Same pattern as GetInnerXMLAsync: one call at a time, and on a core failure a null result
+    // with details only in GetOuterXMLCompleted, or a faulted Task when no handler is attached.
     return Task.Factory.StartNew(() => {
       Core.SecureBlackboxException2 ex = null;
       string result = null;
@@ -1106,6 +1107,7 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
       }
       catch (Core.SecureBlackboxException2 e) {
         ex = e;
+        if (GetOuterXMLCompleted == null) throw new SecureBlackboxXMLSignerException(e);
       }
       finally {
         asyncMethodName = "";
@@ -1147,8 +1149,8 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
       throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
     }
     asyncMethodName = "GetTextContentAsync";
-    // Same pattern: a core failure reaches the caller only through GetTextContentCompleted, and
-    // the Task returns null.
+    // Same pattern: a core failure reaches the caller through GetTextContentCompleted, and the
+    // Task returns null; without a handler the Task faults.
     return Task.Factory.StartNew(() => {
       Core.SecureBlackboxException2 ex = null;
       string result = null;
@@ -1157,6 +1159,7 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
       }
       catch (Core.SecureBlackboxException2 e) {
         ex = e;
+        if (GetTextContentCompleted == null) throw new SecureBlackboxXMLSignerException(e);
       }
       finally {
         asyncMethodName = "";
@@ -1212,8 +1215,8 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
       throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
     }
     asyncMethodName = "SetInnerXMLAsync";
-    // Failures show up only in SetInnerXMLCompleted. The returned Task completes normally even
-    // when the core rejected the change.
+    // Failures show up in SetInnerXMLCompleted, and the returned Task then completes normally even
+    // when the core rejected the change. Without a handler the Task faults.
     return Task.Factory.StartNew(() => {
       Core.SecureBlackboxException2 ex = null;
       try {
@@ -1221,6 +1224,7 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
       }
       catch (Core.SecureBlackboxException2 e) {
         ex = e;
+        if (SetInnerXMLCompleted == null) throw new SecureBlackboxXMLSignerException(e);
       }
       finally {
         asyncMethodName = "";
@@ -1262,7 +1266,7 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
     }
     asyncMethodName = "SetTextContentAsync";
     // As with SetInnerXMLAsync, check SetTextContentCompleted for errors; the Task itself
-    // completes without fault.
+    // completes without fault unless no handler is attached.
     return Task.Factory.StartNew(() => {
       Core.SecureBlackboxException2 ex = null;
       try {
@@ -1270,6 +1274,7 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
       }
       catch (Core.SecureBlackboxException2 e) {
         ex = e;
+        if (SetTextContentCompleted == null) throw new SecureBlackboxXMLSignerException(e);
       }
       finally {
         asyncMethodName = "";
@@ -1310,8 +1315,8 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
       throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
     }
     asyncMethodName = "SignAsync";
-    // The Task completes normally even when signing fails, so callers need SignCompleted to learn
-    // the outcome. Without a subscriber, a core failure goes unseen.
+    // With a SignCompleted subscriber, the Task completes normally even when signing fails and
+    // the subscriber learns the outcome. Without one, a core failure faults the Task.
     return Task.Factory.StartNew(() => {
       Core.SecureBlackboxException2 ex = null;
       try {
@@ -1319,6 +1324,7 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
       }
       catch (Core.SecureBlackboxException2 e) {
         ex = e;
+        if (SignCompleted == null) throw new SecureBlackboxXMLSignerException(e);
       }
       finally {
         asyncMethodName = "";
@@ -1400,7 +1406,8 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
     }
     asyncMethodName = "SignExternalAsync";
     // Same single-call guard as the other Async methods. Failures, including those stored from an
-    // ExternalSign handler that threw, reach the caller only through SignExternalCompleted.
+    // ExternalSign handler that threw, reach the caller through SignExternalCompleted, or fault
+    // the Task when no handler is attached.
     return Task.Factory.StartNew(() => {
       Core.SecureBlackboxException2 ex = null;
       try {
@@ -1408,6 +1415,7 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
       }
       catch (Core.SecureBlackboxException2 e) {
         ex = e;
+        if (SignExternalCompleted == null) throw new SecureBlackboxXMLSignerException(e);
       }
       finally {
         asyncMethodName = "";
