@@ -1756,6 +1756,7 @@ namespace nsoftware.SecureBlackbox {
 						DisconnectCompleted(this, _ea);
 					}
 				}
+				if (_ex != null && DisconnectCompleted == null) throw new SecureBlackboxSSHClientException(_ex);
 			});
 		}
 
@@ -1818,6 +1819,7 @@ namespace nsoftware.SecureBlackbox {
 						PingCompleted(this, _ea);
 					}
 				}
+				if (_ex != null && PingCompleted == null) throw new SecureBlackboxSSHClientException(_ex);
 			});
 		}
 
@@ -1866,6 +1868,7 @@ namespace nsoftware.SecureBlackbox {
 						PollCompleted(this, _ea);
 					}
 				}
+				if (_ex != null && PollCompleted == null) throw new SecureBlackboxSSHClientException(_ex);
 				return _retval;
 			});
 		}
@@ -1919,6 +1922,7 @@ namespace nsoftware.SecureBlackbox {
 						ReceiveCompleted(this, _ea);
 					}
 				}
+				if (_ex != null && ReceiveCompleted == null) throw new SecureBlackboxSSHClientException(_ex);
 				return _retval;
 			});
 		}
@@ -1964,6 +1968,7 @@ namespace nsoftware.SecureBlackbox {
 						ReceiveBytesCompleted(this, _ea);
 					}
 				}
+				if (_ex != null && ReceiveBytesCompleted == null) throw new SecureBlackboxSSHClientException(_ex);
 				return _retval;
 			});
 		}
@@ -2013,6 +2018,7 @@ namespace nsoftware.SecureBlackbox {
 						ReceiveBytesFromCompleted(this, _ea);
 					}
 				}
+				if (_ex != null && ReceiveBytesFromCompleted == null) throw new SecureBlackboxSSHClientException(_ex);
 				return _retval;
 			});
 		}
@@ -2065,6 +2071,7 @@ namespace nsoftware.SecureBlackbox {
 						ReceiveFromCompleted(this, _ea);
 					}
 				}
+				if (_ex != null && ReceiveFromCompleted == null) throw new SecureBlackboxSSHClientException(_ex);
 				return _retval;
 			});
 		}
@@ -2135,6 +2142,7 @@ namespace nsoftware.SecureBlackbox {
 						SendCompleted(this, _ea);
 					}
 				}
+				if (_ex != null && SendCompleted == null) throw new SecureBlackboxSSHClientException(_ex);
 			});
 		}
 
@@ -2187,6 +2195,7 @@ namespace nsoftware.SecureBlackbox {
 						SendBytesCompleted(this, _ea);
 					}
 				}
+				if (_ex != null && SendBytesCompleted == null) throw new SecureBlackboxSSHClientException(_ex);
 			});
 		}
 
@@ -2242,6 +2251,7 @@ namespace nsoftware.SecureBlackbox {
 						SendSpecialCompleted(this, _ea);
 					}
 				}
+				if (_ex != null && SendSpecialCompleted == null) throw new SecureBlackboxSSHClientException(_ex);
 			});
 		}
 		#endregion
