@@ -1433,9 +1433,10 @@ namespace nsoftware.SecureBlackbox {
 			asyncMethodName = "CloseAsync";
 			return System.Threading.Tasks.Task.Factory.StartNew(() =>
 		{
-			// A SecureBlackboxException2 is caught and not rethrown, so the task itself completes
-			// normally. The failure reaches the caller only through the ErrorCode and Description
-			// of the completion event. Exceptions of other types still fault the task.
+			// A SecureBlackboxException2 is caught and rethrown after the finally block only when
+			// no CloseCompleted handler is attached. With one, the task itself completes normally
+			// and the failure reaches the caller through the ErrorCode and Description of the
+			// completion event. Exceptions of other types still fault the task.
 			SecureBlackboxException2 exception = null;
 			try 
 			{
@@ -1461,6 +1462,7 @@ namespace nsoftware.SecureBlackbox {
 					CloseCompleted(this, e);
 				}
 			}
+			if (exception != null && CloseCompleted == null) throw new SecureBlackboxSOAPVerifierException(exception);
 	});
 		}
 		
@@ -1557,8 +1559,8 @@ namespace nsoftware.SecureBlackbox {
 			try 
 			{
 				// Returning from inside try still runs the finally block, so the completion event
-				// fires on success as well. On failure, control falls through to the final return
-				// and the task's result is null.
+				// fires on success as well. On failure, control falls through past the finally
+				// block: the task faults when no handler is attached, otherwise its result is null.
 				returnValue = obj.GetInnerXML(XPath); return returnValue;
 			}
 			catch(SecureBlackboxException2 e)
@@ -1724,6 +1726,7 @@ namespace nsoftware.SecureBlackbox {
 					GetSignedDataCompleted(this, e);
 				}
 			}
+			if (exception != null && GetSignedDataCompleted == null) throw new SecureBlackboxSOAPVerifierException(exception);
 	});
 		}
 		
@@ -1864,6 +1867,7 @@ namespace nsoftware.SecureBlackbox {
 					OpenCompleted(this, e);
 				}
 			}
+			if (exception != null && OpenCompleted == null) throw new SecureBlackboxSOAPVerifierException(exception);
 	});
 		}
 		
@@ -1952,6 +1956,7 @@ namespace nsoftware.SecureBlackbox {
 					RevalidateCompleted(this, e);
 				}
 			}
+			if (exception != null && RevalidateCompleted == null) throw new SecureBlackboxSOAPVerifierException(exception);
 	});
 		}
 		
@@ -2022,6 +2027,7 @@ namespace nsoftware.SecureBlackbox {
 					SelectInfoCompleted(this, e);
 				}
 			}
+			if (exception != null && SelectInfoCompleted == null) throw new SecureBlackboxSOAPVerifierException(exception);
 	});
 		}
 		
@@ -2093,6 +2099,7 @@ namespace nsoftware.SecureBlackbox {
 					SetInnerXMLCompleted(this, e);
 				}
 			}
+			if (exception != null && SetInnerXMLCompleted == null) throw new SecureBlackboxSOAPVerifierException(exception);
 	});
 		}
 		
@@ -2163,6 +2170,7 @@ namespace nsoftware.SecureBlackbox {
 					SetTextContentCompleted(this, e);
 				}
 			}
+			if (exception != null && SetTextContentCompleted == null) throw new SecureBlackboxSOAPVerifierException(exception);
 	});
 		}
 		
@@ -2234,6 +2242,7 @@ namespace nsoftware.SecureBlackbox {
 					UnsignCompleted(this, e);
 				}
 			}
+			if (exception != null && UnsignCompleted == null) throw new SecureBlackboxSOAPVerifierException(exception);
 	});
 		}
 		
