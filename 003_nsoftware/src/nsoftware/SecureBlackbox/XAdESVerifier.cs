@@ -1302,6 +1302,7 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						CloseCompleted(this, e);
 					}
 				}
+				if (_ex != null && CloseCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
 			});
 		}
 		public string Config(string configurationString) {
@@ -1343,8 +1344,10 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						GetInnerXMLCompleted(this, e);
 					}
 				}
-				// This line is reached only after a caught SecureBlackboxErrorBase, so a failed
-				// call yields a null string rather than a faulted task.
+				if (_ex != null && GetInnerXMLCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
+				// This line is reached only after a caught SecureBlackboxErrorBase with a
+				// GetInnerXMLCompleted handler attached, so such a failed call yields a null string
+				// rather than a faulted task.
 				return _ret;
 			});
 		}
@@ -1371,6 +1374,7 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						GetOuterXMLCompleted(this, e);
 					}
 				}
+				if (_ex != null && GetOuterXMLCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
 				return _ret;
 			});
 		}
@@ -1396,6 +1400,7 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						GetSignedDataCompleted(this, e);
 					}
 				}
+				if (_ex != null && GetSignedDataCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
 			});
 		}
 		public string GetTextContent(string XPath) {
@@ -1421,6 +1426,7 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						GetTextContentCompleted(this, e);
 					}
 				}
+				if (_ex != null && GetTextContentCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
 				return _ret;
 			});
 		}
@@ -1446,6 +1452,7 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						OpenCompleted(this, e);
 					}
 				}
+				if (_ex != null && OpenCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
 			});
 		}
 		public void Reset() {
@@ -1475,6 +1482,7 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						RevalidateCompleted(this, e);
 					}
 				}
+				if (_ex != null && RevalidateCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
 			});
 		}
 		public void SelectInfo(string entityLabel, int infoType, bool clearSelection) {
@@ -1499,6 +1507,7 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						SelectInfoCompleted(this, e);
 					}
 				}
+				if (_ex != null && SelectInfoCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
 			});
 		}
 		public void SetInnerXML(string XPath, string value) {
@@ -1523,6 +1532,7 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						SetInnerXMLCompleted(this, e);
 					}
 				}
+				if (_ex != null && SetInnerXMLCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
 			});
 		}
 		public void SetTextContent(string XPath, string value) {
@@ -1547,6 +1557,7 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						SetTextContentCompleted(this, e);
 					}
 				}
+				if (_ex != null && SetTextContentCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
 			});
 		}
 		public void Unsign(string sigLabel) {
@@ -1571,6 +1582,7 @@ if (!string.IsNullOrEmpty(rtk)) Neo.NeoOuterLayerEndpoint.SetRtk(rtk);
 						UnsignCompleted(this, e);
 					}
 				}
+				if (_ex != null && UnsignCompleted == null) throw new SecureBlackboxXAdESVerifierException(_ex);
 			});
 		}
 		public void Verify() {
