@@ -886,9 +886,9 @@ namespace nsoftware.SecureBlackbox {
 			// The name is set before the task starts, so the guard already sees it when StartNew
 			// returns.
 			asyncMethodName = "CloseAsync";
-			// Core exceptions are caught inside the task and reported only through CloseCompleted.
-			// The returned Task then completes normally even when the operation failed. Exceptions
-			// of any other type fault the Task.
+			// Core exceptions are caught inside the task and reported through CloseCompleted, and
+			// the returned Task then completes normally even when the operation failed; without a
+			// handler they fault the Task. Exceptions of any other type fault the Task.
 			return System.Threading.Tasks.Task.Factory.StartNew(() =>
 			{
 				Core.SecureBlackboxException2 ex = null;
@@ -911,6 +911,9 @@ namespace nsoftware.SecureBlackbox {
 						}
 						CloseCompleted(this, args);
 					}
+				}
+				if (ex != null && CloseCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
 				}
 			});
 		}
@@ -1123,6 +1126,9 @@ namespace nsoftware.SecureBlackbox {
 						GetSignedDataCompleted(this, args);
 					}
 				}
+				if (ex != null && GetSignedDataCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
+				}
 			});
 		}
 		
@@ -1236,6 +1242,9 @@ namespace nsoftware.SecureBlackbox {
 						OpenCompleted(this, args);
 					}
 				}
+				if (ex != null && OpenCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
+				}
 			});
 		}
 		
@@ -1304,6 +1313,9 @@ namespace nsoftware.SecureBlackbox {
 						RevalidateCompleted(this, args);
 					}
 				}
+				if (ex != null && RevalidateCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
+				}
 			});
 		}
 		
@@ -1358,6 +1370,9 @@ namespace nsoftware.SecureBlackbox {
 						SelectInfoCompleted(this, args);
 					}
 				}
+				if (ex != null && SelectInfoCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
+				}
 			});
 		}
 		
@@ -1409,6 +1424,9 @@ namespace nsoftware.SecureBlackbox {
 						}
 						SetInnerXMLCompleted(this, args);
 					}
+				}
+				if (ex != null && SetInnerXMLCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
 				}
 			});
 		}
@@ -1462,6 +1480,9 @@ namespace nsoftware.SecureBlackbox {
 						SetTextContentCompleted(this, args);
 					}
 				}
+				if (ex != null && SetTextContentCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
+				}
 			});
 		}
 		
@@ -1513,6 +1534,9 @@ namespace nsoftware.SecureBlackbox {
 						}
 						UnsignCompleted(this, args);
 					}
+				}
+				if (ex != null && UnsignCompleted == null) {
+					throw new SecureBlackboxXMLVerifierException(ex);
 				}
 			});
 		}
