@@ -920,8 +920,8 @@ namespace nsoftware.SecureBlackbox
 			Task task = Task.Factory.StartNew( () => {
 
 				// Only library errors are captured and reported through EncryptCompleted, which
-				// then carries no error code when encryption succeeds. Any other exception faults
-				// the returned task.
+				// then carries no error code when encryption succeeds; with no handler attached they
+				// are rethrown and fault the returned task. Any other exception faults the task.
 				Core.SecureBlackboxErrorBase exCopy = null;
 				try
 				{
