@@ -1766,10 +1766,11 @@ namespace nsoftware.SecureBlackbox {
 					result = obj.AddWidgetCustomData(customData); return result;
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
-					// A SecureBlackboxErrorBase is not rethrown here. The task completes normally
-					// with result 0, and the only sign of failure is the error code and
-					// description copied into the Completed event args. Exceptions of other types
-					// still fault the task, and the finally block still runs for them.
+					// A SecureBlackboxErrorBase is rethrown here only when no Completed handler is
+					// attached. With one, the task completes normally with result 0, and the only
+					// sign of failure is the error code and description copied into the Completed
+					// event args. Exceptions of other types still fault the task, and the finally
+					// block still runs for them.
 					ex_ = ex;
 					if (AddWidgetCustomDataCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 					return result;
@@ -1895,8 +1896,9 @@ namespace nsoftware.SecureBlackbox {
 					obj.AttachBytes(data, objName, fileName, description, subType, CDate, MDate);
 				}
 				catch ( SecureBlackboxErrorBase ex ) {
-					// The task completes without faulting even when the operation fails. Check the
-					// error fields of AttachBytesCompleted to detect failure.
+					// With an AttachBytesCompleted handler attached, the task completes without
+					// faulting even when the operation fails; check the handler's error fields to
+					// detect failure. Without one the task faults.
 					ex_ = ex;
 					if (AttachBytesCompleted == null) throw new SecureBlackboxPDFSignerException(ex);
 				}
@@ -2100,7 +2102,7 @@ namespace nsoftware.SecureBlackbox {
 
 			return Task<byte[]>.Factory.StartNew( () => {
 				// The result stays null when LoadAttachmentBytes fails. Awaiting callers receive
-				// null rather than an exception.
+				// null rather than an exception when a GetAttachedBytesCompleted handler is attached.
 				SecureBlackboxErrorBase ex_ = null; byte[] result = null; 
 				try {
 					result = obj.LoadAttachmentBytes(index); return result;
