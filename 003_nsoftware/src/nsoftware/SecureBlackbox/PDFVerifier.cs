@@ -993,9 +993,9 @@ this.obj.SetIsClosing(true);
 				asyncMethodName = "";
 				if (CloseCompleted != null) {
 					PDFVerifierAsyncCompletedEventArgs e = new PDFVerifierAsyncCompletedEventArgs();
-					// Errors do not reach the caller through the task. They are only reported as
-					// ErrorCode and Description on the completion args, which are left at their
-					// defaults on success.
+					// With a handler attached, errors do not reach the caller through the task. They
+					// are only reported as ErrorCode and Description on the completion args, which
+					// are left at their defaults on success.
 					if (__ex != null) { e._ErrorCode = __ex.GetErrorCode(); e._Description = __ex.GetDescription(); }
 					CloseCompleted(this, e);
 				}
@@ -1055,8 +1055,8 @@ this.obj.SetIsClosing(true);
 					GetAttachedBytesCompleted(this, e);
 				}
 			}
-			// This line is reached only when the core call threw, so a failed call completes the
-			// task with null.
+			// This line is reached only when the core call threw and a handler is attached, so
+			// such a failed call completes the task with null.
 			return retVal;
 			});
 		}
@@ -1073,7 +1073,8 @@ this.obj.SetIsClosing(true);
 		public System.Threading.Tasks.Task GetAttachedFileAsync(int index, string path) { if (!rtk_pass) { RuntimeKeyStore.CheckRuntimeKey(792, typeof(PDFVerifier), rtk); rtk_pass = true; } if (!String.IsNullOrEmpty(asyncMethodName)) { throw new System.InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed."); }
 			asyncMethodName = "GetAttachedFileAsync";
 			// Same pattern as the other Async methods: one call at a time, the marker cleared in
-			// finally, and errors reported only through the completion event.
+			// finally, and errors reported through the completion event, or faulting the task
+			// when no handler is attached.
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 			SecureBlackboxErrorBase __ex = null;
 			try { this.obj.SaveAttachmentToFile((index), (path == null ? (System.String)null : (System.String)path));}catch (SecureBlackboxErrorBase e) { __ex = e; if (GetAttachedFileCompleted == null) throw new SecureBlackboxPDFVerifierException(e); }
