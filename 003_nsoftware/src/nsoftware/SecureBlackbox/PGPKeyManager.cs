@@ -632,8 +632,9 @@ public class PGPKeyManager : IDisposable, Core.IKeyPassphraseEvents, Core.ISuper
 			asyncMethodName = "CreateKeyAsync";
 			
 			// Core errors raised inside the task are caught and passed to CreateKeyCompleted as
-			// ErrorCode and Description. They are not rethrown, so the returned Task completes
-			// without a fault. Exceptions of any other type are not caught and fault the task.
+			// ErrorCode and Description. They are rethrown, faulting the returned Task, only when
+			// no CreateKeyCompleted handler is attached. Exceptions of any other type are not
+			// caught and fault the task.
 			return Task.Factory.StartNew(() => {
 				Core.SecureBlackboxErrorBase ex = null;
 				try {
@@ -696,8 +697,9 @@ public class PGPKeyManager : IDisposable, Core.IKeyPassphraseEvents, Core.ISuper
 			}
 			asyncMethodName = "CreateSubkeyAsync";
 			
-			// Same pattern as CreateKeyAsync. Core errors go to CreateSubkeyCompleted rather than
-			// faulting the task, and the guard is cleared before that event fires.
+			// Same pattern as CreateKeyAsync. Core errors go to CreateSubkeyCompleted, or fault
+			// the task when no handler is attached, and the guard is cleared before that event
+			// fires.
 			return Task.Factory.StartNew(() => {
 				Core.SecureBlackboxErrorBase ex = null;
 				try {
