@@ -685,9 +685,10 @@ namespace nsoftware.SecureBlackbox {
 			if (!String.IsNullOrEmpty(asyncMethodName))
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			asyncMethodName = "DecryptAsync";
-			// Only Core.SecureBlackboxException2 is captured and reported. On failure the task
-			// completes with a null result, and the error is visible only through
-			// DecryptCompleted's ErrorCode and Description.
+			// Only Core.SecureBlackboxException2 is captured and reported. On failure with a
+			// DecryptCompleted handler attached the task completes with a null result, and the
+			// error is visible only through the handler's ErrorCode and Description; without a
+			// handler the task faults.
 			return Task.Factory.StartNew(() => {
 				Core.SecureBlackboxException2 ex = null; byte[] retVal = null;
 				try {
@@ -842,7 +843,7 @@ namespace nsoftware.SecureBlackbox {
 		
 		/// <summary>
 		/// Follows the same single-operation rule and error reporting as DecryptAsync. On failure
-		/// the task result is null.
+		/// the task result is null, or the task faults when no EncryptCompleted handler is attached.
 		/// </summary>
 		public Task<byte[]> EncryptAsync(byte[] buffer) {
 			if (!rtk_pass) {Core.RuntimeLicenseStore.CheckRuntimeLicense(404, typeof(SymmetricCrypto), rtk);rtk_pass = true;}
