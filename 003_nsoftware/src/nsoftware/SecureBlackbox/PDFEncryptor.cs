@@ -67,7 +67,7 @@ namespace nsoftware.SecureBlackbox
 		public PDFEncryptor(System.ComponentModel.IContainer container, string rtk)
 		{
 			if (container != null) {
-				container.Add((object)this as System.ComponentModel.IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
     
