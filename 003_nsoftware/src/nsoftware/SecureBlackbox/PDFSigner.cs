@@ -40,10 +40,10 @@ namespace nsoftware.SecureBlackbox {
 		public PDFSigner(System.ComponentModel.IContainer container) : this(container, null) { }
 
 		public PDFSigner(System.ComponentModel.IContainer container, string rtk) {
-			// A non-null container takes ownership of this instance as a component, so the
-			// container can dispose it.
+			// A handle added to a non-null container disposes this instance when that container
+			// is disposed.
 			if (container != null) {
-				container.Add(this as System.ComponentModel.IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			// The endpoint connection is made before the inner object is created and before any
 			// key handling. This happens for every constructor overload, including the ones
