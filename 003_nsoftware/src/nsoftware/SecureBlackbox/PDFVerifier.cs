@@ -35,7 +35,7 @@ namespace nsoftware.SecureBlackbox {
 		/// setting an explicit starting value, so a fresh instance never depends on the core
 		/// object's own defaults.
 		/// </summary>
-		public PDFVerifier(System.ComponentModel.IContainer container, string rtk) { if (container != null) container.Add(this as System.ComponentModel.IComponent); Neo.NeoOuterLayerEndpoint.ConnectToSupercore(); try {
+		public PDFVerifier(System.ComponentModel.IContainer container, string rtk) { if (container != null) container.Add(new ContainerHandle(this)); Neo.NeoOuterLayerEndpoint.ConnectToSupercore(); try {
 				syncObj = new object();
 				this.obj = new Core.PdfVerifier(this, this.syncObj);
 this.obj.SetIsClosing(true);
