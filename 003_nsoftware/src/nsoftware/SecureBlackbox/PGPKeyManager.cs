@@ -45,7 +45,7 @@ public class PGPKeyManager : IDisposable, Core.IKeyPassphraseEvents, Core.ISuper
 		private String asyncMethodName = "";
 
 		public PGPKeyManager(IContainer container, string rtk) {
-			if (container != null) container.Add(this as IComponent);
+			if (container != null) container.Add(new ContainerHandle(this));
                         // The endpoint connection is made before the core object is created, and
                         // also when construction later fails.
                         Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
