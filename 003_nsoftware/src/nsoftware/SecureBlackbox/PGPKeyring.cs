@@ -66,7 +66,7 @@ namespace nsoftware.SecureBlackbox
 		public PGPKeyring(System.ComponentModel.IContainer container, string rtk)
 		{
 			if (container != null) {
-				container.Add(this as System.ComponentModel.IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 
 			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
