@@ -68,7 +68,7 @@ namespace nsoftware.SecureBlackbox {
 
     public PGPReader(IContainer container, String rtk) {
       if (container != null) {
-        container.Add(this as IComponent);
+        container.Add(new ContainerHandle(this));
       }
       
       
