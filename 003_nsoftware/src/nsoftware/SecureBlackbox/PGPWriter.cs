@@ -27,7 +27,7 @@ public class PGPWriter : IDisposable, Core.IKeyPassphraseEvents2, Core.ISupercor
 
 		// The instance is registered with the container before any other set-up, so container
 		// disposal can reach it even if a later step throws.
-		if (container != null) container.Add(this as IComponent);
+		if (container != null) container.Add(new ContainerHandle(this));
 
 		Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 		
