@@ -31,7 +31,7 @@ namespace nsoftware.SecureBlackbox
 			// Registering with a designer container lets the container dispose this component
 			// along with the others.
 			if (container != null)
-  			container.Add(this as IComponent);
+  			container.Add(new ContainerHandle(this));
 
 			// Connects before obj is built, so PasswordVault2 and the later SetRtk calls have an
 			// endpoint to talk to.
