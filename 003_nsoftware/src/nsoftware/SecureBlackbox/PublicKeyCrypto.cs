@@ -51,7 +51,7 @@ namespace nsoftware.SecureBlackbox
 		public PublicKeyCrypto(IContainer container, String rtk)
 		{
 			if (container != null)
-				container.Add(this as IComponent);
+				container.Add(new ContainerHandle(this));
 
 			// The connection is made before the inner object is built, and it happens even when
 			// configuration below fails.
