@@ -52,7 +52,7 @@ namespace nsoftware.SecureBlackbox {
 
     private void Init(IContainer container, String rtk) {
       if (container != null) {
-        container.Add(this as IComponent);
+        container.Add(new ContainerHandle(this));
       }
 
       Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
