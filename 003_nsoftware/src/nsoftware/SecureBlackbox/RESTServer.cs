@@ -61,7 +61,7 @@ namespace nsoftware.SecureBlackbox {
 			if (container != null) {
 				// When the component is added to a container, the container's disposal also
 				// disposes it.
-				container.Add(this as System.ComponentModel.IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			// The outer-layer endpoint is connected before the core server is built. Every
 			// construction path goes through this constructor, so this runs exactly once per
