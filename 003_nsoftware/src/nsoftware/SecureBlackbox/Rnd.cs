@@ -198,7 +198,7 @@ namespace nsoftware.SecureBlackbox {
 		{
 			// Required for Windows.Forms Class Composition Designer support
 			if (container != null) 
-				container.Add(this as IComponent);
+				container.Add(new ContainerHandle(this));
 
             // Connects before the core object is built, so the core can rely on the endpoint being
             // connected during construction.
