@@ -50,7 +50,7 @@ namespace nsoftware.SecureBlackbox {
         /// </summary>
         public SAMLIdPServer(System.ComponentModel.IContainer container, String rtk) {
             if (container != null)
-                container.Add((object)this as IComponent);
+                container.Add(new ContainerHandle(this));
 
             // This call must come before the host object is built; the constructor keeps that
             // order.
