@@ -1158,7 +1158,7 @@ public class SAMLReader: IDisposable, ISupercoreEvents, IEncryptedSignatureEvent
   /// </summary>
   public SAMLReader(IContainer container, string rtk) {
     if (container != null) {
-      container.Add(this as IComponent);
+      container.Add(new ContainerHandle(this));
     }
     NeoOuterLayerEndpoint.ConnectToSupercore();
     try
