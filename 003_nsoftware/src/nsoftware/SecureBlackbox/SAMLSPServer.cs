@@ -82,10 +82,9 @@ namespace nsoftware.SecureBlackbox
         /// </summary>
         public SAMLSPServer(System.ComponentModel.IContainer container, String rtk)
         {
-            // The instance is registered with the container before the host object exists. A
-            // container that touches the component during Add will therefore see a null host
-            // object.
-            if (container != null) container.Add(this as System.ComponentModel.IComponent);
+            // A handle for the instance is added to the container before the host object exists;
+            // disposing the container disposes this instance.
+            if (container != null) container.Add(new ContainerHandle(this));
 
             // Runs before the host object is created, so the connection is in place for anything
             // the host does in its own constructor.
