@@ -73,9 +73,9 @@ namespace nsoftware.SecureBlackbox {
 		public SAMLWriter(System.ComponentModel.IContainer container, String rtk) {
 			  
 			if (container != null) {
-        // The component is added to the container before the inner writer exists. If construction
-        // fails later, the container already holds it.
-        container.Add(this as System.ComponentModel.IComponent);
+        // A handle for the component is added to the container before the inner writer exists. If
+        // construction fails later, the container already holds it.
+        container.Add(new ContainerHandle(this));
 			}
 
       // Connect to Supercore.
