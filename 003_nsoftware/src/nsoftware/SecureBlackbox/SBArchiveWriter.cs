@@ -36,7 +36,7 @@ namespace nsoftware.SecureBlackbox {
         /// <summary>The ArchiveWriter type.</summary>
         public ArchiveWriter(IContainer container, string rtk) {
             if (container != null) {
-                container.Add(this as IComponent);
+                container.Add(new ContainerHandle(this));
             }
             // Connects to the core before the wrapped object is created, so ArchiveWriter2 has an
             // endpoint to bind to.
