@@ -33,12 +33,13 @@ namespace nsoftware.SecureBlackbox {
 		{ }
 
 		/// <summary>
-		/// Every public constructor chains here. The component joins the designer container before
-		/// the core object exists, so it is already sited if the setup below fails.
+		/// Every public constructor chains here. A handle for the component joins the designer
+		/// container before the core object exists, so the container disposes it even if the setup
+		/// below fails.
 		/// </summary>
 		public SFTPServer(System.ComponentModel.IContainer container, string rtk) : base() {
 			if(container != null){
-				container.Add(this as System.ComponentModel.IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			// This runs before the core component is created. The endpoint therefore receives the
 			// key set further down through SetRtk.
