@@ -107,7 +107,7 @@ namespace nsoftware.SecureBlackbox
 		/// </summary>
 		public SOAPQuickSigner(IContainer container, string rtk)
 		{
-			if (container != null) container.Add(this as IComponent);
+			if (container != null) container.Add(new ContainerHandle(this));
 			// The endpoint connection is made before the SoapSigner is built, since the signer is
 			// created against it in the steps below.
 			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
