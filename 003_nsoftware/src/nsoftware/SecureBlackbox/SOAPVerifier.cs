@@ -51,7 +51,7 @@ namespace nsoftware.SecureBlackbox {
 			// any System.ComponentModel component.
 			if (container != null)
 			{
-				container.Add(this as System.ComponentModel.IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 
 			// The connection is made before the inner SoapVerifier is created.
