@@ -58,7 +58,7 @@ namespace nsoftware.SecureBlackbox {
 		/// <summary>Creates a new instance of the SSHClient class.</summary>
 		public SSHClient(IContainer container, string rtk) {
 			if (container != null) {
-				container.Add(this as IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 			try {
