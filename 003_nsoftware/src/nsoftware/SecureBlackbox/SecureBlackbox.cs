@@ -34,7 +34,7 @@ private string asyncMethodName = "";
     // may therefore dispose this component later, and Dispose must then handle the state left by a
     // failed setup.
     if (container != null) {
-      container.Add(this as System.ComponentModel.IComponent);
+      container.Add(new ContainerHandle(this));
     }
     Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
     try {
