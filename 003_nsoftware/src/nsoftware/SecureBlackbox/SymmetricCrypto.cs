@@ -68,7 +68,7 @@ namespace nsoftware.SecureBlackbox {
 		/// </summary>
 		public SymmetricCrypto(IContainer container, string rtk) {
 			if (container != null) {
-				container.Add(this as IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 
 			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
