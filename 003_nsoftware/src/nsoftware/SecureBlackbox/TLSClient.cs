@@ -158,7 +158,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 	/// </summary>
 	public TLSClient(System.ComponentModel.IContainer container, string rtk)  {
 		if (container != null) {
-			container.Add(this as System.ComponentModel.IComponent);
+			container.Add(new ContainerHandle(this));
 		}
 		// Runs before the core object is created, so the endpoint is linked even if core creation
 		// fails below.
