@@ -129,7 +129,7 @@ namespace nsoftware.SecureBlackbox {
 		public TLSServer(System.ComponentModel.IContainer container) : this(container, null) {}
 		public TLSServer(System.ComponentModel.IContainer container, string rtk) {
 			if (container != null)
-				container.Add(this as System.ComponentModel.IComponent);
+				container.Add(new ContainerHandle(this));
 			// This runs before the host is built and whether or not a container is given.
 			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 			// The Core errors caught below are swallowed. If host creation itself throws, obj
