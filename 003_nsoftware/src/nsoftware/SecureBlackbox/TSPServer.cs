@@ -43,7 +43,7 @@ namespace nsoftware.SecureBlackbox {
 
 		public TSPServer(System.ComponentModel.IContainer container, string rtk) {
 			if (container != null) {
-				container.Add(this as System.ComponentModel.IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			// This call runs before the inner TimestampServer is created, so it happens even if
 			// the setup below fails.
