@@ -83,7 +83,7 @@ namespace nsoftware.SecureBlackbox {
     /// component even if core creation fails below.
     /// </summary>
     public UserManager(System.ComponentModel.IContainer container, string rtk) {
-      if (container != null) container.Add(this as IComponent);
+      if (container != null) container.Add(new ContainerHandle(this));
 
       Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 
