@@ -44,7 +44,7 @@ namespace nsoftware.SecureBlackbox {
     }
 
     public WebSocketClient(IContainer container, string rtk) {
-      if (container != null) container.Add((object)this as IComponent);
+      if (container != null) container.Add(new ContainerHandle(this));
       Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
       try {
               syncObj = new object();
