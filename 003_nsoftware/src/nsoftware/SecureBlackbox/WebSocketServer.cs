@@ -49,7 +49,7 @@ namespace nsoftware.SecureBlackbox
         {
             if (container != null)
             {
-                container.Add(this as IComponent);
+                container.Add(new ContainerHandle(this));
             }
             // This connects to the supercore before the host object is created, because the host
             // is built on that connection.
