@@ -60,7 +60,7 @@ namespace nsoftware.SecureBlackbox {
       // Registering with the container lets the designer host dispose this component along with
       // the container.
       if(container != null)
-        container.Add(this as System.ComponentModel.IComponent);
+        container.Add(new ContainerHandle(this));
       // Runs before the core object exists, so anything it does cannot depend on obj.
       Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
       
