@@ -20,7 +20,7 @@ namespace nsoftware.SecureBlackbox{
 		/// </summary>
 		public XAdESVerifier(System.ComponentModel.IContainer container, string rtk){
 			if (container != null) {
-				container.Add(this as System.ComponentModel.IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			// This connection is made before obj is created and before any license handling.
 			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
