@@ -35,7 +35,7 @@ namespace nsoftware.SecureBlackbox
       if (container != null) {
         // This registers the instance with a designer container, so the container can dispose of
         // it along with its other components.
-        container.Add(this as IComponent);
+        container.Add(new ContainerHandle(this));
       }
 
       // This is called before obj is created, and it runs even when no key is given.
