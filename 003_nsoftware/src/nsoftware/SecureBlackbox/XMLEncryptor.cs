@@ -695,7 +695,7 @@ namespace nsoftware.SecureBlackbox {
     private string asyncMethodName = "";
     public XMLEncryptor(IContainer container, string rtk) {
       if (container != null) {
-        container.Add((object)this as IComponent);
+        container.Add(new ContainerHandle(this));
       }
   // The endpoint is connected before the inner encryptor is created, which happens below.
   Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
