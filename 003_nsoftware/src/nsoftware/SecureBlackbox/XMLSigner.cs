@@ -25,7 +25,7 @@ public class XMLSigner : IDisposable, Core.IXmlReferenceEvents, Core.ISupercoreE
   /// </summary>
   public XMLSigner(IContainer container, string rtk) {
     if (container != null) {
-      container.Add(this as IComponent);
+      container.Add(new ContainerHandle(this));
     }
     Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
     try {
