@@ -66,10 +66,10 @@ namespace nsoftware.SecureBlackbox {
 		///   Creates a new instance of XMLVerifier.
 		/// </summary>
 		public XMLVerifier(IContainer container, String rtk) {  
-			// A container that is passed in takes part in disposal through the IComponent
-			// contract. A null container is allowed and simply skipped.
+			// A container that is passed in disposes this instance through a ContainerHandle. A
+			// null container is allowed and simply skipped.
 			if (container != null) {
-				container.Add(this as IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			// Connects to the supercore before the core object is built, so that the core
 			// constructor below runs against a live connection.
