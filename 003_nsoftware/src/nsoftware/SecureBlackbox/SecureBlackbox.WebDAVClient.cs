@@ -60,7 +60,7 @@ public WebDAVClient(System.ComponentModel.IContainer container, string rtk)
 	// With a designer container the component is added to it first, so the container disposes it
 	// with the rest.
 	if (container != null)
-	container.Add((IComponent)this);
+	container.Add(new ContainerHandle(this));
 	// The outer endpoint is connected before the inner component is built, so the component can
 	// rely on it during construction.
 	Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
