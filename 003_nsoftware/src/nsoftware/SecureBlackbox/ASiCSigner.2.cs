@@ -33,10 +33,10 @@ private Core.AsicSigner obj;private string asyncMethodName = "";
 
 public ASiCSigner(IContainer container, string rtk)
 {
-// The component is registered with the container before anything else, so the container will
-// dispose it together with its other components.
+// A handle is registered with the container before anything else, so the container will
+// dispose this object together with its other components.
 if (container != null)
-container.Add(this as IComponent);
+container.Add(new ContainerHandle(this));
 // The endpoint is connected before the core object exists. Any exception it throws propagates out
 // of the constructor. The later initialisation errors are swallowed instead.
 Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
