@@ -26,7 +26,7 @@ public class ASiCVerifier : IDisposable, Core.ISecureComponent, Core.IContainerE
   public ASiCVerifier(IContainer container) : this(container, null) {}
   public ASiCVerifier(IContainer container, string rtk) {
     if (container != null)
-      container.Add(this as IComponent);
+      container.Add(new ContainerHandle(this));
 
     // The connection is made before the core object is built, so every instance connects even when
     // construction later fails inside the try block below.
