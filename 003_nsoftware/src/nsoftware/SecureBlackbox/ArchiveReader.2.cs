@@ -21,7 +21,7 @@ namespace nsoftware.SecureBlackbox {
     }
     public ArchiveReader(IContainer container, string rtk) {
       if (container != null) {
-        container.Add(this as IComponent);
+        container.Add(new ContainerHandle(this));
       }
       Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
       // Errors from creating or configuring the inner object are swallowed. In that case obj may
