@@ -68,9 +68,9 @@ namespace nsoftware.SecureBlackbox {
     {
       if (container != null)
       {
-        // Registering with the container lets the container dispose this component along with
+        // Registering a handle with the container lets the container dispose this object along with
         // itself.
-        container.Add(this as System.ComponentModel.IComponent);
+        container.Add(new ContainerHandle(this));
       }
       
       // The connection to Supercore is made before obj is created and before any key is handled,
