@@ -65,11 +65,11 @@ namespace nsoftware.SecureBlackbox {
     /// </summary>
     private string asyncMethodName = "";
     /// <summary>
-    /// Registers the component with the container first, so a designer container disposes it
+    /// Registers a handle with the container first, so a designer container disposes this object
     /// together with its other components.
     /// </summary>
     public CAdESVerifier(System.ComponentModel.IContainer container, string rtk) {
-      if (container != null) container.Add(this as System.ComponentModel.IComponent);
+      if (container != null) container.Add(new ContainerHandle(this));
       Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
       try {
         syncObj = new Object();
