@@ -36,9 +36,9 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
   public CRLManager(IContainer container, string rtk)
  {
     if (container != null) {
-      // Registration with the designer container comes first, so the container owns and later
-      // disposes this component.
-      container.Add(this as IComponent);
+      // A handle is registered with the designer container first, so the container later disposes
+      // this object.
+      container.Add(new ContainerHandle(this));
     }
 
     Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
