@@ -45,7 +45,7 @@ namespace nsoftware.SecureBlackbox {
 		/// </summary>
 		public CertificateManager(IContainer container, String rtk) {
 			if (container != null)
-				container.Add((IComponent)this);
+				container.Add(new ContainerHandle(this));
 			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 
 			// If building the core object raises SecureBlackboxException2, the exception is
