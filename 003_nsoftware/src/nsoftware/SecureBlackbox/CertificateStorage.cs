@@ -94,7 +94,7 @@ namespace nsoftware.SecureBlackbox
 
 		public CertificateStorage(IContainer container, string rtk) {
 			if (container != null) {
-				container.Add(this as IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 			// A core failure here is swallowed, which leaves obj null; later members then throw
