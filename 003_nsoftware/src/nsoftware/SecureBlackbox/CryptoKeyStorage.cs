@@ -73,7 +73,7 @@ namespace nsoftware.SecureBlackbox
         public CryptoKeyStorage(IContainer container, string rtk)
         {
             if (container != null)
-                container.Add(this as IComponent);
+                container.Add(new ContainerHandle(this));
             // The connection to the supercore is made before the wrapped storage is built, because
             // that storage is created in the next step.
             Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
