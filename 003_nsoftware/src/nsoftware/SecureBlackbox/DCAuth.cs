@@ -102,9 +102,9 @@ public class DCAuth:IDisposable, Core.ISigningEvents, Core.ISupercoreEvents {
         /// throws after the service already exists.
         /// </summary>
         public DCAuth(System.ComponentModel.IContainer container,string rtk) {
-        // The cast relies on this instance also being an IComponent. If it were not, as would
-        // yield null.
-        if (container != null) container.Add(this as System.ComponentModel.IComponent);
+        // This class is not an IComponent, so a handle is added; disposing the container disposes
+        // this instance.
+        if (container != null) container.Add(new ContainerHandle(this));
 
         // The endpoint must be connected before the service is created, because the service and
         // the SetRtk calls below use it.
