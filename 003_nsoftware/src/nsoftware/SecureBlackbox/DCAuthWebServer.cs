@@ -82,7 +82,7 @@ namespace nsoftware.SecureBlackbox
 			// code-first use.
 			if (container != null)
 			{
-				container.Add(this as IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 
 			// Runs before the inner server is created, so it is in place for that construction.
