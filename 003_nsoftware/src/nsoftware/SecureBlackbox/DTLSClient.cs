@@ -39,7 +39,7 @@ namespace nsoftware.SecureBlackbox {
     public DTLSClient(IContainer container, string rtk) {
 
       if (container != null)
-        container.Add(this as System.ComponentModel.IComponent);
+        container.Add(new ContainerHandle(this));
 
       Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 
