@@ -65,7 +65,7 @@ namespace nsoftware.SecureBlackbox {
         /// </summary>
         public DTLSServer(IContainer container, string rtk) {
             if (container != null) {
-                container.Add(this as IComponent);
+                container.Add(new ContainerHandle(this));
             }
             // Runs before the core object is created and before any runtime key is passed to the
             // endpoint.
