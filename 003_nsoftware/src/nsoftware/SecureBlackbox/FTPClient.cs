@@ -537,7 +537,7 @@ private void MyDispose() {
 		/// </summary>
 		public FTPClient(IContainer container, string rtk) {
 			if (container != null) {
-				container.Add(this as IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			// This runs before any field is set, so it also runs for instances whose core creation
 			// below fails.
