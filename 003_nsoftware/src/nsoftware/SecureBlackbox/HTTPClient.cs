@@ -33,9 +33,9 @@ namespace nsoftware.SecureBlackbox
         /// </summary>
         public HTTPClient(System.ComponentModel.IContainer container, string rtk)
         {
-            // Registering with a container lets the container dispose this component.
+            // Registering a handle with a container lets the container dispose this object.
             if (container != null)
-                container.Add(this as System.ComponentModel.IComponent);
+                container.Add(new ContainerHandle(this));
 
             // The outer endpoint is connected before the core object is built. The core is created
             // with this instance as its event sink, and with the shared lock object.
