@@ -64,7 +64,7 @@ public class HashFunction : IDisposable, Core.IStatusEvents, Core.ISupercoreEven
 	public HashFunction(System.ComponentModel.IContainer container, string rtk)
 	{
 		if (container != null) {
-			container.Add(this as System.ComponentModel.IComponent);
+			container.Add(new ContainerHandle(this));
 		}
 		// Runs before the core object exists, so it happens even if setting the defaults below
 		// fails.
