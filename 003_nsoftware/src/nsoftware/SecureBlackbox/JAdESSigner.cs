@@ -142,14 +142,14 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 		private string asyncMethodName = "";
 
 		/// <summary>
-		/// A container, when given, takes ownership of this instance through IComponent.Add before
+		/// A container, when given, takes ownership of this instance through a ContainerHandle before
 		/// any other setup runs.
 		/// </summary>
 		public JAdESSigner(IContainer container, string rtk)
 		{
 			if (container != null)
 			{
-				container.Add(this as IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			NeoOuterLayerEndpoint.ConnectToSupercore();
 
