@@ -68,9 +68,9 @@ namespace nsoftware.SecureBlackbox {
         public JAdESVerifier(System.ComponentModel.IContainer container, string rtk)
         {
 
-            // Adding the component to a container lets the container dispose it along with its
+            // Adding a handle to a container lets the container dispose this object along with its
             // other components.
-            if (container != null) { container.Add((this as System.ComponentModel.IComponent)); }
+            if (container != null) { container.Add(new ContainerHandle(this)); }
             
             // This connects to the supercore before the core object is created.
             Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
