@@ -2349,12 +2349,12 @@ namespace nsoftware.SecureBlackbox {
 		/// </summary>
 		private string asyncMethodName = "";
 		/// <summary>
-		/// The component is added to a container before the inner object exists. The inner object
+		/// A handle is added to a container before the inner object exists. The inner object
 		/// is then created and its string, flag and encoding settings are given the same defaults
 		/// that the property DefaultValue attributes declare. The license state is decided last.
 		/// </summary>
 		public KMIPClient(IContainer container, string rtk) {
-			if (container != null) container.Add(this as IComponent);
+			if (container != null) container.Add(new ContainerHandle(this));
 
 			// Runs before the inner object is created, so the endpoint is connected whenever
 			// KMIPClient2 is constructed.
