@@ -50,13 +50,13 @@ namespace nsoftware.SecureBlackbox {
       private string asyncMethodName = "";
 
       /// <summary>
-      /// When a container is given, the component adds itself to it so the container can dispose
+      /// When a container is given, the component adds a handle to it so the container can dispose
       /// it. The inner component is built, the defaults are written, and then the license state is
       /// decided.
       /// </summary>
       public KMIPServer(System.ComponentModel.IContainer container, string rtk) {
          if (container != null)
-            container.Add(this as System.ComponentModel.IComponent);
+            container.Add(new ContainerHandle(this));
 
          // This connection is made before the inner component is created, because the component is
          // built against it.
