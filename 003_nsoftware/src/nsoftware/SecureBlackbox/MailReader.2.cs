@@ -1048,9 +1048,9 @@ namespace nsoftware.SecureBlackbox {
         public MailReader(System.ComponentModel.IContainer container, string rtk)
         {
             if (container != null) {
-                // The component is added to the container before obj exists. A container that
-                // touches the component during Add sees obj as null.
-                container.Add(this as IComponent);
+                // A handle is added to the container before obj exists, so disposing the container
+                // disposes this component.
+                container.Add(new ContainerHandle(this));
             }
             // This connects before obj is created, because the MailLoader built below belongs to
             // that connected layer.
