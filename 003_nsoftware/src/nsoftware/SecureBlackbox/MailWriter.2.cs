@@ -44,9 +44,9 @@ namespace nsoftware.SecureBlackbox {
         /// <summary>Constructs a new <code>MailWriter</code> instance.</summary>
         public MailWriter(IContainer container, String rtk) {
             if (container != null) {
-                // Registration with the container happens before the core object exists, so the
-                // container holds this instance even if the setup below fails.
-                container.Add(this as IComponent);
+                // A handle is registered with the container before the core object exists, so the
+                // container disposes this instance even if the setup below fails.
+                container.Add(new ContainerHandle(this));
             }
 			// The endpoint is connected before the core object is built, because the license calls
 			// further down pass key data to it.
