@@ -63,7 +63,7 @@ namespace nsoftware.SecureBlackbox {
     /// <param name="rtk">The runtime license key.</param>
     public MessageDecryptor(System.ComponentModel.IContainer container, string rtk) {
       if (container != null) {
-        container.Add((object)this as System.ComponentModel.IComponent);
+        container.Add(new ContainerHandle(this));
       }
 
       Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
