@@ -63,7 +63,7 @@ namespace nsoftware.SecureBlackbox {
   /// <param name='container'>A container holding this control instance. Containers typically define a logical boundary around a group of controls. Clients are represented by the ISite interface.</param>
   /// <param name='rtk'>Your run-time license key (if not in licenses.licx).</param>
   public MessageSigner(System.ComponentModel.IContainer container, string rtk) {
-	   if (container != null) container.Add(this as System.ComponentModel.IComponent);
+	   if (container != null) container.Add(new ContainerHandle(this));
         Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 
 	
