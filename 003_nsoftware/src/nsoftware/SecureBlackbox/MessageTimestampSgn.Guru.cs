@@ -69,7 +69,7 @@ namespace nsoftware.SecureBlackbox
     public MessageTimestamper(IContainer container, string rtk)
     {
       if (container != null)
-        container.Add(this as IComponent);
+        container.Add(new ContainerHandle(this));
 
       Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 
