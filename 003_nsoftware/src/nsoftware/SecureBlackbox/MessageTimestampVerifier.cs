@@ -48,10 +48,10 @@ namespace nsoftware.SecureBlackbox {
 
         private string asyncMethodName = "";
         public MessageTimestampVerifier(System.ComponentModel.IContainer container, string rtk)  {
-            // Adding to the container happens before the core object exists, so the container
-            // holds this component even if the setup below fails.
+            // A handle is added to the container before the core object exists, so the container
+            // disposes this component even if the setup below fails.
             if (container != null) {
-                container.Add(this as IComponent);
+                container.Add(new ContainerHandle(this));
             }
             Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
             // The core object starts with empty file paths and the flag behind FIPSMode cleared.
