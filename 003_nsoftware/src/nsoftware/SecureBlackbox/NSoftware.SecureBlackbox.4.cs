@@ -451,9 +451,9 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
  	/// 
 		public SFTPClient(System.ComponentModel.IContainer container, string rtk)
 	{
-		// Adding the instance to the container before any other setup lets the container own and
-		// dispose it even if later steps fail.
-		if (container != null) container.Add(this as System.ComponentModel.IComponent);
+		// Adding a handle to the container before any other setup lets the container dispose this
+		// instance even if later steps fail.
+		if (container != null) container.Add(new ContainerHandle(this));
 		
 		// This runs before obj is created, outside the try block, so any failure here aborts
 		// construction.
