@@ -134,7 +134,7 @@ namespace nsoftware.SecureBlackbox
 		{
 			if (container != null)
 			{
-				container.Add(this as System.ComponentModel.IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 
