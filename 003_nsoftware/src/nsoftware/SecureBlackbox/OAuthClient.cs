@@ -42,9 +42,9 @@ namespace nsoftware.SecureBlackbox {
 		public OAuthClient(IContainer container) : this(container, null) {}
 
 		public OAuthClient(IContainer container, string rtk) {
-			// When a container is given, this component is added to it.
+			// When a container is given, a handle that disposes this component is added to it.
 			if (container != null) {
-				container.Add(this as IComponent);
+				container.Add(new ContainerHandle(this));
 			}
 
 			// This runs before the core object is created, for every constructor overload.
