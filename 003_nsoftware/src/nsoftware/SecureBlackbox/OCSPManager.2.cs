@@ -58,7 +58,7 @@ namespace nsoftware.SecureBlackbox
 		public OCSPManager(IContainer container, string rtk)
 		{
 			if (container != null)
-				container.Add((IComponent)this);
+				container.Add(new ContainerHandle(this));
 
 			// Connects to the supercore before the inner object is created.
 			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
