@@ -97,7 +97,7 @@ namespace nsoftware.SecureBlackbox
 		public OTPClient(IContainer container, string rtk)
 		{
 			if (container != null)
-				container.Add(this as IComponent);
+				container.Add(new ContainerHandle(this));
 			// Connects before the engine is built, so the engine construction runs against a
 			// connected endpoint.
 			Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
