@@ -36,7 +36,7 @@ public class OTPServer : IDisposable, Core.IDiagnosticEvents, Core.ISupercoreEve
 	/// </summary>
 	public OTPServer(System.ComponentModel.IContainer container, string rtk) {
 		if (container != null) {
-			container.Add(this as IComponent);
+			container.Add(new ContainerHandle(this));
 		}
 
 		Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
