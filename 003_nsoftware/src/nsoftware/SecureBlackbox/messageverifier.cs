@@ -121,10 +121,10 @@ public class MessageVerifier : IDisposable, ISignatureEvents, ISupercoreEvents{
     /// <param name='container'>The IContainer to contain this component.</param>
     ///<param name='rtk'>rtk key</param>
     public MessageVerifier(IContainer container, string rtk) {
-	    // The container is attached before anything else. It later disposes this instance through
-	    // the IDisposable implementation.
+	    // A handle is attached to the container before anything else. It later disposes this instance
+	    // through the IDisposable implementation.
 	    if (container != null) {
-	      container.Add((object)this as System.ComponentModel.IComponent);
+	      container.Add(new ContainerHandle(this));
 	    }
 		 
 		// The connection is made before the inner component is created, and again on every
