@@ -195,10 +195,10 @@ namespace nsoftware.SecureBlackbox
 			/// <param name="rtk">Runtime license key.</param>
 			public MessageCompressor(System.ComponentModel.IContainer container, string rtk)
 			{
-				// Registers with a designer container when one is given, so the container disposes
-				// this component.
+				// Registers a handle with a designer container when one is given, so the container
+				// disposes this component.
 				if (container != null)
-					container.Add((object)this as System.ComponentModel.IComponent);
+					container.Add(new ContainerHandle(this));
 
 				Neo.NeoOuterLayerEndpoint.ConnectToSupercore();
 				// Core errors during setup are swallowed, so construction never fails for that
