@@ -64,7 +64,7 @@ public class SOAPClient
 		public SOAPClient(IContainer container, string rtk)
 		{
 			if (container != null)
-				container.Add(this as System.ComponentModel.IComponent);
+				container.Add(new ContainerHandle(this));
 
 			// This must run before the core SoapClient is constructed, because the wrappers depend
 			// on it.
