@@ -44,11 +44,10 @@ namespace nsoftware.SecureBlackbox {
 
     private string asyncMethodName = "";
     public FTPServer(System.ComponentModel.IContainer container, string rtk) {
-      // A non-null container takes ownership. Disposing the container later disposes this
-      // component. The cast uses as, so it passes null to Add if this type does not implement
-      // IComponent.
+      // A non-null container takes ownership through a handle. Disposing the container later
+      // disposes this component.
       if (container != null) {
-        container.Add(this as System.ComponentModel.IComponent);
+        container.Add(new ContainerHandle(this));
       }
 
       // This runs before the host is created and outside the try block, so a failure here aborts
