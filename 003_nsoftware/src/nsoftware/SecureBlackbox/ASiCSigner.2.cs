@@ -1647,12 +1647,13 @@ asyncMethodName = "AddFileAsync";
 // The core call runs on a thread-pool task. Completed events are raised on that worker thread, not
 // on the caller's thread. A UI handler must marshal back itself.
 return System.Threading.Tasks.Task.Factory.StartNew(() => {
-// Only SecureBlackboxException2 is captured and reported through the completed event, as an error
-// code and description. Any other exception escapes the finally block and faults the returned Task
-// instead. When there is no error, the event arguments keep their default code and description.
+// SecureBlackboxException2 is captured and reported through the completed event, as an error code
+// and description; with no completed handler attached it faults the returned Task instead. Any
+// other exception escapes the finally block and faults the returned Task. When there is no error,
+// the event arguments keep their default code and description.
 Core.SecureBlackboxException2 _ex = null;
 try { obj.CommitSourceFiles();}
-catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; } finally {
+catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; if (AddFileCompleted == null) throw new SecureBlackboxASiCSignerException(_exception); } finally {
 // The flag is cleared in finally, before the completed event is raised. A handler can therefore
 // start the next task-based call from inside the event without getting the
 // InvalidOperationException. It is cleared even when the core call failed.
@@ -1695,7 +1696,7 @@ asyncMethodName = "CloseAsync";
 return System.Threading.Tasks.Task.Factory.StartNew(() => {
 Core.SecureBlackboxException2 _ex = null;
 try { obj.EndEdit((bool) saveChanges);}
-catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; } finally {
+catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; if (CloseCompleted == null) throw new SecureBlackboxASiCSignerException(_exception); } finally {
 asyncMethodName = "";
 if (CloseCompleted != null) {
 	ASiCSignerAsyncCompletedEventArgs e = new ASiCSignerAsyncCompletedEventArgs();
@@ -1787,7 +1788,7 @@ asyncMethodName = "ExtractFileAsync";
 return System.Threading.Tasks.Task.Factory.StartNew(() => {
 Core.SecureBlackboxException2 _ex = null;
 try { obj.ExtractFile((string) fileName);}
-catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; } finally {
+catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; if (ExtractFileCompleted == null) throw new SecureBlackboxASiCSignerException(_exception); } finally {
 asyncMethodName = "";
 if (ExtractFileCompleted != null) {
 	ASiCSignerAsyncCompletedEventArgs e = new ASiCSignerAsyncCompletedEventArgs();
@@ -1829,7 +1830,7 @@ asyncMethodName = "ExtractFilesAsync";
 return System.Threading.Tasks.Task.Factory.StartNew(() => {
 Core.SecureBlackboxException2 _ex = null;
 try { obj.ExtractSignedFiles((string) sigLabel);}
-catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; } finally {
+catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; if (ExtractFilesCompleted == null) throw new SecureBlackboxASiCSignerException(_exception); } finally {
 asyncMethodName = "";
 if (ExtractFilesCompleted != null) {
 	ASiCSignerAsyncCompletedEventArgs e = new ASiCSignerAsyncCompletedEventArgs();
@@ -1867,7 +1868,7 @@ asyncMethodName = "OpenAsync";
 return System.Threading.Tasks.Task.Factory.StartNew(() => {
 Core.SecureBlackboxException2 _ex = null;
 try { obj.BeginEdit();}
-catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; } finally {
+catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; if (OpenCompleted == null) throw new SecureBlackboxASiCSignerException(_exception); } finally {
 asyncMethodName = "";
 if (OpenCompleted != null) {
 	ASiCSignerAsyncCompletedEventArgs e = new ASiCSignerAsyncCompletedEventArgs();
@@ -1918,7 +1919,7 @@ asyncMethodName = "RevalidateAsync";
 return System.Threading.Tasks.Task.Factory.StartNew(() => {
 Core.SecureBlackboxException2 _ex = null;
 try { obj.VerifySignatureByName((string) sigLabel);}
-catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; } finally {
+catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; if (RevalidateCompleted == null) throw new SecureBlackboxASiCSignerException(_exception); } finally {
 asyncMethodName = "";
 if (RevalidateCompleted != null) {
 	ASiCSignerAsyncCompletedEventArgs e = new ASiCSignerAsyncCompletedEventArgs();
@@ -1964,7 +1965,7 @@ asyncMethodName = "SelectInfoAsync";
 return System.Threading.Tasks.Task.Factory.StartNew(() => {
 Core.SecureBlackboxException2 _ex = null;
 try { obj.RunSelectInfo((string) entityLabel, (int) infoType, (bool) clearSelection);}
-catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; } finally {
+catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; if (SelectInfoCompleted == null) throw new SecureBlackboxASiCSignerException(_exception); } finally {
 asyncMethodName = "";
 if (SelectInfoCompleted != null) {
 	ASiCSignerAsyncCompletedEventArgs e = new ASiCSignerAsyncCompletedEventArgs();
@@ -2002,7 +2003,7 @@ asyncMethodName = "SignAsync";
 return System.Threading.Tasks.Task.Factory.StartNew(() => {
 Core.SecureBlackboxException2 _ex = null;
 try { obj.Sign();}
-catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; } finally {
+catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; if (SignCompleted == null) throw new SecureBlackboxASiCSignerException(_exception); } finally {
 asyncMethodName = "";
 if (SignCompleted != null) {
 	ASiCSignerAsyncCompletedEventArgs e = new ASiCSignerAsyncCompletedEventArgs();
@@ -2067,7 +2068,7 @@ asyncMethodName = "SignExternalAsync";
 return System.Threading.Tasks.Task.Factory.StartNew(() => {
 Core.SecureBlackboxException2 _ex = null;
 try { obj.SignRemotely();}
-catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; } finally {
+catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; if (SignExternalCompleted == null) throw new SecureBlackboxASiCSignerException(_exception); } finally {
 asyncMethodName = "";
 if (SignExternalCompleted != null) {
 	ASiCSignerAsyncCompletedEventArgs e = new ASiCSignerAsyncCompletedEventArgs();
@@ -2111,7 +2112,7 @@ asyncMethodName = "TimestampAsync";
 return System.Threading.Tasks.Task.Factory.StartNew(() => {
 Core.SecureBlackboxException2 _ex = null;
 try { obj.AddDocumentTimestamp((string) sigLabel, (int) timestampType);}
-catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; } finally {
+catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; if (TimestampCompleted == null) throw new SecureBlackboxASiCSignerException(_exception); } finally {
 asyncMethodName = "";
 if (TimestampCompleted != null) {
 	ASiCSignerAsyncCompletedEventArgs e = new ASiCSignerAsyncCompletedEventArgs();
@@ -2154,7 +2155,7 @@ asyncMethodName = "UpgradeAsync";
 return System.Threading.Tasks.Task.Factory.StartNew(() => {
 Core.SecureBlackboxException2 _ex = null;
 try { obj.UpgradeSignature((string) sigLabel, (int) upgradeKind);}
-catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; } finally {
+catch (Core.SecureBlackboxException2 _exception) { _ex = _exception; if (UpgradeCompleted == null) throw new SecureBlackboxASiCSignerException(_exception); } finally {
 asyncMethodName = "";
 if (UpgradeCompleted != null) {
 	ASiCSignerAsyncCompletedEventArgs e = new ASiCSignerAsyncCompletedEventArgs();
