@@ -1532,6 +1532,7 @@ public class ASiCVerifier : IDisposable, Core.ISecureComponent, Core.IContainerE
       }
       catch (Core.SecureBlackboxErrorBase _ex) {
         exception = _ex;
+        if (CloseCompleted == null) throw new SecureBlackboxASiCVerifierException(_ex);
       } 
       finally {
         // The name is cleared in finally, before the completion event is raised. A CloseCompleted
@@ -1541,9 +1542,9 @@ public class ASiCVerifier : IDisposable, Core.ISecureComponent, Core.IContainerE
         this.asyncMethodName = "";
             if (CloseCompleted != null) {
             // When no error was caught, the completion arguments leave _ErrorCode and _Description
-            // at their defaults. Those defaults are how a handler tells success from failure. A
-            // thrown error never reaches the caller of the Task; it is reported only through these
-            // fields.
+            // at their defaults. Those defaults are how a handler tells success from failure. With a
+            // handler attached, a thrown error does not fault the Task; it is reported only through
+            // these fields.
             ASiCVerifierAsyncCompletedEventArgs e = new ASiCVerifierAsyncCompletedEventArgs();
           if (exception != null) {
           e._ErrorCode = exception.GetErrorCode();
@@ -1636,6 +1637,7 @@ if (configurationString == "NodeID")
       }
       catch (Core.SecureBlackboxErrorBase _ex) {
         exception = _ex;
+        if (ExtractFileCompleted == null) throw new SecureBlackboxASiCVerifierException(_ex);
       } 
       finally {
         this.asyncMethodName = "";
@@ -1691,6 +1693,7 @@ if (configurationString == "NodeID")
       }
       catch (Core.SecureBlackboxErrorBase _ex) {
         exception = _ex;
+        if (ExtractFilesCompleted == null) throw new SecureBlackboxASiCVerifierException(_ex);
       } 
       finally {
         this.asyncMethodName = "";
@@ -1747,6 +1750,7 @@ if (configurationString == "NodeID")
       }
       catch (Core.SecureBlackboxErrorBase _ex) {
         exception = _ex;
+        if (OpenCompleted == null) throw new SecureBlackboxASiCVerifierException(_ex);
       } 
       finally {
         this.asyncMethodName = "";
@@ -1799,7 +1803,7 @@ if (configurationString == "NodeID")
 
     /// <summary>
     /// Revalidation errors are reported through RevalidateCompleted, not by faulting the returned
-    /// Task.
+    /// Task, when that handler is attached; with none they fault the Task.
     /// </summary>
     public Task RevalidateAsync(string sigLabel) {
     if (!rtk_pass) {
@@ -1819,6 +1823,7 @@ if (configurationString == "NodeID")
       }
       catch (Core.SecureBlackboxErrorBase _ex) {
         exception = _ex;
+        if (RevalidateCompleted == null) throw new SecureBlackboxASiCVerifierException(_ex);
       } 
       finally {
         this.asyncMethodName = "";
@@ -1853,7 +1858,8 @@ if (configurationString == "NodeID")
   }
 
     /// <summary>
-    /// Errors are reported through SelectInfoCompleted, not by faulting the returned Task.
+    /// Errors are reported through SelectInfoCompleted, not by faulting the returned Task, when that
+    /// handler is attached; with none they fault the Task.
     /// </summary>
     public Task SelectInfoAsync(string entityLabel, int infoType, bool clearSelection) {
     if (!rtk_pass) {
@@ -1873,6 +1879,7 @@ if (configurationString == "NodeID")
       }
       catch (Core.SecureBlackboxErrorBase _ex) {
         exception = _ex;
+        if (SelectInfoCompleted == null) throw new SecureBlackboxASiCVerifierException(_ex);
       } 
       finally {
         this.asyncMethodName = "";
@@ -1908,7 +1915,7 @@ if (configurationString == "NodeID")
 
     /// <summary>
     /// Errors from removing the signature are reported through UnsignCompleted, not by faulting the
-    /// returned Task.
+    /// returned Task, when that handler is attached; with none they fault the Task.
     /// </summary>
     public Task UnsignAsync(string sigLabel) {
     if (!rtk_pass) {
@@ -1928,6 +1935,7 @@ if (configurationString == "NodeID")
       }
       catch (Core.SecureBlackboxErrorBase _ex) {
         exception = _ex;
+        if (UnsignCompleted == null) throw new SecureBlackboxASiCVerifierException(_ex);
       } 
       finally {
         this.asyncMethodName = "";
@@ -1981,6 +1989,7 @@ if (configurationString == "NodeID")
       }
       catch (Core.SecureBlackboxErrorBase _ex) {
         exception = _ex;
+        if (VerifyCompleted == null) throw new SecureBlackboxASiCVerifierException(_ex);
       } 
       finally {
         this.asyncMethodName = "";
