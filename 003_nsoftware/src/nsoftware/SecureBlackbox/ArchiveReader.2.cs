@@ -692,14 +692,15 @@ namespace nsoftware.SecureBlackbox {
       }
       asyncMethodName = "ExtractAsync";
       return Task.Factory.StartNew(() => {
-        // Only SecureBlackboxException2 is caught here and turned into event data. Any other
-        // exception is not caught and faults the returned Task, although the finally block still
-        // runs.
+        // Only SecureBlackboxException2 is caught here and turned into event data, or into a fault
+        // of the returned Task when no ExtractCompleted handler is attached. Any other exception is
+        // not caught and faults the returned Task, although the finally block still runs.
         Core.SecureBlackboxException2 error = null;
         try {
           obj.Extract2(path, localPath, preserveFullPath);
         } catch (Core.SecureBlackboxException2 ex) {
           error = ex;
+          if (ExtractCompleted == null) throw new SecureBlackboxArchiveReaderException(ex);
         } finally {
           // Cleared in finally, before the completion event is raised, so a new asynchronous call
           // can be started from inside the ExtractCompleted handler.
@@ -739,6 +740,7 @@ namespace nsoftware.SecureBlackbox {
           obj.ExtractAll(outputPath);
         } catch (Core.SecureBlackboxException2 ex) {
           error = ex;
+          if (ExtractAllCompleted == null) throw new SecureBlackboxArchiveReaderException(ex);
         } finally {
           // Cleared before ExtractAllCompleted is raised, for the same reason as in ExtractAsync.
           asyncMethodName = "";
