@@ -1100,14 +1100,14 @@ namespace nsoftware.SecureBlackbox {
       asyncMethodName = "SignAsync";
 
       
-      // Failures are not rethrown, so the returned Task finishes normally even when signing
-      // failed. Callers must read ErrorCode and Description from SignCompleted to learn the
-      // outcome.
+      // Failures are rethrown only when no SignCompleted handler is attached. With one, the
+      // returned Task finishes normally even when signing failed, and the handler reads
+      // ErrorCode and Description to learn the outcome.
       return Task.Factory.StartNew(() => {
         SecureBlackboxErrorBase ex = null;
         try { 
           this.obj.SignFile(); 
-        } catch (SecureBlackboxErrorBase e) { ex = e; return;
+        } catch (SecureBlackboxErrorBase e) { ex = e; if (SignCompleted == null) throw new SecureBlackboxAuthenticodeSignerException(e); return;
         } finally { 
           // The marker is cleared before the event is raised, so a handler may start the next
           // asynchronous call from within SignCompleted. Any exception other than
@@ -1168,13 +1168,13 @@ namespace nsoftware.SecureBlackbox {
       asyncMethodName = "SignExternalAsync";
 
       
-      // Same pattern as SignAsync. Errors come back only through SignExternalCompleted, and the
-      // Task does not fault for SecureBlackboxErrorBase.
+      // Same pattern as SignAsync. Errors come back through SignExternalCompleted when it is
+      // attached; with no handler a SecureBlackboxErrorBase faults the Task.
       return Task.Factory.StartNew(() => {
         SecureBlackboxErrorBase ex = null;
         try { 
           this.obj.SignFileRemote(); 
-        } catch (SecureBlackboxErrorBase e) { ex = e; return;
+        } catch (SecureBlackboxErrorBase e) { ex = e; if (SignExternalCompleted == null) throw new SecureBlackboxAuthenticodeSignerException(e); return;
         } finally { 
           // Cleared before the event so a handler can chain another asynchronous call.
           asyncMethodName = ""; if (SignExternalCompleted != null) {
@@ -1207,12 +1207,12 @@ namespace nsoftware.SecureBlackbox {
       asyncMethodName = "TimestampAsync";
 
       
-      // Same pattern as SignAsync. Errors come back only through TimestampCompleted.
+      // Same pattern as SignAsync. Errors come back through TimestampCompleted when it is attached.
       return Task.Factory.StartNew(() => {
         SecureBlackboxErrorBase ex = null;
         try { 
           this.obj.TimestampSignedFile(); 
-        } catch (SecureBlackboxErrorBase e) { ex = e; return;
+        } catch (SecureBlackboxErrorBase e) { ex = e; if (TimestampCompleted == null) throw new SecureBlackboxAuthenticodeSignerException(e); return;
         } finally { 
           // Cleared before the event so a handler can chain another asynchronous call.
           asyncMethodName = ""; if (TimestampCompleted != null) {
@@ -1245,12 +1245,12 @@ namespace nsoftware.SecureBlackbox {
       asyncMethodName = "UpdateAsync";
 
       
-      // Same pattern as SignAsync. Errors come back only through UpdateCompleted.
+      // Same pattern as SignAsync. Errors come back through UpdateCompleted when it is attached.
       return Task.Factory.StartNew(() => {
         SecureBlackboxErrorBase ex = null;
         try { 
           this.obj.ApplyAttributesToFile(); 
-        } catch (SecureBlackboxErrorBase e) { ex = e; return;
+        } catch (SecureBlackboxErrorBase e) { ex = e; if (UpdateCompleted == null) throw new SecureBlackboxAuthenticodeSignerException(e); return;
         } finally { 
           // Cleared before the event so a handler can chain another asynchronous call.
           asyncMethodName = ""; if (UpdateCompleted != null) {
