@@ -1452,9 +1452,11 @@ namespace nsoftware.SecureBlackbox {
           return;
         } catch (SecureBlackboxErrorBase ex) {
           // Only SecureBlackboxErrorBase is caught and turned into an error code on the event
-          // args. Any other exception faults the returned Task, and the completion event still
-          // fires with the error code and description left at their defaults.
+          // args, or faults the returned Task when no CloseCompleted handler is attached. Any other
+          // exception faults the returned Task, and the completion event still fires with the
+          // error code and description left at their defaults.
           __ex = ex;
+          if (CloseCompleted == null) throw new SecureBlackboxCAdESVerifierException(ex);
         }  finally {
           // The slot is cleared before the completion event is raised, so a CloseCompleted handler
           // can start another async call.
@@ -1525,6 +1527,7 @@ namespace nsoftware.SecureBlackbox {
           return;
         } catch (SecureBlackboxErrorBase ex) {
           __ex = ex;
+          if (OpenCompleted == null) throw new SecureBlackboxCAdESVerifierException(ex);
         }  finally {
           // Cleared before OpenCompleted runs, so the handler can chain another async call.
           asyncMethodName = "";
@@ -1587,6 +1590,7 @@ namespace nsoftware.SecureBlackbox {
           return;
         } catch (SecureBlackboxErrorBase ex) {
           __ex = ex;
+          if (RevalidateCompleted == null) throw new SecureBlackboxCAdESVerifierException(ex);
         }  finally {
           // Cleared before RevalidateCompleted runs. An exception that is not a
           // SecureBlackboxErrorBase still reaches the event, with empty error fields.
@@ -1635,6 +1639,7 @@ namespace nsoftware.SecureBlackbox {
           return;
         } catch (SecureBlackboxErrorBase ex) {
           __ex = ex;
+          if (SelectInfoCompleted == null) throw new SecureBlackboxCAdESVerifierException(ex);
         }  finally {
           // The SelectInfoCompleted event follows the same rules as the other async completions:
           // the slot is cleared first, then the event fires on the task thread.
@@ -1682,6 +1687,7 @@ namespace nsoftware.SecureBlackbox {
           return;
         } catch (SecureBlackboxErrorBase ex) {
           __ex = ex;
+          if (UnsignCompleted == null) throw new SecureBlackboxCAdESVerifierException(ex);
         }  finally {
           // The slot is cleared before UnsignCompleted fires.
           asyncMethodName = "";
@@ -1731,6 +1737,7 @@ namespace nsoftware.SecureBlackbox {
           return;
         } catch (SecureBlackboxErrorBase ex) {
           __ex = ex;
+          if (VerifyCompleted == null) throw new SecureBlackboxCAdESVerifierException(ex);
         }  finally {
           // The slot is cleared before VerifyCompleted fires, so a new async call is allowed from
           // inside that handler.
