@@ -1026,8 +1026,9 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
     // The marker is set on the calling thread before the task starts. This lets a second call made
     // right after this one see it and be rejected.
     asyncMethodName = "CreateNewAsync";
-    // Errors of type SecureBlackboxErrorBase are caught here, so the task completes normally even
-    // when the call fails. The completion event is the only place a caller sees that error.
+    // Errors of type SecureBlackboxErrorBase are caught here. With a CreateNewCompleted handler the
+    // task completes normally even when the call fails and the event reports the error; with none
+    // the task faults.
     return Task.Factory.StartNew(() => {
       Core.SecureBlackboxErrorBase ex = null;
       try {
@@ -1145,8 +1146,8 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
       throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
     }
     asyncMethodName = "ExportBytesAsync";
-    // ExportBytesAsync returns null when the export throws. The error details reach callers only
-    // through ExportBytesCompleted; the task itself completes without a fault.
+    // ExportBytesAsync returns null when the export throws and ExportBytesCompleted is attached;
+    // the error details reach callers through that event. With no handler the task faults.
     return Task.Factory.StartNew<byte[]>(() => {
       Core.SecureBlackboxErrorBase ex = null;
       byte[] result = null;
@@ -1405,8 +1406,8 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
       throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
     }
     asyncMethodName = "GetStatusAsync";
-    // GetStatusAsync returns 0 when the status check throws. Callers must read the error from the
-    // GetStatusCompleted arguments, not from the task result.
+    // GetStatusAsync returns 0 when the status check throws and GetStatusCompleted is attached.
+    // Callers must read the error from its arguments; with no handler the task faults.
     return Task.Factory.StartNew<int>(() => {
       Core.SecureBlackboxErrorBase ex = null;
       int result = 0;
@@ -1738,8 +1739,8 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
       throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
     }
     asyncMethodName = "ValidateAsync";
-    // ValidateAsync returns 0 when validation throws. The error code and description reach callers
-    // only through ValidateCompleted, because the exception is caught inside the task.
+    // ValidateAsync returns 0 when validation throws and ValidateCompleted is attached; the error
+    // code and description reach callers through that event. With no handler the task faults.
     return Task.Factory.StartNew<int>(() => {
       Core.SecureBlackboxErrorBase ex = null;
       int result = 0;
