@@ -892,6 +892,7 @@ namespace nsoftware.SecureBlackbox
 					return;
 				} catch (Core.SecureBlackboxErrorBase bex) { 
 					asyncError = bex;
+					if (LoginCompleted == null) throw new SecureBlackboxCertificateStorageException(bex);
 					return;
 				} finally {
 					// Cleared in finally before the completion event fires, so a handler may start
@@ -956,6 +957,7 @@ namespace nsoftware.SecureBlackbox
 					return;
 				} catch (Core.SecureBlackboxErrorBase bex) { 
 					asyncError = bex;
+					if (LogoutCompleted == null) throw new SecureBlackboxCertificateStorageException(bex);
 					return;
 				} finally {
 					this.asyncMethodName = "";
@@ -1010,6 +1012,7 @@ namespace nsoftware.SecureBlackbox
 					return;
 				} catch (Core.SecureBlackboxErrorBase bex) { 
 					asyncError = bex;
+					if (OpenCompleted == null) throw new SecureBlackboxCertificateStorageException(bex);
 					return;
 				} finally {
 					this.asyncMethodName = "";
@@ -1061,6 +1064,7 @@ namespace nsoftware.SecureBlackbox
 					return;
 				} catch (Core.SecureBlackboxErrorBase bex) { 
 					asyncError = bex;
+					if (RefreshCompleted == null) throw new SecureBlackboxCertificateStorageException(bex);
 					return;
 				} finally {
 					this.asyncMethodName = "";
