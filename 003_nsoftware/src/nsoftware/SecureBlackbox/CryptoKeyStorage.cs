@@ -807,8 +807,8 @@ namespace nsoftware.SecureBlackbox
                 }
                 catch (SecureBlackboxErrorBase ex)
                 {
-                    // Storage errors are not thrown from the task. They reach the caller only
-                    // through the completion event.
+                    // Storage errors are thrown from the task only when no completion handler
+                    // is attached; otherwise they reach the caller through the completion event.
                     helperErr = ex;
                     if (LoginCompleted == null) throw new SecureBlackboxCryptoKeyStorageException(ex);
                 }
@@ -817,8 +817,8 @@ namespace nsoftware.SecureBlackbox
                     // The busy marker is cleared before the completion event fires, so a handler
                     // may start the next asynchronous call at once.
                     asyncMethodName = "";
-                    // With no subscriber, a storage error from an asynchronous call is not
-                    // reported anywhere and the task still completes normally.
+                    // With no subscriber, a storage error from an asynchronous call has
+                    // already been rethrown above and faults the task.
                     if (LoginCompleted != null)
                     {
                         CryptoKeyStorageAsyncCompletedEventArgs e = new CryptoKeyStorageAsyncCompletedEventArgs();
