@@ -1052,14 +1052,15 @@ public class DCAuth:IDisposable, Core.ISigningEvents, Core.ISupercoreEvents {
       if (!String.IsNullOrEmpty(asyncMethodName)) throw(new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed."));
       asyncMethodName = "ProcessRequestAsync";
       // The work runs on a thread-pool task. Service errors are caught and passed on through the
-      // completion event, so the returned task does not fault for them. Any other exception type
-      // still faults it.
+      // completion event when a handler is attached, so the returned task does not fault for them;
+      // with no handler they fault it. Any other exception type still faults it.
       Task resultTask = Task.Factory.StartNew(() => {
 	      Core.SecureBlackboxErrorBase taskEx = null;
 	      try {
             obj.ProcessRequest();
         } catch(Core.SecureBlackboxErrorBase ex) {
 	      	taskEx = ex;
+	      	if (ProcessRequestCompleted == null) throw new SecureBlackboxDCAuthException(ex);
         }finally {
 			// The guard is cleared before the completion event fires, so a handler can start a new
 			// ProcessRequestAsync from inside the event.
