@@ -1999,9 +1999,9 @@ namespace nsoftware.SecureBlackbox
             }
             asyncMethodName = "CleanupAsync";
 
-            // Runs on a task. Server errors are not thrown into the Task. They are reported only
-            // through CleanupCompleted, with an error code and description, so an awaited task
-            // completes normally even on failure.
+            // Runs on a task. Server errors are thrown into the Task only when no CleanupCompleted
+            // handler is attached. Otherwise they are reported through CleanupCompleted, with an error
+            // code and description, and an awaited task completes normally even on failure.
             return System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
 				SecureBlackboxErrorBase e = null;
@@ -2014,6 +2014,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase _sbe)
 				{
 					e = _sbe;
+					if (CleanupCompleted == null) throw new SecureBlackboxDCAuthWebServerException(_sbe);
 				    return;
 				}
 				finally
@@ -2173,7 +2174,7 @@ namespace nsoftware.SecureBlackbox
 
 		/// <summary>
 		/// Same single-flight rule and error reporting as CleanupAsync. The outcome arrives through
-		/// StartCompleted, not through the returned Task.
+		/// StartCompleted, not through the returned Task, when that handler is attached.
 		/// </summary>
 		public System.Threading.Tasks.Task StartAsync()
 		{
@@ -2201,6 +2202,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase _sbe)
 				{
 					e = _sbe;
+					if (StartCompleted == null) throw new SecureBlackboxDCAuthWebServerException(_sbe);
 				    return;
 				}
 				finally
@@ -2268,6 +2270,7 @@ namespace nsoftware.SecureBlackbox
 				catch (SecureBlackboxErrorBase _sbe)
 				{
 					e = _sbe;
+					if (StopCompleted == null) throw new SecureBlackboxDCAuthWebServerException(_sbe);
 				    return;
 				}
 				finally
