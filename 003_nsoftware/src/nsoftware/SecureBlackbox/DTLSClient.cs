@@ -830,6 +830,7 @@ namespace nsoftware.SecureBlackbox {
         this.obj.Connect(address, port);
       } catch (SecureBlackboxErrorBase ex) {
         error = ex;
+        if (ConnectCompleted == null) throw new SecureBlackboxDTLSClientException(ex);
       } finally {
         asyncMethodName = "";
         if (ConnectCompleted != null) {
@@ -870,6 +871,7 @@ namespace nsoftware.SecureBlackbox {
         this.obj.CloseConnection();
       } catch (SecureBlackboxErrorBase ex) {
         error = ex;
+        if (DisconnectCompleted == null) throw new SecureBlackboxDTLSClientException(ex);
       } finally {
         asyncMethodName = "";
         if (DisconnectCompleted != null) {
@@ -922,6 +924,7 @@ namespace nsoftware.SecureBlackbox {
         this.obj.ExportKeyingMaterial(lbl, context, len);
       } catch (SecureBlackboxErrorBase ex) {
         error = ex;
+        if (ExportKeyMaterialCompleted == null) throw new SecureBlackboxDTLSClientException(ex);
       } finally {
         asyncMethodName = "";
         if (ExportKeyMaterialCompleted != null) {
@@ -962,6 +965,7 @@ namespace nsoftware.SecureBlackbox {
         this.obj.ProcessPendingInput(buffer);
       } catch (SecureBlackboxErrorBase ex) {
         error = ex;
+        if (ProcessPlainDataCompleted == null) throw new SecureBlackboxDTLSClientException(ex);
       } finally {
         asyncMethodName = "";
         if (ProcessPlainDataCompleted != null) {
@@ -1002,6 +1006,7 @@ namespace nsoftware.SecureBlackbox {
         this.obj.ReceiveAll(size);
       } catch (SecureBlackboxErrorBase ex) {
         error = ex;
+        if (ReceiveAllDataCompleted == null) throw new SecureBlackboxDTLSClientException(ex);
       } finally {
         asyncMethodName = "";
         if (ReceiveAllDataCompleted != null) {
@@ -1054,6 +1059,7 @@ namespace nsoftware.SecureBlackbox {
         this.obj.ReceiveBuffered(size, receiveAll);
       } catch (SecureBlackboxErrorBase ex) {
         error = ex;
+        if (ReceivePlainDataCompleted == null) throw new SecureBlackboxDTLSClientException(ex);
       } finally {
         asyncMethodName = "";
         if (ReceivePlainDataCompleted != null) {
@@ -1106,6 +1112,7 @@ namespace nsoftware.SecureBlackbox {
         this.obj.SendBytes(buffer);
       } catch (SecureBlackboxErrorBase ex) {
         error = ex;
+        if (SendDataCompleted == null) throw new SecureBlackboxDTLSClientException(ex);
       } finally {
         asyncMethodName = "";
         if (SendDataCompleted != null) {
@@ -1158,6 +1165,7 @@ namespace nsoftware.SecureBlackbox {
         this.obj.SendPlainBytes(buffer);
       } catch (SecureBlackboxErrorBase ex) {
         error = ex;
+        if (SendPlainDataCompleted == null) throw new SecureBlackboxDTLSClientException(ex);
       } finally {
         asyncMethodName = "";
         if (SendPlainDataCompleted != null) {
@@ -1198,6 +1206,7 @@ namespace nsoftware.SecureBlackbox {
         this.obj.SendString(text);
       } catch (SecureBlackboxErrorBase ex) {
         error = ex;
+        if (SendTextCompleted == null) throw new SecureBlackboxDTLSClientException(ex);
       } finally {
         asyncMethodName = "";
         if (SendTextCompleted != null) {
@@ -1238,6 +1247,7 @@ namespace nsoftware.SecureBlackbox {
         this.obj.Reconnect();
       } catch (SecureBlackboxErrorBase ex) {
         error = ex;
+        if (StartTLSCompleted == null) throw new SecureBlackboxDTLSClientException(ex);
       } finally {
         asyncMethodName = "";
         if (StartTLSCompleted != null) {
@@ -1278,6 +1288,7 @@ namespace nsoftware.SecureBlackbox {
         this.obj.Disconnect(quiet);
       } catch (SecureBlackboxErrorBase ex) {
         error = ex;
+        if (StopTLSCompleted == null) throw new SecureBlackboxDTLSClientException(ex);
       } finally {
         asyncMethodName = "";
         if (StopTLSCompleted != null) {
