@@ -1025,9 +1025,9 @@ namespace nsoftware.SecureBlackbox {
                 throw new InvalidOperationException($"The previous call to '{asyncMethodName}' has not yet completed.");
             asyncMethodName = "BroadcastDataAsync";
         
-            // A core error is caught inside the task and reported only through the completion
-            // event, so the returned Task completes normally. Exceptions of any other type are not
-            // caught and fault the Task instead.
+            // A core error is caught inside the task and reported through the completion event, so
+            // the returned Task completes normally; with no handler attached it faults the Task.
+            // Exceptions of any other type are not caught and fault the Task instead.
             return Task.Factory.StartNew(() => {
                 Core.SecureBlackboxErrorBase exception = null;
                 try {
@@ -1035,6 +1035,7 @@ namespace nsoftware.SecureBlackbox {
                 }
                 catch (Core.SecureBlackboxErrorBase ex) {
                     exception = ex;
+                    if (BroadcastDataCompleted == null) throw new SecureBlackboxDTLSServerException(ex);
                 }
                 finally {
                     // The guard is cleared before the completion event is raised, so a completion
@@ -1089,6 +1090,7 @@ namespace nsoftware.SecureBlackbox {
                 }
                 catch (Core.SecureBlackboxErrorBase ex) {
                     exception = ex;
+                    if (BroadcastTextCompleted == null) throw new SecureBlackboxDTLSServerException(ex);
                 }
                 finally {
                     asyncMethodName = "";
@@ -1137,6 +1139,7 @@ namespace nsoftware.SecureBlackbox {
                 }
                 catch (Core.SecureBlackboxErrorBase ex) {
                     exception = ex;
+                    if (CleanupCompleted == null) throw new SecureBlackboxDTLSServerException(ex);
                 }
                 finally {
                     asyncMethodName = "";
@@ -1257,6 +1260,7 @@ namespace nsoftware.SecureBlackbox {
                 }
                 catch (Core.SecureBlackboxErrorBase ex) {
                     exception = ex;
+                    if (ExportKeyMaterialCompleted == null) throw new SecureBlackboxDTLSServerException(ex);
                 }
                 finally {
                     asyncMethodName = "";
@@ -1349,6 +1353,7 @@ namespace nsoftware.SecureBlackbox {
                 }
                 catch (Core.SecureBlackboxErrorBase ex) {
                     exception = ex;
+                    if (ProcessPlainDataCompleted == null) throw new SecureBlackboxDTLSServerException(ex);
                 }
                 finally {
                     asyncMethodName = "";
@@ -1419,6 +1424,7 @@ namespace nsoftware.SecureBlackbox {
                 }
                 catch (Core.SecureBlackboxErrorBase ex) {
                     exception = ex;
+                    if (SendDataCompleted == null) throw new SecureBlackboxDTLSServerException(ex);
                 }
                 finally {
                     asyncMethodName = "";
@@ -1492,6 +1498,7 @@ namespace nsoftware.SecureBlackbox {
                 }
                 catch (Core.SecureBlackboxErrorBase ex) {
                     exception = ex;
+                    if (SendPlainDataCompleted == null) throw new SecureBlackboxDTLSServerException(ex);
                 }
                 finally {
                     asyncMethodName = "";
@@ -1542,6 +1549,7 @@ namespace nsoftware.SecureBlackbox {
                 }
                 catch (Core.SecureBlackboxErrorBase ex) {
                     exception = ex;
+                    if (SendTextCompleted == null) throw new SecureBlackboxDTLSServerException(ex);
                 }
                 finally {
                     asyncMethodName = "";
@@ -1595,6 +1603,7 @@ namespace nsoftware.SecureBlackbox {
                 }
                 catch (Core.SecureBlackboxErrorBase ex) {
                     exception = ex;
+                    if (StartCompleted == null) throw new SecureBlackboxDTLSServerException(ex);
                 }
                 finally {
                     asyncMethodName = "";
@@ -1647,6 +1656,7 @@ namespace nsoftware.SecureBlackbox {
                 }
                 catch (Core.SecureBlackboxErrorBase ex) {
                     exception = ex;
+                    if (StopCompleted == null) throw new SecureBlackboxDTLSServerException(ex);
                 }
                 finally {
                     asyncMethodName = "";
