@@ -2002,14 +2002,15 @@ if (!String.IsNullOrEmpty(asyncMethodName)) {
 // The slot is claimed on the caller's thread before the task starts. A second async call made
 // right after this one returns therefore sees it as busy, even if the task has not begun yet.
 asyncMethodName = "AbortAsync";
-// Core failures are caught and reported only through AbortCompleted. The returned Task still
-// completes normally, so awaiting it does not surface the error.
+// Core failures are caught and reported through AbortCompleted, and the returned Task still
+// completes normally; with no AbortCompleted handler attached they fault the Task.
 Action action = () => {
 	Core.SecureBlackboxException2 ex = null;
 	try {
 		obj.Abort();
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (AbortCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		// The slot is cleared before the completion event fires. A handler for that event can
 		// therefore start the next async call without being rejected.
@@ -2061,6 +2062,7 @@ Action action = () => {
 		obj.Acct(acctInfo);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (AcctCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (AcctCompleted != null) {
@@ -2110,6 +2112,7 @@ Action action = () => {
 		obj.AppendBytes(bytes, remoteFile);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (AppendBytesCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (AppendBytesCompleted != null) {
@@ -2157,6 +2160,7 @@ Action action = () => {
 		obj.AppendFile(localFile, remoteFile);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (AppendFileCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (AppendFileCompleted != null) {
@@ -2206,6 +2210,7 @@ Action action = () => {
 		obj.AppendStream(localStream, remoteFile);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (AppendStreamCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (AppendStreamCompleted != null) {
@@ -2253,6 +2258,7 @@ Action action = () => {
 		obj.ChangeDir(remoteDir);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (ChangeDirCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (ChangeDirCompleted != null) {
@@ -2301,6 +2307,7 @@ Action action = () => {
 		obj.ClearCommandChannel(gracefulSSLClosure);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (ClearCommandChannelCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (ClearCommandChannelCompleted != null) {
@@ -2367,6 +2374,7 @@ Action action = () => {
 		obj.Connect(address, port);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (ConnectCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (ConnectCompleted != null) {
@@ -2414,6 +2422,7 @@ Action action = () => {
 		obj.DeleteDir(remoteDir);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (DeleteDirCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (DeleteDirCompleted != null) {
@@ -2461,6 +2470,7 @@ Action action = () => {
 		obj.DeleteFile(remoteFile);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (DeleteFileCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (DeleteFileCompleted != null) {
@@ -2502,8 +2512,9 @@ if (!String.IsNullOrEmpty(asyncMethodName)) {
 	throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 }
 asyncMethodName = "DirExistsAsync";
-// On failure the Task result is the default false, which looks the same as "does not exist".
-// DirExistsCompleted's ErrorCode and Description are the only way to tell them apart.
+// With a handler attached, the Task result on failure is the default false, which looks the same
+// as "does not exist". DirExistsCompleted's ErrorCode and Description are the only way to tell
+// them apart. With no handler the Task faults.
 Func<bool> func = () => {
 	Core.SecureBlackboxException2 ex = null;
 	bool __retval = false;
@@ -2511,6 +2522,7 @@ Func<bool> func = () => {
 		__retval = obj.DirExists(remoteDir);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (DirExistsCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (DirExistsCompleted != null) {
@@ -2559,6 +2571,7 @@ Action action = () => {
 		obj.Disconnect();
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (DisconnectCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (DisconnectCompleted != null) {
@@ -2617,8 +2630,8 @@ if (!String.IsNullOrEmpty(asyncMethodName)) {
 	throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 }
 asyncMethodName = "DownloadBytesAsync";
-// On failure the Task result is null rather than an exception. Check DownloadBytesCompleted for
-// the error.
+// On failure the Task result is null rather than an exception when DownloadBytesCompleted is
+// attached; check it for the error. With no handler the Task faults.
 Func<byte[]> func = () => {
 	Core.SecureBlackboxException2 ex = null;
 	byte[] __retval = null;
@@ -2626,6 +2639,7 @@ Func<byte[]> func = () => {
 		__retval = obj.DownloadBytes(remoteFile);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (DownloadBytesCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (DownloadBytesCompleted != null) {
@@ -2674,6 +2688,7 @@ Action action = () => {
 		obj.DownloadFile(remoteFile, localFile);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (DownloadFileCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (DownloadFileCompleted != null) {
@@ -2721,6 +2736,7 @@ Action action = () => {
 		obj.DownloadFiles(remotePath, localDir, recursive, errorHandling);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (DownloadFilesCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (DownloadFilesCompleted != null) {
@@ -2770,6 +2786,7 @@ Action action = () => {
 		obj.DownloadStream(remoteFile, localStream);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (DownloadStreamCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (DownloadStreamCompleted != null) {
@@ -2811,7 +2828,8 @@ if (!String.IsNullOrEmpty(asyncMethodName)) {
 	throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 }
 asyncMethodName = "FileExistsAsync";
-// On failure the Task result is the default false. FileExistsCompleted carries the error.
+// On failure the Task result is the default false and FileExistsCompleted carries the error;
+// with no handler attached the Task faults.
 Func<bool> func = () => {
 	Core.SecureBlackboxException2 ex = null;
 	bool __retval = false;
@@ -2819,6 +2837,7 @@ Func<bool> func = () => {
 		__retval = obj.FileExists(remoteFile);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (FileExistsCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (FileExistsCompleted != null) {
@@ -2861,7 +2880,8 @@ if (!String.IsNullOrEmpty(asyncMethodName)) {
 	throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 }
 asyncMethodName = "GetCurrentDirAsync";
-// On failure the Task result is null. The error is reported only through GetCurrentDirCompleted.
+// On failure the Task result is null and the error is reported through GetCurrentDirCompleted;
+// with no handler attached the Task faults.
 Func<string> func = () => {
 	Core.SecureBlackboxException2 ex = null;
 	string __retval = null;
@@ -2869,6 +2889,7 @@ Func<string> func = () => {
 		__retval = obj.GetCurrentDir();
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (GetCurrentDirCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (GetCurrentDirCompleted != null) {
@@ -2912,7 +2933,7 @@ if (!String.IsNullOrEmpty(asyncMethodName)) {
 }
 asyncMethodName = "GetFileSizeAsync";
 // On failure the Task result is 0, which cannot be told apart from an empty file without
-// GetFileSizeCompleted.
+// GetFileSizeCompleted; with no handler attached the Task faults.
 Func<long> func = () => {
 	Core.SecureBlackboxException2 ex = null;
 	long __retval = 0;
@@ -2920,6 +2941,7 @@ Func<long> func = () => {
 		__retval = obj.GetFileSize(remoteFile);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (GetFileSizeCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (GetFileSizeCompleted != null) {
@@ -2962,7 +2984,8 @@ if (!String.IsNullOrEmpty(asyncMethodName)) {
 	throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 }
 asyncMethodName = "ListDirAsync";
-// On failure the Task result is null. The error is reported only through ListDirCompleted.
+// On failure the Task result is null and the error is reported through ListDirCompleted;
+// with no handler attached the Task faults.
 Func<string> func = () => {
 	Core.SecureBlackboxException2 ex = null;
 	string __retval = null;
@@ -2970,6 +2993,7 @@ Func<string> func = () => {
 		__retval = obj.ListDir(includeFiles, includeDirectories);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (ListDirCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (ListDirCompleted != null) {
@@ -3018,6 +3042,7 @@ Action action = () => {
 		obj.MakeDir(remoteDir);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (MakeDirCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (MakeDirCompleted != null) {
@@ -3065,6 +3090,7 @@ Action action = () => {
 		obj.Noop();
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (NoopCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (NoopCompleted != null) {
@@ -3112,6 +3138,7 @@ Action action = () => {
 		obj.Rename(sourceFile, destFile);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (RenameCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (RenameCompleted != null) {
@@ -3174,8 +3201,8 @@ if (!String.IsNullOrEmpty(asyncMethodName)) {
 	throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 }
 asyncMethodName = "SendCommandAsync";
-// On failure the Task result is 0, not a server reply code. The error is reported only through
-// SendCommandCompleted.
+// On failure the Task result is 0, not a server reply code, and the error is reported through
+// SendCommandCompleted; with no handler attached the Task faults.
 Func<int> func = () => {
 	Core.SecureBlackboxException2 ex = null;
 	int __retval = 0;
@@ -3183,6 +3210,7 @@ Func<int> func = () => {
 		__retval = obj.SendCommand(command);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (SendCommandCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (SendCommandCompleted != null) {
@@ -3231,6 +3259,7 @@ Action action = () => {
 		obj.UploadBytes(bytes, remoteFile);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (UploadBytesCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (UploadBytesCompleted != null) {
@@ -3278,6 +3307,7 @@ Action action = () => {
 		obj.UploadFile(localFile, remoteFile);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (UploadFileCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (UploadFileCompleted != null) {
@@ -3325,6 +3355,7 @@ Action action = () => {
 		obj.UploadFiles(localPath, remoteDir, recursive, errorHandling);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (UploadFilesCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (UploadFilesCompleted != null) {
@@ -3374,6 +3405,7 @@ Action action = () => {
 		obj.UploadStream(localStream, remoteFile);
 	} catch (Core.SecureBlackboxException2 e) {
 		ex = e;
+		if (UploadStreamCompleted == null) throw new SecureBlackboxFTPClientException(e);
 	} finally {
 		asyncMethodName = "";
 		if (UploadStreamCompleted != null) {
