@@ -1598,6 +1598,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (DeleteCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -1606,14 +1607,14 @@ namespace nsoftware.SecureBlackbox
                     // without hitting the busy check.
                     asyncMethodName = "";
                     // The completion event fires on the worker thread. If no handler is attached,
-                    // any caught error is dropped and nothing reports it.
+                    // a caught error has been rethrown above and faults the task.
                     if (DeleteCompleted != null)
                     {
                         HTTPClientAsyncCompletedEventArgs e_aEvent = new HTTPClientAsyncCompletedEventArgs();
-                        // A failure from the core is not rethrown, so the returned task still
-                        // completes normally. Callers learn of the error only through ErrorCode
-                        // and Description on the completion arguments. When no error occurred,
-                        // both keep their default values.
+                        // With a handler attached, a failure from the core is not rethrown, so the
+                        // returned task still completes normally. Callers learn of the error through
+                        // ErrorCode and Description on the completion arguments. When no error
+                        // occurred, both keep their default values.
                         if (nsslEx != null)
                         {
                             e_aEvent._ErrorCode = nsslEx.GetErrorCode();
@@ -1693,6 +1694,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (GetCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -1757,6 +1759,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (HeadCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -1821,6 +1824,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (OptionsCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -1889,6 +1893,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (PostCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -1954,6 +1959,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (PostBytesCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -2019,6 +2025,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (PostFileCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -2084,6 +2091,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (PostStreamCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -2151,6 +2159,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (PostWebFormCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -2215,6 +2224,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (PutCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -2279,6 +2289,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (PutBytesCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -2343,6 +2354,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (PutFileCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -2407,6 +2419,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (PutStreamCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
@@ -2493,6 +2506,7 @@ namespace nsoftware.SecureBlackbox
                 catch (Core.SecureBlackboxException2 e)
                 {
                     nsslEx = e;
+                    if (TraceCompleted == null) throw new SecureBlackboxHTTPClientException(e);
                 }
                 finally
                 {
