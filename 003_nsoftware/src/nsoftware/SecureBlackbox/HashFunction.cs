@@ -655,7 +655,7 @@ public string DoAction(string actionID, string actionParams) {
 			throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 		asyncMethodName = "HashStreamAsync";
 		// The same pattern as HashAsync: core errors go to HashStreamCompleted and the result is
-		// null.
+		// null, or fault the task when no handler is attached.
 		return Task.Factory.StartNew<byte[]>(() => {
 			Core.SecureBlackboxException2 ex = null;
 			byte[] result = null;
@@ -726,8 +726,8 @@ public string DoAction(string actionID, string actionParams) {
 		if (!string.IsNullOrEmpty(asyncMethodName))
 			throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 		asyncMethodName = "UpdateAsync";
-		// This task has no result, so a core failure is visible only through the ErrorCode and
-		// Description of UpdateCompleted.
+		// This task has no result, so a core failure is visible through the ErrorCode and
+		// Description of UpdateCompleted, or faults the task when no handler is attached.
 		return Task.Factory.StartNew(() => {
 			Core.SecureBlackboxException2 ex = null;
 			try {
@@ -775,8 +775,8 @@ public string DoAction(string actionID, string actionParams) {
 		if (!string.IsNullOrEmpty(asyncMethodName))
 			throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 		asyncMethodName = "UpdateFileAsync";
-		// Core errors go only to UpdateFileCompleted. The flag is cleared first so the handler can
-		// start another call.
+		// Core errors go to UpdateFileCompleted, or fault the task when it is not attached. The flag
+		// is cleared first so the handler can start another call.
 		return Task.Factory.StartNew(() => {
 			Core.SecureBlackboxException2 ex = null;
 			try {
