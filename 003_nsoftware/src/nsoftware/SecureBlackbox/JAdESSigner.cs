@@ -1971,14 +1971,15 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 			asyncMethodName = "AddSignedHTTPHeaderFieldAsync";
 			return System.Threading.Tasks.Task.Factory.StartNew(() =>
 			{
-				// A SecureBlackboxErrorBase is not rethrown. It is reported only through the
-				// ErrorCode and Description of the completion event, so the returned Task
-				// completes without a fault.
+				// A SecureBlackboxErrorBase is rethrown only when no Completed handler is attached.
+				// Otherwise it is reported through the ErrorCode and Description of the completion
+				// event, and the returned Task completes without a fault.
 				SecureBlackboxErrorBase bobEx_ = null;
 				try {
 					obj.AddSignedHttpHeaderField(fieldName);
 				} catch (SecureBlackboxErrorBase bobEx_0) {
 					bobEx_ = bobEx_0;
+					if (AddSignedHTTPHeaderFieldCompleted == null) throw new SecureBlackboxJAdESSignerException(bobEx_0);
 				} finally {
 				// asyncMethodName is cleared in finally before the completion event fires. A
 				// Completed handler may therefore start the next Async call. Any exception other
@@ -2026,6 +2027,7 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 					obj.AddSignedObject(URI, contentType);
 				} catch (SecureBlackboxErrorBase bobEx_0) {
 					bobEx_ = bobEx_0;
+					if (AddSignedObjectCompleted == null) throw new SecureBlackboxJAdESSignerException(bobEx_0);
 				} finally {
 				asyncMethodName = "";
 				if (AddSignedObjectCompleted != null)
@@ -2067,6 +2069,7 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 					obj.AddSignedObjectHash(URI, contentType, hash);
 				} catch (SecureBlackboxErrorBase bobEx_0) {
 					bobEx_ = bobEx_0;
+					if (AddSignedObjectHashCompleted == null) throw new SecureBlackboxJAdESSignerException(bobEx_0);
 				} finally {
 				asyncMethodName = "";
 				if (AddSignedObjectHashCompleted != null)
@@ -2108,6 +2111,7 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 					obj.Close(saveChanges);
 				} catch (SecureBlackboxErrorBase bobEx_0) {
 					bobEx_ = bobEx_0;
+					if (CloseCompleted == null) throw new SecureBlackboxJAdESSignerException(bobEx_0);
 				} finally {
 				asyncMethodName = "";
 				if (CloseCompleted != null)
@@ -2160,6 +2164,7 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 					obj.CreateNew();
 				} catch (SecureBlackboxErrorBase bobEx_0) {
 					bobEx_ = bobEx_0;
+					if (CreateNewCompleted == null) throw new SecureBlackboxJAdESSignerException(bobEx_0);
 				} finally {
 				asyncMethodName = "";
 				if (CreateNewCompleted != null)
@@ -2219,6 +2224,7 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 					obj.Open();
 				} catch (SecureBlackboxErrorBase bobEx_0) {
 					bobEx_ = bobEx_0;
+					if (OpenCompleted == null) throw new SecureBlackboxJAdESSignerException(bobEx_0);
 				} finally {
 				asyncMethodName = "";
 				if (OpenCompleted != null)
@@ -2269,6 +2275,7 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 					obj.Revalidate(sigLabel);
 				} catch (SecureBlackboxErrorBase bobEx_0) {
 					bobEx_ = bobEx_0;
+					if (RevalidateCompleted == null) throw new SecureBlackboxJAdESSignerException(bobEx_0);
 				} finally {
 				asyncMethodName = "";
 				if (RevalidateCompleted != null)
@@ -2310,6 +2317,7 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 					obj.RunSelectInfo(entityLabel, infoType, clearSelection);
 				} catch (SecureBlackboxErrorBase bobEx_0) {
 					bobEx_ = bobEx_0;
+					if (SelectInfoCompleted == null) throw new SecureBlackboxJAdESSignerException(bobEx_0);
 				} finally {
 				asyncMethodName = "";
 				if (SelectInfoCompleted != null)
@@ -2351,6 +2359,7 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 					obj.Sign();
 				} catch (SecureBlackboxErrorBase bobEx_0) {
 					bobEx_ = bobEx_0;
+					if (SignCompleted == null) throw new SecureBlackboxJAdESSignerException(bobEx_0);
 				} finally {
 				asyncMethodName = "";
 				if (SignCompleted != null)
@@ -2414,6 +2423,7 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 					obj.SignExternal();
 				} catch (SecureBlackboxErrorBase bobEx_0) {
 					bobEx_ = bobEx_0;
+					if (SignExternalCompleted == null) throw new SecureBlackboxJAdESSignerException(bobEx_0);
 				} finally {
 				asyncMethodName = "";
 				if (SignExternalCompleted != null)
@@ -2455,6 +2465,7 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 					obj.Timestamp(sigLabel, timestampType);
 				} catch (SecureBlackboxErrorBase bobEx_0) {
 					bobEx_ = bobEx_0;
+					if (TimestampCompleted == null) throw new SecureBlackboxJAdESSignerException(bobEx_0);
 				} finally {
 				asyncMethodName = "";
 				if (TimestampCompleted != null)
@@ -2496,6 +2507,7 @@ public class JAdESSigner: IDisposable, ITimestampSigningEvents, IXmlObjectEvents
 					obj.Upgrade(sigLabel, upgradeKind);
 				} catch (SecureBlackboxErrorBase bobEx_0) {
 					bobEx_ = bobEx_0;
+					if (UpgradeCompleted == null) throw new SecureBlackboxJAdESSignerException(bobEx_0);
 				} finally {
 				asyncMethodName = "";
 				if (UpgradeCompleted != null)
