@@ -2224,6 +2224,7 @@ namespace nsoftware.SecureBlackbox {
 				catch(Core.SecureBlackboxException2 _ex)
 				{
 					ex = _ex;
+					if (CloseCompleted == null) throw new SecureBlackboxJAdESVerifierException(_ex);
 				}
 				finally {
 					// The busy marker is cleared before CloseCompleted fires, so a handler can
@@ -2335,6 +2336,7 @@ namespace nsoftware.SecureBlackbox {
 				catch(Core.SecureBlackboxException2 _ex)
 				{
 					ex = _ex;
+					if (OpenCompleted == null) throw new SecureBlackboxJAdESVerifierException(_ex);
 				}
 				finally {
 					// The marker is cleared before OpenCompleted fires, so the handler may start
@@ -2418,6 +2420,7 @@ namespace nsoftware.SecureBlackbox {
 				catch(Core.SecureBlackboxException2 _ex)
 				{
 					ex = _ex;
+					if (RevalidateCompleted == null) throw new SecureBlackboxJAdESVerifierException(_ex);
 				}
 				finally {
 					// The marker is cleared first, so RevalidateCompleted may start a new async
@@ -2482,6 +2485,7 @@ namespace nsoftware.SecureBlackbox {
 				catch(Core.SecureBlackboxException2 _ex)
 				{
 					ex = _ex;
+					if (SelectInfoCompleted == null) throw new SecureBlackboxJAdESVerifierException(_ex);
 				}
 				finally {
 					// The marker is cleared before SelectInfoCompleted is raised.
@@ -2542,6 +2546,7 @@ namespace nsoftware.SecureBlackbox {
 				catch(Core.SecureBlackboxException2 _ex)
 				{
 					ex = _ex;
+					if (UnsignCompleted == null) throw new SecureBlackboxJAdESVerifierException(_ex);
 				}
 				finally {
 					// The marker is cleared before UnsignCompleted is raised.
@@ -2601,6 +2606,7 @@ namespace nsoftware.SecureBlackbox {
 				catch(Core.SecureBlackboxException2 _ex)
 				{
 					ex = _ex;
+					if (VerifyCompleted == null) throw new SecureBlackboxJAdESVerifierException(_ex);
 				}
 				finally {
 					// The marker is cleared before VerifyCompleted is raised.
