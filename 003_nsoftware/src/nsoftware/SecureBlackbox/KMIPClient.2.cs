@@ -48,10 +48,10 @@ namespace nsoftware.SecureBlackbox {
 			if (!String.IsNullOrEmpty(asyncMethodName))
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			asyncMethodName = "ActivateAsync";
-			// The worker catches only SecureBlackboxErrorBase. Such a failure is reported only
-			// through ActivateCompleted's ErrorCode and Description, and the returned Task still
-			// completes successfully. Any other exception faults the Task, and finally still
-			// clears the busy flag.
+			// The worker catches only SecureBlackboxErrorBase. Such a failure is reported through
+			// ActivateCompleted's ErrorCode and Description, and the returned Task still completes
+			// successfully; with no handler attached it faults the Task. Any other exception faults
+			// the Task, and finally still clears the busy flag.
 			return Task.Factory.StartNew(delegate() {
 				SecureBlackboxErrorBase ex = null;				
 				try {
@@ -59,13 +59,14 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (ActivateCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					// Cleared before the completion event is raised, so a handler may start the
 					// next async operation from inside the event.
 					asyncMethodName = "";
-					// With no subscriber, an error caught above is dropped: the Task completes
-					// normally and nothing reports the failure.
+					// With no subscriber, an error caught above has been rethrown and faults the
+					// Task.
 					if (ActivateCompleted != null) {
 						KMIPClientAsyncCompletedEventArgs xargs = new KMIPClientAsyncCompletedEventArgs();
 						// When ex is null the args keep their default ErrorCode and Description,
@@ -110,7 +111,7 @@ namespace nsoftware.SecureBlackbox {
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			asyncMethodName = "AddAsync";
 			// On a caught SecureBlackboxErrorBase, retval stays null and the Task result is null.
-			// The error shows only in AddCompleted.
+			// The error shows in AddCompleted, or faults the Task when no handler is attached.
 			return Task.Factory.StartNew(delegate() {
 				SecureBlackboxErrorBase ex = null;				
 				string retval = null;
@@ -119,6 +120,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (AddCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -167,7 +169,7 @@ namespace nsoftware.SecureBlackbox {
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			asyncMethodName = "AddKeyAsync";
 			// Same single-flight pattern as AddAsync. A caught error yields a null result, and the
-			// details appear only in AddKeyCompleted.
+			// details appear in AddKeyCompleted; with no handler attached it faults the Task.
 			return Task.Factory.StartNew(delegate() {
 				SecureBlackboxErrorBase ex = null;				
 				string retval = null;
@@ -176,6 +178,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (AddKeyCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -251,8 +254,8 @@ namespace nsoftware.SecureBlackbox {
 			if (!String.IsNullOrEmpty(asyncMethodName))
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			asyncMethodName = "CustomRequestAsync";
-			// A caught error yields a null byte array as the Task result, so callers must check
-			// for null or subscribe to CustomRequestCompleted.
+			// With CustomRequestCompleted attached, a caught error yields a null byte array as the
+			// Task result; with no handler attached it faults the Task.
 			return Task.Factory.StartNew(delegate() {
 				SecureBlackboxErrorBase ex = null;				
 				byte[] retval = null;
@@ -261,6 +264,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (CustomRequestCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -312,6 +316,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (DeactivateCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -370,6 +375,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (DecryptCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -445,6 +451,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (EncryptCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -492,7 +499,8 @@ namespace nsoftware.SecureBlackbox {
 			if (!String.IsNullOrEmpty(asyncMethodName))
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			asyncMethodName = "GenerateAsync";
-			// On a caught failure the result is null, and GenerateCompleted carries the details.
+			// On a caught failure the result is null, and GenerateCompleted carries the details;
+			// with no handler attached the failure faults the Task.
 			return Task.Factory.StartNew(delegate() {
 				SecureBlackboxErrorBase ex = null;				
 				string retval = null;
@@ -501,6 +509,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (GenerateCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -550,7 +559,7 @@ namespace nsoftware.SecureBlackbox {
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			asyncMethodName = "GenerateKeyAsync";
 			// On a caught failure the result is null, and GenerateKeyCompleted carries the
-			// details.
+			// details; with no handler attached the failure faults the Task.
 			return Task.Factory.StartNew(delegate() {
 				SecureBlackboxErrorBase ex = null;				
 				string retval = null;
@@ -559,6 +568,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (GenerateKeyCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -615,6 +625,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (ListCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -668,6 +679,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (ReadCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -712,7 +724,7 @@ namespace nsoftware.SecureBlackbox {
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			asyncMethodName = "ReadAttributeAsync";
 			// On a caught failure the result is null, and ReadAttributeCompleted carries the
-			// details.
+			// details; with no handler attached the failure faults the Task.
 			return Task.Factory.StartNew(delegate() {
 				SecureBlackboxErrorBase ex = null;				
 				string retval = null;
@@ -721,6 +733,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (ReadAttributeCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -775,6 +788,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (ReadKeyCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -818,8 +832,8 @@ namespace nsoftware.SecureBlackbox {
 			if (!String.IsNullOrEmpty(asyncMethodName))
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			asyncMethodName = "ReadObjectAsync";
-			// Same single-flight rule. Failure surfaces only through ReadObjectCompleted when obj
-			// raises SecureBlackboxErrorBase.
+			// Same single-flight rule. When obj raises SecureBlackboxErrorBase, the failure surfaces
+			// through ReadObjectCompleted, or faults the Task when no handler is attached.
 			return Task.Factory.StartNew(delegate() {
 				SecureBlackboxErrorBase ex = null;				
 				try {
@@ -827,6 +841,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (ReadObjectCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -870,8 +885,8 @@ namespace nsoftware.SecureBlackbox {
 			if (!String.IsNullOrEmpty(asyncMethodName))
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			asyncMethodName = "RemoveAsync";
-			// A failed removal leaves the Task in a successful state. Check RemoveCompleted's
-			// ErrorCode.
+			// With RemoveCompleted attached, a failed removal leaves the Task in a successful state;
+			// check its ErrorCode. With no handler the Task faults.
 			return Task.Factory.StartNew(delegate() {
 				SecureBlackboxErrorBase ex = null;				
 				try {
@@ -879,6 +894,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (RemoveCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -946,8 +962,8 @@ namespace nsoftware.SecureBlackbox {
 			if (!String.IsNullOrEmpty(asyncMethodName))
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			asyncMethodName = "SetAttributeAsync";
-			// Failure is reported only through SetAttributeCompleted, and the Task itself still
-			// succeeds.
+			// Failure is reported through SetAttributeCompleted, and the Task itself still
+			// succeeds; with no handler attached the Task faults.
 			return Task.Factory.StartNew(delegate() {
 				SecureBlackboxErrorBase ex = null;				
 				try {
@@ -955,6 +971,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (SetAttributeCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1048,6 +1065,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (SignCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
@@ -1103,6 +1121,7 @@ namespace nsoftware.SecureBlackbox {
 				}
 				catch (SecureBlackboxErrorBase _e){
 					ex = _e;
+					if (VerifyCompleted == null) throw new SecureBlackboxKMIPClientException(_e);
 				}
 				finally {
 					asyncMethodName = "";
