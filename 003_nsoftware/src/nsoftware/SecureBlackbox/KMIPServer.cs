@@ -3944,8 +3944,8 @@ namespace nsoftware.SecureBlackbox {
             throw new System.InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 
          asyncMethodName = "CleanupAsync";
-         // Only SecureBlackboxErrorBase is turned into an error on the completed args. Any other
-         // exception ends up in the returned Task.
+         // Only SecureBlackboxErrorBase is turned into an error on the completed args, or faults the
+         // returned Task when no handler is attached. Any other exception ends up in the returned Task.
          return System.Threading.Tasks.Task.Factory.StartNew(() => {
              SecureBlackboxErrorBase error = null;
              try {
@@ -3954,6 +3954,7 @@ namespace nsoftware.SecureBlackbox {
              }
              catch (SecureBlackboxErrorBase e) {
                 error = e;
+                if (CleanupCompleted == null) throw new SecureBlackboxKMIPServerException(e);
                 return;
              }
              finally {
@@ -4135,6 +4136,7 @@ namespace nsoftware.SecureBlackbox {
              }
              catch (SecureBlackboxErrorBase e) {
                 error = e;
+                if (StartCompleted == null) throw new SecureBlackboxKMIPServerException(e);
                 return;
              }
              finally {
@@ -4173,6 +4175,7 @@ namespace nsoftware.SecureBlackbox {
              }
              catch (SecureBlackboxErrorBase e) {
                 error = e;
+                if (StopCompleted == null) throw new SecureBlackboxKMIPServerException(e);
                 return;
              }
              finally {
