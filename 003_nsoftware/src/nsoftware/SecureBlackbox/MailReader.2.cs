@@ -1238,6 +1238,7 @@ namespace nsoftware.SecureBlackbox {
                 catch(Core.SecureBlackboxErrorBase ex)
                 {
                     exn = ex;
+                    if (LoadFromBytesCompleted == null) throw new SecureBlackboxMailReaderException(ex);
                 }
                 finally
                 {
@@ -1289,6 +1290,7 @@ namespace nsoftware.SecureBlackbox {
                 catch(Core.SecureBlackboxErrorBase ex)
                 {
                     exn = ex;
+                    if (LoadFromFileCompleted == null) throw new SecureBlackboxMailReaderException(ex);
                 }
                 finally
                 {
@@ -1341,6 +1343,7 @@ namespace nsoftware.SecureBlackbox {
                 catch(Core.SecureBlackboxErrorBase ex)
                 {
                     exn = ex;
+                    if (LoadFromStreamCompleted == null) throw new SecureBlackboxMailReaderException(ex);
                 }
                 finally
                 {
