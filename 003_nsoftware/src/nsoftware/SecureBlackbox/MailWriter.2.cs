@@ -770,11 +770,11 @@ namespace nsoftware.SecureBlackbox {
         Core.SecureBlackboxErrorBase ex = null;
         int returnValue = 0;
 		try { returnValue = (int)(obj.GetByteCount(data)); } 
-        catch (Core.SecureBlackboxErrorBase e) { ex = e; }
+        catch (Core.SecureBlackboxErrorBase e) { ex = e; if (AttachBytesCompleted == null) throw new SecureBlackboxMailWriterException(e); }
         finally { 
           // The busy marker is cleared before the Completed event is raised, so a handler can
-          // start the next async call. A core failure is reported only through the event args; the
-          // task itself completes normally.
+          // start the next async call. A core failure is reported through the event args and the
+          // task itself completes normally; with no handler attached it faults the task.
           asyncMethodName = ""; if (AttachBytesCompleted != null) {
 				MailWriterAsyncCompletedEventArgs args = new MailWriterAsyncCompletedEventArgs();
 					if (ex != null) {
@@ -784,8 +784,8 @@ namespace nsoftware.SecureBlackbox {
 					AttachBytesCompleted(this, args);
 				}
         }
-        // When the core call failed, the task result is 0, because the error was captured and not
-        // rethrown.
+        // When the core call failed with a handler attached, the task result is 0, because the
+        // error was captured and not rethrown.
         return returnValue;
       });
 	}
@@ -810,7 +810,7 @@ namespace nsoftware.SecureBlackbox {
         Core.SecureBlackboxErrorBase ex = null;
         int returnValue = 0;
 		try { returnValue = (int)(obj.GetStringLength(fileName)); } 
-        catch (Core.SecureBlackboxErrorBase e) { ex = e; }
+        catch (Core.SecureBlackboxErrorBase e) { ex = e; if (AttachFileCompleted == null) throw new SecureBlackboxMailWriterException(e); }
         finally { 
           asyncMethodName = ""; if (AttachFileCompleted != null) {
 				MailWriterAsyncCompletedEventArgs args = new MailWriterAsyncCompletedEventArgs();
@@ -847,7 +847,7 @@ namespace nsoftware.SecureBlackbox {
         Core.SecureBlackboxErrorBase ex = null;
         int returnValue = 0;
 		try { returnValue = (int)(obj.GetStringDataLength(ID, data)); } 
-        catch (Core.SecureBlackboxErrorBase e) { ex = e; }
+        catch (Core.SecureBlackboxErrorBase e) { ex = e; if (AttachImageCompleted == null) throw new SecureBlackboxMailWriterException(e); }
         finally { 
           asyncMethodName = ""; if (AttachImageCompleted != null) {
 				MailWriterAsyncCompletedEventArgs args = new MailWriterAsyncCompletedEventArgs();
@@ -887,7 +887,7 @@ namespace nsoftware.SecureBlackbox {
       return System.Threading.Tasks.Task.Factory.StartNew(() => {
         Core.SecureBlackboxErrorBase ex = null;
 		try { obj.Clear2(); } 
-        catch (Core.SecureBlackboxErrorBase e) { ex = e; }
+        catch (Core.SecureBlackboxErrorBase e) { ex = e; if (CreateNewCompleted == null) throw new SecureBlackboxMailWriterException(e); }
         finally { 
           // The marker is cleared in finally, so a failed Clear2 still lets later async calls
           // proceed.
@@ -930,11 +930,11 @@ namespace nsoftware.SecureBlackbox {
       asyncMethodName = "SaveToBytesAsync";
       return System.Threading.Tasks.Task.Factory.StartNew(() => {
         Core.SecureBlackboxErrorBase ex = null;
-        // The result stays null when the core call fails; the error is available only from
-        // SaveToBytesCompleted.
+        // The result stays null when the core call fails; the error is available from
+        // SaveToBytesCompleted, or faults the task when no handler is attached.
         byte[] returnValue = null;
 		try { returnValue = (byte[])(obj.ToByteArray()); } 
-        catch (Core.SecureBlackboxErrorBase e) { ex = e; }
+        catch (Core.SecureBlackboxErrorBase e) { ex = e; if (SaveToBytesCompleted == null) throw new SecureBlackboxMailWriterException(e); }
         finally { 
           asyncMethodName = ""; if (SaveToBytesCompleted != null) {
 				MailWriterAsyncCompletedEventArgs args = new MailWriterAsyncCompletedEventArgs();
@@ -964,10 +964,10 @@ namespace nsoftware.SecureBlackbox {
       return System.Threading.Tasks.Task.Factory.StartNew(() => {
         Core.SecureBlackboxErrorBase ex = null;
 		try { obj.WriteToFile(fileName); } 
-        catch (Core.SecureBlackboxErrorBase e) { ex = e; }
+        catch (Core.SecureBlackboxErrorBase e) { ex = e; if (SaveToFileCompleted == null) throw new SecureBlackboxMailWriterException(e); }
         finally { 
-          // As in the other async methods, a write failure does not fault the task; subscribe to
-          // SaveToFileCompleted to observe it.
+          // As in the other async methods, a write failure faults the task only when no
+          // SaveToFileCompleted handler is attached; otherwise that handler observes it.
           asyncMethodName = ""; if (SaveToFileCompleted != null) {
 				MailWriterAsyncCompletedEventArgs args = new MailWriterAsyncCompletedEventArgs();
 					if (ex != null) {
@@ -995,10 +995,10 @@ namespace nsoftware.SecureBlackbox {
       return System.Threading.Tasks.Task.Factory.StartNew(() => {
         Core.SecureBlackboxErrorBase ex = null;
 		try { obj.WriteToStream((System.IO.Stream)stream); } 
-        catch (Core.SecureBlackboxErrorBase e) { ex = e; }
+        catch (Core.SecureBlackboxErrorBase e) { ex = e; if (SaveToStreamCompleted == null) throw new SecureBlackboxMailWriterException(e); }
         finally { 
-          // A stream write failure does not fault the task; check the error fields in the
-          // SaveToStreamCompleted args.
+          // A stream write failure faults the task only when no SaveToStreamCompleted handler is
+          // attached; otherwise check the error fields in its args.
           asyncMethodName = ""; if (SaveToStreamCompleted != null) {
 				MailWriterAsyncCompletedEventArgs args = new MailWriterAsyncCompletedEventArgs();
 					if (ex != null) {
