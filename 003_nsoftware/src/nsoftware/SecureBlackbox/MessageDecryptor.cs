@@ -794,8 +794,8 @@ namespace nsoftware.SecureBlackbox {
           }
         }
 
-        // Reached only after a caught SecureBlackboxErrorBase, so a failed check yields 0 from the
-        // task instead of faulting it.
+        // Reached only after a caught SecureBlackboxErrorBase with CheckEncryptionTypeCompleted
+        // attached, so a failed check then yields 0 from the task instead of faulting it.
         return intResult;
 
       } );
