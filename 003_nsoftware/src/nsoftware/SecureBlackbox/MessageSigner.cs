@@ -651,9 +651,9 @@ namespace nsoftware.SecureBlackbox {
       }
       
       catch (Core.SecureBlackboxErrorBase ex__) {
-        // The error is captured instead of rethrown, so the returned task completes normally and
-        // the failure reaches the caller only through the Completed event's error code and
-        // description.
+        // With a Completed handler attached the error is captured instead of rethrown, so the
+        // returned task completes normally and the failure reaches the caller through the event's
+        // error code and description. With none it is rethrown and faults the task.
         exception__ = ex__;
         if (CountersignCompleted == null) throw new SecureBlackboxMessageSignerException(ex__);
 
