@@ -2232,10 +2232,12 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 				retval = obj.AbsolutePath(remotePath);
 			}
 			catch (SecureBlackboxErrorBase eex) {
-				// A SecureBlackboxErrorBase is not rethrown. The task still completes normally and
-				// returns the default value (null here), and the error reaches the caller only
-				// through the ErrorCode and Description of the Completed event arguments.
+				// A SecureBlackboxErrorBase faults the task when no Completed handler is attached.
+				// With one, the task still completes normally and returns the default value (null
+				// here), and the error reaches the caller through the ErrorCode and Description of
+				// the Completed event arguments.
 				ex = eex;
+				if (AbsolutePathCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -2322,6 +2324,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (ChangeDirCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -2462,6 +2465,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (ConnectCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -2557,6 +2561,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (CreateLinkCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -2633,6 +2638,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (DeleteDirCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -2701,6 +2707,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (DeleteFileCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -2792,6 +2799,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (DeleteFilesCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -2857,6 +2865,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (DirExistsCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -2924,6 +2933,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (DisconnectCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3093,6 +3103,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (DownloadBytesCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3166,6 +3177,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (DownloadFileCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3248,6 +3260,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (DownloadFilesCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3321,6 +3334,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (DownloadStreamCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3380,6 +3394,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (ExecuteSSHCommandCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3461,6 +3476,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (ExtensionCmdCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3527,6 +3543,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (FileExistsCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3605,6 +3622,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (GetCurrentDirCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3676,6 +3694,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (GetFileSizeCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3757,6 +3776,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (ListDirCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3826,6 +3846,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (MakeDirCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3896,6 +3917,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (RenameFileCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -3993,6 +4015,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (RequestAttributesCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -4112,6 +4135,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (SetAttributesCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -4184,6 +4208,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (UploadBytesCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -4254,6 +4279,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (UploadFileCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -4336,6 +4362,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (UploadFilesCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
@@ -4410,6 +4437,7 @@ public class SFTPClient : IDisposable , IFileTransferEvents , ISupercoreEvents
 			}
 			catch (SecureBlackboxErrorBase eex) {
 				ex = eex;
+				if (UploadStreamCompleted == null) throw new SecureBlackboxSFTPClientException(eex);
 				
 			}
 			finally {
