@@ -685,10 +685,11 @@ namespace nsoftware.SecureBlackbox
 				}
 				catch (Core.SecureBlackboxErrorBase ex)
 				{
-					// Engine errors are not rethrown from the task; they are reported only through
-					// EncryptCompleted, so the returned task completes normally for them. Other
-					// exception types still fault the task.
+					// Engine errors fault the task only when no EncryptCompleted handler is
+					// attached; otherwise they are reported through EncryptCompleted and the
+					// returned task completes normally. Other exception types still fault the task.
 					error = ex;
+					if (EncryptCompleted == null) throw new SecureBlackboxOfficeEncryptorException(ex);
 				}
 				finally
 				{
