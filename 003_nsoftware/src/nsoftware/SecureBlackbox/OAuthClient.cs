@@ -1525,9 +1525,9 @@ namespace nsoftware.SecureBlackbox {
 			
 			asyncMethodName = "AuthorizeAsync";
 			// The busy marker is cleared in finally, before AuthorizeCompleted is raised, so a
-			// handler of that event may start the next async call. A core error is not rethrown
-			// here: the task then returns false, and the error code and description reach only the
-			// AuthorizeCompleted event.
+			// handler of that event may start the next async call. A core error is rethrown only when
+			// no AuthorizeCompleted handler is attached; otherwise the task returns false, and the
+			// error code and description reach the AuthorizeCompleted event.
 			return Task<bool>.Factory.StartNew(delegate {
 				Core.SecureBlackboxErrorBase ex = null;
 				bool retVal = false;
@@ -1537,6 +1537,7 @@ namespace nsoftware.SecureBlackbox {
 				catch(Core.SecureBlackboxErrorBase e)
 				{
 					ex = e;
+					if (AuthorizeCompleted == null) throw new SecureBlackboxOAuthClientException(e);
 				}
 				finally
 				{
@@ -1586,9 +1587,9 @@ namespace nsoftware.SecureBlackbox {
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			
 			asyncMethodName = "CompleteAuthorizationAsync";
-			// If the core throws, the task still completes normally, and the error reaches only
-			// CompleteAuthorizationCompleted. The marker is cleared before that event, so its
-			// handler may start another async call.
+			// If the core throws, the task faults when no CompleteAuthorizationCompleted handler is
+			// attached; otherwise it completes normally and the error reaches that event. The marker
+			// is cleared before that event, so its handler may start another async call.
 			return Task.Factory.StartNew(delegate {
 				Core.SecureBlackboxErrorBase ex = null;
 				try {
@@ -1598,6 +1599,7 @@ namespace nsoftware.SecureBlackbox {
 				catch(Core.SecureBlackboxErrorBase e)
 				{
 					ex = e;
+					if (CompleteAuthorizationCompleted == null) throw new SecureBlackboxOAuthClientException(e);
 				}
 				finally
 				{
@@ -1697,9 +1699,9 @@ namespace nsoftware.SecureBlackbox {
 				throw new InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
 			
 			asyncMethodName = "StartAuthorizationAsync";
-			// A failed call yields a null result, and the error is carried only by
-			// StartAuthorizationCompleted. The marker is cleared first, so that handler may chain
-			// the next async call.
+			// A failed call yields a null result, and the error is carried by
+			// StartAuthorizationCompleted; with no handler attached it faults the task. The marker is
+			// cleared first, so that handler may chain the next async call.
 			return Task<string>.Factory.StartNew(delegate {
 				Core.SecureBlackboxErrorBase ex = null;
 				string retVal = null;
@@ -1709,6 +1711,7 @@ namespace nsoftware.SecureBlackbox {
 				catch(Core.SecureBlackboxErrorBase e)
 				{
 					ex = e;
+					if (StartAuthorizationCompleted == null) throw new SecureBlackboxOAuthClientException(e);
 				}
 				finally
 				{
