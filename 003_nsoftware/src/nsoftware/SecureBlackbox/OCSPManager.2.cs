@@ -1208,10 +1208,11 @@ namespace nsoftware.SecureBlackbox
 				}
 				catch (SecureBlackboxErrorBase ex)
 				{
-					// A SecureBlackboxErrorBase is not rethrown. The task still completes
-					// normally, and the error reaches the caller only through the ErrorCode and
-					// Description of the completion event args. Any other exception type faults
-					// the task, but the finally block still clears the flag.
+					// A SecureBlackboxErrorBase is rethrown only when no CreateNewCompleted
+					// handler is attached. Otherwise the task still completes normally, and the
+					// error reaches the caller through the ErrorCode and Description of the
+					// completion event args. Any other exception type faults the task, but the
+					// finally block still clears the flag.
 					asyncEx = ex;
 					if (CreateNewCompleted == null) throw new SecureBlackboxOCSPManagerException(ex);
 				}
@@ -1515,8 +1516,8 @@ namespace nsoftware.SecureBlackbox
 			return Task.Factory.StartNew(() =>
 			{
 				SecureBlackboxErrorBase asyncEx = null;
-				// Stays 0 if GetCertificateStatus throws. The error is visible only in the
-				// GetStatusCompleted args.
+				// Stays 0 if GetCertificateStatus throws. The error is visible in the
+				// GetStatusCompleted args, or faults the task when no handler is attached.
 				int r = 0;
 				try
 				{
@@ -1707,8 +1708,8 @@ namespace nsoftware.SecureBlackbox
 			return Task.Factory.StartNew(() =>
 			{
 				SecureBlackboxErrorBase asyncEx = null;
-				// Stays 0 if Validate throws. The error is visible only in the ValidateCompleted
-				// args.
+				// Stays 0 if Validate throws. The error is visible in the ValidateCompleted
+				// args, or faults the task when no handler is attached.
 				int r = 0;
 				try
 				{
