@@ -1062,9 +1062,9 @@ namespace nsoftware.SecureBlackbox {
         throw new InvalidOperationException("The previous call to '" + this.asyncMethodName + "' has not yet completed.");
 
       this.asyncMethodName = "SignAsync";
-      // The blocking Sign call runs on a pool thread. Core errors are never thrown from the task;
-      // they are reported only through SignCompleted. Exceptions of any other type propagate and
-      // fault the returned Task instead.
+      // The blocking Sign call runs on a pool thread. Core errors are thrown from the task only
+      // when no SignCompleted handler is attached; otherwise they are reported through
+      // SignCompleted. Exceptions of any other type propagate and fault the returned Task.
       return Task.Factory.StartNew(() => {
         Core.SecureBlackboxErrorBase exception = null;
         try {
