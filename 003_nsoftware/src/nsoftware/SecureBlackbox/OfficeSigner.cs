@@ -1619,9 +1619,9 @@ Core.SecureBlackboxErrorBase errorException = new Core.SecureBlackboxErrorBase(_
 			// an immediate second call sees it even if the task has not started yet.
 			asyncMethodName = "CloseAsync";
 			// The work runs on a task from Task.Factory.StartNew. A core failure of type
-			// SecureBlackboxErrorBase does not fault the returned task. It is reported only
-			// through CloseCompleted's error code and description, so callers awaiting the task
-			// must check the event to learn of a failure.
+			// SecureBlackboxErrorBase faults the returned task only when no CloseCompleted
+			// handler is attached. Otherwise it is reported through CloseCompleted's error code
+			// and description, and the task completes normally.
 			return System.Threading.Tasks.Task.Factory.StartNew(() => {
 				Core.SecureBlackboxErrorBase exception = null;
 				try {
