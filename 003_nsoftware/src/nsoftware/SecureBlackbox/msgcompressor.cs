@@ -763,10 +763,11 @@ Neo.NeoOuterLayerEndpoint.SetRtk("");
 					}
 					catch (SecureBlackboxErrorBase _e2)
 					{
-						// Core errors do not fault the Task. They are reported only through
-						// CompressCompleted's ErrorCode and Description, so awaiting the Task does
-						// not reveal a failure.
+						// Core errors fault the Task only when no CompressCompleted handler is
+						// attached. Otherwise they are reported through CompressCompleted's
+						// ErrorCode and Description, and the Task completes normally.
 						_e = _e2;
+						if (CompressCompleted == null) throw new SecureBlackboxMessageCompressorException(_e2);
 						return;
 					}
 					finally
