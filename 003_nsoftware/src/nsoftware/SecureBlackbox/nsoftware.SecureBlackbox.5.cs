@@ -2252,9 +2252,9 @@ public class SOAPClient
 			return System.Threading.Tasks.Task.Factory.StartNew(() =>
 			{
 				// Only SecureBlackboxErrorBase is caught here, and it is reported through the
-				// completed event rather than thrown. The returned task then completes normally
-				// even when the send failed. Any other exception type skips the catch, still runs
-				// the finally block, and faults the task.
+				// completed event rather than thrown, unless no handler is attached. The returned task
+				// then completes normally even when the send failed. Any other exception type skips the
+				// catch, still runs the finally block, and faults the task.
 				Core.SecureBlackboxErrorBase ex = null;
 				try
 				{
@@ -2263,6 +2263,7 @@ public class SOAPClient
 				catch (Core.SecureBlackboxErrorBase ex2)
 				{
 					ex = ex2;
+					if (SendMessageCompleted == null) throw new SecureBlackboxSOAPClientException(ex2);
 				}
 				finally
 				{
@@ -2334,6 +2335,7 @@ public class SOAPClient
 				catch (Core.SecureBlackboxErrorBase ex2)
 				{
 					ex = ex2;
+					if (SendMessageWithAttachmentsCompleted == null) throw new SecureBlackboxSOAPClientException(ex2);
 				}
 				finally
 				{
