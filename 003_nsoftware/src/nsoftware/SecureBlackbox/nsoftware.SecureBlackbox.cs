@@ -2163,9 +2163,10 @@ namespace nsoftware.SecureBlackbox {
       // that event may start another async call without getting the "not yet completed" error. If
       // the flag were cleared after the event instead, such a handler would always fail.
       return System.Threading.Tasks.Task.Factory.StartNew(() => {
-        // A SecureBlackboxException2 from the host is captured here instead of being thrown. The
-        // returned Task therefore completes without a fault, and the only way to see the error is
-        // the ErrorCode and Description on CleanupCompleted. Any other exception type is not
+        // A SecureBlackboxException2 from the host faults the Task only when no CleanupCompleted
+        // handler is attached. Otherwise it is captured here, the Task completes without a fault,
+        // and the error is seen only in the ErrorCode and Description on CleanupCompleted. Any
+        // other exception type is not
         // caught, so the task faults, but the finally block still clears the flag and raises the
         // event with empty error fields.
         Core.SecureBlackboxException2 __ex = null;
@@ -2174,6 +2175,7 @@ namespace nsoftware.SecureBlackbox {
           return;
         } catch (Core.SecureBlackboxException2 __exOuter) {
           __ex = __exOuter;
+          if (CleanupCompleted == null) throw new SecureBlackboxFTPServerException(__exOuter);
           return;
         } finally {
           asyncMethodName = "";
@@ -2344,9 +2346,9 @@ namespace nsoftware.SecureBlackbox {
         throw new System.InvalidOperationException("The previous call to '" + asyncMethodName + "' has not yet completed.");
       }
       asyncMethodName = "StartAsync";
-      // StartAsync follows the same pattern as CleanupAsync. Host errors never fault the returned
-      // Task; they appear only in the StartCompleted arguments. The busy flag is cleared before
-      // that event is raised.
+      // StartAsync follows the same pattern as CleanupAsync. Host errors fault the returned Task
+      // only when no StartCompleted handler is attached; otherwise they appear in its arguments.
+      // The busy flag is cleared before that event is raised.
       return System.Threading.Tasks.Task.Factory.StartNew(() => {
         Core.SecureBlackboxException2 __ex = null;
         try {
@@ -2354,6 +2356,7 @@ namespace nsoftware.SecureBlackbox {
           return;
         } catch (Core.SecureBlackboxException2 __exOuter) {
           __ex = __exOuter;
+          if (StartCompleted == null) throw new SecureBlackboxFTPServerException(__exOuter);
           return;
         } finally {
           // The flag is cleared before StartCompleted runs, so a handler may call StopAsync or
@@ -2395,7 +2398,7 @@ namespace nsoftware.SecureBlackbox {
       asyncMethodName = "StopAsync";
       // StopAsync follows the same pattern as StartAsync. A host error is reported through
       // StopCompleted, not through the Task. If no StopCompleted handler is attached, such an
-      // error is silently lost.
+      // error faults the Task.
       return System.Threading.Tasks.Task.Factory.StartNew(() => {
         Core.SecureBlackboxException2 __ex = null;
         try {
@@ -2403,6 +2406,7 @@ namespace nsoftware.SecureBlackbox {
           return;
         } catch (Core.SecureBlackboxException2 __exOuter) {
           __ex = __exOuter;
+          if (StopCompleted == null) throw new SecureBlackboxFTPServerException(__exOuter);
           return;
         } finally {
           // The flag is cleared before StopCompleted runs, so the handler is allowed to start
