@@ -1203,6 +1203,7 @@ namespace sbx220a
 			else if (SBBufferUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EC_QX))
 			{
 				FQX = SBBufferUtils.__Global.CloneArray(value);
+				SBUtils.__Global.SetLength(ref FQ, 0);
 				// The public key only counts as loaded once both coordinates are non-empty, so
 				// setting QX and QY can happen in either order.
 				FPublicLoaded = FQX != null && FQX.Length > 0 && FQY != null && FQY.Length > 0;
@@ -1210,6 +1211,7 @@ namespace sbx220a
 			else if (SBBufferUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EC_QY))
 			{
 				FQY = SBBufferUtils.__Global.CloneArray(value);
+				SBUtils.__Global.SetLength(ref FQ, 0);
 				FPublicLoaded = FQX != null && FQX.Length > 0 && FQY != null && FQY.Length > 0;
 			}
 			else if (SBBufferUtils.__Global.CompareContent(propID, SBCryptoProv.__Global.SB_KEYPROP_EC_Q))
