@@ -128,9 +128,8 @@ namespace sbx220a
 			}
 			else if (xx.B(name, "LogFile"))
 			{
-				// This branch reads DumpFile without the null check that the other log settings
-				// have.
-				return this.oc().oa(SBDumper.__Global.Dumper.DumpFile);
+				// With no dumper, the file name reads as empty, like the other log settings.
+				return this.oc().oa(SBDumper.__Global.Dumper != null ? SBDumper.__Global.Dumper.DumpFile : "");
 			}
 			else if (xx.B(name, "LogDestination"))
 			{
@@ -277,7 +276,10 @@ namespace sbx220a
 			}
 			else if (xx.B(name, "LogFile"))
 			{
-				SBDumper.__Global.Dumper.DumpFile = this.oc().B(value);
+				if (SBDumper.__Global.Dumper != null)
+				{
+					SBDumper.__Global.Dumper.DumpFile = this.oc().B(value);
+				}
 			}
 			else if (xx.B(name, "LogDestination"))
 			{
