@@ -925,8 +925,8 @@ namespace sbx220k
                     }
                 }
             }
-            // One failed signature with a non-zero dsk clears dve for the whole run.
-            if (((Gj) signature).A == 0 ? false : signature.dsk != 0)
+            // One failed signature or a non-zero dsk clears dve for the whole run.
+            if (((Gj) signature).A != 0 || signature.dsk != 0)
                 dve = false;
         }
         /// <summary>
