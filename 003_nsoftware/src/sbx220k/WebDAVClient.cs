@@ -194,9 +194,9 @@ public class WebDAVClientImpl : bqY {
           // includeFiles is set.
           bool skip = ((entry.Collection)&&(!includeDirs)) || ((!entry.Collection)&&(!includeFiles));
           if (!skip) {
-          result = result + entry.FullURL;
-          if (index < (objects.Count - 1))
+          if (result.Length > 0)
              result = result + "\r\n";
+          result = result + entry.FullURL;
           if (owner != null) {
              // The same UTC string is passed for all three time slots because the storage object
              // carries only LastModified.
