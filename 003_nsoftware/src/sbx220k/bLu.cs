@@ -873,6 +873,7 @@ namespace sbx220k {
             this.policyUri = "";
             this.policyExplicitText = "";
             this.policyNoticeNumbers = new int[0];
+            this.policyNoticeOrganization = "";
             this.claimedRoleText = "";
             this.claimedRolesXml = "";
             this.dataObjectFormats.Clear();
