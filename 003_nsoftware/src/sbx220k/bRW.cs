@@ -689,7 +689,7 @@ namespace sbx220k
 													if (SBBufferUtils.__Global.CompareContent(parameters.get_OIDs(index), SBStrUtils.__Global.StrToUTF8("AllowOSStorage")))
 														ekj = SBStrUtils.__Global.StringEquals(value, "true") || SBStrUtils.__Global.StringEquals(value, "yes");
 					if (eventSink != null)
-						B(SBStrUtils.__Global.UTF8ToStr(ejv.Parameters.get_OIDs(index)), value);
+						B(SBStrUtils.__Global.UTF8ToStr(parameters.get_OIDs(index)), value);
 				}
 			}
 		}
