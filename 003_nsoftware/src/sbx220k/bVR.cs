@@ -391,6 +391,7 @@ namespace sbx220k
         protected void SignOpened(bool external)
         {
             externalSigning = external;
+            asyncSigning = false;
             if (!fmd)
                 sbx220k.jV.n(1048579, "The document is not opened");
             // Only one sign, upgrade or timestamp is allowed per opened session.
@@ -1955,7 +1956,7 @@ namespace sbx220k
         {
             if (flt.DN(name))
                 flt.aR(name, value);
-            if (signingHelper.DN(name))
+            else if (signingHelper.DN(name))
                 signingHelper.aR(name, value);
             else if (sbx220k.jV.Y(name, "PolicyUNOrganization"))
                 signingHelper.bj(DS().Dj(value));
