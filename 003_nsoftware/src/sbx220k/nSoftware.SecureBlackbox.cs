@@ -1097,9 +1097,6 @@ public partial class bTH : bWA {
         object obj = document;
         sbx220k.jV.p(ref obj);
         document = (SBXMLCore.TElXMLDOMDocument)obj;
-        obj = this.certStorage;
-        sbx220k.jV.p(ref obj);
-        this.certStorage = (SBCustomCertStorage.TElMemoryCertStorage)obj;
       }
     }
   protected byte[] SaveWithBinding(SBXMLCore.TElXMLDOMDocument document)
@@ -1208,9 +1205,6 @@ public partial class bTH : bWA {
         object obj = document;
         sbx220k.jV.p(ref obj);
         document = (SBXMLCore.TElXMLDOMDocument)obj;
-        obj = this.certStorage;
-        sbx220k.jV.p(ref obj);
-        this.certStorage = (SBCustomCertStorage.TElMemoryCertStorage)obj;
       }
     }
   protected void WriteFile(string fileName, byte[] data)
