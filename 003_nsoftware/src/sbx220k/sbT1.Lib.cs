@@ -532,6 +532,7 @@ namespace sbx220k
 					((Gj)info).A = 3;
 				else
 					((Gj)info).A = 1;
+				dve = false;
 				return;
 			}
 			d(0, dsw + ".BeforeValidateSignature.Signature", handler);
