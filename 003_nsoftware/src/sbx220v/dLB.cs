@@ -65,28 +65,28 @@ namespace sbx220v
 			dLB self = this;
 			// The content type must be set before the call, because the base request reads it when
 			// it sends.
-			dlb.qw("application/json");
+			self.qw("application/json");
 			((MC) self).Q(url, content);
 		}
 		
 		public void j(String url, String content)
 		{
 			dLB self = this;
-			dlb.qw("application/json");
+			self.qw("application/json");
 			self.N(url, content);
 		}
 		
 		public void Q(String url, String content)
 		{
 			dLB self = this;
-			dlb.qw("application/xml");
+			self.qw("application/xml");
 			((MC) self).Q(url, content);
 		}
 		
 		public void A(String url, String content)
 		{
 			dLB self = this;
-			dlb.qw("application/xml");
+			self.qw("application/xml");
 			self.N(url, content);
 		}
 		
