@@ -525,6 +525,7 @@ namespace sbx220v
                                                     // The timestamp chain is validated as of the
                                                     // timestamp's own signing time.
                                                     certValidator.Validate(signature.Timestamp.SigningCertificate, (SBCustomCertStorage.TElCustomCertStorage)signature.Certificates, false, signature.Timestamp.SigningTime, ref validity, ref reason);
+                                                    OnChainValidated(signature.Timestamp.SigningCertificate.SubjectRDN, dVZ.j(validity), dVZ.g(reason));
                                                 }
                                             }
                                         }
