@@ -383,13 +383,24 @@ namespace sbx220v {
           }
 
           break;
-        // Mode 3 uses oid and value, which are still null at this point, since nothing in this
-        // branch assigns them.
+        // Mode 3 adds each configured value as a separate attribute entry, even when its OID is
+        // already present.
         case 3:
-          attrIndex = attributes.Count;
-          attributes.Count = attrIndex + 1;
-          attributes[attrIndex] = oid;
-          attributes.get_Values(attrIndex).Add(value);
+          last = unsignedAttributes.get_Count() - 1;
+          i = 0;
+          if (i <= last) {
+            last++;
+            do {
+              oid = dtL.d(unsignedAttributes.V(i).F());
+              value = dtL.e(unsignedAttributes.V(i).H());
+              attrIndex = attributes.Count;
+              attributes.Count = attrIndex + 1;
+              attributes[attrIndex] = oid;
+              attributes.get_Values(attrIndex).Add(value);
+              i++;
+            } while(i != last);
+          }
+
           break;
       }
     }
@@ -949,9 +960,9 @@ namespace sbx220v {
               dyH.Mt(ex);
             }
 
-            // Unlike in signing, this runs even when an output file was given, since only the
-            // stream is checked.
-            if (outputStream == null) outputBytes = dyH.e(output);
+            // As in signing, outputBytes is filled only when neither an output file nor an output
+            // stream was given.
+            if ((ZS.sf(outputFile)) && (outputStream == null)) outputBytes = dyH.e(output);
           }
 
           finally {
@@ -1024,7 +1035,7 @@ namespace sbx220v {
               dyH.Mt(ex);
             }
 
-            if (outputStream == null) outputBytes = dyH.e(output);
+            if ((ZS.sf(outputFile)) && (outputStream == null)) outputBytes = dyH.e(output);
           }
 
           finally {
