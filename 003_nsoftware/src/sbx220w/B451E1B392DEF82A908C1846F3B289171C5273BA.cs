@@ -676,6 +676,8 @@ public class QQs : QyD {
                         // The timestamp signer's chain is checked at the timestamp's own time, not
                         // the chosen validation time.
                         certValidator.Validate(sig.Timestamp.SigningCertificate, (sig.Certificates as SBCustomCertStorage.TElCustomCertStorage), false, sig.Timestamp.SigningTime, ref validity, ref reason);
+                        QOf.y((certValidator.UsedCertificates as SBCustomCertStorage.TElCustomCertStorage), usedCertificates, false);
+                        OnChainValidated(sig.Timestamp.SigningCertificate.SubjectRDN, QOG.d(validity), QOG.C(reason));
                       }
                     }
                   }
