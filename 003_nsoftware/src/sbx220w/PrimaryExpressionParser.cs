@@ -11,7 +11,7 @@ expression = Up.H(Up.p(expression));
 // This parser is tried first, so its result wins over the grouped, path, filter and call attempts
 // below.
 result = Kf.y(expression,xpath);
-if (result == null) {
+if (result == null && SBXMLPath.__Global.l(expression) > 0) {
 // Only a string that both starts with an opening and ends with a closing parenthesis is treated as
 // grouped; the outer pair is stripped before parsing the inside.
 if (expression[0]== '('
