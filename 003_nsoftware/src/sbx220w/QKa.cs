@@ -1332,13 +1332,14 @@ namespace sbx220w {
 					}
 					int dd = ezj.Count - 1;
 					int dk = 0;
+					string dn = cg;
 					if (dk <= dd) {
 						dd++;
 						// The loop does not stop at the first hit, so when several directories
 						// contain the file, the last one wins.
 						do {
 							if (! zE.l(ezj[dk])) {
-								cj = System.IO.Path.GetFullPath(ezj[dk] + new string(Qys.l(), 1) + cg);
+								cj = System.IO.Path.GetFullPath(ezj[dk] + new string(Qys.l(), 1) + dn);
 								if (zE.GM(cj)) {
 									cg = cj;
 									db = true;
