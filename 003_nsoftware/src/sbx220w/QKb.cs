@@ -139,6 +139,7 @@ namespace sbx220w
                 object released = this.ewb;
                 zE.J(ref released);
                 this.ewb = (SBPDF.TElPDFDocument) released;
+                this.i(false);
                 released = this.exu;
                 zE.J(ref released);
                 this.exu = (SBCustomCertStorage.TElCustomCertStorage) released;
