@@ -395,7 +395,7 @@ public class QKc : zs {
 		if (ewy.WidgetProps.OffsetYReal < 0 & j) if (i.PageInfoCount > 0) e.WidgetProps.OffsetYReal = i[0].Height + ewy.WidgetProps.OffsetYReal; else e.WidgetProps.OffsetYReal = -ewy.WidgetProps.OffsetYReal; else e.WidgetProps.OffsetYReal = ewy.WidgetProps.OffsetYReal;
 		// Any positive offset or a nonzero ewv on the placement settings turns off automatic
 		// positioning so the explicit position is kept.
-		if (ewy.WidgetProps.OffsetXReal > 0 || ewy.WidgetProps.OffsetYReal > 0 || v.ewv != 0) e.WidgetProps.AutoPos = false;
+		if (ewy.WidgetProps.OffsetXReal > 0 || ewy.WidgetProps.OffsetYReal > 0 || (v != null && v.ewv != 0)) e.WidgetProps.AutoPos = false;
 		// A positive width or height turns off automatic sizing; zero in both leaves the library
 		// free to size the widget.
 		if (ewy.WidgetProps.WidthReal > 0 | ewy.WidgetProps.HeightReal > 0) e.WidgetProps.AutoSize = false;
