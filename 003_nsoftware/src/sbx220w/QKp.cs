@@ -305,7 +305,7 @@ namespace sbx220w
                 zE.J(ref released);
                 output = (Stream) released;
                 if (!zE.l(tempFileName))
-                    System.IO.File.Delete(this.ewq);
+                    System.IO.File.Delete(tempFileName);
             }
         }
 
@@ -512,15 +512,24 @@ namespace sbx220w
             {
                 this.ewl = zE.d();
                 this.OpenDocument(forEdit);
-                this.n();
-                ((QKO)this).C();
-                this.V();
-                if (this.autoValidate && this.exn.get_Count() > 0)
-                    this.U();
-                this.Q();
-                // Set only after every step succeeds, so a failed open never leaves the component
-                // marked as in view mode.
-                this.ewn = true;
+                try
+                {
+                    this.n();
+                    ((QKO)this).C();
+                    this.V();
+                    if (this.autoValidate && this.exn.get_Count() > 0)
+                        this.U();
+                    this.Q();
+                    // Set only after every step succeeds, so a failed open never leaves the component
+                    // marked as in view mode.
+                    this.ewn = true;
+                }
+                catch
+                {
+                    this.ResetValidation();
+                    this.CloseDocument(false);
+                    throw;
+                }
             }
             catch (zi)
             {
