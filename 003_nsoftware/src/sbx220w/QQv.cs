@@ -465,10 +465,23 @@ namespace sbx220w
 					break;
 				}
 				case 3:
-					index = h.Count;
-					h.Count = index + 1;
-					h[index] = array;
-					h.get_Values(index).Add(array2);
+					num = unsignedAttributes.get_Count() - 1;
+					num2 = 0;
+					if (num2 <= num)
+					{
+						num++;
+						do
+						{
+							array = QsK.p(unsignedAttributes.R(num2).i());
+							array2 = QsK.E(unsignedAttributes.R(num2).J());
+							index = h.Count;
+							h.Count = index + 1;
+							h[index] = array;
+							h.get_Values(index).Add(array2);
+							num2++;
+						}
+						while (num2 != num);
+					}
 					break;
 				}
 				return;
