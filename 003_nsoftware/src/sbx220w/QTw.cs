@@ -256,9 +256,9 @@ public class QTw : QTx
         else
             assertion.IssueInstant = zE.i(fgl.DK());
 
-        // A Conditions element is written only when at least one condition exists. NotBefore and
-        // NotOnOrAfter are dropped when the list is empty, even if they are set.
-        if (ffm.get_Count() > 0)
+        // A Conditions element is written when at least one condition exists or when NotBefore or
+        // NotOnOrAfter is set.
+        if (ffm.get_Count() > 0 || !zE.l(fgl.Ds()) || !zE.l(fgl.DE()))
         {
             assertion.Conditions = new SBXMLSAMLCore.TElSAMLConditionsElement();
             
