@@ -345,11 +345,20 @@ namespace sbx220w
 				}
 				catch (zi)
 				{
+					self.ReleaseAfterFailedLoad();
 					throw;
 				}
 				catch (System.Exception ex)
 				{
-					Qys.H(ex, "Failed to load the file");
+					try
+					{
+						Qys.H(ex, "Failed to load the file");
+					}
+					catch (System.Exception)
+					{
+						self.ReleaseAfterFailedLoad();
+						throw;
+					}
 				}
 			}
 			else
@@ -357,6 +366,19 @@ namespace sbx220w
 				zE.R(1048579, "The component is not in edit mode");
 			// The depth is increased only after a successful load. A throw above leaves evn at 0.
 			evn++;
+		}
+		private void ReleaseAfterFailedLoad()
+		{
+			try
+			{
+				if (evo)
+					Q(false);
+				else
+					K();
+			}
+			catch (System.Exception)
+			{
+			}
 		}
 		/// <summary>
 		/// Closes one nesting level. The document is released only when the depth reaches 0. Extra
@@ -395,7 +417,7 @@ namespace sbx220w
 						zE.R(1048579, "The component is not in edit mode");
 				}
 			else
-				if (evn > 0)
+				if (evn > 0 ? save : false)
 			{
 				if (!save ? false : !evo)
 					zE.R(1048579, "The component is not in edit mode");
@@ -1029,8 +1051,8 @@ namespace sbx220w
 					self.i();
 				}
 			}
-			// A nonzero status with a nonzero dwy clears dzs, marking the set as not fully valid.
-			if (((xO)info).o == 0 ? false : !(info.dwy == 0))
+			// A nonzero status, or a nonzero dwy, clears dzs, marking the set as not fully valid.
+			if (((xO)info).o == 0 ? !(info.dwy == 0) : true)
 				dzs = false;
 		}
 		/// <summary>
