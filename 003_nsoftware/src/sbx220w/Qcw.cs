@@ -894,7 +894,7 @@ namespace sbx220w
 					}
 				}
 				self.l(0, dxk + ".AfterLoadDocument.DataDocument", j);
-				if (dwl) QGH.Gu(dwg);
+				if (dwl) QGH.Gu(j);
 			}
 			catch (zi)
 			{
