@@ -1580,9 +1580,9 @@ namespace sbx220w
 					// The totals move even when the append failed and the exception was passed to
 					// Qys.Pm, so they may run ahead of the server until the next status refresh.
 					eqy.d(eqy.O() + 1);
-					// A non-zero flag set without the Seen bit counts the new message as unseen,
-					// but flags of zero leave the unseen count unchanged.
-					if (flags != 0 && (flags & MessageFlagSeen) == 0)
+					// A flag set without the Seen bit, including no flags at all, counts the new
+					// message as unseen.
+					if ((flags & MessageFlagSeen) == 0)
 						eqy.GG( eqy.Z() + 1 );
 					if (result.UIDValidity != 0)
 						eqy.GX(result.UIDValidity);
@@ -1650,7 +1650,7 @@ namespace sbx220w
 					}
 					eqy.Z(eqy.f() + 1);
 					eqy.d(eqy.O() + 1);
-					if (flags != 0 && (flags & MessageFlagSeen) == 0)
+					if ((flags & MessageFlagSeen) == 0)
 						eqy.GG( eqy.Z() + 1 );
 					if (result.UIDValidity != 0)
 					    eqy.GX(result.UIDValidity);
@@ -1780,7 +1780,7 @@ namespace sbx220w
 					eqy.Z(eqy.f() + 1);
 					eqy.d(eqy.O() + 1);
 					
-					if (flags != 0 && (flags & MessageFlagSeen) == 0)
+					if ((flags & MessageFlagSeen) == 0)
 						eqy.GG( eqy.Z() + 1 );
 						
 					if (result.UIDValidity != 0)
