@@ -828,6 +828,13 @@ public class Qfr : QOT
 				}
 			catch (Exception ex)
 				{
+					try
+						{
+							K();
+						}
+					catch (Exception)
+						{
+						}
 					Qys.Pm(ex);
 				}
 			p();
