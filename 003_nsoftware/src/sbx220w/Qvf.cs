@@ -85,6 +85,7 @@ namespace sbx220w
 							Object temp = stored;
 							zE.J(ref temp);
 							stored = (ba)temp;
+							entry.Q((ba)null);
 						}
 					}
 					else
