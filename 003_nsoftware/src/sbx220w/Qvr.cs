@@ -93,6 +93,7 @@ namespace sbx220w
 							Object temp = stored;
 							zE.J(ref temp);
 							stored = (Qnc)temp;
+							entry.f((Qnc)null);
 						}
 					}
 					else
