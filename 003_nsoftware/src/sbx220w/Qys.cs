@@ -67,7 +67,8 @@ namespace sbx220w
     {
       Stream 
         ret = new MemoryStream();
-      ret.Write(tupData, 0, tupData != null ? tupData.Length : 0);
+      if (tupData != null)
+        ret.Write(tupData, 0, tupData.Length);
       ret.Position = 0;
       return ret;
     }
