@@ -556,7 +556,7 @@ namespace sbx220x
       xPath = on.v(on.m(xPath));
       // The od parser always gets the first attempt, so the others run only when it returns null.
       idx = od.b(xPath, parent);
-      if (idx == null)
+      if (idx == null && SBXMLPath.__Global.L(xPath) > 0)
         if (xPath[0] == '(' && xPath[SBXMLPath.__Global.L(xPath) - 1] == ')')
         {
           // Takes the span after the opening parenthesis with length minus 2 characters; for a
