@@ -12,7 +12,7 @@ namespace sbx240G {
 		protected internal System.DateTime validTo;
 		protected internal string publicKeyAlgorithm;
 		protected internal string publicKeyParam;
-		protected internal string listDelimiter;
+		protected internal string listDelimiter = "\r\n";
 		protected internal bool qualifiedByTrustedList;
 		protected internal string qualifiedInfo;
 		
@@ -145,9 +145,10 @@ namespace sbx240G {
 			// a previous positive result in place.
 			qualifiedByTrustedList = false;
 			qualifiedInfo = "";
-			// The status string is not kept. Only qualifiedByTrustedList is updated here, through
-			// the ref argument. qualifiedInfo is left empty after the reset above.
+			// The status string is kept in qualifiedInfo, and qualifiedByTrustedList is updated
+			// through the ref argument.
 			string status = SBTrustedList.__Global.TSLManager().GetQualifiedStatusEx(self.get_CertificateEx(), (SBCustomCertStorage.TElCertificateLookup) null, option, trustedLists, httpClient, validator, validationTime, ref statusList, ref provider, ref service, ref historyInstance, ref statusFound, ref qualifiedByTrustedList);
+			qualifiedInfo = status;
 		}
 
 		public int GetMode()
@@ -447,7 +448,7 @@ namespace sbx240G {
 				else
 					hashAlgorithm = this.x509Certificate.PreferredHashAlgorithm;
 			else if (mode == 2)
-				if (preferredHashAlgorithm != 65535)
+				if (preferredHashAlgorithm != 65535 && preferredHashAlgorithm != 32767)
 					hashAlgorithm = preferredHashAlgorithm;
 				else
 					hashAlgorithm = SBConstants.__Global.GetHashAlgorithmBySigAlgorithm(request.SignatureAlgorithm);
@@ -1222,9 +1223,8 @@ namespace sbx240G {
 		[Yw("", true)]
 		public CertificateEntity(string fileName)
 		{
-			// Mode starts at 0 so the loader can set it to match what it finds. listDelimiter is
-			// not initialised in these constructors and stays null until set_ListDelimiter is
-			// called.
+			// Mode starts at 0 so the loader can set it to match what it finds. listDelimiter
+			// starts as "\r\n" from its field initialiser until set_ListDelimiter is called.
 			mode = 0;
 			this.x509Certificate = new SBX509Ex.TElX509CertificateEx((SBBaseClasses.TSBComponentBase) null);
 			request = new SBPKCS10.TElCertificateRequest((SBBaseClasses.TSBComponentBase) null);
