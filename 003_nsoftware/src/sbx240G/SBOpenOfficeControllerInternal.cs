@@ -961,7 +961,7 @@ this.d();
 
 // A failed signature, or a non-zero s, clears the overall validity flag efs that T() set to true
 // before the loop.
-if (info.egn != 0 && info.s != 0)
+if (info.egn != 0 || info.s != 0)
 efs = false;
 }
 
