@@ -330,13 +330,15 @@ namespace sbx240G
 			{
 				if (fju)
 				{
+					bool closed = false;
 					try
 					{
 						state = CloseDocument(save, async);
+						closed = true;
 					}
 					finally
 					{
-						base.Y(save);
+						base.Y(save && closed);
 						hGc.Jp(fjy);
 					}
 					fju = false;
