@@ -279,6 +279,8 @@ namespace sbx240G
 				obj = this.q;
 				YF.Y(ref obj);
 				this.q = (SBCustomCertStorage.TElCustomCertStorage) obj;
+				self.i(false);
+				hGc.Jp(flh);
 				YF.A(26214403, "The file is not encrypted");
 			}
 		}
