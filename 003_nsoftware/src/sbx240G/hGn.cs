@@ -292,6 +292,14 @@ namespace sbx240G
 			{
 				LE.M(ex, "Operation failed");
 			}
+			finally
+			{
+				if (! fju && (fjn != null))
+				{
+					((FE) self).d();
+					self.n(false);
+				}
+			}
 		}
 
 		public void e(bool save)
@@ -411,7 +419,7 @@ namespace sbx240G
 				if (index < 0)
 					FL.Q();
 				
-				if ((index >= 0) && (fjn.SignatureCount <= index))
+				if ((index < 0) || (fjn.SignatureCount <= index))
 					YF.A(1048577, "Index out of bounds");
 				
 				// The id is read before removal so the entries in egf that refer to it can be
@@ -491,7 +499,7 @@ namespace sbx240G
 					if (index < 0)
 						FL.Q();
 					
-					if ((index >= 0) && (fjn.SignatureCount <= index))
+					if ((index < 0) || (fjn.SignatureCount <= index))
 						YF.A(1048577, "Index out of bounds");
 					
 					fjn.RemoveSignature(index, removeOption);
