@@ -18,6 +18,8 @@ namespace sbx240G
 		protected long accuracy;
 		protected byte[] requestBytes;
 		protected string fixedTime;
+		[ThreadStatic]
+		private static string localFixedTime;
 		
 		protected override SBSSLServer.TElSimpleSSLServer by()
 		{
@@ -73,12 +75,12 @@ namespace sbx240G
 			serial = YF.S(serial, 16);
 			SBRandom.__Global.SBRndGenerate(serial, 0, ((serial != null) ? ((System.Array)serial).Length : 0));
 			server.TSPInfo.SerialNumber = serial;
-			// A non-empty fixedTime, set only during c, replaces the current UTC time; the host
-			// may still change the time in the event.
-			if (((this.fixedTime != null) ? this.fixedTime.Length : 0) == 0)
+			// A non-empty fixedTime, set only during c on the calling thread, replaces the current
+			// UTC time; the host may still change the time in the event.
+			if (((localFixedTime != null) ? localFixedTime.Length : 0) == 0)
 				server.TSPInfo.Time = SBDateUtils.__Global.DateTimeUtcNow();
 			else
-				server.TSPInfo.Time = YF.g(this.fixedTime);
+				server.TSPInfo.Time = YF.g(localFixedTime);
 			bool[] acceptRef = YF.Cf(true);
 			string[] timeRef = YF.CE(YF.X(server.TSPInfo.Time));
 			if (eventSink != null)
@@ -529,6 +531,7 @@ namespace sbx240G
 				client = (SBTSPClient.TElFileTSPClient)disposed;
 			}
 			this.fixedTime = time;
+			localFixedTime = time;
 			try
 			{
 				return n(requestBytes, tokenOnly);
@@ -536,6 +539,7 @@ namespace sbx240G
 			finally
 			{
 				this.fixedTime = "";
+				localFixedTime = "";
 			}
 		}
 		
