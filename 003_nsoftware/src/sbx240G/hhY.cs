@@ -127,7 +127,7 @@ namespace sbx240G
 				status = 2;
 			else
 				status = 4;
-			self.y(tspInfo, euf, status, validity, reason);
+			self.y(tspInfo, hrS.Z(timestampType), status, validity, reason);
 		}
 		protected void i(Object sender, SBX509.TElX509Certificate certificate, ref string location)
 		{
@@ -1192,10 +1192,10 @@ namespace sbx240G
 					signer.TSPClient = self.Y();
 			if (SBStrUtils.__Global.StringEquals(this.efr, "ES.Factura", true))
 			{
-				// The "emisor" role is added only when a claimed role text is set and no
+				// The "emisor" role is added only when no claimed role text and no
 				// claimed-role XML is set. Extended forms use the V2 signer role and inclusion
 				// flag 4. Other forms use the V1 role and flag 1.
-				if ((!YF.f(sigInfo.m)) && (YF.f(sigInfo.j)))
+				if ((YF.f(sigInfo.m)) && (YF.f(sigInfo.j)))
 				{
 					int included = signer.Included;
 					if (SBXMLAdES.__Global.IsExtendedXAdESForm(signer.XAdESForm))
