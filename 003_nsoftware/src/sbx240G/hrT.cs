@@ -728,9 +728,8 @@ namespace sbx240G {
 					}
 				}
 				d(0, ecw + ".AfterLoadDocument.DataDocument", fhi);
-				// After loading data the signed document, not the data document, gets the optional
-				// processing.
-				if (evf) hrS.xO(eva);
+				// After loading data the data document gets the optional processing.
+				if (evf) hrS.xO(fhi);
 			} catch (YL) {
 				throw;
 			} catch (System.Exception error) {
