@@ -190,11 +190,17 @@ namespace sbx240k {
             try {
                 ech = fo.b();
                 self.b(forEdit);
-                self.y();
-                self.i();
-                self.O();
-                self.T();
-                if (eev ? efc.get_Count() > 0 : false) self.K();
+                try {
+                    self.y();
+                    self.i();
+                    self.O();
+                    self.T();
+                    if (eev ? efc.get_Count() > 0 : false) self.K();
+                } catch {
+                    self.g();
+                    self.K(false);
+                    throw;
+                }
                 fgi = true;
             } catch (fI) {
                 throw;
@@ -306,6 +312,7 @@ namespace sbx240k {
             ech = fo.b();
             eeu = false;
             self.b(true);
+            bool removed = false;
             try {
                 self.y();
                 self.i();
@@ -328,10 +335,11 @@ namespace sbx240k {
                     }
                     fgb.RemoveSignature(0, removalKind);
                 }
+                removed = true;
             } finally {
                 self.g();
-                // Saves even when an earlier step threw, since K(true) is in the finally block.
-                self.K(true);
+                // Saves only when every step above completed; otherwise closes without saving.
+                self.K(removed);
             }
         }
 
