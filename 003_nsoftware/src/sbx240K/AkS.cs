@@ -186,6 +186,8 @@ namespace sbx240k {
                 disposable = certStorage;
                 fo.v(ref disposable);
                 certStorage = (SBCustomCertStorage.TElCustomCertStorage) disposable;
+                base.b(false);
+                Akl.Qo(this.t);
                 fo.m(26214403, "The file is not encrypted");
             }
         }
