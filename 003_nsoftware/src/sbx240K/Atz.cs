@@ -36,6 +36,22 @@ namespace sbx240k
 			defaultSignedParts.Clear();
 		}
 
+		private void ReleaseOpenedDocument()
+		{
+			object obj = document;
+			fo.v(ref obj);
+			document = (TElOfficeDocument)obj;
+			if (editMode)
+				FinishWorkStream(false);
+			else if (workStream != null ? !workStream.Equals(ecd) : false)
+			{
+				obj = workStream;
+				fo.v(ref obj);
+				workStream = (System.IO.Stream)obj;
+				workStream = null;
+			}
+		}
+
 		protected virtual void DoDocumentLoaded(bool[] cancel)
 		{
 		}
@@ -349,10 +365,12 @@ namespace sbx240k
 				}
 				catch (fI)
 				{
+					self.ReleaseOpenedDocument();
 					throw;
 				}
 				catch (Exception ex)
 				{
+					self.ReleaseOpenedDocument();
 					IM.AM(ex, "Failed to load the file");
 				}
 			}
