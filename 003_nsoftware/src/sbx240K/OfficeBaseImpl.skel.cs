@@ -67,6 +67,19 @@ namespace sbx240K {
       this.m.Clear();
     }
 
+    /// <summary>
+    /// Releases a session whose first open failed after loading, deleting any temp file.
+    /// </summary>
+    private void Ku(){
+      if (fyn) {
+        object obj001 = fyi;
+        Qe.G(ref obj001);
+        fyi = (SBOffice.TElOfficeDocument) obj001;
+        this.T(false);
+      }
+      this.J();
+    }
+
 
     #endregion
 
@@ -448,11 +461,13 @@ namespace sbx240K {
           }
         } 
         catch (Qr) {
+          this.Ku();
           throw;
         }
         catch (System.Exception ex)
         {
           var e = ex;
+          this.Ku();
           zs.u(e, "Failed to load the file");
         }
       }
@@ -513,7 +528,7 @@ namespace sbx240K {
           }
         }
       }
-      else if (fym > 0)
+      else if (fym > 0 && (fyn || save))
       {
         if (save && !fyn)
         {
