@@ -195,11 +195,8 @@ namespace sbx240k
             string[] clientMethods;
             // XOAUTH2 is added to the front of the client list only when a token is set and the
             // server advertises it, so a token, when present, is preferred over a password.
-            if (!fo.H(oauthToken) && IsSupported("XOAUTH2", serverMethods)) {
-                clientMethods = SBStrUtils.__Global.StringSplit(authMethods, ',', true);
-                if (!ListContains("XOAUTH2", clientMethods))
-                    authMethods = "XOAUTH2," + authMethods;
-            }
+            bool preferToken = !fo.H(oauthToken) && IsSupported("XOAUTH2", serverMethods);
+            string initialMethods = authMethods;
             if (events != null)
                 events.FireAuthStart(supported);
             authenticating = true;
@@ -208,6 +205,8 @@ namespace sbx240k
                     // The list is split again on every pass, so an AuthFailed handler that changes
                     // authMethods before asking for a retry changes which method is chosen next.
                     clientMethods = SBStrUtils.__Global.StringSplit(authMethods, ',', true);
+                    if (preferToken && SBStrUtils.__Global.StringEquals(authMethods, initialMethods) && !ListContains("XOAUTH2", clientMethods))
+                        clientMethods = SBStrUtils.__Global.StringSplit("XOAUTH2," + authMethods, ',', true);
                     string method = ChooseMethod(clientMethods, serverMethods);
                     client.Username = username;
                     // The password is cleared before a method is chosen. Only the branch that is
@@ -682,19 +681,28 @@ namespace sbx240k
                 fo.m(1048577, "No address specified");
             if (client != null)
                 fo.m(1048579, "The component is already connected");
-            y(address, port);
-            m(0, "POP3Client.BeforeConnect.Client", client);
             try {
-                client.Open();
+                y(address, port);
+                m(0, "POP3Client.BeforeConnect.Client", client);
+                try {
+                    client.Open();
+                }
+                catch (System.Exception ex) {
+                    IM.Qp(ex);
+                }
+                N();
+                serverInfo.b(client);
+                m(0, "POP3Client.AfterConnect.Client", client);
+                P();
+                m(0, "POP3Client.AfterLogin.Client", client);
             }
-            catch (System.Exception ex) {
-                IM.Qp(ex);
+            catch (System.Exception) {
+                try {
+                    Bf(true);
+                } catch (System.Exception) {
+                }
+                throw;
             }
-            N();
-            serverInfo.b(client);
-            m(0, "POP3Client.AfterConnect.Client", client);
-            P();
-            m(0, "POP3Client.AfterLogin.Client", client);
         }
         /// <summary>
         /// The entry is removed locally once the server accepts the delete, so every later position
