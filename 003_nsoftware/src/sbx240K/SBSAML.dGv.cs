@@ -51,8 +51,9 @@ namespace sbx240K
 			}
 			this.nameId.R(f.NameID, g);
 			this.newId = f.NewID;
-			// Optional parts are read only when present; missing ones keep their earlier values,
-			// which are not cleared first.
+			// Optional parts are read only when present; missing ones are left empty.
+			this.newEncryptedId = "";
+			this.terminate = "";
 			if (f.NewEncryptedID != null)
 			{
 				this.newEncryptedId = f.NewEncryptedID.TextValue;
