@@ -718,9 +718,9 @@ namespace sbx240K
                                     bool validateSignature = true;
                                     bool validateChain = true;
 
-                                    // certFound reflects signingCertificate, which was just
-                                    // cleared above, so it is false on every pass.
-                                    self.HandleSignatureFound(authSignature.Signer, !(signingCertificate == null), ref validateSignature, ref validateChain);
+                                    // certFound reflects whether this signature carries its
+                                    // signing certificate.
+                                    self.HandleSignatureFound(authSignature.Signer, !(authSignature.SigningCertificate == null), ref validateSignature, ref validateChain);
 
                                     // Validate signature if in delayed mode
                                     if (delayVerification && validateSignature)
