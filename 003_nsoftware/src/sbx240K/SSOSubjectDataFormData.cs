@@ -77,13 +77,14 @@ namespace sbx240k
         public void LoadFrom(SBXMLSAMLCore.TElSAMLSubjectConfirmationElement confirmation, SBXMLSAMLCore.TElSAMLSecurityHandler securityHandler)
         {
             // The type check comes before the confirmation is read. SubjectConfirmationData is
-            // read without a null check.
+            // read only when present.
             if (!(confirmation is SBXMLSAMLCore.TElSAMLSubjectConfirmationElement)) fo.x();
 
             method = confirmation._Method;
             // nameId is loaded only when the confirmation carries an ID; otherwise it keeps its
             // previous contents.
             if (confirmation.ID != null) this.nameId.Bp(confirmation.ID, securityHandler);
+            if (confirmation.SubjectConfirmationData == null) return;
             recipient = confirmation.SubjectConfirmationData.Recipient;
             inResponseTo = confirmation.SubjectConfirmationData.InResponseTo;
             dataType = confirmation.SubjectConfirmationData.AType;
