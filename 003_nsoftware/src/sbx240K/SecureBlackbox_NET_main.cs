@@ -283,6 +283,7 @@ namespace sbx240K
             ushort port = 0;
             Self.Reset();
             SBStrUtils.__Global.ParseURL(URLString, true, ref FProtocol, ref FUsername, ref FPassword, ref FHost, ref port, ref FPath, ref FAnchor, ref FParameters);
+            FPort = port;
             string Var = FParameters;
             // A leading "?" is stripped so the first name does not start with it.
             if (SBStrUtils.__Global.StringStartsWith(Var, "?"))
@@ -361,14 +362,14 @@ namespace sbx240K
                 if (Start > -1)
                 {
                     Index = SBStrUtils.__Global.StringIndexOf(Lower, "<secureblackboxasyncstate>");
-                    // Removes from the collection tag up to one character past the start of the
-                    // first state tag, so the first state tag loses its "<".
-                    Result = SBStrUtils.__Global.StringRemove(Data, Start, Index + 1 - Start);
+                    // Removes from the collection tag up to the start of the first state tag, so
+                    // the first state tag is kept whole.
+                    Result = SBStrUtils.__Global.StringRemove(Data, Start, Index - Start);
                     Lower = SBStrUtils.__Global.StringToLower(Result);
                     Index = SBStrUtils.__Global.StringIndexOf(Lower, "</states>");
-                    // Truncates from one character past the start of "</states>", so a "<" is left
+                    // Truncates from the start of "</states>", so nothing of that tag is left
                     // at the end of the result.
-                    Result = SBStrUtils.__Global.StringRemove(Result, Index + 1);
+                    Result = SBStrUtils.__Global.StringRemove(Result, Index);
                 }
                 else
                     Result = Data;
