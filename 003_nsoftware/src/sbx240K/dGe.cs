@@ -6,9 +6,9 @@ namespace sbx240K
     {
         public override QC vn()
         {
-            // Even the plain XMLSignature list hands out XAdES lists and entries, so generic code
-            // always builds the XAdES variant.
-            return new XAdESSignatureList();
+            // The plain XMLSignature list hands out its own list type and XAdES entries, so generic
+            // code always builds the XAdES entry variant.
+            return new XMLSignatureList();
         }
         public override Qm vU()
         {
