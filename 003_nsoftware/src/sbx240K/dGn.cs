@@ -539,10 +539,12 @@ namespace sbx240K
 		/// <summary>
 		/// Handles both session creation and destruction, using the session stage to tell them
 		/// apart. Any other stage is not reported. Unlike the other handlers, this one does not
-		/// check eventSink or the thread type for null.
+		/// check the thread type for null.
 		/// </summary>
 		protected void OnServerSessionCreateHandler(object e, TElSAMLSession sbLocalSession)
 		{
+			if (eventSink == null)
+				return ;
 			TElSAMLIDPSession sbLocalIDPSession = (object)sbLocalSession as TElSAMLIDPSession;
 			TElSimpleSAMLServerSessionThread sbLocalThread = e as TElSimpleSAMLServerSessionThread;
 			if (sbLocalIDPSession.Stage == TSBSAMLIDPStage.issAuthnRequestReceived)
@@ -1591,9 +1593,9 @@ namespace sbx240K
 					sbLocalSignatureHandler.Certificate = signingCertHolder.fL();
 				else
 					sbLocalSignatureHandler.Certificate = null;
-				// Signing uses trustedCertStorage only when the signing chain is not empty.
+				// Signing uses signingChainStorage only when the signing chain is not empty.
 				if (self.JM() != null && self.JM().get_Count() > 0)
-					sbLocalSignatureHandler.CertStorage = trustedCertStorage;
+					sbLocalSignatureHandler.CertStorage = signingChainStorage;
 				else
 					sbLocalSignatureHandler.CertStorage = null;
 				string sbLocalCanonMethod = gbr.P();
