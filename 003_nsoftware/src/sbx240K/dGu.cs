@@ -1036,7 +1036,7 @@ namespace sbx240K
 				}
 				J(0, emi + ".AfterLoadDocument.DataDocument", dataDocument);
 				if (x)
-					dsK.pK(elw);
+					dsK.pK(dataDocument);
 			}
 			catch (Qr)
 			{
