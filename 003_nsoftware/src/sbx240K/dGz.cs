@@ -36,13 +36,15 @@ namespace sbx240K {
             // The identifier is read only when the element has one; otherwise D keeps its earlier
             // value.
             if (confirmation.ID != null) this.D.R(confirmation.ID, handler);
-            // SubjectConfirmationData is read without a null check, so the element must carry one.
+            // SubjectConfirmationData is read only when the element carries one.
+            if (confirmation.SubjectConfirmationData != null) {
             this.q = confirmation.SubjectConfirmationData.Recipient;
             this.j = confirmation.SubjectConfirmationData.InResponseTo;
             this.Y = confirmation.SubjectConfirmationData.AType;
             this.fso = confirmation.SubjectConfirmationData.Address;
             this.x = Qe.M(confirmation.SubjectConfirmationData.NotBefore);
             this.v = Qe.M(confirmation.SubjectConfirmationData.NotOnOrAfter);
+            }
         }
 
         public void s(SBXMLSAMLCore.TElSAMLSubjectConfirmationElement confirmation, SBXMLSAMLCore.TElSAMLSecurityHandler handler) {
