@@ -352,6 +352,7 @@ namespace sbx240K
 			FAdditionalInfo = ((TElKMIPObject)ASource).FAdditionalInfo;
 			FPublic = ((TElKMIPObject)ASource).FPublic;
 			FPrivate = ((TElKMIPObject)ASource).FPrivate;
+			FVersion = Globals.CloneBytes(((TElKMIPObject)ASource).FVersion);
 		}
 		
 		public override TSBBaseObject CreateInstance()
