@@ -557,10 +557,16 @@ namespace sbx240K
 				}
 				case 3:
 				{
-					int position = attributes.Count;
-					attributes.Count = position + 1;
-					attributes[position] = oid;
-					attributes.get_Values(position).Add(value);
+					int last = unsignedAttributes.get_Count() - 1;
+					for (int i = 0; i <= last; i++)
+					{
+						oid = dnw.c(unsignedAttributes.X(i).u());
+						value = unsignedAttributes.X(i).X();
+						int position = attributes.Count;
+						attributes.Count = position + 1;
+						attributes[position] = oid;
+						attributes.get_Values(position).Add(value);
+					}
 					break;
 				}
 			}
@@ -1219,7 +1225,7 @@ namespace sbx240K
 						{
 							zs.dt(ex);
 						}
-						if (outputStream == null)
+						if (Qe.W(outputFile) && outputStream == null)
 						{
 							outputBytes = zs.O(output);
 						}
@@ -1310,7 +1316,7 @@ namespace sbx240K
 						{
 							zs.dt(ex);
 						}
-						if (outputStream == null)
+						if (Qe.W(outputFile) && outputStream == null)
 						{
 							outputBytes = zs.O(output);
 						}
