@@ -82,7 +82,10 @@ namespace sbx240K
 					algorithmParams = SBUtils.__Global.BytesOfString("\u0005\0");
 				}
 				ghl = SBConstants.__Global.GetAlgorithmByOID(algorithmOid, false);
-				SBConstants.__Global.GetHashAlgorithmByHMACAlgorithm(ghl);
+				if (SBConstants.__Global.GetHashAlgorithmByHMACAlgorithm(ghl) == 32767)
+				{
+					throw new SBCryptoProvBuiltIn.EElBuiltInCryptoKeyContainerFileError(88138, "Unsupported S2K algorithm");
+				}
 				// Any element still unread here is rejected, such as a second key length or
 				// trailing data.
 				if (index < sequence.Count)
