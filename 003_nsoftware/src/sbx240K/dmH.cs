@@ -1103,7 +1103,7 @@ namespace sbx240K
 														if (SBBufferUtils.__Global.CompareContent(_Parameters.get_OIDs(_idx0), SBStrUtils.__Global.StrToUTF8("AllowOSStorage")))
 															allowOSStorage = SBStrUtils.__Global.StringEquals(val, "true") || SBStrUtils.__Global.StringEquals(val, "yes");
 						if (component != null)
-							OnParameterReceived(SBStrUtils.__Global.UTF8ToStr(request.Parameters.get_OIDs(_idx0)), val);
+							OnParameterReceived(SBStrUtils.__Global.UTF8ToStr(_Parameters.get_OIDs(_idx0)), val);
 					}
 					_idx0 ++;
 				}
