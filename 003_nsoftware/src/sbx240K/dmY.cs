@@ -481,10 +481,10 @@ public class dmY : dfs {
 			try {
 				(ezv as dHQ).FireReadObject(A(sender), fileOffset, __statusCode);
 				// The host supplies the chunk during FireReadObject by calling SetClientBuffer for
-				// this connection. Whatever it stored is copied into the server's buffer in full,
-				// so readBytes is the whole stored length; if nothing was stored, it is 0.
+				// this connection. Whatever it stored is copied into the server's buffer up to its
+				// size, so readBytes is the copied length; if nothing was stored, it is 0.
 				byte[] tmp = buffers.Yf(A(sender), "");
-				readBytes = (tmp == null) ? 0 :  tmp.Length;
+				readBytes = (tmp == null) ? 0 :  Math.Min(tmp.Length, buffer.Length);
 				SBBufferUtils.__Global.SBMove(tmp, 0, buffer, 0, readBytes);
 				statusCode = zs.dG(Qe.vt(__statusCode));
 			} finally {
