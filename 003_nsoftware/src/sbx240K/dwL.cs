@@ -251,8 +251,12 @@ namespace sbx240K
 			
 			protected internal override void GetDefaultKeyAndBlockLengths(byte[] oid, ref int keySize, ref int blockSize)
 			{
-				// Every OID reports 16-byte key and block, even the 192 and 256 bit OIDs.
+				// Every OID reports a 16-byte block; the 192 and 256 bit OIDs report their own key length.
 				keySize = 16;
+				if (SBBufferUtils.__Global.CompareContent(oid, SBConstants.__Global.SB_OID_TWOFISH192_MIVAZO))
+					keySize = 24;
+				else if (SBBufferUtils.__Global.CompareContent(oid, SBConstants.__Global.SB_OID_TWOFISH256_MIVAZO))
+					keySize = 32;
 				blockSize = 16;
 			}
 			
