@@ -465,6 +465,7 @@ namespace sbx240k {
 
 			// Once every stored certificate has been handed out, the result stays null, which ends
 			// the offers to the server.
+			if (epo < 0) epo = 0;
 			if (epo < epn.Count) {
 				c = epn[epo];
 				epo++;
@@ -1170,14 +1171,19 @@ namespace sbx240k {
 		}
 
 		public override void Ad(fh a) {
-			// Copying from a different item type goes to fo.x first. Only location, password,
-			// password kind and location type are copied; the flags, directory, client certificate
-			// fields, usage and description are not.
+			// Copying from a different item type goes to fo.x first. All settings of the record
+			// are copied.
 			if (!(a is AAp)) fo.x();
 			r = ((AAp) a).r;
 			epp = ((AAp) a).epp;
 			epq = ((AAp) a).epq;
 			epr = ((AAp) a).epr;
+			U = ((AAp) a).U;
+			G = ((AAp) a).G;
+			eps = ((AAp) a).eps;
+			t = ((AAp) a).t;
+			Y = ((AAp) a).Y;
+			L = ((AAp) a).L;
 		}
 
 		public void u() {
