@@ -428,11 +428,14 @@ namespace sbx240M
 				else result = false;
 				if (result) result = SBBufferUtils.__Global.CompareMem(FG, 0, prop, 0, FG != null ? ((System.Array)FG).Length : 0);
 				else result = false;
-				prop = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_X);
-				if (result) result = (FX != null ? ((System.Array)FX).Length : 0) == (prop != null ? ((System.Array)prop).Length : 0);
-				else result = false;
-				if (result) result = SBBufferUtils.__Global.CompareMem(FX, 0, prop, 0, FX != null ? ((System.Array)FX).Length : 0);
-				else result = false;
+				if (!publicOnly)
+				{
+					prop = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_X);
+					if (result) result = (FX != null ? ((System.Array)FX).Length : 0) == (prop != null ? ((System.Array)prop).Length : 0);
+					else result = false;
+					if (result) result = SBBufferUtils.__Global.CompareMem(FX, 0, prop, 0, FX != null ? ((System.Array)FX).Length : 0);
+					else result = false;
+				}
 				prop = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_Y);
 				if (result) result = (this.FY != null ? ((System.Array)this.FY).Length : 0) == (prop != null ? ((System.Array)prop).Length : 0);
 				else result = false;
