@@ -22,14 +22,20 @@ namespace sbx240M
 		
 		override public void ig(Ja a) 
 		{ 
-			// Copying from any other record type goes to Jx.C() instead; only v, i, x and eyd are
-			// copied, so N, eye, W, g, eyf and o keep this instance's values.
+			// Copying from any other record type goes to Jx.C() instead; every field is copied
+			// from the source record.
 			if (!(a is TwZ))
 				Jx.C(); 
 			this.v = (a as TwZ).v;
 			this.i = (a as TwZ).i;
 			this.x = (a as TwZ).x;
 			this.eyd = (a as TwZ).eyd;
+			this.N = (a as TwZ).N;
+			this.eye = (a as TwZ).eye;
+			this.W = (a as TwZ).W;
+			this.g = (a as TwZ).g;
+			this.eyf = (a as TwZ).eyf;
+			this.o = (a as TwZ).o;
 		}
 
 		public void B()
