@@ -347,6 +347,10 @@ namespace sbx240M
 						this.FQ = qValue;
 						this.FG = gValue;
 						this.FY = yValue;
+						this.FX = SBUtils.__Global.EmptyArray();
+						SBUtils.__Global.SetLength(ref this.FKeyBlob, 0);
+						this.FIsSecret = false;
+						this.FIsPublic = true;
 					}
 					else
 					{
@@ -617,9 +621,9 @@ namespace sbx240M
     public override void ClearSecret()
     { 
 
-			// Only X is cleared, and P, Q, G and Y are kept. The blob from generation or import
-			// still holds the private key, so ExportSecret can still return it.
+			// Only X and the private blob are cleared, and P, Q, G and Y are kept.
 			this.FX = SBUtils.__Global.EmptyArray();
+			SBUtils.__Global.SetLength(ref this.FKeyBlob, 0);
 			this.FIsSecret = false;
 			this.FValidated = false;
 			this.FValid = false;
@@ -755,9 +759,8 @@ namespace sbx240M
 		prop = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_P, null);
 		if (return_value)
 		{
-			// The property is compared from offset 1, so a leading byte is skipped on the source
-			// side. The same offset is used for Q and G, while X and Y are compared from offset 0.
-			return_value = (SBBufferUtils.__Global.CompareMem(this.FP, 0, prop, 1, (this.FP != null ? this.FP.Length : 0)));
+			// Every component is compared from offset 0 after its length is checked.
+			return_value = ((this.FP != null ? this.FP.Length : 0) == (prop != null ? prop.Length : 0)) && (SBBufferUtils.__Global.CompareMem(this.FP, 0, prop, 0, (this.FP != null ? this.FP.Length : 0)));
 		}
 		prop = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_Q, null);
 		if (return_value)
@@ -765,7 +768,7 @@ namespace sbx240M
 			return_value = ((this.FQ != null ? this.FQ.Length : 0) == (prop != null ? prop.Length : 0));
 		}
 		if (return_value)
-		return_value = SBBufferUtils.__Global.CompareMem(this.FQ, 0, prop, 1, (this.FQ != null ? this.FQ.Length : 0));
+		return_value = SBBufferUtils.__Global.CompareMem(this.FQ, 0, prop, 0, (this.FQ != null ? this.FQ.Length : 0));
 		prop = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_G, null);
 		if (return_value)
 		{
@@ -773,14 +776,14 @@ namespace sbx240M
 		}
 		if (return_value)
 		{
-			return_value = (SBBufferUtils.__Global.CompareMem(this.FG, 0, prop, 1, (this.FG != null ? this.FG.Length : 0)));
+			return_value = (SBBufferUtils.__Global.CompareMem(this.FG, 0, prop, 0, (this.FG != null ? this.FG.Length : 0)));
 		}
 		prop = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_X, null);
-		if (return_value)
+		if (return_value && !publicOnly)
 		{
 			return_value = ((this.FX != null ? this.FX.Length : 0) == (prop != null ? prop.Length : 0));
 		}
-		if (return_value)
+		if (return_value && !publicOnly)
 			return_value = SBBufferUtils.__Global.CompareMem(this.FX, 0, prop, 0, (this.FX != null ? this.FX.Length : 0));
 		prop = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_Y, null);
 		if (return_value)
@@ -818,7 +821,7 @@ namespace sbx240M
 		prop = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_P, null);
 		if (return_value)
 		{
-			return_value = (SBBufferUtils.__Global.CompareMem(this.FP, 0, prop, 1, (this.FP != null ? this.FP.Length : 0)));
+			return_value = ((this.FP != null ? this.FP.Length : 0) == (prop != null ? prop.Length : 0)) && (SBBufferUtils.__Global.CompareMem(this.FP, 0, prop, 0, (this.FP != null ? this.FP.Length : 0)));
 		}
 		prop = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_Q, null);
 		if (return_value)
@@ -826,7 +829,7 @@ namespace sbx240M
 			return_value = ((this.FQ != null ? this.FQ.Length : 0) == (prop != null ? prop.Length : 0));
 		}
 		if (return_value)
-		return_value = SBBufferUtils.__Global.CompareMem(this.FQ, 0, prop, 1, (this.FQ != null ? this.FQ.Length : 0));
+		return_value = SBBufferUtils.__Global.CompareMem(this.FQ, 0, prop, 0, (this.FQ != null ? this.FQ.Length : 0));
 		prop = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_G, null);
 		if (return_value)
 		{
@@ -834,7 +837,7 @@ namespace sbx240M
 		}
 		if (return_value)
 		{
-			return_value = (SBBufferUtils.__Global.CompareMem(this.FG, 0, prop, 1, (this.FG != null ? this.FG.Length : 0)));
+			return_value = (SBBufferUtils.__Global.CompareMem(this.FG, 0, prop, 0, (this.FG != null ? this.FG.Length : 0)));
 		}
 	}
 	finally
