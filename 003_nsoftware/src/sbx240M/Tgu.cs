@@ -867,6 +867,7 @@ namespace sbx240M {
 			int count = xpathCount > filterCount ? filterCount : xpathCount;
 			string text;
 			TElXMLXPathFilterItem item;
+			transform.FItems.Clear();
 			for (int index = 0; index < count; index++) {
 				text = SBStrUtils.__Global.StringTrim(xpaths[index]);
 				// An empty expression creates no item, even though its filter type and prefix list
