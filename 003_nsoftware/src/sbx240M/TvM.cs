@@ -660,9 +660,9 @@ namespace sbx240M
 					{
 						length = 0;
 					}
-					bytesRead = length;
-					// Copies the whole buffer without checking it against count or the size of the
-					// destination. The owner is expected to supply at most count bytes.
+					bytesRead = Math.Min(length, Math.Min(count, buffer != null ? ((System.Array)buffer).Length : 0));
+					// Copies at most count bytes, limited to the size of the destination. Any
+					// further bytes the owner supplied are not copied.
 					SBBufferUtils.__Global.SBMove(data, 0, buffer, 0, bytesRead);
 					result = ie.Gi(Jx.Wi(resultHolder));
 				}
