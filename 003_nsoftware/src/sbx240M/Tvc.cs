@@ -55,11 +55,12 @@ if (index <= last) {
    if (record != null) {
     record.M(false);
     record.w(key);
-    // A null value releases the value object but leaves the record pointing to it.
+    // A null value releases the value object and clears the record's reference to it.
     if (value == null) {
      if (record.I() != null) {
       Tyu oldValue= record.I();
       { object disposed = oldValue; Jx.xg(ref disposed); oldValue = (Tyu)disposed; }
+      record.k(null);
      }
     }
     else {
