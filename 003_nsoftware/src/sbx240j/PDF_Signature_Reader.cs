@@ -817,7 +817,7 @@ namespace sbx240J
 			SetSignatureName(source.SignatureName);
 			PDFSig.AlternateName = source.PDFSig.AlternateName;
 			PDFSig.MappingName = source.PDFSig.MappingName;
-			// SigType is not copied from the source.
+			SetSignatureType(source.SignatureType);
 			SetSignatureLevel(source.SignatureLevel);
 			SetContactInfo(source.ContactInfo);
 			SetAllowedChanges(source.AllowedChanges);
