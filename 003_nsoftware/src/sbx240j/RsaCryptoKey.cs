@@ -354,8 +354,7 @@ namespace sbx240J
 		/// <summary>
 		/// Deep copy of every buffer and padding setting. The public blob is encoded again in
 		/// standard form and the cached validity result is carried over, so the copy does not check
-		/// again. keyFormat and rawPublicKey are not copied, and the copy takes the constructor
-		/// defaults.
+		/// again. keyFormat and rawPublicKey are copied as well.
 		/// </summary>
 		public override SBCryptoKey Clone(SBCryptoProv.TElCPParameters parameters = null)
 		{
@@ -374,6 +373,8 @@ namespace sbx240J
 			copy.trailerField = trailerField;
 			copy.isPublic = isPublic;
 			copy.isSecret = isSecret;
+			copy.keyFormat = keyFormat;
+			copy.rawPublicKey = rawPublicKey;
 			copy.EncodePublicKeyBlob(false);
 			copy.InitAntiTimingParams();
 			copy.validityChecked = validityChecked;
@@ -382,8 +383,8 @@ namespace sbx240J
 		}
 
 		/// <summary>
-		/// The copy never has the secret blob and isSecret is false, but privateExponent is still
-		/// copied, so GetKeyProp on the copy with SB_KEYPROP_RSA_D returns it.
+		/// The copy never has the secret blob or the private exponent, and isSecret is false, so
+		/// GetKeyProp on the copy with SB_KEYPROP_RSA_D returns an empty buffer.
 		/// </summary>
 		public override SBCryptoKey ClonePublic(SBCryptoProv.TElCPParameters parameters = null)
 		{
@@ -391,7 +392,7 @@ namespace sbx240J
 			copy.publicKeyBlob = SBBufferUtils.__Global.CloneArray(publicKeyBlob);
 			copy.modulus = SBBufferUtils.__Global.CloneArray(modulus);
 			copy.publicExponent = SBBufferUtils.__Global.CloneArray(publicExponent);
-			copy.privateExponent = SBBufferUtils.__Global.CloneArray(privateExponent);
+			copy.privateExponent = SBUtils.__Global.EmptyArray();
 			copy.reservedText = reservedText;
 			copy.reservedFlag = reservedFlag;
 			copy.strLabel = SBBufferUtils.__Global.CloneArray(strLabel);
@@ -531,7 +532,7 @@ namespace sbx240J
 
 		/// <summary>
 		/// Keys are equal only if they have the same algorithm, MGF and key format, and the same m,
-		/// e and d. publicOnly is not read, so the private exponent is always compared; two
+		/// e and d. The private exponent is skipped when publicOnly is set; otherwise two
 		/// public-only keys match on d only because both are empty.
 		/// </summary>
 		public override bool Equals(SBCryptoKey key, bool publicOnly, SBCryptoProv.TElCPParameters parameters = null)
@@ -552,7 +553,7 @@ namespace sbx240J
 				other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_E, null);
 				result = result && SameBuffer(publicExponent, other);
 				other = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_D, null);
-				result = result && SameBuffer(privateExponent, other);
+				result = result && (publicOnly || SameBuffer(privateExponent, other));
 			}
 			finally
 			{
