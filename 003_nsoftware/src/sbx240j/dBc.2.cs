@@ -31,6 +31,8 @@ namespace sbx240J
         protected long accuracy;
         protected byte[] requestData;
         protected string fixedTime;
+        [ThreadStatic]
+        private static string localFixedTime;
 
         protected override TElSimpleSSLServer CP()
         {
@@ -91,11 +93,12 @@ namespace sbx240J
             serial = ap.LR(serial, 16);
             SBRandom.__Global.SBRndGenerate(serial, 0, serial == null ? 0 : ((Array)serial).Length);
             server.TSPInfo.SerialNumber = serial;
-            // fixedTime is only set during X. Otherwise the token time is the current UTC time.
-            if (string.IsNullOrEmpty(fixedTime))
+            // fixedTime is only set during X, on the calling thread. Otherwise the token time is the
+            // current UTC time.
+            if (string.IsNullOrEmpty(localFixedTime))
                 server.TSPInfo.Time = SBDateUtils.__Global.DateTimeUtcNow();
             else
-                server.TSPInfo.Time = ap.fy(fixedTime);
+                server.TSPInfo.Time = ap.fy(localFixedTime);
             var acceptRef = ap.Ca(true);
             var timeRef = ap.Cf(ap.fN(server.TSPInfo.Time));
             if (this.events != null)
@@ -577,9 +580,10 @@ namespace sbx240J
                 client = (TElFileTSPClient)clientObject;
             }
 
-            // fixedTime is shared state that CreateReply reads. It is always cleared afterwards,
-            // and because it is shared, concurrent replies on this instance could also see it.
+            // CreateReply reads the per-thread copy of fixedTime, so concurrent live replies on
+            // other threads never see it. It is always cleared afterwards.
             fixedTime = time;
+            localFixedTime = time;
             try
             {
                 return m(requestData, tokenOnly);
@@ -588,6 +592,7 @@ namespace sbx240J
             finally
             {
                 fixedTime = "";
+                localFixedTime = "";
             }
         }
 
