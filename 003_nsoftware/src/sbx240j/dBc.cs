@@ -578,8 +578,7 @@ public class dBB : ak
 	
 		/// <summary>
 		/// Reuses the first entry whose dI() is true, else adds a new one. A null data on a reused
-		/// entry releases its existing dxo, but Ca is not called, so dd() still returns that same
-		/// object.
+		/// entry releases its existing dxo and detaches it through Ca, so dd() then returns null.
 		/// </summary>
 		public void D(long id, dxo data)
 		{
@@ -615,6 +614,7 @@ public class dBB : ak
 							object obj = existing;
 							ap.fQ(ref obj);
 							existing = (dxo)obj;
+							item.Ca(null);
 						}
 		          }
 		          else
