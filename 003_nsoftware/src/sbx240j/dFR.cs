@@ -1349,7 +1349,7 @@ namespace sbx240J
           self.Cg(M);
           // For a signed message the signature details in fxi come from the message-level handler.
           // This runs after Cg.
-          if (this.fuv.z())
+          if (this.fuv.z() && S != null)
           {
             fxi.v(SBXMLUtils.__Global.CanonicalizationMethodToURI(((SBXMLSAMLCore.TElSAMLSignatureHandler)S).CanonicalizationMethod));
             fxi.H(0);
