@@ -11,6 +11,17 @@ namespace sbx240J {
     protected dTp k;
     protected virtual void CM(bool[] cancel) {
     }
+    private void ReleaseOpened() {
+      object temp = fzd;
+      ap.fQ(ref temp);
+      fzd = (SBOffice.TElOfficeDocument)temp;
+      if (fzf) c(false); else if (fze != null ? !(fze == eid) : false) {
+        temp = fze;
+        ap.fQ(ref temp);
+        fze = (System.IO.Stream)temp;
+        fze = null;
+      }
+    }
     protected void F() {
       this.LN("DocumentLoaded", "");
       bool cancel = false;
@@ -256,8 +267,10 @@ namespace sbx240J {
           self.F();
           if (ekv ? elc.get_Count() > 0 : false) self.D();
         } catch (ao) {
+          self.ReleaseOpened();
           throw;
         } catch (System.Exception error) {
+          self.ReleaseOpened();
           EV.l(error, "Failed to load the file");
         }
       } else if (fzf ? false : edit) ap.LS(1048579, "The component is not in edit mode");
