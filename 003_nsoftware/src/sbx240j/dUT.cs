@@ -1900,12 +1900,29 @@ namespace sbx240J
             {
                 eih = ap.CK();
                 self.OpenDocument();
-                self.w();
-                ((dUF) self).F();
-                self.t();
-                self.n();
-                if (ekv && elc.get_Count() > 0) self.z();
-                fod = true;
+                try
+                {
+                    self.w();
+                    ((dUF) self).F();
+                    self.t();
+                    self.n();
+                    if (ekv && elc.get_Count() > 0) self.z();
+                    fod = true;
+                }
+                finally
+                {
+                    if (!fod && fnw != null)
+                    {
+                        try
+                        {
+                            self.CloseDocument(false, false);
+                        }
+                        finally
+                        {
+                            ((qV) self).q();
+                        }
+                    }
+                }
             }
             catch (ao)
             {
