@@ -1653,7 +1653,7 @@ else { SBWinCrypt.__Global.CryptContextAddRef(provHandle, (nint)0, 0); } }
 }
 if (cachedProvHandle != (nint)0)
 {
-if (copy.IsCngProv())
+if (IsCachedCngProv())
 {
 copy.cachedProvHandle = cachedProvHandle;
 SBCryptoProvWin32.__Global.dE().CNGStorageProviderAddRef(cachedProvHandle);
