@@ -706,6 +706,7 @@ index++;
 // The algorithm name is resolved after all attributes are read, because the object type may arrive
 // after the algorithm. Types 1, 4 and 8 share one lookup; 2 uses the symmetric lookup with length
 // data.
+info.S(keyLength,certificateLength,activationDate);
 switch(info.i_){
 case 1:
 case 4:
@@ -719,7 +720,6 @@ default:
 info.q("Unknown");
 break;
 }
-info.S(keyLength,certificateLength,activationDate);
 }
 }
 else
