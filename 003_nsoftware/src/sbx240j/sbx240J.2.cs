@@ -1021,6 +1021,11 @@ namespace sbx240J {
         fhs.Open();
       }
       catch (System.Exception ex) {
+        try {
+          Y(true);
+        }
+        catch (System.Exception) {
+        }
         EV.jS(ex);
       }
 
