@@ -318,6 +318,7 @@ namespace sbx240j {
 					messageInfo.bf( 4);
 					SBXMLSAMLProtocol.TElSAMLAttributeQueryElement query = element as SBXMLSAMLProtocol.TElSAMLAttributeQueryElement;
 					LoadSubject( query.Subject, messageInfo.cl(), subjectConfirmations);
+					attributes.Clear();
 					int count = query.AttributeCount;
 					for( int i = 0; i < count; i++) {
 						xGh attribute = new xGh();
