@@ -324,6 +324,9 @@ namespace sbx240j {
                 }
             }
             string storeName = "";
+            if ( SBStrUtils.__Global.StringStartsWith( query, "?" ) ) {
+                query = SBStrUtils.__Global.StringSubstring( query, 1 );
+            }
             string[] pairs = SBStrUtils.__Global.StringSplit( query, '&', true );
             int last = (pairs == null ? 0 : pairs.Length) - 1;
             int index = 0;
