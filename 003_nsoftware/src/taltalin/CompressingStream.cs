@@ -217,7 +217,7 @@ namespace taltalin
                     }
                     else
                     {
-                        length = position;
+                        length = position + SBUtils.__Global.GetLength(output);
                     }
                     if (finished && (SBUtils.__Global.GetLength(output) == 0))
                     {
