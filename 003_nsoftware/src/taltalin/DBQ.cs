@@ -1157,7 +1157,7 @@ namespace taltalin {
 
         protected override void rv(string j, int q) {
             if (pW.x(j, "DSS")) {
-                if (!((q & 1) > 0 || (q & 2) > 0 || (q & 4) > 0 || (q & 8) > 0 || (q & 16) > 0 || (q & 28672) > 0)) pW.J(1048577, "Invalid value of parameter \"{0}\"", new object[]{"InfoType"});
+                if ((q & 1) > 0 || (q & 2) > 0 || (q & 4) > 0 || (q & 8) > 0 || (q & 16) > 0 || (q & 28672) > 0) pW.J(1048577, "Invalid value of parameter \"{0}\"", new object[]{"InfoType"});
                 if ((q & 256) > 0)
                     SelectDssCertificates(fqy);
                 if ((q & 512) > 0)
