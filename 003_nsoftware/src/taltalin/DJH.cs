@@ -23,6 +23,12 @@ namespace taltalin {
             this.W = (d as DJH).W;
             this.eyc = (d as DJH).eyc;
             this.a = (d as DJH).a;
+            this.eyd = (d as DJH).eyd;
+            this.M = (d as DJH).M;
+            this.q = (d as DJH).q;
+            this.T = (d as DJH).T;
+            this.I = (d as DJH).I;
+            this.i = (d as DJH).i;
         }
 
         /// <summary>
