@@ -777,7 +777,7 @@ namespace taltalin
 		
 		/// <summary>
 		/// Extraction-finished callback. It copies the buffered entry into ekd only when u had
-		/// allocated a memory buffer. The extraction stream is disposed in every case.
+		/// allocated a memory buffer. The extraction stream is disposed unless it is the output stream.
 		/// </summary>
 		protected void f(object sender, SBArcZip.TElZipArchiveDirectoryEntry entry)
 		{
@@ -809,9 +809,12 @@ namespace taltalin
 					}
 					finally
 					{
-						object local = stream;
-						pW.e(ref local);
-						stream = (System.IO.Stream)local;
+						if (!object.ReferenceEquals(stream, ekc))
+						{
+							object local = stream;
+							pW.e(ref local);
+							stream = (System.IO.Stream)local;
+						}
 					}
 				}
 			}
@@ -1355,7 +1358,7 @@ namespace taltalin
 		/// </summary>
 		protected void K(int index, DSV info, SBASiCContainer.TElASiCTimestamp timestamp)
 		{
-			SBX509.TSBCertificateValidity validity = default(SBX509.TSBCertificateValidity);
+			SBX509.TSBCertificateValidity validity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
 			int reason = 0;
 			enf = info;
 			info.Gi();
