@@ -231,7 +231,7 @@ namespace taltalin
 						}
 						else
 						{
-							this.length = this.position;
+							this.length = this.position + SBUtils.__Global.GetLength(this.output);
 						}
 						if (this.finished && SBUtils.__Global.GetLength(this.output) == 0)
 						{
