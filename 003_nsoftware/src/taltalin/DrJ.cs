@@ -695,15 +695,24 @@ public class DrJ : DDS {
       if ((iv == null ? 0 : iv.Length) > 0) {
         encryptionIV = pW.V(iv, 0, iv.Length);
       }
-      resultData = SBBufferUtils.__Global.CloneArray(response.Data);
+      resultData = AppendBytes(resultData, response.Data);
     }
     else lastError = GetResultMessage(response);
+  }
+  private static byte[] AppendBytes(byte[] head, byte[] tail)
+  {
+    int headLength = head == null ? 0 : head.Length;
+    int tailLength = tail == null ? 0 : tail.Length;
+    byte[] joined = new byte[headLength + tailLength];
+    if (headLength > 0) Array.Copy(head, 0, joined, 0, headLength);
+    if (tailLength > 0) Array.Copy(tail, 0, joined, headLength, tailLength);
+    return joined;
   }
   protected void HandleDecryptCompleted(object sender, TElKMIPDecryptResponse response)
   {
     if (response.ResultStatus == 0) {
       correlationValue = SBBufferUtils.__Global.CloneArray(response.CorrelationValue);
-      resultData = SBBufferUtils.__Global.CloneArray(response.Data);
+      resultData = AppendBytes(resultData, response.Data);
     }
     else lastError = GetResultMessage(response);
   }
@@ -1504,7 +1513,7 @@ public class DrJ : DDS {
       readingAttribute = true;
       try {
         names = pW.i(names, 1);
-        names[0] = attributeName;
+        names[0] = name;
         InitRequest();
         client.GetAttributes(objectId, names, null);
         ExecuteRequest();
