@@ -379,9 +379,9 @@ namespace taltalin
 				// short-circuits the comparison once a part differs.
 				result = result && ArrayLength(this.FG) == ArrayLength(prop) && SBBufferUtils.__Global.CompareMem(this.FG, 0, prop, 0, ArrayLength(this.FG));
 				prop = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_X);
-				// X takes part even when publicOnly is set, so two keys with the same public part
-				// but different secrets compare unequal.
-				result = result && ArrayLength(this.FX) == ArrayLength(prop) && SBBufferUtils.__Global.CompareMem(this.FX, 0, prop, 0, ArrayLength(this.FX));
+				// X takes part only when publicOnly is not set, so keys with the same public part
+				// but different secrets compare unequal only in a full comparison.
+				result = result && (publicOnly || (ArrayLength(this.FX) == ArrayLength(prop) && SBBufferUtils.__Global.CompareMem(this.FX, 0, prop, 0, ArrayLength(this.FX))));
 				prop = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_Y);
 				result = result && ArrayLength(this.FY) == ArrayLength(prop) && SBBufferUtils.__Global.CompareMem(this.FY, 0, prop, 0, ArrayLength(this.FY));
 			}
