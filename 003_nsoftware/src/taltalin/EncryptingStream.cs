@@ -348,7 +348,7 @@ namespace taltalin
                 }
                 // A source read of 0 triggers finalization exactly once; after that, produced is
                 // 0.
-                read = source.Read(chunk, 0, SBUtils.__Global.GetLength(chunk));
+                read = source.Read(chunk, 0, (int) SBUtils.__Global.Min((long) SBUtils.__Global.GetLength(chunk), sourceSize - sourceRead));
                 sourceRead += read;
                 bool cancel = false;
                 if (Progress != null)
