@@ -806,6 +806,7 @@ namespace taltalin {
             finally
             {
                 this.fjc = null;
+                this.fjb = false;
             }
         }
 
