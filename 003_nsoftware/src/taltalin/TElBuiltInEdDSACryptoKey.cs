@@ -339,11 +339,13 @@ namespace taltalin
 				}
 				pub = z.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY, null);
 				// Both parts must match byte for byte; a part that is empty on both keys counts as
-				// matching. PublicKeysOnly is not consulted, so the secret parts are always
-				// compared.
+				// matching. When PublicKeysOnly is set, the secret parts are not compared.
 				result = (LengthOf(FPublicKey) == LengthOf(pub)) && (CompareMem(FPublicKey, 0, pub, 0, LengthOf(FPublicKey)));
-				pub = z.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY, null);
-				result = result && (LengthOf(FSecretKey) == LengthOf(pub)) && (CompareMem(FSecretKey, 0, pub, 0, LengthOf(FSecretKey)));
+				if(!PublicKeysOnly)
+				{
+					pub = z.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY, null);
+					result = result && (LengthOf(FSecretKey) == LengthOf(pub)) && (CompareMem(FSecretKey, 0, pub, 0, LengthOf(FSecretKey)));
+				}
 			}
 			finally
 			{
