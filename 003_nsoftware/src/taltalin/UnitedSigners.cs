@@ -14,7 +14,7 @@ namespace taltalin {
         /// <summary>
         /// Shared signing path for Sign, SignExternal and SignAsyncBegin. It picks a handler by
         /// whichever document kind gbw holds: binary, Open XML, XPS or OpenDocument. The returned
-        /// state is never assigned here, so it is always null.
+        /// state is the one produced by InitiateAsyncSign, and is null when async is false.
         /// </summary>
         protected SBDC.TElDCAsyncState SignDocument(bool external, bool async) {
             SBOfficeSecurity.TElOfficeOpenXMLSignatureHandler openXmlHandler = null;
@@ -86,7 +86,7 @@ namespace taltalin {
                             DDa.G(emv, cryptoApiHandler.IntermediateCertificatesStorage, false);
                             k(0, ejx + ".BeforeSign.OfficeDocument", gbw);
                             k(0, ejx + ".BeforeSign.OfficeBinaryCryptoAPISignatureHandler", cryptoApiHandler);
-                            if (async) cryptoApiHandler.InitiateAsyncSign(requestParams, SBStrUtils.__Global.StrToUTF8(emy.DD()));
+                            if (async) asyncState = cryptoApiHandler.InitiateAsyncSign(requestParams, SBStrUtils.__Global.StrToUTF8(emy.DD()));
                             else cryptoApiHandler.Sign();
                         } else {
                             SBOfficeSecurity.TElOfficeBinaryXMLSignatureHandler binaryXmlHandler = new SBOfficeSecurity.TElOfficeBinaryXMLSignatureHandler((SBBaseClasses.TSBComponentBase)null);
@@ -104,8 +104,8 @@ namespace taltalin {
                                 // A single certificate is passed on its own. Otherwise the whole
                                 // emx storage is passed. The synchronous branch below follows the
                                 // same rule but takes the single certificate from emu.ms().
-                                if (emx.Count == 1) binaryXmlHandler.InitiateAsyncSign(requestParams, emx[0], true, SBStrUtils.__Global.StrToUTF8(emy.DD()));
-                                else binaryXmlHandler.InitiateAsyncSign(requestParams, (SBCustomCertStorage.TElCustomCertStorage)emx, SBStrUtils.__Global.StrToUTF8(emy.DD()));
+                                if (emx.Count == 1) asyncState = binaryXmlHandler.InitiateAsyncSign(requestParams, emx[0], true, SBStrUtils.__Global.StrToUTF8(emy.DD()));
+                                else asyncState = binaryXmlHandler.InitiateAsyncSign(requestParams, (SBCustomCertStorage.TElCustomCertStorage)emx, SBStrUtils.__Global.StrToUTF8(emy.DD()));
                             } else {
                                 if (emx.Count == 1) binaryXmlHandler.Sign((SBX509.TElX509Certificate)emu.ms());
                                 else binaryXmlHandler.Sign((SBCustomCertStorage.TElCustomCertStorage)emx);
@@ -141,8 +141,8 @@ namespace taltalin {
                         if (async) {
                             // Open XML embeds the certificate in the signature itself. XPS,
                             // further below, stores it in a separate certificate part.
-                            if (emx.Count == 1) openXmlHandler.InitiateAsyncSign(requestParams, emx[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(emy.DD()));
-                            else openXmlHandler.InitiateAsyncSign(requestParams, (SBCustomCertStorage.TElCustomCertStorage)emx, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(emy.DD()));
+                            if (emx.Count == 1) asyncState = openXmlHandler.InitiateAsyncSign(requestParams, emx[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(emy.DD()));
+                            else asyncState = openXmlHandler.InitiateAsyncSign(requestParams, (SBCustomCertStorage.TElCustomCertStorage)emx, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InSignature, SBStrUtils.__Global.StrToUTF8(emy.DD()));
                         } else {
                             if (emx.Count == 1) openXmlHandler.Sign((SBX509.TElX509Certificate)emu.ms());
                             else openXmlHandler.Sign((SBCustomCertStorage.TElCustomCertStorage)emx);
@@ -162,8 +162,8 @@ namespace taltalin {
                         k(0, ejx + ".BeforeSign.OfficeDocument", gbw);
                         k(0, ejx + ".BeforeSign.OfficeOpenXPSSignatureHandler", xpsHandler);
                         if (async) {
-                            if (emx.Count == 1) xpsHandler.InitiateAsyncSign(requestParams, emx[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(emy.DD()));
-                            else xpsHandler.InitiateAsyncSign(requestParams, (SBCustomCertStorage.TElCustomCertStorage)emx, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(emy.DD()));
+                            if (emx.Count == 1) asyncState = xpsHandler.InitiateAsyncSign(requestParams, emx[0], SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(emy.DD()));
+                            else asyncState = xpsHandler.InitiateAsyncSign(requestParams, (SBCustomCertStorage.TElCustomCertStorage)emx, SBOfficeSecurity.TSBOfficeOpenXMLEmbedCertificate.InCertificatePart, SBStrUtils.__Global.StrToUTF8(emy.DD()));
                         } else {
                             if (emx.Count == 1) xpsHandler.Sign((SBX509.TElX509Certificate)emu.ms());
                             else xpsHandler.Sign((SBCustomCertStorage.TElCustomCertStorage)emx);
@@ -180,8 +180,8 @@ namespace taltalin {
                         k(0, ejx + ".BeforeSign.OfficeDocument", gbw);
                         k(0, ejx + ".BeforeSign.OpenOfficeSignatureHandler", openOfficeHandler);
                         if (async) {
-                            if (emx.Count == 1) openOfficeHandler.InitiateAsyncSign(requestParams, emx[0], SBStrUtils.__Global.StrToUTF8(emy.DD()));
-                            else openOfficeHandler.InitiateAsyncSign(requestParams, (SBCustomCertStorage.TElCustomCertStorage)emx, SBStrUtils.__Global.StrToUTF8(emy.DD()));
+                            if (emx.Count == 1) asyncState = openOfficeHandler.InitiateAsyncSign(requestParams, emx[0], SBStrUtils.__Global.StrToUTF8(emy.DD()));
+                            else asyncState = openOfficeHandler.InitiateAsyncSign(requestParams, (SBCustomCertStorage.TElCustomCertStorage)emx, SBStrUtils.__Global.StrToUTF8(emy.DD()));
                         } else {
                             if (emx.Count == 1) openOfficeHandler.Sign((SBX509.TElX509Certificate)emu.ms());
                             else openOfficeHandler.Sign((SBCustomCertStorage.TElCustomCertStorage)emx);
@@ -324,8 +324,7 @@ namespace taltalin {
         public string SignAsyncBegin() {
             string result = null;
             try {
-                // A null state still goes through the block below, because SignDocument never
-                // assigns the state it returns.
+                // The state returned by SignDocument is saved and released in the block below.
                 SBDC.TElDCAsyncState state = null;
                 object temp;
                 try {
