@@ -470,9 +470,9 @@ namespace taltalin {
         try {
           ((object)fad as DIa).FireReadObject(u(sender), count, results);
           byte[] data = clientBuffers.b(u(sender), k9.aq);
-          // No stored buffer means 0 bytes read; a stored buffer is copied whole, so the component
-          // should keep it within count bytes.
-          bytesRead = (data != null) ? data.Length : 0;
+          // No stored buffer means 0 bytes read; a stored buffer is copied up to count bytes and any
+          // bytes beyond count are not returned.
+          bytesRead = (data != null) ? Math.Min(data.Length, count) : 0;
           SBBufferUtils.__Global.SBMove(data, 0, buffer, 0, bytesRead);
           result = lm.lG(results[0]);
         }
@@ -742,12 +742,15 @@ namespace taltalin {
     
     /// <summary>
     /// Handles settings named as two parts, "HTTPStatusCode" plus a connection id; names that do
-    /// not split into exactly two parts are ignored without reaching the base class.
+    /// not split into exactly two parts are passed to the base class.
     /// </summary>
     protected override void M(string name, string value) {
       string[] parts = pW.K(name);
       int partCount = (parts != null) ? parts.Length : 0;
-      if (partCount != 2) return;
+      if (partCount != 2) {
+        base.M(name, value);
+        return;
+      }
       string idText = parts[1];
       long connectionId;
       // An empty id or one that does not parse as a 64-bit integer becomes -1.
