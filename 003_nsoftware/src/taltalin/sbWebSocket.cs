@@ -971,8 +971,7 @@ namespace taltalin
         
         protected override string rp(string name)
         {
-            base.rp(name);
-            string result = default;
+            string result = base.rp(name);
             return result;
         }
 
