@@ -516,9 +516,9 @@ namespace talvilin {
                 if (Algorithm != source.Algorithm)
                     return false;
 
-                // Keys are equal only when MGF algorithm and key format match as well as all three
-                // numeric components; two public-only keys compare equal on empty private
-                // exponents.
+                // Keys are equal only when MGF algorithm and key format match as well as the numeric
+                // components, the private exponent included unless publicOnly is set; two
+                // public-only keys compare equal on empty private exponents.
                 bool result = SBBufferUtils.__Global.CompareContent(
                     GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM), (byte[])(null)),
                     source.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM), null)) &&
@@ -531,8 +531,11 @@ namespace talvilin {
                 result = result && SameContent(modulus, otherValue);
                 otherValue = source.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_RSA_E), null);
                 result = result && SameContent(publicExponent, otherValue);
-                otherValue = source.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_RSA_D), null);
-                result = result && SameContent(privateExponent, otherValue);
+                if (!publicOnly)
+                {
+                    otherValue = source.GetKeyProp((byte[])(SBCryptoProv.__Global.SB_KEYPROP_RSA_D), null);
+                    result = result && SameContent(privateExponent, otherValue);
+                }
                 return result;
             }
             finally
