@@ -1721,8 +1721,8 @@ namespace talvilin {
         readingAttribute = true;
         try        {
           attributes = Ol.l(attributes, 1);
-          // The lookup uses aName as given, so an index suffix stays part of the requested name.
-          attributes[0] = aName;
+          // The lookup uses the bare attribute name, without any index suffix.
+          attributes[0] = name;
           InitRequest();
           client.GetAttributes(aUniqueIdentifier, attributes, (SBKMIPOperations.TElKMIPMessageExtension) null);
           ExecuteRequest();
