@@ -857,6 +857,15 @@ namespace talvilin
 			}
 			catch (System.Exception ex)
 			{
+				try
+				{
+					Y(true);
+				}
+				catch (System.Exception)
+				{
+					
+				}
+				
 				yW.Ot(ex);
 			}
 			
