@@ -797,9 +797,9 @@ namespace talvilin
 					}
 				}
 			}
-			// The overall valid flag turns false only when the status is not valid and the chain
+			// The overall valid flag turns false when the status is not valid or the chain
 			// field is non-zero.
-			if (info.epn == 0 ? false : !(info.I == 0)) this.eot = false;
+			if (info.epn == 0 ? !(info.I == 0) : true) this.eot = false;
 		}
 
 		protected void ValidateSignatures(bool detached)
