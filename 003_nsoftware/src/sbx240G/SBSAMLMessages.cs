@@ -351,6 +351,8 @@ namespace sbx240G
 			{
 				fps.e(confirmation.ID, handler);
 			}
+			if (confirmation.SubjectConfirmationData != null)
+			{
 			J = confirmation.SubjectConfirmationData.Recipient;
 			fpp = confirmation.SubjectConfirmationData.InResponseTo;
 			s = confirmation.SubjectConfirmationData.AType;
@@ -359,6 +361,7 @@ namespace sbx240G
 			// through YF.g, and only when non-empty.
 			N = YF.X(confirmation.SubjectConfirmationData.NotBefore);
 			Y = YF.X(confirmation.SubjectConfirmationData.NotOnOrAfter);
+			}
 		}
 
 		public void S(SBXMLSAMLCore.TElSAMLSubjectConfirmationElement confirmation, SBXMLSAMLCore.TElSAMLSecurityHandler handler)
