@@ -26,13 +26,13 @@ namespace sbx240M {
             this.r = other.TT();
         }
         /// <summary>
-        /// Only the identifier is checked for null; SubjectConfirmationData is read without a
-        /// check.
+        /// The identifier and SubjectConfirmationData are read only when present.
         /// </summary>
         public void S(SBXMLSAMLCore.TElSAMLSubjectConfirmationElement confirmation, SBXMLSAMLCore.TElSAMLSecurityHandler handler) {
             if (!(confirmation is SBXMLSAMLCore.TElSAMLSubjectConfirmationElement)) Jx.C();
             this.K = confirmation._Method;
             if (confirmation.ID != null) this.v.G(confirmation.ID, handler);
+            if (confirmation.SubjectConfirmationData == null) return;
             this.fvv = confirmation.SubjectConfirmationData.Recipient;
             this.Y = confirmation.SubjectConfirmationData.InResponseTo;
             this.c = confirmation.SubjectConfirmationData.AType;
