@@ -1597,9 +1597,9 @@ namespace sbx240M {
 				readingAttribute = true;
 				try {
 					attributeNames = Jx.M(attributeNames, 1);
-					// The full name, including any ":index" suffix, is sent as the attribute name
-					// to read.
-					attributeNames[0] = name;
+					// The name without any ":index" suffix is sent as the attribute name to
+					// read.
+					attributeNames[0] = attributeName;
 					self.StartRequest();
 					this.client.GetAttributes(uniqueId, attributeNames, (SBKMIPOperations.TElKMIPMessageExtension) null);
 					self.PerformOperation();
