@@ -673,9 +673,9 @@ namespace sbx240G {
 					}
 				}
 			}
-			// The overall result stays true only while every signature is valid or its secondary
+			// The overall result stays true only while every signature is valid and its secondary
 			// status is 0.
-			if (info.egn != 0 && info.s != 0) efs = false;
+			if (info.egn != 0 || info.s != 0) efs = false;
 		}
 
 		protected void i(System.Boolean loadData) {
