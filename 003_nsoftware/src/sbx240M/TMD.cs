@@ -385,13 +385,15 @@ namespace sbx240M
 			{
 				if (fqp)
 				{
+					bool closed = false;
 					try
 					{
 						state = CloseDocument(save, asyncMode);
+						closed = true;
 					}
 					finally
 					{
-						G(save);
+						G(save && closed);
 						TMn.Gi(N);
 					}
 					fqp = false;
