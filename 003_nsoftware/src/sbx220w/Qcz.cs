@@ -892,6 +892,10 @@ namespace sbx220w
             byte[] artifactData = null;
             inputData = data;
             messageKind = 0;
+            signatureValidationResult = 0;
+            certHandler.YY(QOG.d(SBX509.TSBCertificateValidity.cvChainUnvalidated));
+            certHandler.Yd(QOG.C(0));
+            Ps(null);
             rootName = "";
             SBXMLSAMLBind.TSBSAMLDataType detectedType = SBXMLSAMLBind.TSBSAMLDataType.sdtNone;
             short bindingKind = 1;
