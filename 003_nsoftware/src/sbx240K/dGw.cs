@@ -498,12 +498,14 @@ namespace sbx240K
         /// <summary>
         /// One handler serves both session create and destroy; the session stage tells them apart.
         /// Stage 0 is reported as created and stage 10 as destroyed, and any other stage is
-        /// ignored. Both the sender cast and p being an SP session are assumed without checks.
+        /// ignored. The sender cast is assumed; nothing is reported without a host or an SP session.
         /// </summary>
         protected void F(object j, SBXMLSAMLCommon.TElSAMLSession p)
         {
             SBSAMLServiceProvider.TElSAMLSPSession r = p as SBSAMLServiceProvider.TElSAMLSPSession;
             SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread bb = (SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread) j;
+            if (Y == null || r == null)
+                return;
             if ((int) r.Stage == 0)
                 Y.FireSessionCreated(bb.ConnectionId, r.Session);
             else if ((int) r.Stage == 10)
@@ -1371,7 +1373,7 @@ namespace sbx240K
 
         /// <summary>
         /// Message-received hook. The request wins over the response when both are present. Issuer
-        /// is dereferenced without a null check.
+        /// is reported as empty when it is missing.
         /// </summary>
         protected void q(object j, SBXMLSAMLProtocol.TElSAMLRequestAbstractType p, SBXMLSAMLProtocol.TElSAMLStatusResponseType r, string bb, ref int be)
         {
@@ -1397,14 +1399,16 @@ namespace sbx240K
                 {
                     cf = p.ElementName;
                     ch = p.ID;
-                    cs = p.Issuer.Value;
+                    if (p.Issuer != null)
+                        cs = p.Issuer.Value;
                     dto = Qe.M(p.IssueInstant);
                 }
                 else if (r != null)
                 {
                     cf = r.ElementName;
                     ch = r.ID;
-                    cs = r.Issuer.Value;
+                    if (r.Issuer != null)
+                        cs = r.Issuer.Value;
                     dto = Qe.M(r.IssueInstant);
                 }
                 int[] fb = Qe.vX(be);
@@ -1542,7 +1546,7 @@ namespace sbx240K
                 // The chain storage is attached only when the signing certificate list has
                 // entries.
                 if (Wq() != null ? Wq().get_Count() > 0 : false)
-                    p.CertStorage = fpt;
+                    p.CertStorage = fpv;
                 else
                     p.CertStorage = null;
                 string cf = gbr.P();
