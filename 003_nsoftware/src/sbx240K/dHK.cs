@@ -269,6 +269,8 @@ namespace sbx240K
 			message.sW(mail.References);
 			message.sv(mail.ReturnPath);
 			message.sQ(mail.Subject);
+			if (mail.MainPart == null)
+				return ;
 			// Address-list headers are copied first, then the plain header fields, so the header
 			// list keeps that order.
 			int last = mail.MainPart.Header.MailAddressListCount - 1;
