@@ -1190,9 +1190,9 @@ namespace sbx240K
       epq = info;
       info.pD();
       SBXMLAdESIntf.TElXAdESVerifier verifier = (SBXMLAdESIntf.TElXAdESVerifier)(object)entry.XAdESProcessor;
-      X(verifier);
+      if (verifier != null) X(verifier);
       ((vn)this).h();
-      info.ekl = dsK.gl(verifier.XAdESForm);
+      if (verifier != null) info.ekl = dsK.gl(verifier.XAdESForm);
       info.eqb = dda.Ly(entry.HashAlgorithm);
       J(0, string.Concat(emi, ".BeforeValidateSignature.XMLVerifier"), (object)entry.Verifier);
       J(0, string.Concat(emi, ".BeforeValidateSignature.XAdESVerifier"), (object)verifier);
@@ -1665,7 +1665,7 @@ namespace sbx240K
         if (timestamp.Validate()) signatureValidity = diC.A(timestamp[0].Validate());
         else if (timestamp.Info != null) signatureValidity = 2;
         else signatureValidity = 4;
-        SBX509.TElX509Certificate signerCert = d(timestamp.Info.GetSignerID());
+        SBX509.TElX509Certificate signerCert = timestamp.Info != null ? d(timestamp.Info.GetSignerID()) : null;
         SBX509.TSBCertificateValidity certValidity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
         int reason = 0;
         if (!validateChain ? false : signerCert != null)
