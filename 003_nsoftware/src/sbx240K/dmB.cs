@@ -510,6 +510,7 @@ namespace sbx240K {
 					} else SBThreading.__Global.Sleep(0);
 				}
 			} catch (System.Exception) {
+				y = false;
 			} finally {
 				this.pK();
 			}
