@@ -1420,14 +1420,14 @@ namespace sbx240K
 						int current;
 						bound = 0;
 						current = fph.Count - 1;
-						if (current <= bound)
+						if (current >= bound)
 						{
-							bound++;
+							bound--;
 							do
 							{
 								verifier = fph[current] as SBXMLSig.TElXMLVerifier;
 								verifier.RemoveSignature();
-								current++;
+								current--;
 							}
 							while (current != bound);
 						}
