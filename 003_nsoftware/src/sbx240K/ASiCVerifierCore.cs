@@ -1206,7 +1206,7 @@ namespace sbx240k
 			TElXAdESVerifier aProc = (TElXAdESVerifier)aEntry.XAdESProcessor;
 			local_this.L(aProc);
 			local_this.a();
-			aSignatureInfo.ese = AYQ.H(aProc.XAdESForm);
+			aSignatureInfo.ese = (aProc != null) ? AYQ.H(aProc.XAdESForm) : 0;
 			aSignatureInfo.w = AAQ.lJ(aEntry.HashAlgorithm);
 			local_this.m(0, string.Concat(ecb, ".BeforeValidateSignature.XMLVerifier"), (object)aEntry.Verifier);
 			local_this.m(0, string.Concat(ecb, ".BeforeValidateSignature.XAdESVerifier"), (object)aProc);
@@ -1346,7 +1346,7 @@ namespace sbx240k
 		protected void DoValidateTimestampForInfo(int aTimestampIndex, ArU aSignatureInfo, TElASiCTimestamp aTimestamp)
 		{
 			ASiCVerifierCore local_this = this;
-			TSBCertificateValidity Validity = default(TSBCertificateValidity);
+			TSBCertificateValidity Validity = TSBCertificateValidity.cvChainUnvalidated;
 			int Reason = 0;
 			efg = aSignatureInfo;
 			((oo)aSignatureInfo).Xt();
@@ -1760,7 +1760,7 @@ namespace sbx240k
 					TimestampValidity = 2;
 				else
 					TimestampValidity = 4;
-				TElX509Certificate SigningCertificate = local_this.v(aTimestamp.Info.GetSignerID());
+				TElX509Certificate SigningCertificate = (aTimestamp.Info != null) ? local_this.v(aTimestamp.Info.GetSignerID()) : null;
 				TSBCertificateValidity Validity = TSBCertificateValidity.cvChainUnvalidated;
 				int Reason = 0;
 				if (ChainValidated && (SigningCertificate != null))
