@@ -208,12 +208,21 @@ namespace sbx240K
 			{
 				OutputBytes = Utils.EmptyBuffer();
 				__this.LoadDocument(WillEdit);
-				__this.DefSignSettings();
-				__this.SetSigningCertificates();
-				__this.SetTimestampingSettings();
-				__this.SetValidationSettings();
-				if (FInited && FSigTransfers.get_Count() > 0)
-					__this.ProcessRecords();
+				try
+				{
+					__this.DefSignSettings();
+					__this.SetSigningCertificates();
+					__this.SetTimestampingSettings();
+					__this.SetValidationSettings();
+					if (FInited && FSigTransfers.get_Count() > 0)
+						__this.ProcessRecords();
+				}
+				catch
+				{
+					__this.FreeCertStorage();
+					__this.CloseDocument(false);
+					throw;
+				}
 				// FDocOpened is set only after everything succeeded, so a failed View can be
 				// called again.
 				FDocOpened = true;
