@@ -347,6 +347,7 @@ namespace sbx240K
 			OutputBytes = Utils.EmptyBuffer();
 			FStopped = false;
 			__this.LoadDocument(true);
+			bool Removed = false;
 			try
 			{
 				__this.DefSignSettings();
@@ -380,13 +381,14 @@ namespace sbx240K
 						FDocument.RemoveSignature(0, (short) SigRemOpt);
 					}
 				}
+				Removed = true;
 			}
 			finally
 			{
 				__this.FreeCertStorage();
-				// The document is always closed with saving, even when removal failed;
-				// CloseDocument drops the save if the write throws.
-				__this.CloseDocument(true);
+				// The document is saved only when removal completed; CloseDocument drops the save
+				// if the write throws.
+				__this.CloseDocument(Removed);
 			}
 		}
 		
