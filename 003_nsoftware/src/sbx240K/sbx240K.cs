@@ -1290,6 +1290,8 @@ namespace sbx240K
 				Obj = FCertStorage;
 				Utils.FreeAndNil(ref Obj);
 				FCertStorage = (SBCustomCertStorage.TElCustomCertStorage) Obj;
+				__this.SaveOutput(false);
+				PDFUtils.DeleteStreams(FTemporaryStreams);
 				Utils.RaiseError(26214403, "The file is not encrypted");
 			}
 		}
