@@ -414,7 +414,7 @@ namespace sbx240k
 						fo.m(0x100003, "The component is not in edit mode");
 				}
 			else
-				if (openCount > 0)
+				if (openCount > 0 && (editMode || save))
 				{
 					if (save ? !editMode : false)
 						fo.m(0x100003, "The component is not in edit mode");
