@@ -11,7 +11,7 @@ namespace sbx240k
 	/// </summary>
 	internal sealed class RabbitSymmetricCrypto : TElBuiltInSymmetricCrypto
 	{
-		protected internal SBRabbit.Rabbit_Context FContext;
+		protected internal SBRabbit.Rabbit_Context FContext = new SBRabbit.Rabbit_Context();
 		/// <summary>
 		/// The key must be 16 bytes, and the IV must be absent, 8 or 16 bytes. Both are checked before
 		/// Rabbit_Init changes any state.
@@ -125,7 +125,7 @@ namespace sbx240k
 				throw new EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", SBStrUtils.__Global.OIDToStr(algOID));
 		}
 		/// <summary>
-		/// Only this constructor allocates the context arrays: eight words each for X, C and K in
+		/// This constructor also allocates the context arrays: eight words each for X, C and K in
 		/// both the working and master instances.
 		/// </summary>
 		public RabbitSymmetricCrypto(TSBBuiltInSymmetricCryptoMode mode = TSBBuiltInSymmetricCryptoMode.cmDefault) : this(28705, mode)
