@@ -102,16 +102,10 @@ namespace sbx240K
             }
             string[] supportedList = SBStrUtils.__Global.StringSplit(supported, ',', true);
             string[] configured;
-            // XOAUTH2 is put at the front only when a token is set and the server offers it. It is
-            // not added again if it is already configured.
-            if (Qe.W(fid) ? false : self.IsSupported("XOAUTH2", supportedList))
-            {
-                configured = SBStrUtils.__Global.StringSplit(U, ',', true);
-                if (!self.IsConfigured("XOAUTH2", configured))
-                {
-                    U = "XOAUTH2," + U;
-                }
-            }
+            // XOAUTH2 is put at the front of the list tried, without storing it in U, only when a
+            // token is set and the server offers it. It is not added again if it is already configured.
+            bool preferToken = Qe.W(fid) ? false : self.IsSupported("XOAUTH2", supportedList);
+            string initialMethods = U;
             if (this.n != null)
             {
                 this.n.FireAuthStart(supported);
@@ -125,6 +119,10 @@ namespace sbx240K
                 while (true)
                 {
                     configured = SBStrUtils.__Global.StringSplit(U, ',', true);
+                    if (preferToken && SBStrUtils.__Global.StringEquals(U, initialMethods) && !self.IsConfigured("XOAUTH2", configured))
+                    {
+                        configured = SBStrUtils.__Global.StringSplit("XOAUTH2," + U, ',', true);
+                    }
                     string method = self.SelectMethod(configured, supportedList);
                     fim.Username = this.t;
                     // Every method is switched off and the password is cleared, so nothing from
