@@ -922,21 +922,35 @@ namespace sbx240K
                 // Connecting twice is refused. Disconnect first.
                 Qe.y(1048579, "The component is already connected");
             }
-            self.Ya(address, port);
-            self.J(0, "POP3Client.BeforeConnect.Client", fim);
             try
             {
-                fim.Open();
+                self.Ya(address, port);
+                self.J(0, "POP3Client.BeforeConnect.Client", fim);
+                try
+                {
+                    fim.Open();
+                }
+                catch (System.Exception ex)
+                {
+                    zs.dt(ex);
+                }
+                self.G();
+                fih.E(fim);
+                self.J(0, "POP3Client.AfterConnect.Client", fim);
+                self.F();
+                self.J(0, "POP3Client.AfterLogin.Client", fim);
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                zs.dt(ex);
+                try
+                {
+                    self.E(true);
+                }
+                catch (System.Exception)
+                {
+                }
+                throw;
             }
-            self.G();
-            fih.E(fim);
-            self.J(0, "POP3Client.AfterConnect.Client", fim);
-            self.F();
-            self.J(0, "POP3Client.AfterLogin.Client", fim);
         }
         /// <summary>
         /// The list position is mapped to the server's message number. The entry is removed locally
