@@ -73,8 +73,10 @@ namespace sbx240k
 
             nameId.Bp(request.NameID, securityHandler);
             newId = request.NewID;
-            // Optional elements are read only when present; if they are absent, the field keeps
-            // whatever value it had before.
+            // Optional elements are read only when present; if they are absent, the field is left
+            // empty.
+            newEncryptedId = "";
+            terminate = "";
             if (request.NewEncryptedID != null) newEncryptedId = request.NewEncryptedID.TextValue;
             if (request.Terminate != null) terminate = request.Terminate.TextValue;
         }
