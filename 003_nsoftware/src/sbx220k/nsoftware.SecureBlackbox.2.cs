@@ -718,7 +718,8 @@ fmi = true;
 else  extract = false;
 }
 /// <summary>
-/// Copies memory-extracted data into the output bytes and always disposes of the extraction stream.
+/// Copies memory-extracted data into the output bytes and disposes of the extraction stream unless
+/// it is the caller's output stream.
 /// </summary>
 protected void g(object sender, SBArcZip.TElZipArchiveDirectoryEntry entry) {
 flz = sbx220k.jV.M(flz,0);
@@ -737,9 +738,11 @@ stream.Read(flz,0,length);
 }
 }
 finally {
+if (!object.ReferenceEquals(stream,flw)) {
 object disposable = stream;
 sbx220k.jV.p(ref disposable);
 stream = (System.IO.Stream)disposable;
+}
 }
 }
 }
