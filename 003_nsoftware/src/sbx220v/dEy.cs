@@ -1500,8 +1500,8 @@ namespace sbx220v
             (signatureHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).ValidateReferences = true;
             if (signingCertificate != null)
                 (signatureHandler as SBXMLSAMLCore.TElSAMLSignatureHandler).Certificate = signingCertificate.J;			
-            // A chain store is built only when the chain list has entries. The store is released
-            // after every save in Jh and Jx.
+            // A chain store is built only when the chain list has entries. The store is kept until
+            // the next call here or destroy.
             if ((signingChain != null)&&(signingChainList .get_Count()> 0))
             {
                 certStorage = new SBCustomCertStorage.TElMemoryCertStorage((SBBaseClasses.TSBComponentBase)null);
@@ -1741,9 +1741,6 @@ namespace sbx220v
                 System.Object obj = document;
                 ZS.sh(ref obj);
                 document = (SBXMLCore.TElXMLDOMDocument)obj;
-                obj = certStorage;
-                ZS.sh(ref obj);
-                certStorage = (SBCustomCertStorage.TElMemoryCertStorage)obj;
             }
         }
 
@@ -1812,9 +1809,6 @@ namespace sbx220v
                 System.Object obj = document;
                 ZS.sh(ref obj);
                 document = (SBXMLCore.TElXMLDOMDocument)obj;
-                obj = certStorage;
-                ZS.sh(ref obj);
-                certStorage = (SBCustomCertStorage.TElMemoryCertStorage)obj;
             }
         }
 
