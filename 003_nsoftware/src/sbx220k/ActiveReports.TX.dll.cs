@@ -611,6 +611,7 @@ namespace sbx220k
                     ((Gj) signature).A = 3;
                 else
                     ((Gj) signature).A = 1;
+                dve = false;
                 return;
             }
             SBXMLSec.TElXMLReference reference;
@@ -777,6 +778,7 @@ namespace sbx220k
             if (!validate)
             {
                 ((Gj) signature).A = 1;
+                dve = false;
                 return;
             }
             if (verifier.SignatureMethodType == 1)
