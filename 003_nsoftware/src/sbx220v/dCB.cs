@@ -262,6 +262,7 @@ namespace sbx220v {
         /// </summary>
         protected void SignOpened(bool external) {
             externalSign=external;
+            asyncMode=false;
             if(!fpl)ZS.j(1048579,"The document is not opened");
             // Only one signature, timestamp, upgrade or validation-data change is allowed per
             // opened session.
