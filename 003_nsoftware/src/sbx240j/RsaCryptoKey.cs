@@ -402,6 +402,8 @@ namespace sbx240J
 			copy.trailerField = trailerField;
 			copy.isPublic = isPublic;
 			copy.isSecret = false;
+			copy.keyFormat = keyFormat;
+			copy.rawPublicKey = rawPublicKey;
 			copy.EncodePublicKeyBlob(false);
 			copy.InitAntiTimingParams();
 			return copy;
