@@ -769,6 +769,7 @@ namespace sbx240J {
                           }
                           default: {
                             zipEntry = ((TElZipWriter) archive).Add(zipDirectory, file.jp());
+                            zipEntry.FileName = SBStrUtils.__Global.ZipPathLastComponent(file.jv());
                             break;
                           }
                         }
