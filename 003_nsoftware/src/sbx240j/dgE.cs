@@ -699,7 +699,8 @@ namespace sbx240J {
                           break;
                         }
                         default: {
-                          ((TElTarWriter) archive).Add(tarDirectory, file.jp(), 0, (TElUStarTarHeader) null);
+                          TElTarArchiveDirectoryEntry tarEntry = ((TElTarWriter) archive).Add(tarDirectory, file.jp(), 0, (TElUStarTarHeader) null);
+                          tarEntry.FileName = SBStrUtils.__Global.ZipPathLastComponent(file.jv());
                           break;
                         }
                       }
@@ -811,6 +812,7 @@ namespace sbx240J {
                           }
                           default: {
                             tarEntry = ((TElTarWriter) archive).Add(tarEntry, file.jp(), 0, (TElUStarTarHeader) null);
+                            tarEntry.FileName = SBStrUtils.__Global.ZipPathLastComponent(file.jv());
                             break;
                           }
                         }
