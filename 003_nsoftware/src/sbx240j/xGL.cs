@@ -890,7 +890,7 @@ namespace sbx240j {
 				samlElement.Clear();
 				samlElement.LoadFromXML( xmlDocument.DocumentElement);
 				LoadMessage( samlElement);
-				if( messageInfo.cG()) StoreSignatureSettings( signatureHandler as SBXMLSAMLCore.TElSAMLSignatureHandler);
+				if( messageInfo.cG() && signatureHandler != null) StoreSignatureSettings( signatureHandler as SBXMLSAMLCore.TElSAMLSignatureHandler);
 			}
 			catch( System.Exception error) {
 				Release( ref samlElement);
