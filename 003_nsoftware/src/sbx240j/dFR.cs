@@ -468,6 +468,7 @@ namespace sbx240J
           fuv.bE((int)RequestType.AttributeQuery);
           SBXMLSAMLProtocol.TElSAMLAttributeQueryElement attributeQuery = (SBXMLSAMLProtocol.TElSAMLAttributeQueryElement)element;
           self.D(attributeQuery.Subject, fuv.kO(), this.o);
+          fvl.Clear();
           int lastIndex = attributeQuery.AttributeCount - 1;
           int index = 0;
 
