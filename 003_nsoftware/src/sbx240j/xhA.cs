@@ -898,9 +898,9 @@ namespace sbx240j {
             ejk = info;
             info.gn();
             SBXMLAdESIntf.TElXAdESVerifier verifier = (SBXMLAdESIntf.TElXAdESVerifier)entry.XAdESProcessor;
-            self.d(verifier);
+            if (verifier != null) self.d(verifier);
             self.n();
-            info.ewg = xyx.UK(verifier.XAdESForm);
+            if (verifier != null) info.ewg = xyx.UK(verifier.XAdESForm);
             info.E = xxx.yA(entry.HashAlgorithm);
             self.U(0, egd + ".BeforeValidateSignature.XMLVerifier", entry.Verifier);
             self.U(0, egd + ".BeforeValidateSignature.XAdESVerifier", verifier);
@@ -1266,7 +1266,7 @@ namespace sbx240j {
                 // Result 2 when the timestamp fails but its info is present, and 4 when the info
                 // is missing.
                 if (timestamp.Validate()) validity = xhM.o(timestamp[0].Validate()); else if (timestamp.Info != null) validity = 2; else validity = 4;
-                SBX509.TElX509Certificate signer = self.f(timestamp.Info.GetSignerID());
+                SBX509.TElX509Certificate signer = (timestamp.Info != null) ? self.f(timestamp.Info.GetSignerID()) : null;
                 SBX509.TSBCertificateValidity certValidity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
                 int reason = 0;
                 if (validateChain && (signer != null)) {
