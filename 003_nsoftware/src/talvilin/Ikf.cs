@@ -471,11 +471,13 @@ namespace talvilin {
                         stream.Read(emc, 0, emc.Length);
                     }
                 } finally {
-                    // The extraction stream is released even when it is the caller's output stream
+                    // The extraction stream is released unless it is the caller's output stream
                     // `emb`.
-                    object obj = stream;
-                    Ol.f(ref obj);
-                    stream = (Stream)obj;
+                    if (!object.ReferenceEquals(stream, emb)) {
+                        object obj = stream;
+                        Ol.f(ref obj);
+                        stream = (Stream)obj;
+                    }
                 }
             }
         }
