@@ -779,7 +779,7 @@ namespace talvilin {
         }
 
         protected void ValidateTimestampEntry(int index, IkD info, SBASiCContainer.TElASiCTimestamp timestamp) {
-            SBX509.TSBCertificateValidity chainValidity = default(SBX509.TSBCertificateValidity);
+            SBX509.TSBCertificateValidity chainValidity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
             int chainReason = 0;
             epf = info;
             info.eR();
