@@ -346,6 +346,7 @@ namespace taltalin
                                     // ParameterChanged, so an unknown curve throws before Q is
                                     // applied.
                                     ParameterChanged(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(publicKeyAlgorithm.GetField(1)).GetField(0)).Content);
+                                    FCurveParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(publicKeyAlgorithm.GetField(1)).GetField(0)).Content;
                                     FDigestParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(publicKeyAlgorithm.GetField(1)).GetField(1)).Content;
                                     FEncryptionParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(publicKeyAlgorithm.GetField(1)).GetField(2)).Content;
                                     SetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_EC_Q, SBASN1Tree.TElASN1CustomTag.op_Implicit(publicKeyAlgorithm.GetField(2)).Content);
@@ -433,6 +434,8 @@ namespace taltalin
 
                                     ParameterChanged(
                                       SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(privateKeyInfo.GetField(1)).GetField(0)).Content);
+                                    FCurveParamSet =
+                                      SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(privateKeyInfo.GetField(1)).GetField(0)).Content;
                                     FDigestParamSet =
                                       SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(privateKeyInfo.GetField(1)).GetField(1)).Content;
                                     FEncryptionParamSet =
