@@ -416,7 +416,7 @@ namespace talvilin
                 // counts as equal.
                 result = result && (FG != null ? FG.Length : 0) == (prop != null ? prop.Length : 0) && SBBufferUtils.__Global.CompareMem(FG, 0, prop, 0, FG != null ? FG.Length : 0);
                 prop = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_X);
-                result = result && (FX != null ? FX.Length : 0) == (prop != null ? prop.Length : 0) && SBBufferUtils.__Global.CompareMem(FX, 0, prop, 0, FX != null ? FX.Length : 0);
+                result = result && (publicOnly || ((FX != null ? FX.Length : 0) == (prop != null ? prop.Length : 0) && SBBufferUtils.__Global.CompareMem(FX, 0, prop, 0, FX != null ? FX.Length : 0)));
                 prop = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_Y);
                 result = result && (FY != null ? FY.Length : 0) == (prop != null ? prop.Length : 0) && SBBufferUtils.__Global.CompareMem(FY, 0, prop, 0, FY != null ? FY.Length : 0);
             }
