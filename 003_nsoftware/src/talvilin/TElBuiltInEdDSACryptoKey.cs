@@ -375,15 +375,17 @@ namespace talvilin {
             byte[] b = null;
             // Keys of different algorithms never compare equal. Otherwise the public and secret
             // halves must both match exactly in length and content, and two empty halves count as
-            // equal.
+            // equal. When IgnoreProps (public only) is set, the secret halves are not compared.
             if (Algorithm != K.Algorithm) {
                 return result;
             }
             try {
                 b = K.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY);
                 result = (((FPublicKey != null ? FPublicKey.Length : 0) == (b != null ? b.Length : 0))) && (SBBufferUtils.__Global.CompareMem(FPublicKey, 0, b, 0, (FPublicKey != null ? FPublicKey.Length : 0)));
-                b = K.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY);
-                result = result && (((FSecretKey != null ? FSecretKey.Length : 0) == (b != null ? b.Length : 0))) && (SBBufferUtils.__Global.CompareMem(FSecretKey, 0, b, 0, (FSecretKey != null ? FSecretKey.Length : 0)));
+                if (!IgnoreProps) {
+                    b = K.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY);
+                    result = result && (((FSecretKey != null ? FSecretKey.Length : 0) == (b != null ? b.Length : 0))) && (SBBufferUtils.__Global.CompareMem(FSecretKey, 0, b, 0, (FSecretKey != null ? FSecretKey.Length : 0)));
+                }
             } finally {
                 // The fetched copy is released even if the other key's property lookup throws.
                 SBUtils.__Global.ReleaseArray(ref b);
