@@ -59,6 +59,7 @@ namespace sbx200N
 				item = dtu;
 				Di.L(ref item);
 				dtu = (SBPDF.TElPDFDocument)item;
+				b(false);
 				item = dur;
 				Di.L(ref item);
 				dur = (SBCustomCertStorage.TElCustomCertStorage)item;
