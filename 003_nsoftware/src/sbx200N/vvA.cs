@@ -641,6 +641,7 @@ namespace sbx200N {
 			finally
 			{
 				worker = null;
+				working = false;
 			}
 		}
 
