@@ -812,6 +812,7 @@ namespace sbx200D {
 				}
 				finally {
 					pollThread = null;
+					working = false;
 				}
 			}
 		}
