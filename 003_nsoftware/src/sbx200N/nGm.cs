@@ -169,9 +169,9 @@ namespace sbx200N
 				assertion.IssueInstant = SBUtils.__Global.UTCNow();
 			else
 				assertion.IssueInstant = fc.y(b.mU());
-			// The NotBefore and NotOnOrAfter bounds are written only when at least one condition
-			// exists, because the Conditions element is created only in that case.
-			if (epb.Count > 0)
+			// The Conditions element is created when at least one condition exists or when the
+			// NotBefore or NotOnOrAfter bound is set.
+			if (epb.Count > 0 || !fc.t(b.mK()) || !fc.t(b.mi()))
 			{
 				assertion.Conditions = new TElSAMLConditionsElement();
 				self.x(epb, assertion.Conditions);
