@@ -158,9 +158,9 @@ public class vOT : vUO{
 		else
 			target.IssueInstant = Di.b(this.assertion.YR());
 		
-		// NotBefore and NotOnOrAfter are only written when at least one condition exists, because
-		// the conditions element is created only then.
-		if (this.conditions.get_Count() > 0) {
+		// The conditions element is created when at least one condition exists or when NotBefore
+		// or NotOnOrAfter is set.
+		if (this.conditions.get_Count() > 0 || !Di.N(this.assertion.Yd()) || !Di.N(this.assertion.Ys())) {
 			target.Conditions = new SBXMLSAMLCore.TElSAMLConditionsElement();
 			self.FillConditions(this.conditions, target.Conditions);
 
