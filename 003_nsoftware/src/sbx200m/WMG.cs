@@ -462,9 +462,9 @@ public class WMG : WXA
         // throw.
         currentMailbox.c(currentMailbox.w() + 1);
         currentMailbox.d(currentMailbox.q() + 1);
-        // A new message counts as unseen only when flags were given and Seen (32) is not among
-        // them; with flags of zero, unseen stays as it is.
-        if ((flags != 0) && ((flags & 32) == 0))
+        // A new message counts as unseen when Seen (32) is not among its flags, including when
+        // no flags were given.
+        if ((flags & 32) == 0)
           currentMailbox.TT(currentMailbox.os() + 1);
         if (appendResult.UIDValidity != 0)
           currentMailbox.TO(appendResult.UIDValidity);
@@ -524,7 +524,7 @@ public class WMG : WXA
         }
         currentMailbox.c(currentMailbox.w() + 1);
         currentMailbox.d(currentMailbox.q() + 1);
-        if ((flags != 0) && ((flags & 32) == 0))
+        if ((flags & 32) == 0)
           currentMailbox.TT(currentMailbox.os() + 1);
         if (appendResult.UIDValidity != 0)
           currentMailbox.TO(appendResult.UIDValidity);
@@ -639,7 +639,7 @@ public class WMG : WXA
 
         currentMailbox.c(currentMailbox.w() + 1);
         currentMailbox.d(currentMailbox.q() + 1);
-        if ((flags != 0) && ((flags & 32) == 0))
+        if ((flags & 32) == 0)
           currentMailbox.TT(currentMailbox.os() + 1);
         if (appendResult.UIDValidity != 0)
           currentMailbox.TO(appendResult.UIDValidity);
