@@ -180,9 +180,9 @@ namespace sbx200N
 						// the owner.
 						if (item.Collection && !includeDirs) continue;
 						if (!item.Collection && !includeFiles) continue;
-						result += item.FullURL;
-						if (i < objects.Count - 1)
+						if (result.Length > 0)
 							result += "\r\n";
+						result += item.FullURL;
 						if (ownerComponent != null)
 						{
 							// The item carries only LastModified, so the same UTC string fills all
