@@ -1311,9 +1311,6 @@ namespace sbx200N
 			finally
 			{
 				object obj = document; fc.Q(ref obj); document = (TElXMLDOMDocument)obj;
-				// The certificate storage is released after every write, so a second write without
-				// calling GU again runs with no CertStorage attached to the signature handler.
-				obj = E; fc.Q(ref obj); E = (TElMemoryCertStorage)obj;
 			}
 		}
 
@@ -1355,7 +1352,6 @@ namespace sbx200N
 			finally
 			{
 				object obj = document; fc.Q(ref obj); document = (TElXMLDOMDocument)obj;
-				obj = E; fc.Q(ref obj); E = (TElMemoryCertStorage)obj;
 			}
 		}
 
