@@ -1156,9 +1156,6 @@ public class vOT : vUO{
 			object obj = document;
 			Di.L(ref obj);
 			document = ((SBXMLCore.TElXMLDOMDocument)(obj));
-			obj = this.certStorage;
-			Di.L(ref obj);
-			this.certStorage = ((SBCustomCertStorage.TElMemoryCertStorage)(obj));
 		}
 	}
 
@@ -1199,9 +1196,6 @@ public class vOT : vUO{
 			object obj = document;
 			Di.L(ref obj);
 			document = ((SBXMLCore.TElXMLDOMDocument)(obj));
-			obj = this.certStorage;
-			Di.L(ref obj);
-			this.certStorage = ((SBCustomCertStorage.TElMemoryCertStorage)(obj));
 		}
 	}
 
