@@ -275,6 +275,7 @@ namespace sbx200N
                         // The first OID selects the curve and must be one of the allowed curve
                         // identifiers, otherwise SetCurveOID throws.
                         SetCurveOID(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(tElASN1ConstrainedTag2.GetField(1)).GetField(0)).Content);
+                        FParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(tElASN1ConstrainedTag2.GetField(1)).GetField(0)).Content;
                         // The digest and encryption parameter sets are taken as given with no
                         // check against known values.
                         FDigestParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(tElASN1ConstrainedTag2.GetField(1)).GetField(1)).Content;
@@ -354,6 +355,7 @@ namespace sbx200N
                             throw new SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError(88070, "Invalid key material");
                         }
                         SetCurveOID(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(tElASN1ConstrainedTag2.GetField(1)).GetField(0)).Content);
+                        FParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(tElASN1ConstrainedTag2.GetField(1)).GetField(0)).Content;
                         FDigestParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(tElASN1ConstrainedTag2.GetField(1)).GetField(1)).Content;
                         FEncryptionParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(tElASN1ConstrainedTag2.GetField(1)).GetField(2)).Content;
                         // The public point is imported too, so a secret import in standard format
