@@ -310,13 +310,15 @@ internal sealed class TElBuiltInEdDSACryptoKey : SBCryptoProvBuiltIn.TElBuiltInC
         result = SBBufferUtils.__Global.CompareMem(FPublicKey, 0, otherValue, 0, LengthOf(FPublicKey));
       else
         result = false;
-      // The secret parts are compared as well even though publicOnly is passed in, so two
-      // public-only keys match and a secret-only key never matches a public-only one.
-      otherValue = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY, null);
-      if (result && LengthOf(FSecretKey) == LengthOf(otherValue))
-        result = SBBufferUtils.__Global.CompareMem(FSecretKey, 0, otherValue, 0, LengthOf(FSecretKey));
-      else
-        result = false;
+      // The secret parts are compared only when publicOnly is not set.
+      if (!publicOnly)
+      {
+        otherValue = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY, null);
+        if (result && LengthOf(FSecretKey) == LengthOf(otherValue))
+          result = SBBufferUtils.__Global.CompareMem(FSecretKey, 0, otherValue, 0, LengthOf(FSecretKey));
+        else
+          result = false;
+      }
     }
     finally
     {
