@@ -342,9 +342,9 @@ namespace sbx200m
 		}
 
 		/// <summary>
-		/// Keys of another algorithm are never equal. The secret key is compared on every call,
-		/// whatever CompareSecretKey says, and two empty halves compare equal because both lengths
-		/// are zero.
+		/// Keys of another algorithm are never equal. The secret key is compared only when
+		/// CompareSecretKey (the public-only flag) is false, and two empty halves compare equal
+		/// because both lengths are zero.
 		/// </summary>
 		public override bool Equals(TElCustomCryptoKey Key, bool CompareSecretKey, TElCPParameters Params = null)
 		{
@@ -361,8 +361,11 @@ namespace sbx200m
 				// The length check comes first so CompareMem never reads past the end of the
 				// shorter buffer.
 				result = ((FPublicKey != null ? FPublicKey.Length : 0) == (local_local_key_prop != null ? local_local_key_prop.Length : 0)) && SBBufferUtils.__Global.CompareMem(FPublicKey, 0, local_local_key_prop, 0, (FPublicKey != null ? FPublicKey.Length : 0));
-				local_local_key_prop = Key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY);
-				result = result && ((FPrivateKey != null ? FPrivateKey.Length : 0) == (local_local_key_prop != null ? local_local_key_prop.Length : 0)) && SBBufferUtils.__Global.CompareMem(FPrivateKey, 0, local_local_key_prop, 0, (FPrivateKey != null ? FPrivateKey.Length : 0));
+				if (!CompareSecretKey)
+				{
+					local_local_key_prop = Key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY);
+					result = result && ((FPrivateKey != null ? FPrivateKey.Length : 0) == (local_local_key_prop != null ? local_local_key_prop.Length : 0)) && SBBufferUtils.__Global.CompareMem(FPrivateKey, 0, local_local_key_prop, 0, (FPrivateKey != null ? FPrivateKey.Length : 0));
+				}
 			}
 			finally
 			{
