@@ -363,6 +363,10 @@ using System.IO;
 			try {
 				this.client.Open();
 			} catch(System.Exception error) {
+				try {
+					g();
+				} catch(System.Exception) {
+				}
 				Cj.bF(error);
 			}
 			
