@@ -324,6 +324,7 @@ namespace talvilin {
 			emc = Ol.V();
 			eot = false;
 			OpenDocument(true);
+			bool removed = false;
 			try
 			{
 				s();
@@ -355,13 +356,13 @@ namespace talvilin {
 					while (fub.SignatureCount > 0)
 						fub.RemoveSignature(0, removeMode);
 				}
+				removed = true;
 			}
 			finally
 			{
 				U();
-				// Always closes with save true, so the output is written when the finally runs
-				// even after an error in the try.
-				CloseDocument(true);
+				// Saves only when every step above completed; otherwise closes without saving.
+				CloseDocument(removed);
 			}
 		}
 
