@@ -201,12 +201,21 @@ namespace talvilin {
 			{
 				emc = Ol.V();
 				OpenDocument(forEdit);
-				s();
-				Y();
-				V();
-				l();
-				if (eou && epb.get_Count() > 0)
-					f();
+				try
+				{
+					s();
+					Y();
+					V();
+					l();
+					if (eou && epb.get_Count() > 0)
+						f();
+				}
+				catch
+				{
+					U();
+					CloseDocument(false);
+					throw;
+				}
 				fui = true;
 			}
 			catch (Os)
