@@ -490,7 +490,7 @@ public class IxZ : IIO
 				}
 			}
 		}
-		else if (openCount > 0)
+		else if (openCount > 0 && (editMode || save))
 		{
 			if (save ? !editMode : false)
 			{
