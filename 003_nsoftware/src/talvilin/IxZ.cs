@@ -429,10 +429,12 @@ public class IxZ : IIO
 			}
 			catch (Os)
 			{
+				try { if (editMode) CloseEdited(false); else CloseReadOnly(); } catch (Exception) { }
 				throw;
 			}
 			catch (Exception ex)
 			{
+				try { if (editMode) CloseEdited(false); else CloseReadOnly(); } catch (Exception) { }
 				yW.i(ex, "Failed to load the file");
 			}
 		}
