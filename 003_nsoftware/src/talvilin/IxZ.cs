@@ -1025,7 +1025,7 @@ public class IxZ : IIO
 		}
 		// One failed signature makes the overall result false; ValidateSignatures sets it to true
 		// before the loop starts.
-		if (info.epn != 0 && info.I != 0)
+		if (info.epn != 0 || info.I != 0)
 		{
 			eot = false;
 		}
