@@ -485,6 +485,8 @@ namespace talvilin
 		{
 			SBSAMLServiceProvider.TElSAMLSPSession spSession = session as SBSAMLServiceProvider.TElSAMLSPSession;
 			SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread = sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread;
+			if (this.owner == null)
+				return;
 			// One handler serves both the create and the destroy event. It tells them apart by
 			// stage: 0 reports creation, 10 reports destruction, and any other stage is ignored.
 			if ((int)spSession.Stage == 0)
