@@ -1430,7 +1430,7 @@ namespace talvilin
 			}
 			if (this.eS() != null && this.eS().Count > 0)
 			{
-				handler.CertStorage = this.serverCertStorage;
+				handler.CertStorage = this.signingCertStorage;
 			}
 			else
 			{
