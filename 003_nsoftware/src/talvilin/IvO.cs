@@ -1293,14 +1293,14 @@ namespace talvilin
 				{
 					elementName = request.ElementName;
 					messageId = request.ID;
-					issuer = request.Issuer.Value;
+					if (request.Issuer != null) issuer = request.Issuer.Value;
 					issueInstant = Ol.x(request.IssueInstant);
 				}
 				else if (response != null)
 				{
 					elementName = response.ElementName;
 					messageId = response.ID;
-					issuer = response.Issuer.Value;
+					if (response.Issuer != null) issuer = response.Issuer.Value;
 					issueInstant = Ol.x(response.IssueInstant);
 				}
 				int[] actionRef = Ol.IN(action);
