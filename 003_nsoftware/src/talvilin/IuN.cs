@@ -1713,10 +1713,10 @@ namespace talvilin
                     handler.Certificate = signingCertificate.mI();
                 else
                     handler.Certificate = null;
-                // A signing chain is attached only when one is set, and tlsCertStorage is what
-                // gets attached.
+                // A signing chain is attached only when one is set, and signingChainStorage is
+                // what gets attached.
                 if (Bt() != null && Bt().get_Count() > 0)
-                    handler.CertStorage = tlsCertStorage;
+                    handler.CertStorage = signingChainStorage;
                 else
                     handler.CertStorage = null;
                 string canonicalization = ger.s();
