@@ -856,9 +856,7 @@ namespace talvilin
 					}
 				}
 				this.M(0, this.elw + ".AfterLoadDocument.DataDocument", this.dataDocument);
-				// The flag step here runs on the signed document, not the data document just
-				// loaded.
-				if (this.fet) Ibh.vA(this.fep);
+				if (this.fet) Ibh.vA(this.dataDocument);
 			}
 			catch (Os)
 			{
