@@ -1036,7 +1036,7 @@ namespace talvilin {
                 if (timestamp.Validate()) signatureValidity = Ikm.LF(timestamp[0].Validate());
                 else if (timestamp.Info != null) signatureValidity = 2;
                 else signatureValidity = 4;
-                SBX509.TElX509Certificate signerCert = Z(timestamp.Info.GetSignerID());
+                SBX509.TElX509Certificate signerCert = timestamp.Info != null ? Z(timestamp.Info.GetSignerID()) : null;
                 SBX509.TSBCertificateValidity chainValidity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
                 int chainReason = 0;
                 if (validateChain && signerCert != null) {
