@@ -701,9 +701,9 @@ namespace talvilin {
             epf = info;
             info.eR();
             SBXMLAdESIntf.TElXAdESVerifier verifier = (SBXMLAdESIntf.TElXAdESVerifier)entry.XAdESProcessor;
-            f(verifier);
+            if (verifier != null) f(verifier);
             f();
-            info.fdj = Ibh.K(verifier.XAdESForm);
+            if (verifier != null) info.fdj = Ibh.K(verifier.XAdESForm);
             ((gl)info).D = IIh.BX(entry.HashAlgorithm);
             M(0, elw + ".BeforeValidateSignature.XMLVerifier", entry.Verifier);
             M(0, elw + ".BeforeValidateSignature.XAdESVerifier", verifier);
