@@ -1794,7 +1794,7 @@ namespace taltalin
 						signatureValidity = 4;
 					}
 				}
-				SBX509.TElX509Certificate signerCertificate = P(timestamp.Info.GetSignerID());
+				SBX509.TElX509Certificate signerCertificate = timestamp.Info != null ? P(timestamp.Info.GetSignerID()) : null;
 				SBX509.TSBCertificateValidity chainValidity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
 				int reason = 0;
 				if ((validateChain && signerCertificate != null))
