@@ -1219,9 +1219,9 @@ namespace taltalin
 			info.Gi();
 			SBXMLAdESIntf.TElXAdESVerifier verifier;
 			verifier = (SBXMLAdESIntf.TElXAdESVerifier)(object)entry.XAdESProcessor;
-			L(verifier);
+			if (verifier != null) L(verifier);
 			((cm)this).V();
-			((DDY)info).a = DXz.m(verifier.XAdESForm);
+			if (verifier != null) ((DDY)info).a = DXz.m(verifier.XAdESForm);
 			info.eny = DJz.dC(entry.HashAlgorithm);
 			k(0, string.Concat(ejx, ".BeforeValidateSignature.XMLVerifier"), entry.Verifier);
 			k(0, string.Concat(ejx, ".BeforeValidateSignature.XAdESVerifier"), verifier);
