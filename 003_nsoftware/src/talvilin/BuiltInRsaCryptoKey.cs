@@ -359,6 +359,8 @@ namespace talvilin {
             copy.trailerField = trailerField;
             copy.isPublic = isPublic;
             copy.isSecret = isSecret;
+            copy.keyFormat = keyFormat;
+            copy.rawKey = rawKey;
             // The copy rebuilds its public blob in standard form, replacing the cloned bytes, so a
             // raw-format blob in the source is not carried over.
             copy.UpdatePublicKeyBlob(false);
@@ -387,6 +389,8 @@ namespace talvilin {
             // The public copy never carries private material, so it is never secret and leaves
             // validity unchecked.
             copy.isSecret = false;
+            copy.keyFormat = keyFormat;
+            copy.rawKey = rawKey;
             copy.UpdatePublicKeyBlob(false);
             copy.InitAntiTimingParams();
             return copy;
