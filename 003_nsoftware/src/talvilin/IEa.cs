@@ -611,6 +611,7 @@ namespace talvilin {
               else if (attribute is TElKMIPActivationDateAttribute) activationDate = Ol.x((attribute as TElKMIPActivationDateAttribute).Value);
             }
             
+            item.I(keyLength, certificateLength, activationDate);
             // Object types 1, 4 and 8 name the algorithm from its code alone. Type 2 also passes
             // item.OO(). Any other type is labelled "Unknown" even if an algorithm attribute came
             // back.
@@ -628,8 +629,6 @@ namespace talvilin {
                 item.ep("Unknown");
                 break;
             }
-            
-            item.I(keyLength, certificateLength, activationDate);
           }
           
         }
