@@ -345,13 +345,15 @@ namespace talvilin
             {
                 if (fui)
                 {
+                    bool closed = false;
                     try
                     {
                         state = FinishEditing(save, async);
+                        closed = true;
                     }
                     finally
                     {
-                        LH(save);
+                        LH(save && closed);
                         Ivs.eU(fun);
                     }
                     fui = false;
