@@ -481,15 +481,13 @@ namespace talvilin {
 				}
 				result = true;
 				prop = key.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_DSA_P, null);
-				// The other key's property is compared from offset 1, so it is expected to carry
-				// one leading byte before the value. X and Y further down are compared from offset
-				// 0. For P there is no length check before the compare.
-				result = result && SBBufferUtils.__Global.CompareMem(dsaP, 0, prop, 1, (dsaP != null ? ((System.Array) dsaP).Length : 0));
+				// Every part is compared from offset 0 after its length is checked.
+				result = result && ((dsaP != null ? ((System.Array) dsaP).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaP, 0, prop, 0, (dsaP != null ? ((System.Array) dsaP).Length : 0));
 				prop = key.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_DSA_Q, null);
 				// The lengths must match exactly before the byte compare.
-				result = result && ((dsaQ != null ? ((System.Array) dsaQ).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaQ, 0, prop, 1, (dsaQ != null ? ((System.Array) dsaQ).Length : 0));
+				result = result && ((dsaQ != null ? ((System.Array) dsaQ).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaQ, 0, prop, 0, (dsaQ != null ? ((System.Array) dsaQ).Length : 0));
 				prop = key.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_DSA_G, null);
-				result = result && ((dsaG != null ? ((System.Array) dsaG).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaG, 0, prop, 1, (dsaG != null ? ((System.Array) dsaG).Length : 0));
+				result = result && ((dsaG != null ? ((System.Array) dsaG).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaG, 0, prop, 0, (dsaG != null ? ((System.Array) dsaG).Length : 0));
 				prop = key.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_DSA_X, null);
 				// The private parts are compared even when publicOnly is set, because that flag is
 				// not consulted.
@@ -514,11 +512,11 @@ namespace talvilin {
 				}
 				result = true;
 				prop = key.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_DSA_P, null);
-				result = result && SBBufferUtils.__Global.CompareMem(dsaP, 0, prop, 1, (dsaP != null ? ((System.Array) dsaP).Length : 0));
+				result = result && ((dsaP != null ? ((System.Array) dsaP).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaP, 0, prop, 0, (dsaP != null ? ((System.Array) dsaP).Length : 0));
 				prop = key.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_DSA_Q, null);
-				result = result && ((dsaQ != null ? ((System.Array) dsaQ).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaQ, 0, prop, 1, (dsaQ != null ? ((System.Array) dsaQ).Length : 0));
+				result = result && ((dsaQ != null ? ((System.Array) dsaQ).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaQ, 0, prop, 0, (dsaQ != null ? ((System.Array) dsaQ).Length : 0));
 				prop = key.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_DSA_G, null);
-				result = result && ((dsaG != null ? ((System.Array) dsaG).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaG, 0, prop, 1, (dsaG != null ? ((System.Array) dsaG).Length : 0));
+				result = result && ((dsaG != null ? ((System.Array) dsaG).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaG, 0, prop, 0, (dsaG != null ? ((System.Array) dsaG).Length : 0));
 			} finally {
 				SBUtils.__Global.ReleaseArray(ref prop);
 			}
