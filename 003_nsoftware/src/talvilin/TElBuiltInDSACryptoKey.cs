@@ -489,9 +489,8 @@ namespace talvilin {
 				prop = key.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_DSA_G, null);
 				result = result && ((dsaG != null ? ((System.Array) dsaG).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaG, 0, prop, 0, (dsaG != null ? ((System.Array) dsaG).Length : 0));
 				prop = key.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_DSA_X, null);
-				// The private parts are compared even when publicOnly is set, because that flag is
-				// not consulted.
-				result = result && ((dsaX != null ? ((System.Array) dsaX).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaX, 0, prop, 0, (dsaX != null ? ((System.Array) dsaX).Length : 0));
+				// The private part X is compared only when publicOnly is not set.
+				result = result && (publicOnly || (((dsaX != null ? ((System.Array) dsaX).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaX, 0, prop, 0, (dsaX != null ? ((System.Array) dsaX).Length : 0))));
 				prop = key.GetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_DSA_Y, null);
 				result = result && ((dsaY != null ? ((System.Array) dsaY).Length : 0) == (prop != null ? ((System.Array) prop).Length : 0)) && SBBufferUtils.__Global.CompareMem(dsaY, 0, prop, 0, (dsaY != null ? ((System.Array) dsaY).Length : 0));
 			} finally {
