@@ -388,9 +388,9 @@ namespace talvilin {
 			Reset();
 		}
 		public override void ClearSecret() {
-			// Clearing the secret leaves P, Q, G, Y and secretBlob in place, so ExportSecret can
-			// still return the old blob.
+			// Clearing the secret clears X and secretBlob and leaves P, Q, G and Y in place.
 			dsaX = SBUtils.__Global.EmptyArray();
+			SBUtils.__Global.SetLength(ref secretBlob, 0);
 			isSecret = false;
 			validityCached = false;
 			validityResult = false;
