@@ -736,6 +736,7 @@ namespace talvilin {
 		    string[] prefixLists = SBStrUtils.__Global.StringSplit(xpathFilter2PrefixList, ',', false);
 		    int count = Math.Min(filters != null ? filters.Length : 0, expressions != null ? expressions.Length : 0);
 		    int last = count - 1;
+		    transform.FItems.Clear();
 		    int first = 0;
 		    for (int index = first; index <= last; index++) {
 		        string text = SBStrUtils.__Global.StringTrim(expressions[index]);
