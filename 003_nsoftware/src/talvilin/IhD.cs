@@ -323,13 +323,11 @@ namespace talvilin
 						bool skip = (tElWebDAVStorageObject.Collection && !includeDirs) || (!tElWebDAVStorageObject.Collection && !includeFiles);
 						if (!skip)
 						{
-							text += tElWebDAVStorageObject.FullURL;
-							// The separator is decided against the whole list, not the kept items,
-							// so a trailing CRLF remains when the last items are skipped.
-							if (index < tElWebDAVObjectList.Count - 1)
+							if (text.Length > 0)
 							{
 								text += "\r\n";
 							}
+							text += tElWebDAVStorageObject.FullURL;
 							if (this.component != null)
 							{
 								// Last-modified time is used for all three timestamps the entry
