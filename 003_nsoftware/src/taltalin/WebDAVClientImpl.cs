@@ -241,11 +241,9 @@ namespace taltalin
                         bool skip = item.Collection ? !includeDirs : !includeFiles;
                         if (skip)
                             continue;
-                        result = result + item.FullURL;
-                        // The test compares against the total count, not the count kept by the
-                        // filter, so a skipped last item leaves a trailing CRLF.
-                        if (index < objects.Count - 1)
+                        if (result.Length > 0)
                             result = result + "\r\n";
+                        result = result + item.FullURL;
                         if (component != null)
                         {
                             string modified = SBDateUtils.__Global.DateTimeToUTCTime(item.LastModified, false);
