@@ -317,6 +317,7 @@ namespace talvilin {
         /// </summary>
         protected void SignOpened(bool external) {
             this.externalSign = external;
+            this.asyncSign = false;
             if (!this.ghi)
                 Ol.C(1048579, "The document is not opened");
             if (this.signedInSession)
