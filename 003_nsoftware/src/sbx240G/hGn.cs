@@ -469,6 +469,7 @@ namespace sbx240G
 			edc = YF.X();
 			efs = false;
 			self.P(true);
+			bool removed = false;
 			
 			try
 			{
@@ -514,12 +515,13 @@ namespace sbx240G
 						fjn.RemoveSignature(0, removeOption);
 					}
 				}
+				removed = true;
 			}
 			finally
 			{
 				((FE) self).d();
-				// Saves even when removal raised; n drops the save if closing fails.
-				self.n(true);
+				// Saves only when removal completed; n drops the save if closing fails.
+				self.n(removed);
 			}
 		}
 	}
