@@ -297,7 +297,7 @@ namespace sbx240J {
       if (this.a == 0) if (fzf) self.A(save); else {
         self.J();
         if (save ? !fzf : false) ap.LS(1048579, "The component is not in edit mode");
-      } else if (this.a > 0) {
+      } else if (this.a > 0 && (fzf || save)) {
         if (save ? !fzf : false) ap.LS(1048579, "The component is not in edit mode");
         System.Exception error;
         object temp;
