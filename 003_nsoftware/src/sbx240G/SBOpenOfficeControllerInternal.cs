@@ -314,6 +314,26 @@ fvg = false;
 }
 }
 
+private void ReleaseFailedOpen()
+{
+object obj = fve;
+YF.Y(ref obj);
+fve = (SBOffice.TElOfficeDocument)obj;
+if (C)
+this.i(false);
+else
+{
+if (fvg && fvf != null)
+{
+obj = fvf;
+YF.Y(ref obj);
+fvf = (System.IO.Stream)obj;
+}
+fvf = null;
+fvg = false;
+}
+}
+
 protected void j(bool edit)
 {
 if (fvi == 0)
@@ -334,10 +354,12 @@ this.T();
 }
 catch (YL)
 {
+this.ReleaseFailedOpen();
 throw;
 }
 catch (System.Exception ex)
 {
+this.ReleaseFailedOpen();
 LE.M(ex, "Failed to load the file");
 }
 }
