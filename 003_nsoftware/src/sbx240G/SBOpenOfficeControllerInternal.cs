@@ -400,7 +400,7 @@ if (save && !C)
 YF.A(1048579, "The component is not in edit mode");
 }
 else
-if (fvi > 0)
+if (fvi > 0 && (C || save))
 {
 if (save && !C)
 YF.A(1048579, "The component is not in edit mode");
