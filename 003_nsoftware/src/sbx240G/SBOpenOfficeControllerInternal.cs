@@ -836,6 +836,7 @@ if (info.egk < 0)
 info.egn = 3;
 else
 info.egn = 1;
+efs = false;
 return;
 }
 
