@@ -32,6 +32,8 @@ namespace sbx240M {
             if (!(request is SBXMLSAMLProtocol.TElSAMLManageNameIDRequestElement)) Jx.C();
             n.G(request.NameID, handler);
             this.fvs = request.NewID;
+            this.T = System.String.Empty;
+            this.y = System.String.Empty;
             if (request.NewEncryptedID != null) this.T = request.NewEncryptedID.TextValue;
             if (request.Terminate != null) this.y = request.Terminate.TextValue;
         }
