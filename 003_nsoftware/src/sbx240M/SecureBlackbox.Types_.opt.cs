@@ -326,6 +326,7 @@ namespace sbx240M
 			// Clearing first keeps names and values from a previous URL out of S and c.
 			_this.G();
 			SBStrUtils.__Global.ParseURL(a, true, ref this.v, ref this.i, ref this.x, ref this.W, ref port, ref this.o, ref this.r, ref this.s);
+			this.eyg = port;
 			string query = this.s;
 			// A leading "?" is dropped so the first parameter name does not carry it.
 			if (SBStrUtils.__Global.StringStartsWith(query, "?"))
