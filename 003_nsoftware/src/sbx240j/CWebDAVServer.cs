@@ -596,8 +596,8 @@ namespace sbx240J
 		}
 		/// <summary>
 		/// Reading works through the per-connection buffer store. During FireReadObject the worker
-		/// fills the buffer, via SetClientBuffer, with the data for this chunk. Whatever it stored
-		/// is copied into the library's buffer, and bytesRead is its full length. If nothing was
+		/// fills the buffer, via SetClientBuffer, with the data for this chunk. Up to count bytes of what
+		/// it stored are copied into the library's buffer; bytesRead is the number copied. If nothing was
 		/// stored, or no worker is attached, bytesRead is 0.
 		/// </summary>
 		protected void HandleReadResource(object sender, ref byte[] buffer, int count, out int bytesRead, ref int action)
@@ -619,9 +619,8 @@ namespace sbx240J
 					{
 						length = 0;
 					}
-					bytesRead = length;
-					// The worker must store no more than count bytes. The copy takes the stored
-					// data's full length, not count.
+					bytesRead = Math.Min(length, count);
+					// The copy takes at most count bytes of the stored data.
 					SBBufferUtils.__Global.SBMove(data, 0, buffer, 0, bytesRead);
 					action = ResultUtils.FromActionCode(Utils.IntValue(actions));
 				}
