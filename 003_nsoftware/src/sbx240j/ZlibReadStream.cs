@@ -264,7 +264,7 @@ namespace sbx240J {
                     if (!this.finished)
                         totalOutputSize = this.position + ((long) (SBUtils.__Global.GetLength(this.stash))) + 1;
                     else
-                        totalOutputSize = this.position;
+                        totalOutputSize = this.position + ((long) (SBUtils.__Global.GetLength(this.stash)));
                     // Stop only when the input is finished and the stash is drained; otherwise
                     // loop to fetch more input.
                     if (this.finished && SBUtils.__Global.GetLength(this.stash) == 0)
