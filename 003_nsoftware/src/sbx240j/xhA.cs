@@ -993,7 +993,7 @@ namespace sbx240j {
         /// </summary>
         protected void e(int index, xhh info, SBASiCContainer.TElASiCTimestamp timestamp) {
             xhA self = this;
-            SBX509.TSBCertificateValidity defaultValidity = default(SBX509.TSBCertificateValidity);
+            SBX509.TSBCertificateValidity defaultValidity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
             SBX509.TSBCertificateValidity validity = defaultValidity;
             int reason = 0;
             ejk = info;
