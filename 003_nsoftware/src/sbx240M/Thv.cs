@@ -580,6 +580,7 @@ namespace sbx240M {
 						// the object type may arrive after the algorithm. Symmetric keys (2) use
 						// ThL.u with the value from info.sv(). Types 1, 4 and 8 use ThL.G, and all
 						// others get "Unknown".
+						info.B(keyLength, certificateLength, activationDate);
 						switch (info.v) {
 							case 1:
 							case 4:
@@ -593,7 +594,6 @@ namespace sbx240M {
 								info.GF("Unknown");
 								break;
 						}
-						info.B(keyLength, certificateLength, activationDate);
 					}
 				} else if (readingAttribute) {
 					// In attribute-read mode only the first returned attribute is kept. None
