@@ -2028,9 +2028,9 @@ return false;
 }
 /// <summary>
 /// Compares by algorithm and key values, not by handles. It returns false for different algorithms,
-/// and for any algorithm other than RSA, DSA or the elliptic curve ids this method checks. It
-/// throws when either key is secret but cannot be exported, because its private part could not be
-/// compared.
+/// and for any algorithm other than RSA, DSA or the elliptic curve ids this method checks. Unless q
+/// (public parts only) is set, it throws when either key is secret but cannot be exported, because
+/// its private part could not be compared.
 /// </summary>
 [SecuritySafeCritical]
         public override bool Equals(SBCryptoProv.TElCustomCryptoKey h, bool q, SBCryptoProv.TElCPParameters ar = null)
@@ -2038,7 +2038,7 @@ return false;
 bool result = false;
 if (Algorithm != h.Algorithm) return result;
 result = true;
-if ((h.IsSecret && !h.IsExportable) || (IsSecret && !IsExportable)) throw new SBCryptoProvWin32.EElWin32CryptoProviderError(88107, "Failed to export secret key");
+if (!q && ((h.IsSecret && !h.IsExportable) || (IsSecret && !IsExportable))) throw new SBCryptoProvWin32.EElWin32CryptoProviderError(88107, "Failed to export secret key");
 byte[] other, own;
 if (Algorithm == 29697)
 {
@@ -2049,9 +2049,12 @@ other = h.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_M, null);
 result = result && (other != null ? other.Length : 0) == (rsaModulus != null ? rsaModulus.Length : 0) && SBBufferUtils.__Global.CompareMem(rsaModulus, 0, other, 0, rsaModulus != null ? rsaModulus.Length : 0);
 other = h.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_E, null);
 result = result && (other != null ? other.Length : 0) == (rsaExponent != null ? rsaExponent.Length : 0) && SBBufferUtils.__Global.CompareMem(rsaExponent, 0, other, 0, rsaExponent != null ? rsaExponent.Length : 0);
+if (!q)
+{
 other = h.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, null);
 own = GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, (byte[])null);
 result = result && (other != null ? other.Length : 0) == (own != null ? own.Length : 0) && SBBufferUtils.__Global.CompareMem(own, 0, other, 0, own != null ? own.Length : 0);
+}
 }
 else if (Algorithm == 29698)
 {
@@ -2061,9 +2064,12 @@ other = h.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_Q, null);
 result = result && (other != null ? other.Length : 0) == (dsaQ != null ? dsaQ.Length : 0) && SBBufferUtils.__Global.CompareMem(dsaQ, 0, other, 0, dsaQ != null ? dsaQ.Length : 0);
 other = h.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_G, null);
 result = result && (other != null ? other.Length : 0) == (dsaG != null ? dsaG.Length : 0) && SBBufferUtils.__Global.CompareMem(dsaG, 0, other, 0, dsaG != null ? dsaG.Length : 0);
+if (!q)
+{
 other = h.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_X, null);
 own = GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_X, (byte[])null);
 result = result && (other != null ? other.Length : 0) == (own != null ? own.Length : 0) && SBBufferUtils.__Global.CompareMem(own, 0, other, 0, own != null ? own.Length : 0);
+}
 other = h.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_DSA_Y, null);
 result = result && (other != null ? other.Length : 0) == (dsaY != null ? dsaY.Length : 0) && SBBufferUtils.__Global.CompareMem(dsaY, 0, other, 0, dsaY != null ? dsaY.Length : 0);
 }
@@ -2082,8 +2088,11 @@ other = h.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_X, null);
 result = result && (domainParams.X != null ? domainParams.X.Length : 0) == (other != null ? other.Length : 0) && SBBufferUtils.__Global.CompareMem(domainParams.X, 0, other, 0, domainParams.X != null ? domainParams.X.Length : 0);
 other = h.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_Y, null);
 result = result && (domainParams.Y != null ? domainParams.Y.Length : 0) == (other != null ? other.Length : 0) && SBBufferUtils.__Global.CompareMem(domainParams.Y, 0, other, 0, domainParams.Y != null ? domainParams.Y.Length : 0);
+if (!q)
+{
 other = h.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
 result = result && (dValue != null ? dValue.Length : 0) == (other != null ? other.Length : 0) && SBBufferUtils.__Global.CompareMem(dValue, 0, other, 0, dValue != null ? dValue.Length : 0);
+}
 other = h.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_QX, null);
 result = result && (qx != null ? qx.Length : 0) == (other != null ? other.Length : 0) && SBBufferUtils.__Global.CompareMem(qx, 0, other, 0, qx != null ? qx.Length : 0);
 other = h.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_EC_QY, null);
