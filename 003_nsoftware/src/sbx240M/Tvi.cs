@@ -1010,6 +1010,13 @@ namespace sbx240M
 			}
 			catch (Exception ex)
 			{
+				try
+				{
+					n(true);
+				}
+				catch (Exception)
+				{
+				}
 				ie.Gx(ex);
 			}
 			l();
