@@ -446,14 +446,9 @@ namespace sbx240k
       string[] serverMethods = SBStrUtils.__Global.StringSplit(supported, ',', true);
       string[] clientMethods;
       // XOAUTH2 is put at the front of the client list only when a token exists and the server
-      // offers it. This changes authMethods for the rest of the component's life, not only for
-      // this login.
-      if (sbx240k.fo.H(oauthToken) == false & self.IsSupported("XOAUTH2", serverMethods))
-      {
-        clientMethods = SBStrUtils.__Global.StringSplit(authMethods, ',', true);
-        if (!self.ContainsMethod("XOAUTH2", clientMethods))
-          authMethods = "XOAUTH2," + authMethods;
-      }
+      // offers it. It is added to the list tried for this login only, not stored in authMethods.
+      bool preferToken = sbx240k.fo.H(oauthToken) == false & self.IsSupported("XOAUTH2", serverMethods);
+      string initialMethods = authMethods;
 
       if (owner != null)
         owner.FireAuthStart(supported);
@@ -475,6 +470,8 @@ namespace sbx240k
           while (true)
           {
             clientMethods = SBStrUtils.__Global.StringSplit(authMethods, ',', true);
+            if (preferToken && SBStrUtils.__Global.StringEquals(authMethods, initialMethods) && !self.ContainsMethod("XOAUTH2", clientMethods))
+              clientMethods = SBStrUtils.__Global.StringSplit("XOAUTH2," + authMethods, ',', true);
             string method = self.SelectMethod(clientMethods, serverMethods);
             client.Username = username;
             // Credentials and priorities are reset on every attempt, so a method not picked this
