@@ -1168,6 +1168,13 @@ namespace sbx240k
       }
       catch (Exception error)
       {
+        try
+        {
+          self.CloseClient(true);
+        }
+        catch (Exception)
+        {
+        }
         sbx240k.IM.Qp(error);
       }
 
