@@ -566,6 +566,7 @@ namespace sbx240k
 			}
 			catch (System.Exception)
 			{
+				working = false;
 			}
 			finally
 			{
