@@ -831,6 +831,8 @@ namespace sbx240K
                                                     // validation moment, and its result is not stored.
                                                     validator.Validate(authSignature.Timestamp.SigningCertificate, (SBCustomCertStorage.TElCustomCertStorage)authSignature.Certificates,
                                                         false, authSignature.Timestamp.SigningTime, ref validity, ref reason);
+                                                    dfY.J((SBCustomCertStorage.TElCustomCertStorage)validator.UsedCertificates, usedCertificates, false);
+                                                    self.HandleChainValidated(authSignature.Timestamp.SigningCertificate.SubjectRDN, dda.h(validity), dda.V(reason));
                                                 }
                                             }
                                         }
