@@ -965,9 +965,9 @@ namespace sbx240K
 					}
 				}
 			}
-			// One failed signature with a nonzero g clears the overall validity flag set in
+			// A signature with a nonzero U or a nonzero g clears the overall validity flag set in
 			// ValidateSignatures.
-			if (signature.U != 0 && ((vp)signature).g != 0)
+			if (signature.U != 0 || ((vp)signature).g != 0)
 				epe = false;
 		}
 		
