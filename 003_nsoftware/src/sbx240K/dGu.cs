@@ -804,6 +804,7 @@ namespace sbx240K
 					signature.U = 3;
 				else
 					signature.U = 1;
+				epe = false;
 				return;
 			}
 			ResolveReferences(verifier, useDetachedData);
