@@ -1017,9 +1017,9 @@ namespace sbx240k
 						}
 					}
 			}
-			// A non-zero status together with a non-zero efq clears eeu, the flag that Revalidate
-			// sets to true.
-			if (info.efs == 0 ? false : info.efq != 0)
+			// A non-zero status or a non-zero efq clears eeu, the flag that Revalidate sets to
+			// true.
+			if (info.efs != 0 || info.efq != 0)
 				eeu = false;
 		}
 
