@@ -867,6 +867,7 @@ namespace sbx240k
 					info.efs = 3;
 				else
 					info.efs = 1;
+				eeu = false;
 				return;
 			}
 			// The certificate is cleared so that only the signer reported by Validate is used from
