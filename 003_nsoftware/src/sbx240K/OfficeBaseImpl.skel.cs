@@ -1098,8 +1098,8 @@ namespace sbx240K {
         }
       }
       
-      // One failed signature with a nonzero g value makes the overall result invalid.
-      if (sd.U != 0 && ((vp) sd).g != 0)
+      // One failed signature, or a nonzero g value, makes the overall result invalid.
+      if (sd.U != 0 || ((vp) sd).g != 0)
       {
         epe = false;
       }
