@@ -77,8 +77,8 @@ namespace sbx240K
 				{
 					entry.k(false);
 					entry.G(id);
-					// A null data releases the old payload of the reused entry but does not clear
-					// its reference.
+					// A null data releases the old payload of the reused entry and clears its
+					// reference.
 					if (data == null)
 					{
 						if (entry.J() != null)
@@ -87,6 +87,7 @@ namespace sbx240K
 							object released = stale;
 							Qe.G(ref released);
 							stale = (dfK) released;
+							entry.F((dfK)null);
 						}
 					}
 					else
