@@ -131,13 +131,18 @@ namespace sbx240K
         public override Qm vS() { return new ExternalCryptoParameters(); }
 		public override void YB(Qm _Source)
 		{
-			// Only name, password, port and timeout are copied; the other settings keep their
-			// current values.
+			// Every setting is copied from the source.
 			if (!(_Source is ExternalCryptoParameters)) Qe.Q();
 			FName = (_Source as ExternalCryptoParameters).FName;
 			FPassword = (_Source as ExternalCryptoParameters).FPassword;
 			FPort = (_Source as ExternalCryptoParameters).FPort;
 			Timeout = (_Source as ExternalCryptoParameters).Timeout;
+			SecondaryPort = (_Source as ExternalCryptoParameters).SecondaryPort;
+			TargetAddress = (_Source as ExternalCryptoParameters).TargetAddress;
+			RSAKeyLengths = (_Source as ExternalCryptoParameters).RSAKeyLengths;
+			StrongParamCheck = (_Source as ExternalCryptoParameters).StrongParamCheck;
+			JPingFreq = (_Source as ExternalCryptoParameters).JPingFreq;
+			KMIPDomain = (_Source as ExternalCryptoParameters).KMIPDomain;
 		}
 		
 		public  void Clear()
