@@ -1312,7 +1312,7 @@ namespace sbx240K
     protected void i(int index, dta info, SBASiCContainer.TElASiCTimestamp timestamp)
     {
       SBX509.TSBCertificateValidity defaultValidity;
-      defaultValidity = default(SBX509.TSBCertificateValidity);
+      defaultValidity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
       SBX509.TSBCertificateValidity validity = defaultValidity;
       int reason = 0;
       epq = info;
