@@ -250,12 +250,9 @@ namespace sbx240K
                         {
                             if (item.Collection || includeFiles)
                             {
-                                result = result + item.FullURL;
-                                // The separator is skipped only for the last object in the server
-                                // list, not the last object that passes the filters. So a
-                                // filtered-out final item can leave a trailing CRLF.
-                                if (i < (objects.Count - 1))
+                                if (result.Length > 0)
                                     result += "\r\n";
+                                result = result + item.FullURL;
                                 if (this.component != null)
                                 {
                                     // The one UTC text form of LastModified is passed for all
