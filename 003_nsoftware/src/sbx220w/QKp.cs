@@ -677,7 +677,7 @@ namespace sbx220w
 
         /// <summary>
         /// Uses the same load and validation sequence as Verify but opens for editing, then removes
-        /// signatures and always saves on close. Validation errors are thrown before any removal
+        /// signatures and saves on close only on success. Validation errors are thrown before any removal
         /// happens.
         /// </summary>
         private void RemoveSignaturesFromFile(int index, int mode)
@@ -685,6 +685,7 @@ namespace sbx220w
             this.ewl = zE.d();
             this.exh = false;
             this.OpenDocument(true);
+            bool removed = false;
             try
             {
                 this.n();
@@ -713,13 +714,13 @@ namespace sbx220w
                     while (this.ewb.SignatureCount > 0)
                         this.ewb.RemoveSignature(0, (short) removalMode);
                 }
+                removed = true;
             }
             finally
             {
                 this.ResetValidation();
-                // Always passes save as true; a failure earlier in the try block is still thrown
-                // after the close.
-                this.CloseDocument(true);
+                // Saves only when every step above completed; otherwise closes without saving.
+                this.CloseDocument(removed);
             }
         }
 
