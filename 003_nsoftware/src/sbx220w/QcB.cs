@@ -32,6 +32,7 @@ using SBXMLSAMLCore;
         if (!(element is TElSAMLSubjectConfirmationElement)) zE.Y();
         Q = element._Method;
         if (element.ID != null) A.Q(element.ID, handler);
+        if (element.SubjectConfirmationData == null) return;
         F = element.SubjectConfirmationData.Recipient;
         fcs = element.SubjectConfirmationData.InResponseTo;
         fct = element.SubjectConfirmationData.AType;
