@@ -1217,9 +1217,7 @@ namespace sbx220w
 							ex = ex4;
 							Qys.Pm(ex);
 						}
-						// Unlike signing, outputBytes is also filled when an output file is set,
-						// because only a caller-supplied stream is checked here.
-						if (outputStream == null)
+						if (zE.l(outputFile) && outputStream == null)
 						{
 							outputBytes = Qys.K(stream2);
 						}
@@ -1318,7 +1316,7 @@ namespace sbx220w
 							ex = ex3;
 							Qys.Pm(ex);
 						}
-						if (outputStream == null)
+						if (zE.l(outputFile) && outputStream == null)
 						{
 							outputBytes = Qys.K(stream2);
 						}
