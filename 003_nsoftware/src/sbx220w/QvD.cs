@@ -888,9 +888,12 @@ namespace sbx220w
 				}
 				finally
 				{
-					object disposable = stream;
-					zE.J(ref disposable);
-					stream = (Stream)disposable;
+					if (!object.ReferenceEquals(stream, this.dxp))
+					{
+						object disposable = stream;
+						zE.J(ref disposable);
+						stream = (Stream)disposable;
+					}
 				}
 			}
 		}
