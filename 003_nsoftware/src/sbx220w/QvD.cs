@@ -1313,9 +1313,9 @@ namespace sbx220w
 			TElXAdESVerifier verifier;
 			
 			verifier = (TElXAdESVerifier)(object)entry.XAdESProcessor;
-			this.J(verifier);
+			if (verifier != null) this.J(verifier);
 			((xr)this).V();
-			info.J = QaO.Is(verifier.XAdESForm);
+			if (verifier != null) info.J = QaO.Is(verifier.XAdESForm);
 			info.dxf = QOG.Yq(entry.HashAlgorithm);
 			this.l(0, this.dxk + ".BeforeValidateSignature.XMLVerifier", entry.Verifier);
 			this.l(0, this.dxk + ".BeforeValidateSignature.XAdESVerifier", verifier);
