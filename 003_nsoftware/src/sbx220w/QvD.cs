@@ -1810,7 +1810,7 @@ namespace sbx220w
 				
 				TElX509Certificate signerCertificate;
 				
-				signerCertificate = this.p(timestamp.Info.GetSignerID());
+				signerCertificate = timestamp.Info != null ? this.p(timestamp.Info.GetSignerID()) : null;
 				int chainValidity;
 				int chainReason;
 				
