@@ -191,10 +191,9 @@ namespace sbx220v
                 assertion.IssueInstant = SBDateUtils.__Global.DateTimeUtcNow();
             else
                 assertion.IssueInstant = ZS.sk(assertionSettings.dF());
-            // A Conditions element is written only when at least one condition is listed.
-            // NotBefore and NotOnOrAfter are applied only inside that branch, so setting them with
-            // an empty condition list has no effect.
-            if (this.conditionList .get_Count()> 0)
+            // A Conditions element is written when at least one condition is listed or when
+            // NotBefore or NotOnOrAfter is set.
+            if (this.conditionList .get_Count()> 0 || !ZS.sf(assertionSettings.dG()) || !ZS.sf(assertionSettings.da()))
             {				
                 assertion.Conditions = new SBXMLSAMLCore.TElSAMLConditionsElement();
                 self.FillConditions(this.conditionList, assertion.Conditions);
