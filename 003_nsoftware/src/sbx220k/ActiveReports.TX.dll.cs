@@ -1002,9 +1002,8 @@ namespace sbx220k
                     }
                 }
                 self.d(0, dsw + ".AfterLoadDocument.DataDocument", eys);
-                // This acts on drs, the main document, not on the data document just loaded.
                 if (drw)
-                    bYf.dI(drs);
+                    bYf.dI(eys);
             }
             catch (System.Exception ex)
             {
