@@ -1222,7 +1222,7 @@ H(index,info.flh,flt.dF(),flt.dq());
 /// check sets chain validity (N) to 3.
 /// </summary>
 public void n(int index, bkm info, SBASiCContainer.TElASiCTimestamp timestamp) {
-SBX509.TSBCertificateValidity validity = default;
+SBX509.TSBCertificateValidity validity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
 int reasons;
 reasons = 0;
 info.fld = 1;
