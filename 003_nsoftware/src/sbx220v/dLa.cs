@@ -148,10 +148,7 @@ namespace sbx220v
 		
 		protected override String Cw(String name)
 		{
-			// The base value is fetched and then dropped, so this always returns the default
-			// (null) for every name.
-			base.Cw(name);
-			String result = default;
+			String result = base.Cw(name);
 			return result;
 		}
 		
