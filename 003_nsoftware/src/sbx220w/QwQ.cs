@@ -537,6 +537,13 @@ namespace sbx220w
 			}
 			catch (System.Exception E)
 			{
+				try
+				{
+					U();
+				}
+				catch (System.Exception)
+				{
+				}
 				Qys.Pm(E);
 			}
 
