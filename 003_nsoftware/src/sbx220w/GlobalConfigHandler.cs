@@ -116,7 +116,7 @@ namespace sbx220w
 			else if (zE.K(name, "GlobalCookies"))
 				return Ly().LB(GetGlobalCookies());
 			else if (zE.K(name, "LogFile"))
-				return Ly().LB(SBDumper.__Global.Dumper.DumpFile);
+				return Ly().LB(SBDumper.__Global.Dumper != null ? SBDumper.__Global.Dumper.DumpFile : "");
 			else if (zE.K(name, "LogDestination"))
 				return Ly().LB(GetLogDestination());
 			else if (zE.K(name, "LogDetails"))
@@ -200,7 +200,10 @@ namespace sbx220w
 			else if (zE.K(name, "GlobalCookies"))
 				SetGlobalCookies(Ly().R(value));
 			else if (zE.K(name, "LogFile"))
-				SBDumper.__Global.Dumper.DumpFile = Ly().R(value);
+			{
+				if (SBDumper.__Global.Dumper != null)
+					SBDumper.__Global.Dumper.DumpFile = Ly().R(value);
+			}
 			else if (zE.K(name, "LogDestination"))
 				SetLogDestination(Ly().R(value));
 			else if (zE.K(name, "LogDetails"))
