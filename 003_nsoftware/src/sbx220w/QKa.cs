@@ -2312,12 +2312,24 @@ namespace sbx220w {
 			try {
 				ewl = zE.d();
 				db.O();
-				db.n();
-				((QKO)db).C();
-				((QKJ)db).V();
-				if (! e ? false : exn.get_Count() > 0) ((QKJ)db).U();
-				((QKO)db).Q();
-				ewn = true;
+				try {
+					db.n();
+					((QKO)db).C();
+					((QKJ)db).V();
+					if (! e ? false : exn.get_Count() > 0) ((QKJ)db).U();
+					((QKO)db).Q();
+					ewn = true;
+				}
+				finally {
+					if (! ewn && ewb != null) {
+						try {
+							db.U(false, false);
+						}
+						finally {
+							db.H();
+						}
+					}
+				}
 			}
 			catch (zi) {
 				throw;
