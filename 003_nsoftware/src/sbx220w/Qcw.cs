@@ -830,8 +830,8 @@ namespace sbx220w
 					}
 				}
 			}
-			// A failed signature with a nonzero dwy clears the overall flag dzs set by Iv.
-			if (((sbx220w.xO)info).o != 0 && info.dwy != 0) dzs = false;
+			// A failed signature or a nonzero dwy clears the overall flag dzs set by Iv.
+			if (((sbx220w.xO)info).o != 0 || info.dwy != 0) dzs = false;
 		}
 
 		/// <summary>
