@@ -839,8 +839,8 @@ namespace sbx220w
                     }
                 }
             }
-            // A failed signature clears the overall flag dzs only when dwy is nonzero.
-            if (signature.o != 0 && signature.dwy != 0)
+            // A failed signature or a nonzero dwy clears the overall flag dzs.
+            if (signature.o != 0 || signature.dwy != 0)
                 dzs = false;
         }
         
