@@ -858,7 +858,7 @@ namespace sbx220v
 		/// <summary>
 		/// Pairs each expression with its filter by position, so only min(expressions, filters)
 		/// entries are used. Blank expressions are skipped, and an unknown filter name leaves the
-		/// item's default filter in place. This adds items without clearing the existing ones.
+		/// item's default filter in place. Existing items are cleared first.
 		/// </summary>
 		private void FillXPathFilter2(TElXMLXPathFilter2Transform transform, dLn source)
 		{
@@ -875,6 +875,7 @@ namespace sbx220v
 			{
 				count = ((filters == null) ? 0 : ((Array)filters).Length);
 			}
+			transform.FItems.Clear();
 			for (index = 0; index <= (count - 1); index++)
 			{
 				text = SBStrUtils.__Global.StringTrim(expressions[index]);
