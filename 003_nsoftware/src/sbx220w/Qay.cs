@@ -260,6 +260,7 @@ namespace sbx220w
 		protected void SignOpenedDocument(bool external)
 		{
 			externalSign = external;
+			asyncSign = false;
 			if (!flp)
 				zE.R(1048579, "The document is not opened");
 			// An opened document takes only one signing-type change per session. This flag is set
