@@ -907,6 +907,7 @@ namespace sbx220w
 					((xO)info).o = 3;
 				else
 					((xO)info).o = 1;
+				dzs = false;
 				return;
 			}
 			// Reset so that the certificate reported by Validate replaces the guess made from the
