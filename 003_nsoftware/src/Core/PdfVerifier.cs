@@ -354,13 +354,14 @@ namespace Core
 		}
 		
 		/// <summary>
-		/// Opens in edit mode and always closes with saving, so the change is written even without
-		/// view mode.
+		/// Opens in edit mode and closes with saving once the removal completed, so the change is
+		/// written even without view mode.
 		/// </summary>
 		internal static void RemoveSignatureOpening(ref SignatureRemovalArgs a) {
 			a.Owner.SigningData = ValueUtilities.EmptyBytes();
 			a.Owner.ClientAuthRequestedFlag = false;
 			a.Owner.OpenDocument(true);
+			bool removed = false;
 			try {
 				a.Owner.DecryptIfNeeded();
 				a.Owner.LoadPagesAndAttachments();
@@ -394,9 +395,10 @@ namespace Core
 					}
 					a.Owner.FPDFDocument.RemoveSignature(i, (short)b);
 				}
+				removed = true;
 			} finally {
 				a.Owner.ClearNativeStorages();
-				a.Owner.CloseDocument(true);
+				a.Owner.CloseDocument(removed);
 			}
 		}
 
