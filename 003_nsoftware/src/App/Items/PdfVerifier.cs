@@ -385,6 +385,7 @@ namespace App.Items {
             operation.Verifier.OutputBytes = ApiHelper.EmptyArray();
             operation.Verifier.Aborted = false;
             operation.Verifier.OpenDocument(true);
+            bool removed = false;
             try {
                 operation.Verifier.PrepareVerification();
                 operation.Verifier.CollectSignatures();
@@ -426,11 +427,12 @@ namespace App.Items {
                         operation.Verifier.FPDFDocument.RemoveSignature(0, (short)removalMode);
                     }
                 }
+                removed = true;
             } finally {
                 operation.Verifier.FinishVerification();
-                // Changes are always saved here, even when an error is raised inside the try;
-                // CloseDocument itself falls back to discarding them if saving fails.
-                operation.Verifier.CloseDocument(true);
+                // Changes are saved only when every step above completed; CloseDocument itself
+                // falls back to discarding them if saving fails.
+                operation.Verifier.CloseDocument(removed);
             }
         }
 
