@@ -711,10 +711,11 @@ namespace CadesSigning {
 		PdfVerifier self=this;
 		outputBytes=ErrorUtils.EmptyArray();
 		ValidationInProgress=false;
-		// Opens for editing, so CloseDocument(true) in the finally block writes the result through
-		// FinishOutput. All signatures are loaded and validated before the removal, and the
-		// document-loaded event fires first.
+		// Opens for editing, so CloseDocument in the finally block writes the result through
+		// FinishOutput once the removal completed. All signatures are loaded and validated before
+		// the removal, and the document-loaded event fires first.
 		self.OpenDocument(true);
+		bool removed=false;
 		try{
 			self.DecryptDocumentIfNeeded();
 			self.LoadDocumentInfo();
@@ -749,10 +750,11 @@ namespace CadesSigning {
 					FPDFDocument.RemoveSignature(0,(short)(removeMode));
 				}
 			}
+			removed=true;
 		}
 		finally{
 			self.ReleaseResources();
-			self.CloseDocument(true);
+			self.CloseDocument(removed);
 		}
 	}
 	public class Factory : PdfSignatureProcessorBase.PdfSignatureProcessorTypeInfo {
