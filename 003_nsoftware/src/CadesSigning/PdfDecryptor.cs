@@ -107,6 +107,7 @@ namespace CadesSigning {
         temp = FDecryptionCertStorage;
         ErrorUtils.FreeAndNil(ref temp);
         FDecryptionCertStorage = (SBCustomCertStorage.TElCustomCertStorage)temp;
+        FinishOutput(false);
         ErrorUtils.RaiseError(26214403, "The file is not encrypted");
       }
     }
