@@ -387,7 +387,7 @@ namespace Core {
                     }
                 }
             } else {
-                if (OpenDepth > 0) {
+                if (OpenDepth > 0 && (EditMode || save)) {
                     if (save && !(EditMode)) {
                         ValueUtilities.ThrowWithCode(0x100003, "The component is not in edit mode");
                     }
