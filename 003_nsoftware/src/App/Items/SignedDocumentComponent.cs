@@ -500,7 +500,7 @@ namespace App.Items
 					}
 				}
 			}
-			else if (OpenCount > 0)
+			else if (OpenCount > 0 && (IsEditMode || ASaveToFileOrStream))
 			{
 				if (ASaveToFileOrStream && !IsEditMode)
 				{
