@@ -240,8 +240,9 @@ namespace Core
 			}
 			this.NameId.AssignNative(Source.NameID, Handler);
 			this.NewId = Source.NewID;
-			// An absent encrypted ID or Terminate element leaves the current value in place,
-			// unlike NewId, which is always overwritten.
+			// An absent encrypted ID or Terminate element leaves the value empty.
+			this.NewEncryptedId = "";
+			this.TerminateText = "";
 			if (Source.NewEncryptedID != null)
 			{
 				this.NewEncryptedId = Source.NewEncryptedID.TextValue;
