@@ -44,6 +44,7 @@ namespace Core{
       // A missing ID on the source leaves IdentifierData as it was. Reading into a used instance
       // can therefore keep an older identifier.
       if (Source.ID != null) IdentifierData.AssignNative(Source.ID, Handler);
+      if (Source.SubjectConfirmationData == null) return;
       RecipientText = Source.SubjectConfirmationData.Recipient;
       InResponseToText = Source.SubjectConfirmationData.InResponseTo;
       AuthTypeText = Source.SubjectConfirmationData.AType;
