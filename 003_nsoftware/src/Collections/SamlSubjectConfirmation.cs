@@ -60,6 +60,8 @@ namespace Collections
 				Identifier.AssignNative(Source.ID, Handler);
 			}
 			
+			if (Source.SubjectConfirmationData == null)
+				return;
 			RecipientText = Source.SubjectConfirmationData.Recipient;
 			InResponseToText = Source.SubjectConfirmationData.InResponseTo;
 			AuthTypeText = Source.SubjectConfirmationData.AType;
