@@ -42,10 +42,10 @@ namespace Core
 				if (d > -1) {
 					// Correct the structure: remove sections headers/footers
 					c = SBStrUtils.__Global.StringIndexOf(e, "<secureblackboxasyncstate>");
-					f = SBStrUtils.__Global.StringRemove(a, d, c + 1 - d);
+					f = SBStrUtils.__Global.StringRemove(a, d, c - d);
 					e = SBStrUtils.__Global.StringToLower(f);
 					c = SBStrUtils.__Global.StringIndexOf(e, "</states>");
-					f = SBStrUtils.__Global.StringRemove(f, c + 1);
+					f = SBStrUtils.__Global.StringRemove(f, c);
 				} else {
 					// Pass this text unchanged
 					f = a;
