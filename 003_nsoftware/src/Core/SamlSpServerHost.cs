@@ -1378,14 +1378,14 @@ namespace Core
                 {
                     messageType = Request.ElementName;
                     messageId = Request.ID;
-                    issuer = Request.Issuer.Value;
+                    if (Request.Issuer != null) issuer = Request.Issuer.Value;
                     issueInstant = ValueUtilities.FormatDateTime(Request.IssueInstant);
                 }
                 else if (Response != null)
                 {
                     messageType = Response.ElementName;
                     messageId = Response.ID;
-                    issuer = Response.Issuer.Value;
+                    if (Response.Issuer != null) issuer = Response.Issuer.Value;
                     issueInstant = ValueUtilities.FormatDateTime(Response.IssueInstant);
                 }
                 int[] actionRef = ValueUtilities.PackInt(Action);
