@@ -861,7 +861,7 @@ namespace App.Items {
 				}
 				_ZIA(0, (_gBC + ".AfterLoadDocument.DataDocument"), FDataDocument);
 				if (_u9A) {
-					XmlHelper.StripWhitespace(FXMLDocument);
+					XmlHelper.StripWhitespace(FDataDocument);
 				}
 			} catch (AbortException) {
 				throw ;
