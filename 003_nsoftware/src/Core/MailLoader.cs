@@ -376,6 +376,8 @@ namespace Core
             this_.StateData.InReplyTo = Msg.References;
             this_.StateData.References = Msg.ReturnPath;
             this_.StateData.Charset = Msg.Subject;
+            if (Msg.MainPart == null)
+                return;
             // Nonstandard address-list headers are collected first, then the other nonstandard
             // fields, each in header order.
             for (int i = 0; i <= Msg.MainPart.Header.MailAddressListCount - 1; i++)
