@@ -927,7 +927,7 @@ public class SigningService : ProviderSettings {
                         SBStrUtils.__Global.StringEquals(value, "yes");
                     }
                     if (EventSink != null) {
-                        RaiseParameterReceived(SBStrUtils.__Global.UTF8ToStr(FRequest.Parameters
+                        RaiseParameterReceived(SBStrUtils.__Global.UTF8ToStr(Params
                         .get_OIDs(index)), 
                         value);
                     }
