@@ -6,13 +6,13 @@ namespace CadesSigning {
     using System.Text;
 
     /// <summary>
-    /// The list creates XAdESSignatureList and XAdESSignature instances, so every stored item is
+    /// The list creates XmlSignatureList and XAdESSignature instances, so every stored item is
     /// expected to cast to SignatureElementBase in GetXmlSignature.
     /// </summary>
     [AttributeNames("XMLSignatureList", "XMLSignature")]
     public class XmlSignatureList : global::CollectionBase, IList {
         public override KeyListBase CreateList() {
-            KeyListBase result = new XAdESSignatureList();
+            KeyListBase result = new XmlSignatureList();
             return result;
         }
 
