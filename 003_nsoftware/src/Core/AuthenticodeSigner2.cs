@@ -676,10 +676,22 @@ namespace Core
 
 					break;
 				case 3:
-					attrIndex = Attributes.Count;
-					Attributes.Count = (attrIndex + 1);
-					Attributes[attrIndex] = oid;
-					Attributes.get_Values(attrIndex).Add(value);
+					last = UnsignedList.Count - 1;
+					index = 0;
+					if (index <= last)
+					{
+						last++;
+						do
+						{
+							oid = CommonHelpers.ParseOid(UnsignedList.GetRawAttribute(index).Tag);
+							value = UnsignedList.GetRawAttribute(index).Content;
+							attrIndex = Attributes.Count;
+							Attributes.Count = (attrIndex + 1);
+							Attributes[attrIndex] = oid;
+							Attributes.get_Values(attrIndex).Add(value);
+							index++;
+						} while (index != last);
+					}
 					break;
 			}
 		}
