@@ -539,6 +539,7 @@ namespace App.Events {
             }
             catch (System.Exception ex)
             {
+                try { Disconnect(); } catch (System.Exception) { }
                 Pop3Errors.HandleException(ex);
             }
 
