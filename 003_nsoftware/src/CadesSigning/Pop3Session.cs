@@ -86,6 +86,7 @@ namespace CadesSigning
 			catch (Exception localException)
 			{
 				localIOException = localException;
+        try { Disconnect(); } catch (Exception) { }
         ErrorLogger._aRA(localIOException);
 			}
 
