@@ -262,7 +262,7 @@ namespace sbx200N
 					if (!this.finalized)
 						this.length = this.position + SBUtils.__Global.GetLength(this.buffer) + 1;
 					else
-						this.length = this.position;
+						this.length = this.position + SBUtils.__Global.GetLength(this.buffer);
 					// The loop ends only once the compressor is finalized and the buffer is empty;
 					// until then a short source read still produces more output to copy.
 					if ((this.finalized) && (SBUtils.__Global.GetLength(this.buffer) == 0))
