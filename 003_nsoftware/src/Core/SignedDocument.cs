@@ -1722,7 +1722,7 @@ namespace Core
 			SBASiCContainer.TSBASiCSignatureValidity SigValidity;
 			int ReasonFlags;
 			SBX509.TSBCertificateValidity Validity;
-			Validity = default(SBX509.TSBCertificateValidity);
+			Validity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
 			ReasonFlags = 0;
 			ActiveNewSignature = NeoSig;
 			NeoSig.ResetChainState();
