@@ -1501,7 +1501,7 @@ namespace CadesSigning
 		protected internal void VerifyTimestampSignature(int SigIndex, SignatureInfo NeoSig, SBASiCContainer.TElASiCTimestamp TsoSig)
 		{
 			SignedDocument self = this;
-			SBX509.TSBCertificateValidity tSBCertificateValidity = default(SBX509.TSBCertificateValidity);
+			SBX509.TSBCertificateValidity tSBCertificateValidity = SBX509.TSBCertificateValidity.cvChainUnvalidated;
 			int reason = 0;
 			self._stA = NeoSig;
 			NeoSig._S8A();
