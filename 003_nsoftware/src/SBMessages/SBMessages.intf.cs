@@ -129,9 +129,8 @@ namespace SBMessages
 			}
 			else
 			{
-				// A nonzero Count limits the expected input size to what the source still holds.
-				// It only affects progress reporting and Length, because Read still consumes the
-				// source to its end.
+				// A nonzero Count limits the input size to what the source still holds. It bounds
+				// progress reporting, Length and what Read takes from the source.
 				FTotalIn = (long)SBUtils.__Global.Min((long)Count, SBStreams.__Global.StreamBytesRemaining(SourceStream));
 			}
 			if ((FCrypto.BlockSize != 1) && (FCrypto.BlockSize != 0))
@@ -386,7 +385,7 @@ namespace SBMessages
 			// when the call asked for zero bytes.
 			while ((NumBytesRead > 0) || ((FSpoolSize == 0) && !FFinalized))
 			{
-				ReadRes = FSourceStream.Read(SourceBuf, 0, SBUtils.__Global.GetLength(SourceBuf));
+				ReadRes = FSourceStream.Read(SourceBuf, 0, (int)SBUtils.__Global.Min((long)SBUtils.__Global.GetLength(SourceBuf), FTotalIn - FRead));
 				FRead += ReadRes;
 				Cancel1 = false;
 				if (FOnProgress != null)
