@@ -420,10 +420,13 @@ namespace SBCryptoProvBuiltInPKI
 				// be compared.
 				SourcePublic = Source.GetKeyProp(SB_KEYPROP_EDDSA_PUBLIC_KEY);
 				// Keys are equal only when both public and secret blobs match byte for byte; two
-				// empty blobs count as matching.
+				// empty blobs count as matching. With PublicOnly the secret blobs are not compared.
 				result = (FPublicKeyBlob != null?((byte[])FPublicKeyBlob).Length : 0) == (SourcePublic != null?((byte[])SourcePublic).Length : 0) && CompareMem(FPublicKeyBlob, 0, SourcePublic, 0,  FPublicKeyBlob != null?((byte[])FPublicKeyBlob).Length : 0) ;
-				SourcePublic = Source.GetKeyProp(SB_KEYPROP_EDDSA_SECRET_KEY);
-				result = result && (FSecretKeyBlob != null?((byte[])FSecretKeyBlob).Length : 0) == (SourcePublic != null?((byte[])SourcePublic).Length : 0) && CompareMem(FSecretKeyBlob, 0, SourcePublic, 0,  FSecretKeyBlob != null?((byte[])FSecretKeyBlob).Length : 0) ;
+				if (!PublicOnly)
+				{
+					SourcePublic = Source.GetKeyProp(SB_KEYPROP_EDDSA_SECRET_KEY);
+					result = result && (FSecretKeyBlob != null?((byte[])FSecretKeyBlob).Length : 0) == (SourcePublic != null?((byte[])SourcePublic).Length : 0) && CompareMem(FSecretKeyBlob, 0, SourcePublic, 0,  FSecretKeyBlob != null?((byte[])FSecretKeyBlob).Length : 0) ;
+				}
 			}
 			finally
 			{
