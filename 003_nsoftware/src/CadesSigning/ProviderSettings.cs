@@ -100,7 +100,7 @@ namespace CadesSigning
 				result = GetFactory().FormatString( GetGlobalCookies());
 			}
 			else if ( ErrorUtils.SameText( name, "LogFile")) {
-				result = GetFactory().FormatString( SBDumper.__Global.Dumper.DumpFile);
+				result = GetFactory().FormatString( SBDumper.__Global.Dumper != null ? SBDumper.__Global.Dumper.DumpFile : "");
 			}
 			else if ( ErrorUtils.SameText( name, "LogDestination")) {
 				result = GetFactory().FormatString( GetLogDestination());
@@ -211,7 +211,9 @@ namespace CadesSigning
 				SetGlobalCookies( GetFactory().ParseString( value));
 			}
 			else if ( ErrorUtils.SameText( name, "LogFile")) {
-				SBDumper.__Global.Dumper.DumpFile = GetFactory().ParseString( value);
+				if ( SBDumper.__Global.Dumper != null) {
+					SBDumper.__Global.Dumper.DumpFile = GetFactory().ParseString( value);
+				}
 			}
 			else if ( ErrorUtils.SameText( name, "LogDestination")) {
 				SetLogDestination( GetFactory().ParseString( value));
