@@ -27,6 +27,8 @@ public class TimestampServer : HttpsServerComponent {
     /// of one ProcessRequest call.
     /// </summary>
     protected internal string RequestTime;
+    [ThreadStatic]
+    private static string LocalRequestTime;
 
     public TimestampServer(object owner, object options) : base(owner, options) {
         SigningCert = null;
@@ -93,10 +95,10 @@ public class TimestampServer : HttpsServerComponent {
         SBRandom.__Global.SBRndGenerate(serial, 0, serial != null ? serial.Length : 0);
         Server.TSPInfo.SerialNumber = serial;
 
-        if (string.IsNullOrEmpty(RequestTime)) {
+        if (string.IsNullOrEmpty(LocalRequestTime)) {
             Server.TSPInfo.Time = SBDateUtils.__Global.DateTimeUtcNow();
         } else {
-            Server.TSPInfo.Time = ValueUtilities.ParseDateTime(RequestTime);
+            Server.TSPInfo.Time = ValueUtilities.ParseDateTime(LocalRequestTime);
         }
 
         // The handler gets the time and the accept flag in one-element arrays, so it can change
@@ -504,10 +506,12 @@ public class TimestampServer : HttpsServerComponent {
             ValueUtilities.DisposeAndNull(ref disposable);
         }
         RequestTime = time;
+        LocalRequestTime = time;
         try {
             return ProcessRequest(RequestBytes, tokenOnly);
         } finally {
             RequestTime = "";
+            LocalRequestTime = "";
         }
     }
 
