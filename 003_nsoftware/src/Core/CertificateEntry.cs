@@ -248,8 +248,8 @@ namespace Core
 		/// <summary>
 		/// Clears the qualified flag and text first, so a failed or negative lookup leaves the
 		/// entry marked non-qualified. The lookup writes TslQualified directly through its ref
-		/// parameter; the status string and the other out values are not kept, so QualifiedInfoText
-		/// stays empty.
+		/// parameter; the status string is kept in QualifiedInfoText, the other out values are not
+		/// kept.
 		/// </summary>
 		protected internal void UpdateQualifiedInfo(bool UseDefaultTSLs, TElStringList CustomTSLs,
 			TElHTTPSClient AHTTPClient, TElX509CertificateValidator ACertValidator, DateTime ValidationMoment)
@@ -264,6 +264,7 @@ namespace Core
 			string status1 = SBTrustedList.__Global.TSLManager().GetQualifiedStatusEx(this.NativeCertificate, null, UseDefaultTSLs, CustomTSLs,
 				AHTTPClient, ACertValidator, ValidationMoment, ref StatusList, ref TSP, ref Service, ref associatedHistoryInfo,
 				ref DefinitelyNonQualified, ref TslQualified);
+			QualifiedInfoText = status1;
 		}
 
 		public int GetKind()
