@@ -267,12 +267,10 @@ public class WebDavClientComponent : TlsClientSettingsBase {
                         // flags false, nothing is returned.
                         bool skip = (entry.Collection && !includeDirs) || (!entry.Collection && !includeFiles);
                         if (!skip) {
-                            result += entry.FullURL;
-                            // Whether a separator follows is decided by the entry's position in
-                            // the unfiltered list, not among the kept entries.
-                            if (index < list.Count - 1) {
+                            if (result.Length > 0) {
                                 result += "\r\n";
                             }
+                            result += entry.FullURL;
                             if (EventSink != null) {
                                 // The same UTC text fills all three time fields of the entry data.
                                 timeText = SBDateUtils.__Global.DateTimeToUTCTime(entry.LastModified, false);
