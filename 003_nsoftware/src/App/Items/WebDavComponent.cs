@@ -317,13 +317,11 @@ namespace App.Items
 							bool skip = item.Collection ? !OutputDirAsFile : !OutputUrls;
 							if (!skip)
 							{
-								result = result + item.FullURL;
-								// The separator depends on the position in the unfiltered list. If
-								// the last items are skipped, the result keeps a trailing CRLF.
-								if (i < items.Count - 1)
+								if (result.Length > 0)
 								{
 									result = result + "\r\n";
 								}
+								result = result + item.FullURL;
 								
 								if (eventSink != null)
 								{
