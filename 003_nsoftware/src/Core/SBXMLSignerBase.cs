@@ -909,6 +909,7 @@ namespace Core
 			{
 				sig.SignatureValidityState = 1;
 			}
+			ClientAuthRequestedFlag = false;
 			return;
 		}
 		if (!proceed)
