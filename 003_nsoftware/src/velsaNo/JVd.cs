@@ -415,14 +415,15 @@ namespace velsaNo
 		}
 
 		/// <summary>
-		/// The document is always closed with save set; if an error occurs, o(true) still tries to
-		/// save what was changed.
+		/// The document is closed with save set only when every step completed; if an error
+		/// occurs, it is closed without saving.
 		/// </summary>
 		private void RemoveSignaturesFromFile(int status, string signatureName)
 		{
 			this.emy = aT.P();
 			this.eps = false;
 			this.M(true);
+			bool removed = false;
 			try
 			{
 				this.n();
@@ -470,11 +471,12 @@ namespace velsaNo
 						this.fnw.RemoveSignature(0, (short)removalMode);
 					}
 				}
+				removed = true;
 			}
 			finally
 			{
 				((oU)this).f();
-				this.o(true);
+				this.o(removed);
 			}
 		}
 
