@@ -259,13 +259,22 @@ namespace velsaNo
 			{
 				this.emy = aT.P();
 				this.M(editMode);
-				this.n();
-				this.U();
-				this.j();
-				this.o();
-				if (this.ept && this.eqa.get_Count() > 0)
+				try
 				{
-					this.t();
+					this.n();
+					this.U();
+					this.j();
+					this.o();
+					if (this.ept && this.eqa.get_Count() > 0)
+					{
+						this.t();
+					}
+				}
+				catch
+				{
+					((oU)this).f();
+					this.o(false);
+					throw;
 				}
 				this.fod = true;
 			}
