@@ -269,6 +269,8 @@ namespace velsaNo
 				released = this.fqh;
 				aT.j(ref released);
 				this.fqh = (TElCustomCertStorage)released;
+				this.L(false);
+				JVr.qr(this.fpy);
 				aT.Ed(26214403, "The file is not encrypted");
 			}
 		}
