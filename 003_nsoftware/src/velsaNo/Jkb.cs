@@ -399,6 +399,26 @@ namespace velsaNo
       }
     }
 
+    private void ReleaseFailedOpen()
+    {
+      object obj = gct;
+      aT.j(ref obj);
+      gct = (SBOffice.TElOfficeDocument)obj;
+      if (l)
+        R(false);
+      else
+      {
+        if (p)
+        {
+          obj = gcu;
+          aT.j(ref obj);
+          gcu = (System.IO.Stream)obj;
+        }
+        gcu = null;
+        p = false;
+      }
+    }
+
     /// <summary>
     /// Starts a session or nests into one. Only the outermost call (gcw zero) opens the document
     /// and loads signatures; inner calls just raise the count.
@@ -425,10 +445,12 @@ namespace velsaNo
         }
         catch (aY)
         {
+          ReleaseFailedOpen();
           throw;
         }
         catch (System.Exception ex)
         {
+          ReleaseFailedOpen();
           zq.Ep(ex, "Failed to load the file");
         }
       }
