@@ -1180,8 +1180,8 @@ namespace velsaNo
           }
         }
       }
-      // One failed signature clears eps, the overall flag set by j.
-      if (signature.eqo != 0 && signature.eqn != 0)
+      // One failed signature or chain clears eps, the overall flag set by j.
+      if (signature.eqo != 0 || signature.eqn != 0)
         eps = false;
     }
 
