@@ -1027,6 +1027,7 @@ namespace velsaNo
           signature.eqo = 3;
         else
           signature.eqo = 1;
+        eps = false;
         return;
       }
 
