@@ -517,9 +517,8 @@ JfM.s(sig.Certificates, certificates, false);
 bool validateSignature = true;
 bool validateChain = true;
 // The host may switch off signature or chain validation through this event. The certFound argument
-// tests a field that was just released above, so it reflects this object's state rather than the
-// signature's content.
-self.OnSignatureFound(sig.Signer, !(signingCertificate == null), ref validateSignature, ref validateChain);
+// reflects whether this signature carries its signing certificate.
+self.OnSignatureFound(sig.Signer, !(sig.SigningCertificate == null), ref validateSignature, ref validateChain);
 // With delayed verification the manager has not validated on open, so validation is run here on
 // demand. The actual checksum is only refreshed on this path.
 if (!delayVerification ? false : validateSignature) {
