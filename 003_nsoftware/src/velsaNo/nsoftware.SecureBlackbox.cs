@@ -593,6 +593,8 @@ reason = 0;
 // The timestamp chain is checked against the timestamp's own signing time, not the validation
 // moment chosen for the signer.
 validator.Validate(sig.Timestamp.SigningCertificate, sig.Certificates, false, sig.Timestamp.SigningTime, ref validity, ref reason);
+JfM.s(validator.UsedCertificates, usedCertificates, false);
+self.OnChainValidated(sig.Timestamp.SigningCertificate.SubjectRDN, JfV.X(validity), JfV.M(reason));
 }
 }
 }
