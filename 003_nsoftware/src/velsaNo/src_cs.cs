@@ -1231,7 +1231,9 @@ namespace velsaNo
       this.nameId.K(request.NameID, handler);
       this.newId = request.NewID;
       // NewEncryptedID and Terminate are optional elements. When an element is absent, its field
-      // keeps its previous text.
+      // is left empty.
+      this.newEncryptedId = "";
+      this.terminate = "";
       if (request.NewEncryptedID != null)
         this.newEncryptedId = request.NewEncryptedID.TextValue;
       if (request.Terminate != null)
