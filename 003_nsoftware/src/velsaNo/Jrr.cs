@@ -53,6 +53,8 @@ namespace velsaNo
             if (source.ID != null)
                 this.nameID.K(source.ID, handler);
 
+            if (source.SubjectConfirmationData == null)
+                return;
             this.recipient = source.SubjectConfirmationData.Recipient;
             this.inResponseTo = source.SubjectConfirmationData.InResponseTo;
             this.addressType = source.SubjectConfirmationData.AType;
