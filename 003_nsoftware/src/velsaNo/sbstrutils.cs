@@ -52,15 +52,14 @@ namespace velsaNo
                 if ( collectionPos > -1 )
                 {
                     statePos = SBStrUtils.__Global.StringIndexOf(lowered, "<secureblackboxasyncstate>" );
-                    result = SBStrUtils.__Global.StringRemove(text, collectionPos, statePos + 1 - collectionPos);
+                    result = SBStrUtils.__Global.StringRemove(text, collectionPos, statePos - collectionPos);
                     // Earlier positions shift after the removal, so the lowered copy is rebuilt
                     // before the next search.
                     lowered = SBStrUtils.__Global.StringToLower(result);
 
                     statePos = SBStrUtils.__Global.StringIndexOf(lowered, "</states>" );
-                    // Everything from one character past the start of the closing States tag
-                    // onward is dropped.
-                    result = SBStrUtils.__Global.StringRemove(result, statePos + 1);
+                    // Everything from the start of the closing States tag onward is dropped.
+                    result = SBStrUtils.__Global.StringRemove(result, statePos);
                 }
                 else
                     result = text;
