@@ -549,6 +549,12 @@ namespace velsaNo
 			{
 				FBlockSize = 16;
 				FKeySize = 16;
+				FRabbitContext.Rabbit.X = new uint[8];
+				FRabbitContext.Rabbit.C = new uint[8];
+				FRabbitContext.Rabbit.K = new uint[8];
+				FRabbitContext.Rabbit_Master.X = new uint[8];
+				FRabbitContext.Rabbit_Master.C = new uint[8];
+				FRabbitContext.Rabbit_Master.K = new uint[8];
 			}
 			else throw new EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", algorithm);
 		}
@@ -566,6 +572,12 @@ namespace velsaNo
 				FOID = oid;
 				FBlockSize = 16;
 				FKeySize = 16;
+				FRabbitContext.Rabbit.X = new uint[8];
+				FRabbitContext.Rabbit.C = new uint[8];
+				FRabbitContext.Rabbit.K = new uint[8];
+				FRabbitContext.Rabbit_Master.X = new uint[8];
+				FRabbitContext.Rabbit_Master.C = new uint[8];
+				FRabbitContext.Rabbit_Master.K = new uint[8];
 			}
 			else throw new EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", SBStrUtils.__Global.OIDToStr(oid));
 		}
@@ -578,8 +590,8 @@ namespace velsaNo
 
 			self.FRabbitContext = default(SBRabbit.Rabbit_Context);
             // Both Rabbit_Instance structs start with fresh eight-word X, C and K arrays, so the
-            // first Rabbit_Init call has arrays to fill. Only the parameterless constructor does
-            // this; instances built by algorithm ID or OID keep the default context.
+            // first Rabbit_Init call has arrays to fill. The ID and OID constructors allocate them
+            // as well.
             ref SBRabbit.Rabbit_Instance rabbit = ref self.FRabbitContext.Rabbit;
             rabbit = default(SBRabbit.Rabbit_Instance);
             rabbit.X = new uint[8];
