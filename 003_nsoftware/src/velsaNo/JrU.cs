@@ -464,6 +464,8 @@ namespace velsaNo {
         protected void OnSessionEvent(object sender, SBXMLSAMLCommon.TElSAMLSession session) {
             SBSAMLIdentityProvider.TElSAMLIDPSession idpSession = (object) session as SBSAMLIdentityProvider.TElSAMLIDPSession;
             SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread = sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread;
+            if (events == null)
+                return;
             if ((int) idpSession.Stage == 0)
                 events.FireSessionCreated(thread.ConnectionId, idpSession.Session);
             else {
