@@ -429,6 +429,8 @@ namespace velsaNo
 		{
 			SBSAMLServiceProvider.TElSAMLSPSession spSession = session as SBSAMLServiceProvider.TElSAMLSPSession;
 			SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread = sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread;
+			if (sink == null)
+				return;
 			if (spSession.Stage == SBSAMLServiceProvider.TSBSAMLSPStage.psEmpty) sink.FireSessionCreated(thread.ConnectionId, spSession.Session);
 			else if (spSession.Stage == SBSAMLServiceProvider.TSBSAMLSPStage.psEnded) sink.FireSessionDestroyed(thread.ConnectionId, spSession.Session);
 		}
