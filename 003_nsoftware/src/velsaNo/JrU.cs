@@ -1460,10 +1460,10 @@ namespace velsaNo {
                 handler.OnWorkCompleted += new SBXMLSAMLCore.TSBSAMLSecurityHandlerWorkCompletedEvent(self.OnSecurityHandlerWorkCompleted);
                 handler.Certificate = signingCertificateHolder == null ? (SBX509.TElX509Certificate) null : signingCertificateHolder.sT();
                 // A cert storage is attached only when signing certificates are configured. It is
-                // serverCertStorage, which sd fills from the server list.
+                // signingCertStorage, which is filled from the signing list.
                 handler.CertStorage = self.sW() == null || self.sW().get_Count() <= 0 ?
                                           (SBCustomCertStorage.TElCustomCertStorage) null :
-                                          (SBCustomCertStorage.TElCustomCertStorage) serverCertStorage;
+                                          (SBCustomCertStorage.TElCustomCertStorage) signingCertStorage;
                 string canonicalizationUri = ggm.M();
                 if ((canonicalizationUri != null ? canonicalizationUri.Length : 0) > 0)
                     handler.CanonicalizationMethod =
