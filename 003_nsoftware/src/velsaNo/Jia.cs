@@ -1156,9 +1156,9 @@ namespace velsaNo
 				handler.OnWorkCompleted += new SBXMLSAMLCore.TSBSAMLSecurityHandlerWorkCompletedEvent(HandleSecurityWorkCompleted);
 				if (signingCertStore != null) handler.Certificate = signingCertStore.sT();
 				else handler.Certificate = null;
-				// The server certificate chain is attached only when certificates are configured
+				// The signing certificate chain is attached only when certificates are configured
 				// through Jc.
-				if (Jc() != null && Jc().get_Count() > 0) handler.CertStorage = serverCertStorage;
+				if (Jc() != null && Jc().get_Count() > 0) handler.CertStorage = signingCertStorage;
 				else handler.CertStorage = null;
 				if (!string.IsNullOrEmpty(ggm.M())) handler.CanonicalizationMethod = SBXMLUtils.__Global.URIToCanonicalizationMethod(ggm.M());
 				if (!string.IsNullOrEmpty(ggm.VS())) handler.SignatureMethod = SBXMLSec.__Global.URIToSignatureMethod(ggm.VS());
