@@ -1027,14 +1027,14 @@ namespace velsaNo
 				{
 					messageType = request.ElementName;
 					messageId = request.ID;
-					issuer = request.Issuer.Value;
+					if (request.Issuer != null) issuer = request.Issuer.Value;
 					issueInstant = aT.U(request.IssueInstant);
 				}
 				else if (response != null)
 				{
 					messageType = response.ElementName;
 					messageId = response.ID;
-					issuer = response.Issuer.Value;
+					if (response.Issuer != null) issuer = response.Issuer.Value;
 					issueInstant = aT.U(response.IssueInstant);
 				}
 				int[] actionRef = aT.z(action);
