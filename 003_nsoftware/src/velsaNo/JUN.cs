@@ -1193,9 +1193,7 @@ namespace velsaNo {
                     {
                       zq.kW(ex);
                     }
-                  // This path and lp capture bytes whenever there is no caller stream, even when
-                  // an output file was written.
-                  if (outputStream == null)
+                  if (aT.a(outputFile) && outputStream == null)
                     {
                       outputBytes = zq.j(output);
                     }
@@ -1286,7 +1284,7 @@ namespace velsaNo {
                     {
                       zq.kW(ex);
                     }
-                  if (outputStream == null)
+                  if (aT.a(outputFile) && outputStream == null)
                     {
                       outputBytes = zq.j(output);
                     }
