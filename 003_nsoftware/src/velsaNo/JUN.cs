@@ -600,10 +600,16 @@ namespace velsaNo {
           }
           case 3:
           {
-            position = attributes.Count;
-            attributes.Count = position + 1;
-            attributes[position] = oid;
-            attributes.get_Values(position).Add(value);
+            last = this.unsignedAttributes.get_Count() - 1;
+            for (Int32 item = 0; item <= last; item++)
+              {
+                oid = JTa.L(this.unsignedAttributes.xr(item).Y());
+                value = this.unsignedAttributes.xr(item).b();
+                position = attributes.Count;
+                attributes.Count = position + 1;
+                attributes[position] = oid;
+                attributes.get_Values(position).Add(value);
+              }
             break;
           }
       }
