@@ -1219,11 +1219,11 @@ namespace velsaNo
 			entry.lC();
 
 			SBXMLAdESIntf.TElXAdESVerifier xadesVerifier = (SBXMLAdESIntf.TElXAdESVerifier)(object)signature_entry.XAdESProcessor;
-			e(xadesVerifier);
+			if (xadesVerifier != null) e(xadesVerifier);
 
 			((oU)this).e();
 
-			entry.k = JiH.t(xadesVerifier.XAdESForm);
+			if (xadesVerifier != null) entry.k = JiH.t(xadesVerifier.XAdESForm);
 			entry.F = JfV.kU(signature_entry.HashAlgorithm);
 
 			U(0, ems + ".BeforeValidateSignature.XMLVerifier", (object)signature_entry.Verifier);
