@@ -1779,7 +1779,7 @@ namespace velsaNo
 				else
 					validity = 4;
 
-				TElX509Certificate signerCert = qa(timestamp.Info.GetSignerID());
+				TElX509Certificate signerCert = timestamp.Info != null ? qa(timestamp.Info.GetSignerID()) : null;
 				TSBCertificateValidity certValidity = TSBCertificateValidity.cvChainUnvalidated;
 				int certValidityReason = 0;
 
