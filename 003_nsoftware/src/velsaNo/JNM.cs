@@ -863,9 +863,12 @@ namespace velsaNo
 				}
 				finally 
 				{
-					object streamObj = stream;
-					aT.j(ref streamObj);
-					stream = (Stream)streamObj;
+					if (stream != emx)
+					{
+						object streamObj = stream;
+						aT.j(ref streamObj);
+						stream = (Stream)streamObj;
+					}
 				}
 			}
 		}
