@@ -1359,7 +1359,7 @@ namespace velsaNo
 		/// </summary>
 		protected void Q(int index, JNV entry, TElASiCTimestamp ts) 
 		{
-			TSBCertificateValidity certValidity = default(TSBCertificateValidity);
+			TSBCertificateValidity certValidity = TSBCertificateValidity.cvChainUnvalidated;
 			int certValidityReason = 0;
 
 			eqe = entry;
