@@ -875,7 +875,7 @@ namespace velsaNo
         }
 
         /// <summary>
-        /// Clears the worker reference when the worker exits.
+        /// Clears the worker reference and the working flag when the worker exits.
         /// </summary>
         protected internal void c()
         {
@@ -885,6 +885,7 @@ namespace velsaNo
             finally
             {
                 fjs = null;
+                E = false;
             }
         }
 
