@@ -775,7 +775,7 @@ public class JeN : za
           else if (SBBufferUtils.__Global.CompareContent(parameters.get_OIDs(index), StrToUTF8("AllowTokenStorage"))) fgk = StringEquals(value, "true") || StringEquals(value, "yes");
           else if (SBBufferUtils.__Global.CompareContent(parameters.get_OIDs(index), StrToUTF8("AllowWindowsStorage"))) fgj = StringEquals(value, "true") || StringEquals(value, "yes");
           else if (SBBufferUtils.__Global.CompareContent(parameters.get_OIDs(index), StrToUTF8("AllowOSStorage"))) fgi = StringEquals(value, "true") || StringEquals(value, "yes");
-          if (host != null) EE(UTF8ToStr(ffr.Parameters.get_OIDs(index)), value);
+          if (host != null) EE(UTF8ToStr(parameters.get_OIDs(index)), value);
         }
         index++;
       }
