@@ -567,9 +567,8 @@ public class JeM : Jfq
                 // through the SetClientBuffer entry point. Whatever is stored there after the
                 // event becomes this chunk's data. If nothing was stored, the count is 0.
                 byte[] data = clientBuffers.e(R(sender), "");
-                // The count is the full length of what the host supplied. maxCount is only passed
-                // on to the host, so keeping the data within it is the host's responsibility.
-                count = data != null ? data.Length : 0;
+                // The count is the length of what the host supplied, capped at maxCount.
+                count = data != null ? Math.Min(data.Length, maxCount) : 0;
                 SBBufferUtils.__Global.SBMove(data, 0, buffer, 0, count);
                 status = zq.kN(aT.qa(statusRef));
             }
