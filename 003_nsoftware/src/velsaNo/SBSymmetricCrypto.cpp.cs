@@ -729,12 +729,15 @@ namespace velsaNo
       }
       
       /// <summary>
-      /// Returns 16 and 16 for any OID, so the 192- and 256-bit Twofish OIDs still report a 16-byte
-      /// default key.
+      /// Returns a 16-byte block; the 192- and 256-bit Twofish OIDs report their own key length.
       /// </summary>
       protected internal override void GetDefaultKeyAndBlockLengths(byte[] algOid, ref System.Int32 keyLength, ref System.Int32 blockLength)
       {
         keyLength = 16;
+        if (SBBufferUtils.__Global.CompareContent(algOid, SBConstants.__Global.SB_OID_TWOFISH192_MIVAZO))
+          keyLength = 24;
+        else if (SBBufferUtils.__Global.CompareContent(algOid, SBConstants.__Global.SB_OID_TWOFISH256_MIVAZO))
+          keyLength = 32;
         blockLength = 16;
       }
       
