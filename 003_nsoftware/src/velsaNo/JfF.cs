@@ -373,6 +373,7 @@ namespace velsaNo
     } /* if */ 
     // Each request returns the next certificate from ezy; once all are used, null is returned,
     // which ends the offering of client certificates.
+    if (ezz < 0) ezz = 0;
     if (ezz < ezy.Count)
     {
     certificate = ezy[ezz];
