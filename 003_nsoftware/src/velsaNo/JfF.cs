@@ -973,7 +973,7 @@ namespace velsaNo
     return new velsaNo.Jfe();
     }
     /// <summary>
-    /// Copies only C, J, faa and S; the other fields keep the target's values.
+    /// Copies every field from the source record.
     /// </summary>
     public override void ES(aw source)
     {
@@ -983,6 +983,12 @@ namespace velsaNo
     J = ((velsaNo.Jfe)source).J;
     faa = ((velsaNo.Jfe)source).faa;
     S = ((velsaNo.Jfe)source).S;
+    fab = ((velsaNo.Jfe)source).fab;
+    W = ((velsaNo.Jfe)source).W;
+    fac = ((velsaNo.Jfe)source).fac;
+    f = ((velsaNo.Jfe)source).f;
+    fad = ((velsaNo.Jfe)source).fad;
+    o = ((velsaNo.Jfe)source).o;
     }
     public void I()
     {
