@@ -156,7 +156,7 @@ namespace velsaNo
             expression = ss.a(ss.q(expression));
             // so.f gets the first attempt. The fallbacks below run only when it returns null.
             result = so.f(expression, xpath);
-            if (result == null)
+            if (result == null && SBXMLPath.__Global.U(expression) > 0)
             {
                 // An expression wrapped in parentheses is treated as a group. For example, "(a|b)"
                 // would pass the inner text "a|b", normalized again, to sN.W.
