@@ -313,7 +313,7 @@ namespace velsaNo
 			}
 			// Explicit positive offsets, or a nonzero options.fnn, turn AutoPos off so the library
 			// does not move the widget itself.
-			if ((this.J.WidgetProps.OffsetXReal > 0.0 || this.J.WidgetProps.OffsetYReal > 0.0) || options.fnn != 0)
+			if ((this.J.WidgetProps.OffsetXReal > 0.0 || this.J.WidgetProps.OffsetYReal > 0.0) || (options != null && options.fnn != 0))
 			{
 				telPDFSignature.WidgetProps.AutoPos = false;
 			}
