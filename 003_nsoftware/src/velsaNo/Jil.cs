@@ -1107,7 +1107,7 @@ namespace velsaNo
                 }
                 this.U(0, this.ems + ".AfterLoadDocument.DataDocument", (object)this.p);
                 if (((bool)this.emj))
-                    JiH.Ft(this.eme);
+                    JiH.Ft(this.p);
             }
             catch (aY)
             {
