@@ -1825,14 +1825,13 @@ namespace velsaNo
 
 		/// <summary>
 		/// Updates the counters locally instead of asking the server again. A new message counts as
-		/// recent, and as unseen unless the Seen bit (32) is in its flags. Zero flags also leaves
-		/// unseen unchanged.
+		/// recent, and as unseen unless the Seen bit (32) is in its flags, including zero flags.
 		/// </summary>
 		private void UpdateAfterAppend(int flags, SBIMAPClient.TElIMAPAppendResult result)
 		{
 			currentMailbox.h(currentMailbox.o() + 1);
 			currentMailbox.X(currentMailbox.G() + 1);
-			if (flags != 0 && (flags & 32) == 0)
+			if ((flags & 32) == 0)
 			{
 				currentMailbox.z(currentMailbox.X() + 1);
 			}
