@@ -791,6 +791,7 @@ public class JsN : Jfw
 		}
 		catch (Exception ex)
 		{
+			try { CloseClient(true); } catch (Exception) { }
 			zq.kW(ex);
 		}
 		// Tunnel responses and server info are read before login so they are available even if
