@@ -1089,7 +1089,7 @@ namespace velsaNo
 				{
 					this.ivCounterNonce = aT.W(nonce, 0, nonceLength);
 				}
-				this.resultData = SBBufferUtils.__Global.CloneArray(response.Data);
+				this.resultData = SBBufferUtils.__Global.SBConcatArrays(this.resultData, response.Data);
 			}
 			else
 			{
@@ -1102,7 +1102,7 @@ namespace velsaNo
 			if (response.ResultStatus == 0)
 			{
 				this.correlationValue = SBBufferUtils.__Global.CloneArray(response.CorrelationValue);
-				this.resultData = SBBufferUtils.__Global.CloneArray(response.Data);
+				this.resultData = SBBufferUtils.__Global.SBConcatArrays(this.resultData, response.Data);
 			}
 			else
 			{
