@@ -2385,9 +2385,9 @@ namespace velsaNo
 				try
 				{
 					names = aT.Ei(names, 1);
-					// The full attributeName, including any ":index", is what is sent in the read
+					// The name without any ":index" suffix is what is sent in the read
 					// request.
-					names[0] = attributeName;
+					names[0] = name;
 					this.InitRequest();
 					this.client.GetAttributes(uniqueId, names, null);
 					this.Perform();
