@@ -967,7 +967,7 @@ namespace velsaNo {
 					total += taken;
 					remaining -= taken;
 					if (!finished) length = position + SBUtils.__Global.GetLength(pending) + (1);
-					else length = position;
+					else length = position + SBUtils.__Global.GetLength(pending);
 					if (finished && (SBUtils.__Global.GetLength(pending) == 0)) {
 						break;
 					}
