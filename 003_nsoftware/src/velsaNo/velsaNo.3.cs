@@ -708,7 +708,7 @@ namespace velsaNo {
 					break;
 				}
 
-				taken = source.Read(chunk, (int)(0), SBUtils.__Global.GetLength(chunk));
+				taken = source.Read(chunk, (int)(0), (int)SBUtils.__Global.Min((long)SBUtils.__Global.GetLength(chunk), sourceSize - bytesRead));
 				bytesRead += taken;
 				bool cancel = false;
 				if (progress != null) progress(this, sourceSize, bytesRead, ref cancel);
