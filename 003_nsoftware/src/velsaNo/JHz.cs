@@ -1994,10 +1994,8 @@ namespace velsaNo
 			JHz self = this;
 			if (velsaNo.aT.EW(i, "DSS"))
 			{
-				// At least one of the recognised bits must be set. Only bits 256, 512 and 1024
-				// actually load data, so a mask made only of the lower bits passes the check but
-				// loads nothing.
-				if ((l & 1) <= 0 && (l & 2) <= 0 && (l & 4) <= 0 && (l & 8) <= 0 && (l & 16) <= 0 && (l & 28672) <= 0)
+				// Only bits 256, 512 and 1024 can be selected for DSS; the other bits are rejected.
+				if ((l & 1) > 0 || (l & 2) > 0 || (l & 4) > 0 || (l & 8) > 0 || (l & 16) > 0 || (l & 28672) > 0)
 					velsaNo.aT.T(1048577, "Invalid value of parameter \"{0}\"", new System.Object[]{"InfoType"});
 				
 				if ((l & 256) > 0)
