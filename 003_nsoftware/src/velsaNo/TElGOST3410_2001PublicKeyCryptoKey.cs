@@ -233,6 +233,7 @@ namespace velsaNo {
                         // SetCurve throws here for an unsupported curve OID, so the key is left
                         // cleared rather than half imported.
                         SetCurve(((TElASN1SimpleTag)paramSets.GetField(0)).Content);
+                        FParamSet = ((TElASN1SimpleTag)paramSets.GetField(0)).Content;
                         FDigestParamSet = ((TElASN1SimpleTag)paramSets.GetField(1)).Content;
                         FEncryptionParamSet = ((TElASN1SimpleTag)paramSets.GetField(2)).Content;
                         // The point goes through SetKeyProp so that the 64-byte length check and
@@ -293,6 +294,7 @@ namespace velsaNo {
                             || !paramSets.GetField(2).CheckType(6, false))
                             throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
                         SetCurve(((TElASN1SimpleTag)paramSets.GetField(0)).Content);
+                        FParamSet = ((TElASN1SimpleTag)paramSets.GetField(0)).Content;
                         FDigestParamSet = ((TElASN1SimpleTag)paramSets.GetField(1)).Content;
                         FEncryptionParamSet = ((TElASN1SimpleTag)paramSets.GetField(2)).Content;
                         SetKeyProp((byte[])CryptoProvConsts.SB_KEYPROP_EC_Q, ((TElASN1SimpleTag)keySeq.GetField(2)).Content);
