@@ -411,10 +411,9 @@ namespace velsaNo {
 				isEqual = isEqual && (SBBufferUtils.__Global.CompareMem(FP, 0, prop, 0, (FP?.Length ?? 0)));
 				prop = Key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_G, null);
 				isEqual = isEqual && ((FG?.Length ?? 0) == (prop?.Length ?? 0)) && (SBBufferUtils.__Global.CompareMem(FG, 0, prop, 0, (FG?.Length ?? 0)));
-				// Equals always compares x and y whatever ComparePublicPart says, so a public-only
-				// key and a full key with the same p, g, y are not equal.
+				// x is compared only when ComparePublicPart is not set; y is always compared.
 				prop = Key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_X, null);
-				isEqual = isEqual && ((FX?.Length ?? 0) == (prop?.Length ?? 0)) && (SBBufferUtils.__Global.CompareMem(FX, 0, prop, 0, (FX?.Length ?? 0)));
+				isEqual = isEqual && (ComparePublicPart || (((FX?.Length ?? 0) == (prop?.Length ?? 0)) && (SBBufferUtils.__Global.CompareMem(FX, 0, prop, 0, (FX?.Length ?? 0)))));
 				prop = Key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_Y, null);
 				isEqual = isEqual && ((FY?.Length ?? 0) == (prop?.Length ?? 0)) && (SBBufferUtils.__Global.CompareMem(FY, 0, prop, 0, (FY?.Length ?? 0)));
 			}
