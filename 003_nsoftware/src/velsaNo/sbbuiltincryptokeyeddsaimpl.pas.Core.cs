@@ -226,13 +226,15 @@ byte[]buffer=null;
 bool result=false;
 try{
 TElBuiltInEdDSACryptoKey key=this;
-// Keys are equal only when the algorithms match and both public and secret parts are
-// byte-identical. Two empty parts count as equal.
+// Keys are equal only when the algorithms match and the public parts, and unless publicOnly is
+// set the secret parts, are byte-identical. Two empty parts count as equal.
 if(key.Algorithm==source.Algorithm){
 buffer=source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_PUBLIC_KEY,null);
 result=(key.FPublicKey!=null?key.FPublicKey.Length:0)==(buffer!=null?buffer.Length:0)&&SBBufferUtils.__Global.CompareMem(key.FPublicKey,0,buffer,0,key.FPublicKey!=null?key.FPublicKey.Length:0);
+if(!publicOnly){
 buffer=source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY,null);
 result=result&&(key.FSecretKey!=null?key.FSecretKey.Length:0)==(buffer!=null?buffer.Length:0)&&SBBufferUtils.__Global.CompareMem(key.FSecretKey,0,buffer,0,key.FSecretKey!=null?key.FSecretKey.Length:0);
+}
 }
 }finally{
 SBUtils.__Global.ReleaseArray(ref buffer);
