@@ -337,6 +337,8 @@ namespace velsaNo
             copy.trailerField = trailerField;
             copy.isPublic = isPublic;
             copy.isSecret = isSecret;
+            copy.keyFormat = keyFormat;
+            copy.rawKeyFormat = rawKeyFormat;
             // The copy's public blob is rebuilt in the standard encoding, and its anti-timing
             // parameters are set up from the copied components.
             copy.BuildPublicKeyBlob(false);
@@ -364,6 +366,8 @@ namespace velsaNo
             // The copy is marked non-secret and gets no secret blob, so exporting its secret part
             // returns 0 bytes.
             copy.isSecret = false;
+            copy.keyFormat = keyFormat;
+            copy.rawKeyFormat = rawKeyFormat;
             copy.BuildPublicKeyBlob(false);
             copy.L();
             return copy;
