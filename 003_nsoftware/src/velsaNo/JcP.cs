@@ -354,7 +354,7 @@ namespace velsaNo
             copy.publicKeyBlob = SBBufferUtils.__Global.CloneArray(publicKeyBlob);
             copy.modulus = SBBufferUtils.__Global.CloneArray(modulus);
             copy.publicExponent = SBBufferUtils.__Global.CloneArray(publicExponent);
-            copy.privateExponent = SBBufferUtils.__Global.CloneArray(privateExponent);
+            copy.privateExponent = SBUtils.__Global.EmptyArray();
             copy.stringLabel = stringLabel;
             copy.usePss = usePss;
             copy.labelBytes = SBBufferUtils.__Global.CloneArray(labelBytes);
