@@ -504,8 +504,11 @@ namespace velsaNo
                     result = result && (((modulus == null)) ? (0) : (modulus.Length)) == (((otherValue == null)) ? (0) : (otherValue.Length)) && SBBufferUtils.__Global.CompareMem(modulus, 0, otherValue, 0, (((modulus == null)) ? (0) : (modulus.Length)));
                     otherValue = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_E, null);
                     result = result && (((publicExponent == null)) ? (0) : (publicExponent.Length)) == (((otherValue == null)) ? (0) : (otherValue.Length)) && SBBufferUtils.__Global.CompareMem(publicExponent, 0, otherValue, 0, (((publicExponent == null)) ? (0) : (publicExponent.Length)));
-                    otherValue = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, null);
-                    result = result && (((privateExponent == null)) ? (0) : (privateExponent.Length)) == (((otherValue == null)) ? (0) : (otherValue.Length)) && SBBufferUtils.__Global.CompareMem(privateExponent, 0, otherValue, 0, (((privateExponent == null)) ? (0) : (privateExponent.Length)));
+                    if (!publicOnly)
+                    {
+                        otherValue = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_D, null);
+                        result = result && (((privateExponent == null)) ? (0) : (privateExponent.Length)) == (((otherValue == null)) ? (0) : (otherValue.Length)) && SBBufferUtils.__Global.CompareMem(privateExponent, 0, otherValue, 0, (((privateExponent == null)) ? (0) : (privateExponent.Length)));
+                    }
                 }
             }
             finally
