@@ -25,6 +25,8 @@ public class JsV : oP
     protected byte[] fkt;
 
     protected string fku;
+    [System.ThreadStatic]
+    private static string localFku;
 
     protected override SBSSLServer.TElSimpleSSLServer kA()
     {
@@ -89,14 +91,14 @@ public class JsV : oP
         }
         SBRandom.__Global.SBRndGenerate(rndBuffer, rndOffset, rndCount);
         tspServer.TSPInfo.SerialNumber = serialNumber;
-        string customTime = fku;
+        string customTime = localFku;
         int customTimeLength;
         if ((object)customTime != null) customTimeLength = customTime.Length; else {
             customTimeLength = 0;
         }
         // An empty fku means the current UTC time; a non-empty one is the caller-supplied time set
         // by the hash-based entry point.
-        if (customTimeLength == 0) tspServer.TSPInfo.Time = SBDateUtils.__Global.DateTimeUtcNow(); else tspServer.TSPInfo.Time = aT.e(fku);
+        if (customTimeLength == 0) tspServer.TSPInfo.Time = SBDateUtils.__Global.DateTimeUtcNow(); else tspServer.TSPInfo.Time = aT.e(localFku);
         bool[] accept = aT.qg(true);
         string[] time = aT.qF(aT.U(tspServer.TSPInfo.Time));
         if (S != null)
@@ -553,6 +555,7 @@ public class JsV : oP
             tspClient = (SBTSPClient.TElFileTSPClient)clientObj;
         }
         fku = time;
+        localFku = time;
         try
         {
             return server.f(fkt, tokenOnly);
@@ -562,6 +565,7 @@ public class JsV : oP
             // The time override is cleared even if signing throws, so later HTTP requests use the
             // current time again.
             fku = "";
+            localFku = "";
         }
     }
 
