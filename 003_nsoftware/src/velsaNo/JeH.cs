@@ -1024,14 +1024,15 @@ namespace velsaNo {
 				if (entry != null) {
 					entry.U(false);
 					entry.q(key);
-					// When a free entry is reused with null data, the existing data is released,
-					// but the entry keeps its reference to it.
+					// When a free entry is reused with null data, the existing data is released
+					// and the entry's reference to it is cleared.
 					if (data == null) {
 						if (entry.I() != null) {
 							JdH old = entry.I();
 							Object obj = old;
 							aT.j(ref obj);
 							old = (JdH)obj;
+							entry.R((JdH)null);
 						}
 					} else {
 						if (entry.I() == null)
