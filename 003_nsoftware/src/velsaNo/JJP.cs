@@ -12,7 +12,7 @@ namespace velsaNo
     protected internal System.DateTime J;
     protected internal string eya;
     protected internal string eyb;
-    protected internal string S;
+    protected internal string S = "\r\n";
     protected internal bool eyc;
     protected internal string eyd;
 
