@@ -122,7 +122,8 @@ namespace velsaNo
 
     /// <summary>
     /// eyc and eyd are cleared first so that a failed or negative lookup never keeps a result from
-    /// an earlier call. eyc receives the qualified flag by reference from GetQualifiedStatusEx.
+    /// an earlier call. eyc receives the qualified flag by reference from GetQualifiedStatusEx, and
+    /// eyd keeps the status string.
     /// </summary>
     protected internal void b(bool allowDownload, SBStringList.TElStringList locations, SBHTTPSClient.TElHTTPSClient httpClient, SBCertValidator.TElX509CertificateValidator validator, System.DateTime validationTime)
     {
@@ -134,6 +135,7 @@ namespace velsaNo
       eyc = false;
       eyd = "";
       string status = SBTrustedList.__Global.TSLManager().GetQualifiedStatusEx((SBX509.TElX509Certificate)sT(), (SBCustomCertStorage.TElCertificateLookup)null, allowDownload, locations, httpClient, validator, validationTime, ref statusList, ref provider, ref service, ref historyInstance, ref found, ref eyc);
+      eyd = status;
     }
 
     public int e()
