@@ -350,7 +350,7 @@ namespace velsaNo
         else
           hashAlgorithm = exw.PreferredHashAlgorithm;
       else if (exv == 2)
-        if (!(O == 65535))
+        if (!(O == 65535 || O == 32767))
           hashAlgorithm = O;
         else
           hashAlgorithm = SBConstants.__Global.GetHashAlgorithmBySigAlgorithm(exx.SignatureAlgorithm);
