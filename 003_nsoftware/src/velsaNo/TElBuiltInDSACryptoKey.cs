@@ -742,11 +742,11 @@ namespace velsaNo
 				{
 					result = true;
 					value = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_P, null);
-					result = result && SBBufferUtils.__Global.CompareMem(this.fP, 0, value, 1, this.fP != null ? this.fP.Length : 0);
+					result = result && (this.fP != null ? this.fP.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fP, 0, value, 0, this.fP != null ? this.fP.Length : 0);
 					value = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Q, null);
-					result = result && (this.fQ != null ? this.fQ.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fQ, 0, value, 1, this.fQ != null ? this.fQ.Length : 0);
+					result = result && (this.fQ != null ? this.fQ.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fQ, 0, value, 0, this.fQ != null ? this.fQ.Length : 0);
 					value = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_G, null);
-					result = result && (this.fG != null ? this.fG.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fG, 0, value, 1, this.fG != null ? this.fG.Length : 0);
+					result = result && (this.fG != null ? this.fG.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fG, 0, value, 0, this.fG != null ? this.fG.Length : 0);
 					value = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_X, null);
 					result = result && (this.fX != null ? this.fX.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fX, 0, value, 0, this.fX != null ? this.fX.Length : 0);
 					value = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Y, null);
@@ -776,11 +776,11 @@ namespace velsaNo
 				{
 					result = true;
 					value = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_P, null);
-					result = result && SBBufferUtils.__Global.CompareMem(this.fP, 0, value, 1, this.fP != null ? this.fP.Length : 0);
+					result = result && (this.fP != null ? this.fP.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fP, 0, value, 0, this.fP != null ? this.fP.Length : 0);
 					value = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Q, null);
-					result = result && (this.fQ != null ? this.fQ.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fQ, 0, value, 1, this.fQ != null ? this.fQ.Length : 0);
+					result = result && (this.fQ != null ? this.fQ.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fQ, 0, value, 0, this.fQ != null ? this.fQ.Length : 0);
 					value = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_G, null);
-					result = result && (this.fG != null ? this.fG.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fG, 0, value, 1, this.fG != null ? this.fG.Length : 0);
+					result = result && (this.fG != null ? this.fG.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fG, 0, value, 0, this.fG != null ? this.fG.Length : 0);
 				}
 			}
 			finally
