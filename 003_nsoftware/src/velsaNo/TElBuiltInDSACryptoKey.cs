@@ -727,7 +727,7 @@ namespace velsaNo
 
 		/// <summary>
 		/// Keys of different algorithms are never equal. When the algorithms match, the domain
-		/// parameters, X and Y are compared.
+		/// parameters, X (unless publicOnly is set) and Y are compared.
 		/// </summary>
 		public override bool Equals(SBCryptoProv.TElCustomCryptoKey source, bool publicOnly, SBCryptoProv.TElCPParameters parameters = null)
 		{
@@ -748,7 +748,7 @@ namespace velsaNo
 					value = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_G, null);
 					result = result && (this.fG != null ? this.fG.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fG, 0, value, 0, this.fG != null ? this.fG.Length : 0);
 					value = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_X, null);
-					result = result && (this.fX != null ? this.fX.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fX, 0, value, 0, this.fX != null ? this.fX.Length : 0);
+					result = result && (publicOnly || ((this.fX != null ? this.fX.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fX, 0, value, 0, this.fX != null ? this.fX.Length : 0)));
 					value = source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Y, null);
 					result = result && (this.fY != null ? this.fY.Length : 0) == (value != null ? value.Length : 0) && SBBufferUtils.__Global.CompareMem(this.fY, 0, value, 0, this.fY != null ? this.fY.Length : 0);
 				}
