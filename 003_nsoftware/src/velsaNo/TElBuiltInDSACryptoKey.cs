@@ -599,12 +599,13 @@ namespace velsaNo
 		public override void ClearPublic() => this.Reset();
 
 		/// <summary>
-		/// Drops only the private half. P, Q, G and Y stay, so the key remains usable as a public
-		/// key.
+		/// Drops only the private half, X and the private blob. P, Q, G and Y stay, so the key
+		/// remains usable as a public key.
 		/// </summary>
 		public override void ClearSecret()
 		{
 			this.fX = SBUtils.__Global.EmptyArray();
+			SBUtils.__Global.SetLength(ref this.fKeyBlob, 0);
 			this.fIsSecret = false;
 			this.fValidityChecked = false;
 			this.fValidityResult = false;
