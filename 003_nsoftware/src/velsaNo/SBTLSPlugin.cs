@@ -246,10 +246,10 @@ SBWebDAVClient.TElWebDAVStorageObject item = objects[index];
 // A collection is filtered by includeDirs and any other item by includeFiles.
 bool skip = item.Collection ? !includeDirs : !includeFiles;
 if (!skip) {
-result = result + item.FullURL;
-if (index < objects.Count - 1) {
+if (result.Length > 0) {
 result = result + "\r\n";
 };
+result = result + item.FullURL;
 if (ownerComponent != null) {
 {
 // The item has only a last-modified time, so that one UTC string is passed for all three date
