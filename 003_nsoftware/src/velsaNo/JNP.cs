@@ -358,6 +358,7 @@ namespace velsaNo
 		protected void SignOpened(bool external)
 		{
 			this.externalSigning = external;
+			this.asyncSigning = false;
 			if (!(this.gho))
 				aT.Ed(ErrorInvalidState, "The document is not opened");
 			if (this.signedInSession)
