@@ -110,4 +110,20 @@ public class SAMLTests
         Assert.Equal(1, handler.Calls);
         Assert.Equal("https://sp.example.org/resource", handler.SignedResource);
     }
+
+    [Fact]
+    public void SubjectConfirmationWithoutDataIsRead()
+    {
+        var writer = new SamlMessageWriter(new SAMLWriter(), new object());
+        writer.PrepareOutput(11);
+        writer.GetAssertionSource().SetIssuer("https://idp.example.org/metadata");
+        writer.GetAssertionSource().SetSubject("Value=alice@example.org");
+        Assert.Equal(0, writer.AddAssertion());
+        string xml = writer.ToText().Replace("</saml:Subject>", "<saml:SubjectConfirmation Method=\"urn:oasis:names:tc:SAML:2.0:cm:bearer\"/></saml:Subject>");
+
+        var reader = new SamlMessageLoader(new SAMLReader(), new object());
+        reader.LoadFromString(xml);
+        reader.PinAssertion(0);
+        Assert.Equal(1, reader.GetSubjectConfirmations().Count);
+    }
 }
