@@ -805,9 +805,9 @@ namespace App.Items {
 					}
 				}
 			}
-			// Any signature that is not valid while _Eec is non-zero clears the overall _AqB flag
+			// Any signature that is not valid, or whose _Eec is non-zero, clears the overall _AqB flag
 			// that ValidateAllSignatures set.
-			if ((signature._pXA != 0) && (signature._Eec != 0)) {
+			if ((signature._pXA != 0) || (signature._Eec != 0)) {
 				_AqB = false;
 			}
 		}
