@@ -1134,9 +1134,9 @@ namespace App.Items
 					}
 				}
 			}
-			// One invalid signature with a nonzero _Eec clears _AqB, which ValidateAllSignatures
+			// One invalid signature or a nonzero _Eec clears _AqB, which ValidateAllSignatures
 			// set to true.
-			if (LSignatureRecord._pXA != ValidityValid && LSignatureRecord._Eec != 0)
+			if (LSignatureRecord._pXA != ValidityValid || LSignatureRecord._Eec != 0)
 			{
 				_AqB = false;
 			}
