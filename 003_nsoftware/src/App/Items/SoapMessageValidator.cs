@@ -746,9 +746,9 @@ namespace App.Items
 				}
 			}
 
-			// Any failed signature with a nonzero value in _Eec clears the overall flag that
+			// Any failed signature or a nonzero value in _Eec clears the overall flag that
 			// ValidateAllSignatures sets to true at the start.
-			if (Info._pXA != 0 && Info._Eec != 0)
+			if (Info._pXA != 0 || Info._Eec != 0)
 			{
 				p._AqB = false;
 			}
