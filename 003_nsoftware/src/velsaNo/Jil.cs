@@ -1032,8 +1032,8 @@ namespace velsaNo
                     }
                 }
             }
-            // A failed signature clears the verification-done flag only when eqn is also non-zero.
-            if (signature.eqo != 0 && signature.eqn != 0)
+            // A failed signature or a non-zero eqn clears the verification-done flag.
+            if (signature.eqo != 0 || signature.eqn != 0)
                 this.eps = false;
         }
         /// <summary>
