@@ -606,9 +606,9 @@ namespace velsaNo
                     }
                 }
             }
-            // Any failed signature with a nonzero eqn clears the overall validity flag set at the
+            // Any failed signature or a nonzero eqn clears the overall validity flag set at the
             // start of ValidateSignatures.
-            if (signature.eqo != 0 && signature.eqn != 0) this.eps = false;
+            if (signature.eqo != 0 || signature.eqn != 0) this.eps = false;
         }
 
         /// <summary>
