@@ -722,9 +722,9 @@ namespace sbx240J {
           }
         }
       }
-      // One signature that failed with a nonzero detail code clears the overall flag set at the
+      // One signature that failed, or a nonzero detail code, clears the overall flag set at the
       // start of the batch.
-      if (signature.els == 0 ? false : signature.elq != 0) eku = false;
+      if (signature.els != 0 || signature.elq != 0) eku = false;
     }
     /// <summary>
     /// Validates every signature with one shared certificate validator, which is always released in
