@@ -818,7 +818,7 @@ namespace talvilin
                     }
                 }
 
-            if (signature.epn != 0 ? signature.I != 0 : false) this.eot = false;
+            if (signature.epn != 0 || signature.I != 0) this.eot = false;
         }
 
         protected void VerifySignatures()
