@@ -552,6 +552,7 @@ namespace App.Items {
 				else {
 					signature._pXA = 1;
 				}
+				_AqB = false;
 				return ;
 			}
 			if (resolveDetached) {
