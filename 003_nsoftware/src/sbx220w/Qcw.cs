@@ -574,6 +574,7 @@ namespace sbx220w
 			if (!proceed)
 			{
 				if (certInfo == null) ((sbx220w.xO)info).o = 3; else ((sbx220w.xO)info).o = 1;
+				dzs = false;
 				return;
 			}
 			SBXMLSec.TElXMLReference reference;
