@@ -455,6 +455,7 @@ namespace sbx240G {
 				// A declined signer is marked 3 when no certificate was found and 1 when one was
 				// known.
 				if (certInfo == null) info.egn = 3; else info.egn = 1;
+				efs = false;
 				return;
 			}
 			SBXMLSec.TElXMLReference reference;
