@@ -648,6 +648,7 @@ namespace talvilin
 				// 1; references are never resolved in that case.
 				if (!yW.Oi(certInfo)) info.epn = 3;
 				else info.epn = 1;
+				this.eot = false;
 				return;
 			}
 			this.ResolveReferences(verifier, detached);
