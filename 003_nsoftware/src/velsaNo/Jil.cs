@@ -862,6 +862,7 @@ namespace velsaNo
                     signature.eqo = 3;
                 else
                     signature.eqo = 1;
+                this.eps = false;
                 return;
             }
             this.b(verifier, useDetachedData);
