@@ -978,6 +978,7 @@ namespace App.Items
 				{
 					LSignatureRecord._pXA = ValidityUnknown;
 				}
+				_AqB = false;
 				return;
 			}
 			// The embedded first certificate was only a guess for the event. After validation the
