@@ -724,6 +724,7 @@ namespace Core {
                 } else {
                     signature.SignatureValidityState = 1;
                 }
+                ClientAuthRequestedFlag = false;
                 return;
             }
             // Cleared so that a failing Validate leaves no signer, rather than the unverified
