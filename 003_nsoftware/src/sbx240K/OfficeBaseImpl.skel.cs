@@ -952,6 +952,7 @@ namespace sbx240K {
           sd.U = 1;
         }
         
+        epe = false;
         return;
       }
       
