@@ -900,6 +900,7 @@ public class IxZ : IIO
 			{
 				info.epn = 1;
 			}
+			eot = false;
 			return;
 		}
 		// The signer certificate is taken again from the validation result, replacing the one read
