@@ -609,9 +609,10 @@ namespace sbx240J {
       proceed = ap.CL(proceedRef);
       validateChain = ap.CL(validateChainRef);
       if (!proceed) {
-        // A skipped signature keeps a status that tells whether it had a signer reference; it is
-        // not treated as failed.
+        // A skipped signature keeps a status that tells whether it had a signer reference; it was
+        // not checked, so it clears the overall flag.
         if (signature.eln < 0) signature.els = 3; else signature.els = 1;
+        eku = false;
         return;
       }
       // Cleared so the signer found by validation, not the first embedded certificate, is used
