@@ -567,6 +567,7 @@ namespace App.Items
 					Info._pXA = 3;
 				else
 					Info._pXA = 1;
+				p._AqB = false;
 				return;
 			}
 			p.FSignatureHandler = pHandler;
