@@ -709,6 +709,7 @@ namespace Core
 					sig.SignatureValidityState = (byte)(1);
 				}
 
+				this.ClientAuthRequestedFlag = false;
 				return;
 			}
 
