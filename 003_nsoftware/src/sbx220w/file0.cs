@@ -717,6 +717,7 @@ namespace sbx220w
                     signature.o = 3;
                 else
                     signature.o = 1;
+                dzs = false;
                 return;
             }
             activeHandler = handler;
