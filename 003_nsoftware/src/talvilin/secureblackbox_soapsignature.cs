@@ -667,6 +667,7 @@ namespace talvilin
                 // When the handler declines, the result is status 3 if no certificate was found
                 // and status 1 otherwise.
                 if (!talvilin.yW.Oi(certificate)) signature.epn = 3; else signature.epn = 1;
+                this.eot = false;
                 return;
             }
 
