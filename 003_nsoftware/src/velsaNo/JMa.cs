@@ -477,6 +477,7 @@ namespace velsaNo
                 // was.
                 if (!zq.ka(certInfo)) signature.eqo = 3;
                 else signature.eqo = 1;
+                this.eps = false;
                 return;
             }
             this.currentHandler = baseHandler;
