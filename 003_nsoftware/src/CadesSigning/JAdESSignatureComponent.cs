@@ -740,6 +740,7 @@ namespace CadesSigning
 				{
 					signature._tBB = 1;
 				}
+				_rXc = false;
 				return;
 			}
 			signingCertificate = null;
