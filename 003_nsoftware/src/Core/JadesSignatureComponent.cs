@@ -887,6 +887,7 @@ namespace Core
 				{
 					signature.SignatureValidityState = 1;
 				}
+				ClientAuthRequestedFlag = false;
 				return;
 			}
 			cert = null;
