@@ -1449,7 +1449,7 @@ namespace sbx220w
 		}
 		
 		protected void ValidateTimestamp(int entryNumber, QvL info, TElASiCTimestamp timestamp) {
-			TSBCertificateValidity validity = default(TSBCertificateValidity);
+			TSBCertificateValidity validity = TSBCertificateValidity.cvChainUnvalidated;
 			
 			int reason = 0;
 			
