@@ -843,6 +843,9 @@ namespace Core
 								activationDate = ValueUtilities.FormatDateTime((attribute as TElKMIPActivationDateAttribute).Value);
 							}
 						}
+						// Length, certificate length and activation date are applied only after
+						// the loop, because attributes may arrive in any order.
+						item.SetVersionAndSummary(cryptoLength, certificateLength, activationDate);
 						switch (item.ObjectType)
 						{
 						case 1:
@@ -857,9 +860,6 @@ namespace Core
 							item.Description = "Unknown";
 							break;
 						}
-						// Length, certificate length and activation date are applied only after
-						// the loop, because attributes may arrive in any order.
-						item.SetVersionAndSummary(cryptoLength, certificateLength, activationDate);
 					}
 				}
 				else if (IsReadingAttribute)
