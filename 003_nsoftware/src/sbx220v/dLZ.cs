@@ -548,6 +548,13 @@ namespace sbx220v
 			}
 			catch (System.Exception ex)
 			{
+				try
+				{
+					self.L();
+				}
+				catch (System.Exception)
+				{
+				}
 				error = ex;
 				dyH.Mt(error);
 			}
