@@ -26,9 +26,8 @@ public class TimestampServer : HttpsServerComponent {
     /// Empty means the reply uses the current UTC time. RequestTimestamp sets it only for the span
     /// of one ProcessRequest call.
     /// </summary>
-    protected internal string RequestTime;
     [ThreadStatic]
-    private static string LocalRequestTime;
+    protected internal static string RequestTime;
 
     public TimestampServer(object owner, object options) : base(owner, options) {
         SigningCert = null;
@@ -95,10 +94,10 @@ public class TimestampServer : HttpsServerComponent {
         SBRandom.__Global.SBRndGenerate(serial, 0, serial != null ? serial.Length : 0);
         Server.TSPInfo.SerialNumber = serial;
 
-        if (string.IsNullOrEmpty(LocalRequestTime)) {
+        if (string.IsNullOrEmpty(RequestTime)) {
             Server.TSPInfo.Time = SBDateUtils.__Global.DateTimeUtcNow();
         } else {
-            Server.TSPInfo.Time = ValueUtilities.ParseDateTime(LocalRequestTime);
+            Server.TSPInfo.Time = ValueUtilities.ParseDateTime(RequestTime);
         }
 
         // The handler gets the time and the accept flag in one-element arrays, so it can change
@@ -506,12 +505,10 @@ public class TimestampServer : HttpsServerComponent {
             ValueUtilities.DisposeAndNull(ref disposable);
         }
         RequestTime = time;
-        LocalRequestTime = time;
         try {
             return ProcessRequest(RequestBytes, tokenOnly);
         } finally {
             RequestTime = "";
-            LocalRequestTime = "";
         }
     }
 

@@ -17,9 +17,8 @@ namespace sbx240G
 		protected string tsaName;
 		protected long accuracy;
 		protected byte[] requestBytes;
-		protected string fixedTime;
 		[ThreadStatic]
-		private static string localFixedTime;
+		protected static string fixedTime;
 		
 		protected override SBSSLServer.TElSimpleSSLServer by()
 		{
@@ -77,10 +76,10 @@ namespace sbx240G
 			server.TSPInfo.SerialNumber = serial;
 			// A non-empty fixedTime, set only during c on the calling thread, replaces the current
 			// UTC time; the host may still change the time in the event.
-			if (((localFixedTime != null) ? localFixedTime.Length : 0) == 0)
+			if (((fixedTime != null) ? fixedTime.Length : 0) == 0)
 				server.TSPInfo.Time = SBDateUtils.__Global.DateTimeUtcNow();
 			else
-				server.TSPInfo.Time = YF.g(localFixedTime);
+				server.TSPInfo.Time = YF.g(fixedTime);
 			bool[] acceptRef = YF.Cf(true);
 			string[] timeRef = YF.CE(YF.X(server.TSPInfo.Time));
 			if (eventSink != null)
@@ -368,7 +367,7 @@ namespace sbx240G
 			tsaName = "";
 			defaultPolicy = "";
 			accuracy = 0;
-			this.fixedTime = "";
+			fixedTime = "";
 		}
 		
 		public override void Ft()
@@ -530,16 +529,14 @@ namespace sbx240G
 				YF.Y(ref disposed);
 				client = (SBTSPClient.TElFileTSPClient)disposed;
 			}
-			this.fixedTime = time;
-			localFixedTime = time;
+			fixedTime = time;
 			try
 			{
 				return n(requestBytes, tokenOnly);
 			}
 			finally
 			{
-				this.fixedTime = "";
-				localFixedTime = "";
+				fixedTime = "";
 			}
 		}
 		

@@ -30,9 +30,8 @@ namespace sbx240J
         protected string tsaName;
         protected long accuracy;
         protected byte[] requestData;
-        protected string fixedTime;
         [ThreadStatic]
-        private static string localFixedTime;
+        protected static string fixedTime;
 
         protected override TElSimpleSSLServer CP()
         {
@@ -95,10 +94,10 @@ namespace sbx240J
             server.TSPInfo.SerialNumber = serial;
             // fixedTime is only set during X, on the calling thread. Otherwise the token time is the
             // current UTC time.
-            if (string.IsNullOrEmpty(localFixedTime))
+            if (string.IsNullOrEmpty(fixedTime))
                 server.TSPInfo.Time = SBDateUtils.__Global.DateTimeUtcNow();
             else
-                server.TSPInfo.Time = ap.fy(localFixedTime);
+                server.TSPInfo.Time = ap.fy(fixedTime);
             var acceptRef = ap.Ca(true);
             var timeRef = ap.Cf(ap.fN(server.TSPInfo.Time));
             if (this.events != null)
@@ -583,7 +582,6 @@ namespace sbx240J
             // CreateReply reads the per-thread copy of fixedTime, so concurrent live replies on
             // other threads never see it. It is always cleared afterwards.
             fixedTime = time;
-            localFixedTime = time;
             try
             {
                 return m(requestData, tokenOnly);
@@ -592,7 +590,6 @@ namespace sbx240J
             finally
             {
                 fixedTime = "";
-                localFixedTime = "";
             }
         }
 

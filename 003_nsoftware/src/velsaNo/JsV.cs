@@ -24,9 +24,8 @@ public class JsV : oP
 
     protected byte[] fkt;
 
-    protected string fku;
     [System.ThreadStatic]
-    private static string localFku;
+    protected static string fku;
 
     protected override SBSSLServer.TElSimpleSSLServer kA()
     {
@@ -91,14 +90,14 @@ public class JsV : oP
         }
         SBRandom.__Global.SBRndGenerate(rndBuffer, rndOffset, rndCount);
         tspServer.TSPInfo.SerialNumber = serialNumber;
-        string customTime = localFku;
+        string customTime = fku;
         int customTimeLength;
         if ((object)customTime != null) customTimeLength = customTime.Length; else {
             customTimeLength = 0;
         }
         // An empty fku means the current UTC time; a non-empty one is the caller-supplied time set
         // by the hash-based entry point.
-        if (customTimeLength == 0) tspServer.TSPInfo.Time = SBDateUtils.__Global.DateTimeUtcNow(); else tspServer.TSPInfo.Time = aT.e(localFku);
+        if (customTimeLength == 0) tspServer.TSPInfo.Time = SBDateUtils.__Global.DateTimeUtcNow(); else tspServer.TSPInfo.Time = aT.e(fku);
         bool[] accept = aT.qg(true);
         string[] time = aT.qF(aT.U(tspServer.TSPInfo.Time));
         if (S != null)
@@ -555,7 +554,6 @@ public class JsV : oP
             tspClient = (SBTSPClient.TElFileTSPClient)clientObj;
         }
         fku = time;
-        localFku = time;
         try
         {
             return server.f(fkt, tokenOnly);
@@ -565,7 +563,6 @@ public class JsV : oP
             // The time override is cleared even if signing throws, so later HTTP requests use the
             // current time again.
             fku = "";
-            localFku = "";
         }
     }
 
