@@ -224,7 +224,7 @@ namespace talvilin {
                     throw new SBCryptoProv.EElCryptoKeyError(88070, "Invalid secret key");
                 }
                 FSecretKey = SBBufferUtils.__Global.CloneArrayPtr(Buffer, Offset, Length);
-                FRawSecret = false;
+                FRawSecret = true;
             }
         }
 
