@@ -697,7 +697,8 @@ namespace talvilin
         }
 
         /// <summary>
-        /// Equality needs the same algorithm and identical public and secret keys. Missing parts
+        /// Equality needs the same algorithm and identical public keys, and also identical secret
+        /// keys unless publicOnly is set. Missing parts
         /// are first derived locally. The other key's parts come through GetKeyProp, so it may
         /// derive them as well.
         /// </summary>
@@ -720,12 +721,15 @@ namespace talvilin
                     result = SBBufferUtils.__Global.CompareMem(this.FPublicKey, 0, otherValue, 0, publicKeyLength);
                 else
                     result = false;
-                otherValue = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_MLDSA_SECRET_KEY, null);
-                int secretKeyLength = this.FSecretKey?.Length ?? 0;
-                if (result && secretKeyLength == (otherValue?.Length ?? 0))
-                    result = SBBufferUtils.__Global.CompareMem(this.FSecretKey, 0, otherValue, 0, secretKeyLength);
-                else
-                    result = false;
+                if (!publicOnly)
+                {
+                    otherValue = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_MLDSA_SECRET_KEY, null);
+                    int secretKeyLength = this.FSecretKey?.Length ?? 0;
+                    if (result && secretKeyLength == (otherValue?.Length ?? 0))
+                        result = SBBufferUtils.__Global.CompareMem(this.FSecretKey, 0, otherValue, 0, secretKeyLength);
+                    else
+                        result = false;
+                }
             }
             finally
             {
