@@ -906,7 +906,7 @@ public class TelriRa : mg
   protected override string Dk (string name)
   {
     string result = null;
-    base.Dk (name);
+    result = base.Dk (name);
     return result;
   }
 
