@@ -251,6 +251,8 @@ namespace talvilin
             {
                 bool[] abort = talvilin.Ol.Ia(false);
                 events.FireTLSHandshake(connectionId, serverName, abort);
+                if (talvilin.Ol.IC(abort))
+                    server.CloseClient((int)connectionId, true);
             }
         }
 
