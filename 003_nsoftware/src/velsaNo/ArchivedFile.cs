@@ -444,7 +444,7 @@ namespace velsaNo
 			// new items leave the collection at once.
 			if (FExisting)
 			{
-				FAction = 3;
+				SetAction(3);
 				return;
 			}
 
