@@ -302,9 +302,9 @@ public override void SetKeyProp(byte[] propId, byte[] value) {
   // A key counts as public once P and G are set and either Y or the peer's Y is present; it is
   // recomputed after every property write, so setting one part never leaves a stale flag.
   fPublic = ((((fP == null) ?0:fP.Length) > 0) && (((fG == null) ?0:fG.Length) > 0)) && ((((fY == null) ?0:fY.Length) > 0) || (((fPeerY == null) ?0:fPeerY.Length) > 0));
-  // A key counts as secret once P and G are set and either X or the peer's Y is present, so a key
-  // holding only group parameters and a peer value still reports as secret.
-  fSecret = ((((fP == null) ?0:fP.Length) > 0) && (((fG == null) ?0:fG.Length) > 0)) && ((((fX == null) ?0:fX.Length) > 0) || (((fPeerY == null) ?0:fPeerY.Length) > 0));
+  // A key counts as secret once P, G and X are set, so a key holding only group parameters and a
+  // peer value does not report as secret.
+  fSecret = ((((fP == null) ?0:fP.Length) > 0) && (((fG == null) ?0:fG.Length) > 0)) && (((fX == null) ?0:fX.Length) > 0);
 }
 
 /// <summary>
