@@ -80,7 +80,7 @@ namespace velsaNo
             // reading it.
             this.DoResolveReference(referenceIndex, uri);
             if (referenceIndex >= this.eml.get_Count()) return;
-            referenceInfo = this.elf.L(referenceIndex);
+            referenceInfo = this.eml.L(referenceIndex);
             // An XPath, when present, takes priority over raw data.
             if (!aT.a(referenceInfo.sy()))
             {
