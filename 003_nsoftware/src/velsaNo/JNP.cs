@@ -148,7 +148,7 @@ namespace velsaNo
 				processor.ForceSigningCertificateV2 = false;
 			processor.UseArchivalTimestampV3 = this.useArchivalTimestampV3;
 			if ((b().J & SigningOptionHighest) == SigningOptionHighest)
-				processor.Signature.SigningOptions = processor.Signature.SigningOptions + SigningOptionHighest;
+				processor.Signature.SigningOptions = processor.Signature.SigningOptions | SigningOptionHighest;
 			base.eqd.lC();
 			((oU)this).e();
 			processor.TrustedCertificates = base.enl;
