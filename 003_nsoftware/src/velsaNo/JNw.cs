@@ -162,15 +162,13 @@ namespace velsaNo
 					int fileCount = signature.ghh.Count;
 					for (int j = 0; j < fileCount; j++)
 					{
-						// A file covered by more than one signature is recorded once. Its validity
-						// comes from the first signature that lists it, so a later valid signature
-						// over the same file does not add it to the valid list.
-						if (coveredFiles.IndexOf(signature.ghh[j]) >= 0)
+						// A file covered by more than one signature is recorded once in each list. It
+						// is added to the valid list when any signature that lists it is valid.
+						if (coveredFiles.IndexOf(signature.ghh[j]) < 0)
 						{
-							continue;
+							coveredFiles.Add(signature.ghh[j]);
 						}
-						coveredFiles.Add(signature.ghh[j]);
-						if (((oJ)signature).J == 0)
+						if (((oJ)signature).J == 0 && validCoveredFiles.IndexOf(signature.ghh[j]) < 0)
 						{
 							validCoveredFiles.Add(signature.ghh[j]);
 						}
