@@ -62,9 +62,10 @@ namespace velsaNo {
 							object obj = old;
 							aT.j(ref obj);
 							old = (JJP)obj;
+							entry.n(null);
 						}
 						// The reused slot gets a copy only when zq.ka accepts value. Otherwise it
-						// keeps its old reference.
+						// holds no data.
 						if (zq.ka(value)) {
 							entry.n(new JJP());
 							entry.f().FV(value);
