@@ -270,7 +270,7 @@ namespace velsaNo
                     if(zq.ka(line.SignatureHandler))
                     {
                         for (int last = document.OpenXMLDocument.SignatureHandlerCount - 1, i = 0; i <= last; i++)
-                            if(document.OpenXMLDocument[i] == line.SignatureHandler)
+                            if(((SBOffice.TElOfficeOpenXMLPackage)document.OpenXMLDocument)[i] == line.SignatureHandler)
                             {
                                 signatureIndex = i;
                                 break;
