@@ -570,6 +570,7 @@ namespace velsaNo {
                                 aT.Ed(errorCode, "Failed to decrypt data");
                             }
                             // Process the result
+                            decryptedData = aG.L(decryptor.DecryptedData);
                             if (decryptor.EncryptedDataType == 2) {
                                 if (parentComponent != null) parentComponent.FireSaveExternalData(decryptor.DecryptedData);
                                 element.ParentNode.RemoveChild(element);
