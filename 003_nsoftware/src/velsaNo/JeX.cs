@@ -1063,7 +1063,7 @@ namespace velsaNo
 				{
 					if (!SBStrUtils.__Global.StringEqualsIgnoreCase(method, "PLAIN"))
 					{
-						SBSASL.TElSASLClient sasl = SBSASL.__Global.CreateSASLClient(method);
+						SBSASL.TElSASLClient sasl = SBSASL.__Global.CreateSASLClient(SBStrUtils.__Global.StringEqualsIgnoreCase(method, "AUTH-LOGIN") ? "LOGIN" : method);
 						if (sasl == null)
 						{
 							aT.T(1048577, "The following authentication method is not supported: {0}", new object[] { method });
@@ -1368,6 +1368,13 @@ namespace velsaNo
 			}
 			catch (System.Exception ex)
 			{
+				try
+				{
+					CloseClient(false);
+				}
+				catch (System.Exception)
+				{
+				}
 				zq.kW(ex);
 			}
 			UpdateConnectionInfo();
