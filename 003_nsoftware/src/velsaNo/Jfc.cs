@@ -618,6 +618,7 @@ namespace velsaNo {
 			if (client.PeerExtensions.PreSharedKey.Enabled) result += "psk;";
 			if (client.PeerExtensions.KeyShare.Enabled) result += "keyshare;";
 			if (client.PeerExtensions.CertificateAuthorities.Enabled) {
+				value = "";
 				int last = client.PeerExtensions.CertificateAuthorities.Count-1;
 				for (int idx = 0; idx <= last; idx++) {
 					value += client.PeerExtensions.CertificateAuthorities[idx].SaveToDNString();
