@@ -359,6 +359,10 @@ namespace velsaNo
 			{
 				bool[] abort = { false };
 				fbs.FireTLSHandshake(connectionId, serverNames, abort);
+				if (abort[0])
+				{
+					fbq.CloseClient((int)connectionId, true);
+				}
 			}
 		}
 		protected void q(long connectionId, string eventId, string details)
