@@ -46,7 +46,7 @@ namespace velsaNo {
       propertyStore.b();
       objectList = null;
     }
-    public override aw xV() => new Jiq();
+    public override aw xV() => new Jic();
     /// <summary>
     /// Only type, option and text are copied here; the property store and object list stay as they
     /// are.
@@ -105,9 +105,9 @@ namespace velsaNo {
   public class JiT : Gr, System.Collections.IList {
     public override ac xy() => new Jib();
     /// <summary>
-    /// Even this list creates Jiq items for new entries.
+    /// This list creates plain Jic items for new entries.
     /// </summary>
-    public override aw xg() => new Jiq();
+    public override aw xg() => new Jic();
     public Jic L(int index) {
       return (Jic)(c(index));
     }
