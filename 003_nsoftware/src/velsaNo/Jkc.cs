@@ -34,14 +34,14 @@ namespace velsaNo
             if (aT.EW(i,"SignatureInfoIncluded")) gco.Included=aN.sd.R().q(t); else if (aT.EW(i,"SignatureInfoText")) gco.SignatureText=aN.sd.R().L(t); else if (aT.EW(i,"SignatureInfoComments")) gco.SignatureComments=aN.sd.R().L(t); else if (aT.EW(i,"SignatureInfoDelegateSuggestedSigner")) gco.DelegateSuggestedSigner=aN.sd.R().L(t); else if (aT.EW(i,"SignatureInfoDelegateSuggestedSigner2")) gco.DelegateSuggestedSigner2=aN.sd.R().L(t); else if (aT.EW(i,"SignatureInfoDelegateSuggestedSignerEmail")) gco.DelegateSuggestedSignerEmail=aN.sd.R().L(t); else if (aT.EW(i,"SignatureInfoImage")) gco.SignatureImage=aN.sd.R().I(t); else if (aT.EW(i,"SignatureInfoValidLnImage")) gco.ValidSignatureLnImage=aN.sd.R().I(t); else if (aT.EW(i,"SignatureInfoInvalidLnImage")) gco.InvalidSignatureLnImage=aN.sd.R().I(t); else if (aT.EW(i,"SignatureInfoSignatureType")) gco.SignatureType=aN.sd.R().K(t); else if (aT.EW(i,"SignatureInfoAddress1")) gco.SignatureInfoV2.Address1=aN.sd.R().L(t); else if (aT.EW(i,"SignatureInfoAddress2")) gco.SignatureInfoV2.Address2=aN.sd.R().L(t); else if (aT.EW(i,"SignatureId")) this.S=aN.sd.R().L(t); else if (aT.EW(i,"SignaturePartName")) this.V=aN.sd.R().L(t); else if (aT.EW(i,"SignatureLineIndex")) this.q=aN.sd.R().K(t); else if (aT.EW(i,"SignTime")) eqq=aT.e(aN.sd.R().L(t)); else if (aT.EW(i,"ExpireTime")) this.gcn=aT.e(aN.sd.R().L(t)); else base.d(i, t);
         }
         /// <summary>
-        /// Reset sets C to false, but the constructor sets it to true. A reset instance differs
-        /// from a new one.
+        /// Reset sets C to true, as the constructor does. A reset instance matches
+        /// a new one.
         /// </summary>
         public override void xA()
         {
             base.xA();
             this.gcm=0;
-            C=false;
+            C=true;
             J=false;
             W=false;
             this.gcn=SBDateUtils.__Global.EmptyDateTime();
