@@ -562,10 +562,9 @@ namespace velsaNo
 				validate = aT.qm(validateRef);
 			}
 
-			// Reference validation is always switched off for each signature found, whatever
-			// validateSignatureReferences requested on the handler, and whatever the host returned
-			// in validate.
-			validateReferences = false;
+			// Reference validation for each signature found follows validateSignatureReferences,
+			// whatever the host returned in validate.
+			validateReferences = validateSignatureReferences;
 		}
 
 		protected void HandleSignatureValidated(object sender, string issuerRDN, byte[] serialNumber, byte[] subjectKeyID, ref SBXMLSAMLCore.TSBSAMLXMLSignatureValidity validity)
@@ -951,6 +950,7 @@ namespace velsaNo
 			signatureHandler = null;
 			samlElement = null;
 			xmlDocument = null;
+			attributes.Clear();
 
 			try
 			{
