@@ -21,7 +21,7 @@ namespace velsaNo {
 			if (emr != null) ((JsT)emr).FireTimestampRequest(tsa, timestampRequest, timestampResponse, successful);
 		}
 		protected override void kx(object handler) {
-			fsx = null;
+			emr = null;
 			if (handler is JsT) {
 				emr = (JsT)handler;
 			}
