@@ -50,6 +50,7 @@ namespace velsaNo {
 			// Clears state left by an earlier Parse, so the parameter lists never mix two URLs.
 			Reset();
 			SBStrUtils.__Global.ParseURL(url, true, ref protocol, ref username, ref password, ref host, ref parsedPort, ref path, ref anchor, ref parameters);
+			port = parsedPort;
 			string query = parameters;
 			// A leading "?" is dropped so the first parameter name does not carry it.
 			if (SBStrUtils.__Global.StringStartsWith(query, "?")) query = SBStrUtils.__Global.StringSubstring(query, 1);
