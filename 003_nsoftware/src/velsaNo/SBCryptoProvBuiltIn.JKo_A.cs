@@ -198,6 +198,7 @@ namespace velsaNo
                     object obj = element;
                     SBUtils.__Global.FreeAndNil(ref obj);
                     element = (KeyContainerEncapsulatedElement)obj;
+                    throw;
                 }
             }
         }
@@ -490,6 +491,7 @@ namespace velsaNo
                         object obj = element;
                         SBUtils.__Global.FreeAndNil(ref obj);
                         element = (KeyContainerEncapsulatedElement)obj;
+                        throw;
                     }
                 }
                 else
