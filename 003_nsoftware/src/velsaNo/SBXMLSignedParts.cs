@@ -684,8 +684,8 @@ namespace velsaNo
             }
         }
         /// <summary>
-        /// Input starting with '&lt;' is parsed as XML and loaded into the whole data object
-        /// format; text starting with "urn:" (any case) gets qualifier 2, and any other text gets
+        /// Input starting with '&lt;' is parsed as XML and loaded into the object identifier;
+        /// text starting with "urn:" (any case) gets qualifier 2, and any other text gets
         /// qualifier 3.
         /// </summary>
         public void qd(String value)
@@ -699,7 +699,7 @@ namespace velsaNo
                     try
                     {
                         element = SBXMLUtils.__Global.ParseElementFromXMLString(SBXMLUtils.__Global.StringToXMLString(value), document);
-                        frk.LoadFromXML(element);
+                        frk.ObjectIdentifier.LoadFromXML(element);
                     }
                     finally
                     {
