@@ -350,6 +350,7 @@ namespace velsaNo {
                     SetKeyProp(parameters.get_OIDs(index), parameters[index]);
             }
 
+            int currentLevel = self.GetParameterSetLevel();
             // Old material is released before sizing new buffers, so a failed generation never
             // leaves a mixed key.
             SBUtils.__Global.ReleaseArray(ref FPublicKey, true);
@@ -358,15 +359,15 @@ namespace velsaNo {
             FValidityChecked = false;
             FValid = false;
             // Platform generation is chosen when the option asks for it, and either it is
-            // unavailable or rollback to built-in generation is disabled. In both cases
-            // ExternalGenerate below then raises an error rather than falling back.
-            bool usePlatform = FCryptoProvider is SBCryptoProvBuiltIn.TElBuiltInCryptoProvider ? ((FCryptoProvider as SBCryptoProvBuiltIn.TElBuiltInCryptoProvider).Options as SBCryptoProvBuiltIn.TElBuiltInCryptoProviderOptions).UsePlatformKeyGeneration && (!self.PlatformKeyGenerationAvailable() || !((FCryptoProvider as SBCryptoProvBuiltIn.TElBuiltInCryptoProvider).Options as SBCryptoProvBuiltIn.TElBuiltInCryptoProviderOptions).RollbackToBuiltInKeyGeneration) : false;
+            // available or rollback to built-in generation is disabled. In the latter case, if it
+            // is unavailable, ExternalGenerate below raises an error rather than falling back.
+            bool usePlatform = FCryptoProvider is SBCryptoProvBuiltIn.TElBuiltInCryptoProvider ? ((FCryptoProvider as SBCryptoProvBuiltIn.TElBuiltInCryptoProvider).Options as SBCryptoProvBuiltIn.TElBuiltInCryptoProviderOptions).UsePlatformKeyGeneration && (self.PlatformKeyGenerationAvailable() || !((FCryptoProvider as SBCryptoProvBuiltIn.TElBuiltInCryptoProvider).Options as SBCryptoProvBuiltIn.TElBuiltInCryptoProviderOptions).RollbackToBuiltInKeyGeneration) : false;
             int level;
             // Zero bits keeps the parameter set of the current OID or key sizes. The accepted bit
             // counts are the public or secret key sizes times 8; for example 1312*8 = 10496 and
             // 2560*8 = 20480.
             if (bits == 0)
-                level = self.GetParameterSetLevel();
+                level = currentLevel;
             else if (bits == 10496 || bits == 20480) {
                 level = 2;
                 FAlgorithmOID = (byte[])SBConstants.__Global.SB_OID_MLDSA_44;
@@ -613,11 +614,12 @@ namespace velsaNo {
                 if (SBUtils.__Global.Length(FPublicKey) == 0 || SBUtils.__Global.Length(FSecretKey) == 0)
                     self.CompleteKeyMaterial();
                 otherValue = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_MLDSA_PUBLIC_KEY, null);
-                // Both keys must be present and identical. A key holding only public material
-                // matches another only if the other's secret key is also empty.
+                // The public keys must be identical, and unless publicOnly is set the secret keys
+                // must be too. A key holding only public material matches another only if the
+                // other's secret key is also empty.
                 result = SBUtils.__Global.Length(FPublicKey) == SBUtils.__Global.Length(otherValue) && SBBufferUtils.__Global.CompareMem(FPublicKey, 0, otherValue, 0, SBUtils.__Global.Length(FPublicKey));
                 otherValue = source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_MLDSA_SECRET_KEY, null);
-                result = result && SBUtils.__Global.Length(FSecretKey) == SBUtils.__Global.Length(otherValue) && SBBufferUtils.__Global.CompareMem(FSecretKey, 0, otherValue, 0, SBUtils.__Global.Length(FSecretKey));
+                result = result && (publicOnly || SBUtils.__Global.Length(FSecretKey) == SBUtils.__Global.Length(otherValue) && SBBufferUtils.__Global.CompareMem(FSecretKey, 0, otherValue, 0, SBUtils.__Global.Length(FSecretKey)));
                 return result;
             }
             finally {
