@@ -192,17 +192,17 @@ namespace velsaNo {
 
             for (int index = 0; index < parts.Length; index++) {
                 string[] pair = ZG.O(parts[index], '=', true);
-                // A part that is not exactly one key=value pair counts as a bare value, but only
-                // when "Value" is asked for. For "Value" with "abc;Format=f", the result is "abc".
-                // A value that contains '=' splits into more than two pieces and is skipped.
-                if ((pair?.Length ?? 0) != 2) {
+                // A part without a key=value pair counts as a bare value, but only when "Value" is
+                // asked for. For "Value" with "abc;Format=f", the result is "abc". A value that
+                // contains '=', such as base64 padding, is kept whole: only the first '=' splits.
+                if ((pair?.Length ?? 0) < 2) {
                     if (SBStrUtils.__Global.StringEqualsIgnoreCase(propertyName, "Value")) {
                         result = parts[index];
                         return result;
                     }
                 } else if (SBStrUtils.__Global.StringEqualsIgnoreCase(propertyName, pair[0])) {
                     // The first matching key wins; later duplicates are ignored.
-                    result = pair[1];
+                    result = parts[index].Substring(parts[index].IndexOf('=') + 1);
                     return result;
                 }
             }
