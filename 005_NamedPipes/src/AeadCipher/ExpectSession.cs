@@ -1187,11 +1187,13 @@ namespace AeadCipher
 				{
 					a = BufferHelper._XCB(a, 0, a.Length - 5);
 					c = GetOffsetString().Replace(":", "");
+					b = value;
 				}
 				else if (a.EndsWith("-XX:xx", StringComparison.Ordinal))
 				{
 					a = BufferHelper._XCB(a, 0, a.Length - 6);
 					c = GetOffsetString();
+					b = value;
 				}
 				else if (a.EndsWith("Z", StringComparison.Ordinal))
 				{
