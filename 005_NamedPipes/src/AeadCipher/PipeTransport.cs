@@ -905,7 +905,7 @@ namespace AeadCipher {
 				// During a partial match, the bytes before the partial terminator are sent early
 				// and not marked as end of line. The matched terminator bytes are not in the
 				// buffer.
-				int count = LineBuffers[channel].Count() - (TerminatorIndex[channel] + 1);
+				int count = LineBuffers[channel].Count();
 				byte[] partial = null;
 				lock (SyncRoot) {
 					partial = LineBuffers[channel].Slice(0, count);
@@ -957,6 +957,7 @@ namespace AeadCipher {
 			} catch(IOException) {
 				return;
 			} finally {
+				ReadingActive = false;
 				try {
 					if (CloseInputAfter && (InputStream != null)) {
 						InputStream.Close();
