@@ -20,9 +20,9 @@ public static string CreateTokenOfLength(PlatformSupport a, int b) {
 }
 
 public static string MergeSignature(string a, string b) { 
-	// Only a "<" after the first character counts, so an address starting with "<" keeps its
+	// A "<" anywhere in the address marks the bracketed part, which is taken without its
 	// brackets.
-	if (b.IndexOf("<", StringComparison.Ordinal) > 0) { 
+	if (b.IndexOf("<", StringComparison.Ordinal) >= 0) { 
 		int c = b.IndexOf("<", StringComparison.Ordinal) + 1; 
 	if (c > 0) { 
 		int d = b.IndexOf(">", c, StringComparison.Ordinal); 
