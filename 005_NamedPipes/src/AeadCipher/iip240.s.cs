@@ -213,7 +213,7 @@ internal partial class PipeExec2 : PipeTransport, IProcessOutputEvents {
 
         throw CreateError(ErrorCode420, "Failed to create pipe for Stdin", err);
       }
-      if (!PipeTransport.SetHandleInformation(mStdinWrite, PipeTransport.HandleFlagOptions.INHERIT, PipeTransport.HandleFlagOptions.INHERIT)) {
+      if (!PipeTransport.SetHandleInformation(mStdinWrite, PipeTransport.HandleFlagOptions.INHERIT, 0)) {
         // system error may not have been set
         try {
           OnReset();
