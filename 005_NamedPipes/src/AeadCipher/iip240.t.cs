@@ -268,7 +268,7 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
   private void AcceptConnection(string connectionId) {
     // Only the connection currently listening is promoted. A late Connected event for any other id
     // is ignored.
-    if (mCurrentConnection.GetConnectionId().Equals(connectionId)) {
+    if (mCurrentConnection != null && mCurrentConnection.GetConnectionId().Equals(connectionId)) {
       lock (SyncRoot) {
         if (mCurrentConnection != null) {
           PlatformHelper.SynchronizedSet(connections, connectionId, mCurrentConnection);
