@@ -52,6 +52,7 @@ namespace NamedPipes
         public void SetupKey(byte[] key, byte[] nonce, long initialCounter, int mode)
         {
             InitState(_state, key, nonce, initialCounter, mode);
+            _keystreamOffset = 0;
             _mode = mode;
         }
 
