@@ -228,15 +228,17 @@ internal class FlexibleDateTime
         // Check for TZ (at the end)
         bool bDone = false;
         int i = 0;
+        int nBest = 0;
         for (i = 0; i < rx.Length; i += 2) {
-          // Suffixes are tried in table order and the first match wins, so "UTC" is caught by
-          // "TC"-free "UT"-less entries only if it appears earlier; "EST" matches before
-          // "ST"-style shorter entries only because of where it is placed.
-          if (sDate.ToUpper().EndsWith(rx[i], StringComparison.Ordinal)) {
+          // Every suffix in the table is tried and the longest match wins, so "SAST" is not
+          // taken for the shorter "AST".
+          if (sDate.ToUpper().EndsWith(rx[i], StringComparison.Ordinal)
+              && (!bDone || rx[i].Length > rx[nBest].Length)) {
             bDone = true;
-            break;
+            nBest = i;
           }
         }
+        i = nBest;
         if (bDone) {
           // Only the matched suffix is swapped for its numeric offset, such as "... HKT"-free "...
           // PST" becoming "... -08:00", and the value is parsed again with the same formats.
@@ -484,10 +486,12 @@ internal class FlexibleDateTime
         // The offset comes from this object's zone, not from the format, and is appended after the
         // formatted text without its colon.
         sTz           = GetOffsetString().Replace(":", "");
+        value         = dateValue;
       }
       else if (sFormatString.EndsWith("-XX:xx", StringComparison.Ordinal)) {
         sFormatString = StringHelper._OeA(sFormatString, 0, (sFormatString.Length - 6));
         sTz           = GetOffsetString();
+        value         = dateValue;
       }
       else if (sFormatString.EndsWith("Z", StringComparison.Ordinal)) {
         // GMT / UTC
@@ -753,8 +757,8 @@ internal class FlexibleDateTime
 
   public int CompareTo2(FlexibleDateTime other)
   {
-    // Both sides are compared through ToDateTime, which for foreign zones converts to UTC first.
-    return ToDateTime().CompareTo(other.ToDateTime());
+    // Both sides are converted to UTC before they are compared.
+    return ToUtc().ToDateTime().CompareTo(other.ToUtc().ToDateTime());
   }
   #endregion
 
