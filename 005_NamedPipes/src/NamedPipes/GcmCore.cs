@@ -227,7 +227,7 @@ namespace NamedPipes
             byte[] block = new byte[BlockSize];
             Array.Copy(nonce, 0, block, block.Length - nonce.Length, nonce.Length);
             block[0] = (byte)(state.TagLength << 4);
-            block[15 - nonce.Length] = 1;
+            block[15 - nonce.Length] |= 1;
             block[15] = (byte)(block[15] & 0xc0);
             GfMultiplier.EncryptBlock(block, state.EncryptionKeySchedule, state.Rounds);
             Array.Copy(block, 0, state.Stretch, 0, BlockSize);
