@@ -256,7 +256,7 @@ namespace NamedPipes
 					throw (this.CreateError(420, ("Failed to create pipe for Stdin"), pipeError));
 				}
 
-				if (!SetHandleInformation(_stdinWrite, HandleFlags.INHERIT, HandleFlags.INHERIT)) {
+				if (!SetHandleInformation(_stdinWrite, HandleFlags.INHERIT, 0)) {
 					try { this.OnDisconnected2();} catch (Exception e) { }
 
 					throw (this.CreateError(421, ("Failed to set handle information for Stdin"), GetLastError()));
