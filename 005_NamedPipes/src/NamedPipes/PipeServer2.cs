@@ -274,10 +274,10 @@ namespace NamedPipes
 		{
 			if (_listening)
 			{
-				// The flag is cleared before anything else, so the connect handler will not create
+				// The flag is cleared before disconnecting, so the connect handler will not create
 				// a new pending connection while shutdown runs.
-				this._listening = false;
 				await this.ListenAsync(true);
+				this._listening = false;
 				await this.DisconnectAllAsync();
 
 				lock (_LVb)
@@ -469,9 +469,14 @@ namespace NamedPipes
 
 		private void OnConnected(String a) // Connected event of PipeServer2
 		{
-			// This dereferences _pendingConnection before the lock and null check, so it assumes a
-			// pending connection exists whenever a connect event arrives.
-			if (this._pendingConnection.GetName().Equals(a))
+			// The pending connection is read under the lock and checked for null, since stop or
+			// restart may already have cleared it when a connect event arrives.
+			NativeConnection tempPending;
+			lock (this._LVb)
+			{
+				tempPending = this._pendingConnection;
+			}
+			if (tempPending != null && tempPending.GetName().Equals(a))
 			{
 				lock (this._LVb)
 				{
