@@ -50,9 +50,8 @@ namespace NamedPipes {
 		}
 
 		public BigNumber NextCandidate() {
-			for (int k = position; k < sieve.Length; k++) {
-				if (sieve[k] == false) {
-					position = k;
+			for (; position < sieve.Length; position++) {
+				if (sieve[position] == false) {
 					break;
 				}
 			}
