@@ -10,6 +10,7 @@ namespace NamedPipes {
 
 		internal RijndaelEncryptor(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding,
 		 int feedbackSize) : base(iv,16,16,mode,padding,feedbackSize) {
+			roundKeys = new uint[(key.Length / 4 + 7) * 4];
 			RijndaelCore.ExpandKey(key, roundKeys, tables);
 			CanReuseTransformValue = true;
 			CanTransformMultipleBlocksValue = true;
@@ -26,6 +27,7 @@ namespace NamedPipes {
 
 		internal RijndaelDecryptor(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding,
 		int feedbackSize): base(iv,16,16,mode,padding,feedbackSize) {
+			roundKeys = new uint[(key.Length / 4 + 7) * 4];
 			RijndaelCore.ExpandKey(key, roundKeys, tables);
 			CanReuseTransformValue = true;
 			CanTransformMultipleBlocksValue = true;
