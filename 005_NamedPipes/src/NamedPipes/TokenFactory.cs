@@ -26,8 +26,8 @@ namespace NamedPipes
     public static string NormalizeAddress(string sMessageId, string sFrom) {
       int i;
 
-      // The search starts after position 0, so an address that begins with "<" is left as it is.
-      if (sFrom.IndexOf("<", StringComparison.Ordinal) > 0) {
+      // The search includes position 0, so an address that begins with "<" is unwrapped too.
+      if (sFrom.IndexOf("<", StringComparison.Ordinal) >= 0) {
         // Keep only the address between the angle brackets
         i = sFrom.IndexOf("<", StringComparison.Ordinal) + 1;
         if (i > 0) {
