@@ -438,6 +438,17 @@ namespace iip220n {
 			altChars = new char[64];
 			decodeTable = new sbyte[128];
 			extendedDecodeTable = new sbyte[256];
+			string alphabet = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/";
+			for (int i = 0; i < decodeTable.Length; i++) decodeTable[i] = -1;
+			for (int i = 0; i < extendedDecodeTable.Length; i++) extendedDecodeTable[i] = -1;
+			for (int i = 0; i < 64; i++) {
+				base64Chars[i] = alphabet[i];
+				altChars[i] = Base64Char(i, true);
+				decodeTable[alphabet[i]] = (sbyte)i;
+				extendedDecodeTable[alphabet[i]] = (sbyte)i;
+			}
+			extendedDecodeTable['-'] = 62;
+			extendedDecodeTable['_'] = 63;
 			// The table lengths are cached once so that lookups need not read the array length.
 			decodeTableLength = decodeTable.Length;
 			extendedDecodeTableLength = extendedDecodeTable.Length;
