@@ -370,8 +370,8 @@ namespace braranex
 			return false;
 		}
 		/// <summary>
-		/// Adds a repetition and makes it current. This assumes the current index was the last one,
-		/// so the new index matches the new count only in that case.
+		/// Adds a repetition and makes it current. The new index is always the last one, whatever
+		/// the current index was.
 		/// </summary>
 		public void AddRepetition()
 		{
@@ -379,7 +379,7 @@ namespace braranex
 			componentLists.Add(components);
 			values.d("");
 			repetitionCount++;
-			repetitionIndex++;
+			repetitionIndex = repetitionCount - 1;
 			return;
 		}
 		/// <summary>
