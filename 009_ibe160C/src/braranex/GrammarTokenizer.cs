@@ -52,6 +52,9 @@ internal sealed class GrammarTokenizer : Lz {
         return;
       }
       SkipWhitespace();
+      if(this.IsEndOfFile()) {
+        return;
+      }
 
       char first = ReadChar();
       if(first == '\'') {
