@@ -216,7 +216,7 @@ internal sealed class ONs : ORE {
             }
         }
         else if (syntax.lU() == 3) {
-            char last = headerBuffer.Q() == 0 ? '\0' : headerBuffer.eM(headerBuffer.Q() - 1);
+            char last = headerBuffer.Q() < 2 ? '\0' : headerBuffer.eM(headerBuffer.Q() - 2);
             OUg delims = new OUg();
             syntax.P(delims);
             // A terminator directly after a release character is escaped and does not end the
