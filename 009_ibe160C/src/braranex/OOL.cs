@@ -170,9 +170,9 @@ namespace braranex
 
 		private Mg FindRecordInfo(Mg node)
 		{
-			// This path is written with "appInfo", while GetNotes and ParseSimpleType use
-			// "appinfo". The letter case must match the document.
-			gg path = new gg("annotation/appInfo/recordInfo", "/");
+			// This path is written with "appinfo", as in GetNotes and ParseSimpleType. The
+			// letter case must match the document.
+			gg path = new gg("annotation/appinfo/recordInfo", "/");
 			return node.j(path);
 		}
 
