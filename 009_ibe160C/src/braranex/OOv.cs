@@ -1211,14 +1211,20 @@ namespace braranex {
 				if (!Mq.ED(cbm) && CheckMessageIdFile(false, "messageId", cdb.w()) == 1) {
 					String message = "Duplicate message detected with Id: " + cbm;
 					g(0, message);
+					AddError(1218);
+					throw new Mz(1218, message);
 				}
 				if (!Mq.ED(cbp) && CheckMessageIdFile(false, "pullMessageId", cdb.w()) == 1) {
 					String message = "Duplicate message detected with Id: " + cbp;
 					g(0, message);
+					AddError(1218);
+					throw new Mz(1218, message);
 				}
 				if (!Mq.ED(cbq) && CheckMessageIdFile(false, "receiptMessageId", cdb.w()) == 1) {
 					String message = "Duplicate message detected with Id: " + cbq;
 					g(0, message);
+					AddError(1218);
+					throw new Mz(1218, message);
 				}
 			}
 			g(1, "Parsing eb message.");
