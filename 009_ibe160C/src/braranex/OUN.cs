@@ -690,7 +690,7 @@ namespace braranex {
       else {
         start = serviceContentId;
         description = "Content-Description: This is the payload.\r\n";
-        payload.oX().e(serviceHeaderPart);
+        message.oX().e(serviceHeaderPart);
       }
       payload.oX().e(serviceContentPart);
       fL attachments = serviceHeader.rN();
@@ -846,6 +846,7 @@ namespace braranex {
         currentEntity.Jo(output.L());
         currentEntity.I();
         index = 0;
+        partType = currentEntity.JE(index).I();
         if (!headerFound) {
           partType = currentEntity.JE(index).I();
           if (!Mq.Wa(partType, "application/XML")) {
