@@ -318,11 +318,12 @@ namespace braranex {
         if (this.signatureTransform.R("http://docs.oasis-open.org/wss/oasis-wss-SwAProfile-1.1#Attachment-Complete-Signature-Transform")) {
           dk headers = new dk();
           this.oo(headers);
-          hash.ComputeHash(headers.Y());
-          hash.ComputeHash(Lq.r);
+          byte[] headerBytes = headers.Y();
+          hash.TransformBlock(headerBytes, 0, headerBytes.Length, null, 0);
+          hash.TransformBlock(Lq.r, 0, Lq.r.Length, null, 0);
           if (canonicalHash != null) {
-            canonicalHash.ComputeHash(headers.Y());
-            canonicalHash.ComputeHash(Lq.r);
+            canonicalHash.TransformBlock(headerBytes, 0, headerBytes.Length, null, 0);
+            canonicalHash.TransformBlock(Lq.r, 0, Lq.r.Length, null, 0);
           }
         }
       }
@@ -330,9 +331,18 @@ namespace braranex {
         return false;
       }
       try {
-        hash.ComputeHash(stream);
+        byte[] chunk = new byte[4096];
+        for (;;) {
+          int read = stream.Bp(chunk);
+          if (read <= 0) {
+            break;
+          }
+          hash.TransformBlock(chunk, 0, read, null, 0);
+        }
+        hash.TransformFinalBlock(new byte[0], 0, 0);
         if (canonicalHash != null) {
-          canonicalHash.ComputeHash(canonicalText.Y());
+          byte[] canonicalBytes = canonicalText.Y();
+          canonicalHash.TransformFinalBlock(canonicalBytes, 0, canonicalBytes.Length);
         }
       }
       catch (Exception) {
