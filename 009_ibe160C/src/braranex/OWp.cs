@@ -468,7 +468,7 @@ namespace braranex
 			cgy = "";
 			cgz = "";
 			chc = "";
-			inputData = null;
+			inputData = Lq.tm;
 			U = "";
 			formFields.Clear();
 			this.cha = "1.4";
