@@ -613,7 +613,7 @@ namespace braranex {
 				// result is the error message, or an empty string when the check passes.
 				try {
 					checkData = new pA(8, setting.g(), "", "*");
-					Q(checkData);
+					OWH.R(checkData, certSettings);
 				} catch (System.Exception ex) {
 					return Mz.M(ex);
 				}
