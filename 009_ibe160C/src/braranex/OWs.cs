@@ -32,7 +32,7 @@ internal sealed class OWs: fN, OOd, qf{
 	}
 	/// <summary>
 	/// Resets every property to its default, including the custom header lists and extra form
-	/// fields. Note that the version resets to "1.4" while the field initializer uses "1.6".
+	/// fields. The version resets to "1.6", matching the field initializer.
 	/// </summary>
 	public override void Bp() {
       this.L();
@@ -40,7 +40,7 @@ internal sealed class OWs: fN, OOd, qf{
 	   m.t("X12");
 	   p = "";
 	   f = "";
-	   this.N = "1.4";
+	   this.N = "1.6";
 	   this.x = "";
       // Default receipt security selection: the partner may sign the receipt with pgp-signature
       // using sha1 or md5.
