@@ -1468,7 +1468,7 @@ namespace braranex
 			components = definition.I();
 			for (int index = 0; index < components.e(); index++) {
 				component = (Okv)components.d(index);
-				componentDefinition = null;
+				componentDefinition = component;
 
 				ag = OUy.d(component.j());
 				if (!ag) {
