@@ -196,7 +196,7 @@ namespace braranex {
 		/// <summary>
 		/// Parses one "[...]" code set. "(n)" gives an explicit number, "{...}" marks codes as
 		/// braced, "*" sets a flag, "#" reads a value, and "a-b" or "a:b" is joined into one token.
-		/// A lone "-" marks the set as a range; it reads one more token and ends the loop. Trailing
+		/// A lone "-" marks the set as a range; the values after it are stored as range values. Trailing
 		/// "+" groups are parsed as used places.
 		/// </summary>
 		public static OLp ParseCodeSet(OLz line, dk token) {
@@ -235,7 +235,6 @@ namespace braranex {
 					if (!line.o(next.h())) {
 						line.I("Failed to parse CodeSet.");
 					}
-					break;
 				} else if (!line.b(token.h(), ",")) {
 					if (line.b(token.h(), "#")) {
 						line.d(token);
@@ -419,8 +418,8 @@ namespace braranex {
 			var token = new dk();
 			int[] ordinal = new int[1];
 			ParseElementReferences(line, items, token, ordinal);
-			// Unlike ParseSegment, no token is read after the rules here, so the "," check below
-			// sees the token that ended the element list.
+			// As in ParseSegment, a token is read after the rules, so the "," check below sees
+			// the token that follows them.
 			if (line.b(token.h(), "+")) {
 				while (true) {
 					OLC rule = ParseSyntaxRule(line);
@@ -429,6 +428,7 @@ namespace braranex {
 					}
 					composite.L(rule);
 				}
+				line.d(token);
 			}
 			if (line.b(token.h(), ",")) {
 				while (true) {
