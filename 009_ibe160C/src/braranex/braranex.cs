@@ -785,9 +785,11 @@ namespace braranex
 			{
 				throw new Mz(1099, "Could not locate UNB segment. Make sure the Encoding set matches the document encoding.");
 			}
-			// The digit after the first ':' in UNB is the syntax version, as in "UNB+UNOC:3+"; it
-			// decides which definition set parses the rest of the header.
-			int index = data.u(':');
+			// The digit after the first component separator in UNB is the syntax version, as in
+			// "UNB+UNOC:3+"; it decides which definition set parses the rest of the header.
+			EdiDelimiters current = new EdiDelimiters();
+			this.GetDelimiters(current);
+			int index = data.u(current.GetComponentSeparator());
 			dk builder = new dk();
 			builder.v(data.ea(index + 1), 1);
 			// syntaxVersion is set before the call to GetSegmentDefinition below, so the header is
