@@ -1085,10 +1085,10 @@ namespace calvoTro {
 			for(int i=1; i < subjects.w(); i++)
 			{
 				string subject=subjects.x(i);
-				// Subjects that are absent are the ones collected here, so with the first subject
-				// present, error 45 is raised whenever any later subject is missing, not when one
-				// is present.
-				if(!this.IsPresent(container, subject))
+				// Subjects that are present are the ones collected here, so with the first subject
+				// present, error 45 is raised whenever any later subject is present, not when one
+				// is missing.
+				if(this.IsPresent(container, subject))
 				{
 					if(present.a() > (0))
 					{
