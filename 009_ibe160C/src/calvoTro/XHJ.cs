@@ -210,7 +210,7 @@ internal sealed class XHJ {
 	public static void u(string str, char c, int i, fg lc) {
 		int length = str.Length;
 		if (length >= i) {
-			lc.N(str);
+			lc.b(str);
 			return;
 		}
 		for (int j = 0; j < i - length; j += 1) {
