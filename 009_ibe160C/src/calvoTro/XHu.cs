@@ -311,8 +311,8 @@ namespace calvoTro {
         string key = (string) keys.Current;
         string value = (string) calvoTro.St.f(properties, key);
 
-        // A null value would throw here; the setters allow null values to be stored.
-        if (!value.Equals("")) {
+        // Null values are left out as well; the setters allow null values to be stored.
+        if (value != null && !value.Equals("")) {
           result.Cq("<" + key + ">" + EscapeXml(value) + "</" + key + ">\n");
         }
       }
