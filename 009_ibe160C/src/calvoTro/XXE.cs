@@ -649,7 +649,7 @@ namespace calvoTro{
 				if (!Vm.sU(this.asyncReceiptInfoDir))
 				{
 					String refMsgId = receipt.c();
-					if (!Vm.sU(refMsgId))
+					if (!Vm.sU(refMsgId) && PayloadFileName(refMsgId).Equals(refMsgId))
 					{
 						cco = LoadOriginalMessage(refMsgId);
 						if (Vm.sU(cco))
