@@ -166,7 +166,7 @@ child = child.T();
 
 private Vp GetRecordInfo(Vp node) {
 
-gL path = new gL("annotation/appInfo/recordInfo", "/");
+gL path = new gL("annotation/appinfo/recordInfo", "/");
 return node.l(path);
 }
 
