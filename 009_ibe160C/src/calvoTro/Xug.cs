@@ -406,7 +406,7 @@ namespace calvoTro{
 			this.repetitions.Add(components);
 			values.b("");
 			repeatCount++;
-			repeatIndex++;
+			repeatIndex = repeatCount - 1;
 		}
 
 		/// <summary>
