@@ -1005,7 +1005,7 @@ namespace ibe160C
             {
                 fg factor = new fg();
                 fg.F(ref factor, multiplier);
-                for (int i = 2; i < curveData.pq; i++)
+                for (int i = 1; i < curveData.pq; i++)
                 {
                     fg.x(multiplier, factor, multiplier);
                 }
