@@ -874,9 +874,11 @@ namespace ibe160C
           switch (value.GetStoreType())
           {
             case 0:
+              this.UserStoreSelection.SelectedItem = (object) Utils.BytesToString(value.GetStore());
               this.SelectCert(this.UserListView, value);
               break;
             case 1:
+              this.StoreSelection.SelectedItem = (object) Utils.BytesToString(value.GetStore());
               this.SelectCert(this.SystemListView, value);
               break;
             case 2:
