@@ -72,6 +72,19 @@ namespace ibe160C
 			return c;
 		}
 
+		private static bool MatchesLastPrefix(char[] current, char[] lastChars, int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				if (current[i] != lastChars[i])
+				{
+					return false;
+				}
+			}
+
+			return true;
+		}
+
 		/// <summary>
 		/// Adds every value from first to last inclusive, one position at a time; e.g. "A8:B1"
 		/// gives A8, A9, B0, B1. Bounds of different length add nothing.
@@ -98,9 +111,9 @@ namespace ibe160C
 			for (int position = current.Length - 1; position >= 0; position--)
 			{
 				char limit = ToMaxChar(current[position]);
-				// A position is capped at the last value's character only while the position
+				// A position is capped at the last value's character only while every position
 				// before it already matches the last value.
-				if (position == 0 || current[position - 1] == lastChars[position - 1])
+				if (MatchesLastPrefix(current, lastChars, position))
 				{
 					limit = lastChars[position];
 				}
@@ -118,7 +131,7 @@ namespace ibe160C
 					for (int inner = current.Length - 1; inner > position; inner--)
 					{
 						char innerLimit = ToMaxChar(current[inner]);
-						if (current[inner - 1] == lastChars[inner - 1])
+						if (MatchesLastPrefix(current, lastChars, inner))
 						{
 							innerLimit = lastChars[inner];
 						}
