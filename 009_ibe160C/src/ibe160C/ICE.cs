@@ -118,7 +118,6 @@ peek = reader.r();
 if (!reader.P(peek)) {
 reader.j("Failed to parse CodeSet.");
 }
-break;
 } else if (reader.x(token[0], ",")) {
 } else if (reader.x(token[0], "#")) {
 token[0] = reader.v();
