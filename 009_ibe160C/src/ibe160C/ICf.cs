@@ -34,7 +34,7 @@ namespace ibe160C
 		//this function is called to account for CMP's without any SDE's - meaning that the root is the CMP's code
 		public void v() 
 		{
-			if (nodeList.j() > 1) 
+			if (nodeList.j() > 0) 
 			{ //first node in list is the child of this group
 				Object child = nodeList.T(0);
 				if (child is ICC) 
