@@ -80,6 +80,9 @@ namespace ibe160C {
 					// relative to the data directory.
 					if (!file.v() && !file.wf()) {
 						file = new OE(dataDir + OE.wu() + store);
+						if (file.v()) {
+							store = file.ww();
+						}
 					}
 
 					if (password != null) {
@@ -288,7 +291,7 @@ namespace ibe160C {
 		}
 		
 		/// <summary>
-		/// Settings with empty values are left out. A null value would throw at Equals. Keys are
+		/// Settings with null or empty values are left out. Keys are
 		/// written without escaping, so each key must already be a valid element name.
 		/// </summary>
 		private KI BuildProfile (string root, bool withDataDir) {
@@ -300,7 +303,7 @@ namespace ibe160C {
 				String key = (String)keys.Current;
 				String value = (String)wx.M(settings, key);
 				
-				if (! value.Equals("")) {
+				if (value != null && ! value.Equals("")) {
 					builder.hg("<"+key+">"+XmlEncode(value)+"</"+key+">\n");
 				}
 			}
