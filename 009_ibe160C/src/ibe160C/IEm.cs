@@ -347,12 +347,13 @@ namespace ibe160C
 				{
 					ut headers = new ut();
 					o(headers);
-					hash.ComputeHash(headers.e());
-					hash.ComputeHash(um.Y);
+					byte[] headerData = headers.e();
+					hash.TransformBlock(headerData, 0, headerData.Length, null, 0);
+					hash.TransformBlock(um.Y, 0, um.Y.Length, null, 0);
 					if (canonicalHash != null)
 					{
-						canonicalHash.ComputeHash(headers.e());
-						canonicalHash.ComputeHash(um.Y);
+						canonicalHash.TransformBlock(headerData, 0, headerData.Length, null, 0);
+						canonicalHash.TransformBlock(um.Y, 0, um.Y.Length, null, 0);
 					}
 				}
 			}
