@@ -240,8 +240,8 @@ namespace ibe160C {
 
 		/// <summary>
 		/// The trusted CAs go only into ExtraStore, so Build can succeed through them or through
-		/// the machine store. The root issuer is then matched against the trusted CAs' issuer names
-		/// as a separate step. Every failure, including the ones thrown here, is rewrapped as error
+		/// the machine store. The chain's certificates are then matched against the trusted CAs'
+		/// thumbprints as a separate step. Every failure, including the ones thrown here, is rewrapped as error
 		/// 690 with only the message kept.
 		/// </summary>
 		private static void isTrustedAuthority(nq cert, CI trustedCAs) {
@@ -252,12 +252,12 @@ namespace ibe160C {
 				for (int i = 0; i < trustedCAs.Count; i++) {
 					X509Certificate2 tc = getX509Cert((nq)trustedCAs.T(i));
 					chain.ChainPolicy.ExtraStore.Add(tc);
-					allCAList.Add(tc.Issuer);
+					allCAList.Add(tc.Thumbprint);
 				}
 
 				chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
 				chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EndCertificateOnly;
-				chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllFlags;
+				chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllowUnknownCertificateAuthority | X509VerificationFlags.IgnoreEndRevocationUnknown;
 				if (!chain.Build(cert2)) {
 					throw new PA(690, "Failed to build certificate chain.");
 				}
@@ -265,11 +265,13 @@ namespace ibe160C {
 				if (chain.ChainElements.Count > 0) {
 					X509Certificate2 root = chain.ChainElements[chain.ChainElements.Count - 1].Certificate;
 					bool isTrusted = false;
-					for (int i = 0; i < allCAList.Count; i++) {
+					for (int i = 0; i < allCAList.Count && !isTrusted; i++) {
 						String tc = (String)allCAList.T(i);
-						if (CJ.J(root.Issuer, tc)) {
-							isTrusted = true;
-							break;
+						foreach (X509ChainElement element in chain.ChainElements) {
+							if (String.Equals(element.Certificate.Thumbprint, tc, StringComparison.OrdinalIgnoreCase)) {
+								isTrusted = true;
+								break;
+							}
 						}
 					}
 
