@@ -36,6 +36,7 @@ internal sealed class IJg : uK
     // Public Methods
     public void U(String path, int format) {
         try {
+            int loadedBefore = schemas.j();
             // Format 0 detects the type: binary header first, then extension, and falls back to
             // loader e for anything unrecognised.
             if (format == 0) {
@@ -83,9 +84,10 @@ internal sealed class IJg : uK
             // The stored file name is the last path part, upper-cased with '_' changed to '-';
             // lookups for standard 4 search this text.
             fileName = Pb.fE(fileName, fileName.LastIndexOf('/') + 1).Replace("_", "-").ToUpper();
-            // The file name is added only after a successful load. Loader e can add several
-            // schemas but only one file name, which shifts the index pairing.
-            fileNames.Add((Object) fileName);
+            // The file name is added only after a successful load, once for each schema loaded,
+            // so the index pairing holds.
+            while (fileNames.j() < loadedBefore) fileNames.Add((Object) "");
+            while (fileNames.j() < schemas.j()) fileNames.Add((Object) fileName);
         }
         catch (System.IO.IOException ex) {
             throw new PA((System.Exception) ex);
@@ -210,6 +212,7 @@ internal sealed class IJg : uK
         else {
             throw new PA((int) 1044, "Invalid schema format.");
         }
+        while (fileNames.j() < schemas.j()) fileNames.Add((Object) "");
     }
 
     public void G(Cl stream){
@@ -246,8 +249,11 @@ internal sealed class IJg : uK
         defaultVersion = other.defaultVersion;
         defaultType = other.defaultType;
         jsonOption = other.jsonOption;
-        // Keys and schemas are replaced with shallow copies of the references. File names are not
-        // copied, so standard 4 lookups on the copy find nothing.
+        // Keys, file names and schemas are replaced with shallow copies of the references.
+        fileNames.Clear();
+        for(int fileIndex = 0; fileIndex < other.fileNames.j(); fileIndex++){
+            fileNames.Add(other.fileNames.T(fileIndex));
+        }
         this.keys.Clear();
         int count = other.keys.j();
         int index = 0;
