@@ -89,7 +89,7 @@ namespace ibe160C {
 			}
 			// Builds a message that refers to J by its two identifiers; the true argument is the
 			// only difference from the receipt built in b().
-			builder = this.j("", this.J.m(), this.J.K(), true, false);
+			builder = this.j("", this.J == null ? "" : this.J.m(), this.J == null ? "" : this.J.K(), true, false);
 			try {
 				this.PostRequest(builder);
 			}
