@@ -151,7 +151,7 @@ namespace ibe160C
 		 */
 		private qO findRecordInfo(qO node)
 		{
-			OJ path = new OJ("annotation/appInfo/recordInfo", "/");
+			OJ path = new OJ("annotation/appinfo/recordInfo", "/");
 			return node.H(path);
 		}
 
