@@ -72,6 +72,9 @@ namespace ibe160C
 					return null;
 				}
 				F();
+				if(K()) {
+					return null;
+				}
 				char first = next();
 				if(first == '\'') {
 					return readQuoted();
