@@ -1855,6 +1855,8 @@ internal abstract class IfS : Cb, Ifn, Ifr
                 {
                     error = "Duplicate message detected with Id: " + W;
                     m(0, error);
+                    AddErrorForCode(1218);
+                    throw new PA(1218, error);
                 }
             }
             if (!ibe160C.Pb.Dp(csh))
@@ -1863,6 +1865,8 @@ internal abstract class IfS : Cb, Ifn, Ifr
                 {
                     error = "Duplicate message detected with Id: " + csh;
                     m(0, error);
+                    AddErrorForCode(1218);
+                    throw new PA(1218, error);
                 }
             }
             if (!ibe160C.Pb.Dp(t))
@@ -1871,6 +1875,8 @@ internal abstract class IfS : Cb, Ifn, Ifr
                 {
                     error = "Duplicate message detected with Id: " + t;
                     m(0, error);
+                    AddErrorForCode(1218);
+                    throw new PA(1218, error);
                 }
             }
         }
