@@ -1839,7 +1839,9 @@ namespace ibe160C {
                 if (saved != mimeParser.KU().j()) {
                     throw new PA(774, "Unable to write incoming data.");
                 }
-                new OE(fileName).P();
+                if (processMimeHeaders && isMultipartRelated && ediData.S() == null) {
+                    new OE(fileName).P();
+                }
             }
         }
 
@@ -2101,6 +2103,7 @@ namespace ibe160C {
                                                 wx.W(sourceFile, targetFile);
                                             }
                                         } catch (Exception) {
+                                            throw;
                                         }
                                     } catch (Exception ex) {
                                         throw new PA(ex, 774, "Unable to write the incoming data to the directory specified in partner profile:" + PA.G(ex));
