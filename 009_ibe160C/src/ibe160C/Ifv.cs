@@ -166,7 +166,7 @@ namespace ibe160C
 
 		/// <summary>
 		/// Reads one segment as {key: value, ...}; unknown keys other than ID, MIN, MAX and LEVEL
-		/// have their key and colon consumed and nothing stored.
+		/// have their key, colon and value consumed and nothing stored.
 		/// </summary>
 		public static Ifu v(IfJ parser)
 		{
@@ -199,6 +199,8 @@ namespace ibe160C
 								// LEVEL holds a bracketed list of child segments, read by
 								// recursion.
 								Ifv.y(parser, segment);
+							} else {
+								parser.A("field value");
 							}
 						}
 					}
