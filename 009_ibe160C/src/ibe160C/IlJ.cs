@@ -524,12 +524,13 @@ internal sealed partial class IlJ : Ivh {
             return;
         }   
         if( !IsLengthValid( value, elementSchema.b(), elementSchema.Qt(), elementSchema.m() ) ) {
-            string message = "Value for field " + elementSchema.K() + " has length (" + value.Length +
+            int length = (value == null) ? 0 : value.Length;
+            string message = "Value for field " + elementSchema.K() + " has length (" + length +
                                                ") outside of range [" + elementSchema.b() + "," + elementSchema.Qt() + "].";
-            // Code "4" means the value is too short and "5" means too long. This reads
-            // value.Length, so a null value that fails the length check throws here.
+            // Code "4" means the value is too short and "5" means too long. A null value
+            // counts as length zero here.
             validator.s( 11, message, segment.GetPosition(), segment.GetTag(), "000", "8",
-                                    (value.Length < elementSchema.b()) ? "4" : "5",
+                                    (length < elementSchema.b()) ? "4" : "5",
                                     elementPosition );
         }
         if( !elementSchema.e( value ) ) {
