@@ -369,9 +369,9 @@ namespace ibe160C
             }
             else
             {
-                // Unknown keys go to the base class. This method still returns an empty string for
-                // them.
-                base.cs(iConfigStr);
+                // Unknown keys go to the base class. This method returns the base class's answer
+                // for them.
+                return base.cs(iConfigStr);
             }
             return "";
         }
@@ -699,6 +699,7 @@ namespace ibe160C
                         // is set.
                         if (U().Length > 0)
                         {
+                            if (outputFileStream != null) { try { outputFileStream.EV(); } catch (System.Exception) { } }
                             outputFileStream = new KE(U());
                         }
                         // Skips the start character so it does not become part of the message
