@@ -141,9 +141,9 @@ namespace ibe160C
 						int index = this.IndexOf(data, this.server.A(), offset);
 						// Bytes before the start block are reported and dropped. If no start block
 						// is present, the whole buffer is dropped.
-						if (index != 0)
+						if (index != offset)
 						{
-							byte[] ignored = index < 0 ? data : Pb.o(data, 0, index);
+							byte[] ignored = index < 0 ? Pb.o(data, offset, data.Length - offset) : Pb.o(data, offset, index - offset);
 							this.server.K(base.b(), 671, "Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + Pb.DB(ignored) + ").");
 							this.server.x(base.b(), "Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + Pb.DB(ignored) + ").");
 							if (index < 0) return;
@@ -331,6 +331,17 @@ namespace ibe160C
 			this.receiveDeadline = -1;
 			this.bytesReceived = -1;
 			this.state = 0;
+			if (this.outputFileStream != null)
+			{
+				try
+				{
+					this.outputFileStream.EV();
+				} catch (Exception) { }
+				finally
+				{
+					this.outputFileStream = null;
+				}
+			}
 		}
 
 		/// <summary>
