@@ -1503,7 +1503,7 @@ namespace ibe160C
 		private void ProcessAuthChallenge()
 		{
 			int length = OftpPacket.ToInt16(packetBuffer[5], packetBuffer[6]);
-			byte[] challenge = Pb.o(packetBuffer, 7, 7 + length);
+			byte[] challenge = Pb.o(packetBuffer, 7, length);
 			tO decryptor = new tO(new SmimeErrorHandler(this), new object());
 			try
 			{
