@@ -868,7 +868,7 @@ namespace ibe160C {
         }
         /// <summary>
         /// URIs are added only when not already in the list, while CopyPrefixes adds every prefix.
-        /// In a scope the two lists can therefore differ in length, and FindValue pairs them by
+        /// Lists filled by the two can therefore differ in length, so they must not be paired by
         /// position.
         /// </summary>
         public void AddUris(uS list) {
@@ -919,8 +919,13 @@ namespace ibe160C {
             elementId = value;
         }
         public void AddFrom(XmlElementInfo element) {
+            int start = prefixes.T();
             element.CopyPrefixes(prefixes);
-            element.AddUris(uris);
+            ut uri = new ut();
+            for (int index = start; index < prefixes.T(); index++) {
+                element.FindNamespace(prefixes.P(index), uri);
+                uris.e(uri.x());
+            }
         }
         public bool FindNamespace(string prefix, ut uri) {
             return XmlElementInfo.FindValue(prefixes, uris, prefix, uri);
