@@ -386,9 +386,9 @@ namespace ibe160C {
 			}
 			else {
 				zO primary = null;
-				// The search starts at index 1, so with two or more user ids the first one is
-				// never chosen as primary. Every id other than the chosen one is joined with ", ".
-				for ( int index = 1; index < userIds.j(); index++ ) {
+				// The search starts at index 0, so every user id can be chosen as primary.
+				// Every id other than the chosen one is joined with ", ".
+				for ( int index = 0; index < userIds.j(); index++ ) {
 					userId = (zO)userIds.T(index);
 					if ( primary == null || userId.m(primary) ) {
 						primary = userId;
