@@ -286,7 +286,7 @@ namespace ibe160C
       }
       else if (this.syntax.pg() == 3)
       {
-        char previous = this.headerBuffer.U() == 0 ? '\0' : this.headerBuffer.K(this.headerBuffer.U() - 1);
+        char previous = this.headerBuffer.U() < 2 ? '\0' : this.headerBuffer.K(this.headerBuffer.U() - 2);
         Iub delimiters = this.syntax.j();
         // A delimiter ends the header only when the preceding character is not the release
         // character, so escaped delimiters stay in the data.
@@ -503,7 +503,7 @@ namespace ibe160C
           this.groupControlNumber = this.syntax.QJ(segment);
         }
         catch (PA ex) {
-          if (ex.U() == 1011)
+          if ((ex.U() == 1011) && (this.errorSink != null))
             this.errorSink.s(10, PA.G(ex), segment.C(), segment.T(), "024", "8", "1", segment.i() + 1);
           else
             throw;
