@@ -206,9 +206,8 @@ namespace ibe160C {
 			copy.F(this.useAlternateName);
 			if (this.A()) {
 				for (int i = 0; i < base.e(); i++) {
-					// Children are added by reference rather than cloned, so the copy shares
-					// component objects with the original.
-					copy.m(this.q(i));
+					// Children are cloned, so the copy holds its own component objects.
+					copy.m((Ivg)this.q(i).Clone());
 				}
 			} else {
 				copy.elementValue = this.elementValue;
