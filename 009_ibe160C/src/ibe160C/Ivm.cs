@@ -248,7 +248,7 @@ namespace ibe160C {
 			IvP components = new IvP();
 			// Adds an empty repetition and makes it current; repeatCount and repeatIndex both rise
 			// by one.
-			repetitions.Add(components); values.Add(""); ++repeatCount; ++repeatIndex;
+			repetitions.Add(components); values.Add(""); ++repeatCount; o(repeatCount - 1);
 		}
 		public void d(Ivg component) {
 			IvP components = C();
