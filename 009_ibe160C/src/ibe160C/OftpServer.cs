@@ -464,7 +464,7 @@ sealed class OftpServer : TcpServerBase {
 				// The certificate text from the request is loaded with store type 8 and subject
 				// "*", which matches the default exchange store type.
 				Certificate cert = new Certificate(8, request.GetString(), "", "*");
-				VerifyCertificate(cert);
+				CertUtil.Verify(cert, m_pTrustedCerts);
 			} catch (Exception e) {
 				return IBEException.GetMessage(e);
 			}
