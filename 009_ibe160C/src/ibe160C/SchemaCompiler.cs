@@ -105,8 +105,8 @@ namespace ibe160C {
 			CI components = definition.GetChildren();
 			for (int index = 0; index < components.j(); index++) {
 				SchemaNode component = (SchemaNode) components.T(index);
-				// Components with no ref pass a null definition to CreateSimple.
-				SchemaNode componentDefinition = null;
+				// A component with no ref is its own definition.
+				SchemaNode componentDefinition = component;
 				if (!Iul.w(component.GetRef())) {
 					componentDefinition = schema.GetElement(component.GetRef());
 				}
