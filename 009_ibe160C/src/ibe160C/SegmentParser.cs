@@ -16,8 +16,9 @@ namespace ibe160C {
 		public void Parse(string fileName)
 		{
 			stack.Clear();
+			nodes.Clear();
 
-			// Kind 0 marks the top level; 1 is data, 2 is composite, 3 is segment.
+			// Kind 0 marks the top level; 1 is data, 2 is composite, 3 is segment, 4 is an ignored segment.
 			Push(0);
 			current = null;
 			parent = null;
@@ -45,6 +46,16 @@ namespace ibe160C {
 			if (stack.j() > 0) {
 				stack.U(stack.j() - 1);
 			}			
+		}
+
+		private SchemaNode PopParent()
+		{
+			if (nodes.j() == 0) {
+				return null;
+			}
+			SchemaNode node = (SchemaNode) nodes.T(nodes.j() - 1);
+			nodes.U(nodes.j() - 1);
+			return node;
 		}
 
 		private void ReadAttributes()
@@ -85,11 +96,13 @@ namespace ibe160C {
 			int kind = this.Peek();
 			string name = Iul.j(localName);
 			if (name.Equals("data")) {
+				nodes.Add(parent);
 				parent = current;
 				current = new SchemaNode();
 				Push(1);
 				this.ReadAttributes();
 			} else if (name.Equals("composite")) {
+				nodes.Add(parent);
 				parent = current;
 				current = new SchemaNode();
 				Push(2);
@@ -101,6 +114,8 @@ namespace ibe160C {
 					current = new SchemaNode();
 					Push(3);
 					this.ReadAttributes();
+				} else {
+					Push(4);
 				}
 			}
 		}
@@ -117,9 +132,9 @@ namespace ibe160C {
 					} else {
 						parent.AddChild(current);
 					}
-					// Returns to the enclosing node. parent is kept in one field and not on a
-					// stack, so only one level of nesting is brought back correctly.
+					// Returns to the enclosing node and brings back its parent from the node stack.
 					current = parent;
+					parent = this.PopParent();
 					this.Pop();
 				}
 			} else if (name.Equals("composite")) {
@@ -130,20 +145,27 @@ namespace ibe160C {
 						parent.AddChild(current);
 					}
 					current = parent;
+					parent = this.PopParent();
 					this.Pop();
 				}
 			} else if (name.Equals("segment")) {
 				// Stores the segment under its name and resets the state so the next segment
 				// starts clean.
-				schema.AddSegment(current);
-				this.Pop();
-				current = parent = null;
+				if (this.Peek() == 3) {
+					schema.AddSegment(current);
+					this.Pop();
+					current = parent = null;
+				} else if (this.Peek() == 4) {
+					this.Pop();
+				}
 			}
 		}
 
 		#region Attributes
 
 		private CI stack = new CI();
+
+		private CI nodes = new CI();
 
 		private EdiSchema schema;
 
