@@ -850,9 +850,9 @@ namespace ibe160C
 				int init_vector_len = pkdata.w() + bsize + 2;
 				out_data.qO(pkdata);
 				out_data.q(encryptor.TransformFinalBlock(getEncData(), init_vector_len, getEncDataLength() - init_vector_len));
-				// The hash covers all plaintext except the 20-byte digest, so the two-byte mark is
-				// included.
-				IIg.w(ha, out_data.e(), out_data.w() - 20);
+				// The hash covers all plaintext before the 22-byte trailer; verifyMdc hashes the
+				// two-byte mark.
+				IIg.A(ha, out_data.e(), out_data.w() - 22);
 				// The last 22 bytes (mark plus 20-byte digest) are kept for verifyMdc and cut from
 				// the output.
 				extra_hash.g(out_data.qg(out_data.w() - 22), 22);
