@@ -1223,9 +1223,8 @@ namespace ibe160C
 			CheckVersion(version);
 			zq.cN(output, version, 1);
 			zq.C(output, createdTime);
-			// Only version 3 writes the two-byte validity days; decoding reads them for versions 2
-			// and 3, so a version 2 packet written here loses them.
-			if (version == 3)
+			// Versions 2 and 3 write the two-byte validity days, matching what decoding reads.
+			if (version == 2 || version == 3)
 			{
 				zq.cN(output, validDays, 2);
 			}
