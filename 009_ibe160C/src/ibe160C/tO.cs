@@ -1535,7 +1535,7 @@ namespace ibe160C {
 					decoder.hD(u);
 					decoder.hM(c);
 					decoder.ha(GetSignerCerts());
-					decoder.o(BF(brd), inputStream);
+					decoder.o(BF(brc), inputStream);
 					K(decoder.G());
 					brs = decoder.w();
 					brh = decoder.n();
