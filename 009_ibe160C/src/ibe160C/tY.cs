@@ -131,7 +131,7 @@ namespace ibe160C
 					}
 					else
 					{   // put the data back then proceed
-						leftover_data.o(d, s + tempLen, len - tempLen);
+						leftover_data.o(d, s + tempLen, s + len);
 
 						output_data = leftover_data.S();
 						output_data_s = 0;
