@@ -669,7 +669,7 @@ namespace nsoftware.Sys.Internal.Public {
     /// <summary>
     /// Legacy key specification associated with the key.
     /// </summary>
-    public ulong dwLegacyKeySpec;
+    public uint dwLegacyKeySpec;
     /// <summary>
     /// A set of bit flags.
     /// <para>If this member contains the NCRYPT_MACHINE_KEY_FLAG flag, the key is stored as a machine key. Otherwise, it is stored as a user key.</para>
@@ -679,7 +679,7 @@ namespace nsoftware.Sys.Internal.Public {
     /// | NCRYPT_MACHINE_KEY_FLAG  <br> 0x00000020 | Indicates the key is stored as a machine key. If this flag is not present, the key is stored as a user key. |
     /// | NCRYPT_SILENT_FLAG  <br> 0x00000040 | Indicates that the CSPs do not display any user interface while the application performs the requested operation. If this flag is set and the calling application needs to display the user interface, the operation fails. Also, if this flag is set, and the application uses symmetric keys in smart card, then set this flag. |
     /// </summary>
-    public ulong dwFlags;
+    public uint dwFlags;
   }
 
   [EditorBrowsable(EditorBrowsableState.Never)]
