@@ -278,7 +278,7 @@ namespace FtpClient
 			// Starting from -1 when the top bit is set sign-extends the value, so content 0xFF
 			// decodes to -1 and 0x00 0xFF decodes to 255.
 			value = (PeekByte() & 0x80) != 0 ? -1 : 0;
-			for (int i = 0; i < ContentLength; i++)
+			for (int i = 0; i < Math.Min(ContentLength, 4); i++)
 			{
 				value = value << 8 | ReadByte();
 			}
@@ -513,6 +513,7 @@ namespace FtpClient
 			}
 			else // length
 			{
+				IsIndefinite = false;
 				ContentLength = lengthByte;
 			}
 			// Four length bytes with the top bit set overflow into a negative int and are
@@ -697,7 +698,7 @@ namespace FtpClient
 
 		internal void WriteTaggedOid(string oid, int tagValue)
 		{
-			EncodeOid(ParseOid(oid), 6);
+			EncodeOid(ParseOid(oid), tagValue);
 		}
 
 		internal void WriteOid(string oid)
@@ -854,7 +855,7 @@ namespace FtpClient
 				throw new EngineException(445, "Error encoding.");
 			}
 			// some leading zero rules
-			bool pad = (bytes).Length > 1 && ((bytes[0] & 0xff) >= 0x80);
+			bool pad = (bytes).Length > 0 && ((bytes[0] & 0xff) >= 0x80);
 			try
 			{
 				WriteHeader(writer, tagValue, (bytes).Length + (pad ? 1 : 0));
