@@ -130,7 +130,7 @@ namespace FtpClient {
 					algorithmName = "HMACMD5";
 				else if (ByteSlicer.EqualsIgnoreCase("RIPEMD160", parts[0]))
 					algorithmName = "HMACRIPEMD160";
-				else if (ByteSlicer.EqualsIgnoreCase("SHA", parts[0]) && parts.Length == 2) {
+				else if (ByteSlicer.EqualsIgnoreCase("SHA", parts[0]) && parts.Length >= 2) {
 					// For "SHA-nnn" the digest size uses parts[1], so any truncation length comes
 					// from parts[2].
 					keyPartIndex = 2;
