@@ -586,6 +586,10 @@ namespace FtpClient {
     public int GetIvSize() {
       if (IsExport())
         return cipherAlgorithm.Equals("DES") ? 8 : 16;
+      if (cipherAlgorithm.Equals("AES"))
+        return 16;
+      if (cipherAlgorithm.Equals("DES") || cipherAlgorithm.Equals("3DES"))
+        return 8;
       return GetKeyLength();
     }
 
@@ -949,7 +953,7 @@ namespace FtpClient {
     }
 
     public CipherSuite Clone(bool preferAlternate) {
-      CipherSuite copy = new CipherSuite(name, cipher, type, macHashID, cipherAlgorithm, keySize * 8, prfHashId, minProtocol);
+      CipherSuite copy = new CipherSuite(name, cipher, type, macHashID, cipherAlgorithm, keySize * 8, prfHashId, minProtocol, minVersion);
       copy.Initialize(preferAlternate);
       return copy;
     }
