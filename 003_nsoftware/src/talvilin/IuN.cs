@@ -1595,8 +1595,9 @@ namespace talvilin
                 if (sender is SBSAMLIdentityProvider.TElSimpleSAMLIdPServerSessionThread && ((SBSAMLIdentityProvider.TElSimpleSAMLIdPServerSessionThread) sender).IdentityProvider != null && ((SBSAMLIdentityProvider.TElSimpleSAMLIdPServerSessionThread) sender).IdentityProvider.CurrentSession != null)
                 {
                     sessionId = ((SBSAMLIdentityProvider.TElSimpleSAMLIdPServerSessionThread) sender).IdentityProvider.CurrentSession.Session;
-                    // LastSP is read here without a null check.
-                    entityId = ((SBSAMLIdentityProvider.TElSimpleSAMLIdPServerSessionThread) sender).IdentityProvider.CurrentSession.LastSP.EntityID;
+                    // The entity id stays empty when the session has no last SP.
+                    if (((SBSAMLIdentityProvider.TElSimpleSAMLIdPServerSessionThread) sender).IdentityProvider.CurrentSession.LastSP != null)
+                        entityId = ((SBSAMLIdentityProvider.TElSimpleSAMLIdPServerSessionThread) sender).IdentityProvider.CurrentSession.LastSP.EntityID;
                     login = ((SBSAMLIdentityProvider.TElSimpleSAMLIdPServerSessionThread) sender).IdentityProvider.CurrentSession.Login;
                     sessionIndex = ((SBSAMLIdentityProvider.TElSimpleSAMLIdPServerSessionThread) sender).IdentityProvider.CurrentSession.SessionIndex;
                 }
