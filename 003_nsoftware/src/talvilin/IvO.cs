@@ -3217,7 +3217,7 @@ namespace talvilin
 
 		public byte[] OO(long connectionID, string docID)
 		{
-			return this.documents.K(connectionID, "");
+			return this.documents.K(connectionID, docID);
 		}
 
 		public void eO(long connectionID, string docID, byte[] docData)
