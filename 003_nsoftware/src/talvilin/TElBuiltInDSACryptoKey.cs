@@ -211,6 +211,8 @@ namespace talvilin {
 						dsaQ = q;
 						dsaG = g;
 						dsaY = y;
+						isPublic = true;
+						isSecret = false;
 					} else {
 						throw new SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError(88070, "Invalid public key");
 					}
@@ -228,6 +230,8 @@ namespace talvilin {
 						// untouched, so they must come from SetKeyProp or an earlier import.
 						if (tree.Count == 1 && tree.GetField(0).CheckType(2, false)) {
 							dsaY = ((SBASN1Tree.TElASN1SimpleTag) tree.GetField(0)).Content;
+							isPublic = true;
+							isSecret = false;
 							valid = true;
 						}
 					}
@@ -308,7 +312,9 @@ namespace talvilin {
 						// The BIT STRING content is a zero unused-bits byte followed by Y encoded
 						// as a DER INTEGER. This mirrors what ImportPublic strips off.
 						tag.Content = SBBufferUtils.__Global.SBConcatArrays(SBBufferUtils.__Global.GetByteArrayFromByte(0), SBBufferUtils.__Global.CloneArray(SBASN1Tree.__Global.FormatAttributeValue(2, dsaY)));
-						root.SaveToBuffer(ref buffer, ref size);
+						SBUtils.__Global.SetLength(ref encoded, size);
+						root.SaveToBuffer(ref encoded, ref size);
+						SBBufferUtils.__Global.SBMove(encoded, 0, buffer, offset, size);
 					} finally {
 						object obj = root;
 						SBUtils.__Global.FreeAndNil(ref obj);
