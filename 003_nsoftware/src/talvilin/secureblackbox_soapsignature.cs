@@ -218,7 +218,7 @@ namespace talvilin
             this.DoResolveReference(referenceIndex, uri);
             // The bound is checked again because the event handler can change the reference list.
             if (referenceIndex >= this.few.Count) return;
-            talvilin.ICy referenceInfo = this.fev.W(referenceIndex);
+            talvilin.ICy referenceInfo = this.few.W(referenceIndex);
             // A non-empty XPath-like locator in the reference info takes priority over raw data
             // bytes.
             if (!talvilin.Ol.h(referenceInfo.Bu()))
