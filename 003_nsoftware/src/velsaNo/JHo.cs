@@ -996,6 +996,7 @@ namespace velsaNo
 			self.X((source as JHo).rE());
 			this.J.AlternateName = (source as JHo).J.AlternateName;
 			this.J.MappingName = (source as JHo).J.MappingName;
+			self.G((source as JHo).rx());
 			self.K((source as JHo).rk());
 			self.w((source as JHo).ru());
 			self.v((source as JHo).rr());
