@@ -160,6 +160,9 @@ class MailCharset : StringHelper {
 		if (c > d) {
 			// Determine the position of the last space or tab
 			var e = Math.Max(a.LastIndexOfBuffer(ObjectBase.SpaceBytes), a.LastIndexOfBuffer(ObjectBase.TabBytes));
+			if (e == -1) {
+				return c;
+			}
 			// If the blanks before the break point sit right after a CR or LF, the line was
 			// already broken, so no second CR LF is added.
 			for (var f = e - 1; f > 0 ; f--) {
@@ -394,6 +397,7 @@ class MailCharset : StringHelper {
 			// Find end of character encoding specification
 			e = a.IndexOf("?", d, StringComparison.Ordinal);
 			if (e == -1) {
+				f = c - 2;
 				break;
 			}
 			// Parse encoding format
