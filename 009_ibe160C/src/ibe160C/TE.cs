@@ -348,7 +348,7 @@ namespace ibe160C
 			else if (P.ToLower().Equals("md5") || P.Equals("1.2.840.113549.2.5")) {
 				bbk = 2;
 			}
-			else if (P.ToLower().Equals("sha-256") || P.Equals("2.16.840.1.101.3.4.2.1")) {
+			else if (P.ToLower().Equals("sha-256") || P.ToLower().Equals("sha256") || P.Equals("2.16.840.1.101.3.4.2.1")) {
 				bbk = 4;
 			}
 			else if (P.ToLower().Equals("sha-384") || P.Equals("2.16.840.1.101.3.4.2.2")) {
