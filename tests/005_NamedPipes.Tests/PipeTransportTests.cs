@@ -18,6 +18,21 @@ public class PipeTransportTests {
     public void FireReadyToSend(string id) { }
   }
 
+  // Replies with the terminator "END" split over two writes, so the first read ends inside it.
+  private class SplitServer : IConnectionNotifier {
+    public PipeServer2 Engine;
+    public void FireConnected(string id) { }
+    public void FireDataIn(string id, byte[] text, bool EOL) {
+      Thread.Sleep(1000); // lets the client start ReadResponse first
+      Engine.SendDataTo(id, Encoding.ASCII.GetBytes("xEN"));
+      Thread.Sleep(300);
+      Engine.SendDataTo(id, Encoding.ASCII.GetBytes("D"));
+    }
+    public void FireDisconnected(string id) { }
+    public void FireError(string id, int code, string description) { }
+    public void FireReadyToSend(string id) { }
+  }
+
   private class Client : IErrorNotifier {
     public readonly List<string> Log = new List<string>();
     public void FireConnected() { lock (Log) Log.Add("connected"); }
@@ -57,6 +72,29 @@ public class PipeTransportTests {
     Assert.Equal("echo two", second);
     Assert.Equal(new[] { "connected", "in:one", "in:two", "disconnected" }, server.Log);
     Assert.Equal(new[] { "connected", "disconnected" }, events.Log);
+  }
+
+  [Fact]
+  public void AResponseWhoseTerminatorIsSplitOverTwoReadsArrivesWhole() {
+    string name = "t" + Guid.NewGuid().ToString("N");
+    SplitServer server = new SplitServer();
+    server.Engine = new PipeServer2(server, new object());
+    server.Engine.SetPipeName(name);
+    server.Engine.SetDefaultResponse(new byte[0]);
+    server.Engine.SetLineLength(2048);
+    server.Engine.SetBlocking(true);
+    server.Engine.StartListening();
+    PipeClient2 client = new PipeClient2(new Client(), new object());
+    client.SetPipeName(name);
+    client.SetTerminator(Encoding.ASCII.GetBytes("END"));
+    client.ConnectPipe();
+    client.SendText("go\n");
+    System.Threading.Tasks.Task<string> response = System.Threading.Tasks.Task.Run(() => client.ReadResponse());
+    bool done = response.Wait(10000);
+    client.OnReadStopped();
+    server.Engine.CloseAll();
+    Assert.True(done);
+    Assert.Equal("x", response.Result);
   }
 
   [Fact]
