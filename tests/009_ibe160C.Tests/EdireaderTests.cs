@@ -53,4 +53,34 @@ public class EdireaderTests {
         Assert.Equal(new[] { "Warning 11 2 GS Value for field GS01 has length (5) outside of range [2,2]." }, events.FindAll(e => e.StartsWith("Warning")));
         Assert.Contains("EndInterchange IEA 000000001", events);
     }
+
+    [Fact]
+    public void KeepsReleasedTerminatorInTradacomsHeader() {
+        // The apostrophe after the release character '?' is data, so the STX header runs on to REF1.
+        List<string> events = Parse(3, "STX=ANA:1+SENDER:O?'NEIL+RECEIVER:NAME+240101:120000+REF1'END=0'");
+        Assert.Equal(new[] { "StartInterchange STX ", "EndInterchange END " }, events);
+    }
+
+    [Fact]
+    public void LoadsSegmentWithCompositeFromConfigSchema() {
+        // A .config schema whose BEG segment holds a composite of two data elements.
+        string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N"));
+        System.IO.Directory.CreateDirectory(dir);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "850.segment"), "<segments><data name=\"E1\" type=\"string\" minLength=\"1\" maxLength=\"9\"/>" +
+            "<segment name=\"ST\"><data ref=\"E1\"/><data ref=\"E1\"/></segment><segment name=\"SE\"><data ref=\"E1\"/><data ref=\"E1\"/></segment>" +
+            "<segment name=\"BEG\"><data ref=\"E1\"/><composite><data ref=\"E1\"/><data ref=\"E1\"/></composite></segment></segments>");
+        string config = System.IO.Path.Combine(dir, "850.config");
+        System.IO.File.WriteAllText(config, "<schema><meta><agency>X12</agency><release>005010</release><messagetype>850</messagetype></meta>" +
+            "<Include href=\"850.segment\"/><Group name=\"message\"><Segment ref=\"ST\"/><Segment ref=\"BEG\"/><Segment ref=\"SE\"/></Group></schema>");
+        Owner owner = new Owner();
+        IvK engine = new IvK(owner, new object());
+        engine.kD(0);
+        engine.H(5);
+        engine.kW(config);
+        engine.U(X12.Replace("BEG*00*SA*PO123**20240101~", "BEG*00*SA:PO123~"));
+        engine.PX();
+        System.IO.Directory.Delete(dir, true);
+        Assert.Equal(new[] { "StartInterchange ISA 000000001", "StartGroup GS 1", "StartTransaction ST 0001 850",
+            "Segment BEG BEG*00*SA:PO123~", "EndTransaction SE 0001 3", "EndGroup GE 1 1", "EndInterchange IEA 000000001" }, owner.Events);
+    }
 }
