@@ -1176,7 +1176,7 @@ internal partial class NamedPipeChannel : ChannelBase {
 		} else {
 			// A terminator may be split across reads. The bytes before the partial match are
 			// delivered, and the matched prefix is held back.
-			int count = LineBuffers[channel].GetLength() - (TerminatorProgress[channel] + 1);
+			int count = LineBuffers[channel].GetLength();
 			byte[] partial = null;
 			lock (SyncRoot) {
 				partial = LineBuffers[channel].GetRange(0, count);
