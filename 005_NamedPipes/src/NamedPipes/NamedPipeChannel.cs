@@ -1231,6 +1231,7 @@ internal partial class NamedPipeChannel : ChannelBase {
 		} catch (IOException) {
 			// Exit loop
 		} finally {
+			IsReceiving = false;
 			// On errors, the stream is still closed when this channel owns it.
 			try {
 				if (DisposeStream) {
