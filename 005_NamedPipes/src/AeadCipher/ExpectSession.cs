@@ -1518,7 +1518,7 @@ namespace AeadCipher
 
 		public int CompareTo3(Asn1Time a)
 		{
-			return ToDateTime().CompareTo(a.ToDateTime());
+			return ToUtc().ToDateTime().CompareTo(a.ToUtc().ToDateTime());
 		}
 
 		public static string[] KnownFormats = new string[]
