@@ -134,6 +134,10 @@ namespace AeadCipher
 					a.LastIndexOf(CommonBase.SpaceBytes),
 					a.LastIndexOf(CommonBase.TabBytes)
 					);
+				if (e == -1)
+				{
+					return c;
+				}
 				// Walks back over the whitespace just before the break point. If a CR or LF comes
 				// first, the line was just broken, so no second break is added.
 				for (int i = e - 1; i > 0; i--)
