@@ -451,6 +451,7 @@ namespace AeadCipher
 				int endType = value.IndexOf("?", endEncodingMsg, StringComparison.Ordinal);
 				if (endType == -1)
 				{
+					start = begin - 2;
 					break;
 				}
 				string type = SubstringRange(value, endEncodingMsg, endType);
