@@ -514,6 +514,7 @@ namespace AeadCipher
 				}
 				if (endEncodingMsg == -1)
 				{
+					endEncodingMsg = begin;
 					break;
 				}
 				// The search restarts just after the terminator. Text between runs is not kept,
