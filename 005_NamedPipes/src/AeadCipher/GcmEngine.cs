@@ -249,9 +249,9 @@ namespace AeadCipher
 			// The tag length in bytes sits in the high nibble of the first byte, so values above
 			// 15 overflow the nibble.
 			block[0] = (byte)(state._cOB << 4);
-			// The byte at 15 - nonce length marks where the nonce begins, so the nonce must be
-			// shorter than 15 bytes.
-			block[15 - nonce.Length] = 1;
+			// The byte at 15 - nonce length marks where the nonce begins; for a 15-byte nonce that
+			// is the first byte, so the marker bit is added to the tag length there.
+			block[15 - nonce.Length] |= 1;
 			// The low 6 bits of the last byte are cleared; they are used separately as the shift
 			// in ComputeOffset.
 			block[15] = (byte)(block[15] & 192);
