@@ -118,4 +118,10 @@ public class PipeTransportTests {
     Assert.True(map.Remove(new KeyValuePair<object, nsoftware.RalsaZa.PipeConnection>("a", map["a"])));
     Assert.False(map.ContainsKey("a"));
   }
+
+  [Fact]
+  public void AHeaderWordLongerThanTheLineWithNoBlankIsKeptWhole() {
+    string word = new string('a', 100);
+    Assert.Equal(word, HeaderCharset.EncodeHeader("", word, 76, ""));
+  }
 }
