@@ -290,7 +290,7 @@ namespace ibe160C {
 			else {
 				startId = contentId;
 				description = "Content-Description: This is the payload.\r\n";
-				payload.KU().K(headerPart);
+				message.KU().K(headerPart);
 			}
 			payload.KU().K(contentPart);
 			CI attachments = serviceHeader.bA();
