@@ -442,6 +442,7 @@ namespace ibe160C {
 				// After decryption the indexes restart at 0 inside the decrypted entity, where the
 				// service header comes first unless it was read outside
 				index = 0;
+				partType = payloadEntity.Bm(index).x();
 				if (!headerFound) {
 					partType = payloadEntity.Bm(index).x();
 					if (!Pb.fq(partType, "application/XML")) {
