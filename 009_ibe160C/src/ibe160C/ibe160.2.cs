@@ -1204,9 +1204,9 @@ sealed class IEd : Stream
       if (!t.StartsWith("UNB")) {
         throw new PA(1099, "Could not locate UNB segment. Make sure the Encoding set matches the document encoding.");
       }
-      // The syntax version is the single character after the first colon, e.g. "UNB+UNOA:3+..."
-      // gives 3. With no colon IndexOf returns -1 and the character at index 0 is read instead.
-      int colon = t.IndexOf(':');
+      // The syntax version is the single character after the first component separator, e.g.
+      // "UNB+UNOA:3+..." gives 3. With no separator IndexOf returns -1 and index 0 is read instead.
+      int colon = t.IndexOf(j().b());
       // The version must be set before QW("UNB") below, because QW picks the syntax 3 or syntax 4
       // layout from it.
       versionNumber = Iul.v(Pb.W(t, colon + 1, colon + 2));
