@@ -588,8 +588,8 @@ namespace calvoTro {
             return null;
         }
         /// <summary>
-        /// The syntax version is taken from the single character after the first ':' (in
-        /// "UNB+UNOC:3+..." that is '3'). This relies on the component separator being ':'. The
+        /// The syntax version is taken from the single character after the first component
+        /// separator (in "UNB+UNOC:3+..." that is '3'). The
         /// version must be set before GetSegmentDefinition("UNB") is called, because it chooses
         /// between the syntax 3 and syntax 4 layouts.
         /// </summary>
@@ -597,7 +597,9 @@ namespace calvoTro {
             if (!data.StartsWith("UNB")) {
                 throw new EDIException(1099, "Could not locate UNB segment. Make sure the Encoding set matches the document encoding.");
             }
-            int index = data.IndexOf(':');
+            DelimiterSet current = new DelimiterSet();
+            this.GetDelimiters(current);
+            int index = data.IndexOf(current.ComponentSeparator());
             FastString version = new FastString();
             // SafeCharAt is used because IndexOf may return -1 or the colon may be the last
             // character. In either case the version comes from whatever character is found there.
