@@ -208,7 +208,7 @@ internal sealed class XtV : XuL {
 				return false;
 			}
 		} else if (this.format.Ry() == 3) {
-			char previous = this.buffer.a() == 0 ? '\0' : (this.buffer.bj(this.buffer.a() - 1));
+			char previous = this.buffer.a() < 2 ? '\0' : (this.buffer.bj(this.buffer.a() - 2));
 			XHO separators = new XHO();
 			this.format.O(separators);
 			// A separator ends the segment only when it is not the first character and the
