@@ -1169,6 +1169,10 @@ namespace calvoTro
 					return;
 				}
 				this.SkipWhitespace();
+				if (IsEof())
+				{
+					return;
+				}
 				char first = Next();
 				// A quoted value is read as it stands, so it may hold whitespace or delimiter
 				// chars.
