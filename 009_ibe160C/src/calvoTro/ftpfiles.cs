@@ -696,6 +696,10 @@ namespace calvoTro
 				{
 					ParseLevel(tokenizer, node);
 				}
+				else
+				{
+					tokenizer.ReadRequiredToken("field value", token);
+				}
 				tokenizer.ReadToken(token);
 				if (tokenizer.TokenEquals(token.e(), "}"))
 				{
