@@ -256,6 +256,9 @@ internal sealed class GrammarParser : Lz {
       else if(field.t("LEVEL")) {
         ParseLevel(tokenizer, span);
       }
+      else {
+        tokenizer.ReadRequiredToken("field value", token);
+      }
 
       tokenizer.ReadToken(token);
       if(tokenizer.TokenEquals(token.h(), "}")) break;
