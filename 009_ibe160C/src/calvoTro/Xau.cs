@@ -44,6 +44,11 @@ internal sealed class Xau : fC {
     return ch;
   }
 
+  private static bool MatchesLimitPrefix(char[] current, char[] limitChars, int count) {
+    for(int i = 0; i < count; i++)	if(current[i] != limitChars[i])	return false;
+    return true;
+  }
+
   //constraint
   public static void k(string value, fO codes) {
     fg range = new fg();
@@ -67,9 +72,9 @@ internal sealed class Xau : fC {
     for(int pos = length-1; pos >= 0; pos--){	// iterate through string backwards
 
       char top = c(current[pos]);
-      // A position runs to the end's character only when the position before it already equals the
-      // end's character, or at the first position; otherwise it runs to the top of its class.
-      if(pos > 0 && current[pos-1] == limitChars[pos-1] || pos == 0)	top = limitChars[pos];	// preselect it
+      // A position runs to the end's character only when every position before it already equals the
+      // end's, or at the first position; otherwise it runs to the top of its class.
+      if(MatchesLimitPrefix(current, limitChars, pos))	top = limitChars[pos];	// preselect it
 
       while(T(current, pos, top)){
 	for(int n = pos+1; n < length; n++)	current[n] = k(current[n]);
@@ -78,7 +83,7 @@ internal sealed class Xau : fC {
 
 	for(int inner = length-1; inner > pos; inner--){
 	  char innerTop = c(current[inner]);
-	  if(inner > 0 && current[inner-1] == limitChars[inner-1] || inner == 0)	innerTop = limitChars[inner];	// preselect it
+	  if(MatchesLimitPrefix(current, limitChars, inner))	innerTop = limitChars[inner];	// preselect it
 	  while(T(current, inner, innerTop))	codes.b(new string(current));
 	  for(int n = inner; n < length; n++)	current[n] = k(current[n]);
 	}
