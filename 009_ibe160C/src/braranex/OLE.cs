@@ -22,11 +22,11 @@ namespace braranex
 			return this.children;
 		}
 		/// <summary>
-		/// With more than one child, a first child of type OLy is flagged, and the group takes that
+		/// With at least one child, a first child of type OLy is flagged, and the group takes that
 		/// child's name when it has none.
 		/// </summary>
 		public void n() {
-			if (this.children.e() > 1) {
+			if (this.children.e() > 0) {
 				object first = this.children.d(0);
 				if (first is braranex.OLy) {
 					((braranex.OLy) first).v(true);
