@@ -24,11 +24,11 @@ namespace calvoTro {
         }
 
         /// <summary>
-        /// Only with more than one item: an XfJ in first place is marked with c(true) and, if this
+        /// Only with at least one item: an XfJ in first place is marked with c(true) and, if this
         /// node has no name, lends its name.
         /// </summary>
         public void gh() {
-            if (this.items.Q() > 1) {
+            if (this.items.Q() > 0) {
                 object first = this.items.M(0);
                 if (first is XfJ) {
                     ((XfJ)first).c(true);
