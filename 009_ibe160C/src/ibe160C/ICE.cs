@@ -319,6 +319,7 @@ break;
 }
 composite.U(rule);
 }
+token[0] = reader.v();
 }
 if (reader.x(token[0], ",")) {
 while (true) {
@@ -368,7 +369,7 @@ components = segment.U();
 buffer = new int[1];
 ordinal = buffer;
 x(reader, components, token, ordinal);
-// Unlike the composite path, the token after the rules is read here, so a ',' note list can follow
+// As in the composite path, the token after the rules is read here, so a ',' note list can follow
 // the rules.
 if (reader.x(token[0], "+")) {
 while (true) {
