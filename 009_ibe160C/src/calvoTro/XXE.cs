@@ -1461,6 +1461,8 @@ namespace calvoTro{
 						{
 							String errmsg = "Duplicate message detected with Id: " + ccg;
 							x(0, errmsg);
+							AddProcessingError(1218);
+							throw new VC(1218, errmsg);
 						}
 					}
 					if (!Vm.sU(cci))
@@ -1470,6 +1472,8 @@ namespace calvoTro{
 						{
 							String errmsg = "Duplicate message detected with Id: " + cci;
 							x(0, errmsg);
+							AddProcessingError(1218);
+							throw new VC(1218, errmsg);
 						}
 					}
 
@@ -1480,6 +1484,8 @@ namespace calvoTro{
 						{
 							String errmsg = "Duplicate message detected with Id: " + cck;
 							x(0, errmsg);
+							AddProcessingError(1218);
+							throw new VC(1218, errmsg);
 						}
 					}
 				}
