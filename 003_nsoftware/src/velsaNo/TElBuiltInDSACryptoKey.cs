@@ -353,6 +353,8 @@ namespace velsaNo
 						this.fQ = qValue;
 						this.fG = gValue;
 						this.fY = yValue;
+						this.fIsPublic = true;
+						this.fIsSecret = false;
 					}
 					else
 					{
@@ -380,6 +382,8 @@ namespace velsaNo
 							// The raw form replaces only Y. P, Q and G keep whatever values they
 							// already held.
 							this.fY = ((SBASN1Tree.TElASN1SimpleTag)tag.GetField(0)).Content;
+							this.fIsPublic = true;
+							this.fIsSecret = false;
 							parsed = true;
 						}
 					}
@@ -491,7 +495,9 @@ namespace velsaNo
 						// The BIT STRING content begins with a zero unused-bits byte, followed by
 						// Y encoded as an INTEGER. This mirrors the parsing in ImportPublic.
 						field.Content = SBBufferUtils.__Global.SBConcatArrays(SBBufferUtils.__Global.GetByteArrayFromByte(0), SBBufferUtils.__Global.CloneArray(SBASN1Tree.__Global.FormatAttributeValue(SBASN1.__Global.SB_ASN1_INTEGER, this.fY)));
-						root.SaveToBuffer(ref buffer, ref size);
+						SBUtils.__Global.SetLength(ref encoded, size);
+						root.SaveToBuffer(ref encoded, ref size);
+						SBBufferUtils.__Global.SBMove(encoded, 0, buffer, startIndex, size);
 					}
 					finally
 					{
