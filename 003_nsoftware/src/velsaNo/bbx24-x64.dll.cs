@@ -1106,7 +1106,7 @@ namespace velsaNo{
 				bool[] cancelValue=aT.qg(skip);
 				owner.FireDecryptionPasswordNeeded(path,cancelValue);
 				entryPassword=filePassword;
-				skip=!aT.qm(cancelValue);
+				skip=aT.qm(cancelValue);
 			}
 		}
 		
@@ -2366,11 +2366,11 @@ namespace velsaNo{
 		          else
 		          {
 		            string folder=SBStrUtils.__Global.ZipPathCutLastComponent(entry.JS());
-		            // The && operator binds tighter than ||. Non-recursive mode removes files
-		            // whose parent equals basePath, and recursive mode removes files under
-		            // basePath whose names also match the mask.
-		            if(!recursive && SBStrUtils.__Global.StringEquals(folder,basePath,false)
-		             || recursive && SBStrUtils.__Global.StringStartsWith(folder,SBStrUtils.__Global.ZipPathNormalizeSlashes(basePath+"\\"),false)
+		            // Non-recursive mode removes files whose parent equals basePath, and recursive
+		            // mode removes files under basePath; in both modes the names must also match
+		            // the mask.
+		            if((!recursive && SBStrUtils.__Global.StringEquals(folder,basePath,false)
+		             || recursive && SBStrUtils.__Global.StringStartsWith(folder,SBStrUtils.__Global.ZipPathNormalizeSlashes(basePath+"\\"),false))
 		             && SBStrUtils.__Global.ZipPathMatchesMask(SBStrUtils.__Global.ZipPathLastComponent(entry.JS()),mask,false))
 		              entry.w_=3;
 		          }
