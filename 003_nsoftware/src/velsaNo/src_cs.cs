@@ -380,9 +380,10 @@ namespace velsaNo
         SBXMLSAMLCore.TElSAMLAuthzDecisionStatementElement authz = (SBXMLSAMLCore.TElSAMLAuthzDecisionStatementElement)statement;
         this.resource = authz.Resource;
         this.decision = JPl.a(authz.Decision);
-        // This reads Evidence without checking it for null. When building, Evidence is only
+        // Evidence is optional and is only read when present. When building, Evidence is only
         // created if the text is non-empty.
-        this.evidence = authz.Evidence.TextValue;
+        if (authz.Evidence != null)
+          this.evidence = authz.Evidence.TextValue;
         this.actions = "";
         last = authz.ActionCount - 1;
         pos = 0;
