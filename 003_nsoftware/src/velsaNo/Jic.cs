@@ -103,7 +103,7 @@ namespace velsaNo {
 
   [ad("XMLSignatureList", "XMLSignature")]
   public class JiT : Gr, System.Collections.IList {
-    public override ac xy() => new Jib();
+    public override ac xy() => new JiT();
     /// <summary>
     /// This list creates plain Jic items for new entries.
     /// </summary>
