@@ -157,13 +157,13 @@ namespace Core {
                     pair = ValueUtilities.SplitByChar(parts[index], '=', true);
                     // A part without a key=value shape counts as the Value. For example,
                     // "alice;Format=f" asked for "Value" yields "alice".
-                    if ((pair != null ? pair.Length : 0) != 2) {
+                    if ((pair != null ? pair.Length : 0) < 2) {
                         if (SBStrUtils.__Global.StringEqualsIgnoreCase(propertyName, "Value")) {
                             result = parts[index];
                             break;
                         }
                     } else if (SBStrUtils.__Global.StringEqualsIgnoreCase(propertyName, pair[0])) {
-                        result = pair[1];
+                        result = parts[index].Substring(parts[index].IndexOf('=') + 1);
                         break;
                     }
                 }
