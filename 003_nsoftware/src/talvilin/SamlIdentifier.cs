@@ -306,10 +306,10 @@ namespace talvilin
                         {
                             length2 = 0;
                         }
-                        // A segment that does not split into exactly two parts is treated as a
+                        // A segment without a key=value pair is treated as a
                         // bare value. It is returned only when "Value" is asked for, so in
                         // "abc;Format=f" the value is "abc".
-                        if (length2 != 2)
+                        if (length2 < 2)
                         {
                             if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "Value"))
                             {
@@ -319,7 +319,7 @@ namespace talvilin
                         }
                         else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, arr2[0]))
                         {
-                            result = arr2[1];
+                            result = arr[index].Substring(arr[index].IndexOf('=') + 1);
                             return result;
                         }
                         index++;
