@@ -965,7 +965,7 @@ namespace Core
 
 		/// <summary>
 		/// An empty value clears the identifier. A value starting with '&lt;' is parsed as XML and
-		/// loaded into the whole data object format, not just the identifier. Text beginning with
+		/// loaded into the identifier. Text beginning with
 		/// "urn:" gets qualifier 2, and any other text gets qualifier 3.
 		/// </summary>
 		public void SetObjectIdentifier(string value)
@@ -987,7 +987,7 @@ namespace Core
 					try
 					{
 						 element = SBXMLUtils.__Global.ParseElementFromXMLString(SBXMLUtils.__Global.StringToXMLString(value),  document);
-						FDataObjectFormat.LoadFromXML(element);
+						FDataObjectFormat.ObjectIdentifier.LoadFromXML(element, element.NamespaceURI);
 					}
 					finally
 					{
