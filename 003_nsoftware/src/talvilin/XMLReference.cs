@@ -523,7 +523,7 @@ namespace talvilin {
 		        TElXMLDOMDocument document = new TElXMLDOMDocument();
 		        try {
 		            element = SBXMLUtils.__Global.ParseElementFromXMLString(SBXMLUtils.__Global.StringToXMLString(value), document);
-		            dataObjectFormat.LoadFromXML(element);
+		            dataObjectFormat.ObjectIdentifier.LoadFromXML(element);
 		        } finally {
 		            object temp = element;
 		            talvilin.Ol.f(ref temp);
