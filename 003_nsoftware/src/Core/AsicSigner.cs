@@ -595,9 +595,7 @@ namespace Core {
 
 			Processor.UseArchivalTimestampV3 = UseArchivalTimestampV3;
 			if ((Settings.OptionFlags & 262144) == 262144) {
-				// This adds the flag numerically, so it assumes the bit is not already set in
-				// SigningOptions; if it were set, the addition would carry into higher bits.
-				Processor.Signature.SigningOptions = Processor.Signature.SigningOptions + 262144;
+				Processor.Signature.SigningOptions = Processor.Signature.SigningOptions | 262144;
 			}
 
 			NewSignature.ResetChainState ();
