@@ -76,19 +76,17 @@ namespace Core
                         {
                             do
                             {
-                                // A file named by several signatures is recorded once. Only the
-                                // first record naming it decides whether it is in the valid set.
-                                // For example, if record 0 (Validity 1) and record 1 (Validity 0)
-                                // both cover "a.xml", "a.xml" is not extracted in mode 3.
+                                // A file named by several signatures is recorded once in each
+                                // list. It is in the valid set when any record naming it is valid.
                                 if (signedFiles.IndexOf(obj.GetSignatureRecords()[i].FSignedFiles[ii]) < 0)
                                 {
                                     signedFiles.Add(obj.GetSignatureRecords()[i].FSignedFiles[ii]);
-                                    // Validity 0 is treated here as the validly signed state that
-                                    // mode 3 selects.
-                                    if (obj.GetSignatureRecords()[i].SignatureValidityState == 0)
-                                    {
-                                        signedSectionFiles.Add(obj.GetSignatureRecords()[i].FSignedFiles[ii]);
-                                    }
+                                }
+                                // Validity 0 is treated here as the validly signed state that
+                                // mode 3 selects.
+                                if (obj.GetSignatureRecords()[i].SignatureValidityState == 0 && signedSectionFiles.IndexOf(obj.GetSignatureRecords()[i].FSignedFiles[ii]) < 0)
+                                {
+                                    signedSectionFiles.Add(obj.GetSignatureRecords()[i].FSignedFiles[ii]);
                                 }
                                 ii++;
                             }
