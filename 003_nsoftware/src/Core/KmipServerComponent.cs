@@ -279,10 +279,12 @@ namespace Core
 		{
 			if (EventSink != null)
 			{
-				// The abort flag is packed but never read back, so the host cannot stop the
-				// handshake through this event.
 				bool[] abortRef = ValueUtilities.PackBool(false);
 				EventSink.FireTLSHandshake(ConnectionId, ServerName, abortRef);
+				if (ValueUtilities.UnpackBool(abortRef))
+				{
+					FServer.CloseClient((int)ConnectionId, true);
+				}
 			}
 		}
 
