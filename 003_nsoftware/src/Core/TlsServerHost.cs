@@ -419,9 +419,11 @@ namespace Core
             if (EventSink != null)
             {
                 abortHolder = ValueUtilities.PackBool(false);
-                // The abort flag the host may set is not read back, so a handshake cannot be
-                // cancelled from this event.
                 EventSink.FireTLSHandshake(connectionId, serverName, abortHolder);
+                if (ValueUtilities.UnpackBool(abortHolder))
+                {
+                    FServer.CloseClient((int)connectionId, true);
+                }
             }
         }
 
