@@ -268,9 +268,8 @@ namespace talvilin
 					field = TElASN1CustomTag.op_Implicit(tag.GetField(tag.AddField(false)));
 					field.Content = FY;
 					field.TagId = 2;
-					// The size passed in is the caller's capacity. SaveToBuffer may change it, and
-					// index is not used on this path.
-					tag.SaveToBuffer(ref buffer, ref size);
+					// The size passed in is the caller's capacity. SaveToBuffer may change it.
+					tag.SaveToBuffer(ref buffer, index, ref size);
 				}
 				finally
 				{
@@ -309,7 +308,7 @@ namespace talvilin
 						field = TElASN1CustomTag.op_Implicit(tag.GetField(tag.AddField(false)));
 						field.Content = FX;
 						field.TagId = 2;
-						tag.SaveToBuffer(ref buffer, ref size);
+						tag.SaveToBuffer(ref buffer, index, ref size);
 					}
 					finally
 					{
