@@ -446,14 +446,14 @@ namespace talvilin
 				base.SetKeyProp(propID, value);
 			}
 			// Recomputed after every property write, so setting P, G and Y in any order ends with
-			// FPublic true once all three are non-empty. A known peer Y also counts toward both
-			// flags.
+			// FPublic true once all three are non-empty. A known peer Y also counts toward
+			// FPublic.
 			FPublic = ((FP != null ? FP.Length : 0) > 0 && (FG != null ? FG.Length : 0) > 0 &&
 				((FY != null ? FY.Length : 0) > 0 || (FPeerY != null ? FPeerY.Length : 0) > 0));
-			// FSecret needs P and G plus either X or a peer Y. Setting only X without P and G
-			// leaves FSecret false, unlike the raw ImportSecret path.
+			// FSecret needs P, G and X. Setting only X without P and G leaves FSecret false,
+			// unlike the raw ImportSecret path.
 			FSecret = ((FP != null ? FP.Length : 0) > 0 && (FG != null ? FG.Length : 0) > 0 &&
-				((FX != null ? FX.Length : 0) > 0 || (FPeerY != null ? FPeerY.Length : 0) > 0));
+				(FX != null ? FX.Length : 0) > 0);
 		}
 
 		/// <summary>
