@@ -119,4 +119,14 @@ public class TLSServerTests
         Assert.Throws<Core.SecureBlackboxErrorBase>(() => client.Connect("localhost", server.GetBoundPort()));
         server.Stop();
     }
+
+    [Fact]
+    public void HostAbortInTLSHandshakeRefusesTheConnection()
+    {
+        var component = new TLSServer();
+        component.OnTLSHandshake += (s, e) => e.Abort = true;
+        var server = StartServer(component, ServerCertificate());
+        Assert.Throws<Core.SecureBlackboxErrorBase>(() => Client().Connect("localhost", server.GetBoundPort()));
+        server.Stop();
+    }
 }
