@@ -848,7 +848,6 @@ namespace braranex {
         index = 0;
         partType = currentEntity.JE(index).I();
         if (!headerFound) {
-          partType = currentEntity.JE(index).I();
           if (!Mq.Wa(partType, "application/XML")) {
             throw new Mz(3003, "Cannot find service header.");
           }

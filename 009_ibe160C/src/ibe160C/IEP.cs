@@ -444,7 +444,6 @@ namespace ibe160C {
 				index = 0;
 				partType = payloadEntity.Bm(index).x();
 				if (!headerFound) {
-					partType = payloadEntity.Bm(index).x();
 					if (!Pb.fq(partType, "application/XML")) {
 						throw new PA(3003, "Cannot find service header.");
 					}

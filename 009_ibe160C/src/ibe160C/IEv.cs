@@ -241,8 +241,8 @@ namespace ibe160C {
 		/// <summary>
 		/// The trusted CAs go only into ExtraStore, so Build can succeed through them or through
 		/// the machine store. The chain's certificates are then matched against the trusted CAs'
-		/// thumbprints as a separate step. Every failure, including the ones thrown here, is rewrapped as error
-		/// 690 with only the message kept.
+		/// thumbprints as a separate step. Every failure, including the ones thrown here, is
+		/// rewrapped as error 690 with only the message kept.
 		/// </summary>
 		private static void isTrustedAuthority(nq cert, CI trustedCAs) {
 			try {

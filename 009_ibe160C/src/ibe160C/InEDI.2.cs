@@ -867,15 +867,12 @@ namespace ibe160C {
             AddPrefixes(list, false);
         }
         /// <summary>
-        /// URIs are added only when not already in the list, while CopyPrefixes adds every prefix.
-        /// Lists filled by the two can therefore differ in length, so they must not be paired by
-        /// position.
+        /// Every URI is added, as CopyPrefixes adds every prefix, so lists filled by the two stay
+        /// paired by position.
         /// </summary>
         public void AddUris(uS list) {
             for (int index = 0; index < uris.T(); index++) {
-                if ((list.d(uris.P(index)) == -1)) {
-                    list.e(uris.P(index));
-                }
+                list.e(uris.P(index));
             }
         }
         public void AddPrefixes(uS list, bool unique) {
@@ -919,13 +916,8 @@ namespace ibe160C {
             elementId = value;
         }
         public void AddFrom(XmlElementInfo element) {
-            int start = prefixes.T();
             element.CopyPrefixes(prefixes);
-            ut uri = new ut();
-            for (int index = start; index < prefixes.T(); index++) {
-                element.FindNamespace(prefixes.P(index), uri);
-                uris.e(uri.x());
-            }
+            element.AddUris(uris);
         }
         public bool FindNamespace(string prefix, ut uri) {
             return XmlElementInfo.FindValue(prefixes, uris, prefix, uri);
