@@ -1,6 +1,6 @@
 namespace Core
 {
-	// Written from their callers (issue 21; absent from the first commit): the event sink interface the archive reader engine
+	// Written from their callers (absent from the first commit): the event sink interface the archive reader engine
 	// (Core/ArchiveReader2.cs) reports through, as the ArchiveReader component implements it, and the three event delegates
 	// the archive engines declare events of (no engine raises them; their parameters follow the matching Fire* methods).
 	public interface IArchiveEvents2

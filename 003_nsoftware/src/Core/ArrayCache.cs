@@ -1,4 +1,4 @@
-// Moved unchanged (issue 21) out of SBCryptoProvBuiltIn/SBCryptoProvBuiltin.cs (not built): Core.ArrayCache and its CacheEntry, the
+// Moved unchanged out of SBCryptoProvBuiltIn/SBCryptoProvBuiltin.cs (not built): Core.ArrayCache and its CacheEntry, the
 // per-connection buffer cache Core.FtpServerHost keeps.
 using System;
 using System.Collections;

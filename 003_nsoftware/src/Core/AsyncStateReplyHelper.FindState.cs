@@ -1,4 +1,4 @@
-// Issue 21 (cp): AsyncStateReplyHelper.FindStateByDocumentID, moved out of SBDCSec/SbDCClientTemplates.pas.cs (which stays out:
+// AsyncStateReplyHelper.FindStateByDocumentID, moved out of SBDCSec/SbDCClientTemplates.pas.cs (which stays out:
 // it repeats SBBaseClasses.Component); it replaces Core/AsyncStateReplyHelper.Declarations.cs. The state it returns is the
 // signer engines' Messaging.TElDCAsyncState (the first-commit SBDC state under that name).
 using System.IO;

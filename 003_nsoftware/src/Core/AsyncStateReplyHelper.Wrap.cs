@@ -1,4 +1,4 @@
-// Issue 21 (cf): the state-collection text helpers Core.SigningService calls, moved unchanged out of SBDCSec/SbDCClientTemplates.pas.cs
+// The state-collection text helpers Core.SigningService calls, moved unchanged out of SBDCSec/SbDCClientTemplates.pas.cs
 // (see SBDCSec/TElDCClientRequestSignatureHandler.cs); the class's FindStateByDocumentID is in AsyncStateReplyHelper.FindState.cs.
 namespace Core
 {

@@ -251,4 +251,4 @@ namespace nsoftware.SecureBlackbox
 	{
 	}
 }
-// SecureBlackboxCertificateManagerException and the CertificateManager event args: moved to nsoftware/SecureBlackbox/CertificateManager.Events.cs (issue 21).
+// SecureBlackboxCertificateManagerException and the CertificateManager event args: moved to nsoftware/SecureBlackbox/CertificateManager.Events.cs.

@@ -1,5 +1,5 @@
 namespace Core {
-	// Written from their callers (issue 21): the event types Core.CertificateValidator2 declares its
+	// Written from their callers: the event types Core.CertificateValidator2 declares its
 	// BeforeCACertificateDownload, BeforeOCSPDownload, OCSPDownloaded, BeforeCertificateProcessing and
 	// AfterCertificateProcessing events with, carrying what ICertificateValidationEvents' Fire* members pass.
 	public delegate void CertificateDownloadEvent2(object Sender, string Cert, string Location);

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21): the chain-validation and TLS event delegates Core.CertValidatorBinding raises and
+// Written from their callers: the chain-validation and TLS event delegates Core.CertValidatorBinding raises and
 // Core.ValidationSession handles (NotifyChainElementNeeded, NotifyChainValidationProgress, NotifyTlsShutdown,
 // NotifyCertificateNeeded, DoTLSClientSetup).
 namespace Core

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the marker interface of a public component that hosts an engine (PDFVerifier
+// Written from its callers: the marker interface of a public component that hosts an engine (PDFVerifier
 // declares it; Core.PdfVerifier takes such an owner as its validation listener). It has no members.
 namespace Core
 {

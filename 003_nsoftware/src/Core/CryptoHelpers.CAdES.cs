@@ -1,4 +1,4 @@
-// The RSA-PSS scheme parameter helpers the CAdES signer engine calls (issue 21), moved unchanged out of CryptoHelpers.cs
+// The RSA-PSS scheme parameter helpers the CAdES signer engine calls, moved unchanged out of CryptoHelpers.cs
 // (which stays out of the build: it names the validator, storages, CMS and DC units); and ConvertTimestampType written over
 // the built SBCMS timestamp kinds: CryptoHelpers.cs's copy maps another version of TSBCMSTimestampType (tt* names).
 namespace Core

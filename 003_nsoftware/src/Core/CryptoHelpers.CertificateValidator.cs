@@ -1,5 +1,5 @@
-// The validity-setting converters Core.CertificateValidator2 calls, moved unchanged out of Core/CryptoHelpers.cs (issue 21;
-// that file stays out of the build: it names units that are not built).
+// The validity-setting converters Core.CertificateValidator2 calls, moved unchanged out of Core/CryptoHelpers.cs
+// (that file stays out of the build: it names units that are not built).
 namespace Core
 {
 	public partial class CryptoHelpers

@@ -1,4 +1,4 @@
-// Issue 21 (cf): CryptoHelpers.GetSchemeFromParams (Core.SigningService's scheme parameters), moved unchanged from the
+// CryptoHelpers.GetSchemeFromParams (Core.SigningService's scheme parameters), moved unchanged from the
 // unbuilt Core/CryptoHelpers.cs.
 namespace Core
 {

@@ -3,7 +3,7 @@ using System;
 namespace Core
 {
 	// The members of the first-commit CryptoHelpers.cs that the built CamelCase tranche names (ProviderSettings, CommonHelpers,
-	// the crypto engines and CryptoKey2, CertificateManager's engine and entry), moved here unchanged (issue 21; one enum name's
+	// the crypto engines and CryptoKey2, CertificateManager's engine and entry), moved here unchanged (one enum name's
 	// case mended: gnRegisteredID); the rest of the class stays out of the build in
 	// CryptoHelpers.cs (it names the X.509 validator, certificate/CRL/OCSP storages, CMS and DC units).
 	public partial class CryptoHelpers

@@ -1,6 +1,6 @@
 namespace Core
 {
-	// Minimal declarations (issue 21; replaces CryptoHelpers.Mail.Declarations.cs, without ApplySettings): the remote-signing helpers Core.MailWriter2's external signer names. Their first-commit
+	// Minimal declarations (replaces CryptoHelpers.Mail.Declarations.cs, without ApplySettings): the remote-signing helpers Core.MailWriter2's external signer names. Their first-commit
 	// bodies in Core/CryptoHelpers.cs (not built) need the DC units (SBDCSec); the signer is only reached through the S/MIME
 	// declarations, which raise "unsupported", and so do these.
 	public partial class CryptoHelpers

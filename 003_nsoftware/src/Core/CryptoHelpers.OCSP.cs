@@ -1,7 +1,7 @@
 namespace Core
 {
 	// The members of the first-commit CryptoHelpers.cs that the CRLManager/OCSPManager engines (CrlManager, OCSPManager2) name,
-	// moved here (issue 21). Mend: ConvertSignatureValidity's case labels named as SBPKICommon.TSBCMSSignatureValidity has
+	// moved here. Mend: ConvertSignatureValidity's case labels named as SBPKICommon.TSBCMSSignatureValidity has
 	// them (svOk/svInvalidSignature/svNoSignerCertificate/svNoSigningTimeAttribute -> csvValid/csvInvalid/csvSignerNotFound/
 	// csvGeneralFailure).
 	public partial class CryptoHelpers

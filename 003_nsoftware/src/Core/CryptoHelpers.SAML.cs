@@ -1,7 +1,7 @@
 namespace Core
 {
 	// The members of the first-commit CryptoHelpers.cs the SAML reader engine (Core.SamlMessageLoader) and the SAML SP host name, moved here
-	// unchanged (issue 21).
+	// unchanged.
 	public partial class CryptoHelpers
 	{
 		public static int ConvertPublicKeyVerificationResult(SBPublicKeyCrypto.TSBPublicKeyVerificationResult VR)

@@ -1,5 +1,5 @@
 // The helpers Core.CertValidatorBinding calls (GetCertSubjectDNString, NormalizeFlags) and ApplySettings, which applies the
-// engines' settings to a certificate validator (issue 21; it replaces the declaration in CryptoHelpers.Mail.Declarations.cs),
+// engines' settings to a certificate validator (it replaces the declaration in CryptoHelpers.Mail.Declarations.cs),
 // moved unchanged out of Core/CryptoHelpers.cs (which stays out of the build: it names units that are not built).
 namespace Core
 {

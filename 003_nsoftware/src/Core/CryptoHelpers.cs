@@ -112,16 +112,16 @@ namespace Core
 		}
 
 
-		// ConvertCertificateValidity (both forms) and PassThroughInt moved unchanged to CryptoHelpers.Declarations.cs (issue 21).
+		// ConvertCertificateValidity (both forms) and PassThroughInt moved unchanged to CryptoHelpers.Declarations.cs.
 
 
 		// ConvertSignatureValidity, MapShortToCode, MapCodeToShort, CompactFlagBit, ExpandFlagBit and CompactFlags moved to
-		// CryptoHelpers.OCSP.cs (issue 21).
+		// CryptoHelpers.OCSP.cs.
 
 
-		// KeyUsageCounter, AccumulateMatchingBit and CountMatchingBits moved unchanged to CryptoHelpers.Declarations.cs (issue 21).
+		// KeyUsageCounter, AccumulateMatchingBit and CountMatchingBits moved unchanged to CryptoHelpers.Declarations.cs.
 
-		// ConvertCrossCertificationValidationStrategy(Back) and ConvertWeakAlgorithmHandlingMode(Back) moved unchanged to CryptoHelpers.CertificateValidator.cs (issue 21).
+		// ConvertCrossCertificationValidationStrategy(Back) and ConvertWeakAlgorithmHandlingMode(Back) moved unchanged to CryptoHelpers.CertificateValidator.cs.
 
 		/// <summary>
 		/// Code 0 covers every timestamp type that is not listed.
@@ -159,9 +159,9 @@ namespace Core
 			return result;
 		}
 
-		// ConvertPublicKeyVerificationResult moved unchanged to CryptoHelpers.SAML.cs (issue 21).
+		// ConvertPublicKeyVerificationResult moved unchanged to CryptoHelpers.SAML.cs.
 
-		// ConvertPublicKeyVerificationResultBack moved unchanged to CryptoHelpers.SAML.cs (issue 21).
+		// ConvertPublicKeyVerificationResultBack moved unchanged to CryptoHelpers.SAML.cs.
 
 		internal struct RevocationCachePolicy
 		{
@@ -720,7 +720,7 @@ namespace Core
 			return Result;
 		}
 
-		// GetSchemeFromParams moved unchanged to CryptoHelpers.DC.cs (issue 21).
+		// GetSchemeFromParams moved unchanged to CryptoHelpers.DC.cs.
 
 
 		public static string GetPSSSchemeParamsFromCert(SBX509.TElX509Certificate Cert)

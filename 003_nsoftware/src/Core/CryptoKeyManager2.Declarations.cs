@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the members of the CryptoKeyManager engine that Core.SshKeyManager (KeyMaterial, ExportKeyBytes) and
+// Minimal declaration: the members of the CryptoKeyManager engine that Core.SshKeyManager (KeyMaterial, ExportKeyBytes) and
 // CryptoKeyStorage's engine Core.Pkcs11KeyStorage (ImportKeyBytes/FromFile/FromStream) name. The first-commit Core/CryptoKeyManager2.cs
 // (3,480 lines, the CryptoKeyManager component's engine) stays out of the build: its key-property members name ~35 members absent from
 // the DH/ElGamal/GOST/SRP/DSA key materials. The import members follow its code for RSA and EC keys (PEM, DER, PKCS#8); other

@@ -14,7 +14,7 @@ namespace Core
 	    public bool IsEncrypted;
 	    public String RequestUri;
 	    public String Cookie;
-	    // Written from its caller (issue 21): the SAML SP host's custom-resource state (the resource it serves, the
+	    // Written from its caller: the SAML SP host's custom-resource state (the resource it serves, the
 	    // session, the bytes read but not yet handed out, the end of the resource).
 	    public String Url;
 	    public String SessionId;

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21): the two event types Core.SecureFtpClient declares its ListEntry and
+// Written from their callers: the two event types Core.SecureFtpClient declares its ListEntry and
 // FileOperation events with, in the form of IFileTransferEvents2's FireListEntry/FireFileOperation.
 namespace Core
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the events Core/Pop3Session.cs raises on its owner (the POP3Client component),
+// Written from its callers: the events Core/Pop3Session.cs raises on its owner (the POP3Client component),
 // absent from every file of the repo.
 namespace Core
 {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers: the events Core.AuthenticodeSigner2 raises on its owner
+// Absent from the first commit, written from its callers: the events Core.AuthenticodeSigner2 raises on its owner
 // (the AuthenticodeSigner component implements them).
 namespace Core
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the marker Core.JAdESVerifier2 tests its owner against (JAdESVerifier implements it);
+// Written from its callers: the marker Core.JAdESVerifier2 tests its owner against (JAdESVerifier implements it);
 // no member is named anywhere.
 namespace Core
 {

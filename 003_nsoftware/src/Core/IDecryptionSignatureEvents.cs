@@ -1,6 +1,6 @@
 namespace Core
 {
-	// Written from its callers (issue 21: Core.MailLoader raises these on its owner, which the public MailReader implements):
+	// Written from its callers (Core.MailLoader raises these on its owner, which the public MailReader implements):
 	// the events of a message decryption and signature check, absent from the first commit; only the members raised.
 	public interface IDecryptionSignatureEvents
 	{

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the event sink Core.SamlMessageWriter reports to
+// Written from its callers (absent from the first commit): the event sink Core.SamlMessageWriter reports to
 // (SAMLWriter implements it).
 using System;
 

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the event sink WebDavClientComponent reports to; the WebDAVClient component
+// Written from its callers: the event sink WebDavClientComponent reports to; the WebDAVClient component
 // implements it.
 namespace Core {
     public interface IFileListEvents {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the events the SMTPClient engine (Core/SBSMTPClient.cs) raises on its owner,
+// Written from its callers: the events the SMTPClient engine (Core/SBSMTPClient.cs) raises on its owner,
 // absent from every file of the repo.
 namespace Core
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the event interface the SP server host Core.SamlSpServerHost raises its events
+// Written from its callers: the event interface the SP server host Core.SamlSpServerHost raises its events
 // through (EventSink.Fire*) and SAMLSPServer implements; only the members the host calls, in the forms SAMLSPServer declares.
 // (Collections.ISamlSessionEvents of the first commit is another interface: the identity provider's events.)
 namespace Core

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the event sink of the OCSP server engine (Core.OcspServerComponent), written from
+// Absent from the first commit: the event sink of the OCSP server engine (Core.OcspServerComponent), written from
 // its calls there; the public component that would implement it (the CamelCase OCSPServer) is in no file.
 namespace Core
 {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the two interfaces the FTPServer component declares, written from their use:
+// Absent from the first commit: the two interfaces the FTPServer component declares, written from their use:
 // Core.FtpServerHost takes the component as its IFtpServerEvents sink, and the component raises the supercore hook.
 namespace Core
 {

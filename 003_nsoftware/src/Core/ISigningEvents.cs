@@ -1,4 +1,4 @@
-// Issue 21: Core.SigningService (the DCAuth engine) and DCAuth name Core.ISigningEvents; the interface is in the tree as
+// Core.SigningService (the DCAuth engine) and DCAuth name Core.ISigningEvents; the interface is in the tree as
 // Collections.ISigningEvents (first commit, the same ten events). Joined here under the name the callers use.
 namespace Core
 {

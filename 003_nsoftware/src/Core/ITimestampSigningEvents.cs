@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the event sink Core.JadesSigner hands timestamp requests and external-sign
+// Written from its callers: the event sink Core.JadesSigner hands timestamp requests and external-sign
 // requests to (JAdESSigner implements it).
 namespace Core
 {

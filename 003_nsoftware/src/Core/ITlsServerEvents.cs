@@ -1,5 +1,5 @@
 // The interface the callers name in Core (CrlManager/OCSPManager2 and the CRLManager/OCSPManager components) is the
-// first-commit App/Events/ITlsServerEvents.cs (issue 21): joined under the Core name.
+// first-commit App/Events/ITlsServerEvents.cs: joined under the Core name.
 namespace Core
 {
     public interface ITlsServerEvents : App.Events.ITlsServerEvents

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the event sink of the WebSocket client engine (Core.HttpWebSocketClient,
+// Absent from the first commit: the event sink of the WebSocket client engine (Core.HttpWebSocketClient,
 // Core.WebSocketReaderThread), written from its callers; the public WebSocketClient implements it.
 namespace Core
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the event sink Core.XmlVerifier hands its events to (XMLVerifier implements it).
+// Written from its callers: the event sink Core.XmlVerifier hands its events to (XMLVerifier implements it).
 // Its members are those of the copy in App.Items (App/Items/SecureBlackbox_II.cs, not built), in the namespace the callers name.
 namespace Core
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the conversions the JAdES engines (Core.JadesSignatureComponent, Core.JadesSigner)
+// Written from its callers: the conversions the JAdES engines (Core.JadesSignatureComponent, Core.JadesSigner)
 // and the public JAdESSignature make between their settings and the SB JAdES unit. The option sets (validation data details,
 // encoding options) travel in the config strings as their decimal flag values; the JAdES header objects as their JSON text.
 using SBJAdESCore;

@@ -1,5 +1,5 @@
 namespace Core {
-    // Written from its callers (issue 21): the written OCSP response holder (OcspResponseHolder.Der.cs) joins the first-commit
+    // Written from its callers: the written OCSP response holder (OcspResponseHolder.Der.cs) joins the first-commit
     // collections that keep responses as CloneableItems (Core/OcspResponseList.cs: CertificateStorage's OCSP cache and pinned
     // list). A copy reloads the same DER. NativeResponse is the SB OCSP unit's response object, loaded from the DER when first
     // asked for (the OCSPManager engine reads its single responses through it).

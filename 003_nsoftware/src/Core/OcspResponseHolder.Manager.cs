@@ -1,5 +1,5 @@
 namespace Core {
-    // Written from its caller (issue 21): the holder members Core.OCSPManager2 (the OCSPManager engine) names beyond
+    // Written from its caller: the holder members Core.OCSPManager2 (the OCSPManager engine) names beyond
     // OcspResponseHolder.Der.cs: where a fetched response came from, and the signature algorithm set for a response to build.
     public partial class OcspResponseHolder {
         public void SetLocation(string value) {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers: the storage engines (Core.UrlCertificateStorage,
+// Absent from the first commit, written from its callers: the storage engines (Core.UrlCertificateStorage,
 // Core.Pkcs11KeyStorage) keep a PasswordNeeded event of this type; nothing raises it (the engines ask their owner through
 // IPasswordPromptEvents/IPasswordNeededEvents.FirePasswordNeeded, whose form it takes).
 namespace Core

@@ -1,4 +1,4 @@
-// Moved unchanged (issue 21) from Core/ca29308124e7dc358431d975c48a2921815c5baf88e114387f120bcde773951d_0.output.cs, which
+// Moved unchanged from Core/ca29308124e7dc358431d975c48a2921815c5baf88e114387f120bcde773951d_0.output.cs, which
 // stays out of the build: the IdP session-stage converters and the signature-policy converters (the SAML IdP host).
 namespace Core {
 	public partial class SamlBindingConverters {

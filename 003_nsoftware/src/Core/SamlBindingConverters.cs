@@ -1,4 +1,4 @@
-// Moved unchanged (issue 21) from Core/ca29308124e7dc358431d975c48a2921815c5baf88e114387f120bcde773951d_0.output.cs, which
+// Moved unchanged from Core/ca29308124e7dc358431d975c48a2921815c5baf88e114387f120bcde773951d_0.output.cs, which
 // stays out of the build: the converters the SAML reader/writer engines call. Left there: the SP/IdP session-stage
 // and signature-policy converters (SBSAMLServiceProvider/SBSAMLIdentityProvider/SBXMLSAMLCommon are not built).
 using SBXMLSAMLCore;

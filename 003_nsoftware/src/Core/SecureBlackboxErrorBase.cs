@@ -12,14 +12,14 @@ namespace Core {
         public SecureBlackboxErrorBase(string description) : base(null, 0, description) {
         }
 
-        // The form Core/ArchiveConstants.cs's ArchiveException passes (issue 21): an inner error with a description.
+        // The form Core/ArchiveConstants.cs's ArchiveException passes: an inner error with a description.
         public SecureBlackboxErrorBase(Exception inner, string description) : base(inner, -1, description) {
         }
 
         public SecureBlackboxErrorBase(Exception error) : base(error, -1, error.Message) {
         }
 
-        // The code and text of any error, as the DTLS server session reports a failed datagram (issue 21).
+        // The code and text of any error, as the DTLS server session reports a failed datagram.
         public static int CodeOf(Exception error) {
             if (error is SBBaseClasses.ESecureBlackboxError)
                 return (error as SBBaseClasses.ESecureBlackboxError).ErrorCode;

@@ -1,4 +1,4 @@
-// Moved unchanged from Core/SocketBase.cs (issue 21): the TLS servers' settings applier. The rest of that file (the DTLS
+// Moved unchanged from Core/SocketBase.cs: the TLS servers' settings applier. The rest of that file (the DTLS
 // server's packet queue and socket threads on Core/DtlsServer.cs) stays out of the build.
 using System;
 using System.Collections.Generic;

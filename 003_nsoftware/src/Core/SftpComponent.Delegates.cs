@@ -1,4 +1,4 @@
-// Written from their callers (issue 21): the two event delegate types only Core/SftpComponent.cs names, absent from every
+// Written from their callers: the two event delegate types only Core/SftpComponent.cs names, absent from every
 // file (the engine raises them through the component's IFileTransferEvents sink, with these parameters).
 namespace Core
 {

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21): the SFTPServer component's engine, absent from every file; only the members
+// Written from its caller: the SFTPServer component's engine, absent from every file; only the members
 // nsoftware.SecureBlackbox.SFTPServer calls. It runs SBSimpleSSHServer.TElSimpleSSHServer (one TElSSHServer per accepted
 // connection) and a SBSftpServer.TElSFTPServer for each "sftp" subsystem channel, rooted at BaseDir (or the user's base
 // path), and raises the component's events: Accept/Connect/Disconnect, the Auth* events (users from the Users list,

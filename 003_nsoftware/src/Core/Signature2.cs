@@ -1,4 +1,4 @@
-// Moved unchanged out of Core/UserAccount.OtherUnits.cs (issue 21): Signature2, the raw attribute item of RawAttributeList
+// Moved unchanged out of Core/UserAccount.OtherUnits.cs: Signature2, the raw attribute item of RawAttributeList
 // (the message encryptor's and signer's attribute sets).
 using System;
 using Core;

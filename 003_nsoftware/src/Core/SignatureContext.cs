@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the context the SAML SP and IdP hosts attach to each signature handler
+// Written from its callers: the context the SAML SP and IdP hosts attach to each signature handler
 // (Handler.Tag) while it works: the connection and session the events report, and the known certificates the
 // verifying handler checks references against (a storage filled from the host's certificate list).
 namespace Core

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; absent from the first commit): the event sinks the SOAP signer/verifier
+// Written from their callers (absent from the first commit): the event sinks the SOAP signer/verifier
 // engines cast their listener to (only the members called), and the host marker the verifier engine checks its
 // input for.
 using System;

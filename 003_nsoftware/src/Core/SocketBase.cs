@@ -13,7 +13,7 @@ namespace Core
 	using SBSSLServer;
 	using SBSSLConstants;
 
-	// ServerConfigurator moved unchanged to Core/ServerConfigurator.cs (issue 21).
+	// ServerConfigurator moved unchanged to Core/ServerConfigurator.cs.
 	/// <summary>
 	/// Messages are linked from head toward tail through PreviousMessage. Enqueue adds at the tail
 	/// and Dequeue takes from the head, giving first-in, first-out order.

@@ -1,4 +1,4 @@
-// Moved unchanged from SshSettings.cs (issue 21): the members that apply the settings to an SSH client or server object
+// Moved unchanged from SshSettings.cs: the members that apply the settings to an SSH client or server object
 // (TElSSHClass algorithm lists, Configure, SBSSHClient); they need the SSH client unit, which is not built.
 using System;
 using SBSSHCommon;

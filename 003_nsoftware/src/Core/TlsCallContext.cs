@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): TlsClientSettingsBase.BuildHandshakeInfo fills it, HandleTlsEstablished reports it
+// Written from its callers: TlsClientSettingsBase.BuildHandshakeInfo fills it, HandleTlsEstablished reports it
 // and disposes it through ValueUtilities.DisposeAndNull.
 using System;
 

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from their callers (Core.HttpsClientSettings raises them; the Authenticode
+// Absent from the first commit, written from their callers (Core.HttpsClientSettings raises them; the Authenticode
 // engines' OnTlsCertValidate/OnTlsHandshake/OnTlsEstablished handle them).
 namespace Core
 {

@@ -2,7 +2,7 @@ using System;
 
 namespace Core
 {
-	// Moved unchanged out of the unbuilt TlsSettingsApplier.cs (issue 21): the two members that apply socket, proxy and TLS
+	// Moved unchanged out of the unbuilt TlsSettingsApplier.cs: the two members that apply socket, proxy and TLS
 	// settings to the simple SSL client every HTTP request of Core.SecureHttpClient runs through (HttpProxyConfigurator).
 	// The rest of the first-commit file sets the SSL engine's client (TElSSLClient), which is in no file of the repo.
 	public partial class TlsSettingsApplier

@@ -1,6 +1,6 @@
 namespace Core
 {
-	// Minimal declaration (issue 21): Core.TlsClientSettingsBase (the TLS settings base of the CRL/OCSP managers and the
+	// Minimal declaration: Core.TlsClientSettingsBase (the TLS settings base of the CRL/OCSP managers and the
 	// HTTP client) names these. The first-commit TlsSettingsApplier.cs stays out: it sets the extension sets and options of
 	// the SSL engine's client, which is in no file of the repo; applying TLS settings to that client raises "unsupported".
 	// The simple SSL client's settings and the socket settings are applied by the first-commit members in
@@ -10,7 +10,7 @@ namespace Core
 		// ApplySettings(TElSSLClient, ...) and ApplySettings(TElSimpleFTPSClient, ...): the first-commit members, moved unchanged
 		// to TlsSettingsApplier.FTPS.cs (the FTPS client's SSL engine client holds the settings).
 
-		// The first-commit member, moved unchanged out of TlsSettingsApplier.cs (the DTLS client's datagram socket, issue 21).
+		// The first-commit member, moved unchanged out of TlsSettingsApplier.cs (the DTLS client's datagram socket).
 		/// <summary>
 		/// Unlike the socket client overload, this one sets no timeout and no proxy.
 		/// </summary>

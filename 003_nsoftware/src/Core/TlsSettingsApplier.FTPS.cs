@@ -2,7 +2,7 @@ using System;
 
 namespace Core
 {
-	// Moved unchanged out of the unbuilt TlsSettingsApplier.cs (issue 21): the members that apply the TLS settings to the
+	// Moved unchanged out of the unbuilt TlsSettingsApplier.cs: the members that apply the TLS settings to the
 	// FTPS client (Core.SecureFtpClient) and its SSL engine client (SBSSLClient.TElSSLClient, a declaration that holds
 	// them). Named cipher suites and curves are looked up in the engine's name tables, which are empty (SBSSLConstants).
 	public partial class TlsSettingsApplier

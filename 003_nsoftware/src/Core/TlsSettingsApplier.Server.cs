@@ -1,4 +1,4 @@
-// Moved unchanged from Core/TlsSettingsApplier.cs (issue 21; that file stays out of the build): the cipher-suite name
+// Moved unchanged from Core/TlsSettingsApplier.cs (that file stays out of the build): the cipher-suite name
 // lookups the TLS server host (Core/TlsServerHost.cs) and the TLS settings base (Core/TlsClientSettingsBase.cs) call.
 namespace Core
 {

@@ -10,7 +10,7 @@ namespace Core
 			public string ServerName;
 		}
 
-		// ApplyTLSCiphersuites and ApplyTLSECCurves moved unchanged to TlsSettingsApplier.FTPS.cs (issue 21).
+		// ApplyTLSCiphersuites and ApplyTLSECCurves moved unchanged to TlsSettingsApplier.FTPS.cs.
 
 		/// <summary>
 		/// Cmd is the mode taken from the extension prefix: 0 for '*' (replace), 1 for '+' (add),
@@ -69,13 +69,13 @@ namespace Core
 			}
 		}
 
-		// ApplySettings(TElCustomSimpleSSLClient, ...) moved unchanged to TlsSettingsApplier.Client.cs (issue 21).
+		// ApplySettings(TElCustomSimpleSSLClient, ...) moved unchanged to TlsSettingsApplier.Client.cs.
 
-		// ApplySettings(TElSSLClient, ...) and ApplySettings(TElSimpleFTPSClient, ...) moved unchanged to TlsSettingsApplier.FTPS.cs (issue 21).
+		// ApplySettings(TElSSLClient, ...) and ApplySettings(TElSimpleFTPSClient, ...) moved unchanged to TlsSettingsApplier.FTPS.cs.
 
-		// ApplySocketSettings(TElBaseSocketClient, ...) moved unchanged to TlsSettingsApplier.Client.cs (issue 21).
+		// ApplySocketSettings(TElBaseSocketClient, ...) moved unchanged to TlsSettingsApplier.Client.cs.
 
-		// ApplySocketSettings(TElSocket, ...) moved unchanged to TlsSettingsApplier.Engine.Declarations.cs (issue 21).
+		// ApplySocketSettings(TElSocket, ...) moved unchanged to TlsSettingsApplier.Engine.Declarations.cs.
 
 		/// <summary>
 		/// Items are split on ';'. Each must start with '+' (enable), '-' (disable) or '*' (set or
@@ -683,9 +683,9 @@ namespace Core
 			return result;
 		}
 
-		// FindCipherSuiteIndex moved unchanged to Core/TlsSettingsApplier.Server.cs (issue 21).
+		// FindCipherSuiteIndex moved unchanged to Core/TlsSettingsApplier.Server.cs.
 
-		// GetCipherSuiteName moved unchanged to Core/TlsSettingsApplier.Server.cs (issue 21).
+		// GetCipherSuiteName moved unchanged to Core/TlsSettingsApplier.Server.cs.
 
 		internal static int FindServerNameIndex(ref ServerNameContext context)
 		{

@@ -2,7 +2,7 @@ using System;
 
 namespace Core
 {
-    // The custom trusted-list setting's codec, moved unchanged out of TslConfigProperties.cs (issue 21): Core.ValidationSession
+    // The custom trusted-list setting's codec, moved unchanged out of TslConfigProperties.cs: Core.ValidationSession
     // names only these two; the rest of the class reads the trusted-list units, which are not built.
     public partial class TslConfigProperties
     {

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the qualified-service property lookup QualifiedInfoCore names. The first-commit one in
+// Minimal declaration: the qualified-service property lookup QualifiedInfoCore names. The first-commit one in
 // TslConfigProperties.cs reads the trusted-list model, which is not built (its lookup raises "unsupported", so no list, provider
 // or service is ever found): the two log properties read the manager's logs, a missing list/provider/service gives "", and
 // reading a found service raises "unsupported".

@@ -1,7 +1,7 @@
 using System;
 
 // ServiceStatusToCode and IsTslConfigProperty, which Core.CertificateValidator2 calls, moved unchanged out of TslConfigProperties.cs
-// (issue 21; the rest of that file reads the trusted-list units, which are not built).
+// (the rest of that file reads the trusted-list units, which are not built).
 namespace Core
 {
     public partial class TslConfigProperties

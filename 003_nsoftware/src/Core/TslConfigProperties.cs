@@ -9,7 +9,7 @@ namespace Core
     /// </summary>
     public partial class TslConfigProperties
     {
-        // ServiceStatusToCode and IsTslConfigProperty moved unchanged to TslConfigProperties.Status.cs (issue 21).
+        // ServiceStatusToCode and IsTslConfigProperty moved unchanged to TslConfigProperties.Status.cs.
 
         /// <summary>
         /// Resolves one named property to text. The two log properties are answered before any

@@ -6,7 +6,7 @@ using Core;
 
 #pragma warning disable 1591
 
-// Signature2 moved unchanged to Core/Signature2.cs (issue 21).
+// Signature2 moved unchanged to Core/Signature2.cs.
 
 
 namespace nsoftware.SecureBlackbox

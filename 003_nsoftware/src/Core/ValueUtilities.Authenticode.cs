@@ -1,6 +1,6 @@
 namespace Core
 {
-    // Written from its caller (issue 21): the Authenticode signer passes timestamp requests, hashes and OIDs to its events in
+    // Written from its caller: the Authenticode signer passes timestamp requests, hashes and OIDs to its events in
     // the components' hex form and reads them back from it, under these names.
     public partial class ValueUtilities
     {

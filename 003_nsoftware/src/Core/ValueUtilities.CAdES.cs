@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; Core.CadesDocument's signature extraction): a byte range as text, in the hex form
+// Written from its caller (Core.CadesDocument's signature extraction): a byte range as text, in the hex form
 // Core.ValueUtilities writes byte arrays in (the signature's message digest).
 namespace Core
 {

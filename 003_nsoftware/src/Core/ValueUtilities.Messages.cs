@@ -1,4 +1,4 @@
-// Written from its caller (RawAttributeList in SignatureAttributeList.cs, issue 21): a tag held as OID bytes in a string,
+// Written from its caller (RawAttributeList in SignatureAttributeList.cs): a tag held as OID bytes in a string,
 // one byte per character (SBUtils' BytesOfString).
 namespace Core
 {

@@ -1,6 +1,6 @@
 namespace Core
 {
-    // Written from its caller (issue 21): TlsClientSettingsBase's remote-sign handler passes the hash to the external-sign
+    // Written from its caller: TlsClientSettingsBase's remote-sign handler passes the hash to the external-sign
     // event and reads the signature back as hex, the form the components' ExternalSign events carry.
     public partial class ValueUtilities
     {

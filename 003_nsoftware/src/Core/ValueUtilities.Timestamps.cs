@@ -1,4 +1,4 @@
-// Written from its callers (the timestamping engines, issue 21): binary values as text in the hex form Core.ValueUtilities
+// Written from its callers (the timestamping engines): binary values as text in the hex form Core.ValueUtilities
 // writes byte arrays in (as SBBufferUtils.BinaryToString does): the TimestampRequest event's request and response, and the
 // TimestampVerifier engine's message imprint.
 namespace Core

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the marker the XAdESVerifier component carries so that
+// Written from its callers (absent from the first commit): the marker the XAdESVerifier component carries so that
 // its engine (Core.XAdesVerifier.AttachOwner) routes the signature validation events to it.
 namespace Core
 {

@@ -1,7 +1,7 @@
 namespace Core
 {
 	/// <summary>
-	/// Absent under this name (issue 21), written from Core.WebDavHost's calls: the depth as the host's events give it (0, 1,
+	/// Absent under this name, written from Core.WebDavHost's calls: the depth as the host's events give it (0, 1,
 	/// infinity 2), as App.Events.WebDavDepthConverter (another version, not built) maps it; other values give 0.
 	/// </summary>
 	public static class WebDavHelper

@@ -9,10 +9,10 @@ namespace Core {
 	/// raising coded errors on values outside each mapping.
 	/// </summary>
 	public class SamlBindingConverters {
-		// The other converters moved unchanged (issue 21) to Core/SamlBindingConverters.cs, built for the SAML reader/writer engines.
+		// The other converters moved unchanged to Core/SamlBindingConverters.cs, built for the SAML reader/writer engines.
 
-		// SPSessionStageEnumToStr and SPSessionStageStrToEnum moved unchanged (issue 21) to Core/SamlBindingConverters.Service.cs.
+		// SPSessionStageEnumToStr and SPSessionStageStrToEnum moved unchanged to Core/SamlBindingConverters.Service.cs.
 
-		// IdPSessionStageEnumToStr, IdPSessionStageStrToEnum, ConvertSignaturePolicy and ConvertSignaturePolicyBack moved unchanged (issue 21) to Core/SamlBindingConverters.IdP.cs.
+		// IdPSessionStageEnumToStr, IdPSessionStageStrToEnum, ConvertSignaturePolicy and ConvertSignaturePolicyBack moved unchanged to Core/SamlBindingConverters.IdP.cs.
 	}
 }

@@ -61,6 +61,6 @@ namespace Core
             return result;
         }
 
-        // ParseSignatureOptions and FormatSignatureOptions moved unchanged to SignatureOptionsConverter (issue 21).
+        // ParseSignatureOptions and FormatSignatureOptions moved unchanged to SignatureOptionsConverter.
     }
 }

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21, cj): the errors and the auth token EvsaVel.cs names and no first-commit file holds.
+// Written from their callers (cj): the errors and the auth token EvsaVel.cs names and no first-commit file holds.
 namespace EvsaVel
 {
 	// Raised by the DC authenticator on a bad async state or a start the OnAuthStart handler cancelled.

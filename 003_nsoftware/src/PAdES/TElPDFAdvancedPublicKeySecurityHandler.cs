@@ -1,4 +1,4 @@
-// The PAdES signature handler (issue 21), in no file of the repo: written from its callers (Core/PdfSigner.cs,
+// The PAdES signature handler, in no file of the repo: written from its callers (Core/PdfSigner.cs,
 // Core/PdfSignatureComponent.cs, Core/PdfSignatureSettings.cs, PAdES.Global.cs). It is the public-key handler's CMS
 // signing over the signed byte ranges (SBPDFSecurity) with the PAdES settings: basic signatures are adbe.pkcs7.detached,
 // enhanced ones ETSI.CAdES.detached with an ESS signing-certificate-v2 attribute, and the BeforeSign hook lets the

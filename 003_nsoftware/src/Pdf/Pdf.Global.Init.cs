@@ -1,4 +1,4 @@
-// SBPDF's unit initialization (absent from the repo, issue 21): the security-handler registry and its lock. The unit's
+// SBPDF's unit initialization (absent from the repo): the security-handler registry and its lock. The unit's
 // error texts and the glyph-name table are not in the repo: they start empty, so no error text is registered and glyph
 // names are not found by code.
 namespace Pdf

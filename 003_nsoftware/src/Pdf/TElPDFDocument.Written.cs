@@ -1,4 +1,4 @@
-// The absent half of TElPDFDocument (issue 21), written from its callers in the other partial files: field names,
+// The absent half of TElPDFDocument, written from its callers in the other partial files: field names,
 // the duplicate-signature check, the embedded-file list (/Names /EmbeddedFiles) read on open and written back on save,
 // filling a new signature's byte ranges and value through its handler (or its pre-signed value and DC state in async
 // mode); validation data (LTV) added to the catalog's /DSS; refreshing signatures updated in place raises.

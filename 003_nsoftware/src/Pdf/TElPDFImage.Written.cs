@@ -1,4 +1,4 @@
-// The absent half of TElPDFImage (issue 21): the colour-key mask ranges, kept as (min, max) pairs by AddMaskColorComponents.
+// The absent half of TElPDFImage: the colour-key mask ranges, kept as (min, max) pairs by AddMaskColorComponents.
 namespace Pdf
 {
 	public partial class TElPDFImage

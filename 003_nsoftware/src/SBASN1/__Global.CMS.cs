@@ -1,4 +1,4 @@
-// Written from their callers (SBPKCS7Utils' timestamped-data metadata, issue 21): string tag constants of SBASN1 absent from the
+// Written from their callers (SBPKCS7Utils' timestamped-data metadata): string tag constants of SBASN1 absent from the
 // first commit.
 namespace SBASN1
 {

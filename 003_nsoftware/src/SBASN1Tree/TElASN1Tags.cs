@@ -93,7 +93,7 @@ namespace SBASN1Tree
 			return ms.ToArray();
 		}
 
-		// Written from the PKCS#7 message unit's calls (issue 21): indefinite-length output, the tag number without the
+		// Written from the PKCS#7 message unit's calls: indefinite-length output, the tag number without the
 		// constructed bit, the content size, stream output with content write events.
 		protected bool FUndefSize;
 
@@ -273,7 +273,7 @@ namespace SBASN1Tree
 			return FDataSource != null ? FDataSource.ToBuffer() : FContent;
 		}
 
-		// Written from the PKCS#7 message unit's calls (issue 21): the content as a data source (buffer, stream, virtual),
+		// Written from the PKCS#7 message unit's calls: the content as a data source (buffer, stream, virtual),
 		// fragmented output (a constructed string of FragmentSize pieces) and the content write events.
 		ASN1DataSource FDataSource;
 		int FFragmentSize;
@@ -409,7 +409,7 @@ namespace SBASN1Tree
 			return res.ToArray();
 		}
 
-		// Written from the PKCS#7 message unit's calls (issue 21): indefinite-length output straight to a stream, the
+		// Written from the PKCS#7 message unit's calls: indefinite-length output straight to a stream, the
 		// flattened content of a constructed string, the stream loads and their settings.
 		public override long TagContentSize
 		{

@@ -1,4 +1,4 @@
-// Written from their callers (the PKCS#7 message units, issue 21): ASN.1 tag constants and helpers of SBASN1Tree absent from the
+// Written from their callers (the PKCS#7 message units): ASN.1 tag constants and helpers of SBASN1Tree absent from the
 // first commit, and the error a tree load raises when a restriction (size, depth) is broken.
 namespace SBASN1Tree
 {

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the Apple keychain storage (macOS Security framework) is absent from the build. Only the
+// Minimal declaration: the Apple keychain storage (macOS Security framework) is absent from the build. Only the
 // members the storage engine names; creating one raises "unsupported", so an apple:// or macos:// storage fails to open.
 namespace SBAppleCertStorage
 {

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the member of the Apple platform unit the certificate validator names. The unit's platform
+// Minimal declaration: the member of the Apple platform unit the certificate validator names. The unit's platform
 // code (SBAppleCommon.cs, Core Foundation/Security framework) stays out of the build; this process is never an iOS keychain.
 namespace SBAppleCommon
 {

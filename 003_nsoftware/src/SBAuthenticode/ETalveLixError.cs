@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the unit's exception is absent everywhere. TTalveLixManager/Signature raise it with
+// Written from its callers: the unit's exception is absent everywhere. TTalveLixManager/Signature raise it with
 // a code from the unit's 0x2400 range and a message, or a message format with two integers.
 namespace SBAuthenticode
 {

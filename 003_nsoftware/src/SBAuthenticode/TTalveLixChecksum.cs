@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the PE image checksum TTalveLixManager keeps while it reads, hashes and rewrites a
+// Written from its callers: the PE image checksum TTalveLixManager keeps while it reads, hashes and rewrites a
 // file (absent everywhere). The file is summed as little-endian 16-bit words with the carry folded back in after each
 // word; Finish folds once more and adds the file size. The callers skip the 4-byte checksum field themselves.
 namespace SBAuthenticode

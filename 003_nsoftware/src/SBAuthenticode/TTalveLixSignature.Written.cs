@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its caller CalcSignature and its reader LoadOpusInfo.
+// Absent from the first commit, written from its caller CalcSignature and its reader LoadOpusInfo.
 namespace SBAuthenticode
 {
 	public partial class TTalveLixSignature

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): TTalveLixManager reads the PE header fields and the certificate table entry as
+// Written from its callers: TTalveLixManager reads the PE header fields and the certificate table entry as
 // little-endian 32-bit values (the counterpart of UInt32ToBytes in __Global.cs).
 namespace SBAuthenticode
 {

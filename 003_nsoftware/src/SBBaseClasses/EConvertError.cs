@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the conversion error (Assign from an object of another class) the TLS extension
+// Absent from the first commit: the conversion error (Assign from an object of another class) the TLS extension
 // units raise, written from those callers.
 namespace SBBaseClasses
 {

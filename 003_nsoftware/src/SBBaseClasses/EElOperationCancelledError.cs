@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the error the FTPS client raises when a progress handler cancels a transfer.
+// Written from its callers: the error the FTPS client raises when a progress handler cancels a transfer.
 namespace SBBaseClasses
 {
 	public class EElOperationCancelledError : ESecureBlackboxError

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the small value set the Pascal-translated units
+// Written from its callers (absent from the first commit): the small value set the Pascal-translated units
 // use for set types (e.g. a transform's properties): membership by value.
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// SBBaseClasses' unit class (absent from the unit's files; issue 21): the name the PDF document reaches
+// SBBaseClasses' unit class (absent from the unit's files): the name the PDF document reaches
 // DefaultExceptionHandler through.
 namespace SBBaseClasses
 {

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21, cf: the DC signing-certificate search by fingerprint, SBDCDef's integer
+// Written from their callers (cf: the DC signing-certificate search by fingerprint, SBDCDef's integer
 // parameters): the 160/256-bit digests as hex text, and an Int64 as 8 little-endian bytes.
 namespace SBBufferUtils
 {

@@ -1,4 +1,4 @@
-// SBBufferUtils' member the PDF document's annotation sort calls, absent from the unit's files (issue 21).
+// SBBufferUtils' member the PDF document's annotation sort calls, absent from the unit's files.
 namespace SBBufferUtils
 {
 	public partial class __Global

@@ -1,6 +1,6 @@
 namespace SBBufferUtils
 {
-	// Absent members the PGP units call, written from those callers (issue 21).
+	// Absent members the PGP units call, written from those callers.
 	public partial class __Global
 	{
 		/// <summary>Sets every byte of Buffer to Value.</summary>

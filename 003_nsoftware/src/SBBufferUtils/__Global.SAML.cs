@@ -1,4 +1,4 @@
-// Written from its callers (issue 21: SBXMLSAMLBind's artifact, whose type code and endpoint index are big-endian words).
+// Written from its callers (SBXMLSAMLBind's artifact, whose type code and endpoint index are big-endian words).
 namespace SBBufferUtils
 {
 	public partial class __Global

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): SBBufferUtils members the SSH key storage and the SFTP common unit call, absent from the first commit.
+// Written from its callers: SBBufferUtils members the SSH key storage and the SFTP common unit call, absent from the first commit.
 namespace SBBufferUtils
 {
 	public partial class __Global

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the SBBufferUtils forms the TLS extension units call, written from those callers.
+// Absent from the first commit: the SBBufferUtils forms the TLS extension units call, written from those callers.
 namespace SBBufferUtils
 {
 	public partial class __Global

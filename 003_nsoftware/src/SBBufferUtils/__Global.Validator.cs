@@ -1,4 +1,4 @@
-// Written from its caller (the certificate validator's log lines, issue 21).
+// Written from its caller (the certificate validator's log lines).
 namespace SBBufferUtils
 {
 	public partial class __Global

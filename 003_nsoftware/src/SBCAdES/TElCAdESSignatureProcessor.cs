@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (Core.CadesSigner, Core.CadesDocument, Core.MailWriter2):
+// Absent from the first commit, written from its callers (Core.CadesSigner, Core.CadesDocument, Core.MailWriter2):
 // the CAdES processor over one SBCMS.TElCMSSignature. It makes BES/EPES/T-level (and baseline/extended B and T) signatures
 // with the first-commit TElCMSSignature, tells the level of a signature from its attributes, and validates it, raising the
 // events the engines handle. The levels that embed validation data (C, X type 1/2, XL type 1/2 and their extended forms,

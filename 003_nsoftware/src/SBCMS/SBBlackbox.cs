@@ -806,7 +806,7 @@ public class TElSignedCMSMessage : SBCMS.TElCMSMessage
 #pragma warning restore 0219, 0169
 }
 
-// SBXMLSec.TElXMLReferenceList repeats the built copy in SBXMLSig/TElXMLSigProcessor.cs (issue 21): kept out.
+// SBXMLSec.TElXMLReferenceList repeats the built copy in SBXMLSig/TElXMLSigProcessor.cs: kept out.
 #if SBCMS_XMLSEC_REFERENCE_LIST
 namespace SBXMLSec
 {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from their callers (TElCMSSignature's attribute reader AdjustSignerInfo,
+// Absent from the first commit, written from their callers (TElCMSSignature's attribute reader AdjustSignerInfo,
 // its writers AdjustAttributes/SaveUnsignedAttributes, the validation-data and ATS hash code, TElSignedCMSMessage).
 // The CAdES attributes whose inner structure no built code reads (signature policy, content reference, commitment type,
 // signer location, signer attributes, signature policy store) keep their DER value as loaded or set; certificate and

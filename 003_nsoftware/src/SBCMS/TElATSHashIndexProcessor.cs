@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its caller (TElCMSSignature.VerifyAtsHashIndex): the reader of an
+// Absent from the first commit, written from its caller (TElCMSSignature.VerifyAtsHashIndex): the reader of an
 // ATS-hash-index attribute value (ETSI TS 101 733 / EN 319 122-1): SEQUENCE { hashIndAlgorithm AlgorithmIdentifier DEFAULT
 // sha256, certificatesHashIndex SEQUENCE OF OCTET STRING, crlsHashIndex SEQUENCE OF OCTET STRING, unsignedAttrsHashIndex
 // SEQUENCE OF OCTET STRING }.

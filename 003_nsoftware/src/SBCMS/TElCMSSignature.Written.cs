@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): members of TElCMSSignature its other partial files call, written from those
+// Absent from the first commit: members of TElCMSSignature its other partial files call, written from those
 // callers. InternalSign follows the first-commit InitiateAsyncSignPKCS1 (the same steps, signing at once instead of
 // making a deferred request); SaveUnsignedAttributes mirrors the reader AdjustSignerInfo.
 using System;

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (TElCMSSignature's loops and remote-signing state): the
+// Absent from the first commit, written from its callers (TElCMSSignature's loops and remote-signing state): the
 // unit's globals. TickCounter is the unit's per-item tick in long loops (nothing reads a result); the maker's private
 // asynchronous-signing OID is not known and stays empty, like SBConstants' private OIDs.
 namespace SBCMS

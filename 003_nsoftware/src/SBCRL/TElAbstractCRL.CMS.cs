@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; SBCMS' revocation values and ATS hash index): CRL comparison and hash.
+// Written from their callers (SBCMS' revocation values and ATS hash index): CRL comparison and hash.
 namespace SBCRL
 {
 	public abstract partial class TElAbstractCRL

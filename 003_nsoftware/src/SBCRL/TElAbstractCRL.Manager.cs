@@ -1,4 +1,4 @@
-// Written from its caller (issue 21): the members Core.CrlManager (the CRLManager engine) uses beyond TElAbstractCRL.cs:
+// Written from its caller: the members Core.CrlManager (the CRLManager engine) uses beyond TElAbstractCRL.cs:
 // where the CRL came from, the unsigned saves (the CRL's DER as loaded or last signed, as DER or PEM) and the signature check
 // against a CA certificate. Signing is TElCertificateRevocationListEx's SaveToBuffer(…, Certificate).
 namespace SBCRL

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21): Core.CrlManager sets and reads an entry's reason through Extensions.ReasonCode.Reason
+// Written from its caller: Core.CrlManager sets and reads an entry's reason through Extensions.ReasonCode.Reason
 // (a reason flag, SBOCSPCommon's EnumToReasonFlag form) and marks it with Included. The reason lives in the entry's raw
 // reasonCode extension (2.5.29.21, ENUMERATED), which TElCRLEntryExtensions loads and saves as it is.
 namespace SBCRL

@@ -1,4 +1,4 @@
-// Written from the JAdES units' callers (issue 21).
+// Written from the JAdES units' callers.
 namespace SBCRL
 {
 	public partial class TElCRLObjectFactory

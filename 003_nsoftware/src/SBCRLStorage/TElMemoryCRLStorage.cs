@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (SBPKCS7's messages, SBMessages, TElCRLCacheStorage's
+// Absent from the first commit, written from its callers (SBPKCS7's messages, SBMessages, TElCRLCacheStorage's
 // FList): the in-memory CRL storage over the first-commit TElCustomCRLStorage. It holds copies of the CRLs added to it.
 namespace SBCRLStorage
 {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its caller (the certificate validator): the registry of certificate
+// Absent from the first commit, written from its caller (the certificate validator): the registry of certificate
 // retrievers a validator falls back to when none of its own supports a location. Retriever units register themselves here;
 // the HTTP and LDAP retrievers register their factories.
 namespace SBCertRetriever

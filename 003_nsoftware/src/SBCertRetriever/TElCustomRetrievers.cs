@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from their callers (SBCertValidator's retriever events, Core.CertValidatorBinding,
+// Absent from the first commit, written from their callers (SBCertValidator's retriever events, Core.CertValidatorBinding,
 // the first-commit HTTP/LDAP retrievers that derive from them): the abstract bases of CRL and certificate retrievers. The validator
 // retrieves through them; the built HTTP retrievers override these members.
 namespace SBCertRetriever

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (SBHTTPCertRetriever/SBLDAPCertRetriever's registration,
+// Absent from the first commit, written from its callers (SBHTTPCertRetriever/SBLDAPCertRetriever's registration,
 // SBCertRetriever21.cs' Unit): the unit's shared certificate retriever manager.
 namespace SBCertRetriever
 {

@@ -1,6 +1,6 @@
 using SBX509;
 
-// Absent from the first commit (issue 21), written from its callers (the validator's global and interim result caches): a
+// Absent from the first commit, written from its callers (the validator's global and interim result caches): a
 // memory storage of TElX509CachedCertificate copies, each holding the validation results reached for it.
 namespace SBCertValidator
 {

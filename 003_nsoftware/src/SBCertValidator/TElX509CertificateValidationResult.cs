@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (the validator's result cache, TElX509CachedCertificate): one
+// Absent from the first commit, written from its callers (the validator's result cache, TElX509CachedCertificate): one
 // cached validation result with the validator settings it was reached under; EqualParams tells whether two results were reached
 // under the same settings, and the validator compares the settings it reads here with its own.
 namespace SBCertValidator

@@ -3,7 +3,7 @@ using SBX509;
 using SBX509Ext;
 using System;
 
-// Absent from the first commit (issue 21), written from Core.CertificateValidator2's calls: ValidateForSSL and
+// Absent from the first commit, written from Core.CertificateValidator2's calls: ValidateForSSL and
 // ValidateForSMIME run Validate and then check that the certificate names the host (DNS name with a one-label
 // wildcard, or IP address) or the e-mail address: the subject alternative names first, else the subject's CN or
 // e-mail. A name that does not match adds vrIdentityMismatch and makes a valid result invalid.

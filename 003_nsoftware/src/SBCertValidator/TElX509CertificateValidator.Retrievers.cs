@@ -3,7 +3,7 @@ using SBX509;
 using SBX509Ext;
 using System;
 
-// Absent from the first commit (issue 21), written from its callers (the HTTP retrievers judge a server certificate while the
+// Absent from the first commit, written from its callers (the HTTP retrievers judge a server certificate while the
 // validator that uses them is validating): ValidateForSSL with the InternalValidation flag. An internal validation runs on the
 // validation stack the validator exposes during a retrieval (FCurrentValidationStack), so the outer chain is not reset.
 namespace SBCertValidator

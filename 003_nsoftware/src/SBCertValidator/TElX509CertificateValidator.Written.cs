@@ -7,7 +7,7 @@ using SBOCSPStorage;
 using SBX509;
 using System;
 
-// Absent from the first commit (issue 21), written from the callers of the first-commit validator files: its constructor and
+// Absent from the first commit, written from the callers of the first-commit validator files: its constructor and
 // destructor (the fields SBCertValidator.pas.cs declares and DeleteStorages frees), the public Validate entry points (they run the
 // first-commit InternalValidate), the trusted/known/blocked storage lists, the stack checks, the per-level result filter and the
 // walk state InternalValidate keeps.

@@ -3,7 +3,7 @@ using SBOCSPClient;
 using SBX509;
 using System;
 
-// Absent from the first commit (issue 21), written from its callers: the validator's log (GetDefaultLogger, the InternalLogger
+// Absent from the first commit, written from its callers: the validator's log (GetDefaultLogger, the InternalLogger
 // the engines read as Log.Text). Each step writes one line; begin/end pairs indent the lines between them.
 namespace SBCertValidator
 {

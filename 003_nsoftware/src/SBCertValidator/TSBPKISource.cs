@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from the validator's calls: the source codes of certificates, CRLs and OCSP
+// Absent from the first commit, written from the validator's calls: the source codes of certificates, CRLs and OCSP
 // responses (their Source field). A lower code is the better source (ChooseBestPKISource keeps the lower one); the cache gives 4,
 // the trust-list download 5, the signature's own data 1 (AddKnown* with 1/2).
 namespace SBCertValidator

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-// Written from its callers (issue 21, TElIMAPClient's mailbox names): the converter's Unicode entry points, additive to
+// Written from its callers (TElIMAPClient's mailbox names): the converter's Unicode entry points, additive to
 // TPlConverter.cs. The unit's "imap4-utf-7" charset (modified UTF-7 of RFC 3501 section 5.1.3) is in no charset table of the
 // repo and not a platform encoding, so it is coded here; other charsets go through GetCharsetEncoding.
 namespace SBChSConv

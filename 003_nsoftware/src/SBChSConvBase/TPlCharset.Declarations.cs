@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the charset class the interface file's delegates name; the charset tables (cs* units) are not in
+// Minimal declaration: the charset class the interface file's delegates name; the charset tables (cs* units) are not in
 // the build, as TPlConverter uses the platform's encodings.
 namespace SBChSConvBase
 {

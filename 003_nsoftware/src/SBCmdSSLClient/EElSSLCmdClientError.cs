@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the command-client error base of the mail units' errors (EElSMTPError derives
+// Absent from the first commit: the command-client error base of the mail units' errors (EElSMTPError derives
 // from it), written from its subclass's constructors.
 namespace SBCmdSSLClient
 {

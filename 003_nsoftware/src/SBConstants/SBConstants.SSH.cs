@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; TElSSHServer.SendIdentificationString): the dash byte the identification line's
+// Written from its caller (TElSSHServer.SendIdentificationString): the dash byte the identification line's
 // software name is cut at.
 namespace SBConstants
 {

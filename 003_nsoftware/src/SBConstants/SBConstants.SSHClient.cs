@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; the SSH client's algorithm name-lists): the comma that joins list entries.
+// Written from its caller (the SSH client's algorithm name-lists): the comma that joins list entries.
 namespace SBConstants
 {
 	public partial class __Global

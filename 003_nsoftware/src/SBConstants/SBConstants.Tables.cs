@@ -1,4 +1,4 @@
-// Written for the build (issue 21): the SBConstants tables the unit's functions read are absent from the first commit.
+// Written for the build: the SBConstants tables the unit's functions read are absent from the first commit.
 // Only the names the code uses. Algorithm codes: the values that stand as constant copies in other files of this part,
 // and the case labels of the __Global switch functions (GetOIDBySigAlgorithm, GetOIDByAlgorithm,
 // GetAlgorithmNameByAlgorithm, RegisterKnownOIDs), which pair each code with its OID or name.

@@ -1,4 +1,4 @@
-// Authenticode OIDs (issue 21), named by SBAuthenticode and absent from the unit: the software publisher statement purposes.
+// Authenticode OIDs, named by SBAuthenticode and absent from the unit: the software publisher statement purposes.
 namespace SBConstants
 {
 	public partial class __Global

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; SBCMS' signature, timestamp and attribute classes): the standard CMS/CAdES attribute
+// Written from their callers (SBCMS' signature, timestamp and attribute classes): the standard CMS/CAdES attribute
 // OIDs (RFC 2985, RFC 5126, RFC 5035, ETSI TS 101 733 / EN 319 122-1) as DER content bytes. They are absent from the first commit (messageDigest, signingTime, countersignature and the
 // timestamp token attribute are in SBMessages/__Global.Messages.cs).
 namespace SBConstants

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; Core.MessageVerifierComponent.GetContentType, SBCMS' signature): absent from the first commit.
+// Written from its callers (Core.MessageVerifierComponent.GetContentType, SBCMS' signature): absent from the first commit.
 namespace SBConstants
 {
 	public partial class __Global

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; the certificate validator's CA-issuer lookup and its certificate trust lists): OIDs as
+// Written from their callers (the certificate validator's CA-issuer lookup and its certificate trust lists): OIDs as
 // DER content bytes, absent from the first commit.
 namespace SBConstants
 {

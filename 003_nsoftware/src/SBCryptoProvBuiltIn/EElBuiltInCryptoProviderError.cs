@@ -1,4 +1,4 @@
-// Written for the build (issue 21): the built-in provider's error class is absent from the first commit; the constructors its
+// Written for the build: the built-in provider's error class is absent from the first commit; the constructors its
 // callers use (the built-in keys, cryptos and key-container elements).
 using SBCryptoProv;
 

@@ -8,7 +8,7 @@ using SBConstants;
 using SBCryptoProv;
 
 
-// Core.ArrayCache and Core.CacheEntry moved unchanged to Core/ArrayCache.cs (issue 21).
+// Core.ArrayCache and Core.CacheEntry moved unchanged to Core/ArrayCache.cs.
 namespace Core
 {
 	/// <exclude/>

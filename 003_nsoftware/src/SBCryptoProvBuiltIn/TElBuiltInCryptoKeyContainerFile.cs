@@ -1,4 +1,4 @@
-// Written for the build (issue 21) from its callers: the built-in key container's file model is absent from the first commit.
+// Written for the build from its callers: the built-in key container's file model is absent from the first commit.
 // Minimal, with the members the first-commit TElBuiltInCryptoKey, TElBuiltInCryptoObject, TElBuiltInCryptoKeyContainerObjectContext
 // (SBCryptoProvBuiltIn.2.cs), the password delegates (SBCryptoProvBuiltIn.3.cs) and the encapsulated key/attribute/object elements
 // use: an element chain (an element wraps its inner element), its attributes and identifying properties, and element infos

@@ -1,4 +1,4 @@
-// Written for the build (issue 21): the built-in provider's hash dispatch (HashInit/HashUpdate/HashFinal), absent with the provider;
+// Written for the build: the built-in provider's hash dispatch (HashInit/HashUpdate/HashFinal), absent with the provider;
 // the first-commit TElBuiltInCryptoContext binds every family and stays out, so a narrow hash context holds the first-commit
 // TElBuiltInHashFunction (keyed for MAC algorithms) under the provider's hardware policy, as the first-commit context does.
 using SBCryptoProv;

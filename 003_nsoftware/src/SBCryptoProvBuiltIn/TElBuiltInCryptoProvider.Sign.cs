@@ -1,4 +1,4 @@
-// Written for the build (issue 21): the built-in provider's signing dispatch is absent from the first commit (its
+// Written for the build: the built-in provider's signing dispatch is absent from the first commit (its
 // TElBuiltInCryptoContext stays out). As the verification dispatch in TElBuiltInCryptoProvider.cs: a TElBuiltInPKICryptoContext
 // holding the first-commit TElBuiltInRSAPublicKeyCrypto (PKCS#1 v1.5 over SBRSA), TElBuiltInECDSAPublicKeyCrypto or
 // TElBuiltInEdDSAPublicKeyCrypto, which do the signing.

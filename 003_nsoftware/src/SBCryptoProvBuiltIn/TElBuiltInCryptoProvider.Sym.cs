@@ -1,4 +1,4 @@
-// Written for the build (issue 21): the symmetric side of the built-in provider's dispatch (the provider itself is absent from the
+// Written for the build: the symmetric side of the built-in provider's dispatch (the provider itself is absent from the
 // first commit; TElBuiltInCryptoProvider.cs holds the key/public-key/hash side). Encryption and decryption run on a
 // TElBuiltInSymmetricCryptoContext (the built-in cipher the symmetric factory creates); algorithm properties are the factory's
 // default key and block lengths. The shared entry points of TElBuiltInCryptoProvider.cs reach this side through

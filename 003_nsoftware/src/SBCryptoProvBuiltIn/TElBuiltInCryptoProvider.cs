@@ -1,4 +1,4 @@
-// Written for the build (issue 21; lead's decision: the dispatch the RSA verify path needs): the built-in crypto provider and
+// Written for the build (lead's decision: the dispatch the RSA verify path needs): the built-in crypto provider and
 // its error class (EElBuiltInCryptoProviderError.cs) are absent from the first commit. The first commit's built-in context (SBCryptoProvBuiltIn/
 // TElBuiltInCryptoContext.cs, and its copy SBCryptoProvBI/) binds every family (symmetric factory, DSA/ElGamal/DH/EC/EdDSA/
 // GOST/ML cryptos, MAC keys) and stays out; this provider works through TElBuiltInPKICryptoContext instead, which holds the

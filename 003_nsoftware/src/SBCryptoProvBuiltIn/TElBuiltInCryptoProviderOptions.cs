@@ -1,4 +1,4 @@
-// Moved out of SBCryptoProvBuiltin.cs (issue 21), unchanged: that file holds this unit's provider options followed by
+// Moved out of SBCryptoProvBuiltin.cs, unchanged: that file holds this unit's provider options followed by
 // several Core classes (ArrayCache, the error registry, connection-info copier ...) that need the component layer and TLS;
 // the options are what the built-in keys and provider need.
 using System;

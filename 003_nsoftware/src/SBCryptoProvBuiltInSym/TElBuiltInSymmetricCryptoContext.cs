@@ -1,4 +1,4 @@
-// Written for the build (issue 21): a symmetric operation context of the built-in provider, as 003g's narrow public-key context
+// Written for the build: a symmetric operation context of the built-in provider, as 003g's narrow public-key context
 // (TElBuiltInPKICryptoContext) is for public-key operations; the first-commit TElBuiltInCryptoContext binds every family and stays
 // out. It holds the built-in cipher the factory creates for the algorithm and mode, keyed with the caller's key, initialized for
 // encryption or decryption; block and key sizes, mode and padding are the cipher's, the CTR byte order is a context property, and

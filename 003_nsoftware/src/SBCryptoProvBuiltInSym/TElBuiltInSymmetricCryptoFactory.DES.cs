@@ -1,4 +1,4 @@
-// Written for the build (issue 21): the built-in factory's registration of the first-commit DES and 3DES classes
+// Written for the build: the built-in factory's registration of the first-commit DES and 3DES classes
 // (SBBuiltInCryptoEngines.cs, over the written SBDES unit) and the written RC2 class (TElBuiltInRC2SymmetricCrypto.cs).
 namespace SBCryptoProvBuiltInSym
 {

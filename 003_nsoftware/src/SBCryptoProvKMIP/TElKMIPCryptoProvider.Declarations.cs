@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): TElKMIPCryptoProvider is absent from the build (its unit needs a platform or remote key service and units
+// Minimal declaration: TElKMIPCryptoProvider is absent from the build (its unit needs a platform or remote key service and units
 // that are not built). Only the type the storage engines name: creating one raises "unsupported", so such a storage fails to open.
 namespace SBCryptoProvKMIP
 {

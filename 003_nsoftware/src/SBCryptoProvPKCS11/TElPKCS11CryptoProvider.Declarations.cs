@@ -1,6 +1,6 @@
 namespace SBCryptoProvPKCS11
 {
-	// Minimal declaration (issue 21): the provider type and its operation PIN, which CertificateManager's engine names. No
+	// Minimal declaration: the provider type and its operation PIN, which CertificateManager's engine names. No
 	// PKCS#11 module is loaded here (the rest of the unit stays out), so no key is ever held by this provider.
 	public partial class TElPKCS11CryptoProvider : SBCryptoProv.TElCustomCryptoProvider
 	{

@@ -1,6 +1,6 @@
 namespace SBCryptoProvPKCS11
 {
-	// Minimal declaration (issue 21), for the storage engines (Core.UrlCertificateStorage, Core.Pkcs11KeyStorage): no PKCS#11
+	// Minimal declaration, for the storage engines (Core.UrlCertificateStorage, Core.Pkcs11KeyStorage): no PKCS#11
 	// module is ever loaded here, so the provider has none, and setting a provider property (module path, session) raises.
 	public partial class TElPKCS11CryptoProvider
 	{

@@ -1,4 +1,4 @@
-// Written from SBAuthenticode's callers (issue 21).
+// Written from SBAuthenticode's callers.
 namespace SBCustomCertStorage
 {
 	public partial class TElCustomCertStorage

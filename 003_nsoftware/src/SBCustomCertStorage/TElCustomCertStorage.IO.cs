@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from the callers (Core.UrlCertificateStorage, the CertificateStorage engine):
+// Absent from the first commit, written from the callers (Core.UrlCertificateStorage, the CertificateStorage engine):
 // the storage's buffer/stream forms and locking, added to the written TElCustomCertStorage (owner: helper u). PEM: the
 // certificates one after another, each followed by its private key when it has an extractable one (the key encrypted with the
 // password when one is given); loading takes every CERTIFICATE block and gives a key block to the certificate before it.

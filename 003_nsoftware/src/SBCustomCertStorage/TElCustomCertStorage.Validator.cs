@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; the certificate validator): adding with a crypto provider (the copy keeps the default
+// Written from their callers (the certificate validator): adding with a crypto provider (the copy keeps the default
 // provider), importing a certificate's chain, the issuers among the held certificates, and the certificates as a list.
 namespace SBCustomCertStorage
 {

@@ -1,4 +1,4 @@
-// Written from the XAdES processor's callers (issue 21): the index of the certificate with a given SHA-1 hash, or -1.
+// Written from the XAdES processor's callers: the index of the certificate with a given SHA-1 hash, or -1.
 namespace SBCustomCertStorage
 {
 	public partial class TElCustomCertStorage

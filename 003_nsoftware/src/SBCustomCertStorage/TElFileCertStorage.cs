@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its caller (Core.SigningWebServer's key and certificate
+// Absent from the first commit, written from its caller (Core.SigningWebServer's key and certificate
 // storages): a storage whose certificates (with their private keys) are kept in a file, as a PKCS#12 (PFX) blob protected
 // by Password. Reload replaces the held certificates with the file's; Save writes them back. FindByHashSHA256 (on the
 // storage base, which the server also calls on the system/PKCS#11 storages) is the index of the certificate whose DER

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from the callers (SBX509's PFX/SPC loaders, SBPKCS7's messages, SBMessages'
+// Absent from the first commit, written from the callers (SBX509's PFX/SPC loaders, SBPKCS7's messages, SBMessages'
 // decryptor/verifier, the message engines): the certificate storage base and the in-memory storage. A storage holds copies of
 // the certificates added to it; FindFirst/FindNext compare the lookup's criteria (1 issuer, 2 subject, 64 authority key
 // identifier, 128 subject key identifier, 1024 serial number, 4096 certificate hash with the lookup's hash algorithm). Chain building is not written: it raises "unsupported".

@@ -1,7 +1,7 @@
 using SBX509;
 using SBRDN;
 using SBLists;
-// Minimal declaration (issue 21): only the members Core.ProviderSettings (the global settings every CamelCase
+// Minimal declaration: only the members Core.ProviderSettings (the global settings every CamelCase
 // component engine reads and writes) names, and IsIssuerCertificate (CertificateManager's certificate list), copied unchanged. The first-commit unit stays out of the build; this holds the setting.
 namespace SBCustomCertStorage
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the distributed-cryptography (DC) message classes of the SBDC unit, absent from
+// Written from its callers: the distributed-cryptography (DC) message classes of the SBDC unit, absent from
 // the first commit (the first-commit TElDCAsyncState, the DC server units, the client factory and SBCMS/XML/PDF signers
 // name them). A message is kept as a node (SBDCEnc.TElDCNode) named after its kind, with its fields as child nodes;
 // binary fields as hex (as TElDCAsyncState keeps its UserData), distinguished-name parameters as their DER form in hex.

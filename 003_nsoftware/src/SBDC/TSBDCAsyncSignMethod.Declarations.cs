@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the distributed-signing method the PDF document names as SBDC.TSBDCAsyncSignMethod
+// Minimal declaration: the distributed-signing method the PDF document names as SBDC.TSBDCAsyncSignMethod
 // (the same values as Messaging/Messaging.cs's copy, which the message signer uses).
 namespace SBDC
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; replaces SBDC/__Global.Declarations.cs): the SBDC unit's globals. TickCounter is
+// Written from its callers (replaces SBDC/__Global.Declarations.cs): the SBDC unit's globals. TickCounter is
 // the unit's per-call tick (nothing reads a result, as in SBCMS); DCByteArrayToBool/DCBoolToByteArray read and write a flag
 // SBDCDef's parameter classes save as one byte (an empty value keeps the default).
 namespace SBDC

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the canonical DC encoding (SBDCCanonEnc, absent from the first commit) that a
+// Written from its callers: the canonical DC encoding (SBDCCanonEnc, absent from the first commit) that a
 // request signature covers: each node as its name and value (UTF-8, each with a 4-byte big-endian length), its child
 // count, then its children in order. Only writing is needed (the server hashes messages, never reads this form back).
 using System.IO;

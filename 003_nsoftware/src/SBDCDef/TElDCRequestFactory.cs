@@ -1,4 +1,4 @@
-// Written from its callers (issue 21, cf; replaces SBDCDef.Declarations.cs, whose parameter classes are now the first-commit
+// Written from its callers (cf; replaces SBDCDef.Declarations.cs, whose parameter classes are now the first-commit
 // TElDCX509SignParameters.cs/TElDCPKCS7SignParameters.cs): SBDCDef's DC request factory the signer units (SBCMS, the XML
 // signer, JAdES, Office, Core.CryptoHelpers) call for remote signing. A request is a "standard" state holding one operation
 // request (raw PKCS #1 or PKCS #7 signing of Hash by a DC server), the DC parameters as a parameters message, the caller's

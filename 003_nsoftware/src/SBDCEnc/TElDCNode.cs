@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the SBDCEnc unit's node tree and encoding base, absent from the first commit.
+// Written from its callers: the SBDCEnc unit's node tree and encoding base, absent from the first commit.
 // A DC state is a tree of named nodes; a node holds a text value or child nodes. The encodings (SBDCXMLEnc's XML,
 // SBDCCanonEnc's canonical form a request signature covers) write and read the tree.
 using System;

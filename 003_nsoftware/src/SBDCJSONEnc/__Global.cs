@@ -1,4 +1,4 @@
-// Issue 21 (cf): SBDCJSONEnc's globals, moved unchanged out of SBDCSec/SbDCClientTemplates.pas.cs (replaces __Global.Declarations.cs).
+// SBDCJSONEnc's globals, moved unchanged out of SBDCSec/SbDCClientTemplates.pas.cs (replaces __Global.Declarations.cs).
 namespace SBDCJSONEnc
 {
 	public class __Global {

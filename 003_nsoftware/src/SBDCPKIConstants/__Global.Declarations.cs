@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the distributed-crypto OID SBXMLUtils names. It is one of the maker's private OIDs,
+// Minimal declaration: the distributed-crypto OID SBXMLUtils names. It is one of the maker's private OIDs,
 // which are absent (empty, as in SBConstants.Tables.cs).
 namespace SBDCPKIConstants
 {

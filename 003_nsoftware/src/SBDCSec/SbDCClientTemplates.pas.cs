@@ -16,7 +16,7 @@ using SBCrypto;
 using SBRSA;
 using Messaging;
 
-// TElDCClientRequestSignatureHandler (namespace SBDCSec) and SBDCJSONEnc.__Global moved unchanged (issue 21) to
+// TElDCClientRequestSignatureHandler (namespace SBDCSec) and SBDCJSONEnc.__Global moved unchanged to
 // SBDCSec/TElDCClientRequestSignatureHandler.cs and SBDCJSONEnc/__Global.cs, which are built; this file stays out.
 
 namespace Core
@@ -26,8 +26,8 @@ namespace Core
 	/// collection, in either JSON (b true) or XML.
 	/// </summary>
 	public class AsyncStateReplyHelper {
-		// UnwrapAsyncStateCollection and WrapAsyncStateCollection moved unchanged (issue 21) to Core/AsyncStateReplyHelper.Wrap.cs.
-		// FindStateByDocumentID moved (issue 21, cp) to Core/AsyncStateReplyHelper.FindState.cs.
+		// UnwrapAsyncStateCollection and WrapAsyncStateCollection moved unchanged to Core/AsyncStateReplyHelper.Wrap.cs.
+		// FindStateByDocumentID moved (cp) to Core/AsyncStateReplyHelper.FindState.cs.
 		
 		
 	}

@@ -1,4 +1,4 @@
-// Issue 21 (cf): SBDCSec's client request-signature handler base, moved unchanged out of SbDCClientTemplates.pas.cs (which
+// SBDCSec's client request-signature handler base, moved unchanged out of SbDCClientTemplates.pas.cs (which
 // stays out: it repeats SBBaseClasses.Component; its AsyncStateReplyHelper.FindStateByDocumentID is in Core/AsyncStateReplyHelper.FindState.cs
 // now).
 using System;

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; replaces TElDCParameters.Declarations.cs): SBDCSec's remote-signing request
+// Written from its callers (replaces TElDCParameters.Declarations.cs): SBDCSec's remote-signing request
 // settings (the signer engines fill them for SBDCDef's request factory), the unit's signing error and the PKCS #1 request
 // signature handler (the default of TElDCSecurityParameters): it signs a request hash with the first certificate with a
 // private key in the security parameters' storage, and sends that certificate (hex DER) as "SigningCertificate", which

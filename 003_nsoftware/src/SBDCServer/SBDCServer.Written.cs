@@ -1,4 +1,4 @@
-// Written from their callers (issue 21): the DC server units' errors, the signing-certificate search criteria, the order in
+// Written from their callers: the DC server units' errors, the signing-certificate search criteria, the order in
 // which a request signature covers its target messages (by message ID), and the key-usage match of the certificate
 // search ("digitalSignature", "nonRepudiation" ... names, comma-separated, all required).
 using System.Collections;

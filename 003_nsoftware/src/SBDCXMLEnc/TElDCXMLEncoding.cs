@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the XML encoding of DC states (SBDCXMLEnc, absent from the first commit). A node
+// Written from its callers: the XML encoding of DC states (SBDCXMLEnc, absent from the first commit). A node
 // is an element named after it; a node with children holds them as child elements, a node without holds its value as
 // text ("<SecureBlackboxAsyncState><Type>standard</Type>...", the form Core.AsyncStateReplyHelper edits).
 using System.IO;

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the two record types the SBDNSSECTypes DNS event delegates and SBSocket's resolve event
+// Minimal declaration: the two record types the SBDNSSECTypes DNS event delegates and SBSocket's resolve event
 // name. The first-commit DNSSEC units stay out (no own resolver is built); no members are called.
 namespace SBDNSSECTypes
 {

@@ -1,4 +1,4 @@
-// Written from its callers (SBJWCrypto's ES* signatures, issue 21): the JWS raw form of a DSA/ECDSA signature, r and s each
+// Written from its callers (SBJWCrypto's ES* signatures): the JWS raw form of a DSA/ECDSA signature, r and s each
 // left-padded to the field size (RFC 7518 3.4), to and from the DER SEQUENCE { INTEGER r, INTEGER s } form.
 namespace SBDSA
 {

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; TElSSHServer.SSH2ValidateUserauthSignature, which names the unit ElDSAAux): the DSA
+// Written from its caller (TElSSHServer.SSH2ValidateUserauthSignature, which names the unit ElDSAAux): the DSA
 // signature encoder under the name the SSH server calls, the unit's EncodeSignature (two-pass size convention).
 namespace SBDSA
 {

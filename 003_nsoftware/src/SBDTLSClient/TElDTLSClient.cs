@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the DTLS client engine, written from its caller (Core.DtlsClientComponent in
+// Absent from the first commit: the DTLS client engine, written from its caller (Core.DtlsClientComponent in
 // nsoftware/SecureBlackbox/_DTLSServer.cs), only the members it calls. As the TLS engines are here, it runs over
 // BouncyCastle: its DTLS client protocol, carried by the engine's events through a datagram channel (see
 // SBDTLSServer/TElDTLSDatagramChannel.cs): Open starts the handshake (the first flight goes out through OnSend), each

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written for the DTLS engines TElDTLSClient and TElDTLSServer: the datagram
+// Absent from the first commit, written for the DTLS engines TElDTLSClient and TElDTLSServer: the datagram
 // channel between their event-driven transport (OnReceive gives a datagram when the caller pumps DataAvailable, OnSend
 // takes one) and BouncyCastle's DTLS protocol, which has no non-blocking form. The handshake runs on its own thread over
 // this channel: each datagram the caller puts is handed to it, and the caller waits until the handshake thread has taken

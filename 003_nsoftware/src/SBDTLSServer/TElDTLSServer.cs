@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the DTLS server engine, one per client, written from its caller
+// Absent from the first commit: the DTLS server engine, one per client, written from its caller
 // (Core/DtlsServerSession.cs), only the members it calls, on the written TLS server engine TElSSLServer (certificate,
 // client certificates, extensions and events are its own). As the TLS engines are here, it runs over BouncyCastle: its
 // DTLS server protocol, carried by the engine's events through a datagram channel (TElDTLSDatagramChannel.cs): Open

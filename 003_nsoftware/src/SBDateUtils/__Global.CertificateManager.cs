@@ -1,6 +1,6 @@
 namespace SBDateUtils
 {
-	// Written from its caller (issue 21: Core.CertificateEntry's default validity).
+	// Written from its caller (Core.CertificateEntry's default validity).
 	public partial class __Global
 	{
 		public static System.DateTime DateTimeAddYears(System.DateTime Value, int Years)

@@ -1,6 +1,6 @@
 using System;
 
-// Written from their callers (issue 21): the date parts the FTP server's LIST lines print.
+// Written from their callers: the date parts the FTP server's LIST lines print.
 namespace SBDateUtils
 {
 	public partial class __Global

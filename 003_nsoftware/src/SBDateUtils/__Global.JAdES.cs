@@ -1,4 +1,4 @@
-// Written from the JAdES units' callers (issue 21): ISO 8601 time text (UTC, "Z"), as the JAdES sigT and time members carry it.
+// Written from the JAdES units' callers: ISO 8601 time text (UTC, "Z"), as the JAdES sigT and time members carry it.
 using System;
 using System.Globalization;
 

@@ -1,4 +1,4 @@
-// SBDateUtils' member the PDF document (Pdf/*) calls, absent from the unit's files (issue 21).
+// SBDateUtils' member the PDF document (Pdf/*) calls, absent from the unit's files.
 namespace SBDateUtils
 {
 	public partial class __Global

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21: the SAML assertion statement's default session end, one hour ahead).
+// Written from its callers (the SAML assertion statement's default session end, one hour ahead).
 using System;
 
 namespace SBDateUtils

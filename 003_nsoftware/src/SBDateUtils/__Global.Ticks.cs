@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the millisecond tick counter the TLS session-ticket info calls, written from its callers.
+// Absent from the first commit: the millisecond tick counter the TLS session-ticket info calls, written from its callers.
 namespace SBDateUtils
 {
 	public partial class __Global

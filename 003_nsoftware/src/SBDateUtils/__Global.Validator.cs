@@ -1,4 +1,4 @@
-// Written from their callers (the certificate validator's result cache and revocation freshness checks, issue 21).
+// Written from their callers (the certificate validator's result cache and revocation freshness checks).
 namespace SBDateUtils
 {
 	public partial class __Global

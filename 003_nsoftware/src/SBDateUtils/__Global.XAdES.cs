@@ -1,4 +1,4 @@
-// Written from the XAdES signer's callers (issue 21): the current time in UTC.
+// Written from the XAdES signer's callers: the current time in UTC.
 using System;
 
 namespace SBDateUtils

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the XAdES handler of the XML signature engines (Core/XAdESSignatureHandler.cs)
+// Written from its callers: the XAdES handler of the XML signature engines (Core/XAdESSignatureHandler.cs)
 // shifts the signing time by the configured zone offset and tests the validation moment for "not set".
 using System;
 

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): TElDictionary, written from its callers (TElHTTPSClient's per-URL cache of
+// Absent from the first commit: TElDictionary, written from its callers (TElHTTPSClient's per-URL cache of
 // authorization headers): string keys (compared as given) to objects.
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the object set (by reference) the XML transforms
+// Written from its callers (absent from the first commit): the object set (by reference) the XML transforms
 // filter node-sets with.
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the handle-based file calls the SAML SP/IdP hosts serve disk resources with
+// Written from its callers: the handle-based file calls the SAML SP/IdP hosts serve disk resources with
 // (open for reading, or for reading and writing when the mode has the write bit 2; read, write, seek, close).
 using System.IO;
 using SBCustomFSAdapter;

@@ -1,4 +1,4 @@
-// Issue 21 (cf): the DC server units read the global dumper through the class (TElDumper.Dumper()); it is SBDumper's
+// The DC server units read the global dumper through the class (TElDumper.Dumper()); it is SBDumper's
 // declared global one (its Level stays ddlNone, so nothing is dumped), and write captioned binary dumps, which the declared
 // dumper does not support, as its other writers.
 namespace SBDumper

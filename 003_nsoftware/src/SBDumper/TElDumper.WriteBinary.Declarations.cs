@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the dumper's WriteBinary, which the XML units call when the dumper level is not ddlNone.
+// Minimal declaration: the dumper's WriteBinary, which the XML units call when the dumper level is not ddlNone.
 // The first-commit SBDumper unit stays out of the build: writing a dump raises "unsupported".
 namespace SBDumper
 {

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the dumper's WriteString, which SBOTPCommon's generator calls when the dumper level is not
+// Minimal declaration: the dumper's WriteString, which SBOTPCommon's generator calls when the dumper level is not
 // ddlNone. The first-commit SBDumper unit stays out of the build: writing a dump raises "unsupported".
 namespace SBDumper
 {

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the first-commit TElECIESCrypto stays out (it rests on the absent ECIES common/constant units, SBAEAD,
+// Minimal declaration: the first-commit TElECIESCrypto stays out (it rests on the absent ECIES common/constant units, SBAEAD,
 // SBEncryptedKeyInfo and others); only the members Core.CryptoEngine names. The settings are held; every encryption and decryption
 // call raises "unsupported": ECIES is not in the build.
 namespace SBECIESCrypto

@@ -1,4 +1,4 @@
-// Written for the build (issue 21; lead's decision): the first-commit SBEdDSA/__Global.cs computes over SBEdMath, whose field
+// Written for the build (lead's decision): the first-commit SBEdDSA/__Global.cs computes over SBEdMath, whose field
 // and group element types (TSBFieldElement25519/448, TSBGroupElement25519_*, the fixed-base tables) are absent, so it stays out.
 // This copy has the members the built-in EdDSA key and crypto call, with the first-commit signatures, doing the work over
 // BouncyCastle's RFC 8032 Ed25519/Ed448. Keys are the 32/57-byte RFC 8032 keys; the "ph" forms take the prehash (SHA-512 for

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the SSH client's curve25519/curve448 key exchange): the X25519/X448 scalar
+// Written from its callers (the SSH client's curve25519/curve448 key exchange): the X25519/X448 scalar
 // multiplications of the SBEdMath unit (RFC 7748), whose public wrappers are absent from the first commit (the unit itself
 // stays out of the build), over BouncyCastle. Q receives N times the u-coordinate P.
 namespace SBEdMath

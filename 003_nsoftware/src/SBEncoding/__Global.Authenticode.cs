@@ -1,4 +1,4 @@
-// Written from SBAuthenticode's callers (issue 21): Base64 of a byte array as ASCII bytes (64-character lines with CR LF when WrapLines).
+// Written from SBAuthenticode's callers: Base64 of a byte array as ASCII bytes (64-character lines with CR LF when WrapLines).
 namespace SBEncoding
 {
 	public partial class __Global

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21: TElHTTPSClient's Basic credentials and web forms): members of the SBEncoding unit's
+// Written from its callers (TElHTTPSClient's Basic credentials and web forms): members of the SBEncoding unit's
 // absent __Global, additive to the other written parts.
 using System.Text;
 

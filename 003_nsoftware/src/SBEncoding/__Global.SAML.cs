@@ -1,4 +1,4 @@
-// Written from its callers (issue 21: SBXMLSAMLBind's POST binding, whose form field carries the message as base64).
+// Written from its callers (SBXMLSAMLBind's POST binding, whose form field carries the message as base64).
 namespace SBEncoding
 {
 	public partial class __Global
@@ -13,7 +13,7 @@ namespace SBEncoding
 
 namespace SBEncoding
 {
-	// The record reset SBXMLSAMLBind's base64 stream encoder calls before B64InitializeEncoding (issue 21). Here the
+	// The record reset SBXMLSAMLBind's base64 stream encoder calls before B64InitializeEncoding. Here the
 	// context is a class that B64InitializeEncoding creates anew, so there is nothing to reset.
 	public static class TSBBase64ContextExtensions
 	{

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21): the XML signature engine decodes base64 input data (Core/SBXMLSignerBase.cs) with
+// Written from its caller: the XML signature engine decodes base64 input data (Core/SBXMLSignerBase.cs) with
 // Base64DecodeBinary; the two-pass decoder of __Global.cs does the work (not base64: an empty result).
 namespace SBEncoding
 {

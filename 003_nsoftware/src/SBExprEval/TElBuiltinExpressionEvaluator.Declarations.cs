@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the expression evaluator the FTPS client's "expr:" listing masks create. The class is
+// Minimal declaration: the expression evaluator the FTPS client's "expr:" listing masks create. The class is
 // in no file of the repo (SBExprEval holds only its base's other variants): the variables are held, evaluating raises
 // "unsupported".
 namespace SBExprEval

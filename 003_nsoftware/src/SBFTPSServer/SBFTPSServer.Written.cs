@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the SBFTPSServer unit's types that are in no file of the tree (the unit's interface
+// Written from its callers: the SBFTPSServer unit's types that are in no file of the tree (the unit's interface
 // part is absent): the event delegates TElFTPSServer raises, the file-info record its listing/MLST/SIZE/MDTM code fills,
 // the data-channel states and the reply-message table. Only the members the callers use.
 using System;
@@ -137,7 +137,7 @@ namespace SBFTPSServer
 
 namespace SBFTPSCommon
 {
-	// Written from its callers (issue 21): the members of the absent SBFTPSCommon globals the FTP server calls.
+	// Written from its callers: the members of the absent SBFTPSCommon globals the FTP server calls.
 	public class __Global
 	{
 		public static bool IsWhitespace(byte C)
@@ -175,7 +175,7 @@ namespace SBFTPSCommon
 
 namespace SBSSLCommon
 {
-	// Written from its caller (issue 21): the error TElFTPSServer raises when no certificate-validation handler is set.
+	// Written from its caller: the error TElFTPSServer raises when no certificate-validation handler is set.
 	public class EElSecureServerError : SBBaseClasses.ESecureBlackboxError
 	{
 		public EElSecureServerError(int AErrorCode, string AMessage) : base(AErrorCode, AMessage) { }

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21): the TElFTPSServer members that are in no first-commit partial: the data-channel
+// Written from their callers: the TElFTPSServer members that are in no first-commit partial: the data-channel
 // read (ReceiveData), the download source pull (TransferDataNeeded) and the PORT command, on the fields and events the
 // first-commit partials declare (modelled on ProcessCommandEPrt and the spool handling of HandleSSLServerReceive/Send).
 namespace SBFTPSServer

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the FTP listing entry types the FTPS client compares TElFTPFileInfo.FileType with.
+// Written from its callers: the FTP listing entry types the FTPS client compares TElFTPFileInfo.FileType with.
 // The numbering is the public FTPFileTypes order (fetUnknown, fetDirectory, fetFile, fetSymlink, fetSpecial, ...), which
 // Core.SecureFtpClient hands the entry type on in.
 namespace SBFTPUtils

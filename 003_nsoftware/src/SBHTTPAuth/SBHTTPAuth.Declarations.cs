@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the first-commit SBHTTPAuth/__Global.cs stays out: NTLM and Negotiate run over Windows
+// Minimal declaration: the first-commit SBHTTPAuth/__Global.cs stays out: NTLM and Negotiate run over Windows
 // SSPI (the SBSSPI unit is absent from the repo). Only what TElHTTPSClient names: the conversation record, its start/end
 // (nothing to free: no SSPI handle is ever taken), the scheme list check, which keeps Basic and Digest only (no SSPI
 // package is available), and the challenge answer: Digest over SBSASL's digest client as the first commit has it,

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the HTTP client unit's types around TElHTTPSClient, written from its calls and
+// Absent from the first commit: the HTTP client unit's types around TElHTTPSClient, written from its calls and
 // from the engines that name them (the keep-alive policy names are the ones Core's engines use), and the unit's __Global
 // (the global user agent and HTTP version, which Core.ProviderSettings sets, and SafePath).
 using System;

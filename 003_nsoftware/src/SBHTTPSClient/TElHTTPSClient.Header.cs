@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): TElHTTPSClient.ParseHeader, the response header parser HandleIncomingData calls
+// Absent from the first commit: TElHTTPSClient.ParseHeader, the response header parser HandleIncomingData calls
 // while no final header is parsed, written from its callers (the fields HandleIncomingData, ProcessDataBlock and
 // HandleExchangeError read). A complete header block (up to the empty line) in Buffer gives: the status line (server
 // version, status code, reason phrase), the header lines in ResponseHeaders, Content-Length, the transfer codings (upper

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (the HTTP CRL/certificate retrievers and OCSP client hand the
+// Absent from the first commit, written from its callers (the HTTP CRL/certificate retrievers and OCSP client hand the
 // OCSP responses their client knows to the validator before it judges a server certificate): the responses the client holds.
 // Nothing in the built TLS engine collects stapled responses, so it stays as the caller sets it (null: none).
 namespace SBHTTPSClient

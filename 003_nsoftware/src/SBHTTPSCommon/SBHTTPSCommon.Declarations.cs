@@ -1,4 +1,4 @@
-// Minimal declarations (issue 21): the HTTP common unit's multipart and SAML-adapter classes are absent; only what
+// Minimal declarations: the HTTP common unit's multipart and SAML-adapter classes are absent; only what
 // TElHTTPSClient names. The multipart writer list holds the parts TElHTTPSClient.PostMultipart writes itself; the reader
 // splits a multipart body at its boundary into parts (headers read: Content-Type, Content-Disposition's filename; no
 // transfer decoding); parts by name or file name and the content positions raise "unsupported"; the SAML adapter base is abstract (its first-commit subclass

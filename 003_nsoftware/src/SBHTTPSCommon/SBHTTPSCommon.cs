@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the HTTP common unit's classes the first-commit TElHTTPSClient uses, written from
+// Absent from the first commit: the HTTP common unit's classes the first-commit TElHTTPSClient uses, written from
 // its calls: the request parameters, the parameters handed to a SAML adapter, the transfer/content coding processors
 // (chunked framing, RFC 9112 7.1; gzip (RFC 1952) and deflate (zlib, RFC 1950) over BouncyCastle's zlib stream), the headers event and the
 // unit's errors.

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the HTTP common unit is not in the build. Only what CertificateStorage's engine names (its
+// Minimal declaration: the HTTP common unit is not in the build. Only what CertificateStorage's engine names (its
 // macos:// storage options): the query "a=1&b=2" (a leading '?' dropped) as "name=value" lines.
 namespace SBHTTPSCommon
 {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): TElHTTPUtils' header-list helpers, written from TElHTTPSClient's calls. A header
+// Absent from the first commit: TElHTTPUtils' header-list helpers, written from TElHTTPSClient's calls. A header
 // list holds "Name: value" lines; names compare without case.
 using System;
 using SBStringList;

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the request method enum of SBHTTPSCommon, written from its callers. The order
+// Absent from the first commit: the request method enum of SBHTTPSCommon, written from its callers. The order
 // is the one Core.HttpsServerComponent's switch gives the codes 0-6 (GET, POST, HEAD, OPTIONS, DELETE, TRACE, PUT); CONNECT
 // (the server's tunnel stage) and any other method (hmCustom) follow.
 namespace SBHTTPSCommon

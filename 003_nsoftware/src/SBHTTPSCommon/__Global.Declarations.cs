@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): only the members Core/CommonHelpers.cs (the helper class every CamelCase component
+// Minimal declaration: only the members Core/CommonHelpers.cs (the helper class every CamelCase component
 // reaches through Core.ValueUtilities) names. The unit is not in the build.
 namespace SBHTTPSCommon
 {
@@ -9,7 +9,7 @@ namespace SBHTTPSCommon
 		{
 		}
 
-		// Written from its callers (issue 21, the SAML SP/IdP hosts' resource events): the method's name as the
+		// Written from its callers (the SAML SP/IdP hosts' resource events): the method's name as the
 		// request line has it (custom methods give "").
 		public static string GetHTTPMethodString(TSBHTTPMethod Method)
 		{

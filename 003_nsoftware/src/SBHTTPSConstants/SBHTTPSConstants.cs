@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the unit's __Global, written from its callers. TElHTTPSClient indexes the
+// Absent from the first commit: the unit's __Global, written from its callers. TElHTTPSClient indexes the
 // command table by its method code minus one (1 GET, 2 POST, 3 HEAD, 4 OPTIONS, 5 DELETE, 6 TRACE, 7 PUT) and the version
 // table by TSBHTTPVersion.
 namespace SBHTTPSConstants

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the Digest credential the first-commit TElHTTPSServer.CheckDigestAuth reads
+// Absent from the first commit: the Digest credential the first-commit TElHTTPSServer.CheckDigestAuth reads
 // (RequestMethod, Init, RequestURI, UserName, Nonce, Response, FPassword, CalcHash), written from that caller: RFC 7616/2617,
 // MD5, qop=auth (or none). With the challenge of the first-commit AddAuthHeaders (nonce: the base64 UTC time and random
 // hex; a random opaque) and ValidateDigestNonce (the nonce's time not older than AuthDigestExpire seconds), for the written

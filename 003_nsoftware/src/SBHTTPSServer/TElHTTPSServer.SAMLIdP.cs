@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the members of the first-commit TElHTTPSServer (TElHTTPSServer.3.cs, out of the build)
+// Written from the callers: the members of the first-commit TElHTTPSServer (TElHTTPSServer.3.cs, out of the build)
 // that the SAML identity provider (TElSAMLIdentityProvider's constructor and ProcessGenericRequest) uses on the written
 // server: the transport and TLS events pass through to the TLS server engine (OnData gives the decrypted bytes with this
 // server as the sender, so a handler can feed them to IntDoData), GetControl gives that engine, CertStorage is its storage.

@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): what the SAML service provider (TElSAMLServiceProvider's SendResponse and
+// Written from the callers: what the SAML service provider (TElSAMLServiceProvider's SendResponse and
 // ProcessHeaders) and its host (Core.SamlSpServerHost's header getters) use on the written HTTP server: the response's
 // Location, Server, custom headers and chunked switch, a response sent as headers, data and completion, and the
 // request's headers by name (the parser keeps "Name: Value" lines; the authentication flags are held, false).

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the HTTP layer under the simple HTTP(S) server. The first-commit TElHTTPSServer
+// Absent from the first commit: the HTTP layer under the simple HTTP(S) server. The first-commit TElHTTPSServer
 // partials (TElHTTPSServer.cs, .2, .3, .4) lack their protocol core (ParseHeader, Open/Close, the response senders) and rest
 // on about twenty absent units (sessions, form/OAuth2 login, SRP, HTML, WebSocket server); they stay out. Written from the
 // callers (the first-commit TElSimpleHTTPSServer, Core.HttpsServerComponent and its subclasses): an HTTP/1.0-1.1 request
@@ -81,7 +81,7 @@ namespace SBHTTPSServer
 		public int StatusCode = 200;
 		public string ContentType = "";
 		public TElStringList Headers = new TElStringList();
-		// Set-Cookie values (additive, issue 21: the SAML identity provider adds its expired session cookie here).
+		// Set-Cookie values (additive: the SAML identity provider adds its expired session cookie here).
 		public TElStringList Cookies = new TElStringList();
 		// Set by the KMIP HTTP transport on its error replies (held; the written server sends the standard phrase).
 		public string ReasonPhrase = "";

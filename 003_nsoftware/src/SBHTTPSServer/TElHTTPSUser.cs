@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the HTTP server's user, written from its caller (the first-commit TElHTTPSUsers):
+// Absent from the first commit: the HTTP server's user, written from its caller (the first-commit TElHTTPSUsers):
 // name, password (as given, or the stored hash and salt a universal user carries) and the Digest HA1 value. A salted
 // password cannot be checked here (the salted form appears nowhere in the tree): "unsupported", as for the universal user.
 using System;

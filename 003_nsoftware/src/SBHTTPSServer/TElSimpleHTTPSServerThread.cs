@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the simple HTTP(S) server's connection thread, written from its callers (the
+// Absent from the first commit: the simple HTTP(S) server's connection thread, written from its callers (the
 // first-commit TElSimpleHTTPSServer, Core.HttpsServerComponent). It is the simple SSL server's thread with the HTTP layer
 // (TElHTTPSServer) as its transport: the TLS engine under it is configured and wired by the first-commit Setup, the
 // decrypted data goes to the HTTP parser, and each complete request is handled here: Basic and Digest authentication against

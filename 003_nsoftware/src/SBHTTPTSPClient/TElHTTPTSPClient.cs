@@ -1,4 +1,4 @@
-// Written from its callers (Core.FileTspClient for network URLs, issue 21): the HTTP TSP client is absent from the first
+// Written from its callers (Core.FileTspClient for network URLs): the HTTP TSP client is absent from the first
 // commit. Only the members called: the HTTP client, URL, the error event (inherited) and Timestamp, which posts the
 // RFC 3161 request as application/timestamp-query through the HTTP client and reads the reply as the base client does.
 namespace SBHTTPTSPClient

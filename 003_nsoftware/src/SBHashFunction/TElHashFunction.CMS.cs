@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; SBCMS' signature and timestamp code): a hash function on the default provider, and a
+// Written from its callers (SBCMS' signature and timestamp code): a hash function on the default provider, and a
 // copy of a running hash: a copy of the provider's hash context (keyed hashes and contexts that cannot copy raise the unsupported
 // error).
 namespace SBHashFunction

@@ -1,4 +1,4 @@
-// Written from its caller (SBJWCrypto.TElJWCryptoBase.CalcHMACSHA, issue 21): the HMAC key material created with a provider
+// Written from its caller (SBJWCrypto.TElJWCryptoBase.CalcHMACSHA): the HMAC key material created with a provider
 // manager; the provider is Prov, else the one the manager (or the default manager) offers.
 namespace SBHashFunction
 {

@@ -1,4 +1,4 @@
-// Written from its callers (SBMessages' verifier: digests named by the signer's digest algorithm OID, issue 21): the OID form
+// Written from its callers (SBMessages' verifier: digests named by the signer's digest algorithm OID): the OID form
 // of TElHashFunction's constructor with parameters and a provider manager.
 namespace SBHashFunction
 {

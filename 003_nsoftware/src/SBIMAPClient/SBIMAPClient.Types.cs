@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the SBIMAPClient unit's enums and event delegates, absent from every file of the
+// Written from the callers: the SBIMAPClient unit's enums and event delegates, absent from every file of the
 // repo. The member order follows the unit's __Global constants (TElIMAPClient.CheckState compares TSBIMAPState values).
 namespace SBIMAPClient
 {

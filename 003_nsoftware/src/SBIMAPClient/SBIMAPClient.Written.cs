@@ -1,7 +1,7 @@
 using System;
 using SBBaseClasses;
 
-// Written from their callers (issue 21): the SBIMAPClient unit's mailbox and FETCH models, absent from every file of the
+// Written from their callers: the SBIMAPClient unit's mailbox and FETCH models, absent from every file of the
 // repo. TElIMAPClient fills them from the server's untagged data; Core.ImapMailboxState and Core.IMAPMessageCore read them.
 namespace SBIMAPClient
 {

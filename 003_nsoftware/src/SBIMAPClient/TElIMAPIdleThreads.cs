@@ -1,6 +1,6 @@
 using System.Threading;
 
-// Written from their callers (issue 21): the SBIMAPClient unit's IDLE helpers (RFC 2177), absent from every file of the
+// Written from their callers: the SBIMAPClient unit's IDLE helpers (RFC 2177), absent from every file of the
 // repo. TElIMAPClient.IdleStart sends IDLE and starts both; IdleStop sends DONE, stops the timer and waits for the reader.
 namespace SBIMAPClient
 {

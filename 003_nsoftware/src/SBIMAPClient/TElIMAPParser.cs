@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the IMAP response tokenizer of the SBIMAPClient unit, absent from every file of
+// Written from its callers: the IMAP response tokenizer of the SBIMAPClient unit, absent from every file of
 // the repo. TElIMAPClient reads a response line token by token (RFC 3501 section 9 syntax):
 // - an atom runs to the next space; a bracketed part inside it ("BODY[HEADER.FIELDS (FROM)]") is kept whole;
 // - a quoted string gives its text without the quotes, backslash escapes kept (callers apply UnQuoteString(.., true));

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; LoadIssuerSerialFromBuffer for TElJAdESSigningCertInfo's "kid"): the SBJAdES unit's global functions and table are absent from the first commit.
+// Written from its callers (LoadIssuerSerialFromBuffer for TElJAdESSigningCertInfo's "kid"): the SBJAdES unit's global functions and table are absent from the first commit.
 using SBConstants;
 
 namespace SBJAdES

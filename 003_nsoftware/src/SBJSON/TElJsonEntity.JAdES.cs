@@ -1,4 +1,4 @@
-// Written from the JAdES units' callers (issue 21): the JSON DOM members SBJAdES/SBJAdESCore name beyond TElJsonEntity.cs.
+// Written from the JAdES units' callers: the JSON DOM members SBJAdES/SBJAdESCore name beyond TElJsonEntity.cs.
 using System;
 using System.Globalization;
 

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the JSON DOM of the SBJSON unit is absent from the first commit. Only the members
+// Written from its callers: the JSON DOM of the SBJSON unit is absent from the first commit. Only the members
 // the JWS units (TElJWCryptoBase, TElJWSignature, TElJWKey) and the engines (Core.JwsSettingsStore, Core.JwsHashFunction)
 // name: an RFC 8259 reader and a compact writer; objects keep their members in insertion order.
 using System;

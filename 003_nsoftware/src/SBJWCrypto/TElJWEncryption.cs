@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; replaces TElJWEncryption.Declarations.cs): TElJWEncryption is absent from the first commit.
+// Written from its callers (replaces TElJWEncryption.Declarations.cs): TElJWEncryption is absent from the first commit.
 // Only the members Core.CryptoEngine names: JWE (RFC 7516) in compact and flattened JSON serialization (the general JSON form's
 // "recipients" are read too), with "oct" keys: key management "dir" and A128KW/A192KW/A256KW (RFC 3394 over the built-in AES),
 // content encryption A128CBC-HS256/A192CBC-HS384/A256CBC-HS512 (RFC 7518 5.2), "zip":"DEF" (raw deflate). AxxxGCM contents

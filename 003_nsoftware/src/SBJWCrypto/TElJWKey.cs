@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the JSON web key of the SBJWCrypto unit is absent from the first commit. Only the members
+// Written from its callers: the JSON web key of the SBJWCrypto unit is absent from the first commit. Only the members
 // TElJWCryptoBase, TElJWSignature and the engines (Core.JwsHashFunction, Core.PublicKeyCryptoFunction, Core.CryptoEngine,
 // Core.CryptoKey2) name. A key is held as key material: loaded from material (a copy) or assigned (the caller's, not freed
 // here), or read from its RFC 7517 JSON form (RSA "n"/"e"[/"d"/"p"/"q"], EC "crv" P-256/P-384/P-521 "x"/"y"[/"d"] and "oct" "k";

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21; replaces TElJWKeySet.Declarations.cs now that TElJWKey is written): the JSON Web Key set is
+// Minimal declaration (replaces TElJWKeySet.Declarations.cs now that TElJWKey is written): the JSON Web Key set is
 // absent from the first commit.
 // Only the members CryptoKeyStorage's engine (Core.Pkcs11KeyStorage.TryImportJwkSet) names: loading raises "unsupported", which
 // that caller takes as "not a key set" and hands the data to the generic importer. Its entries are the written TElJWKey; the set stays empty,

@@ -1,4 +1,4 @@
-// Written from the JAdES units' callers (issue 21): the SBJWCrypto JSON savers and "alg" name they name.
+// Written from the JAdES units' callers: the SBJWCrypto JSON savers and "alg" name they name.
 using SBJSON;
 
 namespace SBJWCrypto

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the SBJWCrypto unit's global functions and tables are absent from the first commit.
+// Written from its callers: the SBJWCrypto unit's global functions and tables are absent from the first commit.
 // Only what TElJWCryptoBase and TElJWSignature name: base64url helpers, the JWS "alg" names (RFC 7518, RFC 8812 for ES256K,
 // the ML-DSA drafts; the other appended kinds keep their enum names), the key type and size each algorithm needs, and the
 // verification-result mapping.

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the SBJWKUtils unit is absent; only the web-key type codes Core.CryptoKey2 names, given as
+// Minimal declaration: the SBJWKUtils unit is absent; only the web-key type codes Core.CryptoKey2 names, given as
 // the TSBJWKeyType values TElJWKey.KeyType returns.
 namespace SBJWKUtils
 {

@@ -6,7 +6,7 @@ using SBKMIPServer;
 using SBUniversalCertStorage;
 using SBX509Ex;
 
-// Written from their callers (issue 21): the fields of TElKMIPBuiltInServer that its first-commit parts use and no file of
+// Written from their callers: the fields of TElKMIPBuiltInServer that its first-commit parts use and no file of
 // the tree declares (the event fields are those its `event` accessors add to and remove from), and the base hooks for
 // authentication, operation attempts and undo, which no first-commit part overrides: they raise the same events as
 // TElKMIPServer's (the built-in server has no undo event, so that hook does nothing; start/finish: Storage.cs).

@@ -9,7 +9,7 @@ using SBStringList;
 using SBSymmetricCrypto;
 using SBX509;
 
-// Written from their callers (issue 21): the storage side of TElKMIPBuiltInServer that no file of the tree has. The
+// Written from their callers: the storage side of TElKMIPBuiltInServer that no file of the tree has. The
 // objects live in FStorage (TElUniversalCertStorage over the built-in crypto provider), read from StoreFileName when a
 // request message starts and written back when it finishes (a server is built per request). Each object's attributes are
 // kept by name as lists of values (an empty value is an absent one): integers, dates and flags in the forms

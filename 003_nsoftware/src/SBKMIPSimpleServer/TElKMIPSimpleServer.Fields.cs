@@ -10,7 +10,7 @@ using SBX509;
 using SBKMIPServerTransports;
 using SBKMIPBuiltInServer;
 
-// Written from their callers (issue 21): the fields, transport creation and request/response/error hooks of
+// Written from their callers: the fields, transport creation and request/response/error hooks of
 // TElKMIPSimpleServer that its first-commit parts use and no file of the tree declares. The event fields are those the
 // class's own `event` accessors add to and remove from; the transport's events are forwarded to them.
 namespace SBKMIPSimpleServer

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the parts of the SBLDAPSCore unit the first commit lacks and the built LDAP message
+// Written from its callers: the parts of the SBLDAPSCore unit the first commit lacks and the built LDAP message
 // classes and TElLDAPSClient call: the errors, the result codes, the LDAPResult reader, the result/reference/SASL bind/
 // unbind/delete/modify messages, the message framing helpers and the string filter encoder (RFC 4511/4515).
 using System;

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21, TElIMAPClient.GetStreamFromMessage): the SBMIME unit's error class, absent from every
+// Written from its caller (TElIMAPClient.GetStreamFromMessage): the SBMIME unit's error class, absent from every
 // file of the repo. Only the constructor called; it forwards to ESecureBlackboxError.
 namespace SBMIME
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the SBMath members the SSH key storage's decimal public-key form (SBSSHKeyStorage,
+// Written from its callers: the SBMath members the SSH key storage's decimal public-key form (SBSSHKeyStorage,
 // FormatPublicKeyDecimal) calls, absent from the first commit: bit count, division by a small number, copy.
 namespace SBMath
 {

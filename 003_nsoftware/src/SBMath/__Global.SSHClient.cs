@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; the SSH client's Diffie-Hellman key exchange): members of the SBMath unit's absent
+// Written from their callers (the SSH client's Diffie-Hellman key exchange): members of the SBMath unit's absent
 // __Global, over BigInteger (ToBig/FromBig in __Global.XML.cs).
 using System.Numerics;
 

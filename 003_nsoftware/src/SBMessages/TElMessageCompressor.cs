@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from their callers (Core/SBBMessageCompressor.cs and
+// Absent from the first commit, written from their callers (Core/SBBMessageCompressor.cs and
 // Core/nsoftware.SecureBlackboxMessageDecompressor.cs, the MessageCompressor/MessageDecompressor engines): CMS CompressedData
 // (RFC 3274) over SBPKCS7's TElPKCS7Message and SBZlib (zlib format). Return codes follow the decryptor's: 8193 not a
 // compressed message, 8198 malformed message, 8197 the compressed content does not inflate.

@@ -1,4 +1,4 @@
-// Written from its caller (Core/SecureMessageDecryptor.cs, the MessageDecryptor engine's "OAEPHashAlgorithm" setting, issue 21):
+// Written from its caller (Core/SecureMessageDecryptor.cs, the MessageDecryptor engine's "OAEPHashAlgorithm" setting):
 // absent from the first-commit TElMessageDecryptor. Held: OAEP key transport is not decrypted (TElMessageProcessor.DecryptKey).
 namespace SBMessages
 {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (Core/MessageEncryptorComponent.cs, the password vault
+// Absent from the first commit, written from its callers (Core/MessageEncryptorComponent.cs, the password vault
 // engine Core/compoundcodecomp.cpp.cs): the CMS message encryptor over SBPKCS7's TElPKCS7Message. With certificates it writes
 // EnvelopedData, one key transport recipient (issuer and serial number, RSA PKCS #1 v1.5) per certificate of CertStorage;
 // with a key it writes EncryptedData. Content is encrypted in CBC mode with PKCS #5 padding by the built-in symmetric crypto

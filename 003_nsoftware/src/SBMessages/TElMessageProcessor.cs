@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the base of the SBMessages components, written from its subclasses' calls
+// Absent from the first commit: the base of the SBMessages components, written from its subclasses' calls
 // (TElMessageDecryptor, TElMessageVerifier): the shared state (error text, provider manager, remote decryption, OAEP flag,
 // progress) and the operations they call. Key transport: RSA PKCS #1 v1.5 with the certificate's private key (OAEP and key
 // agreement recipients: not decrypted). Content: the CBC ciphers of the built-in provider, the IV from the parameters'

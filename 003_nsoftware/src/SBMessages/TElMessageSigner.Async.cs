@@ -1,4 +1,4 @@
-// Written from its caller (issue 21, cp): remote (DC) signing, which Core.SignerComponent's SignAsyncBegin/SignAsyncEnd run
+// Written from its caller (cp): remote (DC) signing, which Core.SignerComponent's SignAsyncBegin/SignAsyncEnd run
 // (CompleteAsyncSign gets the state AsyncStateReplyHelper.FindStateByDocumentID picked from the DC server's reply).
 // InitiateAsyncSign builds the SignedData Sign writes, without the signature value, and makes a DC raw-sign (PKCS #1)
 // request over the hash of its DER signed attributes (SBDCDef's request factory: the caller's parameters, request signature

@@ -5,7 +5,7 @@ namespace SBMessages
 {
 	public partial class TElMessageSigner
 	{
-		// Held for the MessageSigner engine (issue 21): timestamping is not written; it returns 8200 (unsupported) like the
+		// Held for the MessageSigner engine: timestamping is not written; it returns 8200 (unsupported) like the
 		// other unsupported modes. Remote (async) signing: TElMessageSigner.Async.cs.
 		public SBCustomCertStorage.TElCustomCertStorage RecipientCerts { get; set; }
 		public SBTSPClient.TElCustomTSPClient TSPClient { get; set; }

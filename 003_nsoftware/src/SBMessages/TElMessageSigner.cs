@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its caller's calls (Core/SignerComponent.2.cs, the MessageSigner
+// Absent from the first commit, written from its caller's calls (Core/SignerComponent.2.cs, the MessageSigner
 // engine): the CMS message signer over SBPKCS7's TElPKCS7Message. Sign writes SignedData with one signer, the first certificate of CertStorage that has a private key
 // (issuer and serial number, RSA PKCS #1 v1.5, RSA-PSS with UsePSS (SBRSA's SignPSS, salt as long as the hash, MGF1 with it)
 // or ECDSA (the built-in provider's) over the DER of the signed attributes: content type, signing time when set,

@@ -1,4 +1,4 @@
-// Written from its caller (Core.TimestampVerifier, the MessageTimestampVerifier engine, issue 21): the timestamp verifier
+// Written from its caller (Core.TimestampVerifier, the MessageTimestampVerifier engine): the timestamp verifier
 // of SBMessages is absent from the first commit. Only the members called. Verify reads an RFC 5544 TimestampedData
 // (through SBPKCS7) or a bare timestamp token (mttCMS); VerifyDetached takes the data from a second stream. Each token is
 // read into a TElClientTSPInfo; the first must hold the hash of the (metadata and) content, each later one the hash of

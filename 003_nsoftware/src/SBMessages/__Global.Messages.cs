@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from the callers in SBMessages (the decryptor, verifier and chunked
+// Absent from the first commit, written from the callers in SBMessages (the decryptor, verifier and chunked
 // encrypting stream): the unit's error class, the certificate/issuer match, the trial tick counter, the AEAD crypto lookup
 // and the CMS attribute OIDs (DER content bytes).
 namespace SBMessages

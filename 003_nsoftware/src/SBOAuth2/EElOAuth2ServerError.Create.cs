@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): TElOAuth2Client raises the server's error answer with (error, description, URI, state);
+// Written from its callers: TElOAuth2Client raises the server's error answer with (error, description, URI, state);
 // 174084 is the one free code between the unit's 174083 (state) and 174085 (refresh token).
 namespace SBOAuth2
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): SBOAuth2's globals are in no file of the repo. Header lists hold "Name: Value"
+// Written from its callers: SBOAuth2's globals are in no file of the repo. Header lists hold "Name: Value"
 // lines (the first line may be a status or request line); queries are "name=value&..." lists.
 using System;
 

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (the OCSPManager engine Core/OCSPManager2.cs, which builds
+// Absent from the first commit, written from its callers (the OCSPManager engine Core/OCSPManager2.cs, which builds
 // a request with TElFileOCSPClient and answers it with TElOCSPServer): the OCSP request builder (RFC 6960 OCSPRequest,
 // unsigned, one Request per certificate of CertStorage, the nonce as a request extension). Sending the request
 // (PerformRequest of the HTTP client) is not written: the HTTP client unit is not in the build.
@@ -23,7 +23,7 @@ namespace SBOCSPClient
 		{
 		}
 
-		// Written from its caller (issue 21; TElHTTPOCSPClient()).
+		// Written from its caller (TElHTTPOCSPClient()).
 		public TElOCSPClient() : this((SBBaseClasses.TSBComponentBase)null)
 		{
 		}
@@ -72,7 +72,7 @@ namespace SBOCSPClient
 			return 0;
 		}
 
-		// Written from its subclass (issue 21; SBHTTPOCSPClient's TElHTTPOCSPClient overrides both): this client has no
+		// Written from its subclass (SBHTTPOCSPClient's TElHTTPOCSPClient overrides both): this client has no
 		// transport, so it supports no location and a request gets no reply.
 		public virtual bool SupportsLocation(string URI)
 		{
@@ -84,7 +84,7 @@ namespace SBOCSPClient
 			return SBOCSPCommon.__Global.SB_OCSP_ERROR_NO_REPLY;
 		}
 
-		// Written from its caller (issue 21; TElHTTPOCSPClient.PerformRequest): where requests go, and the reply loaded into
+		// Written from its caller (TElHTTPOCSPClient.PerformRequest): where requests go, and the reply loaded into
 		// Response with ServerResult set to its responseStatus; an unreadable reply gives its EElOCSPError code.
 		protected internal string FURL = "";
 

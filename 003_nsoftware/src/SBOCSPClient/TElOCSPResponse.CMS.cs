@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; SBCMS' revocation check): the responder-certificate request and the signature check
+// Written from its callers (SBCMS' revocation check): the responder-certificate request and the signature check
 // that uses it.
 using SBX509;
 

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; the PDF signature engines' revocation-info lookup): a response compared with the
+// Written from its caller (the PDF signature engines' revocation-info lookup): a response compared with the
 // encoded form a PDF's revocation info holds.
 namespace SBOCSPClient
 {

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; the certificate validator's OCSP signer search): whether a certificate is the one the
+// Written from their callers (the certificate validator's OCSP signer search): whether a certificate is the one the
 // response names as its responder, and the responder certificate among those the response carries.
 using SBX509;
 

@@ -1,4 +1,4 @@
-// Written from the XAdES processor's callers (issue 21): whether two responses carry the same encoding.
+// Written from the XAdES processor's callers: whether two responses carry the same encoding.
 namespace SBOCSPClient
 {
 	public partial class TElOCSPResponse

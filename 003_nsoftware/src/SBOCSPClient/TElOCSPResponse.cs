@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (the OCSPManager engine Core/OCSPManager2.cs, the
+// Absent from the first commit, written from its callers (the OCSPManager engine Core/OCSPManager2.cs, the
 // response holder Core/Core.OcspResponseHolder.cs, SBPKCS7's revocation info and the OCSP storages): an OCSP response
 // (RFC 6960 OCSPResponse or a bare BasicOCSPResponse), its single responses, lookup by certificate and signature check.
 using System;

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (the OCSPManager engine Core/OCSPManager2.cs, which
+// Absent from the first commit, written from its callers (the OCSPManager engine Core/OCSPManager2.cs, which
 // answers its own request to make a self-signed response): the OCSP responder. ProcessRequest reads an RFC 6960 OCSPRequest,
 // asks OnCertificateCheck for each certificate id, and writes a BasicOCSPResponse signed with the first certificate of
 // SigningCertStorage that has a private key (the unit's __Global writers and CalculateSignature).

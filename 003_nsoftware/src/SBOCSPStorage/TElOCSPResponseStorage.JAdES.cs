@@ -1,4 +1,4 @@
-// Written from the JAdES units' callers (issue 21): duplicate lookup by content and Add with a copy flag.
+// Written from the JAdES units' callers: duplicate lookup by content and Add with a copy flag.
 namespace SBOCSPStorage
 {
 	public partial class TElOCSPResponseStorage

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; the certificate validator): the position of a response object in the storage and the
+// Written from their callers (the certificate validator): the position of a response object in the storage and the
 // read lock the validator takes around its searches.
 namespace SBOCSPStorage
 {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (SBPKCS7's signed data and CRL/revocation-info reader and
+// Absent from the first commit, written from its callers (SBPKCS7's signed data and CRL/revocation-info reader and
 // writer): the in-memory OCSP response storage. It owns the responses added to it.
 namespace SBOCSPStorage
 {

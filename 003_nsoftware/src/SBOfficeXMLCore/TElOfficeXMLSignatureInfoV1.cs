@@ -46,7 +46,7 @@ namespace SBOfficeXMLCore
 			SignatureInfoV2.Address2 = Source.SignatureInfoV2.Address2;
 		}
 
-		// (issue 21, office signing) The Office object of a signature, named by the signature handlers (written from
+		// (office signing) The Office object of a signature, named by the signature handlers (written from
 		// their calls): when the settings are included, an Object "idOfficeObject" holding a SignatureProperty
 		// (idOfficeV1Details) with the SignatureInfoV1 element, and the reference to it; read back from a loaded
 		// signature's objects.

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the font-subset class and the font-file reader's members the PDF document (Pdf/*) calls;
+// Minimal declaration: the font-subset class and the font-file reader's members the PDF document (Pdf/*) calls;
 // a subset cannot be made (its constructor raises), so its other members are never reached.
 // The first-commit TElOTFFileInfoInternal.cs rests on the OpenType table classes, which exist in no file of the repo, so it
 // stays out: loading a TrueType/OpenType font for a signature widget raises "unsupported" (the standard 14 fonts work).

@@ -1,4 +1,4 @@
-// SBPAdES (issue 21): the unit exists in no file of the repo; Core/CommonHelpers.cs registers its handler under this
+// SBPAdES: the unit exists in no file of the repo; Core/CommonHelpers.cs registers its handler under this
 // name, and the PDF engines name it so too. The handler is PAdES' (PAdES/TElPDFAdvancedPublicKeySecurityHandler.cs,
 // the signature handler of the Adobe.PPKLite filter), as SBPDF.__Global is Pdf's.
 // Replaces TElPDFAdvancedPublicKeySecurityHandler.Declarations.cs (the handler that signed nothing).

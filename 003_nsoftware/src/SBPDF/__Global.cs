@@ -1,4 +1,4 @@
-// SBPDF's unit functions under the unit's own name (issue 21): the PDF document's files declare the unit in namespace Pdf,
+// SBPDF's unit functions under the unit's own name: the PDF document's files declare the unit in namespace Pdf,
 // while Core/CommonHelpers.cs (security-handler registration, error tables) calls it as SBPDF.__Global; this class gives
 // those calls the document's __Global. Replaces __Global.Declarations.cs.
 namespace SBPDF

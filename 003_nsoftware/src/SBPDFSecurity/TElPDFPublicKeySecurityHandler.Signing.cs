@@ -1,4 +1,4 @@
-// The signing half of the public-key security handler (issue 21), absent from the repo: written from its callers (the
+// The signing half of the public-key security handler, absent from the repo: written from its callers (the
 // document's signing steps, Core/PdfSigner.cs, Core/PdfSignatureComponent.cs). A signature is a detached CMS SignedData
 // (SBCMS' TElSignedCMSMessage) over the signed byte ranges, which the document hands in through HashBlock; it is read
 // back from the /Contents string and checked over the same ranges. Remote (DC) signing: a pre-signed CMS goes into

@@ -1,4 +1,4 @@
-// The public-key (certificate) security handler (issue 21) exists in no file of the repo; written from its callers (the
+// The public-key (certificate) security handler exists in no file of the repo; written from its callers (the
 // unit's own __Global, its error classes, Core/CommonHelpers.cs (handler registration), the PDF engines). Encryption
 // (ISO 32000 7.6.5): each recipient group is one CMS EnvelopedData (SBMessages' TElMessageEncryptor) of the 20-byte seed
 // and the group's permissions (4 bytes, high byte first) for the group's certificates, written into /Recipients: of the

@@ -1,4 +1,4 @@
-// SBPDFUtils' unit functions the PDF document calls, absent from the repo (issue 21): written from those callers.
+// SBPDFUtils' unit functions the PDF document calls, absent from the repo: written from those callers.
 namespace SBPDFUtils
 {
 	public class __Global

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the PKCS#11 base unit is absent from the first commit. Only the members the storage
+// Minimal declaration: the PKCS#11 base unit is absent from the first commit. Only the members the storage
 // engines (Core.UrlCertificateStorage, Core.Pkcs11KeyStorage) name; no PKCS#11 module is ever loaded here: LoadModule and
 // every session operation raise EElPKCS11Error "unsupported", so a pkcs11:// storage fails to open.
 namespace SBPKCS11Base

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the first-commit TElPKCS11CertStorage.cs stays out (it needs the absent PKCS#11 base
+// Minimal declaration: the first-commit TElPKCS11CertStorage.cs stays out (it needs the absent PKCS#11 base
 // unit). Only the settings the storage engine names are held; Open and the session operations raise "unsupported".
 namespace SBPKCS11CertStorage
 {

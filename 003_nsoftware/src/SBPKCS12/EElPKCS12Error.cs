@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the unit's error class, which SBPKCS12.Errors.cs raises; written from its callers
+// Absent from the first commit: the unit's error class, which SBPKCS12.Errors.cs raises; written from its callers
 // (moved unchanged out of the former SBPKCS12.Declarations.cs).
 namespace SBPKCS12
 {

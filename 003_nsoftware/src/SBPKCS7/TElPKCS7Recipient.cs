@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from the callers in SBPKCS7 (TElPKCS7Message's recipient reader/writer,
+// Absent from the first commit, written from the callers in SBPKCS7 (TElPKCS7Message's recipient reader/writer,
 // the enveloped/authenticated data classes) and SBMessages: the content and recipient type enums, the recipient with its
 // key-agreement encrypted keys, and the interface the signed-data classes implement explicitly.
 using SBLists;

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (SBCMS' TElCMSSignature and TElCMSTimestamp): the
+// Absent from the first commit, written from its callers (SBCMS' TElCMSSignature and TElCMSTimestamp): the
 // advanced (CAdES) validity of a CMS signature.
 namespace SBPKICommon
 {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (SBOCSPClient's response check, Core.CryptoHelpers'
+// Absent from the first commit, written from its callers (SBOCSPClient's response check, Core.CryptoHelpers'
 // signature-validity mapping): the signature validity values the OCSP response check returns.
 namespace SBPKICommon
 {

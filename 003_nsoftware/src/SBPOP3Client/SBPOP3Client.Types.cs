@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the unit's enums, the message-size record and the event delegates, absent from
+// Written from the callers: the unit's enums, the message-size record and the event delegates, absent from
 // every file of the repo. Only the members TElPOP3Client and Core/Pop3Session.cs name.
 namespace SBPOP3Client
 {

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the members TElBaseSocketClient names. The first-commit TElPortKnock.cs stays out (it
+// Minimal declaration: the members TElBaseSocketClient names. The first-commit TElPortKnock.cs stays out (it
 // needs the UDP/TCP client units and more of TElSocket); settings are held and a knock raises "unsupported".
 using SBStringList;
 

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21: TElPublicKeyCrypto.SignDetached sizes the output before signing): the first-commit
+// Written from its caller (TElPublicKeyCrypto.SignDetached sizes the output before signing): the first-commit
 // TElECDSAPublicKeyCrypto has no output estimate. As its siblings (EdDSA, ML-DSA): detached signing and verification only.
 namespace SBPublicKeyCrypto
 {

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; TElSSHServer.SSH2ValidateUserauthSignature): the constructor by signature algorithm
+// Written from its caller (TElSSHServer.SSH2ValidateUserauthSignature): the constructor by signature algorithm
 // with a provider manager, absent from the first commit; as the constructor by algorithm, with the manager passed on.
 namespace SBPublicKeyCrypto
 {

@@ -1,4 +1,4 @@
-// Written for the build (issue 21): the DSA, DH, ElGamal and GOST key materials and the DSA, DH and GOST public-key cryptos are
+// Written for the build: the DSA, DH, ElGamal and GOST key materials and the DSA, DH and GOST public-key cryptos are
 // absent from the first commit, and no built path reaches them: TElPublicKeyCryptoFactory registers and creates them, the
 // working thread and the ElGamal crypto test for them, SBX509 reads the key values. Minimal declarations, the members those callers name only: the key
 // materials hold no provider key (their Load/Save stay the base class's "Unsupported operation"), the cryptos claim no

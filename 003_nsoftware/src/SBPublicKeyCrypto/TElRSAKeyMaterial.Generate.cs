@@ -1,4 +1,4 @@
-// Written from its callers (issue 21: TElPublicKeyMaterial.Generate, as certificate, request and key generation call it):
+// Written from its callers (TElPublicKeyMaterial.Generate, as certificate, request and key generation call it):
 // the RSA key material's key generation is absent. As its first-commit sibling TElECKeyMaterial: the provider key generates.
 namespace SBPublicKeyCrypto
 {

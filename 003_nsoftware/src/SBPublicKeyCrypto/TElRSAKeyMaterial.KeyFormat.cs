@@ -1,6 +1,6 @@
 namespace SBPublicKeyCrypto
 {
-	// Written from its caller (issue 21: CertificateManager's engine): the key format the provider key reports.
+	// Written from its caller (CertificateManager's engine): the key format the provider key reports.
 	public partial class TElRSAKeyMaterial
 	{
 		public TSBRSAKeyFormat KeyFormat

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the TElRSAKeyMaterial blob members the SSH key storage (SBSSHKeyStorage.TElSSHKey)
+// Written from its callers: the TElRSAKeyMaterial blob members the SSH key storage (SBSSHKeyStorage.TElSSHKey)
 // calls, absent from the first commit: the RSAPrivateKey's eight values (two-pass: sizes first) and the public-key encoder;
 // the public key from its values (the SSH server's user-auth signature check).
 using Org.BouncyCastle.Asn1;

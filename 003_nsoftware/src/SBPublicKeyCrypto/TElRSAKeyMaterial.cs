@@ -165,7 +165,7 @@ namespace SBPublicKeyCrypto
 			Size = KeySize;
 		}
 
-		/// <summary>Written from its caller (TElX509Certificate.SaveKeyToBuffer, reached by SBMessages' key transport, issue 21):
+		/// <summary>Written from its caller (TElX509Certificate.SaveKeyToBuffer, reached by SBMessages' key transport):
 		/// the provider key's RSAPrivateKey blob, two-pass as SavePublic.</summary>
 		public override void SaveSecret(ref byte[] Buffer, int Index, ref int Size)
 		{
@@ -216,7 +216,7 @@ namespace SBPublicKeyCrypto
 				return new TElRSAKeyMaterial();
 			}
 
-			/// <summary>Written from its caller (SBMessages' verifier, issue 21): RSASSA-PSS-params (RFC 4055): the hash, the MGF1
+			/// <summary>Written from its caller (SBMessages' verifier): RSASSA-PSS-params (RFC 4055): the hash, the MGF1
 			/// hash, the salt length and the trailer field, with their defaults (SHA-1, SHA-1, 20, 1). Padding mode: 0. False when
 			/// the parameters are not a SEQUENCE.</summary>
 			public bool ReadPSSParams(byte[] Params, int Index, int Size, ref int HashAlgorithm, ref int PaddingMode, ref int MGFHashAlgorithm, ref int SaltSize, ref int TrailerField)

@@ -1,4 +1,4 @@
-// Issue 21 (cf): the hash OID the DC X.509 sign handler sets for the DigestInfo prefix (SBDCPSKServer.cs); it is the
+// The hash OID the DC X.509 sign handler sets for the DigestInfo prefix (SBDCPSKServer.cs); it is the
 // crypto's hash algorithm by OID.
 namespace SBPublicKeyCrypto
 {

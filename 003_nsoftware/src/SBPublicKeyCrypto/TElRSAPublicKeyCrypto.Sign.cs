@@ -1,4 +1,4 @@
-// Written from its callers (issue 21: the X.509 certificate, CRL and request signing, SBPKCS10's SignDetached): the RSA
+// Written from its callers (the X.509 certificate, CRL and request signing, SBPKCS10's SignDetached): the RSA
 // public-key crypto's signing is absent. As its verification (TElRSAPublicKeyCrypto.cs) and the first-commit sibling
 // TElECDSAPublicKeyCrypto: the provider's SignInit/SignUpdate/SignFinal with the PKCS#1 v1.5 context properties (the
 // hash from the signature OID or HashAlgorithm, the DigestInfo prefix, InputIsHash); the signature goes to the output

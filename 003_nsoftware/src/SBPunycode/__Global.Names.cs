@@ -1,6 +1,6 @@
 namespace SBPunycode
 {
-	// Written from its callers (issue 21: CryptoHelpers' general-name and punycode checks); the unit file SBPunycode.cs holds
+	// Written from its callers (CryptoHelpers' general-name and punycode checks); the unit file SBPunycode.cs holds
 	// only the error class.
 	public class __Global
 	{

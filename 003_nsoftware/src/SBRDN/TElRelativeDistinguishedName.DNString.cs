@@ -2,7 +2,7 @@ using System.Text;
 
 namespace SBRDN
 {
-	// Written from their callers (issue 21: CertificateManager's engine and entry, CryptoHelpers): the name as text,
+	// Written from their callers (CertificateManager's engine and entry, CryptoHelpers): the name as text,
 	// "CN=Name, O=Org" in the stored order, RFC 4514 short names (other attributes as dotted OIDs), ',', '+', '"', '\',
 	// '<', '>', ';' and '=' escaped with '\'.
 	public partial class TElRelativeDistinguishedName

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the Rabbit stream cipher functions of the SBRabbit unit are absent from the first commit. Only the
+// Minimal declaration: the Rabbit stream cipher functions of the SBRabbit unit are absent from the first commit. Only the
 // members the first-commit TElBuiltInRabbitSymmetricCrypto (SBBuiltInCryptoEngines.cs, built for its DES/3DES classes) calls; they
 // raise "Unsupported algorithm". Rabbit is not registered with the built-in factory.
 namespace SBRabbit

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; the SSH key storage's SSH1 key blob): SBRandom's bounded random number, absent from the first commit.
+// Written from its caller (the SSH key storage's SSH1 key blob): SBRandom's bounded random number, absent from the first commit.
 namespace SBRandom
 {
 	public partial class __Global

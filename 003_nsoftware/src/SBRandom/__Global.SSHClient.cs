@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; the SSH client's Diffie-Hellman key exchange): a random long integer.
+// Written from its caller (the SSH client's Diffie-Hellman key exchange): a random long integer.
 namespace SBRandom
 {
 	public partial class __Global

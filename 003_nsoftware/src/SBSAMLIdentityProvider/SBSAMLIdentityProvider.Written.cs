@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the SBSAMLIdentityProvider types absent from every file. Callers: TElSAMLIdentityProvider
+// Written from the callers: the SBSAMLIdentityProvider types absent from every file. Callers: TElSAMLIdentityProvider
 // (sessions, partner records, IdP-initiated links, the auth source), TElSimpleSAMLIdPServer, Core/SamlIdPServerHost.cs,
 // Core.SamlEntityData (the partner record's metadata fields).
 using System;

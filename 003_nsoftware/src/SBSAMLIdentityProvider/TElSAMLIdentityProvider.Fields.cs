@@ -1,4 +1,4 @@
-// Declared from the callers (issue 21): the fields and events TElSAMLIdentityProvider's first-commit methods use, absent
+// Declared from the callers: the fields and events TElSAMLIdentityProvider's first-commit methods use, absent
 // from every file. Types as the class's own properties and event accessors give them.
 using System.IO;
 using SBUtils;

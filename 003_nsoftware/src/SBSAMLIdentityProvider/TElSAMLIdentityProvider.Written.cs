@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the TElSAMLIdentityProvider methods its first-commit parts call and no file holds.
+// Written from the callers: the TElSAMLIdentityProvider methods its first-commit parts call and no file holds.
 // Request processing: ProcessSignOnRequest/ProcessLoginForm/ProcessSignOutRequest (first-commit) call ProcessAuthnRequest,
 // ProcessChallenge, ProcessLogoutRequest, CreateResponse, FindSession and SetResponseStatus; the HTTP side (the constructor
 // and ProcessGenericRequest hook the inner HTTP server) calls the Do* handlers, which route a request by its path to those

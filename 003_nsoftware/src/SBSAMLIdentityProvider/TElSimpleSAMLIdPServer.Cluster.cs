@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the cluster-event settings and the internal-error event that
+// Written from the callers: the cluster-event settings and the internal-error event that
 // TElSimpleSAMLIdPServerSessionThread.Setup hands from the server to each connection's identity provider. No file holds them.
 // The settings are held and passed on; nothing in the tree processes cluster events. OnErrorInternal is held on the
 // provider; the server's FireErrorInternal reports such an error through the server's OnError.

@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the unit's globals the IdP host names (session stages as text, for the session
+// Written from the callers: the unit's globals the IdP host names (session stages as text, for the session
 // state it saves and restores and the stage events it reports). A stage's text is its name without the "idps" prefix.
 using System;
 

@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): SBSAMLServiceProvider's error class (raised by TElSAMLServiceProvider and
+// Written from the callers: SBSAMLServiceProvider's error class (raised by TElSAMLServiceProvider and
 // TElSAMLSPSession) and the in-memory one-time-use cache the SP host creates (TElSAMLMemoryOneTimeUseCache over the
 // first-commit TElSAMLCustomOneTimeUseCache: assertions remembered by issuer and ID).
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the members of TElSAMLServiceProvider its own first-commit methods call and no
+// Written from the callers: the members of TElSAMLServiceProvider its own first-commit methods call and no
 // file declares: session lookup/stage/state (FindSession, FindBySAMLSession, ChangeSessionStage, SaveSessionState),
 // reading incoming messages (LoadRequest, LoadResponse: POST body, redirect URL or a raw HTTP request; InResponseTo,
 // Destination and signature-policy checks), processing a Response's assertions (ProcessAssertions: status, validity

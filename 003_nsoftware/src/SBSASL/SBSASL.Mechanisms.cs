@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-// Written from their caller (issue 21): the SASL mechanism clients that the first-commit SBSASL.__Global.CreateSASLClient
+// Written from their caller: the SASL mechanism clients that the first-commit SBSASL.__Global.CreateSASLClient
 // (in SBIMAPClient/SBIMAPClient.cs) names and that are in no file of the repo. Each works on the client's named values
 // ("UserName", "Password", "AccessToken", "AuthID", "Realm", "URI") and the unit's own helpers (DigestMD5Parse, the Scram*
 // functions, the error codes): LOGIN (user name, then password), CRAM-MD5 (RFC 2195), DIGEST-MD5 (RFC 2831, qop=auth; with

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the SMTP client class of the SBSMTPClient unit is in no file of the repo.
+// Absent from the first commit: the SMTP client class of the SBSMTPClient unit is in no file of the repo.
 // Written from its callers (Core/SBSMTPClient.cs, the SMTPClient engine, and Core/SmtpExtensionInfo.cs), in the shape of
 // the unit's POP3 sibling (TElPOP3Client on the simple SSL client): RFC 5321 over the connection the base class opens.
 // Open reads the greeting, says EHLO (HELO when EHLO is refused) and reads the extensions, and upgrades with STARTTLS

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; Core/SshSession.cs sets and reads them on the simple SSH client): the base client's
+// Written from their callers (Core/SshSession.cs sets and reads them on the simple SSH client): the base client's
 // connection settings (local binding, IPv6, speed limits, SOCKS proxy, web tunnel), handed to the socket when Open connects
 // (the socket itself refuses proxies, so the web tunnel's answer stays empty), the user-auth settings and the negotiated
 // algorithms of the SSH client, and the close event with its reason (error or normal close).

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the first-commit TElSimpleSSHClient derives from it): TElSSHBaseClient, absent from
+// Written from its callers (the first-commit TElSimpleSSHClient derives from it): TElSSHBaseClient, absent from
 // the first commit. It owns the SSH client TElSSHClient (FClient) and its tunnel list, and carries its traffic over a TCP
 // socket (SBSocket.TElSocket) to Address:Port: FClient's OnSend writes to the socket, OnReceive reads from it (at most SocketTimeout ms), and
 // DoMessageLoop lets FClient analyse what arrives. Errors of FClient end the message loop (FErrorCode). The server's host

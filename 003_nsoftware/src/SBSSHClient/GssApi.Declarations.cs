@@ -1,4 +1,4 @@
-// Minimal declarations (issue 21): the GSS-API types the first-commit SSH client names (the unit is absent from the first
+// Minimal declarations: the GSS-API types the first-commit SSH client names (the unit is absent from the first
 // commit). No mechanism exists, so the client never offers GSS-API key exchange or authentication; the operations raise.
 namespace GssApi
 {

@@ -1,4 +1,4 @@
-// Minimal declarations (issue 21): members of the first-commit SSH client TElSSHClient absent from every file of the
+// Minimal declarations: members of the first-commit SSH client TElSSHClient absent from every file of the
 // first commit that serve protocols the built client does not run: SSH-1 (its first-commit parsers and senders stay in
 // the build and reach these), GSS-API authentication/key exchange (no mechanism exists), host-based authentication, the
 // client's own cipher objects (the transport's ciphers are in TElSSHClass), X.509 host keys' certificate blob and

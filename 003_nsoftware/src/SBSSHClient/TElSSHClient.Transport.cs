@@ -1,4 +1,4 @@
-// Written from their callers (issue 21): the members of the first-commit SSH client TElSSHClient that are absent from
+// Written from their callers: the members of the first-commit SSH client TElSSHClient that are absent from
 // every file of the first commit. The receive loop (AnalyseBuffer: identification line, packet header, MAC check) is
 // modelled on the first-commit TElSSHServer.AnalyseBuffer for the server-to-client direction; the packet dispatcher hands
 // each message to the first-commit SSH2Parse* handlers; written here: the server's KEXINIT (algorithm choice, RFC 4253

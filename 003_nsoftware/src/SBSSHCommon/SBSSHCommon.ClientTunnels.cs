@@ -1,4 +1,4 @@
-// Written from their callers (issue 21): the SBSSHCommon tunnel types the first-commit SSH client names, absent from the
+// Written from their callers: the SBSSHCommon tunnel types the first-commit SSH client names, absent from the
 // first commit (names as the first-commit SBSimpleSSH/SBSftp callers use them). A tunnel describes what the client asks for once logged in (a command, a shell, a subsystem, a forwarding);
 // each channel opened for it is a TElSSHTunnelConnection kept in its connection list. TElSSHTunnelList holds the tunnels
 // a client sets up in order.

@@ -1,4 +1,4 @@
-// Minimal declarations (issue 21): SBSSHCommon types the built SSH units name but that are absent from the first commit and
+// Minimal declarations: SBSSHCommon types the built SSH units name but that are absent from the first commit and
 // not used on the built path (the tunnel descriptions a client asks for; the user-auth handler, which claims no key).
 // TElCustomSSHTunnel moved here from SBSSHCommon.Declarations.cs, which SBSSHCommon.cs (now built) replaces.
 namespace SBSSHCommon

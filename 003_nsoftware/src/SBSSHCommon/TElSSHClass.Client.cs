@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the members of the absent SSH transport base TElSSHClass that the first-commit
+// Written from its callers: the members of the absent SSH transport base TElSSHClass that the first-commit
 // client TElSSHClient (SBSSHClient) overrides or reads. Additive partial of SBSSHCommon/TElSSHClass.cs.
 using System;
 

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; Core/SshSettings.Apply.cs applies the SSHClient component's settings through them,
+// Written from their callers (Core/SshSettings.Apply.cs applies the SSHClient component's settings through them,
 // Core/SshSession.cs reads the negotiated algorithms): TElSSHClass' algorithm priorities, the base configuration, the
 // software name, compression and obfuscation settings, strict KEX mode, the provisional KEXINIT name-lists and the
 // KEXINIT-received event. Additive partial of SBSSHCommon/TElSSHClass.cs.

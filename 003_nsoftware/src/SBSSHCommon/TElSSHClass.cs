@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): TElSSHClass, the SSH-2 transport base of TElSSHClient and TElSSHServer, is absent
+// Written from its callers: TElSSHClass, the SSH-2 transport base of TElSSHClient and TElSSHServer, is absent
 // from the first commit. Only the members the built callers name (TElSSHServer's receive loop AnalyseBuffer, send path
 // SSH2SendOnTransportLayer and user-auth signature check) are here: buffers, states, the crypto provider manager and peer
 // certificate the signature check reads, the packet header parse, packet protection (aes128/192/256-ctr with

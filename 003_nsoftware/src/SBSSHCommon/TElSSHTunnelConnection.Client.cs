@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the SSH client unit SBSSHClient): the tunnel a client channel was opened for.
+// Written from its callers (the SSH client unit SBSSHClient): the tunnel a client channel was opened for.
 // Additive partial of SBSSHCommon/TElSSHTunnelConnection.cs.
 namespace SBSSHCommon
 {

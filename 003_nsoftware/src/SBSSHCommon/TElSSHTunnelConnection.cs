@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): TElSSHTunnelConnection, the channel of an SSH connection, is absent from the first
+// Written from its callers: TElSSHTunnelConnection, the channel of an SSH connection, is absent from the first
 // commit. Only the members TElSSHServer and the client's TElSSHClientTunnelConnection (which overrides its virtual
 // accessors and calls them through base) name: the owning transport, channel numbers and states, window and packet sizes,
 // exit status/signal/message, the close type, the data/extended-data/close/window events, and its class reference.

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; the SSH client unit SBSSHClient, SBSimpleSSH, SBSftp): the unit's buffer manager and
+// Written from their callers (the SSH client unit SBSSHClient, SBSimpleSSH, SBSftp): the unit's buffer manager and
 // wire text codec, absent from the first commit.
 namespace SBSSHCommon
 {

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; the SSH client unit SBSSHClient): the SSH-2 names and message numbers the
+// Written from their callers (the SSH client unit SBSSHClient): the SSH-2 names and message numbers the
 // SBSSHConstants unit lacks in the first commit (RFC 4250-4254, 4419, 5656, 6187, 8308, 8731, 9142 names). Tables are
 // indexed by the unit's SSH_KEX_/SSH_PK_ ids; names whose value the code does not make certain are empty (never offered).
 namespace SBSSHConstants

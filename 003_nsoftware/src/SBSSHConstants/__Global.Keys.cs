@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the SSH key-name constants and curve tables the SSH key storage
+// Absent from the first commit: the SSH key-name constants and curve tables the SSH key storage
 // (SBSSHKeyStorage.TElSSHKey) reads, written from those callers. The names are the public SSH algorithm names
 // (RFC 4253, RFC 5656, RFC 8709, the OpenSSH certificate and security-key names); the curve table follows the
 // order Core.KeyAlgorithmMapper gives the curve IDs (RFC 5656's list, then curve25519/curve448), the key lengths

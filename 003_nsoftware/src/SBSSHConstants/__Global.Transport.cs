@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; the SSH client/server units): the SSH-2 transport names and sizes the
+// Written from their callers (the SSH client/server units): the SSH-2 transport names and sizes the
 // SBSSHConstants unit lacks in the first commit. Each table is indexed by the unit's SSH_EA_/SSH_MA_/SSH_CA_ ids.
 namespace SBSSHConstants
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the key storage the SSH server takes its host keys from (TElSSHServer.FKexKeyStorage);
+// Written from its callers: the key storage the SSH server takes its host keys from (TElSSHServer.FKexKeyStorage);
 // the first-commit storage unit is absent. A list of keys.
 namespace SBSSHKeyStorage
 {

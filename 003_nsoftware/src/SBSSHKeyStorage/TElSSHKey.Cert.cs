@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (TElSSHKey.ParsePublicKey, which names ParseSSHCert for the
+// Absent from the first commit, written from its callers (TElSSHKey.ParsePublicKey, which names ParseSSHCert for the
 // "-cert" key names; Core.SshKeyManager's certificate parameters and GenerateCert): OpenSSH certificates (the OpenSSH
 // PROTOCOL.certkeys layout: name, nonce, the key's public values, serial, type, key id, principals, validity, critical
 // options, extensions, reserved, signature key, signature). Validity 0 and 2^64-1 are the empty dates (no limit); a

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; the SSH client unit SBSSHClient): the key members the client reads, absent from
+// Written from their callers (the SSH client unit SBSSHClient): the key members the client reads, absent from
 // the first commit. Additive partial of TElSSHKey.
 namespace SBSSHKeyStorage
 {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (Core.SshKey, Core.SshKeyManager and the first-commit
+// Absent from the first commit, written from its callers (Core.SshKey, Core.SshKeyManager and the first-commit
 // TElSSHKey partials, whose fields, encoders, public-key text parser and signature code are in the other files): the key's
 // construction, properties, copies, generation over the built-in provider's key materials, the public-key forms
 // (OpenSSH line "type base64 comment", the SSH wire blob) and the OpenSSH private-key file ("openssh-key-v1", RFC 4251

@@ -1,4 +1,4 @@
-// Minimal declarations (issue 21): the TElSSHKey members the first-commit partials and Core.SshKeyManager name for the key
+// Minimal declarations: the TElSSHKey members the first-commit partials and Core.SshKeyManager name for the key
 // forms this build does not read or write: security-key (SK) and ML-DSA keys. The parsers answer "not this form" (false);
 // the generator raises the unit's "unsupported format" error.
 using SBBaseClasses;

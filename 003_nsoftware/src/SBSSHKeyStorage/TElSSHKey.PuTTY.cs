@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from their caller, the first-commit TElSSHKey.ParsePuttyPrivateKey: the
+// Absent from the first commit, written from their caller, the first-commit TElSSHKey.ParsePuttyPrivateKey: the
 // PuTTY key file's names and helpers, and the writer of the same form (SavePrivateKey in kfPuTTY/kfPuTTY3). A PuTTY key
 // file is "Name: value" lines ("PuTTY-User-Key-File-2/3: <algorithm>", Encryption, Comment, Public-Lines with the base64 public blob, for version 3 with encryption the Argon2 key derivation
 // fields, Private-Lines with the base64 private blob, Private-MAC). Version 2: the AES-256-CBC key is SHA-1(0,0,0,0 |

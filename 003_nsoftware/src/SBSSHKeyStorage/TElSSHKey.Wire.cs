@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; TElSSHServer.SSH2ValidateUserauthSignature): loading a key from its SSH wire blob,
+// Written from its callers (TElSSHServer.SSH2ValidateUserauthSignature): loading a key from its SSH wire blob,
 // absent from the first commit. Certificate blobs (the OpenSSH "-cert-" names) go to ParseSSHCert, plain keys to the blob parser.
 namespace SBSSHKeyStorage
 {

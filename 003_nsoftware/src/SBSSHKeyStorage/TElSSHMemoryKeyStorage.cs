@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; Core/SftpComponent.cs and Core/SshSession.cs, absent from every file): the in-memory key
+// Written from its callers (Core/SftpComponent.cs and Core/SshSession.cs, absent from every file): the in-memory key
 // storage, a list of keys read from and written to a file of public keys, one OpenSSH public-key line each.
 using System.IO;
 

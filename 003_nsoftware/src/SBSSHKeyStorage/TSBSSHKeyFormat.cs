@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the SSH key storage's key-format enumeration, written from its callers
+// Absent from the first commit: the SSH key storage's key-format enumeration, written from its callers
 // (TElSSHKey and Core.KeyAlgorithmMapper, whose switch lists the members in this order).
 namespace SBSSHKeyStorage
 {

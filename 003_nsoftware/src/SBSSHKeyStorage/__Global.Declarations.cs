@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the SBSSHKeyStorage unit's __Global is absent from the first commit; the members Core/CommonHelpers.cs
+// Minimal declaration: the SBSSHKeyStorage unit's __Global is absent from the first commit; the members Core/CommonHelpers.cs
 // and Core.SshKeyManager name.
 namespace SBSSHKeyStorage
 {

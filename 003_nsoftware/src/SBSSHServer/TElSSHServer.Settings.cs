@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; Core/SshSettings.Apply.cs applies the component settings to a server, and
+// Written from their callers (Core/SshSettings.Apply.cs applies the component settings to a server, and
 // GetAlgorithmStrings makes one with an owner): the owner constructor and the window sizes (held in the first-commit fields).
 namespace SBSSHServer
 {

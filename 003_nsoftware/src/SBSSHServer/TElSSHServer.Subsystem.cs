@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the "subsystem" channel request (RFC 4254 6.5) the SFTP server runs on, with the
+// Written from its callers: the "subsystem" channel request (RFC 4254 6.5) the SFTP server runs on, with the
 // first-commit OnBeforeOpenSubsystem/OnOpenSubsystem events of TElSSHServer, the channel's receive window kept open
 // with WINDOW_ADJUST (RFC 4254 5.2) as the subsystem consumes what it is given, and the subsystem channel closed when the
 // peer's EOF ends its input (RFC 4254 5.3); also the first-commit OnBeforeOpenCommand event, which the "exec" request

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the members of TElSSHServer that the first-commit receive loop (AnalyseBuffer),
+// Written from its callers: the members of TElSSHServer that the first-commit receive loop (AnalyseBuffer),
 // send path (SSH2SendOnTransportLayer), identification line and channel close (SSH2CloseTunnel) call and that are absent
 // from the first commit: the constructor and public events, Open/DataAvailable (as TElSSHClient's), the client
 // identification line, KEXINIT, the packet dispatcher with the curve25519-sha256 key exchange (RFC 8731) signed by the

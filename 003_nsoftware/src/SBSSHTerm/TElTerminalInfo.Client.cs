@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the SSH client's pty request, SSH2EncodePtyModes): the terminal's type, size and
+// Written from its callers (the SSH client's pty request, SSH2EncodePtyModes): the terminal's type, size and
 // mode values (RFC 4254 8: opcode -> value). Additive partial of TElTerminalInfo.Declarations.cs.
 namespace SBSSHTerm
 {

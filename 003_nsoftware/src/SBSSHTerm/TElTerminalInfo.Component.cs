@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; Core/SshSession.cs makes the terminal info with an owner): the constructors.
+// Written from its caller (Core/SshSession.cs makes the terminal info with an owner): the constructors.
 namespace SBSSHTerm
 {
 	public partial class TElTerminalInfo

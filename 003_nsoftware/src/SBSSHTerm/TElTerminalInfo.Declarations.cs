@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the terminal description the SSH server's pty events carry; the first-commit SBSSHTerm
+// Minimal declaration: the terminal description the SSH server's pty events carry; the first-commit SBSSHTerm
 // unit holds only its change event. A name only: the built server refuses "pty-req".
 namespace SBSSHTerm
 {

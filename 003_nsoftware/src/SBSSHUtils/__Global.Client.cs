@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the SSH client unit SBSSHClient): the signed 32-bit wire reader.
+// Written from its callers (the SSH client unit SBSSHClient): the signed 32-bit wire reader.
 namespace SBSSHUtils
 {
 	public partial class __Global

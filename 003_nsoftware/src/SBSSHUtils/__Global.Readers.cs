@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; the SSH key storage, the SFTP common unit and the SSH client/server units): the SSH
+// Written from their callers (the SSH key storage, the SFTP common unit and the SSH client/server units): the SSH
 // wire readers of the SBSSHUtils unit, absent from the first commit. Index is where the field starts, Size the length of the
 // data in P; a field running past Size raises the unit's "Invalid size".
 namespace SBSSHUtils

@@ -525,7 +525,7 @@ namespace SBSSLCommon
 }
 
 
-// TElSSLCertURL (namespace SBSSLCommon) moved unchanged to SBSSLCommon/TElSSLCertURL.cs (issue 21).
+// TElSSLCertURL (namespace SBSSLCommon) moved unchanged to SBSSLCommon/TElSSLCertURL.cs.
 
 
 namespace SBSSLCommon

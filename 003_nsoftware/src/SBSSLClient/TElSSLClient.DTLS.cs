@@ -1,4 +1,4 @@
-// Written for the DTLS client engine (issue 21; additive to the declared TElSSLClient): what SBDTLSClient.TElDTLSClient,
+// Written for the DTLS client engine (additive to the declared TElSSLClient): what SBDTLSClient.TElDTLSClient,
 // which derives from it, needs of it. The events are raised through these members (an event can be raised only in the
 // class declaring it). The DTLS handshake runs BouncyCastle's client peer below: the server certificate goes to
 // OnCertificateValidate (unless the handler answers cvOk the handshake is refused, bad_certificate), the versions offered

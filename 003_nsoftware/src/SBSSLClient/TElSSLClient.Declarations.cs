@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the SSL engine's client class as Core.TlsClientSettingsBase (the TLS settings base of the
+// Minimal declaration: the SSL engine's client class as Core.TlsClientSettingsBase (the TLS settings base of the
 // CRL/OCSP managers) names it. The class is in no file of the repo: its settings and events are held, nothing is
 // negotiated (no member of the engine's record layer/handshake is declared).
 using SBSSLCommon;

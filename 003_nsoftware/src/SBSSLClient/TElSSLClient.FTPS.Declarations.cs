@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the SSL engine client's members the FTPS client (SBSimpleFTPS) names; the engine is
+// Written from its callers: the SSL engine client's members the FTPS client (SBSimpleFTPS) names; the engine is
 // in no file of the repo. Disabled (Enabled = false) it passes plain FTP channels through unchanged (Open/Resume make it
 // active at once; data goes through OnSend/OnReceive/OnData). Enabled (the default), Open runs TLS over BouncyCastle's
 // client protocol in its non-blocking form, carried by the same events (as the simple SSL client runs it over the socket).

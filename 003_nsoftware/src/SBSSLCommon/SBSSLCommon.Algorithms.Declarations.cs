@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the SSL engine's algorithm codes, TElSSLClass, connection info, client extension set,
+// Minimal declaration: the SSL engine's algorithm codes, TElSSLClass, connection info, client extension set,
 // remote-signing parameters and event delegates as named by Core.ConnectionInfoCore and Core.TlsClientSettingsBase (TLS settings base of the CRL/OCSP managers). The engine unit holding
 // them is in no file of the repo; only the members those callers name are declared.
 namespace SBSSLCommon
@@ -55,7 +55,7 @@ namespace SBSSLCommon
 	{
 		// The server name indication the FTPS client fills in (SBSimpleFTPS PrepareCtlClient).
 		public readonly TElServerNameSSLExtension ServerName = new TElServerNameSSLExtension();
-		// The DTLS-SRTP profiles the DTLS client offers (the DTLS client component reads it, issue 21).
+		// The DTLS-SRTP profiles the DTLS client offers (the DTLS client component reads it).
 		public readonly TElUseSRTPSSLExtension UseSRTP = new TElUseSRTPSSLExtension();
 		readonly System.Collections.Generic.List<SBRDN.TElRelativeDistinguishedName> FAcceptableCAs = new System.Collections.Generic.List<SBRDN.TElRelativeDistinguishedName>();
 

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the SSL engine's extension-set base and its "extensions prepared" event as the FTPS
+// Minimal declaration: the SSL engine's extension-set base and its "extensions prepared" event as the FTPS
 // client (SBSimpleFTPS) names them. The engine unit holding them is in no file of the repo.
 namespace SBSSLCommon
 {

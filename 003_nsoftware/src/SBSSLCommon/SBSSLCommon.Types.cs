@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the SBSSLCommon types the unit's extension classes name, written from
+// Absent from the first commit: the SBSSLCommon types the unit's extension classes name, written from
 // those callers (only the members they use).
 using SBBaseClasses;
 

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21, Core.DtlsClientComponent): the PSK identity hint of a peer's extension set (the
+// Written from its caller (Core.DtlsClientComponent): the PSK identity hint of a peer's extension set (the
 // server's hello). The written engines offer no PSK suites, so it stays empty on the client side.
 namespace SBSSLCommon
 {

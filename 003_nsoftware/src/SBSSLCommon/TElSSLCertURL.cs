@@ -1,4 +1,4 @@
-// Moved unchanged from SBSSLClient/SBSSLClient.cs (issue 21; that file holds several units and stays out of the build):
+// Moved unchanged from SBSSLClient/SBSSLClient.cs (that file holds several units and stays out of the build):
 // the URL entry of the client-certificate-URLs extension (SBSSLCommon/TElClientCertURLsSSLExtension.cs).
 using SBPublicKeyCrypto;
 using SBBaseClasses;

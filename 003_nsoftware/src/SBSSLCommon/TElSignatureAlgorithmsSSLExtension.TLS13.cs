@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the getter of the TLS 1.3 code that SBSSLExtensions.cs's TLS13Algorithms
+// Absent from the first commit: the getter of the TLS 1.3 code that SBSSLExtensions.cs's TLS13Algorithms
 // property calls, written as the inverse of its SetTLS13Algorithm (hash entry high byte, signature entry low byte).
 namespace SBSSLCommon
 {

@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the mail and FTPS clients' TLS mode, absent from every file of the repo.
+// Written from the callers: the mail and FTPS clients' TLS mode, absent from every file of the repo.
 namespace SBSSLCommon
 {
 	public enum TSBSSLMode

@@ -1,4 +1,4 @@
-// Written for the DTLS server engine (issue 21; additive to the written TElSSLServer): what SBDTLSServer.TElDTLSServer,
+// Written for the DTLS server engine (additive to the written TElSSLServer): what SBDTLSServer.TElDTLSServer,
 // which derives from it, needs of it. The events are raised through these members (an event can be raised only in the
 // class declaring it), and the same BouncyCastle server peer (certificate, client certificates, extensions) runs the
 // handshake, offering DTLS versions: the unit's version flags name the TLS version the DTLS version is built on, 4 and 8

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the members of the TLS server engine the FTP server unit (SBFTPSServer's
+// Written from its callers: the members of the TLS server engine the FTP server unit (SBFTPSServer's
 // TElFTPSServer) calls on its template, control-channel and data-channel servers. Additive to TElSSLServer.Written.cs.
 namespace SBSSLServer
 {

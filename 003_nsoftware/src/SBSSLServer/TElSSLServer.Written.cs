@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the TLS server engine under the simple SSL server. The first-commit TElSSLServer
+// Absent from the first commit: the TLS server engine under the simple SSL server. The first-commit TElSSLServer
 // partials (TElSSLServer*.cs, SBSSLServer.TLS1/TLS13.cs) rest on the absent TElSSLClass record layer and stay out, as the
 // client's TElSSLClient does. Written from the callers (the first-commit TElSimpleSSLServerThread and Core/TlsServerHost.cs),
 // as the simple SSL client is: the handshake and records run over BouncyCastle's TLS server protocol (TLS 1.0-1.3, the

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21): TElSimpleSAMLServer and TElSimpleSAMLIdPServer override EnsureKeysReady and call
+// Written from its caller: TElSimpleSAMLServer and TElSimpleSAMLIdPServer override EnsureKeysReady and call
 // the base first; the simple SSL server itself prepares no keys there.
 namespace SBSSLServer
 {

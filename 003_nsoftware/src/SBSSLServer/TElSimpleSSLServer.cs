@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the simple SSL server, written from its callers (the first-commit
+// Absent from the first commit: the simple SSL server, written from its callers (the first-commit
 // TElSimpleSSLServerThread, SBSimpleOAuth2's redirect receiver and Core/TlsServerHost.cs): a TCP server whose connections
 // are first-commit TElSimpleSSLServerThread objects, each copying these settings into its own TLS server engine
 // (TElSSLServer, written over BouncyCastle's TLS server) and raising its events here with the thread as the sender.

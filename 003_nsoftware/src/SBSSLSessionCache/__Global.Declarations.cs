@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): only the members Core.ProviderSettings (the global settings every CamelCase
+// Minimal declaration: only the members Core.ProviderSettings (the global settings every CamelCase
 // component engine reads and writes) names. The first-commit unit stays out of the build; this holds the setting.
 namespace SBSSLSessionCache
 {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the TLS servers' session pool, written from its callers (Core/TlsServerHost.cs,
+// Absent from the first commit: the TLS servers' session pool, written from its callers (Core/TlsServerHost.cs,
 // the simple SSL server): the written TLS engine resumes no sessions, so the pool is held and stays empty.
 using SBBaseClasses;
 

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the SFTP protocol core of TElSftpClient, absent from every file of the first commit
+// Written from its callers: the SFTP protocol core of TElSftpClient, absent from every file of the first commit
 // (the first-commit partials hold the request queues, the transfer/removal manager handlers, the text-mode caches and the
 // tunnel handlers). SFTP version 3 (draft-ietf-secsh-filexfer-02): the INIT/VERSION handshake, the packet parser
 // AnalizeBuffer with its STATUS/HANDLE/DATA/ATTRS/VERSION replies, the requests the transfer and removal managers send

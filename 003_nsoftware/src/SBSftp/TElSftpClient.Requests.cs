@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the simple SFTP client TElSimpleSFTPClient, SBSimpleSftp, written from Core.SftpComponent):
+// Written from its callers (the simple SFTP client TElSimpleSFTPClient, SBSimpleSftp, written from Core.SftpComponent):
 // the SFTP v3 requests of TElSftpClient absent from every file besides the ones TElSftpStream and the managers send
 // (TElSftpClient.Protocol.cs): OPENDIR/READDIR with their NAME reply, REALPATH, STAT/LSTAT, SETSTAT, MKDIR, RMDIR, REMOVE and
 // RENAME, READLINK and SYMLINK, and EXTENDED with its EXTENDED_REPLY (the OpenSSH extensions), each waiting through MessageLoop

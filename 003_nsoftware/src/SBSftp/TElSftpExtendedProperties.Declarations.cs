@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the SFTP extension settings TElSftpClient holds a field of (absent from the first commit;
+// Minimal declaration: the SFTP extension settings TElSftpClient holds a field of (absent from the first commit;
 // nothing on the built path sets or reads them). A name only.
 namespace SBSftp
 {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from their callers in SBSftpCommon (the extended replies, the file
+// Absent from the first commit, written from their callers in SBSftpCommon (the extended replies, the file
 // attributes' ACL list, the transfer manager): the SFTP error class, the base of the extended-reply classes (the reply's
 // raw data with virtual load/save and assignment), an ACL entry (RFC draft-ietf-secsh-filexfer ACE: type, flags, mask,
 // who) and a transfer block (id, offset, size, position in the caller's buffer, state, cached out-of-order data).

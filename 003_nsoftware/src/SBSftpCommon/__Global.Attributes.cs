@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from their callers (TElSftpFileAttributes, SFTPCommon): the SBSftpCommon
+// Absent from the first commit, written from their callers (TElSftpFileAttributes, SFTPCommon): the SBSftpCommon
 // unit's attribute helpers. Times are the SFTP ones (seconds since 1970-01-01 UTC, and the sub-second part in nanoseconds,
 // as GetATimeSeconds rounds it); the ACL is the SFTP v5/v6 form (uint32 acl-flags, uint32 ace-count, then per ACE uint32
 // type, flags, mask and string who); the text hint is the byte of the same order as TSBSftpTextHint (known/guessed text,

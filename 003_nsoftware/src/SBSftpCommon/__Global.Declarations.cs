@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): only the members Core/CommonHelpers.cs (the helper class every CamelCase component
+// Minimal declaration: only the members Core/CommonHelpers.cs (the helper class every CamelCase component
 // reaches through Core.ValueUtilities) names. The unit is not in the build.
 namespace SBSftpCommon
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the SFTP server protocol the "sftp" subsystem runs (absent from every file; the
+// Written from its callers: the SFTP server protocol the "sftp" subsystem runs (absent from every file; the
 // first-commit SBSimpleSFTPServer and SBSftpHandler units name TElSFTPServer). SFTP version 3 (draft-ietf-secsh-filexfer-02):
 // INIT/VERSION, OPEN/READ/WRITE/CLOSE, OPENDIR/READDIR, STAT/LSTAT/FSTAT, SETSTAT/FSETSTAT (size and times), MKDIR/RMDIR,
 // REMOVE, RENAME and REALPATH, over the local file system rooted at BaseDir. Each request is offered first to OnBefore

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the SBSharedResource unit is absent from the first commit): the many-readers /
+// Written from its callers (the SBSharedResource unit is absent from the first commit): the many-readers /
 // one-writer lock the XML transform registry takes (WaitToRead / WaitToWrite, then Done).
 using System.Threading;
 

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the SBSharedResource unit is absent from the first commit): the pool the units take
+// Written from its callers (the SBSharedResource unit is absent from the first commit): the pool the units take
 // their reader/writer locks from (FTP listing cache, SSH forwarding, OCSP/trusted-list factories): Acquire hands out a
 // lock, a released one is kept for the next Acquire.
 using System.Collections.Generic;

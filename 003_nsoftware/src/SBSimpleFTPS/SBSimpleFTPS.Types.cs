@@ -1,4 +1,4 @@
-// Written from their callers (issue 21): the FTPS client's code values as Core.SecureFtpClient names them (the unit keeps
+// Written from their callers: the FTPS client's code values as Core.SecureFtpClient names them (the unit keeps
 // them as short properties: TransferType, AuthCmd, TElFTPFileInfo.FileType), and the error that ends a multi-file
 // operation a handler cancelled.
 namespace SBSimpleFTPS

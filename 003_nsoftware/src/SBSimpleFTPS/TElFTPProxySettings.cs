@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the FTP proxy settings TElSimpleFTPSClient.SetupSocketAddress reads (a proxy
+// Written from its callers: the FTP proxy settings TElSimpleFTPSClient.SetupSocketAddress reads (a proxy
 // type other than 0 with a host sends the control connection to the proxy).
 namespace SBSimpleFTPS
 {

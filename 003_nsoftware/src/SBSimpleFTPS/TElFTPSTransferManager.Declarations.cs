@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the concurrent-download manager TElSimpleFTPSClient.Receive creates when several
+// Minimal declaration: the concurrent-download manager TElSimpleFTPSClient.Receive creates when several
 // connections are allowed. The class is in no file of the repo; running it raises "unsupported".
 namespace SBSimpleFTPS
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the FTP protocol core of TElSimpleFTPSClient, absent from every file of the repo.
+// Written from its callers: the FTP protocol core of TElSimpleFTPSClient, absent from every file of the repo.
 // The first-commit partials (TElSimpleFTPSClient.cs, .2 to .6) and Core.SecureFtpClient call these members; only those
 // are written. Plain FTP over the control connection (RFC 959: commands and one- or multi-line replies), passive (PASV/
 // EPSV) and active (PORT/EPRT) data connections, LIST parsing of the Unix and Windows forms and MLSD/MLST facts (RFC

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the FTPS client unit's globals, absent from the first commit: the reply codes
+// Written from its callers: the FTPS client unit's globals, absent from the first commit: the reply codes
 // each FTP command accepts (RFC 959 and its extensions: 1xx preliminary, 2xx completion, 3xx "send more"), and the
 // unit's error registration (its errors carry their texts, so there is no table to register).
 namespace SBSimpleFTPS

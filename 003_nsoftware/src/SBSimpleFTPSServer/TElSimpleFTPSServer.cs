@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the simple FTP(S) server TElSimpleFTPSServer and its session thread are in no file of
+// Written from its callers: the simple FTP(S) server TElSimpleFTPSServer and its session thread are in no file of
 // the tree. Written from Core.FtpServerHost's calls (members, events and their Action/ErrorCode forms) over the first-commit
 // protocol engine SBFTPSServer.TElFTPSServer, one per session: a TCP listener on System.Net.Sockets (the socket unit's
 // listening side, TElSocket.Bind/Accept, is a declaration that raises "not supported", so the first-commit listening thread in

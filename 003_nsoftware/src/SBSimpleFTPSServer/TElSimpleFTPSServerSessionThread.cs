@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): one client session of TElSimpleFTPSServer (see TElSimpleFTPSServer.cs): the control
+// Written from its callers: one client session of TElSimpleFTPSServer (see TElSimpleFTPSServer.cs): the control
 // socket, the first-commit protocol engine TElFTPSServer it drives, the data connection (passive listener or active connect)
 // and the file requests over the user's base directory.
 using System;

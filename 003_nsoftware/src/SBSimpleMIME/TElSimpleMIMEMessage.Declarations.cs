@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): only the members TElIMAPClient names (its Append overloads for simple messages, its dump lines). The
+// Minimal declaration: only the members TElIMAPClient names (its Append overloads for simple messages, its dump lines). The
 // SBSimpleMIME unit's message class is absent from the first commit: saving one raises "unsupported"; appending a
 // TElMessage or a stream works.
 using System.IO;

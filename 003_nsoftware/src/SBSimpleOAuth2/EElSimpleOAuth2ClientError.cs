@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the simple OAuth 2.0 client's error class, written from its callers
+// Absent from the first commit: the simple OAuth 2.0 client's error class, written from its callers
 // (TElSimpleOAuth2Client raises it with a code and a message, formatted with one string or int parameter).
 using SBBaseClasses;
 

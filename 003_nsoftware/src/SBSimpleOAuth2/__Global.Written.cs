@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the SBSimpleOAuth2 unit's globals (absent from the first commit): the trace-line
+// Written from its callers: the SBSimpleOAuth2 unit's globals (absent from the first commit): the trace-line
 // names of the grant type, options and PKCE mode TElSimpleOAuth2Client logs, and RegisterErrors (moved from the dropped
 // declaration; the unit's error table is absent, so there is nothing to register).
 using SBOAuth2;

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the simple SSH client's error, absent from the first commit.
+// Written from its callers: the simple SSH client's error, absent from the first commit.
 namespace SBSimpleSSH
 {
 	public class EElSimpleSSHClientError : SBBaseClasses.ESecureBlackboxError

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; Core/SshSession.cs subscribes a SBUtils.TSBErrorEvent): the simple client's error
+// Written from its caller (Core/SshSession.cs subscribes a SBUtils.TSBErrorEvent): the simple client's error
 // event, raised for each error of the session as fatal and local.
 namespace SBSimpleSSH
 {

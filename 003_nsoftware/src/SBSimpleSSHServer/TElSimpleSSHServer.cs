@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the simple SSH server the first-commit SBSimpleSSHServer unit's event types name
+// Written from its callers: the simple SSH server the first-commit SBSimpleSSHServer unit's event types name
 // (absent from every file): a TCP listener whose session threads each run a TElSSHServer over the accepted socket, with
 // OnBeforeNewConnection (reject before a session exists), OnNewConnection (the session's TElSSHServer is set up there)
 // and the session's connection information (Core.ConnectionInfoData.ImportFromInternalInfo reads it).

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the simple SSL client's error classes, written from their callers (TElHTTPSClient
+// Absent from the first commit: the simple SSL client's error classes, written from their callers (TElHTTPSClient
 // catches EElSimpleSSLClientError around Open and raises EElSSLClientConnectionLostError when the connection goes).
 using System;
 using SBBaseClasses;

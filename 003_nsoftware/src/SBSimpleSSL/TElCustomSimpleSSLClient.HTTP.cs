@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the members of the simple SSL client base that the first-commit TElHTTPSClient
+// Absent from the first commit: the members of the simple SSL client base that the first-commit TElHTTPSClient
 // calls, written from its calls. FClient stands where the absent TLS engine object (TElSSLClient) stood: DataAvailable
 // reads what the connection has (decrypted when TLS is on) and hands it to HandleIncomingData. The certificate storages,
 // versions, renegotiation mode, automatic validation and the certificate/validator events are held (TElHTTPSClient copies

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the members of the simple SSL client base (and of FClient, which stands
+// Absent from the first commit: the members of the simple SSL client base (and of FClient, which stands
 // where the absent TLS engine object stood) that the first-commit mail client units call, written from their calls.
 namespace SBSimpleSSL
 {

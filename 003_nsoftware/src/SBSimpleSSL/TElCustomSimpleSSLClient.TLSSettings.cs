@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the members of the simple SSL client that Core.TlsClientSettingsBase (the TLS
+// Written from its callers: the members of the simple SSL client that Core.TlsClientSettingsBase (the TLS
 // settings base of the CRL/OCSP managers) sets and reads beyond TElCustomSimpleSSLClient.cs/.HTTP.cs. They are held; the
 // written client (TLS over BouncyCastle) raises only OnTLSPrepare, OnTLSEstablished and OnTLSShutdown (TElCustomSimpleSSLClient.cs)
 // and fills the connection info, version and cipher suite at handshake completion; it does not fill the extension set.

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the members of the simple SSL client Core.TlsClient (the TLSClient engine) calls beyond
+// Minimal declaration: the members of the simple SSL client Core.TlsClient (the TLSClient engine) calls beyond
 // the written client. The written client's TLS (BouncyCastle's client protocol) offers no heartbeat extension, and its
 // key-material exporter works only while the handshake completes (the exporter secret is dropped after it): a keep-alive
 // and a key-material export raise "unsupported".

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the simple SSL client base (TElCustomSimpleSSLClient) and the TLS engine under it
+// Absent from the first commit: the simple SSL client base (TElCustomSimpleSSLClient) and the TLS engine under it
 // (TElSSLClass/TElSSLClient) are in no file of the repo. Written from the callers (the first-commit TElSimpleSSLClient
 // partials, and the members Core/TlsClient.cs calls for a session): TLS runs over BouncyCastle's TLS client protocol
 // (TLS 1.2/1.3), carried by TElBaseSocketClient's own transport (DoSend/DoReceive). The client hello names the host with

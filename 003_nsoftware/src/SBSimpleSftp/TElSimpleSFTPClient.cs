@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; Core.SftpComponent creates and drives it; absent from every file): TElSimpleSFTPClient,
+// Written from its callers (Core.SftpComponent creates and drives it; absent from every file): TElSimpleSFTPClient,
 // the SFTP client over one SSH session. It derives from TElSSHBaseClient (socket, TElSSHClient, message loop), opens a
 // "sftp" subsystem channel and runs the first-commit TElSftpClient over it, whose synchronous calls wait through this
 // client's message loop. Operations: directory listing (with mask and file/directory filter), upload/download of files and

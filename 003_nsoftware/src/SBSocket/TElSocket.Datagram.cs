@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the datagram side of TElSocket (SocketType 1) that the DTLS client component
+// Written from its callers: the datagram side of TElSocket (SocketType 1) that the DTLS client component
 // (Core.DtlsClientComponent) and the DTLS server's socket thread (Core/SocketBase.cs, Core/DtlsServer.cs) name, over a
 // System.Net.Sockets UDP socket. The result codes are the SocketError values, as for the TCP side.
 using System;

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21): the TElSocket members the FTPS client's data connection (SBSimpleFTPS) names.
+// Written from their callers: the TElSocket members the FTPS client's data connection (SBSimpleFTPS) names.
 using System.Net;
 
 namespace SBSocket

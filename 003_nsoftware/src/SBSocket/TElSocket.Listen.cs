@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the listening TCP side of TElSocket that the browser redirect receivers
+// Written from its callers: the listening TCP side of TElSocket that the browser redirect receivers
 // (SBSimpleOAuth2, SBOAuth2) and the FTPS client's active-mode data connection (SBSimpleFTPS) name. State: 3 bound,
 // 5 listening (TSBSocketState.lisListening), 4 connected once a connection is accepted: the accepted connection takes
 // the listening socket's place (each caller serves one peer a socket).

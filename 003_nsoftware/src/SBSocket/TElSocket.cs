@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the SBSocket TCP socket wrapper, written from its callers (SBSocketClient's
+// Absent from the first commit: the SBSocket TCP socket wrapper, written from its callers (SBSocketClient's
 // TElBaseSocketClient): only the members they use. A direct TCP connection over System.Net.Sockets; the result codes are
 // the Winsock-numbered SocketError values the callers test (10035 would block, 10054 reset, 10061 refused ...).
 // State: 0 no socket, 2 socket created, 4 connected (the only state the callers count as active), 6 connecting.
@@ -199,7 +199,7 @@ namespace SBSocket
 		public int PortRangeFrom;
 		public int PortRangeTo;
 		public string PortRangeFilter = "";
-		// An IPv6 listening datagram socket takes IPv4 peers as well (the DTLS server's ListenBinding, issue 21).
+		// An IPv6 listening datagram socket takes IPv4 peers as well (the DTLS server's ListenBinding).
 		public bool DualStack;
 
 		public void Assign(TElClientSocketBinding Source)

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the connection-loss error TElBaseSocketClient raises, written from its callers.
+// Absent from the first commit: the connection-loss error TElBaseSocketClient raises, written from its callers.
 namespace SBSocketClient
 {
 	public class EElSocketClientConnectionLostError : EElSocketClientError

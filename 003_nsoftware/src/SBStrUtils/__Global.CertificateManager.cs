@@ -1,6 +1,6 @@
 namespace SBStrUtils
 {
-	// Written from their callers (issue 21: Core.CertificateLoader, CryptoHelpers.SetGeneralName).
+	// Written from their callers (Core.CertificateLoader, CryptoHelpers.SetGeneralName).
 	public partial class __Global
 	{
 		/// <summary>Zero-based ordinal index of Sub in S, or -1.</summary>

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21): the string helpers the FTPS client (SBSimpleFTPS) calls.
+// Written from their callers: the string helpers the FTPS client (SBSimpleFTPS) calls.
 using System.Text;
 using System.Text.RegularExpressions;
 

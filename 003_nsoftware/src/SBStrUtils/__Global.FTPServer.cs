@@ -1,4 +1,4 @@
-// Written from their callers (issue 21): the string helpers the FTP server unit (SBFTPSServer) calls.
+// Written from their callers: the string helpers the FTP server unit (SBFTPSServer) calls.
 using System.Text;
 
 namespace SBStrUtils

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21: TElHTTPSClient): members of the SBStrUtils unit's absent __Global, additive to the
+// Written from its callers (TElHTTPSClient): members of the SBStrUtils unit's absent __Global, additive to the
 // other written parts.
 namespace SBStrUtils
 {

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21, the IMAP client unit and SBIMAPUtils): members of the SBStrUtils unit's absent
+// Written from their callers (the IMAP client unit and SBIMAPUtils): members of the SBStrUtils unit's absent
 // __Global, additive to the other written parts. Indexes are zero-based, as in the other parts.
 namespace SBStrUtils
 {

@@ -1,4 +1,4 @@
-// SBStrUtils' members the PDF document (Pdf/*) calls, absent from the unit's files (issue 21): written from those
+// SBStrUtils' members the PDF document (Pdf/*) calls, absent from the unit's files: written from those
 // callers. Right-to-left detection, reversal and Arabic shaping work on the Hebrew and Arabic blocks.
 using System.Text;
 

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21: SBXMLSAMLBind's POST form parser): the position of a substring from StartIndex
+// Written from its caller (SBXMLSAMLBind's POST form parser): the position of a substring from StartIndex
 // (0-based, -1 when absent), additive to the other written parts.
 namespace SBStrUtils
 {

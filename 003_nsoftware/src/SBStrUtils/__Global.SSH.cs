@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): SBStrUtils members the SSH key storage and key manager call, absent from the first commit.
+// Written from its callers: SBStrUtils members the SSH key storage and key manager call, absent from the first commit.
 namespace SBStrUtils
 {
 	public partial class __Global

@@ -1,6 +1,6 @@
 namespace SBStrUtils
 {
-	// Written from its callers (issue 21: the storage engines Core.UrlCertificateStorage and Core.Pkcs11KeyStorage, for PKCS#11
+	// Written from its callers (the storage engines Core.UrlCertificateStorage and Core.Pkcs11KeyStorage, for PKCS#11
 	// module paths).
 	public partial class __Global
 	{

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21): XmlSignatureHelper trims the trailing whitespace of a text node.
+// Written from its caller: XmlSignatureHelper trims the trailing whitespace of a text node.
 namespace SBStrUtils
 {
 	public partial class __Global

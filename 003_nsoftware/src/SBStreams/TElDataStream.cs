@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): TElDataStream, written from its callers (TElHTTPSClient's queue of request data;
+// Absent from the first commit: TElDataStream, written from its callers (TElHTTPSClient's queue of request data;
 // SBXMLSAMLCommon names it the same way): a stream to send, the position it started at (a retry rewinds to it) and whether
 // the stream is closed once sent. A byte array is wrapped in a memory stream that is closed once sent.
 using System.IO;

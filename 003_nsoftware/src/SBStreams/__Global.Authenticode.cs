@@ -1,4 +1,4 @@
-// Written from SBAuthenticode's callers (issue 21): skips bytes of a seekable stream.
+// Written from SBAuthenticode's callers: skips bytes of a seekable stream.
 namespace SBStreams
 {
 	public partial class __Global

@@ -1,4 +1,4 @@
-// SBStreams' members the PDF document (Pdf/*) calls, absent from the unit's files (issue 21).
+// SBStreams' members the PDF document (Pdf/*) calls, absent from the unit's files.
 namespace SBStreams
 {
 	public partial class __Global

@@ -1,4 +1,4 @@
-// Written from their caller (issue 21, Core/DtlsServer.cs's client list): the object kept with an item, by the names the
+// Written from their caller (Core/DtlsServer.cs's client list): the object kept with an item, by the names the
 // DTLS server calls (the same as get_Objects/set_Objects).
 namespace SBStringList
 {

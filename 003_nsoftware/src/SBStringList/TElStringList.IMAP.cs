@@ -1,4 +1,4 @@
-// Written from its caller (issue 21, TElIMAPClient's capability list): TElStringList.Sorted, additive to TElStringList.cs.
+// Written from its caller (TElIMAPClient's capability list): TElStringList.Sorted, additive to TElStringList.cs.
 // A sorted list keeps its strings in order (ignoring case unless CaseSensitive): setting Sorted sorts it, Add inserts in place.
 namespace SBStringList
 {

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; the SFTP client's removal manager errors): a copy of the items with their objects.
+// Written from its caller (the SFTP client's removal manager errors): a copy of the items with their objects.
 namespace SBStringList
 {
 	public partial class TElStringList

@@ -1,4 +1,4 @@
-// Minimal declarations (issue 21): the GOST 28147-89 and ChaCha20-Poly1305 cryptos SBMessages' chunked encrypting stream names
+// Minimal declarations: the GOST 28147-89 and ChaCha20-Poly1305 cryptos SBMessages' chunked encrypting stream names
 // (the first-commit classes are absent; the built-in provider has neither cipher). Settings held; construction raises the
 // base's "Unsupported algorithm".
 namespace SBSymmetricCrypto

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): members of the SBTCPServer listener the first-commit simple HTTP(S) server calls,
+// Absent from the first commit: members of the SBTCPServer listener the first-commit simple HTTP(S) server calls,
 // written from those calls: the connections lock it takes around a connection lookup (many readers, one writer), the
 // lookup without the list lock, and registering a connection that has no socket (a request processed in memory).
 using SBSharedResource;

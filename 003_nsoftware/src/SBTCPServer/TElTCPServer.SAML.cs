@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the SAML servers (TElSimpleSAMLSPServer, TElSimpleSAMLIdPServer and their session
+// Written from the callers: the SAML servers (TElSimpleSAMLSPServer, TElSimpleSAMLIdPServer and their session
 // threads) run a session thread without a socket for their offline operations: they set its Owner and ConnectionId and
 // report a failure through HandleException (the server's OnException event).
 using System;

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the SBTCPServer unit's listener and per-connection thread, written from their
+// Absent from the first commit: the SBTCPServer unit's listener and per-connection thread, written from their
 // callers (the first-commit TElSimpleSSLServerThread, Core/TlsServerHost.cs): only the members they use. The listener
 // runs over System.Net.Sockets on a background thread; each accepted connection gets the thread CreateSessionThread
 // makes, which runs Setup, Open, then DataAvailable whenever its socket has data, until the connection is no longer

@@ -1,4 +1,4 @@
-// Written from the JAdES units' callers (issue 21): a lookup for the token signer's certificate, and the token's signature
+// Written from the JAdES units' callers: a lookup for the token signer's certificate, and the token's signature
 // check (over BouncyCastle's CMS, against the signer certificate found in the token or in Storage).
 namespace SBTSPClient
 {

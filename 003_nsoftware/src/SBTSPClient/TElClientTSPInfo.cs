@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the client-side timestamp info is absent from the first commit. Only the members
+// Written from its callers: the client-side timestamp info is absent from the first commit. Only the members
 // the TSP client (TElCustomTSPClient.ProcessReply/MatchTSPRequirements) and SBMessages' TElMessageVerifier call:
 // ParseCMS reads an RFC 3161 timestamp token (a SignedData over a TSTInfo) into the TElTSPInfo fields, keeps the DER
 // MessageImprint with its hash algorithm and hashed data, the token (CMS) and its certificates, and sets LastValidationResult

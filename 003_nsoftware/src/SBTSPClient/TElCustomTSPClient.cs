@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the TSP client base is absent from the first commit. Only the members
+// Written from its callers: the TSP client base is absent from the first commit. Only the members
 // TElFileTSPClient.Timestamp and Core/CommonHelpers.SetupVirtualTSPClient call: the RFC 3161 TimeStampReq for a hash
 // (version 1, message imprint, requested policy, nonce, certReq), the TimeStampResp reader (status, failure info, token
 // read through TSPInfo.ParseCMS), the imprint/nonce match and the error event. Options bit 4 skips the nonce match.

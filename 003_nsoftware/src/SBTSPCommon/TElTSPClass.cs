@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): TElTSPClass, the base of the TSP client and server classes, is absent from the
+// Written from its callers: TElTSPClass, the base of the TSP client and server classes, is absent from the
 // first commit. The derived classes call only its parameterless constructor.
 namespace SBTSPCommon
 {

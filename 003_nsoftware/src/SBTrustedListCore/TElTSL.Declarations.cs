@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the four trusted-list types CertificateManager's entry names in its qualified-status lookup
+// Minimal declaration: the four trusted-list types CertificateManager's entry names in its qualified-status lookup
 // (which raises "unsupported"; see SBTrustedList/__Global.Declarations.cs). The first-commit unit stays out of the build.
 namespace SBTrustedListCore
 {

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers: the built-in KMIP server (TElKMIPBuiltInServer, its
+// Absent from the first commit, written from its callers: the built-in KMIP server (TElKMIPBuiltInServer, its
 // only user that opens it) and the storage engines Core/UrlCertificateStorage.cs and CadesSigning/CertificateStorage.cs.
 // One list of objects, each a certificate (kind 0), a key material (kind 1) or another object (kind 2), with its ID (the
 // built-in server's object group) and its attributes (name -> values, as the server stores them). Removing an object

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (CryptoKeyStorage's engine Core.Pkcs11KeyStorage): the key
+// Absent from the first commit, written from its callers (CryptoKeyStorage's engine Core.Pkcs11KeyStorage): the key
 // storage. It holds copies of the key materials added to it. A storage is opened in memory (Open(), CreateNew(false)) or on a
 // file (Open(ID), CreateNew(true, ID)); Commit writes a file storage back. The first-commit context class works over a
 // provider's key container, whose built-in file form is not in the build, so the file is written here from the callers:

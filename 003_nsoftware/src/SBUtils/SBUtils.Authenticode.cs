@@ -1,4 +1,4 @@
-// Written from SBAuthenticode's callers (issue 21): swaps the bytes of each 16-bit word in place (big- to little-endian UTF-16).
+// Written from SBAuthenticode's callers: swaps the bytes of each 16-bit word in place (big- to little-endian UTF-16).
 namespace SBUtils
 {
 	public partial class __Global

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the ReleaseArrays forms the PKCS#7 message units call, absent from the first commit.
+// Written from its callers: the ReleaseArrays forms the PKCS#7 message units call, absent from the first commit.
 namespace SBUtils
 {
 	public partial class __Global

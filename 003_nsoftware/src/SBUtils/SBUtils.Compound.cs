@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the uint/char array forms and EmptyByteArray the compound file units call
+// Absent from the first commit: the uint/char array forms and EmptyByteArray the compound file units call
 // and the by-value FreeAndNil of the office agile handler,
 // written from those callers.
 namespace SBUtils

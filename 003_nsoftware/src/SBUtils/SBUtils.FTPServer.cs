@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the array length the FTP server unit takes with SBUtils.SBLength.
+// Written from its callers: the array length the FTP server unit takes with SBUtils.SBLength.
 namespace SBUtils
 {
 	public partial class __Global

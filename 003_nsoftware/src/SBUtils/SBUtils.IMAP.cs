@@ -1,4 +1,4 @@
-// Written from its caller (issue 21, the IMAP client unit's SASL error text): a member of SBUtils' absent __Global.
+// Written from its caller (the IMAP client unit's SASL error text): a member of SBUtils' absent __Global.
 namespace SBUtils
 {
 	public partial class __Global

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the char-array SetLength SBStringList.TElStringTokenizer calls for its token
+// Absent from the first commit: the char-array SetLength SBStringList.TElStringTokenizer calls for its token
 // buffer, written from that caller.
 namespace SBUtils
 {

@@ -1,4 +1,4 @@
-// SBUtils' members the PDF document (Pdf/*) calls, absent from the unit's files (issue 21): written from those callers.
+// SBUtils' members the PDF document (Pdf/*) calls, absent from the unit's files: written from those callers.
 namespace SBUtils
 {
 	public partial class __Global

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the bool-array SetLength/ReleaseArray SBPKCS12's empty-password workaround list uses,
+// Absent from the first commit: the bool-array SetLength/ReleaseArray SBPKCS12's empty-password workaround list uses,
 // written from that caller.
 namespace SBUtils
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21: the SAML units SBXMLSAMLCore/SBXMLSAMLProtocol, which free typed fields in place):
+// Written from its callers (the SAML units SBXMLSAMLCore/SBXMLSAMLProtocol, which free typed fields in place):
 // FreeAndNil for a reference of any class type, additive to the other written parts.
 namespace SBUtils
 {

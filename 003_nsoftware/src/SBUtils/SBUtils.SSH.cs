@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): SBUtils members the SSH key storage calls, absent from the first commit.
+// Written from its callers: SBUtils members the SSH key storage calls, absent from the first commit.
 namespace SBUtils
 {
 	public partial class __Global

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; the SSH client unit SBSSHClient): SBUtils members absent from the first commit.
+// Written from their callers (the SSH client unit SBSSHClient): SBUtils members absent from the first commit.
 namespace SBUtils
 {
 	public partial class __Global

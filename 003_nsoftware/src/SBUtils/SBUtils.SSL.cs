@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the int-array SetLength the TLS extension units call, written from those callers.
+// Absent from the first commit: the int-array SetLength the TLS extension units call, written from those callers.
 namespace SBUtils
 {
 	public partial class __Global

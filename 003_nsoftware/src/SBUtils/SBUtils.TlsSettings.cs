@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the string-array SetLength Core.TlsClientSettingsBase calls for its
+// Absent from the first commit: the string-array SetLength Core.TlsClientSettingsBase calls for its
 // [host, IP] endpoint pairs, written from that caller.
 namespace SBUtils
 {

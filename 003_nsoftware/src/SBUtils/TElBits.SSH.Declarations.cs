@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the bit list SBSSHServer's keyboard-interactive events name (echo flags); absent from the
+// Minimal declaration: the bit list SBSSHServer's keyboard-interactive events name (echo flags); absent from the
 // first commit. A name only: the built server offers no keyboard-interactive authentication.
 namespace SBUtils
 {

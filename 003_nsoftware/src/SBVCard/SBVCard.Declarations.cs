@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the calendar class the WebDAV server's CalDAV event delegates name; absent from every
+// Minimal declaration: the calendar class the WebDAV server's CalDAV event delegates name; absent from every
 // file. Nothing built makes one.
 namespace SBVCard
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the WebDAV resource client Core.WebDavClientComponent drives, absent from the
+// Written from its callers: the WebDAV resource client Core.WebDavClientComponent drives, absent from the
 // first commit. Each operation sends its request through the first-commit TElHTTPSWebDAVClient (which builds the
 // method, headers and XML body) and reads the answer: the RFC 4918 multistatus (207) body into storage objects,
 // properties, per-resource errors and locks. The members are the ones the engine calls.

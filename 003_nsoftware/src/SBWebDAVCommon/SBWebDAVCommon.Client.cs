@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the parts of the WebDAV common unit TElHTTPSWebDAVClient names. The unit's
+// Written from the callers: the parts of the WebDAV common unit TElHTTPSWebDAVClient names. The unit's
 // own file is absent; SBWebDAVCommon.pas.cs holds only its enums.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the ACL and CardDAV filter models TElHTTPSWebDAVClient's Acl and AddressBookReport
+// Minimal declaration: the ACL and CardDAV filter models TElHTTPSWebDAVClient's Acl and AddressBookReport
 // serialize. The unit's models are absent; serializing them raises "unsupported".
 using SBBaseClasses;
 using SBXMLCore;

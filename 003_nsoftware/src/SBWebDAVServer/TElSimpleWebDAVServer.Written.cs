@@ -1,4 +1,4 @@
-// Absent from every file (issue 21), written from their callers (the first-commit TElSimpleWebDAVServer and
+// Absent from every file, written from their callers (the first-commit TElSimpleWebDAVServer and
 // Core.WebDavHost, and the WebDAV core TElWebDAVServer.Written.cs): the server's error, its connection thread (the core as
 // its transport, with the owner's settings, events and Basic or Digest authentication), the lock lists and the resource storage that keeps
 // the dead properties (file tags) of the documents. The storage keeps them in memory and Flush writes them under the

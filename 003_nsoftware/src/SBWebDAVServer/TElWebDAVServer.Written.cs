@@ -1,4 +1,4 @@
-// Absent from every file (issue 21): the WebDAV protocol core's main partial. The first-commit TElWebDAVServer partials
+// Absent from every file: the WebDAV protocol core's main partial. The first-commit TElWebDAVServer partials
 // (TElWebDAVServer.cs, .2-.8, _internal) name about 220 further absent members (property registry, lock list, If header,
 // ACL/CalDAV/CardDAV models) and stay out. Written from the callers (TElSimpleWebDAVServer and its connection thread,
 // Core.WebDavHost's events) on the built HTTP layer TElHTTPSServer and the file-system adapter: OPTIONS, PROPFIND (Depth

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the WebSocket common unit's classes beyond its delegates, written from their
+// Absent from the first commit: the WebSocket common unit's classes beyond its delegates, written from their
 // callers (the first-commit TElWebSocketClient, TElHTTPSClient.StartWS, Core.HttpWebSocketClient/WebSocketReaderThread).
 // RFC 6455 framing over the control the client is given (TElSSLClient: SendData/DataAvailable/Close, OnData). Mode 0 is
 // the client side: the frames it sends are masked (TElWebSocketClient.ProcessMsg refuses masked frames it gets).

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the WebSocket server unit's TElWebSocketServer, written from its callers (the
+// Absent from the first commit: the WebSocket server unit's TElWebSocketServer, written from its callers (the
 // simple HTTP(S) server's open-connection event, Core.WebSocketServerHost): the server side of the RFC 6455 framing base
 // (Mode 1: frames go out unmasked) over the HTTP connection that was upgraded, with the peer's handshake values. Frames go
 // out through Send, the connection is closed through CloseControl (both given by the connection thread).

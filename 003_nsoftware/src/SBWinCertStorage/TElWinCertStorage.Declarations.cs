@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the first-commit TElWinCertStorage.cs (CryptoAPI system stores, Windows-only) stays out.
+// Minimal declaration: the first-commit TElWinCertStorage.cs (CryptoAPI system stores, Windows-only) stays out.
 // Only the members the storage engine names; creating one raises "unsupported", so a system:// storage fails to open.
 namespace SBWinCertStorage
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; SBCMS' ATS hash index check): the certificate's hash.
+// Written from its callers (SBCMS' ATS hash index check): the certificate's hash.
 namespace SBX509
 {
 	public partial class TElX509Certificate

@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its callers (CertificateStorage's engine saves a one-certificate storage
+// Absent from the first commit, written from its callers (CertificateStorage's engine saves a one-certificate storage
 // and a single-certificate export through it): the certificate in a format of SaveToBuffer(Password, Format), written to a file;
 // -1 for an unknown format (as TElX509CertificateEx.SaveToFile, which hides this one).
 using System.IO;

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21: SBXMLAdES's certificate IDs with the MD5 digest method).
+// Written from its callers (SBXMLAdES's certificate IDs with the MD5 digest method).
 namespace SBX509
 {
 	public partial class TElX509Certificate

@@ -4,7 +4,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace SBX509Ex
 {
-	// Written from its callers (issue 21: Core.CertificateManager2 and Core.CertificateEntry), only the members they name. The
+	// Written from its callers (Core.CertificateManager2 and Core.CertificateEntry), only the members they name. The
 	// load, export and key members work over TElX509Certificate; Generate* encode the TBSCertificate (v3) and sign it through
 	// TElPublicKeyCryptoFactory as the first-commit SBCRLEx signs a CRL (RSA keys: the built-in provider generates and signs RSA only).
 	public class TElX509CertificateEx : SBX509.TElX509Certificate

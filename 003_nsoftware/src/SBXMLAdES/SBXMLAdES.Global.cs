@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the unit's __Global is absent from the first commit): the XAdES namespace of a
+// Written from its callers (the unit's __Global is absent from the first commit): the XAdES namespace of a
 // version (1 = 1.1.1, 2 = 1.2.2, 3 = 1.3.2, 4 = 1.4.1, the numbering Core.XmlSignatureHelper.ParseXAdESVersion gives; 1.4.1
 // elements other than those named for it stay in the 1.3.2 namespace), its prefix for messages, the timestamp token
 // parser the timestamp elements call, and the DOM node-type names the timestamp and signed-properties loaders use.

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21): the parts of the XAdES model the XML signature engines name (Core.XAdESSignatureHandler,
+// Written from their callers: the parts of the XAdES model the XML signature engines name (Core.XAdESSignatureHandler,
 // XmlSignatureHelper, XadesSignatureConfig, TElXMLSigner) that neither the first-commit SBXMLAdES files nor the written model
 // (SBXMLAdES.Model.cs, SBXMLAdES.Properties.cs) hold: commitment type indications and policy notices (read and written), counter
 // signatures (read; the processor writes them), CRL/OCSP references (read, written and matched by digest) and qualifying-properties

@@ -1,4 +1,4 @@
-// Written from the callers (issue 21; absent from the first commit): the XAdES model elements the first-commit SBXMLAdES
+// Written from the callers (absent from the first commit): the XAdES model elements the first-commit SBXMLAdES
 // files and the XML signature engines name: any-type content, certificate IDs (SigningCertificate/V2), the signature
 // policy id, the production place, data object formats, and the qualifying/signed/unsigned properties that hold the
 // first-commit TElXMLSignedSignatureProperties. Each reads and writes its XAdES element. Not written: commitment type

@@ -1,4 +1,4 @@
-// Written from the callers (issue 21; absent from the first commit): the signature policy id, the production place,
+// Written from the callers (absent from the first commit): the signature policy id, the production place,
 // data object formats and the property containers (QualifyingProperties > SignedProperties > SignedSignatureProperties
 // (first commit) / SignedDataObjectProperties, UnsignedProperties > UnsignedSignatureProperties), each reading and
 // writing its XAdES element. The engines' members (Target, prefixes, lists) are those the declarations held.

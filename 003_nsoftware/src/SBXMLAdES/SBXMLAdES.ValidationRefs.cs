@@ -1,4 +1,4 @@
-// Written from the callers in SBXMLAdESIntf (issue 21; absent from the first commit): the XAdES -C/-X/-XL/-A elements of
+// Written from the callers in SBXMLAdESIntf (absent from the first commit): the XAdES -C/-X/-XL/-A elements of
 // UnsignedSignatureProperties (complete certificate/revocation references, certificate/revocation values, timestamp
 // validation data) and the property lists that hold them, each reading and writing its XAdES element (CertRefs of Cert;
 // CRLRefs/OCSPRefs of CRLRef/OCSPRef; EncapsulatedX509Certificate; CRLValues/OCSPValues of EncapsulatedCRLValue/

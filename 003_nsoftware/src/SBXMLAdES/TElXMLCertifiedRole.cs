@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the certified role elements and the timestamp list base the first-commit
+// Written from the callers: the certified role elements and the timestamp list base the first-commit
 // SBXMLAdES files name but no file holds.
 using System;
 using System.Collections;

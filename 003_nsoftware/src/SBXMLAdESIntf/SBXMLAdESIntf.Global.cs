@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the unit's __Global is absent from the first commit): the certificates, CRLs and OCSP
+// Written from its callers (the unit's __Global is absent from the first commit): the certificates, CRLs and OCSP
 // responses held by XAdES certificate/revocation values copied into storages (an OCSP copy is tagged with its source), the
 // worse of two chain validities (SBJAdES' ranking), and the empty date test of XML date values.
 using System;

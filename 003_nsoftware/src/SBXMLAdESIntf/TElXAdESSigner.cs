@@ -1,4 +1,4 @@
-// The unit is built whole (issue 21): its bodies stand behind this symbol.
+// The unit is built whole: its bodies stand behind this symbol.
 #define SBS_XMLAD
 using System;
 

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the document codecs the XML parser reads
+// Written from its callers (absent from the first commit): the document codecs the XML parser reads
 // characters through (TElXMLParser.fDocEnc, TElXMLDOMDocument.fEnc). A codec holds the decoded text of its input;
 // positions are character offsets into it. TElXMLStringCodec takes the text directly (Data), TElXMLUTF8Codec and the
 // named-charset codec decode bytes.

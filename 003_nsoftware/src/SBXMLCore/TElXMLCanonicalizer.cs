@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the canonical forms behind
+// Written from its callers (absent from the first commit): the canonical forms behind
 // TElXMLDOMNode.GetOuterXMLCanonical and the canonical save methods (W3C Canonical XML 1.0/1.1 and Exclusive XML
 // Canonicalization 1.0, with or without comments; "minimal" as inclusive 1.0). The node-set is the node with its
 // descendants: for an element, namespace declarations in scope from its ancestors are rendered on it (inclusive), or

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the DOM's element and document (see
+// Written from its callers (absent from the first commit): the DOM's element and document (see
 // TElXMLDOMNode.cs). The document parses its input through a TElXMLParser over the codec of the input (TElXMLCodec)
 // and saves by writing every node through a parser in write mode.
 using System;
@@ -158,13 +158,13 @@ namespace SBXMLCore
 			a.fNodeValue = Value ?? "";
 		}
 
-		// Attaches the attribute node, replacing one of the same name (issue 21: SAML's arbitrary attributes).
+		// Attaches the attribute node, replacing one of the same name (SAML's arbitrary attributes).
 		public TElXMLDOMAttr SetAttributeNode(TElXMLDOMAttr NewAttr)
 		{
 			return Attributes.SetNamedItem(NewAttr) as TElXMLDOMAttr;
 		}
 
-		// The text of the element's content with Separator between the text pieces (issue 21: SAML 1.x ConfirmationMethod).
+		// The text of the element's content with Separator between the text pieces (SAML 1.x ConfirmationMethod).
 		public string InnerText(string Separator)
 		{
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
@@ -720,7 +720,7 @@ namespace SBXMLCore
 			finally { WriteBOM = old; }
 		}
 
-		// The one-argument form SAML's writer calls (issue 21): as SaveToStream(Stream) does, to a new file.
+		// The one-argument form SAML's writer calls: as SaveToStream(Stream) does, to a new file.
 		public void SaveToFile(string AFileName)
 		{
 			using (FileStream fs = new FileStream(AFileName, FileMode.Create, FileAccess.Write))
@@ -796,7 +796,7 @@ namespace SBXMLCore
 			return null;
 		}
 
-		// The one-argument form the SAML units call (issue 21): no formatter.
+		// The one-argument form the SAML units call: no formatter.
 		public TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document)
 		{
 			return SaveToXML(Document, null);

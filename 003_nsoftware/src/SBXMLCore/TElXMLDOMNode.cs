@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the DOM the XML units build on. The first-commit
+// Written from its callers (absent from the first commit): the DOM the XML units build on. The first-commit
 // node kinds (TElXMLDOMDocumentType, TElXMLDOMEntityReference, TElXMLDOMNotation, TElXMLDOMText) override the hooks
 // declared here (GetNodeType, GetLocalName, ParseFromStream, InternalSaveToStream, CloneNode ...) and read and write
 // through the owner document's TElXMLParser. Nodes are parsed completely on load (fLoaded stays true); entity and
@@ -260,7 +260,7 @@ namespace SBXMLCore
 						sb.Append(n.TextContent);
 				return sb.ToString();
 			}
-			// Written from its callers (issue 21; CrlEntryInfo, AuthLogRecord): a node with a value takes the text, an element's
+			// Written from its callers (CrlEntryInfo, AuthLogRecord): a node with a value takes the text, an element's
 			// children are replaced by one text node.
 			set
 			{
@@ -311,7 +311,7 @@ namespace SBXMLCore
 
 		// The first element named AName (qualified name or local name) among the children, or, when Deep, the
 		// descendants in document order.
-		// Written from its caller (issue 21; CrlEntryInfo): the children only.
+		// Written from its caller (CrlEntryInfo): the children only.
 		public TElXMLDOMNode FindNode(string AName)
 		{
 			return FindNode(AName, false);
@@ -489,7 +489,7 @@ namespace SBXMLCore
 			return FList.Count - 1;
 		}
 
-		// The item with local name ALocalName in namespace ANamespaceURI ("" = no namespace) (issue 21: SAML's BaseID).
+		// The item with local name ALocalName in namespace ANamespaceURI ("" = no namespace) (SAML's BaseID).
 		public TElXMLDOMNode GetNamedItemNS(string ANamespaceURI, string ALocalName)
 		{
 			for (int i = 0; i < FList.Count; i++)

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the reader/writer the DOM nodes' ParseFromStream
+// Written from its callers (absent from the first commit): the reader/writer the DOM nodes' ParseFromStream
 // and InternalSaveToStream work through (TElXMLDOMNode.Parser()). Reading: sPos is the offset of the next character,
 // NextChar loads it into Last (at LastPos); CheckFor/GetNMtok/GetWhile/UntilString consume from Last on. PushData
 // inserts an entity's text as input until it is read through (TPushedData). Writing: Write appends to the output.

@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; absent from the first commit): the DOM node type codes by name (the units name
+// Written from their callers (absent from the first commit): the DOM node type codes by name (the units name
 // them both under SBXMLCore and SBXMLDefs) and the text kinds a formatter is told (ttText plain, ttStrict base64 or
 // other text that must be kept exactly).
 namespace SBXMLCore

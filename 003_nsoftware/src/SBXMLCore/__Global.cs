@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the unit's __Global is absent from the first commit; SBXMLCore's Unit holder
+// Written from its callers (the unit's __Global is absent from the first commit; SBXMLCore's Unit holder
 // derives from it).
 namespace SBXMLCore
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the XAdES units' error (SBXMLAdES, SBXMLAdESIntf);
+// Written from its callers (absent from the first commit): the XAdES units' error (SBXMLAdES, SBXMLAdESIntf);
 // every constructor passes on to EElXMLError.
 using System;
 

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the base of the XML units' errors (EXMLDOMIndexSize,
+// Written from its callers (absent from the first commit): the base of the XML units' errors (EXMLDOMIndexSize,
 // EElXMLEncodingError, EElXMLTransformError ... derive from it); every constructor passes on to ESecureBlackboxError.
 using System;
 

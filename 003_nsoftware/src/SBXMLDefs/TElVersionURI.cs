@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): SBXMLDefs' URI constants that accept several
+// Written from its callers (absent from the first commit): SBXMLDefs' URI constants that accept several
 // published versions of one specification (canonicalization, signature, encryption, XPath ...).
 using System;
 

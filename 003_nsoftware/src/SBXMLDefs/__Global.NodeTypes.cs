@@ -1,4 +1,4 @@
-// Written from their callers (issue 21; absent from the first commit): the DOM node type codes the Core XML helpers
+// Written from their callers (absent from the first commit): the DOM node type codes the Core XML helpers
 // name through SBXMLDefs (the unit __Global is partial for them).
 namespace SBXMLDefs
 {

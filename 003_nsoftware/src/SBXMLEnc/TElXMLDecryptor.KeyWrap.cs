@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the rest of the decryptor's key unwrapping (the
+// Written from its callers (absent from the first commit): the rest of the decryptor's key unwrapping (the
 // class is partial): the AES/Camellia/SEED key wrap of RFC 3394 (key unwrap with the default IV A6A6A6A6A6A6A6A6), and
 // the unit's 3DES key-wrap IV (RFC 3217).
 using SBXMLDefs;

@@ -544,7 +544,7 @@ namespace SBXMLEnc
 			throw new EElXMLDecryptionError(XMLDERR_UNKNOWN_KW_METHOD, "The Key Wrap method is incorrect.");
 		}
 		
-		// Mend (issue 21): the built TElRSAPublicKeyCrypto does not decrypt, so the key is decrypted by SBRSA (PKCS #1 v1.5
+		// Mend: the built TElRSAPublicKeyCrypto does not decrypt, so the key is decrypted by SBRSA (PKCS #1 v1.5
 		// or OAEP with the key's hash and label) with the key's RSAPrivateKey blob.
 		protected internal byte[] KeyTransportDecrypt(byte[] EncryptedTransportedKey, SBPublicKeyCrypto.TElRSAKeyMaterial RSAKey, short AMethod)
 		{

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the XML Encryption structures the first-commit
+// Written from its callers (absent from the first commit): the XML Encryption structures the first-commit
 // TElXMLDecryptor, TElXMLEncProcessor and TElXMLEncryptedKey work on (EncryptedData / EncryptedKey with their
 // EncryptionMethod, KeyInfo and CipherData), each read from and written to its element; the names the units give the
 // data-type, encryption-method and key-encryption codes (the values of SBXMLSec's xedt*/xem*/xet*/xkt*/xwm* codes); and

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the expression nodes of SBXMLPath are absent from the first commit): the query node
+// Written from its callers (the expression nodes of SBXMLPath are absent from the first commit): the query node
 // TElXPath.ParseQuery builds for a whole expression and EvaluateQuery runs. It takes location paths joined by '|', each
 // a chain of steps separated by '/' or '//' (absolute or relative): '.', '..', '*', name tests with or without a prefix
 // (the prefix resolved through the query's namespace map, as TElStepNode does), 'prefix:*', '@name' / '@*', node(),

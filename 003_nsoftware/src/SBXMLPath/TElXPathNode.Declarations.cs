@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the XPath expression tree TElXPath (SBXMLCore/XMLCore.cs) builds and evaluates. The
+// Minimal declaration: the XPath expression tree TElXPath (SBXMLCore/XMLCore.cs) builds and evaluates. The
 // first-commit SBXMLPath node classes (TElStepNode, TElLocationPathNode, TElPrimaryExprNode) rest on the absent
 // expression nodes (union, path, filter, function, compound text ...) and stay out. The query node TElXPath builds is the
 // written TElUnionExprNode (TElUnionExprNode.cs: location paths without predicates).

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; the unit's __Global is absent from the first commit): the string helpers TElXPath
+// Written from its callers (the unit's __Global is absent from the first commit): the string helpers TElXPath
 // (SBXMLCore/XMLCore.cs, namespace SBXMLPath) calls; positions are 0-based.
 namespace SBXMLPath
 {

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; absent from the first commit): the gzip member header skip of the compressed
+// Written from its caller (absent from the first commit): the gzip member header skip of the compressed
 // processor (RFC 1952: magic, method, flags, mtime, xfl, os, then the optional extra field, file name, comment and header
 // CRC the flags announce). The header is parsed again from the start of the held bytes on each call; HeaderLength is set
 // to its length once it is complete (gzAll), and stays 0 while bytes are missing. SkipBytes is not used: bytes still to

@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): SBXMLSAMLCommon's session manager and artifact storage, absent from every file.
+// Written from the callers: SBXMLSAMLCommon's session manager and artifact storage, absent from every file.
 // Callers: TElSimpleSAMLServer (Find/Add/ReleaseSession), the SP/IdP providers (Remove/ReleaseSession/Add), the SP/IdP
 // server hosts (TElMemorySessionManager, TElMemoryArtifactStorage, Clear, Lock/Unlock, ResetCachedMetadata,
 // IgnoreRefCountsWhenDisposing, DisposedStickAroundTime), the providers' artifact code (Add/Get by the artifact's message handle).

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21): TElSimpleSAMLServer.EnsureKeysReady names its self-signed certificate through
+// Written from its caller: TElSimpleSAMLServer.EnsureKeysReady names its self-signed certificate through
 // SetIssuer/SetSubject with the plain-string name parts (SBX509.TName); they fill the issuer/subject RDNs.
 namespace SBXMLSAMLCommon
 {

@@ -1,4 +1,4 @@
-// Fields TElSimpleSAMLServer's own methods use and no file declares (issue 21): the host name and port SetURL parses
+// Fields TElSimpleSAMLServer's own methods use and no file declares: the host name and port SetURL parses
 // out of the URL, and the session threads RegisterThread/UnregisterThread keep (a list and a map by connection ID).
 using System.Collections.Generic;
 

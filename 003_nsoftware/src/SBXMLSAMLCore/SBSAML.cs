@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the SAML namespace constants the protocol unit and
+// Written from its callers (absent from the first commit): the SAML namespace constants the protocol unit and
 // the engines name through the absent SBSAML unit.
 public static class SBSAML
 {

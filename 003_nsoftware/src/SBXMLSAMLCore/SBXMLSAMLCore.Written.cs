@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the SAML core unit's error, the identifier base
+// Written from its callers (absent from the first commit): the SAML core unit's error, the identifier base
 // TElSAMLID (NameID/BaseID/EncryptedID), the encrypted-element wrapper, the XML-DSig handler and the protocol's
 // Extensions element.
 using System;

@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the identifier's text, as the SAML IdP host sets a session's NameID from its saved
+// Written from the callers: the identifier's text, as the SAML IdP host sets a session's NameID from its saved
 // state (Core/SamlIdPServerHost.cs). For a NameID it is the element's value.
 namespace SBXMLSAMLCore
 {

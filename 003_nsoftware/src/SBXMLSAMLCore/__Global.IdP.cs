@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the SAML core globals the identity provider names (TElSAMLIdentityProvider's
+// Written from the callers: the SAML core globals the identity provider names (TElSAMLIdentityProvider's
 // request processing), absent from every file.
 using System;
 using System.IO;

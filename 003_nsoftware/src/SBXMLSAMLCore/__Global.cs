@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the SAML core unit's globals: the namespace constant,
+// Written from its callers (absent from the first commit): the SAML core unit's globals: the namespace constant,
 // child lookup and namespaced element creation with the unit's prefixes (saml/samlp/ds/xenc), list freeing, XML booleans,
 // the date format and time-zone offset the date attributes are written with, IDs and random strings, stream-to-text.
 using System;

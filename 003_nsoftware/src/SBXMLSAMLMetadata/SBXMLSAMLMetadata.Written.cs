@@ -1,4 +1,4 @@
-// Written from the callers (issue 21): the metadata descriptor classes absent from every file. TElSAMLMetadata makes
+// Written from the callers: the metadata descriptor classes absent from every file. TElSAMLMetadata makes
 // TElSAMLEntitiesDescriptorElement for an EntitiesDescriptor root and the SP walks its Entities;
 // TElSAMLEntityDescriptorElement loads/saves TElSAMLAffiliationDescriptorElement and creates the authn-authority and
 // PDP role descriptors by their local names.

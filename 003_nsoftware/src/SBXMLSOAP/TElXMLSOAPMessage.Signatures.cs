@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the signature side of the SOAP message the SOAP
+// Written from its callers (absent from the first commit): the signature side of the SOAP message the SOAP
 // signer/verifier engines and the signature handlers use: the signature handlers attached to the message (added for
 // signing, or made on load by the registered handler classes for each ds:Signature they claim), the WS-Security
 // headers (wsse:Security blocks in the envelope's Header), removal of a signature, async completion.

@@ -31,7 +31,7 @@ namespace SBXMLSOAP
 			LoadSecurity();
 		}
 
-		// The same for an Envelope element given directly (issue 21: the SAML SOAP binding).
+		// The same for an Envelope element given directly (the SAML SOAP binding).
 		public void LoadFromXML(TElXMLDOMElement Element)
 		{
 			FEnvelope = null;

@@ -117,7 +117,7 @@ namespace SBXMLSOAPCore
 			FBody.LoadFromXML(element);
 		}
 
-		// An empty Header, before the Body (issue 21: the SAML SOAP binding always writes one).
+		// An empty Header, before the Body (the SAML SOAP binding always writes one).
 		public void CreateHeader()
 		{
 			TElXMLDOMElement element = FXMLElement.OwnerDocument.CreateElementNS(FNamespaceURI, __Global.Qualify(FXMLElement, "Header"));

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the element id in the SOAP-SEC namespace (SOAP signatures, 2000-12) that
+// Written from its callers: the element id in the SOAP-SEC namespace (SOAP signatures, 2000-12) that
 // XmlSignatureHelper reads and sets for SOAP-style references.
 namespace SBXMLSOAPCore
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the SOAP security error the signature handlers
+// Written from its callers (absent from the first commit): the SOAP security error the signature handlers
 // raise.
 namespace SBXMLSOAPCore
 {

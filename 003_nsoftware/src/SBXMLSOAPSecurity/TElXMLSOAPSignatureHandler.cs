@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the SOAP-SEC (SOAP Security Extensions,
+// Written from its callers (absent from the first commit): the SOAP-SEC (SOAP Security Extensions,
 // 2000-12) signature handler the SOAP signer engine makes for non-WSS signatures: the ds:Signature goes into a
 // SOAP-SEC:Signature header entry (mustUnderstand 1) and references carry SOAP-SEC:id; and the unit's
 // initialization, which registers both handler classes with the SOAP message for loading.

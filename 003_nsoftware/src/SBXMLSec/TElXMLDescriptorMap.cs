@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the RDN descriptor map SBXMLSec's __Global keeps
+// Written from its callers (absent from the first commit): the RDN descriptor map SBXMLSec's __Global keeps
 // (RDNDescriptorMap; its settings are read and written by Core.ProviderSettings), moved unchanged out of the minimal
 // declaration __Global.Declarations.cs, which the first-commit unit __Global (SBXMLSec.pas.cs) replaces; the DN text
 // forms are the RDN's own (SBRDN, "CN=x, O=y").

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the bases of the KeyInfo entries (SBXMLSec): an
+// Written from its callers (absent from the first commit): the bases of the KeyInfo entries (SBXMLSec): an
 // item reads itself from and writes itself to its XML node; key data items (RSA, X.509, HMAC, EC ...) hold the key
 // material their subclasses load, with the crypto provider (manager) they were created for.
 using SBXMLCore;
@@ -85,7 +85,7 @@ namespace SBXMLSec
 		}
 	}
 
-	// Minimal declarations (issue 21): KeyValue kinds whose first-commit classes are absent (DSA, GOST R 34.10-2001, DH)
+	// Minimal declarations: KeyValue kinds whose first-commit classes are absent (DSA, GOST R 34.10-2001, DH)
 	// or not built (EC: TElXMLKeyInfoECData.cs needs the EC domain/curve XML forms): loading one raises "unsupported".
 	public class TElXMLKeyInfoUnsupportedData : TElXMLKeyInfoAsymmetricData
 	{

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): a KeyInfo entry that keeps a child element of
+// Written from its callers (absent from the first commit): a KeyInfo entry that keeps a child element of
 // KeyInfo the signature model has no class for (e.g. wsse:SecurityTokenReference) as its DOM node.
 using SBXMLCore;
 

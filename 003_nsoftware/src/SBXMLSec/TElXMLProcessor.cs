@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the base of the XML encryption processors
+// Written from its callers (absent from the first commit): the base of the XML encryption processors
 // (SBXMLEnc.TElXMLEncProcessor) with the key data, key name and provider manager they share, and the KeyInfo entries the
 // encryption side names: a symmetric key (its key material), a retrieval method (URI). Derived keys
 // (ConcatKDF/PBKDF2 agreement) are a declaration: their key is never derived here, so a document using one cannot be
@@ -88,7 +88,7 @@ namespace SBXMLSec
 
 namespace SBXMLSec
 {
-	// Minimal declaration (issue 21): a PGP key as KeyInfo data (the first-commit PGPData class is part of the absent
+	// Minimal declaration: a PGP key as KeyInfo data (the first-commit PGPData class is part of the absent
 	// SBXMLSec key-info unit and needs the PGP key units): only the keys the encryption processor reads.
 	public class TElXMLKeyInfoPGPData : TElXMLKeyInfoData
 	{

@@ -1,4 +1,4 @@
-// Minimal declaration (issue 21): the RSA-PSS signature method parameters TElXMLSigner reads when it builds a remote
+// Minimal declaration: the RSA-PSS signature method parameters TElXMLSigner reads when it builds a remote
 // (DC) signing request. Absent from the first commit; the values are held (nothing reads or writes them as XML).
 namespace SBXMLSec
 {

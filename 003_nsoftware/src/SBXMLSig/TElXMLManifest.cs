@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the Object contents the XML signature engines put in
+// Written from its callers (absent from the first commit): the Object contents the XML signature engines put in
 // an Object's DataList or look for there (Core.SignatureObjectsConfig, XmlSignatureHelper): SignatureProperties with their
 // SignatureProperty entries, and Manifest with its references. They hold what the callers set; the XML elements are the
 // ones they were read from.
@@ -39,7 +39,7 @@ namespace SBXMLSig
 			return FProperties.Add(Property);
 		}
 
-		// (issue 21, office signing) The indexer the office signature handler reads, and the element form an Object's
+		// (office signing) The indexer the office signature handler reads, and the element form an Object's
 		// DataList entry is written as and read from: SignatureProperties with SignatureProperty (Id, Target) children;
 		// a property's node is the wrapper its content was put in (written: its children) or the SignatureProperty read.
 		public SBXMLSec.TElXMLProperty this[int Index] { get { return get_PropertiesDefault(Index); } }
@@ -95,7 +95,7 @@ namespace SBXMLSig
 			return FReferences.Add(Reference);
 		}
 
-		// (issue 21, office signing) The indexer the office signature handler reads, and the element form: Manifest
+		// (office signing) The indexer the office signature handler reads, and the element form: Manifest
 		// with its Reference elements.
 		public SBXMLSec.TElXMLReference this[int Index] { get { return FReferences[Index]; } }
 

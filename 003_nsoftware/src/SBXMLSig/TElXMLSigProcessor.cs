@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the XML-DSig object model the first-commit
+// Written from its callers (absent from the first commit): the XML-DSig object model the first-commit
 // TElXMLVerifier (and TElXMLSigner) work on: the Signature element (SignedInfo with its canonicalization and signature
 // methods and references, SignatureValue, KeyInfo, Object), read from XML by LoadFromXML, and the processor base with
 // the state both share (signature/MAC method, key data and key material, canonical SignedInfo, references) and the
@@ -58,7 +58,7 @@ namespace SBXMLSec
 		}
 	}
 
-	// Minimal declaration (issue 21): the HMAC key value (SBXMLSec_TElXMLKeyInfoHMACData.cs, the first-commit class, is a
+	// Minimal declaration: the HMAC key value (SBXMLSec_TElXMLKeyInfoHMACData.cs, the first-commit class, is a
 	// file joined with the WS-Security units, which are not built): only the key material the processors and engines use.
 	public class TElXMLKeyInfoHMACData : TElXMLKeyInfoData
 	{

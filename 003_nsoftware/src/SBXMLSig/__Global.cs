@@ -1,4 +1,4 @@
-// Moved unchanged (issue 21) out of SBXMLSec/SBXMLSec.cs, which stays out of the build (its PBKDF2/ConcatKDF key derivation
+// Moved unchanged out of SBXMLSec/SBXMLSec.cs, which stays out of the build (its PBKDF2/ConcatKDF key derivation
 // methods rest on the absent TElXMLKeyInfoKeyDerivationMethod): the SBXMLSig unit's __Global (string constants, HMAC output
 // lengths) that TElXMLSigner reads.
 namespace SBXMLSig {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the transform base TElXMLTransformChain and the
+// Written from its callers (absent from the first commit): the transform base TElXMLTransformChain and the
 // first-commit null/unsupported transforms derive from, and the transforms the unit registers: canonicalization
 // (C14N 1.0/1.1, exclusive, with/without comments), enveloped signature and base64. A transform takes binary data
 // (result 1: TransformedData), a node (2: a copy in TransformedNode, ReferenceNode the original's parent) or a node list
@@ -481,7 +481,7 @@ namespace SBXMLTransform
 
 namespace SBXMLEnc
 {
-	// Minimal declarations (issue 21): the decryption transforms SBXMLTransform registers. XML decryption's engine
+	// Minimal declarations: the decryption transforms SBXMLTransform registers. XML decryption's engine
 	// (SBXMLEnc) is not built, so applying them raises "unsupported transform".
 	public class TElXMLDecryptionTransform : SBXMLTransform.TElXMLTransform
 	{

@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; absent from the first commit): the IRI normalization NormalizeURI(string) calls
+// Written from its caller (absent from the first commit): the IRI normalization NormalizeURI(string) calls
 // with (true, false, false). With AConvertIRI the non-ASCII characters are percent-encoded as UTF-8 (ConvertIRIToURI);
 // the other two options are set by no caller and raise "unsupported".
 namespace SBXMLUtils

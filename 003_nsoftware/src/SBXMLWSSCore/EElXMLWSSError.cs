@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the WS-Security unit's error class (its __Global's
+// Written from its callers (absent from the first commit): the WS-Security unit's error class (its __Global's
 // Id helpers, in Core/XMLFormatSettings.cs, raise it).
 namespace SBXMLWSSCore
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the WS-Security element base the tokens and
+// Written from its callers (absent from the first commit): the WS-Security element base the tokens and
 // the Security header derive from (an element in the secext namespace by default, bound on load or created under a
 // parent), the UsernameToken the header loads, and the SecurityTokenReference KeyInfo entry the WSS signature
 // handler writes and reads (Reference, KeyIdentifier or Embedded).

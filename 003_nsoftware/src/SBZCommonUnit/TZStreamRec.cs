@@ -11,7 +11,7 @@ namespace SBZCommonUnit
         internal Org.BouncyCastle.Utilities.Zlib.ZStream Z;
         internal bool Deflating;
 
-        // The zlib buffer fields (issue 21, SBXMLSAMLBind's compressed processor sets them around inflate), kept by the
+        // The zlib buffer fields (SBXMLSAMLBind's compressed processor sets them around inflate), kept by the
         // BouncyCastle stream: valid after inflateInit2_.
         public byte[] next_in { get { return Z.next_in; } set { Z.next_in = value; } }
         public uint next_in_index { get { return (uint)Z.next_in_index; } set { Z.next_in_index = (int)value; } }

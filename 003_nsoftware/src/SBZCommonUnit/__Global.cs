@@ -1,4 +1,4 @@
-// Written from its caller (issue 21; absent from the first commit): the zlib version string inflateInit2_ is handed.
+// Written from its caller (absent from the first commit): the zlib version string inflateInit2_ is handed.
 namespace SBZCommonUnit
 {
 	public class __Global

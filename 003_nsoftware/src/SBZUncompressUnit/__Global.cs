@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the zlib-style inflate entry points SBXMLSAMLBind's
+// Written from its callers (absent from the first commit): the zlib-style inflate entry points SBXMLSAMLBind's
 // compressed processor drives (the SAML redirect binding's DEFLATE data) over the BouncyCastle zlib stream that
 // SBZCommonUnit.TZStreamRec holds. A negative window size is raw DEFLATE, as in zlib.
 namespace SBZUncompressUnit

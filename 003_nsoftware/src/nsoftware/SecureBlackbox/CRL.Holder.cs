@@ -1,5 +1,5 @@
 namespace nsoftware.SecureBlackbox {
-    // Written from its callers (issue 21: CertificateStorage's PinnedCRL and CRLs hand the engine's Core.CrlHolder out as a CRL
+    // Written from its callers (CertificateStorage's PinnedCRL and CRLs hand the engine's Core.CrlHolder out as a CRL
     // and back): a CRL made from the holder's DER keeps the holder and Unwrap returns it. A CRL the validator made keeps no DER
     // (CRL.cs keeps the parsed fields only), so it has no holder to give: Unwrap raises "unsupported".
     public partial class CRL {

@@ -1,5 +1,5 @@
 namespace nsoftware.SecureBlackbox {
-    // Written from its callers (issue 21: CRLEntryInfoList wraps the engines' Core.CrlEntryInfo items as CRLEntryInfo and unwraps
+    // Written from its callers (CRLEntryInfoList wraps the engines' Core.CrlEntryInfo items as CRLEntryInfo and unwraps
     // them; CRLManager.EntryInfo hands out the selected entry): the public entry keeps the engine's item; Clone copies it.
     public class CRLEntryInfo : System.ICloneable {
         private readonly Core.CrlEntryInfo obj;

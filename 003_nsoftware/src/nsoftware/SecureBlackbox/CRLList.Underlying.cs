@@ -1,5 +1,5 @@
 namespace nsoftware.SecureBlackbox {
-    // Written from its callers (issue 21: MailReader, like the other validating components, hands a CRLList/OCSPResponseList back
+    // Written from its callers (MailReader, like the other validating components, hands a CRLList/OCSPResponseList back
     // to its engine as the engine's list): the engine list made from the public items, each item's own holder (a CRL the validator
     // made has none, and its Unwrap raises "unsupported").
     public sealed partial class CRLList {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using Core;
 
-// Moved out of QualifiedInfo.cs (issue 21): the CRLManager component's exception and event args.
+// Moved out of QualifiedInfo.cs: the CRLManager component's exception and event args.
 namespace nsoftware.SecureBlackbox {
 	[Serializable()]
 	public class SecureBlackboxCRLManagerException : SecureBlackboxException {

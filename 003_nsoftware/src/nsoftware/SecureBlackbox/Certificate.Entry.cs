@@ -1,7 +1,7 @@
 using System.Security.Cryptography.X509Certificates;
 
 namespace nsoftware.SecureBlackbox {
-    // Written from its callers (issue 21: the CertificateManager component wraps the engine's Core.CertificateEntry and hands
+    // Written from its callers (the CertificateManager component wraps the engine's Core.CertificateEntry and hands
     // back Unwrap()). A certificate made from an entry keeps that entry (and its key); one loaded from a file gives an entry
     // loaded from its DER encoding.
     public partial class Certificate {

@@ -1,5 +1,5 @@
 namespace nsoftware.SecureBlackbox {
-    // Written from its callers (issue 21: MailWriter/MailReader hand the engine's Core.CertificateList2 out as a CertificateList
+    // Written from its callers (MailWriter/MailReader hand the engine's Core.CertificateList2 out as a CertificateList
     // and back): the list made from the engine's entries (a copy: each entry wrapped as a Certificate), and the engine list
     // made from the certificates.
     public sealed partial class CertificateList {

@@ -1,6 +1,6 @@
 namespace nsoftware.SecureBlackbox
 {
-    // Written from its caller (issue 21: MailAttachmentList in MailWriter.cs wraps the engine's Core.ProtectedItem records):
+    // Written from its caller (MailAttachmentList in MailWriter.cs wraps the engine's Core.ProtectedItem records):
     // the public attachment, absent from the first commit, with only the members called. It adopts the record (no copy).
     public class MailAttachment : System.ICloneable
     {

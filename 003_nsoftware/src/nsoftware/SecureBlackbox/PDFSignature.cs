@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the public view of a PDF signature is absent from the repo. Only what
+// Written from its callers: the public view of a PDF signature is absent from the repo. Only what
 // PDFSigner.NewSignature and PDFSignatureList name: wrapping a Core.PdfSignatureSettings, unwrapping and cloning.
 namespace nsoftware.SecureBlackbox {
 	public class PDFSignature : System.ICloneable {

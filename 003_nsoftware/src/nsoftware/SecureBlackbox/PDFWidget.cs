@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the public view of a signature widget is absent from the repo. Only what
+// Written from its callers: the public view of a signature widget is absent from the repo. Only what
 // PDFSigner.Widget and PDFWidgetList name: wrapping a Core.PdfSignatureAppearance, unwrapping and cloning.
 namespace nsoftware.SecureBlackbox {
 	public class PDFWidget : System.ICloneable {

@@ -618,5 +618,5 @@ namespace Core {
 		}
 	}
 
-	// SecureBlackboxCRLManagerException and the CRLManager event args: moved to nsoftware/SecureBlackbox/CRLManager.Events.cs (issue 21).
+	// SecureBlackboxCRLManagerException and the CRLManager event args: moved to nsoftware/SecureBlackbox/CRLManager.Events.cs.
 }

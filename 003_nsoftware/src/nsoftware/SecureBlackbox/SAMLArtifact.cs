@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): the public wrapper of a SAML artifact
+// Written from its callers (absent from the first commit): the public wrapper of a SAML artifact
 // (Core.ArtifactState) that SAMLWriter.Artifact and SAMLReader.Artifact hand out.
 using Core;
 

@@ -1,4 +1,4 @@
-// Moved unchanged (issue 21) from SAMLEntity.cs: the member of Core.SamlEntityData the identity provider host calls
+// Moved unchanged from SAMLEntity.cs: the member of Core.SamlEntityData the identity provider host calls
 // with its SP record (SBSAMLIdentityProvider.TElSAMLServiceProviderInfo), built with the IdP.
 namespace Core {
 public partial class SamlEntityData {

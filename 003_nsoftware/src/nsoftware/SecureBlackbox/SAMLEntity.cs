@@ -457,7 +457,7 @@ public partial class SamlEntityData: CloneableItem {
   /// Handlers are combined into a single delegate, and removing a handler takes it back out.
   /// </summary>
   public event SimpleEventHandler2 Changed { add { ChangedDelegate = System.Delegate.Combine(ChangedDelegate, value) as SimpleEventHandler2;	 } remove { ChangedDelegate = System.Delegate.Remove(ChangedDelegate, value) as SimpleEventHandler2;     } }
-  // InitForSPEntry moved unchanged (issue 21) to SAMLEntity.SPEntry.cs (it names the identity provider's SP record).
+  // InitForSPEntry moved unchanged to SAMLEntity.SPEntry.cs (it names the identity provider's SP record).
   public string ContactPerson { get { return (this.GetContactPerson()); } set { this.SetContactPerson(value); } }
   public string EncryptionKey { get { return (this.GetEncryptionKey()); } set { this.SetEncryptionKey(value); } }
   public string EncryptionMethods { get { return (this.GetEncryptionMethods()); } set { this.SetEncryptionMethods(value); } }

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21; absent from the first commit): ResponseCore.GetStatus, the reverse of the first-commit
+// Written from its callers (absent from the first commit): ResponseCore.GetStatus, the reverse of the first-commit
 // SetStatusFromCode: the top-level code's category in bits 16-23 (Success 0, Requester 1, Responder 2, VersionMismatch 3,
 // any other 255) and the second-level code's number in the low 16 bits (0 when none, 65535 when unknown).
 namespace Core {

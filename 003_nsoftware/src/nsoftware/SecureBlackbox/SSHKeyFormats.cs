@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21): the public SSH key formats, written from their callers (SSHKey.KeyFormat
+// Absent from the first commit: the public SSH key formats, written from their callers (SSHKey.KeyFormat
 // casts Core.KeyAlgorithmMapper.GetFlatKeyFormat's codes to it; the codes are those of that mapper).
 namespace nsoftware.SecureBlackbox
 {

@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the public list of SSH keys the SFTPServer component returns for ServerKeys
+// Written from its callers: the public list of SSH keys the SFTPServer component returns for ServerKeys
 // (absent from every file); only the members called: the wrapping constructor and the underlying Core list.
 using System;
 using Core;

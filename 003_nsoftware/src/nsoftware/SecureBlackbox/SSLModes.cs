@@ -1,6 +1,6 @@
 namespace nsoftware.SecureBlackbox
 {
-	// Written from its caller (issue 21: TLSSettings.TLSMode, the TLS settings CertificateManager's CRL loader takes): only the
+	// Written from its caller (TLSSettings.TLSMode, the TLS settings CertificateManager's CRL loader takes): only the
 	// member named.
 	public enum SSLModes
 	{

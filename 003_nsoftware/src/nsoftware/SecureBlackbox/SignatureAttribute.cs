@@ -1,4 +1,4 @@
-// Absent from the first commit (issue 21), written from its caller (SignatureAttributeList's wrapper): the public item over a
+// Absent from the first commit, written from its caller (SignatureAttributeList's wrapper): the public item over a
 // Core.Signature2 (an attribute's OID tag, content and type), as the other public items wrap their core objects.
 using System;
 

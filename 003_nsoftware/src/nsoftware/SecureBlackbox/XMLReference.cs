@@ -1,4 +1,4 @@
-// Written from its callers (issue 21): the public wrapper XMLReferenceList (SBUtils.cs) hands out over a core reference
+// Written from its callers: the public wrapper XMLReferenceList (SBUtils.cs) hands out over a core reference
 // item. Only the members the list calls: wrapping an existing Core.SignedXmlReference,
 // handing it back, and cloning it (as XMLSignature clones its item).
 namespace nsoftware.SecureBlackbox {
