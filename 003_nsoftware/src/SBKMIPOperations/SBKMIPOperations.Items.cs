@@ -10,7 +10,7 @@ using static SBKMIPEncodingCommon.__Global;
 // Written from their callers (the batch item factory, the client TElKMIPClient, the server base's Process and completion
 // methods, the simple and built-in servers' handlers): the 31 request/response items of the KMIP specification absent
 // from the first commit, in the style of the first-commit Create/Certify items and the written Register/Get items
-// (SBKMIPOperations.Written.cs): optional fields written only when set, parse problems reported through ParsingError,
+// (SBKMIPOperations.ObjectItems.cs): optional fields written only when set, parse problems reported through ParsingError,
 // failed replies without payload, Assign copying every field (the server keeps copies of the request items).
 namespace SBKMIPOperations
 {

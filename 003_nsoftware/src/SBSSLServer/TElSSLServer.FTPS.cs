@@ -1,5 +1,5 @@
 // Written from its callers: the members of the TLS server engine the FTP server unit (SBFTPSServer's
-// TElFTPSServer) calls on its template, control-channel and data-channel servers. Additive to TElSSLServer.Written.cs.
+// TElFTPSServer) calls on its template, control-channel and data-channel servers. Additive to TElSSLServer.Engine.cs.
 namespace SBSSLServer
 {
 	public partial class TElSSLServer

@@ -1,5 +1,5 @@
 // Absent from every file, written from their callers (the first-commit TElSimpleWebDAVServer and
-// Core.WebDavHost, and the WebDAV core TElWebDAVServer.Written.cs): the server's error, its connection thread (the core as
+// Core.WebDavHost, and the WebDAV core TElWebDAVServer.Protocol.cs): the server's error, its connection thread (the core as
 // its transport, with the owner's settings, events and Basic or Digest authentication), the lock lists and the resource storage that keeps
 // the dead properties (file tags) of the documents. The storage keeps them in memory and Flush writes them under the
 // metadata root: one file per resource, "<resource path>.props" (UTF-8 lines "name=value", both %-escaped), read back on
