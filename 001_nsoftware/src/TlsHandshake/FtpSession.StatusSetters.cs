@@ -45,7 +45,7 @@ namespace TlsHandshake {
         internal async Task SaveThenPauseVarAsync(string key)
         {
             SetSystemType(key);
-            await SendStatusAsync(Phase10).ConfigureAwait(false);
+            await SendStatusAsync(ActionMakeDirectory).ConfigureAwait(false);
         }
 
         internal async Task<long> CountAsync()

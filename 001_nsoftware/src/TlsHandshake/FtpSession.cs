@@ -73,7 +73,7 @@ namespace TlsHandshake {
     private const int Phase7 = 7;
     private const int Phase8 = 8;
     private const int Phase9 = 9;
-    private const int Phase10 = 10;
+    private const int ActionMakeDirectory = 10;
     private const int Phase11 = 11;
     private const int Phase12 = 12;
     private const int Phase13 = 13;
