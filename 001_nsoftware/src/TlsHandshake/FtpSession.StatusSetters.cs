@@ -67,7 +67,7 @@ namespace TlsHandshake {
         internal async Task SaveThenPauseOtherAsync(string key)
         {
             SetSystemType(key);
-            await SendStatusAsync(Phase11).ConfigureAwait(false);
+            await SendStatusAsync(ActionRemoveDirectory).ConfigureAwait(false);
         }
 
         internal async Task SetLabelAsync(string label)
