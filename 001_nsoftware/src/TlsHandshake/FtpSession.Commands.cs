@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace TlsHandshake {
 	internal partial class FtpSession : TransferSession  {
 		private async Task SendPendingAsync() {
-			await SendStatusAsync(Phase12).ConfigureAwait(false);
+			await SendStatusAsync(ActionAppend).ConfigureAwait(false);
 		}
 		private async Task RunCommandAsync(string command) {
 			await ChangeDirectoryAsync2(command).ConfigureAwait(false);

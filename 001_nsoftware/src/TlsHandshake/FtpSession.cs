@@ -75,7 +75,7 @@ namespace TlsHandshake {
     private const int Phase9 = 9;
     private const int ActionMakeDirectory = 10;
     private const int ActionRemoveDirectory = 11;
-    private const int Phase12 = 12;
+    private const int ActionAppend = 12;
     private const int Phase13 = 13;
     private const int Phase14 = 14;
     private const int Phase15 = 15;
