@@ -127,7 +127,7 @@ namespace TlsHandshake {
 			}
 			fileName = value;
 			if (IsConnected3()) {
-				SyncExtensions.WaitSync(SendStatusAsync(Phase16));
+				SyncExtensions.WaitSync(SendStatusAsync(ActionChangeDirectory));
 			}
 		}
 		public void SetSystemType(string value) {

@@ -27,7 +27,7 @@ namespace TlsHandshake {
 				}
 				fileName = path;
 				if (IsConnected3()) {
-					await SendStatusAsync(Phase16).ConfigureAwait(false);
+					await SendStatusAsync(ActionChangeDirectory).ConfigureAwait(false);
 				}
 		}
 

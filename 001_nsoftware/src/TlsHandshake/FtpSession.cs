@@ -79,7 +79,7 @@ namespace TlsHandshake {
     private const int Phase13 = 13;
     private const int Phase14 = 14;
     private const int Phase15 = 15;
-    private const int Phase16 = 16;
+    private const int ActionChangeDirectory = 16;
     private const int Phase17 = 17;
     private const int Phase18 = 18;
     private const int Phase19 = 19;
