@@ -93,7 +93,7 @@ namespace TlsHandshake {
     }
 
     internal async System.Threading.Tasks.Task<long> GetRemoteSizeAsync() {
-      await SendStatusAsync(Phase18).ConfigureAwait(false);
+      await SendStatusAsync(ActionGetFileSize).ConfigureAwait(false);
       // long.Parse throws if field 4 of the reply is not a number.
       return long.Parse(StringUtil.GetField(this.ResponseText, 4));
     }

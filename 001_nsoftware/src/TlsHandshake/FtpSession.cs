@@ -81,7 +81,7 @@ namespace TlsHandshake {
     private const int Phase15 = 15;
     private const int ActionChangeDirectory = 16;
     private const int Phase17 = 17;
-    private const int Phase18 = 18;
+    private const int ActionGetFileSize = 18;
     private const int Phase19 = 19;
     private const int Phase20 = 20;
     private const int Phase21 = 21;
