@@ -110,7 +110,7 @@ namespace TlsHandshake {
     }
 
     internal async System.Threading.Tasks.Task<string> GetModifiedTimeAsync() {
-      await SendStatusAsync(Phase19).ConfigureAwait(false);
+      await SendStatusAsync(ActionGetModifiedTime).ConfigureAwait(false);
       string value = StringUtil.GetField(this.ResponseText, 4);
       if (this.dateFormat != null && this.dateFormat.Length > 0)
         return ParseModifiedDate(value);

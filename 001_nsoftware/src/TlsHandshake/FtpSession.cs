@@ -82,7 +82,7 @@ namespace TlsHandshake {
     private const int ActionChangeDirectory = 16;
     private const int Phase17 = 17;
     private const int ActionGetFileSize = 18;
-    private const int Phase19 = 19;
+    private const int ActionGetModifiedTime = 19;
     private const int Phase20 = 20;
     private const int Phase21 = 21;
     private const int Phase22 = 22;
