@@ -10,7 +10,7 @@ namespace TlsHandshake {
 		public async Task SetMaxRetriesAsync(int retries) {
 				maxRetries = retries;
 				if (IsConnected3()) {
-					await SendStatusAsync(Phase22).ConfigureAwait(false);
+					await SendStatusAsync(ActionSetCompressionLevel).ConfigureAwait(false);
 				}
 		}
 

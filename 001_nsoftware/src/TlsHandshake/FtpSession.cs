@@ -85,7 +85,7 @@ namespace TlsHandshake {
     private const int ActionGetModifiedTime = 19;
     private const int Phase20 = 20;
     private const int Phase21 = 21;
-    private const int Phase22 = 22;
+    private const int ActionSetCompressionLevel = 22;
     private const int Phase23 = 23;
     private const int Phase24 = 24;
     // response codes:
