@@ -261,9 +261,9 @@ namespace FtpClient
 			{
 				return;
 			}
-			// Valid values are 0 to Phase14 - 1, plus MaxEndpointKind for a custom endpoint.
+			// Valid values are 0 to ProviderCount - 1, plus MaxEndpointKind for a custom endpoint.
 			if ( ( provider < 0 ) ||
-				( ( provider >= Phase14 ) && ( provider != MaxEndpointKind ) ) )
+				( ( provider >= ProviderCount ) && ( provider != MaxEndpointKind ) ) )
 			{
 				throw new OAuthException (202, "Invalid service provider.");
 			}
@@ -298,7 +298,7 @@ namespace FtpClient
 			}
 			// The first provider whose host suffix matches wins, so the order of provider numbers
 			// decides any overlap.
-			for ( int provider = 0; ( provider < Phase14 ); provider++ )
+			for ( int provider = 0; ( provider < ProviderCount ); provider++ )
 			{
 				if ( text.EndsWith(this.GetHostSuffix(provider)) )
 				{
