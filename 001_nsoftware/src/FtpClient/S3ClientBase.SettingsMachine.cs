@@ -260,7 +260,7 @@ internal abstract partial class S3ClientBase<T0, T1, T2> : ClientBase where T0 :
               }
             } else if (Source._I0d("PartInfoCount")) {
               if (Source._odf()) {
-                // This is the same list CopyPartStateMachine appends to for ProviderCloudflare and Phase12.
+                // This is the same list CopyPartStateMachine appends to for ProviderCloudflare and ProviderOortech.
                 result = owner.PartList._31c().ToString();
               } else {
                 owner.PartList._W5f(Source._TOg());
@@ -771,9 +771,9 @@ internal abstract partial class S3ClientBase<T0, T1, T2> : ClientBase where T0 :
         // gives "3;" followed by it. LastPartInfo returns this value.
         owner._cwb("/CopyPartResult/ETag");
         owner.CustomUserAgent = string.Concat(PartNumber.ToString(), ";", StringUtil._wEH(owner._BQi(), new char[] { '"' }));
-        // Only ProviderCloudflare and Phase12 also keep the pair in PartList, where PartInfoCount and
+        // Only ProviderCloudflare and ProviderOortech also keep the pair in PartList, where PartInfoCount and
         // PartInfo can read it.
-        if (owner.addressingStyle == ProviderCloudflare || owner.addressingStyle == Phase12) {
+        if (owner.addressingStyle == ProviderCloudflare || owner.addressingStyle == ProviderOortech) {
           owner.PartList._0cH(owner.CustomUserAgent);
         }
       } catch (Exception exception) {
