@@ -73,19 +73,19 @@ namespace TlsHandshake {
     private const int Phase7 = 7;
     private const int Phase8 = 8;
     private const int Phase9 = 9;
-    private const int Phase10 = 10;
-    private const int Phase11 = 11;
-    private const int Phase12 = 12;
+    private const int ActionMakeDirectory = 10;
+    private const int ActionRemoveDirectory = 11;
+    private const int ActionAppend = 12;
     private const int Phase13 = 13;
     private const int Phase14 = 14;
     private const int Phase15 = 15;
-    private const int Phase16 = 16;
+    private const int ActionChangeDirectory = 16;
     private const int Phase17 = 17;
-    private const int Phase18 = 18;
-    private const int Phase19 = 19;
+    private const int ActionGetFileSize = 18;
+    private const int ActionGetModifiedTime = 19;
     private const int Phase20 = 20;
     private const int Phase21 = 21;
-    private const int Phase22 = 22;
+    private const int ActionSetCompressionLevel = 22;
     private const int Phase23 = 23;
     private const int Phase24 = 24;
     // response codes:

@@ -10,7 +10,7 @@ namespace TlsHandshake {
 		public async Task SetMaxRetriesAsync(int retries) {
 				maxRetries = retries;
 				if (IsConnected3()) {
-					await SendStatusAsync(Phase22).ConfigureAwait(false);
+					await SendStatusAsync(ActionSetCompressionLevel).ConfigureAwait(false);
 				}
 		}
 
@@ -27,7 +27,7 @@ namespace TlsHandshake {
 				}
 				fileName = path;
 				if (IsConnected3()) {
-					await SendStatusAsync(Phase16).ConfigureAwait(false);
+					await SendStatusAsync(ActionChangeDirectory).ConfigureAwait(false);
 				}
 		}
 

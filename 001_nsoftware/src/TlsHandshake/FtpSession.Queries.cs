@@ -93,7 +93,7 @@ namespace TlsHandshake {
     }
 
     internal async System.Threading.Tasks.Task<long> GetRemoteSizeAsync() {
-      await SendStatusAsync(Phase18).ConfigureAwait(false);
+      await SendStatusAsync(ActionGetFileSize).ConfigureAwait(false);
       // long.Parse throws if field 4 of the reply is not a number.
       return long.Parse(StringUtil.GetField(this.ResponseText, 4));
     }
@@ -110,7 +110,7 @@ namespace TlsHandshake {
     }
 
     internal async System.Threading.Tasks.Task<string> GetModifiedTimeAsync() {
-      await SendStatusAsync(Phase19).ConfigureAwait(false);
+      await SendStatusAsync(ActionGetModifiedTime).ConfigureAwait(false);
       string value = StringUtil.GetField(this.ResponseText, 4);
       if (this.dateFormat != null && this.dateFormat.Length > 0)
         return ParseModifiedDate(value);
