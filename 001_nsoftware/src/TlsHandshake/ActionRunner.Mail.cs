@@ -172,7 +172,7 @@ namespace TlsHandshake {
 		public override Task CloseAsync(int direction, CancellationToken token) { return OnEndTransferAsync(direction, token); }
 		public override Task ConnectThroughProxyAsync(string connectionEvent, int statusCode, string description, string extra, CancellationToken token) { return OnConnectionStatusAsync(connectionEvent, statusCode, description, token); }
 
-		// IMailSession under the names OAuthAuthenticator calls (ZA.2.cs): its error, log, browser and TLS events.
+		// IMailSession under the names OAuthAuthenticator calls (MailSessionInterfaces.cs): its error, log, browser and TLS events.
 		Task IMailSession.FetchPartAsync(int code, string message, CancellationToken token) { return OnErrorAsync(code, message, token); }
 		Task IMailSession.StoreFlagsAsync(int logLevel, string message, string logType, CancellationToken token) { return OnLogAsync(logLevel, message, logType, token); }
 		Task IMailSession.CopyMessagesAsync(string[] names, string[] values, CancellationToken token) { return OnLaunchBrowserAsync(names, values, token); }
