@@ -1,7 +1,7 @@
 namespace PaymentGateway {
-  // The Config settings and card-reader values under the getter and setter names GatewayTransaction.3.cs and the
-  // engine call them. Getters and setters keep the order of the fields, so each name stands for the field of the same
-  // place in GatewayTransaction.cs (the order of ResetState and of CardReaderGateway's settings agrees).
+  // The Config settings and card-reader values under the getter and setter names GatewayTransaction.ProcessSetting.cs
+  // and the engine call them. Getters and setters keep the order of the fields, so each name stands for the field of
+  // the same place in GatewayTransaction.cs (the order of ResetState and of CardReaderGateway's settings agrees).
   internal partial class GatewayTransaction {
     public int sA(bool value) { return SetFlag002(value); }
     public string F() { return GetHandler010(); }

@@ -185,8 +185,8 @@ internal class SnmpResponseBase : SnmpSession {
 	}
 }
 
-// Written from its caller (SnmpV1Session in Records.3.cs; absent from the repo): the session in the agent role. No
-// component in the build creates it.
+// Written from its caller (SnmpV1Session in SnmpMessageProcessor.cs; absent from the repo): the session in the agent
+// role. No component in the build creates it.
 internal class AgentEngine : SnmpSession {
 	public AgentEngine(object owner, object syncRoot) : base(owner, syncRoot) {
 		Role = 2;

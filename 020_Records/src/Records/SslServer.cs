@@ -1,8 +1,8 @@
 namespace Records {
 
-// Stands in for the SslServer of Records.2.cs, which stays out of the build: its DTLS sessions (DtlsConnection2 and the
-// TLS/DTLS record and handshake stack) are not in it. Written from SnmpSession's calls: the plain UDP path of that class
-// (datagrams go to OnData) and its SSL settings; DTLS itself is refused on activation.
+// Stands in for the SslServer of ConnectionServer.cs, which stays out of the build: its DTLS sessions (DtlsConnection2
+// and the TLS/DTLS record and handshake stack) are not in it. Written from SnmpSession's calls: the plain UDP path of
+// that class (datagrams go to OnData) and its SSL settings; DTLS itself is refused on activation.
 internal class SslServer : SslServerBase {
 	private bool allowResume = false;
 	private bool sslEnabled = false;
