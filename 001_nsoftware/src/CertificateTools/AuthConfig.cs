@@ -5,7 +5,7 @@ namespace CertificateTools {
   // FtpSession, TelnetClient, RcmdClient), written from its callers. It sits on TcpClientControl and
   // gives the clients input on/off as the idle state, the connect step, the SASL mechanism number, and
   // the short names the clients call the TCP, SSL, timing and NTLM/Kerberos members of TcpClientControl
-  // by. The hook chains (events, setting handler, interrupt, session reset) are in AuthConfig.2.cs.
+  // by. The hook chains (events, setting handler, interrupt, session reset) are in AuthConfig.CommandResponse.cs.
   internal partial class AuthConfig : TcpClientControl {
     protected internal int authMechanism;
 

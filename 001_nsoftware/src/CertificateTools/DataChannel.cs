@@ -322,7 +322,7 @@ namespace CertificateTools {
     public void _51D(int provider) { SetSslProviderIndex(provider); }
     public void _J1e(Certificate2 certificate) { SetExpectedServerCertificate(certificate); }
     public void _9lg(Certificate2 certificate) { SetSslCertificate(certificate); }
-    // The twelve TLS settings FtpSession copies pairwise (getter names in AuthConfig.2.cs). Which
+    // The twelve TLS settings FtpSession copies pairwise (getter names in AuthConfig.CommandResponse.cs). Which
     // property each obfuscated pair was is unknown; each pair here stands for one TLS property of the
     // control connection and copies it whole.
     public void _mqe(string value) { SetEnabledCipherSuites(value); }

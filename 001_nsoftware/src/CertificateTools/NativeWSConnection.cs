@@ -1,7 +1,7 @@
 using System;
 
 namespace CertificateTools {
-	// One WebSocket server connection as the WSConnection wrapper (IPWorks.5.cs) reads it: the state the server
+	// One WebSocket server connection as the WSConnection wrapper (ItemLists.cs) reads it: the state the server
 	// engine (WebSocketClient2) keeps per connection. Written from the wrapper's calls; partial, so the engine side
 	// (Prepare, ConnectInternal, Release, message/line lengths) can join it in its own file.
 	internal partial class NativeWSConnection : ICloneable {

@@ -1,5 +1,5 @@
 namespace CertificateTools {
-	// The names the public XMLAttribute item (IPWorks.5.cs) calls the attribute record by: an empty
+	// The names the public XMLAttribute item (ItemLists.cs) calls the attribute record by: an empty
 	// attribute, the getters in their other spelling, and a copy.
 	internal partial class NativeXmlAttribute : System.ICloneable {
 		public NativeXmlAttribute() : this("", "", "", "") { }

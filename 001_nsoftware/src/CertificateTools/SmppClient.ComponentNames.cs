@@ -1,6 +1,6 @@
 namespace CertificateTools{
 // The names SMPP (the component) and SmppClient's own body call, mapped onto SmppClient/TcpClientControl
-// members that hold the values (as AuthConfig.3.cs maps them for the mail clients).
+// members that hold the values (as AuthConfig.ComponentNames.cs maps them for the mail clients).
 internal partial class SmppClient{
 	private string productName, buildNumber;
 	public void SetProductName(string value){ productName = value; }

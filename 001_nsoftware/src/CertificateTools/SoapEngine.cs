@@ -4,7 +4,7 @@ using Asn1Support;
 
 namespace CertificateTools {
 	// Absent engine of the SOAP component, written from its callers (the obfuscated names are the ones
-	// SOAP.2.cs calls; the property each one serves is noted beside it). It is the shipped SOAP client
+	// SOAPComponent.cs calls; the property each one serves is noted beside it). It is the shipped SOAP client
 	// (TlsHandshake.SoapClient, the async dialect) over this dialect's HTTP engine HttpClient2 and
 	// XmlEngine: BuildPacket writes the SOAP 1.1 envelope (namespaces, header, method element with its
 	// parameters) into SOAPPacket, SendPacket POSTs it with the SOAPAction header and keeps the reply as

@@ -1,6 +1,6 @@
 namespace nsoftware.IPWorks
 {
-  // Enums of the synchronous components that ipworks.6.cs declares only in the asynchronous
+  // Enums of the synchronous components that ComponentEnums.cs declares only in the asynchronous
   // namespace. Written from the components' property types, with the numbering of the twin there.
   public enum AssociationDeleteActions {daNone = 0, daCascade = 1, daSetNull = 2, daSetDefault = 3};
   public enum AssociationMultiplicities {nmZeroOne = 0, nmOne = 1, nmMany = 2};
