@@ -1,6 +1,6 @@
 // Written for the build from its callers: the built-in key container's file model is absent from the first commit.
 // Minimal, with the members the first-commit TElBuiltInCryptoKey, TElBuiltInCryptoObject, TElBuiltInCryptoKeyContainerObjectContext
-// (SBCryptoProvBuiltIn.2.cs), the password delegates (SBCryptoProvBuiltIn.3.cs) and the encapsulated key/attribute/object elements
+// (TElBuiltInCryptoKey.cs), the password delegates (SBCryptoProvBuiltIn.Types.cs) and the encapsulated key/attribute/object elements
 // use: an element chain (an element wraps its inner element), its attributes and identifying properties, and element infos
 // that hold a chain for the container file. No protection kind is written (nothing built protects an element), so every
 // element is unprotected and unprotecting a chain has nothing to do.

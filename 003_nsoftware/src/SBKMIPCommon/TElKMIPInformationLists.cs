@@ -1,7 +1,7 @@
 using SBBaseClasses;
 using SBLists;
 
-// Written from their callers (the server base's Query completion, TElKMIPBaseServer.3.cs, and the simple server's
+// Written from their callers (the server base's Query completion, TElKMIPBaseServer.Query.cs, and the simple server's
 // DoCustomQuery): the lists of the Query reply's extension, profile, validation and capability information, absent from
 // the first commit, in the form of the first-commit TElKMIPRNGParametersList (owned items, Assign copies them).
 namespace SBKMIPCommon

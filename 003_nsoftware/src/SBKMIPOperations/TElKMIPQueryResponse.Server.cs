@@ -1,7 +1,7 @@
 using SBKMIPAttributes;
 using SBKMIPCommon;
 
-// Written from its caller (the server base's Query completion, SBKMIPServer/TElKMIPBaseServer.3.cs), additive to cr's
+// Written from its caller (the server base's Query completion, SBKMIPServer/TElKMIPBaseServer.Query.cs), additive to cr's
 // written Query response: the server information text, the extension/RNG/profile/validation/capability information lists
 // and the client registration methods the completion sets. They are held with the response (the simple server, the only
 // caller, leaves them empty); the payload carries the fields of SBKMIPOperations.Items.cs only.

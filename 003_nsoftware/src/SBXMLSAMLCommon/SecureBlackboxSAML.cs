@@ -11,7 +11,7 @@ namespace SBXMLSAMLCommon
 	#region Unit SBXMLSAMLCommon
 
 
-#if SB_SAML_DUPLICATE_ENUMS // the four enums are built from SecureBlackbox.XMLSAMLCommon.2.cs and SBXMLSAMLCommon.cs
+#if SB_SAML_DUPLICATE_ENUMS // the four enums are built from SecureBlackbox.XMLSAMLCommon.Types.cs and SBXMLSAMLCommon.cs
 	#region Types and Consts
 
 	public enum TSBSAMLAccessLevel { salDomain, salExactURL };
