@@ -23,7 +23,7 @@ namespace nsoftware.SecureBlackbox {
 		internal SecureBlackboxASiCVerifierException(Core.SecureBlackboxException2 e) : base(e) {
 		}
 	}
-#if ASICVERIFIER_EVENTARGS_REPEAT // repeats of the event args ASiCVerifier.2.cs declares with the component
+#if ASICVERIFIER_EVENTARGS_REPEAT // repeats of the event args ASiCVerifier.Component.cs declares with the component
 
 	/// <summary>
 	///   The event args class for ASiCVerifier's SupercoreIntercept event.

@@ -1,4 +1,4 @@
-// Moved unchanged out of OTPServer.2.cs (a file of concatenated units): the PasswordVault exception and event args,
+// Moved unchanged out of OTPServer.Component.cs (a file of concatenated units): the PasswordVault exception and event args,
 // so that PasswordVault builds without the OTP server.
 using System;
 using System.Security.Permissions;
