@@ -307,7 +307,7 @@ namespace FtpClient {
 		/// <summary>Sends the command (when given) and waits for one reply line.</summary>
 		public void SendLine(string command, string lineEnd) {
 			if (!IsConnected()) throw new EngineException2(107, "Not connected.");
-			if ((object) command != null) {
+			if (command != null) {
 				byte[] data = ByteArrayHelper.ToBytes(command + lineEnd);
 				try {
 					socket.Stream.Write(data, 0, data.Length);
