@@ -135,7 +135,7 @@ namespace XmlEncryption {
 
     public BigInteger[] Multiply(BigInteger k, BigInteger[] point) {
       BigInteger[] result = null;
-      for (int i = (int)(k.ToByteArray().Length * 8) - 1; i >= 0; i--) {
+      for (int i = k.ToByteArray().Length * 8 - 1; i >= 0; i--) {
         result = Add(result, result);
         if (!(k >> i).IsEven) result = Add(result, point);
       }
