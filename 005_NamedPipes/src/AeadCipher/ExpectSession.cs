@@ -355,7 +355,7 @@ namespace AeadCipher
 		{
 			lock (_y5B)
 			{
-				_fvB(new ServiceException(_t7B, "Interrupted."));
+				_fvB(new ServiceException(ErrorInterrupted, "Interrupted."));
 				PlatformHelper.PulseAllWaiters(_y5B);
 			}
 		}
@@ -477,7 +477,7 @@ namespace AeadCipher
 				catch (IOException)
 				{
 					// invalid record file specified.
-					throw new ServiceException(_yQb, "Error opening file specified by RecordToFile.");
+					throw new ServiceException(ErrorCannotOpenRecordFile, "Error opening file specified by RecordToFile.");
 				}
 			}
 			if (Recorder != null)
@@ -516,7 +516,7 @@ namespace AeadCipher
 				catch (IOException)
 				{
 					// error writing to file
-					throw new ServiceException(_vsA, "Error writing recorded data to file.");
+					throw new ServiceException(ErrorCannotWriteRecordFile, "Error writing recorded data to file.");
 				}
 			}
 			if (Recorder != null)

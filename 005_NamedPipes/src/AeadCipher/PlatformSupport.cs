@@ -8,10 +8,10 @@ namespace AeadCipher {
     protected internal const int ErrorCannotOpenFile = 427;
     protected internal const uint GenericWriteAccess = 0x40000000;
     // interrupted
-    protected internal const int _t7B = 114;
+    protected internal const int ErrorInterrupted = 114;
     // record file cannot be opened / written
-    protected internal const int _yQb = 428;
-    protected internal const int _vsA = 429;
+    protected internal const int ErrorCannotOpenRecordFile = 428;
+    protected internal const int ErrorCannotWriteRecordFile = 429;
 
     protected internal object SyncRoot;
     protected internal bool IsDisposed;

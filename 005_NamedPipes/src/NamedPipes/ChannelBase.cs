@@ -9,7 +9,7 @@ namespace NamedPipes {
   internal class ChannelBase {
     protected internal const int ErrorNotSupported = 426;
     // GENERIC_WRITE, the client end's access of an inbound pipe
-    protected internal const int _GV = 0x40000000;
+    protected internal const int GenericWrite = 0x40000000;
 
     protected internal object SyncRoot;
     protected internal bool Disposed;

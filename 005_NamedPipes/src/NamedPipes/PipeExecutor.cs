@@ -380,7 +380,7 @@ namespace NamedPipes
 				// mode.
 				openMode |= GenericWriteAccess;
 			}
-			NativeFileAccess clientAccess = (NativeFileAccess)(uint)(direction == 0 ? _GV : int.MinValue);
+			NativeFileAccess clientAccess = (NativeFileAccess)(uint)(direction == 0 ? GenericWrite : int.MinValue);
 
 			// create named pipe
 
