@@ -11,8 +11,8 @@ namespace App.Transactions {
 		private int errorCode;
 		private string errorText = "";
 		private int authFlags, userMessageMode, personalDataMode, retries;
-		private bool forceClose, running, loaded;
-		private string host = "", path = "";
+		private bool forceClose, keepRunning, posPractice;
+		private string posPracticeId = "", posVersion = "";
 
 		private T Call<T>(Func<T> call) {
 			errorCode = 0;
@@ -32,40 +32,40 @@ namespace App.Transactions {
 		}
 
 		/// <summary>Opens the connection (application id, application name).</summary>
-		public void SetValue(string appId, string appName) { Call(() => { processor.OpenConnection(appId, appName); return 0; }); }
+		public void OpenConnection(string appId, string appName) { Call(() => { processor.OpenConnection(appId, appName); return 0; }); }
 		/// <summary>Begins a session on the company file in the given mode and gives the ticket.</summary>
-		public string GetStringAt(string companyFile, int mode) { return Call(() => processor.BeginSession(companyFile, mode)) ?? ""; }
+		public string BeginSession(string companyFile, int mode) { return Call(() => processor.BeginSession(companyFile, mode)) ?? ""; }
 		/// <summary>Sends a request on the ticket and gives the response.</summary>
-		public string GetValueOr(string ticket, string request) { return Call(() => processor.ProcessRequest(ticket, request)) ?? ""; }
+		public string ProcessRequest(string ticket, string request) { return Call(() => processor.ProcessRequest(ticket, request)) ?? ""; }
 		/// <summary>Ends the session of the ticket.</summary>
-		public void SetKey(string ticket) { Call(() => { processor.EndSession(ticket); return 0; }); }
+		public void EndSession(string ticket) { Call(() => { processor.EndSession(ticket); return 0; }); }
 		/// <summary>Closes the connection.</summary>
-		public void ClearConfig() { Call(() => { processor.CloseConnection(); return 0; }); }
+		public void CloseConnection() { Call(() => { processor.CloseConnection(); return 0; }); }
 		/// <summary>Releases the processor.</summary>
-		public void ResetConfig() { processor = new QuickBooks.RequestProcessor(); }
-		public string GetKeyName(string ticket) { return Call(() => processor.GetCurrentCompanyFileName(ticket)) ?? ""; }
-		public string GetLabel(string ticket) { return Call(() => processor.MajorVersion + "." + processor.MinorVersion); }
-		public short GetShortA() { return processor.MajorVersion; }
-		public short GetShortB() { return processor.MinorVersion; }
-		public int GetCount() { return errorCode; }
-		public string GetText() { return errorText; }
+		public void ReleaseProcessor() { processor = new QuickBooks.RequestProcessor(); }
+		public string GetCurrentCompanyFileName(string ticket) { return Call(() => processor.GetCurrentCompanyFileName(ticket)) ?? ""; }
+		public string GetSupportedVersions(string ticket) { return Call(() => processor.MajorVersion + "." + processor.MinorVersion); }
+		public short GetMajorVersion() { return processor.MajorVersion; }
+		public short GetMinorVersion() { return processor.MinorVersion; }
+		public int GetErrorCode() { return errorCode; }
+		public string GetErrorText() { return errorText; }
 
-		public int GetMax() { return authFlags; }
-		public void SetMax(int value) { authFlags = value; }
-		public bool IsFlagEnabled() { return forceClose; }
-		public void SetFlagEnabled(bool value) { forceClose = value; }
-		public int GetTimeout() { return userMessageMode; }
-		public void SetTimeout(int value) { userMessageMode = value; }
-		public int GetRetries() { return personalDataMode; }
-		public void SetRetries(int value) { personalDataMode = value; }
-		public void SetHost(string value) { host = value; }
-		public string GetHost() { return host; }
-		public void SetPath(string value) { path = value; }
-		public string GetPath() { return path; }
-		public bool IsLoaded() { return loaded; }
-		public void SetLoaded(bool value) { loaded = value; }
-		public bool IsRunning() { return running; }
-		public void SetRunning(bool value) { running = value; }
+		public int GetAuthFlags() { return authFlags; }
+		public void SetAuthFlags(int value) { authFlags = value; }
+		public bool GetForceClose() { return forceClose; }
+		public void SetForceClose(bool value) { forceClose = value; }
+		public int GetUserMessageMode() { return userMessageMode; }
+		public void SetUserMessageMode(int value) { userMessageMode = value; }
+		public int GetPersonalDataMode() { return personalDataMode; }
+		public void SetPersonalDataMode(int value) { personalDataMode = value; }
+		public void SetPosPracticeId(string value) { posPracticeId = value; }
+		public string GetPosPracticeId() { return posPracticeId; }
+		public void SetPosVersion(string value) { posVersion = value; }
+		public string GetPosVersion() { return posVersion; }
+		public bool GetPosPractice() { return posPractice; }
+		public void SetPosPractice(bool value) { posPractice = value; }
+		public bool GetKeepRunning() { return keepRunning; }
+		public void SetKeepRunning(bool value) { keepRunning = value; }
 	}
 
 	internal sealed class JhY : RequestProcessorBase { }

@@ -401,33 +401,33 @@ namespace App.Transactions {
 		public string OpenSession() {
 			this.EnsureProcessor();
 			this.lastOpenError = "";
-			this.processor.SetMax(authFlags);
-			this.processor.SetFlagEnabled(this.forceClose);
-			this.processor.SetTimeout(userMessageMode);
-			this.processor.SetRetries(personalDataMode);
-			this.processor.SetRunning(keepRunning);
+			this.processor.SetAuthFlags(authFlags);
+			this.processor.SetForceClose(this.forceClose);
+			this.processor.SetUserMessageMode(userMessageMode);
+			this.processor.SetPersonalDataMode(personalDataMode);
+			this.processor.SetKeepRunning(keepRunning);
 			if ( this.isPos ) { // for Point of Sale only
-				this.processor.SetPath(posVersion);
-				this.processor.SetLoaded(posPractice);
+				this.processor.SetPosVersion(posVersion);
+				this.processor.SetPosPractice(posPractice);
 				if ( this.posPracticeId.Length > 0 ) {
-					this.processor.SetHost(posPracticeId);
+					this.processor.SetPosPracticeId(posPracticeId);
 				}
 			}
 			string appid = this.appId;
 			if ( this.isPos && appid.Length == 0 ) {
 				appid = "POSAppID";
 			}
-			this.processor.SetValue(appid, this.appName);
-			if ( this.processor.GetCount() != 0 ) {
-				this.lastOpenError = (!this.GetIsPos() ? "Error: " + this.processor.GetCount() : "Error: " + this.processor.GetCount() + " " + this.processor.GetText());
+			this.processor.OpenConnection(appid, this.appName);
+			if ( this.processor.GetErrorCode() != 0 ) {
+				this.lastOpenError = (!this.GetIsPos() ? "Error: " + this.processor.GetErrorCode() : "Error: " + this.processor.GetErrorCode() + " " + this.processor.GetErrorText());
 				this.processor = null;
 				return this.lastOpenError;
 			}
 			this.FireStatus("Connection to QuickBooks opened.");
-			this.ticket = this.processor.GetStringAt(this.companyFile, this.connectionMode);
-			if ( this.processor.GetCount() != 0 ) {
-				this.lastOpenError = (!this.GetIsPos() ? "Error: " + this.processor.GetCount() : "Error: " + this.processor.GetCount() + " " + this.processor.GetText());
-				this.processor.ClearConfig();
+			this.ticket = this.processor.BeginSession(this.companyFile, this.connectionMode);
+			if ( this.processor.GetErrorCode() != 0 ) {
+				this.lastOpenError = (!this.GetIsPos() ? "Error: " + this.processor.GetErrorCode() : "Error: " + this.processor.GetErrorCode() + " " + this.processor.GetErrorText());
+				this.processor.CloseConnection();
 				this.processor = null;
 				return this.lastOpenError;
 			}
@@ -441,16 +441,16 @@ namespace App.Transactions {
 			if ( this.ticket.Equals("") )
 				return; // in case it was already closed.
 			this.lastOpenError = "";
-			this.processor.SetKey(ticket);
+			this.processor.EndSession(ticket);
 			FireStatus("Session with company file closed.");
-			this.processor.ClearConfig();
+			this.processor.CloseConnection();
 			FireStatus("Connection to QuickBooks closed.");
 			this.ticket = "";
 			this.persistentDeadline = 0;
 			this.connectionDeadline = 0;
 			if ( this.delayAfterClose > 0 )
 				System.Threading.Thread.Sleep(this.delayAfterClose);
-			this.processor.ResetConfig();
+			this.processor.ReleaseProcessor();
 		}
 		private string ProcessLocalRequest() {
 			string result = "";
@@ -486,20 +486,20 @@ namespace App.Transactions {
 				case 0:
 					if ( this.IsTraceEnabled() )
 						FireStatus(this.request);
-					result = this.processor.GetValueOr(this.ticket, this.request);
+					result = this.processor.ProcessRequest(this.ticket, this.request);
 					this.ResetTimeouts();
 					if ( shouldClose && this.persistentTimeout > 0 )
 						shouldClose = false;
 					break;
 				case 1:
-					result = this.processor.GetKeyName(this.ticket);
+					result = this.processor.GetCurrentCompanyFileName(this.ticket);
 					this.ResetTimeouts();
 					if ( shouldClose && this.persistentTimeout > 0 )
 						shouldClose = false;
 					break;
 				case 103:
-					int majorVersion = this.processor.GetShortA();
-					int minorVersion = this.processor.GetShortB();
+					int majorVersion = this.processor.GetMajorVersion();
+					int minorVersion = this.processor.GetMinorVersion();
 					if ( majorVersion == -1 || minorVersion == -1 ) {
 						result = "Unable to determine Request Processor DLL version.";
 					} else {
@@ -510,7 +510,7 @@ namespace App.Transactions {
 						shouldClose = false;
 					break;
 				case 104:
-					result = this.processor.GetLabel(this.ticket);
+					result = this.processor.GetSupportedVersions(this.ticket);
 					this.ResetTimeouts();
 					if ( shouldClose && this.persistentTimeout > 0 )
 						shouldClose = false;
@@ -520,8 +520,8 @@ namespace App.Transactions {
 					break;
 				}
 				this.FireStatus("Response received from QuickBooks request processor.");
-				if ( this.processor.GetCount() != 0 )
-					result = "Error: " + this.processor.GetCount();
+				if ( this.processor.GetErrorCode() != 0 )
+					result = "Error: " + this.processor.GetErrorCode();
 				if ( shouldClose )
 					CloseSession();
 				if ( this.IsTraceEnabled() )

@@ -1053,68 +1053,68 @@ namespace App.Transactions {
 
 	}
 	/// <summary>
-	/// Configuration is kept as string keys and values, along with typed settings for limits,
-	/// timeouts, retries, host and path.
+	/// The QuickBooks request processor a session drives: connection, session on a company file,
+	/// requests, the error of the last call, and the connection preferences.
 	/// </summary>
 	internal interface IConfigStore  {
-	  void ResetConfig();
+	  void ReleaseProcessor();
 
-	  void SetValue(string key, string value);
+	  void OpenConnection(string appId, string appName);
 
-	  string GetStringAt(string key, int index);
+	  string BeginSession(string companyFile, int mode);
 
 	  /// <summary>
-	  /// Takes the value to return for a key as its second argument.
+	  /// Sends a request on the ticket and gives the response.
 	  /// </summary>
-	  string GetValueOr(string key, string defaultValue);
+	  string ProcessRequest(string ticket, string request);
 
-	  void SetKey(string key);
+	  void EndSession(string ticket);
 
-	  void ClearConfig();
+	  void CloseConnection();
 
-	  string GetKeyName(string key);
+	  string GetCurrentCompanyFileName(string ticket);
 
-	  string GetText();
+	  string GetErrorText();
 
-	  int GetCount();
+	  int GetErrorCode();
 
-	  short GetShortA();
+	  short GetMajorVersion();
 
-	  short GetShortB();
+	  short GetMinorVersion();
 
-	  string GetLabel(string key);
+	  string GetSupportedVersions(string ticket);
 
-	  int GetMax();
+	  int GetAuthFlags();
 
-	  void SetMax(int value);
+	  void SetAuthFlags(int value);
 
-	  bool IsFlagEnabled();
+	  bool GetForceClose();
 
-	  void SetFlagEnabled(bool value);
+	  void SetForceClose(bool value);
 
-	  int GetTimeout();
+	  int GetUserMessageMode();
 
-	  void SetTimeout(int value);
+	  void SetUserMessageMode(int value);
 
-	  int GetRetries();
+	  int GetPersonalDataMode();
 
-	  void SetRetries(int value);
+	  void SetPersonalDataMode(int value);
 
-	  void SetHost(string host);
+	  void SetPosPracticeId(string value);
 
-	  string GetHost();
+	  string GetPosPracticeId();
 
-	  void SetPath(string path);
+	  void SetPosVersion(string value);
 
-	  string GetPath();
+	  string GetPosVersion();
 
-	  bool IsLoaded();
+	  bool GetPosPractice();
 
-	  void SetLoaded(bool value);
+	  void SetPosPractice(bool value);
 
-	  bool IsRunning();
+	  bool GetKeepRunning();
 
-	  void SetRunning(bool value);
+	  void SetKeepRunning(bool value);
 
 	}
 }
