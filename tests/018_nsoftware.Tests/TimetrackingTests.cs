@@ -29,11 +29,11 @@ namespace ZenviRio.Tests {
 			entry.SendAdd();
 
 			TimeTrackingTransaction reader = NewEntry(company);
-			reader.SendGet(entry.IsDebugTrace());
-			Assert.Equal("Eve Hart", reader.GetEmployeeId());
-			Assert.Equal(vendor.AddOpenXml(), reader.ParseConnectionString());
-			Assert.Equal("2:30", reader.GetMessageFooter());
-			Assert.Equal("Site visit", reader.GetConnectionString());
+			reader.SendGet(entry.GetTxnId());
+			Assert.Equal("Eve Hart", reader.GetEmployeeName());
+			Assert.Equal(vendor.AddOpenXml(), reader.GetEmployeeId());
+			Assert.Equal("2:30", reader.GetDuration());
+			Assert.Equal("Site visit", reader.GetNotes());
 		}
 
 		[Fact]

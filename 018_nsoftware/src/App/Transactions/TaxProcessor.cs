@@ -707,67 +707,67 @@ namespace App.Transactions
 			this.notes.AssignValue(value);
 		}
 
-		public string IsDebugTrace()
+		public string GetTxnId()
 		{
 			return this.txnId.GetText();
 		}
 
-		public string IsQbposMode()
+		public string GetTransactionDate()
 		{
 			return this.transactionDate.GetText();
 		}
 
-		public string GetEmployeeId()
+		public string GetEmployeeName()
 		{
 			return this.employeeRef.GetFullName();
 		}
 
-		public string ParseConnectionString()
+		public string GetEmployeeId()
 		{
 			return this.employeeRef.GetListId();
 		}
 
-		public string GetConnectionMode()
+		public string GetCustomerName()
 		{
 			return this.customerRef.GetFullName();
 		}
 
-		public string AddCloseXml()
+		public string GetServiceItemName()
 		{
 			return this.serviceItemRef.GetFullName();
 		}
 
-		public string GetMessageSetId()
+		public string GetServiceItemId()
 		{
 			return this.serviceItemRef.GetListId();
 		}
 
-		public string IsEnforceMaxLength()
+		public string GetPayrollItemName()
 		{
 			return this.payrollItemRef.GetFullName();
 		}
 
-		public string GetRequestMode()
+		public string GetPayrollItemId()
 		{
 			return this.payrollItemRef.GetListId();
 		}
 
-		public string AddOpenXml()
+		public string GetCustomerId()
 		{
 			return this.customerRef.GetListId();
 		}
 
-		public string GetMessageFooter()
+		public string GetDuration()
 		{
 			return this.duration.GetOwner();
 		}
 
-		public string GetConnectionString()
+		public string GetNotes()
 		{
 			return this.notes.GetText();
 		}
 
-		public int GetDocumentText()
+		public int GetBillableStatus()
 		{
 			return this.billableStatus.OwnerAllowsRead();
 		}

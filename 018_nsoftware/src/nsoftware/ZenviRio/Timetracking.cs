@@ -451,7 +451,7 @@ public BillableStatus BillableStatus {
     try {
       // An enum cast never range-checks, so an integer outside BillableStatus comes back as an
       // undefined member rather than an error.
-      return (BillableStatus) this.obj.GetDocumentText();
+      return (BillableStatus) this.obj.GetBillableStatus();
     }
     catch (App.Transactions.NativeException ex) {
       // Every property and method converts NativeException into ZenviRioTimetrackingException, so
@@ -483,7 +483,7 @@ public BillableStatus BillableStatus {
 public string CustomerId {
   get {
     try {
-      return this.obj.AddOpenXml();
+      return this.obj.GetCustomerId();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -513,7 +513,7 @@ public string CustomerId {
 public string CustomerName {
   get {
     try {
-      return this.obj.GetConnectionMode();
+      return this.obj.GetCustomerName();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -543,7 +543,7 @@ public string CustomerName {
 public string Duration {
   get {
     try {
-      return this.obj.GetMessageFooter();
+      return this.obj.GetDuration();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -573,7 +573,7 @@ public string Duration {
 public string EmployeeId {
   get {
     try {
-      return this.obj.ParseConnectionString();
+      return this.obj.GetEmployeeId();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -603,7 +603,7 @@ public string EmployeeId {
 public string EmployeeName {
   get {
     try {
-      return this.obj.GetEmployeeId();
+      return this.obj.GetEmployeeName();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -633,7 +633,7 @@ public string EmployeeName {
 public string Notes {
   get {
     try {
-      return this.obj.GetConnectionString();
+      return this.obj.GetNotes();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -663,7 +663,7 @@ public string Notes {
 public string PayrollWageItemId {
   get {
     try {
-      return this.obj.GetRequestMode();
+      return this.obj.GetPayrollItemId();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -693,7 +693,7 @@ public string PayrollWageItemId {
 public string PayrollWageItemName {
   get {
     try {
-      return this.obj.IsEnforceMaxLength();
+      return this.obj.GetPayrollItemName();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -723,9 +723,8 @@ public string PayrollWageItemName {
 public string QBConnectionString {
   get {
     try {
-      // The cast binds the call to the AccountingConnection member. Notes calls
-      // GetConnectionString on the engine type directly, so dropping the cast can change which
-      // value comes back.
+      // The cast binds the call to the AccountingConnection member; without it the call binds to
+      // the GetConnectionString that TransactionOperation declares, which gives a bool.
       return ((App.Transactions.AccountingConnection) this.obj).GetConnectionString();
     }
     catch (App.Transactions.NativeException ex) {
@@ -919,7 +918,7 @@ public string RefId {
   // Read-only, with no setter.
   get {
     try {
-      return this.obj.IsDebugTrace();
+      return this.obj.GetTxnId();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -940,7 +939,7 @@ public string RefId {
 public string ServiceItemId {
   get {
     try {
-      return this.obj.GetMessageSetId();
+      return this.obj.GetServiceItemId();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -970,7 +969,7 @@ public string ServiceItemId {
 public string ServiceItemName {
   get {
     try {
-      return this.obj.AddCloseXml();
+      return this.obj.GetServiceItemName();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
@@ -1000,7 +999,7 @@ public string ServiceItemName {
 public string TransactionDate {
   get {
     try {
-      return this.obj.IsQbposMode();
+      return this.obj.GetTransactionDate();
     }
     catch (App.Transactions.NativeException ex) {
       throw new ZenviRioTimetrackingException(ex);
