@@ -28,8 +28,8 @@ namespace ZenviRio.Tests {
 
 			StatementCharge charge = NewCharge(company);
 			charge.SetCustomerId(customerId);
-			charge.StripEnvelope("Consulting");
-			charge.IsQbxmlVersionAtLeast("75.00");
+			charge.SetItemName("Consulting");
+			charge.SetAmount("75.00");
 			charge.SetTransactionDate("2026-12-13");
 			charge.SendAdd();
 			string id = charge.GetTxnId();
@@ -37,10 +37,10 @@ namespace ZenviRio.Tests {
 
 			StatementCharge reader = NewCharge(company);
 			reader.SendGet(id);
-			Assert.Equal(customerId, reader.GetMessageSetId());
-			Assert.Equal("Dana Cole", reader.GetConnectionString());
-			Assert.Equal("Consulting", reader.GetItemId());
-			Assert.Equal("75.00", reader.IsDebugTrace());
+			Assert.Equal(customerId, reader.GetCustomerId());
+			Assert.Equal("Dana Cole", reader.GetCustomerName());
+			Assert.Equal("Consulting", reader.GetItemName());
+			Assert.Equal("75.00", reader.GetAmount());
 			Assert.Equal("2026-12-13", reader.GetTransactionDate());
 		}
 	}

@@ -184,57 +184,57 @@ namespace App.Transactions
 			base.SetQbxmlVersion(value);
 		}
 
-		public string GetConnectionString()
+		public string GetCustomerName()
 		{
 			return this.customerRef.GetFullName();
 		}
 
-		public string GetMessageSetId()
+		public string GetCustomerId()
 		{
 			return this.customerRef.GetListId();
 		}
 
-		public string ParseConnectionString()
+		public string GetARAccountName()
 		{
 			return this.arAccountRef.GetFullName();
 		}
 
-		public string GetRootElementName()
+		public string GetARAccountId()
 		{
 			return this.arAccountRef.GetListId();
 		}
 
-		public string IsDebugTrace()
+		public string GetAmount()
 		{
 			return this.amount.GetOwner();
 		}
 
-		public string AddOpenXml()
+		public string GetBalanceRemaining()
 		{
 			return this.balanceRemaining.GetOwner();
 		}
 
-		public string GetQbxmlVersion()
+		public string GetBilledDate()
 		{
 			return this.billedDate.GetText();
 		}
 
-		public string GetResponseXml()
+		public string GetClassName()
 		{
 			return this.classRef.GetFullName();
 		}
 
-		public string GetRequestMode()
+		public string GetClassId()
 		{
 			return this.classRef.GetListId();
 		}
 
-		public string GetMessageFooter()
+		public string GetDescription()
 		{
 			return this.description.GetText();
 		}
 
-		public string AddCloseXml()
+		public string GetDueDate()
 		{
 			return this.dueDate.GetText();
 		}
@@ -244,12 +244,12 @@ namespace App.Transactions
 			return this.isPaid.GetDefaultMode();
 		}
 
-		public string GetItemName()
+		public string GetItemId()
 		{
 			return this.itemRef.GetListId();
 		}
 
-		public string GetItemId()
+		public string GetItemName()
 		{
 			return this.itemRef.GetFullName();
 		}
@@ -304,12 +304,12 @@ namespace App.Transactions
 			this.arAccountRef.b(value);
 		}
 
-		public void IsQbxmlVersionAtLeast(string value)
+		public void SetAmount(string value)
 		{
 			this.amount.SetText(value);
 		}
 
-		public void ImportAcctSync(string value)
+		public void SetBilledDate(string value)
 		{
 			this.billedDate.AssignValue(value);
 		}
@@ -334,17 +334,17 @@ namespace App.Transactions
 			this.dueDate.AssignValue(value);
 		}
 
-		public void NoOp(string value)
+		public void SetItemId(string value)
 		{
 			this.itemRef.SetIncludeMode(value);
 		}
 
-		public void StripEnvelope(string value)
+		public void SetItemName(string value)
 		{
 			this.itemRef.b(value);
 		}
 
-		public void ParseDataExt(string value)
+		public void SetQuantity(string value)
 		{
 			this.quantity.AssignRate(value);
 		}
@@ -354,7 +354,7 @@ namespace App.Transactions
 			this.rate.SetText(value);
 		}
 
-		public void LoadCertificateFile(string value)
+		public void SetRefNumber(string value)
 		{
 			this.refNumber.AssignValue(value);
 		}

@@ -68,23 +68,23 @@ namespace nsoftware.ZenviRio{
 			    // QBRequestMode (with 0), Quantity, Rate, RefNumber and TransactionDate. The first
 			    // NativeException ends the sequence and is dropped, so the fields after it are not
 			    // set here.
-			    obj.IsQbxmlVersionAtLeast("");
+			    obj.SetAmount("");
 			    obj.SetARAccountId("");
 			    obj.SetARAccountName("");
-			    obj.ImportAcctSync("");
+			    obj.SetBilledDate("");
 			    obj.SetClassId("");
 			    obj.SetClassName("");
 			    obj.SetCustomerId("");
 			    obj.SetCustomerName("");
 			    obj.SetDescription("");
 			    obj.SetDueDate("");
-			    obj.NoOp("");
-			    obj.StripEnvelope("");
+			    obj.SetItemId("");
+			    obj.SetItemName("");
 			    obj.SetConnectionString("");
 			    obj.SetRequestMode(0);
-			    obj.ParseDataExt("");
+			    obj.SetQuantity("");
 			    obj.SetRate("");
-			    obj.LoadCertificateFile("");
+			    obj.SetRefNumber("");
 			    obj.SetTransactionDate("");
             } catch (NativeException) {
             }
@@ -443,14 +443,14 @@ namespace nsoftware.ZenviRio{
 		        try {
 		            // Every property accessor turns a NativeException into
 		            // ZenviRioStatementchargeException, so callers catch a single type.
-		            return obj.IsDebugTrace();
+		            return obj.GetAmount();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
 		    }
 		    set {
 		        try {
-		            obj.IsQbxmlVersionAtLeast(value);
+		            obj.SetAmount(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -465,7 +465,7 @@ namespace nsoftware.ZenviRio{
 		public string ARAccountId {
 		    get {
 		        try {
-		            return obj.GetRootElementName();
+		            return obj.GetARAccountId();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -487,7 +487,7 @@ namespace nsoftware.ZenviRio{
 		public string ARAccountName {
 		    get {
 		        try {
-		            return obj.ParseConnectionString();
+		            return obj.GetARAccountName();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -511,7 +511,7 @@ namespace nsoftware.ZenviRio{
 		public string BalanceRemaining {
 		    get {
 		        try {
-		            return obj.AddOpenXml();
+		            return obj.GetBalanceRemaining();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -526,14 +526,14 @@ namespace nsoftware.ZenviRio{
 		public string BilledDate {
 		    get {
 		        try {
-		            return obj.GetQbxmlVersion();
+		            return obj.GetBilledDate();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
 		    }
 		    set {
 		        try {
-		            obj.ImportAcctSync(value);
+		            obj.SetBilledDate(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -548,7 +548,7 @@ namespace nsoftware.ZenviRio{
 		public string ClassId {
 		    get {
 		        try {
-		            return obj.GetRequestMode();
+		            return obj.GetClassId();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -570,7 +570,7 @@ namespace nsoftware.ZenviRio{
 		public string ClassName {
 		    get {
 		        try {
-		            return obj.GetResponseXml();
+		            return obj.GetClassName();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -592,7 +592,7 @@ namespace nsoftware.ZenviRio{
 		public string CustomerId {
 		    get {
 		        try {
-		            return obj.GetMessageSetId();
+		            return obj.GetCustomerId();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -614,7 +614,7 @@ namespace nsoftware.ZenviRio{
 		public string CustomerName {
 		    get {
 		        try {
-		            return obj.GetConnectionString();
+		            return obj.GetCustomerName();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -636,7 +636,7 @@ namespace nsoftware.ZenviRio{
 		public string Description {
 		    get {
 		        try {
-		            return obj.GetMessageFooter();
+		            return obj.GetDescription();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -658,7 +658,7 @@ namespace nsoftware.ZenviRio{
 		public string DueDate {
 		    get {
 		        try {
-		            return obj.AddCloseXml();
+		            return obj.GetDueDate();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -697,14 +697,14 @@ namespace nsoftware.ZenviRio{
 		public string ItemId {
 		    get {
 		        try {
-		            return obj.GetItemName();
+		            return obj.GetItemId();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
 		    }
 		    set {
 		        try {
-		            obj.NoOp(value);
+		            obj.SetItemId(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -719,14 +719,14 @@ namespace nsoftware.ZenviRio{
 		public string ItemName {
 		    get {
 		        try {
-		            return obj.GetItemId();
+		            return obj.GetItemName();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
 		    }
 		    set {
 		        try {
-		            obj.StripEnvelope(value);
+		            obj.SetItemName(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -741,8 +741,8 @@ namespace nsoftware.ZenviRio{
 		public string QBConnectionString {
 		    get {
 		        try {
-		            // The cast is part of which member runs. CustomerName's getter calls
-		            // GetConnectionString on obj directly, without it.
+		            // The cast is part of which member runs: without it the call binds to the
+		            // GetConnectionString that TransactionOperation declares, which gives a bool.
 		            return ((AccountingConnection)obj).GetConnectionString();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
@@ -789,8 +789,8 @@ namespace nsoftware.ZenviRio{
 		public string QBRequestId {
 		    get {
 		        try {
-		            // The cast is part of which member runs. CustomerId's getter calls
-		            // GetMessageSetId on obj directly, without it.
+		            // The cast is part of which member runs: without it the call binds to the
+		            // GetMessageSetId that TransactionOperation declares, which gives a bool.
 		            return ((AccountingConnection)obj).GetMessageSetId();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
@@ -813,8 +813,7 @@ namespace nsoftware.ZenviRio{
 		public StatementchargeQBRequestModes QBRequestMode {
 		    get {
 		        try {
-		            // The cast to QbRequestBase selects the member returning an int. ClassId's
-		            // getter calls GetRequestMode on obj directly and gets a string. The enum cast
+		            // The cast to QbRequestBase selects the member returning an int. The enum cast
 		            // is unchecked, so a number with no matching member passes through unchanged.
 		            return (StatementchargeQBRequestModes)((QbRequestBase)obj).GetRequestMode();
 		        } catch (NativeException e) {
@@ -839,8 +838,6 @@ namespace nsoftware.ZenviRio{
 		public string QBResponseAggregate {
 		    get {
 		        try {
-		            // The cast is part of which member runs. ClassName's getter calls
-		            // GetResponseXml on obj directly, without it.
 		            return ((QbRequestBase)obj).GetResponseXml();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
@@ -864,9 +861,8 @@ namespace nsoftware.ZenviRio{
 		public string QBXMLVersion {
 		    get {
 		        try {
-		            // The cast is part of which member runs. BilledDate's getter calls
-		            // GetQbxmlVersion on obj directly, without it. The "3.0" in DefaultValue only
-		            // tells the designer when to skip serializing; it never sets the value.
+		            // The "3.0" in DefaultValue only tells the designer when to skip serializing;
+		            // it never sets the value.
 		            return ((AccountingConnection)obj).GetQbxmlVersion();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
@@ -896,7 +892,7 @@ namespace nsoftware.ZenviRio{
 		    }
 		    set {
 		        try {
-		            obj.ParseDataExt(value);
+		            obj.SetQuantity(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
@@ -957,7 +953,7 @@ namespace nsoftware.ZenviRio{
 		    }
 		    set {
 		        try {
-		            obj.LoadCertificateFile(value);
+		            obj.SetRefNumber(value);
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
 		        }
