@@ -21,7 +21,7 @@ namespace ZenviRio.Tests {
 			string company = "checks-" + Guid.NewGuid().ToString("N") + ".qbw";
 			App.Transactions.Vendor vendor = new App.Transactions.Vendor(new Sink(), new object());
 			vendor.SetConnectionString(string.Format(Connection, company));
-			vendor.ImportAcctSync("Acme Supplies");
+			vendor.SetVendorName("Acme Supplies");
 			vendor.SendAdd();
 
 			CheckTransaction check = NewCheck(company);
@@ -36,7 +36,7 @@ namespace ZenviRio.Tests {
 			CheckTransaction reader = NewCheck(company);
 			reader.SendGet(id);
 			Assert.Equal("Acme Supplies", reader.AddCloseXml());
-			Assert.Equal(vendor.AddOpenXml(), reader.ModCloseXml());
+			Assert.Equal(vendor.GetListId(), reader.ModCloseXml());
 			Assert.Equal("Checking", reader.GetMessageFooter());
 			Assert.Equal("2026-12-13", reader.HasAuthenticationTicket());
 			nsoftware.ZenviRio.ExpenseLine line = new ExpenseLineList(reader.IsDebugTrace(), false)[0];
@@ -59,7 +59,7 @@ namespace ZenviRio.Tests {
 			string company = "cards-" + Guid.NewGuid().ToString("N") + ".qbw";
 			App.Transactions.Vendor vendor = new App.Transactions.Vendor(new Sink(), new object());
 			vendor.SetConnectionString(string.Format(Connection, company));
-			vendor.ImportAcctSync("Acme Supplies");
+			vendor.SetVendorName("Acme Supplies");
 			vendor.SendAdd();
 			CreditCardTransaction card = NewCard(charge, company);
 			card.SetPayeeName("Acme Supplies");
@@ -69,7 +69,7 @@ namespace ZenviRio.Tests {
 
 			CreditCardTransaction reader = NewCard(charge, company);
 			reader.SendGet(card.SendQuery());
-			Assert.Equal(vendor.AddOpenXml(), reader.GetPayeeId());
+			Assert.Equal(vendor.GetListId(), reader.GetPayeeId());
 			Assert.Equal("Visa", reader.GetAccountName());
 			Assert.Equal("12.00", new ExpenseLineList(reader.IsDebugTrace(), false)[0].Amount);
 		}
@@ -79,7 +79,7 @@ namespace ZenviRio.Tests {
 			string company = "receipts-" + Guid.NewGuid().ToString("N") + ".qbw";
 			App.Transactions.Vendor vendor = new App.Transactions.Vendor(new Sink(), new object());
 			vendor.SetConnectionString(string.Format(Connection, company));
-			vendor.ImportAcctSync("Bolt Hardware");
+			vendor.SetVendorName("Bolt Hardware");
 			vendor.SendAdd();
 			// The engine the Itemreceipt component creates, wired the same way; the line goes through its LineItems list.
 			ItemReceiptTxn receipt = new ItemReceiptTxn(new Sink(), new object());
@@ -92,7 +92,7 @@ namespace ZenviRio.Tests {
 			reader.SetConnectionString(string.Format(Connection, company));
 			reader.SendGet(receipt.SendQuery());
 			Assert.Equal("Bolt Hardware", reader.GetRequestMode());
-			Assert.Equal(vendor.AddOpenXml(), reader.IsDebugTrace());
+			Assert.Equal(vendor.GetListId(), reader.IsDebugTrace());
 			Assert.Equal("Hinge", new StandardItemList(reader.GetLineItems(), false)[0].ItemName);
 		}
 
@@ -101,7 +101,7 @@ namespace ZenviRio.Tests {
 			string company = "payments-" + Guid.NewGuid().ToString("N") + ".qbw";
 			App.Transactions.Vendor vendor = new App.Transactions.Vendor(new Sink(), new object());
 			vendor.SetConnectionString(string.Format(Connection, company));
-			vendor.ImportAcctSync("Bolt Hardware");
+			vendor.SetVendorName("Bolt Hardware");
 			vendor.SendAdd();
 			// The bill, through the engine the Bill component creates.
 			BillTransaction bill = new BillTransaction(new Sink(), new object());
@@ -124,7 +124,7 @@ namespace ZenviRio.Tests {
 			BillPaymentTransaction reader = new BillPaymentTransaction(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
 			reader.SendGet(payment.IsQbposMode());
-			Assert.Equal(vendor.AddOpenXml(), reader.GetMessageFooter());
+			Assert.Equal(vendor.GetListId(), reader.GetMessageFooter());
 			Assert.Equal("Checking", reader.AddCloseXml());
 			Assert.Equal("1001", reader.GetDocumentText());
 			// The stand-in keeps no AppliedToTxnRet, so the applied bill is checked in the request sent.
@@ -136,7 +136,7 @@ namespace ZenviRio.Tests {
 			string company = "credits-" + Guid.NewGuid().ToString("N") + ".qbw";
 			App.Transactions.Vendor vendor = new App.Transactions.Vendor(new Sink(), new object());
 			vendor.SetConnectionString(string.Format(Connection, company));
-			vendor.ImportAcctSync("Bolt Hardware");
+			vendor.SetVendorName("Bolt Hardware");
 			vendor.SendAdd();
 			// The engine the Vendorcredit component creates, wired the same way.
 			VendorCredit credit = new VendorCredit(new Sink(), new object());
@@ -149,7 +149,7 @@ namespace ZenviRio.Tests {
 			VendorCredit reader = new VendorCredit(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
 			reader.SendGet(credit.SendQuery());
-			Assert.Equal(vendor.AddOpenXml(), reader.IsDebugTrace());
+			Assert.Equal(vendor.GetListId(), reader.IsDebugTrace());
 			Assert.Equal("8.00", new ExpenseLineList(((ExpenseTransactionBase) reader).IsDebugTrace(), false)[0].Amount);
 		}
 

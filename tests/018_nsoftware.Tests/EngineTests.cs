@@ -27,24 +27,24 @@ namespace ZenviRio.Tests {
 			Sink sink = new Sink();
 			string company = "vendors-" + Guid.NewGuid().ToString("N") + ".qbw";
 			Vendor first = NewVendor(sink, company);
-			first.ImportAcctSync("Acme Supplies");
-			first.ParseDataExt("Acme Supplies Ltd");
+			first.SetVendorName("Acme Supplies");
+			first.SetCompanyName("Acme Supplies Ltd");
 			first.SendAdd();
-			string firstId = first.AddOpenXml();
+			string firstId = first.GetListId();
 			Assert.NotEqual("", firstId);
 
 			Vendor second = NewVendor(sink, company);
-			second.ImportAcctSync("Bolt Hardware");
+			second.SetVendorName("Bolt Hardware");
 			second.SetAccountNumber("B-42");
 			second.SendAdd();
-			Assert.NotEqual(firstId, second.AddOpenXml());
+			Assert.NotEqual(firstId, second.GetListId());
 
 			Vendor reader = NewVendor(sink, company);
 			reader.SendGet(firstId);
-			Assert.Equal("Acme Supplies", reader.AddCloseXml());
-			Assert.Equal("Acme Supplies Ltd", reader.ModCloseXml());
+			Assert.Equal("Acme Supplies", reader.GetVendorName());
+			Assert.Equal("Acme Supplies Ltd", reader.GetCompanyName());
 			reader.BuildGetByName("Bolt Hardware");
-			Assert.Equal("B-42", reader.GetDocumentText());
+			Assert.Equal("B-42", reader.GetAccountNumber());
 			Assert.Contains("Session with company file opened.", sink.Events);
 		}
 
@@ -54,23 +54,23 @@ namespace ZenviRio.Tests {
 			Vendor vendor = new Vendor(new Sink(), new object());
 			// Single quotes around a value that holds a double quote, as the connection string's own error message advises.
 			vendor.SetConnectionString("CompanyFile=\"" + company + "\" ApplicationName='The \"Best\" Tools'");
-			vendor.ImportAcctSync("Delta Metals");
+			vendor.SetVendorName("Delta Metals");
 			vendor.SendAdd();
-			Assert.NotEqual("", vendor.AddOpenXml());
+			Assert.NotEqual("", vendor.GetListId());
 		}
 
 		[Fact]
 		public void DuplicateNameIsRejected() {
 			string company = "dup-" + Guid.NewGuid().ToString("N") + ".qbw";
 			Vendor first = NewVendor(new Sink(), company);
-			first.ImportAcctSync("Cobalt Paper");
+			first.SetVendorName("Cobalt Paper");
 			first.SendAdd();
 			Vendor again = NewVendor(new Sink(), company);
-			again.ImportAcctSync("Cobalt Paper");
+			again.SetVendorName("Cobalt Paper");
 			// QuickBooks status 3100 (name in use) is reported as error 805.
 			NativeException error = Assert.ThrowsAny<NativeException>(() => again.SendAdd());
 			Assert.Equal(805, error.GetCode());
-			Assert.Equal("", again.AddOpenXml());
+			Assert.Equal("", again.GetListId());
 		}
 	}
 }

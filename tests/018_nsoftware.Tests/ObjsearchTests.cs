@@ -12,7 +12,7 @@ namespace ZenviRio.Tests {
 			foreach (string name in new[] { "Acme Supplies", "Bolt Hardware" }) {
 				App.Transactions.Vendor vendor = new App.Transactions.Vendor(new Sink(), new object());
 				vendor.SetConnectionString(connection);
-				vendor.ImportAcctSync(name);
+				vendor.SetVendorName(name);
 				vendor.SendAdd();
 			}
 			// The engine the Objsearch component creates, with its criteria set through SearchCriteria.

@@ -18,7 +18,7 @@ namespace ZenviRio.Tests {
 			string company = "time-" + Guid.NewGuid().ToString("N") + ".qbw";
 			Vendor vendor = new Vendor(new Sink(), new object());
 			vendor.SetConnectionString(string.Format(Connection, company));
-			vendor.ImportAcctSync("Eve Hart");
+			vendor.SetVendorName("Eve Hart");
 			vendor.SendAdd();
 
 			TimeTrackingTransaction entry = NewEntry(company);
@@ -31,7 +31,7 @@ namespace ZenviRio.Tests {
 			TimeTrackingTransaction reader = NewEntry(company);
 			reader.SendGet(entry.GetTxnId());
 			Assert.Equal("Eve Hart", reader.GetEmployeeName());
-			Assert.Equal(vendor.AddOpenXml(), reader.GetEmployeeId());
+			Assert.Equal(vendor.GetListId(), reader.GetEmployeeId());
 			Assert.Equal("2:30", reader.GetDuration());
 			Assert.Equal("Site visit", reader.GetNotes());
 		}

@@ -1034,102 +1034,102 @@ namespace App.Transactions
 			this.ResetState();
 		}
 
-		public string AddOpenXml()
+		public string GetListId()
 		{
 			return this.listId.GetText();
 		}
 
-		public string AddCloseXml()
+		public string GetVendorName()
 		{
 			return this.vendorName.GetText();
 		}
 
-		public bool ParseConnectionString()
+		public bool IsActive()
 		{
 			return this.isActive.GetDefaultMode();
 		}
 
-		public string ModCloseXml()
+		public string GetCompanyName()
 		{
 			return this.companyName.GetText();
 		}
 
-		public string IsQbposMode()
+		public string GetContactName()
 		{
 			return this.contactName.BuildFullValue();
 		}
 
-		public string GetConnectionString()
+		public string GetAltContactName()
 		{
 			return this.altContact.GetText();
 		}
 
-		public string IsBuildingRequest()
+		public string GetNameOnCheck()
 		{
 			return this.nameOnCheck.GetText();
 		}
 
-		public string GetMessageSetId()
+		public string GetVendorAddress()
 		{
 			return this.vendorAddress.GetAddressXml();
 		}
 
-		public string GetConnectionMode()
+		public string GetShipAddress()
 		{
 			return this.shipAddress.GetAddressXml();
 		}
 
-		public string ThrowHttpUnavailable()
+		public string GetPhone()
 		{
 			return this.phone.GetText();
 		}
 
-		public string GetRequestXml()
+		public string GetAltPhone()
 		{
 			return this.altPhone.GetText();
 		}
 
-		public string GetRequestMode()
+		public string GetFax()
 		{
 			return this.fax.GetText();
 		}
 
-		public string GetRequestXml2()
+		public string GetEmail()
 		{
 			return this.email.GetText();
 		}
 
-		public string GetResponseXml()
+		public string GetBalance()
 		{
 			return this.balance.GetOwner();
 		}
 
-		public string GetMessageFooter()
+		public string GetTaxIdentity()
 		{
 			return this.taxIdentity.GetText();
 		}
 
-		public bool SendQuery()
+		public bool IsEligibleFor1099()
 		{
 			return this.isEligibleFor1099.GetDefaultMode();
 		}
 
-		public string GetDocumentText()
+		public string GetAccountNumber()
 		{
 			return this.accountNumber.GetText();
 		}
 
-		public string GetChildCount()
+		public string GetCreditLimit()
 		{
 			return this.creditLimit.GetOwner();
 		}
 
-		public string GetElementXml()
+		public string GetVendorTypeName()
 		{
 			return this.vendorTypeRef.GetFullName();
 		}
 
-		public string GetTextValue()
+		public string GetVendorTypeId()
 		{
 			return this.vendorTypeRef.GetListId();
 		}
@@ -1174,7 +1174,7 @@ namespace App.Transactions
 			return this.contactsRet.GetText(index);
 		}
 
-		public void ImportAcctSync(string value)
+		public void SetVendorName(string value)
 		{
 			this.vendorName.AssignValue(value);
 		}
@@ -1184,22 +1184,22 @@ namespace App.Transactions
 			this.isActive.SetFlag(value);
 		}
 
-		public void ParseDataExt(string value)
+		public void SetCompanyName(string value)
 		{
 			this.companyName.AssignValue(value);
 		}
 
-		public void StripEnvelope(string value)
+		public void SetContactName(string value)
 		{
 			this.contactName.ClearAndParse(value);
 		}
 
-		public void LoadCertificateFile(string value)
+		public void SetAltContactName(string value)
 		{
 			this.altContact.AssignValue(value);
 		}
 
-		public void SetRequestXml(string value)
+		public void SetNameOnCheck(string value)
 		{
 			this.nameOnCheck.AssignValue(value);
 		}
@@ -1214,22 +1214,22 @@ namespace App.Transactions
 			this.shipAddress.SetAddress(value);
 		}
 
-		public void FindCustomFieldValue(string value)
+		public void SetPhone(string value)
 		{
 			this.phone.AssignValue(value);
 		}
 
-		public void GetByIdXml(string value)
+		public void SetAltPhone(string value)
 		{
 			this.altPhone.AssignValue(value);
 		}
 
-		public void SetXmlSource(string value)
+		public void SetFax(string value)
 		{
 			this.fax.AssignValue(value);
 		}
 
-		public void HasXPath(string value)
+		public void SetEmail(string value)
 		{
 			this.email.AssignValue(value);
 		}
@@ -1375,7 +1375,7 @@ namespace App.Transactions
 				}
 				else
 				{
-					return this.GetConnectionMode();
+					return this.GetShipAddress();
 				}
 			}
 			else if (setting.G("PrefillAccountCount"))

@@ -80,28 +80,28 @@ namespace nsoftware.ZenviRio {
         obj = new App.Transactions.Vendor(this, syncObj);
         obj.SetAccountNumber(""); // AccountNumber
         obj.SetVendorAddress(""); // Address
-        obj.LoadCertificateFile(""); // AltContactName
-        obj.GetByIdXml(""); // AltPhone
-        obj.ParseDataExt(""); // CompanyName
-        obj.StripEnvelope(""); // ContactName
+        obj.SetAltContactName(""); // AltContactName
+        obj.SetAltPhone(""); // AltPhone
+        obj.SetCompanyName(""); // CompanyName
+        obj.SetContactName(""); // ContactName
         // These defaults must match the DefaultValue attributes. The designer skips serializing
         // values equal to DefaultValue, so a mismatch would change what a form loads. For example,
         // CreditLimit defaults to the string "0" here and in its attribute.
         obj.SetCreditLimit("0"); // CreditLimit
         obj.SetEligibleFor1099(false); // EligibleFor1099
-        obj.HasXPath(""); // Email
-        obj.SetXmlSource(""); // Fax
+        obj.SetEmail(""); // Email
+        obj.SetFax(""); // Fax
         // IsActive starts true here, which matches its DefaultValue(true).
         obj.SetActive(true); // IsActive
-        obj.SetRequestXml(""); // NameOnCheck
+        obj.SetNameOnCheck(""); // NameOnCheck
         obj.SetNotes(""); // Notes
-        obj.FindCustomFieldValue(""); // Phone
+        obj.SetPhone(""); // Phone
         obj.SetConnectionString(""); // QBConnectionString
         obj.SetRequestMode(0); // QBRequestMode
         obj.SetTaxIdentity(""); // TaxIdentity
         obj.SetTermsId(""); // TermsId
         obj.SetTermsName(""); // TermsName
-        obj.ImportAcctSync(""); // VendorName
+        obj.SetVendorName(""); // VendorName
         obj.SetVendorTypeId(""); // VendorTypeId
         obj.SetVendorTypeName(""); // VendorTypeName
       }
@@ -424,7 +424,7 @@ namespace nsoftware.ZenviRio {
       // handle that one exception type.
       get {
         try {
-          return obj.GetDocumentText();
+          return obj.GetAccountNumber();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -449,7 +449,7 @@ namespace nsoftware.ZenviRio {
       get {
         try {
           string addrs;
-          addrs = obj.GetMessageSetId();
+          addrs = obj.GetVendorAddress();
           return addrs;
         }
         catch (NativeException ex) {
@@ -474,7 +474,7 @@ namespace nsoftware.ZenviRio {
     public string AltContactName {
       get {
         try {
-          return obj.GetConnectionString();
+          return obj.GetAltContactName();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -482,7 +482,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.LoadCertificateFile(value);
+          obj.SetAltContactName(value);
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -498,7 +498,7 @@ namespace nsoftware.ZenviRio {
     public string AltPhone {
       get {
         try {
-          return obj.GetRequestXml();
+          return obj.GetAltPhone();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -506,7 +506,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.GetByIdXml(value);
+          obj.SetAltPhone(value);
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -526,7 +526,7 @@ namespace nsoftware.ZenviRio {
       // Balance has no setter. Its value comes only from obj.
       get {
         try {
-          return obj.GetResponseXml();
+          return obj.GetBalance();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -542,7 +542,7 @@ namespace nsoftware.ZenviRio {
     public string CompanyName {
       get {
         try {
-          return obj.ModCloseXml();
+          return obj.GetCompanyName();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -550,7 +550,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.ParseDataExt(value);
+          obj.SetCompanyName(value);
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -566,7 +566,7 @@ namespace nsoftware.ZenviRio {
     public string ContactName {
       get {
         try {
-          return obj.IsQbposMode();
+          return obj.GetContactName();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -574,7 +574,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.StripEnvelope(value);
+          obj.SetContactName(value);
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -590,7 +590,7 @@ namespace nsoftware.ZenviRio {
     public string CreditLimit {
       get {
         try {
-          return obj.GetChildCount();
+          return obj.GetCreditLimit();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -614,7 +614,7 @@ namespace nsoftware.ZenviRio {
     public bool EligibleFor1099 {
       get {
         try {
-          return obj.SendQuery();
+          return obj.IsEligibleFor1099();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -638,7 +638,7 @@ namespace nsoftware.ZenviRio {
     public string Email {
       get {
         try {
-          return obj.GetRequestXml2();
+          return obj.GetEmail();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -646,7 +646,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.HasXPath(value);
+          obj.SetEmail(value);
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -662,7 +662,7 @@ namespace nsoftware.ZenviRio {
     public string Fax {
       get {
         try {
-          return obj.GetRequestMode();
+          return obj.GetFax();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -670,7 +670,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetXmlSource(value);
+          obj.SetFax(value);
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -686,7 +686,7 @@ namespace nsoftware.ZenviRio {
     public bool IsActive {
       get {
         try {
-          return obj.ParseConnectionString();
+          return obj.IsActive();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -710,7 +710,7 @@ namespace nsoftware.ZenviRio {
     public string NameOnCheck {
       get {
         try {
-          return obj.IsBuildingRequest();
+          return obj.GetNameOnCheck();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -718,7 +718,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.SetRequestXml(value);
+          obj.SetNameOnCheck(value);
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -758,7 +758,7 @@ namespace nsoftware.ZenviRio {
     public string Phone {
       get {
         try {
-          return obj.ThrowHttpUnavailable();
+          return obj.GetPhone();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -766,7 +766,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.FindCustomFieldValue(value);
+          obj.SetPhone(value);
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -939,7 +939,7 @@ namespace nsoftware.ZenviRio {
       get {
         try {
           // RefId is read-only here, and its value comes from obj.
-          return obj.AddOpenXml();
+          return obj.GetListId();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -955,7 +955,7 @@ namespace nsoftware.ZenviRio {
     public string TaxIdentity {
       get {
         try {
-          return obj.GetMessageFooter();
+          return obj.GetTaxIdentity();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -1027,7 +1027,7 @@ namespace nsoftware.ZenviRio {
     public string VendorName {
       get {
         try {
-          return obj.AddCloseXml();
+          return obj.GetVendorName();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -1035,7 +1035,7 @@ namespace nsoftware.ZenviRio {
       }
       set {
         try {
-          obj.ImportAcctSync(value);
+          obj.SetVendorName(value);
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -1051,7 +1051,7 @@ namespace nsoftware.ZenviRio {
     public string VendorTypeId {
       get {
         try {
-          return obj.GetTextValue();
+          return obj.GetVendorTypeId();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -1075,7 +1075,7 @@ namespace nsoftware.ZenviRio {
     public string VendorTypeName {
       get {
         try {
-          return obj.GetElementXml();
+          return obj.GetVendorTypeName();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
