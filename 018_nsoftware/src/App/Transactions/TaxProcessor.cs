@@ -1563,7 +1563,7 @@ namespace App.Transactions
 			return base.BuildRequestBody(mode);
 		}
 
-		public NativeList AddOpenXml()
+		public NativeList GetLinkedTransactions()
 		{
 			return base.LinkedTxns.GetLines();
 		}

@@ -491,7 +491,7 @@ namespace nsoftware.ZenviRio {
 		public LinkedTransactionList LinkedTxns {
 			get {
 				try {
-					return new LinkedTransactionList(obj.AddOpenXml(), true);
+					return new LinkedTransactionList(obj.GetLinkedTransactions(), true);
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioException(_ex);
