@@ -95,10 +95,10 @@ public string ClearPending() {
 return quantityDifference.GetRate();
 }
 public string GetValueDifference() {
-return valueDifference.GetOwner();
+return valueDifference.GetText();
 }
 public string GetNewValue() {
-return newValue.GetOwner();
+return newValue.GetText();
 }
 public string GetOwner() {
 return newQuantity.GetRate();

@@ -245,10 +245,10 @@ namespace App.Transactions {
 			return BankNumber.GetText();
 		}
 		public string GetMessageSetId() {
-			return TotalBalance.GetOwner();
+			return TotalBalance.GetText();
 		}
 		public string GetConnectionMode() {
-			return OpeningBalance.GetOwner();
+			return OpeningBalance.GetText();
 		}
 		public string ThrowHttpUnavailable() {
 			return OpeningBalanceDate.GetText();

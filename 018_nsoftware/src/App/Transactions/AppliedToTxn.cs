@@ -109,13 +109,13 @@ else builder.Append(this.CloseTag());
 return builder.ToXml();
 }
 public string OwnerAllowsQuery() {
-return amount.GetOwner();
+return amount.GetText();
 }
 public string Flag() {
-return balanceRemaining.GetOwner();
+return balanceRemaining.GetText();
 }
 public string GetCreditMemoAppliedAmount() {
-return creditMemoAppliedAmount.GetOwner();
+return creditMemoAppliedAmount.GetText();
 }
 public string GetCreditMemoId() {
 return creditMemoId
@@ -128,10 +128,10 @@ public string MarkPending() {
 return discountAccountRef.GetFullName();
 }
 public string OwnerAllowsEdit() {
-return discountAmount.GetOwner();
+return discountAmount.GetText();
 }
 public string UsesElement() {
-return paymentAmount.GetOwner();
+return paymentAmount.GetText();
 }
 public string GetDateValue() {
 return appliedTxnId.GetText();

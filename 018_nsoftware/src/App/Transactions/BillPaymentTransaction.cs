@@ -253,7 +253,7 @@ namespace App.Transactions
     
     public string ModCloseXml()
     {
-      return amount.GetOwner();
+      return amount.GetText();
     }
     
     public string AddressText()

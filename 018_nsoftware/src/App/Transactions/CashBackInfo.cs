@@ -69,7 +69,7 @@ internal sealed class CashBackInfo : CompositeField {
 
 
   public string OwnerAllowsWrite() {
-    return amount.GetOwner();
+    return amount.GetText();
   }
 
 

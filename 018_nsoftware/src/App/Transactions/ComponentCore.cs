@@ -134,7 +134,7 @@ namespace App.Transactions {
 		public void Q(string value) { itemRef.SetIncludeMode(value); }
 		public string o() { return itemRef.GetFullName(); }
 		public void c(string value) { itemRef.b(value); }
-		public string s() { return customPrice.GetOwner(); }
+		public string s() { return customPrice.GetText(); }
 		public string e() { return customPricePercent.GetRate(); }
 		public string n() { return adjustPercentage.GetRate(); }
 		public int D() { return adjustRelativeTo.OwnerAllowsRead(); }

@@ -551,14 +551,14 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public string GetTotalBalance() {
-    return TotalBalance.GetOwner();
+    return TotalBalance.GetText();
   }
 
 
 
 
   public string GetCreditLimit() {
-    return CreditLimit.GetOwner();
+    return CreditLimit.GetText();
   }
 
 

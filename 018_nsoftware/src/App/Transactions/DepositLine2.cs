@@ -221,7 +221,7 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public string GetAmount() {
-		return amount.GetOwner();
+		return amount.GetText();
 	}
 
 	public string GetPaymentTxnId() {

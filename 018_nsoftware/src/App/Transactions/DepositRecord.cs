@@ -111,7 +111,7 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public string ModCloseXml() {
-    return depositTotal.GetOwner();
+    return depositTotal.GetText();
   }
 
 

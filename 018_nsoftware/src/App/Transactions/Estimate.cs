@@ -102,7 +102,7 @@ namespace App.Transactions {
 		}
 
 		public string TotalAmount() {
-			return this.TotalAmountField.GetOwner();
+			return this.TotalAmountField.GetText();
 		}
 
 		public new string IsQbposMode() {
@@ -202,11 +202,11 @@ namespace App.Transactions {
 		}
 
 		public new string GetRequestMode() {
-			return this.SalesTaxTotal.GetOwner();
+			return this.SalesTaxTotal.GetText();
 		}
 
 		public new string Subtotal() {
-			return base.Subtotal.GetOwner();
+			return base.Subtotal.GetText();
 		}
 
 		public new string GetRequestXml2() {

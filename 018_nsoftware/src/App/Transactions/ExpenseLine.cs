@@ -57,7 +57,7 @@ namespace App.Transactions {
 		public new void SetOptionalVersion(string value) { accountRef.SetIncludeMode(value); }
 		public new string Flag() { return accountRef.GetFullName(); }
 		public new void SetRequiredVersion(string value) { accountRef.b(value); }
-		public string Amount() { return amount.GetOwner(); }
+		public string Amount() { return amount.GetText(); }
 		public new void SetCachedValue(string value) { amount.ParseAmount(value); }
 		public int BillableStatus() { return billableStatus.OwnerAllowsRead(); }
 		public new void SetReturnMode(int value) { billableStatus.IncludeAndSet(value); }

@@ -92,7 +92,7 @@ namespace App.Transactions
 
 		public System.String OwnerAllowsWrite()
 		{
-			return Rate.GetOwner();
+			return Rate.GetText();
 		}
 
 		public System.String GetRatePercent()

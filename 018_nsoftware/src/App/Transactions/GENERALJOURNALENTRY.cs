@@ -333,7 +333,7 @@ namespace App.Transactions
 
 		public string Flag()
 		{
-			return Amount.GetOwner();
+			return Amount.GetText();
 		}
 		public string GetMemo()
 		{

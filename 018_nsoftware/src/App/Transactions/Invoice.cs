@@ -113,11 +113,11 @@ namespace App.Transactions {
 		}
 
 		public string IsEnforceMaxLength() {
-			return this.AppliedAmount.GetOwner();
+			return this.AppliedAmount.GetText();
 		}
 
 		public string AddCloseXml() {
-			return this.BalanceRemaining.GetOwner();
+			return this.BalanceRemaining.GetText();
 		}
 
 		public int GetResponseXml() {

@@ -193,7 +193,7 @@ internal sealed class SalesOrder:SalesDocument {
 	public string IsDebugTrace() {return PoNumber.GetText();}	
 	public string GetResponseXml() {return Terms.GetFullName();}	
 	public string SendQuery() {return Terms.GetListId();}	
-	public string AddCloseXml() {return TotalAmount.GetOwner();}	
+	public string AddCloseXml() {return TotalAmount.GetText();}	
 	public bool GetDocumentText() {return FullyInvoiced.GetDefaultMode();}	
 	public int GetMemo() {return ManuallyClosed.OwnerAllowsRead();}	
 	// accessor methods for specific SalesOrder fields
@@ -284,7 +284,7 @@ internal sealed class SalesOrderLine:ExtendedItemLine {
 		Children[ChildCount++] = Other2;
 	}
 	public int MarkPending() {return manuallyClosed.OwnerAllowsRead();}
-	public string GetDefaultMode() {return invoicedAmount.GetOwner();}
+	public string GetDefaultMode() {return invoicedAmount.GetText();}
 	public void SetManuallyClosed(int value) {
 		// The line must be editable before its state changes.
 		EnsureEditable();
@@ -383,7 +383,7 @@ internal sealed class SalesReceipt:SalesDocument {
 			Events = (IDataReceiver)events;
 		ResetState();
 	}
-	public string IsBuildingRequest() {return TotalAmount.GetOwner();}	
+	public string IsBuildingRequest() {return TotalAmount.GetText();}	
 	public string GetShipMethodName() {return DepositToAccount.GetFullName();}	
 	public string ModCloseXml() {return DepositToAccount.GetListId();}	
 	public string IsDebugTrace() {return CheckNumber.GetText();}	
@@ -819,7 +819,7 @@ internal sealed class AccountRecord2:System.ICloneable {
 	private string ToAmountText(string value) {
 		AmountField p = new AmountField();
 		p.ParseAmount(value);
-		return p.GetOwner();
+		return p.GetText();
 	}
 	// A string version of the account type:
 	public string GetAccountTypeName() {

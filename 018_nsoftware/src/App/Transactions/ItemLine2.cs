@@ -166,7 +166,7 @@ namespace App.Transactions
 		
 		public System.String GetAmount()
 		{
-			return this.Amount.GetOwner();
+			return this.Amount.GetText();
 		}
 
 		public System.String GetSalesTaxCodeName()
@@ -206,7 +206,7 @@ namespace App.Transactions
 		
 		public System.String GetCost()
 		{
-			return this.Cost.GetOwner();
+			return this.Cost.GetText();
 		}
 		
 		public System.String GetCustomerFullName()

@@ -77,7 +77,7 @@ namespace App.Transactions
 
         public string GetOwner()
         {
-            return invoicedAmount.GetOwner();
+            return invoicedAmount.GetText();
         }
 
         public int GetRatePercent()

@@ -37,7 +37,7 @@ namespace App.Transactions
 		}
 		public string GetPurchaseCost()
 		{
-			return PurchaseCost.GetOwner();
+			return PurchaseCost.GetText();
 		}
 
 		public string GetPurchaseDate()

@@ -83,7 +83,7 @@ namespace App.Transactions
 		public System.String IsPending()
 		{
 			// Amount is read through GetOwner, not f like the other accessors.
-			return Amount.GetOwner();
+			return Amount.GetText();
 		}
 	}
 }

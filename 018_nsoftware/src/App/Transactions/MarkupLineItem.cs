@@ -38,7 +38,7 @@ namespace App.Transactions {
 		}
 
 		public new string BuildAddOrMod() {
-			return this.MarkupRate.GetOwner();
+			return this.MarkupRate.GetText();
 		}
 
 		/// <summary>Markup rate and markup rate percent exclude each other, as Rate and RatePercent do.</summary>

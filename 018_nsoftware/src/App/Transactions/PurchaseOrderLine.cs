@@ -83,7 +83,7 @@ namespace App.Transactions {
     }
     public string OwnerAllowsWrite()
     {
-    return totalAmount.GetOwner();
+    return totalAmount.GetText();
     }
 
     public void SetIncludeMode(string value)

@@ -124,7 +124,7 @@ namespace App.Transactions {
 		public void SetTermsId(string value) { termsRef.SetIncludeMode(value); }
 		public string GetTermsName() { return termsRef.GetFullName(); }
 		public void SetTermsName(string value) { termsRef.b(value); }
-		public string GetTotalAmount() { return totalAmount.GetOwner(); }
+		public string GetTotalAmount() { return totalAmount.GetText(); }
 		public string GetTransactionDate() { return transactionDate.GetText(); }
 		public void SetTransactionDate(string value) { transactionDate.AssignValue(value); }
 		public string GetVendorAddress() { return vendorAddress.GetAddressXml(); }

@@ -201,7 +201,7 @@ namespace App.Transactions {
 		}
 		
 		public string ModCloseXml() {
-			return this.Subtotal.GetOwner();
+			return this.Subtotal.GetText();
 		}
 		
 		public string AddOpenXml() {
@@ -213,7 +213,7 @@ namespace App.Transactions {
 		}
 		
 		public string GetDocumentText() {
-			return this.SalesTaxTotal.GetOwner();
+			return this.SalesTaxTotal.GetText();
 		}
 		
 		public string GetMemo() {
@@ -546,7 +546,7 @@ namespace App.Transactions {
 		}
 		
 		public string ParseConnectionString() {
-			return this.TotalAmount.GetOwner();
+			return this.TotalAmount.GetText();
 		}
 		
 		public override NativeList GetLineItems() {

@@ -206,12 +206,12 @@ namespace App.Transactions
 
 		public string GetAmount()
 		{
-			return this.amount.GetOwner();
+			return this.amount.GetText();
 		}
 
 		public string GetBalanceRemaining()
 		{
-			return this.balanceRemaining.GetOwner();
+			return this.balanceRemaining.GetText();
 		}
 
 		public string GetBilledDate()
@@ -266,7 +266,7 @@ namespace App.Transactions
 
 		public string GetRate()
 		{
-			return this.rate.GetOwner();
+			return this.rate.GetText();
 		}
 
 		public string GetRefNumber()
@@ -486,7 +486,7 @@ namespace App.Transactions
 			return this.amountText;
 		}
 
-		internal string GetOwner()
+		internal string GetText()
 		{
 			return this.amountText;
 		}
@@ -1101,7 +1101,7 @@ namespace App.Transactions
 
 		public string GetBalance()
 		{
-			return this.balance.GetOwner();
+			return this.balance.GetText();
 		}
 
 		public string GetTaxIdentity()
@@ -1121,7 +1121,7 @@ namespace App.Transactions
 
 		public string GetCreditLimit()
 		{
-			return this.creditLimit.GetOwner();
+			return this.creditLimit.GetText();
 		}
 
 		public string GetVendorTypeName()

@@ -907,12 +907,12 @@ namespace App.Transactions {
 		public string GetRootElementName() { return ArAccount.GetFullName(); }
 		public string GetMessageFooter() { return ArAccount.GetListId(); }
 		public string IsBuildingRequest() { return Memo.GetText(); }
-		public string GetConnectionString() { return Amount.GetOwner(); }
+		public string GetConnectionString() { return Amount.GetText(); }
 		public string GetDocumentText() { return DepositToAccount.GetFullName(); }
 		public string AddCloseXml() { return DepositToAccount.GetListId(); }
 		public string ParseConnectionString() { return PaymentMethod.GetFullName(); }
 		public string GetPaymentMethodFullName() { return PaymentMethod.GetListId(); }
-		public string GetUnusedPayment() { return UnusedPayment.GetOwner(); }
+		public string GetUnusedPayment() { return UnusedPayment.GetText(); }
 		public string GetCreditCardTxnInfo() { return CreditCardTxnInfo.GetFormattedValue(); }
 		public NativeList GetAppliedTo() { return AppliedTo.GetLines(); }
 		public void SetRefNumber(string value) { RefNumber.AssignValue(value); }

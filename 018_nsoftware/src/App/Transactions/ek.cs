@@ -136,7 +136,7 @@ return RefNumber
 .GetText();
 }
 public string GetRootElementName() {
-return Amount.GetOwner();
+return Amount.GetText();
 }
 public override NativeList GetLineItems() {
 return ItemLines
