@@ -57,15 +57,15 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 	}
 
 	public string GetHoursAccrued() {
-		return hoursAccrued.GetOwner();
+		return hoursAccrued.GetText();
 	}
 
 	public string OwnerAllowsEdit() {
-		return hoursAvailable.GetOwner();
+		return hoursAvailable.GetText();
 	}
 
 	public string GetMaximumHours() {
-		return maximumHours.GetOwner();
+		return maximumHours.GetText();
 	}
 
 	public bool GetIsResettingEachYear() {
@@ -73,7 +73,7 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 	}
 
 	public string GetHoursUsed() {
-		return hoursUsed.GetOwner();
+		return hoursUsed.GetText();
 	}
 
 	public void SetAccrualPeriod(int d) {

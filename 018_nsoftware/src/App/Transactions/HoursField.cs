@@ -72,7 +72,7 @@ namespace App.Transactions {
 		/// <summary>
 		/// Returns "h:mm", or "" when no value was set. Example: 65 gives "1:05".
 		/// </summary>
-		internal new String GetOwner() {
+		internal String GetText() {
 			if (!hasValue) {
 				return "";
 			} else {

@@ -759,7 +759,7 @@ namespace App.Transactions
 
 		public string GetDuration()
 		{
-			return this.duration.GetOwner();
+			return this.duration.GetText();
 		}
 
 		public string GetNotes()
