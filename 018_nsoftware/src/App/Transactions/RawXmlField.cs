@@ -10,7 +10,7 @@ namespace App.Transactions {
 		}
 
 		internal override String BuildXml() {
-            if(!GetOwner() && this.text.Length == 0) {
+            if(!GetEmitEmpty() && this.text.Length == 0) {
             	return "";
             } else {
                 return this.text;

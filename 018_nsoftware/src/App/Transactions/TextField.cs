@@ -79,14 +79,14 @@ namespace App.Transactions {
 		internal override String BuildXml() {
 			// When emitting of empty values is turned off, an empty text produces no element at
 			// all.
-			if (!GetOwner() && this.text.Length == 0) {
+			if (!GetEmitEmpty() && this.text.Length == 0) {
 				return "";
 			} else {
 				return "<" + GetTagName() + ">" + QbXmlRequest.EscapeXml(this.text) + "</" + GetTagName() + ">";
 			}
 		}
 
-		public new bool GetOwner() {
+		public bool GetEmitEmpty() {
 			return this.emitEmpty;
 		}
 
