@@ -49,7 +49,7 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 	}
 
 	public int GetAccrualPeriod() {
-		return accrualPeriod.OwnerAllowsRead();
+		return accrualPeriod.GetNumber();
 	}
 
 	public string Flag() {

@@ -257,7 +257,7 @@ namespace App.Transactions {
 			return Description.GetText();
 		}
 		public int GetRequestMode() {
-			return AccountType.OwnerAllowsRead();
+			return AccountType.GetNumber();
 		}
 		protected internal override void ThrowUpdateUnsupported() {
 			// Modifying accounts needs qbXML 6.0 or higher; the base class accepts every version,

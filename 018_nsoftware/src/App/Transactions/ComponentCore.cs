@@ -66,7 +66,7 @@ namespace App.Transactions {
 		public void Q(string value) { name.AssignValue(value); }
 		public bool j() { return isActive.GetDefaultMode(); }
 		public void e(bool value) { isActive.SetFlag(value); }
-		public int D() { return priceLevelType.OwnerAllowsRead(); }
+		public int D() { return priceLevelType.GetNumber(); }
 		public void P(int value) { priceLevelType.SetNumber(value); }
 		public string o() { return fixedPercentage.GetText(); }
 		public NativeList a() { return perItem.GetLines(); }
@@ -137,7 +137,7 @@ namespace App.Transactions {
 		public string s() { return customPrice.GetText(); }
 		public string e() { return customPricePercent.GetRate(); }
 		public string n() { return adjustPercentage.GetRate(); }
-		public int D() { return adjustRelativeTo.OwnerAllowsRead(); }
+		public int D() { return adjustRelativeTo.GetNumber(); }
 		public void U(int value) { adjustRelativeTo.IncludeAndSet(value); }
 
 		/// <summary>The three ways to price an item exclude each other, as Rate and RatePercent do on a line.</summary>

@@ -161,11 +161,11 @@ internal sealed class Employee : ListQueryBase {
 	}
 
 	public int GetResponseXml() {
-		return EmployeeType.OwnerAllowsRead();
+		return EmployeeType.GetNumber();
 	}
 
 	public int SendQuery() {
-		return Gender.OwnerAllowsRead();
+		return Gender.GetNumber();
 	}
 
 	public string GetQbxmlVersion() {

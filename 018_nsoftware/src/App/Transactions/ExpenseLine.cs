@@ -59,7 +59,7 @@ namespace App.Transactions {
 		public new void SetRequiredVersion(string value) { accountRef.b(value); }
 		public string Amount() { return amount.GetText(); }
 		public new void SetCachedValue(string value) { amount.ParseAmount(value); }
-		public int BillableStatus() { return billableStatus.OwnerAllowsRead(); }
+		public int BillableStatus() { return billableStatus.GetNumber(); }
 		public new void SetReturnMode(int value) { billableStatus.IncludeAndSet(value); }
 		public string ClassFullName() { return ClassRef.GetListId(); }
 		public void SetClassListId(string value) { ClassRef.SetIncludeMode(value); }

@@ -361,7 +361,7 @@ namespace App.Transactions
 	
 		public int GetBillableStatus()
 		{
-			return BillableStatus.OwnerAllowsRead();
+			return BillableStatus.GetNumber();
 		}
 
 		public string Subscriptions()
@@ -376,7 +376,7 @@ namespace App.Transactions
 	
 		public int GetLineType()
 		{
-			return LineType.OwnerAllowsRead();
+			return LineType.GetNumber();
 		}
 
 		public void SetAccountListId(string s)

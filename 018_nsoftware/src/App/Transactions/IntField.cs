@@ -47,9 +47,9 @@ namespace App.Transactions {
 		}
 
 		/// <summary>
-		/// Hides the base member and returns the stored number instead.
+		/// Returns the stored number.
 		/// </summary>
-		internal new int OwnerAllowsRead() {
+		internal int GetNumber() {
 			return this.number;
 		}
 

@@ -201,7 +201,7 @@ namespace App.Transactions
 		
 		public int GetBillableStatus()
 		{
-			return BillableStatus.OwnerAllowsRead();
+			return BillableStatus.GetNumber();
 		}
 		
 		public System.String GetCost()

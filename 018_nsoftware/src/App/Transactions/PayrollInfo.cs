@@ -67,7 +67,7 @@ internal sealed class PayrollInfo : CompositeField {
 	}
 
 	internal int GetPayPeriod() {
-		return PayPeriod.OwnerAllowsRead();
+		return PayPeriod.GetNumber();
 	}
 
 	internal string GetPayrollClassId() {
@@ -79,7 +79,7 @@ internal sealed class PayrollInfo : CompositeField {
 	}
 
 	internal int GetUseTimeData() {
-		return UseTimeDataToCreatePaychecks.OwnerAllowsRead();
+		return UseTimeDataToCreatePaychecks.GetNumber();
 	}
 
 	internal bool OwnerAllowsQuery() {

@@ -836,7 +836,7 @@ namespace App.Transactions {
 		/// </summary>
 		public string GetOwner() {
 			string d = "";
-			if ((this.noteId.OwnerAllowsRead() != -1)) {
+			if ((this.noteId.GetNumber() != -1)) {
 				d = (d + this.noteId.BuildXml());
 			}
 			if ((this.noteDate.GetFormattedValue().Length > 0)) {
@@ -849,7 +849,7 @@ namespace App.Transactions {
 		}
 		
 		public string MarkPending() {
-			if ((this.noteId.OwnerAllowsRead() != -1)) {
+			if ((this.noteId.GetNumber() != -1)) {
 				return this.noteId.BuildXml();
 			}
 			return "";

@@ -769,7 +769,7 @@ namespace App.Transactions
 
 		public int GetBillableStatus()
 		{
-			return this.billableStatus.OwnerAllowsRead();
+			return this.billableStatus.GetNumber();
 		}
 
 		protected internal override int ThrowSpecialUsageError(int fieldIndex, int usage)

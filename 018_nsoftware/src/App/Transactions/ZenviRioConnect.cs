@@ -117,7 +117,7 @@ namespace App.Transactions
 		/// <returns> The month the card expires. </returns>
 		public int Subscriptions()
 		{
-			return expirationMonthField.OwnerAllowsRead();
+			return expirationMonthField.GetNumber();
 		}
 
 		/// <summary>
@@ -126,7 +126,7 @@ namespace App.Transactions
 		/// <returns> The year of expiration. </returns>
 		public int Flag()
 		{
-			return expirationYearField.OwnerAllowsRead();
+			return expirationYearField.GetNumber();
 		}
 
 		/// <summary>
@@ -448,7 +448,7 @@ namespace App.Transactions
 		/// </summary>
 		public int GetRequestXml2()
 		{
-			return dueDayField.OwnerAllowsRead();
+			return dueDayField.GetNumber();
 		}
 
 		/// <summary>
@@ -457,7 +457,7 @@ namespace App.Transactions
 		/// </summary>
 		public int ParseConnectionString()
 		{
-			return discountDayField.OwnerAllowsRead();
+			return discountDayField.GetNumber();
 		}
 
 		/// <summary>
