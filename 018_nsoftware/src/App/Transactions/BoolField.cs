@@ -61,7 +61,7 @@ namespace App.Transactions {
 			}
 		}
 
-		internal new int OwnerAllowsRead() {
+		internal int GetState() {
 			return this.state;
 		}
 

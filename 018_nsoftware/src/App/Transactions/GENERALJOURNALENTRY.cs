@@ -140,7 +140,7 @@ namespace App.Transactions
 
 		public int HasAuthenticationTicket()
 		{
-			return IsAdjustment.OwnerAllowsRead();
+			return IsAdjustment.GetState();
 		}
 
 		public NativeList GetRequestXml()

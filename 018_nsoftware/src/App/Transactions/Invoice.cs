@@ -121,7 +121,7 @@ namespace App.Transactions {
 		}
 
 		public int GetResponseXml() {
-			return this.FinanceCharge.OwnerAllowsRead();
+			return this.FinanceCharge.GetState();
 		}
 
 		public void SetFinanceCharge(int aa) {

@@ -195,7 +195,7 @@ internal sealed class SalesOrder:SalesDocument {
 	public string SendQuery() {return Terms.GetListId();}	
 	public string AddCloseXml() {return TotalAmount.GetText();}	
 	public bool GetDocumentText() {return FullyInvoiced.GetDefaultMode();}	
-	public int GetMemo() {return ManuallyClosed.OwnerAllowsRead();}	
+	public int GetMemo() {return ManuallyClosed.GetState();}	
 	// accessor methods for specific SalesOrder fields
 			
 	// A metadata dispatch method for LineItems:
@@ -283,7 +283,7 @@ internal sealed class SalesOrderLine:ExtendedItemLine {
 		Children[ChildCount++] = Other1;
 		Children[ChildCount++] = Other2;
 	}
-	public int MarkPending() {return manuallyClosed.OwnerAllowsRead();}
+	public int MarkPending() {return manuallyClosed.GetState();}
 	public string GetDefaultMode() {return invoicedAmount.GetText();}
 	public void SetManuallyClosed(int value) {
 		// The line must be editable before its state changes.

@@ -82,7 +82,7 @@ namespace App.Transactions
 
         public int GetRatePercent()
         {
-            return isManuallyClosed.OwnerAllowsRead();
+            return isManuallyClosed.GetState();
         }
 
         public void SetIsManuallyClosed(int newVal)

@@ -69,7 +69,7 @@ namespace App.Transactions {
 
     public int GetInventorySiteName()
     {
-      return manuallyClosed.OwnerAllowsRead();
+      return manuallyClosed.GetState();
     }
 
     public string Flag()

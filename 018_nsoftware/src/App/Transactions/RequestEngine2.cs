@@ -100,7 +100,7 @@ namespace App.Transactions {
 		public bool GetIsFullyReceived() { return isFullyReceived.GetDefaultMode(); }
 		public bool GetIsToBePrinted() { return isToBePrinted.GetDefaultMode(); }
 		public void SetIsToBePrinted(bool value) { isToBePrinted.SetFlag(value); }
-		public int GetManuallyClosed() { return manuallyClosed.OwnerAllowsRead(); }
+		public int GetManuallyClosed() { return manuallyClosed.GetState(); }
 		public void SetManuallyClosed(int value) { manuallyClosed.SetState(value); }
 		public string GetMemo() { return memo.GetText(); }
 		public void SetMemo(string value) { memo.AssignValue(value); }

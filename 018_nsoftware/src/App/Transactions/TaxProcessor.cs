@@ -779,9 +779,9 @@ namespace App.Transactions
 			switch (fieldIndex)
 			{
 				case 6:
-					return (this.isBillable.OwnerAllowsRead() == 1) ? 0 : 1;
+					return (this.isBillable.GetState() == 1) ? 0 : 1;
 				case 7:
-					return (this.isBillable.OwnerAllowsRead() == 1) ? 0 : 1;
+					return (this.isBillable.GetState() == 1) ? 0 : 1;
 				default:
 					throw new QbStatus(904, "Internal error: Unknown usage for field " + fieldIndex);
 			}
