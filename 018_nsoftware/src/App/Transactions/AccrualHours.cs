@@ -69,7 +69,7 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 	}
 
 	public bool GetIsResettingEachYear() {
-		return resettingEachYear.GetDefaultMode();
+		return resettingEachYear.GetFlag();
 	}
 
 	public string GetHoursUsed() {
@@ -105,7 +105,7 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 	/// not written.
 	/// </summary>
 	public void SetIsResettingEachYear(bool d) {
-		if(d || !(resettingEachYear.GetDefaultMode()==d))
+		if(d || !(resettingEachYear.GetFlag()==d))
 			resettingEachYear.SetFlag(d);
 	}
 

@@ -227,7 +227,7 @@ namespace App.Transactions {
 			return ListId.GetText();
 		}
 		public bool AddCloseXml() {
-			return IsActive.GetDefaultMode();
+			return IsActive.GetFlag();
 		}
 		public string ParseConnectionString() {
 			return ParentRef.GetFullName();

@@ -223,7 +223,7 @@ namespace App.Transactions
     
     public bool GetRequestMode()
     {
-      return isToBePrinted.GetDefaultMode();
+      return isToBePrinted.GetFlag();
     }
     
     public string AddOpenXml()

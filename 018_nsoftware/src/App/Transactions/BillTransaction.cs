@@ -108,7 +108,7 @@ namespace App.Transactions
     
     public bool AddCloseXml()
     {
-      return IsPaid.GetDefaultMode();
+      return IsPaid.GetFlag();
     }
     
     public string AddOpenXml()

@@ -56,7 +56,7 @@ namespace App.Transactions {
 			}
 		}
 
-		internal new bool GetDefaultMode() {
+		internal bool GetFlag() {
 			return this.flag;
 		}
 

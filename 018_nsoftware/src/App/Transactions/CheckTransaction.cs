@@ -128,7 +128,7 @@ namespace App.Transactions
     
     public bool ParseConnectionString()
     {
-      return IsToBePrinted.GetDefaultMode();
+      return IsToBePrinted.GetFlag();
     }
     
     public void SetPayeeEntityFullName(string value)

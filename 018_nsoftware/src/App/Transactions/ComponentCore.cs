@@ -64,7 +64,7 @@ namespace App.Transactions {
 		public new string GetRequestXml() { return listId.GetText(); }
 		public string L() { return name.GetText(); }
 		public void Q(string value) { name.AssignValue(value); }
-		public bool j() { return isActive.GetDefaultMode(); }
+		public bool j() { return isActive.GetFlag(); }
 		public void e(bool value) { isActive.SetFlag(value); }
 		public int D() { return priceLevelType.GetNumber(); }
 		public void P(int value) { priceLevelType.SetNumber(value); }

@@ -348,7 +348,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public bool AddCloseXml() {
-    return IsActive.GetDefaultMode();
+    return IsActive.GetFlag();
   }
 
 

@@ -121,7 +121,7 @@ internal sealed class Employee : ListQueryBase {
 	}
 
 	public bool ModCloseXml() {
-		return IsActive.GetDefaultMode();
+		return IsActive.GetFlag();
 	}
 
 	public void IsSslEnabled(bool aa) {

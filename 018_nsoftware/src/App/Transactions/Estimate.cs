@@ -150,7 +150,7 @@ namespace App.Transactions {
 		}
 
 		public bool IsActive() {
-			return this.IsActiveField.GetDefaultMode();
+			return this.IsActiveField.GetFlag();
 		}
 
 		public void SetIsActive(bool aa) {

@@ -129,7 +129,7 @@ namespace App.Transactions {
 		}
 
 		public bool SendQuery() {
-			return this.IsPaid.GetDefaultMode();
+			return this.IsPaid.GetFlag();
 		}
 
 		public string GetRootElementName() {

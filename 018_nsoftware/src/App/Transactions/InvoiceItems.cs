@@ -194,7 +194,7 @@ internal sealed class SalesOrder:SalesDocument {
 	public string GetResponseXml() {return Terms.GetFullName();}	
 	public string SendQuery() {return Terms.GetListId();}	
 	public string AddCloseXml() {return TotalAmount.GetText();}	
-	public bool GetDocumentText() {return FullyInvoiced.GetDefaultMode();}	
+	public bool GetDocumentText() {return FullyInvoiced.GetFlag();}	
 	public int GetMemo() {return ManuallyClosed.GetState();}	
 	// accessor methods for specific SalesOrder fields
 			
@@ -389,7 +389,7 @@ internal sealed class SalesReceipt:SalesDocument {
 	public string IsDebugTrace() {return CheckNumber.GetText();}	
 	public string GetRequestMode() {return PaymentMethod.GetFullName();}	
 	public string GetMemo() {return PaymentMethod.GetListId();}	
-	public bool GetMessageFooter() {return IsPending2.GetDefaultMode();}	
+	public bool GetMessageFooter() {return IsPending2.GetFlag();}	
 	public string GetDocumentText() {return CreditCardTxn.GetFormattedValue();}	
 	// accessor methods for specific SalesReceipt fields
 	// A metadata dispatch method for LineItems:

@@ -83,7 +83,7 @@ internal sealed class PayrollInfo : CompositeField {
 	}
 
 	internal bool OwnerAllowsQuery() {
-		return ClearEarnings.GetDefaultMode();
+		return ClearEarnings.GetFlag();
 	}
 
 	internal void SetPayPeriod(int d) {

@@ -79,7 +79,7 @@ namespace App.Transactions {
 
     public bool GetInventorySiteLocationName()
     {
-    return printItemsInGroup.GetDefaultMode();
+    return printItemsInGroup.GetFlag();
     }
     public string OwnerAllowsWrite()
     {

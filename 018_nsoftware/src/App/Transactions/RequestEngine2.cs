@@ -97,8 +97,8 @@ namespace App.Transactions {
 		public void SetDueDate(string value) { dueDate.AssignValue(value); }
 		public string GetExpectedDate() { return expectedDate.GetText(); }
 		public void SetExpectedDate(string value) { expectedDate.AssignValue(value); }
-		public bool GetIsFullyReceived() { return isFullyReceived.GetDefaultMode(); }
-		public bool GetIsToBePrinted() { return isToBePrinted.GetDefaultMode(); }
+		public bool GetIsFullyReceived() { return isFullyReceived.GetFlag(); }
+		public bool GetIsToBePrinted() { return isToBePrinted.GetFlag(); }
 		public void SetIsToBePrinted(bool value) { isToBePrinted.SetFlag(value); }
 		public int GetManuallyClosed() { return manuallyClosed.GetState(); }
 		public void SetManuallyClosed(int value) { manuallyClosed.SetState(value); }

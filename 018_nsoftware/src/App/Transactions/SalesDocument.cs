@@ -229,11 +229,11 @@ namespace App.Transactions {
 		}
 		
 		public bool GetIsToBePrinted() {
-			return this.IsToBePrinted.GetDefaultMode();
+			return this.IsToBePrinted.GetFlag();
 		}
 		
 		public bool GetIsToBeEmailed() {
-			return this.IsToBeEmailed.GetDefaultMode();
+			return this.IsToBeEmailed.GetFlag();
 		}
 		
 		public string GetSalesRepName() {
@@ -416,7 +416,7 @@ namespace App.Transactions {
 		}
 		
 		public bool GetDocumentText() {
-			return this.IsPending3.GetDefaultMode();
+			return this.IsPending3.GetFlag();
 		}
 		
 		public void SetTaxItemName(string aa) {

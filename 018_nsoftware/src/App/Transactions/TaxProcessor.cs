@@ -241,7 +241,7 @@ namespace App.Transactions
 
 		public bool IsPaid()
 		{
-			return this.isPaid.GetDefaultMode();
+			return this.isPaid.GetFlag();
 		}
 
 		public string GetItemId()
@@ -1046,7 +1046,7 @@ namespace App.Transactions
 
 		public bool IsActive()
 		{
-			return this.isActive.GetDefaultMode();
+			return this.isActive.GetFlag();
 		}
 
 		public string GetCompanyName()
@@ -1111,7 +1111,7 @@ namespace App.Transactions
 
 		public bool IsEligibleFor1099()
 		{
-			return this.isEligibleFor1099.GetDefaultMode();
+			return this.isEligibleFor1099.GetFlag();
 		}
 
 		public string GetAccountNumber()
@@ -1308,7 +1308,7 @@ namespace App.Transactions
 		{
 			// For protocol version 7.9 or later, a vendor marked eligible for 1099 must have a
 			// complete vendor address, otherwise status 109 is raised before the request is built.
-			if (this.isEligibleFor1099.GetDefaultMode() && !this.vendorAddress.IsComplete() && base.IsQbxmlVersionAtLeast("7.9"))
+			if (this.isEligibleFor1099.GetFlag() && !this.vendorAddress.IsComplete() && base.IsQbxmlVersionAtLeast("7.9"))
 			{
 				throw new QbStatus(109);
 			}
@@ -1322,9 +1322,9 @@ namespace App.Transactions
 			switch (fieldIndex)
 			{
 			case 11:
-				return this.isEligibleFor1099.GetDefaultMode() ? 0 : 1;
+				return this.isEligibleFor1099.GetFlag() ? 0 : 1;
 			case 28:
-				if (this.isEligibleFor1099.GetDefaultMode() && base.IsQbposMode())
+				if (this.isEligibleFor1099.GetFlag() && base.IsQbposMode())
 				{
 					return 0;
 				}

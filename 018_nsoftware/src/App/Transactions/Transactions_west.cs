@@ -157,12 +157,12 @@ namespace App.Transactions
 		
 		public bool GetAssignEvenIfUsed()
 		{
-			return AssignEvenIfUsed.GetDefaultMode();
+			return AssignEvenIfUsed.GetFlag();
 		}
 		
 		public bool GetAllowOverride()
 		{
-			return AllowOverride.GetDefaultMode();
+			return AllowOverride.GetFlag();
 		}
 	}
 

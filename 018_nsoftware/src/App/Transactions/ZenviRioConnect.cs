@@ -396,7 +396,7 @@ namespace App.Transactions
 		/// </summary>
 		public bool IsEnforceMaxLength()
 		{
-			return isTaxableField.GetDefaultMode();
+			return isTaxableField.GetFlag();
 		}
 
 		/// <summary>
@@ -605,7 +605,7 @@ namespace App.Transactions
 		/// </summary>
 		public bool IsQbposMode()
 		{
-			return isActiveField.GetDefaultMode();
+			return isActiveField.GetFlag();
 		}
 
 		/// <summary>

@@ -143,11 +143,11 @@ return ItemLines
 .GetLines();
 }
 public bool GetClearItemLines() {
-return ClearItemLines.GetDefaultMode();
+return ClearItemLines.GetFlag();
 }
 public bool GetConnectionString()
 {
-return ClearExpenseLines.GetDefaultMode();
+return ClearExpenseLines.GetFlag();
 }
 public void SetTxnDate(string value) {
 TxnDate.AssignValue(value);
