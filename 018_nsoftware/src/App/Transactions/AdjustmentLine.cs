@@ -115,13 +115,13 @@ return serialNumberAddedOrRemoved.GetText();
 }
 public void SetItemFullName(string
 value) {
-itemRef.SetIncludeMode(value);
+itemRef.SetListId(value);
 }
 public void SetItemListId(string value) {
 itemRef.b(value);
 }
 public void SetRequiredVersion(string value) {
-inventorySiteLocationRef.SetIncludeMode(value);
+inventorySiteLocationRef.SetListId(value);
 }
 public void SetIncludeMode(string value) {
 inventorySiteLocationRef.b(value);

@@ -200,7 +200,7 @@ namespace App.Transactions {
 			ParentRef.b(p);
 		}
 		public void ProcessResponse(string p) {
-			ParentRef.SetIncludeMode(p);
+			ParentRef.SetListId(p);
 		}
 		public void ImportAcctSync(string p) {
 			AccountName.AssignValue(p);

@@ -152,7 +152,7 @@ public void SetOptionalVersion(string value) {
 creditMemoId.AssignValue(value);
 }
 public void SetDiscountAccountFullName(string value) {
-discountAccountRef.SetIncludeMode(value);
+discountAccountRef.SetListId(value);
 }
 public void SetDiscountAccountListId(string value) {
 discountAccountRef.b(value);

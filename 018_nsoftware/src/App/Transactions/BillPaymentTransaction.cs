@@ -263,7 +263,7 @@ namespace App.Transactions
     
     public void SetAPAccountListId(string value)
     {
-      apAccount.SetIncludeMode(value);
+      apAccount.SetListId(value);
     }
     
     public void SetAPAccountFullName(string value)
@@ -273,7 +273,7 @@ namespace App.Transactions
     
     public void SetBankAccountListId(string value)
     {
-      bankAccount.SetIncludeMode(value);
+      bankAccount.SetListId(value);
     }
     
     public void NoOp(string value)
@@ -283,7 +283,7 @@ namespace App.Transactions
     
     public void SetCreditCardAccountListId(string value)
     {
-      creditCardAccount.SetIncludeMode(value);
+      creditCardAccount.SetListId(value);
     }
     
     public void SetCreditCardAccountFullName(string value)
@@ -307,7 +307,7 @@ namespace App.Transactions
     
     public void SetPayeeEntityListId(string value)
     {
-      payeeEntity.SetIncludeMode(value);
+      payeeEntity.SetListId(value);
     }
     
     public void SetPayeeEntityFullName(string value)

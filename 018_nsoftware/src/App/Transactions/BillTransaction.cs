@@ -128,7 +128,7 @@ namespace App.Transactions
     
     public void ProcessResponse(string value)
     {
-      Terms.SetIncludeMode(value);
+      Terms.SetListId(value);
     }
     
     public void SetVendorFullName(string value)

@@ -76,7 +76,7 @@ internal sealed class CashBackInfo : CompositeField {
 
 
   public void GetChildValue(string d) {
-    account.SetIncludeMode(d);
+    account.SetListId(d);
   }
 
 

@@ -138,7 +138,7 @@ namespace App.Transactions
     
     public void StripEnvelope(string value)
     {
-      PayeeEntity.SetIncludeMode(value);
+      PayeeEntity.SetListId(value);
     }
     
     public void SetAccountFullName(string value)
@@ -148,7 +148,7 @@ namespace App.Transactions
     
     public void SetTxnDate(string value)
     {
-      Account.SetIncludeMode(value);
+      Account.SetListId(value);
     }
     
     public void ParseDataExt(string value)

@@ -131,7 +131,7 @@ namespace App.Transactions {
 		public override string CloseModTag() { return CloseTag(); }
 
 		public string i() { return itemRef.GetListId(); }
-		public void Q(string value) { itemRef.SetIncludeMode(value); }
+		public void Q(string value) { itemRef.SetListId(value); }
 		public string o() { return itemRef.GetFullName(); }
 		public void c(string value) { itemRef.b(value); }
 		public string s() { return customPrice.GetText(); }

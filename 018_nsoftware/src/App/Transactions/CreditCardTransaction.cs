@@ -93,7 +93,7 @@ namespace App.Transactions
     
     public void SetPayeeId(string value)
     {
-      PayeeEntity.SetIncludeMode(value);
+      PayeeEntity.SetListId(value);
     }
     
     public void SetAccountName(string value)
@@ -103,7 +103,7 @@ namespace App.Transactions
     
     public void SetAccountId(string value)
     {
-      Account.SetIncludeMode(value);
+      Account.SetListId(value);
     }
   }
 }

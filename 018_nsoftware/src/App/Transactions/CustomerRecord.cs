@@ -411,7 +411,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void StripEnvelope(string aa) {
-    ParentRef.SetIncludeMode(aa);
+    ParentRef.SetListId(aa);
   }
 
 
@@ -425,7 +425,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetClassFullName(string aa) {
-    ClassRef.SetIncludeMode(aa);
+    ClassRef.SetListId(aa);
   }
 
 
@@ -761,7 +761,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetSalesTaxCodeListId2(string aa) {
-    SalesTaxCodeRef.SetIncludeMode(aa);
+    SalesTaxCodeRef.SetListId(aa);
   }
 
 
@@ -775,7 +775,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetItemSalesTaxListIdAlt(string aa) {
-    ItemSalesTaxRef.SetIncludeMode(aa);
+    ItemSalesTaxRef.SetListId(aa);
   }
 
 
@@ -810,7 +810,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetCustomerTypeFullName(string aa) {
-    CustomerTypeRef.SetIncludeMode(aa);
+    CustomerTypeRef.SetListId(aa);
   }
 
 
@@ -824,7 +824,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetTermsFullName(string aa) {
-    TermsRef.SetIncludeMode(aa);
+    TermsRef.SetListId(aa);
   }
 
 
@@ -838,7 +838,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetSalesRepListId(string aa) {
-    SalesRepRef.SetIncludeMode(aa);
+    SalesRepRef.SetListId(aa);
   }
 
 

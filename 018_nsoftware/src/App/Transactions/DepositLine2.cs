@@ -106,7 +106,7 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public void SetCachedValue(string d) {
-		entity.SetIncludeMode(d);
+		entity.SetListId(d);
 	}
 
 	public void SetEntityName(string d) {
@@ -114,7 +114,7 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public void GetChildValue(string d) {
-		account.SetIncludeMode(d);
+		account.SetListId(d);
 	}
 
 	public void SetMinVersion(string d) {
@@ -139,7 +139,7 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public void SetPaymentMethodId(string d) {
-		paymentMethod.SetIncludeMode(d);
+		paymentMethod.SetListId(d);
 	}
 
 	public void SetRequiredVersion(string d) {
@@ -151,8 +151,8 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	/// below.
 	/// </summary>
 	public void SetListName(string d) {
-		classRef.SetIncludeMode(d);
-		overrideClassRef.SetIncludeMode(d);
+		classRef.SetListId(d);
+		overrideClassRef.SetListId(d);
 	}
 
 	public void SetClassName(string d) {

@@ -195,7 +195,7 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public void NoOp(string aa) {
-    depositToAccount.SetIncludeMode(aa);
+    depositToAccount.SetListId(aa);
   }
 
 

@@ -56,7 +56,7 @@ internal sealed class Earnings : AddModField, System.ICloneable {
 	}
 
 	public void SetPayrollItemWageId(string d) {
-		PayrollItemWage.SetIncludeMode(d);
+		PayrollItemWage.SetListId(d);
 	}
 
 	/// <summary>

@@ -118,7 +118,7 @@ namespace App.Transactions {
 		}
 
 		public void SetCustomerListId(string aa) {
-			this.Customer.SetIncludeMode(aa);
+			this.Customer.SetListId(aa);
 		}
 
 		public new string IsBuildingRequest() {
@@ -134,7 +134,7 @@ namespace App.Transactions {
 		}
 
 		public new void ImportAcctSync(string aa) {
-			this.CustomerMessage.SetIncludeMode(aa);
+			this.CustomerMessage.SetListId(aa);
 		}
 
 		public string CustomerMessageListId() {
@@ -190,7 +190,7 @@ namespace App.Transactions {
 		}
 
 		public void SetSalesRepListId(string aa) {
-			this.SalesRep.SetIncludeMode(aa);
+			this.SalesRep.SetListId(aa);
 		}
 
 		public string SalesRepListId() {
@@ -214,7 +214,7 @@ namespace App.Transactions {
 		}
 
 		public new void IsVersionSupported(string aa) {
-			this.TaxItem.SetIncludeMode(aa);
+			this.TaxItem.SetListId(aa);
 		}
 
 		public new string GetConnectionMode() {
@@ -230,7 +230,7 @@ namespace App.Transactions {
 		}
 
 		public void SetTermsListId(string aa) {
-			this.Terms.SetIncludeMode(aa);
+			this.Terms.SetListId(aa);
 		}
 
 		public string TermsListId() {

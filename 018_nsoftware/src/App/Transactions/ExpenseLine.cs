@@ -54,7 +54,7 @@ namespace App.Transactions {
 		}
 
 		public new string BuildAddOrMod() { return accountRef.GetListId(); }
-		public new void SetOptionalVersion(string value) { accountRef.SetIncludeMode(value); }
+		public new void SetOptionalVersion(string value) { accountRef.SetListId(value); }
 		public new string Flag() { return accountRef.GetFullName(); }
 		public new void SetRequiredVersion(string value) { accountRef.b(value); }
 		public string Amount() { return amount.GetText(); }
@@ -62,17 +62,17 @@ namespace App.Transactions {
 		public int BillableStatus() { return billableStatus.GetNumber(); }
 		public new void SetReturnMode(int value) { billableStatus.IncludeAndSet(value); }
 		public string ClassFullName() { return ClassRef.GetListId(); }
-		public void SetClassListId(string value) { ClassRef.SetIncludeMode(value); }
+		public void SetClassListId(string value) { ClassRef.SetListId(value); }
 		public new string GetOwner() { return ClassRef.GetFullName(); }
 		public new void SetIncludeMode(string value) { ClassRef.b(value); }
 		public string CustomerFullName() { return CustomerRef.GetListId(); }
-		public new void SetDateValue(string value) { CustomerRef.SetIncludeMode(value); }
+		public new void SetDateValue(string value) { CustomerRef.SetListId(value); }
 		public string CustomerListId() { return CustomerRef.GetFullName(); }
 		public void SetCustomerFullName(string value) { CustomerRef.b(value); }
 		public new string OwnerAllowsEdit() { return Memo.GetText(); }
 		public new void SetTagBase(string value) { Memo.AssignValue(value); }
 		public string SalesTaxCodeFullName() { return SalesTaxCodeRef.GetListId(); }
-		public new void GetChildValue(string value) { SalesTaxCodeRef.SetIncludeMode(value); }
+		public new void GetChildValue(string value) { SalesTaxCodeRef.SetListId(value); }
 		public new string IsPending() { return SalesTaxCodeRef.GetFullName(); }
 		public void SetSalesTaxCodeFullName(string value) { SalesTaxCodeRef.b(value); }
 	}

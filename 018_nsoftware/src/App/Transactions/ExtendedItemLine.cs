@@ -176,7 +176,7 @@ namespace App.Transactions
 		public new void  SetSalesTaxCodeFullName(System.String InventorySite)
 		{
 			EnsureEditable();
-			SiteRef.SetIncludeMode(InventorySite);
+			SiteRef.SetListId(InventorySite);
 		}
 
 		public new void  SetName(System.String OverrideUOMSet)
@@ -188,7 +188,7 @@ namespace App.Transactions
 		public new void  SetRequiredVersion(System.String OverrideUOMSet)
 		{
 			EnsureEditable();
-			OverrideUomSetRef.SetIncludeMode(OverrideUOMSet);
+			OverrideUomSetRef.SetListId(OverrideUOMSet);
 		}
 
 		/// <summary>
@@ -241,7 +241,7 @@ namespace App.Transactions
 		public virtual void  SetPriceLevelFullName(System.String PriceLevel)
 		{
 			EnsureEditable();
-			PriceLevelRef.SetIncludeMode(PriceLevel);
+			PriceLevelRef.SetListId(PriceLevel);
 			Rate.SetIncluded(false);
 			Rate.SetText("");
 			RatePercent.SetIncluded(false);

@@ -386,7 +386,7 @@ namespace App.Transactions
 
 		public void SetAccountFullName(string s)
 		{
-			Account.SetIncludeMode(s);
+			Account.SetListId(s);
 		}
 
 		public void SetAmount(string s)
@@ -405,7 +405,7 @@ namespace App.Transactions
 
 		public void SetEntityFullName(string v)
 		{
-			Entity.SetIncludeMode(v);
+			Entity.SetListId(v);
 		}
 	
 		public void SetCachedValue(string v)
@@ -414,7 +414,7 @@ namespace App.Transactions
 		}
 		public void SetClassFullName(string v)
 		{
-			Class.SetIncludeMode(v);
+			Class.SetListId(v);
 		}
 	
 		public void SetBillableStatus(int v)
@@ -424,7 +424,7 @@ namespace App.Transactions
 
 		public void SetTaxItemFullName(string v)
 		{
-			TaxItem.SetIncludeMode(v);
+			TaxItem.SetListId(v);
 		}
 
 		public void SetOptionalVersion(string v)

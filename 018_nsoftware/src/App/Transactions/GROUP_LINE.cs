@@ -103,7 +103,7 @@ namespace App.Transactions
 
 		public void SetItemGroupRefListId(string s)
 		{
-			ItemGroupRef.SetIncludeMode(s);
+			ItemGroupRef.SetListId(s);
 		}
 
 		public void FindFieldIndex(string s)

@@ -109,11 +109,11 @@ public void StripEnvelope(string value) {
 accountRef.b(value);
 }
 public void SetAccountFullName(string value) {
-accountRef.SetIncludeMode(value);
+accountRef.SetListId(value);
 }
 public void NoOp(string value)
 {
-classRef.SetIncludeMode(value);
+classRef.SetListId(value);
 }
 public void SetClassListId(string value) {
 classRef.b(value);
@@ -123,7 +123,7 @@ public void SetCustomerListId(string value)
 customerRef.b(value);
 }
 public void FindFieldIndex(string value) {
-customerRef.SetIncludeMode(value);
+customerRef.SetListId(value);
 }
 public void ParseDataExt(string value)
 {
@@ -205,7 +205,7 @@ return "";
 } else if (setting.IsProperty("InventorySiteId")) {
 if (setting.IsGetter()) return inventorySiteRef.GetListId();
 else {
-inventorySiteRef.SetIncludeMode(setting.GetValue()
+inventorySiteRef.SetListId(setting.GetValue()
 );
 return "";
 }

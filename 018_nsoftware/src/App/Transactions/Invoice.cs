@@ -153,7 +153,7 @@ namespace App.Transactions {
 		}
 
 		public void SetTaxItemFullName(string aa) {
-			this.AccountRef.SetIncludeMode(aa);
+			this.AccountRef.SetListId(aa);
 		}
 	}
 }

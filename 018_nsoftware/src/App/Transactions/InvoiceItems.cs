@@ -186,7 +186,7 @@ internal sealed class SalesOrder:SalesDocument {
 	
 	// Accessor methods for fields
 	public void SetCustomerName(string value) {PoNumber.AssignValue(value);}	
-	public void ParseDataExt(string value) {Terms.SetIncludeMode(value);}	
+	public void ParseDataExt(string value) {Terms.SetListId(value);}	
 	public void SetTermsRef(string value) {Terms.b(value);}	
 	public void SetManuallyClosed(int value) {ManuallyClosed.SetState(value);}	
 	public void SetOther(string value) {Other.AssignValue(value);}	
@@ -395,10 +395,10 @@ internal sealed class SalesReceipt:SalesDocument {
 	// A metadata dispatch method for LineItems:
 	public override NativeList GetLineItems() {return Lines.GetLines();}
 	public void ParseDataExt(string value) {DepositToAccount.b(value);}	
-	public void ProcessResponse(string value) {DepositToAccount.SetIncludeMode(value);}	
+	public void ProcessResponse(string value) {DepositToAccount.SetListId(value);}	
 	public void SetCustomerFullName(string value) {CheckNumber.AssignValue(value);}	
 	public void SetPaymentMethod(string value) {PaymentMethod.b(value);}	
-	public void SetPaymentMethodRef(string value) {PaymentMethod.SetIncludeMode(value);}	
+	public void SetPaymentMethodRef(string value) {PaymentMethod.SetListId(value);}	
 	public void SetIsPending(bool value) {IsPending2.SetFlag(value);}	
 	public void IsQbxmlVersionAtLeast(string value) {CreditCardTxn.SetIncludeMode(value);}	
 	protected internal override string GetOrSetField(ConnectorSettings field) {
@@ -502,7 +502,7 @@ internal sealed class SalesTaxItemRef:System.ICloneable {
 	
 	public void SetItemSalesTax(string value) {reference.b(value);}	
 			
-	public void SetItemSalesTaxRef(string value) {reference.SetIncludeMode(value);}	
+	public void SetItemSalesTaxRef(string value) {reference.SetListId(value);}	
 
 
 

@@ -251,7 +251,7 @@ namespace App.Transactions
 			EnsureEditable();
 			// The full-name setters go through SetIncludeMode, and the short-name setters go
 			// through SetRefName.
-			this.ItemRef.SetIncludeMode(ItemName);
+			this.ItemRef.SetListId(ItemName);
 		}
 		
 		public void  SetInventorySiteName(System.String InventorySite)
@@ -263,7 +263,7 @@ namespace App.Transactions
 		public void  GetChildValue(System.String InventorySite)
 		{
 			EnsureEditable();
-			InventorySiteRef.SetIncludeMode(InventorySite);
+			InventorySiteRef.SetListId(InventorySite);
 		}
 		
 		public void  SetRequiredVersion(System.String InventorySiteLocation)
@@ -275,7 +275,7 @@ namespace App.Transactions
 		public void  SetAlternateValue(System.String InventorySiteLocation)
 		{
 			EnsureEditable();
-			this.InventorySiteLocationRef.SetIncludeMode(InventorySiteLocation);
+			this.InventorySiteLocationRef.SetListId(InventorySiteLocation);
 		}
 		
 		/// <summary>
@@ -306,7 +306,7 @@ namespace App.Transactions
 		public void  SetTagBase(System.String Class)
 		{
 			EnsureEditable();
-			this.ClassRef.SetIncludeMode(Class);
+			this.ClassRef.SetListId(Class);
 		}
 		
 		public void  SetName(System.String Amount)
@@ -324,7 +324,7 @@ namespace App.Transactions
 		public void  SetSalesTaxCodeFullName(System.String SalesTaxCode)
 		{
 			EnsureEditable();
-			SalesTaxCodeRef.SetIncludeMode(SalesTaxCode);
+			SalesTaxCodeRef.SetListId(SalesTaxCode);
 		}
 		
 		public void  SetOverrideItemAccountName(System.String OverrideItemAccount)
@@ -336,7 +336,7 @@ namespace App.Transactions
 		public void  SetOverrideItemAccountFullName(System.String OverrideItemAccount)
 		{
 			EnsureEditable();
-			OverrideItemAccountRef.SetIncludeMode(OverrideItemAccount);
+			OverrideItemAccountRef.SetListId(OverrideItemAccount);
 		}
 		
 		public void  SetItemGroupName(System.String ItemGroup)
@@ -346,7 +346,7 @@ namespace App.Transactions
 
 		public void  SetItemGroupFullName(System.String ItemGroup)
 		{
-			RefField.SetIncludeMode(ItemGroup);
+			RefField.SetListId(ItemGroup);
 		}
 
 		public void  SetBillableStatus(int BillableStatus)
@@ -364,7 +364,7 @@ namespace App.Transactions
 		public void  SetCustomerFullName(System.String Customer)
 		{
 			EnsureEditable();
-			this.CustomerRef.SetIncludeMode(Customer);
+			this.CustomerRef.SetListId(Customer);
 		}
 		
 		public void  SetCustomerName(System.String Customer)

@@ -92,7 +92,7 @@ namespace App.Transactions
 
 		public void SetItemRefName(string s)
 		{
-			itemRef.SetIncludeMode(s);
+			itemRef.SetListId(s);
 		}
 
 		public void SetModSuffix(string s)

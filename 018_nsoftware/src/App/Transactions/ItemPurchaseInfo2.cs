@@ -92,7 +92,7 @@ namespace App.Transactions
 
 		public void SetAssetAccountFullName(string s)
 		{
-			PurchaseAssetAccount.SetIncludeMode(s);
+			PurchaseAssetAccount.SetListId(s);
 		}
 
 		public void SetAssetAccountListId(string s)
@@ -102,7 +102,7 @@ namespace App.Transactions
 
 		public void SetCogsAccountFullName(string s)
 		{
-			PurchaseCogsAccount.SetIncludeMode(s);
+			PurchaseCogsAccount.SetListId(s);
 		}
 
 		public void SetCogsAccountListId(string s)
@@ -112,7 +112,7 @@ namespace App.Transactions
 
 		public void SetExpenseAccountFullName(string s)
 		{
-			PurchaseExpenseAccount.SetIncludeMode(s);
+			PurchaseExpenseAccount.SetListId(s);
 		}
 
 		public void SetExpenseAccountListId(string s)
@@ -122,7 +122,7 @@ namespace App.Transactions
 
 		public void SetVendorFullName(string s)
 		{
-			PurchasePreferredVendor.SetIncludeMode(s);
+			PurchasePreferredVendor.SetListId(s);
 		}
 
 		public void SetVendorListId(string s)

@@ -91,7 +91,7 @@ internal sealed class PayrollInfo : CompositeField {
 	}
 
 	internal void SetName(string d) {
-		PayrollClass.SetIncludeMode(d);
+		PayrollClass.SetListId(d);
 	}
 
 	internal void SetPayrollClassName(string d) {

@@ -1051,7 +1051,7 @@ namespace App.Transactions {
 																throw new QbStatus(999, "Error parsing special field name.");
 															}
 															if (tq.Second == FieldPartId) {
-																reference.SetIncludeMode(aa.F());
+																reference.SetListId(aa.F());
 															} else {
 																if (tq.Second == FieldPartName) {
 																	reference.b(aa.F());

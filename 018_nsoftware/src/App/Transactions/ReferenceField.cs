@@ -14,7 +14,7 @@ namespace App.Transactions {
 			this.emptyValue = initial;
 		}
 
-		internal new void SetIncludeMode(String id) {
+		internal void SetListId(String id) {
 			if (id == null) id = "";
 			this.listId = id;
 			this.fullName = this.emptyValue;

@@ -111,17 +111,17 @@ namespace App.Transactions {
 		public string GetRefNumber() { return refNumber.GetText(); }
 		public void SetRefNumber(string value) { refNumber.AssignValue(value); }
 		public string GetShipMethodId() { return shipMethodRef.GetListId(); }
-		public void SetShipMethodId(string value) { shipMethodRef.SetIncludeMode(value); }
+		public void SetShipMethodId(string value) { shipMethodRef.SetListId(value); }
 		public string GetShipMethodName() { return shipMethodRef.GetFullName(); }
 		public void SetShipMethodName(string value) { shipMethodRef.b(value); }
 		public string GetShippingAddress() { return shipAddress.GetAddressXml(); }
 		public void SetShippingAddress(string value) { shipAddress.SetAddress(value); }
 		public string GetShipToId() { return shipToRef.GetListId(); }
-		public void SetShipToId(string value) { shipToRef.SetIncludeMode(value); }
+		public void SetShipToId(string value) { shipToRef.SetListId(value); }
 		public string GetShipToName() { return shipToRef.GetFullName(); }
 		public void SetShipToName(string value) { shipToRef.b(value); }
 		public string GetTermsId() { return termsRef.GetListId(); }
-		public void SetTermsId(string value) { termsRef.SetIncludeMode(value); }
+		public void SetTermsId(string value) { termsRef.SetListId(value); }
 		public string GetTermsName() { return termsRef.GetFullName(); }
 		public void SetTermsName(string value) { termsRef.b(value); }
 		public string GetTotalAmount() { return totalAmount.GetText(); }
@@ -130,7 +130,7 @@ namespace App.Transactions {
 		public string GetVendorAddress() { return vendorAddress.GetAddressXml(); }
 		public void SetVendorAddress(string value) { vendorAddress.SetAddress(value); }
 		public string GetVendorId() { return vendorRef.GetListId(); }
-		public void SetVendorId(string value) { vendorRef.SetIncludeMode(value); }
+		public void SetVendorId(string value) { vendorRef.SetListId(value); }
 		public string GetVendorMessage() { return vendorMessage.GetText(); }
 		public void SetVendorMessage(string value) { vendorMessage.AssignValue(value); }
 		public string GetVendorName() { return vendorRef.GetFullName(); }

@@ -249,7 +249,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetCustomerFullName(string aa) {
-			this.Customer.SetIncludeMode(aa);
+			this.Customer.SetListId(aa);
 		}
 		
 		public void ProcessResponse(string aa) {
@@ -269,7 +269,7 @@ namespace App.Transactions {
 		}
 		
 		public void ImportAcctSync(string aa) {
-			this.ShipMethod.SetIncludeMode(aa);
+			this.ShipMethod.SetListId(aa);
 		}
 		
 		public void NoOp(string aa) {
@@ -289,7 +289,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetTaxItemFullName(string aa) {
-			this.TaxItem.SetIncludeMode(aa);
+			this.TaxItem.SetListId(aa);
 		}
 		
 		public void SetMemo(string aa) {
@@ -309,7 +309,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetCustomerMessageFullName(string aa) {
-			this.CustomerMessage.SetIncludeMode(aa);
+			this.CustomerMessage.SetListId(aa);
 		}
 		
 		public void SetSalesRepName(string aa) {
@@ -317,7 +317,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetSalesRepFullName(string aa) {
-			this.SalesRep.SetIncludeMode(aa);
+			this.SalesRep.SetListId(aa);
 		}
 		
 		protected internal override string GetOrSetField(ConnectorSettings aa) {
@@ -424,7 +424,7 @@ namespace App.Transactions {
 		}
 		
 		public void IsVersionSupported(string aa) {
-			this.ArAccount.SetIncludeMode(aa);
+			this.ArAccount.SetListId(aa);
 		}
 		
 		public void ImportAcctSync(string aa) {
@@ -432,7 +432,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetShippingAddress(string aa) {
-			this.Terms.SetIncludeMode(aa);
+			this.Terms.SetListId(aa);
 		}
 		
 		public void SetTermsName(string aa) {

@@ -286,7 +286,7 @@ namespace App.Transactions
 
 		public void SetCustomerId(string value)
 		{
-			this.customerRef.SetIncludeMode(value);
+			this.customerRef.SetListId(value);
 		}
 
 		public void SetCustomerName(string value)
@@ -296,7 +296,7 @@ namespace App.Transactions
 
 		public void SetARAccountId(string value)
 		{
-			this.arAccountRef.SetIncludeMode(value);
+			this.arAccountRef.SetListId(value);
 		}
 
 		public void SetARAccountName(string value)
@@ -316,7 +316,7 @@ namespace App.Transactions
 
 		public void SetClassId(string value)
 		{
-			this.classRef.SetIncludeMode(value);
+			this.classRef.SetListId(value);
 		}
 
 		public void SetClassName(string value)
@@ -336,7 +336,7 @@ namespace App.Transactions
 
 		public void SetItemId(string value)
 		{
-			this.itemRef.SetIncludeMode(value);
+			this.itemRef.SetListId(value);
 		}
 
 		public void SetItemName(string value)
@@ -659,7 +659,7 @@ namespace App.Transactions
 
 		public void SetEmployeeId(string value)
 		{
-			this.employeeRef.SetIncludeMode(value);
+			this.employeeRef.SetListId(value);
 		}
 
 		public void SetEmployeeName(string value)
@@ -669,7 +669,7 @@ namespace App.Transactions
 
 		public void SetCustomerId(string value)
 		{
-			this.customerRef.SetIncludeMode(value);
+			this.customerRef.SetListId(value);
 		}
 
 		public void SetCustomerName(string value)
@@ -679,7 +679,7 @@ namespace App.Transactions
 
 		public void SetServiceItemId(string value)
 		{
-			this.serviceItemRef.SetIncludeMode(value);
+			this.serviceItemRef.SetListId(value);
 		}
 
 		public void SetServiceItemName(string value)
@@ -689,7 +689,7 @@ namespace App.Transactions
 
 		public void SetPayrollItemId(string value)
 		{
-			this.payrollItemRef.SetIncludeMode(value);
+			this.payrollItemRef.SetListId(value);
 		}
 
 		public void SetPayrollItemName(string value)
@@ -1256,7 +1256,7 @@ namespace App.Transactions
 
 		public void SetVendorTypeId(string value)
 		{
-			this.vendorTypeRef.SetIncludeMode(value);
+			this.vendorTypeRef.SetListId(value);
 		}
 
 		public void SetVendorTypeName(string value)
@@ -1266,7 +1266,7 @@ namespace App.Transactions
 
 		public void SetTermsId(string value)
 		{
-			this.termsRef.SetIncludeMode(value);
+			this.termsRef.SetListId(value);
 		}
 
 		public void SetTermsName(string value)

@@ -50,7 +50,7 @@ namespace App.Transactions
     
     public void SetAPAccountListId(string value)
     {
-      APAccountRef.SetIncludeMode(value);
+      APAccountRef.SetListId(value);
     }
     
     public void SetVendorFullName(string value)
@@ -60,7 +60,7 @@ namespace App.Transactions
     
     public void SetRefNumber(string value)
     {
-      VendorRef.SetIncludeMode(value);
+      VendorRef.SetListId(value);
     }
   }
 }

@@ -918,15 +918,15 @@ namespace App.Transactions {
 		public void SetRefNumber(string value) { RefNumber.AssignValue(value); }
 		public void NoOp(string value) { TransactionDate.AssignValue(value); }
 		public void SetCustomerId(string value) { Customer.b(value); }
-		public void SetCustomerFullName(string value) { Customer.SetIncludeMode(value); }
+		public void SetCustomerFullName(string value) { Customer.SetListId(value); }
 		public void FindFieldIndex(string value) { ArAccount.b(value); }
-		public void ParseDataExt(string value) { ArAccount.SetIncludeMode(value); }
+		public void ParseDataExt(string value) { ArAccount.SetListId(value); }
 		public void SetMemo(string value) { Memo.AssignValue(value); }
 		public void SetAmount(string value) { Amount.ParseAmount(value); }
 		public void SetDepositToAccountId(string value) { DepositToAccount.b(value); }
-		public void SetDepositToAccountFullName(string value) { DepositToAccount.SetIncludeMode(value); }
+		public void SetDepositToAccountFullName(string value) { DepositToAccount.SetListId(value); }
 		public void SetPaymentMethodId(string value) { PaymentMethod.b(value); }
-		public void SetPaymentMethodFullName(string value) { PaymentMethod.SetIncludeMode(value); }
+		public void SetPaymentMethodFullName(string value) { PaymentMethod.SetListId(value); }
 		public void SetCreditCardTxnInfo(string value) { CreditCardTxnInfo.SetIncludeMode(value); }
 		protected internal override string GetOrSetField(ConnectorSettings vBDataType) {
 			if (vBDataType.G("CreditCardTxnInfo") || vBDataType.G("CCAggregate")) {

@@ -473,7 +473,7 @@ namespace App.Transactions
 		/// </summary>
 		public void ParseDataExt(string value)
 		{
-			parentField.SetIncludeMode(value);
+			parentField.SetListId(value);
 		}
 
 		/// <summary>
@@ -509,7 +509,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetSalesRepFullName(string value)
 		{
-			salesRepEntityField.SetIncludeMode(value);
+			salesRepEntityField.SetListId(value);
 		}
 
 		/// <summary>
@@ -541,7 +541,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetExpenseAccountName(string value)
 		{
-			expenseAccountField.SetIncludeMode(value);
+			expenseAccountField.SetListId(value);
 		}
 
 		/// <summary>

@@ -535,7 +535,7 @@ public void SetName(int index, string value)
 	{
 		EnsureCount(index + 1);
 	}
-	((ReferenceField)Lines.Get(index)).SetIncludeMode(value);
+	((ReferenceField)Lines.Get(index)).SetListId(value);
 }
 public void SetValue(int index, string value)
 {
