@@ -118,13 +118,13 @@ value) {
 itemRef.SetListId(value);
 }
 public void SetItemListId(string value) {
-itemRef.b(value);
+itemRef.SetFullName(value);
 }
 public void SetRequiredVersion(string value) {
 inventorySiteLocationRef.SetListId(value);
 }
 public void SetIncludeMode(string value) {
-inventorySiteLocationRef.b(value);
+inventorySiteLocationRef.SetFullName(value);
 }
 public void SetAlternateValue(string value) {
 lotNumber.AssignValue(value);

@@ -197,7 +197,7 @@ namespace App.Transactions {
 			IsActive.SetFlag(p);
 		}
 		public void FindFieldIndex(string p) {
-			ParentRef.b(p);
+			ParentRef.SetFullName(p);
 		}
 		public void ProcessResponse(string p) {
 			ParentRef.SetListId(p);

@@ -155,7 +155,7 @@ public void SetDiscountAccountFullName(string value) {
 discountAccountRef.SetListId(value);
 }
 public void SetDiscountAccountListId(string value) {
-discountAccountRef.b(value);
+discountAccountRef.SetFullName(value);
 }
 public void SetCachedValue(string value) {
 discountAmount.ParseAmount(value);

@@ -268,7 +268,7 @@ namespace App.Transactions
     
     public void SetAPAccountFullName(string value)
     {
-      apAccount.b(value);
+      apAccount.SetFullName(value);
     }
     
     public void SetBankAccountListId(string value)
@@ -278,7 +278,7 @@ namespace App.Transactions
     
     public void NoOp(string value)
     {
-      bankAccount.b(value);
+      bankAccount.SetFullName(value);
     }
     
     public void SetCreditCardAccountListId(string value)
@@ -288,7 +288,7 @@ namespace App.Transactions
     
     public void SetCreditCardAccountFullName(string value)
     {
-      creditCardAccount.b(value);
+      creditCardAccount.SetFullName(value);
     }
     
     public void SetIsToBePrinted(bool value)
@@ -312,7 +312,7 @@ namespace App.Transactions
     
     public void SetPayeeEntityFullName(string value)
     {
-      payeeEntity.b(value);
+      payeeEntity.SetFullName(value);
     }
     
     public void ImportAcctSync(string value)

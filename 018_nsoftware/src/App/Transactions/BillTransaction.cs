@@ -133,7 +133,7 @@ namespace App.Transactions
     
     public void SetVendorFullName(string value)
     {
-      Terms.b(value);
+      Terms.SetFullName(value);
     }
     
     public void SetLinkToTxnId(string value)

@@ -83,7 +83,7 @@ internal sealed class CashBackInfo : CompositeField {
 
 
   public void SetAlternateValue(string d) {
-    account.b(d);
+    account.SetFullName(d);
   }
 
 

@@ -133,7 +133,7 @@ namespace App.Transactions
     
     public void SetPayeeEntityFullName(string value)
     {
-      PayeeEntity.b(value);
+      PayeeEntity.SetFullName(value);
     }
     
     public void StripEnvelope(string value)
@@ -143,7 +143,7 @@ namespace App.Transactions
     
     public void SetAccountFullName(string value)
     {
-      Account.b(value);
+      Account.SetFullName(value);
     }
     
     public void SetTxnDate(string value)

@@ -133,7 +133,7 @@ namespace App.Transactions {
 		public string i() { return itemRef.GetListId(); }
 		public void Q(string value) { itemRef.SetListId(value); }
 		public string o() { return itemRef.GetFullName(); }
-		public void c(string value) { itemRef.b(value); }
+		public void c(string value) { itemRef.SetFullName(value); }
 		public string s() { return customPrice.GetText(); }
 		public string e() { return customPricePercent.GetRate(); }
 		public string n() { return adjustPercentage.GetRate(); }

@@ -88,7 +88,7 @@ namespace App.Transactions
     
     public void SetPayeeName(string value)
     {
-      PayeeEntity.b(value);
+      PayeeEntity.SetFullName(value);
     }
     
     public void SetPayeeId(string value)
@@ -98,7 +98,7 @@ namespace App.Transactions
     
     public void SetAccountName(string value)
     {
-      Account.b(value);
+      Account.SetFullName(value);
     }
     
     public void SetAccountId(string value)

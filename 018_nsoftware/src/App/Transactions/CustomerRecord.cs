@@ -404,7 +404,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetParentListId(string aa) {
-    ParentRef.b(aa);
+    ParentRef.SetFullName(aa);
   }
 
 
@@ -432,7 +432,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetClassListId(string aa) {
-    ClassRef.b(aa);
+    ClassRef.SetFullName(aa);
   }
 
 
@@ -754,7 +754,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetSalesTaxCodeFullName(string aa) {
-    SalesTaxCodeRef.b(aa);
+    SalesTaxCodeRef.SetFullName(aa);
   }
 
 
@@ -768,7 +768,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetItemSalesTaxFullNameAlt(string aa) {
-    ItemSalesTaxRef.b(aa);
+    ItemSalesTaxRef.SetFullName(aa);
   }
 
 
@@ -803,7 +803,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetCustomerTypeListId(string aa) {
-    CustomerTypeRef.b(aa);
+    CustomerTypeRef.SetFullName(aa);
   }
 
 
@@ -817,7 +817,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetTermsListId(string aa) {
-    TermsRef.b(aa);
+    TermsRef.SetFullName(aa);
   }
 
 
@@ -831,7 +831,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetSalesRepFullName(string aa) {
-    SalesRepRef.b(aa);
+    SalesRepRef.SetFullName(aa);
   }
 
 

@@ -110,7 +110,7 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public void SetEntityName(string d) {
-		entity.b(d);
+		entity.SetFullName(d);
 	}
 
 	public void GetChildValue(string d) {
@@ -118,7 +118,7 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public void SetMinVersion(string d) {
-		account.b(d);
+		account.SetFullName(d);
 	}
 
 	/// <summary>
@@ -143,7 +143,7 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public void SetRequiredVersion(string d) {
-		paymentMethod.b(d);
+		paymentMethod.SetFullName(d);
 	}
 
 	/// <summary>
@@ -156,8 +156,8 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public void SetClassName(string d) {
-		classRef.b(d);
-		overrideClassRef.b(d);
+		classRef.SetFullName(d);
+		overrideClassRef.SetFullName(d);
 	}
 
 	public void SetAlternateValue(string d) {

@@ -188,7 +188,7 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public void SetDepositToAccountListId(string aa) {
-    depositToAccount.b(aa);
+    depositToAccount.SetFullName(aa);
   }
 
 

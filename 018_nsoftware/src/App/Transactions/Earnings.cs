@@ -52,7 +52,7 @@ internal sealed class Earnings : AddModField, System.ICloneable {
 	}
 
 	public void SetCachedValue(string d) {
-		PayrollItemWage.b(d);
+		PayrollItemWage.SetFullName(d);
 	}
 
 	public void SetPayrollItemWageId(string d) {

@@ -126,7 +126,7 @@ namespace App.Transactions {
 		}
 
 		public new void StripEnvelope(string aa) {
-			this.Customer.b(aa);
+			this.Customer.SetFullName(aa);
 		}
 
 		public string CustomerMessageFullName() {
@@ -142,7 +142,7 @@ namespace App.Transactions {
 		}
 
 		public new void FindFieldIndex(string aa) {
-			this.CustomerMessage.b(aa);
+			this.CustomerMessage.SetFullName(aa);
 		}
 
 		public void SetDueDate(string aa) {
@@ -198,7 +198,7 @@ namespace App.Transactions {
 		}
 
 		public new void SetSalesRepFullName(string aa) {
-			this.SalesRep.b(aa);
+			this.SalesRep.SetFullName(aa);
 		}
 
 		public new string GetRequestMode() {
@@ -222,7 +222,7 @@ namespace App.Transactions {
 		}
 
 		public new void SetTaxItemFullName(string aa) {
-			this.TaxItem.b(aa);
+			this.TaxItem.SetFullName(aa);
 		}
 
 		public string TermsFullName() {
@@ -238,7 +238,7 @@ namespace App.Transactions {
 		}
 
 		public void SetTermsFullName(string aa) {
-			this.Terms.b(aa);
+			this.Terms.SetFullName(aa);
 		}
 
 		public new string GetRequestXml() {

@@ -56,7 +56,7 @@ namespace App.Transactions {
 		public new string BuildAddOrMod() { return accountRef.GetListId(); }
 		public new void SetOptionalVersion(string value) { accountRef.SetListId(value); }
 		public new string Flag() { return accountRef.GetFullName(); }
-		public new void SetRequiredVersion(string value) { accountRef.b(value); }
+		public new void SetRequiredVersion(string value) { accountRef.SetFullName(value); }
 		public string Amount() { return amount.GetText(); }
 		public new void SetCachedValue(string value) { amount.ParseAmount(value); }
 		public int BillableStatus() { return billableStatus.GetNumber(); }
@@ -64,16 +64,16 @@ namespace App.Transactions {
 		public string ClassFullName() { return ClassRef.GetListId(); }
 		public void SetClassListId(string value) { ClassRef.SetListId(value); }
 		public new string GetOwner() { return ClassRef.GetFullName(); }
-		public new void SetIncludeMode(string value) { ClassRef.b(value); }
+		public new void SetIncludeMode(string value) { ClassRef.SetFullName(value); }
 		public string CustomerFullName() { return CustomerRef.GetListId(); }
 		public new void SetDateValue(string value) { CustomerRef.SetListId(value); }
 		public string CustomerListId() { return CustomerRef.GetFullName(); }
-		public void SetCustomerFullName(string value) { CustomerRef.b(value); }
+		public void SetCustomerFullName(string value) { CustomerRef.SetFullName(value); }
 		public new string OwnerAllowsEdit() { return Memo.GetText(); }
 		public new void SetTagBase(string value) { Memo.AssignValue(value); }
 		public string SalesTaxCodeFullName() { return SalesTaxCodeRef.GetListId(); }
 		public new void GetChildValue(string value) { SalesTaxCodeRef.SetListId(value); }
 		public new string IsPending() { return SalesTaxCodeRef.GetFullName(); }
-		public void SetSalesTaxCodeFullName(string value) { SalesTaxCodeRef.b(value); }
+		public void SetSalesTaxCodeFullName(string value) { SalesTaxCodeRef.SetFullName(value); }
 	}
 }

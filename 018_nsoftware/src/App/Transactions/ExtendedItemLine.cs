@@ -170,7 +170,7 @@ namespace App.Transactions
 		public void  SetSiteName(System.String InventorySite)
 		{
 			EnsureEditable();
-			SiteRef.b(InventorySite);
+			SiteRef.SetFullName(InventorySite);
 		}
 
 		public new void  SetSalesTaxCodeFullName(System.String InventorySite)
@@ -182,7 +182,7 @@ namespace App.Transactions
 		public new void  SetName(System.String OverrideUOMSet)
 		{
 			EnsureEditable();
-			OverrideUomSetRef.b(OverrideUOMSet);
+			OverrideUomSetRef.SetFullName(OverrideUOMSet);
 		}
 		
 		public new void  SetRequiredVersion(System.String OverrideUOMSet)
@@ -231,7 +231,7 @@ namespace App.Transactions
 		public virtual void  SetPriceLevelName(System.String PriceLevel)
 		{
 			EnsureEditable();
-			PriceLevelRef.b(PriceLevel);
+			PriceLevelRef.SetFullName(PriceLevel);
 			Rate.SetIncluded(false);
 			Rate.SetText("");
 			RatePercent.SetIncluded(false);

@@ -381,7 +381,7 @@ namespace App.Transactions
 
 		public void SetAccountListId(string s)
 		{
-			Account.b(s);
+			Account.SetFullName(s);
 		}
 
 		public void SetAccountFullName(string s)
@@ -400,7 +400,7 @@ namespace App.Transactions
 
 		public void SetEntityListId(string v)
 		{
-			Entity.b(v);
+			Entity.SetFullName(v);
 		}
 
 		public void SetEntityFullName(string v)
@@ -410,7 +410,7 @@ namespace App.Transactions
 	
 		public void SetCachedValue(string v)
 		{
-			Class.b(v);
+			Class.SetFullName(v);
 		}
 		public void SetClassFullName(string v)
 		{
@@ -429,7 +429,7 @@ namespace App.Transactions
 
 		public void SetOptionalVersion(string v)
 		{
-			TaxItem.b(v);
+			TaxItem.SetFullName(v);
 		}
 	
 		public void GetValueFor(int v)

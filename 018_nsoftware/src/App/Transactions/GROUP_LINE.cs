@@ -108,7 +108,7 @@ namespace App.Transactions
 
 		public void FindFieldIndex(string s)
 		{
-			ItemGroupRef.b(s);
+			ItemGroupRef.SetFullName(s);
 		}
 
 		public void ProcessResponse(string s)

@@ -106,7 +106,7 @@ public string GetResponseXml() {
 return txnDate.GetText();
 }
 public void StripEnvelope(string value) {
-accountRef.b(value);
+accountRef.SetFullName(value);
 }
 public void SetAccountFullName(string value) {
 accountRef.SetListId(value);
@@ -116,11 +116,11 @@ public void NoOp(string value)
 classRef.SetListId(value);
 }
 public void SetClassListId(string value) {
-classRef.b(value);
+classRef.SetFullName(value);
 }
 public void SetCustomerListId(string value)
 {
-customerRef.b(value);
+customerRef.SetFullName(value);
 }
 public void FindFieldIndex(string value) {
 customerRef.SetListId(value);
@@ -199,7 +199,7 @@ return ((AdjustmentLine)adjustmentLines.GetLines().GetItem(setting.GetIndex())).
 {
 if (setting.IsGetter()) return inventorySiteRef.GetFullName();
 else {
-inventorySiteRef.b(setting.GetValue());
+inventorySiteRef.SetFullName(setting.GetValue());
 return "";
 }
 } else if (setting.IsProperty("InventorySiteId")) {

@@ -145,7 +145,7 @@ namespace App.Transactions {
 		}
 
 		public void SetTaxItemName(string aa) {
-			this.AccountRef.b(aa);
+			this.AccountRef.SetFullName(aa);
 		}
 
 		public string GetDocumentText() {

@@ -187,7 +187,7 @@ internal sealed class SalesOrder:SalesDocument {
 	// Accessor methods for fields
 	public void SetCustomerName(string value) {PoNumber.AssignValue(value);}	
 	public void ParseDataExt(string value) {Terms.SetListId(value);}	
-	public void SetTermsRef(string value) {Terms.b(value);}	
+	public void SetTermsRef(string value) {Terms.SetFullName(value);}	
 	public void SetManuallyClosed(int value) {ManuallyClosed.SetState(value);}	
 	public void SetOther(string value) {Other.AssignValue(value);}	
 	public string IsDebugTrace() {return PoNumber.GetText();}	
@@ -394,10 +394,10 @@ internal sealed class SalesReceipt:SalesDocument {
 	// accessor methods for specific SalesReceipt fields
 	// A metadata dispatch method for LineItems:
 	public override NativeList GetLineItems() {return Lines.GetLines();}
-	public void ParseDataExt(string value) {DepositToAccount.b(value);}	
+	public void ParseDataExt(string value) {DepositToAccount.SetFullName(value);}	
 	public void ProcessResponse(string value) {DepositToAccount.SetListId(value);}	
 	public void SetCustomerFullName(string value) {CheckNumber.AssignValue(value);}	
-	public void SetPaymentMethod(string value) {PaymentMethod.b(value);}	
+	public void SetPaymentMethod(string value) {PaymentMethod.SetFullName(value);}	
 	public void SetPaymentMethodRef(string value) {PaymentMethod.SetListId(value);}	
 	public void SetIsPending(bool value) {IsPending2.SetFlag(value);}	
 	public void IsQbxmlVersionAtLeast(string value) {CreditCardTxn.SetIncludeMode(value);}	
@@ -500,7 +500,7 @@ internal sealed class SalesTaxItemRef:System.ICloneable {
 	/// </summary>
 	public object Clone() {return this.MemberwiseClone();}
 	
-	public void SetItemSalesTax(string value) {reference.b(value);}	
+	public void SetItemSalesTax(string value) {reference.SetFullName(value);}	
 			
 	public void SetItemSalesTaxRef(string value) {reference.SetListId(value);}	
 

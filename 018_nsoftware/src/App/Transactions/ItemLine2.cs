@@ -243,13 +243,13 @@ namespace App.Transactions
 		public void  SetItemName(System.String ItemName)
 		{
 			EnsureEditable();
-			this.ItemRef.b(ItemName);
+			this.ItemRef.SetFullName(ItemName);
 		}
 		
 		public void  SetItemFullName(System.String ItemName)
 		{
 			EnsureEditable();
-			// The full-name setters go through SetIncludeMode, and the short-name setters go
+			// The full-name setters go through SetListId, and the short-name setters go
 			// through SetRefName.
 			this.ItemRef.SetListId(ItemName);
 		}
@@ -257,7 +257,7 @@ namespace App.Transactions
 		public void  SetInventorySiteName(System.String InventorySite)
 		{
 			EnsureEditable();
-			InventorySiteRef.b(InventorySite);
+			InventorySiteRef.SetFullName(InventorySite);
 		}
 
 		public void  GetChildValue(System.String InventorySite)
@@ -269,7 +269,7 @@ namespace App.Transactions
 		public void  SetRequiredVersion(System.String InventorySiteLocation)
 		{
 			EnsureEditable();
-			this.InventorySiteLocationRef.b(InventorySiteLocation);
+			this.InventorySiteLocationRef.SetFullName(InventorySiteLocation);
 		}
 		
 		public void  SetAlternateValue(System.String InventorySiteLocation)
@@ -300,7 +300,7 @@ namespace App.Transactions
 		public void  SetClassName(System.String Class)
 		{
 			EnsureEditable();
-			this.ClassRef.b(Class);
+			this.ClassRef.SetFullName(Class);
 		}
 		
 		public void  SetTagBase(System.String Class)
@@ -318,7 +318,7 @@ namespace App.Transactions
 		public void  SetSalesTaxCodeName(System.String SalesTaxCode)
 		{
 			EnsureEditable();
-			SalesTaxCodeRef.b(SalesTaxCode);
+			SalesTaxCodeRef.SetFullName(SalesTaxCode);
 		}
 		
 		public void  SetSalesTaxCodeFullName(System.String SalesTaxCode)
@@ -330,7 +330,7 @@ namespace App.Transactions
 		public void  SetOverrideItemAccountName(System.String OverrideItemAccount)
 		{
 			EnsureEditable();
-			OverrideItemAccountRef.b(OverrideItemAccount);
+			OverrideItemAccountRef.SetFullName(OverrideItemAccount);
 		}
 		
 		public void  SetOverrideItemAccountFullName(System.String OverrideItemAccount)
@@ -341,7 +341,7 @@ namespace App.Transactions
 		
 		public void  SetItemGroupName(System.String ItemGroup)
 		{
-			RefField.b(ItemGroup);
+			RefField.SetFullName(ItemGroup);
 		}
 
 		public void  SetItemGroupFullName(System.String ItemGroup)
@@ -370,7 +370,7 @@ namespace App.Transactions
 		public void  SetCustomerName(System.String Customer)
 		{
 			EnsureEditable();
-			this.CustomerRef.b(Customer);
+			this.CustomerRef.SetFullName(Customer);
 		}
 
 		public void  SetLinkToTxnId(System.String LinkToTxn)

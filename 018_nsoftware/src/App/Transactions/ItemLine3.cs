@@ -87,7 +87,7 @@ namespace App.Transactions
 
 		public void SetDateValue(string s)
 		{
-			itemRef.b(s);
+			itemRef.SetFullName(s);
 		}
 
 		public void SetItemRefName(string s)

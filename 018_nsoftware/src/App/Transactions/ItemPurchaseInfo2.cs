@@ -97,7 +97,7 @@ namespace App.Transactions
 
 		public void SetAssetAccountListId(string s)
 		{
-			PurchaseAssetAccount.b(s);
+			PurchaseAssetAccount.SetFullName(s);
 		}
 
 		public void SetCogsAccountFullName(string s)
@@ -107,7 +107,7 @@ namespace App.Transactions
 
 		public void SetCogsAccountListId(string s)
 		{
-			PurchaseCogsAccount.b(s);
+			PurchaseCogsAccount.SetFullName(s);
 		}
 
 		public void SetExpenseAccountFullName(string s)
@@ -117,7 +117,7 @@ namespace App.Transactions
 
 		public void SetExpenseAccountListId(string s)
 		{
-			PurchaseExpenseAccount.b(s);
+			PurchaseExpenseAccount.SetFullName(s);
 		}
 
 		public void SetVendorFullName(string s)
@@ -127,7 +127,7 @@ namespace App.Transactions
 
 		public void SetVendorListId(string s)
 		{
-			PurchasePreferredVendor.b(s);
+			PurchasePreferredVendor.SetFullName(s);
 		}
 
 		public void SetPurchaseDescription(string s)

@@ -95,7 +95,7 @@ internal sealed class PayrollInfo : CompositeField {
 	}
 
 	internal void SetPayrollClassName(string d) {
-		PayrollClass.b(d);
+		PayrollClass.SetFullName(d);
 	}
 
 	/// <summary>

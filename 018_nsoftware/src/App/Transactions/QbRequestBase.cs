@@ -1054,7 +1054,7 @@ namespace App.Transactions {
 																reference.SetListId(aa.F());
 															} else {
 																if (tq.Second == FieldPartName) {
-																	reference.b(aa.F());
+																	reference.SetFullName(aa.F());
 																}
 															}
 															return "";

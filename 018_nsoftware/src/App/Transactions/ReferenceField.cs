@@ -21,7 +21,7 @@ namespace App.Transactions {
 			SetIncluded(true);
 		}
 
-		internal void b(String name) {
+		internal void SetFullName(String name) {
 			if (name == null) name = "";
 			this.listId = this.emptyValue;
 			this.fullName = name;

@@ -113,17 +113,17 @@ namespace App.Transactions {
 		public string GetShipMethodId() { return shipMethodRef.GetListId(); }
 		public void SetShipMethodId(string value) { shipMethodRef.SetListId(value); }
 		public string GetShipMethodName() { return shipMethodRef.GetFullName(); }
-		public void SetShipMethodName(string value) { shipMethodRef.b(value); }
+		public void SetShipMethodName(string value) { shipMethodRef.SetFullName(value); }
 		public string GetShippingAddress() { return shipAddress.GetAddressXml(); }
 		public void SetShippingAddress(string value) { shipAddress.SetAddress(value); }
 		public string GetShipToId() { return shipToRef.GetListId(); }
 		public void SetShipToId(string value) { shipToRef.SetListId(value); }
 		public string GetShipToName() { return shipToRef.GetFullName(); }
-		public void SetShipToName(string value) { shipToRef.b(value); }
+		public void SetShipToName(string value) { shipToRef.SetFullName(value); }
 		public string GetTermsId() { return termsRef.GetListId(); }
 		public void SetTermsId(string value) { termsRef.SetListId(value); }
 		public string GetTermsName() { return termsRef.GetFullName(); }
-		public void SetTermsName(string value) { termsRef.b(value); }
+		public void SetTermsName(string value) { termsRef.SetFullName(value); }
 		public string GetTotalAmount() { return totalAmount.GetText(); }
 		public string GetTransactionDate() { return transactionDate.GetText(); }
 		public void SetTransactionDate(string value) { transactionDate.AssignValue(value); }
@@ -134,6 +134,6 @@ namespace App.Transactions {
 		public string GetVendorMessage() { return vendorMessage.GetText(); }
 		public void SetVendorMessage(string value) { vendorMessage.AssignValue(value); }
 		public string GetVendorName() { return vendorRef.GetFullName(); }
-		public void SetVendorName(string value) { vendorRef.b(value); }
+		public void SetVendorName(string value) { vendorRef.SetFullName(value); }
 	}
 }

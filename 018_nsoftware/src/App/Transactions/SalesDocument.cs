@@ -245,7 +245,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetCustomerName(string aa) {
-			this.Customer.b(aa);
+			this.Customer.SetFullName(aa);
 		}
 		
 		public void SetCustomerFullName(string aa) {
@@ -265,7 +265,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetShipMethodName(string aa) {
-			this.ShipMethod.b(aa);
+			this.ShipMethod.SetFullName(aa);
 		}
 		
 		public void ImportAcctSync(string aa) {
@@ -285,7 +285,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetTaxItemName(string aa) {
-			this.TaxItem.b(aa);
+			this.TaxItem.SetFullName(aa);
 		}
 		
 		public void SetTaxItemFullName(string aa) {
@@ -297,7 +297,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetCustomerMessageName(string aa) {
-			this.CustomerMessage.b(aa);
+			this.CustomerMessage.SetFullName(aa);
 		}
 		
 		public void SetIsToBePrinted(bool aa) {
@@ -313,7 +313,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetSalesRepName(string aa) {
-			this.SalesRep.b(aa);
+			this.SalesRep.SetFullName(aa);
 		}
 		
 		public void SetSalesRepFullName(string aa) {
@@ -420,7 +420,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetTaxItemName(string aa) {
-			this.ArAccount.b(aa);
+			this.ArAccount.SetFullName(aa);
 		}
 		
 		public void IsVersionSupported(string aa) {
@@ -436,7 +436,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetTermsName(string aa) {
-			this.Terms.b(aa);
+			this.Terms.SetFullName(aa);
 		}
 		
 		public void SetIsPending(bool aa) {

@@ -291,7 +291,7 @@ namespace App.Transactions
 
 		public void SetCustomerName(string value)
 		{
-			this.customerRef.b(value);
+			this.customerRef.SetFullName(value);
 		}
 
 		public void SetARAccountId(string value)
@@ -301,7 +301,7 @@ namespace App.Transactions
 
 		public void SetARAccountName(string value)
 		{
-			this.arAccountRef.b(value);
+			this.arAccountRef.SetFullName(value);
 		}
 
 		public void SetAmount(string value)
@@ -321,7 +321,7 @@ namespace App.Transactions
 
 		public void SetClassName(string value)
 		{
-			this.classRef.b(value);
+			this.classRef.SetFullName(value);
 		}
 
 		public void SetDescription(string value)
@@ -341,7 +341,7 @@ namespace App.Transactions
 
 		public void SetItemName(string value)
 		{
-			this.itemRef.b(value);
+			this.itemRef.SetFullName(value);
 		}
 
 		public void SetQuantity(string value)
@@ -664,7 +664,7 @@ namespace App.Transactions
 
 		public void SetEmployeeName(string value)
 		{
-			this.employeeRef.b(value);
+			this.employeeRef.SetFullName(value);
 		}
 
 		public void SetCustomerId(string value)
@@ -674,7 +674,7 @@ namespace App.Transactions
 
 		public void SetCustomerName(string value)
 		{
-			this.customerRef.b(value);
+			this.customerRef.SetFullName(value);
 		}
 
 		public void SetServiceItemId(string value)
@@ -684,7 +684,7 @@ namespace App.Transactions
 
 		public void SetServiceItemName(string value)
 		{
-			this.serviceItemRef.b(value);
+			this.serviceItemRef.SetFullName(value);
 		}
 
 		public void SetPayrollItemId(string value)
@@ -694,7 +694,7 @@ namespace App.Transactions
 
 		public void SetPayrollItemName(string value)
 		{
-			this.payrollItemRef.b(value);
+			this.payrollItemRef.SetFullName(value);
 		}
 
 		public void SetDuration(string value)
@@ -1261,7 +1261,7 @@ namespace App.Transactions
 
 		public void SetVendorTypeName(string value)
 		{
-			this.vendorTypeRef.b(value);
+			this.vendorTypeRef.SetFullName(value);
 		}
 
 		public void SetTermsId(string value)
@@ -1271,7 +1271,7 @@ namespace App.Transactions
 
 		public void SetTermsName(string value)
 		{
-			this.termsRef.b(value);
+			this.termsRef.SetFullName(value);
 		}
 
 		public void SetNotes(string value)

@@ -45,7 +45,7 @@ namespace App.Transactions
     
     public void SetAPAccountFullName(string value)
     {
-      APAccountRef.b(value);
+      APAccountRef.SetFullName(value);
     }
     
     public void SetAPAccountListId(string value)
@@ -55,7 +55,7 @@ namespace App.Transactions
     
     public void SetVendorFullName(string value)
     {
-      VendorRef.b(value);
+      VendorRef.SetFullName(value);
     }
     
     public void SetRefNumber(string value)

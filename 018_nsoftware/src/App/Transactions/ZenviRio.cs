@@ -917,15 +917,15 @@ namespace App.Transactions {
 		public NativeList GetAppliedTo() { return AppliedTo.GetLines(); }
 		public void SetRefNumber(string value) { RefNumber.AssignValue(value); }
 		public void NoOp(string value) { TransactionDate.AssignValue(value); }
-		public void SetCustomerId(string value) { Customer.b(value); }
+		public void SetCustomerId(string value) { Customer.SetFullName(value); }
 		public void SetCustomerFullName(string value) { Customer.SetListId(value); }
-		public void FindFieldIndex(string value) { ArAccount.b(value); }
+		public void FindFieldIndex(string value) { ArAccount.SetFullName(value); }
 		public void ParseDataExt(string value) { ArAccount.SetListId(value); }
 		public void SetMemo(string value) { Memo.AssignValue(value); }
 		public void SetAmount(string value) { Amount.ParseAmount(value); }
-		public void SetDepositToAccountId(string value) { DepositToAccount.b(value); }
+		public void SetDepositToAccountId(string value) { DepositToAccount.SetFullName(value); }
 		public void SetDepositToAccountFullName(string value) { DepositToAccount.SetListId(value); }
-		public void SetPaymentMethodId(string value) { PaymentMethod.b(value); }
+		public void SetPaymentMethodId(string value) { PaymentMethod.SetFullName(value); }
 		public void SetPaymentMethodFullName(string value) { PaymentMethod.SetListId(value); }
 		public void SetCreditCardTxnInfo(string value) { CreditCardTxnInfo.SetIncludeMode(value); }
 		protected internal override string GetOrSetField(ConnectorSettings vBDataType) {

@@ -481,7 +481,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetParentFullName(string value)
 		{
-			parentField.b(value);
+			parentField.SetFullName(value);
 		}
 
 		/// <summary>
@@ -501,7 +501,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetSalesRepName(string value)
 		{
-			salesRepEntityField.b(value);
+			salesRepEntityField.SetFullName(value);
 		}
 
 		/// <summary>
@@ -549,7 +549,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetExpenseAccountFullName(string value)
 		{
-			expenseAccountField.b(value);
+			expenseAccountField.SetFullName(value);
 		}
 
 		/// <summary>

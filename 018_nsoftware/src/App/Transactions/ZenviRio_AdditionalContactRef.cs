@@ -543,7 +543,7 @@ public void SetValue(int index, string value)
 	{
 		EnsureCount(index + 1);
 	}
-	((ReferenceField)Lines.Get(index)).b(value);
+	((ReferenceField)Lines.Get(index)).SetFullName(value);
 }
 public void EnsureCount(int count)
 {
