@@ -44,7 +44,7 @@ namespace App.Transactions {
 			return this.rate;
 		}
 
-		internal new String IsPending() {
+		internal String GetDefaultRate() {
 			return this.defaultRate;
 		}
 
