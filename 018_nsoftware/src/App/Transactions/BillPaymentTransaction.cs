@@ -296,7 +296,7 @@ namespace App.Transactions
       isToBePrinted.SetFlag(value);
       if ((paymentMethod == 0))
       {
-        refNumber.SetValue(refNumber.Subscriptions());
+        refNumber.SetValue(refNumber.GetDefaultText());
       }
     }
     

@@ -64,7 +64,7 @@ namespace App.Transactions {
 			return this.text;
 		}
 
-		internal String Subscriptions() {
+		internal String GetDefaultText() {
 			return this.defaultText;
 		}
 
