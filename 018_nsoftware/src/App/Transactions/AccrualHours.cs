@@ -49,7 +49,7 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 	}
 
 	public int GetAccrualPeriod() {
-		return accrualPeriod.OwnerAllowsRead();
+		return accrualPeriod.GetNumber();
 	}
 
 	public string Flag() {
@@ -57,23 +57,23 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 	}
 
 	public string GetHoursAccrued() {
-		return hoursAccrued.GetOwner();
+		return hoursAccrued.GetText();
 	}
 
 	public string OwnerAllowsEdit() {
-		return hoursAvailable.GetOwner();
+		return hoursAvailable.GetText();
 	}
 
 	public string GetMaximumHours() {
-		return maximumHours.GetOwner();
+		return maximumHours.GetText();
 	}
 
 	public bool GetIsResettingEachYear() {
-		return resettingEachYear.GetDefaultMode();
+		return resettingEachYear.GetFlag();
 	}
 
 	public string GetHoursUsed() {
-		return hoursUsed.GetOwner();
+		return hoursUsed.GetText();
 	}
 
 	public void SetAccrualPeriod(int d) {
@@ -105,7 +105,7 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 	/// not written.
 	/// </summary>
 	public void SetIsResettingEachYear(bool d) {
-		if(d || !(resettingEachYear.GetDefaultMode()==d))
+		if(d || !(resettingEachYear.GetFlag()==d))
 			resettingEachYear.SetFlag(d);
 	}
 

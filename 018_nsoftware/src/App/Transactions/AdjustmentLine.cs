@@ -95,10 +95,10 @@ public string ClearPending() {
 return quantityDifference.GetRate();
 }
 public string GetValueDifference() {
-return valueDifference.GetOwner();
+return valueDifference.GetText();
 }
 public string GetNewValue() {
-return newValue.GetOwner();
+return newValue.GetText();
 }
 public string GetOwner() {
 return newQuantity.GetRate();
@@ -115,16 +115,16 @@ return serialNumberAddedOrRemoved.GetText();
 }
 public void SetItemFullName(string
 value) {
-itemRef.SetIncludeMode(value);
+itemRef.SetListId(value);
 }
 public void SetItemListId(string value) {
-itemRef.b(value);
+itemRef.SetFullName(value);
 }
 public void SetRequiredVersion(string value) {
-inventorySiteLocationRef.SetIncludeMode(value);
+inventorySiteLocationRef.SetListId(value);
 }
 public void SetIncludeMode(string value) {
-inventorySiteLocationRef.b(value);
+inventorySiteLocationRef.SetFullName(value);
 }
 public void SetAlternateValue(string value) {
 lotNumber.AssignValue(value);

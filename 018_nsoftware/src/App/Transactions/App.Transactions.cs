@@ -197,10 +197,10 @@ namespace App.Transactions {
 			IsActive.SetFlag(p);
 		}
 		public void FindFieldIndex(string p) {
-			ParentRef.b(p);
+			ParentRef.SetFullName(p);
 		}
 		public void ProcessResponse(string p) {
-			ParentRef.SetIncludeMode(p);
+			ParentRef.SetListId(p);
 		}
 		public void ImportAcctSync(string p) {
 			AccountName.AssignValue(p);
@@ -227,7 +227,7 @@ namespace App.Transactions {
 			return ListId.GetText();
 		}
 		public bool AddCloseXml() {
-			return IsActive.GetDefaultMode();
+			return IsActive.GetFlag();
 		}
 		public string ParseConnectionString() {
 			return ParentRef.GetFullName();
@@ -245,10 +245,10 @@ namespace App.Transactions {
 			return BankNumber.GetText();
 		}
 		public string GetMessageSetId() {
-			return TotalBalance.GetOwner();
+			return TotalBalance.GetText();
 		}
 		public string GetConnectionMode() {
-			return OpeningBalance.GetOwner();
+			return OpeningBalance.GetText();
 		}
 		public string ThrowHttpUnavailable() {
 			return OpeningBalanceDate.GetText();
@@ -257,7 +257,7 @@ namespace App.Transactions {
 			return Description.GetText();
 		}
 		public int GetRequestMode() {
-			return AccountType.OwnerAllowsRead();
+			return AccountType.GetNumber();
 		}
 		protected internal override void ThrowUpdateUnsupported() {
 			// Modifying accounts needs qbXML 6.0 or higher; the base class accepts every version,

@@ -223,7 +223,7 @@ namespace App.Transactions
     
     public bool GetRequestMode()
     {
-      return isToBePrinted.GetDefaultMode();
+      return isToBePrinted.GetFlag();
     }
     
     public string AddOpenXml()
@@ -253,7 +253,7 @@ namespace App.Transactions
     
     public string ModCloseXml()
     {
-      return amount.GetOwner();
+      return amount.GetText();
     }
     
     public string AddressText()
@@ -263,32 +263,32 @@ namespace App.Transactions
     
     public void SetAPAccountListId(string value)
     {
-      apAccount.SetIncludeMode(value);
+      apAccount.SetListId(value);
     }
     
     public void SetAPAccountFullName(string value)
     {
-      apAccount.b(value);
+      apAccount.SetFullName(value);
     }
     
     public void SetBankAccountListId(string value)
     {
-      bankAccount.SetIncludeMode(value);
+      bankAccount.SetListId(value);
     }
     
     public void NoOp(string value)
     {
-      bankAccount.b(value);
+      bankAccount.SetFullName(value);
     }
     
     public void SetCreditCardAccountListId(string value)
     {
-      creditCardAccount.SetIncludeMode(value);
+      creditCardAccount.SetListId(value);
     }
     
     public void SetCreditCardAccountFullName(string value)
     {
-      creditCardAccount.b(value);
+      creditCardAccount.SetFullName(value);
     }
     
     public void SetIsToBePrinted(bool value)
@@ -296,7 +296,7 @@ namespace App.Transactions
       isToBePrinted.SetFlag(value);
       if ((paymentMethod == 0))
       {
-        refNumber.SetValue(refNumber.Subscriptions());
+        refNumber.SetValue(refNumber.GetDefaultText());
       }
     }
     
@@ -307,12 +307,12 @@ namespace App.Transactions
     
     public void SetPayeeEntityListId(string value)
     {
-      payeeEntity.SetIncludeMode(value);
+      payeeEntity.SetListId(value);
     }
     
     public void SetPayeeEntityFullName(string value)
     {
-      payeeEntity.b(value);
+      payeeEntity.SetFullName(value);
     }
     
     public void ImportAcctSync(string value)

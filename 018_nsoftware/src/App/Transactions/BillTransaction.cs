@@ -108,7 +108,7 @@ namespace App.Transactions
     
     public bool AddCloseXml()
     {
-      return IsPaid.GetDefaultMode();
+      return IsPaid.GetFlag();
     }
     
     public string AddOpenXml()
@@ -128,12 +128,12 @@ namespace App.Transactions
     
     public void ProcessResponse(string value)
     {
-      Terms.SetIncludeMode(value);
+      Terms.SetListId(value);
     }
     
     public void SetVendorFullName(string value)
     {
-      Terms.b(value);
+      Terms.SetFullName(value);
     }
     
     public void SetLinkToTxnId(string value)

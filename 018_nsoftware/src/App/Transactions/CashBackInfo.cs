@@ -69,21 +69,21 @@ internal sealed class CashBackInfo : CompositeField {
 
 
   public string OwnerAllowsWrite() {
-    return amount.GetOwner();
+    return amount.GetText();
   }
 
 
 
 
   public void GetChildValue(string d) {
-    account.SetIncludeMode(d);
+    account.SetListId(d);
   }
 
 
 
 
   public void SetAlternateValue(string d) {
-    account.b(d);
+    account.SetFullName(d);
   }
 
 

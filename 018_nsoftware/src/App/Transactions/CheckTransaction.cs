@@ -128,27 +128,27 @@ namespace App.Transactions
     
     public bool ParseConnectionString()
     {
-      return IsToBePrinted.GetDefaultMode();
+      return IsToBePrinted.GetFlag();
     }
     
     public void SetPayeeEntityFullName(string value)
     {
-      PayeeEntity.b(value);
+      PayeeEntity.SetFullName(value);
     }
     
     public void StripEnvelope(string value)
     {
-      PayeeEntity.SetIncludeMode(value);
+      PayeeEntity.SetListId(value);
     }
     
     public void SetAccountFullName(string value)
     {
-      Account.b(value);
+      Account.SetFullName(value);
     }
     
     public void SetTxnDate(string value)
     {
-      Account.SetIncludeMode(value);
+      Account.SetListId(value);
     }
     
     public void ParseDataExt(string value)

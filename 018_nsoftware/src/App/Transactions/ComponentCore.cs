@@ -64,9 +64,9 @@ namespace App.Transactions {
 		public new string GetRequestXml() { return listId.GetText(); }
 		public string L() { return name.GetText(); }
 		public void Q(string value) { name.AssignValue(value); }
-		public bool j() { return isActive.GetDefaultMode(); }
+		public bool j() { return isActive.GetFlag(); }
 		public void e(bool value) { isActive.SetFlag(value); }
-		public int D() { return priceLevelType.OwnerAllowsRead(); }
+		public int D() { return priceLevelType.GetNumber(); }
 		public void P(int value) { priceLevelType.SetNumber(value); }
 		public string o() { return fixedPercentage.GetText(); }
 		public NativeList a() { return perItem.GetLines(); }
@@ -131,13 +131,13 @@ namespace App.Transactions {
 		public override string CloseModTag() { return CloseTag(); }
 
 		public string i() { return itemRef.GetListId(); }
-		public void Q(string value) { itemRef.SetIncludeMode(value); }
+		public void Q(string value) { itemRef.SetListId(value); }
 		public string o() { return itemRef.GetFullName(); }
-		public void c(string value) { itemRef.b(value); }
-		public string s() { return customPrice.GetOwner(); }
+		public void c(string value) { itemRef.SetFullName(value); }
+		public string s() { return customPrice.GetText(); }
 		public string e() { return customPricePercent.GetRate(); }
 		public string n() { return adjustPercentage.GetRate(); }
-		public int D() { return adjustRelativeTo.OwnerAllowsRead(); }
+		public int D() { return adjustRelativeTo.GetNumber(); }
 		public void U(int value) { adjustRelativeTo.IncludeAndSet(value); }
 
 		/// <summary>The three ways to price an item exclude each other, as Rate and RatePercent do on a line.</summary>

@@ -88,22 +88,22 @@ namespace App.Transactions
     
     public void SetPayeeName(string value)
     {
-      PayeeEntity.b(value);
+      PayeeEntity.SetFullName(value);
     }
     
     public void SetPayeeId(string value)
     {
-      PayeeEntity.SetIncludeMode(value);
+      PayeeEntity.SetListId(value);
     }
     
     public void SetAccountName(string value)
     {
-      Account.b(value);
+      Account.SetFullName(value);
     }
     
     public void SetAccountId(string value)
     {
-      Account.SetIncludeMode(value);
+      Account.SetListId(value);
     }
   }
 }

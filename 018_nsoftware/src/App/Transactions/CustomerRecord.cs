@@ -348,7 +348,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public bool AddCloseXml() {
-    return IsActive.GetDefaultMode();
+    return IsActive.GetFlag();
   }
 
 
@@ -404,14 +404,14 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetParentListId(string aa) {
-    ParentRef.b(aa);
+    ParentRef.SetFullName(aa);
   }
 
 
 
 
   public void StripEnvelope(string aa) {
-    ParentRef.SetIncludeMode(aa);
+    ParentRef.SetListId(aa);
   }
 
 
@@ -425,14 +425,14 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetClassFullName(string aa) {
-    ClassRef.SetIncludeMode(aa);
+    ClassRef.SetListId(aa);
   }
 
 
 
 
   public void SetClassListId(string aa) {
-    ClassRef.b(aa);
+    ClassRef.SetFullName(aa);
   }
 
 
@@ -551,14 +551,14 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public string GetTotalBalance() {
-    return TotalBalance.GetOwner();
+    return TotalBalance.GetText();
   }
 
 
 
 
   public string GetCreditLimit() {
-    return CreditLimit.GetOwner();
+    return CreditLimit.GetText();
   }
 
 
@@ -754,28 +754,28 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetSalesTaxCodeFullName(string aa) {
-    SalesTaxCodeRef.b(aa);
+    SalesTaxCodeRef.SetFullName(aa);
   }
 
 
 
 
   public void SetSalesTaxCodeListId2(string aa) {
-    SalesTaxCodeRef.SetIncludeMode(aa);
+    SalesTaxCodeRef.SetListId(aa);
   }
 
 
 
 
   public void SetItemSalesTaxFullNameAlt(string aa) {
-    ItemSalesTaxRef.b(aa);
+    ItemSalesTaxRef.SetFullName(aa);
   }
 
 
 
 
   public void SetItemSalesTaxListIdAlt(string aa) {
-    ItemSalesTaxRef.SetIncludeMode(aa);
+    ItemSalesTaxRef.SetListId(aa);
   }
 
 
@@ -803,42 +803,42 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public void SetCustomerTypeListId(string aa) {
-    CustomerTypeRef.b(aa);
+    CustomerTypeRef.SetFullName(aa);
   }
 
 
 
 
   public void SetCustomerTypeFullName(string aa) {
-    CustomerTypeRef.SetIncludeMode(aa);
+    CustomerTypeRef.SetListId(aa);
   }
 
 
 
 
   public void SetTermsListId(string aa) {
-    TermsRef.b(aa);
+    TermsRef.SetFullName(aa);
   }
 
 
 
 
   public void SetTermsFullName(string aa) {
-    TermsRef.SetIncludeMode(aa);
+    TermsRef.SetListId(aa);
   }
 
 
 
 
   public void SetSalesRepFullName(string aa) {
-    SalesRepRef.b(aa);
+    SalesRepRef.SetFullName(aa);
   }
 
 
 
 
   public void SetSalesRepListId(string aa) {
-    SalesRepRef.SetIncludeMode(aa);
+    SalesRepRef.SetListId(aa);
   }
 
 

@@ -106,19 +106,19 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public void SetCachedValue(string d) {
-		entity.SetIncludeMode(d);
+		entity.SetListId(d);
 	}
 
 	public void SetEntityName(string d) {
-		entity.b(d);
+		entity.SetFullName(d);
 	}
 
 	public void GetChildValue(string d) {
-		account.SetIncludeMode(d);
+		account.SetListId(d);
 	}
 
 	public void SetMinVersion(string d) {
-		account.b(d);
+		account.SetFullName(d);
 	}
 
 	/// <summary>
@@ -139,11 +139,11 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public void SetPaymentMethodId(string d) {
-		paymentMethod.SetIncludeMode(d);
+		paymentMethod.SetListId(d);
 	}
 
 	public void SetRequiredVersion(string d) {
-		paymentMethod.b(d);
+		paymentMethod.SetFullName(d);
 	}
 
 	/// <summary>
@@ -151,13 +151,13 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	/// below.
 	/// </summary>
 	public void SetListName(string d) {
-		classRef.SetIncludeMode(d);
-		overrideClassRef.SetIncludeMode(d);
+		classRef.SetListId(d);
+		overrideClassRef.SetListId(d);
 	}
 
 	public void SetClassName(string d) {
-		classRef.b(d);
-		overrideClassRef.b(d);
+		classRef.SetFullName(d);
+		overrideClassRef.SetFullName(d);
 	}
 
 	public void SetAlternateValue(string d) {
@@ -221,7 +221,7 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	}
 
 	public string GetAmount() {
-		return amount.GetOwner();
+		return amount.GetText();
 	}
 
 	public string GetPaymentTxnId() {

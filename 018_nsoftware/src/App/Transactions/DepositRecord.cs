@@ -111,7 +111,7 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public string ModCloseXml() {
-    return depositTotal.GetOwner();
+    return depositTotal.GetText();
   }
 
 
@@ -188,14 +188,14 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public void SetDepositToAccountListId(string aa) {
-    depositToAccount.b(aa);
+    depositToAccount.SetFullName(aa);
   }
 
 
 
 
   public void NoOp(string aa) {
-    depositToAccount.SetIncludeMode(aa);
+    depositToAccount.SetListId(aa);
   }
 
 

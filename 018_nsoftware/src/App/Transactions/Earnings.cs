@@ -52,11 +52,11 @@ internal sealed class Earnings : AddModField, System.ICloneable {
 	}
 
 	public void SetCachedValue(string d) {
-		PayrollItemWage.b(d);
+		PayrollItemWage.SetFullName(d);
 	}
 
 	public void SetPayrollItemWageId(string d) {
-		PayrollItemWage.SetIncludeMode(d);
+		PayrollItemWage.SetListId(d);
 	}
 
 	/// <summary>

@@ -102,7 +102,7 @@ namespace App.Transactions {
 		}
 
 		public string TotalAmount() {
-			return this.TotalAmountField.GetOwner();
+			return this.TotalAmountField.GetText();
 		}
 
 		public new string IsQbposMode() {
@@ -118,7 +118,7 @@ namespace App.Transactions {
 		}
 
 		public void SetCustomerListId(string aa) {
-			this.Customer.SetIncludeMode(aa);
+			this.Customer.SetListId(aa);
 		}
 
 		public new string IsBuildingRequest() {
@@ -126,7 +126,7 @@ namespace App.Transactions {
 		}
 
 		public new void StripEnvelope(string aa) {
-			this.Customer.b(aa);
+			this.Customer.SetFullName(aa);
 		}
 
 		public string CustomerMessageFullName() {
@@ -134,7 +134,7 @@ namespace App.Transactions {
 		}
 
 		public new void ImportAcctSync(string aa) {
-			this.CustomerMessage.SetIncludeMode(aa);
+			this.CustomerMessage.SetListId(aa);
 		}
 
 		public string CustomerMessageListId() {
@@ -142,7 +142,7 @@ namespace App.Transactions {
 		}
 
 		public new void FindFieldIndex(string aa) {
-			this.CustomerMessage.b(aa);
+			this.CustomerMessage.SetFullName(aa);
 		}
 
 		public void SetDueDate(string aa) {
@@ -150,7 +150,7 @@ namespace App.Transactions {
 		}
 
 		public bool IsActive() {
-			return this.IsActiveField.GetDefaultMode();
+			return this.IsActiveField.GetFlag();
 		}
 
 		public void SetIsActive(bool aa) {
@@ -190,7 +190,7 @@ namespace App.Transactions {
 		}
 
 		public void SetSalesRepListId(string aa) {
-			this.SalesRep.SetIncludeMode(aa);
+			this.SalesRep.SetListId(aa);
 		}
 
 		public string SalesRepListId() {
@@ -198,15 +198,15 @@ namespace App.Transactions {
 		}
 
 		public new void SetSalesRepFullName(string aa) {
-			this.SalesRep.b(aa);
+			this.SalesRep.SetFullName(aa);
 		}
 
 		public new string GetRequestMode() {
-			return this.SalesTaxTotal.GetOwner();
+			return this.SalesTaxTotal.GetText();
 		}
 
 		public new string Subtotal() {
-			return base.Subtotal.GetOwner();
+			return base.Subtotal.GetText();
 		}
 
 		public new string GetRequestXml2() {
@@ -214,7 +214,7 @@ namespace App.Transactions {
 		}
 
 		public new void IsVersionSupported(string aa) {
-			this.TaxItem.SetIncludeMode(aa);
+			this.TaxItem.SetListId(aa);
 		}
 
 		public new string GetConnectionMode() {
@@ -222,7 +222,7 @@ namespace App.Transactions {
 		}
 
 		public new void SetTaxItemFullName(string aa) {
-			this.TaxItem.b(aa);
+			this.TaxItem.SetFullName(aa);
 		}
 
 		public string TermsFullName() {
@@ -230,7 +230,7 @@ namespace App.Transactions {
 		}
 
 		public void SetTermsListId(string aa) {
-			this.Terms.SetIncludeMode(aa);
+			this.Terms.SetListId(aa);
 		}
 
 		public string TermsListId() {
@@ -238,7 +238,7 @@ namespace App.Transactions {
 		}
 
 		public void SetTermsFullName(string aa) {
-			this.Terms.b(aa);
+			this.Terms.SetFullName(aa);
 		}
 
 		public new string GetRequestXml() {

@@ -92,7 +92,7 @@ namespace App.Transactions
 
 		public System.String OwnerAllowsWrite()
 		{
-			return Rate.GetOwner();
+			return Rate.GetText();
 		}
 
 		public System.String GetRatePercent()
@@ -170,25 +170,25 @@ namespace App.Transactions
 		public void  SetSiteName(System.String InventorySite)
 		{
 			EnsureEditable();
-			SiteRef.b(InventorySite);
+			SiteRef.SetFullName(InventorySite);
 		}
 
 		public new void  SetSalesTaxCodeFullName(System.String InventorySite)
 		{
 			EnsureEditable();
-			SiteRef.SetIncludeMode(InventorySite);
+			SiteRef.SetListId(InventorySite);
 		}
 
 		public new void  SetName(System.String OverrideUOMSet)
 		{
 			EnsureEditable();
-			OverrideUomSetRef.b(OverrideUOMSet);
+			OverrideUomSetRef.SetFullName(OverrideUOMSet);
 		}
 		
 		public new void  SetRequiredVersion(System.String OverrideUOMSet)
 		{
 			EnsureEditable();
-			OverrideUomSetRef.SetIncludeMode(OverrideUOMSet);
+			OverrideUomSetRef.SetListId(OverrideUOMSet);
 		}
 
 		/// <summary>
@@ -231,7 +231,7 @@ namespace App.Transactions
 		public virtual void  SetPriceLevelName(System.String PriceLevel)
 		{
 			EnsureEditable();
-			PriceLevelRef.b(PriceLevel);
+			PriceLevelRef.SetFullName(PriceLevel);
 			Rate.SetIncluded(false);
 			Rate.SetText("");
 			RatePercent.SetIncluded(false);
@@ -241,7 +241,7 @@ namespace App.Transactions
 		public virtual void  SetPriceLevelFullName(System.String PriceLevel)
 		{
 			EnsureEditable();
-			PriceLevelRef.SetIncludeMode(PriceLevel);
+			PriceLevelRef.SetListId(PriceLevel);
 			Rate.SetIncluded(false);
 			Rate.SetText("");
 			RatePercent.SetIncluded(false);

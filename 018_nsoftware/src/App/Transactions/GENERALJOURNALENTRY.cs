@@ -140,7 +140,7 @@ namespace App.Transactions
 
 		public int HasAuthenticationTicket()
 		{
-			return IsAdjustment.OwnerAllowsRead();
+			return IsAdjustment.GetState();
 		}
 
 		public NativeList GetRequestXml()
@@ -333,7 +333,7 @@ namespace App.Transactions
 
 		public string Flag()
 		{
-			return Amount.GetOwner();
+			return Amount.GetText();
 		}
 		public string GetMemo()
 		{
@@ -361,7 +361,7 @@ namespace App.Transactions
 	
 		public int GetBillableStatus()
 		{
-			return BillableStatus.OwnerAllowsRead();
+			return BillableStatus.GetNumber();
 		}
 
 		public string Subscriptions()
@@ -376,17 +376,17 @@ namespace App.Transactions
 	
 		public int GetLineType()
 		{
-			return LineType.OwnerAllowsRead();
+			return LineType.GetNumber();
 		}
 
 		public void SetAccountListId(string s)
 		{
-			Account.b(s);
+			Account.SetFullName(s);
 		}
 
 		public void SetAccountFullName(string s)
 		{
-			Account.SetIncludeMode(s);
+			Account.SetListId(s);
 		}
 
 		public void SetAmount(string s)
@@ -400,21 +400,21 @@ namespace App.Transactions
 
 		public void SetEntityListId(string v)
 		{
-			Entity.b(v);
+			Entity.SetFullName(v);
 		}
 
 		public void SetEntityFullName(string v)
 		{
-			Entity.SetIncludeMode(v);
+			Entity.SetListId(v);
 		}
 	
 		public void SetCachedValue(string v)
 		{
-			Class.b(v);
+			Class.SetFullName(v);
 		}
 		public void SetClassFullName(string v)
 		{
-			Class.SetIncludeMode(v);
+			Class.SetListId(v);
 		}
 	
 		public void SetBillableStatus(int v)
@@ -424,12 +424,12 @@ namespace App.Transactions
 
 		public void SetTaxItemFullName(string v)
 		{
-			TaxItem.SetIncludeMode(v);
+			TaxItem.SetListId(v);
 		}
 
 		public void SetOptionalVersion(string v)
 		{
-			TaxItem.b(v);
+			TaxItem.SetFullName(v);
 		}
 	
 		public void GetValueFor(int v)

@@ -103,12 +103,12 @@ namespace App.Transactions
 
 		public void SetItemGroupRefListId(string s)
 		{
-			ItemGroupRef.SetIncludeMode(s);
+			ItemGroupRef.SetListId(s);
 		}
 
 		public void FindFieldIndex(string s)
 		{
-			ItemGroupRef.b(s);
+			ItemGroupRef.SetFullName(s);
 		}
 
 		public void ProcessResponse(string s)

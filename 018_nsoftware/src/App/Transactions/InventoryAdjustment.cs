@@ -106,24 +106,24 @@ public string GetResponseXml() {
 return txnDate.GetText();
 }
 public void StripEnvelope(string value) {
-accountRef.b(value);
+accountRef.SetFullName(value);
 }
 public void SetAccountFullName(string value) {
-accountRef.SetIncludeMode(value);
+accountRef.SetListId(value);
 }
 public void NoOp(string value)
 {
-classRef.SetIncludeMode(value);
+classRef.SetListId(value);
 }
 public void SetClassListId(string value) {
-classRef.b(value);
+classRef.SetFullName(value);
 }
 public void SetCustomerListId(string value)
 {
-customerRef.b(value);
+customerRef.SetFullName(value);
 }
 public void FindFieldIndex(string value) {
-customerRef.SetIncludeMode(value);
+customerRef.SetListId(value);
 }
 public void ParseDataExt(string value)
 {
@@ -199,13 +199,13 @@ return ((AdjustmentLine)adjustmentLines.GetLines().GetItem(setting.GetIndex())).
 {
 if (setting.IsGetter()) return inventorySiteRef.GetFullName();
 else {
-inventorySiteRef.b(setting.GetValue());
+inventorySiteRef.SetFullName(setting.GetValue());
 return "";
 }
 } else if (setting.IsProperty("InventorySiteId")) {
 if (setting.IsGetter()) return inventorySiteRef.GetListId();
 else {
-inventorySiteRef.SetIncludeMode(setting.GetValue()
+inventorySiteRef.SetListId(setting.GetValue()
 );
 return "";
 }

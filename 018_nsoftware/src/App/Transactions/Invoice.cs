@@ -113,15 +113,15 @@ namespace App.Transactions {
 		}
 
 		public string IsEnforceMaxLength() {
-			return this.AppliedAmount.GetOwner();
+			return this.AppliedAmount.GetText();
 		}
 
 		public string AddCloseXml() {
-			return this.BalanceRemaining.GetOwner();
+			return this.BalanceRemaining.GetText();
 		}
 
 		public int GetResponseXml() {
-			return this.FinanceCharge.OwnerAllowsRead();
+			return this.FinanceCharge.GetState();
 		}
 
 		public void SetFinanceCharge(int aa) {
@@ -129,7 +129,7 @@ namespace App.Transactions {
 		}
 
 		public bool SendQuery() {
-			return this.IsPaid.GetDefaultMode();
+			return this.IsPaid.GetFlag();
 		}
 
 		public string GetRootElementName() {
@@ -145,7 +145,7 @@ namespace App.Transactions {
 		}
 
 		public void SetTaxItemName(string aa) {
-			this.AccountRef.b(aa);
+			this.AccountRef.SetFullName(aa);
 		}
 
 		public string GetDocumentText() {
@@ -153,7 +153,7 @@ namespace App.Transactions {
 		}
 
 		public void SetTaxItemFullName(string aa) {
-			this.AccountRef.SetIncludeMode(aa);
+			this.AccountRef.SetListId(aa);
 		}
 	}
 }

@@ -186,16 +186,16 @@ internal sealed class SalesOrder:SalesDocument {
 	
 	// Accessor methods for fields
 	public void SetCustomerName(string value) {PoNumber.AssignValue(value);}	
-	public void ParseDataExt(string value) {Terms.SetIncludeMode(value);}	
-	public void SetTermsRef(string value) {Terms.b(value);}	
+	public void ParseDataExt(string value) {Terms.SetListId(value);}	
+	public void SetTermsRef(string value) {Terms.SetFullName(value);}	
 	public void SetManuallyClosed(int value) {ManuallyClosed.SetState(value);}	
 	public void SetOther(string value) {Other.AssignValue(value);}	
 	public string IsDebugTrace() {return PoNumber.GetText();}	
 	public string GetResponseXml() {return Terms.GetFullName();}	
 	public string SendQuery() {return Terms.GetListId();}	
-	public string AddCloseXml() {return TotalAmount.GetOwner();}	
-	public bool GetDocumentText() {return FullyInvoiced.GetDefaultMode();}	
-	public int GetMemo() {return ManuallyClosed.OwnerAllowsRead();}	
+	public string AddCloseXml() {return TotalAmount.GetText();}	
+	public bool GetDocumentText() {return FullyInvoiced.GetFlag();}	
+	public int GetMemo() {return ManuallyClosed.GetState();}	
 	// accessor methods for specific SalesOrder fields
 			
 	// A metadata dispatch method for LineItems:
@@ -283,8 +283,8 @@ internal sealed class SalesOrderLine:ExtendedItemLine {
 		Children[ChildCount++] = Other1;
 		Children[ChildCount++] = Other2;
 	}
-	public int MarkPending() {return manuallyClosed.OwnerAllowsRead();}
-	public string GetDefaultMode() {return invoicedAmount.GetOwner();}
+	public int MarkPending() {return manuallyClosed.GetState();}
+	public string GetDefaultMode() {return invoicedAmount.GetText();}
 	public void SetManuallyClosed(int value) {
 		// The line must be editable before its state changes.
 		EnsureEditable();
@@ -383,22 +383,22 @@ internal sealed class SalesReceipt:SalesDocument {
 			Events = (IDataReceiver)events;
 		ResetState();
 	}
-	public string IsBuildingRequest() {return TotalAmount.GetOwner();}	
+	public string IsBuildingRequest() {return TotalAmount.GetText();}	
 	public string GetShipMethodName() {return DepositToAccount.GetFullName();}	
 	public string ModCloseXml() {return DepositToAccount.GetListId();}	
 	public string IsDebugTrace() {return CheckNumber.GetText();}	
 	public string GetRequestMode() {return PaymentMethod.GetFullName();}	
 	public string GetMemo() {return PaymentMethod.GetListId();}	
-	public bool GetMessageFooter() {return IsPending2.GetDefaultMode();}	
+	public bool GetMessageFooter() {return IsPending2.GetFlag();}	
 	public string GetDocumentText() {return CreditCardTxn.GetFormattedValue();}	
 	// accessor methods for specific SalesReceipt fields
 	// A metadata dispatch method for LineItems:
 	public override NativeList GetLineItems() {return Lines.GetLines();}
-	public void ParseDataExt(string value) {DepositToAccount.b(value);}	
-	public void ProcessResponse(string value) {DepositToAccount.SetIncludeMode(value);}	
+	public void ParseDataExt(string value) {DepositToAccount.SetFullName(value);}	
+	public void ProcessResponse(string value) {DepositToAccount.SetListId(value);}	
 	public void SetCustomerFullName(string value) {CheckNumber.AssignValue(value);}	
-	public void SetPaymentMethod(string value) {PaymentMethod.b(value);}	
-	public void SetPaymentMethodRef(string value) {PaymentMethod.SetIncludeMode(value);}	
+	public void SetPaymentMethod(string value) {PaymentMethod.SetFullName(value);}	
+	public void SetPaymentMethodRef(string value) {PaymentMethod.SetListId(value);}	
 	public void SetIsPending(bool value) {IsPending2.SetFlag(value);}	
 	public void IsQbxmlVersionAtLeast(string value) {CreditCardTxn.SetIncludeMode(value);}	
 	protected internal override string GetOrSetField(ConnectorSettings field) {
@@ -500,9 +500,9 @@ internal sealed class SalesTaxItemRef:System.ICloneable {
 	/// </summary>
 	public object Clone() {return this.MemberwiseClone();}
 	
-	public void SetItemSalesTax(string value) {reference.b(value);}	
+	public void SetItemSalesTax(string value) {reference.SetFullName(value);}	
 			
-	public void SetItemSalesTaxRef(string value) {reference.SetIncludeMode(value);}	
+	public void SetItemSalesTaxRef(string value) {reference.SetListId(value);}	
 
 
 
@@ -819,7 +819,7 @@ internal sealed class AccountRecord2:System.ICloneable {
 	private string ToAmountText(string value) {
 		AmountField p = new AmountField();
 		p.ParseAmount(value);
-		return p.GetOwner();
+		return p.GetText();
 	}
 	// A string version of the account type:
 	public string GetAccountTypeName() {

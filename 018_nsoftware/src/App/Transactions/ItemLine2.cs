@@ -166,7 +166,7 @@ namespace App.Transactions
 		
 		public System.String GetAmount()
 		{
-			return this.Amount.GetOwner();
+			return this.Amount.GetText();
 		}
 
 		public System.String GetSalesTaxCodeName()
@@ -201,12 +201,12 @@ namespace App.Transactions
 		
 		public int GetBillableStatus()
 		{
-			return BillableStatus.OwnerAllowsRead();
+			return BillableStatus.GetNumber();
 		}
 		
 		public System.String GetCost()
 		{
-			return this.Cost.GetOwner();
+			return this.Cost.GetText();
 		}
 		
 		public System.String GetCustomerFullName()
@@ -243,39 +243,39 @@ namespace App.Transactions
 		public void  SetItemName(System.String ItemName)
 		{
 			EnsureEditable();
-			this.ItemRef.b(ItemName);
+			this.ItemRef.SetFullName(ItemName);
 		}
 		
 		public void  SetItemFullName(System.String ItemName)
 		{
 			EnsureEditable();
-			// The full-name setters go through SetIncludeMode, and the short-name setters go
+			// The full-name setters go through SetListId, and the short-name setters go
 			// through SetRefName.
-			this.ItemRef.SetIncludeMode(ItemName);
+			this.ItemRef.SetListId(ItemName);
 		}
 		
 		public void  SetInventorySiteName(System.String InventorySite)
 		{
 			EnsureEditable();
-			InventorySiteRef.b(InventorySite);
+			InventorySiteRef.SetFullName(InventorySite);
 		}
 
 		public void  GetChildValue(System.String InventorySite)
 		{
 			EnsureEditable();
-			InventorySiteRef.SetIncludeMode(InventorySite);
+			InventorySiteRef.SetListId(InventorySite);
 		}
 		
 		public void  SetRequiredVersion(System.String InventorySiteLocation)
 		{
 			EnsureEditable();
-			this.InventorySiteLocationRef.b(InventorySiteLocation);
+			this.InventorySiteLocationRef.SetFullName(InventorySiteLocation);
 		}
 		
 		public void  SetAlternateValue(System.String InventorySiteLocation)
 		{
 			EnsureEditable();
-			this.InventorySiteLocationRef.SetIncludeMode(InventorySiteLocation);
+			this.InventorySiteLocationRef.SetListId(InventorySiteLocation);
 		}
 		
 		/// <summary>
@@ -300,13 +300,13 @@ namespace App.Transactions
 		public void  SetClassName(System.String Class)
 		{
 			EnsureEditable();
-			this.ClassRef.b(Class);
+			this.ClassRef.SetFullName(Class);
 		}
 		
 		public void  SetTagBase(System.String Class)
 		{
 			EnsureEditable();
-			this.ClassRef.SetIncludeMode(Class);
+			this.ClassRef.SetListId(Class);
 		}
 		
 		public void  SetName(System.String Amount)
@@ -318,35 +318,35 @@ namespace App.Transactions
 		public void  SetSalesTaxCodeName(System.String SalesTaxCode)
 		{
 			EnsureEditable();
-			SalesTaxCodeRef.b(SalesTaxCode);
+			SalesTaxCodeRef.SetFullName(SalesTaxCode);
 		}
 		
 		public void  SetSalesTaxCodeFullName(System.String SalesTaxCode)
 		{
 			EnsureEditable();
-			SalesTaxCodeRef.SetIncludeMode(SalesTaxCode);
+			SalesTaxCodeRef.SetListId(SalesTaxCode);
 		}
 		
 		public void  SetOverrideItemAccountName(System.String OverrideItemAccount)
 		{
 			EnsureEditable();
-			OverrideItemAccountRef.b(OverrideItemAccount);
+			OverrideItemAccountRef.SetFullName(OverrideItemAccount);
 		}
 		
 		public void  SetOverrideItemAccountFullName(System.String OverrideItemAccount)
 		{
 			EnsureEditable();
-			OverrideItemAccountRef.SetIncludeMode(OverrideItemAccount);
+			OverrideItemAccountRef.SetListId(OverrideItemAccount);
 		}
 		
 		public void  SetItemGroupName(System.String ItemGroup)
 		{
-			RefField.b(ItemGroup);
+			RefField.SetFullName(ItemGroup);
 		}
 
 		public void  SetItemGroupFullName(System.String ItemGroup)
 		{
-			RefField.SetIncludeMode(ItemGroup);
+			RefField.SetListId(ItemGroup);
 		}
 
 		public void  SetBillableStatus(int BillableStatus)
@@ -364,13 +364,13 @@ namespace App.Transactions
 		public void  SetCustomerFullName(System.String Customer)
 		{
 			EnsureEditable();
-			this.CustomerRef.SetIncludeMode(Customer);
+			this.CustomerRef.SetListId(Customer);
 		}
 		
 		public void  SetCustomerName(System.String Customer)
 		{
 			EnsureEditable();
-			this.CustomerRef.b(Customer);
+			this.CustomerRef.SetFullName(Customer);
 		}
 
 		public void  SetLinkToTxnId(System.String LinkToTxn)

@@ -87,12 +87,12 @@ namespace App.Transactions
 
 		public void SetDateValue(string s)
 		{
-			itemRef.b(s);
+			itemRef.SetFullName(s);
 		}
 
 		public void SetItemRefName(string s)
 		{
-			itemRef.SetIncludeMode(s);
+			itemRef.SetListId(s);
 		}
 
 		public void SetModSuffix(string s)

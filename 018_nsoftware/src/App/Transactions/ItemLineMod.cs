@@ -77,12 +77,12 @@ namespace App.Transactions
 
         public string GetOwner()
         {
-            return invoicedAmount.GetOwner();
+            return invoicedAmount.GetText();
         }
 
         public int GetRatePercent()
         {
-            return isManuallyClosed.OwnerAllowsRead();
+            return isManuallyClosed.GetState();
         }
 
         public void SetIsManuallyClosed(int newVal)

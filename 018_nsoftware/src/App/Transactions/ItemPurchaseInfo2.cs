@@ -37,7 +37,7 @@ namespace App.Transactions
 		}
 		public string GetPurchaseCost()
 		{
-			return PurchaseCost.GetOwner();
+			return PurchaseCost.GetText();
 		}
 
 		public string GetPurchaseDate()
@@ -92,42 +92,42 @@ namespace App.Transactions
 
 		public void SetAssetAccountFullName(string s)
 		{
-			PurchaseAssetAccount.SetIncludeMode(s);
+			PurchaseAssetAccount.SetListId(s);
 		}
 
 		public void SetAssetAccountListId(string s)
 		{
-			PurchaseAssetAccount.b(s);
+			PurchaseAssetAccount.SetFullName(s);
 		}
 
 		public void SetCogsAccountFullName(string s)
 		{
-			PurchaseCogsAccount.SetIncludeMode(s);
+			PurchaseCogsAccount.SetListId(s);
 		}
 
 		public void SetCogsAccountListId(string s)
 		{
-			PurchaseCogsAccount.b(s);
+			PurchaseCogsAccount.SetFullName(s);
 		}
 
 		public void SetExpenseAccountFullName(string s)
 		{
-			PurchaseExpenseAccount.SetIncludeMode(s);
+			PurchaseExpenseAccount.SetListId(s);
 		}
 
 		public void SetExpenseAccountListId(string s)
 		{
-			PurchaseExpenseAccount.b(s);
+			PurchaseExpenseAccount.SetFullName(s);
 		}
 
 		public void SetVendorFullName(string s)
 		{
-			PurchasePreferredVendor.SetIncludeMode(s);
+			PurchasePreferredVendor.SetListId(s);
 		}
 
 		public void SetVendorListId(string s)
 		{
-			PurchasePreferredVendor.b(s);
+			PurchasePreferredVendor.SetFullName(s);
 		}
 
 		public void SetPurchaseDescription(string s)

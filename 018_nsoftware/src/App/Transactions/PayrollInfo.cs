@@ -67,7 +67,7 @@ internal sealed class PayrollInfo : CompositeField {
 	}
 
 	internal int GetPayPeriod() {
-		return PayPeriod.OwnerAllowsRead();
+		return PayPeriod.GetNumber();
 	}
 
 	internal string GetPayrollClassId() {
@@ -79,11 +79,11 @@ internal sealed class PayrollInfo : CompositeField {
 	}
 
 	internal int GetUseTimeData() {
-		return UseTimeDataToCreatePaychecks.OwnerAllowsRead();
+		return UseTimeDataToCreatePaychecks.GetNumber();
 	}
 
 	internal bool OwnerAllowsQuery() {
-		return ClearEarnings.GetDefaultMode();
+		return ClearEarnings.GetFlag();
 	}
 
 	internal void SetPayPeriod(int d) {
@@ -91,11 +91,11 @@ internal sealed class PayrollInfo : CompositeField {
 	}
 
 	internal void SetName(string d) {
-		PayrollClass.SetIncludeMode(d);
+		PayrollClass.SetListId(d);
 	}
 
 	internal void SetPayrollClassName(string d) {
-		PayrollClass.b(d);
+		PayrollClass.SetFullName(d);
 	}
 
 	/// <summary>

@@ -69,7 +69,7 @@ namespace App.Transactions {
 
     public int GetInventorySiteName()
     {
-      return manuallyClosed.OwnerAllowsRead();
+      return manuallyClosed.GetState();
     }
 
     public string Flag()
@@ -79,11 +79,11 @@ namespace App.Transactions {
 
     public bool GetInventorySiteLocationName()
     {
-    return printItemsInGroup.GetDefaultMode();
+    return printItemsInGroup.GetFlag();
     }
     public string OwnerAllowsWrite()
     {
-    return totalAmount.GetOwner();
+    return totalAmount.GetText();
     }
 
     public void SetIncludeMode(string value)

@@ -14,14 +14,14 @@ namespace App.Transactions {
 			this.emptyValue = initial;
 		}
 
-		internal new void SetIncludeMode(String id) {
+		internal void SetListId(String id) {
 			if (id == null) id = "";
 			this.listId = id;
 			this.fullName = this.emptyValue;
 			SetIncluded(true);
 		}
 
-		internal void b(String name) {
+		internal void SetFullName(String name) {
 			if (name == null) name = "";
 			this.listId = this.emptyValue;
 			this.fullName = name;

@@ -97,10 +97,10 @@ namespace App.Transactions {
 		public void SetDueDate(string value) { dueDate.AssignValue(value); }
 		public string GetExpectedDate() { return expectedDate.GetText(); }
 		public void SetExpectedDate(string value) { expectedDate.AssignValue(value); }
-		public bool GetIsFullyReceived() { return isFullyReceived.GetDefaultMode(); }
-		public bool GetIsToBePrinted() { return isToBePrinted.GetDefaultMode(); }
+		public bool GetIsFullyReceived() { return isFullyReceived.GetFlag(); }
+		public bool GetIsToBePrinted() { return isToBePrinted.GetFlag(); }
 		public void SetIsToBePrinted(bool value) { isToBePrinted.SetFlag(value); }
-		public int GetManuallyClosed() { return manuallyClosed.OwnerAllowsRead(); }
+		public int GetManuallyClosed() { return manuallyClosed.GetState(); }
 		public void SetManuallyClosed(int value) { manuallyClosed.SetState(value); }
 		public string GetMemo() { return memo.GetText(); }
 		public void SetMemo(string value) { memo.AssignValue(value); }
@@ -111,29 +111,29 @@ namespace App.Transactions {
 		public string GetRefNumber() { return refNumber.GetText(); }
 		public void SetRefNumber(string value) { refNumber.AssignValue(value); }
 		public string GetShipMethodId() { return shipMethodRef.GetListId(); }
-		public void SetShipMethodId(string value) { shipMethodRef.SetIncludeMode(value); }
+		public void SetShipMethodId(string value) { shipMethodRef.SetListId(value); }
 		public string GetShipMethodName() { return shipMethodRef.GetFullName(); }
-		public void SetShipMethodName(string value) { shipMethodRef.b(value); }
+		public void SetShipMethodName(string value) { shipMethodRef.SetFullName(value); }
 		public string GetShippingAddress() { return shipAddress.GetAddressXml(); }
 		public void SetShippingAddress(string value) { shipAddress.SetAddress(value); }
 		public string GetShipToId() { return shipToRef.GetListId(); }
-		public void SetShipToId(string value) { shipToRef.SetIncludeMode(value); }
+		public void SetShipToId(string value) { shipToRef.SetListId(value); }
 		public string GetShipToName() { return shipToRef.GetFullName(); }
-		public void SetShipToName(string value) { shipToRef.b(value); }
+		public void SetShipToName(string value) { shipToRef.SetFullName(value); }
 		public string GetTermsId() { return termsRef.GetListId(); }
-		public void SetTermsId(string value) { termsRef.SetIncludeMode(value); }
+		public void SetTermsId(string value) { termsRef.SetListId(value); }
 		public string GetTermsName() { return termsRef.GetFullName(); }
-		public void SetTermsName(string value) { termsRef.b(value); }
-		public string GetTotalAmount() { return totalAmount.GetOwner(); }
+		public void SetTermsName(string value) { termsRef.SetFullName(value); }
+		public string GetTotalAmount() { return totalAmount.GetText(); }
 		public string GetTransactionDate() { return transactionDate.GetText(); }
 		public void SetTransactionDate(string value) { transactionDate.AssignValue(value); }
 		public string GetVendorAddress() { return vendorAddress.GetAddressXml(); }
 		public void SetVendorAddress(string value) { vendorAddress.SetAddress(value); }
 		public string GetVendorId() { return vendorRef.GetListId(); }
-		public void SetVendorId(string value) { vendorRef.SetIncludeMode(value); }
+		public void SetVendorId(string value) { vendorRef.SetListId(value); }
 		public string GetVendorMessage() { return vendorMessage.GetText(); }
 		public void SetVendorMessage(string value) { vendorMessage.AssignValue(value); }
 		public string GetVendorName() { return vendorRef.GetFullName(); }
-		public void SetVendorName(string value) { vendorRef.b(value); }
+		public void SetVendorName(string value) { vendorRef.SetFullName(value); }
 	}
 }

@@ -201,7 +201,7 @@ namespace App.Transactions {
 		}
 		
 		public string ModCloseXml() {
-			return this.Subtotal.GetOwner();
+			return this.Subtotal.GetText();
 		}
 		
 		public string AddOpenXml() {
@@ -213,7 +213,7 @@ namespace App.Transactions {
 		}
 		
 		public string GetDocumentText() {
-			return this.SalesTaxTotal.GetOwner();
+			return this.SalesTaxTotal.GetText();
 		}
 		
 		public string GetMemo() {
@@ -229,11 +229,11 @@ namespace App.Transactions {
 		}
 		
 		public bool GetIsToBePrinted() {
-			return this.IsToBePrinted.GetDefaultMode();
+			return this.IsToBePrinted.GetFlag();
 		}
 		
 		public bool GetIsToBeEmailed() {
-			return this.IsToBeEmailed.GetDefaultMode();
+			return this.IsToBeEmailed.GetFlag();
 		}
 		
 		public string GetSalesRepName() {
@@ -245,11 +245,11 @@ namespace App.Transactions {
 		}
 		
 		public void SetCustomerName(string aa) {
-			this.Customer.b(aa);
+			this.Customer.SetFullName(aa);
 		}
 		
 		public void SetCustomerFullName(string aa) {
-			this.Customer.SetIncludeMode(aa);
+			this.Customer.SetListId(aa);
 		}
 		
 		public void ProcessResponse(string aa) {
@@ -265,11 +265,11 @@ namespace App.Transactions {
 		}
 		
 		public void SetShipMethodName(string aa) {
-			this.ShipMethod.b(aa);
+			this.ShipMethod.SetFullName(aa);
 		}
 		
 		public void ImportAcctSync(string aa) {
-			this.ShipMethod.SetIncludeMode(aa);
+			this.ShipMethod.SetListId(aa);
 		}
 		
 		public void NoOp(string aa) {
@@ -285,11 +285,11 @@ namespace App.Transactions {
 		}
 		
 		public void SetTaxItemName(string aa) {
-			this.TaxItem.b(aa);
+			this.TaxItem.SetFullName(aa);
 		}
 		
 		public void SetTaxItemFullName(string aa) {
-			this.TaxItem.SetIncludeMode(aa);
+			this.TaxItem.SetListId(aa);
 		}
 		
 		public void SetMemo(string aa) {
@@ -297,7 +297,7 @@ namespace App.Transactions {
 		}
 		
 		public void SetCustomerMessageName(string aa) {
-			this.CustomerMessage.b(aa);
+			this.CustomerMessage.SetFullName(aa);
 		}
 		
 		public void SetIsToBePrinted(bool aa) {
@@ -309,15 +309,15 @@ namespace App.Transactions {
 		}
 		
 		public void SetCustomerMessageFullName(string aa) {
-			this.CustomerMessage.SetIncludeMode(aa);
+			this.CustomerMessage.SetListId(aa);
 		}
 		
 		public void SetSalesRepName(string aa) {
-			this.SalesRep.b(aa);
+			this.SalesRep.SetFullName(aa);
 		}
 		
 		public void SetSalesRepFullName(string aa) {
-			this.SalesRep.SetIncludeMode(aa);
+			this.SalesRep.SetListId(aa);
 		}
 		
 		protected internal override string GetOrSetField(ConnectorSettings aa) {
@@ -416,15 +416,15 @@ namespace App.Transactions {
 		}
 		
 		public bool GetDocumentText() {
-			return this.IsPending3.GetDefaultMode();
+			return this.IsPending3.GetFlag();
 		}
 		
 		public void SetTaxItemName(string aa) {
-			this.ArAccount.b(aa);
+			this.ArAccount.SetFullName(aa);
 		}
 		
 		public void IsVersionSupported(string aa) {
-			this.ArAccount.SetIncludeMode(aa);
+			this.ArAccount.SetListId(aa);
 		}
 		
 		public void ImportAcctSync(string aa) {
@@ -432,11 +432,11 @@ namespace App.Transactions {
 		}
 		
 		public void SetShippingAddress(string aa) {
-			this.Terms.SetIncludeMode(aa);
+			this.Terms.SetListId(aa);
 		}
 		
 		public void SetTermsName(string aa) {
-			this.Terms.b(aa);
+			this.Terms.SetFullName(aa);
 		}
 		
 		public void SetIsPending(bool aa) {
@@ -546,7 +546,7 @@ namespace App.Transactions {
 		}
 		
 		public string ParseConnectionString() {
-			return this.TotalAmount.GetOwner();
+			return this.TotalAmount.GetText();
 		}
 		
 		public override NativeList GetLineItems() {
@@ -836,7 +836,7 @@ namespace App.Transactions {
 		/// </summary>
 		public string GetOwner() {
 			string d = "";
-			if ((this.noteId.OwnerAllowsRead() != -1)) {
+			if ((this.noteId.GetNumber() != -1)) {
 				d = (d + this.noteId.BuildXml());
 			}
 			if ((this.noteDate.GetFormattedValue().Length > 0)) {
@@ -849,7 +849,7 @@ namespace App.Transactions {
 		}
 		
 		public string MarkPending() {
-			if ((this.noteId.OwnerAllowsRead() != -1)) {
+			if ((this.noteId.GetNumber() != -1)) {
 				return this.noteId.BuildXml();
 			}
 			return "";

@@ -184,72 +184,72 @@ namespace App.Transactions
 			base.SetQbxmlVersion(value);
 		}
 
-		public string GetConnectionString()
+		public string GetCustomerName()
 		{
 			return this.customerRef.GetFullName();
 		}
 
-		public string GetMessageSetId()
+		public string GetCustomerId()
 		{
 			return this.customerRef.GetListId();
 		}
 
-		public string ParseConnectionString()
+		public string GetARAccountName()
 		{
 			return this.arAccountRef.GetFullName();
 		}
 
-		public string GetRootElementName()
+		public string GetARAccountId()
 		{
 			return this.arAccountRef.GetListId();
 		}
 
-		public string IsDebugTrace()
+		public string GetAmount()
 		{
-			return this.amount.GetOwner();
+			return this.amount.GetText();
 		}
 
-		public string AddOpenXml()
+		public string GetBalanceRemaining()
 		{
-			return this.balanceRemaining.GetOwner();
+			return this.balanceRemaining.GetText();
 		}
 
-		public string GetQbxmlVersion()
+		public string GetBilledDate()
 		{
 			return this.billedDate.GetText();
 		}
 
-		public string GetResponseXml()
+		public string GetClassName()
 		{
 			return this.classRef.GetFullName();
 		}
 
-		public string GetRequestMode()
+		public string GetClassId()
 		{
 			return this.classRef.GetListId();
 		}
 
-		public string GetMessageFooter()
+		public string GetDescription()
 		{
 			return this.description.GetText();
 		}
 
-		public string AddCloseXml()
+		public string GetDueDate()
 		{
 			return this.dueDate.GetText();
 		}
 
 		public bool IsPaid()
 		{
-			return this.isPaid.GetDefaultMode();
+			return this.isPaid.GetFlag();
 		}
 
-		public string GetItemName()
+		public string GetItemId()
 		{
 			return this.itemRef.GetListId();
 		}
 
-		public string GetItemId()
+		public string GetItemName()
 		{
 			return this.itemRef.GetFullName();
 		}
@@ -266,7 +266,7 @@ namespace App.Transactions
 
 		public string GetRate()
 		{
-			return this.rate.GetOwner();
+			return this.rate.GetText();
 		}
 
 		public string GetRefNumber()
@@ -286,42 +286,42 @@ namespace App.Transactions
 
 		public void SetCustomerId(string value)
 		{
-			this.customerRef.SetIncludeMode(value);
+			this.customerRef.SetListId(value);
 		}
 
 		public void SetCustomerName(string value)
 		{
-			this.customerRef.b(value);
+			this.customerRef.SetFullName(value);
 		}
 
 		public void SetARAccountId(string value)
 		{
-			this.arAccountRef.SetIncludeMode(value);
+			this.arAccountRef.SetListId(value);
 		}
 
 		public void SetARAccountName(string value)
 		{
-			this.arAccountRef.b(value);
+			this.arAccountRef.SetFullName(value);
 		}
 
-		public void IsQbxmlVersionAtLeast(string value)
+		public void SetAmount(string value)
 		{
 			this.amount.SetText(value);
 		}
 
-		public void ImportAcctSync(string value)
+		public void SetBilledDate(string value)
 		{
 			this.billedDate.AssignValue(value);
 		}
 
 		public void SetClassId(string value)
 		{
-			this.classRef.SetIncludeMode(value);
+			this.classRef.SetListId(value);
 		}
 
 		public void SetClassName(string value)
 		{
-			this.classRef.b(value);
+			this.classRef.SetFullName(value);
 		}
 
 		public void SetDescription(string value)
@@ -334,17 +334,17 @@ namespace App.Transactions
 			this.dueDate.AssignValue(value);
 		}
 
-		public void NoOp(string value)
+		public void SetItemId(string value)
 		{
-			this.itemRef.SetIncludeMode(value);
+			this.itemRef.SetListId(value);
 		}
 
-		public void StripEnvelope(string value)
+		public void SetItemName(string value)
 		{
-			this.itemRef.b(value);
+			this.itemRef.SetFullName(value);
 		}
 
-		public void ParseDataExt(string value)
+		public void SetQuantity(string value)
 		{
 			this.quantity.AssignRate(value);
 		}
@@ -354,7 +354,7 @@ namespace App.Transactions
 			this.rate.SetText(value);
 		}
 
-		public void LoadCertificateFile(string value)
+		public void SetRefNumber(string value)
 		{
 			this.refNumber.AssignValue(value);
 		}
@@ -486,7 +486,7 @@ namespace App.Transactions
 			return this.amountText;
 		}
 
-		internal string GetOwner()
+		internal string GetText()
 		{
 			return this.amountText;
 		}
@@ -659,42 +659,42 @@ namespace App.Transactions
 
 		public void SetEmployeeId(string value)
 		{
-			this.employeeRef.SetIncludeMode(value);
+			this.employeeRef.SetListId(value);
 		}
 
 		public void SetEmployeeName(string value)
 		{
-			this.employeeRef.b(value);
+			this.employeeRef.SetFullName(value);
 		}
 
 		public void SetCustomerId(string value)
 		{
-			this.customerRef.SetIncludeMode(value);
+			this.customerRef.SetListId(value);
 		}
 
 		public void SetCustomerName(string value)
 		{
-			this.customerRef.b(value);
+			this.customerRef.SetFullName(value);
 		}
 
 		public void SetServiceItemId(string value)
 		{
-			this.serviceItemRef.SetIncludeMode(value);
+			this.serviceItemRef.SetListId(value);
 		}
 
 		public void SetServiceItemName(string value)
 		{
-			this.serviceItemRef.b(value);
+			this.serviceItemRef.SetFullName(value);
 		}
 
 		public void SetPayrollItemId(string value)
 		{
-			this.payrollItemRef.SetIncludeMode(value);
+			this.payrollItemRef.SetListId(value);
 		}
 
 		public void SetPayrollItemName(string value)
 		{
-			this.payrollItemRef.b(value);
+			this.payrollItemRef.SetFullName(value);
 		}
 
 		public void SetDuration(string value)
@@ -707,69 +707,69 @@ namespace App.Transactions
 			this.notes.AssignValue(value);
 		}
 
-		public string IsDebugTrace()
+		public string GetTxnId()
 		{
 			return this.txnId.GetText();
 		}
 
-		public string IsQbposMode()
+		public string GetTransactionDate()
 		{
 			return this.transactionDate.GetText();
 		}
 
-		public string GetEmployeeId()
+		public string GetEmployeeName()
 		{
 			return this.employeeRef.GetFullName();
 		}
 
-		public string ParseConnectionString()
+		public string GetEmployeeId()
 		{
 			return this.employeeRef.GetListId();
 		}
 
-		public string GetConnectionMode()
+		public string GetCustomerName()
 		{
 			return this.customerRef.GetFullName();
 		}
 
-		public string AddCloseXml()
+		public string GetServiceItemName()
 		{
 			return this.serviceItemRef.GetFullName();
 		}
 
-		public string GetMessageSetId()
+		public string GetServiceItemId()
 		{
 			return this.serviceItemRef.GetListId();
 		}
 
-		public string IsEnforceMaxLength()
+		public string GetPayrollItemName()
 		{
 			return this.payrollItemRef.GetFullName();
 		}
 
-		public string GetRequestMode()
+		public string GetPayrollItemId()
 		{
 			return this.payrollItemRef.GetListId();
 		}
 
-		public string AddOpenXml()
+		public string GetCustomerId()
 		{
 			return this.customerRef.GetListId();
 		}
 
-		public string GetMessageFooter()
+		public string GetDuration()
 		{
-			return this.duration.GetOwner();
+			return this.duration.GetText();
 		}
 
-		public string GetConnectionString()
+		public string GetNotes()
 		{
 			return this.notes.GetText();
 		}
 
-		public int GetDocumentText()
+		public int GetBillableStatus()
 		{
-			return this.billableStatus.OwnerAllowsRead();
+			return this.billableStatus.GetNumber();
 		}
 
 		protected internal override int ThrowSpecialUsageError(int fieldIndex, int usage)
@@ -779,9 +779,9 @@ namespace App.Transactions
 			switch (fieldIndex)
 			{
 				case 6:
-					return (this.isBillable.OwnerAllowsRead() == 1) ? 0 : 1;
+					return (this.isBillable.GetState() == 1) ? 0 : 1;
 				case 7:
-					return (this.isBillable.OwnerAllowsRead() == 1) ? 0 : 1;
+					return (this.isBillable.GetState() == 1) ? 0 : 1;
 				default:
 					throw new QbStatus(904, "Internal error: Unknown usage for field " + fieldIndex);
 			}
@@ -1034,102 +1034,102 @@ namespace App.Transactions
 			this.ResetState();
 		}
 
-		public string AddOpenXml()
+		public string GetListId()
 		{
 			return this.listId.GetText();
 		}
 
-		public string AddCloseXml()
+		public string GetVendorName()
 		{
 			return this.vendorName.GetText();
 		}
 
-		public bool ParseConnectionString()
+		public bool IsActive()
 		{
-			return this.isActive.GetDefaultMode();
+			return this.isActive.GetFlag();
 		}
 
-		public string ModCloseXml()
+		public string GetCompanyName()
 		{
 			return this.companyName.GetText();
 		}
 
-		public string IsQbposMode()
+		public string GetContactName()
 		{
 			return this.contactName.BuildFullValue();
 		}
 
-		public string GetConnectionString()
+		public string GetAltContactName()
 		{
 			return this.altContact.GetText();
 		}
 
-		public string IsBuildingRequest()
+		public string GetNameOnCheck()
 		{
 			return this.nameOnCheck.GetText();
 		}
 
-		public string GetMessageSetId()
+		public string GetVendorAddress()
 		{
 			return this.vendorAddress.GetAddressXml();
 		}
 
-		public string GetConnectionMode()
+		public string GetShipAddress()
 		{
 			return this.shipAddress.GetAddressXml();
 		}
 
-		public string ThrowHttpUnavailable()
+		public string GetPhone()
 		{
 			return this.phone.GetText();
 		}
 
-		public string GetRequestXml()
+		public string GetAltPhone()
 		{
 			return this.altPhone.GetText();
 		}
 
-		public string GetRequestMode()
+		public string GetFax()
 		{
 			return this.fax.GetText();
 		}
 
-		public string GetRequestXml2()
+		public string GetEmail()
 		{
 			return this.email.GetText();
 		}
 
-		public string GetResponseXml()
+		public string GetBalance()
 		{
-			return this.balance.GetOwner();
+			return this.balance.GetText();
 		}
 
-		public string GetMessageFooter()
+		public string GetTaxIdentity()
 		{
 			return this.taxIdentity.GetText();
 		}
 
-		public bool SendQuery()
+		public bool IsEligibleFor1099()
 		{
-			return this.isEligibleFor1099.GetDefaultMode();
+			return this.isEligibleFor1099.GetFlag();
 		}
 
-		public string GetDocumentText()
+		public string GetAccountNumber()
 		{
 			return this.accountNumber.GetText();
 		}
 
-		public string GetChildCount()
+		public string GetCreditLimit()
 		{
-			return this.creditLimit.GetOwner();
+			return this.creditLimit.GetText();
 		}
 
-		public string GetElementXml()
+		public string GetVendorTypeName()
 		{
 			return this.vendorTypeRef.GetFullName();
 		}
 
-		public string GetTextValue()
+		public string GetVendorTypeId()
 		{
 			return this.vendorTypeRef.GetListId();
 		}
@@ -1174,7 +1174,7 @@ namespace App.Transactions
 			return this.contactsRet.GetText(index);
 		}
 
-		public void ImportAcctSync(string value)
+		public void SetVendorName(string value)
 		{
 			this.vendorName.AssignValue(value);
 		}
@@ -1184,22 +1184,22 @@ namespace App.Transactions
 			this.isActive.SetFlag(value);
 		}
 
-		public void ParseDataExt(string value)
+		public void SetCompanyName(string value)
 		{
 			this.companyName.AssignValue(value);
 		}
 
-		public void StripEnvelope(string value)
+		public void SetContactName(string value)
 		{
 			this.contactName.ClearAndParse(value);
 		}
 
-		public void LoadCertificateFile(string value)
+		public void SetAltContactName(string value)
 		{
 			this.altContact.AssignValue(value);
 		}
 
-		public void SetRequestXml(string value)
+		public void SetNameOnCheck(string value)
 		{
 			this.nameOnCheck.AssignValue(value);
 		}
@@ -1214,22 +1214,22 @@ namespace App.Transactions
 			this.shipAddress.SetAddress(value);
 		}
 
-		public void FindCustomFieldValue(string value)
+		public void SetPhone(string value)
 		{
 			this.phone.AssignValue(value);
 		}
 
-		public void GetByIdXml(string value)
+		public void SetAltPhone(string value)
 		{
 			this.altPhone.AssignValue(value);
 		}
 
-		public void SetXmlSource(string value)
+		public void SetFax(string value)
 		{
 			this.fax.AssignValue(value);
 		}
 
-		public void HasXPath(string value)
+		public void SetEmail(string value)
 		{
 			this.email.AssignValue(value);
 		}
@@ -1256,22 +1256,22 @@ namespace App.Transactions
 
 		public void SetVendorTypeId(string value)
 		{
-			this.vendorTypeRef.SetIncludeMode(value);
+			this.vendorTypeRef.SetListId(value);
 		}
 
 		public void SetVendorTypeName(string value)
 		{
-			this.vendorTypeRef.b(value);
+			this.vendorTypeRef.SetFullName(value);
 		}
 
 		public void SetTermsId(string value)
 		{
-			this.termsRef.SetIncludeMode(value);
+			this.termsRef.SetListId(value);
 		}
 
 		public void SetTermsName(string value)
 		{
-			this.termsRef.b(value);
+			this.termsRef.SetFullName(value);
 		}
 
 		public void SetNotes(string value)
@@ -1308,7 +1308,7 @@ namespace App.Transactions
 		{
 			// For protocol version 7.9 or later, a vendor marked eligible for 1099 must have a
 			// complete vendor address, otherwise status 109 is raised before the request is built.
-			if (this.isEligibleFor1099.GetDefaultMode() && !this.vendorAddress.IsComplete() && base.IsQbxmlVersionAtLeast("7.9"))
+			if (this.isEligibleFor1099.GetFlag() && !this.vendorAddress.IsComplete() && base.IsQbxmlVersionAtLeast("7.9"))
 			{
 				throw new QbStatus(109);
 			}
@@ -1322,9 +1322,9 @@ namespace App.Transactions
 			switch (fieldIndex)
 			{
 			case 11:
-				return this.isEligibleFor1099.GetDefaultMode() ? 0 : 1;
+				return this.isEligibleFor1099.GetFlag() ? 0 : 1;
 			case 28:
-				if (this.isEligibleFor1099.GetDefaultMode() && base.IsQbposMode())
+				if (this.isEligibleFor1099.GetFlag() && base.IsQbposMode())
 				{
 					return 0;
 				}
@@ -1375,7 +1375,7 @@ namespace App.Transactions
 				}
 				else
 				{
-					return this.GetConnectionMode();
+					return this.GetShipAddress();
 				}
 			}
 			else if (setting.G("PrefillAccountCount"))
@@ -1563,7 +1563,7 @@ namespace App.Transactions
 			return base.BuildRequestBody(mode);
 		}
 
-		public NativeList AddOpenXml()
+		public NativeList GetLinkedTransactions()
 		{
 			return base.LinkedTxns.GetLines();
 		}

@@ -45,22 +45,22 @@ namespace App.Transactions
     
     public void SetAPAccountFullName(string value)
     {
-      APAccountRef.b(value);
+      APAccountRef.SetFullName(value);
     }
     
     public void SetAPAccountListId(string value)
     {
-      APAccountRef.SetIncludeMode(value);
+      APAccountRef.SetListId(value);
     }
     
     public void SetVendorFullName(string value)
     {
-      VendorRef.b(value);
+      VendorRef.SetFullName(value);
     }
     
     public void SetRefNumber(string value)
     {
-      VendorRef.SetIncludeMode(value);
+      VendorRef.SetListId(value);
     }
   }
 }

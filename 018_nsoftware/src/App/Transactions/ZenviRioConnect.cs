@@ -117,7 +117,7 @@ namespace App.Transactions
 		/// <returns> The month the card expires. </returns>
 		public int Subscriptions()
 		{
-			return expirationMonthField.OwnerAllowsRead();
+			return expirationMonthField.GetNumber();
 		}
 
 		/// <summary>
@@ -126,7 +126,7 @@ namespace App.Transactions
 		/// <returns> The year of expiration. </returns>
 		public int Flag()
 		{
-			return expirationYearField.OwnerAllowsRead();
+			return expirationYearField.GetNumber();
 		}
 
 		/// <summary>
@@ -396,7 +396,7 @@ namespace App.Transactions
 		/// </summary>
 		public bool IsEnforceMaxLength()
 		{
-			return isTaxableField.GetDefaultMode();
+			return isTaxableField.GetFlag();
 		}
 
 		/// <summary>
@@ -448,7 +448,7 @@ namespace App.Transactions
 		/// </summary>
 		public int GetRequestXml2()
 		{
-			return dueDayField.OwnerAllowsRead();
+			return dueDayField.GetNumber();
 		}
 
 		/// <summary>
@@ -457,7 +457,7 @@ namespace App.Transactions
 		/// </summary>
 		public int ParseConnectionString()
 		{
-			return discountDayField.OwnerAllowsRead();
+			return discountDayField.GetNumber();
 		}
 
 		/// <summary>
@@ -473,7 +473,7 @@ namespace App.Transactions
 		/// </summary>
 		public void ParseDataExt(string value)
 		{
-			parentField.SetIncludeMode(value);
+			parentField.SetListId(value);
 		}
 
 		/// <summary>
@@ -481,7 +481,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetParentFullName(string value)
 		{
-			parentField.b(value);
+			parentField.SetFullName(value);
 		}
 
 		/// <summary>
@@ -501,7 +501,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetSalesRepName(string value)
 		{
-			salesRepEntityField.b(value);
+			salesRepEntityField.SetFullName(value);
 		}
 
 		/// <summary>
@@ -509,7 +509,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetSalesRepFullName(string value)
 		{
-			salesRepEntityField.SetIncludeMode(value);
+			salesRepEntityField.SetListId(value);
 		}
 
 		/// <summary>
@@ -541,7 +541,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetExpenseAccountName(string value)
 		{
-			expenseAccountField.SetIncludeMode(value);
+			expenseAccountField.SetListId(value);
 		}
 
 		/// <summary>
@@ -549,7 +549,7 @@ namespace App.Transactions
 		/// </summary>
 		public void SetExpenseAccountFullName(string value)
 		{
-			expenseAccountField.b(value);
+			expenseAccountField.SetFullName(value);
 		}
 
 		/// <summary>
@@ -605,7 +605,7 @@ namespace App.Transactions
 		/// </summary>
 		public bool IsQbposMode()
 		{
-			return isActiveField.GetDefaultMode();
+			return isActiveField.GetFlag();
 		}
 
 		/// <summary>

@@ -136,18 +136,18 @@ return RefNumber
 .GetText();
 }
 public string GetRootElementName() {
-return Amount.GetOwner();
+return Amount.GetText();
 }
 public override NativeList GetLineItems() {
 return ItemLines
 .GetLines();
 }
 public bool GetClearItemLines() {
-return ClearItemLines.GetDefaultMode();
+return ClearItemLines.GetFlag();
 }
 public bool GetConnectionString()
 {
-return ClearExpenseLines.GetDefaultMode();
+return ClearExpenseLines.GetFlag();
 }
 public void SetTxnDate(string value) {
 TxnDate.AssignValue(value);
