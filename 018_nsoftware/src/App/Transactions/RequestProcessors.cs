@@ -6,7 +6,7 @@ using System;
 using System.Runtime.InteropServices;
 
 namespace App.Transactions {
-	internal class RequestProcessorBase : IRequestProcessor {
+	internal class RequestProcessorBase : IConfigStore {
 		private QuickBooks.RequestProcessor processor = new QuickBooks.RequestProcessor();
 		private int errorCode;
 		private string errorText = "";

@@ -45,7 +45,7 @@ namespace App.Transactions {
 		private byte[] trustedCert;
 		private object syncRoot;
 		private System.Threading.Thread workerThread;
-		private IRequestProcessor processor = null;
+		private IConfigStore processor = null;
 		private string ticket = "";
 		private string lastOpenError = "";
 		private int persistentTimeout = 0;

@@ -1056,7 +1056,7 @@ namespace App.Transactions {
 	/// The QuickBooks request processor a session drives: connection, session on a company file,
 	/// requests, the error of the last call, and the connection preferences.
 	/// </summary>
-	internal interface IRequestProcessor  {
+	internal interface IConfigStore  {
 	  void ReleaseProcessor();
 
 	  void OpenConnection(string appId, string appName);
