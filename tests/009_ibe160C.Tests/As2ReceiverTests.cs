@@ -6,7 +6,7 @@ using System.Text;
 using ibe160C;
 using Xunit;
 
-// Drives As2receiver's engine IfY the way the component wires it (request headers and body, the
+// Drives As2receiver's engine As2ReceiverEngine the way the component wires it (request headers and body, the
 // partner's signer certificate, our certificate; ParseRequest, CreateMDNReceipt), and the receipt
 // it makes back through As2sender's engine Ifq.
 public class As2ReceiverTests {
@@ -29,12 +29,12 @@ public class As2ReceiverTests {
         return cert.HasPrivateKey ? cert : SelfSigned(name);
     }
 
-    private static IfY Receive(X509Certificate2 signer, X509Certificate2 partner, X509Certificate2 receiver) {
+    private static As2ReceiverEngine Receive(X509Certificate2 signer, X509Certificate2 partner, X509Certificate2 receiver) {
         var cms = new SignedCms(new ContentInfo(Part), true);
         cms.ComputeSignature(new CmsSigner(signer), true);
         string body = "--sig\r\n" + Encoding.ASCII.GetString(Part) + "\r\n--sig\r\nContent-Type: application/pkcs7-signature\r\nContent-Transfer-Encoding: base64\r\n\r\n" +
             Convert.ToBase64String(cms.Encode(), Base64FormattingOptions.InsertLineBreaks) + "\r\n--sig--\r\n";
-        var engine = new IfY(null, new object());
+        var engine = new As2ReceiverEngine(null, new object());
         engine.PC("AS2-From: PartnerA\r\nAS2-To: PartnerB\r\nAS2-Version: 1.2\r\nMessage-ID: <m1@partnera>\r\n" +
             "Content-Type: multipart/signed; protocol=\"application/pkcs7-signature\"; micalg=sha1; boundary=\"sig\"\r\nDisposition-Notification-To: a@partnera\r\n" +
             "Disposition-Notification-Options: signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha1\r\n");
@@ -48,7 +48,7 @@ public class As2ReceiverTests {
     [Fact]
     public void SignedMessageGetsASignedReceiptTheSenderVerifies() {
         X509Certificate2 partner = SelfSigned("PartnerA");
-        IfY engine = Receive(partner, partner, SelfSigned("PartnerB"));
+        As2ReceiverEngine engine = Receive(partner, partner, SelfSigned("PartnerB"));
         Assert.Equal("ISA*00*...~", Encoding.ASCII.GetString(engine.H().K()));
         engine.cu("", "", "");
         var sender = new Ifq(null, new object());

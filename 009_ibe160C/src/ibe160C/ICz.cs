@@ -136,7 +136,7 @@ namespace ibe160C {
         public string KB(Ifq sender) {
             if (current == null) {
                 string log = "";
-                current = IfY.F(myId, "", false, this, ref log);
+                current = As2ReceiverEngine.F(myId, "", false, this, ref log);
                 k += log;
             }
             if (current == null) return "";

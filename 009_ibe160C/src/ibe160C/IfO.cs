@@ -4,7 +4,7 @@ using System.IO;
 
 /// <summary> Peer Object to support the AS3Sender Control</summary>
 internal sealed class IfO:
-	IfY, Pu, JS
+	As2ReceiverEngine, Pu, JS
 {
 	internal nS Q = null;
 	private bool skipSend = false;

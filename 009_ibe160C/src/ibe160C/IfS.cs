@@ -1328,7 +1328,7 @@ internal abstract class IfS : Cb, Ifn, Ifr
             {
                 OE directory = new OE(dataDirectory);
                 directory.wc();
-                string fileName = IfY.cf(dataDirectory, part.i(), "edi.data");
+                string fileName = As2ReceiverEngine.cf(dataDirectory, part.i(), "edi.data");
                 part.H(fileName);
                 output = new KE(fileName);
                 closeOutput = true;

@@ -1458,7 +1458,7 @@ namespace ibe160C {
             return H(u, b);
         }
         internal ICd H(string recipient, string originator) {
-            return IfY.F(recipient, originator, false, cra, ref W);
+            return As2ReceiverEngine.F(recipient, originator, false, cra, ref W);
         }
         private void LoadInSituTest() {
             cra = new ICz();

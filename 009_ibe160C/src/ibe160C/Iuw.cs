@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // Events an AS2 receiver engine (IfY) raises on the component that owns it.
+    // Events an AS2 receiver engine (As2ReceiverEngine) raises on the component that owns it.
     internal interface Iuw {
         void FireCEMRequest(string requestId, string sender);
         void FireCEMResponse(string requestId, string sender);

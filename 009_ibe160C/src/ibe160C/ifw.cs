@@ -3,7 +3,7 @@ using System;
 
 namespace ibe160C
 {
-	internal sealed class Ifw : IfY, Pg, Px, JS
+	internal sealed class Ifw : As2ReceiverEngine, Pg, Px, JS
 	{
 		private wg popClient = null;
 		private Yv smtpClient = null;
@@ -120,7 +120,7 @@ namespace ibe160C
 			}
 			flag = (!cnf.Equals(""));
 			if(!flag) {
-				flag = (!base.e(IfY.cmp));
+				flag = (!base.e(As2ReceiverEngine.cmp));
 				if(!flag)  cng.e(".log", ("No response was requested. Finished!"));
 				return false;
 			}
@@ -131,7 +131,7 @@ namespace ibe160C
 				smtpClient.gc("*");
 				smtpClient.OL(cnh.A());
 				smtpClient.OY(cnh.w());
-				flag = (!base.e(IfY.cmp));
+				flag = (!base.e(As2ReceiverEngine.cmp));
 				if(!flag) {
 					cng.e(".log", ("---BEGIN RESPONSE---\r\n"));
 					cng.e(".log", ("From: " + this.P + "\r\n"));
@@ -147,9 +147,9 @@ namespace ibe160C
 				return true;
 			}
 			catch (PA error) {
-				flag = (!base.e(IfY.cmp));
+				flag = (!base.e(As2ReceiverEngine.cmp));
 				if(!flag)  cng.e(".log", ("\r\n\r\nFAILURE: " + error.w()));
-				flag = (!base.e(IfY.cmq));
+				flag = (!base.e(As2ReceiverEngine.cmq));
 				if(!flag)  cng.e(".err", ("FAILURE: " + error.w()));
 				throw error;
 			}

@@ -882,7 +882,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) ((ibe160C.IfY)this.obj).x();
+                    ibe160C.nq val = (ibe160C.nq) ((ibe160C.As2ReceiverEngine)this.obj).x();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.PA e) {
@@ -1023,7 +1023,7 @@ namespace nsoftware.InEDI {
         public As3receiverCompressionFormats CompressionFormat {
             get {
                 try {
-                    return (As3receiverCompressionFormats)((ibe160C.IfY)obj).T();
+                    return (As3receiverCompressionFormats)((ibe160C.As2ReceiverEngine)obj).T();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);

@@ -15,7 +15,7 @@ namespace nsoftware.InEDI {
 	public class As2receiver :
 		System.ComponentModel.Component, Iuw , JS {
 
-		private IfY obj;
+		private As2ReceiverEngine obj;
 		private Object syncObj;
 
 		private static readonly object licenseManagerLock = new object();
@@ -48,7 +48,7 @@ namespace nsoftware.InEDI {
 			LicenseContext ctxt;
 			try {
 				syncObj = new Object();
-				obj = new IfY(this, syncObj);
+				obj = new As2ReceiverEngine(this, syncObj);
 				// Empty values set the incoming, log and restart directories and the raw header
 				// string to a known starting state. A PA thrown while building obj is swallowed,
 				// so obj can be null afterwards and later calls would fail on it.

@@ -6,7 +6,7 @@ using System.Web;
 
 namespace ibe160C {
 
-    internal class IfY : Jt, PC, JS, Ifn, rb, Kt {
+    internal class As2ReceiverEngine : Jt, PC, JS, Ifn, rb, Kt {
 
         private bool requireSign = false;
         private bool requireEncrypt = false;
@@ -143,7 +143,7 @@ namespace ibe160C {
         protected ICz cpb = null;
         private string inSituReport = "";
 
-        public IfY(object owner, object settings) : base(settings) {
+        public As2ReceiverEngine(object owner, object settings) : base(settings) {
             cng = new Ivd(this);
             mimeParser = new Ifg(settings);
             httpClient = CreateHttpClient(this, settings);
@@ -2654,7 +2654,7 @@ namespace ibe160C {
             base.H();
         }
 
-        private static Cb CreateHttpClient(IfY receiver, object settings) {
+        private static Cb CreateHttpClient(As2ReceiverEngine receiver, object settings) {
             Cb client = new Cb(receiver, settings);
             client.ky("1.1");
             client.kX("EDI Integrator AS2Receiver Component - www.nsoftware.com");
