@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using ibe160C;
 using Xunit;
 
-// Drives As1sender's engine IfP (what the component creates): Send over SMTP, then Connect and
+// Drives As1sender's engine As1SenderEngine (what the component creates): Send over SMTP, then Connect and
 // ReadReceipt over POP3, against mail peers on 127.0.0.1 that answer from a script.
 public class As1senderTests {
     // Serves one connection: greets, answers each command line with the next reply; "DATA" text is collected.
@@ -37,7 +37,7 @@ public class As1senderTests {
     [Fact]
     public void SendsOverSmtpAndReadsTheReceiptOverPop3() {
         var (smtp, sent) = Peer("220 hi", "250 hello", "250 ok", "250 ok", "250 queued", "221 bye");
-        var engine = new IfP(null, new object());
+        var engine = new As1SenderEngine(null, new object());
         engine.cO(10);
         engine.v("a@partnera.test");
         engine.P("b@partnerb.test");
@@ -71,7 +71,7 @@ public class As1senderTests {
     [Fact]
     public void RefusedPop3LoginFails() {
         var (pop, asked) = Peer("+OK ready", "+OK", "-ERR bad password");
-        var engine = new IfP(null, new object());
+        var engine = new As1SenderEngine(null, new object());
         engine.cO(10);
         engine.d("127.0.0.1");
         ((um)engine).F("POPPort=" + pop);

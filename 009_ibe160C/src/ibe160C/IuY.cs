@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // Events the AS1 engine (IfP) raises on the As1sender component.
+    // Events the AS1 engine (As1SenderEngine) raises on the As1sender component.
     internal interface IuY {
         void FireConnectionStatus(string connectionEvent, int statusCode, string description);
         void FireEndTransfer();

@@ -146,7 +146,7 @@ namespace nsoftware.InEDI {
 	[DefaultEvent("OnTransfer")]
 	[LicenseProvider(typeof(nsoftware.InEDI.As1senderExtraValues))]
 	public class As1sender : System.ComponentModel.Component, IuY, JS {
-		private IfP obj;
+		private As1SenderEngine obj;
 		private static readonly object licenseManagerLock = new object();
 		private object syncObj;
 		private string rtk;
@@ -180,7 +180,7 @@ namespace nsoftware.InEDI {
 			if (container != null) {container.Add(this);}
 			try {
 				syncObj = new object();
-				obj = new IfP(this, syncObj);
+				obj = new As1SenderEngine(this, syncObj);
 				// Each setter call here matches a public property's DefaultValue attribute: q is
 				// CompressionFormat (cfNone), i is EncryptionAlgorithm, v is From, ((Ifq)obj).w is
 				// LogDirectory, d is MailServer, hr is MDNOptions, hP is MDNTo, hq is

@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using System.Text;
 
-internal sealed class IfP:
+internal sealed class As1SenderEngine:
     Ifq, Px, Pg, JS
 {
 	private wg popClient = null;
@@ -29,7 +29,7 @@ internal sealed class IfP:
     public int crl = 25;
 
 
-    public IfP(object owner, object context): base(new Ift(), context)
+    public As1SenderEngine(object owner, object context): base(new Ift(), context)
     {
         popClient = new wg(this, context);
         smtpClient = new Yv(this, context);
