@@ -3,7 +3,7 @@ using System.Text;
 using ibe160C;
 using Xunit;
 
-// Drives As3receiver's engine IfO the way the component wires it (IfO(owner, syncObj), the FTP
+// Drives As3receiver's engine As3ReceiverEngine the way the component wires it (As3ReceiverEngine(owner, syncObj), the FTP
 // settings, Logon, ReadRequest, ParseRequest, CreateMDNReceipt, SendResponse) against an FTP peer on 127.0.0.1.
 public class As3receiverTests : System.IDisposable {
     // The engine's log directory: the request and receipt files are kept there.
@@ -11,11 +11,11 @@ public class As3receiverTests : System.IDisposable {
 
     public void Dispose() { System.IO.Directory.Delete(logs, true); }
 
-    private (IfO, Dictionary<string, byte[]>, System.Threading.Tasks.Task<string>) Receive(string receiptTo) {
+    private (As3ReceiverEngine, Dictionary<string, byte[]>, System.Threading.Tasks.Task<string>) Receive(string receiptTo) {
         var files = new Dictionary<string, byte[]> { ["in.as3"] = Encoding.ASCII.GetBytes("AS3-From: PartnerA\r\nAS3-To: PartnerB\r\nAS3-Version: 1.0\r\n" +
             "Message-ID: <m1@partnera>\r\n" + receiptTo + "Content-Type: application/edi-x12\r\n\r\nISA*00*...~") };
         var (port, commands) = FtpTests.Peer(files);
-        var engine = new IfO(null, new object());
+        var engine = new As3ReceiverEngine(null, new object());
         engine.l("127.0.0.1"); engine.Z(port); engine.U("edi"); engine.v("secret"); engine.KX(10); engine.b(logs);
         engine.v();
         engine.m("in.as3");

@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // Events the AS3 engine (IfO) raises on the component that owns it: its FTP client's events.
+    // Events the AS3 engine (As3ReceiverEngine) raises on the component that owns it: its FTP client's events.
     internal interface IuP {
         void FireConnectionStatus(string connectionEvent, int statusCode, string description);
         void FireDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime);

@@ -51,7 +51,7 @@ namespace nsoftware.InEDI {
             // completes. Any defaults after the failing one are then left unset.
             try {
                 syncObj = new object();
-                obj = new ibe160C.IfO(this, syncObj);
+                obj = new ibe160C.As3ReceiverEngine(this, syncObj);
                 //set defaults:
                 obj.H("1.0");
                 obj.b("");
@@ -131,7 +131,7 @@ namespace nsoftware.InEDI {
             }
             if(obj != null) obj.Dispose();
         }
-        ibe160C.IfO obj;
+        ibe160C.As3ReceiverEngine obj;
         object syncObj;
 
         string rtk;

@@ -3,7 +3,7 @@ using System;
 using System.IO;
 
 /// <summary> Peer Object to support the AS3Sender Control</summary>
-internal sealed class IfO:
+internal sealed class As3ReceiverEngine:
 	As2ReceiverEngine, Pu, JS
 {
 	internal nS Q = null;
@@ -11,7 +11,7 @@ internal sealed class IfO:
 	private bool createdWorkspace = false;
 	private IuP events = null;
 
-	public IfO(object owner, object context): base(new Ift(), context)
+	public As3ReceiverEngine(object owner, object context): base(new Ift(), context)
 	{
 	    if (owner is IuP) {
 			this.events = (IuP) owner;
