@@ -2,15 +2,15 @@ using System.IO;
 using ibe160C;
 using Xunit;
 
-// Drives Ediwriter's engine IvS the way Ediwriter creates it (IvS(owner, syncObj) and the constructor's defaults).
+// Drives Ediwriter's engine EdiWriterEngine the way Ediwriter creates it (EdiWriterEngine(owner, syncObj) and the constructor's defaults).
 public class EdiwriterTests {
-    static IvS Writer() {
-        var w = new IvS(null, new object());
+    static EdiWriterEngine Writer() {
+        var w = new EdiWriterEngine(null, new object());
         w.kD(0); w.x(0); w.b(""); w.H(0);
         return w;
     }
 
-    static void Segment(IvS w, params string[] elements) { foreach (var e in elements) w.oP(e); w.q(); }
+    static void Segment(EdiWriterEngine w, params string[] elements) { foreach (var e in elements) w.oP(e); w.q(); }
 
     [Fact]
     public void WritesAnX12InterchangeWithCountedTrailers() {

@@ -31,7 +31,7 @@ namespace ibe160C {
         void L(string tag, string name, string loopName, string fullSegment);
     }
 
-    // Events the EDI writer engine (IvS) raises on its owner.
+    // Events the EDI writer engine (EdiWriterEngine) raises on its owner.
     internal interface Ivt {
         void FireError(int code, string message);
         void FireWarning(int code, string message, int segmentNumber, string segmentTag, string elementPosition, string componentPosition, int errorCode);

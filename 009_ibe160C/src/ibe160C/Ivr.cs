@@ -39,7 +39,7 @@ namespace ibe160C
 		private bool allowShortIsa = false;
 		private bool busy = false;
 		private Iud validator;
-		private IvS writer;
+		private EdiWriterEngine writer;
 		private CI frames = new CI();
 		private CI renameFrom = new CI();
 		private CI renameTo = new CI();
@@ -65,7 +65,7 @@ namespace ibe160C
 			// their reset methods (C and T).
 			this.validator = new Iud(this);
 			this.validator.A((Ivw)this);
-			this.writer = new IvS(this, new object());
+			this.writer = new EdiWriterEngine(this, new object());
 			this.closeStreamAfterTranslate = true;
 			this.includeFooters = true;
 			this.encoding = "ASCII";

@@ -164,7 +164,7 @@ Ediwriter
     public delegate void
     OnWarningHandler(object sender, EdiwriterWarningEventArgs e);
   
-	private ibe160C.IvS obj;
+	private ibe160C.EdiWriterEngine obj;
 
 	private object syncObj;
 
@@ -196,10 +196,10 @@ Ediwriter
 			container.Add(this);
 		// Seeds the default settings: the standard, write mode and schema format are 0 and the
 		// output file is empty. A PA thrown here is swallowed, so obj can be set but only partly
-		// initialised, or stay null if the IvS constructor itself throws.
+		// initialised, or stay null if the EdiWriterEngine constructor itself throws.
 		try {
 			syncObj = new System.Object();
-			obj = new ibe160C.IvS(this, syncObj);
+			obj = new ibe160C.EdiWriterEngine(this, syncObj);
 			obj.kD(0);
 			obj.x(0);
 			obj.b("");

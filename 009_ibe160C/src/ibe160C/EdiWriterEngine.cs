@@ -8,7 +8,7 @@ namespace ibe160C
    /// 2), transaction (level 3). Level 0 means no interchange is open. Opening a level closes any
    /// deeper open level first. Closing a level writes its trailer segment.
    /// </summary>
-   internal sealed class IvS : Ivq {
+   internal sealed class EdiWriterEngine : Ivq {
 
     private int suffixMode;
 
@@ -1522,7 +1522,7 @@ namespace ibe160C
       /// <summary>
       /// A sink that is not Ivt is ignored, so events are not raised.
       /// </summary>
-      public IvS(object eventSink, object settings) : base(settings) {
+      public EdiWriterEngine(object eventSink, object settings) : base(settings) {
          if(!(eventSink == null || !(eventSink is Ivt))) {
             events = (Ivt) eventSink;
          }
