@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using ibe160C;
 using Xunit;
 
-// Drives the MLLP engine Ilh (what Mllpclient creates) against an MLLP peer on 127.0.0.1.
+// Drives the MLLP engine MllpClientEngine (what Mllpclient creates) against an MLLP peer on 127.0.0.1.
 public class MllpTests
 {
     static readonly byte[] Ack = { 0x0B, 0x06, 0x1C, 0x0D }, Nak = { 0x0B, 0x15, 0x1C, 0x0D };
@@ -19,7 +19,7 @@ public class MllpTests
         return frame.ToArray();
     }
 
-    static (Ilh, Task<byte[]>) Start(byte[] reply, byte[] push)
+    static (MllpClientEngine, Task<byte[]>) Start(byte[] reply, byte[] push)
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -35,7 +35,7 @@ public class MllpTests
                 return got;
             }
         });
-        var engine = new Ilh(null, new object());
+        var engine = new MllpClientEngine(null, new object());
         engine.cO(10);
         engine.K("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
         return (engine, peer);

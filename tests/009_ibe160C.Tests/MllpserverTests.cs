@@ -6,7 +6,7 @@ using ibe160C;
 using Xunit;
 
 // Drives Mllpserver's engine Mllpserver_ex the way the component wires it (Mllpserver_ex(owner,
-// syncObj), its defaults, LocalPort, Listening, DoEvents) with Mllpclient's engine Ilh as the client on 127.0.0.1.
+// syncObj), its defaults, LocalPort, Listening, DoEvents) with Mllpclient's engine MllpClientEngine as the client on 127.0.0.1.
 public class MllpserverTests {
     private sealed class Owner : IComponentEvents {
         public List<string> Events = new List<string>();
@@ -28,7 +28,7 @@ public class MllpserverTests {
         server.set_DefaultTimeout(0); server.set_KeepAlive(false); server.set_LocalPort(0); server.set_SSLAuthenticateClients(false);
         server.set_LocalHost("127.0.0.1");
         server.set_Listening(true);
-        var client = new Ilh(null, new object());
+        var client = new MllpClientEngine(null, new object());
         client.cO(10);
         // A thread of its own: the pool may be busy with the other tests' peers.
         var sent = Task.Factory.StartNew(() => {

@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // Events an MLLP engine (Ilh) raises on the component that owns it.
+    // Events an MLLP engine (MllpClientEngine) raises on the component that owns it.
     internal interface Iur {
         void FireAckIn(bool accepted);
         void FireAckOut(bool[] accept);

@@ -45,7 +45,7 @@ namespace nsoftware.InEDI {
     }
 
     // Private instance of the real object
-    private ibe160C.Ilh obj;
+    private ibe160C.MllpClientEngine obj;
     // Fields for Event Handling and Invoking
     private object syncObj;
 
@@ -162,7 +162,7 @@ namespace nsoftware.InEDI {
      // construction can still reach the license check.
      try {
       syncObj = new object();
-      obj = new ibe160C.Ilh(this, syncObj);
+      obj = new ibe160C.MllpClientEngine(this, syncObj);
       obj.BF(false);
       obj.cY(0);
       obj.BQ("");
@@ -247,7 +247,7 @@ namespace nsoftware.InEDI {
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public object SyncRoot {
       // The read and the write go to different members of the inner object, shown here as um.m and
-      // Ilh.T.
+      // MllpClientEngine.T.
       get{return ((ibe160C.um)obj).m();}
       set{obj.T(value);}
     }

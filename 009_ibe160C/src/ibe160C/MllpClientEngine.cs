@@ -5,7 +5,7 @@ namespace ibe160C
     /// <summary>
     /// Handles MLLP framing of data sent and received over a connection.
     /// </summary>
-    internal sealed class Ilh : Jd
+    internal sealed class MllpClientEngine : Jd
     {
         /// <summary>Output file name.</summary>
         private string outputFile = "";
@@ -76,19 +76,19 @@ namespace ibe160C
         /// <summary>The level of logging and debugging messages to generate.</summary>
         private int logLevel = 1;
 
-        /// <summary>printable value of <see cref="Ilh.startBlockChar"/>, in hex format.</summary>
+        /// <summary>printable value of <see cref="MllpClientEngine.startBlockChar"/>, in hex format.</summary>
         private string startBlockText = "0x0B";
 
-        /// <summary>printable value of <see cref="Ilh.endBlockChar"/>, in hex format.</summary>
+        /// <summary>printable value of <see cref="MllpClientEngine.endBlockChar"/>, in hex format.</summary>
         private string endBlockText = "0x1C";
 
-        /// <summary>printable value of <see cref="Ilh.eolChar"/>, in hex format.</summary>
+        /// <summary>printable value of <see cref="MllpClientEngine.eolChar"/>, in hex format.</summary>
         private string eolText = "0x0D";
 
-        /// <summary>printable value of <see cref="Ilh.ackChar"/>, in hex format.</summary>
+        /// <summary>printable value of <see cref="MllpClientEngine.ackChar"/>, in hex format.</summary>
         private string ackText = "0x06";
 
-        /// <summary>printable value of <see cref="Ilh.nakChar"/>, in hex format.</summary>
+        /// <summary>printable value of <see cref="MllpClientEngine.nakChar"/>, in hex format.</summary>
         private string nakText = "0x15";
 
         /// <summary>The associated server or client object.</summary>
@@ -96,11 +96,11 @@ namespace ibe160C
 
         #region mllpHandling(object server, object client)
         /// <summary>
-        /// Initializes a new instance of the <see cref="Ilh"/> class.
+        /// Initializes a new instance of the <see cref="MllpClientEngine"/> class.
         /// </summary>
         /// <param name="aa">The server object.</param>
         /// <param name="ab">The client object.</param>
-        public Ilh(object aa, object ab) : base(aa, ab) 
+        public MllpClientEngine(object aa, object ab) : base(aa, ab) 
         {
             // The owner is set only when the server object is an Iur. Without it, every Fire
             // method below does nothing.
@@ -226,7 +226,7 @@ namespace ibe160C
         /// <summary>
         /// Gets the MLLP version being used.
         /// </summary>
-        /// <value><see cref="Ilh.version"/></value>
+        /// <value><see cref="MllpClientEngine.version"/></value>
         public int y()
         {
             return (version);
@@ -235,7 +235,7 @@ namespace ibe160C
         /// <summary>
         /// Sets the MLLP version.
         /// </summary>
-        /// <param name="aa">The new value for the <see cref="Ilh.version"/></param>
+        /// <param name="aa">The new value for the <see cref="MllpClientEngine.version"/></param>
         /// <exception cref="PA">The value specified is neither 1 nor 2.</exception>
         public void G(int aa)
         {
@@ -251,7 +251,7 @@ namespace ibe160C
         /// <summary>
         /// Gets the time at which the current incoming transfer times out.
         /// </summary>
-        /// <value><see cref="Ilh.timeoutTime"/></value>
+        /// <value><see cref="MllpClientEngine.timeoutTime"/></value>
         public long F()
         {
             return (this.timeoutTime);
