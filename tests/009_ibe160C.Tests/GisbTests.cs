@@ -14,7 +14,7 @@ using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Security;
 using Xunit;
 
-// Drives Gisbsender's engine Ilq and Gisbreceiver's engine Ilw (what the components create) with
+// Drives Gisbsender's engine GisbSenderEngine and Gisbreceiver's engine Ilw (what the components create) with
 // the PGP parameters the components pass on: the sender posts to an HTTP peer on 127.0.0.1 that
 // hands the request to the receiver engine and answers with the receiver's receipt. Each side
 // has a GnuPG-style home directory (secring.gpg with its own key, pubring.gpg with both).
@@ -68,9 +68,9 @@ public class GisbTests : IDisposable {
         return (((IPEndPoint)listener.LocalEndpoint).Port, peer);
     }
 
-    private (Ilq, Ilw) Engines(bool encrypt) {
+    private (GisbSenderEngine, Ilw) Engines(bool encrypt) {
         PgpKeyRingGenerator a = Keys("Sender <a@partnera.test>"), b = Keys("Receiver <b@partnerb.test>");
-        var sender = new Ilq(null, new object());
+        var sender = new GisbSenderEngine(null, new object());
         sender.m("PARTNERA");
         sender.j("PARTNERB");
         sender.C("http://127.0.0.1/receipts");

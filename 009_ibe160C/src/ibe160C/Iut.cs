@@ -1,5 +1,5 @@
 namespace ibe160C {
-  // Events a GISB sender engine (Ilq) raises on the component that owns it.
+  // Events a GISB sender engine (GisbSenderEngine) raises on the component that owns it.
   internal interface Iut {
     void FireConnected(int statusCode, string description);
     void FireDisconnected(int statusCode, string description);

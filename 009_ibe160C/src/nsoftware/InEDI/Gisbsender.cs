@@ -29,7 +29,7 @@ namespace nsoftware.InEDI {
 		}
 		#region Member Fields
 
-		private Ilq obj;
+		private GisbSenderEngine obj;
 		private object syncObj;
 		private string rtk;
 		private System.ComponentModel.License lob;
@@ -73,7 +73,7 @@ namespace nsoftware.InEDI {
 			// attributes on the properties, so a change to one must be made to the other.
 			try {
 				this.syncObj = new object();
-				obj = new Ilq(this, syncObj);
+				obj = new GisbSenderEngine(this, syncObj);
 				obj.m("");
 				obj.j("");
 				obj.S(false);

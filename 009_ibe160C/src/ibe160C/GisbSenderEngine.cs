@@ -4,9 +4,9 @@ using ibe160C;
 
 namespace ibe160C
 {
-    internal sealed class Ilq : Cb, Ifn, zY
+    internal sealed class GisbSenderEngine : Cb, Ifn, zY
     {
-        public Ilq(object baseSocket, object delegateData) : base(baseSocket, delegateData)
+        public GisbSenderEngine(object baseSocket, object delegateData) : base(baseSocket, delegateData)
         {
             if (baseSocket is Iut) this.owner = (Iut)baseSocket;
             if (baseSocket is zY) this.logListener = (zY)baseSocket;
