@@ -14,7 +14,7 @@ using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Security;
 using Xunit;
 
-// Drives Gisbsender's engine GisbSenderEngine and Gisbreceiver's engine Ilw (what the components create) with
+// Drives Gisbsender's engine GisbSenderEngine and Gisbreceiver's engine GisbReceiverEngine (what the components create) with
 // the PGP parameters the components pass on: the sender posts to an HTTP peer on 127.0.0.1 that
 // hands the request to the receiver engine and answers with the receiver's receipt. Each side
 // has a GnuPG-style home directory (secring.gpg with its own key, pubring.gpg with both).
@@ -42,7 +42,7 @@ public class GisbTests : IDisposable {
     }
 
     // Serves one POST: the receiver engine reads it (To: parse, unwrap, receipt) and its receipt is the answer.
-    private static (int, Task<PA>) Peer(Ilw receiver) {
+    private static (int, Task<PA>) Peer(GisbReceiverEngine receiver) {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var peer = Task.Run(() => {
@@ -68,7 +68,7 @@ public class GisbTests : IDisposable {
         return (((IPEndPoint)listener.LocalEndpoint).Port, peer);
     }
 
-    private (GisbSenderEngine, Ilw) Engines(bool encrypt) {
+    private (GisbSenderEngine, GisbReceiverEngine) Engines(bool encrypt) {
         PgpKeyRingGenerator a = Keys("Sender <a@partnera.test>"), b = Keys("Receiver <b@partnerb.test>");
         var sender = new GisbSenderEngine(null, new object());
         sender.m("PARTNERA");
@@ -79,7 +79,7 @@ public class GisbTests : IDisposable {
         sender.G().C("X12");
         sender.G().v(Edi);
         foreach (var p in new[] { "homedir=" + Home(a, b), "userid=a@partnera", "passphrase=pw", "recipient-userid=b@partnerb" }) sender.w(p.Split('=')[0], p.Split('=')[1]);
-        var receiver = new Ilw(null, new object());
+        var receiver = new GisbReceiverEngine(null, new object());
         foreach (var p in new[] { "homedir=" + Home(b, a), "userid=b@partnerb", "passphrase=pw", "recipient-userid=a@partnera" }) receiver.b(p.Split('=')[0], p.Split('=')[1]);
         return (sender, receiver);
     }

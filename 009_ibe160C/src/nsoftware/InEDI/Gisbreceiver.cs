@@ -92,7 +92,7 @@ namespace nsoftware.InEDI
 		/// </summary>
 		static readonly object licenseManagerLock = new object();
 
-		private ibe160C.Ilw obj;
+		private ibe160C.GisbReceiverEngine obj;
 		private object syncObj;
 		private string rtk;
 		private License lob;
@@ -154,7 +154,7 @@ namespace nsoftware.InEDI
 				// The same sync object is passed to the inner object and used by the event
 				// marshalling below, so both lock on one monitor.
 				syncObj = new object();
-				obj = new ibe160C.Ilw(this, syncObj);
+				obj = new ibe160C.GisbReceiverEngine(this, syncObj);
 
 				// These are the initial property values. RequestStatus starts as "ok" to match its
 				// DefaultValue attribute, and the rest start empty.

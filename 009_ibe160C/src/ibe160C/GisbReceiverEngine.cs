@@ -5,7 +5,7 @@ using System.Security.Cryptography;
    
 namespace ibe160C
   {
-   internal sealed class Ilw : Jt,
+   internal sealed class GisbReceiverEngine : Jt,
             Ifn, zY
    {
 	
@@ -73,7 +73,7 @@ namespace ibe160C
 	private static string OptionPayload = "payload";
 	private static string OptionReceipt = "receipt";
 	
-	public Ilw(object owner, object c): base(c)
+	public GisbReceiverEngine(object owner, object c): base(c)
 	  {
 	    if (owner is IuK)
 	      _owner = (IuK)owner;
@@ -1534,6 +1534,6 @@ namespace ibe160C
 	  		}
 	}	
       
-  } // class Ilw
+  } // class GisbReceiverEngine
 
 } // namespace ibe160C
