@@ -1,6 +1,6 @@
 namespace ibe160C {
     // OFTP server engine of the Oftpserver component: each accepted connection is an OFTP
-    // connection engine (Ilt) that answers as ServerSSIDCode/ServerPassword; the engine holds the
+    // connection engine (OftpConnectionEngine) that answers as ServerSSIDCode/ServerPassword; the engine holds the
     // server-wide settings and certificates the connections read, passes their events on to the
     // owner, and runs the component's per-connection commands (SendFile, SendEndResponse, Logoff,
     // ExchangeCertificate).
@@ -81,7 +81,7 @@ namespace ibe160C {
         }
 
         protected internal override Jd B(System.Net.Sockets.Socket socket, string connectionId) {
-            Ilt connection = new Ilt(this, socket, adf(), Ec());
+            OftpConnectionEngine connection = new OftpConnectionEngine(this, socket, adf(), Ec());
             connection.KD(serverSSIDCode);
             connection.Kc(serverPassword);
             connection.KN(tempPath);
@@ -90,13 +90,13 @@ namespace ibe160C {
             return connection;
         }
 
-        private Ilt Oftp(string connectionId) {
-            return (Ilt)Connection(connectionId);
+        private OftpConnectionEngine Oftp(string connectionId) {
+            return (OftpConnectionEngine)Connection(connectionId);
         }
 
         /// <summary>Sends a file to the client (its SFID code the destination).</summary>
         public void o(string connectionId, string clientSFIDCode, string fileName, string virtualFileName) {
-            Ilt connection = Oftp(connectionId);
+            OftpConnectionEngine connection = Oftp(connectionId);
             connection.KQ(clientSFIDCode ?? "");
             connection.A(serverSFIDCode, fileName, virtualFileName ?? "");
         }

@@ -5,7 +5,7 @@ namespace ibe160C
     internal sealed class SmimeErrorHandler : Kt
     {
         private IlK server = null;
-        private Ilt client = null;
+        private OftpConnectionEngine client = null;
 
         public SmimeErrorHandler(IlK s)
         {
@@ -13,7 +13,7 @@ namespace ibe160C
             client = null;
         }
 
-        public SmimeErrorHandler(Ilt c)
+        public SmimeErrorHandler(OftpConnectionEngine c)
         {
             server = null;
             client = c;

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace ibe160C
 {
-	internal sealed class Ilt : nP
+	internal sealed class OftpConnectionEngine : nP
 	{
 		private IEE parentClass = null;
 		private byte[] packetBuffer = um.X;
@@ -104,7 +104,7 @@ namespace ibe160C
 		private int recipientCertStoreType = 0;
 		private string localFileNameFormat = null;
 
-		internal Ilt(IEE parentClass, System.Net.Sockets.Socket aSocket, object newSync, string localHostIP)
+		internal OftpConnectionEngine(IEE parentClass, System.Net.Sockets.Socket aSocket, object newSync, string localHostIP)
 			: base(parentClass, aSocket, newSync, localHostIP)
 		{
 			this.parentClass = parentClass;
