@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using ibe160C;
 using Xunit;
 
-// Drives As4client's engine Ifd (what the component creates) against an AS4 receiver on 127.0.0.1
+// Drives As4client's engine As4ClientEngine (what the component creates) against an AS4 receiver on 127.0.0.1
 // that takes one ebMS 3 user message and answers with a receipt signal quoting its UserMessage.
 public class As4clientTests {
     private static (int, Task<string>) Receiver(Func<string, string> receipt) {
@@ -48,8 +48,8 @@ public class As4clientTests {
     }
 
     // The engine with the component's defaults, two parties and one X12 payload.
-    private static Ifd Engine(int port) {
-        var engine = new Ifd(null, new object());
+    private static As4ClientEngine Engine(int port) {
+        var engine = new As4ClientEngine(null, new object());
         engine.IK("http://docs.oasis-open.org/ebxml-msg/as4/200902/service");
         engine.Ir("http://docs.oasis-open.org/ebxml-msg/as4/200902/action");
         engine.Ab("sha-256");

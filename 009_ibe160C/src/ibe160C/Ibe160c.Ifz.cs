@@ -9,7 +9,7 @@ namespace ibe160C {
 	/// the current HTTP request; the answer goes to responseToFile, to string properties, or to the
 	/// HTTP response, tried in that order.
 	/// </summary>
-	sealed class  Ifz : IfS {
+	sealed class  Ifz : As4EngineBase {
 		private bool usePrintWriter = (true);
 		private string responseToFile = "";
 		private bool responseToString = (false);
@@ -95,7 +95,7 @@ namespace ibe160C {
 							// Header lines end at the first empty line; the stream is then left at
 							// the start of the body.
 							do {
-								line = IfS.At(this.csx);
+								line = As4EngineBase.At(this.csx);
 								if (line.Length > 0) {
 									headerText.Append(line).Append("\r\n");
 								}

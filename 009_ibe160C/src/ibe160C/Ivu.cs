@@ -116,7 +116,7 @@ namespace ibe160C {
 			parts[0] = "errorCode: ";
 			parts[1] = this.S();
 			parts[2] = ", severity: ";
-			parts[3] = IfS.AK(this.b());
+			parts[3] = As4EngineBase.AK(this.b());
 			parts[4] = (Pb.Dp(this.j()) ? "" : (", ShortDescription: " + this.j()));
 			parts[5] = (Pb.Dp(this.i()) ? "" : (", Description: " + this.i()));
 			return string.Concat(parts);

@@ -11,7 +11,7 @@ namespace nsoftware.InEDI {
   public class As4client: System.ComponentModel.Component, Iux, JS {
     private static readonly object licenseManagerLock = new object();
 
-    private Ifd obj;
+    private As4ClientEngine obj;
     private object syncObj;
 
     private static object httpCtx = null;
@@ -45,7 +45,7 @@ namespace nsoftware.InEDI {
 // swallowed, leaving the component constructed with whatever values were already applied.
 try {
         syncObj = new object();
-        obj = new Ifd(this, syncObj);
+        obj = new As4ClientEngine(this, syncObj);
         obj.IS("");
         obj.II("");
         obj.If(0);

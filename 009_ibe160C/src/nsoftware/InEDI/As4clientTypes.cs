@@ -126,7 +126,7 @@ namespace nsoftware.InEDI.EdiCore {
 }
 
 namespace ibe160C {
-  // Events an AS4 client engine (Ifd) raises on the component that owns it.
+  // Events an AS4 client engine (As4ClientEngine) raises on the component that owns it.
   internal interface Iux : JS {
     void FireConnected(int statusCode, string description);
     void FireDisconnected(int statusCode, string description);

@@ -7,7 +7,7 @@ namespace ibe160C {
 	/// callbacks are forwarded to the owning component only when it was created by an Iux;
 	/// otherwise they go no further.
 	/// </summary>
-	sealed class  Ifd : IfS {
+	sealed class  As4ClientEngine : As4EngineBase {
 		private Iux owner = null;
 		private string postToFile = null;
 		private bool includeHeaders = (true);
@@ -15,7 +15,7 @@ namespace ibe160C {
 		private string responseFile = null;
 		private string responseHeaders = null;
 		
-		public Ifd(object component, object state) : base("AS4Client", component, state) {
+		public As4ClientEngine(object component, object state) : base("AS4Client", component, state) {
 			if (component is Iux) {
 				this.owner = (Iux) component;
 			}
@@ -267,7 +267,7 @@ namespace ibe160C {
 							if (ibe160C.Pb.Dp(this.responseHeaders)) {
 								this.responseHeaders = "";
 								do {
-									line = IfS.At(stream);
+									line = As4EngineBase.At(stream);
 									if (line.Length > 0) {
 										this.responseHeaders = (this.responseHeaders + line + "\r\n");
 									}

@@ -11,7 +11,7 @@ namespace ibe160C {
 /// <summary>
 /// The base class for the EDIIntegrator family of components.
 /// </summary>
-internal abstract class IfS : Cb, Ifn, Ifr
+internal abstract class As4EngineBase : Cb, Ifn, Ifr
 {
     //Default Configuration Settings
     private string componentName = "";
@@ -111,7 +111,7 @@ internal abstract class IfS : Cb, Ifn, Ifr
     private bool verifySignerCertChain = false;
     private CI debugSettings = new CI();
 
-    public IfS(string name, object owner, object context) : base(owner, context)
+    public As4EngineBase(string name, object owner, object context) : base(owner, context)
     {
         componentName = name;
         X = new Ivd(this);
