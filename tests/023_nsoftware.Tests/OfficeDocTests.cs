@@ -16,7 +16,7 @@ public class OfficeDocTests : IDisposable
     private readonly string path = Path.Combine(Path.GetTempPath(), "023-" + Guid.NewGuid() + ".docx");
     // The component's licence check refuses, so the tests drive the engine its constructor creates.
     private readonly OfficeDoc component = new OfficeDoc();
-    private Msd Engine => (Msd)typeof(OfficeDoc).GetField("obj", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(component);
+    private OfficeDocEngine Engine => (OfficeDocEngine)typeof(OfficeDoc).GetField("obj", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(component);
 
     public OfficeDocTests()
     {
@@ -30,8 +30,8 @@ public class OfficeDocTests : IDisposable
             Part("word/_rels/document.xml.rels", "<Relationships xmlns='http://schemas.openxmlformats.org/package/2006/relationships'><Relationship Id='rId7' Type='" + R + "/styles' Target='styles.xml'/></Relationships>");
             Part("word/styles.xml", "<w:styles xmlns:w='" + W + "'/>");
         }
-        Engine.aE(path);
-        Engine.lU();
+        Engine.SetPackagePath(path);
+        Engine.Open();
     }
 
     public void Dispose() { component.Dispose(); File.Delete(path); }
@@ -39,20 +39,20 @@ public class OfficeDocTests : IDisposable
     [Fact]
     public void ListsPartsAndRelationships()
     {
-        Assert.Equal("Test title", Engine.d("title", ""));
-        Engine.lT();
+        Assert.Equal("Test title", Engine.GetPropertyValue("title", ""));
+        Engine.ListParts();
         var parts = component.ContentTypes.Select(c => c.Target + " " + c.MediaType).ToList();
         Assert.Equal(5, parts.Count);
         Assert.Contains("/word/document.xml application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml", parts);
         Assert.Contains("/word/styles.xml application/xml", parts);
 
-        Engine.lD();
+        Engine.ReadRelationships();
         Assert.Equal(new[] { "rId1 /word/document.xml", "rId2 /docProps/core.xml" }, component.Relationships.Select(r => r.Id + " " + r.PartName));
-        Engine.aa("/word/document.xml");
-        Engine.lD();
+        Engine.SetPartName("/word/document.xml");
+        Engine.ReadRelationships();
         Relationship styles = component.Relationships.Single();
         Assert.Equal((R + "/styles", "/word/styles.xml", "application/xml"), (styles.TypeURI, styles.PartName, styles.ContentType));
-        Assert.Equal("/word/styles.xml", Engine.aC(R + "/styles"));
+        Assert.Equal("/word/styles.xml", Engine.FindPartByType(R + "/styles"));
     }
 
     [Fact]
@@ -61,11 +61,11 @@ public class OfficeDocTests : IDisposable
         var seen = new List<string>();
         component.OnStartElement += (s, e) => seen.Add(e.QName);
         component.OnCharacters += (s, e) => seen.Add("'" + e.Text + "'");
-        Engine.aa("word/document.xml");
-        Engine.lI();
+        Engine.SetPartName("word/document.xml");
+        Engine.ParsePart();
         Assert.Equal("w:document w:body w:p w:r w:t 'Hello' w:p w:r w:t 'World'", string.Join(" ", seen));
-        Engine.ag("/w:document/w:body/w:p[2]");
-        Assert.Equal(("p", "World", "body"), (Engine.lB(), Engine.lN(), Engine.lm()));
+        Engine.SetXPath("/w:document/w:body/w:p[2]");
+        Assert.Equal(("p", "World", "body"), (Engine.GetXElement(), Engine.GetXText(), Engine.GetXParent()));
         Assert.Equal("rsidR=00A1", string.Join(",", component.XAttributes.Select(a => a.Name + "=" + a.Value)));
         Assert.Equal(W, component.Namespaces.Single().URI);
     }
@@ -73,14 +73,14 @@ public class OfficeDocTests : IDisposable
     [Fact]
     public void MissingPartAndBadXmlAreReported()
     {
-        Engine.aa("/word/none.xml");
-        Assert.Equal(402, Assert.Throws<ArchiveException2>(() => Engine.lV()).GetCode());
-        Engine.aa("/word/document.xml");
-        Engine.al(Encoding.UTF8.GetBytes("<w:document"));
-        Engine.lr();
+        Engine.SetPartName("/word/none.xml");
+        Assert.Equal(402, Assert.Throws<ArchiveException2>(() => Engine.ExtractPart()).GetCode());
+        Engine.SetPartName("/word/document.xml");
+        Engine.SetPartData(Encoding.UTF8.GetBytes("<w:document"));
+        Engine.ReplacePart();
         int code = 0;
         component.OnError += (s, e) => code = e.ErrorCode;
-        Assert.Throws<ArchiveException2>(() => Engine.lI());
+        Assert.Throws<ArchiveException2>(() => Engine.ParsePart());
         Assert.Equal(403, code);
     }
 }

@@ -15,7 +15,7 @@ namespace nsoftware.RalnoLor {
   [LicenseProvider(typeof(OfficeDocExtraValues))]
   public class OfficeDoc : System.ComponentModel.Component, IFullArchiveListener {
 
-    private Msd obj;
+    private OfficeDocEngine obj;
     private object syncObj;
     private string rtk; // the run-time license key
     private License lob;
@@ -82,17 +82,17 @@ namespace nsoftware.RalnoLor {
         // syncObj is created before obj because it is shared with obj and later locked by
         // InvokeEvent while an event is marshalled.
         syncObj = new object();
-        obj = new Msd(this, syncObj);
-        obj.Ew("RalnoLor");
-    obj.EV("9152");
+        obj = new OfficeDocEngine(this, syncObj);
+        obj.SetProductCode("RalnoLor");
+    obj.SetBuildNumber("9152");
         // These calls give the settings their starting values through the same setters the public
-        // properties use: PackagePath "" (aE), PartData empty (al), PartName "" (aa), Validate
-        // true (aN) and XPath "" (ag). Validate starting true matches its DefaultValue(true).
-        obj.aE("");
-        obj.al(new byte[0]);
-        obj.aa("");
-        obj.aN(true);
-        obj.ag("");
+        // properties use: PackagePath "", PartData empty, PartName "", Validate true and XPath "".
+        // Validate starting true matches its DefaultValue(true).
+        obj.SetPackagePath("");
+        obj.SetPartData(new byte[0]);
+        obj.SetPartName("");
+        obj.SetValidate(true);
+        obj.SetXPath("");
       } catch (ArchiveException2) {
       }
 
@@ -240,7 +240,7 @@ namespace nsoftware.RalnoLor {
           // passed to obj with the code -1, and then the method continues normally.
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the BeginFile event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
 
         skip[0] = e._Skip;
@@ -275,7 +275,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the Characters event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
 
       }
@@ -309,7 +309,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the Comment event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
 
       }
@@ -345,7 +345,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the EndElement event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
       }
     }
@@ -376,7 +376,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the EndFile event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
       }
     }
@@ -410,7 +410,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the EndPrefixMapping event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
       }
     }
@@ -442,7 +442,7 @@ namespace nsoftware.RalnoLor {
         catch (Exception ex)
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
       }
     }
@@ -476,7 +476,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the EvalEntity event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
         value[0] = e._Value;
       }
@@ -509,7 +509,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the IgnorableWhitespace event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
       }
     }
@@ -541,7 +541,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the Meta event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
       }
     }
@@ -575,7 +575,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the Overwrite event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
         filename[0] = e._Filename;
         overwrite[0] = e._Overwrite;
@@ -608,7 +608,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the PI event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
       }
     }
@@ -643,7 +643,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the Progress event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
       }
     }
@@ -675,7 +675,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the SpecialSection event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
       }
     }
@@ -710,7 +710,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the StartElement event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
       }
     }
@@ -746,7 +746,7 @@ namespace nsoftware.RalnoLor {
         {
           ArchiveException2 ce = new ArchiveException2(ex, -1, "An unhandled error occurred in the StartPrefixMapping event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.aN(ce);
+          obj.HandleEventError(ce);
         }
       }
     }
@@ -825,7 +825,7 @@ namespace nsoftware.RalnoLor {
         try {
           // Each read wraps the current internal list in a new ContentTypeList object. The same
           // pattern is used by the other collection properties.
-          return new ContentTypeList(this.obj.aP(),true);
+          return new ContentTypeList(this.obj.GetContentTypes(),true);
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -844,7 +844,7 @@ namespace nsoftware.RalnoLor {
     public XMLNamespaceList Namespaces {
       get {
         try {
-          return new XMLNamespaceList(this.obj.aS(),true);
+          return new XMLNamespaceList(this.obj.GetNamespaces(),true);
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -863,13 +863,13 @@ namespace nsoftware.RalnoLor {
     public string PackagePath {
       get {
         try {
-          return this.obj.aO();
+          return this.obj.GetPackagePath();
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
       set {
         try {
-          this.obj.aE(value);
+          this.obj.SetPackagePath(value);
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -888,7 +888,7 @@ namespace nsoftware.RalnoLor {
     public PackagePropertyList PackageProperties {
       get {
         try {
-          return new PackagePropertyList(this.obj.ak(),true);
+          return new PackagePropertyList(this.obj.GetPackageProperties(),true);
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -907,7 +907,7 @@ namespace nsoftware.RalnoLor {
     public byte[] PartDataB {
       get {
         try {
-          return this.obj.aH();
+          return this.obj.GetPartData();
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -915,7 +915,7 @@ namespace nsoftware.RalnoLor {
         try {
           // The array is cloned before it is stored, so later changes to the caller's array do not
           // affect the part data. A null value is passed through as null.
-          this.obj.al(value != null ? (byte[])value.Clone():null);
+          this.obj.SetPartData(value != null ? (byte[])value.Clone():null);
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -936,13 +936,13 @@ namespace nsoftware.RalnoLor {
         try {
           // Text is decoded, and on set encoded, with the same charset obj.G() that the event args
           // receive. Reads and writes therefore round-trip consistently for that charset.
-          return TextCodec2.s(this.obj.aH(), this.obj.G());
+          return TextCodec2.s(this.obj.GetPartData(), this.obj.G());
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
       set {
         try {
-          this.obj.al(TextCodec2.M(value, this.obj.G()));
+          this.obj.SetPartData(TextCodec2.M(value, this.obj.G()));
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -959,7 +959,7 @@ namespace nsoftware.RalnoLor {
       try {
         // Only the value range from offset to offset + length is stored. For example, offset 2 and
         // length 3 on a 10-byte array stores bytes 2, 3 and 4.
-        this.obj.al(PathHelper.M(value, offset, length));
+        this.obj.SetPartData(PathHelper.M(value, offset, length));
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }
@@ -977,13 +977,13 @@ namespace nsoftware.RalnoLor {
     public string PartName {
       get {
         try {
-          return this.obj.aF();
+          return this.obj.GetPartName();
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
       set {
         try {
-          this.obj.aa(value);
+          this.obj.SetPartName(value);
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -998,7 +998,7 @@ namespace nsoftware.RalnoLor {
     public RelationshipList Relationships {
       get {
         try {
-          return new RelationshipList(this.obj.aQ(),true);
+          return new RelationshipList(this.obj.GetRelationships(),true);
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -1017,13 +1017,13 @@ namespace nsoftware.RalnoLor {
     public bool Validate {
       get {
         try {
-          return this.obj.ax();
+          return this.obj.GetValidate();
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
       set {
         try {
-          this.obj.aN(value);
+          this.obj.SetValidate(value);
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -1038,7 +1038,7 @@ namespace nsoftware.RalnoLor {
     public XMLAttributeList XAttributes {
       get {
         try {
-          return new XMLAttributeList(this.obj.aZ(),true);
+          return new XMLAttributeList(this.obj.GetXAttributes(),true);
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -1053,7 +1053,7 @@ namespace nsoftware.RalnoLor {
     public XMLElementList XChildren {
       get {
         try {
-          return new XMLElementList(this.obj.lY(),true);
+          return new XMLElementList(this.obj.GetXChildren(),true);
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -1073,7 +1073,7 @@ namespace nsoftware.RalnoLor {
     public string XElement {
       get {
         try {
-          return this.obj.lB();
+          return this.obj.GetXElement();
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -1095,7 +1095,7 @@ namespace nsoftware.RalnoLor {
     public string XNamespace {
       get {
         try {
-          return this.obj.lJ();
+          return this.obj.GetXNamespace();
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -1115,7 +1115,7 @@ namespace nsoftware.RalnoLor {
     public string XParent {
       get {
         try {
-          return this.obj.lm();
+          return this.obj.GetXParent();
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -1131,13 +1131,13 @@ namespace nsoftware.RalnoLor {
     public string XPath {
       get {
         try {
-          return this.obj.lE();
+          return this.obj.GetXPath();
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
       set {
         try {
-          this.obj.ag(value);
+          this.obj.SetXPath(value);
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -1159,7 +1159,7 @@ namespace nsoftware.RalnoLor {
     public string XPrefix {
       get {
         try {
-          return this.obj.la();
+          return this.obj.GetXPrefix();
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -1176,7 +1176,7 @@ namespace nsoftware.RalnoLor {
     public string XSubTree {
       get {
         try {
-          return this.obj.ll();
+          return this.obj.GetXSubTree();
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -1197,7 +1197,7 @@ namespace nsoftware.RalnoLor {
     public string XText {
       get {
         try {
-          return this.obj.lN();
+          return this.obj.GetXText();
         }
         catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
       }
@@ -1215,7 +1215,7 @@ namespace nsoftware.RalnoLor {
       // wraps ArchiveException2 in RalnoLorException tagged "OfficeDoc".
       RTKCheck();
       try {
-        this.obj.lC();
+        this.obj.Close();
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }
@@ -1245,7 +1245,7 @@ namespace nsoftware.RalnoLor {
       }
       RTKCheck();
       try {
-        return this.obj.ED(configurationString);
+        return this.obj.Config(configurationString);
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }
@@ -1262,7 +1262,7 @@ namespace nsoftware.RalnoLor {
     public void ExtractPart() {
       RTKCheck();
       try {
-        this.obj.lV();
+        this.obj.ExtractPart();
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }
@@ -1278,7 +1278,7 @@ namespace nsoftware.RalnoLor {
       RTKCheck();
       try {
         // Per the summary, an empty string means no part of that type was found, not an error.
-        return this.obj.aC(typeURI);
+        return this.obj.FindPartByType(typeURI);
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }
@@ -1293,7 +1293,7 @@ namespace nsoftware.RalnoLor {
     public string GetPropertyValue(string propName, string propNamespace) {
       RTKCheck();
       try {
-        return this.obj.d(propName, propNamespace);
+        return this.obj.GetPropertyValue(propName, propNamespace);
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }
@@ -1310,7 +1310,7 @@ namespace nsoftware.RalnoLor {
       try {
         // This has to run before PartName can select an arbitrary part. It is also the step that
         // fills Relationships, ContentTypes and PackageProperties.
-        this.obj.lT();
+        this.obj.ListParts();
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }
@@ -1323,7 +1323,7 @@ namespace nsoftware.RalnoLor {
     public void Open() {
       RTKCheck();
       try {
-        this.obj.lU();
+        this.obj.Open();
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }
@@ -1337,7 +1337,7 @@ namespace nsoftware.RalnoLor {
     public void ParsePart() {
       RTKCheck();
       try {
-        this.obj.lI();
+        this.obj.ParsePart();
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }
@@ -1352,7 +1352,7 @@ namespace nsoftware.RalnoLor {
       RTKCheck();
       try {
         // Per the summary, call this after ListParts so the root part can be located.
-        this.obj.lD();
+        this.obj.ReadRelationships();
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }
@@ -1367,7 +1367,7 @@ namespace nsoftware.RalnoLor {
       try {
         // The part named by PartName is replaced with the current PartData, so set both before
         // calling this.
-        this.obj.lr();
+        this.obj.ReplacePart();
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }
@@ -1381,7 +1381,7 @@ namespace nsoftware.RalnoLor {
     public void Reset() {
       RTKCheck();
       try {
-        this.obj.lO();
+        this.obj.Reset();
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }
@@ -1396,7 +1396,7 @@ namespace nsoftware.RalnoLor {
     public string ResolveContentType() {
       RTKCheck();
       try {
-        return this.obj.lw();
+        return this.obj.ResolveContentType();
       }
       catch(ArchiveException2 ex) { throw new RalnoLorException(ex, "OfficeDoc"); }
     }

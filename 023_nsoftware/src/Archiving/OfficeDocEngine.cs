@@ -11,7 +11,7 @@ namespace Archiving {
   /// [Content_Types].xml, relationships (_rels/*.rels), package properties and XML parts. A part
   /// is parsed with events, navigated by XPath, extracted or replaced.
   /// </summary>
-  internal class Msd : ByteConstants, IDisposable {
+  internal class OfficeDocEngine : ByteConstants, IDisposable {
     private const int ErrNotOpen = 401, ErrNoPart = 402, ErrBadPackage = 403, ErrXPath = 404, ErrConfig = 405, ErrNotParsed = 406;
     private const string PackageRelNs = "http://schemas.openxmlformats.org/package/2006/relationships";
     private const string ContentTypesNs = "http://schemas.openxmlformats.org/package/2006/content-types";
@@ -35,34 +35,34 @@ namespace Archiving {
     private XmlDocument document;
     private XmlElement current;
 
-    public Msd(IFullArchiveListener listener, object syncRoot) : base(syncRoot) {
+    public OfficeDocEngine(IFullArchiveListener listener, object syncRoot) : base(syncRoot) {
       this.listener = listener;
     }
 
-    public void Ew(string value) { productCode = value; }
-    public void EV(string value) { buildNumber = value; }
+    public void SetProductCode(string value) { productCode = value; }
+    public void SetBuildNumber(string value) { buildNumber = value; }
     public string G() { return GetCharset(); }
     public object q() { return GetSyncRoot(); }
-    public void aN(ArchiveException2 e) { eventError = e; }
+    public void HandleEventError(ArchiveException2 e) { eventError = e; }
 
-    public IList aP() { return contentTypes; }
-    public IList aS() { return namespaces; }
-    public IList ak() { return properties; }
-    public IList aQ() { return relationships; }
-    public IList aZ() { return xattributes; }
-    public IList lY() { return xchildren; }
-    public string aO() { return packagePath; }
-    public void aE(string value) { packagePath = value ?? ""; }
-    public byte[] aH() { return partData; }
-    public void al(byte[] value) { partData = value; }
-    public string aF() { return partName; }
-    public void aa(string value) { partName = value ?? ""; }
-    public bool ax() { return validate; }
-    public void aN(bool value) { validate = value; }
-    public string lE() { return xpath; }
+    public IList GetContentTypes() { return contentTypes; }
+    public IList GetNamespaces() { return namespaces; }
+    public IList GetPackageProperties() { return properties; }
+    public IList GetRelationships() { return relationships; }
+    public IList GetXAttributes() { return xattributes; }
+    public IList GetXChildren() { return xchildren; }
+    public string GetPackagePath() { return packagePath; }
+    public void SetPackagePath(string value) { packagePath = value ?? ""; }
+    public byte[] GetPartData() { return partData; }
+    public void SetPartData(byte[] value) { partData = value; }
+    public string GetPartName() { return partName; }
+    public void SetPartName(string value) { partName = value ?? ""; }
+    public bool GetValidate() { return validate; }
+    public void SetValidate(bool value) { validate = value; }
+    public string GetXPath() { return xpath; }
 
     /// <summary>Selects the element of the parsed part that the XPath names.</summary>
-    public void ag(string value) {
+    public void SetXPath(string value) {
       if (document == null) throw new ArchiveException2(ErrNotParsed, "No part has been parsed.");
       XmlNamespaceManager nsm = new XmlNamespaceManager(document.NameTable);
       foreach (XmlAttribute a in document.SelectNodes("//namespace::*")) {
@@ -79,14 +79,14 @@ namespace Archiving {
       Select(found);
     }
 
-    public string lB() { return current == null ? "" : current.LocalName; }
-    public string lJ() { return current == null ? "" : current.NamespaceURI; }
-    public string lm() { return current != null && current.ParentNode is XmlElement ? current.ParentNode.LocalName : ""; }
-    public string la() { return current == null ? "" : current.Prefix; }
-    public string ll() { return current == null ? "" : current.OuterXml; }
-    public string lN() { return current == null ? "" : current.InnerText; }
+    public string GetXElement() { return current == null ? "" : current.LocalName; }
+    public string GetXNamespace() { return current == null ? "" : current.NamespaceURI; }
+    public string GetXParent() { return current != null && current.ParentNode is XmlElement ? current.ParentNode.LocalName : ""; }
+    public string GetXPrefix() { return current == null ? "" : current.Prefix; }
+    public string GetXSubTree() { return current == null ? "" : current.OuterXml; }
+    public string GetXText() { return current == null ? "" : current.InnerText; }
 
-    public string ED(string configurationString) {
+    public string Config(string configurationString) {
       string name = configurationString, value = null;
       int eq = configurationString.IndexOf('=');
       if (eq >= 0) { name = configurationString.Substring(0, eq).Trim(); value = configurationString.Substring(eq + 1).Trim(); }
@@ -99,8 +99,8 @@ namespace Archiving {
     }
 
     /// <summary>Opens the package: reads the content types and the package properties.</summary>
-    public void lU() {
-      lC();
+    public void Open() {
+      Close();
       try {
         package = ZipFile.OpenRead(packagePath);
       } catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException || e is ArgumentException) {
@@ -116,13 +116,13 @@ namespace Archiving {
       ReadProperties();
     }
 
-    public void lC() {
+    public void Close() {
       if (package != null) package.Dispose();
       package = null;
     }
 
     /// <summary>Lists every part of the package in ContentTypes with the content type it resolves to.</summary>
-    public void lT() {
+    public void ListParts() {
       CheckOpen();
       ArrayList parts = new ArrayList();
       foreach (ZipArchiveEntry entry in package.Entries) {
@@ -135,14 +135,14 @@ namespace Archiving {
     }
 
     /// <summary>Reads the relationships of PartName (of the package when PartName is empty or "/").</summary>
-    public void lD() {
+    public void ReadRelationships() {
       CheckOpen();
       relationships.Clear();
       relationships.AddRange(ReadRels(partName));
     }
 
     /// <summary>The part that a relationship of this type points to, searched from the package down.</summary>
-    public string aC(string typeUri) {
+    public string FindPartByType(string typeUri) {
       CheckOpen();
       ArrayList sources = new ArrayList { "/" };
       foreach (ZipArchiveEntry entry in package.Entries) {
@@ -159,20 +159,20 @@ namespace Archiving {
       return "";
     }
 
-    public string d(string propName, string propNamespace) {
+    public string GetPropertyValue(string propName, string propNamespace) {
       foreach (NativePackageProperty p in properties) {
         if (p.o() == propName && (string.IsNullOrEmpty(propNamespace) || p.c() == propNamespace)) return p.G();
       }
       throw new ArchiveException2(ErrNoPart, "Property not found: " + propName);
     }
 
-    public string lw() {
+    public string ResolveContentType() {
       CheckOpen();
       return Resolve(NormalPartName(partName));
     }
 
     /// <summary>PartData becomes the bytes of PartName, as stored.</summary>
-    public void lV() {
+    public void ExtractPart() {
       CheckOpen();
       string name = NormalPartName(partName);
       bool[] skip = new bool[1];
@@ -184,7 +184,7 @@ namespace Archiving {
     }
 
     /// <summary>Parses PartName as XML, firing the parse events; afterwards XPath navigates it.</summary>
-    public void lI() {
+    public void ParsePart() {
       CheckOpen();
       string name = NormalPartName(partName);
       byte[] data = ReadPart(name);
@@ -206,9 +206,9 @@ namespace Archiving {
     }
 
     /// <summary>Writes PartData into the package as PartName (a new part or a replacement).</summary>
-    public void lr() {
+    public void ReplacePart() {
       string name = NormalPartName(partName);
-      lC();
+      Close();
       try {
         using (System.IO.Compression.ZipArchive zip = ZipFile.Open(packagePath, ZipArchiveMode.Update)) {
           ZipArchiveEntry old = zip.GetEntry(name.Substring(1));
@@ -218,17 +218,17 @@ namespace Archiving {
       } catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException) {
         throw new ArchiveException2(e, ErrBadPackage, "Cannot update package " + packagePath + ": " + e.Message);
       }
-      lU();
+      Open();
     }
 
-    public void lO() {
-      lC();
+    public void Reset() {
+      Close();
       packagePath = ""; partName = ""; partData = w; xpath = ""; validate = true;
       document = null; current = null; eventError = null;
       contentTypes.Clear(); namespaces.Clear(); properties.Clear(); relationships.Clear(); xattributes.Clear(); xchildren.Clear();
     }
 
-    public void Dispose() { lC(); }
+    public void Dispose() { Close(); }
 
     private void CheckOpen() {
       if (package == null) throw new ArchiveException2(ErrNotOpen, "No package is open.");
