@@ -9,7 +9,7 @@ using System.Web.Hosting;
 using nsoftware.RalnoLor;
 using Xunit;
 
-// The component's licence check refuses, so the tests drive the engine it creates (ipz60d) in a
+// The component's licence check refuses, so the tests drive the engine it creates (AspxcompressorEngine) in a
 // request that the test makes: a worker request that accepts gzip and deflate and keeps what is sent.
 public class AspxcompressorTests
 {
@@ -38,12 +38,12 @@ public class AspxcompressorTests
         string page = string.Concat(System.Linq.Enumerable.Repeat("<p>Hello from the page.</p>", 100));
         var worker = new Worker();
         var context = new HttpContext(worker);
-        var engine = new nsoftware.core.ipz60d(null, null);
-        engine.b((int)format);
+        var engine = new nsoftware.core.AspxcompressorEngine(null, null);
+        engine.SetCompressionFormat((int)format);
         HttpContext.Current = context;
         try
         {
-            engine.a(EventArgs.Empty);
+            engine.OnInit(EventArgs.Empty);
             context.Response.Write(page);
             typeof(HttpResponse).GetMethod("Flush", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(bool) }, null).Invoke(context.Response, new object[] { true });
         }
@@ -51,7 +51,7 @@ public class AspxcompressorTests
         {
             HttpContext.Current = null;
         }
-        Assert.True(engine.f() && engine.a());
+        Assert.True(engine.GetBrowserAcceptsDeflate() && engine.GetBrowserAcceptsGzip());
         Assert.Equal(expected, worker.Encoding);
         byte[] sent = worker.Sent.ToArray();
         Assert.True(sent.Length < page.Length / 10);

@@ -10,7 +10,7 @@ namespace nsoftware.RalnoLor {
  System.ComponentModel.DefaultEventAttribute("OnApplyFilter")]
 public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.core.ipz60o
 {
-  internal nsoftware.core.ipz60d obj;
+  internal nsoftware.core.AspxcompressorEngine obj;
   private Aspxcompressor.OnApplyFilterHandler applyFilterHandlers;
 
   private static readonly Object licenseManagerLock = new Object();
@@ -111,7 +111,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
 
     // If this construction throws ipz60bf, obj stays null and the constructor still goes on.
     try {
-      obj = new nsoftware.core.ipz60d(this,this);
+      obj = new nsoftware.core.AspxcompressorEngine(this,this);
     } catch (nsoftware.core.ipz60bf) {
     }
 
@@ -155,7 +155,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
   protected override void OnInit(EventArgs e)
   {
     // obj receives Init before the base class raises the Init event.
-    obj.a(e);
+    obj.OnInit(e);
     base.OnInit(e);
   }
 
@@ -198,7 +198,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
   /// This callback raises OnApplyFilter. Exceptions from handlers are swallowed, so a failing
   /// subscriber cannot stop the caller.
   /// </summary>
-  void nsoftware.core.ipz60o.a() {
+  void nsoftware.core.ipz60o.FireApplyFilter() {
     if (applyFilterHandlers != null) {
       AspxcompressorApplyFilterEventArgs e = new AspxcompressorApplyFilterEventArgs();
       try {applyFilterHandlers(this,e);} catch {} ;
@@ -212,7 +212,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
   System.ComponentModel.Browsable(false)]
   public string Browser {
     get {
-      String ret = obj.e();
+      String ret = obj.GetBrowser();
       return ret;
     }
   }
@@ -224,7 +224,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
   System.ComponentModel.Browsable(false)]
   public bool BrowserAcceptsDeflate {
     get {
-      bool ret = obj.f();
+      bool ret = obj.GetBrowserAcceptsDeflate();
       return ret;
     }
   }
@@ -236,7 +236,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
   System.ComponentModel.Browsable(false)]
   public bool BrowserAcceptsGzip {
     get {
-      bool ret = obj.a();
+      bool ret = obj.GetBrowserAcceptsGzip();
       return ret;
     }
   }
@@ -250,14 +250,14 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
     get {
       // The stored int is cast straight to the enum, so it relies on the member order of
       // AspxcompressorCompressionFormats.
-      AspxcompressorCompressionFormats ret = (AspxcompressorCompressionFormats) obj.d();
+      AspxcompressorCompressionFormats ret = (AspxcompressorCompressionFormats) obj.GetCompressionFormat();
       return ret;
     }
     set
     {
       try
     {
-      obj.b((int) value);
+      obj.SetCompressionFormat((int) value);
         }
     catch (nsoftware.core.ipz60bf e) {
       throw new RalnoLorAspxcompressorException(e);
@@ -275,14 +275,14 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
   System.ComponentModel.Browsable(false)]
   public int CompressionLevel {
     get {
-      int ret = obj.b();
+      int ret = obj.GetCompressionLevel();
       return ret;
     }
     set
     {
       try
     {
-      obj.a(value);
+      obj.SetCompressionLevel(value);
         }
     catch (nsoftware.core.ipz60bf e) {
       throw new RalnoLorAspxcompressorException(e);
@@ -293,7 +293,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
     try {
       // The string is converted to ipz60c before the call to obj and converted back on return.
       // Errors are rethrown as the public exception type.
-      return nsoftware.core.j2cs.ipz60c.a(obj.v(nsoftware.core.j2cs.ipz60c.a(configurationString)));
+      return nsoftware.core.j2cs.ipz60c.a(obj.Config(nsoftware.core.j2cs.ipz60c.a(configurationString)));
     }
     catch(nsoftware.core.ipz60bf e)
     {
@@ -307,7 +307,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
   /// </summary>
   public void InstallFilter() {
     try {
-      obj.c();
+      obj.InstallFilter();
     }
     catch(nsoftware.core.ipz60bf e)
     {

@@ -73,7 +73,7 @@ namespace nsoftware.core {
     public ipz60i(object container) { this.container = container; }
 
     /// <summary>Config: "name=value" sets, "name" reads. The engine has no settings of its own.</summary>
-    public ipz60c v(ipz60c setting) {
+    public ipz60c Config(ipz60c setting) {
       string text = ipz60c.a(setting) ?? "";
       if (text.Length == 0) return ipz60c.a("");
       int eq = text.IndexOf('=');

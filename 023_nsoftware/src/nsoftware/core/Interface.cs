@@ -49,10 +49,10 @@ internal interface ipz60j {
 }
 
 /// <summary>
-/// Aspxcompressor implements this explicitly; its a() raises OnApplyFilter.
+/// Aspxcompressor implements this explicitly; its FireApplyFilter() raises OnApplyFilter.
 /// </summary>
 internal interface ipz60o {
-  void a();
+  void FireApplyFilter();
 }
 
 }

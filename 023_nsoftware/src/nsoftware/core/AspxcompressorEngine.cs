@@ -4,7 +4,7 @@ namespace nsoftware.core
     using System;
     using System.Runtime.CompilerServices;
 
-    internal class ipz60d : ipz60i
+    internal class AspxcompressorEngine : ipz60i
     {
         private ipz60o listener;
         private int encodingMode;
@@ -13,10 +13,10 @@ namespace nsoftware.core
         private int compressionLevel;
 
         /// <summary>
-        /// compressionLevel starts at 4, inside the 1..6 range enforced by a(int). The owner is
-        /// kept as listener only if it implements ipz60o.
+        /// compressionLevel starts at 4, inside the 1..6 range enforced by SetCompressionLevel. The
+        /// owner is kept as listener only if it implements ipz60o.
         /// </summary>
-        public ipz60d(object owner, object container) : base(container)
+        public AspxcompressorEngine(object owner, object container) : base(container)
         {
             this.listener = null;
             this.encodingMode = 0;
@@ -29,13 +29,13 @@ namespace nsoftware.core
             }
         }
 
-        public int d()
+        public int GetCompressionFormat()
         {
             int mode = this.encodingMode;
             return mode;
         }
 
-        public string e()
+        public string GetBrowser()
         {
             string str;
             // Outside an HTTP request there is no browser, so an empty string is returned.
@@ -50,13 +50,13 @@ namespace nsoftware.core
             return str;
         }
 
-        public bool f()
+        public bool GetBrowserAcceptsDeflate()
         {
             bool deflate = this.acceptsDeflate;
             return deflate;
         }
 
-        public bool a()
+        public bool GetBrowserAcceptsGzip()
         {
             bool gzip = this.acceptsGzip;
             return gzip;
@@ -79,7 +79,7 @@ namespace nsoftware.core
                 this.acceptsGzip = acceptEncoding.ToLower().IndexOf("gzip") != -1;
                 if (this.listener != null)
                 {
-                    this.listener.a();
+                    this.listener.FireApplyFilter();
                 }
                 ipz60as compressor = new ipz60as(new object(), new object());
                 compressor.a(true);
@@ -103,7 +103,7 @@ namespace nsoftware.core
             }
         }
 
-        internal void a(EventArgs args)
+        internal void OnInit(EventArgs args)
         {
             if (System.Web.HttpContext.Current != null)
             {
@@ -111,10 +111,10 @@ namespace nsoftware.core
             }
         }
 
-        public void c()
+        public void InstallFilter()
         {
             // Throws NullReferenceException if called without a current HttpContext, unlike
-            // a(EventArgs), which checks for one.
+            // OnInit, which checks for one.
             System.Web.HttpApplication applicationInstance = System.Web.HttpContext.Current.ApplicationInstance;
             if (applicationInstance != null)
             {
@@ -122,7 +122,7 @@ namespace nsoftware.core
             }
         }
 
-        public void b(int mode)
+        public void SetCompressionFormat(int mode)
         {
             // Values outside 0..3 are ignored silently, and the previous mode stays in effect.
             if ((mode >= 0) && (mode <= 3))
@@ -131,13 +131,13 @@ namespace nsoftware.core
             }
         }
 
-        public int b()
+        public int GetCompressionLevel()
         {
             int level = this.compressionLevel;
             return level;
         }
 
-        public void a(int level)
+        public void SetCompressionLevel(int level)
         {
             // The level is clamped rather than rejected. For example, 0 becomes 1 and 9 becomes 6.
             if (level < 1)
