@@ -153,7 +153,7 @@ namespace Archiving {
       }
       foreach (string source in sources) {
         foreach (NativeRelationship r in ReadRels(source)) {
-          if (r.M() == typeUri) return r.G();
+          if (r.GetTypeURI() == typeUri) return r.GetPartName();
         }
       }
       return "";
@@ -299,8 +299,8 @@ namespace Archiving {
     private void ReadProperties() {
       properties.Clear();
       foreach (NativeRelationship r in ReadRels("/")) {
-        if (!r.M().EndsWith("-properties")) continue;
-        XmlDocument doc = LoadXml(r.G());
+        if (!r.GetTypeURI().EndsWith("-properties")) continue;
+        XmlDocument doc = LoadXml(r.GetPartName());
         if (doc == null) continue;
         foreach (XmlElement e in doc.DocumentElement.ChildNodes.OfType()) {
           if (e.LocalName == "property" && e.HasAttribute("fmtid")) {

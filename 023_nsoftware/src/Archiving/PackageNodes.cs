@@ -43,11 +43,11 @@ namespace Archiving {
       this.contentType = contentType ?? "";
     }
 
-    public string d() { return contentType; }
-    public string e() { return id; }
-    public string G() { return partName; }
-    public string M() { return typeUri; }
-    public object p() { return MemberwiseClone(); }
+    public string GetContentType() { return contentType; }
+    public string GetId() { return id; }
+    public string GetPartName() { return partName; }
+    public string GetTypeURI() { return typeUri; }
+    public object Clone() { return MemberwiseClone(); }
   }
 
   /// <summary>A package property (core, extended or custom).</summary>

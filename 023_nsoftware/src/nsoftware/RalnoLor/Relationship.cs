@@ -32,7 +32,7 @@ namespace nsoftware.RalnoLor  {
     public string ContentType {
       get {
         try {
-          return obj.d();
+          return obj.GetContentType();
         } catch(ArchiveException2 ex) {
           throw new RalnoLorException(ex);
         }
@@ -43,7 +43,7 @@ namespace nsoftware.RalnoLor  {
     public string Id {
       get {
         try {
-          return obj.e();
+          return obj.GetId();
         } catch(ArchiveException2 ex) {
           throw new RalnoLorException(ex);
         }
@@ -54,7 +54,7 @@ namespace nsoftware.RalnoLor  {
     public string PartName {
       get {
         try {
-          return obj.G();
+          return obj.GetPartName();
         } catch(ArchiveException2 ex) {
           throw new RalnoLorException(ex);
         }
@@ -65,7 +65,7 @@ namespace nsoftware.RalnoLor  {
     public string TypeURI {
       get {
         try {
-          return obj.M();
+          return obj.GetTypeURI();
         } catch(ArchiveException2 ex) {
           throw new RalnoLorException(ex);
         }
@@ -89,7 +89,7 @@ public void Dispose() {
 /// the original.
 /// </summary>
 public object Clone() {
-  return new Relationship((NativeRelationship)obj.p());
+  return new Relationship((NativeRelationship)obj.Clone());
 }
 
 [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
