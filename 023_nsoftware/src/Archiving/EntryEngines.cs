@@ -26,17 +26,17 @@ namespace Archiving {
       this.decompressedName = decompressedName ?? "";
     }
 
-    public long G() { return compressedDate; }
-    public void q(long value) { compressedDate = value; }
-    public string K() { return compressedName; }
-    public void L(string value) { compressedName = value ?? ""; }
-    public long L() { return compressedSize; }
-    public string MM() { return decompressedName; }
-    public void p(string value) { decompressedName = value ?? ""; }
-    public long Ms() { return decompressedSize; }
-    public byte[] Md() { return inputData; }
-    public void Ih(byte[] value) { inputData = value; }
-    public void i(byte[] data, int offset, int length) { inputData = PathHelper.CopyRange(data, offset, length); }
+    public long GetCompressedDate() { return compressedDate; }
+    public void SetCompressedDate(long value) { compressedDate = value; }
+    public string GetCompressedName() { return compressedName; }
+    public void SetCompressedName(string value) { compressedName = value ?? ""; }
+    public long GetCompressedSize() { return compressedSize; }
+    public string GetDecompressedName() { return decompressedName; }
+    public void SetDecompressedName(string value) { decompressedName = value ?? ""; }
+    public long GetDecompressedSize() { return decompressedSize; }
+    public byte[] GetInputData() { return inputData; }
+    public void SetInputData(byte[] value) { inputData = value; }
+    public void SetInputData(byte[] data, int offset, int length) { inputData = PathHelper.CopyRange(data, offset, length); }
 
     public string GetCharset() { return charset; }
     public string GetEncoding() { return charset; }
@@ -58,14 +58,14 @@ namespace Archiving {
 
     internal ArchiveStream2 inputStream;
 
-    public string Mq() { return hardLinkName; }
-    public void II(string value) { hardLinkName = value ?? ""; }
+    public string GetHardLinkName() { return hardLinkName; }
+    public void SetHardLinkName(string value) { hardLinkName = value ?? ""; }
 
-    public string Mx() { return permissions; }
-    public void Ig(string value) { permissions = value ?? ""; }
+    public string GetPermissions() { return permissions; }
+    public void SetPermissions(string value) { permissions = value ?? ""; }
 
-    public string MN() { return symLinkName; }
-    public void Ic(string value) { symLinkName = value ?? ""; }
+    public string GetSymLinkName() { return symLinkName; }
+    public void SetSymLinkName(string value) { symLinkName = value ?? ""; }
   }
 
   /// <summary>A ZIP entry: adds attributes, comment, level, CRC, hash, encryption and streams.</summary>
@@ -86,27 +86,27 @@ namespace Archiving {
     public ZipEngine(string compressedName, string decompressedName) : base(compressedName, decompressedName) {}
     public ZipEngine(string compressedName, ArchiveStream2 inputStream) : base(compressedName, "") { this.inputStream = inputStream; }
 
-    public int h() { return attributes; }
-    public void A(int value) { attributes = value; }
-    public string d() { return comment; }
-    public void b(string value) { comment = value ?? ""; }
-    public int c() { return compressionLevel; }
+    public int GetAttributes() { return attributes; }
+    public void SetAttributes(int value) { attributes = value; }
+    public string GetComment() { return comment; }
+    public void SetComment(string value) { comment = value ?? ""; }
+    public int GetCompressionLevel() { return compressionLevel; }
 
-    public void d(int value) {
+    public void SetCompressionLevel(int value) {
       if (value < 0 || value > 9) throw new ArchiveException2(312, "Compression level must be between 0 and 9.");
       compressionLevel = value;
     }
 
-    public long MV() { return crc; }
-    public int MY() { return encryptionAlgorithm; }
-    public void IU(int value) { encryptionAlgorithm = value; }
-    public string MI() { return hash; }
-    public ArchiveStream2 MU() { return inputStream; }
-    public void IE(ArchiveStream2 value) { inputStream = value; }
-    public ArchiveStream2 MO() { return outputStream; }
-    public void IT(ArchiveStream2 value) { outputStream = value; }
-    public string Mh() { return password; }
-    public void IV(string value) { password = value ?? ""; }
-    public bool MT() { return passwordRequired; }
+    public long GetCRC() { return crc; }
+    public int GetEncryptionAlgorithm() { return encryptionAlgorithm; }
+    public void SetEncryptionAlgorithm(int value) { encryptionAlgorithm = value; }
+    public string GetHash() { return hash; }
+    public ArchiveStream2 GetInputStream() { return inputStream; }
+    public void SetInputStream(ArchiveStream2 value) { inputStream = value; }
+    public ArchiveStream2 GetOutputStream() { return outputStream; }
+    public void SetOutputStream(ArchiveStream2 value) { outputStream = value; }
+    public string GetPassword() { return password; }
+    public void SetPassword(string value) { password = value ?? ""; }
+    public bool GetPasswordRequired() { return passwordRequired; }
   }
 }

@@ -79,7 +79,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.G();
+               return obj.GetCompressedDate();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -89,7 +89,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.q(value);
+               obj.SetCompressedDate(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -105,7 +105,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.K();
+               return obj.GetCompressedName();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -115,7 +115,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.L(value);
+               obj.SetCompressedName(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -134,7 +134,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.L();
+               return obj.GetCompressedSize();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -149,7 +149,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.MM();
+               return obj.GetDecompressedName();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -159,7 +159,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.p(value);
+               obj.SetDecompressedName(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -175,7 +175,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.Ms();
+               return obj.GetDecompressedSize();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -190,7 +190,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.Mq();
+               return obj.GetHardLinkName();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -200,7 +200,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.II(value);
+               obj.SetHardLinkName(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -219,7 +219,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.Md();
+               return obj.GetInputData();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -229,7 +229,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.Ih((value == null) ? null : (byte[])value.Clone());
+               obj.SetInputData((value == null) ? null : (byte[])value.Clone());
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -248,7 +248,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return TextCodec2.s(obj.Md(), ((Archiving.ICodecSource)obj).d());
+               return TextCodec2.s(obj.GetInputData(), ((Archiving.ICodecSource)obj).d());
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -258,7 +258,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.Ih(TextCodec2.M(value, ((Archiving.ICodecSource)obj).d()));
+               obj.SetInputData(TextCodec2.M(value, ((Archiving.ICodecSource)obj).d()));
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -274,7 +274,7 @@ namespace nsoftware.RalnoLor
       {
          try
 		 {
-			obj.i(inputData, offset, length);
+			obj.SetInputData(inputData, offset, length);
 		 }
 		 catch(ArchiveException2 ex)
 		 {
@@ -292,7 +292,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.Mx();
+               return obj.GetPermissions();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -302,7 +302,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.Ig(value);
+               obj.SetPermissions(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -318,7 +318,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.MN();
+               return obj.GetSymLinkName();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -328,7 +328,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.Ic(value);
+               obj.SetSymLinkName(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -669,7 +669,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.h();
+               return obj.GetAttributes();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -679,7 +679,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.A(value);
+               obj.SetAttributes(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -695,7 +695,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.d();
+               return obj.GetComment();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -705,7 +705,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.b(value);
+               obj.SetComment(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -721,7 +721,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.G();
+               return obj.GetCompressedDate();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -731,7 +731,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.q(value);
+               obj.SetCompressedDate(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -747,7 +747,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.K();
+               return obj.GetCompressedName();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -757,7 +757,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.L(value);
+               obj.SetCompressedName(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -773,7 +773,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.L();
+               return obj.GetCompressedSize();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -792,7 +792,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.c();
+               return obj.GetCompressionLevel();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -802,7 +802,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.d(value);
+               obj.SetCompressionLevel(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -821,7 +821,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.MV();
+               return obj.GetCRC();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -836,7 +836,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.MM();
+               return obj.GetDecompressedName();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -846,7 +846,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.p(value);
+               obj.SetDecompressedName(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -862,7 +862,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.Ms();
+               return obj.GetDecompressedSize();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -881,7 +881,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return (EncryptionAlgorithms)obj.MY();
+               return (EncryptionAlgorithms)obj.GetEncryptionAlgorithm();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -891,7 +891,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.IU((int)value);
+               obj.SetEncryptionAlgorithm((int)value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -907,7 +907,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.MI();
+               return obj.GetHash();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -923,7 +923,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.Md();
+               return obj.GetInputData();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -933,7 +933,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.Ih((value == null) ? null : (byte[])value.Clone());
+               obj.SetInputData((value == null) ? null : (byte[])value.Clone());
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -947,7 +947,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return TextCodec2.s(obj.Md(), ((Archiving.ICodecSource)obj).d());
+               return TextCodec2.s(obj.GetInputData(), ((Archiving.ICodecSource)obj).d());
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -957,7 +957,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.Ih(TextCodec2.M(value, ((Archiving.ICodecSource)obj).d()));
+               obj.SetInputData(TextCodec2.M(value, ((Archiving.ICodecSource)obj).d()));
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -969,7 +969,7 @@ namespace nsoftware.RalnoLor
       {
          try
 		 {
-			obj.i(inputData, offset, length);
+			obj.SetInputData(inputData, offset, length);
 		 }
 		 catch(ArchiveException2 ex)
 		 {
@@ -989,7 +989,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return (System.IO.Stream)obj.MU();
+               return (System.IO.Stream)obj.GetInputStream();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -999,7 +999,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.IE((ArchiveStream2)value);
+               obj.SetInputStream((ArchiveStream2)value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -1015,7 +1015,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return (System.IO.Stream)obj.MO();
+               return (System.IO.Stream)obj.GetOutputStream();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -1025,7 +1025,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.IT((ArchiveStream2)value);
+               obj.SetOutputStream((ArchiveStream2)value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -1041,7 +1041,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.Mh();
+               return obj.GetPassword();
 			}
 			catch (ArchiveException2 ex)
 			{
@@ -1051,7 +1051,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               obj.IV(value);
+               obj.SetPassword(value);
 			}
 			catch(ArchiveException2 ex)
 			{
@@ -1070,7 +1070,7 @@ namespace nsoftware.RalnoLor
 		 {
 			try
 			{
-               return obj.MT();
+               return obj.GetPasswordRequired();
 			}
 			catch (ArchiveException2 ex)
 			{
