@@ -6,7 +6,7 @@ namespace Archiving {
   /// properties and the object the component synchronizes on.
   /// </summary>
   internal abstract class ByteConstants {
-    public static readonly byte[] w = new byte[0];
+    public static readonly byte[] EmptyBytes = new byte[0];
 
     private string charset = "UTF-8";
     private object syncRoot;

@@ -19,7 +19,7 @@ namespace Archiving {
     private readonly IFullArchiveListener listener;
     private string productCode = "", buildNumber = "";
     private string packagePath = "";
-    private byte[] partData = w;
+    private byte[] partData = EmptyBytes;
     private string partName = "";
     private bool validate = true;
     private string xpath = "";
@@ -213,7 +213,7 @@ namespace Archiving {
         using (System.IO.Compression.ZipArchive zip = ZipFile.Open(packagePath, ZipArchiveMode.Update)) {
           ZipArchiveEntry old = zip.GetEntry(name.Substring(1));
           if (old != null) old.Delete();
-          using (Stream s = zip.CreateEntry(name.Substring(1)).Open()) s.Write(partData ?? w, 0, (partData ?? w).Length);
+          using (Stream s = zip.CreateEntry(name.Substring(1)).Open()) s.Write(partData ?? EmptyBytes, 0, (partData ?? EmptyBytes).Length);
         }
       } catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException) {
         throw new ArchiveException2(e, ErrBadPackage, "Cannot update package " + packagePath + ": " + e.Message);
@@ -223,7 +223,7 @@ namespace Archiving {
 
     public void Reset() {
       Close();
-      packagePath = ""; partName = ""; partData = w; xpath = ""; validate = true;
+      packagePath = ""; partName = ""; partData = EmptyBytes; xpath = ""; validate = true;
       document = null; current = null; eventError = null;
       contentTypes.Clear(); namespaces.Clear(); properties.Clear(); relationships.Clear(); xattributes.Clear(); xchildren.Clear();
     }

@@ -17,8 +17,8 @@ namespace Archiving {
     private string buildNumber = "";
     private bool closeBaseStream = true;
     private int compressionLevel = 4;
-    private byte[] inputData = w;
-    private byte[] outputData = w;
+    private byte[] inputData = EmptyBytes;
+    private byte[] outputData = EmptyBytes;
     private int streamFormat = FormatDeflate;
     private ArchiveException2 eventError;
 
@@ -75,7 +75,7 @@ namespace Archiving {
     public void CompressData() {
       MemoryStream sink = new MemoryStream();
       using (Stream compressor = OpenCompressor(sink, true)) {
-        byte[] input = inputData ?? w;
+        byte[] input = inputData ?? EmptyBytes;
         compressor.Write(input, 0, input.Length);
       }
       Deliver(sink.ToArray(), true);
@@ -86,7 +86,7 @@ namespace Archiving {
         blockSink = new MemoryStream();
         blockCompressor = OpenCompressor(blockSink, true);
       }
-      byte[] input = inputData ?? w;
+      byte[] input = inputData ?? EmptyBytes;
       blockCompressor.Write(input, 0, input.Length);
       if (lastBlock) {
         blockCompressor.Dispose();
@@ -101,7 +101,7 @@ namespace Archiving {
     }
 
     public void DecompressData() {
-      Deliver(Inflate(inputData ?? w), false);
+      Deliver(Inflate(inputData ?? EmptyBytes), false);
     }
 
     /// <summary>
@@ -113,7 +113,7 @@ namespace Archiving {
         blockInput = new MemoryStream();
         blockDelivered = 0;
       }
-      byte[] input = inputData ?? w;
+      byte[] input = inputData ?? EmptyBytes;
       blockInput.Write(input, 0, input.Length);
       byte[] all = InflatePartial(blockInput.ToArray());
       byte[] chunk = new byte[Math.Max(0, all.Length - blockDelivered)];
@@ -132,8 +132,8 @@ namespace Archiving {
 
     public void Reset() {
       DropBlockState();
-      inputData = w;
-      outputData = w;
+      inputData = EmptyBytes;
+      outputData = EmptyBytes;
       eventError = null;
     }
 
@@ -200,7 +200,7 @@ namespace Archiving {
     }
 
     private byte[] InflatePartial(byte[] data) {
-      if (data.Length == 0) return w;
+      if (data.Length == 0) return EmptyBytes;
       return ReadAll(OpenDecompressor(new MemoryStream(data), false));
     }
 
