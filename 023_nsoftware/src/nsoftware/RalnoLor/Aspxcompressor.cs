@@ -212,8 +212,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
   System.ComponentModel.Browsable(false)]
   public string Browser {
     get {
-      String ret = obj.GetBrowser();
-      return ret;
+      return obj.GetBrowser();
     }
   }
 
@@ -224,8 +223,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
   System.ComponentModel.Browsable(false)]
   public bool BrowserAcceptsDeflate {
     get {
-      bool ret = obj.GetBrowserAcceptsDeflate();
-      return ret;
+      return obj.GetBrowserAcceptsDeflate();
     }
   }
 
@@ -236,8 +234,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
   System.ComponentModel.Browsable(false)]
   public bool BrowserAcceptsGzip {
     get {
-      bool ret = obj.GetBrowserAcceptsGzip();
-      return ret;
+      return obj.GetBrowserAcceptsGzip();
     }
   }
 
@@ -250,8 +247,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
     get {
       // The stored int is cast straight to the enum, so it relies on the member order of
       // AspxcompressorCompressionFormats.
-      AspxcompressorCompressionFormats ret = (AspxcompressorCompressionFormats) obj.GetCompressionFormat();
-      return ret;
+      return (AspxcompressorCompressionFormats) obj.GetCompressionFormat();
     }
     set
     {
@@ -275,8 +271,7 @@ public class Aspxcompressor : System.Web.UI.WebControls.WebControl, nsoftware.co
   System.ComponentModel.Browsable(false)]
   public int CompressionLevel {
     get {
-      int ret = obj.GetCompressionLevel();
-      return ret;
+      return obj.GetCompressionLevel();
     }
     set
     {

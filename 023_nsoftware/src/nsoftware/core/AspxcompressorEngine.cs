@@ -31,8 +31,7 @@ namespace nsoftware.core
 
         public int GetCompressionFormat()
         {
-            int mode = this.encodingMode;
-            return mode;
+            return this.encodingMode;
         }
 
         public string GetBrowser()
@@ -52,14 +51,12 @@ namespace nsoftware.core
 
         public bool GetBrowserAcceptsDeflate()
         {
-            bool deflate = this.acceptsDeflate;
-            return deflate;
+            return this.acceptsDeflate;
         }
 
         public bool GetBrowserAcceptsGzip()
         {
-            bool gzip = this.acceptsGzip;
-            return gzip;
+            return this.acceptsGzip;
         }
 
         private void ApplyCompression(System.Web.HttpRequest request, System.Web.HttpResponse response)
@@ -133,8 +130,7 @@ namespace nsoftware.core
 
         public int GetCompressionLevel()
         {
-            int level = this.compressionLevel;
-            return level;
+            return this.compressionLevel;
         }
 
         public void SetCompressionLevel(int level)
