@@ -9,20 +9,20 @@ public class DsaTests {
   public void SignVerifyThroughPublicKeyPem() {
     byte[] message = Encoding.UTF8.GetBytes("dsa engine message 019");
     var signer = new ComponentCore(null, new object());
-    signer.Y();
-    signer.G(message);
-    signer.p();
+    signer.CreateKey();
+    signer.SetInputMessage(message);
+    signer.Sign();
 
     var publicKey = new NativeDsaKey();
-    publicKey.ImportPublicKey(signer.b().ExportPublicKey());
+    publicKey.ImportPublicKey(signer.GetKey().ExportPublicKey());
     var verifier = new ComponentCore(null, new object());
-    verifier.v(publicKey);
-    verifier.G(message);
-    verifier.c(signer.m());
-    Assert.True(verifier.T());
+    verifier.SetSignerKey(publicKey);
+    verifier.SetInputMessage(message);
+    verifier.SetHashSignature(signer.GetHashSignature());
+    Assert.True(verifier.VerifySignature());
 
-    verifier.G(Encoding.UTF8.GetBytes("another message"));
-    Assert.False(verifier.T());
+    verifier.SetInputMessage(Encoding.UTF8.GetBytes("another message"));
+    Assert.False(verifier.VerifySignature());
   }
 
   [Fact]
@@ -31,11 +31,11 @@ public class DsaTests {
     using (var dsa = new DSACryptoServiceProvider(1024)) {
       DSAParameters p = dsa.ExportParameters(false);
       var verifier = new ComponentCore(null, new object());
-      verifier.f(0);
-      verifier.v(new NativeDsaKey(p.P, p.Q, p.G, p.Y));
-      verifier.G(message);
-      verifier.c(dsa.SignData(message));
-      Assert.True(verifier.T());
+      verifier.SetHashAlgorithm(0);
+      verifier.SetSignerKey(new NativeDsaKey(p.P, p.Q, p.G, p.Y));
+      verifier.SetInputMessage(message);
+      verifier.SetHashSignature(dsa.SignData(message));
+      Assert.True(verifier.VerifySignature());
     }
   }
 }

@@ -508,7 +508,7 @@ namespace XmlEncryption
 			}
 			else if (AlgorithmNameMapper.IsMatch(algorithm, "DSA-SHA1"))
 			{
-				dsa.f(0);
+				dsa.SetHashAlgorithm(0);
 				kind = 1;
 			}
 			else if (AlgorithmNameMapper.IsMatch(algorithm, "HMAC-SHA1"))
@@ -565,10 +565,10 @@ namespace XmlEncryption
 			}
 			else if (kind == 1)
 			{
-				dsa.AA(verifyCertificate);
-				dsa.c(signatureBytes);
-				dsa.G(data);
-				if (!dsa.T())
+				dsa.SetSignerCert(verifyCertificate);
+				dsa.SetHashSignature(signatureBytes);
+				dsa.SetInputMessage(data);
+				if (!dsa.VerifySignature())
 				{
 					throw new EngineException(604, "Failed to verify signature using SignerCert.");
 				}

@@ -23,31 +23,31 @@ namespace XmlEncryption {
 
     public ComponentCore(object owner, object syncRoot) : base(syncRoot) { events = owner as ITransferEvents; }
 
-    public void f(int value) { hashAlgorithm = value; }
-    public int U() { return hashAlgorithm; }
-    public byte[] m() { return hashSignature; }
-    public void c(byte[] value) { hashSignature = value ?? new byte[0]; }
-    public byte[] k() { return hashValue; }
-    public void S(byte[] value) { hashValue = value ?? new byte[0]; }
-    public string o() { return inputFile; }
-    public void l(string value) { inputFile = value ?? ""; }
-    public byte[] v() { return inputData; }
-    public void G(byte[] value) { inputData = value ?? new byte[0]; }
-    public bool I() { return useHex; }
-    public void e(bool value) { useHex = value; }
-    public NativeDsaKey b() { return key; }
-    public void r(NativeDsaKey value) { key = value; }
-    public NativeDsaKey r() { return signerKey; }
-    public void v(NativeDsaKey value) { signerKey = value; }
-    public CertificateHandle Q() { return certificate; }
-    public void AS(CertificateHandle value) { certificate = value; }
-    public CertificateHandle f() { return signerCert; }
-    public void AA(CertificateHandle value) { signerCert = value; }
-    public void AK(StreamAdapter value) { inputStream = value; }
-    public string Ci(string configurationString) { return Config(configurationString); }
+    public void SetHashAlgorithm(int value) { hashAlgorithm = value; }
+    public int GetHashAlgorithm() { return hashAlgorithm; }
+    public byte[] GetHashSignature() { return hashSignature; }
+    public void SetHashSignature(byte[] value) { hashSignature = value ?? new byte[0]; }
+    public byte[] GetHashValue() { return hashValue; }
+    public void SetHashValue(byte[] value) { hashValue = value ?? new byte[0]; }
+    public string GetInputFile() { return inputFile; }
+    public void SetInputFile(string value) { inputFile = value ?? ""; }
+    public byte[] GetInputMessage() { return inputData; }
+    public void SetInputMessage(byte[] value) { inputData = value ?? new byte[0]; }
+    public bool GetUseHex() { return useHex; }
+    public void SetUseHex(bool value) { useHex = value; }
+    public NativeDsaKey GetKey() { return key; }
+    public void SetKey(NativeDsaKey value) { key = value; }
+    public NativeDsaKey GetSignerKey() { return signerKey; }
+    public void SetSignerKey(NativeDsaKey value) { signerKey = value; }
+    public CertificateHandle GetCertificate() { return certificate; }
+    public void SetCertificate(CertificateHandle value) { certificate = value; }
+    public CertificateHandle GetSignerCert() { return signerCert; }
+    public void SetSignerCert(CertificateHandle value) { signerCert = value; }
+    public void SetInputStream(StreamAdapter value) { inputStream = value; }
+    public string DoConfig(string configurationString) { return Config(configurationString); }
 
     /// <summary>Creates a new key (the framework's DSA parameter and key generation).</summary>
-    public void Y() {
+    public void CreateKey() {
       using (DSACryptoServiceProvider dsa = new DSACryptoServiceProvider(1024)) {
         DSAParameters p = dsa.ExportParameters(true);
         key = new NativeDsaKey(p.P, p.Q, p.G, p.Y, p.X);
@@ -55,14 +55,14 @@ namespace XmlEncryption {
     }
 
     /// <summary>Resets the inputs and outputs.</summary>
-    public void G() {
+    public void Reset() {
       hashSignature = hashValue = inputData = new byte[0];
       inputFile = "";
       inputStream = null;
     }
 
     /// <summary>Signs the input (or HashValue) with Key, or the private key of Certificate.</summary>
-    public new void p() {
+    public new void Sign() {
       NativeDsaKey k = key != null && key.GetParamX().Length > 0 ? key : FromCertificate(certificate, true);
       if (k == null) throw new EngineException(102, "No private key is specified.");
       BigInteger P = ToInt(k.GetParamP()), Qn = ToInt(k.GetParamQ()), Gn = ToInt(k.GetParamG()), X = ToInt(k.GetParamX());
@@ -84,7 +84,7 @@ namespace XmlEncryption {
     }
 
     /// <summary>Verifies HashSignature over the input (or HashValue) with SignerKey, or the public key of SignerCert.</summary>
-    public bool T() {
+    public bool VerifySignature() {
       NativeDsaKey k = signerKey != null && signerKey.GetParamY().Length > 0 ? signerKey : FromCertificate(signerCert, false);
       if (k == null) throw new EngineException(102, "No signer key is specified.");
       byte[] rs = useHex ? FromHex(Encoding.ASCII.GetString(hashSignature)) : hashSignature;

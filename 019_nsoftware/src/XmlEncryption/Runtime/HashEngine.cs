@@ -64,10 +64,10 @@ namespace XmlEncryption {
   internal sealed class DsaProcessor {
     private readonly ComponentCore core;
     public DsaProcessor(object owner, object syncRoot) { core = new ComponentCore(owner, syncRoot); }
-    public void SetHashAlgorithm(int value) { core.f(value); }
-    public void SetCertificate(CertificateHandle value) { core.AS(value); }
-    public void SetInputData(byte[] value) { core.G(value); }
-    public void Sign() { core.p(); }
-    public byte[] GetSignature() { return core.m(); }
+    public void SetHashAlgorithm(int value) { core.SetHashAlgorithm(value); }
+    public void SetCertificate(CertificateHandle value) { core.SetCertificate(value); }
+    public void SetInputData(byte[] value) { core.SetInputMessage(value); }
+    public void Sign() { core.Sign(); }
+    public byte[] GetSignature() { return core.GetHashSignature(); }
   }
 }

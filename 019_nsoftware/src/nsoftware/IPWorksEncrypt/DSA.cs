@@ -129,12 +129,12 @@ namespace nsoftware.IPWorksEncrypt {
 				obj = new XmlEncryption.ComponentCore(this, syncObj);
 				obj.p("IPWorksEncrypt");
 				obj.xz("9149");
-				obj.f(2);
-				obj.c(new byte[0]);
-				obj.S(new byte[0]);
-				obj.l("");
-				obj.G(new byte[0]);
-				obj.e(false);
+				obj.SetHashAlgorithm(2);
+				obj.SetHashSignature(new byte[0]);
+				obj.SetHashValue(new byte[0]);
+				obj.SetInputFile("");
+				obj.SetInputMessage(new byte[0]);
+				obj.SetUseHex(false);
 			}
 			catch (XmlEncryption.EngineException) { }
 			
@@ -331,7 +331,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public Certificate Certificate {
 			get {
 				try {
-					CertificateHandle hd = obj.Q();
+					CertificateHandle hd = obj.GetCertificate();
 					return (hd!=null) ? new Certificate(hd) : null;
 				}
 				catch(XmlEncryption.EngineException isc2) {	
@@ -340,7 +340,7 @@ namespace nsoftware.IPWorksEncrypt {
 			}
 			set {
 				try {
-					obj.AS(value!=null ? value.Unwrap() : null);
+					obj.SetCertificate(value!=null ? value.Unwrap() : null);
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -365,7 +365,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public DSAHashAlgorithms HashAlgorithm {
 			get {
 				try {
-					return (DSAHashAlgorithms) obj.U();
+					return (DSAHashAlgorithms) obj.GetHashAlgorithm();
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -374,7 +374,7 @@ namespace nsoftware.IPWorksEncrypt {
 			}
 			set {
 				try {
-					obj.f(((int) value));
+					obj.SetHashAlgorithm(((int) value));
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -389,7 +389,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public byte[] HashSignatureB {
 			get {
 				try {
-					return obj.m();
+					return obj.GetHashSignature();
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -399,7 +399,7 @@ namespace nsoftware.IPWorksEncrypt {
 				try {
 					// The array is cloned so later changes to the caller's array do not reach the
 					// engine. Null passes through unchanged.
-					obj.c(value!=null ? (byte[]) value.Clone() : null);
+					obj.SetHashSignature(value!=null ? (byte[]) value.Clone() : null);
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -416,7 +416,7 @@ namespace nsoftware.IPWorksEncrypt {
 				try {
 					// Converted with the engine's charset from obj.S(). HashSignature and
 					// HashSignatureB share one stored value.
-					return XmlEncryption.StringCodec.k(obj.m(), obj.S());
+					return XmlEncryption.StringCodec.k(obj.GetHashSignature(), obj.S());
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -424,7 +424,7 @@ namespace nsoftware.IPWorksEncrypt {
 			}
 			set {
 				try {
-					obj.c(XmlEncryption.StringCodec.S(value, obj.S()));
+					obj.SetHashSignature(XmlEncryption.StringCodec.S(value, obj.S()));
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -436,7 +436,7 @@ namespace nsoftware.IPWorksEncrypt {
 		/// </summary>
 		public void SetHashSignature(byte[] value, int offset, int length) {
 			try {
-				obj.c(XmlEncryption.ByteArrayHelper.p(value, offset, length));
+				obj.SetHashSignature(XmlEncryption.ByteArrayHelper.p(value, offset, length));
 			}
 			catch(XmlEncryption.EngineException isc2) {	
 				throw new IPWorksEncryptException(isc2, "DSA");
@@ -450,7 +450,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public byte[] HashValueB {
 			get {
 				try {
-					return obj.k();
+					return obj.GetHashValue();
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -458,7 +458,7 @@ namespace nsoftware.IPWorksEncrypt {
 			}
 			set {
 				try {
-					obj.S(value!=null ? (byte[]) value.Clone() : null);
+					obj.SetHashValue(value!=null ? (byte[]) value.Clone() : null);
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -475,7 +475,7 @@ namespace nsoftware.IPWorksEncrypt {
 				try {
 					// Converted with the engine's charset. HashValue and HashValueB share one
 					// stored value.
-					return XmlEncryption.StringCodec.k(obj.k(), obj.S());
+					return XmlEncryption.StringCodec.k(obj.GetHashValue(), obj.S());
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -483,7 +483,7 @@ namespace nsoftware.IPWorksEncrypt {
 			}
 			set {
 				try {
-					obj.S(XmlEncryption.StringCodec.S(value, obj.S()));
+					obj.SetHashValue(XmlEncryption.StringCodec.S(value, obj.S()));
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -492,7 +492,7 @@ namespace nsoftware.IPWorksEncrypt {
 		}
 		public void SetHashValue(byte[] value, int offset, int length) {
 			try {
-				obj.S(XmlEncryption.ByteArrayHelper.p(value, offset, length));
+				obj.SetHashValue(XmlEncryption.ByteArrayHelper.p(value, offset, length));
 			}
 			catch(XmlEncryption.EngineException isc2) {	
 				throw new IPWorksEncryptException(isc2, "DSA");
@@ -507,7 +507,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public string InputFile {
 			get {
 				try {
-					return obj.o();
+					return obj.GetInputFile();
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -515,7 +515,7 @@ namespace nsoftware.IPWorksEncrypt {
 			}
 			set {
 				try {
-					obj.l(value);
+					obj.SetInputFile(value);
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -530,7 +530,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public byte[] InputMessageB {
 			get {
 				try {
-					return obj.v();
+					return obj.GetInputMessage();
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -538,7 +538,7 @@ namespace nsoftware.IPWorksEncrypt {
 			}
 			set {
 				try {
-					obj.G(value!=null ? (byte[]) value.Clone() : null);
+					obj.SetInputMessage(value!=null ? (byte[]) value.Clone() : null);
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -555,7 +555,7 @@ namespace nsoftware.IPWorksEncrypt {
 				try {
 					// Converted with the engine's charset. InputMessage and InputMessageB share
 					// one stored value.
-					return XmlEncryption.StringCodec.k(obj.v(), obj.S());
+					return XmlEncryption.StringCodec.k(obj.GetInputMessage(), obj.S());
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -563,7 +563,7 @@ namespace nsoftware.IPWorksEncrypt {
 			}
 			set {
 				try {
-					obj.G(XmlEncryption.StringCodec.S(value, obj.S()));
+					obj.SetInputMessage(XmlEncryption.StringCodec.S(value, obj.S()));
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -572,7 +572,7 @@ namespace nsoftware.IPWorksEncrypt {
 		}
 		public void SetInputMessage(byte[] value, int offset, int length) {
 			try {
-				obj.G(XmlEncryption.ByteArrayHelper.p(value, offset, length));
+				obj.SetInputMessage(XmlEncryption.ByteArrayHelper.p(value, offset, length));
 			}
 			catch(XmlEncryption.EngineException isc2) {	
 				throw new IPWorksEncryptException(isc2, "DSA");
@@ -588,7 +588,7 @@ namespace nsoftware.IPWorksEncrypt {
 				try {
 					// Each get wraps the engine's handle in a new DSAKey, and returns null when
 					// the engine holds none.
-					NativeDsaKey hd = obj.b();
+					NativeDsaKey hd = obj.GetKey();
 					return (hd!=null) ? new DSAKey(hd) : null;
 				}
 				catch(XmlEncryption.EngineException isc2) {	
@@ -598,7 +598,7 @@ namespace nsoftware.IPWorksEncrypt {
 			set {
 				try {
 					// A null key is passed to the engine as null.
-					obj.r(value!=null ? value.Unwrap() : null);
+					obj.SetKey(value!=null ? value.Unwrap() : null);
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -621,7 +621,7 @@ namespace nsoftware.IPWorksEncrypt {
 				try {
 					// Each get wraps the engine's handle in a new Certificate, and returns null
 					// when none is set.
-					CertificateHandle hd = obj.f();
+					CertificateHandle hd = obj.GetSignerCert();
 					return (hd!=null) ? new Certificate(hd) : null;
 				}
 				catch(XmlEncryption.EngineException isc2) {	
@@ -630,7 +630,7 @@ namespace nsoftware.IPWorksEncrypt {
 			}
 			set {
 				try {
-					obj.AA(value!=null ? value.Unwrap() : null);
+					obj.SetSignerCert(value!=null ? value.Unwrap() : null);
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -650,7 +650,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public DSAKey SignerKey {
 			get {
 				try {
-					NativeDsaKey hd = obj.r();
+					NativeDsaKey hd = obj.GetSignerKey();
 					return (hd!=null) ? new DSAKey(hd) : null;
 				}
 				catch(XmlEncryption.EngineException isc2) {	
@@ -659,7 +659,7 @@ namespace nsoftware.IPWorksEncrypt {
 			}
 			set {
 				try {
-					obj.v(value!=null ? value.Unwrap() : null);
+					obj.SetSignerKey(value!=null ? value.Unwrap() : null);
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -680,7 +680,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public bool UseHex {
 			get {
 				try {
-					return obj.I();
+					return obj.GetUseHex();
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -688,7 +688,7 @@ namespace nsoftware.IPWorksEncrypt {
 			}
 			set {
 				try {
-					obj.e(value);
+					obj.SetUseHex(value);
 				}
 				catch(XmlEncryption.EngineException isc2) {	
 					throw new IPWorksEncryptException(isc2, "DSA");
@@ -723,7 +723,7 @@ namespace nsoftware.IPWorksEncrypt {
 			// Every other setting is checked against the licence before the engine sees it.
 			RTKCheck();
 			try {
-				return obj.Ci(configurationString);
+				return obj.DoConfig(configurationString);
 			}
 			catch	(XmlEncryption.EngineException isc2) {	
 				throw new IPWorksEncryptException(isc2, "DSA");
@@ -736,7 +736,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public void CreateKey() {
 			RTKCheck();
 			try {
-				obj.Y();
+				obj.CreateKey();
 			}
 			catch	(XmlEncryption.EngineException isc2) {	
 				throw new IPWorksEncryptException(isc2, "DSA");
@@ -745,7 +745,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public void Reset() {
 			RTKCheck();
 			try {
-				obj.G();
+				obj.Reset();
 			}
 			catch	(XmlEncryption.EngineException isc2) {	
 				throw new IPWorksEncryptException(isc2, "DSA");
@@ -758,7 +758,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public void SetInputStream(System.IO.Stream inputStream) {
 			RTKCheck();
 			try {
-				obj.AK(inputStream == null ? null : new XmlEncryption.StreamAdapter(inputStream));
+				obj.SetInputStream(inputStream == null ? null : new XmlEncryption.StreamAdapter(inputStream));
 			}
 			catch	(XmlEncryption.EngineException isc2) {	
 				throw new IPWorksEncryptException(isc2, "DSA");
@@ -767,7 +767,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public void Sign() {
 			RTKCheck();
 			try {
-				obj.p();
+				obj.Sign();
 			}
 			catch	(XmlEncryption.EngineException isc2) {	
 				throw new IPWorksEncryptException(isc2, "DSA");
@@ -779,7 +779,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public bool VerifySignature() {
 			RTKCheck();
 			try {
-				return obj.T();
+				return obj.VerifySignature();
 			}
 			catch	(XmlEncryption.EngineException isc2) {	
 				throw new IPWorksEncryptException(isc2, "DSA");
