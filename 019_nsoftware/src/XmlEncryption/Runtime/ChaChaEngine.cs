@@ -28,7 +28,7 @@ namespace XmlEncryption {
     public byte[] EncryptBlock(byte[] data, bool last) { return EncryptBytes(data, last); }
     public byte[] DecryptBlock(byte[] data, bool last) { return DecryptBytes(data, last); }
     /// <summary>An error raised inside the Error event handler.</summary>
-    public void ReportError(EngineException error) { v(error); }
+    public void ReportError(EngineException error) { SetHandlerError(error); }
   }
 }
 

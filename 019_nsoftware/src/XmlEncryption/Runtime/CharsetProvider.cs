@@ -56,7 +56,7 @@ namespace XmlEncryption {
     public void xz(string value) { SetBuildNumber(value); }
     public string GetOrSetSetting(string configurationString) { return Config(configurationString); }
     /// <summary>Keeps an error raised inside an Error event handler (it is not fired again).</summary>
-    public void v(EngineException error) { handlerError = error; }
+    public void SetHandlerError(EngineException error) { handlerError = error; }
     private EngineException handlerError;
     public void Dispose() {}
   }

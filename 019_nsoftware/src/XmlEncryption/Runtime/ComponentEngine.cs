@@ -46,7 +46,7 @@ namespace XmlEncryption {
     public void SetInputStream(StreamAdapter stream) { inputStream = stream; }
     public void SetOutputStream(StreamAdapter stream) { outputStream = stream; }
     /// <summary>An error raised inside an event handler.</summary>
-    public void RaiseLastError(EngineException error) { v(error); }
+    public void RaiseLastError(EngineException error) { SetHandlerError(error); }
 
     public void Reset() {
       dataDescription = inputFile = outputFile = password = promptTitle = protectionDescriptor = "";

@@ -27,7 +27,7 @@ namespace XmlEncryption {
     public void CBSetOutputStream(StreamAdapter stream) { SetOutputStream(stream); }
     public string ConfigCAST(string configurationString) { return Config(configurationString); }
     /// <summary>An error raised inside an event handler.</summary>
-    public void SetLastException(EngineException error) { v(error); }
+    public void SetLastException(EngineException error) { SetHandlerError(error); }
   }
 
   /// <summary>The CAST component's side of its engine.</summary>

@@ -15,7 +15,7 @@ namespace XmlEncryption {
     public int GetAlgorithmIndex() { return GetAlgorithm(); }
     public void SetProductVersion(string value) { SetBuildNumber(value); }
     /// <summary>An error raised inside the Error event handler.</summary>
-    public void FireErrorBroke(EngineException error) { v(error); }
+    public void FireErrorBroke(EngineException error) { SetHandlerError(error); }
   }
 }
 

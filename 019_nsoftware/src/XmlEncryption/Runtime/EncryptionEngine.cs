@@ -47,7 +47,7 @@ namespace XmlEncryption {
     public void SetInputStream(StreamAdapter stream) { inputStream = stream; }
     public void SetOutputStream(StreamAdapter stream) { outputStream = stream; }
     /// <summary>An error raised inside an event handler.</summary>
-    public void ReportError(EngineException error) { v(error); }
+    public void ReportError(EngineException error) { SetHandlerError(error); }
 
     protected internal override string GetOrSetSetting(ConfigReader setting) {
       if (setting.S("BuildNumber") && setting.b()) return buildNumber;

@@ -37,7 +37,7 @@ namespace XmlEncryption {
     public void SetRecipientKey(ElGamalKeyParameters value) { recipientKey = value ?? new ElGamalKeyParameters(); }
     public void SetInputStream(StreamAdapter stream) { inputStream = stream; }
     /// <summary>An error raised inside the Error event handler.</summary>
-    public void ReportError(EngineException error) { v(error); }
+    public void ReportError(EngineException error) { SetHandlerError(error); }
 
     protected internal override string GetOrSetSetting(ConfigReader setting) {
       if (setting.S("KeySize")) {

@@ -337,7 +337,7 @@ namespace XmlEncryption {
     public void SetInputStream(StreamAdapter stream) { inputStream = stream; }
     public void SetOutputStream(StreamAdapter stream) { outputStream = stream; }
     public StreamAdapter GetInputStream() { return inputStream; }
-    public void ReportError(EngineException error) { v(error); }
+    public void ReportError(EngineException error) { SetHandlerError(error); }
     public void r(string value) { SetInputXML(value); }
     public string X() { return GetInputFile(); }
 

@@ -240,7 +240,7 @@ namespace nsoftware.IPWorksEncrypt {
 						OnError(this, e);
 				}
 				catch (Exception ex) { 	XmlEncryption.EngineException ce = new XmlEncryption.EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-				obj.v(ce); }
+				obj.SetHandlerError(ce); }
 			}
 		}
 		
@@ -263,7 +263,7 @@ namespace nsoftware.IPWorksEncrypt {
 				catch (Exception ex) { 	
 				XmlEncryption.EngineException ce = new XmlEncryption.EngineException(ex, -1, "An unhandled error occurred in the Progress event handler: " + ex.Message);
 				ReportEventError(ce);
-				obj.v(ce); }
+				obj.SetHandlerError(ce); }
 			}
 		}
 		

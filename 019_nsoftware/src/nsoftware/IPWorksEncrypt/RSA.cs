@@ -223,7 +223,7 @@ namespace nsoftware.IPWorksEncrypt {
           // A handler exception becomes an EngineException with code -1 and is reported to the
           // engine. It is not sent back through OnError.
           EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-          obj.v(ce);
+          obj.SetHandlerError(ce);
         }
       }
     }
@@ -257,7 +257,7 @@ namespace nsoftware.IPWorksEncrypt {
           // going to the engine.
           EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Progress event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.v(ce);
+          obj.SetHandlerError(ce);
         }
       }
     }

@@ -74,8 +74,8 @@ public void FireError(int errorCode, string description)
 			// eat exception in case can't handle error
 			EngineException iwee = new EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
 			// A failing Error handler is not reported back through OnError, which could fail the
-			// same way again. It is handed to obj.v instead.
-			obj.v(iwee);
+			// same way again. It is handed to obj.SetHandlerError instead.
+			obj.SetHandlerError(iwee);
 		}
 	}
 }
@@ -118,9 +118,9 @@ public void FireProgress(long bytesProcessed, int percentProcessed)
 			// eat exception in case can't handle error
 			EngineException iwee = new EngineException(ex, -1, "An unhandled error occurred in the Progress event handler: " + ex.Message);
 			// A failing Progress handler is first reported through OnError and then handed to
-			// obj.v.
+			// obj.SetHandlerError.
 			ReportEventError(iwee);
-			obj.v(iwee);
+			obj.SetHandlerError(iwee);
 		}
 	}
 }
