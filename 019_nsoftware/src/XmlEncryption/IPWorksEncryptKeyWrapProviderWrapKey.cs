@@ -126,7 +126,7 @@ namespace XmlEncryption {
       return outputFile.c();
     }
 
-    public void InputFileName2(string value) {
+    public void OutputFileName(string value) {
       outputFile.l(value);
     }
 
@@ -134,7 +134,7 @@ namespace XmlEncryption {
       return overwrite;
     }
 
-    public void OutputFileName(bool value) {
+    public void OverwriteOutput(bool value) {
       overwrite = value;
     }
 

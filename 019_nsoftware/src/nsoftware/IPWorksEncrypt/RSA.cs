@@ -79,8 +79,8 @@ namespace nsoftware.IPWorksEncrypt {
         obj.SetHashValue(new byte[0]);
         obj.InputFileName("");
         obj.SetInputData(new byte[0]);
-        obj.InputFileName2("");
-        obj.OutputFileName(false);
+        obj.OutputFileName("");
+        obj.OverwriteOutput(false);
         obj.EncodeOutput(false);
         obj.SetUseOaep(false);
         obj.SetUsePss(false);
@@ -464,7 +464,7 @@ namespace nsoftware.IPWorksEncrypt {
     [DefaultValue("")]
     [Category("RSA")]
     [Description("The output file when encrypting or decrypting.")]
-    public string OutputFile { get { try { return obj.OutputFileName(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.InputFileName2(value); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
+    public string OutputFile { get { try { return obj.OutputFileName(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.OutputFileName(value); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
 
     /// <summary>The output message after processing.</summary>
     /// <remarks>
@@ -496,7 +496,7 @@ namespace nsoftware.IPWorksEncrypt {
     [DefaultValue(false)]
     [Category("RSA")]
     [Description("Indicates whether or not the component should overwrite files.")]
-    public bool Overwrite { get { try { return obj.OverwriteOutput(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.OutputFileName(value); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
+    public bool Overwrite { get { try { return obj.OverwriteOutput(); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } set { try { obj.OverwriteOutput(value); } catch(EngineException ex) { throw new IPWorksEncryptException(ex, "RSA"); } } }
 
     /// <summary>The certificate used for encryption.</summary>
     /// <remarks>
