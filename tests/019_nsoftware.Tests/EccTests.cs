@@ -11,7 +11,7 @@ public class EccTests {
   public void P256SignVerify() {
     byte[] message = Encoding.UTF8.GetBytes("ecc engine message 019");
     var signer = new CryptoProcessor2(null, new object());
-    signer.LoadKeyByName("secp256r1");
+    signer.CreateKey("secp256r1");
     signer.SetInputData(message);
     signer.SignData();
     byte[] signature = signer.GetSignatureBuffer();

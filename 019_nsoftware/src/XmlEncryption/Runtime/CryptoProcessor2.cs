@@ -173,7 +173,7 @@ namespace XmlEncryption {
     private KeyContainer2 signerKey = new KeyContainer2();
     private KeyContainer2 recipientKey = new KeyContainer2();
     private CertificateHandle keyCertificate, signerCertificate, recipientCertificate;
-    private int hashAlgorithm = 2, operationType = 1, paddingMode, saltLength = 2, outputLength = 2;
+    private int hashAlgorithm = 2, computeSecretKdf = 1, encryptionAlgorithm, hmacAlgorithm = 2, kdfHashAlgorithm = 2;
     private bool prehashed, overwrite, hexOutput;
     private byte[] signature = new byte[0], hashValue = new byte[0], inputData = new byte[0], nonce = new byte[0], outputBuffer = new byte[0], memoryOutput = new byte[0];
     private string inputFile = "", outputFile = "", kdfName = "KDF2";
@@ -182,20 +182,20 @@ namespace XmlEncryption {
 
     public CryptoProcessor2(object owner, object syncRoot) : base(syncRoot) { events = owner as IProgressEvents; }
 
-    public void SetOperationType(int value) { operationType = value; }
-    public int GetOperationType() { return operationType; }
-    public void SetPaddingMode(int value) { paddingMode = value; }
-    public int GetPaddingMode() { return paddingMode; }
+    public void SetComputeSecretKdf(int value) { computeSecretKdf = value; }
+    public int GetComputeSecretKdf() { return computeSecretKdf; }
+    public void SetEncryptionAlgorithm(int value) { encryptionAlgorithm = value; }
+    public int GetEncryptionAlgorithm() { return encryptionAlgorithm; }
     public void SetHashAlgorithm(int value) { hashAlgorithm = value; }
     public int GetHashAlgorithm() { return hashAlgorithm; }
     public void SetPrehashed(bool value) { prehashed = value; }
     public bool IsPrehashed() { return prehashed; }
     public void SetSignatureBuffer(byte[] value) { signature = value ?? new byte[0]; }
     public byte[] GetSignatureBuffer() { return signature; }
-    public void SetInputBuffer(byte[] value) { hashValue = value ?? new byte[0]; }
-    public byte[] GetInputBuffer() { return hashValue; }
-    public void SetSaltLength(int value) { saltLength = value; }
-    public int GetSaltLength() { return saltLength; }
+    public void SetHashValue(byte[] value) { hashValue = value ?? new byte[0]; }
+    public byte[] GetHashValue() { return hashValue; }
+    public void SetHmacAlgorithm(int value) { hmacAlgorithm = value; }
+    public int GetHmacAlgorithm() { return hmacAlgorithm; }
     public void SetInputFile(string value) { inputFile = value ?? ""; }
     public string GetInputFile() { return inputFile; }
     public void SetInputData(byte[] value) { inputData = value ?? new byte[0]; }
@@ -204,14 +204,14 @@ namespace XmlEncryption {
     public byte[] GetNonce() { return nonce; }
     public void SetKdfName(string value) { kdfName = value ?? ""; }
     public string GetKdfName() { return kdfName; }
-    public void SetOutputLength(int value) { outputLength = value; }
-    public int GetOutputLength() { return outputLength; }
+    public void SetKdfHashAlgorithm(int value) { kdfHashAlgorithm = value; }
+    public int GetKdfHashAlgorithm() { return kdfHashAlgorithm; }
     public void SetOutputFile(string value) { outputFile = value ?? ""; }
     public string GetOutputFile() { return outputFile; }
     public void SetOverwriteAllowed(bool value) { overwrite = value; }
     public bool IsOverwriteAllowed() { return overwrite; }
-    public void SetBase64Output(bool value) { hexOutput = value; }
-    public bool IsBase64Output() { return hexOutput; }
+    public void SetUseHex(bool value) { hexOutput = value; }
+    public bool GetUseHex() { return hexOutput; }
     public byte[] GetOutputBuffer() { return outputBuffer; }
     public byte[] GetMemoryOutput() { return memoryOutput; }
     public void SetPrimaryKey(KeyContainer2 value) { primaryKey = value ?? new KeyContainer2(); }
@@ -239,7 +239,7 @@ namespace XmlEncryption {
     public void Dispose() {}
 
     /// <summary>Creates a key pair on the named curve into the primary key.</summary>
-    public void LoadKeyByName(string curveName) {
+    public void CreateKey(string curveName) {
       PrimeCurve curve = PrimeCurve.ByName(curveName);
       BigInteger d = RandomScalar(curve);
       BigInteger[] q = curve.Multiply(d, new BigInteger[] { curve.Gx, curve.Gy });
@@ -277,18 +277,18 @@ namespace XmlEncryption {
       return point != null && point[0] % curve.N == r;
     }
 
-    public void EncryptForRecipient() { throw new EngineException(102, "ECIES encryption is not supported."); }
-    public void EncryptForKey() { throw new EngineException(102, "ECIES decryption is not supported."); }
+    public void Encrypt() { throw new EngineException(102, "ECIES encryption is not supported."); }
+    public void Decrypt() { throw new EngineException(102, "ECIES decryption is not supported."); }
     /// <summary>
     /// ECDH: the x coordinate of the primary key's private scalar times the recipient's public point, passed
-    /// through the ComputeSecretKDF hash (OperationType: 0 SHA-1, 1 SHA-256, 2 SHA-384, 3 SHA-512, 6 MD5) into
+    /// through the ComputeSecretKDF hash (0 SHA-1, 1 SHA-256, 2 SHA-384, 3 SHA-512, 6 MD5) into
     /// the output buffer. The HMAC, TLS and Concat KDFs and MD2/MD4 are not supported.
     /// </summary>
     public void DeriveKeyMaterial() {
       if (!primaryKey.HasPrivate()) throw new EngineException(102, "No private key specified.");
       if (!recipientKey.HasPublic()) throw new EngineException(102, "No recipient key specified.");
       string[] kdfHashes = { "SHA1", "SHA256", "SHA384", "SHA512", null, null, "MD5" };
-      string hashName = operationType >= 0 && operationType < kdfHashes.Length ? kdfHashes[operationType] : null;
+      string hashName = computeSecretKdf >= 0 && computeSecretKdf < kdfHashes.Length ? kdfHashes[computeSecretKdf] : null;
       if (hashName == null) throw new EngineException(101, "Unsupported ComputeSecretKDF.");
       PrimeCurve curve = PrimeCurve.ByName(primaryKey.Curve);
       BigInteger[] q = { PrimeCurve.ToInt(recipientKey.X), PrimeCurve.ToInt(recipientKey.Y) };

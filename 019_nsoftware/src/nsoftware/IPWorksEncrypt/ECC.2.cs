@@ -54,30 +54,28 @@ namespace nsoftware.IPWorksEncrypt {
 		public ECC(IContainer container, string rtk) {
 			if (container != null) container.Add(this);
 			// These calls set the engine's defaults, and they match the DefaultValue attributes of
-			// the properties below. Note the backing slots: OperationType holds ComputeSecretKDF,
-			// PaddingMode holds EncryptionAlgorithm, SaltLength holds HMACAlgorithm, OutputLength
-			// holds KDFHashAlgorithm and Base64Output holds UseHex. If a default changes here, the
+			// the properties below. If a default changes here, the
 			// matching attribute must change too.
 			try {
 				this.syncObj = new object();
 				this.obj = new CryptoProcessor2(this, this.syncObj);
 				this.obj.SetProductName("IPWorksEncrypt");
 				this.obj.SetBuildNumber("9149");
-				this.obj.SetOperationType(1);
-				this.obj.SetPaddingMode(0);
+				this.obj.SetComputeSecretKdf(1);
+				this.obj.SetEncryptionAlgorithm(0);
 				this.obj.SetHashAlgorithm(2);
 				this.obj.SetPrehashed(false);
 				this.obj.SetSignatureBuffer(new byte[0]);
-				this.obj.SetInputBuffer(new byte[0]);
-				this.obj.SetSaltLength(2);
+				this.obj.SetHashValue(new byte[0]);
+				this.obj.SetHmacAlgorithm(2);
 				this.obj.SetInputFile("");
 				this.obj.SetInputData(new byte[0]);
 				this.obj.SetNonce(new byte[0]);
 				this.obj.SetKdfName("KDF2");
-				this.obj.SetOutputLength(2);
+				this.obj.SetKdfHashAlgorithm(2);
 				this.obj.SetOutputFile("");
 				this.obj.SetOverwriteAllowed(false);
-				this.obj.SetBase64Output(false);
+				this.obj.SetUseHex(false);
 			} catch (XmlEncryption.EngineException) {
 			}
 			// An explicit runtime key is checked at once, so a bad key fails in the constructor.
@@ -360,14 +358,14 @@ namespace nsoftware.IPWorksEncrypt {
 				try {
 					// The enum is cast straight from the engine's integer slot, so enum values
 					// must match the engine's numbering. The constructor sets it to 1.
-					return (ECCComputeSecretKDFs) this.obj.GetOperationType();
+					return (ECCComputeSecretKDFs) this.obj.GetComputeSecretKdf();
 				}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
 			set {
 				
 				try {
-					this.obj.SetOperationType((int) value);
+					this.obj.SetComputeSecretKdf((int) value);
 				}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
@@ -389,14 +387,14 @@ namespace nsoftware.IPWorksEncrypt {
 					// This is an integer slot cast to the enum. The constructor sets it to 0,
 					// which must equal ECCEncryptionAlgorithms.iesAES for the DefaultValue
 					// attribute to hold.
-					return (ECCEncryptionAlgorithms) this.obj.GetPaddingMode();
+					return (ECCEncryptionAlgorithms) this.obj.GetEncryptionAlgorithm();
 				}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
 			set {
 				
 				try {
-					this.obj.SetPaddingMode((int) value);
+					this.obj.SetEncryptionAlgorithm((int) value);
 				}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
@@ -530,7 +528,7 @@ namespace nsoftware.IPWorksEncrypt {
 			get {
 				
 				try {
-					return this.obj.GetInputBuffer();
+					return this.obj.GetHashValue();
 				}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
@@ -539,7 +537,7 @@ namespace nsoftware.IPWorksEncrypt {
 				try {
 					// The array is cloned, so the caller can reuse its buffer. This is the same
 					// buffer that HashValue exposes as text.
-					this.obj.SetInputBuffer(value == null ? null : (byte[]) value.Clone());
+					this.obj.SetHashValue(value == null ? null : (byte[]) value.Clone());
 				}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
@@ -557,13 +555,13 @@ namespace nsoftware.IPWorksEncrypt {
 			get {
 				
 				try {
-					return XmlEncryption.StringCodec.BytesToString(this.obj.GetInputBuffer(), ((CharsetProvider)this.obj).GetCharset());}
+					return XmlEncryption.StringCodec.BytesToString(this.obj.GetHashValue(), ((CharsetProvider)this.obj).GetCharset());}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
 			set {
 				
 				try {
-					this.obj.SetInputBuffer(XmlEncryption.StringCodec.StringToBytes(value, ((CharsetProvider)this.obj).GetCharset()));}
+					this.obj.SetHashValue(XmlEncryption.StringCodec.StringToBytes(value, ((CharsetProvider)this.obj).GetCharset()));}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
 		}
@@ -574,7 +572,7 @@ namespace nsoftware.IPWorksEncrypt {
 		public void SetHashValue(byte[] value, int offset, int length) {
 			
 			try {
-				this.obj.SetInputBuffer(XmlEncryption.ByteArrayHelper.CopyRange(value, offset, length));}
+				this.obj.SetHashValue(XmlEncryption.ByteArrayHelper.CopyRange(value, offset, length));}
 			catch (XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 		}
 
@@ -592,14 +590,14 @@ namespace nsoftware.IPWorksEncrypt {
 				
 				try {
 					// This is an integer slot cast to the enum. The constructor sets it to 2.
-					return (ECCHMACAlgorithms) this.obj.GetSaltLength();
+					return (ECCHMACAlgorithms) this.obj.GetHmacAlgorithm();
 				}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
 			set {
 				
 				try {
-					this.obj.SetSaltLength((int) value);
+					this.obj.SetHmacAlgorithm((int) value);
 				}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
@@ -790,14 +788,14 @@ namespace nsoftware.IPWorksEncrypt {
 				
 				try {
 					// This is an integer slot cast to the enum. The constructor sets it to 2.
-					return (ECCKDFHashAlgorithms) this.obj.GetOutputLength();
+					return (ECCKDFHashAlgorithms) this.obj.GetKdfHashAlgorithm();
 				}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
 			set {
 				
 				try {
-					this.obj.SetOutputLength((int) value);
+					this.obj.SetKdfHashAlgorithm((int) value);
 				}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
@@ -1106,14 +1104,14 @@ namespace nsoftware.IPWorksEncrypt {
 				try {
 					// UseHex reads and writes the same engine flag. The constructor starts it as
 					// false.
-					return this.obj.IsBase64Output();
+					return this.obj.GetUseHex();
 				}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
 			set {
 				
 				try {
-					this.obj.SetBase64Output(value);
+					this.obj.SetUseHex(value);
 				}
 				catch(XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 			}
@@ -1168,13 +1166,13 @@ namespace nsoftware.IPWorksEncrypt {
 			RTKCheck();
 			
 			try {
-				this.obj.LoadKeyByName(keyAlgorithm);
+				this.obj.CreateKey(keyAlgorithm);
 			}
 			catch (XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 		}
 
 		/// <summary>
-		/// Decryption goes through the engine's EncryptForKey call. Engine errors are rethrown as
+		/// Decryption goes through the engine's Decrypt call. Engine errors are rethrown as
 		/// IPWorksEncryptException.
 		/// </summary>
 		public void Decrypt() {
@@ -1182,7 +1180,7 @@ namespace nsoftware.IPWorksEncrypt {
 			RTKCheck();
 			
 			try {
-				this.obj.EncryptForKey();
+				this.obj.Decrypt();
 			}
 			catch (XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 		}
@@ -1192,7 +1190,7 @@ namespace nsoftware.IPWorksEncrypt {
 			RTKCheck();
 			
 			try {
-				this.obj.EncryptForRecipient();
+				this.obj.Encrypt();
 			}
 			catch (XmlEncryption.EngineException e) {throw new IPWorksEncryptException(e, "ECC");}
 		}
