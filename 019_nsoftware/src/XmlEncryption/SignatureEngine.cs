@@ -115,7 +115,7 @@ namespace XmlEncryption
 		/// <summary>
 		/// Get the signing certificate.
 		/// </summary>
-        public CertificateHandle GetOutput()
+        public CertificateHandle GetSignerCertificate()
         {
             return signingCertificate;
         }
@@ -142,7 +142,7 @@ namespace XmlEncryption
 			{
 				if (setting.b())
 				{
-					return GetFrameCount();
+					return GetSignatureId();
 				}
 				else
 				{
@@ -258,7 +258,7 @@ namespace XmlEncryption
 			return this.signature.SignatureMethod.c();
 		}
 		
-		public string GetFrameCount()
+		public string GetSignatureId()
 		{
 			return this.signature.SignatureId.c();
 		}
@@ -268,7 +268,7 @@ namespace XmlEncryption
 			return this.signature.SignatureXml.c();
 		}
 		
-		public string GetPreserveWhitespace()
+		public string GetXPath()
 		{
 			return this.signatureXPath.c();
 		}
@@ -439,7 +439,7 @@ namespace XmlEncryption
 				this.verifyCertificate = parsedCertificate;
 			}
 			NotifyEnd("Firing SignatureInfo event.");
-			this.RaiseSignatureInfo(GetFrameCount(), this.signature.KeyInfo.CertificateParsed);
+			this.RaiseSignatureInfo(GetSignatureId(), this.signature.KeyInfo.CertificateParsed);
 			NotifyEnd("SignatureInfo event has returned. The current references are:");
 			this.signature.GetLine();
 			((AlgorithmNameMapper)(this)).EnterDepth(start + (((end - start) * 35) / 100));

@@ -351,7 +351,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
   public Certificate Certificate {
     get {
       try {
-        ipc.CertificateHandle retVal_c = obj.GetOutput();
+        ipc.CertificateHandle retVal_c = obj.GetSignerCertificate();
         // Each read wraps the engine handle in a new Certificate. A null handle gives null.
         return (retVal_c == null ? null : new Certificate(retVal_c));
       }
@@ -591,7 +591,7 @@ public partial class XMLSig : Component, ipc.ISignatureEvents {
   public string SignatureXPath {
     get {
       try {
-        return obj.GetPreserveWhitespace();
+        return obj.GetXPath();
       }
       catch (ipc.EngineException e) {
         throw new IPWorksEncryptException(e, "XMLSig");
