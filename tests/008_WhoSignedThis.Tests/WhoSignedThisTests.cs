@@ -8,7 +8,7 @@ using ibe160C;
 using nsoftware.InEDI;
 using Xunit;
 
-// Behind the licence check: drives As2sender's engine Ifq the way Program.cs uses the component
+// Behind the licence check: drives As2sender's engine As2SenderEngine the way Program.cs uses the component
 // (MDNReceipt from the first *.mdn file, OriginalContentMIC, AcceptAnySignerCert, VerifyReceipt,
 // then ReceiptSignerCert and AS2To).
 public class WhoSignedThisTests {
@@ -45,8 +45,8 @@ public class WhoSignedThisTests {
     }
 
     // Program.cs: new MDNReceipt("", File.ReadAllBytes(first *.mdn)), OriginalContentMIC, Config, VerifyReceipt.
-    private static Ifq Verify(string dir, out PA error) {
-        var engine = new Ifq(null, new object());
+    private static As2SenderEngine Verify(string dir, out PA error) {
+        var engine = new As2SenderEngine(null, new object());
         string[] files = Directory.GetFiles(dir, "*.mdn");
         if (files.Length > 0) engine.hw(new MDNReceipt("", File.ReadAllBytes(files[0])).Unwrap());
         engine.hq("whatever, sha1");
@@ -68,7 +68,7 @@ public class WhoSignedThisTests {
     public void SignedReceiptReportsItsSigner() {
         X509Certificate2 cert = SelfSigned();
         PA error;
-        Ifq engine = Verify(Folder("signed", Encoding.ASCII.GetBytes(Signed(cert, Report))), out error);
+        As2SenderEngine engine = Verify(Folder("signed", Encoding.ASCII.GetBytes(Signed(cert, Report))), out error);
         // The signature checks out; the MIC the program passes does not, so VerifyReceipt fails
         // and the program writes the signer's certificate to <AS2To>.cer.
         Assert.NotNull(error);
@@ -80,7 +80,7 @@ public class WhoSignedThisTests {
     [Fact]
     public void AlteredReceiptFailsTheSignatureCheck() {
         PA error;
-        Ifq engine = Verify(Folder("altered", Encoding.ASCII.GetBytes(Signed(SelfSigned(), Report.Replace("processed", "processed ")))), out error);
+        As2SenderEngine engine = Verify(Folder("altered", Encoding.ASCII.GetBytes(Signed(SelfSigned(), Report.Replace("processed", "processed ")))), out error);
         Assert.Equal(532, error.U());
         Assert.Null(engine.P());
     }
@@ -88,7 +88,7 @@ public class WhoSignedThisTests {
     [Fact]
     public void UnsignedReceiptHasNoSigner() {
         PA error;
-        Ifq engine = Verify(Folder("unsigned", Encoding.ASCII.GetBytes(Parties + Report)), out error);
+        As2SenderEngine engine = Verify(Folder("unsigned", Encoding.ASCII.GetBytes(Parties + Report)), out error);
         Assert.Equal(531, error.U());
         Assert.Null(engine.P());
     }

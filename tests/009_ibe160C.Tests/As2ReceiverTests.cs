@@ -8,7 +8,7 @@ using Xunit;
 
 // Drives As2receiver's engine As2ReceiverEngine the way the component wires it (request headers and body, the
 // partner's signer certificate, our certificate; ParseRequest, CreateMDNReceipt), and the receipt
-// it makes back through As2sender's engine Ifq.
+// it makes back through As2sender's engine As2SenderEngine.
 public class As2ReceiverTests {
     private static readonly byte[] Part = Encoding.ASCII.GetBytes("Content-Type: application/edi-x12\r\n\r\nISA*00*...~");
 
@@ -51,7 +51,7 @@ public class As2ReceiverTests {
         As2ReceiverEngine engine = Receive(partner, partner, SelfSigned("PartnerB"));
         Assert.Equal("ISA*00*...~", Encoding.ASCII.GetString(engine.H().K()));
         engine.cu("", "", "");
-        var sender = new Ifq(null, new object());
+        var sender = new As2SenderEngine(null, new object());
         sender.hw(new Ilx(engine.EP().A(), engine.EP().w()));
         sender.hq(Convert.ToBase64String(SHA1.Create().ComputeHash(Part)) + ", sha1");
         sender.dP();

@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 
 internal sealed class As1SenderEngine:
-    Ifq, Px, Pg, JS
+    As2SenderEngine, Px, Pg, JS
 {
 	private wg popClient = null;
 	private Yv smtpClient = null;
@@ -241,7 +241,7 @@ internal sealed class As1SenderEngine:
 			smtpClient.OL(headers);
 			smtpClient.OY(messageData);
 
-			flag = !base.G(Ifq.cpt);
+			flag = !base.G(As2SenderEngine.cpt);
 			if (!flag) {
 
 #pragma warning disable 618
@@ -261,9 +261,9 @@ internal sealed class As1SenderEngine:
 		catch (PA ex) {
 			W = W + "[AS1Sender] ERROR: " + ex.w() + "\r\n";
 #pragma warning disable 618
-			if (base.G(Ifq.cpt))
+			if (base.G(As2SenderEngine.cpt))
                 cpz.e(".log", "\r\n\r\nFAILURE: " + ex.w());
-			if (base.G(Ifq.L))
+			if (base.G(As2SenderEngine.L))
 				cpz.e(".err", "FAILURE: " + ex.w());
 #pragma warning restore 618
 			throw ex;

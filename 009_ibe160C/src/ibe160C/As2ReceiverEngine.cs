@@ -572,7 +572,7 @@ namespace ibe160C {
                     }
                     id = ibe160C.Pb.W(id, start, end);
                     if (hashLogNames) {
-                        cnd = Ifq.PG(id);
+                        cnd = As2SenderEngine.PG(id);
                     } else {
                         cnd = IEC.x(id);
                     }
@@ -598,7 +598,7 @@ namespace ibe160C {
                     cng.v();
                 }
                 if (e(cmp)) {
-                    cng.e(".log", Ifq.dB());
+                    cng.e(".log", As2SenderEngine.dB());
                     HttpContext context = httpContext;
                     if (context != null) {
                         HttpRequest request = context.Request;
@@ -695,8 +695,8 @@ namespace ibe160C {
 
         protected internal void aT() {
             if (!pX.Equals("")) {
-                cnb = Ifq.PY(GetHeader(pX));
-                cnc = Ifq.PY(GetHeader(pQ));
+                cnb = As2SenderEngine.PY(GetHeader(pX));
+                cnc = As2SenderEngine.PY(GetHeader(pQ));
                 f = GetHeader(pp);
             }
             cne = GetHeader("Message-Id");
@@ -1170,7 +1170,7 @@ namespace ibe160C {
                     httpClient.cR(sslCert);
                     httpClient.Bx(transportSettings);
                     try {
-                        headers = headers + "Date: " + Ifq.dG() + "\r\n";
+                        headers = headers + "Date: " + As2SenderEngine.dG() + "\r\n";
                     } catch (Exception) {
                     }
                     httpClient.km(headers);
@@ -1908,7 +1908,7 @@ namespace ibe160C {
         }
 
         private string GetETag() {
-            string etag = Ifq.PY(GetHeader("Etag"));
+            string etag = As2SenderEngine.PY(GetHeader("Etag"));
             if (etag.StartsWith("<")) {
                 etag = ibe160C.Pb.fE(etag, 1);
             }
@@ -2379,7 +2379,7 @@ namespace ibe160C {
         private string GetMicAlgorithm() {
             string requested = null;
             if (!Qp.Equals("")) {
-                requested = Ifq.A(Qp, null);
+                requested = As2SenderEngine.A(Qp, null);
             }
             if (s == 3) {
                 return "md5";
@@ -2535,10 +2535,10 @@ namespace ibe160C {
             AppendCustomMdnHeader("Reporting-UA", report, written);
             AppendCustomMdnHeader("MDN-Gateway", report, written);
             if (!AppendCustomMdnHeader("Original-Recipient", report, written)) {
-                report.hg("Original-Recipient: rfc822;" + Ifq.PL(QE()) + "\r\n");
+                report.hg("Original-Recipient: rfc822;" + As2SenderEngine.PL(QE()) + "\r\n");
             }
             if (!AppendCustomMdnHeader("Final-Recipient", report, written)) {
-                report.hg("Final-Recipient: rfc822;" + Ifq.PL(QE()) + "\r\n");
+                report.hg("Final-Recipient: rfc822;" + As2SenderEngine.PL(QE()) + "\r\n");
             }
             if (!AppendCustomMdnHeader("Original-Message-ID", report, written)) {
                 report.hg("Original-Message-ID: " + cne + "\r\n");
@@ -2560,8 +2560,8 @@ namespace ibe160C {
         private string BuildMdnHeaders() {
             string headers = "";
             if (pX != null && pX.Length > 0) {
-                headers = headers + pX + ": " + Ifq.PL(cnc) + "\r\n";
-                headers = headers + pQ + ": " + Ifq.PL(cnb) + "\r\n";
+                headers = headers + pX + ": " + As2SenderEngine.PL(cnc) + "\r\n";
+                headers = headers + pQ + ": " + As2SenderEngine.PL(cnb) + "\r\n";
                 headers = headers + pp + ": " + cna + "\r\n";
                 headers = headers + pY + ": " + ediintFeatures + "\r\n";
                 headers = headers + "Subject: " + responseSubject + "\r\n";
@@ -2629,7 +2629,7 @@ namespace ibe160C {
             if (mic != null && mic.Length > 0) {
                 micText = ibe160C.Pb.Dj(mic);
             }
-            cnh = new Ilx(Ifq.Pw(headers), body, report, text, micText);
+            cnh = new Ilx(As2SenderEngine.Pw(headers), body, report, text, micText);
             protocol = GetReceiptSigningProtocol();
             if (ibe160C.Pb.fq(protocol, "pkcs7-signature") && primaryCert == null && typeOneCert == null) {
                 throw new PA(741, "The control has been configured to create a signed receipt, but a cert was not specified, or was not found.");

@@ -133,7 +133,7 @@ namespace ibe160C {
         }
 
         /// <summary>Starts the current test (or the newest request for this party) on the sender; returns the request file used.</summary>
-        public string KB(Ifq sender) {
+        public string KB(As2SenderEngine sender) {
             if (current == null) {
                 string log = "";
                 current = As2ReceiverEngine.F(myId, "", false, this, ref log);

@@ -5,7 +5,7 @@ using System.Web.Services;
 using static ibe160C.Pb;
 
 namespace ibe160C {
-	internal sealed class IfK : Ifq, Pu, JS {
+	internal sealed class IfK : As2SenderEngine, Pu, JS {
 		private nS http = null;
 		private Iug listener = null;
 		private bool skipInterrupt = false;
@@ -236,8 +236,8 @@ namespace ibe160C {
 			}
 			catch(PA ex) {
 				base.W=base.W + "[AS3Sender] ERROR: " + ex.w() + "\r\n";
-				if(G(Ifq.cpt)) cpz.e(".log", "\r\n\r\nFAILURE: " + ex.w());
-				if(G(Ifq.L)) cpz.e(".err", "FAILURE: " + ex.w());
+				if(G(As2SenderEngine.cpt)) cpz.e(".log", "\r\n\r\nFAILURE: " + ex.w());
+				if(G(As2SenderEngine.L)) cpz.e(".err", "FAILURE: " + ex.w());
 				throw ex;
 			}
 			finally {

@@ -72,7 +72,7 @@ namespace ibe160C
                     KA oDecoder = new KA();
                     // The data is replaced only when decoding succeeds. Otherwise both the data
                     // and the headers stay exactly as passed in.
-                    if (Ifq.m(oaMessageData, contentEncoding.C(), oDecoder) == true)
+                    if (As2SenderEngine.m(oaMessageData, contentEncoding.C(), oDecoder) == true)
                     {
                         oaMessageData = oDecoder.x();
                         // Update the headers with the new length.

@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // Events an AS2 sender engine (Ifq) raises on the component that owns it.
+    // Events an AS2 sender engine (As2SenderEngine) raises on the component that owns it.
     internal interface Iuq {
         void FireConnected(int statusCode, string description);
         void FireDisconnected(int statusCode, string description);

@@ -15,7 +15,7 @@ namespace nsoftware.InEDI {
   public class As2sender: Component, Iuq, JS {
     #region Properties
 
-    Ifq obj;
+    As2SenderEngine obj;
     object syncObj;
     private static readonly object licenseManagerLock = new object();
 
@@ -63,7 +63,7 @@ namespace nsoftware.InEDI {
         // values must match the DefaultValue attributes on the properties below: 3DES, sha-256, a
         // 60 timeout, the MDNOptions string and the UserAgent text. Otherwise the designer will
         // serialize or reset the wrong values.
-        obj = new Ifq(this, syncObj);
+        obj = new As2SenderEngine(this, syncObj);
         obj.r("");
         obj.P("");
         obj.C("");

@@ -182,7 +182,7 @@ namespace nsoftware.InEDI {
 				syncObj = new object();
 				obj = new As1SenderEngine(this, syncObj);
 				// Each setter call here matches a public property's DefaultValue attribute: q is
-				// CompressionFormat (cfNone), i is EncryptionAlgorithm, v is From, ((Ifq)obj).w is
+				// CompressionFormat (cfNone), i is EncryptionAlgorithm, v is From, ((As2SenderEngine)obj).w is
 				// LogDirectory, d is MailServer, hr is MDNOptions, hP is MDNTo, hq is
 				// OriginalContentMIC, T is Password, P is SendTo, hF is SignatureAlgorithm, ww is
 				// SSLStartMode, Pr is Subject and G is User. Change a default in both places or
@@ -190,7 +190,7 @@ namespace nsoftware.InEDI {
 				obj.q(0);
 				obj.i("3DES");
 				obj.v("");
-				((Ifq)obj).w("");
+				((As2SenderEngine)obj).w("");
 				obj.d("");
 				// This string must stay identical to the DefaultValue on MDNOptions; otherwise the
 				// designer treats the constructed value as non-default and writes it into
@@ -697,7 +697,7 @@ namespace nsoftware.InEDI {
 	[Browsable(false)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[Category("AS1Sender")]
-	public EDIData EDIData { get { try { Ivx retVal__ = ((Ifq)obj).v(); return (retVal__ == null) ? null : (new EDIData(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.T((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public EDIData EDIData { get { try { Ivx retVal__ = ((As2SenderEngine)obj).v(); return (retVal__ == null) ? null : (new EDIData(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.T((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>
 	/// The designer serializes EDIData only when it is non-null. The other ShouldSerialize methods
 	/// below follow the same rule for their properties.
@@ -738,7 +738,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Certificate ReceiptSignerCert { get { try { nq retVal__ = ((Ifq)obj).P(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hT((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate ReceiptSignerCert { get { try { nq retVal__ = ((As2SenderEngine)obj).P(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hT((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeReceiptSignerCert() {
 		return (ReceiptSignerCert == null) ? false : true;
@@ -814,7 +814,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Description("The compression format (if any) to use.")]
 	[Category("AS1Sender")]
-	public As1senderCompressionFormats CompressionFormat { get { try { return (As1senderCompressionFormats)((Ifq)obj).j(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.q((int)value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public As1senderCompressionFormats CompressionFormat { get { try { return (As1senderCompressionFormats)((As2SenderEngine)obj).j(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.q((int)value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Shows whether the component is connected.</summary>
 	/// <remarks>Set this property to True to create a connection to the mail server, using the connection parameters initially entered. Set this property to False to close the connection.</remarks>
 	[Description("Shows whether the component is connected.")]
@@ -829,7 +829,7 @@ namespace nsoftware.InEDI {
 	[Description("The algorithm used to encrypt the EDI data.")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
-	public string EncryptionAlgorithm { get { try { return ((Ifq)obj).w(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.i(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string EncryptionAlgorithm { get { try { return ((As2SenderEngine)obj).w(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.i(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The sender of the original message.</summary>
 	/// <remarks>Use this property to set the complete email address of the user sending the message. This may appear on the recipient's computer in the Inbox folder to indicate who the message is from.  Note that you may also prefix this with an optional free-form name of the user.</remarks>
 	[DefaultValue("")]
@@ -851,7 +851,7 @@ namespace nsoftware.InEDI {
 	[Description("The path to a directory for logging.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string LogDirectory { get { try { return obj.S(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { ((Ifq)obj).w(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string LogDirectory { get { try { return obj.S(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { ((As2SenderEngine)obj).w(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The log file written.</summary>
 	/// <remarks>This property contains the name of the active log file.</remarks>
 	[Browsable(true)]
@@ -988,7 +988,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string MDNTo { get { try { return ((Ifq)obj).T(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hP(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MDNTo { get { try { return ((As2SenderEngine)obj).T(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hP(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The Id of the message.</summary>
 	/// <remarks>Used to set the Message ID for the Sent message. This is the unique identifier used when replying with a Message Disposition Notification (MDN).</remarks>
 	[Description("The Id of the message.")]
@@ -1003,7 +1003,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[Description("The Message Integrity Check(s) (one-way hash) of the outgoing message.")]
-	public string OriginalContentMIC { get { try { return ((Ifq)obj).G(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hq(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string OriginalContentMIC { get { try { return ((As2SenderEngine)obj).G(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hq(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The password for your incoming mail server.</summary>
 	/// <remarks>This property specifies the password associated with the <code>User</code>.</remarks>
 	[Browsable(true)]

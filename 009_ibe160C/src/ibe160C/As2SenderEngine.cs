@@ -1,6 +1,6 @@
 namespace ibe160C {
     using System;
-    internal class Ifq : Cb, Ifn, rb, Kt {
+    internal class As2SenderEngine : Cb, Ifn, rb, Kt {
         private Iuq component;
         protected internal byte[] X = null;
         public Ivx cph = new Ivx();
@@ -80,7 +80,7 @@ namespace ibe160C {
         protected ICd cqz = null;
         protected ICz cra = null;
         private bool verifyingReceipt = false;
-        public Ifq(object owner, object context) : base(owner, context) {
+        public As2SenderEngine(object owner, object context) : base(owner, context) {
             if (owner is Iuq) {
                 component = (Iuq)owner;
             }
