@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using ibe160C;
 using Xunit;
 
-// Drives Edireader's engine IvK the way Edireader creates it (IvK(owner, syncObj), EDIStandard,
+// Drives Edireader's engine EdiReaderEngine the way Edireader creates it (EdiReaderEngine(owner, syncObj), EDIStandard,
 // InputData, Parse) with an owner that records the events the component would raise.
 public class EdireaderTests {
     private sealed class Owner : Ium {
@@ -23,7 +23,7 @@ public class EdireaderTests {
 
     private static List<string> Parse(int standard, string document) {
         Owner owner = new Owner();
-        IvK engine = new IvK(owner, new object());
+        EdiReaderEngine engine = new EdiReaderEngine(owner, new object());
         engine.kD(standard);
         engine.U(document);
         engine.PX();
@@ -73,7 +73,7 @@ public class EdireaderTests {
         System.IO.File.WriteAllText(config, "<schema><meta><agency>X12</agency><release>005010</release><messagetype>850</messagetype></meta>" +
             "<Include href=\"850.segment\"/><Group name=\"message\"><Segment ref=\"ST\"/><Segment ref=\"BEG\"/><Segment ref=\"SE\"/></Group></schema>");
         Owner owner = new Owner();
-        IvK engine = new IvK(owner, new object());
+        EdiReaderEngine engine = new EdiReaderEngine(owner, new object());
         engine.kD(0);
         engine.H(5);
         engine.kW(config);

@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // Events the EDI reader engine (IvK) raises on the component that owns it.
+    // Events the EDI reader engine (EdiReaderEngine) raises on the component that owns it.
     internal interface Ium {
         void FireEndFunctionalGroup(string tag, string controlNumber, int count, string fullSegment);
         void FireEndInterchange(string tag, string controlNumber, string fullSegment);

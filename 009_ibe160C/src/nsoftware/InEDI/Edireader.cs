@@ -61,7 +61,7 @@ namespace nsoftware.InEDI {
   [DefaultEvent("OnWarning")]
   [LicenseProvider(typeof(EdireaderExtraValues))]
   public class Edireader : System.ComponentModel.Component, ibe160C.Ium {
-    private ibe160C.IvK obj;
+    private ibe160C.EdiReaderEngine obj;
 
     // Licensing instance variables
     private static readonly object licenseManagerLock = new object();
@@ -103,7 +103,7 @@ namespace nsoftware.InEDI {
         // syncObj is created here and never null afterwards, so the lock statements in the firing
         // methods can always take it.
         syncObj = new Object();
-        obj = new ibe160C.IvK(this, syncObj);
+        obj = new ibe160C.EdiReaderEngine(this, syncObj);
         obj.o(0);
         obj.kD(0);
         obj.U("");

@@ -2,7 +2,7 @@ namespace ibe160C {
 using System;
 using System.IO;
 using System.Text;
-internal sealed class IvK : Ivq, IvO
+internal sealed class EdiReaderEngine : Ivq, IvO
 {
     private const int NodeSegment = 1;
     private const int NodeLoop = 2;
@@ -33,7 +33,7 @@ internal sealed class IvK : Ivq, IvO
     private Ium owner;
     private Cl inputStream = null;
     /// <summary> internal: use this formHandle when creating this object to enable visual events </summary>
-    public IvK(object formHandle, object runtimeKey) : base(runtimeKey)
+    public EdiReaderEngine(object formHandle, object runtimeKey) : base(runtimeKey)
     {
         if (formHandle != null && formHandle is Ium) 
             owner = (Ium) formHandle;
