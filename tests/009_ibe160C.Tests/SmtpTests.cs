@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using ibe160C;
 using Xunit;
 
-// Drives Smtp's engine Yv the way the component wires it (Yv(owner, syncObj), the constructor's
+// Drives Smtp's engine SmtpEngine the way the component wires it (SmtpEngine(owner, syncObj), the constructor's
 // defaults, then the properties and Send) against a mail peer on 127.0.0.1.
 public class SmtpTests {
     private sealed class Owner : Px {
@@ -13,8 +13,8 @@ public class SmtpTests {
         public void FireTransfer(int direction, long bytesTransferred, int percentDone) { Trail.Add("transfer " + percentDone); }
     }
 
-    private static Yv Engine(Owner owner, int port) {
-        var engine = new Yv(owner, new object());
+    private static SmtpEngine Engine(Owner owner, int port) {
+        var engine = new SmtpEngine(owner, new object());
         engine.cu(0); engine.TJ(3); engine.cO(10);
         engine.OO("127.0.0.1"); engine.Og(port);
         engine.Oh("a@partnera.test"); engine.Ok("b@partnerb.test"); engine.Op("c@partnerc.test");

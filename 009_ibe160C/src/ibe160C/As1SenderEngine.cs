@@ -7,7 +7,7 @@ internal sealed class As1SenderEngine:
     As2SenderEngine, Px, Pg, JS
 {
 	private wg popClient = null;
-	private Yv smtpClient = null;
+	private SmtpEngine smtpClient = null;
 
 	private String generatedMessageId = "";
 
@@ -32,7 +32,7 @@ internal sealed class As1SenderEngine:
     public As1SenderEngine(object owner, object context): base(new Ift(), context)
     {
         popClient = new wg(this, context);
-        smtpClient = new Yv(this, context);
+        smtpClient = new SmtpEngine(this, context);
 
         try
         {
@@ -178,7 +178,7 @@ internal sealed class As1SenderEngine:
         this.crl = 25;
         popClient = new wg(this, this.adf);
 
-        smtpClient = new Yv(this, this.adf);
+        smtpClient = new SmtpEngine(this, this.adf);
 
         try {
             popClient.TJ(3);

@@ -1192,7 +1192,7 @@ namespace ibe160C {
                 }
                 try {
                     string recipient = ibe160C.Pb.fE(url, 7);
-                    Yv mailer = new Yv(null, this);
+                    SmtpEngine mailer = new SmtpEngine(null, this);
                     mailer.BQ(smtpServer);
                     mailer.Oh(smtpFrom);
                     mailer.OL(headers);

@@ -1,10 +1,10 @@
 namespace ibe160C {
-    // HTML mail client: the Htmlmailer component's engine. Adds to the SMTP client Yv an HTML body
+    // HTML mail client: the Htmlmailer component's engine. Adds to the SMTP client SmtpEngine an HTML body
     // (set directly, from a file or a stream) with the local images it shows, its plain-text form
     // (taken from the HTML unless ParseHTML is off) and file attachments, and sends them as a MIME
     // message (multipart/alternative, the HTML in multipart/related with its images, all inside
     // multipart/mixed when files are attached).
-    internal sealed class YC : Yv {
+    internal sealed class YC : SmtpEngine {
         private string html = "", text = "", htmlFile = "";
         private bool parseHtml = true;
         private CI attachments = new CI();
@@ -86,7 +86,7 @@ namespace ibe160C {
             return images.j() == 0 ? part : "Content-Type: multipart/related; boundary=\"" + related + "\"\r\n\r\n--" + related + "\r\n" + part + parts + "--" + related + "--\r\n";
         }
 
-        // Sends the MIME form of the message through Yv, then puts back the other headers and body.
+        // Sends the MIME form of the message through SmtpEngine, then puts back the other headers and body.
         private void Compose(System.Action send) {
             string other = EJ();
             byte[] body = Ks();

@@ -6,7 +6,7 @@ namespace ibe160C
 	internal sealed class Ifw : As2ReceiverEngine, Pg, Px, JS
 	{
 		private wg popClient = null;
-		private Yv smtpClient = null;
+		private SmtpEngine smtpClient = null;
 		private Iun owner = null;
 		
 		public string cpd = "";
@@ -25,7 +25,7 @@ namespace ibe160C
 			}
 			
 			popClient = new wg(this, context);
-			smtpClient = new Yv(this, context);
+			smtpClient = new SmtpEngine(this, context);
 			
 			try {
 				popClient.TJ(3);
@@ -418,7 +418,7 @@ namespace ibe160C
 			cpg = 25;
 			
 			popClient = new wg(this, adf);
-			smtpClient = new Yv(this, adf);
+			smtpClient = new SmtpEngine(this, adf);
 			
 			try {
 				popClient.TJ(3);

@@ -1579,7 +1579,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                ((ibe160C.Yv)obj).m();
+                ((ibe160C.SmtpEngine)obj).m();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1600,7 +1600,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                ((ibe160C.Yv)obj).F();
+                ((ibe160C.SmtpEngine)obj).F();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }

@@ -14,7 +14,7 @@ namespace nsoftware.InEDI {
     [LicenseProviderAttribute(typeof(SmtpExtraValues))]
     public class Smtp : System.ComponentModel.Component, Px, JS {
 
-        private Yv obj = null;
+        private SmtpEngine obj = null;
 
         private object syncObj;
 
@@ -121,7 +121,7 @@ namespace nsoftware.InEDI {
             try
             {
                 syncObj = new object();
-                obj = new Yv(this, syncObj);
+                obj = new SmtpEngine(this, syncObj);
                 obj.cu(0);
                 
                 obj.Op("");

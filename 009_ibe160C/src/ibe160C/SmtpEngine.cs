@@ -3,7 +3,7 @@ namespace ibe160C {
     // receiver (receipts asked to be mailed back, mailto:) and of the AS1 engine. Builds the message
     // headers, sends a message (or queues it to a folder and sends the queue later), verifies and
     // expands addresses, and sends raw commands. The HTML mailer (YC) builds on it.
-    internal class Yv : Jd, Jz {
+    internal class SmtpEngine : Jd, Jz {
         private PJ events;
         private string server = "";
         private int port = 25;
@@ -17,7 +17,7 @@ namespace ibe160C {
         private bool acceptAnyServerCert, allowExtensions = true, busy;
         private System.IO.MemoryStream received = new System.IO.MemoryStream();
 
-        public Yv(object owner, object context) : base(owner, context) {
+        public SmtpEngine(object owner, object context) : base(owner, context) {
             events = owner as PJ;
         }
 
