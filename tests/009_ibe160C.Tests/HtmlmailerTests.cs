@@ -2,12 +2,12 @@ using System.IO;
 using ibe160C;
 using Xunit;
 
-// Drives Htmlmailer's engine YC the way the component wires it (YC(owner, syncObj), the
+// Drives Htmlmailer's engine HtmlMailerEngine the way the component wires it (HtmlMailerEngine(owner, syncObj), the
 // constructor's defaults, then the properties and Send) against a mail peer on 127.0.0.1.
 public class HtmlmailerTests {
-    private static string Send(System.Action<YC> compose) {
+    private static string Send(System.Action<HtmlMailerEngine> compose) {
         var (port, sent) = As1senderTests.Peer("220 hi", "250 hello", "250 ok", "250 ok", "250 queued", "221 bye");
-        var engine = new YC(null, new object());
+        var engine = new HtmlMailerEngine(null, new object());
         engine.cu(0); engine.K(""); engine.bT(""); engine.bh(true); engine.TJ(3); engine.cO(10);
         engine.OO("127.0.0.1"); engine.Og(port); engine.Oh("a@partnera.test"); engine.Ok("b@partnerb.test");
         compose(engine);

@@ -2,7 +2,7 @@ namespace ibe160C {
     // SMTP client over the TCP base Jd: the Smtp component's engine, and the mailer of the AS2
     // receiver (receipts asked to be mailed back, mailto:) and of the AS1 engine. Builds the message
     // headers, sends a message (or queues it to a folder and sends the queue later), verifies and
-    // expands addresses, and sends raw commands. The HTML mailer (YC) builds on it.
+    // expands addresses, and sends raw commands. The HTML mailer (HtmlMailerEngine) builds on it.
     internal class SmtpEngine : Jd, Jz {
         private PJ events;
         private string server = "";

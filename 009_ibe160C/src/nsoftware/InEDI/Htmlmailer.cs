@@ -54,7 +54,7 @@ namespace nsoftware.InEDI {
         public delegate void OnTransferHandler(object sender, HtmlmailerTransferEventArgs e);
 
         //The component's interface to the outside world
-        private ibe160C.YC obj;
+        private ibe160C.HtmlMailerEngine obj;
         private object syncObj;
 
         private String rtk;
@@ -100,7 +100,7 @@ namespace nsoftware.InEDI {
             if (container != null) container.Add(this);
             try {
                 syncObj = new object();
-                obj = new ibe160C.YC(this, syncObj);
+                obj = new ibe160C.HtmlMailerEngine(this, syncObj);
                 // These calls set the initial values through the same inner methods the property
                 // setters use. In order they cover AuthMechanism, BCc, Cc, DeliveryNotificationTo,
                 // From, Importance, MailServer, MessageHTML, MessageText, ParseHTML (true),

@@ -4,13 +4,13 @@ namespace ibe160C {
     // (taken from the HTML unless ParseHTML is off) and file attachments, and sends them as a MIME
     // message (multipart/alternative, the HTML in multipart/related with its images, all inside
     // multipart/mixed when files are attached).
-    internal sealed class YC : SmtpEngine {
+    internal sealed class HtmlMailerEngine : SmtpEngine {
         private string html = "", text = "", htmlFile = "";
         private bool parseHtml = true;
         private CI attachments = new CI();
         private CI images = new CI();
 
-        public YC(object owner, object context) : base(owner, context) {
+        public HtmlMailerEngine(object owner, object context) : base(owner, context) {
         }
 
         /// <summary>Sets the HTML body; with ParseHTML on, its text becomes the plain-text body.</summary>
