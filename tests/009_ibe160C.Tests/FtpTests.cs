@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using ibe160C;
 using Xunit;
 
-// Drives Ftp's engine nS the way the component wires it (nS(owner, syncObj), the constructor's
+// Drives Ftp's engine FtpEngine the way the component wires it (FtpEngine(owner, syncObj), the constructor's
 // defaults, then the properties and methods) against an FTP peer on 127.0.0.1 (passive mode).
 public class FtpTests {
     private sealed class Owner : Pu {
@@ -64,8 +64,8 @@ public class FtpTests {
         return (((IPEndPoint)listener.LocalEndpoint).Port, peer);
     }
 
-    private static nS Engine(Owner owner, int port) {
-        var engine = new nS(owner, new object());
+    private static FtpEngine Engine(Owner owner, int port) {
+        var engine = new FtpEngine(owner, new object());
         engine.ix(true); engine.TJ(3); engine.cO(10); engine.io(0);
         engine.w("127.0.0.1"); engine.BV(port); engine.iE("edi"); engine.im("secret");
         return engine;

@@ -6,7 +6,7 @@ using System.IO;
 internal sealed class As3ReceiverEngine:
 	As2ReceiverEngine, Pu, JS
 {
-	internal nS Q = null;
+	internal FtpEngine Q = null;
 	private bool skipSend = false;
 	private bool createdWorkspace = false;
 	private IuP events = null;
@@ -16,7 +16,7 @@ internal sealed class As3ReceiverEngine:
 	    if (owner is IuP) {
 			this.events = (IuP) owner;
 		}
-		Q = new nS(this, context);
+		Q = new FtpEngine(this, context);
 		try {
 		    Q.ix(true);
 			Q.io(2);
@@ -209,7 +209,7 @@ internal sealed class As3ReceiverEngine:
 
 	public override void Qs() {
         base.Qs();
-		Q = new nS(this, this.adf);
+		Q = new FtpEngine(this, this.adf);
 
 		try {
 			Q.ix(true);

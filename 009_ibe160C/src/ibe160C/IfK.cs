@@ -6,7 +6,7 @@ using static ibe160C.Pb;
 
 namespace ibe160C {
 	internal sealed class IfK : As2SenderEngine, Pu, JS {
-		private nS http = null;
+		private FtpEngine http = null;
 		private Iug listener = null;
 		private bool skipInterrupt = false;
 		private bool calculatePercentDone = false;
@@ -17,7 +17,7 @@ namespace ibe160C {
 		/// </summary>
 		public IfK(object owner, object context) : base(new Ift(), context) {
 			base.x("1.0");
-			http=new nS(this, context);
+			http=new FtpEngine(this, context);
 			// Errors during the initial transfer setup are ignored so construction always
 			// succeeds.
 			try {
@@ -320,7 +320,7 @@ namespace ibe160C {
 			base.ca();
 			base.x("1.0");
 			skipInterrupt=false;
-			http=new nS(this, adf);
+			http=new FtpEngine(this, adf);
 			try {
 				http.io(2);
 				http.TJ(3);

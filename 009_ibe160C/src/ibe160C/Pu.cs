@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // Events the FTP client (nS) raises on its owner (the Ftp component, the AS3 engine).
+    // Events the FTP client (FtpEngine) raises on its owner (the Ftp component, the AS3 engine).
     internal interface Pu {
         void FireDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime);
         void FireEndTransfer(int direction);

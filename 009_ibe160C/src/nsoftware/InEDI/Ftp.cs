@@ -20,7 +20,7 @@ namespace nsoftware.InEDI {
         /// construction. The constructor swallows PA failures during setup, which can leave it
         /// partly initialised.
         /// </summary>
-        private nS obj;
+        private FtpEngine obj;
         /// <summary>
         /// This is shared with obj and is the lock held while events are marshalled to the
         /// InvokeThrough control. Any code taking it while waiting on the UI thread can stall an
@@ -78,10 +78,10 @@ namespace nsoftware.InEDI {
             if (container != null) container.Add(this);
 
             try {
-                // The lock object must exist before nS is built, because nS receives it and shares
+                // The lock object must exist before FtpEngine is built, because FtpEngine receives it and shares
                 // it with the event dispatch code.
                 syncObj = new object();
-                obj = new nS(this, syncObj);
+                obj = new FtpEngine(this, syncObj);
                 // These set the starting values behind the properties. Some of them match the
                 // DefaultValue attributes: Passive true, Timeout 60 and TransferMode 0. Changing
                 // one here without its attribute makes the designer serialise or reset the wrong

@@ -3,7 +3,7 @@ namespace ibe160C {
     // Logs on (USER/PASS/ACCT), changes to the remote path, lists, downloads and uploads (passive
     // or active data connections, TYPE, REST), renames, deletes, makes and removes directories,
     // reads a file's size and time, sends raw commands, and logs off.
-    internal sealed class nS : Jd {
+    internal sealed class FtpEngine : Jd {
         private Pu events;
         private string account = "", user = "", password = "", localFile = "", remoteFile = "", remotePath = "", startByte = "", lastReply = "";
         private bool overwrite, passive = true, maskSensitive = true, busy;
@@ -12,7 +12,7 @@ namespace ibe160C {
         private CI dirList = new CI();
         private System.IO.MemoryStream received = new System.IO.MemoryStream();
 
-        public nS(object owner, object context) : base(owner, context) {
+        public FtpEngine(object owner, object context) : base(owner, context) {
             events = owner as Pu;
             BV(21);
         }
