@@ -3,7 +3,7 @@ using System.Reflection;
 
 namespace ibe160C {
   internal sealed class IEu:ibe160C.um,zY{
-    private zn pgpEngine;
+    private OpenPgpEngine pgpEngine;
     private int providerMode = 1;
     private string providerPath = "";
     private string providerTypeName = "IPWorksGISBPGPProvider";
@@ -30,7 +30,7 @@ namespace ibe160C {
     private int engineOption = 1;
     public IEu(System.Object owner, System.Object context):base(context) {
       providerPath = "";
-      pgpEngine = new zn(this,context);
+      pgpEngine = new OpenPgpEngine(this,context);
       if (owner is zY)eventSink = ((zY)owner);
     }
     public int F() {
@@ -398,7 +398,7 @@ namespace ibe160C {
       if (providerMode != 0)return ;
       if (providerType == null)throw new ibe160C.PA(665,message);
     }
-    private void ConfigureEngine(zn engine) {
+    private void ConfigureEngine(OpenPgpEngine engine) {
       // The same engine instance is reused for decrypt and verify, so it is reset before keys are
       // added again. Otherwise keys would accumulate across calls.
       engine.NN();
@@ -427,7 +427,7 @@ namespace ibe160C {
       try {
         // Encrypt and sign use a fresh engine per call. Decrypt and verify use the long-lived
         // engine whose keys the event handlers below may update.
-        zn engine = new zn(this,adf);
+        OpenPgpEngine engine = new OpenPgpEngine(this,adf);
         this.ConfigureEngine(engine);
         engine.T(data);
         if (sign)engine.Nm();
@@ -441,7 +441,7 @@ namespace ibe160C {
     }
     private byte[] EngineSign(byte[] data) {
       try {
-        zn engine = new zn(this,adf);
+        OpenPgpEngine engine = new OpenPgpEngine(this,adf);
         this.ConfigureEngine(engine);
         engine.T(data);
         engine.U(true);

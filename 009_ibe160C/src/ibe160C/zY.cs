@@ -1,5 +1,5 @@
 namespace ibe160C {
-  // Events of the OpenPGP engine zn, passed on by IEu, GisbSenderEngine and GisbReceiverEngine.
+  // Events of the OpenPGP engine OpenPgpEngine, passed on by IEu, GisbSenderEngine and GisbReceiverEngine.
   internal interface zY {
     void cI(string name, string value, string[] values);
     // A message was decrypted: the user id and key id of the key that opened it.

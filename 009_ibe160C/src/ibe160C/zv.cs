@@ -4,7 +4,7 @@ using Org.BouncyCastle.Bcpg.OpenPgp;
 
 namespace ibe160C {
   /// <summary>
-  /// An OpenPGP key of the engine zn, named by its user id and found in the keyrings of a home
+  /// An OpenPGP key of the engine OpenPgpEngine, named by its user id and found in the keyrings of a home
   /// directory (pubring.gpg, secring.gpg). An empty user id takes the first key of the ring.
   /// </summary>
   internal sealed class zv {

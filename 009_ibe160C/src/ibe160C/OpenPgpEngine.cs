@@ -10,7 +10,7 @@ namespace ibe160C {
   /// T(); the result is read with i(). Its keys (zv) sit in three lists: P() own secret keys (to
   /// sign and to decrypt with), j() keys to encrypt to, A() keys to check signatures with.
   /// </summary>
-  internal sealed class zn : um {
+  internal sealed class OpenPgpEngine : um {
     private zY events;
     private CI keys = new CI(), recipientKeys = new CI(), signerKeys = new CI();
     private byte[] input = um.X, output = um.X, detachedSignature = null;
@@ -18,7 +18,7 @@ namespace ibe160C {
     private int logLevel = 1;
     private string compression, cipher, hash;
 
-    public zn(object owner, object context) : base(context) {
+    public OpenPgpEngine(object owner, object context) : base(context) {
       events = owner as zY;
       NN();
     }
