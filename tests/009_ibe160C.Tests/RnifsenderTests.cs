@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using ibe160C;
 using Xunit;
 
-// Drives Rnifsender's engine IEh (what the component creates) against an HTTP peer on 127.0.0.1
+// Drives Rnifsender's engine RnifSenderEngine (what the component creates) against an HTTP peer on 127.0.0.1
 // that takes one RNIF 2.0 POST and answers with the same business message (a sync reply).
 public class RnifsenderTests {
     private static (int, Task<string>) Peer() {
@@ -33,8 +33,8 @@ public class RnifsenderTests {
         return (((IPEndPoint)listener.LocalEndpoint).Port, peer);
     }
 
-    private static IEh Engine(int port) {
-        var engine = new IEh(null, new object());
+    private static RnifSenderEngine Engine(int port) {
+        var engine = new RnifSenderEngine(null, new object());
         engine.PO("http://127.0.0.1:" + port + "/rnif");
         engine.PF("3A4");
         engine.PG("PIP-0001");

@@ -1,5 +1,5 @@
 namespace ibe160C {
-  // Events a RosettaNet sender engine (IEh) raises on the component that owns it.
+  // Events a RosettaNet sender engine (RnifSenderEngine) raises on the component that owns it.
   internal interface IJf : JS {
     void FireConnected(int statusCode, string description);
     void FireDisconnected(int statusCode, string description);

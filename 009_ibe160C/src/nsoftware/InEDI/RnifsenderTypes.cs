@@ -244,7 +244,7 @@ namespace nsoftware.InEDI {
 		rtSync = 0
 	}
 
-	/// <summary>0 is RNIF 1.1 (IEh.F()).</summary>
+	/// <summary>0 is RNIF 1.1 (RnifSenderEngine.F()).</summary>
 	public enum RnifsenderRNIFVersions {
 		v1 = 0
 	}

@@ -60,7 +60,7 @@ namespace nsoftware.InEDI {
 		/// Inner object that holds every property value and does the work. Every public member
 		/// forwards to it.
 		/// </summary>
-		private ibe160C.IEh obj;
+		private ibe160C.RnifSenderEngine obj;
 		/// <summary>
 		/// Shared lock for this instance. It serializes the Fire* methods when events are
 		/// marshalled through InvokeThrough.
@@ -107,7 +107,7 @@ namespace nsoftware.InEDI {
 		// will serialize values that look changed when they are not.
 		try {
 		syncObj = new object();
-		obj = new ibe160C.IEh(this, syncObj);
+		obj = new ibe160C.RnifSenderEngine(this, syncObj);
 		obj.GB("");
 		obj.GH((bool) false);
 		obj.Gw("");

@@ -5,7 +5,7 @@ namespace ibe160C {
 	/// Sending side: builds, signs and encrypts an outgoing message, posts it over HTTP or writes
 	/// it to a file, and for RNIF 2.0 parses the reply.
 	/// </summary>
-	internal sealed class IEh : Cb {
+	internal sealed class RnifSenderEngine : Cb {
 		/// <summary>
 		/// 0 means "sync" and 1 means "async". P only accepts 0 or 1.
 		/// </summary>
@@ -54,7 +54,7 @@ namespace ibe160C {
 
 		private bool includeHeaders = true;
 
-		public IEh(object host, object settings): base(host, settings) {
+		public RnifSenderEngine(object host, object settings): base(host, settings) {
 			message = new IEP(settings);
 			response = new IEP(settings);
 			// Runs the same reset as ca. A PA thrown during construction is ignored, so the object
