@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using ibe160C;
 using Xunit;
 
-// Drives Oftpserver's engine IEE (what the component creates) on 127.0.0.1 with the built OFTP 2.0
+// Drives Oftpserver's engine OftpServerEngine (what the component creates) on 127.0.0.1 with the built OFTP 2.0
 // client engine (what Oftpclient creates) as the peer: it logs on, sends a file, takes the server's
 // end-to-end response and logs off.
 public class OftpserverTests {
@@ -50,8 +50,8 @@ public class OftpserverTests {
     }
 
     // The server engine listening on 127.0.0.1, pumped on a worker until the test ends.
-    private static (IEE, CancellationTokenSource) Server(Owner owner) {
-        var server = new IEE(owner, new object());
+    private static (OftpServerEngine, CancellationTokenSource) Server(Owner owner) {
+        var server = new OftpServerEngine(owner, new object());
         server.cI("127.0.0.1");
         server.cY(0);
         server.d("O0013000002PARTNERB");

@@ -5,7 +5,7 @@ namespace ibe160C
 {
 	internal sealed class OftpConnectionEngine : nP
 	{
-		private IEE parentClass = null;
+		private OftpServerEngine parentClass = null;
 		private byte[] packetBuffer = um.X;
 		private byte[] headerBuffer = new byte[4];
 		private byte[] challengeNonce = um.X;
@@ -104,7 +104,7 @@ namespace ibe160C
 		private int recipientCertStoreType = 0;
 		private string localFileNameFormat = null;
 
-		internal OftpConnectionEngine(IEE parentClass, System.Net.Sockets.Socket aSocket, object newSync, string localHostIP)
+		internal OftpConnectionEngine(OftpServerEngine parentClass, System.Net.Sockets.Socket aSocket, object newSync, string localHostIP)
 			: base(parentClass, aSocket, newSync, localHostIP)
 		{
 			this.parentClass = parentClass;

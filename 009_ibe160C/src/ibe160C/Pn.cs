@@ -1,5 +1,5 @@
 namespace ibe160C {
-  // OFTP events an OFTP server engine (IEE) raises on the component that owns it.
+  // OFTP events an OFTP server engine (OftpServerEngine) raises on the component that owns it.
   internal interface Pn {
     void FireAcceptConnection(string connectionId, string clientSSIDCode, string clientPassword, int clientVersion, int[] serverVersion, bool[] accept, int[] errorCode, string[] errorDescription);
     void FireAcceptFile(string connectionId, string virtualFileName, string virtualFileDate, string destination, string originator, bool[] accept, string[] filename, bool[] overwrite, int[] errorCode, string[] errorDescription);

@@ -19,7 +19,7 @@ namespace nsoftware.InEDI {
     /// GetHttpContextBase, which returns null.
     /// </summary>
     private static object httpCtx = null;
-    private ibe160C.IEE obj;
+    private ibe160C.OftpServerEngine obj;
     private object syncObj;
     private static readonly Object licenseManagerLock = new Object();
 
@@ -57,7 +57,7 @@ namespace nsoftware.InEDI {
         // syncObj is shared with the inner object and is the lock held by every Fire method while
         // it waits on InvokeThrough. It must exist before obj is constructed.
         syncObj = new object();
-        obj = new ibe160C.IEE(this, syncObj);
+        obj = new ibe160C.OftpServerEngine(this, syncObj);
         // These start-up values are the same calls the property setters use, and they match the
         // DefaultValue attributes: DefaultTimeout 60, LocalPort 3305, empty ServerPassword,
         // ServerSFIDCode and ServerSSIDCode, and SSLAuthenticateClients false.

@@ -4,7 +4,7 @@ namespace ibe160C {
     // server-wide settings and certificates the connections read, passes their events on to the
     // owner, and runs the component's per-connection commands (SendFile, SendEndResponse, Logoff,
     // ExchangeCertificate).
-    internal sealed class IEE : YO {
+    internal sealed class OftpServerEngine : YO {
         private readonly Pn events;
         private string serverPassword = "", serverSFIDCode = "", serverSSIDCode = "";
         private bool useSSL, sslAuthenticateClients;
@@ -22,7 +22,7 @@ namespace ibe160C {
         /// <summary>Whether a stream a connection sends from is closed once sent.</summary>
         protected internal bool afs = true;
 
-        public IEE(object owner, object context) : base(owner, context) {
+        public OftpServerEngine(object owner, object context) : base(owner, context) {
             events = owner as Pn;
         }
 
