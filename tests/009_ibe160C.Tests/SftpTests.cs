@@ -11,7 +11,7 @@ using Microsoft.DevTunnels.Ssh.Events;
 using Microsoft.DevTunnels.Ssh.Tcp;
 using Xunit;
 
-// Drives Sftp's engine rv (what the component creates) against an SSH server on 127.0.0.1
+// Drives Sftp's engine SftpEngine (what the component creates) against an SSH server on 127.0.0.1
 // (the served DevTunnels SSH library) whose "sftp" subsystem is a small SFTP v3 peer over a folder.
 public class SftpTests {
     // An RSA host key whose public key blob is named ssh-rsa (RFC 8332) whatever signature algorithm is agreed.
@@ -121,8 +121,8 @@ public class SftpTests {
         } catch (Exception) { s.Dispose(); }
     }
 
-    private static rv Engine(string root) {
-        var engine = new rv(new Owner(), new object());
+    private static SftpEngine Engine(string root) {
+        var engine = new SftpEngine(new Owner(), new object());
         ((rf)engine).v("edi");
         engine.d("secret");
         engine.A("127.0.0.1", Server(root));

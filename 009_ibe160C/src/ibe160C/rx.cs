@@ -1,5 +1,5 @@
 namespace ibe160C {
-  // Events an SFTP engine (rv) raises on the component that owns it: connection, listing and transfers.
+  // Events an SFTP engine (SftpEngine) raises on the component that owns it: connection, listing and transfers.
   internal interface rx {
     void FireConnected(int statusCode, string description);
     void FireDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime);

@@ -56,7 +56,7 @@ namespace nsoftware.InEDI {
     [DefaultEvent("OnTransfer")]
     public class Sftp : System.ComponentModel.Component, ibe160C.rx, ibe160C.rg {
         static readonly object licenseManagerLock = new object();
-        ibe160C.rv obj;
+        ibe160C.SftpEngine obj;
         object syncObj;
         string rtk;
         System.ComponentModel.License lob;
@@ -97,7 +97,7 @@ namespace nsoftware.InEDI {
                     syncObj = new object();
                     // The core gets this component as its callback target, so the Fire methods
                     // below are reached from inside the core's operations.
-                    obj = new ibe160C.rv(this, syncObj);
+                    obj = new ibe160C.SftpEngine(this, syncObj);
                     // These calls set the core's starting state to match each property's
                     // DefaultValue attribute. Empty paths, local port 0, no overwrite, SSH port
                     // 22, start byte 0 and timeout 60 must all stay in step with those attributes,

@@ -3,7 +3,7 @@ namespace ibe160C {
     // or appending), download (to LocalFile or a stream), listing, file and folder commands, and
     // file attributes. RemoteFile is taken under RemotePath unless it starts with "/". Direction
     // in the transfer events: 0 upload, 1 download.
-    internal class rv : rf {
+    internal class SftpEngine : rf {
         private string localFile = "";
         private string remoteFile = "";
         private string remotePath = "";
@@ -16,7 +16,7 @@ namespace ibe160C {
         private bool busy;
         private rx events;
 
-        public rv(object owner, object context) : base(owner, context) {
+        public SftpEngine(object owner, object context) : base(owner, context) {
             events = owner as rx;
         }
 
