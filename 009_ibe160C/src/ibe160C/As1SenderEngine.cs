@@ -4,10 +4,10 @@ using System.IO;
 using System.Text;
 
 internal sealed class As1SenderEngine:
-    Ifq, Px, Pg, JS
+    As2SenderEngine, Px, Pg, JS
 {
 	private wg popClient = null;
-	private Yv smtpClient = null;
+	private SmtpEngine smtpClient = null;
 
 	private String generatedMessageId = "";
 
@@ -32,7 +32,7 @@ internal sealed class As1SenderEngine:
     public As1SenderEngine(object owner, object context): base(new Ift(), context)
     {
         popClient = new wg(this, context);
-        smtpClient = new Yv(this, context);
+        smtpClient = new SmtpEngine(this, context);
 
         try
         {
@@ -178,7 +178,7 @@ internal sealed class As1SenderEngine:
         this.crl = 25;
         popClient = new wg(this, this.adf);
 
-        smtpClient = new Yv(this, this.adf);
+        smtpClient = new SmtpEngine(this, this.adf);
 
         try {
             popClient.TJ(3);
@@ -241,7 +241,7 @@ internal sealed class As1SenderEngine:
 			smtpClient.OL(headers);
 			smtpClient.OY(messageData);
 
-			flag = !base.G(Ifq.cpt);
+			flag = !base.G(As2SenderEngine.cpt);
 			if (!flag) {
 
 #pragma warning disable 618
@@ -261,9 +261,9 @@ internal sealed class As1SenderEngine:
 		catch (PA ex) {
 			W = W + "[AS1Sender] ERROR: " + ex.w() + "\r\n";
 #pragma warning disable 618
-			if (base.G(Ifq.cpt))
+			if (base.G(As2SenderEngine.cpt))
                 cpz.e(".log", "\r\n\r\nFAILURE: " + ex.w());
-			if (base.G(Ifq.L))
+			if (base.G(As2SenderEngine.L))
 				cpz.e(".err", "FAILURE: " + ex.w());
 #pragma warning restore 618
 			throw ex;

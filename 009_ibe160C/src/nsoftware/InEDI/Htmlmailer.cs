@@ -54,7 +54,7 @@ namespace nsoftware.InEDI {
         public delegate void OnTransferHandler(object sender, HtmlmailerTransferEventArgs e);
 
         //The component's interface to the outside world
-        private ibe160C.YC obj;
+        private ibe160C.HtmlMailerEngine obj;
         private object syncObj;
 
         private String rtk;
@@ -100,7 +100,7 @@ namespace nsoftware.InEDI {
             if (container != null) container.Add(this);
             try {
                 syncObj = new object();
-                obj = new ibe160C.YC(this, syncObj);
+                obj = new ibe160C.HtmlMailerEngine(this, syncObj);
                 // These calls set the initial values through the same inner methods the property
                 // setters use. In order they cover AuthMechanism, BCc, Cc, DeliveryNotificationTo,
                 // From, Importance, MailServer, MessageHTML, MessageText, ParseHTML (true),
@@ -1579,7 +1579,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                ((ibe160C.Yv)obj).m();
+                ((ibe160C.SmtpEngine)obj).m();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1600,7 +1600,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                ((ibe160C.Yv)obj).F();
+                ((ibe160C.SmtpEngine)obj).F();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
