@@ -106,7 +106,7 @@ public class AgentTests
             var engine = (SnmpEngine)typeof(Snmpagent).GetField("obj", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(agent);
             engine.SetLocalHost("127.0.0.1");
             engine.SetLocalPort(0);
-            engine.l("TrapPort=" + trapmgr.LocalPort);
+            engine.DoConfig("TrapPort=" + trapmgr.LocalPort);
             agent.Objects.Add(new SNMPObject("1.3.6.1.2.1.1.3.0", null, SNMPObjectTypes.otTimeTicks) { Value = "1234" });
             agent.Objects.Add(new SNMPObject("1.3.6.1.6.3.1.1.4.1.0", null, SNMPObjectTypes.otObjectId) { Value = "1.3.6.1.4.1.27297.0.1" });
             agent.Objects.Add(new SNMPObject("1.3.6.1.4.1.27297.1.2", null, SNMPObjectTypes.otOctetString) { Value = "21.5" });
@@ -141,7 +141,7 @@ public class AgentTests
             var engine = (SnmpEngine)typeof(Snmpagent).GetField("obj", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(agent);
             engine.SetLocalHost("127.0.0.1");
             engine.SetLocalPort(0);
-            engine.l("TrapPort=" + trapmgr.LocalPort);
+            engine.DoConfig("TrapPort=" + trapmgr.LocalPort);
             engine.D().Add(new SnmpObjectCore("1.3.6.1.2.1.1.3.0", Encoding.ASCII.GetBytes("1234"), 0x43));
             engine.D().Add(new SnmpObjectCore("1.3.6.1.6.3.1.1.4.1.0", Encoding.ASCII.GetBytes("1.3.6.1.4.1.27297.0.1"), 0x06));
             engine.D().Add(new SnmpObjectCore("1.3.6.1.4.1.27297.1.2", Encoding.ASCII.GetBytes("21.5"), 0x04));

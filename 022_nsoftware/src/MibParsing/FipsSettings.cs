@@ -22,16 +22,16 @@ namespace MibParsing
 
         internal FipsSettings(object owner) { er = owner ?? new object(); }
 
-        internal object T() { return er; }
-        internal void J(object value) { er = value; }
-        internal string n() { return charset; }
+        internal object GetSyncObject() { return er; }
+        internal void SetSyncObject(object value) { er = value; }
+        internal string GetCharsetName() { return charset; }
         internal string GetCharset() { return charset; }
-        internal object GetSyncRoot() { return T(); }
-        internal void SetSyncRoot(object value) { J(value); }
-        internal string Config(string setting) { return l(setting); }
+        internal object GetSyncRoot() { return GetSyncObject(); }
+        internal void SetSyncRoot(object value) { SetSyncObject(value); }
+        internal string Config(string setting) { return DoConfig(setting); }
 
         /// <summary>Config: "name=value" sets, "name" reads.</summary>
-        internal string l(string setting)
+        internal string DoConfig(string setting)
         {
             return GetOption(new ISettings(setting));
         }

@@ -680,7 +680,7 @@ namespace nsoftware.IPWorksSSNMP {
 			try {
 				// The loader is used through its FipsSettings view here, as it is for Charset and
 				// SyncRoot.
-				return ((MibParsing.FipsSettings) obj).l(configurationString);
+				return ((MibParsing.FipsSettings) obj).DoConfig(configurationString);
 			}
 			catch(MibParsing.SnmpException ex) {
 				throw new IPWorksSSNMPMibbrowserException(ex);
@@ -866,8 +866,8 @@ namespace nsoftware.IPWorksSSNMP {
 		public object SyncRoot {
 			// Reads the loader's sync object. Setting this property replaces that object in the
 			// loader, while the syncObj field used by the Fire methods stays the same.
-			get { return ((MibParsing.FipsSettings) obj).T(); }
-			set { obj.J(value); }
+			get { return ((MibParsing.FipsSettings) obj).GetSyncObject(); }
+			set { obj.SetSyncObject(value); }
 		}
 
 		/// <summary>
@@ -880,7 +880,7 @@ namespace nsoftware.IPWorksSSNMP {
 			MibbrowserErrorEventArgs args = new MibbrowserErrorEventArgs();
 			// Charset is taken from the loader when each event is raised, so it reflects the
 			// setting at that moment.
-			args.Charset = ((MibParsing.FipsSettings) obj).n();
+			args.Charset = ((MibParsing.FipsSettings) obj).GetCharsetName();
 			args._ErrorCode = errorCode;
 			args._Description = description;
 			try {
@@ -921,7 +921,7 @@ namespace nsoftware.IPWorksSSNMP {
 		public void FireImportSymbols(string symbols, string moduleName) {
 			if (OnImportSymbols == null) return;
 			MibbrowserImportSymbolsEventArgs args = new MibbrowserImportSymbolsEventArgs();
-			args.Charset = ((MibParsing.FipsSettings) obj).n();
+			args.Charset = ((MibParsing.FipsSettings) obj).GetCharsetName();
 			args._Symbols = symbols;
 			args._ModuleName = moduleName;
 			try {
@@ -965,7 +965,7 @@ namespace nsoftware.IPWorksSSNMP {
 			// codes, not enum values.
 			if (OnMibNode == null) return;
 			MibbrowserMibNodeEventArgs args = new MibbrowserMibNodeEventArgs();
-			args.Charset = ((MibParsing.FipsSettings) obj).n();
+			args.Charset = ((MibParsing.FipsSettings) obj).GetCharsetName();
 			args._NodeLabel = nodeLabel;
 			args._NodeOid = nodeOid;
 			args._NodeType = nodeType;
@@ -1016,7 +1016,7 @@ namespace nsoftware.IPWorksSSNMP {
 			// specificTrap is passed through unchanged from the loader.
 			if (OnTrapNode == null) return;
 			MibbrowserTrapNodeEventArgs args = new MibbrowserTrapNodeEventArgs();
-			args.Charset = ((MibParsing.FipsSettings) obj).n();
+			args.Charset = ((MibParsing.FipsSettings) obj).GetCharsetName();
 			args._TrapName = trapName;
 			args._SpecificTrap = specificTrap;
 			args._TrapEnterprise = trapEnterprise;

@@ -215,7 +215,7 @@ using MibParsing;
             // event args and copied back after the handler runs.
             if (badPacketHandler == null) return;
             SnmpagentBadPacketEventArgs bpe = new SnmpagentBadPacketEventArgs();
-            bpe.Charset = obj.n();
+            bpe.Charset = obj.GetCharsetName();
             bpe._PacketB = packet;
             bpe._SourceAddress = sourceAddress;
             bpe._SourcePort = sourcePort;
@@ -274,7 +274,7 @@ using MibParsing;
             // nothing to the engine.
             if (cacheEntryHandler == null) return;
             SnmpagentCacheEntryEventArgs cee = new SnmpagentCacheEntryEventArgs();
-            cee.Charset = obj.n();
+            cee.Charset = obj.GetCharsetName();
             cee._User = user;
             cee._AuthenticationProtocol = authenticationProtocol;
             cee._AuthenticationPassword = authenticationPassword;
@@ -320,7 +320,7 @@ using MibParsing;
             // including when the handler threw.
             if (discoveryRequestHandler == null) return;
             SnmpagentDiscoveryRequestEventArgs dre = new SnmpagentDiscoveryRequestEventArgs();
-            dre.Charset = obj.n();
+            dre.Charset = obj.GetCharsetName();
             dre._EngineIdB = engineId;
             dre._EngineBoots = engineBoots;
             dre._EngineTime = engineTime;
@@ -369,7 +369,7 @@ using MibParsing;
             // OnError uses the same marshalling as the other events.
             if (errorHandler == null) return;
             SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-            ee.Charset = obj.n();
+            ee.Charset = obj.GetCharsetName();
             ee._ErrorCode = errorCode;
             ee._Description = description;
             try
@@ -407,7 +407,7 @@ using MibParsing;
             // including errorDescription, are one-way inputs.
             if (getBulkRequestHandler == null) return;
             SnmpagentGetBulkRequestEventArgs gkre = new SnmpagentGetBulkRequestEventArgs();
-            gkre.Charset = obj.n();
+            gkre.Charset = obj.GetCharsetName();
             gkre._RequestId = requestId;
             gkre._MessageId = messageId;
             gkre._SNMPVersion = SNMPVersion;
@@ -465,7 +465,7 @@ using MibParsing;
         {
             if (getNextRequestHandler == null) return;
             SnmpagentGetNextRequestEventArgs gxre = new SnmpagentGetNextRequestEventArgs();
-            gxre.Charset = obj.n();
+            gxre.Charset = obj.GetCharsetName();
             gxre._RequestId = requestId;
             gxre._MessageId = messageId;
             gxre._SNMPVersion = SNMPVersion;
@@ -519,7 +519,7 @@ using MibParsing;
         {
             if (getRequestHandler == null) return;
             SnmpagentGetRequestEventArgs gkre = new SnmpagentGetRequestEventArgs();
-            gkre.Charset = obj.n();
+            gkre.Charset = obj.GetCharsetName();
             gkre._RequestId = requestId;
             gkre._MessageId = messageId;
             gkre._SNMPVersion = SNMPVersion;
@@ -575,7 +575,7 @@ using MibParsing;
             // neither, the values the engine passed in are returned unchanged.
             if (getUserPasswordHandler == null) return;
             SnmpagentGetUserPasswordEventArgs gke = new SnmpagentGetUserPasswordEventArgs();
-            gke.Charset = obj.n();
+            gke.Charset = obj.GetCharsetName();
             gke._PasswordType = passwordType;
             gke._User = user;
             gke._Password = password[0];
@@ -622,7 +622,7 @@ using MibParsing;
             // value it passed in.
             if (getUserSecurityLevelHandler == null) return;
             SnmpagentGetUserSecurityLevelEventArgs gkse = new SnmpagentGetUserSecurityLevelEventArgs();
-            gkse.Charset = obj.n();
+            gkse.Charset = obj.GetCharsetName();
             gkse._User = user;
             gkse._EngineIdB = engineId;
             gkse._SecurityLevel = securityLevel[0];
@@ -667,7 +667,7 @@ using MibParsing;
             // here.
             if (hashPasswordHandler == null) return;
             SnmpagentHashPasswordEventArgs hpe = new SnmpagentHashPasswordEventArgs();
-            hpe.Charset = obj.n();
+            hpe.Charset = obj.GetCharsetName();
             hpe._Password = password;
             hpe._AuthAlgorithm = authAlgorithm;
             hpe._Hash = hash[0];
@@ -712,7 +712,7 @@ using MibParsing;
             // the engine's buffer.
             if (packetTraceHandler == null) return;
             SnmpagentPacketTraceEventArgs rpe = new SnmpagentPacketTraceEventArgs();
-            rpe.Charset = obj.n();
+            rpe.Charset = obj.GetCharsetName();
             rpe._PacketB = packet;
             rpe._Direction = direction;
             rpe._PacketAddress = packetAddress;
@@ -756,7 +756,7 @@ using MibParsing;
             // These args carry no data beyond the charset. The event only signals readiness.
             if (readyToSendHandler == null) return;
             SnmpagentReadyToSendEventArgs rke = new SnmpagentReadyToSendEventArgs();
-            rke.Charset = obj.n();
+            rke.Charset = obj.GetCharsetName();
             try
             {
                 if (invoker != null && invoker.InvokeRequired) {
@@ -797,7 +797,7 @@ using MibParsing;
             // engine.
             if (reportHandler == null) return;
             SnmpagentReportEventArgs rpe = new SnmpagentReportEventArgs();
-            rpe.Charset = obj.n();
+            rpe.Charset = obj.GetCharsetName();
             rpe._RequestId = requestId;
             rpe._SNMPVersion = SNMPVersion;
             rpe._Community = community;
@@ -848,7 +848,7 @@ using MibParsing;
             // and respond flow back to the engine.
             if (setRequestHandler == null) return;
             SnmpagentSetRequestEventArgs ske = new SnmpagentSetRequestEventArgs();
-            ske.Charset = obj.n();
+            ske.Charset = obj.GetCharsetName();
             ske._RequestId = requestId;
             ske._MessageId = messageId;
             ske._SNMPVersion = SNMPVersion;
@@ -911,8 +911,8 @@ using MibParsing;
         public object SyncRoot {
             // Both the getter and the setter go straight to the engine, so the engine decides what
             // SyncRoot holds.
-            get { return obj.T(); }
-            set { obj.J(value); }
+            get { return obj.GetSyncObject(); }
+            set { obj.SetSyncObject(value); }
         }
 
         // Properties.
@@ -1011,14 +1011,14 @@ using MibParsing;
             // use LocalEngineIdB for binary ids.
             get {
                 try {
-                    return MibParsing.TextCodec.GetString(this.obj.s(), this.obj.n());
+                    return MibParsing.TextCodec.GetString(this.obj.s(), this.obj.GetCharsetName());
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
             }
             set {
                 try {
-                    this.obj.M(MibParsing.TextCodec.GetBytes(value, this.obj.n()));
+                    this.obj.M(MibParsing.TextCodec.GetBytes(value, this.obj.GetCharsetName()));
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -1189,7 +1189,7 @@ using MibParsing;
                 return MibParsing.NodeIdProvider.N();
             }
             try {
-                return obj.l(configurationString);
+                return obj.DoConfig(configurationString);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
