@@ -180,7 +180,7 @@ namespace MibParsing
         }
 
         // ---- events: queued for the pumping thread, or forwarded at once ----
-        internal void HandleError(SnmpException ex) { I(ex); }
+        internal void HandleError(SnmpException ex) { KeepHandlerException(ex); }
 
         /// <summary>Runs the events other threads queued; the calling thread becomes the pumping thread.</summary>
         internal void DoEvents()
@@ -191,7 +191,7 @@ namespace MibParsing
                 lt.Run();
                 DictionaryHelper.c(er);
             }
-            I();
+            ThrowHandlerException();
         }
 
         /// <summary>Waits (up to Timeout) until the pumping thread ran the queued events.</summary>

@@ -20,9 +20,9 @@ namespace MibParsing
         internal virtual void Close() { }
 
         /// <summary>Keeps an exception raised by an event handler for the running operation.</summary>
-        internal void I(SnmpException ex) { H = ex; }
+        internal void KeepHandlerException(SnmpException ex) { H = ex; }
         /// <summary>Throws the exception an event handler left, once.</summary>
-        internal void I()
+        internal void ThrowHandlerException()
         {
             SnmpException ex = H;
             if (ex != null) { H = null; throw ex; }
@@ -40,7 +40,7 @@ namespace MibParsing
         internal void y(int ms)
         {
             DictionaryHelper.O(er, ms);
-            I();
+            ThrowHandlerException();
         }
 
         protected internal override string GetOption(ISettings option)

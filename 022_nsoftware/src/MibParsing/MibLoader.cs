@@ -262,7 +262,7 @@ namespace MibParsing
                             //ignore unknown stuff.
                             break;
                     }
-                    I();
+                    ThrowHandlerException();
                 }
                 tok = pd.ScanToken(rs);
             }

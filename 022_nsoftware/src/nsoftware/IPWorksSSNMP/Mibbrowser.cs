@@ -910,7 +910,7 @@ namespace nsoftware.IPWorksSSNMP {
 				// A handler's exception is wrapped with code -1 and handed to the loader instead
 				// of leaving this method. OnError is not raised again here.
 				MibParsing.SnmpException ex = new MibParsing.SnmpException(fromEvent, -1, "External application error: " + fromEvent.Message);
-				obj.I(ex);
+				obj.KeepHandlerException(ex);
 			}
 		}
 
@@ -952,7 +952,7 @@ namespace nsoftware.IPWorksSSNMP {
 				}
 				// Once OnError has been raised, the wrapped exception is still handed to the
 				// loader.
-				obj.I(ex);
+				obj.KeepHandlerException(ex);
 			}
 		}
 
@@ -1004,7 +1004,7 @@ namespace nsoftware.IPWorksSSNMP {
 					args1._Description = ex.g();
 					OnError(this, args1);
 				}
-				obj.I(ex);
+				obj.KeepHandlerException(ex);
 			}
 		}
 
@@ -1049,7 +1049,7 @@ namespace nsoftware.IPWorksSSNMP {
 					args1._Description = ex.g();
 					OnError(this, args1);
 				}
-				obj.I(ex);
+				obj.KeepHandlerException(ex);
 			}
 		}
 	}

@@ -254,7 +254,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             // This write-back also runs after a handler exception, so whatever the handler set
             // before it threw is still returned to the engine.
@@ -303,7 +303,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
         }
         [Description("Fired when an SNMPv3 discovery packet is received.")]
@@ -352,7 +352,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             respond[0] = dre._Respond;
         }
@@ -390,7 +390,7 @@ using MibParsing;
                 // An exception thrown by the OnError handler itself is passed only to the engine
                 // and never re-raises OnError, which avoids endless recursion.
                 MibParsing.SnmpException exC = new MibParsing.SnmpException(cbe, -1, "External application error: " + cbe.Message);
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
         }
         [Description("Fired when a GetBulkRequest packet is received.")]
@@ -445,7 +445,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             // These values are copied back in the same order on every path, so a handler that
             // throws still returns whatever partial values it set.
@@ -501,7 +501,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             errorIndex[0] = gxre._ErrorIndex;
             errorStatus[0] = gxre._ErrorStatus;
@@ -555,7 +555,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             errorIndex[0] = gkre._ErrorIndex;
             errorStatus[0] = gkre._ErrorStatus;
@@ -603,7 +603,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             password[0] = gke._Password;
             algorithm[0] = gke._Algorithm;
@@ -649,7 +649,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             securityLevel[0] = gkse._SecurityLevel;
         }
@@ -694,7 +694,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             hash[0] = hpe._Hash;
         }
@@ -740,7 +740,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
         }
         [Description("Fired when the component is ready to send data.")]
@@ -780,7 +780,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
         }
         [Description("Fired when a Report packet is received.")]
@@ -831,7 +831,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
         }
         [Description("Fired when a SetRequest packet is received.")]
@@ -884,7 +884,7 @@ using MibParsing;
                     ee._Description = exC.g();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             errorIndex[0] = ske._ErrorIndex;
             errorStatus[0] = ske._ErrorStatus;
