@@ -110,7 +110,7 @@ public class AgentTests
             agent.Objects.Add(new SNMPObject("1.3.6.1.2.1.1.3.0", null, SNMPObjectTypes.otTimeTicks) { Value = "1234" });
             agent.Objects.Add(new SNMPObject("1.3.6.1.6.3.1.1.4.1.0", null, SNMPObjectTypes.otObjectId) { Value = "1.3.6.1.4.1.27297.0.1" });
             agent.Objects.Add(new SNMPObject("1.3.6.1.4.1.27297.1.2", null, SNMPObjectTypes.otOctetString) { Value = "21.5" });
-            engine.Q("127.0.0.1", "1.3.6.1.4.1.27297.0.1");
+            engine.DoSendTrap("127.0.0.1", "1.3.6.1.4.1.27297.0.1");
             Assert.True(got.WaitOne(5000));
             Assert.Equal(2, version);
             Assert.Equal("1.3.6.1.4.1.27297.0.1", trapOid);
@@ -145,7 +145,7 @@ public class AgentTests
             engine.D().Add(new SnmpObjectCore("1.3.6.1.2.1.1.3.0", Encoding.ASCII.GetBytes("1234"), 0x43));
             engine.D().Add(new SnmpObjectCore("1.3.6.1.6.3.1.1.4.1.0", Encoding.ASCII.GetBytes("1.3.6.1.4.1.27297.0.1"), 0x06));
             engine.D().Add(new SnmpObjectCore("1.3.6.1.4.1.27297.1.2", Encoding.ASCII.GetBytes("21.5"), 0x04));
-            engine.h("127.0.0.1", "1.3.6.1.4.1.27297.0.1", "sensor", 2, "auth-secret", 2, "priv-secret");
+            engine.SendSecureTrap("127.0.0.1", "1.3.6.1.4.1.27297.0.1", "sensor", 2, "auth-secret", 2, "priv-secret");
             Assert.True(done.WaitOne(10000));
             Assert.Equal(expectedError, error);
             if (expectedError == 0) { Assert.Equal(2, level); Assert.Equal("21.5", value); }

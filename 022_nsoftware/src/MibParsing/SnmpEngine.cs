@@ -28,20 +28,20 @@ namespace MibParsing
         }
 
         // ---- properties ----
-        internal byte[] s() { return ll; }
-        internal void M(byte[] value) { SetLocalEngineId(value); }
-        internal int DB() { return version; }
-        internal void fg(int value)
+        internal byte[] GetLocalEngineIdB() { return ll; }
+        internal void SetLocalEngineIdB(byte[] value) { SetLocalEngineId(value); }
+        internal int GetSNMPVersion() { return version; }
+        internal void SetSNMPVersion(int value)
         {
             if (value < 1 || value > 3) throw new SnmpException(305, "Unsupported SNMP version (" + value + ").");
             version = value;
         }
-        internal void f(bool value) { SetActive(value); }
-        internal int Dr() { return A; }
-        internal void fv(int value) { A = value; }
+        internal void DoSetActive(bool value) { SetActive(value); }
+        internal int DoGetRequestId() { return A; }
+        internal void DoSetRequestId(int value) { A = value; }
         /// <summary>SysUpTime in hundredths of a second.</summary>
-        internal new int g() { return (int)((DateTime.Now - upBase).Ticks / 100000); }
-        internal void v(int value) { upBase = DateTime.Now.AddTicks(-(long)value * 100000); }
+        internal int GetSysUpTime() { return (int)((DateTime.Now - upBase).Ticks / 100000); }
+        internal void SetSysUpTime(int value) { upBase = DateTime.Now.AddTicks(-(long)value * 100000); }
 
         private static int CodeOf(int ver) { return ver == 1 ? 0 : ver == 2 ? 1 : 3; }
 
@@ -83,17 +83,17 @@ namespace MibParsing
         }
 
         // ---- methods ----
-        internal void T(string user, int authProtocol, string authPassword, int encryptionAlgorithm, string encryptionPassword)
+        internal void AddUser(string user, int authProtocol, string authPassword, int encryptionAlgorithm, string encryptionPassword)
         {
             AddUser(user, LocalId(), authProtocol, authPassword, encryptionAlgorithm, encryptionPassword);
         }
-        internal void n(string user) { RemoveUser(user, LocalId()); }
-        internal void DH() { ClearCache(); }
-        internal void DD() { HashPasswords(); }
-        internal void z() { ShowCache(); }
-        internal void y() { DoEvents(); }
-        internal void B() { Reset(); }
-        internal string Q(string oid) { return GetValue(oid); }
+        internal void RemoveUser(string user) { RemoveUser(user, LocalId()); }
+        internal void DoClearCache() { ClearCache(); }
+        internal void DoHashPasswords() { HashPasswords(); }
+        internal void DoShowCache() { ShowCache(); }
+        internal void PumpEvents() { DoEvents(); }
+        internal void DoReset() { Reset(); }
+        internal string Value(string oid) { return GetValue(oid); }
 
         /// <summary>Sets the credentials of a v3 message (user, keys over the local engine id).</summary>
         private void Secure(string user, int authProtocol, string authPassword, int encryptionAlgorithm, string encryptionPassword)
@@ -105,7 +105,7 @@ namespace MibParsing
         }
 
         /// <summary>SendResponse: answers a v1/v2c request with the current objects.</summary>
-        internal void V(string remoteHost, int remotePort, int requestId, string community, int errorStatus, int errorIndex)
+        internal void SendResponse(string remoteHost, int remotePort, int requestId, string community, int errorStatus, int errorIndex)
         {
             lock (er)
             {
@@ -116,7 +116,7 @@ namespace MibParsing
         }
 
         /// <summary>SendSecureResponse: answers a v3 request with the current objects.</summary>
-        internal void h(string remoteHost, int remotePort, int requestId, int messageId, int errorStatus, int errorIndex, string user, int authProtocol,
+        internal void SendSecureResponse(string remoteHost, int remotePort, int requestId, int messageId, int errorStatus, int errorIndex, string user, int authProtocol,
             string authPassword, int encryptionAlgorithm, string encryptionPassword)
         {
             lock (er)
@@ -140,7 +140,7 @@ namespace MibParsing
         }
 
         /// <summary>SendTrap: a trap of the current version to remoteHost's trap port.</summary>
-        internal void Q(string remoteHost, string trapOid)
+        internal void DoSendTrap(string remoteHost, string trapOid)
         {
             lock (er)
             {
@@ -151,7 +151,7 @@ namespace MibParsing
         }
 
         /// <summary>SendSecureTrap: a v3 trap with the user's credentials.</summary>
-        internal void h(string remoteHost, string trapOid, string user, int authProtocol, string authPassword, int encryptionAlgorithm, string encryptionPassword)
+        internal void SendSecureTrap(string remoteHost, string trapOid, string user, int authProtocol, string authPassword, int encryptionAlgorithm, string encryptionPassword)
         {
             lock (er)
             {
@@ -199,13 +199,13 @@ namespace MibParsing
                     }
                 }
                 catch (FormatException) { throw new SnmpException(322, "Invalid Trap OID."); }
-                msg.TimeStamp = (uint)g();
+                msg.TimeStamp = (uint)GetSysUpTime();
                 msg.AgentAddress = "";
             }
             else if (D().Count == 0)
             {
                 // v2c/v3 notifications start with sysUpTime.0 and snmpTrapOID.0.
-                D().Add(new SnmpObjectCore("1.3.6.1.2.1.1.3.0", EngineIdBuilder.D("" + g()), 0x43));
+                D().Add(new SnmpObjectCore("1.3.6.1.2.1.1.3.0", EngineIdBuilder.D("" + GetSysUpTime()), 0x43));
                 D().Add(new SnmpObjectCore("1.3.6.1.6.3.1.1.4.1.0", EngineIdBuilder.D(trapOid), 0x06));
                 added = true;
             }

@@ -83,9 +83,9 @@ using MibParsing;
                 this.obj=new MibParsing.SnmpEngine(this, this.syncObj);
                 // The engine id starts as an empty byte array, not null. LocalPort is set to 161
                 // to match its DefaultValue.
-                this.obj.M(new byte[0]);
+                this.obj.SetLocalEngineIdB(new byte[0]);
                 ((MibParsing.UdpChannel)this.obj).SetLocalPort(161);
-                this.obj.fg(2);
+                this.obj.SetSNMPVersion(2);
             } catch (MibParsing.SnmpException) { }
             // Branch order matters: the FipsSettings check wins over an explicit key, an explicit
             // key wins over the HTTP-context path, and Validate is the fallback.
@@ -972,7 +972,7 @@ using MibParsing;
             }
             set {
                 try {
-                    this.obj.f(value);
+                    this.obj.DoSetActive(value);
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -985,7 +985,7 @@ using MibParsing;
   public byte[] LocalEngineIdB {
             get {
                 try {
-                    return this.obj.s();
+                    return this.obj.GetLocalEngineIdB();
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -994,7 +994,7 @@ using MibParsing;
                 try {
                     // The array is cloned so that later changes by the caller do not alter the
                     // stored engine id. A null value is passed through as null.
-                    this.obj.M(value != null ? (byte[])(value.Clone()) : null);
+                    this.obj.SetLocalEngineIdB(value != null ? (byte[])(value.Clone()) : null);
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -1011,14 +1011,14 @@ using MibParsing;
             // use LocalEngineIdB for binary ids.
             get {
                 try {
-                    return MibParsing.TextCodec.GetString(this.obj.s(), this.obj.GetCharsetName());
+                    return MibParsing.TextCodec.GetString(this.obj.GetLocalEngineIdB(), this.obj.GetCharsetName());
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
             }
             set {
                 try {
-                    this.obj.M(MibParsing.TextCodec.GetBytes(value, this.obj.GetCharsetName()));
+                    this.obj.SetLocalEngineIdB(MibParsing.TextCodec.GetBytes(value, this.obj.GetCharsetName()));
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -1030,7 +1030,7 @@ using MibParsing;
         /// </summary>
         public void SetLocalEngineId(byte[] value, int offset, int length) {
             try {
-                this.obj.M(MibParsing.EngineIdBuilder.O(value, offset, length));
+                this.obj.SetLocalEngineIdB(MibParsing.EngineIdBuilder.O(value, offset, length));
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1087,14 +1087,14 @@ using MibParsing;
         public int RequestId {
             get {
                 try {
-                    return this.obj.Dr();
+                    return this.obj.DoGetRequestId();
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
             }
             set {
                 try {
-                    this.obj.fv(value);
+                    this.obj.DoSetRequestId(value);
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -1107,14 +1107,14 @@ using MibParsing;
         public SnmpagentSNMPVersions SNMPVersion {
             get {
                 try {
-                    return (SnmpagentSNMPVersions)(this.obj.DB());
+                    return (SnmpagentSNMPVersions)(this.obj.GetSNMPVersion());
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
             }
             set {
                 try {
-                    this.obj.fg((int)value);
+                    this.obj.SetSNMPVersion((int)value);
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -1131,14 +1131,14 @@ using MibParsing;
         public int SysUpTime {
             get {
                 try {
-                    return this.obj.g();
+                    return this.obj.GetSysUpTime();
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
             }
             set {
                 try {
-                    this.obj.v(value);
+                    this.obj.SetSysUpTime(value);
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -1155,7 +1155,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.T(user, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
+                obj.AddUser(user, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1168,7 +1168,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.DH();
+                obj.DoClearCache();
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1206,7 +1206,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.y();
+                obj.PumpEvents();
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1219,7 +1219,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.DD();
+                obj.DoHashPasswords();
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1232,7 +1232,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.n(user);
+                obj.RemoveUser(user);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1245,7 +1245,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.B();
+                obj.DoReset();
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1262,7 +1262,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.V(remoteHost, remotePort, requestId, community, errorStatus, errorIndex);
+                obj.SendResponse(remoteHost, remotePort, requestId, community, errorStatus, errorIndex);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1279,7 +1279,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.h(remoteHost, remotePort, requestId, messageId, errorStatus, errorIndex, user, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
+                obj.SendSecureResponse(remoteHost, remotePort, requestId, messageId, errorStatus, errorIndex, user, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1292,7 +1292,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.h(remoteHost, trapOID, user, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
+                obj.SendSecureTrap(remoteHost, trapOID, user, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1308,7 +1308,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.Q(remoteHost, trapOID);
+                obj.DoSendTrap(remoteHost, trapOID);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1325,7 +1325,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.z();
+                obj.DoShowCache();
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1338,7 +1338,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                return obj.Q(OID);
+                return obj.Value(OID);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
