@@ -74,7 +74,7 @@ END
         var engine = EngineOf(new Mibbrowser());
         engine.LoadMib(MibPath);
         var ex = Assert.ThrowsAny<Exception>(() => engine.SelectNode("noSuchNode"));
-        Assert.Equal(1003, ((MibParsing.SnmpException)ex).D());
+        Assert.Equal(1003, ((MibParsing.SnmpException)ex).GetErrorCode());
     }
     static string WriteText(string text)
     {
@@ -91,7 +91,7 @@ END
         var engine = EngineOf(new Mibbrowser());
         var load = System.Threading.Tasks.Task.Run(() => engine.LoadMib(path));
         Assert.True(System.Threading.Tasks.Task.WhenAny(load, System.Threading.Tasks.Task.Delay(10000)).Result == load, "load did not end");
-        Assert.Equal(1002, ((MibParsing.SnmpException)load.Exception.InnerException).D());
+        Assert.Equal(1002, ((MibParsing.SnmpException)load.Exception.InnerException).GetErrorCode());
     }
 
     [Fact]

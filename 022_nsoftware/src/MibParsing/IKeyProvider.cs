@@ -234,7 +234,7 @@ namespace MibParsing
             catch (SnmpException e)
             {
                 bool[] report = { false };
-                ForwardBadPacket(data, host, port, e.D(), e.g(), report);
+                ForwardBadPacket(data, host, port, e.GetErrorCode(), e.GetDescription(), report);
                 return;
             }
             try
@@ -243,7 +243,7 @@ namespace MibParsing
             }
             catch (SnmpException e)
             {
-                ForwardError(e.D(), e.g());
+                ForwardError(e.GetErrorCode(), e.GetDescription());
             }
         }
 

@@ -303,7 +303,7 @@ namespace MibParsing
             }
             catch (SnmpException sExc)
             {
-                OnError(sExc.D(), sExc.g());
+                OnError(sExc.GetErrorCode(), sExc.GetDescription());
             }
         }
 
@@ -2024,8 +2024,8 @@ namespace MibParsing
                 {
                     string errMsg =
                        "Could not load mib. Either the file could not be found or " +
-                       "the content was not a valid mib. [" + sExc.g() + "].";
-                    throw new SnmpException(sExc.D(), errMsg);
+                       "the content was not a valid mib. [" + sExc.GetDescription() + "].";
+                    throw new SnmpException(sExc.GetErrorCode(), errMsg);
                 }
             }
         }

@@ -22,8 +22,8 @@ namespace MibParsing
 
         internal static string a(Exception e) { return e == null ? "" : e.Message; }
 
-        internal int D() { return code; }
-        internal string g() { return Message; }
+        internal int GetErrorCode() { return code; }
+        internal string GetDescription() { return Message; }
         internal int GetCode() { return code; }
         internal string GetMessage() { return Message; }
     }

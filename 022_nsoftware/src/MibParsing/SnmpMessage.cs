@@ -670,7 +670,7 @@ namespace MibParsing
             }
             catch (SnmpException e)
             {
-              if (e.D() == 446)
+              if (e.GetErrorCode() == 446)
               {
                 binding.g(FormatLong(entry.i(1)));
               }
@@ -827,7 +827,7 @@ namespace MibParsing
           }
           catch (SnmpException e)
           {
-            if (e.D() == 446)
+            if (e.GetErrorCode() == 446)
             {
               TimeStamp = pdu.i(4);
             }

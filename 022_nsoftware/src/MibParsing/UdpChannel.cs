@@ -878,7 +878,7 @@ namespace MibParsing {
         }          
         catch (Exception ex) {
             SnmpException e = new SnmpException(ex);
-            NotifyError(e.D(), e.g());            
+            NotifyError(e.GetErrorCode(), e.GetDescription());            
         }        
        }      
       }

@@ -12,7 +12,7 @@ namespace nsoftware.IPWorksSSNMP {
         public IPWorksSSNMPException(string msg) : base(msg) { }
         public IPWorksSSNMPException(string msg, Exception e) : base(msg, e) {}
         protected IPWorksSSNMPException(SerializationInfo info, StreamingContext context) : base(info, context) {}
-        internal IPWorksSSNMPException(MibParsing.SnmpException e) : base(e.g(), e) { code = e.D(); }
+        internal IPWorksSSNMPException(MibParsing.SnmpException e) : base(e.GetDescription(), e) { code = e.GetErrorCode(); }
 
         /// <summary>The error code the engine gave.</summary>
         public int Code { get { return code; } }

@@ -946,8 +946,8 @@ namespace nsoftware.IPWorksSSNMP {
 				// thread, even when InvokeThrough is set.
 				if(OnError != null) {
 					MibbrowserErrorEventArgs args1 = new MibbrowserErrorEventArgs();
-					args1._ErrorCode = ex.D();
-					args1._Description = ex.g();
+					args1._ErrorCode = ex.GetErrorCode();
+					args1._Description = ex.GetDescription();
 					OnError(this, args1);
 				}
 				// Once OnError has been raised, the wrapped exception is still handed to the
@@ -1000,8 +1000,8 @@ namespace nsoftware.IPWorksSSNMP {
 				// escapes this method.
 				if(OnError != null) {
 					MibbrowserErrorEventArgs args1 = new MibbrowserErrorEventArgs();
-					args1._ErrorCode = ex.D();
-					args1._Description = ex.g();
+					args1._ErrorCode = ex.GetErrorCode();
+					args1._Description = ex.GetDescription();
 					OnError(this, args1);
 				}
 				obj.KeepHandlerException(ex);
@@ -1045,8 +1045,8 @@ namespace nsoftware.IPWorksSSNMP {
 				MibParsing.SnmpException ex = new MibParsing.SnmpException(fromEvent, -1, "External application error: " + fromEvent.Message);
 				if(OnError != null) {
 					MibbrowserErrorEventArgs args1 = new MibbrowserErrorEventArgs();
-					args1._ErrorCode = ex.D();
-					args1._Description = ex.g();
+					args1._ErrorCode = ex.GetErrorCode();
+					args1._Description = ex.GetDescription();
 					OnError(this, args1);
 				}
 				obj.KeepHandlerException(ex);

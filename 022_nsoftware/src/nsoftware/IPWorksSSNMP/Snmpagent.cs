@@ -250,8 +250,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
@@ -299,8 +299,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
@@ -348,8 +348,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
@@ -441,8 +441,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
@@ -497,8 +497,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
@@ -551,8 +551,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
@@ -599,8 +599,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
@@ -645,8 +645,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
@@ -690,8 +690,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
@@ -736,8 +736,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
@@ -776,8 +776,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
@@ -827,8 +827,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
@@ -880,8 +880,8 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
                 obj.KeepHandlerException(exC);
