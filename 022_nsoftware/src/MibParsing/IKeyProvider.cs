@@ -200,7 +200,7 @@ namespace MibParsing
             DateTime end = DateTime.Now.AddSeconds(X());
             lock (er)
             {
-                while (lt.Count() > 0 && DateTime.Now < end) DictionaryHelper.O(er, 10);
+                while (lt.Count() > 0 && DateTime.Now < end) DictionaryHelper.MonitorWait(er, 10);
             }
         }
 

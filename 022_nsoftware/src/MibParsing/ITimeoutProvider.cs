@@ -39,7 +39,7 @@ namespace MibParsing
         /// <summary>Waits on the lock for up to ms milliseconds (caller holds er), then throws a left exception.</summary>
         internal void y(int ms)
         {
-            DictionaryHelper.O(er, ms);
+            DictionaryHelper.MonitorWait(er, ms);
             ThrowHandlerException();
         }
 

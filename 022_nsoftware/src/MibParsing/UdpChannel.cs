@@ -899,7 +899,7 @@ namespace MibParsing {
             len = ActiveSocket.EndReceiveFrom(result, ref ReceiveEndPoint);
 
           while(!receiveEnabled) { // turn off event handling
-            DictionaryHelper.O(er,100);
+            DictionaryHelper.MonitorWait(er,100);
             if(!result.AsyncState.Equals(ActiveSocket)) // socket has been closed while in wait state.
               return;
           }

@@ -894,7 +894,7 @@ namespace nsoftware.IPWorksSSNMP {
 					{
 						IAsyncResult ret = invoker.BeginInvoke(this.OnError, new object[] {this, args});
 						while (!ret.IsCompleted) {
-							MibParsing.DictionaryHelper.O(syncObj, 10);
+							MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
 						}
 						// EndInvoke rethrows an exception from the handler on this thread, where
 						// the catch below reports it.
@@ -931,7 +931,7 @@ namespace nsoftware.IPWorksSSNMP {
 					{
 						IAsyncResult ret = invoker.BeginInvoke(this.OnImportSymbols, new object[] {this, args});
 						while (!ret.IsCompleted) {
-							MibParsing.DictionaryHelper.O(syncObj, 10);
+							MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
 						}
 						invoker.EndInvoke(ret);
 						return;
@@ -985,7 +985,7 @@ namespace nsoftware.IPWorksSSNMP {
 					{
 						IAsyncResult ret = invoker.BeginInvoke(this.OnMibNode, new object[] {this, args});
 						while (!ret.IsCompleted) {
-							MibParsing.DictionaryHelper.O(syncObj, 10);
+							MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
 						}
 						invoker.EndInvoke(ret);
 						return;
@@ -1032,7 +1032,7 @@ namespace nsoftware.IPWorksSSNMP {
 					{
 						IAsyncResult ret = invoker.BeginInvoke(this.OnTrapNode, new object[] {this, args});
 						while (!ret.IsCompleted) {
-							MibParsing.DictionaryHelper.O(syncObj, 10);
+							MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
 						}
 						invoker.EndInvoke(ret);
 						return;

@@ -232,7 +232,7 @@ using MibParsing;
                         // The loop polls every 10 until the BeginInvoke call completes, so the
                         // event stays synchronous for the engine even when it is marshalled.
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         // EndInvoke rethrows any exception raised inside the handler, so
                         // marshalled and direct calls both reach the same catch block.
@@ -286,7 +286,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.cacheEntryHandler, new object[] {this, cee});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -335,7 +335,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.discoveryRequestHandler, new object[] {this, dre});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -378,7 +378,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.errorHandler, new object[] {this, ee});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -428,7 +428,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.getBulkRequestHandler, new object[] {this, gkre});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -484,7 +484,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.getNextRequestHandler, new object[] {this, gxre});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -538,7 +538,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.getRequestHandler, new object[] {this, gkre});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -586,7 +586,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.getUserPasswordHandler, new object[] {this, gke});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -632,7 +632,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.getUserSecurityLevelHandler, new object[] {this, gkse});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -677,7 +677,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.hashPasswordHandler, new object[] {this, hpe});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -723,7 +723,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.packetTraceHandler, new object[] {this, rpe});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -763,7 +763,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.readyToSendHandler, new object[] {this, rke});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -814,7 +814,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.reportHandler, new object[] {this, rpe});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -867,7 +867,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.setRequestHandler, new object[] {this, ske});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
