@@ -48,13 +48,13 @@ namespace MibParsing
         internal static byte[] P(int x) { return new byte[] { (byte)(x >> 24), (byte)(x >> 16), (byte)(x >> 8), (byte)x }; }
         internal static byte[] c(long x) { byte[] r = new byte[8]; for (int k = 0; k < 8; k++) r[7 - k] = (byte)(x >> (k * 8)); return r; }
         /// <summary>length bytes of b from offset.</summary>
-        internal static byte[] O(byte[] b, int offset, int length)
+        internal static byte[] CopyRange(byte[] b, int offset, int length)
         {
             if (b == null) return null;
             byte[] r = new byte[length];
             Array.Copy(b, offset, r, 0, length);
             return r;
         }
-        internal static byte[] SetBytes(byte[] b, int offset, int length) { return O(b, offset, length); }
+        internal static byte[] SetBytes(byte[] b, int offset, int length) { return CopyRange(b, offset, length); }
     }
 }

@@ -1030,7 +1030,7 @@ using MibParsing;
         /// </summary>
         public void SetLocalEngineId(byte[] value, int offset, int length) {
             try {
-                this.obj.SetLocalEngineIdB(MibParsing.EngineIdBuilder.O(value, offset, length));
+                this.obj.SetLocalEngineIdB(MibParsing.EngineIdBuilder.CopyRange(value, offset, length));
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
