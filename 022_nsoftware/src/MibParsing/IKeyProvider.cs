@@ -180,7 +180,7 @@ namespace MibParsing
         }
 
         // ---- events: queued for the pumping thread, or forwarded at once ----
-        internal void HandleError(SnmpException ex) { I(ex); }
+        internal void HandleError(SnmpException ex) { KeepHandlerException(ex); }
 
         /// <summary>Runs the events other threads queued; the calling thread becomes the pumping thread.</summary>
         internal void DoEvents()
@@ -191,7 +191,7 @@ namespace MibParsing
                 lt.Run();
                 DictionaryHelper.c(er);
             }
-            I();
+            ThrowHandlerException();
         }
 
         /// <summary>Waits (up to Timeout) until the pumping thread ran the queued events.</summary>
@@ -200,7 +200,7 @@ namespace MibParsing
             DateTime end = DateTime.Now.AddSeconds(X());
             lock (er)
             {
-                while (lt.Count() > 0 && DateTime.Now < end) DictionaryHelper.O(er, 10);
+                while (lt.Count() > 0 && DateTime.Now < end) DictionaryHelper.MonitorWait(er, 10);
             }
         }
 
@@ -234,7 +234,7 @@ namespace MibParsing
             catch (SnmpException e)
             {
                 bool[] report = { false };
-                ForwardBadPacket(data, host, port, e.D(), e.g(), report);
+                ForwardBadPacket(data, host, port, e.GetErrorCode(), e.GetDescription(), report);
                 return;
             }
             try
@@ -243,7 +243,7 @@ namespace MibParsing
             }
             catch (SnmpException e)
             {
-                ForwardError(e.D(), e.g());
+                ForwardError(e.GetErrorCode(), e.GetDescription());
             }
         }
 

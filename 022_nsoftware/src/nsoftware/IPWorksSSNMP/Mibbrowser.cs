@@ -680,7 +680,7 @@ namespace nsoftware.IPWorksSSNMP {
 			try {
 				// The loader is used through its FipsSettings view here, as it is for Charset and
 				// SyncRoot.
-				return ((MibParsing.FipsSettings) obj).l(configurationString);
+				return ((MibParsing.FipsSettings) obj).DoConfig(configurationString);
 			}
 			catch(MibParsing.SnmpException ex) {
 				throw new IPWorksSSNMPMibbrowserException(ex);
@@ -866,8 +866,8 @@ namespace nsoftware.IPWorksSSNMP {
 		public object SyncRoot {
 			// Reads the loader's sync object. Setting this property replaces that object in the
 			// loader, while the syncObj field used by the Fire methods stays the same.
-			get { return ((MibParsing.FipsSettings) obj).T(); }
-			set { obj.J(value); }
+			get { return ((MibParsing.FipsSettings) obj).GetSyncObject(); }
+			set { obj.SetSyncObject(value); }
 		}
 
 		/// <summary>
@@ -880,7 +880,7 @@ namespace nsoftware.IPWorksSSNMP {
 			MibbrowserErrorEventArgs args = new MibbrowserErrorEventArgs();
 			// Charset is taken from the loader when each event is raised, so it reflects the
 			// setting at that moment.
-			args.Charset = ((MibParsing.FipsSettings) obj).n();
+			args.Charset = ((MibParsing.FipsSettings) obj).GetCharsetName();
 			args._ErrorCode = errorCode;
 			args._Description = description;
 			try {
@@ -894,7 +894,7 @@ namespace nsoftware.IPWorksSSNMP {
 					{
 						IAsyncResult ret = invoker.BeginInvoke(this.OnError, new object[] {this, args});
 						while (!ret.IsCompleted) {
-							MibParsing.DictionaryHelper.O(syncObj, 10);
+							MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
 						}
 						// EndInvoke rethrows an exception from the handler on this thread, where
 						// the catch below reports it.
@@ -910,7 +910,7 @@ namespace nsoftware.IPWorksSSNMP {
 				// A handler's exception is wrapped with code -1 and handed to the loader instead
 				// of leaving this method. OnError is not raised again here.
 				MibParsing.SnmpException ex = new MibParsing.SnmpException(fromEvent, -1, "External application error: " + fromEvent.Message);
-				obj.I(ex);
+				obj.KeepHandlerException(ex);
 			}
 		}
 
@@ -921,7 +921,7 @@ namespace nsoftware.IPWorksSSNMP {
 		public void FireImportSymbols(string symbols, string moduleName) {
 			if (OnImportSymbols == null) return;
 			MibbrowserImportSymbolsEventArgs args = new MibbrowserImportSymbolsEventArgs();
-			args.Charset = ((MibParsing.FipsSettings) obj).n();
+			args.Charset = ((MibParsing.FipsSettings) obj).GetCharsetName();
 			args._Symbols = symbols;
 			args._ModuleName = moduleName;
 			try {
@@ -931,7 +931,7 @@ namespace nsoftware.IPWorksSSNMP {
 					{
 						IAsyncResult ret = invoker.BeginInvoke(this.OnImportSymbols, new object[] {this, args});
 						while (!ret.IsCompleted) {
-							MibParsing.DictionaryHelper.O(syncObj, 10);
+							MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
 						}
 						invoker.EndInvoke(ret);
 						return;
@@ -946,13 +946,13 @@ namespace nsoftware.IPWorksSSNMP {
 				// thread, even when InvokeThrough is set.
 				if(OnError != null) {
 					MibbrowserErrorEventArgs args1 = new MibbrowserErrorEventArgs();
-					args1._ErrorCode = ex.D();
-					args1._Description = ex.g();
+					args1._ErrorCode = ex.GetErrorCode();
+					args1._Description = ex.GetDescription();
 					OnError(this, args1);
 				}
 				// Once OnError has been raised, the wrapped exception is still handed to the
 				// loader.
-				obj.I(ex);
+				obj.KeepHandlerException(ex);
 			}
 		}
 
@@ -965,7 +965,7 @@ namespace nsoftware.IPWorksSSNMP {
 			// codes, not enum values.
 			if (OnMibNode == null) return;
 			MibbrowserMibNodeEventArgs args = new MibbrowserMibNodeEventArgs();
-			args.Charset = ((MibParsing.FipsSettings) obj).n();
+			args.Charset = ((MibParsing.FipsSettings) obj).GetCharsetName();
 			args._NodeLabel = nodeLabel;
 			args._NodeOid = nodeOid;
 			args._NodeType = nodeType;
@@ -985,7 +985,7 @@ namespace nsoftware.IPWorksSSNMP {
 					{
 						IAsyncResult ret = invoker.BeginInvoke(this.OnMibNode, new object[] {this, args});
 						while (!ret.IsCompleted) {
-							MibParsing.DictionaryHelper.O(syncObj, 10);
+							MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
 						}
 						invoker.EndInvoke(ret);
 						return;
@@ -1000,11 +1000,11 @@ namespace nsoftware.IPWorksSSNMP {
 				// escapes this method.
 				if(OnError != null) {
 					MibbrowserErrorEventArgs args1 = new MibbrowserErrorEventArgs();
-					args1._ErrorCode = ex.D();
-					args1._Description = ex.g();
+					args1._ErrorCode = ex.GetErrorCode();
+					args1._Description = ex.GetDescription();
 					OnError(this, args1);
 				}
-				obj.I(ex);
+				obj.KeepHandlerException(ex);
 			}
 		}
 
@@ -1016,7 +1016,7 @@ namespace nsoftware.IPWorksSSNMP {
 			// specificTrap is passed through unchanged from the loader.
 			if (OnTrapNode == null) return;
 			MibbrowserTrapNodeEventArgs args = new MibbrowserTrapNodeEventArgs();
-			args.Charset = ((MibParsing.FipsSettings) obj).n();
+			args.Charset = ((MibParsing.FipsSettings) obj).GetCharsetName();
 			args._TrapName = trapName;
 			args._SpecificTrap = specificTrap;
 			args._TrapEnterprise = trapEnterprise;
@@ -1032,7 +1032,7 @@ namespace nsoftware.IPWorksSSNMP {
 					{
 						IAsyncResult ret = invoker.BeginInvoke(this.OnTrapNode, new object[] {this, args});
 						while (!ret.IsCompleted) {
-							MibParsing.DictionaryHelper.O(syncObj, 10);
+							MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
 						}
 						invoker.EndInvoke(ret);
 						return;
@@ -1045,11 +1045,11 @@ namespace nsoftware.IPWorksSSNMP {
 				MibParsing.SnmpException ex = new MibParsing.SnmpException(fromEvent, -1, "External application error: " + fromEvent.Message);
 				if(OnError != null) {
 					MibbrowserErrorEventArgs args1 = new MibbrowserErrorEventArgs();
-					args1._ErrorCode = ex.D();
-					args1._Description = ex.g();
+					args1._ErrorCode = ex.GetErrorCode();
+					args1._Description = ex.GetDescription();
 					OnError(this, args1);
 				}
-				obj.I(ex);
+				obj.KeepHandlerException(ex);
 			}
 		}
 	}

@@ -83,9 +83,9 @@ using MibParsing;
                 this.obj=new MibParsing.SnmpEngine(this, this.syncObj);
                 // The engine id starts as an empty byte array, not null. LocalPort is set to 161
                 // to match its DefaultValue.
-                this.obj.M(new byte[0]);
+                this.obj.SetLocalEngineIdB(new byte[0]);
                 ((MibParsing.UdpChannel)this.obj).SetLocalPort(161);
-                this.obj.fg(2);
+                this.obj.SetSNMPVersion(2);
             } catch (MibParsing.SnmpException) { }
             // Branch order matters: the FipsSettings check wins over an explicit key, an explicit
             // key wins over the HTTP-context path, and Validate is the fallback.
@@ -215,7 +215,7 @@ using MibParsing;
             // event args and copied back after the handler runs.
             if (badPacketHandler == null) return;
             SnmpagentBadPacketEventArgs bpe = new SnmpagentBadPacketEventArgs();
-            bpe.Charset = obj.n();
+            bpe.Charset = obj.GetCharsetName();
             bpe._PacketB = packet;
             bpe._SourceAddress = sourceAddress;
             bpe._SourcePort = sourcePort;
@@ -232,7 +232,7 @@ using MibParsing;
                         // The loop polls every 10 until the BeginInvoke call completes, so the
                         // event stays synchronous for the engine even when it is marshalled.
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         // EndInvoke rethrows any exception raised inside the handler, so
                         // marshalled and direct calls both reach the same catch block.
@@ -250,11 +250,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             // This write-back also runs after a handler exception, so whatever the handler set
             // before it threw is still returned to the engine.
@@ -274,7 +274,7 @@ using MibParsing;
             // nothing to the engine.
             if (cacheEntryHandler == null) return;
             SnmpagentCacheEntryEventArgs cee = new SnmpagentCacheEntryEventArgs();
-            cee.Charset = obj.n();
+            cee.Charset = obj.GetCharsetName();
             cee._User = user;
             cee._AuthenticationProtocol = authenticationProtocol;
             cee._AuthenticationPassword = authenticationPassword;
@@ -286,7 +286,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.cacheEntryHandler, new object[] {this, cee});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -299,11 +299,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
         }
         [Description("Fired when an SNMPv3 discovery packet is received.")]
@@ -320,7 +320,7 @@ using MibParsing;
             // including when the handler threw.
             if (discoveryRequestHandler == null) return;
             SnmpagentDiscoveryRequestEventArgs dre = new SnmpagentDiscoveryRequestEventArgs();
-            dre.Charset = obj.n();
+            dre.Charset = obj.GetCharsetName();
             dre._EngineIdB = engineId;
             dre._EngineBoots = engineBoots;
             dre._EngineTime = engineTime;
@@ -335,7 +335,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.discoveryRequestHandler, new object[] {this, dre});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -348,11 +348,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             respond[0] = dre._Respond;
         }
@@ -369,7 +369,7 @@ using MibParsing;
             // OnError uses the same marshalling as the other events.
             if (errorHandler == null) return;
             SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-            ee.Charset = obj.n();
+            ee.Charset = obj.GetCharsetName();
             ee._ErrorCode = errorCode;
             ee._Description = description;
             try
@@ -378,7 +378,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.errorHandler, new object[] {this, ee});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -390,7 +390,7 @@ using MibParsing;
                 // An exception thrown by the OnError handler itself is passed only to the engine
                 // and never re-raises OnError, which avoids endless recursion.
                 MibParsing.SnmpException exC = new MibParsing.SnmpException(cbe, -1, "External application error: " + cbe.Message);
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
         }
         [Description("Fired when a GetBulkRequest packet is received.")]
@@ -407,7 +407,7 @@ using MibParsing;
             // including errorDescription, are one-way inputs.
             if (getBulkRequestHandler == null) return;
             SnmpagentGetBulkRequestEventArgs gkre = new SnmpagentGetBulkRequestEventArgs();
-            gkre.Charset = obj.n();
+            gkre.Charset = obj.GetCharsetName();
             gkre._RequestId = requestId;
             gkre._MessageId = messageId;
             gkre._SNMPVersion = SNMPVersion;
@@ -428,7 +428,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.getBulkRequestHandler, new object[] {this, gkre});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -441,11 +441,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             // These values are copied back in the same order on every path, so a handler that
             // throws still returns whatever partial values it set.
@@ -465,7 +465,7 @@ using MibParsing;
         {
             if (getNextRequestHandler == null) return;
             SnmpagentGetNextRequestEventArgs gxre = new SnmpagentGetNextRequestEventArgs();
-            gxre.Charset = obj.n();
+            gxre.Charset = obj.GetCharsetName();
             gxre._RequestId = requestId;
             gxre._MessageId = messageId;
             gxre._SNMPVersion = SNMPVersion;
@@ -484,7 +484,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.getNextRequestHandler, new object[] {this, gxre});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -497,11 +497,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             errorIndex[0] = gxre._ErrorIndex;
             errorStatus[0] = gxre._ErrorStatus;
@@ -519,7 +519,7 @@ using MibParsing;
         {
             if (getRequestHandler == null) return;
             SnmpagentGetRequestEventArgs gkre = new SnmpagentGetRequestEventArgs();
-            gkre.Charset = obj.n();
+            gkre.Charset = obj.GetCharsetName();
             gkre._RequestId = requestId;
             gkre._MessageId = messageId;
             gkre._SNMPVersion = SNMPVersion;
@@ -538,7 +538,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.getRequestHandler, new object[] {this, gkre});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -551,11 +551,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             errorIndex[0] = gkre._ErrorIndex;
             errorStatus[0] = gkre._ErrorStatus;
@@ -575,7 +575,7 @@ using MibParsing;
             // neither, the values the engine passed in are returned unchanged.
             if (getUserPasswordHandler == null) return;
             SnmpagentGetUserPasswordEventArgs gke = new SnmpagentGetUserPasswordEventArgs();
-            gke.Charset = obj.n();
+            gke.Charset = obj.GetCharsetName();
             gke._PasswordType = passwordType;
             gke._User = user;
             gke._Password = password[0];
@@ -586,7 +586,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.getUserPasswordHandler, new object[] {this, gke});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -599,11 +599,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             password[0] = gke._Password;
             algorithm[0] = gke._Algorithm;
@@ -622,7 +622,7 @@ using MibParsing;
             // value it passed in.
             if (getUserSecurityLevelHandler == null) return;
             SnmpagentGetUserSecurityLevelEventArgs gkse = new SnmpagentGetUserSecurityLevelEventArgs();
-            gkse.Charset = obj.n();
+            gkse.Charset = obj.GetCharsetName();
             gkse._User = user;
             gkse._EngineIdB = engineId;
             gkse._SecurityLevel = securityLevel[0];
@@ -632,7 +632,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.getUserSecurityLevelHandler, new object[] {this, gkse});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -645,11 +645,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             securityLevel[0] = gkse._SecurityLevel;
         }
@@ -667,7 +667,7 @@ using MibParsing;
             // here.
             if (hashPasswordHandler == null) return;
             SnmpagentHashPasswordEventArgs hpe = new SnmpagentHashPasswordEventArgs();
-            hpe.Charset = obj.n();
+            hpe.Charset = obj.GetCharsetName();
             hpe._Password = password;
             hpe._AuthAlgorithm = authAlgorithm;
             hpe._Hash = hash[0];
@@ -677,7 +677,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.hashPasswordHandler, new object[] {this, hpe});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -690,11 +690,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             hash[0] = hpe._Hash;
         }
@@ -712,7 +712,7 @@ using MibParsing;
             // the engine's buffer.
             if (packetTraceHandler == null) return;
             SnmpagentPacketTraceEventArgs rpe = new SnmpagentPacketTraceEventArgs();
-            rpe.Charset = obj.n();
+            rpe.Charset = obj.GetCharsetName();
             rpe._PacketB = packet;
             rpe._Direction = direction;
             rpe._PacketAddress = packetAddress;
@@ -723,7 +723,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.packetTraceHandler, new object[] {this, rpe});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -736,11 +736,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
         }
         [Description("Fired when the component is ready to send data.")]
@@ -756,14 +756,14 @@ using MibParsing;
             // These args carry no data beyond the charset. The event only signals readiness.
             if (readyToSendHandler == null) return;
             SnmpagentReadyToSendEventArgs rke = new SnmpagentReadyToSendEventArgs();
-            rke.Charset = obj.n();
+            rke.Charset = obj.GetCharsetName();
             try
             {
                 if (invoker != null && invoker.InvokeRequired) {
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.readyToSendHandler, new object[] {this, rke});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -776,11 +776,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
         }
         [Description("Fired when a Report packet is received.")]
@@ -797,7 +797,7 @@ using MibParsing;
             // engine.
             if (reportHandler == null) return;
             SnmpagentReportEventArgs rpe = new SnmpagentReportEventArgs();
-            rpe.Charset = obj.n();
+            rpe.Charset = obj.GetCharsetName();
             rpe._RequestId = requestId;
             rpe._SNMPVersion = SNMPVersion;
             rpe._Community = community;
@@ -814,7 +814,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.reportHandler, new object[] {this, rpe});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -827,11 +827,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
         }
         [Description("Fired when a SetRequest packet is received.")]
@@ -848,7 +848,7 @@ using MibParsing;
             // and respond flow back to the engine.
             if (setRequestHandler == null) return;
             SnmpagentSetRequestEventArgs ske = new SnmpagentSetRequestEventArgs();
-            ske.Charset = obj.n();
+            ske.Charset = obj.GetCharsetName();
             ske._RequestId = requestId;
             ske._MessageId = messageId;
             ske._SNMPVersion = SNMPVersion;
@@ -867,7 +867,7 @@ using MibParsing;
                     lock (syncObj) {
                         System.IAsyncResult ar = invoker.BeginInvoke(this.setRequestHandler, new object[] {this, ske});
                         while (!ar.IsCompleted) {
-                            MibParsing.DictionaryHelper.O(syncObj, 10);
+                            MibParsing.DictionaryHelper.MonitorWait(syncObj, 10);
                         }
                         invoker.EndInvoke(ar);
                     }
@@ -880,11 +880,11 @@ using MibParsing;
                 if (errorHandler != null)
                 {
                     SnmpagentErrorEventArgs ee = new SnmpagentErrorEventArgs();
-                    ee._ErrorCode = exC.D();
-                    ee._Description = exC.g();
+                    ee._ErrorCode = exC.GetErrorCode();
+                    ee._Description = exC.GetDescription();
                     errorHandler(this, ee);
                 }
-                obj.I(exC);
+                obj.KeepHandlerException(exC);
             }
             errorIndex[0] = ske._ErrorIndex;
             errorStatus[0] = ske._ErrorStatus;
@@ -911,8 +911,8 @@ using MibParsing;
         public object SyncRoot {
             // Both the getter and the setter go straight to the engine, so the engine decides what
             // SyncRoot holds.
-            get { return obj.T(); }
-            set { obj.J(value); }
+            get { return obj.GetSyncObject(); }
+            set { obj.SetSyncObject(value); }
         }
 
         // Properties.
@@ -972,7 +972,7 @@ using MibParsing;
             }
             set {
                 try {
-                    this.obj.f(value);
+                    this.obj.DoSetActive(value);
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -985,7 +985,7 @@ using MibParsing;
   public byte[] LocalEngineIdB {
             get {
                 try {
-                    return this.obj.s();
+                    return this.obj.GetLocalEngineIdB();
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -994,7 +994,7 @@ using MibParsing;
                 try {
                     // The array is cloned so that later changes by the caller do not alter the
                     // stored engine id. A null value is passed through as null.
-                    this.obj.M(value != null ? (byte[])(value.Clone()) : null);
+                    this.obj.SetLocalEngineIdB(value != null ? (byte[])(value.Clone()) : null);
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -1011,14 +1011,14 @@ using MibParsing;
             // use LocalEngineIdB for binary ids.
             get {
                 try {
-                    return MibParsing.TextCodec.GetString(this.obj.s(), this.obj.n());
+                    return MibParsing.TextCodec.GetString(this.obj.GetLocalEngineIdB(), this.obj.GetCharsetName());
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
             }
             set {
                 try {
-                    this.obj.M(MibParsing.TextCodec.GetBytes(value, this.obj.n()));
+                    this.obj.SetLocalEngineIdB(MibParsing.TextCodec.GetBytes(value, this.obj.GetCharsetName()));
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -1030,7 +1030,7 @@ using MibParsing;
         /// </summary>
         public void SetLocalEngineId(byte[] value, int offset, int length) {
             try {
-                this.obj.M(MibParsing.EngineIdBuilder.O(value, offset, length));
+                this.obj.SetLocalEngineIdB(MibParsing.EngineIdBuilder.CopyRange(value, offset, length));
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1087,14 +1087,14 @@ using MibParsing;
         public int RequestId {
             get {
                 try {
-                    return this.obj.Dr();
+                    return this.obj.DoGetRequestId();
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
             }
             set {
                 try {
-                    this.obj.fv(value);
+                    this.obj.DoSetRequestId(value);
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -1107,14 +1107,14 @@ using MibParsing;
         public SnmpagentSNMPVersions SNMPVersion {
             get {
                 try {
-                    return (SnmpagentSNMPVersions)(this.obj.DB());
+                    return (SnmpagentSNMPVersions)(this.obj.GetSNMPVersion());
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
             }
             set {
                 try {
-                    this.obj.fg((int)value);
+                    this.obj.SetSNMPVersion((int)value);
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -1131,14 +1131,14 @@ using MibParsing;
         public int SysUpTime {
             get {
                 try {
-                    return this.obj.g();
+                    return this.obj.GetSysUpTime();
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
             }
             set {
                 try {
-                    this.obj.v(value);
+                    this.obj.SetSysUpTime(value);
                 } catch(MibParsing.SnmpException e) {
                     throw new IPWorksSSNMPSnmpagentException(e);
                 }
@@ -1155,7 +1155,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.T(user, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
+                obj.AddUser(user, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1168,7 +1168,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.DH();
+                obj.DoClearCache();
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1189,7 +1189,7 @@ using MibParsing;
                 return MibParsing.NodeIdProvider.N();
             }
             try {
-                return obj.l(configurationString);
+                return obj.DoConfig(configurationString);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1206,7 +1206,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.y();
+                obj.PumpEvents();
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1219,7 +1219,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.DD();
+                obj.DoHashPasswords();
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1232,7 +1232,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.n(user);
+                obj.RemoveUser(user);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1245,7 +1245,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.B();
+                obj.DoReset();
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1262,7 +1262,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.V(remoteHost, remotePort, requestId, community, errorStatus, errorIndex);
+                obj.SendResponse(remoteHost, remotePort, requestId, community, errorStatus, errorIndex);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1279,7 +1279,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.h(remoteHost, remotePort, requestId, messageId, errorStatus, errorIndex, user, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
+                obj.SendSecureResponse(remoteHost, remotePort, requestId, messageId, errorStatus, errorIndex, user, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1292,7 +1292,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.h(remoteHost, trapOID, user, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
+                obj.SendSecureTrap(remoteHost, trapOID, user, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1308,7 +1308,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.Q(remoteHost, trapOID);
+                obj.DoSendTrap(remoteHost, trapOID);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1325,7 +1325,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                obj.z();
+                obj.DoShowCache();
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
@@ -1338,7 +1338,7 @@ using MibParsing;
                 rtk_pass = true;
             }
             try {
-                return obj.Q(OID);
+                return obj.Value(OID);
             } catch(MibParsing.SnmpException e) {
                 throw new IPWorksSSNMPSnmpagentException(e);
             }
