@@ -37,29 +37,29 @@ namespace App.Tests
         S3ClientCore core = Connect(server);
         var listed = new List<string>();
         component.OnObjectList += (s, e) => listed.Add(e.ObjectName + ":" + e.Size);
-        core.Vo();
-        Assert.True(core.Vl());
+        core.CreateBucket();
+        Assert.True(core.BucketExists());
         component.ObjectData = "first";
-        core.MP("a/one.txt");
+        core.CreateObject("a/one.txt");
         component.ObjectData = "second file";
         Assert.Throws<LicenseException>(() => component.CreateObject("a/two.txt"));
-        core.E("note", "x y");
-        core.MP("a/two.txt");
+        core.AddMetadata("note", "x y");
+        core.CreateObject("a/two.txt");
         component.ObjectPrefix = "a/";
-        core.Vu();
+        core.ListObjects();
         Assert.Equal(new[] { "a/one.txt:5", "a/two.txt:11" }, listed);
         Assert.Equal("a/two.txt", component.Objects[1].Name);
-        core.VX();
+        core.ListBuckets();
         Assert.Equal("photos", component.Buckets[0].Name);
-        core.Mn("a/two.txt");
+        core.GetObject("a/two.txt");
         Assert.Equal("second file", component.ObjectData);
         Assert.Equal("x y", component.Metadata[0].Value);
-        core.C("a/one.txt", "photos", "b/copy.txt");
-        core.Mn("b/copy.txt");
+        core.CopyObject("a/one.txt", "photos", "b/copy.txt");
+        core.GetObject("b/copy.txt");
         Assert.Equal("first", component.ObjectData);
-        core.ML("a/one.txt");
-        core.ML("a/two.txt");
-        core.Vu();
+        core.DeleteObject("a/one.txt");
+        core.DeleteObject("a/two.txt");
+        core.ListObjects();
         Assert.Empty(component.Objects);
       }
     }
@@ -70,12 +70,12 @@ namespace App.Tests
       using (var server = new S3Server.S3Server("AKIDTEST", "secret"))
       {
         S3ClientCore core = Connect(server);
-        Assert.False(core.Vl());
-        core.Vo();
-        LibraryException e = Assert.Throws<LibraryException>(() => core.Mn("missing.txt"));
+        Assert.False(core.BucketExists());
+        core.CreateBucket();
+        LibraryException e = Assert.Throws<LibraryException>(() => core.GetObject("missing.txt"));
         Assert.Equal(404, e.G());
         Assert.StartsWith("NoSuchKey:", e.Message);
-        Assert.Equal(403, Assert.Throws<LibraryException>(() => Connect(server, "wrong").VX()).G());
+        Assert.Equal(403, Assert.Throws<LibraryException>(() => Connect(server, "wrong").ListBuckets()).G());
       }
     }
 
@@ -85,7 +85,7 @@ namespace App.Tests
       using (var server = new S3Server.S3Server("AKIDTEST", "secret"))
       {
         S3ClientCore core = Connect(server);
-        core.Vo();
+        core.CreateBucket();
         string file = Path.GetTempFileName();
         File.WriteAllText(file, "0123456789");
         var fragments = new List<string>();
@@ -94,11 +94,11 @@ namespace App.Tests
         component.OnProgress += (s, e) => { if (e.Direction == 0) lastPercent = e.PercentDone; };
         core.m("FragmentSize=4");
         component.LocalFile = file;
-        core.MP("big.bin");
+        core.CreateObject("big.bin");
         Assert.Equal(new[] { "1/3", "2/3", "3/3" }, fragments);
         Assert.Equal(100, lastPercent);
         component.LocalFile = "";
-        core.Mn("big.bin");
+        core.GetObject("big.bin");
         Assert.Equal("0123456789", component.ObjectData);
         File.Delete(file);
       }
@@ -110,14 +110,14 @@ namespace App.Tests
       using (var server = new S3Server.S3Server("AKIDTEST", "secret"))
       {
         S3ClientCore core = Connect(server);
-        core.Vo();
+        core.CreateBucket();
         component.EncryptionPassword = "pass phrase";
         component.ObjectData = "plain text to hide";
-        core.MP("secret.bin");
-        core.Mn("secret.bin");
+        core.CreateObject("secret.bin");
+        core.GetObject("secret.bin");
         Assert.Equal("plain text to hide", component.ObjectData);
         component.EncryptionPassword = "";
-        core.Mn("secret.bin");
+        core.GetObject("secret.bin");
         Assert.Equal(32, component.ObjectDataB.Length);
         Assert.DoesNotContain("plain", Encoding.ASCII.GetString(component.ObjectDataB));
       }

@@ -40,65 +40,65 @@ namespace App.Transfers
       events = owner as IS3ClientCore;
     }
 
-    public String V() { return accessKey; }
-    public void g(String value) { accessKey = value ?? ""; }
-    public String oT() { return secretKey; }
-    public void MY(String value) { secretKey = value ?? ""; }
-    public String p() { return bucket; }
-    public void f(String value) { bucket = value ?? ""; }
-    public String oW() { return region; }
-    public void MA(String value) { region = value ?? ""; }
-    public new String m() { return contentType; }
-    public void b(String value) { contentType = value ?? ""; }
-    public new String T() { return contentDisposition; }
-    public void Y(String value) { contentDisposition = value ?? ""; }
-    public String oG() { return otherHeaders; }
-    public void MI(String value) { otherHeaders = value ?? ""; }
-    public String oK() { return objectPrefix; }
-    public void MX(String value) { objectPrefix = value ?? ""; }
-    public String oa() { return objectDelimiter; }
-    public void MM(String value) { objectDelimiter = value ?? ""; }
-    public String oX() { return objectMarker; }
-    public void Mg(String value) { objectMarker = value ?? ""; }
-    public String oy() { return partMarker; }
-    public void Mk(String value) { partMarker = value ?? ""; }
-    public String oD() { return versionMarker; }
-    public void MQ(String value) { versionMarker = value ?? ""; }
-    public String oq() { return versionId; }
-    public void ME(String value) { versionId = value ?? ""; }
-    public String os() { return RangeText.h(); }
-    public void MU(String value) { RangeText.p(value ?? ""); }
-    public bool oc() { return useSSL; }
-    public void MO(bool value) { useSSL = value; }
-    public bool oB() { return virtualHosting; }
-    public void MJ(bool value) { virtualHosting = value; }
-    public int X() { return accessPolicy; }
+    public String GetAccessKey() { return accessKey; }
+    public void SetAccessKey(String value) { accessKey = value ?? ""; }
+    public String GetSecretKey() { return secretKey; }
+    public void SetSecretKey(String value) { secretKey = value ?? ""; }
+    public String GetBucket() { return bucket; }
+    public void SetBucket(String value) { bucket = value ?? ""; }
+    public String GetRegion() { return region; }
+    public void SetRegion(String value) { region = value ?? ""; }
+    public String GetContentType() { return contentType; }
+    public void SetContentType(String value) { contentType = value ?? ""; }
+    public String GetContentDisposition() { return contentDisposition; }
+    public void SetContentDisposition(String value) { contentDisposition = value ?? ""; }
+    public String GetOtherHeaders() { return otherHeaders; }
+    public void SetOtherHeaders(String value) { otherHeaders = value ?? ""; }
+    public String GetObjectPrefix() { return objectPrefix; }
+    public void SetObjectPrefix(String value) { objectPrefix = value ?? ""; }
+    public String GetObjectDelimiter() { return objectDelimiter; }
+    public void SetObjectDelimiter(String value) { objectDelimiter = value ?? ""; }
+    public String GetObjectMarker() { return objectMarker; }
+    public void SetObjectMarker(String value) { objectMarker = value ?? ""; }
+    public String GetPartMarker() { return partMarker; }
+    public void SetPartMarker(String value) { partMarker = value ?? ""; }
+    public String GetVersionMarker() { return versionMarker; }
+    public void SetVersionMarker(String value) { versionMarker = value ?? ""; }
+    public String GetVersionId() { return versionId; }
+    public void SetVersionId(String value) { versionId = value ?? ""; }
+    public String GetRange() { return RangeText.h(); }
+    public void SetRange(String value) { RangeText.p(value ?? ""); }
+    public bool GetUseSSL() { return useSSL; }
+    public void SetUseSSL(bool value) { useSSL = value; }
+    public bool GetUseVirtualHosting() { return virtualHosting; }
+    public void SetUseVirtualHosting(bool value) { virtualHosting = value; }
+    public int GetAccessPolicy() { return accessPolicy; }
 
-    public void X(int value)
+    public void SetAccessPolicy(int value)
     {
       if (value < 0 || value > CannedAcls.Length)
         throw new LibraryException(202, "Invalid access policy.");
       accessPolicy = value;
     }
 
-    public int Vy() { return serviceProvider; }
-    public void gg(int value) { serviceProvider = value; }
-    public byte[] oV() { return objectData.q(); }
-    public void MW(byte[] value) { objectData.u(value); }
-    public IList N() { return buckets; }
-    public IList oo() { return objects; }
-    public IList oH() { return parts; }
-    public IList ol() { return metadata; }
-    public IList op() { return queryParams; }
+    public int GetServiceProvider() { return serviceProvider; }
+    public void SetServiceProvider(int value) { serviceProvider = value; }
+    public byte[] GetObjectData() { return objectData.q(); }
+    public void SetObjectData(byte[] value) { objectData.u(value); }
+    public IList GetBuckets() { return buckets; }
+    public IList GetObjects() { return objects; }
+    public IList GetParts() { return parts; }
+    public IList GetMetadata() { return metadata; }
+    public IList GetQueryParams() { return queryParams; }
 
     /// <summary>ResetHeaders: clears the headers of the last response.</summary>
-    public void oZ() { gX().Clear(); }
+    public void ResetHeaders() { gX().Clear(); }
 
     /// <summary>AddMetadata: sent as an x-amz-meta- header with the next object upload.</summary>
-    public void E(String name, String value) { metadata.Add(new S3MetadataEntry(name, value)); }
+    public void AddMetadata(String name, String value) { metadata.Add(new S3MetadataEntry(name, value)); }
 
     /// <summary>AddQueryParam: sent with every following request.</summary>
-    public void m(String name, String value) { queryParams.Add(new QueryParamEntry(name, value)); }
+    public void AddQueryParam(String name, String value) { queryParams.Add(new QueryParamEntry(name, value)); }
 
     /// <summary>The "URL" setting (service endpoint); other settings go to the base classes.</summary>
     protected internal override String ApplySetting(ConfigReader setting)
@@ -128,7 +128,7 @@ namespace App.Transfers
     }
 
     /// <summary>ListBuckets.</summary>
-    public void VX()
+    public void ListBuckets()
     {
       XmlElement root = Request(Get, "", "", null, null);
       XmlNode owner = Child(root, "Owner");
@@ -147,7 +147,7 @@ namespace App.Transfers
     }
 
     /// <summary>CreateBucket: outside us-east-1 the region goes in the body.</summary>
-    public void Vo()
+    public void CreateBucket()
     {
       String body = "";
       if (region.Length > 0 && region != "us-east-1")
@@ -157,13 +157,13 @@ namespace App.Transfers
     }
 
     /// <summary>DeleteBucket.</summary>
-    public void VV()
+    public void DeleteBucket()
     {
       Request(Delete, bucket, "", null, null);
     }
 
     /// <summary>BucketExists: a 404 means no, any other error is thrown.</summary>
-    public bool Vl()
+    public bool BucketExists()
     {
       try {
         Request(Head, bucket, "", null, null);
@@ -177,32 +177,32 @@ namespace App.Transfers
     }
 
     /// <summary>GetBucketLocation: empty means us-east-1.</summary>
-    public String Va()
+    public String GetBucketLocation()
     {
       return Request(Get, bucket, "", Query("location", ""), null).InnerText;
     }
 
     /// <summary>VersioningEnabled (read): the bucket's versioning status is Enabled.</summary>
-    public bool oF()
+    public bool GetVersioningEnabled()
     {
       return Text(Request(Get, bucket, "", Query("versioning", ""), null), "Status") == "Enabled";
     }
 
     /// <summary>VersioningEnabled (write): Enabled, or Suspended.</summary>
-    public void Mt(bool value)
+    public void SetVersioningEnabled(bool value)
     {
       Request(Put, bucket, "", Query("versioning", ""), "<VersioningConfiguration xmlns=\"http://s3.amazonaws.com/doc/2006-03-01/\"><Status>" + (value ? "Enabled" : "Suspended") + "</Status></VersioningConfiguration>");
     }
 
     /// <summary>UpdateBucketACL: the canned AccessPolicy.</summary>
-    public void VH()
+    public void UpdateBucketACL()
     {
       AddAclHeader();
       Request(Put, bucket, "", Query("acl", ""), null);
     }
 
     /// <summary>UpdateObjectACL: the canned AccessPolicy.</summary>
-    public void gM(String objectName)
+    public void UpdateObjectACL(String objectName)
     {
       AddAclHeader();
       Request(Put, bucket, objectName, VersionQuery(Query("acl", "")), null);
@@ -210,7 +210,7 @@ namespace App.Transfers
 
     /// <summary>ListObjects: ObjectPrefix, ObjectDelimiter and ObjectMarker are sent; a
     /// truncated listing leaves the next marker in ObjectMarker.</summary>
-    public void Vu()
+    public void ListObjects()
     {
       SortedList query = ListQuery();
       if (objectMarker.Length > 0) query["marker"] = objectMarker;
@@ -226,7 +226,7 @@ namespace App.Transfers
 
     /// <summary>ListVersions: versions and delete markers, newest first; a truncated listing leaves
     /// the next key and version in ObjectMarker and VersionMarker.</summary>
-    public void VG()
+    public void ListVersions()
     {
       SortedList query = ListQuery();
       query["versions"] = "";
@@ -244,7 +244,7 @@ namespace App.Transfers
     }
 
     /// <summary>ListMultipartUploads: uploads not yet completed or aborted.</summary>
-    public void VK()
+    public void ListMultipartUploads()
     {
       SortedList query = ListQuery();
       query["uploads"] = "";
@@ -257,7 +257,7 @@ namespace App.Transfers
 
     /// <summary>ListParts: the parts of a multipart upload from PartMarker on; a truncated
     /// listing leaves the next marker in PartMarker.</summary>
-    public void o(String objectName, String uploadId)
+    public void ListParts(String objectName, String uploadId)
     {
       SortedList query = Query("uploadId", uploadId);
       if (partMarker.Length > 0) query["part-number-marker"] = partMarker;
@@ -283,14 +283,14 @@ namespace App.Transfers
 
     /// <summary>StartMultipartUpload: returns the upload id; the object headers (ContentType,
     /// metadata, AccessPolicy) go with it.</summary>
-    public String gW(String objectName)
+    public String StartMultipartUpload(String objectName)
     {
       AddObjectHeaders();
       return Text(Request(Post, bucket, objectName, Query("uploads", ""), null), "UploadId");
     }
 
     /// <summary>UploadPart: ObjectData, LocalFile or the upload stream as part partNumber.</summary>
-    public void T(String objectName, int partNumber, String uploadId)
+    public void UploadPart(String objectName, int partNumber, String uploadId)
     {
       long total = GetUploadLength(objectData);
       CheckFileReadable();
@@ -304,7 +304,7 @@ namespace App.Transfers
     }
 
     /// <summary>CopyPart: an existing object (Bucket/srcObjectName) as a part of an upload.</summary>
-    public void b(String srcObjectName, String destBucket, String destObjectName, int destPartNumber, String destUploadId)
+    public void CopyPart(String srcObjectName, String destBucket, String destObjectName, int destPartNumber, String destUploadId)
     {
       AddCustomHeader("x-amz-copy-source", CopySource(srcObjectName));
       if (RangeText.a() > 0)
@@ -313,12 +313,12 @@ namespace App.Transfers
     }
 
     /// <summary>CompleteMultipartUpload: joins all parts the service holds for the upload.</summary>
-    public void D(String objectName, String uploadId)
+    public void CompleteMultipartUpload(String objectName, String uploadId)
     {
       StringBuilder body = new StringBuilder("<CompleteMultipartUpload xmlns=\"http://s3.amazonaws.com/doc/2006-03-01/\">");
       partMarker = "";
       do {
-        o(objectName, uploadId);
+        ListParts(objectName, uploadId);
         foreach (S3PartInfo part in parts)
           body.Append("<Part><PartNumber>").Append(part.PartNumber).Append("</PartNumber><ETag>").Append(Escape(part.ETag)).Append("</ETag></Part>");
       } while (partMarker.Length > 0);
@@ -326,7 +326,7 @@ namespace App.Transfers
     }
 
     /// <summary>AbortMultipartUpload.</summary>
-    public void L(String objectName, String uploadId)
+    public void AbortMultipartUpload(String objectName, String uploadId)
     {
       Request(Delete, bucket, objectName, Query("uploadId", uploadId), null);
     }
@@ -336,7 +336,7 @@ namespace App.Transfers
     /// ContentDisposition, AccessPolicy and the added metadata; encrypted first when an encryption
     /// password or key is set. More than FragmentSize bytes go up as a multipart upload.
     /// </summary>
-    public void MP(String objectName)
+    public void CreateObject(String objectName)
     {
       TextBuffer encrypted = new TextBuffer();
       try {
@@ -372,16 +372,16 @@ namespace App.Transfers
     /// </summary>
     private void UploadInParts(String objectName, long total, String path)
     {
-      String uploadId = gW(objectName);
+      String uploadId = StartMultipartUpload(objectName);
       chunkObject = objectName;
       chunkUploadId = uploadId;
       try {
         TransferLoop(total, objectData, path);
-        D(objectName, uploadId);
+        CompleteMultipartUpload(objectName, uploadId);
       }
       catch (LibraryException) {
         try {
-          L(objectName, uploadId);
+          AbortMultipartUpload(objectName, uploadId);
         }
         catch (LibraryException) {
         }
@@ -409,7 +409,7 @@ namespace App.Transfers
     /// <summary>GetObject: the data lands in LocalFile, the download stream or ObjectData
     /// (decrypted when encryption is set); x-amz-meta- headers in Metadata. Range and StartByte
     /// ask for part of the object.</summary>
-    public void Mn(String objectName)
+    public void GetObject(String objectName)
     {
       CheckResumeState(true);
       TextBuffer range = new TextBuffer();
@@ -428,7 +428,7 @@ namespace App.Transfers
     }
 
     /// <summary>GetObjectInfo: a HEAD request filling Metadata, ContentType and ContentDisposition.</summary>
-    public void MZ(String objectName)
+    public void GetObjectInfo(String objectName)
     {
       try {
         SendData(BuildUrl(bucket, objectName, VersionQuery(null)), Head, null, 0, false);
@@ -440,14 +440,14 @@ namespace App.Transfers
     }
 
     /// <summary>DeleteObject (the VersionId version when set).</summary>
-    public void ML(String objectName)
+    public void DeleteObject(String objectName)
     {
       Request(Delete, bucket, objectName, VersionQuery(null), null);
     }
 
     /// <summary>CopyObject: server-side copy from Bucket/srcObjectName; with metadata added, it
     /// replaces the source's metadata.</summary>
-    public void C(String srcObjectName, String destBucket, String destObjectName)
+    public void CopyObject(String srcObjectName, String destBucket, String destObjectName)
     {
       AddObjectHeaders();
       AddCustomHeader("x-amz-copy-source", CopySource(srcObjectName));
@@ -457,7 +457,7 @@ namespace App.Transfers
 
     /// <summary>SendCustomRequest: any method on the bucket or an object; the response body
     /// goes to ObjectData.</summary>
-    public void u(String httpMethod, String objectName, String requestBody)
+    public void SendCustomRequest(String httpMethod, String objectName, String requestBody)
     {
       int action = ResolveHttpMethod(httpMethod, Get);
       try {
@@ -470,7 +470,7 @@ namespace App.Transfers
     }
 
     /// <summary>GetLink: a presigned GET URL (query-string Signature V4) valid for expires seconds.</summary>
-    public String T(String objectName, int expires)
+    public String GetLink(String objectName, int expires)
     {
       DateTime now = DateTime.UtcNow;
       String amzDate = now.ToString("yyyyMMdd'T'HHmmss'Z'", System.Globalization.CultureInfo.InvariantCulture);

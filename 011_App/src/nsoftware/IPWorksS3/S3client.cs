@@ -131,15 +131,15 @@ namespace nsoftware.IPWorksS3 {
 				// These initial values must agree with the DefaultValue attributes on the matching
 				// properties (AccessKey "", Bucket "", Region "us-east-1", Timeout 60, Overwrite
 				// false). Otherwise the designer serializes values that only look like defaults.
-				obj.g("");
-				obj.X(0);
-				obj.f("");
+				obj.SetAccessKey("");
+				obj.SetAccessPolicy(0);
+				obj.SetBucket("");
 				obj.SetEncryptionAlgorithm(0);
 				obj.HS(0);
 				((App.Transfers.TransferBase)obj).SetLocalFilePath("");
 				obj.SetOverwrite(false);
-				obj.MA("us-east-1");
-				obj.MY("");
+				obj.SetRegion("us-east-1");
+				obj.SetSecretKey("");
 				obj.WB(60);
 			}
 			catch(App.Transfers.LibraryException ee)
@@ -1058,7 +1058,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.V();
+					return obj.GetAccessKey();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1071,7 +1071,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.g(value);
+					obj.SetAccessKey(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1092,7 +1092,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return (S3clientAccessPolicies)obj.X();
+					return (S3clientAccessPolicies)obj.GetAccessPolicy();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1103,7 +1103,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.X((int)value);
+					obj.SetAccessPolicy((int)value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1128,7 +1128,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.p();
+					return obj.GetBucket();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1139,7 +1139,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.f(value);
+					obj.SetBucket(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1164,7 +1164,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					// A new wrapper is built on every get. Callers keep no stale snapshot, but two
 					// reads return different wrapper instances.
-					return new S3BucketList(obj.N(), true);
+					return new S3BucketList(obj.GetBuckets(), true);
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1189,7 +1189,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.T();
+					return obj.GetContentDisposition();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1200,7 +1200,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.Y(value);
+					obj.SetContentDisposition(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1225,7 +1225,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.m();
+					return obj.GetContentType();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1236,7 +1236,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.b(value);
+					obj.SetContentType(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1510,7 +1510,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return new S3MetadataList(obj.ol(), false);
+					return new S3MetadataList(obj.GetMetadata(), false);
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1534,7 +1534,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oV();
+					return obj.GetObjectData();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1547,7 +1547,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					// The array is cloned, so changing the caller's buffer after assignment does
 					// not alter the data to upload. A null value is forwarded as null.
-					obj.MW(value == null ? (byte[])null : (byte[])value.Clone());
+					obj.SetObjectData(value == null ? (byte[])null : (byte[])value.Clone());
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1573,7 +1573,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					// Decoded with the component's charset. For non-text payloads, use ObjectDataB
 					// to get the exact bytes.
-					return App.Transfers.ByteStringConverter.h(obj.oV(), ((App.Transfers.ICharsetSource)obj).T());
+					return App.Transfers.ByteStringConverter.h(obj.GetObjectData(), ((App.Transfers.ICharsetSource)obj).T());
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1586,7 +1586,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					// Encoded with the same charset used by the getter, so a set followed by a get
 					// returns the same string for that charset.
-					obj.MW(App.Transfers.ByteStringConverter.G(value, ((App.Transfers.ICharsetSource)obj).T()));
+					obj.SetObjectData(App.Transfers.ByteStringConverter.G(value, ((App.Transfers.ICharsetSource)obj).T()));
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1602,7 +1602,7 @@ namespace nsoftware.IPWorksS3 {
 		{
 			try
 			{
-					obj.MW(App.Transfers.ByteSegmentHelper.Y(value, offset, length));
+					obj.SetObjectData(App.Transfers.ByteSegmentHelper.Y(value, offset, length));
 			}
 			catch(App.Transfers.LibraryException ep)
 			{
@@ -1625,7 +1625,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oa();
+					return obj.GetObjectDelimiter();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1636,7 +1636,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MM(value);
+					obj.SetObjectDelimiter(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1661,7 +1661,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oX();
+					return obj.GetObjectMarker();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1672,7 +1672,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.Mg(value);
+					obj.SetObjectMarker(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1697,7 +1697,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oK();
+					return obj.GetObjectPrefix();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1708,7 +1708,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MX(value);
+					obj.SetObjectPrefix(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1731,7 +1731,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return new S3ObjectList(obj.oo(), true);
+					return new S3ObjectList(obj.GetObjects(), true);
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1757,7 +1757,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oG();
+					return obj.GetOtherHeaders();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1768,7 +1768,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MI(value);
+					obj.SetOtherHeaders(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1852,7 +1852,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oy();
+					return obj.GetPartMarker();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1863,7 +1863,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.Mk(value);
+					obj.SetPartMarker(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1886,7 +1886,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return new S3PartList(obj.oH(), true);
+					return new S3PartList(obj.GetParts(), true);
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1952,7 +1952,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return new QueryParamList(obj.op(), false);
+					return new QueryParamList(obj.GetQueryParams(), false);
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1977,7 +1977,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.os();
+					return obj.GetRange();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1988,7 +1988,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MU(value);
+					obj.SetRange(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2013,7 +2013,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oW();
+					return obj.GetRegion();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2024,7 +2024,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MA(value);
+					obj.SetRegion(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2049,7 +2049,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oT();
+					return obj.GetSecretKey();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2060,7 +2060,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MY(value);
+					obj.SetSecretKey(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2085,7 +2085,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return (S3clientServiceProviders)obj.Vy();
+					return (S3clientServiceProviders)obj.GetServiceProvider();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2096,7 +2096,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.gg((int)value);
+					obj.SetServiceProvider((int)value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2304,7 +2304,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oc();
+					return obj.GetUseSSL();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2315,7 +2315,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MO(value);
+					obj.SetUseSSL(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2343,7 +2343,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oB();
+					return obj.GetUseVirtualHosting();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2354,7 +2354,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MJ(value);
+					obj.SetUseVirtualHosting(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2379,7 +2379,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oq();
+					return obj.GetVersionId();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2390,7 +2390,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.ME(value);
+					obj.SetVersionId(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2411,7 +2411,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oF();
+					return obj.GetVersioningEnabled();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2422,7 +2422,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.Mt(value);
+					obj.SetVersioningEnabled(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2447,7 +2447,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oD();
+					return obj.GetVersionMarker();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2458,7 +2458,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MQ(value);
+					obj.SetVersionMarker(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2481,7 +2481,7 @@ namespace nsoftware.IPWorksS3 {
 		    RTKCheck();
 			try
 			{
-				obj.L(objectName, uploadId);
+				obj.AbortMultipartUpload(objectName, uploadId);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2499,7 +2499,7 @@ namespace nsoftware.IPWorksS3 {
 		    RTKCheck();
 			try
 			{
-				obj.E(name, value);
+				obj.AddMetadata(name, value);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2517,7 +2517,7 @@ namespace nsoftware.IPWorksS3 {
 		    RTKCheck();
 			try
 			{
-				obj.m(name, value);
+				obj.AddQueryParam(name, value);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2535,7 +2535,7 @@ namespace nsoftware.IPWorksS3 {
 		    RTKCheck();
 			try
 			{
-				return obj.Vl();
+				return obj.BucketExists();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2553,7 +2553,7 @@ namespace nsoftware.IPWorksS3 {
 		    RTKCheck();
 			try
 			{
-				obj.D(objectName, uploadId);
+				obj.CompleteMultipartUpload(objectName, uploadId);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2603,7 +2603,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.C(srcObjectName, destBucket, destObjectName);
+				obj.CopyObject(srcObjectName, destBucket, destObjectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2621,7 +2621,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.b(srcObjectName, destBucket, destObjectName, destPartNumber, destUploadId);
+				obj.CopyPart(srcObjectName, destBucket, destObjectName, destPartNumber, destUploadId);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2639,7 +2639,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.Vo();
+				obj.CreateBucket();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2657,7 +2657,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.MP(objectName);
+				obj.CreateObject(objectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2675,7 +2675,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.VV();
+				obj.DeleteBucket();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2693,7 +2693,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.ML(objectName);
+				obj.DeleteObject(objectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2731,7 +2731,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				return obj.Va();
+				return obj.GetBucketLocation();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2749,7 +2749,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				return obj.T(objectName, expires);
+				return obj.GetLink(objectName, expires);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2767,7 +2767,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.Mn(objectName);
+				obj.GetObject(objectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2785,7 +2785,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.MZ(objectName);
+				obj.GetObjectInfo(objectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2821,7 +2821,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.VX();
+				obj.ListBuckets();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2839,7 +2839,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.VK();
+				obj.ListMultipartUploads();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2857,7 +2857,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.Vu();
+				obj.ListObjects();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2875,7 +2875,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.o(objectName, uploadId);
+				obj.ListParts(objectName, uploadId);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2893,7 +2893,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.VG();
+				obj.ListVersions();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2929,7 +2929,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.oZ();
+				obj.ResetHeaders();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2947,7 +2947,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.u(httpMethod, objectName, requestBody);
+				obj.SendCustomRequest(httpMethod, objectName, requestBody);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -3008,7 +3008,7 @@ if (configurationString == "NodeID")
 			{
 				// The returned id is what UploadPart, ListParts, CompleteMultipartUpload and
 				// AbortMultipartUpload expect as their uploadId.
-				return obj.gW(objectName);
+				return obj.StartMultipartUpload(objectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -3027,7 +3027,7 @@ if (configurationString == "NodeID")
 			try
 			{
 				// Applies the current AccessPolicy value, so set AccessPolicy before calling.
-				obj.VH();
+				obj.UpdateBucketACL();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -3046,7 +3046,7 @@ if (configurationString == "NodeID")
 			try
 			{
 				// Also sends the current AccessPolicy value, so set it first.
-				obj.gM(objectName);
+				obj.UpdateObjectACL(objectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -3064,7 +3064,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.T(objectName, partNumber, uploadId);
+				obj.UploadPart(objectName, partNumber, uploadId);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
