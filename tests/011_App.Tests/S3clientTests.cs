@@ -25,7 +25,7 @@ namespace App.Tests
       component.UseVirtualHosting = false;
       component.Timeout = 10;
       component.Bucket = "photos";
-      Engine.m("URL=" + server.Url);
+      Engine.Config("URL=" + server.Url);
       return Engine;
     }
 
@@ -92,7 +92,7 @@ namespace App.Tests
         int lastPercent = -1;
         component.OnFragmentComplete += (s, e) => fragments.Add(e.FragmentNumber + "/" + e.FragmentCount);
         component.OnProgress += (s, e) => { if (e.Direction == 0) lastPercent = e.PercentDone; };
-        core.m("FragmentSize=4");
+        core.Config("FragmentSize=4");
         component.LocalFile = file;
         core.CreateObject("big.bin");
         Assert.Equal(new[] { "1/3", "2/3", "3/3" }, fragments);

@@ -9,22 +9,24 @@ namespace App.Transfers
 {
   /// <summary>
   /// HTTP client of the transfer engines (over HttpWebRequest). A subclass sets RequestUrl,
-  /// OutgoingHeaders and the body (RequestBody, an upload file V(path) or stream z(stream)) and
-  /// calls It(action). The response's status, headers and body are kept (MZ, gI/gX, gv); a
-  /// successful body goes to the download file j(path) or stream Il(stream) when one is set.
+  /// OutgoingHeaders and the body (RequestBody, an upload file SetUploadFile(path) or stream
+  /// SetUploadSource(stream)) and calls PerformRequest(action). The response's status, headers and
+  /// body are kept (GetStatusLine, GetHeaderText/GetParsedHeaders, GetResponseBody); a successful
+  /// body goes to the download file SetDownloadFile(path) or stream SetDownloadTarget(stream) when
+  /// one is set.
   /// Transfer events go to the virtual On* methods.
   /// </summary>
   abstract class ClientBase : ResponseHolder, IDisposable
   {
-    protected internal Object tl;
+    protected internal Object Owner;
     protected internal String RequestUrl = "";
     protected internal byte[] RequestBody;
     protected internal HeaderList2 OutgoingHeaders = new HeaderList2();
     protected internal int ResponseStatus;
     /// <summary>Request line and headers as sent (kept when TransferredRequest is on).</summary>
-    protected internal byte[] awi;
+    protected internal byte[] SentRequestHead;
     /// <summary>Request body as sent (kept when TransferredRequest is on).</summary>
-    protected internal ByteBuffer awj = new ByteBuffer();
+    protected internal ByteBuffer SentRequestBody = new ByteBuffer();
 
     private ISecurityOptions securityEvents;
     private int bufferSize;
@@ -51,7 +53,7 @@ namespace App.Transfers
 
     public ClientBase(Object owner, Object syncObj) : base(syncObj)
     {
-      tl = owner;
+      Owner = owner;
       securityEvents = owner as ISecurityOptions;
     }
 
@@ -62,53 +64,53 @@ namespace App.Transfers
     public virtual void OnError(int code, String description) { }
     public virtual void OnLog(int level, String message, String type) { }
 
-    public static int N(String value) { return value == null ? 0 : value.Length; }
+    public static int LengthOf(String value) { return value == null ? 0 : value.Length; }
     public static int u(String first, String second) { return String.Compare(first, second, StringComparison.OrdinalIgnoreCase); }
     public static int j(String first, String second) { return String.Compare(first, second, StringComparison.OrdinalIgnoreCase); }
 
-    public void BF(int size) { bufferSize = size; }
-    public void HG(long limit) { transferLimit = limit; }
-    public bool Md() { return captureTraffic; }
-    public void Ht(String value) { verb = value ?? ""; }
-    public void j(String path) { downloadFile = path ?? ""; }
-    public StreamAdapter j() { return downloadStream; }
-    public void Il(StreamAdapter stream) { downloadStream = stream; }
-    public void z(StreamAdapter stream) { uploadStream = stream; }
-    public void V(String path) { uploadFile = path ?? ""; }
-    public void N(bool append) { appendDownload = append; }
-    public String MZ() { return statusLine; }
-    public String gI() { return headerText; }
-    public byte[] gv() { return responseBody.ToArray(); }
-    public HeaderList2 gX() { return responseHeaders; }
+    public void SetBufferSize(int size) { bufferSize = size; }
+    public void SetTransferLimit(long limit) { transferLimit = limit; }
+    public bool GetTransferredRequest() { return captureTraffic; }
+    public void SetVerb(String value) { verb = value ?? ""; }
+    public void SetDownloadFile(String path) { downloadFile = path ?? ""; }
+    public StreamAdapter GetDownloadTarget() { return downloadStream; }
+    public void SetDownloadTarget(StreamAdapter stream) { downloadStream = stream; }
+    public void SetUploadSource(StreamAdapter stream) { uploadStream = stream; }
+    public void SetUploadFile(String path) { uploadFile = path ?? ""; }
+    public void SetAppendDownload(bool append) { appendDownload = append; }
+    public String GetStatusLine() { return statusLine; }
+    public String GetHeaderText() { return headerText; }
+    public byte[] GetResponseBody() { return responseBody.ToArray(); }
+    public HeaderList2 GetParsedHeaders() { return responseHeaders; }
     /// <summary>Bytes moved so far in the current direction.</summary>
-    public long I() { return transferred; }
+    public long GetBytesTransferred() { return transferred; }
     /// <summary>Response length source: 1 Content-Length, 2 none.</summary>
-    public int b() { return lengthSource; }
+    public int GetLengthSource() { return lengthSource; }
     /// <summary>Response body end: 1 at its length, 2 chunked or at connection close.</summary>
-    public int h() { return bodyEnd; }
-    public bool Mk() { return current == null; }
-    public int gg() { return followRedirects; }
-    public void HS(int value) { followRedirects = value; }
-    public String Hu() { return localHost; }
-    public void sH(String value) { localHost = value ?? ""; }
-    public FirewallSettings HE() { return firewall; }
-    public void sx(FirewallSettings value) { firewall = value; }
-    public ProxySettings MA() { return proxy; }
-    public void ID(ProxySettings value) { proxy = value; }
-    public CertificateEntry Hk() { return acceptServerCert; }
-    public void sM(CertificateEntry value) { acceptServerCert = value; }
-    public CertificateEntry Wk() { return clientCert; }
-    public void WQ(CertificateEntry value) { clientCert = value; }
-    public CertificateEntry HO() { return serverCert; }
+    public int GetBodyEnd() { return bodyEnd; }
+    public bool IsIdle() { return current == null; }
+    public int GetFollowRedirects() { return followRedirects; }
+    public void SetFollowRedirects(int value) { followRedirects = value; }
+    public String GetLocalHost() { return localHost; }
+    public void SetLocalHost(String value) { localHost = value ?? ""; }
+    public FirewallSettings GetFirewall() { return firewall; }
+    public void SetFirewall(FirewallSettings value) { firewall = value; }
+    public ProxySettings GetProxy() { return proxy; }
+    public void SetProxy(ProxySettings value) { proxy = value; }
+    public CertificateEntry GetSSLAcceptServerCert() { return acceptServerCert; }
+    public void SetSSLAcceptServerCert(CertificateEntry value) { acceptServerCert = value; }
+    public CertificateEntry GetSSLCert() { return clientCert; }
+    public void SetSSLCert(CertificateEntry value) { clientCert = value; }
+    public CertificateEntry GetSSLServerCert() { return serverCert; }
 
     /// <summary>An event handler failed: the running request stops with its error.</summary>
-    public void U(LibraryException error)
+    public void SetEventError(LibraryException error)
     {
       EventError = error;
     }
 
     /// <summary>Config(): reads ("Name") or writes ("Name=Value") one setting.</summary>
-    public String m(String setting)
+    public String Config(String setting)
     {
       return ApplySetting(new ConfigReader(setting));
     }
@@ -177,16 +179,16 @@ namespace App.Transfers
       responseBody = new MemoryStream();
       O[0].m = O[1].m = -1;
       lengthSource = bodyEnd = 0;
-      awi = null;
-      awj.b();
+      SentRequestHead = null;
+      SentRequestBody.b();
     }
 
     /// <summary>
-    /// Sends the request (action 1 GET, 2 POST, 3 HEAD, 5 PUT, 6 DELETE; Ht overrides the verb)
+    /// Sends the request (action 1 GET, 2 POST, 3 HEAD, 5 PUT, 6 DELETE; SetVerb overrides the verb)
     /// and reads the response. A status of 300 or more throws a LibraryException with the status
-    /// as its code; the body stays readable through gv().
+    /// as its code; the body stays readable through GetResponseBody().
     /// </summary>
-    protected internal void It(int action)
+    protected internal void PerformRequest(int action)
     {
       String method = verb.Length > 0 ? verb : action == 1 ? "GET" : action == 2 ? "POST" : action == 3 ? "HEAD" : action == 5 ? "PUT" : action == 6 ? "DELETE" : null;
       if (method == null)
@@ -212,7 +214,7 @@ namespace App.Transfers
         head.Append(header.w()).Append(": ").Append(header.N()).Append("\r\n");
       }
       if (captureTraffic)
-        awi = Encoding.UTF8.GetBytes(head.Append("\r\n").ToString());
+        SentRequestHead = Encoding.UTF8.GetBytes(head.Append("\r\n").ToString());
       OnLog(1, method + " " + RequestUrl, "Info");
 
       HttpWebResponse response;
@@ -432,7 +434,7 @@ namespace App.Transfers
 
     /// <summary>
     /// Moves the body in buffer-sized chunks, raising OnTransferData for each; a download stops at
-    /// the transfer limit (HG) when one is set. A null target means the download stream.
+    /// the transfer limit (SetTransferLimit) when one is set. A null target means the download stream.
     /// </summary>
     private void Copy(Stream input, Stream output, int direction, long total)
     {
@@ -447,7 +449,7 @@ namespace App.Transfers
         else
           downloadStream.W(buffer, 0, count);
         if (direction == 0 && captureTraffic)
-          awj.u(Append(awj.q(), buffer, count));
+          SentRequestBody.u(Append(SentRequestBody.q(), buffer, count));
         transferred += count;
         byte[] chunk = new byte[count];
         Array.Copy(buffer, chunk, count);

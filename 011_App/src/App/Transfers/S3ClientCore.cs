@@ -92,7 +92,7 @@ namespace App.Transfers
     public IList GetQueryParams() { return queryParams; }
 
     /// <summary>ResetHeaders: clears the headers of the last response.</summary>
-    public void ResetHeaders() { gX().Clear(); }
+    public void ResetHeaders() { GetParsedHeaders().Clear(); }
 
     /// <summary>AddMetadata: sent as an x-amz-meta- header with the next object upload.</summary>
     public void AddMetadata(String name, String value) { metadata.Add(new S3MetadataEntry(name, value)); }
@@ -580,7 +580,7 @@ namespace App.Transfers
     /// </summary>
     private String BuildUrl(String bucketName, String objectName, SortedList query)
     {
-      if (N(objectName) > 0 && bucketName.Length == 0)
+      if (LengthOf(objectName) > 0 && bucketName.Length == 0)
         throw new LibraryException(202, "Bucket must be set.");
       Uri endpoint = new Uri(url.Length > 0 ? url : (useSSL ? "https://" : "http://") + "s3." + region + ".amazonaws.com");
       String host = endpoint.Host;
@@ -592,7 +592,7 @@ namespace App.Transfers
         else
           path += "/" + UriEncode(bucketName, true);
       }
-      if (N(objectName) > 0)
+      if (LengthOf(objectName) > 0)
         path += "/" + UriEncode(objectName, false);
       if (path.Length == 0)
         path = "/";
@@ -664,7 +664,7 @@ namespace App.Transfers
     private void ReadMetadata()
     {
       metadata.Clear();
-      foreach (CookieEntry header in gX())
+      foreach (CookieEntry header in GetParsedHeaders())
       {
         if (header.Name().StartsWith("x-amz-meta-", StringComparison.OrdinalIgnoreCase))
         {

@@ -87,7 +87,7 @@ namespace App.Transfers
 		KeepAlive = false;
 		EndProgress();
 		ClearLogs();
-		BF((int) 1048576);
+		SetBufferSize((int) 1048576);
 		DownloadTempFileName.e();
 		EncryptionIv.e();
 		EncryptionKeyText.e();
@@ -98,7 +98,7 @@ namespace App.Transfers
 		RangeText.e();
 		ScratchBuffer.e();
 		TempPath.e();
-		m("AlwaysFireStartTransfer=True");
+		Config("AlwaysFireStartTransfer=True");
 		((ICharsetSource) this).l.S("utf-8");
 		((ICharsetSource) this).l.I("utf-8");
  	}
@@ -203,7 +203,7 @@ namespace App.Transfers
     public override void ResetTransfer()
     {
       base.ResetTransfer();
-      HG((long) 0);
+      SetTransferLimit((long) 0);
       InitializeState();
     }
     protected internal override String ApplySetting(ConfigReader setting)
@@ -258,7 +258,7 @@ namespace App.Transfers
       else if (setting.R("RawRequest") || setting.R("FullRequest"))
       {
         // The raw request and response text can only be read while request capture is on.
-        if (!(this.Md()))
+        if (!(this.GetTransferredRequest()))
           throw new LibraryException(602, "You must set TransferredRequest to On first.");
         
         if (setting.h())
@@ -266,7 +266,7 @@ namespace App.Transfers
       }
       else if (setting.R("RawResponse") || setting.R("FullResponse"))
       {
-        if (!(this.Md()))
+        if (!(this.GetTransferredRequest()))
           throw new LibraryException(602, "You must set TransferredRequest to On first.");
         
         if (setting.h())
@@ -399,7 +399,7 @@ namespace App.Transfers
     }
     protected internal void SeekForResume(bool useLimit)
     {
-      HG(useLimit ? TransferredDataLimit : 0);
+      SetTransferLimit(useLimit ? TransferredDataLimit : 0);
     }
     protected internal bool IsEncryptionEnabled()
     {
@@ -414,10 +414,10 @@ namespace App.Transfers
     {
       EncryptionWriter writer;
       TextBuffer ivBuffer, keyBuffer;
-      if (data == null && N(this.GetLocalFilePath()) == 0)
+      if (data == null && LengthOf(this.GetLocalFilePath()) == 0)
         throw new LibraryException(508, "Must provide either a file or data to encrypt/decrypt.");
       
-      writer = new EncryptionWriter(null, tl);
+      writer = new EncryptionWriter(null, Owner);
       if (encrypt)
       {
         writer.nu(true);
@@ -437,7 +437,7 @@ namespace App.Transfers
       else
       {
         writer.nm(path);
-        if (N(this.GetLocalFilePath()) > 0)
+        if (LengthOf(this.GetLocalFilePath()) > 0)
         {
           writer.nu(GetOverwrite());
           writer.nn(this.GetLocalFilePath());
@@ -463,7 +463,7 @@ namespace App.Transfers
       else
       {
         writer.Il();
-        if (N(this.GetLocalFilePath()) == 0)
+        if (LengthOf(this.GetLocalFilePath()) == 0)
           data.u(writer.T());
       }
     }
@@ -538,7 +538,7 @@ namespace App.Transfers
       }
       else
       {
-        EncryptionWriter writer = new EncryptionWriter(null, tl);
+        EncryptionWriter writer = new EncryptionWriter(null, Owner);
         
         writer.R(EncryptionAlgorithm);
         keyBytes = new byte[writer.C() / 8];
@@ -558,7 +558,7 @@ namespace App.Transfers
     }
     protected internal void DecompressInto(byte[] data, TextBuffer target)
     {
-      CompressedWriter writer = new CompressedWriter(null, tl);
+      CompressedWriter writer = new CompressedWriter(null, Owner);
       
       writer.p(false);
       writer.u(data);
@@ -606,7 +606,7 @@ namespace App.Transfers
     }
     protected internal long GetFileSize(String path)
     {
-      if (N(path) > 0)
+      if (LengthOf(path) > 0)
         return new LocalFile(path).h();
       else
         return 0;
@@ -738,14 +738,14 @@ namespace App.Transfers
         {
           if (LocalFilePath.q() > 0)
           {
-            N(true);
+            SetAppendDownload(true);
           }
         }
         else if (DownloadStream != null)
           throw new LibraryException(609, "Resuming a download of an encrypted file to a stream is not supported.");
         else if (DownloadTempFileName.a() > 0)
         {
-          N(true);
+          SetAppendDownload(true);
         }
       }
     }
@@ -768,7 +768,7 @@ namespace App.Transfers
       if (decrypt && this.IsEncryptionEnabled())
       {
         if (DownloadStream != null)
-          base.Il(new DecryptingStream(DownloadStream, CreateCipher()));
+          base.SetDownloadTarget(new DecryptingStream(DownloadStream, CreateCipher()));
         else
         {
           // Encrypted data goes to a temp file first and is decrypted in FinalizeDownload. A
@@ -781,18 +781,18 @@ namespace App.Transfers
             
             ReadTempFile(DownloadTempFileName);
           }
-          base.j(DownloadTempFileName.h());
+          base.SetDownloadFile(DownloadTempFileName.h());
         }
       }
       else
       {
         if (DownloadStream != null)
         {
-          base.Il(DownloadStream);
+          base.SetDownloadTarget(DownloadStream);
         }
         else if (LocalFilePath.q() > 0)
         {
-          base.j(GetLocalPath());
+          base.SetDownloadFile(GetLocalPath());
         }
       }
       if (startProgress)
@@ -801,7 +801,7 @@ namespace App.Transfers
     protected internal void Restart()
     {
       EndProgress();
-      N(false);
+      SetAppendDownload(false);
       SeekForResume(false);
       this.CompleteRequest();
     }
@@ -832,13 +832,13 @@ namespace App.Transfers
     }
     protected internal bool ProcessRequest(String path)
     {
-      if (N(path) > 0)
-        V(path);
+      if (LengthOf(path) > 0)
+        SetUploadFile(path);
       else if (UploadStream != null)
-        base.z(UploadStream);
+        base.SetUploadSource(UploadStream);
       
       else if (LocalFilePath.q() > 0)
-        V(this.GetLocalFilePath());
+        SetUploadFile(this.GetLocalFilePath());
       else
         return true;
 
@@ -902,9 +902,9 @@ namespace App.Transfers
         FileReaderStream fileReader = null;
         // An explicit path wins over the local file. The local file is used only when no upload
         // stream is set.
-        if (N(path) > 0 || (UploadStream == null && LocalFilePath.q() > 0))
+        if (LengthOf(path) > 0 || (UploadStream == null && LocalFilePath.q() > 0))
         {
-          String fileName = N(path) > 0 ? path : this.GetLocalFilePath();
+          String fileName = LengthOf(path) > 0 ? path : this.GetLocalFilePath();
           
           try {
             fileReader = new FileReaderStream(fileName);
@@ -1191,7 +1191,7 @@ namespace App.Transfers
           {
             // When both b() and h() return 2, the total is set to -1 (unknown), so every later
             // report carries percent -1.
-            if (b() == 2 && h() == 2)
+            if (GetLengthSource() == 2 && GetBodyEnd() == 2)
               progressTotal = -1;
             else
             {
@@ -1254,16 +1254,16 @@ namespace App.Transfers
     {
       RequestHeaders.Clear();
       this.CustomHeaders.Clear();
-      base.j("");
-      V("");
-      StreamAdapter stream = base.j();
-      base.Il(null);
-      base.z(null);
+      base.SetDownloadFile("");
+      SetUploadFile("");
+      StreamAdapter stream = base.GetDownloadTarget();
+      base.SetDownloadTarget(null);
+      base.SetUploadSource(null);
       CloseDecryptingStream(stream);
     }
     protected internal void ReadResponseBody(TextBuffer target)
     {
-      byte[] body = this.gv();
+      byte[] body = this.GetResponseBody();
       // A leading UTF-8 byte order mark is skipped before decoding.
       if (ByteComparer.H(body, Utf8Bom))
         target.p(((ICharsetSource) this).l.R(body, Utf8Bom.Length, body.Length - Utf8Bom.Length));
@@ -1275,7 +1275,7 @@ namespace App.Transfers
     }
     protected internal void WriteResponseBytes(ByteBuffer target)
     {
-      target.u(this.gv());
+      target.u(this.GetResponseBody());
     }
     /// <summary>
     /// PATCH and MOVE are sent as PUT, with the verb text overridden. The override is cleared in a
@@ -1288,22 +1288,22 @@ namespace App.Transfers
       try {
         if (action == ActionPatch)
         {
-          Ht("PATCH");
+          SetVerb("PATCH");
           action = ActionPut;
         }
         else if (action == ActionMove)
         {
-          Ht("MOVE");
+          SetVerb("MOVE");
           action = ActionPut;
         }
         
-        It(action);
+        PerformRequest(action);
       }
       catch (LibraryException e) {
         error = e;
       }
       finally {
-        Ht("");
+        SetVerb("");
       }
       
       TextBuffer body = new TextBuffer();
@@ -1337,21 +1337,21 @@ namespace App.Transfers
     }
     private void AppendRequestText(TextBuffer target)
     {
-      if (!(this.Md()))
+      if (!(this.GetTransferredRequest()))
         throw new LibraryException(602, "You must set TransferredRequest to ON first.");
       
-      target.C((awi != null ? ByteSegmentHelper.aT(awi) : "") + ByteSegmentHelper.aT(awj.V()));
+      target.C((SentRequestHead != null ? ByteSegmentHelper.aT(SentRequestHead) : "") + ByteSegmentHelper.aT(SentRequestBody.V()));
     }
     private void AppendResponseText(TextBuffer target)
     {
-      if (!(this.Md()))
+      if (!(this.GetTransferredRequest()))
         throw new LibraryException(602, "You must set TransferredRequest to ON first.");
       
-      target.C(this.MZ() + "\r\n" + gI() + "\r\n" + ByteSegmentHelper.ai(this.gv()));
+      target.C(this.GetStatusLine() + "\r\n" + GetHeaderText() + "\r\n" + ByteSegmentHelper.ai(this.GetResponseBody()));
     }
     protected internal String FindHeaderValue(String name)
     {
-      HeaderList2 headers = gX();
+      HeaderList2 headers = GetParsedHeaders();
       
       for (int index = 0; index < headers.E(); index++)
       {
@@ -1365,7 +1365,7 @@ namespace App.Transfers
     }
     protected internal void LogTransferDetails()
     {
-      if (!(this.Md()))
+      if (!(this.GetTransferredRequest()))
         return;
       
       try {
@@ -1399,7 +1399,7 @@ namespace App.Transfers
     }
     protected internal void AddHeaderIfNotEmpty(String name, String value)
     {
-      if (value != null && N(value) > 0)
+      if (value != null && LengthOf(value) > 0)
         AddRequestHeader(name, value);
     }
     protected internal void AddCustomIntHeader(String name, int value)
@@ -1426,7 +1426,7 @@ namespace App.Transfers
     /// </summary>
     private void StoreHeader(HeaderList2 headers, HeaderEntry entry, bool allowDuplicates)
     {
-      if (N(entry.w()) == 0)
+      if (LengthOf(entry.w()) == 0)
         return;
       
       int index = allowDuplicates ? -1 : this.FindHeaderIndex(headers, entry.w());
@@ -1447,7 +1447,7 @@ namespace App.Transfers
     }
     protected internal void AddHeaderIfValid(String name, String value)
     {
-      AddHeaderIf(value != null && N(value) > 0, name, value);
+      AddHeaderIf(value != null && LengthOf(value) > 0, name, value);
     }
     protected internal bool ContainsHeader(HeaderList2 headers, String name)
     {
@@ -1475,7 +1475,7 @@ namespace App.Transfers
     /// </summary>
     protected internal void ParseHeaderLines(String text, String separator, IResultSink sink, bool trim, bool allowEmpty, bool allowDuplicates)
     {
-      if (N(text) == 0)
+      if (LengthOf(text) == 0)
         return;
       
       HeaderParser parser = new HeaderParser(text, separator, false);
@@ -1510,7 +1510,7 @@ namespace App.Transfers
     /// </summary>
     protected internal void RequireValue(String value, String message, bool missing)
     {
-      if (!(value != null && N(value) > 0))
+      if (!(value != null && LengthOf(value) > 0))
         throw new LibraryException(missing ? 604 : 202, message);
     }
     public override void OnEndTransfer(int direction)
@@ -1554,7 +1554,7 @@ namespace App.Transfers
     {
       if (transferEvents != null)
         transferEvents.FireTransfer(direction, bytesTransferred, percent, text);
-      UpdateProgress(direction, I());
+      UpdateProgress(direction, GetBytesTransferred());
     }
 
     public static byte[] Utf8Bom = new byte[] {(byte) 239, (byte) 187, (byte) 191};

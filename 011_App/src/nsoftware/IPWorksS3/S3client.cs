@@ -135,7 +135,7 @@ namespace nsoftware.IPWorksS3 {
 				obj.SetAccessPolicy(0);
 				obj.SetBucket("");
 				obj.SetEncryptionAlgorithm(0);
-				obj.HS(0);
+				obj.SetFollowRedirects(0);
 				((App.Transfers.TransferBase)obj).SetLocalFilePath("");
 				obj.SetOverwrite(false);
 				obj.SetRegion("us-east-1");
@@ -267,7 +267,7 @@ namespace nsoftware.IPWorksS3 {
 					// the core.
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the BucketList event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -307,7 +307,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the EndTransfer event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -348,7 +348,7 @@ namespace nsoftware.IPWorksS3 {
 					// failing Error handler would otherwise be invoked again for its own
 					// exception.
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the Error event handler: " + exc.Message);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -394,7 +394,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the FragmentComplete event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				// Written back even when the handler threw. Whatever the handler set on _Interrupt
 				// before failing is still honoured.
@@ -435,7 +435,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the Header event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -475,7 +475,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the Log event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -513,7 +513,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the MetadataList event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -561,7 +561,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the ObjectList event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -604,7 +604,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the PartList event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -642,7 +642,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the PrefixList event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -682,7 +682,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the Progress event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -738,7 +738,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				// Copied back even if the handler threw, so a false set before the exception still
 				// rejects the certificate.
@@ -778,7 +778,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the SSLStatus event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -817,7 +817,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the StartTransfer event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -857,7 +857,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the Transfer event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -1332,7 +1332,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					App.Transfers.FirewallSettings ret = obj.HE();
+					App.Transfers.FirewallSettings ret = obj.GetFirewall();
 					// A null value from the core stays null instead of becoming an empty wrapper.
 					// Firewall, Proxy and the certificate properties all follow this rule.
 					return ret == null ? null : new Firewall(ret);
@@ -1347,7 +1347,7 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 						// Setting null is forwarded as null, not as an empty settings object.
-						obj.sx((value == null)? null : value.Unwrap());
+						obj.SetFirewall((value == null)? null : value.Unwrap());
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1378,7 +1378,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return (S3clientFollowRedirects)obj.gg();
+					return (S3clientFollowRedirects)obj.GetFollowRedirects();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1389,7 +1389,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.HS((int)value);
+					obj.SetFollowRedirects((int)value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1415,7 +1415,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.Mk();
+					return obj.IsIdle();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1476,7 +1476,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.Hu();
+					return obj.GetLocalHost();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1487,7 +1487,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.sH(value);
+					obj.SetLocalHost(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1827,7 +1827,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return new HeaderList(obj.gX(), true);
+					return new HeaderList(obj.GetParsedHeaders(), true);
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1910,7 +1910,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					App.Transfers.ProxySettings ret = obj.MA();
+					App.Transfers.ProxySettings ret = obj.GetProxy();
 					return ret == null ? null : new Proxy(ret);
 				}
 				catch(App.Transfers.LibraryException ee)
@@ -1922,7 +1922,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-						obj.ID((value == null)? null : value.Unwrap());
+						obj.SetProxy((value == null)? null : value.Unwrap());
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2121,7 +2121,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					App.Transfers.CertificateEntry ret = obj.Hk();
+					App.Transfers.CertificateEntry ret = obj.GetSSLAcceptServerCert();
 					return ret == null ? null : new Certificate(ret);
 				}
 				catch(App.Transfers.LibraryException ee)
@@ -2133,7 +2133,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-						obj.sM((value == null)? null : value.Unwrap());
+						obj.SetSSLAcceptServerCert((value == null)? null : value.Unwrap());
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2162,7 +2162,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					App.Transfers.CertificateEntry ret = obj.Wk();
+					App.Transfers.CertificateEntry ret = obj.GetSSLCert();
 					return ret == null ? null : new Certificate(ret);
 				}
 				catch(App.Transfers.LibraryException ee)
@@ -2174,7 +2174,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-						obj.WQ((value == null)? null : value.Unwrap());
+						obj.SetSSLCert((value == null)? null : value.Unwrap());
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2203,7 +2203,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					App.Transfers.CertificateEntry ret = obj.HO();
+					App.Transfers.CertificateEntry ret = obj.GetSSLServerCert();
 					return ret == null ? null : new Certificate(ret);
 				}
 				catch(App.Transfers.LibraryException ee)
@@ -2585,7 +2585,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				return obj.m(configurationString);
+				return obj.Config(configurationString);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
