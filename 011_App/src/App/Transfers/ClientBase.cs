@@ -162,7 +162,7 @@ namespace App.Transfers
       proxy = null;
       acceptServerCert = clientCert = serverCert = null;
       CloseStreams = true;
-      WB(60);
+      SetTimeout(60);
       ResetResponse();
     }
 
@@ -177,7 +177,7 @@ namespace App.Transfers
       statusLine = headerText = "";
       responseHeaders.Clear();
       responseBody = new MemoryStream();
-      O[0].m = O[1].m = -1;
+      Directions[0].Length = Directions[1].Length = -1;
       lengthSource = bodyEnd = 0;
       SentRequestHead = null;
       SentRequestBody.b();
@@ -205,7 +205,7 @@ namespace App.Transfers
       }
       request.Method = method;
       request.AllowAutoRedirect = followRedirects != 0;
-      request.Timeout = request.ReadWriteTimeout = m() > 0 ? m() * 1000 : System.Threading.Timeout.Infinite;
+      request.Timeout = request.ReadWriteTimeout = GetTimeout() > 0 ? GetTimeout() * 1000 : System.Threading.Timeout.Infinite;
       ApplyConnectionSettings(request);
       StringBuilder head = new StringBuilder(method + " " + request.RequestUri.PathAndQuery + " HTTP/1.1\r\n");
       foreach (HeaderEntry header in OutgoingHeaders)
@@ -358,7 +358,7 @@ namespace App.Transfers
         request.ContentLength = length;
       else
         request.SendChunked = true;
-      O[0].m = length;
+      Directions[0].Length = length;
       transferred = 0;
       try {
         if (source == null && !alwaysFireStartTransfer)
@@ -394,7 +394,7 @@ namespace App.Transfers
       OnLog(1, statusLine, "Info");
       lengthSource = response.Headers["Content-Length"] != null ? 1 : 2;
       bodyEnd = lengthSource == 1 ? 1 : 2;
-      O[1].m = head ? 0 : response.ContentLength;
+      Directions[1].Length = head ? 0 : response.ContentLength;
       if (head)
         return;
       bool toTarget = ResponseStatus < 300 && (downloadStream != null || downloadFile.Length > 0);
@@ -405,13 +405,13 @@ namespace App.Transfers
         using (Stream input = response.GetResponseStream())
         {
           if (!toTarget)
-            Copy(input, responseBody, 1, O[1].m);
+            Copy(input, responseBody, 1, Directions[1].Length);
           else if (downloadStream != null)
-            Copy(input, null, 1, O[1].m);
+            Copy(input, null, 1, Directions[1].Length);
           else
           {
             fileTarget = new FileStream(downloadFile, appendDownload ? FileMode.Append : FileMode.Create, FileAccess.Write);
-            Copy(input, fileTarget, 1, O[1].m);
+            Copy(input, fileTarget, 1, Directions[1].Length);
           }
         }
       }
@@ -420,7 +420,7 @@ namespace App.Transfers
           fileTarget.Close();
       }
       // The data has arrived: a stream that fails to close is reported, not thrown.
-      if (toTarget && downloadStream != null && Y())
+      if (toTarget && downloadStream != null && GetCloseStreams())
       {
         try {
           downloadStream.O();

@@ -4,7 +4,7 @@ using System.Threading;
 namespace App.Transfers
 {
   /// <summary>
-  /// Root of the engine classes: the charsets (l), the synchronization object, and the licence
+  /// Root of the engine classes: the charsets (Codec), the synchronization object, and the licence
   /// bypass test, which is always false.
   /// </summary>
   class ICharsetSource
@@ -12,7 +12,7 @@ namespace App.Transfers
     /// <summary>Appended when a key or IV text is not hex (nothing: the text's own bytes follow).</summary>
     public static readonly byte[] te = new byte[0];
 
-    protected internal TextCodec l = new TextCodec();
+    protected internal TextCodec Codec = new TextCodec();
     private Object syncRoot;
 
     public ICharsetSource(Object syncRoot)
@@ -26,9 +26,9 @@ namespace App.Transfers
       return false;
     }
 
-    public String T() { return l.Name(); }
-    public Object C() { return syncRoot; }
-    public void J(Object value) { syncRoot = value; }
+    public String GetCharset() { return Codec.Name(); }
+    public Object GetSyncRoot() { return syncRoot; }
+    public void SetSyncRoot(Object value) { syncRoot = value; }
   }
 
   /// <summary>Timeout (seconds, 0 = none) and DoEvents.</summary>
@@ -38,9 +38,9 @@ namespace App.Transfers
 
     public IEventPumpOptions(Object syncRoot) : base(syncRoot) { }
 
-    public int m() { return timeout; }
+    public int GetTimeout() { return timeout; }
 
-    public void WB(int value)
+    public void SetTimeout(int value)
     {
       if (value < 0)
         throw new LibraryException(202, "Timeout cannot be negative.");
@@ -49,7 +49,7 @@ namespace App.Transfers
 
     /// <summary>The engine runs each request on the caller's thread; nothing is queued, so this
     /// only yields the thread.</summary>
-    public void z()
+    public void DoEvents()
     {
       Thread.Sleep(0);
     }
@@ -62,19 +62,19 @@ namespace App.Transfers
 
     public IEncryptionHost(Object syncRoot) : base(syncRoot) { }
 
-    public bool Y() { return CloseStreams; }
+    public bool GetCloseStreams() { return CloseStreams; }
   }
 
   /// <summary>Per direction (0 upload, 1 download) state of the current request.</summary>
   class TransferState
   {
     /// <summary>Length of the body in this direction, -1 when not known.</summary>
-    public long m = -1;
+    public long Length = -1;
   }
 
   class ResponseHolder : IEncryptionHost
   {
-    protected internal TransferState[] O = { new TransferState(), new TransferState() };
+    protected internal TransferState[] Directions = { new TransferState(), new TransferState() };
 
     public ResponseHolder(Object syncRoot) : base(syncRoot) { }
   }
@@ -82,7 +82,7 @@ namespace App.Transfers
   /// <summary>Waits on the component's synchronization object while an event is marshalled.</summary>
   static class AsyncWaitHelper
   {
-    public static bool A(Object syncObj, int milliseconds)
+    public static bool Wait(Object syncObj, int milliseconds)
     {
       return Monitor.Wait(syncObj, milliseconds);
     }

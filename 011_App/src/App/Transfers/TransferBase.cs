@@ -99,8 +99,8 @@ namespace App.Transfers
 		ScratchBuffer.e();
 		TempPath.e();
 		Config("AlwaysFireStartTransfer=True");
-		((ICharsetSource) this).l.S("utf-8");
-		((ICharsetSource) this).l.I("utf-8");
+		((ICharsetSource) this).Codec.S("utf-8");
+		((ICharsetSource) this).Codec.I("utf-8");
  	}
     public int GetEncryptionAlgorithm()
     {
@@ -424,7 +424,7 @@ namespace App.Transfers
         writer.nn(path);
         if (stream != null)
         {
-          writer.nh(((IEncryptionHost) this).Y());
+          writer.nh(((IEncryptionHost) this).GetCloseStreams());
           writer.nF(stream);
         }
         else if (data != null && data.m() > 0)
@@ -469,7 +469,7 @@ namespace App.Transfers
     }
     private void CloseDecryptingStream(StreamAdapter stream)
     {
-      if (stream != null && stream is DecryptingStream && !((IEncryptionHost) this).Y())
+      if (stream != null && stream is DecryptingStream && !((IEncryptionHost) this).GetCloseStreams())
       {
         try {
           stream.U();
@@ -577,7 +577,7 @@ namespace App.Transfers
     }
     protected internal void EnsureLocalFile()
     {
-      if (((ResponseHolder) this).O[1].m == 0)
+      if (((ResponseHolder) this).Directions[1].Length == 0)
       {
         try {
           new LocalFile(this.GetLocalFilePath()).X();
@@ -990,8 +990,8 @@ namespace App.Transfers
         this.StartByte = 0;
         currentFragment = totalFragments = 0;
         
-        // The upload stream is closed here only when the encryption host reports Y() as true.
-        if (UploadStream != null && ((IEncryptionHost) this).Y())
+        // The upload stream is closed here only when the encryption host reports GetCloseStreams() as true.
+        if (UploadStream != null && ((IEncryptionHost) this).GetCloseStreams())
         {
           try {
             UploadStream.O();
@@ -1195,7 +1195,7 @@ namespace App.Transfers
               progressTotal = -1;
             else
             {
-              progressTotal = ((ResponseHolder) this).O[1].m;
+              progressTotal = ((ResponseHolder) this).Directions[1].Length;
               
               if (ProgressAbsolute)
                 progressTotal = progressTotal + this.StartByte;
@@ -1244,7 +1244,7 @@ namespace App.Transfers
     }
     protected internal void SendRequestCore(String url, int action, String body, bool readResponse)
     {
-      SendData(url, action, ((ICharsetSource) this).l.u(body), -1, readResponse);
+      SendData(url, action, ((ICharsetSource) this).Codec.u(body), -1, readResponse);
     }
     /// <summary>
     /// The stream is detached before CloseDecryptingStream runs, so the stream that gets closed is
@@ -1266,9 +1266,9 @@ namespace App.Transfers
       byte[] body = this.GetResponseBody();
       // A leading UTF-8 byte order mark is skipped before decoding.
       if (ByteComparer.H(body, Utf8Bom))
-        target.p(((ICharsetSource) this).l.R(body, Utf8Bom.Length, body.Length - Utf8Bom.Length));
+        target.p(((ICharsetSource) this).Codec.R(body, Utf8Bom.Length, body.Length - Utf8Bom.Length));
       else
-        target.p(((ICharsetSource) this).l.V(body));
+        target.p(((ICharsetSource) this).Codec.V(body));
     }
     protected internal virtual void OnHeadRequest()
     {

@@ -140,7 +140,7 @@ namespace nsoftware.IPWorksS3 {
 				obj.SetOverwrite(false);
 				obj.SetRegion("us-east-1");
 				obj.SetSecretKey("");
-				obj.WB(60);
+				obj.SetTimeout(60);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -245,7 +245,7 @@ namespace nsoftware.IPWorksS3 {
 				S3clientBucketListEventArgs e = new S3clientBucketListEventArgs();
 				// Each event argument carries the component's current charset, so string
 				// conversions inside the handler match ObjectData's encoding.
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._BucketName = bucketName;
 				e._CreationDate = creationDate;
 				e._OwnerId = ownerId;
@@ -294,7 +294,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != bdx)
 			{
 				S3clientEndTransferEventArgs e = new S3clientEndTransferEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Direction = direction;
 				try
 				{
@@ -332,7 +332,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != bdy)
 			{
 				S3clientErrorEventArgs e = new S3clientErrorEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try
@@ -377,7 +377,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != bdz)
 			{
 				S3clientFragmentCompleteEventArgs e = new S3clientFragmentCompleteEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._FragmentNumber = fragmentNumber;
 				e._FragmentCount = fragmentCount;
 				// The single-element array works as a by-reference flag. The handler sees the
@@ -421,7 +421,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != bea)
 			{
 				S3clientHeaderEventArgs e = new S3clientHeaderEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Field = field;
 				e._Value = value;
 				try
@@ -460,7 +460,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != beb)
 			{
 				S3clientLogEventArgs e = new S3clientLogEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._LogLevel = logLevel;
 				e._Message = message;
 				e._LogType = logType;
@@ -499,7 +499,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != bec)
 			{
 				S3clientMetadataListEventArgs e = new S3clientMetadataListEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Name = name;
 				e._Value = value;
 				try
@@ -538,7 +538,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != bed)
 			{
 				S3clientObjectListEventArgs e = new S3clientObjectListEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._BucketName = bucketName;
 				e._ObjectName = objectName;
 				e._LastModified = lastModified;
@@ -585,7 +585,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != bee)
 			{
 				S3clientPartListEventArgs e = new S3clientPartListEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._PartNumber = partNumber;
 				e._ObjectName = objectName;
 				e._LastModified = lastModified;
@@ -628,7 +628,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != bef)
 			{
 				S3clientPrefixListEventArgs e = new S3clientPrefixListEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._BucketName = bucketName;
 				e._Prefix = prefix;
 				try
@@ -666,7 +666,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != beg)
 			{
 				S3clientProgressEventArgs e = new S3clientProgressEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._TotalBytes = totalBytes;
@@ -719,7 +719,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != beh)
 			{
 				S3clientSSLServerAuthenticationEventArgs e = new S3clientSSLServerAuthenticationEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -765,7 +765,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != bei)
 			{
 				S3clientSSLStatusEventArgs e = new S3clientSSLStatusEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Message = message;
 				try
 				{
@@ -804,7 +804,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != bej)
 			{
 				S3clientStartTransferEventArgs e = new S3clientStartTransferEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Direction = direction;
 				try
 				{
@@ -841,7 +841,7 @@ namespace nsoftware.IPWorksS3 {
 			if (null != bek)
 			{
 				S3clientTransferEventArgs e = new S3clientTransferEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -901,7 +901,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				IAsyncResult ar = invoker.BeginInvoke(onEventDelegate, new object[] {this, onEventArgs});
 				while (!ar.IsCompleted)
-					App.Transfers.AsyncWaitHelper.A(syncObj, 10);
+					App.Transfers.AsyncWaitHelper.Wait(syncObj, 10);
 				// EndInvoke rethrows any exception from the handler. The calling Fire method
 				// catches it and reports it like a direct-call failure.
 				invoker.EndInvoke(ar);
@@ -1031,11 +1031,11 @@ namespace nsoftware.IPWorksS3 {
 			// marshalling, is unaffected.
 			set
 			{
-				obj.J(value);
+				obj.SetSyncRoot(value);
 			}
 			get
 			{
-				return ((App.Transfers.ICharsetSource)obj).C();
+				return ((App.Transfers.ICharsetSource)obj).GetSyncRoot();
 			}
 		}
 		#endregion //Delegates
@@ -1573,7 +1573,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					// Decoded with the component's charset. For non-text payloads, use ObjectDataB
 					// to get the exact bytes.
-					return App.Transfers.ByteStringConverter.h(obj.GetObjectData(), ((App.Transfers.ICharsetSource)obj).T());
+					return App.Transfers.ByteStringConverter.h(obj.GetObjectData(), ((App.Transfers.ICharsetSource)obj).GetCharset());
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1586,7 +1586,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					// Encoded with the same charset used by the getter, so a set followed by a get
 					// returns the same string for that charset.
-					obj.SetObjectData(App.Transfers.ByteStringConverter.G(value, ((App.Transfers.ICharsetSource)obj).T()));
+					obj.SetObjectData(App.Transfers.ByteStringConverter.G(value, ((App.Transfers.ICharsetSource)obj).GetCharset()));
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2267,7 +2267,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return ((App.Transfers.IEventPumpOptions)obj).m();
+					return ((App.Transfers.IEventPumpOptions)obj).GetTimeout();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2278,7 +2278,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.WB(value);
+					obj.SetTimeout(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2713,7 +2713,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				((App.Transfers.IEventPumpOptions)obj).z();
+				((App.Transfers.IEventPumpOptions)obj).DoEvents();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
