@@ -91,15 +91,15 @@ namespace App.Transfers
       return date.ToString("dd-MMM-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
     }
 
-    public int L() { return type; }
-    public byte[] T() { return store; }
-    public string w() { return password; }
-    public byte[] E() { return encoded; }
-    public string aT() { return keyText; }
-    public string aj() { return certificate == null ? "" : certificate.GetNameInfo(X509NameType.SimpleName, false); }
-    public string aU() { return certificate == null ? "" : certificate.GetNameInfo(X509NameType.SimpleName, true); }
-    public string aH() { return certificate == null ? "" : FormatDate(certificate.NotAfter); }
-    public string ap() { return certificate == null ? "" : certificate.Thumbprint; }
+    public int GetStoreType() { return type; }
+    public byte[] GetStore() { return store; }
+    public string GetStorePassword() { return password; }
+    public byte[] GetEncoded() { return encoded; }
+    public string GetKeyText() { return keyText; }
+    public string GetSubject() { return certificate == null ? "" : certificate.GetNameInfo(X509NameType.SimpleName, false); }
+    public string GetIssuer() { return certificate == null ? "" : certificate.GetNameInfo(X509NameType.SimpleName, true); }
+    public string GetExpirationDate() { return certificate == null ? "" : FormatDate(certificate.NotAfter); }
+    public string GetThumbprint() { return certificate == null ? "" : certificate.Thumbprint; }
     /// <summary>The X.509 certificate (with its private key when loaded from a store or PFX).</summary>
     public X509Certificate2 X509() { return certificate; }
   }

@@ -1162,7 +1162,7 @@ namespace App.Transfers {
                     // Entry types map to tabs: 0 is the user store, 1 the system store, 2 PFX, 6
                     // PEM, 14 PPK, 8 and 9 the public key tab, 10 and 13 the SSH public key tab.
                     // Any other type leaves the current tab selected and loads nothing.
-                    switch (value.L()) {
+                    switch (value.GetStoreType()) {
                         case 0:
                             this.MainTabs.SelectedTab = UserStoreTab;
                             break;
@@ -1197,7 +1197,7 @@ namespace App.Transfers {
                 // list.
                 this.RefreshSelectedTab(null, null);
                 if (value != null) {
-                    switch (value.L()) {
+                    switch (value.GetStoreType()) {
                         case 0:
                             this.SelectStoreItem(UserCertificatesList, value);
                             break;
@@ -1205,8 +1205,8 @@ namespace App.Transfers {
                             this.SelectStoreItem(this.SystemCertificatesList, value);
                             break;
                         case 2:
-                            this.PfxFilePathText.Text = ByteSegmentHelper.aT(value.T());
-                            PfxPasswordText.Text = value.w();
+                            this.PfxFilePathText.Text = ByteSegmentHelper.aT(value.GetStore());
+                            PfxPasswordText.Text = value.GetStorePassword();
                             // The PFX file has to be reopened and listed before SelectStoreItem
                             // can match the saved entry against the list rows.
                             this.HandleSelectedPFX(2, this.PfxFilePathText.Text, PfxPasswordText.Text);
@@ -1309,12 +1309,12 @@ namespace App.Transfers {
 
             foreach (CertificateEntry cert in this.entries) {
                 System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem();
-                item.Text = cert.aj();
-                item.SubItems.Add(cert.aU());
+                item.Text = cert.GetSubject();
+                item.SubItems.Add(cert.GetIssuer());
                 // The expiry string must be in the form "dd-MMM-yyyy HH:mm:ss"; any other format
                 // makes ParseExact throw, which aborts the refresh.
-                item.SubItems.Add(ToShortDate(cert.aH()));
-                item.SubItems.Add(cert.ap());
+                item.SubItems.Add(ToShortDate(cert.GetExpirationDate()));
+                item.SubItems.Add(cert.GetThumbprint());
                 item.Tag = cert;
                 lv.Items.Add(item);
             }
@@ -1347,7 +1347,7 @@ namespace App.Transfers {
                 // Items are matched by the value from aj(), the same value shown in the "Issued
                 // To" column, so when several items share it the last one wins and becomes the
                 // selected certificate.
-                if (ByteSegmentHelper.t(cert.aj(), itemcert.aj())) {
+                if (ByteSegmentHelper.t(cert.GetSubject(), itemcert.GetSubject())) {
                     item.Selected = true;
                     item.Focused = true;
                     certificate = itemcert;
@@ -1428,12 +1428,12 @@ namespace App.Transfers {
         }
 
         private void LoadPEM(CertificateEntry cert) {
-			PemFileText.Text = ByteSegmentHelper.aT(cert.T());
-            this.PemPasswordText.Text = cert.w();
-            PemKeyText.Text = cert.aT();
+			PemFileText.Text = ByteSegmentHelper.aT(cert.GetStore());
+            this.PemPasswordText.Text = cert.GetStorePassword();
+            PemKeyText.Text = cert.GetKeyText();
 
             // A non-empty second key block is appended below the main key text on its own line.
-            string intermedKey = ByteSegmentHelper.aT(cert.E());
+            string intermedKey = ByteSegmentHelper.aT(cert.GetEncoded());
             if (intermedKey.Length > 0) {
                 this.PemKeyText.Text += "\r\n" + intermedKey;
             }
@@ -1443,11 +1443,11 @@ namespace App.Transfers {
         }
 
         private void LoadPPK(CertificateEntry cert) {
-			PpkFileText.Text = ByteSegmentHelper.aT(cert.T());
-            PpkPasswordText.Text = cert.w();
-            PpkKeyText.Text = cert.aT();
+			PpkFileText.Text = ByteSegmentHelper.aT(cert.GetStore());
+            PpkPasswordText.Text = cert.GetStorePassword();
+            PpkKeyText.Text = cert.GetKeyText();
 
-            string intermedKey = ByteSegmentHelper.aT(cert.E());
+            string intermedKey = ByteSegmentHelper.aT(cert.GetEncoded());
             if (intermedKey.Length > 0) {
                 PpkKeyText.Text += "\r\n" + intermedKey;
             }
@@ -1479,12 +1479,12 @@ namespace App.Transfers {
             if (cert != null) {
                 // For type 8 the file path and decoded data are shown separately; for other types
                 // the field from T() is shown as the data and the path is blanked.
-                if (cert.L() == 8) {
-                    this.PublicKeyFileText.Text = ByteSegmentHelper.aT(cert.T());
-					this.PublicKeyDataText.Text = ByteSegmentHelper.aT(cert.E());
+                if (cert.GetStoreType() == 8) {
+                    this.PublicKeyFileText.Text = ByteSegmentHelper.aT(cert.GetStore());
+					this.PublicKeyDataText.Text = ByteSegmentHelper.aT(cert.GetEncoded());
                 } else {
                     this.PublicKeyFileText.Text = "";
-					this.PublicKeyDataText.Text = ByteSegmentHelper.aT(cert.T());
+					this.PublicKeyDataText.Text = ByteSegmentHelper.aT(cert.GetStore());
                 }
                 ClearButton.Enabled = OkButton.Enabled = true;
             } else {
@@ -1516,7 +1516,7 @@ namespace App.Transfers {
 
         private void LoadSSHPubKey(CertificateEntry cert) {
             if (cert != null) {
-                this.SshKeyDataText.Text = ByteSegmentHelper.aT(cert.E());
+                this.SshKeyDataText.Text = ByteSegmentHelper.aT(cert.GetEncoded());
                 ClearButton.Enabled = OkButton.Enabled = true;
             } else {
                 ClearButton.Enabled = OkButton.Enabled = false;
@@ -1526,16 +1526,16 @@ namespace App.Transfers {
         }
 
         private void LoadKeyFile(CertificateEntry cert) {
-            int nType = cert.L();
-            KeyFileText.Text = ByteSegmentHelper.aT(cert.T());
-            KeyPasswordText.Text = cert.w();
+            int nType = cert.GetStoreType();
+            KeyFileText.Text = ByteSegmentHelper.aT(cert.GetStore());
+            KeyPasswordText.Text = cert.GetStorePassword();
             // PFX entries show the certificate's subject, issuer and expiry; other types show the
             // key text.
             if (nType == 2) {  // pfx
-                KeyDetailsText.Text = String.Format("Certificate Details: \r\n  Subject: {0}\r\n  Issuer: {1}\r\n  Exp Date: {2}\r\n\r\nNote: If your PFX file contains multiple certificates use the PFX tab to select the desired certificate.", cert.aj(), cert.aU(), cert.aH());
+                KeyDetailsText.Text = String.Format("Certificate Details: \r\n  Subject: {0}\r\n  Issuer: {1}\r\n  Exp Date: {2}\r\n\r\nNote: If your PFX file contains multiple certificates use the PFX tab to select the desired certificate.", cert.GetSubject(), cert.GetIssuer(), cert.GetExpirationDate());
             } else {
-                KeyDetailsText.Text = cert.aT();
-                string intermedKey = ByteSegmentHelper.aT(cert.E());
+                KeyDetailsText.Text = cert.GetKeyText();
+                string intermedKey = ByteSegmentHelper.aT(cert.GetEncoded());
                 if (intermedKey.Length > 0) {
                     KeyDetailsText.Text += "\r\n" + intermedKey;
                 }

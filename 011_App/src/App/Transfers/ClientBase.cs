@@ -291,7 +291,7 @@ namespace App.Transfers
     {
       byte[] encoded = certificate.GetRawCertData();
       serverCert = new CertificateEntry(encoded);
-      bool[] accept = { errors == SslPolicyErrors.None || (acceptServerCert != null && acceptServerCert.ap() == serverCert.ap()) };
+      bool[] accept = { errors == SslPolicyErrors.None || (acceptServerCert != null && acceptServerCert.GetThumbprint() == serverCert.GetThumbprint()) };
       if (securityEvents != null)
       {
         securityEvents.FireSSLStatus("Server certificate received: " + certificate.Subject);

@@ -230,11 +230,11 @@ namespace nsoftware.IPWorksS3
     public Certificate(byte[] encoded) : this(new CertificateEntry(encoded)) { }
     internal Certificate(CertificateEntry entry) { this.entry = entry; }
     internal CertificateEntry Unwrap() { return entry; }
-    public byte[] EncodedB { get { return entry.X509() != null ? entry.X509().RawData : entry.E(); } }
-    public string Subject { get { return entry.aj(); } }
-    public string Issuer { get { return entry.aU(); } }
-    public string Thumbprint { get { return entry.ap(); } }
-    public string ExpirationDate { get { return entry.aH(); } }
+    public byte[] EncodedB { get { return entry.X509() != null ? entry.X509().RawData : entry.GetEncoded(); } }
+    public string Subject { get { return entry.GetSubject(); } }
+    public string Issuer { get { return entry.GetIssuer(); } }
+    public string Thumbprint { get { return entry.GetThumbprint(); } }
+    public string ExpirationDate { get { return entry.GetExpirationDate(); } }
   }
 
   /// <summary>Error of the S3client component: the engine's code and message.</summary>
