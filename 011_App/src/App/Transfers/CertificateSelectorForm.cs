@@ -1131,7 +1131,7 @@ namespace App.Transfers {
             // Entries only gather here while a store or file is being enumerated; RefreshCertList
             // clears the list before the enumeration and again after copying entries into the
             // ListView, so nothing carries over between loads.
-            entries.Add(new CertificateEntry(session.V(), session.b(), session.j(), bData));
+            entries.Add(new CertificateEntry(session.GetStoreType(), session.GetStore(), session.GetStorePassword(), bData));
         }
 
         void ICertificateSink.i(string strFirst, int nFirst, string strSecond, int nSecond) {
@@ -1254,14 +1254,14 @@ namespace App.Transfers {
             cb.Items.Clear();
             // The store type has to be set on the session before stores are enumerated; type 0
             // lists user stores and type 1 system stores.
-            session.R(nStoreType);
+            session.SetStoreType(nStoreType);
 
             switch (nStoreType) {
                 case 0:
-                    this.session.q();
+                    this.session.ListUserStores();
                     break;
                 case 1:
-                    session.wc();
+                    session.ListSystemStores();
                     break;
             }
 
@@ -1282,9 +1282,9 @@ namespace App.Transfers {
         /// system, 2 PFX), and the password only has meaning for PFX.
         /// </summary>
         private void HandleSelectedPFX(int cmd, string file, string pass) {
-            session.R(cmd);
-            session.g(pass);
-            session.b(ByteSegmentHelper.au(file));
+            session.SetStoreType(cmd);
+            session.SetStorePassword(pass);
+            session.SetStore(ByteSegmentHelper.au(file));
         }
 
         private void ChangeUserStore(object sender, System.EventArgs e) {
@@ -1305,7 +1305,7 @@ namespace App.Transfers {
 
             // The session enumerates certificates through the ICertificateSink callbacks, which
             // add to entries during this call.
-            session.ww();
+            session.ListCertificates();
 
             foreach (CertificateEntry cert in this.entries) {
                 System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem();
@@ -1335,7 +1335,7 @@ namespace App.Transfers {
 			}
 
 			certificate = (CertificateEntry)lv.SelectedItems[0].Tag;
-			session.D(certificate);
+			session.SelectCertificate(certificate);
 			ClearButton.Enabled = OkButton.Enabled = true;
 		}
 

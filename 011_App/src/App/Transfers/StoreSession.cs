@@ -23,21 +23,21 @@ namespace App.Transfers
       this.sink = sink;
     }
 
-    public void R(int value) { storeType = value; }
-    public int V() { return storeType; }
-    public void g(string value) { password = value ?? ""; }
-    public string j() { return password; }
-    public void b(byte[] value) { store = value ?? new byte[0]; }
-    public byte[] b() { return store; }
+    public void SetStoreType(int value) { storeType = value; }
+    public int GetStoreType() { return storeType; }
+    public void SetStorePassword(string value) { password = value ?? ""; }
+    public string GetStorePassword() { return password; }
+    public void SetStore(byte[] value) { store = value ?? new byte[0]; }
+    public byte[] GetStore() { return store; }
 
     /// <summary>Selects the certificate the user picked.</summary>
-    public void D(CertificateEntry entry) { selected = entry; }
+    public void SelectCertificate(CertificateEntry entry) { selected = entry; }
 
     /// <summary>Lists the current user's stores.</summary>
-    public void q() { ListStores(); }
+    public void ListUserStores() { ListStores(); }
 
     /// <summary>Lists the local machine's stores.</summary>
-    public void wc() { ListStores(); }
+    public void ListSystemStores() { ListStores(); }
 
     private void ListStores()
     {
@@ -46,7 +46,7 @@ namespace App.Transfers
     }
 
     /// <summary>Lists the certificates of the current store or PFX file.</summary>
-    public void ww()
+    public void ListCertificates()
     {
       X509Certificate2Collection certificates = new X509Certificate2Collection();
       if (storeType == 2)
