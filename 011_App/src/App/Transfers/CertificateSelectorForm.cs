@@ -1398,7 +1398,7 @@ namespace App.Transfers {
                 try {
                     if (System.Windows.Forms.DialogResult.OK == pfxPassDlg.ShowDialog(this)) {
 
-                        this.HandleSelectedPFX(2, this.PfxFilePathText.Text, pfxPassDlg.b());
+                        this.HandleSelectedPFX(2, this.PfxFilePathText.Text, pfxPassDlg.GetPfxPassword());
                         this.RefreshCertList(this.PfxCertificatesList);
                         passOk = true;
 
@@ -1409,7 +1409,7 @@ namespace App.Transfers {
             }
             // The working password is copied back only on success, so a cancel leaves the typed
             // password as it was.
-            if (passOk) PfxPasswordText.Text = pfxPassDlg.b();
+            if (passOk) PfxPasswordText.Text = pfxPassDlg.GetPfxPassword();
             pfxPassDlg.Dispose(); // cleanup
         }
 
@@ -1576,16 +1576,16 @@ namespace App.Transfers {
         private void UserAccountChange(object sender, System.EventArgs e) {
             try {
                 ChangeUserDialog popupUserAccountSelectDlg = new ChangeUserDialog();
-                popupUserAccountSelectDlg.A(this.GetResourceManager());
+                popupUserAccountSelectDlg.ApplyCaptions(this.GetResourceManager());
 
                 if (popupUserAccountSelectDlg.ShowDialog(this) == System.Windows.Forms.DialogResult.OK) {
-                    // If switching to the new account fails, the catch block calls q() on the
+                    // If switching to the new account fails, the catch block calls RevertToSelf() on the
                     // account manager before reporting the error.
-                    this.userAccounts.I(popupUserAccountSelectDlg.Y(), popupUserAccountSelectDlg.K());
+                    this.userAccounts.LogOnAs(popupUserAccountSelectDlg.GetAccount(), popupUserAccountSelectDlg.GetPassword());
                     RefreshUserInfo();
                 }
             } catch (System.Exception ex) {
-                this.userAccounts.q();
+                this.userAccounts.RevertToSelf();
                 MessageBox.Show(this, ex.Message, "Failed User Change", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }

@@ -30,7 +30,7 @@ namespace App.Transfers
     }
 
     /// <summary>Takes the captions from the caller's resources, where it has them.</summary>
-    public void A(ResourceManager resources)
+    public void ApplyCaptions(ResourceManager resources)
     {
       if (resources == null)
         return;
@@ -38,7 +38,7 @@ namespace App.Transfers
         control.Text = resources.GetString(control.Name + ".Text") ?? control.Text;
     }
 
-    public string Y() { return accountText.Text; }
-    public string K() { return passwordText.Text; }
+    public string GetAccount() { return accountText.Text; }
+    public string GetPassword() { return passwordText.Text; }
   }
 }

@@ -26,6 +26,6 @@ namespace App.Transfers
       CancelButton = cancel;
     }
 
-    public string b() { return passwordText.Text; }
+    public string GetPfxPassword() { return passwordText.Text; }
   }
 }

@@ -20,9 +20,9 @@ namespace App.Transfers
     private WindowsImpersonationContext context;
 
     /// <summary>Logs on as account ("domain\user" or "user") and impersonates it.</summary>
-    public void I(string account, string password)
+    public void LogOnAs(string account, string password)
     {
-      q();
+      RevertToSelf();
       int slash = account.IndexOf('\\');
       IntPtr token;
       if (!LogonUser(account.Substring(slash + 1), slash < 0 ? "." : account.Substring(0, slash), password, 2, 0, out token))
@@ -36,7 +36,7 @@ namespace App.Transfers
     }
 
     /// <summary>Returns to the process's own account.</summary>
-    public void q()
+    public void RevertToSelf()
     {
       if (context != null)
       {
