@@ -73,9 +73,9 @@ namespace App.Tests
         Assert.False(core.BucketExists());
         core.CreateBucket();
         LibraryException e = Assert.Throws<LibraryException>(() => core.GetObject("missing.txt"));
-        Assert.Equal(404, e.G());
+        Assert.Equal(404, e.GetCode());
         Assert.StartsWith("NoSuchKey:", e.Message);
-        Assert.Equal(403, Assert.Throws<LibraryException>(() => Connect(server, "wrong").ListBuckets()).G());
+        Assert.Equal(403, Assert.Throws<LibraryException>(() => Connect(server, "wrong").ListBuckets()).GetCode());
       }
     }
 

@@ -252,7 +252,7 @@ namespace App.Transfers
         }
       }
       catch (IOException e) {
-        throw new LibraryException(611, LibraryException.L(e));
+        throw new LibraryException(611, LibraryException.MessageOf(e));
       }
       catch (CryptographicException e) {
         throw new LibraryException(2801, (encrypt ? "Error during encryption: " : "Error during decryption: ") + e.Message);

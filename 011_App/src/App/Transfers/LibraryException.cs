@@ -20,18 +20,18 @@ namespace App.Transfers
       this.code = code;
     }
 
-    public int G()
+    public int GetCode()
     {
       return code;
     }
 
-    public String h()
+    public String GetMessage()
     {
       return Message;
     }
 
     /// <summary>The message of a caught exception, for the text of a new error.</summary>
-    public static String L(Exception e)
+    public static String MessageOf(Exception e)
     {
       return e.Message;
     }

@@ -170,7 +170,7 @@ namespace App.Transfers
         return true;
       }
       catch (LibraryException e) {
-        if (e.G() == 404)
+        if (e.GetCode() == 404)
           return false;
         throw;
       }

@@ -384,7 +384,7 @@ namespace App.Transfers
           UploadStream.A.Seek(position, System.IO.SeekOrigin.Begin);
         }
         catch (System.IO.IOException e) {
-          throw new LibraryException(612, LibraryException.L(e));
+          throw new LibraryException(612, LibraryException.MessageOf(e));
         }
       }
     }
@@ -516,7 +516,7 @@ namespace App.Transfers
           return new CipherRounds(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (ulong) 0, (int) 20, (int) 1);
         }
         catch (System.Security.Cryptography.CryptographicException e) {
-          throw new LibraryException(2801, LibraryException.L(e));
+          throw new LibraryException(2801, LibraryException.MessageOf(e));
         }
       }
       else
@@ -583,7 +583,7 @@ namespace App.Transfers
           new LocalFile(this.GetLocalFilePath()).X();
         }
         catch (System.IO.IOException e) {
-          throw new LibraryException(611, LibraryException.L(e));
+          throw new LibraryException(611, LibraryException.MessageOf(e));
         }
       }
     }
@@ -648,7 +648,7 @@ namespace App.Transfers
         target.H(buffer, count);
       }
       catch (System.IO.IOException e) {
-        throw new LibraryException(612, "Failed to read data from file '" + path + "': " + LibraryException.L(e));
+        throw new LibraryException(612, "Failed to read data from file '" + path + "': " + LibraryException.MessageOf(e));
       }
       finally {
         if (reader != null)
@@ -868,9 +868,9 @@ namespace App.Transfers
           catch (System.IO.IOException e) {
             fragment.b();
             if (fromFile)
-              throw new LibraryException(611, "Error when reading file: " + LibraryException.L(e));
+              throw new LibraryException(611, "Error when reading file: " + LibraryException.MessageOf(e));
             else
-              throw new LibraryException(612, "Error when reading stream: " + LibraryException.L(e));
+              throw new LibraryException(612, "Error when reading stream: " + LibraryException.MessageOf(e));
           }
         }
       }
@@ -997,7 +997,7 @@ namespace App.Transfers
             UploadStream.O();
           }
           catch (System.Exception e) {
-            throw new LibraryException(612, "Error when closing stream: " + LibraryException.L(e));
+            throw new LibraryException(612, "Error when closing stream: " + LibraryException.MessageOf(e));
           }
         }
         
@@ -1007,7 +1007,7 @@ namespace App.Transfers
             fileReader.O();
           }
           catch (System.IO.IOException closeError) {
-            throw new LibraryException(611, "Error when closing file: " + LibraryException.L(closeError));
+            throw new LibraryException(611, "Error when closing file: " + LibraryException.MessageOf(closeError));
           }
         }
       }
@@ -1314,7 +1314,7 @@ namespace App.Transfers
         
         // An error with a response body is passed to HandleErrorBody instead of being thrown.
         // Interrupts (301) and errors with an empty body are always rethrown.
-        if (body.a() > 0 && error.G() != 301)
+        if (body.a() > 0 && error.GetCode() != 301)
         {
           this.HandleErrorBody(body);
         }

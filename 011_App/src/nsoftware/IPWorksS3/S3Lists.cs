@@ -242,9 +242,9 @@ namespace nsoftware.IPWorksS3
   {
     private int code;
 
-    internal IPWorksS3S3clientException(LibraryException e) : base(e.h(), e)
+    internal IPWorksS3S3clientException(LibraryException e) : base(e.GetMessage(), e)
     {
-      code = e.G();
+      code = e.GetCode();
     }
 
     public int Code { get { return code; } }

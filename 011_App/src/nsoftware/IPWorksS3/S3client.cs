@@ -873,8 +873,8 @@ namespace nsoftware.IPWorksS3 {
 			if (null != bdy) 
 			{
 				S3clientErrorEventArgs e = new S3clientErrorEventArgs();
-				e._ErrorCode = ce.G();
-				e._Description = ce.h();
+				e._ErrorCode = ce.GetCode();
+				e._Description = ce.GetMessage();
 				bdy(this, e);
 			}
 		}
