@@ -237,7 +237,7 @@ namespace App.Transfers
       Stream target = null;
       try {
         if (inputStream != null)
-          source = inputStream.A;
+          source = inputStream.BaseStream;
         else if (inputData != null)
           source = new MemoryStream(inputData, false);
         else
@@ -323,26 +323,26 @@ namespace App.Transfers
     private StreamAdapter target;
     private CryptoStream crypto;
 
-    public DecryptingStream(StreamAdapter target, SymmetricCipher cipher) : base(target.A)
+    public DecryptingStream(StreamAdapter target, SymmetricCipher cipher) : base(target.BaseStream)
     {
       this.target = target;
-      crypto = new CryptoStream(target.A, cipher.CreateDecryptor(), CryptoStreamMode.Write, true);
+      crypto = new CryptoStream(target.BaseStream, cipher.CreateDecryptor(), CryptoStreamMode.Write, true);
     }
 
-    public override void W(byte[] buffer, int offset, int count) { crypto.Write(buffer, offset, count); }
+    public override void Write(byte[] buffer, int offset, int count) { crypto.Write(buffer, offset, count); }
 
     /// <summary>Writes the last block; the target stays open.</summary>
-    public override void U()
+    public override void Flush()
     {
       if (!crypto.HasFlushedFinalBlock)
         crypto.FlushFinalBlock();
-      target.U();
+      target.Flush();
     }
 
-    public override void O()
+    public override void Close()
     {
-      U();
-      target.O();
+      Flush();
+      target.Close();
     }
   }
 }

@@ -337,7 +337,7 @@ namespace App.Transfers
       Stream source = null;
       bool ownSource = false;
       if (uploadStream != null)
-        source = uploadStream.A;
+        source = uploadStream.BaseStream;
       else if (uploadFile.Length > 0)
       {
         try {
@@ -423,7 +423,7 @@ namespace App.Transfers
       if (toTarget && downloadStream != null && GetCloseStreams())
       {
         try {
-          downloadStream.O();
+          downloadStream.Close();
         }
         catch (Exception e) {
           OnError(612, "Error when closing stream: " + e.Message);
@@ -447,7 +447,7 @@ namespace App.Transfers
         if (output != null)
           output.Write(buffer, 0, count);
         else
-          downloadStream.W(buffer, 0, count);
+          downloadStream.Write(buffer, 0, count);
         if (direction == 0 && captureTraffic)
           SentRequestBody.u(Append(SentRequestBody.q(), buffer, count));
         transferred += count;

@@ -8,11 +8,11 @@ namespace App.Transfers
   /// </summary>
   class StreamAdapter
   {
-    public Stream A;
+    public Stream BaseStream;
 
     public StreamAdapter(Stream stream)
     {
-      A = stream;
+      BaseStream = stream;
     }
 
     public static explicit operator StreamAdapter(Stream stream)
@@ -20,28 +20,28 @@ namespace App.Transfers
       return stream == null ? null : new StreamAdapter(stream);
     }
 
-    public bool J() { return A.CanSeek; }
+    public bool CanSeek() { return BaseStream.CanSeek; }
 
     /// <summary>Length of the stream; IOException when it cannot tell.</summary>
-    public long t()
+    public long GetLength()
     {
-      if (!A.CanSeek)
+      if (!BaseStream.CanSeek)
         throw new IOException("The stream length is not known.");
-      return A.Length;
+      return BaseStream.Length;
     }
 
     /// <summary>Moves to position: a seek, or reading up to it when the stream cannot seek.</summary>
-    public void Z(long position)
+    public void SeekTo(long position)
     {
-      if (A.CanSeek)
+      if (BaseStream.CanSeek)
       {
-        A.Seek(position, SeekOrigin.Begin);
+        BaseStream.Seek(position, SeekOrigin.Begin);
         return;
       }
       byte[] skip = new byte[8192];
       while (position > 0)
       {
-        int count = A.Read(skip, 0, (int) Math.Min(skip.Length, position));
+        int count = BaseStream.Read(skip, 0, (int) Math.Min(skip.Length, position));
         if (count <= 0)
           throw new IOException("End of stream before the start position.");
         position -= count;
@@ -49,17 +49,17 @@ namespace App.Transfers
     }
 
     /// <summary>Reads up to count bytes; the end of the stream before any byte is an error.</summary>
-    public int M(byte[] buffer, int offset, int count)
+    public int Read(byte[] buffer, int offset, int count)
     {
-      int read = A.Read(buffer, offset, count);
+      int read = BaseStream.Read(buffer, offset, count);
       if (read <= 0 && count > 0)
         throw new IOException("Unexpected end of stream.");
       return read;
     }
 
-    public virtual void W(byte[] buffer, int offset, int count) { A.Write(buffer, offset, count); }
-    public virtual void U() { A.Flush(); }
-    public virtual void O() { A.Close(); }
+    public virtual void Write(byte[] buffer, int offset, int count) { BaseStream.Write(buffer, offset, count); }
+    public virtual void Flush() { BaseStream.Flush(); }
+    public virtual void Close() { BaseStream.Close(); }
   }
 
   /// <summary>A local file opened for reading.</summary>
@@ -70,9 +70,9 @@ namespace App.Transfers
     }
 
     /// <summary>Fills as much of buffer as the file has left; 0 at its end.</summary>
-    public int Wi(byte[] buffer)
+    public int FillBuffer(byte[] buffer)
     {
-      return A.Read(buffer, 0, buffer.Length);
+      return BaseStream.Read(buffer, 0, buffer.Length);
     }
   }
 

@@ -381,7 +381,7 @@ namespace App.Transfers
       if (UploadStream != null && position >= 0)
       {
         try {
-          UploadStream.A.Seek(position, System.IO.SeekOrigin.Begin);
+          UploadStream.BaseStream.Seek(position, System.IO.SeekOrigin.Begin);
         }
         catch (System.IO.IOException e) {
           throw new LibraryException(612, LibraryException.MessageOf(e));
@@ -392,10 +392,10 @@ namespace App.Transfers
     {
       if (UploadStream == null)
         return -1;
-      else if (!(UploadStream.J()))
+      else if (!(UploadStream.CanSeek()))
         throw new LibraryException(612, "Upload stream must support seeking.");
       else
-        return UploadStream.A.Position;
+        return UploadStream.BaseStream.Position;
     }
     protected internal void SeekForResume(bool useLimit)
     {
@@ -472,7 +472,7 @@ namespace App.Transfers
       if (stream != null && stream is DecryptingStream && !((IEncryptionHost) this).GetCloseStreams())
       {
         try {
-          stream.U();
+          stream.Flush();
         }
         catch (System.Exception e) {
           throw new LibraryException(e, 2801, "Error during decryption.");
@@ -616,7 +616,7 @@ namespace App.Transfers
       if (UploadStream != null)
       {
         try {
-          return UploadStream.t();
+          return UploadStream.GetLength();
         }
         catch (System.IO.IOException) {
           return 0;
@@ -644,7 +644,7 @@ namespace App.Transfers
         byte[] buffer = new byte[1048576];
         int count;
         
-        while ((count = reader.Wi(buffer)) > 0)
+        while ((count = reader.FillBuffer(buffer)) > 0)
         target.H(buffer, count);
       }
       catch (System.IO.IOException e) {
@@ -654,7 +654,7 @@ namespace App.Transfers
         if (reader != null)
         {
           try {
-            reader.O();
+            reader.Close();
           }
           catch (System.Exception) {
           }
@@ -863,7 +863,7 @@ namespace App.Transfers
         while (remaining > 0)
         {
           try {
-            remaining -= source.M(fragment.p(), size - remaining, remaining);
+            remaining -= source.Read(fragment.p(), size - remaining, remaining);
           }
           catch (System.IO.IOException e) {
             fragment.b();
@@ -910,13 +910,13 @@ namespace App.Transfers
             fileReader = new FileReaderStream(fileName);
             
             if (this.StartByte > 0)
-              fileReader.Z(this.StartByte);
+              fileReader.SeekTo(this.StartByte);
           }
           catch (System.Exception e) {
             if (fileReader != null)
             {
               try {
-                fileReader.O();
+                fileReader.Close();
               }
               catch (System.IO.IOException closeError) {
               }
@@ -928,7 +928,7 @@ namespace App.Transfers
         else if (UploadStream != null && this.StartByte > 0)
         {
           try {
-            UploadStream.Z(this.StartByte);
+            UploadStream.SeekTo(this.StartByte);
           }
           catch (System.Exception e) {
             throw new LibraryException(612, "Could not seek upload stream to StartByte.");
@@ -973,7 +973,7 @@ namespace App.Transfers
             if (fromFile)
             {
               try {
-                fileReader.O();
+                fileReader.Close();
               }
               catch (System.IO.IOException closeError) {
               }
@@ -994,7 +994,7 @@ namespace App.Transfers
         if (UploadStream != null && ((IEncryptionHost) this).GetCloseStreams())
         {
           try {
-            UploadStream.O();
+            UploadStream.Close();
           }
           catch (System.Exception e) {
             throw new LibraryException(612, "Error when closing stream: " + LibraryException.MessageOf(e));
@@ -1004,7 +1004,7 @@ namespace App.Transfers
         if (fromFile)
         {
           try {
-            fileReader.O();
+            fileReader.Close();
           }
           catch (System.IO.IOException closeError) {
             throw new LibraryException(611, "Error when closing file: " + LibraryException.MessageOf(closeError));
