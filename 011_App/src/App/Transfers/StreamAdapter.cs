@@ -87,17 +87,17 @@ namespace App.Transfers
     }
 
     /// <summary>A new empty file with a unique name in dir (the system temp folder when empty).</summary>
-    public static LocalFile j(String dir)
+    public static LocalFile CreateTemp(String dir)
     {
       String file = Path.Combine(String.IsNullOrEmpty(dir) ? Path.GetTempPath() : dir, Path.GetRandomFileName());
       File.Create(file).Close();
       return new LocalFile(file);
     }
 
-    public String t() { return path; }
-    public bool q() { return File.Exists(path); }
-    public long h() { return File.Exists(path) ? new FileInfo(path).Length : 0; }
-    public void X() { File.Create(path).Close(); }
-    public void f() { File.Delete(path); }
+    public String GetPath() { return path; }
+    public bool Exists() { return File.Exists(path); }
+    public long GetLength() { return File.Exists(path) ? new FileInfo(path).Length : 0; }
+    public void Create() { File.Create(path).Close(); }
+    public void Delete() { File.Delete(path); }
   }
 }

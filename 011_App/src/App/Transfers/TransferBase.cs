@@ -580,7 +580,7 @@ namespace App.Transfers
       if (((ResponseHolder) this).Directions[1].Length == 0)
       {
         try {
-          new LocalFile(this.GetLocalFilePath()).X();
+          new LocalFile(this.GetLocalFilePath()).Create();
         }
         catch (System.IO.IOException e) {
           throw new LibraryException(611, LibraryException.MessageOf(e));
@@ -593,21 +593,21 @@ namespace App.Transfers
         return;
       
       try {
-        new LocalFile(path).f();
+        new LocalFile(path).Delete();
       }
       catch (System.Exception) {
       }
     }
     protected internal void ReadTempFile(TextBuffer target)
     {
-      LocalFile tempFile = LocalFile.j(TempPath.h());
-      String name = tempFile.t();
+      LocalFile tempFile = LocalFile.CreateTemp(TempPath.h());
+      String name = tempFile.GetPath();
       target.p(name);
     }
     protected internal long GetFileSize(String path)
     {
       if (LengthOf(path) > 0)
-        return new LocalFile(path).h();
+        return new LocalFile(path).GetLength();
       else
         return 0;
     }
@@ -624,7 +624,7 @@ namespace App.Transfers
       }
       else if (LocalFilePath.q() != 0)
       {
-        return new LocalFile(this.GetLocalFilePath()).h();
+        return new LocalFile(this.GetLocalFilePath()).GetLength();
       }
       else
       {
@@ -663,7 +663,7 @@ namespace App.Transfers
     }
     protected internal void CheckFileReadable()
     {
-      if (LocalFilePath.q() > 0 && !(new LocalFile(this.GetLocalFilePath()).q()))
+      if (LocalFilePath.q() > 0 && !(new LocalFile(this.GetLocalFilePath()).Exists()))
         throw new LibraryException(611, "Cannot open file \"" + this.GetLocalFilePath() + "\" for reading.");
     }
     protected internal void CheckOverwrite()
@@ -671,7 +671,7 @@ namespace App.Transfers
       // An existing local file may be overwritten only when Overwrite is on, or when a resume
       // (StartByte, or a Range other than "0-" that was not already resumed) means appending to
       // it.
-      if (LocalFilePath.q() > 0 && new LocalFile(this.GetLocalFilePath()).q() && !(OverwriteEnabled || this.StartByte != 0 || !RangeResumed && RangeText.a() != 0 && !RangeText.j("0-")))
+      if (LocalFilePath.q() > 0 && new LocalFile(this.GetLocalFilePath()).Exists() && !(OverwriteEnabled || this.StartByte != 0 || !RangeResumed && RangeText.a() != 0 && !RangeText.j("0-")))
         throw new LibraryException(608, "LocalFile exists and Overwrite is set to False.");
     }
     /// <summary>
