@@ -66,8 +66,8 @@ namespace App.Transfers
     public void SetVersionMarker(String value) { versionMarker = value ?? ""; }
     public String GetVersionId() { return versionId; }
     public void SetVersionId(String value) { versionId = value ?? ""; }
-    public String GetRange() { return RangeText.h(); }
-    public void SetRange(String value) { RangeText.p(value ?? ""); }
+    public String GetRange() { return RangeText.GetText(); }
+    public void SetRange(String value) { RangeText.SetText(value ?? ""); }
     public bool GetUseSSL() { return useSSL; }
     public void SetUseSSL(bool value) { useSSL = value; }
     public bool GetUseVirtualHosting() { return virtualHosting; }
@@ -307,8 +307,8 @@ namespace App.Transfers
     public void CopyPart(String srcObjectName, String destBucket, String destObjectName, int destPartNumber, String destUploadId)
     {
       AddCustomHeader("x-amz-copy-source", CopySource(srcObjectName));
-      if (RangeText.a() > 0)
-        AddCustomHeader("x-amz-copy-source-range", "bytes=" + RangeText.h());
+      if (RangeText.GetLength() > 0)
+        AddCustomHeader("x-amz-copy-source-range", "bytes=" + RangeText.GetText());
       Request(Put, destBucket, destObjectName, PartQuery(destPartNumber, destUploadId), null);
     }
 
@@ -343,18 +343,18 @@ namespace App.Transfers
         if (IsEncryptionEnabled())
         {
           ReadTempFile(encrypted);
-          ProcessCrypto(encrypted.h(), true, objectData, UploadStream);
+          ProcessCrypto(encrypted.GetText(), true, objectData, UploadStream);
         }
-        long total = encrypted.a() > 0 ? GetFileSize(encrypted.h()) : GetUploadLength(objectData);
+        long total = encrypted.GetLength() > 0 ? GetFileSize(encrypted.GetText()) : GetUploadLength(objectData);
         CheckFileReadable();
         if (total > FragmentSize)
-          UploadInParts(objectName, total, encrypted.h());
+          UploadInParts(objectName, total, encrypted.GetText());
         else
         {
           BeginProgressScope(total);
           try {
             AddObjectHeaders();
-            PutBody(bucket, objectName, null, encrypted.h());
+            PutBody(bucket, objectName, null, encrypted.GetText());
           }
           finally {
             EndProgress();
@@ -362,7 +362,7 @@ namespace App.Transfers
         }
       }
       finally {
-        DeleteFileIfExists(encrypted.h());
+        DeleteFileIfExists(encrypted.GetText());
       }
     }
 
@@ -414,8 +414,8 @@ namespace App.Transfers
       CheckResumeState(true);
       TextBuffer range = new TextBuffer();
       BuildRangeHeader(range);
-      if (range.a() > 0)
-        AddCustomHeader("Range", range.h());
+      if (range.GetLength() > 0)
+        AddCustomHeader("Range", range.GetText());
       StartDownload(true);
       try {
         SendData(BuildUrl(bucket, objectName, VersionQuery(null)), Get, null, 0, false);
@@ -520,13 +520,13 @@ namespace App.Transfers
     {
       if (EventError != null)
         throw EventError;
-      ThrowServerError(ResponseStatus, body.h());
+      ThrowServerError(ResponseStatus, body.GetText());
     }
 
     /// <summary>A success body is kept for the operation; S3 can still report an Error in it.</summary>
     protected internal override void HandleSuccessBody(TextBuffer body)
     {
-      lastBody = body.h();
+      lastBody = body.GetText();
       if (lastBody.IndexOf("<Error>", StringComparison.Ordinal) >= 0 && Parse(lastBody).LocalName == "Error")
         ThrowServerError(ResponseStatus, lastBody);
     }
@@ -544,7 +544,7 @@ namespace App.Transfers
         if (!header.w().Equals("Range", StringComparison.OrdinalIgnoreCase))
           signed[header.w().ToLowerInvariant()] = header.N();
       signed["host"] = new Uri(RequestUrl).Authority;
-      String signature = Signature(method.h(), RequestUrl, signed, payloadHash, amzDate);
+      String signature = Signature(method.GetText(), RequestUrl, signed, payloadHash, amzDate);
       AddHeaderEntry(OutgoingHeaders, "Authorization", Algorithm + " Credential=" + accessKey + "/" + Scope(amzDate) + ", SignedHeaders=" + String.Join(";", (String[]) new ArrayList(signed.Keys).ToArray(typeof(String))) + ", Signature=" + signature, false);
     }
 

@@ -5,29 +5,29 @@ namespace App.Transfers
 {
   /// <summary>
   /// Growable text of the transfer engine. Each char holds one byte when bytes go in or out
-  /// (f, H, Y), so binary values (keys, IVs) and text share one buffer.
+  /// (AppendBytes, GetBytes), so binary values (keys, IVs) and text share one buffer.
   /// </summary>
   class TextBuffer
   {
     private StringBuilder text = new StringBuilder();
 
-    public void e() { text.Length = 0; }
-    public String h() { return text.ToString(); }
-    public void p(String value) { text.Length = 0; text.Append(value); }
-    public int a() { return text.Length; }
-    public void C(String value) { text.Append(value); }
-    public void S(char value) { text.Append(value); }
-    public void r(long value) { text.Append(value); }
-    public bool j(String value) { return text.ToString() == value; }
-    public int wC(char value) { return text.ToString().IndexOf(value); }
-    public String wf(int start) { return text.ToString(start, text.Length - start); }
-    public void wa(TextBuffer other) { p(other.h()); }
+    public void Clear() { text.Length = 0; }
+    public String GetText() { return text.ToString(); }
+    public void SetText(String value) { text.Length = 0; text.Append(value); }
+    public int GetLength() { return text.Length; }
+    public void Append(String value) { text.Append(value); }
+    public void AppendChar(char value) { text.Append(value); }
+    public void AppendNumber(long value) { text.Append(value); }
+    public bool TextEquals(String value) { return text.ToString() == value; }
+    public int IndexOf(char value) { return text.ToString().IndexOf(value); }
+    public String SubstringFrom(int start) { return text.ToString(start, text.Length - start); }
+    public void CopyFrom(TextBuffer other) { SetText(other.GetText()); }
     /// <summary>Keeps the characters from start up to (not including) end.</summary>
-    public void O(int start, int end) { p(text.ToString(start, end - start)); }
-    public void L() { p(text.ToString().Trim()); }
+    public void KeepRange(int start, int end) { SetText(text.ToString(start, end - start)); }
+    public void Trim() { SetText(text.ToString().Trim()); }
 
     /// <summary>The text as a decimal number (0 when empty).</summary>
-    public long C()
+    public long ToNumber()
     {
       String value = text.ToString().Trim();
       long number;
@@ -38,15 +38,15 @@ namespace App.Transfers
       return number;
     }
 
-    public void f(byte[] data) { H(data, data == null ? 0 : data.Length); }
+    public void AppendBytes(byte[] data) { AppendBytes(data, data == null ? 0 : data.Length); }
 
-    public void H(byte[] data, int count)
+    public void AppendBytes(byte[] data, int count)
     {
       for (int i = 0; i < count; i++)
         text.Append((char) data[i]);
     }
 
-    public byte[] Y()
+    public byte[] GetBytes()
     {
       byte[] data = new byte[text.Length];
       for (int i = 0; i < data.Length; i++)

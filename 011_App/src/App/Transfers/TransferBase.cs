@@ -88,16 +88,16 @@ namespace App.Transfers
 		EndProgress();
 		ClearLogs();
 		SetBufferSize((int) 1048576);
-		DownloadTempFileName.e();
-		EncryptionIv.e();
-		EncryptionKeyText.e();
-		EncryptionPassword.e();
+		DownloadTempFileName.Clear();
+		EncryptionIv.Clear();
+		EncryptionKeyText.Clear();
+		EncryptionPassword.Clear();
 		LocalFilePath.f();
 		RequestHeaders.Clear();
 		this.CustomHeaders.Clear();
-		RangeText.e();
-		ScratchBuffer.e();
-		TempPath.e();
+		RangeText.Clear();
+		ScratchBuffer.Clear();
+		TempPath.Clear();
 		Config("AlwaysFireStartTransfer=True");
 		((ICharsetSource) this).Codec.S("utf-8");
 		((ICharsetSource) this).Codec.I("utf-8");
@@ -115,27 +115,27 @@ namespace App.Transfers
     }
     public String GetEncryptionIv()
     {
-      return EncryptionIv.h();
+      return EncryptionIv.GetText();
     }
     public void SetEncryptionIv(String value)
     {
-      EncryptionIv.p(value);
+      EncryptionIv.SetText(value);
     }
     public String GetEncryptionKey()
     {
-      return EncryptionKeyText.h();
+      return EncryptionKeyText.GetText();
     }
     public void SetEncryptionKey(String value)
     {
-      EncryptionKeyText.p(value);
+      EncryptionKeyText.SetText(value);
     }
     public String GetEncryptionPassword()
     {
-      return EncryptionPassword.h();
+      return EncryptionPassword.GetText();
     }
     public void SetEncryptionPassword(String value)
     {
-      EncryptionPassword.p(value);
+      EncryptionPassword.SetText(value);
     }
     public int GetFragmentSize()
     {
@@ -211,9 +211,9 @@ namespace App.Transfers
       if (setting.R("DownloadTempFile"))
       {
         if (setting.h())
-          return DownloadTempFileName.h();
+          return DownloadTempFileName.GetText();
         
-        DownloadTempFileName.p(setting.A());
+        DownloadTempFileName.SetText(setting.A());
       }
       else if (setting.R("EncryptionIV"))
       {
@@ -262,7 +262,7 @@ namespace App.Transfers
           throw new LibraryException(602, "You must set TransferredRequest to On first.");
         
         if (setting.h())
-          return this.RequestLog.h();
+          return this.RequestLog.GetText();
       }
       else if (setting.R("RawResponse") || setting.R("FullResponse"))
       {
@@ -270,14 +270,14 @@ namespace App.Transfers
           throw new LibraryException(602, "You must set TransferredRequest to On first.");
         
         if (setting.h())
-          return ResponseLog.h();
+          return ResponseLog.GetText();
       }
       else if (setting.R("TempPath"))
       {
         if (setting.h())
-          return TempPath.h();
+          return TempPath.GetText();
         
-        TempPath.p(setting.A());
+        TempPath.SetText(setting.A());
       }
       else if (setting.R("TransferredDataLimit"))
       {
@@ -352,25 +352,25 @@ namespace App.Transfers
       switch (action)
       {
         case ActionGet:
-          target.p("GET");
+          target.SetText("GET");
           break;
         case ActionPost:
-          target.p("POST");
+          target.SetText("POST");
           break;
         case ActionHead:
-          target.p("HEAD");
+          target.SetText("HEAD");
           break;
         case ActionPut:
-          target.p("PUT");
+          target.SetText("PUT");
           break;
         case ActionDelete:
-          target.p("DELETE");
+          target.SetText("DELETE");
           break;
         case ActionPatch:
-          target.p("PATCH");
+          target.SetText("PATCH");
           break;
         case ActionMove:
-          target.p("MOVE");
+          target.SetText("MOVE");
           break;
         default:
           throw new LibraryException(202, "Invalid HTTP action.");
@@ -403,7 +403,7 @@ namespace App.Transfers
     }
     protected internal bool IsEncryptionEnabled()
     {
-      return EncryptionPassword.a() > 0 || EncryptionIv.a() > 0 || EncryptionKeyText.a() > 0;
+      return EncryptionPassword.GetLength() > 0 || EncryptionIv.GetLength() > 0 || EncryptionKeyText.GetLength() > 0;
     }
     /// <summary>
     /// Either a data buffer or a local file path is required. To encrypt, the source is the stream,
@@ -446,16 +446,16 @@ namespace App.Transfers
       
       writer.R(EncryptionAlgorithm);
       // A password takes priority. The raw key and IV are used only when no password is set.
-      if (EncryptionPassword.a() > 0)
-        writer.nG(EncryptionPassword.h());
+      if (EncryptionPassword.GetLength() > 0)
+        writer.nG(EncryptionPassword.GetText());
       else
       {
         ivBuffer = new TextBuffer();
         keyBuffer = new TextBuffer();
-        DecompressInto(EncryptionIv.Y(), ivBuffer);
-        DecompressInto(EncryptionKeyText.Y(), keyBuffer);
-        writer.m(ivBuffer.Y());
-        writer.u(keyBuffer.Y());
+        DecompressInto(EncryptionIv.GetBytes(), ivBuffer);
+        DecompressInto(EncryptionKeyText.GetBytes(), keyBuffer);
+        writer.m(ivBuffer.GetBytes());
+        writer.u(keyBuffer.GetBytes());
       }
       
       if (encrypt)
@@ -487,33 +487,33 @@ namespace App.Transfers
       // Values 0 to 12 match the range accepted by SetEncryptionAlgorithm; any other value fails
       // here. All ciphers use CBC with PKCS7 padding.
       if (EncryptionAlgorithm == 0)
-        return new Cipher128(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 128);
+        return new Cipher128(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 128);
       else if (EncryptionAlgorithm == 1)
-        return new Cipher64A(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64A(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 2)
-        return new Cipher64B(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64B(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 3)
-        return new Cipher64C(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64C(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 4)
-        return new Cipher64D(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64D(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 5)
-        return new Cipher64E(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64E(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 6)
-        return new CipherNoKeyLength(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7);
+        return new CipherNoKeyLength(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7);
       else if (EncryptionAlgorithm == 7)
-        return new Cipher64F(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64F(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 8)
-        return new Cipher64G(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64G(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 9)
-        return new Cipher128B(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 128);
+        return new Cipher128B(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 128);
       else if (EncryptionAlgorithm == 10)
-        return new CipherWithTable(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, CipherConstants.mx, (int) 128);
+        return new CipherWithTable(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, CipherConstants.mx, (int) 128);
       else if (EncryptionAlgorithm == 11)
-        return new CipherLongKey(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (long) 0);
+        return new CipherLongKey(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (long) 0);
       else if (EncryptionAlgorithm == 12)
       {
         try {
-          return new CipherRounds(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (ulong) 0, (int) 20, (int) 1);
+          return new CipherRounds(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (ulong) 0, (int) 20, (int) 1);
         }
         catch (System.Security.Cryptography.CryptographicException e) {
           throw new LibraryException(2801, LibraryException.MessageOf(e));
@@ -531,10 +531,10 @@ namespace App.Transfers
       KeyDeriver deriver = new KeyDeriver();
       byte[] keyBytes = null;
       byte[] ivBytes = null;
-      if (EncryptionKeyText.a() > 0 && EncryptionIv.a() > 0)
+      if (EncryptionKeyText.GetLength() > 0 && EncryptionIv.GetLength() > 0)
       {
-        DecompressInto(EncryptionKeyText.Y(), key);
-        DecompressInto(EncryptionIv.Y(), iv);
+        DecompressInto(EncryptionKeyText.GetBytes(), key);
+        DecompressInto(EncryptionIv.GetBytes(), iv);
       }
       else
       {
@@ -544,12 +544,12 @@ namespace App.Transfers
         keyBytes = new byte[writer.C() / 8];
         ivBytes = new byte[writer.nq(writer.N())];
         
-        deriver.Y(EncryptionPassword.h());
+        deriver.Y(EncryptionPassword.GetText());
         
         try {
           deriver.t(10, keyBytes, ivBytes, false);
-          key.f(keyBytes);
-          iv.f(ivBytes);
+          key.AppendBytes(keyBytes);
+          iv.AppendBytes(ivBytes);
         }
         catch (System.Exception e) {
           throw new LibraryException(2801, "Error when generating Key and IV.");
@@ -571,9 +571,9 @@ namespace App.Transfers
         writer.h();
       }
       catch (LibraryException) {
-        target.f(ICharsetSource.te);
+        target.AppendBytes(ICharsetSource.te);
       }
-      target.f(writer.R());
+      target.AppendBytes(writer.R());
     }
     protected internal void EnsureLocalFile()
     {
@@ -600,9 +600,9 @@ namespace App.Transfers
     }
     protected internal void ReadTempFile(TextBuffer target)
     {
-      LocalFile tempFile = LocalFile.CreateTemp(TempPath.h());
+      LocalFile tempFile = LocalFile.CreateTemp(TempPath.GetText());
       String name = tempFile.GetPath();
-      target.p(name);
+      target.SetText(name);
     }
     protected internal long GetFileSize(String path)
     {
@@ -645,7 +645,7 @@ namespace App.Transfers
         int count;
         
         while ((count = reader.FillBuffer(buffer)) > 0)
-        target.H(buffer, count);
+        target.AppendBytes(buffer, count);
       }
       catch (System.IO.IOException e) {
         throw new LibraryException(612, "Failed to read data from file '" + path + "': " + LibraryException.MessageOf(e));
@@ -671,7 +671,7 @@ namespace App.Transfers
       // An existing local file may be overwritten only when Overwrite is on, or when a resume
       // (StartByte, or a Range other than "0-" that was not already resumed) means appending to
       // it.
-      if (LocalFilePath.q() > 0 && new LocalFile(this.GetLocalFilePath()).Exists() && !(OverwriteEnabled || this.StartByte != 0 || !RangeResumed && RangeText.a() != 0 && !RangeText.j("0-")))
+      if (LocalFilePath.q() > 0 && new LocalFile(this.GetLocalFilePath()).Exists() && !(OverwriteEnabled || this.StartByte != 0 || !RangeResumed && RangeText.GetLength() != 0 && !RangeText.TextEquals("0-")))
         throw new LibraryException(608, "LocalFile exists and Overwrite is set to False.");
     }
     /// <summary>
@@ -681,35 +681,35 @@ namespace App.Transfers
     /// </summary>
     protected internal void BuildRangeHeader(TextBuffer target)
     {
-      target.e();
-      if (this.StartByte <= 0 && RangeText.a() > 0)
+      target.Clear();
+      if (this.StartByte <= 0 && RangeText.GetLength() > 0)
       {
-        target.p("bytes=");
-        target.C(RangeText.h());
+        target.SetText("bytes=");
+        target.Append(RangeText.GetText());
       }
       else if (this.StartByte > 0)
       {
         long first = this.StartByte;
         long last = -1;
         
-        if (RangeText.a() > 0)
+        if (RangeText.GetLength() > 0)
         {
-          int dash = RangeText.wC('-');
+          int dash = RangeText.IndexOf('-');
           
           // A dash at index 0 or missing is rejected, so an open-start range like "-500" cannot be
           // combined with StartByte.
           if (dash <= 0)
             throw new LibraryException(202, "The Range property's value is not formatted correctly.");
           
-          target.wa(RangeText);
-          target.O(0, dash);
+          target.CopyFrom(RangeText);
+          target.KeepRange(0, dash);
           
-          first = first + target.C();
+          first = first + target.ToNumber();
           
-          if (RangeText.a() > dash + 1)
+          if (RangeText.GetLength() > dash + 1)
           {
-            target.p(RangeText.wf(dash + 1));
-            last = target.C();
+            target.SetText(RangeText.SubstringFrom(dash + 1));
+            last = target.ToNumber();
             
             // The shifted start must stay below the range end, or the request would ask for an
             // empty or reversed range.
@@ -718,12 +718,12 @@ namespace App.Transfers
           }
         }
         
-        target.p("bytes=");
-        target.r(first);
-        target.S('-');
+        target.SetText("bytes=");
+        target.AppendNumber(first);
+        target.AppendChar('-');
         
         if (last > -1)
-          target.r(last);
+          target.AppendNumber(last);
       }
     }
     /// <summary>
@@ -732,7 +732,7 @@ namespace App.Transfers
     /// </summary>
     protected internal void CheckResumeState(bool decrypt)
     {
-      if (this.StartByte > 0 || (!RangeResumed && RangeText.a() > 0 && !RangeText.j("0-")))
+      if (this.StartByte > 0 || (!RangeResumed && RangeText.GetLength() > 0 && !RangeText.TextEquals("0-")))
       {
         if (!(decrypt && this.IsEncryptionEnabled()))
         {
@@ -743,7 +743,7 @@ namespace App.Transfers
         }
         else if (DownloadStream != null)
           throw new LibraryException(609, "Resuming a download of an encrypted file to a stream is not supported.");
-        else if (DownloadTempFileName.a() > 0)
+        else if (DownloadTempFileName.GetLength() > 0)
         {
           SetAppendDownload(true);
         }
@@ -774,14 +774,14 @@ namespace App.Transfers
           // Encrypted data goes to a temp file first and is decrypted in FinalizeDownload. A
           // resume needs the caller's temp file, because a newly generated name would not hold the
           // earlier bytes.
-          if (DownloadTempFileName.a() == 0)
+          if (DownloadTempFileName.GetLength() == 0)
           {
-            if (this.StartByte > 0 || (!RangeResumed && RangeText.a() > 0 && !RangeText.j("0-")))
+            if (this.StartByte > 0 || (!RangeResumed && RangeText.GetLength() > 0 && !RangeText.TextEquals("0-")))
               throw new LibraryException(610, "DownloadTempFile must be specified when resuming download of an encrypted file.");
             
             ReadTempFile(DownloadTempFileName);
           }
-          base.SetDownloadFile(DownloadTempFileName.h());
+          base.SetDownloadFile(DownloadTempFileName.GetText());
         }
       }
       else
@@ -812,7 +812,7 @@ namespace App.Transfers
     /// </summary>
     protected internal void FinalizeDownload(ByteBuffer data, bool decrypt)
     {
-      if ((!decrypt || DownloadTempFileName.a() == 0) && DownloadStream == null)
+      if ((!decrypt || DownloadTempFileName.GetLength() == 0) && DownloadStream == null)
       {
         if (LocalFilePath.q() == 0)
         {
@@ -823,11 +823,11 @@ namespace App.Transfers
           this.EnsureLocalFile();
         }
       }
-      if (decrypt && DownloadTempFileName.a() > 0)
+      if (decrypt && DownloadTempFileName.GetLength() > 0)
       {
-        this.ProcessCrypto(DownloadTempFileName.h(), false, data, null);
-        DeleteFileIfExists(DownloadTempFileName.h());
-        DownloadTempFileName.e();
+        this.ProcessCrypto(DownloadTempFileName.GetText(), false, data, null);
+        DeleteFileIfExists(DownloadTempFileName.GetText());
+        DownloadTempFileName.Clear();
       }
     }
     protected internal bool ProcessRequest(String path)
@@ -1266,9 +1266,9 @@ namespace App.Transfers
       byte[] body = this.GetResponseBody();
       // A leading UTF-8 byte order mark is skipped before decoding.
       if (ByteComparer.H(body, Utf8Bom))
-        target.p(((ICharsetSource) this).Codec.R(body, Utf8Bom.Length, body.Length - Utf8Bom.Length));
+        target.SetText(((ICharsetSource) this).Codec.R(body, Utf8Bom.Length, body.Length - Utf8Bom.Length));
       else
-        target.p(((ICharsetSource) this).Codec.V(body));
+        target.SetText(((ICharsetSource) this).Codec.V(body));
     }
     protected internal virtual void OnHeadRequest()
     {
@@ -1314,7 +1314,7 @@ namespace App.Transfers
         
         // An error with a response body is passed to HandleErrorBody instead of being thrown.
         // Interrupts (301) and errors with an empty body are always rethrown.
-        if (body.a() > 0 && error.GetCode() != 301)
+        if (body.GetLength() > 0 && error.GetCode() != 301)
         {
           this.HandleErrorBody(body);
         }
@@ -1340,14 +1340,14 @@ namespace App.Transfers
       if (!(this.GetTransferredRequest()))
         throw new LibraryException(602, "You must set TransferredRequest to ON first.");
       
-      target.C((SentRequestHead != null ? ByteSegmentHelper.aT(SentRequestHead) : "") + ByteSegmentHelper.aT(SentRequestBody.V()));
+      target.Append((SentRequestHead != null ? ByteSegmentHelper.aT(SentRequestHead) : "") + ByteSegmentHelper.aT(SentRequestBody.V()));
     }
     private void AppendResponseText(TextBuffer target)
     {
       if (!(this.GetTransferredRequest()))
         throw new LibraryException(602, "You must set TransferredRequest to ON first.");
       
-      target.C(this.GetStatusLine() + "\r\n" + GetHeaderText() + "\r\n" + ByteSegmentHelper.ai(this.GetResponseBody()));
+      target.Append(this.GetStatusLine() + "\r\n" + GetHeaderText() + "\r\n" + ByteSegmentHelper.ai(this.GetResponseBody()));
     }
     protected internal String FindHeaderValue(String name)
     {
@@ -1370,28 +1370,28 @@ namespace App.Transfers
       
       try {
         if (SuppressTransferLog)
-          this.RequestLog.C("*********BEGIN REQUEST*********\r\n");
+          this.RequestLog.Append("*********BEGIN REQUEST*********\r\n");
         
         AppendRequestText(this.RequestLog);
         
         if (SuppressTransferLog)
         {
-          this.RequestLog.C("\r\n*********END REQUEST*********\r\n");
-          ResponseLog.C("*********BEGIN RESPONSE*********\r\n");
+          this.RequestLog.Append("\r\n*********END REQUEST*********\r\n");
+          ResponseLog.Append("*********BEGIN RESPONSE*********\r\n");
         }
         
         AppendResponseText(ResponseLog);
         
         if (SuppressTransferLog)
-          ResponseLog.C("\r\n*********END RESPONSE*********\r\n");
+          ResponseLog.Append("\r\n*********END RESPONSE*********\r\n");
       }
       catch (System.Exception e) {
       }
     }
     protected internal void ClearLogs()
     {
-      this.RequestLog.e();
-      ResponseLog.e();
+      this.RequestLog.Clear();
+      ResponseLog.Clear();
     }
     protected internal void AddRequestHeader(String name, String value)
     {
@@ -1486,19 +1486,19 @@ namespace App.Transfers
       
       while (parser.D())
       {
-        line.p(parser.C());
+        line.SetText(parser.C());
         
         if (trim)
         {
-          line.L();
-          if (!allowEmpty && line.a() == 0)
+          line.Trim();
+          if (!allowEmpty && line.GetLength() == 0)
             continue;
         }
         
-        if (!allowDuplicates && sink.O(line.h()) >= 0)
+        if (!allowDuplicates && sink.O(line.GetText()) >= 0)
           continue;
         
-        sink.J(line.h());
+        sink.J(line.GetText());
       }
     }
     protected internal void RequireNotEmpty(String value, String message)
