@@ -180,7 +180,7 @@ namespace App.Transfers
       Directions[0].Length = Directions[1].Length = -1;
       lengthSource = bodyEnd = 0;
       SentRequestHead = null;
-      SentRequestBody.b();
+      SentRequestBody.Clear();
     }
 
     /// <summary>
@@ -449,7 +449,7 @@ namespace App.Transfers
         else
           downloadStream.Write(buffer, 0, count);
         if (direction == 0 && captureTraffic)
-          SentRequestBody.u(Append(SentRequestBody.q(), buffer, count));
+          SentRequestBody.SetData(Append(SentRequestBody.q(), buffer, count));
         transferred += count;
         byte[] chunk = new byte[count];
         Array.Copy(buffer, chunk, count);

@@ -84,7 +84,7 @@ namespace App.Transfers
     public int GetServiceProvider() { return serviceProvider; }
     public void SetServiceProvider(int value) { serviceProvider = value; }
     public byte[] GetObjectData() { return objectData.q(); }
-    public void SetObjectData(byte[] value) { objectData.u(value); }
+    public void SetObjectData(byte[] value) { objectData.SetData(value); }
     public IList GetBuckets() { return buckets; }
     public IList GetObjects() { return objects; }
     public IList GetParts() { return parts; }
@@ -119,7 +119,7 @@ namespace App.Transfers
       region = "us-east-1";
       useSSL = virtualHosting = true;
       accessPolicy = serviceProvider = 0;
-      objectData.b();
+      objectData.Clear();
       buckets.Clear();
       objects.Clear();
       parts.Clear();
@@ -397,7 +397,7 @@ namespace App.Transfers
     {
       int partNumber = (int) (StartByte / FragmentSize) + 1;
       SendPart(bucket, chunkObject, PartQuery(partNumber, chunkUploadId), fragment.q());
-      StartByte += fragment.m();
+      StartByte += fragment.GetLength();
     }
 
     public override void CheckAbort(int fragment, int fragmentCount, bool[] abort)

@@ -60,24 +60,24 @@ namespace App.Transfers
   {
     private byte[] data = new byte[0];
 
-    public int m() { return data.Length; }
+    public int GetLength() { return data.Length; }
     public byte[] q() { return data; }
     public byte[] p() { return data; }
     public byte[] V() { return data; }
-    public void u(byte[] value) { data = value ?? new byte[0]; }
-    public void b() { data = new byte[0]; }
+    public void SetData(byte[] value) { data = value ?? new byte[0]; }
+    public void Clear() { data = new byte[0]; }
     /// <summary>Sizes the buffer to size bytes (kept when it already has that size).</summary>
-    public void h(int size) { if (data.Length != size) data = new byte[size]; }
+    public void Resize(int size) { if (data.Length != size) data = new byte[size]; }
     /// <summary>The bytes from offset to the end.</summary>
-    public byte[] p(int offset) { byte[] rest = new byte[data.Length - offset]; Array.Copy(data, offset, rest, 0, rest.Length); return rest; }
+    public byte[] GetFrom(int offset) { byte[] rest = new byte[data.Length - offset]; Array.Copy(data, offset, rest, 0, rest.Length); return rest; }
     /// <summary>Takes the first count bytes of source.</summary>
-    public void R(byte[] source, int count) { data = new byte[count]; Array.Copy(source, data, count); }
+    public void CopyFirst(byte[] source, int count) { data = new byte[count]; Array.Copy(source, data, count); }
   }
 
   static class ByteComparer
   {
     /// <summary>True when data begins with prefix.</summary>
-    public static bool H(byte[] data, byte[] prefix)
+    public static bool StartsWith(byte[] data, byte[] prefix)
     {
       if (data == null || data.Length < prefix.Length)
         return false;
@@ -91,22 +91,22 @@ namespace App.Transfers
   /// <summary>Byte/string conversion in a named charset (the component's ObjectData).</summary>
   static class ByteStringConverter
   {
-    public static String h(byte[] data, String charset) { return data == null ? "" : Encoding.GetEncoding(charset).GetString(data); }
-    public static byte[] G(String text, String charset) { return text == null ? null : Encoding.GetEncoding(charset).GetBytes(text); }
+    public static String GetString(byte[] data, String charset) { return data == null ? "" : Encoding.GetEncoding(charset).GetString(data); }
+    public static byte[] GetBytes(String text, String charset) { return text == null ? null : Encoding.GetEncoding(charset).GetBytes(text); }
   }
 
-  /// <summary>The charsets of the engine: S for text it sends, I for text it receives.</summary>
+  /// <summary>The charsets of the engine: the outgoing one for text it sends, the incoming one for text it receives.</summary>
   class TextCodec
   {
     private Encoding outgoing = Encoding.UTF8, incoming = Encoding.UTF8;
     private String name = "utf-8";
 
-    public void S(String charset) { outgoing = Encoding.GetEncoding(charset); name = charset; }
-    public void I(String charset) { incoming = Encoding.GetEncoding(charset); }
+    public void SetOutgoingCharset(String charset) { outgoing = Encoding.GetEncoding(charset); name = charset; }
+    public void SetIncomingCharset(String charset) { incoming = Encoding.GetEncoding(charset); }
     public String Name() { return name; }
-    public byte[] u(String value) { return value == null ? null : outgoing.GetBytes(value); }
-    public String V(byte[] data) { return incoming.GetString(data); }
-    public String R(byte[] data, int offset, int count) { return incoming.GetString(data, offset, count); }
+    public byte[] Encode(String value) { return value == null ? null : outgoing.GetBytes(value); }
+    public String Decode(byte[] data) { return incoming.GetString(data); }
+    public String Decode(byte[] data, int offset, int count) { return incoming.GetString(data, offset, count); }
   }
 }
 
@@ -117,9 +117,9 @@ namespace App.Transfers
   {
     private String path = "";
 
-    public void m(String value) { path = value ?? ""; }
-    public String h() { return path; }
-    public int q() { return path.Length; }
-    public void f() { path = ""; }
+    public void SetPath(String value) { path = value ?? ""; }
+    public String GetPath() { return path; }
+    public int GetPathLength() { return path.Length; }
+    public void ClearPath() { path = ""; }
   }
 }

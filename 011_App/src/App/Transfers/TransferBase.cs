@@ -92,15 +92,15 @@ namespace App.Transfers
 		EncryptionIv.Clear();
 		EncryptionKeyText.Clear();
 		EncryptionPassword.Clear();
-		LocalFilePath.f();
+		LocalFilePath.ClearPath();
 		RequestHeaders.Clear();
 		this.CustomHeaders.Clear();
 		RangeText.Clear();
 		ScratchBuffer.Clear();
 		TempPath.Clear();
 		Config("AlwaysFireStartTransfer=True");
-		((ICharsetSource) this).Codec.S("utf-8");
-		((ICharsetSource) this).Codec.I("utf-8");
+		((ICharsetSource) this).Codec.SetOutgoingCharset("utf-8");
+		((ICharsetSource) this).Codec.SetIncomingCharset("utf-8");
  	}
     public int GetEncryptionAlgorithm()
     {
@@ -158,8 +158,8 @@ namespace App.Transfers
     /// </summary>
     public void SetLocalFilePath(String value)
     {
-      LocalFilePath.m(value);
-      if (LocalFilePath.q() != 0)
+      LocalFilePath.SetPath(value);
+      if (LocalFilePath.GetPathLength() != 0)
       {
         SetDownloadStream((StreamAdapter) null);
         SetUploadStream(null);
@@ -167,7 +167,7 @@ namespace App.Transfers
     }
     public String GetLocalFilePath()
     {
-      return LocalFilePath.h();
+      return LocalFilePath.GetPath();
     }
     protected internal virtual void OnTargetChanged(PathHolder target)
     {
@@ -308,14 +308,14 @@ namespace App.Transfers
       DownloadStream = stream;
       
       if (DownloadStream != null)
-        LocalFilePath.f();
+        LocalFilePath.ClearPath();
     }
     public void SetUploadStream(StreamAdapter stream)
     {
       UploadStream = stream;
       
       if (UploadStream != null)
-        LocalFilePath.f();
+        LocalFilePath.ClearPath();
     }
     /// <summary>
     /// Clears the flag before throwing, so one interrupt stops only one operation.
@@ -427,7 +427,7 @@ namespace App.Transfers
           writer.nh(((IEncryptionHost) this).GetCloseStreams());
           writer.nF(stream);
         }
-        else if (data != null && data.m() > 0)
+        else if (data != null && data.GetLength() > 0)
         {
           writer.q(data.q());
         }
@@ -464,7 +464,7 @@ namespace App.Transfers
       {
         writer.Il();
         if (LengthOf(this.GetLocalFilePath()) == 0)
-          data.u(writer.T());
+          data.SetData(writer.T());
       }
     }
     private void CloseDecryptingStream(StreamAdapter stream)
@@ -622,14 +622,14 @@ namespace App.Transfers
           return 0;
         }
       }
-      else if (LocalFilePath.q() != 0)
+      else if (LocalFilePath.GetPathLength() != 0)
       {
         return new LocalFile(this.GetLocalFilePath()).GetLength();
       }
       else
       {
-        if (data.m() != 0)
-          return data.m();
+        if (data.GetLength() != 0)
+          return data.GetLength();
         else
           return 0;
       }
@@ -663,7 +663,7 @@ namespace App.Transfers
     }
     protected internal void CheckFileReadable()
     {
-      if (LocalFilePath.q() > 0 && !(new LocalFile(this.GetLocalFilePath()).Exists()))
+      if (LocalFilePath.GetPathLength() > 0 && !(new LocalFile(this.GetLocalFilePath()).Exists()))
         throw new LibraryException(611, "Cannot open file \"" + this.GetLocalFilePath() + "\" for reading.");
     }
     protected internal void CheckOverwrite()
@@ -671,7 +671,7 @@ namespace App.Transfers
       // An existing local file may be overwritten only when Overwrite is on, or when a resume
       // (StartByte, or a Range other than "0-" that was not already resumed) means appending to
       // it.
-      if (LocalFilePath.q() > 0 && new LocalFile(this.GetLocalFilePath()).Exists() && !(OverwriteEnabled || this.StartByte != 0 || !RangeResumed && RangeText.GetLength() != 0 && !RangeText.TextEquals("0-")))
+      if (LocalFilePath.GetPathLength() > 0 && new LocalFile(this.GetLocalFilePath()).Exists() && !(OverwriteEnabled || this.StartByte != 0 || !RangeResumed && RangeText.GetLength() != 0 && !RangeText.TextEquals("0-")))
         throw new LibraryException(608, "LocalFile exists and Overwrite is set to False.");
     }
     /// <summary>
@@ -736,7 +736,7 @@ namespace App.Transfers
       {
         if (!(decrypt && this.IsEncryptionEnabled()))
         {
-          if (LocalFilePath.q() > 0)
+          if (LocalFilePath.GetPathLength() > 0)
           {
             SetAppendDownload(true);
           }
@@ -759,7 +759,7 @@ namespace App.Transfers
     }
     protected internal void BeginTransferCore(bool decrypt, long total, bool startProgress)
     {
-      if (DownloadStream == null && LocalFilePath.q() > 0)
+      if (DownloadStream == null && LocalFilePath.GetPathLength() > 0)
       {
         CheckOverwrite();
       }
@@ -790,7 +790,7 @@ namespace App.Transfers
         {
           base.SetDownloadTarget(DownloadStream);
         }
-        else if (LocalFilePath.q() > 0)
+        else if (LocalFilePath.GetPathLength() > 0)
         {
           base.SetDownloadFile(GetLocalPath());
         }
@@ -814,7 +814,7 @@ namespace App.Transfers
     {
       if ((!decrypt || DownloadTempFileName.GetLength() == 0) && DownloadStream == null)
       {
-        if (LocalFilePath.q() == 0)
+        if (LocalFilePath.GetPathLength() == 0)
         {
           WriteResponseBytes(data);
         }
@@ -837,7 +837,7 @@ namespace App.Transfers
       else if (UploadStream != null)
         base.SetUploadSource(UploadStream);
       
-      else if (LocalFilePath.q() > 0)
+      else if (LocalFilePath.GetPathLength() > 0)
         SetUploadFile(this.GetLocalFilePath());
       else
         return true;
@@ -854,7 +854,7 @@ namespace App.Transfers
       // out of the in-memory data, starting at StartByte.
       if (!(UploadStream == null && !fromFile))
       {
-        fragment.h(size);
+        fragment.Resize(size);
         
         int remaining = size;
         
@@ -866,7 +866,7 @@ namespace App.Transfers
             remaining -= source.Read(fragment.p(), size - remaining, remaining);
           }
           catch (System.IO.IOException e) {
-            fragment.b();
+            fragment.Clear();
             if (fromFile)
               throw new LibraryException(611, "Error when reading file: " + LibraryException.MessageOf(e));
             else
@@ -876,7 +876,7 @@ namespace App.Transfers
       }
       else
       {
-        fragment.R(data.p((int) this.StartByte), size);
+        fragment.CopyFirst(data.GetFrom((int) this.StartByte), size);
       }
     }
     protected internal void TransferLoop(long total, ByteBuffer data, String path)
@@ -902,7 +902,7 @@ namespace App.Transfers
         FileReaderStream fileReader = null;
         // An explicit path wins over the local file. The local file is used only when no upload
         // stream is set.
-        if (LengthOf(path) > 0 || (UploadStream == null && LocalFilePath.q() > 0))
+        if (LengthOf(path) > 0 || (UploadStream == null && LocalFilePath.GetPathLength() > 0))
         {
           String fileName = LengthOf(path) > 0 ? path : this.GetLocalFilePath();
           
@@ -1244,7 +1244,7 @@ namespace App.Transfers
     }
     protected internal void SendRequestCore(String url, int action, String body, bool readResponse)
     {
-      SendData(url, action, ((ICharsetSource) this).Codec.u(body), -1, readResponse);
+      SendData(url, action, ((ICharsetSource) this).Codec.Encode(body), -1, readResponse);
     }
     /// <summary>
     /// The stream is detached before CloseDecryptingStream runs, so the stream that gets closed is
@@ -1265,17 +1265,17 @@ namespace App.Transfers
     {
       byte[] body = this.GetResponseBody();
       // A leading UTF-8 byte order mark is skipped before decoding.
-      if (ByteComparer.H(body, Utf8Bom))
-        target.SetText(((ICharsetSource) this).Codec.R(body, Utf8Bom.Length, body.Length - Utf8Bom.Length));
+      if (ByteComparer.StartsWith(body, Utf8Bom))
+        target.SetText(((ICharsetSource) this).Codec.Decode(body, Utf8Bom.Length, body.Length - Utf8Bom.Length));
       else
-        target.SetText(((ICharsetSource) this).Codec.V(body));
+        target.SetText(((ICharsetSource) this).Codec.Decode(body));
     }
     protected internal virtual void OnHeadRequest()
     {
     }
     protected internal void WriteResponseBytes(ByteBuffer target)
     {
-      target.u(this.GetResponseBody());
+      target.SetData(this.GetResponseBody());
     }
     /// <summary>
     /// PATCH and MOVE are sent as PUT, with the verb text overridden. The override is cleared in a

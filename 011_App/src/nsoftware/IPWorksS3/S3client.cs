@@ -1573,7 +1573,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					// Decoded with the component's charset. For non-text payloads, use ObjectDataB
 					// to get the exact bytes.
-					return App.Transfers.ByteStringConverter.h(obj.GetObjectData(), ((App.Transfers.ICharsetSource)obj).GetCharset());
+					return App.Transfers.ByteStringConverter.GetString(obj.GetObjectData(), ((App.Transfers.ICharsetSource)obj).GetCharset());
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1586,7 +1586,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					// Encoded with the same charset used by the getter, so a set followed by a get
 					// returns the same string for that charset.
-					obj.SetObjectData(App.Transfers.ByteStringConverter.G(value, ((App.Transfers.ICharsetSource)obj).GetCharset()));
+					obj.SetObjectData(App.Transfers.ByteStringConverter.GetBytes(value, ((App.Transfers.ICharsetSource)obj).GetCharset()));
 				}
 				catch(App.Transfers.LibraryException ep)
 				{

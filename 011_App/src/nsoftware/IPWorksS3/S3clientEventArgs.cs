@@ -146,7 +146,7 @@ namespace nsoftware.IPWorksS3
     public long BytesTransferred { get { return _BytesTransferred; } }
     public int PercentDone { get { return _PercentDone; } }
     public byte[] TextB { get { return _TextB; } }
-    public string Text { get { return App.Transfers.ByteStringConverter.h(_TextB, Charset); } }
+    public string Text { get { return App.Transfers.ByteStringConverter.GetString(_TextB, Charset); } }
   }
 
   public enum S3clientAccessPolicies { ptPrivate = 0, ptPublicRead = 1, ptPublicReadWrite = 2, ptAuthenticatedRead = 3, ptBucketOwnerRead = 4, ptBucketOwnerFullControl = 5, ptNone = 6 }
