@@ -117,23 +117,23 @@ namespace App.Transfers
 
     protected internal virtual String ApplySetting(ConfigReader setting)
     {
-      if (setting.R("TransferredRequest"))
+      if (setting.IsNamed("TransferredRequest"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return captureTraffic ? "True" : "False";
-        captureTraffic = setting.u();
+        captureTraffic = setting.GetBool();
       }
-      else if (setting.R("AlwaysFireStartTransfer"))
+      else if (setting.IsNamed("AlwaysFireStartTransfer"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return alwaysFireStartTransfer ? "True" : "False";
-        alwaysFireStartTransfer = setting.u();
+        alwaysFireStartTransfer = setting.GetBool();
       }
-      else if (setting.R("CloseStreamAfterTransfer"))
+      else if (setting.IsNamed("CloseStreamAfterTransfer"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return CloseStreams ? "True" : "False";
-        CloseStreams = setting.u();
+        CloseStreams = setting.GetBool();
       }
       else
         throw new LibraryException(202, "Unknown configuration setting: " + setting.Name() + ".");
@@ -210,8 +210,8 @@ namespace App.Transfers
       StringBuilder head = new StringBuilder(method + " " + request.RequestUri.PathAndQuery + " HTTP/1.1\r\n");
       foreach (HeaderEntry header in OutgoingHeaders)
       {
-        SetHeader(request, header.w(), header.N());
-        head.Append(header.w()).Append(": ").Append(header.N()).Append("\r\n");
+        SetHeader(request, header.GetName(), header.GetValue());
+        head.Append(header.GetName()).Append(": ").Append(header.GetValue()).Append("\r\n");
       }
       if (captureTraffic)
         SentRequestHead = Encoding.UTF8.GetBytes(head.Append("\r\n").ToString());

@@ -6,8 +6,8 @@ namespace App.Transfers
   /// <summary>List of header items (HeaderEntry for requests, CookieEntry for parsed responses).</summary>
   class HeaderList2 : ArrayList
   {
-    public int E() { return Count; }
-    public Object b(int index) { return this[index]; }
+    public int GetCount() { return Count; }
+    public Object GetItem(int index) { return this[index]; }
   }
 
   /// <summary>A request header: name and value.</summary>
@@ -15,11 +15,11 @@ namespace App.Transfers
   {
     private String name = "", value = "";
 
-    public void p(String name) { this.name = name ?? ""; }
-    public String w() { return name; }
-    public void T(String value) { this.value = value ?? ""; }
-    public void u(int value) { this.value = value.ToString(); }
-    public String N() { return value; }
+    public void SetName(String name) { this.name = name ?? ""; }
+    public String GetName() { return name; }
+    public void SetValue(String value) { this.value = value ?? ""; }
+    public void SetValue(int value) { this.value = value.ToString(); }
+    public String GetValue() { return value; }
   }
 
   /// <summary>A header of the last response (the ParsedHeaders items).</summary>
@@ -34,8 +34,8 @@ namespace App.Transfers
     }
 
     public String Name() { return name; }
-    public bool g(String other) { return String.Compare(name, other, StringComparison.OrdinalIgnoreCase) == 0; }
-    public String K() { return value; }
+    public bool HasName(String other) { return String.Compare(name, other, StringComparison.OrdinalIgnoreCase) == 0; }
+    public String GetValue() { return value; }
   }
 
   /// <summary>
@@ -55,12 +55,12 @@ namespace App.Transfers
     }
 
     public String Name() { return name; }
-    public bool R(String setting) { return String.Compare(name, setting, StringComparison.OrdinalIgnoreCase) == 0; }
-    public bool h() { return query; }
-    public String A() { return value; }
-    public bool u() { return value == "1" || String.Compare(value, "true", StringComparison.OrdinalIgnoreCase) == 0 || String.Compare(value, "on", StringComparison.OrdinalIgnoreCase) == 0; }
+    public bool IsNamed(String setting) { return String.Compare(name, setting, StringComparison.OrdinalIgnoreCase) == 0; }
+    public bool IsQuery() { return query; }
+    public String GetValue() { return value; }
+    public bool GetBool() { return value == "1" || String.Compare(value, "true", StringComparison.OrdinalIgnoreCase) == 0 || String.Compare(value, "on", StringComparison.OrdinalIgnoreCase) == 0; }
 
-    public int r()
+    public int GetInt()
     {
       int number;
       if (!Int32.TryParse(value, out number))
@@ -68,7 +68,7 @@ namespace App.Transfers
       return number;
     }
 
-    public long S()
+    public long GetLong()
     {
       long number;
       if (!Int64.TryParse(value, out number))
@@ -77,7 +77,7 @@ namespace App.Transfers
     }
   }
 
-  /// <summary>Splits text at a separator string; p(true) skips empty pieces.</summary>
+  /// <summary>Splits text at a separator string; SetSkipEmpty(true) skips empty pieces.</summary>
   class HeaderParser
   {
     private String[] pieces;
@@ -91,16 +91,16 @@ namespace App.Transfers
         : text.Split(new String[] { separator }, StringSplitOptions.None);
     }
 
-    public void p(bool skipEmpty) { this.skipEmpty = skipEmpty; }
+    public void SetSkipEmpty(bool skipEmpty) { this.skipEmpty = skipEmpty; }
 
-    public bool D()
+    public bool HasNext()
     {
       while (skipEmpty && next < pieces.Length && pieces[next].Length == 0)
         next++;
       return next < pieces.Length;
     }
 
-    public String C() { return D() ? pieces[next++] : null; }
+    public String Next() { return HasNext() ? pieces[next++] : null; }
   }
 
   /// <summary>Receives the lines ParseHeaderLines reads.</summary>

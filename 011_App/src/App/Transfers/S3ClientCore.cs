@@ -103,11 +103,11 @@ namespace App.Transfers
     /// <summary>The "URL" setting (service endpoint); other settings go to the base classes.</summary>
     protected internal override String ApplySetting(ConfigReader setting)
     {
-      if (!setting.R("URL"))
+      if (!setting.IsNamed("URL"))
         return base.ApplySetting(setting);
-      if (setting.h())
+      if (setting.IsQuery())
         return url;
-      url = setting.A();
+      url = setting.GetValue();
       return "";
     }
 
@@ -541,8 +541,8 @@ namespace App.Transfers
       AddHeaderEntry(OutgoingHeaders, "x-amz-content-sha256", payloadHash, false);
       SortedList signed = new SortedList(StringComparer.Ordinal);
       foreach (HeaderEntry header in OutgoingHeaders)
-        if (!header.w().Equals("Range", StringComparison.OrdinalIgnoreCase))
-          signed[header.w().ToLowerInvariant()] = header.N();
+        if (!header.GetName().Equals("Range", StringComparison.OrdinalIgnoreCase))
+          signed[header.GetName().ToLowerInvariant()] = header.GetValue();
       signed["host"] = new Uri(RequestUrl).Authority;
       String signature = Signature(method.GetText(), RequestUrl, signed, payloadHash, amzDate);
       AddHeaderEntry(OutgoingHeaders, "Authorization", Algorithm + " Credential=" + accessKey + "/" + Scope(amzDate) + ", SignedHeaders=" + String.Join(";", (String[]) new ArrayList(signed.Keys).ToArray(typeof(String))) + ", Signature=" + signature, false);
@@ -668,7 +668,7 @@ namespace App.Transfers
       {
         if (header.Name().StartsWith("x-amz-meta-", StringComparison.OrdinalIgnoreCase))
         {
-          S3MetadataEntry entry = new S3MetadataEntry(header.Name().Substring(11), header.K());
+          S3MetadataEntry entry = new S3MetadataEntry(header.Name().Substring(11), header.GetValue());
           metadata.Add(entry);
           if (events != null)
             events.FireMetadataList(entry.Name, entry.Value);

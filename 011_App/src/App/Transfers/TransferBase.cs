@@ -208,90 +208,90 @@ namespace App.Transfers
     }
     protected internal override String ApplySetting(ConfigReader setting)
     {
-      if (setting.R("DownloadTempFile"))
+      if (setting.IsNamed("DownloadTempFile"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return DownloadTempFileName.GetText();
         
-        DownloadTempFileName.SetText(setting.A());
+        DownloadTempFileName.SetText(setting.GetValue());
       }
-      else if (setting.R("EncryptionIV"))
+      else if (setting.IsNamed("EncryptionIV"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return GetEncryptionIv();
         
-        SetEncryptionIv(setting.A());
+        SetEncryptionIv(setting.GetValue());
       }
-      else if (setting.R("EncryptionKey"))
+      else if (setting.IsNamed("EncryptionKey"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return GetEncryptionKey();
         
-        SetEncryptionKey(setting.A());
+        SetEncryptionKey(setting.GetValue());
       }
-      else if (setting.R("FragmentSize"))
+      else if (setting.IsNamed("FragmentSize"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return "" + GetFragmentSize();
         
-        SetFragmentSize(setting.r());
+        SetFragmentSize(setting.GetInt());
       }
-      else if (setting.R("Interrupt"))
+      else if (setting.IsNamed("Interrupt"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           base.Interrupt();
       }
-      else if (setting.R("ProgressAbsolute"))
+      else if (setting.IsNamed("ProgressAbsolute"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return ProgressAbsolute ? "True" : "False";
         
-        ProgressAbsolute = setting.u();
+        ProgressAbsolute = setting.GetBool();
       }
-      else if (setting.R("ProgressStep"))
+      else if (setting.IsNamed("ProgressStep"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return "" + GetProgressStep();
         
-        this.SetProgressStep(setting.r());
+        this.SetProgressStep(setting.GetInt());
       }
-      else if (setting.R("RawRequest") || setting.R("FullRequest"))
+      else if (setting.IsNamed("RawRequest") || setting.IsNamed("FullRequest"))
       {
         // The raw request and response text can only be read while request capture is on.
         if (!(this.GetTransferredRequest()))
           throw new LibraryException(602, "You must set TransferredRequest to On first.");
         
-        if (setting.h())
+        if (setting.IsQuery())
           return this.RequestLog.GetText();
       }
-      else if (setting.R("RawResponse") || setting.R("FullResponse"))
+      else if (setting.IsNamed("RawResponse") || setting.IsNamed("FullResponse"))
       {
         if (!(this.GetTransferredRequest()))
           throw new LibraryException(602, "You must set TransferredRequest to On first.");
         
-        if (setting.h())
+        if (setting.IsQuery())
           return ResponseLog.GetText();
       }
-      else if (setting.R("TempPath"))
+      else if (setting.IsNamed("TempPath"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return TempPath.GetText();
         
-        TempPath.SetText(setting.A());
+        TempPath.SetText(setting.GetValue());
       }
-      else if (setting.R("TransferredDataLimit"))
+      else if (setting.IsNamed("TransferredDataLimit"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return "" + TransferredDataLimit;
         
-        TransferredDataLimit = setting.S();
+        TransferredDataLimit = setting.GetLong();
       }
-      else if (setting.R("UsePlatformHash"))
+      else if (setting.IsNamed("UsePlatformHash"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return UsePlatformHash ? "True" : "False";
         
-        UsePlatformHash = setting.u();
+        UsePlatformHash = setting.GetBool();
       }
       else
         return base.ApplySetting(setting);
@@ -1353,12 +1353,12 @@ namespace App.Transfers
     {
       HeaderList2 headers = GetParsedHeaders();
       
-      for (int index = 0; index < headers.E(); index++)
+      for (int index = 0; index < headers.GetCount(); index++)
       {
-        CookieEntry entry = (CookieEntry) headers.b(index);
+        CookieEntry entry = (CookieEntry) headers.GetItem(index);
         
-        if (entry.g(name))
-          return entry.K();
+        if (entry.HasName(name))
+          return entry.GetValue();
       }
       
       return "";
@@ -1405,8 +1405,8 @@ namespace App.Transfers
     protected internal void AddCustomIntHeader(String name, int value)
     {
       HeaderEntry entry = new HeaderEntry();
-      entry.p(name);
-      entry.u(value);
+      entry.SetName(name);
+      entry.SetValue(value);
       this.StoreHeader(this.CustomHeaders, entry, false);
     }
     protected internal void AddCustomHeader(String name, String value)
@@ -1416,8 +1416,8 @@ namespace App.Transfers
     protected internal void AddHeaderEntry(HeaderList2 headers, String name, String value, bool allowDuplicates)
     {
       HeaderEntry entry = new HeaderEntry();
-      entry.p(name);
-      entry.T(value);
+      entry.SetName(name);
+      entry.SetValue(value);
       this.StoreHeader(headers, entry, allowDuplicates);
     }
     /// <summary>
@@ -1426,12 +1426,12 @@ namespace App.Transfers
     /// </summary>
     private void StoreHeader(HeaderList2 headers, HeaderEntry entry, bool allowDuplicates)
     {
-      if (LengthOf(entry.w()) == 0)
+      if (LengthOf(entry.GetName()) == 0)
         return;
       
-      int index = allowDuplicates ? -1 : this.FindHeaderIndex(headers, entry.w());
+      int index = allowDuplicates ? -1 : this.FindHeaderIndex(headers, entry.GetName());
       if (index >= 0)
-        ((HeaderEntry) headers.b(index)).T(entry.N());
+        ((HeaderEntry) headers.GetItem(index)).SetValue(entry.GetValue());
       else
         headers.Add(entry);
     }
@@ -1455,11 +1455,11 @@ namespace App.Transfers
     }
     protected internal int FindHeaderIndex(HeaderList2 headers, String name)
     {
-      for (int index = 0; index < headers.E(); index++)
+      for (int index = 0; index < headers.GetCount(); index++)
       {
-        HeaderEntry entry = (HeaderEntry) headers.b(index);
+        HeaderEntry entry = (HeaderEntry) headers.GetItem(index);
         
-        if (j(name, entry.w()) == 0)
+        if (j(name, entry.GetName()) == 0)
           return index;
       }
       
@@ -1479,14 +1479,14 @@ namespace App.Transfers
         return;
       
       HeaderParser parser = new HeaderParser(text, separator, false);
-      parser.p(!allowEmpty);
+      parser.SetSkipEmpty(!allowEmpty);
       sink.n();
       
       TextBuffer line = new TextBuffer();
       
-      while (parser.D())
+      while (parser.HasNext())
       {
-        line.SetText(parser.C());
+        line.SetText(parser.Next());
         
         if (trim)
         {

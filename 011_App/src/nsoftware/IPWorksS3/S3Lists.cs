@@ -193,7 +193,7 @@ namespace nsoftware.IPWorksS3
     internal CookieEntry entry;
     internal Header(CookieEntry entry) { this.entry = entry; }
     public string Field { get { return entry.Name(); } }
-    public string Value { get { return entry.K(); } }
+    public string Value { get { return entry.GetValue(); } }
   }
 
   /// <summary>Firewall (HTTP tunnel) settings.</summary>
