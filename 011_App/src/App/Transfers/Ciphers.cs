@@ -45,7 +45,7 @@ namespace App.Transfers
         case 7: return new Cipher64F(key, iv, cbc, pkcs7, 64);
         case 8: return new Cipher64G(key, iv, cbc, pkcs7, 64);
         case 9: return new Cipher128B(key, iv, cbc, pkcs7, 128);
-        case 10: return new CipherWithTable(key, iv, cbc, pkcs7, CipherConstants.mx, 128);
+        case 10: return new CipherWithTable(key, iv, cbc, pkcs7, CipherConstants.RijndaelBlockBits, 128);
         case 11: return new CipherLongKey(key, iv, cbc, pkcs7, 0);
         case 12: return new CipherRounds(key, iv, cbc, pkcs7, 0, 20, 1);
         default: throw new LibraryException(2801, "Invalid encryption algorithm.");
@@ -62,7 +62,7 @@ namespace App.Transfers
   static class CipherConstants
   {
     /// <summary>Rijndael block size in bits.</summary>
-    public const int mx = 128;
+    public const int RijndaelBlockBits = 128;
   }
 
   /// <summary>AES.</summary>
@@ -157,9 +157,9 @@ namespace App.Transfers
   {
     private byte[] password = new byte[0];
 
-    public void Y(String value) { password = Encoding.UTF8.GetBytes(value ?? ""); }
+    public void SetPassword(String value) { password = Encoding.UTF8.GetBytes(value ?? ""); }
 
-    public void t(int count, byte[] key, byte[] iv, bool salted)
+    public void DeriveKeyAndIv(int count, byte[] key, byte[] iv, bool salted)
     {
       MemoryStream material = new MemoryStream();
       byte[] block = new byte[0];
@@ -182,7 +182,8 @@ namespace App.Transfers
 
   /// <summary>
   /// Encrypts or decrypts a whole source (stream, data or file) with the chosen algorithm into a
-  /// file or into memory (T()). The key and IV come from a password (nG) or are given (u, m).
+  /// file or into memory (GetOutput()). The key and IV come from a password (SetPassword) or are
+  /// given (SetKey, SetIv).
   /// </summary>
   class EncryptionWriter
   {
@@ -202,33 +203,33 @@ namespace App.Transfers
       inputStream = stream;
     }
 
-    public void R(int value) { algorithm = value; }
-    public int C() { return KeyBits[algorithm]; }
-    public int N() { return BlockBits[algorithm]; }
-    public int nq(int bits) { return bits / 8; }
-    public void nu(bool value) { overwrite = value; }
-    public void nh(bool value) { closeInput = value; }
-    public void nn(String path) { outputFile = path ?? ""; }
-    public void nm(String path) { inputFile = path ?? ""; }
-    public void nF(StreamAdapter stream) { inputStream = stream; }
-    public void q(byte[] data) { inputData = data; }
-    public void nG(String value) { password = value; }
-    public void m(byte[] value) { iv = value; }
-    public void u(byte[] value) { key = value; }
-    public byte[] T() { return output; }
+    public void SetAlgorithm(int value) { algorithm = value; }
+    public int GetKeyBits() { return KeyBits[algorithm]; }
+    public int GetBlockBits() { return BlockBits[algorithm]; }
+    public int BitsToBytes(int bits) { return bits / 8; }
+    public void SetOverwrite(bool value) { overwrite = value; }
+    public void SetCloseInput(bool value) { closeInput = value; }
+    public void SetOutputFile(String path) { outputFile = path ?? ""; }
+    public void SetInputFile(String path) { inputFile = path ?? ""; }
+    public void SetInputStream(StreamAdapter stream) { inputStream = stream; }
+    public void SetInputData(byte[] data) { inputData = data; }
+    public void SetPassword(String value) { password = value; }
+    public void SetIv(byte[] value) { iv = value; }
+    public void SetKey(byte[] value) { key = value; }
+    public byte[] GetOutput() { return output; }
 
-    public void IC() { Run(true); }
-    public void Il() { Run(false); }
+    public void Encrypt() { Run(true); }
+    public void Decrypt() { Run(false); }
 
     private void Run(bool encrypt)
     {
       if (password != null)
       {
-        key = new byte[C() / 8];
-        iv = new byte[nq(N())];
+        key = new byte[GetKeyBits() / 8];
+        iv = new byte[BitsToBytes(GetBlockBits())];
         KeyDeriver deriver = new KeyDeriver();
-        deriver.Y(password);
-        deriver.t(10, key, iv, false);
+        deriver.SetPassword(password);
+        deriver.DeriveKeyAndIv(10, key, iv, false);
       }
       SymmetricCipher cipher = SymmetricCipher.For(algorithm, key, iv);
       if (outputFile.Length > 0 && File.Exists(outputFile) && !overwrite)
@@ -267,8 +268,8 @@ namespace App.Transfers
   }
 
   /// <summary>
-  /// Turns text into bytes: w(8) selects hex. h() converts and throws when the input is not hex;
-  /// R() is then the input unchanged.
+  /// Turns text into bytes: SetFormat(8) selects hex. Convert() converts and throws when the input
+  /// is not hex; GetOutput() is then the input unchanged.
   /// </summary>
   class CompressedWriter
   {
@@ -280,11 +281,11 @@ namespace App.Transfers
     {
     }
 
-    public void p(bool value) { encode = value; }
-    public void u(byte[] data) { input = data ?? new byte[0]; output = null; }
-    public void w(int value) { format = value; }
+    public void SetEncode(bool value) { encode = value; }
+    public void SetInput(byte[] data) { input = data ?? new byte[0]; output = null; }
+    public void SetFormat(int value) { format = value; }
 
-    public void h()
+    public void Convert()
     {
       if (format != 8)
         throw new LibraryException(202, "Unsupported format: " + format);
@@ -309,7 +310,7 @@ namespace App.Transfers
       output = data;
     }
 
-    public byte[] R() { return output ?? input; }
+    public byte[] GetOutput() { return output ?? input; }
 
     private static int Digit(byte c)
     {

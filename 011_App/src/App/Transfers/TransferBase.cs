@@ -420,51 +420,51 @@ namespace App.Transfers
       writer = new EncryptionWriter(null, Owner);
       if (encrypt)
       {
-        writer.nu(true);
-        writer.nn(path);
+        writer.SetOverwrite(true);
+        writer.SetOutputFile(path);
         if (stream != null)
         {
-          writer.nh(((IEncryptionHost) this).GetCloseStreams());
-          writer.nF(stream);
+          writer.SetCloseInput(((IEncryptionHost) this).GetCloseStreams());
+          writer.SetInputStream(stream);
         }
         else if (data != null && data.GetLength() > 0)
         {
-          writer.q(data.q());
+          writer.SetInputData(data.q());
         }
         else
-          writer.nm(this.GetLocalFilePath());
+          writer.SetInputFile(this.GetLocalFilePath());
       }
       else
       {
-        writer.nm(path);
+        writer.SetInputFile(path);
         if (LengthOf(this.GetLocalFilePath()) > 0)
         {
-          writer.nu(GetOverwrite());
-          writer.nn(this.GetLocalFilePath());
+          writer.SetOverwrite(GetOverwrite());
+          writer.SetOutputFile(this.GetLocalFilePath());
         }
       }
       
-      writer.R(EncryptionAlgorithm);
+      writer.SetAlgorithm(EncryptionAlgorithm);
       // A password takes priority. The raw key and IV are used only when no password is set.
       if (EncryptionPassword.GetLength() > 0)
-        writer.nG(EncryptionPassword.GetText());
+        writer.SetPassword(EncryptionPassword.GetText());
       else
       {
         ivBuffer = new TextBuffer();
         keyBuffer = new TextBuffer();
         DecompressInto(EncryptionIv.GetBytes(), ivBuffer);
         DecompressInto(EncryptionKeyText.GetBytes(), keyBuffer);
-        writer.m(ivBuffer.GetBytes());
-        writer.u(keyBuffer.GetBytes());
+        writer.SetIv(ivBuffer.GetBytes());
+        writer.SetKey(keyBuffer.GetBytes());
       }
       
       if (encrypt)
-        writer.IC();
+        writer.Encrypt();
       else
       {
-        writer.Il();
+        writer.Decrypt();
         if (LengthOf(this.GetLocalFilePath()) == 0)
-          data.SetData(writer.T());
+          data.SetData(writer.GetOutput());
       }
     }
     private void CloseDecryptingStream(StreamAdapter stream)
@@ -507,7 +507,7 @@ namespace App.Transfers
       else if (EncryptionAlgorithm == 9)
         return new Cipher128B(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 128);
       else if (EncryptionAlgorithm == 10)
-        return new CipherWithTable(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, CipherConstants.mx, (int) 128);
+        return new CipherWithTable(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, CipherConstants.RijndaelBlockBits, (int) 128);
       else if (EncryptionAlgorithm == 11)
         return new CipherLongKey(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (long) 0);
       else if (EncryptionAlgorithm == 12)
@@ -540,14 +540,14 @@ namespace App.Transfers
       {
         EncryptionWriter writer = new EncryptionWriter(null, Owner);
         
-        writer.R(EncryptionAlgorithm);
-        keyBytes = new byte[writer.C() / 8];
-        ivBytes = new byte[writer.nq(writer.N())];
+        writer.SetAlgorithm(EncryptionAlgorithm);
+        keyBytes = new byte[writer.GetKeyBits() / 8];
+        ivBytes = new byte[writer.BitsToBytes(writer.GetBlockBits())];
         
-        deriver.Y(EncryptionPassword.GetText());
+        deriver.SetPassword(EncryptionPassword.GetText());
         
         try {
-          deriver.t(10, keyBytes, ivBytes, false);
+          deriver.DeriveKeyAndIv(10, keyBytes, ivBytes, false);
           key.AppendBytes(keyBytes);
           iv.AppendBytes(ivBytes);
         }
@@ -560,20 +560,20 @@ namespace App.Transfers
     {
       CompressedWriter writer = new CompressedWriter(null, Owner);
       
-      writer.p(false);
-      writer.u(data);
+      writer.SetEncode(false);
+      writer.SetInput(data);
       
-      writer.w(8);
+      writer.SetFormat(8);
       
       // If the step fails, the fallback value is appended first and writer.R() is still appended
       // after it.
       try {
-        writer.h();
+        writer.Convert();
       }
       catch (LibraryException) {
         target.AppendBytes(ICharsetSource.te);
       }
-      target.AppendBytes(writer.R());
+      target.AppendBytes(writer.GetOutput());
     }
     protected internal void EnsureLocalFile()
     {
