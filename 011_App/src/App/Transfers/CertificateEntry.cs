@@ -43,10 +43,10 @@ namespace App.Transfers
     public CertificateEntry(string file)
     {
       type = 8;
-      store = ByteSegmentHelper.au(file);
+      store = ByteSegmentHelper.StringToUtf8(file);
       password = "";
       certificate = new X509Certificate2(File.ReadAllBytes(file));
-      encoded = ByteSegmentHelper.au("-----BEGIN CERTIFICATE-----\r\n" + Convert.ToBase64String(certificate.RawData, Base64FormattingOptions.InsertLineBreaks) + "\r\n-----END CERTIFICATE-----");
+      encoded = ByteSegmentHelper.StringToUtf8("-----BEGIN CERTIFICATE-----\r\n" + Convert.ToBase64String(certificate.RawData, Base64FormattingOptions.InsertLineBreaks) + "\r\n-----END CERTIFICATE-----");
     }
 
     /// <summary>SSH public key data (type 10).</summary>
@@ -63,7 +63,7 @@ namespace App.Transfers
     public CertificateEntry(int type, string file, string password, string subject)
     {
       this.type = type;
-      store = ByteSegmentHelper.au(file);
+      store = ByteSegmentHelper.StringToUtf8(file);
       this.password = password;
       this.subject = subject;
       string text = File.ReadAllText(file);
@@ -78,12 +78,12 @@ namespace App.Transfers
         int close = end < 0 ? -1 : text.IndexOf("-----", end + 8);
         end = close < 0 ? text.Length : close + 5;
         keyText = text.Substring(0, end).Trim();
-        encoded = ByteSegmentHelper.au(text.Substring(end).Trim());
+        encoded = ByteSegmentHelper.StringToUtf8(text.Substring(end).Trim());
       }
       else if (this.type == 14)
         keyText = text.Trim();
       else
-        encoded = ByteSegmentHelper.au(text.Trim());
+        encoded = ByteSegmentHelper.StringToUtf8(text.Trim());
     }
 
     internal static string FormatDate(DateTime date)

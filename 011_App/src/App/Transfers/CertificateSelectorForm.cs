@@ -1205,7 +1205,7 @@ namespace App.Transfers {
                             this.SelectStoreItem(this.SystemCertificatesList, value);
                             break;
                         case 2:
-                            this.PfxFilePathText.Text = ByteSegmentHelper.aT(value.GetStore());
+                            this.PfxFilePathText.Text = ByteSegmentHelper.Utf8ToString(value.GetStore());
                             PfxPasswordText.Text = value.GetStorePassword();
                             // The PFX file has to be reopened and listed before SelectStoreItem
                             // can match the saved entry against the list rows.
@@ -1284,7 +1284,7 @@ namespace App.Transfers {
         private void HandleSelectedPFX(int cmd, string file, string pass) {
             session.SetStoreType(cmd);
             session.SetStorePassword(pass);
-            session.SetStore(ByteSegmentHelper.au(file));
+            session.SetStore(ByteSegmentHelper.StringToUtf8(file));
         }
 
         private void ChangeUserStore(object sender, System.EventArgs e) {
@@ -1347,7 +1347,7 @@ namespace App.Transfers {
                 // Items are matched by the value from aj(), the same value shown in the "Issued
                 // To" column, so when several items share it the last one wins and becomes the
                 // selected certificate.
-                if (ByteSegmentHelper.t(cert.GetSubject(), itemcert.GetSubject())) {
+                if (ByteSegmentHelper.EqualsOrdinal(cert.GetSubject(), itemcert.GetSubject())) {
                     item.Selected = true;
                     item.Focused = true;
                     certificate = itemcert;
@@ -1428,12 +1428,12 @@ namespace App.Transfers {
         }
 
         private void LoadPEM(CertificateEntry cert) {
-			PemFileText.Text = ByteSegmentHelper.aT(cert.GetStore());
+			PemFileText.Text = ByteSegmentHelper.Utf8ToString(cert.GetStore());
             this.PemPasswordText.Text = cert.GetStorePassword();
             PemKeyText.Text = cert.GetKeyText();
 
             // A non-empty second key block is appended below the main key text on its own line.
-            string intermedKey = ByteSegmentHelper.aT(cert.GetEncoded());
+            string intermedKey = ByteSegmentHelper.Utf8ToString(cert.GetEncoded());
             if (intermedKey.Length > 0) {
                 this.PemKeyText.Text += "\r\n" + intermedKey;
             }
@@ -1443,11 +1443,11 @@ namespace App.Transfers {
         }
 
         private void LoadPPK(CertificateEntry cert) {
-			PpkFileText.Text = ByteSegmentHelper.aT(cert.GetStore());
+			PpkFileText.Text = ByteSegmentHelper.Utf8ToString(cert.GetStore());
             PpkPasswordText.Text = cert.GetStorePassword();
             PpkKeyText.Text = cert.GetKeyText();
 
-            string intermedKey = ByteSegmentHelper.aT(cert.GetEncoded());
+            string intermedKey = ByteSegmentHelper.Utf8ToString(cert.GetEncoded());
             if (intermedKey.Length > 0) {
                 PpkKeyText.Text += "\r\n" + intermedKey;
             }
@@ -1466,7 +1466,7 @@ namespace App.Transfers {
                     if (txt.Length == 0) {
                         LoadPublicKeyCert(null);
                     } else {
-                        LoadPublicKeyCert(new CertificateEntry(ByteSegmentHelper.au(txt)));
+                        LoadPublicKeyCert(new CertificateEntry(ByteSegmentHelper.StringToUtf8(txt)));
                     }
                 } catch (System.Exception ex) {
                     this.PublicKeyDataText.Modified = false;
@@ -1480,11 +1480,11 @@ namespace App.Transfers {
                 // For type 8 the file path and decoded data are shown separately; for other types
                 // the field from T() is shown as the data and the path is blanked.
                 if (cert.GetStoreType() == 8) {
-                    this.PublicKeyFileText.Text = ByteSegmentHelper.aT(cert.GetStore());
-					this.PublicKeyDataText.Text = ByteSegmentHelper.aT(cert.GetEncoded());
+                    this.PublicKeyFileText.Text = ByteSegmentHelper.Utf8ToString(cert.GetStore());
+					this.PublicKeyDataText.Text = ByteSegmentHelper.Utf8ToString(cert.GetEncoded());
                 } else {
                     this.PublicKeyFileText.Text = "";
-					this.PublicKeyDataText.Text = ByteSegmentHelper.aT(cert.GetStore());
+					this.PublicKeyDataText.Text = ByteSegmentHelper.Utf8ToString(cert.GetStore());
                 }
                 ClearButton.Enabled = OkButton.Enabled = true;
             } else {
@@ -1505,7 +1505,7 @@ namespace App.Transfers {
                     } else {
                         // Pasted SSH key text is wrapped as a type 10 entry, while a file opened
                         // from disk becomes type 13.
-                        LoadSSHPubKey(new CertificateEntry(10, ByteSegmentHelper.au(txt), "", "*"));
+                        LoadSSHPubKey(new CertificateEntry(10, ByteSegmentHelper.StringToUtf8(txt), "", "*"));
                     }
                 } catch (System.Exception ex) {
                     this.SshKeyDataText.Modified = false;
@@ -1516,7 +1516,7 @@ namespace App.Transfers {
 
         private void LoadSSHPubKey(CertificateEntry cert) {
             if (cert != null) {
-                this.SshKeyDataText.Text = ByteSegmentHelper.aT(cert.GetEncoded());
+                this.SshKeyDataText.Text = ByteSegmentHelper.Utf8ToString(cert.GetEncoded());
                 ClearButton.Enabled = OkButton.Enabled = true;
             } else {
                 ClearButton.Enabled = OkButton.Enabled = false;
@@ -1527,7 +1527,7 @@ namespace App.Transfers {
 
         private void LoadKeyFile(CertificateEntry cert) {
             int nType = cert.GetStoreType();
-            KeyFileText.Text = ByteSegmentHelper.aT(cert.GetStore());
+            KeyFileText.Text = ByteSegmentHelper.Utf8ToString(cert.GetStore());
             KeyPasswordText.Text = cert.GetStorePassword();
             // PFX entries show the certificate's subject, issuer and expiry; other types show the
             // key text.
@@ -1535,7 +1535,7 @@ namespace App.Transfers {
                 KeyDetailsText.Text = String.Format("Certificate Details: \r\n  Subject: {0}\r\n  Issuer: {1}\r\n  Exp Date: {2}\r\n\r\nNote: If your PFX file contains multiple certificates use the PFX tab to select the desired certificate.", cert.GetSubject(), cert.GetIssuer(), cert.GetExpirationDate());
             } else {
                 KeyDetailsText.Text = cert.GetKeyText();
-                string intermedKey = ByteSegmentHelper.aT(cert.GetEncoded());
+                string intermedKey = ByteSegmentHelper.Utf8ToString(cert.GetEncoded());
                 if (intermedKey.Length > 0) {
                     KeyDetailsText.Text += "\r\n" + intermedKey;
                 }

@@ -50,10 +50,10 @@ namespace App.Transfers
     {
       X509Certificate2Collection certificates = new X509Certificate2Collection();
       if (storeType == 2)
-        certificates.Import(ByteSegmentHelper.aT(store), password, X509KeyStorageFlags.DefaultKeySet);
+        certificates.Import(ByteSegmentHelper.Utf8ToString(store), password, X509KeyStorageFlags.DefaultKeySet);
       else
       {
-        X509Store certStore = new X509Store(ByteSegmentHelper.aT(store), storeType == 0 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
+        X509Store certStore = new X509Store(ByteSegmentHelper.Utf8ToString(store), storeType == 0 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
         certStore.Open(OpenFlags.ReadOnly);
         certificates.AddRange(certStore.Certificates);
         certStore.Close();

@@ -1340,14 +1340,14 @@ namespace App.Transfers
       if (!(this.GetTransferredRequest()))
         throw new LibraryException(602, "You must set TransferredRequest to ON first.");
       
-      target.Append((SentRequestHead != null ? ByteSegmentHelper.aT(SentRequestHead) : "") + ByteSegmentHelper.aT(SentRequestBody.V()));
+      target.Append((SentRequestHead != null ? ByteSegmentHelper.Utf8ToString(SentRequestHead) : "") + ByteSegmentHelper.Utf8ToString(SentRequestBody.V()));
     }
     private void AppendResponseText(TextBuffer target)
     {
       if (!(this.GetTransferredRequest()))
         throw new LibraryException(602, "You must set TransferredRequest to ON first.");
       
-      target.Append(this.GetStatusLine() + "\r\n" + GetHeaderText() + "\r\n" + ByteSegmentHelper.ai(this.GetResponseBody()));
+      target.Append(this.GetStatusLine() + "\r\n" + GetHeaderText() + "\r\n" + ByteSegmentHelper.Latin1ToString(this.GetResponseBody()));
     }
     protected internal String FindHeaderValue(String name)
     {

@@ -1602,7 +1602,7 @@ namespace nsoftware.IPWorksS3 {
 		{
 			try
 			{
-					obj.SetObjectData(App.Transfers.ByteSegmentHelper.Y(value, offset, length));
+					obj.SetObjectData(App.Transfers.ByteSegmentHelper.CopyRange(value, offset, length));
 			}
 			catch(App.Transfers.LibraryException ep)
 			{
