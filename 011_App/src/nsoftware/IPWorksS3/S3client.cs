@@ -84,21 +84,21 @@ namespace nsoftware.IPWorksS3 {
 		private string rtk;
 		private bool rtk_pass;
 		private System.ComponentModel.License lob;
-		private OnBucketListHandler bdw;
-		private OnEndTransferHandler bdx;
-		private OnErrorHandler bdy;
-		private OnFragmentCompleteHandler bdz;
-		private OnHeaderHandler bea;
-		private OnLogHandler beb;
-		private OnMetadataListHandler bec;
-		private OnObjectListHandler bed;
-		private OnPartListHandler bee;
-		private OnPrefixListHandler bef;
-		private OnProgressHandler beg;
-		private OnSSLServerAuthenticationHandler beh;
-		private OnSSLStatusHandler bei;
-		private OnStartTransferHandler bej;
-		private OnTransferHandler bek;
+		private OnBucketListHandler onBucketList;
+		private OnEndTransferHandler onEndTransfer;
+		private OnErrorHandler onError;
+		private OnFragmentCompleteHandler onFragmentComplete;
+		private OnHeaderHandler onHeader;
+		private OnLogHandler onLog;
+		private OnMetadataListHandler onMetadataList;
+		private OnObjectListHandler onObjectList;
+		private OnPartListHandler onPartList;
+		private OnPrefixListHandler onPrefixList;
+		private OnProgressHandler onProgress;
+		private OnSSLServerAuthenticationHandler onSSLServerAuthentication;
+		private OnSSLStatusHandler onSSLStatus;
+		private OnStartTransferHandler onStartTransfer;
+		private OnTransferHandler onTransfer;
 		private Control invoker;
 		#endregion
 
@@ -227,8 +227,8 @@ namespace nsoftware.IPWorksS3 {
 			// MethodImplOptions.Synchronized on an instance accessor locks the component instance,
 			// so concurrent add/remove calls cannot lose a handler. The same pattern applies to
 			// every event below.
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bdw += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bdw -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onBucketList += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onBucketList -= value; }
 		}
 
 		/// <summary>
@@ -240,7 +240,7 @@ namespace nsoftware.IPWorksS3 {
 		{
 			// Nothing is built when no handler is attached. The same null check guards every Fire
 			// method.
-			if (null != bdw)
+			if (null != onBucketList)
 			{
 				S3clientBucketListEventArgs e = new S3clientBucketListEventArgs();
 				// Each event argument carries the component's current charset, so string
@@ -256,9 +256,9 @@ namespace nsoftware.IPWorksS3 {
 					// marshalled to the control's thread and this call waits for it to finish.
 					// Otherwise the handler runs synchronously on the calling thread.
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bdw, e);
+						InvokeEvent(onBucketList, e);
 					else
-						bdw(this, e);
+						onBucketList(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -284,14 +284,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fired when a document finishes transferring.")]
 		public event OnEndTransferHandler OnEndTransfer
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bdx += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bdx -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onEndTransfer += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onEndTransfer -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireEndTransfer(int direction) 
 		{
-			if (null != bdx)
+			if (null != onEndTransfer)
 			{
 				S3clientEndTransferEventArgs e = new S3clientEndTransferEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -299,9 +299,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bdx, e);
+						InvokeEvent(onEndTransfer, e);
 					else
-						bdx(this, e);
+						onEndTransfer(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -322,14 +322,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Information about errors during data delivery.")]
 		public event OnErrorHandler OnError
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bdy += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bdy -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onError += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onError -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireError(int errorCode, string description) 
 		{
-			if (null != bdy)
+			if (null != onError)
 			{
 				S3clientErrorEventArgs e = new S3clientErrorEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -338,9 +338,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bdy, e);
+						InvokeEvent(onError, e);
 					else
-						bdy(this, e);
+						onError(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -367,14 +367,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires after each part in an automatic multipart upload is complete.")]
 		public event OnFragmentCompleteHandler OnFragmentComplete
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bdz += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bdz -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onFragmentComplete += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onFragmentComplete -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireFragmentComplete(int fragmentNumber, int fragmentCount, bool[] interrupt) 
 		{
-			if (null != bdz)
+			if (null != onFragmentComplete)
 			{
 				S3clientFragmentCompleteEventArgs e = new S3clientFragmentCompleteEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -386,9 +386,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bdz, e);
+						InvokeEvent(onFragmentComplete, e);
 					else
-						bdz(this, e);
+						onFragmentComplete(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -411,14 +411,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fired every time a header line comes in.")]
 		public event OnHeaderHandler OnHeader
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bea += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bea -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onHeader += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onHeader -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireHeader(string field, string value) 
 		{
-			if (null != bea)
+			if (null != onHeader)
 			{
 				S3clientHeaderEventArgs e = new S3clientHeaderEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -427,9 +427,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bea, e);
+						InvokeEvent(onHeader, e);
 					else
-						bea(this, e);
+						onHeader(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -450,14 +450,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires once for each log message.")]
 		public event OnLogHandler OnLog
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { beb += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { beb -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onLog += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onLog -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireLog(int logLevel, string message, string logType) 
 		{
-			if (null != beb)
+			if (null != onLog)
 			{
 				S3clientLogEventArgs e = new S3clientLogEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -467,9 +467,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(beb, e);
+						InvokeEvent(onLog, e);
 					else
-						beb(this, e);
+						onLog(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -489,14 +489,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires once for each metadata item returned when object information and metadata is retrieved.")]
 		public event OnMetadataListHandler OnMetadataList
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bec += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bec -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onMetadataList += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onMetadataList -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireMetadataList(string name, string value) 
 		{
-			if (null != bec)
+			if (null != onMetadataList)
 			{
 				S3clientMetadataListEventArgs e = new S3clientMetadataListEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -505,9 +505,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bec, e);
+						InvokeEvent(onMetadataList, e);
 					else
-						bec(this, e);
+						onMetadataList(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -528,14 +528,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires once for each object, object version, or multipart upload returned when listing such items.")]
 		public event OnObjectListHandler OnObjectList
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bed += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bed -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onObjectList += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onObjectList -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireObjectList(string bucketName, string objectName, string lastModified, long size, string ETag, string ownerId, string ownerName, string uploadId, string versionId, bool latestVersion, bool deleted) 
 		{
-			if (null != bed)
+			if (null != onObjectList)
 			{
 				S3clientObjectListEventArgs e = new S3clientObjectListEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -553,9 +553,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bed, e);
+						InvokeEvent(onObjectList, e);
 					else
-						bed(this, e);
+						onObjectList(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -575,14 +575,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires once for every part returned when listing a multipart upload's parts.")]
 		public event OnPartListHandler OnPartList
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bee += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bee -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onPartList += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onPartList -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FirePartList(int partNumber, string objectName, string lastModified, long size, string ETag, string ownerId, string ownerName) 
 		{
-			if (null != bee)
+			if (null != onPartList)
 			{
 				S3clientPartListEventArgs e = new S3clientPartListEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -596,9 +596,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bee, e);
+						InvokeEvent(onPartList, e);
 					else
-						bee(this, e);
+						onPartList(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -618,14 +618,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires once for each common prefix returned when listing objects.")]
 		public event OnPrefixListHandler OnPrefixList
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bef += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bef -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onPrefixList += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onPrefixList -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FirePrefixList(string bucketName, string prefix) 
 		{
-			if (null != bef)
+			if (null != onPrefixList)
 			{
 				S3clientPrefixListEventArgs e = new S3clientPrefixListEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -634,9 +634,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bef, e);
+						InvokeEvent(onPrefixList, e);
 					else
-						bef(this, e);
+						onPrefixList(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -656,14 +656,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires during an upload or download to indicate transfer progress.")]
 		public event OnProgressHandler OnProgress
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { beg += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { beg -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onProgress += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onProgress -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireProgress(int direction, long bytesTransferred, long totalBytes, int percentDone) 
 		{
-			if (null != beg)
+			if (null != onProgress)
 			{
 				S3clientProgressEventArgs e = new S3clientProgressEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -674,9 +674,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(beg, e);
+						InvokeEvent(onProgress, e);
 					else
-						beg(this, e);
+						onProgress(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -709,14 +709,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fired after the server presents its certificate to the client.")]
 		public event OnSSLServerAuthenticationHandler OnSSLServerAuthentication
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { beh += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { beh -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onSSLServerAuthentication += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onSSLServerAuthentication -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) 
 		{
-			if (null != beh)
+			if (null != onSSLServerAuthentication)
 			{
 				S3clientSSLServerAuthenticationEventArgs e = new S3clientSSLServerAuthenticationEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -730,9 +730,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(beh, e);
+						InvokeEvent(onSSLServerAuthentication, e);
 					else
-						beh(this, e);
+						onSSLServerAuthentication(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -755,14 +755,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Shows the progress of the secure connection.")]
 		public event OnSSLStatusHandler OnSSLStatus
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bei += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bei -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onSSLStatus += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onSSLStatus -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireSSLStatus(string message) 
 		{
-			if (null != bei)
+			if (null != onSSLStatus)
 			{
 				S3clientSSLStatusEventArgs e = new S3clientSSLStatusEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -770,9 +770,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bei, e);
+						InvokeEvent(onSSLStatus, e);
 					else
-						bei(this, e);
+						onSSLStatus(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -794,14 +794,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fired when a document starts transferring (after the headers).")]
 		public event OnStartTransferHandler OnStartTransfer
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bej += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bej -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onStartTransfer += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onStartTransfer -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireStartTransfer(int direction) 
 		{
-			if (null != bej)
+			if (null != onStartTransfer)
 			{
 				S3clientStartTransferEventArgs e = new S3clientStartTransferEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -809,9 +809,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bej, e);
+						InvokeEvent(onStartTransfer, e);
 					else
-						bej(this, e);
+						onStartTransfer(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -831,14 +831,14 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fired while a document transfers (delivers document).")]
 		public event OnTransferHandler OnTransfer
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bek += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bek -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onTransfer += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onTransfer -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) 
 		{
-			if (null != bek)
+			if (null != onTransfer)
 			{
 				S3clientTransferEventArgs e = new S3clientTransferEventArgs();
 				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
@@ -849,9 +849,9 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bek, e);
+						InvokeEvent(onTransfer, e);
 					else
-						bek(this, e);
+						onTransfer(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -870,12 +870,12 @@ namespace nsoftware.IPWorksS3 {
 		/// </summary>
 		private void ReportEventError(App.Transfers.LibraryException ce)
 		{
-			if (null != bdy) 
+			if (null != onError) 
 			{
 				S3clientErrorEventArgs e = new S3clientErrorEventArgs();
 				e._ErrorCode = ce.GetCode();
 				e._Description = ce.GetMessage();
-				bdy(this, e);
+				onError(this, e);
 			}
 		}
 
