@@ -1122,7 +1122,7 @@ namespace App.Transfers {
         void ICertificateSink.i(byte[] bData, string strIssName, string strSerNum, string strDate, int nFirst, int nSecond) {
         }
 
-        void ICertificateSink.i(byte[] bData, string strIssName, string strSerNum, string strDate, bool hasPrivateKey) {
+        void ICertificateSink.CertificateListed(byte[] bData, string strIssName, string strSerNum, string strDate, bool hasPrivateKey) {
             // In private-key mode, certificates without a private key are dropped before they
             // reach any list, so they can never be selected.
             if (privateKeyOnly && !hasPrivateKey) {
@@ -1145,7 +1145,7 @@ namespace App.Transfers {
         /// afterwards; the buffer is cleared both before and after so each store type starts from
         /// an empty list.
         /// </summary>
-        void ICertificateSink.i(string storeName) {
+        void ICertificateSink.StoreListed(string storeName) {
             this.storeNames.Add(storeName);
         }
 

@@ -9,10 +9,10 @@ namespace App.Transfers
   interface ICertificateSink
   {
     void i(byte[] bData, string strIssName, string strSerNum, string strDate, int nFirst, int nSecond);
-    void i(byte[] bData, string strIssName, string strSerNum, string strDate, bool hasPrivateKey);
+    void CertificateListed(byte[] bData, string strIssName, string strSerNum, string strDate, bool hasPrivateKey);
     void i(string strFirst, int nFirst, string strSecond, int nSecond);
     void i(int nCode, string strText);
-    void i(string storeName);
+    void StoreListed(string storeName);
     void i(int nCode, string strFirst, string strSecond);
   }
 }

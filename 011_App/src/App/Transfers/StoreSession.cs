@@ -42,7 +42,7 @@ namespace App.Transfers
     private void ListStores()
     {
       foreach (string name in StoreNames)
-        sink.i(name);
+        sink.StoreListed(name);
     }
 
     /// <summary>Lists the certificates of the current store or PFX file.</summary>
@@ -59,7 +59,7 @@ namespace App.Transfers
         certStore.Close();
       }
       foreach (X509Certificate2 certificate in certificates)
-        sink.i(certificate.RawData, certificate.Issuer, certificate.SerialNumber, CertificateEntry.FormatDate(certificate.NotAfter), certificate.HasPrivateKey);
+        sink.CertificateListed(certificate.RawData, certificate.Issuer, certificate.SerialNumber, CertificateEntry.FormatDate(certificate.NotAfter), certificate.HasPrivateKey);
     }
   }
 }
