@@ -1122,7 +1122,7 @@ namespace App.Transfers {
         void ICertificateSink.i(byte[] bData, string strIssName, string strSerNum, string strDate, int nFirst, int nSecond) {
         }
 
-        void ICertificateSink.i(byte[] bData, string strIssName, string strSerNum, string strDate, bool hasPrivateKey) {
+        void ICertificateSink.CertificateListed(byte[] bData, string strIssName, string strSerNum, string strDate, bool hasPrivateKey) {
             // In private-key mode, certificates without a private key are dropped before they
             // reach any list, so they can never be selected.
             if (privateKeyOnly && !hasPrivateKey) {
@@ -1131,7 +1131,7 @@ namespace App.Transfers {
             // Entries only gather here while a store or file is being enumerated; RefreshCertList
             // clears the list before the enumeration and again after copying entries into the
             // ListView, so nothing carries over between loads.
-            entries.Add(new CertificateEntry(session.V(), session.b(), session.j(), bData));
+            entries.Add(new CertificateEntry(session.GetStoreType(), session.GetStore(), session.GetStorePassword(), bData));
         }
 
         void ICertificateSink.i(string strFirst, int nFirst, string strSecond, int nSecond) {
@@ -1145,7 +1145,7 @@ namespace App.Transfers {
         /// afterwards; the buffer is cleared both before and after so each store type starts from
         /// an empty list.
         /// </summary>
-        void ICertificateSink.i(string storeName) {
+        void ICertificateSink.StoreListed(string storeName) {
             this.storeNames.Add(storeName);
         }
 
@@ -1162,7 +1162,7 @@ namespace App.Transfers {
                     // Entry types map to tabs: 0 is the user store, 1 the system store, 2 PFX, 6
                     // PEM, 14 PPK, 8 and 9 the public key tab, 10 and 13 the SSH public key tab.
                     // Any other type leaves the current tab selected and loads nothing.
-                    switch (value.L()) {
+                    switch (value.GetStoreType()) {
                         case 0:
                             this.MainTabs.SelectedTab = UserStoreTab;
                             break;
@@ -1197,7 +1197,7 @@ namespace App.Transfers {
                 // list.
                 this.RefreshSelectedTab(null, null);
                 if (value != null) {
-                    switch (value.L()) {
+                    switch (value.GetStoreType()) {
                         case 0:
                             this.SelectStoreItem(UserCertificatesList, value);
                             break;
@@ -1205,8 +1205,8 @@ namespace App.Transfers {
                             this.SelectStoreItem(this.SystemCertificatesList, value);
                             break;
                         case 2:
-                            this.PfxFilePathText.Text = ByteSegmentHelper.aT(value.T());
-                            PfxPasswordText.Text = value.w();
+                            this.PfxFilePathText.Text = ByteSegmentHelper.Utf8ToString(value.GetStore());
+                            PfxPasswordText.Text = value.GetStorePassword();
                             // The PFX file has to be reopened and listed before SelectStoreItem
                             // can match the saved entry against the list rows.
                             this.HandleSelectedPFX(2, this.PfxFilePathText.Text, PfxPasswordText.Text);
@@ -1254,14 +1254,14 @@ namespace App.Transfers {
             cb.Items.Clear();
             // The store type has to be set on the session before stores are enumerated; type 0
             // lists user stores and type 1 system stores.
-            session.R(nStoreType);
+            session.SetStoreType(nStoreType);
 
             switch (nStoreType) {
                 case 0:
-                    this.session.q();
+                    this.session.ListUserStores();
                     break;
                 case 1:
-                    session.wc();
+                    session.ListSystemStores();
                     break;
             }
 
@@ -1282,9 +1282,9 @@ namespace App.Transfers {
         /// system, 2 PFX), and the password only has meaning for PFX.
         /// </summary>
         private void HandleSelectedPFX(int cmd, string file, string pass) {
-            session.R(cmd);
-            session.g(pass);
-            session.b(ByteSegmentHelper.au(file));
+            session.SetStoreType(cmd);
+            session.SetStorePassword(pass);
+            session.SetStore(ByteSegmentHelper.StringToUtf8(file));
         }
 
         private void ChangeUserStore(object sender, System.EventArgs e) {
@@ -1305,16 +1305,16 @@ namespace App.Transfers {
 
             // The session enumerates certificates through the ICertificateSink callbacks, which
             // add to entries during this call.
-            session.ww();
+            session.ListCertificates();
 
             foreach (CertificateEntry cert in this.entries) {
                 System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem();
-                item.Text = cert.aj();
-                item.SubItems.Add(cert.aU());
+                item.Text = cert.GetSubject();
+                item.SubItems.Add(cert.GetIssuer());
                 // The expiry string must be in the form "dd-MMM-yyyy HH:mm:ss"; any other format
                 // makes ParseExact throw, which aborts the refresh.
-                item.SubItems.Add(ToShortDate(cert.aH()));
-                item.SubItems.Add(cert.ap());
+                item.SubItems.Add(ToShortDate(cert.GetExpirationDate()));
+                item.SubItems.Add(cert.GetThumbprint());
                 item.Tag = cert;
                 lv.Items.Add(item);
             }
@@ -1335,7 +1335,7 @@ namespace App.Transfers {
 			}
 
 			certificate = (CertificateEntry)lv.SelectedItems[0].Tag;
-			session.D(certificate);
+			session.SelectCertificate(certificate);
 			ClearButton.Enabled = OkButton.Enabled = true;
 		}
 
@@ -1347,7 +1347,7 @@ namespace App.Transfers {
                 // Items are matched by the value from aj(), the same value shown in the "Issued
                 // To" column, so when several items share it the last one wins and becomes the
                 // selected certificate.
-                if (ByteSegmentHelper.t(cert.aj(), itemcert.aj())) {
+                if (ByteSegmentHelper.EqualsOrdinal(cert.GetSubject(), itemcert.GetSubject())) {
                     item.Selected = true;
                     item.Focused = true;
                     certificate = itemcert;
@@ -1398,7 +1398,7 @@ namespace App.Transfers {
                 try {
                     if (System.Windows.Forms.DialogResult.OK == pfxPassDlg.ShowDialog(this)) {
 
-                        this.HandleSelectedPFX(2, this.PfxFilePathText.Text, pfxPassDlg.b());
+                        this.HandleSelectedPFX(2, this.PfxFilePathText.Text, pfxPassDlg.GetPfxPassword());
                         this.RefreshCertList(this.PfxCertificatesList);
                         passOk = true;
 
@@ -1409,7 +1409,7 @@ namespace App.Transfers {
             }
             // The working password is copied back only on success, so a cancel leaves the typed
             // password as it was.
-            if (passOk) PfxPasswordText.Text = pfxPassDlg.b();
+            if (passOk) PfxPasswordText.Text = pfxPassDlg.GetPfxPassword();
             pfxPassDlg.Dispose(); // cleanup
         }
 
@@ -1428,12 +1428,12 @@ namespace App.Transfers {
         }
 
         private void LoadPEM(CertificateEntry cert) {
-			PemFileText.Text = ByteSegmentHelper.aT(cert.T());
-            this.PemPasswordText.Text = cert.w();
-            PemKeyText.Text = cert.aT();
+			PemFileText.Text = ByteSegmentHelper.Utf8ToString(cert.GetStore());
+            this.PemPasswordText.Text = cert.GetStorePassword();
+            PemKeyText.Text = cert.GetKeyText();
 
             // A non-empty second key block is appended below the main key text on its own line.
-            string intermedKey = ByteSegmentHelper.aT(cert.E());
+            string intermedKey = ByteSegmentHelper.Utf8ToString(cert.GetEncoded());
             if (intermedKey.Length > 0) {
                 this.PemKeyText.Text += "\r\n" + intermedKey;
             }
@@ -1443,11 +1443,11 @@ namespace App.Transfers {
         }
 
         private void LoadPPK(CertificateEntry cert) {
-			PpkFileText.Text = ByteSegmentHelper.aT(cert.T());
-            PpkPasswordText.Text = cert.w();
-            PpkKeyText.Text = cert.aT();
+			PpkFileText.Text = ByteSegmentHelper.Utf8ToString(cert.GetStore());
+            PpkPasswordText.Text = cert.GetStorePassword();
+            PpkKeyText.Text = cert.GetKeyText();
 
-            string intermedKey = ByteSegmentHelper.aT(cert.E());
+            string intermedKey = ByteSegmentHelper.Utf8ToString(cert.GetEncoded());
             if (intermedKey.Length > 0) {
                 PpkKeyText.Text += "\r\n" + intermedKey;
             }
@@ -1466,7 +1466,7 @@ namespace App.Transfers {
                     if (txt.Length == 0) {
                         LoadPublicKeyCert(null);
                     } else {
-                        LoadPublicKeyCert(new CertificateEntry(ByteSegmentHelper.au(txt)));
+                        LoadPublicKeyCert(new CertificateEntry(ByteSegmentHelper.StringToUtf8(txt)));
                     }
                 } catch (System.Exception ex) {
                     this.PublicKeyDataText.Modified = false;
@@ -1479,12 +1479,12 @@ namespace App.Transfers {
             if (cert != null) {
                 // For type 8 the file path and decoded data are shown separately; for other types
                 // the field from T() is shown as the data and the path is blanked.
-                if (cert.L() == 8) {
-                    this.PublicKeyFileText.Text = ByteSegmentHelper.aT(cert.T());
-					this.PublicKeyDataText.Text = ByteSegmentHelper.aT(cert.E());
+                if (cert.GetStoreType() == 8) {
+                    this.PublicKeyFileText.Text = ByteSegmentHelper.Utf8ToString(cert.GetStore());
+					this.PublicKeyDataText.Text = ByteSegmentHelper.Utf8ToString(cert.GetEncoded());
                 } else {
                     this.PublicKeyFileText.Text = "";
-					this.PublicKeyDataText.Text = ByteSegmentHelper.aT(cert.T());
+					this.PublicKeyDataText.Text = ByteSegmentHelper.Utf8ToString(cert.GetStore());
                 }
                 ClearButton.Enabled = OkButton.Enabled = true;
             } else {
@@ -1505,7 +1505,7 @@ namespace App.Transfers {
                     } else {
                         // Pasted SSH key text is wrapped as a type 10 entry, while a file opened
                         // from disk becomes type 13.
-                        LoadSSHPubKey(new CertificateEntry(10, ByteSegmentHelper.au(txt), "", "*"));
+                        LoadSSHPubKey(new CertificateEntry(10, ByteSegmentHelper.StringToUtf8(txt), "", "*"));
                     }
                 } catch (System.Exception ex) {
                     this.SshKeyDataText.Modified = false;
@@ -1516,7 +1516,7 @@ namespace App.Transfers {
 
         private void LoadSSHPubKey(CertificateEntry cert) {
             if (cert != null) {
-                this.SshKeyDataText.Text = ByteSegmentHelper.aT(cert.E());
+                this.SshKeyDataText.Text = ByteSegmentHelper.Utf8ToString(cert.GetEncoded());
                 ClearButton.Enabled = OkButton.Enabled = true;
             } else {
                 ClearButton.Enabled = OkButton.Enabled = false;
@@ -1526,16 +1526,16 @@ namespace App.Transfers {
         }
 
         private void LoadKeyFile(CertificateEntry cert) {
-            int nType = cert.L();
-            KeyFileText.Text = ByteSegmentHelper.aT(cert.T());
-            KeyPasswordText.Text = cert.w();
+            int nType = cert.GetStoreType();
+            KeyFileText.Text = ByteSegmentHelper.Utf8ToString(cert.GetStore());
+            KeyPasswordText.Text = cert.GetStorePassword();
             // PFX entries show the certificate's subject, issuer and expiry; other types show the
             // key text.
             if (nType == 2) {  // pfx
-                KeyDetailsText.Text = String.Format("Certificate Details: \r\n  Subject: {0}\r\n  Issuer: {1}\r\n  Exp Date: {2}\r\n\r\nNote: If your PFX file contains multiple certificates use the PFX tab to select the desired certificate.", cert.aj(), cert.aU(), cert.aH());
+                KeyDetailsText.Text = String.Format("Certificate Details: \r\n  Subject: {0}\r\n  Issuer: {1}\r\n  Exp Date: {2}\r\n\r\nNote: If your PFX file contains multiple certificates use the PFX tab to select the desired certificate.", cert.GetSubject(), cert.GetIssuer(), cert.GetExpirationDate());
             } else {
-                KeyDetailsText.Text = cert.aT();
-                string intermedKey = ByteSegmentHelper.aT(cert.E());
+                KeyDetailsText.Text = cert.GetKeyText();
+                string intermedKey = ByteSegmentHelper.Utf8ToString(cert.GetEncoded());
                 if (intermedKey.Length > 0) {
                     KeyDetailsText.Text += "\r\n" + intermedKey;
                 }
@@ -1576,16 +1576,16 @@ namespace App.Transfers {
         private void UserAccountChange(object sender, System.EventArgs e) {
             try {
                 ChangeUserDialog popupUserAccountSelectDlg = new ChangeUserDialog();
-                popupUserAccountSelectDlg.A(this.GetResourceManager());
+                popupUserAccountSelectDlg.ApplyCaptions(this.GetResourceManager());
 
                 if (popupUserAccountSelectDlg.ShowDialog(this) == System.Windows.Forms.DialogResult.OK) {
-                    // If switching to the new account fails, the catch block calls q() on the
+                    // If switching to the new account fails, the catch block calls RevertToSelf() on the
                     // account manager before reporting the error.
-                    this.userAccounts.I(popupUserAccountSelectDlg.Y(), popupUserAccountSelectDlg.K());
+                    this.userAccounts.LogOnAs(popupUserAccountSelectDlg.GetAccount(), popupUserAccountSelectDlg.GetPassword());
                     RefreshUserInfo();
                 }
             } catch (System.Exception ex) {
-                this.userAccounts.q();
+                this.userAccounts.RevertToSelf();
                 MessageBox.Show(this, ex.Message, "Failed User Change", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }

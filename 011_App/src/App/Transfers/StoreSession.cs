@@ -23,43 +23,43 @@ namespace App.Transfers
       this.sink = sink;
     }
 
-    public void R(int value) { storeType = value; }
-    public int V() { return storeType; }
-    public void g(string value) { password = value ?? ""; }
-    public string j() { return password; }
-    public void b(byte[] value) { store = value ?? new byte[0]; }
-    public byte[] b() { return store; }
+    public void SetStoreType(int value) { storeType = value; }
+    public int GetStoreType() { return storeType; }
+    public void SetStorePassword(string value) { password = value ?? ""; }
+    public string GetStorePassword() { return password; }
+    public void SetStore(byte[] value) { store = value ?? new byte[0]; }
+    public byte[] GetStore() { return store; }
 
     /// <summary>Selects the certificate the user picked.</summary>
-    public void D(CertificateEntry entry) { selected = entry; }
+    public void SelectCertificate(CertificateEntry entry) { selected = entry; }
 
     /// <summary>Lists the current user's stores.</summary>
-    public void q() { ListStores(); }
+    public void ListUserStores() { ListStores(); }
 
     /// <summary>Lists the local machine's stores.</summary>
-    public void wc() { ListStores(); }
+    public void ListSystemStores() { ListStores(); }
 
     private void ListStores()
     {
       foreach (string name in StoreNames)
-        sink.i(name);
+        sink.StoreListed(name);
     }
 
     /// <summary>Lists the certificates of the current store or PFX file.</summary>
-    public void ww()
+    public void ListCertificates()
     {
       X509Certificate2Collection certificates = new X509Certificate2Collection();
       if (storeType == 2)
-        certificates.Import(ByteSegmentHelper.aT(store), password, X509KeyStorageFlags.DefaultKeySet);
+        certificates.Import(ByteSegmentHelper.Utf8ToString(store), password, X509KeyStorageFlags.DefaultKeySet);
       else
       {
-        X509Store certStore = new X509Store(ByteSegmentHelper.aT(store), storeType == 0 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
+        X509Store certStore = new X509Store(ByteSegmentHelper.Utf8ToString(store), storeType == 0 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
         certStore.Open(OpenFlags.ReadOnly);
         certificates.AddRange(certStore.Certificates);
         certStore.Close();
       }
       foreach (X509Certificate2 certificate in certificates)
-        sink.i(certificate.RawData, certificate.Issuer, certificate.SerialNumber, CertificateEntry.FormatDate(certificate.NotAfter), certificate.HasPrivateKey);
+        sink.CertificateListed(certificate.RawData, certificate.Issuer, certificate.SerialNumber, CertificateEntry.FormatDate(certificate.NotAfter), certificate.HasPrivateKey);
     }
   }
 }

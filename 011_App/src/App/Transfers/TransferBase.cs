@@ -87,20 +87,20 @@ namespace App.Transfers
 		KeepAlive = false;
 		EndProgress();
 		ClearLogs();
-		BF((int) 1048576);
-		DownloadTempFileName.e();
-		EncryptionIv.e();
-		EncryptionKeyText.e();
-		EncryptionPassword.e();
-		LocalFilePath.f();
+		SetBufferSize((int) 1048576);
+		DownloadTempFileName.Clear();
+		EncryptionIv.Clear();
+		EncryptionKeyText.Clear();
+		EncryptionPassword.Clear();
+		LocalFilePath.ClearPath();
 		RequestHeaders.Clear();
 		this.CustomHeaders.Clear();
-		RangeText.e();
-		ScratchBuffer.e();
-		TempPath.e();
-		m("AlwaysFireStartTransfer=True");
-		((ICharsetSource) this).l.S("utf-8");
-		((ICharsetSource) this).l.I("utf-8");
+		RangeText.Clear();
+		ScratchBuffer.Clear();
+		TempPath.Clear();
+		Config("AlwaysFireStartTransfer=True");
+		((ICharsetSource) this).Codec.SetOutgoingCharset("utf-8");
+		((ICharsetSource) this).Codec.SetIncomingCharset("utf-8");
  	}
     public int GetEncryptionAlgorithm()
     {
@@ -115,27 +115,27 @@ namespace App.Transfers
     }
     public String GetEncryptionIv()
     {
-      return EncryptionIv.h();
+      return EncryptionIv.GetText();
     }
     public void SetEncryptionIv(String value)
     {
-      EncryptionIv.p(value);
+      EncryptionIv.SetText(value);
     }
     public String GetEncryptionKey()
     {
-      return EncryptionKeyText.h();
+      return EncryptionKeyText.GetText();
     }
     public void SetEncryptionKey(String value)
     {
-      EncryptionKeyText.p(value);
+      EncryptionKeyText.SetText(value);
     }
     public String GetEncryptionPassword()
     {
-      return EncryptionPassword.h();
+      return EncryptionPassword.GetText();
     }
     public void SetEncryptionPassword(String value)
     {
-      EncryptionPassword.p(value);
+      EncryptionPassword.SetText(value);
     }
     public int GetFragmentSize()
     {
@@ -158,8 +158,8 @@ namespace App.Transfers
     /// </summary>
     public void SetLocalFilePath(String value)
     {
-      LocalFilePath.m(value);
-      if (LocalFilePath.q() != 0)
+      LocalFilePath.SetPath(value);
+      if (LocalFilePath.GetPathLength() != 0)
       {
         SetDownloadStream((StreamAdapter) null);
         SetUploadStream(null);
@@ -167,7 +167,7 @@ namespace App.Transfers
     }
     public String GetLocalFilePath()
     {
-      return LocalFilePath.h();
+      return LocalFilePath.GetPath();
     }
     protected internal virtual void OnTargetChanged(PathHolder target)
     {
@@ -203,95 +203,95 @@ namespace App.Transfers
     public override void ResetTransfer()
     {
       base.ResetTransfer();
-      HG((long) 0);
+      SetTransferLimit((long) 0);
       InitializeState();
     }
     protected internal override String ApplySetting(ConfigReader setting)
     {
-      if (setting.R("DownloadTempFile"))
+      if (setting.IsNamed("DownloadTempFile"))
       {
-        if (setting.h())
-          return DownloadTempFileName.h();
+        if (setting.IsQuery())
+          return DownloadTempFileName.GetText();
         
-        DownloadTempFileName.p(setting.A());
+        DownloadTempFileName.SetText(setting.GetValue());
       }
-      else if (setting.R("EncryptionIV"))
+      else if (setting.IsNamed("EncryptionIV"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return GetEncryptionIv();
         
-        SetEncryptionIv(setting.A());
+        SetEncryptionIv(setting.GetValue());
       }
-      else if (setting.R("EncryptionKey"))
+      else if (setting.IsNamed("EncryptionKey"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return GetEncryptionKey();
         
-        SetEncryptionKey(setting.A());
+        SetEncryptionKey(setting.GetValue());
       }
-      else if (setting.R("FragmentSize"))
+      else if (setting.IsNamed("FragmentSize"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return "" + GetFragmentSize();
         
-        SetFragmentSize(setting.r());
+        SetFragmentSize(setting.GetInt());
       }
-      else if (setting.R("Interrupt"))
+      else if (setting.IsNamed("Interrupt"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           base.Interrupt();
       }
-      else if (setting.R("ProgressAbsolute"))
+      else if (setting.IsNamed("ProgressAbsolute"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return ProgressAbsolute ? "True" : "False";
         
-        ProgressAbsolute = setting.u();
+        ProgressAbsolute = setting.GetBool();
       }
-      else if (setting.R("ProgressStep"))
+      else if (setting.IsNamed("ProgressStep"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return "" + GetProgressStep();
         
-        this.SetProgressStep(setting.r());
+        this.SetProgressStep(setting.GetInt());
       }
-      else if (setting.R("RawRequest") || setting.R("FullRequest"))
+      else if (setting.IsNamed("RawRequest") || setting.IsNamed("FullRequest"))
       {
         // The raw request and response text can only be read while request capture is on.
-        if (!(this.Md()))
+        if (!(this.GetTransferredRequest()))
           throw new LibraryException(602, "You must set TransferredRequest to On first.");
         
-        if (setting.h())
-          return this.RequestLog.h();
+        if (setting.IsQuery())
+          return this.RequestLog.GetText();
       }
-      else if (setting.R("RawResponse") || setting.R("FullResponse"))
+      else if (setting.IsNamed("RawResponse") || setting.IsNamed("FullResponse"))
       {
-        if (!(this.Md()))
+        if (!(this.GetTransferredRequest()))
           throw new LibraryException(602, "You must set TransferredRequest to On first.");
         
-        if (setting.h())
-          return ResponseLog.h();
+        if (setting.IsQuery())
+          return ResponseLog.GetText();
       }
-      else if (setting.R("TempPath"))
+      else if (setting.IsNamed("TempPath"))
       {
-        if (setting.h())
-          return TempPath.h();
+        if (setting.IsQuery())
+          return TempPath.GetText();
         
-        TempPath.p(setting.A());
+        TempPath.SetText(setting.GetValue());
       }
-      else if (setting.R("TransferredDataLimit"))
+      else if (setting.IsNamed("TransferredDataLimit"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return "" + TransferredDataLimit;
         
-        TransferredDataLimit = setting.S();
+        TransferredDataLimit = setting.GetLong();
       }
-      else if (setting.R("UsePlatformHash"))
+      else if (setting.IsNamed("UsePlatformHash"))
       {
-        if (setting.h())
+        if (setting.IsQuery())
           return UsePlatformHash ? "True" : "False";
         
-        UsePlatformHash = setting.u();
+        UsePlatformHash = setting.GetBool();
       }
       else
         return base.ApplySetting(setting);
@@ -308,14 +308,14 @@ namespace App.Transfers
       DownloadStream = stream;
       
       if (DownloadStream != null)
-        LocalFilePath.f();
+        LocalFilePath.ClearPath();
     }
     public void SetUploadStream(StreamAdapter stream)
     {
       UploadStream = stream;
       
       if (UploadStream != null)
-        LocalFilePath.f();
+        LocalFilePath.ClearPath();
     }
     /// <summary>
     /// Clears the flag before throwing, so one interrupt stops only one operation.
@@ -352,25 +352,25 @@ namespace App.Transfers
       switch (action)
       {
         case ActionGet:
-          target.p("GET");
+          target.SetText("GET");
           break;
         case ActionPost:
-          target.p("POST");
+          target.SetText("POST");
           break;
         case ActionHead:
-          target.p("HEAD");
+          target.SetText("HEAD");
           break;
         case ActionPut:
-          target.p("PUT");
+          target.SetText("PUT");
           break;
         case ActionDelete:
-          target.p("DELETE");
+          target.SetText("DELETE");
           break;
         case ActionPatch:
-          target.p("PATCH");
+          target.SetText("PATCH");
           break;
         case ActionMove:
-          target.p("MOVE");
+          target.SetText("MOVE");
           break;
         default:
           throw new LibraryException(202, "Invalid HTTP action.");
@@ -381,10 +381,10 @@ namespace App.Transfers
       if (UploadStream != null && position >= 0)
       {
         try {
-          UploadStream.A.Seek(position, System.IO.SeekOrigin.Begin);
+          UploadStream.BaseStream.Seek(position, System.IO.SeekOrigin.Begin);
         }
         catch (System.IO.IOException e) {
-          throw new LibraryException(612, LibraryException.L(e));
+          throw new LibraryException(612, LibraryException.MessageOf(e));
         }
       }
     }
@@ -392,18 +392,18 @@ namespace App.Transfers
     {
       if (UploadStream == null)
         return -1;
-      else if (!(UploadStream.J()))
+      else if (!(UploadStream.CanSeek()))
         throw new LibraryException(612, "Upload stream must support seeking.");
       else
-        return UploadStream.A.Position;
+        return UploadStream.BaseStream.Position;
     }
     protected internal void SeekForResume(bool useLimit)
     {
-      HG(useLimit ? TransferredDataLimit : 0);
+      SetTransferLimit(useLimit ? TransferredDataLimit : 0);
     }
     protected internal bool IsEncryptionEnabled()
     {
-      return EncryptionPassword.a() > 0 || EncryptionIv.a() > 0 || EncryptionKeyText.a() > 0;
+      return EncryptionPassword.GetLength() > 0 || EncryptionIv.GetLength() > 0 || EncryptionKeyText.GetLength() > 0;
     }
     /// <summary>
     /// Either a data buffer or a local file path is required. To encrypt, the source is the stream,
@@ -414,65 +414,65 @@ namespace App.Transfers
     {
       EncryptionWriter writer;
       TextBuffer ivBuffer, keyBuffer;
-      if (data == null && N(this.GetLocalFilePath()) == 0)
+      if (data == null && LengthOf(this.GetLocalFilePath()) == 0)
         throw new LibraryException(508, "Must provide either a file or data to encrypt/decrypt.");
       
-      writer = new EncryptionWriter(null, tl);
+      writer = new EncryptionWriter(null, Owner);
       if (encrypt)
       {
-        writer.nu(true);
-        writer.nn(path);
+        writer.SetOverwrite(true);
+        writer.SetOutputFile(path);
         if (stream != null)
         {
-          writer.nh(((IEncryptionHost) this).Y());
-          writer.nF(stream);
+          writer.SetCloseInput(((IEncryptionHost) this).GetCloseStreams());
+          writer.SetInputStream(stream);
         }
-        else if (data != null && data.m() > 0)
+        else if (data != null && data.GetLength() > 0)
         {
-          writer.q(data.q());
+          writer.SetInputData(data.q());
         }
         else
-          writer.nm(this.GetLocalFilePath());
+          writer.SetInputFile(this.GetLocalFilePath());
       }
       else
       {
-        writer.nm(path);
-        if (N(this.GetLocalFilePath()) > 0)
+        writer.SetInputFile(path);
+        if (LengthOf(this.GetLocalFilePath()) > 0)
         {
-          writer.nu(GetOverwrite());
-          writer.nn(this.GetLocalFilePath());
+          writer.SetOverwrite(GetOverwrite());
+          writer.SetOutputFile(this.GetLocalFilePath());
         }
       }
       
-      writer.R(EncryptionAlgorithm);
+      writer.SetAlgorithm(EncryptionAlgorithm);
       // A password takes priority. The raw key and IV are used only when no password is set.
-      if (EncryptionPassword.a() > 0)
-        writer.nG(EncryptionPassword.h());
+      if (EncryptionPassword.GetLength() > 0)
+        writer.SetPassword(EncryptionPassword.GetText());
       else
       {
         ivBuffer = new TextBuffer();
         keyBuffer = new TextBuffer();
-        DecompressInto(EncryptionIv.Y(), ivBuffer);
-        DecompressInto(EncryptionKeyText.Y(), keyBuffer);
-        writer.m(ivBuffer.Y());
-        writer.u(keyBuffer.Y());
+        DecompressInto(EncryptionIv.GetBytes(), ivBuffer);
+        DecompressInto(EncryptionKeyText.GetBytes(), keyBuffer);
+        writer.SetIv(ivBuffer.GetBytes());
+        writer.SetKey(keyBuffer.GetBytes());
       }
       
       if (encrypt)
-        writer.IC();
+        writer.Encrypt();
       else
       {
-        writer.Il();
-        if (N(this.GetLocalFilePath()) == 0)
-          data.u(writer.T());
+        writer.Decrypt();
+        if (LengthOf(this.GetLocalFilePath()) == 0)
+          data.SetData(writer.GetOutput());
       }
     }
     private void CloseDecryptingStream(StreamAdapter stream)
     {
-      if (stream != null && stream is DecryptingStream && !((IEncryptionHost) this).Y())
+      if (stream != null && stream is DecryptingStream && !((IEncryptionHost) this).GetCloseStreams())
       {
         try {
-          stream.U();
+          stream.Flush();
         }
         catch (System.Exception e) {
           throw new LibraryException(e, 2801, "Error during decryption.");
@@ -487,36 +487,36 @@ namespace App.Transfers
       // Values 0 to 12 match the range accepted by SetEncryptionAlgorithm; any other value fails
       // here. All ciphers use CBC with PKCS7 padding.
       if (EncryptionAlgorithm == 0)
-        return new Cipher128(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 128);
+        return new Cipher128(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 128);
       else if (EncryptionAlgorithm == 1)
-        return new Cipher64A(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64A(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 2)
-        return new Cipher64B(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64B(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 3)
-        return new Cipher64C(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64C(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 4)
-        return new Cipher64D(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64D(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 5)
-        return new Cipher64E(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64E(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 6)
-        return new CipherNoKeyLength(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7);
+        return new CipherNoKeyLength(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7);
       else if (EncryptionAlgorithm == 7)
-        return new Cipher64F(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64F(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 8)
-        return new Cipher64G(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
+        return new Cipher64G(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 64);
       else if (EncryptionAlgorithm == 9)
-        return new Cipher128B(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 128);
+        return new Cipher128B(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (int) 128);
       else if (EncryptionAlgorithm == 10)
-        return new CipherWithTable(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, CipherConstants.mx, (int) 128);
+        return new CipherWithTable(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, CipherConstants.RijndaelBlockBits, (int) 128);
       else if (EncryptionAlgorithm == 11)
-        return new CipherLongKey(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (long) 0);
+        return new CipherLongKey(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (long) 0);
       else if (EncryptionAlgorithm == 12)
       {
         try {
-          return new CipherRounds(key.Y(), iv.Y(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (ulong) 0, (int) 20, (int) 1);
+          return new CipherRounds(key.GetBytes(), iv.GetBytes(), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, (ulong) 0, (int) 20, (int) 1);
         }
         catch (System.Security.Cryptography.CryptographicException e) {
-          throw new LibraryException(2801, LibraryException.L(e));
+          throw new LibraryException(2801, LibraryException.MessageOf(e));
         }
       }
       else
@@ -531,25 +531,25 @@ namespace App.Transfers
       KeyDeriver deriver = new KeyDeriver();
       byte[] keyBytes = null;
       byte[] ivBytes = null;
-      if (EncryptionKeyText.a() > 0 && EncryptionIv.a() > 0)
+      if (EncryptionKeyText.GetLength() > 0 && EncryptionIv.GetLength() > 0)
       {
-        DecompressInto(EncryptionKeyText.Y(), key);
-        DecompressInto(EncryptionIv.Y(), iv);
+        DecompressInto(EncryptionKeyText.GetBytes(), key);
+        DecompressInto(EncryptionIv.GetBytes(), iv);
       }
       else
       {
-        EncryptionWriter writer = new EncryptionWriter(null, tl);
+        EncryptionWriter writer = new EncryptionWriter(null, Owner);
         
-        writer.R(EncryptionAlgorithm);
-        keyBytes = new byte[writer.C() / 8];
-        ivBytes = new byte[writer.nq(writer.N())];
+        writer.SetAlgorithm(EncryptionAlgorithm);
+        keyBytes = new byte[writer.GetKeyBits() / 8];
+        ivBytes = new byte[writer.BitsToBytes(writer.GetBlockBits())];
         
-        deriver.Y(EncryptionPassword.h());
+        deriver.SetPassword(EncryptionPassword.GetText());
         
         try {
-          deriver.t(10, keyBytes, ivBytes, false);
-          key.f(keyBytes);
-          iv.f(ivBytes);
+          deriver.DeriveKeyAndIv(10, keyBytes, ivBytes, false);
+          key.AppendBytes(keyBytes);
+          iv.AppendBytes(ivBytes);
         }
         catch (System.Exception e) {
           throw new LibraryException(2801, "Error when generating Key and IV.");
@@ -558,32 +558,32 @@ namespace App.Transfers
     }
     protected internal void DecompressInto(byte[] data, TextBuffer target)
     {
-      CompressedWriter writer = new CompressedWriter(null, tl);
+      CompressedWriter writer = new CompressedWriter(null, Owner);
       
-      writer.p(false);
-      writer.u(data);
+      writer.SetEncode(false);
+      writer.SetInput(data);
       
-      writer.w(8);
+      writer.SetFormat(8);
       
       // If the step fails, the fallback value is appended first and writer.R() is still appended
       // after it.
       try {
-        writer.h();
+        writer.Convert();
       }
       catch (LibraryException) {
-        target.f(ICharsetSource.te);
+        target.AppendBytes(ICharsetSource.te);
       }
-      target.f(writer.R());
+      target.AppendBytes(writer.GetOutput());
     }
     protected internal void EnsureLocalFile()
     {
-      if (((ResponseHolder) this).O[1].m == 0)
+      if (((ResponseHolder) this).Directions[1].Length == 0)
       {
         try {
-          new LocalFile(this.GetLocalFilePath()).X();
+          new LocalFile(this.GetLocalFilePath()).Create();
         }
         catch (System.IO.IOException e) {
-          throw new LibraryException(611, LibraryException.L(e));
+          throw new LibraryException(611, LibraryException.MessageOf(e));
         }
       }
     }
@@ -593,21 +593,21 @@ namespace App.Transfers
         return;
       
       try {
-        new LocalFile(path).f();
+        new LocalFile(path).Delete();
       }
       catch (System.Exception) {
       }
     }
     protected internal void ReadTempFile(TextBuffer target)
     {
-      LocalFile tempFile = LocalFile.j(TempPath.h());
-      String name = tempFile.t();
-      target.p(name);
+      LocalFile tempFile = LocalFile.CreateTemp(TempPath.GetText());
+      String name = tempFile.GetPath();
+      target.SetText(name);
     }
     protected internal long GetFileSize(String path)
     {
-      if (N(path) > 0)
-        return new LocalFile(path).h();
+      if (LengthOf(path) > 0)
+        return new LocalFile(path).GetLength();
       else
         return 0;
     }
@@ -616,20 +616,20 @@ namespace App.Transfers
       if (UploadStream != null)
       {
         try {
-          return UploadStream.t();
+          return UploadStream.GetLength();
         }
         catch (System.IO.IOException) {
           return 0;
         }
       }
-      else if (LocalFilePath.q() != 0)
+      else if (LocalFilePath.GetPathLength() != 0)
       {
-        return new LocalFile(this.GetLocalFilePath()).h();
+        return new LocalFile(this.GetLocalFilePath()).GetLength();
       }
       else
       {
-        if (data.m() != 0)
-          return data.m();
+        if (data.GetLength() != 0)
+          return data.GetLength();
         else
           return 0;
       }
@@ -644,17 +644,17 @@ namespace App.Transfers
         byte[] buffer = new byte[1048576];
         int count;
         
-        while ((count = reader.Wi(buffer)) > 0)
-        target.H(buffer, count);
+        while ((count = reader.FillBuffer(buffer)) > 0)
+        target.AppendBytes(buffer, count);
       }
       catch (System.IO.IOException e) {
-        throw new LibraryException(612, "Failed to read data from file '" + path + "': " + LibraryException.L(e));
+        throw new LibraryException(612, "Failed to read data from file '" + path + "': " + LibraryException.MessageOf(e));
       }
       finally {
         if (reader != null)
         {
           try {
-            reader.O();
+            reader.Close();
           }
           catch (System.Exception) {
           }
@@ -663,7 +663,7 @@ namespace App.Transfers
     }
     protected internal void CheckFileReadable()
     {
-      if (LocalFilePath.q() > 0 && !(new LocalFile(this.GetLocalFilePath()).q()))
+      if (LocalFilePath.GetPathLength() > 0 && !(new LocalFile(this.GetLocalFilePath()).Exists()))
         throw new LibraryException(611, "Cannot open file \"" + this.GetLocalFilePath() + "\" for reading.");
     }
     protected internal void CheckOverwrite()
@@ -671,7 +671,7 @@ namespace App.Transfers
       // An existing local file may be overwritten only when Overwrite is on, or when a resume
       // (StartByte, or a Range other than "0-" that was not already resumed) means appending to
       // it.
-      if (LocalFilePath.q() > 0 && new LocalFile(this.GetLocalFilePath()).q() && !(OverwriteEnabled || this.StartByte != 0 || !RangeResumed && RangeText.a() != 0 && !RangeText.j("0-")))
+      if (LocalFilePath.GetPathLength() > 0 && new LocalFile(this.GetLocalFilePath()).Exists() && !(OverwriteEnabled || this.StartByte != 0 || !RangeResumed && RangeText.GetLength() != 0 && !RangeText.TextEquals("0-")))
         throw new LibraryException(608, "LocalFile exists and Overwrite is set to False.");
     }
     /// <summary>
@@ -681,35 +681,35 @@ namespace App.Transfers
     /// </summary>
     protected internal void BuildRangeHeader(TextBuffer target)
     {
-      target.e();
-      if (this.StartByte <= 0 && RangeText.a() > 0)
+      target.Clear();
+      if (this.StartByte <= 0 && RangeText.GetLength() > 0)
       {
-        target.p("bytes=");
-        target.C(RangeText.h());
+        target.SetText("bytes=");
+        target.Append(RangeText.GetText());
       }
       else if (this.StartByte > 0)
       {
         long first = this.StartByte;
         long last = -1;
         
-        if (RangeText.a() > 0)
+        if (RangeText.GetLength() > 0)
         {
-          int dash = RangeText.wC('-');
+          int dash = RangeText.IndexOf('-');
           
           // A dash at index 0 or missing is rejected, so an open-start range like "-500" cannot be
           // combined with StartByte.
           if (dash <= 0)
             throw new LibraryException(202, "The Range property's value is not formatted correctly.");
           
-          target.wa(RangeText);
-          target.O(0, dash);
+          target.CopyFrom(RangeText);
+          target.KeepRange(0, dash);
           
-          first = first + target.C();
+          first = first + target.ToNumber();
           
-          if (RangeText.a() > dash + 1)
+          if (RangeText.GetLength() > dash + 1)
           {
-            target.p(RangeText.wf(dash + 1));
-            last = target.C();
+            target.SetText(RangeText.SubstringFrom(dash + 1));
+            last = target.ToNumber();
             
             // The shifted start must stay below the range end, or the request would ask for an
             // empty or reversed range.
@@ -718,12 +718,12 @@ namespace App.Transfers
           }
         }
         
-        target.p("bytes=");
-        target.r(first);
-        target.S('-');
+        target.SetText("bytes=");
+        target.AppendNumber(first);
+        target.AppendChar('-');
         
         if (last > -1)
-          target.r(last);
+          target.AppendNumber(last);
       }
     }
     /// <summary>
@@ -732,20 +732,20 @@ namespace App.Transfers
     /// </summary>
     protected internal void CheckResumeState(bool decrypt)
     {
-      if (this.StartByte > 0 || (!RangeResumed && RangeText.a() > 0 && !RangeText.j("0-")))
+      if (this.StartByte > 0 || (!RangeResumed && RangeText.GetLength() > 0 && !RangeText.TextEquals("0-")))
       {
         if (!(decrypt && this.IsEncryptionEnabled()))
         {
-          if (LocalFilePath.q() > 0)
+          if (LocalFilePath.GetPathLength() > 0)
           {
-            N(true);
+            SetAppendDownload(true);
           }
         }
         else if (DownloadStream != null)
           throw new LibraryException(609, "Resuming a download of an encrypted file to a stream is not supported.");
-        else if (DownloadTempFileName.a() > 0)
+        else if (DownloadTempFileName.GetLength() > 0)
         {
-          N(true);
+          SetAppendDownload(true);
         }
       }
     }
@@ -759,7 +759,7 @@ namespace App.Transfers
     }
     protected internal void BeginTransferCore(bool decrypt, long total, bool startProgress)
     {
-      if (DownloadStream == null && LocalFilePath.q() > 0)
+      if (DownloadStream == null && LocalFilePath.GetPathLength() > 0)
       {
         CheckOverwrite();
       }
@@ -768,31 +768,31 @@ namespace App.Transfers
       if (decrypt && this.IsEncryptionEnabled())
       {
         if (DownloadStream != null)
-          base.Il(new DecryptingStream(DownloadStream, CreateCipher()));
+          base.SetDownloadTarget(new DecryptingStream(DownloadStream, CreateCipher()));
         else
         {
           // Encrypted data goes to a temp file first and is decrypted in FinalizeDownload. A
           // resume needs the caller's temp file, because a newly generated name would not hold the
           // earlier bytes.
-          if (DownloadTempFileName.a() == 0)
+          if (DownloadTempFileName.GetLength() == 0)
           {
-            if (this.StartByte > 0 || (!RangeResumed && RangeText.a() > 0 && !RangeText.j("0-")))
+            if (this.StartByte > 0 || (!RangeResumed && RangeText.GetLength() > 0 && !RangeText.TextEquals("0-")))
               throw new LibraryException(610, "DownloadTempFile must be specified when resuming download of an encrypted file.");
             
             ReadTempFile(DownloadTempFileName);
           }
-          base.j(DownloadTempFileName.h());
+          base.SetDownloadFile(DownloadTempFileName.GetText());
         }
       }
       else
       {
         if (DownloadStream != null)
         {
-          base.Il(DownloadStream);
+          base.SetDownloadTarget(DownloadStream);
         }
-        else if (LocalFilePath.q() > 0)
+        else if (LocalFilePath.GetPathLength() > 0)
         {
-          base.j(GetLocalPath());
+          base.SetDownloadFile(GetLocalPath());
         }
       }
       if (startProgress)
@@ -801,7 +801,7 @@ namespace App.Transfers
     protected internal void Restart()
     {
       EndProgress();
-      N(false);
+      SetAppendDownload(false);
       SeekForResume(false);
       this.CompleteRequest();
     }
@@ -812,9 +812,9 @@ namespace App.Transfers
     /// </summary>
     protected internal void FinalizeDownload(ByteBuffer data, bool decrypt)
     {
-      if ((!decrypt || DownloadTempFileName.a() == 0) && DownloadStream == null)
+      if ((!decrypt || DownloadTempFileName.GetLength() == 0) && DownloadStream == null)
       {
-        if (LocalFilePath.q() == 0)
+        if (LocalFilePath.GetPathLength() == 0)
         {
           WriteResponseBytes(data);
         }
@@ -823,22 +823,22 @@ namespace App.Transfers
           this.EnsureLocalFile();
         }
       }
-      if (decrypt && DownloadTempFileName.a() > 0)
+      if (decrypt && DownloadTempFileName.GetLength() > 0)
       {
-        this.ProcessCrypto(DownloadTempFileName.h(), false, data, null);
-        DeleteFileIfExists(DownloadTempFileName.h());
-        DownloadTempFileName.e();
+        this.ProcessCrypto(DownloadTempFileName.GetText(), false, data, null);
+        DeleteFileIfExists(DownloadTempFileName.GetText());
+        DownloadTempFileName.Clear();
       }
     }
     protected internal bool ProcessRequest(String path)
     {
-      if (N(path) > 0)
-        V(path);
+      if (LengthOf(path) > 0)
+        SetUploadFile(path);
       else if (UploadStream != null)
-        base.z(UploadStream);
+        base.SetUploadSource(UploadStream);
       
-      else if (LocalFilePath.q() > 0)
-        V(this.GetLocalFilePath());
+      else if (LocalFilePath.GetPathLength() > 0)
+        SetUploadFile(this.GetLocalFilePath());
       else
         return true;
 
@@ -854,7 +854,7 @@ namespace App.Transfers
       // out of the in-memory data, starting at StartByte.
       if (!(UploadStream == null && !fromFile))
       {
-        fragment.h(size);
+        fragment.Resize(size);
         
         int remaining = size;
         
@@ -863,20 +863,20 @@ namespace App.Transfers
         while (remaining > 0)
         {
           try {
-            remaining -= source.M(fragment.p(), size - remaining, remaining);
+            remaining -= source.Read(fragment.p(), size - remaining, remaining);
           }
           catch (System.IO.IOException e) {
-            fragment.b();
+            fragment.Clear();
             if (fromFile)
-              throw new LibraryException(611, "Error when reading file: " + LibraryException.L(e));
+              throw new LibraryException(611, "Error when reading file: " + LibraryException.MessageOf(e));
             else
-              throw new LibraryException(612, "Error when reading stream: " + LibraryException.L(e));
+              throw new LibraryException(612, "Error when reading stream: " + LibraryException.MessageOf(e));
           }
         }
       }
       else
       {
-        fragment.R(data.p((int) this.StartByte), size);
+        fragment.CopyFirst(data.GetFrom((int) this.StartByte), size);
       }
     }
     protected internal void TransferLoop(long total, ByteBuffer data, String path)
@@ -902,21 +902,21 @@ namespace App.Transfers
         FileReaderStream fileReader = null;
         // An explicit path wins over the local file. The local file is used only when no upload
         // stream is set.
-        if (N(path) > 0 || (UploadStream == null && LocalFilePath.q() > 0))
+        if (LengthOf(path) > 0 || (UploadStream == null && LocalFilePath.GetPathLength() > 0))
         {
-          String fileName = N(path) > 0 ? path : this.GetLocalFilePath();
+          String fileName = LengthOf(path) > 0 ? path : this.GetLocalFilePath();
           
           try {
             fileReader = new FileReaderStream(fileName);
             
             if (this.StartByte > 0)
-              fileReader.Z(this.StartByte);
+              fileReader.SeekTo(this.StartByte);
           }
           catch (System.Exception e) {
             if (fileReader != null)
             {
               try {
-                fileReader.O();
+                fileReader.Close();
               }
               catch (System.IO.IOException closeError) {
               }
@@ -928,7 +928,7 @@ namespace App.Transfers
         else if (UploadStream != null && this.StartByte > 0)
         {
           try {
-            UploadStream.Z(this.StartByte);
+            UploadStream.SeekTo(this.StartByte);
           }
           catch (System.Exception e) {
             throw new LibraryException(612, "Could not seek upload stream to StartByte.");
@@ -973,7 +973,7 @@ namespace App.Transfers
             if (fromFile)
             {
               try {
-                fileReader.O();
+                fileReader.Close();
               }
               catch (System.IO.IOException closeError) {
               }
@@ -990,24 +990,24 @@ namespace App.Transfers
         this.StartByte = 0;
         currentFragment = totalFragments = 0;
         
-        // The upload stream is closed here only when the encryption host reports Y() as true.
-        if (UploadStream != null && ((IEncryptionHost) this).Y())
+        // The upload stream is closed here only when the encryption host reports GetCloseStreams() as true.
+        if (UploadStream != null && ((IEncryptionHost) this).GetCloseStreams())
         {
           try {
-            UploadStream.O();
+            UploadStream.Close();
           }
           catch (System.Exception e) {
-            throw new LibraryException(612, "Error when closing stream: " + LibraryException.L(e));
+            throw new LibraryException(612, "Error when closing stream: " + LibraryException.MessageOf(e));
           }
         }
         
         if (fromFile)
         {
           try {
-            fileReader.O();
+            fileReader.Close();
           }
           catch (System.IO.IOException closeError) {
-            throw new LibraryException(611, "Error when closing file: " + LibraryException.L(closeError));
+            throw new LibraryException(611, "Error when closing file: " + LibraryException.MessageOf(closeError));
           }
         }
       }
@@ -1191,11 +1191,11 @@ namespace App.Transfers
           {
             // When both b() and h() return 2, the total is set to -1 (unknown), so every later
             // report carries percent -1.
-            if (b() == 2 && h() == 2)
+            if (GetLengthSource() == 2 && GetBodyEnd() == 2)
               progressTotal = -1;
             else
             {
-              progressTotal = ((ResponseHolder) this).O[1].m;
+              progressTotal = ((ResponseHolder) this).Directions[1].Length;
               
               if (ProgressAbsolute)
                 progressTotal = progressTotal + this.StartByte;
@@ -1244,7 +1244,7 @@ namespace App.Transfers
     }
     protected internal void SendRequestCore(String url, int action, String body, bool readResponse)
     {
-      SendData(url, action, ((ICharsetSource) this).l.u(body), -1, readResponse);
+      SendData(url, action, ((ICharsetSource) this).Codec.Encode(body), -1, readResponse);
     }
     /// <summary>
     /// The stream is detached before CloseDecryptingStream runs, so the stream that gets closed is
@@ -1254,28 +1254,28 @@ namespace App.Transfers
     {
       RequestHeaders.Clear();
       this.CustomHeaders.Clear();
-      base.j("");
-      V("");
-      StreamAdapter stream = base.j();
-      base.Il(null);
-      base.z(null);
+      base.SetDownloadFile("");
+      SetUploadFile("");
+      StreamAdapter stream = base.GetDownloadTarget();
+      base.SetDownloadTarget(null);
+      base.SetUploadSource(null);
       CloseDecryptingStream(stream);
     }
     protected internal void ReadResponseBody(TextBuffer target)
     {
-      byte[] body = this.gv();
+      byte[] body = this.GetResponseBody();
       // A leading UTF-8 byte order mark is skipped before decoding.
-      if (ByteComparer.H(body, Utf8Bom))
-        target.p(((ICharsetSource) this).l.R(body, Utf8Bom.Length, body.Length - Utf8Bom.Length));
+      if (ByteComparer.StartsWith(body, Utf8Bom))
+        target.SetText(((ICharsetSource) this).Codec.Decode(body, Utf8Bom.Length, body.Length - Utf8Bom.Length));
       else
-        target.p(((ICharsetSource) this).l.V(body));
+        target.SetText(((ICharsetSource) this).Codec.Decode(body));
     }
     protected internal virtual void OnHeadRequest()
     {
     }
     protected internal void WriteResponseBytes(ByteBuffer target)
     {
-      target.u(this.gv());
+      target.SetData(this.GetResponseBody());
     }
     /// <summary>
     /// PATCH and MOVE are sent as PUT, with the verb text overridden. The override is cleared in a
@@ -1288,22 +1288,22 @@ namespace App.Transfers
       try {
         if (action == ActionPatch)
         {
-          Ht("PATCH");
+          SetVerb("PATCH");
           action = ActionPut;
         }
         else if (action == ActionMove)
         {
-          Ht("MOVE");
+          SetVerb("MOVE");
           action = ActionPut;
         }
         
-        It(action);
+        PerformRequest(action);
       }
       catch (LibraryException e) {
         error = e;
       }
       finally {
-        Ht("");
+        SetVerb("");
       }
       
       TextBuffer body = new TextBuffer();
@@ -1314,7 +1314,7 @@ namespace App.Transfers
         
         // An error with a response body is passed to HandleErrorBody instead of being thrown.
         // Interrupts (301) and errors with an empty body are always rethrown.
-        if (body.a() > 0 && error.G() != 301)
+        if (body.GetLength() > 0 && error.GetCode() != 301)
         {
           this.HandleErrorBody(body);
         }
@@ -1337,61 +1337,61 @@ namespace App.Transfers
     }
     private void AppendRequestText(TextBuffer target)
     {
-      if (!(this.Md()))
+      if (!(this.GetTransferredRequest()))
         throw new LibraryException(602, "You must set TransferredRequest to ON first.");
       
-      target.C((awi != null ? ByteSegmentHelper.aT(awi) : "") + ByteSegmentHelper.aT(awj.V()));
+      target.Append((SentRequestHead != null ? ByteSegmentHelper.Utf8ToString(SentRequestHead) : "") + ByteSegmentHelper.Utf8ToString(SentRequestBody.V()));
     }
     private void AppendResponseText(TextBuffer target)
     {
-      if (!(this.Md()))
+      if (!(this.GetTransferredRequest()))
         throw new LibraryException(602, "You must set TransferredRequest to ON first.");
       
-      target.C(this.MZ() + "\r\n" + gI() + "\r\n" + ByteSegmentHelper.ai(this.gv()));
+      target.Append(this.GetStatusLine() + "\r\n" + GetHeaderText() + "\r\n" + ByteSegmentHelper.Latin1ToString(this.GetResponseBody()));
     }
     protected internal String FindHeaderValue(String name)
     {
-      HeaderList2 headers = gX();
+      HeaderList2 headers = GetParsedHeaders();
       
-      for (int index = 0; index < headers.E(); index++)
+      for (int index = 0; index < headers.GetCount(); index++)
       {
-        CookieEntry entry = (CookieEntry) headers.b(index);
+        CookieEntry entry = (CookieEntry) headers.GetItem(index);
         
-        if (entry.g(name))
-          return entry.K();
+        if (entry.HasName(name))
+          return entry.GetValue();
       }
       
       return "";
     }
     protected internal void LogTransferDetails()
     {
-      if (!(this.Md()))
+      if (!(this.GetTransferredRequest()))
         return;
       
       try {
         if (SuppressTransferLog)
-          this.RequestLog.C("*********BEGIN REQUEST*********\r\n");
+          this.RequestLog.Append("*********BEGIN REQUEST*********\r\n");
         
         AppendRequestText(this.RequestLog);
         
         if (SuppressTransferLog)
         {
-          this.RequestLog.C("\r\n*********END REQUEST*********\r\n");
-          ResponseLog.C("*********BEGIN RESPONSE*********\r\n");
+          this.RequestLog.Append("\r\n*********END REQUEST*********\r\n");
+          ResponseLog.Append("*********BEGIN RESPONSE*********\r\n");
         }
         
         AppendResponseText(ResponseLog);
         
         if (SuppressTransferLog)
-          ResponseLog.C("\r\n*********END RESPONSE*********\r\n");
+          ResponseLog.Append("\r\n*********END RESPONSE*********\r\n");
       }
       catch (System.Exception e) {
       }
     }
     protected internal void ClearLogs()
     {
-      this.RequestLog.e();
-      ResponseLog.e();
+      this.RequestLog.Clear();
+      ResponseLog.Clear();
     }
     protected internal void AddRequestHeader(String name, String value)
     {
@@ -1399,14 +1399,14 @@ namespace App.Transfers
     }
     protected internal void AddHeaderIfNotEmpty(String name, String value)
     {
-      if (value != null && N(value) > 0)
+      if (value != null && LengthOf(value) > 0)
         AddRequestHeader(name, value);
     }
     protected internal void AddCustomIntHeader(String name, int value)
     {
       HeaderEntry entry = new HeaderEntry();
-      entry.p(name);
-      entry.u(value);
+      entry.SetName(name);
+      entry.SetValue(value);
       this.StoreHeader(this.CustomHeaders, entry, false);
     }
     protected internal void AddCustomHeader(String name, String value)
@@ -1416,8 +1416,8 @@ namespace App.Transfers
     protected internal void AddHeaderEntry(HeaderList2 headers, String name, String value, bool allowDuplicates)
     {
       HeaderEntry entry = new HeaderEntry();
-      entry.p(name);
-      entry.T(value);
+      entry.SetName(name);
+      entry.SetValue(value);
       this.StoreHeader(headers, entry, allowDuplicates);
     }
     /// <summary>
@@ -1426,12 +1426,12 @@ namespace App.Transfers
     /// </summary>
     private void StoreHeader(HeaderList2 headers, HeaderEntry entry, bool allowDuplicates)
     {
-      if (N(entry.w()) == 0)
+      if (LengthOf(entry.GetName()) == 0)
         return;
       
-      int index = allowDuplicates ? -1 : this.FindHeaderIndex(headers, entry.w());
+      int index = allowDuplicates ? -1 : this.FindHeaderIndex(headers, entry.GetName());
       if (index >= 0)
-        ((HeaderEntry) headers.b(index)).T(entry.N());
+        ((HeaderEntry) headers.GetItem(index)).SetValue(entry.GetValue());
       else
         headers.Add(entry);
     }
@@ -1447,7 +1447,7 @@ namespace App.Transfers
     }
     protected internal void AddHeaderIfValid(String name, String value)
     {
-      AddHeaderIf(value != null && N(value) > 0, name, value);
+      AddHeaderIf(value != null && LengthOf(value) > 0, name, value);
     }
     protected internal bool ContainsHeader(HeaderList2 headers, String name)
     {
@@ -1455,11 +1455,11 @@ namespace App.Transfers
     }
     protected internal int FindHeaderIndex(HeaderList2 headers, String name)
     {
-      for (int index = 0; index < headers.E(); index++)
+      for (int index = 0; index < headers.GetCount(); index++)
       {
-        HeaderEntry entry = (HeaderEntry) headers.b(index);
+        HeaderEntry entry = (HeaderEntry) headers.GetItem(index);
         
-        if (j(name, entry.w()) == 0)
+        if (j(name, entry.GetName()) == 0)
           return index;
       }
       
@@ -1475,30 +1475,30 @@ namespace App.Transfers
     /// </summary>
     protected internal void ParseHeaderLines(String text, String separator, IResultSink sink, bool trim, bool allowEmpty, bool allowDuplicates)
     {
-      if (N(text) == 0)
+      if (LengthOf(text) == 0)
         return;
       
       HeaderParser parser = new HeaderParser(text, separator, false);
-      parser.p(!allowEmpty);
+      parser.SetSkipEmpty(!allowEmpty);
       sink.n();
       
       TextBuffer line = new TextBuffer();
       
-      while (parser.D())
+      while (parser.HasNext())
       {
-        line.p(parser.C());
+        line.SetText(parser.Next());
         
         if (trim)
         {
-          line.L();
-          if (!allowEmpty && line.a() == 0)
+          line.Trim();
+          if (!allowEmpty && line.GetLength() == 0)
             continue;
         }
         
-        if (!allowDuplicates && sink.O(line.h()) >= 0)
+        if (!allowDuplicates && sink.O(line.GetText()) >= 0)
           continue;
         
-        sink.J(line.h());
+        sink.J(line.GetText());
       }
     }
     protected internal void RequireNotEmpty(String value, String message)
@@ -1510,7 +1510,7 @@ namespace App.Transfers
     /// </summary>
     protected internal void RequireValue(String value, String message, bool missing)
     {
-      if (!(value != null && N(value) > 0))
+      if (!(value != null && LengthOf(value) > 0))
         throw new LibraryException(missing ? 604 : 202, message);
     }
     public override void OnEndTransfer(int direction)
@@ -1554,7 +1554,7 @@ namespace App.Transfers
     {
       if (transferEvents != null)
         transferEvents.FireTransfer(direction, bytesTransferred, percent, text);
-      UpdateProgress(direction, I());
+      UpdateProgress(direction, GetBytesTransferred());
     }
 
     public static byte[] Utf8Bom = new byte[] {(byte) 239, (byte) 187, (byte) 191};

@@ -193,7 +193,7 @@ namespace nsoftware.IPWorksS3
     internal CookieEntry entry;
     internal Header(CookieEntry entry) { this.entry = entry; }
     public string Field { get { return entry.Name(); } }
-    public string Value { get { return entry.K(); } }
+    public string Value { get { return entry.GetValue(); } }
   }
 
   /// <summary>Firewall (HTTP tunnel) settings.</summary>
@@ -230,11 +230,11 @@ namespace nsoftware.IPWorksS3
     public Certificate(byte[] encoded) : this(new CertificateEntry(encoded)) { }
     internal Certificate(CertificateEntry entry) { this.entry = entry; }
     internal CertificateEntry Unwrap() { return entry; }
-    public byte[] EncodedB { get { return entry.X509() != null ? entry.X509().RawData : entry.E(); } }
-    public string Subject { get { return entry.aj(); } }
-    public string Issuer { get { return entry.aU(); } }
-    public string Thumbprint { get { return entry.ap(); } }
-    public string ExpirationDate { get { return entry.aH(); } }
+    public byte[] EncodedB { get { return entry.X509() != null ? entry.X509().RawData : entry.GetEncoded(); } }
+    public string Subject { get { return entry.GetSubject(); } }
+    public string Issuer { get { return entry.GetIssuer(); } }
+    public string Thumbprint { get { return entry.GetThumbprint(); } }
+    public string ExpirationDate { get { return entry.GetExpirationDate(); } }
   }
 
   /// <summary>Error of the S3client component: the engine's code and message.</summary>
@@ -242,9 +242,9 @@ namespace nsoftware.IPWorksS3
   {
     private int code;
 
-    internal IPWorksS3S3clientException(LibraryException e) : base(e.h(), e)
+    internal IPWorksS3S3clientException(LibraryException e) : base(e.GetMessage(), e)
     {
-      code = e.G();
+      code = e.GetCode();
     }
 
     public int Code { get { return code; } }

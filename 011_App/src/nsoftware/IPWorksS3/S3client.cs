@@ -84,21 +84,21 @@ namespace nsoftware.IPWorksS3 {
 		private string rtk;
 		private bool rtk_pass;
 		private System.ComponentModel.License lob;
-		private OnBucketListHandler bdw;
-		private OnEndTransferHandler bdx;
-		private OnErrorHandler bdy;
-		private OnFragmentCompleteHandler bdz;
-		private OnHeaderHandler bea;
-		private OnLogHandler beb;
-		private OnMetadataListHandler bec;
-		private OnObjectListHandler bed;
-		private OnPartListHandler bee;
-		private OnPrefixListHandler bef;
-		private OnProgressHandler beg;
-		private OnSSLServerAuthenticationHandler beh;
-		private OnSSLStatusHandler bei;
-		private OnStartTransferHandler bej;
-		private OnTransferHandler bek;
+		private OnBucketListHandler onBucketList;
+		private OnEndTransferHandler onEndTransfer;
+		private OnErrorHandler onError;
+		private OnFragmentCompleteHandler onFragmentComplete;
+		private OnHeaderHandler onHeader;
+		private OnLogHandler onLog;
+		private OnMetadataListHandler onMetadataList;
+		private OnObjectListHandler onObjectList;
+		private OnPartListHandler onPartList;
+		private OnPrefixListHandler onPrefixList;
+		private OnProgressHandler onProgress;
+		private OnSSLServerAuthenticationHandler onSSLServerAuthentication;
+		private OnSSLStatusHandler onSSLStatus;
+		private OnStartTransferHandler onStartTransfer;
+		private OnTransferHandler onTransfer;
 		private Control invoker;
 		#endregion
 
@@ -131,16 +131,16 @@ namespace nsoftware.IPWorksS3 {
 				// These initial values must agree with the DefaultValue attributes on the matching
 				// properties (AccessKey "", Bucket "", Region "us-east-1", Timeout 60, Overwrite
 				// false). Otherwise the designer serializes values that only look like defaults.
-				obj.g("");
-				obj.X(0);
-				obj.f("");
+				obj.SetAccessKey("");
+				obj.SetAccessPolicy(0);
+				obj.SetBucket("");
 				obj.SetEncryptionAlgorithm(0);
-				obj.HS(0);
+				obj.SetFollowRedirects(0);
 				((App.Transfers.TransferBase)obj).SetLocalFilePath("");
 				obj.SetOverwrite(false);
-				obj.MA("us-east-1");
-				obj.MY("");
-				obj.WB(60);
+				obj.SetRegion("us-east-1");
+				obj.SetSecretKey("");
+				obj.SetTimeout(60);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -227,8 +227,8 @@ namespace nsoftware.IPWorksS3 {
 			// MethodImplOptions.Synchronized on an instance accessor locks the component instance,
 			// so concurrent add/remove calls cannot lose a handler. The same pattern applies to
 			// every event below.
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bdw += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bdw -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onBucketList += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onBucketList -= value; }
 		}
 
 		/// <summary>
@@ -240,12 +240,12 @@ namespace nsoftware.IPWorksS3 {
 		{
 			// Nothing is built when no handler is attached. The same null check guards every Fire
 			// method.
-			if (null != bdw)
+			if (null != onBucketList)
 			{
 				S3clientBucketListEventArgs e = new S3clientBucketListEventArgs();
 				// Each event argument carries the component's current charset, so string
 				// conversions inside the handler match ObjectData's encoding.
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._BucketName = bucketName;
 				e._CreationDate = creationDate;
 				e._OwnerId = ownerId;
@@ -256,9 +256,9 @@ namespace nsoftware.IPWorksS3 {
 					// marshalled to the control's thread and this call waits for it to finish.
 					// Otherwise the handler runs synchronously on the calling thread.
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bdw, e);
+						InvokeEvent(onBucketList, e);
 					else
-						bdw(this, e);
+						onBucketList(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -267,7 +267,7 @@ namespace nsoftware.IPWorksS3 {
 					// the core.
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the BucketList event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -284,30 +284,30 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fired when a document finishes transferring.")]
 		public event OnEndTransferHandler OnEndTransfer
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bdx += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bdx -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onEndTransfer += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onEndTransfer -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireEndTransfer(int direction) 
 		{
-			if (null != bdx)
+			if (null != onEndTransfer)
 			{
 				S3clientEndTransferEventArgs e = new S3clientEndTransferEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Direction = direction;
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bdx, e);
+						InvokeEvent(onEndTransfer, e);
 					else
-						bdx(this, e);
+						onEndTransfer(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the EndTransfer event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -322,25 +322,25 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Information about errors during data delivery.")]
 		public event OnErrorHandler OnError
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bdy += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bdy -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onError += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onError -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireError(int errorCode, string description) 
 		{
-			if (null != bdy)
+			if (null != onError)
 			{
 				S3clientErrorEventArgs e = new S3clientErrorEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bdy, e);
+						InvokeEvent(onError, e);
 					else
-						bdy(this, e);
+						onError(this, e);
 				}
 				catch (Exception exc)
 				{
@@ -348,7 +348,7 @@ namespace nsoftware.IPWorksS3 {
 					// failing Error handler would otherwise be invoked again for its own
 					// exception.
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the Error event handler: " + exc.Message);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -367,17 +367,17 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires after each part in an automatic multipart upload is complete.")]
 		public event OnFragmentCompleteHandler OnFragmentComplete
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bdz += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bdz -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onFragmentComplete += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onFragmentComplete -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireFragmentComplete(int fragmentNumber, int fragmentCount, bool[] interrupt) 
 		{
-			if (null != bdz)
+			if (null != onFragmentComplete)
 			{
 				S3clientFragmentCompleteEventArgs e = new S3clientFragmentCompleteEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._FragmentNumber = fragmentNumber;
 				e._FragmentCount = fragmentCount;
 				// The single-element array works as a by-reference flag. The handler sees the
@@ -386,15 +386,15 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bdz, e);
+						InvokeEvent(onFragmentComplete, e);
 					else
-						bdz(this, e);
+						onFragmentComplete(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the FragmentComplete event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				// Written back even when the handler threw. Whatever the handler set on _Interrupt
 				// before failing is still honoured.
@@ -411,31 +411,31 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fired every time a header line comes in.")]
 		public event OnHeaderHandler OnHeader
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bea += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bea -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onHeader += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onHeader -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireHeader(string field, string value) 
 		{
-			if (null != bea)
+			if (null != onHeader)
 			{
 				S3clientHeaderEventArgs e = new S3clientHeaderEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Field = field;
 				e._Value = value;
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bea, e);
+						InvokeEvent(onHeader, e);
 					else
-						bea(this, e);
+						onHeader(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the Header event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -450,32 +450,32 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires once for each log message.")]
 		public event OnLogHandler OnLog
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { beb += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { beb -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onLog += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onLog -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireLog(int logLevel, string message, string logType) 
 		{
-			if (null != beb)
+			if (null != onLog)
 			{
 				S3clientLogEventArgs e = new S3clientLogEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._LogLevel = logLevel;
 				e._Message = message;
 				e._LogType = logType;
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(beb, e);
+						InvokeEvent(onLog, e);
 					else
-						beb(this, e);
+						onLog(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the Log event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -489,31 +489,31 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires once for each metadata item returned when object information and metadata is retrieved.")]
 		public event OnMetadataListHandler OnMetadataList
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bec += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bec -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onMetadataList += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onMetadataList -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireMetadataList(string name, string value) 
 		{
-			if (null != bec)
+			if (null != onMetadataList)
 			{
 				S3clientMetadataListEventArgs e = new S3clientMetadataListEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Name = name;
 				e._Value = value;
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bec, e);
+						InvokeEvent(onMetadataList, e);
 					else
-						bec(this, e);
+						onMetadataList(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the MetadataList event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -528,17 +528,17 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires once for each object, object version, or multipart upload returned when listing such items.")]
 		public event OnObjectListHandler OnObjectList
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bed += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bed -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onObjectList += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onObjectList -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireObjectList(string bucketName, string objectName, string lastModified, long size, string ETag, string ownerId, string ownerName, string uploadId, string versionId, bool latestVersion, bool deleted) 
 		{
-			if (null != bed)
+			if (null != onObjectList)
 			{
 				S3clientObjectListEventArgs e = new S3clientObjectListEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._BucketName = bucketName;
 				e._ObjectName = objectName;
 				e._LastModified = lastModified;
@@ -553,15 +553,15 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bed, e);
+						InvokeEvent(onObjectList, e);
 					else
-						bed(this, e);
+						onObjectList(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the ObjectList event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -575,17 +575,17 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires once for every part returned when listing a multipart upload's parts.")]
 		public event OnPartListHandler OnPartList
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bee += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bee -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onPartList += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onPartList -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FirePartList(int partNumber, string objectName, string lastModified, long size, string ETag, string ownerId, string ownerName) 
 		{
-			if (null != bee)
+			if (null != onPartList)
 			{
 				S3clientPartListEventArgs e = new S3clientPartListEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._PartNumber = partNumber;
 				e._ObjectName = objectName;
 				e._LastModified = lastModified;
@@ -596,15 +596,15 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bee, e);
+						InvokeEvent(onPartList, e);
 					else
-						bee(this, e);
+						onPartList(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the PartList event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -618,31 +618,31 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires once for each common prefix returned when listing objects.")]
 		public event OnPrefixListHandler OnPrefixList
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bef += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bef -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onPrefixList += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onPrefixList -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FirePrefixList(string bucketName, string prefix) 
 		{
-			if (null != bef)
+			if (null != onPrefixList)
 			{
 				S3clientPrefixListEventArgs e = new S3clientPrefixListEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._BucketName = bucketName;
 				e._Prefix = prefix;
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bef, e);
+						InvokeEvent(onPrefixList, e);
 					else
-						bef(this, e);
+						onPrefixList(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the PrefixList event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -656,17 +656,17 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fires during an upload or download to indicate transfer progress.")]
 		public event OnProgressHandler OnProgress
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { beg += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { beg -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onProgress += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onProgress -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireProgress(int direction, long bytesTransferred, long totalBytes, int percentDone) 
 		{
-			if (null != beg)
+			if (null != onProgress)
 			{
 				S3clientProgressEventArgs e = new S3clientProgressEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._TotalBytes = totalBytes;
@@ -674,15 +674,15 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(beg, e);
+						InvokeEvent(onProgress, e);
 					else
-						beg(this, e);
+						onProgress(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the Progress event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -709,17 +709,17 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fired after the server presents its certificate to the client.")]
 		public event OnSSLServerAuthenticationHandler OnSSLServerAuthentication
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { beh += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { beh -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onSSLServerAuthentication += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onSSLServerAuthentication -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) 
 		{
-			if (null != beh)
+			if (null != onSSLServerAuthentication)
 			{
 				S3clientSSLServerAuthenticationEventArgs e = new S3clientSSLServerAuthenticationEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -730,15 +730,15 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(beh, e);
+						InvokeEvent(onSSLServerAuthentication, e);
 					else
-						beh(this, e);
+						onSSLServerAuthentication(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				// Copied back even if the handler threw, so a false set before the exception still
 				// rejects the certificate.
@@ -755,30 +755,30 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Shows the progress of the secure connection.")]
 		public event OnSSLStatusHandler OnSSLStatus
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bei += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bei -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onSSLStatus += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onSSLStatus -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireSSLStatus(string message) 
 		{
-			if (null != bei)
+			if (null != onSSLStatus)
 			{
 				S3clientSSLStatusEventArgs e = new S3clientSSLStatusEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Message = message;
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bei, e);
+						InvokeEvent(onSSLStatus, e);
 					else
-						bei(this, e);
+						onSSLStatus(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the SSLStatus event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -794,30 +794,30 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fired when a document starts transferring (after the headers).")]
 		public event OnStartTransferHandler OnStartTransfer
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bej += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bej -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onStartTransfer += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onStartTransfer -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireStartTransfer(int direction) 
 		{
-			if (null != bej)
+			if (null != onStartTransfer)
 			{
 				S3clientStartTransferEventArgs e = new S3clientStartTransferEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Direction = direction;
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bej, e);
+						InvokeEvent(onStartTransfer, e);
 					else
-						bej(this, e);
+						onStartTransfer(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the StartTransfer event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -831,17 +831,17 @@ namespace nsoftware.IPWorksS3 {
 		[Description("Fired while a document transfers (delivers document).")]
 		public event OnTransferHandler OnTransfer
 		{
-			[MethodImpl(MethodImplOptions.Synchronized)] add { bek += value; }
-			[MethodImpl(MethodImplOptions.Synchronized)] remove { bek -= value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] add { onTransfer += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)] remove { onTransfer -= value; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]		
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) 
 		{
-			if (null != bek)
+			if (null != onTransfer)
 			{
 				S3clientTransferEventArgs e = new S3clientTransferEventArgs();
-				e.Charset = ((App.Transfers.ICharsetSource)obj).T();
+				e.Charset = ((App.Transfers.ICharsetSource)obj).GetCharset();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -849,15 +849,15 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 					if ((null != invoker) && (invoker.InvokeRequired))
-						InvokeEvent(bek, e);
+						InvokeEvent(onTransfer, e);
 					else
-						bek(this, e);
+						onTransfer(this, e);
 				}
 				catch (Exception exc)
 				{
 					App.Transfers.LibraryException ert = new App.Transfers.LibraryException(exc, -1, "An unhandled error occurred in the Transfer event handler: " + exc.Message);
 					ReportEventError(ert);
-					obj.U(ert);
+					obj.SetEventError(ert);
 				}
 				} 
 		}
@@ -870,12 +870,12 @@ namespace nsoftware.IPWorksS3 {
 		/// </summary>
 		private void ReportEventError(App.Transfers.LibraryException ce)
 		{
-			if (null != bdy) 
+			if (null != onError) 
 			{
 				S3clientErrorEventArgs e = new S3clientErrorEventArgs();
-				e._ErrorCode = ce.G();
-				e._Description = ce.h();
-				bdy(this, e);
+				e._ErrorCode = ce.GetCode();
+				e._Description = ce.GetMessage();
+				onError(this, e);
 			}
 		}
 
@@ -901,7 +901,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				IAsyncResult ar = invoker.BeginInvoke(onEventDelegate, new object[] {this, onEventArgs});
 				while (!ar.IsCompleted)
-					App.Transfers.AsyncWaitHelper.A(syncObj, 10);
+					App.Transfers.AsyncWaitHelper.Wait(syncObj, 10);
 				// EndInvoke rethrows any exception from the handler. The calling Fire method
 				// catches it and reports it like a direct-call failure.
 				invoker.EndInvoke(ar);
@@ -1031,11 +1031,11 @@ namespace nsoftware.IPWorksS3 {
 			// marshalling, is unaffected.
 			set
 			{
-				obj.J(value);
+				obj.SetSyncRoot(value);
 			}
 			get
 			{
-				return ((App.Transfers.ICharsetSource)obj).C();
+				return ((App.Transfers.ICharsetSource)obj).GetSyncRoot();
 			}
 		}
 		#endregion //Delegates
@@ -1058,7 +1058,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.V();
+					return obj.GetAccessKey();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1071,7 +1071,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.g(value);
+					obj.SetAccessKey(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1092,7 +1092,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return (S3clientAccessPolicies)obj.X();
+					return (S3clientAccessPolicies)obj.GetAccessPolicy();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1103,7 +1103,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.X((int)value);
+					obj.SetAccessPolicy((int)value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1128,7 +1128,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.p();
+					return obj.GetBucket();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1139,7 +1139,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.f(value);
+					obj.SetBucket(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1164,7 +1164,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					// A new wrapper is built on every get. Callers keep no stale snapshot, but two
 					// reads return different wrapper instances.
-					return new S3BucketList(obj.N(), true);
+					return new S3BucketList(obj.GetBuckets(), true);
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1189,7 +1189,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.T();
+					return obj.GetContentDisposition();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1200,7 +1200,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.Y(value);
+					obj.SetContentDisposition(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1225,7 +1225,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.m();
+					return obj.GetContentType();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1236,7 +1236,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.b(value);
+					obj.SetContentType(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1332,7 +1332,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					App.Transfers.FirewallSettings ret = obj.HE();
+					App.Transfers.FirewallSettings ret = obj.GetFirewall();
 					// A null value from the core stays null instead of becoming an empty wrapper.
 					// Firewall, Proxy and the certificate properties all follow this rule.
 					return ret == null ? null : new Firewall(ret);
@@ -1347,7 +1347,7 @@ namespace nsoftware.IPWorksS3 {
 				try
 				{
 						// Setting null is forwarded as null, not as an empty settings object.
-						obj.sx((value == null)? null : value.Unwrap());
+						obj.SetFirewall((value == null)? null : value.Unwrap());
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1378,7 +1378,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return (S3clientFollowRedirects)obj.gg();
+					return (S3clientFollowRedirects)obj.GetFollowRedirects();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1389,7 +1389,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.HS((int)value);
+					obj.SetFollowRedirects((int)value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1415,7 +1415,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.Mk();
+					return obj.IsIdle();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1476,7 +1476,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.Hu();
+					return obj.GetLocalHost();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1487,7 +1487,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.sH(value);
+					obj.SetLocalHost(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1510,7 +1510,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return new S3MetadataList(obj.ol(), false);
+					return new S3MetadataList(obj.GetMetadata(), false);
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1534,7 +1534,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oV();
+					return obj.GetObjectData();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1547,7 +1547,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					// The array is cloned, so changing the caller's buffer after assignment does
 					// not alter the data to upload. A null value is forwarded as null.
-					obj.MW(value == null ? (byte[])null : (byte[])value.Clone());
+					obj.SetObjectData(value == null ? (byte[])null : (byte[])value.Clone());
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1573,7 +1573,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					// Decoded with the component's charset. For non-text payloads, use ObjectDataB
 					// to get the exact bytes.
-					return App.Transfers.ByteStringConverter.h(obj.oV(), ((App.Transfers.ICharsetSource)obj).T());
+					return App.Transfers.ByteStringConverter.GetString(obj.GetObjectData(), ((App.Transfers.ICharsetSource)obj).GetCharset());
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1586,7 +1586,7 @@ namespace nsoftware.IPWorksS3 {
 				{
 					// Encoded with the same charset used by the getter, so a set followed by a get
 					// returns the same string for that charset.
-					obj.MW(App.Transfers.ByteStringConverter.G(value, ((App.Transfers.ICharsetSource)obj).T()));
+					obj.SetObjectData(App.Transfers.ByteStringConverter.GetBytes(value, ((App.Transfers.ICharsetSource)obj).GetCharset()));
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1602,7 +1602,7 @@ namespace nsoftware.IPWorksS3 {
 		{
 			try
 			{
-					obj.MW(App.Transfers.ByteSegmentHelper.Y(value, offset, length));
+					obj.SetObjectData(App.Transfers.ByteSegmentHelper.CopyRange(value, offset, length));
 			}
 			catch(App.Transfers.LibraryException ep)
 			{
@@ -1625,7 +1625,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oa();
+					return obj.GetObjectDelimiter();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1636,7 +1636,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MM(value);
+					obj.SetObjectDelimiter(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1661,7 +1661,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oX();
+					return obj.GetObjectMarker();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1672,7 +1672,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.Mg(value);
+					obj.SetObjectMarker(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1697,7 +1697,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oK();
+					return obj.GetObjectPrefix();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1708,7 +1708,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MX(value);
+					obj.SetObjectPrefix(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1731,7 +1731,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return new S3ObjectList(obj.oo(), true);
+					return new S3ObjectList(obj.GetObjects(), true);
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1757,7 +1757,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oG();
+					return obj.GetOtherHeaders();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1768,7 +1768,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MI(value);
+					obj.SetOtherHeaders(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1827,7 +1827,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return new HeaderList(obj.gX(), true);
+					return new HeaderList(obj.GetParsedHeaders(), true);
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1852,7 +1852,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oy();
+					return obj.GetPartMarker();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1863,7 +1863,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.Mk(value);
+					obj.SetPartMarker(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1886,7 +1886,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return new S3PartList(obj.oH(), true);
+					return new S3PartList(obj.GetParts(), true);
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1910,7 +1910,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					App.Transfers.ProxySettings ret = obj.MA();
+					App.Transfers.ProxySettings ret = obj.GetProxy();
 					return ret == null ? null : new Proxy(ret);
 				}
 				catch(App.Transfers.LibraryException ee)
@@ -1922,7 +1922,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-						obj.ID((value == null)? null : value.Unwrap());
+						obj.SetProxy((value == null)? null : value.Unwrap());
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -1952,7 +1952,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return new QueryParamList(obj.op(), false);
+					return new QueryParamList(obj.GetQueryParams(), false);
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1977,7 +1977,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.os();
+					return obj.GetRange();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -1988,7 +1988,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MU(value);
+					obj.SetRange(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2013,7 +2013,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oW();
+					return obj.GetRegion();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2024,7 +2024,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MA(value);
+					obj.SetRegion(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2049,7 +2049,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oT();
+					return obj.GetSecretKey();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2060,7 +2060,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MY(value);
+					obj.SetSecretKey(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2085,7 +2085,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return (S3clientServiceProviders)obj.Vy();
+					return (S3clientServiceProviders)obj.GetServiceProvider();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2096,7 +2096,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.gg((int)value);
+					obj.SetServiceProvider((int)value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2121,7 +2121,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					App.Transfers.CertificateEntry ret = obj.Hk();
+					App.Transfers.CertificateEntry ret = obj.GetSSLAcceptServerCert();
 					return ret == null ? null : new Certificate(ret);
 				}
 				catch(App.Transfers.LibraryException ee)
@@ -2133,7 +2133,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-						obj.sM((value == null)? null : value.Unwrap());
+						obj.SetSSLAcceptServerCert((value == null)? null : value.Unwrap());
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2162,7 +2162,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					App.Transfers.CertificateEntry ret = obj.Wk();
+					App.Transfers.CertificateEntry ret = obj.GetSSLCert();
 					return ret == null ? null : new Certificate(ret);
 				}
 				catch(App.Transfers.LibraryException ee)
@@ -2174,7 +2174,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-						obj.WQ((value == null)? null : value.Unwrap());
+						obj.SetSSLCert((value == null)? null : value.Unwrap());
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2203,7 +2203,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					App.Transfers.CertificateEntry ret = obj.HO();
+					App.Transfers.CertificateEntry ret = obj.GetSSLServerCert();
 					return ret == null ? null : new Certificate(ret);
 				}
 				catch(App.Transfers.LibraryException ee)
@@ -2267,7 +2267,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return ((App.Transfers.IEventPumpOptions)obj).m();
+					return ((App.Transfers.IEventPumpOptions)obj).GetTimeout();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2278,7 +2278,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.WB(value);
+					obj.SetTimeout(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2304,7 +2304,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oc();
+					return obj.GetUseSSL();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2315,7 +2315,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MO(value);
+					obj.SetUseSSL(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2343,7 +2343,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oB();
+					return obj.GetUseVirtualHosting();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2354,7 +2354,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MJ(value);
+					obj.SetUseVirtualHosting(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2379,7 +2379,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oq();
+					return obj.GetVersionId();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2390,7 +2390,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.ME(value);
+					obj.SetVersionId(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2411,7 +2411,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oF();
+					return obj.GetVersioningEnabled();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2422,7 +2422,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.Mt(value);
+					obj.SetVersioningEnabled(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2447,7 +2447,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					return obj.oD();
+					return obj.GetVersionMarker();
 				}
 				catch(App.Transfers.LibraryException ee)
 				{
@@ -2458,7 +2458,7 @@ namespace nsoftware.IPWorksS3 {
 			{
 				try
 				{
-					obj.MQ(value);
+					obj.SetVersionMarker(value);
 				}
 				catch(App.Transfers.LibraryException ep)
 				{
@@ -2481,7 +2481,7 @@ namespace nsoftware.IPWorksS3 {
 		    RTKCheck();
 			try
 			{
-				obj.L(objectName, uploadId);
+				obj.AbortMultipartUpload(objectName, uploadId);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2499,7 +2499,7 @@ namespace nsoftware.IPWorksS3 {
 		    RTKCheck();
 			try
 			{
-				obj.E(name, value);
+				obj.AddMetadata(name, value);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2517,7 +2517,7 @@ namespace nsoftware.IPWorksS3 {
 		    RTKCheck();
 			try
 			{
-				obj.m(name, value);
+				obj.AddQueryParam(name, value);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2535,7 +2535,7 @@ namespace nsoftware.IPWorksS3 {
 		    RTKCheck();
 			try
 			{
-				return obj.Vl();
+				return obj.BucketExists();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2553,7 +2553,7 @@ namespace nsoftware.IPWorksS3 {
 		    RTKCheck();
 			try
 			{
-				obj.D(objectName, uploadId);
+				obj.CompleteMultipartUpload(objectName, uploadId);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2585,7 +2585,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				return obj.m(configurationString);
+				return obj.Config(configurationString);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2603,7 +2603,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.C(srcObjectName, destBucket, destObjectName);
+				obj.CopyObject(srcObjectName, destBucket, destObjectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2621,7 +2621,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.b(srcObjectName, destBucket, destObjectName, destPartNumber, destUploadId);
+				obj.CopyPart(srcObjectName, destBucket, destObjectName, destPartNumber, destUploadId);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2639,7 +2639,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.Vo();
+				obj.CreateBucket();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2657,7 +2657,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.MP(objectName);
+				obj.CreateObject(objectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2675,7 +2675,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.VV();
+				obj.DeleteBucket();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2693,7 +2693,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.ML(objectName);
+				obj.DeleteObject(objectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2713,7 +2713,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				((App.Transfers.IEventPumpOptions)obj).z();
+				((App.Transfers.IEventPumpOptions)obj).DoEvents();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2731,7 +2731,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				return obj.Va();
+				return obj.GetBucketLocation();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2749,7 +2749,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				return obj.T(objectName, expires);
+				return obj.GetLink(objectName, expires);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2767,7 +2767,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.Mn(objectName);
+				obj.GetObject(objectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2785,7 +2785,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.MZ(objectName);
+				obj.GetObjectInfo(objectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2821,7 +2821,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.VX();
+				obj.ListBuckets();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2839,7 +2839,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.VK();
+				obj.ListMultipartUploads();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2857,7 +2857,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.Vu();
+				obj.ListObjects();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2875,7 +2875,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.o(objectName, uploadId);
+				obj.ListParts(objectName, uploadId);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2893,7 +2893,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.VG();
+				obj.ListVersions();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2929,7 +2929,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.oZ();
+				obj.ResetHeaders();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -2947,7 +2947,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.u(httpMethod, objectName, requestBody);
+				obj.SendCustomRequest(httpMethod, objectName, requestBody);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -3008,7 +3008,7 @@ if (configurationString == "NodeID")
 			{
 				// The returned id is what UploadPart, ListParts, CompleteMultipartUpload and
 				// AbortMultipartUpload expect as their uploadId.
-				return obj.gW(objectName);
+				return obj.StartMultipartUpload(objectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -3027,7 +3027,7 @@ if (configurationString == "NodeID")
 			try
 			{
 				// Applies the current AccessPolicy value, so set AccessPolicy before calling.
-				obj.VH();
+				obj.UpdateBucketACL();
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -3046,7 +3046,7 @@ if (configurationString == "NodeID")
 			try
 			{
 				// Also sends the current AccessPolicy value, so set it first.
-				obj.gM(objectName);
+				obj.UpdateObjectACL(objectName);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
@@ -3064,7 +3064,7 @@ if (configurationString == "NodeID")
 		    RTKCheck();
 			try
 			{
-				obj.T(objectName, partNumber, uploadId);
+				obj.UploadPart(objectName, partNumber, uploadId);
 			}
 			catch(App.Transfers.LibraryException ee)
 			{
