@@ -36,7 +36,7 @@ public class SslclientTests {
 		client.OnDataIn += (s, e) => { line = e.Text; eol = e.EOL; got.Set(); };
 		using (Peer peer = TlsEcho()) {
 			engine.Gb(new byte[] { 13, 10 });
-			engine.g("127.0.0.1", peer.Port);
+			engine.ConnectTo("127.0.0.1", peer.Port);
 			engine.br("hello");
 			Assert.True(got.Wait(5000));
 			engine.nl();
@@ -52,7 +52,7 @@ public class SslclientTests {
 		int connected = -1;
 		client.OnConnected += (s, e) => connected = e.StatusCode;
 		using (Peer peer = TlsEcho()) {
-			EngineException2 ex = Assert.Throws<EngineException2>(() => EngineOf(client).g("127.0.0.1", peer.Port));
+			EngineException2 ex = Assert.Throws<EngineException2>(() => EngineOf(client).ConnectTo("127.0.0.1", peer.Port));
 			Assert.Equal(270, ex.getCode());
 		}
 		Assert.Equal(270, connected);

@@ -6,7 +6,7 @@ namespace FtpClient {
 	/// <summary>
 	/// ConnectionBase under FtpSession's names, and the event side of a connection opened with
 	/// i(true, …) after XT(true) (the FTP data connection): its events run on a thread of their
-	/// own — the ready event ReadSourceData once connected, then, while ID(true) lets data go to
+	/// own — the ready event ReadSourceData once connected, then, while SetAcceptsData(true) lets data go to
 	/// the engine, OnDataReceived with what arrives (a line at a time when a line end is set), and
 	/// OnFinished when the peer (or the engine's own event) closes it. The session meanwhile waits
 	/// in sR(), which lets go of the shared lock so that those events can reach it.
@@ -109,7 +109,7 @@ namespace FtpClient {
 					}
 					readerIdle = false;
 					if (lineWanted) {
-						// GetLine (qj) waits for this line: it does not go to OnDataReceived.
+						// GetLine waits for this line: it does not go to OnDataReceived.
 						byte[] wanted = socket.TakeLine(eol.Length > 0 ? eol : ISyncRootProvider.Crlf);
 						if (wanted != null) {
 							wantedLine = wanted;

@@ -35,11 +35,11 @@ namespace FtpClient {
 		public void EU(string value) { SetProductName(value); }
 		public int NT() { return Nj() == 0 ? 8192 : Nj(); }
 		/// <summary>
-		/// ID(true): received data is for the engine itself, not replies: it stays in the receive
+		/// SetAcceptsData(true): received data is for the engine itself, not replies: it stays in the receive
 		/// buffer (lba) for the engine to take, or, on a connection whose events run on their own
-		/// thread (XT), goes to OnDataReceived. ID(false): back to replies / no data events.
+		/// thread (XT), goes to OnDataReceived. SetAcceptsData(false): back to replies / no data events.
 		/// </summary>
-		public void ID(bool hold) { holding = hold; }
+		public void SetAcceptsData(bool hold) { holding = hold; }
 		internal SocketState lba { get { return socket; } }
 		/// <summary>Sends text, or bytes, as they are.</summary>
 		public void i(string text) { u(ByteArrayHelper.ToBytes(text)); }
@@ -116,7 +116,7 @@ namespace FtpClient {
 		/// One step of waiting for the connection: a received line is handled (DoEvents); else the
 		/// caller waits a moment with the lock let go, so that another thread's events (the data
 		/// connection's, see ConnectionBase.Ftp.cs) can come in. A connection whose events run on
-		/// their own thread only waits. While holding (ID(true)), received bytes are only added to
+		/// their own thread only waits. While holding (SetAcceptsData(true)), received bytes are only added to
 		/// the receive buffer (lba) for the engine to take.
 		/// </summary>
 		public void sR() {

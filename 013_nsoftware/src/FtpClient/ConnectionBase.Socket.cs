@@ -8,12 +8,12 @@ namespace FtpClient {
 	/// <summary>
 	/// ConnectionBase as a plain TCP (or TLS) client whose events run on a thread of their own, under
 	/// the names the Sslclient and Telnet engines (SslEngine, ProtocolEngine) and the Sslserver's
-	/// connections call: connect (na), send (bC/mO/Ge, ml, br, GG, Gm), the received data as
-	/// OnDataReceived while AcceptData is on (ID/qZ/Nm), in records (GL) or lines (EOL), GetLine
-	/// (qj) and StartSSL (cy).
+	/// connections call: connect (DoConnect), send (bC/SendBytes/Ge, ml, br, GG, SetSendStream), the received data as
+	/// OnDataReceived while AcceptData is on (SetAcceptsData/qZ/Nm), in records (ChangeRecordLength) or lines (EOL), GetLine
+	/// and StartSSL.
 	/// </summary>
 	internal abstract partial class ConnectionBase {
-		/// <summary>Set while na() connects: OpenConnection's Connected report waits for TLS.</summary>
+		/// <summary>Set while DoConnect() connects: OpenConnection's Connected report waits for TLS.</summary>
 		protected internal bool connecting;
 		private int bytesSent;
 
@@ -25,7 +25,7 @@ namespace FtpClient {
 		/// ReadSourceData (ReadyToSend), then what is received. A failed TLS handshake is reported as
 		/// Connected with its error and raised.
 		/// </summary>
-		public void na() {
+		public void DoConnect() {
 			if (IsConnected()) throw new EngineException2(10000, "Already connected.");
 			connecting = true;
 			bool opened = false;
@@ -49,7 +49,7 @@ namespace FtpClient {
 		}
 
 		/// <summary>Starts TLS on the connection now; the events are held meanwhile. A secured connection stays as it is.</summary>
-		public void cy() {
+		public void StartSSL() {
 			if (!IsConnected()) throw new EngineException2(107, "Not connected.");
 			if (socket.Stream is SslStream) return;
 			bool wasHolding = holding;
@@ -65,14 +65,14 @@ namespace FtpClient {
 
 		/// <summary>Whether received data is handed on (AcceptData).</summary>
 		public bool AcceptsData() { return holding; }
-		public void qZ() { ID(false); }
-		public void Nm() { ID(true); }
+		public void qZ() { SetAcceptsData(false); }
+		public void Nm() { SetAcceptsData(true); }
 
-		public int pJ() { return bytesSent; }
+		public int GetBytesSent() { return bytesSent; }
 		/// <summary>Whether data can be sent (ReadyToSend).</summary>
-		public bool NV() { return IsConnected(); }
+		public bool GetReadyToSend() { return IsConnected(); }
 		public byte[] Nq() { return GetEol(); }
-		public bool cX() { return lineMode; }
+		public bool GetSingleLineMode() { return lineMode; }
 		public void mZ(int port) { SetLocalPort(port); }
 		/// <summary>The local port: the one the connection is bound to while connected.</summary>
 		public int pQ() { return IsConnected() ? ((IPEndPoint) socket.Client.Client.LocalEndPoint).Port : GetLocalPort(); }
@@ -80,15 +80,15 @@ namespace FtpClient {
 		public void SetLinger(bool value) { GW(value); }
 
 		/// <summary>Received data in records of this many bytes (0: as it comes, or by EOL).</summary>
-		public int ND() { return recordLength; }
-		public void GQ(int length) { recordLength = length; }
-		public void GL(int length) { recordLength = length; }
+		public int GetRecordLength() { return recordLength; }
+		public void SetRecordLength(int length) { recordLength = length; }
+		public void ChangeRecordLength(int length) { recordLength = length; }
 		public int GetMaxLineLength() { return maxLineLength; }
 		public void SetMaxLineLength(int length) { maxLineLength = length; }
 
 		public void Ge(byte[] data) { SendData(data); }
 		public void bC(byte[] data) { SendData(data); }
-		public void mO(byte[] data) { SendData(data); }
+		public void SendBytes(byte[] data) { SendData(data); }
 		public void ml(string text) { SendData(StringConverter.i(text, GetCharset())); }
 		public void br(string text) { SendData(StringConverter.i(text + "\r\n", GetCharset())); }
 
@@ -103,14 +103,14 @@ namespace FtpClient {
 		}
 
 		/// <summary>Sends what the stream holds, to its end.</summary>
-		public void Gm(MessageStream source) {
+		public void SetSendStream(MessageStream source) {
 			byte[] buffer = new byte[65536];
 			int read;
 			while ((read = source.Read(buffer, 0, buffer.Length)) > 0) SendData(ByteArrayHelper.u(buffer, 0, read));
 		}
 
 		/// <summary>Received data goes to this stream instead of the DataIn event.</summary>
-		public void Ix(MessageStream target) { AttachStream(target); }
+		public void SetReceiveStream(MessageStream target) { AttachStream(target); }
 
 		/// <summary>Sends the bytes as they are; BytesSent is their count.</summary>
 		internal virtual void SendData(byte[] data) {
@@ -123,7 +123,7 @@ namespace FtpClient {
 		/// The next line received (up to EOL, CRLF when none is set), waited for up to the timeout;
 		/// that line does not go to DataIn.
 		/// </summary>
-		public string qj() {
+		public string GetLine() {
 			long deadline = DateFormatter2.sk() + (GetTimeout() == 0 ? int.MaxValue : GetTimeout() * 1000L);
 			wantedLine = null;
 			lineWanted = true;

@@ -51,7 +51,7 @@ namespace FtpClient {
 		public void L(bool value) { sslShutdownFirst = value; }
 		public void h(string file) { logFile = file ?? ""; }
 		/// <summary>Line mode: received data goes to the engine a line (eol) at a time.</summary>
-		public void XQ(bool value) { lineMode = value; }
+		public void SetSingleLineMode(bool value) { lineMode = value; }
 		public void XH(bool value) { reuseSslSession = value; }
 		/// <summary>Whether the connection's events run on a thread of their own once it is connected.</summary>
 		public void XT(bool value) { ownEventThread = value; }

@@ -94,7 +94,7 @@ namespace FtpClient {
             dataConnection = new LocalFileTransfer(this, mpn);
             GP(21);
             this.Gb(ISyncRootProvider.f);
-            XQ(true);
+            SetSingleLineMode(true);
             this.currentAction = 0;
             transferType = 0;
             passiveMode = false;
@@ -1459,7 +1459,7 @@ namespace FtpClient {
                 // !! Won't break from infinite loop until proper response received
                 do {
                     ((ConnectionBase)this).nZ();
-                    ID(false);
+                    SetAcceptsData(false);
                     OnTrail(1, base.a);
                     waiting = ((base.a.Length == 0) || (multilineBanner && !char.IsDigit(base.a[0])));
                 }

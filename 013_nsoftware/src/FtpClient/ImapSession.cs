@@ -545,7 +545,7 @@ namespace FtpClient {
 					throw new EngineException2(311, "The IMAP server does not support IDLE.");
 				QueueAction(4);
 				SendCommand("IDLE", null, null, null, false);
-				ID(true);
+				SetAcceptsData(true);
 				currentAction = 53;
 				idleTag = ByteArrayHelper.Ph(tagCounter);
 			}
@@ -1548,7 +1548,7 @@ namespace FtpClient {
 									int d = off - n;
 									d = System.Math.Min(d, NT());
 									lbv.kU(d);
-									ID(true);
+									SetAcceptsData(true);
 									sR();
 									if (lba.T() > 0) 
 									{
@@ -1561,7 +1561,7 @@ namespace FtpClient {
 										temp1.vI(line);
 									}
 								}
-								ID(false);
+								SetAcceptsData(false);
 							}
 							if (currentAction != 19)
 								pm(1); 
@@ -2772,11 +2772,11 @@ namespace FtpClient {
 
 		private void EndIdle(bool t)
 		{
-			ID(false);
+			SetAcceptsData(false);
 			currentAction = 55;
 			this.i("DONE\r\n");
 			JW(0, "DONE");
-			ID(true);
+			SetAcceptsData(true);
 			while (currentAction != 0 && t) sR();
 			if (disconnectAfterIdle && t)
 			{
@@ -3441,7 +3441,7 @@ namespace FtpClient {
 					finally 
 					{
 						base.a = null;
-						if (af[0]) EndIdle(false); else ID(true);
+						if (af[0]) EndIdle(false); else SetAcceptsData(true);
 					}
 				}
 			} 
@@ -3461,7 +3461,7 @@ namespace FtpClient {
 					}	else {
 						bool[] af = new bool[1];
 						FireIdleInfo(base.a, af);
-						ID(true);
+						SetAcceptsData(true);
 					}
 					base.a = null;
 				}
@@ -3469,7 +3469,7 @@ namespace FtpClient {
 			if (lbv.Ip() > 0)
 			{
 				lbv.kU(lbv.Ip() - t.Length);
-				if (lbv.Ip() == 0)  ID(false);
+				if (lbv.Ip() == 0)  SetAcceptsData(false);
 			}
 		}
 

@@ -24,7 +24,7 @@ namespace FtpClient {
 		public ProtocolEngine(object owner, object syncRoot) : base(owner, syncRoot) {
 			events = owner as ITelnetEvents;
 			SetRemotePort(23);
-			ID(true);
+			SetAcceptsData(true);
 		}
 
 		public new bool Nc() { return AcceptsData(); }
@@ -33,7 +33,7 @@ namespace FtpClient {
 		public override void Connect() {
 			state = 1;
 			buffer.SetLength(0);
-			na();
+			DoConnect();
 		}
 		public override void Disconnect() { i(false, false); }
 		public override void ResetSession() { Disconnect(); }

@@ -114,21 +114,21 @@ namespace FtpClient {
 		protected internal void ApplyDefaults(ConnectionBase connection) {
 			connection.SetEol(defaultEol);
 			connection.SetMaxLineLength(defaultMaxLineLength);
-			connection.XQ(defaultSingleLineMode);
+			connection.SetSingleLineMode(defaultSingleLineMode);
 		}
 
 		// The component's calls on a connection, by id (ConnectionBase.Socket.cs does the work).
-		public void ChangeRecordLength(string connectionId, int length) { Connection(connectionId).GL(length); }
+		public void ChangeRecordLength(string connectionId, int length) { Connection(connectionId).ChangeRecordLength(length); }
 		public void Disconnect(string connectionId) { Connection(connectionId).i(false, false); }
 		public void Interrupt(string connectionId) { Connection(connectionId).Interrupt(); }
 		public void PauseData(string connectionId) { Connection(connectionId).qZ(); }
 		public void ProcessData(string connectionId) { Connection(connectionId).Nm(); }
 		public void Send(string connectionId, byte[] data) { Connection(connectionId).bC(data); }
-		public void SendBytes(string connectionId, byte[] data) { Connection(connectionId).mO(data); }
+		public void SendBytes(string connectionId, byte[] data) { Connection(connectionId).SendBytes(data); }
 		public void SendText(string connectionId, string text) { Connection(connectionId).ml(text); }
 		public new void SendLine(string connectionId, string text) { Connection(connectionId).br(text); }
 		public void SendFile(string connectionId, string file) { Connection(connectionId).GG(file); }
-		public void SetUploadStream(string connectionId, MessageStream stream) { Connection(connectionId).Gm(stream); }
+		public void SetUploadStream(string connectionId, MessageStream stream) { Connection(connectionId).SetSendStream(stream); }
 
 		private ConnectionBase Connection(string connectionId) {
 			ConnectionBase connection = aF(connectionId);

@@ -89,7 +89,7 @@ namespace FtpClient {
 			SetRemoteHost(host);
 			bT(socket);
 			XT(true);
-			ID(true);
+			SetAcceptsData(true);
 		}
 
 		string IPeerInfo.F() { return connectionId; }

@@ -19,22 +19,22 @@ namespace FtpClient {
 		public SslEngine(object owner, object syncRoot) : base(owner, syncRoot) {
 			events = owner as ISocketEvents;
 			SetSSLStartMode(1);
-			ID(true);
+			SetAcceptsData(true);
 		}
 
-		public new bool Nc() { return AcceptsData(); }
+		public bool GetAcceptData() { return AcceptsData(); }
 		/// <summary>Connected: true connects, false disconnects.</summary>
 		public new void pn(bool connect) { SetConnected(connect); }
-		public override void Connect() { na(); }
+		public override void Connect() { DoConnect(); }
 		public override void Disconnect() { i(false, false); }
 		public override void ResetSession() { Disconnect(); }
 		/// <summary>The events run on their own thread: DoEvents only gives them a moment.</summary>
 		public override void DoEvents() { Thread.Sleep(10); }
 
-		public void g(string host, int port) {
+		public void ConnectTo(string host, int port) {
 			SetRemoteHost(host);
 			SetRemotePort(port);
-			na();
+			DoConnect();
 		}
 
 		public override void OnConnected(int statusCode, string description) {

@@ -38,7 +38,7 @@ namespace FtpClient {
 		}
 
 		/// <summary>The server's events start with the handshake: received data is the engine's.</summary>
-		public void M() { ID(true); }
+		public void M() { SetAcceptsData(true); }
 		public object u() { return mpn(); }
 
 		/// <summary>Line mode of the connection (DataIn a line at a time).</summary>

@@ -78,7 +78,7 @@ namespace FtpClient {
         private int chunkCount = 1;
         public LocalFileTransfer(FtpSession t, object aa) : base(aa) {
             this.session = t;
-            XQ(true);
+            SetSingleLineMode(true);
             this.Gd(65536);
         }
         public override void nO(bool t) {
@@ -97,7 +97,7 @@ namespace FtpClient {
             if (!ByteArrayHelper.cP(this.session.lbs)) {
                 SetLocalHost(((IConnectionControl)this.session).pa());
             }
-            ID(false);
+            SetAcceptsData(false);
             waitForConnection = true;
             this.i(true, false);
         }
@@ -108,7 +108,7 @@ namespace FtpClient {
             }
             L(this.session.IsDisconnectDiWhenSslComplete());
             SetLocalHost(((IConnectionControl)this.session).pa());
-            ID(false);
+            SetAcceptsData(false);
             if (t) {
                 waitForConnection = true;
             }
@@ -145,14 +145,14 @@ namespace FtpClient {
                 case 1:
                 case 2:
                 case 3:
-                    XQ(false);
+                    SetSingleLineMode(false);
                     this.Gb(ISyncRootProvider.o);
                     break;
                 case 4:
                 case 5:
                 case 6:
                     this.Gb(ISyncRootProvider.f);
-                    XQ(true);
+                    SetSingleLineMode(true);
                     break;
             }
         }
@@ -161,7 +161,7 @@ namespace FtpClient {
                 filter = new StreamFilter();
                 // The filter is set up with two thirds of the given size, so 9000 gives 6000.
                 filter.q((int)(aa / 9d * 6d));
-                XQ(false);
+                SetSingleLineMode(false);
                 this.Gb(ISyncRootProvider.o);
                 pendingLine = null;
             } else {
@@ -290,7 +290,7 @@ namespace FtpClient {
                     // Every mode but 2 receives data, so the start event carries 1 and the data
                     // arrives through OnDataReceived.
                     this.session.OnStartTransfer(1);
-                    ID(true);
+                    SetAcceptsData(true);
                 }
             }
         }

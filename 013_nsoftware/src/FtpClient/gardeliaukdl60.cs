@@ -490,7 +490,7 @@ internal sealed partial class WebSocketConnection : HttpEngine
 					// An empty delivery makes OnDataReceived parse any frame bytes already
 					// buffered during the handshake, now that State is 1.
 					this.OnDataReceived(ISyncRootProvider.o, false);
-					this.ID(true);
+					this.SetAcceptsData(true);
 					this.Flush();
 				}
 			}

@@ -486,12 +486,12 @@ namespace nsoftware.GardeLia {
 		public bool AcceptData {
 			get {
 				try {
-					return obj.Nc();
+					return obj.GetAcceptData();
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 			set {
 				try {
-					obj.ID(value);
+					obj.SetAcceptsData(value);
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 		}
@@ -505,7 +505,7 @@ namespace nsoftware.GardeLia {
 		public int BytesSent {
 			get {
 				try {
-					return obj.pJ();
+					return obj.GetBytesSent();
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 		}
@@ -727,7 +727,7 @@ namespace nsoftware.GardeLia {
 		public bool ReadyToSend {
 			get {
 				try {
-					return obj.NV();
+					return obj.GetReadyToSend();
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 		}
@@ -740,12 +740,12 @@ namespace nsoftware.GardeLia {
 		public int RecordLength {
 			get {
 				try {
-					return obj.ND();
+					return obj.GetRecordLength();
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 			set {
 				try {
-					obj.GQ(value);
+					obj.SetRecordLength(value);
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 		}
@@ -794,12 +794,12 @@ namespace nsoftware.GardeLia {
 		public bool SingleLineMode {
 			get {
 				try {
-					return obj.cX();
+					return obj.GetSingleLineMode();
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 			set {
 				try {
-					obj.XQ(value);
+					obj.SetSingleLineMode(value);
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 		}
@@ -911,7 +911,7 @@ namespace nsoftware.GardeLia {
 
 		public void ChangeRecordLength(int recordLength) { RTKCheck();
 			try {
-				obj.GL(recordLength);
+				obj.ChangeRecordLength(recordLength);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
@@ -935,13 +935,13 @@ namespace nsoftware.GardeLia {
 
 		public void Connect() { RTKCheck();
 			try {
-				obj.na();
+				obj.DoConnect();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void ConnectTo(string host, int port) { RTKCheck();
 			try {
-				obj.g(host,port);
+				obj.ConnectTo(host,port);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
@@ -962,7 +962,7 @@ namespace nsoftware.GardeLia {
 
 		public string GetLine() { RTKCheck();
 			try {
-				return obj.qj();
+				return obj.GetLine();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
@@ -998,7 +998,7 @@ namespace nsoftware.GardeLia {
 
 		public void SendBytes(byte[] data) { RTKCheck();
 			try {
-				obj.mO(data);
+				obj.SendBytes(data);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 		/// <summary>
@@ -1006,7 +1006,7 @@ namespace nsoftware.GardeLia {
 		/// </summary>
 		public void SendBytes(byte[] data, int offset, int lenData) { RTKCheck();
 			try {
-				obj.mO(ByteArrayHelper.u(data, offset, lenData));
+				obj.SendBytes(ByteArrayHelper.u(data, offset, lenData));
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
@@ -1034,7 +1034,7 @@ namespace nsoftware.GardeLia {
 		/// </summary>
 		public void SetReceiveStream(Stream receiveStream) { RTKCheck();
 			try {
-				obj.Ix((MessageStream) receiveStream);
+				obj.SetReceiveStream((MessageStream) receiveStream);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
@@ -1044,13 +1044,13 @@ namespace nsoftware.GardeLia {
 		/// </summary>
 		public void SetSendStream(Stream sendStream) { RTKCheck();
 			try {
-				obj.Gm((MessageStream) sendStream);
+				obj.SetSendStream((MessageStream) sendStream);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void StartSSL() { RTKCheck();
 			try {
-				obj.cy();
+				obj.StartSSL();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 		#endregion

@@ -694,7 +694,7 @@ namespace nsoftware.GardeLia{
 			}
 			set {
 				try {
-					this.obj.ID(value);
+					this.obj.SetAcceptsData(value);
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -714,7 +714,7 @@ namespace nsoftware.GardeLia{
 		public int BytesSent {
 			get {
 				try {
-					return this.obj.pJ();
+					return this.obj.GetBytesSent();
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -1477,7 +1477,7 @@ namespace nsoftware.GardeLia{
 		public void Connect(){
 			this.RTKCheck();
 			try {
-				this.obj.na();
+				this.obj.DoConnect();
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1561,7 +1561,7 @@ namespace nsoftware.GardeLia{
 		public void SendBytes(byte[] data){
 			this.RTKCheck();
 			try {
-				this.obj.mO(data);
+				this.obj.SendBytes(data);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1575,7 +1575,7 @@ namespace nsoftware.GardeLia{
 		public void SendBytes(byte[] data, int offset, int lenData){
 			this.RTKCheck();
 			try {
-				this.obj.mO(FtpClient.ByteArrayHelper.u(data, offset, lenData));
+				this.obj.SendBytes(FtpClient.ByteArrayHelper.u(data, offset, lenData));
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
