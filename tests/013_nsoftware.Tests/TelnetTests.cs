@@ -18,7 +18,7 @@ public class TelnetTests {
 		List<string> seen = new List<string>();
 		StringBuilder data = new StringBuilder();
 		ManualResetEventSlim done = new ManualResetEventSlim();
-		telnet.OnDo += (s, e) => { seen.Add("DO " + e.OptionCode); engine.F(e.OptionCode); };
+		telnet.OnDo += (s, e) => { seen.Add("DO " + e.OptionCode); engine.SendWillOption(e.OptionCode); };
 		telnet.OnWill += (s, e) => seen.Add("WILL " + e.OptionCode);
 		telnet.OnSubOption += (s, e) => seen.Add("SB " + string.Join(",", e.SubOptionB));
 		telnet.OnDataIn += (s, e) => { data.Append(e.Text); if (data.ToString().EndsWith("ok")) done.Set(); };
@@ -31,7 +31,7 @@ public class TelnetTests {
 			s.Read(new byte[1], 0, 1);
 		})) {
 			engine.GP(peer.Port);
-			engine.r("127.0.0.1");
+			engine.ConnectTo("127.0.0.1");
 			Assert.True(done.Wait(5000));
 			engine.nl();
 		}
@@ -58,7 +58,7 @@ public class TelnetTests {
 			s.Read(new byte[1], 0, 1);
 		})) {
 			engine.GP(peer.Port);
-			engine.r("127.0.0.1");
+			engine.ConnectTo("127.0.0.1");
 			Assert.True(done.Wait(5000));
 			engine.nl();
 		}
@@ -75,7 +75,7 @@ public class TelnetTests {
 		telnet.OnError += (s, e) => { code = e.ErrorCode; got.Set(); };
 		using (Peer peer = new Peer((p, r, s) => { Peer.Write(s, new byte[] { 255, 250, 24, 255, 1 }); s.Read(new byte[1], 0, 1); })) {
 			engine.GP(peer.Port);
-			engine.r("127.0.0.1");
+			engine.ConnectTo("127.0.0.1");
 			Assert.True(got.Wait(5000));
 			engine.nl();
 		}

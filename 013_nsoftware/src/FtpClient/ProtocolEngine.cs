@@ -27,7 +27,7 @@ namespace FtpClient {
 			SetAcceptsData(true);
 		}
 
-		public new bool Nc() { return AcceptsData(); }
+		public bool GetAcceptData() { return AcceptsData(); }
 		/// <summary>Connected: true connects, false disconnects.</summary>
 		public new void pn(bool connect) { SetConnected(connect); }
 		public override void Connect() {
@@ -43,27 +43,27 @@ namespace FtpClient {
 			return GetSslStartMode() == 1 || (GetSslStartMode() == 0 && GetRemotePort() == 992);
 		}
 
-		public void r(string host) {
+		public void ConnectTo(string host) {
 			SetRemoteHost(host);
 			Connect();
 		}
 
-		public bool mp() { return transparent; }
-		public void T(bool value) { transparent = value; }
+		public bool GetTransparent() { return transparent; }
+		public void SetTransparent(bool value) { transparent = value; }
 
 		// Commands: IAC command, IAC DO/DONT/WILL/WONT option, IAC SB … IAC SE.
-		public void B(int command) { X(command); }
-		public void X(int command) { SendData(new byte[] { 255, (byte) command }); }
-		public new void e(int option) { i(option); }
-		public void i(int option) { SendOption(253, option); }
-		public void N(int option) { g(option); }
-		public void g(int option) { SendOption(254, option); }
-		public void kr(int option) { F(option); }
-		public void F(int option) { SendOption(251, option); }
-		public void kD(int option) { kk(option); }
-		public void kk(int option) { SendOption(252, option); }
-		public void kC(byte[] data) { kj(data); }
-		public void kj(byte[] data) {
+		public void SetCommand(int command) { SendCommand(command); }
+		public void SendCommand(int command) { SendData(new byte[] { 255, (byte) command }); }
+		public void SetDoOption(int option) { SendDoOption(option); }
+		public void SendDoOption(int option) { SendOption(253, option); }
+		public void SetDontOption(int option) { SendDontOption(option); }
+		public void SendDontOption(int option) { SendOption(254, option); }
+		public void SetWillOption(int option) { SendWillOption(option); }
+		public void SendWillOption(int option) { SendOption(251, option); }
+		public void SetWontOption(int option) { SendWontOption(option); }
+		public void SendWontOption(int option) { SendOption(252, option); }
+		public void SetDoSubOption(byte[] data) { SendDoSubOption(data); }
+		public void SendDoSubOption(byte[] data) {
 			MemoryStream frame = new MemoryStream();
 			frame.WriteByte(255);
 			frame.WriteByte(250);
@@ -78,8 +78,8 @@ namespace FtpClient {
 		}
 
 		/// <summary>Urgent data: TCP out-of-band data on a plain connection (in band under TLS).</summary>
-		public void q(byte[] data) { C(data); }
-		public new void C(byte[] data) {
+		public void SetUrgentData(byte[] data) { SendUrgentBytes(data); }
+		public void SendUrgentBytes(byte[] data) {
 			if (!IsConnected()) throw new EngineException2(107, "Not connected.");
 			if (socket.Stream is SslStream) {
 				SendData(data);
@@ -88,7 +88,7 @@ namespace FtpClient {
 			GN(true);
 			Gy(data);
 		}
-		public void j(string text) { C(StringConverter.i(text, GetCharset())); }
+		public void SendUrgentText(string text) { SendUrgentBytes(StringConverter.i(text, GetCharset())); }
 
 		public override void OnDataReceived(byte[] data, bool eol) { Parse(data); }
 

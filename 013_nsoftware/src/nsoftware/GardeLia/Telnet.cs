@@ -98,7 +98,7 @@ namespace nsoftware.GardeLia{
 				this.obj.XV(0);
 				this.obj.Xa(0);
 				this.obj.nU(0);
-				this.obj.T(false);
+				this.obj.SetTransparent(false);
 			} catch (EngineException2) {}
 			// Three licence paths, in order. An explicit runtime key is checked at once. A web
 			// context at runtime is validated under a swapped licence context. Otherwise standard
@@ -686,7 +686,7 @@ namespace nsoftware.GardeLia{
 		public bool AcceptData {
 			get {
 				try {
-					return this.obj.Nc();
+					return this.obj.GetAcceptData();
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -743,7 +743,7 @@ namespace nsoftware.GardeLia{
 			}
 			set {
 				try {
-					this.obj.B(value);
+					this.obj.SetCommand(value);
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -864,7 +864,7 @@ namespace nsoftware.GardeLia{
 			}
 			set {
 				try {
-					this.obj.N(value);
+					this.obj.SetDontOption(value);
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -890,7 +890,7 @@ namespace nsoftware.GardeLia{
 			}
 			set {
 				try {
-					this.obj.e(value);
+					this.obj.SetDoOption(value);
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -915,7 +915,7 @@ namespace nsoftware.GardeLia{
 			}
 			set {
 				try {
-					this.obj.kC(value != null ? (byte[]) ((byte[])value).Clone() : null);
+					this.obj.SetDoSubOption(value != null ? (byte[]) ((byte[])value).Clone() : null);
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -941,7 +941,7 @@ namespace nsoftware.GardeLia{
 			}
 			set {
 				try {
-					this.obj.kC(FtpClient.StringConverter.i(value, obj.pH()));
+					this.obj.SetDoSubOption(FtpClient.StringConverter.i(value, obj.pH()));
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -950,7 +950,7 @@ namespace nsoftware.GardeLia{
 		}
 		public void SetDoSubOption(byte[] value, int offset, int length) {
 			try {
-				this.obj.kC(FtpClient.ByteArrayHelper.u(value, offset, length));
+				this.obj.SetDoSubOption(FtpClient.ByteArrayHelper.u(value, offset, length));
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1322,7 +1322,7 @@ namespace nsoftware.GardeLia{
 		public bool Transparent {
 			get {
 				try {
-					return this.obj.mp();
+					return this.obj.GetTransparent();
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -1330,7 +1330,7 @@ namespace nsoftware.GardeLia{
 			}
 			set {
 				try {
-					this.obj.T(value);
+					this.obj.SetTransparent(value);
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -1355,7 +1355,7 @@ namespace nsoftware.GardeLia{
 			}
 			set {
 				try {
-					this.obj.q(value != null ? (byte[]) ((byte[])value).Clone() : null);
+					this.obj.SetUrgentData(value != null ? (byte[]) ((byte[])value).Clone() : null);
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -1381,7 +1381,7 @@ namespace nsoftware.GardeLia{
 			}
 			set {
 				try {
-					this.obj.q(FtpClient.StringConverter.i(value, obj.pH()));
+					this.obj.SetUrgentData(FtpClient.StringConverter.i(value, obj.pH()));
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -1394,7 +1394,7 @@ namespace nsoftware.GardeLia{
 		/// </summary>
 		public void SetUrgentData(byte[] value, int offset, int length) {
 			try {
-				this.obj.q(FtpClient.ByteArrayHelper.u(value, offset, length));
+				this.obj.SetUrgentData(FtpClient.ByteArrayHelper.u(value, offset, length));
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1418,7 +1418,7 @@ namespace nsoftware.GardeLia{
 			}
 			set {
 				try {
-					this.obj.kr(value);
+					this.obj.SetWillOption(value);
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -1444,7 +1444,7 @@ namespace nsoftware.GardeLia{
 			}
 			set {
 				try {
-					this.obj.kD(value);
+					this.obj.SetWontOption(value);
 				}
 				catch (EngineException2 ex) {
 					throw new GardeLiaTelnetException(ex);
@@ -1487,7 +1487,7 @@ namespace nsoftware.GardeLia{
 		public void ConnectTo(string host){
 			this.RTKCheck();
 			try {
-				this.obj.r(host);
+				this.obj.ConnectTo(host);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1585,7 +1585,7 @@ namespace nsoftware.GardeLia{
 		public void SendCommand(int command){
 			this.RTKCheck();
 			try {
-				this.obj.X(command);
+				this.obj.SendCommand(command);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1595,7 +1595,7 @@ namespace nsoftware.GardeLia{
 		public void SendDontOption(int dontOption){
 			this.RTKCheck();
 			try {
-				this.obj.g(dontOption);
+				this.obj.SendDontOption(dontOption);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1605,7 +1605,7 @@ namespace nsoftware.GardeLia{
 		public void SendDoOption(int doOption){
 			this.RTKCheck();
 			try {
-				this.obj.i(doOption);
+				this.obj.SendDoOption(doOption);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1615,7 +1615,7 @@ namespace nsoftware.GardeLia{
 		public void SendDoSubOption(byte[] doSubOption){
 			this.RTKCheck();
 			try {
-				this.obj.kj(doSubOption);
+				this.obj.SendDoSubOption(doSubOption);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1635,7 +1635,7 @@ namespace nsoftware.GardeLia{
 		public void SendUrgentBytes(byte[] urgentBytes){
 			this.RTKCheck();
 			try {
-				this.obj.C(urgentBytes);
+				this.obj.SendUrgentBytes(urgentBytes);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1645,7 +1645,7 @@ namespace nsoftware.GardeLia{
 		public void SendUrgentBytes(byte[] urgentBytes, int offset, int lenUrgentBytes){
 			this.RTKCheck();
 			try {
-				this.obj.C(FtpClient.ByteArrayHelper.u(urgentBytes, offset, lenUrgentBytes));
+				this.obj.SendUrgentBytes(FtpClient.ByteArrayHelper.u(urgentBytes, offset, lenUrgentBytes));
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1655,7 +1655,7 @@ namespace nsoftware.GardeLia{
 		public void SendUrgentText(string urgentText){
 			this.RTKCheck();
 			try {
-				this.obj.j(urgentText);
+				this.obj.SendUrgentText(urgentText);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1665,7 +1665,7 @@ namespace nsoftware.GardeLia{
 		public void SendWillOption(int willOption){
 			this.RTKCheck();
 			try {
-				this.obj.F(willOption);
+				this.obj.SendWillOption(willOption);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1675,7 +1675,7 @@ namespace nsoftware.GardeLia{
 		public void SendWontOption(int wontOption){
 			this.RTKCheck();
 			try {
-				this.obj.kk(wontOption);
+				this.obj.SendWontOption(wontOption);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
