@@ -23,7 +23,7 @@ public class WebSocketTests {
 	static string Echo(bool secure) {
 		Wsserver server = new Wsserver();
 		WebSocketServer listener = EngineOf<WebSocketServer>(server);
-		server.OnDataIn += (s, e) => listener.ba(e.ConnectionId, e.Text);
+		server.OnDataIn += (s, e) => listener.DoSendText(e.ConnectionId, e.Text);
 		// EU("GardeLia") puts the engine in implicit TLS (SSL start mode 1, certificate needed);
 		// plain ws, as the engine's own constructor sets it, unless secure.
 		if (secure) listener.SetSSLCert(new CertificateHandle(Peer.SelfSigned()));

@@ -31,17 +31,17 @@ namespace FtpClient {
 		public virtual void my(string host) { }
 		public virtual int sE() { return 0; }
 		public virtual void nR(int level) { }
-		public virtual void ba(object id, string text) { }
-		public virtual void bx(object id, string file) { }
-		public virtual void mc(object id) { }
+		public virtual void DoSendText(object id, string text) { }
+		public virtual void DoSendFile(object id, string file) { }
+		public virtual void DoDisconnect(object id) { }
 		protected internal virtual string ny(SettingAccessor setting) { return base.ReadOption(setting); }
 		protected internal override string ReadOption(SettingAccessor setting) { return ny(setting); }
 		public virtual new void EU(string productName) { SetProductName(productName); }
 
-		public void q(int seconds) { serverTimeout = seconds; }
-		public int g() { return serverTimeout; }
-		public bool sU() { return authenticateClients; }
-		public void pD(bool value) { authenticateClients = value; }
+		public void SetServerTimeout(int seconds) { serverTimeout = seconds; }
+		public int GetServerTimeout() { return serverTimeout; }
+		public bool GetAuthenticateClients() { return authenticateClients; }
+		public void SetAuthenticateClients(bool value) { authenticateClients = value; }
 		public IDictionary UU() { lock (mpn) return new Dictionary<string, ConnectionBase>(las); }
 
 		/// <summary>The connection with this id, or null.</summary>
@@ -54,10 +54,10 @@ namespace FtpClient {
 
 		// The component's calls on a connection, by id.
 		public string ReadOption(string configurationString) { return Config(configurationString); }
-		public void P(object id, byte[] data) { ((HttpEngine) aF(id)).SendData(data, 0, data.Length); }
-		public void X(object id, byte[] data) { ((HttpEngine) aF(id)).SendBinary(data); }
-		public void g(object id, MessageStream stream) { ((HttpEngine) aF(id)).SendStream(stream, true); }
-		public void F(object id) { aF(id).Interrupt(); }
+		public void DoSend(object id, byte[] data) { ((HttpEngine) aF(id)).SendData(data, 0, data.Length); }
+		public void DoSendBytes(object id, byte[] data) { ((HttpEngine) aF(id)).SendBinary(data); }
+		public void DoSetUploadStream(object id, MessageStream stream) { ((HttpEngine) aF(id)).SendStream(stream, true); }
+		public void DoInterrupt(object id) { aF(id).Interrupt(); }
 		/// <summary>Stops listening; open connections stay.</summary>
 		public void h() { SetActive(false); }
 
@@ -98,10 +98,10 @@ namespace FtpClient {
 		public void SetDefaultMaxLineLength(int length) { defaultMaxLineLength = length; }
 		public bool GetDefaultSingleLineMode() { return defaultSingleLineMode; }
 		public void SetDefaultSingleLineMode(bool value) { defaultSingleLineMode = value; }
-		public int GetDefaultTimeout() { return g(); }
-		public void SetDefaultTimeout(int seconds) { q(seconds); }
-		public bool GetSSLAuthenticateClients() { return sU(); }
-		public void SetSSLAuthenticateClients(bool value) { pD(value); }
+		public int GetDefaultTimeout() { return GetServerTimeout(); }
+		public void SetDefaultTimeout(int seconds) { SetServerTimeout(seconds); }
+		public bool GetSSLAuthenticateClients() { return GetAuthenticateClients(); }
+		public void SetSSLAuthenticateClients(bool value) { SetAuthenticateClients(value); }
 		public IDictionary GetConnections() { return UU(); }
 		public string GetConfig(string configurationString) { return Config(configurationString); }
 		public void SetExtErr(EngineException2 error) { SetEventError(error); }

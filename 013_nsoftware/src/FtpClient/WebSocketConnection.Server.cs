@@ -114,7 +114,7 @@ namespace FtpClient {
 
 		/// <summary>A server in TLS mode (wss) takes TLS as the server first of the connection's events.</summary>
 		public override void ReadSourceData(int code, string description) {
-			if (server != null && server.ci() == 1) StartSslServerHandshake(server.GetSSLCert(), server.sU());
+			if (server != null && server.ci() == 1) StartSslServerHandshake(server.GetSSLCert(), server.GetAuthenticateClients());
 		}
 
 		// The TLS events: the client's to Wsclient, the server side's to Wsserver under the connection id.

@@ -461,7 +461,7 @@ namespace FtpClient {
       if (o is IServerEvents) {
         events = (IServerEvents)o;
       }
-      q(60);
+      SetServerTimeout(60);
       SetBlockingMode(false);
 
       ResetLogLevel();
@@ -512,7 +512,7 @@ namespace FtpClient {
       logLevel = val;
     }
 
-    public override void ba(object o, string value) {
+    public override void DoSendText(object o, string value) {
       this.findXConnection(o).EU(value);
     }
 
@@ -520,11 +520,11 @@ namespace FtpClient {
       this.findXConnection(o).Ef(value);
     }
 
-    public override void bx(object o, string value) {
+    public override void DoSendFile(object o, string value) {
       this.findXConnection(o).kD(value);
     }
 
-    public override void mc(object o) {
+    public override void DoDisconnect(object o) {
       try {
         this.findXConnection(o).q(disconnectStatusCode, disconnectStatusDescription, true);
       }

@@ -92,11 +92,11 @@ namespace nsoftware.GardeLia
 			obj.vv("8648");
 			// Starts from a zero default timeout and local port, matching the DefaultValue
 			// attributes on DefaultTimeout and LocalPort.
-			obj.q(0);
+			obj.SetServerTimeout(0);
 			obj.SetLocalPort(0);
 			// Client certificate requests are off by default, matching the DefaultValue of
 			// SSLAuthenticateClients.
-			obj.pD(false);
+			obj.SetAuthenticateClients(false);
 		} catch(EngineException2 e) {
 		}
     
@@ -743,7 +743,7 @@ namespace nsoftware.GardeLia
 	public int DefaultTimeout {
 		get {
 			try {
-				return obj.g();
+				return obj.GetServerTimeout();
 			}
 			catch(EngineException2 e) {
 				throw (new GardeLiaWsserverException(e));
@@ -751,7 +751,7 @@ namespace nsoftware.GardeLia
 		}
 		set {
 			try {
-				obj.q(value);
+				obj.SetServerTimeout(value);
 			}
 			catch(EngineException2 e) {
 				throw (new GardeLiaWsserverException(e));
@@ -845,7 +845,7 @@ namespace nsoftware.GardeLia
 	public bool SSLAuthenticateClients {
 		get {
 			try {
-				return obj.sU();
+				return obj.GetAuthenticateClients();
 			}
 			catch(EngineException2 e) {
 				throw (new GardeLiaWsserverException(e));
@@ -853,7 +853,7 @@ namespace nsoftware.GardeLia
 		}
 		set {
 			try {
-				obj.pD(value);
+				obj.SetAuthenticateClients(value);
 			}
 			catch(EngineException2 e) {
 				throw (new GardeLiaWsserverException(e));
@@ -931,7 +931,7 @@ namespace nsoftware.GardeLia
 	public void Disconnect(string connectionId) {
     	RTKCheck();
 		try {
-			obj.mc(connectionId);
+			obj.DoDisconnect(connectionId);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -952,7 +952,7 @@ namespace nsoftware.GardeLia
 	public void Interrupt(string connectionId) {
     	RTKCheck();
 		try {
-			obj.F(connectionId);
+			obj.DoInterrupt(connectionId);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -973,7 +973,7 @@ namespace nsoftware.GardeLia
   public void Send(string connectionId, byte[] data) {
     	RTKCheck();
 		try {
-			obj.P(connectionId, data);
+			obj.DoSend(connectionId, data);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -984,7 +984,7 @@ namespace nsoftware.GardeLia
 	public void SendBytes(string connectionId, byte[] data) {
     	RTKCheck();
 		try {
-			obj.X((object)connectionId, data);
+			obj.DoSendBytes((object)connectionId, data);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -997,7 +997,7 @@ namespace nsoftware.GardeLia
 		try {
 			// Sends lenData bytes starting at offset, taken as a slice of data. For example,
 			// offset 4 and lenData 10 send bytes 4 through 13.
-			obj.X((object)connectionId, FtpClient.ByteArrayHelper.u(data, offset, lenData));
+			obj.DoSendBytes((object)connectionId, FtpClient.ByteArrayHelper.u(data, offset, lenData));
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -1008,7 +1008,7 @@ namespace nsoftware.GardeLia
 	public void SendFile(string connectionId, string fileName) {
     	RTKCheck();
 		try {
-			obj.bx(connectionId, fileName);
+			obj.DoSendFile(connectionId, fileName);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -1019,7 +1019,7 @@ namespace nsoftware.GardeLia
 	public void SendText(string connectionId, string text) {
     	RTKCheck();
 		try {
-			obj.ba(connectionId, text);
+			obj.DoSendText(connectionId, text);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -1032,7 +1032,7 @@ namespace nsoftware.GardeLia
 		try {
 			// The stream is cast to the engine's MessageStream type, so any other Stream type
 			// throws InvalidCastException here. That exception is not wrapped.
-			obj.g((object)connectionId, (FtpClient.MessageStream)stream);
+			obj.DoSetUploadStream((object)connectionId, (FtpClient.MessageStream)stream);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
