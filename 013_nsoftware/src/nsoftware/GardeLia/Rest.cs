@@ -58,7 +58,7 @@ private System.ComponentModel.License lob;
 				obj.XV(0);
 				// Sets the initial timeout to 60, the same value as the DefaultValue on Timeout.
 				obj.nU(60);
-				obj.Sq(0L);
+				obj.SetTransferredDataLimit(0L);
 				obj.lW("");
 				obj.mH("");
 				obj.SetIgnoreCase(true);
@@ -1207,7 +1207,7 @@ private System.ComponentModel.License lob;
 		public string Accept {
 			get {
 				try {
-					return obj.iO();
+					return obj.GetAccept();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1407,14 +1407,14 @@ private System.ComponentModel.License lob;
 		public string From {
 			get {
 				try {
-					return obj.iH();
+					return obj.GetFrom();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.Sk(value);
+					obj.SetFrom(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1453,7 +1453,7 @@ private System.ComponentModel.License lob;
 		public bool Idle {
 			get {
 				try {
-					return obj.tF();
+					return obj.IsIdle();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1695,14 +1695,14 @@ private System.ComponentModel.License lob;
 		public string Referer {
 			get {
 				try {
-					return obj.iC();
+					return obj.GetReferer();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.Sm(value);
+					obj.SetReferer(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1884,14 +1884,14 @@ private System.ComponentModel.License lob;
 		public long TransferredDataLimit {
 			get {
 				try {
-					return obj.iQ();
+					return obj.GetTransferredDataLimit();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.Sq(value);
+					obj.SetTransferredDataLimit(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}

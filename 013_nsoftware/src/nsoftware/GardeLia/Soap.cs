@@ -54,7 +54,7 @@ namespace nsoftware.GardeLia{
 				obj.SetEncodingNamespace("http://schemas.xmlsoap.org/soap/encoding/");
 				obj.XV(0);
 				obj.nU(60);
-				obj.Sq(0);
+				obj.SetTransferredDataLimit(0);
 				obj.lW("");
 				obj.mH("");
 				obj.SetResponseNamespace("");
@@ -599,7 +599,7 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.iO();
+					return obj.GetAccept();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
@@ -850,7 +850,7 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.tF();
+					return obj.IsIdle();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
@@ -1111,14 +1111,14 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.iC();
+					return obj.GetReferer();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
 			}
 			set {
 				try { 
-					obj.Sm(value);
+					obj.SetReferer(value);
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
@@ -1381,14 +1381,14 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.iQ();
+					return obj.GetTransferredDataLimit();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
 			}
 			set {
 				try { 
-					obj.Sq(value);
+					obj.SetTransferredDataLimit(value);
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}

@@ -88,7 +88,7 @@ namespace nsoftware.GardeLia {
 			obj.SetPassword("");
 			obj.XV(0);
 			obj.nU(60);
-			obj.Sq(0);
+			obj.SetTransferredDataLimit(0);
 			obj.SetUserName("");
 			}
 			catch (FtpClient.EngineException2) {
@@ -305,7 +305,7 @@ namespace nsoftware.GardeLia {
 			get {
 			  	try
 				{
-					return obj.iC();
+					return obj.GetReferer();
 				}
 				catch(FtpClient.EngineException2 hr)
 				{
@@ -315,7 +315,7 @@ namespace nsoftware.GardeLia {
 			set {
 				try
 				{
-					obj.Sm(value);
+					obj.SetReferer(value);
 				}
 				catch(FtpClient.EngineException2 hr)
 				{
@@ -356,7 +356,7 @@ namespace nsoftware.GardeLia {
 			get {
 			  	try
 				{
-					return obj.iO();
+					return obj.GetAccept();
 				}
 				catch(FtpClient.EngineException2 hr)
 				{
@@ -657,7 +657,7 @@ namespace nsoftware.GardeLia {
 			get {
 			  	try
 				{
-					return obj.tF();
+					return obj.IsIdle();
 				}
 				catch(FtpClient.EngineException2 hr)
 				{
@@ -991,7 +991,7 @@ namespace nsoftware.GardeLia {
 			get {
 			  	try
 				{
-					return obj.iQ();
+					return obj.GetTransferredDataLimit();
 				}
 				catch(FtpClient.EngineException2 hr)
 				{
@@ -1001,7 +1001,7 @@ namespace nsoftware.GardeLia {
 			set {
 				try
 				{
-					obj.Sq(value);
+					obj.SetTransferredDataLimit(value);
 				}
 				catch(FtpClient.EngineException2 hr)
 				{

@@ -90,7 +90,7 @@ namespace nsoftware.GardeLia {
         // 60 here matches DefaultValue(60) on Timeout. The other defaults (empty strings, 0)
         // likewise match their DefaultValue attributes, so the designer treats them as unchanged.
         obj.nU(60);
-        obj.Sq(0L);
+        obj.SetTransferredDataLimit(0L);
         obj.lW("");
         obj.mH("");
       }
@@ -697,7 +697,7 @@ namespace nsoftware.GardeLia {
     public string Accept {
       get {
         try {
-          return obj.iO();
+          return obj.GetAccept();
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -929,7 +929,7 @@ namespace nsoftware.GardeLia {
     public string From {
       get {
         try {
-          return obj.iH();
+          return obj.GetFrom();
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -937,7 +937,7 @@ namespace nsoftware.GardeLia {
       }
       set {
         try {
-          obj.Sk(value);
+          obj.SetFrom(value);
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -956,7 +956,7 @@ namespace nsoftware.GardeLia {
     public bool Idle {
       get {
         try {
-          return obj.tF();
+          return obj.IsIdle();
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -1117,7 +1117,7 @@ namespace nsoftware.GardeLia {
     public string Referer {
       get {
         try {
-          return obj.iC();
+          return obj.GetReferer();
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -1125,7 +1125,7 @@ namespace nsoftware.GardeLia {
       }
       set {
         try {
-          obj.Sm(value);
+          obj.SetReferer(value);
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -1308,7 +1308,7 @@ namespace nsoftware.GardeLia {
     public long TransferredDataLimit {
       get {
         try {
-          return obj.iQ();
+          return obj.GetTransferredDataLimit();
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -1316,7 +1316,7 @@ namespace nsoftware.GardeLia {
       }
       set {
         try {
-          obj.Sq(value);
+          obj.SetTransferredDataLimit(value);
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
