@@ -24,9 +24,9 @@ namespace FtpClient {
 		public void SetTimeout(long value) { ((ConnectionBase) this).SetTimeout((int) value); }
 		public byte[] tX() { return getPostDataB(); }
 		public void lY(byte[] value) { setPostDataB(value); }
-		public string ij() { return getIfModifiedSince(); }
-		public void Sd(string value) { setIfModifiedSince(value); }
-		public void pl(string url) { Delete(url); }
+		public string GetIfModifiedSince() { return getIfModifiedSince(); }
+		public void SetIfModifiedSince(string value) { setIfModifiedSince(value); }
+		public void DoDelete(string url) { Delete(url); }
 
 		/// <summary>A handler that takes the header and cookie events over (none is set: they go to the component).</summary>
 		protected internal object CustomEvent;

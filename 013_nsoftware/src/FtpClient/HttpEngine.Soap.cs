@@ -25,8 +25,8 @@ namespace FtpClient {
 		public string GetRequestContentType() { return getContentType(); }
 		public void SetRequestContentType(string value) { setContentType(value); }
 		public string GetResponseContentType() { return GetContentType(); }
-		public string iP() { return getPragma(); }
-		public void SH(string value) { setPragma(value); }
+		public string GetPragma() { return getPragma(); }
+		public void SetPragma(string value) { setPragma(value); }
 
 		/// <summary>Nothing to check before a request: the URL is checked when it is sent.</summary>
 		protected internal void ValidateState() { }

@@ -18,7 +18,7 @@ namespace FtpClient {
 		public new object mpn() { return GetSyncRoot(); }
 
 		/// <summary>The URL as given; its scheme is mapped on http/https by the names above.</summary>
-		public void lW(string url) {
+		public void SetRequestUrl(string url) {
 			requestUrl = url ?? "";
 			int colon = requestUrl.IndexOf("://", StringComparison.Ordinal);
 			string scheme = colon > 0 ? requestUrl.Substring(0, colon).ToUpperInvariant() : "";
@@ -27,7 +27,7 @@ namespace FtpClient {
 			else setURL(requestUrl);
 		}
 
-		public string ti() { return requestUrl; }
+		public string GetRequestUrl() { return requestUrl; }
 		public string im() { return statusLine; }
 		public byte[] iW() { return transferredData; }
 		protected internal DirEntryList2 kwi { get { return parsedHeaders; } }
@@ -60,13 +60,13 @@ namespace FtpClient {
 			ps(size);
 		}
 
-		public string iB() { return getHTTPMethod(); }
-		public void Sc(string method) { setHTTPMethod(method); }
+		public string GetHTTPMethod() { return getHTTPMethod(); }
+		public void SetHTTPMethod(string method) { setHTTPMethod(method); }
 		public void lZ(string type) { setContentType(type); }
 		public void A(string file) { setAttachedFile(file); }
 
 		/// <summary>
-		/// A request by method number (1 GET, 2 POST, 3 PUT, 6 DELETE) to the URL set by lW; 4 clears the request headers
+		/// A request by method number (1 GET, 2 POST, 3 PUT, 6 DELETE) to the URL set by SetRequestUrl; 4 clears the request headers
 		/// (HttpPostClient's "clear form", as SendMessage(4)/RunOperation(4) in the other engines' Reset).
 		/// </summary>
 		public virtual void mb(int method) {

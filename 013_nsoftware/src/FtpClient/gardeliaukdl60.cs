@@ -46,8 +46,8 @@ internal sealed partial class HttpPostClient : HttpEngine
 		}
 		else if (option.i("HTTPMethod")) {
 			// An unset method reads back as POST.
-			if (option.T()) return base.iB().Length == 0 ? "POST" : base.iB();
-			this.Sc(option.A());
+			if (option.T()) return base.GetHTTPMethod().Length == 0 ? "POST" : base.GetHTTPMethod();
+			this.SetHTTPMethod(option.A());
 		}
 		else return base.ProcessOption(option);
 		
@@ -81,13 +81,13 @@ internal sealed partial class HttpPostClient : HttpEngine
 
 	public override void Get(string url)
 	{
-		this.lW(url);
+		this.SetRequestUrl(url);
 		base.mb(1);
 	}
 
 	public void Post(string url) 
 	{
-		this.lW(url);
+		this.SetRequestUrl(url);
 		this.RunAction(1);
 	}
 	public FormVar GetFormVar(int index)
@@ -169,20 +169,20 @@ internal sealed partial class HttpPostClient : HttpEngine
 
 	public override void Put(string url)
 	{
-		this.lW(url);
+		this.SetRequestUrl(url);
 		base.mb(3);
 	}
 
 	public override void PostRequest(string url)
 	{
-		this.lW(url);
+		this.SetRequestUrl(url);
 		base.mb(2);
 	}
 
 	public override void Delete(string url)
 	{
 		
-		this.lW(url);
+		this.SetRequestUrl(url);
 		base.mb(6);
 	}
 	private void RunAction(int action)
@@ -724,13 +724,13 @@ internal sealed partial class WebSocketConnection : HttpEngine
 
 	public override void Connect()
 	{
-		ConnectTo(ti());
+		ConnectTo(GetRequestUrl());
 	}
 	
 	public void ConnectTo(String url)
 	{
 		bI("Connecting to: " + url, "Info");
-		this.lW(url);
+		this.SetRequestUrl(url);
 		SetConnected(true);
 	}
 	
@@ -837,7 +837,7 @@ internal sealed partial class WebSocketConnection : HttpEngine
 		}
 		else if (option.i("URL")) {
 			if (option.T())
-				return this.ti() ?? "";
+				return this.GetRequestUrl() ?? "";
 		}
 		else if (option.i("DisconnectTimeout")) {
 			if (option.T()) {

@@ -59,7 +59,7 @@ private System.ComponentModel.License lob;
 				// Sets the initial timeout to 60, the same value as the DefaultValue on Timeout.
 				obj.nU(60);
 				obj.SetTransferredDataLimit(0L);
-				obj.lW("");
+				obj.SetRequestUrl("");
 				obj.mH("");
 				obj.SetIgnoreCase(true);
 				obj.SetCacheKey("");
@@ -1029,7 +1029,7 @@ private System.ComponentModel.License lob;
 			RTKCheck();
 			
 			try {
-				obj.pl(URL);
+				obj.DoDelete(URL);
 			} catch (EngineException2 e) {
 				throw new GardeLiaRestException(e);
 			}
@@ -1430,14 +1430,14 @@ private System.ComponentModel.License lob;
 		public string HTTPMethod {
 			get {
 				try {
-					return obj.iB();
+					return obj.GetHTTPMethod();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.Sc(value);
+					obj.SetHTTPMethod(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1468,14 +1468,14 @@ private System.ComponentModel.License lob;
 		public string IfModifiedSince {
 			get {
 				try {
-					return obj.ij();
+					return obj.GetIfModifiedSince();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.Sd(value);
+					obj.SetIfModifiedSince(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1922,14 +1922,14 @@ private System.ComponentModel.License lob;
 		public string URL {
 			get {
 				try {
-					return obj.ti();
+					return obj.GetRequestUrl();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.lW(value);
+					obj.SetRequestUrl(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}

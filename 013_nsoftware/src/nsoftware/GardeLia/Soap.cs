@@ -55,7 +55,7 @@ namespace nsoftware.GardeLia{
 				obj.XV(0);
 				obj.nU(60);
 				obj.SetTransferredDataLimit(0);
-				obj.lW("");
+				obj.SetRequestUrl("");
 				obj.mH("");
 				obj.SetResponseNamespace("");
 			}
@@ -865,14 +865,14 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.ij();
+					return obj.GetIfModifiedSince();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
 			}
 			set {
 				try { 
-					obj.Sd(value);
+					obj.SetIfModifiedSince(value);
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
@@ -1064,14 +1064,14 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.iP();
+					return obj.GetPragma();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
 			}
 			set {
 				try { 
-					obj.SH(value);
+					obj.SetPragma(value);
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
@@ -1419,14 +1419,14 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.ti();
+					return obj.GetRequestUrl();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
 			}
 			set {
 				try { 
-					obj.lW(value);
+					obj.SetRequestUrl(value);
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}

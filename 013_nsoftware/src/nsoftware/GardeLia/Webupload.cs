@@ -91,7 +91,7 @@ namespace nsoftware.GardeLia {
         // likewise match their DefaultValue attributes, so the designer treats them as unchanged.
         obj.nU(60);
         obj.SetTransferredDataLimit(0L);
-        obj.lW("");
+        obj.SetRequestUrl("");
         obj.mH("");
       }
       catch (EngineException2) {}
@@ -1351,7 +1351,7 @@ namespace nsoftware.GardeLia {
     public string URL {
       get {
         try {
-          return obj.ti();
+          return obj.GetRequestUrl();
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -1359,7 +1359,7 @@ namespace nsoftware.GardeLia {
       }
       set {
         try {
-          obj.lW(value);
+          obj.SetRequestUrl(value);
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
