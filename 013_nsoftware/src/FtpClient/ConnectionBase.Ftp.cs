@@ -96,7 +96,7 @@ namespace FtpClient {
 		}
 
 		/// <summary>An error met by the connection's events (its handler's error, by default).</summary>
-		internal virtual void OnEventsFailed(Exception error) { pE(error); }
+		internal virtual void OnEventsFailed(Exception error) { StoreEventError(error); }
 
 		private void RunEvents() {
 			try {

@@ -131,7 +131,7 @@ namespace FtpClient {
 			}
 		}
 		public virtual void nU(int seconds) { SetTimeout(seconds); }
-		public virtual void pE(Exception error) { SetEventError(error == null ? null : error as EngineException2 ?? new EngineException2(error)); }
+		public virtual void StoreEventError(Exception error) { SetEventError(error == null ? null : error as EngineException2 ?? new EngineException2(error)); }
 		public void Jv(int code, string message) { OnError(code, message); }
 		public void nZ(int milliseconds) { Thread.Sleep(milliseconds); }
 		public new int i() { return GetAuthMechanism(); }

@@ -832,7 +832,7 @@ internal sealed class FilterReader {
               // so that application can close down
               string message = "Listening error: " + ProtocolException.S(error);
               Jv(0,message);
-              pE(error);
+              StoreEventError(error);
             }
           }
         }

@@ -850,7 +850,7 @@ namespace FtpClient {
                 } catch (System.Exception) {
                 }
             } finally {
-                this.pE(null);
+                this.StoreEventError(null);
                 dirEntries.Clear();
                 maxDirEntries = savedMaxDirEntries;
             }
@@ -1666,7 +1666,7 @@ namespace FtpClient {
                                                 // do a hard disconnect.
                                                 OnTrail(2, "Forcing disconnection from FTP server.");
                                             }
-                                            this.pE(quitError);
+                                            this.StoreEventError(quitError);
                                         } 
                                     } finally {
                                         if ((stopSslBeforeDisconnecting) && (ldv == 3)) {
@@ -1888,7 +1888,7 @@ namespace FtpClient {
             if (error == null) {
                 error = ((ISyncRootProvider)this).V();
             }
-            this.pE(null);
+            this.StoreEventError(null);
             try {  // clean up
                 try {
                     lock (mpn) {
@@ -1961,7 +1961,7 @@ namespace FtpClient {
             if (error == null) {
                 error = ((ISyncRootProvider)this).V();
             }
-            this.pE(null);
+            this.StoreEventError(null);
             try {  // wrap up
                 try {
                     if (!responseRead && ((IConnectionControl)this).nm()) {
@@ -1981,7 +1981,7 @@ namespace FtpClient {
             if (error != null && action == 2 && ((IConnectionControl)this).nm()) {
                 this.SetConnectionState(false); // force close of local connection immediately. for to late reply on quit. 
             }
-            this.pE(error);
+            this.StoreEventError(error);
             ((ISyncRootProvider)this).i();
         }
         public DirEntryList2 GetDirectoryEntries() {

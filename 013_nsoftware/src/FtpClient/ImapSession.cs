@@ -782,7 +782,7 @@ namespace FtpClient {
 					}
 					catch (EngineException2 ex) 
 					{
-						pE(ex); vt(ex);
+						StoreEventError(ex); vt(ex);
 					}
 					RunAction(51, t);
 				}
@@ -818,7 +818,7 @@ namespace FtpClient {
 					}
 					catch (EngineException2 ex) 
 					{
-						pE(ex); vt(ex);
+						StoreEventError(ex); vt(ex);
 					}
 					if (!fetchTextAndHeaders)
 					{
@@ -2341,7 +2341,7 @@ namespace FtpClient {
 					} 
 					catch (EngineException2 e) 
 					{
-						pE(e);vt(e);
+						StoreEventError(e);vt(e);
 					}
 					te += ag[ah].Length + 2;
 					FireTransfer(1, te, ag[ah] + "\r\n");
@@ -2373,7 +2373,7 @@ namespace FtpClient {
 				} 
 				catch (EngineException2 e) 
 				{
-					pE(e);vt(e);
+					StoreEventError(e);vt(e);
 				}
 				te += 2;
 				FireTransfer(1, te, "\r\n");
@@ -2442,7 +2442,7 @@ namespace FtpClient {
 			}
 			catch (EngineException2 e) 
 			{
-				vt(e); this.pE(e);return;
+				vt(e); this.StoreEventError(e);return;
 			}
 			if (ab == null) 
 			{
@@ -2464,7 +2464,7 @@ namespace FtpClient {
 				} 
 				catch (EngineException2 e) 
 				{
-					this.pE(e); vt(e);
+					this.StoreEventError(e); vt(e);
 				}
 			} 
 			else 
@@ -2523,7 +2523,7 @@ namespace FtpClient {
 				} 
 				catch (EngineException2 ex) 
 				{
-					pE(ex);vt(ex);
+					StoreEventError(ex);vt(ex);
 				}
 			}
 			lbj[1].m = te;
@@ -3454,7 +3454,7 @@ namespace FtpClient {
 						JW(1, base.a);
 						if (!base.a.StartsWith(idleTag + " OK ", System.StringComparison.Ordinal)) 
 						{
-							pE(new EngineException2(311, "IMAP protocol error. " + base.a + "."));
+							StoreEventError(new EngineException2(311, "IMAP protocol error. " + base.a + "."));
 						}
 						idleTag = "";
 						currentAction = 0;

@@ -2419,11 +2419,11 @@ namespace FtpClient
 							{
 								if (mExtendedRequestOID.Length != 0 && !BodyEncoder.B(mExtendedRequestOID, startTLS))
 								{
-									pE(new EngineException2(336, "Protocol error."));
+									StoreEventError(new EngineException2(336, "Protocol error."));
 								}
 								else if (mResultCode != 0)
 								{
-									pE(new EngineException2(336, "Cannot establish secure connection. Server error code [" + mResultCode + "]"));
+									StoreEventError(new EngineException2(336, "Cannot establish secure connection. Server error code [" + mResultCode + "]"));
 								}
 								else
 								{
@@ -2455,7 +2455,7 @@ namespace FtpClient
 							mResultCode = 336;
 							mResultMessage = "unknown response type: " + protocolOp.X() + ".";
 							LogParam(mResultMessage, null, log);
-							pE(new EngineException2(336, "LDAP protocol error. " + mResultMessage));
+							StoreEventError(new EngineException2(336, "LDAP protocol error. " + mResultMessage));
 							vt(((ISyncRootProvider)this).v);
 							break;
 						}

@@ -129,9 +129,9 @@ namespace FtpClient {
         public void SetOffset(long t) {
             offset = t;
         }
-        public override void pE(Exception t) {
+        public override void StoreEventError(Exception t) {
             if (t != null && this.session != null) {
-                this.session.pE(t);
+                this.session.StoreEventError(t);
             }
         }
         public int ListenLoop() {
@@ -278,7 +278,7 @@ namespace FtpClient {
                             } while (ao);
                         } catch (System.IO.IOException au) {
                             string av = "Could not read LocalFile: " + EngineException2.S(au);
-                            this.session.pE(new EngineException2(303, av));
+                            this.session.StoreEventError(new EngineException2(303, av));
                         } catch (Exception aw) {
                             this.session.OnError(303, aw.Message);
                         }

@@ -1024,7 +1024,7 @@ internal sealed partial class WebSocketConnection : HttpEngine
 										}
 									}
 									catch (Exception cb) {
-										this.pE(cb);
+										this.StoreEventError(cb);
 									}
 									int opcode = this.frame.GetOpcode();
 									bool isFinal = this.frame.IsComplete();
@@ -1073,7 +1073,7 @@ internal sealed partial class WebSocketConnection : HttpEngine
 					break;
 			}
 		} catch (Exception e) {
-			pE(e is EngineException2 ? (EngineException2)e : new EngineException2(e));
+			StoreEventError(e is EngineException2 ? (EngineException2)e : new EngineException2(e));
 		}
 	}
 	

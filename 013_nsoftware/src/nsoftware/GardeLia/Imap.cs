@@ -238,7 +238,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
       }
     }
@@ -266,7 +266,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
       }
     }
@@ -294,7 +294,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         }
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
       }
     }
@@ -323,7 +323,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the Header event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
       }
     }
@@ -357,7 +357,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the IdleInfo event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
         // Copied back outside the try, so the session sees the final Cancel value whether or not
         // the handler completed.
@@ -390,7 +390,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the MailboxACL event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
       }
     }
@@ -420,7 +420,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the MailboxList event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
       }
     }
@@ -453,7 +453,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the MessageInfo event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
       }
     }
@@ -489,7 +489,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the MessagePart event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
       }
     }
@@ -518,7 +518,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the PITrail event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
       }
     }
@@ -554,7 +554,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
         // Written back unconditionally. Leaving Accept untouched keeps the value the session
         // passed in.
@@ -585,7 +585,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
       }
     }
@@ -613,7 +613,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
       }
     }
@@ -644,7 +644,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
         catch (Exception ex) {
           _ip.EngineException2 ce = new _ip.EngineException2(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
           ReportEventError(ce);
-          obj.pE(ce);
+          obj.StoreEventError(ce);
         }
       }
     }

@@ -230,10 +230,10 @@ private System.ComponentModel.License lob;
 				}
 				catch (Exception ex) {
 					// A handler exception is wrapped with code -1 and never escapes to the caller
-					// of Fire. It goes to OnError and then back to obj through pE.
+					// of Fire. It goes to OnError and then back to obj through StoreEventError.
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Characters event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -261,7 +261,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Comment event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -290,7 +290,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -320,7 +320,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -349,7 +349,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -380,7 +380,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the EndElement event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -408,7 +408,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the EndPrefixMapping event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -436,7 +436,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -466,7 +466,7 @@ private System.ComponentModel.License lob;
 					// This catch does not call ReportEventError. Doing so would raise OnError
 					// again from inside a failing OnError handler.
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -497,7 +497,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the EvalEntity event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 				// Runs after the catch, so the value is passed back even when the handler threw.
 				// Without a handler the slot keeps the caller's value.
@@ -529,7 +529,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Header event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -557,7 +557,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the IgnorableWhitespace event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -587,7 +587,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -615,7 +615,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Meta event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -643,7 +643,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the PI event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -673,7 +673,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Redirect event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 				// Written back even when the handler threw. Any change the handler made before
 				// throwing is kept.
@@ -709,7 +709,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the SetCookie event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -738,7 +738,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the SpecialSection event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -772,7 +772,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 				// Written back even when the handler threw, so a partial change made before the
 				// throw still applies.
@@ -803,7 +803,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -834,7 +834,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the StartElement event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -863,7 +863,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the StartPrefixMapping event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -891,7 +891,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -921,7 +921,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Status event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -952,7 +952,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}

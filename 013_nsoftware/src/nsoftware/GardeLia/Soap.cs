@@ -189,7 +189,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Connected event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -215,7 +215,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -240,7 +240,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Disconnected event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -264,7 +264,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the EndTransfer event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -291,7 +291,7 @@ return "GardeLia 2022 [Build 8648]";
 					// Calling it here would raise OnError again from inside a failing OnError
 					// handler.
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Error event handler: " + eEE.Message);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -316,7 +316,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Header event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -342,7 +342,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Log event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -369,7 +369,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Redirect event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 				// Writes the handler's decision back into element 0 after the handler has run,
 				// even if the handler threw. When no handler is attached, the caller's value is
@@ -402,7 +402,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the SetCookie event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -432,7 +432,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 				// The handler's Accept value is written back through the shared array, whether the
 				// handler completed or threw.
@@ -459,7 +459,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the SSLStatus event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -483,7 +483,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the StartTransfer event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -509,7 +509,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Status event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -535,7 +535,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Transfer event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}

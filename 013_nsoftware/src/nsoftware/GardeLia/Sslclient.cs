@@ -234,7 +234,7 @@ namespace nsoftware.GardeLia {
 					// then handed to the engine.
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -259,7 +259,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -283,7 +283,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the DataIn event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -307,7 +307,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -331,7 +331,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
 					// We can't report on this Error, so we use a silent ErrorHandler delegate instead.
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -353,7 +353,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the ReadyToSend event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -380,7 +380,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 				// This write-back runs even after a handler exception, so whatever Accept held at
 				// that point is what the engine gets.
@@ -406,7 +406,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}

@@ -230,7 +230,7 @@ namespace nsoftware.GardeLia{
 		/// Called by the engine through the host interface, not by user code, so it is hidden from
 		/// editors. Every Fire method follows the same pattern. It stamps the engine's current
 		/// Charset on the arguments so byte fields can be decoded, calls or marshals the handler,
-		/// and reports a thrown exception both as an Error event and to the engine through pE.
+		/// and reports a thrown exception both as an Error event and to the engine through StoreEventError.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void FireCommand(int commandCode){
@@ -252,7 +252,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the Command event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}
@@ -279,7 +279,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}
@@ -307,7 +307,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}
@@ -333,7 +333,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the DataIn event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}
@@ -360,7 +360,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}
@@ -386,7 +386,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the Do event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}
@@ -412,7 +412,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the Dont event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}
@@ -441,7 +441,7 @@ namespace nsoftware.GardeLia{
 					// That would invoke the same Error handler that just failed, which could throw
 					// again.
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}
@@ -466,7 +466,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the ReadyToSend event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}
@@ -496,7 +496,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 				// The copy-back runs even when the handler threw, so the value last set on ev is
 				// what the engine sees.
@@ -525,7 +525,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}
@@ -551,7 +551,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the SubOption event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}
@@ -577,7 +577,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the Will event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}
@@ -603,7 +603,7 @@ namespace nsoftware.GardeLia{
 				catch (Exception ex) {
 					EngineException2 fex = new EngineException2(ex, -1, "An unhandled error occurred in the Wont event handler: " + ex.Message);
 					this.ReportEventError(fex);
-					this.obj.pE(fex);
+					this.obj.StoreEventError(fex);
 				}
 			}
 		}

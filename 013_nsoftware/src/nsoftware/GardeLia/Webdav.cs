@@ -1692,7 +1692,7 @@ e._Description = description;
 					// with code -1, reported to OnError, and then passed to the engine object.
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -1728,7 +1728,7 @@ e._Description = description;
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -1767,7 +1767,7 @@ e._LastModified = lastModified;
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the DirList event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -1803,7 +1803,7 @@ e._Description = description;
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -1837,7 +1837,7 @@ e._Direction = direction;
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -1874,7 +1874,7 @@ e._Description = description;
 					// would raise OnError again from inside a failing OnError handler and could
 					// recurse.
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -1910,7 +1910,7 @@ e._Value = value;
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the Header event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -1946,7 +1946,7 @@ e._LogType = logType;
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -1984,7 +1984,7 @@ e._Accept = accept[0];
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the Redirect event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 				// Copied back even when the handler threw, so the engine always receives whatever
 				// value the args held at that point. That is the original value if the handler
@@ -2023,7 +2023,7 @@ e._ResourceProperties = resourceProperties;
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the ResourceProperties event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -2063,7 +2063,7 @@ e._Secure = secure;
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the SetCookie event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -2107,7 +2107,7 @@ e._Accept = accept[0];
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 				// The decision goes back to the engine through the array after the handler has
 				// run, or after its exception was reported.
@@ -2145,7 +2145,7 @@ e._Message = message;
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -2179,7 +2179,7 @@ e._Direction = direction;
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -2216,7 +2216,7 @@ e._Description = description;
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the Status event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}
@@ -2254,7 +2254,7 @@ e._TextB = text;
 				catch (Exception ex) {
 					FtpClient.EngineException2 xx = new FtpClient.EngineException2(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
 					ReportEventError(xx);
-					obj.pE(xx);
+					obj.StoreEventError(xx);
 				}
 			}
 		}

@@ -305,7 +305,7 @@ namespace nsoftware.GardeLia {
           // -1, shown to the Error handler, then passed back to the engine.
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -326,7 +326,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -346,7 +346,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -365,7 +365,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -386,7 +386,7 @@ namespace nsoftware.GardeLia {
           // Unlike the other events, a failure in the Error handler is not sent to
           // ReportEventError, since that would call the same failing Error handler again.
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -406,7 +406,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Header event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -427,7 +427,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -449,7 +449,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Redirect event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
         // Copied back after the try block, so the value stays as the handler left it even if the
         // handler threw.
@@ -476,7 +476,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the SetCookie event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -499,7 +499,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
         // Whatever the handler set, including after an exception, is what the engine reads back to
         // decide whether to trust the server certificate.
@@ -521,7 +521,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -540,7 +540,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -561,7 +561,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Status event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -585,7 +585,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -604,7 +604,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the UploadProgress event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }

@@ -250,7 +250,7 @@ namespace nsoftware.GardeLia
         // exception is reported to OnError and then handed to the engine.
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the Connected event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -283,7 +283,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the ConnectionRequest event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 			// Copies the handler's choice back into the one-element array, which is how the engine
 			// reads the result. This runs even after a handler exception, so the value then
@@ -320,7 +320,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the DataIn event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -351,7 +351,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the Disconnected event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -383,7 +383,7 @@ namespace nsoftware.GardeLia
         // Unlike the other events, an exception here is not routed back through ReportEventError.
         // That would re-enter OnError from its own failure.
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the Error event handler: "+oError.Message);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -415,7 +415,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the Log event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -446,7 +446,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the Ping event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -475,7 +475,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the ReadyToSend event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -509,7 +509,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the SSLClientAuthentication event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 			// The accept decision is written back for the engine even when no handler changed it,
 			// so the engine's default passes through unchanged.
@@ -547,7 +547,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the SSLConnectionRequest event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 			// All four certificate settings are written back to the engine's arrays, so a handler
 			// can choose the server certificate for each connection.
@@ -583,7 +583,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the SSLStatus event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -620,7 +620,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the WebSocketOpenRequest event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 			// Returns the chosen subprotocol, HTTP status code and extra response headers to the
 			// engine, which uses them to answer the open request.
