@@ -21,7 +21,7 @@ namespace FtpClient {
 		public virtual void JW(int direction, string message) { }
 		public virtual void JE(byte[] data, bool eol) { OnDataLine(data, eol); }
 		public virtual void pJ(object owner) { SetEventSink(owner); }
-		public virtual void nx() { Reinitialize(); }
+		public virtual void DoReset() { Reinitialize(); }
 		public virtual void nl() { Disconnect(); }
 		public virtual void OnConnected() { Connect(); }
 		public virtual void mW(int mechanism) { SetAuthMechanism(mechanism); }
@@ -76,7 +76,7 @@ namespace FtpClient {
 		public int qV() { return GetSSLProvider(); }
 		public void XV(int value) { SetSSLProvider(value); }
 		public void Xa(int value) { SetSSLStartMode(value); }
-		public string ny(string configurationString) { return Config(configurationString); }
+		public string DoConfig(string configurationString) { return Config(configurationString); }
 		public void sW() { Interrupt(); }
 
 		// LdapSession, SocketServer

@@ -9,7 +9,7 @@ namespace FtpClient {
 	/// ConnectionBase as a plain TCP (or TLS) client whose events run on a thread of their own, under
 	/// the names the Sslclient and Telnet engines (SslEngine, ProtocolEngine) and the Sslserver's
 	/// connections call: connect (DoConnect), send (bC/SendBytes/Ge, ml, br, GG, SetSendStream), the received data as
-	/// OnDataReceived while AcceptData is on (SetAcceptsData/qZ/Nm), in records (ChangeRecordLength) or lines (EOL), GetLine
+	/// OnDataReceived while AcceptData is on (SetAcceptsData/DoPauseData/DoProcessData), in records (ChangeRecordLength) or lines (EOL), GetLine
 	/// and StartSSL.
 	/// </summary>
 	internal abstract partial class ConnectionBase {
@@ -65,8 +65,8 @@ namespace FtpClient {
 
 		/// <summary>Whether received data is handed on (AcceptData).</summary>
 		public bool AcceptsData() { return holding; }
-		public void qZ() { SetAcceptsData(false); }
-		public void Nm() { SetAcceptsData(true); }
+		public void DoPauseData() { SetAcceptsData(false); }
+		public void DoProcessData() { SetAcceptsData(true); }
 
 		public int GetBytesSent() { return bytesSent; }
 		/// <summary>Whether data can be sent (ReadyToSend).</summary>

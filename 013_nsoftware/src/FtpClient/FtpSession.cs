@@ -237,7 +237,7 @@ namespace FtpClient {
         /// When True use clear channel for commands.
         /// </summary>
         public void SetGracefulSslShutdown(bool value) {
-            this.useClearCommandChannel = value; if (value) { this.ny("GracefullyShutDownSSL=true"); }
+            this.useClearCommandChannel = value; if (value) { this.DoConfig("GracefullyShutDownSSL=true"); }
         }
         /// <summary>
         /// When True use clear channel for commands.
@@ -1180,8 +1180,8 @@ namespace FtpClient {
                 dataConnection.bX(qO());
                 dataConnection.XS(qN());
                 dataConnection.XN(this);
-                dataConnection.ny("SSLSecurityFlags=" + this.ny("SSLSecurityFlags"));
-                dataConnection.ny("SSLAlgorithmList=" + this.ny("SSLAlgorithmList"));
+                dataConnection.DoConfig("SSLSecurityFlags=" + this.DoConfig("SSLSecurityFlags"));
+                dataConnection.DoConfig("SSLAlgorithmList=" + this.DoConfig("SSLAlgorithmList"));
                 dataConnection.T(j());
                 dataConnection.K(((IConnectionControl)this).L());
                 dataConnection.z(cm());

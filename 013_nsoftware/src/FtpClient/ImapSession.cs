@@ -110,7 +110,7 @@ namespace FtpClient {
 		/// <summary>
 		/// Initializes the Imapc inner impl
 		/// </summary>
-		public override void nx()
+		public override void DoReset()
 		{
 			ResetState();
 		}

@@ -121,8 +121,8 @@ namespace FtpClient {
 		public void ChangeRecordLength(string connectionId, int length) { Connection(connectionId).ChangeRecordLength(length); }
 		public void Disconnect(string connectionId) { Connection(connectionId).i(false, false); }
 		public void Interrupt(string connectionId) { Connection(connectionId).Interrupt(); }
-		public void PauseData(string connectionId) { Connection(connectionId).qZ(); }
-		public void ProcessData(string connectionId) { Connection(connectionId).Nm(); }
+		public void PauseData(string connectionId) { Connection(connectionId).DoPauseData(); }
+		public void ProcessData(string connectionId) { Connection(connectionId).DoProcessData(); }
 		public void Send(string connectionId, byte[] data) { Connection(connectionId).bC(data); }
 		public void SendBytes(string connectionId, byte[] data) { Connection(connectionId).SendBytes(data); }
 		public void SendText(string connectionId, string text) { Connection(connectionId).ml(text); }

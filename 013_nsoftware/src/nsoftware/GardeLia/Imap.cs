@@ -2133,7 +2133,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
 
       RTKCheck();
       try {
-        return obj.ny(configurationString);
+        return obj.DoConfig(configurationString);
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2389,7 +2389,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.nx();
+        obj.DoReset();
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);

@@ -1003,7 +1003,7 @@ private System.ComponentModel.License lob;
 		
 		/// <summary>
 		/// These keys are answered locally, before RTKCheck, so they work without a passed license
-		/// check. Every other string goes through obj.ny.
+		/// check. Every other string goes through obj.DoConfig.
 		/// </summary>
 		public string Config(string configurationString) {
 			if (configurationString == "NodeID") return NodeIdentity.q();
@@ -1016,7 +1016,7 @@ private System.ComponentModel.License lob;
 			       LicenseHelper2.V(rtk);
 			RTKCheck();
 			try {
-				return obj.ny(configurationString);
+				return obj.DoConfig(configurationString);
 			} catch (EngineException2 e) {
 				throw new GardeLiaRestException(e);
 			}

@@ -1666,7 +1666,7 @@ return "GardeLia 2022 [Build 8648]";
 			// one-time key check before reaching the client.
 			RTKCheck();
 			try {
-				return obj.ny(configurationString);
+				return obj.DoConfig(configurationString);
 			}
 			catch (EngineException2 _ex) {
 				throw new GardeLiaSoapException(_ex);

@@ -929,7 +929,7 @@ namespace nsoftware.GardeLia {
 				LicenseHelper2.V(rtk);
 			RTKCheck();
 			try {
-				return obj.ny(configurationString);
+				return obj.DoConfig(configurationString);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
@@ -974,19 +974,19 @@ namespace nsoftware.GardeLia {
 
 		public void PauseData() { RTKCheck();
 			try {
-				obj.qZ();
+				obj.DoPauseData();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void ProcessData() { RTKCheck();
 			try {
-				obj.Nm();
+				obj.DoProcessData();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void Reset() { RTKCheck();
 			try {
-				obj.nx();
+				obj.DoReset();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 

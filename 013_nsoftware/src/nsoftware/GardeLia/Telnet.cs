@@ -1467,7 +1467,7 @@ namespace nsoftware.GardeLia{
             }
 			this.RTKCheck();
 			try {
-				return this.obj.ny(configurationString);
+				return this.obj.DoConfig(configurationString);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1521,7 +1521,7 @@ namespace nsoftware.GardeLia{
 		public void PauseData(){
 			this.RTKCheck();
 			try {
-				this.obj.qZ();
+				this.obj.DoPauseData();
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1531,7 +1531,7 @@ namespace nsoftware.GardeLia{
 		public void ProcessData(){
 			this.RTKCheck();
 			try {
-				this.obj.Nm();
+				this.obj.DoProcessData();
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1541,7 +1541,7 @@ namespace nsoftware.GardeLia{
 		public void Reset(){
 			this.RTKCheck();
 			try {
-				this.obj.nx();
+				this.obj.DoReset();
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);

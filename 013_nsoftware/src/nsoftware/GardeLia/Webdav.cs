@@ -1308,7 +1308,7 @@ namespace nsoftware.GardeLia {
 			RTKCheck();
 			try
 			{
-				return obj.ny(configurationString);
+				return obj.DoConfig(configurationString);
 			}
 			catch(FtpClient.EngineException2 hr)
 			{

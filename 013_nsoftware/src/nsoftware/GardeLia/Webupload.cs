@@ -1452,7 +1452,7 @@ namespace nsoftware.GardeLia {
       RTKCheck();
       try {
         // Any other string, including null, goes to the engine unchanged.
-        return obj.ny(configurationString);
+        return obj.DoConfig(configurationString);
       }
       catch(EngineException2 e) {
         throw new GardeLiaWebuploadException(e);
