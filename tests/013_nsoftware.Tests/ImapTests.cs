@@ -38,7 +38,7 @@ public class ImapTests {
 			Assert.Equal("Hi there", engine.GetMessageSubject());
 			Assert.Contains("ann@example.test", engine.GetMessageFrom());
 			Assert.Equal(42, engine.GetMessageSize());
-			engine.nl();
+			engine.DoDisconnect();
 			peer.Dispose();
 			Assert.Contains("LOGIN u \"p\"\n", peer.Seen.ToString());
 			Assert.Contains("SELECT INBOX\n", peer.Seen.ToString());

@@ -39,7 +39,7 @@ public class SslclientTests {
 			engine.ConnectTo("127.0.0.1", peer.Port);
 			engine.br("hello");
 			Assert.True(got.Wait(5000));
-			engine.nl();
+			engine.DoDisconnect();
 		}
 		Assert.Equal("CN=localhost", subject);
 		Assert.Equal("HELLO", line);

@@ -33,7 +33,7 @@ public class TelnetTests {
 			engine.GP(peer.Port);
 			engine.ConnectTo("127.0.0.1");
 			Assert.True(done.Wait(5000));
-			engine.nl();
+			engine.DoDisconnect();
 		}
 		Assert.Equal(new byte[] { 255, 251, 24 }, answer);
 		Assert.Equal(new[] { "DO 24", "WILL 1", "SB 24,1" }, seen);
@@ -60,7 +60,7 @@ public class TelnetTests {
 			engine.GP(peer.Port);
 			engine.ConnectTo("127.0.0.1");
 			Assert.True(done.Wait(5000));
-			engine.nl();
+			engine.DoDisconnect();
 		}
 		Assert.Equal(new[] { "SB 24,1" }, seen);
 		Assert.Equal("ok", data.ToString());
@@ -77,7 +77,7 @@ public class TelnetTests {
 			engine.GP(peer.Port);
 			engine.ConnectTo("127.0.0.1");
 			Assert.True(got.Wait(5000));
-			engine.nl();
+			engine.DoDisconnect();
 		}
 		Assert.Equal(4001, code);
 	}

@@ -22,7 +22,7 @@ namespace FtpClient {
 		public virtual void JE(byte[] data, bool eol) { OnDataLine(data, eol); }
 		public virtual void pJ(object owner) { SetEventSink(owner); }
 		public virtual void DoReset() { Reinitialize(); }
-		public virtual void nl() { Disconnect(); }
+		public virtual void DoDisconnect() { Disconnect(); }
 		public virtual void OnConnected() { Connect(); }
 		public virtual void mW(int mechanism) { SetAuthMechanism(mechanism); }
 		/// <summary>The character set mode of the trail (0 default, 1 ISO-2022-JP).</summary>
@@ -77,7 +77,7 @@ namespace FtpClient {
 		public void XV(int value) { SetSSLProvider(value); }
 		public void Xa(int value) { SetSSLStartMode(value); }
 		public string DoConfig(string configurationString) { return Config(configurationString); }
-		public void sW() { Interrupt(); }
+		public void DoInterrupt() { Interrupt(); }
 
 		// LdapSession, SocketServer
 		public virtual void Reinitialize() { ResetSession(); }

@@ -611,7 +611,7 @@ namespace FtpClient {
 			if (profile.Contains("gmail")) {
 				if (!HasCapability("X-GM-EXT-1"))
 				{
-					nl();
+					DoDisconnect();
 					throw new EngineException2(635, "Gmail extensions are not supported: Connection aborted.");
 				}
 			}	
@@ -709,7 +709,7 @@ namespace FtpClient {
 		/// <summary>
 		/// Disconnects from the server.
 		/// </summary>
-		public override void nl()
+		public override void DoDisconnect()
 		{
 			QueueAction(3);
 		}

@@ -2208,7 +2208,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.nl();
+        obj.DoDisconnect();
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);
@@ -2314,7 +2314,7 @@ public class Imap : System.ComponentModel.Component, _ip.IComponentHost, _ip.ICo
     {
       RTKCheck();
       try {
-        obj.sW();
+        obj.DoInterrupt();
       }
       catch(_ip.EngineException2 ex) {
         throw new GardeLiaImapException(ex);

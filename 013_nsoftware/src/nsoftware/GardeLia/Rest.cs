@@ -1081,7 +1081,7 @@ private System.ComponentModel.License lob;
 			
 			try {
 				// This method also runs RTKCheck before it acts.
-				obj.sW();
+				obj.DoInterrupt();
 			} catch (EngineException2 e) {
 				throw new GardeLiaRestException(e);
 			}

@@ -947,7 +947,7 @@ namespace nsoftware.GardeLia {
 
 		public void Disconnect() { RTKCheck();
 			try {
-				obj.nl();
+				obj.DoDisconnect();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
@@ -968,7 +968,7 @@ namespace nsoftware.GardeLia {
 
 		public void Interrupt() { RTKCheck();
 			try {
-				obj.sW();
+				obj.DoInterrupt();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 

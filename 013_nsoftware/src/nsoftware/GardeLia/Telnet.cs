@@ -1497,7 +1497,7 @@ namespace nsoftware.GardeLia{
 		public void Disconnect(){
 			this.RTKCheck();
 			try {
-				this.obj.nl();
+				this.obj.DoDisconnect();
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);

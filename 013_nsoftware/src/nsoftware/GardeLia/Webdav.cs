@@ -1442,7 +1442,7 @@ namespace nsoftware.GardeLia {
 			RTKCheck();
 			try
 			{
-				obj.sW();
+				obj.DoInterrupt();
 			}
 			catch(FtpClient.EngineException2 hr)
 			{
