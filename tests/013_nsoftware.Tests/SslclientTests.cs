@@ -37,7 +37,7 @@ public class SslclientTests {
 		using (Peer peer = TlsEcho()) {
 			engine.Gb(new byte[] { 13, 10 });
 			engine.ConnectTo("127.0.0.1", peer.Port);
-			engine.br("hello");
+			engine.DoSendLine("hello");
 			Assert.True(got.Wait(5000));
 			engine.DoDisconnect();
 		}

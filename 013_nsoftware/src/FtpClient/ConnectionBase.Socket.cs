@@ -8,7 +8,7 @@ namespace FtpClient {
 	/// <summary>
 	/// ConnectionBase as a plain TCP (or TLS) client whose events run on a thread of their own, under
 	/// the names the Sslclient and Telnet engines (SslEngine, ProtocolEngine) and the Sslserver's
-	/// connections call: connect (DoConnect), send (bC/SendBytes/Ge, ml, br, GG, SetSendStream), the received data as
+	/// connections call: connect (DoConnect), send (DoSend/SendBytes/Ge, DoSendText, DoSendLine, DoSendFile, SetSendStream), the received data as
 	/// OnDataReceived while AcceptData is on (SetAcceptsData/DoPauseData/DoProcessData), in records (ChangeRecordLength) or lines (EOL), GetLine
 	/// and StartSSL.
 	/// </summary>
@@ -87,12 +87,12 @@ namespace FtpClient {
 		public void SetMaxLineLength(int length) { maxLineLength = length; }
 
 		public void Ge(byte[] data) { SendData(data); }
-		public void bC(byte[] data) { SendData(data); }
+		public void DoSend(byte[] data) { SendData(data); }
 		public void SendBytes(byte[] data) { SendData(data); }
-		public void ml(string text) { SendData(StringConverter.i(text, GetCharset())); }
-		public void br(string text) { SendData(StringConverter.i(text + "\r\n", GetCharset())); }
+		public void DoSendText(string text) { SendData(StringConverter.i(text, GetCharset())); }
+		public void DoSendLine(string text) { SendData(StringConverter.i(text + "\r\n", GetCharset())); }
 
-		public void GG(string file) {
+		public void DoSendFile(string file) {
 			byte[] data;
 			try {
 				data = File.ReadAllBytes(file);

@@ -123,11 +123,11 @@ namespace FtpClient {
 		public void Interrupt(string connectionId) { Connection(connectionId).Interrupt(); }
 		public void PauseData(string connectionId) { Connection(connectionId).DoPauseData(); }
 		public void ProcessData(string connectionId) { Connection(connectionId).DoProcessData(); }
-		public void Send(string connectionId, byte[] data) { Connection(connectionId).bC(data); }
+		public void Send(string connectionId, byte[] data) { Connection(connectionId).DoSend(data); }
 		public void SendBytes(string connectionId, byte[] data) { Connection(connectionId).SendBytes(data); }
-		public void SendText(string connectionId, string text) { Connection(connectionId).ml(text); }
-		public new void SendLine(string connectionId, string text) { Connection(connectionId).br(text); }
-		public void SendFile(string connectionId, string file) { Connection(connectionId).GG(file); }
+		public void SendText(string connectionId, string text) { Connection(connectionId).DoSendText(text); }
+		public new void SendLine(string connectionId, string text) { Connection(connectionId).DoSendLine(text); }
+		public void SendFile(string connectionId, string file) { Connection(connectionId).DoSendFile(file); }
 		public void SetUploadStream(string connectionId, MessageStream stream) { Connection(connectionId).SetSendStream(stream); }
 
 		private ConnectionBase Connection(string connectionId) {

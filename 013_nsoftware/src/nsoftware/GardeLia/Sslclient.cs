@@ -992,7 +992,7 @@ namespace nsoftware.GardeLia {
 
 		public void Send(byte[] text) { RTKCheck();
 			try {
-				obj.bC(text);
+				obj.DoSend(text);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
@@ -1012,19 +1012,19 @@ namespace nsoftware.GardeLia {
 
 		public void SendFile(string fileName) { RTKCheck();
 			try {
-				obj.GG(fileName);
+				obj.DoSendFile(fileName);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void SendLine(string text) { RTKCheck();
 			try {
-				obj.br(text);
+				obj.DoSendLine(text);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void SendText(string text) { RTKCheck();
 			try {
-				obj.ml(text);
+				obj.DoSendText(text);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 

@@ -1551,7 +1551,7 @@ namespace nsoftware.GardeLia{
 		public void Send(byte[] text){
 			this.RTKCheck();
 			try {
-				this.obj.bC(text);
+				this.obj.DoSend(text);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
@@ -1625,7 +1625,7 @@ namespace nsoftware.GardeLia{
 		public void SendText(string text){
 			this.RTKCheck();
 			try {
-				this.obj.ml(text);
+				this.obj.DoSendText(text);
 			}
 			catch (EngineException2 ex) {
 				throw new GardeLiaTelnetException(ex);
