@@ -21,8 +21,8 @@ namespace FtpClient {
 		public virtual void JW(int direction, string message) { }
 		public virtual void JE(byte[] data, bool eol) { OnDataLine(data, eol); }
 		public virtual void pJ(object owner) { SetEventSink(owner); }
-		public virtual void nx() { Reinitialize(); }
-		public virtual void nl() { Disconnect(); }
+		public virtual void DoReset() { Reinitialize(); }
+		public virtual void DoDisconnect() { Disconnect(); }
 		public virtual void OnConnected() { Connect(); }
 		public virtual void mW(int mechanism) { SetAuthMechanism(mechanism); }
 		/// <summary>The character set mode of the trail (0 default, 1 ISO-2022-JP).</summary>
@@ -35,11 +35,11 @@ namespace FtpClient {
 		public void EU(string value) { SetProductName(value); }
 		public int NT() { return Nj() == 0 ? 8192 : Nj(); }
 		/// <summary>
-		/// ID(true): received data is for the engine itself, not replies: it stays in the receive
+		/// SetAcceptsData(true): received data is for the engine itself, not replies: it stays in the receive
 		/// buffer (lba) for the engine to take, or, on a connection whose events run on their own
-		/// thread (XT), goes to OnDataReceived. ID(false): back to replies / no data events.
+		/// thread (XT), goes to OnDataReceived. SetAcceptsData(false): back to replies / no data events.
 		/// </summary>
-		public void ID(bool hold) { holding = hold; }
+		public void SetAcceptsData(bool hold) { holding = hold; }
 		internal SocketState lba { get { return socket; } }
 		/// <summary>Sends text, or bytes, as they are.</summary>
 		public void i(string text) { u(ByteArrayHelper.ToBytes(text)); }
@@ -76,8 +76,8 @@ namespace FtpClient {
 		public int qV() { return GetSSLProvider(); }
 		public void XV(int value) { SetSSLProvider(value); }
 		public void Xa(int value) { SetSSLStartMode(value); }
-		public string ny(string configurationString) { return Config(configurationString); }
-		public void sW() { Interrupt(); }
+		public string DoConfig(string configurationString) { return Config(configurationString); }
+		public void DoInterrupt() { Interrupt(); }
 
 		// LdapSession, SocketServer
 		public virtual void Reinitialize() { ResetSession(); }
@@ -116,7 +116,7 @@ namespace FtpClient {
 		/// One step of waiting for the connection: a received line is handled (DoEvents); else the
 		/// caller waits a moment with the lock let go, so that another thread's events (the data
 		/// connection's, see ConnectionBase.Ftp.cs) can come in. A connection whose events run on
-		/// their own thread only waits. While holding (ID(true)), received bytes are only added to
+		/// their own thread only waits. While holding (SetAcceptsData(true)), received bytes are only added to
 		/// the receive buffer (lba) for the engine to take.
 		/// </summary>
 		public void sR() {
@@ -131,7 +131,7 @@ namespace FtpClient {
 			}
 		}
 		public virtual void nU(int seconds) { SetTimeout(seconds); }
-		public virtual void pE(Exception error) { SetEventError(error == null ? null : error as EngineException2 ?? new EngineException2(error)); }
+		public virtual void StoreEventError(Exception error) { SetEventError(error == null ? null : error as EngineException2 ?? new EngineException2(error)); }
 		public void Jv(int code, string message) { OnError(code, message); }
 		public void nZ(int milliseconds) { Thread.Sleep(milliseconds); }
 		public new int i() { return GetAuthMechanism(); }

@@ -94,7 +94,7 @@ namespace FtpClient {
             dataConnection = new LocalFileTransfer(this, mpn);
             GP(21);
             this.Gb(ISyncRootProvider.f);
-            XQ(true);
+            SetSingleLineMode(true);
             this.currentAction = 0;
             transferType = 0;
             passiveMode = false;
@@ -237,7 +237,7 @@ namespace FtpClient {
         /// When True use clear channel for commands.
         /// </summary>
         public void SetGracefulSslShutdown(bool value) {
-            this.useClearCommandChannel = value; if (value) { this.ny("GracefullyShutDownSSL=true"); }
+            this.useClearCommandChannel = value; if (value) { this.DoConfig("GracefullyShutDownSSL=true"); }
         }
         /// <summary>
         /// When True use clear channel for commands.
@@ -850,7 +850,7 @@ namespace FtpClient {
                 } catch (System.Exception) {
                 }
             } finally {
-                this.pE(null);
+                this.StoreEventError(null);
                 dirEntries.Clear();
                 maxDirEntries = savedMaxDirEntries;
             }
@@ -1180,8 +1180,8 @@ namespace FtpClient {
                 dataConnection.bX(qO());
                 dataConnection.XS(qN());
                 dataConnection.XN(this);
-                dataConnection.ny("SSLSecurityFlags=" + this.ny("SSLSecurityFlags"));
-                dataConnection.ny("SSLAlgorithmList=" + this.ny("SSLAlgorithmList"));
+                dataConnection.DoConfig("SSLSecurityFlags=" + this.DoConfig("SSLSecurityFlags"));
+                dataConnection.DoConfig("SSLAlgorithmList=" + this.DoConfig("SSLAlgorithmList"));
                 dataConnection.T(j());
                 dataConnection.K(((IConnectionControl)this).L());
                 dataConnection.z(cm());
@@ -1459,7 +1459,7 @@ namespace FtpClient {
                 // !! Won't break from infinite loop until proper response received
                 do {
                     ((ConnectionBase)this).nZ();
-                    ID(false);
+                    SetAcceptsData(false);
                     OnTrail(1, base.a);
                     waiting = ((base.a.Length == 0) || (multilineBanner && !char.IsDigit(base.a[0])));
                 }
@@ -1666,7 +1666,7 @@ namespace FtpClient {
                                                 // do a hard disconnect.
                                                 OnTrail(2, "Forcing disconnection from FTP server.");
                                             }
-                                            this.pE(quitError);
+                                            this.StoreEventError(quitError);
                                         } 
                                     } finally {
                                         if ((stopSslBeforeDisconnecting) && (ldv == 3)) {
@@ -1888,7 +1888,7 @@ namespace FtpClient {
             if (error == null) {
                 error = ((ISyncRootProvider)this).V();
             }
-            this.pE(null);
+            this.StoreEventError(null);
             try {  // clean up
                 try {
                     lock (mpn) {
@@ -1961,7 +1961,7 @@ namespace FtpClient {
             if (error == null) {
                 error = ((ISyncRootProvider)this).V();
             }
-            this.pE(null);
+            this.StoreEventError(null);
             try {  // wrap up
                 try {
                     if (!responseRead && ((IConnectionControl)this).nm()) {
@@ -1981,7 +1981,7 @@ namespace FtpClient {
             if (error != null && action == 2 && ((IConnectionControl)this).nm()) {
                 this.SetConnectionState(false); // force close of local connection immediately. for to late reply on quit. 
             }
-            this.pE(error);
+            this.StoreEventError(error);
             ((ISyncRootProvider)this).i();
         }
         public DirEntryList2 GetDirectoryEntries() {

@@ -110,7 +110,7 @@ namespace FtpClient {
 		/// <summary>
 		/// Initializes the Imapc inner impl
 		/// </summary>
-		public override void nx()
+		public override void DoReset()
 		{
 			ResetState();
 		}
@@ -545,7 +545,7 @@ namespace FtpClient {
 					throw new EngineException2(311, "The IMAP server does not support IDLE.");
 				QueueAction(4);
 				SendCommand("IDLE", null, null, null, false);
-				ID(true);
+				SetAcceptsData(true);
 				currentAction = 53;
 				idleTag = ByteArrayHelper.Ph(tagCounter);
 			}
@@ -611,7 +611,7 @@ namespace FtpClient {
 			if (profile.Contains("gmail")) {
 				if (!HasCapability("X-GM-EXT-1"))
 				{
-					nl();
+					DoDisconnect();
 					throw new EngineException2(635, "Gmail extensions are not supported: Connection aborted.");
 				}
 			}	
@@ -709,7 +709,7 @@ namespace FtpClient {
 		/// <summary>
 		/// Disconnects from the server.
 		/// </summary>
-		public override void nl()
+		public override void DoDisconnect()
 		{
 			QueueAction(3);
 		}
@@ -782,7 +782,7 @@ namespace FtpClient {
 					}
 					catch (EngineException2 ex) 
 					{
-						pE(ex); vt(ex);
+						StoreEventError(ex); vt(ex);
 					}
 					RunAction(51, t);
 				}
@@ -818,7 +818,7 @@ namespace FtpClient {
 					}
 					catch (EngineException2 ex) 
 					{
-						pE(ex); vt(ex);
+						StoreEventError(ex); vt(ex);
 					}
 					if (!fetchTextAndHeaders)
 					{
@@ -1548,7 +1548,7 @@ namespace FtpClient {
 									int d = off - n;
 									d = System.Math.Min(d, NT());
 									lbv.kU(d);
-									ID(true);
+									SetAcceptsData(true);
 									sR();
 									if (lba.T() > 0) 
 									{
@@ -1561,7 +1561,7 @@ namespace FtpClient {
 										temp1.vI(line);
 									}
 								}
-								ID(false);
+								SetAcceptsData(false);
 							}
 							if (currentAction != 19)
 								pm(1); 
@@ -2341,7 +2341,7 @@ namespace FtpClient {
 					} 
 					catch (EngineException2 e) 
 					{
-						pE(e);vt(e);
+						StoreEventError(e);vt(e);
 					}
 					te += ag[ah].Length + 2;
 					FireTransfer(1, te, ag[ah] + "\r\n");
@@ -2373,7 +2373,7 @@ namespace FtpClient {
 				} 
 				catch (EngineException2 e) 
 				{
-					pE(e);vt(e);
+					StoreEventError(e);vt(e);
 				}
 				te += 2;
 				FireTransfer(1, te, "\r\n");
@@ -2442,7 +2442,7 @@ namespace FtpClient {
 			}
 			catch (EngineException2 e) 
 			{
-				vt(e); this.pE(e);return;
+				vt(e); this.StoreEventError(e);return;
 			}
 			if (ab == null) 
 			{
@@ -2464,7 +2464,7 @@ namespace FtpClient {
 				} 
 				catch (EngineException2 e) 
 				{
-					this.pE(e); vt(e);
+					this.StoreEventError(e); vt(e);
 				}
 			} 
 			else 
@@ -2523,7 +2523,7 @@ namespace FtpClient {
 				} 
 				catch (EngineException2 ex) 
 				{
-					pE(ex);vt(ex);
+					StoreEventError(ex);vt(ex);
 				}
 			}
 			lbj[1].m = te;
@@ -2772,11 +2772,11 @@ namespace FtpClient {
 
 		private void EndIdle(bool t)
 		{
-			ID(false);
+			SetAcceptsData(false);
 			currentAction = 55;
 			this.i("DONE\r\n");
 			JW(0, "DONE");
-			ID(true);
+			SetAcceptsData(true);
 			while (currentAction != 0 && t) sR();
 			if (disconnectAfterIdle && t)
 			{
@@ -3441,7 +3441,7 @@ namespace FtpClient {
 					finally 
 					{
 						base.a = null;
-						if (af[0]) EndIdle(false); else ID(true);
+						if (af[0]) EndIdle(false); else SetAcceptsData(true);
 					}
 				}
 			} 
@@ -3454,14 +3454,14 @@ namespace FtpClient {
 						JW(1, base.a);
 						if (!base.a.StartsWith(idleTag + " OK ", System.StringComparison.Ordinal)) 
 						{
-							pE(new EngineException2(311, "IMAP protocol error. " + base.a + "."));
+							StoreEventError(new EngineException2(311, "IMAP protocol error. " + base.a + "."));
 						}
 						idleTag = "";
 						currentAction = 0;
 					}	else {
 						bool[] af = new bool[1];
 						FireIdleInfo(base.a, af);
-						ID(true);
+						SetAcceptsData(true);
 					}
 					base.a = null;
 				}
@@ -3469,7 +3469,7 @@ namespace FtpClient {
 			if (lbv.Ip() > 0)
 			{
 				lbv.kU(lbv.Ip() - t.Length);
-				if (lbv.Ip() == 0)  ID(false);
+				if (lbv.Ip() == 0)  SetAcceptsData(false);
 			}
 		}
 

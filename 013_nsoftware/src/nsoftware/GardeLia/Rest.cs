@@ -58,8 +58,8 @@ private System.ComponentModel.License lob;
 				obj.XV(0);
 				// Sets the initial timeout to 60, the same value as the DefaultValue on Timeout.
 				obj.nU(60);
-				obj.Sq(0L);
-				obj.lW("");
+				obj.SetTransferredDataLimit(0L);
+				obj.SetRequestUrl("");
 				obj.mH("");
 				obj.SetIgnoreCase(true);
 				obj.SetCacheKey("");
@@ -230,10 +230,10 @@ private System.ComponentModel.License lob;
 				}
 				catch (Exception ex) {
 					// A handler exception is wrapped with code -1 and never escapes to the caller
-					// of Fire. It goes to OnError and then back to obj through pE.
+					// of Fire. It goes to OnError and then back to obj through StoreEventError.
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Characters event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -261,7 +261,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Comment event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -290,7 +290,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -320,7 +320,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -349,7 +349,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -380,7 +380,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the EndElement event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -408,7 +408,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the EndPrefixMapping event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -436,7 +436,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -466,7 +466,7 @@ private System.ComponentModel.License lob;
 					// This catch does not call ReportEventError. Doing so would raise OnError
 					// again from inside a failing OnError handler.
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -497,7 +497,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the EvalEntity event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 				// Runs after the catch, so the value is passed back even when the handler threw.
 				// Without a handler the slot keeps the caller's value.
@@ -529,7 +529,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Header event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -557,7 +557,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the IgnorableWhitespace event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -587,7 +587,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -615,7 +615,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Meta event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -643,7 +643,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the PI event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -673,7 +673,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Redirect event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 				// Written back even when the handler threw. Any change the handler made before
 				// throwing is kept.
@@ -709,7 +709,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the SetCookie event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -738,7 +738,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the SpecialSection event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -772,7 +772,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 				// Written back even when the handler threw, so a partial change made before the
 				// throw still applies.
@@ -803,7 +803,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -834,7 +834,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the StartElement event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -863,7 +863,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the StartPrefixMapping event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -891,7 +891,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -921,7 +921,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Status event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -952,7 +952,7 @@ private System.ComponentModel.License lob;
 				catch (Exception ex) {
 					EngineException2 ie = new EngineException2(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
 						ReportEventError(ie);
-						obj.pE(ie);
+						obj.StoreEventError(ie);
 				}			
 			}			
 		}
@@ -1003,7 +1003,7 @@ private System.ComponentModel.License lob;
 		
 		/// <summary>
 		/// These keys are answered locally, before RTKCheck, so they work without a passed license
-		/// check. Every other string goes through obj.ny.
+		/// check. Every other string goes through obj.DoConfig.
 		/// </summary>
 		public string Config(string configurationString) {
 			if (configurationString == "NodeID") return NodeIdentity.q();
@@ -1016,7 +1016,7 @@ private System.ComponentModel.License lob;
 			       LicenseHelper2.V(rtk);
 			RTKCheck();
 			try {
-				return obj.ny(configurationString);
+				return obj.DoConfig(configurationString);
 			} catch (EngineException2 e) {
 				throw new GardeLiaRestException(e);
 			}
@@ -1029,7 +1029,7 @@ private System.ComponentModel.License lob;
 			RTKCheck();
 			
 			try {
-				obj.pl(URL);
+				obj.DoDelete(URL);
 			} catch (EngineException2 e) {
 				throw new GardeLiaRestException(e);
 			}
@@ -1081,7 +1081,7 @@ private System.ComponentModel.License lob;
 			
 			try {
 				// This method also runs RTKCheck before it acts.
-				obj.sW();
+				obj.DoInterrupt();
 			} catch (EngineException2 e) {
 				throw new GardeLiaRestException(e);
 			}
@@ -1207,7 +1207,7 @@ private System.ComponentModel.License lob;
 		public string Accept {
 			get {
 				try {
-					return obj.iO();
+					return obj.GetAccept();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1407,14 +1407,14 @@ private System.ComponentModel.License lob;
 		public string From {
 			get {
 				try {
-					return obj.iH();
+					return obj.GetFrom();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.Sk(value);
+					obj.SetFrom(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1430,14 +1430,14 @@ private System.ComponentModel.License lob;
 		public string HTTPMethod {
 			get {
 				try {
-					return obj.iB();
+					return obj.GetHTTPMethod();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.Sc(value);
+					obj.SetHTTPMethod(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1453,7 +1453,7 @@ private System.ComponentModel.License lob;
 		public bool Idle {
 			get {
 				try {
-					return obj.tF();
+					return obj.IsIdle();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1468,14 +1468,14 @@ private System.ComponentModel.License lob;
 		public string IfModifiedSince {
 			get {
 				try {
-					return obj.ij();
+					return obj.GetIfModifiedSince();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.Sd(value);
+					obj.SetIfModifiedSince(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1695,14 +1695,14 @@ private System.ComponentModel.License lob;
 		public string Referer {
 			get {
 				try {
-					return obj.iC();
+					return obj.GetReferer();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.Sm(value);
+					obj.SetReferer(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1884,14 +1884,14 @@ private System.ComponentModel.License lob;
 		public long TransferredDataLimit {
 			get {
 				try {
-					return obj.iQ();
+					return obj.GetTransferredDataLimit();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.Sq(value);
+					obj.SetTransferredDataLimit(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
@@ -1922,14 +1922,14 @@ private System.ComponentModel.License lob;
 		public string URL {
 			get {
 				try {
-					return obj.ti();
+					return obj.GetRequestUrl();
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}
 			}
 			set {
 				try {
-					obj.lW(value);
+					obj.SetRequestUrl(value);
 				} catch (EngineException2 e) {
 					throw new GardeLiaRestException(e);
 				}

@@ -54,8 +54,8 @@ namespace nsoftware.GardeLia{
 				obj.SetEncodingNamespace("http://schemas.xmlsoap.org/soap/encoding/");
 				obj.XV(0);
 				obj.nU(60);
-				obj.Sq(0);
-				obj.lW("");
+				obj.SetTransferredDataLimit(0);
+				obj.SetRequestUrl("");
 				obj.mH("");
 				obj.SetResponseNamespace("");
 			}
@@ -189,7 +189,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Connected event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -215,7 +215,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -240,7 +240,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Disconnected event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -264,7 +264,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the EndTransfer event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -291,7 +291,7 @@ return "GardeLia 2022 [Build 8648]";
 					// Calling it here would raise OnError again from inside a failing OnError
 					// handler.
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Error event handler: " + eEE.Message);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -316,7 +316,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Header event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -342,7 +342,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Log event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -369,7 +369,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Redirect event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 				// Writes the handler's decision back into element 0 after the handler has run,
 				// even if the handler threw. When no handler is attached, the caller's value is
@@ -402,7 +402,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the SetCookie event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -432,7 +432,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 				// The handler's Accept value is written back through the shared array, whether the
 				// handler completed or threw.
@@ -459,7 +459,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the SSLStatus event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -483,7 +483,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the StartTransfer event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -509,7 +509,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Status event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -535,7 +535,7 @@ return "GardeLia 2022 [Build 8648]";
 				}catch (Exception eEE) {
 					EngineException2 _ex = new EngineException2(eEE, -1, "An unhandled error occurred in the Transfer event handler: " + eEE.Message);
 					ReportEventError(_ex);
-					obj.pE(_ex);
+					obj.StoreEventError(_ex);
 				}
 			}
 		}
@@ -599,7 +599,7 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.iO();
+					return obj.GetAccept();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
@@ -850,7 +850,7 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.tF();
+					return obj.IsIdle();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
@@ -865,14 +865,14 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.ij();
+					return obj.GetIfModifiedSince();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
 			}
 			set {
 				try { 
-					obj.Sd(value);
+					obj.SetIfModifiedSince(value);
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
@@ -1064,14 +1064,14 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.iP();
+					return obj.GetPragma();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
 			}
 			set {
 				try { 
-					obj.SH(value);
+					obj.SetPragma(value);
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
@@ -1111,14 +1111,14 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.iC();
+					return obj.GetReferer();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
 			}
 			set {
 				try { 
-					obj.Sm(value);
+					obj.SetReferer(value);
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
@@ -1381,14 +1381,14 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.iQ();
+					return obj.GetTransferredDataLimit();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
 			}
 			set {
 				try { 
-					obj.Sq(value);
+					obj.SetTransferredDataLimit(value);
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
@@ -1419,14 +1419,14 @@ return "GardeLia 2022 [Build 8648]";
 		{
 			get {
 				try {
-					return obj.ti();
+					return obj.GetRequestUrl();
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
 			}
 			set {
 				try { 
-					obj.lW(value);
+					obj.SetRequestUrl(value);
 				}catch(EngineException2 _ex) {
 					throw new GardeLiaSoapException(_ex);
 				}
@@ -1666,7 +1666,7 @@ return "GardeLia 2022 [Build 8648]";
 			// one-time key check before reaching the client.
 			RTKCheck();
 			try {
-				return obj.ny(configurationString);
+				return obj.DoConfig(configurationString);
 			}
 			catch (EngineException2 _ex) {
 				throw new GardeLiaSoapException(_ex);

@@ -234,7 +234,7 @@ namespace nsoftware.GardeLia {
 					// then handed to the engine.
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -259,7 +259,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -283,7 +283,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the DataIn event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -307,7 +307,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -331,7 +331,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
 					// We can't report on this Error, so we use a silent ErrorHandler delegate instead.
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -353,7 +353,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the ReadyToSend event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -380,7 +380,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 				// This write-back runs even after a handler exception, so whatever Accept held at
 				// that point is what the engine gets.
@@ -406,7 +406,7 @@ namespace nsoftware.GardeLia {
 				catch (Exception ex) {
 					EngineException2 iex = new EngineException2(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 					ReportEventError(iex);
-					obj.pE(iex);
+					obj.StoreEventError(iex);
 				}
 			}
 		}
@@ -486,12 +486,12 @@ namespace nsoftware.GardeLia {
 		public bool AcceptData {
 			get {
 				try {
-					return obj.Nc();
+					return obj.GetAcceptData();
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 			set {
 				try {
-					obj.ID(value);
+					obj.SetAcceptsData(value);
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 		}
@@ -505,7 +505,7 @@ namespace nsoftware.GardeLia {
 		public int BytesSent {
 			get {
 				try {
-					return obj.pJ();
+					return obj.GetBytesSent();
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 		}
@@ -727,7 +727,7 @@ namespace nsoftware.GardeLia {
 		public bool ReadyToSend {
 			get {
 				try {
-					return obj.NV();
+					return obj.GetReadyToSend();
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 		}
@@ -740,12 +740,12 @@ namespace nsoftware.GardeLia {
 		public int RecordLength {
 			get {
 				try {
-					return obj.ND();
+					return obj.GetRecordLength();
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 			set {
 				try {
-					obj.GQ(value);
+					obj.SetRecordLength(value);
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 		}
@@ -794,12 +794,12 @@ namespace nsoftware.GardeLia {
 		public bool SingleLineMode {
 			get {
 				try {
-					return obj.cX();
+					return obj.GetSingleLineMode();
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 			set {
 				try {
-					obj.XQ(value);
+					obj.SetSingleLineMode(value);
 				} catch (EngineException2 e) { throw new GardeLiaSslclientException(e);}
 			}
 		}
@@ -911,7 +911,7 @@ namespace nsoftware.GardeLia {
 
 		public void ChangeRecordLength(int recordLength) { RTKCheck();
 			try {
-				obj.GL(recordLength);
+				obj.ChangeRecordLength(recordLength);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
@@ -929,25 +929,25 @@ namespace nsoftware.GardeLia {
 				LicenseHelper2.V(rtk);
 			RTKCheck();
 			try {
-				return obj.ny(configurationString);
+				return obj.DoConfig(configurationString);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void Connect() { RTKCheck();
 			try {
-				obj.na();
+				obj.DoConnect();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void ConnectTo(string host, int port) { RTKCheck();
 			try {
-				obj.g(host,port);
+				obj.ConnectTo(host,port);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void Disconnect() { RTKCheck();
 			try {
-				obj.nl();
+				obj.DoDisconnect();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
@@ -962,43 +962,43 @@ namespace nsoftware.GardeLia {
 
 		public string GetLine() { RTKCheck();
 			try {
-				return obj.qj();
+				return obj.GetLine();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void Interrupt() { RTKCheck();
 			try {
-				obj.sW();
+				obj.DoInterrupt();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void PauseData() { RTKCheck();
 			try {
-				obj.qZ();
+				obj.DoPauseData();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void ProcessData() { RTKCheck();
 			try {
-				obj.Nm();
+				obj.DoProcessData();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void Reset() { RTKCheck();
 			try {
-				obj.nx();
+				obj.DoReset();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void Send(byte[] text) { RTKCheck();
 			try {
-				obj.bC(text);
+				obj.DoSend(text);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void SendBytes(byte[] data) { RTKCheck();
 			try {
-				obj.mO(data);
+				obj.SendBytes(data);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 		/// <summary>
@@ -1006,25 +1006,25 @@ namespace nsoftware.GardeLia {
 		/// </summary>
 		public void SendBytes(byte[] data, int offset, int lenData) { RTKCheck();
 			try {
-				obj.mO(ByteArrayHelper.u(data, offset, lenData));
+				obj.SendBytes(ByteArrayHelper.u(data, offset, lenData));
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void SendFile(string fileName) { RTKCheck();
 			try {
-				obj.GG(fileName);
+				obj.DoSendFile(fileName);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void SendLine(string text) { RTKCheck();
 			try {
-				obj.br(text);
+				obj.DoSendLine(text);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void SendText(string text) { RTKCheck();
 			try {
-				obj.ml(text);
+				obj.DoSendText(text);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
@@ -1034,7 +1034,7 @@ namespace nsoftware.GardeLia {
 		/// </summary>
 		public void SetReceiveStream(Stream receiveStream) { RTKCheck();
 			try {
-				obj.Ix((MessageStream) receiveStream);
+				obj.SetReceiveStream((MessageStream) receiveStream);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
@@ -1044,13 +1044,13 @@ namespace nsoftware.GardeLia {
 		/// </summary>
 		public void SetSendStream(Stream sendStream) { RTKCheck();
 			try {
-				obj.Gm((MessageStream) sendStream);
+				obj.SetSendStream((MessageStream) sendStream);
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 
 		public void StartSSL() { RTKCheck();
 			try {
-				obj.cy();
+				obj.StartSSL();
 			} catch (EngineException2 e) { throw new GardeLiaSslclientException(e); }
 		}
 		#endregion

@@ -90,8 +90,8 @@ namespace nsoftware.GardeLia {
         // 60 here matches DefaultValue(60) on Timeout. The other defaults (empty strings, 0)
         // likewise match their DefaultValue attributes, so the designer treats them as unchanged.
         obj.nU(60);
-        obj.Sq(0L);
-        obj.lW("");
+        obj.SetTransferredDataLimit(0L);
+        obj.SetRequestUrl("");
         obj.mH("");
       }
       catch (EngineException2) {}
@@ -305,7 +305,7 @@ namespace nsoftware.GardeLia {
           // -1, shown to the Error handler, then passed back to the engine.
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -326,7 +326,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -346,7 +346,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -365,7 +365,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -386,7 +386,7 @@ namespace nsoftware.GardeLia {
           // Unlike the other events, a failure in the Error handler is not sent to
           // ReportEventError, since that would call the same failing Error handler again.
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -406,7 +406,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Header event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -427,7 +427,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -449,7 +449,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Redirect event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
         // Copied back after the try block, so the value stays as the handler left it even if the
         // handler threw.
@@ -476,7 +476,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the SetCookie event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -499,7 +499,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
         // Whatever the handler set, including after an exception, is what the engine reads back to
         // decide whether to trust the server certificate.
@@ -521,7 +521,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -540,7 +540,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -561,7 +561,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Status event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -585,7 +585,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -604,7 +604,7 @@ namespace nsoftware.GardeLia {
         catch(Exception ex) {
           EngineException2 ee = new EngineException2(ex, -1, "An unhandled error occurred in the UploadProgress event handler: " + ex.Message);
           ReportEventError(ee);
-          obj.pE(ee);
+          obj.StoreEventError(ee);
         }
       }
     }
@@ -697,7 +697,7 @@ namespace nsoftware.GardeLia {
     public string Accept {
       get {
         try {
-          return obj.iO();
+          return obj.GetAccept();
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -929,7 +929,7 @@ namespace nsoftware.GardeLia {
     public string From {
       get {
         try {
-          return obj.iH();
+          return obj.GetFrom();
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -937,7 +937,7 @@ namespace nsoftware.GardeLia {
       }
       set {
         try {
-          obj.Sk(value);
+          obj.SetFrom(value);
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -956,7 +956,7 @@ namespace nsoftware.GardeLia {
     public bool Idle {
       get {
         try {
-          return obj.tF();
+          return obj.IsIdle();
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -1117,7 +1117,7 @@ namespace nsoftware.GardeLia {
     public string Referer {
       get {
         try {
-          return obj.iC();
+          return obj.GetReferer();
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -1125,7 +1125,7 @@ namespace nsoftware.GardeLia {
       }
       set {
         try {
-          obj.Sm(value);
+          obj.SetReferer(value);
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -1308,7 +1308,7 @@ namespace nsoftware.GardeLia {
     public long TransferredDataLimit {
       get {
         try {
-          return obj.iQ();
+          return obj.GetTransferredDataLimit();
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -1316,7 +1316,7 @@ namespace nsoftware.GardeLia {
       }
       set {
         try {
-          obj.Sq(value);
+          obj.SetTransferredDataLimit(value);
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -1351,7 +1351,7 @@ namespace nsoftware.GardeLia {
     public string URL {
       get {
         try {
-          return obj.ti();
+          return obj.GetRequestUrl();
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -1359,7 +1359,7 @@ namespace nsoftware.GardeLia {
       }
       set {
         try {
-          obj.lW(value);
+          obj.SetRequestUrl(value);
         }
         catch(EngineException2 e) {
           throw new GardeLiaWebuploadException(e);
@@ -1452,7 +1452,7 @@ namespace nsoftware.GardeLia {
       RTKCheck();
       try {
         // Any other string, including null, goes to the engine unchanged.
-        return obj.ny(configurationString);
+        return obj.DoConfig(configurationString);
       }
       catch(EngineException2 e) {
         throw new GardeLiaWebuploadException(e);

@@ -92,11 +92,11 @@ namespace nsoftware.GardeLia
 			obj.vv("8648");
 			// Starts from a zero default timeout and local port, matching the DefaultValue
 			// attributes on DefaultTimeout and LocalPort.
-			obj.q(0);
+			obj.SetServerTimeout(0);
 			obj.SetLocalPort(0);
 			// Client certificate requests are off by default, matching the DefaultValue of
 			// SSLAuthenticateClients.
-			obj.pD(false);
+			obj.SetAuthenticateClients(false);
 		} catch(EngineException2 e) {
 		}
     
@@ -250,7 +250,7 @@ namespace nsoftware.GardeLia
         // exception is reported to OnError and then handed to the engine.
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the Connected event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -283,7 +283,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the ConnectionRequest event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 			// Copies the handler's choice back into the one-element array, which is how the engine
 			// reads the result. This runs even after a handler exception, so the value then
@@ -320,7 +320,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the DataIn event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -351,7 +351,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the Disconnected event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -383,7 +383,7 @@ namespace nsoftware.GardeLia
         // Unlike the other events, an exception here is not routed back through ReportEventError.
         // That would re-enter OnError from its own failure.
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the Error event handler: "+oError.Message);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -415,7 +415,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the Log event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -446,7 +446,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the Ping event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -475,7 +475,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the ReadyToSend event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -509,7 +509,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the SSLClientAuthentication event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 			// The accept decision is written back for the engine even when no handler changed it,
 			// so the engine's default passes through unchanged.
@@ -547,7 +547,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the SSLConnectionRequest event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 			// All four certificate settings are written back to the engine's arrays, so a handler
 			// can choose the server certificate for each connection.
@@ -583,7 +583,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the SSLStatus event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 		}
 	}
@@ -620,7 +620,7 @@ namespace nsoftware.GardeLia
       catch (Exception oError) {
         EngineException2 ce = new EngineException2(oError,-1,"An unhandled error occurred in the WebSocketOpenRequest event handler: "+oError.Message);
         ReportEventError(ce);
-        obj.pE(ce);
+        obj.StoreEventError(ce);
       }
 			// Returns the chosen subprotocol, HTTP status code and extra response headers to the
 			// engine, which uses them to answer the open request.
@@ -743,7 +743,7 @@ namespace nsoftware.GardeLia
 	public int DefaultTimeout {
 		get {
 			try {
-				return obj.g();
+				return obj.GetServerTimeout();
 			}
 			catch(EngineException2 e) {
 				throw (new GardeLiaWsserverException(e));
@@ -751,7 +751,7 @@ namespace nsoftware.GardeLia
 		}
 		set {
 			try {
-				obj.q(value);
+				obj.SetServerTimeout(value);
 			}
 			catch(EngineException2 e) {
 				throw (new GardeLiaWsserverException(e));
@@ -845,7 +845,7 @@ namespace nsoftware.GardeLia
 	public bool SSLAuthenticateClients {
 		get {
 			try {
-				return obj.sU();
+				return obj.GetAuthenticateClients();
 			}
 			catch(EngineException2 e) {
 				throw (new GardeLiaWsserverException(e));
@@ -853,7 +853,7 @@ namespace nsoftware.GardeLia
 		}
 		set {
 			try {
-				obj.pD(value);
+				obj.SetAuthenticateClients(value);
 			}
 			catch(EngineException2 e) {
 				throw (new GardeLiaWsserverException(e));
@@ -931,7 +931,7 @@ namespace nsoftware.GardeLia
 	public void Disconnect(string connectionId) {
     	RTKCheck();
 		try {
-			obj.mc(connectionId);
+			obj.DoDisconnect(connectionId);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -952,7 +952,7 @@ namespace nsoftware.GardeLia
 	public void Interrupt(string connectionId) {
     	RTKCheck();
 		try {
-			obj.F(connectionId);
+			obj.DoInterrupt(connectionId);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -973,7 +973,7 @@ namespace nsoftware.GardeLia
   public void Send(string connectionId, byte[] data) {
     	RTKCheck();
 		try {
-			obj.P(connectionId, data);
+			obj.DoSend(connectionId, data);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -984,7 +984,7 @@ namespace nsoftware.GardeLia
 	public void SendBytes(string connectionId, byte[] data) {
     	RTKCheck();
 		try {
-			obj.X((object)connectionId, data);
+			obj.DoSendBytes((object)connectionId, data);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -997,7 +997,7 @@ namespace nsoftware.GardeLia
 		try {
 			// Sends lenData bytes starting at offset, taken as a slice of data. For example,
 			// offset 4 and lenData 10 send bytes 4 through 13.
-			obj.X((object)connectionId, FtpClient.ByteArrayHelper.u(data, offset, lenData));
+			obj.DoSendBytes((object)connectionId, FtpClient.ByteArrayHelper.u(data, offset, lenData));
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -1008,7 +1008,7 @@ namespace nsoftware.GardeLia
 	public void SendFile(string connectionId, string fileName) {
     	RTKCheck();
 		try {
-			obj.bx(connectionId, fileName);
+			obj.DoSendFile(connectionId, fileName);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -1019,7 +1019,7 @@ namespace nsoftware.GardeLia
 	public void SendText(string connectionId, string text) {
     	RTKCheck();
 		try {
-			obj.ba(connectionId, text);
+			obj.DoSendText(connectionId, text);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
@@ -1032,7 +1032,7 @@ namespace nsoftware.GardeLia
 		try {
 			// The stream is cast to the engine's MessageStream type, so any other Stream type
 			// throws InvalidCastException here. That exception is not wrapped.
-			obj.g((object)connectionId, (FtpClient.MessageStream)stream);
+			obj.DoSetUploadStream((object)connectionId, (FtpClient.MessageStream)stream);
 		}
 		catch(EngineException2 e) {
 			throw (new GardeLiaWsserverException(e));
