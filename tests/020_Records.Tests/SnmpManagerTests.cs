@@ -161,7 +161,7 @@ public class SnmpManagerTests {
   public void WalksATableAndSetsAValue() {
     using (var agent = UdpAgent()) {
       var m = Manager(((IPEndPoint) agent.Client.LocalEndPoint).Port);
-      m.E("1.3.6.1.2.1.2.2.1.2");
+      m.Walk("1.3.6.1.2.1.2.2.1.2");
       Assert.Equal(new[] { "lo", "eth0" }, m.GetVarBinds().Cast<VarBind>().Select(v => Encoding.ASCII.GetString(v.r())));
       m.GetVarBinds().Clear();
       var set = new VarBind(); set.C("1.3.6.1.2.1.4.1.0"); set.l(2); set.j(Encoding.ASCII.GetBytes("-300"));

@@ -3,7 +3,7 @@ using System;
 
 // Written from its callers (SNMPMgr, and SNMPTCPMgr through SnmpV2Session; absent from the repo): the manager engine.
 // It is the SnmpSession in the manager role, so a request waits for its response up to the timeout; it adds the walk
-// (E, WalkLimit i/kf, StoreWalkObjects U/kv), the remote engine boots and time (M/kk, A/kL) and hands the session's
+// (Walk, WalkLimit, StoreWalkObjects), the remote engine boots and time and hands the session's
 // events to the component (ISnmpActivatable).
 internal class SnmpCore : SnmpSession {
 	private bool storeWalkObjects = true;
@@ -14,16 +14,16 @@ internal class SnmpCore : SnmpSession {
 	}
 
 	public void TS(bool enabled) { SetTcpEnabled(enabled); }
-	public bool kv() { return storeWalkObjects; }
-	public void U(bool store) { storeWalkObjects = store; }
-	public int kf() { return walkLimit; }
-	public void i(int limit) { walkLimit = limit; }
+	public bool GetStoreWalkObjects() { return storeWalkObjects; }
+	public void SetStoreWalkObjects(bool store) { storeWalkObjects = store; }
+	public int GetWalkLimit() { return walkLimit; }
+	public void SetWalkLimit(int limit) { walkLimit = limit; }
 
 	// RemoteEngineTime holds boots (high 32 bits) and time as the distance to the local clock, 0 when unknown.
-	public int kk() { return RemoteEngineTime == 0 ? 0 : (int) ((RemoteEngineTime + ByteArrayHelper.X()) >> 32); }
-	public int kL() { return RemoteEngineTime == 0 ? 0 : (int) ((RemoteEngineTime + ByteArrayHelper.X()) & 0xFFFFFFFFL); }
-	public void M(int boots) { SetRemoteEngineClock(boots, kL()); }
-	public void A(int time) { SetRemoteEngineClock(kk(), time); }
+	public int GetRemoteEngineBoots() { return RemoteEngineTime == 0 ? 0 : (int) ((RemoteEngineTime + ByteArrayHelper.X()) >> 32); }
+	public int GetRemoteEngineTime() { return RemoteEngineTime == 0 ? 0 : (int) ((RemoteEngineTime + ByteArrayHelper.X()) & 0xFFFFFFFFL); }
+	public void SetRemoteEngineBoots(int boots) { SetRemoteEngineClock(boots, GetRemoteEngineTime()); }
+	public void SetRemoteEngineTime(int time) { SetRemoteEngineClock(GetRemoteEngineBoots(), time); }
 
 	private void SetRemoteEngineClock(int boots, int time) {
 		long value = ((long) boots << 32) | (uint) time;
@@ -32,7 +32,7 @@ internal class SnmpCore : SnmpSession {
 
 	// Walk: GETNEXT from tableOid until an object outside the table, an error or the end of the view comes back, or
 	// WalkLimit objects were found. With StoreWalkObjects the objects found are left in the object list.
-	public void E(string tableOid) {
+	public void Walk(string tableOid) {
 		if (((ISnmpTimeoutSource) this).d() <= 0) throw new EngineException(312, "Timeout must be positive for the requested operation.");
 		ConnectionList found = new ConnectionList();
 		string oid = tableOid;

@@ -81,19 +81,19 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
       // value before anything is assigned.
       obj.SetLocalEngineId(new byte[0]);
       obj.Hn(0);
-      obj.M(0);
+      obj.SetRemoteEngineBoots(0);
       obj.SetRemoteEngineId(new byte[0]);
-      obj.A(0);
+      obj.SetRemoteEngineTime(0);
       obj.SetCommunity("");
       obj.SetPort(161);
       // The literal 2 stands for the enum value named in the inline note. The core takes a plain
       // int, which is why the enum is not used directly.
       obj.SetSnmpVersionCode(2 /* SNMPMgrSNMPVersions.snmpverV2c */);
       obj.SetAllowResume(false);
-      obj.U(true);
+      obj.SetStoreWalkObjects(true);
       obj.HZ(60);
       ((SnmpSession) obj).SetSecurityName("");
-      obj.i(0);
+      obj.SetWalkLimit(0);
     } catch (EngineException) { 
     }
     // An explicit runtime key takes priority over the other checks. It is validated right away,
@@ -958,8 +958,8 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("The remote engine boots (SNMPv3).")]
   public int RemoteEngineBoots {
-    get { try { return obj.kk(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.M(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return obj.GetRemoteEngineBoots(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetRemoteEngineBoots(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
 
 
@@ -1000,8 +1000,8 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("The remote engine time (SNMPv3).")]
   public int RemoteEngineTime {
-    get { try { return obj.kL(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.A(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return obj.GetRemoteEngineTime(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetRemoteEngineTime(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
 
 
@@ -1153,8 +1153,8 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("Tells the component whether or not to store returned objects.")]
   public bool StoreWalkObjects {
-    get { try { return obj.kv(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.U(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return obj.GetStoreWalkObjects(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetStoreWalkObjects(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
 
 
@@ -1195,8 +1195,8 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("The limit of oid's returned in a walk.")]
   public int WalkLimit {
-    get { try { return obj.kf(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.i(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return obj.GetWalkLimit(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetWalkLimit(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
 
 
@@ -1336,7 +1336,7 @@ private void ReportEventError(EngineException ce) {
     RTKCheck();
     // tableOid is the prefix that bounds the walk. WalkLimit caps how many objects are returned,
     // and 0 is its default.
-    try { obj.E(tableOid); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
+    try { obj.Walk(tableOid); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
   }
 
 

@@ -42,18 +42,18 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       obj.SetPrivPassword("");
       obj.SetLocalEngineId(new byte[0]);
       obj.Hn(0);
-      obj.M(0);
+      obj.SetRemoteEngineBoots(0);
       obj.SetRemoteEngineId(new byte[0]);
-      obj.A(0);
+      obj.SetRemoteEngineTime(0);
       obj.SetCommunity("");
       obj.SetPort(161);
       // The version code 2 matches the declared SNMPVersion default, snmpverV2c.
       obj.SetSnmpVersionCode(2);
       obj.SetAllowResume(false);
-      obj.U(true);
+      obj.SetStoreWalkObjects(true);
       obj.HZ(60);
       ((SnmpSession) obj).SetSecurityName("");
-      obj.i(0);
+      obj.SetWalkLimit(0);
     } catch (EngineException) {}
     // An explicit runtime key is checked at once. Otherwise the LicenseManager validates, using a
     // temporary runtime context only when an HTTP context is present at runtime.
@@ -1266,12 +1266,12 @@ try {
   public int RemoteEngineBoots {
     get {
 try {
-      return obj.kk();
+      return obj.GetRemoteEngineBoots();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
 try {
-      obj.M(value);
+      obj.SetRemoteEngineBoots(value);
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }
@@ -1340,12 +1340,12 @@ try {
   public int RemoteEngineTime {
     get {
 try {
-      return obj.kL();
+      return obj.GetRemoteEngineTime();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
 try {
-      obj.A(value);
+      obj.SetRemoteEngineTime(value);
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }
@@ -1576,12 +1576,12 @@ try {
   public bool StoreWalkObjects {
     get {
 try {
-      return obj.kv();
+      return obj.GetStoreWalkObjects();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
 try {
-      obj.U(value);
+      obj.SetStoreWalkObjects(value);
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }
@@ -1641,12 +1641,12 @@ try {
   public int WalkLimit {
     get {
 try {
-      return obj.kf();
+      return obj.GetWalkLimit();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
 try {
-      obj.i(value);
+      obj.SetWalkLimit(value);
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }
@@ -1816,7 +1816,7 @@ try {
 try {
     // tableOid is passed to the engine unchanged. Whether the returned objects are kept depends on
     // StoreWalkObjects, and how many are returned depends on WalkLimit, where 0 is the default.
-    obj.E(tableOid);
+    obj.Walk(tableOid);
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
   }
   #endregion
