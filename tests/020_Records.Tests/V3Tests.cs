@@ -34,7 +34,7 @@ public class V3Tests {
     trapEngine.nH();
     Assert.Equal(new object[] { 3, "alice", "SHA1", "AES" }, new object[] { cached.EngineBoots, cached.User, cached.AuthenticationProtocol, cached.EncryptionAlgorithm });
     var free = new TcpListener(IPAddress.Loopback, 0); free.Start(); int port = ((IPEndPoint) free.LocalEndpoint).Port; free.Stop();
-    trapEngine.z("127.0.0.1"); trapEngine.Hn(port); trapEngine.aR(true);
+    trapEngine.SetLocalHost("127.0.0.1"); trapEngine.SetLocalPort(port); trapEngine.aR(true);
 
     var m = new SnmpV2Session(null, new object());
     m.SetCommunity("127.0.0.1"); m.SetPort(port); m.HZ(5);

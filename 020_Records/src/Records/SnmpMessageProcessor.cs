@@ -697,7 +697,7 @@ namespace Records
 
 					if(TrapAgentAddress.Length == 0)
 					{//manager retrieves his own address to include as trap-address
-						session.SetTrapAgentAddress(session.WX());
+						session.SetTrapAgentAddress(session.GetLocalHost());
 					}
 					//otherwise use preset address (only possible for sending traps)
 					buffer.X(TrapAgentAddress, ASN1IPAddress);

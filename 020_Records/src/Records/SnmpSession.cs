@@ -228,7 +228,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 	public override void SetEnabledState(bool enabled) {
 		if (enabled && !(IsActive()) && Role == 1 && !(ForceLocalPort)) {
-			Hn(0);
+			SetLocalPort(0);
 		}
 		SetSessionActive(enabled);
 
@@ -241,9 +241,9 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	public override void SetCommunity(string host) {
 		// A host change invalidates the learned remote engine. The port setter below does the
 		// same.
-		string previous = Wv();
+		string previous = GetRemoteHost();
 		base.SetCommunity(host);
-		if (!(previous.Equals(Wv()))) {
+		if (!(previous.Equals(GetRemoteHost()))) {
 
 			RemoteEngineId = ComponentSettings.f;
 			
@@ -252,7 +252,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	}
 
 	public void SetPort(int port) {
-		if (port == WM()) {
+		if (port == GetRemotePort()) {
 			return;
 		}
 
@@ -260,7 +260,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		
 		RemoteEngineTime = 0;
 		
-		HU(port);
+		SetRemotePort(port);
 
 	}
 
@@ -1143,7 +1143,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		// way SetCommunity does.
 		base.SetCommunity(host);
 
-		HU(TrapPort);
+		SetRemotePort(TrapPort);
 
 		ExecuteAction(5);
 
@@ -1240,7 +1240,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 				}
 
 				byte[] traced = (DecryptLogPackets) ? SendPacket.FormatMessage() : packet;
-				OnPacketTrace(traced, 2, Wv(), WM());
+				OnPacketTrace(traced, 2, GetRemoteHost(), GetRemotePort());
 				// AwaitingResponse is raised before transmitting so a reply that arrives at once
 				// is not missed.
 				if (((ISnmpTimeoutSource) this).d() > 0 && Role == 1) {
@@ -1665,7 +1665,7 @@ protected internal override void OnData(string connectionId, string address, int
 		if (AwaitingResponse && ReceivedPacket.PduType != 164 && ReceivedPacket.PduType != 167) {
 			// The port mismatch is ignored only when IgnorePortMismatch is set. The origin address
 			// is checked only when CheckMessageOrigin is set.
-			if ((CheckMessageOrigin && !this.AddressesMatch(address, Wf())) || port != WM() && !(IgnorePortMismatch)) {
+			if ((CheckMessageOrigin && !this.AddressesMatch(address, GetRemoteAddress())) || port != GetRemotePort() && !(IgnorePortMismatch)) {
 				RejectPacket(data, address, port, 318, "Message origin unknown.");
 				return;
 			}
@@ -1726,7 +1726,7 @@ protected internal override void OnData(string connectionId, string address, int
 				byte[] reply = ReceivedPacket.EncodeMessage(11);
 
 				base.SetCommunity(address);
-				HU(port);
+				SetRemotePort(port);
 
 				byte[] traced = (DecryptLogPackets) ? ReceivedPacket.FormatMessage() : reply;
 				OnPacketTrace(traced, 2, address, port);
@@ -1766,7 +1766,7 @@ protected internal override void OnData(string connectionId, string address, int
 				lock (ffg) {
 					byte[] reply = message.EncodeMessage(responseType);
 					base.SetCommunity(address);
-					HU(port);
+					SetRemotePort(port);
 					byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
 					OnPacketTrace(traced, 2, address, port);
 					TransmitBytes(reply);
@@ -1791,7 +1791,7 @@ protected internal override void OnData(string connectionId, string address, int
 					lock (ffg) {
 						byte[] reply = message.EncodeMessage(responseType);
 						base.SetCommunity(address);
-						HU(port);
+						SetRemotePort(port);
 						byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
 						OnPacketTrace(traced, 2, address, port);
 						TransmitBytes(reply);
@@ -1836,7 +1836,7 @@ protected internal override void OnData(string connectionId, string address, int
 					lock (ffg) {
 						byte[] reply = message.EncodeMessage(responseType);
 						base.SetCommunity(address);
-						HU(port);
+						SetRemotePort(port);
 						byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
 						OnPacketTrace(traced, 2, address, port);
 						TransmitBytes(reply);
@@ -1952,7 +1952,7 @@ protected internal override void OnData(string connectionId, string address, int
 			lock (ffg) {
 				byte[] reply = message.EncodeMessage(responseType);
 				base.SetCommunity(address);
-				HU(port);
+				SetRemotePort(port);
 
 				byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
 				OnPacketTrace(traced, 2, address, port);
@@ -2121,13 +2121,13 @@ protected internal override void OnData(string connectionId, string address, int
 		// A temporary socket bound to LocalSendPort sends this one datagram. The port setting is
 		// consumed after use.
 		SslServerBase udpDataSocket = new SnmpSession(null, ffg);
-		if ("localhost".Equals(Wv().ToLower(System.Globalization.CultureInfo.InvariantCulture)) || "127.0.0.1".Equals(Wf()))
-			udpDataSocket.z("127.0.0.1");
+		if ("localhost".Equals(GetRemoteHost().ToLower(System.Globalization.CultureInfo.InvariantCulture)) || "127.0.0.1".Equals(GetRemoteAddress()))
+			udpDataSocket.SetLocalHost("127.0.0.1");
 		else
-			udpDataSocket.z(WX());
-        udpDataSocket.Hn(this.LocalSendPort);
-		udpDataSocket.SetCommunity(Wv());
-		udpDataSocket.HU(WM());
+			udpDataSocket.SetLocalHost(GetLocalHost());
+        udpDataSocket.SetLocalPort(this.LocalSendPort);
+		udpDataSocket.SetCommunity(GetRemoteHost());
+		udpDataSocket.SetRemotePort(GetRemotePort());
 		udpDataSocket.SetEnabledState(true);
 		try
 		{
@@ -2142,7 +2142,7 @@ protected internal override void OnData(string connectionId, string address, int
 
 	public void TransmitBytes(byte[] data) {
 		// LocalSendPort is used only when it is set and differs from the bound port.
-		if (this.LocalSendPort >= 0 && this.LocalSendPort != Wt())
+		if (this.LocalSendPort >= 0 && this.LocalSendPort != GetLocalPort())
 		{
 			SendToLocalPort(data);
 		}

@@ -13,7 +13,7 @@ internal class SslServer : SslServerBase {
 
 	public virtual void SetSslEnabled(bool value) {
 		if (value == sslEnabled) return;
-		if (kc()) throw new EngineException(117, "Cannot change the SSLEnabled when control is Active.");
+		if (IsSocketOpen()) throw new EngineException(117, "Cannot change the SSLEnabled when control is Active.");
 		sslEnabled = value;
 	}
 
@@ -29,7 +29,7 @@ internal class SslServer : SslServerBase {
 	public virtual Certificate2 GetActiveCertificate() { return null; }
 
 	public override void SetEnabledState(bool enabled) {
-		if (enabled && sslEnabled && !kc()) throw new EngineException(702, "DTLS is not available: the TLS/DTLS stack is not in this build.");
+		if (enabled && sslEnabled && !IsSocketOpen()) throw new EngineException(702, "DTLS is not available: the TLS/DTLS stack is not in this build.");
 		base.SetEnabledState(enabled);
 	}
 

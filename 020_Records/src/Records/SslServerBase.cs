@@ -5,9 +5,9 @@ using System.Net.Sockets;
 using System.Threading;
 
 // Written from its callers (SnmpSession, SslServer and the components; absent from the repo): the UDP socket under the
-// SNMP session. LocalHost/LocalPort (WX/z, Wt/Hn) are where it binds when activated, RemoteHost/RemotePort (Wv/SetCommunity,
-// WM/HU) where SendToPrimary sends (Wf() is the remote host's address). CheckConnections waits up to the given
-// milliseconds for datagrams and hands each to ReceiveData; AcceptData (WU/HV) off leaves them waiting.
+// SNMP session. LocalHost/LocalPort are where it binds when activated, RemoteHost/RemotePort (GetRemoteHost/SetCommunity,
+// GetRemotePort/SetRemotePort) where SendToPrimary sends (GetRemoteAddress() is the remote host's address). CheckConnections waits up to the given
+// milliseconds for datagrams and hands each to ReceiveData; AcceptData off leaves them waiting.
 internal class SslServerBase : AgentLifecycle {
 	private Socket socket;
 	private string localHost = "";
@@ -19,37 +19,37 @@ internal class SslServerBase : AgentLifecycle {
 
 	public SslServerBase(object owner, object syncRoot) : base(owner, syncRoot) {}
 
-	public string WX() { return localHost; }
-	public void z(string host) { localHost = host ?? ""; }
-	public void Hn(int port) { localPort = port; }
+	public string GetLocalHost() { return localHost; }
+	public void SetLocalHost(string host) { localHost = host ?? ""; }
+	public void SetLocalPort(int port) { localPort = port; }
 
-	public int Wt() {
+	public int GetLocalPort() {
 		Socket s = socket;
 		return s != null ? ((IPEndPoint) s.LocalEndPoint).Port : localPort;
 	}
 
-	public string Wv() { return remoteHost; }
+	public string GetRemoteHost() { return remoteHost; }
 
 	public virtual void SetCommunity(string host) {
 		remoteHost = host ?? "";
 		remoteAddress = null;
 	}
 
-	public string Wf() {
+	public string GetRemoteAddress() {
 		if (remoteAddress == null) remoteAddress = remoteHost.Length == 0 ? "" : Resolve(remoteHost).ToString();
 		return remoteAddress;
 	}
 
-	public int WM() { return remotePort; }
-	public void HU(int port) { remotePort = port; }
-	public bool WU() { return acceptData; }
-	public void HV(bool accept) { acceptData = accept; }
-	public bool kc() { return socket != null; }
-	public override bool IsActive() { return kc(); }
+	public int GetRemotePort() { return remotePort; }
+	public void SetRemotePort(int port) { remotePort = port; }
+	public bool GetAcceptData() { return acceptData; }
+	public void SetAcceptData(bool accept) { acceptData = accept; }
+	public bool IsSocketOpen() { return socket != null; }
+	public override bool IsActive() { return IsSocketOpen(); }
 
 	public override void SetEnabledState(bool enabled) {
 		lock (ffg) {
-			if (enabled == kc()) return;
+			if (enabled == IsSocketOpen()) return;
 			if (!enabled) {
 				socket.Close();
 				socket = null;
@@ -78,9 +78,9 @@ internal class SslServerBase : AgentLifecycle {
 	public virtual void Cancel() { SetEnabledState(false); }
 
 	public virtual void SendToPrimary(byte[] data) {
-		if (!kc()) SetEnabledState(true);
+		if (!IsSocketOpen()) SetEnabledState(true);
 		IPAddress address;
-		if (!IPAddress.TryParse(Wf(), out address)) throw new EngineException(303, "Invalid remote host: " + remoteHost + ".");
+		if (!IPAddress.TryParse(GetRemoteAddress(), out address)) throw new EngineException(303, "Invalid remote host: " + remoteHost + ".");
 		try {
 			socket.SendTo(data, new IPEndPoint(address, remotePort));
 		} catch (SocketException ex) {

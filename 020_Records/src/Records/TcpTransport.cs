@@ -56,23 +56,23 @@ internal sealed class TcpTransport {
 				return;
 			}
 			if (sslEnabled) throw new EngineException(702, "TLS is not available: the TLS stack is not in this build.");
-			IPAddress local = session.WX().Length == 0 ? IPAddress.Any : SslServerBase.Resolve(session.WX());
+			IPAddress local = session.GetLocalHost().Length == 0 ? IPAddress.Any : SslServerBase.Resolve(session.GetLocalHost());
 			try {
 				if (session.Role == 1) {
 					IPAddress remote;
-					if (!IPAddress.TryParse(session.Wf(), out remote)) throw new EngineException(303, "Invalid remote host: " + session.Wv() + ".");
+					if (!IPAddress.TryParse(session.GetRemoteAddress(), out remote)) throw new EngineException(303, "Invalid remote host: " + session.GetRemoteHost() + ".");
 					Socket socket = new Socket(remote.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-					if (session.WX().Length != 0 || session.Wt() != 0) socket.Bind(new IPEndPoint(local, session.Wt()));
+					if (session.GetLocalHost().Length != 0 || session.GetLocalPort() != 0) socket.Bind(new IPEndPoint(local, session.GetLocalPort()));
 					try {
-						socket.Connect(remote, session.WM());
+						socket.Connect(remote, session.GetRemotePort());
 					} catch (SocketException ex) {
 						socket.Close();
-						Report(true, remote.ToString(), session.WM(), ex.ErrorCode, ex.Message);
+						Report(true, remote.ToString(), session.GetRemotePort(), ex.ErrorCode, ex.Message);
 						throw;
 					}
 					Add(socket);
 				} else {
-					listener = new TcpListener(local, session.Wt());
+					listener = new TcpListener(local, session.GetLocalPort());
 					listener.Start();
 				}
 			} catch (SocketException ex) {
@@ -86,9 +86,9 @@ internal sealed class TcpTransport {
 	public void K(byte[] data) {
 		Link target = null;
 		foreach (Link link in links) {
-			if (session.Role == 1 || (link.Port == session.WM() && link.Address == session.Wf())) target = link;
+			if (session.Role == 1 || (link.Port == session.GetRemotePort() && link.Address == session.GetRemoteAddress())) target = link;
 		}
-		if (target == null) throw new EngineException(702, "No connection to " + session.Wv() + ":" + session.WM() + ".");
+		if (target == null) throw new EngineException(702, "No connection to " + session.GetRemoteHost() + ":" + session.GetRemotePort() + ".");
 		try {
 			target.Socket.Send(data);
 		} catch (SocketException ex) {

@@ -80,7 +80,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
       // The engine ids start as empty arrays rather than null, so their getters return a non-null
       // value before anything is assigned.
       obj.SetLocalEngineId(new byte[0]);
-      obj.Hn(0);
+      obj.SetLocalPort(0);
       obj.SetRemoteEngineBoots(0);
       obj.SetRemoteEngineId(new byte[0]);
       obj.SetRemoteEngineTime(0);
@@ -753,8 +753,8 @@ private void ReportEventError(EngineException ce) {
     // Every property below follows one pattern. It forwards to the engine and rewraps any
     // EngineException as DraviNixException tagged "SNMPMgr", so callers only ever see the
     // public exception type.
-    get { try { return obj.WU(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.HV(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return obj.GetAcceptData(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetAcceptData(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
 
 
@@ -919,8 +919,8 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("The name of the local host or user-assigned IP interface through which connections are initiated or accepted.")]
   public string LocalHost {
-    get { try { return obj.WX(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.z(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return obj.GetLocalHost(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetLocalHost(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
 
 
@@ -932,8 +932,8 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("The port in the local host where the SNMP Manager is bound to.")]
   public int LocalPort {
-    get { try { return obj.Wt(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.Hn(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return obj.GetLocalPort(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetLocalPort(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
 
 
@@ -1013,7 +1013,7 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("The address of the remote host.  Domain names are resolved to IP addresses.")]
   public string RemoteHost {
-    get { try { return obj.Wv(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return obj.GetRemoteHost(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
     set { try { obj.SetCommunity(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
 
@@ -1025,7 +1025,7 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("The port where the remote SNMP agent is listening.")]
   public int RemotePort {
-    get { try { return obj.WM(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return obj.GetRemotePort(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
     set { try { obj.SetPort(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
 

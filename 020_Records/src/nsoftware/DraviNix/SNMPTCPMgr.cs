@@ -41,7 +41,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       obj.SetTrapCommunity("public");
       obj.SetPrivPassword("");
       obj.SetLocalEngineId(new byte[0]);
-      obj.Hn(0);
+      obj.SetLocalPort(0);
       obj.SetRemoteEngineBoots(0);
       obj.SetRemoteEngineId(new byte[0]);
       obj.SetRemoteEngineTime(0);
@@ -949,12 +949,12 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
   public bool AcceptData {
     get {
 try {
-      return obj.WU();
+      return obj.GetAcceptData();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
 try {
-      obj.HV(value);
+      obj.SetAcceptData(value);
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }
@@ -1206,12 +1206,12 @@ try {
   public string LocalHost {
     get {
 try {
-      return obj.WX();
+      return obj.GetLocalHost();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
 try {
-      obj.z(value);
+      obj.SetLocalHost(value);
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }
@@ -1227,13 +1227,13 @@ try {
   public int LocalPort {
     get {
 try {
-      return obj.Wt();
+      return obj.GetLocalPort();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
 try {
       // LocalPort starts at 0 from the constructor. Any validation happens in the engine.
-      obj.Hn(value);
+      obj.SetLocalPort(value);
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }
@@ -1361,7 +1361,7 @@ try {
   public string RemoteHost {
     get {
 try {
-      return obj.Wv();
+      return obj.GetRemoteHost();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
@@ -1382,7 +1382,7 @@ try {
   public int RemotePort {
     get {
 try {
-      return obj.WM();
+      return obj.GetRemotePort();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {

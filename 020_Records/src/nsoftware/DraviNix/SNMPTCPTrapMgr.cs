@@ -94,7 +94,7 @@ return null;
 				obj.Q(new byte[0]);
 				// Listening port defaults to 162, which matches the DefaultValue attribute on
 				// LocalPort.
-				obj.Hn(162);
+				obj.SetLocalPort(162);
 				obj.aw(false);
 			} 
 			// Care must be taken because we don't want errors to escape the constructor.
@@ -1044,7 +1044,7 @@ return null;
       {
         try
         {
-          bool retVal = this.obj.WU();
+          bool retVal = this.obj.GetAcceptData();
           return retVal;
         }
         catch (EngineException exception)
@@ -1056,7 +1056,7 @@ return null;
       {
         try
         {
-          this.obj.HV(value);
+          this.obj.SetAcceptData(value);
         }
         catch (EngineException exception)
         {
@@ -1196,7 +1196,7 @@ return null;
       {
         try
         {
-          string retVal = this.obj.WX();
+          string retVal = this.obj.GetLocalHost();
           return retVal;
         }
         catch (EngineException exception)
@@ -1208,7 +1208,7 @@ return null;
       {
         try
         {
-          this.obj.z(value);
+          this.obj.SetLocalHost(value);
         }
         catch (EngineException exception)
         {
@@ -1230,7 +1230,7 @@ return null;
       {
         try
         {
-          int retVal = this.obj.Wt();
+          int retVal = this.obj.GetLocalPort();
           return retVal;
         }
         catch (EngineException exception)
@@ -1242,7 +1242,7 @@ return null;
       {
         try
         {
-          this.obj.Hn(value);
+          this.obj.SetLocalPort(value);
         }
         catch (EngineException exception)
         {
