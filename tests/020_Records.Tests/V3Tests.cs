@@ -37,7 +37,7 @@ public class V3Tests {
     trapEngine.SetLocalHost("127.0.0.1"); trapEngine.SetLocalPort(port); trapEngine.aR(true);
 
     var m = new SnmpV2Session(null, new object());
-    m.SetCommunity("127.0.0.1"); m.SetPort(port); m.HZ(5);
+    m.SetCommunity("127.0.0.1"); m.SetPort(port); m.SetTimeout(5);
     m.SetSnmpVersionCode(3); m.SetSecurityName("alice"); m.SetAuthProtocol(2); m.SetAuthPassword("authpass1"); m.SetPrivProtocol(2); m.SetPrivPassword("privpass1");
     m.SendSecureRequest();
     Assert.Equal(engineId, m.GetConnectionTable());

@@ -4,8 +4,8 @@ using System.Threading;
 
 // Written from its callers (SnmpSession, SnmpMessageProcessor and the components; absent from the repo): the root of
 // the engines. It keeps the owner (the component), the lock the engine works under (ffg), the error waiting to be
-// thrown (ffc, read with d(), set with U, thrown by Q()) and the thread the engine was started on (fgf). HR runs a
-// configuration setting through ProcessSetting.
+// thrown (ffc, read with GetPendingError(), set with SetPendingError, thrown by ThrowPendingError()) and the thread the
+// engine was started on (fgf). Config runs a configuration setting through ProcessSetting.
 internal class ComponentSettings {
 	internal static readonly byte[] f = new byte[0];
 
@@ -26,16 +26,16 @@ internal class ComponentSettings {
 
 	public void F(string productName) { product = productName; }
 	public void O(string buildNumber) { build = buildNumber; }
-	public string h() { return charset; }
-	public object n() { return ffg; }
-	public void Hw(object syncRoot) { ffg = syncRoot; }
-	public EngineException d() { return ffc; }
+	public string GetCharset() { return charset; }
+	public object GetSyncRoot() { return ffg; }
+	public void SetSyncRoot(object syncRoot) { ffg = syncRoot; }
+	public EngineException GetPendingError() { return ffc; }
 
-	public void U(Exception error) {
+	public void SetPendingError(Exception error) {
 		ffc = error == null ? null : error as EngineException ?? new EngineException(error, -1, error.Message);
 	}
 
-	public void Q() {
+	public void ThrowPendingError() {
 		EngineException error = ffc;
 		if (error != null) {
 			ffc = null;
@@ -43,12 +43,12 @@ internal class ComponentSettings {
 		}
 	}
 
-	public string HR(string configuration) {
+	public string Config(string configuration) {
 		return ProcessSetting(new SettingRequest(configuration));
 	}
 
 	public string ProcessSetting(string configuration) {
-		return HR(configuration);
+		return Config(configuration);
 	}
 
 	protected internal virtual string ProcessSetting(SettingRequest setting) {
@@ -56,8 +56,8 @@ internal class ComponentSettings {
 	}
 }
 
-// Written from its callers: the timeout of the engine (d() in seconds, HZ sets it), the deadline of the operation in
-// progress (tf starts it, tL clears it) and whether events are taken in the background (W).
+// Written from its callers: the timeout of the engine (GetTimeout() in seconds, SetTimeout sets it), the deadline of the
+// operation in progress (StartDeadline, ClearDeadline) and whether events are taken in the background.
 internal class ISnmpTimeoutSource : ComponentSettings {
 	private int timeout = 60;
 	private bool backgroundEvents;
@@ -66,42 +66,42 @@ internal class ISnmpTimeoutSource : ComponentSettings {
 	public ISnmpTimeoutSource(object owner) : base(owner) {}
 	public ISnmpTimeoutSource(object owner, object syncRoot) : base(owner, syncRoot) {}
 
-	public new int d() { return timeout; }
-	public void HZ(int seconds) { timeout = seconds; }
-	public void W(bool enabled) { backgroundEvents = enabled; }
+	public int GetTimeout() { return timeout; }
+	public void SetTimeout(int seconds) { timeout = seconds; }
+	public void SetBackgroundEvents(bool enabled) { backgroundEvents = enabled; }
 	internal bool TakesBackgroundEvents() { return backgroundEvents; }
-	public void tf() { deadline = timeout > 0 ? DateTime.UtcNow.AddSeconds(timeout) : DateTime.MaxValue; }
-	public void tL() { deadline = DateTime.MaxValue; }
+	public void StartDeadline() { deadline = timeout > 0 ? DateTime.UtcNow.AddSeconds(timeout) : DateTime.MaxValue; }
+	public void ClearDeadline() { deadline = DateTime.MaxValue; }
 	internal bool DeadlinePassed() { return DateTime.UtcNow >= deadline; }
 }
 
-// Written from its callers: activation (M, s), the transport buffer size (z, U) and the wait step of a blocking
-// operation (Uw: take what arrived, throw a pending error, give error 301 when the deadline passed) and DoEvents (tb).
+// Written from its callers: activation (Activate, Deactivate), the transport buffer size and the wait step of a blocking
+// operation (WaitStep: take what arrived, throw a pending error, give error 301 when the deadline passed) and DoEvents.
 internal abstract class AgentLifecycle : ISnmpTimeoutSource {
 	private int bufferSize = 65535;
 
 	public AgentLifecycle(object owner, object syncRoot) : base(owner, syncRoot) {}
 
-	public void M() { SetEnabledState(true); }
-	public void s() { SetEnabledState(false); }
-	public int z() { return bufferSize; }
-	public void U(int size) { bufferSize = size; }
+	public void Activate() { SetEnabledState(true); }
+	public void Deactivate() { SetEnabledState(false); }
+	public int GetBufferSize() { return bufferSize; }
+	public void SetBufferSize(int size) { bufferSize = size; }
 
 	public abstract bool IsActive();
 	public abstract void SetEnabledState(bool enabled);
 	internal abstract void CheckConnections(int wait);
 
-	public void Uw() {
+	public void WaitStep() {
 		CheckConnections(20);
-		Q();
+		ThrowPendingError();
 		if (DeadlinePassed()) throw new EngineException(301, "Timeout.");
 	}
 
-	public void tb() {
+	public void DoEvents() {
 		lock (ffg) {
 			CheckConnections(0);
 		}
-		Q();
+		ThrowPendingError();
 	}
 }
 
@@ -149,13 +149,13 @@ internal sealed class ReceiveWorker {
 	}
 
 	private void Run() {
-		object sync = syncRoot ?? engine.n();
+		object sync = syncRoot ?? engine.GetSyncRoot();
 		lock (sync) {
 			while (engine.IsActive()) {
 				try {
 					engine.CheckConnections(0);
 				} catch (Exception ex) {
-					engine.U(ex);
+					engine.SetPendingError(ex);
 				}
 				Monitor.Wait(sync, 10);
 			}

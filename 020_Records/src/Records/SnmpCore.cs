@@ -33,7 +33,7 @@ internal class SnmpCore : SnmpSession {
 	// Walk: GETNEXT from tableOid until an object outside the table, an error or the end of the view comes back, or
 	// WalkLimit objects were found. With StoreWalkObjects the objects found are left in the object list.
 	public void Walk(string tableOid) {
-		if (((ISnmpTimeoutSource) this).d() <= 0) throw new EngineException(312, "Timeout must be positive for the requested operation.");
+		if (((ISnmpTimeoutSource) this).GetTimeout() <= 0) throw new EngineException(312, "Timeout must be positive for the requested operation.");
 		ConnectionList found = new ConnectionList();
 		string oid = tableOid;
 		while (walkLimit == 0 || found.Count < walkLimit) {

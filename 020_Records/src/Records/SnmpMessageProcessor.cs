@@ -147,7 +147,7 @@ namespace Records
 				if(!ReuseVarBinds)
 					session.GetVarBinds().Clear();
 
-				MaxMessageSize = ((AgentLifecycle)session).z();
+				MaxMessageSize = ((AgentLifecycle)session).GetBufferSize();
 			}
 			
 			CachedVarBinds.Clear();

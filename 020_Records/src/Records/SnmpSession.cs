@@ -153,7 +153,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 		Receiver = new ReceiveWorker(this, syncRoot);
 
-		((ISnmpTimeoutSource) this).W(true);
+		((ISnmpTimeoutSource) this).SetBackgroundEvents(true);
 
 		checkDiscoverResponseMessageType = false;
 
@@ -861,8 +861,8 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	public void SetMsgMaxSize(int size) {
 		SendPacket.MaxMessageSize = size;
 		// The transport buffer is only ever grown to fit, never shrunk.
-		if (size > base.z())
-			this.U(size);
+		if (size > base.GetBufferSize())
+			this.SetBufferSize(size);
 	}
 
 	public int GetMsgMaxSize() {
@@ -1166,7 +1166,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			if (action == 9 && SendPacket.securityModel.gok.Length != 0 && RemoteEngineId.Length == 0) {
 				// Discovery needs a blocking wait for the report, so a zero timeout cannot
 				// complete it.
-				if (((ISnmpTimeoutSource) this).d() == 0) {
+				if (((ISnmpTimeoutSource) this).GetTimeout() == 0) {
 					throw new EngineException(312, "Timeout must be positive for the requested operation.");
 				}else {
 					RemoteEngineTime = 0;
@@ -1209,7 +1209,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 						EncryptionKey = ComponentSettings.f;
 
 
-						HZ(60);
+						SetTimeout(60);
 
 						return;
 					case 1:
@@ -1243,9 +1243,9 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 				OnPacketTrace(traced, 2, GetRemoteHost(), GetRemotePort());
 				// AwaitingResponse is raised before transmitting so a reply that arrives at once
 				// is not missed.
-				if (((ISnmpTimeoutSource) this).d() > 0 && Role == 1) {
+				if (((ISnmpTimeoutSource) this).GetTimeout() > 0 && Role == 1) {
 					AwaitingResponse = true;
-					tf();
+					StartDeadline();
 				}
 
 				// In offline mode the packet is encoded and traced but never sent.
@@ -1253,23 +1253,23 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 					TransmitBytes(packet);
 				}
 
-				if (((ISnmpTimeoutSource) this).d() > 0 && Role == 1) {
+				if (((ISnmpTimeoutSource) this).GetTimeout() > 0 && Role == 1) {
 					// Blocks until HandlePacket or OnSessionError clears AwaitingResponse.
 					while (AwaitingResponse) {
-						this.Uw();
+						this.WaitStep();
 					}
 				}
 			}finally {
 				// Cleared in finally so a timeout or exception cannot leave the session waiting on
 				// a response that will never be processed.
-				if (((ISnmpTimeoutSource) this).d() > 0 && Role == 1) {
+				if (((ISnmpTimeoutSource) this).GetTimeout() > 0 && Role == 1) {
 					AwaitingResponse = false;
 				}
 
 				PendingAction = 0;
 
-				tL();
-			((ComponentSettings) this).Q();
+				ClearDeadline();
+			((ComponentSettings) this).ThrowPendingError();
 			}
 		}
 	}
@@ -1563,14 +1563,14 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		// the timeout.
 		if (this.AwaitingResponse && InterruptOnSocketError) {
 			this.AwaitingResponse = false;
-			this.U(new EngineException(code, description));
+			this.SetPendingError(new EngineException(code, description));
 		}
 	}
 protected internal override void OnData(string connectionId, string address, int port, byte[] data) {
 		try {
 			HandlePacket(data, address, port);
 		}catch (System.Exception ex) {
-			this.U(ex);
+			this.SetPendingError(ex);
 		}
 	}
 
@@ -1595,7 +1595,7 @@ protected internal override void OnData(string connectionId, string address, int
 				ReceivedPacket.DecodeResponse((compatibilityMode&2) == 2);
 			}
 		}catch (System.Exception ex) {
-			this.U(ex);
+			this.SetPendingError(ex);
 			// A message that fails parsing or security is still passed to DispatchMessage so it
 			// can answer with a report or reject it.
 			ReceivedPacket = DispatchMessage(ReceivedPacket, data, address, port);
@@ -1707,7 +1707,7 @@ protected internal override void OnData(string connectionId, string address, int
 			// DispatchMessage can report it through OnMessageValidation.
 			CheckPduPermission(ReceivedPacket.PduType);
 		}catch (System.Exception ex) {
-			this.U(ex);
+			this.SetPendingError(ex);
 		}
 
 		ReceivedPacket = DispatchMessage(ReceivedPacket, data, address, port);
@@ -1869,7 +1869,7 @@ protected internal override void OnData(string connectionId, string address, int
 		sendReply = new bool[1];
 
 		// a message that failed validation or the role check is reported below instead of being delivered
-		bool deliver = ((ComponentSettings) this).d() == null;
+		bool deliver = ((ComponentSettings) this).GetPendingError() == null;
 
 		// PDU type 0 matches no case, so when an error is pending no receive hook runs.
 		switch(deliver ? message.PduType : 0) {
@@ -1932,12 +1932,12 @@ protected internal override void OnData(string connectionId, string address, int
 		// A pending error replaces the normal response with an action-11 reply, and only if
 		// OnMessageValidation asks for one. The error is cleared here so it does not leak into the
 		// next packet.
-		if (((ComponentSettings) this).d() != null) {
-			int errorCode = ((ComponentSettings) this).d().M();
+		if (((ComponentSettings) this).GetPendingError() != null) {
+			int errorCode = ((ComponentSettings) this).GetPendingError().M();
 
-			string errorDescription = ((ComponentSettings) this).d().s();
+			string errorDescription = ((ComponentSettings) this).GetPendingError().s();
 
-			this.U(null);
+			this.SetPendingError(null);
 			
 
 			OnMessageValidation(data, address, port, errorCode, errorDescription, sendReply);

@@ -100,7 +100,7 @@ internal class SslServerBase : AgentLifecycle {
 			}
 			if (!s.Poll(wait * 1000, SelectMode.SelectRead)) return;
 			while (socket == s && s.Available > 0) {
-				byte[] buffer = new byte[Math.Max(z(), s.Available)];
+				byte[] buffer = new byte[Math.Max(GetBufferSize(), s.Available)];
 				EndPoint from = new IPEndPoint(s.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any, 0);
 				int n = s.ReceiveFrom(buffer, ref from);
 				byte[] packet = new byte[n];

@@ -130,7 +130,7 @@ internal sealed class TcpTransport {
 	}
 
 	private void Read(Link link) {
-		byte[] buffer = new byte[Math.Max(session.z(), 1024)];
+		byte[] buffer = new byte[Math.Max(session.GetBufferSize(), 1024)];
 		int count;
 		try {
 			count = link.Socket.Receive(buffer);

@@ -91,7 +91,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
       obj.SetSnmpVersionCode(2 /* SNMPMgrSNMPVersions.snmpverV2c */);
       obj.SetAllowResume(false);
       obj.SetStoreWalkObjects(true);
-      obj.HZ(60);
+      obj.SetTimeout(60);
       ((SnmpSession) obj).SetSecurityName("");
       obj.SetWalkLimit(0);
     } catch (EngineException) { 
@@ -202,7 +202,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   /// <summary>
   /// Each Fire method below follows one pattern. It copies the engine's values into a fresh args
   /// object, stamps the component charset, and runs the handler. If a handler throws, the error is
-  /// reported and passed to obj.U, so the exception never unwinds into the engine. Parameters
+  /// reported and passed to obj.SetPendingError, so the exception never unwinds into the engine. Parameters
   /// passed as one-element arrays are out-values: the handler's choice is copied back into slot 0
   /// after the call, and the caller reads it from there.
   /// </summary>
@@ -231,7 +231,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
     if (OnBadPacket != null) {
       // The charset is read from the engine's settings at the moment of firing. The default set in
       // the args class is always overwritten here.
-      SNMPMgrBadPacketEventArgs e = new SNMPMgrBadPacketEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrBadPacketEventArgs e = new SNMPMgrBadPacketEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._PacketB = packet;
 	e._SourceAddress = sourceAddress;
 	e._SourcePort = sourcePort;
@@ -247,7 +247,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnBadPacket(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the BadPacket event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
 	  // The write-back happens after the try/catch, so a handler that throws still returns its
 	  // last value of Report to the engine.
@@ -261,7 +261,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireConnected(string remoteAddress,int remotePort,int statusCode,string description) {
     if (OnConnected != null) {
-      SNMPMgrConnectedEventArgs e = new SNMPMgrConnectedEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrConnectedEventArgs e = new SNMPMgrConnectedEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._RemoteAddress = remoteAddress;
 	e._RemotePort = remotePort;
 	e._StatusCode = statusCode;
@@ -273,7 +273,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnConnected(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the Connected event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
     
     }
@@ -285,7 +285,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireDisconnected(string remoteAddress,int remotePort,int statusCode,string description) {
     if (OnDisconnected != null) {
-      SNMPMgrDisconnectedEventArgs e = new SNMPMgrDisconnectedEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrDisconnectedEventArgs e = new SNMPMgrDisconnectedEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._RemoteAddress = remoteAddress;
 	e._RemotePort = remotePort;
 	e._StatusCode = statusCode;
@@ -297,7 +297,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnDisconnected(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the Disconnected event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
     
     }
@@ -309,7 +309,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireDiscoveryRequest(byte[] engineId,int engineBoots,int engineTime,string user,int securityLevel,string sourceAddress,int sourcePort,bool[] respond) {
     if (OnDiscoveryRequest != null) {
-      SNMPMgrDiscoveryRequestEventArgs e = new SNMPMgrDiscoveryRequestEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrDiscoveryRequestEventArgs e = new SNMPMgrDiscoveryRequestEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._EngineIdB = engineId;
 	e._EngineBoots = engineBoots;
 	e._EngineTime = engineTime;
@@ -327,7 +327,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnDiscoveryRequest(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the DiscoveryRequest event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
 	  respond[0] = e._Respond;
     }
@@ -339,7 +339,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireDiscoveryResponse(byte[] engineId,int engineBoots,int engineTime,string user,int securityLevel,string sourceAddress,int sourcePort) {
     if (OnDiscoveryResponse != null) {
-      SNMPMgrDiscoveryResponseEventArgs e = new SNMPMgrDiscoveryResponseEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrDiscoveryResponseEventArgs e = new SNMPMgrDiscoveryResponseEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._EngineIdB = engineId;
 	e._EngineBoots = engineBoots;
 	e._EngineTime = engineTime;
@@ -354,7 +354,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnDiscoveryResponse(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the DiscoveryResponse event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
     
     }
@@ -364,13 +364,13 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [Description("Fired when information is available about errors during data delivery.")]
   public event OnErrorHandler OnError;
   /// <summary>
-  /// FireError's own catch block passes the error only to obj.U and skips ReportEventError. A
+  /// FireError's own catch block passes the error only to obj.SetPendingError and skips ReportEventError. A
   /// throwing OnError handler therefore cannot re-enter itself without end.
   /// </summary>
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireError(int errorCode,string description) {
     if (OnError != null) {
-      SNMPMgrErrorEventArgs e = new SNMPMgrErrorEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrErrorEventArgs e = new SNMPMgrErrorEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._ErrorCode = errorCode;
 	e._Description = description;
 
@@ -382,7 +382,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         // ReportEventError is left out on purpose here, because it would call the same OnError
         // handler that just threw.
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the Error event handler: " + _ex.Message);
-		obj.U(ce);
+		obj.SetPendingError(ce);
       }
     
     }
@@ -394,7 +394,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireHashPassword(string password,int authAlgorithm,string[] hash) {
     if (OnHashPassword != null) {
-      SNMPMgrHashPasswordEventArgs e = new SNMPMgrHashPasswordEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrHashPasswordEventArgs e = new SNMPMgrHashPasswordEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._Password = password;
 	e._AuthAlgorithm = authAlgorithm;
 	// Hash is an in/out value. The handler may supply its own hash, which the engine then reads
@@ -407,7 +407,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnHashPassword(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the HashPassword event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
 	  hash[0] = e._Hash;
     }
@@ -419,7 +419,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireInformRequest(int requestId,int SNMPVersion,string community,string user,int securityLevel,string sourceAddress,int sourcePort,int[] errorIndex,int[] errorStatus,string errorDescription,bool[] respond) {
     if (OnInformRequest != null) {
-      SNMPMgrInformRequestEventArgs e = new SNMPMgrInformRequestEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrInformRequestEventArgs e = new SNMPMgrInformRequestEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._RequestId = requestId;
 	e._SNMPVersion = SNMPVersion;
 	e._Community = community;
@@ -440,7 +440,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnInformRequest(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the InformRequest event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
 	  // These three values are copied back in the same order they were read. The engine uses them
 	  // when it builds the response packet.
@@ -456,7 +456,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FirePacketTrace(byte[] packet,int direction,string packetAddress,int packetPort) {
     if (OnPacketTrace != null) {
-      SNMPMgrPacketTraceEventArgs e = new SNMPMgrPacketTraceEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrPacketTraceEventArgs e = new SNMPMgrPacketTraceEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._PacketB = packet;
 	e._Direction = direction;
 	e._PacketAddress = packetAddress;
@@ -468,7 +468,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnPacketTrace(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the PacketTrace event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
     
     }
@@ -480,7 +480,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireReadyToSend() {
     if (OnReadyToSend != null) {
-      SNMPMgrReadyToSendEventArgs e = new SNMPMgrReadyToSendEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrReadyToSendEventArgs e = new SNMPMgrReadyToSendEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 
       try {
         if (invoker != null && invoker != System.Threading.SynchronizationContext.Current) {
@@ -488,7 +488,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnReadyToSend(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the ReadyToSend event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
     
     }
@@ -500,7 +500,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireReport(int requestId,int SNMPVersion,string community,string user,int securityLevel,string sourceAddress,int sourcePort,int errorIndex,int errorStatus,string errorDescription) {
     if (OnReport != null) {
-      SNMPMgrReportEventArgs e = new SNMPMgrReportEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrReportEventArgs e = new SNMPMgrReportEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._RequestId = requestId;
 	e._SNMPVersion = SNMPVersion;
 	e._Community = community;
@@ -518,7 +518,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnReport(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the Report event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
     
     }
@@ -530,7 +530,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireResponse(int requestId,int SNMPVersion,string community,string user,int securityLevel,string sourceAddress,int sourcePort,int errorIndex,int errorStatus,string errorDescription) {
     if (OnResponse != null) {
-      SNMPMgrResponseEventArgs e = new SNMPMgrResponseEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrResponseEventArgs e = new SNMPMgrResponseEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._RequestId = requestId;
 	e._SNMPVersion = SNMPVersion;
 	e._Community = community;
@@ -548,7 +548,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnResponse(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the Response event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
     
     }
@@ -560,7 +560,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireSSLClientAuthentication(string remoteAddress,int remotePort,byte[] certEncoded,string certSubject,string certIssuer,string status,bool[] accept) {
     if (OnSSLClientAuthentication != null) {
-      SNMPMgrSSLClientAuthenticationEventArgs e = new SNMPMgrSSLClientAuthenticationEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrSSLClientAuthenticationEventArgs e = new SNMPMgrSSLClientAuthenticationEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._RemoteAddress = remoteAddress;
 	e._RemotePort = remotePort;
 	e._CertEncodedB = certEncoded;
@@ -577,7 +577,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnSSLClientAuthentication(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the SSLClientAuthentication event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
 	  accept[0] = e._Accept;
     }
@@ -589,7 +589,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireSSLServerAuthentication(string remoteAddress,int remotePort,byte[] certEncoded,string certSubject,string certIssuer,string status,bool[] accept) {
     if (OnSSLServerAuthentication != null) {
-      SNMPMgrSSLServerAuthenticationEventArgs e = new SNMPMgrSSLServerAuthenticationEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrSSLServerAuthenticationEventArgs e = new SNMPMgrSSLServerAuthenticationEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._RemoteAddress = remoteAddress;
 	e._RemotePort = remotePort;
 	e._CertEncodedB = certEncoded;
@@ -606,7 +606,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnSSLServerAuthentication(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
 	  accept[0] = e._Accept;
     }
@@ -618,7 +618,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireSSLStatus(string remoteAddress,int remotePort,string message) {
     if (OnSSLStatus != null) {
-      SNMPMgrSSLStatusEventArgs e = new SNMPMgrSSLStatusEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrSSLStatusEventArgs e = new SNMPMgrSSLStatusEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._RemoteAddress = remoteAddress;
 	e._RemotePort = remotePort;
 	e._Message = message;
@@ -629,7 +629,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnSSLStatus(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
     
     }
@@ -641,7 +641,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireTrap(int requestId,int SNMPVersion,string community,string user,int securityLevel,string trapOID,long timeStamp,string sourceAddress,int sourcePort) {
     if (OnTrap != null) {
-      SNMPMgrTrapEventArgs e = new SNMPMgrTrapEventArgs();      e.Charset = ((ComponentSettings) obj).h();
+      SNMPMgrTrapEventArgs e = new SNMPMgrTrapEventArgs();      e.Charset = ((ComponentSettings) obj).GetCharset();
 	  e._RequestId = requestId;
 	e._SNMPVersion = SNMPVersion;
 	e._Community = community;
@@ -658,7 +658,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
         } else OnTrap(this, e);
       } catch (Exception _ex) {
         EngineException ce = new EngineException(_ex, -1, "An unhandled error occurred in the Trap event handler: " + _ex.Message);
-        ReportEventError(ce); obj.U(ce);
+        ReportEventError(ce); obj.SetPendingError(ce);
       }
     
     }
@@ -737,8 +737,8 @@ private void ReportEventError(EngineException ce) {
   public object SyncRoot {
     // Reads and writes are handed straight to the engine's settings. This is a separate object
     // from the private syncObj used by InvokeEvent.
-    get { return ((ComponentSettings) obj).n(); }
-    set { obj.Hw(value); }
+    get { return ((ComponentSettings) obj).GetSyncRoot(); }
+    set { obj.SetSyncRoot(value); }
   }
 
 
@@ -899,8 +899,8 @@ private void ReportEventError(EngineException ce) {
   public string LocalEngineId {
     // The string form is converted through EngineIdCodec using the current charset. A charset
     // change can therefore change how the same bytes appear as text.
-    get { try { return EngineIdCodec.h(obj.GetLocalEngineId(), ((ComponentSettings) obj).h()); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.SetLocalEngineId(EngineIdCodec.A(value, ((ComponentSettings) obj).h())); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return EngineIdCodec.h(obj.GetLocalEngineId(), ((ComponentSettings) obj).GetCharset()); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetLocalEngineId(EngineIdCodec.A(value, ((ComponentSettings) obj).GetCharset())); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
   /// <summary>
   /// Only the slice from offset for length bytes is stored. ByteArrayHelper.V builds the array that
@@ -981,8 +981,8 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("The Engine Id of the remote agent.")]
   public string RemoteEngineId {
-    get { try { return EngineIdCodec.h(obj.GetConnectionTable(), ((ComponentSettings) obj).h()); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.SetRemoteEngineId(EngineIdCodec.A(value, ((ComponentSettings) obj).h())); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return EngineIdCodec.h(obj.GetConnectionTable(), ((ComponentSettings) obj).GetCharset()); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetRemoteEngineId(EngineIdCodec.A(value, ((ComponentSettings) obj).GetCharset())); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
   /// <summary>
   /// Stores only the given slice of value as the remote engine id.
@@ -1166,10 +1166,9 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("This property includes the timeout for the component.")]
   public int Timeout {
-    // The cast chooses the timeout accessor exposed by ISnmpTimeoutSource, because the core has
-    // more than one member named d.
-    get { try { return ((ISnmpTimeoutSource) obj).d(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.HZ(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    // The cast chooses the timeout accessor exposed by ISnmpTimeoutSource.
+    get { try { return ((ISnmpTimeoutSource) obj).GetTimeout(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetTimeout(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
 
 
@@ -1209,9 +1208,8 @@ private void ReportEventError(EngineException ce) {
     // Every public method runs the key check before calling the engine. If the check throws, the
     // engine call does not happen.
     RTKCheck();
-    // The cast selects the lifecycle interface's M, because the core has other members named M
-    // (one sets RemoteEngineBoots).
-    try {((AgentLifecycle) obj).M(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
+    // The cast selects the lifecycle interface's Activate.
+    try {((AgentLifecycle) obj).Activate(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
   }
 
 
@@ -1236,7 +1234,7 @@ private void ReportEventError(EngineException ce) {
       // All other settings go through the once-per-instance key check before the engine parses
       // them.
       RTKCheck();
-      try { return obj.HR(configurationString); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
+      try { return obj.Config(configurationString); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
 	}
   }
 
@@ -1244,8 +1242,8 @@ private void ReportEventError(EngineException ce) {
   /// <summary>Deactivates the component (i.e.: stop responding to SNMP queries and generating events).</summary>
   public void Deactivate() {
     RTKCheck();
-    // The cast selects the lifecycle interface's s.
-    try {((AgentLifecycle) obj).s(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
+    // The cast selects the lifecycle interface's Deactivate.
+    try {((AgentLifecycle) obj).Deactivate(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
   }
 
 
@@ -1260,7 +1258,7 @@ private void ReportEventError(EngineException ce) {
   public void DoEvents() {
     RTKCheck();
     // Events queued inside the engine are processed on the calling thread.
-    try { obj.tb(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
+    try { obj.DoEvents(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
   }
 
 

@@ -51,7 +51,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       obj.SetSnmpVersionCode(2);
       obj.SetAllowResume(false);
       obj.SetStoreWalkObjects(true);
-      obj.HZ(60);
+      obj.SetTimeout(60);
       ((SnmpSession) obj).SetSecurityName("");
       obj.SetWalkLimit(0);
     } catch (EngineException) {}
@@ -255,7 +255,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       SNMPTCPMgrBadPacketEventArgs e = new SNMPTCPMgrBadPacketEventArgs();
       // Charset is taken from the session for every event, so any string conversion in the args
       // follows the current session setting.
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._PacketB = packet;
   e._SourceAddress = sourceAddress;
   e._SourcePort = sourcePort;
@@ -281,7 +281,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
         ReportEventError(ce);
         // The wrapped handler failure is passed to the session after OnError has seen it, so the
         // engine also learns that the event failed.
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
     // Single-element arrays act as out parameters. The handler's choice is copied back even after
@@ -300,7 +300,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnConnected != null) 
     {
       SNMPTCPMgrConnectedEventArgs e = new SNMPTCPMgrConnectedEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._RemoteAddress = remoteAddress;
   e._RemotePort = remotePort;
   e._StatusCode = statusCode;
@@ -317,7 +317,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
 
@@ -333,7 +333,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnConnectionStatus != null) 
     {
       SNMPTCPMgrConnectionStatusEventArgs e = new SNMPTCPMgrConnectionStatusEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._ConnectionEvent = connectionEvent;
   e._StatusCode = statusCode;
   e._Description = description;
@@ -349,7 +349,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
 
@@ -365,7 +365,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnDisconnected != null) 
     {
       SNMPTCPMgrDisconnectedEventArgs e = new SNMPTCPMgrDisconnectedEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._RemoteAddress = remoteAddress;
   e._RemotePort = remotePort;
   e._StatusCode = statusCode;
@@ -382,7 +382,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
 
@@ -398,7 +398,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnDiscoveryRequest != null) 
     {
       SNMPTCPMgrDiscoveryRequestEventArgs e = new SNMPTCPMgrDiscoveryRequestEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._EngineIdB = engineId;
   e._EngineBoots = engineBoots;
   e._EngineTime = engineTime;
@@ -419,7 +419,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the DiscoveryRequest event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
     respond[0] = e._Respond;
@@ -436,7 +436,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnDiscoveryResponse != null) 
     {
       SNMPTCPMgrDiscoveryResponseEventArgs e = new SNMPTCPMgrDiscoveryResponseEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._EngineIdB = engineId;
   e._EngineBoots = engineBoots;
   e._EngineTime = engineTime;
@@ -456,7 +456,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the DiscoveryResponse event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
 
@@ -472,7 +472,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnError != null) 
     {
       SNMPTCPMgrErrorEventArgs e = new SNMPTCPMgrErrorEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._ErrorCode = errorCode;
   e._Description = description;
 
@@ -488,7 +488,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
         // There is no ReportEventError call here: a failure in the Error handler would otherwise
         // raise OnError again and could recurse without end.
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
 
@@ -504,7 +504,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnHashPassword != null) 
     {
       SNMPTCPMgrHashPasswordEventArgs e = new SNMPTCPMgrHashPasswordEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._Password = password;
   e._AuthAlgorithm = authAlgorithm;
   e._Hash = hash[0];
@@ -520,7 +520,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the HashPassword event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
     // The handler may replace the hash, and that value is returned to the engine through hash[0].
@@ -538,7 +538,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnInformRequest != null) 
     {
       SNMPTCPMgrInformRequestEventArgs e = new SNMPTCPMgrInformRequestEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._RequestId = requestId;
   e._SNMPVersion = SNMPVersion;
   e._Community = community;
@@ -562,7 +562,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the InformRequest event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
     // errorIndex, errorStatus and respond are written back so the handler can shape the reply to
@@ -583,7 +583,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnPacketTrace != null) 
     {
       SNMPTCPMgrPacketTraceEventArgs e = new SNMPTCPMgrPacketTraceEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._PacketB = packet;
   e._Direction = direction;
   e._PacketAddress = packetAddress;
@@ -600,7 +600,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the PacketTrace event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
 
@@ -616,7 +616,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnReadyToSend != null) 
     {
       SNMPTCPMgrReadyToSendEventArgs e = new SNMPTCPMgrReadyToSendEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
 
       try {
         if (invoker != null && invoker != SynchronizationContext.Current)
@@ -629,7 +629,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the ReadyToSend event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
 
@@ -645,7 +645,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnReport != null) 
     {
       SNMPTCPMgrReportEventArgs e = new SNMPTCPMgrReportEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._RequestId = requestId;
   e._SNMPVersion = SNMPVersion;
   e._Community = community;
@@ -668,7 +668,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Report event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
 
@@ -684,7 +684,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnResponse != null) 
     {
       SNMPTCPMgrResponseEventArgs e = new SNMPTCPMgrResponseEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._RequestId = requestId;
   e._SNMPVersion = SNMPVersion;
   e._Community = community;
@@ -707,7 +707,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Response event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
 
@@ -723,7 +723,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnSSLClientAuthentication != null) 
     {
       SNMPTCPMgrSSLClientAuthenticationEventArgs e = new SNMPTCPMgrSSLClientAuthenticationEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._RemoteAddress = remoteAddress;
   e._RemotePort = remotePort;
   e._CertEncodedB = certEncoded;
@@ -743,7 +743,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSLClientAuthentication event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
     accept[0] = e._Accept;
@@ -760,7 +760,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnSSLServerAuthentication != null) 
     {
       SNMPTCPMgrSSLServerAuthenticationEventArgs e = new SNMPTCPMgrSSLServerAuthenticationEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._RemoteAddress = remoteAddress;
   e._RemotePort = remotePort;
   e._CertEncodedB = certEncoded;
@@ -780,7 +780,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
     accept[0] = e._Accept;
@@ -797,7 +797,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnSSLStatus != null) 
     {
       SNMPTCPMgrSSLStatusEventArgs e = new SNMPTCPMgrSSLStatusEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._RemoteAddress = remoteAddress;
   e._RemotePort = remotePort;
   e._Message = message;
@@ -813,7 +813,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
 
@@ -829,7 +829,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     if (OnTrap != null) 
     {
       SNMPTCPMgrTrapEventArgs e = new SNMPTCPMgrTrapEventArgs();
-      e.Charset = ((ComponentSettings) obj).h();
+      e.Charset = ((ComponentSettings) obj).GetCharset();
   e._RequestId = requestId;
   e._SNMPVersion = SNMPVersion;
   e._Community = community;
@@ -851,7 +851,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       {
         EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Trap event handler: " + ex.Message);
         ReportEventError(ce);
-        this.obj.U(ce);
+        this.obj.SetPendingError(ce);
       }
 
 
@@ -931,10 +931,10 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
     // This reads and writes the session's lock object, which is separate from the syncObj that
     // InvokeEvent uses.
     get { 
-      return ((ComponentSettings) this.obj).n();
+      return ((ComponentSettings) this.obj).GetSyncRoot();
     }
     set {  
-      this.obj.Hw(value);
+      this.obj.SetSyncRoot(value);
     }
   }
 
@@ -1175,12 +1175,12 @@ try {
 try {
       // The string form is converted with the session's current Charset on both get and set, so
       // changing Charset changes how existing ids read back.
-      return EngineIdCodec.h(obj.GetLocalEngineId(), ((ComponentSettings) obj).h());
+      return EngineIdCodec.h(obj.GetLocalEngineId(), ((ComponentSettings) obj).GetCharset());
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
 try {
-      obj.SetLocalEngineId(EngineIdCodec.A(value, ((ComponentSettings) obj).h()));
+      obj.SetLocalEngineId(EngineIdCodec.A(value, ((ComponentSettings) obj).GetCharset()));
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }
@@ -1310,12 +1310,12 @@ try {
   public string RemoteEngineId {
     get {
 try {
-      return EngineIdCodec.h(obj.GetConnectionTable(), ((ComponentSettings) obj).h());
+      return EngineIdCodec.h(obj.GetConnectionTable(), ((ComponentSettings) obj).GetCharset());
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
 try {
-      obj.SetRemoteEngineId(EngineIdCodec.A(value, ((ComponentSettings) obj).h()));
+      obj.SetRemoteEngineId(EngineIdCodec.A(value, ((ComponentSettings) obj).GetCharset()));
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }
@@ -1597,14 +1597,14 @@ try {
   public int Timeout {
     get {
 try {
-      return ((ISnmpTimeoutSource) obj).d();
+      return ((ISnmpTimeoutSource) obj).GetTimeout();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
 try {
       // The default of 60 is set in the constructor, and this setter passes values on without
       // range checks in this class.
-      obj.HZ(value);
+      obj.SetTimeout(value);
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }
@@ -1661,7 +1661,7 @@ try {
   public void Activate() {
     RTKCheck();
 try {
-    ((AgentLifecycle) obj).M();
+    ((AgentLifecycle) obj).Activate();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
   }
 
@@ -1691,7 +1691,7 @@ try {
   public void Deactivate() {
     RTKCheck();
 try {
-    ((AgentLifecycle) obj).s();
+    ((AgentLifecycle) obj).Deactivate();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
   }
 
@@ -1713,7 +1713,7 @@ try {
     // only.
     RTKCheck();
 try {
-    obj.tb();
+    obj.DoEvents();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
   }
 

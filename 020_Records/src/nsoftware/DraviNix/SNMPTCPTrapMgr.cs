@@ -295,7 +295,7 @@ return null;
       if (onBadPacket == null)
         return;
       SNMPTCPTrapMgrBadPacketEventArgs e = new SNMPTCPTrapMgrBadPacketEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._PacketB = packet;
       e._SourceAddress = sourceAddress;
       e._SourcePort = sourcePort;
@@ -320,7 +320,7 @@ return null;
         this.ReportEventError(ipnException);
         // A handler exception is passed to the session through U after it is reported, rather than
         // being allowed to unwind the engine's receive path.
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
       report[0] = e._Report;
     }
@@ -342,7 +342,7 @@ return null;
       if (onCacheEntry == null)
         return;
       SNMPTCPTrapMgrCacheEntryEventArgs e = new SNMPTCPTrapMgrCacheEntryEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._EngineIdB = engineId;
       e._EngineBoots = engineBoots;
       e._EngineTime = engineTime;
@@ -362,7 +362,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the CacheEntry event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
     }
     
@@ -383,7 +383,7 @@ return null;
       if (onCheckEngine == null)
         return;
       SNMPTCPTrapMgrCheckEngineEventArgs e = new SNMPTCPTrapMgrCheckEngineEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._EngineIdB = engineId;
       e._EngineBoots = engineBoots;
       e._EngineTime = engineTime;
@@ -404,7 +404,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the CheckEngine event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
       // accept[0] is written back after the handler runs. Leaving the preset value unchanged keeps
       // the engine's default decision.
@@ -428,7 +428,7 @@ return null;
       if (onConnected == null)
         return;
       SNMPTCPTrapMgrConnectedEventArgs e = new SNMPTCPTrapMgrConnectedEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._RemoteAddress = remoteAddress;
       e._RemotePort = remotePort;
       e._StatusCode = statusCode;
@@ -444,7 +444,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
     }
     
@@ -465,7 +465,7 @@ return null;
       if (onConnectionStatus == null)
         return;
       SNMPTCPTrapMgrConnectionStatusEventArgs e = new SNMPTCPTrapMgrConnectionStatusEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._ConnectionEvent = connectionEvent;
       e._StatusCode = statusCode;
       e._Description = description;
@@ -480,7 +480,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
     }
     
@@ -501,7 +501,7 @@ return null;
       if (onDisconnected == null)
         return;
       SNMPTCPTrapMgrDisconnectedEventArgs e = new SNMPTCPTrapMgrDisconnectedEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._RemoteAddress = remoteAddress;
       e._RemotePort = remotePort;
       e._StatusCode = statusCode;
@@ -517,7 +517,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
     }
     
@@ -538,7 +538,7 @@ return null;
       if (onDiscoveryRequest == null)
         return;
       SNMPTCPTrapMgrDiscoveryRequestEventArgs e = new SNMPTCPTrapMgrDiscoveryRequestEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._EngineIdB = engineId;
       e._EngineBoots = engineBoots;
       e._EngineTime = engineTime;
@@ -558,7 +558,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the DiscoveryRequest event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
       respond[0] = e._Respond;
     }
@@ -580,7 +580,7 @@ return null;
       if (onError == null)
         return;
       SNMPTCPTrapMgrErrorEventArgs e = new SNMPTCPTrapMgrErrorEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._ErrorCode = errorCode;
       e._Description = description;
       try
@@ -593,7 +593,7 @@ return null;
       catch (Exception ex)
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
     }
     
@@ -614,7 +614,7 @@ return null;
       if (onGetUserPassword == null)
         return;
       SNMPTCPTrapMgrGetUserPasswordEventArgs e = new SNMPTCPTrapMgrGetUserPasswordEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._PasswordType = passwordType;
       e._User = user;
       e._EngineIdB = engineId;
@@ -631,7 +631,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the GetUserPassword event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
       // Both the password and the algorithm are returned to the engine, even if the handler
       // changed only one of them.
@@ -656,7 +656,7 @@ return null;
       if (onGetUserSecurityLevel == null)
         return;
       SNMPTCPTrapMgrGetUserSecurityLevelEventArgs e = new SNMPTCPTrapMgrGetUserSecurityLevelEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._User = user;
       e._EngineIdB = engineId;
       e._SecurityLevel = securityLevel[0];
@@ -671,7 +671,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the GetUserSecurityLevel event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
       securityLevel[0] = e._SecurityLevel;
     }
@@ -693,7 +693,7 @@ return null;
       if (onHashPassword == null)
         return;
       SNMPTCPTrapMgrHashPasswordEventArgs e = new SNMPTCPTrapMgrHashPasswordEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._Password = password;
       e._AuthAlgorithm = authAlgorithm;
       e._Hash = hash[0];
@@ -708,7 +708,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the HashPassword event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
       hash[0] = e._Hash;
     }
@@ -730,7 +730,7 @@ return null;
       if (onInformRequest == null)
         return;
       SNMPTCPTrapMgrInformRequestEventArgs e = new SNMPTCPTrapMgrInformRequestEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._RequestId = requestId;
       e._SNMPVersion = SNMPVersion;
       e._Community = community;
@@ -753,7 +753,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the InformRequest event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
       // The inform response uses these three values as edited by the handler.
       errorIndex[0] = e._ErrorIndex;
@@ -778,7 +778,7 @@ return null;
       if (onPacketTrace == null)
         return;
       SNMPTCPTrapMgrPacketTraceEventArgs e = new SNMPTCPTrapMgrPacketTraceEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._PacketB = packet;
       e._Direction = direction;
       e._PacketAddress = packetAddress;
@@ -794,7 +794,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the PacketTrace event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
     }
     
@@ -815,7 +815,7 @@ return null;
       if (onSSLClientAuthentication == null)
         return;
       SNMPTCPTrapMgrSSLClientAuthenticationEventArgs e = new SNMPTCPTrapMgrSSLClientAuthenticationEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._RemoteAddress = remoteAddress;
       e._RemotePort = remotePort;
       e._CertEncodedB = certEncoded;
@@ -834,7 +834,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the SSLClientAuthentication event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
       accept[0] = e._Accept;
     }
@@ -856,7 +856,7 @@ return null;
       if (onSSLStatus == null)
         return;
       SNMPTCPTrapMgrSSLStatusEventArgs e = new SNMPTCPTrapMgrSSLStatusEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._RemoteAddress = remoteAddress;
       e._RemotePort = remotePort;
       e._Message = message;
@@ -871,7 +871,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
     }
     
@@ -892,7 +892,7 @@ return null;
       if (onTrap == null)
         return;
       SNMPTCPTrapMgrTrapEventArgs e = new SNMPTCPTrapMgrTrapEventArgs();
-      e.Charset = ((Records.ComponentSettings) this.obj).h();
+      e.Charset = ((Records.ComponentSettings) this.obj).GetCharset();
       e._RequestId = requestId;
       e._SNMPVersion = SNMPVersion;
       e._Community = community;
@@ -914,7 +914,7 @@ return null;
       {
         EngineException ipnException = new EngineException(ex, -1, "An unhandled error occurred in the Trap event handler: " + ex.Message);
         this.ReportEventError(ipnException);
-        this.obj.U(ipnException);
+        this.obj.SetPendingError(ipnException);
       }
     }
 
@@ -993,11 +993,11 @@ return null;
       {
         // Reads the sync object back from the session rather than the private syncObj field, so a
         // value set through Hw is the one that gets returned.
-        return ((Records.ComponentSettings) obj).n();
+        return ((Records.ComponentSettings) obj).GetSyncRoot();
       }
       set
       {
-        obj.Hw(value);
+        obj.SetSyncRoot(value);
       }
     }
     
@@ -1147,7 +1147,7 @@ return null;
       {
         try
         {
-          string retVal = Records.EngineIdCodec.h(this.obj.C(), ((Records.ComponentSettings) this.obj).h());
+          string retVal = Records.EngineIdCodec.h(this.obj.C(), ((Records.ComponentSettings) this.obj).GetCharset());
           return retVal;
         }
         catch (EngineException exception)
@@ -1161,7 +1161,7 @@ return null;
         {
           // The string is converted to bytes using the session's current charset, so the same text
           // can give a different id if the charset changes.
-          this.obj.Q(Records.EngineIdCodec.A(value, ((Records.ComponentSettings) this.obj).h()));
+          this.obj.Q(Records.EngineIdCodec.A(value, ((Records.ComponentSettings) this.obj).GetCharset()));
         }
         catch (EngineException exception)
         {
@@ -1450,7 +1450,7 @@ return null;
       string returnValue;
       try
       {
-        returnValue = this.obj.HR(configurationString);
+        returnValue = this.obj.Config(configurationString);
       }
       catch (EngineException e1)
       {
@@ -1468,7 +1468,7 @@ return null;
 	RTKCheck();
 						try
       {
-        ((Records.AgentLifecycle) this.obj).M();
+        ((Records.AgentLifecycle) this.obj).Activate();
       }
       catch (EngineException e1)
       {
@@ -1532,7 +1532,7 @@ return null;
 			RTKCheck();
 			try
       {
-        ((Records.AgentLifecycle) this.obj).s();
+        ((Records.AgentLifecycle) this.obj).Deactivate();
       }
       catch (EngineException e1)
       {
@@ -1548,7 +1548,7 @@ return null;
       RTKCheck();
       try
       {
-        this.obj.tb();
+        this.obj.DoEvents();
       }
       catch (EngineException e1)
       {
