@@ -135,7 +135,7 @@ public class SnmpManagerTests {
     var got = new TaskCompletionSource<nsoftware.DraviNix.SNMPTCPTrapMgrTrapEventArgs>();
     mgr.OnTrap += (s, e) => got.TrySetResult(e);
     var free = new TcpListener(IPAddress.Loopback, 0); free.Start(); int port = ((IPEndPoint) free.LocalEndpoint).Port; free.Stop();
-    engine.SetLocalHost("127.0.0.1"); engine.SetLocalPort(port); engine.aR(true);
+    engine.SetLocalHost("127.0.0.1"); engine.SetLocalPort(port); engine.SetActive(true);
     using (var c = new TcpClient("127.0.0.1", port)) {
       var trap = Tlv(0x30, Tlv(2, new byte[] { 1 }), Tlv(4, Encoding.ASCII.GetBytes("public")), Tlv(0xA7, Tlv(2, new byte[] { 7 }), Tlv(2, new byte[] { 0 }), Tlv(2, new byte[] { 0 }),
         Tlv(0x30, Tlv(0x30, Tlv(6, Oid("1.3.6.1.2.1.1.3.0")), Tlv(0x43, new byte[] { 0x10, 0x92 })), Tlv(0x30, Tlv(6, Oid("1.3.6.1.6.3.1.1.4.1.0")), Tlv(6, Oid("1.3.6.1.6.3.1.1.5.3"))))));
@@ -147,7 +147,7 @@ public class SnmpManagerTests {
     Assert.Equal(4242, t.TimeStamp);
     Assert.Equal("public", t.Community);
     Assert.Equal(2, t.SNMPVersion);
-    engine.aR(false);
+    engine.SetActive(false);
   }
 
   [Fact]

@@ -26,15 +26,15 @@ public class V3Tests {
     var got = new TaskCompletionSource<int>();
     mgr.OnInformRequest += (s, e) => { e.Respond = true; got.TrySetResult(e.SecurityLevel); };
     var engineId = Encoding.ASCII.GetBytes("trapmanager1");
-    trapEngine.Q(engineId);
-    trapEngine.d(engineId, 3, 100);
-    trapEngine.F("alice", engineId, 2, "authpass1", 2, "privpass1");
+    trapEngine.SetLocalEngineIdB(engineId);
+    trapEngine.DoAddEngine(engineId, 3, 100);
+    trapEngine.DoAddUser("alice", engineId, 2, "authpass1", 2, "privpass1");
     nsoftware.DraviNix.SNMPTCPTrapMgrCacheEntryEventArgs cached = null;
     mgr.OnCacheEntry += (s, e) => cached = e;
-    trapEngine.nH();
+    trapEngine.ShowCache();
     Assert.Equal(new object[] { 3, "alice", "SHA1", "AES" }, new object[] { cached.EngineBoots, cached.User, cached.AuthenticationProtocol, cached.EncryptionAlgorithm });
     var free = new TcpListener(IPAddress.Loopback, 0); free.Start(); int port = ((IPEndPoint) free.LocalEndpoint).Port; free.Stop();
-    trapEngine.SetLocalHost("127.0.0.1"); trapEngine.SetLocalPort(port); trapEngine.aR(true);
+    trapEngine.SetLocalHost("127.0.0.1"); trapEngine.SetLocalPort(port); trapEngine.SetActive(true);
 
     var m = new SnmpV2Session(null, new object());
     m.SetCommunity("127.0.0.1"); m.SetPort(port); m.SetTimeout(5);
@@ -48,6 +48,6 @@ public class V3Tests {
     Assert.Equal(2, got.Task.Result);
     Assert.Equal("hello", m.GetOidValue("1.3.6.1.2.1.1.5.0"));
     m.Dispose();
-    trapEngine.aR(false);
+    trapEngine.SetActive(false);
   }
 }

@@ -111,28 +111,28 @@ internal class SnmpResponseBase : SnmpSession {
 	public SnmpResponseBase(object owner, object syncRoot) : base(owner, syncRoot) {}
 
 	public void TS(bool enabled) { SetTcpEnabled(enabled); }
-	public new bool kc() { return IsActive(); }
-	public void aR(bool active) { SetEnabledState(active); }
-	public byte[] C() { return GetLocalEngineId(); }
-	public void Q(byte[] engineId) { SetLocalEngineId(engineId); }
-	public new ConnectionList s() { return GetVarBinds(); }
-	public int nD() { return GetPacketMaxSize(); }
-	public void TT(int requestId) { SetPacketVersion(requestId); }
-	public bool Jx() { return GetAllowResume(); }
-	public void aw(bool value) { SetAllowResume(value); }
-	public Certificate2 JR() { return GetServerCertificate(); }
-	public void ax(Certificate2 certificate) { SetServerCertificate(certificate); }
+	public bool GetActive() { return IsActive(); }
+	public void SetActive(bool active) { SetEnabledState(active); }
+	public byte[] GetLocalEngineIdB() { return GetLocalEngineId(); }
+	public void SetLocalEngineIdB(byte[] engineId) { SetLocalEngineId(engineId); }
+	public ConnectionList GetObjects() { return GetVarBinds(); }
+	public int GetRequestId() { return GetPacketMaxSize(); }
+	public void SetRequestId(int requestId) { SetPacketVersion(requestId); }
+	public bool GetSSLAuthenticateClients() { return GetAllowResume(); }
+	public void SetSSLAuthenticateClients(bool value) { SetAllowResume(value); }
+	public Certificate2 GetSSLCert() { return GetServerCertificate(); }
+	public void SetSSLCert(Certificate2 certificate) { SetServerCertificate(certificate); }
 	public bool Jw() { return IsSslEnabled(); }
 	public void aG(bool enabled) { SetSslEnabled(enabled); }
-	public void d(byte[] engineId, int engineBoots, int engineTime) { AddEngine(engineId, engineBoots, engineTime); }
-	public void d(byte[] engineId) { ResetEngineUsers(engineId); }
-	public void F(string user, byte[] engineId, int authProtocol, string authPassword, int privProtocol, string privPassword) { AddUser(user, engineId, authProtocol, authPassword, privProtocol, privPassword); }
-	public void p(string user, byte[] engineId) { ResetUserState(user, engineId); }
-	public void nv() { ResetAllEntries(); }
-	public void nr() { RefreshAllEntries(); }
-	public void ky() { Reset(); }
-	public void nH() { NotifyAllUsers(); }
-	public string r(string oid) { return GetOidValue(oid); }
+	public void DoAddEngine(byte[] engineId, int engineBoots, int engineTime) { AddEngine(engineId, engineBoots, engineTime); }
+	public void RemoveEngine(byte[] engineId) { ResetEngineUsers(engineId); }
+	public void DoAddUser(string user, byte[] engineId, int authProtocol, string authPassword, int privProtocol, string privPassword) { AddUser(user, engineId, authProtocol, authPassword, privProtocol, privPassword); }
+	public void RemoveUser(string user, byte[] engineId) { ResetUserState(user, engineId); }
+	public void ClearCache() { ResetAllEntries(); }
+	public void HashPasswords() { RefreshAllEntries(); }
+	public void DoReset() { Reset(); }
+	public void ShowCache() { NotifyAllUsers(); }
+	public string Value(string oid) { return GetOidValue(oid); }
 
 	private ISnmpEvents Events { get { return component as ISnmpEvents; } }
 

@@ -91,11 +91,11 @@ return null;
 				obj.O("9149");
 				// Starts with an empty local engine id. LocalEngineId then reads back as an empty
 				// id rather than failing on a null array.
-				obj.Q(new byte[0]);
+				obj.SetLocalEngineIdB(new byte[0]);
 				// Listening port defaults to 162, which matches the DefaultValue attribute on
 				// LocalPort.
 				obj.SetLocalPort(162);
-				obj.aw(false);
+				obj.SetSSLAuthenticateClients(false);
 			} 
 			// Care must be taken because we don't want errors to escape the constructor.
 			catch (EngineException) 
@@ -1079,7 +1079,7 @@ return null;
       {
         try
         {
-          bool retVal = this.obj.kc();
+          bool retVal = this.obj.GetActive();
           return retVal;
         }
         catch (EngineException exception)
@@ -1091,7 +1091,7 @@ return null;
       {
         try
         {
-          this.obj.aR(value);
+          this.obj.SetActive(value);
         }
         catch (EngineException exception)
         {
@@ -1112,7 +1112,7 @@ return null;
       {
         try
         {
-          byte[] retVal = this.obj.C();
+          byte[] retVal = this.obj.GetLocalEngineIdB();
           return retVal;
         }
         catch (EngineException exception)
@@ -1126,7 +1126,7 @@ return null;
         {
           // The array is cloned, so later changes to the caller's array do not alter the stored
           // engine id.
-          this.obj.Q(value == null ? (byte[]) null : (byte[]) value.Clone());
+          this.obj.SetLocalEngineIdB(value == null ? (byte[]) null : (byte[]) value.Clone());
         }
         catch (EngineException exception)
         {
@@ -1147,7 +1147,7 @@ return null;
       {
         try
         {
-          string retVal = Records.EngineIdCodec.h(this.obj.C(), ((Records.ComponentSettings) this.obj).GetCharset());
+          string retVal = Records.EngineIdCodec.h(this.obj.GetLocalEngineIdB(), ((Records.ComponentSettings) this.obj).GetCharset());
           return retVal;
         }
         catch (EngineException exception)
@@ -1161,7 +1161,7 @@ return null;
         {
           // The string is converted to bytes using the session's current charset, so the same text
           // can give a different id if the charset changes.
-          this.obj.Q(Records.EngineIdCodec.A(value, ((Records.ComponentSettings) this.obj).GetCharset()));
+          this.obj.SetLocalEngineIdB(Records.EngineIdCodec.A(value, ((Records.ComponentSettings) this.obj).GetCharset()));
         }
         catch (EngineException exception)
         {
@@ -1175,7 +1175,7 @@ return null;
       try
       {
         // Only value[offset .. offset+length) is stored.
-        this.obj.Q(Records.ByteArrayHelper.V(value, offset, length));
+        this.obj.SetLocalEngineIdB(Records.ByteArrayHelper.V(value, offset, length));
       }
       catch (EngineException exception)
       {
@@ -1265,7 +1265,7 @@ return null;
         {
           // A new wrapper is built on every get. The false argument is passed as shown, and what
           // it means is defined by SNMPObjectList.
-          SNMPObjectList retVal = new SNMPObjectList(this.obj.s(), false);
+          SNMPObjectList retVal = new SNMPObjectList(this.obj.GetObjects(), false);
           return retVal;
         }
         catch (EngineException exception)
@@ -1288,7 +1288,7 @@ return null;
       {
         try
         {
-          int retVal = this.obj.nD();
+          int retVal = this.obj.GetRequestId();
           return retVal;
         }
         catch (EngineException exception)
@@ -1300,7 +1300,7 @@ return null;
       {
         try
         {
-          this.obj.TT(value);
+          this.obj.SetRequestId(value);
         }
         catch (EngineException exception)
         {
@@ -1322,7 +1322,7 @@ return null;
       {
         try
         {
-          bool retVal = this.obj.Jx();
+          bool retVal = this.obj.GetSSLAuthenticateClients();
           return retVal;
         }
         catch (EngineException exception)
@@ -1334,7 +1334,7 @@ return null;
       {
         try
         {
-          this.obj.aw(value);
+          this.obj.SetSSLAuthenticateClients(value);
         }
         catch (EngineException exception)
         {
@@ -1356,7 +1356,7 @@ return null;
       {
         try
         {
-          Records.Certificate2 retVal = this.obj.JR();
+          Records.Certificate2 retVal = this.obj.GetSSLCert();
           return retVal != null ? new Certificate(retVal) : null;
         }
         catch (EngineException exception)
@@ -1368,7 +1368,7 @@ return null;
       {
         try
         {
-          this.obj.ax(value != null ? value.Unwrap() : null);
+          this.obj.SetSSLCert(value != null ? value.Unwrap() : null);
         }
         catch (EngineException exception)
         {
@@ -1484,7 +1484,7 @@ return null;
       RTKCheck();
       try
       {
-        this.obj.d(engineId, engineBoots, engineTime);
+        this.obj.DoAddEngine(engineId, engineBoots, engineTime);
       }
       catch (EngineException e1)
       {
@@ -1500,7 +1500,7 @@ return null;
       RTKCheck();
       try
       {
-        this.obj.F(user, engineId, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
+        this.obj.DoAddUser(user, engineId, authenticationProtocol, authenticationPassword, encryptionAlgorithm, encryptionPassword);
       }
       catch (EngineException e1)
       {
@@ -1516,7 +1516,7 @@ return null;
       RTKCheck();
       try
       {
-        this.obj.nv();
+        this.obj.ClearCache();
       }
       catch (EngineException e1)
       {
@@ -1564,7 +1564,7 @@ return null;
       RTKCheck();
       try
       {
-        this.obj.nr();
+        this.obj.HashPasswords();
       }
       catch (EngineException e1)
       {
@@ -1580,7 +1580,7 @@ return null;
       RTKCheck();
       try
       {
-        this.obj.d(engineId);
+        this.obj.RemoveEngine(engineId);
       }
       catch (EngineException e1)
       {
@@ -1596,7 +1596,7 @@ return null;
       RTKCheck();
       try
       {
-        this.obj.p(user, engineId);
+        this.obj.RemoveUser(user, engineId);
       }
       catch (EngineException e1)
       {
@@ -1612,7 +1612,7 @@ return null;
       RTKCheck();
       try
       {
-        this.obj.ky();
+        this.obj.DoReset();
       }
       catch (EngineException e1)
       {
@@ -1628,7 +1628,7 @@ return null;
       RTKCheck();
       try
       {
-        this.obj.nH();
+        this.obj.ShowCache();
       }
       catch (EngineException e1)
       {
@@ -1644,7 +1644,7 @@ return null;
       RTKCheck();
       try
       {
-        string retVal = this.obj.r(OID);
+        string retVal = this.obj.Value(OID);
         return retVal;
       }
       catch (EngineException e1)
