@@ -14,11 +14,11 @@ internal class MibBase {
 
 	public void F(string name) { product = name; }
 	public void O(string number) { build = number; }
-	public string h() { return "UTF-8"; }
-	public object n() { return syncRoot; }
-	public void Hw(object value) { syncRoot = value; }
-	public string HR(string configuration) { return GetProperty(new MibSetting(configuration)) ?? ""; }
-	public void U(Exception error) { EngineException e = error as EngineException; OnError(e == null ? -1 : e.M(), error.Message); }
+	public string GetCharset() { return "UTF-8"; }
+	public object GetSyncRoot() { return syncRoot; }
+	public void SetSyncRoot(object value) { syncRoot = value; }
+	public string Config(string configuration) { return GetProperty(new MibSetting(configuration)) ?? ""; }
+	public void ReportError(Exception error) { EngineException e = error as EngineException; OnError(e == null ? -1 : e.M(), error.Message); }
 	public void Dispose() {}
 
 	public virtual void OnError(int code, string message) {}

@@ -402,7 +402,7 @@ namespace nsoftware.DraviNix
             {
 
                 var e = new MibBrowserErrorEventArgs();
-                e.Charset = obj.h();
+                e.Charset = obj.GetCharset();
                 e._ErrorCode = errorCode;
                 e._Description = description;
                     try
@@ -415,11 +415,11 @@ namespace nsoftware.DraviNix
                     }
                     catch(Exception e1)
                     {
-                        // A handler exception is wrapped and passed to obj.U instead of being
+                        // A handler exception is wrapped and passed to obj.ReportError instead of being
                         // rethrown here. Unlike the other events, ReportEventError is not called,
                         // so an OnError handler cannot recurse into itself.
                         var ex = new EngineException(e1, -1, "An unhandled error occurred in the Error event handler: " + e1.Message);
-                        obj.U(ex);
+                        obj.ReportError(ex);
                     }
             }
         }
@@ -434,7 +434,7 @@ namespace nsoftware.DraviNix
             {
 
                 var e = new MibBrowserImportSymbolsEventArgs();
-                e.Charset = obj.h();
+                e.Charset = obj.GetCharset();
                 e._Symbols = symbols;
                 e._ModuleName = moduleName;
                     try
@@ -449,9 +449,9 @@ namespace nsoftware.DraviNix
                     {
                         var ex = new EngineException(e1, -1, "An unhandled error occurred in the ImportSymbols event handler: " + e1.Message);
                         // The handler failure is first raised through OnError and then given to
-                        // obj.U.
+                        // obj.ReportError.
                         ReportEventError(ex);
-                    obj.U(ex);
+                    obj.ReportError(ex);
                     }
             }
         }
@@ -466,7 +466,7 @@ namespace nsoftware.DraviNix
             {
 
                 var e = new MibBrowserMibNodeEventArgs();
-                e.Charset = obj.h();
+                e.Charset = obj.GetCharset();
                 e._NodeLabel = nodeLabel;
                 e._NodeOid = nodeOid;
                 e._NodeType = nodeType;
@@ -491,7 +491,7 @@ namespace nsoftware.DraviNix
                     {
                         var ex = new EngineException(e1, -1, "An unhandled error occurred in the MibNode event handler: " + e1.Message);
                         ReportEventError(ex);
-                    obj.U(ex);
+                    obj.ReportError(ex);
                     }
             }
         }
@@ -506,7 +506,7 @@ namespace nsoftware.DraviNix
             {
 
                 var e = new MibBrowserTrapNodeEventArgs();
-                e.Charset = obj.h();
+                e.Charset = obj.GetCharset();
                 e._TrapName = trapName;
                 e._SpecificTrap = specificTrap;
                 e._TrapEnterprise = trapEnterprise;
@@ -527,7 +527,7 @@ namespace nsoftware.DraviNix
                     {
                         var ex = new EngineException(e1, -1, "An unhandled error occurred in the TrapNode event handler: " + e1.Message);
                         ReportEventError(ex);
-                    obj.U(ex);
+                    obj.ReportError(ex);
                     }
             }
         }
@@ -606,11 +606,11 @@ namespace nsoftware.DraviNix
             // Access is forwarded to the parser, so the object returned may differ from syncObj.
             get
             {
-                return obj.n();
+                return obj.GetSyncRoot();
             }
             set
             {
-                obj.Hw(value);
+                obj.SetSyncRoot(value);
             }
         }
 
@@ -937,7 +937,7 @@ namespace nsoftware.DraviNix
             RTKCheck();
             try
             {
-                return obj.HR(configurationString);
+                return obj.Config(configurationString);
             }
 
             catch(EngineException e) { throw (new DraviNixException(e, "MibBrowser")); }
