@@ -75,8 +75,8 @@ internal static class IdGenerator {
 
 // Written from its callers: engine ids as text in the component's charset.
 internal static class EngineIdCodec {
-	public static string h(byte[] id, string charset) { return id == null ? "" : Encoding.GetEncoding(charset).GetString(id); }
-	public static byte[] A(string id, string charset) { return id == null ? ComponentSettings.f : Encoding.GetEncoding(charset).GetBytes(id); }
+	public static string BytesToString(byte[] id, string charset) { return id == null ? "" : Encoding.GetEncoding(charset).GetString(id); }
+	public static byte[] StringToBytes(string id, string charset) { return id == null ? ComponentSettings.f : Encoding.GetEncoding(charset).GetBytes(id); }
 }
 
 // Written from its caller: splits a setting's value at a separator, g() gives the next part.

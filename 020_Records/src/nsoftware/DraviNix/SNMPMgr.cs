@@ -899,8 +899,8 @@ private void ReportEventError(EngineException ce) {
   public string LocalEngineId {
     // The string form is converted through EngineIdCodec using the current charset. A charset
     // change can therefore change how the same bytes appear as text.
-    get { try { return EngineIdCodec.h(obj.GetLocalEngineId(), ((ComponentSettings) obj).GetCharset()); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.SetLocalEngineId(EngineIdCodec.A(value, ((ComponentSettings) obj).GetCharset())); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return EngineIdCodec.BytesToString(obj.GetLocalEngineId(), ((ComponentSettings) obj).GetCharset()); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetLocalEngineId(EngineIdCodec.StringToBytes(value, ((ComponentSettings) obj).GetCharset())); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
   /// <summary>
   /// Only the slice from offset for length bytes is stored. ByteArrayHelper.V builds the array that
@@ -981,8 +981,8 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("The Engine Id of the remote agent.")]
   public string RemoteEngineId {
-    get { try { return EngineIdCodec.h(obj.GetConnectionTable(), ((ComponentSettings) obj).GetCharset()); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.SetRemoteEngineId(EngineIdCodec.A(value, ((ComponentSettings) obj).GetCharset())); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return EngineIdCodec.BytesToString(obj.GetConnectionTable(), ((ComponentSettings) obj).GetCharset()); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetRemoteEngineId(EngineIdCodec.StringToBytes(value, ((ComponentSettings) obj).GetCharset())); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
   /// <summary>
   /// Stores only the given slice of value as the remote engine id.

@@ -1175,12 +1175,12 @@ try {
 try {
       // The string form is converted with the session's current Charset on both get and set, so
       // changing Charset changes how existing ids read back.
-      return EngineIdCodec.h(obj.GetLocalEngineId(), ((ComponentSettings) obj).GetCharset());
+      return EngineIdCodec.BytesToString(obj.GetLocalEngineId(), ((ComponentSettings) obj).GetCharset());
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
 try {
-      obj.SetLocalEngineId(EngineIdCodec.A(value, ((ComponentSettings) obj).GetCharset()));
+      obj.SetLocalEngineId(EngineIdCodec.StringToBytes(value, ((ComponentSettings) obj).GetCharset()));
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }
@@ -1310,12 +1310,12 @@ try {
   public string RemoteEngineId {
     get {
 try {
-      return EngineIdCodec.h(obj.GetConnectionTable(), ((ComponentSettings) obj).GetCharset());
+      return EngineIdCodec.BytesToString(obj.GetConnectionTable(), ((ComponentSettings) obj).GetCharset());
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
 try {
-      obj.SetRemoteEngineId(EngineIdCodec.A(value, ((ComponentSettings) obj).GetCharset()));
+      obj.SetRemoteEngineId(EngineIdCodec.StringToBytes(value, ((ComponentSettings) obj).GetCharset()));
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }

@@ -1147,7 +1147,7 @@ return null;
       {
         try
         {
-          string retVal = Records.EngineIdCodec.h(this.obj.GetLocalEngineIdB(), ((Records.ComponentSettings) this.obj).GetCharset());
+          string retVal = Records.EngineIdCodec.BytesToString(this.obj.GetLocalEngineIdB(), ((Records.ComponentSettings) this.obj).GetCharset());
           return retVal;
         }
         catch (EngineException exception)
@@ -1161,7 +1161,7 @@ return null;
         {
           // The string is converted to bytes using the session's current charset, so the same text
           // can give a different id if the charset changes.
-          this.obj.SetLocalEngineIdB(Records.EngineIdCodec.A(value, ((Records.ComponentSettings) this.obj).GetCharset()));
+          this.obj.SetLocalEngineIdB(Records.EngineIdCodec.StringToBytes(value, ((Records.ComponentSettings) this.obj).GetCharset()));
         }
         catch (EngineException exception)
         {
