@@ -56,7 +56,7 @@ public class SnmpManagerTests {
   static SnmpCore Manager(int port, int timeout = 5, bool tcp = false, object owner = null) {
     var m = tcp ? new SnmpV2Session(owner, new object()) : new SnmpCore(owner, new object());
     if (owner != null) Wire(owner, m);
-    m.SetTrapCommunity("public"); m.SetCommunity("127.0.0.1"); m.SetPort(port); m.SetSnmpVersionCode(2); m.SetTimeout(timeout);
+    m.SetTrapCommunity("public"); m.SetRemoteHost("127.0.0.1"); m.SetPort(port); m.SetSnmpVersionCode(2); m.SetTimeout(timeout);
     return m;
   }
 

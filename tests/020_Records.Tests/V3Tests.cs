@@ -37,10 +37,10 @@ public class V3Tests {
     trapEngine.SetLocalHost("127.0.0.1"); trapEngine.SetLocalPort(port); trapEngine.SetActive(true);
 
     var m = new SnmpV2Session(null, new object());
-    m.SetCommunity("127.0.0.1"); m.SetPort(port); m.SetTimeout(5);
+    m.SetRemoteHost("127.0.0.1"); m.SetPort(port); m.SetTimeout(5);
     m.SetSnmpVersionCode(3); m.SetSecurityName("alice"); m.SetAuthProtocol(2); m.SetAuthPassword("authpass1"); m.SetPrivProtocol(2); m.SetPrivPassword("privpass1");
     m.SendSecureRequest();
-    Assert.Equal(engineId, m.GetConnectionTable());
+    Assert.Equal(engineId, m.GetRemoteEngineId());
     var vb = new VarBind(); vb.C("1.3.6.1.2.1.1.5.0"); vb.l(4); vb.j(Encoding.ASCII.GetBytes("hello"));
     m.GetVarBinds().Add(vb);
     m.SendGetBulkRequest();

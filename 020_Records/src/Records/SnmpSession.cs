@@ -238,11 +238,11 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		return varBinds;
 	}
 
-	public override void SetCommunity(string host) {
+	public override void SetRemoteHost(string host) {
 		// A host change invalidates the learned remote engine. The port setter below does the
 		// same.
 		string previous = GetRemoteHost();
-		base.SetCommunity(host);
+		base.SetRemoteHost(host);
 		if (!(previous.Equals(GetRemoteHost()))) {
 
 			RemoteEngineId = ComponentSettings.f;
@@ -282,7 +282,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		LocalEngineId = ByteArrayHelper.A(engineId);
 	}
 
-	public byte[] GetConnectionTable() {
+	public byte[] GetRemoteEngineId() {
 		return RemoteEngineId;
 	}
 
@@ -688,7 +688,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	}
 
 	public void SendResponse(string host, int port, int version, string community, int errorStatus, int errorIndex) {
-		SetCommunity(host);
+		SetRemoteHost(host);
 		SetPort(port);
 		this.SetPacketVersion(version);
 		SetTrapCommunity(community);
@@ -1140,8 +1140,8 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		}
 		
 		// The base setter is used so sending a trap does not reset the stored remote engine the
-		// way SetCommunity does.
-		base.SetCommunity(host);
+		// way SetRemoteHost does.
+		base.SetRemoteHost(host);
 
 		SetRemotePort(TrapPort);
 
@@ -1725,7 +1725,7 @@ protected internal override void OnData(string connectionId, string address, int
 			lock (ffg) {
 				byte[] reply = ReceivedPacket.EncodeMessage(11);
 
-				base.SetCommunity(address);
+				base.SetRemoteHost(address);
 				SetRemotePort(port);
 
 				byte[] traced = (DecryptLogPackets) ? ReceivedPacket.FormatMessage() : reply;
@@ -1765,7 +1765,7 @@ protected internal override void OnData(string connectionId, string address, int
 			if (responseType != 0) {
 				lock (ffg) {
 					byte[] reply = message.EncodeMessage(responseType);
-					base.SetCommunity(address);
+					base.SetRemoteHost(address);
 					SetRemotePort(port);
 					byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
 					OnPacketTrace(traced, 2, address, port);
@@ -1790,7 +1790,7 @@ protected internal override void OnData(string connectionId, string address, int
 				if (responseType != 0) {
 					lock (ffg) {
 						byte[] reply = message.EncodeMessage(responseType);
-						base.SetCommunity(address);
+						base.SetRemoteHost(address);
 						SetRemotePort(port);
 						byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
 						OnPacketTrace(traced, 2, address, port);
@@ -1835,7 +1835,7 @@ protected internal override void OnData(string connectionId, string address, int
 				if (responseType != 0) {
 					lock (ffg) {
 						byte[] reply = message.EncodeMessage(responseType);
-						base.SetCommunity(address);
+						base.SetRemoteHost(address);
 						SetRemotePort(port);
 						byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
 						OnPacketTrace(traced, 2, address, port);
@@ -1951,7 +1951,7 @@ protected internal override void OnData(string connectionId, string address, int
 		if (responseType != 0) {
 			lock (ffg) {
 				byte[] reply = message.EncodeMessage(responseType);
-				base.SetCommunity(address);
+				base.SetRemoteHost(address);
 				SetRemotePort(port);
 
 				byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
@@ -2126,7 +2126,7 @@ protected internal override void OnData(string connectionId, string address, int
 		else
 			udpDataSocket.SetLocalHost(GetLocalHost());
         udpDataSocket.SetLocalPort(this.LocalSendPort);
-		udpDataSocket.SetCommunity(GetRemoteHost());
+		udpDataSocket.SetRemoteHost(GetRemoteHost());
 		udpDataSocket.SetRemotePort(GetRemotePort());
 		udpDataSocket.SetEnabledState(true);
 		try

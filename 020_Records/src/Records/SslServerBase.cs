@@ -5,7 +5,7 @@ using System.Net.Sockets;
 using System.Threading;
 
 // Written from its callers (SnmpSession, SslServer and the components; absent from the repo): the UDP socket under the
-// SNMP session. LocalHost/LocalPort are where it binds when activated, RemoteHost/RemotePort (GetRemoteHost/SetCommunity,
+// SNMP session. LocalHost/LocalPort are where it binds when activated, RemoteHost/RemotePort (GetRemoteHost/SetRemoteHost,
 // GetRemotePort/SetRemotePort) where SendToPrimary sends (GetRemoteAddress() is the remote host's address). CheckConnections waits up to the given
 // milliseconds for datagrams and hands each to ReceiveData; AcceptData off leaves them waiting.
 internal class SslServerBase : AgentLifecycle {
@@ -30,7 +30,7 @@ internal class SslServerBase : AgentLifecycle {
 
 	public string GetRemoteHost() { return remoteHost; }
 
-	public virtual void SetCommunity(string host) {
+	public virtual void SetRemoteHost(string host) {
 		remoteHost = host ?? "";
 		remoteAddress = null;
 	}

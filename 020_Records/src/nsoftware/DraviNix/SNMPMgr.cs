@@ -84,7 +84,7 @@ public class SNMPMgr : System.ComponentModel.Component, ISnmpActivatable, IAgent
       obj.SetRemoteEngineBoots(0);
       obj.SetRemoteEngineId(new byte[0]);
       obj.SetRemoteEngineTime(0);
-      obj.SetCommunity("");
+      obj.SetRemoteHost("");
       obj.SetPort(161);
       // The literal 2 stands for the enum value named in the inline note. The core takes a plain
       // int, which is why the enum is not used directly.
@@ -970,7 +970,7 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("The Engine Id of the remote agent.")]
   public byte[] RemoteEngineIdB {
-    get { try { return obj.GetConnectionTable(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return obj.GetRemoteEngineId(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
     // Same cloning rule as LocalEngineIdB, so the stored id does not alias the caller's buffer.
     set { try { obj.SetRemoteEngineId(value == null ? null : (byte[]) value.Clone()); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
@@ -981,7 +981,7 @@ private void ReportEventError(EngineException ce) {
   [Category("SNMPMgr")]
   [Description("The Engine Id of the remote agent.")]
   public string RemoteEngineId {
-    get { try { return EngineIdCodec.BytesToString(obj.GetConnectionTable(), ((ComponentSettings) obj).GetCharset()); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    get { try { return EngineIdCodec.BytesToString(obj.GetRemoteEngineId(), ((ComponentSettings) obj).GetCharset()); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
     set { try { obj.SetRemoteEngineId(EngineIdCodec.StringToBytes(value, ((ComponentSettings) obj).GetCharset())); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
   /// <summary>
@@ -1014,7 +1014,7 @@ private void ReportEventError(EngineException ce) {
   [Description("The address of the remote host.  Domain names are resolved to IP addresses.")]
   public string RemoteHost {
     get { try { return obj.GetRemoteHost(); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
-    set { try { obj.SetCommunity(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
+    set { try { obj.SetRemoteHost(value); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); } }
   }
 
 

@@ -45,7 +45,7 @@ public class SNMPTCPMgr : System.ComponentModel.Component , ISnmpConfigurable, I
       obj.SetRemoteEngineBoots(0);
       obj.SetRemoteEngineId(new byte[0]);
       obj.SetRemoteEngineTime(0);
-      obj.SetCommunity("");
+      obj.SetRemoteHost("");
       obj.SetPort(161);
       // The version code 2 matches the declared SNMPVersion default, snmpverV2c.
       obj.SetSnmpVersionCode(2);
@@ -1286,7 +1286,7 @@ try {
   public byte[] RemoteEngineIdB {
     get {
 try {
-      return obj.GetConnectionTable();
+      return obj.GetRemoteEngineId();
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
@@ -1310,7 +1310,7 @@ try {
   public string RemoteEngineId {
     get {
 try {
-      return EngineIdCodec.BytesToString(obj.GetConnectionTable(), ((ComponentSettings) obj).GetCharset());
+      return EngineIdCodec.BytesToString(obj.GetRemoteEngineId(), ((ComponentSettings) obj).GetCharset());
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
     set {
@@ -1366,7 +1366,7 @@ try {
     }
     set {
 try {
-      obj.SetCommunity(value);
+      obj.SetRemoteHost(value);
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
     }
   }
