@@ -13,7 +13,7 @@ internal class SnmpCore : SnmpSession {
 		Role = 1;
 	}
 
-	public void TS(bool enabled) { SetTcpEnabled(enabled); }
+	public void UseTcp(bool enabled) { SetTcpEnabled(enabled); }
 	public bool GetStoreWalkObjects() { return storeWalkObjects; }
 	public void SetStoreWalkObjects(bool store) { storeWalkObjects = store; }
 	public int GetWalkLimit() { return walkLimit; }
@@ -110,7 +110,7 @@ internal class SnmpCore : SnmpSession {
 internal class SnmpResponseBase : SnmpSession {
 	public SnmpResponseBase(object owner, object syncRoot) : base(owner, syncRoot) {}
 
-	public void TS(bool enabled) { SetTcpEnabled(enabled); }
+	public void UseTcp(bool enabled) { SetTcpEnabled(enabled); }
 	public bool GetActive() { return IsActive(); }
 	public void SetActive(bool active) { SetEnabledState(active); }
 	public byte[] GetLocalEngineIdB() { return GetLocalEngineId(); }
@@ -192,6 +192,6 @@ internal class AgentEngine : SnmpSession {
 		Role = 2;
 	}
 
-	public void TS(bool enabled) { SetTcpEnabled(enabled); }
+	public void UseTcp(bool enabled) { SetTcpEnabled(enabled); }
 }
 }

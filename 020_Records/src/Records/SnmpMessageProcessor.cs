@@ -1201,7 +1201,7 @@ namespace Records
 	{
 		public SnmpV1Session(object owner, object context) : base(owner, context)
 		{
-			TS(true);
+			UseTcp(true);
 		}
 		
 	}
@@ -1210,7 +1210,7 @@ namespace Records
 	{
 		public SnmpV2Session(object owner, object context) : base(owner, context)
 		{
-			TS(true);
+			UseTcp(true);
 		}
 	}
 
@@ -1218,7 +1218,7 @@ namespace Records
 	{
 		public SnmpV3Session(object owner, object context) : base(owner, context)
 		{
-			TS(true);
+			UseTcp(true);
 		}
 	}
 }
