@@ -599,7 +599,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			}
 		}
 		else {
-			return tcpEnabled ? tcpTransport.Q(setting) : base.ProcessSetting(setting);
+			return tcpEnabled ? tcpTransport.ProcessSetting(setting) : base.ProcessSetting(setting);
 		}
 
 		return "";
@@ -2089,7 +2089,7 @@ protected internal override void OnData(string connectionId, string address, int
 		if (tcpEnabled)
 		{
 			tcpTransport = new TcpTransport(owner, ffg, this);
-			tcpTransport.M(base.IsSslEnabled());
+			tcpTransport.SetSslEnabled(base.IsSslEnabled());
 			base.SetSslEnabled(false);
 		}
 		else
@@ -2100,14 +2100,14 @@ protected internal override void OnData(string connectionId, string address, int
 
 	public bool IsSessionActive() {
 		if (tcpEnabled)
-		    return tcpTransport.n();
+		    return tcpTransport.IsActive();
 		return base.IsActive();
 	}
 
 	public void SetSessionActive(bool active) {
 		if (tcpEnabled)
 		{
-            tcpTransport.V(active);
+            tcpTransport.SetActive(active);
 		}
 		else
 		{
@@ -2148,7 +2148,7 @@ protected internal override void OnData(string connectionId, string address, int
 		}
 		else if (tcpEnabled)
 		{
-			tcpTransport.K(data);
+			tcpTransport.Send(data);
 		} else
 		{
 			
@@ -2160,56 +2160,56 @@ protected internal override void OnData(string connectionId, string address, int
 		if (tcpEnabled)
 		{
 			base.CheckConnections(action);
-			tcpTransport.n(action);
+			tcpTransport.CheckConnections(action);
 		} else base.CheckConnections(action);
 	}
 
 	public override bool IsSslEnabled() {
-		return tcpEnabled ? tcpTransport.s() : base.IsSslEnabled();
+		return tcpEnabled ? tcpTransport.IsSslEnabled() : base.IsSslEnabled();
 	}
 
 	public override void SetSslEnabled(bool enabled) {
 		if (tcpEnabled)
-			tcpTransport.M(enabled);
+			tcpTransport.SetSslEnabled(enabled);
 		else
 			base.SetSslEnabled(enabled);
 	}
 
 	public override Certificate2 GetClientCertificate() {
-		return tcpEnabled ? tcpTransport.i() : base.GetClientCertificate();
+		return tcpEnabled ? tcpTransport.GetClientCertificate() : base.GetClientCertificate();
 	}
 
 	public override void SetClientCertificate(Certificate2 certificate) {
 		if (tcpEnabled)
-			tcpTransport.d(certificate);
+			tcpTransport.SetClientCertificate(certificate);
 		else
 			base.SetClientCertificate(certificate);
 	}
 
 	public override bool GetAllowResume() {
-		return tcpEnabled ? tcpTransport.E() : base.GetAllowResume();
+		return tcpEnabled ? tcpTransport.GetAllowResume() : base.GetAllowResume();
 	}
 
 	public override void SetAllowResume(bool allow) {
 		if (tcpEnabled)
-			tcpTransport.p(allow);
+			tcpTransport.SetAllowResume(allow);
 		else
 			base.SetAllowResume(allow);
 	}
 
 	public override Certificate2 GetServerCertificate() {
-		return tcpEnabled ? tcpTransport.M() : base.GetServerCertificate();
+		return tcpEnabled ? tcpTransport.GetServerCertificate() : base.GetServerCertificate();
 	}
 
 	public override void SetServerCertificate(Certificate2 certificate) {
 		if (tcpEnabled)
-			tcpTransport.i(certificate);
+			tcpTransport.SetServerCertificate(certificate);
 		else
 			base.SetServerCertificate(certificate);
 	}
 
 	public override Certificate2 GetActiveCertificate() {
-		return tcpEnabled ? tcpTransport.p() : base.GetActiveCertificate();
+		return tcpEnabled ? tcpTransport.GetActiveCertificate() : base.GetActiveCertificate();
 	}
 
 	public virtual void OnUnknownEngineId(byte[] engineId, int engineBoots, int engineTime, string user, int securityLevel, string address, int port, bool[] respond) {}

@@ -34,18 +34,18 @@ internal sealed class TcpTransport {
 		this.session = session;
 	}
 
-	public void M(bool enabled) { sslEnabled = enabled; }
-	public bool s() { return sslEnabled; }
-	public Certificate2 i() { return clientCertificate; }
-	public void d(Certificate2 certificate) { clientCertificate = certificate; }
-	public bool E() { return allowResume; }
-	public void p(bool value) { allowResume = value; }
-	public Certificate2 M() { return serverCertificate; }
-	public void i(Certificate2 certificate) { serverCertificate = certificate; }
-	public Certificate2 p() { return null; }
-	public bool n() { return active; }
+	public void SetSslEnabled(bool enabled) { sslEnabled = enabled; }
+	public bool IsSslEnabled() { return sslEnabled; }
+	public Certificate2 GetClientCertificate() { return clientCertificate; }
+	public void SetClientCertificate(Certificate2 certificate) { clientCertificate = certificate; }
+	public bool GetAllowResume() { return allowResume; }
+	public void SetAllowResume(bool value) { allowResume = value; }
+	public Certificate2 GetServerCertificate() { return serverCertificate; }
+	public void SetServerCertificate(Certificate2 certificate) { serverCertificate = certificate; }
+	public Certificate2 GetActiveCertificate() { return null; }
+	public bool IsActive() { return active; }
 
-	public void V(bool enable) {
+	public void SetActive(bool enable) {
 		lock (syncRoot) {
 			if (enable == active) return;
 			if (!enable) {
@@ -83,7 +83,7 @@ internal sealed class TcpTransport {
 		}
 	}
 
-	public void K(byte[] data) {
+	public void Send(byte[] data) {
 		Link target = null;
 		foreach (Link link in links) {
 			if (session.Role == 1 || (link.Port == session.GetRemotePort() && link.Address == session.GetRemoteAddress())) target = link;
@@ -98,7 +98,7 @@ internal sealed class TcpTransport {
 	}
 
 	// Waits up to the given milliseconds for connections and data, then takes what arrived.
-	public void n(int wait) {
+	public void CheckConnections(int wait) {
 		if (!active) return;
 		List<Socket> ready = new List<Socket>();
 		if (listener != null) ready.Add(listener.Server);
@@ -115,7 +115,7 @@ internal sealed class TcpTransport {
 		}
 	}
 
-	public string Q(SettingRequest setting) {
+	public string ProcessSetting(SettingRequest setting) {
 		throw new EngineException(702, "Unknown configuration setting: " + setting.F() + ".");
 	}
 
