@@ -7,7 +7,7 @@ using System.Net.Sockets;
 
 // Written from its callers (SnmpSession; absent from the repo): SNMP over TCP. In the manager role (1) it connects to
 // the session's remote host and port; otherwise it listens on the session's local host and port and takes the
-// connections made to it. Each BER message read from a connection goes to the session's OnData; K sends to the
+// connections made to it. Each BER message read from a connection goes to the session's OnData; Send sends to the
 // connection of the session's remote address and port. TLS is not in this build, so SSLEnabled is refused on activation.
 internal sealed class TcpTransport {
 	private readonly object owner;
