@@ -52,7 +52,7 @@ internal class ComponentSettings {
 	}
 
 	protected internal virtual string ProcessSetting(SettingRequest setting) {
-		throw new EngineException(702, "Unknown configuration setting: " + setting.F() + ".");
+		throw new EngineException(702, "Unknown configuration setting: " + setting.GetName() + ".");
 	}
 }
 
@@ -105,8 +105,8 @@ internal abstract class AgentLifecycle : ISnmpTimeoutSource {
 	}
 }
 
-// Written from its callers: one configuration setting, "Name" (a query, l() is true) or "Name=Value". d(name) compares
-// the name, F() gives it; the value is read as text (W() as given, r() trimmed), number (V, X) or boolean (O).
+// Written from its callers: one configuration setting, "Name" (a query, IsQuery() is true) or "Name=Value". IsNamed(name)
+// compares the name, GetName() gives it; the value is read as text (as given or trimmed), number or boolean.
 internal sealed class SettingRequest {
 	private readonly string name;
 	private readonly string value;
@@ -117,18 +117,18 @@ internal sealed class SettingRequest {
 		value = eq < 0 ? null : configuration.Substring(eq + 1);
 	}
 
-	public bool d(string settingName) { return string.Equals(name, settingName, StringComparison.OrdinalIgnoreCase); }
-	public string F() { return name; }
-	public bool l() { return value == null; }
-	public string W() { return value ?? ""; }
-	public string r() { return W().Trim(); }
-	public int V() { return int.Parse(r()); }
-	public long X() { return long.Parse(r()); }
-	public bool O() { return r().Equals("true", StringComparison.OrdinalIgnoreCase) || r() == "1"; }
+	public bool IsNamed(string settingName) { return string.Equals(name, settingName, StringComparison.OrdinalIgnoreCase); }
+	public string GetName() { return name; }
+	public bool IsQuery() { return value == null; }
+	public string GetValue() { return value ?? ""; }
+	public string GetTrimmedValue() { return GetValue().Trim(); }
+	public int GetIntValue() { return int.Parse(GetTrimmedValue()); }
+	public long GetLongValue() { return long.Parse(GetTrimmedValue()); }
+	public bool GetBoolValue() { return GetTrimmedValue().Equals("true", StringComparison.OrdinalIgnoreCase) || GetTrimmedValue() == "1"; }
 }
 
 // Written from its callers (SnmpSession): the background thread that takes incoming packets while nobody waits on the
-// engine. X() starts it, r() tells whether it runs; it stops when the engine is no longer active.
+// engine. Start() starts it, IsRunning() tells whether it runs; it stops when the engine is no longer active.
 internal sealed class ReceiveWorker {
 	private readonly AgentLifecycle engine;
 	private readonly object syncRoot;
@@ -139,10 +139,10 @@ internal sealed class ReceiveWorker {
 		this.syncRoot = syncRoot;
 	}
 
-	public bool r() { return thread != null && thread.IsAlive; }
+	public bool IsRunning() { return thread != null && thread.IsAlive; }
 
-	public void X() {
-		if (r()) return;
+	public void Start() {
+		if (IsRunning()) return;
 		thread = new Thread(Run);
 		thread.IsBackground = true;
 		thread.Start();

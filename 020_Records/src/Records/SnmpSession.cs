@@ -299,150 +299,150 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	}
 
 	protected internal override string ProcessSetting(SettingRequest setting) {
-		if (setting.d("TimeWindow")) {
-			if (!setting.l()) {
-				TimeWindow = setting.V();
+		if (setting.IsNamed("TimeWindow")) {
+			if (!setting.IsQuery()) {
+				TimeWindow = setting.GetIntValue();
 			}
 			else {
 				return TimeWindow.ToString();
 			}
 		}
-		else if (setting.d("TrapPort")) {
-			if (!setting.l()) {
-				TrapPort = setting.V();
+		else if (setting.IsNamed("TrapPort")) {
+			if (!setting.IsQuery()) {
+				TrapPort = setting.GetIntValue();
 			}
 			else {
 				return TrapPort.ToString();
 			}
 		}
-		else if (setting.d("TrapAgentAddress")) {
-			if (!setting.l()) {
-				SetTrapAgentAddress(setting.r());
+		else if (setting.IsNamed("TrapAgentAddress")) {
+			if (!setting.IsQuery()) {
+				SetTrapAgentAddress(setting.GetTrimmedValue());
 			}
 			else {
 				return GetTrapAgentAddress() ?? "";
 			}
 		}
-		else if (setting.d("TrapCommunity")) {
-			if (!setting.l()) {
-				SetTrapCommunity(setting.r());
+		else if (setting.IsNamed("TrapCommunity")) {
+			if (!setting.IsQuery()) {
+				SetTrapCommunity(setting.GetTrimmedValue());
 			}
 			else {
 				return GetTrapCommunity() ?? "";
 			}
 		}
-		else if (setting.d("TrapEnterprise")) {
-			if (!setting.l()) {
-				SetTrapEnterprise(setting.r());
+		else if (setting.IsNamed("TrapEnterprise")) {
+			if (!setting.IsQuery()) {
+				SetTrapEnterprise(setting.GetTrimmedValue());
 			}
 			else {
 				return GetTrapEnterprise() ?? "";
 			}
 		}
-		else if (setting.d("ForceLocalPort")) {
-			if (!setting.l()) {
-				ForceLocalPort = setting.O();
+		else if (setting.IsNamed("ForceLocalPort")) {
+			if (!setting.IsQuery()) {
+				ForceLocalPort = setting.GetBoolValue();
 			}
 			else {
 				return ForceLocalPort.ToString();
 			}
 		}
-		else if (setting.d("IgnorePortMismatch")) {
-			if (!setting.l()) {
-				IgnorePortMismatch = setting.O();
+		else if (setting.IsNamed("IgnorePortMismatch")) {
+			if (!setting.IsQuery()) {
+				IgnorePortMismatch = setting.GetBoolValue();
 			}
 			else {
 				return IgnorePortMismatch.ToString();
 			}
 		}
-		else if (setting.d("CheckMessageOrigin")) {
-			if (!setting.l()) {
-				CheckMessageOrigin = setting.O();
+		else if (setting.IsNamed("CheckMessageOrigin")) {
+			if (!setting.IsQuery()) {
+				CheckMessageOrigin = setting.GetBoolValue();
 			}
 			else {
 				return CheckMessageOrigin.ToString();
 			}
 		}
-		else if (setting.d("AllowCounterOverflow")) {
-			if (!setting.l()) {
-				AllowCounterOverflow = setting.O();
+		else if (setting.IsNamed("AllowCounterOverflow")) {
+			if (!setting.IsQuery()) {
+				AllowCounterOverflow = setting.GetBoolValue();
 			}
 			else {
 				return AllowCounterOverflow.ToString();
 			}
 		}
-		else if (setting.d("ContextName")) {
-			if (!setting.l()) {
-				this.SetContextName(ByteArrayHelper.wu(setting.r()));
+		else if (setting.IsNamed("ContextName")) {
+			if (!setting.IsQuery()) {
+				this.SetContextName(ByteArrayHelper.wu(setting.GetTrimmedValue()));
 			}
 			else {
 				return ByteArrayHelper.wE(GetContextName());
 			}
 		}
-		else if (setting.d("ContextEngineId")) {
-			if (!setting.l()) {
-				SetContextEngineId(ByteArrayHelper.wu(setting.r()));
+		else if (setting.IsNamed("ContextEngineId")) {
+			if (!setting.IsQuery()) {
+				SetContextEngineId(ByteArrayHelper.wu(setting.GetTrimmedValue()));
 			}
 			else {
 				return ByteArrayHelper.wE(GetContextEngineId());
 			}
 		}
-		else if (setting.d("IncomingContextName")) {
-			if (!setting.l()) {
-				ReceivedPacket.ContextName = ByteArrayHelper.wu(setting.r());
+		else if (setting.IsNamed("IncomingContextName")) {
+			if (!setting.IsQuery()) {
+				ReceivedPacket.ContextName = ByteArrayHelper.wu(setting.GetTrimmedValue());
 			}
 			else {
 				return ByteArrayHelper.wE(ReceivedPacket.ContextName);
 			}
 		}
-		else if (setting.d("IncomingContextEngineId")) {
-			if (!setting.l()) {
-				ReceivedPacket.ContextEngineId = ByteArrayHelper.wu(setting.r());
+		else if (setting.IsNamed("IncomingContextEngineId")) {
+			if (!setting.IsQuery()) {
+				ReceivedPacket.ContextEngineId = ByteArrayHelper.wu(setting.GetTrimmedValue());
 			}
 			else {
 				return ByteArrayHelper.wE(ReceivedPacket.ContextEngineId);
 			}
 		}
-		else if (setting.d("TrapTimeStamp64")) {
-			if (setting.l()) {
+		else if (setting.IsNamed("TrapTimeStamp64")) {
+			if (setting.IsQuery()) {
 				return GetTrapTimeStamp().ToString();
 			}
 		}
-		else if (setting.d("SysUpTime64")) {
-			if (!setting.l()) {
-				this.SetSysUpTime(setting.X());
+		else if (setting.IsNamed("SysUpTime64")) {
+			if (!setting.IsQuery()) {
+				this.SetSysUpTime(setting.GetLongValue());
 			}
 			else {
 				return GetRequireClientCert().ToString();
 			}
 		}
-		else if (setting.d("AllowEmptyLocalEngineId")) {
-			if (!setting.l()) {
-				AllowEmptyLocalEngineId = setting.O();
+		else if (setting.IsNamed("AllowEmptyLocalEngineId")) {
+			if (!setting.IsQuery()) {
+				AllowEmptyLocalEngineId = setting.GetBoolValue();
 			}
 			else {
 				return AllowEmptyLocalEngineId.ToString();
 			}
 		}
-		else if (setting.d("ProcessOffline")) {
-			if (!setting.l()) {
-				processOffline = setting.O();
+		else if (setting.IsNamed("ProcessOffline")) {
+			if (!setting.IsQuery()) {
+				processOffline = setting.GetBoolValue();
 			}
 			else {
 				return processOffline.ToString();
 			}
 		}
-		else if (setting.d("GetEmptyUserSecurityLevel")) {
-			if (!setting.l()) {
-				getEmptyUserSecurityLevel = setting.O();
+		else if (setting.IsNamed("GetEmptyUserSecurityLevel")) {
+			if (!setting.IsQuery()) {
+				getEmptyUserSecurityLevel = setting.GetBoolValue();
 			}
 			else {
 				return getEmptyUserSecurityLevel.ToString();
 			}
 		}
-		else if (setting.d("ProcessPacket")) {
-			if (!setting.l()) {
-				Tokenizer tokens = new Tokenizer(setting.W(), ",");
+		else if (setting.IsNamed("ProcessPacket")) {
+			if (!setting.IsQuery()) {
+				Tokenizer tokens = new Tokenizer(setting.GetValue(), ",");
 
 				string sourceAddress = tokens.g();
 				int sourcePort = int.Parse(tokens.g());
@@ -460,139 +460,139 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 				}
 			}
 		}
-		else if (setting.d("PacketSecurityLevel")) {
-			if (setting.l()) {
+		else if (setting.IsNamed("PacketSecurityLevel")) {
+			if (setting.IsQuery()) {
 				return packetSecurityLevel.ToString();
 			}
 		}
-		else if (setting.d("ResponseEngineBoots")) {
-			if (!setting.l()) {
-				ResponseEngineBoots = setting.V();
+		else if (setting.IsNamed("ResponseEngineBoots")) {
+			if (!setting.IsQuery()) {
+				ResponseEngineBoots = setting.GetIntValue();
 			}
 			else {
 				return ResponseEngineBoots.ToString();
 			}
 		}
-		else if (setting.d("ResponseEngineTime")) {
-			if (!setting.l()) {
-				ResponseEngineTime = setting.V();
+		else if (setting.IsNamed("ResponseEngineTime")) {
+			if (!setting.IsQuery()) {
+				ResponseEngineTime = setting.GetIntValue();
 			}
 			else {
 				return ResponseEngineTime.ToString();
 			}
 		}
-		else if (setting.d("AuthenticationKey")) {
-			if (!setting.l()) {
-				AuthenticationKey = ByteArrayHelper.E(8, ByteArrayHelper.wl(setting.r()));
+		else if (setting.IsNamed("AuthenticationKey")) {
+			if (!setting.IsQuery()) {
+				AuthenticationKey = ByteArrayHelper.E(8, ByteArrayHelper.wl(setting.GetTrimmedValue()));
 			}
 		}
-		else if (setting.d("EncryptionKey")) {
-			if (!setting.l()) {
-				EncryptionKey = ByteArrayHelper.E(8, ByteArrayHelper.wl(setting.r()));
+		else if (setting.IsNamed("EncryptionKey")) {
+			if (!setting.IsQuery()) {
+				EncryptionKey = ByteArrayHelper.E(8, ByteArrayHelper.wl(setting.GetTrimmedValue()));
 			}
 		}
-		else if (setting.d("StorePasswords")) {
-			if (setting.l()) {
+		else if (setting.IsNamed("StorePasswords")) {
+			if (setting.IsQuery()) {
 				return ArePasswordsStored().ToString();
 			}
 			else {
-				this.SetStorePasswords(setting.O());
+				this.SetStorePasswords(setting.GetBoolValue());
 			}
 		}
-		else if (setting.d("CheckDiscoverResponseMessageType")) {
-			if (!setting.l()) {
-				checkDiscoverResponseMessageType = setting.O();
+		else if (setting.IsNamed("CheckDiscoverResponseMessageType")) {
+			if (!setting.IsQuery()) {
+				checkDiscoverResponseMessageType = setting.GetBoolValue();
 			}
 			else {
 				return checkDiscoverResponseMessageType.ToString();
 			}
 		}
-		else if (setting.d("CheckSNMPVersion")) {
-			if (!setting.l()) {
-				checkSnmpVersion = setting.O();
+		else if (setting.IsNamed("CheckSNMPVersion")) {
+			if (!setting.IsQuery()) {
+				checkSnmpVersion = setting.GetBoolValue();
 			}
 			else {
 				return checkSnmpVersion.ToString();
 			}
 		}
-		else if (setting.d("IgnoreDiscoveryRequestType")) {
-			if (!setting.l()) {
-				ignoreDiscoveryRequestType = setting.O();
+		else if (setting.IsNamed("IgnoreDiscoveryRequestType")) {
+			if (!setting.IsQuery()) {
+				ignoreDiscoveryRequestType = setting.GetBoolValue();
 			}
 			else {
 				return ignoreDiscoveryRequestType.ToString();
 			}
 		}
-		else if (setting.d("SourceAddress") && setting.l()) {
+		else if (setting.IsNamed("SourceAddress") && setting.IsQuery()) {
 			return ReceivedPacket.Label;
 		}
-		else if (setting.d("SourcePort") && setting.l()) {
+		else if (setting.IsNamed("SourcePort") && setting.IsQuery()) {
 			return ReceivedPacket.Tag.ToString();
 		}
-		else if (setting.d("MsgMaxSize")) {
-			if (!setting.l()) {
-				SetMsgMaxSize(setting.V());
+		else if (setting.IsNamed("MsgMaxSize")) {
+			if (!setting.IsQuery()) {
+				SetMsgMaxSize(setting.GetIntValue());
 			}
 			else {
 				return GetMsgMaxSize().ToString();
 			}
 		}
-		else if (setting.d("ShowCacheForUser") && !setting.l()) {
-			ReportEngineUsers(setting.r());
+		else if (setting.IsNamed("ShowCacheForUser") && !setting.IsQuery()) {
+			ReportEngineUsers(setting.GetTrimmedValue());
 		}
-		else if (setting.d("LocalSendPort")) {
-			if (!setting.l()) {
-				this.LocalSendPort = setting.V();
+		else if (setting.IsNamed("LocalSendPort")) {
+			if (!setting.IsQuery()) {
+				this.LocalSendPort = setting.GetIntValue();
 			}
 			else {
 				return this.LocalSendPort.ToString();
 			}
 		}
-		else if (setting.d("CompatibilityMode")) {
-			if (setting.l()) {
+		else if (setting.IsNamed("CompatibilityMode")) {
+			if (setting.IsQuery()) {
 				return compatibilityMode.ToString();
 			}
 			else {
-				compatibilityMode = setting.V();
+				compatibilityMode = setting.GetIntValue();
 			}
 		}
-		else if (setting.d("EnableTCP")) {
-			if (setting.l()) {
+		else if (setting.IsNamed("EnableTCP")) {
+			if (setting.IsQuery()) {
 				return IsTcpEnabled().ToString();
 			}
 			else {
-				this.SetTcpEnabled(setting.O());
+				this.SetTcpEnabled(setting.GetBoolValue());
 			}
 		}
-		else if (setting.d("AllowSingleStepDiscovery")) {
-			if (setting.l()) {
+		else if (setting.IsNamed("AllowSingleStepDiscovery")) {
+			if (setting.IsQuery()) {
 				return AllowSingleStepDiscovery.ToString();
 			}
 			else {
-				AllowSingleStepDiscovery = setting.O();
+				AllowSingleStepDiscovery = setting.GetBoolValue();
 			}
 		}
-		else if (setting.d("DataToSend") && !setting.l()) {
-			TransmitBytes(ByteArrayHelper.wf(setting.r()));
+		else if (setting.IsNamed("DataToSend") && !setting.IsQuery()) {
+			TransmitBytes(ByteArrayHelper.wf(setting.GetTrimmedValue()));
 		}
-		else if (setting.d("IgnoreDuplicateResponse")) {
-			if (setting.l()) return IgnoreDuplicateResponse.ToString();
-			else IgnoreDuplicateResponse = setting.O();
+		else if (setting.IsNamed("IgnoreDuplicateResponse")) {
+			if (setting.IsQuery()) return IgnoreDuplicateResponse.ToString();
+			else IgnoreDuplicateResponse = setting.GetBoolValue();
 		}
-		else if (setting.d("DecryptLogPackets")) {
-			if (setting.l()) return DecryptLogPackets.ToString();
-			else DecryptLogPackets = setting.O();
+		else if (setting.IsNamed("DecryptLogPackets")) {
+			if (setting.IsQuery()) return DecryptLogPackets.ToString();
+			else DecryptLogPackets = setting.GetBoolValue();
 		}
-		else if (setting.d("DerivedKeyCacheSize")) {
-			if (setting.l()) return CryptoProviderBase.gpb.n().ToString();
-			else CryptoProviderBase.gpb.Y(setting.V());
+		else if (setting.IsNamed("DerivedKeyCacheSize")) {
+			if (setting.IsQuery()) return CryptoProviderBase.gpb.n().ToString();
+			else CryptoProviderBase.gpb.Y(setting.GetIntValue());
 		}
-		else if (setting.d("DerivedKeyCacheStatus") && setting.l()) {
+		else if (setting.IsNamed("DerivedKeyCacheStatus") && setting.IsQuery()) {
 			return CryptoProviderBase.gpb.s();
 		}
-		else if (setting.d("InterruptOnSocketError")) {
-			if (!setting.l()) {
-				InterruptOnSocketError = setting.O();
+		else if (setting.IsNamed("InterruptOnSocketError")) {
+			if (!setting.IsQuery()) {
+				InterruptOnSocketError = setting.GetBoolValue();
 			}
 			else {
 				return InterruptOnSocketError.ToString();
@@ -2060,7 +2060,7 @@ protected internal override void OnData(string connectionId, string address, int
 
 	internal void WaitForReceive() {
 		ThreadWaiter.C(ffg);
-		while (ffc == null && !(Receiver.r())) {
+		while (ffc == null && !(Receiver.IsRunning())) {
 			ThreadWaiter.B(ffg, 20);
 		}
 	}
@@ -2070,9 +2070,9 @@ protected internal override void OnData(string connectionId, string address, int
 		try {
 			this.ProcessRequestAction(action);
 		}finally {
-			if (ThreadWaiter.B() == fgf && !(Receiver.r())) {
+			if (ThreadWaiter.B() == fgf && !(Receiver.IsRunning())) {
 				lock (ffg) {
-					Receiver.X();
+					Receiver.Start();
 				}
 			}
 		}

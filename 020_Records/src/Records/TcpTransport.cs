@@ -116,7 +116,7 @@ internal sealed class TcpTransport {
 	}
 
 	public string ProcessSetting(SettingRequest setting) {
-		throw new EngineException(702, "Unknown configuration setting: " + setting.F() + ".");
+		throw new EngineException(702, "Unknown configuration setting: " + setting.GetName() + ".");
 	}
 
 	private void Add(Socket socket) {
