@@ -1654,89 +1654,89 @@ namespace Records
             return AutoLoad;
         }
         /// <summary>
-        /// Each setting is read when l() is true and written when it is false. The read-only
+        /// Each setting is read when IsQuery() is true and written when it is false. The read-only
         /// settings return "" on a write.
         /// </summary>
         protected internal override string GetProperty(MibSetting setting)
         {
-            if (setting.d("UndefinedSymbols"))
+            if (setting.IsNamed("UndefinedSymbols"))
             {
-                if (!setting.l())
+                if (!setting.IsQuery())
                 {
                     return "";
                 }
                 return GetUndefinedSymbols();
             }
-            if (setting.d("CacheMibs"))
+            if (setting.IsNamed("CacheMibs"))
             {
-                if (!setting.l())
+                if (!setting.IsQuery())
                 {
-                    SetCacheMibs(setting.O());
+                    SetCacheMibs(setting.GetBoolValue());
                     return "";
                 }
                 return IsCachingMibs().ToString() ?? "";
             }
-            if (setting.d("AutoLoadMibs"))
+            if (setting.IsNamed("AutoLoadMibs"))
             {
-                if (!setting.l())
+                if (!setting.IsQuery())
                 {
-                    SetAutoLoad(setting.O());
+                    SetAutoLoad(setting.GetBoolValue());
                     return "";
                 }
                 return IsAutoLoadEnabled().ToString() ?? "";
             }
-            if (setting.d("MibFolder"))
+            if (setting.IsNamed("MibFolder"))
             {
-                if (!setting.l())
+                if (!setting.IsQuery())
                 {
-                    SetMibFolder(setting.W());
+                    SetMibFolder(setting.GetValue());
                     return "";
                 }
                 return GetMibFolder() ?? "";
             }
-            if (setting.d("CacheDescriptions"))
+            if (setting.IsNamed("CacheDescriptions"))
             {
-                if (!setting.l())
+                if (!setting.IsQuery())
                 {
-                    CacheDescriptions = setting.O();
+                    CacheDescriptions = setting.GetBoolValue();
                     return "";
                 }
                 return CacheDescriptions.ToString() ?? "";
             }
-            if (setting.d("ReturnEnumValues"))
+            if (setting.IsNamed("ReturnEnumValues"))
             {
-                if (!setting.l())
+                if (!setting.IsQuery())
                 {
                     return "";
                 }
                 return GetCurrentEnumValues();
             }
-            if (setting.d("CheckNoKnownRoots"))
+            if (setting.IsNamed("CheckNoKnownRoots"))
             {
-                if (!setting.l())
+                if (!setting.IsQuery())
                 {
-                    CheckNoKnownRoots = setting.O();
+                    CheckNoKnownRoots = setting.GetBoolValue();
                     return "";
                 }
                 return CheckNoKnownRoots.ToString() ?? "";
             }
-            if (setting.d("DisplayHint") && setting.l())
+            if (setting.IsNamed("DisplayHint") && setting.IsQuery())
             {
                 return GetCurrentDisplayHint();
             }
-            if (setting.d("NodeIsScalar") && setting.l())
+            if (setting.IsNamed("NodeIsScalar") && setting.IsQuery())
             {
                 return (CurrentNode != null ? (CurrentNode.IsPlainValue().ToString() ?? "") : "false");
             }
-            if (setting.d("NodeIsColumnar") && setting.l())
+            if (setting.IsNamed("NodeIsColumnar") && setting.IsQuery())
             {
                 return (CurrentNode != null ? (CurrentNode.HasPrefixedParent().ToString() ?? "") : "false");
             }
-            if (setting.d("MibExtensions"))
+            if (setting.IsNamed("MibExtensions"))
             {
-                if (!setting.l())
+                if (!setting.IsQuery())
                 {
-                    MibExtension = setting.r();
+                    MibExtension = setting.GetTrimmedValue();
                     return "";
                 }
                 return MibExtension;

@@ -1,7 +1,8 @@
 namespace Records {
 
 // Written from its callers (absent from the repo): one configuration setting, "Name" to read it or "Name=Value" to
-// write it. d(name) tests the name, l() tells a read, O() is the value as a boolean, W() and r() as text.
+// write it. IsNamed(name) tests the name, IsQuery() tells a read, GetBoolValue() is the value as a boolean, GetValue() and
+// GetTrimmedValue() as text.
 internal sealed class MibSetting {
 	private string name;
 	private string value;
@@ -12,10 +13,10 @@ internal sealed class MibSetting {
 		value = eq < 0 ? null : setting.Substring(eq + 1).Trim();
 	}
 
-	public bool d(string settingName) { return string.Equals(name, settingName, System.StringComparison.OrdinalIgnoreCase); }
-	public bool l() { return value == null; }
-	public bool O() { return value == "1" || string.Equals(value, "true", System.StringComparison.OrdinalIgnoreCase); }
-	public string W() { return value; }
-	public string r() { return value; }
+	public bool IsNamed(string settingName) { return string.Equals(name, settingName, System.StringComparison.OrdinalIgnoreCase); }
+	public bool IsQuery() { return value == null; }
+	public bool GetBoolValue() { return value == "1" || string.Equals(value, "true", System.StringComparison.OrdinalIgnoreCase); }
+	public string GetValue() { return value; }
+	public string GetTrimmedValue() { return value; }
 }
 }
