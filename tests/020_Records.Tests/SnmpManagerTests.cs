@@ -60,7 +60,7 @@ public class SnmpManagerTests {
     return m;
   }
 
-  static void Ask(SnmpCore m, params string[] oids) { foreach (var o in oids) { var vb = new VarBind(); vb.C(o); m.GetVarBinds().Add(vb); } }
+  static void Ask(SnmpCore m, params string[] oids) { foreach (var o in oids) { var vb = new VarBind(); vb.SetOid(o); m.GetVarBinds().Add(vb); } }
 
   [Fact]
   public void GetsTwoValuesOverUdp() {
@@ -162,9 +162,9 @@ public class SnmpManagerTests {
     using (var agent = UdpAgent()) {
       var m = Manager(((IPEndPoint) agent.Client.LocalEndPoint).Port);
       m.Walk("1.3.6.1.2.1.2.2.1.2");
-      Assert.Equal(new[] { "lo", "eth0" }, m.GetVarBinds().Cast<VarBind>().Select(v => Encoding.ASCII.GetString(v.r())));
+      Assert.Equal(new[] { "lo", "eth0" }, m.GetVarBinds().Cast<VarBind>().Select(v => Encoding.ASCII.GetString(v.GetValue())));
       m.GetVarBinds().Clear();
-      var set = new VarBind(); set.C("1.3.6.1.2.1.4.1.0"); set.l(2); set.j(Encoding.ASCII.GetBytes("-300"));
+      var set = new VarBind(); set.SetOid("1.3.6.1.2.1.4.1.0"); set.SetObjectType(2); set.SetValue(Encoding.ASCII.GetBytes("-300"));
       m.GetVarBinds().Add(set);
       m.SendSetRequest();
       Assert.Equal("-300", m.GetOidValue("1.3.6.1.2.1.4.1.0"));

@@ -41,7 +41,7 @@ public class V3Tests {
     m.SetSnmpVersionCode(3); m.SetSecurityName("alice"); m.SetAuthProtocol(2); m.SetAuthPassword("authpass1"); m.SetPrivProtocol(2); m.SetPrivPassword("privpass1");
     m.SendSecureRequest();
     Assert.Equal(engineId, m.GetRemoteEngineId());
-    var vb = new VarBind(); vb.C("1.3.6.1.2.1.1.5.0"); vb.l(4); vb.j(Encoding.ASCII.GetBytes("hello"));
+    var vb = new VarBind(); vb.SetOid("1.3.6.1.2.1.1.5.0"); vb.SetObjectType(4); vb.SetValue(Encoding.ASCII.GetBytes("hello"));
     m.GetVarBinds().Add(vb);
     m.SendGetBulkRequest();
     Assert.True(got.Task.Wait(5000));

@@ -39,14 +39,14 @@ internal class SnmpCore : SnmpSession {
 		while (walkLimit == 0 || found.Count < walkLimit) {
 			GetVarBinds().Clear();
 			VarBind next = new VarBind();
-			next.C(oid);
+			next.SetOid(oid);
 			GetVarBinds().Add(next);
 			SendGetNextRequest();
 			if (GetIncomingErrorStatus() != 0 || GetVarBinds().Count == 0) break;
 			VarBind vb = (VarBind) GetVarBinds()[0];
-			if (vb.X() >= 0x80 || !vb.s().StartsWith(tableOid + ".", StringComparison.Ordinal)) break;
+			if (vb.GetObjectType() >= 0x80 || !vb.GetOid().StartsWith(tableOid + ".", StringComparison.Ordinal)) break;
 			found.Add(vb);
-			oid = vb.s();
+			oid = vb.GetOid();
 		}
 		GetVarBinds().Clear();
 		if (storeWalkObjects) GetVarBinds().AddRange(found);

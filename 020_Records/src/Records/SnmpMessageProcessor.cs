@@ -626,8 +626,8 @@ namespace Records
 			for(int i = 0; i < session.GetVarBinds().Count; i++)
 			{
 				VarBind o = (VarBind) session.GetVarBinds()[i];
-				buf.Append(i).Append(": ").Append(o.s()).Append(" (").Append(o.A()).Append(")\n");
-				switch (o.X())
+				buf.Append(i).Append(": ").Append(o.GetOid()).Append(" (").Append(o.GetTypeName()).Append(")\n");
+				switch (o.GetObjectType())
 				{
 					case ASN1Null:
 					case ASN1NoSuchObjectError:
@@ -641,17 +641,17 @@ namespace Records
 					case ASN1TimeTicks:
 					case ASN1Counter64:
 					case ASN1UInteger32:
-						buf.Append("   ").Append(ParseLong(o.r())).Append("\n");
+						buf.Append("   ").Append(ParseLong(o.GetValue())).Append("\n");
 						break;
 					case ASN1IPAddress:
-						buf.Append("   ").Append(ByteArrayHelper.wh(o.r())).Append("\n");
+						buf.Append("   ").Append(ByteArrayHelper.wh(o.GetValue())).Append("\n");
 						break;
 					case ASN1OctetString:
 					case ASN1OID:
-						buf.Append("   ").Append(ByteArrayHelper.wB(o.r())).Append("\n");
+						buf.Append("   ").Append(ByteArrayHelper.wB(o.GetValue())).Append("\n");
 						break;
 					default:
-						buf.Append("   ").Append(ByteArrayHelper.wQ(o.r())).Append("\n");
+						buf.Append("   ").Append(ByteArrayHelper.wQ(o.GetValue())).Append("\n");
 						break;
 				}
 			}
@@ -670,7 +670,7 @@ namespace Records
 				case PDUGetRequest :
 				case PDUGetNextRequest :
 					foreach(VarBind o in session.GetVarBinds())
-						o.l(ASN1Null);//make sure we don't have any stale result data
+						o.SetObjectType(ASN1Null);//make sure we don't have any stale result data
 					ErrorStatus = 0;
 					buffer.WX(RequestId++);
 					buffer.WX(ErrorStatus);
@@ -745,47 +745,47 @@ namespace Records
 			{
 				//vbhead
 				sqr.B();
-				sqr.Wt(((VarBind) session.GetVarBinds()[i]).s());
+				sqr.Wt(((VarBind) session.GetVarBinds()[i]).GetOid());
 
-				switch (((VarBind) session.GetVarBinds()[i]).X())
+				switch (((VarBind) session.GetVarBinds()[i]).GetObjectType())
 				{
 					case ASN1Integer:
-						sqr.l((int) ParseLong(((VarBind) session.GetVarBinds()[i]).r()), ((VarBind) session.GetVarBinds()[i]).X());
+						sqr.l((int) ParseLong(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1Counter:
 					case ASN1Gauge:
 					case ASN1UInteger32:
-						sqr.n((int) ParseLong(((VarBind) session.GetVarBinds()[i]).r()), ((VarBind) session.GetVarBinds()[i]).X());
+						sqr.n((int) ParseLong(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1TimeTicks:
-						long timeTick = ParseLong(((VarBind) session.GetVarBinds()[i]).r());
+						long timeTick = ParseLong(((VarBind) session.GetVarBinds()[i]).GetValue());
 						if (timeTick >> 32 != 0)
-							sqr.j(timeTick, ((VarBind) session.GetVarBinds()[i]).X());
+							sqr.j(timeTick, ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						else
-							sqr.n((int) timeTick, ((VarBind) session.GetVarBinds()[i]).X());
+							sqr.n((int) timeTick, ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1Counter64:
-						sqr.j(ParseUnsignedLong(((VarBind) session.GetVarBinds()[i]).r()), ((VarBind) session.GetVarBinds()[i]).X());
+						sqr.j(ParseUnsignedLong(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1IPAddress:
-						sqr.X(ByteArrayHelper.wh(((VarBind) session.GetVarBinds()[i]).r()), ((VarBind) session.GetVarBinds()[i]).X());
+						sqr.X(ByteArrayHelper.wh(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1Null:
-						sqr.Wf(((VarBind) session.GetVarBinds()[i]).X());
+						sqr.Wf(((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1OctetString:
-						sqr.i(((VarBind) session.GetVarBinds()[i]).r(), ((VarBind) session.GetVarBinds()[i]).X());
+						sqr.i(((VarBind) session.GetVarBinds()[i]).GetValue(), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1OID:
-						sqr.Wt(ByteArrayHelper.wE(((VarBind) session.GetVarBinds()[i]).r()));
+						sqr.Wt(ByteArrayHelper.wE(((VarBind) session.GetVarBinds()[i]).GetValue()));
 						break;
 					case ASN1NoSuchObjectError:
 					case ASN1NoSuchInstanceError:
 					case ASN1EndOfMibViewError:
-						sqr.Wf(((VarBind) session.GetVarBinds()[i]).X());
+						sqr.Wf(((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					default:
-						sqr.C(((VarBind) session.GetVarBinds()[i]).r(), ((VarBind) session.GetVarBinds()[i]).X());
+						sqr.C(((VarBind) session.GetVarBinds()[i]).GetValue(), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 				}
 				sqr.WJ();
@@ -812,39 +812,39 @@ namespace Records
 				}
 
 				VarBind varBind = new VarBind();
-				varBind.C(sqr.r(0));
-				varBind.l(sqr.C(1));
+				varBind.SetOid(sqr.r(0));
+				varBind.SetObjectType(sqr.C(1));
 
-				switch (varBind.X())
+				switch (varBind.GetObjectType())
 				{
 					case ASN1Integer:
-						varBind.j(ToBytes(sqr.s(1)));
+						varBind.SetValue(ToBytes(sqr.s(1)));
 						break;
 					case ASN1Counter:
 					case ASN1Gauge:
 					case ASN1UInteger32:
-						varBind.j(ToBytes(allowOverflow ? sqr.U(1) : sqr.l(1)));
+						varBind.SetValue(ToBytes(allowOverflow ? sqr.U(1) : sqr.l(1)));
 						break;
 					case ASN1TimeTicks:
 						try
 						{
-							varBind.j(ToBytes(allowOverflow ? sqr.U(1) : sqr.l(1)));
+							varBind.SetValue(ToBytes(allowOverflow ? sqr.U(1) : sqr.l(1)));
 						}
 						catch(EngineException ex)
 						{
 							if(ex.M() == 446) //decoding error
 							{
-								varBind.j(ToBytes(sqr.E(1)));
+								varBind.SetValue(ToBytes(sqr.E(1)));
 							}
 						}
 						break;
 					case ASN1Counter64:
-						varBind.j(ToUnsignedBytes(sqr.E(1)));
+						varBind.SetValue(ToUnsignedBytes(sqr.E(1)));
 						break;
 					case ASN1IPAddress:
 						try
 						{
-							varBind.j(ByteArrayHelper.wu(sqr.n(1)));
+							varBind.SetValue(ByteArrayHelper.wu(sqr.n(1)));
 						}
 						catch (Exception)
 						{
@@ -852,23 +852,23 @@ namespace Records
 						}
 						break;
 					case ASN1OID:
-						varBind.j(ByteArrayHelper.wu(sqr.r(1)));
+						varBind.SetValue(ByteArrayHelper.wu(sqr.r(1)));
 						break;
 					case ASN1Null:
 						messageBuffer.B();
-						varBind.j(ComponentSettings.f);
+						varBind.SetValue(ComponentSettings.f);
 						break;
 					case ASN1NoSuchObjectError:
-						varBind.j(ByteArrayHelper.wl("error: noSuchObject"));
+						varBind.SetValue(ByteArrayHelper.wl("error: noSuchObject"));
 						break;
 					case ASN1NoSuchInstanceError:
-						varBind.j(ByteArrayHelper.wl("error: noSuchInstance"));
+						varBind.SetValue(ByteArrayHelper.wl("error: noSuchInstance"));
 						break;
 					case ASN1EndOfMibViewError :
-						varBind.j(ByteArrayHelper.wl("error: endOfMibView"));
+						varBind.SetValue(ByteArrayHelper.wl("error: endOfMibView"));
 						break;
 					default :
-						varBind.j(sqr.O(1));
+						varBind.SetValue(sqr.O(1));
 						break;
 				}
 				vl.Add(varBind);

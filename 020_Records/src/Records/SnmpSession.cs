@@ -674,9 +674,9 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 	public string FindOidValue(string oid, bool allowMissing) {
 		for (int index=0; index<GetVarBinds().Count; index++) {
-			string current = ((VarBind) GetVarBinds()[index]).s();
+			string current = ((VarBind) GetVarBinds()[index]).GetOid();
 			if (oid.Equals(current)) {
-				return ByteArrayHelper.wE(((VarBind) GetVarBinds()[index]).r());
+				return ByteArrayHelper.wE(((VarBind) GetVarBinds()[index]).GetValue());
 			}
 		}
 
@@ -1061,9 +1061,9 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
     {
         GetVarBinds().Clear();
         VarBind binding = new VarBind();
-        binding.l(65);
-        binding.C(oid);
-        binding.j(ByteArrayHelper.wl(value.ToString()));
+        binding.SetObjectType(65);
+        binding.SetOid(oid);
+        binding.SetValue(ByteArrayHelper.wl(value.ToString()));
         GetVarBinds().Add(binding);
     }
 
@@ -1126,15 +1126,15 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			// added and then cleared afterwards.
 			if (GetVarBinds().Count == 0) {
 				VarBind upTime = new VarBind();
-				upTime.l(67);
-				upTime.C("1.3.6.1.2.1.1.3.0");
-				upTime.j(ByteArrayHelper.wu(GetRequireClientCert().ToString()));
+				upTime.SetObjectType(67);
+				upTime.SetOid("1.3.6.1.2.1.1.3.0");
+				upTime.SetValue(ByteArrayHelper.wu(GetRequireClientCert().ToString()));
 				GetVarBinds().Add(upTime);
 
 				VarBind trap = new VarBind();
-				trap.l(6);
-				trap.C("1.3.6.1.6.3.1.1.4.1.0");
-				trap.j(ByteArrayHelper.wu(trapOid));
+				trap.SetObjectType(6);
+				trap.SetOid("1.3.6.1.6.3.1.1.4.1.0");
+				trap.SetValue(ByteArrayHelper.wu(trapOid));
 				GetVarBinds().Add(trap);
 			}
 		}
@@ -1898,23 +1898,23 @@ protected internal override void OnData(string connectionId, string address, int
 				// Error reports from the peer are turned into exceptions by checking the OID of
 				// the first varbind.
 				if (GetVarBinds().Count > 0) {
-					if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.5.0")) {
+					if (((VarBind) GetVarBinds()[0]).GetOid().Equals("1.3.6.1.6.3.15.1.1.5.0")) {
 
 						throw new EngineException(328, "Bad digest (invalid password).");
 					}
 
-					if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.6.0")) {
+					if (((VarBind) GetVarBinds()[0]).GetOid().Equals("1.3.6.1.6.3.15.1.1.6.0")) {
 
 						throw new EngineException(313, "Decryption error.");
 					}
 				}
 
 				if (PendingAction == 9 && GetVarBinds().Count > 0) {
-					if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.1.0")) {
+					if (((VarBind) GetVarBinds()[0]).GetOid().Equals("1.3.6.1.6.3.15.1.1.1.0")) {
 						throw new EngineException(328, "Discovery failed: unsupported security level.");
-					}else if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.3.0")) {
+					}else if (((VarBind) GetVarBinds()[0]).GetOid().Equals("1.3.6.1.6.3.15.1.1.3.0")) {
 						throw new EngineException(328, "Discovery failed: unknown user.");
-					}else if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.4.0")) {
+					}else if (((VarBind) GetVarBinds()[0]).GetOid().Equals("1.3.6.1.6.3.15.1.1.4.0")) {
 						throw new EngineException(328, "Discovery failed: unknown Engine Id.");
 					}
 				}
