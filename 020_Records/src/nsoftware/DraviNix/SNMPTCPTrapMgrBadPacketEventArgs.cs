@@ -27,8 +27,8 @@ namespace nsoftware.DraviNix
     /// </summary>
     public string Packet
     {
-      get { return((DraviNixCharset) this._Charset).C(this._PacketB); }
-      set { this._PacketB = ((DraviNixCharset) this._Charset).A(value); }
+      get { return((DraviNixCharset) this._Charset).Decode(this._PacketB); }
+      set { this._PacketB = ((DraviNixCharset) this._Charset).Encode(value); }
     }
     
     internal string _SourceAddress;

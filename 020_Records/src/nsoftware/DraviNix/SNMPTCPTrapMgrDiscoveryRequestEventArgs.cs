@@ -22,9 +22,9 @@ namespace nsoftware.DraviNix
     /// </summary>
     public string EngineId
     {
-      get { return((DraviNixCharset) this._Charset).C(this._EngineIdB); }
+      get { return((DraviNixCharset) this._Charset).Decode(this._EngineIdB); }
       // Assigning EngineId replaces the raw bytes using the charset in effect at that time.
-      set { this._EngineIdB = ((DraviNixCharset) this._Charset).A(value); }
+      set { this._EngineIdB = ((DraviNixCharset) this._Charset).Encode(value); }
     }
     
     internal int _EngineBoots;

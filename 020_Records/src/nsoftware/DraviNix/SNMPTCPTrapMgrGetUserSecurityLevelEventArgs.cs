@@ -31,8 +31,8 @@ namespace nsoftware.DraviNix
     /// </summary>
     public string EngineId
     {
-      get { return((DraviNixCharset) this._Charset).C(this._EngineIdB); }
-      set { this._EngineIdB = ((DraviNixCharset) this._Charset).A(value); }
+      get { return((DraviNixCharset) this._Charset).Decode(this._EngineIdB); }
+      set { this._EngineIdB = ((DraviNixCharset) this._Charset).Encode(value); }
     }
     
     /// <summary>

@@ -42,7 +42,7 @@ namespace nsoftware.DraviNix
     {
       // A new string is decoded on each read. CertEncodedB returns the raw bytes with no
       // conversion.
-      get { return((DraviNixCharset) this.Charset).C(this._CertEncodedB); }
+      get { return((DraviNixCharset) this.Charset).Decode(this._CertEncodedB); }
     }
     
     /// <summary>

@@ -32,13 +32,13 @@ public class SNMPObjectList {
 public class KeyValuePairList : System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>> {
 }
 
-// A charset named by its text: C decodes bytes, A encodes text (the byte values of the trap manager's events).
+// A charset named by its text: Decode decodes bytes, Encode encodes text (the byte values of the trap manager's events).
 internal sealed class DraviNixCharset {
   private readonly Encoding encoding;
   private DraviNixCharset(string charset) { encoding = Encoding.GetEncoding(charset); }
   public static explicit operator DraviNixCharset(string charset) { return new DraviNixCharset(charset); }
-  public string C(byte[] data) { return data == null ? null : encoding.GetString(data); }
-  public byte[] A(string text) { return text == null ? null : encoding.GetBytes(text); }
+  public string Decode(byte[] data) { return data == null ? null : encoding.GetString(data); }
+  public byte[] Encode(string text) { return text == null ? null : encoding.GetBytes(text); }
 }
 
 // The licence providers: a licence only for a key that LicenseHelper gives, and it gives none.
