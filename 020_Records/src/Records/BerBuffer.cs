@@ -6,10 +6,10 @@ using System.Net;
 using System.Text;
 
 // Written from its callers (SnmpMessageProcessor; absent from the repo): BER encoding and decoding of SNMP messages.
-// Writing appends elements (WX integer, Wy octet string, Wt OID, C/i/l/n/j/X/Wf with a given tag, WJ(b) another
-// buffer) and WJ()/z(tag) wraps what was written into one constructed element; WM() gives the bytes. Reading: a buffer
-// made from bytes is parsed by E() (its tag is then W()/X()) and element i is read with s/l/U/E/n/r/O/C, or taken as a
-// buffer of its own with X(i)/M(i). A malformed element gives error 446.
+// Writing appends elements (integer, octet string, OID, others with a given tag, another buffer) and
+// WrapSequence()/Wrap(tag) wraps what was written into one constructed element; ToArray() gives the bytes. Reading: a buffer
+// made from bytes is parsed by Parse() (its tag is then GetTag()/GetParsedTag()) and element i is read with the Read
+// members, or taken as a buffer of its own with GetElement(i)/FindElement(i). A malformed element gives error 446.
 internal sealed class BerBuffer {
 	private MemoryStream output = new MemoryStream();
 	private byte[] data = ComponentSettings.f;
@@ -20,51 +20,51 @@ internal sealed class BerBuffer {
 	public BerBuffer() {}
 	public BerBuffer(byte[] data) { this.data = data ?? ComponentSettings.f; }
 
-	public void B() {
+	public void Reset() {
 		output = new MemoryStream();
 		data = ComponentSettings.f;
 		items = null;
 	}
 
-	public byte[] WM() { return output.ToArray(); }
+	public byte[] ToArray() { return output.ToArray(); }
 
-	public void WX(int value) { l(value, 2); }
-	public void l(int value, int tag) { Append(tag, Signed(value)); }
-	public void n(int value, int tag) { Append(tag, Unsigned((uint) value)); }
-	public void j(long value, int tag) { Append(tag, Unsigned((ulong) value)); }
-	public void Wy(byte[] value) { Append(4, value); }
-	public void i(byte[] value, int tag) { Append(tag, value); }
-	public void C(byte[] content, int tag) { Append(tag, content); }
-	public void Wf(int tag) { Append(tag, ComponentSettings.f); }
-	public void Wt(string oid) { Append(6, EncodeOid(oid)); }
+	public void WriteInteger(int value) { WriteSigned(value, 2); }
+	public void WriteSigned(int value, int tag) { Append(tag, Signed(value)); }
+	public void WriteUnsigned(int value, int tag) { Append(tag, Unsigned((uint) value)); }
+	public void WriteUnsignedLong(long value, int tag) { Append(tag, Unsigned((ulong) value)); }
+	public void WriteOctetString(byte[] value) { Append(4, value); }
+	public void WriteBytes(byte[] value, int tag) { Append(tag, value); }
+	public void WriteElement(byte[] content, int tag) { Append(tag, content); }
+	public void WriteEmpty(int tag) { Append(tag, ComponentSettings.f); }
+	public void WriteOid(string oid) { Append(6, EncodeOid(oid)); }
 
-	public void X(string address, int tag) {
+	public void WriteIpAddress(string address, int tag) {
 		Append(tag, address == null || address.Length == 0 ? new byte[4] : IPAddress.Parse(address).GetAddressBytes());
 	}
 
-	public void WJ(BerBuffer other) {
-		byte[] b = other.WM();
+	public void WriteBuffer(BerBuffer other) {
+		byte[] b = other.ToArray();
 		output.Write(b, 0, b.Length);
 	}
 
-	public void WJ() { z(0x30); }
+	public void WrapSequence() { Wrap(0x30); }
 
-	public void z(int tag) {
+	public void Wrap(int tag) {
 		byte[] content = output.ToArray();
 		output = new MemoryStream();
 		Append(tag, content);
 	}
 
 	// Parses the outer element: its tag and the elements inside it.
-	public void E() {
+	public void Parse() {
 		int pos = 0;
 		byte[] content = ReadTlv(data, ref pos, out tag);
 		data = content;
 		items = null;
 	}
 
-	// Reads the header of the first element only (count is the number of headers, 1 here); Wt() is its full length.
-	public void d(int count) {
+	// Reads the header of the first element only (count is the number of headers, 1 here); GetTotalLength() is its full length.
+	public void MeasureElements(int count) {
 		int pos = 0;
 		for (int n = 0; n < count; n++) {
 			int t;
@@ -73,17 +73,17 @@ internal sealed class BerBuffer {
 		totalLength = pos;
 	}
 
-	public int Wt() { return totalLength; }
-	public int W() { return tag; }
-	public int X() { return tag; }
+	public int GetTotalLength() { return totalLength; }
+	public int GetTag() { return tag; }
+	public int GetParsedTag() { return tag; }
 
-	public BerBuffer X(int index) {
-		BerBuffer element = M(index);
+	public BerBuffer GetElement(int index) {
+		BerBuffer element = FindElement(index);
 		if (element == null) throw new EngineException(446, "Decoding error.");
 		return element;
 	}
 
-	public BerBuffer M(int index) {
+	public BerBuffer FindElement(int index) {
 		List<KeyValuePair<int, byte[]>> list = Items();
 		if (index < 0 || index >= list.Count) return null;
 		BerBuffer element = new BerBuffer(list[index].Value);
@@ -91,10 +91,10 @@ internal sealed class BerBuffer {
 		return element;
 	}
 
-	public int C(int index) { return Item(index).Key; }
-	public byte[] O(int index) { return ByteArrayHelper.A(Item(index).Value); }
+	public int GetItemTag(int index) { return Item(index).Key; }
+	public byte[] ReadBytes(int index) { return ByteArrayHelper.A(Item(index).Value); }
 
-	public int s(int index) {
+	public int ReadInt(int index) {
 		long value = 0;
 		byte[] b = Item(index).Value;
 		if (b.Length == 0 || b.Length > 8) throw new EngineException(446, "Decoding error.");
@@ -104,22 +104,22 @@ internal sealed class BerBuffer {
 		return (int) value;
 	}
 
-	public long l(int index) {
+	public long ReadUInt32(int index) {
 		ulong value = ReadUnsigned(index);
 		if (value > uint.MaxValue) throw new EngineException(446, "Decoding error.");
 		return (long) value;
 	}
 
-	public long U(int index) { return (long) (ReadUnsigned(index) & uint.MaxValue); }
-	public long E(int index) { return (long) ReadUnsigned(index); }
+	public long ReadCounter32(int index) { return (long) (ReadUnsigned(index) & uint.MaxValue); }
+	public long ReadUInt64(int index) { return (long) ReadUnsigned(index); }
 
-	public string n(int index) {
+	public string ReadIpAddress(int index) {
 		byte[] b = Item(index).Value;
 		if (b.Length != 4) throw new EngineException(446, "Decoding error.");
 		return new IPAddress(b).ToString();
 	}
 
-	public string r(int index) {
+	public string ReadOid(int index) {
 		byte[] b = Item(index).Value;
 		if (b.Length == 0) return "";
 		StringBuilder sb = new StringBuilder();

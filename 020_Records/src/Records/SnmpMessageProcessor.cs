@@ -161,7 +161,7 @@ namespace Records
 
 			MaxRepetitions = NonRepeaters = 0;
       
-			messageBuffer.B();
+			messageBuffer.Reset();
 			AuthenticationParameters = PrivacyParameters = ComponentSettings.f;
 			TrapAgentAddress = "";
 			Community = SnmpSession.DefaultCommunity;
@@ -196,17 +196,17 @@ namespace Records
 		private BerBuffer BuildSecurityParameters(byte[] engineId, int boots, int time, byte[] userName, byte[] authParams, byte[] privParams) 
 		{
 			BerBuffer parameters = new BerBuffer();
-			parameters.Wy(engineId);
-			parameters.WX(boots);
-			parameters.WX(time);
-			parameters.Wy(userName);
-			parameters.Wy(authParams);
-			parameters.Wy(privParams);
-			parameters.WJ();
+			parameters.WriteOctetString(engineId);
+			parameters.WriteInteger(boots);
+			parameters.WriteInteger(time);
+			parameters.WriteOctetString(userName);
+			parameters.WriteOctetString(authParams);
+			parameters.WriteOctetString(privParams);
+			parameters.WrapSequence();
 
 			BerBuffer wrapper = new BerBuffer();
-			wrapper.WJ(parameters);
-			wrapper.z(4);
+			wrapper.WriteBuffer(parameters);
+			wrapper.Wrap(4);
 
 			return wrapper;
 		}
@@ -339,7 +339,7 @@ namespace Records
 			int PT = GetPduType(kind); //packet type
 
 			LastRequest = kind;
-			messageBuffer.B();
+			messageBuffer.Reset();
 
 			session.MessageId = this.MessageId;
 			session.RequestId = this.RequestId;
@@ -348,10 +348,10 @@ namespace Records
 			{
 				case VersionSnmpV1:
 				case VersionSnmpV2c:
-					messageBuffer.WX(MessageVersion);
-					messageBuffer.Wy(Community);
+					messageBuffer.WriteInteger(MessageVersion);
+					messageBuffer.WriteOctetString(Community);
 					ps = EncodePdu(ps, PT, false);
-					messageBuffer.C(ps.WM(), PT);
+					messageBuffer.WriteElement(ps.ToArray(), PT);
 					break;
 				case VersionSnmpV3:
 					//flags
@@ -378,14 +378,14 @@ namespace Records
 							throw new EngineException(330, "Encryption specified with no valid authentication password.");
 					}
 
-					messageBuffer.WX(MessageVersion);
+					messageBuffer.WriteInteger(MessageVersion);
 					//header data
-					eps.WX(this.MessageId++);
-					eps.WX(MaxMessageSize);
-					eps.Wy(new byte[] { (byte)MessageFlags });
-					eps.WX(SecurityModel);
-					eps.WJ(); 
-					messageBuffer.WJ(eps);
+					eps.WriteInteger(this.MessageId++);
+					eps.WriteInteger(MaxMessageSize);
+					eps.WriteOctetString(new byte[] { (byte)MessageFlags });
+					eps.WriteInteger(SecurityModel);
+					eps.WrapSequence(); 
+					messageBuffer.WriteBuffer(eps);
 
 
 					//scoped PDU & User-based security model
@@ -395,7 +395,7 @@ namespace Records
 					{ //assemble message for engine id discovery
 						
 						session.RemoteEngineId = ComponentSettings.f;
-						messageBuffer.WJ(BuildSecurityParameters(ComponentSettings.f, 0, 0, ComponentSettings.f, ComponentSettings.f, ComponentSettings.f)); //security parameters
+						messageBuffer.WriteBuffer(BuildSecurityParameters(ComponentSettings.f, 0, 0, ComponentSettings.f, ComponentSettings.f, ComponentSettings.f)); //security parameters
 						securityModel.K = ComponentSettings.f;
 						encrypted = true;
 					}
@@ -405,11 +405,11 @@ namespace Records
 						//get valid starting point for time synchronization
 						session.RemoteEngineTime = 0;
 	
-						messageBuffer.WJ(BuildV3Header(kind));
+						messageBuffer.WriteBuffer(BuildV3Header(kind));
 					}
 					else
 					{//regular message
-						messageBuffer.WJ(BuildV3Header(kind));
+						messageBuffer.WriteBuffer(BuildV3Header(kind));
 					}
 
 					//encode scoped PDU
@@ -418,15 +418,15 @@ namespace Records
 					//context engine/name
 					if(ContextEngineId.Length != 0)
 					{
-						epsc.Wy(ContextEngineId);
+						epsc.WriteOctetString(ContextEngineId);
 					}
 					else
 					{
-						epsc.Wy(securityModel.K);
+						epsc.WriteOctetString(securityModel.K);
 					}
-					epsc.Wy(ContextName);
-					epsc.C(ps.WM(), PT);
-					epsc.WJ();
+					epsc.WriteOctetString(ContextName);
+					epsc.WriteElement(ps.ToArray(), PT);
+					epsc.WrapSequence();
 
 					//encrypt scoped pdu if necessary
 					if(securityModel.O())
@@ -444,22 +444,22 @@ namespace Records
 					if((MessageFlags & KMsgFlagPriv) != 0 && kind != KMSG_DISCOVER_ID)
 					{//encrypt
 						securityModel.gol = keyExtension;
-						byte[] bEnc = securityModel.j(epsc.WM(), PrivacyParameters);
-						uspm.Wy(bEnc); 
-						messageBuffer.WJ(uspm);
+						byte[] bEnc = securityModel.j(epsc.ToArray(), PrivacyParameters);
+						uspm.WriteOctetString(bEnc); 
+						messageBuffer.WriteBuffer(uspm);
 					}
 					else
 					{//don't encrypt
-						messageBuffer.WJ(epsc);
+						messageBuffer.WriteBuffer(epsc);
 					}
 					break;
 			}
-			messageBuffer.WJ();
+			messageBuffer.WrapSequence();
 
 			if(MessageVersion == VersionSnmpV3 && (MessageFlags & KMsgFlagAuth) != 0 && kind != KMSG_DISCOVER_ID)
 			{
 				//calculate authentication parameters
-				byte[] outBuf = messageBuffer.WM();
+				byte[] outBuf = messageBuffer.ToArray();
 				
 				AuthenticationParameters = securityModel.X(outBuf);
 
@@ -484,7 +484,7 @@ namespace Records
 				return outBuf;
 			}
 
-			return messageBuffer.WM();
+			return messageBuffer.ToArray();
 
 		}
 				
@@ -663,7 +663,7 @@ namespace Records
 		private BerBuffer EncodePdu(BerBuffer buffer, int pduType, bool encrypted)
 		{
 			BerBuffer sqE = new BerBuffer();
-			buffer.B();
+			buffer.Reset();
 			
 			switch (PduType = pduType)
 			{
@@ -672,62 +672,62 @@ namespace Records
 					foreach(VarBind o in session.GetVarBinds())
 						o.SetObjectType(ASN1Null);//make sure we don't have any stale result data
 					ErrorStatus = 0;
-					buffer.WX(RequestId++);
-					buffer.WX(ErrorStatus);
-					buffer.WX(ErrorIndex);
+					buffer.WriteInteger(RequestId++);
+					buffer.WriteInteger(ErrorStatus);
+					buffer.WriteInteger(ErrorIndex);
 					break;
 				case PDUSetRequest :
 				case PDUInformRequest :
 					//clear values
 					ErrorStatus = 0;
-					buffer.WX(RequestId++);
-					buffer.WX(ErrorStatus);
-					buffer.WX(ErrorIndex);
+					buffer.WriteInteger(RequestId++);
+					buffer.WriteInteger(ErrorStatus);
+					buffer.WriteInteger(ErrorIndex);
 					break;
 				case PDUGetResponse :
 				case PDUReport :
 					//encode request ID and error-status fields in PDU
-					buffer.WX(RequestId++);
-					buffer.WX(ErrorStatus);
-					buffer.WX(ErrorIndex);
+					buffer.WriteInteger(RequestId++);
+					buffer.WriteInteger(ErrorStatus);
+					buffer.WriteInteger(ErrorIndex);
 					break;
 				case PDUTrapV1 :
 					ErrorStatus = 0;
-					buffer.Wt(TrapEnterprise);
+					buffer.WriteOid(TrapEnterprise);
 
 					if(TrapAgentAddress.Length == 0)
 					{//manager retrieves his own address to include as trap-address
 						session.SetTrapAgentAddress(session.GetLocalHost());
 					}
 					//otherwise use preset address (only possible for sending traps)
-					buffer.X(TrapAgentAddress, ASN1IPAddress);
-					buffer.WX(TrapGenericType);
-					buffer.WX(TrapSpecificType);
+					buffer.WriteIpAddress(TrapAgentAddress, ASN1IPAddress);
+					buffer.WriteInteger(TrapGenericType);
+					buffer.WriteInteger(TrapSpecificType);
 					if (TrapTimestamp >> 32 != 0)
-						buffer.j(TrapTimestamp, ASN1TimeTicks);
+						buffer.WriteUnsignedLong(TrapTimestamp, ASN1TimeTicks);
 					else
-						buffer.l((int) TrapTimestamp, ASN1TimeTicks);
+						buffer.WriteSigned((int) TrapTimestamp, ASN1TimeTicks);
 					break;
 				case PDUTrapV2:
 					//clear out values
 					ErrorStatus = 0;
-					buffer.WX(RequestId++);
-					buffer.WX(ErrorStatus);
-					buffer.WX(ErrorIndex);
+					buffer.WriteInteger(RequestId++);
+					buffer.WriteInteger(ErrorStatus);
+					buffer.WriteInteger(ErrorIndex);
 					break;
 				case PDUGetBulkRequest :
 					//clear values
 					ErrorStatus = 0;
 					//encode request ID and error-status fields in PDU
-					buffer.WX(RequestId++);
-					buffer.WX(NonRepeaters);
-					buffer.WX(MaxRepetitions);
+					buffer.WriteInteger(RequestId++);
+					buffer.WriteInteger(NonRepeaters);
+					buffer.WriteInteger(MaxRepetitions);
 					break;
 			}
 			
 			//varbind list
 			sqE = EncodeVarBinds(sqE, encrypted);
-			buffer.WJ(sqE);
+			buffer.WriteBuffer(sqE);
 
 			return buffer;
 		} // append_pdu
@@ -737,61 +737,61 @@ namespace Records
 			BerBuffer sqr = new BerBuffer();
 			if (encrypted)
 			{
-				buffer.WJ();
+				buffer.WrapSequence();
 				return buffer;
 			}
 
 			for (int i = 0; i < session.GetVarBinds().Count; i++)
 			{
 				//vbhead
-				sqr.B();
-				sqr.Wt(((VarBind) session.GetVarBinds()[i]).GetOid());
+				sqr.Reset();
+				sqr.WriteOid(((VarBind) session.GetVarBinds()[i]).GetOid());
 
 				switch (((VarBind) session.GetVarBinds()[i]).GetObjectType())
 				{
 					case ASN1Integer:
-						sqr.l((int) ParseLong(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
+						sqr.WriteSigned((int) ParseLong(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1Counter:
 					case ASN1Gauge:
 					case ASN1UInteger32:
-						sqr.n((int) ParseLong(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
+						sqr.WriteUnsigned((int) ParseLong(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1TimeTicks:
 						long timeTick = ParseLong(((VarBind) session.GetVarBinds()[i]).GetValue());
 						if (timeTick >> 32 != 0)
-							sqr.j(timeTick, ((VarBind) session.GetVarBinds()[i]).GetObjectType());
+							sqr.WriteUnsignedLong(timeTick, ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						else
-							sqr.n((int) timeTick, ((VarBind) session.GetVarBinds()[i]).GetObjectType());
+							sqr.WriteUnsigned((int) timeTick, ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1Counter64:
-						sqr.j(ParseUnsignedLong(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
+						sqr.WriteUnsignedLong(ParseUnsignedLong(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1IPAddress:
-						sqr.X(ByteArrayHelper.wh(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
+						sqr.WriteIpAddress(ByteArrayHelper.wh(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1Null:
-						sqr.Wf(((VarBind) session.GetVarBinds()[i]).GetObjectType());
+						sqr.WriteEmpty(((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1OctetString:
-						sqr.i(((VarBind) session.GetVarBinds()[i]).GetValue(), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
+						sqr.WriteBytes(((VarBind) session.GetVarBinds()[i]).GetValue(), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1OID:
-						sqr.Wt(ByteArrayHelper.wE(((VarBind) session.GetVarBinds()[i]).GetValue()));
+						sqr.WriteOid(ByteArrayHelper.wE(((VarBind) session.GetVarBinds()[i]).GetValue()));
 						break;
 					case ASN1NoSuchObjectError:
 					case ASN1NoSuchInstanceError:
 					case ASN1EndOfMibViewError:
-						sqr.Wf(((VarBind) session.GetVarBinds()[i]).GetObjectType());
+						sqr.WriteEmpty(((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					default:
-						sqr.C(((VarBind) session.GetVarBinds()[i]).GetValue(), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
+						sqr.WriteElement(((VarBind) session.GetVarBinds()[i]).GetValue(), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 				}
-				sqr.WJ();
-				buffer.WJ(sqr);
+				sqr.WrapSequence();
+				buffer.WriteBuffer(sqr);
 			}
-			buffer.WJ();
+			buffer.WrapSequence();
 			return buffer;
 		}
 
@@ -805,46 +805,46 @@ namespace Records
 			
 			for (int i = 0; i < session.GetMaxPacketSize(); i++)
 			{
-				sqr = buffer.M(i);
+				sqr = buffer.FindElement(i);
 				if (sqr == null)
 				{
 					return null;
 				}
 
 				VarBind varBind = new VarBind();
-				varBind.SetOid(sqr.r(0));
-				varBind.SetObjectType(sqr.C(1));
+				varBind.SetOid(sqr.ReadOid(0));
+				varBind.SetObjectType(sqr.GetItemTag(1));
 
 				switch (varBind.GetObjectType())
 				{
 					case ASN1Integer:
-						varBind.SetValue(ToBytes(sqr.s(1)));
+						varBind.SetValue(ToBytes(sqr.ReadInt(1)));
 						break;
 					case ASN1Counter:
 					case ASN1Gauge:
 					case ASN1UInteger32:
-						varBind.SetValue(ToBytes(allowOverflow ? sqr.U(1) : sqr.l(1)));
+						varBind.SetValue(ToBytes(allowOverflow ? sqr.ReadCounter32(1) : sqr.ReadUInt32(1)));
 						break;
 					case ASN1TimeTicks:
 						try
 						{
-							varBind.SetValue(ToBytes(allowOverflow ? sqr.U(1) : sqr.l(1)));
+							varBind.SetValue(ToBytes(allowOverflow ? sqr.ReadCounter32(1) : sqr.ReadUInt32(1)));
 						}
 						catch(EngineException ex)
 						{
 							if(ex.M() == 446) //decoding error
 							{
-								varBind.SetValue(ToBytes(sqr.E(1)));
+								varBind.SetValue(ToBytes(sqr.ReadUInt64(1)));
 							}
 						}
 						break;
 					case ASN1Counter64:
-						varBind.SetValue(ToUnsignedBytes(sqr.E(1)));
+						varBind.SetValue(ToUnsignedBytes(sqr.ReadUInt64(1)));
 						break;
 					case ASN1IPAddress:
 						try
 						{
-							varBind.SetValue(ByteArrayHelper.wu(sqr.n(1)));
+							varBind.SetValue(ByteArrayHelper.wu(sqr.ReadIpAddress(1)));
 						}
 						catch (Exception)
 						{
@@ -852,10 +852,10 @@ namespace Records
 						}
 						break;
 					case ASN1OID:
-						varBind.SetValue(ByteArrayHelper.wu(sqr.r(1)));
+						varBind.SetValue(ByteArrayHelper.wu(sqr.ReadOid(1)));
 						break;
 					case ASN1Null:
-						messageBuffer.B();
+						messageBuffer.Reset();
 						varBind.SetValue(ComponentSettings.f);
 						break;
 					case ASN1NoSuchObjectError:
@@ -868,7 +868,7 @@ namespace Records
 						varBind.SetValue(ByteArrayHelper.wl("error: endOfMibView"));
 						break;
 					default :
-						varBind.SetValue(sqr.O(1));
+						varBind.SetValue(sqr.ReadBytes(1));
 						break;
 				}
 				vl.Add(varBind);
@@ -885,16 +885,16 @@ namespace Records
 				case VersionSnmpV1:
 				case VersionSnmpV2c:
 					//get community string
-					Community = messageBuffer.O(1);
+					Community = messageBuffer.ReadBytes(1);
 
 					//get PDU
-					pdu = messageBuffer.X(2);
-					PduType = pdu.W();
+					pdu = messageBuffer.GetElement(2);
+					PduType = pdu.GetTag();
 					break;
 				case VersionSnmpV3:
 					//get PDU
 					BerBuffer scopedPdu = new BerBuffer();
-					scopedPdu = messageBuffer.X(3);
+					scopedPdu = messageBuffer.GetElement(3);
 					
 					byte[] contextEngineId;
 					byte[] contextName;
@@ -914,30 +914,30 @@ namespace Records
 								IdGenerator.X(PrivacyParameters, 0, b3, 8, PrivacyParameters.Length);
 								//privacy params for encrypted message are engine boots + engine time + salt
 								//see RFCs for details
-								scopedPdu = new BerBuffer(securityModel.W(messageBuffer.O(3), b3));
+								scopedPdu = new BerBuffer(securityModel.W(messageBuffer.ReadBytes(3), b3));
 							}
 							else
 							{
-								scopedPdu = new BerBuffer(securityModel.W(messageBuffer.O(3), PrivacyParameters));
+								scopedPdu = new BerBuffer(securityModel.W(messageBuffer.ReadBytes(3), PrivacyParameters));
 							}
 							try
 							{//this will test whether the decryption is valid
-								scopedPdu.E();
-								if(scopedPdu.X() != ASN1Sequence)
+								scopedPdu.Parse();
+								if(scopedPdu.GetParsedTag() != ASN1Sequence)
 									throw new EngineException(446, "Decoding error.");	
 
-								contextEngineId = scopedPdu.O(0);
-								contextName = scopedPdu.O(1);
+								contextEngineId = scopedPdu.ReadBytes(0);
+								contextName = scopedPdu.ReadBytes(1);
 								
-								pdu = scopedPdu.X(2);
-								PduType = pdu.W();
+								pdu = scopedPdu.GetElement(2);
+								PduType = pdu.GetTag();
 
 							}
 							catch(EngineException exc)
 							{
 								if(tryAlternateKey && (securityModel.H == 4 || securityModel.H == 5))
 								{//test the alternative algorithm (Blumenthal vs. Reeder)
-									scopedPdu = messageBuffer.X(3);
+									scopedPdu = messageBuffer.GetElement(3);
 									securityModel.gol = !securityModel.gol;
 									byte[] b1 = ByteArrayHelper.wg(EngineBoots);
 									byte[] b2 = ByteArrayHelper.wg(EngineTime);
@@ -948,17 +948,17 @@ namespace Records
 									IdGenerator.X(PrivacyParameters, 0, b3, 8, PrivacyParameters.Length);
 									//privacy params for encrypted message are engine boots + engine time + salt
 									//see RFCs for details
-									scopedPdu = new BerBuffer(securityModel.W(messageBuffer.O(3), b3));
+									scopedPdu = new BerBuffer(securityModel.W(messageBuffer.ReadBytes(3), b3));
 									
-									scopedPdu.E();
-									if(scopedPdu.X() != ASN1Sequence)
+									scopedPdu.Parse();
+									if(scopedPdu.GetParsedTag() != ASN1Sequence)
 										throw new EngineException(446, "Decoding error.");	
 				
-									contextEngineId = scopedPdu.O(0);
-									contextName = scopedPdu.O(1);
+									contextEngineId = scopedPdu.ReadBytes(0);
+									contextName = scopedPdu.ReadBytes(1);
 								
-									pdu = scopedPdu.X(2);
-									PduType = pdu.W();
+									pdu = scopedPdu.GetElement(2);
+									PduType = pdu.GetTag();
 				
 								}
 								else
@@ -978,13 +978,13 @@ namespace Records
 					}
 					else
 					{//regular part
-						scopedPdu = messageBuffer.X(3);
+						scopedPdu = messageBuffer.GetElement(3);
 					
-						contextEngineId = scopedPdu.O(0);
-						contextName = scopedPdu.O(1);
+						contextEngineId = scopedPdu.ReadBytes(0);
+						contextName = scopedPdu.ReadBytes(1);
 					
-						pdu = scopedPdu.X(2);
-						PduType = pdu.W();
+						pdu = scopedPdu.GetElement(2);
+						PduType = pdu.GetTag();
 					}
 					ContextEngineId = ByteArrayHelper.A(contextEngineId);
 					ContextName = ByteArrayHelper.A(contextName);
@@ -1000,46 +1000,46 @@ namespace Records
 				case PDUSetRequest :
 				case PDUInformRequest :
 				case PDUReport :
-					RequestId = pdu.s(0);
-					ErrorStatus = pdu.s(1);
-					ErrorIndex = pdu.s(2);
-					varBinds = pdu.X(3);
+					RequestId = pdu.ReadInt(0);
+					ErrorStatus = pdu.ReadInt(1);
+					ErrorIndex = pdu.ReadInt(2);
+					varBinds = pdu.GetElement(3);
 					break;
 				case PDUGetBulkRequest :
-					RequestId = pdu.s(0);
-					NonRepeaters = pdu.s(1);
-					MaxRepetitions = pdu.s(2);
-					varBinds = pdu.X(3);
+					RequestId = pdu.ReadInt(0);
+					NonRepeaters = pdu.ReadInt(1);
+					MaxRepetitions = pdu.ReadInt(2);
+					varBinds = pdu.GetElement(3);
 					break;
 				case PDUTrapV1 :
-					TrapEnterprise = pdu.r(0);
-					TrapAgentAddress = pdu.n(1);
-					TrapGenericType = pdu.s(2);
-					TrapSpecificType = pdu.s(3);
+					TrapEnterprise = pdu.ReadOid(0);
+					TrapAgentAddress = pdu.ReadIpAddress(1);
+					TrapGenericType = pdu.ReadInt(2);
+					TrapSpecificType = pdu.ReadInt(3);
 					try
 					{
-						TrapTimestamp = pdu.s(4);
+						TrapTimestamp = pdu.ReadInt(4);
 						if(TrapTimestamp < 0)
-							TrapTimestamp = pdu.E(4);
+							TrapTimestamp = pdu.ReadUInt64(4);
 					}
 					catch(EngineException ex)
 					{//we could have received a value in non-integer representation
 						if(ex.M() == 446)
 						{
-							TrapTimestamp = pdu.E(4);
+							TrapTimestamp = pdu.ReadUInt64(4);
 						}
 						else
 						{
 							throw(ex);
 						}
 					}
-					varBinds = pdu.X(5);
+					varBinds = pdu.GetElement(5);
 					break;
 				case PDUTrapV2 :
-					RequestId = pdu.s(0);
-					ErrorStatus = pdu.s(1);
-					ErrorIndex = pdu.s(2);
-					varBinds = pdu.X(3);
+					RequestId = pdu.ReadInt(0);
+					ErrorStatus = pdu.ReadInt(1);
+					ErrorIndex = pdu.ReadInt(2);
+					varBinds = pdu.GetElement(3);
 					break;
 			}
 			
@@ -1055,9 +1055,9 @@ namespace Records
 			Reset(true);
 
 			messageBuffer = new BerBuffer(data);
-			messageBuffer.E();
+			messageBuffer.Parse();
 
-			MessageVersion = messageBuffer.s(0);
+			MessageVersion = messageBuffer.ReadInt(0);
 			switch (MessageVersion)
 			{
 				case VersionSnmpV1:
@@ -1067,33 +1067,33 @@ namespace Records
 					AuthenticationParameters = PrivacyParameters = ComponentSettings.f ;
 					
 					//get message and security parameters
-					so = messageBuffer.X(1);
-					MessageId = so.s(0);
-					MaxMessageSize = so.s(1);
-					MessageFlags = so.O(2)[0];
-					SecurityModel = so.s(3);
+					so = messageBuffer.GetElement(1);
+					MessageId = so.ReadInt(0);
+					MaxMessageSize = so.ReadInt(1);
+					MessageFlags = so.ReadBytes(2)[0];
+					SecurityModel = so.ReadInt(3);
 					if (SecurityModel != SecMdlUSM)
 					{
 						throw new EngineException(316, "Security model used in incoming packed is not supported.");
 					}
-					abu = new BerBuffer(messageBuffer.O(2));
-					abu.E();
+					abu = new BerBuffer(messageBuffer.ReadBytes(2));
+					abu.Parse();
 					
 					byte[] p;
-					p = abu.O(0);
+					p = abu.ReadBytes(0);
 					securityModel.Q(p);
 					
-					EngineBoots = (int)abu.l(1);
-					EngineTime = (int)abu.l(2);
+					EngineBoots = (int)abu.ReadUInt32(1);
+					EngineTime = (int)abu.ReadUInt32(2);
 					
 					//keep time refs up-to-date
 					securityModel.F(EngineBoots, EngineTime); 
 			
-					p = abu.O(3);
+					p = abu.ReadBytes(3);
 					
 					securityModel.D = p;
-					AuthenticationParameters = abu.O(4); //authentication params
-					PrivacyParameters = abu.O(5); //privacy params
+					AuthenticationParameters = abu.ReadBytes(4); //authentication params
+					PrivacyParameters = abu.ReadBytes(5); //privacy params
 
 					break;
 				default :

@@ -452,8 +452,8 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 				lock (ffg) {
 					while (packets.Length!=0) {
 						BerBuffer reader = new BerBuffer(packets);
-						reader.d(1);
-						byte[] packet = new ByteHelper(packets, 0, reader.Wt()).h();
+						reader.MeasureElements(1);
+						byte[] packet = new ByteHelper(packets, 0, reader.GetTotalLength()).h();
 						packets = new ByteHelper(packets, packet.Length, packets.Length - packet.Length).h();
 						HandlePacket(packet, sourceAddress, sourcePort);
 					}
