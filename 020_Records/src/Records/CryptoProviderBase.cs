@@ -9,7 +9,7 @@ using System.Security.Cryptography;
 // K engine id, D user, gok/a authentication password and protocol (1 MD5, 2 SHA-1, 3 SHA-256, 4 SHA-512; 0 takes the
 // protocol that verified the last message, f), R/H privacy password and algorithm (1 DES, 2 AES, 3 3DES, 4 AES-192,
 // 5 AES-256; gol picks the other key extension for the last two), gom/gon engine boots and time (kept as the distance
-// to the local clock, 0 when unknown), gpc the session. Password hashes are kept per user once made (r, or when the
+// to the local clock, 0 when unknown), gpc the session. Password hashes are kept per user once made (MakePasswordHashes, or when the
 // user is stored), so the passwords themselves may be dropped afterwards; gpb caches them by password.
 internal abstract class CryptoProviderBase {
 	internal static readonly DerivedKeyCache gpb = new DerivedKeyCache();
@@ -39,12 +39,12 @@ internal abstract class CryptoProviderBase {
 	internal abstract byte[] EncryptTripleDesCbc(byte[] data, byte[] salt, byte[] privKey);
 	internal abstract byte[] DecryptTripleDesCbc(byte[] data, byte[] salt, byte[] privKey);
 
-	internal void M(SnmpSession session) { gpc = session; }
+	internal void SetSession(SnmpSession session) { gpc = session; }
 
 	// A new message: the protocol found by the last verification no longer applies.
-	internal void M() { f = 0; }
+	internal void ClearVerifiedProtocol() { f = 0; }
 
-	internal void Y() {
+	internal void Clear() {
 		K = D = gok = R = ComponentSettings.f;
 		a = H = gom = f = 0;
 		gon = 0;
@@ -53,41 +53,41 @@ internal abstract class CryptoProviderBase {
 		hashesKept = false;
 	}
 
-	internal void Q(byte[] engineId) { K = ByteArrayHelper.A(engineId); }
+	internal void SetEngineId(byte[] engineId) { K = ByteArrayHelper.A(engineId); }
 
-	internal void l(byte[] engineId, int engineBoots, int engineTime) {
+	internal void SetEngine(byte[] engineId, int engineBoots, int engineTime) {
 		K = ByteArrayHelper.A(engineId);
 		if (engineBoots < 0) {
 			gom = 0;
 			gon = 0;
 		} else {
-			F(engineBoots, engineTime);
+			SetEngineClock(engineBoots, engineTime);
 		}
 	}
 
-	internal void s(byte[] engineId, int authProtocol, byte[] authPassword, int privProtocol, byte[] privPassword) {
+	internal void SetCredentials(byte[] engineId, int authProtocol, byte[] authPassword, int privProtocol, byte[] privPassword) {
 		K = ByteArrayHelper.A(engineId);
 		a = authProtocol;
 		gok = ByteArrayHelper.A(authPassword);
 		H = privProtocol;
 		R = ByteArrayHelper.A(privPassword);
 		authHash = privHash = null;
-		r(true);
+		MakePasswordHashes(true);
 	}
 
-	internal void s(byte[] authPassword) {
+	internal void SetAuthPassword(byte[] authPassword) {
 		gok = ByteArrayHelper.A(authPassword);
 		authHash = null;
 		hashesKept = false;
 	}
 
-	internal void h(byte[] privPassword) {
+	internal void SetPrivPassword(byte[] privPassword) {
 		R = ByteArrayHelper.A(privPassword);
 		privHash = null;
 		hashesKept = false;
 	}
 
-	internal void A(CryptoProviderBase other) {
+	internal void CopyFrom(CryptoProviderBase other) {
 		K = ByteArrayHelper.A(other.K);
 		D = ByteArrayHelper.A(other.D);
 		gok = ByteArrayHelper.A(other.gok);
@@ -103,15 +103,15 @@ internal abstract class CryptoProviderBase {
 	}
 
 	// Makes the password hashes now (again when asked) and keeps them with the user.
-	internal void r(bool again) {
+	internal void MakePasswordHashes(bool again) {
 		if (again || authHash == null) authHash = gok.Length == 0 ? null : PasswordHash(gok);
 		if (again || privHash == null) privHash = R.Length == 0 ? null : PasswordHash(R);
 		hashesKept = true;
 	}
 
-	internal int r() { return f; }
+	internal int GetVerifiedProtocol() { return f; }
 
-	internal void F(int engineBoots, int engineTime) {
+	internal void SetEngineClock(int engineBoots, int engineTime) {
 		gom = engineBoots;
 		long value = ((long) engineBoots << 32) | (uint) engineTime;
 		gon = value == 0 ? 0 : value - ByteArrayHelper.X();
@@ -119,13 +119,13 @@ internal abstract class CryptoProviderBase {
 		if (value != 0 && gon == 0) gon = 1;
 	}
 
-	internal long i() { return gon == 0 ? 0 : (gon + ByteArrayHelper.X()) >> 32; }
-	internal long g() { return gon == 0 ? 0 : (gon + ByteArrayHelper.X()) & 0xFFFFFFFFL; }
+	internal long GetEngineBoots() { return gon == 0 ? 0 : (gon + ByteArrayHelper.X()) >> 32; }
+	internal long GetEngineTime() { return gon == 0 ? 0 : (gon + ByteArrayHelper.X()) & 0xFFFFFFFFL; }
 
-	internal bool O() { return D.Length != 0; }
+	internal bool HasUser() { return D.Length != 0; }
 
 	// Length of the authentication parameters.
-	internal int A() {
+	internal int GetAuthParamsLength() {
 		switch (AuthProtocol) {
 			case 3: return 24;
 			case 4: return 48;
@@ -133,7 +133,7 @@ internal abstract class CryptoProviderBase {
 		}
 	}
 
-	internal static string i(int protocol) {
+	internal static string AuthProtocolName(int protocol) {
 		switch (protocol) {
 			case 1: return "MD5";
 			case 2: return "SHA1";
@@ -143,7 +143,7 @@ internal abstract class CryptoProviderBase {
 		}
 	}
 
-	internal static string U(int algorithm) {
+	internal static string PrivProtocolName(int algorithm) {
 		switch (algorithm) {
 			case 1: return "DES";
 			case 2: return "AES";
@@ -155,13 +155,13 @@ internal abstract class CryptoProviderBase {
 	}
 
 	// The authentication parameters of a whole message (with zeros where they go).
-	internal byte[] X(byte[] message) {
-		return ByteArrayHelper.V(ComputeHmac(message), 0, A());
+	internal byte[] ComputeAuthParams(byte[] message) {
+		return ByteArrayHelper.V(ComputeHmac(message), 0, GetAuthParamsLength());
 	}
 
 	// Checks the authentication parameters of a received message. With no protocol set, each protocol that gives
 	// parameters of that length is tried; f keeps the one that matched.
-	internal bool A(byte[] message, byte[] authParams) {
+	internal bool VerifyAuthParams(byte[] message, byte[] authParams) {
 		int at = new ByteHelper().F(message).W(authParams);
 		if (at < 0) return false;
 		byte[] zeroed = ByteArrayHelper.A(message);
@@ -169,15 +169,15 @@ internal abstract class CryptoProviderBase {
 		int chosen = a;
 		for (int protocol = a != 0 ? a : 1; protocol <= (a != 0 ? a : 4); protocol++) {
 			f = protocol;
-			if (a == 0 && A() != authParams.Length) continue;
-			byte[] expected = X(zeroed);
+			if (a == 0 && GetAuthParamsLength() != authParams.Length) continue;
+			byte[] expected = ComputeAuthParams(zeroed);
 			if (ByteArrayHelper.Y(expected, authParams)) return true;
 		}
 		f = 0;
 		return false;
 	}
 
-	internal byte[] j(byte[] data, byte[] privParams) {
+	internal byte[] Encrypt(byte[] data, byte[] privParams) {
 		byte[] key = PrivKey();
 		switch (H) {
 			case 1: return EncryptDesCbc(data, privParams, key);
@@ -187,7 +187,7 @@ internal abstract class CryptoProviderBase {
 		throw new EngineException(332, "Unknown encryption algorithm.");
 	}
 
-	internal byte[] W(byte[] data, byte[] privParams) {
+	internal byte[] Decrypt(byte[] data, byte[] privParams) {
 		byte[] key = PrivKey();
 		switch (H) {
 			case 1: return DecryptDesCbc(data, privParams, key);

@@ -136,7 +136,7 @@ namespace Records
 		public void SetTransport(SnmpSession transport) 
 		{
 			session = transport;
-			securityModel.M(transport);
+			securityModel.SetSession(transport);
 		}
 		public void Reset(bool resetSecurity) 
 		{
@@ -174,7 +174,7 @@ namespace Records
 
 			if(resetSecurity)
 			{
-				securityModel.Y();
+				securityModel.Clear();
 			}
 			VarBindLimit = VarBindIndex = -1;
 		} // Reset
@@ -214,7 +214,7 @@ namespace Records
 		private BerBuffer BuildV3Header(int kind)
 		{
 			long timeValue = 0;
-			securityModel.M();
+			securityModel.ClearVerifiedProtocol();
 
 			switch(kind)
 			{
@@ -223,7 +223,7 @@ namespace Records
 			case KMSG_SET_REQ:
 			case KMSG_GETBULK_REQ:
 			case KMSG_INFORM:
-				securityModel.Q(session.RemoteEngineId);
+				securityModel.SetEngineId(session.RemoteEngineId);
 				if(securityModel.gok.Length != 0)
 				{
 					if(session.RemoteEngineTime == 0)
@@ -237,7 +237,7 @@ namespace Records
 
 			case KMSG_DISCOVER_ID:
 			case KMSG_DISCOVER_TIME:
-				securityModel.Q(session.RemoteEngineId);
+				securityModel.SetEngineId(session.RemoteEngineId);
 				timeValue = 0;
 				break;
 
@@ -245,7 +245,7 @@ namespace Records
 			case KMSG_TRAP:
 			case KMSG_REPORT:
 			case KMSG_REPORT_UNAUTH:
-				securityModel.Q(session.LocalEngineId);
+				securityModel.SetEngineId(session.LocalEngineId);
 				timeValue = ByteArrayHelper.X();
 				break;
 			}
@@ -267,11 +267,11 @@ namespace Records
 
 			if(securityModel.gok.Length != 0)
 			{//authentication is used
-				if(securityModel.A() == 12)
+				if(securityModel.GetAuthParamsLength() == 12)
 					AuthenticationParameters = new byte[12]; 
-				else if(securityModel.A() == 24)
+				else if(securityModel.GetAuthParamsLength() == 24)
 					AuthenticationParameters = new byte[24]; 
-				else if(securityModel.A() == 48)
+				else if(securityModel.GetAuthParamsLength() == 48)
 					AuthenticationParameters = new byte[48]; 
 			}
 
@@ -429,12 +429,12 @@ namespace Records
 					epsc.WrapSequence();
 
 					//encrypt scoped pdu if necessary
-					if(securityModel.O())
+					if(securityModel.HasUser())
 					{
 						int indx = session.FindUserIndex(securityModel.K, securityModel.D);
 						if(indx > -1)
 						{//matching record found - use it
-							securityModel.A(session.EngineEntries[indx]);
+							securityModel.CopyFrom(session.EngineEntries[indx]);
 							if(securityModel.a == 0 && (kind == KMSG_REPORT_UNAUTH || kind == KMSG_REPORT || kind == KMSG_RESPONSE))
 							{
 								securityModel.a = DefaultSecurityLevel;
@@ -444,7 +444,7 @@ namespace Records
 					if((MessageFlags & KMsgFlagPriv) != 0 && kind != KMSG_DISCOVER_ID)
 					{//encrypt
 						securityModel.gol = keyExtension;
-						byte[] bEnc = securityModel.j(epsc.ToArray(), PrivacyParameters);
+						byte[] bEnc = securityModel.Encrypt(epsc.ToArray(), PrivacyParameters);
 						uspm.WriteOctetString(bEnc); 
 						messageBuffer.WriteBuffer(uspm);
 					}
@@ -461,16 +461,16 @@ namespace Records
 				//calculate authentication parameters
 				byte[] outBuf = messageBuffer.ToArray();
 				
-				AuthenticationParameters = securityModel.X(outBuf);
+				AuthenticationParameters = securityModel.ComputeAuthParams(outBuf);
 
 				ByteHelper sp = new ByteHelper().F(outBuf);
 
 				byte[] AP = null;
-				if(securityModel.A() == 12)
+				if(securityModel.GetAuthParamsLength() == 12)
 					AP = new byte[12]; 
-				else if(securityModel.A() == 24)
+				else if(securityModel.GetAuthParamsLength() == 24)
 					AP = new byte[24]; 
-				else if(securityModel.A() == 48)
+				else if(securityModel.GetAuthParamsLength() == 48)
 					AP = new byte[48]; 
 
 				int APOffset = sp.W(AP);
@@ -914,11 +914,11 @@ namespace Records
 								IdGenerator.X(PrivacyParameters, 0, b3, 8, PrivacyParameters.Length);
 								//privacy params for encrypted message are engine boots + engine time + salt
 								//see RFCs for details
-								scopedPdu = new BerBuffer(securityModel.W(messageBuffer.ReadBytes(3), b3));
+								scopedPdu = new BerBuffer(securityModel.Decrypt(messageBuffer.ReadBytes(3), b3));
 							}
 							else
 							{
-								scopedPdu = new BerBuffer(securityModel.W(messageBuffer.ReadBytes(3), PrivacyParameters));
+								scopedPdu = new BerBuffer(securityModel.Decrypt(messageBuffer.ReadBytes(3), PrivacyParameters));
 							}
 							try
 							{//this will test whether the decryption is valid
@@ -948,7 +948,7 @@ namespace Records
 									IdGenerator.X(PrivacyParameters, 0, b3, 8, PrivacyParameters.Length);
 									//privacy params for encrypted message are engine boots + engine time + salt
 									//see RFCs for details
-									scopedPdu = new BerBuffer(securityModel.W(messageBuffer.ReadBytes(3), b3));
+									scopedPdu = new BerBuffer(securityModel.Decrypt(messageBuffer.ReadBytes(3), b3));
 									
 									scopedPdu.Parse();
 									if(scopedPdu.GetParsedTag() != ASN1Sequence)
@@ -1081,13 +1081,13 @@ namespace Records
 					
 					byte[] p;
 					p = abu.ReadBytes(0);
-					securityModel.Q(p);
+					securityModel.SetEngineId(p);
 					
 					EngineBoots = (int)abu.ReadUInt32(1);
 					EngineTime = (int)abu.ReadUInt32(2);
 					
 					//keep time refs up-to-date
-					securityModel.F(EngineBoots, EngineTime); 
+					securityModel.SetEngineClock(EngineBoots, EngineTime); 
 			
 					p = abu.ReadBytes(3);
 					

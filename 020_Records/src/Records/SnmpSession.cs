@@ -648,7 +648,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			
 			int index = FindUserIndex(LocalEngineId, ByteArrayHelper.wu(user));
 			if (index > - 1) {
-				EngineEntries[index].s(LocalEngineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
+				EngineEntries[index].SetCredentials(LocalEngineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
 			}
 			else {
 				// An unknown user is added only when its engine is new. If the engine already
@@ -764,7 +764,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		// When all 100 slots are used, the next slot after the cursor is cleared and reused, so
 		// old entries are dropped in round-robin order.
 		this.EngineCursor=(this.EngineCursor+1)%100;
-		EngineEntries[this.EngineCursor].Y();
+		EngineEntries[this.EngineCursor].Clear();
 		return this.EngineCursor;
 	}
 
@@ -777,7 +777,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		}
 
 		int slot = NextEngineSlot();
-		EngineEntries[slot].l(engineId, engineBoots, engineTime);
+		EngineEntries[slot].SetEngine(engineId, engineBoots, engineTime);
 	}
 
 
@@ -802,7 +802,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		}
 		if (EngineEntries[engineIndex].D.Length == 0) {
 			EngineEntries[engineIndex].D = ByteArrayHelper.A(ByteArrayHelper.wu(user));
-			EngineEntries[engineIndex].s(engineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
+			EngineEntries[engineIndex].SetCredentials(engineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
 		}else {
 			
 			// A second user of a known engine takes a new slot and copies the engine time, because
@@ -812,14 +812,14 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			EngineEntries[slot].gon = engineTime;
 
 			EngineEntries[slot].D = ByteArrayHelper.A(ByteArrayHelper.wu(user));
-			EngineEntries[slot].s(engineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
+			EngineEntries[slot].SetCredentials(engineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
 		}
 	}
 
 	public void ResetEngineUsers(byte[] engineId) {
 		for (int index=0; index<100; index++) {
 			if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
-				EngineEntries[index].Y();
+				EngineEntries[index].Clear();
 			}
 		}
 	}
@@ -827,7 +827,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	public void ResetUserState(string user, byte[] engineId) {
 		for (int index=0; index<100; index++) {
 			if (ByteArrayHelper.Y(EngineEntries[index].K, engineId) && ByteArrayHelper.Y(EngineEntries[index].D, ByteArrayHelper.wu(user))) {
-				EngineEntries[index].Y();
+				EngineEntries[index].Clear();
 			}
 		}
 	}
@@ -838,13 +838,13 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 	public void ResetAllEntries() {
 		for (int index=0; index<100; index++) {
-			EngineEntries[index].Y();
+			EngineEntries[index].Clear();
 		}
 	}
 
 	public int RefreshAllEntries() {
 		for (int index=0; index<100; index++) {
-			EngineEntries[index].r(true);
+			EngineEntries[index].MakePasswordHashes(true);
 		}
 
 		return 0;
@@ -1222,14 +1222,14 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 						// Requests are stamped with the remote engine ID. Responses, traps and
 						// reports (4, 5, 10, 11) are stamped with the local engine ID, because
 						// this side is the authoritative engine for them.
-						SendPacket.securityModel.Q(RemoteEngineId);
+						SendPacket.securityModel.SetEngineId(RemoteEngineId);
 						packet = SendPacket.EncodeMessage(action);
 						break;
 					case 4:
 					case 5:
 					case 10:
 					case 11:
-						SendPacket.securityModel.Q(LocalEngineId);
+						SendPacket.securityModel.SetEngineId(LocalEngineId);
 						packet = SendPacket.EncodeMessage(action);
 						break;
 					default:
@@ -1322,7 +1322,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 					int high = (int) (time >> 32);
 					int low = (int) (time & 2147483647);
 
-					OnEngineUserNotify(EngineEntries[index].K, high, low, ByteArrayHelper.wE(EngineEntries[index].D), CryptoProviderBase.i(EngineEntries[index].a), ByteArrayHelper.wE(EngineEntries[index].gok), CryptoProviderBase.U(EngineEntries[index].H), ByteArrayHelper.wE(EngineEntries[index].R));
+					OnEngineUserNotify(EngineEntries[index].K, high, low, ByteArrayHelper.wE(EngineEntries[index].D), CryptoProviderBase.AuthProtocolName(EngineEntries[index].a), ByteArrayHelper.wE(EngineEntries[index].gok), CryptoProviderBase.PrivProtocolName(EngineEntries[index].H), ByteArrayHelper.wE(EngineEntries[index].R));
 				}
 			}
 
@@ -1416,7 +1416,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			Int64 engineTime = message.securityModel.gon;
 			// Copying the stored user into the message overwrites the engine time, so the time
 			// from the packet is saved and restored around the copy.
-			message.securityModel.A(EngineEntries[message.VarBindIndex]);
+			message.securityModel.CopyFrom(EngineEntries[message.VarBindIndex]);
 			message.securityModel.gon = engineTime;
 			if (EngineEntries[message.VarBindIndex].gok.Length != 0) {
 				message.DecryptionState +=1;
@@ -1482,11 +1482,11 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			}
 
 			if (!(ByteArrayHelper.wE(message.securityModel.gok).Equals(password[0]))) {
-				message.securityModel.s(ByteArrayHelper.wu(password[0]));
+				message.securityModel.SetAuthPassword(ByteArrayHelper.wu(password[0]));
 				// A password changed by the hook is written back to the stored user so later
 				// packets reuse it.
 				if (message.VarBindIndex > - 1) {
-					EngineEntries[message.VarBindIndex].A(message.securityModel);
+					EngineEntries[message.VarBindIndex].CopyFrom(message.securityModel);
 				}
 			}
 
@@ -1501,9 +1501,9 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 				}
 
 				if (!(ByteArrayHelper.wE(message.securityModel.R).Equals(password[0]))) {
-					message.securityModel.h(ByteArrayHelper.wu(password[0]));
+					message.securityModel.SetPrivPassword(ByteArrayHelper.wu(password[0]));
 					if (message.VarBindIndex > - 1) {
-						EngineEntries[message.VarBindIndex].A(message.securityModel);
+						EngineEntries[message.VarBindIndex].CopyFrom(message.securityModel);
 					}
 				}
 			}
@@ -1534,16 +1534,16 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 				// The signature is checked over the full raw packet, and the counter goes into the
 				// usmStats varbind reported back.
-				if (!(message.securityModel.A(data, message.AuthenticationParameters))) {
+				if (!(message.securityModel.VerifyAuthParams(data, message.AuthenticationParameters))) {
 					message.DecryptionState = 0;
 					WrongDigestCount +=1;
 					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.5.0", WrongDigestCount);
 					throw new EngineException(308, "User authentication failed (signature of incoming packet could not be verified with the local user credentials).");
 				}
 
-				message.DefaultSecurityLevel = message.securityModel.r();
+				message.DefaultSecurityLevel = message.securityModel.GetVerifiedProtocol();
 
-				message.securityModel.f = message.securityModel.r();
+				message.securityModel.f = message.securityModel.GetVerifiedProtocol();
 				break;
 			case 0:
 				break;
@@ -1638,7 +1638,7 @@ protected internal override void OnData(string connectionId, string address, int
 				accept[0] = false;
 			}
 
-			this.OnPacketAccept(ReceivedPacket.securityModel.K, (int) ReceivedPacket.securityModel.i(), (int) ReceivedPacket.securityModel.g(), ByteArrayHelper.wE(ReceivedPacket.securityModel.D), ReceivedPacket.DecryptionState, address, port, ReceivedPacket.VarBindLimit == -1, accept);
+			this.OnPacketAccept(ReceivedPacket.securityModel.K, (int) ReceivedPacket.securityModel.GetEngineBoots(), (int) ReceivedPacket.securityModel.GetEngineTime(), ByteArrayHelper.wE(ReceivedPacket.securityModel.D), ReceivedPacket.DecryptionState, address, port, ReceivedPacket.VarBindLimit == -1, accept);
 			
 			if (accept[0]) {
 				ReceivedPacket.ResultCode = 0;
@@ -1648,7 +1648,7 @@ protected internal override void OnData(string connectionId, string address, int
 				}else {
 					// An accepted packet from an unknown engine adds it. An authenticated unknown
 					// user is added too, so later packets find it in the table.
-					AddEngine(ReceivedPacket.securityModel.K, (int) ReceivedPacket.securityModel.i(), (int) ReceivedPacket.securityModel.g());
+					AddEngine(ReceivedPacket.securityModel.K, (int) ReceivedPacket.securityModel.GetEngineBoots(), (int) ReceivedPacket.securityModel.GetEngineTime());
 				}
 
 				if (ReceivedPacket.DecryptionState > 0) {
@@ -1781,7 +1781,7 @@ protected internal override void OnData(string connectionId, string address, int
 			// engine also get an unknown-engine report, not just get requests.
 			if (message.PduType == 160 || ignoreDiscoveryRequestType && (message.PduType == 161 || message.PduType == 165)) {
 				bool[] respond = new bool[]{ (message.MessageFlags & 4) != 0 };
-				OnUnknownEngineId(message.securityModel.K, (int) message.securityModel.i(), (int) message.securityModel.g(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, respond);
+				OnUnknownEngineId(message.securityModel.K, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, respond);
 				if (respond[0] == true) {
 					responseType = 10;
 					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.4.0", 0);
@@ -1803,7 +1803,7 @@ protected internal override void OnData(string connectionId, string address, int
 
 			if (message.PduType == 168) {
 				bool[] discovering = new bool[]{ PendingAction == 8 };
-				this.OnReportEngineId(message.securityModel.K, (int) message.securityModel.i(), (int) message.securityModel.g(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port);
+				this.OnReportEngineId(message.securityModel.K, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port);
 				if (discovering[0]) {
 					RemoteEngineId = ByteArrayHelper.A(message.securityModel.K);
 					// Single-step discovery takes the engine time straight from the first report
@@ -1826,7 +1826,7 @@ protected internal override void OnData(string connectionId, string address, int
 			// report (action 10) when the reportable flag allows it.
 			if (!(message.PduType != 160 && message.PduType != 161) || message.PduType == 163) {
 				bool[] respond = new bool[]{ (message.MessageFlags & 4) != 0 };
-				this.OnNotInTimeWindow(message.securityModel.K, (int) message.securityModel.i(), (int) message.securityModel.g(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, respond);
+				this.OnNotInTimeWindow(message.securityModel.K, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, respond);
 				if (respond[0] == true) {
 					responseType = 10;
 					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.2.0", 0);
@@ -1851,7 +1851,7 @@ protected internal override void OnData(string connectionId, string address, int
 			// the same result as &&.
 			if (message.PduType == 168 || !checkDiscoverResponseMessageType & secureDiscoveryResponse) {
 				bool[] discovering = new bool[]{ PendingAction == 9 };
-				this.OnDiscoveryReportReceived(message.securityModel.K, (int) message.securityModel.i(), (int) message.securityModel.g(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port);
+				this.OnDiscoveryReportReceived(message.securityModel.K, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port);
 				if (discovering[0]) {
 					RemoteEngineTime = message.securityModel.gon;
 					if (RemoteEngineTime == 0)
