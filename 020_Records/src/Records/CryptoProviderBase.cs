@@ -6,30 +6,31 @@ using System.Security.Cryptography;
 
 // Written from its callers (SnmpSession, SnmpMessageProcessor, CryptoProvider; absent from the repo): one user of the
 // user-based security model (RFC 3414, RFC 7860 for SHA-2, AES per RFC 3826 and its 192/256-bit key extensions).
-// K engine id, D user, gok/a authentication password and protocol (1 MD5, 2 SHA-1, 3 SHA-256, 4 SHA-512; 0 takes the
-// protocol that verified the last message, f), R/H privacy password and algorithm (1 DES, 2 AES, 3 3DES, 4 AES-192,
-// 5 AES-256; gol picks the other key extension for the last two), gom/gon engine boots and time (kept as the distance
-// to the local clock, 0 when unknown), gpc the session. Password hashes are kept per user once made (MakePasswordHashes, or when the
-// user is stored), so the passwords themselves may be dropped afterwards; gpb caches them by password.
+// EngineId, UserName, AuthPassword/ConfiguredAuthProtocol (1 MD5, 2 SHA-1, 3 SHA-256, 4 SHA-512; 0 takes the
+// protocol that verified the last message, VerifiedProtocol), PrivPassword/PrivProtocol (1 DES, 2 AES, 3 3DES, 4 AES-192,
+// 5 AES-256; LocalizedKeyExtension picks the other key extension for the last two), EngineBoots/EngineClockOffset engine
+// boots and time (kept as the distance to the local clock, 0 when unknown), Session the session. Password hashes are kept
+// per user once made (MakePasswordHashes, or when the user is stored), so the passwords themselves may be dropped
+// afterwards; KeyCache caches them by password.
 internal abstract class CryptoProviderBase {
-	internal static readonly DerivedKeyCache gpb = new DerivedKeyCache();
+	internal static readonly DerivedKeyCache KeyCache = new DerivedKeyCache();
 
-	internal byte[] K = ComponentSettings.f;
-	internal byte[] D = ComponentSettings.f;
-	internal byte[] gok = ComponentSettings.f;
-	internal byte[] R = ComponentSettings.f;
-	internal int a;
-	internal int H;
-	internal int gom;
-	internal long gon;
-	internal bool gol;
-	internal int f;
-	internal SnmpSession gpc;
+	internal byte[] EngineId = ComponentSettings.f;
+	internal byte[] UserName = ComponentSettings.f;
+	internal byte[] AuthPassword = ComponentSettings.f;
+	internal byte[] PrivPassword = ComponentSettings.f;
+	internal int ConfiguredAuthProtocol;
+	internal int PrivProtocol;
+	internal int EngineBoots;
+	internal long EngineClockOffset;
+	internal bool LocalizedKeyExtension;
+	internal int VerifiedProtocol;
+	internal SnmpSession Session;
 	private byte[] authHash;
 	private byte[] privHash;
 	private bool hashesKept;
 
-	internal int AuthProtocol { get { return a != 0 ? a : f != 0 ? f : 1; } }
+	internal int AuthProtocol { get { return ConfiguredAuthProtocol != 0 ? ConfiguredAuthProtocol : VerifiedProtocol != 0 ? VerifiedProtocol : 1; } }
 
 	internal abstract byte[] ComputeHmac(byte[] data);
 	internal abstract byte[] EncryptDesCbc(byte[] data, byte[] salt, byte[] privKey);
@@ -39,64 +40,64 @@ internal abstract class CryptoProviderBase {
 	internal abstract byte[] EncryptTripleDesCbc(byte[] data, byte[] salt, byte[] privKey);
 	internal abstract byte[] DecryptTripleDesCbc(byte[] data, byte[] salt, byte[] privKey);
 
-	internal void SetSession(SnmpSession session) { gpc = session; }
+	internal void SetSession(SnmpSession session) { Session = session; }
 
 	// A new message: the protocol found by the last verification no longer applies.
-	internal void ClearVerifiedProtocol() { f = 0; }
+	internal void ClearVerifiedProtocol() { VerifiedProtocol = 0; }
 
 	internal void Clear() {
-		K = D = gok = R = ComponentSettings.f;
-		a = H = gom = f = 0;
-		gon = 0;
-		gol = false;
+		EngineId = UserName = AuthPassword = PrivPassword = ComponentSettings.f;
+		ConfiguredAuthProtocol = PrivProtocol = EngineBoots = VerifiedProtocol = 0;
+		EngineClockOffset = 0;
+		LocalizedKeyExtension = false;
 		authHash = privHash = null;
 		hashesKept = false;
 	}
 
-	internal void SetEngineId(byte[] engineId) { K = ByteArrayHelper.A(engineId); }
+	internal void SetEngineId(byte[] engineId) { EngineId = ByteArrayHelper.A(engineId); }
 
 	internal void SetEngine(byte[] engineId, int engineBoots, int engineTime) {
-		K = ByteArrayHelper.A(engineId);
+		EngineId = ByteArrayHelper.A(engineId);
 		if (engineBoots < 0) {
-			gom = 0;
-			gon = 0;
+			EngineBoots = 0;
+			EngineClockOffset = 0;
 		} else {
 			SetEngineClock(engineBoots, engineTime);
 		}
 	}
 
 	internal void SetCredentials(byte[] engineId, int authProtocol, byte[] authPassword, int privProtocol, byte[] privPassword) {
-		K = ByteArrayHelper.A(engineId);
-		a = authProtocol;
-		gok = ByteArrayHelper.A(authPassword);
-		H = privProtocol;
-		R = ByteArrayHelper.A(privPassword);
+		EngineId = ByteArrayHelper.A(engineId);
+		ConfiguredAuthProtocol = authProtocol;
+		AuthPassword = ByteArrayHelper.A(authPassword);
+		PrivProtocol = privProtocol;
+		PrivPassword = ByteArrayHelper.A(privPassword);
 		authHash = privHash = null;
 		MakePasswordHashes(true);
 	}
 
 	internal void SetAuthPassword(byte[] authPassword) {
-		gok = ByteArrayHelper.A(authPassword);
+		AuthPassword = ByteArrayHelper.A(authPassword);
 		authHash = null;
 		hashesKept = false;
 	}
 
 	internal void SetPrivPassword(byte[] privPassword) {
-		R = ByteArrayHelper.A(privPassword);
+		PrivPassword = ByteArrayHelper.A(privPassword);
 		privHash = null;
 		hashesKept = false;
 	}
 
 	internal void CopyFrom(CryptoProviderBase other) {
-		K = ByteArrayHelper.A(other.K);
-		D = ByteArrayHelper.A(other.D);
-		gok = ByteArrayHelper.A(other.gok);
-		R = ByteArrayHelper.A(other.R);
-		a = other.a;
-		H = other.H;
-		gom = other.gom;
-		gon = other.gon;
-		gol = other.gol;
+		EngineId = ByteArrayHelper.A(other.EngineId);
+		UserName = ByteArrayHelper.A(other.UserName);
+		AuthPassword = ByteArrayHelper.A(other.AuthPassword);
+		PrivPassword = ByteArrayHelper.A(other.PrivPassword);
+		ConfiguredAuthProtocol = other.ConfiguredAuthProtocol;
+		PrivProtocol = other.PrivProtocol;
+		EngineBoots = other.EngineBoots;
+		EngineClockOffset = other.EngineClockOffset;
+		LocalizedKeyExtension = other.LocalizedKeyExtension;
 		authHash = other.authHash;
 		privHash = other.privHash;
 		hashesKept = other.hashesKept;
@@ -104,25 +105,25 @@ internal abstract class CryptoProviderBase {
 
 	// Makes the password hashes now (again when asked) and keeps them with the user.
 	internal void MakePasswordHashes(bool again) {
-		if (again || authHash == null) authHash = gok.Length == 0 ? null : PasswordHash(gok);
-		if (again || privHash == null) privHash = R.Length == 0 ? null : PasswordHash(R);
+		if (again || authHash == null) authHash = AuthPassword.Length == 0 ? null : PasswordHash(AuthPassword);
+		if (again || privHash == null) privHash = PrivPassword.Length == 0 ? null : PasswordHash(PrivPassword);
 		hashesKept = true;
 	}
 
-	internal int GetVerifiedProtocol() { return f; }
+	internal int GetVerifiedProtocol() { return VerifiedProtocol; }
 
 	internal void SetEngineClock(int engineBoots, int engineTime) {
-		gom = engineBoots;
+		EngineBoots = engineBoots;
 		long value = ((long) engineBoots << 32) | (uint) engineTime;
-		gon = value == 0 ? 0 : value - ByteArrayHelper.X();
+		EngineClockOffset = value == 0 ? 0 : value - ByteArrayHelper.X();
 		// 0 marks an unknown time, so a known time level with the local clock is kept as 1 (as the session does).
-		if (value != 0 && gon == 0) gon = 1;
+		if (value != 0 && EngineClockOffset == 0) EngineClockOffset = 1;
 	}
 
-	internal long GetEngineBoots() { return gon == 0 ? 0 : (gon + ByteArrayHelper.X()) >> 32; }
-	internal long GetEngineTime() { return gon == 0 ? 0 : (gon + ByteArrayHelper.X()) & 0xFFFFFFFFL; }
+	internal long GetEngineBoots() { return EngineClockOffset == 0 ? 0 : (EngineClockOffset + ByteArrayHelper.X()) >> 32; }
+	internal long GetEngineTime() { return EngineClockOffset == 0 ? 0 : (EngineClockOffset + ByteArrayHelper.X()) & 0xFFFFFFFFL; }
 
-	internal bool HasUser() { return D.Length != 0; }
+	internal bool HasUser() { return UserName.Length != 0; }
 
 	// Length of the authentication parameters.
 	internal int GetAuthParamsLength() {
@@ -160,26 +161,26 @@ internal abstract class CryptoProviderBase {
 	}
 
 	// Checks the authentication parameters of a received message. With no protocol set, each protocol that gives
-	// parameters of that length is tried; f keeps the one that matched.
+	// parameters of that length is tried; VerifiedProtocol keeps the one that matched.
 	internal bool VerifyAuthParams(byte[] message, byte[] authParams) {
 		int at = new ByteHelper().F(message).W(authParams);
 		if (at < 0) return false;
 		byte[] zeroed = ByteArrayHelper.A(message);
 		Array.Clear(zeroed, at, authParams.Length);
-		int chosen = a;
-		for (int protocol = a != 0 ? a : 1; protocol <= (a != 0 ? a : 4); protocol++) {
-			f = protocol;
-			if (a == 0 && GetAuthParamsLength() != authParams.Length) continue;
+		int chosen = ConfiguredAuthProtocol;
+		for (int protocol = ConfiguredAuthProtocol != 0 ? ConfiguredAuthProtocol : 1; protocol <= (ConfiguredAuthProtocol != 0 ? ConfiguredAuthProtocol : 4); protocol++) {
+			VerifiedProtocol = protocol;
+			if (ConfiguredAuthProtocol == 0 && GetAuthParamsLength() != authParams.Length) continue;
 			byte[] expected = ComputeAuthParams(zeroed);
 			if (ByteArrayHelper.Y(expected, authParams)) return true;
 		}
-		f = 0;
+		VerifiedProtocol = 0;
 		return false;
 	}
 
 	internal byte[] Encrypt(byte[] data, byte[] privParams) {
 		byte[] key = PrivKey();
-		switch (H) {
+		switch (PrivProtocol) {
 			case 1: return EncryptDesCbc(data, privParams, key);
 			case 3: return EncryptTripleDesCbc(data, privParams, key);
 			case 2: case 4: case 5: return EncryptAesCfb(data, privParams, key, KeyBits());
@@ -189,7 +190,7 @@ internal abstract class CryptoProviderBase {
 
 	internal byte[] Decrypt(byte[] data, byte[] privParams) {
 		byte[] key = PrivKey();
-		switch (H) {
+		switch (PrivProtocol) {
 			case 1: return DecryptDesCbc(data, privParams, key);
 			case 3: return DecryptTripleDesCbc(data, privParams, key);
 			case 2: case 4: case 5: return DecryptAesCfb(data, privParams, key, KeyBits());
@@ -198,27 +199,27 @@ internal abstract class CryptoProviderBase {
 	}
 
 	internal byte[] GetAuthKey() {
-		if (gpc != null && gpc.AuthenticationKey != null && gpc.AuthenticationKey.Length != 0) return gpc.AuthenticationKey;
-		return Localize(AuthProtocol, AuthHash(), K);
+		if (Session != null && Session.AuthenticationKey != null && Session.AuthenticationKey.Length != 0) return Session.AuthenticationKey;
+		return Localize(AuthProtocol, AuthHash(), EngineId);
 	}
 
-	private int KeyBits() { return H == 4 ? 192 : H == 5 ? 256 : 128; }
+	private int KeyBits() { return PrivProtocol == 4 ? 192 : PrivProtocol == 5 ? 256 : 128; }
 
 	private byte[] AuthHash() {
-		if (authHash == null || !hashesKept) authHash = PasswordHash(gok);
+		if (authHash == null || !hashesKept) authHash = PasswordHash(AuthPassword);
 		return authHash;
 	}
 
 	private byte[] PrivKey() {
-		if (gpc != null && gpc.EncryptionKey != null && gpc.EncryptionKey.Length != 0) return gpc.EncryptionKey;
-		if (privHash == null || !hashesKept) privHash = PasswordHash(R);
-		byte[] key = Localize(AuthProtocol, privHash, K);
-		int needed = H == 3 || H == 5 ? 32 : H == 4 ? 24 : 16;
-		// 3DES, and AES-192/256 when gol is set, extend the key with the localized hash of its last part taken as a
+		if (Session != null && Session.EncryptionKey != null && Session.EncryptionKey.Length != 0) return Session.EncryptionKey;
+		if (privHash == null || !hashesKept) privHash = PasswordHash(PrivPassword);
+		byte[] key = Localize(AuthProtocol, privHash, EngineId);
+		int needed = PrivProtocol == 3 || PrivProtocol == 5 ? 32 : PrivProtocol == 4 ? 24 : 16;
+		// 3DES, and AES-192/256 when LocalizedKeyExtension is set, extend the key with the localized hash of its last part taken as a
 		// password; AES-192/256 otherwise append the hash of the key so far.
 		byte[] last = key;
 		while (key.Length < needed) {
-			byte[] more = H == 3 || gol ? Localize(AuthProtocol, Hash(AuthProtocol, Stretch(last)), K) : Hash(AuthProtocol, key);
+			byte[] more = PrivProtocol == 3 || LocalizedKeyExtension ? Localize(AuthProtocol, Hash(AuthProtocol, Stretch(last)), EngineId) : Hash(AuthProtocol, key);
 			last = more;
 			byte[] longer = new byte[key.Length + more.Length];
 			Array.Copy(key, longer, key.Length);
@@ -230,12 +231,12 @@ internal abstract class CryptoProviderBase {
 
 	// The password hash of RFC 3414 A.2, unless the HashPassword event gives one (hex).
 	private byte[] PasswordHash(byte[] password) {
-		byte[] cached = gpb.Get(AuthProtocol, password);
+		byte[] cached = KeyCache.Get(AuthProtocol, password);
 		if (cached != null) return cached;
 		string[] given = new string[] { "" };
-		if (gpc != null) gpc.OnEngineLookup(ByteArrayHelper.wE(password), AuthProtocol, given);
+		if (Session != null) Session.OnEngineLookup(ByteArrayHelper.wE(password), AuthProtocol, given);
 		byte[] hash = given[0] != null && given[0].Length != 0 ? ByteArrayHelper.E(8, ByteArrayHelper.wu(given[0])) : Hash(AuthProtocol, Stretch(password));
-		gpb.Put(AuthProtocol, password, hash);
+		KeyCache.Put(AuthProtocol, password, hash);
 		return hash;
 	}
 

@@ -224,7 +224,7 @@ namespace Records
 			case KMSG_GETBULK_REQ:
 			case KMSG_INFORM:
 				securityModel.SetEngineId(session.RemoteEngineId);
-				if(securityModel.gok.Length != 0)
+				if(securityModel.AuthPassword.Length != 0)
 				{
 					if(session.RemoteEngineTime == 0)
 					{
@@ -265,7 +265,7 @@ namespace Records
 			else
 				RequestToken++;
 
-			if(securityModel.gok.Length != 0)
+			if(securityModel.AuthPassword.Length != 0)
 			{//authentication is used
 				if(securityModel.GetAuthParamsLength() == 12)
 					AuthenticationParameters = new byte[12]; 
@@ -275,9 +275,9 @@ namespace Records
 					AuthenticationParameters = new byte[48]; 
 			}
 
-			if(securityModel.R.Length != 0)
+			if(securityModel.PrivPassword.Length != 0)
 			{
-				if(securityModel.H == 2 || securityModel.H == 4 || securityModel.H == 5)
+				if(securityModel.PrivProtocol == 2 || securityModel.PrivProtocol == 4 || securityModel.PrivProtocol == 5)
 				{
 					byte[] b1 = ByteArrayHelper.wg(EngineBoots);
 					byte[] b2 = ByteArrayHelper.wg(EngineTime);
@@ -289,11 +289,11 @@ namespace Records
 					IdGenerator.X(b1, 0, PrivacyParameters, 0, b1.Length);
 					IdGenerator.X(b2, 0, PrivacyParameters, 4, b2.Length);
 					IdGenerator.X(b3, 0, PrivacyParameters, 8, b3.Length);
-					return BuildSecurityParameters(securityModel.K, EngineBoots, EngineTime, securityModel.D, AuthenticationParameters, b3);
+					return BuildSecurityParameters(securityModel.EngineId, EngineBoots, EngineTime, securityModel.UserName, AuthenticationParameters, b3);
 				}
 				PrivacyParameters = ByteArrayHelper.wJ(RequestToken); //needed for encryption
 			}
-			return BuildSecurityParameters(securityModel.K, EngineBoots, EngineTime, securityModel.D, AuthenticationParameters, PrivacyParameters);
+			return BuildSecurityParameters(securityModel.EngineId, EngineBoots, EngineTime, securityModel.UserName, AuthenticationParameters, PrivacyParameters);
 
 		}
 
@@ -368,13 +368,13 @@ namespace Records
 					}
 					if(kind != KMSG_REPORT_UNAUTH && kind != KMSG_DISCOVER_ID)
 					{
-						if(securityModel.gok.Length != 0)
+						if(securityModel.AuthPassword.Length != 0)
 						{
 							MessageFlags |= KMsgFlagAuth;
-							if(securityModel.R.Length != 0)
+							if(securityModel.PrivPassword.Length != 0)
 								MessageFlags |= KMsgFlagPriv;
 						}
-						else if(securityModel.R.Length != 0)//authentication is not configured
+						else if(securityModel.PrivPassword.Length != 0)//authentication is not configured
 							throw new EngineException(330, "Encryption specified with no valid authentication password.");
 					}
 
@@ -389,14 +389,14 @@ namespace Records
 
 
 					//scoped PDU & User-based security model
-					bool keyExtension = securityModel.gol;
+					bool keyExtension = securityModel.LocalizedKeyExtension;
 
 					if(kind == KMSG_DISCOVER_ID)
 					{ //assemble message for engine id discovery
 						
 						session.RemoteEngineId = ComponentSettings.f;
 						messageBuffer.WriteBuffer(BuildSecurityParameters(ComponentSettings.f, 0, 0, ComponentSettings.f, ComponentSettings.f, ComponentSettings.f)); //security parameters
-						securityModel.K = ComponentSettings.f;
+						securityModel.EngineId = ComponentSettings.f;
 						encrypted = true;
 					}
 					else if(kind == KMSG_DISCOVER_TIME)
@@ -422,7 +422,7 @@ namespace Records
 					}
 					else
 					{
-						epsc.WriteOctetString(securityModel.K);
+						epsc.WriteOctetString(securityModel.EngineId);
 					}
 					epsc.WriteOctetString(ContextName);
 					epsc.WriteElement(ps.ToArray(), PT);
@@ -431,19 +431,19 @@ namespace Records
 					//encrypt scoped pdu if necessary
 					if(securityModel.HasUser())
 					{
-						int indx = session.FindUserIndex(securityModel.K, securityModel.D);
+						int indx = session.FindUserIndex(securityModel.EngineId, securityModel.UserName);
 						if(indx > -1)
 						{//matching record found - use it
 							securityModel.CopyFrom(session.EngineEntries[indx]);
-							if(securityModel.a == 0 && (kind == KMSG_REPORT_UNAUTH || kind == KMSG_REPORT || kind == KMSG_RESPONSE))
+							if(securityModel.ConfiguredAuthProtocol == 0 && (kind == KMSG_REPORT_UNAUTH || kind == KMSG_REPORT || kind == KMSG_RESPONSE))
 							{
-								securityModel.a = DefaultSecurityLevel;
+								securityModel.ConfiguredAuthProtocol = DefaultSecurityLevel;
 							}
 						}	
 					}
 					if((MessageFlags & KMsgFlagPriv) != 0 && kind != KMSG_DISCOVER_ID)
 					{//encrypt
-						securityModel.gol = keyExtension;
+						securityModel.LocalizedKeyExtension = keyExtension;
 						byte[] bEnc = securityModel.Encrypt(epsc.ToArray(), PrivacyParameters);
 						uspm.WriteOctetString(bEnc); 
 						messageBuffer.WriteBuffer(uspm);
@@ -562,11 +562,11 @@ namespace Records
 					else if(LastRequest == KMSG_DISCOVER_TIME)
 					{
 						ed = true; 
-						buf.Append("msgAuthoritativeEngineID   : ").Append(ByteArrayHelper.wQ(securityModel.K)).Append("\n").Append("msgAuthoritativeEngineBoots: ").Append(EngineBoots).Append("\n").Append("msgAuthoritativeEngineTime : ").Append(EngineTime).Append("\n").Append("msgUserName                : ").Append(ByteArrayHelper.wB(securityModel.D)).Append("\n").Append("msgAuthenticationParameters: ").Append(ByteArrayHelper.wQ(AuthenticationParameters)).Append("\n").Append("msgPrivacyParameters       : ").Append(ByteArrayHelper.wQ(PrivacyParameters)).Append("\n");
+						buf.Append("msgAuthoritativeEngineID   : ").Append(ByteArrayHelper.wQ(securityModel.EngineId)).Append("\n").Append("msgAuthoritativeEngineBoots: ").Append(EngineBoots).Append("\n").Append("msgAuthoritativeEngineTime : ").Append(EngineTime).Append("\n").Append("msgUserName                : ").Append(ByteArrayHelper.wB(securityModel.UserName)).Append("\n").Append("msgAuthenticationParameters: ").Append(ByteArrayHelper.wQ(AuthenticationParameters)).Append("\n").Append("msgPrivacyParameters       : ").Append(ByteArrayHelper.wQ(PrivacyParameters)).Append("\n");
 					}
 					else
 					{ 
-						buf.Append("msgAuthoritativeEngineID   : ").Append(ByteArrayHelper.wQ(securityModel.K)).Append("\n").Append("msgAuthoritativeEngineBoots: ").Append(EngineBoots).Append("\n").Append("msgAuthoritativeEngineTime : ").Append(EngineTime).Append("\n").Append("msgUserName                : ").Append(ByteArrayHelper.wB(securityModel.D)).Append("\n").Append("msgAuthenticationParameters: ").Append(ByteArrayHelper.wQ(AuthenticationParameters)).Append("\n").Append("msgPrivacyParameters       : ").Append(ByteArrayHelper.wQ(PrivacyParameters)).Append("\n");
+						buf.Append("msgAuthoritativeEngineID   : ").Append(ByteArrayHelper.wQ(securityModel.EngineId)).Append("\n").Append("msgAuthoritativeEngineBoots: ").Append(EngineBoots).Append("\n").Append("msgAuthoritativeEngineTime : ").Append(EngineTime).Append("\n").Append("msgUserName                : ").Append(ByteArrayHelper.wB(securityModel.UserName)).Append("\n").Append("msgAuthenticationParameters: ").Append(ByteArrayHelper.wQ(AuthenticationParameters)).Append("\n").Append("msgPrivacyParameters       : ").Append(ByteArrayHelper.wQ(PrivacyParameters)).Append("\n");
 					}
 					buf.Append("--------------------------------\n");
             
@@ -576,7 +576,7 @@ namespace Records
 					}
 					else
 					{ //use authoritative engine ID
-						buf.Append("contextEngineID: ").Append(ByteArrayHelper.wQ(securityModel.K)).Append("\n");
+						buf.Append("contextEngineID: ").Append(ByteArrayHelper.wQ(securityModel.EngineId)).Append("\n");
 					}
 					buf.Append("contextName : ").Append(ByteArrayHelper.wB(ContextName)).Append("\n");
 
@@ -903,7 +903,7 @@ namespace Records
 					{
 						try
 						{ //try the packet again
-							if(securityModel.H == 2 || securityModel.H == 4 || securityModel.H == 5)
+							if(securityModel.PrivProtocol == 2 || securityModel.PrivProtocol == 4 || securityModel.PrivProtocol == 5)
 							{
 								byte[] b1 = ByteArrayHelper.wg(EngineBoots);
 								byte[] b2 = ByteArrayHelper.wg(EngineTime);
@@ -935,10 +935,10 @@ namespace Records
 							}
 							catch(EngineException exc)
 							{
-								if(tryAlternateKey && (securityModel.H == 4 || securityModel.H == 5))
+								if(tryAlternateKey && (securityModel.PrivProtocol == 4 || securityModel.PrivProtocol == 5))
 								{//test the alternative algorithm (Blumenthal vs. Reeder)
 									scopedPdu = messageBuffer.GetElement(3);
-									securityModel.gol = !securityModel.gol;
+									securityModel.LocalizedKeyExtension = !securityModel.LocalizedKeyExtension;
 									byte[] b1 = ByteArrayHelper.wg(EngineBoots);
 									byte[] b2 = ByteArrayHelper.wg(EngineTime);
 									
@@ -1091,7 +1091,7 @@ namespace Records
 			
 					p = abu.ReadBytes(3);
 					
-					securityModel.D = p;
+					securityModel.UserName = p;
 					AuthenticationParameters = abu.ReadBytes(4); //authentication params
 					PrivacyParameters = abu.ReadBytes(5); //privacy params
 

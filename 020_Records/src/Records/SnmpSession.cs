@@ -134,7 +134,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 		for (int index=0; index<100; index++) {
 			EngineEntries[index] = new CryptoProvider();
-			EngineEntries[index].gpc = this;
+			EngineEntries[index].Session = this;
 		}
 
 		UnsupportedSecLevelCount = 0;
@@ -584,11 +584,11 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			else DecryptLogPackets = setting.GetBoolValue();
 		}
 		else if (setting.IsNamed("DerivedKeyCacheSize")) {
-			if (setting.IsQuery()) return CryptoProviderBase.gpb.n().ToString();
-			else CryptoProviderBase.gpb.Y(setting.GetIntValue());
+			if (setting.IsQuery()) return CryptoProviderBase.KeyCache.n().ToString();
+			else CryptoProviderBase.KeyCache.Y(setting.GetIntValue());
 		}
 		else if (setting.IsNamed("DerivedKeyCacheStatus") && setting.IsQuery()) {
-			return CryptoProviderBase.gpb.s();
+			return CryptoProviderBase.KeyCache.s();
 		}
 		else if (setting.IsNamed("InterruptOnSocketError")) {
 			if (!setting.IsQuery()) {
@@ -725,9 +725,9 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	internal int FindEngineIndex(byte[] engineId) {
 		int index = 0;
 		while (index<100) {
-			if (EngineEntries[index].K.Length == 0) {
+			if (EngineEntries[index].EngineId.Length == 0) {
 				// empty slot
-			}else if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
+			}else if (ByteArrayHelper.Y(EngineEntries[index].EngineId, engineId)) {
 				return index;
 			}
 
@@ -740,10 +740,10 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	internal int FindUserIndex(byte[] engineId, byte[] user) {
 		int index = 0;
 		while (index<100) {
-			if (EngineEntries[index].K.Length == 0) {
+			if (EngineEntries[index].EngineId.Length == 0) {
 				// empty slot
-			}else if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
-				if (ByteArrayHelper.Y(EngineEntries[index].D, user)) {
+			}else if (ByteArrayHelper.Y(EngineEntries[index].EngineId, engineId)) {
+				if (ByteArrayHelper.Y(EngineEntries[index].UserName, user)) {
 					return index;
 				}
 			}
@@ -756,7 +756,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 	internal int NextEngineSlot() {
 		for (int index=0; index<100; index++) {
-			if (EngineEntries[index].K.Length == 0) {
+			if (EngineEntries[index].EngineId.Length == 0) {
 				return index;
 			}
 		}
@@ -771,7 +771,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	public void AddEngine(byte[] engineId, int engineBoots, int engineTime) {
 		for (int index = 0; index < 100; index++)
 		{
-			if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
+			if (ByteArrayHelper.Y(EngineEntries[index].EngineId, engineId)) {
 				throw new EngineException(324, "Engine already exists.");
 			}
 		}
@@ -800,25 +800,25 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		if (engineIndex == -1) {
 			throw new EngineException(324, "Engine does not exist.");
 		}
-		if (EngineEntries[engineIndex].D.Length == 0) {
-			EngineEntries[engineIndex].D = ByteArrayHelper.A(ByteArrayHelper.wu(user));
+		if (EngineEntries[engineIndex].UserName.Length == 0) {
+			EngineEntries[engineIndex].UserName = ByteArrayHelper.A(ByteArrayHelper.wu(user));
 			EngineEntries[engineIndex].SetCredentials(engineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
 		}else {
 			
 			// A second user of a known engine takes a new slot and copies the engine time, because
 			// each slot holds one engine and one user.
-			long engineTime = EngineEntries[engineIndex].gon;
+			long engineTime = EngineEntries[engineIndex].EngineClockOffset;
 			int slot = NextEngineSlot();
-			EngineEntries[slot].gon = engineTime;
+			EngineEntries[slot].EngineClockOffset = engineTime;
 
-			EngineEntries[slot].D = ByteArrayHelper.A(ByteArrayHelper.wu(user));
+			EngineEntries[slot].UserName = ByteArrayHelper.A(ByteArrayHelper.wu(user));
 			EngineEntries[slot].SetCredentials(engineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
 		}
 	}
 
 	public void ResetEngineUsers(byte[] engineId) {
 		for (int index=0; index<100; index++) {
-			if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
+			if (ByteArrayHelper.Y(EngineEntries[index].EngineId, engineId)) {
 				EngineEntries[index].Clear();
 			}
 		}
@@ -826,7 +826,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 	public void ResetUserState(string user, byte[] engineId) {
 		for (int index=0; index<100; index++) {
-			if (ByteArrayHelper.Y(EngineEntries[index].K, engineId) && ByteArrayHelper.Y(EngineEntries[index].D, ByteArrayHelper.wu(user))) {
+			if (ByteArrayHelper.Y(EngineEntries[index].EngineId, engineId) && ByteArrayHelper.Y(EngineEntries[index].UserName, ByteArrayHelper.wu(user))) {
 				EngineEntries[index].Clear();
 			}
 		}
@@ -870,48 +870,48 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	}
 
 	public string GetSecurityName() {
-		return ByteArrayHelper.wE(SendPacket.securityModel.D);
+		return ByteArrayHelper.wE(SendPacket.securityModel.UserName);
 	}
 
 	public void SetSecurityName(string user) {
-		SendPacket.securityModel.D = ByteArrayHelper.wu(user);
+		SendPacket.securityModel.UserName = ByteArrayHelper.wu(user);
 	}
 
 	public string GetAuthPassword() {
-		return ByteArrayHelper.wE(SendPacket.securityModel.gok);
+		return ByteArrayHelper.wE(SendPacket.securityModel.AuthPassword);
 	}
 
 	public virtual void SetAuthPassword(string password) {
-		SendPacket.securityModel.gok = ByteArrayHelper.wu(password);
+		SendPacket.securityModel.AuthPassword = ByteArrayHelper.wu(password);
 	}
 
 	public string GetPrivPassword() {
-		return ByteArrayHelper.wE(SendPacket.securityModel.R);
+		return ByteArrayHelper.wE(SendPacket.securityModel.PrivPassword);
 	}
 
 	public virtual void SetPrivPassword(string password) {
-		SendPacket.securityModel.R = ByteArrayHelper.wu(password);
+		SendPacket.securityModel.PrivPassword = ByteArrayHelper.wu(password);
 	}
 
 	public int GetAuthProtocol() {
 		// Protocol 0 is reported as 1.
-		if (SendPacket.securityModel.a == 0) {
+		if (SendPacket.securityModel.ConfiguredAuthProtocol == 0) {
 			return 1;
 		}
 
-		return SendPacket.securityModel.a;
+		return SendPacket.securityModel.ConfiguredAuthProtocol;
 	}
 
 	public virtual void SetAuthProtocol(int protocol) {
-		SendPacket.securityModel.a = protocol;
+		SendPacket.securityModel.ConfiguredAuthProtocol = protocol;
 	}
 
 	public int GetPrivProtocol() {
-		return SendPacket.securityModel.H;
+		return SendPacket.securityModel.PrivProtocol;
 	}
 
 	public virtual void SetPrivProtocol(int protocol) {
-		SendPacket.securityModel.H = protocol;
+		SendPacket.securityModel.PrivProtocol = protocol;
 	}
 
 	internal byte[] GetContextName() {
@@ -1049,10 +1049,10 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
             {
                 // Stored passwords are replaced with a one-byte placeholder, so the slot still
                 // reads as "has a password" while the text is gone.
-                if (EngineEntries[index].gok.Length != 0)
-                    EngineEntries[index].gok = new byte[1];
-                if (EngineEntries[index].R.Length != 0)
-                    EngineEntries[index].R = new byte[1];
+                if (EngineEntries[index].AuthPassword.Length != 0)
+                    EngineEntries[index].AuthPassword = new byte[1];
+                if (EngineEntries[index].PrivPassword.Length != 0)
+                    EngineEntries[index].PrivPassword = new byte[1];
             }
         }
     }
@@ -1069,7 +1069,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 	public void SendSecureRequest() {
 		SetSnmpVersionCode(3);
-		ExecuteAction(((SendPacket.securityModel.gok.Length != 0)) ? 9 :8);
+		ExecuteAction(((SendPacket.securityModel.AuthPassword.Length != 0)) ? 9 :8);
 	}
 
 	public void SendInformRequest(int nonRepeaters, int maxRepetitions) {
@@ -1163,7 +1163,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			// A signed secure request with no known remote engine first runs a discovery (action
 			// 8). If discovery yields an engine time, the nonzero RemoteEngineTime ends this call
 			// without sending action 9 itself.
-			if (action == 9 && SendPacket.securityModel.gok.Length != 0 && RemoteEngineId.Length == 0) {
+			if (action == 9 && SendPacket.securityModel.AuthPassword.Length != 0 && RemoteEngineId.Length == 0) {
 				// Discovery needs a blocking wait for the report, so a zero timeout cannot
 				// complete it.
 				if (((ISnmpTimeoutSource) this).GetTimeout() == 0) {
@@ -1313,16 +1313,16 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		int index = 0;
 		while (index < 100)
 		{
-			if (EngineEntries[index].K.Length != 0) {
-				if (user == null || user.Equals(ByteArrayHelper.wE(EngineEntries[index].D))) {
+			if (EngineEntries[index].EngineId.Length != 0) {
+				if (user == null || user.Equals(ByteArrayHelper.wE(EngineEntries[index].UserName))) {
 
-					Int64 time = (EngineEntries[index].gon+ByteArrayHelper.X());
+					Int64 time = (EngineEntries[index].EngineClockOffset+ByteArrayHelper.X());
 					// Boots are the high 32 bits, as the message header takes them, and the time the low
 					// bits. Example: 2^32 + 5 gives high 1 and low 5.
 					int high = (int) (time >> 32);
 					int low = (int) (time & 2147483647);
 
-					OnEngineUserNotify(EngineEntries[index].K, high, low, ByteArrayHelper.wE(EngineEntries[index].D), CryptoProviderBase.AuthProtocolName(EngineEntries[index].a), ByteArrayHelper.wE(EngineEntries[index].gok), CryptoProviderBase.PrivProtocolName(EngineEntries[index].H), ByteArrayHelper.wE(EngineEntries[index].R));
+					OnEngineUserNotify(EngineEntries[index].EngineId, high, low, ByteArrayHelper.wE(EngineEntries[index].UserName), CryptoProviderBase.AuthProtocolName(EngineEntries[index].ConfiguredAuthProtocol), ByteArrayHelper.wE(EngineEntries[index].AuthPassword), CryptoProviderBase.PrivProtocolName(EngineEntries[index].PrivProtocol), ByteArrayHelper.wE(EngineEntries[index].PrivPassword));
 				}
 			}
 
@@ -1360,7 +1360,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		// Missing or differing engine IDs give ResultCode 4 (unknown engine). The expected ID is
 		// the remote engine for responses, traps and reports, and the local engine for requests
 		// and informs.
-		if (!(message.securityModel.K.Length != 0 && expectedEngineId != null && expectedEngineId.Length != 0)||!ByteArrayHelper.Y(message.securityModel.K, expectedEngineId)) {
+		if (!(message.securityModel.EngineId.Length != 0 && expectedEngineId != null && expectedEngineId.Length != 0)||!ByteArrayHelper.Y(message.securityModel.EngineId, expectedEngineId)) {
 			message.ResultCode = 4;
 			return true;
 		}
@@ -1370,15 +1370,15 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			// the message time is zero, or differs from the local view by more than TimeWindow in
 			// either direction. Example: TimeWindow 150 and local time 1000 accept message times
 			// 850 to 1150.
-			if (!(message.securityModel.gon != 0 && message.securityModel.gon + TimeWindow >= localTime) || (localTime + TimeWindow) < message.securityModel.gon) {
+			if (!(message.securityModel.EngineClockOffset != 0 && message.securityModel.EngineClockOffset + TimeWindow >= localTime) || (localTime + TimeWindow) < message.securityModel.EngineClockOffset) {
 				message.ResultCode = 2;
 				return true;
 			}
 
-			if (ByteArrayHelper.Y(message.securityModel.K, expectedEngineId)) {
+			if (ByteArrayHelper.Y(message.securityModel.EngineId, expectedEngineId)) {
 				// A time of zero means "not yet synchronised" elsewhere, so a real zero is stored
 				// as 1 to keep the engine marked as known.
-				RemoteEngineTime = message.securityModel.gon;
+				RemoteEngineTime = message.securityModel.EngineClockOffset;
 				if (RemoteEngineTime == 0)
 					RemoteEngineTime += 1;
 			}
@@ -1410,17 +1410,17 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 		// VarBindIndex is the matching user slot. VarBindLimit starts the same and, for an unknown
 		// user, falls back to the engine-only slot. A value of -1 means the engine is unknown too.
-		message.VarBindIndex = FindUserIndex(message.securityModel.K, message.securityModel.D);
+		message.VarBindIndex = FindUserIndex(message.securityModel.EngineId, message.securityModel.UserName);
 		message.VarBindLimit = message.VarBindIndex;
 		if (message.VarBindIndex > - 1) {
-			Int64 engineTime = message.securityModel.gon;
+			Int64 engineTime = message.securityModel.EngineClockOffset;
 			// Copying the stored user into the message overwrites the engine time, so the time
 			// from the packet is saved and restored around the copy.
 			message.securityModel.CopyFrom(EngineEntries[message.VarBindIndex]);
-			message.securityModel.gon = engineTime;
-			if (EngineEntries[message.VarBindIndex].gok.Length != 0) {
+			message.securityModel.EngineClockOffset = engineTime;
+			if (EngineEntries[message.VarBindIndex].AuthPassword.Length != 0) {
 				message.DecryptionState +=1;
-				if (EngineEntries[message.VarBindIndex].R.Length != 0) {
+				if (EngineEntries[message.VarBindIndex].PrivPassword.Length != 0) {
 					// During a signed discovery (action 9), an unencrypted report from a user that
 					// has a privacy password stays at level 1 instead of demanding decryption.
 					if (!(encrypted) && PendingAction == 9) {
@@ -1433,7 +1433,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		}else {
 			// A non-empty user other than "initial" that is not in the table is rejected (-1),
 			// except in role 1, where unknown users are accepted at the level the packet claims.
-			if (message.securityModel.D.Length != 0 && !(ByteArrayHelper.wB(message.securityModel.D).Equals("initial")) && !(Role == 1)) {
+			if (message.securityModel.UserName.Length != 0 && !(ByteArrayHelper.wB(message.securityModel.UserName).Equals("initial")) && !(Role == 1)) {
 				message.DecryptionState =  -1;
 			}else if (authenticated) {
 				message.DecryptionState +=1;
@@ -1443,13 +1443,13 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 				}
 			}
 
-			message.VarBindLimit = FindEngineIndex(message.securityModel.K);
+			message.VarBindLimit = FindEngineIndex(message.securityModel.EngineId);
 
 		}
 
 		// packetSecurityLevel reflects what the packet claims. DecryptionState reflects what will
 		// be enforced, and the hook below may still change it.
-		if (message.securityModel.D.Length != 0 && !(ByteArrayHelper.wB(message.securityModel.D).Equals("initial")) && !(Role == 1)) {
+		if (message.securityModel.UserName.Length != 0 && !(ByteArrayHelper.wB(message.securityModel.UserName).Equals("initial")) && !(Role == 1)) {
 			packetSecurityLevel =  -1;
 		} else {
 
@@ -1464,24 +1464,24 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		}
 
 		int[] securityLevel = new int[]{message.DecryptionState};
-		string user = ByteArrayHelper.wE(message.securityModel.D);
+		string user = ByteArrayHelper.wE(message.securityModel.UserName);
 		// The hook is skipped for an empty user unless GetEmptyUserSecurityLevel is set.
 		if (user.Length > 0 || getEmptyUserSecurityLevel) {
-			OnSecurityLevelCheck(user, message.securityModel.K, securityLevel);
+			OnSecurityLevelCheck(user, message.securityModel.EngineId, securityLevel);
 			message.DecryptionState = securityLevel[0];
 		}
 
 		if (message.DecryptionState >= 1) {
-			string[] password = new string[]{ByteArrayHelper.wE(message.securityModel.gok)};
-			int[] protocol = new int[]{message.securityModel.a};
-			this.OnUserCredentialLookup(1, ByteArrayHelper.wE(message.securityModel.D), message.securityModel.K, password, protocol);
+			string[] password = new string[]{ByteArrayHelper.wE(message.securityModel.AuthPassword)};
+			int[] protocol = new int[]{message.securityModel.ConfiguredAuthProtocol};
+			this.OnUserCredentialLookup(1, ByteArrayHelper.wE(message.securityModel.UserName), message.securityModel.EngineId, password, protocol);
 			// Only protocol values 0 to 4 returned by the hook are applied. Anything else keeps
 			// the current protocol.
 			if (protocol[0] >= 0 && protocol[0] <= 4) {
-				message.securityModel.a = protocol[0];
+				message.securityModel.ConfiguredAuthProtocol = protocol[0];
 			}
 
-			if (!(ByteArrayHelper.wE(message.securityModel.gok).Equals(password[0]))) {
+			if (!(ByteArrayHelper.wE(message.securityModel.AuthPassword).Equals(password[0]))) {
 				message.securityModel.SetAuthPassword(ByteArrayHelper.wu(password[0]));
 				// A password changed by the hook is written back to the stored user so later
 				// packets reuse it.
@@ -1491,16 +1491,16 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			}
 
 			if (message.DecryptionState >= 2) {
-				password = new string[]{ByteArrayHelper.wE(message.securityModel.R)};
-				protocol = new int[]{message.securityModel.H};
-				this.OnUserCredentialLookup(2, ByteArrayHelper.wE(message.securityModel.D), message.securityModel.K, password, protocol);
+				password = new string[]{ByteArrayHelper.wE(message.securityModel.PrivPassword)};
+				protocol = new int[]{message.securityModel.PrivProtocol};
+				this.OnUserCredentialLookup(2, ByteArrayHelper.wE(message.securityModel.UserName), message.securityModel.EngineId, password, protocol);
 				// For privacy, only values 1 to 5 are applied. 0 is not, so the hook cannot switch
 				// encryption off here.
 				if (protocol[0] == 1 || protocol[0] == 2 || protocol[0] == 3 || protocol[0] == 4 || protocol[0] == 5) {
-					message.securityModel.H = protocol[0];
+					message.securityModel.PrivProtocol = protocol[0];
 				}
 
-				if (!(ByteArrayHelper.wE(message.securityModel.R).Equals(password[0]))) {
+				if (!(ByteArrayHelper.wE(message.securityModel.PrivPassword).Equals(password[0]))) {
 					message.securityModel.SetPrivPassword(ByteArrayHelper.wu(password[0]));
 					if (message.VarBindIndex > - 1) {
 						EngineEntries[message.VarBindIndex].CopyFrom(message.securityModel);
@@ -1514,7 +1514,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			case 1:
 				// Level 2 needs a privacy password or a raw EncryptionKey, and the packet itself
 				// must be encrypted.
-				if (message.DecryptionState == 2 && ((message.securityModel.R.Length == 0 && EncryptionKey.Length == 0) || !(encrypted))) {
+				if (message.DecryptionState == 2 && ((message.securityModel.PrivPassword.Length == 0 && EncryptionKey.Length == 0) || !(encrypted))) {
 					UnsupportedSecLevelCount +=1;
 					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.1.0", UnsupportedSecLevelCount);
 					throw new EngineException(327, "Security level is set to 2 but no encryption password was provided.");
@@ -1522,13 +1522,13 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 				// This check also fires when the packet is unsigned but level 1 or 2 is enforced,
 				// so the "not signed" check below is reached only if this one is changed.
-				if ((message.securityModel.gok.Length == 0 && AuthenticationKey.Length == 0) || !(authenticated)) {
+				if ((message.securityModel.AuthPassword.Length == 0 && AuthenticationKey.Length == 0) || !(authenticated)) {
 					UnsupportedSecLevelCount +=1;
 					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.1.0", UnsupportedSecLevelCount);
 					throw new EngineException(309, "User authentication failed (incoming packet claims to be signed but local user credentials do not provide an authentication password).");
 				}
 
-				if (!(authenticated) && message.securityModel.gok.Length != 0 && PendingAction != 8) {
+				if (!(authenticated) && message.securityModel.AuthPassword.Length != 0 && PendingAction != 8) {
 					throw new EngineException(321, "An authenticated message was expected, but the received message is not signed.");
 				}
 
@@ -1543,7 +1543,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 				message.DefaultSecurityLevel = message.securityModel.GetVerifiedProtocol();
 
-				message.securityModel.f = message.securityModel.GetVerifiedProtocol();
+				message.securityModel.VerifiedProtocol = message.securityModel.GetVerifiedProtocol();
 				break;
 			case 0:
 				break;
@@ -1625,12 +1625,12 @@ protected internal override void OnData(string connectionId, string address, int
 			accept[0] = ReceivedPacket.VarBindLimit != -1;
 
 			if (!(ReceivedPacket.VarBindLimit < 0)) {
-				RemoteEngineId = ByteArrayHelper.A(EngineEntries[ReceivedPacket.VarBindLimit].K);
-				RemoteEngineTime = EngineEntries[ReceivedPacket.VarBindLimit].gon;
+				RemoteEngineId = ByteArrayHelper.A(EngineEntries[ReceivedPacket.VarBindLimit].EngineId);
+				RemoteEngineTime = EngineEntries[ReceivedPacket.VarBindLimit].EngineClockOffset;
 			}
 
 			if (ReceivedPacket.DecryptionState > 0) {
-				RemoteEngineId = ByteArrayHelper.A(ReceivedPacket.securityModel.K);
+				RemoteEngineId = ByteArrayHelper.A(ReceivedPacket.securityModel.EngineId);
 				accept[0] = true;
 			}
 
@@ -1638,23 +1638,23 @@ protected internal override void OnData(string connectionId, string address, int
 				accept[0] = false;
 			}
 
-			this.OnPacketAccept(ReceivedPacket.securityModel.K, (int) ReceivedPacket.securityModel.GetEngineBoots(), (int) ReceivedPacket.securityModel.GetEngineTime(), ByteArrayHelper.wE(ReceivedPacket.securityModel.D), ReceivedPacket.DecryptionState, address, port, ReceivedPacket.VarBindLimit == -1, accept);
+			this.OnPacketAccept(ReceivedPacket.securityModel.EngineId, (int) ReceivedPacket.securityModel.GetEngineBoots(), (int) ReceivedPacket.securityModel.GetEngineTime(), ByteArrayHelper.wE(ReceivedPacket.securityModel.UserName), ReceivedPacket.DecryptionState, address, port, ReceivedPacket.VarBindLimit == -1, accept);
 			
 			if (accept[0]) {
 				ReceivedPacket.ResultCode = 0;
 				if (!(ReceivedPacket.VarBindLimit < 0)) {
 
-					EngineEntries[ReceivedPacket.VarBindLimit].gon = ReceivedPacket.securityModel.gon;
+					EngineEntries[ReceivedPacket.VarBindLimit].EngineClockOffset = ReceivedPacket.securityModel.EngineClockOffset;
 				}else {
 					// An accepted packet from an unknown engine adds it. An authenticated unknown
 					// user is added too, so later packets find it in the table.
-					AddEngine(ReceivedPacket.securityModel.K, (int) ReceivedPacket.securityModel.GetEngineBoots(), (int) ReceivedPacket.securityModel.GetEngineTime());
+					AddEngine(ReceivedPacket.securityModel.EngineId, (int) ReceivedPacket.securityModel.GetEngineBoots(), (int) ReceivedPacket.securityModel.GetEngineTime());
 				}
 
 				if (ReceivedPacket.DecryptionState > 0) {
 					if (ReceivedPacket.VarBindIndex == -1) {
 
-						this.AddUser(ByteArrayHelper.wE(ReceivedPacket.securityModel.D), ReceivedPacket.securityModel.K, ReceivedPacket.securityModel.a, ByteArrayHelper.wE(ReceivedPacket.securityModel.gok), ReceivedPacket.securityModel.H, ByteArrayHelper.wE(ReceivedPacket.securityModel.R));
+						this.AddUser(ByteArrayHelper.wE(ReceivedPacket.securityModel.UserName), ReceivedPacket.securityModel.EngineId, ReceivedPacket.securityModel.ConfiguredAuthProtocol, ByteArrayHelper.wE(ReceivedPacket.securityModel.AuthPassword), ReceivedPacket.securityModel.PrivProtocol, ByteArrayHelper.wE(ReceivedPacket.securityModel.PrivPassword));
 					}
 				}
 			}
@@ -1687,14 +1687,14 @@ protected internal override void OnData(string connectionId, string address, int
 					RejectPacket(data, address, port, 318, "SNMP V3 MessageId mismatch.");
 					return;
 				}
-				if (SendPacket.securityModel.D.Length != 0 && ReceivedPacket.securityModel.D.Length != 0) {
-					if (!ByteArrayHelper.Y(SendPacket.securityModel.D, ReceivedPacket.securityModel.D)) {
+				if (SendPacket.securityModel.UserName.Length != 0 && ReceivedPacket.securityModel.UserName.Length != 0) {
+					if (!ByteArrayHelper.Y(SendPacket.securityModel.UserName, ReceivedPacket.securityModel.UserName)) {
 						RejectPacket(data, address, port, 318, "SNMP V3 User mismatch.");
 						return;
 					}
 				}
-				if (SendPacket.securityModel.K.Length != 0 && ReceivedPacket.securityModel.K.Length != 0) {
-					if (!ByteArrayHelper.Y(SendPacket.securityModel.K, ReceivedPacket.securityModel.K)) {
+				if (SendPacket.securityModel.EngineId.Length != 0 && ReceivedPacket.securityModel.EngineId.Length != 0) {
+					if (!ByteArrayHelper.Y(SendPacket.securityModel.EngineId, ReceivedPacket.securityModel.EngineId)) {
 						RejectPacket(data, address, port, 318, "SNMP V3 EngineId mismatch.");
 						return;
 					}
@@ -1781,7 +1781,7 @@ protected internal override void OnData(string connectionId, string address, int
 			// engine also get an unknown-engine report, not just get requests.
 			if (message.PduType == 160 || ignoreDiscoveryRequestType && (message.PduType == 161 || message.PduType == 165)) {
 				bool[] respond = new bool[]{ (message.MessageFlags & 4) != 0 };
-				OnUnknownEngineId(message.securityModel.K, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, respond);
+				OnUnknownEngineId(message.securityModel.EngineId, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, respond);
 				if (respond[0] == true) {
 					responseType = 10;
 					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.4.0", 0);
@@ -1803,13 +1803,13 @@ protected internal override void OnData(string connectionId, string address, int
 
 			if (message.PduType == 168) {
 				bool[] discovering = new bool[]{ PendingAction == 8 };
-				this.OnReportEngineId(message.securityModel.K, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port);
+				this.OnReportEngineId(message.securityModel.EngineId, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port);
 				if (discovering[0]) {
-					RemoteEngineId = ByteArrayHelper.A(message.securityModel.K);
+					RemoteEngineId = ByteArrayHelper.A(message.securityModel.EngineId);
 					// Single-step discovery takes the engine time straight from the first report
 					// when boots is positive, skipping the second round trip.
-					if (AllowSingleStepDiscovery && message.securityModel.gom > 0) {
-						RemoteEngineTime = message.securityModel.gon;
+					if (AllowSingleStepDiscovery && message.securityModel.EngineBoots > 0) {
+						RemoteEngineTime = message.securityModel.EngineClockOffset;
 						if (RemoteEngineTime == 0)
 							RemoteEngineTime += 1;
 					}
@@ -1826,7 +1826,7 @@ protected internal override void OnData(string connectionId, string address, int
 			// report (action 10) when the reportable flag allows it.
 			if (!(message.PduType != 160 && message.PduType != 161) || message.PduType == 163) {
 				bool[] respond = new bool[]{ (message.MessageFlags & 4) != 0 };
-				this.OnNotInTimeWindow(message.securityModel.K, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, respond);
+				this.OnNotInTimeWindow(message.securityModel.EngineId, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, respond);
 				if (respond[0] == true) {
 					responseType = 10;
 					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.2.0", 0);
@@ -1851,9 +1851,9 @@ protected internal override void OnData(string connectionId, string address, int
 			// the same result as &&.
 			if (message.PduType == 168 || !checkDiscoverResponseMessageType & secureDiscoveryResponse) {
 				bool[] discovering = new bool[]{ PendingAction == 9 };
-				this.OnDiscoveryReportReceived(message.securityModel.K, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port);
+				this.OnDiscoveryReportReceived(message.securityModel.EngineId, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port);
 				if (discovering[0]) {
-					RemoteEngineTime = message.securityModel.gon;
+					RemoteEngineTime = message.securityModel.EngineClockOffset;
 					if (RemoteEngineTime == 0)
 						RemoteEngineTime += 1;
 				}
@@ -1874,26 +1874,26 @@ protected internal override void OnData(string connectionId, string address, int
 		// PDU type 0 matches no case, so when an error is pending no receive hook runs.
 		switch(deliver ? message.PduType : 0) {
 			case 160:
-				OnGetRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				OnGetRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
 				break;
 			case 161:
-				this.OnGetNextRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				this.OnGetNextRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
 				break;
 			case 162:
-				OnResponseReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex[0], errorStatus[0], ErrorStatusName(errorStatus[0]));
+				OnResponseReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, errorIndex[0], errorStatus[0], ErrorStatusName(errorStatus[0]));
 				break;
 			case 166:
-				this.OnInformRequestReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				this.OnInformRequestReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
 				break;
 			case 163:
-				OnSetRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				OnSetRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
 				break;
 			case 165:
-				OnGetBulkRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, message.NonRepeaters, message.MaxRepetitions, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				OnGetBulkRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, message.NonRepeaters, message.MaxRepetitions, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
 				break;
 			case 168:
 				
-				OnReportReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex[0], errorStatus[0], ErrorStatusName(errorStatus[0]));
+				OnReportReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, errorIndex[0], errorStatus[0], ErrorStatusName(errorStatus[0]));
 
 				// Error reports from the peer are turned into exceptions by checking the OID of
 				// the first varbind.
@@ -1921,7 +1921,7 @@ protected internal override void OnData(string connectionId, string address, int
 				break;
 			case 164:
 			case 167:
-				this.OnTrapV2Received(message.GetRequestId(), MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, message.GetTrapOid(), message.GetSysUpTime(), message.GetTrapAgentAddress(), address, port);
+				this.OnTrapV2Received(message.GetRequestId(), MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, message.GetTrapOid(), message.GetSysUpTime(), message.GetTrapAgentAddress(), address, port);
 				message.ErrorStatus = 0;
 				break;
 		}
