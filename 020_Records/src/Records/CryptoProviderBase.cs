@@ -262,23 +262,23 @@ internal abstract class CryptoProviderBase {
 	}
 }
 
-// Written from its callers: the cache of password hashes (DerivedKeyCacheSize n/Y, DerivedKeyCacheStatus s); the
+// Written from its callers: the cache of password hashes (DerivedKeyCacheSize GetSize/SetSize, DerivedKeyCacheStatus GetStatus); the
 // oldest hash goes when it is full.
 internal sealed class DerivedKeyCache {
 	private readonly Dictionary<string, byte[]> hashes = new Dictionary<string, byte[]>();
 	private readonly Queue<string> order = new Queue<string>();
 	private int size = 16;
 
-	public int n() { return size; }
+	public int GetSize() { return size; }
 
-	public void Y(int newSize) {
+	public void SetSize(int newSize) {
 		lock (hashes) {
 			size = newSize;
 			Trim();
 		}
 	}
 
-	public string s() {
+	public string GetStatus() {
 		lock (hashes) return hashes.Count + "/" + size;
 	}
 

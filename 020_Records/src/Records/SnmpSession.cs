@@ -584,11 +584,11 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			else DecryptLogPackets = setting.GetBoolValue();
 		}
 		else if (setting.IsNamed("DerivedKeyCacheSize")) {
-			if (setting.IsQuery()) return CryptoProviderBase.KeyCache.n().ToString();
-			else CryptoProviderBase.KeyCache.Y(setting.GetIntValue());
+			if (setting.IsQuery()) return CryptoProviderBase.KeyCache.GetSize().ToString();
+			else CryptoProviderBase.KeyCache.SetSize(setting.GetIntValue());
 		}
 		else if (setting.IsNamed("DerivedKeyCacheStatus") && setting.IsQuery()) {
-			return CryptoProviderBase.KeyCache.s();
+			return CryptoProviderBase.KeyCache.GetStatus();
 		}
 		else if (setting.IsNamed("InterruptOnSocketError")) {
 			if (!setting.IsQuery()) {
