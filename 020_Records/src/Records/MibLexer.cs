@@ -45,8 +45,8 @@ namespace Records {
         internal void Load(string path) {
             FileProbe probe;
             probe = new FileProbe(path);
-            this.directoryPath = probe.B() + FileProbe.U();
-            this.fileName = probe.X();
+            this.directoryPath = probe.GetDirectory() + FileProbe.GetSeparator();
+            this.fileName = probe.GetFileName();
         }
         internal static bool IsWhitespace(int value) {
             char c;
@@ -85,7 +85,7 @@ namespace Records {
         /// </summary>
         internal string EndCapture() {
             string captured;
-            captured = Capture != null?Capture.C() : "";
+            captured = Capture != null?Capture.GetText() : "";
             Capture = null;
             return captured;
         }
@@ -95,7 +95,7 @@ namespace Records {
         /// </summary>
         internal int NextToken(OidBuilder builder) {
             LastToken = ScanToken(builder);
-            PushedBackToken = builder.C();
+            PushedBackToken = builder.GetText();
             return LastToken;
         }
         /// <summary>
@@ -106,11 +106,11 @@ namespace Records {
             char c;
             bool startsWithColon;
             try {
-                builder.i(0);
+                builder.SetLength(0);
                 // A pushed-back token is returned as is, so NextToken followed by ScanToken yields
                 // the same token twice.
                 if (PushedBackToken != null) {
-                    builder.Jk(PushedBackToken);
+                    builder.Append(PushedBackToken);
                     PushedBackToken = null;
                     return LastToken;
                 }
@@ -124,9 +124,9 @@ namespace Records {
                     if (!IsWhitespace(c)) {
                         break;
                     }
-                    c = (char)Source.tR();
+                    c = (char)Source.ReadChar();
                     if (Capture != null) {
-                        Capture.Jk(c);
+                        Capture.Append(c);
                     }
                     Position++;
                 }
@@ -134,9 +134,9 @@ namespace Records {
                 // and an unterminated string ends as -1.
                 if (c == '"') {
                     while (true) {
-                        c = (char)Source.tR();
+                        c = (char)Source.ReadChar();
                         if (Capture != null) {
-                            Capture.Jk(c);
+                            Capture.Append(c);
                         }
                         Position++;
                         if (c == 65535) {
@@ -149,23 +149,23 @@ namespace Records {
                             lookahead = ' ';
                             return 136;
                         }
-                        builder.Jk(c);
+                        builder.Append(c);
                     }
                 }
                 // A single '-' stays in builder and falls through to word scanning, so "-5"
                 // becomes one token; "--" starts a comment running to end of line.
                 if (c == '-') {
-                    builder.Jk(c);
-                    c = (char)Source.tR();
+                    builder.Append(c);
+                    c = (char)Source.ReadChar();
                     if (Capture != null) {
-                        Capture.Jk(c);
+                        Capture.Append(c);
                     }
                     Position++;
                     if (c == '-') {
                         while (true) {
-                            c = (char)Source.tR();
+                            c = (char)Source.ReadChar();
                             if (Capture != null) {
-                                Capture.Jk(c);
+                                Capture.Append(c);
                             }
                             Position++;
                             if (c == 65535) {
@@ -189,8 +189,8 @@ namespace Records {
                     if (!(!IsWhitespace(c) && c != '(' && c != ')' && c != '{' && c != '}' && c != ',' && c != ';') || (startsWithColon?lookahead == '=' : c == ':')) {
                         // A delimiter met with nothing collected is itself the token, such as "{"
                         // or ","; otherwise it is kept in lookahead for the next call.
-                        if (!IsWhitespace(c) && builder.W() == 0) {
-                            builder.Jk(c);
+                        if (!IsWhitespace(c) && builder.GetLength() == 0) {
+                            builder.Append(c);
                             lookahead = ' ';
                         } else if (c == '\n') {
                             lookahead = ' ';
@@ -198,7 +198,7 @@ namespace Records {
                             lookahead = c;
                         }
                         object keywordCode;
-                        keywordCode = Keywords[builder.C()];
+                        keywordCode = Keywords[builder.GetText()];
                         if (keywordCode != null) {
                             int keywordToken;
                             keywordToken = (int)keywordCode;
@@ -209,27 +209,27 @@ namespace Records {
                             }
                         } else {
                             string text;
-                            text = builder.C();
+                            text = builder.GetText();
                             // A leading minus is ignored for the digit test, so "-12" yields 129
                             // like "12", while any other non-digit text yields 59.
-                            if (text.StartsWith("-", StringComparison.Ordinal)) text = SnmpConvert.Eb(text, 1);
+                            if (text.StartsWith("-", StringComparison.Ordinal)) text = SnmpConvert.SubstringFrom(text, 1);
                             return FirstNonDigitIndex(text) == -1?129 : 59;
                         }
                     } else {
-                        builder.Jk(c);
+                        builder.Append(c);
                     }
                     lookahead = c;
-                    c = (char)Source.tR();
+                    c = (char)Source.ReadChar();
                     if (Capture != null) {
-                        Capture.Jk(c);
+                        Capture.Append(c);
                     }
                     Position++;
                     // At end of input a pending word is returned only if it is a keyword; other
                     // trailing text is dropped and -1 returned.
                     if (c == 65535) {
-                        if (builder.W() > 0) {
+                        if (builder.GetLength() > 0) {
                             object finalCode;
-                            finalCode = ArrayUtils.M(Keywords, builder.C());
+                            finalCode = ArrayUtils.M(Keywords, builder.GetText());
                             if (finalCode != null) {
                                 int finalToken;
                                 finalToken = (int)finalCode;

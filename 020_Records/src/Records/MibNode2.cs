@@ -145,7 +145,7 @@ namespace Records {
                 OidBuilder builder;
                 builder = new OidBuilder();
                 this.AppendPath(builder, node);
-                return builder.C();
+                return builder.GetText();
             }
         }
         /// <summary>
@@ -155,12 +155,12 @@ namespace Records {
         private void AppendPath(OidBuilder builder, MibNode2 node) {
             if (node.Parent != null) {
                 this.AppendPath(builder, node.Parent);
-                if (builder.W() > 0) {
-                    builder.Jk('.');
+                if (builder.GetLength() > 0) {
+                    builder.Append('.');
                 }
             }
             if (node.Name.Length > 0) {
-                builder.Jk((object)node.SubId);
+                builder.Append((object)node.SubId);
             }
         }
         /// <summary>
@@ -169,7 +169,7 @@ namespace Records {
         /// </summary>
         internal string GetValue() {
             if (Text != null) {
-                return SnmpConvert.ww(Text);
+                return SnmpConvert.Intern(Text);
             } else if (Offset == -1) return "";
             {
                 CharSource source;
@@ -180,7 +180,7 @@ namespace Records {
                 // still closed afterwards.
                 try {
                     source = new FileSource((string)this.Sources[0]);
-                    source.tJ(this.Offset);
+                    source.SeekTo(this.Offset);
                     MibLexer lexer;
                     lexer = new MibLexer(source);
                     lexer.ScanToken(builder);
@@ -189,12 +189,12 @@ namespace Records {
                 }
                 if (source != null) {
                     try {
-                        source.tx();
+                        source.Close();
                     }
                     catch (IOException) {
                     }
                 }
-                return SnmpConvert.ww(builder.C());
+                return SnmpConvert.Intern(builder.GetText());
             }
         }
         /// <summary>

@@ -153,7 +153,7 @@ namespace Records
         /// </summary>
         private int ParseModuleHeader(MibLexer lexer, OidBuilder token)
         {
-            lexer.ModuleName = token.C();
+            lexer.ModuleName = token.GetText();
             if (LoadedModules != null && LoadedModules.Contains(lexer.ModuleName))
             {
                 return -3;
@@ -218,10 +218,10 @@ namespace Records
                         case 158:
                         case 160:
                         case 186:
-                            symbols.Add(token.C());
-                            if (symbolText.W() != 0)
-                                symbolText.Jk(", ");
-                            symbolText.Jk(token);
+                            symbols.Add(token.GetText());
+                            if (symbolText.GetLength() != 0)
+                                symbolText.Append(", ");
+                            symbolText.Append(token);
                             break;
                         // On FROM, every symbol gathered since the last FROM is recorded against
                         // this module in the lexer's two parallel lists, Items and Others, which
@@ -236,10 +236,10 @@ namespace Records
                             for (int i = 0; i < symbols.Count; i++)
                             {
                                 lexer.Items.Add(symbols[i]);
-                                lexer.Others.Add(token.C());
+                                lexer.Others.Add(token.GetText());
                             }
-                            moduleName = token.C();
-                            OnImportSymbols(symbolText.C(), moduleName);
+                            moduleName = token.GetText();
+                            OnImportSymbols(symbolText.GetText(), moduleName);
                             // Imported modules are loaded before the rest of this module is
                             // parsed, so their nodes and types can be found by the clauses that
                             // follow.
@@ -294,7 +294,7 @@ namespace Records
                 }
                 for (int i = 0; i < candidates.Length; i++)
                 {
-                    if (new FileProbe(candidates[i]).M())
+                    if (new FileProbe(candidates[i]).Exists())
                     {
                         LoadMibFile(candidates[i]);
                         return;
@@ -325,7 +325,7 @@ namespace Records
             string displayHint;
             OidBuilder enumText = new OidBuilder();
             MibDefinition2 definition;
-            string label = token.C();
+            string label = token.GetText();
             code = lexer.ScanToken(token);
             switch (code)
             {
@@ -385,7 +385,7 @@ namespace Records
                     // 0 and nothing is recorded.
                     if (code == 71 && next == 59)
                     {
-                        definition = FindDefinition(lexer, token.C());
+                        definition = FindDefinition(lexer, token.GetText());
                         if (definition != null)
                         {
                             AddDefinition(lexer, label, definition.Value, definition.Description, definition.Index);
@@ -395,14 +395,14 @@ namespace Records
                     }
                     if (code == 161)
                     {
-                        displayHint = token.C();
+                        displayHint = token.GetText();
                         while ((code = lexer.ScanToken(token)) != 71)
                         {
                             if (code == -1)
                                 throw new SnmpException(1002, FormatError("Unexpected EOF", lexer));
                         }
                         if ((next = lexer.ScanToken(token)) == 59)
-                            throw new SnmpException(1001, FormatError("Unexpected label " + token.C(), lexer));
+                            throw new SnmpException(1001, FormatError("Unexpected label " + token.GetText(), lexer));
                     }
                     // next holds the base-type token that followed SYNTAX. A size or range
                     // constraint in parentheses is skipped using a depth count, and an enum list
@@ -437,11 +437,11 @@ namespace Records
                     {
                         hint = displayHint;
                     }
-                    AddDefinition(lexer, label, baseType, hint, ParseEnumValues(enumText.C()));
-                    enumText.i(0);
+                    AddDefinition(lexer, label, baseType, hint, ParseEnumValues(enumText.GetText()));
+                    enumText.SetLength(0);
                     break;
                 default:
-                    definition = FindDefinition(lexer, token.C());
+                    definition = FindDefinition(lexer, token.GetText());
                     if (definition != null)
                     {
                         AddDefinition(lexer, label, definition.Value, definition.Description, definition.Index);
@@ -696,7 +696,7 @@ namespace Records
                         throw new SnmpException(1000, FormatError("Missing quotes", lexer));
                     }
                     if (CacheDescriptions)
-                        node.Text = token.C();
+                        node.Text = token.GetText();
                     continue;
                 }
                 throw new SnmpException(1002, FormatError("Unexpected EOF", lexer));
@@ -733,13 +733,13 @@ namespace Records
                         {
                             previous = current;
                             current = new SymbolInfo();
-                            current.Module = token.C();
+                            current.Module = token.GetText();
                             current.SourceName = previous.Module;
                             parts.Add(current);
                         }
                         else
                         {
-                            current.SourceName = token.C();
+                            current.SourceName = token.GetText();
                             hasLabel = true;
                         }
                         break;
@@ -751,7 +751,7 @@ namespace Records
                         // The number in parentheses is kept only once a second label exists. For
                         // the leading parent label the number is ignored.
                         if (previous != null)
-                            current.Slot = System.Int32.Parse(token.C());
+                            current.Slot = System.Int32.Parse(token.GetText());
                         if ((code = lexer.ScanToken(token)) != 83)
                         {
                             throw new SnmpException(1000, FormatError("Missing \")\"", lexer));
@@ -765,10 +765,10 @@ namespace Records
                             current.SourceName = sourceName;
                             parts.Add(current);
                         }
-                        current.Slot = System.Int32.Parse(token.C());
+                        current.Slot = System.Int32.Parse(token.GetText());
                         break;
                     default:
-                        throw new SnmpException(1000, FormatError("Unrecognized token " + token.C(), lexer));
+                        throw new SnmpException(1000, FormatError("Unrecognized token " + token.GetText(), lexer));
                 }
             }
             return parts;
@@ -789,7 +789,7 @@ namespace Records
         {
             int code;
             OidBuilder text = new OidBuilder();
-            text.Jk("D");
+            text.Append("D");
             do
             {
                 OidBuilder label = new OidBuilder();
@@ -806,7 +806,7 @@ namespace Records
                 {
                     break;
                 }
-                text.Jk(" ").Jk(label).Jk(" ").Jk(number);
+                text.Append(" ").Append(label).Append(" ").Append(number);
                 code = lexer.ScanToken(punctuation);
                 if (code != 83)
                 {
@@ -814,7 +814,7 @@ namespace Records
                 }
                 code = lexer.ScanToken(punctuation);
             } while (code == 84);
-            result.Jk(text);
+            result.Append(text);
             return code;
         }
         /// <summary>
@@ -832,7 +832,7 @@ namespace Records
             {
                 if (end == 0)
                 {
-                    node.LeafValue = SnmpConvert.ww(SnmpConvert.O(text, 0, text.Length - 1));
+                    node.LeafValue = SnmpConvert.Intern(SnmpConvert.SubstringBetween(text, 0, text.Length - 1));
                     return;
                 }
                 end--;
@@ -842,12 +842,12 @@ namespace Records
             {
                 if (start == 0)
                 {
-                    node.LeafValue = SnmpConvert.ww(SnmpConvert.O(text, end + 1, text.Length - end - 1));
+                    node.LeafValue = SnmpConvert.Intern(SnmpConvert.SubstringBetween(text, end + 1, text.Length - end - 1));
                     return;
                 }
                 start--;
             }
-            node.LeafValue = SnmpConvert.ww(SnmpConvert.O(text, 0, start + 1));
+            node.LeafValue = SnmpConvert.Intern(SnmpConvert.SubstringBetween(text, 0, start + 1));
         }
         /// <summary>
         /// Parses an OBJECT-TYPE clause. Width holds the syntax token code, or the base type of a
@@ -875,7 +875,7 @@ namespace Records
             node.Width = code;
             if (code == 59)
             {
-                node.Definition = FindDefinition(lexer, token.C());
+                node.Definition = FindDefinition(lexer, token.GetText());
                 if (node.Definition != null)
                 {
                     node.Width = node.Definition.Value;
@@ -928,9 +928,9 @@ namespace Records
                 }
                 // An inline INTEGER enumeration becomes an anonymous definition named after the
                 // object, so the enum values and display hint can be read through Definition.
-                if (enumText.W() > 0)
+                if (enumText.GetLength() > 0)
                 {
-                    node.Definition = AddDefinition(lexer, name, 2, "", ParseEnumValues(enumText.C()));
+                    node.Definition = AddDefinition(lexer, name, 2, "", ParseEnumValues(enumText.GetText()));
                 }
             }
             else if (code == 16)
@@ -964,7 +964,7 @@ namespace Records
             code = lexer.ScanToken(token);
             if (code < 91 || code > 96)
             {
-                throw new SnmpException(1001, FormatError("Unexpected token " + token.C(), lexer));
+                throw new SnmpException(1001, FormatError("Unexpected token " + token.GetText(), lexer));
             }
             switch (code)
             {
@@ -989,12 +989,12 @@ namespace Records
             }
             if ((code = lexer.ScanToken(token)) != 100)
             {
-                throw new SnmpException(1000, FormatError("Missing token STATUS" + token.C(), lexer));
+                throw new SnmpException(1000, FormatError("Missing token STATUS" + token.GetText(), lexer));
             }
             code = lexer.ScanToken(token);
             if (code < 101 || code > 105)
             {
-                throw new SnmpException(1001, FormatError("Unexpected token " + token.C(), lexer));
+                throw new SnmpException(1001, FormatError("Unexpected token " + token.GetText(), lexer));
             }
             while ((code = lexer.ScanToken(token)) != 52)
             {
@@ -1010,11 +1010,11 @@ namespace Records
                                 throw new SnmpException(1000, FormatError("Missing quotes", lexer));
                             }
                             if (CacheDescriptions)
-                                node.Text = token.C();
+                                node.Text = token.GetText();
                             continue;
                         case 137:
                         case 146:
-                            indexText.i(0);
+                            indexText.SetLength(0);
                             if ((code = lexer.ScanToken(token)) != 80)
                             {
                                 throw new SnmpException(1000, FormatError("Missing token (", lexer));
@@ -1024,16 +1024,16 @@ namespace Records
                                 switch (code)
                                 {
                                     case 84:
-                                        indexText.Jk(',');
+                                        indexText.Append(',');
                                         break;
                                     case 139:
                                         break;
                                     default:
-                                        indexText.Jk(token);
+                                        indexText.Append(token);
                                         break;
                                 }
                             }
-                            node.Prefix = indexText.C();
+                            node.Prefix = indexText.GetText();
                             continue;
                         case 138:
                             if ((code = lexer.ScanToken(token)) != 80)
@@ -1090,12 +1090,12 @@ namespace Records
                 OidComponent2 item = new OidComponent2();
                 try
                 {
-                    item.Number = Int32.Parse(SnmpConvert.O(text, numberStart, i));
+                    item.Number = Int32.Parse(SnmpConvert.SubstringBetween(text, numberStart, i));
                 }
                 catch (Exception)
                 {
                 }
-                item.Name = SnmpConvert.O(text, nameStart, nameEnd);
+                item.Name = SnmpConvert.SubstringBetween(text, nameStart, nameEnd);
                 if (first == null)
                 {
                     first = last = item;
@@ -1226,7 +1226,7 @@ namespace Records
                             case 105:
                                 break;
                             default:
-                                throw new SnmpException(1001, FormatError("Unexpected token " + token.C(), lexer));
+                                throw new SnmpException(1001, FormatError("Unexpected token " + token.GetText(), lexer));
                         }
                         break;
                     case 111:
@@ -1235,19 +1235,19 @@ namespace Records
                         {
                             if (code == -1)
                                 throw new SnmpException(1002, FormatError("Unexpected EOF", lexer));
-                            objects += token.C();
+                            objects += token.GetText();
                         }
-                        objects += token.C();
+                        objects += token.GetText();
                         node.Alias = objects;
                         break;
                     case 135:
                         node.Offset = lexer.Position;
                         if ((code = lexer.ScanToken(token)) != 136)
                         {
-                            throw new SnmpException(1000, FormatError("Token " + token.C() + " instead of \" was found", lexer));
+                            throw new SnmpException(1000, FormatError("Token " + token.GetText() + " instead of \" was found", lexer));
                         }
                         if (CacheDescriptions)
-                            node.Text = token.C();
+                            node.Text = token.GetText();
                         break;
                 }
             }
@@ -1288,7 +1288,7 @@ namespace Records
                                 throw new SnmpException(1000, FormatError("Missing quotes", lexer));
                             }
                             if (CacheDescriptions)
-                                node.Text = token.C();
+                                node.Text = token.GetText();
                             continue;
                         default:
                             continue;
@@ -1326,7 +1326,7 @@ namespace Records
                                 throw new SnmpException(1000, FormatError("Missing quotes", lexer));
                             }
                             if (CacheDescriptions)
-                                node.Text = token.C();
+                                node.Text = token.GetText();
                             continue;
                         default:
                             continue;
@@ -1369,7 +1369,7 @@ namespace Records
                                 throw new SnmpException(1000, FormatError("Missing quotes", lexer));
                             }
                             if (CacheDescriptions)
-                                node.Text = token.C();
+                                node.Text = token.GetText();
                             continue;
                         default:
                             continue;
@@ -1397,7 +1397,7 @@ namespace Records
                         throw new SnmpException(1000, FormatError("Missing quotes", lexer));
                     }
                     if (CacheDescriptions)
-                        node.Text = token.C();
+                        node.Text = token.GetText();
                     continue;
                 }
                 throw new SnmpException(1002, FormatError("Unexpected EOF", lexer));
@@ -1423,7 +1423,7 @@ namespace Records
                         throw new SnmpException(1000, FormatError("Missing quotes", lexer));
                     }
                     if (CacheDescriptions)
-                        node.Text = token.C();
+                        node.Text = token.GetText();
                     continue;
                 }
                 OnError(1002, FormatError("Unexpected EOF", lexer));
@@ -1482,7 +1482,7 @@ namespace Records
                             throw new SnmpException(1000, FormatError("Missing quotes", lexer));
                         }
                         if (CacheDescriptions)
-                            node.Text = token.C();
+                            node.Text = token.GetText();
                         break;
                     case 201:
                         OidBuilder variables = new OidBuilder();
@@ -1493,10 +1493,10 @@ namespace Records
                                 OnError(1002, FormatError("Unexpected EOF", lexer));
                                 return;
                             }
-                            variables.Jk(token);
+                            variables.Append(token);
                         }
-                        variables.Jk(token);
-                        node.Alias = variables.C();
+                        variables.Append(token);
+                        node.Alias = variables.GetText();
                         break;
                     case 162:
                         if ((code = lexer.ScanToken(token)) == 80)
@@ -1505,7 +1505,7 @@ namespace Records
                             {
                                 throw new SnmpException(1000, FormatError("Missing label", lexer));
                             }
-                            node.ModuleName = token.C();
+                            node.ModuleName = token.GetText();
                             if ((code = lexer.ScanToken(token)) != 81)
                             {
                                 throw new SnmpException(1000, FormatError("Missing }", lexer));
@@ -1517,7 +1517,7 @@ namespace Records
                             {
                                 throw new SnmpException(1000, FormatError("Missing label", lexer));
                             }
-                            node.ModuleName = token.C();
+                            node.ModuleName = token.GetText();
                         }
                         break;
                 }
@@ -1527,7 +1527,7 @@ namespace Records
             {
                 throw new SnmpException(1001, FormatError("Unexpected token " + token + " was found", lexer));
             }
-            node.SubId = System.Int32.Parse(token.C());
+            node.SubId = System.Int32.Parse(token.GetText());
             AddTrapNode(lexer, node);
         }
         private string GetKindName(MibNode2 node)
@@ -1617,8 +1617,8 @@ namespace Records
             string module = "";
             if (separator != -1)
             {
-                module = SnmpConvert.O(name, 0, separator);
-                name = SnmpConvert.Eb(name, separator + 1);
+                module = SnmpConvert.SubstringBetween(name, 0, separator);
+                name = SnmpConvert.SubstringFrom(name, separator + 1);
             }
             return FindNode(name, module, null, null);
         }
@@ -1818,7 +1818,7 @@ namespace Records
             }
             else if (name.ToLower(CultureInfo.InvariantCulture).StartsWith("V1TRAP::".ToLower(CultureInfo.InvariantCulture), StringComparison.Ordinal))
             {
-                name = SnmpConvert.O(name, "V1TRAP::".Length, name.Length);
+                name = SnmpConvert.SubstringBetween(name, "V1TRAP::".Length, name.Length);
                 SelectTrap(name);
             }
             else
@@ -1828,7 +1828,7 @@ namespace Records
                     char c = name[i];
                     if (c != '.' && c != ':')
                     {
-                        part.Jk(c);
+                        part.Append(c);
                         if (i < name.Length - 1)
                             continue;
                         // The last character is consumed here, so i points past the end and the
@@ -1839,16 +1839,16 @@ namespace Records
                     {
                         continue;
                     }
-                    string label = part.C();
+                    string label = part.GetText();
                     if (label.StartsWith("0x", StringComparison.Ordinal) || label.StartsWith("0X", StringComparison.Ordinal))
                     {
                         hex = true;
-                        label = SnmpConvert.Eb(label, 2);
+                        label = SnmpConvert.SubstringFrom(label, 2);
                     }
                     int number = -1;
                     try
                     {
-                        number = hex ? (int)SnmpConvert.wO(label) : SnmpConvert.O(label);
+                        number = hex ? (int)SnmpConvert.ParseHexLong(label) : SnmpConvert.ParseInt(label);
                     }
                     catch (Exception)
                     {
@@ -1878,8 +1878,8 @@ namespace Records
                         }
                         // The start is found by going back over this part plus its separator. For
                         // "sys.foo" with "sys" found, the rest is ".foo".
-                        int start = i - part.W() - 1;
-                        string rest = SnmpConvert.Eb(name, start);
+                        int start = i - part.GetLength() - 1;
+                        string rest = SnmpConvert.SubstringFrom(name, start);
                         CurrentNode = new MibNode2(null, parent.Name + rest, parent.GetFullPath() + rest, 0);
                         CurrentNode.QualifiedName = parent.QualifiedName + rest;
                         CurrentNode.Modules.AddRange(parent.Modules);
@@ -1906,18 +1906,18 @@ namespace Records
             {
                 throw new SnmpException(1003, "SNMP V1 Trap \"" + name + "\" could not be located.");
             }
-            enterprise = SnmpConvert.O(name, 0, dot);
-            trap = SnmpConvert.Eb(name, dot + 1);
+            enterprise = SnmpConvert.SubstringBetween(name, 0, dot);
+            trap = SnmpConvert.SubstringFrom(name, dot + 1);
             int number = -1;
             bool hex = false;
             if (trap.StartsWith("0x", StringComparison.Ordinal) || trap.StartsWith("0X", StringComparison.Ordinal))
             {
                 hex = true;
-                trap = SnmpConvert.Eb(trap, 2);
+                trap = SnmpConvert.SubstringFrom(trap, 2);
             }
             try
             {
-                number = hex ? (int)SnmpConvert.wO(trap) : SnmpConvert.O(trap);
+                number = hex ? (int)SnmpConvert.ParseHexLong(trap) : SnmpConvert.ParseInt(trap);
             }
             catch (Exception)
             {
@@ -1978,7 +1978,7 @@ namespace Records
             {
                 try
                 {
-                    LoadMibBytes(SnmpConvert.wl(source));
+                    LoadMibBytes(SnmpConvert.GetLatin1Bytes(source));
                 }
                 catch (SnmpException ex)
                 {
@@ -2003,7 +2003,7 @@ namespace Records
                 {
                     try
                     {
-                        stream.tx();
+                        stream.Close();
                     }
                     catch (IOException)
                     {
@@ -2019,14 +2019,14 @@ namespace Records
             int end = text.IndexOf(']', 1);
             if (end < 0)
                 throw new SnmpException(1003, "Failed to find mib string identifier at the beginning of mib string.");
-            string id = SnmpConvert.O(text, 1, end);
-            text = SnmpConvert.Eb(text, end + 1);
+            string id = SnmpConvert.SubstringBetween(text, 1, end);
+            text = SnmpConvert.SubstringFrom(text, end + 1);
             if (LoadedModules != null && LoadedModules.Contains(id))
                 return;
             CharSource stream = null;
             try
             {
-                stream = new ByteStream(SnmpConvert.wu(text));
+                stream = new ByteStream(SnmpConvert.GetBytes(text));
                 if (LoadedModules != null)
                     LoadedModules.Add(id);
                 MibLexer lexer = new MibLexer(stream);
@@ -2039,7 +2039,7 @@ namespace Records
                 {
                     try
                     {
-                        stream.tx();
+                        stream.Close();
                     }
                     catch (IOException)
                     {
@@ -2072,7 +2072,7 @@ namespace Records
                 {
                     try
                     {
-                        stream.tx();
+                        stream.Close();
                     }
                     catch (IOException)
                     {
@@ -2107,7 +2107,7 @@ namespace Records
                     switch (code)
                     {
                         case -2:
-                            throw new SnmpException(1003, FormatError("Error in mib \"" + token.C() + "\"", lexer));
+                            throw new SnmpException(1003, FormatError("Error in mib \"" + token.GetText() + "\"", lexer));
                         case 51:
                             state = 1;
                             code = ParseModuleHeader(lexer, name);
@@ -2123,12 +2123,12 @@ namespace Records
                             {
                                 continue;
                             }
-                            typeName = new OidBuilder().Jk(name.C());
+                            typeName = new OidBuilder().Append(name.GetText());
                             break;
                         case 57:
-                            throw new SnmpException(1001, FormatError("Unexpected token \"" + token.C() + "\"", lexer));
+                            throw new SnmpException(1001, FormatError("Unexpected token \"" + token.GetText() + "\"", lexer));
                         case 59:
-                            name = new OidBuilder().Jk(token.C());
+                            name = new OidBuilder().Append(token.GetText());
                             break;
                         case 80:
                             int braceDepth = 1;
@@ -2145,7 +2145,7 @@ namespace Records
                             }
                             break;
                         default:
-                            throw new SnmpException(1003, FormatError("Invalid file format. Use of reserved word \"" + token.C() + "\"", lexer));
+                            throw new SnmpException(1003, FormatError("Invalid file format. Use of reserved word \"" + token.GetText() + "\"", lexer));
                     }
                 }
                 else
@@ -2168,7 +2168,7 @@ namespace Records
                             // not count as empty.
                             if (lexer.NextToken(token) == 200)
                             {
-                                macros.Add(name.C());
+                                macros.Add(name.GetText());
                                 lexer.ScanToken(token);
                                 if (lexer.ScanToken(token) != 52)
                                 {
@@ -2193,12 +2193,12 @@ namespace Records
                     switch (code)
                     {
                         case -2:
-                            throw new SnmpException(1003, FormatError("Error in mib \"" + token.C() + "\"", lexer));
+                            throw new SnmpException(1003, FormatError("Error in mib \"" + token.GetText() + "\"", lexer));
                         case 6:
-                            ParseObjectIdentifier(lexer, name.C());
+                            ParseObjectIdentifier(lexer, name.GetText());
                             break;
                         case 51:
-                            throw new SnmpException(1004, FormatError("Nested mib \"" + token.C() + "\"", lexer));
+                            throw new SnmpException(1004, FormatError("Nested mib \"" + token.GetText() + "\"", lexer));
                         case 52:
                             code = ParseTypeAssignment(lexer, name);
                             // END returned from a type assignment ends the module, and the next
@@ -2229,7 +2229,7 @@ namespace Records
                             }
                             if (isBaseType)
                             {
-                                lastDefinition = AddDefinition(lexer, typeName.C(), code, "", null);
+                                lastDefinition = AddDefinition(lexer, typeName.GetText(), code, "", null);
                             }
                             else if (code == 16 && lastObject != null && lastObject.Width == 59)
                             {
@@ -2240,18 +2240,18 @@ namespace Records
                             state = 2;
                             break;
                         case 59:
-                            name = new OidBuilder().Jk(token.C());
-                            typeName = new OidBuilder().Jk(token.C());
+                            name = new OidBuilder().Append(token.GetText());
+                            typeName = new OidBuilder().Append(token.GetText());
                             break;
                         case 80:
-                            buffer.i(0);
+                            buffer.SetLength(0);
                             if (ReadEnumList(lexer, buffer) != 81)
                             {
                                 throw new SnmpException(1003, FormatError("Bad mib", lexer));
                             }
                             if (lastDefinition != null)
                             {
-                                lastDefinition.Index = ParseEnumValues(buffer.C());
+                                lastDefinition.Index = ParseEnumValues(buffer.GetText());
                             }
                             break;
                         case 82:
@@ -2268,31 +2268,31 @@ namespace Records
                             }
                             break;
                         case 120:
-                            ParseModuleCompliance(lexer, name.C());
+                            ParseModuleCompliance(lexer, name.GetText());
                             break;
                         case 130:
-                            ParseModuleIdentity(lexer, name.C());
+                            ParseModuleIdentity(lexer, name.GetText());
                             break;
                         case 156:
-                            ParseNotificationType(lexer, name.C());
+                            ParseNotificationType(lexer, name.GetText());
                             break;
                         case 157:
-                            ParseNotificationGroup(lexer, name.C());
+                            ParseNotificationGroup(lexer, name.GetText());
                             break;
                         case 169:
-                            ParseAgentCapabilities(lexer, name.C());
+                            ParseAgentCapabilities(lexer, name.GetText());
                             break;
                         case 158:
-                            ParseTrapType(lexer, name.C());
+                            ParseTrapType(lexer, name.GetText());
                             break;
                         case 110:
-                            ParseObjectGroup(lexer, name.C());
+                            ParseObjectGroup(lexer, name.GetText());
                             break;
                         case 112:
-                            ParseObjectIdentity(lexer, name.C());
+                            ParseObjectIdentity(lexer, name.GetText());
                             break;
                         case 186:
-                            lastObject = ParseObjectType(lexer, name.C());
+                            lastObject = ParseObjectType(lexer, name.GetText());
                             break;
                         case 136:
                             if (lexer.ScanToken(token) == 202 && lexer.ScanToken(token) == 136)
@@ -2305,7 +2305,7 @@ namespace Records
                             }
                             break;
                         default:
-                            if (TokenCodes[token.C()] == null)
+                            if (TokenCodes[token.GetText()] == null)
                             {
                                 throw new SnmpException(1003, FormatError("Bad mib", lexer));
                             }
@@ -2394,13 +2394,13 @@ namespace Records
         internal string GetMibFolderPrefix()
         {
             if (FolderPath.Length == 0)
-                return "." + PathConstants.k;
+                return "." + PathConstants.Separator;
             string folder = FolderPath;
-            while (folder.EndsWith(PathConstants.k, StringComparison.Ordinal))
+            while (folder.EndsWith(PathConstants.Separator, StringComparison.Ordinal))
             {
-                folder = SnmpConvert.O(folder, 0, folder.Length - 1);
+                folder = SnmpConvert.SubstringBetween(folder, 0, folder.Length - 1);
             }
-            return folder + PathConstants.k;
+            return folder + PathConstants.Separator;
         }
         public bool IsStrictLookup()
         {

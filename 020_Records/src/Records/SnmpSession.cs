@@ -1993,7 +1993,7 @@ protected internal override void OnData(string connectionId, string address, int
 		OidBuilder firstNormalized= new OidBuilder(), secondNormalized= new OidBuilder();
 		NormalizeAddress(first, firstNormalized);
 		NormalizeAddress(second, secondNormalized);
-		return firstNormalized.C().Equals(secondNormalized.C());
+		return firstNormalized.GetText().Equals(secondNormalized.GetText());
 		
 	}
 
@@ -2018,7 +2018,7 @@ protected internal override void OnData(string connectionId, string address, int
 					}
 
 					if (ch == '.') {
-						output.Jk("0.");
+						output.Append("0.");
 						state = 0;
 						break;
 					}
@@ -2027,29 +2027,29 @@ protected internal override void OnData(string connectionId, string address, int
 					index -= 1;
 					break;
 				case 2:
-					output.Jk(ch);
+					output.Append(ch);
 					if (ch == '.')
 						state = 0;
 					if (ch == ' ' || ch == '\t') {
 						state = 3;
-						pending.i(0);
+						pending.SetLength(0);
 						index -= 1;
 					}
 					break;
 				case 3:
 					if (ch == ' ' || ch == '\t') {
-						pending.Jk(ch);
+						pending.Append(ch);
 						break;
 					}
 
 					if (ch == '.') {
-						output.Jk(ch);
+						output.Append(ch);
 						state = 0;
 						break;
 					}
 
-					output.Jk(pending.C());
-					output.Jk(ch);
+					output.Append(pending.GetText());
+					output.Append(ch);
 					state = 2;
 					break;
 			}
