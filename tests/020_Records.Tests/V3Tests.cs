@@ -14,9 +14,9 @@ public class V3Tests {
     var p = new CryptoProvider();
     p.AuthPassword = Encoding.ASCII.GetBytes("maplesyrup"); p.EngineId = new byte[] { 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 2 };
     p.ConfiguredAuthProtocol = 1;
-    Assert.Equal("526F5EED9FCCE26F8964C2930787D82B", ByteArrayHelper.wQ(p.GetAuthKey()));
+    Assert.Equal("526F5EED9FCCE26F8964C2930787D82B", ByteArrayHelper.ToHex(p.GetAuthKey()));
     p.ConfiguredAuthProtocol = 2;
-    Assert.Equal("6695FEBC9288E36282235FC7151F128497B38F3F", ByteArrayHelper.wQ(p.GetAuthKey()));
+    Assert.Equal("6695FEBC9288E36282235FC7151F128497B38F3F", ByteArrayHelper.ToHex(p.GetAuthKey()));
   }
 
   [Fact]

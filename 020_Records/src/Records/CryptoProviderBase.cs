@@ -115,13 +115,13 @@ internal abstract class CryptoProviderBase {
 	internal void SetEngineClock(int engineBoots, int engineTime) {
 		EngineBoots = engineBoots;
 		long value = ((long) engineBoots << 32) | (uint) engineTime;
-		EngineClockOffset = value == 0 ? 0 : value - ByteArrayHelper.X();
+		EngineClockOffset = value == 0 ? 0 : value - ByteArrayHelper.GetLocalEngineClock();
 		// 0 marks an unknown time, so a known time level with the local clock is kept as 1 (as the session does).
 		if (value != 0 && EngineClockOffset == 0) EngineClockOffset = 1;
 	}
 
-	internal long GetEngineBoots() { return EngineClockOffset == 0 ? 0 : (EngineClockOffset + ByteArrayHelper.X()) >> 32; }
-	internal long GetEngineTime() { return EngineClockOffset == 0 ? 0 : (EngineClockOffset + ByteArrayHelper.X()) & 0xFFFFFFFFL; }
+	internal long GetEngineBoots() { return EngineClockOffset == 0 ? 0 : (EngineClockOffset + ByteArrayHelper.GetLocalEngineClock()) >> 32; }
+	internal long GetEngineTime() { return EngineClockOffset == 0 ? 0 : (EngineClockOffset + ByteArrayHelper.GetLocalEngineClock()) & 0xFFFFFFFFL; }
 
 	internal bool HasUser() { return UserName.Length != 0; }
 
@@ -157,13 +157,13 @@ internal abstract class CryptoProviderBase {
 
 	// The authentication parameters of a whole message (with zeros where they go).
 	internal byte[] ComputeAuthParams(byte[] message) {
-		return ByteArrayHelper.V(ComputeHmac(message), 0, GetAuthParamsLength());
+		return ByteArrayHelper.CopyRange(ComputeHmac(message), 0, GetAuthParamsLength());
 	}
 
 	// Checks the authentication parameters of a received message. With no protocol set, each protocol that gives
 	// parameters of that length is tried; VerifiedProtocol keeps the one that matched.
 	internal bool VerifyAuthParams(byte[] message, byte[] authParams) {
-		int at = new ByteHelper().F(message).W(authParams);
+		int at = new ByteHelper().SetData(message).IndexOf(authParams);
 		if (at < 0) return false;
 		byte[] zeroed = ByteArrayHelper.A(message);
 		Array.Clear(zeroed, at, authParams.Length);
@@ -172,7 +172,7 @@ internal abstract class CryptoProviderBase {
 			VerifiedProtocol = protocol;
 			if (ConfiguredAuthProtocol == 0 && GetAuthParamsLength() != authParams.Length) continue;
 			byte[] expected = ComputeAuthParams(zeroed);
-			if (ByteArrayHelper.Y(expected, authParams)) return true;
+			if (ByteArrayHelper.AreEqual(expected, authParams)) return true;
 		}
 		VerifiedProtocol = 0;
 		return false;
@@ -226,7 +226,7 @@ internal abstract class CryptoProviderBase {
 			Array.Copy(more, 0, longer, key.Length, more.Length);
 			key = longer;
 		}
-		return ByteArrayHelper.V(key, 0, needed);
+		return ByteArrayHelper.CopyRange(key, 0, needed);
 	}
 
 	// The password hash of RFC 3414 A.2, unless the HashPassword event gives one (hex).
@@ -235,7 +235,7 @@ internal abstract class CryptoProviderBase {
 		if (cached != null) return cached;
 		string[] given = new string[] { "" };
 		if (Session != null) Session.OnEngineLookup(ByteArrayHelper.wE(password), AuthProtocol, given);
-		byte[] hash = given[0] != null && given[0].Length != 0 ? ByteArrayHelper.E(8, ByteArrayHelper.wu(given[0])) : Hash(AuthProtocol, Stretch(password));
+		byte[] hash = given[0] != null && given[0].Length != 0 ? ByteArrayHelper.Decode(8, ByteArrayHelper.wu(given[0])) : Hash(AuthProtocol, Stretch(password));
 		KeyCache.Put(AuthProtocol, password, hash);
 		return hash;
 	}
@@ -301,7 +301,7 @@ internal sealed class DerivedKeyCache {
 		while (hashes.Count > Math.Max(size, 0)) hashes.Remove(order.Dequeue());
 	}
 
-	private static string Key(int protocol, byte[] password) { return protocol + ":" + ByteArrayHelper.wQ(password); }
+	private static string Key(int protocol, byte[] password) { return protocol + ":" + ByteArrayHelper.ToHex(password); }
 }
 
 // Written from its caller (CryptoProvider): HMAC by algorithm name.

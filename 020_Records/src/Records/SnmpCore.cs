@@ -20,14 +20,14 @@ internal class SnmpCore : SnmpSession {
 	public void SetWalkLimit(int limit) { walkLimit = limit; }
 
 	// RemoteEngineTime holds boots (high 32 bits) and time as the distance to the local clock, 0 when unknown.
-	public int GetRemoteEngineBoots() { return RemoteEngineTime == 0 ? 0 : (int) ((RemoteEngineTime + ByteArrayHelper.X()) >> 32); }
-	public int GetRemoteEngineTime() { return RemoteEngineTime == 0 ? 0 : (int) ((RemoteEngineTime + ByteArrayHelper.X()) & 0xFFFFFFFFL); }
+	public int GetRemoteEngineBoots() { return RemoteEngineTime == 0 ? 0 : (int) ((RemoteEngineTime + ByteArrayHelper.GetLocalEngineClock()) >> 32); }
+	public int GetRemoteEngineTime() { return RemoteEngineTime == 0 ? 0 : (int) ((RemoteEngineTime + ByteArrayHelper.GetLocalEngineClock()) & 0xFFFFFFFFL); }
 	public void SetRemoteEngineBoots(int boots) { SetRemoteEngineClock(boots, GetRemoteEngineTime()); }
 	public void SetRemoteEngineTime(int time) { SetRemoteEngineClock(GetRemoteEngineBoots(), time); }
 
 	private void SetRemoteEngineClock(int boots, int time) {
 		long value = ((long) boots << 32) | (uint) time;
-		RemoteEngineTime = value == 0 ? 0 : value - ByteArrayHelper.X();
+		RemoteEngineTime = value == 0 ? 0 : value - ByteArrayHelper.GetLocalEngineClock();
 	}
 
 	// Walk: GETNEXT from tableOid until an object outside the table, an error or the end of the view comes back, or

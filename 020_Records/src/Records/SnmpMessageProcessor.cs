@@ -230,7 +230,7 @@ namespace Records
 					{
 						throw new EngineException(311, "RemoteEngineTime must be known in order to complete the requested operation. Perform a discover first.");
 					}
-					timeValue = session.RemoteEngineTime + ByteArrayHelper.X();
+					timeValue = session.RemoteEngineTime + ByteArrayHelper.GetLocalEngineClock();
 					
 				}
 				break;
@@ -246,7 +246,7 @@ namespace Records
 			case KMSG_REPORT:
 			case KMSG_REPORT_UNAUTH:
 				securityModel.SetEngineId(session.LocalEngineId);
-				timeValue = ByteArrayHelper.X();
+				timeValue = ByteArrayHelper.GetLocalEngineClock();
 				break;
 			}
 			EngineBoots = session.GetResponseEngineBoots() == -1 ? (int) (timeValue >> 32 ) : session.GetResponseEngineBoots();
@@ -279,19 +279,19 @@ namespace Records
 			{
 				if(securityModel.PrivProtocol == 2 || securityModel.PrivProtocol == 4 || securityModel.PrivProtocol == 5)
 				{
-					byte[] b1 = ByteArrayHelper.wg(EngineBoots);
-					byte[] b2 = ByteArrayHelper.wg(EngineTime);
-					byte[] b3 = ByteArrayHelper.wJ(RequestToken);
+					byte[] b1 = ByteArrayHelper.IntToBytes(EngineBoots);
+					byte[] b2 = ByteArrayHelper.IntToBytes(EngineTime);
+					byte[] b3 = ByteArrayHelper.LongToBytes(RequestToken);
 
 					//privacy params = engine boots + engine time + salt
 					//see RFCs for details
 					PrivacyParameters = new byte[16];
-					IdGenerator.X(b1, 0, PrivacyParameters, 0, b1.Length);
-					IdGenerator.X(b2, 0, PrivacyParameters, 4, b2.Length);
-					IdGenerator.X(b3, 0, PrivacyParameters, 8, b3.Length);
+					IdGenerator.CopyArray(b1, 0, PrivacyParameters, 0, b1.Length);
+					IdGenerator.CopyArray(b2, 0, PrivacyParameters, 4, b2.Length);
+					IdGenerator.CopyArray(b3, 0, PrivacyParameters, 8, b3.Length);
 					return BuildSecurityParameters(securityModel.EngineId, EngineBoots, EngineTime, securityModel.UserName, AuthenticationParameters, b3);
 				}
-				PrivacyParameters = ByteArrayHelper.wJ(RequestToken); //needed for encryption
+				PrivacyParameters = ByteArrayHelper.LongToBytes(RequestToken); //needed for encryption
 			}
 			return BuildSecurityParameters(securityModel.EngineId, EngineBoots, EngineTime, securityModel.UserName, AuthenticationParameters, PrivacyParameters);
 
@@ -463,7 +463,7 @@ namespace Records
 				
 				AuthenticationParameters = securityModel.ComputeAuthParams(outBuf);
 
-				ByteHelper sp = new ByteHelper().F(outBuf);
+				ByteHelper sp = new ByteHelper().SetData(outBuf);
 
 				byte[] AP = null;
 				if(securityModel.GetAuthParamsLength() == 12)
@@ -473,13 +473,13 @@ namespace Records
 				else if(securityModel.GetAuthParamsLength() == 48)
 					AP = new byte[48]; 
 
-				int APOffset = sp.W(AP);
+				int APOffset = sp.IndexOf(AP);
 				if((MessageFlags & KMsgFlagPriv) != 0)
 				{//encrypted
-					byte[] b1 = ByteArrayHelper.wJ(RequestToken);
-					IdGenerator.X(b1, 0, outBuf, APOffset + AP.Length + 2, 8);
+					byte[] b1 = ByteArrayHelper.LongToBytes(RequestToken);
+					IdGenerator.CopyArray(b1, 0, outBuf, APOffset + AP.Length + 2, 8);
 				}
-				IdGenerator.X(AuthenticationParameters, 0, outBuf, APOffset, AP.Length);
+				IdGenerator.CopyArray(AuthenticationParameters, 0, outBuf, APOffset, AP.Length);
 
 				return outBuf;
 			}
@@ -562,21 +562,21 @@ namespace Records
 					else if(LastRequest == KMSG_DISCOVER_TIME)
 					{
 						ed = true; 
-						buf.Append("msgAuthoritativeEngineID   : ").Append(ByteArrayHelper.wQ(securityModel.EngineId)).Append("\n").Append("msgAuthoritativeEngineBoots: ").Append(EngineBoots).Append("\n").Append("msgAuthoritativeEngineTime : ").Append(EngineTime).Append("\n").Append("msgUserName                : ").Append(ByteArrayHelper.wB(securityModel.UserName)).Append("\n").Append("msgAuthenticationParameters: ").Append(ByteArrayHelper.wQ(AuthenticationParameters)).Append("\n").Append("msgPrivacyParameters       : ").Append(ByteArrayHelper.wQ(PrivacyParameters)).Append("\n");
+						buf.Append("msgAuthoritativeEngineID   : ").Append(ByteArrayHelper.ToHex(securityModel.EngineId)).Append("\n").Append("msgAuthoritativeEngineBoots: ").Append(EngineBoots).Append("\n").Append("msgAuthoritativeEngineTime : ").Append(EngineTime).Append("\n").Append("msgUserName                : ").Append(ByteArrayHelper.wB(securityModel.UserName)).Append("\n").Append("msgAuthenticationParameters: ").Append(ByteArrayHelper.ToHex(AuthenticationParameters)).Append("\n").Append("msgPrivacyParameters       : ").Append(ByteArrayHelper.ToHex(PrivacyParameters)).Append("\n");
 					}
 					else
 					{ 
-						buf.Append("msgAuthoritativeEngineID   : ").Append(ByteArrayHelper.wQ(securityModel.EngineId)).Append("\n").Append("msgAuthoritativeEngineBoots: ").Append(EngineBoots).Append("\n").Append("msgAuthoritativeEngineTime : ").Append(EngineTime).Append("\n").Append("msgUserName                : ").Append(ByteArrayHelper.wB(securityModel.UserName)).Append("\n").Append("msgAuthenticationParameters: ").Append(ByteArrayHelper.wQ(AuthenticationParameters)).Append("\n").Append("msgPrivacyParameters       : ").Append(ByteArrayHelper.wQ(PrivacyParameters)).Append("\n");
+						buf.Append("msgAuthoritativeEngineID   : ").Append(ByteArrayHelper.ToHex(securityModel.EngineId)).Append("\n").Append("msgAuthoritativeEngineBoots: ").Append(EngineBoots).Append("\n").Append("msgAuthoritativeEngineTime : ").Append(EngineTime).Append("\n").Append("msgUserName                : ").Append(ByteArrayHelper.wB(securityModel.UserName)).Append("\n").Append("msgAuthenticationParameters: ").Append(ByteArrayHelper.ToHex(AuthenticationParameters)).Append("\n").Append("msgPrivacyParameters       : ").Append(ByteArrayHelper.ToHex(PrivacyParameters)).Append("\n");
 					}
 					buf.Append("--------------------------------\n");
             
 					if(ContextEngineId.Length != 0)
 					{ //specified context engine ID
-						buf.Append("contextEngineID: ").Append(ByteArrayHelper.wQ(ContextEngineId)).Append("\n");
+						buf.Append("contextEngineID: ").Append(ByteArrayHelper.ToHex(ContextEngineId)).Append("\n");
 					}
 					else
 					{ //use authoritative engine ID
-						buf.Append("contextEngineID: ").Append(ByteArrayHelper.wQ(securityModel.EngineId)).Append("\n");
+						buf.Append("contextEngineID: ").Append(ByteArrayHelper.ToHex(securityModel.EngineId)).Append("\n");
 					}
 					buf.Append("contextName : ").Append(ByteArrayHelper.wB(ContextName)).Append("\n");
 
@@ -651,7 +651,7 @@ namespace Records
 						buf.Append("   ").Append(ByteArrayHelper.wB(o.GetValue())).Append("\n");
 						break;
 					default:
-						buf.Append("   ").Append(ByteArrayHelper.wQ(o.GetValue())).Append("\n");
+						buf.Append("   ").Append(ByteArrayHelper.ToHex(o.GetValue())).Append("\n");
 						break;
 				}
 			}
@@ -905,13 +905,13 @@ namespace Records
 						{ //try the packet again
 							if(securityModel.PrivProtocol == 2 || securityModel.PrivProtocol == 4 || securityModel.PrivProtocol == 5)
 							{
-								byte[] b1 = ByteArrayHelper.wg(EngineBoots);
-								byte[] b2 = ByteArrayHelper.wg(EngineTime);
+								byte[] b1 = ByteArrayHelper.IntToBytes(EngineBoots);
+								byte[] b2 = ByteArrayHelper.IntToBytes(EngineTime);
 								
 								byte[] b3 = new byte[16];
-								IdGenerator.X(b1, 0, b3, 0, b1.Length);
-								IdGenerator.X(b2, 0, b3, 4, b2.Length);
-								IdGenerator.X(PrivacyParameters, 0, b3, 8, PrivacyParameters.Length);
+								IdGenerator.CopyArray(b1, 0, b3, 0, b1.Length);
+								IdGenerator.CopyArray(b2, 0, b3, 4, b2.Length);
+								IdGenerator.CopyArray(PrivacyParameters, 0, b3, 8, PrivacyParameters.Length);
 								//privacy params for encrypted message are engine boots + engine time + salt
 								//see RFCs for details
 								scopedPdu = new BerBuffer(securityModel.Decrypt(messageBuffer.ReadBytes(3), b3));
@@ -939,13 +939,13 @@ namespace Records
 								{//test the alternative algorithm (Blumenthal vs. Reeder)
 									scopedPdu = messageBuffer.GetElement(3);
 									securityModel.LocalizedKeyExtension = !securityModel.LocalizedKeyExtension;
-									byte[] b1 = ByteArrayHelper.wg(EngineBoots);
-									byte[] b2 = ByteArrayHelper.wg(EngineTime);
+									byte[] b1 = ByteArrayHelper.IntToBytes(EngineBoots);
+									byte[] b2 = ByteArrayHelper.IntToBytes(EngineTime);
 									
 									byte[] b3 = new byte[16];
-									IdGenerator.X(b1, 0, b3, 0, b1.Length);
-									IdGenerator.X(b2, 0, b3, 4, b2.Length);
-									IdGenerator.X(PrivacyParameters, 0, b3, 8, PrivacyParameters.Length);
+									IdGenerator.CopyArray(b1, 0, b3, 0, b1.Length);
+									IdGenerator.CopyArray(b2, 0, b3, 4, b2.Length);
+									IdGenerator.CopyArray(PrivacyParameters, 0, b3, 8, PrivacyParameters.Length);
 									//privacy params for encrypted message are engine boots + engine time + salt
 									//see RFCs for details
 									scopedPdu = new BerBuffer(securityModel.Decrypt(messageBuffer.ReadBytes(3), b3));

@@ -444,17 +444,17 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			if (!setting.IsQuery()) {
 				Tokenizer tokens = new Tokenizer(setting.GetValue(), ",");
 
-				string sourceAddress = tokens.g();
-				int sourcePort = int.Parse(tokens.g());
-				byte[] packets = ByteArrayHelper.E(8, ByteArrayHelper.wl(tokens.g()));
+				string sourceAddress = tokens.Next();
+				int sourcePort = int.Parse(tokens.Next());
+				byte[] packets = ByteArrayHelper.Decode(8, ByteArrayHelper.wl(tokens.Next()));
 				// Each packet is cut from the concatenated bytes using the BER length of its outer
 				// sequence, then handled in order.
 				lock (ffg) {
 					while (packets.Length!=0) {
 						BerBuffer reader = new BerBuffer(packets);
 						reader.MeasureElements(1);
-						byte[] packet = new ByteHelper(packets, 0, reader.GetTotalLength()).h();
-						packets = new ByteHelper(packets, packet.Length, packets.Length - packet.Length).h();
+						byte[] packet = new ByteHelper(packets, 0, reader.GetTotalLength()).ToArray();
+						packets = new ByteHelper(packets, packet.Length, packets.Length - packet.Length).ToArray();
 						HandlePacket(packet, sourceAddress, sourcePort);
 					}
 				}
@@ -483,12 +483,12 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		}
 		else if (setting.IsNamed("AuthenticationKey")) {
 			if (!setting.IsQuery()) {
-				AuthenticationKey = ByteArrayHelper.E(8, ByteArrayHelper.wl(setting.GetTrimmedValue()));
+				AuthenticationKey = ByteArrayHelper.Decode(8, ByteArrayHelper.wl(setting.GetTrimmedValue()));
 			}
 		}
 		else if (setting.IsNamed("EncryptionKey")) {
 			if (!setting.IsQuery()) {
-				EncryptionKey = ByteArrayHelper.E(8, ByteArrayHelper.wl(setting.GetTrimmedValue()));
+				EncryptionKey = ByteArrayHelper.Decode(8, ByteArrayHelper.wl(setting.GetTrimmedValue()));
 			}
 		}
 		else if (setting.IsNamed("StorePasswords")) {
@@ -573,7 +573,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			}
 		}
 		else if (setting.IsNamed("DataToSend") && !setting.IsQuery()) {
-			TransmitBytes(ByteArrayHelper.wf(setting.GetTrimmedValue()));
+			TransmitBytes(ByteArrayHelper.FromHex(setting.GetTrimmedValue()));
 		}
 		else if (setting.IsNamed("IgnoreDuplicateResponse")) {
 			if (setting.IsQuery()) return IgnoreDuplicateResponse.ToString();
@@ -727,7 +727,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		while (index<100) {
 			if (EngineEntries[index].EngineId.Length == 0) {
 				// empty slot
-			}else if (ByteArrayHelper.Y(EngineEntries[index].EngineId, engineId)) {
+			}else if (ByteArrayHelper.AreEqual(EngineEntries[index].EngineId, engineId)) {
 				return index;
 			}
 
@@ -742,8 +742,8 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		while (index<100) {
 			if (EngineEntries[index].EngineId.Length == 0) {
 				// empty slot
-			}else if (ByteArrayHelper.Y(EngineEntries[index].EngineId, engineId)) {
-				if (ByteArrayHelper.Y(EngineEntries[index].UserName, user)) {
+			}else if (ByteArrayHelper.AreEqual(EngineEntries[index].EngineId, engineId)) {
+				if (ByteArrayHelper.AreEqual(EngineEntries[index].UserName, user)) {
 					return index;
 				}
 			}
@@ -771,7 +771,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	public void AddEngine(byte[] engineId, int engineBoots, int engineTime) {
 		for (int index = 0; index < 100; index++)
 		{
-			if (ByteArrayHelper.Y(EngineEntries[index].EngineId, engineId)) {
+			if (ByteArrayHelper.AreEqual(EngineEntries[index].EngineId, engineId)) {
 				throw new EngineException(324, "Engine already exists.");
 			}
 		}
@@ -818,7 +818,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 	public void ResetEngineUsers(byte[] engineId) {
 		for (int index=0; index<100; index++) {
-			if (ByteArrayHelper.Y(EngineEntries[index].EngineId, engineId)) {
+			if (ByteArrayHelper.AreEqual(EngineEntries[index].EngineId, engineId)) {
 				EngineEntries[index].Clear();
 			}
 		}
@@ -826,7 +826,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 	public void ResetUserState(string user, byte[] engineId) {
 		for (int index=0; index<100; index++) {
-			if (ByteArrayHelper.Y(EngineEntries[index].EngineId, engineId) && ByteArrayHelper.Y(EngineEntries[index].UserName, ByteArrayHelper.wu(user))) {
+			if (ByteArrayHelper.AreEqual(EngineEntries[index].EngineId, engineId) && ByteArrayHelper.AreEqual(EngineEntries[index].UserName, ByteArrayHelper.wu(user))) {
 				EngineEntries[index].Clear();
 			}
 		}
@@ -983,7 +983,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	}
 
 	public void SetTrapAgentAddress(string address) {
-		string trimmed = ByteArrayHelper.p(address);
+		string trimmed = ByteArrayHelper.Trim(address);
 		// An empty address is accepted as-is. Anything else must parse as IPv4 or the call throws.
 		if (trimmed.Length == 0) {
 			SendPacket.TrapAgentAddress = trimmed;
@@ -1085,19 +1085,19 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			throw new EngineException(322, "Invalid Trap OID.");
 		}
 
-		if (ByteArrayHelper.Et(trapOid, "coldstart")) {
+		if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "coldstart")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.1";
-		}else if (ByteArrayHelper.Et(trapOid, "warmstart")) {
+		}else if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "warmstart")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.2";
-		}else if (ByteArrayHelper.Et(trapOid, "linkdown")) {
+		}else if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "linkdown")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.3";
-		}else if (ByteArrayHelper.Et(trapOid, "linkup")) {
+		}else if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "linkup")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.4";
-		}else if (ByteArrayHelper.Et(trapOid, "authenticationfailure")) {
+		}else if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "authenticationfailure")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.5";
-		}else if (ByteArrayHelper.Et(trapOid, "egpneighborloss")) {
+		}else if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "egpneighborloss")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.6";
-		}else if (ByteArrayHelper.Et(trapOid, "enterprisespecific")) {
+		}else if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "enterprisespecific")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.7";
 		}
 
@@ -1109,15 +1109,15 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 				// type 0.
 				int start = "1.3.6.1.6.3.1.1.5".Length + 1;
 				int end = trapOid.IndexOf('.',start );
-				string generic = (end == -1) ? ByteArrayHelper.Eb(trapOid, start) : ByteArrayHelper.O(trapOid, start, end);
+				string generic = (end == -1) ? ByteArrayHelper.SubstringFrom(trapOid, start) : ByteArrayHelper.SubstringBetween(trapOid, start, end);
 				SendPacket.TrapGenericType = int.Parse(generic)-1;
 				SendPacket.TrapSpecificType = 0;
 			}else {
 				// Any other OID is read as "generic.specific" numbers. Example: "6.42" gives
 				// generic 6 and specific 42.
 				int dot = trapOid.IndexOf(".",System.StringComparison.Ordinal);
-				SendPacket.TrapGenericType = int.Parse((dot >= 0) ? ByteArrayHelper.O(trapOid, 0, dot) : trapOid);
-				SendPacket.TrapSpecificType = (dot >= 0) ? int.Parse(ByteArrayHelper.Eb(trapOid, (dot+1))) : 0;
+				SendPacket.TrapGenericType = int.Parse((dot >= 0) ? ByteArrayHelper.SubstringBetween(trapOid, 0, dot) : trapOid);
+				SendPacket.TrapSpecificType = (dot >= 0) ? int.Parse(ByteArrayHelper.SubstringFrom(trapOid, (dot+1))) : 0;
 			}
 
 			this.SetTimeStamp(GetRequireClientCert());
@@ -1316,7 +1316,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			if (EngineEntries[index].EngineId.Length != 0) {
 				if (user == null || user.Equals(ByteArrayHelper.wE(EngineEntries[index].UserName))) {
 
-					Int64 time = (EngineEntries[index].EngineClockOffset+ByteArrayHelper.X());
+					Int64 time = (EngineEntries[index].EngineClockOffset+ByteArrayHelper.GetLocalEngineClock());
 					// Boots are the high 32 bits, as the message header takes them, and the time the low
 					// bits. Example: 2^32 + 5 gives high 1 and low 5.
 					int high = (int) (time >> 32);
@@ -1360,7 +1360,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		// Missing or differing engine IDs give ResultCode 4 (unknown engine). The expected ID is
 		// the remote engine for responses, traps and reports, and the local engine for requests
 		// and informs.
-		if (!(message.securityModel.EngineId.Length != 0 && expectedEngineId != null && expectedEngineId.Length != 0)||!ByteArrayHelper.Y(message.securityModel.EngineId, expectedEngineId)) {
+		if (!(message.securityModel.EngineId.Length != 0 && expectedEngineId != null && expectedEngineId.Length != 0)||!ByteArrayHelper.AreEqual(message.securityModel.EngineId, expectedEngineId)) {
 			message.ResultCode = 4;
 			return true;
 		}
@@ -1375,7 +1375,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 				return true;
 			}
 
-			if (ByteArrayHelper.Y(message.securityModel.EngineId, expectedEngineId)) {
+			if (ByteArrayHelper.AreEqual(message.securityModel.EngineId, expectedEngineId)) {
 				// A time of zero means "not yet synchronised" elsewhere, so a real zero is stored
 				// as 1 to keep the engine marked as known.
 				RemoteEngineTime = message.securityModel.EngineClockOffset;
@@ -1688,13 +1688,13 @@ protected internal override void OnData(string connectionId, string address, int
 					return;
 				}
 				if (SendPacket.securityModel.UserName.Length != 0 && ReceivedPacket.securityModel.UserName.Length != 0) {
-					if (!ByteArrayHelper.Y(SendPacket.securityModel.UserName, ReceivedPacket.securityModel.UserName)) {
+					if (!ByteArrayHelper.AreEqual(SendPacket.securityModel.UserName, ReceivedPacket.securityModel.UserName)) {
 						RejectPacket(data, address, port, 318, "SNMP V3 User mismatch.");
 						return;
 					}
 				}
 				if (SendPacket.securityModel.EngineId.Length != 0 && ReceivedPacket.securityModel.EngineId.Length != 0) {
-					if (!ByteArrayHelper.Y(SendPacket.securityModel.EngineId, ReceivedPacket.securityModel.EngineId)) {
+					if (!ByteArrayHelper.AreEqual(SendPacket.securityModel.EngineId, ReceivedPacket.securityModel.EngineId)) {
 						RejectPacket(data, address, port, 318, "SNMP V3 EngineId mismatch.");
 						return;
 					}
@@ -1983,9 +1983,9 @@ protected internal override void OnData(string connectionId, string address, int
 		int firstScope = first.IndexOf("%",System.StringComparison.Ordinal);
 		int secondScope = second.IndexOf("%",System.StringComparison.Ordinal);
 		if (firstScope > 0)
-			first = ByteArrayHelper.O(first, 0, firstScope);
+			first = ByteArrayHelper.SubstringBetween(first, 0, firstScope);
 		if (secondScope > 0)
-			second = ByteArrayHelper.O(second, 0, secondScope);
+			second = ByteArrayHelper.SubstringBetween(second, 0, secondScope);
 		// Addresses are compared without their "%scope" suffix, then after normalization.
 		if ((firstScope > 0 || secondScope > 0) && first.Equals(second))
 			return true;

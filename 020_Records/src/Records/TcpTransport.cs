@@ -149,7 +149,7 @@ internal sealed class TcpTransport {
 		while (true) {
 			int length = MessageLength(pending, used);
 			if (length < 0 || used + length > pending.Length) break;
-			session.OnData(link.Address + ":" + link.Port, link.Address, link.Port, ByteArrayHelper.V(pending, used, length));
+			session.OnData(link.Address + ":" + link.Port, link.Address, link.Port, ByteArrayHelper.CopyRange(pending, used, length));
 			used += length;
 		}
 		link.Pending = new MemoryStream();

@@ -907,7 +907,7 @@ private void ReportEventError(EngineException ce) {
   /// is kept.
   /// </summary>
   public void SetLocalEngineId(byte[] value, int offset, int length) {
-    try { obj.SetLocalEngineId(ByteArrayHelper.V(value, offset, length)); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
+    try { obj.SetLocalEngineId(ByteArrayHelper.CopyRange(value, offset, length)); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
   }
 
 
@@ -988,7 +988,7 @@ private void ReportEventError(EngineException ce) {
   /// Stores only the given slice of value as the remote engine id.
   /// </summary>
   public void SetRemoteEngineId(byte[] value, int offset, int length) {
-    try { obj.SetRemoteEngineId(ByteArrayHelper.V(value, offset, length)); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
+    try { obj.SetRemoteEngineId(ByteArrayHelper.CopyRange(value, offset, length)); } catch (EngineException _ex) { throw new DraviNixException(_ex, "SNMPMgr"); }
   }
 
 

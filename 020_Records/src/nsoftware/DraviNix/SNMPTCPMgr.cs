@@ -1191,7 +1191,7 @@ try {
   /// </summary>
   public void SetLocalEngineId(byte[] value, int offset, int length) {
 try {
-    obj.SetLocalEngineId(ByteArrayHelper.V(value, offset, length));
+    obj.SetLocalEngineId(ByteArrayHelper.CopyRange(value, offset, length));
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
   }
 
@@ -1325,7 +1325,7 @@ try {
   /// </summary>
   public void SetRemoteEngineId(byte[] value, int offset, int length) {
 try {
-    obj.SetRemoteEngineId(ByteArrayHelper.V(value, offset, length));
+    obj.SetRemoteEngineId(ByteArrayHelper.CopyRange(value, offset, length));
 } catch (EngineException e) { throw new DraviNixException(e, "SNMPTCPMgr"); }
   }
 

@@ -1175,7 +1175,7 @@ return null;
       try
       {
         // Only value[offset .. offset+length) is stored.
-        this.obj.SetLocalEngineIdB(Records.ByteArrayHelper.V(value, offset, length));
+        this.obj.SetLocalEngineIdB(Records.ByteArrayHelper.CopyRange(value, offset, length));
       }
       catch (EngineException exception)
       {
