@@ -56,11 +56,11 @@ public class SnmpManagerTests {
   static SnmpCore Manager(int port, int timeout = 5, bool tcp = false, object owner = null) {
     var m = tcp ? new SnmpV2Session(owner, new object()) : new SnmpCore(owner, new object());
     if (owner != null) Wire(owner, m);
-    m.SetTrapCommunity("public"); m.SetCommunity("127.0.0.1"); m.SetPort(port); m.SetSnmpVersionCode(2); m.HZ(timeout);
+    m.SetTrapCommunity("public"); m.SetRemoteHost("127.0.0.1"); m.SetPort(port); m.SetSnmpVersionCode(2); m.SetTimeout(timeout);
     return m;
   }
 
-  static void Ask(SnmpCore m, params string[] oids) { foreach (var o in oids) { var vb = new VarBind(); vb.C(o); m.GetVarBinds().Add(vb); } }
+  static void Ask(SnmpCore m, params string[] oids) { foreach (var o in oids) { var vb = new VarBind(); vb.SetOid(o); m.GetVarBinds().Add(vb); } }
 
   [Fact]
   public void GetsTwoValuesOverUdp() {
@@ -135,7 +135,7 @@ public class SnmpManagerTests {
     var got = new TaskCompletionSource<nsoftware.DraviNix.SNMPTCPTrapMgrTrapEventArgs>();
     mgr.OnTrap += (s, e) => got.TrySetResult(e);
     var free = new TcpListener(IPAddress.Loopback, 0); free.Start(); int port = ((IPEndPoint) free.LocalEndpoint).Port; free.Stop();
-    engine.z("127.0.0.1"); engine.Hn(port); engine.aR(true);
+    engine.SetLocalHost("127.0.0.1"); engine.SetLocalPort(port); engine.SetActive(true);
     using (var c = new TcpClient("127.0.0.1", port)) {
       var trap = Tlv(0x30, Tlv(2, new byte[] { 1 }), Tlv(4, Encoding.ASCII.GetBytes("public")), Tlv(0xA7, Tlv(2, new byte[] { 7 }), Tlv(2, new byte[] { 0 }), Tlv(2, new byte[] { 0 }),
         Tlv(0x30, Tlv(0x30, Tlv(6, Oid("1.3.6.1.2.1.1.3.0")), Tlv(0x43, new byte[] { 0x10, 0x92 })), Tlv(0x30, Tlv(6, Oid("1.3.6.1.6.3.1.1.4.1.0")), Tlv(6, Oid("1.3.6.1.6.3.1.1.5.3"))))));
@@ -147,7 +147,7 @@ public class SnmpManagerTests {
     Assert.Equal(4242, t.TimeStamp);
     Assert.Equal("public", t.Community);
     Assert.Equal(2, t.SNMPVersion);
-    engine.aR(false);
+    engine.SetActive(false);
   }
 
   [Fact]
@@ -161,10 +161,10 @@ public class SnmpManagerTests {
   public void WalksATableAndSetsAValue() {
     using (var agent = UdpAgent()) {
       var m = Manager(((IPEndPoint) agent.Client.LocalEndPoint).Port);
-      m.E("1.3.6.1.2.1.2.2.1.2");
-      Assert.Equal(new[] { "lo", "eth0" }, m.GetVarBinds().Cast<VarBind>().Select(v => Encoding.ASCII.GetString(v.r())));
+      m.Walk("1.3.6.1.2.1.2.2.1.2");
+      Assert.Equal(new[] { "lo", "eth0" }, m.GetVarBinds().Cast<VarBind>().Select(v => Encoding.ASCII.GetString(v.GetValue())));
       m.GetVarBinds().Clear();
-      var set = new VarBind(); set.C("1.3.6.1.2.1.4.1.0"); set.l(2); set.j(Encoding.ASCII.GetBytes("-300"));
+      var set = new VarBind(); set.SetOid("1.3.6.1.2.1.4.1.0"); set.SetObjectType(2); set.SetValue(Encoding.ASCII.GetBytes("-300"));
       m.GetVarBinds().Add(set);
       m.SendSetRequest();
       Assert.Equal("-300", m.GetOidValue("1.3.6.1.2.1.4.1.0"));

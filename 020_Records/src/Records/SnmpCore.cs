@@ -3,7 +3,7 @@ using System;
 
 // Written from its callers (SNMPMgr, and SNMPTCPMgr through SnmpV2Session; absent from the repo): the manager engine.
 // It is the SnmpSession in the manager role, so a request waits for its response up to the timeout; it adds the walk
-// (E, WalkLimit i/kf, StoreWalkObjects U/kv), the remote engine boots and time (M/kk, A/kL) and hands the session's
+// (Walk, WalkLimit, StoreWalkObjects), the remote engine boots and time and hands the session's
 // events to the component (ISnmpActivatable).
 internal class SnmpCore : SnmpSession {
 	private bool storeWalkObjects = true;
@@ -13,40 +13,40 @@ internal class SnmpCore : SnmpSession {
 		Role = 1;
 	}
 
-	public void TS(bool enabled) { SetTcpEnabled(enabled); }
-	public bool kv() { return storeWalkObjects; }
-	public void U(bool store) { storeWalkObjects = store; }
-	public int kf() { return walkLimit; }
-	public void i(int limit) { walkLimit = limit; }
+	public void UseTcp(bool enabled) { SetTcpEnabled(enabled); }
+	public bool GetStoreWalkObjects() { return storeWalkObjects; }
+	public void SetStoreWalkObjects(bool store) { storeWalkObjects = store; }
+	public int GetWalkLimit() { return walkLimit; }
+	public void SetWalkLimit(int limit) { walkLimit = limit; }
 
 	// RemoteEngineTime holds boots (high 32 bits) and time as the distance to the local clock, 0 when unknown.
-	public int kk() { return RemoteEngineTime == 0 ? 0 : (int) ((RemoteEngineTime + ByteArrayHelper.X()) >> 32); }
-	public int kL() { return RemoteEngineTime == 0 ? 0 : (int) ((RemoteEngineTime + ByteArrayHelper.X()) & 0xFFFFFFFFL); }
-	public void M(int boots) { SetRemoteEngineClock(boots, kL()); }
-	public void A(int time) { SetRemoteEngineClock(kk(), time); }
+	public int GetRemoteEngineBoots() { return RemoteEngineTime == 0 ? 0 : (int) ((RemoteEngineTime + ByteArrayHelper.GetLocalEngineClock()) >> 32); }
+	public int GetRemoteEngineTime() { return RemoteEngineTime == 0 ? 0 : (int) ((RemoteEngineTime + ByteArrayHelper.GetLocalEngineClock()) & 0xFFFFFFFFL); }
+	public void SetRemoteEngineBoots(int boots) { SetRemoteEngineClock(boots, GetRemoteEngineTime()); }
+	public void SetRemoteEngineTime(int time) { SetRemoteEngineClock(GetRemoteEngineBoots(), time); }
 
 	private void SetRemoteEngineClock(int boots, int time) {
 		long value = ((long) boots << 32) | (uint) time;
-		RemoteEngineTime = value == 0 ? 0 : value - ByteArrayHelper.X();
+		RemoteEngineTime = value == 0 ? 0 : value - ByteArrayHelper.GetLocalEngineClock();
 	}
 
 	// Walk: GETNEXT from tableOid until an object outside the table, an error or the end of the view comes back, or
 	// WalkLimit objects were found. With StoreWalkObjects the objects found are left in the object list.
-	public void E(string tableOid) {
-		if (((ISnmpTimeoutSource) this).d() <= 0) throw new EngineException(312, "Timeout must be positive for the requested operation.");
+	public void Walk(string tableOid) {
+		if (((ISnmpTimeoutSource) this).GetTimeout() <= 0) throw new EngineException(312, "Timeout must be positive for the requested operation.");
 		ConnectionList found = new ConnectionList();
 		string oid = tableOid;
 		while (walkLimit == 0 || found.Count < walkLimit) {
 			GetVarBinds().Clear();
 			VarBind next = new VarBind();
-			next.C(oid);
+			next.SetOid(oid);
 			GetVarBinds().Add(next);
 			SendGetNextRequest();
 			if (GetIncomingErrorStatus() != 0 || GetVarBinds().Count == 0) break;
 			VarBind vb = (VarBind) GetVarBinds()[0];
-			if (vb.X() >= 0x80 || !vb.s().StartsWith(tableOid + ".", StringComparison.Ordinal)) break;
+			if (vb.GetObjectType() >= 0x80 || !vb.GetOid().StartsWith(tableOid + ".", StringComparison.Ordinal)) break;
 			found.Add(vb);
-			oid = vb.s();
+			oid = vb.GetOid();
 		}
 		GetVarBinds().Clear();
 		if (storeWalkObjects) GetVarBinds().AddRange(found);
@@ -110,29 +110,29 @@ internal class SnmpCore : SnmpSession {
 internal class SnmpResponseBase : SnmpSession {
 	public SnmpResponseBase(object owner, object syncRoot) : base(owner, syncRoot) {}
 
-	public void TS(bool enabled) { SetTcpEnabled(enabled); }
-	public new bool kc() { return IsActive(); }
-	public void aR(bool active) { SetEnabledState(active); }
-	public byte[] C() { return GetLocalEngineId(); }
-	public void Q(byte[] engineId) { SetLocalEngineId(engineId); }
-	public new ConnectionList s() { return GetVarBinds(); }
-	public int nD() { return GetPacketMaxSize(); }
-	public void TT(int requestId) { SetPacketVersion(requestId); }
-	public bool Jx() { return GetAllowResume(); }
-	public void aw(bool value) { SetAllowResume(value); }
-	public Certificate2 JR() { return GetServerCertificate(); }
-	public void ax(Certificate2 certificate) { SetServerCertificate(certificate); }
+	public void UseTcp(bool enabled) { SetTcpEnabled(enabled); }
+	public bool GetActive() { return IsActive(); }
+	public void SetActive(bool active) { SetEnabledState(active); }
+	public byte[] GetLocalEngineIdB() { return GetLocalEngineId(); }
+	public void SetLocalEngineIdB(byte[] engineId) { SetLocalEngineId(engineId); }
+	public ConnectionList GetObjects() { return GetVarBinds(); }
+	public int GetRequestId() { return GetPacketMaxSize(); }
+	public void SetRequestId(int requestId) { SetPacketVersion(requestId); }
+	public bool GetSSLAuthenticateClients() { return GetAllowResume(); }
+	public void SetSSLAuthenticateClients(bool value) { SetAllowResume(value); }
+	public Certificate2 GetSSLCert() { return GetServerCertificate(); }
+	public void SetSSLCert(Certificate2 certificate) { SetServerCertificate(certificate); }
 	public bool Jw() { return IsSslEnabled(); }
 	public void aG(bool enabled) { SetSslEnabled(enabled); }
-	public void d(byte[] engineId, int engineBoots, int engineTime) { AddEngine(engineId, engineBoots, engineTime); }
-	public void d(byte[] engineId) { ResetEngineUsers(engineId); }
-	public void F(string user, byte[] engineId, int authProtocol, string authPassword, int privProtocol, string privPassword) { AddUser(user, engineId, authProtocol, authPassword, privProtocol, privPassword); }
-	public void p(string user, byte[] engineId) { ResetUserState(user, engineId); }
-	public void nv() { ResetAllEntries(); }
-	public void nr() { RefreshAllEntries(); }
-	public void ky() { Reset(); }
-	public void nH() { NotifyAllUsers(); }
-	public string r(string oid) { return GetOidValue(oid); }
+	public void DoAddEngine(byte[] engineId, int engineBoots, int engineTime) { AddEngine(engineId, engineBoots, engineTime); }
+	public void RemoveEngine(byte[] engineId) { ResetEngineUsers(engineId); }
+	public void DoAddUser(string user, byte[] engineId, int authProtocol, string authPassword, int privProtocol, string privPassword) { AddUser(user, engineId, authProtocol, authPassword, privProtocol, privPassword); }
+	public void RemoveUser(string user, byte[] engineId) { ResetUserState(user, engineId); }
+	public void ClearCache() { ResetAllEntries(); }
+	public void HashPasswords() { RefreshAllEntries(); }
+	public void DoReset() { Reset(); }
+	public void ShowCache() { NotifyAllUsers(); }
+	public string Value(string oid) { return GetOidValue(oid); }
 
 	private ISnmpEvents Events { get { return component as ISnmpEvents; } }
 
@@ -192,6 +192,6 @@ internal class AgentEngine : SnmpSession {
 		Role = 2;
 	}
 
-	public void TS(bool enabled) { SetTcpEnabled(enabled); }
+	public void UseTcp(bool enabled) { SetTcpEnabled(enabled); }
 }
 }

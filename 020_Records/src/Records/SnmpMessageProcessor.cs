@@ -136,7 +136,7 @@ namespace Records
 		public void SetTransport(SnmpSession transport) 
 		{
 			session = transport;
-			securityModel.M(transport);
+			securityModel.SetSession(transport);
 		}
 		public void Reset(bool resetSecurity) 
 		{
@@ -147,7 +147,7 @@ namespace Records
 				if(!ReuseVarBinds)
 					session.GetVarBinds().Clear();
 
-				MaxMessageSize = ((AgentLifecycle)session).z();
+				MaxMessageSize = ((AgentLifecycle)session).GetBufferSize();
 			}
 			
 			CachedVarBinds.Clear();
@@ -161,7 +161,7 @@ namespace Records
 
 			MaxRepetitions = NonRepeaters = 0;
       
-			messageBuffer.B();
+			messageBuffer.Reset();
 			AuthenticationParameters = PrivacyParameters = ComponentSettings.f;
 			TrapAgentAddress = "";
 			Community = SnmpSession.DefaultCommunity;
@@ -174,7 +174,7 @@ namespace Records
 
 			if(resetSecurity)
 			{
-				securityModel.Y();
+				securityModel.Clear();
 			}
 			VarBindLimit = VarBindIndex = -1;
 		} // Reset
@@ -196,17 +196,17 @@ namespace Records
 		private BerBuffer BuildSecurityParameters(byte[] engineId, int boots, int time, byte[] userName, byte[] authParams, byte[] privParams) 
 		{
 			BerBuffer parameters = new BerBuffer();
-			parameters.Wy(engineId);
-			parameters.WX(boots);
-			parameters.WX(time);
-			parameters.Wy(userName);
-			parameters.Wy(authParams);
-			parameters.Wy(privParams);
-			parameters.WJ();
+			parameters.WriteOctetString(engineId);
+			parameters.WriteInteger(boots);
+			parameters.WriteInteger(time);
+			parameters.WriteOctetString(userName);
+			parameters.WriteOctetString(authParams);
+			parameters.WriteOctetString(privParams);
+			parameters.WrapSequence();
 
 			BerBuffer wrapper = new BerBuffer();
-			wrapper.WJ(parameters);
-			wrapper.z(4);
+			wrapper.WriteBuffer(parameters);
+			wrapper.Wrap(4);
 
 			return wrapper;
 		}
@@ -214,7 +214,7 @@ namespace Records
 		private BerBuffer BuildV3Header(int kind)
 		{
 			long timeValue = 0;
-			securityModel.M();
+			securityModel.ClearVerifiedProtocol();
 
 			switch(kind)
 			{
@@ -223,21 +223,21 @@ namespace Records
 			case KMSG_SET_REQ:
 			case KMSG_GETBULK_REQ:
 			case KMSG_INFORM:
-				securityModel.Q(session.RemoteEngineId);
-				if(securityModel.gok.Length != 0)
+				securityModel.SetEngineId(session.RemoteEngineId);
+				if(securityModel.AuthPassword.Length != 0)
 				{
 					if(session.RemoteEngineTime == 0)
 					{
 						throw new EngineException(311, "RemoteEngineTime must be known in order to complete the requested operation. Perform a discover first.");
 					}
-					timeValue = session.RemoteEngineTime + ByteArrayHelper.X();
+					timeValue = session.RemoteEngineTime + ByteArrayHelper.GetLocalEngineClock();
 					
 				}
 				break;
 
 			case KMSG_DISCOVER_ID:
 			case KMSG_DISCOVER_TIME:
-				securityModel.Q(session.RemoteEngineId);
+				securityModel.SetEngineId(session.RemoteEngineId);
 				timeValue = 0;
 				break;
 
@@ -245,8 +245,8 @@ namespace Records
 			case KMSG_TRAP:
 			case KMSG_REPORT:
 			case KMSG_REPORT_UNAUTH:
-				securityModel.Q(session.LocalEngineId);
-				timeValue = ByteArrayHelper.X();
+				securityModel.SetEngineId(session.LocalEngineId);
+				timeValue = ByteArrayHelper.GetLocalEngineClock();
 				break;
 			}
 			EngineBoots = session.GetResponseEngineBoots() == -1 ? (int) (timeValue >> 32 ) : session.GetResponseEngineBoots();
@@ -265,35 +265,35 @@ namespace Records
 			else
 				RequestToken++;
 
-			if(securityModel.gok.Length != 0)
+			if(securityModel.AuthPassword.Length != 0)
 			{//authentication is used
-				if(securityModel.A() == 12)
+				if(securityModel.GetAuthParamsLength() == 12)
 					AuthenticationParameters = new byte[12]; 
-				else if(securityModel.A() == 24)
+				else if(securityModel.GetAuthParamsLength() == 24)
 					AuthenticationParameters = new byte[24]; 
-				else if(securityModel.A() == 48)
+				else if(securityModel.GetAuthParamsLength() == 48)
 					AuthenticationParameters = new byte[48]; 
 			}
 
-			if(securityModel.R.Length != 0)
+			if(securityModel.PrivPassword.Length != 0)
 			{
-				if(securityModel.H == 2 || securityModel.H == 4 || securityModel.H == 5)
+				if(securityModel.PrivProtocol == 2 || securityModel.PrivProtocol == 4 || securityModel.PrivProtocol == 5)
 				{
-					byte[] b1 = ByteArrayHelper.wg(EngineBoots);
-					byte[] b2 = ByteArrayHelper.wg(EngineTime);
-					byte[] b3 = ByteArrayHelper.wJ(RequestToken);
+					byte[] b1 = ByteArrayHelper.IntToBytes(EngineBoots);
+					byte[] b2 = ByteArrayHelper.IntToBytes(EngineTime);
+					byte[] b3 = ByteArrayHelper.LongToBytes(RequestToken);
 
 					//privacy params = engine boots + engine time + salt
 					//see RFCs for details
 					PrivacyParameters = new byte[16];
-					IdGenerator.X(b1, 0, PrivacyParameters, 0, b1.Length);
-					IdGenerator.X(b2, 0, PrivacyParameters, 4, b2.Length);
-					IdGenerator.X(b3, 0, PrivacyParameters, 8, b3.Length);
-					return BuildSecurityParameters(securityModel.K, EngineBoots, EngineTime, securityModel.D, AuthenticationParameters, b3);
+					IdGenerator.CopyArray(b1, 0, PrivacyParameters, 0, b1.Length);
+					IdGenerator.CopyArray(b2, 0, PrivacyParameters, 4, b2.Length);
+					IdGenerator.CopyArray(b3, 0, PrivacyParameters, 8, b3.Length);
+					return BuildSecurityParameters(securityModel.EngineId, EngineBoots, EngineTime, securityModel.UserName, AuthenticationParameters, b3);
 				}
-				PrivacyParameters = ByteArrayHelper.wJ(RequestToken); //needed for encryption
+				PrivacyParameters = ByteArrayHelper.LongToBytes(RequestToken); //needed for encryption
 			}
-			return BuildSecurityParameters(securityModel.K, EngineBoots, EngineTime, securityModel.D, AuthenticationParameters, PrivacyParameters);
+			return BuildSecurityParameters(securityModel.EngineId, EngineBoots, EngineTime, securityModel.UserName, AuthenticationParameters, PrivacyParameters);
 
 		}
 
@@ -339,7 +339,7 @@ namespace Records
 			int PT = GetPduType(kind); //packet type
 
 			LastRequest = kind;
-			messageBuffer.B();
+			messageBuffer.Reset();
 
 			session.MessageId = this.MessageId;
 			session.RequestId = this.RequestId;
@@ -348,10 +348,10 @@ namespace Records
 			{
 				case VersionSnmpV1:
 				case VersionSnmpV2c:
-					messageBuffer.WX(MessageVersion);
-					messageBuffer.Wy(Community);
+					messageBuffer.WriteInteger(MessageVersion);
+					messageBuffer.WriteOctetString(Community);
 					ps = EncodePdu(ps, PT, false);
-					messageBuffer.C(ps.WM(), PT);
+					messageBuffer.WriteElement(ps.ToArray(), PT);
 					break;
 				case VersionSnmpV3:
 					//flags
@@ -368,35 +368,35 @@ namespace Records
 					}
 					if(kind != KMSG_REPORT_UNAUTH && kind != KMSG_DISCOVER_ID)
 					{
-						if(securityModel.gok.Length != 0)
+						if(securityModel.AuthPassword.Length != 0)
 						{
 							MessageFlags |= KMsgFlagAuth;
-							if(securityModel.R.Length != 0)
+							if(securityModel.PrivPassword.Length != 0)
 								MessageFlags |= KMsgFlagPriv;
 						}
-						else if(securityModel.R.Length != 0)//authentication is not configured
+						else if(securityModel.PrivPassword.Length != 0)//authentication is not configured
 							throw new EngineException(330, "Encryption specified with no valid authentication password.");
 					}
 
-					messageBuffer.WX(MessageVersion);
+					messageBuffer.WriteInteger(MessageVersion);
 					//header data
-					eps.WX(this.MessageId++);
-					eps.WX(MaxMessageSize);
-					eps.Wy(new byte[] { (byte)MessageFlags });
-					eps.WX(SecurityModel);
-					eps.WJ(); 
-					messageBuffer.WJ(eps);
+					eps.WriteInteger(this.MessageId++);
+					eps.WriteInteger(MaxMessageSize);
+					eps.WriteOctetString(new byte[] { (byte)MessageFlags });
+					eps.WriteInteger(SecurityModel);
+					eps.WrapSequence(); 
+					messageBuffer.WriteBuffer(eps);
 
 
 					//scoped PDU & User-based security model
-					bool keyExtension = securityModel.gol;
+					bool keyExtension = securityModel.LocalizedKeyExtension;
 
 					if(kind == KMSG_DISCOVER_ID)
 					{ //assemble message for engine id discovery
 						
 						session.RemoteEngineId = ComponentSettings.f;
-						messageBuffer.WJ(BuildSecurityParameters(ComponentSettings.f, 0, 0, ComponentSettings.f, ComponentSettings.f, ComponentSettings.f)); //security parameters
-						securityModel.K = ComponentSettings.f;
+						messageBuffer.WriteBuffer(BuildSecurityParameters(ComponentSettings.f, 0, 0, ComponentSettings.f, ComponentSettings.f, ComponentSettings.f)); //security parameters
+						securityModel.EngineId = ComponentSettings.f;
 						encrypted = true;
 					}
 					else if(kind == KMSG_DISCOVER_TIME)
@@ -405,11 +405,11 @@ namespace Records
 						//get valid starting point for time synchronization
 						session.RemoteEngineTime = 0;
 	
-						messageBuffer.WJ(BuildV3Header(kind));
+						messageBuffer.WriteBuffer(BuildV3Header(kind));
 					}
 					else
 					{//regular message
-						messageBuffer.WJ(BuildV3Header(kind));
+						messageBuffer.WriteBuffer(BuildV3Header(kind));
 					}
 
 					//encode scoped PDU
@@ -418,73 +418,73 @@ namespace Records
 					//context engine/name
 					if(ContextEngineId.Length != 0)
 					{
-						epsc.Wy(ContextEngineId);
+						epsc.WriteOctetString(ContextEngineId);
 					}
 					else
 					{
-						epsc.Wy(securityModel.K);
+						epsc.WriteOctetString(securityModel.EngineId);
 					}
-					epsc.Wy(ContextName);
-					epsc.C(ps.WM(), PT);
-					epsc.WJ();
+					epsc.WriteOctetString(ContextName);
+					epsc.WriteElement(ps.ToArray(), PT);
+					epsc.WrapSequence();
 
 					//encrypt scoped pdu if necessary
-					if(securityModel.O())
+					if(securityModel.HasUser())
 					{
-						int indx = session.FindUserIndex(securityModel.K, securityModel.D);
+						int indx = session.FindUserIndex(securityModel.EngineId, securityModel.UserName);
 						if(indx > -1)
 						{//matching record found - use it
-							securityModel.A(session.EngineEntries[indx]);
-							if(securityModel.a == 0 && (kind == KMSG_REPORT_UNAUTH || kind == KMSG_REPORT || kind == KMSG_RESPONSE))
+							securityModel.CopyFrom(session.EngineEntries[indx]);
+							if(securityModel.ConfiguredAuthProtocol == 0 && (kind == KMSG_REPORT_UNAUTH || kind == KMSG_REPORT || kind == KMSG_RESPONSE))
 							{
-								securityModel.a = DefaultSecurityLevel;
+								securityModel.ConfiguredAuthProtocol = DefaultSecurityLevel;
 							}
 						}	
 					}
 					if((MessageFlags & KMsgFlagPriv) != 0 && kind != KMSG_DISCOVER_ID)
 					{//encrypt
-						securityModel.gol = keyExtension;
-						byte[] bEnc = securityModel.j(epsc.WM(), PrivacyParameters);
-						uspm.Wy(bEnc); 
-						messageBuffer.WJ(uspm);
+						securityModel.LocalizedKeyExtension = keyExtension;
+						byte[] bEnc = securityModel.Encrypt(epsc.ToArray(), PrivacyParameters);
+						uspm.WriteOctetString(bEnc); 
+						messageBuffer.WriteBuffer(uspm);
 					}
 					else
 					{//don't encrypt
-						messageBuffer.WJ(epsc);
+						messageBuffer.WriteBuffer(epsc);
 					}
 					break;
 			}
-			messageBuffer.WJ();
+			messageBuffer.WrapSequence();
 
 			if(MessageVersion == VersionSnmpV3 && (MessageFlags & KMsgFlagAuth) != 0 && kind != KMSG_DISCOVER_ID)
 			{
 				//calculate authentication parameters
-				byte[] outBuf = messageBuffer.WM();
+				byte[] outBuf = messageBuffer.ToArray();
 				
-				AuthenticationParameters = securityModel.X(outBuf);
+				AuthenticationParameters = securityModel.ComputeAuthParams(outBuf);
 
-				ByteHelper sp = new ByteHelper().F(outBuf);
+				ByteHelper sp = new ByteHelper().SetData(outBuf);
 
 				byte[] AP = null;
-				if(securityModel.A() == 12)
+				if(securityModel.GetAuthParamsLength() == 12)
 					AP = new byte[12]; 
-				else if(securityModel.A() == 24)
+				else if(securityModel.GetAuthParamsLength() == 24)
 					AP = new byte[24]; 
-				else if(securityModel.A() == 48)
+				else if(securityModel.GetAuthParamsLength() == 48)
 					AP = new byte[48]; 
 
-				int APOffset = sp.W(AP);
+				int APOffset = sp.IndexOf(AP);
 				if((MessageFlags & KMsgFlagPriv) != 0)
 				{//encrypted
-					byte[] b1 = ByteArrayHelper.wJ(RequestToken);
-					IdGenerator.X(b1, 0, outBuf, APOffset + AP.Length + 2, 8);
+					byte[] b1 = ByteArrayHelper.LongToBytes(RequestToken);
+					IdGenerator.CopyArray(b1, 0, outBuf, APOffset + AP.Length + 2, 8);
 				}
-				IdGenerator.X(AuthenticationParameters, 0, outBuf, APOffset, AP.Length);
+				IdGenerator.CopyArray(AuthenticationParameters, 0, outBuf, APOffset, AP.Length);
 
 				return outBuf;
 			}
 
-			return messageBuffer.WM();
+			return messageBuffer.ToArray();
 
 		}
 				
@@ -562,21 +562,21 @@ namespace Records
 					else if(LastRequest == KMSG_DISCOVER_TIME)
 					{
 						ed = true; 
-						buf.Append("msgAuthoritativeEngineID   : ").Append(ByteArrayHelper.wQ(securityModel.K)).Append("\n").Append("msgAuthoritativeEngineBoots: ").Append(EngineBoots).Append("\n").Append("msgAuthoritativeEngineTime : ").Append(EngineTime).Append("\n").Append("msgUserName                : ").Append(ByteArrayHelper.wB(securityModel.D)).Append("\n").Append("msgAuthenticationParameters: ").Append(ByteArrayHelper.wQ(AuthenticationParameters)).Append("\n").Append("msgPrivacyParameters       : ").Append(ByteArrayHelper.wQ(PrivacyParameters)).Append("\n");
+						buf.Append("msgAuthoritativeEngineID   : ").Append(ByteArrayHelper.ToHex(securityModel.EngineId)).Append("\n").Append("msgAuthoritativeEngineBoots: ").Append(EngineBoots).Append("\n").Append("msgAuthoritativeEngineTime : ").Append(EngineTime).Append("\n").Append("msgUserName                : ").Append(ByteArrayHelper.wB(securityModel.UserName)).Append("\n").Append("msgAuthenticationParameters: ").Append(ByteArrayHelper.ToHex(AuthenticationParameters)).Append("\n").Append("msgPrivacyParameters       : ").Append(ByteArrayHelper.ToHex(PrivacyParameters)).Append("\n");
 					}
 					else
 					{ 
-						buf.Append("msgAuthoritativeEngineID   : ").Append(ByteArrayHelper.wQ(securityModel.K)).Append("\n").Append("msgAuthoritativeEngineBoots: ").Append(EngineBoots).Append("\n").Append("msgAuthoritativeEngineTime : ").Append(EngineTime).Append("\n").Append("msgUserName                : ").Append(ByteArrayHelper.wB(securityModel.D)).Append("\n").Append("msgAuthenticationParameters: ").Append(ByteArrayHelper.wQ(AuthenticationParameters)).Append("\n").Append("msgPrivacyParameters       : ").Append(ByteArrayHelper.wQ(PrivacyParameters)).Append("\n");
+						buf.Append("msgAuthoritativeEngineID   : ").Append(ByteArrayHelper.ToHex(securityModel.EngineId)).Append("\n").Append("msgAuthoritativeEngineBoots: ").Append(EngineBoots).Append("\n").Append("msgAuthoritativeEngineTime : ").Append(EngineTime).Append("\n").Append("msgUserName                : ").Append(ByteArrayHelper.wB(securityModel.UserName)).Append("\n").Append("msgAuthenticationParameters: ").Append(ByteArrayHelper.ToHex(AuthenticationParameters)).Append("\n").Append("msgPrivacyParameters       : ").Append(ByteArrayHelper.ToHex(PrivacyParameters)).Append("\n");
 					}
 					buf.Append("--------------------------------\n");
             
 					if(ContextEngineId.Length != 0)
 					{ //specified context engine ID
-						buf.Append("contextEngineID: ").Append(ByteArrayHelper.wQ(ContextEngineId)).Append("\n");
+						buf.Append("contextEngineID: ").Append(ByteArrayHelper.ToHex(ContextEngineId)).Append("\n");
 					}
 					else
 					{ //use authoritative engine ID
-						buf.Append("contextEngineID: ").Append(ByteArrayHelper.wQ(securityModel.K)).Append("\n");
+						buf.Append("contextEngineID: ").Append(ByteArrayHelper.ToHex(securityModel.EngineId)).Append("\n");
 					}
 					buf.Append("contextName : ").Append(ByteArrayHelper.wB(ContextName)).Append("\n");
 
@@ -626,8 +626,8 @@ namespace Records
 			for(int i = 0; i < session.GetVarBinds().Count; i++)
 			{
 				VarBind o = (VarBind) session.GetVarBinds()[i];
-				buf.Append(i).Append(": ").Append(o.s()).Append(" (").Append(o.A()).Append(")\n");
-				switch (o.X())
+				buf.Append(i).Append(": ").Append(o.GetOid()).Append(" (").Append(o.GetTypeName()).Append(")\n");
+				switch (o.GetObjectType())
 				{
 					case ASN1Null:
 					case ASN1NoSuchObjectError:
@@ -641,17 +641,17 @@ namespace Records
 					case ASN1TimeTicks:
 					case ASN1Counter64:
 					case ASN1UInteger32:
-						buf.Append("   ").Append(ParseLong(o.r())).Append("\n");
+						buf.Append("   ").Append(ParseLong(o.GetValue())).Append("\n");
 						break;
 					case ASN1IPAddress:
-						buf.Append("   ").Append(ByteArrayHelper.wh(o.r())).Append("\n");
+						buf.Append("   ").Append(ByteArrayHelper.wh(o.GetValue())).Append("\n");
 						break;
 					case ASN1OctetString:
 					case ASN1OID:
-						buf.Append("   ").Append(ByteArrayHelper.wB(o.r())).Append("\n");
+						buf.Append("   ").Append(ByteArrayHelper.wB(o.GetValue())).Append("\n");
 						break;
 					default:
-						buf.Append("   ").Append(ByteArrayHelper.wQ(o.r())).Append("\n");
+						buf.Append("   ").Append(ByteArrayHelper.ToHex(o.GetValue())).Append("\n");
 						break;
 				}
 			}
@@ -663,71 +663,71 @@ namespace Records
 		private BerBuffer EncodePdu(BerBuffer buffer, int pduType, bool encrypted)
 		{
 			BerBuffer sqE = new BerBuffer();
-			buffer.B();
+			buffer.Reset();
 			
 			switch (PduType = pduType)
 			{
 				case PDUGetRequest :
 				case PDUGetNextRequest :
 					foreach(VarBind o in session.GetVarBinds())
-						o.l(ASN1Null);//make sure we don't have any stale result data
+						o.SetObjectType(ASN1Null);//make sure we don't have any stale result data
 					ErrorStatus = 0;
-					buffer.WX(RequestId++);
-					buffer.WX(ErrorStatus);
-					buffer.WX(ErrorIndex);
+					buffer.WriteInteger(RequestId++);
+					buffer.WriteInteger(ErrorStatus);
+					buffer.WriteInteger(ErrorIndex);
 					break;
 				case PDUSetRequest :
 				case PDUInformRequest :
 					//clear values
 					ErrorStatus = 0;
-					buffer.WX(RequestId++);
-					buffer.WX(ErrorStatus);
-					buffer.WX(ErrorIndex);
+					buffer.WriteInteger(RequestId++);
+					buffer.WriteInteger(ErrorStatus);
+					buffer.WriteInteger(ErrorIndex);
 					break;
 				case PDUGetResponse :
 				case PDUReport :
 					//encode request ID and error-status fields in PDU
-					buffer.WX(RequestId++);
-					buffer.WX(ErrorStatus);
-					buffer.WX(ErrorIndex);
+					buffer.WriteInteger(RequestId++);
+					buffer.WriteInteger(ErrorStatus);
+					buffer.WriteInteger(ErrorIndex);
 					break;
 				case PDUTrapV1 :
 					ErrorStatus = 0;
-					buffer.Wt(TrapEnterprise);
+					buffer.WriteOid(TrapEnterprise);
 
 					if(TrapAgentAddress.Length == 0)
 					{//manager retrieves his own address to include as trap-address
-						session.SetTrapAgentAddress(session.WX());
+						session.SetTrapAgentAddress(session.GetLocalHost());
 					}
 					//otherwise use preset address (only possible for sending traps)
-					buffer.X(TrapAgentAddress, ASN1IPAddress);
-					buffer.WX(TrapGenericType);
-					buffer.WX(TrapSpecificType);
+					buffer.WriteIpAddress(TrapAgentAddress, ASN1IPAddress);
+					buffer.WriteInteger(TrapGenericType);
+					buffer.WriteInteger(TrapSpecificType);
 					if (TrapTimestamp >> 32 != 0)
-						buffer.j(TrapTimestamp, ASN1TimeTicks);
+						buffer.WriteUnsignedLong(TrapTimestamp, ASN1TimeTicks);
 					else
-						buffer.l((int) TrapTimestamp, ASN1TimeTicks);
+						buffer.WriteSigned((int) TrapTimestamp, ASN1TimeTicks);
 					break;
 				case PDUTrapV2:
 					//clear out values
 					ErrorStatus = 0;
-					buffer.WX(RequestId++);
-					buffer.WX(ErrorStatus);
-					buffer.WX(ErrorIndex);
+					buffer.WriteInteger(RequestId++);
+					buffer.WriteInteger(ErrorStatus);
+					buffer.WriteInteger(ErrorIndex);
 					break;
 				case PDUGetBulkRequest :
 					//clear values
 					ErrorStatus = 0;
 					//encode request ID and error-status fields in PDU
-					buffer.WX(RequestId++);
-					buffer.WX(NonRepeaters);
-					buffer.WX(MaxRepetitions);
+					buffer.WriteInteger(RequestId++);
+					buffer.WriteInteger(NonRepeaters);
+					buffer.WriteInteger(MaxRepetitions);
 					break;
 			}
 			
 			//varbind list
 			sqE = EncodeVarBinds(sqE, encrypted);
-			buffer.WJ(sqE);
+			buffer.WriteBuffer(sqE);
 
 			return buffer;
 		} // append_pdu
@@ -737,61 +737,61 @@ namespace Records
 			BerBuffer sqr = new BerBuffer();
 			if (encrypted)
 			{
-				buffer.WJ();
+				buffer.WrapSequence();
 				return buffer;
 			}
 
 			for (int i = 0; i < session.GetVarBinds().Count; i++)
 			{
 				//vbhead
-				sqr.B();
-				sqr.Wt(((VarBind) session.GetVarBinds()[i]).s());
+				sqr.Reset();
+				sqr.WriteOid(((VarBind) session.GetVarBinds()[i]).GetOid());
 
-				switch (((VarBind) session.GetVarBinds()[i]).X())
+				switch (((VarBind) session.GetVarBinds()[i]).GetObjectType())
 				{
 					case ASN1Integer:
-						sqr.l((int) ParseLong(((VarBind) session.GetVarBinds()[i]).r()), ((VarBind) session.GetVarBinds()[i]).X());
+						sqr.WriteSigned((int) ParseLong(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1Counter:
 					case ASN1Gauge:
 					case ASN1UInteger32:
-						sqr.n((int) ParseLong(((VarBind) session.GetVarBinds()[i]).r()), ((VarBind) session.GetVarBinds()[i]).X());
+						sqr.WriteUnsigned((int) ParseLong(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1TimeTicks:
-						long timeTick = ParseLong(((VarBind) session.GetVarBinds()[i]).r());
+						long timeTick = ParseLong(((VarBind) session.GetVarBinds()[i]).GetValue());
 						if (timeTick >> 32 != 0)
-							sqr.j(timeTick, ((VarBind) session.GetVarBinds()[i]).X());
+							sqr.WriteUnsignedLong(timeTick, ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						else
-							sqr.n((int) timeTick, ((VarBind) session.GetVarBinds()[i]).X());
+							sqr.WriteUnsigned((int) timeTick, ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1Counter64:
-						sqr.j(ParseUnsignedLong(((VarBind) session.GetVarBinds()[i]).r()), ((VarBind) session.GetVarBinds()[i]).X());
+						sqr.WriteUnsignedLong(ParseUnsignedLong(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1IPAddress:
-						sqr.X(ByteArrayHelper.wh(((VarBind) session.GetVarBinds()[i]).r()), ((VarBind) session.GetVarBinds()[i]).X());
+						sqr.WriteIpAddress(ByteArrayHelper.wh(((VarBind) session.GetVarBinds()[i]).GetValue()), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1Null:
-						sqr.Wf(((VarBind) session.GetVarBinds()[i]).X());
+						sqr.WriteEmpty(((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1OctetString:
-						sqr.i(((VarBind) session.GetVarBinds()[i]).r(), ((VarBind) session.GetVarBinds()[i]).X());
+						sqr.WriteBytes(((VarBind) session.GetVarBinds()[i]).GetValue(), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					case ASN1OID:
-						sqr.Wt(ByteArrayHelper.wE(((VarBind) session.GetVarBinds()[i]).r()));
+						sqr.WriteOid(ByteArrayHelper.wE(((VarBind) session.GetVarBinds()[i]).GetValue()));
 						break;
 					case ASN1NoSuchObjectError:
 					case ASN1NoSuchInstanceError:
 					case ASN1EndOfMibViewError:
-						sqr.Wf(((VarBind) session.GetVarBinds()[i]).X());
+						sqr.WriteEmpty(((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 					default:
-						sqr.C(((VarBind) session.GetVarBinds()[i]).r(), ((VarBind) session.GetVarBinds()[i]).X());
+						sqr.WriteElement(((VarBind) session.GetVarBinds()[i]).GetValue(), ((VarBind) session.GetVarBinds()[i]).GetObjectType());
 						break;
 				}
-				sqr.WJ();
-				buffer.WJ(sqr);
+				sqr.WrapSequence();
+				buffer.WriteBuffer(sqr);
 			}
-			buffer.WJ();
+			buffer.WrapSequence();
 			return buffer;
 		}
 
@@ -805,46 +805,46 @@ namespace Records
 			
 			for (int i = 0; i < session.GetMaxPacketSize(); i++)
 			{
-				sqr = buffer.M(i);
+				sqr = buffer.FindElement(i);
 				if (sqr == null)
 				{
 					return null;
 				}
 
 				VarBind varBind = new VarBind();
-				varBind.C(sqr.r(0));
-				varBind.l(sqr.C(1));
+				varBind.SetOid(sqr.ReadOid(0));
+				varBind.SetObjectType(sqr.GetItemTag(1));
 
-				switch (varBind.X())
+				switch (varBind.GetObjectType())
 				{
 					case ASN1Integer:
-						varBind.j(ToBytes(sqr.s(1)));
+						varBind.SetValue(ToBytes(sqr.ReadInt(1)));
 						break;
 					case ASN1Counter:
 					case ASN1Gauge:
 					case ASN1UInteger32:
-						varBind.j(ToBytes(allowOverflow ? sqr.U(1) : sqr.l(1)));
+						varBind.SetValue(ToBytes(allowOverflow ? sqr.ReadCounter32(1) : sqr.ReadUInt32(1)));
 						break;
 					case ASN1TimeTicks:
 						try
 						{
-							varBind.j(ToBytes(allowOverflow ? sqr.U(1) : sqr.l(1)));
+							varBind.SetValue(ToBytes(allowOverflow ? sqr.ReadCounter32(1) : sqr.ReadUInt32(1)));
 						}
 						catch(EngineException ex)
 						{
 							if(ex.M() == 446) //decoding error
 							{
-								varBind.j(ToBytes(sqr.E(1)));
+								varBind.SetValue(ToBytes(sqr.ReadUInt64(1)));
 							}
 						}
 						break;
 					case ASN1Counter64:
-						varBind.j(ToUnsignedBytes(sqr.E(1)));
+						varBind.SetValue(ToUnsignedBytes(sqr.ReadUInt64(1)));
 						break;
 					case ASN1IPAddress:
 						try
 						{
-							varBind.j(ByteArrayHelper.wu(sqr.n(1)));
+							varBind.SetValue(ByteArrayHelper.wu(sqr.ReadIpAddress(1)));
 						}
 						catch (Exception)
 						{
@@ -852,23 +852,23 @@ namespace Records
 						}
 						break;
 					case ASN1OID:
-						varBind.j(ByteArrayHelper.wu(sqr.r(1)));
+						varBind.SetValue(ByteArrayHelper.wu(sqr.ReadOid(1)));
 						break;
 					case ASN1Null:
-						messageBuffer.B();
-						varBind.j(ComponentSettings.f);
+						messageBuffer.Reset();
+						varBind.SetValue(ComponentSettings.f);
 						break;
 					case ASN1NoSuchObjectError:
-						varBind.j(ByteArrayHelper.wl("error: noSuchObject"));
+						varBind.SetValue(ByteArrayHelper.wl("error: noSuchObject"));
 						break;
 					case ASN1NoSuchInstanceError:
-						varBind.j(ByteArrayHelper.wl("error: noSuchInstance"));
+						varBind.SetValue(ByteArrayHelper.wl("error: noSuchInstance"));
 						break;
 					case ASN1EndOfMibViewError :
-						varBind.j(ByteArrayHelper.wl("error: endOfMibView"));
+						varBind.SetValue(ByteArrayHelper.wl("error: endOfMibView"));
 						break;
 					default :
-						varBind.j(sqr.O(1));
+						varBind.SetValue(sqr.ReadBytes(1));
 						break;
 				}
 				vl.Add(varBind);
@@ -885,16 +885,16 @@ namespace Records
 				case VersionSnmpV1:
 				case VersionSnmpV2c:
 					//get community string
-					Community = messageBuffer.O(1);
+					Community = messageBuffer.ReadBytes(1);
 
 					//get PDU
-					pdu = messageBuffer.X(2);
-					PduType = pdu.W();
+					pdu = messageBuffer.GetElement(2);
+					PduType = pdu.GetTag();
 					break;
 				case VersionSnmpV3:
 					//get PDU
 					BerBuffer scopedPdu = new BerBuffer();
-					scopedPdu = messageBuffer.X(3);
+					scopedPdu = messageBuffer.GetElement(3);
 					
 					byte[] contextEngineId;
 					byte[] contextName;
@@ -903,62 +903,62 @@ namespace Records
 					{
 						try
 						{ //try the packet again
-							if(securityModel.H == 2 || securityModel.H == 4 || securityModel.H == 5)
+							if(securityModel.PrivProtocol == 2 || securityModel.PrivProtocol == 4 || securityModel.PrivProtocol == 5)
 							{
-								byte[] b1 = ByteArrayHelper.wg(EngineBoots);
-								byte[] b2 = ByteArrayHelper.wg(EngineTime);
+								byte[] b1 = ByteArrayHelper.IntToBytes(EngineBoots);
+								byte[] b2 = ByteArrayHelper.IntToBytes(EngineTime);
 								
 								byte[] b3 = new byte[16];
-								IdGenerator.X(b1, 0, b3, 0, b1.Length);
-								IdGenerator.X(b2, 0, b3, 4, b2.Length);
-								IdGenerator.X(PrivacyParameters, 0, b3, 8, PrivacyParameters.Length);
+								IdGenerator.CopyArray(b1, 0, b3, 0, b1.Length);
+								IdGenerator.CopyArray(b2, 0, b3, 4, b2.Length);
+								IdGenerator.CopyArray(PrivacyParameters, 0, b3, 8, PrivacyParameters.Length);
 								//privacy params for encrypted message are engine boots + engine time + salt
 								//see RFCs for details
-								scopedPdu = new BerBuffer(securityModel.W(messageBuffer.O(3), b3));
+								scopedPdu = new BerBuffer(securityModel.Decrypt(messageBuffer.ReadBytes(3), b3));
 							}
 							else
 							{
-								scopedPdu = new BerBuffer(securityModel.W(messageBuffer.O(3), PrivacyParameters));
+								scopedPdu = new BerBuffer(securityModel.Decrypt(messageBuffer.ReadBytes(3), PrivacyParameters));
 							}
 							try
 							{//this will test whether the decryption is valid
-								scopedPdu.E();
-								if(scopedPdu.X() != ASN1Sequence)
+								scopedPdu.Parse();
+								if(scopedPdu.GetParsedTag() != ASN1Sequence)
 									throw new EngineException(446, "Decoding error.");	
 
-								contextEngineId = scopedPdu.O(0);
-								contextName = scopedPdu.O(1);
+								contextEngineId = scopedPdu.ReadBytes(0);
+								contextName = scopedPdu.ReadBytes(1);
 								
-								pdu = scopedPdu.X(2);
-								PduType = pdu.W();
+								pdu = scopedPdu.GetElement(2);
+								PduType = pdu.GetTag();
 
 							}
 							catch(EngineException exc)
 							{
-								if(tryAlternateKey && (securityModel.H == 4 || securityModel.H == 5))
+								if(tryAlternateKey && (securityModel.PrivProtocol == 4 || securityModel.PrivProtocol == 5))
 								{//test the alternative algorithm (Blumenthal vs. Reeder)
-									scopedPdu = messageBuffer.X(3);
-									securityModel.gol = !securityModel.gol;
-									byte[] b1 = ByteArrayHelper.wg(EngineBoots);
-									byte[] b2 = ByteArrayHelper.wg(EngineTime);
+									scopedPdu = messageBuffer.GetElement(3);
+									securityModel.LocalizedKeyExtension = !securityModel.LocalizedKeyExtension;
+									byte[] b1 = ByteArrayHelper.IntToBytes(EngineBoots);
+									byte[] b2 = ByteArrayHelper.IntToBytes(EngineTime);
 									
 									byte[] b3 = new byte[16];
-									IdGenerator.X(b1, 0, b3, 0, b1.Length);
-									IdGenerator.X(b2, 0, b3, 4, b2.Length);
-									IdGenerator.X(PrivacyParameters, 0, b3, 8, PrivacyParameters.Length);
+									IdGenerator.CopyArray(b1, 0, b3, 0, b1.Length);
+									IdGenerator.CopyArray(b2, 0, b3, 4, b2.Length);
+									IdGenerator.CopyArray(PrivacyParameters, 0, b3, 8, PrivacyParameters.Length);
 									//privacy params for encrypted message are engine boots + engine time + salt
 									//see RFCs for details
-									scopedPdu = new BerBuffer(securityModel.W(messageBuffer.O(3), b3));
+									scopedPdu = new BerBuffer(securityModel.Decrypt(messageBuffer.ReadBytes(3), b3));
 									
-									scopedPdu.E();
-									if(scopedPdu.X() != ASN1Sequence)
+									scopedPdu.Parse();
+									if(scopedPdu.GetParsedTag() != ASN1Sequence)
 										throw new EngineException(446, "Decoding error.");	
 				
-									contextEngineId = scopedPdu.O(0);
-									contextName = scopedPdu.O(1);
+									contextEngineId = scopedPdu.ReadBytes(0);
+									contextName = scopedPdu.ReadBytes(1);
 								
-									pdu = scopedPdu.X(2);
-									PduType = pdu.W();
+									pdu = scopedPdu.GetElement(2);
+									PduType = pdu.GetTag();
 				
 								}
 								else
@@ -978,13 +978,13 @@ namespace Records
 					}
 					else
 					{//regular part
-						scopedPdu = messageBuffer.X(3);
+						scopedPdu = messageBuffer.GetElement(3);
 					
-						contextEngineId = scopedPdu.O(0);
-						contextName = scopedPdu.O(1);
+						contextEngineId = scopedPdu.ReadBytes(0);
+						contextName = scopedPdu.ReadBytes(1);
 					
-						pdu = scopedPdu.X(2);
-						PduType = pdu.W();
+						pdu = scopedPdu.GetElement(2);
+						PduType = pdu.GetTag();
 					}
 					ContextEngineId = ByteArrayHelper.A(contextEngineId);
 					ContextName = ByteArrayHelper.A(contextName);
@@ -1000,46 +1000,46 @@ namespace Records
 				case PDUSetRequest :
 				case PDUInformRequest :
 				case PDUReport :
-					RequestId = pdu.s(0);
-					ErrorStatus = pdu.s(1);
-					ErrorIndex = pdu.s(2);
-					varBinds = pdu.X(3);
+					RequestId = pdu.ReadInt(0);
+					ErrorStatus = pdu.ReadInt(1);
+					ErrorIndex = pdu.ReadInt(2);
+					varBinds = pdu.GetElement(3);
 					break;
 				case PDUGetBulkRequest :
-					RequestId = pdu.s(0);
-					NonRepeaters = pdu.s(1);
-					MaxRepetitions = pdu.s(2);
-					varBinds = pdu.X(3);
+					RequestId = pdu.ReadInt(0);
+					NonRepeaters = pdu.ReadInt(1);
+					MaxRepetitions = pdu.ReadInt(2);
+					varBinds = pdu.GetElement(3);
 					break;
 				case PDUTrapV1 :
-					TrapEnterprise = pdu.r(0);
-					TrapAgentAddress = pdu.n(1);
-					TrapGenericType = pdu.s(2);
-					TrapSpecificType = pdu.s(3);
+					TrapEnterprise = pdu.ReadOid(0);
+					TrapAgentAddress = pdu.ReadIpAddress(1);
+					TrapGenericType = pdu.ReadInt(2);
+					TrapSpecificType = pdu.ReadInt(3);
 					try
 					{
-						TrapTimestamp = pdu.s(4);
+						TrapTimestamp = pdu.ReadInt(4);
 						if(TrapTimestamp < 0)
-							TrapTimestamp = pdu.E(4);
+							TrapTimestamp = pdu.ReadUInt64(4);
 					}
 					catch(EngineException ex)
 					{//we could have received a value in non-integer representation
 						if(ex.M() == 446)
 						{
-							TrapTimestamp = pdu.E(4);
+							TrapTimestamp = pdu.ReadUInt64(4);
 						}
 						else
 						{
 							throw(ex);
 						}
 					}
-					varBinds = pdu.X(5);
+					varBinds = pdu.GetElement(5);
 					break;
 				case PDUTrapV2 :
-					RequestId = pdu.s(0);
-					ErrorStatus = pdu.s(1);
-					ErrorIndex = pdu.s(2);
-					varBinds = pdu.X(3);
+					RequestId = pdu.ReadInt(0);
+					ErrorStatus = pdu.ReadInt(1);
+					ErrorIndex = pdu.ReadInt(2);
+					varBinds = pdu.GetElement(3);
 					break;
 			}
 			
@@ -1055,9 +1055,9 @@ namespace Records
 			Reset(true);
 
 			messageBuffer = new BerBuffer(data);
-			messageBuffer.E();
+			messageBuffer.Parse();
 
-			MessageVersion = messageBuffer.s(0);
+			MessageVersion = messageBuffer.ReadInt(0);
 			switch (MessageVersion)
 			{
 				case VersionSnmpV1:
@@ -1067,33 +1067,33 @@ namespace Records
 					AuthenticationParameters = PrivacyParameters = ComponentSettings.f ;
 					
 					//get message and security parameters
-					so = messageBuffer.X(1);
-					MessageId = so.s(0);
-					MaxMessageSize = so.s(1);
-					MessageFlags = so.O(2)[0];
-					SecurityModel = so.s(3);
+					so = messageBuffer.GetElement(1);
+					MessageId = so.ReadInt(0);
+					MaxMessageSize = so.ReadInt(1);
+					MessageFlags = so.ReadBytes(2)[0];
+					SecurityModel = so.ReadInt(3);
 					if (SecurityModel != SecMdlUSM)
 					{
 						throw new EngineException(316, "Security model used in incoming packed is not supported.");
 					}
-					abu = new BerBuffer(messageBuffer.O(2));
-					abu.E();
+					abu = new BerBuffer(messageBuffer.ReadBytes(2));
+					abu.Parse();
 					
 					byte[] p;
-					p = abu.O(0);
-					securityModel.Q(p);
+					p = abu.ReadBytes(0);
+					securityModel.SetEngineId(p);
 					
-					EngineBoots = (int)abu.l(1);
-					EngineTime = (int)abu.l(2);
+					EngineBoots = (int)abu.ReadUInt32(1);
+					EngineTime = (int)abu.ReadUInt32(2);
 					
 					//keep time refs up-to-date
-					securityModel.F(EngineBoots, EngineTime); 
+					securityModel.SetEngineClock(EngineBoots, EngineTime); 
 			
-					p = abu.O(3);
+					p = abu.ReadBytes(3);
 					
-					securityModel.D = p;
-					AuthenticationParameters = abu.O(4); //authentication params
-					PrivacyParameters = abu.O(5); //privacy params
+					securityModel.UserName = p;
+					AuthenticationParameters = abu.ReadBytes(4); //authentication params
+					PrivacyParameters = abu.ReadBytes(5); //privacy params
 
 					break;
 				default :
@@ -1201,7 +1201,7 @@ namespace Records
 	{
 		public SnmpV1Session(object owner, object context) : base(owner, context)
 		{
-			TS(true);
+			UseTcp(true);
 		}
 		
 	}
@@ -1210,7 +1210,7 @@ namespace Records
 	{
 		public SnmpV2Session(object owner, object context) : base(owner, context)
 		{
-			TS(true);
+			UseTcp(true);
 		}
 	}
 
@@ -1218,7 +1218,7 @@ namespace Records
 	{
 		public SnmpV3Session(object owner, object context) : base(owner, context)
 		{
-			TS(true);
+			UseTcp(true);
 		}
 	}
 }

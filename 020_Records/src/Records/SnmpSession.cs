@@ -134,7 +134,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 		for (int index=0; index<100; index++) {
 			EngineEntries[index] = new CryptoProvider();
-			EngineEntries[index].gpc = this;
+			EngineEntries[index].Session = this;
 		}
 
 		UnsupportedSecLevelCount = 0;
@@ -153,7 +153,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 		Receiver = new ReceiveWorker(this, syncRoot);
 
-		((ISnmpTimeoutSource) this).W(true);
+		((ISnmpTimeoutSource) this).SetBackgroundEvents(true);
 
 		checkDiscoverResponseMessageType = false;
 
@@ -228,7 +228,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 	public override void SetEnabledState(bool enabled) {
 		if (enabled && !(IsActive()) && Role == 1 && !(ForceLocalPort)) {
-			Hn(0);
+			SetLocalPort(0);
 		}
 		SetSessionActive(enabled);
 
@@ -238,12 +238,12 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		return varBinds;
 	}
 
-	public override void SetCommunity(string host) {
+	public override void SetRemoteHost(string host) {
 		// A host change invalidates the learned remote engine. The port setter below does the
 		// same.
-		string previous = Wv();
-		base.SetCommunity(host);
-		if (!(previous.Equals(Wv()))) {
+		string previous = GetRemoteHost();
+		base.SetRemoteHost(host);
+		if (!(previous.Equals(GetRemoteHost()))) {
 
 			RemoteEngineId = ComponentSettings.f;
 			
@@ -252,7 +252,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	}
 
 	public void SetPort(int port) {
-		if (port == WM()) {
+		if (port == GetRemotePort()) {
 			return;
 		}
 
@@ -260,7 +260,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		
 		RemoteEngineTime = 0;
 		
-		HU(port);
+		SetRemotePort(port);
 
 	}
 
@@ -282,7 +282,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		LocalEngineId = ByteArrayHelper.A(engineId);
 	}
 
-	public byte[] GetConnectionTable() {
+	public byte[] GetRemoteEngineId() {
 		return RemoteEngineId;
 	}
 
@@ -299,307 +299,307 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	}
 
 	protected internal override string ProcessSetting(SettingRequest setting) {
-		if (setting.d("TimeWindow")) {
-			if (!setting.l()) {
-				TimeWindow = setting.V();
+		if (setting.IsNamed("TimeWindow")) {
+			if (!setting.IsQuery()) {
+				TimeWindow = setting.GetIntValue();
 			}
 			else {
 				return TimeWindow.ToString();
 			}
 		}
-		else if (setting.d("TrapPort")) {
-			if (!setting.l()) {
-				TrapPort = setting.V();
+		else if (setting.IsNamed("TrapPort")) {
+			if (!setting.IsQuery()) {
+				TrapPort = setting.GetIntValue();
 			}
 			else {
 				return TrapPort.ToString();
 			}
 		}
-		else if (setting.d("TrapAgentAddress")) {
-			if (!setting.l()) {
-				SetTrapAgentAddress(setting.r());
+		else if (setting.IsNamed("TrapAgentAddress")) {
+			if (!setting.IsQuery()) {
+				SetTrapAgentAddress(setting.GetTrimmedValue());
 			}
 			else {
 				return GetTrapAgentAddress() ?? "";
 			}
 		}
-		else if (setting.d("TrapCommunity")) {
-			if (!setting.l()) {
-				SetTrapCommunity(setting.r());
+		else if (setting.IsNamed("TrapCommunity")) {
+			if (!setting.IsQuery()) {
+				SetTrapCommunity(setting.GetTrimmedValue());
 			}
 			else {
 				return GetTrapCommunity() ?? "";
 			}
 		}
-		else if (setting.d("TrapEnterprise")) {
-			if (!setting.l()) {
-				SetTrapEnterprise(setting.r());
+		else if (setting.IsNamed("TrapEnterprise")) {
+			if (!setting.IsQuery()) {
+				SetTrapEnterprise(setting.GetTrimmedValue());
 			}
 			else {
 				return GetTrapEnterprise() ?? "";
 			}
 		}
-		else if (setting.d("ForceLocalPort")) {
-			if (!setting.l()) {
-				ForceLocalPort = setting.O();
+		else if (setting.IsNamed("ForceLocalPort")) {
+			if (!setting.IsQuery()) {
+				ForceLocalPort = setting.GetBoolValue();
 			}
 			else {
 				return ForceLocalPort.ToString();
 			}
 		}
-		else if (setting.d("IgnorePortMismatch")) {
-			if (!setting.l()) {
-				IgnorePortMismatch = setting.O();
+		else if (setting.IsNamed("IgnorePortMismatch")) {
+			if (!setting.IsQuery()) {
+				IgnorePortMismatch = setting.GetBoolValue();
 			}
 			else {
 				return IgnorePortMismatch.ToString();
 			}
 		}
-		else if (setting.d("CheckMessageOrigin")) {
-			if (!setting.l()) {
-				CheckMessageOrigin = setting.O();
+		else if (setting.IsNamed("CheckMessageOrigin")) {
+			if (!setting.IsQuery()) {
+				CheckMessageOrigin = setting.GetBoolValue();
 			}
 			else {
 				return CheckMessageOrigin.ToString();
 			}
 		}
-		else if (setting.d("AllowCounterOverflow")) {
-			if (!setting.l()) {
-				AllowCounterOverflow = setting.O();
+		else if (setting.IsNamed("AllowCounterOverflow")) {
+			if (!setting.IsQuery()) {
+				AllowCounterOverflow = setting.GetBoolValue();
 			}
 			else {
 				return AllowCounterOverflow.ToString();
 			}
 		}
-		else if (setting.d("ContextName")) {
-			if (!setting.l()) {
-				this.SetContextName(ByteArrayHelper.wu(setting.r()));
+		else if (setting.IsNamed("ContextName")) {
+			if (!setting.IsQuery()) {
+				this.SetContextName(ByteArrayHelper.wu(setting.GetTrimmedValue()));
 			}
 			else {
 				return ByteArrayHelper.wE(GetContextName());
 			}
 		}
-		else if (setting.d("ContextEngineId")) {
-			if (!setting.l()) {
-				SetContextEngineId(ByteArrayHelper.wu(setting.r()));
+		else if (setting.IsNamed("ContextEngineId")) {
+			if (!setting.IsQuery()) {
+				SetContextEngineId(ByteArrayHelper.wu(setting.GetTrimmedValue()));
 			}
 			else {
 				return ByteArrayHelper.wE(GetContextEngineId());
 			}
 		}
-		else if (setting.d("IncomingContextName")) {
-			if (!setting.l()) {
-				ReceivedPacket.ContextName = ByteArrayHelper.wu(setting.r());
+		else if (setting.IsNamed("IncomingContextName")) {
+			if (!setting.IsQuery()) {
+				ReceivedPacket.ContextName = ByteArrayHelper.wu(setting.GetTrimmedValue());
 			}
 			else {
 				return ByteArrayHelper.wE(ReceivedPacket.ContextName);
 			}
 		}
-		else if (setting.d("IncomingContextEngineId")) {
-			if (!setting.l()) {
-				ReceivedPacket.ContextEngineId = ByteArrayHelper.wu(setting.r());
+		else if (setting.IsNamed("IncomingContextEngineId")) {
+			if (!setting.IsQuery()) {
+				ReceivedPacket.ContextEngineId = ByteArrayHelper.wu(setting.GetTrimmedValue());
 			}
 			else {
 				return ByteArrayHelper.wE(ReceivedPacket.ContextEngineId);
 			}
 		}
-		else if (setting.d("TrapTimeStamp64")) {
-			if (setting.l()) {
+		else if (setting.IsNamed("TrapTimeStamp64")) {
+			if (setting.IsQuery()) {
 				return GetTrapTimeStamp().ToString();
 			}
 		}
-		else if (setting.d("SysUpTime64")) {
-			if (!setting.l()) {
-				this.SetSysUpTime(setting.X());
+		else if (setting.IsNamed("SysUpTime64")) {
+			if (!setting.IsQuery()) {
+				this.SetSysUpTime(setting.GetLongValue());
 			}
 			else {
 				return GetRequireClientCert().ToString();
 			}
 		}
-		else if (setting.d("AllowEmptyLocalEngineId")) {
-			if (!setting.l()) {
-				AllowEmptyLocalEngineId = setting.O();
+		else if (setting.IsNamed("AllowEmptyLocalEngineId")) {
+			if (!setting.IsQuery()) {
+				AllowEmptyLocalEngineId = setting.GetBoolValue();
 			}
 			else {
 				return AllowEmptyLocalEngineId.ToString();
 			}
 		}
-		else if (setting.d("ProcessOffline")) {
-			if (!setting.l()) {
-				processOffline = setting.O();
+		else if (setting.IsNamed("ProcessOffline")) {
+			if (!setting.IsQuery()) {
+				processOffline = setting.GetBoolValue();
 			}
 			else {
 				return processOffline.ToString();
 			}
 		}
-		else if (setting.d("GetEmptyUserSecurityLevel")) {
-			if (!setting.l()) {
-				getEmptyUserSecurityLevel = setting.O();
+		else if (setting.IsNamed("GetEmptyUserSecurityLevel")) {
+			if (!setting.IsQuery()) {
+				getEmptyUserSecurityLevel = setting.GetBoolValue();
 			}
 			else {
 				return getEmptyUserSecurityLevel.ToString();
 			}
 		}
-		else if (setting.d("ProcessPacket")) {
-			if (!setting.l()) {
-				Tokenizer tokens = new Tokenizer(setting.W(), ",");
+		else if (setting.IsNamed("ProcessPacket")) {
+			if (!setting.IsQuery()) {
+				Tokenizer tokens = new Tokenizer(setting.GetValue(), ",");
 
-				string sourceAddress = tokens.g();
-				int sourcePort = int.Parse(tokens.g());
-				byte[] packets = ByteArrayHelper.E(8, ByteArrayHelper.wl(tokens.g()));
+				string sourceAddress = tokens.Next();
+				int sourcePort = int.Parse(tokens.Next());
+				byte[] packets = ByteArrayHelper.Decode(8, ByteArrayHelper.wl(tokens.Next()));
 				// Each packet is cut from the concatenated bytes using the BER length of its outer
 				// sequence, then handled in order.
 				lock (ffg) {
 					while (packets.Length!=0) {
 						BerBuffer reader = new BerBuffer(packets);
-						reader.d(1);
-						byte[] packet = new ByteHelper(packets, 0, reader.Wt()).h();
-						packets = new ByteHelper(packets, packet.Length, packets.Length - packet.Length).h();
+						reader.MeasureElements(1);
+						byte[] packet = new ByteHelper(packets, 0, reader.GetTotalLength()).ToArray();
+						packets = new ByteHelper(packets, packet.Length, packets.Length - packet.Length).ToArray();
 						HandlePacket(packet, sourceAddress, sourcePort);
 					}
 				}
 			}
 		}
-		else if (setting.d("PacketSecurityLevel")) {
-			if (setting.l()) {
+		else if (setting.IsNamed("PacketSecurityLevel")) {
+			if (setting.IsQuery()) {
 				return packetSecurityLevel.ToString();
 			}
 		}
-		else if (setting.d("ResponseEngineBoots")) {
-			if (!setting.l()) {
-				ResponseEngineBoots = setting.V();
+		else if (setting.IsNamed("ResponseEngineBoots")) {
+			if (!setting.IsQuery()) {
+				ResponseEngineBoots = setting.GetIntValue();
 			}
 			else {
 				return ResponseEngineBoots.ToString();
 			}
 		}
-		else if (setting.d("ResponseEngineTime")) {
-			if (!setting.l()) {
-				ResponseEngineTime = setting.V();
+		else if (setting.IsNamed("ResponseEngineTime")) {
+			if (!setting.IsQuery()) {
+				ResponseEngineTime = setting.GetIntValue();
 			}
 			else {
 				return ResponseEngineTime.ToString();
 			}
 		}
-		else if (setting.d("AuthenticationKey")) {
-			if (!setting.l()) {
-				AuthenticationKey = ByteArrayHelper.E(8, ByteArrayHelper.wl(setting.r()));
+		else if (setting.IsNamed("AuthenticationKey")) {
+			if (!setting.IsQuery()) {
+				AuthenticationKey = ByteArrayHelper.Decode(8, ByteArrayHelper.wl(setting.GetTrimmedValue()));
 			}
 		}
-		else if (setting.d("EncryptionKey")) {
-			if (!setting.l()) {
-				EncryptionKey = ByteArrayHelper.E(8, ByteArrayHelper.wl(setting.r()));
+		else if (setting.IsNamed("EncryptionKey")) {
+			if (!setting.IsQuery()) {
+				EncryptionKey = ByteArrayHelper.Decode(8, ByteArrayHelper.wl(setting.GetTrimmedValue()));
 			}
 		}
-		else if (setting.d("StorePasswords")) {
-			if (setting.l()) {
+		else if (setting.IsNamed("StorePasswords")) {
+			if (setting.IsQuery()) {
 				return ArePasswordsStored().ToString();
 			}
 			else {
-				this.SetStorePasswords(setting.O());
+				this.SetStorePasswords(setting.GetBoolValue());
 			}
 		}
-		else if (setting.d("CheckDiscoverResponseMessageType")) {
-			if (!setting.l()) {
-				checkDiscoverResponseMessageType = setting.O();
+		else if (setting.IsNamed("CheckDiscoverResponseMessageType")) {
+			if (!setting.IsQuery()) {
+				checkDiscoverResponseMessageType = setting.GetBoolValue();
 			}
 			else {
 				return checkDiscoverResponseMessageType.ToString();
 			}
 		}
-		else if (setting.d("CheckSNMPVersion")) {
-			if (!setting.l()) {
-				checkSnmpVersion = setting.O();
+		else if (setting.IsNamed("CheckSNMPVersion")) {
+			if (!setting.IsQuery()) {
+				checkSnmpVersion = setting.GetBoolValue();
 			}
 			else {
 				return checkSnmpVersion.ToString();
 			}
 		}
-		else if (setting.d("IgnoreDiscoveryRequestType")) {
-			if (!setting.l()) {
-				ignoreDiscoveryRequestType = setting.O();
+		else if (setting.IsNamed("IgnoreDiscoveryRequestType")) {
+			if (!setting.IsQuery()) {
+				ignoreDiscoveryRequestType = setting.GetBoolValue();
 			}
 			else {
 				return ignoreDiscoveryRequestType.ToString();
 			}
 		}
-		else if (setting.d("SourceAddress") && setting.l()) {
+		else if (setting.IsNamed("SourceAddress") && setting.IsQuery()) {
 			return ReceivedPacket.Label;
 		}
-		else if (setting.d("SourcePort") && setting.l()) {
+		else if (setting.IsNamed("SourcePort") && setting.IsQuery()) {
 			return ReceivedPacket.Tag.ToString();
 		}
-		else if (setting.d("MsgMaxSize")) {
-			if (!setting.l()) {
-				SetMsgMaxSize(setting.V());
+		else if (setting.IsNamed("MsgMaxSize")) {
+			if (!setting.IsQuery()) {
+				SetMsgMaxSize(setting.GetIntValue());
 			}
 			else {
 				return GetMsgMaxSize().ToString();
 			}
 		}
-		else if (setting.d("ShowCacheForUser") && !setting.l()) {
-			ReportEngineUsers(setting.r());
+		else if (setting.IsNamed("ShowCacheForUser") && !setting.IsQuery()) {
+			ReportEngineUsers(setting.GetTrimmedValue());
 		}
-		else if (setting.d("LocalSendPort")) {
-			if (!setting.l()) {
-				this.LocalSendPort = setting.V();
+		else if (setting.IsNamed("LocalSendPort")) {
+			if (!setting.IsQuery()) {
+				this.LocalSendPort = setting.GetIntValue();
 			}
 			else {
 				return this.LocalSendPort.ToString();
 			}
 		}
-		else if (setting.d("CompatibilityMode")) {
-			if (setting.l()) {
+		else if (setting.IsNamed("CompatibilityMode")) {
+			if (setting.IsQuery()) {
 				return compatibilityMode.ToString();
 			}
 			else {
-				compatibilityMode = setting.V();
+				compatibilityMode = setting.GetIntValue();
 			}
 		}
-		else if (setting.d("EnableTCP")) {
-			if (setting.l()) {
+		else if (setting.IsNamed("EnableTCP")) {
+			if (setting.IsQuery()) {
 				return IsTcpEnabled().ToString();
 			}
 			else {
-				this.SetTcpEnabled(setting.O());
+				this.SetTcpEnabled(setting.GetBoolValue());
 			}
 		}
-		else if (setting.d("AllowSingleStepDiscovery")) {
-			if (setting.l()) {
+		else if (setting.IsNamed("AllowSingleStepDiscovery")) {
+			if (setting.IsQuery()) {
 				return AllowSingleStepDiscovery.ToString();
 			}
 			else {
-				AllowSingleStepDiscovery = setting.O();
+				AllowSingleStepDiscovery = setting.GetBoolValue();
 			}
 		}
-		else if (setting.d("DataToSend") && !setting.l()) {
-			TransmitBytes(ByteArrayHelper.wf(setting.r()));
+		else if (setting.IsNamed("DataToSend") && !setting.IsQuery()) {
+			TransmitBytes(ByteArrayHelper.FromHex(setting.GetTrimmedValue()));
 		}
-		else if (setting.d("IgnoreDuplicateResponse")) {
-			if (setting.l()) return IgnoreDuplicateResponse.ToString();
-			else IgnoreDuplicateResponse = setting.O();
+		else if (setting.IsNamed("IgnoreDuplicateResponse")) {
+			if (setting.IsQuery()) return IgnoreDuplicateResponse.ToString();
+			else IgnoreDuplicateResponse = setting.GetBoolValue();
 		}
-		else if (setting.d("DecryptLogPackets")) {
-			if (setting.l()) return DecryptLogPackets.ToString();
-			else DecryptLogPackets = setting.O();
+		else if (setting.IsNamed("DecryptLogPackets")) {
+			if (setting.IsQuery()) return DecryptLogPackets.ToString();
+			else DecryptLogPackets = setting.GetBoolValue();
 		}
-		else if (setting.d("DerivedKeyCacheSize")) {
-			if (setting.l()) return CryptoProviderBase.gpb.n().ToString();
-			else CryptoProviderBase.gpb.Y(setting.V());
+		else if (setting.IsNamed("DerivedKeyCacheSize")) {
+			if (setting.IsQuery()) return CryptoProviderBase.KeyCache.GetSize().ToString();
+			else CryptoProviderBase.KeyCache.SetSize(setting.GetIntValue());
 		}
-		else if (setting.d("DerivedKeyCacheStatus") && setting.l()) {
-			return CryptoProviderBase.gpb.s();
+		else if (setting.IsNamed("DerivedKeyCacheStatus") && setting.IsQuery()) {
+			return CryptoProviderBase.KeyCache.GetStatus();
 		}
-		else if (setting.d("InterruptOnSocketError")) {
-			if (!setting.l()) {
-				InterruptOnSocketError = setting.O();
+		else if (setting.IsNamed("InterruptOnSocketError")) {
+			if (!setting.IsQuery()) {
+				InterruptOnSocketError = setting.GetBoolValue();
 			}
 			else {
 				return InterruptOnSocketError.ToString();
 			}
 		}
 		else {
-			return tcpEnabled ? tcpTransport.Q(setting) : base.ProcessSetting(setting);
+			return tcpEnabled ? tcpTransport.ProcessSetting(setting) : base.ProcessSetting(setting);
 		}
 
 		return "";
@@ -648,7 +648,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			
 			int index = FindUserIndex(LocalEngineId, ByteArrayHelper.wu(user));
 			if (index > - 1) {
-				EngineEntries[index].s(LocalEngineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
+				EngineEntries[index].SetCredentials(LocalEngineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
 			}
 			else {
 				// An unknown user is added only when its engine is new. If the engine already
@@ -674,9 +674,9 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 	public string FindOidValue(string oid, bool allowMissing) {
 		for (int index=0; index<GetVarBinds().Count; index++) {
-			string current = ((VarBind) GetVarBinds()[index]).s();
+			string current = ((VarBind) GetVarBinds()[index]).GetOid();
 			if (oid.Equals(current)) {
-				return ByteArrayHelper.wE(((VarBind) GetVarBinds()[index]).r());
+				return ByteArrayHelper.wE(((VarBind) GetVarBinds()[index]).GetValue());
 			}
 		}
 
@@ -688,7 +688,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	}
 
 	public void SendResponse(string host, int port, int version, string community, int errorStatus, int errorIndex) {
-		SetCommunity(host);
+		SetRemoteHost(host);
 		SetPort(port);
 		this.SetPacketVersion(version);
 		SetTrapCommunity(community);
@@ -725,9 +725,9 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	internal int FindEngineIndex(byte[] engineId) {
 		int index = 0;
 		while (index<100) {
-			if (EngineEntries[index].K.Length == 0) {
+			if (EngineEntries[index].EngineId.Length == 0) {
 				// empty slot
-			}else if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
+			}else if (ByteArrayHelper.AreEqual(EngineEntries[index].EngineId, engineId)) {
 				return index;
 			}
 
@@ -740,10 +740,10 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	internal int FindUserIndex(byte[] engineId, byte[] user) {
 		int index = 0;
 		while (index<100) {
-			if (EngineEntries[index].K.Length == 0) {
+			if (EngineEntries[index].EngineId.Length == 0) {
 				// empty slot
-			}else if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
-				if (ByteArrayHelper.Y(EngineEntries[index].D, user)) {
+			}else if (ByteArrayHelper.AreEqual(EngineEntries[index].EngineId, engineId)) {
+				if (ByteArrayHelper.AreEqual(EngineEntries[index].UserName, user)) {
 					return index;
 				}
 			}
@@ -756,7 +756,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 	internal int NextEngineSlot() {
 		for (int index=0; index<100; index++) {
-			if (EngineEntries[index].K.Length == 0) {
+			if (EngineEntries[index].EngineId.Length == 0) {
 				return index;
 			}
 		}
@@ -764,20 +764,20 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		// When all 100 slots are used, the next slot after the cursor is cleared and reused, so
 		// old entries are dropped in round-robin order.
 		this.EngineCursor=(this.EngineCursor+1)%100;
-		EngineEntries[this.EngineCursor].Y();
+		EngineEntries[this.EngineCursor].Clear();
 		return this.EngineCursor;
 	}
 
 	public void AddEngine(byte[] engineId, int engineBoots, int engineTime) {
 		for (int index = 0; index < 100; index++)
 		{
-			if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
+			if (ByteArrayHelper.AreEqual(EngineEntries[index].EngineId, engineId)) {
 				throw new EngineException(324, "Engine already exists.");
 			}
 		}
 
 		int slot = NextEngineSlot();
-		EngineEntries[slot].l(engineId, engineBoots, engineTime);
+		EngineEntries[slot].SetEngine(engineId, engineBoots, engineTime);
 	}
 
 
@@ -800,34 +800,34 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		if (engineIndex == -1) {
 			throw new EngineException(324, "Engine does not exist.");
 		}
-		if (EngineEntries[engineIndex].D.Length == 0) {
-			EngineEntries[engineIndex].D = ByteArrayHelper.A(ByteArrayHelper.wu(user));
-			EngineEntries[engineIndex].s(engineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
+		if (EngineEntries[engineIndex].UserName.Length == 0) {
+			EngineEntries[engineIndex].UserName = ByteArrayHelper.A(ByteArrayHelper.wu(user));
+			EngineEntries[engineIndex].SetCredentials(engineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
 		}else {
 			
 			// A second user of a known engine takes a new slot and copies the engine time, because
 			// each slot holds one engine and one user.
-			long engineTime = EngineEntries[engineIndex].gon;
+			long engineTime = EngineEntries[engineIndex].EngineClockOffset;
 			int slot = NextEngineSlot();
-			EngineEntries[slot].gon = engineTime;
+			EngineEntries[slot].EngineClockOffset = engineTime;
 
-			EngineEntries[slot].D = ByteArrayHelper.A(ByteArrayHelper.wu(user));
-			EngineEntries[slot].s(engineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
+			EngineEntries[slot].UserName = ByteArrayHelper.A(ByteArrayHelper.wu(user));
+			EngineEntries[slot].SetCredentials(engineId, authProtocol, ByteArrayHelper.wu(authPassword), privProtocol, ByteArrayHelper.wu(privPassword));
 		}
 	}
 
 	public void ResetEngineUsers(byte[] engineId) {
 		for (int index=0; index<100; index++) {
-			if (ByteArrayHelper.Y(EngineEntries[index].K, engineId)) {
-				EngineEntries[index].Y();
+			if (ByteArrayHelper.AreEqual(EngineEntries[index].EngineId, engineId)) {
+				EngineEntries[index].Clear();
 			}
 		}
 	}
 
 	public void ResetUserState(string user, byte[] engineId) {
 		for (int index=0; index<100; index++) {
-			if (ByteArrayHelper.Y(EngineEntries[index].K, engineId) && ByteArrayHelper.Y(EngineEntries[index].D, ByteArrayHelper.wu(user))) {
-				EngineEntries[index].Y();
+			if (ByteArrayHelper.AreEqual(EngineEntries[index].EngineId, engineId) && ByteArrayHelper.AreEqual(EngineEntries[index].UserName, ByteArrayHelper.wu(user))) {
+				EngineEntries[index].Clear();
 			}
 		}
 	}
@@ -838,13 +838,13 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 	public void ResetAllEntries() {
 		for (int index=0; index<100; index++) {
-			EngineEntries[index].Y();
+			EngineEntries[index].Clear();
 		}
 	}
 
 	public int RefreshAllEntries() {
 		for (int index=0; index<100; index++) {
-			EngineEntries[index].r(true);
+			EngineEntries[index].MakePasswordHashes(true);
 		}
 
 		return 0;
@@ -861,8 +861,8 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	public void SetMsgMaxSize(int size) {
 		SendPacket.MaxMessageSize = size;
 		// The transport buffer is only ever grown to fit, never shrunk.
-		if (size > base.z())
-			this.U(size);
+		if (size > base.GetBufferSize())
+			this.SetBufferSize(size);
 	}
 
 	public int GetMsgMaxSize() {
@@ -870,48 +870,48 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	}
 
 	public string GetSecurityName() {
-		return ByteArrayHelper.wE(SendPacket.securityModel.D);
+		return ByteArrayHelper.wE(SendPacket.securityModel.UserName);
 	}
 
 	public void SetSecurityName(string user) {
-		SendPacket.securityModel.D = ByteArrayHelper.wu(user);
+		SendPacket.securityModel.UserName = ByteArrayHelper.wu(user);
 	}
 
 	public string GetAuthPassword() {
-		return ByteArrayHelper.wE(SendPacket.securityModel.gok);
+		return ByteArrayHelper.wE(SendPacket.securityModel.AuthPassword);
 	}
 
 	public virtual void SetAuthPassword(string password) {
-		SendPacket.securityModel.gok = ByteArrayHelper.wu(password);
+		SendPacket.securityModel.AuthPassword = ByteArrayHelper.wu(password);
 	}
 
 	public string GetPrivPassword() {
-		return ByteArrayHelper.wE(SendPacket.securityModel.R);
+		return ByteArrayHelper.wE(SendPacket.securityModel.PrivPassword);
 	}
 
 	public virtual void SetPrivPassword(string password) {
-		SendPacket.securityModel.R = ByteArrayHelper.wu(password);
+		SendPacket.securityModel.PrivPassword = ByteArrayHelper.wu(password);
 	}
 
 	public int GetAuthProtocol() {
 		// Protocol 0 is reported as 1.
-		if (SendPacket.securityModel.a == 0) {
+		if (SendPacket.securityModel.ConfiguredAuthProtocol == 0) {
 			return 1;
 		}
 
-		return SendPacket.securityModel.a;
+		return SendPacket.securityModel.ConfiguredAuthProtocol;
 	}
 
 	public virtual void SetAuthProtocol(int protocol) {
-		SendPacket.securityModel.a = protocol;
+		SendPacket.securityModel.ConfiguredAuthProtocol = protocol;
 	}
 
 	public int GetPrivProtocol() {
-		return SendPacket.securityModel.H;
+		return SendPacket.securityModel.PrivProtocol;
 	}
 
 	public virtual void SetPrivProtocol(int protocol) {
-		SendPacket.securityModel.H = protocol;
+		SendPacket.securityModel.PrivProtocol = protocol;
 	}
 
 	internal byte[] GetContextName() {
@@ -983,7 +983,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 	}
 
 	public void SetTrapAgentAddress(string address) {
-		string trimmed = ByteArrayHelper.p(address);
+		string trimmed = ByteArrayHelper.Trim(address);
 		// An empty address is accepted as-is. Anything else must parse as IPv4 or the call throws.
 		if (trimmed.Length == 0) {
 			SendPacket.TrapAgentAddress = trimmed;
@@ -1049,10 +1049,10 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
             {
                 // Stored passwords are replaced with a one-byte placeholder, so the slot still
                 // reads as "has a password" while the text is gone.
-                if (EngineEntries[index].gok.Length != 0)
-                    EngineEntries[index].gok = new byte[1];
-                if (EngineEntries[index].R.Length != 0)
-                    EngineEntries[index].R = new byte[1];
+                if (EngineEntries[index].AuthPassword.Length != 0)
+                    EngineEntries[index].AuthPassword = new byte[1];
+                if (EngineEntries[index].PrivPassword.Length != 0)
+                    EngineEntries[index].PrivPassword = new byte[1];
             }
         }
     }
@@ -1061,15 +1061,15 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
     {
         GetVarBinds().Clear();
         VarBind binding = new VarBind();
-        binding.l(65);
-        binding.C(oid);
-        binding.j(ByteArrayHelper.wl(value.ToString()));
+        binding.SetObjectType(65);
+        binding.SetOid(oid);
+        binding.SetValue(ByteArrayHelper.wl(value.ToString()));
         GetVarBinds().Add(binding);
     }
 
 	public void SendSecureRequest() {
 		SetSnmpVersionCode(3);
-		ExecuteAction(((SendPacket.securityModel.gok.Length != 0)) ? 9 :8);
+		ExecuteAction(((SendPacket.securityModel.AuthPassword.Length != 0)) ? 9 :8);
 	}
 
 	public void SendInformRequest(int nonRepeaters, int maxRepetitions) {
@@ -1085,19 +1085,19 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			throw new EngineException(322, "Invalid Trap OID.");
 		}
 
-		if (ByteArrayHelper.Et(trapOid, "coldstart")) {
+		if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "coldstart")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.1";
-		}else if (ByteArrayHelper.Et(trapOid, "warmstart")) {
+		}else if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "warmstart")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.2";
-		}else if (ByteArrayHelper.Et(trapOid, "linkdown")) {
+		}else if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "linkdown")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.3";
-		}else if (ByteArrayHelper.Et(trapOid, "linkup")) {
+		}else if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "linkup")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.4";
-		}else if (ByteArrayHelper.Et(trapOid, "authenticationfailure")) {
+		}else if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "authenticationfailure")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.5";
-		}else if (ByteArrayHelper.Et(trapOid, "egpneighborloss")) {
+		}else if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "egpneighborloss")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.6";
-		}else if (ByteArrayHelper.Et(trapOid, "enterprisespecific")) {
+		}else if (ByteArrayHelper.EqualsIgnoreCase(trapOid, "enterprisespecific")) {
 			trapOid = "1.3.6.1.6.3.1.1.5.7";
 		}
 
@@ -1109,15 +1109,15 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 				// type 0.
 				int start = "1.3.6.1.6.3.1.1.5".Length + 1;
 				int end = trapOid.IndexOf('.',start );
-				string generic = (end == -1) ? ByteArrayHelper.Eb(trapOid, start) : ByteArrayHelper.O(trapOid, start, end);
+				string generic = (end == -1) ? ByteArrayHelper.SubstringFrom(trapOid, start) : ByteArrayHelper.SubstringBetween(trapOid, start, end);
 				SendPacket.TrapGenericType = int.Parse(generic)-1;
 				SendPacket.TrapSpecificType = 0;
 			}else {
 				// Any other OID is read as "generic.specific" numbers. Example: "6.42" gives
 				// generic 6 and specific 42.
 				int dot = trapOid.IndexOf(".",System.StringComparison.Ordinal);
-				SendPacket.TrapGenericType = int.Parse((dot >= 0) ? ByteArrayHelper.O(trapOid, 0, dot) : trapOid);
-				SendPacket.TrapSpecificType = (dot >= 0) ? int.Parse(ByteArrayHelper.Eb(trapOid, (dot+1))) : 0;
+				SendPacket.TrapGenericType = int.Parse((dot >= 0) ? ByteArrayHelper.SubstringBetween(trapOid, 0, dot) : trapOid);
+				SendPacket.TrapSpecificType = (dot >= 0) ? int.Parse(ByteArrayHelper.SubstringFrom(trapOid, (dot+1))) : 0;
 			}
 
 			this.SetTimeStamp(GetRequireClientCert());
@@ -1126,24 +1126,24 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			// added and then cleared afterwards.
 			if (GetVarBinds().Count == 0) {
 				VarBind upTime = new VarBind();
-				upTime.l(67);
-				upTime.C("1.3.6.1.2.1.1.3.0");
-				upTime.j(ByteArrayHelper.wu(GetRequireClientCert().ToString()));
+				upTime.SetObjectType(67);
+				upTime.SetOid("1.3.6.1.2.1.1.3.0");
+				upTime.SetValue(ByteArrayHelper.wu(GetRequireClientCert().ToString()));
 				GetVarBinds().Add(upTime);
 
 				VarBind trap = new VarBind();
-				trap.l(6);
-				trap.C("1.3.6.1.6.3.1.1.4.1.0");
-				trap.j(ByteArrayHelper.wu(trapOid));
+				trap.SetObjectType(6);
+				trap.SetOid("1.3.6.1.6.3.1.1.4.1.0");
+				trap.SetValue(ByteArrayHelper.wu(trapOid));
 				GetVarBinds().Add(trap);
 			}
 		}
 		
 		// The base setter is used so sending a trap does not reset the stored remote engine the
-		// way SetCommunity does.
-		base.SetCommunity(host);
+		// way SetRemoteHost does.
+		base.SetRemoteHost(host);
 
-		HU(TrapPort);
+		SetRemotePort(TrapPort);
 
 		ExecuteAction(5);
 
@@ -1163,10 +1163,10 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			// A signed secure request with no known remote engine first runs a discovery (action
 			// 8). If discovery yields an engine time, the nonzero RemoteEngineTime ends this call
 			// without sending action 9 itself.
-			if (action == 9 && SendPacket.securityModel.gok.Length != 0 && RemoteEngineId.Length == 0) {
+			if (action == 9 && SendPacket.securityModel.AuthPassword.Length != 0 && RemoteEngineId.Length == 0) {
 				// Discovery needs a blocking wait for the report, so a zero timeout cannot
 				// complete it.
-				if (((ISnmpTimeoutSource) this).d() == 0) {
+				if (((ISnmpTimeoutSource) this).GetTimeout() == 0) {
 					throw new EngineException(312, "Timeout must be positive for the requested operation.");
 				}else {
 					RemoteEngineTime = 0;
@@ -1209,7 +1209,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 						EncryptionKey = ComponentSettings.f;
 
 
-						HZ(60);
+						SetTimeout(60);
 
 						return;
 					case 1:
@@ -1222,14 +1222,14 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 						// Requests are stamped with the remote engine ID. Responses, traps and
 						// reports (4, 5, 10, 11) are stamped with the local engine ID, because
 						// this side is the authoritative engine for them.
-						SendPacket.securityModel.Q(RemoteEngineId);
+						SendPacket.securityModel.SetEngineId(RemoteEngineId);
 						packet = SendPacket.EncodeMessage(action);
 						break;
 					case 4:
 					case 5:
 					case 10:
 					case 11:
-						SendPacket.securityModel.Q(LocalEngineId);
+						SendPacket.securityModel.SetEngineId(LocalEngineId);
 						packet = SendPacket.EncodeMessage(action);
 						break;
 					default:
@@ -1240,12 +1240,12 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 				}
 
 				byte[] traced = (DecryptLogPackets) ? SendPacket.FormatMessage() : packet;
-				OnPacketTrace(traced, 2, Wv(), WM());
+				OnPacketTrace(traced, 2, GetRemoteHost(), GetRemotePort());
 				// AwaitingResponse is raised before transmitting so a reply that arrives at once
 				// is not missed.
-				if (((ISnmpTimeoutSource) this).d() > 0 && Role == 1) {
+				if (((ISnmpTimeoutSource) this).GetTimeout() > 0 && Role == 1) {
 					AwaitingResponse = true;
-					tf();
+					StartDeadline();
 				}
 
 				// In offline mode the packet is encoded and traced but never sent.
@@ -1253,23 +1253,23 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 					TransmitBytes(packet);
 				}
 
-				if (((ISnmpTimeoutSource) this).d() > 0 && Role == 1) {
+				if (((ISnmpTimeoutSource) this).GetTimeout() > 0 && Role == 1) {
 					// Blocks until HandlePacket or OnSessionError clears AwaitingResponse.
 					while (AwaitingResponse) {
-						this.Uw();
+						this.WaitStep();
 					}
 				}
 			}finally {
 				// Cleared in finally so a timeout or exception cannot leave the session waiting on
 				// a response that will never be processed.
-				if (((ISnmpTimeoutSource) this).d() > 0 && Role == 1) {
+				if (((ISnmpTimeoutSource) this).GetTimeout() > 0 && Role == 1) {
 					AwaitingResponse = false;
 				}
 
 				PendingAction = 0;
 
-				tL();
-			((ComponentSettings) this).Q();
+				ClearDeadline();
+			((ComponentSettings) this).ThrowPendingError();
 			}
 		}
 	}
@@ -1313,16 +1313,16 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		int index = 0;
 		while (index < 100)
 		{
-			if (EngineEntries[index].K.Length != 0) {
-				if (user == null || user.Equals(ByteArrayHelper.wE(EngineEntries[index].D))) {
+			if (EngineEntries[index].EngineId.Length != 0) {
+				if (user == null || user.Equals(ByteArrayHelper.wE(EngineEntries[index].UserName))) {
 
-					Int64 time = (EngineEntries[index].gon+ByteArrayHelper.X());
+					Int64 time = (EngineEntries[index].EngineClockOffset+ByteArrayHelper.GetLocalEngineClock());
 					// Boots are the high 32 bits, as the message header takes them, and the time the low
 					// bits. Example: 2^32 + 5 gives high 1 and low 5.
 					int high = (int) (time >> 32);
 					int low = (int) (time & 2147483647);
 
-					OnEngineUserNotify(EngineEntries[index].K, high, low, ByteArrayHelper.wE(EngineEntries[index].D), CryptoProviderBase.i(EngineEntries[index].a), ByteArrayHelper.wE(EngineEntries[index].gok), CryptoProviderBase.U(EngineEntries[index].H), ByteArrayHelper.wE(EngineEntries[index].R));
+					OnEngineUserNotify(EngineEntries[index].EngineId, high, low, ByteArrayHelper.wE(EngineEntries[index].UserName), CryptoProviderBase.AuthProtocolName(EngineEntries[index].ConfiguredAuthProtocol), ByteArrayHelper.wE(EngineEntries[index].AuthPassword), CryptoProviderBase.PrivProtocolName(EngineEntries[index].PrivProtocol), ByteArrayHelper.wE(EngineEntries[index].PrivPassword));
 				}
 			}
 
@@ -1360,7 +1360,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		// Missing or differing engine IDs give ResultCode 4 (unknown engine). The expected ID is
 		// the remote engine for responses, traps and reports, and the local engine for requests
 		// and informs.
-		if (!(message.securityModel.K.Length != 0 && expectedEngineId != null && expectedEngineId.Length != 0)||!ByteArrayHelper.Y(message.securityModel.K, expectedEngineId)) {
+		if (!(message.securityModel.EngineId.Length != 0 && expectedEngineId != null && expectedEngineId.Length != 0)||!ByteArrayHelper.AreEqual(message.securityModel.EngineId, expectedEngineId)) {
 			message.ResultCode = 4;
 			return true;
 		}
@@ -1370,15 +1370,15 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			// the message time is zero, or differs from the local view by more than TimeWindow in
 			// either direction. Example: TimeWindow 150 and local time 1000 accept message times
 			// 850 to 1150.
-			if (!(message.securityModel.gon != 0 && message.securityModel.gon + TimeWindow >= localTime) || (localTime + TimeWindow) < message.securityModel.gon) {
+			if (!(message.securityModel.EngineClockOffset != 0 && message.securityModel.EngineClockOffset + TimeWindow >= localTime) || (localTime + TimeWindow) < message.securityModel.EngineClockOffset) {
 				message.ResultCode = 2;
 				return true;
 			}
 
-			if (ByteArrayHelper.Y(message.securityModel.K, expectedEngineId)) {
+			if (ByteArrayHelper.AreEqual(message.securityModel.EngineId, expectedEngineId)) {
 				// A time of zero means "not yet synchronised" elsewhere, so a real zero is stored
 				// as 1 to keep the engine marked as known.
-				RemoteEngineTime = message.securityModel.gon;
+				RemoteEngineTime = message.securityModel.EngineClockOffset;
 				if (RemoteEngineTime == 0)
 					RemoteEngineTime += 1;
 			}
@@ -1410,17 +1410,17 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 		// VarBindIndex is the matching user slot. VarBindLimit starts the same and, for an unknown
 		// user, falls back to the engine-only slot. A value of -1 means the engine is unknown too.
-		message.VarBindIndex = FindUserIndex(message.securityModel.K, message.securityModel.D);
+		message.VarBindIndex = FindUserIndex(message.securityModel.EngineId, message.securityModel.UserName);
 		message.VarBindLimit = message.VarBindIndex;
 		if (message.VarBindIndex > - 1) {
-			Int64 engineTime = message.securityModel.gon;
+			Int64 engineTime = message.securityModel.EngineClockOffset;
 			// Copying the stored user into the message overwrites the engine time, so the time
 			// from the packet is saved and restored around the copy.
-			message.securityModel.A(EngineEntries[message.VarBindIndex]);
-			message.securityModel.gon = engineTime;
-			if (EngineEntries[message.VarBindIndex].gok.Length != 0) {
+			message.securityModel.CopyFrom(EngineEntries[message.VarBindIndex]);
+			message.securityModel.EngineClockOffset = engineTime;
+			if (EngineEntries[message.VarBindIndex].AuthPassword.Length != 0) {
 				message.DecryptionState +=1;
-				if (EngineEntries[message.VarBindIndex].R.Length != 0) {
+				if (EngineEntries[message.VarBindIndex].PrivPassword.Length != 0) {
 					// During a signed discovery (action 9), an unencrypted report from a user that
 					// has a privacy password stays at level 1 instead of demanding decryption.
 					if (!(encrypted) && PendingAction == 9) {
@@ -1433,7 +1433,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		}else {
 			// A non-empty user other than "initial" that is not in the table is rejected (-1),
 			// except in role 1, where unknown users are accepted at the level the packet claims.
-			if (message.securityModel.D.Length != 0 && !(ByteArrayHelper.wB(message.securityModel.D).Equals("initial")) && !(Role == 1)) {
+			if (message.securityModel.UserName.Length != 0 && !(ByteArrayHelper.wB(message.securityModel.UserName).Equals("initial")) && !(Role == 1)) {
 				message.DecryptionState =  -1;
 			}else if (authenticated) {
 				message.DecryptionState +=1;
@@ -1443,13 +1443,13 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 				}
 			}
 
-			message.VarBindLimit = FindEngineIndex(message.securityModel.K);
+			message.VarBindLimit = FindEngineIndex(message.securityModel.EngineId);
 
 		}
 
 		// packetSecurityLevel reflects what the packet claims. DecryptionState reflects what will
 		// be enforced, and the hook below may still change it.
-		if (message.securityModel.D.Length != 0 && !(ByteArrayHelper.wB(message.securityModel.D).Equals("initial")) && !(Role == 1)) {
+		if (message.securityModel.UserName.Length != 0 && !(ByteArrayHelper.wB(message.securityModel.UserName).Equals("initial")) && !(Role == 1)) {
 			packetSecurityLevel =  -1;
 		} else {
 
@@ -1464,46 +1464,46 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		}
 
 		int[] securityLevel = new int[]{message.DecryptionState};
-		string user = ByteArrayHelper.wE(message.securityModel.D);
+		string user = ByteArrayHelper.wE(message.securityModel.UserName);
 		// The hook is skipped for an empty user unless GetEmptyUserSecurityLevel is set.
 		if (user.Length > 0 || getEmptyUserSecurityLevel) {
-			OnSecurityLevelCheck(user, message.securityModel.K, securityLevel);
+			OnSecurityLevelCheck(user, message.securityModel.EngineId, securityLevel);
 			message.DecryptionState = securityLevel[0];
 		}
 
 		if (message.DecryptionState >= 1) {
-			string[] password = new string[]{ByteArrayHelper.wE(message.securityModel.gok)};
-			int[] protocol = new int[]{message.securityModel.a};
-			this.OnUserCredentialLookup(1, ByteArrayHelper.wE(message.securityModel.D), message.securityModel.K, password, protocol);
+			string[] password = new string[]{ByteArrayHelper.wE(message.securityModel.AuthPassword)};
+			int[] protocol = new int[]{message.securityModel.ConfiguredAuthProtocol};
+			this.OnUserCredentialLookup(1, ByteArrayHelper.wE(message.securityModel.UserName), message.securityModel.EngineId, password, protocol);
 			// Only protocol values 0 to 4 returned by the hook are applied. Anything else keeps
 			// the current protocol.
 			if (protocol[0] >= 0 && protocol[0] <= 4) {
-				message.securityModel.a = protocol[0];
+				message.securityModel.ConfiguredAuthProtocol = protocol[0];
 			}
 
-			if (!(ByteArrayHelper.wE(message.securityModel.gok).Equals(password[0]))) {
-				message.securityModel.s(ByteArrayHelper.wu(password[0]));
+			if (!(ByteArrayHelper.wE(message.securityModel.AuthPassword).Equals(password[0]))) {
+				message.securityModel.SetAuthPassword(ByteArrayHelper.wu(password[0]));
 				// A password changed by the hook is written back to the stored user so later
 				// packets reuse it.
 				if (message.VarBindIndex > - 1) {
-					EngineEntries[message.VarBindIndex].A(message.securityModel);
+					EngineEntries[message.VarBindIndex].CopyFrom(message.securityModel);
 				}
 			}
 
 			if (message.DecryptionState >= 2) {
-				password = new string[]{ByteArrayHelper.wE(message.securityModel.R)};
-				protocol = new int[]{message.securityModel.H};
-				this.OnUserCredentialLookup(2, ByteArrayHelper.wE(message.securityModel.D), message.securityModel.K, password, protocol);
+				password = new string[]{ByteArrayHelper.wE(message.securityModel.PrivPassword)};
+				protocol = new int[]{message.securityModel.PrivProtocol};
+				this.OnUserCredentialLookup(2, ByteArrayHelper.wE(message.securityModel.UserName), message.securityModel.EngineId, password, protocol);
 				// For privacy, only values 1 to 5 are applied. 0 is not, so the hook cannot switch
 				// encryption off here.
 				if (protocol[0] == 1 || protocol[0] == 2 || protocol[0] == 3 || protocol[0] == 4 || protocol[0] == 5) {
-					message.securityModel.H = protocol[0];
+					message.securityModel.PrivProtocol = protocol[0];
 				}
 
-				if (!(ByteArrayHelper.wE(message.securityModel.R).Equals(password[0]))) {
-					message.securityModel.h(ByteArrayHelper.wu(password[0]));
+				if (!(ByteArrayHelper.wE(message.securityModel.PrivPassword).Equals(password[0]))) {
+					message.securityModel.SetPrivPassword(ByteArrayHelper.wu(password[0]));
 					if (message.VarBindIndex > - 1) {
-						EngineEntries[message.VarBindIndex].A(message.securityModel);
+						EngineEntries[message.VarBindIndex].CopyFrom(message.securityModel);
 					}
 				}
 			}
@@ -1514,7 +1514,7 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 			case 1:
 				// Level 2 needs a privacy password or a raw EncryptionKey, and the packet itself
 				// must be encrypted.
-				if (message.DecryptionState == 2 && ((message.securityModel.R.Length == 0 && EncryptionKey.Length == 0) || !(encrypted))) {
+				if (message.DecryptionState == 2 && ((message.securityModel.PrivPassword.Length == 0 && EncryptionKey.Length == 0) || !(encrypted))) {
 					UnsupportedSecLevelCount +=1;
 					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.1.0", UnsupportedSecLevelCount);
 					throw new EngineException(327, "Security level is set to 2 but no encryption password was provided.");
@@ -1522,28 +1522,28 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 
 				// This check also fires when the packet is unsigned but level 1 or 2 is enforced,
 				// so the "not signed" check below is reached only if this one is changed.
-				if ((message.securityModel.gok.Length == 0 && AuthenticationKey.Length == 0) || !(authenticated)) {
+				if ((message.securityModel.AuthPassword.Length == 0 && AuthenticationKey.Length == 0) || !(authenticated)) {
 					UnsupportedSecLevelCount +=1;
 					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.1.0", UnsupportedSecLevelCount);
 					throw new EngineException(309, "User authentication failed (incoming packet claims to be signed but local user credentials do not provide an authentication password).");
 				}
 
-				if (!(authenticated) && message.securityModel.gok.Length != 0 && PendingAction != 8) {
+				if (!(authenticated) && message.securityModel.AuthPassword.Length != 0 && PendingAction != 8) {
 					throw new EngineException(321, "An authenticated message was expected, but the received message is not signed.");
 				}
 
 				// The signature is checked over the full raw packet, and the counter goes into the
 				// usmStats varbind reported back.
-				if (!(message.securityModel.A(data, message.AuthenticationParameters))) {
+				if (!(message.securityModel.VerifyAuthParams(data, message.AuthenticationParameters))) {
 					message.DecryptionState = 0;
 					WrongDigestCount +=1;
 					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.5.0", WrongDigestCount);
 					throw new EngineException(308, "User authentication failed (signature of incoming packet could not be verified with the local user credentials).");
 				}
 
-				message.DefaultSecurityLevel = message.securityModel.r();
+				message.DefaultSecurityLevel = message.securityModel.GetVerifiedProtocol();
 
-				message.securityModel.f = message.securityModel.r();
+				message.securityModel.VerifiedProtocol = message.securityModel.GetVerifiedProtocol();
 				break;
 			case 0:
 				break;
@@ -1563,14 +1563,14 @@ private TcpTransport tcpTransport = null;private bool tcpEnabled = false;private
 		// the timeout.
 		if (this.AwaitingResponse && InterruptOnSocketError) {
 			this.AwaitingResponse = false;
-			this.U(new EngineException(code, description));
+			this.SetPendingError(new EngineException(code, description));
 		}
 	}
 protected internal override void OnData(string connectionId, string address, int port, byte[] data) {
 		try {
 			HandlePacket(data, address, port);
 		}catch (System.Exception ex) {
-			this.U(ex);
+			this.SetPendingError(ex);
 		}
 	}
 
@@ -1595,7 +1595,7 @@ protected internal override void OnData(string connectionId, string address, int
 				ReceivedPacket.DecodeResponse((compatibilityMode&2) == 2);
 			}
 		}catch (System.Exception ex) {
-			this.U(ex);
+			this.SetPendingError(ex);
 			// A message that fails parsing or security is still passed to DispatchMessage so it
 			// can answer with a report or reject it.
 			ReceivedPacket = DispatchMessage(ReceivedPacket, data, address, port);
@@ -1625,12 +1625,12 @@ protected internal override void OnData(string connectionId, string address, int
 			accept[0] = ReceivedPacket.VarBindLimit != -1;
 
 			if (!(ReceivedPacket.VarBindLimit < 0)) {
-				RemoteEngineId = ByteArrayHelper.A(EngineEntries[ReceivedPacket.VarBindLimit].K);
-				RemoteEngineTime = EngineEntries[ReceivedPacket.VarBindLimit].gon;
+				RemoteEngineId = ByteArrayHelper.A(EngineEntries[ReceivedPacket.VarBindLimit].EngineId);
+				RemoteEngineTime = EngineEntries[ReceivedPacket.VarBindLimit].EngineClockOffset;
 			}
 
 			if (ReceivedPacket.DecryptionState > 0) {
-				RemoteEngineId = ByteArrayHelper.A(ReceivedPacket.securityModel.K);
+				RemoteEngineId = ByteArrayHelper.A(ReceivedPacket.securityModel.EngineId);
 				accept[0] = true;
 			}
 
@@ -1638,23 +1638,23 @@ protected internal override void OnData(string connectionId, string address, int
 				accept[0] = false;
 			}
 
-			this.OnPacketAccept(ReceivedPacket.securityModel.K, (int) ReceivedPacket.securityModel.i(), (int) ReceivedPacket.securityModel.g(), ByteArrayHelper.wE(ReceivedPacket.securityModel.D), ReceivedPacket.DecryptionState, address, port, ReceivedPacket.VarBindLimit == -1, accept);
+			this.OnPacketAccept(ReceivedPacket.securityModel.EngineId, (int) ReceivedPacket.securityModel.GetEngineBoots(), (int) ReceivedPacket.securityModel.GetEngineTime(), ByteArrayHelper.wE(ReceivedPacket.securityModel.UserName), ReceivedPacket.DecryptionState, address, port, ReceivedPacket.VarBindLimit == -1, accept);
 			
 			if (accept[0]) {
 				ReceivedPacket.ResultCode = 0;
 				if (!(ReceivedPacket.VarBindLimit < 0)) {
 
-					EngineEntries[ReceivedPacket.VarBindLimit].gon = ReceivedPacket.securityModel.gon;
+					EngineEntries[ReceivedPacket.VarBindLimit].EngineClockOffset = ReceivedPacket.securityModel.EngineClockOffset;
 				}else {
 					// An accepted packet from an unknown engine adds it. An authenticated unknown
 					// user is added too, so later packets find it in the table.
-					AddEngine(ReceivedPacket.securityModel.K, (int) ReceivedPacket.securityModel.i(), (int) ReceivedPacket.securityModel.g());
+					AddEngine(ReceivedPacket.securityModel.EngineId, (int) ReceivedPacket.securityModel.GetEngineBoots(), (int) ReceivedPacket.securityModel.GetEngineTime());
 				}
 
 				if (ReceivedPacket.DecryptionState > 0) {
 					if (ReceivedPacket.VarBindIndex == -1) {
 
-						this.AddUser(ByteArrayHelper.wE(ReceivedPacket.securityModel.D), ReceivedPacket.securityModel.K, ReceivedPacket.securityModel.a, ByteArrayHelper.wE(ReceivedPacket.securityModel.gok), ReceivedPacket.securityModel.H, ByteArrayHelper.wE(ReceivedPacket.securityModel.R));
+						this.AddUser(ByteArrayHelper.wE(ReceivedPacket.securityModel.UserName), ReceivedPacket.securityModel.EngineId, ReceivedPacket.securityModel.ConfiguredAuthProtocol, ByteArrayHelper.wE(ReceivedPacket.securityModel.AuthPassword), ReceivedPacket.securityModel.PrivProtocol, ByteArrayHelper.wE(ReceivedPacket.securityModel.PrivPassword));
 					}
 				}
 			}
@@ -1665,7 +1665,7 @@ protected internal override void OnData(string connectionId, string address, int
 		if (AwaitingResponse && ReceivedPacket.PduType != 164 && ReceivedPacket.PduType != 167) {
 			// The port mismatch is ignored only when IgnorePortMismatch is set. The origin address
 			// is checked only when CheckMessageOrigin is set.
-			if ((CheckMessageOrigin && !this.AddressesMatch(address, Wf())) || port != WM() && !(IgnorePortMismatch)) {
+			if ((CheckMessageOrigin && !this.AddressesMatch(address, GetRemoteAddress())) || port != GetRemotePort() && !(IgnorePortMismatch)) {
 				RejectPacket(data, address, port, 318, "Message origin unknown.");
 				return;
 			}
@@ -1687,14 +1687,14 @@ protected internal override void OnData(string connectionId, string address, int
 					RejectPacket(data, address, port, 318, "SNMP V3 MessageId mismatch.");
 					return;
 				}
-				if (SendPacket.securityModel.D.Length != 0 && ReceivedPacket.securityModel.D.Length != 0) {
-					if (!ByteArrayHelper.Y(SendPacket.securityModel.D, ReceivedPacket.securityModel.D)) {
+				if (SendPacket.securityModel.UserName.Length != 0 && ReceivedPacket.securityModel.UserName.Length != 0) {
+					if (!ByteArrayHelper.AreEqual(SendPacket.securityModel.UserName, ReceivedPacket.securityModel.UserName)) {
 						RejectPacket(data, address, port, 318, "SNMP V3 User mismatch.");
 						return;
 					}
 				}
-				if (SendPacket.securityModel.K.Length != 0 && ReceivedPacket.securityModel.K.Length != 0) {
-					if (!ByteArrayHelper.Y(SendPacket.securityModel.K, ReceivedPacket.securityModel.K)) {
+				if (SendPacket.securityModel.EngineId.Length != 0 && ReceivedPacket.securityModel.EngineId.Length != 0) {
+					if (!ByteArrayHelper.AreEqual(SendPacket.securityModel.EngineId, ReceivedPacket.securityModel.EngineId)) {
 						RejectPacket(data, address, port, 318, "SNMP V3 EngineId mismatch.");
 						return;
 					}
@@ -1707,7 +1707,7 @@ protected internal override void OnData(string connectionId, string address, int
 			// DispatchMessage can report it through OnMessageValidation.
 			CheckPduPermission(ReceivedPacket.PduType);
 		}catch (System.Exception ex) {
-			this.U(ex);
+			this.SetPendingError(ex);
 		}
 
 		ReceivedPacket = DispatchMessage(ReceivedPacket, data, address, port);
@@ -1725,8 +1725,8 @@ protected internal override void OnData(string connectionId, string address, int
 			lock (ffg) {
 				byte[] reply = ReceivedPacket.EncodeMessage(11);
 
-				base.SetCommunity(address);
-				HU(port);
+				base.SetRemoteHost(address);
+				SetRemotePort(port);
 
 				byte[] traced = (DecryptLogPackets) ? ReceivedPacket.FormatMessage() : reply;
 				OnPacketTrace(traced, 2, address, port);
@@ -1765,8 +1765,8 @@ protected internal override void OnData(string connectionId, string address, int
 			if (responseType != 0) {
 				lock (ffg) {
 					byte[] reply = message.EncodeMessage(responseType);
-					base.SetCommunity(address);
-					HU(port);
+					base.SetRemoteHost(address);
+					SetRemotePort(port);
 					byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
 					OnPacketTrace(traced, 2, address, port);
 					TransmitBytes(reply);
@@ -1781,7 +1781,7 @@ protected internal override void OnData(string connectionId, string address, int
 			// engine also get an unknown-engine report, not just get requests.
 			if (message.PduType == 160 || ignoreDiscoveryRequestType && (message.PduType == 161 || message.PduType == 165)) {
 				bool[] respond = new bool[]{ (message.MessageFlags & 4) != 0 };
-				OnUnknownEngineId(message.securityModel.K, (int) message.securityModel.i(), (int) message.securityModel.g(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, respond);
+				OnUnknownEngineId(message.securityModel.EngineId, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, respond);
 				if (respond[0] == true) {
 					responseType = 10;
 					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.4.0", 0);
@@ -1790,8 +1790,8 @@ protected internal override void OnData(string connectionId, string address, int
 				if (responseType != 0) {
 					lock (ffg) {
 						byte[] reply = message.EncodeMessage(responseType);
-						base.SetCommunity(address);
-						HU(port);
+						base.SetRemoteHost(address);
+						SetRemotePort(port);
 						byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
 						OnPacketTrace(traced, 2, address, port);
 						TransmitBytes(reply);
@@ -1803,13 +1803,13 @@ protected internal override void OnData(string connectionId, string address, int
 
 			if (message.PduType == 168) {
 				bool[] discovering = new bool[]{ PendingAction == 8 };
-				this.OnReportEngineId(message.securityModel.K, (int) message.securityModel.i(), (int) message.securityModel.g(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port);
+				this.OnReportEngineId(message.securityModel.EngineId, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port);
 				if (discovering[0]) {
-					RemoteEngineId = ByteArrayHelper.A(message.securityModel.K);
+					RemoteEngineId = ByteArrayHelper.A(message.securityModel.EngineId);
 					// Single-step discovery takes the engine time straight from the first report
 					// when boots is positive, skipping the second round trip.
-					if (AllowSingleStepDiscovery && message.securityModel.gom > 0) {
-						RemoteEngineTime = message.securityModel.gon;
+					if (AllowSingleStepDiscovery && message.securityModel.EngineBoots > 0) {
+						RemoteEngineTime = message.securityModel.EngineClockOffset;
 						if (RemoteEngineTime == 0)
 							RemoteEngineTime += 1;
 					}
@@ -1826,7 +1826,7 @@ protected internal override void OnData(string connectionId, string address, int
 			// report (action 10) when the reportable flag allows it.
 			if (!(message.PduType != 160 && message.PduType != 161) || message.PduType == 163) {
 				bool[] respond = new bool[]{ (message.MessageFlags & 4) != 0 };
-				this.OnNotInTimeWindow(message.securityModel.K, (int) message.securityModel.i(), (int) message.securityModel.g(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, respond);
+				this.OnNotInTimeWindow(message.securityModel.EngineId, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, respond);
 				if (respond[0] == true) {
 					responseType = 10;
 					this.SetSingleVarBind("1.3.6.1.6.3.15.1.1.2.0", 0);
@@ -1835,8 +1835,8 @@ protected internal override void OnData(string connectionId, string address, int
 				if (responseType != 0) {
 					lock (ffg) {
 						byte[] reply = message.EncodeMessage(responseType);
-						base.SetCommunity(address);
-						HU(port);
+						base.SetRemoteHost(address);
+						SetRemotePort(port);
 						byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
 						OnPacketTrace(traced, 2, address, port);
 						TransmitBytes(reply);
@@ -1851,9 +1851,9 @@ protected internal override void OnData(string connectionId, string address, int
 			// the same result as &&.
 			if (message.PduType == 168 || !checkDiscoverResponseMessageType & secureDiscoveryResponse) {
 				bool[] discovering = new bool[]{ PendingAction == 9 };
-				this.OnDiscoveryReportReceived(message.securityModel.K, (int) message.securityModel.i(), (int) message.securityModel.g(), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port);
+				this.OnDiscoveryReportReceived(message.securityModel.EngineId, (int) message.securityModel.GetEngineBoots(), (int) message.securityModel.GetEngineTime(), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port);
 				if (discovering[0]) {
-					RemoteEngineTime = message.securityModel.gon;
+					RemoteEngineTime = message.securityModel.EngineClockOffset;
 					if (RemoteEngineTime == 0)
 						RemoteEngineTime += 1;
 				}
@@ -1869,59 +1869,59 @@ protected internal override void OnData(string connectionId, string address, int
 		sendReply = new bool[1];
 
 		// a message that failed validation or the role check is reported below instead of being delivered
-		bool deliver = ((ComponentSettings) this).d() == null;
+		bool deliver = ((ComponentSettings) this).GetPendingError() == null;
 
 		// PDU type 0 matches no case, so when an error is pending no receive hook runs.
 		switch(deliver ? message.PduType : 0) {
 			case 160:
-				OnGetRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				OnGetRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
 				break;
 			case 161:
-				this.OnGetNextRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				this.OnGetNextRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
 				break;
 			case 162:
-				OnResponseReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex[0], errorStatus[0], ErrorStatusName(errorStatus[0]));
+				OnResponseReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, errorIndex[0], errorStatus[0], ErrorStatusName(errorStatus[0]));
 				break;
 			case 166:
-				this.OnInformRequestReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				this.OnInformRequestReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
 				break;
 			case 163:
-				OnSetRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				OnSetRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
 				break;
 			case 165:
-				OnGetBulkRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, message.NonRepeaters, message.MaxRepetitions, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
+				OnGetBulkRequestReceived(message.RequestId, message.MessageId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, message.NonRepeaters, message.MaxRepetitions, errorIndex, errorStatus, ErrorStatusName(errorStatus[0]), sendReply);
 				break;
 			case 168:
 				
-				OnReportReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, address, port, errorIndex[0], errorStatus[0], ErrorStatusName(errorStatus[0]));
+				OnReportReceived(message.RequestId, MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, address, port, errorIndex[0], errorStatus[0], ErrorStatusName(errorStatus[0]));
 
 				// Error reports from the peer are turned into exceptions by checking the OID of
 				// the first varbind.
 				if (GetVarBinds().Count > 0) {
-					if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.5.0")) {
+					if (((VarBind) GetVarBinds()[0]).GetOid().Equals("1.3.6.1.6.3.15.1.1.5.0")) {
 
 						throw new EngineException(328, "Bad digest (invalid password).");
 					}
 
-					if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.6.0")) {
+					if (((VarBind) GetVarBinds()[0]).GetOid().Equals("1.3.6.1.6.3.15.1.1.6.0")) {
 
 						throw new EngineException(313, "Decryption error.");
 					}
 				}
 
 				if (PendingAction == 9 && GetVarBinds().Count > 0) {
-					if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.1.0")) {
+					if (((VarBind) GetVarBinds()[0]).GetOid().Equals("1.3.6.1.6.3.15.1.1.1.0")) {
 						throw new EngineException(328, "Discovery failed: unsupported security level.");
-					}else if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.3.0")) {
+					}else if (((VarBind) GetVarBinds()[0]).GetOid().Equals("1.3.6.1.6.3.15.1.1.3.0")) {
 						throw new EngineException(328, "Discovery failed: unknown user.");
-					}else if (((VarBind) GetVarBinds()[0]).s().Equals("1.3.6.1.6.3.15.1.1.4.0")) {
+					}else if (((VarBind) GetVarBinds()[0]).GetOid().Equals("1.3.6.1.6.3.15.1.1.4.0")) {
 						throw new EngineException(328, "Discovery failed: unknown Engine Id.");
 					}
 				}
 				break;
 			case 164:
 			case 167:
-				this.OnTrapV2Received(message.GetRequestId(), MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.D), message.DecryptionState, message.GetTrapOid(), message.GetSysUpTime(), message.GetTrapAgentAddress(), address, port);
+				this.OnTrapV2Received(message.GetRequestId(), MapVersion(message.MessageVersion), ByteArrayHelper.wE(message.Community), ByteArrayHelper.wE(message.securityModel.UserName), message.DecryptionState, message.GetTrapOid(), message.GetSysUpTime(), message.GetTrapAgentAddress(), address, port);
 				message.ErrorStatus = 0;
 				break;
 		}
@@ -1932,12 +1932,12 @@ protected internal override void OnData(string connectionId, string address, int
 		// A pending error replaces the normal response with an action-11 reply, and only if
 		// OnMessageValidation asks for one. The error is cleared here so it does not leak into the
 		// next packet.
-		if (((ComponentSettings) this).d() != null) {
-			int errorCode = ((ComponentSettings) this).d().M();
+		if (((ComponentSettings) this).GetPendingError() != null) {
+			int errorCode = ((ComponentSettings) this).GetPendingError().M();
 
-			string errorDescription = ((ComponentSettings) this).d().s();
+			string errorDescription = ((ComponentSettings) this).GetPendingError().s();
 
-			this.U(null);
+			this.SetPendingError(null);
 			
 
 			OnMessageValidation(data, address, port, errorCode, errorDescription, sendReply);
@@ -1951,8 +1951,8 @@ protected internal override void OnData(string connectionId, string address, int
 		if (responseType != 0) {
 			lock (ffg) {
 				byte[] reply = message.EncodeMessage(responseType);
-				base.SetCommunity(address);
-				HU(port);
+				base.SetRemoteHost(address);
+				SetRemotePort(port);
 
 				byte[] traced = (DecryptLogPackets) ? message.FormatMessage() : reply;
 				OnPacketTrace(traced, 2, address, port);
@@ -1983,9 +1983,9 @@ protected internal override void OnData(string connectionId, string address, int
 		int firstScope = first.IndexOf("%",System.StringComparison.Ordinal);
 		int secondScope = second.IndexOf("%",System.StringComparison.Ordinal);
 		if (firstScope > 0)
-			first = ByteArrayHelper.O(first, 0, firstScope);
+			first = ByteArrayHelper.SubstringBetween(first, 0, firstScope);
 		if (secondScope > 0)
-			second = ByteArrayHelper.O(second, 0, secondScope);
+			second = ByteArrayHelper.SubstringBetween(second, 0, secondScope);
 		// Addresses are compared without their "%scope" suffix, then after normalization.
 		if ((firstScope > 0 || secondScope > 0) && first.Equals(second))
 			return true;
@@ -1993,7 +1993,7 @@ protected internal override void OnData(string connectionId, string address, int
 		OidBuilder firstNormalized= new OidBuilder(), secondNormalized= new OidBuilder();
 		NormalizeAddress(first, firstNormalized);
 		NormalizeAddress(second, secondNormalized);
-		return firstNormalized.C().Equals(secondNormalized.C());
+		return firstNormalized.GetText().Equals(secondNormalized.GetText());
 		
 	}
 
@@ -2018,7 +2018,7 @@ protected internal override void OnData(string connectionId, string address, int
 					}
 
 					if (ch == '.') {
-						output.Jk("0.");
+						output.Append("0.");
 						state = 0;
 						break;
 					}
@@ -2027,29 +2027,29 @@ protected internal override void OnData(string connectionId, string address, int
 					index -= 1;
 					break;
 				case 2:
-					output.Jk(ch);
+					output.Append(ch);
 					if (ch == '.')
 						state = 0;
 					if (ch == ' ' || ch == '\t') {
 						state = 3;
-						pending.i(0);
+						pending.SetLength(0);
 						index -= 1;
 					}
 					break;
 				case 3:
 					if (ch == ' ' || ch == '\t') {
-						pending.Jk(ch);
+						pending.Append(ch);
 						break;
 					}
 
 					if (ch == '.') {
-						output.Jk(ch);
+						output.Append(ch);
 						state = 0;
 						break;
 					}
 
-					output.Jk(pending.C());
-					output.Jk(ch);
+					output.Append(pending.GetText());
+					output.Append(ch);
 					state = 2;
 					break;
 			}
@@ -2060,7 +2060,7 @@ protected internal override void OnData(string connectionId, string address, int
 
 	internal void WaitForReceive() {
 		ThreadWaiter.C(ffg);
-		while (ffc == null && !(Receiver.r())) {
+		while (ffc == null && !(Receiver.IsRunning())) {
 			ThreadWaiter.B(ffg, 20);
 		}
 	}
@@ -2070,9 +2070,9 @@ protected internal override void OnData(string connectionId, string address, int
 		try {
 			this.ProcessRequestAction(action);
 		}finally {
-			if (ThreadWaiter.B() == fgf && !(Receiver.r())) {
+			if (ThreadWaiter.B() == fgf && !(Receiver.IsRunning())) {
 				lock (ffg) {
-					Receiver.X();
+					Receiver.Start();
 				}
 			}
 		}
@@ -2089,7 +2089,7 @@ protected internal override void OnData(string connectionId, string address, int
 		if (tcpEnabled)
 		{
 			tcpTransport = new TcpTransport(owner, ffg, this);
-			tcpTransport.M(base.IsSslEnabled());
+			tcpTransport.SetSslEnabled(base.IsSslEnabled());
 			base.SetSslEnabled(false);
 		}
 		else
@@ -2100,14 +2100,14 @@ protected internal override void OnData(string connectionId, string address, int
 
 	public bool IsSessionActive() {
 		if (tcpEnabled)
-		    return tcpTransport.n();
+		    return tcpTransport.IsActive();
 		return base.IsActive();
 	}
 
 	public void SetSessionActive(bool active) {
 		if (tcpEnabled)
 		{
-            tcpTransport.V(active);
+            tcpTransport.SetActive(active);
 		}
 		else
 		{
@@ -2121,13 +2121,13 @@ protected internal override void OnData(string connectionId, string address, int
 		// A temporary socket bound to LocalSendPort sends this one datagram. The port setting is
 		// consumed after use.
 		SslServerBase udpDataSocket = new SnmpSession(null, ffg);
-		if ("localhost".Equals(Wv().ToLower(System.Globalization.CultureInfo.InvariantCulture)) || "127.0.0.1".Equals(Wf()))
-			udpDataSocket.z("127.0.0.1");
+		if ("localhost".Equals(GetRemoteHost().ToLower(System.Globalization.CultureInfo.InvariantCulture)) || "127.0.0.1".Equals(GetRemoteAddress()))
+			udpDataSocket.SetLocalHost("127.0.0.1");
 		else
-			udpDataSocket.z(WX());
-        udpDataSocket.Hn(this.LocalSendPort);
-		udpDataSocket.SetCommunity(Wv());
-		udpDataSocket.HU(WM());
+			udpDataSocket.SetLocalHost(GetLocalHost());
+        udpDataSocket.SetLocalPort(this.LocalSendPort);
+		udpDataSocket.SetRemoteHost(GetRemoteHost());
+		udpDataSocket.SetRemotePort(GetRemotePort());
 		udpDataSocket.SetEnabledState(true);
 		try
 		{
@@ -2142,13 +2142,13 @@ protected internal override void OnData(string connectionId, string address, int
 
 	public void TransmitBytes(byte[] data) {
 		// LocalSendPort is used only when it is set and differs from the bound port.
-		if (this.LocalSendPort >= 0 && this.LocalSendPort != Wt())
+		if (this.LocalSendPort >= 0 && this.LocalSendPort != GetLocalPort())
 		{
 			SendToLocalPort(data);
 		}
 		else if (tcpEnabled)
 		{
-			tcpTransport.K(data);
+			tcpTransport.Send(data);
 		} else
 		{
 			
@@ -2160,56 +2160,56 @@ protected internal override void OnData(string connectionId, string address, int
 		if (tcpEnabled)
 		{
 			base.CheckConnections(action);
-			tcpTransport.n(action);
+			tcpTransport.CheckConnections(action);
 		} else base.CheckConnections(action);
 	}
 
 	public override bool IsSslEnabled() {
-		return tcpEnabled ? tcpTransport.s() : base.IsSslEnabled();
+		return tcpEnabled ? tcpTransport.IsSslEnabled() : base.IsSslEnabled();
 	}
 
 	public override void SetSslEnabled(bool enabled) {
 		if (tcpEnabled)
-			tcpTransport.M(enabled);
+			tcpTransport.SetSslEnabled(enabled);
 		else
 			base.SetSslEnabled(enabled);
 	}
 
 	public override Certificate2 GetClientCertificate() {
-		return tcpEnabled ? tcpTransport.i() : base.GetClientCertificate();
+		return tcpEnabled ? tcpTransport.GetClientCertificate() : base.GetClientCertificate();
 	}
 
 	public override void SetClientCertificate(Certificate2 certificate) {
 		if (tcpEnabled)
-			tcpTransport.d(certificate);
+			tcpTransport.SetClientCertificate(certificate);
 		else
 			base.SetClientCertificate(certificate);
 	}
 
 	public override bool GetAllowResume() {
-		return tcpEnabled ? tcpTransport.E() : base.GetAllowResume();
+		return tcpEnabled ? tcpTransport.GetAllowResume() : base.GetAllowResume();
 	}
 
 	public override void SetAllowResume(bool allow) {
 		if (tcpEnabled)
-			tcpTransport.p(allow);
+			tcpTransport.SetAllowResume(allow);
 		else
 			base.SetAllowResume(allow);
 	}
 
 	public override Certificate2 GetServerCertificate() {
-		return tcpEnabled ? tcpTransport.M() : base.GetServerCertificate();
+		return tcpEnabled ? tcpTransport.GetServerCertificate() : base.GetServerCertificate();
 	}
 
 	public override void SetServerCertificate(Certificate2 certificate) {
 		if (tcpEnabled)
-			tcpTransport.i(certificate);
+			tcpTransport.SetServerCertificate(certificate);
 		else
 			base.SetServerCertificate(certificate);
 	}
 
 	public override Certificate2 GetActiveCertificate() {
-		return tcpEnabled ? tcpTransport.p() : base.GetActiveCertificate();
+		return tcpEnabled ? tcpTransport.GetActiveCertificate() : base.GetActiveCertificate();
 	}
 
 	public virtual void OnUnknownEngineId(byte[] engineId, int engineBoots, int engineTime, string user, int securityLevel, string address, int port, bool[] respond) {}

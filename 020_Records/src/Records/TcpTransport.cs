@@ -7,7 +7,7 @@ using System.Net.Sockets;
 
 // Written from its callers (SnmpSession; absent from the repo): SNMP over TCP. In the manager role (1) it connects to
 // the session's remote host and port; otherwise it listens on the session's local host and port and takes the
-// connections made to it. Each BER message read from a connection goes to the session's OnData; K sends to the
+// connections made to it. Each BER message read from a connection goes to the session's OnData; Send sends to the
 // connection of the session's remote address and port. TLS is not in this build, so SSLEnabled is refused on activation.
 internal sealed class TcpTransport {
 	private readonly object owner;
@@ -34,18 +34,18 @@ internal sealed class TcpTransport {
 		this.session = session;
 	}
 
-	public void M(bool enabled) { sslEnabled = enabled; }
-	public bool s() { return sslEnabled; }
-	public Certificate2 i() { return clientCertificate; }
-	public void d(Certificate2 certificate) { clientCertificate = certificate; }
-	public bool E() { return allowResume; }
-	public void p(bool value) { allowResume = value; }
-	public Certificate2 M() { return serverCertificate; }
-	public void i(Certificate2 certificate) { serverCertificate = certificate; }
-	public Certificate2 p() { return null; }
-	public bool n() { return active; }
+	public void SetSslEnabled(bool enabled) { sslEnabled = enabled; }
+	public bool IsSslEnabled() { return sslEnabled; }
+	public Certificate2 GetClientCertificate() { return clientCertificate; }
+	public void SetClientCertificate(Certificate2 certificate) { clientCertificate = certificate; }
+	public bool GetAllowResume() { return allowResume; }
+	public void SetAllowResume(bool value) { allowResume = value; }
+	public Certificate2 GetServerCertificate() { return serverCertificate; }
+	public void SetServerCertificate(Certificate2 certificate) { serverCertificate = certificate; }
+	public Certificate2 GetActiveCertificate() { return null; }
+	public bool IsActive() { return active; }
 
-	public void V(bool enable) {
+	public void SetActive(bool enable) {
 		lock (syncRoot) {
 			if (enable == active) return;
 			if (!enable) {
@@ -56,23 +56,23 @@ internal sealed class TcpTransport {
 				return;
 			}
 			if (sslEnabled) throw new EngineException(702, "TLS is not available: the TLS stack is not in this build.");
-			IPAddress local = session.WX().Length == 0 ? IPAddress.Any : SslServerBase.Resolve(session.WX());
+			IPAddress local = session.GetLocalHost().Length == 0 ? IPAddress.Any : SslServerBase.Resolve(session.GetLocalHost());
 			try {
 				if (session.Role == 1) {
 					IPAddress remote;
-					if (!IPAddress.TryParse(session.Wf(), out remote)) throw new EngineException(303, "Invalid remote host: " + session.Wv() + ".");
+					if (!IPAddress.TryParse(session.GetRemoteAddress(), out remote)) throw new EngineException(303, "Invalid remote host: " + session.GetRemoteHost() + ".");
 					Socket socket = new Socket(remote.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-					if (session.WX().Length != 0 || session.Wt() != 0) socket.Bind(new IPEndPoint(local, session.Wt()));
+					if (session.GetLocalHost().Length != 0 || session.GetLocalPort() != 0) socket.Bind(new IPEndPoint(local, session.GetLocalPort()));
 					try {
-						socket.Connect(remote, session.WM());
+						socket.Connect(remote, session.GetRemotePort());
 					} catch (SocketException ex) {
 						socket.Close();
-						Report(true, remote.ToString(), session.WM(), ex.ErrorCode, ex.Message);
+						Report(true, remote.ToString(), session.GetRemotePort(), ex.ErrorCode, ex.Message);
 						throw;
 					}
 					Add(socket);
 				} else {
-					listener = new TcpListener(local, session.Wt());
+					listener = new TcpListener(local, session.GetLocalPort());
 					listener.Start();
 				}
 			} catch (SocketException ex) {
@@ -83,12 +83,12 @@ internal sealed class TcpTransport {
 		}
 	}
 
-	public void K(byte[] data) {
+	public void Send(byte[] data) {
 		Link target = null;
 		foreach (Link link in links) {
-			if (session.Role == 1 || (link.Port == session.WM() && link.Address == session.Wf())) target = link;
+			if (session.Role == 1 || (link.Port == session.GetRemotePort() && link.Address == session.GetRemoteAddress())) target = link;
 		}
-		if (target == null) throw new EngineException(702, "No connection to " + session.Wv() + ":" + session.WM() + ".");
+		if (target == null) throw new EngineException(702, "No connection to " + session.GetRemoteHost() + ":" + session.GetRemotePort() + ".");
 		try {
 			target.Socket.Send(data);
 		} catch (SocketException ex) {
@@ -98,7 +98,7 @@ internal sealed class TcpTransport {
 	}
 
 	// Waits up to the given milliseconds for connections and data, then takes what arrived.
-	public void n(int wait) {
+	public void CheckConnections(int wait) {
 		if (!active) return;
 		List<Socket> ready = new List<Socket>();
 		if (listener != null) ready.Add(listener.Server);
@@ -115,8 +115,8 @@ internal sealed class TcpTransport {
 		}
 	}
 
-	public string Q(SettingRequest setting) {
-		throw new EngineException(702, "Unknown configuration setting: " + setting.F() + ".");
+	public string ProcessSetting(SettingRequest setting) {
+		throw new EngineException(702, "Unknown configuration setting: " + setting.GetName() + ".");
 	}
 
 	private void Add(Socket socket) {
@@ -130,7 +130,7 @@ internal sealed class TcpTransport {
 	}
 
 	private void Read(Link link) {
-		byte[] buffer = new byte[Math.Max(session.z(), 1024)];
+		byte[] buffer = new byte[Math.Max(session.GetBufferSize(), 1024)];
 		int count;
 		try {
 			count = link.Socket.Receive(buffer);
@@ -149,7 +149,7 @@ internal sealed class TcpTransport {
 		while (true) {
 			int length = MessageLength(pending, used);
 			if (length < 0 || used + length > pending.Length) break;
-			session.OnData(link.Address + ":" + link.Port, link.Address, link.Port, ByteArrayHelper.V(pending, used, length));
+			session.OnData(link.Address + ":" + link.Port, link.Address, link.Port, ByteArrayHelper.CopyRange(pending, used, length));
 			used += length;
 		}
 		link.Pending = new MemoryStream();
