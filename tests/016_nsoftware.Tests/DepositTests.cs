@@ -14,21 +14,21 @@ namespace IBizQB.Tests {
 			Sink sink = new Sink();
 			ibq42ej add = new ibq42ej(sink, sink);
 			add.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
-			add.h(ibq42d.a("Checking"));
-			add.j(2);
-			add.b(0, ibq42d.a("Sales"));
-			add.a(0, 10000);
-			add.b(1, ibq42d.a("Interest Income"));
-			add.j(1, ibq42d.a("March"));
-			add.a(1, 275);
+			add.SetDepositToAccountName(ibq42d.a("Checking"));
+			add.SetDepositLineCount(2);
+			add.SetDepositLineAccountName(0, ibq42d.a("Sales"));
+			add.SetDepositLineAmount(0, 10000);
+			add.SetDepositLineAccountName(1, ibq42d.a("Interest Income"));
+			add.SetDepositLineMemo(1, ibq42d.a("March"));
+			add.SetDepositLineAmount(1, 275);
 			add.dn();
 
 			ibq42ej get = new ibq42ej(sink, sink);
 			get.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
-			get.cv(add.n());
-			Assert.Equal("Checking", ibq42d.a(get.h()));
-			Assert.Equal(2, get.j());
-			Assert.Equal(275, get.o(1));
+			get.cv(add.GetRefId());
+			Assert.Equal("Checking", ibq42d.a(get.GetDepositToAccountName()));
+			Assert.Equal(2, get.GetDepositLineCount());
+			Assert.Equal(275, get.GetDepositLineAmount(1));
 		}
 	}
 }

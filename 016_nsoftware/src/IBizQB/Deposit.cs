@@ -108,17 +108,17 @@ namespace nsoftware.IBizQB {
 				DepositLinePaymentMethodName = new DepositLinePaymentMethodNameIndexer(obj);
 				// These calls seed the backing object with empty strings and zero, matching the
 				// DefaultValue attributes on the matching properties.
-				obj.f(ibq42d.a(""));
-				obj.b(ibq42d.a(""));
-				obj.i(0);
-				obj.d(ibq42d.a(""));
-				obj.a(ibq42d.a(""));
-				obj.h(ibq42d.a(""));
-				obj.c(ibq42d.a(""));
+				obj.SetCashBackAccountId(ibq42d.a(""));
+				obj.SetCashBackAccountName(ibq42d.a(""));
+				obj.SetCashBackAmount(0);
+				obj.SetCashBackMemo(ibq42d.a(""));
+				obj.SetDepositToAccountId(ibq42d.a(""));
+				obj.SetDepositToAccountName(ibq42d.a(""));
+				obj.SetMemo(ibq42d.a(""));
 				obj.cx(ibq42d.a(""));
 				obj.aw(ibq42d.a(""));
 				obj.ar(0);
-				obj.g(ibq42d.a(""));
+				obj.SetTransactionDate(ibq42d.a(""));
 			}
 			catch (ibq42ez) {
 			}
@@ -314,12 +314,12 @@ namespace nsoftware.IBizQB {
 		[ Description("Reference to the bank or credit card company.") ]
 		public string CashBackAccountId {
 			get { 
-				string ret = ibq42d.a(obj.g());
+				string ret = ibq42d.a(obj.GetCashBackAccountId());
 				return ret;
 			}
 			set {
 				try {
-					obj.f(ibq42d.a(value));
+					obj.SetCashBackAccountId(ibq42d.a(value));
 				}
 				catch (ibq42ez e) {throw new IBizQBDepositException(e);
 				}
@@ -332,12 +332,12 @@ namespace nsoftware.IBizQB {
 		[ Description("Reference to the bank or credit card company.") ]
 		public string CashBackAccountName {
 			get { 
-				string ret = ibq42d.a(obj.l());
+				string ret = ibq42d.a(obj.GetCashBackAccountName());
 				return ret;
 			}
 			set {
 				try {
-					obj.b(ibq42d.a(value));
+					obj.SetCashBackAccountName(ibq42d.a(value));
 				}
 				catch (ibq42ez e) {throw new IBizQBDepositException(e);
 				}
@@ -350,12 +350,12 @@ namespace nsoftware.IBizQB {
 		[ Description("Cash Back Amount") ]
 		public int CashBackAmount {
 			get { 
-				int ret = obj.i();
+				int ret = obj.GetCashBackAmount();
 				return ret;
 			}
 			set {
 				try {
-					obj.i(value);
+					obj.SetCashBackAmount(value);
 				}
 				catch (ibq42ez e) {throw new IBizQBDepositException(e);
 				}
@@ -369,7 +369,7 @@ namespace nsoftware.IBizQB {
 		[ DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden) ]
 		public string CashBackId {
 			get { 
-				string ret = ibq42d.a(obj.k());
+				string ret = ibq42d.a(obj.GetCashBackId());
 				return ret;
 			}
 		}
@@ -380,12 +380,12 @@ namespace nsoftware.IBizQB {
 		[ Description("Additional info for the cash back transaction.") ]
 		public string CashBackMemo {
 			get { 
-				string ret = ibq42d.a(obj.m());
+				string ret = ibq42d.a(obj.GetCashBackMemo());
 				return ret;
 			}
 			set {
 				try {
-					obj.d(ibq42d.a(value));
+					obj.SetCashBackMemo(ibq42d.a(value));
 				}
 				catch (ibq42ez e) {throw new IBizQBDepositException(e);
 				}
@@ -417,14 +417,14 @@ namespace nsoftware.IBizQB {
 			public string this[int index] {
 				get {
 					try {
-						return ibq42d.a(obj.k(index));
+						return ibq42d.a(obj.GetDepositLineAccountId(index));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
 				}
 				set {
 					try {
-						obj.i(index, ibq42d.a(value));
+						obj.SetDepositLineAccountId(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -452,14 +452,14 @@ namespace nsoftware.IBizQB {
 			public string this[int index] {
 				get {
 					try {
-						return ibq42d.a(obj.m(index));
+						return ibq42d.a(obj.GetDepositLineAccountName(index));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
 				}
 				set {
 					try {
-						obj.b(index, ibq42d.a(value));
+						obj.SetDepositLineAccountName(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -487,14 +487,14 @@ namespace nsoftware.IBizQB {
 			public int this[int index] {
 				get {
 					try {
-						return obj.o(index);
+						return obj.GetDepositLineAmount(index);
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
 				}
 				set {
 					try {
-						obj.a(index, value);
+						obj.SetDepositLineAmount(index, value);
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -522,14 +522,14 @@ namespace nsoftware.IBizQB {
 			public string this[int index] {
 				get {
 					try {
-						return ibq42d.a(obj.c(index));
+						return ibq42d.a(obj.GetDepositLineCheckNumber(index));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
 				}
 				set {
 					try {
-						obj.g(index, ibq42d.a(value));
+						obj.SetDepositLineCheckNumber(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -557,14 +557,14 @@ namespace nsoftware.IBizQB {
 			public string this[int index] {
 				get {
 					try {
-						return ibq42d.a(obj.a(index));
+						return ibq42d.a(obj.GetDepositLineClassId(index));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
 				}
 				set {
 					try {
-						obj.k(index, ibq42d.a(value));
+						obj.SetDepositLineClassId(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -592,14 +592,14 @@ namespace nsoftware.IBizQB {
 			public string this[int index] {
 				get {
 					try {
-						return ibq42d.a(obj.n(index));
+						return ibq42d.a(obj.GetDepositLineClassName(index));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
 				}
 				set {
 					try {
-						obj.d(index, ibq42d.a(value));
+						obj.SetDepositLineClassName(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -614,12 +614,12 @@ namespace nsoftware.IBizQB {
 		[ Description("Deposit line property: number of deposit lines.") ]
 		public int DepositLineCount {
 			get { 
-				int ret = obj.j();
+				int ret = obj.GetDepositLineCount();
 				return ret;
 			}
 			set {
 				try {
-					obj.j(value);
+					obj.SetDepositLineCount(value);
 				}
 				catch (ibq42ez e) {throw new IBizQBDepositException(e);
 				}
@@ -646,14 +646,14 @@ namespace nsoftware.IBizQB {
 			public string this[int index] {
 				get {
 					try {
-						return ibq42d.a(obj.f(index));
+						return ibq42d.a(obj.GetDepositLineEntityId(index));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
 				}
 				set {
 					try {
-						obj.c(index, ibq42d.a(value));
+						obj.SetDepositLineEntityId(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -681,14 +681,14 @@ namespace nsoftware.IBizQB {
 			public string this[int index] {
 				get {
 					try {
-						return ibq42d.a(obj.h(index));
+						return ibq42d.a(obj.GetDepositLineEntityName(index));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
 				}
 				set {
 					try {
-						obj.h(index, ibq42d.a(value));
+						obj.SetDepositLineEntityName(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -719,7 +719,7 @@ namespace nsoftware.IBizQB {
 			public string this[int index] {
 				get {
 					try {
-						return ibq42d.a(obj.g(index));
+						return ibq42d.a(obj.GetDepositLineId(index));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -747,14 +747,14 @@ namespace nsoftware.IBizQB {
 			public string this[int index] {
 				get {
 					try {
-						return ibq42d.a(obj.l(index));
+						return ibq42d.a(obj.GetDepositLineMemo(index));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
 				}
 				set {
 					try {
-						obj.j(index, ibq42d.a(value));
+						obj.SetDepositLineMemo(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -782,14 +782,14 @@ namespace nsoftware.IBizQB {
 			public string this[int index] {
 				get {
 					try {
-						return ibq42d.a(obj.e(index));
+						return ibq42d.a(obj.GetDepositLinePaymentId(index));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
 				}
 				set {
 					try {
-						obj.e(index, ibq42d.a(value));
+						obj.SetDepositLinePaymentId(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -817,14 +817,14 @@ namespace nsoftware.IBizQB {
 			public string this[int index] {
 				get {
 					try {
-						return ibq42d.a(obj.d(index));
+						return ibq42d.a(obj.GetDepositLinePaymentMethodId(index));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
 				}
 				set {
 					try {
-						obj.f(index, ibq42d.a(value));
+						obj.SetDepositLinePaymentMethodId(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -852,14 +852,14 @@ namespace nsoftware.IBizQB {
 			public string this[int index] {
 				get {
 					try {
-						return ibq42d.a(obj.b(index));
+						return ibq42d.a(obj.GetDepositLinePaymentMethodName(index));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
 				}
 				set {
 					try {
-						obj.a(index, ibq42d.a(value));
+						obj.SetDepositLinePaymentMethodName(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {throw new IBizQBDepositException(e);
 					}
@@ -873,12 +873,12 @@ namespace nsoftware.IBizQB {
 		[ Description("Account to deposit funds to.") ]
 		public string DepositToAccountId {
 			get { 
-				string ret = ibq42d.a(obj.d());
+				string ret = ibq42d.a(obj.GetDepositToAccountId());
 				return ret;
 			}
 			set {
 				try {
-					obj.a(ibq42d.a(value));
+					obj.SetDepositToAccountId(ibq42d.a(value));
 				}
 				catch (ibq42ez e) {throw new IBizQBDepositException(e);
 				}
@@ -891,12 +891,12 @@ namespace nsoftware.IBizQB {
 		[ Description("Account to deposit funds to.") ]
 		public string DepositToAccountName {
 			get { 
-				string ret = ibq42d.a(obj.h());
+				string ret = ibq42d.a(obj.GetDepositToAccountName());
 				return ret;
 			}
 			set {
 				try {
-					obj.h(ibq42d.a(value));
+					obj.SetDepositToAccountName(ibq42d.a(value));
 				}
 				catch (ibq42ez e) {throw new IBizQBDepositException(e);
 				}
@@ -909,12 +909,12 @@ namespace nsoftware.IBizQB {
 		[ Description("Memo to appear on internal reports only.") ]
 		public string Memo {
 			get { 
-				string ret = ibq42d.a(obj.f());
+				string ret = ibq42d.a(obj.GetMemo());
 				return ret;
 			}
 			set {
 				try {
-					obj.c(ibq42d.a(value));
+					obj.SetMemo(ibq42d.a(value));
 				}
 				catch (ibq42ez e) {throw new IBizQBDepositException(e);
 				}
@@ -1046,7 +1046,7 @@ namespace nsoftware.IBizQB {
 		[ Description("An alphanumerical identifier generated by the server.") ]
 		public string RefId {
 			get { 
-				string ret = ibq42d.a(obj.n());
+				string ret = ibq42d.a(obj.GetRefId());
 				return ret;
 			}
 		}
@@ -1058,7 +1058,7 @@ namespace nsoftware.IBizQB {
 		[ Description("The total of the deposit.") ]
 		public int TotalDeposit {
 			get { 
-				int ret = obj.c();
+				int ret = obj.GetTotalDeposit();
 				return ret;
 			}
 		}
@@ -1069,12 +1069,12 @@ namespace nsoftware.IBizQB {
 		[ Description("Date of transaction.") ]
 		public string TransactionDate {
 			get { 
-				string ret = ibq42d.a(obj.e());
+				string ret = ibq42d.a(obj.GetTransactionDate());
 				return ret;
 			}
 			set {
 				try {
-					obj.g(ibq42d.a(value));
+					obj.SetTransactionDate(ibq42d.a(value));
 				}
 				catch (ibq42ez e) {throw new IBizQBDepositException(e);
 				}

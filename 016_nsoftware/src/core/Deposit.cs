@@ -195,154 +195,154 @@ namespace nsoftware.core {
             }
             base.cu(A_0);
         }
-        public ibq42d n() {
+        public ibq42d GetRefId() {
             ibq42d result = idField.a();
             return result;
         }
-        public ibq42d f() {
+        public ibq42d GetMemo() {
             ibq42d result = memoField.a();
             return result;
         }
-        public ibq42d e() {
+        public ibq42d GetTransactionDate() {
             ibq42d result = txnDateField.a();
             return result;
         }
-        public int c() {
+        public int GetTotalDeposit() {
             int result = depositTotalField.a();
             return result;
         }
-        public ibq42d h() {
+        public ibq42d GetDepositToAccountName() {
             ibq42d result = depositToAccountField.b();
             return result;
         }
-        public ibq42d d() {
+        public ibq42d GetDepositToAccountId() {
             ibq42d result = depositToAccountField.c();
             return result;
         }
-        public ibq42d k() {
+        public ibq42d GetCashBackId() {
             try {
                 return cashBack.e(0,ibq42d.a("TxnLineID"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d l() {
+        public ibq42d GetCashBackAccountName() {
             try {
                 return cashBack.h(0,ibq42d.a("AccountRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d g() {
+        public ibq42d GetCashBackAccountId() {
             try {
                 return cashBack.b(0,ibq42d.a("AccountRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d m() {
+        public ibq42d GetCashBackMemo() {
             try {
                 return cashBack.e(0,ibq42d.a("Memo"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public int i() {
+        public int GetCashBackAmount() {
             try {
                 return cashBack.d(0,ibq42d.a("Amount"));
             } catch (ibq42ez) {
                 return 0x0;
             }
         }
-        public int j() {
+        public int GetDepositLineCount() {
             int result = depositLines.p();
             return result;
         }
-        public ibq42d e(int A_0) {
+        public ibq42d GetDepositLinePaymentId(int A_0) {
             try {
                 return depositLines.e(A_0,ibq42d.a("PaymentTxnID"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d g(int A_0) {
+        public ibq42d GetDepositLineId(int A_0) {
             try {
                 return depositLines.e(A_0,ibq42d.a(""));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d h(int A_0) {
+        public ibq42d GetDepositLineEntityName(int A_0) {
             try {
                 return depositLines.h(A_0,ibq42d.a("EntityRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d f(int A_0) {
+        public ibq42d GetDepositLineEntityId(int A_0) {
             try {
                 return depositLines.b(A_0,ibq42d.a("EntityRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d m(int A_0) {
+        public ibq42d GetDepositLineAccountName(int A_0) {
             try {
                 return depositLines.h(A_0,ibq42d.a("AccountRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d k(int A_0) {
+        public ibq42d GetDepositLineAccountId(int A_0) {
             try {
                 return depositLines.b(A_0,ibq42d.a("AccountRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d l(int A_0) {
+        public ibq42d GetDepositLineMemo(int A_0) {
             try {
                 return depositLines.e(A_0,ibq42d.a("Memo"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d c(int A_0) {
+        public ibq42d GetDepositLineCheckNumber(int A_0) {
             try {
                 return depositLines.e(A_0,ibq42d.a("CheckNumber"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d b(int A_0) {
+        public ibq42d GetDepositLinePaymentMethodName(int A_0) {
             try {
                 return depositLines.h(A_0,ibq42d.a("PaymentMethodRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d d(int A_0) {
+        public ibq42d GetDepositLinePaymentMethodId(int A_0) {
             try {
                 return depositLines.b(A_0,ibq42d.a("PaymentMethodRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d n(int A_0) {
+        public ibq42d GetDepositLineClassName(int A_0) {
             try {
                 return depositLines.h(A_0,ibq42d.a("ClassRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d a(int A_0) {
+        public ibq42d GetDepositLineClassId(int A_0) {
             try {
                 return depositLines.b(A_0,ibq42d.a("ClassRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public int o(int A_0) {
+        public int GetDepositLineAmount(int A_0) {
             try {
                 return depositLines.d(A_0,ibq42d.a("Amount"));
             } catch (ibq42ez) {
@@ -354,38 +354,38 @@ namespace nsoftware.core {
                 ((ibq42bo)cashBack).a(1);
             }
         }
-        public void g(ibq42d A_0) {
+        public void SetTransactionDate(ibq42d A_0) {
             txnDateField.b(A_0);
         }
-        public void c(ibq42d A_0) {
+        public void SetMemo(ibq42d A_0) {
             memoField.b(A_0);
         }
-        public void h(ibq42d A_0) {
+        public void SetDepositToAccountName(ibq42d A_0) {
             depositToAccountField.a(A_0);
         }
-        public void a(ibq42d A_0) {
+        public void SetDepositToAccountId(ibq42d A_0) {
             depositToAccountField.b(A_0);
         }
-        public void b(ibq42d A_0) {
+        public void SetCashBackAccountName(ibq42d A_0) {
             EnsureCashBackLine();
             cashBack.d(0,ibq42d.a("AccountRef"),A_0);
         }
-        public void f(ibq42d A_0) {
+        public void SetCashBackAccountId(ibq42d A_0) {
             EnsureCashBackLine();
             cashBack.f(0,ibq42d.a("AccountRef"),A_0);
         }
-        public void d(ibq42d A_0) {
+        public void SetCashBackMemo(ibq42d A_0) {
             EnsureCashBackLine();
             cashBack.a(0,ibq42d.a("Memo"),A_0);
         }
-        public void i(int A_0) {
+        public void SetCashBackAmount(int A_0) {
             EnsureCashBackLine();
             cashBack.b(0,ibq42d.a("Amount"),A_0);
         }
-        public void j(int A_0) {
+        public void SetDepositLineCount(int A_0) {
             ((ibq42bo)depositLines).a(A_0);
         }
-        public void e(int A_0, ibq42d A_1) {
+        public void SetDepositLinePaymentId(int A_0, ibq42d A_1) {
             depositLines.d(A_0,ibq42d.a("EntityRef"),ibq42d.a(""));
             depositLines.f(A_0,ibq42d.a("EntityRef"),ibq42d.a(""));
             depositLines.d(A_0,ibq42d.a("AccountRef"),ibq42d.a(""));
@@ -399,47 +399,47 @@ namespace nsoftware.core {
             depositLines.a(A_0,ibq42d.a("Amount"),ibq42d.a(""));
             depositLines.a(A_0,ibq42d.a("PaymentTxnID"),A_1);
         }
-        public void h(int A_0, ibq42d A_1) {
+        public void SetDepositLineEntityName(int A_0, ibq42d A_1) {
             depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
             depositLines.d(A_0,ibq42d.a("EntityRef"),A_1);
         }
-        public void c(int A_0, ibq42d A_1) {
+        public void SetDepositLineEntityId(int A_0, ibq42d A_1) {
             depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
             depositLines.f(A_0,ibq42d.a("EntityRef"),A_1);
         }
-        public void b(int A_0, ibq42d A_1) {
+        public void SetDepositLineAccountName(int A_0, ibq42d A_1) {
             depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
             depositLines.d(A_0,ibq42d.a("AccountRef"),A_1);
         }
-        public void i(int A_0, ibq42d A_1) {
+        public void SetDepositLineAccountId(int A_0, ibq42d A_1) {
             depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
             depositLines.f(A_0,ibq42d.a("AccountRef"),A_1);
         }
-        public void j(int A_0, ibq42d A_1) {
+        public void SetDepositLineMemo(int A_0, ibq42d A_1) {
             depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
             depositLines.a(A_0,ibq42d.a("Memo"),A_1);
         }
-        public void g(int A_0, ibq42d A_1) {
+        public void SetDepositLineCheckNumber(int A_0, ibq42d A_1) {
             depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
             depositLines.a(A_0,ibq42d.a("CheckNumber"),A_1);
         }
-        public void a(int A_0, ibq42d A_1) {
+        public void SetDepositLinePaymentMethodName(int A_0, ibq42d A_1) {
             depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
             depositLines.d(A_0,ibq42d.a("PaymentMethodRef"),A_1);
         }
-        public void f(int A_0, ibq42d A_1) {
+        public void SetDepositLinePaymentMethodId(int A_0, ibq42d A_1) {
             depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
             depositLines.f(A_0,ibq42d.a("PaymentMethodRef"),A_1);
         }
-        public void d(int A_0, ibq42d A_1) {
+        public void SetDepositLineClassName(int A_0, ibq42d A_1) {
             depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
             depositLines.d(A_0,ibq42d.a("ClassRef"),A_1);
         }
-        public void k(int A_0, ibq42d A_1) {
+        public void SetDepositLineClassId(int A_0, ibq42d A_1) {
             depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
             depositLines.f(A_0,ibq42d.a("ClassRef"),A_1);
         }
-        public void a(int A_0, int A_1) {
+        public void SetDepositLineAmount(int A_0, int A_1) {
             depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
             depositLines.b(A_0,ibq42d.a("Amount"),A_1);
         }
