@@ -8,19 +8,19 @@ namespace nsoftware.core {
         internal ibq42d objectType = ibq42d.a(""), objectId = ibq42d.a("");
         internal ibq42gm(object A_0):base(A_0){
         }
-        public void c(ibq42d A_0) {
+        public void SetFieldName(ibq42d A_0) {
             fieldName = A_0;
         }
-        public void a(ibq42d A_0) {
+        public void SetFieldValue(ibq42d A_0) {
             fieldValue = A_0;
         }
-        public void a(int A_0) {
+        public void SetExtType(int A_0) {
             extType = A_0;
         }
-        public void b(ibq42d A_0) {
+        public void SetObjectType(ibq42d A_0) {
             objectType = A_0;
         }
-        public void d(ibq42d A_0) {
+        public void SetObjectId(ibq42d A_0) {
             objectId = A_0;
         }
         internal override ibq42d di() {
