@@ -14,18 +14,18 @@ namespace IBizQB.Tests {
 			Sink sink = new Sink();
 			ibq42dj add = new ibq42dj(sink, sink);
 			add.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
-			add.a(ibq42d.a("Inventory Adjustments"));
-			add.f(1);
-			add.a(0, ibq42d.a("Widget"));
+			add.SetAccountName(ibq42d.a("Inventory Adjustments"));
+			add.SetAdjustmentCount(1);
+			add.SetAdjustmentItemName(0, ibq42d.a("Widget"));
 			add.by(ibq42d.a("Adjustments.QuantityDifference[0]=-3"));
 			add.dn();
 
 			ibq42dj get = new ibq42dj(sink, sink);
 			get.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
-			get.cv(add.c());
-			Assert.Equal(1, get.d());
-			Assert.Equal("Widget", ibq42d.a(get.b(0)));
-			Assert.Equal(-3, get.g(0));
+			get.cv(add.GetRefId());
+			Assert.Equal(1, get.GetAdjustmentCount());
+			Assert.Equal("Widget", ibq42d.a(get.GetAdjustmentItemName(0)));
+			Assert.Equal(-3, get.GetAdjustmentQuantityDifference(0));
 			Assert.Equal("-3", ibq42d.a(get.by(ibq42d.a("Adjustments.QuantityDifference[0]"))));
 		}
 	}

@@ -173,18 +173,18 @@ namespace nsoftware.IBizQB{
         AdjustmentQuantityDifference = new AdjustmentQuantityDifferenceIndexer(obj);
         AdjustmentValueDifference = new AdjustmentValueDifferenceIndexer(obj);
       
-        obj.i(nsoftware.core.j2cs.ibq42d.a(""));
-        obj.a(nsoftware.core.j2cs.ibq42d.a(""));
-        obj.f(nsoftware.core.j2cs.ibq42d.a(""));
-        obj.g(nsoftware.core.j2cs.ibq42d.a(""));
-        obj.j(nsoftware.core.j2cs.ibq42d.a(""));
-        obj.c(nsoftware.core.j2cs.ibq42d.a(""));
-        obj.b(nsoftware.core.j2cs.ibq42d.a(""));
+        obj.SetAccountId(nsoftware.core.j2cs.ibq42d.a(""));
+        obj.SetAccountName(nsoftware.core.j2cs.ibq42d.a(""));
+        obj.SetClassId(nsoftware.core.j2cs.ibq42d.a(""));
+        obj.SetClassName(nsoftware.core.j2cs.ibq42d.a(""));
+        obj.SetCustomerName(nsoftware.core.j2cs.ibq42d.a(""));
+        obj.SetCustomerId(nsoftware.core.j2cs.ibq42d.a(""));
+        obj.SetMemo(nsoftware.core.j2cs.ibq42d.a(""));
         obj.cx(nsoftware.core.j2cs.ibq42d.a(""));
         obj.aw(nsoftware.core.j2cs.ibq42d.a(""));
         obj.ar(0);
-        obj.d(nsoftware.core.j2cs.ibq42d.a(""));
-        obj.h(nsoftware.core.j2cs.ibq42d.a(""));
+        obj.SetRefNumber(nsoftware.core.j2cs.ibq42d.a(""));
+        obj.SetTransactionDate(nsoftware.core.j2cs.ibq42d.a(""));
       }
       catch (nsoftware.core.ibq42ez)
       {
@@ -444,7 +444,7 @@ namespace nsoftware.IBizQB{
       get
       {
         {
-          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.g());
+          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.GetAccountId());
           return ret__;
         }
       }
@@ -454,7 +454,7 @@ namespace nsoftware.IBizQB{
       {
         try
         {
-          obj.i(nsoftware.core.j2cs.ibq42d.a(value));
+          obj.SetAccountId(nsoftware.core.j2cs.ibq42d.a(value));
         }
         catch (nsoftware.core.ibq42ez e)
         {
@@ -475,7 +475,7 @@ namespace nsoftware.IBizQB{
       get
       {
         {
-          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.l());
+          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.GetAccountName());
           return ret__;
         }
       }
@@ -483,7 +483,7 @@ namespace nsoftware.IBizQB{
       {
         try
         {
-          obj.a(nsoftware.core.j2cs.ibq42d.a(value));
+          obj.SetAccountName(nsoftware.core.j2cs.ibq42d.a(value));
         }
         catch (nsoftware.core.ibq42ez e)
         {
@@ -504,7 +504,7 @@ namespace nsoftware.IBizQB{
       get
       {
         {
-          int ret__ = obj.d();
+          int ret__ = obj.GetAdjustmentCount();
           return ret__;
         }
       }
@@ -514,7 +514,7 @@ namespace nsoftware.IBizQB{
       {
         try
         {
-          obj.f(value);
+          obj.SetAdjustmentCount(value);
         }
         catch (nsoftware.core.ibq42ez e)
         {
@@ -623,7 +623,7 @@ namespace nsoftware.IBizQB{
       get
       {
         {
-          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.b());
+          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.GetClassId());
           return ret__;
         }
       }
@@ -631,7 +631,7 @@ namespace nsoftware.IBizQB{
       {
         try
         {
-          obj.f(nsoftware.core.j2cs.ibq42d.a(value));
+          obj.SetClassId(nsoftware.core.j2cs.ibq42d.a(value));
         }
         catch (nsoftware.core.ibq42ez e)
         {
@@ -652,7 +652,7 @@ namespace nsoftware.IBizQB{
       get
       {
         {
-          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.i());
+          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.GetClassName());
           return ret__;
         }
       }
@@ -660,7 +660,7 @@ namespace nsoftware.IBizQB{
       {
         try
         {
-          obj.g(nsoftware.core.j2cs.ibq42d.a(value));
+          obj.SetClassName(nsoftware.core.j2cs.ibq42d.a(value));
         }
         catch (nsoftware.core.ibq42ez e)
         {
@@ -681,7 +681,7 @@ namespace nsoftware.IBizQB{
       get
       {
         {
-          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.k());
+          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.GetCustomerName());
           return ret__;
         }
       }
@@ -689,7 +689,7 @@ namespace nsoftware.IBizQB{
       {
         try
         {
-          obj.j(nsoftware.core.j2cs.ibq42d.a(value));
+          obj.SetCustomerName(nsoftware.core.j2cs.ibq42d.a(value));
         }
         catch (nsoftware.core.ibq42ez e)
         {
@@ -710,7 +710,7 @@ namespace nsoftware.IBizQB{
       get
       {
         {
-          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.h());
+          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.GetCustomerId());
           return ret__;
         }
       }
@@ -718,7 +718,7 @@ namespace nsoftware.IBizQB{
       {
         try
         {
-          obj.c(nsoftware.core.j2cs.ibq42d.a(value));
+          obj.SetCustomerId(nsoftware.core.j2cs.ibq42d.a(value));
         }
         catch (nsoftware.core.ibq42ez e)
         {
@@ -739,7 +739,7 @@ namespace nsoftware.IBizQB{
       get
       {
         {
-          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.j());
+          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.GetMemo());
           return ret__;
         }
       }
@@ -747,7 +747,7 @@ namespace nsoftware.IBizQB{
       {
         try
         {
-          obj.b(nsoftware.core.j2cs.ibq42d.a(value));
+          obj.SetMemo(nsoftware.core.j2cs.ibq42d.a(value));
         }
         catch (nsoftware.core.ibq42ez e)
         {
@@ -960,7 +960,7 @@ namespace nsoftware.IBizQB{
       {
         {
           // Read only here; the value is filled in by the core when an entity is retrieved.
-          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.c());
+          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.GetRefId());
           return ret__;
         }
       }
@@ -978,7 +978,7 @@ namespace nsoftware.IBizQB{
       get
       {
         {
-          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.f());
+          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.GetRefNumber());
           return ret__;
         }
       }
@@ -986,7 +986,7 @@ namespace nsoftware.IBizQB{
       {
         try
         {
-          obj.d(nsoftware.core.j2cs.ibq42d.a(value));
+          obj.SetRefNumber(nsoftware.core.j2cs.ibq42d.a(value));
         }
         catch (nsoftware.core.ibq42ez e)
         {
@@ -1007,7 +1007,7 @@ namespace nsoftware.IBizQB{
       get
       {
         {
-          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.e());
+          String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.GetTransactionDate());
           return ret__;
         }
       }
@@ -1015,7 +1015,7 @@ namespace nsoftware.IBizQB{
       {
         try
         {
-          obj.h(nsoftware.core.j2cs.ibq42d.a(value));
+          obj.SetTransactionDate(nsoftware.core.j2cs.ibq42d.a(value));
         }
         catch (nsoftware.core.ibq42ez e)
         {
@@ -1286,7 +1286,7 @@ namespace nsoftware.IBizQB{
         {
           try
           {
-                String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.a(index));
+                String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.GetAdjustmentItemId(index));
             return ret__;
           }
           catch (nsoftware.core.ibq42ez e)
@@ -1298,7 +1298,7 @@ namespace nsoftware.IBizQB{
         {
           try
           {
-            obj.b(index,nsoftware.core.j2cs.ibq42d.a(value));
+            obj.SetAdjustmentItemId(index,nsoftware.core.j2cs.ibq42d.a(value));
           }
           catch (nsoftware.core.ibq42ez e)
           {
@@ -1332,7 +1332,7 @@ namespace nsoftware.IBizQB{
         {
           try
           {
-                String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.b(index));
+                String ret__ = nsoftware.core.j2cs.ibq42d.a(obj.GetAdjustmentItemName(index));
             return ret__;
           }
           catch (nsoftware.core.ibq42ez e)
@@ -1344,7 +1344,7 @@ namespace nsoftware.IBizQB{
         {
           try
           {
-            obj.a(index,nsoftware.core.j2cs.ibq42d.a(value));
+            obj.SetAdjustmentItemName(index,nsoftware.core.j2cs.ibq42d.a(value));
           }
           catch (nsoftware.core.ibq42ez e)
           {
@@ -1378,7 +1378,7 @@ namespace nsoftware.IBizQB{
         {
           try
           {
-            return obj.e(index);
+            return obj.GetAdjustmentNewQuantity(index);
           }
           catch (nsoftware.core.ibq42ez e)
           {
@@ -1389,7 +1389,7 @@ namespace nsoftware.IBizQB{
         {
           try
           {
-            obj.a(index,value);
+            obj.SetAdjustmentNewQuantity(index,value);
           }
           catch (nsoftware.core.ibq42ez e)
           {
@@ -1423,7 +1423,7 @@ namespace nsoftware.IBizQB{
         {
           try
           {
-            return obj.c(index);
+            return obj.GetAdjustmentNewValue(index);
           }
           catch (nsoftware.core.ibq42ez e)
           {
@@ -1434,7 +1434,7 @@ namespace nsoftware.IBizQB{
         {
           try
           {
-            obj.c(index,value);
+            obj.SetAdjustmentNewValue(index,value);
           }
           catch (nsoftware.core.ibq42ez e)
           {
@@ -1468,7 +1468,7 @@ namespace nsoftware.IBizQB{
         {
           try
           {
-            return obj.g(index);
+            return obj.GetAdjustmentQuantityDifference(index);
           }
           catch (nsoftware.core.ibq42ez e)
           {
@@ -1479,7 +1479,7 @@ namespace nsoftware.IBizQB{
         {
           try
           {
-            obj.b(index,value);
+            obj.SetAdjustmentQuantityDifference(index,value);
           }
           catch (nsoftware.core.ibq42ez e)
           {
@@ -1512,7 +1512,7 @@ namespace nsoftware.IBizQB{
         {
           try
           {
-            return obj.d(index);
+            return obj.GetAdjustmentValueDifference(index);
           }
           catch (nsoftware.core.ibq42ez e)
           {

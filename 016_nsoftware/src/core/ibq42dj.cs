@@ -67,103 +67,103 @@ namespace nsoftware.core
  			base.cu(version);
  		}
 
-    		public ibq42d c(){
+    		public ibq42d GetRefId(){
     			return txnId.a();
     		}
-    		public ibq42d l(){
+    		public ibq42d GetAccountName(){
     			return account.b();
     		}
-    		public ibq42d g(){
+    		public ibq42d GetAccountId(){
     			return account.c();
     		}
-    		public ibq42d b(){
+    		public ibq42d GetClassId(){
     			return classRef.c();
     		}
-    		public ibq42d i(){
+    		public ibq42d GetClassName(){
     			return classRef.b();
     		}
-    		public ibq42d k(){
+    		public ibq42d GetCustomerName(){
     			return customer.b();
     		}
-    		public ibq42d h(){
+    		public ibq42d GetCustomerId(){
     			return customer.c();
     		}
-    		public ibq42d j(){
+    		public ibq42d GetMemo(){
     			return memo.a();
     		}
-    		public ibq42d f(){
+    		public ibq42d GetRefNumber(){
     			return refNumber.a();
     		}
-    		public ibq42d e(){
+    		public ibq42d GetTransactionDate(){
     			return txnDate.a();
     		}
-    		public void a(ibq42d value){
+    		public void SetAccountName(ibq42d value){
     			account.a(value);
     		}
-    		public void i(ibq42d value){
+    		public void SetAccountId(ibq42d value){
     			account.b(value);
     		}
-    		public void f(ibq42d value){
+    		public void SetClassId(ibq42d value){
     			classRef.b(value);
     		}
-    		public void g(ibq42d value){
+    		public void SetClassName(ibq42d value){
     			classRef.a(value);
     		}
-    		public void j(ibq42d value){
+    		public void SetCustomerName(ibq42d value){
     			customer.a(value);
     		}
-    		public void c(ibq42d value){
+    		public void SetCustomerId(ibq42d value){
     			customer.b(value);
     		}
-    		public void d(ibq42d value){
+    		public void SetRefNumber(ibq42d value){
     			refNumber.b(value);
     		}
-    		public void h(ibq42d value){
+    		public void SetTransactionDate(ibq42d value){
     			txnDate.b(value);
     		}
-    		public void b(ibq42d value){
+    		public void SetMemo(ibq42d value){
     			memo.b(value);
     		}
 
-		public void f(int count){
+		public void SetAdjustmentCount(int count){
 			adjustments.a(count);
 		}
-		public void b(int index, ibq42d value){
+		public void SetAdjustmentItemId(int index, ibq42d value){
 			adjustments.f(index, ibq42d.a("ItemRef"), value);
 		}
-		public void a(int index, ibq42d value){
+		public void SetAdjustmentItemName(int index, ibq42d value){
 			adjustments.d(index, ibq42d.a("ItemRef"), value);
 		}
-		public int d(){
+		public int GetAdjustmentCount(){
 			return adjustments.p();
 		}
-		public ibq42d a(int index){
+		public ibq42d GetAdjustmentItemId(int index){
 			return adjustments.b(index, ibq42d.a("ItemRef"));
 		}
-		public ibq42d b(int index){
+		public ibq42d GetAdjustmentItemName(int index){
 			return adjustments.h(index, ibq42d.a("ItemRef"));
 		}
-		public int g(int index){
+		public int GetAdjustmentQuantityDifference(int index){
 			return adjustments.i(index, ibq42d.a("QuantityDifference"));
 		}
-		public int d(int index){
+		public int GetAdjustmentValueDifference(int index){
 			return adjustments.d(index, ibq42d.a("ValueDifference"));
 		}
-		public int e(int index){
+		public int GetAdjustmentNewQuantity(int index){
 			if(adjustments.e(index, ibq42d.a("NewQuantity")).b()==0){
 				return -1;
 			} else {
 				return adjustments.i(index, ibq42d.a("NewQuantity"));
 			}
 		}
-		public int c(int index){
+		public int GetAdjustmentNewValue(int index){
 			if(adjustments.e(index, ibq42d.a("NewValue")).b()==0){
 				return -1;
 			} else {
 				return adjustments.d(index, ibq42d.a("NewValue"));
 			}
 		}
-		public void a(int index, int value){
+		public void SetAdjustmentNewQuantity(int index, int value){
 			adjustments.a(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
 			if(value==-1){
 				adjustments.a(index, ibq42d.a("NewQuantity"), ibq42d.a(""));
@@ -171,7 +171,7 @@ namespace nsoftware.core
 				adjustments.a(index, ibq42d.a("NewQuantity"), value);
 			}
 		}
-		public void c(int index, int value){
+		public void SetAdjustmentNewValue(int index, int value){
 			adjustments.a(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
 			if(value==-1){
 				adjustments.a(index, ibq42d.a("NewValue"),ibq42d.a(""));
@@ -179,7 +179,7 @@ namespace nsoftware.core
 				adjustments.b(index, ibq42d.a("NewValue"), value);
 			}
 		}
-		public void b(int index, int value){
+		public void SetAdjustmentQuantityDifference(int index, int value){
 			adjustments.a(index, ibq42d.a("NewQuantity"), ibq42d.a(""));
 			adjustments.a(index, ibq42d.a("NewValue"), ibq42d.a(""));
 			if(value==0){
