@@ -18,19 +18,19 @@ namespace IBizQB.Tests {
 			Sink sink = new Sink();
 			ibq42d8 add = new ibq42d8(sink, sink);
 			add.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
-			add.i(ibq42d.a("2026-12-01"));
-			add.a(ibq42d.a("Charles Babbage"));
-			add.g(ibq42d.a("PT2H30M"));
-			add.k(ibq42d.a("Consulting"));
+			add.SetTransactionDate(ibq42d.a("2026-12-01"));
+			add.SetEmployeeName(ibq42d.a("Charles Babbage"));
+			add.SetDuration(ibq42d.a("PT2H30M"));
+			add.SetServiceItemName(ibq42d.a("Consulting"));
 			Assert.Equal(201, Assert.ThrowsAny<ibq42ez>(() => add.dn()).a4());
 
-			add.l(ibq42d.a("Ada Lovelace"));
+			add.SetCustomerName(ibq42d.a("Ada Lovelace"));
 			add.dn();
 			ibq42d8 get = new ibq42d8(sink, sink);
 			get.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
-			get.cv(add.d());
-			Assert.Equal("PT2H30M", ibq42d.a(get.m()));
-			Assert.Equal("Ada Lovelace", ibq42d.a(get.n()));
+			get.cv(add.GetRefId());
+			Assert.Equal("PT2H30M", ibq42d.a(get.GetDuration()));
+			Assert.Equal("Ada Lovelace", ibq42d.a(get.GetCustomerName()));
 		}
 	}
 }

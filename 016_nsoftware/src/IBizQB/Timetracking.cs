@@ -187,13 +187,13 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[Browsable(true)]
 	public String CustomerName {
 		get {
-   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.n());
+   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.GetCustomerName());
 			return s__retval;
 		}
 		// The setters convert the value for obj and turn ibq42ez failures into
 		// IBizQBTimetrackingException. The other properties and methods follow the same pattern.
 		set {
-			try { obj.l(nsoftware.core.j2cs.ibq42d.a(value)); }
+			try { obj.SetCustomerName(nsoftware.core.j2cs.ibq42d.a(value)); }
 			catch(ibq42ez e) { throw new IBizQBTimetrackingException(e); }
 		}
 	}
@@ -204,11 +204,11 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[Browsable(true)]
 	public String CustomerId {
 		get {
-   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.k());
+   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.GetCustomerId());
 			return s__retval;
 		}
 		set {
-			try { obj.f(nsoftware.core.j2cs.ibq42d.a(value)); }
+			try { obj.SetCustomerId(nsoftware.core.j2cs.ibq42d.a(value)); }
 			catch(ibq42ez e) { throw new IBizQBTimetrackingException(e); }
 		}
 	}
@@ -219,11 +219,11 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[DefaultValue("")]
 	public String Duration {
 		get {
-   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.m());
+   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.GetDuration());
 			return s__retval;
 		}
 		set {
-			try { obj.g(nsoftware.core.j2cs.ibq42d.a(value)); }
+			try { obj.SetDuration(nsoftware.core.j2cs.ibq42d.a(value)); }
 			catch(ibq42ez e) { throw new IBizQBTimetrackingException(e); }
 		}
 	}
@@ -234,11 +234,11 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[Browsable(true)]
 	public String EmployeeName {
 		get {
-   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.b());
+   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.GetEmployeeName());
 			return s__retval;
 		}
 		set {
-			try { obj.a(nsoftware.core.j2cs.ibq42d.a(value)); }
+			try { obj.SetEmployeeName(nsoftware.core.j2cs.ibq42d.a(value)); }
 			catch(ibq42ez e) { throw new IBizQBTimetrackingException(e); }
 		}
 	}
@@ -249,11 +249,11 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[Browsable(true)]
 	public String EmployeeId {
 		get {
-   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.o());
+   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.GetEmployeeId());
 			return s__retval;
 		}
 		set {
-			try { obj.j(nsoftware.core.j2cs.ibq42d.a(value)); }
+			try { obj.SetEmployeeId(nsoftware.core.j2cs.ibq42d.a(value)); }
 			catch(ibq42ez e) { throw new IBizQBTimetrackingException(e); }
 		}
 	}
@@ -264,11 +264,11 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[Browsable(true)]
 	public bool IsBillable {
 		get {
-   			bool b__retval = obj.i();
+   			bool b__retval = obj.GetIsBillable();
 			return b__retval;
 		}
 		set {
-			try { obj.a( value); }
+			try { obj.SetIsBillable( value); }
 			catch(ibq42ez e) { throw new IBizQBTimetrackingException(e); }
 		}
 	}
@@ -281,7 +281,7 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	public bool IsBilled {
 		// Read-only, so the value can change only through obj.
 		get {
-   			bool b__retval = obj.l();
+   			bool b__retval = obj.GetIsBilled();
 			return b__retval;
 		}
 	}
@@ -292,11 +292,11 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[Browsable(true)]
 	public String Notes {
 		get {
-   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.f());
+   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.GetNotes());
 			return s__retval;
 		}
 		set {
-			try { obj.h(nsoftware.core.j2cs.ibq42d.a(value)); }
+			try { obj.SetNotes(nsoftware.core.j2cs.ibq42d.a(value)); }
 			catch(ibq42ez e) { throw new IBizQBTimetrackingException(e); }
 		}
 	}
@@ -307,11 +307,11 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[Browsable(true)]
 	public String PayrollWageItemName {
 		get {
-   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.j());
+   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.GetPayrollWageItemName());
 			return s__retval;
 		}
 		set {
-			try { obj.c(nsoftware.core.j2cs.ibq42d.a(value)); }
+			try { obj.SetPayrollWageItemName(nsoftware.core.j2cs.ibq42d.a(value)); }
 			catch(ibq42ez e) { throw new IBizQBTimetrackingException(e); }
 		}
 	}
@@ -322,11 +322,11 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[Browsable(true)]
 	public String PayrollWageItemId {
 		get {
-   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.h());
+   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.GetPayrollWageItemId());
 			return s__retval;
 		}
 		set {
-			try { obj.d(nsoftware.core.j2cs.ibq42d.a(value)); }
+			try { obj.SetPayrollWageItemId(nsoftware.core.j2cs.ibq42d.a(value)); }
 			catch(ibq42ez e) { throw new IBizQBTimetrackingException(e); }
 		}
 	}
@@ -443,7 +443,7 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	public String RefId {
 		get {
-   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.d());
+   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.GetRefId());
 			return s__retval;
 		}
 	}
@@ -454,11 +454,11 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[Browsable(true)]
 	public String ServiceItemName {
 		get {
-   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.c());
+   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.GetServiceItemName());
 			return s__retval;
 		}
 		set {
-			try { obj.k(nsoftware.core.j2cs.ibq42d.a(value)); }
+			try { obj.SetServiceItemName(nsoftware.core.j2cs.ibq42d.a(value)); }
 			catch(ibq42ez e) { throw new IBizQBTimetrackingException(e); }
 		}
 	}
@@ -469,11 +469,11 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[Browsable(true)]
 	public String ServiceItemId {
 		get {
-   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.g());
+   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.GetServiceItemId());
 			return s__retval;
 		}
 		set {
-			try { obj.b(nsoftware.core.j2cs.ibq42d.a(value)); }
+			try { obj.SetServiceItemId(nsoftware.core.j2cs.ibq42d.a(value)); }
 			catch(ibq42ez e) { throw new IBizQBTimetrackingException(e); }
 		}
 	}
@@ -484,11 +484,11 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 	[Browsable(true)]
 	public String TransactionDate {
 		get {
-   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.e());
+   			String s__retval = nsoftware.core.j2cs.ibq42d.a(obj.GetTransactionDate());
 			return s__retval;
 		}
 		set {
-			try { obj.i(nsoftware.core.j2cs.ibq42d.a(value)); }
+			try { obj.SetTransactionDate(nsoftware.core.j2cs.ibq42d.a(value)); }
 			catch(ibq42ez e) { throw new IBizQBTimetrackingException(e); }
 		}
 	}
@@ -592,21 +592,21 @@ public class Timetracking : System.Web.UI.Control, nsoftware.core.ibq42u {
 			// Defaults are written one after another inside a single try. If one call throws, the
 			// rest are skipped and the failure is ignored.
 			obj = new nsoftware.core.ibq42d8(this, this);
-			obj.l(nsoftware.core.j2cs.ibq42d.a(""));
-			obj.f(nsoftware.core.j2cs.ibq42d.a(""));
-			obj.g(nsoftware.core.j2cs.ibq42d.a(""));
-			obj.a(nsoftware.core.j2cs.ibq42d.a(""));
-			obj.j(nsoftware.core.j2cs.ibq42d.a(""));
-			obj.a(false);
-			obj.h(nsoftware.core.j2cs.ibq42d.a(""));
-			obj.c(nsoftware.core.j2cs.ibq42d.a(""));
-			obj.d(nsoftware.core.j2cs.ibq42d.a(""));
+			obj.SetCustomerName(nsoftware.core.j2cs.ibq42d.a(""));
+			obj.SetCustomerId(nsoftware.core.j2cs.ibq42d.a(""));
+			obj.SetDuration(nsoftware.core.j2cs.ibq42d.a(""));
+			obj.SetEmployeeName(nsoftware.core.j2cs.ibq42d.a(""));
+			obj.SetEmployeeId(nsoftware.core.j2cs.ibq42d.a(""));
+			obj.SetIsBillable(false);
+			obj.SetNotes(nsoftware.core.j2cs.ibq42d.a(""));
+			obj.SetPayrollWageItemName(nsoftware.core.j2cs.ibq42d.a(""));
+			obj.SetPayrollWageItemId(nsoftware.core.j2cs.ibq42d.a(""));
 			obj.cx(nsoftware.core.j2cs.ibq42d.a(""));
 			obj.aw(nsoftware.core.j2cs.ibq42d.a(""));
 			obj.ar( 0);
-			obj.k(nsoftware.core.j2cs.ibq42d.a(""));
-			obj.b(nsoftware.core.j2cs.ibq42d.a(""));
-			obj.i(nsoftware.core.j2cs.ibq42d.a(""));
+			obj.SetServiceItemName(nsoftware.core.j2cs.ibq42d.a(""));
+			obj.SetServiceItemId(nsoftware.core.j2cs.ibq42d.a(""));
+			obj.SetTransactionDate(nsoftware.core.j2cs.ibq42d.a(""));
 		}
 		catch(ibq42ez ibq_e){}
 

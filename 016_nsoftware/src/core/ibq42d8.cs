@@ -72,133 +72,133 @@ namespace nsoftware.core
                 this.bo = (nsoftware.core.ibq42u)A_0;
             }
         }
-        public void i(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetTransactionDate(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.t.bp(A_0);
         }
-        public void a(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetEmployeeName(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.u.a(A_0);
         }
-        public void j(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetEmployeeId(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.u.b(A_0);
         }
-        public void l(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetCustomerName(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.v.a(A_0);
         }
-        public void f(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetCustomerId(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.v.b(A_0);
         }
-        public void k(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetServiceItemName(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.w.a(A_0);
         }
-        public void b(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetServiceItemId(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.w.b(A_0);
         }
-        public void c(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetPayrollWageItemName(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.z.a(A_0);
         }
-        public void d(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetPayrollWageItemId(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.z.b(A_0);
         }
-        public void g(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetDuration(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.x.a(A_0);
         }
-        public void h(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetNotes(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.aa.bp(A_0);
         }
-        public void a(bool A_0)
+        public void SetIsBillable(bool A_0)
         {
             this.ab.b(A_0);
         }
-        public nsoftware.core.j2cs.ibq42d d()
+        public nsoftware.core.j2cs.ibq42d GetRefId()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.p.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d e()
+        public nsoftware.core.j2cs.ibq42d GetTransactionDate()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.t.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d b()
+        public nsoftware.core.j2cs.ibq42d GetEmployeeName()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.u.b();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d o()
+        public nsoftware.core.j2cs.ibq42d GetEmployeeId()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.u.c();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d n()
+        public nsoftware.core.j2cs.ibq42d GetCustomerName()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.v.b();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d c()
+        public nsoftware.core.j2cs.ibq42d GetServiceItemName()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.w.b();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d g()
+        public nsoftware.core.j2cs.ibq42d GetServiceItemId()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.w.c();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d j()
+        public nsoftware.core.j2cs.ibq42d GetPayrollWageItemName()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.z.b();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d h()
+        public nsoftware.core.j2cs.ibq42d GetPayrollWageItemId()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.z.c();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d k()
+        public nsoftware.core.j2cs.ibq42d GetCustomerId()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.v.c();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d m()
+        public nsoftware.core.j2cs.ibq42d GetDuration()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.x.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d f()
+        public nsoftware.core.j2cs.ibq42d GetNotes()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.aa.a();
             return s;
         }
-        public bool i()
+        public bool GetIsBillable()
         {
             bool s;
             s = this.ab.a();
             return s;
         }
-        public bool l()
+        public bool GetIsBilled()
         {
             bool s;
             s = this.ac.a();
