@@ -18,7 +18,7 @@ namespace IBizQB.Tests {
 			Sink sink = new Sink();
 			ibq42ds vendor = new ibq42ds(sink, sink);
 			Connect(vendor, company);
-			vendor.a(ibq42d.a("Paper Mill"));
+			vendor.SetVendorName(ibq42d.a("Paper Mill"));
 			vendor.dn();
 
 			ibq42b8 check = new ibq42b8(sink, sink);
@@ -37,7 +37,7 @@ namespace IBizQB.Tests {
 			ibq42b8 get = new ibq42b8(sink, sink);
 			Connect(get, company);
 			get.cv(check.o());
-			Assert.Equal(ibq42d.a(vendor.ad()), ibq42d.a(get.e()));
+			Assert.Equal(ibq42d.a(vendor.GetRefId()), ibq42d.a(get.e()));
 			Assert.Equal(2, get.m());
 			Assert.Equal("paper", ibq42d.a(get.e(0)));
 			Assert.Equal("Postage", ibq42d.a(get.c(1)));

@@ -19,20 +19,20 @@ namespace IBizQB.Tests {
 		public void Vendor1099NeedsAFullAddressThenAddsWithItsTaxId() {
 			string company = CustomerTests.Company();
 			ibq42ds add = Engine(company);
-			add.a(ibq42d.a("Acme Supplies"));
-			add.a(true);
-			add.o(ibq42d.a("12-3456789"));
-			add.d(ibq42d.a("<Addr1>1 Main St</Addr1><City>Springfield</City>"));
+			add.SetVendorName(ibq42d.a("Acme Supplies"));
+			add.SetEligibleFor1099(true);
+			add.SetTaxIdentity(ibq42d.a("12-3456789"));
+			add.SetAddress(ibq42d.a("<Addr1>1 Main St</Addr1><City>Springfield</City>"));
 			Assert.Equal(109, Assert.ThrowsAny<ibq42ez>(() => add.dn()).a4());
 
-			add.d(ibq42d.a("<Addr1>1 Main St</Addr1><City>Springfield</City><State>IL</State><PostalCode>62701</PostalCode>"));
+			add.SetAddress(ibq42d.a("<Addr1>1 Main St</Addr1><City>Springfield</City><State>IL</State><PostalCode>62701</PostalCode>"));
 			add.dn();
 			ibq42ds get = Engine(company);
-			get.cv(add.ad());
-			Assert.Equal("Acme Supplies", ibq42d.a(get.f()));
-			Assert.True(get.d());
-			Assert.Equal("12-3456789", ibq42d.a(get.c()));
-			Assert.Contains("<PostalCode>62701</PostalCode>", ibq42d.a(get.n()));
+			get.cv(add.GetRefId());
+			Assert.Equal("Acme Supplies", ibq42d.a(get.GetVendorName()));
+			Assert.True(get.GetEligibleFor1099());
+			Assert.Equal("12-3456789", ibq42d.a(get.GetTaxIdentity()));
+			Assert.Contains("<PostalCode>62701</PostalCode>", ibq42d.a(get.GetAddress()));
 		}
 	}
 }

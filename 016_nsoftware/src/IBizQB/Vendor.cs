@@ -87,29 +87,29 @@ namespace nsoftware.IBizQB {
       if (container != null) container.Add(this);
       try {
         obj = new core.ibq42ds(this, this);
-        obj.c(core.j2cs.ibq42d.a(""));
-        obj.d(core.j2cs.ibq42d.a(""));
-        obj.g(core.j2cs.ibq42d.a(""));
-        obj.n(core.j2cs.ibq42d.a(""));
-        obj.k(core.j2cs.ibq42d.a(""));
-        obj.l(core.j2cs.ibq42d.a(""));
-        obj.a(0);
-        obj.a(false);
-        obj.p(core.j2cs.ibq42d.a(""));
-        obj.r(core.j2cs.ibq42d.a(""));
-        obj.b(true);
-        obj.h(core.j2cs.ibq42d.a(""));
-        obj.b(core.j2cs.ibq42d.a(""));
-        obj.f(core.j2cs.ibq42d.a(""));
+        obj.SetAccountNumber(core.j2cs.ibq42d.a(""));
+        obj.SetAddress(core.j2cs.ibq42d.a(""));
+        obj.SetAltContactName(core.j2cs.ibq42d.a(""));
+        obj.SetAltPhone(core.j2cs.ibq42d.a(""));
+        obj.SetCompanyName(core.j2cs.ibq42d.a(""));
+        obj.SetContactName(core.j2cs.ibq42d.a(""));
+        obj.SetCreditLimit(0);
+        obj.SetEligibleFor1099(false);
+        obj.SetEmail(core.j2cs.ibq42d.a(""));
+        obj.SetFax(core.j2cs.ibq42d.a(""));
+        obj.SetIsActive(true);
+        obj.SetNameOnCheck(core.j2cs.ibq42d.a(""));
+        obj.SetNotes(core.j2cs.ibq42d.a(""));
+        obj.SetPhone(core.j2cs.ibq42d.a(""));
         obj.cx(core.j2cs.ibq42d.a(""));
         obj.aw(core.j2cs.ibq42d.a(""));
         obj.ar(0);
-        obj.o(core.j2cs.ibq42d.a(""));
-        obj.q(core.j2cs.ibq42d.a(""));
-        obj.j(core.j2cs.ibq42d.a(""));
-        obj.a(core.j2cs.ibq42d.a(""));
-        obj.m(core.j2cs.ibq42d.a(""));
-        obj.i(core.j2cs.ibq42d.a(""));
+        obj.SetTaxIdentity(core.j2cs.ibq42d.a(""));
+        obj.SetTermsName(core.j2cs.ibq42d.a(""));
+        obj.SetTermsId(core.j2cs.ibq42d.a(""));
+        obj.SetVendorName(core.j2cs.ibq42d.a(""));
+        obj.SetVendorTypeId(core.j2cs.ibq42d.a(""));
+        obj.SetVendorTypeName(core.j2cs.ibq42d.a(""));
       }
       catch (core.ibq42ez ex) {}
       // The licence check has four mutually exclusive branches. On Mono no check runs. With an
@@ -314,10 +314,10 @@ namespace nsoftware.IBizQB {
 [Description("Account number for this entity.")]
 [Browsable(true)]
     public string AccountNumber {
-      get{ return core.j2cs.ibq42d.a(obj.t()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetAccountNumber()); }
       set{
         try {
-          obj.c(core.j2cs.ibq42d.a(value));
+          obj.SetAccountNumber(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -328,10 +328,10 @@ namespace nsoftware.IBizQB {
 [Description("Address of vendor.")]
 [Browsable(true)]
     public string Address {
-      get{ return core.j2cs.ibq42d.a(obj.n()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetAddress()); }
       set{
         try {
-          obj.d(core.j2cs.ibq42d.a(value));
+          obj.SetAddress(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -342,10 +342,10 @@ namespace nsoftware.IBizQB {
 [Description("Alternate contact person for entity.")]
 [Browsable(true)]
     public string AltContactName {
-      get{ return core.j2cs.ibq42d.a(obj.b()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetAltContactName()); }
       set{
         try {
-          obj.g(core.j2cs.ibq42d.a(value));
+          obj.SetAltContactName(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -356,10 +356,10 @@ namespace nsoftware.IBizQB {
 [Description("Alternate phone number of entity.")]
 [Browsable(true)]
     public string AltPhone {
-      get{ return core.j2cs.ibq42d.a(obj.i()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetAltPhone()); }
       set{
         try {
-          obj.n(core.j2cs.ibq42d.a(value));
+          obj.SetAltPhone(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -375,7 +375,7 @@ namespace nsoftware.IBizQB {
 [Browsable(true)]
 [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public int Balance {
-      get{ return obj.o(); }
+      get{ return obj.GetBalance(); }
     }
 
 [Category("Vendor")]
@@ -383,10 +383,10 @@ namespace nsoftware.IBizQB {
 [Description("Company name of customer or vendor.")]
 [Browsable(true)]
     public string CompanyName {
-      get{ return core.j2cs.ibq42d.a(obj.s()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetCompanyName()); }
       set{
         try {
-          obj.k(core.j2cs.ibq42d.a(value));
+          obj.SetCompanyName(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -397,10 +397,10 @@ namespace nsoftware.IBizQB {
 [Description("Contact person for a customer or vendor.")]
 [Browsable(true)]
     public string ContactName {
-      get{ return core.j2cs.ibq42d.a(obj.h()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetContactName()); }
       set{
         try {
-          obj.l(core.j2cs.ibq42d.a(value));
+          obj.SetContactName(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -411,10 +411,10 @@ namespace nsoftware.IBizQB {
 [Description("Credit limit for this entity.")]
 [Browsable(true)]
     public int CreditLimit {
-      get{ return obj.l(); }
+      get{ return obj.GetCreditLimit(); }
       set{
         try {
-          obj.a(value);
+          obj.SetCreditLimit(value);
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -429,10 +429,10 @@ namespace nsoftware.IBizQB {
 [Description("Whether vendor is eligible for 1099 tracking.")]
 [Browsable(true)]
     public bool EligibleFor1099 {
-      get{ return obj.d(); }
+      get{ return obj.GetEligibleFor1099(); }
       set{
         try {
-          obj.a(value);
+          obj.SetEligibleFor1099(value);
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -443,10 +443,10 @@ namespace nsoftware.IBizQB {
 [Description("Email address of entity.")]
 [Browsable(true)]
     public string Email {
-      get{ return core.j2cs.ibq42d.a(obj.m()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetEmail()); }
       set{
         try {
-          obj.p(core.j2cs.ibq42d.a(value));
+          obj.SetEmail(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -457,10 +457,10 @@ namespace nsoftware.IBizQB {
 [Description("Fax number of entity.")]
 [Browsable(true)]
     public string Fax {
-      get{ return core.j2cs.ibq42d.a(obj.z()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetFax()); }
       set{
         try {
-          obj.r(core.j2cs.ibq42d.a(value));
+          obj.SetFax(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -471,10 +471,10 @@ namespace nsoftware.IBizQB {
 [Description("Whether or not entity is active.")]
 [Browsable(true)]
     public bool IsActive {
-      get{ return obj.w(); }
+      get{ return obj.GetIsActive(); }
       set{
         try {
-          obj.b(value);
+          obj.SetIsActive(value);
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -485,10 +485,10 @@ namespace nsoftware.IBizQB {
 [Description("Name to write on checks to this vendor.")]
 [Browsable(true)]
     public string NameOnCheck {
-      get{ return core.j2cs.ibq42d.a(obj.k()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetNameOnCheck()); }
       set{
         try {
-          obj.h(core.j2cs.ibq42d.a(value));
+          obj.SetNameOnCheck(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -499,10 +499,10 @@ namespace nsoftware.IBizQB {
 [Description("Notes for this transaction.")]
 [Browsable(true)]
     public string Notes {
-      get{ return core.j2cs.ibq42d.a(obj.g()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetNotes()); }
       set{
         try {
-          obj.b(core.j2cs.ibq42d.a(value));
+          obj.SetNotes(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -513,10 +513,10 @@ namespace nsoftware.IBizQB {
 [Description("Phone number of entity.")]
 [Browsable(true)]
     public string Phone {
-      get{ return core.j2cs.ibq42d.a(obj.ab()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetPhone()); }
       set{
         try {
-          obj.f(core.j2cs.ibq42d.a(value));
+          obj.SetPhone(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -645,7 +645,7 @@ namespace nsoftware.IBizQB {
 [Browsable(false)]
 [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public string RefId {
-      get{ return core.j2cs.ibq42d.a(obj.ad()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetRefId()); }
     }
 
 [Category("Vendor")]
@@ -653,10 +653,10 @@ namespace nsoftware.IBizQB {
 [Description("String that identifies a vendor to the IRS.")]
 [Browsable(true)]
     public string TaxIdentity {
-      get{ return core.j2cs.ibq42d.a(obj.c()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetTaxIdentity()); }
       set{
         try {
-          obj.o(core.j2cs.ibq42d.a(value));
+          obj.SetTaxIdentity(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -667,10 +667,10 @@ namespace nsoftware.IBizQB {
 [Description("Reference to terms of payment.")]
 [Browsable(true)]
     public string TermsName {
-      get{ return core.j2cs.ibq42d.a(obj.p()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetTermsName()); }
       set{
         try {
-          obj.q(core.j2cs.ibq42d.a(value));
+          obj.SetTermsName(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -684,10 +684,10 @@ namespace nsoftware.IBizQB {
 [Description("Reference to terms of payment.")]
 [Browsable(true)]
     public string TermsId {
-      get{ return core.j2cs.ibq42d.a(obj.j()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetTermsId()); }
       set{
         try {
-          obj.j(core.j2cs.ibq42d.a(value));
+          obj.SetTermsId(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -698,10 +698,10 @@ namespace nsoftware.IBizQB {
 [Description("Vendor's name.")]
 [Browsable(true)]
     public string VendorName {
-      get{ return core.j2cs.ibq42d.a(obj.f()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetVendorName()); }
       set{
         try {
-          obj.a(core.j2cs.ibq42d.a(value));
+          obj.SetVendorName(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -712,10 +712,10 @@ namespace nsoftware.IBizQB {
 [Description("Reference to the type of vendor.")]
 [Browsable(true)]
     public string VendorTypeId {
-      get{ return core.j2cs.ibq42d.a(obj.r()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetVendorTypeId()); }
       set{
         try {
-          obj.m(core.j2cs.ibq42d.a(value));
+          obj.SetVendorTypeId(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }
@@ -729,10 +729,10 @@ namespace nsoftware.IBizQB {
 [Description("Reference to the type of vendor.")]
 [Browsable(true)]
     public string VendorTypeName {
-      get{ return core.j2cs.ibq42d.a(obj.q()); }
+      get{ return core.j2cs.ibq42d.a(obj.GetVendorTypeName()); }
       set{
         try {
-          obj.i(core.j2cs.ibq42d.a(value));
+          obj.SetVendorTypeName(core.j2cs.ibq42d.a(value));
         } catch (core.ibq42ez _ex) {
           throw new IBizQBVendorException(_ex);
         } }

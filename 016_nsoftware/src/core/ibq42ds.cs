@@ -90,229 +90,229 @@ namespace nsoftware.core
             }
             this.d0();
         }
-        public nsoftware.core.j2cs.ibq42d e()
+        public nsoftware.core.j2cs.ibq42d GetEditSequence()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.ai.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d ad()
+        public nsoftware.core.j2cs.ibq42d GetRefId()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.af.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d f()
+        public nsoftware.core.j2cs.ibq42d GetVendorName()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.aj.a();
             return s;
         }
-        public bool w()
+        public bool GetIsActive()
         {
             bool s;
             s = this.ak.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d s()
+        public nsoftware.core.j2cs.ibq42d GetCompanyName()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.al.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d h()
+        public nsoftware.core.j2cs.ibq42d GetContactName()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.ae.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d b()
+        public nsoftware.core.j2cs.ibq42d GetAltContactName()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.aw.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d k()
+        public nsoftware.core.j2cs.ibq42d GetNameOnCheck()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.ax.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d n()
+        public nsoftware.core.j2cs.ibq42d GetAddress()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.aq.c();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d ab()
+        public nsoftware.core.j2cs.ibq42d GetPhone()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.ar.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d i()
+        public nsoftware.core.j2cs.ibq42d GetAltPhone()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.@as.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d z()
+        public nsoftware.core.j2cs.ibq42d GetFax()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.at.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d m()
+        public nsoftware.core.j2cs.ibq42d GetEmail()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.au.a();
             return s;
         }
-        public int o()
+        public int GetBalance()
         {
             int s;
             s = this.a5.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d c()
+        public nsoftware.core.j2cs.ibq42d GetTaxIdentity()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.a3.a();
             return s;
         }
-        public bool d()
+        public bool GetEligibleFor1099()
         {
             bool s;
             s = this.a4.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d t()
+        public nsoftware.core.j2cs.ibq42d GetAccountNumber()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.ay.a();
             return s;
         }
-        public int l()
+        public int GetCreditLimit()
         {
             int s;
             s = this.a2.a();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d q()
+        public nsoftware.core.j2cs.ibq42d GetVendorTypeName()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.a0.b();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d r()
+        public nsoftware.core.j2cs.ibq42d GetVendorTypeId()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.a0.c();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d p()
+        public nsoftware.core.j2cs.ibq42d GetTermsName()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.a1.b();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d j()
+        public nsoftware.core.j2cs.ibq42d GetTermsId()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.a1.c();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d g()
+        public nsoftware.core.j2cs.ibq42d GetNotes()
         {
             nsoftware.core.j2cs.ibq42d s;
             s = this.az.a();
             return s;
         }
-        public void s(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetRefId(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.af.bp(A_0);
         }
-        public void t(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetEditSequence(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.ai.bp(A_0);
         }
-        public void a(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetVendorName(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.aj.b(A_0);
         }
-        public void b(bool A_0)
+        public void SetIsActive(bool A_0)
         {
             this.ak.a(A_0);
         }
-        public void k(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetCompanyName(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.al.b(A_0);
         }
-        public void l(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetContactName(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.ae.a(A_0);
         }
-        public void g(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetAltContactName(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.aw.b(A_0);
         }
-        public void h(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetNameOnCheck(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.ax.b(A_0);
         }
-        public void d(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetAddress(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.aq.j(A_0);
         }
-        public void f(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetPhone(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.ar.b(A_0);
         }
-        public void n(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetAltPhone(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.@as.b(A_0);
         }
-        public void r(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetFax(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.at.b(A_0);
         }
-        public void p(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetEmail(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.au.b(A_0);
         }
-        public void o(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetTaxIdentity(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.a3.b(A_0);
         }
-        public void a(bool A_0)
+        public void SetEligibleFor1099(bool A_0)
         {
             this.a4.a(A_0);
         }
-        public void c(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetAccountNumber(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.ay.b(A_0);
         }
-        public void a(int A_0)
+        public void SetCreditLimit(int A_0)
         {
             this.a2.a(A_0);
         }
-        public void i(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetVendorTypeName(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.a0.a(A_0);
         }
-        public void m(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetVendorTypeId(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.a0.b(A_0);
         }
-        public void q(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetTermsName(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.a1.a(A_0);
         }
-        public void j(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetTermsId(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.a1.b(A_0);
         }
-        public void b(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetNotes(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.az.bp(A_0);
         }
