@@ -76,41 +76,41 @@ public class Employee : System.Web.UI.Control, ibq42bm{
       EarningsWageId = new EarningsWageIdIndexer(obj);
       EarningsWageName = new EarningsWageNameIndexer(obj);
 
-      this.obj.b(ibq42d.a(""));
-      this.obj.c(ibq42d.a(""));
-      this.obj.y(ibq42d.a(""));
-      this.obj.d(0);
-      this.obj.o(ibq42d.a(""));
-      this.obj.i(ibq42d.a(""));
-      this.obj.i(0);
-      this.obj.f(0);
-      this.obj.m(ibq42d.a(""));
+      this.obj.SetAccountNumber(ibq42d.a(""));
+      this.obj.SetAddress(ibq42d.a(""));
+      this.obj.SetAltPhone(ibq42d.a(""));
+      this.obj.SetEarningsCount(0);
+      this.obj.SetEmail(ibq42d.a(""));
+      this.obj.SetEmployeeName(ibq42d.a(""));
+      this.obj.SetEmployeeType(0);
+      this.obj.SetGender(0);
+      this.obj.SetHiredDate(ibq42d.a(""));
       this.obj.c(true);
-      this.obj.a(ibq42d.a(""));
-      this.obj.h(0);
-      this.obj.u(ibq42d.a(""));
-      this.obj.z(ibq42d.a(""));
-      this.obj.f(ibq42d.a(""));
+      this.obj.SetNotes(ibq42d.a(""));
+      this.obj.SetPayPeriod(0);
+      this.obj.SetPayrollClassId(ibq42d.a(""));
+      this.obj.SetPayrollClassName(ibq42d.a(""));
+      this.obj.SetPhone(ibq42d.a(""));
       this.obj.cx(ibq42d.a(""));
       this.obj.aw(ibq42d.a(""));
       this.obj.ar(0);
-      this.obj.h(ibq42d.a(""));
-      this.obj.d(ibq42d.a(""));
-      this.obj.s(ibq42d.a(""));
-      this.obj.g(0);
-      this.obj.n(ibq42d.a(""));
-      this.obj.r(ibq42d.a(""));
-      this.obj.a(false);
-      this.obj.g(ibq42d.a(""));
-      this.obj.t(ibq42d.a(""));
-      this.obj.e(0);
-      this.obj.p(ibq42d.a(""));
-      this.obj.j(ibq42d.a(""));
-      this.obj.k(0);
-      this.obj.k(ibq42d.a(""));
-      this.obj.q(ibq42d.a(""));
-      this.obj.b(false);
-      this.obj.x(ibq42d.a(""));
+      this.obj.SetReleasedDate(ibq42d.a(""));
+      this.obj.SetSickAccrualStartDate(ibq42d.a(""));
+      this.obj.SetSickMaximumTime(ibq42d.a(""));
+      this.obj.SetSickTimeAccrualPeriod(0);
+      this.obj.SetSickTimeAccrued(ibq42d.a(""));
+      this.obj.SetSickTimeAvailable(ibq42d.a(""));
+      this.obj.SetSickTimeResetsEachYear(false);
+      this.obj.SetSickTimeUsed(ibq42d.a(""));
+      this.obj.SetSSN(ibq42d.a(""));
+      this.obj.SetUseTimeDataToCreatePaychecks(0);
+      this.obj.SetVacationAccrualStartDate(ibq42d.a(""));
+      this.obj.SetVacationMaximumTime(ibq42d.a(""));
+      this.obj.SetVacationTimeAccrualPeriod(0);
+      this.obj.SetVacationTimeAccrued(ibq42d.a(""));
+      this.obj.SetVacationTimeAvailable(ibq42d.a(""));
+      this.obj.SetVacationTimeResetsEachYear(false);
+      this.obj.SetVacationTimeUsed(ibq42d.a(""));
     }
     catch (ibq42ez) { }
     if (System.Type.GetType("Mono.Runtime") != null) {
@@ -229,12 +229,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string AccountNumber {
     get {
-      String retval = ibq42d.a(this.obj.o());
+      String retval = ibq42d.a(this.obj.GetAccountNumber());
       return retval;
     }
     set {
       try{
-        this.obj.b(ibq42d.a(value));
+        this.obj.SetAccountNumber(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -246,12 +246,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string Address {
     get {
-      String retval = ibq42d.a(this.obj.t());
+      String retval = ibq42d.a(this.obj.GetAddress());
       return retval;
     }
     set {
       try{
-        this.obj.c(ibq42d.a(value));
+        this.obj.SetAddress(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -263,12 +263,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string AltPhone {
     get {
-      String retval = ibq42d.a(this.obj.c());
+      String retval = ibq42d.a(this.obj.GetAltPhone());
       return retval;
     }
     set {
       try{
-        this.obj.y(ibq42d.a(value));
+        this.obj.SetAltPhone(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -280,12 +280,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public int EarningsCount {
     get {
-      int retval = this.obj.aj();
+      int retval = this.obj.GetEarningsCount();
       return retval;
     }
     set {
       try{
-        this.obj.d(value);
+        this.obj.SetEarningsCount(value);
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -317,12 +317,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string Email {
     get {
-      String retval = ibq42d.a(this.obj.ay());
+      String retval = ibq42d.a(this.obj.GetEmail());
       return retval;
     }
     set {
       try{
-        this.obj.o(ibq42d.a(value));
+        this.obj.SetEmail(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -334,12 +334,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string EmployeeName {
     get {
-      String retval = ibq42d.a(this.obj.j());
+      String retval = ibq42d.a(this.obj.GetEmployeeName());
       return retval;
     }
     set {
       try{
-        this.obj.i(ibq42d.a(value));
+        this.obj.SetEmployeeName(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -351,12 +351,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public EmployeeEmployeeTypes EmployeeType {
     get {
-      EmployeeEmployeeTypes retval = (EmployeeEmployeeTypes)this.obj.z();
+      EmployeeEmployeeTypes retval = (EmployeeEmployeeTypes)this.obj.GetEmployeeType();
       return retval;
     }
     set {
       try{
-        this.obj.i((int)value);
+        this.obj.SetEmployeeType((int)value);
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -368,12 +368,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public EmployeeGenders Gender {
     get {
-      EmployeeGenders retval = (EmployeeGenders)this.obj.@as();
+      EmployeeGenders retval = (EmployeeGenders)this.obj.GetGender();
       return retval;
     }
     set {
       try{
-        this.obj.f((int)value);
+        this.obj.SetGender((int)value);
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -385,12 +385,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string HiredDate {
     get {
-      String retval = ibq42d.a(this.obj.r());
+      String retval = ibq42d.a(this.obj.GetHiredDate());
       return retval;
     }
     set {
       try{
-        this.obj.m(ibq42d.a(value));
+        this.obj.SetHiredDate(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -419,12 +419,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string Notes {
     get {
-      String retval = ibq42d.a(this.obj.p());
+      String retval = ibq42d.a(this.obj.GetNotes());
       return retval;
     }
     set {
       try{
-        this.obj.a(ibq42d.a(value));
+        this.obj.SetNotes(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -436,12 +436,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public EmployeePayPeriods PayPeriod {
     get {
-      EmployeePayPeriods retval = (EmployeePayPeriods)this.obj.ap();
+      EmployeePayPeriods retval = (EmployeePayPeriods)this.obj.GetPayPeriod();
       return retval;
     }
     set {
       try{
-        this.obj.h((int)value);
+        this.obj.SetPayPeriod((int)value);
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -453,12 +453,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string PayrollClassId {
     get {
-      String retval = ibq42d.a(this.obj.aq());
+      String retval = ibq42d.a(this.obj.GetPayrollClassId());
       return retval;
     }
     set {
       try{
-        this.obj.u(ibq42d.a(value));
+        this.obj.SetPayrollClassId(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -470,12 +470,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string PayrollClassName {
     get {
-      String retval = ibq42d.a(this.obj.f());
+      String retval = ibq42d.a(this.obj.GetPayrollClassName());
       return retval;
     }
     set {
       try{
-        this.obj.z(ibq42d.a(value));
+        this.obj.SetPayrollClassName(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -487,12 +487,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string Phone {
     get {
-      String retval = ibq42d.a(this.obj.n());
+      String retval = ibq42d.a(this.obj.GetPhone());
       return retval;
     }
     set {
       try{
-        this.obj.f(ibq42d.a(value));
+        this.obj.SetPhone(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -628,7 +628,7 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
   public string RefId {
     get {
-      String retval = ibq42d.a(this.obj.e());
+      String retval = ibq42d.a(this.obj.GetRefId());
       return retval;
     }
   }
@@ -639,12 +639,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string ReleasedDate {
     get {
-      String retval = ibq42d.a(this.obj.ab());
+      String retval = ibq42d.a(this.obj.GetReleasedDate());
       return retval;
     }
     set {
       try{
-        this.obj.h(ibq42d.a(value));
+        this.obj.SetReleasedDate(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -656,12 +656,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string SickAccrualStartDate {
     get {
-      String retval = ibq42d.a(this.obj.al());
+      String retval = ibq42d.a(this.obj.GetSickAccrualStartDate());
       return retval;
     }
     set {
       try{
-        this.obj.d(ibq42d.a(value));
+        this.obj.SetSickAccrualStartDate(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -673,12 +673,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string SickMaximumTime {
     get {
-      String retval = ibq42d.a(this.obj.k());
+      String retval = ibq42d.a(this.obj.GetSickMaximumTime());
       return retval;
     }
     set {
       try{
-        this.obj.s(ibq42d.a(value));
+        this.obj.SetSickMaximumTime(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -690,12 +690,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public EmployeeSickTimeAccrualPeriods SickTimeAccrualPeriod {
     get {
-      EmployeeSickTimeAccrualPeriods retval = (EmployeeSickTimeAccrualPeriods)this.obj.w();
+      EmployeeSickTimeAccrualPeriods retval = (EmployeeSickTimeAccrualPeriods)this.obj.GetSickTimeAccrualPeriod();
       return retval;
     }
     set {
       try{
-        this.obj.g((int)value);
+        this.obj.SetSickTimeAccrualPeriod((int)value);
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -707,12 +707,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string SickTimeAccrued {
     get {
-      String retval = ibq42d.a(this.obj.av());
+      String retval = ibq42d.a(this.obj.GetSickTimeAccrued());
       return retval;
     }
     set {
       try{
-        this.obj.n(ibq42d.a(value));
+        this.obj.SetSickTimeAccrued(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -724,12 +724,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string SickTimeAvailable {
     get {
-      String retval = ibq42d.a(this.obj.i());
+      String retval = ibq42d.a(this.obj.GetSickTimeAvailable());
       return retval;
     }
     set {
       try{
-        this.obj.r(ibq42d.a(value));
+        this.obj.SetSickTimeAvailable(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -741,12 +741,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public bool SickTimeResetsEachYear {
     get {
-      bool retval = this.obj.g();
+      bool retval = this.obj.GetSickTimeResetsEachYear();
       return retval;
     }
     set {
       try{
-        this.obj.a(value);
+        this.obj.SetSickTimeResetsEachYear(value);
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -758,12 +758,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string SickTimeUsed {
     get {
-      String retval = ibq42d.a(this.obj.d());
+      String retval = ibq42d.a(this.obj.GetSickTimeUsed());
       return retval;
     }
     set {
       try{
-        this.obj.g(ibq42d.a(value));
+        this.obj.SetSickTimeUsed(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -775,12 +775,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string SSN {
     get {
-      String retval = ibq42d.a(this.obj.ar());
+      String retval = ibq42d.a(this.obj.GetSSN());
       return retval;
     }
     set {
       try{
-        this.obj.t(ibq42d.a(value));
+        this.obj.SetSSN(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -792,12 +792,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public EmployeeUseTimeDataToCreatePaychecks UseTimeDataToCreatePaychecks {
     get {
-      EmployeeUseTimeDataToCreatePaychecks retval = (EmployeeUseTimeDataToCreatePaychecks)this.obj.ai();
+      EmployeeUseTimeDataToCreatePaychecks retval = (EmployeeUseTimeDataToCreatePaychecks)this.obj.GetUseTimeDataToCreatePaychecks();
       return retval;
     }
     set {
       try{
-        this.obj.e((int)value);
+        this.obj.SetUseTimeDataToCreatePaychecks((int)value);
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -809,12 +809,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string VacationAccrualStartDate {
     get {
-      String retval = ibq42d.a(this.obj.m());
+      String retval = ibq42d.a(this.obj.GetVacationAccrualStartDate());
       return retval;
     }
     set {
       try{
-        this.obj.p(ibq42d.a(value));
+        this.obj.SetVacationAccrualStartDate(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -826,12 +826,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string VacationMaximumTime {
     get {
-      String retval = ibq42d.a(this.obj.ad());
+      String retval = ibq42d.a(this.obj.GetVacationMaximumTime());
       return retval;
     }
     set {
       try{
-        this.obj.j(ibq42d.a(value));
+        this.obj.SetVacationMaximumTime(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -843,12 +843,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public EmployeeVacationTimeAccrualPeriods VacationTimeAccrualPeriod {
     get {
-      EmployeeVacationTimeAccrualPeriods retval = (EmployeeVacationTimeAccrualPeriods)this.obj.l();
+      EmployeeVacationTimeAccrualPeriods retval = (EmployeeVacationTimeAccrualPeriods)this.obj.GetVacationTimeAccrualPeriod();
       return retval;
     }
     set {
       try{
-        this.obj.k((int)value);
+        this.obj.SetVacationTimeAccrualPeriod((int)value);
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -860,12 +860,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string VacationTimeAccrued {
     get {
-      String retval = ibq42d.a(this.obj.s());
+      String retval = ibq42d.a(this.obj.GetVacationTimeAccrued());
       return retval;
     }
     set {
       try{
-        this.obj.k(ibq42d.a(value));
+        this.obj.SetVacationTimeAccrued(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -877,12 +877,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string VacationTimeAvailable {
     get {
-      String retval = ibq42d.a(this.obj.ag());
+      String retval = ibq42d.a(this.obj.GetVacationTimeAvailable());
       return retval;
     }
     set {
       try{
-        this.obj.q(ibq42d.a(value));
+        this.obj.SetVacationTimeAvailable(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -894,12 +894,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public bool VacationTimeResetsEachYear {
     get {
-      bool retval = this.obj.ax();
+      bool retval = this.obj.GetVacationTimeResetsEachYear();
       return retval;
     }
     set {
       try{
-        this.obj.b(value);
+        this.obj.SetVacationTimeResetsEachYear(value);
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -911,12 +911,12 @@ public class Employee : System.Web.UI.Control, ibq42bm{
   [Browsable(true)]
   public string VacationTimeUsed {
     get {
-      String retval = ibq42d.a(this.obj.b());
+      String retval = ibq42d.a(this.obj.GetVacationTimeUsed());
       return retval;
     }
     set {
       try{
-        this.obj.x(ibq42d.a(value));
+        this.obj.SetVacationTimeUsed(ibq42d.a(value));
       }
       catch(ibq42ez e) { throw new IBizQBEmployeeException(e); }
     }
@@ -1048,7 +1048,7 @@ public class Employee : System.Web.UI.Control, ibq42bm{
     public int this[int index] {
       get {
         try {
-          return this.obj.c(index);
+          return this.obj.GetEarningsRate(index);
         }
         catch (ibq42ez e) {
           throw new IBizQBEmployeeException(e);
@@ -1056,7 +1056,7 @@ public class Employee : System.Web.UI.Control, ibq42bm{
       }
       set {
         try {
-          this.obj.b(index, value);
+          this.obj.SetEarningsRate(index, value);
         }
         catch (ibq42ez e) {
           throw new IBizQBEmployeeException(e);
@@ -1074,7 +1074,7 @@ public class Employee : System.Web.UI.Control, ibq42bm{
     public int this[int index] {
       get {
         try {
-          return this.obj.a(index);
+          return this.obj.GetEarningsRatePercent(index);
         }
         catch (ibq42ez e) {
           throw new IBizQBEmployeeException(e);
@@ -1082,7 +1082,7 @@ public class Employee : System.Web.UI.Control, ibq42bm{
       }
       set {
         try {
-          this.obj.a(index, value);
+          this.obj.SetEarningsRatePercent(index, value);
         }
         catch (ibq42ez e) {
           throw new IBizQBEmployeeException(e);
@@ -1100,7 +1100,7 @@ public class Employee : System.Web.UI.Control, ibq42bm{
     public string this[int index] {
       get {
         try {
-          return ibq42d.a(this.obj.b(index));
+          return ibq42d.a(this.obj.GetEarningsWageId(index));
         }
         catch (ibq42ez e) {
           throw new IBizQBEmployeeException(e);
@@ -1108,7 +1108,7 @@ public class Employee : System.Web.UI.Control, ibq42bm{
       }
       set {
         try {
-          this.obj.a(index, ibq42d.a(value));
+          this.obj.SetEarningsWageId(index, ibq42d.a(value));
         }
         catch (ibq42ez e) {
           throw new IBizQBEmployeeException(e);
@@ -1126,7 +1126,7 @@ public class Employee : System.Web.UI.Control, ibq42bm{
     public string this[int index] {
       get {
         try {
-          return ibq42d.a(this.obj.j(index));
+          return ibq42d.a(this.obj.GetEarningsWageName(index));
         }
         catch (ibq42ez e) {
           throw new IBizQBEmployeeException(e);
@@ -1134,7 +1134,7 @@ public class Employee : System.Web.UI.Control, ibq42bm{
       }
       set {
         try {
-          this.obj.b(index, ibq42d.a(value));
+          this.obj.SetEarningsWageName(index, ibq42d.a(value));
         }
         catch (ibq42ez e) {
           throw new IBizQBEmployeeException(e);

@@ -185,7 +185,7 @@ namespace nsoftware.core {
 			this.d0();
 		}
 
-		public ibq42d e()
+		public ibq42d GetRefId()
 		{
 			ibq42d result = this.aiw.a();
 			return result;
@@ -202,136 +202,136 @@ namespace nsoftware.core {
 			this.am.a(value);
 		}
 
-		public ibq42d p()
+		public ibq42d GetNotes()
 		{
 			ibq42d result = this.bc.a();
 			return result;
 		}
 
-		public ibq42d j()
+		public ibq42d GetEmployeeName()
 		{
 			// Reads the combined name from the name group rather than from one field.
 			ibq42d result = this.an.a();
 			return result;
 		}
 
-		public ibq42d t()
+		public ibq42d GetAddress()
 		{
 			ibq42d result = this.ao.c();
 			return result;
 		}
 
-		public ibq42d n()
+		public ibq42d GetPhone()
 		{
 			ibq42d result = this.aix.a();
 			return result;
 		}
 
-		public ibq42d c()
+		public ibq42d GetAltPhone()
 		{
 			ibq42d result = this.at.a();
 			return result;
 		}
 
-		public ibq42d ar()
+		public ibq42d GetSSN()
 		{
 			ibq42d result = this.aw.a();
 			return result;
 		}
 
-		public ibq42d ay()
+		public ibq42d GetEmail()
 		{
 			ibq42d result = this.ajb.a();
 			return result;
 		}
 
-		public int z()
+		public int GetEmployeeType()
 		{
 			int result = this.ajc.b();
 			return result;
 		}
 
-		public int @as()
+		public int GetGender()
 		{
 			int result = this.ajd.b();
 			return result;
 		}
 
-		public ibq42d r()
+		public ibq42d GetHiredDate()
 		{
 			ibq42d result = this.az.a();
 			return result;
 		}
 
-		public ibq42d ab()
+		public ibq42d GetReleasedDate()
 		{
 			ibq42d result = this.a0.a();
 			return result;
 		}
 
-		public ibq42d o()
+		public ibq42d GetAccountNumber()
 		{
 			ibq42d result = this.a2.a();
 			return result;
 		}
 
-		public void a(ibq42d value)
+		public void SetNotes(ibq42d value)
 		{
 			this.bc.bp(value);
 		}
 
-		public void i(ibq42d value)
+		public void SetEmployeeName(ibq42d value)
 		{
 			// Writes through the name group, which holds the EmployeeName and name-part fields.
 			this.an.a(value);
 		}
 
-		public void c(ibq42d value)
+		public void SetAddress(ibq42d value)
 		{
 			this.ao.j(value);
 		}
 
-		public void f(ibq42d value)
+		public void SetPhone(ibq42d value)
 		{
 			this.aix.b(value);
 		}
 
-		public void y(ibq42d value)
+		public void SetAltPhone(ibq42d value)
 		{
 			this.at.b(value);
 		}
 
-		public void t(ibq42d value)
+		public void SetSSN(ibq42d value)
 		{
 			this.aw.b(value);
 		}
 
-		public void o(ibq42d value)
+		public void SetEmail(ibq42d value)
 		{
 			this.ajb.b(value);
 		}
 
-		public void i(int value)
+		public void SetEmployeeType(int value)
 		{
 			this.ajc.cb(value);
 		}
 
-		public void f(int value)
+		public void SetGender(int value)
 		{
 			this.ajd.cb(value);
 		}
 
-		public void m(ibq42d value)
+		public void SetHiredDate(ibq42d value)
 		{
 			this.az.b(value);
 		}
 
-		public void h(ibq42d value)
+		public void SetReleasedDate(ibq42d value)
 		{
 			this.a0.b(value);
 		}
 
-		public void b(ibq42d value)
+		public void SetAccountNumber(ibq42d value)
 		{
 			this.a2.b(value);
 		}
@@ -339,271 +339,271 @@ namespace nsoftware.core {
 		/// <summary>
 		/// The members from here on pass payroll reads and writes straight to bd.
 		/// </summary>
-		public int aj()
+		public int GetEarningsCount()
 		{
 			int result = this.bd.a();
 			return result;
 		}
 
-		public ibq42d b(int index)
+		public ibq42d GetEarningsWageId(int index)
 		{
 			ibq42d result = this.bd.b(index);
 			return result;
 		}
 
-		public ibq42d j(int index)
+		public ibq42d GetEarningsWageName(int index)
 		{
 			ibq42d result = this.bd.h(index);
 			return result;
 		}
 
-		public int c(int index)
+		public int GetEarningsRate(int index)
 		{
 			int result = this.bd.c(index);
 			return result;
 		}
 
-		public int a(int index)
+		public int GetEarningsRatePercent(int index)
 		{
 			int result = this.bd.a(index);
 			return result;
 		}
 
-		public void d(int value)
+		public void SetEarningsCount(int value)
 		{
 			this.bd.d(value);
 		}
 
-		public void a(int index, ibq42d value)
+		public void SetEarningsWageId(int index, ibq42d value)
 		{
 			this.bd.a(index, value);
 		}
 
-		public void b(int index, ibq42d value)
+		public void SetEarningsWageName(int index, ibq42d value)
 		{
 			this.bd.b(index, value);
 		}
 
-		public void b(int index, int value)
+		public void SetEarningsRate(int index, int value)
 		{
 			this.bd.b(index, value);
 		}
 
-		public void a(int index, int value)
+		public void SetEarningsRatePercent(int index, int value)
 		{
 			this.bd.a(index, value);
 		}
 
-		public ibq42d q()
+		public ibq42d GetEditSequence()
 		{
 			ibq42d result = this.a5.a();
 			return result;
 		}
 
-		public int ap()
+		public int GetPayPeriod()
 		{
 			int result = this.bd.m();
 			return result;
 		}
 
-		public ibq42d aq()
+		public ibq42d GetPayrollClassId()
 		{
 			ibq42d result = this.bd.n();
 			return result;
 		}
 
-		public ibq42d f()
+		public ibq42d GetPayrollClassName()
 		{
 			ibq42d result = this.bd.l();
 			return result;
 		}
 
-		public int ai()
+		public int GetUseTimeDataToCreatePaychecks()
 		{
 			int result = this.bd.d();
 			return result;
 		}
 
-		public ibq42d i()
+		public ibq42d GetSickTimeAvailable()
 		{
 			ibq42d result = this.bd.q();
 			return result;
 		}
 
-		public int w()
+		public int GetSickTimeAccrualPeriod()
 		{
 			int result = this.bd.k();
 			return result;
 		}
 
-		public ibq42d av()
+		public ibq42d GetSickTimeAccrued()
 		{
 			ibq42d result = this.bd.e();
 			return result;
 		}
 
-		public ibq42d k()
+		public ibq42d GetSickMaximumTime()
 		{
 			ibq42d result = this.bd.o();
 			return result;
 		}
 
-		public bool g()
+		public bool GetSickTimeResetsEachYear()
 		{
 			bool result = this.bd.c();
 			return result;
 		}
 
-		public ibq42d d()
+		public ibq42d GetSickTimeUsed()
 		{
 			ibq42d result = this.bd.p();
 			return result;
 		}
 
-		public ibq42d al()
+		public ibq42d GetSickAccrualStartDate()
 		{
 			ibq42d result = this.bd.g();
 			return result;
 		}
 
-		public ibq42d ag()
+		public ibq42d GetVacationTimeAvailable()
 		{
 			ibq42d result = this.bd.h();
 			return result;
 		}
 
-		public int l()
+		public int GetVacationTimeAccrualPeriod()
 		{
 			int result = this.bd.j();
 			return result;
 		}
 
-		public ibq42d s()
+		public ibq42d GetVacationTimeAccrued()
 		{
 			ibq42d result = this.bd.i();
 			return result;
 		}
 
-		public ibq42d ad()
+		public ibq42d GetVacationMaximumTime()
 		{
 			ibq42d result = this.bd.s();
 			return result;
 		}
 
-		public bool ax()
+		public bool GetVacationTimeResetsEachYear()
 		{
 			bool result = this.bd.b();
 			return result;
 		}
 
-		public ibq42d b()
+		public ibq42d GetVacationTimeUsed()
 		{
 			ibq42d result = this.bd.t();
 			return result;
 		}
 
-		public ibq42d m()
+		public ibq42d GetVacationAccrualStartDate()
 		{
 			ibq42d result = this.bd.r();
 			return result;
 		}
 
-		public void v(ibq42d value)
+		public void SetRefId(ibq42d value)
 		{
 			this.aiw.bp(value);
 		}
 
-		public void l(ibq42d value)
+		public void SetEditSequence(ibq42d value)
 		{
 			this.a5.b(value);
 		}
 
-		public void h(int value)
+		public void SetPayPeriod(int value)
 		{
 			this.bd.g(value);
 		}
 
-		public void u(ibq42d value)
+		public void SetPayrollClassId(ibq42d value)
 		{
 			this.bd.d(value);
 		}
 
-		public void z(ibq42d value)
+		public void SetPayrollClassName(ibq42d value)
 		{
 			this.bd.i(value);
 		}
 
-		public void e(int value)
+		public void SetUseTimeDataToCreatePaychecks(int value)
 		{
 			this.bd.e(value);
 		}
 
-		public void r(ibq42d value)
+		public void SetSickTimeAvailable(ibq42d value)
 		{
 			this.bd.h(value);
 		}
 
-		public void g(int value)
+		public void SetSickTimeAccrualPeriod(int value)
 		{
 			this.bd.f(value);
 		}
 
-		public void n(ibq42d value)
+		public void SetSickTimeAccrued(ibq42d value)
 		{
 			this.bd.g(value);
 		}
 
-		public void s(ibq42d value)
+		public void SetSickMaximumTime(ibq42d value)
 		{
 			this.bd.f(value);
 		}
 
-		public void a(bool value)
+		public void SetSickTimeResetsEachYear(bool value)
 		{
 			this.bd.b(value);
 		}
 
-		public void g(ibq42d value)
+		public void SetSickTimeUsed(ibq42d value)
 		{
 			this.bd.e(value);
 		}
 
-		public void d(ibq42d value)
+		public void SetSickAccrualStartDate(ibq42d value)
 		{
 			this.bd.l(value);
 		}
 
-		public void q(ibq42d value)
+		public void SetVacationTimeAvailable(ibq42d value)
 		{
 			this.bd.k(value);
 		}
 
-		public void k(int value)
+		public void SetVacationTimeAccrualPeriod(int value)
 		{
 			this.bd.i(value);
 		}
 
-		public void k(ibq42d value)
+		public void SetVacationTimeAccrued(ibq42d value)
 		{
 			this.bd.a(value);
 		}
 
-		public void j(ibq42d value)
+		public void SetVacationMaximumTime(ibq42d value)
 		{
 			this.bd.j(value);
 		}
 
-		public void b(bool value)
+		public void SetVacationTimeResetsEachYear(bool value)
 		{
 			this.bd.c(value);
 		}
 
-		public void x(ibq42d value)
+		public void SetVacationTimeUsed(ibq42d value)
 		{
 			this.bd.b(value);
 		}
 
-		public void p(ibq42d value)
+		public void SetVacationAccrualStartDate(ibq42d value)
 		{
 			this.bd.c(value);
 		}
