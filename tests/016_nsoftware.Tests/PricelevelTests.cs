@@ -11,19 +11,19 @@ namespace IBizQB.Tests {
 			CustomerTests.Sink sink = new CustomerTests.Sink();
 			ibq42ee add = new ibq42ee(sink, sink);
 			add.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
-			add.c(ibq42d.a("Wholesale"));
-			add.f(1);
-			add.c(0, ibq42d.a("Widget"));
+			add.SetPriceLevelName(ibq42d.a("Wholesale"));
+			add.SetItemCount(1);
+			add.SetItemName(0, ibq42d.a("Widget"));
 			ibq42ez missing = Assert.ThrowsAny<ibq42ez>(() => add.dn());
 			Assert.Equal(201, missing.a4());
-			add.a(0, 1999);
+			add.SetItemCustomPrice(0, 1999);
 			Assert.Contains("<PriceLevelPerItem><ItemRef><FullName>Widget</FullName></ItemRef><CustomPrice>19.99</CustomPrice></PriceLevelPerItem>", ibq42d.a(add.bh()));
 			add.dn();
 
 			ibq42ee get = new ibq42ee(sink, sink);
 			get.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
-			get.cv(add.h());
-			Assert.Equal("Wholesale", ibq42d.a(get.d()));
+			get.cv(add.GetRefId());
+			Assert.Equal("Wholesale", ibq42d.a(get.GetPriceLevelName()));
 		}
 
 		[Fact]

@@ -94,53 +94,53 @@ internal class ibq42ee : ibq42fa
     base.cu(version);
   }
 
-  public j2cs.ibq42d c()
+  public j2cs.ibq42d GetEditSequence()
   {
     j2cs.ibq42d result = editSequenceField.a();
     return result;
   }
 
-  public j2cs.ibq42d h()
+  public j2cs.ibq42d GetRefId()
   {
     j2cs.ibq42d result = idField.a();
     return result;
   }
 
-  public bool f()
+  public bool GetIsActive()
   {
     bool result = isActiveField.a();
     return result;
   }
 
-  public int g()
+  public int GetPriceLevelType()
   {
     int result = priceLevelTypeField.b();
     return result;
   }
 
-  public j2cs.ibq42d b()
+  public j2cs.ibq42d GetFixedPercentage()
   {
     j2cs.ibq42d result = fixedPercentageField.a();
     return result;
   }
 
-  public j2cs.ibq42d d()
+  public j2cs.ibq42d GetPriceLevelName()
   {
     j2cs.ibq42d result = nameField.a();
     return result;
   }
 
-  public void a(j2cs.ibq42d value)
+  public void SetRefId(j2cs.ibq42d value)
   {
     idField.bp(value);
   }
 
-  public void a(bool value)
+  public void SetIsActive(bool value)
   {
     isActiveField.b(value);
   }
 
-  public void i(int value )
+  public void SetPriceLevelType(int value )
   {
     priceLevelTypeField.a(value);
   }
@@ -149,18 +149,18 @@ internal class ibq42ee : ibq42fa
   /// Setting a fixed percentage empties the per-item list, because a level holds one kind or the
   /// other.
   /// </summary>
-  public void b(j2cs.ibq42d value )
+  public void SetFixedPercentage(j2cs.ibq42d value )
   {
     perItemArray.a(0);
     fixedPercentageField.bp(value);
   }
 
-  public void c(j2cs.ibq42d value )
+  public void SetPriceLevelName(j2cs.ibq42d value )
   {
     nameField.bp(value);
   }
 
-  public int e()
+  public int GetItemCount()
   {
     int result = perItemArray.p();
     return result;
@@ -170,7 +170,7 @@ internal class ibq42ee : ibq42fa
   /// Each per-item getter returns an empty value, or -1 or 0 for the numeric ones, in place of an
   /// exception when the index or field cannot be read.
   /// </summary>
-  public j2cs.ibq42d g(int index )
+  public j2cs.ibq42d GetItemName(int index )
   {
     try
     {
@@ -182,7 +182,7 @@ internal class ibq42ee : ibq42fa
     }
   }
 
-  public j2cs.ibq42d c(int index )
+  public j2cs.ibq42d GetItemId(int index )
   {
     try
     {
@@ -197,7 +197,7 @@ internal class ibq42ee : ibq42fa
   /// <summary>
   /// Returns -1 when no custom price is set, which is the same value the setter takes to clear it.
   /// </summary>
-  public int a(int index )
+  public int GetItemCustomPrice(int index )
   {
     try
     {
@@ -212,7 +212,7 @@ internal class ibq42ee : ibq42fa
     }
   }
 
-  public j2cs.ibq42d e(int index )
+  public j2cs.ibq42d GetItemCustomPricePercent(int index )
   {
     try
     {
@@ -224,7 +224,7 @@ internal class ibq42ee : ibq42fa
     }
   }
 
-  public j2cs.ibq42d h(int index )
+  public j2cs.ibq42d GetItemAdjustPercentage(int index )
   {
     try
     {
@@ -240,7 +240,7 @@ internal class ibq42ee : ibq42fa
   /// Turns the stored text back into an option by comparing it with the text of options 0 to 3;
   /// text that matches none gives 0.
   /// </summary>
-  public int d(int index )
+  public int GetItemAdjustRelativeTo(int index )
   {
     j2cs.ibq42d relativeTo;
     int option;
@@ -250,7 +250,7 @@ internal class ibq42ee : ibq42fa
       relativeTo = perItemArray.e(index,j2cs.ibq42d.a("AdjustRelativeTo"));
       for ( option = 0; option < 4; option++ )
 	  {
-	    if(relativeTo.c(j2cs.ibq42d.a(b(option))) )
+	    if(relativeTo.c(j2cs.ibq42d.a(AdjustRelativeToText(option))) )
 		  return option;
       }
     }
@@ -262,7 +262,7 @@ internal class ibq42ee : ibq42fa
     return 0;
   }
 
-  public void d(j2cs.ibq42d value )
+  public void SetEditSequence(j2cs.ibq42d value )
   {
     editSequenceField.bp(value);
   }
@@ -271,17 +271,17 @@ internal class ibq42ee : ibq42fa
   /// Resizing the per-item list clears the fixed percentage, the reverse of the rule in the fixed
   /// percentage setter.
   /// </summary>
-  public void f(int count )
+  public void SetItemCount(int count )
   {
     fixedPercentageField.bp(j2cs.ibq42d.a(""));
     perItemArray.a(count);
   }
 
-  public void c(int index, j2cs.ibq42d value ) {
+  public void SetItemName(int index, j2cs.ibq42d value ) {
    	perItemArray.d(index, j2cs.ibq42d.a("ItemRef"), value);
   }
 
-  public void a(int index, j2cs.ibq42d value )
+  public void SetItemId(int index, j2cs.ibq42d value )
   {
     perItemArray.f(index,j2cs.ibq42d.a("ItemRef"),value);
   }
@@ -290,7 +290,7 @@ internal class ibq42ee : ibq42fa
   /// A price of -1 clears only the custom price. Any other value sets it and clears the percentage
   /// fields, since a row uses one pricing method. Zero is stored as the literal "0.00".
   /// </summary>
-  public void a(int index, int price )
+  public void SetItemCustomPrice(int index, int price )
   {
     if ( price == -1 ) {
       perItemArray.a(index,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a(""));
@@ -312,7 +312,7 @@ internal class ibq42ee : ibq42fa
   /// <summary>
   /// Setting one pricing method on a row always clears the fields of the other methods.
   /// </summary>
-  public void d(int index, j2cs.ibq42d value )
+  public void SetItemCustomPricePercent(int index, j2cs.ibq42d value )
   {
     perItemArray.a(index,j2cs.ibq42d.a("AdjustPercentage"),j2cs.ibq42d.a(""));
     perItemArray.a(index,j2cs.ibq42d.a("AdjustRelativeTo"),j2cs.ibq42d.a(""));
@@ -320,20 +320,20 @@ internal class ibq42ee : ibq42fa
     perItemArray.a(index,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a(""));
   }
 
-  public void b(int index, j2cs.ibq42d value )
+  public void SetItemAdjustPercentage(int index, j2cs.ibq42d value )
   {
     perItemArray.a(index,j2cs.ibq42d.a("AdjustPercentage"),value);
     perItemArray.a(index,j2cs.ibq42d.a("CustomPricePercent"),j2cs.ibq42d.a(""));
     perItemArray.a(index,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a(""));
   }
 
-  public void b(int index, int relativeTo )
+  public void SetItemAdjustRelativeTo(int index, int relativeTo )
   {
     // Only 0 to 3 are accepted; anything else raises code 104.
     if(relativeTo<0 || relativeTo>=4 )
       throw new ibq42cx(104,j2cs.ibq42d.a("Illegal value for ItemAdjustrelativeTo"));
 
-    perItemArray.a(index,j2cs.ibq42d.a("AdjustRelativeTo"),b(relativeTo));
+    perItemArray.a(index,j2cs.ibq42d.a("AdjustRelativeTo"),AdjustRelativeToText(relativeTo));
     perItemArray.a(index,j2cs.ibq42d.a("CustomPricePercent"),j2cs.ibq42d.a(""));
     perItemArray.a(index,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a(""));
   }
@@ -341,7 +341,7 @@ internal class ibq42ee : ibq42fa
   /// <summary>
   /// Option 0 and any other unlisted value map to empty text, so no relative-to value is sent.
   /// </summary>
-  internal j2cs.ibq42d b(int relativeTo )
+  internal j2cs.ibq42d AdjustRelativeToText(int relativeTo )
   {
     j2cs.ibq42d text;
 
