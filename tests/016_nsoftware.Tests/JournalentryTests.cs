@@ -14,24 +14,24 @@ namespace IBizQB.Tests {
 			Sink sink = new Sink();
 			ibq42f2 add = new ibq42f2(sink, sink);
 			add.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
-			add.a(ibq42d.a("JE-1"));
-			add.c(1);
-			add.j(0, ibq42d.a("Rent"));
-			add.a(0, 120000);
-			add.f(1);
-			add.c(0, ibq42d.a("Checking"));
-			add.b(0, 120000);
-			add.n(0, ibq42d.a("March rent"));
+			add.SetRefNumber(ibq42d.a("JE-1"));
+			add.SetDebitLineCount(1);
+			add.SetDebitLineAccountName(0, ibq42d.a("Rent"));
+			add.SetDebitLineAmount(0, 120000);
+			add.SetCreditLineCount(1);
+			add.SetCreditLineAccountName(0, ibq42d.a("Checking"));
+			add.SetCreditLineAmount(0, 120000);
+			add.SetCreditLineMemo(0, ibq42d.a("March rent"));
 			add.dn();
 
 			ibq42f2 get = new ibq42f2(sink, sink);
 			get.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
-			get.cv(add.f());
-			Assert.Equal("JE-1", ibq42d.a(get.e()));
-			Assert.Equal("Rent", ibq42d.a(get.u(0)));
-			Assert.Equal("Checking", ibq42d.a(get.h(0)));
-			Assert.Equal(120000, get.a(0));
-			Assert.Equal("March rent", ibq42d.a(get.e(0)));
+			get.cv(add.GetRefId());
+			Assert.Equal("JE-1", ibq42d.a(get.GetRefNumber()));
+			Assert.Equal("Rent", ibq42d.a(get.GetDebitLineAccountName(0)));
+			Assert.Equal("Checking", ibq42d.a(get.GetCreditLineAccountName(0)));
+			Assert.Equal(120000, get.GetCreditLineAmount(0));
+			Assert.Equal("March rent", ibq42d.a(get.GetCreditLineMemo(0)));
 		}
 	}
 }

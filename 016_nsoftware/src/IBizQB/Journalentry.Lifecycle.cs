@@ -53,8 +53,8 @@ namespace nsoftware.IBizQB {
                 // These five calls go through the same obj members used by the TransactionDate,
                 // RefNumber, QBResponseAggregate, QBConnectionString and QBConnectionMode setters.
                 // They give each property its declared default: empty strings and mode 0.
-                this.obj.b(ibq42d.a(""));
-                this.obj.a(ibq42d.a(""));
+                this.obj.SetTransactionDate(ibq42d.a(""));
+                this.obj.SetRefNumber(ibq42d.a(""));
                 this.obj.cx(ibq42d.a(""));
                 this.obj.aw(ibq42d.a(""));
                 this.obj.ar((int)0);

@@ -121,14 +121,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.m(index));
+                    return ibq42d.a(this.obj.GetCreditLineAccountId(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.o(index, ibq42d.a(value));
+                    this.obj.SetCreditLineAccountId(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -151,14 +151,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.h(index));
+                    return ibq42d.a(this.obj.GetCreditLineAccountName(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.c(index, ibq42d.a(value));
+                    this.obj.SetCreditLineAccountName(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -185,7 +185,7 @@ public partial class Journalentry {
         public int this[int index] {
             get {
                 try {
-                    return this.obj.a(index);
+                    return this.obj.GetCreditLineAmount(index);
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -194,7 +194,7 @@ public partial class Journalentry {
                 try {
                     // Setter and getter use different obj members (a for reading, b for writing).
                     // Keep each pair matched when editing.
-                    this.obj.b(index, value);
+                    this.obj.SetCreditLineAmount(index, value);
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -217,14 +217,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.g(index));
+                    return ibq42d.a(this.obj.GetCreditLineBillableStatus(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.b(index, ibq42d.a(value));
+                    this.obj.SetCreditLineBillableStatus(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -247,14 +247,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.n(index));
+                    return ibq42d.a(this.obj.GetCreditLineClassName(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.d(index, ibq42d.a(value));
+                    this.obj.SetCreditLineClassName(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -277,14 +277,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.r(index));
+                    return ibq42d.a(this.obj.GetCreditLineClassId(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.e(index, ibq42d.a(value));
+                    this.obj.SetCreditLineClassId(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -301,16 +301,16 @@ public partial class Journalentry {
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     [BrowsableAttribute(false)]
     public int CreditLineCount {
-        // The getter has no try block, so any exception from obj.g() reaches the caller unwrapped.
+        // The getter has no try block, so any exception from obj.GetCreditLineCount() reaches the caller unwrapped.
         get {
-            int ret = this.obj.g();
+            int ret = this.obj.GetCreditLineCount();
             return ret;
         }
         // Changing the count goes through obj. Whether existing line values survive a resize is
         // decided there, not here.
         set {
             try {
-                this.obj.f(value);
+                this.obj.SetCreditLineCount(value);
             }catch(ibq42ez ex) {
                 throw new IBizQBJournalentryException(ex);
             }
@@ -332,7 +332,7 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.p(index));
+                    return ibq42d.a(this.obj.GetCreditLineEntityName(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -341,7 +341,7 @@ public partial class Journalentry {
                 try {
                     // Here the getter and setter both use obj members named p, told apart only by
                     // their parameter lists.
-                    this.obj.p(index, ibq42d.a(value));
+                    this.obj.SetCreditLineEntityName(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -364,14 +364,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.l(index));
+                    return ibq42d.a(this.obj.GetCreditLineEntityId(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.l(index, ibq42d.a(value));
+                    this.obj.SetCreditLineEntityId(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -394,14 +394,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.e(index));
+                    return ibq42d.a(this.obj.GetCreditLineMemo(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.n(index, ibq42d.a(value));
+                    this.obj.SetCreditLineMemo(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -424,14 +424,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.q(index));
+                    return ibq42d.a(this.obj.GetDebitLineAccountId(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.f(index, ibq42d.a(value));
+                    this.obj.SetDebitLineAccountId(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -454,14 +454,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.u(index));
+                    return ibq42d.a(this.obj.GetDebitLineAccountName(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.j(index, ibq42d.a(value));
+                    this.obj.SetDebitLineAccountName(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -487,14 +487,14 @@ public partial class Journalentry {
         public int this[int index] {
             get {
                 try {
-                    return this.obj.i(index);
+                    return this.obj.GetDebitLineAmount(index);
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.a(index, value);
+                    this.obj.SetDebitLineAmount(index, value);
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -517,14 +517,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.b(index));
+                    return ibq42d.a(this.obj.GetDebitLineBillableStatus(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.k(index, ibq42d.a(value));
+                    this.obj.SetDebitLineBillableStatus(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -547,14 +547,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.s(index));
+                    return ibq42d.a(this.obj.GetDebitLineClassName(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.g(index, ibq42d.a(value));
+                    this.obj.SetDebitLineClassName(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -577,14 +577,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.j(index));
+                    return ibq42d.a(this.obj.GetDebitLineClassId(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.i(index, ibq42d.a(value));
+                    this.obj.SetDebitLineClassId(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -600,12 +600,12 @@ public partial class Journalentry {
         get {
             // As with CreditLineCount, read failures are not wrapped in
             // IBizQBJournalentryException.
-            int ret = this.obj.d();
+            int ret = this.obj.GetDebitLineCount();
             return ret;
         }
         set {
             try {
-                this.obj.c(value);
+                this.obj.SetDebitLineCount(value);
             }catch(ibq42ez ex) {
                 throw new IBizQBJournalentryException(ex);
             }
@@ -627,14 +627,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.k(index));
+                    return ibq42d.a(this.obj.GetDebitLineEntityName(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.a(index, ibq42d.a(value));
+                    this.obj.SetDebitLineEntityName(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -657,14 +657,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.o(index));
+                    return ibq42d.a(this.obj.GetDebitLineEntityId(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.h(index, ibq42d.a(value));
+                    this.obj.SetDebitLineEntityId(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -687,14 +687,14 @@ public partial class Journalentry {
         public string this[int index] {
             get {
                 try {
-                    return ibq42d.a(this.obj.d(index));
+                    return ibq42d.a(this.obj.GetDebitLineMemo(index));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
             }
             set {
                 try {
-                    this.obj.m(index, ibq42d.a(value));
+                    this.obj.SetDebitLineMemo(index, ibq42d.a(value));
                 } catch(ibq42ez ex) {
                     throw new IBizQBJournalentryException(ex);
                 }
@@ -713,7 +713,7 @@ public partial class Journalentry {
 [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public string RefId {
         get {
-            string ret = ibq42d.a(this.obj.f());
+            string ret = ibq42d.a(this.obj.GetRefId());
             return ret;
         }
         
@@ -727,12 +727,12 @@ public partial class Journalentry {
         // The string is passed through as given, with no date parsing or format check at this
         // level.
         get {
-            string ret = ibq42d.a(this.obj.c());
+            string ret = ibq42d.a(this.obj.GetTransactionDate());
             return ret;
         }
         set {
             try {
-                this.obj.b(ibq42d.a(value));
+                this.obj.SetTransactionDate(ibq42d.a(value));
             }catch(ibq42ez ex) {
                 throw new IBizQBJournalentryException(ex);
             }
@@ -744,12 +744,12 @@ public partial class Journalentry {
 [BrowsableAttribute(true)]
     public string RefNumber {
         get {
-            string ret = ibq42d.a(this.obj.e());
+            string ret = ibq42d.a(this.obj.GetRefNumber());
             return ret;
         }
         set {
             try {
-                this.obj.a(ibq42d.a(value));
+                this.obj.SetRefNumber(ibq42d.a(value));
             }catch(ibq42ez ex) {
                 throw new IBizQBJournalentryException(ex);
             }

@@ -79,54 +79,54 @@ namespace nsoftware.core {
 			return lastFieldIndex;
 		}
 
-		public ibq42d f() { return idField.a(); }
-		public ibq42d c() { return txnDateField.a(); }
-		public void b(ibq42d A_0) { txnDateField.b(A_0); }
-		public ibq42d e() { return refNumberField.a(); }
-		public void a(ibq42d A_0) { refNumberField.b(A_0); }
+		public ibq42d GetRefId() { return idField.a(); }
+		public ibq42d GetTransactionDate() { return txnDateField.a(); }
+		public void SetTransactionDate(ibq42d A_0) { txnDateField.b(A_0); }
+		public ibq42d GetRefNumber() { return refNumberField.a(); }
+		public void SetRefNumber(ibq42d A_0) { refNumberField.b(A_0); }
 
 		// Credit lines.
-		public int g() { return creditLines.p(); }
-		public void f(int A_0) { creditLines.a(A_0); }
-		public ibq42d m(int A_0) { return creditLines.b(A_0, ibq42d.a("AccountRef")); }
-		public void o(int A_0, ibq42d A_1) { creditLines.f(A_0, ibq42d.a("AccountRef"), A_1); }
-		public ibq42d h(int A_0) { return creditLines.h(A_0, ibq42d.a("AccountRef")); }
-		public void c(int A_0, ibq42d A_1) { creditLines.d(A_0, ibq42d.a("AccountRef"), A_1); }
-		public int a(int A_0) { return creditLines.d(A_0, ibq42d.a("Amount")); }
-		public void b(int A_0, int A_1) { creditLines.b(A_0, ibq42d.a("Amount"), A_1); }
-		public ibq42d g(int A_0) { return creditLines.e(A_0, ibq42d.a("BillableStatus")); }
-		public void b(int A_0, ibq42d A_1) { creditLines.a(A_0, ibq42d.a("BillableStatus"), A_1); }
-		public ibq42d n(int A_0) { return creditLines.h(A_0, ibq42d.a("ClassRef")); }
-		public void d(int A_0, ibq42d A_1) { creditLines.d(A_0, ibq42d.a("ClassRef"), A_1); }
-		public ibq42d r(int A_0) { return creditLines.b(A_0, ibq42d.a("ClassRef")); }
-		public void e(int A_0, ibq42d A_1) { creditLines.f(A_0, ibq42d.a("ClassRef"), A_1); }
-		public ibq42d p(int A_0) { return creditLines.h(A_0, ibq42d.a("EntityRef")); }
-		public void p(int A_0, ibq42d A_1) { creditLines.d(A_0, ibq42d.a("EntityRef"), A_1); }
-		public ibq42d l(int A_0) { return creditLines.b(A_0, ibq42d.a("EntityRef")); }
-		public void l(int A_0, ibq42d A_1) { creditLines.f(A_0, ibq42d.a("EntityRef"), A_1); }
-		public ibq42d e(int A_0) { return creditLines.e(A_0, ibq42d.a("Memo")); }
-		public void n(int A_0, ibq42d A_1) { creditLines.a(A_0, ibq42d.a("Memo"), A_1); }
+		public int GetCreditLineCount() { return creditLines.p(); }
+		public void SetCreditLineCount(int A_0) { creditLines.a(A_0); }
+		public ibq42d GetCreditLineAccountId(int A_0) { return creditLines.b(A_0, ibq42d.a("AccountRef")); }
+		public void SetCreditLineAccountId(int A_0, ibq42d A_1) { creditLines.f(A_0, ibq42d.a("AccountRef"), A_1); }
+		public ibq42d GetCreditLineAccountName(int A_0) { return creditLines.h(A_0, ibq42d.a("AccountRef")); }
+		public void SetCreditLineAccountName(int A_0, ibq42d A_1) { creditLines.d(A_0, ibq42d.a("AccountRef"), A_1); }
+		public int GetCreditLineAmount(int A_0) { return creditLines.d(A_0, ibq42d.a("Amount")); }
+		public void SetCreditLineAmount(int A_0, int A_1) { creditLines.b(A_0, ibq42d.a("Amount"), A_1); }
+		public ibq42d GetCreditLineBillableStatus(int A_0) { return creditLines.e(A_0, ibq42d.a("BillableStatus")); }
+		public void SetCreditLineBillableStatus(int A_0, ibq42d A_1) { creditLines.a(A_0, ibq42d.a("BillableStatus"), A_1); }
+		public ibq42d GetCreditLineClassName(int A_0) { return creditLines.h(A_0, ibq42d.a("ClassRef")); }
+		public void SetCreditLineClassName(int A_0, ibq42d A_1) { creditLines.d(A_0, ibq42d.a("ClassRef"), A_1); }
+		public ibq42d GetCreditLineClassId(int A_0) { return creditLines.b(A_0, ibq42d.a("ClassRef")); }
+		public void SetCreditLineClassId(int A_0, ibq42d A_1) { creditLines.f(A_0, ibq42d.a("ClassRef"), A_1); }
+		public ibq42d GetCreditLineEntityName(int A_0) { return creditLines.h(A_0, ibq42d.a("EntityRef")); }
+		public void SetCreditLineEntityName(int A_0, ibq42d A_1) { creditLines.d(A_0, ibq42d.a("EntityRef"), A_1); }
+		public ibq42d GetCreditLineEntityId(int A_0) { return creditLines.b(A_0, ibq42d.a("EntityRef")); }
+		public void SetCreditLineEntityId(int A_0, ibq42d A_1) { creditLines.f(A_0, ibq42d.a("EntityRef"), A_1); }
+		public ibq42d GetCreditLineMemo(int A_0) { return creditLines.e(A_0, ibq42d.a("Memo")); }
+		public void SetCreditLineMemo(int A_0, ibq42d A_1) { creditLines.a(A_0, ibq42d.a("Memo"), A_1); }
 
 		// Debit lines.
-		public int d() { return debitLines.p(); }
-		public void c(int A_0) { debitLines.a(A_0); }
-		public ibq42d q(int A_0) { return debitLines.b(A_0, ibq42d.a("AccountRef")); }
-		public void f(int A_0, ibq42d A_1) { debitLines.f(A_0, ibq42d.a("AccountRef"), A_1); }
-		public ibq42d u(int A_0) { return debitLines.h(A_0, ibq42d.a("AccountRef")); }
-		public void j(int A_0, ibq42d A_1) { debitLines.d(A_0, ibq42d.a("AccountRef"), A_1); }
-		public int i(int A_0) { return debitLines.d(A_0, ibq42d.a("Amount")); }
-		public void a(int A_0, int A_1) { debitLines.b(A_0, ibq42d.a("Amount"), A_1); }
-		public ibq42d b(int A_0) { return debitLines.e(A_0, ibq42d.a("BillableStatus")); }
-		public void k(int A_0, ibq42d A_1) { debitLines.a(A_0, ibq42d.a("BillableStatus"), A_1); }
-		public ibq42d s(int A_0) { return debitLines.h(A_0, ibq42d.a("ClassRef")); }
-		public void g(int A_0, ibq42d A_1) { debitLines.d(A_0, ibq42d.a("ClassRef"), A_1); }
-		public ibq42d j(int A_0) { return debitLines.b(A_0, ibq42d.a("ClassRef")); }
-		public void i(int A_0, ibq42d A_1) { debitLines.f(A_0, ibq42d.a("ClassRef"), A_1); }
-		public ibq42d k(int A_0) { return debitLines.h(A_0, ibq42d.a("EntityRef")); }
-		public void a(int A_0, ibq42d A_1) { debitLines.d(A_0, ibq42d.a("EntityRef"), A_1); }
-		public ibq42d o(int A_0) { return debitLines.b(A_0, ibq42d.a("EntityRef")); }
-		public void h(int A_0, ibq42d A_1) { debitLines.f(A_0, ibq42d.a("EntityRef"), A_1); }
-		public ibq42d d(int A_0) { return debitLines.e(A_0, ibq42d.a("Memo")); }
-		public void m(int A_0, ibq42d A_1) { debitLines.a(A_0, ibq42d.a("Memo"), A_1); }
+		public int GetDebitLineCount() { return debitLines.p(); }
+		public void SetDebitLineCount(int A_0) { debitLines.a(A_0); }
+		public ibq42d GetDebitLineAccountId(int A_0) { return debitLines.b(A_0, ibq42d.a("AccountRef")); }
+		public void SetDebitLineAccountId(int A_0, ibq42d A_1) { debitLines.f(A_0, ibq42d.a("AccountRef"), A_1); }
+		public ibq42d GetDebitLineAccountName(int A_0) { return debitLines.h(A_0, ibq42d.a("AccountRef")); }
+		public void SetDebitLineAccountName(int A_0, ibq42d A_1) { debitLines.d(A_0, ibq42d.a("AccountRef"), A_1); }
+		public int GetDebitLineAmount(int A_0) { return debitLines.d(A_0, ibq42d.a("Amount")); }
+		public void SetDebitLineAmount(int A_0, int A_1) { debitLines.b(A_0, ibq42d.a("Amount"), A_1); }
+		public ibq42d GetDebitLineBillableStatus(int A_0) { return debitLines.e(A_0, ibq42d.a("BillableStatus")); }
+		public void SetDebitLineBillableStatus(int A_0, ibq42d A_1) { debitLines.a(A_0, ibq42d.a("BillableStatus"), A_1); }
+		public ibq42d GetDebitLineClassName(int A_0) { return debitLines.h(A_0, ibq42d.a("ClassRef")); }
+		public void SetDebitLineClassName(int A_0, ibq42d A_1) { debitLines.d(A_0, ibq42d.a("ClassRef"), A_1); }
+		public ibq42d GetDebitLineClassId(int A_0) { return debitLines.b(A_0, ibq42d.a("ClassRef")); }
+		public void SetDebitLineClassId(int A_0, ibq42d A_1) { debitLines.f(A_0, ibq42d.a("ClassRef"), A_1); }
+		public ibq42d GetDebitLineEntityName(int A_0) { return debitLines.h(A_0, ibq42d.a("EntityRef")); }
+		public void SetDebitLineEntityName(int A_0, ibq42d A_1) { debitLines.d(A_0, ibq42d.a("EntityRef"), A_1); }
+		public ibq42d GetDebitLineEntityId(int A_0) { return debitLines.b(A_0, ibq42d.a("EntityRef")); }
+		public void SetDebitLineEntityId(int A_0, ibq42d A_1) { debitLines.f(A_0, ibq42d.a("EntityRef"), A_1); }
+		public ibq42d GetDebitLineMemo(int A_0) { return debitLines.e(A_0, ibq42d.a("Memo")); }
+		public void SetDebitLineMemo(int A_0, ibq42d A_1) { debitLines.a(A_0, ibq42d.a("Memo"), A_1); }
 	}
 }
